@@ -1,0 +1,419 @@
+using System.Collections.Generic;
+
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.util;
+
+using FieldModel;
+
+using TalnoNor.Messages;
+
+using LorbeVik.Cache.Orders;
+
+namespace App.Decoders
+{
+
+    /// <summary>
+    /// Converts one open-order field set into an OpenOrderMessage, plus, depending on status and
+    /// execution type, a cancel notice, an order-state message and related messages.
+    /// </summary>
+    internal class OpenOrderDecoder: IMessageConverter
+    {
+
+        private const LorbeVik.Cache.Orders.OrderStatus StatusNew = (LorbeVik.Cache.Orders.OrderStatus)10;
+        private const LorbeVik.Cache.Orders.OrderStatus StatusReplaced = (LorbeVik.Cache.Orders.OrderStatus)11;
+        private const LorbeVik.Cache.Orders.OrderStatus StatusPartiallyFilled = (LorbeVik.Cache.Orders.OrderStatus)30;
+        private const LorbeVik.Cache.Orders.OrderStatus StatusFilled = (LorbeVik.Cache.Orders.OrderStatus)31;
+        private const LorbeVik.Cache.Orders.OrderStatus StatusCancelled = (LorbeVik.Cache.Orders.OrderStatus)40;
+        private const LorbeVik.Cache.Orders.OrderStatus StatusRejected = (LorbeVik.Cache.Orders.OrderStatus)41;
+        private const LorbeVik.Cache.Orders.OrderStatus StatusActivated = (LorbeVik.Cache.Orders.OrderStatus)50;
+        private const LorbeVik.Cache.Orders.OrderStatus StatusPendingCancel = (LorbeVik.Cache.Orders.OrderStatus)60;
+        private const LorbeVik.Cache.Orders.OrderStatus StatusPendingReplace = (LorbeVik.Cache.Orders.OrderStatus)70;
+
+        private const LorbeVik.Cache.Orders.OrderExecutionType ExecutionNew = (LorbeVik.Cache.Orders.OrderExecutionType)1;
+        private const LorbeVik.Cache.Orders.OrderExecutionType ExecutionReplace = (LorbeVik.Cache.Orders.OrderExecutionType)2;
+        private const LorbeVik.Cache.Orders.OrderExecutionType ExecutionCancel = (LorbeVik.Cache.Orders.OrderExecutionType)3;
+        private const LorbeVik.Cache.Orders.OrderExecutionType ExecutionReject = (LorbeVik.Cache.Orders.OrderExecutionType)4;
+        private const LorbeVik.Cache.Orders.OrderExecutionType ExecutionCancelRemainder = (LorbeVik.Cache.Orders.OrderExecutionType)40;
+        private const LorbeVik.Cache.Orders.OrderExecutionType ExecutionRestated = (LorbeVik.Cache.Orders.OrderExecutionType)80;
+
+        /// <summary>
+        /// A trigger-price byte of this value means none is set, so the matching TriggerPrice
+        /// property is left untouched.
+        /// </summary>
+        private const byte TriggerPriceUndefined = 255;
+
+        private ClientContext clientContext;
+
+        internal OpenOrderDecoder(Gateway.IRouteDirectory parentDecoder)
+        {
+            // The route directory passed in must be a ClientContext, or this cast throws.
+            clientContext = (ClientContext)parentDecoder;
+        }
+
+        /// <exception cref="System.Exception"/>
+		public Message[] ConvertFields(FieldSet fieldSet)
+		{
+			ProtocolFields fieldName = ProtocolFields.Instance;
+			OpenOrderMessage openOrderMessage = new OpenOrderMessage();
+			if (fieldSet.HasField(fieldName.OrderStatus))
+			{
+				openOrderMessage.OrderStatus = (LorbeVik.Cache.Orders.OrderStatus)fieldSet.GetInt(fieldName.OrderStatus);
+			}
+			// Captured once so every later branch tests the same status; it stays null when the
+			// field set has no status field.
+			LorbeVik.Cache.Orders.OrderStatus? status = openOrderMessage.OrderStatus;
+			byte value = fieldSet.GetByte(fieldName.OrderType);
+			openOrderMessage.OrderWasManual = fieldSet.GetNullableBool(fieldName.OrderIsWasManual);
+			OpenOrderMessage openOrderMessage3 = openOrderMessage;
+			long value3 = fieldSet.GetLong(fieldName.OrderId);
+			openOrderMessage3.OrderNumber = value3.ToString();
+			((Message)openOrderMessage).ClientOrderId = fieldSet.GetStringOrNull(fieldName.ClientOrderId);
+			openOrderMessage.OrderType = OrderEntryMessage.ToOrderTypeCode(value);
+			byte value5 = fieldSet.GetByte(fieldName.OperationType);
+			openOrderMessage.BuySell = OrderEntryMessage.ToSideCode(value5);
+			openOrderMessage.Quantity = fieldSet.GetDouble(fieldName.Amount);
+			openOrderMessage.DisClosedQuantity = fieldSet.GetDouble(fieldName.DisclosedQuantity);
+			openOrderMessage.SharesFilled = fieldSet.GetDouble(fieldName.FilledAmount);
+			openOrderMessage.LastAmount = fieldSet.GetNullableDouble(fieldName.LastAmount);
+			OpenOrderMessage openOrderMessage5 = openOrderMessage;
+			string positionId;
+			if (!fieldSet.HasField(fieldName.PositionId))
+			{
+				// "-1" marks an order with no position; the same marker is used for a missing
+				// bound order id.
+				positionId = "-1";
+			}
+			else
+			{
+				value3 = fieldSet.GetLong(fieldName.PositionId);
+				positionId = value3.ToString();
+			}
+			openOrderMessage5.PositionId = positionId;
+			if (fieldSet.HasField(fieldName.ExecutionType))
+			{
+				openOrderMessage.ExecutionType = (LorbeVik.Cache.Orders.OrderExecutionType)fieldSet.GetByte(fieldName.ExecutionType);
+			}
+			OpenOrderMessage openOrderMessage7 = openOrderMessage;
+			long? value9 = fieldSet.GetNullableLong(fieldName.BoundToOrderId);
+			string text;
+			if (!((value9).HasValue))
+			{
+				text = null;
+			}
+			else
+			{
+				value3 = (value9 ?? 0);
+				text = value3.ToString();
+			}
+			if (text == null)
+			{
+				text = "-1";
+			}
+			openOrderMessage7.BoundToOrderId = text;
+			OpenOrderMessage openOrderMessage8 = openOrderMessage;
+			int value10 = fieldSet.GetInt(fieldName.AccountId);
+			openOrderMessage8.Account = value10.ToString();
+			openOrderMessage.EverageFilledPrice = fieldSet.GetDouble(fieldName.AverageFilledPrice);
+			openOrderMessage.RouteID = fieldSet.GetInt(fieldName.RouteId);
+			openOrderMessage.Active = (fieldSet.GetByte(fieldName.ActiveFlag) == 1);
+			// A zero active flag can be overridden by the separate is-active field, but only when
+			// that field is present.
+			if (!openOrderMessage.Active && fieldSet.HasField(fieldName.FieldIsActive))
+			{
+				openOrderMessage.Active = fieldSet.GetBool(fieldName.FieldIsActive);
+			}
+			// RealActive keeps the raw flag, unaffected by the is-active override above and the
+			// is-open override below.
+			openOrderMessage.RealActive = (fieldSet.GetByte(fieldName.ActiveFlag) == 1);
+			openOrderMessage.IsOpen = fieldSet.GetBool(fieldName.IsOpen);
+			// An explicit is-open of false forces Active off even if either active field said
+			// otherwise.
+			if (fieldSet.HasField(fieldName.IsOpen) && !fieldSet.GetBool(fieldName.IsOpen))
+			{
+				openOrderMessage.Active = false;
+			}
+			openOrderMessage.IsActivated = fieldSet.GetNullableBool(fieldName.FieldIsActivated);
+			openOrderMessage.Comment = fieldSet.GetString(fieldName.Comment);
+			openOrderMessage.ClientPanelId = (AdditionalProperties.PlacedFrom.PlacedFrom)fieldSet.GetByte(fieldName.ClientPanelId);
+			openOrderMessage.TrStopOffset = fieldSet.GetDouble(fieldName.TrOffset);
+			openOrderMessage.Price = fieldSet.GetDouble(fieldName.Price);
+			openOrderMessage.LastPrice = fieldSet.GetNullableDouble(fieldName.LastPrice);
+			openOrderMessage.AverageFilledPrice = fieldSet.GetDouble(fieldName.AverageFilledPrice);
+			openOrderMessage.OrderGroupId = fieldSet.GetLong(fieldName.OrderGroupId);
+			long value12 = fieldSet.GetLong(fieldName.MasterId);
+			openOrderMessage.MasterID = value12.ToString();
+			openOrderMessage.StopLimit = fieldSet.GetDouble(fieldName.StopPrice);
+			openOrderMessage.OrderCreatedByUser = fieldSet.GetString(fieldName.Login);
+			openOrderMessage.UTCDateTime = fieldSet.GetDateTime(fieldName.CreatedAt);
+			openOrderMessage.RemoteID = fieldSet.GetString(fieldName.OrderRefId);
+			byte value13 = fieldSet.GetByte(fieldName.Validity);
+			openOrderMessage.TimeInForce = OrderEntryMessage.ToValidityCode(value13);
+			openOrderMessage.ExpireTime = fieldSet.GetDateTime(fieldName.ExpireAt);
+			openOrderMessage.LastUpdateTime = fieldSet.GetDateTime(fieldName.Timestamp);
+			openOrderMessage.InitMargin = fieldSet.GetDouble(fieldName.InitMarginSize);
+			OpenOrderMessage openOrderMessage12 = openOrderMessage;
+			value3 = fieldSet.GetLong(fieldName.TradableInstrumentId);
+			openOrderMessage12.TradableId = value3.ToString();
+			openOrderMessage.Replaceable = true;
+			openOrderMessage.AutoTradeOrder = fieldSet.GetBool(fieldName.IsAutotradeOrder);
+			// Computed after the fields above are set, since the check receives the whole message.
+			openOrderMessage.Roundtrip = clientContext.IsRoundtrip(openOrderMessage);
+			openOrderMessage.ExternalId = fieldSet.GetString(fieldName.ExternalOrderId);
+			openOrderMessage.ExternalStatus = fieldSet.GetNullableInt(fieldName.ExternalOrderStatus);
+			// NaN, not zero, marks an absent take-profit or stop-loss price so that a real price
+			// of zero stays distinguishable.
+			openOrderMessage.TakeProfitPriceValue = (fieldSet.HasField(fieldName.TpPrice) ? fieldSet.GetDouble(fieldName.TpPrice) : double.NaN);
+			openOrderMessage.StopLossPriceValue = (fieldSet.HasField(fieldName.SlPrice) ? fieldSet.GetDouble(fieldName.SlPrice) : double.NaN);
+			openOrderMessage.StopLossLimitPriceValue = (fieldSet.HasField(fieldName.SlLimitPrice) ? fieldSet.GetDouble(fieldName.SlLimitPrice) : double.NaN);
+			openOrderMessage.TakeProfitPriceType = (Messages2.PriceType)fieldSet.GetByte(fieldName.TpPriceType);
+			openOrderMessage.StopLossPriceType = (Messages2.PriceType)fieldSet.GetByte(fieldName.SlPriceType);
+			byte? value14 = fieldSet.GetValueAs<byte?>(fieldName.FieldSlTpTriggerPrice);
+			if (value14.HasValue && value14.Value != TriggerPriceUndefined)
+			{
+				openOrderMessage.SLTPTriggerPrice = (com.TalnoNor.Trading.commons.TriggerPrice)value14.Value;
+			}
+			byte? value15 = fieldSet.GetValueAs<byte?>(fieldName.FieldTpTriggerPrice);
+			if (value15.HasValue && value15.Value != TriggerPriceUndefined)
+			{
+				openOrderMessage.TPTriggerPrice = (com.TalnoNor.Trading.commons.TriggerPrice)value15.Value;
+			}
+			byte? value16 = fieldSet.GetValueAs<byte?>(fieldName.FieldSlTriggerPrice);
+			if (value16.HasValue && value16.Value != TriggerPriceUndefined)
+			{
+				openOrderMessage.SLTriggerPrice = (com.TalnoNor.Trading.commons.TriggerPrice)value16.Value;
+			}
+			openOrderMessage.ProductType = (com.TalnoNor.Trading.cache.ProductType)fieldSet.GetByte(fieldName.ProductType);
+			openOrderMessage.TradingSignalId = fieldSet.GetLong(fieldName.TradingSignalId);
+			openOrderMessage.ExecutionVenue = fieldSet.GetStringOrNull(fieldName.FieldExecutionVenue);
+			Messages2.OrderStateData orderStateMessage = null;
+			// Cancelled and rejected orders return a cancel notice in place of the open order
+			// message.
+			if (status == StatusCancelled || status == StatusRejected)
+			{
+				OrderDialogMessage orderDialogMessage4 = new OrderDialogMessage();
+				((Message)orderDialogMessage4).Code = 26;
+				OrderDialogMessage orderDialogMessage5 = orderDialogMessage4;
+				value3 = fieldSet.GetLong(fieldName.OrderId);
+				orderDialogMessage5.OrderId = value3.ToString();
+				orderDialogMessage4.CancelTime = fieldSet.GetDateTime(fieldName.Timestamp);
+				OrderDialogMessage orderDialogMessage7 = orderDialogMessage4;
+				value3 = fieldSet.GetLong(fieldName.BoundToOrderId);
+				orderDialogMessage7.BoundToOrderId = value3.ToString();
+				orderDialogMessage4.Comment = fieldSet.GetString(fieldName.Comment);
+				orderDialogMessage4.OrderType = OrderEntryMessage.ToOrderTypeCode(value);
+				OrderDialogMessage orderDialogMessage8 = orderDialogMessage4;
+				value10 = fieldSet.GetInt(fieldName.AccountId);
+				orderDialogMessage8.Account = value10.ToString();
+				orderDialogMessage4.Price = (-1.0);
+				orderDialogMessage4.DialogId = -1;
+				orderDialogMessage4.ProductType = (com.TalnoNor.Trading.cache.ProductType)fieldSet.GetByte(fieldName.ProductType);
+				if (status == StatusCancelled)
+				{
+					// A cancelled order's state is built from the raw fields and the cancel
+					// notice, not from the open order message.
+					orderStateMessage = CreateOrderState(orderDialogMessage4, fieldSet);
+				}
+				List<Message> list = new List<Message>();
+				// When the order is reported closed, the notice, any state and the related
+				// messages are returned in that order.
+				if (fieldSet.HasField(fieldName.IsOpen) && !fieldSet.GetBool(fieldName.IsOpen))
+				{
+					list.Add(orderDialogMessage4);
+					if (orderStateMessage != null)
+					{
+						list.Add(orderStateMessage);
+					}
+					list.AddRange(Utils.GetRelatedMessages(openOrderMessage));
+					return list.ToArray();
+				}
+				list.Add(orderDialogMessage4);
+				if (status == StatusRejected)
+				{
+					// A rejected order's state comes from the decoded open order message instead.
+					orderStateMessage = CreateOrderState(openOrderMessage);
+				}
+				if (orderStateMessage != null)
+				{
+					list.Add(orderStateMessage);
+				}
+				list.AddRange(Utils.GetRelatedMessages(openOrderMessage));
+				return list.ToArray();
+			}
+			// With an execution type present, the state message follows it alone; new, replace,
+			// cancel, reject and restated executions produce none, any other (for example fills or
+			// cancel-remainder) does.
+			if (openOrderMessage.ExecutionType.HasValue)
+			{
+				LorbeVik.Cache.Orders.OrderExecutionType executionType = openOrderMessage.ExecutionType.Value;
+				if (executionType != ExecutionNew && executionType != ExecutionReplace && executionType != ExecutionCancel && executionType != ExecutionReject && executionType != ExecutionRestated)
+				{
+					orderStateMessage = CreateOrderState(openOrderMessage);
+				}
+			}
+			else if (status == StatusNew || status == StatusPartiallyFilled || status == StatusFilled || status == StatusReplaced || status == StatusActivated || status == StatusPendingCancel || status == StatusPendingReplace)
+			{
+				orderStateMessage = CreateOrderState(openOrderMessage);
+			}
+			if (orderStateMessage != null)
+			{
+				List<Message> messages = new List<Message>
+				{
+					openOrderMessage,
+					orderStateMessage
+				};
+				messages.AddRange(Utils.GetRelatedMessages(openOrderMessage));
+				return messages.ToArray();
+			}
+			// Without a status no related messages are looked up, and only the open order message
+			// is returned.
+			if (!status.HasValue)
+			{
+				return new Message[]
+				{
+					openOrderMessage
+				};
+			}
+			List<Message> result = new List<Message>
+			{
+				openOrderMessage
+			};
+			result.AddRange(Utils.GetRelatedMessages(openOrderMessage));
+			return result.ToArray();
+		}
+
+		/// <summary>
+		/// Builds the order-state message from a decoded open order.
+		/// </summary>
+		private Messages2.OrderStateData CreateOrderState(OpenOrderMessage message)
+		{
+			Messages2.OrderStateData orderState = new Messages2.OrderStateData();
+			orderState.SetAccount(message.Account);
+			orderState.TradableId = message.TradableId;
+			orderState.RouteId = message.RouteID;
+			orderState.SetExpireTime(message.ExpireTime);
+			bool isExecuted = false;
+			double lastExecAmount = 0.0;
+			if (message.OrderStatus.HasValue)
+			{
+				LorbeVik.Cache.Orders.OrderStatus? status = message.OrderStatus;
+				// A filled or partly filled order whose remainder was cancelled is reported as
+				// cancelled if part of it had executed. Example: cached amount 10, last amount 4
+				// gives an executed amount of 6.
+				if ((status == StatusFilled || status == StatusPartiallyFilled) && message.ExecutionType == ExecutionCancelRemainder)
+				{
+					// Without a last amount the whole quantity is treated as the remainder.
+					double remainingAmount = message.LastAmount.HasValue ? message.LastAmount.Value : message.Quantity;
+					InstrumentModels.OrderLookupItem order = (InstrumentModels.OrderLookupItem)CacheAccess.OrderCacheProvider().ActiveData.GetOrders().GetOrder(message.OrderNumber.ToString());
+					if (order != null)
+					{
+						// If the order is not in the cache, the executed amount stays zero and the
+						// status is kept as sent.
+						lastExecAmount = order.GetAmount() - remainingAmount;
+					}
+					if (lastExecAmount != 0.0)
+					{
+						isExecuted = true;
+					}
+				}
+				if (isExecuted)
+				{
+					orderState.Status = StatusCancelled;
+				}
+				else
+				{
+					orderState.Status = message.OrderStatus.Value;
+				}
+			}
+			orderState.SetCreatedTime(message.UTCDateTime);
+			orderState.SetSide(message.BuySell);
+			orderState.SetOrderId(message.OrderNumber);
+			orderState.SetOrderType(message.OrderType);
+			orderState.SetActive(message.Active);
+			orderState.SetBoundToOrderId(message.BoundToOrderId);
+			// Fills report the last fill price and amount when the server sent them; otherwise the
+			// order's own price and quantity are used.
+			if ((orderState.Status == StatusFilled || orderState.Status == StatusPartiallyFilled) && message.LastPrice.HasValue)
+			{
+				orderState.SetPrice(message.LastPrice.Value);
+			}
+			else
+			{
+				orderState.SetPrice(message.Price);
+			}
+			if ((orderState.Status == StatusFilled || orderState.Status == StatusPartiallyFilled) && message.LastAmount.HasValue)
+			{
+				orderState.SetAmount(message.LastAmount.Value);
+			}
+			else if (isExecuted)
+			{
+				orderState.SetAmount(lastExecAmount);
+			}
+			else
+			{
+				orderState.SetAmount(message.Quantity);
+			}
+			orderState.SetDisclosedQuantity(message.DisClosedQuantity);
+			orderState.RouteId = message.RouteID;
+			orderState.SetRemoteId(message.RemoteID);
+			orderState.SetStopPrice(message.StopLimit);
+			orderState.SetTimeInForce(message.TimeInForce);
+			orderState.SetCreatedBy(message.OrderCreatedByUser);
+			orderState.SetLastUpdateTime(message.LastUpdateTime);
+			orderState.SetDisclosedQuantity(message.DisClosedQuantity);
+			orderState.SetExecutionType(message.ExecutionType);
+			orderState.ProductType = message.ProductType;
+			orderState.SetExternalId(message.ExternalId);
+			orderState.SetPositionId(message.PositionId);
+			// Group ids of 0 and 1 both count as ungrouped.
+			orderState.SetGrouped(message.OrderGroupId > 1L);
+			orderState.SetExecutionVenue(message.ExecutionVenue);
+			return orderState;
+		}
+
+		/// <summary>
+		/// Builds the state for a cancelled order from the raw field set, taking id, type, bound
+		/// order, account and cancel time from the notice.
+		/// </summary>
+		private Messages2.OrderStateData CreateOrderState(OrderDialogMessage cancelMessage, FieldSet fieldSet)
+		{
+			ProtocolFields fieldName = ProtocolFields.Instance;
+			Messages2.OrderStateData orderState = new Messages2.OrderStateData();
+			orderState.SetAccount(cancelMessage.Account);
+			orderState.TradableId = fieldSet.GetLong(fieldName.TradableInstrumentId).ToString();
+			orderState.Status = (LorbeVik.Cache.Orders.OrderStatus)fieldSet.GetInt(fieldName.OrderStatus);
+			if (fieldSet.HasField(fieldName.ExecutionType))
+			{
+				orderState.SetExecutionType((LorbeVik.Cache.Orders.OrderExecutionType)fieldSet.GetByte(fieldName.ExecutionType));
+			}
+			orderState.SetCreatedTime(fieldSet.GetDateTime(fieldName.CreatedAt));
+			byte value = fieldSet.GetByte(fieldName.OperationType);
+			orderState.SetSide(OrderEntryMessage.ToSideCode(value));
+			orderState.SetOrderId(cancelMessage.OrderId);
+			orderState.SetOrderType(cancelMessage.OrderType);
+			// The is-open field, when present, takes priority over the active flag for the active
+			// state.
+			if (fieldSet.HasField(fieldName.IsOpen))
+			{
+				orderState.SetActive(fieldSet.GetBool(fieldName.IsOpen));
+			}
+			else
+			{
+				orderState.SetActive(fieldSet.GetByte(fieldName.ActiveFlag) == 1);
+			}
+			orderState.SetBoundToOrderId(cancelMessage.BoundToOrderId);
+			orderState.SetPrice(fieldSet.GetDouble(fieldName.Price));
+			orderState.SetAmount(fieldSet.GetDouble(fieldName.Amount));
+			orderState.SetDisclosedQuantity(fieldSet.GetDouble(fieldName.DisclosedQuantity));
+			orderState.RouteId = fieldSet.GetInt(fieldName.RouteId);
+			orderState.SetRemoteId(fieldSet.GetString(fieldName.OrderRefId));
+			orderState.SetStopPrice(fieldSet.GetDouble(fieldName.StopPrice));
+			byte value2 = fieldSet.GetByte(fieldName.Validity);
+			orderState.SetTimeInForce(OrderEntryMessage.ToValidityCode(value2));
+			orderState.SetCreatedBy(fieldSet.GetString(fieldName.Login));
+			orderState.SetLastUpdateTime(cancelMessage.CancelTime);
+			orderState.ProductType = cancelMessage.ProductType;
+			return orderState;
+		}
+	
+    }
+}

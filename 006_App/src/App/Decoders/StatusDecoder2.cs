@@ -1,0 +1,36 @@
+using System;
+using System.Runtime.CompilerServices;
+
+using com.TalnoNor.Trading.message;
+
+using FieldModel;
+
+using TalnoNor.Messages;
+
+namespace App.Decoders
+{
+
+    /// <summary>
+    /// Converts password rules into one StatusData message: the change-password status and the
+    /// minimum length.
+    /// </summary>
+    internal class StatusDecoder2: IMessageConverter
+    {
+
+        /// <exception cref="System.Exception"/>
+		public Message[] ConvertFields(FieldSet fieldSet)
+		{
+			ProtocolFields fieldName = ProtocolFields.Instance;
+			StatusData statusData = new StatusData();
+			// The status arrives as a byte and is widened to int for the setter.
+			statusData.SetChangePasswordStatus((int)fieldSet.GetValueAs<byte>(fieldName.ChangePwdStatus));
+			statusData.SetMinPasswordLength(fieldSet.GetValueAs<int>(fieldName.FieldMinPasswordLength));
+			StatusData statusData2 = statusData;
+			return new Message[]
+			{
+				statusData2
+			};
+		}
+	
+    }
+}

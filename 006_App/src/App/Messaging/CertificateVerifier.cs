@@ -1,0 +1,65 @@
+using __n37e2ccf3a3ae5f8b25cee289;
+using __nf6425dd9defde6b6f5d3a62a;
+using System;
+using System.Security.Cryptography.X509Certificates;
+
+namespace App.Messaging
+{
+    /// <summary>
+    /// Utility class for digital signature verification operations.
+    /// </summary>
+    internal partial class CertificateVerifier
+    {
+        private byte[] _certificateData;
+
+        /// <summary>        
+        /// Default constructor
+        /// </summary>
+        /// <param name="certificateBytes">Certificate data</param>
+        public CertificateVerifier(byte[] certificateBytes)
+        {
+            // Any failure while loading the certificate leaves the issuer null, and Verify then
+            // always returns false.
+            try
+            {
+                _certificateData = certificateBytes;
+
+                X509Certificate2 certificate = new X509Certificate2(certificateBytes);
+
+                _certificateIssuer = __nc4c91a78b8bc2d950e0eb2c0.__n6af27214b4d42fee6817da98(certificate);
+            }
+            catch
+            {
+                _certificateIssuer = null;
+            }
+        }
+
+        /// <summary>
+        /// Verifies message data digital signature.
+        /// </summary>
+        /// <param name="msg">Message.</param>
+        /// <param name="signature">Signature.</param>
+        /// <returns>True - signature is valid, otherwise False.</returns>
+        public bool Verify(byte[] msg, byte[] signature)
+        {
+            if (_certificateIssuer == null)
+            {
+                return false;
+            }
+
+            return _certificateIssuer.VerifyMessage(msg, signature);            
+        }
+
+        /// <summary>
+        /// Writes certificate data to buffer.
+        /// </summary>
+        /// <param name="buffer">Buffer.</param>
+        public void WriteCertificate(BinaryBuffer buffer)
+        {
+            // The length prefix is a short, so the format cannot carry certificate data of more
+            // than 32767 bytes. The raw bytes are written even if the certificate failed to load.
+            buffer.Write((short)_certificateData.Length);
+            buffer.Write(_certificateData);
+        }
+    }
+}

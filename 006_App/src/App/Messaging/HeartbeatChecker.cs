@@ -1,0 +1,111 @@
+using __nace610bb5dc23c8bbc321a66;
+using com.TalnoNor.Trading.commons.connection;
+using System;
+using System.Diagnostics;
+using TalnoNor.Messages;
+
+namespace App.Messaging
+{
+    internal partial class HeartbeatChecker : IDisposable
+    {       
+        private MessageCaches _wrapperManager;
+        private bool _isCreatorWorking;
+        private double _roundTripDelay;
+
+        public bool KeepAlive
+        {
+            get { return _pingDispatcher.__ndeca3a2f2b5283ad93026424(); }
+            set { _pingDispatcher.__n602271bc4675c6f45323e930(value); }
+        }
+
+        public HeartbeatChecker(MessageProcessor2 parent, MessageCaches wrapperManager)
+        {
+            _pingDispatcher = new Messages3.__n03f454e613628a564c0b9298();
+            _pingDispatcher.__n6f58ae72c21a037c4a2b19e8(Ping);
+            _pingDispatcher.__n61b6126c2ed629aae6faf573(OnDisconnect);
+            _parent = parent;
+            _wrapperManager = wrapperManager;
+        }
+
+        /// <summary>
+        /// Disposes pinger.
+        /// </summary>
+        public void Dispose()
+        {
+            _pingDispatcher.__n1c2ff6577694a3eb91f9d997(Ping);
+            _pingDispatcher.__nf615271c735d28d1d9c2885f(OnDisconnect);
+            _pingDispatcher.Dispose();
+        }
+
+        /// <summary>
+        /// Returns "ok" while alive and null when all three pings fail with no other sign of life.
+        /// The endpoint and connection state are always filled in.
+        /// </summary>
+        public string Ping(int pingPeriod, out string endPoint, out bool connected)
+        {
+            endPoint = _parent.ezc?.eyp?.exa ?? string.Empty;
+            connected = _parent.Connected;
+
+            // Active pinging happens only when the parent's ezf is set or the static check is
+            // true; otherwise the link is reported as alive without sending anything.
+            if (!_parent.ezf &&
+                !__nf96e6d6f01ec2e087cbf7201.__ncc2a6f5884f3462be31536c3())
+            {
+                return "ok";
+            }
+
+            // Cleared before pinging; MarkResponded can set it during the tries, so traffic seen
+            // meanwhile still counts as alive.
+            _isCreatorWorking = false;
+
+            // Up to three attempts, each waiting a full ping period, so a dead link takes about
+            // three periods to detect.
+            for (int i = 0; i < 3; i++)
+            {
+                PingMessage pingRequest = new PingMessage();
+                OrderMatcher wrapper = new OrderMatcher();
+                wrapper.ReferenceId = pingRequest.ReadRequestId();
+                _parent.aht(pingRequest, wrapper);
+                _wrapperManager.WaitForResponse(wrapper, pingPeriod);
+                Stopwatch stopwatch = wrapper.Timer;
+                stopwatch.Stop();
+
+                // Latency is recorded on every try, so a timed-out try stores roughly the full
+                // wait as the delay.
+                RecordLatency(stopwatch);
+
+                if (wrapper.ResultMessage != null)
+                {
+                    return "ok";
+                }
+            }
+            
+            if (!_isCreatorWorking) { return null; }
+
+            return "ok";
+        }
+
+        internal void ApplyLatency(Messages3.__n3858e0ba8abdf69c4d9bcbdb message)
+        {
+            message.__n0ecbd96d2ec11280b7356d80(_roundTripDelay);
+        }
+
+        protected void RecordLatency(Stopwatch stopwatch)
+        {
+            // Stores whole milliseconds only; the stopwatch is reset so the matcher's timer starts
+            // from zero on its next use.
+            _roundTripDelay = stopwatch.ElapsedMilliseconds;
+            stopwatch.Reset();
+        }
+
+        public void OnDisconnect(DisconnectReason reason)
+        {
+            _parent.aij(reason);
+        }
+
+        public void MarkResponded()
+        {
+            _isCreatorWorking = true;
+        }
+    }
+}

@@ -1,0 +1,1417 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+using System.Threading.Tasks;
+using App.Trading.Handlers;
+using App.Trading.Protocol;
+using App.Trading.Transfers;
+using com.TalnoNor.Trading.commons.connection;
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.util;
+using TradeCluster;
+using LorbeVik.Cache.Instruments;
+using LorbeVik.Cache.Orders;
+using LorbeVik.Connection;
+using TradingGateway;
+
+namespace App.Trading.Gateway
+{
+    public partial class ZaltalixGateway : VendorProcessorBase, IMessageListener, Messages.IMessageSource, IVendorObject, IQuoteStream, IVendorStream, IDisposable, IVendorBase, IHistoryProvider, IHistoryCacheHost
+    {
+        internal OrderTracker OrderCache
+        {
+            get
+            {
+                return this.orderCache;
+            }
+        }
+
+        internal ParentPushAdapter QuoteCache
+        {
+            get
+            {
+                return this.quoteCache;
+            }
+        }
+
+        public int SessionId
+        {
+            get
+            {
+                return this.session.SessionId;
+            }
+        }
+
+        internal GatewaySession Session
+        {
+            get
+            {
+                return this.session;
+            }
+        }
+
+        internal ServerInformation ServerInfo
+        {
+            get
+            {
+                return this.session.ServerInfo;
+            }
+        }
+
+        internal ConnectionDetails ConnectionInfo
+        {
+            get
+            {
+                return this.session.ConnectionInfo;
+            }
+        }
+
+        public bool IsBlockTransferActive
+        {
+            get
+            {
+                return blockTransferActive;
+            }
+            private set
+            {
+                blockTransferActive = value;
+            }
+        }
+
+        public bool IsHistoryReload
+        {
+            get
+            {
+                return historyReload;
+            }
+            set
+            {
+                historyReload = value;
+            }
+        }
+
+        public List<HistoryItem> GetHistory(HistoryParams historyParams)
+        {
+            return this.historyManager.GetHistory(historyParams);
+        }
+
+        /// <summary>
+        /// Admin and level-2 functions depend on the session property "AdditionalProperty.role". A
+        /// missing key counts as role 0, and only role 2 enables them. When the property table is
+        /// null, none of these four rules are set. The rules that follow are set in every case.
+        /// </summary>
+        public void InitRules(com.TalnoNor.Trading.cache.Rules ruleSet)
+        {
+            Hashtable ht = session.GetProperties();
+
+            if (ht != null)
+            {
+                // The cast assumes the stored value is a boxed int. Any other type throws.
+                int role = ht.ContainsKey("AdditionalProperty.role") ? (int) ht["AdditionalProperty.role"] : 0;
+
+                if (role == 2)
+                {
+                    ruleSet.AddGlobalRule(@"FUNCTION_POSITIONSADMIN", "1");
+                    ruleSet.AddGlobalRule(@"FUNCTION_USERSADMIN", "1");
+                    ruleSet.AddGlobalRule(@"FUNCTION_CONNECTIONSSADMIN", "1");
+                    ruleSet.AddGlobalRule(@"FUNCTION_LEVEL2", "1");
+                }
+                else
+                {
+                    ruleSet.AddGlobalRule(@"FUNCTION_POSITIONSADMIN", "0");
+                    ruleSet.AddGlobalRule(@"FUNCTION_USERSADMIN", "0");
+                    ruleSet.AddGlobalRule(@"FUNCTION_CONNECTIONSSADMIN", "0");
+                    ruleSet.AddGlobalRule(@"FUNCTION_LEVEL2", "0");
+                }
+            }
+
+            ruleSet.AddGlobalRule(@"FUNCTION_TRADING", "1");
+            ruleSet.AddGlobalRule(@"FUNCTION_SLTP", "0");
+            ruleSet.AddGlobalRule(@"FUNCTION_BINDEDORDERS", "1");
+            ruleSet.AddGlobalRule(@"FUNCTION_NEWS_SEARCH", "1");
+            ruleSet.AddGlobalRule(@"FUNCTION_MODIFY_ORDERTYPE", "1");
+            ruleSet.AddGlobalRule(@"FUNCTION_MODIFY_AMOUNT", "1");
+            ruleSet.AddGlobalRule(@"FUNCTION_MODIFY_PRICE", "1");
+            ruleSet.AddGlobalRule(@"FUNCTION_MODIFY_TIF", "1");
+            ruleSet.AddGlobalRule(@"FUNCTION_ALLOW_RENCO_NON_TICK_HISTORY", "1");
+        }
+
+        /// <summary>
+        /// Routes an outgoing request to its handler by message type. Types with no case here are
+        /// ignored without any notice.
+        /// </summary>
+        public void SendMessageToVendor(VendorMessageBase message)
+        {
+            switch (message.GetMessageType())
+            {
+                case MessageType.AccountInfo:
+                    AccountInfoHandler.Send(this, (AccountInfoRequest) message);
+                    break;
+                case MessageType.OrdersRequest:
+                    ListRequestHandler.RequestOrders(this, (OrdersRequest) message);
+                    break;
+                case MessageType.PositionsRequest:
+                    ListRequestHandler.RequestPositions(this, (PositionsRequest) message);
+                    break;
+                case MessageType.TradesRequest:
+                    TradesHandler.Send(this, (TradesRequest) message);
+                    break;
+                case MessageType.AccountReport:
+                    AccountReportHandler.Send(this, (AccountReportRequest) message);
+                    break;
+                case MessageType.OrderAction:
+                    orderManager.ProcessOrderAction((OrderActionRequest) message);
+                    break;
+                case MessageType.Subscription:
+                    SubscriptionHandler.Send(this, ((SubscriptionEnvelope) message).GetSubscription());
+                    break;
+
+                case MessageType.HistoryRequest:
+                case MessageType.TickHistoryRequest:
+                    historyManager.Send(message);
+                    break;
+
+                case MessageType.NewsRequest:
+                    NewsHandler.Send(this, (NewsRequest) message);
+                    break;
+                case MessageType.ChangePassword:
+                    PasswordHandler.Send(this, (ChangePasswordRequest) message);
+                    break;
+                case MessageType.Heartbeat:
+                    heartbeat.Process((HeartbeatRequest) message);
+                    break;
+                case MessageType.InstrumentRequest:
+                    InstrumentRequestHandler.Send(this, (InstrumentRequest) message);
+                    break;
+                case MessageType.InstrumentListRequest:
+                    InstrumentListHandler.Send(this, (InstrumentListRequest) message);
+                    break;
+                case MessageType.AssetsRequest:
+                    AssetsHandler.Send(this, (AssetsRequest) message);
+                    break;
+                case MessageType.CashTransferRequest:
+                    CashTransferHandler.Send(this, (CashTransferRequest) message);
+                    break;
+                case MessageType.ServerTimeRequest:
+                    ServerTimeHandler.Send(this);
+                    break;
+                case MessageType.RiskSettingsRequest:
+                    RiskSettingsHandler.Send(this, (RiskSettingsRequest) message);
+                    break;
+                case MessageType.DeliveryListRequest:
+                    DeliveryListHandler.Send(this, (DeliveryListRequest) message);
+                    break;
+                case MessageType.LogoutRequest:
+                    LogoutHandler.Send(this);
+                    break;
+                case MessageType.DataRequest:
+                    DataRequestHandler.Send(this, (DataRequest) message, true);
+                    break;
+                case MessageType.PositionTransferRequest:
+                    PositionTransferHandler.Send(this, (PositionTransferRequest) message);
+                    break;
+                case MessageType.EarlyCloseRequest:
+                    EarlyCloseHandler.Send(this, (EarlyCloseRequest) message);
+                    break;
+                case MessageType.MarginCalculation:
+                    MarginHandler.Send(this, (MarginCalculationRequest) message);
+                    break;
+                case MessageType.PriceRequest:
+                    PriceHandler.Send(this, (PriceRequest) message);
+                    break;
+                case MessageType.UserCountRequest:
+                    UserCountHandler.Send(this);
+                    break;
+                case MessageType.SettlementRequest:
+                    SettlementHandler.Send(this, (SettlementRequest) message);
+                    break;
+                case MessageType.StatementRequest:
+                    StatementHandler.Send(this, (StatementRequest) message);
+                    break;
+                case MessageType.ReloadHistory:
+                    historyManager.ReloadHistory((VendorMessageEnvelope) message);
+                    break;
+                case MessageType.PropertiesRequest:
+                    ((PropertiesRequest) message).SetProperties(session.GetProperties());
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        public ConnectResult Connect(ConnectParams connectionsParameters)
+        {
+            return this.session.Connect(connectionsParameters);
+        }
+
+        public void RaiseConnect()
+        {
+            if (onConnect != null)
+                onConnect(this);
+        }
+
+        public void Disconnect(DisconnectReason reason)
+        {
+            this.session.Disconnect(reason);
+        }
+
+        /// <summary>
+        /// The handler is detached before disconnecting, so the disconnect does not raise a
+        /// session-change callback into a gateway that is being disposed.
+        /// </summary>
+        public override void Dispose()
+        {
+            if (this.session != null)
+                this.session.SessionChanged -= this.OnSessionChanged;
+            Disconnect(DisconnectReason.DisconnectReason_Intentional);
+            base.Dispose();
+        }
+
+        internal void RaiseDisconnect(object state)
+        {
+            if (onDisconnect != null)
+                onDisconnect(this);
+        }
+
+        /// <summary>
+        /// The accessors use a compare-and-swap loop, so concurrent subscribers are not lost
+        /// without taking a lock. The loop retries until the field still holds the delegate it
+        /// read.
+        /// </summary>
+        public event ConnectionHandler OnDisconnect
+        {
+            add
+            {
+                ConnectionHandler eventHandler = this.onDisconnect;
+                ConnectionHandler eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    ConnectionHandler value2 = (ConnectionHandler)Delegate.Combine(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange(ref this.onDisconnect, value2, eventHandler2);
+                }
+                while ((object)eventHandler != eventHandler2);
+            }
+            remove
+            {
+                ConnectionHandler eventHandler = this.onDisconnect;
+                ConnectionHandler eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    ConnectionHandler value2 = (ConnectionHandler)Delegate.Remove(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange(ref this.onDisconnect, value2, eventHandler2);
+                }
+                while ((object)eventHandler != eventHandler2);
+            }
+        }
+
+        public event ConnectionHandler OnConnect
+        {
+            add
+            {
+                ConnectionHandler eventHandler = this.onConnect;
+                ConnectionHandler eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    ConnectionHandler value2 = (ConnectionHandler)Delegate.Combine(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange(ref this.onConnect, value2, eventHandler2);
+                }
+                while ((object)eventHandler != eventHandler2);
+            }
+            remove
+            {
+                ConnectionHandler eventHandler = this.onConnect;
+                ConnectionHandler eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    ConnectionHandler value2 = (ConnectionHandler)Delegate.Remove(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange(ref this.onConnect, value2, eventHandler2);
+                }
+                while ((object)eventHandler != eventHandler2);
+            }
+        }
+
+        public bool SubscribeQuote(QuoteSubscription subscribeVendorMessage)
+        {
+            bool res = true;
+            for (int i = 0; i < subscribeVendorMessage.GetCount(); i++)
+            {
+                var si = subscribeVendorMessage.GetItem(i);
+                res = res | SubscribeQuoteSymbol(si, false);
+            }
+
+            return res;
+        }
+
+        /// <summary>
+        /// Builds and sends a one-item subscribe request. A reply handler is registered under the
+        /// request id. It returns true unless an exception was thrown, even when the instrument was
+        /// skipped.
+        /// </summary>
+        private bool SubscribeQuoteSymbol(SubscriptionEntry si, bool sync)
+        {
+            try
+            {
+                var ioFsComposite = new SubscriptionRequest();
+
+                ioFsComposite.SetAction(SubscriptionAction.Subscribe);
+                var items = new Dictionary<int, SubscriptionItem>();
+                var lastInstrumentIsUnique = false;
+
+                var instr = si.GetInstrument();
+                var groupId = si.GetFlags();
+
+                var vendorInstrument = new SubscriptionItem();
+
+                if (FormVendorInstrument(vendorInstrument, si))
+                {
+                    vendorInstrument.Instrument = instr;
+                    vendorInstrument.Flags = groupId;
+                    // Only one item is sent, and it always uses key 0. The reply handler looks up
+                    // the item by the response's RequestID, so only a response whose RequestID is
+                    // 0 reaches it.
+                    int i_Key = 0;
+                    vendorInstrument.SetKey(i_Key);
+                    ioFsComposite.Items.Add(vendorInstrument);
+                    items.Add(i_Key, vendorInstrument);
+                    lastInstrumentIsUnique = true;
+                }
+
+                if (lastInstrumentIsUnique)
+                {
+                    CallOnMsgSndRcv(MessageKind.Sent);
+                    // The id is produced as a long and narrowed to int on the request. The wrapper
+                    // keeps the full long value.
+                    long long_Request_Id = ioFsComposite.NextRequestId();
+                    ioFsComposite.SetRequestId((int) long_Request_Id);
+
+                    RequestWrapper wrapper = new RequestWrapper();
+
+                    Func<Message, string> fn2 = delegate(Message msgX)
+                    {
+                        // The wrapper is unregistered as soon as a reply arrives, so it handles at
+                        // most the first response for this request.
+                        orderCache.Unregister(wrapper);
+                        SubscribeResponseMessage oom = msgX as SubscribeResponseMessage;
+
+                        if (oom != null && oom.RequestID >= 0 && items.ContainsKey(oom.RequestID))
+                        {
+                            SubscriptionItem m_WholeInstrument = items[oom.RequestID];
+                            if (!oom.ErrorCode.HasValue)
+                            {
+                                InstrumentCacheWrapperProxy.GetInstance().TheObject.ProcessSubscribeResponce(m_WholeInstrument.Instrument,
+                                    oom.Result);
+                            }
+
+                            // An error code produces an error quote, and a successful result never
+                            // does. Only a success can lead to a quote refresh.
+                            if (oom.ErrorCode.HasValue)
+                            {
+                                Quote2Message qx = quoteManager.CreateErrorQuote(messageDecoder, m_WholeInstrument, oom.ErrorCode.Value);
+                                if (qx != null)
+                                {
+                                    ProcessMessage(qx);
+                                }
+                            }
+                            else if ((m_WholeInstrument.Flags & 2) == 2 && (oom.Flags & 2) == 2)
+                            {
+                                quoteManager.RefreshQuote(m_WholeInstrument);
+                            }
+                        }
+
+                        return "";
+                    };
+
+                    wrapper.RequestId = long_Request_Id;
+                    wrapper.Handler = fn2;
+                    orderCache.Register(wrapper);
+                    SendRequest(ioFsComposite);
+                    // A synchronous call blocks in Wait with arguments 2000 and 25 after sending.
+                    // An asynchronous call returns at once and relies on the handler.
+                    if (sync)
+                        orderCache.Wait(wrapper, 2000, 25);
+                }
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Utils.Log(ex);
+                return false;
+            }
+        }
+
+        public void FinishHistoryReload()
+        {
+            // The reload request goes through the gateway supplied by the history host, which need
+            // not be this instance. Without a host, or when it returns no gateway, nothing is
+            // sent.
+            ZaltalixGateway provider = this.historyHost?.GetHistoryGateway(this);
+            if (provider == null) return;
+            provider.IsHistoryReload = true;
+
+            QuoteReloadRequest reloadRequest = new QuoteReloadRequest();
+            reloadRequest.SetAction(SubscriptionAction.Subscribe);
+            provider.CallOnMsgSndRcv(MessageKind.Sent);
+            provider.SendRequest(reloadRequest);
+        }
+
+        public Dictionary<string, Dictionary<int, int>> GetAvancedTable()
+        {
+            return this.quoteManager.AdvancedTable;
+        }
+
+        public bool UnSubscribeQuote(QuoteSubscription subscribeVendorMessage)
+        {
+            bool res = true;
+            for (int i = 0; i < subscribeVendorMessage.GetCount(); i++)
+            {
+                var si = subscribeVendorMessage.GetItem(i);
+                res = res | this.UnSubscribeQuoteSymbol(si);
+
+            }
+            return res;
+        }
+
+        /// <summary>
+        /// Like SubscribeQuoteSymbol, but no reply handler or key is registered. Unsubscribe
+        /// replies are not tracked.
+        /// </summary>
+        private bool UnSubscribeQuoteSymbol(SubscriptionEntry si)
+        {
+            try
+            {
+                var ioFsComposite = new SubscriptionRequest();
+                ioFsComposite.SetAction(SubscriptionAction.Unsubscribe);
+                bool last_Instrument_Is_Unique = false;
+
+                var vendorInstrument = new SubscriptionItem();
+                if (FormVendorInstrument(vendorInstrument, si))
+                {
+                    ioFsComposite.Items.Add(vendorInstrument);
+                    last_Instrument_Is_Unique = true;
+                }
+
+                if (last_Instrument_Is_Unique)
+                {
+                    CallOnMsgSndRcv(MessageKind.Sent);
+                    SendRequest(ioFsComposite);
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Utils.Log(ex);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Fills the subscription item from the entry. It returns false, and nothing is sent, when
+        /// the tradable id is "-1".
+        /// </summary>
+        private bool FormVendorInstrument(SubscriptionItem group, SubscriptionEntry si)
+        {
+            string tradableId = si.GetInstrument().TradableId;
+            int trMode = si.GetFlags();
+
+            if (tradableId == "-1")
+            {
+                return false;
+            }
+
+            // Negative ids are sent as their absolute value, so "-123" goes out as "123". A
+            // non-numeric id throws here, and the callers' catch turns that into a logged false
+            // result.
+            group.SetTradableId(Math.Abs(Convert.ToInt64(tradableId)).ToString());
+            group.SetSubscriptionFlags(trMode);
+            group.SetSnapshot(false);
+            group.SetQuoteRouteId(si.GetInstrument().QuoteRouteId);
+
+            return true;
+        }
+
+        /// <summary>
+        /// Starts the request's timer and puts it at the front of the list, so matching sees the
+        /// newest requests first.
+        /// </summary>
+        internal void RegisterPendingRequest(RequestWrapper wrapper)
+        {
+            wrapper.Timer = new Stopwatch();
+            wrapper.Timer.Start();
+
+            lock (pendingRequests)
+            {
+                pendingRequests.Insert(0, wrapper);
+            }
+        }
+
+        /// <summary>
+        /// Must be called while holding the lock on pendingRequests. The only caller,
+        /// MatchPendingOrder, already holds it.
+        /// </summary>
+        private void RemovePendingRequest(RequestWrapper wrapper)
+        {
+            wrapper.Timer.Stop();
+            pendingRequests.Remove(wrapper);
+        }
+
+        /// <summary>
+        /// Matches an incoming order message against requests still awaiting a reply and returns
+        /// how long that request waited, in Stopwatch ticks, or 0. Requests are checked newest
+        /// first, because RegisterPendingRequest inserts at index 0. Any entry older than
+        /// 500,000,000 ticks is dropped during the scan. Tick length depends on
+        /// Stopwatch.Frequency, so that limit is 50 seconds at 10,000,000 ticks per second but
+        /// shorter or longer on other hardware.
+        /// </summary>
+        internal long MatchPendingOrder(OpenOrderMessage msg)
+        {
+            try
+            {
+                lock (pendingRequests)
+                {
+                    for (int i = 0; i < pendingRequests.Count; i++)
+                    {
+                        RequestWrapper wrapper = pendingRequests[i];
+                        long tick = wrapper.Timer.ElapsedTicks;
+                        if (tick > 500000000L)
+                        {
+                            RemovePendingRequest(wrapper);
+                            // Removing shifts the later entries down one place, so the index steps
+                            // back to avoid skipping the next wrapper.
+                            i--;
+                            continue;
+                        }
+
+                        // A match on client order id, or any id in ClientOrderIds, is tried before
+                        // the order-number match. A message carrying both is therefore handled by
+                        // this branch.
+                        if (((Message) msg).ClientOrderId == wrapper.ClientOrderId ||
+                            (wrapper.ClientOrderIds != null && wrapper.ClientOrderIds.Contains(((Message) msg).ClientOrderId)))
+                        {
+                            switch (msg.OrderStatus)
+                            {
+                                // A fill ends the wait and returns 0, except for order type 10031,
+                                // which still reports the elapsed ticks.
+                                case OrderStatus.OrderStatus_Fill:
+                                    RemovePendingRequest(wrapper);
+                                    if (msg.OrderType == 10031)
+                                        return tick;
+
+                                    return 0;
+                                case OrderStatus.OrderStatus_PendingNew:
+                                case OrderStatus.OrderStatus_PendingReplace:
+                                    RemovePendingRequest(wrapper);
+                                    return tick;
+                            }
+
+                            // Other statuses leave the wrapper pending, so later messages for the
+                            // same order can still match it.
+                            return tick;
+                        }
+
+                        // Matches on either the order's own number or the order it is bound to. A
+                        // fill here always returns 0.
+                        if (msg.OrderNumber == wrapper.OrderNumber.ToString() ||
+                            msg.BoundToOrderId == wrapper.OrderNumber.ToString())
+                        {
+                            switch (msg.OrderStatus)
+                            {
+                                case OrderStatus.OrderStatus_Fill:
+                                    RemovePendingRequest(wrapper);
+                                    return 0;
+                                case OrderStatus.OrderStatus_PendingNew:
+                                case OrderStatus.OrderStatus_PendingReplace:
+                                    RemovePendingRequest(wrapper);
+                                    return tick;
+                            }
+
+                            return tick;
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.Log(ex);
+            }
+
+            return 0;
+        }
+
+        /// <summary>
+        /// The request is registered before it is sent, so a reply that arrives at once can still
+        /// find its wrapper.
+        /// </summary>
+        internal void HandlePendingResponse(GatewayRequest message, RequestWrapper wrapper)
+        {
+            RegisterPendingRequest(wrapper);
+            SendRequest(message);
+        }
+
+        public OrderResult PlaceOrder(PlaceOrderRequest placeOrderMessage)
+        {
+            return orderManager.PlaceOrder(placeOrderMessage);
+        }
+
+        public OrderResult ReplaceOrder(ReplaceOrderRequest replaceOrderMessage)
+        {
+            return orderManager.ReplaceOrder(replaceOrderMessage);
+        }
+
+        public OrderResult CancelOrder(CancelOrderRequest cancelOrderMessage)
+        {
+            return orderManager.CancelOrder(cancelOrderMessage);
+        }
+
+        public OrderResult ClosePosition(ClosePositionRequest closePositionMessage)
+        {
+            return orderManager.ClosePosition(closePositionMessage);
+        }
+
+        void IMessageListener.newMessage(object sender, Message message)
+        {
+            Push(message);
+        }
+
+        public OrderReport GetReport(ReportParams paramsTable)
+        {
+            return reportManager.GetReport(paramsTable);
+        }
+
+        public void StoreAssetDecodeEntry(AssetDecodeMessage message)
+        {
+            if (message == null)
+                return;
+
+            this.messageDecoder.AssetDecodeMap[message.Id] = message.Value;
+        }
+
+        public void GetMargin(List<MarginRequest> requests)
+        {
+            MarginHandler.RequestMargins(this, requests);
+        }
+
+        /// <summary>
+        /// Dispatches one decoded message by its code. Any non-null message first counts as
+        /// activity for the heartbeat.
+        /// </summary>
+        private void ProcessMessage(Message message)
+        {
+            if (message == null)
+                return;
+
+            heartbeat?.MessageReceived();
+
+            switch (message.Code)
+            {
+                case 442:
+                    NotifyListeners(message);
+                    return;
+                case 439:
+                    NotifyListeners(message);
+                    return;
+                case 42:
+                {
+                    var dbResponse = (GatewayDatabaseResponse) message;
+                    // The session database is reset before the response is applied, so the
+                    // response replaces the stored data rather than merging into it.
+                    this.session.ResetDatabase();
+                    this.session.Handle(dbResponse);
+                    return;
+                }
+                case 75:
+                {
+                    var passwordChanged = (GatewayPasswordChanged) message;
+                    this.session.Handle(passwordChanged);
+                    return;
+                }
+                case 56:
+                {
+                    var logout = (GatewayLogoutMessage) message;
+                    bool handled = this.session.Handle(logout);
+                    // A logout the session handled itself is not shown, unless a block transfer
+                    // has finished. After that point every logout is published as a connection
+                    // status.
+                    if (!IsBlockTransferActive & handled)
+                        return;
+
+                    string source = logout.GetSource();
+                    short? reasonCode = logout.GetReasonCode();
+                    var state = new ConnectionStatusMessage();
+                    state.Text = logout.GetText();
+                    state.Source = source;
+                    // Falls back to the literal "UNKNOWN" when server information is absent.
+                    state.ServerName = ServerInfo != null ? ServerInfo.ServerName : "UNKNOWN";
+                    state.ErrorCode = reasonCode.HasValue
+                        ? (ConnectionErrorCode?) (ConnectionErrorCode) reasonCode.Value
+                        : null;
+                    Utils.Log("panel.EventLog.eventType.disconnect", state.Text, AuditEventLogItemType.EventType_Connection_Status);
+                    if (state.ErrorCode == ConnectionErrorCode.MultiPolicyLastIsValid)
+                        state.Text = LocalizedStrings.Get("logoutMessage.MultiPolicy.LastIsValid");
+
+                    byte? reconnectFlag = logout.GetReconnectFlag();
+                    // Reconnecting is allowed only when the flag is exactly 1. A missing flag
+                    // forbids it.
+                    state.AllowReconnect = reconnectFlag == 1;
+                    NotifyListeners(state);
+                    return;
+                }
+                case 4002:
+                {
+                    // An authentication failure is reported only while connected, so failures that
+                    // arrive after a disconnect produce no duplicate notices.
+                    if (!this.Connected)
+                        return;
+
+                    string str_ = "Incoming message was not authenticated by the crypto system. Disconnect.";
+                    InformationalMessage im = new InformationalMessage()
+                    {
+                        Name = "Informational Message",
+                        Data = new string[1][]
+                    };
+                    im.Data[0] = new string[] {im.Name, str_};
+                    im.SetMessage(str_);
+                    NotifyListeners(im);
+                    ConnectionStatusMessage csm = new ConnectionStatusMessage();
+                    csm.Text = str_;
+                    csm.Source = csm.ServerName = ServerInfo.ServerName;
+                    NotifyListeners(csm);
+                    return;
+                }
+                case 49:
+                {
+                    // The order cache gets the reject first. Only rejects it does not claim are
+                    // logged, and inner code 191 is dropped without logging.
+                    if (orderCache.Process(message))
+                        return;
+                    GatewayRejectMessage rm = message as GatewayRejectMessage;
+                    if (rm.getInnerCode() == 191) return;
+                    string msgIdCaption = LocalizedStrings.Get("AdditionalProperty.messageid");
+                    string msgTxtCaption = LocalizedStrings.Get("AdditionalProperty.message");
+                    string discription = string.Format("{0}: {1}; {2}: {3}", msgIdCaption, rm.getInnerRefID(), msgTxtCaption, rm.getInnerText());
+                    Utils.Log(
+                        LocalizedStrings.Get(@"AdditionalProperty.Rejected"),
+                        discription,
+                        AuditEventLogItemType.EventType_MANDATORY,
+                        EventLogItemLevel.Level_Warning, false);
+                    return;
+                }
+                case 57:
+                    orderCache.Process(message);
+                    return;
+                case 68:
+                    orderCache.Process(message);
+                    return;
+                case 64:
+                    orderCache.Process(message);
+                    return;
+                case 440:
+                    orderCache.Process(message);
+                    return;
+                case 67:
+                    orderCache.Process(message);
+                    return;
+                case 80:
+                    orderCache.Process(message);
+                    return;
+                case 52:
+                {
+                    // A list that the order cache does not claim is expanded, and each item is
+                    // sent to listeners separately.
+                    if (orderCache.Process(message))
+                        return;
+
+                    List<ListItemMessage> mesListForSend =
+                        ListRequestHandler.ExpandMessageList(this, (GatewayMessageList) message);
+
+                    for (int i = 0; i < mesListForSend.Count; i++)
+                        NotifyListeners(mesListForSend[i]);
+                    return;
+                }
+                case 3:
+                    if (orderCache.Process(message))
+                        return;
+                    NotifyListeners(message);
+                    return;
+                case 301:
+                    // Several codes reach listeners only when the CROSS bit is set in Mode.
+                    // Otherwise they are dropped.
+                    if ((this.Mode & ServerConnectionMode.CROSS) > 0)
+                        NotifyListeners(message);
+                    return;
+                case 17:
+                case 18:
+                case 26:
+                case 27:
+                    orderCache.Process(message);
+                    if ((this.Mode & ServerConnectionMode.CROSS) > 0)
+                        NotifyListeners(message);
+                    return;
+                case 435:
+                    orderCache.Process(message);
+                    NotifyListeners(message);
+                    return;
+                case 471:
+                    orderCache.Process(message);
+                    return;
+                case 55:
+                case 81:
+                    orderCache.Process(message);
+                    return;
+                case 314:
+                {
+                    // When the block transfer finishes, the flag and the throttling rule are set
+                    // before listeners see the message. The history reload starts only after they
+                    // have been notified.
+                    bool f = (message as BinaryMessage)?.propName == "finishblocktransfer";
+                    if (f)
+                    {
+                        this.IsBlockTransferActive = true;
+                        this.PublishThrottlingRule();
+                    }
+
+                    NotifyListeners(message);
+                    if (f)
+                        this.FinishHistoryReload();
+                    return;
+                }
+                case 404:
+                    orderCache.Process(message);
+                    return;
+                case 78:
+                    orderCache.Process(message);
+                    NotifyListeners(message);
+                    return;
+                case 408:
+                    orderCache.Process(message);
+                    return;
+                case 84:
+                    orderCache.Process(message);
+                    return;
+                case 85:
+                    NotifyListeners(message);
+                    return;
+                case 86:
+                    NotifyListeners(message);
+                    return;
+                case 87:
+                case 415:
+                    NotifyListeners(message);
+                    return;
+                case 105:
+                    NotifyListeners(message);
+                    return;
+                case 1:
+                case 102:
+                case 103:
+                case 113:
+                case 114:
+                    // These codes are forwarded only when the UNI bit is set in Mode.
+                    if ((this.Mode & ServerConnectionMode.UNI) > 0)
+                        NotifyListeners(message);
+                    return;
+                case 410:
+                case 411:
+                    orderCache.Process(message);
+                    return;
+                case 414:
+                    StoreAssetDecodeEntry(message as AssetDecodeMessage);
+                    NotifyListeners(message);
+                    return;
+                case 416:
+                    NotifyListeners(message);
+                    return;
+                case 417:
+                case 477:
+                    NotifyListeners(message);
+                    return;
+                case 419:
+                case 421:
+                case 425:
+                    orderCache.Process(message);
+                    return;
+                case 423:
+                    NotifyListeners(message);
+                    return;
+                case 2:
+                {
+                    // An option or combo whose underlier has an id but no name gets the name from
+                    // the decoder's instrument map. When the map lacks the id, the underlier is
+                    // requested on a background task.
+                    var im = (InstrumentMessage) message;
+                    if (im.InstrType == InstrumentTypeEnum.InstrumentType_OPTION ||
+                        im.InstrType == InstrumentTypeEnum.InstrumentType_COMBO)
+                    {
+                        if (im.ForwardBaseInstrumentID.HasValue &&
+                            im.ForwardBaseInstrumentID.Value != -1 &&
+                            string.IsNullOrEmpty(im.ForwardBaseInstrument))
+                        {
+                            var imForwardBaseInstrumentID = im.ForwardBaseInstrumentID.Value;
+                            Hashtable h = messageDecoder.InstrumentDecodeMap;
+                            if (h.ContainsKey(imForwardBaseInstrumentID))
+                            {
+                                im.ForwardBaseInstrument = (string) h[imForwardBaseInstrumentID];
+                            }
+                            else
+                            {
+                                // The task blocks on the instrument request and then fills in the
+                                // name, processes the underlier and, if the cache does not claim
+                                // it, the option itself. A missing reply is only logged.
+                                Task.Factory.StartNew(
+                                    delegate()
+                                    {
+                                        InstrumentRequest instrumentRequestMessage = new InstrumentRequest();
+                                        instrumentRequestMessage.SetInstrumentId(imForwardBaseInstrumentID.ToString());
+                                        InstrumentRequestHandler.Send(this, instrumentRequestMessage);
+                                        InstrumentMessage instrumentMessage =
+                                            instrumentRequestMessage.GetResponse() as InstrumentMessage;
+                                        if (instrumentMessage != null)
+                                        {
+                                            im.ForwardBaseInstrument = instrumentMessage.Name;
+                                            this.ProcessMessage(instrumentMessage);
+                                            if (!this.orderCache.Process(im))
+                                            {
+                                                this.ProcessMessage(im);
+                                                return;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            Utils.Log(
+                                                "InstrumentMessage",
+                                                new object[] {"Not found underlier id: " + imForwardBaseInstrumentID});
+                                        }
+                                    });
+
+                                // A combo is processed at once without waiting for the underlier
+                                // name. An option is processed only by the background task.
+                                if (im.InstrType == InstrumentTypeEnum.InstrumentType_COMBO && !orderCache.Process(im))
+                                {
+                                    this.ProcessMessage(im);
+                                }
+
+                                return;
+                            }
+                        }
+                    }
+
+                    if (!orderCache.Process(im))
+                    {
+                        this.ProcessMessage(im);
+                    }
+
+                    return;
+                }
+                case 441:
+                    if ((this.Mode & ServerConnectionMode.CROSS) > 0)
+                        NotifyListeners(message);
+                    return;
+                case 427:
+                    orderCache.Process(message);
+                    return;
+                case 91:
+                case 119:
+                case 430:
+                case 431:
+                    NotifyListeners(message);
+                    return;
+                case 96:
+                case 97:
+                    orderCache.Process(message);
+                    NotifyListeners(message);
+                    return;
+                case 437:
+                case 448:
+                    orderCache.Process(message);
+                    return;
+                case 39:
+                    ((ConnectionStatusMessage) message).ServerName = ServerInfo != null ? ServerInfo.ServerName : "";
+                    NotifyListeners(message);
+                    return;
+                case 8:
+                case 9:
+                case 10:
+                case 13:
+                case 14:
+                case 15:
+                case 28:
+                case 31:
+                case 41:
+                case 50:
+                case 88:
+                case 92:
+                case 99:
+                case 100:
+                case 106:
+                case 110:
+                case 240:
+                case 313:
+                case 405:
+                case 409:
+                case 446:
+                    if ((this.Mode & ServerConnectionMode.CROSS) > 0)
+                        NotifyListeners(message);
+                    return;
+                case 45:
+                case 95:
+                case 101:
+                    NotifyListeners(message);
+                    return;
+                case 121:
+                case 443:
+                case 449:
+                    NotifyListeners(message);
+                    return;
+                case 123:
+                    NotifyListeners(message);
+                    return;
+                case 473:
+                    orderCache.Process(message);
+                    return;
+                case 483:
+                    NotifyListeners(message);
+                    return;
+                // Codes 47 and 73 are accepted and deliberately ignored. Unknown codes are only
+                // written to the console.
+                case 47:
+                    break;
+                case 73:
+                    break;
+                default:
+                    Console.WriteLine("ZALTALIXMsgProcessor::Process: Unsupported message {0}", message.Code);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The instrument overload forwards to listeners only in CROSS mode.
+        /// </summary>
+        private void ProcessMessage(InstrumentMessage im)
+        {
+            if ((this.Mode & ServerConnectionMode.CROSS) > 0)
+            {
+                NotifyListeners(im);
+            }
+        }
+
+        /// <summary>
+        /// Codes 57 and 64 are processed right away on the decoding thread. All other messages are
+        /// queued through base.Push. The method returns 1 regardless of outcome.
+        /// </summary>
+        public int DecodeBinary(byte[] binMsg)
+        {
+            Message[] msgs = messageDecoder.Decode(binMsg);
+            if (msgs != null)
+            {
+                for (int i = 0; i < msgs.Length; i++)
+                {
+                    Message m = msgs[i];
+                    if (m != null)
+                    {
+                        if (m.Code == 57 || m.Code == 64)
+                        {
+                            ProcessMessage(m);
+                            continue;
+                        }
+                        else
+                        {
+                            base.Push(m);
+                        }
+                    }
+                }
+
+            }
+            else
+            {
+                // Undecodable input is reported by its first four bytes only, to keep the console
+                // line short.
+                if (binMsg.Length >= 4)
+                {
+                    Console.WriteLine("UNKNOWN MESSAGE " + binMsg[0] + " " + binMsg[1]
+                        + " " + binMsg[2] + " " + binMsg[3]);
+                }
+                else
+                {
+                    Console.WriteLine("UNKNOWN MESSAGE (too small)");
+                }
+            }
+
+            return 1;
+        }
+
+        public override int Push(Message msg)
+        {
+            if (msg == null)
+                return 0;
+
+            return base.Push(msg);
+        }
+
+        protected override void OnProcess(Message message)
+        {
+            this.ProcessMessage(message);
+        }
+
+        private void PublishThrottlingRule()
+        {
+            var m = CreateRuleMessage("VALUE_THROTLING_PANEL_LIMIT_AGGRESSOR_BALANCE_COUNT", "1");
+            NotifyListeners(m);
+        }
+
+        private BinaryMessage CreateRuleMessage(string name, string value)
+        {
+            var m = new BinaryMessage
+            {
+                typ = TypeListFixComposite.GETSET_RULE,
+                propName = "RULE",
+                propValue = string.Format("{0}={1}", name, value)
+            };
+
+            return m;
+        }
+
+
+        /// <summary>
+        /// Adds order types 10076 and 10070 to those the base class allows.
+        /// </summary>
+        protected override List<OrderType> GetAllowedOrderTypes()
+        {
+            var l = base.GetAllowedOrderTypes();
+            l.Add(OrderType.get(10076));
+            l.Add(OrderType.get(10070));
+            return l;
+        }
+
+
+        /// <summary>
+        /// Every notification counts as a received message. In this method Mode must equal CROSS
+        /// exactly, not just contain the bit. At the end of a block transfer, risk settings, the
+        /// server response and the server time zone are published before the message itself.
+        /// </summary>
+        public override void NotifyListeners(Message msg)
+        {
+            CallOnMsgSndRcv(MessageKind.Received);
+
+            if (Mode == ServerConnectionMode.CROSS)
+            {
+                var binaryMessage = msg as BinaryMessage;
+                if (binaryMessage != null && binaryMessage.propName == "finishblocktransfer")
+                {
+                    this.PublishRiskSettings();
+                    this.RaiseVendorMessage(StreamProcessorBase.GetServerResponse());
+
+                    if (ServerInfo != null)
+                    {
+                        var serverTimeMessage = new BinaryMessage();
+                        serverTimeMessage.propName = "serverTimeZoneId";
+                        serverTimeMessage.propValue = ServerInfo.TimeZoneId;
+
+                        parentListener?.newMessage(this, serverTimeMessage);
+
+                        this.OnMessageNotified(serverTimeMessage);
+                    }
+                }
+            }
+
+            parentListener?.newMessage(this, msg);
+
+            this.OnMessageNotified(msg);
+        }
+
+        internal event GatewayMessageHandler MessageNotified
+        {
+            add
+            {
+                GatewayMessageHandler eventHandler = this.messageNotified;
+                GatewayMessageHandler eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    GatewayMessageHandler value2 = (GatewayMessageHandler)Delegate.Combine(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange(ref this.messageNotified, value2, eventHandler2);
+                }
+                while ((object)eventHandler != eventHandler2);
+            }
+            remove
+            {
+                GatewayMessageHandler eventHandler = this.messageNotified;
+                GatewayMessageHandler eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    GatewayMessageHandler value2 = (GatewayMessageHandler)Delegate.Remove(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange(ref this.messageNotified, value2, eventHandler2);
+                }
+                while ((object)eventHandler != eventHandler2);
+            }
+        }
+
+        private void OnMessageNotified(Message msg)
+        {
+            if (messageNotified != null)
+                messageNotified(this, msg);
+        }
+
+        private void PublishRiskSettings()
+        {
+            lock (riskSettings)
+            {
+                RiskSetting[] settings = riskSettings.GetSettings();
+                Hashtable ht;
+                for (int i = 0; i < settings.Length; i++)
+                {
+                    // Each setting's limit is set to 100 before it is sent. The lock keeps the
+                    // settings from changing while they are published.
+                    settings[i].SetLimit(100d);
+                    settings[i].Send(riskTarget, riskSender, riskCache);
+                }
+
+                ht = riskSettings.GetBlockTypeIndex();
+                this.RaiseVendorMessage(ht);
+            }
+        }
+
+        protected override void CallOnMsgSndRcv(MessageKind msgType)
+        {
+            messageSndRcv?.Invoke(this, msgType);
+        }
+
+        public event MessageSndRcvHandler OnMessageSndRcv
+        {
+            add
+            {
+                this.messageSndRcv = (MessageSndRcvHandler)Delegate.Combine(this.messageSndRcv, value);
+            }
+            remove
+            {
+                if (this.messageSndRcv != null)
+                    this.messageSndRcv = (MessageSndRcvHandler)Delegate.Remove(this.messageSndRcv, value);
+            }
+        }
+
+        public ServerConnectionMode Mode
+        {
+            get { return this.mode; }
+            set { this.mode = value; }
+        }
+
+        public virtual string VendorName
+        {
+            get { return "ZALTALIX"; }
+        }
+
+        /// <summary>
+        /// Both listener methods do nothing. Messages reach the single parentListener and the
+        /// MessageNotified event instead.
+        /// </summary>
+        public void AddListener(IMessageListener listener)
+        {
+        }
+
+        public void RemoveListener(IMessageListener listener)
+        {
+        }
+
+        protected void RaiseVendorMessage(Hashtable message)
+        {
+            if (this.vendorMessage != null)
+                this.vendorMessage(this, message);
+        }
+
+        public event VendorMessageHandler VendorMessage
+        {
+            add
+            {
+                VendorMessageHandler eventHandler = this.vendorMessage;
+                VendorMessageHandler eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    VendorMessageHandler value2 = (VendorMessageHandler)Delegate.Combine(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange(ref this.vendorMessage, value2, eventHandler2);
+                }
+                while ((object)eventHandler != eventHandler2);
+            }
+            remove
+            {
+                VendorMessageHandler eventHandler = this.vendorMessage;
+                VendorMessageHandler eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    VendorMessageHandler value2 = (VendorMessageHandler)Delegate.Remove(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange(ref this.vendorMessage, value2, eventHandler2);
+                }
+                while ((object)eventHandler != eventHandler2);
+            }
+        }
+
+        internal MessageDecoder MessageDecoder
+        {
+            get
+            {
+                return this.messageDecoder;
+            }
+        }
+
+        public bool Connected
+        {
+            get
+            {
+                return this.session.IsConnected;
+            }
+        }
+
+        public void DisconnectWithReason(DisconnectReason reason)
+        {
+            this.session.ForceDisconnect(reason);
+        }
+
+        /// <summary>
+        /// A history host, when present, takes over reload handling. Otherwise the local history
+        /// manager handles it.
+        /// </summary>
+        protected override void GetReloadHistoryRequestID(VendorMessageEnvelope msg)
+        {
+            if (this.historyHost != null)
+                this.historyHost.ProcessReloadHistory(msg);
+            else
+                historyManager.ReloadHistory(msg);
+        }
+
+        public int ServerNumber
+        {
+            get
+            {
+                // Returns 0 when no server information is known.
+                return ServerInfo == null ? 0 : ServerInfo.ServerNumber;
+            }
+        }
+
+        internal void SendRequest(GatewayRequest msg)
+        {
+            this.session.Send(msg);
+        }
+
+        internal void LogMessage(MessageFieldSet fs, short code, bool output, int msgLength)
+        {
+            this.session.LogMessage(fs, code, output, msgLength);
+        }
+
+        private void OnSessionChanged()
+        {
+            this.sessionChanged?.Invoke(this);
+        }
+
+        public ReloadHistoryIdCache GetReloadHistoryIdCache()
+        {
+            return this.historyHost?.GetReloadHistoryIdCache();
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using com.TalnoNor.Trading.message;
+using CashPricing;
+using AdditionalProperties;
+using static AdditionalProperties.PlacedFrom;
+
+namespace Connectivity
+{
+	/// <summary>
+	/// A stop order never fills here; once triggered it becomes a limit order (10030) and waits for
+	/// the limit check.
+	/// </summary>
+	internal class StopTriggerCheck : OrderCheckBase
+	{
+		public StopTriggerCheck(IOrderStore emulator)
+			:base(emulator)
+		{
+		}
+
+		public override OrderCheckResult Evaluate(OrderCheckParams orderParams)
+		{
+			Order order = orderParams.Order;
+			Quote quote = orderParams.MarketQuote;
+			PriceSide side = orderParams.Side;
+			if (side == PriceSide.__n57036ee2a3bfd178eb01dd50)
+			{
+				bool filled = false;
+				Quote1Message bidAsk = quote.__ncfbda24f23bef6e1891c9db5;
+				// Triggers when standard orders see the ask at or above the stop price, or others
+				// see the bid at or below it.
+				if ((order.IsStandard && bidAsk.Ask >= order.Price) || (!order.IsStandard && bidAsk.Bid <= order.Price))
+				{
+					order.SourceId = 10030;
+					// In bid/ask mode it fills on the same quote if the limit is already reached;
+					// otherwise the converted order is reported.
+					filled = ((order.IsStandard && bidAsk.Ask <= order.FilledQuantity) || (!order.IsStandard && bidAsk.Bid >= order.FilledQuantity));
+					if (!filled)
+					{
+						Engine.SendSystemMessage(27, order, quote);
+					}
+				}
+				return new OrderCheckResult(filled, order.Quantity, LinkState.gr);
+			}
+			bool openPosition = false;
+			// Other modes need a last trade and do not check for null.
+			double price = quote.__n418bdb6b9d3f29067871685b.Price;
+			if ((order.IsStandard && price >= order.Price) || (!order.IsStandard && price <= order.Price))
+			{
+				order.SourceId = 10030;
+				Engine.SendSystemMessage(27, order, quote);
+			}
+			return new OrderCheckResult(openPosition, order.Quantity, (side != PriceSide.__n7b62a3e10bb3b32b5e06f277) ? LinkState.gr : LinkState.gs);
+		}
+	}
+}

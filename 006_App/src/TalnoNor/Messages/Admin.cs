@@ -1,0 +1,1533 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+
+using App.Messaging;
+using com.TalnoNor.Trading.util;
+using FieldModel;
+using LorbeVik.Connection;
+
+namespace TalnoNor.Messages
+{
+    internal class SessionResetRequest : AlertMessageBase
+    {
+        public SessionResetRequest()
+        {
+            this.Code = 484;
+        }
+
+        private void SetResetMarker()
+        {
+             // Marks the copied alert as a reset request. The marker has to be set after CopyFrom
+             // so that the copy does not overwrite it.
+             this.SetField(fieldIds.dao, (byte)105);
+        }
+
+        internal static void Process(MessageProcessor2 selviFenMsgProcessor, Messages3.__n1cdcf6301e0c8cb3551e6cac message)
+        {
+            SessionResetRequest ehcMsg = new SessionResetRequest();
+            // The base alert fields are copied first. The reset marker is then added by
+            // SetResetMarker below.
+            ehcMsg.CopyFrom(message.__nb0e1e990371c66d2f05dc3a6);
+            ehcMsg.SetResetMarker();
+            selviFenMsgProcessor.ail(ehcMsg);
+        }
+    }
+
+    internal class AlertAcknowledgement : AlertMessageBase
+    {
+        public long AlertId
+        {
+            get { return (long)this.GetField(fieldIds.dlr); }
+            set { this.SetField(fieldIds.dlr, value); }
+        }
+
+        public AlertAcknowledgement()
+        {
+            this.Code = 485;
+        }
+
+        protected override void CopyFrom(Messages2.AlertMessage alertMessage)
+        {
+            base.CopyFrom(alertMessage);
+            // The alert id is taken from the source alert after the base copy.
+            this.AlertId = alertMessage.__n40d5ad5329203dd53325eea0();
+        }
+
+        internal static void Process(MessageProcessor2 selviFenMsgProcessor, Messages3.__nf9e0044ad9f5c7f98699eb49 message)
+        {
+            AlertAcknowledgement ehaMsg = new AlertAcknowledgement();
+            ehaMsg.CopyFrom(message.__nb0e1e990371c66d2f05dc3a6);
+            selviFenMsgProcessor.ail(ehaMsg);
+        }
+    }
+
+    internal class AlgorithmSubscribeRequest : TradeMessageBase
+	{
+		public com.TalnoNor.Trading.commons.cache.Algorithm.AlgorithmSubscribeType SubscribeType
+		{
+			get
+			{
+                // The field is stored as a byte, so it is unboxed as byte before the enum cast. A
+                // direct enum cast would throw.
+                return (com.TalnoNor.Trading.commons.cache.Algorithm.AlgorithmSubscribeType)(byte) GetField(fieldIds.cmm);
+			}
+			set
+			{
+				SetField(fieldIds.cmm, (byte) value);
+			}
+		}
+
+		public long SubscriptionId
+		{
+			get
+			{
+				return (long) GetField(fieldIds.diy);
+			}
+			set
+			{
+				SetField(fieldIds.diy, value);
+			}
+		}
+
+		public AlgorithmSubscribeRequest()
+        {
+            Code = 453;
+		}
+
+		public static void Process(MessageProcessor2 processor, Messages3.__n72f852b5edd1e94ca02bd544 message)
+		{
+			Messages3.__n72f852b5edd1e94ca02bd544 pEhtolAlgoLootRespondMessage = message;
+			
+			AlgorithmSubscribeRequest reAmsr = new AlgorithmSubscribeRequest
+			{
+				SubscriptionId = pEhtolAlgoLootRespondMessage.__nad1e408de84bc32d136e43aa(),
+				SubscribeType = pEhtolAlgoLootRespondMessage.__n0094cee945b62daff9a134c1()
+			};
+
+			processor.ail(reAmsr);
+        }
+	}
+
+    internal class BrandingRequest : TradeMessageBase
+    {
+
+        public BrandingRequest()
+            : this(new FieldSet())
+        {
+        }
+
+        public BrandingRequest(FieldSet fieldSet) :
+            base(fieldSet)
+        {
+            Code = 122;
+            // SetDefaults runs after Code is assigned, so it sees this message's code.
+            SetDefaults();
+        }
+
+        public void SetBrandingKey(string brandingKey)
+        {
+            this.SetField(fieldIds.crc, brandingKey);
+        }
+
+        public void SetMode(byte mode)
+        {
+            this.SetField(fieldIds.ckf, mode);
+        }
+    }
+
+    internal class BusinessReject : TradeMessageBase
+    {
+        public BusinessReject()
+            : this(new FieldSet())
+        { }
+
+        public BusinessReject(FieldSet fieldSet)
+            : base(fieldSet)
+        {
+            Code = 49;
+        }
+
+        public long GetMessageId()
+        {
+            return (long)GetField(fieldIds.cik);
+        }
+
+        public void SetMessageId(long id)
+        {
+            SetField(fieldIds.cik, id);
+        }
+
+        public string GetComment()
+        {
+            return (string)GetField(fieldIds.civ);
+        }
+
+        public RejectReason GetRejectReason()
+        {
+            // A reason field that is absent or not stored as a short maps to Undefined (-1), which
+            // has no Description and is not in refusedReasons.
+            object test = this.GetField(fieldIds.cxu);
+
+            if (test is short value)
+                return (RejectReason)value;
+            else
+                return (RejectReason)((-1));
+        }
+
+        public void SetComment(string comment)
+        {
+            SetField(fieldIds.civ, comment);
+        }
+
+        #region RejectReason enum
+        public enum RejectReason : short
+        {
+            Undefined = -1,
+            [Description("BusinessRejectMessage.0")]
+            None = 0,
+            [Description("BusinessRejectMessage.28")]
+            InvalidField = 28,
+            [Description("BusinessRejectMessage.31")]
+            InvalidValue = 31,
+            [Description("BusinessRejectMessage.201")]
+            RequestLimit = 201,
+            [Description("BusinessRejectMessage.202")]
+            RequestDenied = 202,
+            [Description("BusinessRejectMessage.203")]
+            Unauthorized = 203,
+            [Description("BusinessRejectMessage.220")]
+            Disabled = 220,
+            [Description("BusinessRejectMessage.221")]
+            Suspended = 221,
+            [Description("BusinessRejectMessage.222")]
+            Expired = 222,
+            [Description("BusinessRejectMessage.223")]
+            Locked = 223,
+            [Description("BusinessRejectMessage.224")]
+            Throttled = 224,
+            [Description("BusinessRejectMessage.225")]
+            Duplicate = 225,
+            /// <summary>
+            /// ServerBusy and the reasons from ExchangeClosed to AccountSuspended carry no
+            /// Description attribute.
+            /// </summary>
+            ServerBusy = 191,
+            [Description("BusinessRejectMessage.338")]
+            PasswordExpired = 338,
+            [Description("BusinessRejectMessage.339")]
+            PasswordInvalid = 339,
+            ExchangeClosed = 385,
+            MarketHalted = 386,
+            ExchangeUnavailable = 387,
+            OrderBlocked = 388,
+            QuoteUnavailable = 389,
+            SymbolUnknown = 390,
+            AccountSuspended = 414,
+            [Description("BusinessRejectMessage.433")]
+            RefusedByRule = 433,
+            [Description("BusinessRejectMessage.434")]
+            RefusedByLimit = 434,
+            [Description("BusinessRejectMessage.435")]
+            RefusedByPolicy = 435,
+            [Description("BusinessRejectMessage.445")]
+            SessionRefused = 445
+        }
+        #endregion
+
+        /// <summary>
+        /// This list is scanned linearly by Contains. Adding a reason here routes it to the generic
+        /// refused notice in ShowRejection.
+        /// </summary>
+        private static readonly List<RejectReason> refusedReasons = new List<RejectReason>
+        {
+            RejectReason.RefusedByRule,
+            RejectReason.RefusedByLimit,
+            RejectReason.RefusedByPolicy,
+
+            RejectReason.None
+        };
+
+
+        /// <summary>
+        /// The header key and the reason text are passed as two single-item lists to the notifier.
+        /// </summary>
+        public static void NotifyRejection(string headerKey, BusinessReject message)
+        {
+            var msgParts = new List<AdditionalProperties.__nb8df1ed484160f8eaf029021>
+            {
+                new AdditionalProperties.__nb8df1ed484160f8eaf029021(headerKey)
+            };
+
+            var descriptions = new List<AdditionalProperties.__nb8df1ed484160f8eaf029021>
+            {
+                new AdditionalProperties.__nb8df1ed484160f8eaf029021(GetReasonText(message))
+            };
+
+            Utils.__nadfa5c07ba25c06fe0a57487.Invoke(msgParts, descriptions);
+        }
+
+        public static void ShowRejection(BusinessReject msg)
+        {
+            if (msg == null)
+                return;
+
+            var reason = msg.GetRejectReason();
+
+            // ServerBusy rejections are dropped with no notice to the user.
+            if (reason== RejectReason.ServerBusy)
+                return;
+
+            // RejectReason.None is in refusedReasons, so a reject whose reason field holds 0 takes
+            // the generic "refused" notice and not the detailed message-id line.
+            if (refusedReasons.Contains(reason))
+                NotifyRejection("general.trading.refused", msg);
+            else
+            {                         
+                var messageid_rs = AdditionalProperties.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("AdditionalProperty.messageid");
+                var message_rs = AdditionalProperties.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("AdditionalProperty.message");
+
+                // The result reads as "<message id label>: <id>; <message label>: <comment>", with
+                // both labels taken from resources.
+                var res = String.Format("{0}: {1}; {2}: {3}", messageid_rs, msg.GetMessageId(), message_rs, msg.GetComment());
+
+                Utils.__n93ab36ab64f21d2f8564a0ae(AdditionalProperties.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("AdditionalProperty.Rejected"),
+                    res, InstrumentModels.__n646a15da5ffbd28544d7d4c2.__n8f13baf9135d97ec5454e00f,
+                    InstrumentModels.__n17684a76cfa0d6c6298e53bb.__n1a3e08dd9bc904aaf844d2d1a, false);
+            }
+        }
+
+        private static string GetReasonText(BusinessReject msg)
+        {
+            var response = __n745930bd56e4d8c747c37592.__n50baa0dd29f58e2c3fef2bbd.__n2d9e73b9839a71db062d3a04(msg.GetRejectReason());
+
+            var resource = AdditionalProperties.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e(response);
+            // The resource lookup hands the key back unchanged when no text exists for it. In that
+            // case the server's comment is shown instead.
+            if (resource == response) resource = msg.GetComment();
+
+            return resource;
+        }
+    }
+
+    internal class OrderReference : TradeMessageBase
+    {
+
+        public OrderReference()
+            : this(new FieldSet())
+        {
+        }
+
+        public OrderReference(FieldSet fieldSet) :
+            base(fieldSet)
+        {
+            Code = 46;
+        }
+
+        public long GetOrderId()
+        {
+            return (long)GetField(fieldIds.ciw);
+        }
+
+        public void SetOrderId(long orderId)
+        {
+            SetField(fieldIds.ciw, orderId);
+        }
+
+        public int GetOnBehalfId()
+        {
+            return (int)GetField(fieldIds.cqa);
+        }
+
+        public void SetOnBehalfId(int onBehalfId)
+        {
+            SetField(fieldIds.cqa, onBehalfId);
+        }
+
+        public int GetAccountId()
+        {
+            return (int)GetField(fieldIds.clp);
+        }
+
+        public void SetAccountId(int id)
+        {
+            SetField(fieldIds.clp, id);
+        }
+
+        public int GetTargetId()
+        {
+            return (int)GetField(fieldIds.cjd);
+        }
+
+        public void SetTargetId(int id)
+        {
+            SetField(fieldIds.cjd, id);
+        }
+    }
+
+    internal class StatusRequest : TradeMessageBase
+    {
+        public StatusRequest()
+        {
+            Code = 448;
+        }
+
+        public static void Send(MessageProcessor2 processor)
+        {
+            processor.ail(new StatusRequest());
+        }
+    }
+
+    internal class PasswordChange : TradeMessageBase
+    {
+
+        public PasswordChange()
+            : this(new FieldSet())
+        {
+        }
+
+        public PasswordChange(FieldSet fieldSet) :
+            base(fieldSet)
+        {
+            Code = 64;
+            // SetDefaults likewise runs after the code is set.
+            SetDefaults();
+        }
+
+        public void SetUserId(int userId)
+        {
+            SetField(fieldIds.clq, userId);
+        }
+
+        public string GetPassword()
+        {
+            return (string)GetField(fieldIds.cii);
+        }
+
+        public void SetPassword(string password)
+        {
+            SetField(fieldIds.cii, password);
+        }
+
+        public string GetNewPassword()
+        {
+            return (string)GetField(fieldIds.cqp);
+        }
+
+        public void SetNewPassword(string password)
+        {
+            SetField(fieldIds.cqp, password);
+        }
+
+        public void SetVerificationPassword(string verificationPassword)
+        {
+            SetField(fieldIds.clv, verificationPassword);
+        }
+
+        public void SetRequestId(int requestId)
+        {
+            SetField(fieldIds.cix, requestId);
+        }
+
+        public int GetStatus()
+        {
+            // The status is stored as a byte and widened to int.
+            return (byte)GetField(fieldIds.cvy);
+        }
+
+        public int GetSessionIndex()
+        {
+            // An absent session index reads as 0.
+            if (!HasField(fieldIds.dnt))
+                return 0;
+
+            return (int)GetField(fieldIds.dnt);
+        }
+
+        public string Token
+        {
+            get { return GetField(fieldIds.dil) as string; }
+            set { SetField(fieldIds.dil, value); }
+        }
+    }
+
+    internal class LoginRequest : TradeMessageBase
+    {
+
+        public LoginRequest()
+            : this(new FieldSet())
+        {
+        }
+
+        public LoginRequest(FieldSet fieldSet) :
+            base(fieldSet)
+        {
+            Code = 440;
+        }
+
+        public string GetPassword()
+        {
+            return (string)GetField(fieldIds.cii);
+        }
+
+        public void SetPassword(string password)
+        {
+            SetField(fieldIds.cii, password);
+        }
+
+        public string GetNewPassword()
+        {
+            return (string)GetField(fieldIds.cqp);
+        }
+
+        public void SetNewPassword(string password)
+        {
+            SetField(fieldIds.cqp, password);
+        }
+
+        public byte GetStatus()
+        {
+            return (byte)GetField(fieldIds.cvy);
+        }
+
+        public static void Process(MessageProcessor2 processor, Messages3.__nfd8ad86ec400bd5c6131d595 message)
+        {
+            string pchcurrentPassword = message.__n5b8487fc6ccbbeb18667a34f();
+            string pchnewPassword = message.__n9cac0b9da14082c77f62fa8d();
+
+            var aent = new LoginRequest();
+            aent.SetPassword(pchcurrentPassword);
+            aent.SetNewPassword(pchnewPassword);
+
+            var rhe = new OrderMatcher();
+            // The request id is read before sending and stored on both the request and the
+            // matcher, so the reply can be matched to this request. The order of these steps
+            // matters: the id must be set before ail sends the message.
+            var pRequestId = aent.ReadRequestId();
+            aent.SetField(processor.eze.cix, (int)pRequestId);
+            rhe.ReferenceId = pRequestId;
+
+            processor.ail(aent);
+            // The wait is 10 * 1000 (10,000) with 25 as the last argument. Once it returns,
+            // ResultMessage is checked, and only a BusinessReject result is copied back onto the
+            // incoming message.
+            processor.eyz.afg(rhe, 10 * 1000, 25);
+            if (rhe.ResultMessage is BusinessReject rejectMsg)
+            {
+                var resp = rejectMsg.GetRejectReason();
+                // For these three reasons the message gets the reason text and, separately, the
+                // server comment. For any other reason only a non-empty comment is passed on, and
+                // nothing is passed on when the comment is empty.
+                if (resp == BusinessReject.RejectReason.RequestLimit ||
+                    resp == BusinessReject.RejectReason.PasswordExpired ||
+                    resp == BusinessReject.RejectReason.PasswordInvalid)
+                {
+                    message.__nf60cd4222c87ef1bd7f4d810(__n745930bd56e4d8c747c37592.__n50baa0dd29f58e2c3fef2bbd.__n2d9e73b9839a71db062d3a04(resp));
+                    message.__n080a1ebbc626cfa7feb15c50(rejectMsg.GetComment());
+                }
+                else
+                {
+                    var chars = rejectMsg.GetComment();
+                    if (!string.IsNullOrEmpty(chars))
+                    {
+                        message.__nf60cd4222c87ef1bd7f4d810(chars);
+                    }
+                }
+            }
+        }
+    }
+
+    internal class UserProfile : TradeMessageBase
+    {
+
+        public UserProfile()
+            : this(new FieldSet())
+        {
+        }
+
+        public UserProfile(FieldSet fieldSet) :
+            base(fieldSet)
+        {
+            Code = 67;
+        }
+
+        public string GetAccounts()
+        {
+            return (string)GetField(fieldIds.cmh);
+        }
+
+        public void SetAccounts(string accounts)
+        {
+            SetField(fieldIds.cmh, accounts);
+        }
+
+        public string GetAllowedAccounts()
+        {
+            return (string)GetField(fieldIds.cqs);
+        }
+
+        public void SetAllowedAccounts(string accs)
+        {
+            SetField(fieldIds.cqs, accs);
+        }
+
+        public string GetRoutes()
+        {
+            return (string)GetField(fieldIds.cjl);
+        }
+
+        public void SetRoutes(string routes)
+        {
+            SetField(fieldIds.cjl, routes);
+        }
+
+        public string GetInstruments()
+        {
+            return (string)GetField(fieldIds.cqt);
+        }
+
+        public void SetInstruments(string instruments)
+        {
+            SetField(fieldIds.cqt, instruments);
+        }
+
+        public string GetRules()
+        {
+            return (string)GetField(fieldIds.cqu);
+        }
+
+        public void SetRules(string rules)
+        {
+            SetField(fieldIds.cqu, rules);
+        }
+
+        public string GetReports()
+        {
+            return (string)GetField(fieldIds.cqv);
+        }
+
+        public void SetReports(string reports)
+        {
+            SetField(fieldIds.cqv, reports);
+        }
+
+        public bool IsPasswordExpired()
+        {
+            return (bool)GetField(fieldIds.cqw);
+        }
+
+        public void SetPasswordExpired(bool isPwdExpired)
+        {
+            SetField(fieldIds.cqw, isPwdExpired);
+        }
+
+        public string GetFirstName()
+        {
+            return (string)GetField(fieldIds.clz);
+        }
+
+        public void SetFirstName(string firstName)
+        {
+            SetField(fieldIds.clz, firstName);
+        }
+
+        public string GetLastName()
+        {
+            return (string)GetField(fieldIds.cma);
+        }
+
+        public void SetLastName(string lastName)
+        {
+            SetField(fieldIds.cma, lastName);
+        }
+
+        public string GetMiddleName()
+        {
+            return (string)GetField(fieldIds.cmb);
+        }
+
+        public void SetMiddleName(string middleName)
+        {
+            SetField(fieldIds.cmb, middleName);
+        }
+
+        public string GetAddress()
+        {
+            return (string)GetField(fieldIds.cmc);
+        }
+
+        public void SetAddress(string address)
+        {
+            SetField(fieldIds.cmc, address);
+        }
+
+        public string GetCity()
+        {
+            return (string)GetField(fieldIds.cmd);
+        }
+
+        public void SetCity(string city)
+        {
+            SetField(fieldIds.cmd, city);
+        }
+
+        public string GetCountry()
+        {
+            return (string)GetField(fieldIds.cme);
+        }
+
+        public void SetCountry(string conntry)
+        {
+            SetField(fieldIds.cme, conntry);
+        }
+
+        public string GetZip()
+        {
+            return (string)GetField(fieldIds.cmf);
+        }
+
+        public void SetZip(string zip)
+        {
+            SetField(fieldIds.cmf, zip);
+        }
+
+        public string GetState()
+        {
+            return (string)GetField(fieldIds.cmg);
+        }
+
+        public void SetState(string state)
+        {
+            SetField(fieldIds.cmg, state);
+        }
+
+        public string GetPhone()
+        {
+            return (string)GetField(fieldIds.cqx);
+        }
+
+        public void SetPhone(string phone)
+        {
+            SetField(fieldIds.cqx, phone);
+        }
+
+        public string GetPhonePassword()
+        {
+            return (string)GetField(fieldIds.cqy);
+        }
+
+        public void SetPhonePassword(string phonePwd)
+        {
+            SetField(fieldIds.cqy, phonePwd);
+        }
+
+        public string GetEmail()
+        {
+            return (string)GetField(fieldIds.cqz);
+        }
+
+        public void SetEmail(string email)
+        {
+            SetField(fieldIds.cqz, email);
+        }
+
+        public bool IsBlocked()
+        {
+            return (bool)GetField(fieldIds.cra);
+        }
+
+        public void SetBlocked(bool blocked)
+        {
+            SetField(fieldIds.cra, blocked);
+        }
+
+        public bool NeedsVerification()
+        {
+            return (bool)GetField(fieldIds.cmi);
+        }
+
+        public void SetNeedsVerification(bool needVerification)
+        {
+            SetField(fieldIds.cmi, needVerification);
+        }
+    }
+
+    internal class EntitlementStatus : TradeMessageBase
+    {
+
+        public EntitlementStatus()
+            : this(new FieldSet())
+        {
+        }
+
+        public EntitlementStatus(FieldSet fieldSet) :
+            base(fieldSet)
+        {
+            Code = 445;
+        }
+
+        public TradeDirection Status
+        {
+            // The status is unboxed as a byte first, then cast to TradeDirection.
+            get { return (TradeDirection)(byte)GetField(fieldIds.cvr); }
+        }
+
+        public byte Flags
+        {
+            get
+            {
+                return (byte)GetField(fieldIds.dib);
+            }
+        }
+    }
+
+    internal class SerializableMessage : TradeMessageBase
+    {
+        public SerializableMessage(FieldSet fieldsSet)
+            : base(fieldsSet)
+        {
+            Code = 550;
+        }
+
+        public static bool UseLegacyFormat;
+
+        public override byte[] Serialize()
+        {
+            BinaryBuffer res = new BinaryBuffer();
+            // Int32.MaxValue is passed as the size bound to Fields.Write.
+            Fields.Write(res, Int32.MaxValue);
+
+            int mlen = (int)res.Length;
+            // The buffer holds a four-byte length prefix followed by the encoded fields, so a
+            // 300-byte body yields a 304-byte array.
+            byte[] buf = new byte[mlen + 4];
+
+            // BitConverter gives machine byte order; the copy reverses it, so the four-byte length
+            // prefix is big-endian only on a little-endian machine. Example: mlen 300 gives 00 00
+            // 01 2C on such a machine.
+            byte[] mlenbuf = BitConverter.GetBytes(mlen);
+            for (int i = 0; i < 4; i++)
+            {
+                buf[3 - i] = mlenbuf[i];
+            }
+
+            // The encoded body is copied in after the prefix, starting at offset 4.
+            res.ReadBytes(mlen, buf, 4);
+
+            return buf;
+        }
+
+        public override long ReqerenceId
+        {
+            get
+            {
+                // An absent request id is reported as -1, not 0. The id is stored as an int, so
+                // the setter narrows the long and values outside the int range do not round-trip.
+                var isAnyId = Fields.HasField(fieldIds.cix);
+                if (!isAnyId)
+                    return -1;
+                return (int)GetField(fieldIds.cix);
+            }
+            set { SetField(fieldIds.cix, (int)value); }
+        }
+    }
+
+    internal class TimeWindowRequest : TradeMessageBase
+    {
+        public int UserId
+        {
+            get
+            {
+                // An absent user id reads as 0.
+                if (!HasField(fieldIds.clq))
+                    return 0;
+                else
+                    return (int)GetField(fieldIds.clq);
+            }
+            set { SetField(fieldIds.clq, value); }
+        }
+
+        public long? Quantity
+        {
+            get { return this.fields.GetValueAs<long?>(fieldIds.dhl); }
+            // A null value leaves any existing field untouched, so a null here does not clear it.
+            set
+            {
+                if (value.HasValue)
+                    fields.SetValue(fieldIds.dhl, value.Value);
+            }
+        }
+
+        public byte? Mode
+        {
+            get { return this.fields.GetValueAs<byte?>(fieldIds.ckf); }
+            // A null here likewise leaves the field as it was.
+            set
+            {
+                if (value.HasValue)
+                    fields.SetValue(fieldIds.ckf, value.Value);
+            }
+        }
+
+        public DateTime StartTime
+        {
+            get
+            {
+                return (DateTime)GetField(fieldIds.cjj);
+            }
+            set { SetField(fieldIds.cjj, value); }
+        }
+
+        public DateTime EndTime
+        {
+            get
+            {
+                return (DateTime)GetField(fieldIds.cjk);
+            }
+            set { SetField(fieldIds.cjk, value); }
+        }
+        private TimeWindowRequest()
+            : this(new FieldSet())
+        { }
+        private TimeWindowRequest(FieldSet fieldSet)
+            : base(fieldSet)
+        {
+            Code = 497;
+        }
+
+        internal static void Process(MessageProcessor2 selviFenMsgProcessor, Messages3.__n5492ec369ba51a276ddb9890 message)
+        {
+            TimeWindowRequest cenMsg = new TimeWindowRequest
+            {
+                UserId = Int32.Parse(((Messages3.BrokerResponseWriter)message).__n18ec958686c56c2d1903d28a()),
+                Quantity = message.__n27860f58c29b16bc5eb9c328(),
+                Mode = message.__n4648f59279131df69ad7a3e0(),
+                StartTime = message.__n9bdbd0a41ac862e552a306e6(),
+                EndTime = message.__n008ea4b1ede5000564c94c4b()
+            };
+
+            selviFenMsgProcessor.eyz.afm<Messages2.__n58cf7f1001e7e367f5659b22>(cenMsg, message);
+        }
+    }
+
+    internal class SequenceUpdate : TradeMessageBase
+    {
+        private int SequenceNumber
+        {
+            get
+            {
+                return (int)GetField(fieldIds.dmk);
+            }
+            set { SetField(fieldIds.dmk, value); }
+        }
+
+        public SequenceUpdate()
+            : this(new FieldSet())
+        { }
+
+        public SequenceUpdate(FieldSet fieldSet)
+            : base(fieldSet)
+        {
+            Code = 126;
+        }
+
+        internal static void Process(MessageProcessor2 selviFenMsgProcessor, Messages3.__n500a3c80785711963dd7a66b message)
+        {
+            SequenceUpdate emersMsg = new SequenceUpdate
+            {
+                SequenceNumber = message.__n9d63928fcc97268d68604e76()
+            };
+
+            selviFenMsgProcessor.eyz.afm<Messages2.__n91be3f9cb3a78e7165c6ec14>(emersMsg, message);
+        }
+    }
+
+    internal class DateRangeUpdate : TradeMessageBase
+    {
+        public DateRangeUpdate()
+            : this(new FieldSet())
+        { }
+
+        public DateRangeUpdate(FieldSet fieldSet)
+            : base(fieldSet)
+        {
+            Code = 130;
+        }
+
+        private DateTime FromDate
+        {
+            // The getter reads the field as a tick count (long), while the setter stores a
+            // DateTime. A read after a local set succeeds only if the field set converts between
+            // the two.
+            get { return new DateTime((long)GetField(fieldIds.ckl)); }
+            set { SetField(fieldIds.ckl, value); }
+        }
+
+        private DateTime ToDate
+        {
+            get { return new DateTime((long)GetField(fieldIds.cty)); }
+            set { SetField(fieldIds.cty, value); }
+        }
+
+        internal static void Process(MessageProcessor2 selviFenMsgProcessor, Messages3.__n2950be32b2da208a1eae8f48 message)
+        {
+            DateRangeUpdate ensrMsg = new DateRangeUpdate
+            {
+                FromDate = message.__n753c5499d922a8cd04e38eb2(),
+                ToDate = message.__n7ac5bed0bc228c6447eddf00()
+            };
+
+            // Unlike afm, this send uses afn and passes a 10 * 1000 timeout.
+            selviFenMsgProcessor.eyz.afn<Messages2.__nad40f0fde7374364868ec635>(ensrMsg, message, 10 * 1000);
+        }
+    }
+
+    internal class EntitlementRequest : TradeMessageBase
+    {
+        private int SequenceNumber
+        {
+            get
+            {
+                return (int)GetField(fieldIds.dmk);
+            }
+            set { SetField(fieldIds.dmk, value); }
+        }
+
+        private com.TalnoNor.Trading.commons.cache.EntitlementSystem.EntitlementProductRequestType ProductRequestType
+        {
+            get
+            {
+                // The field is unboxed as a byte before the enum cast, matching the setter's byte
+                // storage.
+                return (com.TalnoNor.Trading.commons.cache.EntitlementSystem.EntitlementProductRequestType)(byte)GetField(fieldIds.dmr);
+            }
+            set
+            {
+                SetField(fieldIds.dmr, (byte)value);
+            }
+        }
+
+        public EntitlementRequest()
+            : this(new FieldSet())
+        { }
+
+        public EntitlementRequest(FieldSet fieldSet)
+            : base(fieldSet)
+        {
+            Code = 128;
+        }
+
+        public void AddDocumentGroup(DocumentMessage documentGroup)
+        {
+            Fields.AddGroup(documentGroup);
+        }
+
+        internal static void Process(MessageProcessor2 selviFenMsgProcessor, Messages3.__nae7a044ebcf2455f2c370b89 message)
+        {
+            var enrrsMsg = new EntitlementRequest
+            {
+                SequenceNumber = message.__n9d63928fcc97268d68604e76(),
+                ProductRequestType = message.__ne5cf7f8de0a57b8ddd87143f()
+            };
+
+            // Each document entry from the incoming message becomes its own repeating group, added
+            // in the incoming order.
+            foreach (var documentType in message.__n954c50e9b6a80b39376b7e4e())
+            {
+                var document = DocumentMessage.Create(documentType.__n13220318b42ec0fe82c278b3(), documentType.__nc05c2d9f9a6b95a7fd07a704(), documentType.__ndcd6ad82cc302a1e138e0101());
+                enrrsMsg.AddDocumentGroup(document);
+            }
+
+            selviFenMsgProcessor.eyz.afm<Messages2.__nad40f0fde7374364868ec635>(enrrsMsg, message);
+        }
+    }
+
+    internal class ClientVersion : TradeMessageBase
+    {
+
+        public ClientVersion()
+            : this(new FieldSet())
+        {
+        }
+
+        public ClientVersion(FieldSet fieldSet) :
+            base(fieldSet)
+        {
+            Code = 75;
+        }
+
+        public void SetPlaceholderPassword()
+        {
+            // A fixed literal password is stored in the password field.
+            SetField(fieldIds.cii, "hello");
+        }
+
+        public string GetPassword()
+        {
+            return (string)GetField(fieldIds.cii);
+        }
+
+        public string GetVersion()
+        {
+            return (string)GetField(fieldIds.clu);
+        }
+
+        public void SetVersion(string version)
+        {
+            SetField(fieldIds.clu, version);
+        }
+
+        /// <summary>
+        /// An absent build number reads as Int32.MaxValue, which ranks above any real build when
+        /// numbers are compared.
+        /// </summary>
+        public int GetBuildNumber()
+        {
+            if (!Fields.HasField(fieldIds.crt))
+                return Int32.MaxValue;
+
+            return (int)GetField(fieldIds.crt);
+        }
+
+        public void SetBuildNumber(int number)
+        {
+            SetField(fieldIds.crt, number);
+        }
+
+        /// <summary>
+        /// An absent message id reads as 0.
+        /// </summary>
+        public long MessageId { get { return Fields.HasField(fieldIds.cik) ? Fields.GetLong(fieldIds.cik) : default(long); } }
+    }
+
+    internal class CodeListRequest : TradeMessageBase
+    {
+        public CodeListRequest()
+            : this(new FieldSet())
+        {
+        }
+
+        public CodeListRequest(FieldSet fieldSet)
+            : base(fieldSet)
+        {
+            Code = 428;
+        }
+
+        /// <summary>
+        /// As in ClientVersion, an absent number reads as Int32.MaxValue.
+        /// </summary>
+        public int GetNumber()
+        {
+            if (!Fields.HasField(fieldIds.crt))
+                return Int32.MaxValue;
+
+            return (int)GetField(fieldIds.crt);
+        }
+
+        public void SetNumber(int number)
+        {
+            SetField(fieldIds.crt, number);
+        }
+
+        public void SetCodes(int[] codes)
+        {
+            SetField(fieldIds.dgm, codes);
+        }
+    }
+
+    internal class TimeWindowNotice : TradeMessageBase
+    {
+        public int UserId
+        {
+            get
+            {
+                if (!HasField(fieldIds.clq))
+                    return 0;
+                else
+                    return (int)GetField(fieldIds.clq);
+            }
+            set { SetField(fieldIds.clq, value); }
+        }
+
+
+        public DateTime StartTime
+        {
+            get
+            {
+                return (DateTime)GetField(fieldIds.cjj);
+            }
+            set { SetField(fieldIds.cjj, value); }
+        }
+
+        public DateTime EndTime
+        {
+            get          {
+                return (DateTime) GetField(fieldIds.cjk);
+            }
+            set { SetField(fieldIds.cjk, value); }
+        }
+
+        private TimeWindowNotice()
+            : this(new FieldSet())
+        { }
+
+        private TimeWindowNotice(FieldSet fieldSet)
+            : base(fieldSet)
+        {
+            Code = 495;
+        }
+
+        internal static void Process(MessageProcessor2 selviFenMsgProcessor, Messages3.__n419e761023c0e63024ad37b6 message)
+        {
+            TimeWindowNotice eghcMsg = new TimeWindowNotice
+            {
+                UserId = Int32.Parse(((Messages3.BrokerResponseWriter)message).__n18ec958686c56c2d1903d28a()),
+                StartTime = message.__n9bdbd0a41ac862e552a306e6(),
+                EndTime = message.__n008ea4b1ede5000564c94c4b()
+            };
+
+            selviFenMsgProcessor.eyz.afm<Messages2.__n169379fc095573e9904d9036>(eghcMsg, message);
+        }
+    }
+
+    internal class LoginSession : TradeMessageBase
+    {
+
+        public LoginSession()
+            : this(new FieldSet())
+        {
+        }
+
+        public LoginSession(FieldSet fieldSet) :
+            base(fieldSet)
+        {
+            Code = 42;
+        }
+
+        public string GetVerificationPassword()
+        {
+            return (string)GetField(fieldIds.clv);
+        }
+
+        public void SetVerificationPassword(string verificationPassword)
+        {
+            SetField(fieldIds.clv, verificationPassword);
+        }
+
+        public void SetTokenId(string tokenID)
+        {
+            SetField(fieldIds.dhi, tokenID);
+        }
+
+        public string GetTokenId()
+        {
+            if (!Fields.HasField(fieldIds.dhi))
+                return null;
+
+            return (string)GetField(fieldIds.dhi);
+        }
+
+        public void SetBuildDate(string dateOfBuild)
+        {
+            SetField(fieldIds.clw, dateOfBuild);
+        }
+
+        public void SetConnectionMode(ServerConnectionMode mode)
+        {
+            SetField(fieldIds.clx, (int)mode);
+        }
+
+        public void SetToken(string token)
+        {
+            SetField(fieldIds.dil, token);
+        }
+
+        public void SetClientType(int ctype)
+        {
+            SetField(fieldIds.cly, ctype);
+        }
+
+        public string GetLogin()
+        {
+            return (string)GetField(fieldIds.cih);
+        }
+
+        public void SetLogin(string login)
+        {
+            SetField(fieldIds.cih, login);
+        }
+
+        public void SetPassword(string password)
+        {
+            SetField(fieldIds.cii, password);
+        }
+
+        public string GetSessionId()
+        {
+            return (string)GetField(fieldIds.cij);
+        }
+
+        public void SetSessionId(string sessionId)
+        {
+            SetField(fieldIds.cij, sessionId);
+        }
+
+        /// <summary>
+        /// The value is cast to int?. An absent field gives null only if GetField returns null for
+        /// it.
+        /// </summary>
+        public int? GetUserId()
+        {
+            return (int?)GetField(fieldIds.clq);
+        }
+
+        public void SetUserId(int id)
+        {
+            SetField(fieldIds.clq, id);
+        }
+
+        public string GetFirstName()
+        {
+            return (string)GetField(fieldIds.clz);
+        }
+
+        public byte GetAccessLevel()
+        {
+            // Convert.ToByte accepts any convertible numeric type stored in the field, but it
+            // throws if the value lies outside 0 to 255.
+            return Convert.ToByte(GetField(fieldIds.dgd));
+        }
+
+        public string GetLastName()
+        {
+            return (string)GetField(fieldIds.cma);
+        }
+
+        public string GetMiddleName()
+        {
+            return (string)GetField(fieldIds.cmb);
+        }
+
+        public string GetAddress()
+        {
+            return (string)GetField(fieldIds.cmc);
+        }
+
+        public string GetCity()
+        {
+            return (string)GetField(fieldIds.cmd);
+        }
+
+        public string GetCountry()
+        {
+            return (string)GetField(fieldIds.cme);
+        }
+
+        public string GetZip()
+        {
+            return (string)GetField(fieldIds.cmf);
+        }
+
+        public string GetState()
+        {
+            return (string)GetField(fieldIds.cmg);
+        }
+
+        public string GetAccounts()
+        {
+            return (string)GetField(fieldIds.cmh);
+        }
+
+        public void SetAccounts(string accounts)
+        {
+            SetField(fieldIds.cmh, accounts);
+        }
+
+        public bool NeedsVerification()
+        {
+            // A missing flag counts as false, so a server that omits the field means no
+            // verification and not blocked.
+            if (!Fields.HasField(fieldIds.cmi))
+                return false;
+
+            return (bool)GetField(fieldIds.cmi);
+        }
+
+        public VerificationMode GetVerificationMode()
+        {
+            // The verification mode is read only when verification is needed. If the mode field is
+            // missing, VerificationMode.enm is used. When no verification is needed the result is
+            // always 0.
+            if (NeedsVerification())
+                if (Fields.HasField(fieldIds.ddm))
+                    return (VerificationMode)((byte)GetField(fieldIds.ddm));
+                else
+                    return VerificationMode.enm;
+
+            return (VerificationMode)0;
+        }
+
+        public bool IsBlocked()
+        {
+            if (!Fields.HasField(fieldIds.cmj))
+                return false;
+
+            return (bool)GetField(fieldIds.cmj);
+        }
+
+        public int GetOffset()
+        {
+            if (!Fields.HasField(fieldIds.cmk))
+                return 0;
+
+            return (int)GetField(fieldIds.cmk);
+        }
+
+        public void SetOffset(int offset)
+        {
+            SetField(fieldIds.cmk, offset);
+        }
+
+        public string GetIdentifier()
+        {
+            // An absent identifier reads as an empty string, while absent token and note read as
+            // null.
+            if (!Fields.HasField(fieldIds.cxy))
+                return "";
+
+            return (string)GetField(fieldIds.cxy);
+        }
+
+        public void SetIdentifier(string id)
+        {
+            SetField(fieldIds.cxy, id);
+        }
+
+        public void SetBrandingKey(string brandingKey)
+        {
+            SetField(fieldIds.crj, brandingKey);
+        }
+
+        /// <summary>
+        /// Sets client IP.
+        /// </summary>
+        public void SetIpAddress(string IP)
+        {
+            SetField(fieldIds.cmr, IP);
+        }
+
+        public void SetRememberMe(bool value)
+        {
+            // Remember-me goes on the wire as a byte, 1 or 0, not as a bool, unlike keep-alive
+            // below.
+            fields.SetByte(fieldIds.ciu, value ? (byte)1 : (byte)0);
+        }
+
+        public bool? GetKeepAlive()
+        {
+            return fields.GetNullableBool(fieldIds.cld);
+        }
+
+        public void SetKeepAlive(bool value)
+        {
+            fields.SetBool(fieldIds.cld, value );
+        }
+
+        public void SetExternalResourceId(byte extResId)
+        {
+            fields.SetByte(fieldIds.dhk, extResId);
+        }
+
+        public string GetNote()
+        {
+            if (!Fields.HasField(fieldIds.dic))
+                return null;
+
+            return fields.GetString(fieldIds.dic);
+        }
+
+        public void SetNote(string text)
+        {
+            SetField(fieldIds.dic, text);
+        }
+
+        public string GetKind()
+        {
+            return fields.GetString(fieldIds.did);
+        }
+
+        public void SetKind(string type)
+        {
+            SetField(fieldIds.did, type);
+        }
+
+        public void SetCustomerNumber(string customerNo)
+        {
+            SetField(fieldIds.dmt, customerNo);
+        }
+
+        public override string ToString()
+        {
+            return fields.Describe();
+        }
+    }
+
+    internal class SessionNotice : TradeMessageBase
+    {
+
+        public SessionNotice()
+            : this(new FieldSet())
+        {
+        }
+
+        public SessionNotice(FieldSet fieldSet) :
+            base(fieldSet)
+        {
+            Code = 56;
+        }
+
+        public string GetText()
+        {
+            return (string)GetField(fieldIds.cmp);
+        }
+
+        public void SetText(string text)
+        {
+            SetField(fieldIds.cmp, text);
+        }
+
+        public string GetSessionId()
+        {
+            return (string)GetField(fieldIds.cij);
+        }
+
+        public void SetSessionId(string sessionId)
+        {
+            SetField(fieldIds.cij, sessionId);
+        }
+
+        public void SetUserId(int userId)
+        {
+            SetField(fieldIds.clq, userId);
+        }
+
+        /// <summary>
+        /// Absent reads as null. A value that is not stored as a short makes the cast throw.
+        /// </summary>
+        public short? GetCode()
+        {
+            object test = this.GetField(fieldIds.cxu);
+
+            if (test == null)
+                return default;
+
+            return (short?)test;
+        }
+
+        public byte? GetStatusCode()
+        {
+            // This cast throws if the field is stored as anything but a byte.
+            return (byte?)this.GetField(fieldIds.ckf);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using App.Messaging;
+using FieldModel;
+
+namespace TalnoNor.Messages {
+    /// <summary>
+    /// Cancel-all request with code 94. It carries only a request id.
+    /// </summary>
+    class CancelAllRequest : TradeMessageBase {
+        public CancelAllRequest() : this(new FieldSet()) {
+        }
+
+        public CancelAllRequest(FieldSet fieldSet) : base(fieldSet) {
+            this.Code = 94;
+        }
+
+        /// <summary>
+        /// Sent with no wait for a reply.
+        /// </summary>
+        public static void SendCancelAll(MessageProcessor2 processor) {
+            var req = new CancelAllRequest();
+
+            var seq = req.ReadRequestId();
+            req.SetField(processor.eze.cix, (int)seq);
+
+            processor.ail(req);
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using App.Messaging;
+using FieldModel;
+
+namespace TalnoNor.Messages
+{
+  /// <summary>
+  /// Code 468 message. ModelVersion is stored in the PortfolioModelId field and PortfolioId in the
+  /// PortfolioSystemId field.
+  /// </summary>
+  internal class CancelPortfolioModelMessage : TradeMessageBase
+  {
+    public int ModelVersion
+    {
+      get
+      {
+        return (int) this.GetField(this.fieldIds.FieldPortfolioModelId);
+      }
+      set
+      {
+        this.SetField(this.fieldIds.FieldPortfolioModelId, (object) value);
+      }
+    }
+
+    public int PortfolioId
+    {
+      get
+      {
+        return (int) this.GetField(this.fieldIds.FieldPortfolioSystemId);
+      }
+      set
+      {
+        this.SetField(this.fieldIds.FieldPortfolioSystemId, (object) value);
+      }
+    }
+
+    public CancelPortfolioModelMessage()
+      : this(new FieldSet())
+    {
+    }
+
+    public CancelPortfolioModelMessage(FieldSet fieldSet)
+      : base(fieldSet)
+    {
+      this.Code = 468;
+    }
+
+    public static void ProcessCancelPortfolioModel(MessageProcessor2 processor, Messages3.CancelModelMessage message)
+    {
+      CancelPortfolioModelMessage request = new CancelPortfolioModelMessage();
+      request.ModelVersion = message.__n819cead1045a87ce08b327bc();
+      request.PortfolioId = message.__ncc419fc31c693eb7fb507f29();
+      // Sets RequestId so a reply can be correlated, although this call does not wait for one.
+      request.AssignRequestId();
+      processor.ail(request);
+    }
+  }
+}

@@ -1,0 +1,26 @@
+using FieldModel;
+
+namespace TalnoNor.Messages {
+	/// <summary>
+	/// Reply to a trading unlock, with code 439.
+	/// </summary>
+	class TradingUnlockResponse : TradeMessageBase {
+		public TradingUnlockResponse() : this(new FieldSet()) {
+		}
+
+		public TradingUnlockResponse(FieldSet fieldSet) : base(fieldSet) {
+			this.Code = 439;
+		}
+
+        /// <summary>
+        /// The cast throws if the reply has no unlock field.
+        /// </summary>
+        public bool IsUnlocked() {
+            return (bool)this.GetField((fieldIds.dge));
+        }
+        
+        public void SetUnlock(bool unlock) {
+            this.SetField((fieldIds.dge), unlock);
+        }
+	}
+}

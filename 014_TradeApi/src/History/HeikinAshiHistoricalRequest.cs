@@ -1,0 +1,58 @@
+namespace TradeApi.History
+{
+    using cash;
+    using Instruments;
+
+    /// <summary>
+    /// Heikin Ashi request for bar data
+    /// </summary>
+    public sealed class HeikinAshiHistoricalRequest : HistoricalRequest
+    {
+        #region public properties
+
+        /// <summary>
+        /// Period for candle
+        /// </summary>
+        public Period Period { get; }
+        /// <summary>
+        /// Time value in <see cref="Period"/>
+        /// </summary>
+        public int Value { get; }
+
+        #endregion
+
+        #region constructors
+
+        public HeikinAshiHistoricalRequest(Instrument instrument, DataType dataType, Period period, int value) :
+            base(instrument,
+                dataType)
+        {
+            Period = period;
+            Value = value;
+        }
+        #endregion
+        #region internal methods
+
+        #pragma warning disable 618
+        internal override string GetAdditionalData()
+        {
+            // Uses an empty volume-profile key, so every Heikin Ashi request shares the same
+            // additional data.
+            return ((AdditionalData)new VolumeProfileAdditionalData("")).AdditionalKey;
+        }
+        #pragma warning restore 618
+
+        internal override int GetPeriod()
+        {
+            // Period and Value are encoded into one custom period number.
+            return AbstractTimeFrame.GetCustomPeriod(Period, Value);
+        }
+
+        internal override ChartDataType GetChartDataType()
+        {
+            // Makes the factory build BarData for these requests.
+            return ChartDataType.HeikinAshi;
+        }
+        #endregion
+    }
+}

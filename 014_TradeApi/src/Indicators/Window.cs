@@ -1,0 +1,38 @@
+using System.Drawing;
+using com.TalnoNor.Charts;
+
+namespace TradeApi.Indicators
+{
+	/// <summary>
+	/// Обертка вокруг объекта класса com.TalnoNor.Charts.Window, 
+	/// представляющего часть графика (невидима)
+	/// </summary>
+	public sealed partial class Window
+	{
+		/// <summary>
+		/// Истина если это основное окно графика, ложь, если индикатор
+		/// </summary>
+		public bool IsMainWindow =>
+			window.IsMainWindow;
+
+		/// <summary>
+		/// Номер окна
+		/// </summary>
+		public int WindowNumber =>
+			window.WindowNumber;
+
+		/// <summary>
+		/// Возвращает координаты окна
+		/// </summary>
+		public Rectangle WindowRectangle =>
+			window.WindowRectangle;
+
+		/// <summary>
+		/// Window only wraps the terminal window and reads its properties live.
+		/// </summary>
+		internal Window(com.TalnoNor.Charts.Window window)
+		{
+			this.window = window;	
+		}
+	}
+}

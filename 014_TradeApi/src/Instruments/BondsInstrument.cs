@@ -1,0 +1,20 @@
+namespace TradeApi.Instruments
+{
+	/// <summary>
+	/// Represents bonds instrument pack.
+	/// </summary>
+	public sealed class BondsInstrument : Instrument
+	{
+		/// <summary>
+		/// Exposes only the members of the Instrument base plus a fixed Bond type.
+		/// </summary>
+		internal BondsInstrument(com.TalnoNor.Trading.cache.Instrument instrument) : base(instrument)
+		{
+		}
+
+		/// <summary>
+		/// Gets the instrument type.
+		/// </summary>
+		public override InstrumentType Type => InstrumentType.Bond;
+	}
+}

@@ -1,0 +1,11 @@
+using TradeLogic.Instruments;
+namespace TradeApi.Instruments
+{
+    public sealed class IndicesInstrument : Instrument
+    {
+        internal IndicesInstrument(InternalInstrument instrument) : base(instrument)
+        {
+        }
+        public override InstrumentType Type => InstrumentType.Indice;
+    }
+}

@@ -1,0 +1,16 @@
+namespace TradeApi.Instruments
+{
+	/// <summary>
+	/// Spot instrument with no members beyond the base class.
+	/// </summary>
+	public sealed class SpotInstrument : Instrument
+	{
+		internal SpotInstrument(com.TalnoNor.Instruments.Instrument instrument):
+			base(instrument)
+		{
+		}
+
+		public override TradeApi.Instruments.InstrumentType Type => 
+			TradeApi.Instruments.InstrumentType.Spot;
+	}
+}

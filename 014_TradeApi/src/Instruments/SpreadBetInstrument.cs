@@ -1,0 +1,19 @@
+using System;
+using TradeApi.History;
+
+namespace TradeApi.Instruments
+{
+	/// <summary>
+	/// Spread bet instrument; only the instrument type differs from the base class.
+	/// </summary>
+	public sealed class SpreadBetInstrument : Instrument
+	{
+		internal SpreadBetInstrument(com.TalnoNor.Instruments.Instrument instrument):
+			base(instrument)
+		{
+		}
+
+		public override TradeApi.Instruments.InstrumentType Type => 
+			TradeApi.Instruments.InstrumentType.SpreadBet;
+	}
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using com.TalnoNor.Instruments;
+using TradeApi.History;
+
+namespace TradeApi.Instruments
+{
+	public sealed partial class SyntheticInstrument : Instrument
+	{
+		public override TradeApi.Instruments.InstrumentType Type => 
+			TradeApi.Instruments.InstrumentType.Synthetic;
+
+		/// <summary>
+		/// Builds a fresh list on every read; returns an empty list rather than null when the
+		/// instrument is not a terminal Synthetic.
+		/// </summary>
+		public List<SyntheticInstrumentContent> SyntheticInstrumentContents 
+		{
+			get 
+			{ 
+				List<SyntheticInstrumentContent> returnedValue = 
+					new List<SyntheticInstrumentContent>();
+
+				if (this.synthetic == null) 
+					return returnedValue;
+
+				foreach (com.TalnoNor.Instruments.Instrument instr in synthetic.List)
+				{
+					// The ratio is looked up by the component's description, so components with
+					// the same description get the same ratio.
+					double ratio = ((com.TalnoNor.Instruments.Synthetic)synthetic).GetRatioFromStr(instr.InstrumentDescription);
+					returnedValue.Add(new SyntheticInstrumentContent(InstrumentFactory(instr), ratio));
+				}
+				return returnedValue;
+			}
+		}
+
+		internal SyntheticInstrument(com.TalnoNor.Instruments.Instrument instrument):
+			base(instrument)
+		{
+			// The "as" cast leaves synthetic null for non-Synthetic instruments instead of
+			// throwing.
+			this.synthetic = instrument as com.TalnoNor.Instruments.Synthetic;
+		}
+	}
+}

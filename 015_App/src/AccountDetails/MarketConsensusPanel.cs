@@ -1,0 +1,512 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Orders2;
+using Session;
+using Globals;
+using PanelNameAttribute;
+using IOrderEntry;
+using Algorithms;
+using Selectors;
+using SelectorModels;
+using Grid;
+using Menus;
+using System.ComponentModel;
+using MarketConsensus;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.commons.cache.Algorithm;
+
+namespace AccountDetails
+{
+    [PanelName("MarketConsensusPanel")]
+    public partial class MarketConsensusPanel : ChartPanelBase, IAlgorithmSubscriber
+    {
+        public override string PanelHeader => Localization.GetString(
+            "panel.Algorithm.MarketConsensus");
+
+        public override string ToString()
+        {
+            return "NAME_ALGORITHM_MARKET_CONSENSUS_PANEL";
+        }
+
+        public MarketConsensusPanel(AppContext app)
+            : base(app)
+        {
+            FilterPanel = new Panel()
+            {
+                Dock = DockStyle.Top,
+                Height = 25
+            };
+            InstrumentFilterTable = new TemplateSelector<MarketConsensusAlgorithm>
+            {
+                Dock = DockStyle.Fill,
+                ShowEditButton = false,
+                AllowNew = true
+            };
+            TablesPanel = new Panel()
+            {
+                Dock = DockStyle.Fill
+            };
+            LongBarChart = new MarketConsensusItemRenderer(true);
+            LongTable = new GridControl()
+            {
+                Dock = DockStyle.Left
+            };
+            ShortBarChart = new MarketConsensusItemRenderer(false);
+            ShortTable = new GridControl()
+            {
+                Dock = DockStyle.Fill
+            };
+            LongContextMenu = new PanelContextMenu();
+            ShortContextMenu = new PanelContextMenu();
+            ShowHeaders = true;
+            IsInitialized = true;
+            CreateMenuItems();
+            InitializeTable(isTopLong: true, LongTable, LongContextMenu, LongBarChart);
+            InitializeTable(isTopLong: false, ShortTable, ShortContextMenu, ShortBarChart);
+            FilterPanel.Controls.Add(InstrumentFilterTable);
+            InstrumentFilterTable.AlgorithmTemplateSelectionChanged += OnAlgorithmSelectionChanged;
+            // Fill is added before Left because WinForms docks controls in reverse order of
+            // addition; the left table must dock first for the fill table to take only the
+            // remaining space.
+            TablesPanel.Controls.Add(ShortTable);
+            TablesPanel.Controls.Add(LongTable);
+            TablesPanel.Resize += TableLayoutPanel_Resize;
+            // The filter panel is added last so it docks at the top before the tables fill below
+            // it.
+            Controls.Add(TablesPanel);
+            Controls.Add(FilterPanel);
+            ThemeChanged();
+            Localize();
+        }
+
+        private void CreateMenuItems()
+        {
+            NewOrderMenuItem = new ToolStripMenuItem();
+            NewOrderMenuItem.Tag = "NAME_ADVANCED_ORDER_ENTRY_PANEL";
+            NewOrderMenuItem.Click += NewOrderMenuItem_Click;
+            AdvancedChartMenuItem = new ToolStripMenuItem();
+            AdvancedChartMenuItem.Tag = "CHARTPANEL";
+            AdvancedChartMenuItem.Click += AdvancedChartMenuItem_Click;
+        }
+
+        /// <summary>
+        /// Both tables get the same shared menu items here; OnCheckContextMenu moves them to the
+        /// right menu each time a menu opens.
+        /// </summary>
+        private void InitializeTable(bool isTopLong, GridControl quickTable, PanelContextMenu contextMenu, GridCellRenderer renderer)
+        {
+            contextMenu.Renderer = MenuRenderer.GetInstance();
+            contextMenu.Items.AddRange(new ToolStripItem[2]
+            {
+                NewOrderMenuItem,
+                AdvancedChartMenuItem
+            });
+            ConfigureMenuItems(contextMenu.Items);
+            quickTable.contextMenuStrip = contextMenu;
+            quickTable.CheckCell = OnCheckContextMenu;
+            quickTable.DisplayMode = GridDisplayMode.FullRowSelect;
+            quickTable.Position(new MarketConsensusTableItem(isTopLong), this);
+            quickTable.tableColumns[0].CellRenderer = renderer;
+            quickTable.CurrentCellChanged += Table_CurrentCellChanged;
+            quickTable.CellDoubleClick = 0;
+            quickTable.CellSingleClick = false;
+            quickTable.dataSourceSortColumn = null;
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            LongBarChart?.ThemeChanged();
+            if (LongTable != null)
+            {
+                LongTable.ThemeChanged();
+                LongTable.DataGridView_SelectionForeColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_HeaderTextColor;
+                LongTable.DataGridView_SelectionBackColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_SelectedBackColor;
+            }
+            ShortBarChart?.ThemeChanged();
+            if (ShortTable != null)
+            {
+                ShortTable.ThemeChanged();
+                ShortTable.DataGridView_SelectionForeColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_HeaderTextColor;
+                ShortTable.DataGridView_SelectionBackColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_SelectedBackColor;
+            }
+            MarketConsensusFilter.LoadBrushes();
+            if (InstrumentFilterTable != null)
+            {
+                InstrumentFilterTable.BackColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_FilterPanelBackgroundColor;
+                InstrumentFilterTable.TextBox_BackColor = AppStyle.GetInstance().CurrentTheme.Brushes.MarketConsensusPanel_FilterPanel_TextBoxBackground();
+                InstrumentFilterTable.TextBox_ForeColor = AppStyle.GetInstance().CurrentTheme.Brushes.MarketConsensusPanel_FilterPanel_TextBoxForeground();
+            }
+        }
+
+        public override void Localize()
+        {
+            base.Localize();
+            LongBarChart?.Localize();
+            if (LongTable != null)
+            {
+                LongTable.Localize();
+                LongTable.DataGridView_NoDataText = Localization.GetString("general.WaitingForData");
+            }
+            ShortBarChart?.Localize();
+            if (ShortTable != null)
+            {
+                ShortTable.Localize();
+                ShortTable.DataGridView_NoDataText = Localization.GetString("general.WaitingForData");
+            }
+            if (InstrumentFilterTable != null)
+            {
+                InstrumentFilterTable.Font = AppStyle.GetInstance().GetFonts().GetDefaultFont();
+            }
+            if (NewOrderMenuItem != null)
+            {
+                NewOrderMenuItem.Text = Localization.GetString("panel.neworder");
+            }
+            if (AdvancedChartMenuItem != null)
+            {
+                AdvancedChartMenuItem.Text = Localization.GetString("panel.advancedChart");
+            }
+            if (SymbolInfoMenuItem != null)
+            {
+                SymbolInfoMenuItem.Text = Localization.GetString("panel.menu.SymbolInfo");
+            }
+        }
+
+        /// <summary>
+        /// Old rows are cleared and the previous algorithm unsubscribed before the new key is
+        /// stored; reversing this would unsubscribe the new key and keep the old subscription.
+        /// </summary>
+        private void OnAlgorithmSelectionChanged(SelectorItem<MarketConsensusAlgorithm> item)
+        {
+            ClearTables();
+            UnsubscribeFromAlgorithm();
+            selectedInstrument = item.Type;
+            SubscribeToAlgorithm();
+        }
+
+        public override void ReInitialize()
+        {
+            base.ReInitialize();
+            populate();
+        }
+
+        /// <summary>
+        /// Unsubscribes before PopulateAlgorithms may replace or clear the selected algorithm, so
+        /// no subscription outlives its key.
+        /// </summary>
+        public override void populate()
+        {
+            base.populate();
+            UnsubscribeFromAlgorithm();
+            ClearTables();
+            PopulateAlgorithms();
+        }
+
+        /// <summary>
+        /// Drains the single pending message before the base recalculation. The flag is cleared
+        /// before processing, so a message arriving during the rebuild is kept for the next call
+        /// instead of being lost.
+        /// </summary>
+        public override void RecalculateTotal()
+        {
+            MarketConsensusMessage message = null;
+            if (hasPendingMessage)
+            {
+                message = pendingMessage;
+                hasPendingMessage = false;
+            }
+            if (message != null)
+            {
+                ProcessPendingMessage(message);
+            }
+            base.RecalculateTotal();
+        }
+
+        private void PopulateAlgorithms()
+        {
+            InstrumentFilterTable.ClearItems();
+            AlgorithmCache cache = Context?.LogicManager?.DCache?.AlgorithmCache;
+            if (cache == null)
+            {
+                return;
+            }
+            List<MarketConsensusAlgorithm> algorithmsByType = cache.GetAlgorithmsByType(AlgorithmType.MarketConsensus);
+            // The filter strip is shown only when there is more than one consensus algorithm to
+            // pick from.
+            FilterPanel.Visible = algorithmsByType.Count > 1;
+            foreach (MarketConsensusAlgorithm item in algorithmsByType)
+            {
+                InstrumentFilterTable.AddItem(new MarketConsensusFilter(item));
+            }
+            // A previously chosen algorithm stays selected only if it still exists after
+            // repopulating; otherwise the selection is dropped so no subscription is made for a
+            // vanished key.
+            if (selectedInstrument != null)
+            {
+                SelectorItem<MarketConsensusAlgorithm> algoFromGrid = InstrumentFilterTable.FindItem(selectedInstrument.GetId());
+                if (algoFromGrid != null)
+                {
+                    InstrumentFilterTable.SelectItem(algoFromGrid);
+                }
+                else
+                {
+                    selectedInstrument = null;
+                    InstrumentFilterTable.ResetSelection();
+                }
+            }
+            else
+            {
+                InstrumentFilterTable.ResetSelection();
+            }
+        }
+
+        public override void destroy()
+        {
+            UnsubscribeFromAlgorithm();
+            selectedInstrument = null;
+            ClearTables();
+            InstrumentFilterTable.ClearItems();
+            base.destroy();
+        }
+
+        private void SubscribeToAlgorithm()
+        {
+            if (selectedInstrument != null && Context?.LogicManager?.DCache?.AlgorithmCache != null)
+            {
+                Context.LogicManager.DCache.AlgorithmCache.Subscribe(this, selectedInstrument.Key);
+            }
+        }
+
+        private void UnsubscribeFromAlgorithm()
+        {
+            if (selectedInstrument != null && Context?.LogicManager?.DCache?.AlgorithmCache != null)
+            {
+                Context.LogicManager.DCache.AlgorithmCache.Unsubscribe(this, selectedInstrument.Key);
+            }
+        }
+
+        private void ClearTables()
+        {
+            LongTable?.ClearRows();
+            ShortTable?.ClearRows();
+        }
+
+        private void RestoreTableState(GridControl table, Instrument2 lastSelectedInstrument, int lastScrollPosition)
+        {
+            table.SetSelectedRow(null);
+            table.SetHoveredRow(null);
+            table.NotifyDataUpdatedNoRecalculation();
+            if (lastSelectedInstrument != null)
+            {
+                SelectInstrument(table, lastSelectedInstrument);
+            }
+            table.SetScrollPosition(lastScrollPosition);
+            table.RefreshTable();
+        }
+
+        /// <summary>
+        /// Only the newest message is kept; a later message overwrites one not yet drawn, so
+        /// intermediate updates are dropped and tables are rebuilt from the UI refresh in
+        /// RecalculateTotal.
+        /// </summary>
+        public void ProcessMessage(IMessage message)
+        {
+            if (message is MarketConsensusMessage consensusMessage)
+            {
+                pendingMessage = consensusMessage;
+                hasPendingMessage = true;
+            }
+        }
+
+        /// <summary>
+        /// The long table takes the left half and the short table fills the rest; for a 601 pixel
+        /// panel that is 300 and 301.
+        /// </summary>
+        private void TableLayoutPanel_Resize(object sender, EventArgs e)
+        {
+            LongTable.Width = TablesPanel.Width / 2;
+        }
+
+        /// <summary>
+        /// The two menu items are shared by both context menus, and a ToolStripItem can belong to
+        /// one owner only, so both menus are emptied and the items moved to the menu of the table
+        /// that was clicked.
+        /// </summary>
+        private void OnCheckContextMenu(object sender, CancelEventArgs e)
+        {
+            if (!(sender is GridControl table))
+            {
+                return;
+            }
+            LongContextMenu.Items.Clear();
+            ShortContextMenu.Items.Clear();
+            PanelContextMenu dataGridView_CheckTemplateContextMenu = ((table != LongTable) ? ShortContextMenu : LongContextMenu);
+            // Menu actions are enabled only while a row with data is selected in the clicked
+            // table.
+            ActionResult result = ((table.SelectedGridRows.FirstOrDefault()?.TemplateDataItem != null) ? ActionResult.Allowed() : ActionResult.NotAllowed(IsAllowedResponceReason.NoInstrumentSelected));
+            MenuItemHelper.ApplyActionResult(NewOrderMenuItem, result);
+            MenuItemHelper.ApplyActionResult(AdvancedChartMenuItem, result);
+            dataGridView_CheckTemplateContextMenu.Items.AddRange(new ToolStripItem[2]
+            {
+                NewOrderMenuItem,
+                AdvancedChartMenuItem
+            });
+            if (SymbolInfoMenuItem != null)
+            {
+                MenuItemHelper.ApplyActionResult(SymbolInfoMenuItem, result);
+                dataGridView_CheckTemplateContextMenu.Items.Add(SymbolInfoMenuItem);
+            }
+        }
+
+        /// <summary>
+        /// Only the table that last had the selection gets its row restored; the other table is
+        /// restored with no selection. Scroll positions are read before clearing because
+        /// ClearTables resets them.
+        /// </summary>
+        private void ProcessPendingMessage(MarketConsensusMessage lastMessage)
+        {
+            Instrument2 lastLongInstrument = null;
+            Instrument2 lastShortInstrument = null;
+            if (isLongSelected)
+            {
+                lastLongInstrument = lastSelectedInstrument;
+            }
+            else
+            {
+                lastShortInstrument = lastSelectedInstrument;
+            }
+            int lastLongScrollPosition = LongTable.GetScrollPosition();
+            int lastShortScrollPosition = ShortTable.GetScrollPosition();
+            // Both tables are cleared and refilled from the same message, so a row never survives
+            // from an older message.
+            ClearTables();
+            FillTable(lastMessage, LongTable);
+            FillTable(lastMessage, ShortTable);
+            // Restore order matters: selection and hover are reset first, then the previous
+            // instrument is reselected, then the scroll is set, so reselecting a row cannot leave
+            // the view scrolled to it instead of where the user was.
+            RestoreTableState(LongTable, lastLongInstrument, lastLongScrollPosition);
+            RestoreTableState(ShortTable, lastShortInstrument, lastShortScrollPosition);
+        }
+
+        /// <summary>
+        /// Sets the bar scale to the largest entry value so the widest bar fills the cell. For
+        /// values 12, 30 and 45 the maximum is 45, and a 30 draws at two thirds width. Max throws
+        /// on an empty entry list.
+        /// </summary>
+        private void UpdateMaximumValue(MarketConsensusMessage lastMessage, bool isLong)
+        {
+            if (isLong)
+            {
+                LongBarChart.MaximumValue = lastMessage.GetLongEntries().Max((i) => i.Value);
+            }
+            else
+            {
+                ShortBarChart.MaximumValue = lastMessage.GetShortEntries().Max((i) => i.Value);
+            }
+        }
+
+        public override Instrument2 getInstrument()
+        {
+            return GetFirstInstrument(isLongSelected ? LongTable : ShortTable);
+        }
+
+        private Instrument2 GetFirstInstrument(GridControl quickTable)
+        {
+            return (quickTable.SelectedGridRows.FirstOrDefault()?.TemplateDataItem as MarketConsensusTableItem)?.Entry.Instrument;
+        }
+
+        private void SelectInstrument(GridControl quickTable, Instrument2 instrument)
+        {
+            // Rows match on tradable id and route id, not object identity, because each message
+            // builds new table items. If no row matches, null is passed to SelectRow.
+            quickTable.SelectRow(quickTable.GridRows.FirstOrDefault((GridRow row) => row.TemplateDataItem is MarketConsensusTableItem tableItem && tableItem.Entry.TradableId == instrument.TradableId && tableItem.Entry.RouteId == instrument.RouteId));
+        }
+
+        protected override void OpenSymbolInfo(object sender, EventArgs e)
+        {
+            if (sender is ToolStripMenuItem toolStripMenuItem)
+            {
+                ManualControlDispatcher.OpenInstrumentInfoPanel(GetFirstInstrument(toolStripMenuItem.GetCurrentParent() == LongContextMenu ? LongTable : ShortTable)?.InstrumentDescription, this, null);
+            }
+        }
+
+        /// <summary>
+        /// The long or short side is taken from which context menu owns the clicked item, and it
+        /// picks the algorithm id sent with the order inquiry.
+        /// </summary>
+        private void NewOrderMenuItem_Click(object sender, EventArgs e)
+        {
+            if (sender is ToolStripMenuItem toolStripMenuItem)
+            {
+                isLongSelected = toolStripMenuItem.GetCurrentParent() == LongContextMenu;
+                AddAlgorithmInquiry addAlgorithmInquiry = new AddAlgorithmInquiry
+                {
+                    AlgorithmId = isLongSelected ? new int?(10000) : new int?(10001)
+                };
+                WindowFactory.DispatchAlgorithmOrder(this, addAlgorithmInquiry);
+            }
+        }
+
+        /// <summary>
+        /// The side is set before opening the chart so getInstrument reads the table the menu was
+        /// opened on.
+        /// </summary>
+        private void AdvancedChartMenuItem_Click(object sender, EventArgs e)
+        {
+            if (sender is ToolStripMenuItem toolStripMenuItem)
+            {
+                isLongSelected = toolStripMenuItem.GetCurrentParent() == LongContextMenu;
+                WindowFactory.OpenAdvancedChart(toolStripMenuItem.Tag.ToString(), this);
+            }
+        }
+
+        /// <summary>
+        /// Tracks which table last changed its current cell; getInstrument and later restores rely
+        /// on this flag. Only a non-null instrument is shared with linked panels.
+        /// </summary>
+        private void Table_CurrentCellChanged(object sender, EventArgs e)
+        {
+            isLongSelected = sender == LongTable;
+            lastSelectedInstrument = getInstrument();
+            if (lastSelectedInstrument != null)
+            {
+                SymbolLinking_Out(lastSelectedInstrument.InstrumentDescription);
+            }
+        }
+
+        /// <summary>
+        /// A row appears only if its route and market are allowed for the current account, its
+        /// tradable id parses as a long, an instrument resolves for that id and route, and that
+        /// instrument is itself allowed. Entries failing any check are skipped silently.
+        /// </summary>
+        private void FillTable(MarketConsensusMessage lastMessage, GridControl table)
+        {
+            Account account = AppContext.GetInstance().LogicManager.GetCurrentAccount().GetAccount();
+            bool isTopLong = table == LongTable;
+            // The maximum is taken over all entries, including ones filtered out below, so visible
+            // bars may never reach full width.
+            UpdateMaximumValue(lastMessage, isTopLong);
+            foreach (MarketConsensusEntry item in isTopLong ? lastMessage.GetLongEntries() : lastMessage.GetShortEntries())
+            {
+                if (!OrderValidator.IsRouteAllowed(item.RouteId, account) || !OrderValidator.IsMarketAllowed(item.MarketId, account))
+                {
+                    continue;
+                }
+                // A non-numeric tradable id leaves Instrument as it was, so the entry is shown
+                // only if an instrument was already set on it.
+                if (long.TryParse(item.TradableId, out var result))
+                {
+                    item.Instrument = ((ILogicManagerDesktop)AppContext.GetInstance().LogicManager.GetManager()).GetNonFixedInstrumentByTradableIdRouteId(result, item.RouteId);
+                }
+                if (item.Instrument != null && OrderValidator.IsInstrumentAllowed(account, item.Instrument))
+                {
+                    table.AddRow(new MarketConsensusTableItem(isTopLong, item));
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using Instruments2;
+using System.Collections.Generic;
+
+namespace AccountLookup
+{
+	public partial class InstrumentEqualityComparer : IEqualityComparer<GAIB>
+	{
+		public static InstrumentEqualityComparer Default
+		{
+			get
+			{
+				if (_default == null)
+				{
+					_default = new InstrumentEqualityComparer();
+				}
+				return _default;
+			}
+		}
+
+		/// <summary>
+		/// Two nulls are never equal, and a non-null item with a null DisplayName throws.
+		/// </summary>
+		public bool Equals(GAIB x, GAIB y)
+		{
+			if (x == null || y == null)
+			{
+				return false;
+			}
+			else
+			{
+				return x.DisplayName.Equals(y.DisplayName);
+			}
+		}
+
+		/// <summary>
+		/// The hash follows DisplayName only, matching Equals, so items with the same display name
+		/// land in one bucket.
+		/// </summary>
+		public int GetHashCode(GAIB obj)
+		{
+			if (obj == null)
+			{
+				return 0;
+			}
+			else
+			{
+				return obj.DisplayName.GetHashCode();
+			}
+		}
+	}
+}

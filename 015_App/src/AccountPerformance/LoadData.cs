@@ -1,0 +1,70 @@
+using System;
+
+namespace AccountPerformance
+{
+    public class ValueTriplet
+    {
+        int primaryCount;
+        int secondaryCount;
+        int tertiaryCount;
+
+        public int PrimaryCount
+        {
+            get { return primaryCount; }
+            set { primaryCount = value; }
+        }
+
+        public int SecondaryCount
+        {
+            get { return secondaryCount; }
+            set { secondaryCount = value; }
+        }
+
+        public int TertiaryCount
+        {
+            get { return tertiaryCount; }
+            set { tertiaryCount = value; }
+        }
+    }
+
+    public partial class DataSeriesBase : IDisposable
+    {
+        public bool IsLoaded;
+        protected LoginMode itemKind;
+        public double[] samples;
+        public Strategy.CTChart Item { get { return ChartControl; } set { ChartControl = value;} }
+        public LoginMode ItemKind { get { return itemKind; } }
+
+        /// <summary>
+        /// New series start with the Visible kind and are not loaded.
+        /// </summary>
+        public DataSeriesBase(Strategy.CTChart item)
+        {
+            this.itemKind = LoginMode.Visible;
+            this.Item = item;
+        }
+
+        /// <summary>
+        /// The base class has no data source and always reports that nothing was loaded; derived
+        /// series override this.
+        /// </summary>
+        public virtual bool ReloadData(DateTime startTime, DateTime endTime, bool allowCancel, bool reload)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Each service is disposed only if present, then cleared, so calling Dispose a second time
+        /// does nothing.
+        /// </summary>
+        public virtual void Dispose()
+        {
+            if (dService != null) dService.Dispose();
+            if (hsService != null) hsService.Dispose();            
+            if (ndService != null) ndService.Dispose();               
+
+            dService = null; hsService = null; ndService = null;
+        }
+
+    }
+}

@@ -1,0 +1,12 @@
+using com.TalnoNor.Trading.cache;
+
+namespace AccountPerformance
+{
+    public class OrderFilter
+    {
+        public Account TradingAccount;
+        public double? Amount;
+        public int? Quantity;
+        public ProductType? Product;
+    }
+}

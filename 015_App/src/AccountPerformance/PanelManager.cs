@@ -1,0 +1,1595 @@
+using System;
+using System.Collections.Generic;
+using AppCore;
+using AppPaths;
+using App.Trading.Ui;
+using BrokerMessageKind;
+using BrokerModels;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.commons.external;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.util;
+using OrderEntry;
+using OrderSupport;
+using PortfolioManagement;
+using Positions;
+using Reports;
+using Scripting;
+using ScriptHistory;
+using TalnoNor.Workspaces;
+using Trading.Plugins;
+
+namespace AccountPerformance
+{
+
+	public partial class PanelManager
+	{
+		private static PanelManager instance;
+		public static PanelManager Instance
+		{ get { return instance; } set { instance = value; } }
+
+		public ApplicationContext App { get { return app; } }
+
+		public static bool IsPanelLocked;
+
+		/// <summary>
+		/// Setup fields for generic panel
+		/// </summary>
+		/// <param name="p">TradePanel</param>
+		public virtual void ConfigurePanel(TradePanel p)
+		{
+			// These are the exact runtime types HandleDragEnter accepts. A type added to
+			// HandleDroppedItems must also be added here, or the drop is refused before it
+			// arrives.
+			p.singleTypes = new Type[] {
+typeof(DescriptionRow),
+typeof(SymbolDescription),
+typeof(InstrumentRow),
+typeof(OrderRow),
+typeof(string),
+typeof(Strategy.Strategy),
+typeof(ScriptProcess),
+typeof(IndexRow),
+typeof(TraderRow),
+typeof(User),
+typeof(OrderTicket),
+typeof(PositionRow),
+typeof(NewsRow),
+typeof(TradeItem)
+			};
+			System.Windows.Forms.ToolStripMenuItem p_LinkFunctionrRouter = p.GetMenuCommandById("subscr.popup.create_strategy");
+			if (p_LinkFunctionrRouter != null)
+			{
+				p_LinkFunctionrRouter.Visible = app.security.hasRightPanel("FUNCTION_BUILDER", null);
+			}
+		}
+
+		/// <summary>
+		/// DragDrop for GenericPanel
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="droppedItems"></param>
+		public virtual void HandleDroppedItems(TradePanel sender, object[] droppedItems)
+		{
+			// Items are applied in order, so when several symbols or accounts are dropped, the
+			// last one linked wins.
+			foreach (object d in droppedItems)
+			{
+				if (d is DragGroup)
+				{
+					BrokerModels.Instrument p = ((DragGroup)d).GetCurrentInstrument();
+					if (p != null)
+					{
+						sender.SymbolLinking_In(p.InstrumentDescription, null);
+					}
+				}
+				else if (d is BrokerModels.Instrument)
+				{
+					BrokerModels.Instrument i = (BrokerModels.Instrument)d;
+					sender.SymbolLinking_In(i.InstrumentDescription, null);
+				}
+				else if (d is string)
+				{
+					sender.SymbolLinking_In(SymbolDescription.Deserialize((string)d), null);
+				}
+				else if (d is User)
+				{
+					sender.AccountLinking_In(((User)d).Accounts, null);
+				}
+				else if (d is TraderRow)
+				{
+					// A TraderRow with no Account is skipped rather than linking an empty account
+					// set.
+					if (((TraderRow)d).Account != null)
+					{
+						sender.AccountLinking_In(((TraderRow)d).Account.Accounts, null);
+					}
+				}
+				else if (d is OrderTicket)
+				{
+					// An OrderTicket whose order has no instrument still calls SymbolLinking_In,
+					// passing null.
+					BrokerModels.Instrument k = ((OrderTicket)d).Order.Instrument;
+					sender.SymbolLinking_In(k != null ? k.InstrumentDescription : null, null);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Validation of DropItems for GenercPanel
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
+		public virtual void HandleDragEnter(TradePanel sender, System.Windows.Forms.DragEventArgs e)
+		{
+			// A single string drop is wrapped in a one-element array so the type check and
+			// HandleDroppedItems see the same shape as a multi-item drop.
+			object[] droppedItems = null;
+			if (e.Data.GetDataPresent(typeof(object[])))
+			{
+				droppedItems = ((object[])(e.Data.GetData(typeof(object[]))));
+			}
+			else if (e.Data.GetDataPresent(typeof(string)))
+			{
+				droppedItems = new object[] { e.Data.GetData(typeof(string)) };
+			}
+			// Only the first dropped item is checked: the loop returns on its first pass, so later
+			// items never affect the effect. An empty array falls through to Copy. Without drag
+			// data of a known shape, or when the panel has no singleTypes, the drop is refused.
+			if ((sender.singleTypes != null) && droppedItems != null)
+			{
+				foreach (object o in droppedItems)
+				{
+					bool isNotDrop = true;
+					foreach (Type allowedType in sender.singleTypes)
+					{
+						// Matching is by exact runtime type, so a subclass of an allowed type is
+						// rejected unless it is listed itself.
+						if ((o != null) && (o.GetType() == allowedType))
+						{
+							isNotDrop = false;
+						}
+					}
+					if (isNotDrop)
+					{
+						e.Effect = System.Windows.Forms.DragDropEffects.None;
+						return;
+					}
+					else
+					{
+						e.Effect = System.Windows.Forms.DragDropEffects.Copy;
+						return;
+					}
+				}
+				e.Effect = System.Windows.Forms.DragDropEffects.Copy;
+				return;
+			}
+			e.Effect = System.Windows.Forms.DragDropEffects.None;
+		}
+
+		/// <summary>
+		/// Do when panel repsonds to server
+		/// </summary>
+		/// <param name="repMsg"></param>
+		/// <param name="sesSettings"></param>
+		/// <param name="dataCache"></param>
+		public void HandleReportMessage(TradeMsgResponse repMsg, TradeMsgResponseSessionSettings sesSettings, TradeMsgResponseDataCache dataCache)
+		{
+			// The info message is shown only for code 0 with a non-empty payload. Error codes and
+			// empty replies are ignored here.
+			if (((repMsg.Code == 0) && (repMsg.Data != null)) && (repMsg.Data.Length > 0))
+			{
+				EventsPanel.ShowInfo(MessageFormatter.GetText(repMsg));
+			}
+		}
+
+		public virtual void OnOpenSymbolPanel(object sender, EventArgs e)
+		{
+			PanelManager.LinkPanelToOptions(sender as TradePanel, null);
+		}
+
+		/// <summary>
+		/// Create order entry panel linked to the instrument and account of the source panel
+		/// </summary>
+		/// <param name="p"></param>
+		/// <param name="options"></param>
+		public static void LinkPanelToOptions(TradePanel p, OrderFilter options)
+		{
+			LorbeVik.Cache.Instruments.InstrumentDescription extInstrument = null;
+			Account acc = null;
+			System.Windows.Forms.Screen screen = null;
+
+			if (p != null)
+			{
+				var controlInstrument = p.getInstrument();
+				// Explicit options take priority over the source panel for both instrument and
+				// account. A null panel leaves every value null, which opens the symbol lookup
+				// dialog.
+				var targetInstrument = options?.Instrument ?? controlInstrument;
+				extInstrument = targetInstrument?.InstrumentDescription;
+				acc = options?.TradingAccount ?? p.getAccount();
+				screen = System.Windows.Forms.Screen.FromControl(p);
+			}
+
+			// The symbol lookup dialog is shown only when no instrument could be resolved from the
+			// options or the panel.
+			bool showSymbolSelectDialog = extInstrument == null;
+			TradePanel o = Instance.CreateOrderEntryPanel(true, true, showSymbolSelectDialog, screen, extInstrument);
+
+			// The account is linked after creation, so it overrides any account chosen by the new
+			// panel's own defaults.
+			if ((o != null) && (acc != null))
+			{
+				o.AccountLinking_In(acc.ToList(), null);
+			}
+
+			if ((o != null) && (p != null))
+			{
+				o.isSimulation = p.isSimulation;
+				o.Refresh();
+			}
+
+			// Quantity, product and amount from the options reach only a ResizableHostForm that
+			// has a chart panel. A RiskCalculatorPanel ignores them.
+			AddOnChart addOnChart = (o as ResizableHostForm)?.chartPanel;
+			if (addOnChart != null)
+			{
+				if (options != null)
+				{
+					var optParams = new OrderParamTable();
+					optParams.SetQuantity(options.Quantity);
+					optParams.SetProduct(options.Product);
+					optParams.SetAmount(options.Amount);
+					addOnChart.ApplyParams(optParams);
+				}
+			}
+		}
+
+		public virtual void OnChartPanelRequested(object sender, EventArgs e)
+		{
+			if (!app.security.hasRightPanel("FUNCTION_CHART", null))
+			{
+				return;
+			}
+			// IsPanelCountExceeded returns false when the limit is reached, despite its name. A
+			// chart needs room under both the CHARTPANEL and NAME_TERCERACHART_PANEL limits,
+			// because CreatePanel opens both names as the same chart.
+			if (WorkspaceManager.IsPanelCountExceeded("CHARTPANEL", -1) == false)
+			{
+				MessageBoxHelper.ShowMessageBox(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName("CHARTPANEL") }, null), "Info");
+				return;
+			}
+			if (WorkspaceManager.IsPanelCountExceeded("NAME_TERCERACHART_PANEL", -1) == false)
+			{
+				MessageBoxHelper.ShowMessageBox(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName("NAME_TERCERACHART_PANEL") }, null), "Info");
+				return;
+			}
+			LorbeVik.Cache.Instruments.InstrumentDescription extInstrument = null;
+			Account acc = null;
+			TradePanel p = sender as TradePanel;
+			// The launchedFromDesktop flag is cleared on the source panel before the new panel is
+			// opened from it.
+			if (p != null && p.launchedFromDesktop)
+				p.launchedFromDesktop = false;
+
+			if (p != null)
+			{
+				BrokerModels.Instrument t = p.getInstrument();
+				if (t != null)
+				{
+					extInstrument = t.InstrumentDescription;
+				}
+				else
+				{
+					// A panel with no instrument falls back to the default instrument only when
+					// getLinked() is exactly 1. Otherwise the new chart is left without a symbol.
+					if (p.getLinked() != 1)
+					{
+						extInstrument = null;
+					}
+					else
+					{
+						extInstrument = LorbeVik.Cache.Instruments.InstrumentDescription.DefaultInstrumentDescription;
+					}
+				}
+				acc = p.getAccount();
+			}
+
+			TradePanel o = Instance.CreateChartPanel(true, true);
+			if ((o != null) && (extInstrument != (LorbeVik.Cache.Instruments.InstrumentDescription)null))
+			{
+				o.SymbolLinking_In(extInstrument, null);
+			}
+			if ((o != null) && (acc != null))
+			{
+				o.AccountLinking_In(acc.ToList(), null);
+			}
+			if ((o != null) && (p != null))
+			{
+				o.isSimulation = p.isSimulation;
+			}
+		}
+
+		public virtual void OnLevel2PanelRequested(object sender, EventArgs e)
+		{
+			if (WorkspaceManager.IsPanelCountExceeded("LEVEL2PANEL", -1) == false)
+			{
+				MessageBoxHelper.ShowMessageBox(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName("LEVEL2PANEL") }, null), "Info");
+				return;
+			}
+
+			// A level 2 panel is opened only when a source panel is given. Calls without a
+			// TradePanel sender do nothing once the count check passes.
+			TradePanel p = sender as TradePanel;
+			if (p != null)
+			{
+				if (p.launchedFromDesktop)
+					p.launchedFromDesktop = false;
+
+				TradePanel o = CreateLevel2Panel(true, true);
+				if (o != null)
+				{
+					BrokerModels.Instrument i = p.getInstrument();
+					if (i != null)
+					{
+						o.SymbolLinking_In(i.InstrumentDescription, null);
+					}
+					o.isSimulation = p.isSimulation;
+					Account acc = p.getAccount();
+					if (acc != null)
+					{
+						o.AccountLinking_In(acc.ToList(), null);
+					}
+				}
+			}
+		}
+
+		public virtual void OnNewTradesRequested(object sender, EventArgs e)
+		{
+			// Like the level 2 handler, a sender that is not a TradePanel opens nothing.
+			TradePanel p = sender as TradePanel;
+			if (p != null)
+			{
+				if (p.launchedFromDesktop)
+					p.launchedFromDesktop = false;
+
+				TradePanel o = CreateNewTradesPanel(true, true, false);
+				if (o != null)
+				{
+					BrokerModels.Instrument i = p.getInstrument();
+					if (i != null)
+					{
+						o.SymbolLinking_In(i.InstrumentDescription, null);
+					}
+					o.isSimulation = p.isSimulation;
+					Account acc = p.getAccount();
+					if (acc != null)
+					{
+						o.AccountLinking_In(acc.ToList(), null);
+					}
+				}
+			}
+		}
+
+		public virtual void OnTradesPanelRequested(object sender, EventArgs e)
+		{
+
+			// Any exception while opening the trades panel is swallowed, so a failure leaves no
+			// panel and shows no message.
+			try
+			{
+				LorbeVik.Cache.Instruments.InstrumentDescription extInstrument = (sender as TradePanel)?.getInstrument()?.InstrumentDescription;
+				// needRecountOfPanels is true, so CreatePanel enforces the TRADESPANEL limit and
+				// shows its own message.
+				TradePanel o = CreatePanel("TRADESPANEL", true, true, true);
+				if ((o != null) && (extInstrument != (LorbeVik.Cache.Instruments.InstrumentDescription)null))
+				{
+					o.SymbolLinking_In(extInstrument, null);
+				}
+			}
+			catch (Exception) { }
+		}
+
+		/// <summary>
+		/// Unknown panel names are ignored. Only these four names carry the source panel's context
+		/// over.
+		/// </summary>
+		internal static void RouteOpenPanel(string panel, TradePanel fromPanel, EventArgs e)
+		{
+			if (panel == "CHARTPANEL")
+			{
+				Instance.OnChartPanelRequested(fromPanel, e);
+			}
+			else if (panel == "LEVEL2PANEL")
+			{
+				Instance.OnLevel2PanelRequested(fromPanel, e);
+			}
+			else if (panel == "TRADESPANEL")
+			{
+				Instance.OnTradesPanelRequested(fromPanel, e);
+			}
+			else if (panel == "NAME_ADVANCED_ORDER_ENTRY_PANEL")
+			{
+				Instance.OnOpenSymbolPanel(fromPanel, e);
+			}
+		}
+
+		public OrderHistoryPanel CreateOrderHistoryPanel(bool populate, bool show)
+		{
+			OrderHistoryPanel b = new OrderHistoryPanel(ApplicationContext.TerminalContext());
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			return b;
+		}
+
+		/// <summary>
+		/// Panel for autotrading
+		/// </summary>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <returns></returns>
+		public StrategyParameters CreateAutoTradingPanel(bool populate, bool show)
+		{
+			StrategyParameters b = new StrategyParameters();
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			return b;
+		}
+
+		public AssetsPanel CreateAssetsPanel(bool populate, bool show)
+		{
+			AssetsPanel b = new AssetsPanel(ApplicationContext.TerminalContext());
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			return b;
+		}
+
+		/// <summary>
+		/// BlotterPanel for rss news
+		/// </summary>
+		/// <returns></returns>
+		public RSSNews CreateRssPanel(bool show)
+		{
+			RSSNews g = new RSSNews();
+			// isLimitedToAccount_security is raised only while the panel is added and set up, then
+			// lowered again before the panel is returned. The same bracket is used by the creators
+			// below, and populate runs inside it.
+			g.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(g, show, false);
+			g.SetPanelMode(null);
+			g.isLimitedToAccount_security = false;
+			return g;
+		}
+
+		public virtual ExpositionPanel CreateExposurePanel(bool populate, bool show)
+		{
+			ExpositionPanel b = new ExpositionPanel(ApplicationContext.TerminalContext());
+			b.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.isLimitedToAccount_security = false;
+			return b;
+		}
+
+		public TradePanel CreateInstrumentDetailsPanel(bool populate, bool show)
+		{
+			TradePanel b = new InstrumentDetailsPanel(ApplicationContext.TerminalContext(), ApplicationContext.TerminalContext().GetDataCache(), false);
+			b.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.isLimitedToAccount_security = false;
+			return b;
+		}
+
+		public virtual AccountBalanceTraderPanel CreateBalancePanel(bool populate, bool show)
+		{
+			AccountBalanceTraderPanel b = new AccountBalanceTraderPanel(ApplicationContext.TerminalContext());
+			b.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.isLimitedToAccount_security = false;
+			return b;
+		}
+
+		/// <summary>
+		/// BlotterPanel for news
+		/// </summary>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <param name="blotterPartPanel"></param>
+		/// <returns></returns>
+		public virtual LazyNewsStories CreateNewsPanel(bool populate, bool show, bool blotterPartPanel = false)
+		{
+			LazyNewsStories b = new LazyNewsStories(app);
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, blotterPartPanel);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			return b;
+		}
+
+		public virtual TradesPanel CreateTradesPanel(bool populate, bool show)
+		{
+			TradesPanel b = new TradesPanel(app, false, false, false, false, false);
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			return b;
+		}
+
+		/// <summary>
+		/// Add Panel for event calendar
+		/// </summary>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <returns></returns>
+		public virtual EconomicCalendarPanel CreateEconomicCalendarPanel(bool populate, bool show)
+		{
+			EconomicCalendarPanel c = new EconomicCalendarPanel(app);
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(c, show, false);
+			c.SetPanelMode(null);
+			if (populate)
+			{
+				c.populate();
+			}
+			return c;
+		}
+
+		public BasketPanel CreateBasketPanel(bool populate, bool show)
+		{
+			BasketPanel b = new BasketPanel(app);
+			b.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.isLimitedToAccount_security = false;
+			return b;
+		}
+
+		public virtual BrowserPanel CreateBrowserPanel(bool populate, bool show)
+		{
+			BrowserPanel b = new BrowserPanel(app, false);
+			b.useCustomSize = true;
+			// A custom size is set before the panel is added. The bounds are applied after
+			// populate so the 1024x768 size takes effect once the panel is in the workspace.
+			b.SetInitialSize(1024, 768);
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.ApplyInitialBounds();
+			return b;
+		}
+
+		internal virtual MarketDepthPanel CreateLevel2Panel(bool populate, bool show)
+		{
+			MarketDepthPanel b = new MarketDepthPanel(app);
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			return b;
+		}
+
+		/// <summary>
+		/// This always returns null, so OpenPanelForSymbol always returns null and adds nothing.
+		/// </summary>
+		public TradePanel FindPanel(ApplicationContext app, LorbeVik.Cache.Instruments.InstrumentDescription symbol)
+		{
+			return null;
+		}
+
+		public TradePanel OpenPanelForSymbol(ApplicationContext app, LorbeVik.Cache.Instruments.InstrumentDescription name, bool show, bool populate)
+		{
+			TradePanel p = FindPanel(app, name);
+			if (p != null)
+			{
+				WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
+				if (name != (LorbeVik.Cache.Instruments.InstrumentDescription)null)
+				{
+					p.SymbolLinking_In(name, null);
+				}
+				p.SetPanelMode(null);
+				if (populate)
+				{
+					p.populate();
+				}
+			}
+			return p;
+		}
+
+		public virtual TradePanel CreateSymbolPanel(bool populate, bool show)
+		{
+			TradePanel p = new ResizableHostForm(ApplicationContext.TerminalContext(), null, false, true);
+			return ShowPanel(populate, show, p, null);
+		}
+
+		public virtual TradePanel CreateOrderEntryPanel(bool populate, bool show, bool useDefaultSymbolLookupSelection = true, System.Windows.Forms.Screen parentScreen = null, LorbeVik.Cache.Instruments.InstrumentDescription defaultSymbol = null)
+		{
+			TradePanel p = ApplicationContext.TerminalContext().security.hasModule("PROTECTIVE_ORDERS")
+				? new RiskCalculatorPanel(ApplicationContext.TerminalContext())
+				: new ResizableHostForm(ApplicationContext.TerminalContext(), null, false, useDefaultSymbolLookupSelection);
+			// The symbol is linked before ShowPanel, so populate already sees it.
+			if (defaultSymbol != (LorbeVik.Cache.Instruments.InstrumentDescription)null)
+			{
+				p.SymbolLinking_In(defaultSymbol, null);
+			}
+			return ShowPanel(populate, show, p, parentScreen);
+		}
+
+		/// <summary>
+		/// Unlike the other creators, this one places, sets the mode and populates the panel before
+		/// adding it to the active workspace.
+		/// </summary>
+		private TradePanel ShowPanel(bool populate, bool show, TradePanel p, System.Windows.Forms.Screen parentScreen = null)
+		{
+			if (p == null)
+			{
+				return null;
+			}
+			if (parentScreen != null)
+			{
+				p.PlaceOnScreen(parentScreen.Bounds);
+			}
+			p.SetPanelMode(null);
+			if (populate)
+			{
+				p.populate();
+			}
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
+			return p;
+		}
+
+		/// <summary>
+		/// Create new TradePanel depends on the name
+		/// </summary>
+		/// <param name="name"></param>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <returns></returns>
+		public virtual TradePanel CreatePanel(string name, bool populate, bool show, bool needRecountOfPanels = true)
+		{
+			try
+			{
+				// Pass needRecountOfPanels as false when the caller has already checked the limit,
+				// otherwise the message would be shown twice.
+				if ((needRecountOfPanels) && !WorkspaceManager.IsPanelCountExceeded(name, -1))
+				{
+					MessageBoxHelper.ShowAdvancedMessageBox(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName(name) }, null), "Info", System.Windows.Forms.MessageBoxButtons.OK, AdvancedMessageBoxIcon.None);
+					return null;
+				}
+				// Having at least one account counts as the right to open news. With no accounts,
+				// NEWSPANEL falls through to the later branches and ends with a null result or an
+				// external component.
+				bool hasRightForAccessModules = app.security.DCache.AccountList.GetSortedValues().Count > 0;
+
+				if (name == "NAME_TERCERACHART_PANEL" || name == "CHARTPANEL")
+				{
+					return CreateChartPanel(populate, show);
+
+				}
+				else if (name == "NEW_TRADEPERFORMANCEPANEL")
+				{
+					return CreateTradePerformancePanel(populate, show);
+
+				}
+				else if (name == "LEVEL2PANEL")
+				{
+					return CreateLevel2Panel(populate, show);
+
+				}
+				else if (name == "NAME_ADVANCED_ORDER_ENTRY_PANEL" || name == "NAME_ORDERCOMPOSIT_PANEL")
+				{
+					return CreateOrderEntryPanel(populate, show, true, null, null);
+
+				}
+				else if (name == "BASKETPANEL")
+				{
+					return CreateBasketPanel(populate, show);
+
+				}
+				else if (name == "TRADESPANEL")
+				{
+					return CreateTradesPanel(populate, show);
+
+				}
+				else if (name == "NAME_ORDERHISTORY_PANEL")
+				{
+					return CreateOrderHistoryPanel(populate, show);
+
+				}
+				else if (name == "BROWSERPANEL")
+				{
+					return CreateBrowserPanel(populate, show);
+
+				}
+				else if (name == "INFORMERPANEL")
+				{
+					return CreateInformerPanel(populate, show);
+
+				}
+				else if (name == "EVENTSPANEL" && EventsPanel.IsRegistered)
+				{
+					return CreateEventsPanel(populate, show);
+
+				}
+				else if (name == "OPTION_STRATEGY_PANEL")
+				{
+					return null;
+
+				}
+				else if (name == "NEWSPANEL" & hasRightForAccessModules)
+				{
+					return CreateNewsPanel(populate, show, false);
+
+				}
+				else if (name == "NEWS_BLOTTER_PANEL")
+				{
+					List<TradePanel> ps = new List<TradePanel>();
+					if (hasRightForAccessModules)
+					{
+						ps.Add(CreateNewsPanel(populate, show, true));
+					}
+					// With no account right, the news blotter still opens, but unpopulated, so the
+					// caller always gets a panel.
+					if (ps.Count == 0) // if no right for news
+					{
+						ps.Add(CreateNewsPanel(false, show, true));
+					}
+					ps[0].BringPanelToFront();
+					return ps[0];
+
+				}
+				else if (name == "ECONOMICCALENDARPANEL")
+				{
+					if (App.security.hasRightPanel("FUNCTION_ECONOMIC_CALENDAR", null))
+					{
+						return CreateEconomicCalendarPanel(populate, show);
+					}
+					return null;
+
+				}
+				else if (name == "RSS_PANEL")
+				{
+					return CreateRssPanel(show);
+
+				}
+				else if (name == "ASSETS_PANEL")
+				{
+					return CreateAssetsPanel(populate, show);
+
+				}
+				else if (name == "TRADING_IDEAS_PANEL_V2")
+				{
+					return InitializeStandardPanel(new TradingIdeasPanel(ApplicationContext.TerminalContext()), populate, show);
+
+				}
+				else if (name == "EXPOSITIONPANEL")
+				{
+					return CreateExposurePanel(populate, show);
+
+				}
+				else if (name == "BALANCEPANEL")
+				{
+					return CreateBalancePanel(populate, show);
+
+				}
+				else if (name == "GENINFOPANEL")
+				{
+					return CreateGeneralInfoPanel(populate, show);
+
+				}
+				else if (name == "AUTOTRADINGPANEL")
+				{
+					return CreateAutoTradingPanel(populate, show);
+
+				}
+				else if (name == "SCRIPTEXPLORER")
+				{
+					// The script explorer is a separate window, not a TradePanel, so null is
+					// returned even though it was opened.
+					CreateScriptExplorerPanel(populate, show);
+					return null;
+
+				}
+				else if (name == "ORDERSPANEL")
+				{
+					return CreateOrdersPanel(populate, show, false);
+
+				}
+				else if (name == "POSITIONSPANEL")
+				{
+					return CreatePositionsPanel(populate, show, false);
+
+				}
+				else if (name == "OPTIONTRADERPANEL")
+				{
+					return CreateOptionTraderPanel(populate, show);
+
+				}
+				else if (name == "USERSPANEL")
+				{
+					return CreateUsersPanel(populate, show);
+				}
+				else if (name == "ACCOUNTSPANEL")
+				{
+					return CreateUsersPanel(populate, show);
+				}
+				else if (name == "INSTRUMENTDETAILSPANEL")
+				{
+					return CreateInstrumentDetailsPanel(populate, show);
+				}
+				else if (name == "ASSET_BALANCES_PANEL")
+				{
+					return CreateAssetBalancesPanel(populate, show);
+				}
+				else if (name == "NEWTRADESPANEL")
+				{
+					return CreateNewTradesPanel(populate, show, false);
+
+				}
+				else if (name == "NEW_MATRIXPANEL")
+				{
+					return CreateMatrixPanel(populate, show);
+
+				}
+				else if (name == "LADDER_VIEW")
+				{
+					return CreateLadderPanel(populate, show);
+
+				}
+				else if (name == "PORTFOLIOINSTRUMENTPANEL")
+				{
+					return CreatePortfolioPanel(populate, show);
+
+				}
+				else if (name == "NAME_FULL_LOGS_PANEL")
+				{
+					return CreateFullLogsPanel(populate, show);
+
+				}
+				else if (ExternalComponentsManager.Instance != null && ExternalComponentsManager.Instance.IsExternalPanel(name))
+				{
+
+					return ExternalComponentsManager.Instance.CreateExternalPanel(name, populate, show, "");
+				}
+				else if (name == "SYSTEMMONITORPANEL")
+				{
+					return null;
+				}
+				else if (name == "NAMEMAMMANAGERPANEL")
+				{
+					return CreateMamManagerPanel(populate, show);
+				}
+				else if (name == "NAMEACCOUNTOPERATIONPANEL")
+				{
+					return CreateAccountOperationPanel(populate, show);
+				}
+				else if (name == "NAME_PRODUCTS_PANEL")
+				{
+					return InitializeStandardPanel(new ProductsPanel(ApplicationContext.TerminalContext(), false), populate, show);
+
+				}
+				else if (name == "NEWREPORTSPANEL")
+				{
+					return CreateReportsPanel(populate, show);
+
+				}
+				else if (name == "GRIDPANEL")
+				{
+					return CreateGridPanel(populate, show);
+
+				}
+				else if (name == "SCALPERPANEL")
+				{
+					return CreateScalperPanel(populate, show);
+
+				}
+				else if (name == "BLOTTERPANEL")
+				{
+					// Each sub-panel is created only when the user has its right. The first one
+					// created is brought to the front and returned, and null is returned when no
+					// right is held.
+					List<TradePanel> ps = new List<TradePanel>();
+					if (App.security.hasRightPanel("FUNCTION_SHOW_POSITIONS", null))
+					{
+						ps.Add(CreatePositionsPanel(populate, show, true));
+					}
+					if (App.security.hasRightPanel("FUNCTION_TRADES", null))
+					{
+						ps.Add(CreateNewTradesPanel(populate, show, true));
+					}
+					if (App.security.hasRightPanel("FUNCTION_SHOW_ORDERS", null))
+					{
+						ps.Add(CreateOrdersPanel(populate, show, true));
+					}
+					// Order history needs both the order book right and the show orders right.
+					if (App.security.hasRightPanel("FUNCTION_ORDER_BOOK", null)
+						&& App.security.hasRightPanel("FUNCTION_SHOW_ORDERS", null))
+					{
+						ps.Add(CreateOrderHistoryPanel(populate, show));
+					}
+					if (ps.Count == 0)
+					{
+						return null;
+					}
+					ps[0].BringPanelToFront();
+					return ps[0];
+				}
+				else if (name == "NAME_AGGRESSOR_BALANCE_PANEL_NEW")
+				{
+					return CreateAggressorBalancePanel(populate, show);
+				}
+				else if (name == "NAME_OMNIBUS_ACCOUNT_MANAGEMENT_PANEL")
+				{
+					return InitializeStandardPanel(new OmnibusAccountManagementPanel(ApplicationContext.TerminalContext(), false), populate, show);
+
+				}
+				else if (name == "NAME_TRADING_CENTRAL_PANEL")
+				{
+					return InitializeStandardPanel(new TradingCentralPanel(ApplicationContext.TerminalContext(), false), populate, show);
+
+				}
+				else if (name == "NAME_PORTFOLIO_MANAGEMENT_ACCOUNTS_PANEL")
+				{
+					return InitializeStandardPanel(new PortfolioAccountsPanel(ApplicationContext.TerminalContext(), false), populate, show);
+				}
+				else if (name == "NAME_PORTFOLIO_MANAGEMENT_MODELS_PANEL")
+				{
+					return InitializeStandardPanel(new PortfolioModelsPanel(ApplicationContext.TerminalContext(), false), populate, show);
+
+				}
+				else if (name == "NAME_VIEW_BINARY_DB_PANEL")
+				{
+					return InitializeStandardPanel(new BinaryDbViewerPanel(), populate, show);
+
+				}
+				else if (name == "NAME_ALGORITHM_MARKET_CONSENSUS_PANEL")
+				{
+					return InitializeStandardPanel(new MarketConsensusPanel(ApplicationContext.TerminalContext()), populate, show);
+				}
+				else if (name == "NAME_ALGORITHM_HIGH_LOW_LIST_PANEL")
+				{
+					return InitializeStandardPanel(new HighLowListPanel(ApplicationContext.TerminalContext()), populate, show);
+				}
+				else if (name == "NAME_ALGORITHM_GAINERS_LOSERS_LIST_PANEL")
+				{
+					return InitializeStandardPanel(new GainersLosersListPanel(ApplicationContext.TerminalContext()), populate, show);
+				}
+				else if (name == "NAME_IPO_CALENDAR_PANEL")
+				{
+					return InitializeStandardPanel(new IpoCalendarPanel(ApplicationContext.TerminalContext(), ApplicationContext.TerminalContext().GetDataCache()), populate, show);
+				}
+				else if (name == "NAME_DIVIDENDS_CALENDAR_PANEL")
+				{
+					return InitializeStandardPanel(new DividendsCalendarPanel(ApplicationContext.TerminalContext(), ApplicationContext.TerminalContext().GetDataCache()), populate, show);
+				}
+				else if (name == "NAME_HEATMAP_PANEL")
+				{
+					return InitializeStandardPanel(new HeatmapPanel(ApplicationContext.TerminalContext()), populate, show);
+				}
+				else if (name == "NAME_RISK_CALCULATOR_PANEL")
+				{
+					return InitializeStandardPanel(new RiskCalculatorPanel(ApplicationContext.TerminalContext()), populate, show);
+				}
+				else if (name == "NAME_NOTIFICATIONS_PANEL")
+				{
+					return InitializeStandardPanel(new NotificationsPanel(ApplicationContext.TerminalContext()), populate, show);
+
+				}
+				else
+				{
+					// Names not matched above are looked up as loadable components. Null is
+					// returned when none is found.
+					IExternalComponent contentPanel = ExternalComponentLoader.Instance.GetComponent(name);
+					if (contentPanel != null)
+					{
+						return CreateExternalPanel(contentPanel, populate, show);
+					}
+				}
+				return null;
+			}
+			catch (Exception ee)
+			{
+				// Any creation error is reported with the panel name and turned into a null
+				// result, so callers must handle null.
+				Utils.ShowErrorMessage(ee, "TradePanel.AddPanel - " + name);
+				return null;
+			}
+		}
+
+		public PortfolioInstrumentPanel CreatePortfolioPanel(bool populate, bool show)
+		{
+			PortfolioInstrumentPanel b = new PortfolioInstrumentPanel();
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			return b;
+		}
+
+		/// <summary>
+		/// Find an already opened MarketMakerController
+		/// </summary>
+		/// <returns></returns>
+		public static MarketMakerController FindOpenPanel()
+		{
+			MarketMakerController p = null;
+			for (int u = 0; u < WorkspaceManager.Instance.Workspaces.Count; u++)
+			{
+				for (int ctrls = 0; ctrls < WorkspaceManager.Instance.Workspaces[u].controlList.Count; ctrls++)
+				{
+					if (WorkspaceManager.Instance.Workspaces[u].controlList[ctrls] is MarketMakerController)
+					{
+						p = (MarketMakerController)WorkspaceManager.Instance.Workspaces[u].controlList[ctrls];
+						break;
+					}
+				}
+				if (p != null)
+				{
+					break;
+				}
+			}
+			if (p == null)
+			{
+				foreach (object c in System.Windows.Forms.Application.OpenForms)
+				{
+					if (c is MarketMakerController)
+					{
+						p = (MarketMakerController)c;
+						break;
+					}
+				}
+			}
+			return p;
+		}
+
+		/// <summary>
+		/// Add MarketMakerController (only one)
+		/// </summary>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <returns></returns>
+		public MarketMakerController CreateMamManagerPanel(bool populate, bool show)
+		{
+			// Only one MarketMakerController exists at a time. An existing one is returned
+			// unpopulated and is brought to the front only when it is in the active workspace.
+			MarketMakerController p = FindOpenPanel();
+			if (p == null)
+			{
+				p = new MarketMakerController(app);
+				WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
+				p.SetPanelMode(null);
+				if (populate)
+				{
+					p.populate();
+				}
+			}
+			else
+			{
+				if (WorkspaceManager.Instance.ActiveWorkspace.controlList.Contains(p))
+				{
+					p.BringPanelToFront();
+				}
+			}
+			return p;
+		}
+
+		/// <summary>
+		/// InformerPanel for Blotter Terminal
+		/// Active trading orders, logs, trades
+		/// </summary>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <returns></returns>
+		public InformerPanel CreateInformerPanel(bool populate, bool show)
+		{
+			return CreateInformerPanel(populate, show, false);
+		}
+
+		/// <summary>
+		/// InformerPanel for Blotter Terminal
+		/// Active trading orders, logs, trades
+		/// </summary>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <returns></returns>
+		public InformerPanel CreateInformerPanel(bool populate, bool show, bool ignoreDefLayout)
+		{
+			return CreateInformerPanel(populate, show, ignoreDefLayout, false);
+		}
+
+		public InformerPanel CreateInformerPanel(bool populate, bool show, bool ignoreDefLayout, bool isSatelite)
+		{
+			InformerPanel panel = null;
+			// Construction errors are swallowed. The result may be null, or a panel that was only
+			// partly set up.
+			try
+			{
+				panel = new InformerPanel(app, isSatelite);
+				panel.ignoreDefaultLayout = ignoreDefLayout;
+				WorkspaceManager.Instance.ActiveWorkspace.addControl(panel, show, false); panel.SetPanelMode(null);
+				if (populate)
+				{
+					panel.populate();
+				}
+			}
+			catch { }
+			return panel;
+		}
+
+		public TradePanel CreateGeneralInfoPanel(bool populate, bool show)
+		{
+			return CreateUsersPanel(populate, show);
+		}
+
+		/// <summary>
+		/// BlotterPanel for events
+		/// </summary>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <returns></returns>
+		public TradePanel CreateEventsPanel(bool populate, bool show)
+		{
+			EventsPanel b = new EventsPanel(ApplicationContext.TerminalContext());
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			return b;
+		}
+
+		/// <summary>
+		/// Add new TradePanel (Reports)
+		/// </summary>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <returns></returns>
+		public TradePanel CreateReportsPanel(bool populate, bool show)
+		{
+			ReportsPanel b = new ReportsPanel();
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			return b;
+		}
+
+		/// <summary>
+		/// Add new TradePanel (Scalp)
+		/// </summary>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <returns></returns>
+		public TradePanel CreateScalperPanel(bool populate, bool show)
+		{
+			ScalpPanel b = new ScalpPanel();
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			return b;
+		}
+
+		/// <summary>
+		/// Add new TradePanel (GRID)
+		/// </summary>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <returns></returns>
+		public TradePanel CreateGridPanel(bool populate, bool show)
+		{
+			PanelGroup b = new PanelGroup();
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			return b;
+		}
+
+		/// <summary>
+		/// Add new chart panel
+		/// </summary>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <returns></returns>
+		public TradePanel CreateChartPanel(bool populate, bool show)
+		{
+			ChartPanel c = new ChartPanel(app, false, ReportSection.Standart);
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(c, show, false);
+			c.SetPanelMode(null);
+			if (populate)
+			{
+				c.populate();
+			}
+			return c;
+		}
+
+		public TradePanel CreateUsersPanel(bool populate, bool show)
+		{
+			TradePanel b = new UsersPanel(ApplicationContext.TerminalContext());
+			b.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.isLimitedToAccount_security = false;
+			return b;
+		}
+
+		public TradePanel CreateAssetBalancesPanel(bool populate, bool show)
+		{
+			TradePanel b = new UsersPanel(ApplicationContext.TerminalContext());
+			b.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.isLimitedToAccount_security = false;
+			return b;
+		}
+
+		public TradePanel CreateAccountOperationPanel(bool populate, bool show)
+		{
+			TradePanel b = new AccountOperationPanel(ApplicationContext.TerminalContext());
+			b.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.isLimitedToAccount_security = false;
+			return b;
+		}
+
+		public TradePanel CreatePositionsPanel(bool populate, bool show, bool blotterPartPanel = false)
+		{
+			PositionsPanel b = new PositionsPanel(ApplicationContext.TerminalContext(), false);
+			b.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, blotterPartPanel);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.isLimitedToAccount_security = false;
+			return b;
+		}
+
+		/// <summary>
+		/// Add Option Trader Panel
+		/// </summary>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <returns></returns>
+		public TradePanel CreateOptionTraderPanel(bool populate, bool show)
+		{
+			OptionTradersPanel b = new OptionTradersPanel();
+			b.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.isLimitedToAccount_security = false;
+			return b;
+		}
+
+		public TradePanel CreateOrdersPanel(bool populate, bool show, bool blotterPartPanel = false)
+		{
+			OrdersPanel b = new OrdersPanel(app);
+			b.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, blotterPartPanel);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.isLimitedToAccount_security = false;
+			return b;
+		}
+
+		public virtual NewTradesPanel CreateNewTradesPanel(bool populate, bool show, bool blotterPartPanel = false)
+		{
+			NewTradesPanel b = new NewTradesPanel(app);
+			b.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, blotterPartPanel);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.isLimitedToAccount_security = false;
+			return b;
+		}
+
+		public virtual NewTradePerformancePanel CreateTradePerformancePanel(bool populate, bool show)
+		{
+			NewTradePerformancePanel b = new NewTradePerformancePanel(app);
+			b.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.isLimitedToAccount_security = false;
+			return b;
+		}
+
+		public virtual TradePanelFullLogs CreateFullLogsPanel(bool populate, bool show)
+		{
+			TradePanelFullLogs panel = new TradePanelFullLogs();
+			panel.isLimitedToAccount_security = true;
+			// In a browser host the panel goes to the web container. Without one, or without an
+			// active workspace, it is populated but never added anywhere.
+			if (Utils.IsHostWebBrowser)
+			{
+				if (WebContainer.ContainerInst != null && WebContainer.ContainerInst.MainPanel != null)
+				{
+					WebContainer.ContainerInst.MainPanel.addControl(panel, show, false);
+				}
+			}
+			else
+			{
+				if (WorkspaceManager.Instance.ActiveWorkspace != null)
+				{
+					WorkspaceManager.Instance.ActiveWorkspace.addControl(panel, show, false);
+				}
+			}
+			if (populate)
+			{
+				panel.populate();
+			}
+			panel.isLimitedToAccount_security = false;
+			return panel;
+		}
+
+		public virtual TradePanel CreateMatrixPanel(bool populate, bool show)
+		{
+			TradePanel p = new MatrixControlV2();
+			p.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
+			p.SetPanelMode(null);
+			if (populate)
+			{
+				p.populate();
+			}
+			p.isLimitedToAccount_security = false;
+			p.Focus();
+			return p;
+		}
+
+		public virtual TradePanel CreateLadderPanel(bool populate, bool show)
+		{
+			TradePanel p = new TerPanelLadder();
+			p.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
+			p.SetPanelMode(null);
+			if (populate)
+			{
+				p.populate();
+			}
+			p.isLimitedToAccount_security = false;
+			p.Focus();
+			return p;
+		}
+
+		public virtual ControlExplorerWindow CreateScriptExplorerPanel(bool populate, bool show)
+		{
+			ControlExplorerWindow p_ControlExplorerWindow = new ControlExplorerWindow(ExplorerKind.Script, app, false);
+			if (populate)
+			{
+				p_ControlExplorerWindow.showMe();
+			}
+			p_ControlExplorerWindow.Show();
+			return p_ControlExplorerWindow;
+		}
+
+		/// <summary>
+		/// Show and add external component in TradePanel
+		/// </summary>
+		/// <param name="content"></param>
+		/// <param name="populate"></param>
+		/// <param name="show"></param>
+		/// <returns></returns>
+		internal ExternalComponentPanel CreateExternalPanel(IExternalComponent content, bool populate, bool show)
+		{
+			bool showPanel = show;
+			// A component marked single instance returns null when already open.
+			// IsExternalPanelOpen brings the existing panel forward only when it is in the active
+			// workspace.
+			bool onlySinleInstance = false;
+
+			ISingleInstanceApp widget = content as ISingleInstanceApp;
+			if (widget != null)
+			{
+				onlySinleInstance = widget.OnlySinleInstance;
+			}
+
+
+			if (onlySinleInstance)
+			{
+				if (IsExternalPanelOpen(content))
+				{
+					return null;
+				}
+			}
+
+			ExternalComponentPanel panel = new ExternalComponentPanel(app, content);
+
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(panel, showPanel, false);
+			if (populate)
+			{
+				panel.populate();
+			}
+			return panel;
+		}
+
+		/// <summary>
+		/// Check if external component is already exists
+		/// Return true if exists and bring external panel front
+		/// </summary>
+		/// <param name="content"></param>
+		/// <returns></returns>
+		private bool IsExternalPanelOpen(IExternalComponent content)
+		{
+			ExternalComponentPanel panelObject = FindExternalPanel(content);
+			if (panelObject == null)
+			{
+				return false;
+			}
+			if (WorkspaceManager.Instance.ActiveWorkspace.controlList.Contains(panelObject))
+			{
+				panelObject.BringPanelToFront();
+			}
+			return true;
+		}
+
+		private ExternalComponentPanel FindExternalPanel(IExternalComponent content)
+		{
+			for (int u = 0; u < WorkspaceManager.Instance.Workspaces.Count; u++)
+			{
+				for (int index = 0; index < WorkspaceManager.Instance.Workspaces[u].controlList.Count; index++)
+				{
+					ExternalComponentPanel panelObject = WorkspaceManager.Instance.Workspaces[u].controlList[index] as ExternalComponentPanel;
+					if (panelObject != null)
+					{
+						if (ContainsComponent(panelObject, content))
+						{
+							return panelObject;
+						}
+					}
+				}
+			}
+
+			foreach (object f in System.Windows.Forms.Application.OpenForms)
+			{
+				ExternalComponentPanel panelObject = f as ExternalComponentPanel;
+				if (panelObject != null)
+				{
+					if (ContainsComponent(panelObject, content))
+					{
+						return panelObject;
+					}
+				}
+			}
+
+			return null;
+		}
+
+
+		/// <summary>
+		/// Check if we have external component panel with the same content
+		/// </summary>
+		/// <param name="externalComponentPanel"></param>
+		/// <param name="content"></param>
+		/// <returns></returns>
+		private bool ContainsComponent(ExternalComponentPanel externalComponentPanel, IExternalComponent content)
+		{
+			// Components are matched by exact type, looking only two levels down in the panel's
+			// control tree. Two instances of the same component type count as the same.
+			Type externalComponentType = content.GetType();
+			foreach (System.Windows.Forms.Control t1 in externalComponentPanel.Controls)
+			{
+				foreach (System.Windows.Forms.Control t2 in t1.Controls)
+				{
+					if (t2.GetType() == externalComponentType)
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+
+		public TradePanel CreateAggressorBalancePanel(bool populate, bool show)
+		{
+			AggressorBalancePanel b = new AggressorBalancePanel(ApplicationContext.TerminalContext(), false);
+			b.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
+			b.SetPanelMode(null);
+			if (populate)
+			{
+				b.populate();
+			}
+			b.isLimitedToAccount_security = false;
+			return b;
+		}
+
+		public TradePanel InitializeStandardPanel(TradePanel p, bool populate, bool show)
+		{
+			// The null check covers direct callers. CreatePanel always passes a newly constructed
+			// panel.
+			if (p == null)
+				throw new ArgumentException("addStandartPanel::Can't creat panel");
+
+			p.isLimitedToAccount_security = true;
+			WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
+			p.SetPanelMode(null);
+			if (populate)
+			{
+				p.populate();
+			}
+			p.isLimitedToAccount_security = false;
+			return p;
+		}
+
+		public PanelManager(ApplicationContext a)
+		{
+			app = a;
+			// The last PanelManager constructed becomes Instance, and the static routing methods
+			// use that one.
+			Instance = this;
+		}
+	}
+}

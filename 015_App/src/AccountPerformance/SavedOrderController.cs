@@ -1,0 +1,396 @@
+using AppPaths;
+using BrokerModels;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using OrderSupport;
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Utils = com.TalnoNor.Trading.util.Utils;
+
+namespace AccountPerformance
+{
+    /// <summary>
+    /// Runs saved basket orders through one BasketOrderManager. At most one order dialog exists at
+    /// a time, and only while ShowBasketOrderDialog is running.
+    /// </summary>
+    public class SavedOrderController : IDisposable
+    {
+        public bool AllowCreate { get; set; } = false;
+        public bool ReadOnlyMode { get; set; } = false;
+        public string LocalizationKey { get; set; } = null;
+        /// <summary>
+        /// Handlers are stored on the manager, not here. After Dispose the manager is null, so
+        /// adding or removing a handler throws.
+        /// </summary>
+        public event Action<bool> ConnectionStateChanged
+        {
+            add { basketManager.AddConnectionStateHandler(value); }
+            remove { basketManager.RemoveConnectionStateHandler(value); }
+        }
+        public event Action<string> ErrorReported
+        {
+            add { basketManager.AddErrorHandler(value); }
+            remove { basketManager.RemoveErrorHandler(value); }
+        }
+        public event Action BeforeSubmit;
+        public event Action<BasketOrder> OrderEdited;
+        public event Action<BasketOrder> OrderCreated;
+        private bool IsDisposed { get; set; }
+        private BasketOrderManager basketManager;
+        private ResizableHostForm orderDialog;
+        private ApplicationContext tradeApp;
+
+        public SavedOrderController(ApplicationContext app)
+        {
+            tradeApp = app;
+            basketManager = new BasketOrderManager(app.DataManager);
+            // Placing through the manager shows the group and single-order confirmation dialogs.
+            basketManager.SetGroupConfirmation(OrderDialogs.ConfirmGroupOrder);
+            basketManager.SetOrderConfirmation(OrderDialogs.ShowOrderDialog);
+            basketManager.SetConfirmationEnabled(true);
+        }
+
+        /// <summary>
+        /// These forwarders do nothing unless a dialog is open.
+        /// </summary>
+        public void PopulateDialog()
+        {
+            orderDialog?.populate();
+        }
+
+        public void ReinitializeDialog()
+        {
+            orderDialog?.ReInitialize();
+        }
+
+        public void UpdateDialogTotal()
+        {
+            orderDialog?.UpdateTotal();
+        }
+
+        public void RecalculateDialogTotal()
+        {
+            orderDialog?.RecalculateTotal();
+        }
+
+        /// <summary>
+        /// Returns false, and does not raise BeforeSubmit, for a null order, an order without an
+        /// instrument, or order type -1.
+        /// </summary>
+        public bool SubmitOrder(BasketOrder basketOrder, object oneClickTrading, PlacementInfo.PlacedFrom placedFrom)
+        {
+            if (basketOrder == null || basketOrder.GetInstrument() == null || basketOrder.GetOrderType() == -1)
+                return false;
+            BeforeSubmit?.Invoke();
+            // The order must be loaded first: the price type, side and price below are read back
+            // from the manager.
+            basketManager.LoadOrder(basketOrder);
+            // The manager is reused across calls. Clearing the converted price in the else branch
+            // keeps an earlier submission's value from being carried over.
+            if (basketManager.GetPriceType() == 10034)
+                basketManager.SetConvertedPrice((double)Utils.ConvertPrice(basketOrder.GetInstrument(), basketOrder.GetAccountInfo(), basketManager.GetSide(), (decimal)basketManager.GetPrice(), true));
+            else
+                basketManager.SetConvertedPrice(null);
+            // Placement source is set, and the order placed, only after validation against the
+            // current session passes.
+            if (basketManager.Validate(tradeApp.GetSession(), true))
+            {
+                basketManager.SetPlacedFrom(placedFrom);
+                return basketManager.PlaceOrder(oneClickTrading, true, null);
+            }
+            return false;
+        }
+
+        public BasketOrder CreateBasketOrder(ControlHolder basketOrderParams = null)
+        {
+            return ShowBasketOrderDialog(null, basketOrderParams);
+        }
+
+        public void EditBasketOrder(BasketOrder basketOrder, ControlHolder basketOrderParams = null)
+        {
+            ShowBasketOrderDialog(basketOrder, basketOrderParams);
+        }
+
+        /// <summary>
+        /// Static, so it uses the terminal-wide context. The instrument must resolve, either from
+        /// the order or from the cache by description, before LotSize and formatPrice are used.
+        /// </summary>
+        public static OrderRequest BuildOrderRequest(BasketOrder basketOrder)
+        {
+            if (basketOrder == null)
+                return null;
+            Instrument instrument = basketOrder.GetInstrument()
+                ?? ((IInstrumentCache)ApplicationContext.TerminalContext().DataManager.GetInstrumentCache()).GetInstrument(basketOrder.GetInstrumentDescription());
+            // When the session does not count in units, quantity is in lots: 3 lots with a LotSize
+            // of 50 sends 150. For price type 10034 the first price is the raw number, otherwise
+            // the instrument's formatted price.
+            OrderRequest request = Utils.CreateOrderRequest(
+                basketOrder.GetPriceType(),
+                basketOrder.GetSide(),
+                basketOrder.GetQuantity() * (ApplicationContext.TerminalContext().GetSession().IsQuantityInUnits() ? 1 : instrument.LotSize),
+                basketOrder.GetOrderType(),
+                basketOrder.GetPriceType() == 10034 ? basketOrder.GetPrice().ToString() : instrument.formatPrice(basketOrder.GetPrice(), true),
+                instrument.formatPrice(basketOrder.GetPrice(), true),
+                basketOrder.GetAccountInfo()?.ToString() ?? basketOrder.GetAccount(),
+                instrument,
+                basketOrder.ProductType,
+                basketOrder.GetValidity(),
+                false,
+                null,
+                false,
+                null);
+            // Advanced parameters are applied after the base request is built.
+            if (basketOrder.AdvancedParams != null)
+                basketOrder.AdvancedParams.ApplyTo(request, instrument, Utils.ParamOptions);
+            return request;
+        }
+
+        /// <summary>
+        /// A null order means create. The lambda assigns the captured parameter, so the returned
+        /// value is the order it created. Returns null if anything throws.
+        /// </summary>
+        private BasketOrder ShowBasketOrderDialog(BasketOrder basketOrder, ControlHolder basketOrderParams = null)
+        {
+            // Ignored when there are no parameters, or when creating without AllowCreate. The
+            // session account set here is then overwritten by ApplyParameters with the dialog's
+            // account.
+            Action<OrderParamTable> handleParameters = orderParameters =>
+            {
+                if (orderParameters == null)
+                    return;
+                if (basketOrder == null)
+                {
+                    if (!AllowCreate)
+                        return;
+                    basketOrder = new BasketOrder((Instrument)null, tradeApp);
+                }
+                basketOrder.SetAccount(tradeApp.DataManager.GetTradingSession().Account.AccountLogin);
+                ApplyParameters(basketOrder, orderParameters);
+            };
+            BasketOrderPanel panel = null;
+            ControlDialog dialog = null;
+            try
+            {
+                bool isNewOrder = basketOrder == null || basketOrderParams?.Descriptor == null;
+                orderDialog = new ResizableHostForm(ApplicationContext.TerminalContext(), null, isNewOrder, true);
+                orderDialog.RememberPosition = false;
+                // Default settings are saved only on the first show.
+                if (!orderDialog.HasSavedSettings)
+                    orderDialog.SaveDeafaultSettings(true);
+                orderDialog.StartPosition = FormStartPosition.CenterScreen;
+                orderDialog.Panel.DialogMode = true;
+                // The panel must be populated before saved parameters are applied to it.
+                orderDialog.populate();
+                if (basketOrder != null)
+                {
+                    OrderParamTable parameters = GetOrderParameters(basketOrder);
+                    // Without AllowCreate, every ParamsApplied also copies values onto the order,
+                    // in addition to the copy after OK.
+                    if (!AllowCreate)
+                        orderDialog.Panel.ParamsApplied += handleParameters;
+                    if (parameters != null)
+                        ((IBasketOrderForm)orderDialog.Panel).ApplyParams(parameters);
+                }
+                else
+                {
+                    // panel is assigned only when creating. ReadOnly, instrument preselection and
+                    // the matching unsubscribe therefore apply only to new orders.
+                    panel = orderDialog.Panel;
+                    if (!AllowCreate)
+                        panel.ParamsApplied += CreateOrderFromParameters;
+                    panel.UpdateControls();
+                }
+                if (panel != null)
+                    panel.ReadOnly = ReadOnlyMode;
+                // A caller-supplied localization key overrides the default title.
+                if (!string.IsNullOrEmpty(LocalizationKey))
+                    orderDialog.SetMode(Localization.GetText(LocalizationKey), AllowCreate);
+                else
+                    orderDialog.SetMode(Localization.GetText(basketOrder != null ? "panel.BasketOrder.activeDialogMode.saveParams" : "panel.BasketOrder.activeDialogMode.AddOrder"), AllowCreate);
+                dialog = new ResizableDialog(orderDialog, null);
+                if (basketOrderParams != null)
+                {
+                    Control hostedControl = basketOrderParams.HostedControl;
+                    Instrument descriptor = basketOrderParams.Descriptor;
+                    if (hostedControl != null)
+                    {
+                        // Placed below the hosted control. Bounds are relative to the parent, so
+                        // they are converted to screen coordinates before AdvancedComboBox adjusts
+                        // them.
+                        dialog.StartPosition = FormStartPosition.Manual;
+                        Point location = new Point(hostedControl.Bounds.Left, hostedControl.Bounds.Bottom);
+                        dialog.Location = hostedControl.Parent != null ? hostedControl.Parent.PointToScreen(location) : location;
+                        dialog.Location = AdvancedComboBox.CorrectPopupLocation(hostedControl, dialog.Bounds, false);
+                    }
+                    if (descriptor != null && panel != null)
+                        panel.SelectInstrument(descriptor);
+                }
+                orderDialog.PreferredSizeChanged += dialog.OnSizeChanged;
+                // Only OK copies the dialog's parameters onto the order.
+                if (dialog.ShowAndClose(null) == DialogResult.OK)
+                    handleParameters(((IBasketOrderForm)orderDialog.Panel)?.OrderParams);
+            }
+            catch (Exception ex)
+            {
+                Utils.LogException(ex, "SavedOrderController::CreateBasketOrderFormOE");
+                return null;
+            }
+            finally
+            {
+                // Runs on success and failure. Nulling orderDialog turns the forwarding methods
+                // back into no-ops.
+                if (orderDialog != null)
+                {
+                    if (dialog != null)
+                        orderDialog.PreferredSizeChanged -= dialog.OnSizeChanged;
+                    if (panel != null && !AllowCreate)
+                        panel.ParamsApplied -= CreateOrderFromParameters;
+                    orderDialog.destroy();
+                    orderDialog = null;
+                }
+            }
+            return basketOrder;
+        }
+
+        /// <summary>
+        /// A new order is built only when OrderCreated has subscribers, one per ParamsApplied.
+        /// </summary>
+        private void CreateOrderFromParameters(OrderParamTable orderParameters)
+        {
+            if (OrderCreated != null)
+            {
+                BasketOrder basketOrder = new BasketOrder((Instrument)null, tradeApp);
+                ApplyParameters(basketOrder, orderParameters);
+                OrderCreated.Invoke(basketOrder);
+            }
+        }
+
+        /// <summary>
+        /// Only values present in the table are copied; absent ones keep the order's current
+        /// values. If anything throws, fields already copied stay set, OrderEdited is not raised,
+        /// and the exception is only logged.
+        /// </summary>
+        private void ApplyParameters(BasketOrder basketOrder, OrderParamTable param)
+        {
+            try
+            {
+                basketOrder.SetAccount(param.GetAccount().AccountLogin);
+                if (param.GetInstrumentDescription() != null)
+                    basketOrder.SetInstrumentDescription(param.GetInstrumentDescription());
+                if (param.GetSide().HasValue)
+                    basketOrder.SetSide(param.GetSide().Value);
+                // A custom price type takes precedence over the plain one.
+                if (param.GetCustomPriceType().HasValue)
+                    basketOrder.SetPriceType(param.GetCustomPriceType().Value);
+                else if (param.GetPriceType().HasValue)
+                    basketOrder.SetPriceType(param.GetPriceType().Value);
+                if (param.GetOrderType().HasValue)
+                    basketOrder.SetOrderType(param.GetOrderType().Value);
+                // Checked after the order type is set, so a type changed in this call decides
+                // whether the trigger price is copied.
+                if (basketOrder.GetOrderType() == 11003 || basketOrder.GetOrderType() == 11005)
+                {
+                    if (param.GetTriggerPrice().HasValue)
+                        basketOrder.SetTriggerPrice(param.GetTriggerPrice().Value);
+                }
+                if (param.GetQuantity().HasValue)
+                    basketOrder.SetQuantity(param.GetQuantity().Value);
+                if (param.GetDisclosedQuantity().HasValue)
+                    basketOrder.SetDisclosedQuantity(param.GetDisclosedQuantity().Value);
+                if (param.GetPrice().HasValue)
+                    basketOrder.SetPrice(param.GetPrice().Value);
+                if (param.GetTargetPrice().HasValue)
+                    basketOrder.SetTargetPrice(param.GetTargetPrice().Value);
+                if (param.GetAdvancedParams() != null)
+                    basketOrder.AdvancedParams = param.GetAdvancedParams();
+                if (param.GetProductType().HasValue)
+                    basketOrder.ProductType = param.GetProductType().Value;
+                if (param.GetLegs() != null)
+                    basketOrder.Legs = param.GetLegs();
+                OrderEdited?.Invoke(basketOrder);
+            }
+            catch (Exception ex)
+            {
+                Utils.LogException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Builds the dialog input from a saved order. If the order has no account info, the
+        /// account is looked up by its stored name. Returns null on error, and the caller then
+        /// skips ApplyParams.
+        /// </summary>
+        private OrderParamTable GetOrderParameters(BasketOrder basketOrder)
+        {
+            try
+            {
+                if (basketOrder == null)
+                    return null;
+                OrderParamTable parameters = new OrderParamTable();
+                parameters.SetInstrumentDescription(basketOrder.GetInstrument()?.InstrumentDescription);
+                parameters.SetSide(basketOrder.GetSide());
+                parameters.SetPriceType(basketOrder.GetPriceType());
+                parameters.SetOrderType(basketOrder.GetOrderType());
+                parameters.SetQuantity(basketOrder.GetQuantity());
+                parameters.SetTriggerPrice(basketOrder.GetTriggerPrice());
+                parameters.SetPrice(basketOrder.GetPrice());
+                parameters.SetTargetPrice(basketOrder.GetTargetPrice());
+                parameters.SetAccount(basketOrder.GetAccountInfo() ?? tradeApp.DataManager.GetAccounts().FindAccount(basketOrder.GetAccount()));
+                parameters.SetAdvancedParams(basketOrder.AdvancedParams);
+                parameters.SetProductType(basketOrder.ProductType);
+                // Legs are passed only when there is at least one, wrapped in a single OrderLeg.
+                if (basketOrder.Legs != null && basketOrder.Legs.Count > 0)
+                {
+                    parameters.SetLeg(new OrderLeg
+                    {
+                        Instrument = basketOrder.GetInstrument(),
+                        Account = basketOrder.GetAccountInfo(),
+                        Legs = basketOrder.Legs,
+                        PriceType = basketOrder.GetPriceType()
+                    });
+                }
+                return parameters;
+            }
+            catch (Exception ex)
+            {
+                Utils.LogException(ex, "SavedOrderController::GetParamsBasketOrder");
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Managed cleanup runs only when called from Dispose. Fields are cleared on both paths,
+        /// and IsDisposed makes repeat calls no-ops.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (!IsDisposed)
+            {
+                if (disposing)
+                {
+                    if (basketManager != null)
+                    {
+                        basketManager.SetGroupConfirmation(OrderDialogs.ConfirmGroupOrder);
+                        basketManager.SetOrderConfirmation(OrderDialogs.ShowOrderDialog);
+                    }
+                    orderDialog?.Dispose();
+                }
+                IsDisposed = true;
+                basketManager = null;
+                orderDialog = null;
+                tradeApp = null;
+            }
+        }
+
+        ~SavedOrderController()
+        {
+            Dispose(false);
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}

@@ -1,0 +1,880 @@
+using System;
+using System.Collections.Generic;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.cache.Comissions;
+using com.TalnoNor.Trading.util;
+using LorbeVik.Cache.Instruments;
+using AccountSelection;
+
+namespace Accounts
+{
+    /// <summary>
+    /// One executed trade as a row of the trades table. getValue returns the raw cell value used
+    /// for sorting and totals, and getColumnLabel returns the text shown. Money columns are
+    /// converted with a cross price and cut to the precision of the account's target asset.
+    /// </summary>
+    public class TradeRow : TableItemBase, ITableItem2.ITableItem, IDisposable, IItemFormatter
+    {
+        /// <summary>
+        /// Each constant is a position in cols and columnTypes, and those arrays are read by index.
+        /// Inserting or reordering an entry shifts every column after it.
+        /// </summary>
+        private const int COL_TRADE_ID = 0;
+        private const int COL_ORDER_ID = 1;
+        private const int COL_INSTRUMENT = 2;
+        private const int COL_ACCOUNT = 3;
+        private const int COL_OPERATION = 4;
+        private const int COL_AMOUNT = 5;
+        private const int COL_PRICE = 6;
+        private const int COL_COMMISSION = 7;
+        private const int COL_REALIZED_PROFIT_LOSS = 8;
+        private const int COL_TIME = 9;
+        private const int COL_DATE = 10;
+        private const int COL_EXT_ID = 11;
+        private const int COL_LOGIN = 12;
+        private const int COL_ROUTE = 13;
+        private const int COL_EXTERNAL_PRICE = 14;
+        private const int COL_PURCHASE_PRICE = 15;
+        private const int COL_EXCHANGE = 16;
+        private const int COL_ORDER_TYPE = 17;
+        private const int COL_INSTR_TYPE = 18;
+        private const int COL_NET_P_L = 19;
+        private const int COL_BOUGHT = 20;
+        private const int COL_SOLD = 21;
+        private const int COL_REBATES = 22;
+        private const int COL_STRIKE_PRICE = 23;
+        private const int COL_EXPIRATION_DATE = 24;
+        private const int COL_EXTERNAL_ORDER_ID = 25;
+        /// <summary>
+        /// Positions 26 to 29 have no constant but do have entries in cols. getValue returns null
+        /// for them, and GetColumnParams hides them by default.
+        /// </summary>
+        private const int COL_PRODUCT_TYPE = 30;
+        private const int COL_EXTERNAL_TRADE_NO = 31;
+        private const int COL_COST_BASE = 32;
+        private const int COL_SPREAD_ID = 33;
+        private const int COL_EXECUTION_VENUE = 34;
+        private const int COL_SPREAD_NAME = 35;
+        private const int COL_DESCRIPTION = 36;
+        private const int COL_LEVERAGE = 37;
+
+        /// <summary>
+        /// Any side other than SIDE_BUY counts as a sell for the amount sign and the bought/sold
+        /// split. Only the operation text tells other sides apart.
+        /// </summary>
+        private const int SIDE_BUY = 10000;
+        private const int SIDE_SELL = 10001;
+
+        private static readonly QuickTableComparingType[] columnTypes;
+        private static readonly ColumnParams[] cols;
+        /// <summary>
+        /// Header keys in the order they appear in the column menu. Keys not listed sort after all
+        /// listed ones.
+        /// </summary>
+        private static readonly List<string> sortedMenu;
+
+        private Instruments2.ITrade trade;
+        private Asset baseAsset;
+        private Asset assetTerm;
+        private bool useRawPrice;
+        private Asset totalAsset;
+        private List<IItemListener> itemListeners;
+
+        public Instruments2.ITrade Trade
+        {
+            get
+            {
+                return trade;
+            }
+            // Setting the trade also resolves the base and term assets from the instrument's Exp1
+            // and Exp2 names. Both become null when there is no trade, no instrument or no data
+            // cache, and the label code falls back to other formatting.
+            set
+            {
+                this.trade = value;
+                bool b = trade == null || trade.TradeInstrument == null || Core2.AppContext.AppSession().AccountData.DCache == null;
+                baseAsset = b ? null : Core2.AppContext.AppSession().AccountData.DCache.GetAssetByName(Trade.TradeInstrument.Exp1);
+                assetTerm = b ? null : Core2.AppContext.AppSession().AccountData.DCache.GetAssetByName(Trade.TradeInstrument.Exp2);
+            }
+        }
+
+        public bool UseRawPrice
+        {
+            get => useRawPrice;
+            set => useRawPrice = value;
+        }
+
+        public Asset TotalAsset
+        {
+            get => totalAsset;
+            set => totalAsset = value;
+        }
+
+        public TradeRow(Core2.SessionSettings sessionSettings, Instruments2.ITrade trade) : base(sessionSettings)
+        {
+            // Defaults to the stored CrossPriceToUsd rather than a live cross price from the
+            // session.
+            useRawPrice = true;
+            itemListeners = new List<IItemListener>();
+            Trade = trade;
+        }
+
+        public override Account GetCurrentAccount()
+        {
+            return trade?.TradeAccount;
+        }
+
+        public override Instruments2.IExtendedInstrument GetCurrentInstrument()
+        {
+            return trade?.TradeInstrument;
+        }
+
+        public override QuickTableComparingType GetDataType(int columnIndex)
+        {
+            // An index past the end of columnTypes sorts as DOUBLE.
+            if (columnIndex < columnTypes.Length)
+            {
+                return columnTypes[columnIndex];
+            }
+            return QuickTableComparingType.DOUBLE;
+        }
+
+        public string ItemId => trade?.TradeId?.ToString();
+
+        public int ColumnCount()
+        {
+            return cols.Length;
+        }
+
+        public void addItemListener(IItemListener listener)
+        {
+            // A listener is kept only once, so adding it twice still gives one updateItem call per
+            // notification.
+            if (!itemListeners.Contains(listener))
+            {
+                itemListeners.Add(listener);
+            }
+        }
+
+        public void removeItemListener(IItemListener listener)
+        {
+            if (itemListeners.Contains(listener))
+            {
+                itemListeners.Remove(listener);
+            }
+        }
+
+        public void NotifyListeners()
+        {
+            // Listeners are called in the order they were added.
+            for (int i = 0; i < itemListeners.Count; i++)
+            {
+                itemListeners[i].updateItem(this);
+            }
+        }
+
+        public virtual object getValue(int column)
+        {
+            // Columns past the fixed set are served from dynamicValues, and they are served even
+            // when the trade is null.
+            if (column >= cols.Length && dynamicValues.ContainsKey(column))
+            {
+                return dynamicValues[column];
+            }
+            if (trade == null)
+            {
+                return null;
+            }
+            var instrument = trade.TradeInstrument;
+            // With UseRawPrice off and a data cache present, the live cross price for the trade's
+            // side is used. Otherwise the trade's stored CrossPriceToUsd is used. The display text
+            // in getColumnLabel always uses the stored rate.
+            double crossPrice = instrument != null && ((Instruments2.CachedInstrument)instrument).DataCache != null && !useRawPrice ?
+                ((Instruments2.CachedInstrument)instrument).DataCache.Session.GetCrossPrice(instrument, trade.Side) :
+                (double)trade.CrossPriceToUsd;
+            switch (column)
+            {
+                case COL_TRADE_ID:
+                    // Only the part before the first '-' is parsed, so "123-4" sorts as 123. Text
+                    // that does not parse gives 0. The label shows the full id.
+                    int result;
+                    Int32.TryParse(trade.TradeId.Split(new[] { '-' })[0], out result);
+                    return result;
+                case COL_ORDER_ID:
+                    return trade.OrderId;
+                case COL_INSTRUMENT:
+                    {
+                        if (trade.TradeInstrument != null)
+                        {
+                            return trade.TradeInstrument.DisplayName;
+                        }
+                        if (!string.IsNullOrEmpty(trade.ProductType))
+                        {
+                            return trade.ProductType;
+                        }
+                        return trade.SecurityId;
+                    }
+                case COL_ACCOUNT:
+                    // Resolved through the trade's own data cache. The cell is empty when there is
+                    // no cache or no matching account.
+                    var account = ((DataCacheBusinessObject)trade).DataCache?.GetAccountStorage().GetAccountById(trade.TradeAccountId.ToString());
+                    return account?.AccountLogin ?? string.Empty;
+                case COL_OPERATION:
+                    {
+                        if (trade.Side == SIDE_BUY)
+                        {
+                            return Resources.Localizer.GetString("panel.watchlist.Buy");
+                        }
+                        if (trade.Side == SIDE_SELL)
+                        {
+                            return Resources.Localizer.GetString("panel.watchlist.Sell");
+                        }
+                        return Resources.AppTitles.GetOperationName(trade.Side);
+                    }
+                case COL_AMOUNT:
+                    // Sells are negative. For example, a sell of 2 lots with lot size 100 gives
+                    // -200 when amounts are shown in units, and -2 when they are shown in lots.
+                    int signFactor = trade.Side == SIDE_BUY ? 1 : -1;
+                    return (Calculations.IsAmountInLots() || trade.TradeInstrument == null ?
+                              trade.TradeAmount :
+                              trade.TradeAmount * trade.TradeInstrument.LotSize) * signFactor;
+
+                case COL_PRICE:
+                    return Utils.RoundTo(trade.TradePrice, 0d);
+                case COL_COMMISSION:
+                    // The cell value is the commission converted and truncated to the target
+                    // asset. The label recomputes the text from the stored rate.
+                    var commission = GetCommission(crossPrice);
+                    return TargetAsset?.TruncatePrice(commission) ?? commission;
+
+                case COL_REALIZED_PROFIT_LOSS:
+                    // Decimal profit times the cross price. Casting a NaN or out-of-range cross
+                    // price to decimal throws OverflowException.
+                    var realizedProfitLoss = (double)(trade.RealizedProfitLoss * (decimal)crossPrice);
+                    return TargetAsset?.TruncatePrice(realizedProfitLoss) ?? realizedProfitLoss;
+
+                case COL_TIME:
+                    // Time and Date return the same local DateTime. Only the label differs: Time
+                    // shows the long time, and Date uses the default ToString.
+                    return Calculations.ToLocalTime(trade.TradeDateTime, Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
+
+                case COL_DATE:
+                    return Calculations.ToLocalTime(trade.TradeDateTime, Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
+                case COL_EXT_ID:
+                case COL_EXTERNAL_TRADE_NO:
+                    return trade.ExternalTradeNo;
+
+                case COL_LOGIN:
+                    return string.Empty;
+                case COL_ROUTE:
+                    // Falls back to the numeric route id when the route is not found.
+                    var route = Core2.AppContext.AppSession().AccountData.GetRouteStorage().GetRouteById(trade.RouteId);
+                    if (route != null)
+                        return route.Name;
+                    return trade.RouteId.ToString();
+                case COL_EXTERNAL_PRICE:
+                    return trade.ExternalPrice;
+                case COL_PURCHASE_PRICE:
+                    var purchaseValue = GetPurchaseValue(crossPrice);
+                    return TargetAsset?.TruncatePrice(purchaseValue) ?? purchaseValue;
+                case COL_EXCHANGE:
+                    return trade.TradeInstrument?.TradingExchange ?? trade.TradeExchange;
+                case COL_ORDER_TYPE:
+                    // An order type of 0 means none and shows as empty text.
+                    if (trade.OrderType != 0)
+                        return Instruments2.OrderTypeText.GetText(trade.OrderType, null);
+                    return "";
+                case COL_INSTR_TYPE:
+                    if (trade.TradeInstrument != null)
+                    {
+                        return Utils.GetInstrumentTypeName(trade.TradeInstrument);
+                    }
+                    return Utils.GetInstrumentTypeName(trade.GetInstrumentType(), false);
+                case COL_NET_P_L:
+                    var netPL = (double)(GetNetProfit(trade) * (decimal)crossPrice);
+                    return TargetAsset?.TruncatePrice(netPL) ?? netPL;
+                case COL_BOUGHT:
+                    if (instrument != null)
+                    {
+                        // The bought column passes true for a buy, and the sold column passes the
+                        // inverse, so each trade fills exactly one of the two sides. Without an
+                        // instrument, the trade's own bought/sold amounts are used, or 0.
+                        return Totals.TradeSums.GetSideAmount(trade.Side == SIDE_BUY, trade.TradeAmount, trade.TradePrice, trade.TradeInstrument);
+                    }
+                    if (trade != null && trade.GetBoughtAmount().HasValue)
+                    {
+                        return (double)trade.GetBoughtAmount().Value;
+                    }
+                    return 0d;
+                case COL_SOLD:
+                    if (instrument != null)
+                    {
+                        return Totals.TradeSums.GetSideAmount(!(trade.Side == SIDE_BUY), trade.TradeAmount, trade.TradePrice, trade.TradeInstrument);
+                    }
+                    if (trade != null && trade.GetSoldAmount().HasValue)
+                    {
+                        return (double)trade.GetSoldAmount().Value;
+                    }
+                    return 0d;
+                case COL_REBATES:
+                    var rebates = trade.Rebates * crossPrice;
+                    return TargetAsset?.TruncatePrice(rebates) ?? rebates;
+                case COL_STRIKE_PRICE:
+                    if (trade != null && trade.GetStrikePrice() > 0d)
+                    {
+                        return trade.GetStrikePrice();
+                    }
+                    return 0d;
+                case COL_EXPIRATION_DATE:
+                    DateTime expirationDate = DateTime.MinValue;
+                    if (trade != null && trade.TradeInstrument != null)
+                    {
+                        // Bonds and T-bills expire at their maturity date, and other instruments
+                        // at ExpDateReal. DateTime.MinValue means no date, and the label shows it
+                        // as empty.
+                        expirationDate = trade.TradeInstrument.InstrType == InstrumentTypeEnum.Bond || trade.TradeInstrument.InstrType == InstrumentTypeEnum.TBill
+                            ? trade.TradeInstrument.MaturityDate
+                            : trade.TradeInstrument.ExpDateReal;
+                    }
+                    if (expirationDate != default(DateTime))
+                    {
+                        return Calculations.ToLocalTime(expirationDate, ((DataCacheBusinessObject)trade).DataCache);
+                    }
+                    return DateTime.MinValue;
+                case COL_EXTERNAL_ORDER_ID:
+                    if (trade == null)
+                    {
+                        return "";
+                    }
+                    return trade.GetExternalOrderId();
+                case COL_PRODUCT_TYPE:
+                    if (trade.TradeInstrument != null)
+                    {
+                        return Instruments2.InstrumentFormatter.GetProductTypeName(trade.TradeInstrument, trade.ProductTypeId);
+                    }
+                    return "";
+                case COL_COST_BASE:
+                    // The commission is stored negated, so subtracting it adds the fee. For
+                    // example, a purchase of 2000 with a commission of 5 at cross price 1.2 gives
+                    // 2000 - (-6) = 2006.
+                    return GetPurchaseValue(crossPrice) - GetCommission(crossPrice);
+                case COL_SPREAD_ID:
+                    return "";
+                case COL_EXECUTION_VENUE:
+                    return trade.GetExecutionVenue();
+                case COL_SPREAD_NAME:
+                    return "";
+                case COL_DESCRIPTION:
+                    return trade.GetDescription();
+                case COL_LEVERAGE:
+                    // Leverage is shown only when the account's margin type for this instrument
+                    // and product type is Leverage. Otherwise it is null, and the label shows N/A.
+                    if (trade == null || RiskPlan.GetCalculateMarginType(trade.TradeAccount, trade.TradeInstrument, trade.ProductTypeId) != MarginTypes.Leverage)
+                    {
+                        return null;
+                    }
+                    return trade.GetLeverage();
+
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// Realized P/L minus commission, for example 100 - 5 = 95. A null trade gives 0.
+        /// </summary>
+        private static decimal GetNetProfit(Instruments2.ITrade trade)
+        {
+            return trade != null ? trade.RealizedProfitLoss - trade.TradeCommission : 0;
+        }
+
+        /// <summary>
+        /// Price × amount × lot size × contract multiplier × face value multiplier × cross price.
+        /// For example, price 10, amount 2, lot 100, multipliers 1 and cross price 1 give 2000.
+        /// Without an instrument, the trade's own positive PurchaseValue is used, else price ×
+        /// amount.
+        /// </summary>
+        private double GetPurchaseValue(double crossPrice)
+        {
+            var instrument = trade.TradeInstrument;
+            if (instrument != null)
+            {
+                return (double)(decimal)(trade.TradePrice * trade.TradeAmount * instrument.LotSize * Instruments2.IPosition.GetContractMultiplier(instrument))
+                    * instrument.FaceValueMultiplier * crossPrice;
+            }
+            if (trade.PurchaseValue > 0d)
+            {
+                return trade.PurchaseValue * crossPrice;
+            }
+            return (double)(decimal)(trade.TradePrice * trade.TradeAmount) * crossPrice;
+        }
+
+        private double GetCommission(double crossPrice)
+        {
+            // decimal.MaxValue marks an unknown commission and is passed through without
+            // conversion or sign change.
+            if (trade.TradeCommission == decimal.MaxValue)
+            {
+                return (double)trade.TradeCommission;
+            }
+            // Commission is a cost, so it is shown negative. For example, 5 at cross price 1.2
+            // gives -6.
+            return -(double)(trade.TradeCommission * (decimal)crossPrice);
+        }
+
+        public virtual string getColumnLabel(int column, out object value)
+        {
+            // Dynamic columns take their text from columnLabelOrange and their value from
+            // dynamicValues.
+            if (column >= cols.Length && columnLabelOrange.ContainsKey(column))
+            {
+                value = dynamicValues[column];
+                return columnLabelOrange[column];
+            }
+            if (trade == null)
+            {
+                value = null;
+                return "";
+            }
+
+            // The raw value is computed first because several cases below cast it. Each cast must
+            // match the type getValue returns for that column.
+            value = getValue(column);
+
+            switch (column)
+            {
+                case COL_TRADE_ID:
+                    return trade.TradeId;
+
+                case COL_AMOUNT:
+                    double amountOfCont = Calculations.IsAmountInLots() || trade.TradeInstrument == null ? trade.TradeAmount : trade.TradeAmount * trade.TradeInstrument.LotSize;
+                    // Without an FDataCache, the amount is shown as a plain number with no
+                    // instrument formatting.
+                    if (((DataCacheBusinessObject)trade).FDataCache != null)
+                    {
+                        return Instruments2.PriceFormatter.FormatAmount(trade.TradeInstrument, amountOfCont, Calculations.IsAmountInLots(), trade.ProductTypeId);
+                    }
+                    return amountOfCont.ToString();
+
+                case COL_PRICE:
+                    // A NaN price shows as empty text.
+                    if (double.IsNaN(trade.TradePrice))
+                    {
+                        return string.Empty;
+                    }
+
+                    Instruments2.IExtendedInstrument extInstr = trade.TradeInstrument;
+
+                    if (extInstr != null)
+                    {
+                        return extInstr.formatPricePrecision((double)value);
+                    }
+                    
+                    return value.ToString();
+
+                case COL_COMMISSION:
+                    if ((double)value == double.MaxValue)
+                    {
+                        return Resources.Localizer.GetString("general.N_A");
+                    }
+
+                    return FormatColumnValue((double)(-trade.TradeCommission * trade.CrossPriceToUsd));
+
+                case COL_REALIZED_PROFIT_LOSS:
+                    if ((double)value == double.MaxValue)
+                    {
+                        return Resources.Localizer.GetString("general.N_A");
+                    }
+
+                    return FormatColumnValue((double)(trade.RealizedProfitLoss * trade.CrossPriceToUsd));
+
+                case COL_TIME:
+                    return ((DateTime)value).ToLongTimeString();
+
+                case COL_EXTERNAL_PRICE:
+                    {
+                        double externalPrice = (double)value;
+                        // -1 and 0 both mean there is no external price.
+                        if (externalPrice == -1d || externalPrice == 0d)
+                        {
+                            return "";
+                        }
+                        Instruments2.IExtendedInstrument priceInstrument = trade.TradeInstrument;
+                        if (priceInstrument != null)
+                        {
+                            return priceInstrument.formatPrice(externalPrice, true);
+                        }
+                        return value.ToString();
+                    }
+
+                case COL_PURCHASE_PRICE:
+                    if (trade != null && trade.TradeAccount != null)
+                    {
+                        // For FOR_URS accounts from a different session than the current context,
+                        // the value is shown in the instrument's term currency at cross price 1.
+                        // If the term asset is unknown, its name is appended to the raw value.
+                        if (trade.TradeAccount.AccountType == AccountType.FOR_URS && trade.TradeInstrument != null)
+                        {
+                            if (Core2.AppContext.Current() == null || ((DataCacheBusinessObject)trade.TradeAccount).DataCache?.GetAccountData() != ((Core2.AppContext)Core2.AppContext.Current()).AccountData)
+                            {
+                                if (assetTerm == null)
+                                {
+                                    return $"{value} {trade.TradeInstrument.Exp2}";
+                                }
+                                return assetTerm.formatPrice(GetPurchaseValue(1d));
+                            }
+                        }
+                        // Other accounts show the value converted with the stored rate and
+                        // truncated to the account's precision.
+                        return trade.TradeAccount.formatTruncatePrice(GetPurchaseValue((double)trade.CrossPriceToUsd));
+                    }
+                    return "";
+
+                case COL_NET_P_L:
+                    if ((double)value == double.MaxValue)
+                    {
+                        return Resources.Localizer.GetString("general.N_A");
+                    }
+
+                    return FormatColumnValue((double)(GetNetProfit(trade) * trade.CrossPriceToUsd));
+
+                case COL_BOUGHT:
+                    if (trade != null && trade.TradeInstrument != null)
+                    {
+                        return Totals.TradeSums.FormatSideAmount((double)value, trade.Side == SIDE_BUY, trade.TradeInstrument, baseAsset, assetTerm);
+                    }
+                    if (trade != null && !string.IsNullOrEmpty(trade.GetBoughtText()))
+                    {
+                        return trade.GetBoughtText();
+                    }
+                    return value.ToString();
+
+                case COL_SOLD:
+                    if (trade != null && trade.TradeInstrument != null)
+                    {
+                        return Totals.TradeSums.FormatSideAmount((double)value, !(trade.Side == SIDE_BUY), trade.TradeInstrument, baseAsset, assetTerm);
+                    }
+                    if (trade != null && !string.IsNullOrEmpty(trade.GetSoldText()))
+                    {
+                        return trade.GetSoldText();
+                    }
+                    return value.ToString();
+
+                case COL_REBATES:
+                    return FormatColumnValue(trade.Rebates * (double)trade.CrossPriceToUsd);
+
+                case COL_STRIKE_PRICE:
+                    // Zero or negative strike prices show as empty text.
+                    if ((double)value > 0d)
+                    {
+                        if (trade != null && trade.TradeInstrument != null)
+                        {
+                            return trade.TradeInstrument.formatPrice((double)value, true);
+                        }
+                        return value.ToString();
+                    }
+                    return "";
+
+                case COL_EXPIRATION_DATE:
+                    if ((DateTime)value != DateTime.MinValue)
+                    {
+                        return ((DateTime)value).ToShortDateString();
+                    }
+                    return "";
+
+                case COL_COST_BASE:
+                    return FormatColumnValue((double)value);
+
+                case COL_LEVERAGE:
+                    return value?.ToString() ?? Resources.Localizer.GetString("general.N_A");
+
+                default:
+                    return value?.ToString() ?? "";
+            }
+        }
+
+        private string FormatColumnValue(double valueCrossPr)
+        {
+            // Reading TradeAccount here has no effect on the result.
+            _ = trade.TradeAccount;
+            Asset targetCurrency = TargetAsset;
+            if (targetCurrency != null)
+            {
+                return targetCurrency.formatTruncatePrice(valueCrossPr);
+            }
+            else
+            {
+                // Without a target asset, the value is shown with two decimals, for example 1234.5
+                // as "1,234.50" in en-US.
+                return $"{valueCrossPr:N2}";
+            }
+        }
+
+        public string AssetName => TargetAsset?.Name;
+
+        /// <summary>
+        /// The asset money columns are converted into and truncated to. FOR_URS accounts from a
+        /// different session than the current context use the commission plan's target currency for
+        /// this instrument and side. All other accounts use the default balance asset, and the
+        /// result is null when there is no account.
+        /// </summary>
+        private Asset TargetAsset
+        {
+            get
+            {
+                Account account = trade.TradeAccount;
+                Asset assetBalanceAssetName = null;
+                if (account != null)
+                {
+                    if (account.AccountType == AccountType.FOR_URS)
+                    {
+                        if (Core2.AppContext.Current() == null || ((DataCacheBusinessObject)account).DataCache?.GetAccountData() != ((Core2.AppContext)Core2.AppContext.Current()).AccountData)
+                        {
+                            if (trade.TradeInstrument != null)
+                            {
+                                return trade.TradeAccount.GetAssetBalanceByName(CommissionPlan.GetTargetCurrency(account, trade.TradeInstrument, trade.Side == SIDE_BUY)).Asset;
+                            }
+                        }
+                    }
+                    assetBalanceAssetName = account.assetBalanceDefault?.Asset;
+                }
+                return assetBalanceAssetName;
+            }
+        }
+
+        public override string FormatTotal(double result, int column)
+        {
+            // Only the money columns are formatted with TotalAsset, and only when it is set. All
+            // other columns use the base formatting.
+            if (column == COL_COMMISSION || column == COL_REALIZED_PROFIT_LOSS || column == COL_PURCHASE_PRICE || column == COL_NET_P_L || column == COL_REBATES)
+            {
+                Asset asset = TotalAsset;
+                if (asset != null)
+                {
+                    return asset.formatTruncatePrice(result);
+                }
+            }
+            return base.FormatTotal(result, column);
+        }
+
+        public virtual ColumnParams GetColumnParams(int i)
+        {
+            // Checks run in order, and a later check overwrites IsHideByDefault set by an earlier
+            // one.
+            ColumnParams columnParam = cols[i];
+            columnParam.ColumnIndex = GetMenuIndex(columnParam.HeaderKey);
+            if (i == COL_EXTERNAL_PRICE)
+            {
+                User user = Core2.AppContext.AppSession().AccountData.GetCurrentUser();
+                columnParam.IsHideByDefault = user == null || !user.IsRoleBroker();
+            }
+            if (i == COL_ROUTE)
+            {
+                columnParam.IsHideByDefault = !Core2.AppContext.AppSession().AccountData.HasGrant("FUNCTION_POSITIONSADMIN", null) && !Core2.FeatureToggles.IsRouteColumnEnabled();
+            }
+
+            // Limited view hides these columns by default. For ExtID, the check below overwrites
+            // this, so the users-admin grant alone decides that column.
+            if (i == COL_REBATES || i == COL_LOGIN || i == COL_EXT_ID || i == COL_NET_P_L || i == COL_COMMISSION)
+            {
+                if (Utils.IsLimitedView)
+                {
+                    columnParam.IsHideByDefault = true;
+                }
+            }
+
+            if (i == COL_EXT_ID)
+            {
+                User user = Core2.AppContext.AppSession().AccountData.DCache.GetUserStorage().GetCurrentUser();
+                bool v = Core2.AppContext.AppSession().AccountData.HasUserGrant("FUNCTION_USERSADMIN", user);
+                columnParam.IsHideByDefault = !v;
+            }
+
+            if (i == COL_PRODUCT_TYPE)
+            {
+                columnParam.IsHideByDefault = !Utils.ShowProductType;
+            }
+
+            if (i == COL_TIME)
+            {
+                columnParam.IsHideByDefault = true;
+            }
+
+            if (i == COL_SPREAD_ID)
+            {
+                columnParam.IsHideByDefault = true;
+            }
+
+            if (i == COL_SPREAD_NAME)
+            {
+                columnParam.IsHideByDefault = true;
+            }
+
+            // Hides the unnamed positions 26 to 29.
+            if (i > COL_EXTERNAL_ORDER_ID && i < COL_PRODUCT_TYPE)
+            {
+                columnParam.IsHideByDefault = true;
+            }
+
+            if (i == COL_EXECUTION_VENUE)
+            {
+                bool isAccountCompanyIndividual = Core2.AppContext.AppSession().AccountData.IsGranted("FUNCTION_POSITIONSADMIN") || Resources.Localizer.IsDefinedTrue("panel.NewTrades.ExecutionVenue.ForceShow");
+                columnParam.IsHideByDefault = !isAccountCompanyIndividual;
+            }
+
+            if (i == COL_PRICE)
+            {
+                bool isShowAggregatedPrice = Core2.AppContext.AppSession().AccountData.IsGranted("FUNCTION_AGGREGATED_PRICE");
+                // Users with the aggregated price grant skip the price column on MOEX.
+                columnParam.SkipOnMoex = isShowAggregatedPrice;
+            }
+
+            return columnParam;
+        }
+
+        public bool NeedSortMenu => true;
+
+        public int GetMenuIndex(string headerKey)
+        {
+            if (sortedMenu.Contains(headerKey))
+            {
+                return sortedMenu.IndexOf(headerKey);
+            }
+            // 1000 places headers that are not listed after every listed one.
+            return 1000;
+        }
+
+        public void Dispose()
+        {
+            // Setting Trade to null also clears the base and term assets.
+            Trade = null;
+        }
+
+        public override string ToString()
+        {
+            // Rows are identified by order id in text form. A row without a trade falls back to
+            // the type name.
+            return trade == null ? base.ToString() : trade.OrderId;
+        }
+
+        static TradeRow()
+        {
+            // The position of each entry must match the COL_ constants. This array has one entry
+            // fewer than cols, so the last column falls back to DOUBLE in GetDataType.
+            columnTypes = new QuickTableComparingType[]
+            {
+                QuickTableComparingType.INTEGER,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.AMOUNT,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.DATE,
+                QuickTableComparingType.DATE,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.DATE,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.DOUBLE,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.TEXT,
+                QuickTableComparingType.TEXT
+            };
+
+            // The header key of each entry also finds its menu position in sortedMenu. The entries
+            // at positions 26 to 29 have no value in getValue.
+            cols = new ColumnParams[]
+            {
+                new ColumnParams("panel.NewTrades.TradeID", 75, ColumnAlignment.Left, false, false, false, false, true, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.OrderId", 75, ColumnAlignment.Left, false, false, true, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.Instrument", 75, ColumnAlignment.Left, false, true, true, false, true, 0d, 30, ColumnAlignment2.Instrument, true),
+                new ColumnParams("panel.NewTrades.Account", 75, ColumnAlignment.Left, false, false, true, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.Operation", 75, ColumnAlignment.Left, false, true, true, false, false, 0d, 30, ColumnAlignment2.Side, true),
+                new ColumnParams("panel.NewTrades.Amount", 75, ColumnAlignment.Right, true, true, false, false, false, 0d, 30, ColumnAlignment2.Amount, true),
+                new ColumnParams("panel.NewTrades.Price", 75, ColumnAlignment.Right, false, true, false, false, false, 0d, 30, ColumnAlignment2.None, false),
+                new ColumnParams("panel.NewTrades.Commission", 75, ColumnAlignment.Right, true, true, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.RealizedProfitLoss", 75, ColumnAlignment.Right, true, false, false, false, false, 0d, 30, ColumnAlignment2.ProfitLoss, true),
+                new ColumnParams("panel.NewTrades.Time", 75, ColumnAlignment.Center, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.Date", 70, ColumnAlignment.Center, true, true, true, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.ExtID", 75, ColumnAlignment.Left, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.Login", 75, ColumnAlignment.Left, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.Route", 75, ColumnAlignment.Left, false, false, false, false, false, 0d, int.MaxValue, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.ExternalPrice", 75, ColumnAlignment.Right, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, false),
+                new ColumnParams("panel.NewTrades.PurchasePrice", 75, ColumnAlignment.Right, true, false, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.ExchangeTrading", 75, ColumnAlignment.Left, false, true, true, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.OrderType", 65, ColumnAlignment.Left, false, false, true, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.instrType", 70, ColumnAlignment.Left, false, true, true, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.Net_PL", 75, ColumnAlignment.Right, true, true, false, false, false, 0d, 30, ColumnAlignment2.ProfitLoss, true),
+                new ColumnParams("panel.NewTrades.Bought", 75, ColumnAlignment.Right, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, false),
+                new ColumnParams("panel.NewTrades.Sold", 75, ColumnAlignment.Right, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, false),
+                new ColumnParams("panel.NewTrades.Rebates", 75, ColumnAlignment.Right, true, false, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.StrikePrice", 75, ColumnAlignment.Right, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, false),
+                new ColumnParams("panel.NewTrades.ExpirationDate", 70, ColumnAlignment.Center, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.ExternalOrderId", 75, ColumnAlignment.Left, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.TradeIDLabel", 75, ColumnAlignment.Left, false, false, false, false, true, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.Commission.InInstrumentQuotingCurrency", 75, ColumnAlignment.Right, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.RealizedProfitLoss.InInstrumentQuotingCurrency", 75, ColumnAlignment.Right, false, false, false, false, false, 0d, 30, ColumnAlignment2.ProfitLoss, true),
+                new ColumnParams("panel.NewTrades.Net_PL.InInstrumentQuotingCurrency", 75, ColumnAlignment.Right, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.ProductType", 75, ColumnAlignment.Left, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.ExternalTradeNo", 75, ColumnAlignment.Left, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.CostBase", 75, ColumnAlignment.Right, true, true, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.SpreadId", 75, ColumnAlignment.Left, false, false, true, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.Executionvenue", 75, ColumnAlignment.Left, false, false, false, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.SpreadName", 75, ColumnAlignment.Left, false, false, true, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.Description", 75, ColumnAlignment.Left, false, false, true, false, false, 0d, 30, ColumnAlignment2.None, true),
+                new ColumnParams("panel.NewTrades.Leverage", 75, ColumnAlignment.Center, false, false, true, false, false, 0d, 30, ColumnAlignment2.None, true)
+            };
+
+            sortedMenu = new List<string>
+            {
+                "panel.NewTrades.Account",
+                "panel.NewTrades.Login",
+                "panel.NewTrades.Route",
+                "panel.NewTrades.Instrument",
+                "panel.NewTrades.instrType",
+                "panel.NewTrades.TradeID",
+                "panel.NewTrades.OrderId",
+                "panel.NewTrades.ExtID",
+                "panel.NewTrades.ExternalTradeNo",
+                "panel.NewTrades.Operation",
+                "panel.NewTrades.OrderType",
+                "panel.NewTrades.Price",
+                "panel.NewTrades.Amount",
+                "panel.NewTrades.Date",
+                "panel.NewTrades.Time",
+                "panel.NewTrades.Commission",
+                "panel.NewTrades.Rebates",
+                "panel.NewTrades.RealizedProfitLoss",
+                "panel.NewTrades.Net_PL",
+                "panel.NewTrades.PurchasePrice",
+                "panel.NewTrades.Bought",
+                "panel.NewTrades.Sold",
+                "panel.NewTrades.StrikePrice",
+                "panel.NewTrades.ExpirationDate",
+                "panel.NewTrades.ExternalOrderId",
+                "panel.NewTrades.Executionvenue"
+            };
+        }
+    }
+}

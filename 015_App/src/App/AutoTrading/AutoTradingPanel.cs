@@ -1,0 +1,2087 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.util;
+using AdvancedControls;
+using AutoTrade;
+using Charting;
+using Charting.Models;
+using Common;
+using MainWindow;
+using Panels;
+using Permissions;
+using Popups;
+using Runtime.Shared;
+using Scripting;
+using Screens;
+using Shell;
+using StrategyTools;
+using TableItems;
+using Tables;
+using TimeFrames;
+using TradeData;
+using LorbeVik.Cache.Instruments;
+using TradingObjects;
+using TradingPanels;
+using Workspace;
+
+namespace App.AutoTrading
+{
+	[PanelRegistration("AutoTradingPanel")]
+	public class AutoTradingPanel : BasePanel
+	{
+		/// <summary>
+		/// This is saved with the workspace as a hidden property.
+		/// </summary>
+		private bool IsPerformanceVisible
+		{
+			get
+			{
+				return isPerformanceVisible;
+			}
+			set
+			{
+				try { isPerformanceVisible = value; }
+				catch (Exception ex) { Utils.Show(ex); }
+			}
+		}
+
+		private void DetachCurrentStrategy()
+		{
+			if (currentStrategy == null)
+				return;
+
+			foreach (Indicator indicator in currentStrategy.GetIndicators())
+			{
+				if (indicator != null)
+					indicator.MainChart = null;
+			}
+			currentStrategy.MainChart = null;
+			currentStrategy.IndicatorsInfo.Clear();
+		}
+
+		/// <summary>
+		/// The strategy currently selected in the strategies table.
+		/// </summary>
+		public Strategy CurrentStrategy
+		{
+			get
+			{
+				return currentStrategy;
+			}
+			set
+			{
+				// Selection is skipped when the same strategy is assigned again, unless
+				// forceUpdate is set; RefreshCurrentStrategy sets it to rebuild the chart and
+				// sub-panels for the same strategy.
+				if (currentStrategy == value && !forceUpdate)
+					return;
+
+				// The old strategy must drop its indicators' chart references before the chart
+				// renderers are read below, so the saved list holds only the renderers that do not
+				// belong to the strategy itself.
+				DetachCurrentStrategy();
+
+				if (currentStrategy != null)
+				{
+					// The indicators the user added to the chart for the outgoing strategy are
+					// gathered here and stored on that strategy. They are restored when it is
+					// selected again.
+					var indicatorsInfo = new List<IndicatorInfo>();
+					foreach (Renderer renderer in backtesterPanel.Chart.GetRenderers())
+					{
+						IndicatorRenderer indicatorRenderer = renderer as IndicatorRenderer;
+						if (indicatorRenderer != null && !currentStrategy.GetIndicators().Contains(indicatorRenderer.Indicator))
+							indicatorsInfo.Add(new IndicatorInfo { Indicator = indicatorRenderer.Indicator, Properties = indicatorRenderer.Properties });
+					}
+
+					currentStrategy.IndicatorsInfo = indicatorsInfo;
+
+					// The handlers come off the outgoing strategy before the field is replaced.
+					// Otherwise its position and order events would keep reaching the panels of
+					// the new selection.
+					currentStrategy.RemoveIndicatorsChangedHandler(new EventHandler(OnStrategyIndicatorsChanged));
+					currentStrategy.RemovePositionHandler(new StrategyPositionHandler(OnStrategyPosition));
+					currentStrategy.RemoveOpenOrderHandler(new StrategyOpenOrderHandler(OnStrategyOpenOrder));
+				}
+
+				currentStrategy = value;
+
+				if (currentStrategy != null)
+				{
+					currentStrategy.AddPositionHandler(new StrategyPositionHandler(OnStrategyPosition));
+					currentStrategy.AddIndicatorsChangedHandler(new EventHandler(OnStrategyIndicatorsChanged));
+					currentStrategy.AddOpenOrderHandler(new StrategyOpenOrderHandler(OnStrategyOpenOrder));
+				}
+
+				LoadStrategyChart(currentStrategy);
+
+				positionsPanel.Strategy = value;
+				ordersPanel.Strategy = value;
+				logPanel.CurrentPerformItems = value;
+				tradeHistoryPanel.CurrentPerformItems = value;
+				orderBookPanel.CurrentPerformItems = value;
+				statisticsPanel.CurrentPerformItems = value;
+				backtesterPanel.CurrentPerformItems = value;
+
+				// Exactly one strategy in the table owns the shared chart at a time. Every other
+				// strategy releases it so that only the selected one draws on it.
+				for (int i = 0; i < strategiesTable.Rows.Count; i++)
+				{
+					AutoTradeItem item = strategiesTable.Rows[i].Item as AutoTradeItem;
+					Strategy strategy = item != null ? item.Strategy : null;
+					if (strategy != null)
+					{
+						if (strategy == value)
+							strategy.MainChart = backtesterPanel.Chart;
+						else
+							strategy.ReleaseChart(backtesterPanel.Chart);
+					}
+				}
+
+				if (currentStrategy != null)
+				{
+					// Indicators added while nothing was selected wait in pendingIndicators and
+					// are handed to the first strategy that gets selected.
+					List<IndicatorInfo> savedIndicatorsInfo = currentStrategy.IndicatorsInfo;
+					savedIndicatorsInfo.AddRange(pendingIndicators);
+					pendingIndicators.Clear();
+
+					// The renderers are cleared before the saved list is replayed. IndicatorsInfo
+					// is replaced by an empty list first because every AddIndicator fires
+					// OnIndicatorAdded, which appends the indicator back into IndicatorsInfo;
+					// without the reset each entry would be doubled.
+					backtesterPanel.Chart.ClearRenderers(false, true);
+
+					if (savedIndicatorsInfo != null)
+					{
+						currentStrategy.IndicatorsInfo = new List<IndicatorInfo>();
+
+						foreach (IndicatorInfo info in savedIndicatorsInfo)
+						{
+							backtesterPanel.Chart.AddIndicator(info.Indicator, false, true, true, true);
+							((SettingsRenderer)backtesterPanel.Chart.GetRenderers().Last()).callBack(info.Properties);
+							backtesterPanel.Chart.UpdateLayout();
+						}
+					}
+
+					backtesterPanel.StatsView.SetStrategy(value);
+					backtesterPanel.StatsView.RefreshStats();
+				}
+
+				// The visibility update is posted to the layout's message queue so it runs after
+				// the current selection work finishes. It is skipped until the layout has a window
+				// handle.
+				if (layout != null && layout.Created)
+					layout.BeginInvoke(new VoidHandler(UpdatePerformanceVisibility));
+			}
+		}
+
+		private void OnStrategyIndicatorsChanged(object sender, EventArgs e)
+		{
+			if (backtesterPanel != null)
+				RemoveStrategyRenderers();
+		}
+
+		/// <summary>
+		/// Shows the performance area only while a strategy is selected. A strategy removal also
+		/// takes the backtester out of maximized mode once. The flag is reset so that later calls
+		/// do not un-maximize it.
+		/// </summary>
+		private void UpdatePerformanceVisibility()
+		{
+			if (strategyRemoved && backtesterPanel != null && backtesterPanel.IsMaximized)
+				backtesterPanel.IsMaximized = false;
+
+			// The performance container may be empty before the backtester panel is added in
+			// jbInit.
+			if (layout.PerformanceContainer.Controls.Count > 0)
+				layout.PerformanceContainer.Controls[0].Visible = currentStrategy != null;
+
+			strategyRemoved = false;
+		}
+
+		public AutoTradingPanel(ShellContext app) : base(app)
+		{
+			editMenuItem = new ToolStripMenuItem();
+			updateMenuItem = new ToolStripMenuItem();
+			clearStatsMenuItem = new ToolStripMenuItem();
+			importMenuItem = new ToolStripMenuItem();
+			exportMenuItem = new ToolStripMenuItem();
+			consoleMenuItem = new ToolStripMenuItem();
+
+			subPanels = new List<BasePanel>();
+			pendingIndicators = new List<IndicatorInfo>();
+
+			// themeSubPanels is turned off around the first ThemeChanged call, so that run does
+			// not re-theme the embedded panels.
+			themeSubPanels = true;
+
+			HeaderStyle = PanelHeaderStyle.Compact;
+
+			AllowLinking = true;
+			CanFloat = false;
+			jbInit();
+			UpdatePanelName();
+			Localize();
+			themeSubPanels = false;
+			IsLoading = false;
+			ThemeChanged();
+			themeSubPanels = true;
+
+			PanelIcon = Resources.GetBitmap("resources.Panels.Inverse.SygnalProviderPanel.png");
+
+			HelpTopic = "autoTrading.helpIndex";
+
+			StartPosition = FormStartPosition.CenterScreen;
+		}
+
+		public override void show_Popup(object sender, EventArgs e)
+		{
+
+		}
+
+		#region Properties
+		public override ArrayList Properties
+		{
+			get
+			{
+				// A failure in the base list is shown to the user, and null is returned in that
+				// case.
+				ArrayList properties = null;
+				try
+				{
+					properties = base.Properties;
+					properties.Add(new PropertyItem("IsPerformanceVisible", IsPerformanceVisible, 4, "property.hidden"));
+				}
+				catch (Exception ex) { Utils.Show(ex); }
+				return properties;
+			}
+		}
+
+		public override void callBack(ArrayList properties)
+		{
+			try
+			{
+				base.callBack(properties);
+
+				PropertyItem propertiesItem = PropertyItem.GetMyProperty(properties, "IsPerformanceVisible");
+				// Only a bool value is accepted; any other stored type leaves the current value
+				// unchanged.
+				if (propertiesItem != null && propertiesItem.GetValue() is bool)
+					IsPerformanceVisible = (bool)propertiesItem.GetValue();
+
+				propertiesItem = PropertyItem.GetMyProperty(properties, "dockSettings");
+				if (propertiesItem != null)
+				{
+					try
+					{
+						string res = (string)propertiesItem.GetValue();
+						// The dock layout may be stored wrapped in a CDATA marker. The wrapper is
+						// stripped so that LoadXml receives bare XML.
+						if (res.StartsWith("<![CDATA["))
+						{
+							res = res.Remove(0, "<![CDATA[".Length);
+							res = res.Remove(res.Length - "]]>".Length);
+						}
+
+						XmlDocument doc = new XmlDocument();
+						doc.LoadXml(res);
+
+						// The first child node of the parsed document is taken as the layout root.
+						// Any parse failure is ignored and the current docking layout is kept.
+						layout.DockSettings = doc.ChildNodes[0];
+					}
+					catch
+					{
+					}
+				}
+			}
+			catch (Exception ex) { Utils.Show(ex); }
+		}
+
+		public override XmlElement GetXmlSettings(bool isCommon, bool allowHidden, bool isTemplate)
+		{
+			// Each embedded panel's settings are stored under a wrapper element named after the
+			// field. SetXmlSettings matches those names, so the two lists must stay in step.
+			XmlElement element = base.GetXmlSettings(isCommon, allowHidden, isTemplate);
+
+			if (strategiesTable != null)
+			{
+				var strategiesTableElement = AppGlobals.XmlDocument.CreateElement("strategiesTable");
+				strategiesTableElement.AppendChild(strategiesTable.GetXmlSettings(isCommon));
+
+				element.AppendChild(strategiesTableElement);
+			}
+
+			if (positionsPanel != null)
+			{
+				var positionsPanelElement = AppGlobals.XmlDocument.CreateElement("positionsPanel");
+				positionsPanelElement.AppendChild(positionsPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
+
+				element.AppendChild(positionsPanelElement);
+			}
+
+			if (ordersPanel != null)
+			{
+				var ordersPanelElement = AppGlobals.XmlDocument.CreateElement("ordersPanel");
+				ordersPanelElement.AppendChild(ordersPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
+
+				element.AppendChild(ordersPanelElement);
+			}
+
+			if (logPanel != null)
+			{
+				var logPanelElement = AppGlobals.XmlDocument.CreateElement("logPanel");
+				logPanelElement.AppendChild(logPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
+
+				element.AppendChild(logPanelElement);
+			}
+
+			if (tradeHistoryPanel != null)
+			{
+				var tradeHistoryPanelElement = AppGlobals.XmlDocument.CreateElement("tradeHistoryPanel");
+				tradeHistoryPanelElement.AppendChild(tradeHistoryPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
+
+				element.AppendChild(tradeHistoryPanelElement);
+			}
+
+			if (orderBookPanel != null)
+			{
+				var orderBookPanelElement = AppGlobals.XmlDocument.CreateElement("orderBookPanel");
+				orderBookPanelElement.AppendChild(orderBookPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
+
+				element.AppendChild(orderBookPanelElement);
+			}
+
+			if (backtesterPanel != null)
+			{
+				var backtesterPanelElement = AppGlobals.XmlDocument.CreateElement("backtesterPanel");
+				backtesterPanelElement.AppendChild(backtesterPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
+
+				element.AppendChild(backtesterPanelElement);
+			}
+
+			return element;
+		}
+
+		public override void SetXmlSettings(XmlElement element)
+		{
+			base.SetXmlSettings(element);
+
+			for (int i = 0; i < element.ChildNodes.Count; i++)
+			{
+				// Empty wrapper elements are skipped, because the restore reads the wrapper's
+				// first child.
+				if (element.ChildNodes[i].ChildNodes.Count == 0)
+					continue;
+
+				if (strategiesTable != null && element.ChildNodes[i].Name == "strategiesTable")
+					strategiesTable.SetXmlSettings((XmlElement)element.ChildNodes[i].ChildNodes[0]);
+				else if (positionsPanel != null && element.ChildNodes[i].Name == "positionsPanel")
+					positionsPanel.SetXmlSettings((XmlElement)element.ChildNodes[i].ChildNodes[0]);
+				else if (ordersPanel != null && element.ChildNodes[i].Name == "ordersPanel")
+					ordersPanel.SetXmlSettings((XmlElement)element.ChildNodes[i].ChildNodes[0]);
+				else if (logPanel != null && element.ChildNodes[i].Name == "logPanel")
+					logPanel.SetXmlSettings((XmlElement)element.ChildNodes[i].ChildNodes[0]);
+				else if (tradeHistoryPanel != null && element.ChildNodes[i].Name == "tradeHistoryPanel")
+					tradeHistoryPanel.SetXmlSettings((XmlElement)element.ChildNodes[i].ChildNodes[0]);
+				else if (orderBookPanel != null && element.ChildNodes[i].Name == "orderBookPanel")
+					orderBookPanel.SetXmlSettings((XmlElement)element.ChildNodes[i].ChildNodes[0]);
+				else if (backtesterPanel != null && element.ChildNodes[i].Name == "backtesterPanel")
+					backtesterPanel.SetXmlSettings((XmlElement)element.ChildNodes[i].ChildNodes[0]);
+			}
+		}
+		#endregion
+
+		/// <summary>
+		/// Translate the panel.
+		/// </summary>
+		public override void Localize()
+		{
+			base.Localize();
+
+			if (layout != null)
+				layout.Localize();
+
+			for (int i = 0; i < subPanels.Count; i++)
+				subPanels[i].Localize();
+
+			if (fullscreenButton != null)
+				fullscreenButton.Text = Resources.Translate("panels.AutoTradingPanel.fullscreen");
+
+			if (editMenuItem != null)
+				editMenuItem.Text = Resources.Translate("panel.AutoTradingItem.edit");
+
+			if (updateMenuItem != null)
+				updateMenuItem.Text = Resources.Translate("panel.AutoTradingItem.update");
+
+			if (clearStatsMenuItem != null)
+				clearStatsMenuItem.Text = Resources.Translate("panel.AutoTrading.clearStatsHistory");
+
+			if (importMenuItem != null)
+				importMenuItem.Text = Resources.Translate("builder.ribbon.enviroment.Import");
+
+			if (exportMenuItem != null)
+				exportMenuItem.Text = Resources.Translate("builder.ribbon.enviroment.Export");
+
+			if (consoleMenuItem != null)
+				consoleMenuItem.Text = Resources.Translate("panel.AutoTrading.Console");
+		}
+
+		public override void ThemeChanged()
+		{
+			base.ThemeChanged();
+
+			// Before jbInit creates the layout there is nothing to theme beyond the base panel.
+			if (layout == null) return;
+
+			Theme theme;
+
+			if (themeSubPanels)
+				for (int i = 0; i < subPanels.Count; i++)
+					subPanels[i].ThemeChanged();
+
+			theme = ThemeManager.GetInstance().CurrentTheme;
+
+			layout.ThemeChanged();
+			layout.BackColor = theme.Colors.Window_BackgroundColor;
+
+			// The button images are reloaded for the new theme before the rows are walked, because
+			// every row's buttons are reassigned from these fields.
+			settingsImage = theme.GetBitmap("common_icons.16x16_icon_settings_default.png", false);
+			settingsHoverImage = theme.GetBitmap("common_icons.16x16_icon_settings_hover.png", false);
+
+			moreActionImage = theme.GetBitmap("common_icons.16x16_icon_more_action_default.png", false);
+			moreActionHoverImage = theme.GetBitmap("common_icons.16x16_icon_more_action_hover.png", false);
+
+			removeImage = theme.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+			removeHoverImage = theme.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+
+			startImage = theme.GetBitmap("common_icons.16x16_icon_start_default.png", false);
+			startHoverImage = theme.GetBitmap("common_icons.16x16_icon_start_hover.png", false);
+
+			stopImage = theme.GetBitmap("common_icons.16x16_icon_stop_default.png", false);
+			stopHoverImage = theme.GetBitmap("common_icons.16x16_icon_stop_hover.png", false);
+
+			if (strategiesTable == null) return;
+
+			strategiesTable.ThemeChanged();
+			strategiesTable.AlternativeBackColor = theme.Colors.TableAlternativeBackgroundColor;
+
+			foreach (TableRow row in strategiesTable.Rows)
+			{
+				if (row.Item != null)
+				{
+					AutoTradeItem item = row.Item as AutoTradeItem;
+					if (item != null)
+					{
+						Strategy strategy = item.Strategy;
+
+						// Status 0 draws the name in the normal table colour. Any other status
+						// draws it in the progress fill colour. The start and stop image follows
+						// the same status test.
+						row.Cells[0, true].ForeColor = item.Strategy.GetStatus() == 0
+							? ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor
+							: ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
+
+						row.Cells[1, true].Button.Image = settingsImage;
+						row.Cells[1, true].Button.HoverImage = settingsHoverImage;
+
+						row.Cells[2, true].Button.Image = strategy.Status == 0 ? startImage : stopImage;
+						row.Cells[2, true].Button.HoverImage = strategy.Status == 0 ? startHoverImage : stopHoverImage;
+
+						row.Cells[3, true].Button.Image = moreActionImage;
+						row.Cells[3, true].Button.HoverImage = moreActionHoverImage;
+
+						row.Cells[4, true].Button.Image = removeImage;
+						row.Cells[4, true].Button.HoverImage = removeHoverImage;
+					}
+				}
+			}
+		}
+
+		public override string PanelHeader
+		{
+			get { return Resources.Translate("panel.AutoTrading.Title"); }
+		}
+
+		public override void populate()
+		{
+			base.populate();
+
+			// The strategy list is only filled in the default panel mode.
+			if (Mode != PanelMode.Default)
+				return;
+
+			// IsUpdating stays set while rows are rebuilt. It is cleared before a row is selected,
+			// so the selection event runs against a finished table.
+			strategiesTable.IsUpdating = true;
+
+			strategiesTable.Clear();
+
+			if (backtesterPanel != null)
+				backtesterPanel.populate();
+
+			List<Strategy> strategies = ShellContext.GetInstance().TradingManager.GetStrategies();
+			// An empty list can get one default strategy, depending on a resource flag. The list
+			// here is fetched before that add, so the new strategy is expected to arrive through
+			// OnModelChanged instead of this loop.
+			if (strategies.Count == 0 && addDefaultStrategy)
+				AddStrategy("3MACrossAdvisor");
+
+			for (int i = 0; i < strategies.Count; i++)
+			{
+				Strategy strategy = strategies[i];
+
+				// Macros are also strategies, but they are never listed in this panel.
+				if (!strategy.IsMacro())
+				{
+					var item = new AutoTradeItem(ShellContext.GetInstance().GetDataProvider(), strategy);
+
+					if (backtesterPanel != null)
+						strategy.MainChart = backtesterPanel.Chart;
+
+					TableRow row = strategiesTable.AddItem(item);
+					if (row != null)
+						SetupRowButtons(row);
+				}
+			}
+
+			strategiesTable.IsUpdating = false;
+			// Selecting the first row raises SelectionChanged, which already updates visibility.
+			// That is why the method returns early in that case.
+			if (strategiesTable.SelectedItems.Count == 0 && strategiesTable.Rows.Count > 0)
+			{
+				strategiesTable.SelectRow(strategiesTable.Rows[0]);
+				return;
+			}
+
+			UpdatePerformanceVisibility();
+		}
+
+		#region DISPOSE
+		public override string ToString()
+		{
+			return "AUTOTRADINGPANEL";
+		}
+
+		public override void destroy()
+		{
+			// Teardown starts by dropping the build handler and clearing the selection. That
+			// detaches the strategy handlers while the chart and sub-panels still exist.
+			ShellContext.GetInstance().TradingManager.GetScriptManager().RemoveBuildCompletedHandler(new BuildCompletedHandler(OnBuildCompleted));
+
+			CurrentStrategy = null;
+
+			if (backtesterPanel != null)
+			{
+				backtesterPanel.MaximizedChanged -= new EventHandler(OnBacktesterMaximizedChanged);
+				backtesterPanel.Chart.Model.ModelItemChanged -= new ModelItemChangedHandler<ChartChangeType>(OnChartModelChanged);
+				backtesterPanel.Chart.RemoveRenderersChangedHandler(new VoidHandler(OnChartRenderersChanged));
+				backtesterPanel.Chart.RemoveIndicatorAddedHandler(new Action<IndicatorRenderer>(OnIndicatorAdded));
+				backtesterPanel.Chart.RemoveIndicatorRemovedHandler(new Action<IndicatorRenderer>(OnIndicatorRemoved));
+				backtesterPanel.destroy();
+				backtesterPanel = null;
+			}
+
+			if (layout != null)
+			{
+				layout.HandleCreated -= new EventHandler(OnLayoutHandleCreated);
+				layout.AddStrategyButton.Click -= new EventHandler(OnAddStrategyClick);
+				layout.PerformanceTabs.ActionTabItem -= new TabItemActionHandler(OnPerformanceTabAction);
+				layout.Cleanup();
+				layout = null;
+			}
+
+			subPanels.Clear();
+
+			if (positionsPanel != null)
+			{
+				positionsPanel.destroy();
+				positionsPanel = null;
+			}
+
+			if (ordersPanel != null)
+			{
+				ordersPanel.destroy();
+				ordersPanel = null;
+			}
+
+			if (statisticsPanel != null)
+			{
+				statisticsPanel.destroy();
+				statisticsPanel = null;
+			}
+
+			if (logPanel != null)
+			{
+				logPanel.destroy();
+				logPanel = null;
+			}
+
+			if (orderBookPanel != null)
+			{
+				orderBookPanel.destroy();
+				orderBookPanel = null;
+			}
+
+			if (tradeHistoryPanel != null)
+			{
+				tradeHistoryPanel.TradeSelected -= new TradeSelectedHandler(OnTradeSelected);
+				tradeHistoryPanel.destroy();
+				tradeHistoryPanel = null;
+			}
+
+			if (strategiesTable != null)
+			{
+				strategiesTable.Dispose();
+				strategiesTable = null;
+			}
+
+			// The menu items live for the whole life of the panel. Only their click handlers are
+			// removed here.
+			editMenuItem.Click -= new EventHandler(OnEditClick);
+			updateMenuItem.Click -= new EventHandler(OnUpdateClick);
+			clearStatsMenuItem.Click -= new EventHandler(OnClearStatsClick);
+			importMenuItem.Click -= new EventHandler(OnImportExportClick);
+			exportMenuItem.Click -= new EventHandler(OnImportExportClick);
+			consoleMenuItem.Click -= new EventHandler(OnConsoleClick);
+
+			ShellContext.GetInstance().TradingManager.RemoveModelChangedHandler(new ModelChangedHandler(OnModelChanged));
+
+			base.destroy();
+		}
+		#endregion
+
+		internal override void UpdatePadding()
+		{
+			base.UpdatePadding();
+			// The horizontal content padding is forced to zero; the base top and bottom padding
+			// are kept.
+			SetContentPadding(new Padding(0, ContentPadding.Top, 0, ContentPadding.Bottom));
+		}
+
+		public override void UpdateTotal()
+		{
+			base.UpdateTotal();
+
+			for (int i = 0; i < subPanels.Count; i++)
+				subPanels[i].UpdateTotal();
+
+			// Each table's refresh flag is cleared before RefreshData runs, so a change that
+			// arrives during the refresh sets the flag again for the next pass.
+			if (tradeHistoryPanel != null && tradeHistoryPanel.MainTable.NeedsRefresh)
+			{
+				tradeHistoryPanel.MainTable.NeedsRefresh = false;
+				tradeHistoryPanel.MainTable.RefreshData();
+			}
+
+			if (orderBookPanel != null && orderBookPanel.MainTable.NeedsRefresh)
+			{
+				orderBookPanel.MainTable.NeedsRefresh = false;
+				orderBookPanel.MainTable.RefreshData();
+			}
+
+			if (logPanel != null && logPanel.MainTable.NeedsRefresh)
+			{
+				logPanel.MainTable.NeedsRefresh = false;
+				logPanel.MainTable.RefreshData();
+			}
+
+			UpdateTabTitles();
+		}
+
+		public override void UpdateGraphics()
+		{
+			base.UpdateGraphics();
+
+			for (int i = 0; i < subPanels.Count; i++)
+				subPanels[i].UpdateGraphics();
+		}
+
+		public override void RecalculateTotal()
+		{
+			// Recalculation can be triggered after destroy. Errors from any sub-panel are
+			// swallowed so that one broken view does not stop the periodic update.
+			if (IsDestroyed) return;
+
+			try
+			{
+				base.RecalculateTotal();
+
+				for (int i = 0; i < subPanels.Count; i++)
+					subPanels[i].RecalculateTotal();
+
+				if (positionsPanel != null && positionsPanel.MainTable != null)
+					positionsPanel.MainTable.RecalculateTotal();
+
+				if (ordersPanel != null && ordersPanel.MainTable != null)
+					ordersPanel.MainTable.RecalculateTotal();
+
+				if (strategiesTable != null)
+					strategiesTable.RefreshRows(false);
+
+				if (statisticsPanel != null)
+					statisticsPanel.UpdateData(true);
+
+				if (backtesterPanel != null)
+					backtesterPanel.StatsView.RefreshStats();
+			}
+			catch
+			{
+			}
+		}
+
+		public override void UpdateItemsAsync()
+		{
+			base.UpdateItemsAsync();
+
+			for (int i = 0; i < subPanels.Count; i++)
+				subPanels[i].UpdateItemsAsync();
+		}
+
+		public override void ReInitialize()
+		{
+			base.ReInitialize();
+
+			for (int i = 0; i < subPanels.Count; i++)
+				subPanels[i].ReInitialize();
+		}
+
+		public override void jbInit()
+		{
+			// The console menu entry is shown only when the console executable sits beside the
+			// application.
+			IsConsoleAvailable = File.Exists(Utils.GetApplicationPath() + "\\CSConsole.exe");
+
+			strategiesTable = new TableControl();
+			// The prototype item has no provider and no strategy. It only defines the table
+			// columns.
+			strategiesTable.Initialize(new AutoTradeItem(null, null), this);
+
+			strategiesTable.Name = "strategiesTable";
+			strategiesTable.AutoSizeRows = true;
+			strategiesTable.ShowGridLines = false;
+			strategiesTable.HeaderVisible = false;
+			strategiesTable.FullRowSelect = true;
+			strategiesTable.MultiSelect = false;
+			strategiesTable.AllowSorting = false;
+			strategiesTable.AllowColumnsMenu = false;
+			strategiesTable.AllowTotal = false;
+			strategiesTable.ShowCellToolTips = true;
+			strategiesTable.HighlightHoveredRow = true;
+			strategiesTable.SmoothScrolling = true;
+
+			strategiesTable.CellClick += new TableControl.CellClickHandler(OnCellClick);
+			strategiesTable.SelectionChanged += new EventHandler(OnSelectionChanged);
+			strategiesTable.MouseLeave += new EventHandler((sender, e) =>
+			{
+				TooltipManager.GetInstance().Hide(strategiesTable);
+			});
+			strategiesTable.AllowSorting = false;
+			strategiesTable.AllowColumnReorder = false;
+
+			strategiesTable.SelectionMode = TableSelectionMode.SingleRow;
+			strategiesTable.RowStyle = TableRowStyle.Flat;
+
+			strategiesTable.MenuOpening = new CancelEventHandler(OnTableMenuOpening);
+
+			RegisterInWorkspace = false;
+
+			InfoIcon infoIcon = new InfoIcon("components.advanced_symbol_lookup.info_icon_default.png", "components.advanced_symbol_lookup.info_icon_hover.png");
+			strategiesTable.tableColumns[0].Icon = infoIcon;
+
+			// Columns 1 to 4 are the fixed-size buttons: settings, start or stop, more actions,
+			// remove. OnCellClick and SetupRowButtons rely on these indices.
+			strategiesTable.tableColumns[1].IsResizable = false;
+			strategiesTable.tableColumns[2].IsResizable = false;
+			strategiesTable.tableColumns[3].IsResizable = false;
+			strategiesTable.tableColumns[4].IsResizable = false;
+
+			strategiesTable.tableColumns[1].IsButtonColumn = true;
+			strategiesTable.tableColumns[2].IsButtonColumn = true;
+			strategiesTable.tableColumns[3].IsButtonColumn = true;
+			strategiesTable.tableColumns[4].IsButtonColumn = true;
+
+			strategiesTable.UpdateColumns();
+			strategiesTable.Dock = DockStyle.Fill;
+			strategiesTable.SendToBack();
+			MainTable = strategiesTable;
+
+			editMenuItem.Click += new EventHandler(OnEditClick);
+			updateMenuItem.Click += new EventHandler(OnUpdateClick);
+			clearStatsMenuItem.Click += new EventHandler(OnClearStatsClick);
+			importMenuItem.Click += new EventHandler(OnImportExportClick);
+			exportMenuItem.Click += new EventHandler(OnImportExportClick);
+			consoleMenuItem.Click += new EventHandler(OnConsoleClick);
+
+			ItemsMenu.Items.Add(editMenuItem);
+			ItemsMenu.Items.Add(updateMenuItem);
+			ItemsMenu.Items.Add(clearStatsMenuItem);
+			ItemsMenu.Items.Add(importMenuItem);
+			ItemsMenu.Items.Add(exportMenuItem);
+			ItemsMenu.Items.Add(consoleMenuItem);
+
+			SetToolbarVisible(false);
+
+			ShellContext.GetInstance().TradingManager.AddModelChangedHandler(new ModelChangedHandler(OnModelChanged));
+
+			isPerformanceVisible = true;
+
+			strategiesTable.BringToFront();
+
+			ProcessHotkeysMenu();
+
+			layout = new AutoTradingLayout();
+
+			layout.Dock = DockStyle.Fill;
+
+			layout.AddStrategyButton.Click += new EventHandler(OnAddStrategyClick);
+			layout.HandleCreated += new EventHandler(OnLayoutHandleCreated);
+			layout.PerformanceTabs.ActionTabItem += new TabItemActionHandler(OnPerformanceTabAction);
+
+			// A built-in docking layout is applied first. A saved dockSettings property, if
+			// present, replaces it later in callBack.
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml(GetDefaultLayout());
+			layout.DockSettings = doc.ChildNodes[0];
+
+			Controls.Add(layout);
+			layout.StrategiesContainer.Controls.Add(strategiesTable);
+
+			strategiesTable.BringToFront();
+			layout.BringToFront();
+
+			// log panel
+			logPanel = new LogPanel(ShellContext.GetInstance());
+			logPanel.TopLevel = false;
+			logPanel.Dock = DockStyle.Fill;
+			logPanel.IsEmbedded = true;
+			logPanel.FormBorderStyle = FormBorderStyle.None;
+			layout.LogContainer.Controls.Add(logPanel);
+			logPanel.Visible = true;
+			logPanel.ShowHeader = false;
+			logPanel.ShowCloseButton = false;
+			logPanel.IsSplitted = false;
+			logPanel.ShowMenu = false;
+			logPanel.AllowSaveSettings = true;
+			logPanel.RegisterInWorkspace = false;
+
+			// trade history panel
+			tradeHistoryPanel = new TradeHistoryPanel(ShellContext.GetInstance());
+			tradeHistoryPanel.TopLevel = false;
+			tradeHistoryPanel.IsStrategyMode = true;
+			tradeHistoryPanel.Dock = DockStyle.Fill;
+			tradeHistoryPanel.IsEmbedded = true;
+			tradeHistoryPanel.FormBorderStyle = FormBorderStyle.None;
+			tradeHistoryPanel.TradeSelected += new TradeSelectedHandler(OnTradeSelected);
+			layout.TradeHistoryContainer.Controls.Add(tradeHistoryPanel);
+			tradeHistoryPanel.Visible = true;
+			tradeHistoryPanel.ShowHeader = false;
+			tradeHistoryPanel.IsLinkedToStrategy = true;
+			tradeHistoryPanel.ShowCloseButton = false;
+			tradeHistoryPanel.IsSplitted = false;
+			tradeHistoryPanel.ShowMenu = false;
+			tradeHistoryPanel.SaveDeafaultSettings(true);
+			tradeHistoryPanel.AllowSaveSettings = true;
+			tradeHistoryPanel.RegisterInWorkspace = false;
+
+			// order book panel
+			orderBookPanel = new OrderBookPanel(ShellContext.GetInstance());
+			orderBookPanel.TopLevel = false;
+			orderBookPanel.IsStrategyMode = true;
+			orderBookPanel.Dock = DockStyle.Fill;
+			orderBookPanel.IsEmbedded = true;
+			orderBookPanel.FormBorderStyle = FormBorderStyle.None;
+			layout.OrderBookContainer.Controls.Add(orderBookPanel);
+			orderBookPanel.Visible = true;
+			orderBookPanel.ShowHeader = false;
+			orderBookPanel.IsLinkedToStrategy = true;
+			orderBookPanel.ShowCloseButton = false;
+			orderBookPanel.IsSplitted = false;
+			orderBookPanel.ShowMenu = false;
+			orderBookPanel.SaveDeafaultSettings(true);
+			orderBookPanel.AllowSaveSettings = true;
+			orderBookPanel.RegisterInWorkspace = false;
+
+			// statistics panel
+			statisticsPanel = new StatisticsPanel(ShellContext.GetInstance(), false);
+			statisticsPanel.TopLevel = false;
+			statisticsPanel.Dock = DockStyle.Fill;
+			statisticsPanel.IsEmbedded = true;
+			statisticsPanel.FormBorderStyle = FormBorderStyle.None;
+			layout.StatisticsContainer.Controls.Add(statisticsPanel);
+			statisticsPanel.Visible = true;
+			statisticsPanel.ShowHeader = false;
+			statisticsPanel.ShowCloseButton = false;
+			statisticsPanel.IsSplitted = false;
+			statisticsPanel.ShowMenu = false;
+			statisticsPanel.AllowSaveSettings = true;
+
+			// backtester panel
+			backtesterPanel = new BacktesterPanel(MainForm.Instance.Workspace, ShellContext.GetInstance(), null, true, true, true);
+			backtesterPanel.TopLevel = false;
+			backtesterPanel.Dock = DockStyle.Fill;
+			backtesterPanel.IsEmbedded = true;
+			backtesterPanel.MaximizedChanged += new EventHandler(OnBacktesterMaximizedChanged);
+			backtesterPanel.Chart.AddIndicatorAddedHandler(new Action<IndicatorRenderer>(OnIndicatorAdded));
+			backtesterPanel.Chart.AddIndicatorRemovedHandler(new Action<IndicatorRenderer>(OnIndicatorRemoved));
+			backtesterPanel.FormBorderStyle = FormBorderStyle.None;
+			layout.PerformanceContainer.Controls.Add(backtesterPanel);
+			backtesterPanel.ShowHeader = false;
+			backtesterPanel.ShowCloseButton = false;
+			backtesterPanel.IsSplitted = false;
+			backtesterPanel.ShowMenu = false;
+			backtesterPanel.HeaderStyle = PanelHeaderStyle.Compact;
+			backtesterPanel.Chart.Model.ModelItemChanged += new ModelItemChangedHandler<ChartChangeType>(OnChartModelChanged);
+			backtesterPanel.Chart.AddRenderersChangedHandler(new VoidHandler(OnChartRenderersChanged));
+			backtesterPanel.SaveDeafaultSettings(true);
+
+			fullscreenButton = new AdvancedButton();
+			fullscreenButton.Size = new Size(100, 21);
+			fullscreenButton.Click += new EventHandler(OnFullscreenClick);
+			fullscreenButton.Style = AdvancedButtonStyle.Default;
+
+			// positions panel
+			positionsPanel = new StrategyPositionsPanel();
+			positionsPanel.TopLevel = false;
+			positionsPanel.Dock = DockStyle.Fill;
+			positionsPanel.IsEmbedded = true;
+			positionsPanel.FormBorderStyle = FormBorderStyle.None;
+			positionsPanel.IsLinkedToStrategy = true;
+			layout.PositionsContainer.Controls.Add(positionsPanel);
+			positionsPanel.Visible = true;
+			positionsPanel.SaveDeafaultSettings(true);
+			positionsPanel.RegisterInWorkspace = false;
+			positionsPanel.ShowToolBar = false;
+
+			// orders panel
+			ordersPanel = new StrategyOrdersPanel();
+			ordersPanel.TopLevel = false;
+			ordersPanel.Dock = DockStyle.Fill;
+			ordersPanel.IsEmbedded = true;
+			ordersPanel.IsLinkedToStrategy = true;
+			ordersPanel.FormBorderStyle = FormBorderStyle.None;
+			layout.OrdersContainer.Controls.Add(ordersPanel);
+			ordersPanel.Visible = true;
+			ordersPanel.SaveDeafaultSettings(true);
+			ordersPanel.RegisterInWorkspace = false;
+			ordersPanel.ShowToolBar = false;
+
+			// The order here is the order in which the sub-panels are localized, themed and
+			// refreshed.
+			subPanels.AddRange(new BasePanel[] { ordersPanel, positionsPanel, backtesterPanel, statisticsPanel, orderBookPanel, tradeHistoryPanel, logPanel });
+
+			SetDefaultSize(1228, 750);
+
+			ApplyAutoScale();
+
+			// The initial call sets the selection state and menu items for an empty or preloaded
+			// table.
+			OnSelectionChanged(null, null);
+
+			ShellContext.GetInstance().TradingManager.GetScriptManager().AddBuildCompletedHandler(new BuildCompletedHandler(OnBuildCompleted));
+		}
+
+		/// <summary>
+		/// The chart's renderer set changed. Any strategy indicator that lost its renderer is drawn
+		/// again. The chart is detached and then reattached so that ShowIndicator sees a fresh
+		/// binding.
+		/// </summary>
+		private void OnChartRenderersChanged()
+		{
+			if (currentStrategy == null)
+				return;
+
+			foreach (Indicator indicator in currentStrategy.GetIndicators())
+			{
+				if (indicator != null && !backtesterPanel.Chart.GetRenderers().Any(renderer => renderer.Indicator == indicator))
+				{
+					currentStrategy.MainChart = null;
+					currentStrategy.MainChart = backtesterPanel.Chart;
+					currentStrategy.ShowIndicator(indicator, false, false);
+				}
+			}
+		}
+
+		private void OnChartModelChanged(ModelItemChange<ChartChangeType> item)
+		{
+			// Only range changes made by the user are stored on the strategy. Changes made while
+			// LoadStrategyChart has the chart suspended are ignored, so loading a chart does not
+			// overwrite the strategy's saved range.
+			if (item.GetChangeType() == ChartChangeType.Range && CurrentStrategy != null && !backtesterPanel.Chart.State.IsSuspended)
+				CurrentStrategy.ChartRange = backtesterPanel.Chart.Model.GetRange();
+		}
+
+		private void OnPerformanceTabAction(AdvancedTabItem tabItem)
+		{
+			OnFullscreenClick(this, EventArgs.Empty);
+		}
+
+		private void OnTradeSelected(TradeRecord item)
+		{
+			TradeHistoryPanel.ShowTrade(item, backtesterPanel.Chart, null);
+			// Tab 0 of the performance tabs is expected to be the chart that the trade is drawn
+			// on.
+			layout.PerformanceTabs.SelectedTabIndex = 0;
+		}
+
+		private void OnBuildCompleted(BuildMode mode, string fileName, string moduleName)
+		{
+			foreach (TableRow row in strategiesTable.Rows)
+			{
+				if (row.Item != null)
+				{
+					AutoTradeItem item = row.Item as AutoTradeItem;
+					if (item != null)
+					{
+						Strategy strategy = item.Strategy;
+						ScriptProject project = ShellContext.GetInstance().TradingManager.GetScriptManager().FindProject(strategy.GetAssemblyPath(), ProjectType.Strategy);
+						if (project != null)
+							string.Compare(project.GetProjectFilePath(), fileName, true);
+					}
+				}
+			}
+		}
+
+		private bool IsConsoleAvailable
+		{
+			get
+			{
+				return consoleMenuItem.Available;
+			}
+			set
+			{
+				consoleMenuItem.Available = value;
+			}
+		}
+
+		private void OnConsoleClick(object sender, EventArgs e)
+		{
+			if (CurrentStrategy != null)
+				StrategyConsole.Open(this, CurrentStrategy);
+		}
+
+		private void OnEditClick(object sender, EventArgs e)
+		{
+			// The project file is opened when a script project exists for the assembly. Otherwise
+			// the assembly path itself is passed to the editor.
+			string path = currentStrategy.GetAssemblyPath();
+			ScriptProject project = ShellContext.GetInstance().TradingManager.GetScriptManager().FindProject(currentStrategy.GetAssemblyPath(), ProjectType.Strategy);
+			if (project != null)
+				path = project.GetProjectFilePath();
+
+			MainForm.Instance.OpenInEditor(path);
+		}
+
+		private void OnLayoutHandleCreated(object sender, EventArgs e)
+		{
+			UpdatePerformanceVisibility();
+		}
+
+		private void OnTableMenuOpening(object sender, CancelEventArgs e)
+		{
+			activeTable = sender as TableControl;
+		}
+
+		private void OnUpdateClick(object sender, EventArgs e)
+		{
+			try
+			{
+				if (CurrentStrategy == null)
+					return;
+
+				// clearStats is bound to the dialog's check box, which starts checked.
+				bool clearStats = true;
+				if (AdvancedMessageBox.Show(
+						Resources.Translate("panels.AutoTradingPanel.Strategy \"{1}\" has been modified. Do you want to reload it?", new string[] { CurrentStrategy.Name }, null),
+						Resources.Translate("panels.AutoTradingPanel.update strategy"),
+						MessageBoxButtons.OKCancel,
+						new List<string> { Resources.Translate("panels.AutoTradingPanel.Apply"), Resources.Translate("panels.AutoTradingPanel.Cancel") },
+						ref clearStats,
+						AdvancedMessageBoxIcon.Question,
+						true,
+						true,
+						Resources.Translate("panels.AutoTradingPanel.Clear stats"),
+						null) == DialogResult.Cancel)
+					return;
+
+				Strategy strategy = CurrentStrategy;
+				TradingManager manager = ShellContext.GetInstance().TradingManager;
+				ScriptProject project = manager.GetScriptManager().FindProject(strategy.GetAssemblyPath(), ProjectType.Strategy);
+				if (project != null)
+				{
+					// The old strategy's properties, running state and report history are captured
+					// before it is removed, because the replacement is built from the rebuilt
+					// assembly.
+					ArrayList properties = strategy.Properties;
+					bool isRunning = strategy.ModuleType == ScriptModuleType.Strategy && strategy.GetTradingState() == TradingState.Running;
+					// The report history is copied into a new list so it stays intact after the
+					// old strategy is removed.
+					List<StatisticItem> reportHistory = new List<StatisticItem>((List<StatisticItem>)strategy.Report.ReportHistory);
+
+					strategiesTable.IsUpdating = true;
+					try
+					{
+						if (isRunning)
+							StartStrategy(strategy);
+
+						manager.RemoveStrategy(strategy);
+
+						Strategy updatedStrategy = manager.AddStrategy(project.GetAssemblyPath(), strategy.InstrumentDescription, strategy.Period, strategy.HistoryType);
+						ArrayList newProperties = updatedStrategy.Properties;
+
+						// Mode is never carried over. Hash-prefixed properties are kept only when
+						// the rebuilt strategy still has them with the same type. i is stepped
+						// back after each removal so no entry is skipped.
+						for (int i = 0; i < properties.Count; i++)
+						{
+							PropertyItem property = (PropertyItem)properties[i];
+							if (property.Name() == "Mode")
+							{
+								properties.RemoveAt(i--);
+							}
+							else if (property.Name().StartsWith("#"))
+							{
+								PropertyItem newProperty = PropertyItem.GetMyProperty(newProperties, property.Name());
+								if (newProperty == null || newProperty.GetPropertyType() != property.GetPropertyType())
+									properties.RemoveAt(i--);
+							}
+						}
+
+						updatedStrategy.callBack(properties);
+
+						if (!clearStats)
+						{
+							strategy.CopyStatisticsTo(updatedStrategy);
+							updatedStrategy.Report.SetReportHistory(reportHistory);
+						}
+
+						manager.NotifyChanged(updatedStrategy, ModelAction.Update, ModelChangeType.State);
+						LoadStrategyChart(currentStrategy);
+						updatedStrategy.Log(Resources.Translate("panels.AutoTradingPanel.Strategy updated succesfully"), false);
+					}
+					finally
+					{
+						strategiesTable.IsUpdating = false;
+					}
+				}
+			}
+			catch (Exception ex) { Utils.Show(ex); }
+		}
+
+		private void OnAddStrategyClick(object sender, EventArgs e)
+		{
+			try
+			{
+				StrategyParamsScreen screen = new StrategyParamsScreen(null, backtesterPanel.Chart);
+				screen.OwnerPanel = UseAsDialogOwner ? this : null;
+				screen.Text = Resources.Translate("screen.StrategyParamsScreen.AddItem");
+				screen.ShowScreen(null, null);
+
+				if (screen.IsAccepted)
+				{
+					screen.ApplyParams(null, null);
+
+					Strategy strategy = screen.Strategy;
+					if (strategy != null)
+						ShellContext.GetInstance().TradingManager.AddStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.HistoryType);
+				}
+			}
+			catch (Exception ex) { Utils.Show(ex); }
+		}
+
+		private void AddStrategy(string strategyName)
+		{
+			TradingManager manager = ShellContext.GetInstance().TradingManager;
+			Strategy strategy = manager.CreateStrategy(strategyName);
+			if (strategy != null)
+			{
+				StrategyParamsScreen screen = new StrategyParamsScreen(strategy, backtesterPanel.Chart);
+				screen.ApplyParams(null, EventArgs.Empty);
+				manager.AddStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.HistoryType);
+			}
+		}
+
+		private void OnImportExportClick(object sender, EventArgs e)
+		{
+			try
+			{
+				if (currentStrategy == null)
+					return;
+
+				bool isExport = sender == exportMenuItem;
+				// Example: a strategy named Alpha exported at 14:05 on 3 March 2024 becomes
+				// Alpha_03_Mar_2024_(14_05).
+				string fileName = currentStrategy.Name + "_" + Utils.GetNow().ToString("dd_MMM_yyyy_(HH_mm)");
+				StrategyFileTransfer.Run(currentStrategy, !isExport, fileName);
+			}
+			catch (Exception ex) { Utils.Show(ex); }
+		}
+
+		private string GetDefaultLayout()
+		{
+			return "<dotnetbarlayout version=\"6\" zorder=\"1,2,4,3\"><docksite size=\"0\" dockingside=\"Top\" originaldocksitesize=\"0\" /><docksite size=\"222\" dockingside=\"Bottom\" originaldocksitesize=\"0\"><dockcontainer orientation=\"1\" w=\"0\" h=\"0\"><barcontainer w=\"734\" h=\"219\"><bar name=\"bar4\" candockleft=\"true\" candockright=\"true\" candocktop=\"true\" candockbottom=\"true\" candockdoc=\"true\" candocktab=\"true\" text=\"Positions\" dockline=\"0\" dockoffset=\"0\" grabhandle=\"8\" menubar=\"false\" stretch=\"true\" style=\"4\" wrapdock=\"false\" wrapfloat=\"true\" tabnav=\"true\" state=\"2\" dockside=\"4\" visible=\"true\" custom=\"true\" canhide=\"false\" imagesize=\"0\" itemsp=\"0\" themes=\"false\" cancust=\"false\" fontname=\"Microsoft Sans Serif\" fontemsize=\"8.25\" fontstyle=\"0\" layout=\"2\" eqbutton=\"false\" seldocktab=\"0\" canautohide=\"false\" autocaptionsync=\"true\"><items><item name=\"dockContainerItem10\" origBar=\"bar9\" origPos=\"0\" pos=\"0\" /><item name=\"dockContainerItem6\" origBar=\"bar5\" origPos=\"0\" pos=\"1\" /><item name=\"dockContainerItem7\" origBar=\"bar6\" origPos=\"0\" pos=\"2\" /><item name=\"dockContainerItem5\" origBar=\"\" origPos=\"-1\" pos=\"3\" /></items></bar></barcontainer></dockcontainer></docksite><docksite size=\"218\" dockingside=\"Left\" originaldocksitesize=\"0\"><dockcontainer orientation=\"1\" w=\"0\" h=\"0\"><barcontainer w=\"215\" h=\"360\"><bar name=\"bar2\" candockleft=\"true\" candockright=\"true\" candocktop=\"true\" candockbottom=\"true\" candockdoc=\"true\" candocktab=\"true\" text=\"Strategies\" dockline=\"0\" dockoffset=\"0\" grabhandle=\"8\" menubar=\"false\" stretch=\"true\" style=\"4\" wrapdock=\"false\" wrapfloat=\"true\" tabnav=\"true\" state=\"2\" dockside=\"1\" visible=\"true\" custom=\"true\" canhide=\"false\" imagesize=\"0\" itemsp=\"0\" themes=\"false\" cancust=\"false\" fontname=\"Microsoft Sans Serif\" fontemsize=\"8.25\" fontstyle=\"0\" layout=\"2\" eqbutton=\"false\" canautohide=\"false\" autocaptionsync=\"true\"><items><item name=\"dockContainerItem3\" origBar=\"\" origPos=\"-1\" pos=\"0\" /></items></bar></barcontainer><barcontainer w=\"215\" h=\"360\"><bar name=\"bar8\" candockleft=\"true\" candockright=\"true\" candocktop=\"true\" candockbottom=\"true\" candockdoc=\"true\" candocktab=\"true\" text=\"Strategy info\" dockline=\"-1\" dockoffset=\"363\" grabhandle=\"8\" menubar=\"false\" stretch=\"true\" style=\"4\" wrapdock=\"false\" wrapfloat=\"true\" tabnav=\"true\" state=\"2\" dockside=\"1\" visible=\"true\" custom=\"true\" canhide=\"false\" imagesize=\"0\" itemsp=\"0\" themes=\"false\" cancust=\"false\" fontname=\"Microsoft Sans Serif\" fontemsize=\"8.25\" fontstyle=\"0\" layout=\"2\" eqbutton=\"false\" canautohide=\"false\" autocaptionsync=\"true\"><items><item name=\"dockContainerItem9\" origBar=\"\" origPos=\"-1\" pos=\"0\" /></items></bar></barcontainer></dockcontainer></docksite><docksite size=\"242\" dockingside=\"Right\" originaldocksitesize=\"0\"><dockcontainer orientation=\"0\" w=\"0\" h=\"0\"><barcontainer w=\"239\" h=\"723\"><bar name=\"bar1\" candockleft=\"true\" candockright=\"true\" candocktop=\"true\" candockbottom=\"true\" candockdoc=\"true\" candocktab=\"true\" text=\"Properties\" dockline=\"999\" dockoffset=\"0\" grabhandle=\"8\" menubar=\"false\" stretch=\"true\" style=\"4\" wrapdock=\"false\" wrapfloat=\"true\" tabnav=\"true\" state=\"2\" dockside=\"2\" visible=\"true\" custom=\"true\" canhide=\"false\" imagesize=\"0\" itemsp=\"0\" themes=\"false\" cancust=\"false\" fontname=\"Microsoft Sans Serif\" fontemsize=\"8.25\" fontstyle=\"0\" layout=\"2\" eqbutton=\"false\" canautohide=\"false\" autocaptionsync=\"true\"><items><item name=\"dockContainerItem1\" origBar=\"\" origPos=\"-1\" pos=\"0\" /></items></bar></barcontainer></dockcontainer></docksite><documents><dockcontainer orientation=\"0\" w=\"0\" h=\"0\"><barcontainer w=\"734\" h=\"501\"><bar name=\"bar7\" candockleft=\"true\" candockright=\"true\" candocktop=\"true\" candockbottom=\"true\" candockdoc=\"true\" candocktab=\"true\" text=\"Performance\" dockline=\"0\" grabhandle=\"8\" menubar=\"false\" stretch=\"true\" style=\"4\" wrapdock=\"false\" wrapfloat=\"true\" tabnav=\"true\" state=\"2\" dockside=\"5\" visible=\"true\" custom=\"true\" canhide=\"false\" imagesize=\"0\" itemsp=\"0\" themes=\"false\" cancust=\"false\" fontname=\"Microsoft Sans Serif\" fontemsize=\"8.25\" fontstyle=\"0\" layout=\"2\" eqbutton=\"false\" showtab=\"true\" seldocktab=\"1\" canautohide=\"false\" autocaptionsync=\"true\"><items><item name=\"dockContainerItem8\" origBar=\"\" origPos=\"-1\" pos=\"0\" /><item name=\"dockContainerItem4\" origBar=\"bar3\" origPos=\"0\" pos=\"1\" /></items></bar></barcontainer></dockcontainer></documents><bars /></dotnetbarlayout>";
+		}
+
+		private void OnSelectionChanged(object sender, EventArgs e)
+		{
+			// Selection events may come from another thread. They are marshalled onto the layout's
+			// UI thread before any control is touched.
+			if (layout != null && layout.InvokeRequired)
+			{
+				layout.BeginInvoke(new EventHandler(OnSelectionChanged), sender, e);
+				return;
+			}
+
+			Strategy selected = null;
+			if (strategiesTable.SelectedItems.Count > 0)
+				selected = ((AutoTradeItem)strategiesTable.SelectedItems[0]).Strategy;
+
+			CurrentStrategy = selected;
+			UpdatePerformanceVisibility();
+			UpdateMenuItems(CurrentStrategy);
+
+			if (CurrentStrategy != null)
+			{
+				InfoIcon infoIcon = strategiesTable.tableColumns[0].Icon as InfoIcon;
+				if (infoIcon != null)
+				{
+					string[] lines = new string[]
+					{
+						Resources.Translate("property.Name") + ": " + CurrentStrategy.Name,
+						Resources.Translate("property.Comments") + ": " + CurrentStrategy.GetComments(),
+						Resources.Translate("property.Copyrights") + ": " + CurrentStrategy.GetCopyright(),
+						Resources.Translate("property.Company") + ": " + CurrentStrategy.GetCompany(),
+						Resources.Translate("property.Author") + ": " + CurrentStrategy.GetAuthor(),
+						Resources.Translate("builder.mainform.version") + ": " + CurrentStrategy.GetVersion()
+					};
+					infoIcon.ToolTipText = string.Join(Environment.NewLine, lines);
+				}
+			}
+
+			strategiesTable.Redraw();
+		}
+
+		private void LoadStrategyChart(Strategy strat)
+		{
+			if (strat == null || backtesterPanel == null)
+				return;
+
+			Instrument instrument = ShellContext.GetInstance().TradingManager.GetInstruments().GetByDescription(strat.InstrumentDescription);
+
+			if (instrument != null)
+			{
+				// The chart is suspended while instrument, period, time frame and range are set
+				// one after another, so the intermediate states do not trigger range tracking in
+				// OnChartModelChanged. Errors leave the chart as it was, and the finally block
+				// always resumes it.
+				backtesterPanel.Chart.State.IsSuspended = true;
+				try
+				{
+					backtesterPanel.Chart.Model.SetInstrument(instrument);
+					backtesterPanel.Chart.Model.SetPeriod(strat.ChartPeriod);
+					backtesterPanel.Chart.Model.SetTimeFrame(strat.TimeFrameInfo.WithPeriod(strat.Period, instrument.DefaultChartHistoryType));
+					// A strategy with no saved range falls back to a range derived from the time
+					// frame's period.
+					backtesterPanel.Chart.Model.SetRange(strat.ChartRange ?? ChartRange.FromPeriod(backtesterPanel.Chart.Model.GetTimeFrame().GetPeriod()));
+				}
+				catch
+				{
+				}
+				finally
+				{
+					backtesterPanel.Chart.State.IsSuspended = false;
+				}
+			}
+
+			// The strategy is bound and the chart reloaded even when its instrument cannot be
+			// found.
+			backtesterPanel.Chart.SetStrategy(strat);
+			backtesterPanel.Chart.Reload(false, false, false);
+		}
+
+		private void OnClearStatsClick(object sender, EventArgs e)
+		{
+			CurrentStrategy.ClearTradinsStatusHistory();
+			RefreshCurrentStrategy();
+		}
+
+		/// <summary>
+		/// The forced reassignment rebuilds the chart, indicators and sub-panels for the current
+		/// strategy without changing the selection.
+		/// </summary>
+		private void RefreshCurrentStrategy()
+		{
+			forceUpdate = true;
+			CurrentStrategy = currentStrategy;
+			forceUpdate = false;
+		}
+
+		/// <summary>
+		/// Runs the strategy only when it is stopped. The stop request flag is cleared first.
+		/// </summary>
+		private void RunStrategyItem(AutoTradeItem autoTradeItem)
+		{
+			if (autoTradeItem.Strategy.GetTradingState() == TradingState.Stopped)
+			{
+				autoTradeItem.IsStopRequested = false;
+				TryRunStrategy(autoTradeItem);
+			}
+			autoTradeItem.Row.Refresh(autoTradeItem);
+		}
+
+		/// <summary>
+		/// Takes the stop path only for a running strategy. StartStrategy is the routine that sets
+		/// status 0 and requests a stop.
+		/// </summary>
+		private void StartStrategyItem(AutoTradeItem autoTradeItem)
+		{
+			if (autoTradeItem.Strategy.GetTradingState() == TradingState.Running)
+			{
+				TryStartStrategy(autoTradeItem);
+				autoTradeItem.IsStopRequested = true;
+			}
+			autoTradeItem.Row.Refresh(autoTradeItem);
+			autoTradeItem.Row.Refresh(autoTradeItem);
+		}
+
+		public void OnRemoveStrategyClick()
+		{
+			try
+			{
+				if (strategiesTable != null)
+				{
+					DialogResult result = AdvancedMessageBox.Show(
+						Resources.Translate("panel.AutoTrading.AdvancedMessageBox.RemoveAssurance") + " \"" + CurrentStrategy.Name + "\"?\n" + Resources.Translate("panel.AutoTrading.AdvancedMessageBox.RemoveAssurance.DataLost") + "!",
+						"Confirmation",
+						MessageBoxButtons.YesNo,
+						AdvancedMessageBoxIcon.None,
+						true,
+						null,
+						null,
+						true,
+						"",
+						MessageBoxCheckMode.None);
+
+					// Both No and Cancel mean keep the strategy. The row itself is removed later
+					// through the model's Remove notification.
+					if (result == DialogResult.No || result == DialogResult.Cancel)
+						return;
+
+					ShellContext.GetInstance().TradingManager.RemoveStrategy(CurrentStrategy);
+				}
+			}
+			catch (Exception ex) { Utils.Show(ex); }
+		}
+
+		private void OnModelChanged(object sender, ModelAction action, object element, ModelChangeType changesType)
+		{
+			try
+			{
+				// Only strategy changes that are not macros are handled. Every other model element
+				// is ignored.
+				if (strategiesTable == null || !(element is Strategy))
+					return;
+
+				Strategy strategy = (Strategy)element;
+
+				if (strategy.IsMacro())
+					return;
+
+				AutoTradeItem item;
+				switch (action)
+				{
+					case ModelAction.Add:
+						item = new AutoTradeItem(ShellContext.GetInstance().GetDataProvider(), strategy);
+
+						TableRow row = strategiesTable.AddItem(item);
+						if (row != null)
+							SetupRowButtons(row);
+
+						// A newly added strategy is selected only when nothing else is selected
+						// yet.
+						if (strategiesTable.SelectedRows.Count == 0)
+						{
+							strategiesTable.SelectRow(row);
+							strategiesTable.ScrollToSelected();
+						}
+						break;
+
+					case ModelAction.Remove:
+						RemoveStrategyRows(strategy);
+						break;
+
+					case ModelAction.Update:
+						// Statistics updates refresh the totals and rebuild the selected
+						// strategy's view. Other updates refresh only that strategy's row.
+						if (changesType == ModelChangeType.Statistics)
+						{
+							UpdateTotal();
+							RefreshCurrentStrategy();
+						}
+						else
+						{
+							item = FindItem(strategy);
+							if (item != null)
+							{
+								TableRow foundRow = strategiesTable.FindRow(item.ItemId);
+								if (foundRow != null)
+								{
+									foundRow.updateItem(item);
+									// The chart is reloaded only when the changed strategy's row
+									// is the selected one and its instrument or time frame
+									// changed.
+									if (changesType == ModelChangeType.Instrument || changesType == ModelChangeType.TimeFrame)
+										if (strategiesTable.SelectedRows.Contains(foundRow))
+											LoadStrategyChart(currentStrategy);
+								}
+
+								if (changesType == ModelChangeType.State)
+									UpdateMenuItems(strategy);
+							}
+						}
+						break;
+
+					case ModelAction.Reload:
+						if (strategy == currentStrategy && backtesterPanel != null)
+						{
+							try
+							{
+								RemoveStrategyRenderers();
+							}
+							catch (Exception ex) { Utils.Show(ex); }
+						}
+						break;
+				}
+			}
+			catch (Exception ex) { Utils.Show(ex); }
+		}
+
+		private void UpdateMenuItems(Strategy strategy)
+		{
+			if (strategy == null || strategy != currentStrategy)
+				return;
+
+			// Status 0 enables import and export. Status 2 disables them but keeps the console
+			// available. Any other status leaves the items as they are.
+			if (strategy.GetStatus() == 0)
+			{
+				importMenuItem.Enabled = true;
+				exportMenuItem.Enabled = true;
+				consoleMenuItem.Enabled = IsConsoleAvailable;
+				return;
+			}
+
+			if (strategy.GetStatus() == 2)
+			{
+				importMenuItem.Enabled = false;
+				exportMenuItem.Enabled = false;
+				consoleMenuItem.Enabled = true;
+			}
+		}
+
+		private void OnCellClick(TableItem item, int index)
+		{
+			if (strategiesTable == null)
+				return;
+
+			AutoTradeItem autoTradeItem = item as AutoTradeItem;
+			if (autoTradeItem == null)
+				return;
+
+			// Cell indices follow the column setup in jbInit: 1 opens the properties popup, 2
+			// toggles run or stop, 3 opens the action menu, 4 removes the strategy.
+			if (index == 1)
+			{
+				CurrentStrategy = autoTradeItem.Strategy;
+				Rectangle bounds = strategiesTable.RectangleToScreen(autoTradeItem.Row.Cells[index, true].Bounds);
+				StrategyPropertiesPopup.Show(autoTradeItem.Strategy, new Point(bounds.X, bounds.Bottom), this);
+			}
+			else if (index == 2)
+			{
+				CurrentStrategy = autoTradeItem.Strategy;
+				// The button image and name colour switch right away, before the state change
+				// takes effect, so the row reflects the click at once.
+				if (autoTradeItem.Strategy.GetTradingState() == TradingState.Stopped)
+				{
+					autoTradeItem.Row.Cells[index, true].Button.Image = stopImage;
+					autoTradeItem.Row.Cells[index, true].Button.HoverImage = stopHoverImage;
+					autoTradeItem.Row.Cells[0, true].ForeColor = ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
+					RunStrategyItem(autoTradeItem);
+				}
+				else if (autoTradeItem.Strategy.GetTradingState() == TradingState.Running)
+				{
+					StartStrategyItem(autoTradeItem);
+					autoTradeItem.Row.Cells[index, true].Button.Image = startImage;
+					autoTradeItem.Row.Cells[index, true].Button.HoverImage = startHoverImage;
+					autoTradeItem.Row.Cells[0, true].ForeColor = ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor;
+				}
+			}
+			else if (index == 3)
+			{
+				CurrentStrategy = autoTradeItem.Strategy;
+
+				// Edit is available only when a source file is found for the assembly. Update is
+				// available only when the strategy reports an update.
+				editMenuItem.Enabled = !string.IsNullOrEmpty(MainForm.FindSourceFile(currentStrategy.GetAssemblyPath()));
+				updateMenuItem.Enabled = currentStrategy.HasUpdate;
+
+				Rectangle bounds = strategiesTable.RectangleToScreen(autoTradeItem.Row.Cells[index, true].Bounds);
+				ItemsMenu.Show(new Point(bounds.X, bounds.Bottom));
+			}
+			else if (index == 4)
+			{
+				OnRemoveStrategyClick();
+			}
+		}
+
+		private void SetupRowButtons(TableRow row)
+		{
+			AutoTradeItem item = row.Item as AutoTradeItem;
+			if (item == null)
+				return;
+
+			row.Cells[0, true].ForeColor = item.Strategy.GetStatus() == 0
+				? ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor
+				: ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
+
+			// Every row button uses the same offset of 174.
+			var button = new CellButton
+			{
+				Offset = 174,
+				Image = settingsImage,
+				HoverImage = settingsHoverImage
+			};
+			row.Cells[1, true].Button = button;
+			row.Cells[1, true].IsButtonCell = true;
+
+			button = new CellButton
+			{
+				Offset = 174,
+				Image = item.Strategy.GetStatus() == 0 ? startImage : stopImage,
+				HoverImage = item.Strategy.GetStatus() == 0 ? startHoverImage : stopHoverImage
+			};
+			row.Cells[2, true].Button = button;
+			row.Cells[2, true].IsButtonCell = true;
+
+			button = new CellButton
+			{
+				Offset = 174,
+				Image = moreActionImage,
+				HoverImage = moreActionHoverImage
+			};
+			row.Cells[3, true].Button = button;
+			row.Cells[3, true].IsButtonCell = true;
+
+			button = new CellButton
+			{
+				Offset = 174,
+				Image = removeImage,
+				HoverImage = removeHoverImage
+			};
+			row.Cells[4, true].Button = button;
+			row.Cells[4, true].IsButtonCell = true;
+		}
+
+		private void TryRunStrategy(AutoTradeItem item)
+		{
+			try
+			{
+				if (item == null || item.Strategy == null)
+					return;
+
+				RunStrategy(item.Strategy);
+			}
+			catch (Exception ex) { Utils.Show(ex); }
+		}
+
+		private void TryStartStrategy(AutoTradeItem item)
+		{
+			try
+			{
+				if (item == null || item.Strategy == null)
+					return;
+
+				StartStrategy(item.Strategy);
+			}
+			catch (Exception ex) { Utils.Show(ex); }
+		}
+
+		/// <summary>
+		/// Strategies are matched by reference, not by equality.
+		/// </summary>
+		private AutoTradeItem FindItem(object obj)
+		{
+			var items = new List<AutoTradeItem>();
+			for (int i = 0; i < strategiesTable.Rows.Count; i++)
+			{
+				if (strategiesTable.Rows[i].Item != null)
+					items.Add(strategiesTable.Rows[i].Item as AutoTradeItem);
+			}
+
+			foreach (AutoTradeItem item in items)
+			{
+				if ((object)item.Strategy == obj)
+					return item;
+			}
+
+			return null;
+		}
+
+		private void OnFullscreenClick(object sender, EventArgs e)
+		{
+			if (backtesterPanel != null && CurrentStrategy != null)
+				backtesterPanel.IsMaximized = true;
+		}
+
+		private void OnBacktesterMaximizedChanged(object sender, EventArgs e)
+		{
+			if (fullscreenButton != null && backtesterPanel != null)
+				fullscreenButton.Visible = !backtesterPanel.IsMaximized;
+		}
+
+		/// <summary>
+		/// An indicator added with no strategy selected waits in pendingIndicators until the next
+		/// selection picks it up.
+		/// </summary>
+		private void OnIndicatorAdded(IndicatorRenderer renderer)
+		{
+			if (renderer == null)
+				return;
+
+			if (currentStrategy != null)
+			{
+				currentStrategy.IndicatorsInfo.Add(new IndicatorInfo { Indicator = renderer.Indicator, Properties = renderer.Properties });
+				return;
+			}
+
+			pendingIndicators.Add(new IndicatorInfo { Indicator = renderer.Indicator, Properties = renderer.Properties });
+		}
+
+		private void OnIndicatorRemoved(IndicatorRenderer renderer)
+		{
+			if (renderer == null)
+				return;
+
+			IndicatorInfo info = currentStrategy == null
+				? null
+				: currentStrategy.IndicatorsInfo.FirstOrDefault(indicatorInfo => indicatorInfo.Indicator == renderer.Indicator);
+
+			if (info != null)
+				currentStrategy.IndicatorsInfo.Remove(info);
+		}
+
+		/// <summary>
+		/// Removes only the renderers that belong to the selected strategy's own indicators. The
+		/// user's chart indicators stay.
+		/// </summary>
+		private void RemoveStrategyRenderers()
+		{
+			if (backtesterPanel == null)
+				return;
+
+			List<Renderer> renderers = backtesterPanel.Chart.GetRenderers()
+				.Where(renderer => currentStrategy.GetIndicators().Contains(renderer.Indicator))
+				.ToList();
+
+			if (renderers != null)
+			{
+				for (int i = 0; i < renderers.Count; i++)
+					backtesterPanel.Chart.RemoveRenderer(renderers[i], true, true, false);
+			}
+		}
+
+		private void OnStrategyOpenOrder(StrategyTrader sender, OpenOrderMessage message)
+		{
+			if (ordersPanel == null)
+			{
+				Utils.Show("AutoTradingPanel::selectedStrategy_AddOrderEvent::Reason:ordersPanel == null");
+				return;
+			}
+
+			ordersPanel.AddOrder(sender, message);
+		}
+
+		private void OnStrategyPosition(StrategyTrader sender, PositionMessage message)
+		{
+			positionsPanel.AddPosition(sender, message);
+		}
+
+		public void UpdateTabTitles()
+		{
+			try
+			{
+				// The tab positions 0 to 4 are fixed to positions, trades, orders, order book and
+				// logs. Any failure here is ignored so that the periodic refresh keeps going.
+				layout.BottomTabs.TabItems[0].Text = Resources.Translate("panel.positions") + positionsPanel.MainTable.CountText;
+				layout.BottomTabs.TabItems[1].Text = Resources.Translate("Panels.BackTester.tradesTabItem") + tradeHistoryPanel.MainTable.CountText;
+				layout.BottomTabs.TabItems[2].Text = Resources.Translate("panel.orders") + ordersPanel.MainTable.CountText;
+				layout.BottomTabs.TabItems[3].Text = Resources.Translate("Panels.BackTester.ordersTabItem") + orderBookPanel.MainTable.CountText;
+				layout.BottomTabs.TabItems[4].Text = Resources.Translate("Panels.BackTester.logsTabItem") + logPanel.MainTable.CountText;
+				layout.BottomTabs.Refresh();
+			}
+			catch
+			{
+			}
+		}
+
+		private void RemoveStrategyRows(Strategy strat)
+		{
+			try
+			{
+				if (strategiesTable == null || strat == null)
+					return;
+
+				var itemsToRemove = new List<AutoTradeItem>();
+				var items = new List<AutoTradeItem>();
+
+				for (int i = 0; i < strategiesTable.Rows.Count; i++)
+				{
+					if (strategiesTable.Rows[i].Item != null)
+						items.Add(strategiesTable.Rows[i].Item as AutoTradeItem);
+				}
+
+				for (int i = 0; i < items.Count; i++)
+				{
+					if (items[i].Strategy != null && items[i].Strategy == strat)
+						itemsToRemove.Add(items[i]);
+				}
+
+				for (int i = 0; i < itemsToRemove.Count; i++)
+					strategiesTable.RemoveItem(itemsToRemove[i].ItemId);
+
+				// Marks the removal so that the next visibility update un-maximizes the
+				// backtester.
+				strategyRemoved = true;
+			}
+			catch (Exception ex) { Utils.Show(ex); }
+		}
+
+		protected override void OnShown(EventArgs e)
+		{
+			base.OnShown(e);
+			strategiesTable.Focus();
+		}
+
+		protected override void OnClosing(CancelEventArgs e)
+		{
+			base.OnClosing(e);
+
+			// The warning can be turned off through the dialog's check box, which is bound by ref
+			// to the global setting.
+			if (Utils.ConfirmCloseWithRunningStrategies)
+			{
+				bool hasRunningStrategy = false;
+				for (int i = 0; i < strategiesTable.Rows.Count; i++)
+				{
+					AutoTradeItem autoTradeItem = strategiesTable.Rows[i].Item as AutoTradeItem;
+					if (autoTradeItem != null && autoTradeItem.Strategy != null && autoTradeItem.Strategy.GetTradingState() == TradingState.Running)
+					{
+						hasRunningStrategy = true;
+						break;
+					}
+				}
+
+				if (hasRunningStrategy && AdvancedMessageBox.Show(
+						Resources.Translate("panels.AutoTradingPanel.warnRunningStrategy"),
+						Text,
+						MessageBoxButtons.OKCancel,
+						ref Utils.ConfirmCloseWithRunningStrategies,
+						AdvancedMessageBoxIcon.Warning,
+						null,
+						true) != DialogResult.OK)
+				{
+					e.Cancel = true;
+				}
+			}
+
+			// A maximized backtester is restored before the panel actually closes.
+			if (!e.Cancel && backtesterPanel != null && backtesterPanel.IsMaximized)
+				backtesterPanel.IsMaximized = false;
+		}
+
+		#region AutoTrading
+		/// <summary>
+		/// This sets status 0, flags a stop request, notifies listeners and posts a stopped
+		/// notification. Update and ToggleStrategy use it to halt a strategy.
+		/// </summary>
+		public static void StartStrategy(Strategy strat)
+		{
+			try
+			{
+				strat.SetStatus(0);
+				strat.SetStopRequested(true);
+				ShellContext.GetInstance().TradingManager.NotifyChanged(strat, ModelAction.Update, ModelChangeType.State);
+
+				List<MessagePart> messageParts = new List<MessagePart>
+				{
+					new MessagePart("'" + strat.Name + "' ", MessagePartType.Text, MessagePartStyle.Normal),
+					new MessagePart("panels.AutoTradingPanel.HasBeenStopped", MessagePartType.ResourceKey, MessagePartStyle.Bold)
+				};
+
+				List<MessagePart> buttons = new List<MessagePart>
+				{
+					new MessagePart(strat.IsMacro() ? "panels.AutoTradingPanel.StopMacros" : "panels.AutoTradingPanel.StopStrategy", MessagePartType.ResourceKey, MessagePartStyle.Normal)
+				};
+
+				NotificationCenter.Instance.Post(new Notification(buttons, messageParts, NotificationType.StrategyStopped));
+			}
+			catch (Exception ex) { Utils.Show(ex); }
+		}
+
+		public static void ToggleStrategy(Strategy strat)
+		{
+			if (strat.GetStatus() == 0)
+			{
+				RunStrategy(strat);
+				return;
+			}
+
+			StartStrategy(strat);
+		}
+
+		public static void RunStrategy(Strategy strat)
+		{
+			try
+			{
+				// A permission check can block the run. In that case no state changes and no
+				// notification is posted.
+				if (!TradingPermissions.CanRun(strat))
+					return;
+
+				List<MessagePart> messageParts = new List<MessagePart>
+				{
+					new MessagePart("'" + strat.Name + "' ", MessagePartType.Text, MessagePartStyle.Normal),
+					new MessagePart("panels.AutoTradingPanel.HasBeenStarted", MessagePartType.ResourceKey, MessagePartStyle.Bold)
+				};
+
+				if (strat.IsMacro() && strat.InstrumentDescription != null)
+					messageParts.Add(new MessagePart("(" + strat.InstrumentDescription.InstrumentName + ")", MessagePartType.Text, MessagePartStyle.Normal));
+
+				List<MessagePart> buttons = new List<MessagePart>
+				{
+					new MessagePart(strat.IsMacro() ? "panels.AutoTradingPanel.RunMacros" : "panels.AutoTradingPanel.RunStrategy", MessagePartType.ResourceKey, MessagePartStyle.Normal)
+				};
+
+				NotificationCenter.Instance.Post(new Notification(buttons, messageParts, NotificationType.StrategyStarted));
+
+				// The Reload notification comes before the status change, so listeners can drop
+				// the old renderers. Init then runs on the work queue, off the UI thread.
+				ShellContext.GetInstance().TradingManager.NotifyChanged(strat, ModelAction.Reload, ModelChangeType.State);
+				strat.SetStatus(2);
+				WorkQueue.Enqueue(new WaitCallback(InitStrategy), strat);
+				ShellContext.GetInstance().TradingManager.NotifyChanged(strat, ModelAction.Update, ModelChangeType.State);
+			}
+			catch (Exception ex) { Utils.Show(ex); }
+		}
+
+		private static void InitStrategy(object obj)
+		{
+			try
+			{
+				Strategy strat = obj as Strategy;
+				if (strat == null)
+					return;
+
+				// The status is set to 2 again on the worker, right before Init.
+				strat.SetStatus(2);
+				strat.Init(true);
+			}
+			catch (Exception ex) { Utils.Show(ex); }
+		}
+		#endregion
+
+		public static void ApplyStrategyProperties(Strategy strat, ArrayList properties)
+		{
+			if (strat == null || properties == null)
+				return;
+
+			PropertyItem propertiesItem = null;
+			propertiesItem = PropertyItem.GetMyProperty(properties, "TFInfo");
+			if (propertiesItem != null && propertiesItem.GetValue() is TimeFrameSettings)
+			{
+				var timeFrame = (TimeFrameSettings)propertiesItem.GetValue();
+
+				// A time frame value is expanded into separate hidden key and chart-type
+				// properties and a Period property, which the strategy's callBack reads.
+				var property = new PropertyItem("AdditionalKey", timeFrame.GetAdditionalKey(), 3, "property.hidden");
+				properties.Add(property);
+
+				property = new PropertyItem("ChartDataType", (int)timeFrame.GetChartDataType(), 0, "property.hidden");
+				properties.Add(property);
+
+				property = new PropertyItem("Period", timeFrame.GetPeriod(), 58, "property.appearance");
+				properties.Add(property);
+			}
+
+			propertiesItem = PropertyItem.GetMyProperty(properties, "Symbol");
+
+			// When the symbol changes, the history type is taken from that instrument and the
+			// current period is kept.
+			if (propertiesItem != null)
+				strat.TimeFrameInfo = strat.TimeFrameInfo
+					.WithPeriod(strat.TimeFrameInfo.GetPeriod(), ShellContext.GetInstance().TradingManager.GetHistoryType(propertiesItem.GetValue() as InstrumentDescription));
+
+			strat.callBack(properties);
+		}
+
+		public static ArrayList GetStrategyProperties(Strategy strat)
+		{
+			var exposedProperties = new ArrayList();
+
+			PropertyItem item = null;
+			ArrayList tempProperties = strat.Properties;
+
+			// Every property is first put into the input category. Account and Symbol are then
+			// moved to the main parameters group.
+			for (int i = 0; i < tempProperties.Count; i++)
+				((PropertyItem)tempProperties[i]).SetCategory("2_input");
+
+			for (int i = 0; i < tempProperties.Count; i++)
+			{
+				PropertyItem property = (PropertyItem)tempProperties[i];
+				// Hidden properties and Period are never shown, because Period is edited through
+				// the combined time frame item.
+				if (property.GetMyPanelsCategory() == "property.hidden")
+					continue;
+
+				if (property.Name() == "Period")
+					continue;
+
+				if (property.Name() == "Account")
+				{
+					property.SetCategory("6_main_params");
+					property.SetDisplayName(Resources.Contains("property." + property.Name()) ? Resources.Translate("property." + property.Name()) : property.Name());
+
+					if (property.Name() == "Account" && (Resources.IsHidden("builder.panel.properties.Account") || ShellContext.GetInstance().TradingManager.IsOffline()))
+						property.Enabled = false;
+				}
+
+				if (property.Name() == "Symbol")
+				{
+					property.SetCategory("6_main_params");
+					// Symbol gets an empty list of possible values.
+					IEnumerable<string> values = new List<string>();
+					property.SetPossibleValues(values.ToArray());
+					property.SetDisplayName(Resources.Contains("property." + property.Name()) ? Resources.Translate("property." + property.Name()) : property.Name());
+				}
+
+				exposedProperties.Add(property);
+			}
+
+			var timeFrameProperties = new ArrayList();
+			// The time frame goes out as a single TFInfo item. ApplyStrategyProperties splits it
+			// back into separate properties.
+			item = new PropertyItem("TFInfo", strat.TimeFrameInfo, 175, "property.General");
+			item.SetDisplayName(Resources.Translate("property.Time Frame"));
+			item.SortIndex = 10;
+			timeFrameProperties.Add(item);
+
+			for (int i = 0; i < timeFrameProperties.Count; i++)
+				((PropertyItem)timeFrameProperties[i]).SetCategory("6_main_params");
+
+			exposedProperties.AddRange(timeFrameProperties);
+
+			return exposedProperties;
+		}
+
+		public static bool IsStrategyTrading(Strategy strat, object trading)
+		{
+			if (trading == null || strat == null)
+				return false;
+
+			Order order = trading as Order;
+			if (order != null)
+			{
+				// An order is matched by its comment first. The strategy id is used only when the
+				// comment is empty.
+				string key = order.GetComment();
+				if (string.IsNullOrEmpty(key))
+					key = order.GetStrategyId();
+
+				return strat.Contains(key);
+			}
+
+			Position position = trading as Position;
+			if (position != null)
+				return strat.Contains(position.GetStrategyId())
+					|| position.GetParentId() != "-1" && strat.Contains(position.GetParentId());
+
+			Trade trade = trading as Trade;
+			return trade != null && strat.Contains(trade.StrategyId);
+		}
+
+		static AutoTradingPanel()
+		{
+			// The default-strategy switch is read once from the resources. It is on only when the
+			// text is exactly true.
+			addDefaultStrategy = Resources.Translate("panels.AutoTradingPanel.IsAddDefaultStrategy") == "true";
+		}
+
+		private static bool addDefaultStrategy;
+
+		private Image settingsImage;
+		private Image settingsHoverImage;
+		private Image startImage;
+		private Image startHoverImage;
+		private Image stopImage;
+		private Image stopHoverImage;
+		private Image moreActionImage;
+		private Image moreActionHoverImage;
+		private Image removeImage;
+		private Image removeHoverImage;
+
+		private ToolStripMenuItem editMenuItem;
+		private ToolStripMenuItem updateMenuItem;
+		private ToolStripMenuItem clearStatsMenuItem;
+		private ToolStripMenuItem importMenuItem;
+		private ToolStripMenuItem exportMenuItem;
+		private ToolStripMenuItem consoleMenuItem;
+
+		/// <summary>
+		/// The strategies.
+		/// </summary>
+		private TableControl strategiesTable;
+
+		private bool isPerformanceVisible;
+
+		private AutoTradingLayout layout;
+
+		private StrategyPositionsPanel positionsPanel;
+		private StrategyOrdersPanel ordersPanel;
+		private LogPanel logPanel;
+		private TradeHistoryPanel tradeHistoryPanel;
+		private OrderBookPanel orderBookPanel;
+		private StatisticsPanel statisticsPanel;
+		private BacktesterPanel backtesterPanel;
+
+		private AdvancedButton fullscreenButton;
+
+		private List<BasePanel> subPanels;
+
+		private Strategy currentStrategy;
+
+		private bool strategyRemoved;
+
+		private List<IndicatorInfo> pendingIndicators;
+
+		private bool themeSubPanels;
+
+		private TableControl activeTable;
+
+		private bool forceUpdate;
+	}
+}

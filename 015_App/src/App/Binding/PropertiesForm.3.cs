@@ -1,0 +1,1111 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using LorbeVik.Cache.Instruments;
+using __n0ead150e3e23c56e268780c2;
+using __n3008c09e64ffbb286ccb09ac;
+using __n87f25a92f642ed04df4e8b0e;
+using __n8c5b6dd995a3d339545ee70d;
+using __nace610bb5dc23c8bbc321a66;
+using __nb985e63faa0fe00bef309a82;
+using __ne232d7667f2d64a2a71181af;
+using Actions;
+using App.ConnectionSetup;
+using App.Grid;
+using App.Trading.Ui;
+using bj;
+using ControlLayout;
+using GridCellEditors;
+using OrderFormatting;
+using Timing;
+
+namespace App.Binding
+{
+	public partial class PropertiesForm : AdvancedForm
+	{
+		/// <summary>
+		/// Builds the editor for one setting, chosen by prop.GetFieldType(). The control it returns
+		/// always carries a BindingRelation in Tag, the theme's label color, the tooltip and
+		/// prop.GetName() as its Name. Field types with no case get a label that shows the type
+		/// number, so a new type shows up plainly and does not throw.
+		/// </summary>
+		public static Control CreateControl(ConnectionField prop, ArrayList properties, UpdateRelationHandler updateRelationFunc, Action<ConnectionField> valueChangedFunc)
+		{
+			Control control = null;
+			object obj = prop.GetValue();
+			object[] array = prop.GetParams();
+			// Set by the instrument cases when nothing could be resolved. It is read only after
+			// the shared setup at the end, so that HandleInstrumentsChanged sees a control that
+			// already has its Tag.
+			bool flag = false;
+			switch (prop.GetFieldType())
+			{
+			case 3:
+				control = new AdvancedTextBox();
+				control.Text = ((obj != null) ? obj.ToString() : string.Empty);
+				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
+				if (Localization.Contains(prop.GetName() + ".watermark"))
+				{
+					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetName() + ".watermark");
+				}
+				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.Contains(prop.GetTitle() + ".watermark"))
+				{
+					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetTitle() + ".watermark");
+				}
+				// This number marks no maximum; only a real limit becomes MaxLength. For example,
+				// a maximum of 64 allows 64 characters. A fractional maximum is truncated by the
+				// int cast.
+				if (prop.GetMaximum() != 999999999.0)
+				{
+					((AdvancedTextBox)control).MaxLength = (int)prop.GetMaximum();
+				}
+				((AdvancedTextBox)control).TextChanged += new EventHandler(HandleTextValidating);
+				break;
+			case 50:
+				control = new AdvancedTextBox();
+				((AdvancedTextBox)control).PasswordChar = '●';
+				if (obj != null)
+				{
+					control.Text = obj.ToString();
+				}
+				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
+				if (Localization.Contains(prop.GetName() + ".watermark"))
+				{
+					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetName() + ".watermark");
+				}
+				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.Contains(prop.GetTitle() + ".watermark"))
+				{
+					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetTitle() + ".watermark");
+				}
+				((AdvancedTextBox)control).TextChanged += new EventHandler(HandleTextValidating);
+				break;
+			case 200:
+			{
+				NumericEditorHost numericHost = new NumericEditorHost();
+				control = numericHost;
+				numericHost.Numeric.Minimum = (decimal)prop.GetMinimum();
+				numericHost.Numeric.Maximum = (decimal)prop.GetMaximum();
+				numericHost.Numeric.DecimalPlaces = prop.GetDecimalPlaces();
+				numericHost.Numeric.Increment = (decimal)prop.GetIncrement();
+				numericHost.Numeric.AllowMinus = prop.AllowMinus;
+				ToolTipService.GetInstance().SetToolTip(numericHost.Numeric, prop.ToolTip, false, false);
+				// Only a Func<decimal> in the first option is used, as the host's value provider;
+				// other option types are ignored.
+				if (prop.Options != null && prop.Options.Length != 0)
+				{
+					object obj2 = prop.Options[0];
+					Func<decimal> func = obj2 as Func<decimal>;
+					if (func != null)
+					{
+						numericHost.ValueProvider = func;
+					}
+				}
+				// A value that cannot be converted to decimal is logged and the numeric keeps its
+				// default. The editor is still returned.
+				try
+				{
+					AdvancedNumeric.SetNumericValue(numericHost.Numeric, Convert.ToDecimal(prop.GetValue()));
+				}
+				catch (Exception ex)
+				{
+					Utils.LogException(ex);
+				}
+				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
+				numericHost.Numeric.ValueChanged += new EventHandler(HandleNumericValueChanged);
+				break;
+			}
+			case 1:
+			case 190:
+			case 203:
+			case 223:
+			{
+				AdvancedNumeric number = null;
+				// Type 190 with options becomes a numeric with preset buttons. Every option must
+				// be convertible to decimal, or Convert.ToDecimal throws and the dialog fails.
+				if (prop.GetFieldType() == 190 && prop.Options != null && prop.Options.Length != 0)
+				{
+					NumericEditor numericEditor = new NumericEditor();
+					number = numericEditor.Numeric;
+					numericEditor.PresetCount = prop.Options.Length;
+					foreach (object obj3 in prop.Options)
+					{
+						numericEditor.AddPreset(Convert.ToDecimal(obj3));
+					}
+					control = numericEditor;
+				}
+				else if (prop.GetFieldType() == 223)
+				{
+					ToggleHost toggleHost = new ToggleHost();
+					number = new AdvancedNumeric();
+					number.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.RelatedFields);
+					toggleHost.NumericHost = new NumericWrapper(number);
+					// The toggle writes straight into the DoubleValue. The value must be a
+					// DoubleValue, or this handler throws a NullReferenceException when it is
+					// clicked.
+					toggleHost.ToggleButton.CheckedChanged += delegate(object sender, EventArgs e)
+					{
+						(prop.GetValue() as DoubleValue).SetFreeUnitState((sender as AdvancedButton).Checked);
+					};
+					control = toggleHost;
+				}
+				else if (prop.GetFieldType() == 203 && prop.Options != null && prop.Options.Length != 0)
+				{
+					MenuControl menuControl = new MenuControl();
+					control = menuControl;
+					number = menuControl.GetNumeric();
+					number.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.RelatedFields);
+					menuControl.AddMenuItemClickHandler(new EventHandler(HandleMenuItemClick));
+					menuControl.SetAutoExpand(true);
+					menuControl.GetMenuButton().DontDrawAutoExpandArrow = true;
+				}
+				else
+				{
+					number = new AdvancedNumeric();
+					control = new NumericWrapper(number);
+					// A single true bool option turns on trading-numeric behaviour. A string at
+					// index 1 sets the custom error text. An InstrumentStep as the last of two or
+					// more options sets the step intervals.
+					if (prop.Options != null && prop.Options.Length == 1 && prop.Options[0] is bool && (bool)prop.Options[0])
+					{
+						number.TradingNumeric = true;
+					}
+					if (prop.Options != null && prop.Options.Length > 1 && prop.Options[1] is string)
+					{
+						number.SetCustomError((string)prop.Options[1]);
+					}
+					if (prop.Options != null && prop.Options.Length > 1)
+					{
+						InstrumentStep instrumentStep = prop.Options[prop.Options.Length - 1] as InstrumentStep;
+						if (instrumentStep != null)
+						{
+							UiHelper.ApplyNumericIntervals(number, UiHelper.BuildNumericIntervals(instrumentStep.Instrument, instrumentStep.Step));
+						}
+					}
+				}
+				number.Minimum = (decimal)prop.GetMinimum();
+				number.Maximum = (decimal)prop.GetMaximum();
+				number.Increment = (decimal)prop.GetIncrement();
+				number.AllowMinus = prop.AllowMinus;
+				number.Name = prop.GetName();
+				// Type 203 skips DecimalPlaces and keeps the MenuControl numeric's own setting.
+				if (prop.GetFieldType() != 203)
+				{
+					number.DecimalPlaces = prop.GetDecimalPlaces();
+				}
+				// Zero or negative RoundTo and Coefficient mean not set, so the numeric keeps its
+				// defaults.
+				if (prop.GetRoundTo() > 0.0)
+				{
+					number.RoundToValue = (decimal)prop.GetRoundTo();
+				}
+				if (prop.GetCoefficient() > 0.0)
+				{
+					number.Coefficient = (decimal)prop.GetCoefficient();
+				}
+				ApplyProperty(prop, control);
+				control.Font = ThemeManager.GetInstance().GetFonts().GetControlFont();
+				number.ValueChanged += new EventHandler(HandleNumericValueChanged);
+				break;
+			}
+			case 210:
+			{
+				AdvancedNumeric advancedNumeric = new AdvancedNumeric
+				{
+					Name = prop.GetName()
+				};
+				control = new NumericWrapper(advancedNumeric);
+				advancedNumeric.TradingNumeric = true;
+				// The value must be a DecimalValue, or the cast throws. Its increment is also the
+				// minimum and the default rounding step, so zero cannot be entered. A positive
+				// RoundTo overrides that rounding step.
+				DecimalValue decimalValue = (DecimalValue)prop.GetValue();
+				advancedNumeric.Minimum = decimalValue.GetIncrement();
+				advancedNumeric.Maximum = new decimal(100000000);
+				advancedNumeric.DecimalPlaces = decimalValue.GetDecimalPlaces();
+				advancedNumeric.Increment = decimalValue.GetIncrement();
+				advancedNumeric.AllowMinus = prop.AllowMinus;
+				advancedNumeric.RoundToValue = decimalValue.GetIncrement();
+				if (prop.GetRoundTo() > 0.0)
+				{
+					advancedNumeric.RoundToValue = (decimal)prop.GetRoundTo();
+				}
+				if (prop.GetCoefficient() > 0.0)
+				{
+					advancedNumeric.Coefficient = (decimal)prop.GetCoefficient();
+				}
+				ApplyProperty(prop, control);
+				advancedNumeric.ValueChanged += new EventHandler(HandleNumericValueChanged);
+				break;
+			}
+			case 182:
+				control = new RangeSlider(prop.GetTitle())
+				{
+					Minimum = prop.GetMinimum(),
+					Maximum = prop.GetMaximum(),
+					DecimalPlaces = prop.GetDecimalPlaces(),
+					Increment = prop.GetIncrement(),
+					Values = (prop.GetValue() as object[])
+				};
+				((RangeSlider)control).ValueChanged += new EventHandler(HandleBanValueChanged);
+				break;
+			case 0:
+			{
+				AdvancedNumeric advancedNumeric2 = new AdvancedNumeric
+				{
+					Name = prop.GetName()
+				};
+				control = new NumericWrapper(advancedNumeric2);
+				advancedNumeric2.Minimum = (decimal)prop.GetMinimum();
+				advancedNumeric2.Maximum = (decimal)prop.GetMaximum();
+				advancedNumeric2.DecimalPlaces = 0;
+				advancedNumeric2.Increment = (decimal)prop.GetIncrement();
+				advancedNumeric2.AllowMinus = prop.AllowMinus;
+				// Integer field: an increment below 1 (for example 0.5 with zero decimals) would
+				// not move the value, so it is raised to 1.
+				if (advancedNumeric2.Increment < decimal.One)
+				{
+					advancedNumeric2.Increment = decimal.One;
+				}
+				if (prop.Options != null)
+				{
+					// Only the first EvenOddMode in the options is used.
+					foreach (object obj4 in prop.Options)
+					{
+						if (obj4 is EvenOddMode)
+						{
+							advancedNumeric2.EvenOddMode = (EvenOddMode)obj4;
+							break;
+						}
+					}
+				}
+				advancedNumeric2.Font = control.Font = ThemeManager.GetInstance().GetFonts().GetControlFont();
+				// Convert.ToInt32 rounds a fractional value half-to-even. For example, 2.5 becomes
+				// 2.
+				AdvancedNumeric.SetNumericValue(advancedNumeric2, Convert.ToInt32(prop.GetValue()));
+				advancedNumeric2.ValueChanged += new EventHandler(HandleNumericValueChanged);
+				break;
+			}
+			case 65:
+				control = new AdvancedLabel();
+				control.Text = (string)prop.GetValue();
+				control.Height = 60;
+				((AdvancedLabel)control).CustomForeColor = ThemeManager.GetInstance().ThemeBrushes.Colors.LabelCustomForeColor;
+				break;
+			case 2:
+				control = new ColorEditor();
+				((ColorEditor)control).SelectedColor = Color.FromArgb((int)prop.GetValue());
+				((ColorEditor)control).ColorChanged += new EventHandler(HandleColorChanged);
+				break;
+			case 4:
+			case 53:
+				control = new CheckBoxHost();
+				((CheckBox)control).Checked = (bool)prop.GetValue();
+				((CheckBox)control).AutoSize = true;
+				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
+				((CheckBox)control).CheckedChanged += new EventHandler(HandleCheckBoxChanged);
+				break;
+			case 5:
+			case 7:
+			case 8:
+				// The constructor flag is false only for type 7, the time-only custom format.
+				control = new AdvancedDateTimePicker(prop.GetFieldType() != 7);
+				if (prop.GetFieldType() == 8)
+				{
+					((AdvancedDateTimePicker)control).Format = DateTimePickerFormat.Time;
+					((AdvancedDateTimePicker)control).ButtonDropDown.Visible = false;
+				}
+				else
+				{
+					((AdvancedDateTimePicker)control).Format = DateTimePickerFormat.Custom;
+					if (prop.GetFieldType() == 7)
+					{
+						((AdvancedDateTimePicker)control).CustomFormat = Utils.GetDateTimeFormat(DateTimeFormatKind.Time);
+					}
+					else if (prop.GetFieldType() == 5)
+					{
+						((AdvancedDateTimePicker)control).CustomFormat = Utils.GetDateTimeFormat(DateTimeFormatKind.Date);
+						// Options[0] is read after only a null check on the array. With an empty
+						// options array this throws IndexOutOfRangeException.
+						if (prop.Options != null && prop.Options[0] != null && (prop.Options[0] is DateTimePickerType || prop.Options[0] is DatePickerKind))
+						{
+							((AdvancedDateTimePicker)control).DateTimePickerType = (DateTimePickerType)prop.Options[0];
+							((AdvancedDateTimePicker)control).ThemeChanged();
+						}
+						if (prop.Options != null && prop.Options.Length >= 2 && prop.Options[1] is DateTimeFormatKind)
+						{
+							((AdvancedDateTimePicker)control).CustomFormat = Utils.GetDateTimeFormat((DateTimeFormatKind)prop.Options[1]);
+						}
+						if (prop.Options != null && prop.Options.Length >= 3 && prop.Options[2] is bool)
+						{
+							((AdvancedDateTimePicker)control).CorrectMinMax = (bool)prop.Options[2];
+						}
+					}
+				}
+				// A from-to picker takes a Tuple of two dates. Otherwise the value is a tick count
+				// stored as a double and is converted to local time through the time service.
+				if (((AdvancedDateTimePicker)control).DateTimePickerType == DateTimePickerType.DateFromTo)
+				{
+					Tuple<DateTime, DateTime> tuple = prop.GetValue() as Tuple<DateTime, DateTime>;
+					if (tuple != null)
+					{
+						((AdvancedDateTimePicker)control).Value = tuple.Item1;
+						((AdvancedDateTimePicker)control).ToValue = tuple.Item2;
+						((AdvancedDateTimePicker)control).CustomFormat = Utils.GetDateTimeFormat(DateTimeFormatKind.Time);
+					}
+				}
+				else
+				{
+					((AdvancedDateTimePicker)control).Value = __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().GetTimeService().ToLocalTime(new DateTime((long)((double)prop.GetValue())), __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.DCache);
+				}
+				control.Font = ThemeManager.GetInstance().GetFonts().GetControlFont();
+				((AdvancedDateTimePicker)control).ValueChanged += new EventHandler(HandleDateRangeChanged);
+				break;
+			case 6:
+			case 11:
+			case 12:
+			case 14:
+			case 27:
+			case 58:
+			case 77:
+			case 127:
+			{
+				control = new AdvancedComboBox();
+				if (prop.IsEditable())
+				{
+					((AdvancedComboBox)control).DropDownStyle = ComboBoxStyle.DropDown;
+					((AdvancedComboBox)control).AutoComplete = true;
+				}
+				else
+				{
+					((AdvancedComboBox)control).DropDownStyle = ComboBoxStyle.DropDownList;
+				}
+				// Types 58, 77 and 14 swap the stored int for its display name, so SelectedItem
+				// can match a list entry by equality.
+				if (prop.GetFieldType() == 58)
+				{
+					array = ValueConverter.GetPeriodNames();
+					List<string> list = new List<string>();
+					for (int i = 0; i < array.Length; i++)
+					{
+						list.Add((string)array[i]);
+					}
+					// Hidden chart periods are removed by their localized name, so the name must
+					// equal the entry from GetPeriodNames exactly.
+					if (Localization.IsHidden("chart.tic.second.name"))
+					{
+						list.Remove(Localization.Get("chart.tic.second.name"));
+					}
+					if (Localization.IsHidden("chart.tic.range.name"))
+					{
+						list.Remove(Localization.Get("chart.tic.range.name"));
+					}
+					array = list.ToArray();
+					obj = ValueConverter.GetPeriodName((int)obj);
+				}
+				if (prop.GetFieldType() == 77)
+				{
+					array = ValueConverter.GetIntervalNames();
+					obj = ValueConverter.GetIntervalName((int)obj);
+				}
+				if (prop.GetFieldType() == 14)
+				{
+					// Type 14 always shows the five LookupTable entries keyed "0" to "4". The
+					// value selects by the same string key.
+					array = new string[5];
+					for (int j = 0; j < 5; j++)
+					{
+						array[j] = (string)LookupTable.Entries[j.ToString() ?? ""];
+					}
+					Hashtable entries = LookupTable.Entries;
+					int num2 = (int)prop.GetValue();
+					obj = entries[num2.ToString() ?? ""];
+				}
+				// Each item is wrapped in an ItemValueHolder. The selection is whichever wrapper's
+				// text equals the value's text; the last match wins.
+				if (prop.GetFieldType() == 127)
+				{
+					object[] array3 = new object[array.Length];
+					for (int k = 0; k < array.Length; k++)
+					{
+						ItemValueHolder itemValueHolder = new ItemValueHolder(array[k]);
+						if (array[k].ToString() == prop.GetValue().ToString())
+						{
+							obj = itemValueHolder;
+						}
+						array3[k] = itemValueHolder;
+					}
+					array = array3;
+				}
+				if (prop.GetFieldType() == 11)
+				{
+					UiHelper.ChartStyleSettings = UiHelper.CreateChartStyleSettings(prop.GetParams() != null);
+					array = new object[UiHelper.ChartStyleSettings.LineStyles.Length];
+					((AdvancedComboBox)control).DropDownStyle = ComboBoxStyle.DropDownList;
+					for (int l = 0; l < UiHelper.ChartStyleSettings.LineStyles.Length; l++)
+					{
+						array[l] = UiHelper.ChartStyleSettings.StyleItems[l];
+					}
+					((AdvancedComboBox)control).DrawItem += new DrawItemEventHandler(NativeGdi.DrawStyleItem);
+				}
+				if (prop.GetFieldType() == 12)
+				{
+					array = new object[10];
+					((AdvancedComboBox)control).DropDownStyle = ComboBoxStyle.DropDownList;
+					// Fills the items 1 to 10 in display order; array[0] holds 1.
+					for (int m = 1; m < 11; m++)
+					{
+						array[m - 1] = m;
+					}
+					((AdvancedComboBox)control).DrawItem += new DrawItemEventHandler(DrawComboItem);
+				}
+				// ComboBoxFiller both fills the list and selects. obj is cleared so that nothing
+				// is added and SelectedItem is set to null afterwards.
+				if (prop.GetFieldType() == 6)
+				{
+					ComboBoxFiller.Fill(control as AdvancedComboBox, prop.GetValue());
+					obj = null;
+				}
+				if (array != null)
+				{
+					((ArrayList)((AdvancedComboBox)control).Items).AddRange(array);
+				}
+				// A current value that is not in the list is appended, so it can still be
+				// selected. What is appended is prop.GetValue(), not the converted display name
+				// held in obj.
+				if (obj != null && !((ArrayList)((AdvancedComboBox)control).Items).Contains(obj))
+				{
+					((ArrayList)((AdvancedComboBox)control).Items).Add(prop.GetValue());
+				}
+				((AdvancedComboBox)control).SelectedItem = obj;
+				((AdvancedComboBox)control).SelectedValueChanged += new EventHandler(HandleComboValueConverted);
+				control.Margin = new Padding(3, 2, 3, 2);
+				control.Font = ThemeManager.GetInstance().GetFonts().GetControlFont();
+				break;
+			}
+			case 187:
+				control = new ActionHost((ActionSettings)obj, prop);
+				((ActionHost)control).ValueChanged += new EventHandler(HandleAtggChanged);
+				break;
+			case 193:
+				control = new AijlEditor(prop);
+				((AijlEditor)control).KeyPrefix = prop.GetName() + "." + ((control as AijlEditor).KeyPrefix);
+				((AijlEditor)control).ValueChanged += new EventHandler(HandleAijlChanged);
+				break;
+			case 185:
+				control = new AdvancedComboBox();
+				if (prop.IsEditable())
+				{
+					((AdvancedComboBox)control).DropDownStyle = ComboBoxStyle.DropDown;
+				}
+				else
+				{
+					((AdvancedComboBox)control).DropDownStyle = ComboBoxStyle.DropDownList;
+				}
+				if (prop.Options != null)
+				{
+					((ArrayList)((AdvancedComboBox)control).Items).AddRange(prop.Options);
+				}
+				UiHelper.SelectComboItem((AdvancedComboBox)control, obj);
+				((AdvancedComboBox)control).SelectedValueChanged += new EventHandler(HandleComboSelectionChanged);
+				control.Margin = new Padding(3, 2, 3, 2);
+				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
+				break;
+			case 188:
+			case 225:
+				control = new AtgvEditor(prop.Options, (int)obj);
+				((AtgvEditor)control).ValueChanged += new EventHandler(HandleAtgvChanged);
+				break;
+			case 128:
+				control = new ObjectEditor();
+				((ObjectEditor)control).SetItems(array);
+				((ObjectEditor)control).SelectedText = prop.GetValue().ToString();
+				((ObjectEditor)control).ValueChanged += new EventHandler(HandleObjectValueChanged);
+				break;
+			case 60:
+				control = new ColorTextBox();
+				((ColorTextBox)control).OnText = Localization.Get(prop.GetParams()[0]);
+				((ColorTextBox)control).OffText = Localization.Get(prop.GetParams()[1]);
+				((ColorTextBox)control).Checked = (bool)prop.GetValue();
+				((ColorTextBox)control).CheckedChanged += new EventHandler(HandleOpValueChanged);
+				control.Margin = new Padding(0, 3, 3, 3);
+				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
+				break;
+			case 17:
+			case 56:
+			case 170:
+			{
+				// Type 56 is an image picker that shows a title. The constructors call ToString on
+				// the value, so a null value throws before the later null check is reached.
+				FileBrowser fileBrowser = null;
+				if (prop.GetFieldType() == 56)
+				{
+					fileBrowser = new FileBrowser(prop.GetTitle(), prop.GetValue().ToString(), prop.FileDialogMode);
+				}
+				else
+				{
+					fileBrowser = new FileBrowser(prop.GetValue().ToString(), prop.FileDialogMode);
+				}
+				fileBrowser.InitialFolder = prop.FileFolder;
+				if (prop.GetValue() != null)
+				{
+					fileBrowser.Path = prop.GetValue().ToString();
+				}
+				if (prop.GetFieldType() == 17)
+				{
+					if (prop.GetFileType() == FileTypesClassifier.Audio)
+					{
+						fileBrowser.Filter = "Wav files (*.wav)|*.wav";
+					}
+					else if (prop.GetFileType() == FileTypesClassifier.Archive)
+					{
+						fileBrowser.Filter = "Zip files (*.zip)|*.zip";
+						// The first option, if any, is the default archive file name.
+						if (prop.Options != null && prop.Options.Length != 0)
+						{
+							fileBrowser.DefaultFileName = prop.Options[0].ToString();
+						}
+					}
+				}
+				if (prop.GetFieldType() == 56)
+				{
+					fileBrowser.Filter = "Image files (*.jpg, *.jpeg, *.jpe, *.bmp, *png) | *.jpg; *.jpeg; *.jpe; *.bmp; *.png";
+				}
+				fileBrowser.PathChanged += new EventHandler(HandleOtValueChanged);
+				fileBrowser.Margin = new Padding(0, 0, 3, 3);
+				fileBrowser.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
+				control = fileBrowser;
+				break;
+			}
+			case 183:
+				control = new AtgoEditor();
+				((AtgoEditor)control).Value = (AtgoValue)prop.GetValue();
+				((AtgoEditor)control).ToolTipText = prop.ToolTip;
+				((AtgoEditor)control).ValueChanged += new EventHandler(HandleAtgoChanged);
+				break;
+			case 186:
+				control = new AiczEditor(prop);
+				((AiczEditor)control).ValueChanged += new EventHandler(HandleAiczChanged);
+				break;
+			case 191:
+				control = new StateEditorValue(prop);
+				((StateEditorValue)control).ValueChanged += new EventHandler(HandleStateValueChanged);
+				break;
+			case 26:
+				if (prop.GetParams() != null)
+				{
+					control = new OqEditor(true);
+				}
+				else
+				{
+					control = new OqEditor(false);
+				}
+				((OqEditor)control).SelectedFont = (Font)prop.GetValue();
+				((OqEditor)control).FontChanged += new EventHandler(HandleOqValueChanged);
+				break;
+			case 61:
+			{
+				CellInfoTextBox cellInfoTextBox = new CellInfoTextBox();
+				control = cellInfoTextBox;
+				control.Text = prop.GetValue().ToString();
+				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
+				cellInfoTextBox.TextChanged += new EventHandler(HandleEditTextChanged);
+				break;
+			}
+			case 55:
+			{
+				control = new InstrumentPicker(null, InstrumentSelectorMode.Settings);
+				Instrument instrument = null;
+				if (prop.GetValue() != null)
+				{
+					InstrumentDescription description = prop.GetValue() as InstrumentDescription;
+					instrument = ((IInstrumentCache)__nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.GetInstrumentCache()).FindInstrument(description);
+				}
+				flag = instrument == null;
+				((InstrumentPicker)control).SetInstrument(instrument, false);
+				((InstrumentPicker)control).InstrumentsChanged += new InstrumentsChangedHandler(HandleInstrumentsChanged);
+				break;
+			}
+			case 155:
+			{
+				InstrumentPicker instrumentPicker = new InstrumentPicker(null, InstrumentSelectorMode.Settings)
+				{
+					MultiSelect = true
+				};
+				instrumentPicker.SetInstrument(null, false);
+				List<Instrument> instruments = new List<Instrument>();
+				List<InstrumentDescription> descriptions = prop.GetValue() as List<InstrumentDescription>;
+				if (descriptions != null)
+				{
+					foreach (InstrumentDescription description in descriptions)
+					{
+						Instrument instrument = ((IInstrumentCache)__nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.GetInstrumentCache()).FindInstrument(description);
+						if (instrument != null)
+						{
+							instruments.Add(instrument);
+						}
+					}
+					if (instruments.Count > 0)
+					{
+						instrumentPicker.SetInstruments(instruments);
+					}
+				}
+				flag = instruments.Count == 0;
+				instrumentPicker.InstrumentsChanged += new InstrumentsChangedHandler(HandleInstrumentsChanged);
+				control = instrumentPicker;
+				break;
+			}
+			case 57:
+			{
+				MultiSelectBox multiSelectBox = new MultiSelectBox
+				{
+					AllowAll = prop.AllowAll,
+					AllowNone = prop.AllowNone
+				};
+				Account account = null;
+				string accountId = prop.GetValue() as string;
+				DataCache cache = __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache;
+				if (!string.IsNullOrEmpty(accountId))
+				{
+					account = cache.GetAccounts().FindAccount(prop.GetValue().ToString());
+				}
+				multiSelectBox.Fill(cache.GetAccounts().GetAccountList(true, true, false), false, account);
+				multiSelectBox.SelectionChanged += new EventHandler(HandleSelectionChanged);
+				control = multiSelectBox;
+				break;
+			}
+			case 206:
+			{
+				ValueControl valueControl = new ValueControl();
+				valueControl.AllowAll = prop.AllowAll;
+				valueControl.AllowNone = prop.AllowNone;
+				valueControl.ToolTipText = prop.ToolTip;
+				Account account = null;
+				AccountValue accountValue = prop.GetValue() as AccountValue;
+				if (!string.IsNullOrEmpty(accountValue.AccountId))
+				{
+					account = __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.GetAccounts().FindAccount(accountValue.AccountId);
+				}
+				valueControl.SetAccount(account, accountValue.SelectedValue);
+				if (account != null)
+				{
+					valueControl.Accounts = account.ToList<Account>();
+				}
+				valueControl.ValueChanged += new Action<ValueControl>(HandleValueControlChanged);
+				control = valueControl;
+				break;
+			}
+			case 189:
+				control = new DateHost(prop.DateOptions);
+				((DateHost)control).Schedule = (prop.GetValue() as DateSchedule);
+				((DateHost)control).ValueChanged += new EventHandler(HandleBooleanEditorChanged);
+				break;
+			case 171:
+				control = new AdvancedTextBox();
+				control.Text = ((obj != null) ? obj.ToString() : string.Empty);
+				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
+				if (Localization.Contains(prop.GetName() + ".watermark"))
+				{
+					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetName() + ".watermark");
+				}
+				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.Contains(prop.GetTitle() + ".watermark"))
+				{
+					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetTitle() + ".watermark");
+				}
+				((AdvancedTextBox)control).Multiline = true;
+				((AdvancedTextBox)control).Height = 120;
+				((AdvancedTextBox)control).TextChanged += new EventHandler(ValidateEmailText);
+				break;
+			case 172:
+				control = new ActionButtonEditor();
+				((ActionButtonEditor)control).Button.Text = Localization.Get("property.actions.neworder");
+				((ActionButtonEditor)control).SetDescription(ParamTableFormatter.DescribeParams(obj as OrderParamTable));
+				control.Margin = new Padding(3, 2, 3, 1);
+				((ActionButtonEditor)control).Button.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
+				((ActionButtonEditor)control).ActionClicked += new EventHandler(HandleNewOrderClicked);
+				break;
+			case 20:
+				control = new AdvancedTextBox();
+				control.Text = ((obj != null) ? obj.ToString() : string.Empty);
+				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
+				if (Localization.Contains(prop.GetName() + ".watermark"))
+				{
+					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetName() + ".watermark");
+				}
+				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.Contains(prop.GetTitle() + ".watermark"))
+				{
+					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetTitle() + ".watermark");
+				}
+				((AdvancedTextBox)control).TextChanged += new EventHandler(HandleTextChanged);
+				((AdvancedTextBox)control).Multiline = true;
+				((AdvancedTextBox)control).Height = 120;
+				break;
+			case 21:
+			{
+				control = new QuickTable();
+				QuickTable quickTable = control as QuickTable;
+				quickTable.Initialize(new GridCell(null), null);
+				quickTable.AllowSorting = false;
+				quickTable.AllowColumnReorder = false;
+				quickTable.AllowResize = false;
+				quickTable.AllowDrop = false;
+				quickTable.ShowGridLines = false;
+				quickTable.ShowToolTips = false;
+				quickTable.FullRowSelect = true;
+				quickTable.ToggleMode = GridToggle.Enabled;
+				quickTable.HeaderVisible = true;
+				quickTable.MultiSelect = false;
+				quickTable.ShowRowHeaders = false;
+				quickTable.AllowEdit = false;
+				quickTable.columns[1].IsCheckBox = true;
+				quickTable.columns[1].FixedWidth = true;
+				quickTable.columns[1].Width = 32.0;
+				quickTable.columns[2].Alignment = DataGridViewContentAlignment.MiddleLeft;
+				quickTable.ShowFocus = false;
+				quickTable.AutoSizeColumns = true;
+				quickTable.ColumnAlignment = GridAlignment.Fill;
+				quickTable.CellValueChanged += new QuickTable.RowCheckChangedHandler(HandleCellValueChanged);
+				quickTable.ColumnChanged += new QuickTable.ColumnChangedHandler(HandleColumnChanged);
+				quickTable.AlternateRowBackColor = ThemeManager.GetInstance().ThemeBrushes.Colors.TableAlternativeBackgroundColor;
+				quickTable.Height = 170;
+				quickTable.Name = "quickTable";
+				quickTable.FillEmptySpace = true;
+				object options = prop.Options;
+				if (options is Utils.ComboItem[])
+				{
+					Utils.ComboItem[] comboItems = (Utils.ComboItem[])options;
+					for (int n = 0; n < comboItems.Length; n++)
+					{
+						if (!Localization.IsHidden(comboItems[n].Text))
+						{
+							GridCell.AddRow(quickTable, comboItems[n].Text, comboItems[n].value, false);
+						}
+					}
+				}
+				string[] selected = null;
+				if (obj != null)
+				{
+					// The value is a comma-separated list of row values. Each entry checks the
+					// first row whose value text equals it; empty entries are skipped.
+					selected = obj.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+				}
+				if (selected != null)
+				{
+					for (int s = 0; s < selected.Length; s++)
+					{
+						for (int r = 0; r < quickTable.Rows.Count; r++)
+						{
+							GridCell cell = (GridCell)quickTable.Rows[r].Cell;
+							if (cell.Value != null && cell.Value.ToString() == selected[s])
+							{
+								cell.Checked = true;
+								quickTable.Rows[r].UpdateCell(quickTable.Rows[r].Cell);
+								break;
+							}
+						}
+					}
+				}
+				quickTable.AutoFitColumn(quickTable.columns[1]);
+				break;
+			}
+			case 180:
+			{
+				control = new BoolEditor();
+				((BoolEditor)control).Minimum = (int)prop.GetMinimum();
+				((BoolEditor)control).Maximum = (int)prop.GetMaximum();
+				((BoolEditor)control).ValueChanged += new EventHandler(HandleBoolEditorChanged);
+				((BoolEditor)control).Value = (int)prop.GetValue();
+				// The editor may clamp the value to Minimum to Maximum. The clamped value is
+				// written back so the setting matches what is shown. The ValueChanged handler is
+				// attached before the value is set.
+				int value = ((BoolEditor)control).Value;
+				if ((int)prop.GetValue() != value)
+				{
+					prop.SetValue(value);
+				}
+				break;
+			}
+			case 181:
+				control = new OptionalEditor();
+				((OptionalEditor)control).ValueChanged += new EventHandler(HandleOptionalValueChanged);
+				if (prop.GetValue() is string)
+				{
+					((OptionalEditor)control).Value = (string)prop.GetValue();
+				}
+				break;
+			case 201:
+			{
+				LoginTestOptions loginTestOptions = null;
+				if (prop.Options != null && prop.Options[0] != null && prop.Options[0] is LoginTestOptions)
+				{
+					loginTestOptions = (prop.Options[0] as LoginTestOptions);
+				}
+				control = new LoginTestEditor(loginTestOptions);
+				if (obj != null)
+				{
+					((LoginTestEditor)control).TextBox.Text = obj.ToString();
+				}
+				((LoginTestEditor)control).TextBox.TextChanged += new EventHandler(HandleTextValidating);
+				((LoginTestEditor)control).TextBox.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.RelatedFields);
+				((LoginTestEditor)control).TestButton.Text = Localization.Get("screen.LoginScreen.Settings.TestButton");
+				((LoginTestEditor)control).TestButton.Style = AdvancedButtonStyle.LightGray;
+				break;
+			}
+			case 202:
+				control = new AdvancedButton();
+				if (obj != null && prop.GetValue() is ButtonAction)
+				{
+					ButtonAction buttonAction = (ButtonAction)prop.GetValue();
+					control.Text = buttonAction.Caption;
+					control.Click += buttonAction.ClickHandler;
+				}
+				break;
+			case 211:
+			{
+				GridControl gridControl = new GridControl(prop.GetValue() as GridModel);
+				gridControl.ItemActivated += new Action<object, GridItem>(HandleItemActivated);
+				gridControl.ItemIndexChanged += new Action<object, GridItem, int>(HandleItemIndexChanged);
+				gridControl.ItemValueEdited += new QuickTable.RowCheckChangedHandler(HandleItemValueEdited);
+				control = gridControl;
+				break;
+			}
+			case 212:
+			{
+				ItemEditor itemEditor = null;
+				if (prop.GetValue() is ValueRange<TimeSpan>)
+				{
+					itemEditor = new ItemEditor((ValueRange<TimeSpan>)prop.GetValue());
+				}
+				else
+				{
+					itemEditor = new ItemEditor();
+				}
+				itemEditor.ValueChanged += new EventHandler<TimingEventArgs>(HandleItemEditorChanged);
+				control = itemEditor;
+				break;
+			}
+			case 216:
+			{
+				Tuple<bool, ValueRange<TimeSpan>> rangeValue = prop.GetValue() as Tuple<bool, ValueRange<TimeSpan>>;
+				RangeEditor rangeEditor;
+				if (rangeValue != null)
+				{
+					rangeEditor = new RangeEditor(rangeValue.Item1, rangeValue.Item2);
+				}
+				else
+				{
+					// With no stored range, the default is off and spans 0 to 864000000000 ticks,
+					// which is 24 hours.
+					rangeEditor = new RangeEditor(false, new ValueRange<TimeSpan>(TimeSpan.Zero, TimeSpan.FromTicks(864000000000L)));
+				}
+				rangeEditor.Text = prop.GetTitle();
+				rangeEditor.ValueChanged = (EventHandler)Delegate.Combine(rangeEditor.ValueChanged, new EventHandler(HandleRangeChanged));
+				control = rangeEditor;
+				break;
+			}
+			case 213:
+			{
+				DateRangeEditor dateRangeEditor = new DateRangeEditor();
+				DateRangeValue dateRangeValue = (DateRangeValue)prop.GetValue();
+				dateRangeEditor.Start = dateRangeValue.Start;
+				dateRangeEditor.End = dateRangeValue.End;
+				dateRangeEditor.Kind = dateRangeValue.Kind;
+				dateRangeEditor.ValueChanged += new EventHandler<DateRangeEditor.ValueChangedArgs>(HandleValueEditorChanged);
+				control = dateRangeEditor;
+				break;
+			}
+			case 214:
+			{
+				MultiSelectList multiSelectList = new MultiSelectList();
+				multiSelectList.SelectionChanged = (Action<MultiSelectList, List<ListEntry>>)Delegate.Combine(multiSelectList.SelectionChanged, new Action<MultiSelectList, List<ListEntry>>(HandleListChanged));
+				// Only ListEntry items from the first option are listed; nulls and other types are
+				// skipped.
+				IEnumerable enumerable = (prop.Options != null && prop.Options.Length != 0) ? (prop.Options[0] as IEnumerable) : null;
+				List<ListEntry> list = new List<ListEntry>();
+				if (enumerable != null)
+				{
+					foreach (object obj7 in enumerable)
+					{
+						if (obj7 != null && obj7 is ListEntry)
+						{
+							list.Add((ListEntry)obj7);
+						}
+					}
+				}
+				multiSelectList.SetItems(list);
+				control = multiSelectList;
+				break;
+			}
+			case 175:
+			{
+				ImageEditor imageEditor = new ImageEditor
+				{
+					TimeFrame = (TimeFrameInfo)prop.GetValue()
+				};
+				if (prop.Options != null && prop.Options.Length != 0)
+				{
+					object obj6 = prop.Options[0];
+					if (obj6 is bool)
+					{
+						bool flag2 = (bool)obj6;
+						imageEditor.AllowCustom = flag2;
+					}
+				}
+				imageEditor.TimeFrameChanged += new Action<Control, TimeFrameInfo>(HandleTimeFrameChanged);
+				control = imageEditor;
+				break;
+			}
+			case 176:
+			{
+				AdvancedButton advancedButton = new AdvancedButton
+				{
+					Style = AdvancedButtonStyle.Skyblue,
+					ImageAlign = ContentAlignment.MiddleCenter,
+					Image = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("j_velnonix.additinal_instrument_list_default.png", false),
+					ImageCheked = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("j_velnonix.additinal_instrument_list_checked.png", false),
+					AutoCheckOnClick = true,
+					Tag = prop.GetValue()
+				};
+				advancedButton.Click += new EventHandler(OpenBackTestingDialog);
+				control = advancedButton;
+				break;
+			}
+			case 218:
+			{
+				OptionControl optionControl = new OptionControl((int)prop.GetMinimum(), (int)prop.GetMaximum(), (int)prop.GetValue())
+				{
+					SmallStep = 1u,
+					LargeStep = 1u
+				};
+				optionControl.ValueChanged += new EventHandler(HandleOptionChanged);
+				control = optionControl;
+				break;
+			}
+			case 220:
+			{
+				CheckedItemsEditor checkedItemsEditor = new CheckedItemsEditor(null, null, null);
+				checkedItemsEditor.Height = 25;
+				checkedItemsEditor.BackColor = Color.Gray;
+				CheckedItemsValue checkedItemsValue = prop.GetValue() as CheckedItemsValue;
+				if (checkedItemsValue != null)
+				{
+					checkedItemsEditor.AllItems = checkedItemsValue.GetItems();
+					checkedItemsEditor.CheckedItems = checkedItemsValue.CheckedItems;
+					checkedItemsEditor.ItemNames = checkedItemsValue.ItemNames;
+					if (!string.IsNullOrEmpty(checkedItemsValue.Caption))
+					{
+						checkedItemsEditor.Caption = checkedItemsValue.Caption;
+					}
+				}
+				checkedItemsEditor.CheckedText = "Items Cheked";
+				checkedItemsEditor.NoneText = "None";
+				checkedItemsEditor.ItemsChanged += new EventHandler(HandleItemsUpdated);
+				checkedItemsEditor.UpdateText();
+				control = checkedItemsEditor;
+				break;
+			}
+			case 222:
+			{
+				AdvancedComboBox timeZoneCombo = new AdvancedComboBox();
+				// Lists every system time zone, showing its formatted name with the TimeZoneInfo
+				// as the item's value.
+				foreach (TimeZoneInfo timeZone in TimeZoneInfo.GetSystemTimeZones())
+				{
+					((ArrayList)timeZoneCombo.Items).Add(new Utils.ComboItem(Utils.FormatTimeZone(timeZone, null), timeZone));
+				}
+				UiHelper.SelectComboItem(timeZoneCombo, prop.GetValue());
+				timeZoneCombo.SelectedValueChanged += new EventHandler(HandleComboValueConverted);
+				control = timeZoneCombo;
+				break;
+			}
+			case 224:
+			{
+				LabeledTextHost labeledTextHost = new LabeledTextHost
+				{
+					Font = ThemeManager.GetInstance().GetFonts().GetControlFont(),
+					Text = prop.GetTitle()
+				};
+				labeledTextHost.SetValue((string)prop.GetValue());
+				control = labeledTextHost;
+				break;
+			}
+			default:
+				control = new AdvancedLabel();
+				((AdvancedLabel)control).Text = "Unknown type+" + prop.GetFieldType().ToString();
+				break;
+			}
+			if (string.IsNullOrEmpty(control.Name))
+			{
+				control.Name = prop.GetName();
+			}
+			// The change handlers find the setting through this Tag. It overwrites any Tag a case
+			// set on the outer control; the inner numeric and text box Tags set in cases 223, 203
+			// and 201 are separate objects and stay.
+			control.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.RelatedFields);
+			control.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+			control.ForeColor = ThemeManager.GetInstance().ThemeBrushes.Colors.LabelForeColor;
+			ToolTipService.GetInstance().SetToolTip(control, prop.ToolTip, false, false);
+			// This runs again after the IsNullOrEmpty check above, so the name always ends up as
+			// prop.GetName(). That overrides a Name set inside a case, for example number.Name on
+			// an inner numeric when the outer control is a wrapper.
+			control.Name = prop.GetName();
+			// Account editors are pushed once through the selection handler so the bound value
+			// matches the initial selection. Any exception here is swallowed so that building the
+			// dialog does not fail.
+			AccountEditor<Account> accountEditor = control as AccountEditor<Account>;
+			if (accountEditor != null)
+			{
+				try
+				{
+					HandleSelectionChanged(accountEditor, EventArgs.Empty);
+				}
+				catch
+				{
+				}
+			}
+			// Menu items for type 203 are filled only now, after the numeric was configured and
+			// tagged. Each option must be an object[] of {string key, value}. Malformed entries
+			// and duplicate keys are dropped by the empty catch.
+			if (prop.GetFieldType() == 203)
+			{
+				Dictionary<string, object> dictionary = new Dictionary<string, object>();
+				// The cast assumes options are present. The 203 case above only builds a
+				// MenuControl when options exist; without options the later MenuControl cast also
+				// fails.
+				foreach (object obj8 in (object[])prop.Options)
+				{
+					try
+					{
+						dictionary.Add((string)((object[])obj8)[0], ((object[])obj8)[1]);
+					}
+					catch
+					{
+					}
+				}
+				string text = null;
+				// The current menu item is picked only when the value is a two-element array; its
+				// first element is the key. For any other value text stays null.
+				if (prop.GetValue() != null && prop.GetValue() is object[])
+				{
+					object[] array4 = (object[])prop.GetValue();
+					if (array4.Length == 2)
+					{
+						text = array4[0].ToString();
+					}
+				}
+				((MenuControl)control).SetMenuItems(dictionary, text);
+			}
+			// No instrument was found, so the handler runs once to push the empty state back to
+			// the setting.
+			if (flag)
+			{
+				HandleInstrumentsChanged(control);
+			}
+			return control;
+		}
+	}
+}

@@ -1,0 +1,20 @@
+namespace App.ConnectionSetup
+{
+	public partial class GlyphCell
+	{
+		public char Character;
+
+		public System.Drawing.Rectangle Bounds;
+		/// <summary>
+		/// Character and bounds are stored as given; the last reference defaults to null when
+		/// omitted.
+		/// </summary>
+		public GlyphCell(char value, System.Drawing.Rectangle clientRectangle, AppPaths.__nfb710eb974600bebb7124f48 ApplyChanges, AppPaths.__nfb710eb974600bebb7124f48 fullLookup = null)
+		{
+			Character = value;
+			Bounds = clientRectangle;
+			txw = ApplyChanges;
+			txx = fullLookup;
+		}
+	}
+}

@@ -1,0 +1,1179 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using af;
+using App.Binding;
+using App.Trading.Ui;
+using ControlLayout;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.controls.element;
+using __nace610bb5dc23c8bbc321a66;
+using __nfbd2a975eb46aab1823cd5cc;
+using __n87f25a92f642ed04df4e8b0e;
+
+namespace App.ConnectionSetup
+{
+    public partial class SetupScreen : AdvancedForm
+    {
+        private Thread _thConnect = null;
+
+        private string _err_Msg;
+        private bool _connect_result;
+        private ConnectionNode _gridCon;
+        private ArrayList _Props;
+        private LabelLayoutSettings _currnetPropertyGridSetting;
+        private Dictionary<string, int> _keyOrders;
+        private ToolStripMenuItem _newConnameItem;
+        private ToolStripMenuItem _renameItem;
+        private ToolStripMenuItem _removeItem;
+        private int _rootDepth;
+
+        private ConnectionNode _connectionsRoot;
+        private ConnectionNode _subConnectionsRoot;
+        private IContainer components;
+        private AdvancedButton _acceptButton;
+        private AdvancedButton _cancelButton;
+        private AdvancedButton _newConlabel;
+
+		public ClientConnection SelectedConnection
+		{
+			get
+			{
+				return _cmp;
+			}
+			set
+			{
+				// Setting the same instance again is ignored, so the grid is not rebuilt and edits
+				// in progress are kept.
+				if (ReferenceEquals(_cmp, value))
+					return;
+
+				// Before the grid switches to another connection, the node last shown is given the
+				// connection's current name value, so a name changed in the grid also shows in the
+				// tree.
+				if (_gridCon != null && _gridCon.fqr != null)
+					_gridCon.aqfl = ((ClientConnection)_gridCon.fqr).__nc05c2d9f9a6b95a7fd07a704();
+
+				// The node is remembered here so the next switch can update its text.
+				_gridCon = _conntable.aqec;
+				_cmp = value;
+				showProps();
+			}
+		}
+
+        public List<ClientConnection> SelectedConnections
+        {
+            get
+            {
+                return _connsToShow;
+            }
+        }
+
+        public List<ClientConnection> AllConnections
+        {
+            get
+            {
+                return _conns;
+            }
+        }
+
+        public SetupScreen(ConnectionList connList, __nace610bb5dc23c8bbc321a66.ApplicationContext baseApp) : base(false)
+		{
+            _connsToShow = new List<ClientConnection>();
+            _conns = new List<ClientConnection>();
+
+			InitializeComponent();
+
+			isDrawCaptionSeparator = true;
+			
+			_currnetPropertyGridSetting = new LabelLayoutSettings();
+			_currnetPropertyGridSetting.MaxWidth = 4;
+			_currnetPropertyGridSetting.DefaultWidth = 273;
+			_currnetPropertyGridSetting.OffsetY = 15;
+			_currnetPropertyGridSetting.LabelPosition = LayoutMode.Left;
+			_currnetPropertyGridSetting.RowHeight = 25;
+
+			_keyOrders = new Dictionary<string, int>();
+            _keyOrders.Add("hostName", 2);
+
+			FormBorderStyle = FormBorderStyle.FixedSingle;
+
+			TopMost = true;
+
+            _conntable.fkl = true;
+            _conntable.fkm = 0;
+            _rootDepth = 0;
+
+            _conntable.fps = true;
+            _conntable.fkg = true;
+            _conntable.aqfi += new ki(_conntable_select);
+            _conntable.aqex += new kh(_conntable_DoubleClick);
+			_conntable.aqea = ko.Ascending;
+            _conntable.fkg = true;
+            _conntable.aqfe += new TreeNodeEventHandler(_conntable_RowDragDrop);
+            _conntable.fkn = kb.Disabled;
+			_conntable.aqez += new kh(oTable_RowAfterCheck);
+
+			_newConlabel.ShowSubItems = true;
+
+			ToolStripMenuItem newConnectionItem = new ToolStripMenuItem("New Connection...");
+			newConnectionItem.Click += new EventHandler(_newConlabel_Click);
+			_newConlabel.DropDownItems.Add(newConnectionItem);
+
+			ToolStripMenuItem subConnectionItem = new ToolStripMenuItem("Sub connection...");
+			subConnectionItem.Click += new EventHandler(_newConlabel_Popup);
+			_newConlabel.DropDownItems.Add(subConnectionItem);
+
+			_newConlabel.PopupOpen += new System.EventHandler(_newConnamelabel_PopupOpen);
+
+			__n0ead150e3e23c56e268780c2.__ne75b780c34e260330f499906 contextMenu = new __n0ead150e3e23c56e268780c2.__ne75b780c34e260330f499906();
+			contextMenu.Renderer = (ToolStripRenderer)__nace610bb5dc23c8bbc321a66.__nd77fe6756dc6cc75c1564e32.__n7339d11ae3a91f3d33124685();
+
+			contextMenu.Opening += new System.ComponentModel.CancelEventHandler(ContextMenuStrip_Opening);
+
+			_newConnameItem = new ToolStripMenuItem("New Connection...");
+			_newConnameItem.Click += new EventHandler(_newConlabel_Click);
+
+			contextMenu.Items.Add(_newConnameItem);
+			contextMenu.Items.Add(new ToolStripSeparator());
+
+			_renameItem = new ToolStripMenuItem("Rename");
+			_renameItem.Click += new EventHandler(newButton_Click);
+
+			contextMenu.Items.Add(_renameItem);
+
+			_removeItem = new ToolStripMenuItem("Remove");
+			_removeItem.Click += new EventHandler(_removeConnButton_Click);
+
+			contextMenu.Items.Add(_removeItem);
+
+			__n0ead150e3e23c56e268780c2.__ne75b780c34e260330f499906.__nb969d733abe28bfc04fd14ca(contextMenu.Items);
+
+            _conntable.ContextMenuStrip = contextMenu;
+         
+			getConnectionsList(connList);
+			ApplyLocalizedText();
+			ThemeChanged();
+		}
+
+        void _newConnamelabel_PopupOpen(object sender, System.EventArgs e)
+        {
+            ConnectionNode currNode = _conntable.aqec;
+
+            if (currNode == null)
+                return;
+
+
+            // Any node below the root level is replaced by its parent, so the menu state follows
+            // the top-level connection.
+            if (currNode.fra != _rootDepth)
+                currNode = _conntable.foc(currNode, null);
+
+            foreach (var item in _newConlabel.DropDownItems)
+            {
+                var menuItem = item as ToolStripItem;
+
+                if (menuItem.Text == "Sub connection...")
+                {
+                    // Sub connections can be added only under a connection without the flag; with
+                    // no parent found the item is disabled.
+                    menuItem.Enabled = (currNode != null && !(currNode.fqr as ClientConnection).__n7d64729da397dec9f8f510e3);
+                }
+
+            }
+        }
+
+        #region Main Table Events
+
+		/// <summary>
+		/// Connection checked changed handler
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="ev"></param>
+        void oTable_RowAfterCheck(object sender, NodeEventArgs ev)
+        {
+            if (ev.fqe != null && ev.fqe.fqr != null && ev.fqe.fqr is ClientConnection)
+            {
+                (ev.fqe.fqr as ClientConnection).__na3af5162cb7d5760b94486d3 = ev.fqe.aqfj;
+            }
+        }
+
+
+		/// <summary>
+		/// Allows the drop only between nodes of the same parent
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
+        void _conntable_RowDragDrop(object sender, NodeDropEventArgs e)
+        {
+            // Setting the flag to false lets the drop go ahead; any drop across parents, or with a
+            // missing node, is refused.
+            if (e.fpk != null && e.fpl != null && _conntable.foc(e.fpk, null) == _conntable.foc(e.fpl, null))
+            {
+                e.fpn = false;
+                return;
+            }
+            e.fpn = true;
+        }
+
+        /// <summary>
+		/// Connection lable double click handler
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="ev"></param>
+        private void _conntable_DoubleClick(object sender, NodeEventArgs ev)
+        {
+            newButton_Click(null, EventArgs.Empty);
+        }
+
+		/// <summary>
+		/// Context menu opening handler
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
+        void ContextMenuStrip_Opening(object sender, CancelEventArgs e)
+        {
+            ClientConnection userSetting = null;
+
+            if (_conntable.aqec != null && _conntable.aqec.fqr != null)
+                userSetting = _conntable.aqec.fqr as ClientConnection;
+
+            if (userSetting == null)
+            {
+                _newConnameItem.Visible = true;
+                _renameItem.Visible = false;
+                _removeItem.Visible = false;
+            }
+            else
+            {
+                _newConnameItem.Visible = true;
+                _renameItem.Visible = true;
+                // Flagged connections can be renamed but never removed, which matches the check in
+                // removeConnectionNode.
+                _removeItem.Visible = !userSetting.__n7d64729da397dec9f8f510e3;
+            }
+
+            __n0ead150e3e23c56e268780c2.__ne75b780c34e260330f499906.__nb969d733abe28bfc04fd14ca(_conntable.ContextMenuStrip.Items);
+        }
+		#endregion
+
+        /// <summary>
+		/// Copies the connections of the list and selects the last used one
+		/// </summary>
+        private void getConnectionsList(ConnectionList connList)
+		{
+			// The loop walks a range copy of the list, so a change to the source list during the
+			// loop does not break the enumeration.
+			foreach (ClientConnection cs in connList.__nafd9d067f72557c069dc68a2().GetRange(0, connList.__nafd9d067f72557c069dc68a2().Count))
+			{
+				if (cs != null)
+				{
+				    var userSettings = cs.__n59aa89b6eff2a83df702c844();
+					_conns.Add(userSettings);
+				}
+			}
+
+			_newConlabel.ShowSubItems = false;
+
+            _connsToShow.Clear();
+			foreach (ClientConnection cs in connList.__n3d7eab4f8666cbcb4b8974a1.GetRange(0, connList.__n3d7eab4f8666cbcb4b8974a1.Count))
+			{
+				if (cs != null)
+				{
+				    var userSettings = cs.__n59aa89b6eff2a83df702c844();
+					_connsToShow.Add(userSettings);
+				}
+			}
+            // The sort must come before the tree is rebuilt, because the tree keeps the order of
+            // _conns.
+            _conns.Sort(new __n77998f830c8d16202e0db375());
+            syncInnerTreeTableObjects(_conns);
+
+            // _connsToShow[0] is the connection to open with; when it is not found, the first
+            // connection in the tree is selected.
+            if (_connsToShow != null && _connsToShow.Count > 0)
+            {
+                bool selected = false;
+                //select the last connection
+                var parentCollection = findCollectionByConName(_connsToShow[0]);
+                for (int i = 0; i < parentCollection.Count; i++)
+                {
+                    if (parentCollection[i].fqr != null && (parentCollection[i].fqr as ClientConnection).__nc05c2d9f9a6b95a7fd07a704() == _connsToShow[0].__nc05c2d9f9a6b95a7fd07a704())
+					{
+                        selectConnection(parentCollection[i], true);
+                        selected = true;
+                        break;
+                    }
+                }
+
+                // The top-level rows are searched only when the group list came back empty, i.e.
+                // when the tree has no group node of that kind.
+                if (parentCollection.Count == 0 && !selected)
+                {
+                    for (int i = 0; i < _conntable.aqfg.Count; i++)
+                    {
+                        if ((_conntable.aqfg[i].fqr as ClientConnection).__nc05c2d9f9a6b95a7fd07a704() == _connsToShow[0].__nc05c2d9f9a6b95a7fd07a704())
+                        {
+                            selectConnection(_conntable.aqfg[i], true);
+                            selected = true;
+                            break;
+                        }
+                    }
+                }
+
+                if (!selected)
+                {
+                    // A group node is added to the tree only when it has children, so taking child
+                    // 0 of a group found at the top is safe here.
+                    ConnectionNode node = _conntable.aqfg[0];
+                    if (_conntable.aqfg[0] == _connectionsRoot)
+                        node = _connectionsRoot.fqm[0];
+                    else if (_conntable.aqfg[0] == _subConnectionsRoot)
+                        node = _subConnectionsRoot.fqm[0];
+
+                    selectConnection(node, true);
+                }
+            }
+		}
+
+		private void showProps()
+		{
+			if (_cmp == null)
+			{
+				_validateValuePropertyGrid.__nd01b09e3bb6016ef415bf660().Clear();
+				return;
+			}
+			_Props = _cmp.Properties;
+
+			for (int i = 0; i < _Props.Count; i++)
+			{
+				__ne232d7667f2d64a2a71181af.ConnectionField elem = _Props[i] as __ne232d7667f2d64a2a71181af.ConnectionField;
+				if (elem != null)
+				{
+					if (_keyOrders.ContainsKey(elem.__nc05c2d9f9a6b95a7fd07a704()))
+						elem.__ndac5ef611e6534ac8d15d51a = _keyOrders[elem.__nc05c2d9f9a6b95a7fd07a704()];
+
+					// Only the "hostName" field whose call returns 201 gets the connect action,
+					// which lets the host box start a reachability test; other fields get no
+					// action.
+					if (elem.__nc05c2d9f9a6b95a7fd07a704() == "hostName" && elem.__nd5ff2e75e94e959aa0b9185e() == 201)
+						elem.__n6f79a02aa89c67660f70f43a = new object[] { new azi(connect) };
+				}
+			}
+			// Sorting must follow the order assignment above, or the host field would keep its old
+			// place.
+			_Props.Sort(new ahc());
+
+			PropertiesForm.BuildPropertyControls(
+				_validateValuePropertyGrid,
+				_Props,
+				() =>
+					PropertiesForm.RefreshIfChanged(_validateValuePropertyGrid, showProps),
+				_validateValuePropertyGrid_PropertyValueChanged,
+				false,
+				false,
+				false,
+				-1,
+				_currnetPropertyGridSetting,
+				8,
+				15);
+		}
+		
+
+        /// <summary>
+        /// Handler calls when the dialog has just been opened
+        /// </summary>
+        /// <param name="e">EventArgs with event data</param>
+        protected override void OnShown(EventArgs e)
+        {
+            // The form is registered while shown and cleared again in OnClosing once closing is
+            // allowed.
+            UiHelper.LastInvokeControl = this;
+
+            base.OnShown(e);
+        }
+
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            // A running host test is stopped before anything else, even when closing is then
+            // refused.
+            __cancelConnect();
+
+            // okButton_Click leaves DialogResult at None when validation fails, and this keeps the
+            // dialog open in that case.
+            if (DialogResult == DialogResult.None)
+            {
+                e.Cancel = true;
+                return;
+            }
+
+            UiHelper.LastInvokeControl = null;
+
+            base.OnClosing(e);
+        }
+
+		private void okButton_Click(object sender, System.EventArgs e)
+        {
+            bool isChecked = false;
+            // The flag is set by the first checked connection found at any depth; with none
+            // checked the dialog cannot be accepted.
+            isConnectionChecked(_conntable.aqfg, ref isChecked);
+            //check if there is at least 1 connection
+            if (!isChecked)
+            {
+                MessageBoxHelper.adft(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.SetupScreen.NoConnections"),
+                        __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.SetupScreen.NoConnections.Caption"), MessageBoxButtons.OK,
+                        AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None);
+                return;
+            }
+
+            if (_conntable.aqec != null && _conntable.aqec.fqr != null)
+            {
+                // The selected connection replaces the remembered one, so it is the one stored as
+                // the choice.
+                _connsToShow.Clear();
+
+                _connsToShow.Add((ClientConnection)_conntable.aqec.fqr);
+            }
+
+            // Only the connection shown in the grid is validated, against the full list for
+            // duplicate names.
+            if (!ValidateConnection(_cmp, _conns, _Props))
+            {
+                this.DialogResult = DialogResult.None;
+                return;
+            }
+			
+			// Order numbers are assigned depth first across the whole tree. Example: group with A
+			// and B, then a group with C gives A=0, B=1, C=2, and group nodes take no number.
+			int sort = 0;
+            setConnectionsOrder(_conntable.aqfg, ref sort);
+			
+			 this.DialogResult = DialogResult.OK;
+        }
+
+        /// <summary>
+        /// The return ends only the current level; callers higher up keep looping, but the flag
+        /// stays true.
+        /// </summary>
+        private void isConnectionChecked(List<ConnectionNode> nodes, ref bool isChecked)
+        {
+            foreach (var node in nodes)
+            {
+                if (node.fqr != null && node.aqfj && node.fqr is ClientConnection)
+                {
+                    isChecked = true;
+                    return;
+                }
+                else
+                    isConnectionChecked(node.fqm, ref isChecked);
+            }
+        }
+
+        /// <summary>
+        /// The checked state is copied back into each connection here as well, so unchecked rows
+        /// are saved unchecked.
+        /// </summary>
+        private void setConnectionsOrder(List<ConnectionNode> nodes, ref int sortIndex)
+        {
+            if (nodes == null || nodes.Count == 0)
+                return;
+
+            foreach(var node in nodes)
+            {
+                if (node.fqr != null && node.fqr is ClientConnection)
+                {
+                    (node.fqr as ClientConnection).__na3af5162cb7d5760b94486d3 = node.aqfj;
+                    (node.fqr as ClientConnection).__n04c57a8faa592ea7af490bdf = sortIndex++;
+                }
+                setConnectionsOrder(node.fqm, ref sortIndex);
+            }
+        }
+
+		private void cancelButton_Click(object sender, System.EventArgs e)
+        {
+            this.DialogResult = DialogResult.Cancel;
+        }
+
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            if (_conntable.ContainsFocus)
+            {
+                if (keyData == Keys.Delete && _conntable.aqec != null && !_conntable.aqfh)
+                {
+                    _removeConnButton_Click(null, EventArgs.Empty);
+                    return true;
+                }
+                else if (keyData == Keys.F2 && _conntable.aqec != null)
+                {
+                    _validateValuePropertyGrid.Enabled = false;
+                }
+            }
+
+           return base.ProcessCmdKey(ref msg, keyData);
+        }
+
+        private void connectionsTable_ActiveRowChanged(object sender, System.EventArgs e)
+        {
+            try
+			{
+				if(this._thConnect != null)
+				{
+					// Changing the selected row stops any host test started for the previous
+					// connection.
+					this._thConnect.Abort();
+					this._thConnect=null;
+				}
+            }
+			catch
+			{
+			}
+
+            if (_conntable.aqec != null && _conntable.aqec.fqr != null)
+            {
+                selectConnection(_conntable.aqec, false);
+            }
+        }
+
+		private void newButton_Click(object sender, System.EventArgs e)
+        {
+            if (_conntable.aqec == null || _conntable.aqec.fqr == null)
+                return;
+
+            _validateValuePropertyGrid.Enabled = false;
+            _conntable.fpz(_conntable.aqec);
+        }
+
+        private void syncInnerTreeTableObjects(List<ClientConnection> cList)
+        {
+            // The flag is raised while the node lists are rebuilt and cleared before the redraw at
+            // the end.
+            _conntable.aqeb = true;
+            _conntable.aqfg.fsn();
+
+            if (_connectionsRoot != null)
+                _connectionsRoot.fqm.Clear();
+
+            if (_subConnectionsRoot != null)
+                _subConnectionsRoot.fqm.Clear();
+
+            if (cList != null && cList.Count > 0)
+            {
+                foreach (ClientConnection connection in cList)
+                    addConnectionNode(connection);
+            }
+
+            // A group node is shown only when it has children.
+            if (_connectionsRoot != null && _connectionsRoot.fqm.Count > 0)
+                _conntable.aqfg.Add(_connectionsRoot);
+
+            if (_subConnectionsRoot != null && _subConnectionsRoot.fqm.Count > 0)
+            {
+                // When there are no regular connections, sub connections are shown at the top
+                // level without their group node, and the group list is emptied so the nodes are
+                // not held in two places.
+                if (_connectionsRoot != null && _connectionsRoot.fqm.Count > 0)
+                {
+                    _conntable.aqfg.Add(_subConnectionsRoot);
+                }
+                else
+                {
+                    foreach (ConnectionNode node in _subConnectionsRoot.fqm)
+                        _conntable.aqfg.Add(node);
+
+                    _subConnectionsRoot.fqm.Clear();
+                }
+            }
+
+            _conntable.aqeb = false;
+            _conntable.fnq();
+        }
+
+        private List<ConnectionNode> findCollectionByConName(ClientConnection connection)
+        {
+            List<ConnectionNode> collection = _conntable.aqfg;
+
+            // Flagged connections go into the sub connections group and the others into the
+            // connections group; when that group does not exist the top-level list is used.
+            if (connection.__n7d64729da397dec9f8f510e3 && _subConnectionsRoot != null)
+                collection = _subConnectionsRoot.fqm;
+            else if (!connection.__n7d64729da397dec9f8f510e3 && _connectionsRoot != null)
+                collection = _connectionsRoot.fqm;
+
+            return collection;
+        }
+
+        private void addConnectionNode(ClientConnection connection)
+        {
+            ConnectionNode node = new ConnectionNode(connection.__nc05c2d9f9a6b95a7fd07a704());
+            node.fqr = connection;
+            node.fqy = true;
+            node.aqfj = connection.__na3af5162cb7d5760b94486d3;
+            node.frk = true;
+
+            // Only connections without the flag get the inline remove button.
+            if (!connection.__n7d64729da397dec9f8f510e3)
+            {
+                node.fqx = new __nb14a31754cb0a1fda3aa24c4()
+                {
+                    __n0ba4c84f785259f89a68473d = ThemeManager.__n7339d11ae3a91f3d33124685().__n462a07d10a902bc672b4c0a7.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
+                    __n3616959b164a22cb0e160b06 = ThemeManager.__n7339d11ae3a91f3d33124685().__n462a07d10a902bc672b4c0a7.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
+                    __n9c7f29816ed8c7568ad47761 = new Action<object>(removeConnectionNode)
+                };
+            }
+
+            findCollectionByConName(connection).Add(node);
+        }
+
+        private ConnectionNode createChildConnection(ConnectionNode connectionNode, ClientConnection childConnection)
+        {
+            ConnectionNode node = new ConnectionNode(childConnection.__nc05c2d9f9a6b95a7fd07a704());
+            node.fqr = childConnection;
+            node.fqu = ThemeManager.__n7339d11ae3a91f3d33124685().__n462a07d10a902bc672b4c0a7.GetBitmap("g_login.16x16_icon_connections_subelem_binder.png", false);
+            node.frk = true;
+
+            // A child gets the remove button only when its parent is not flagged.
+            if (connectionNode.fqr != null && !((ClientConnection)connectionNode.fqr).__n7d64729da397dec9f8f510e3)
+            {
+                node.fqx = new __nb14a31754cb0a1fda3aa24c4()
+                {
+                    __n0ba4c84f785259f89a68473d = ThemeManager.__n7339d11ae3a91f3d33124685().__n462a07d10a902bc672b4c0a7.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
+                    __n3616959b164a22cb0e160b06 = ThemeManager.__n7339d11ae3a91f3d33124685().__n462a07d10a902bc672b4c0a7.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
+                    __n9c7f29816ed8c7568ad47761 = new Action<object>(removeConnectionNode)
+                };
+            }
+
+            connectionNode.fqm.Add(node);
+            return node;
+        }
+
+        private void selectConnection(ConnectionNode node, bool selectInTable = true)
+        {
+            ClientConnection connection = node.fqr as ClientConnection;
+
+            if (connection == null)
+                return;
+
+            // With selectInTable false, the row is assumed to be selected already, as when called
+            // from the row-change handler.
+            if (selectInTable && _conntable.aqec != node)
+                _conntable.aqec = node;
+
+            SelectedConnection = connection;
+            _conntable.fod(_conntable.aqec);
+            _conntable.aqeb = false;
+            _conntable.fnq();
+        }
+
+        private void _newConlabel_MouseEnter(object sender, EventArgs e)
+        {
+            _newConlabel.BringToFront();
+        }
+
+		private void _newConlabel_Popup(object sender, EventArgs e)
+		{
+            if (_conntable.aqec == null)
+                return;
+           
+            ConnectionNode currNode = _conntable.aqec;
+
+            // A sub-level node is replaced by its top-level parent, since sub connections hang
+            // only under root connections.
+            if (currNode.fra != _rootDepth)
+                currNode = _conntable.foc(currNode, null);
+
+            if (currNode != null)
+            {
+                if ((currNode.fqr as ClientConnection).__n7d64729da397dec9f8f510e3)
+                    return;
+
+				//create new sub connection
+                int counter = 1;
+				
+				string newConnectionName = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.NewConnection") + " " + counter;
+
+				ClientConnection newConnection = ClientConnection.__ne3936a6c385a993cedea7dd0(newConnectionName, _cmp != null ? _cmp.__na4afbed3f98855649410ebd8() : null);
+                newConnection.__nfb7e70d50a46ad459e137087(true);
+
+                selectConnection(createChildConnection(currNode, newConnection), true);
+            }
+		}
+
+		private void _newConlabel_Click(object sender, EventArgs e)
+		{
+			// The counter goes up until no existing name matches. Example: with "prefix 1" and
+			// "prefix 2" taken, the new name ends in 3; each match restarts the scan from the
+			// start.
+			int counter = 1;
+
+	        bool finded = false;
+
+	        while (!finded)
+	        {
+	            finded = true;
+	            for (int i = 0; i < _conns.Count; i++)
+	            {
+					string newtext = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.NewConnection") + " " + counter;
+
+					if (_conns[i].__nc05c2d9f9a6b95a7fd07a704() == newtext)
+		            {
+		                counter++;
+		                finded = false;
+		                break;
+		            }
+	            }
+	        }
+
+			string newConnectionName = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.NewConnection") + " " + counter;
+			
+	        ClientConnection newConnection = ClientConnection.__ne3936a6c385a993cedea7dd0(newConnectionName, _cmp != null ? _cmp.__na4afbed3f98855649410ebd8() : null);
+	        newConnection.__nfb7e70d50a46ad459e137087(false);
+	        // The new connection is appended after the sort, so after the rebuild it is the last
+	        // child, which the selection below relies on.
+	        _conns.Add(newConnection);
+
+	        syncInnerTreeTableObjects(_conns);
+
+	        if (_connectionsRoot == null)
+	            selectConnection(_conntable.aqfg[_conntable.aqfg.Count - 1], true);
+	        else
+	            selectConnection(_connectionsRoot.fqm[_connectionsRoot.fqm.Count - 1], true);
+		}
+
+		private void _removeConnButton_Click(object sender, System.EventArgs e)
+        {
+            if (_conntable.aqed == null || _conntable.aqec.fqr == null)
+                return;
+
+            bool removable = false;
+            // Removal goes ahead only when at least one selected node is not flagged.
+            foreach (ConnectionNode node in _conntable.aqed)
+            {
+                if (node.fqr != null && !((ClientConnection)node.fqr).__n7d64729da397dec9f8f510e3)
+                {
+                    removable = true;
+                    break;
+                }
+            }
+
+            if (!removable)
+                return;
+
+            if (MessageBoxHelper.adft(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.removeconnection"), __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
+                return;
+
+            if (_conntable.aqed.Count > 0)
+            {
+                // The selection is copied first because removing nodes changes it.
+                foreach (var node in _conntable.aqed.ToList())
+                {
+                    // Passing false skips the per-node prompt and the per-node rebuild; the tree
+                    // is rebuilt once below.
+                    removeConnectionNode(new RemoveNodeEventArgs(node, false));
+                }
+
+                syncInnerTreeTableObjects(_conns);
+            }
+        }
+
+		private void removeConnectionNode(object obj)
+        {
+            RemoveNodeEventArgs args = obj as RemoveNodeEventArgs;
+
+			// A node that is neither top-level nor has a parent in the tree has already been
+			// removed and is skipped.
+			if (args == null || args.fsq == null || args.fsq.fqr == null || !_conntable.aqfg.Contains(args.fsq) && _conntable.foc(args.fsq, null) == null)
+				return;
+
+            if (args.fsr && MessageBoxHelper.adft(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.removeconnection"), __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
+                return;
+
+            ClientConnection uc = (ClientConnection)args.fsq.fqr;
+
+            if (uc.__n7d64729da397dec9f8f510e3)
+                return;
+
+            // Only top-level nodes are removed from _conns; a child node leaves the tree only.
+            if (args.fsq.fra == _rootDepth)
+                _conns.Remove(uc);
+
+            // Removing the remembered connection clears it, so no removed connection is stored as
+            // the choice.
+            if (_connsToShow.Count > 0 && _connsToShow[0] != null && _connsToShow[0].__nc05c2d9f9a6b95a7fd07a704() == uc.__nc05c2d9f9a6b95a7fd07a704())
+                _connsToShow.Clear();
+				
+            if (!_conntable.fou(_conntable.aqec))
+                _conntable.fov(_conntable.aqec);
+
+            _conntable.fnv(args.fsq);
+
+            // With the tree empty nothing is selected, and the grid is cleared.
+            if (_conntable.aqfg.Count == 0)
+                SelectedConnection = null;
+
+            // Only the inline remove button passes true, and it rebuilds the tree itself.
+            if (args.fsr)
+                syncInnerTreeTableObjects(_conns);
+        }
+
+        private void connect(azk parameter)
+        {
+            try
+            {
+                // Only one host test runs at a time; a new one stops the old one first.
+                if (_thConnect != null)
+                {
+                    _thConnect.Abort();
+                    _thConnect = null;
+                }
+            }
+            catch
+            {
+            }
+
+            _thConnect = ThreadPoolRunner.__n23c5743e4865825a5b89fff5(new WaitCallback(getConnection), parameter);
+        }
+
+        /// <summary>
+        /// Runs on a pool thread; a missing or empty host starts no test.
+        /// </summary>
+        private void getConnection(object oNode)
+		{
+			if (oNode == null)
+				return;
+			
+			azk node = oNode as azk;
+
+			if (node == null)
+				return;
+
+			string host = node.aerv;
+
+			if (string.IsNullOrEmpty(host))
+			{
+				return;
+			}
+
+            // doConnect stores its results in fields that doCheckConnect reads, so the two must
+            // run in this order.
+            doConnect();
+            doCheckConnect(node);
+		}
+
+        private void doConnect()
+        {
+            __ndd858741fde661494cb5aa66 usmReq = new __ndd858741fde661494cb5aa66();
+            usmReq.__n6dc8bdde8d1def6e17ba025a(_Props);
+
+            __n8ee01950138e3b9de8a995f9 usSelviFen = com.TalnoNor.Trading.VendorServices.GetOrderStream("SelviFen");
+            try
+            {
+                ((ServerConnection)usSelviFen).SendMessageToVendor(usmReq);
+                ((IDisposable)usSelviFen).Dispose();
+                _connect_result = usmReq.__n240b918b626f3b3ccdfd7579();
+                // This default message is kept only when neither a "failReason" field nor a
+                // message from the request is found.
+                _err_Msg = "Unexpected error during connect";
+
+                __ne232d7667f2d64a2a71181af.ConnectionField connect_result = __ne232d7667f2d64a2a71181af.ConnectionField.__n4603bda046b3f4420337468e(_Props, "failReason");
+
+                if (connect_result != null)
+                    _err_Msg = (string)connect_result.__nfd1b8a117260540ce043bc60();
+                else if (!string.IsNullOrEmpty(usmReq.__n731647ac045da70b135d057e()) == true)
+                    _err_Msg = usmReq.__n731647ac045da70b135d057e();
+            }
+            catch (Exception exception)
+            {
+                _connect_result = false;
+                _err_Msg = exception.Message;
+            }
+        }
+
+        private void doCheckConnect(object obj)
+        {
+            // The result is shown on the UI thread, because this is first called from the worker.
+            if (InvokeRequired)
+            { 
+                BeginInvoke(new WaitCallback(doCheckConnect), obj);
+                return;
+            }
+            azk node = obj as azk;
+
+            if (node == null)
+                return;
+
+            string hostName = node.aerv;
+
+            if(_connect_result)
+            {
+                if(node.aerw != null)
+                    node.aerw(AdvancedTextBoxState.Ok);
+            }
+            else
+            {
+                if(node.aerw != null)
+                    node.aerw(AdvancedTextBoxState.Error);
+
+                string msg = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.connectProblemToServer");
+
+                if (!string.IsNullOrEmpty(hostName))
+                    msg += ": " + hostName;
+
+                msg += "\n" + __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.connectError") +
+                            " " + __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e(_err_Msg);
+
+                MessageBoxHelper.adft(msg, (string)null);
+            }
+            // The thread reference is cleared once the result is shown.
+            __cancelConnect();
+        }
+
+		private void _validateValuePropertyGrid_PropertyValueChanged(__ne232d7667f2d64a2a71181af.ConnectionField prop)
+        {
+			if (_cmp == null)
+                return;
+
+            _cmp.callBack(new ArrayList(_Props));
+        }
+
+		/// <summary>
+		/// A null connection passes. The name is trimmed and must not be empty; a name used by
+		/// another connection is refused, but keeping the connection's own name is allowed.
+		/// Example: current name "A", typed " A " trims to "A", one match, same as own name,
+		/// accepted.
+		/// </summary>
+		public static bool ValidateConnection(ClientConnection connection, List<ClientConnection> connectionsList, ArrayList fields)
+        {
+            if (connection == null)
+                return true;
+
+            bool emptyConName = false;
+
+            //validate the name
+            __ne232d7667f2d64a2a71181af.ConnectionField elem = __ne232d7667f2d64a2a71181af.ConnectionField.__n4603bda046b3f4420337468e(fields, "name");
+
+            // A missing or non-string name field counts as an empty name.
+            if (elem != null && elem.__nfd1b8a117260540ce043bc60() is string)
+            {
+                bool nameCorrect = true;
+                string conName = ((object)elem.__nfd1b8a117260540ce043bc60()).ToString().Trim();
+
+                if (string.IsNullOrEmpty(conName))
+                {
+                    emptyConName = true;
+                }
+
+                int equal = 0;
+
+                foreach (ClientConnection conn in connectionsList)
+                {
+                    if (conn.__nc05c2d9f9a6b95a7fd07a704() == conName)
+                        equal++;
+                }
+
+                if (equal > 0 && connection.__nc05c2d9f9a6b95a7fd07a704() != conName)
+                {
+                    nameCorrect = false;
+                }
+
+                if (nameCorrect)
+                {
+                    // The trimmed name is written back only when it passed the duplicate check.
+                    connection.__n96f5b0e2ee1ef4cc20a88573(conName);
+                }
+                else
+                {
+                    MessageBoxHelper.adft(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.exist_connection"), (string)null);
+                    return false;
+                }
+            }
+            else
+            {
+                emptyConName = true;
+            }
+
+            if (emptyConName)
+            {
+                MessageBoxHelper.adft(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.empty_connection_name"), (string)null);
+                return false;
+            }
+
+            //validate the host
+            emptyConName = false;
+            elem = __ne232d7667f2d64a2a71181af.ConnectionField.__n4603bda046b3f4420337468e(fields, "hostName");
+
+            // Only an empty host string fails; a missing or non-string host field passes.
+            if (elem != null && elem.__nfd1b8a117260540ce043bc60() is string && string.IsNullOrEmpty(((object)elem.__nfd1b8a117260540ce043bc60()).ToString()))
+            {
+                emptyConName = true;
+            }
+
+            if (emptyConName)
+            {
+                MessageBoxHelper.adft(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.empty_host_name"), (string)null);
+                return false;
+            }
+            return true;
+        }
+
+        private void __cancelConnect()
+        {
+            if (_thConnect != null)
+            {
+                _thConnect.Abort();
+                _thConnect = null;
+            }
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+
+            var theme = ThemeManager.__n7339d11ae3a91f3d33124685().__n462a07d10a902bc672b4c0a7.Colors;
+
+            _leftPanel.__na4fd77309b840a84a5cb642a.__n4331e98518acad4462ee4d3d(theme.TableSettingsCategoriesBorderColor);
+            _bottomPanel.__n3f8e0051af740f50935be926.__n4331e98518acad4462ee4d3d(theme.TableSettingsCategoriesBorderColor);
+
+            _validateValuePropertyGrid.__nf261ab94a9a9d3436ac7da27(theme.Window_BackgroundColor);
+        }
+
+        public void ApplyLocalizedText()
+        {
+            _conntable.Font = Font = ThemeManager.__n7339d11ae3a91f3d33124685().__na886657dbecae35fa385a273().__n2a3ba2e6e4affeaa5c966bfa();
+            Text = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.FormCaption");
+            _newConlabel.Text = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.AddNewButton");
+            _acceptButton.Text = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.OKButton");
+            _cancelButton.Text = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.CancelButton");
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SetupScreen));
+            this._bottomPanel = new PanelControl();
+            this._leftPanel = new PanelControl();
+            this._fillPanel = new PanelControl();
+            this._newConlabel = new AdvancedButton();
+            this._conntable = new ActionTreeView();
+            this._acceptButton = new AdvancedButton();
+            this._cancelButton = new AdvancedButton();
+            this._validateValuePropertyGrid = new __n87f25a92f642ed04df4e8b0e.__n8aca9cd7bcddee31eb1eb25e();
+            this._bottomPanel.SuspendLayout();
+            this._leftPanel.SuspendLayout();
+            this._fillPanel.SuspendLayout();
+            this._validateValuePropertyGrid.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // _fillPanel
+            // 
+            this._fillPanel.Controls.Add(this._validateValuePropertyGrid);
+            this._fillPanel.Name = "fillPanel";
+            this._fillPanel.Dock = System.Windows.Forms.DockStyle.Fill;
+            // 
+            // _leftPanel
+            // 
+            this._leftPanel.Controls.Add(this._conntable);
+            this._leftPanel.Name = "leftPanel";
+            this._leftPanel.Padding = new System.Windows.Forms.Padding(0, 0, 1, 0);
+            this._leftPanel.Dock = System.Windows.Forms.DockStyle.Left;
+            this._leftPanel.Width = 240;
+            // 
+            // _bottomPanel
+            // 
+            this._bottomPanel.Controls.Add(this._acceptButton);
+            this._bottomPanel.Controls.Add(this._cancelButton);
+            this._bottomPanel.Controls.Add(this._newConlabel);
+            this._bottomPanel.Name = "bottomPanel";
+            this._bottomPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this._bottomPanel.Padding = new System.Windows.Forms.Padding(0, 1, 0, 0);
+            this._bottomPanel.Height = 58;
+            // 
+            // newConlabel
+            // 
+            this._newConlabel.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this._newConlabel.Location = new System.Drawing.Point(16, 17);
+            this._newConlabel.Name = "addNewButton";
+            this._newConlabel.Size = new System.Drawing.Size(98, 25);
+            this._newConlabel.TabIndex = 7;
+            this._newConlabel.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.WhiteForm;
+            this._newConlabel.Click += new System.EventHandler(this._newConlabel_Click);
+            this._newConlabel.MouseEnter += new System.EventHandler(this._newConlabel_MouseEnter);
+            // 
+            // _conntable
+            // 
+            this._conntable.Dock = System.Windows.Forms.DockStyle.Fill;
+            this._conntable.AllowDrop = true;
+            this._conntable.Name = "qtConnections";
+            this._conntable.TabIndex = 97;
+            this._conntable.aqey += new System.EventHandler(this.connectionsTable_ActiveRowChanged);
+            this._conntable.fpt = true;
+            this._conntable.fiv = 7;
+            // 
+            // _acceptButton
+            // 
+            this._acceptButton.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
+            this._acceptButton.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this._acceptButton.Location = new System.Drawing.Point(327, 17);
+            this._acceptButton.Name = "okButton";
+            this._acceptButton.Size = new System.Drawing.Size(98, 25);
+            this._acceptButton.TabIndex = 78;
+            this._acceptButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ActionButton;
+            this._acceptButton.Click += new System.EventHandler(this.okButton_Click);
+            // 
+            // _cancelButton
+            // 
+            this._cancelButton.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
+            this._cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this._cancelButton.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this._cancelButton.Location = new System.Drawing.Point(429, 17);
+            this._cancelButton.Name = "cancelButton";
+            this._cancelButton.Size = new System.Drawing.Size(98, 25);
+            this._cancelButton.TabIndex = 58;
+            this._cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.WhiteForm;
+            this._cancelButton.Tooltip = null;
+            this._cancelButton.Click += new System.EventHandler(this.cancelButton_Click);
+            // 
+            // _validateValuePropertyGrid
+            // 
+            this._validateValuePropertyGrid.AutoScroll = false;
+            this._validateValuePropertyGrid.Dock = System.Windows.Forms.DockStyle.Fill;
+            // 
+            // SetupScreen
+            // 
+            this.ClientSize = new System.Drawing.Size(545, 445);
+            this.Controls.Add(this._fillPanel);
+            this.Controls.Add(this._leftPanel);
+            this.Controls.Add(this._bottomPanel);
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "SetupScreen";
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+            this._bottomPanel.ResumeLayout(true);
+            this._leftPanel.ResumeLayout(true);
+            this._fillPanel.ResumeLayout(true);
+            this._validateValuePropertyGrid.ResumeLayout(true);
+            this.ResumeLayout(false);
+        }
+
+		/// <summary>
+		/// Rebuilds the grid only when the helper finds the fields have changed.
+		/// </summary>
+		private void refreshProps()
+		{
+			PropertiesForm.RefreshIfChanged(_validateValuePropertyGrid, showProps);
+		}
+    }
+}

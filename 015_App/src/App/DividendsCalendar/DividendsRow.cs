@@ -1,0 +1,236 @@
+using Core2;
+using com.TalnoNor.Trading.DividendsCalendar;
+using com.TalnoNor.Trading.util;
+using Accounts;
+using AccountSelection;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using nAoB;
+
+namespace App.DividendsCalendar
+{
+    /// <summary>
+    /// Table row for one dividends entry; columns 0-9 map in order to symbol, description,
+    /// exchange, five dates, dividend amount and taxation.
+    /// </summary>
+    class DividendsRow : TableItemBase, ITableItem2.ITableItem, IDisposable
+    {
+        /// <summary>
+        /// Shared by all rows and not synchronized, so ids are unique only when rows are built on
+        /// one thread.
+        /// </summary>
+        private static int nextId;
+        private readonly string itemId;
+        public string ItemId { get => itemId; }
+        public DividendsRow(InstrumentsCache instrumentsCache, __n162bae62d219b375fa2ecb22.DividendsItem dividendsItem, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        {
+            // Ids count up from zero per process run and are never reused, even after a row is
+            // disposed.
+            itemId = nextId.ToString();
+            nextId++;
+            cache = instrumentsCache;
+            item = dividendsItem;
+        }
+
+        /// <summary>
+        /// Indices must stay aligned with the columns array: 3-7 are the date columns, 8 sorts
+        /// numerically, and 9 and anything out of range sort as text.
+        /// </summary>
+        public override QuickTableComparingType GetDataType(int columnIndex)
+        {
+            switch (columnIndex)
+            {
+                case 0:
+                case 1:
+                case 2: return QuickTableComparingType.STRING;
+                case 3:
+                case 4:
+                case 5:
+                case 6:
+                case 7: return QuickTableComparingType.DATE;
+                case 8: return QuickTableComparingType.NUMERIC;
+                default: return QuickTableComparingType.STRING;
+            }
+        }
+
+        public void addItemListener(IItemListener listener)
+        {
+        }
+
+        public void removeItemListener(IItemListener listener)
+        {
+        }
+
+        /// <summary>
+        /// Returns null after Dispose, because item is cleared there.
+        /// </summary>
+        public override Instruments2.GAIB GetCurrentInstrument()
+        {
+            if (item is null)
+                return null;
+            // Several instruments can share a tradable id; only the one on the row's own exchange
+            // is taken, or null if none matches.
+            return cache.GetInstrumentsByTradableId(item.__ned7deebb4254a3a96c71c510().ToString()).FirstOrDefault(instrument => { return instrument.TradingExchange == item.__n3aa31afa320c1cc17aba6b32(); });
+        }
+
+        private InstrumentsCache cache;
+        private __n162bae62d219b375fa2ecb22.DividendsItem item;
+        private bool disposed;
+
+        private bool MatchesTradingExchange(Instruments2.GAIB instrument)
+        {
+            return instrument.TradingExchange == item.__n3aa31afa320c1cc17aba6b32();
+        }
+        private static readonly ColumnParams[] columns = new ColumnParams[]
+        {
+            new ColumnParams("panel.DividendsCalendar.DividendsTableItem.Symbol", 65, ColumnAlignment.STRING, false, true, false, false, false, 0.0, 30, ColumnAlignment2.straight, false),
+            new ColumnParams("panel.DividendsCalendar.DividendsTableItem.Description", 65, ColumnAlignment.STRING, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, false),
+            new ColumnParams("panel.DividendsCalendar.DividendsTableItem.Exchange", 65, ColumnAlignment.CENTER, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, false),
+            new ColumnParams("panel.DividendsCalendar.DividendsTableItem.AnnouncementDate", 65, ColumnAlignment.CENTER, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, false),
+            new ColumnParams("panel.DividendsCalendar.DividendsTableItem.DeclarationDate", 65, ColumnAlignment.CENTER, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, false),
+            new ColumnParams("panel.DividendsCalendar.DividendsTableItem.EXDate", 65, ColumnAlignment.CENTER, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, false),
+            new ColumnParams("panel.DividendsCalendar.DividendsTableItem.RecordDate", 65, ColumnAlignment.CENTER, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, false),
+            new ColumnParams("panel.DividendsCalendar.DividendsTableItem.PaymentDate", 65, ColumnAlignment.CENTER, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, false),
+            new ColumnParams("panel.DividendsCalendar.DividendsTableItem.Dividends", 65, ColumnAlignment.INTEGER, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, false),
+            new ColumnParams("panel.DividendsCalendar.DividendsTableItem.Taxation", 65, ColumnAlignment.INTEGER, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, false)
+        };
+
+        public int ColumnCount() => columns.Length;
+
+        public ColumnParams GetColumnParams(int i) => columns[i];
+
+        /// <summary>
+        /// Date columns cast value to DateTime, so getValue must return a non-null DateTime for
+        /// columns 3-7.
+        /// </summary>
+        public string getColumnLabel(int column, out object value)
+        {
+            value = getValue(column);
+            switch (column)
+            {
+                case 3:
+                case 4:
+                case 5:
+                case 6:
+                case 7:
+                    {
+                        DateTime localValue = (DateTime)value;
+                        // An unset date arrives as DateTime's default value, shown as N/A instead
+                        // of 01/01/0001.
+                        if (localValue == default)
+                            return Resources.Localizer.GetString("general.N_A");
+                        // Fixed day/month/year order regardless of culture, e.g. 5 March 2024
+                        // shows as 05/03/2024.
+                        return localValue.ToString("dd/MM/yyyy");
+                    }
+
+                case 8:
+                    {
+                        // The label is built from two item values, while getValue returns only the
+                        // first, which is what the numeric sort uses.
+                        return __n162bae62d219b375fa2ecb22.DividendsItem.__nd21a10d62a71a052bf160d64(
+                            item.__n2f8dacb0ce92d9fac07219d6(), item.__n99d8b076ac532a489fea21ac());
+                    }
+
+                case 9:
+                    {
+                        // Taxation is nullable; a missing value shows as N/A rather than an empty
+                        // cell.
+                        if (item.__n77ad520d99d8c1c5acf6b5f6().HasValue)
+                            return item.__n77ad520d99d8c1c5acf6b5f6().Value.ToString();
+                        return Resources.Localizer.GetString("general.N_A");
+                    }
+
+                default:
+                    return value?.ToString() ?? string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Raw cell value used for sorting; returns null for unknown columns.
+        /// </summary>
+        public object getValue(int column)
+        {
+            switch (column)
+            {
+                case 0:
+                    return item.__nfe9b6ee940572e7d23660aec();
+
+                case 1:
+                    return item.__ne49ac7bbf00e27f96791468f();
+
+                case 2:
+                    return item.__n3aa31afa320c1cc17aba6b32();
+
+                case 3:
+                    return item.__nf9d0f5b03364a5f75a27b062();
+
+                case 4:
+                    return item.__nc5b6b7a9f9a74978bdffd434();
+
+                case 5:
+                    return item.__n5f556f9fee67faeb610a0649();
+
+                case 6:
+                    return item.__ncfe5c7595d6eeaface162502();
+
+                case 7:
+                    return item.__n0fbf2836ecdf66f18f58d1b5();
+
+                case 8:
+                    return item.__n2f8dacb0ce92d9fac07219d6();
+
+                case 9:
+                    return item.__n77ad520d99d8c1c5acf6b5f6();
+
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// A row passes only if its exchange is in allowedExchanges and, when dayOfWeek is given,
+        /// the chosen date falls on that weekday.
+        /// </summary>
+        public bool MatchesFilter(List<string> allowedExchanges, DividendsDayType dividendsDayType, DayOfWeek? dayOfWeek)
+        {
+            bool res = allowedExchanges.Contains(item.__n3aa31afa320c1cc17aba6b32());
+            // Record date has no case here, so it falls to the default arm like any unmatched
+            // type.
+            var date = dividendsDayType switch
+            {
+                DividendsDayType.ANNOUNCEMENT_DATE => item.__nf9d0f5b03364a5f75a27b062(),
+                DividendsDayType.DECLARATION_DATE => item.__nc5b6b7a9f9a74978bdffd434(),
+                DividendsDayType.EX_DATE => item.__n5f556f9fee67faeb610a0649(),
+                DividendsDayType.PAYMENT_DATE => item.__n0fbf2836ecdf66f18f58d1b5(),
+                _ => default
+            };
+            // For an unmatched type the date is DateTime's default (a Monday), so only a Monday
+            // filter lets such rows through.
+            res &= (dayOfWeek == null || date.DayOfWeek == dayOfWeek.Value);
+            return res;
+        }
+
+        /// <summary>
+        /// Only drops references so the row stops holding the cache and data; repeated calls do
+        /// nothing.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (!disposed)
+            {
+                item = null;
+                cache = null;
+
+                disposed = true;
+            }
+        }
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace App.Grids.Sorting
+{
+	public class ColumnDisplayComparer
+	{
+		public int Compare(GridColumn x, GridColumn y)
+		{
+			int r = x.DisplayIndex-y.DisplayIndex;
+			// Same position falls back to header text, compared under current culture.
+			if (r==0) r = string.Compare(x.HeaderText, y.HeaderText);
+			return r;
+		}
+	}
+}

@@ -1,0 +1,120 @@
+using com.TalnoNor.Trading.util;
+using Accounts;
+using AccountSelection;
+using System;
+using Resources;
+using ITableItem2;
+
+namespace App.HighLowList
+{
+    /// <summary>
+    /// Table row for one new high or low; columns 0-6 are instrument, change, change percent,
+    /// price, time, volume and exchange.
+    /// </summary>
+    public class HighLowItem : TableItemBase, ITableItem2.ITableItem
+    {
+        private static int nextId;
+        private readonly int itemId;
+        public string ItemId => itemId.ToString();
+
+        private readonly __n182422cf9a34eaacb62a5bc5.HighLowData highLow;
+        private readonly Instruments2.GAIB fallbackInstrument;
+
+        public HighLowItem(__n182422cf9a34eaacb62a5bc5.HighLowData data, Instruments2.GAIB instrument, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        {
+            itemId = nextId;
+            nextId++;
+            highLow = data;
+            fallbackInstrument = instrument;
+        }
+
+        /// <summary>
+        /// Column 0 prefers the data's own name, then the fallback instrument's display name, then
+        /// N/A.
+        /// </summary>
+        public object getValue(int column)
+        {
+            switch (column)
+            {
+                case 0:
+                    if (!String.IsNullOrEmpty(highLow.__nfe9b6ee940572e7d23660aec()))
+                        return highLow.__nfe9b6ee940572e7d23660aec();
+                    if (fallbackInstrument == null)
+                        return Localizer.GetString("general.N_A");
+                    return fallbackInstrument.DisplayName;
+
+                case 1: return highLow.__naab7fa5b453b78fed9bd9d65();
+                case 2: return highLow.__n73c15b3e125a3fc154091344();
+                case 3: return highLow.__nb802c3abb8a4ab59adc8ccd1();
+                case 4: return highLow.__n160b9a348bb2ca9d2ccf21a9();
+                case 5: return highLow.__n3732604e543cffd4eb2be7ec();
+                case 6: return highLow.__ncb6bea1c9b74801dbffbc599();
+                default: return null;
+            }
+        }
+
+        /// <summary>
+        /// Columns 2 and 5 cast to double, so getValue must box a double for them or the cast
+        /// throws.
+        /// </summary>
+        public string getColumnLabel(int column, out object value)
+        {
+            value = getValue(column);
+            switch(column)
+            {
+                case 2:
+                    // Two decimals, e.g. 1.234 shows as 1.23.
+                    return ((double)value).ToString("F2");
+
+                case 4:
+                    // Without session settings only the time of day is shown, without the
+                    // conversion applied below.
+                    if (SessionSettings is null)
+                        return highLow.__n160b9a348bb2ca9d2ccf21a9().TimeOfDay.ToString();
+                    return SessionSettings.__nbadb628f5ede346e70c3451c(highLow.__n160b9a348bb2ca9d2ccf21a9(), Core2.AppContext.AppSession()?.AccountData?.DCache).ToString();
+
+                case 5: return Utils.__nb086f9c29bb62f67ed89190c((double)value, value.ToString(), com.TalnoNor.Trading.util.Utils.__n6a626067150499d70c91d142);
+
+                default:
+                    // Other columns call ToString on the value directly, so a null value here
+                    // throws.
+                    return value.ToString();
+            }
+        }
+
+        public void addItemListener(IItemListener listener)
+        {
+        }
+
+        public void removeItemListener(IItemListener listener)
+        {
+        }
+        private static readonly ColumnParams[] columns = new ColumnParams[]{
+            new ColumnParams("panel.watchlist.Instrument", 40, ColumnAlignment.STRING, false, true, false, false, false, 0.0, 30, ColumnAlignment2.straight, true),
+            new ColumnParams("Externalpanels.HighLowList.Item.Change", 40, ColumnAlignment.INTEGER, false, false, false, false, false, 0.0, 30, ColumnAlignment2.none, false),
+            new ColumnParams("Externalpanels.HighLowList.Item.ChangePr", 40, ColumnAlignment.INTEGER, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, false),
+            new ColumnParams("Externalpanels.HighLowList.Item.Price", 40, ColumnAlignment.INTEGER, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, false),
+            new ColumnParams("Externalpanels.HighLowList.Item.Time", 40, ColumnAlignment.CENTER, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+            new ColumnParams("panel.watchlist.Volume", 40, ColumnAlignment.INTEGER, false, false, false, false, false, 0.0, 30, ColumnAlignment2.none, false),
+            new ColumnParams("AdditionalProperty.Exchange", 40, ColumnAlignment.STRING, false, false, false, false, false, 0.0, 30, ColumnAlignment2.none, true)
+        };
+
+        public int ColumnCount() => columns.Length;
+
+        public ColumnParams GetColumnParams(int i) => columns[i];
+        private static readonly QuickTableComparingType[] dataTypes = new QuickTableComparingType[] { 
+            QuickTableComparingType.STRING,
+            QuickTableComparingType.NUMERIC,
+            QuickTableComparingType.NUMERIC,
+            QuickTableComparingType.NUMERIC,
+            QuickTableComparingType.DATE,
+            QuickTableComparingType.NUMERIC,
+            QuickTableComparingType.STRING
+        };
+
+        /// <summary>
+        /// No bounds check: an index beyond the seven entries throws.
+        /// </summary>
+        public override QuickTableComparingType GetDataType(int columnIndex) => dataTypes[columnIndex];
+    }
+}

@@ -1,0 +1,805 @@
+using System.Linq;
+
+namespace App.ModelCards {
+
+    /// <summary>
+    /// Parent for all cards-based controls
+    /// </summary>
+    /// <typeparam name="View">Type for cards</typeparam>
+    /// <typeparam name="Model">Data model of cards</typeparam>
+    [Controls2.ScreenNameAttribute("CardsListControl")]
+    public class CardsListControl<View, Model> : System.Windows.Forms.UserControl, Resources.__nedcd7f000dc37cd1a53d757a, Resources.__n6c66def9cbe5f7eceb8dffaf, System.Windows.Forms.IMessageFilter where View : System.Windows.Forms.Control, IModelHost<Model>, new() where Model: class
+    {
+        public System.Drawing.Size CardSize {
+            get { return cardSize; }
+            set {
+                cardSize = value;
+
+                cardsPanel.SuspendLayout();
+
+                // set size for all little cards
+                cardsPanel.Controls.OfType<View>().ToList().ForEach(control => control.Size = this.cardSize);
+                addCardButton.Size = this.cardSize;
+
+                cardsPanel.ResumeLayout(true);
+            }
+        }
+
+        /// <summary>
+        /// Color for area in background of control with cards
+        /// </summary>
+        public override System.Drawing.Color BackColor
+        {
+            get { return base.BackColor; }
+            set
+            {
+                scrollablePanel.__na2947e4386b7e5b26af900c4(value);
+                base.BackColor = value;
+            }
+        }
+
+        /// <summary>
+        /// Event rised when click on "Add new card" button
+        /// </summary>
+        public event System.Action AddButtonClicked;
+
+        /// <summary>
+        /// Event rised when remove one of cards
+        /// </summary>
+        public event System.Action<Model> RemoveCardRequested;
+
+        /// <summary>
+        /// Event rised when click on optional action of one of cards
+        /// </summary>
+        public event System.Action<Model> AdditionalActionRequested;
+
+        public CardsListControl()
+        {
+            dragIndex = -1;
+            cardMargin = new System.Windows.Forms.Padding(0, 0, 8, 8);
+            cardSize = new System.Drawing.Size(169, 112);
+            InitializeComponent();
+            // subscribe to window messages (used for drag and drop)
+            System.Windows.Forms.Application.AddMessageFilter(this);
+        }
+
+        /// <summary>
+        /// Add list of models to cards
+        /// </summary>
+        /// <param name="models">List of model to add to cards</param>
+        public void AddModels(System.Collections.Generic.List<Model> models)
+        {
+            cardsPanel.SuspendLayout();
+            foreach (Model model in models)
+                CreateCard(model);
+            cardsPanel.ResumeLayout(true);
+        }
+
+        /// <summary>
+        /// Add model to cards
+        /// </summary>
+        /// <param name="model">Model to add</param>
+        public void AddModel(Model model)
+        {
+            CreateCard(model);
+        }
+
+        /// <summary>
+        /// Get model stored in card
+        /// </summary>
+        /// <param name="predicate">Predicate, when invoke on model, if returns true, first found model will be returned</param>
+        /// <returns>First found model or null</returns>
+        public Model FindModel(System.Predicate<Model> predicate)
+        {
+            foreach (var control in cardsPanel.Controls.OfType<View>().ToList())
+                if (control.Model is Model model && predicate(model))
+                    return model;
+            return null;
+        }
+
+        /// <summary>
+        /// Remove control with given model
+        /// </summary>
+        /// <param name="model">Model, owner of control</param>
+        public void RemoveModel(Model model)
+        {
+            foreach (var control in cardsPanel.Controls.OfType<View>().ToList())
+                if (control.Model is Model model1 && model1 == model)
+                    RemoveCard(control, false);
+        }
+
+        /// <summary>
+        /// Remove all little cards from panel
+        /// </summary>
+        public void ClearCards()
+        {
+            cardsPanel.SuspendLayout();
+            foreach (var control in cardsPanel.Controls.OfType<View>().ToList())
+                RemoveCard(control, false);
+
+            cardsPanel.ResumeLayout(true);
+        }
+
+
+        #region copy/moving cards methods
+        /// <summary>
+        /// Create little card [control]
+        /// </summary>
+        /// <param name="model"></param>
+        private void CreateCard(Model model)
+        {
+            if (Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                Bindings2.ComboBoxHelper.UiThreadControl.BeginInvoke(new System.Action(() =>
+                {
+                    CreateCard(model);
+                }));
+                return;
+            }
+
+            if (model != null)
+            {
+                View card = new View();
+                card.Margin = this.cardMargin;
+                card.Size = this.CardSize;
+                card.Model = model;
+                card.OnAdditionalAction += OnCardAdditionalAction;
+                card.OnRemove += OnCardRemove;
+                cardsPanel.Controls.Add(card);
+                cardsPanel.Controls.SetChildIndex(addCardButton, cardsPanel.Controls.Count - 1);
+            }
+        }
+
+        /// <summary>
+        /// Remove little card
+        /// </summary>
+        /// <param name="cardView">Control to remove</param>
+        /// <param name="riseEvent">Control rize event or not</param>
+        private void RemoveCard(View cardView, bool riseEvent)
+        {
+            if (Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                Bindings2.ComboBoxHelper.UiThreadControl.BeginInvoke(new System.Action(() =>
+                {
+                    RemoveCard(cardView, riseEvent);
+                }));
+                return;
+            }
+
+            if (cardView != null)
+            {
+                Model model = cardView.Model;
+                cardView.OnAdditionalAction -= OnCardAdditionalAction;
+                cardView.OnRemove -= OnCardRemove;
+                cardsPanel.Controls.Remove(cardView);
+                cardView.Dispose();
+
+                if (riseEvent)
+                    RemoveCardRequested?.Invoke(model);
+            }
+        }
+
+        /// <summary>
+        /// Rise event AdditionalActionRequested, with specific view model
+        /// </summary>
+        /// <param name="cardView">Optional saved view that should rise event</param>
+        private void RaiseAdditionalAction(View cardView)
+        {
+            if (cardView != null)
+                this.AdditionalActionRequested?.Invoke(cardView.Model);
+        }
+        #endregion
+        #region controls events
+        /// <summary>
+        /// Click to AddCardButton - save request to add new card
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void OnAddCardButtonClick(object sender, System.EventArgs e)
+        {
+            try
+            {
+                // message filter for mouse left button won't be receving
+                isAddingCard = true;
+                AddButtonClicked?.Invoke();
+            }
+            finally
+            {
+                isAddingCard = false;
+            }
+        }
+
+        /// <summary>
+        /// Card for remove returned - remove it from panel
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void OnCardRemove(object sender, System.EventArgs e)
+        {
+            this.RemoveCard(sender as View, true);
+        }
+
+        private void OnCardAdditionalAction(object sender, System.EventArgs e)
+        {
+            this.RaiseAdditionalAction(sender as View);
+        }
+        #endregion
+        #region localization, themes and settings
+        public void Localize()
+        {
+            cardsPanel.Controls.OfType<Resources.__n6c66def9cbe5f7eceb8dffaf>().ToList().ForEach(modelCardControl => modelCardControl.Localize());
+        }
+
+        public void ThemeChanged()
+        {
+            this.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ModelCardList_BackgroundColor;
+
+            addCardButton.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ModelCardList_AddItemButtonBackgroundDefaultColor;
+            addCardButton.__n5223a1c315a81375840a0ae5(Core2.AppContext2.Current2().ThemeColors.Colors.ModelCardList_AddItemButtonBorderDefaultColor, System.Drawing.Color.Empty);
+            addCardButton.BackgroundImage = (System.Drawing.Image)Core2.AppContext2.Current2().ThemeColors.GetBitmap(@"common_icons.add_item.png", false);
+
+            cardsPanel.Controls.OfType<Resources.__nedcd7f000dc37cd1a53d757a>().ToList().ForEach(modelCardControl => modelCardControl.ThemeChanged());
+        }
+        #endregion
+
+        protected override void Dispose(bool disposing)
+        {
+            //unsubscribe from messeges
+            System.Windows.Forms.Application.RemoveMessageFilter(this);
+
+            if (disposing && (components != null))
+                components.Dispose();
+            base.Dispose(disposing);
+        }
+
+        #region drag and drop view logic
+        public bool PreFilterMessage(ref System.Windows.Forms.Message m)
+        {
+            // if control is suspended || AddButton hold mouse left button || control isn't belong to active form
+            if (isSuspended || isAddingCard || !IsActiveFormOwner())
+                return false; // no filtering
+
+            switch (m.Msg)
+            {
+                case WMKeyDown: // mouse move
+                {
+                    UpdateHoveredCard();
+                    if (m.WParam.ToInt32() == 1) // left button
+                        StartDrag();
+                    break;
+                }
+
+                case WMLeftButtonClicked: // if double click with left button
+                {
+                    OpenCardUnderCursor();
+                    return true; // eat message
+                }
+
+                case WMKeyPressed: // if left button pressed
+                {
+                    dragCard = hoveredCard; // save control for case when user will drag moving card
+                    break;
+                }
+
+                case WMKeyUp: // if released
+                {
+                    dragCard = null; // clear saved control
+                    break;
+                }
+            }
+            return false;
+        }
+
+
+        /// <summary>
+        /// Show or hide [hovered] parameter for under mouse card
+        /// </summary>
+        private void UpdateHoveredCard()
+        {
+            var control = cardsPanel.GetChildAtPoint(cardsPanel.PointToClient(System.Windows.Forms.Cursor.Position));
+            if (control == null)
+            {
+                if (hoveredCard != null)
+                    hoveredCard.Hovered = false;
+                hoveredCard = null;
+                return;
+            }
+
+            if (control is View modelCardControl)
+            {
+                if (hoveredCard != null && hoveredCard != modelCardControl)
+                    hoveredCard.Hovered = false;
+                hoveredCard = modelCardControl;
+                hoveredCard.Hovered = true;
+            }
+        }
+
+        /// <summary>
+        /// On double click on view, open it
+        /// </summary>
+        private void OpenCardUnderCursor()
+        {
+            if (cardsPanel.GetChildAtPoint(cardsPanel.PointToClient(System.Windows.Forms.Cursor.Position)) is View cardView)
+                this.RaiseAdditionalAction(cardView);
+        }
+
+        /// <summary>
+        /// Start drag operation
+        /// </summary>
+        private void StartDrag()
+        {
+            if (dragCard != null && dragCard.Parent != null)
+            {
+                if (dragCard.Parent.DoDragDrop(dragCard, System.Windows.Forms.DragDropEffects.Move) == System.Windows.Forms.DragDropEffects.Move && dragIndex != -1)
+                    dragCard.Parent.Controls.SetChildIndex(dragCard, dragIndex);
+                dragCard = null;
+                dragIndex = -1;
+            }
+        }
+
+        /// <summary>
+        /// Return true if panel current panel is child of active form, or there is no embedded active forms
+        /// </summary>
+        /// <returns></returns>
+        private bool IsActiveFormOwner()
+        {
+            var activeForm = GetInnermostPanel(ParentForm as App.Panels.ApplicationPanelBase);
+            if (activeForm == null)
+                return System.Windows.Forms.Form.ActiveForm == this.ParentForm;
+            if (activeForm.atsz == null)
+                return System.Windows.Forms.Form.ActiveForm == activeForm;
+
+            return activeForm.atsz.drp(activeForm);
+        }
+
+        /// <summary>
+        /// Return most child form, that active
+        /// </summary>
+        private App.Panels.ApplicationPanelBase GetInnermostPanel(App.Panels.ApplicationPanelBase applicationPanelNew)
+        {
+            var panel = applicationPanelNew?.ParentForm as App.Panels.ApplicationPanelBase;
+            if (panel != null)
+                return GetInnermostPanel(panel);
+            return applicationPanelNew;
+        }
+        #endregion
+        #region drag and drop events
+        private void OnCardsPanelDragDrop(object sender, System.Windows.Forms.DragEventArgs e)
+        {
+            e.Effect = dragIndex == -1 ? System.Windows.Forms.DragDropEffects.None : System.Windows.Forms.DragDropEffects.Move;
+        }
+
+        private void OnCardsPanelDragOver(object sender, System.Windows.Forms.DragEventArgs e)
+        {
+            if (dragCard == null)
+            {
+                e.Effect = System.Windows.Forms.DragDropEffects.None;
+                return;
+            }
+
+            var panel = dragCard.Parent;
+            var control = panel.GetChildAtPoint(panel.PointToClient(new System.Drawing.Point(e.X, e.Y)));
+
+            if (control is View modelCardControl && modelCardControl != dragCard)
+            {
+                dragIndex = control.Parent.Controls.GetChildIndex(control);
+                e.Effect = System.Windows.Forms.DragDropEffects.Move;
+            }
+            else
+            {
+                dragIndex = -1;
+                e.Effect = System.Windows.Forms.DragDropEffects.None;
+            }
+        }
+        #endregion
+
+        #region Windos designer part
+        private void InitializeComponent()
+        {
+            this.scrollablePanel = new Controls2.AdvancedControlPanel();
+            this.addCardButton = new Controls2.__n6837ac807bbada3d996f00c6();
+            this.cardsPanel = new System.Windows.Forms.FlowLayoutPanel();
+            this.scrollablePanel.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // scrollablePanel
+            // 
+            this.scrollablePanel.AutoScroll = true;
+            this.scrollablePanel.__ncace8050053b9673b3a7369b().Add(this.cardsPanel);
+            this.scrollablePanel.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.scrollablePanel.__n69177c73fefb99d848229bf8(true);
+            this.scrollablePanel.Location = new System.Drawing.Point(0, 0);
+            this.scrollablePanel.Margin = new System.Windows.Forms.Padding(0);
+            this.scrollablePanel.Name = "scrollablePanel";
+            this.scrollablePanel.Size = new System.Drawing.Size(150, 150);
+            this.scrollablePanel.TabIndex = 0;
+            // 
+            // addCardButton
+            // 
+            this.addCardButton.Anchor = System.Windows.Forms.AnchorStyles.None;
+            this.addCardButton.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Center;
+            this.addCardButton.Location = new System.Drawing.Point(8, 8);
+            this.addCardButton.Margin = this.cardMargin;
+            this.addCardButton.Name = "addCardButton";
+            this.addCardButton.Size = this.CardSize;
+            this.addCardButton.TabIndex = 4;
+            this.addCardButton.Click += new System.EventHandler(this.OnAddCardButtonClick);
+            // 
+            // cardsPanel
+            // 
+            this.cardsPanel.AutoSize = true;
+            this.cardsPanel.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            this.cardsPanel.Controls.Add(this.addCardButton);
+            this.cardsPanel.Dock = System.Windows.Forms.DockStyle.Top;
+            this.cardsPanel.Location = new System.Drawing.Point(0, 0);
+            this.cardsPanel.Margin = new System.Windows.Forms.Padding(0);
+            this.cardsPanel.Name = "cardsPanel";
+            this.cardsPanel.Padding = new System.Windows.Forms.Padding(8, 8, 0, 0);
+            this.cardsPanel.Size = new System.Drawing.Size(150, 8);
+            this.cardsPanel.TabIndex = 3;
+            this.cardsPanel.AllowDrop = true;
+            this.cardsPanel.DragEnter += new System.Windows.Forms.DragEventHandler(this.OnCardsPanelDragOver);
+            this.cardsPanel.DragOver += new System.Windows.Forms.DragEventHandler(this.OnCardsPanelDragOver);
+            this.cardsPanel.DragDrop += new System.Windows.Forms.DragEventHandler(this.OnCardsPanelDragDrop);
+            // 
+            // CardsListControl
+            // 
+            this.Controls.Add(this.scrollablePanel);
+            this.Name = "CardsListControl";
+            this.scrollablePanel.ResumeLayout(false);
+            this.scrollablePanel.PerformLayout();
+            this.ResumeLayout(false);
+
+        }
+
+        private Controls2.AdvancedControlPanel scrollablePanel;
+        private System.Windows.Forms.FlowLayoutPanel cardsPanel;
+        private Controls2.__n6837ac807bbada3d996f00c6 addCardButton;
+
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        #endregion
+
+        #region fields
+        // index where dragged card will be placed
+        private int dragIndex;
+        // card saved when left mouse button was pressed
+        private View dragCard;
+        // card under mouse
+        private View hoveredCard;
+        private System.Windows.Forms.Padding cardMargin;
+        private System.Drawing.Size cardSize;
+        // AddButton holds mouse left button
+        private bool isAddingCard;
+        private bool isSuspended;
+        #endregion
+
+        #region constants
+        // mouse move
+        private const int WMKeyDown = 0x0200;
+        // mouse left button pressed
+        private const int WMKeyPressed = 0x0201;
+        // mouse left button released
+        private const int WMKeyUp = 0x0202;
+        // mouse left button double clicked
+        private const int WMLeftButtonClicked = 0x0203;
+        #endregion
+    }
+}
+
+namespace App.ModelCards {
+    [Controls2.ScreenNameAttribute("PortfolioManagementAccountsPanel")]
+    internal class ModelsManagementPanel : App.Panels.ApplicationPanelBase
+    {
+        public override string PanelHeader
+        {
+            get
+            {
+                return "Models Management";
+            }
+        }
+
+        public ModelsManagementPanel(Core2.AppContext app, bool satelite) : base(app, satelite)
+        {
+            cardsListControl = new CardsListControl<ModelCardControl, ModelInfo> { Dock = System.Windows.Forms.DockStyle.Fill };
+
+            this.zdp = false;
+            this.zcg = false;
+            this.zch = false;
+            this.IsColumnManagerAvailable = false;
+            this.zfj = false;
+            this.ziu = false;
+
+            this.Controls.Add(cardsListControl);
+
+            cardsListControl.AddButtonClicked += OnAddButtonClicked;
+            cardsListControl.RemoveCardRequested += OnRemoveModelRequested;
+            cardsListControl.AdditionalActionRequested += OnOpenModelRequested;
+
+            ThemeChanged();
+            Localize();
+
+            // subscribe to any model changes
+            if (zju != null)
+            {
+                zju.FeatureFlags.__n107683b3f1dcc97a8d824810().__ned3808d3b4579f9134904df3(OnModelRemoved); // model removed
+                zju.FeatureFlags.__n107683b3f1dcc97a8d824810().__n93847a626f94f2c209cb058b(OnModelAddedOrUpdated); // model added or updated
+            }
+        }
+
+        private void OnModelAddedOrUpdated(__n935ad9ce1e4426bf3d7ce147.GroupAccount model)
+        {
+            if (cardsListControl.FindModel(x => x is CardModel card && card.awqv.__n3e72e8acaacf59214beeaaaf() == model.__n3e72e8acaacf59214beeaaaf()) is CardModel cardFound)
+            {
+                cardFound.awqv = model;
+                return;
+            }
+
+            cardsListControl.AddModel(new CardModel(model));
+        }
+
+        private void OnModelRemoved(__n935ad9ce1e4426bf3d7ce147.GroupAccount model)
+        {
+            if (!(cardsListControl.FindModel(x => x is CardModel card && card.awqv.__n3e72e8acaacf59214beeaaaf() == model.__n3e72e8acaacf59214beeaaaf()) is CardModel cardModel))
+                return;
+
+            cardsListControl.RemoveModel(cardModel);
+        }
+
+        /// <summary>
+        /// Add new model
+        /// </summary>
+        private async void OnAddButtonClicked()
+        {
+            var (name, description) = ModelNameDialog.aatb(this);
+
+            if (string.IsNullOrEmpty(name))
+                return;
+
+            var portfolioSystemId = this.zju.FeatureFlags.DCache?.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
+            if (!portfolioSystemId.HasValue)
+            {
+                OrderEntry2.AdvancedMessageBox.ShowErrorDialog("Can't create model. Reason: can't find assigned portfolio system", null);
+                return;
+            }
+
+            var createNewModelRequest = new Connection.CreateModelRequest(portfolioSystemId.Value, name, description);
+
+            await
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    this.zju.FeatureFlags.DCache?.__n8cbe0d8a635fd93d84e78380(createNewModelRequest);
+                }).ConfigureAwait(true);
+
+            if (!((Connection.IBrokerResponseCase)createNewModelRequest).__n7a594db07c72151fd93b0730())
+            {
+                OrderEntry2.AdvancedMessageBox.ShowErrorDialog($"Can't create model. Reason: {((Connection.IBrokerResponseCase)createNewModelRequest).__n9ee64e21eb28a151398d9e56()}", null);
+            }
+        }
+
+        private void OnOpenModelRequested(ModelInfo cardModel)
+        {
+            if (!((cardModel as CardModel)?.awqv is __n935ad9ce1e4426bf3d7ce147.GroupAccount modelCard))
+                return;
+
+            global::PortfolioManagement.ModelNavigator.aaww(this.zju, modelCard.__naf3d6d7629e37433abd1ccf2());
+        }
+
+        private void OnRemoveModelRequested(ModelInfo cardModel)
+        {
+            if (!((cardModel as CardModel)?.awqv is __n935ad9ce1e4426bf3d7ce147.GroupAccount modelCard))
+                return;
+
+            var portfolioSystemId = zju.FeatureFlags.DCache.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
+            if (!portfolioSystemId.HasValue)
+                return;
+            var deleteModelRequest = new Connection.ModelSelectionRequest(portfolioSystemId.Value, modelCard.__n3e72e8acaacf59214beeaaaf());
+            zju.FeatureFlags.DCache?.__n8cbe0d8a635fd93d84e78380(deleteModelRequest);
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            this.cardsListControl?.ThemeChanged();
+        }
+
+        public override void Localize()
+        {
+            base.Localize();
+            this.cardsListControl?.Localize();
+        }
+
+        public override System.Collections.ArrayList Properties
+        {
+            get
+            {
+                return base.Properties;
+            }
+        }
+
+        public override void callBack(System.Collections.ArrayList properties)
+        {
+            base.callBack(properties);
+        }
+
+        public override void populate()
+        {
+            base.populate();
+            var dCache = this.zju.FeatureFlags.DCache;
+            if (dCache is null)
+                return;
+
+            var modelList = dCache.__n107683b3f1dcc97a8d824810().__n12ed2cf7214a7ed04dec4923();
+            var cardList = new System.Collections.Generic.List<ModelInfo>();
+
+            foreach (var model in modelList)
+            {
+                cardList.Add(new CardModel(model));
+            }
+
+            this.cardsListControl?.ClearCards();
+            this.cardsListControl?.AddModels(cardList);
+        }
+
+        public override string ToString()
+        {
+            return "NAME_PORTFOLIO_MANAGEMENT_MODELS_PANEL";
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            // unsubscribe from all subscriptions
+            if (zju != null)
+            {
+                zju.FeatureFlags.__n107683b3f1dcc97a8d824810().__nad271863b0b65b6fc888cd20(OnModelRemoved);
+                zju.FeatureFlags.__n107683b3f1dcc97a8d824810().__n8f8a211f80986938d211263e(OnModelAddedOrUpdated);
+            }
+            if (this.cardsListControl != null)
+            {
+                cardsListControl.AddButtonClicked -= OnAddButtonClicked;
+                cardsListControl.RemoveCardRequested -= OnRemoveModelRequested;
+                cardsListControl.AdditionalActionRequested -= OnOpenModelRequested;
+                cardsListControl.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        protected override void OnKeyPress(System.Windows.Forms.KeyPressEventArgs e)
+        {
+            base.OnKeyPress(e);
+            du.KeyPressRouter.aasr(e.KeyChar);
+        }
+
+        public CardsListControl<ModelCardControl, ModelInfo> cardsListControl;
+    }
+}
+
+namespace PortfolioManagement {
+    /// <summary>
+    /// Panel with model details tabs
+    /// </summary>
+    internal class ModelDetailsPanel : System.Windows.Forms.Control, Resources.__n6c66def9cbe5f7eceb8dffaf, Resources.__nedcd7f000dc37cd1a53d757a
+    {
+        public ModelDetailsPanel(Core2.AppContext app, __n935ad9ce1e4426bf3d7ce147.GroupAccount model)
+        {
+            InitializeComponent();
+            this.Dock = System.Windows.Forms.DockStyle.Fill;
+
+            overviewPanel = new AssetAllocation.ModelOverviewView(app, model);
+            allocationsPanel = new App.PortfolioManagement.Charts.AllocationsPanel(model);
+            accountsPanel = new App.PortfolioManagement.Accounts.AccountsPanel(app, model);
+            tabbedPanel = new BlotterTabs.BlotterTabControl();
+            this.Controls.Add(tabbedPanel);
+            tabbedPanel.AddTab(overviewPanel, "screen.PortfolioManagement.ModelDetails.Overview.Header", null);
+            tabbedPanel.AddTab(allocationsPanel, "screen.PortfolioManagement.ModelDetails.Allocations.Header", null);
+            tabbedPanel.AddTab(accountsPanel, "screen.PortfolioManagement.ModelDetails.Accounts.Header", null);
+            tabbedPanel.TabSelectionChanged += OnTabSelectionChanged;
+        }
+
+        private void OnTabSelectionChanged(Controls2.TabChangedEventArgs ev)
+        {
+            if (ev.__nc8d1243a55dd167cd8b08d55.AttachedControl.Controls.Contains(allocationsPanel))
+                allocationsPanel.RefreshCharts();
+        }
+
+        /// <summary>
+        /// Change language of all components in panel
+        /// </summary>
+        public void Localize()
+        {
+            overviewPanel?.Localize();
+            allocationsPanel?.Localize();
+            accountsPanel?.Localize();
+            tabbedPanel?.Localize();
+        }
+
+        /// <summary>
+        /// Change panel theme to new, after global theme was changed
+        /// </summary>
+        public void ThemeChanged()
+        {
+            overviewPanel?.ThemeChanged();
+            allocationsPanel?.ThemeChanged();
+            accountsPanel?.ThemeChanged();
+            tabbedPanel?.ThemeChanged();
+        }
+
+        /// <summary>
+        /// Perform populate for all tabs
+        /// </summary>
+        public void ReloadData()
+        {
+            overviewPanel?.LoadAll();
+            allocationsPanel?.RefreshCharts();
+            accountsPanel?.populate();
+        }
+
+        /// <summary>
+        /// Update data in panels
+        /// </summary>
+        public void RecalculateData()
+        {
+            overviewPanel?.CancelAll();
+            allocationsPanel?.OnLoaded();
+            accountsPanel?.UpdateTotal();
+        }
+
+        public void ResetTotals()
+        {
+            overviewPanel?.CommitAll();
+            allocationsPanel?.OnUnloaded();
+            accountsPanel?.RecalculateTotal();
+        }
+
+        public void ClearState()
+        {
+            overviewPanel?.ResetAll();
+            allocationsPanel?.OnActivated();
+        }
+
+        public void UpdateItems()
+        {
+            overviewPanel?.RepaintAll();
+            allocationsPanel?.OnDeactivated();
+            accountsPanel?.UpdateItemsAsync();
+        }
+
+        /// <summary>
+        /// Dispose all panels
+        /// </summary>
+        private void DisposePanels()
+        {
+            overviewPanel?.Dispose();
+            allocationsPanel?.Dispose();
+            accountsPanel?.Dispose();
+        }
+
+        #region dispose and designer part
+        protected override void Dispose(bool disposing)
+        {
+            DisposePanels();
+            if (disposing && (components != null))
+                components.Dispose();
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            components = new System.ComponentModel.Container();
+        }
+
+        private AssetAllocation.ModelOverviewView overviewPanel;
+        private App.PortfolioManagement.Charts.AllocationsPanel allocationsPanel;
+        private App.PortfolioManagement.Accounts.AccountsPanel accountsPanel;
+        private BlotterTabs.BlotterTabControl tabbedPanel;
+
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+        #endregion
+    }
+}

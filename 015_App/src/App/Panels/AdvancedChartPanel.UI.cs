@@ -1,0 +1,739 @@
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using com.TalnoNor.Trading.controls;
+using LorbeVik.Cache.Instruments;
+using Charting;
+using ChartContainers;
+using Controls2;
+using Instruments2;
+using Interfaces;
+using OrderEntry;
+using OrderEntry2;
+using Resources;
+
+namespace App.Panels
+{
+    [ScreenName("AdvancedChartPanel")]
+    internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IClientConnectionManagerHolder, VisualTradingController, IPanelLinking, Products.IProductChangedTarget<ChartProduct>, ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost
+    {
+        #region public functions
+
+        public override void UpdateItemsAsync()
+        {
+            base.UpdateItemsAsync();
+            // The side panel and the items view refresh together with the base panel; either one
+            // may not exist yet.
+            if (_sidePanel != null) _sidePanel.UpdateItemsAsync();
+            if (_itemsView != null) _itemsView.UpdateItemsAsync();
+        }
+
+        public override void UpdateSettings(bool showLots)
+        {
+            base.UpdateSettings(showLots);
+            try
+            {
+                if (_orderEntry != null)
+                {
+                    // Order-entry lots and SL/TP are refreshed before the chart so both show the
+                    // new lot setting.
+                    _orderEntry.RefreshSlTp();
+                    _orderEntry.UpdateLots(showLots);
+                }
+                _chart?.UpdateSettings();
+            }
+            catch (Exception e)
+            {
+                Utils.DebugLog(e.Message);
+            }
+        }
+
+        public override void UpdatePanelName()
+        {
+            // The header is changed only on the UI thread; a call from another thread is sent
+            // there with Invoke and this call then returns.
+            if (Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                Bindings2.ComboBoxHelper.UiThreadControl.Invoke((Action)UpdatePanelName);
+                return;
+            }
+
+            try
+            {
+                string panelName = PanelHeader;
+
+                // A user name for the panel, when set, replaces the default header text.
+                if (!string.IsNullOrEmpty(PanelName2))
+                    panelName = PanelName2;
+
+                string instrTxt = Instrument != null ? Instrument.DisplayName : string.Empty;
+
+                string chartModeText = string.Empty;
+
+                if (_chart != null && _chart.GetChartMode() != null)
+                {
+                    chartModeText = $" {_chart.GetChartMode().ToString()}";
+                }
+
+                // Example: header "Chart", instrument "EURUSD", mode "Candles" gives "Chart EURUSD
+                // Candles"; with no instrument the result has a double space.
+                string panelNameFull = $"{panelName} {instrTxt}{chartModeText}";
+                VisName = panelNameFull;
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        public override List<Account> GetLinkingAccount()
+        {
+            return Account?.ToList();
+        }
+
+        public override Instruments2.Instrument GetLinkingSymbol()
+        {
+            return Instrument;
+        }
+
+        public override void AccountLinking_In(List<Account> accounts, ApplicationPanelBase app = null)
+        {
+            // A link that carries the all-accounts lookup entry does not change this panel's
+            // account; only a concrete account is followed.
+            if (Account.IsAllLookupAccount(accounts))
+                return;
+
+            Account account = Account.GetFirstAccount(accounts);
+
+            if (account != null && Account != account)
+                Account = account;
+
+            // The selector is only written when its list really differs, so linking does not
+            // re-fire selection events for the same accounts.
+            if (_accountSelector != null && !Account.IsEqualLists(_accountSelector.SelectedItems, accounts))
+                _accountSelector.SelectedItems = accounts;
+        }
+
+        public override async void SymbolLinking_In(InstrumentDescription symbol, ApplicationPanelBase app = null)
+        {
+            if (symbol == null)
+                return;
+
+            try
+            {
+                // Nothing is done when the symbol already shown comes in again, so linked panels
+                // echoing the same symbol back cause no reload.
+                if (Instrument == null || !symbol.Equals(Instrument?.InstrumentDescription))
+                {
+                    if (_symbolSelector != null)
+                    {
+                        if (_symbolSelector.IsBusy)
+                        {
+                            // While the symbol selector is busy, only the latest incoming symbol
+                            // is kept and later ones replace it, so a burst of link events ends on
+                            // the last symbol.
+                            _pendingSymbol = symbol;
+                            return;
+                        }
+
+                        if (FeatureToggles != null && FeatureToggles.FeatureFlags != null)
+                        {
+                            Instruments2.Instrument instrument = await ((InstrumentCache)FeatureToggles.FeatureFlags.GetLookupsClient()).GetForLookupByDescriptionAsync(symbol);
+
+                            if (instrument != null)
+                            {
+                                // The second argument is false; the selector's handling of the
+                                // chosen instrument follows from there.
+                                _symbolSelector.SelectInstrument(instrument, false);
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+                // ignored
+            }
+        }
+
+        public override Instruments2.Instrument getInstrument()
+        {
+            return Instrument;
+        }
+
+        public override Account GetAccount()
+        {
+            return Account;
+        }
+
+        public override void ReInitialize()
+        {
+            base.ReInitialize();
+            UpdateOrderEntryVisibility();
+            // The visibility check is run again after base reinitialization, since server rights
+            // may have changed.
+            _orderEntry?.Reinitilize();
+        }
+
+        protected override ApplicationPanelBase CreateCopyPanel()
+        {
+            ApplicationPanelBase copyPanel = PanelManager.PanelFactory.CreatePanel(ToString(), false, true, true);
+            XmlElement xmlElement = XmlSettings;
+            // The ID entry is removed from the copied settings so the new panel does not take the
+            // same identity as this one.
+            XmlNode idNode = xmlElement.FirstChild.ChildNodes.OfType<XmlNode>()
+                .FirstOrDefault(node => node.Attributes["name"].Value == "ID");
+
+            if (idNode != null)
+                xmlElement.FirstChild.RemoveChild(idNode);
+
+            copyPanel.XmlSettings = xmlElement;
+
+            if (copyPanel is AdvancedChartPanel2)
+            {
+                AdvancedChartPanel2 chartPanel = (AdvancedChartPanel2)copyPanel;
+                List<BottomContainer> list = new List<BottomContainer>();
+
+                for (int i = 0; i < BottomChartContainerCreator.GetInstance().Displayers.Count; i++)
+                {
+                    BottomContainer BottomContainer = BottomChartContainerCreator.GetInstance().Displayers[i];
+
+                    // Bottom containers belonging to this chart are cloned onto the copy's chart
+                    // ID, so the copy gets the same lower panes.
+                    if (BottomContainer.GetParentDisplayerId() == _chart.ChartID)
+                    {
+                        BottomContainer bob = BottomContainer.CloneAs(chartPanel._chart.ChartID);
+                        list.Add(bob);
+                    }
+                }
+
+                // The clones are added only after the scan, so the Displayers list is not changed
+                // while it is being walked by index.
+                for (int j = 0; j < list.Count; j++)
+                {
+                    BottomChartContainerCreator.GetInstance().AddBottomContainer(list[j]);
+                }
+            }
+
+            return copyPanel;
+        }
+
+        #endregion
+
+        #region Headers
+
+        public bool ShowOrderEntry
+        {
+            get
+            {
+                if (_chart == null)
+                    return false;
+
+                return _chart.IsOrderEntryVisible();
+            }
+            set
+            {
+                if (_chart == null)
+                    return;
+
+                _chart.SetOrderEntryVisible(value);
+                // Pushing the value through the permission check here keeps the toggle button and
+                // side panel in step with what was really allowed.
+                UpdateOrderEntryVisibility();
+            }
+        }
+
+        private void UpdateOrderEntryVisibility()
+        {
+            if (_chart == null)
+                return;
+
+            // Trading permission, embedded mode or the protective orders option each force order
+            // entry off, whatever the user or saved settings asked for.
+            if (!Core2.AppContext.AppSession().AccountData.IsServerFunctionAllowed("FUNCTION_TRADING")
+                || AdvancedChart.IsEmbeddedMode
+                || Core2.AppContext.AppSession().AccountData.IsServerOptionEnabled("PROTECTIVE_ORDERS"))
+            {
+                _chart.SetOrderEntryVisible(false);
+            }
+
+            if (_orderEntry != null)
+            {
+                // Visibility is read back from the chart, not from the requested value, so the
+                // check above wins over the ShowOrderEntry setter.
+                _orderEntry.Visible = _chart.IsOrderEntryVisible();
+
+                if (_orderEntry.Visible)
+                {
+                    _orderEntry.Refresh();
+                    _orderEntry.Invalidate();
+                }
+            }
+
+            if (_orderEntryToggle != null)
+            {
+                _orderEntryToggle.Checked = _chart.IsOrderEntryVisible();
+                _orderEntryToggle.Invalidate();
+            }
+        }
+
+        #endregion
+
+        #region OESys
+
+        public virtual void InitializeOESystem()
+        {
+            // The side panel starts hidden and docked right at a fixed width of 126;
+            // ShowOrderEntry is then set false so the chart state matches.
+            _orderEntry = new NewStyleOrderEntryPanel(FeatureToggles.FeatureFlags, FeatureToggles.CurrentSessionSettings());
+            _orderEntry.Visible = false;
+            _orderEntry.IsChartEmbedded = true;
+            _orderEntry.Dock = DockStyle.Right;
+
+            _orderEntry.MinimumSize = new Size(0, 0);
+            _orderEntry.Width = 126;
+            _chartContainer.Controls.Add(_orderEntry);
+            _orderEntry.UpdateControls();
+            _orderEntry.ThemeChanged();
+
+            // The side panel's account list is registered with the panel so it is filled together
+            // with the other account boxes.
+            if (_orderEntry.AccountList != null)
+                AccountListBoxes.Add(_orderEntry.AccountList);
+
+            // These handlers keep the chart's OCO mode and the quantity bar rights in step with
+            // choices made in the side panel.
+            _orderEntry.UpdateOrderParams += OnOrderEntryRefresh;
+            _orderEntry.AccountSelected += OnAccountSelected;
+            _orderEntry.SymbolSelected += OnSymbolSelected;
+            ShowOrderEntry = false;
+        }
+
+        private void InitializeBindedOrders()
+        {
+            _quantityBar = new ChartQuantityBarControl(_chart);
+            _orderEntry?.AttachQuantityBar(_quantityBar);
+            _toolStripContainer.ContentPanel.Controls.Add(_quantityBar);
+        }
+
+        private void UpdateBindedOrdersState()
+        {
+            if (_quantityBar != null)
+            {
+                // Both checks are taken against the current instrument and the chart's account, so
+                // they are run again whenever the account or symbol changes.
+                OrderParams quAction = Core2.AppContext.AppSession().AccountData.ActionManager.GetActionById(10076);
+                var isAllowed = false;
+                if (quAction != null)
+                    isAllowed = quAction.FirewallIsAllowed(new OrderValidationContext
+                        { FInstrument = Instrument, FAccount = _chart?.GetAccount() });
+
+                // Order buttons on the quantity bar need both the account's binded orders
+                // permission and the firewall check on the action above to pass.
+                _quantityBar.ShowOrderButtons = Account?.FDataCache?.GetPermissions().IsAllowed("FUNCTION_BINDEDORDERS", Account) == true && isAllowed;
+                // This reads _orderEntry without a null check, so it relies on InitializeOESystem
+                // having run first.
+                _quantityBar.OvernightVisible = _orderEntry.CanTradeOtherSymbol;
+            }
+        }
+
+        public void OnOrderEntryRefresh()
+        {
+            if (_chart == null)
+                return;
+
+            try
+            {
+                // The chart's OCO mode follows the side panel on every order-parameter change.
+                _chart.SetOcoMode(_orderEntry.IsOcoModeActive);
+                ((ChartHost)_chart).RefreshChart();
+            }
+            catch
+            {
+                // ignored
+            }
+        }
+
+        public void OnAccountSelected(Account account)
+        {
+            Account = account;
+            UpdateBindedOrdersState();
+        }
+
+        public void OnSymbolSelected(InstrumentDescription instrumentDescription)
+        {
+            UpdateBindedOrdersState();
+        }
+
+        public void RefreshOrderEntryWidth()
+        {
+            // The width is set back to 126 each time, because showing or hiding buttons may have
+            // changed it, then the controls are laid out again.
+            _orderEntry.Width = 126;
+
+            _orderEntry.UpdateControls();
+        }
+
+        #endregion
+
+        #region serialization
+
+        public override ArrayList Properties
+        {
+            get
+            {
+                    var arrayList = base.Properties;
+                    if (_chart != null)
+                        arrayList.AddRange(_chart.Properties);
+
+                    PropertyItem property2;
+                    var GroupDrawingTools = "#3#" + Localizer.GetString("property.SeparatorGroup.Additional");
+                    property2 = new PropertyItem("property.ChartDrawingToolsToolBar", IsRefreshEnabled, 4, "property.appearance");
+                    property2.SeparatorGroup = GroupDrawingTools;
+                    property2.Type = 1;
+                    arrayList.Add(property2);
+
+                    property2 = PropertyItem.FindByKey(arrayList, "panel.caption.showHideToolbar");
+                    // The toolbar show/hide option is listed only when the chart allows that
+                    // action; otherwise it is moved to the hidden group.
+                    if (_chart.ActivePositionChartModel.GetAdvancedChartActionState(ChartAction.Create(ChartActionType.ShowHideToolbar, ToolBarType.Main, true)).isVisible)
+                    {
+                        property2.SeparatorGroup = GroupDrawingTools;
+                    }
+                    else
+                    {
+                        property2.SetGroup("property.hidden");
+                    }
+
+                    // Order-entry options are left out when there is no side panel or the
+                    // protective orders option is on, the same case that keeps the panel hidden.
+                    if (_orderEntry != null)
+                        if (!Core2.AppContext.AppSession().AccountData.IsServerOptionEnabled("PROTECTIVE_ORDERS"))
+                        {
+                            var separatorVisibility = "#0#" + Localizer.GetString("property.VisibilitySeparatorGroup");
+
+                            property2 = new PropertyItem("property.chart.showingOE", ShowOrderEntry, 4, "property.Chart OE");
+                            property2.Type = 0;
+                            property2.SeparatorGroup = separatorVisibility;
+                            // These IDs are the options tied to the show order entry switch, so
+                            // the editor can link them to it.
+                            property2.RelatedIds.AddRange(new string[9]
+                            {
+                                "property.OE_ShowBuyMarketSellMarket",
+                                "property.OE_ShowSellBidBuyASk",
+                                "property.OE_AddBidAddAsk",
+                                "OE_ShowSLTP",
+                                "OE_ClosePos",
+                                "OE_ReversePos",
+                                "OE_CancelBids",
+                                "OE_CancelAsks",
+                                "OE_CancelAll"
+                            });
+                            arrayList.Add(property2);
+
+                            var groupQuickTrading = "#2#" + Localizer.GetString("property.SeparatorGroup.QuickTrading");
+
+                            property2 = new PropertyItem("property.OE_ShowBuyMarketSellMarket", _orderEntry.IsAdvancedCommentVisible, 4, "property.Chart OE");
+                            property2.Type = 1;
+                            property2.SeparatorGroup = groupQuickTrading;
+                            // The quick trading options are read-only while the side panel is
+                            // shown.
+                            property2.ReadOnly = ShowOrderEntry;
+                            arrayList.Add(property2);
+
+                            if (AdvancedOrderEntry.OneClickTradingEnabled)
+                            {
+                                property2 = new PropertyItem("property.OE_ShowSellBidBuyASk", _orderEntry.IsLimitButtonVisible, 4, "property.Chart OE");
+                                property2.Type = 2;
+                                property2.SeparatorGroup = groupQuickTrading;
+                                property2.ReadOnly = ShowOrderEntry;
+                                arrayList.Add(property2);
+
+                                property2 = new PropertyItem("property.OE_AddBidAddAsk", _orderEntry.IsMarketButtonVisible, 4, "property.Chart OE");
+                                property2.Type = 3;
+                                property2.SeparatorGroup = groupQuickTrading;
+                                property2.ReadOnly = ShowOrderEntry;
+                                arrayList.Add(property2);
+                            }
+
+                            var groupViewButtons = "#3#" + Localizer.GetString("property.SeparatorViewButtons");
+
+                            // A button option is offered only when the skin does not hide that
+                            // button.
+                            if (!Localizer.HideSkinPart("panel.newOrderEntry.closePosButton"))
+                            {
+                                property2 = new PropertyItem("OE_ClosePos", _orderEntry.ClosePos, 4, "property.Chart OE");
+                                property2.Type = 6;
+                                property2.AddValue(Localizer.GetString("panel.newOrderEntry.closePosButton"));
+                                property2.SeparatorGroup = groupViewButtons;
+                                arrayList.Add(property2);
+                            }
+
+                            if (!Localizer.HideSkinPart("panel.newOrderEntry.reversePosButton"))
+                            {
+                                property2 = new PropertyItem("OE_ReversePos", _orderEntry.ReversePos, 4, "property.Chart OE");
+                                property2.AddValue(Localizer.GetString("panel.newOrderEntry.reversePosButton"));
+                                property2.Type = 7;
+                                property2.SeparatorGroup = groupViewButtons;
+                                arrayList.Add(property2);
+                            }
+
+                            if (!Localizer.HideSkinPart("panel.newOrderEntry.cancelBidsButton"))
+                            {
+                                property2 = new PropertyItem("OE_CancelBids", _orderEntry.CancelBids, 4, "property.Chart OE");
+                                property2.AddValue(Localizer.GetString("panel.newOrderEntry.cancelBidsButton"));
+                                property2.Type = 9;
+                                property2.SeparatorGroup = groupViewButtons;
+                                arrayList.Add(property2);
+                            }
+
+                            if (!Localizer.HideSkinPart("panel.newOrderEntry.cancelAsksButton"))
+                            {
+                                property2 = new PropertyItem("OE_CancelAsks", _orderEntry.CancelAsks, 4, "property.Chart OE");
+                                property2.AddValue(Localizer.GetString("panel.newOrderEntry.cancelAsksButton"));
+                                property2.Type = 10;
+                                property2.SeparatorGroup = groupViewButtons;
+                                arrayList.Add(property2);
+                            }
+
+                            if (!Localizer.HideSkinPart("panel.newOrderEntry.cancelAllButton"))
+                            {
+                                property2 = new PropertyItem("OE_CancelAll", _orderEntry.CancelAll, 4, "property.Chart OE");
+                                property2.AddValue(Localizer.GetString("panel.newOrderEntry.cancelAllButton"));
+                                property2.Type = 11;
+                                property2.SeparatorGroup = groupViewButtons;
+                                arrayList.Add(property2);
+                            }
+
+                            var groupWidth = "#1#" + Localizer.GetString("property.SeparatorGroup.SeparatorOEWidth");
+
+                            property2 = new PropertyItem("OE_ShowSLTP", _orderEntry.IsCareModeEnabled, 4, "property.Chart OE");
+                            property2.Type = 5;
+                            property2.SeparatorGroup = groupWidth;
+                            property2.ReadOnly = ShowOrderEntry;
+                            // The stop-loss/take-profit option is offered only when the server
+                            // allows that function.
+                            property2.AvailableQS = Core2.AppContext.AppSession().AccountData.IsServerFunctionAllowed("FUNCTION_SLTP");
+                            arrayList.Add(property2);
+                        }
+
+                    if (_toolsToolStrip != null)
+                    {
+                        if (_toolsToolStrip.Parent != null)
+                            arrayList.Add(new PropertyItem("ToolsToolStripDockPosition", (int)_toolsToolStrip.Parent.Dock, 0, "property.hidden"));
+
+                        arrayList.AddRange(_toolsToolStrip.Properties);
+                    }
+                    if (_chart.GetInstrument() != null)
+                    {
+                        // Symbol, account, snap and tools panel values go in the hidden group:
+                        // they are saved with the layout but not shown as options.
+                        arrayList.Add(new PropertyItem("symbol", _chart.GetInstrument().InstrumentDescription.Serialize(), 3, "property.hidden"));
+                    }
+
+                    if (_chart.GetAccount() != null)
+                    {
+                        arrayList.Add(new PropertyItem("account", _chart.GetAccount().AccountLogin, 3, "property.hidden"));
+                    }
+
+                    arrayList.Add(new PropertyItem("SnapToCandle", _chart.IsSnap2Candle(), 4, "property.hidden"));
+
+                    arrayList.Add(new PropertyItem("ShowToolsPanel", IsRefreshEnabled, 4, "property.hidden"));
+
+                    // Toolbar settings are saved only while the chart reports the visibility
+                    // action as visible.
+                    if (_chart.ActivePositionChartModel.
+                        GetAdvancedChartActionState(ChartAction.Create(ChartActionType.Visibility, null, true)).isVisible)
+                    {
+                        arrayList.AddRange(_primaryToolbar.Properties);
+                        arrayList.AddRange(_secondaryToolbar.Properties);
+                    }
+
+                    return arrayList;
+            }
+            set
+            {
+            }
+        }
+
+        public override void callBack(ArrayList properties)
+        {
+            PropertyItem property = PropertyItem.FindByKey(properties, "property.ChartDrawingToolsToolBar");
+
+            // A missing key or null value leaves the current setting unchanged; the order-entry
+            // keys below follow the same rule.
+            if (property != null && property.GetValue() != null)
+            {
+                IsRefreshEnabled = (bool)property.GetValue();
+            }
+
+            if (_orderEntry != null)
+            {
+                property = PropertyItem.FindByKey(properties, "property.chart.showingOE");
+                if (property != null && property.GetValue() != null)
+                {
+                    // ShowOrderEntry goes through the permission check, so a saved true can still
+                    // come back as hidden.
+                    ShowOrderEntry = (bool)property.GetValue();
+                }
+
+                property = PropertyItem.FindByKey(properties, "OE_ShowSLTP");
+                if (property != null && property.GetValue() != null)
+                {
+                    _orderEntry.IsCareModeEnabled = (bool)property.GetValue();
+                }
+
+                property = PropertyItem.FindByKey(properties, "property.OE_ShowBuyMarketSellMarket");
+                if (property != null && property.GetValue() != null)
+                {
+                    _orderEntry.IsAdvancedCommentVisible = (bool)property.GetValue();
+                }
+
+                property = PropertyItem.FindByKey(properties, "property.OE_ShowSellBidBuyASk");
+                if (property != null && property.GetValue() != null)
+                {
+                    _orderEntry.IsLimitButtonVisible = (bool)property.GetValue();
+                }
+
+                property = PropertyItem.FindByKey(properties, "property.OE_AddBidAddAsk");
+                if (property != null && property.GetValue() != null)
+                {
+                    _orderEntry.IsMarketButtonVisible = (bool)property.GetValue();
+                }
+
+                property = PropertyItem.FindByKey(properties, "OE_ClosePos");
+                if (property != null && property.GetValue() != null)
+                {
+                    _orderEntry.ClosePos = (bool)property.GetValue();
+                }
+
+                property = PropertyItem.FindByKey(properties, "OE_ReversePos");
+                if (property != null && property.GetValue() != null)
+                {
+                    _orderEntry.ReversePos = (bool)property.GetValue();
+                }
+
+                property = PropertyItem.FindByKey(properties, "OE_CancelBids");
+                if (property != null && property.GetValue() != null)
+                {
+                    _orderEntry.CancelBids = (bool)property.GetValue();
+                }
+
+                property = PropertyItem.FindByKey(properties, "OE_CancelAsks");
+                if (property != null && property.GetValue() != null)
+                {
+                    _orderEntry.CancelAsks = (bool)property.GetValue();
+                }
+
+                property = PropertyItem.FindByKey(properties, "OE_CancelAll");
+                if (property != null && property.GetValue() != null)
+                {
+                    _orderEntry.CancelAll = (bool)property.GetValue();
+                }
+
+                // After the side panel's buttons are set, its width is reset so the layout fits
+                // the new button set.
+                RefreshOrderEntryWidth();
+            }
+
+            if (_chart != null)
+            {
+                // The chart reads its own keys from the same list, after the panel's order-entry
+                // settings are in place.
+                _chart.callBack(properties);
+            }
+
+            property = PropertyItem.FindByKey(properties, "symbol");
+            if (property != null)
+            {
+                // The saved symbol is only parked here, not applied, so the chart can pick it up
+                // later once it is ready to take a symbol.
+                _pendingSymbol = InstrumentFormatter.Deserialize(property.GetValue().ToString());
+            }
+
+            property = PropertyItem.FindByKey(properties, "account");
+            if (property != null)
+            {
+                // The account is kept as a login string; the matching Account object is looked up
+                // later, not while settings are read back.
+                _pendingAccountLogin = property.GetValue().ToString();
+            }
+
+            property = PropertyItem.FindByKey(properties, "ShowToolsPanel");
+            if (property != null)
+            {
+                IsRefreshEnabled = (bool)property.GetValue();
+            }
+
+            property = PropertyItem.FindByKey(properties, "SnapToCandle");
+            if (property != null)
+            {
+                _chart.SetSnapToCandle((bool)property.GetValue());
+            }
+
+            _primaryToolbar.callBack(properties);
+            _secondaryToolbar.callBack(properties);
+
+            if (_toolsToolStrip != null)
+                _toolsToolStrip.callBack(properties);
+            DockStyle dockStyle = DockStyle.Left;
+            property = PropertyItem.FindByKey(properties, "ToolsToolStripDockPosition");
+            // The dock side is applied only when stored as an int; otherwise the strip stays where
+            // it is.
+            if (property != null && property.GetValue() != null && property.GetValue() is int)
+            {
+                dockStyle = (DockStyle)property.GetValue();
+                SetToolStripDock(dockStyle);
+            }
+
+            // The base panel settings are applied after the chart and toolbars, then the side
+            // panel and toolbar visibility are refreshed to match.
+            base.callBack(properties);
+
+            _sidePanel?.ApplySettings();
+
+            UpdateToolbarVisibility();
+
+            _chart.ActivePositionChartModel.BringAdvancedChartViewsActive();
+        }
+
+        private void SetToolStripDock(DockStyle style)
+        {
+            if (_toolStripContainer == null)
+                return;
+
+            if (_toolsToolStrip.Parent != null)
+            {
+                // Nothing is moved when the strip is already on the asked side; otherwise it is
+                // taken out of its old panel before it is added to the new one.
+                if (_toolsToolStrip.Parent.Dock == style)
+                    return;
+                _toolsToolStrip.Parent.Controls.Remove(_toolsToolStrip);
+            }
+
+            switch (style)
+            {
+                case DockStyle.Right:
+                    _toolStripContainer.RightToolStripPanel.Controls.Add(_toolsToolStrip);
+                    break;
+                case DockStyle.Top:
+                    _toolStripContainer.TopToolStripPanel.Controls.Add(_toolsToolStrip);
+                    break;
+                case DockStyle.Bottom:
+                    _toolStripContainer.BottomToolStripPanel.Controls.Add(_toolsToolStrip);
+                    break;
+                // Any other dock value, such as Fill or None, puts the strip on the left.
+                default:
+                    _toolStripContainer.LeftToolStripPanel.Controls.Add(_toolsToolStrip);
+                    break;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,305 @@
+namespace App.Panels
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Drawing;
+    using System.Windows.Forms;
+    using Controls2;
+    using Resources;
+    using Charting;
+    using Parties;
+    using Commanding;
+    using ChartHandlers;
+    using ChartTemplates;
+    using DateSelector;
+    using RssManagement;
+    using OrderEntry2;
+    using com.TalnoNor.Trading.AdvancedChartNamespace;
+    using com.TalnoNor.Trading.cache;
+    using com.TalnoNor.Trading.cache.Tools;
+    using com.TalnoNor.Trading.controls;
+    using com.TalnoNor.Trading.util;
+
+    [ScreenName("AdvancedChartPanel")]
+    internal partial class AdvancedChartPanel2 : ApplicationPanelBase, ILinkablePanel, VisualTradingController, IPanelLinking, ICommandReceiver<ChartCommandType>, ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost
+    {
+		private void InitializeLayout()
+        {
+            customToolStripContainer1 = new ToolStripContainer() { TopToolStripPanelVisible = true, BottomToolStripPanelVisible = true, LeftToolStripPanelVisible = true, RightToolStripPanelVisible = true, Dock = DockStyle.Fill };
+            chartToolBar = new DrawingToolbar(chart.ActionProcessor);
+            chartToolBar.BeginDrag += OnToolbarBeginDrag;
+            chartToolBar.EndDrag += OnToolbarEndDrag;
+            // Buttons and groups appear in the order they are added. Each group collects related
+            // drawing tools under one DataCacheToolGroup entry.
+            chartToolBar.AddButton(new DrawingToolbarButton(ChartAction.Create(ChartActionType.SelectionTool, null, true)));
+            chartToolBar.AddButton(new DrawingToolbarButton(ChartAction.Create(ChartActionType.CrosshairTool, null, true)));
+            chartToolBar.AddButton(new DrawingToolbarButton(ChartAction.Create(ChartActionType.MagnetMode, null, true)));
+            chartToolBar.AddButton(new DrawingToolbarButton(ChartAction.Create(ChartActionType.DeleteAllDrawings, null, true)));
+						chartToolBar.AddGroup(DataCacheToolGroup.CreateChartPen, new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Pencil, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Highlighter, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Line, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Text, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Callout, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Arrow, true)));
+						chartToolBar.AddGroup(DataCacheToolGroup.DrawShape, new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Rectangle, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Ellipse, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Triangle, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Parallelogram, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.DisjointedChannel, true)));
+						chartToolBar.AddGroup(DataCacheToolGroup.DrawRetracement, new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.FiboRetracement, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.ExpansionRetracement, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.InverseExpansionFan, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.FiboArcs, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.FiboTimeZones, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.ExpansionFan, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Speedlines, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.FiboGaneFan, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.FiboGaneGrid, true)));
+						chartToolBar.AddGroup(DataCacheToolGroup.DrawGann, new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.GaneSquare, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.GaneSquareFixedRange, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.ThreePointGaneAngle, true)));
+						chartToolBar.AddGroup(DataCacheToolGroup.DrawPrice, new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.HorizontalRay, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.HorizontalLine, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.LineOfEquilibriumTrendChannel, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.LineOfEquilibrium, true)));
+						chartToolBar.AddGroup(DataCacheToolGroup.DrawElliottWaves, new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.ElliottImpulseWave, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.ElliottCorrectionWave, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.ElliottTriangleWave, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.ElliottDoubleCombinationWave, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.ElliottTripleCombonationWave, true)));
+						chartToolBar.AddGroup(DataCacheToolGroup.DrawTime, new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.VerticalLine, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.VerticalRay, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Cyclic, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Wave, true)));
+						chartToolBar.AddGroup(DataCacheToolGroup.GMeasureWindow, new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.CalendarWindow, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.PriceMeasureWindow, true)));customToolStripContainer1.ContentPanel.Controls.Add((Control)chart);
+            // The toolbar is placed in the left panel by default; the container's other panels are
+            // visible so that it can be dragged to any edge.
+            customToolStripContainer1.LeftToolStripPanel.Controls.Add((Control)chartToolBar);
+            panel.Controls.Add(customToolStripContainer1);
+        }
+        private void OnToolbarEndDrag(object sender, EventArgs eventArgs)
+        {
+            // An empty rectangle lifts the clip. If EndDrag is never raised, the cursor stays
+            // confined.
+            Cursor.Clip = Rectangle.Empty;
+        }
+        private void OnToolbarBeginDrag(object sender, EventArgs eventArgs)
+        {
+            // The cursor is kept within the client area of the toolbar's grandparent (the
+            // ToolStripContainer) while a drag is in progress, so the toolbar can only be docked
+            // inside this chart.
+            var s = sender as ToolStrip;
+            if (s?.Parent?.Parent != null)
+            {
+                // Cursor.Clip takes screen coordinates, so the client rectangle is converted
+                // first.
+                Cursor.Clip = s.Parent.Parent.RectangleToScreen(s.Parent.Parent.ClientRectangle);
+            }
+        }
+        private void InitializeCustomToolstripItem()
+        {
+            // The drop-down menu is built only when advancedChart exists. If it does not,
+            // toolboxPanel stays unset and OnCustomItemClicked must not reach ShowDropDown.
+            if (advancedChart != null)
+            {
+                toolboxPanel = new AnalyseToolsMenu(chart.SourceComboBoxes);
+                toolboxPanel.MenuVisibleChanged += OnToolBarCheckedChanged;
+                advancedChart.GetCustomToolstripItem = toolboxPanel.GetToolstripItem;
+            }
+        }
+        private void OnComboSelectionChanged(object sender, EventArgs e)
+        {
+            // This assumes that the selected item is always a Utils.ComboItem; if nothing is
+            // selected, it throws. Items whose value is not an IndicatorInfo are ignored.
+            IndicatorInfo indicator = ((Utils.ComboItem)imperialComboBox2.SelectedItem).value as IndicatorInfo;
+            if (indicator != null)
+            {
+                ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestRunIndicator), indicator);
+            }
+        }
+        protected virtual void lastDateSelector_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            DateTime? date;
+            // The "Last" entry ignores any picked date and anchors the chart to the current time
+            // in LastCandles mode. Its date goes to setLastDate without the display-to-data
+            // conversion done in the manual branch.
+            if ((sender as ToolStripItem)?.Tag as string == "chart.timeframeselector.Last")
+            {
+                var date1 = Utils.GetCurrentTime();
+                date = date1;
+                chart.SelectedTimeFrameInfo.setLastDate(date.Value);
+                chart.SelectedTimeFrameInfo.SetInterval(WatchListUtils.FromMinutesToInterval(chart.CurrentTimeFrame().Group_SubGrp()));
+                _timeframeComboBox.Text = Localizer.GetString("chart.timeframeselector.Last");
+                chart.SelectedTimeFrameInfo.Mode = TimeFrameMode.LastCandles;
+            }
+            else
+            {
+                // The picker includes a time part only when the timeframe's Group_SubGrp() is zero
+                // or negative, or is a whole multiple of 10093; every other timeframe picks a
+                // whole day.
+                var datepicker = chart.CurrentTimeFrame() != null && (((chart.CurrentTimeFrame().Group_SubGrp() <= 0) || (chart.CurrentTimeFrame().Group_SubGrp() % 10093 == 0)));
+                // A DateTime can come in as the sender when the date is set from code. In that
+                // case it is used unchanged: it is not trimmed and no display-to-data conversion
+                // is done.
+                if (sender is DateTime)
+                    date = (DateTime?)sender;
+                else if (datepicker)
+                {
+                    date = CalendarDialog.GetCalendarDate(chart.SelectedTimeFrameInfo.GetDate(), false, Localizer.GetString("screen.DaySelector.SpecifyDate"), Localizer.GetString("screen.DaySelector.Date"), true);
+                    if (date != null)
+                        date = new DateTime(date.Value.Year, date.Value.Month, date.Value.Day, date.Value.Hour, date.Value.Minute, 59);
+                }
+                else
+                {
+                    date = CalendarDialog.GetCalendarDate(chart.SelectedTimeFrameInfo.GetDate(), false, Localizer.GetString("screen.DaySelector.SpecifyDate"), Localizer.GetString("screen.DaySelector.Date"), null);
+                    if (date != null)
+                        date = new DateTime(date.Value.Year, date.Value.Month, date.Value.Day, 23, 59, 59);
+                }
+
+                if (date != null)
+                {
+                    chart.SelectedTimeFrameInfo.Mode = TimeFrameMode.Mode_Manual;
+                    // The dialog works in display time, but the chart works in data time, so the
+                    // value is converted before setLastDate; the label below still shows the
+                    // display value.
+                    var selDate = Core2.AppContext.AppSession().GetTimeZoneHelper().FromDisplayToData(date.Value, Core2.AppContext.AppSession().AccountData.DCache, false);
+                    chart.SelectedTimeFrameInfo.setLastDate(selDate);
+                    _timeframeComboBox.Text = date.Value.ToShortDateString() + (datepicker ? (" " + date.Value.ToString("HH:mm")) : "");
+                    // Updates are switched off here, just as RefreshContent leaves them off at its
+                    // end, so setting the date does not start its own refresh before the
+                    // calendar-range reset below.
+                    chart.CommandProcessor.DoUpdate = false;
+                    // From here on, date holds the converted data-time value, so the reset command
+                    // below gets the same instant that was given to setLastDate.
+                    date = selDate;
+                }
+            }
+            // This is skipped when the dialog was cancelled (date is null), so the mode, label and
+            // range stay as they were.
+            if (date != null)
+            {
+                // The interval is set again here so that every branch leaves it matching the
+                // current timeframe before the range reset. If CurrentTimeFrame() is null at this
+                // point, this line throws.
+                chart.SelectedTimeFrameInfo.SetInterval(WatchListUtils.FromMinutesToInterval(chart.CurrentTimeFrame().Group_SubGrp()));
+                ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetCalendarRange), date.Value);
+            }
+        }
+        public void RefreshDateLabel()
+        {
+            if (_timeframeComboBox != null)
+            {
+                // This uses the same time-part rule as lastDateSelector_SelectedIndexChanged, so
+                // the label shows HH:mm only for the timeframes whose picker includes a time.
+                var datepicker = chart.CurrentTimeFrame() != null && ((chart.CurrentTimeFrame().Group_SubGrp() <= 0) || (chart.CurrentTimeFrame().Group_SubGrp() % 10093 == 0));
+                _timeframeComboBox.Text = chart.SelectedTimeFrameInfo.GetDate().ToShortDateString() + (datepicker ? (" " + chart.SelectedTimeFrameInfo.GetDate().ToString("HH:mm")) : "");
+
+            }
+        }
+        private void ExecuteTimeframeSelected(Control sender, TimeFrame tfInfo)
+        {
+            ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), tfInfo);
+        }
+        private void OnChartActionClicked(object sender, EventArgs e)
+        {
+            chart.SourceComboBoxes.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ScreenCommand, ScreenAction.ShowHideOrders, true), false);
+        }
+        private void OnShowScreenClicked(object sender, EventArgs e)
+        {
+            ShowScreen(ScreenAction.FundamentalsScreen, null);
+        }
+        private void OnCheckedButtonClicked(object sender, EventArgs e)
+        {
+            ChartTemplateMenu.ShowMenu(this, sender as Control, UncheckButton);
+        }
+        private void UncheckButton()
+        {
+            // The template menu may call back from another thread, so the update is moved onto the
+            // UI thread.
+            if (chartTemplateToolstripBtn.InvokeRequired)
+            {
+                Invoke(new Action(UncheckButton));
+                return;
+            }
+            chartTemplateToolstripBtn.Checked = false;
+        }
+        private void OnDrawingTypeChanged(object sender, EventArgs e)
+        {
+            var drawingType = imperialComboBox.SelectedItem as Utils.ComboItem;
+            if (drawingType != null)
+            {
+                ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestDrawingType), (AdvancedChartDrawingType)drawingType.value);
+            }
+        }
+        private void OnOptionOneToggled(object sender, EventArgs e)
+        {
+            IsRefreshEnabled = !IsRefreshEnabled;
+        }
+        private void OnCustomItemClicked(object sender, EventArgs e)
+        {
+            if (!HasChartFunctionEnabled())
+            {
+                return;
+            }
+            toolboxPanel.ShowDropDown(sender as Control);
+        }
+        private void OnOptionTwoToggled(object sender, EventArgs e)
+        {
+            ShowOrderEntry = !ShowOrderEntry;
+        }
+        private void OnSecondaryChartActionClicked(object sender, EventArgs e)
+        {
+            chart.SourceComboBoxes.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.SymbolScreenCommand, ScreenAction.RelativeVolumeSymbols, true), false);
+        }
+        protected virtual void symbolLookup_SelectedItemsChange(object sender)
+        {
+            if (symbolLookup == null)
+                return;
+            Instrument = symbolLookup.SelectedInstrument;
+            UpdateSeparatedSourceMode();
+            UpdatePanelName();
+        }
+        private void OnAccountListChanged(List<Account> accounts)
+        {
+            Account = accountComboBox.SelectedItem as Account;
+        }
+        public override void populate()
+        {
+            // The flag marks the combo boxes as being filled by code, so that their change
+            // handlers can tell this apart from a user selection.
+            m_populatingComboBoxs = true;
+            RefreshContent();
+            m_populatingComboBoxs = false;
+        }
+        public void RefreshContent()
+        {
+            // Chart updates are allowed while the selectors are refilled, and the finally block
+            // switches them off again even if a step throws.
+            try
+            {
+                if (chart != null)
+                {
+                    chart.CommandProcessor.DoUpdate = true;
+                }
+                if (accountComboBox != null)
+                {
+                    RefreshAccounts();
+                }
+                if (symbolLookup != null)
+                {
+                    PopulateSymbols();
+                    if (chart != null && chart.IndicatorProviders != null)
+                    {
+                        foreach (var indicatorProvider in chart.IndicatorProviders)
+                        {
+                            // Each provider's instrument is looked up again by its description in
+                            // the current cache, so the chart points to the refreshed instrument
+                            // objects rather than old ones.
+                            if (indicatorProvider.IndicatorOrDrawing != null)
+                                indicatorProvider.IndicatorOrDrawing = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetByDescription(indicatorProvider.IndicatorOrDrawing?.InstrumentDescription);
+                        }
+                    }
+                }
+                if (forecastWindowComboBox != null)
+                {
+                    forecastWindowComboBox.Populate();
+                    // The forecast selector is filled first, then matched to the symbol that is
+                    // already selected.
+                    if (symbolLookup != null)
+                        forecastWindowComboBox.SetSelectedInstrument(symbolLookup.SelectedInstrument);
+                }
+                base.populate();
+                if (timeFrameToolStripMenu != null)
+                {
+                    // This line runs even when chart is null and then throws; the checks above do
+                    // not guard it.
+                    timeFrameToolStripMenu.SelectedTimeFrame = chart.CurrentTimeFrame();
+                }
+                UpdatePanelName();
+                UpdateToolbarVisibility();
+            }
+            finally
+            {
+                if (chart != null)
+                {
+                    chart.CommandProcessor.DoUpdate = false;
+                }
+            }
+            // The data reset runs after DoUpdate has been switched off again, so it is the one
+            // request that triggers a reload instead of each step above doing so.
+            chart?.RequestReSetData(false, Application2.CurrentPeriod, false);
+            UpdateAccountLookupState();
+        }
+    }
+}

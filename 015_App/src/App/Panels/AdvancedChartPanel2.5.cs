@@ -1,0 +1,389 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using System.Drawing.Imaging;
+using System.Threading.Tasks;
+
+namespace App.Panels
+{
+	[Controls2.ScreenName("AdvancedChartPanel")]
+	partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.IChartAlertsController, Resources.VisualTradingController, IPanelLinking,
+				DataFeeds.IDataConsumer<Charting.ChartBar>, Commands.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, Commands.IChartQuantityHost
+	{
+		public override XmlElement XmlSettings
+		{
+			get {
+				XmlElement root = base.XmlSettings;
+				chart.SaveElementSettings(root);
+				if (allPricePanel != null)
+				{
+					XmlElement allPriceElement = Resources.SettingsXml.XmlDocumentProvider.CreateElement("allPricePanel");
+					allPriceElement.AppendChild(allPricePanel.XmlSettings);
+					root.AppendChild(allPriceElement);
+				}
+				if (timeSalesPanel != null)
+				{
+					XmlElement timeSalesElement=Resources.SettingsXml.XmlDocumentProvider.CreateElement("tsPanel");
+					timeSalesElement.AppendChild(timeSalesPanel.XmlSettings);
+					root.AppendChild(timeSalesElement);
+				}
+				return root;
+			}
+			set {
+				chart.LoadElementSettings(value);
+				base.XmlSettings=value;
+				
+				// Only a leading "properties" node is scanned for the saved instrument. Each child
+				// must carry a name attribute, or this throws.
+				XmlNode child = value.FirstChild;
+				if(child!=null && child.Name=="properties")
+					for(int k=0;k<child.ChildNodes.Count;k++)
+						if(child.ChildNodes[k].Attributes["name"].Value=="instrument")
+						{
+							savedInstrument = Instruments2.InstrumentFormatter.FromString(child.ChildNodes[k].Attributes["value"].Value);
+							break;
+						}
+				// Sub-panel settings are only stored here and are applied when the sub-panels
+				// exist. Empty wrapper elements are ignored.
+				for (int k = 0; k < value.ChildNodes.Count; k++)
+					if(value.ChildNodes[k].ChildNodes.Count!=0)
+						if(value.ChildNodes[k].Name=="allPricePanel")
+							PanelXmlSettings=(XmlElement)value.ChildNodes[k].ChildNodes[0];
+						else if (value.ChildNodes[k].Name == "tsPanel")
+							SecondaryXmlSettings = (XmlElement)value.ChildNodes[k].ChildNodes[0];
+			}
+		}
+		
+		/// <summary>
+		/// Return an xml element representing saved panel settings.
+		/// </summary>
+		/// <param name="isCommon">Flag that indicates whether to return only common settings.</param>
+		/// <param name="allowHidden">Flag that indicates whether to return all the settings, or only editable settings.</param>
+		public override XmlElement GetXmlSettings(bool isCommon, bool allowHidden, bool isTemplate)
+		{
+			XmlElement root=base.GetXmlSettings(isCommon, allowHidden, isTemplate);
+			if (isCommon)
+			{
+				chart.SaveCommonSettings(root);
+				chart.SavePanelTypeSettings(root);
+			}
+			// Errors from the sub-panels are swallowed, so the chart's own settings are still
+			// returned.
+			try
+			{
+				if (allPricePanel != null)
+				{
+					XmlElement allPriceElement = Resources.SettingsXml.XmlDocumentProvider.CreateElement("allPricePanel");
+					allPriceElement.AppendChild(allPricePanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
+					root.AppendChild(allPriceElement);
+				}
+			
+				if (timeSalesPanel != null)
+				{
+					XmlElement timeSalesElement = Resources.SettingsXml.XmlDocumentProvider.CreateElement("tsPanel");
+					timeSalesElement.AppendChild(timeSalesPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
+					root.AppendChild(timeSalesElement);
+				}
+			}
+			catch
+			{
+			}
+			return root;
+		}
+
+		/// <summary>
+		/// Apply the settings from the element provided.
+		/// </summary>
+		/// <param name="element">Element with settings to apply on panel.</param>
+		public override void SetXmlSettings(XmlElement element)
+		{
+			try
+			{
+				chart.LoadCommonSettings(element);
+				chart.LoadPanelTypeSettings(element);
+				base.SetXmlSettings(element);
+				for (int k = 0; k < element.ChildNodes.Count; k++)
+					if (element.ChildNodes[k].ChildNodes.Count != 0)
+						if (element.ChildNodes[k].Name == "allPricePanel")
+						{
+							// Settings that arrive before a sub-panel is created are kept as
+							// pending, to be applied later.
+							if (allPricePanel != null)
+								allPricePanel.SetXmlSettings((XmlElement)element.ChildNodes[k].ChildNodes[0]);
+							else
+								pendingAllPriceSettings= (XmlElement)element.ChildNodes[k].ChildNodes[0];
+						}
+						else if (element.ChildNodes[k].Name == "tsPanel")
+						{
+							if (timeSalesPanel != null)
+								timeSalesPanel.SetXmlSettings((XmlElement)element.ChildNodes[k].ChildNodes[0]);
+							else
+								pendingTimeSalesSettings = (XmlElement)element.ChildNodes[k].ChildNodes[0];
+						}
+			}
+			catch (Exception exc) {
+				com.TalnoNor.Trading.util.Utils.LogException(exc);
+			}
+		}
+
+		public void ApplyTemplate(string templateName, XmlElement common, XmlElement style) {
+			LinkedSymbol = templateName;
+			// Common settings are applied first, then style, so the style overrides any
+			// overlapping values. The view is rebuilt once after both.
+			SetXmlSettings(common);
+			SetXmlSettings(style);
+			chart.CreateViewInfo(false, false, false);
+		}
+
+		public void VisualTrading(
+			Instruments2.BaseOrderPosition parentBaseOrderPosition,
+			Resources.VisualTradingAction AdvancedChartTradingOperation,
+			Resources.VisualTradingArgs AdvancedChartTradingOperationValues = null)
+		{
+			switch(AdvancedChartTradingOperation) 
+			{
+				case Resources.VisualTradingAction.PrepareBo:
+					{
+						var placeOrderParams = (AdvancedChartTradingOperationValues == null) ? null : AdvancedChartTradingOperationValues.OrderParams;
+						if (placeOrderParams == null)
+							return;
+						// Decided before the order type is overwritten below, so the ticket choice
+						// follows the type the chart requested, not the configured default. Type
+						// 10076 never opens the ticket.
+						bool isTicket=chart.Options.UseOrderTicket? (placeOrderParams.GetOrderType()!=10076):false;
+						if(!isTicket)
+							placeOrderParams.SetPlacedFrom(orderEntryPanel.VisualPlacedFrom);
+						placeOrderParams.SetOrderType(tradingSettings.OrderType);
+						placeOrderParams.SetTimeInForce(tradingSettings.TimeInForce);
+						
+						// Runs after SetOrderType, so the check sees the configured default type
+						// rather than the one the chart supplied.
+						if (com.TalnoNor.Trading.util.Utils.UseStopLimitForStops() &&
+							(placeOrderParams.GetOrderType() == 10073 || placeOrderParams.GetOrderType() == 10033))
+						{
+							// The conversion happens only when the account filter allows type
+							// 10033 for the selected account, instrument and product type;
+							// otherwise the order keeps its plain stop type.
+							var checkResult = Core2.AccountFilterEvaluator.Evaluate(new Core2.AccountFilter(
+								new List<com.TalnoNor.Trading.cache.Account>(){orderEntryPanel.SelectedAccount},
+								Instrument, 10033, orderEntryPanel.ProductType));
+							if(checkResult.IsAllowed)
+							{
+								placeOrderParams.SetExecutionType(10033);
+								// The chart price becomes the stop trigger, and the limit is moved
+								// from it by StopLimitOffset: upward for side 10000, downward
+								// otherwise. With an offset of 2, a side-10000 stop at 100 gets a
+								// limit at the price the instrument calculates for 100 moved by
+								// +2.
+								var stopPrice = placeOrderParams.GetPrice().Value;
+								var position = (double)Instrument.CalculatePrice(stopPrice,
+									(decimal)((placeOrderParams.GetSide() == 10000) ?
+									(com.TalnoNor.Trading.util.Utils.StopLimitOffset) :
+									(-com.TalnoNor.Trading.util.Utils.StopLimitOffset)), true);
+								placeOrderParams.SetLimitPrice(position);
+								placeOrderParams.SetStopPrice(stopPrice);
+							}
+						}
+
+						// Uses AdvancedChartTradingOperationValues directly; it is non-null here
+						// because a null value already returned above with placeOrderParams null.
+						if (AdvancedChartTradingOperationValues.OrderParams.GetExtension() != null)
+						{
+							var holdData = AdvancedChartTradingOperationValues.OrderParams.GetExtension();
+							holdData.Offset = com.TalnoNor.Trading.util.Utils.StopLimitOffset;
+							AdvancedChartTradingOperationValues.OrderParams.SetOrderType(tradingSettings.OrderType);
+							holdData.OrderType = tradingSettings.OrderType;
+						}
+						if (orderEntryPanel.Visible)
+							orderEntryPanel.UpdateParams(AdvancedChartTradingOperationValues.OrderParams);
+						// Only one path runs: the separate ticket form or the embedded order entry
+						// panel. Both are still refreshed with UpdateParams above when the panel
+						// is visible.
+						if (isTicket)
+							TradeViaOe(AdvancedChartTradingOperationValues.OrderParams);
+						else
+							orderEntryPanel.ApplyParams(AdvancedChartTradingOperationValues.OrderParams);
+						return;
+					}
+				case Resources.VisualTradingAction.SetRightScale:
+					{
+						double min = chart.PriceScale.MinValue;
+						double max = chart.PriceScale.MaxValue;
+						double scaleMaxValue = AdvancedChartTradingOperationValues.Price;
+						// The requested price is pushed 30 pixels toward the visible range, so the
+						// target level does not sit right on the scale edge.
+						if (scaleMaxValue < min)
+							scaleMaxValue = chart.PriceScale.Converter.PixelToValue(chart.PriceScale.Converter.ValueToPixel(scaleMaxValue) + 30);
+						else
+							scaleMaxValue = chart.PriceScale.Converter.PixelToValue(chart.PriceScale.Converter.ValueToPixel(scaleMaxValue) - 30);
+						// n shifts both bounds by the same amount, so the visible span stays the
+						// same and only moves to bring the target level in line with an edge.
+						double n = (scaleMaxValue > min) ? (scaleMaxValue - max) : (scaleMaxValue - min);
+						// Autoscale must be off, or the next autoscale pass would overwrite the
+						// manual bounds.
+						chart.PriceScale.AutoScale = false;
+						// Arguments are passed as (max + n, min + n), in that order.
+						chart.PriceScale.SetMinMaxScale((max + n), (min + n), null, true);
+						return;
+					}
+				default:
+					orderEntryPanel.VisualTrading(parentBaseOrderPosition, AdvancedChartTradingOperation, AdvancedChartTradingOperationValues);
+					return;
+			}
+		}
+
+		public void ChartAlerts(com.TalnoNor.Trading.Alerts.InstrumentAlert instrumentAlert,
+			Resources.ChartAlertsOperation alertOperation,
+			Resources.ChartAlertsOperationValues advancedChartAlertsOperationValues = null)
+		{
+			switch(alertOperation) {
+				case Resources.ChartAlertsOperation.PrepareCreateAlert:
+					App.Alerts.AlertScreen.ShowAlert(true, true, instrumentAlert, this);
+					break;
+				case Resources.ChartAlertsOperation.RemoveAlert:
+					// With ConfirmActions off, the alert is deleted without asking.
+					if (!com.TalnoNor.Trading.util.Utils.ConfirmActions ||
+						DialogResult.OK == OrderEntry2.AdvancedMessageBox.ShowOnUiThread(Resources.Localizer.GetString("screen.Alerts.RemoveAlertMessage"), 
+						Resources.Localizer.GetString("screen.Alerts.Alert"),
+						MessageBoxButtons.OKCancel, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question))
+					{
+						Alerting.AlertManager.Instance().SendCommand(instrumentAlert.AlertID,
+							instrumentAlert.AccountId,
+							com.TalnoNor.Trading.Alerts.AlertCommand.Delete);
+					}
+					break;
+				case Resources.ChartAlertsOperation.ModifyAlert:
+					{
+						if (advancedChartAlertsOperationValues != null)
+						{
+							var alertCallbackRunner = new AlertCallbackRunner();
+							alertCallbackRunner.instrumentAlert = instrumentAlert;
+							alertCallbackRunner.advancedChartAlertsOperationValues = advancedChartAlertsOperationValues;
+							var alertConditionEvaluator = new AlertConditionEvaluator();
+							alertConditionEvaluator.runner = alertCallbackRunner;
+							var getPriceByHistoryType = com.TalnoNor.Trading.Alerts.InstrumentAlert.GetPriceByHistoryType(
+								Charting.OverlayHelper.GetCurrentPrice(chart.GetLastQuote(), chart.GetHistoryType()),
+								chart.GetHistoryType(),
+								chart.GetPricingOptions());
+							var conditionByCurrentPriceAndAlertPrice = com.TalnoNor.Trading.Alerts.InstrumentAlert.GetConditionByCurrentPriceAndAlertPrice(
+								getPriceByHistoryType,
+								advancedChartAlertsOperationValues.Price);
+							// The condition implied by current price versus alert price wins; the
+							// alert's stored condition is used only when none can be derived.
+							alertConditionEvaluator.condition = (conditionByCurrentPriceAndAlertPrice != null)
+								? (com.TalnoNor.Trading.Alerts.AlertCondition)conditionByCurrentPriceAndAlertPrice
+								: instrumentAlert.Settings.GetCondition();
+
+							// Condition evaluation runs off the UI thread; the result is handled
+							// in the continuation, which may not run on the UI thread.
+							Task.Run<bool>(alertConditionEvaluator.EvaluateAlertCondition)
+								.ContinueWith(alertCallbackRunner.HandleAlertResult);
+						}
+						break;
+					}
+			}
+		}
+
+		private void TradeViaOe(Instruments2.OrderParameters placeOrderParams)
+		{
+			try
+			{
+				if (placeOrderParams.GetAccount() == null)
+					placeOrderParams.SetAccount(Account);
+				if(placeOrderParams.GetInstrumentDescription()==null)
+					placeOrderParams.SetInstrumentDescription(Instrument?.InstrumentDescription);
+				if (placeOrderParams.GetProductType() == null)
+				{
+					var productType = orderEntryPanel.ProductType;
+					placeOrderParams.SetProductType(productType);
+				}
+				if (placeOrderParams.GetQuantity() == null)
+				{
+					var defQty = tradingSettings.DefaultQuantity;
+					// Default quantity is kept in units; when quantities are not shown in lots it
+					// is divided by LotSize. For example, 1000 with a lot size of 100 gives 10.
+					if ((!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots()) && (Instrument!=null))
+						defQty = tradingSettings.DefaultQuantity / (decimal)Instrument.LotSize;
+					placeOrderParams.SetQuantity((double)defQty);
+				}
+				if (placeOrderParams.GetExpirationDate() == null)
+				{
+					var dt = tradingSettings.ExpirationDate;
+					placeOrderParams.SetExpirationDate((DateTime?)dt);
+				}
+				placeOrderParams.SetTimeInForce(tradingSettings.TimeInForce);
+				Execution.SlTpHolder parentOrder = placeOrderParams.GetSlTp();
+				// Stop loss, stop limit and take profit are stored as offsets and converted here
+				// to absolute prices relative to the order's trigger price. This is skipped in
+				// simple mode.
+				if ((parentOrder != null) && (!parentOrder.IsEmpty()) &&(!com.TalnoNor.Trading.util.Utils.IsSimpleMode()))
+				{
+					var belongByOco = placeOrderParams.GetSide() == 10000;
+					// A stop price, when present, is the reference for the offsets; otherwise the
+					// order price is used.
+					var price = placeOrderParams.GetStopPrice() ?? placeOrderParams.GetPrice().Value;
+
+					var newCommand = new Execution.SlTpHolder();
+					newCommand.CopyFrom(parentOrder);
+					// The sides are reset to None because the copied values are absolute prices
+					// now, not offsets.
+					newCommand.StopLossSide = OffsetMode.OrderSide.None;
+					newCommand.TakeProfitSide = OffsetMode.OrderSide.None;
+
+					if (!parentOrder.IsStopLossEmpty())
+					{
+						newCommand.StopLoss = Pricing.PriceCalculator.CalculateOffsetPrice(Instrument,belongByOco,
+							true, price, parentOrder.StopLoss, parentOrder.StopLossSide);
+					}
+					if (!parentOrder.IsStopLimitEmpty())
+					{
+						newCommand.StopLimit = Pricing.PriceCalculator.CalculateStopLimitPrice(Instrument,belongByOco,
+							price, parentOrder.StopLoss, parentOrder.StopLimit, parentOrder.StopLossSide);
+					}
+					if (!parentOrder.IsTakeProfitEmpty())
+					{
+						newCommand.TakeProfit = Pricing.PriceCalculator.CalculateOffsetPrice(Instrument, belongByOco,
+							false, price, parentOrder.TakeProfit, parentOrder.TakeProfitSide);
+					}
+					placeOrderParams.SetSlTp(newCommand);
+				}
+
+				// Only one ticket is kept. An open one is reused and refilled, and a new one is
+				// built only when none exists or its OrderEntry is gone.
+				if (orderEntryForm==null || orderEntryForm.OrderEntry==null)
+				{
+					orderEntryForm = new AdvancedOrderEntryPanel(Core2.AppContext.AppSession(), null, false, false);
+					if (!orderEntryForm.HasSavedSettings)
+						orderEntryForm.SaveDeafaultSettings(true);
+					orderEntryForm.StartPosition = FormStartPosition.CenterScreen;
+					orderEntryForm.populate();
+					orderEntryForm.OrderEntry.ApplyParams(placeOrderParams);
+					// The handler is detached again in OnOeFormClosed, so the closed form does not
+					// keep this panel referenced.
+					orderEntryForm.OrderEntry.CancelRequested+=OnOeFormClosed;
+					orderEntryForm.CanDock=orderEntryForm.CanFloat=orderEntryForm.IsInitialized=false;
+					orderEntryForm.IsTicket = true;
+					orderEntryForm.Owner = this;
+					RssManagement.Application2.DockManager.Instance.ShowForm(orderEntryForm, true, true);
+				}
+				else
+					orderEntryForm.OrderEntry.ApplyParams(placeOrderParams);
+			}
+			catch (Exception sdw) {
+				com.TalnoNor.Trading.util.Utils.LogException(sdw, "AdvancedChartPanel::TradeViaOe");
+			}
+		}
+
+		/// <summary>
+		/// Clearing orderEntryForm makes the next TradeViaOe build a fresh ticket.
+		/// </summary>
+		void OnOeFormClosed() {
+			orderEntryForm.OrderEntry.CancelRequested -= OnOeFormClosed;
+			orderEntryForm.destroy();
+			orderEntryForm.Close();
+			orderEntryForm = null;
+		}
+	}
+}

@@ -1,0 +1,687 @@
+#region Using
+
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using AccountLookup;
+using AccountSelection;
+using Alerts;
+using Bindings2;
+using ChartElements;
+using ChartOverlays;
+using Charting;
+using com.TalnoNor.Trading.AdvancedChartNamespace;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.util;
+using Controls2;
+using Instruments2;
+using OrderEntry2;
+using Positions;
+using Resources;
+using RssManagement;
+using Screens;
+using TableItems;
+using LorbeVik.Cache.Instruments;
+using TradingCommands;
+using ChartsExecutorTarget = com.TalnoNor.Trading.controls.ChartsExecutorTarget;
+using DialogResult = System.Windows.Forms.DialogResult;
+
+#endregion
+
+namespace App.Panels
+{
+	[ScreenName("AdvancedChartPanel")]
+	internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IScreenHost, VisualTradingController, IPanelLinking, IAlertSource<ChartAlert>,
+		ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost
+	{
+		#region Overrides
+
+		/// <summary>
+		/// Dispatches a screen command. Most cases read parameters without a null check, so for
+		/// them the Hashtable must be non-null and hold correctly typed values, or the casts throw.
+		/// Cases that break out of the switch return null.
+		/// </summary>
+		public object ShowScreen(ScreenAction type, Hashtable parameters)
+		{
+			switch (type)
+			{
+				case ScreenAction.ShowSettings:
+					if (IsColumnManagerAvailable)
+						PanelSettingsScreen.Show(this,
+							(parameters != null && parameters["PanelSettingsDefaultPage"] != null)
+								? (ColumnsManagerMode)(int)parameters["PanelSettingsDefaultPage"]
+								: ColumnsManagerMode.Default);
+					break;
+				case ScreenAction.ShowChangeOptionsForm:
+					ArrayList properties = (ArrayList)parameters["Properties"];
+					IPropertyProvider caller = (IPropertyProvider)parameters["caller"];
+					RefreshHandler refreshHandler = (RefreshHandler)parameters["refreshHandler"];
+					bool allowResetToDefault = (bool)parameters["allowResetToDefault"];
+					DialogService.ShowEditor(new ObjectEditRequest(properties, caller, EditMode.Window)
+					{
+						RefreshHandler = refreshHandler,
+						AllowResetToDefault = allowResetToDefault
+					}, this);
+					break;
+				case ScreenAction.ShowChangeOptionsFormOnly:
+					ArrayList propertiesOnly = (ArrayList)parameters["Properties"];
+					IPropertyProvider callerOnly = (IPropertyProvider)parameters["caller"];
+					bool allowResetToDefaultOnly = (bool)parameters["allowResetToDefault"];
+					// The property dialog is modal, so the chart refresh below runs after it
+					// closes, whatever the dialog result.
+					bool result = DialogService.ShowEditorDialog(new ObjectEditRequest(propertiesOnly, callerOnly, EditMode.Dialog) { AllowResetToDefault = allowResetToDefaultOnly });
+					((ChartHost)graphPanelControl).RefreshAdvancedChartPanel();
+					return result;
+				case ScreenAction.GetSubscribedSymbols:
+					// Only the first selected instrument is applied to the chart, but the whole
+					// selection is returned to the caller. An empty selection returns null and
+					// leaves the chart unchanged.
+					List<InstrumentDescription> instrumentDescriptions = AdvancedSymbolLookupDropDownForm.SelectInstruments(chartSymbol.SymbolsText, this, false, null, false, true, SymbolLookupMode.Default);
+					if (instrumentDescriptions.Count == 0)
+					{
+						return null;
+					}
+					// GetByDescription may find no instrument; in that case the chart keeps its
+					// current instrument but the descriptions are still returned.
+					var instrumentObject = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(instrumentDescriptions[0]);
+					if (instrumentObject != null)
+						chartSymbol.SetInstrument(instrumentObject, false);
+					return instrumentDescriptions;
+				case ScreenAction.TogglePeriodOptions:
+					btnObjectManager.Checked = true;
+					((Control)btnObjectManager).Invalidate();
+					if (parameters != null && parameters["objectManagerType"] is ObjectManagerType)
+					{
+						ChartObjectManagerForm.ShowForPanel(this, (ObjectManagerType)parameters["objectManagerType"]);
+					}
+					else
+					{
+						ChartObjectManagerForm.ShowForPanel(this, ObjectManagerType.None);
+					}
+					return null;
+				case ScreenAction.SetOptionsVisibility:
+					// Fullscreen is left before another panel is opened or copied, presumably so
+					// the new panel is not hidden behind it.
+					if (IsFullscreen)
+					{
+						IsFullscreen = false;
+					}
+					string panelName = parameters["panelName"] as string;
+					switch (panelName)
+					{
+						case "NAME_TERCERACHART_PANEL":
+							CreateCopy();
+							break;
+						case "NAME_ORDERCOMPOSIT_PANEL":
+							showOrder(null, EventArgs.Empty);
+							break;
+						case "LEVEL2PANEL":
+							PanelManager.PanelFactory.CopyFromLevel2Panel(this);
+							break;
+						case "NEWTRADESPANEL":
+							PanelManager.PanelFactory.CopyFromTimesSalesPanel(this);
+							break;
+					}
+					return null;
+				case ScreenAction.GetScriptLookup:
+					string scriptLookup = null;
+					if (parameters["ScriptLookupMode"] is ScriptLookupMode)
+					{
+						// The toggle is shown as checked only while the script picker is open. It
+						// is reset afterwards whatever the picker returns.
+						btnScriptLookup.Checked = true;
+						((Control)btnScriptLookup).Invalidate();
+						scriptLookup = ScriptsLookupScreen.ShowScriptPicker((ScriptLookupMode)parameters["ScriptLookupMode"]);
+						btnScriptLookup.Checked = false;
+						((Control)btnScriptLookup).Invalidate();
+					}
+					return scriptLookup;
+				case ScreenAction.AddOverlayFromScript:
+					OverlayScreen.EditOverlay(graphPanelControl, (IOverlay)parameters["overlay"]);
+					return null;
+				case ScreenAction.OpenScript:
+					ScriptsLookupScreen.OpenScript((string)parameters["fileName"], false);
+					return null;
+				case ScreenAction.ScrollTo:
+					PropagateTickToCharts((long)parameters["time"], (double)parameters["price"]);
+					return null;
+				case ScreenAction.ToolbarVisibility:
+					bool isSet = (bool)parameters["isSet"];
+					ToolBarType type1 = (ToolBarType)parameters["toolBarType"];
+					switch (type1)
+					{
+						case ToolBarType.MainToolBar:
+							// When isSet is false this only queries the current state. When it is
+							// true it flips the state and returns the new value.
+							if (isSet) this.ShowToolBar = !this.ShowToolBar;
+							return this.ShowToolBar;
+						case ToolBarType.RefreshBar:
+							if (isSet) IsRefreshEnabled = !IsRefreshEnabled;
+							return IsRefreshEnabled;
+						case ToolBarType.OrderEntry:
+							if (isSet) ShowOrderEntry = !ShowOrderEntry;
+							return ShowOrderEntry;
+						case ToolBarType.AllPriceAnalysis:
+							if (isSet)
+							{
+								allPriceSettings.IsVisible = !allPriceSettings.IsVisible;
+								UpdateChartVisibility();
+							}
+							// Returns three flags: whether the side panel is shown, whether the
+							// shown panel holds data, and whether the analysis element is usable
+							// for the current instrument and time frame.
+							return new object[] { allPriceSettings.IsVisible, (allPriceSettings.IsVisible && allPricePanel != null && allPricePanel.DataStore.ItemCount > 0), (allPriceAnalysis != null && allPriceAnalysis.CheckInstrument() && allPriceAnalysis.CheckTimeFrame()) };
+						case ToolBarType.TimeSalesAnalysis:
+							if (isSet)
+							{
+								timeSalesSettings.IsVisible = !timeSalesSettings.IsVisible;
+								UpdateChartVisibility();
+							}
+							// Same three flags as the all-price case, except the usability flag
+							// also requires bar analysis mode.
+							return new object[] { timeSalesSettings.IsVisible, (timeSalesSettings.IsVisible && timeSalesPanel?.DataStore != null && timeSalesPanel.DataStore.ItemCount > 0), (timeSalesSettings.AnalysisMode == AnalysisDisplayMode.BarAnalysis && timeSalesAnalysis != null && timeSalesAnalysis.CheckInstrument() && timeSalesAnalysis.CheckTimeFrame()) };
+					}
+					break;
+				case ScreenAction.ShowNewOverlay:
+					btnTransfer.Checked = true;
+					((Control)btnTransfer).Invalidate();
+					if (graphPanelControl != null)
+					{
+						OverlayScreen.ShowNewOverlayDialog(graphPanelControl);
+					}
+					btnTransfer.Checked = false;
+					((Control)btnTransfer).Invalidate();
+					return null;
+				case ScreenAction.OpenPanels:
+					if (PanelManager.PanelFactory != null)
+					{
+						PanelManager.PanelFactory.OpenPanels(this, (object[])parameters["objectArray"]);
+					}
+					break;
+				case ScreenAction.ShowChartProperties:
+					chartPropertiesForm.Chart = graphPanelControl;
+					chartPropertiesForm.ShowFor(this.FindForm());
+					break;
+				case ScreenAction.ShowAdvancedMessageBox:
+					{
+						bool tradingFlag = false;
+						var messageResult = AdvancedMessageBox.ShowWithButtonTexts((string)parameters["message"],
+							(string)parameters["caption"],
+							System.Windows.Forms.MessageBoxButtons.YesNo,
+							new List<string> { (string)parameters["yesText"], (string)parameters["noText"] },
+							ref tradingFlag,
+							AdvancedMessageBoxIcon.Information,
+							true,
+							false,
+							null,
+							null);
+						if (messageResult == DialogResult.Yes)
+						{
+							((Action)parameters["action"]).Invoke();
+						}
+						break;
+					}
+				case ScreenAction.SetTradingFlag:
+					// An explicit boolean sets the log scale directly. Without one the log scale
+					// is toggled.
+					if (parameters != null && parameters.ContainsKey("tradingFlag") && parameters["tradingFlag"] is bool tradingFlag1)
+					{
+						this.IsLogScaleEnabled = tradingFlag1;
+						return null;
+					}
+
+					this.IsLogScaleEnabled = !this.IsLogScaleEnabled;
+					break;
+				case ScreenAction.IsTradingFlag:
+					return !Utils.SingleOrderMode && !Core2.FeatureToggles.IsViewerMode() && RssManagement.AppContext.ScriptFoundry != null &&
+					       Core2.AppContext.AppSession().AccountData.IsFunctionEnabled("FUNCTION_SCRIPT_BUILDER");
+				case ScreenAction.ShowEditOrderHandler:
+					var order = parameters["order"] as Order;
+					var rectArea = parameters["rectArea"] as Rectangle?;
+					if (order != null && rectArea != null)
+					{
+						// The inline order editor is created once and reused. Its event handlers
+						// are attached only here, so repeated edits never subscribe them twice.
+						if (editFastOrderBarPanel == null)
+						{
+							editFastOrderBarPanel = new NumericInput();
+							editFastOrderBarPanel.ChangeColorByTradingFlag(true);
+							editFastOrderBarPanel.ChangeTheme();
+							((Control)editFastOrderBarPanel.EditOrderPriceTextBox).KeyDown += OnInlineEditorKey;
+							((Control)editFastOrderBarPanel.EditOrderPriceTextBox).LostFocus += OnContentPanelLayout;
+						}
+						((Control)editFastOrderBarPanel).Location = rectArea.Value.Location;
+						((Control)editFastOrderBarPanel).Size = rectArea.Value.Size;
+						((Control)editFastOrderBarPanel.EditOrderPriceTextBox).Tag = order;
+						// The price editor is re-bound for every edit because the order held in
+						// Tag and the instrument may have changed.
+						ComboBoxHelper.BindOrderPriceEditor(editFastOrderBarPanel.EditOrderPriceTextBox, getInstrument(), Core.GetSettings(), GetAccount());
+
+						// Converts the order quantity into the unit shown in the editor. In lots
+						// mode the raw quantity is used as it is; otherwise it is multiplied by
+						// the instrument lot size. Example: a quantity of 2 with a lot size of 100
+						// shows as 200.
+						var lotSize = Core2.AppContext.AppSession().GetSettings().ShowInLots() ? ((InstrumentOrderBase)order).GetQuantity() : ((InstrumentOrderBase)order).GetQuantity() * ((InstrumentOrderBase)order).GetInstrument().LotSize;
+						editFastOrderBarPanel.SetQuantity((decimal)lotSize);
+
+						// Adding the editor again each time is harmless: a control that is already
+						// in the collection stays where it is, and BringToFront keeps it above the
+						// chart.
+						chartContainer.ContentPanel.Controls.Add(editFastOrderBarPanel);
+						((Control)editFastOrderBarPanel).BringToFront();
+						((Control)editFastOrderBarPanel.EditOrderPriceTextBox).Focus();
+					}
+					break;
+				case ScreenAction.ShowCancelAllFastOrdersHandler:
+					var propertyBindings = parameters["orderParameters"] as OrderParameters;
+					if (propertyBindings != null)
+					{
+						TradeViaOe(propertyBindings);
+					}
+					break;
+			}
+			return null;
+		}
+
+		public void ProcessAction(int actionType)
+		{
+			ChartActionType action = (ChartActionType)actionType;
+			switch (action)
+			{
+				case ChartActionType.ZoomToFitAllData:
+					List<IAdvancedChartTimeSeriesDrawings> timeSeriesList = new List<IAdvancedChartTimeSeriesDrawings>();
+					timeSeriesList.Add(graphPanelControl.CandleStickTimeSeries);
+					timeSeriesList.Add(graphPanelControl.BarTimeSeries);
+					foreach (IAdvancedChartTimeSeriesDrawings timeSeries in timeSeriesList)
+					{
+						if (((ChartElement)timeSeries).Visible && timeSeries.CheckInstrument() && timeSeries.CheckTimeFrame())
+						{
+							// Only visible series that pass the instrument and time frame checks
+							// are reset, so a hidden series keeps its zoom.
+							timeSeries.SetDeafaultRange(graphPanelControl.Area, true);
+							timeSeries.ResumeAutoPaning();
+						}
+					}
+					break;
+				case ChartActionType.ZoomInXAxisOnlyForVolumePanel:
+					// These two actions assume the side analysis elements already exist; until
+					// EnsureMainChart or EnsureSecondaryChart has created them, the field is null
+					// here.
+					this.allPriceAnalysis.SetDeafaultRange(graphPanelControl.Area, true);
+					break;
+				case ChartActionType.ZoomInXAxisOnlyForImpliedVolumePanel:
+					this.timeSalesAnalysis.SetDeafaultRange(graphPanelControl.Area, true);
+					break;
+			}
+		}
+
+		public bool IsAllowedAction(int actionType)
+		{
+			if (actionType == (int)ChartActionType.ShiftOffsetByLongPress)
+			{
+				// Only the long-press shift action can be allowed, and only when the client
+				// setting is explicitly true. A missing value counts as false.
+				return clientSettings.ClickOnPriceScaleAutoScroll.GetValueOrDefault(false);
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Passes a scroll position to every other chart panel, including charts nested in grid
+		/// panels, but only while chart syncing is on. Any exception silently ends the propagation.
+		/// </summary>
+		private void PropagateTickToCharts(long time, double price)
+		{
+			try
+			{
+				if (!Utils.SyncCharts) return;
+				foreach (ApplicationPanelBase panel in Application2.DockManager.Workspace.Panels)
+				{
+					if (panel is AdvancedChartPanel2 chartPanel && panel != this)
+					{
+						chartPanel.graphPanelControl.ScrollTo(time, price);
+					}
+					else if (panel is GridPanel group && panel != this)
+					{
+						// Every child of a grid panel is cast to AdvancedChartPanel2, so any other
+						// child type throws. The empty catch below swallows that, and the
+						// remaining panels are then not scrolled.
+						foreach (ApplicationPanelBase child in group.ChildPanels)
+						{
+							((AdvancedChartPanel2)child).graphPanelControl.ScrollTo(time, price);
+						}
+					}
+				}
+			}
+			catch
+			{
+			}
+		}
+
+		/// <summary>
+		/// Lazily creates the all-price side panel, its splitter, the bar analysis element and the
+		/// price markers, each at most once. It does nothing when there is no chart.
+		/// </summary>
+		private void EnsureMainChart()
+		{
+			if (graphPanelControl == null) return;
+
+			if (allPricePanel == null)
+			{
+				// The splitter is added to the host before the panel, which sets their relative
+				// docking order in the host.
+				allPriceSplitter = new AdvancedSplitter();
+				((Control)allPriceSplitter).Width = 5;
+				((Splitter)allPriceSplitter).MinExtra = 100;
+				((Control)allPriceSplitter).Visible = false;
+				sidePanelHost.Controls.Add(allPriceSplitter);
+
+				allPricePanel = new AllPricePanel(PanelContext, allPriceSettings);
+				allPricePanel.TopLevel = false;
+				allPricePanel.FormBorderStyle = FormBorderStyle.None;
+				allPricePanel.IsEmbedded = true;
+				allPricePanel.Dock = allPriceSettings.GetDock();
+				allPricePanel.Width = sidePanelWidth;
+				allPricePanel.PricesSelectionChanged += SetPriceSeries;
+				allPricePanel.PricesAccepted += AddPriceMarkers;
+				allPricePanel.DataLoadFinished += OnChartRefreshRequested;
+				allPricePanel.LoadingStateChanged += OnChartAutoScaleChanged;
+
+				// Settings restored before the panel existed are applied once and then dropped, so
+				// a later call never re-applies stale XML.
+				if (allPricePendingSettings != null)
+				{
+					allPricePanel.SetXmlSettings(allPricePendingSettings);
+					allPricePendingSettings = null;
+				}
+				if (allPriceXmlSettings != null)
+				{
+					allPricePanel.XmlSettings = allPriceXmlSettings;
+					allPriceXmlSettings = null;
+				}
+
+				sidePanelHost.Controls.Add(allPricePanel);
+			}
+
+			if (allPriceAnalysis == null)
+			{
+				allPriceAnalysis = new BarAnalysisElement((ChartHost)graphPanelControl, allPriceSettings.Position);
+				allPriceAnalysis.FollowsChart = true;
+				((AnalysisElementBase)allPriceAnalysis).Priority = 15;
+				((AnalysisElementBase)allPriceAnalysis).Title = Localizer.GetString("panel.AllPrice.Name");
+				((ChartElement)allPriceAnalysis).Visible = false;
+				graphPanelControl.Area.Elements.Add(allPriceAnalysis);
+				((AnalysisElementBase)allPriceAnalysis).SubscribeRangeChanged(allPricePanel.SetTimeRange);
+			}
+
+			if (allPriceMarkers == null)
+			{
+				allPriceMarkers = new PriceMarkersElement(allPriceSettings);
+				((ChartElement)allPriceMarkers).Visible = allPriceSettings.ShowMarkers;
+				graphPanelControl.Area.Elements.Add(allPriceMarkers);
+			}
+
+			var series = graphPanelControl.GetData();
+			// The cash item goes to the panel on every call, not just when the panel is first
+			// created, so it follows the current chart data.
+			if (series != null && series.GetCashItem() != null)
+			{
+				allPricePanel.SetCashItem(series.GetCashItem(), allPriceSettings != null ? allPriceSettings.IsVisible : false);
+			}
+		}
+
+		private void OnChartAutoScaleChanged()
+		{
+			if (graphPanelControl == null) return;
+			// The all-price panel's loading state takes precedence whenever that panel exists; the
+			// time-and-sales state is used only when it does not.
+			graphPanelControl.SetLoadingIndicator(allPricePanel != null ? allPricePanel.IsLoading : timeSalesPanel != null ? timeSalesPanel.IsLoading : false);
+		}
+
+		/// <summary>
+		/// Time-and-sales counterpart of EnsureMainChart. It also adds an indicator drawn with the
+		/// chart's main series data.
+		/// </summary>
+		private void EnsureSecondaryChart()
+		{
+			if (graphPanelControl == null || graphPanelControl.Area == null || graphPanelControl.Area.Elements == null) return;
+
+			if (timeSalesPanel == null)
+			{
+				timeSalesSplitter = new AdvancedSplitter();
+				((Control)timeSalesSplitter).Width = 5;
+				((Splitter)timeSalesSplitter).MinExtra = 100;
+				((Control)timeSalesSplitter).Visible = false;
+				sidePanelHost.Controls.Add(timeSalesSplitter);
+
+				timeSalesPanel = new TimeSalesPanel(PanelContext, false, false, false, true, true);
+				timeSalesPanel.TopLevel = false;
+				timeSalesPanel.FormBorderStyle = FormBorderStyle.None;
+				timeSalesPanel.Dock = timeSalesSettings.GetDock();
+				timeSalesPanel.IsEmbedded = true;
+				timeSalesPanel.SetPanelPadding(new Padding(0));
+				timeSalesPanel.Width = sidePanelWidth;
+				timeSalesPanel.IsAutoSelected = false;
+				timeSalesPanel.DataLoadFinished += OnChartRefreshRequested;
+				timeSalesPanel.LoadingStateChanged += OnChartAutoScaleChanged;
+
+				if (timeSalesPendingSettings != null)
+				{
+					timeSalesPanel.SetXmlSettings(timeSalesPendingSettings);
+					timeSalesPendingSettings = null;
+				}
+				if (timeSalesXmlSettings != null)
+				{
+					timeSalesPanel.XmlSettings = timeSalesXmlSettings;
+					timeSalesXmlSettings = null;
+				}
+
+				sidePanelHost.Controls.Add(timeSalesPanel);
+			}
+
+			if (timeSalesAnalysis == null)
+			{
+				timeSalesAnalysis = new BarAnalysisElement((ChartHost)graphPanelControl, timeSalesSettings.Position);
+				((ChartElement)timeSalesAnalysis).Visible = false;
+				((AnalysisElementBase)timeSalesAnalysis).Title = Localizer.GetString("chart.timeAndSalesBarAnalysis.Name");
+				((AnalysisElementBase)timeSalesAnalysis).Priority = 20;
+				timeSalesAnalysis.VolumeMaxWidth = 1000;
+				timeSalesAnalysis.VolumeMaxDefaultWidth = 10000;
+				graphPanelControl.Area.Elements.Add(timeSalesAnalysis);
+				((AnalysisElementBase)timeSalesAnalysis).SubscribeRangeChanged(RequestDataRangeFromTicks);
+			}
+
+			if (timeSalesIndicator == null)
+			{
+				timeSalesIndicator = new TimeSalesIndicator(timeSalesSettings.IndicatorSettings);
+				((ChartElement)timeSalesIndicator).Series = (BarSeries)graphPanelControl.GetData();
+				// Inserts the indicator just before the element preceding the main series element,
+				// so it draws behind the main series. If the main series element is not in the
+				// list, IndexOf returns -1 and the index becomes -2, which makes Insert throw.
+				graphPanelControl.Area.Elements.Insert(graphPanelControl.Area.Elements.IndexOf((ChartElement)graphPanelControl.MainSeriesElement) - 1, timeSalesIndicator);
+				timeSalesIndicator.SubscribeTimeRangeChanged(RequestDataRange);
+			}
+		}
+
+		private void OnChartRefreshRequested(object sender, EventArgs e)
+		{
+			graphPanelControl.Bridge.RequestRefresh();
+		}
+
+		protected override void OnLayout(LayoutEventArgs levent)
+		{
+			base.OnLayout(levent);
+			UpdateAccountLookupState();
+		}
+
+		protected override void OnResize(EventArgs e)
+		{
+			// The chart is hidden whenever the panel is not larger than the minimum size in both
+			// dimensions.
+			ChartVisible = Width > minChartSize.Width && Height > minChartSize.Height;
+			base.OnResize(e);
+		}
+
+		private void UpdateToolBarLayout()
+		{
+			if (btnAllPrice != null)
+			{
+				btnAllPrice.Checked = isAllPriceChecked;
+				((Control)btnAllPrice).Refresh();
+			}
+
+			if (btnTimeSales != null && isTimeSalesAvailable)
+			{
+				((Control)btnTimeSales).Refresh();
+			}
+
+			// Everything below this point depends on the toolbar layout, which is not ready yet;
+			// only the toggle buttons above are refreshed before that.
+			if (!isLayoutReady) return;
+
+			if (drawingToolBar != null)
+			{
+				drawingToolBar.UpdateLayout();
+			}
+			if (refreshPanel != null)
+			{
+				refreshPanel.Visible = IsRefreshEnabled;
+			}
+			pnlToolbar.Visible = ShowToolBar;
+			((Control)toolBarContainer).Height = ShowToolBar ? 25 + ((Control)toolBarContainer).Padding.Top + ((Control)toolBarContainer).Padding.Bottom : 0;
+		}
+
+		/// <summary>
+		/// Syncs side panels and chart elements with the settings. Each panel is created on first
+		/// show, and loading starts or stops only when the chart holds correct data.
+		/// </summary>
+		private void UpdateChartVisibility()
+		{
+			if (allPriceSettings.IsVisible && allPricePanel == null)
+			{
+				EnsureMainChart();
+			}
+			if (allPricePanel != null)
+			{
+				allPricePanel.Visible = allPriceSettings.IsVisible;
+				((Control)allPriceSplitter).Visible = allPriceSettings.IsVisible;
+				allPricePanel.Dock = allPriceSettings.GetDock();
+				((Control)allPriceSplitter).Dock = allPriceSettings.GetDock();
+				((ChartElement)allPriceMarkers).Visible = allPriceSettings.ShowMarkers;
+			}
+
+			if (allPriceAnalysis != null && allPricePanel != null)
+			{
+				// The previous visibility is kept so the defaults are reset only when the analysis
+				// element becomes visible. Otherwise a user-set range would be overwritten on
+				// every refresh.
+				var isVisible = ((ChartElement)allPriceAnalysis).Visible;
+				((ChartElement)allPriceAnalysis).Visible = allPriceSettings.IsVisible && allPriceSettings.SeriesMode == SeriesDisplayMode.BarAnalysis;
+				if (((ChartHost)graphPanelControl).HasCorrectData)
+				{
+					if (!allPriceSettings.IsVisible)
+					{
+						allPricePanel.StopLoading();
+					}
+					else if (((ChartElement)allPriceAnalysis).Visible)
+					{
+						if (((ChartElement)allPriceAnalysis).Visible != isVisible)
+						{
+							allPriceAnalysis.SetDefaultValues();
+							if (((AnalysisElementBase)allPriceAnalysis).Range.IsValid)
+							{
+								allPricePanel.StartLoading();
+							}
+						}
+					}
+					else
+					{
+						// Visible in series mode without bar analysis: the panel loads data
+						// directly.
+						allPricePanel.StartLoading();
+					}
+				}
+			}
+
+			if (timeSalesSettings.IsVisible && timeSalesPanel == null)
+			{
+				EnsureSecondaryChart();
+			}
+			if (timeSalesPanel != null)
+			{
+				UpdateSeparatedSourceMode();
+				timeSalesPanel.Visible = timeSalesSettings.IsVisible;
+				((Control)timeSalesSplitter).Visible = timeSalesSettings.IsVisible;
+				timeSalesPanel.Dock = timeSalesSettings.GetDock();
+				((Control)timeSalesSplitter).Dock = timeSalesSettings.GetDock();
+				bool wasAnalysisVisible = ((ChartElement)timeSalesAnalysis).Visible;
+				bool wasIndicatorVisible = ((ChartElement)timeSalesIndicator).Visible;
+				((ChartElement)timeSalesIndicator).Visible = timeSalesSettings.IsVisible && timeSalesSettings.AnalysisMode == AnalysisDisplayMode.Indicator;
+				((ChartElement)timeSalesAnalysis).Visible = timeSalesSettings.IsVisible && timeSalesSettings.AnalysisMode == AnalysisDisplayMode.BarAnalysis;
+				if (((ChartElement)timeSalesAnalysis).Visible && wasAnalysisVisible != ((ChartElement)timeSalesAnalysis).Visible && ((ChartHost)graphPanelControl).HasCorrectData)
+				{
+					timeSalesAnalysis.SetDefaultValues();
+					if (((AnalysisElementBase)timeSalesAnalysis).Range.IsValid)
+					{
+						// Data is requested only when the new default range is valid.
+						RequestDataRange(timeSalesAnalysis.GetRangeStart(), timeSalesAnalysis.GetRangeEnd());
+					}
+				}
+				if (((ChartElement)timeSalesIndicator).Visible && !wasIndicatorVisible && ((ChartHost)graphPanelControl).HasCorrectData)
+				{
+					timeSalesIndicator.Reload();
+				}
+				if (!timeSalesSettings.IsVisible)
+				{
+					timeSalesPanel.CancelLoading();
+				}
+			}
+		}
+
+		public void ResetObjectManagerToggle()
+		{
+			btnObjectManager.Checked = false;
+			((Control)btnObjectManager).Invalidate();
+		}
+
+		private void OnToolBarCheckedChanged(object sender, bool visible)
+		{
+			if (btnTimeSales != null)
+			{
+				btnTimeSales.Checked = visible;
+				((Control)btnTimeSales).Invalidate();
+			}
+		}
+
+		#endregion
+
+		#region Public properties
+
+		public override List<ActionInfo> GetActions => advancedChartPanelActions;
+
+		#endregion
+
+		#region Public methods
+
+		public void CycleDrawingType()
+		{
+			List<AdvancedChartDrawingType> drawingClasses = graphPanelControl.AnalysisModeDrawingTypeProvider.GetTypesListWithUpdatedShowModeStatus(graphPanelControl.GetInstrument());
+			// IndexOf returns -1 when the current drawing type is not in the list, so the +1
+			// starts the cycle at the first entry. Example: with 3 types and the current one at
+			// index 2, the next index is 3, which wraps to 0.
+			int newIndexOfDrawingClasses = drawingClasses.IndexOf(graphPanelControl.MainSeriesElement.DrawingType) + 1;
+			if (newIndexOfDrawingClasses >= drawingClasses.Count)
+			{
+				newIndexOfDrawingClasses = 0;
+			}
+
+			// The final flag selects the drawing type whose index was computed above, wrapping at
+			// the end of the list.
+			graphPanelControl.Bridge.ProcessAdvancedChartAction(ChartAction.GetNumericCode(ChartActionType.CheckOrUnCheckAnalysisModeButton, drawingClasses[newIndexOfDrawingClasses], true), false);
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,463 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Controls2;
+using Resources;
+using Charting;
+using Instruments2;
+using Parties;
+using Screens;
+using Bindings2;
+using FeatureToggles;
+using Mvc;
+using ChartCommands;
+using KeyboardInput;
+using com.TalnoNor.Trading.AdvancedChartNamespace;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls;
+using com.TalnoNor.Trading.util;
+using LorbeVik.Cache.Instruments;
+
+namespace App.Panels
+{
+	[ScreenName("AdvancedChartPanel")]
+	internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IChartPanel, VisualTradingController, IPanelLinking, IMVCModelListener<AdvancedChartModelItem>, ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost
+	{
+		/// <summary>
+		/// Brings the toolbar and indicator visibility in line with feature flags, forbidden
+		/// buttons and the instrument type. This method only ever hides indicators or disallows
+		/// items; it never shows them again.
+		/// </summary>
+		protected void UpdateToolbarVisibility()
+		{
+			// Re-enters itself synchronously on the UI thread, so a background caller waits until
+			// the controls are updated.
+			if (InvokeRequired)
+			{
+				Invoke((Delegate)new Action(UpdateToolbarVisibility));
+			}
+			else
+			{
+				TradeInstrument instrument = Instrument;
+				bool featuresUnavailable;
+				// With no instrument loaded, the features count as available. Only index
+				// instruments turn them off.
+				if (instrument == null)
+				{
+					featuresUnavailable = false;
+				}
+				else
+				{
+					featuresUnavailable = instrument.InstrType == InstrumentTypeEnum.Index;
+				}
+				// Whether the button is visible depends on the chart function flag and the
+				// forbidden list. Whether it is enabled depends on the instrument type, so an
+				// index shows the button greyed out rather than hiding it.
+				if (!HasChartFunctionEnabled())
+				{
+					analyseToolsVisible = false;
+				}
+				else
+				{
+					analyseToolsVisible = !ForbiddenButtons.Contains(AdvancedChartToolbarButtonsType.AnalyseTools);
+				}
+				if (analyseToolsButton != null)
+				{
+					analyseToolsButton.Enabled = !featuresUnavailable;
+					((Control)analyseToolsButton).Visible = analyseToolsVisible;
+				}
+				UpdateToolBarLayout();
+				if (advancedChart == null)
+				{
+					return;
+				}
+				// Each indicator follows the same rule: hide it when its flag is off or the
+				// instrument is an index. A missing indicator is skipped.
+				if (advancedChart.BarPatternIndicator != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
+				{
+					((ChartElement)advancedChart.BarPatternIndicator).Visible = false;
+				}
+				if (!FeatureFlags.IsEnabled("FUNCTION_CHART_VOLUME_PROFILE") || featuresUnavailable)
+				{
+					if (advancedChart.VolumeProfileIndicator != null)
+					{
+						((ChartElement)advancedChart.VolumeProfileIndicator).Visible = false;
+					}
+					if (advancedChart.SessionVolumeProfileIndicator != null)
+					{
+						((ChartElement)advancedChart.SessionVolumeProfileIndicator).Visible = false;
+					}
+					if (advancedChart.VisibleRangeVolumeProfileIndicator != null)
+					{
+						((ChartElement)advancedChart.VisibleRangeVolumeProfileIndicator).Visible = false;
+					}
+				}
+				if (advancedChart.GetBarStatisticIndicator() != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
+				{
+					((ChartElement)advancedChart.GetBarStatisticIndicator()).Visible = false;
+				}
+				if (advancedChart.SeasonalityIndicator != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
+				{
+					((ChartElement)advancedChart.SeasonalityIndicator).Visible = false;
+				}
+				// These two entries are marked as not allowed instead of hidden. ApplyCashUpdate
+				// reads priceStatisticItem.Allowed.
+				if (priceStatisticItem != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_PRICE_STATISTIC") || featuresUnavailable))
+				{
+					priceStatisticItem.Allowed = false;
+				}
+				if (timeAndSalesItem != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_TIME_AND_SALES") || featuresUnavailable))
+				{
+					timeAndSalesItem.Allowed = false;
+				}
+				if (advancedChart.VwapIndicator != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_VWAP") || featuresUnavailable))
+				{
+					((ChartElement)advancedChart.VwapIndicator).Visible = false;
+				}
+				if (advancedChart.VolumeDotsIndicator != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_VOLUME_DOTS") || featuresUnavailable))
+				{
+					((ChartElement)advancedChart.VolumeDotsIndicator).Visible = false;
+				}
+				UpdateChartVisibility();
+			}
+		}
+
+		private void RequestDataRange(DateTime leftUTC, DateTime rightUTC)
+		{
+			if (timeAndSalesController == null)
+			{
+				return;
+			}
+			bool value;
+			// A missing chart, data or source counts as not historical.
+			bool? isHistorical = advancedChart?.GetChartData()?.Source?.IsHistorical();
+			value = isHistorical.GetValueOrDefault();
+			timeAndSalesController.LoadData(Instrument, leftUTC, rightUTC, advancedChart?.GetChartData()?.GetPeriod(), value);
+		}
+
+		private void RequestDataRangeFromTicks(double leftUTC, double rightUTC)
+		{
+			// The double arguments are truncated to long and read as DateTime binary values, not
+			// as seconds or milliseconds.
+			RequestDataRange(DateTime.FromBinary((long)leftUTC), DateTime.FromBinary((long)rightUTC));
+		}
+
+		public override void OnModifierKeyPressed(Keys KeysPressed, bool keyDown)
+		{
+			// Key-up is always forwarded so a released modifier is never left stuck. Key-down is
+			// forwarded only while this panel holds focus.
+			if (!(keyDown && !((Control)this).ContainsFocus))
+			{
+				advancedChart.HandleModifierKey(KeysPressed, keyDown);
+				RefreshCursorState();
+			}
+		}
+
+		public virtual void MVCModelItemChanged(MVCModelItem<AdvancedChartModelItem> item)
+		{
+			if (advancedChart == null)
+			{
+				return;
+			}
+			// Each kind of model change refreshes only the matching control. Other kinds are
+			// ignored.
+			MethodInvoker update = delegate
+			{
+				AdvancedChartModelItem changedItem = item.GetItem();
+				switch (changedItem)
+				{
+				case AdvancedChartModelItem.Title:
+					if (panelHeader != null)
+					{
+						panelHeader.Title = advancedChart.GetTitle();
+					}
+					// UpdatePanelName must run on the thread that owns
+					// ComboBoxHelper.UiThreadControl.
+					if (ComboBoxHelper.UiThreadControl.InvokeRequired)
+					{
+						ComboBoxHelper.UiThreadControl.Invoke((Delegate)new Action(UpdatePanelName));
+					}
+					else
+					{
+						UpdatePanelName();
+					}
+					break;
+				case AdvancedChartModelItem.DrawingTypes:
+					if (drawingTypeComboBox != null)
+					{
+						((ArrayList)drawingTypeComboBox.Items).Clear();
+						List<AdvancedChartDrawingType> drawingTypes = advancedChart.Model.AvailableDrawingTypes;
+						foreach (AdvancedChartDrawingType drawingType in drawingTypes)
+						{
+							((ArrayList)drawingTypeComboBox.Items).Add((object)new Utils.ComboItem(Localizer.GetString("chart.tool." + drawingType.ToString().ToLower()), (object)drawingType));
+						}
+						ComboBoxHelper.SelectValue(drawingTypeComboBox, (object)advancedChart.GetDrawingType());
+						((Control)drawingTypeComboBox).Enabled = drawingTypes.Count > 1;
+					}
+					break;
+				case AdvancedChartModelItem.Periods:
+					if (periodComboBox != null)
+					{
+						((ArrayList)periodComboBox.Items).Clear();
+						foreach (ChartPeriod period in advancedChart.Model.AvailablePeriods)
+						{
+							((ArrayList)periodComboBox.Items).Add((object)new Utils.ComboItem(((object)period).ToString(), (object)period));
+						}
+						ComboBoxHelper.SelectValue(periodComboBox, (object)advancedChart.GetSelectedPeriod());
+						// If the selected period is not in the new list, the first period is
+						// selected, so the combo never stays blank while it has items.
+						if (periodComboBox.Items != null && ((ArrayList)periodComboBox.Items).Count > 0 && periodComboBox.SelectedIndex == -1)
+						{
+							periodComboBox.SelectedIndex = 0;
+						}
+					}
+					break;
+				case AdvancedChartModelItem.Functions:
+					UpdateToolbarVisibility();
+					break;
+				}
+			};
+			// Once the chart has a handle, the update runs synchronously on its thread. Before
+			// that, it runs directly on the caller's thread.
+			if (((Control)advancedChart).Created)
+			{
+				((Control)advancedChart).Invoke((Delegate)update);
+			}
+			else
+			{
+				update();
+			}
+		}
+
+		public void ApplyCashUpdate(ChartDataCollection cashItem)
+		{
+			if (priceStatisticView != null)
+			{
+				priceStatisticView.UpdateData(cashItem, (priceStatisticItem != null) ? priceStatisticItem.Allowed : false);
+			}
+			bool value;
+			bool? isHistorical;
+			if (cashItem == null)
+			{
+				isHistorical = null;
+			}
+			else
+			{
+				isHistorical = cashItem.Source?.IsHistorical();
+			}
+			// A null item or source counts as not historical.
+			value = isHistorical.GetValueOrDefault();
+			timeAndSalesController?.LoadData(Instrument, timeAndSalesItem, cashItem?.GetPeriod(), value);
+			if (seriesLegend != null)
+			{
+				((ChartElement)seriesLegend).Series = (ChartSeries)advancedChart.GetMainSeries();
+				seriesLegend.RefreshLayout(-1);
+			}
+		}
+
+		protected override void OnKeyDown(KeyEventArgs e)
+		{
+			base.OnKeyDown(e);
+			if (e.KeyCode == Keys.Escape)
+			{
+				// This must be worked out before OnInlineEditorKey runs. Escape first cancels the
+				// current chart action. The panel closes only when nothing was cancelled and the
+				// panel, or its grid parent, is detached. The parent is closed before this panel.
+				bool closePanel = !((ChartHost)advancedChart).CancelAction(ChartCancelType.Current) && (IsDetached || (ParentGridInnerPanel != null && ParentGridInnerPanel.IsDetached));
+				OnInlineEditorKey(this, e);
+				e.Handled = true;
+				if (closePanel)
+				{
+					ParentGridInnerPanel?.Close();
+					Close();
+				}
+			}
+		}
+
+		protected override void OnKeyPress(KeyPressEventArgs e)
+		{
+			// Typed characters open the instrument add screen only when the search box is hidden,
+			// an order entry panel exists and does not have focus, and no hotkey is being edited.
+			// Otherwise the key goes to the base handler.
+			bool handled = !instrumentSearchBox.Visible;
+			handled = handled && orderEntryPanel != null && !((Control)orderEntryPanel).ContainsFocus;
+			handled = handled && !HotkeyManager.IsEditing();
+			if (handled)
+			{
+				Rectangle screenBounds = ((this.Parent != null) ? this.Parent.RectangleToScreen(((Control)this).Bounds) : ((Control)this).Bounds);
+				handled = handled && InstrumentAddScreen.TryShowForKeyPress(e.KeyChar, new InstrumentAddArgs(e.KeyChar, screenBounds, new RefreshHandler(() => { LoadInstrumentAsync(); }), new RefreshHandler(OpenScreen)));
+			}
+			if (!handled)
+			{
+				base.OnKeyPress(e);
+			}
+		}
+
+		public async Task LoadInstrumentAsync()
+		{
+			// Only the first selected instrument is loaded.
+			List<InstrumentDescription> instr = InstrumentAddScreen.Instance.SelectedInstruments;
+			Instrument = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(instr[0]);
+			UpdatePanelName();
+			instrumentTextBox.Text = Instrument.DisplayName;
+		}
+
+		internal void OpenScreen()
+		{
+			ShowScreen(ScreenAction.InstrumentSearch, new Hashtable());
+		}
+
+		protected override void WndProc(ref Message m)
+		{
+			// When this message arrives, the panel takes focus if it can, unless it or a child
+			// already has it. The message is then passed on as usual.
+			if (((Message)m).Msg == 528 && ((Control)this).CanFocus && !((Control)this).Focused && !((Control)this).ContainsFocus)
+			{
+				((Control)this).Focus();
+			}
+			base.WndProc(ref m);
+		}
+
+		public override void PopulateWaitFinish(Action callback)
+		{
+			populateCallback = callback;
+			populate();
+		}
+
+		private void InvokePopulateCallback()
+		{
+			// The callback is cleared after it runs, so each PopulateWaitFinish fires it at most
+			// once.
+			if (populateCallback != null)
+			{
+				populateCallback();
+				populateCallback = null;
+			}
+		}
+
+		private void UpdateSeparatedSourceMode()
+		{
+			if (timeAndSalesController != null)
+			{
+				timeAndSalesController.IsSeparatedSourceMode = Route.IsSeparatedSourceMode(Instrument);
+			}
+			if (seriesLegend != null)
+			{
+				seriesLegend.RefreshLayout(-2);
+			}
+		}
+
+		private void OnContentPanelResized(object sender, EventArgs e)
+		{
+			// The editor is positioned over the content panel, so any resize or layout dismisses
+			// it instead of leaving it misplaced.
+			HideInlineEditor();
+		}
+
+		private void OnContentPanelLayout(object sender, EventArgs e)
+		{
+			HideInlineEditor();
+		}
+
+		private void HideInlineEditor()
+		{
+			if (inlineQuantityEditor != null && ((Control)inlineQuantityEditor).Visible)
+			{
+				((Control)inlineQuantityEditor.Editor).Tag = null;
+				toolStripContainer.ContentPanel.Controls.Remove((Control)(object)inlineQuantityEditor);
+			}
+		}
+
+		private void OnInlineEditorKey(object sender, KeyEventArgs e)
+		{
+			// Return commits and then closes the editor. Escape only closes it.
+			bool closeEditor = e.KeyCode == Keys.Return || e.KeyCode == Keys.Escape;
+			if (e.KeyCode == Keys.Return)
+			{
+				CommitInlineOrder();
+			}
+			if (closeEditor)
+			{
+				HideInlineEditor();
+			}
+		}
+
+		private void CommitInlineOrder()
+		{
+			Order order = ((Control)inlineQuantityEditor.Editor).Tag as Order;
+			// A request is sent only when an order is attached and the quantity actually changed.
+			if (order != null && ((OrderBase)order).GetQuantity() != (double)inlineQuantityEditor.GetEnteredQuantity())
+			{
+				OrderModifyRequest request = new OrderModifyRequest((OrderBase)order, PlacedFrom.AdvancedChart);
+				decimal quantity = inlineQuantityEditor.GetEnteredQuantity();
+				// When quantities are not entered in lots, units are turned into lots. For
+				// example, 500 entered with a LotSize of 100 gives 5.
+				quantity = (Core2.AppContext.AppSession().GetUserSettings().IsQuantityInLots() ? quantity : (quantity / (decimal)((OrderBase)order).GetInstrument().LotSize));
+				request.SetQuantity((double)quantity);
+				// Both the quantity and the initial quantity are set to the new value.
+				request.SetInitialQuantity((double)quantity);
+				request.SendAsync();
+			}
+		}
+
+		private Bitmap GetDrawingIcon(AdvancedChartDrawingType drawingType, bool isHover)
+		{
+			// The high and low price lines reuse the close price icons. Any type not listed falls
+			// back to the ruler icons.
+			return drawingType switch
+			{
+				AdvancedChartDrawingType.Horizontal => isHover ? horizontalHoverIcon : horizontalIcon, 
+				AdvancedChartDrawingType.HorizontalClosePrice => isHover ? closePriceHoverIcon : closePriceIcon, 
+				AdvancedChartDrawingType.HorizontalHighPrice => isHover ? closePriceHoverIcon : closePriceIcon, 
+				AdvancedChartDrawingType.HorizontalLowPrice => isHover ? closePriceHoverIcon : closePriceIcon, 
+				AdvancedChartDrawingType.BestBidOffer => isHover ? bestBidOfferHoverIcon : bestBidOfferIcon, 
+				AdvancedChartDrawingType.Ruler => isHover ? rulerHoverIcon : rulerIcon, 
+				AdvancedChartDrawingType.VerticalLine => isHover ? verticalLineHoverIcon : verticalLineIcon, 
+				AdvancedChartDrawingType.TrendLine => isHover ? trendLineHoverIcon : trendLineIcon, 
+				AdvancedChartDrawingType.Ray => isHover ? rayHoverIcon : rayIcon, 
+				_ => isHover ? rulerHoverIcon : rulerIcon, 
+			};
+		}
+
+		public void ProcessCommand(ChartsExecutorTarget target, params object[] parameters)
+		{
+			ChartsAnalyseToolsExecutorCommand operation;
+			// parameters[0] holds an integer code: 0 for Select, 1 for Delete, 2 for DeleteAll.
+			// Any other value acts as Select. parameters[1] is passed on unchanged.
+			switch ((int)parameters[0])
+			{
+			case 0:
+				operation = ChartsAnalyseToolsExecutorCommand.Select;
+				break;
+			case 1:
+				operation = ChartsAnalyseToolsExecutorCommand.Delete;
+				break;
+			case 2:
+				operation = ChartsAnalyseToolsExecutorCommand.DeleteAll;
+				break;
+			default:
+				operation = ChartsAnalyseToolsExecutorCommand.Select;
+				break;
+			}
+			analyseToolsPanel.ProcessCommand(operation, new object[1] { parameters[1] });
+		}
+
+		public void ProcessCommand(string command, params object[] parameters)
+		{
+			// The command must match a ChartsExecutorTarget name. Unknown names are ignored
+			// silently.
+			if (Enum.TryParse<ChartsExecutorTarget>(command, out var result))
+			{
+				ProcessCommand(result, parameters);
+			}
+		}
+
+		private void ReloadInstrument()
+		{
+			LoadInstrumentAsync();
+		}
+	}
+}

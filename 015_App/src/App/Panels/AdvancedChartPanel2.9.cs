@@ -1,0 +1,65 @@
+using System.Threading.Tasks;
+using com.TalnoNor.Trading.controls;
+using LorbeVik.Cache.Instruments;
+using Controls2;
+using Data2;
+using Instruments2;
+using Resources;
+using Commands;
+using Messaging;
+
+namespace App.Panels
+{
+    [ScreenName("AdvancedChartPanel")]
+    internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IChartView, VisualTradingController, IPanelLinking, IRequestTarget<Charting.ChartRequestResult>, ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost
+    {
+        /// <summary>
+        /// Shows the instrument matching symbol on the chart; a lookup returning null leaves the
+        /// chart unchanged, and any exception is swallowed.
+        /// </summary>
+        private async Task ApplySymbolAsync(InstrumentDescription symbol)
+        {
+            if (symbol == null) return;
+            try
+            {
+                // && binds tighter than ||, so this returns when the symbol already matches the
+                // current instrument or when there is no chart.
+                if (Instrument != null && symbol.Equals(Instrument?.InstrumentDescription) || _chart == null) return;
+
+                // While IsInitialized is true the request is parked; only the latest symbol is
+                // kept and ResolveInstrumentAsync applies it.
+                if (_chart.IsInitialized)
+                {
+                    _wastakenInstrumentId = symbol;
+                    return;
+                }
+
+                if (_appSession == null || _appSession.AccountData == null) return;
+
+                var inst = await ((InstrumentCache)_appSession.AccountData.GetDataProvider()).GetForLookupByDescriptionAsync(symbol);
+                if (inst != null)
+                {
+                    _chart.ApplyInstrument(inst, false);
+                }
+            }
+            catch { }
+        }
+
+        private async Task ResolveInstrumentAsync()
+        {
+            if (_chart == null) return;
+
+            InstrumentInfo inst = null;
+            if (_wastakenInstrumentId != null)
+            {
+                inst = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetDataProvider()).GetForLookupByDescriptionAsync(_wastakenInstrumentId);
+                // Cleared after the lookup so a parked symbol is applied at most once.
+                _wastakenInstrumentId = null;
+            }
+
+            _chart?.RequestAdvancedChartDataAsync(InstrumentSortType.Lookup);
+            // With nothing parked, inst stays null and null is passed to SetInstrument.
+            _chart?.SetInstrument(inst, false);
+        }
+    }
+}

@@ -1,0 +1,493 @@
+namespace App.Panels
+{
+    [Controls2.ScreenNameAttribute("AdvancedChartPanel")]
+    internal partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.ISymbolPanel, Resources.VisualTradingController, IPanelLinking, Commanding.ICommandTarget<Charting.ChartCommandType>, UiCore.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, UiCore.IChartQuantityHost
+    {
+        internal static System.Drawing.Bitmap BarNormalIcon;
+
+        internal static System.Drawing.Bitmap CandleNormalIcon;
+
+        internal static System.Drawing.Bitmap DotsNormalIcon;
+
+        internal static System.Drawing.Bitmap LineDarkNormalIcon;
+
+        internal static System.Drawing.Bitmap LineNormalIcon;
+
+        internal static System.Drawing.Bitmap ForestNormalIcon;
+
+        internal static System.Drawing.Bitmap AreaNormalIcon;
+
+        internal static System.Drawing.Bitmap BarHoverIcon;
+
+        internal static System.Drawing.Bitmap CandleHoverIcon;
+
+        internal static System.Drawing.Bitmap DotsHoverIcon;
+
+        internal static System.Drawing.Bitmap LineDarkHoverIcon;
+
+        internal static System.Drawing.Bitmap LineHoverIcon;
+
+        internal static System.Drawing.Bitmap ForestHoverIcon;
+
+        internal static System.Drawing.Bitmap AreaHoverIcon;
+
+        public com.TalnoNor.Trading.util.PlacedFrom VisualPlacedFrom
+        {
+            get { return com.TalnoNor.Trading.util.PlacedFrom.Chart; }
+        }
+
+        /// <summary>
+        /// Assigning the settings also pushes them into the settings control when that control
+        /// already exists.
+        /// </summary>
+        public System.Xml.XmlElement PanelXmlSettings
+        {
+            get { return panelXmlSettings; }
+            set
+            {
+                panelXmlSettings = value;
+                if (chartSettingsControl != null)
+                {
+                    chartSettingsControl.XmlSettings = panelXmlSettings;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Assigning the secondary settings also pushes them into the secondary panel when it
+        /// already exists.
+        /// </summary>
+        public System.Xml.XmlElement SecondaryXmlSettings
+        {
+            get { return secondaryXmlSettings; }
+            set
+            {
+                secondaryXmlSettings = value;
+                if (secondaryPanel != null)
+                {
+                    secondaryPanel.XmlSettings = secondaryXmlSettings;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Hiding the chart collapses the toolbar area to zero height. Showing it again recomputes
+        /// the layout instead of restoring the old sizes.
+        /// </summary>
+        private bool ChartVisible
+        {
+            set
+            {
+                // Repeated assignments of the same value are ignored so the toolbar layout is not
+                // recomputed needlessly.
+                if (chartVisible == value)
+                {
+                    return;
+                }
+
+                chartVisible = value;
+                if (chart != null) chart.Container.MainWindow.IsVisible = chartVisible;
+                if (chartVisible)
+                {
+                    UpdateToolBarLayout();
+                    return;
+                }
+
+                if (chartToolBar != null)
+                {
+                    chartToolBar.Visible = false;
+                }
+
+                if (drawingToolbar != null)
+                {
+                    drawingToolbar.Visible = false;
+                }
+
+                toolStripPanel.Visible = false;
+                toolBarContainer.Height = 0;
+            }
+        }
+
+        private bool IsRefreshEnabled
+        {
+            get { return refreshEnabled; }
+            set
+            {
+                if (refreshEnabled == value)
+                {
+                    return;
+                }
+
+                refreshEnabled = value;
+                UpdateToolBarLayout();
+            }
+        }
+
+        public override bool ShowToolBar
+        {
+            get { return base.ShowToolBar; }
+            set
+            {
+                // This compares with the current value before the base setter runs, so the layout
+                // is recomputed only on a real change.
+                if (ShowToolBar == value)
+                {
+                    return;
+                }
+
+                base.ShowToolBar = value;
+                UpdateToolBarLayout();
+            }
+        }
+
+        public virtual Instruments2.TradableInstrument Instrument
+        {
+            get
+            {
+                if (chart == null)
+                {
+                    return null;
+                }
+
+                return chart.GetInstrument();
+            }
+            set
+            {
+                // A null instrument is ignored rather than clearing the chart, so linked panels
+                // are only notified of real instruments.
+                if (chart != null && value != null)
+                {
+                    chart.CommandExecutor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandType.SetInstrument), value);
+                    if (chartToolBar != null) chartToolBar.SetInstrument(value);
+                    SymbolLinking_Out(value != null ? value.InstrumentDescription : null);
+                    if (secondaryPanel != null && secondaryPanel.SymbolView != null) secondaryPanel.SymbolView.Reset();
+                }
+            }
+        }
+
+        public virtual com.TalnoNor.Trading.cache.Account Account
+        {
+            get
+            {
+                if (chart == null)
+                {
+                    return null;
+                }
+
+                return chart.GetAccount();
+            }
+            set
+            {
+                // Setting the same account again, or null, does nothing and does not rebroadcast
+                // to linked panels.
+                if (chart == null || value == null || chart.GetAccount() == value)
+                {
+                    return;
+                }
+
+                chart.CommandExecutor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandType.SetAccount), value);
+                if (chartToolBar != null) chartToolBar.SetAccount(value);
+                AccountLinking_Out(value.ToList());
+            }
+        }
+
+        public bool IsAutoScaleEnabled
+        {
+            // Auto scaling reports as enabled only when the setting is on, restricted mode is off
+            // and the global scale lock is off. The setter stores the raw setting, so reading back
+            // right after setting true can still return false.
+            get { return chart.Settings.GetAutoScale() && !com.TalnoNor.Trading.util.Utils.IsRestrictedMode() && !Charting.AdvancedChart.ScaleLocked; }
+            set
+            {
+                chart.Settings.SetAutoScale(value);
+                RefreshCursorState();
+            }
+        }
+
+        public bool IsLogScaleEnabled
+        {
+            // The same gating as auto scale applies to log scale.
+            get { return chart.Settings.GetLogScale() && !com.TalnoNor.Trading.util.Utils.IsRestrictedMode() && !Charting.AdvancedChart.ScaleLocked; }
+            set
+            {
+                chart.Settings.SetLogScale(value);
+                RefreshCursorState();
+            }
+        }
+
+        /// <summary>
+        /// The scale button shows as checked when either log or auto scale is effectively on. The
+        /// price scale toolbar is active only when that button exists, is checked and is enabled.
+        /// </summary>
+        private void RefreshCursorState()
+        {
+            if (scaleButton != null)
+            {
+                scaleButton.Checked = IsLogScaleEnabled || IsAutoScaleEnabled;
+                if (chartToolBar != null) chartToolBar.ScaleModeActive = scaleButton.Checked;
+                chart.UpdateCursor(null);
+                scaleButton.Invalidate();
+            }
+
+            if (priceScaleToolbar != null) priceScaleToolbar.ScaleActive = scaleButton != null && scaleButton.Checked && scaleButton.Enabled;
+        }
+
+        public string LinkedSymbol
+        {
+            private set { linkedSymbol = value; }
+            get { return linkedSymbol; }
+        }
+
+        /// <summary>
+        /// The static constructor runs once per process. It loads the shared icons and re-runs the
+        /// loader on every theme change, so all panels see the current theme's bitmaps through
+        /// these static fields.
+        /// </summary>
+        static AdvancedChartPanel2()
+        {
+            ChartTemplates.ChartTemplateMenu.Placeholder();
+            LoadChartIcons();
+            Core2.AppContext2.Current2().AddThemeChangedListener(new Core2.ThemeChangedCallback(LoadChartIcons));
+        }
+
+        /// <summary>
+        /// Each theme change replaces every static icon and the smile colour array; code that
+        /// cached an earlier bitmap keeps the old theme's image.
+        /// </summary>
+        private static void LoadChartIcons()
+        {
+            BarNormalIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_bar_normal.png", false);
+            CandleNormalIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_candle_normal.png", false);
+            DotsNormalIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_dots_normal.png", false);
+            LineDarkNormalIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_line_dark_normal.png", false);
+            LineNormalIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_line_normal.png", false);
+            ForestNormalIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_forest_normal.png", false);
+            AreaNormalIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_area_normal.png", false);
+            BarHoverIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_bar_hover.png", false);
+            CandleHoverIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_candle_hover.png", false);
+            DotsHoverIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_dots_hover.png", false);
+            LineDarkHoverIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_line_dark_hover.png", false);
+            LineHoverIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_line_hover.png", false);
+            ForestHoverIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_forest_hover.png", false);
+            AreaHoverIcon = Core2.AppContext2.Current2().ThemeColors.GetBitmap("h_chart.chart_types.15x15_area_hover.png", false);
+            SmileLineColors = new System.Drawing.Color[]
+            {
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color2,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color3,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color4,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color5,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color6,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color7,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color8,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color9,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color10,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color11,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color12,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color13,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color14,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color15,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color16,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color17,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color18,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color19,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color20,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color21,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color22,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color23,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color24,
+                Core2.AppContext2.Current2().ThemeColors.Colors.VolatilitySmily_LineColor_Color25
+            };
+        }
+
+        public AdvancedChartPanel2(Core2.AppContext app, bool isSatelite, PanelKind usingContext = PanelKind.Default) : base(app, isSatelite)
+        {
+            splitterPosition = 250;
+            minimumChartSize = new System.Drawing.Size(200, 200);
+            chartVisible = true;
+            autoLoadSymbols = true;
+            toolBarEnabled = true;
+            RestoreLayoutOnLoad = true;
+            jbInit();
+            chart.SubscribeLoaded(HandleLoaded);
+            chart.SubscribeChartEvent(HandleChartEvent);
+            UpdatePanelName();
+            SymbolLinkingEnabled = true;
+            AccountLinkingEnabled = true;
+            HelpTopic = "chartPanel.helpIndex";
+            // Only a default floating panel is sized and centred on its owner; docked and other
+            // kinds keep their host's layout.
+            if (usingContext == PanelKind.Default)
+            {
+                SetSizeLimited(1000, 600);
+                PositionOnOwner();
+            }
+
+            switch (usingContext)
+            {
+                case PanelKind.Default:
+                case PanelKind.Docked:
+                    break;
+                default:
+                    // Embedded kinds other than template use compact chart mode; default, docked
+                    // and template panels keep the full mode.
+                    if (usingContext != PanelKind.Template)
+                    {
+                        chart.Settings.CompactMode = true;
+                    }
+
+                    break;
+            }
+
+            // This registers a file reload handler with the script manager for the lifetime of the
+            // panel.
+            app.Services.GetScriptManager().AddFileReloadedHandler(ReloadChartsByFile);
+        }
+
+        private void HandleLoaded()
+        {
+        }
+
+        private void HandleChartEvent(Parties.ChartDataCollection obj)
+        {
+        }
+
+        /// <summary>
+        /// This is async void, so callers cannot await it and exceptions escape to the
+        /// synchronisation context. The pending description is consumed once; with none, a null
+        /// instrument is passed to the selector.
+        /// </summary>
+        protected virtual async void PopulateSymbols()
+        {
+            if (symbolSelector == null)
+            {
+                return;
+            }
+
+            Instruments2.TradableInstrument a = null;
+            if (pendingInstrumentDescription != null)
+            {
+                a = await Core2.AppContext.AppSession().Services.GetInstrumentCache().GetForLookupByDescriptionAsync(pendingInstrumentDescription);
+                pendingInstrumentDescription = null;
+            }
+
+            symbolSelector?.SetSortType(Data2.InstrumentSortType.Alphabetical);
+            symbolSelector?.SelectInstrument(a, false);
+        }
+
+        protected void RefreshAccounts()
+        {
+            if (accountSelector == null)
+            {
+                return;
+            }
+
+            // A pending login takes priority over the current account and is cleared after one
+            // use. If no account is found, the default login is tried next.
+            string a = Account == null ? null : Account.AccountLogin;
+            if (!string.IsNullOrEmpty(pendingAccountLogin))
+            {
+                a = pendingAccountLogin;
+                pendingAccountLogin = null;
+            }
+
+            com.TalnoNor.Trading.cache.Account b = null;
+            if (!string.IsNullOrEmpty(a))
+            {
+                b = FeatureToggles.FeatureFlags.GetAccountCache().FindByLogin(a);
+            }
+
+            if (b == null && !string.IsNullOrEmpty(com.TalnoNor.Trading.util.Utils.DefaultAccountLogin))
+            {
+                b = FeatureToggles.FeatureFlags.GetAccountCache().FindByLogin(com.TalnoNor.Trading.util.Utils.DefaultAccountLogin);
+            }
+
+            // The account is assigned before the selector is populated so the selector opens with
+            // the resolved account selected.
+            if (b != null)
+            {
+                Account = b;
+            }
+
+            System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> c = FeatureToggles.FeatureFlags.GetAccountCache().GetAccounts(false, true, false);
+            accountSelector.Populate(c, true, b, true);
+        }
+
+        private void ReloadChartsByFile(Resources.ScriptLookupMode mode, string fileName, string moduleName)
+        {
+            try
+            {
+                // Each indicator item whose script module maps to the reloaded file is rebuilt in
+                // place; items that are not indicators, that have no indicator, or whose module
+                // lookup fails are left untouched. The file name comparison ignores case.
+                foreach (Charting.ChartItem q in chart.GetChartItems())
+                {
+                    Charting.IndicatorItem b = q as Charting.IndicatorItem;
+                    if (b == null)
+                    {
+                        continue;
+                    }
+
+                    Indicators.PropertyHelper c = b.Indicator;
+                    if (c == null)
+                    {
+                        continue;
+                    }
+
+                    Scripting.ScriptModuleInfo d = Core2.AppContext.AppSession().Services.GetScriptManager().FindModule(((Scripting.IScriptInstance)c).GetModuleName(), Runtime.Shared.ProjectType.Indicator);
+                    if (d == null || string.Compare(d.GetFileName(), fileName, true) != 0)
+                    {
+                        continue;
+                    }
+
+                    // The replacement is built from the old indicator's template with the same
+                    // period and history type and the panel's current instrument. If creation
+                    // fails, the old indicator keeps running unchanged.
+                    Indicators.PropertyHelper e = (Indicators.PropertyHelper)Core2.AppContext.AppSession().Services.GetIndicatorFactory().CreateIndicator((Indicators.IndicatorTemplate)c, Instrument == null ? null : Instrument.InstrumentDescription, c.Period, c.HistoryType, false, false, false);
+                    if (e == null)
+                    {
+                        continue;
+                    }
+
+                    // The old indicator is stopped only after a replacement exists, so a failed
+                    // rebuild never leaves the chart with a dead indicator.
+                    b.Indicator.SetState(Indicators.IndicatorState.Stopped);
+                    Indicators.PropertyHelper f = b.Indicator;
+                    // Every window's price scale may hold a renderer bound to this item, so each
+                    // one is repointed to the new indicator before the item itself switches;
+                    // otherwise a renderer could keep drawing the disposed instance.
+                    for (int g = 0; g < ((Charting.WindowsContainer)chart.Container).Windows.Count; g++)
+                    {
+                        Charting.ChartPriceScale i = ((Charting.WindowsContainer)chart.Container).Windows[g].GetComponent<Charting.ChartPriceScale>();
+                        if (i != null)
+                        {
+                            Charting.IndicatorRenderer k = i.FindRenderer(b, false) as Charting.IndicatorRenderer;
+                            if (k != null)
+                            {
+                                k.Indicator = e;
+                            }
+                        }
+                    }
+
+                    b.Indicator = e;
+                    e.MainChart = chart;
+                    ((Scripting.IScriptInstance)f).Dispose();
+                    f = null;
+                }
+
+                // One invalidation after the loop repaints all rebuilt indicators at once. Any
+                // exception is logged and swallowed, so an item that throws ends the loop for the
+                // items after it.
+                chart.RenderState.Invalidated = true;
+            }
+            catch (System.Exception p)
+            {
+                com.TalnoNor.Trading.util.Utils.LogException(p);
+            }
+        }
+
+        public OrderEntry2.DrawingToolbar ToolBarPanel
+        {
+            get { return drawingToolbar; }
+        }
+    }
+}

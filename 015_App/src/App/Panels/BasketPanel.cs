@@ -1,0 +1,3387 @@
+#region Imports
+
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using LorbeVik.Cache.Instruments;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.util;
+using AccountImport;
+using AccountLookup;
+using Accounts;
+using AccountSelection;
+using Bindings2;
+using Controls2;
+using Core2;
+using Data2;
+using DateSelector;
+using FormActivation;
+using Instruments2;
+using OffsetMode;
+using OrderEntry2;
+using Pricing;
+using QuickTableControls;
+using Resources;
+using RssManagement;
+using Screens;
+
+#endregion
+
+namespace App.Panels
+{
+    /// <summary>
+    /// Basket-order panel: a table of BasketOrderItem rows, one per BasketOrder2, with a list bar
+    /// on top (_searchBar) and a totals/placement bar at the bottom (_submitPanel). Placement
+    /// itself is delegated to BasketOrderService; this class keeps the grid styles, editability and
+    /// error highlights in step with each order.
+    /// </summary>
+    [ScreenName("SavedOrdersPanel")]
+    public class BasketPanel : ApplicationPanelBase
+    {
+        private OrderBasketList _searchBar;
+        private bool _noPlaceableOrders;
+        private bool _useOffsetStops;
+        private BasketOrderService _basketService;
+        private BasketGroupPanel _submitPanel;
+        private TradableInstrument _linkedInstrument;
+        private Thread _submitThread;
+        private ToolStripMenuItem _addSymbol;
+        private ToolStripMenuItem _editSymbol;
+        private ToolStripMenuItem _importOrders;
+        private ToolStripMenuItem _removeSymbol;
+        private ToolStripMenuItem _removeAllSymbols;
+        private ToolStripMenuItem _listManager;
+        private bool _populated;
+        private List<BasketOrder2> _copiedOrders;
+        /// <summary>
+        /// Row whose single Place button was pressed last; status, preparing and placing callbacks
+        /// from the service write their text into this row only. Bulk placement clears it so those
+        /// callbacks do not write into one stale row.
+        /// </summary>
+        private BasketOrderItem _placingItem;
+
+        public override bool ShowToolBar
+        {
+            get => base.ShowToolBar;
+            set
+            {
+                // The list bar follows the tool bar's visibility, and the search control is
+                // detached (null) when the tool bar is hidden.
+                _searchBar.Visible = base.ShowToolBar = value;
+                SetUpSearchControl(null, ShowToolBar ? _searchBar : null, false);
+            }
+        }
+
+        public override void Localize()
+        {
+            base.Localize();
+            if (_searchBar != null)
+            {
+                _searchBar.Localize();
+            }
+
+            if (_submitPanel != null)
+            {
+                _submitPanel.RefreshTexts();
+            }
+
+            // All four menu items are created together in jbInit, so checking two of them is
+            // enough to know the rest exist.
+            if (_editSymbol != null && _removeSymbol != null)
+            {
+                _editSymbol.Text = Localizer.GetString("panel.BasketOrder.menu.EditOrder");
+                _removeSymbol.Text = Localizer.GetString("panel.BasketOrder.menu.RemoveBasket");
+                _removeAllSymbols.Text = Localizer.GetString("panel.BasketOrder.menu.RemoveAllBasket");
+                _addSymbol.Text = Localizer.GetString("panel.BasketOrder.menu.AddBasket");
+            }
+
+            UpdatePanelName();
+            if (_tradeList2 == null)
+            {
+                return;
+            }
+
+            // Tooltip refresh is best effort; a failure on one row must not break localization of
+            // the whole panel.
+            try
+            {
+                foreach (TableRow row in _tradeList2.Rows)
+                {
+                    if (row.Data is BasketOrderItem item)
+                    {
+                        UpdateInstrumentToolTip(item);
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        private static void UpdateInstrumentToolTip(BasketOrderItem savedOrderItem)
+        {
+            if (savedOrderItem == null)
+            {
+                return;
+            }
+
+            // Column 2 is the instrument column; a row without an order gets a tooltip for a null
+            // instrument.
+            savedOrderItem.Row.Cells[2, true].ToolTip = Utils.GetInstrumentToolTip(savedOrderItem.Order?.GetInstrument());
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            if (_submitPanel != null)
+            {
+                _submitPanel.ThemeChanged();
+            }
+
+            if (_searchBar != null)
+            {
+                _searchBar.ThemeChanged();
+            }
+
+            if (_tradeList2 != null)
+            {
+                Theme theme = AppContext2.Current2().ThemeColors;
+                foreach (TableRow row in _tradeList2.Rows)
+                {
+                    // Columns 13 and 25 are the Place and Remove button columns; their icons are
+                    // themed bitmaps and must be fetched again after a theme switch.
+                    row.Cells[13, true].Style.Image = theme.GetBitmap("common_icons.16x16_icon_place_default.png", BitmapKind.Themed);
+                    row.Cells[13, true].Style.HoverImage = theme.GetBitmap("common_icons.16x16_icon_place_hover.png", BitmapKind.Themed);
+                    row.Cells[25, true].Style.Image = theme.GetBitmap("common_icons.16x16_icon_remove_default.png", BitmapKind.Themed);
+                    row.Cells[25, true].Style.HoverImage = theme.GetBitmap("common_icons.16x16_icon_remove_hover.png", BitmapKind.Themed);
+                    UpdateSideColor(row);
+                }
+
+                _tradeList2.ThemeChanged();
+                _tradeList2.RequestRepaint();
+            }
+        }
+
+        /// <summary>
+        /// Listeners are registered here on the application's feature flags and removed in
+        /// destroy(); they are removed by constructing new delegates over the same methods, which
+        /// matches because delegate equality compares target and method.
+        /// </summary>
+        public BasketPanel(Core2.AppContext app)
+            : base(app)
+        {
+            // Starts as true so Place All stays disabled until RecalculateTotal finds at least one
+            // allowed order.
+            _noPlaceableOrders = true;
+            // Remembered so RecalculateTotal can detect a switch between price and offset stops
+            // and restyle the stop columns only then.
+            _useOffsetStops = Utils.UseOffsetStops();
+            _copiedOrders = new List<BasketOrder2>();
+            _app = app;
+            IsSymbolInfoEnabled = true;
+            ViewMode = PanelViewMode.Table;
+            _app.FeatureFlags.Events().AddOrderListener(new Action<DataCache, Instruments2.Order>(OnOrderUpdated));
+            _app.FeatureFlags.Events().AddPositionListener(new AccountChangedHandler(OnPositionUpdated));
+            _app.FeatureFlags.Events().AddPositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
+            _app.FeatureFlags.AddSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
+            _submitPanel = new BasketGroupPanel
+                           {
+                               Dock = DockStyle.Bottom
+                           };
+            _submitPanel.Recalculated += OnRecalculateAmounts;
+            _submitPanel.PlaceAllRequested += SubmitBasketOrders;
+            _submitPanel.ViewNextClicked += OnViewNextClicked;
+            PanelIcon = Localizer.GetIcon("resources.Panels.basketPanel.ico");
+            InactiveImage = Localizer.GetBitmap("resources.Panels.basketPanel.ico");
+            ActiveImage = Localizer.GetBitmap("resources.Panels.Inverse.basketPanel.png");
+            AllowSymbolLinking = true;
+            AllowAccountLinking = true;
+            // jbInit creates _tradeList2 and the menu items, so everything below that touches the
+            // table must come after this call.
+            jbInit();
+            Name = Localizer.GetString("panel.basket");
+            _searchBar = new OrderBasketList
+                         {
+                             PlaceAllVisible = true
+                         };
+            // Supplies the list bar with the orders currently in the grid, skipping rows that are
+            // not BasketOrderItem or have no order. Returns null, not an empty list, before the
+            // table exists.
+            _searchBar.GetBasketOrders = () =>
+                                         {
+                                             if (_tradeList2 == null)
+                                             {
+                                                 return null;
+                                             }
+
+                                             var orders = new List<BasketOrder2>();
+
+                                             for (var i = 0; i < _tradeList2.Rows.Count; i++)
+                                             {
+                                                 var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                                                 if (item != null && item.Order != null)
+                                                 {
+                                                     orders.Add(item.Order);
+                                                 }
+                                             }
+
+                                             return orders;
+                                         };
+            _searchBar.PlaceAllActiveOrders += SubmitBasketOrders;
+            _searchBar.Dock = DockStyle.Top;
+            Controls.Add(_searchBar);
+            _searchBar.AddButtonClick += OnAddButtonClick;
+            _searchBar.SelectedNameListChanged += LoadSelectedNameList;
+            InitializeSearchControl(null, _searchBar);
+            _basketService = new BasketOrderService(app);
+            _basketService.PlacingStateChanged += OnPlacingStateChanged;
+            _basketService.StatusMessage += OnStatusMessage;
+            _basketService.PreparingParameters += OnPreparingParameters;
+            _basketService.OrderUpdated += OnServiceOrderUpdated;
+            _basketService.OrderCreated += OnCreateBasketOrder;
+            UpdatePanelName();
+            // The Place (13) and Remove (25) button columns ignore table hotkeys and act as trader
+            // shortcuts instead.
+            if (_tradeList2 != null)
+            {
+                _tradeList2.tableColumns[13].IsHotkeysAllowed = false;
+                _tradeList2.tableColumns[25].IsHotkeysAllowed = false;
+                _tradeList2.tableColumns[13].IsTradersShortcut = true;
+                _tradeList2.tableColumns[25].IsTradersShortcut = true;
+            }
+        }
+
+        protected override void OnConnectToCore()
+        {
+            Core2.AppContext.AppSession().FeatureFlags.TradesInfo().AddOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
+            base.OnConnectToCore();
+        }
+
+        protected override void OnDisconnectFromCore()
+        {
+            // Removal builds a new delegate over the same method; it matches the one added in
+            // OnConnectToCore because delegate equality compares target and method.
+            Core2.AppContext.AppSession().FeatureFlags.TradesInfo().RemoveOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
+            base.OnDisconnectFromCore();
+        }
+
+        /// <summary>
+        /// Only rejections are handled: the rejection reason is copied into the comment of every
+        /// row whose order numbers include the rejected one.
+        /// </summary>
+        private void OnOrderHistoryGet(DataCache sender, OrderHistory orderHistory)
+        {
+            if (orderHistory.Event != LorbeVik.Cache.Orders.OrderExecutionType.REJECTED)
+            {
+                return;
+            }
+
+            foreach (TableRow row in _tradeList2.Rows)
+            {
+                var item = row.Data as BasketOrderItem;
+                if (item != null && item.Order.OrderNumbers().Contains(orderHistory.OrderNumber))
+                {
+                    item.Order.SetComment(Localizer.GetString("Error") + ": " + orderHistory.Comment);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Header comes from the same resource key used for Name in the constructor.
+        /// </summary>
+        public override string PanelHeader => Localizer.GetString("panel.basket");
+
+        private void OnPositionUpdated(DataCache sender, IPosition position)
+        {
+            UpdatePositions(position);
+        }
+
+        private void OnOrderUpdated(DataCache sender, Instruments2.Order order)
+        {
+            UpdatePositions(order);
+        }
+
+        /// <summary>
+        /// A symbol update can change every instrument description, so all rows are reset and the
+        /// list bar is refilled.
+        /// </summary>
+        private void OnUpdateSymbol(string s)
+        {
+            _tradeList2?.ResetRows();
+            _searchBar?.Repopulate();
+        }
+
+        /// <summary>
+        /// An empty or null name does nothing; otherwise the panel is repopulated before the list
+        /// bar is pointed at the name, and the selection is only set when it differs so the change
+        /// event does not fire twice.
+        /// </summary>
+        private void SetActiveNameList(string nameList)
+        {
+            if (!string.IsNullOrEmpty(nameList))
+            {
+                populate();
+                if (_searchBar != null && _searchBar.SelectedListName != nameList)
+                {
+                    _searchBar.SelectedListName = nameList;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Replaces the grid with a fresh copy of the selected saved list. Each saved order is
+        /// cloned so edits in the grid never change the stored list until it is saved again.
+        /// </summary>
+        public void LoadSelectedNameList()
+        {
+            try
+            {
+                if (_tradeList2 != null && _searchBar != null)
+                {
+                    // The grid is cleared before the name check, so selecting an empty name leaves
+                    // an empty grid.
+                    _tradeList2.ResetRows();
+                    var value = _searchBar.SelectedListName;
+                    if (string.IsNullOrEmpty(value))
+                    {
+                        return;
+                    }
+
+                    var orders = _app.FeatureFlags.GetBasketOrdersFromList(value);
+                    var clonedOrders = new List<BasketOrder2>();
+                    if (orders != null)
+                    {
+                        clonedOrders.AddRange(orders.ToArray());
+                    }
+
+                    for (var i = 0; i < clonedOrders.Count; i++)
+                    {
+                        // The clone is built from the saved order's instrument and context, then
+                        // the instrument description is set explicitly and the default instrument
+                        // cleared so the quantity can be restored for the current instrument.
+                        var clonedOrder = new BasketOrder2(clonedOrders[i].GetInstrument(), clonedOrders[i].GetContext());
+                        if (clonedOrder.GetInstrument() != null)
+                        {
+                            clonedOrder.SetInstrumentDescription(clonedOrder.GetInstrument()?.InstrumentDescription);
+                            clonedOrder.SetDefaultInstrument(null);
+                            clonedOrder.RestoreQuantity();
+                        }
+
+                        // CopyTo runs after the instrument setup, so the saved field values
+                        // overwrite whatever the constructor and RestoreQuantity produced.
+                        clonedOrders[i].CopyTo(clonedOrder);
+                        var item = new BasketOrderItem(clonedOrder, _app, _app.CurrentSessionSettings());
+                        AddItemRow(item);
+                        UpdateLinkedEditable(item);
+                    }
+
+                    // Rows were added one at a time; sorting once at the end keeps the configured
+                    // column order.
+                    _tradeList2.SortColumns();
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex, "BasketPanel::basketListCtrl_SelectedNameListChangedEvent");
+            }
+        }
+
+        /// <summary>
+        /// Matches a fill or order event back to its row through the request tag. Tags have the
+        /// form "Basket &lt;row index&gt;" (set in SubmitBasketOrders), so only comments starting
+        /// with "Basket" are considered. The first matching row gets an "opened successfully"
+        /// comment and the search stops.
+        /// </summary>
+        private void UpdatePositions(IOrderPosition position)
+        {
+            try
+            {
+                // GetComment() is called without a null check; a null comment throws and is
+                // swallowed by the catch below.
+                if (position.GetComment().StartsWith("Basket"))
+                {
+                    foreach (TableRow row in _tradeList2.Rows)
+                    {
+                        var item = row.Data as BasketOrderItem;
+                        if (item != null && item.Order.RequestTag == position.GetComment().Trim())
+                        {
+                            item.Order.SetComment((position is IPosition
+                                                       ? Localizer.GetString("panel.BasketOrder.position")
+                                                       : Localizer.GetString("panel.BasketOrder.order"))
+                                                  + " "
+                                                  + position.GetOrderNumber()
+                                                  + " "
+                                                  + Localizer.GetString("panel.BasketOrder.openedSucessfully"));
+                            item.fireUpdate();
+                            return;
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Runs on a worker thread with the list built in SubmitBasketOrders. The progress bar is
+        /// advanced here only when SubmitOrders returns false; in the other case progress is driven
+        /// through OnPlacingStateChanged. The thread field is cleared in all cases so the next
+        /// Place All does not ask about a running request.
+        /// </summary>
+        private void SubmitOrdersInBackground(object obj)
+        {
+            try
+            {
+                var list = (List<BasketOrder2>) obj;
+                if (!_basketService.SubmitOrders(list, true, PlacedFrom.Basket))
+                {
+                    _submitPanel.UpdateProgress();
+                }
+            }
+            catch
+            {
+            }
+            finally
+            {
+                _submitThread = null;
+            }
+        }
+
+        /// <summary>
+        /// Cycles through rows with validation errors. When the selected row itself has an error
+        /// the search starts just after it; otherwise it starts at row 0. If nothing is found from
+        /// there to the end, it wraps to the first erroneous row.
+        /// </summary>
+        private void OnViewNextClicked(object sender, EventArgs e)
+        {
+            var index = 0;
+            var selectedRows = _tradeList2.SelectedTableRows;
+            if (selectedRows.Count > 0 && selectedRows[0].Data is BasketOrderItem selected && selected.Order != null &&
+                !string.IsNullOrEmpty(selected.ValidationError))
+            {
+                // FindIndex gives -1 when the selection is no longer in Rows, so +1 restarts the
+                // search at row 0.
+                index = _tradeList2.Rows.FindIndex(row => row == _tradeList2.SelectedTableRows[0]) + 1;
+            }
+
+            for (; index < _tradeList2.Rows.Count; index++)
+            {
+                if (_tradeList2.Rows[index].Data is BasketOrderItem item && !string.IsNullOrEmpty(item.ValidationError))
+                {
+                    _tradeList2.ClearSelectedItems();
+                    _tradeList2.SelectItem(_tradeList2.Rows[index]);
+                    return;
+                }
+            }
+
+            foreach (TableRow row in _tradeList2.Rows)
+            {
+                if (row.Data is BasketOrderItem item && item.Order != null && !string.IsNullOrEmpty(item.ValidationError))
+                {
+                    _tradeList2.ClearSelectedItems();
+                    _tradeList2.SelectItem(row);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Place All. Steps: optional confirmation, optional abort of a still-running submission,
+        /// collect selected and allowed orders, then hand them to a background thread. Nothing
+        /// happens for an empty grid.
+        /// </summary>
+        protected void SubmitBasketOrders()
+        {
+            try
+            {
+                if (_tradeList2 == null || _submitPanel == null || _tradeList2.Rows.Count == 0)
+                {
+                    return;
+                }
+
+                if (Utils.IsBasketConfirmationRequired() &&
+                    AdvancedMessageBox.ShowWithFocus(Localizer.GetString("panel.BasketOrder.submitall"), AppTitles.GetAppTitle(),
+                                                     MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "",
+                                                     OrderEntry2.MessageBoxOptions.None) != DialogResult.Yes)
+                {
+                    return;
+                }
+
+                if (_submitThread != null &&
+                    AdvancedMessageBox.ShowWithFocus("Previous request did not finished yet. Cancel it?", AppTitles.GetAppTitle(),
+                                                     MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "",
+                                                     OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
+                {
+                    try
+                    {
+                        // Thread.Abort can throw, for example when the thread has already ended;
+                        // any failure is ignored and the new submission goes ahead anyway.
+                        _submitThread.Abort();
+                        _submitThread = null;
+                    }
+                    catch
+                    {
+                    }
+                }
+
+                // Single-row Place buttons (column 13) are locked while the list is collected, so
+                // a click cannot start a single placement for an order that is being tagged. They
+                // are unlocked right after collection, before the background thread starts.
+                for (var i = 0; i < _tradeList2.Rows.Count; i++)
+                {
+                    _tradeList2.Rows[i].Cells[13, true].ReadOnly = true;
+                }
+
+                var submittingOrderList = new List<BasketOrder2>();
+                for (var i = 0; i < _tradeList2.Rows.Count; i++)
+                {
+                    try
+                    {
+                        var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                        if (item == null || item.Order == null || item.Row == null)
+                        {
+                            continue;
+                        }
+
+                        // Orders the account filter rejects (IsOrderAllowed is computed when
+                        // column 13 is styled) are skipped without changing their comment.
+                        if (!item.Order.IsOrderAllowed)
+                        {
+                            continue;
+                        }
+
+                        // The tag is cleared for every allowed order and set again only for
+                        // selected ones, so a leftover tag from an earlier run cannot match a new
+                        // position event.
+                        item.Order.RequestTag = null;
+                        if (item.Order.IsSelected())
+                        {
+                            item.Order.SetComment("");
+                            item.fireUpdate();
+                            // The tag carries the row index; UpdatePositions compares it with the
+                            // trimmed position comment. For example, row 3 gets "Basket 3".
+                            item.Order.RequestTag = "Basket " + i;
+                            _placingItem = null;
+                            submittingOrderList.Add(item.Order);
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+
+                for (var i = 0; i < _tradeList2.Rows.Count; i++)
+                {
+                    _tradeList2.Rows[i].Cells[13, true].ReadOnly = false;
+                }
+
+                // Applies the comment clearing and the read-only toggles before the worker thread
+                // begins.
+                _tradeList2.ProcessUpdates();
+
+                if (submittingOrderList.Count > 0)
+                {
+                    // Progress starts at 1 step for the whole basket, whatever the number of
+                    // orders.
+                    _submitPanel.BeginProcessing(1);
+                    _submitThread = ThreadPool2.StartThread(new WaitCallback(SubmitOrdersInBackground), submittingOrderList);
+                }
+                else
+                {
+                    AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.BasketOrder.NoSelected"), AppTitles.GetAppTitle());
+                }
+            }
+            catch (Exception exc)
+            {
+                Utils.ProcessException(exc);
+            }
+        }
+
+        /// <summary>
+        /// Scales the quantities of selected orders to the basket total chosen in the bottom bar.
+        /// </summary>
+        private void OnRecalculateAmounts(object sender, EventArgs e)
+        {
+            // Falls back to a multiplier of 1 when there is no submit panel.
+            var totalAmount = 1M;
+            if (_submitPanel != null)
+            {
+                totalAmount = _submitPanel.BasketTotal;
+            }
+
+            var panel = _submitPanel;
+            // One-contract mode: each selected quantity becomes total × base quantity. For
+            // example, a total of 3 and a base of 2 give 6. No lot limits or rounding are applied
+            // in this branch.
+            if (panel != null && panel.Mode == MinimalAmount.OneContract)
+            {
+                try
+                {
+                    foreach (TableRow row in _tradeList2.Rows)
+                    {
+                        var item = row.Data as BasketOrderItem;
+                        if (item != null && item.Order.IsSelected())
+                        {
+                            item.Order.SetQuantity((double) totalAmount * item.Order.GetBaseQuantity());
+                            item.Order.SetMaxQuantity((double) totalAmount * item.Order.GetBaseQuantity());
+                            item.fireUpdate();
+                        }
+                    }
+                }
+                catch
+                {
+                }
+            }
+            else
+            {
+                // Proportional mode: the total is spread over selected orders in proportion to
+                // their base quantities. For example, a total of 100 over bases 1 and 3 gives a
+                // factor of 25, so 25 and 75 before lot limits.
+                decimal sumAmount = 0;
+                foreach (TableRow row in _tradeList2.Rows)
+                {
+                    var item = row.Data as BasketOrderItem;
+                    if (item != null && item.Order.IsSelected())
+                    {
+                        sumAmount += (decimal) item.Order.GetBaseQuantity();
+                    }
+                }
+
+                // A zero sum is replaced by 1 to avoid dividing by zero; the factor then becomes
+                // the total itself, and every quantity is 0 before the minimum-lot clamp.
+                if (sumAmount == 0)
+                {
+                    sumAmount = 1;
+                }
+
+                sumAmount = totalAmount / sumAmount;
+                foreach (TableRow row in _tradeList2.Rows)
+                {
+                    var item = row.Data as BasketOrderItem;
+                    if (item != null && item.Order.IsSelected())
+                    {
+                        var account = Core2.AppContext.AppSession().FeatureFlags.Accounts().GetByName(item.Order.GetAccountName());
+
+                        var lot = (decimal) PriceFormatter.GetLotMin(item.Order.GetInstrument(), account, item.Order.ProductType);
+                        var size = (decimal) PriceFormatter.GetLotMax(item.Order.GetInstrument(), account, item.Order.ProductType);
+                        var amountLot = (decimal) item.Order.GetBaseQuantity() * sumAmount;
+
+                        // Each quantity is clamped to [min lot, max lot] and then rounded to the
+                        // min lot, or to the lot step when the min lot is 0. The rounding comes
+                        // after the clamp, so the result can land slightly outside the range.
+                        if (amountLot < lot)
+                        {
+                            amountLot = lot;
+                        }
+
+                        if (amountLot > size)
+                        {
+                            amountLot = size;
+                        }
+
+                        if (lot != 0)
+                        {
+                            amountLot = AdvancedNumeric.RoundTo(amountLot, lot);
+                        }
+                        else
+                        {
+                            var step = (decimal) PriceFormatter.GetLotStep(item.Order.GetInstrument(), item.Order.ProductType, account);
+                            amountLot = AdvancedNumeric.RoundTo(amountLot, step);
+                        }
+
+                        item.Order.SetQuantity((double) amountLot);
+                        item.Order.SetMaxQuantity((double) amountLot);
+                        item.fireUpdate();
+                    }
+                }
+            }
+
+            // The list bar is refreshed so it can show that the grid now differs from the saved
+            // list.
+            _searchBar.RefreshList();
+            _tradeList2.ProcessUpdates();
+        }
+
+        /// <summary>
+        /// Passes to the bottom bar the smallest minimum lot and smallest lot step over all rows,
+        /// both expressed in units (multiplied by LotSize). The minimum is raised to at least 1.
+        /// Nothing is sent when either value is 0.
+        /// </summary>
+        private void UpdateMaximalAmount()
+        {
+            try
+            {
+                if (_tradeList2 == null)
+                {
+                    return;
+                }
+
+                decimal minLot = 0, minStep = 0;
+                for (var i = 0; i < _tradeList2.Rows.Count; i++)
+                {
+                    var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                    if (item == null || item.Order == null || item.Order.GetInstrument() == null)
+                    {
+                        continue;
+                    }
+
+                    var instrument = item.Order.GetInstrument();
+                    var account = Core2.AppContext.AppSession().FeatureFlags.Accounts().GetByName(item.Order.GetAccountName());
+
+                    var lot = (decimal) PriceFormatter.GetLotMin(instrument, account, item.Order.ProductType);
+                    var step = (decimal) PriceFormatter.GetLotStep(instrument, item.Order.ProductType, account);
+                    lot *= (decimal) instrument.LotSize;
+                    step *= (decimal) instrument.LotSize;
+
+                    // The first row initialises the minimums. If row 0 is skipped (no order or
+                    // instrument), they start at 0 and a positive lot can never lower them, so
+                    // nothing is applied.
+                    if (i == 0)
+                    {
+                        minLot = lot;
+                        minStep = step;
+                    }
+                    else
+                    {
+                        if (lot < minLot)
+                        {
+                            minLot = lot;
+                        }
+
+                        if (step < minStep)
+                        {
+                            minStep = step;
+                        }
+                    }
+                }
+
+                if (minLot != 0 && minStep != 0)
+                {
+                    if (minLot < 1)
+                    {
+                        minLot = 1;
+                    }
+
+                    _submitPanel.ApplyTotalAmount(minLot, minStep);
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex);
+            }
+        }
+
+        /// <summary>
+        /// The service changed an order. The matching row is refreshed from the item, and all its
+        /// column styles are rebuilt (-1 means every column).
+        /// </summary>
+        private void OnServiceOrderUpdated(BasketOrder2 basketOrder)
+        {
+            try
+            {
+                if (_tradeList2 != null)
+                {
+                    for (var i = 0; i < _tradeList2.Rows.Count; i++)
+                    {
+                        var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                        if (item != null && item.Row != null && item.Order == basketOrder)
+                        {
+                            item.Row.updateItem(item);
+                            UpdateGridViewRow(-1, _tradeList2.Rows[i]);
+                        }
+                    }
+
+                    _tradeList2.ProcessUpdates();
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex);
+            }
+        }
+
+        private void OnPreparingParameters()
+        {
+            if (_placingItem != null && _placingItem.Order != null && _placingItem.Row != null)
+            {
+                _placingItem.Order.SetComment(Localizer.GetString("panel.BasketOrder.preparingParams"));
+                _placingItem.Row.updateItem(_placingItem);
+            }
+        }
+
+        private void OnStatusMessage(string s)
+        {
+            if (_placingItem != null)
+            {
+                _placingItem.Order.SetComment(s);
+                _placingItem.fireUpdate();
+            }
+        }
+
+        /// <summary>
+        /// The service can raise this from a worker thread, so the call is re-posted onto the UI
+        /// thread of the submit panel before any control is touched.
+        /// </summary>
+        private void OnPlacingStateChanged(bool block)
+        {
+            if (_submitPanel.InvokeRequired)
+            {
+                _submitPanel.BeginInvoke(new Action<bool>(OnPlacingStateChanged), block);
+                return;
+            }
+
+            if (_placingItem != null)
+            {
+                if (block)
+                {
+                    _placingItem.Order.SetComment(Localizer.GetString("panel.BasketOrder.placingOrder"));
+                    _placingItem.fireUpdate();
+                }
+                else
+                {
+                    // Placing is finished for the single-row order, so the row is released and the
+                    // progress update below runs.
+                    _placingItem = null;
+                }
+            }
+
+            // Progress advances only when no single-row placement is pending, which covers both
+            // the bulk path and the end of a single placement.
+            if (!block && _placingItem == null)
+            {
+                _submitPanel.UpdateProgress();
+            }
+        }
+
+        private void OnCreateBasketOrder(BasketOrder2 basketOrder)
+        {
+            try
+            {
+                if (basketOrder != null)
+                {
+                    AddBasketOrderToTable(basketOrder);
+                    _searchBar.RefreshList();
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex, "BasketPanel::OnCrateBasketOrder");
+            }
+        }
+
+        /// <summary>
+        /// Builds menus and the table. The menu Tags hold the resource keys, which preparePopup
+        /// uses through GetMenuCommandById. Called from the constructor before the list bar exists.
+        /// </summary>
+        public override void jbInit()
+        {
+            _addSymbol = new ToolStripMenuItem(Localizer.GetString("panel.BasketOrder.menu.AddBasket"))
+                         {
+                             Tag = "panel.BasketOrder.menu.AddBasket"
+                         };
+            _addSymbol.Click += OnAddButtonClick;
+            PanelMenu.Items.Add(_addSymbol);
+            _editSymbol = new ToolStripMenuItem(Localizer.GetString("panel.BasketOrder.menu.EditOrder"))
+                          {
+                              Tag = "panel.BasketOrder.menu.EditOrder"
+                          };
+            _editSymbol.Click += EditSelectedOrder;
+            PanelMenu.Items.Add(_editSymbol);
+            _importOrders = new ToolStripMenuItem(Localizer.GetString("panel.BasketOrder.menu.ImportOrdersItem"))
+                            {
+                                Tag = "panel.BasketOrder.menu.ImportOrdersItem"
+                            };
+            _importOrders.Click += ImportOrders;
+            PanelMenu.Items.Add(_importOrders);
+            _removeSymbol = new ToolStripMenuItem(Localizer.GetString("panel.BasketOrder.menu.RemoveBasket"))
+                            {
+                                Tag = "panel.BasketOrder.menu.RemoveBasket"
+                            };
+            _removeSymbol.Click += removeSymbol;
+            PanelMenu.Items.Add(_removeSymbol);
+            _removeAllSymbols = new ToolStripMenuItem(Localizer.GetString("panel.BasketOrder.menu.RemoveAllBasket"))
+                                {
+                                    Tag = "panel.BasketOrder.menu.RemoveAllBasket"
+                                };
+            _removeAllSymbols.Click += removeAllSymbol;
+            PanelMenu.Items.Add(_removeAllSymbols);
+            PanelMenu.Items.Add(new ToolStripSeparator());
+            _listManager = new ToolStripMenuItem(Localizer.GetString("panel.BasketOrder.menu.ListManager"));
+            PanelMenu.Items.Add(_listManager);
+            PanelMenu.Items.Add(new ToolStripSeparator());
+            BuildPopupMenu(true);
+            _tradeList2 = new QuickTable();
+            // A BasketOrderItem with no order serves as the column template for binding.
+            _tradeList2.BindTable(new BasketOrderItem(null, null, null), this);
+            _tradeList2.PanelMenu = PanelMenu;
+            _tradeList2.AllowMultiSelect = true;
+            _tradeList2.AllowCellEdit = true;
+            _tradeList2.ShowFooter = false;
+            _tradeList2.KeyDown += OnTableKeyDown;
+            _tradeList2.tableColumns[2].Extension = new ColumnFilter(false);
+            _tradeList2.tableColumns[29].Hidden = Localizer.IsHiddenKey(_tradeList2.tableColumns[29].LocalizationKey);
+            _tradeList2.tableColumns[30].Extension = new ColumnEditor();
+            _tradeList2.tableColumns[32].Extension = new ColumnEditor();
+            _tradeList2.tableColumns[5].Extension = new ColumnRenderer();
+            Controls.Add(_tradeList2);
+            SetSizeLimited(794, 350);
+            PositionOnOwner();
+            _tradeList2.Dock = DockStyle.Fill;
+            _tradeList2.BringToFront();
+            ProcessHotkeysMenu();
+            // Reorders the columns visually. Remove (25) and Place (13) are given display indices
+            // of 100 and 101 so they always stay at the right edge whatever columns are added
+            // before them.
+            _tradeList2.tableColumns[17].DisplayIndex = 7;
+            _tradeList2.tableColumns[7].DisplayIndex = 8;
+            _tradeList2.tableColumns[8].DisplayIndex = 9;
+            _tradeList2.tableColumns[22].DisplayIndex = 10;
+            _tradeList2.tableColumns[9].DisplayIndex = 11;
+            _tradeList2.tableColumns[23].DisplayIndex = 12;
+            _tradeList2.tableColumns[10].DisplayIndex = 13;
+            _tradeList2.tableColumns[11].DisplayIndex = 14;
+            _tradeList2.tableColumns[14].DisplayIndex = 15;
+            _tradeList2.tableColumns[15].DisplayIndex = 16;
+            _tradeList2.tableColumns[26].DisplayIndex = 17;
+            _tradeList2.tableColumns[16].DisplayIndex = 18;
+            _tradeList2.tableColumns[27].DisplayIndex = 19;
+            _tradeList2.tableColumns[19].DisplayIndex = 20;
+            _tradeList2.tableColumns[24].DisplayIndex = 21;
+            _tradeList2.tableColumns[20].DisplayIndex = 22;
+            _tradeList2.tableColumns[21].DisplayIndex = 23;
+            _tradeList2.tableColumns[12].DisplayIndex = 24;
+            _tradeList2.tableColumns[18].DisplayIndex = 25;
+            _tradeList2.tableColumns[25].DisplayIndex = 100;
+            _tradeList2.tableColumns[13].DisplayIndex = 101;
+            _tradeList2.SortColumns();
+            _tradeList2.AfterEditItem += new QuickTable.AfterEditHandler(list2_AfterEditItem);
+            _tradeList2.AfterButtonItem += new QuickTable.AfterButtonHandler(OnAfterButtonItem);
+            _tradeList2.AmountText = new QuickTable.AmountTextHandler(SetAmountText);
+            _tradeList2.PreviewKeyDown += HandleCopyPaste;
+            HelpTopic = "basketPanel.helpIndex";
+        }
+
+        /// <summary>
+        /// Saved layout: the base settings plus one basketListElement that holds each row's order
+        /// XML. When building it fails, the bare base settings are returned without orders.
+        /// </summary>
+        public override XmlElement XmlSettings
+        {
+            get
+            {
+                try
+                {
+                    var basketList = SettingsXml.XmlDocumentProvider.CreateElement("basketListElement");
+                    basketList.SetAttribute("Name", "BasketOrders");
+                    for (var i = 0; i < _tradeList2.Rows.Count; i++)
+                    {
+                        var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                        if (item != null)
+                        {
+                            var orderElement = item.Order.ToXml();
+                            if (orderElement != null)
+                            {
+                                basketList.AppendChild(orderElement);
+                            }
+                        }
+                    }
+
+                    var settings = base.XmlSettings;
+                    settings.AppendChild(basketList);
+                    return settings;
+                }
+                catch (Exception ex)
+                {
+                    Utils.ProcessException(ex, "BasketPanel::XmlSettings(get)");
+                }
+
+                return base.XmlSettings;
+            }
+            set
+            {
+                try
+                {
+                    if (value == null)
+                    {
+                        return;
+                    }
+
+                    // Base settings are applied first; then all current rows are dropped, so
+                    // restoring a layout replaces the grid and never merges with it.
+                    base.XmlSettings = value;
+                    RemoveAllRows();
+                    foreach (XmlNode node in value.ChildNodes)
+                    {
+                        if (node.Name != "basketListElement")
+                        {
+                            continue;
+                        }
+
+                        var children = node.ChildNodes;
+                        var rowLimit = Application2.GetRowLimit(ToString(), Utils.ThrottleKind.Rows);
+                        // A limit of -1 means unlimited. A list over the row limit is not loaded
+                        // at all, not even in part; only a message is shown.
+                        if (rowLimit == -1 || children.Count <= rowLimit)
+                        {
+                            foreach (object child in children)
+                            {
+                                // Every child is cast to XmlElement; a non-element child such as a
+                                // comment node would throw and stop the whole restore.
+                                var order = BasketOrder2.FromXml((XmlElement) child);
+                                if (order != null)
+                                {
+                                    AddBasketOrderToTable(order);
+                                }
+                            }
+
+                            continue;
+                        }
+
+                        AdvancedMessageBox.ShowErrorOnUiThread(
+                                                               Localizer.GetString("error.Throtling.Rows", new[] {Utils.GetPanelTitle("BASKETPANEL")}, null),
+                                                               "Info");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Utils.ProcessException(ex, "BasketPanel::XmlSettings(set)");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Detaches every handler added in the constructor and jbInit, disposes the child bars and
+        /// the service, then disposes the row items, in that order, before the base teardown.
+        /// </summary>
+        public override void destroy()
+        {
+            if (_app != null)
+            {
+                _app.FeatureFlags.Events().RemoveOrderListener(new Action<DataCache, Instruments2.Order>(OnOrderUpdated));
+                _app.FeatureFlags.Events().RemovePositionListener(new AccountChangedHandler(OnPositionUpdated));
+                _app.FeatureFlags.Events().RemovePositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
+                _app.FeatureFlags.RemoveSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
+            }
+
+            if (_tradeList2 != null)
+            {
+                _tradeList2.KeyDown -= OnTableKeyDown;
+                _tradeList2.AfterEditItem -= new QuickTable.AfterEditHandler(list2_AfterEditItem);
+                _tradeList2.AfterButtonItem -= new QuickTable.AfterButtonHandler(OnAfterButtonItem);
+                _tradeList2.PreviewKeyDown -= HandleCopyPaste;
+                _tradeList2.AmountText = null;
+            }
+
+            if (_searchBar != null)
+            {
+                _searchBar.SelectedNameListChanged -= LoadSelectedNameList;
+                _searchBar.AddButtonClick -= OnAddButtonClick;
+                _searchBar.Dispose();
+                _searchBar = null;
+            }
+
+            if (_submitPanel != null)
+            {
+                _submitPanel.Recalculated -= OnRecalculateAmounts;
+                _submitPanel.PlaceAllRequested -= SubmitBasketOrders;
+                _submitPanel.ViewNextClicked -= OnViewNextClicked;
+                _submitPanel.Dispose();
+                _submitPanel = null;
+            }
+
+            if (_basketService != null)
+            {
+                _basketService.PlacingStateChanged -= OnPlacingStateChanged;
+                _basketService.StatusMessage -= OnStatusMessage;
+                _basketService.PreparingParameters -= OnPreparingParameters;
+                _basketService.OrderUpdated -= OnServiceOrderUpdated;
+                _basketService.OrderCreated -= OnCreateBasketOrder;
+                _basketService.Dispose();
+                _basketService = null;
+            }
+
+            _listManager?.DropDownItems?.Clear();
+            if (_addSymbol != null)
+            {
+                _addSymbol.Click -= OnAddButtonClick;
+                _addSymbol = null;
+            }
+
+            if (_editSymbol != null)
+            {
+                _editSymbol.Click -= EditSelectedOrder;
+                _editSymbol = null;
+            }
+
+            if (_removeSymbol != null)
+            {
+                _removeSymbol.Click -= removeSymbol;
+                _removeSymbol = null;
+            }
+
+            if (_removeAllSymbols != null)
+            {
+                _removeAllSymbols.Click -= removeAllSymbol;
+                _removeAllSymbols = null;
+            }
+
+            _placingItem = null;
+            // Disposes the remaining row items; the rows themselves are left to the base teardown.
+            removeAllSymbols();
+            base.destroy();
+        }
+
+        /// <summary>
+        /// _populated is false while repopulating so RecalculateTotal does not refresh the list bar
+        /// halfway. It is set back to true in all cases, even when the panel is not loaded.
+        /// </summary>
+        public override void populate()
+        {
+            base.populate();
+            _populated = false;
+            if (State != PanelState.Loaded)
+            {
+                return;
+            }
+
+            try
+            {
+                _searchBar.Repopulate();
+                _basketService?.Populate();
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex, "BasketPanel::populate");
+            }
+            finally
+            {
+                _populated = true;
+            }
+        }
+
+        /// <summary>
+        /// Sets which price cells may be edited for the order type. Columns: 6 is price, 17 is stop
+        /// price, 22 is price mode, 23 is price offset. When the price mode is the first mode
+        /// (PriceModes[0]) an absolute price is entered; any other mode uses the offset instead.
+        /// Order types not listed here keep their current flags.
+        /// </summary>
+        protected virtual void UpdateLinkedEditable(BasketOrderItem item)
+        {
+            try
+            {
+                if (item == null || item.Order == null)
+                {
+                    return;
+                }
+
+                var order = item.Order;
+                var orderType = order.GetOrderType();
+                if (orderType == 10031)
+                {
+                    SetCellEditable(item, 6, false);
+                    SetCellEditable(item, 17, false);
+                    SetCellEditable(item, 22, false);
+                    SetCellEditable(item, 23, false);
+                }
+                else if (OrderExecutionHelper.IsNormal(orderType))
+                {
+                    SetCellEditable(item, 6, order.GetPriceMode() == order.PriceModes[0]);
+                    SetCellEditable(item, 17, false);
+                    SetCellEditable(item, 22, true);
+                    SetCellEditable(item, 23, order.GetPriceMode() != order.PriceModes[0]);
+                }
+                else if (orderType == 10073)
+                {
+                    SetCellEditable(item, 6, false);
+                    SetCellEditable(item, 17, order.GetPriceMode() == order.PriceModes[0]);
+                    SetCellEditable(item, 22, true);
+                    SetCellEditable(item, 23, order.GetPriceMode() != order.PriceModes[0]);
+                }
+                else if (orderType == 10033 || orderType == 10076 || orderType == 10060)
+                {
+                    SetCellEditable(item, 6, true);
+                    SetCellEditable(item, 17, true);
+                    SetCellEditable(item, 22, false);
+                    SetCellEditable(item, 23, false);
+                }
+                else if (orderType == 10034)
+                {
+                    SetCellEditable(item, 6, false);
+                    SetCellEditable(item, 17, true);
+                    SetCellEditable(item, 22, false);
+                    SetCellEditable(item, 23, false);
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Place All is enabled only when some order is allowed and no submission is running, both
+        /// on the bottom bar and on the list bar.
+        /// </summary>
+        public override void UpdateTotal()
+        {
+            base.UpdateTotal();
+            _basketService?.UpdateTotal();
+            if (_submitPanel != null)
+            {
+                _submitPanel.PlaceAllButton.Enabled = !_noPlaceableOrders && !_submitPanel.IsProcessing;
+            }
+
+            if (_searchBar != null && _submitPanel != null)
+            {
+                _searchBar.PlaceAllEnabled = !_noPlaceableOrders && !_submitPanel.IsProcessing;
+            }
+
+            UpdateErrorHighlights();
+        }
+
+        public override void UpdateGraphics()
+        {
+            base.UpdateGraphics();
+            _basketService.UpdateGraphics();
+        }
+
+        /// <summary>
+        /// Colours the cells behind each row's validation error. Error texts are matched by
+        /// substring against localized messages, so the resource strings must stay in step with the
+        /// validator that produces them. Only selected rows with an error are counted and
+        /// highlighted.
+        /// </summary>
+        private void UpdateErrorHighlights()
+        {
+            if (_tradeList2.Rows.Count == 0)
+            {
+                _submitPanel.ErrorText = null;
+            }
+
+            string selectedError = null;
+            foreach (TableRow row in _tradeList2.SelectedTableRows)
+            {
+                if (row.Data is BasketOrderItem selected && selected.Order != null)
+                {
+                    selectedError = selected.ValidationError;
+                    break;
+                }
+            }
+
+            var errorCount = 0;
+            foreach (TableRow row in _tradeList2.Rows)
+            {
+                if (!(row.Data is BasketOrderItem item) || item.Order == null)
+                {
+                    continue;
+                }
+
+                var error = item.ValidationError;
+                if (string.IsNullOrEmpty(error) || !item.Order.IsSelected())
+                {
+                    // Rows without an error, or not selected, have every error cell cleared,
+                    // including cash (41) and quantity (10).
+                    ClearCellErrors(row, 1, 2, 6, 17, 10, 30, 31, 32, 33, 41);
+                    continue;
+                }
+
+                ClearCellErrors(row, 1, 2, 6);
+                bool quantityValid;
+                // Orders with a cash amount are checked against cash errors (column 41) instead of
+                // quantity errors. Once a cash error is shown, later checks for that row are
+                // skipped and it is not counted.
+                if (item.Order.GetCashAmount().HasValue)
+                {
+                    quantityValid = true;
+                    if (error.Contains(PriceFormatter.GetCashForbiddenText()) ||
+                        error.Contains(Localizer.GetString("general.trading.cashIsForbidden")) ||
+                        error.Contains(Localizer.GetString("general.trading.cashIsForbiddenForOrderType")))
+                    {
+                        SetCellError(row, 41, error);
+                        continue;
+                    }
+
+                    ClearCellErrors(row, 41);
+                }
+                else
+                {
+                    var notMoreMax = !error.Contains(Localizer.GetString("general.trading.qtyMoreMaxQty"));
+                    var notLessMin = !error.Contains(Localizer.GetString("general.trading.qtyLessMinQty"));
+                    var stepValid = !error.Contains(PriceFormatter.GetQuantityStepErrorText());
+                    quantityValid = notMoreMax && notLessMin && stepValid;
+                }
+
+                // A quantity error stops further checks for that row, and the row is not added to
+                // errorCount.
+                if (!quantityValid)
+                {
+                    SetCellError(row, 10, error);
+                    continue;
+                }
+
+                ClearCellErrors(row, 10);
+                if (error.Contains(Localizer.GetString("general.trading.slMoreOpenPrice")) ||
+                    error.Contains(Localizer.GetString("general.trading.slLessOpenPrice")))
+                {
+                    SetCellError(row, 30, error);
+                }
+                else if (error.Contains(Localizer.GetString("general.trading.Stop.NotAllowed.ByTradingSession")))
+                {
+                    SetCellError(row, 30, error);
+                    SetCellError(row, 32, error);
+                }
+                else
+                {
+                    ClearCellErrors(row, 30);
+                    ClearCellErrors(row, 32);
+                }
+
+                if (error.Contains(Localizer.GetString("general.trading.tpLessOpenPrice")) ||
+                    error.Contains(Localizer.GetString("general.trading.tpMoreOpenPrice")))
+                {
+                    SetCellError(row, 31, error);
+                }
+                else if (error.Contains(Localizer.GetString("general.trading.Limit.NotAllowed.ByTradingSession")))
+                {
+                    SetCellError(row, 31, error);
+                    SetCellError(row, 33, error);
+                }
+                else
+                {
+                    ClearCellErrors(row, 31);
+                    ClearCellErrors(row, 33);
+                }
+
+                var orderType = item.Order.GetOrderType();
+                // Symbol and account errors are compared by exact equality, not by substring like
+                // the other checks.
+                if (error == Localizer.GetString("general.trading.Symbol is unknown."))
+                {
+                    SetCellError(row, 2, error);
+                }
+                else if (error == Localizer.GetString("general.trading.Account is unknown."))
+                {
+                    SetCellError(row, 1, error);
+                }
+                else if (orderType == 10033)
+                {
+                    SetCellError(row, 17, error);
+                }
+                else if (orderType == 10073 || orderType == 10034)
+                {
+                    SetCellError(row, 17, error);
+                }
+                else if (orderType == 10076)
+                {
+                    if (error.Contains(Localizer.GetString("general.trading.limitSellMoreBid")) ||
+                        error.Contains(Localizer.GetString("general.trading.limitBuyLessAsk")))
+                    {
+                        SetCellError(row, 6, error);
+                    }
+                    else
+                    {
+                        ClearCellErrors(row, 6);
+                    }
+
+                    if (error.Contains(Localizer.GetString("general.trading.stopBuyMoreAsk")) ||
+                        error.Contains(Localizer.GetString("general.trading.stopSellLessBid")))
+                    {
+                        SetCellError(row, 17, error);
+                    }
+                    else
+                    {
+                        ClearCellErrors(row, 17);
+                    }
+                }
+                else
+                {
+                    // For other order types any remaining error is shown on the price cell.
+                    SetCellError(row, 6, error);
+                }
+
+                errorCount++;
+            }
+
+            // With a selected erroneous row, its text is shown, and the button reads "Next" only
+            // when there is another error to move to. This path returns without requesting a
+            // repaint.
+            if (!string.IsNullOrEmpty(selectedError))
+            {
+                _submitPanel.ErrorText = selectedError;
+                _submitPanel.ViewNextText = errorCount > 1
+                                                ? Localizer.GetString("panel.basketPanel.Next")
+                                                : Localizer.GetString("panel.basketPanel.View");
+                return;
+            }
+
+            if (errorCount > 0)
+            {
+                // Without a selected error, a count of errors is shown, for example "2 errors"
+                // when two rows fail.
+                _submitPanel.ErrorText = string.Format(Localizer.GetString("SavedOrders.Errors", new[] {errorCount.ToString()}, null));
+            }
+            else
+            {
+                _submitPanel.ErrorText = null;
+            }
+
+            _submitPanel.ViewNextText = Localizer.GetString("panel.basketPanel.View");
+            _tradeList2.RequestRepaint();
+        }
+
+        private void SetCellError(TableRow row, int columnIndex, string errorText)
+        {
+            row.Cells[columnIndex, true].BackBrush = AppContext2.Current2().ThemeColors.Brushes.ErrorBackBrush();
+            row.Cells[columnIndex, true].ToolTip = errorText;
+        }
+
+        /// <summary>
+        /// Column 2's tooltip is the instrument tooltip, so clearing an error there removes only
+        /// the background.
+        /// </summary>
+        private void ClearCellErrors(TableRow row, params int[] columnIndexes)
+        {
+            foreach (var columnIndex in columnIndexes)
+            {
+                row.Cells[columnIndex, true].BackBrush = null;
+                if (columnIndex != 2)
+                {
+                    row.Cells[columnIndex, true].ToolTip = null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Refreshes each order's state and re-resolves its instrument from the cache by
+        /// description, so rows point at current instrument objects after a reload. Over the row
+        /// limit, the grid is emptied instead.
+        /// </summary>
+        public override void ReInitialize()
+        {
+            base.ReInitialize();
+            var rowLimit = Application2.GetRowLimit(ToString(), Utils.ThrottleKind.Rows);
+            if (rowLimit == -1 || _tradeList2.RowCount <= rowLimit)
+            {
+                foreach (TableRow row in _tradeList2.Rows)
+                {
+                    var item = row.Data as BasketOrderItem;
+                    if (item != null && item.Order != null)
+                    {
+                        item.Order.RefreshState();
+                        if (item.Order.GetInstrument() != null)
+                        {
+                            var instruments = (InstrumentCache) Core2.AppContext.AppSession().FeatureFlags.Instruments();
+                            item.Order.SetInstrument(instruments.GetByDescription(item.Order.GetInstrument()?.InstrumentDescription));
+                        }
+                    }
+                }
+            }
+            else
+            {
+                _tradeList2.ResetRows();
+                AdvancedMessageBox.ShowErrorOnUiThread(
+                                                       Localizer.GetString("error.Throtling.Rows", new[] {Utils.GetPanelTitle("BASKETPANEL")}, null),
+                                                       "Info");
+            }
+
+            _basketService?.ReInitialize();
+            RecalculateTotal();
+            if (_tradeList2 != null)
+            {
+                _tradeList2.tableColumns[34].Hidden = !Utils.ShowProductTypes;
+                _tradeList2.RebuildColumnMenu();
+                _tradeList2.RequestRepaint();
+            }
+        }
+
+        /// <summary>
+        /// Recomputes totals and row states. It also compares the grid with the selected saved list
+        /// to decide whether the list bar must show it as changed.
+        /// </summary>
+        public override void RecalculateTotal()
+        {
+            try
+            {
+                _basketService?.RecalculateTotal();
+                if (_tradeList2 == null || _tradeList2.Rows == null || IsLoading || IsClosing)
+                {
+                    return;
+                }
+
+                _tradeList2.UpdateAggregates();
+                var listChanged = false;
+                var listName = _searchBar.SelectedListName;
+                if (!string.IsNullOrEmpty(listName))
+                {
+                    var savedOrders = _app.FeatureFlags.GetBasketOrdersFromList(listName);
+                    if (savedOrders != null)
+                    {
+                        var currentOrders = new List<BasketOrder2>();
+                        for (var i = 0; i < _tradeList2.Rows.Count; i++)
+                        {
+                            var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                            if (item != null && item.Order != null)
+                            {
+                                currentOrders.Add(item.Order);
+                            }
+                        }
+
+                        // Equal counts and every saved order having a match counts as unchanged.
+                        // Matching is one-way and duplicates are not paired off, so a grid with A,
+                        // A matches a saved A, B as changed but a saved A, A matches a grid with
+                        // A, B as unchanged.
+                        if (savedOrders.Count == currentOrders.Count)
+                        {
+                            for (var i = 0; i < savedOrders.Count; i++)
+                            {
+                                var found = false;
+                                for (var k = 0; k < currentOrders.Count; k++)
+                                {
+                                    if (savedOrders[i].IsSameAs(currentOrders[k]))
+                                    {
+                                        found = true;
+                                    }
+                                }
+
+                                if (!found)
+                                {
+                                    listChanged = true;
+                                    break;
+                                }
+                            }
+                        }
+                        else
+                        {
+                            listChanged = true;
+                        }
+                    }
+                }
+                else
+                {
+                    // With no list selected, any row at all counts as unsaved content.
+                    listChanged = _tradeList2.Rows.Count > 0;
+                }
+
+                if (listChanged && _populated)
+                {
+                    _searchBar?.RefreshList();
+                }
+
+                // Rebuilt below from each row's IsOrderAllowed, which styling column 13
+                // recomputes.
+                _noPlaceableOrders = true;
+                var stopsModeChanged = _useOffsetStops != Utils.UseOffsetStops();
+                for (var i = 0; i < _tradeList2.Rows.Count; i++)
+                {
+                    var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                    if (item != null && item.Order != null)
+                    {
+                        UpdateGridViewRow(13, item.Row);
+                        UpdateGridViewRow(5, item.Row);
+                        if (stopsModeChanged)
+                        {
+                            // After a switch between price and offset stops, the stop and
+                            // take-profit columns (30, 31, 38 price; 32, 33, 39 offset) are
+                            // restyled so the matching set becomes editable.
+                            UpdateGridViewRow(30, item.Row);
+                            UpdateGridViewRow(38, item.Row);
+                            UpdateGridViewRow(31, item.Row);
+                            UpdateGridViewRow(32, item.Row);
+                            UpdateGridViewRow(39, item.Row);
+                            UpdateGridViewRow(33, item.Row);
+                        }
+
+                        if (item.Order.IsOrderAllowed)
+                        {
+                            _noPlaceableOrders = false;
+                        }
+                    }
+                }
+
+                if (stopsModeChanged)
+                {
+                    _useOffsetStops = Utils.UseOffsetStops();
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex, "BasketPanel::UpdateGraphics");
+            }
+        }
+
+        /// <summary>
+        /// A linked symbol replaces the instrument of every row in the grid, not only the selected
+        /// ones.
+        /// </summary>
+        public override void SymbolLinking_In(InstrumentDescription newName, ApplicationPanelBase app = null)
+        {
+            base.SymbolLinking_In(newName, app);
+            _linkedInstrument = ((InstrumentCache) _app.FeatureFlags.Instruments()).GetByDescription(newName);
+            if (_tradeList2 != null)
+            {
+                var data = new object[_tradeList2.Rows.Count];
+                for (var i = 0; i < _tradeList2.Rows.Count; i++)
+                {
+                    data[i] = _tradeList2.Rows[i].Data;
+                }
+
+                var items = new List<BasketOrderItem>();
+                for (var i = 0; i < data.Length; i++)
+                {
+                    // Every row is cast to BasketOrderItem; any other row data would throw here.
+                    var item = (BasketOrderItem) data[i];
+                    if (item.Order != null)
+                    {
+                        items.Add(item);
+                    }
+                }
+
+                for (var i = 0; i < items.Count; i++)
+                {
+                    var instrument = ((InstrumentCache) _app.FeatureFlags.Instruments()).GetByDescription(newName);
+                    if (instrument != null)
+                    {
+                        items[i].Order.SetInstrumentDescription(instrument.InstrumentDescription);
+                    }
+
+                    items[i].fireUpdate();
+                    items[i].Order.Recalculate();
+                }
+
+                UpdateMaximalAmount();
+                if (items.Count > 0)
+                {
+                    _searchBar.RefreshList();
+                }
+            }
+        }
+
+        public override TradableInstrument GetLinkingSymbol()
+        {
+            return _linkedInstrument;
+        }
+
+        public override void AccountLinking_In(List<Account> accounts, ApplicationPanelBase app = null)
+        {
+            base.AccountLinking_In(accounts, app);
+            try
+            {
+                // Column 1 is the account column; an empty condition list leaves the current
+                // filter in place, while null is passed through.
+                var conditions = BuildAccountFilters(accounts, 1);
+                if (conditions == null || conditions.Count > 0)
+                {
+                    _tradeList2.ApplyFilter(conditions, false, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex);
+            }
+        }
+
+        private void OnTableKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Delete)
+            {
+                removeSymbol(null, null);
+            }
+        }
+
+        public override string ToString()
+        {
+            return "BASKETPANEL";
+        }
+
+        public virtual void removeSymbol(object sender, EventArgs e)
+        {
+            if (_tradeList2 != null)
+            {
+                _searchBar.RefreshList();
+                // SelectedRows holds the row items themselves (GridItem), not TableRow objects.
+                ArrayList selected = _tradeList2.SelectedRows;
+                for (var i = 0; i < selected.Count; i++)
+                {
+                    var item = (BasketOrderItem) selected[i];
+                    // Each item is disposed before its row is removed, as in every other removal
+                    // path.
+                    item.Dispose();
+                    _tradeList2.RemoveRow(item.ItemId);
+                }
+
+                UpdateMaximalAmount();
+            }
+        }
+
+        /// <summary>
+        /// Enables the menu items from the current selection and copies the list bar's drop-down
+        /// items into the list manager submenu each time the menu opens.
+        /// </summary>
+        public override void preparePopup()
+        {
+            base.preparePopup();
+            var menuItem = GetMenuCommandById("panel.BasketOrder.menu.RemoveBasket");
+            if (menuItem != null)
+            {
+                menuItem.Enabled = _tradeList2.SelectedRows.Count > 0;
+            }
+
+            menuItem = GetMenuCommandById("panel.BasketOrder.menu.RemoveAllBasket");
+            if (menuItem != null)
+            {
+                menuItem.Enabled = _tradeList2.Rows.Count > 0;
+            }
+
+            menuItem = GetMenuCommandById("panel.BasketOrder.menu.EditOrder");
+            if (menuItem != null)
+            {
+                menuItem.Enabled = _tradeList2.SelectedRows.Count == 1;
+            }
+
+            if (_listManager != null && _searchBar != null)
+            {
+                _listManager.DropDownItems.Clear();
+                // ToolStrip items can belong to only one owner, so AddRange moves these items out
+                // of the list bar's drop-down.
+                _listManager.DropDownItems.AddRange(_searchBar.DropDownItems.ToArray());
+            }
+        }
+
+        public virtual void removeAllSymbol(object sender, EventArgs e)
+        {
+            try
+            {
+                if (_tradeList2 != null)
+                {
+                    _searchBar.RefreshList();
+                    RemoveAllRows();
+                    UpdateMaximalAmount();
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Copies the row data first because RemoveRow changes Rows during the loop. Non-basket
+        /// rows are only removed; basket items are disposed as well.
+        /// </summary>
+        private void RemoveAllRows()
+        {
+            var data = new object[_tradeList2.Rows.Count];
+            for (var i = 0; i < _tradeList2.Rows.Count; i++)
+            {
+                data[i] = _tradeList2.Rows[i].Data;
+            }
+
+            for (var i = 0; i < data.Length; i++)
+            {
+                var item = (BasketOrderItem) data[i];
+                if (item != null)
+                {
+                    item.Dispose();
+                    _tradeList2.RemoveRow(item.ItemId);
+                }
+                else
+                {
+                    // A null entry also reaches this branch, and then the cast fails.
+                    _tradeList2.RemoveRow(((GridItem) data[i]).ItemId);
+                }
+            }
+        }
+
+        public virtual void AddSymbol(object sender, EventArgs e)
+        {
+            var symbols = AdvancedSymbolLookupDropDownForm.SelectInstruments(SymbolLookupSource.Create(InstrumentSortType.ByName, null), this, true,
+                                                                             null, false, true, SymbolLookupMode.Default);
+            if (symbols.Count == 0)
+            {
+                return;
+            }
+
+            foreach (var symbol in symbols)
+            {
+                addSymbol(symbol);
+            }
+        }
+
+        /// <summary>
+        /// New orders use the panel's current account. An unknown symbol is ignored.
+        /// </summary>
+        public virtual void addSymbol(InstrumentDescription symbol)
+        {
+            var instrument = ((InstrumentCache) _app.FeatureFlags.Instruments()).GetByDescription(symbol);
+            if (instrument != null)
+            {
+                var order = new BasketOrder2(instrument, Core);
+                order.SetAccountName(GetAccount().ToString());
+                var item = new BasketOrderItem(order, _app, _app.CurrentSessionSettings());
+                AddItemRow(item);
+                UpdateMaximalAmount();
+            }
+        }
+
+        /// <summary>
+        /// Single entry point for external orders: creation callbacks, layout restore, import and
+        /// paste all land here.
+        /// </summary>
+        protected virtual void AddBasketOrderToTable(BasketOrder2 basketOrder)
+        {
+            try
+            {
+                if (basketOrder == null)
+                {
+                    return;
+                }
+
+                var item = new BasketOrderItem(basketOrder, _app, _app.CurrentSessionSettings());
+                AddItemRow(item);
+                UpdateMaximalAmount();
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex);
+            }
+        }
+
+        private void OnAddButtonClick()
+        {
+            OnAddButtonClick(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The service opens the order dialog; a confirmed order comes back through OrderCreated →
+        /// OnCreateBasketOrder.
+        /// </summary>
+        private void OnAddButtonClick(object sender, EventArgs e)
+        {
+            _basketService.ShowOrderDialog(null, false, null);
+        }
+
+        /// <summary>
+        /// Only the first selected order is edited, even with several rows selected.
+        /// </summary>
+        public void EditSelectedOrder(object sender, EventArgs e)
+        {
+            if (_tradeList2 != null)
+            {
+                ArrayList rows = _tradeList2.SelectedRows;
+                var orders = new List<BasketOrder2>();
+
+                for (var i = 0; i < rows.Count; i++)
+                {
+                    var item = (BasketOrderItem) rows[i];
+                    if (item.Order != null)
+                    {
+                        orders.Add(item.Order);
+                    }
+                }
+
+                if (orders.Count > 0)
+                {
+                    var order = orders[0];
+                    _basketService.EditOrder(order, null, false, null);
+                    UpdateMaximalAmount();
+                    _searchBar.RefreshList();
+                }
+            }
+        }
+
+        public void ImportOrders(object sender, EventArgs e)
+        {
+            try
+            {
+                foreach (var item in TableImportForm<BasketOrderItem>.ShowImportDialog(new BasketOrderImporter()))
+                {
+                    AddBasketOrderToTable(item.Order);
+                }
+            }
+            catch (Exception ex)
+            {
+                // Import failures are only written to the console, and no message is shown to the
+                // user.
+                Console.WriteLine(ex.Message);
+            }
+        }
+
+        private void UpdateGridViewRow(TableRow row)
+        {
+            UpdateGridViewRow(-1, row);
+        }
+
+        /// <summary>
+        /// Rebuilds the cell style and read-only flag of one column, or of all columns when
+        /// indexColumn is out of range (for example -1). A cell is read-only when enabled is false
+        /// or no style was built for its column.
+        /// </summary>
+        private void UpdateGridViewRow(int indexColumn, TableRow row)
+        {
+            try
+            {
+                if (_tradeList2 == null || row == null || !(row.Data is BasketOrderItem))
+                {
+                    return;
+                }
+
+                var order = ((BasketOrderItem) row.Data).Order;
+                if (order == null)
+                {
+                    return;
+                }
+
+                // Only column 13 fills in the account. Columns 10 and 29, when restyled on their
+                // own, pass null to the lot functions; when all columns are restyled they see the
+                // account only if column 13 has not come after them, which it does not.
+                Account account = null;
+                int cellFrom = 0, cellTo = _tradeList2.tableColumns.Count - 1;
+                if (indexColumn >= 0 && indexColumn < _tradeList2.tableColumns.Count)
+                {
+                    cellFrom = cellTo = indexColumn;
+                }
+
+                string[] strItems = null;
+                for (var i = cellFrom; i <= cellTo; i++)
+                {
+                    CellStyle style = null;
+                    var enabled = true;
+                    switch (i)
+                    {
+                        case 0:
+                            style = new CellStyle {Format = 4};
+                            break;
+                        case 1:
+                            var accounts = Core2.AppContext.AppSession().FeatureFlags.Accounts().GetAccounts(true, true, false);
+                            strItems = new string[accounts.Count];
+                            for (var l = 0; l < accounts.Count; l++)
+                            {
+                                strItems[l] = accounts[l].ToString();
+                            }
+
+                            style = new CellStyle
+                                    {
+                                        Format = 57,
+                                        AllowTyping = false,
+                                        Invariant = false,
+                                        AutoSize = false,
+                                        Items = new List<string>(strItems)
+                                    };
+                            enabled = !TerminalRights.Current.IsReadOnlyMode();
+                            break;
+                        case 2:
+                            style = new CellStyle {Format = 55};
+                            UpdateInstrumentToolTip(row.Data as BasketOrderItem);
+                            break;
+                        case 3:
+                            style = new CellStyle {Format = 27};
+                            strItems = new[]
+                                       {
+                                           Localizer.GetString("general.trading." + AppTitles.SideToString(10000)),
+                                           Localizer.GetString("general.trading." + AppTitles.SideToString(10001))
+                                       };
+                            style.Items = new List<string>(strItems);
+                            break;
+                        // Base quantity is entered with 2 decimals from 0 to 1e9.
+                        case 4:
+                            style = new CellStyle
+                                    {
+                                        Format = 1,
+                                        MaxValue = 1000000000.0M,
+                                        MinValue = 0.0M,
+                                        DecimalPlaces = 2,
+                                        Step = 0.01M
+                                    };
+                            break;
+                        case 5:
+                            try
+                            {
+                                style = new CellStyle {Format = 27};
+                                if (order.GetInstrument() is PreIpoInstrument)
+                                {
+                                    strItems = OrderTypeText.GetNames(new[] {10031});
+                                }
+                                else
+                                {
+                                    // The route lookup result is not used.
+                                    if (order.GetInstrument() != null && ((CachedInstrument) order.GetInstrument()).DataCache != null)
+                                    {
+                                        ((CachedInstrument) order.GetInstrument()).DataCache.Routes().GetRoute(order.GetInstrument().RouteName);
+                                    }
+
+                                    var types = AccountFilterEvaluator.GetAllowedOrderTypes(order.GetAccount(), order.GetInstrument(), false, true,
+                                                                                            OrderEntryPanelKind.Default);
+                                    var names = new List<string>();
+                                    for (var k = 0; k < types.Count; k++)
+                                    {
+                                        names.Add(OrderTypeText.GetName(types[k], null));
+                                    }
+
+                                    strItems = names.ToArray();
+                                    if (strItems != null)
+                                    {
+                                        style.Items = new List<string>(strItems);
+                                    }
+                                    else
+                                    {
+                                        style.Items = new List<string>();
+                                    }
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                Utils.ProcessException(ex);
+                            }
+
+                            break;
+                        case 6:
+                            style = new CellStyle
+                                    {
+                                        Format = 1,
+                                        MaxValue = 1000000000.0M,
+                                        MinValue = 0.0M
+                                    };
+                            // Type 10070 and missing instruments fall back to default decimals.
+                            // Type 10034 gets no price formatter because its price cell holds a
+                            // trailing offset, not a price.
+                            if (order.GetInstrument() != null && order.GetOrderType() != 10070)
+                            {
+                                var instrument = order.GetInstrument();
+                                Utils.GetPriceFormat(instrument, out var decimals, out var step, order.GetOrderType() == 10034,
+                                                     order.GetStrikePrice(), instrument.ExpDate.Month, instrument.ExpDate.Year,
+                                                     instrument.ExpDate.Day, (double) order.GetUnderlyingPrice(), order.GetOptionKind(), null);
+                                style.DecimalPlaces = decimals;
+                                style.Step = step;
+                                style.ValueFormatter = order.GetOrderType() != 10034
+                                                           ? ComboBoxHelper.CreatePriceFormatter(instrument, style.MaxValue)
+                                                           : null;
+                            }
+                            else
+                            {
+                                style.DecimalPlaces = InstrumentFormatter.DefaultDecimals;
+                                style.Step = 0.0000001M;
+                                style.ValueFormatter = null;
+                            }
+
+                            enabled = true;
+                            if (order.GetOrderType() == 10031)
+                            {
+                                enabled = false;
+                            }
+                            else if (OrderExecutionHelper.IsNormal(order.GetOrderType()) || order.GetOrderType() == 10073)
+                            {
+                                enabled = order.GetPriceMode() == order.PriceModes[0];
+                            }
+                            else if (order.GetOrderType() == 10033 || order.GetOrderType() == 10076 || order.GetOrderType() == 10060)
+                            {
+                                enabled = true;
+                            }
+
+                            break;
+                        // Quantity has no style while a cash amount is set, which leaves the cell
+                        // read-only. Limits are the account's min and max lots; when quantity is
+                        // not calculated in sums they are scaled to units. For example, lots of 1
+                        // to 100 with a LotSize of 10 become 10 to 1000.
+                        case 10:
+                            if (!order.GetCashAmount().HasValue)
+                            {
+                                style = new CellStyle
+                                        {
+                                            Format = 1,
+                                            MaxValue = 1000000000.0M,
+                                            MinValue = 0M
+                                        };
+                                if (order.GetInstrument() != null)
+                                {
+                                    var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings().CalculateInSum();
+                                    style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
+                                    style.Step = (decimal) PriceFormatter.GetLotStep(order.GetInstrument(), order.ProductType, account);
+                                    var orderAccount = Core2.AppContext.AppSession().FeatureFlags.Accounts().GetByName(order.GetAccountName());
+                                    var instrumentLot = (decimal) PriceFormatter.GetLotMin(order.GetInstrument(), orderAccount, order.ProductType);
+                                    var instrumentSize = (decimal) PriceFormatter.GetLotMax(order.GetInstrument(), orderAccount, order.ProductType);
+                                    if (!Core2.AppContext.AppSession().CurrentSessionSettings().CalculateInSum())
+                                    {
+                                        instrumentLot *= (decimal) order.GetInstrument().LotSize;
+                                        instrumentSize *= (decimal) order.GetInstrument().LotSize;
+                                        style.Step *= (decimal) order.GetInstrument().LotSize;
+                                    }
+
+                                    style.MinValue = instrumentLot;
+                                    style.MaxValue = instrumentSize;
+                                }
+                            }
+
+                            break;
+                        case 11:
+                            style = new CellStyle {Format = 27};
+                            if (order != null)
+                            {
+                                var tifs = BasketOrderItem.GetApplicableTifs(order);
+                                var tifFound = false;
+                                var currentTif = order.GetTif();
+                                var names = new string[tifs.Count];
+                                for (var k = 0; k < tifs.Count; k++)
+                                {
+                                    names[k] = Localizer.GetString("property." + AppTitles.TifToString(tifs[k]));
+                                    if (currentTif == tifs[k])
+                                    {
+                                        tifFound = true;
+                                    }
+                                }
+
+                                strItems = names;
+                                style.Items = new List<string>(strItems);
+                                // An order whose TIF is not applicable here is moved to the first
+                                // applicable one, so styling can change the order itself.
+                                if (!tifFound && tifs.Count > 0)
+                                {
+                                    order.SetTif(tifs[0]);
+                                }
+                            }
+                            else
+                            {
+                                style.Items = new List<string>();
+                            }
+
+                            break;
+                        case 13:
+                            style = new CellStyle
+                                    {
+                                        Format = 174,
+                                        Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_place_default.png", BitmapKind.Themed),
+                                        HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_place_hover.png", BitmapKind.Themed)
+                                    };
+                            var orderAllowed = false;
+                            account = _app.FeatureFlags.Accounts().GetByName(order.GetAccountName());
+                            if (account != null)
+                            {
+                                var filter = new AccountFilter(new List<Account> {account}, order.GetInstrument(), order.GetOrderType(),
+                                                               order.ProductType);
+                                filter.SetTif(order.GetTif());
+                                orderAllowed = AccountFilterEvaluator.Evaluate(filter).IsAllowed;
+                            }
+
+                            // Computed here and read by SubmitBasketOrders and RecalculateTotal,
+                            // so it is only current after column 13 has been restyled.
+                            order.IsOrderAllowed = orderAllowed;
+                            enabled = orderAllowed;
+                            break;
+                        case 16:
+                            style = new CellStyle {Format = 4};
+                            enabled = order.IsTrailingStop();
+                            break;
+                        case 17:
+                            style = new CellStyle
+                                    {
+                                        Format = 1,
+                                        MinValue = 0.0M,
+                                        MaxValue = 1000000000.0M
+                                    };
+                            if (order.GetInstrument() != null)
+                            {
+                                var instrument = order.GetInstrument();
+                                Utils.GetPriceFormat(instrument, out var decimals, out var step, order.GetOrderType() == 10034,
+                                                     order.GetStrikePrice(), instrument.ExpDate.Month, instrument.ExpDate.Year,
+                                                     instrument.ExpDate.Day, (double) order.GetUnderlyingPrice(), order.GetOptionKind(), null);
+                                style.DecimalPlaces = decimals;
+                                style.Step = step;
+                                style.ValueFormatter = order.GetOrderType() != 10034
+                                                           ? ComboBoxHelper.CreatePriceFormatter(instrument, style.MaxValue)
+                                                           : null;
+                            }
+                            else
+                            {
+                                style.DecimalPlaces = 5;
+                                style.Step = 0.0001M;
+                                style.ValueFormatter = null;
+                            }
+
+                            break;
+                        case 18:
+                            style = new CellStyle();
+                            // The two branches below set Format again, so this first assignment
+                            // has no effect.
+                            style.Format = Utils.StopOffsetMode != OffsetModeView.Ticks ? 1 : 0;
+                            if (Utils.StopOffsetMode == OffsetModeView.Ticks)
+                            {
+                                style.Format = 1;
+                                Utils.GetPriceFormat(order.GetInstrument(), out var decimals, out var step, true, -1d, -1, -1, -1, -1d, -1, null);
+                                style.Step = step;
+                                style.MinValue = step;
+                                style.MaxValue = 9999999M;
+                                style.DecimalPlaces = decimals;
+                            }
+                            else
+                            {
+                                style.Format = 0;
+                                style.Step = 1M;
+                                style.MinValue = 0M;
+                                style.MaxValue = 9999999M;
+                            }
+
+                            break;
+                        case 19:
+                        case 20:
+                        case 21:
+                            style = new CellStyle {Format = 27};
+                            strItems = new[]
+                                       {
+                                           ""
+                                       };
+                            enabled = false;
+                            style.Items = new List<string>(strItems);
+                            break;
+                        case 22:
+                            style = new CellStyle {Format = 27};
+                            if (order.GetInstrument() != null)
+                            {
+                                var values = new List<string>();
+                                for (var k = 0; k < order.PriceModes.Length; k++)
+                                {
+                                    var key = "property." + order.PriceModes[k];
+                                    if (!Localizer.IsHiddenKey(key))
+                                    {
+                                        values.Add(Localizer.GetString(key));
+                                    }
+                                }
+
+                                strItems = values.ToArray();
+                                var orderType = order.GetOrderType();
+                                if (orderType == 10031 || orderType == 10033 || orderType == 10076 || orderType == 10060 || orderType == 10034)
+                                {
+                                    enabled = false;
+                                }
+                            }
+                            else
+                            {
+                                strItems = new[]
+                                           {
+                                               string.Empty
+                                           };
+                                enabled = false;
+                            }
+
+                            style.Items = new List<string>(strItems);
+                            break;
+                        case 23:
+                            var type23 = order.GetOrderType();
+                            if (type23 == 10031 || type23 == 10033 || type23 == 10076 || type23 == 10060 || type23 == 10034)
+                            {
+                                enabled = false;
+                            }
+                            else
+                            {
+                                Utils.GetPriceFormat(order.GetInstrument(), out var decimals, out var step, true, -1d, -1, -1, -1, -1d, -1, null);
+                                style = new CellStyle
+                                        {
+                                            Format = 1,
+                                            MinValue = -1000000000.0M,
+                                            MaxValue = 1000000000.0M,
+                                            Step = step,
+                                            DecimalPlaces = decimals
+                                        };
+                            }
+
+                            break;
+                        case 24:
+                            style = new CellStyle {Format = 27};
+                            enabled = false;
+                            break;
+                        case 25:
+                            style = new CellStyle
+                                    {
+                                        Format = 174,
+                                        Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false),
+                                        HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
+                                    };
+                            enabled = true;
+                            break;
+                        case 29:
+                            style = new CellStyle
+                                    {
+                                        Format = 1,
+                                        MaxValue = 1000000000.0M,
+                                        MinValue = 0M
+                                    };
+                            if (order.GetInstrument() != null)
+                            {
+                                var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings().CalculateInSum();
+                                style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
+                                style.Step = (decimal) PriceFormatter.GetLotStep(order.GetInstrument(), order.ProductType, account);
+                                // The max-quantity limits run from 10% of the quantity, rounded up
+                                // to the step, to the full quantity. For example, quantity 25 with
+                                // step 1 gives 3 to 25. A step of 0 would throw a divide-by-zero,
+                                // which is caught at the end of this method.
+                                var minQuantity = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / style.Step) * style.Step;
+                                var maxQuantity = (decimal) order.GetQuantity();
+                                if (!Core2.AppContext.AppSession().CurrentSessionSettings().CalculateInSum())
+                                {
+                                    minQuantity *= (decimal) order.GetInstrument().LotSize;
+                                    maxQuantity *= (decimal) order.GetInstrument().LotSize;
+                                    style.Step *= (decimal) order.GetInstrument().LotSize;
+                                }
+
+                                style.MinValue = minQuantity;
+                                style.MaxValue = maxQuantity;
+                            }
+
+                            break;
+                        case 30:
+                        case 31:
+                        case 38:
+                            style = new CellStyle
+                                    {
+                                        Format = 1,
+                                        MinValue = 0.0M
+                                    };
+                            if (order.GetInstrument() != null)
+                            {
+                                var range = PriceCalculator.GetPriceRange(order.GetInstrument());
+                                style.DecimalPlaces = range.Decimals;
+                                style.Step = range.Step;
+                                style.MaxValue = range.Max;
+                            }
+                            else
+                            {
+                                style.DecimalPlaces = 5;
+                                style.Step = 0.0001M;
+                                style.MaxValue = 1000000000.0M;
+                            }
+
+                            // Price stops (30, 31, 38) are editable only when offset stops are
+                            // off; offset stops (32, 33, 39) only when they are on.
+                            // UpdateStopsEditable later overrides these flags.
+                            enabled = !Utils.UseOffsetStops();
+                            break;
+                        case 32:
+                        case 33:
+                        case 39:
+                            style = new CellStyle
+                                    {
+                                        Format = 1,
+                                        MinValue = i == 39 ? decimal.MinValue : 0.0M
+                                    };
+                            if (order.GetInstrument() != null)
+                            {
+                                var defaultMode = PriceCalculator.GetDefaultOffsetMode(order.GetInstrument());
+                                OffsetModeView offsetMode;
+                                if (i != 33)
+                                {
+                                    offsetMode = PriceCalculator.GetSlOffsetMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
+                                }
+                                else
+                                {
+                                    offsetMode = PriceCalculator.GetTpOffsetMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
+                                }
+
+                                var range = PriceCalculator.GetOffsetRange(new PriceRangeRequest(order.GetInstrument(), offsetMode, null, null, null));
+                                style.DecimalPlaces = range.Decimals;
+                                style.Step = range.Step;
+                                style.MaxValue = range.Max;
+                            }
+                            else
+                            {
+                                style.DecimalPlaces = 0;
+                                style.Step = 0M;
+                                style.MaxValue = 9999999M;
+                            }
+
+                            enabled = Utils.UseOffsetStops();
+                            break;
+                        case 34:
+                            style = new CellStyle
+                                    {
+                                        Format = 27,
+                                        ItemObjects = new List<object>()
+                                    };
+                            foreach (ProductType productType in order.GetProductTypes())
+                            {
+                                style.ItemObjects.Add(new Utils.ComboItem(InstrumentFormatter.ProductTypeName(order.GetInstrument(), productType),
+                                                                          productType));
+                            }
+
+                            // Product type and leverage set their own cell read-only state. The
+                            // loop tail still runs afterwards and, with style null for leverage
+                            // when there are no leverages, makes that cell read-only.
+                            row.Cells[34, true].Style = style;
+                            row.Cells[34, true].ReadOnly = false;
+                            break;
+                        case 40:
+                            var leverages = RiskPlan.GetLeverages(order.GetAccount(), order.GetInstrument(), order.ProductType, true);
+                            if (leverages.Any())
+                            {
+                                style = new CellStyle
+                                        {
+                                            Format = 27,
+                                            ItemObjects = new List<object>()
+                                        };
+                                foreach (var leverage in leverages)
+                                {
+                                    style.ItemObjects.Add(new Utils.ComboItem(
+                                                                              string.Format(Localizer.GetString("controls.LeverageListControl.LeverageFormat"),
+                                                                                            leverage), leverage));
+                                }
+
+                                row.Cells[40, true].Style = style;
+                                row.Cells[40, true].ReadOnly = false;
+                            }
+
+                            break;
+                        case 41:
+                            if (order.GetCashAmount().HasValue)
+                            {
+                                style = new CellStyle {Format = 1};
+                                var asset = order.GetAccount()?.assetBalanceDefault?.Asset;
+                                if (asset != null)
+                                {
+                                    var step = (decimal) asset.MinChange;
+                                    style.DecimalPlaces = asset.Point;
+                                    style.Step = step;
+                                    style.MinValue = step;
+                                }
+                            }
+
+                            break;
+                    }
+
+                    row.Cells[i, true].ReadOnly = !enabled || style == null;
+                    row.Cells[i, true].Style = style;
+                }
+
+                // Editability is applied in this order; each step can override flags set by the
+                // column loop and by the previous step.
+                UpdateLinkedEditable((BasketOrderItem) row.Data);
+                UpdateStopsEditable((BasketOrderItem) row.Data);
+                UpdateTrailingStopEnabled((BasketOrderItem) row.Data, false);
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex);
+            }
+
+            // Runs even after a failure above so the side colour always stays current.
+            UpdateSideColor(row);
+        }
+
+        private void UpdateSideColor(TableRow row)
+        {
+            if (row == null || !(row.Data is BasketOrderItem))
+            {
+                return;
+            }
+
+            // Buy (10000) is shown in the up colour; 10001 and 10002 in the down colour.
+            var side = ((BasketOrderItem) row.Data).Order.GetSide();
+            switch (side)
+            {
+                case 10000:
+                    row.Cells[3, true].ForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
+                    break;
+
+                case 10001:
+                case 10002:
+                    row.Cells[3, true].ForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
+                    break;
+
+                default:
+                    row.Cells[3, true].ForeColor = Color.Empty;
+                    break;
+            }
+        }
+
+        protected void SetCellEditable(GridItem item, int index, bool isEditable)
+        {
+            try
+            {
+                var basketOrderItem = item as BasketOrderItem;
+                if (_tradeList2 == null || basketOrderItem == null || basketOrderItem.Row == null)
+                {
+                    return;
+                }
+
+                var row = basketOrderItem.Row;
+                if (row != null && row.Cells.Count > index)
+                {
+                    row.Cells[index, true].ReadOnly = !isEditable;
+                }
+
+                UpdateSideColor(row);
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Disposes the items only; the rows stay in the grid.
+        /// </summary>
+        public virtual void removeAllSymbols()
+        {
+            var items = new ArrayList();
+            if (_tradeList2 != null)
+            {
+                foreach (TableRow row in _tradeList2.Rows)
+                {
+                    if (row.Data is BasketOrderItem)
+                    {
+                        items.Add(row.Data);
+                    }
+                }
+
+                foreach (object item in items)
+                {
+                    ((BasketOrderItem) item).Dispose();
+                }
+            }
+        }
+
+        public override TradableInstrument getInstrument()
+        {
+            try
+            {
+                if (_tradeList2.SelectedRows.Count > 0)
+                {
+                    return ((BasketOrderItem) _tradeList2.SelectedRows[0]).Order.GetInstrument();
+                }
+
+                return null;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Stop and take-profit cells are editable when permissions allow them. They also stay
+        /// editable while they carry an error tooltip, so the user can correct the value. The
+        /// stop-limit cells (38, 39) also need stop-limit support.
+        /// </summary>
+        private void UpdateStopsEditable(BasketOrderItem item)
+        {
+            try
+            {
+                if (_tradeList2 == null || item == null || item.Order == null)
+                {
+                    return;
+                }
+
+                var stopLossAllowed = false;
+                var takeProfitAllowed = false;
+                var stopLossError = item.Row.Cells[30, true].ToolTip != null;
+                var takeProfitError = item.Row.Cells[31, true].ToolTip != null;
+                var stopLossOffsetError = item.Row.Cells[32, true].ToolTip != null;
+                var takeProfitOffsetError = item.Row.Cells[33, true].ToolTip != null;
+
+                var account = _app.FeatureFlags.Accounts().GetByName(item.Order.GetAccountName());
+                if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
+                    ((DataCacheBusinessObject) account).DataCache.ClientPermissions() != null)
+                {
+                    var isAllowedStops = ((DataCacheBusinessObject) account).DataCache.ClientPermissions().IsAllowed("FUNCTION_SLTP", account);
+                    stopLossAllowed = Utils.IsStopLossAllowed(item.GetCurrentInstrument(), account) && isAllowedStops;
+                    takeProfitAllowed = Utils.IsTakeProfitAllowed(item.GetCurrentInstrument(), account) && isAllowedStops;
+                }
+
+                SetCellEditable(item, 30, stopLossAllowed || stopLossError);
+                SetCellEditable(item, 38, stopLossAllowed && Utils.IsStopLimitEnabled());
+                SetCellEditable(item, 31, takeProfitAllowed || takeProfitError);
+                SetCellEditable(item, 32, stopLossAllowed || stopLossOffsetError);
+                SetCellEditable(item, 39, stopLossAllowed && Utils.IsStopLimitEnabled());
+                SetCellEditable(item, 33, takeProfitAllowed || takeProfitOffsetError);
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex);
+            }
+        }
+
+        /// <summary>
+        /// The trailing-stop checkbox (16) is enabled only when a stop-loss value is set and
+        /// trailing is allowed. When that check fails and isForOrderType is false, trailing is
+        /// turned off on the order. isForOrderType switches the test to whether the route allows
+        /// both 10034 and 10073.
+        /// </summary>
+        private bool UpdateTrailingStopEnabled(BasketOrderItem item, bool isForOrderType)
+        {
+            try
+            {
+                var session = Core2.AppContext.AppSession();
+                if (session.FeatureFlags == null || session.FeatureFlags.DCache == null || !session.FeatureFlags.DCache.IsLoaded())
+                {
+                    return false;
+                }
+
+                if (item == null || item.Order == null)
+                {
+                    return false;
+                }
+
+                var solvedOrderType = false;
+                var instrument = ((InstrumentCache) session.FeatureFlags.Instruments()).GetByDescription(item.Order.GetInstrumentDescription());
+                if (instrument != null && ((CachedInstrument) instrument).DataCache != null)
+                {
+                    var routeName = InstrumentFormatter.NormalizeRouteName(item.Order.GetInstrumentDescription().RouteName);
+                    Route route = ((CachedInstrument) instrument).DataCache.Routes().GetRoute(routeName);
+                    if (route != null)
+                    {
+                        solvedOrderType = route.IsAllowableOrderType(10034) && route.IsAllowableOrderType(10073);
+                    }
+                }
+
+                bool trailingAllowed;
+                var account = session.FeatureFlags.Accounts().GetByName(item.Order.GetAccountName());
+                if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
+                    ((DataCacheBusinessObject) account).DataCache.ClientPermissions() != null)
+                {
+                    trailingAllowed = ((DataCacheBusinessObject) account).DataCache.ClientPermissions().IsAllowed("FUNCTION_TRAILING_STOP", account);
+                }
+                else
+                {
+                    // With no account-level permissions, the session-wide flag decides.
+                    trailingAllowed = session.FeatureFlags.IsAllowed("FUNCTION_TRAILING_STOP", null);
+                }
+
+                var isEditable = (isForOrderType && solvedOrderType) || (!isForOrderType && trailingAllowed);
+
+                var spreadMode = item.Order.StopsSettings != null && item.Order.StopsSettings.SlValue != -1d && isEditable;
+
+                SetCellEditable(item, 16, spreadMode);
+                if (!isForOrderType && !spreadMode)
+                {
+                    item.Order.SetTrailingStop(false);
+                }
+
+                return isEditable;
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Applies an edited cell value to its order, then restyles the cells it affects. The
+        /// finally block refreshes the row even after a failure or an early return. After a row
+        /// removal the item's Row is expected to be null, which skips that refresh.
+        /// </summary>
+        protected virtual void list2_AfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+        {
+            var basketItem = item as BasketOrderItem;
+            if (basketItem == null)
+            {
+                return;
+            }
+
+            try
+            {
+                var order = basketItem.Order;
+                if (order.GetInstrument() != null && order.GetInstrument().isOptionSymbol())
+                {
+                    var optionInstrument = order.GetInstrument();
+                    var expDate = optionInstrument.ExpDate;
+                    Utils.UpdateOptionChain(optionInstrument, order.GetStrikePrice(), expDate.Month, expDate.Year, expDate.Day,
+                                            (double) order.GetUnderlyingPrice(), order.GetOptionKind());
+                }
+
+                switch (index)
+                {
+                    case 0:
+                        order.SetSelected((bool) value);
+                        break;
+                    case 1:
+                        if (value == null)
+                        {
+                            value = "";
+                        }
+
+                        string accountName;
+                        if (value is List<Account> collection)
+                        {
+                            accountName = Account.GetAccountsNames(collection);
+                        }
+                        else
+                        {
+                            accountName = (string) value;
+                        }
+
+                        // Clearing the account removes the whole row.
+                        if (accountName.Trim().Length == 0)
+                        {
+                            basketItem.Dispose();
+                            _tradeList2.RemoveRow(basketItem.ItemId);
+                            return;
+                        }
+
+                        order.SetAccountName(accountName);
+                        try
+                        {
+                            var account = _app.FeatureFlags.Accounts().GetByName(accountName);
+                            var instruments = (InstrumentCache) Core2.AppContext.AppSession().FeatureFlags.Instruments();
+                            // The symbol is dropped when the new account's cache does not know it
+                            // but does have subscribed symbols. The cast throws for an unknown
+                            // account, and that is swallowed below.
+                            if (((DataCacheBusinessObject) account).DataCache != null && instruments.GetByDescription(basketItem.InstrumentInfo) == null &&
+                                ((DataCacheBusinessObject) account).DataCache.Routes().GetSubscribedSymbols().Length != 0)
+                            {
+                                order.SetInstrumentDescription(null);
+                            }
+
+                            UpdateGridViewRow(34, basketItem.Row);
+                            UpdateGridViewRow(40, basketItem.Row);
+                            UpdateStopsEditable(basketItem);
+                        }
+                        catch
+                        {
+                        }
+
+                        break;
+                    case 2:
+                        if (value == null)
+                        {
+                            value = "";
+                        }
+
+                        var instrumentInfo = value as InstrumentDescription;
+                        // A value that is not an InstrumentDescription removes the row; null is
+                        // first turned into "" for this reason.
+                        if (instrumentInfo == null)
+                        {
+                            basketItem.Dispose();
+                            _tradeList2.RemoveRow(basketItem.ItemId);
+                            return;
+                        }
+
+                        order.SetInstrumentDescription(instrumentInfo);
+                        // -1 means no TIF. A new symbol takes the first applicable TIF, or loses
+                        // its TIF when none applies.
+                        if (order.GetTif() == -1)
+                        {
+                            var tifs = BasketOrderItem.GetApplicableTifs(order);
+                            if (tifs.Count > 0)
+                            {
+                                order.SetTif(tifs[0]);
+                            }
+                        }
+                        else if (BasketOrderItem.GetApplicableTifs(order).Count == 0)
+                        {
+                            order.SetTif(-1);
+                        }
+
+                        UpdateGridViewRow(basketItem.Row);
+                        UpdateLinkedEditable(basketItem);
+                        UpdateStopsEditable(basketItem);
+                        break;
+                    case 3:
+                        // All three sides are listed here, while the cell's drop-down in
+                        // UpdateGridViewRow offers only the first two.
+                        var sides = new List<Utils.ComboItem>
+                                    {
+                                        new Utils.ComboItem(Localizer.GetString("general.trading." + AppTitles.SideToString(10000)), 10000),
+                                        new Utils.ComboItem(Localizer.GetString("general.trading." + AppTitles.SideToString(10001)), 10001),
+                                        new Utils.ComboItem(Localizer.GetString("general.trading." + AppTitles.SideToString(10002)), 10002)
+                                    };
+                        if (value != null && value is string)
+                        {
+                            for (var i = 0; i < sides.Count; i++)
+                            {
+                                if (sides[i].ToString() == (string) value)
+                                {
+                                    order.SetSide((int) sides[i].value);
+                                    basketItem.fireUpdate();
+                                }
+                            }
+                        }
+
+                        break;
+                    case 4:
+                        order.SetBaseQuantity((double) value);
+                        basketItem.fireUpdate();
+                        break;
+                    case 5:
+                        var comboItems = new List<Utils.ComboItem>();
+                        var orderTypes = AccountFilterEvaluator.GetAllowedOrderTypes(order.GetAccount(), order.GetInstrument(), false, true,
+                                                                                     OrderEntryPanelKind.Default);
+                        for (var i = 0; i < orderTypes.Count; i++)
+                        {
+                            comboItems.Add(new Utils.ComboItem(OrderTypeText.GetName(orderTypes[i], null), orderTypes[i]));
+                        }
+
+                        for (var i = 0; i < comboItems.Count; i++)
+                        {
+                            if (comboItems[i].ToString() == (string) value)
+                            {
+                                order.SetOrderType((int) comboItems[i].value);
+                                break;
+                            }
+                        }
+
+                        // A new order type resets the price. For types 10033 and the normal type
+                        // it becomes the bid (for side 10001) or the ask; for 10034 it becomes an
+                        // offset of 0.1 in point mode or 1 otherwise; with no quote it becomes 0.
+                        if (order.GetInstrument() != null && order.GetInstrument().LastQuote != null)
+                        {
+                            if (OrderExecutionHelper.IsNormal(order.GetOrderType()) || order.GetOrderType() == 10033)
+                            {
+                                order.SetPrice(order.GetSide() == 10001
+                                                   ? order.GetInstrument().LastQuote.BidSpread(order.GetAccount(), order.GetInstrument(), true)
+                                                   : order.GetInstrument().LastQuote.AskSpread(order.GetAccount(), order.GetInstrument(), true));
+                            }
+                            else if (order.GetOrderType() == 10034)
+                            {
+                                order.SetPrice(PriceCalculator.GetDefaultOffsetMode(order.GetInstrument()) == OffsetModeView.Points ? 0.1 : 1d);
+                            }
+                        }
+                        else
+                        {
+                            order.SetPrice(0d);
+                        }
+
+                        UpdateLinkedEditable(basketItem);
+                        basketItem.fireUpdate();
+                        UpdateGridViewRow(basketItem.Row);
+                        try
+                        {
+                            UpdateTrailingStopEnabled(basketItem, false);
+                        }
+                        catch (Exception ex)
+                        {
+                            Utils.ProcessException(ex);
+                        }
+
+                        break;
+                    case 6:
+                        order.SetPrice((double) value);
+                        basketItem.fireUpdate();
+                        break;
+                    case 10:
+                        if (order.GetInstrument() != null)
+                        {
+                            // The cell shows units when not calculating in sums, so the value is
+                            // divided back to lots. For example, 50 with a LotSize of 10 stores 5.
+                            // Max quantity is reset to match, and the column 29 limits follow the
+                            // 10% rule from UpdateGridViewRow.
+                            order.SetQuantity(!_app.CurrentSessionSettings().CalculateInSum()
+                                                  ? (double) value / order.GetInstrument().LotSize
+                                                  : (double) value);
+                            order.SetMaxQuantity(order.GetQuantity());
+                            var quantityStyle = basketItem.Row.Cells[29, true].Style;
+                            quantityStyle.MaxValue = (decimal) order.GetQuantity();
+                            quantityStyle.MinValue = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / quantityStyle.Step) * quantityStyle.Step;
+                        }
+
+                        break;
+                    case 11:
+                        if (basketItem.Row.Cells[11, true].Style.Editable)
+                        {
+                            var tifItems = new List<Utils.ComboItem>();
+                            for (var i = 0; i < AppTitles.AllTifs.Length; i++)
+                            {
+                                tifItems.Add(new Utils.ComboItem(Localizer.GetString("property." + AppTitles.TifToString(AppTitles.AllTifs[i])),
+                                                                 AppTitles.AllTifs[i]));
+                            }
+
+                            for (var i = 0; i < tifItems.Count; i++)
+                            {
+                                if (tifItems[i].ToString() == (string) value)
+                                {
+                                    order.SetTif((int) tifItems[i].value);
+                                }
+                            }
+
+                            // GTD-style TIFs ask for a date; a cancelled dialog gives a null
+                            // value, and reading .Value then throws.
+                            if (order.GetTif() == 11003 || order.GetTif() == 11005)
+                            {
+                                var showTime = Core2.AppContext.AppSession().FeatureFlags.IsAllowed("FUNCTION_SHOW_TIME_FOR_GTD", null) ||
+                                               order.GetTif() == 11005;
+                                var selectedDate = order.GetExpireTime() != DateTime.MinValue
+                                                       ? order.GetExpireTime()
+                                                       : Utils.GetServerNow();
+                                var enabled = true;
+                                var info = Localizer.GetString("screen.DaySelector.SpecifyDate");
+                                var caption = Localizer.GetString("screen.DaySelector.GTDDate");
+                                var isShowIcon = true;
+                                var date = DaySelector.Show(selectedDate, enabled, info, caption, null, isShowIcon, null, showTime);
+                                order.SetExpireTime(date.Value);
+                            }
+
+                            var tifs = BasketOrderItem.GetApplicableTifs(order);
+                            var strItems = new string[tifs.Count];
+                            for (var k = 0; k < tifs.Count; k++)
+                            {
+                                var s = string.Empty;
+                                // The chosen TIF's entry shows its expiry: only the date for
+                                // 11003, date and time for 11005.
+                                if (tifs[k] == 11003 && order.GetTif() == 11003)
+                                {
+                                    s = " " + order.GetExpireTime().ToShortDateString();
+                                }
+                                else if (tifs[k] == 11005 && order.GetTif() == 11005)
+                                {
+                                    s = " " + order.GetExpireTime();
+                                }
+
+                                strItems[k] = Localizer.GetString("property." + AppTitles.TifToString(tifs[k])) + s;
+                            }
+
+                            basketItem.Row.Cells[11, true].Style.Items = new List<string>(strItems);
+                            basketItem.fireUpdate();
+                        }
+
+                        break;
+                    case 16:
+                        order.SetTrailingStop((bool) value);
+                        if (order.StopsSettings != null)
+                        {
+                            bool useOffset;
+                            // Turning trailing on, or having no current stop, resets the stop loss
+                            // to a default offset. Otherwise the existing kind is kept: a default
+                            // price stop, or a default offset when offset stops are on.
+                            if (!order.IsTrailingStop() && (order.StopsSettings.IsOffsetMode() || order.StopsSettings.IsPriceMode()))
+                            {
+                                useOffset = order.StopsSettings.IsOffsetMode() && Utils.UseOffsetStops();
+                            }
+                            else
+                            {
+                                useOffset = true;
+                            }
+
+                            if (useOffset)
+                            {
+                                order.StopsSettings.SlValue = order.GetDefaultSlOffset();
+                                order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : OrderSide.Offset;
+                            }
+                            else
+                            {
+                                order.StopsSettings.SlValue = order.GetDefaultSlPrice();
+                                order.StopsSettings.SlMode = OrderSide.Price;
+                            }
+
+                            UpdateGridViewRow(30, basketItem.Row);
+                            UpdateGridViewRow(38, basketItem.Row);
+                            UpdateGridViewRow(32, basketItem.Row);
+                            UpdateGridViewRow(39, basketItem.Row);
+                            basketItem.fireUpdate();
+                        }
+
+                        break;
+                    case 17:
+                        if (order.GetInstrument() != null && order.GetOrderType() == 10034)
+                        {
+                            // For type 10034 this cell holds the trailing offset, converted from
+                            // ticks to price units when the offset view is in ticks. For example,
+                            // 5 ticks with a point size of 0.01 stores 500.
+                            var stopValue = (double) value;
+                            order.SetPrice(Utils.StopOffsetMode == OffsetModeView.Ticks ? stopValue / order.GetInstrument().PointSize : stopValue);
+                        }
+                        else
+                        {
+                            order.SetStopPrice((double) value);
+                        }
+
+                        basketItem.fireUpdate();
+                        break;
+                    case 19:
+                        // Charge edits clear the default instrument and restore the quantity, so
+                        // quantity is recomputed from the new charge.
+                        order.SetDefaultInstrument(null);
+                        if (value.ToString() == AppTitles.ChargeTypeToString(1))
+                        {
+                            order.SetChargeType(1);
+                        }
+                        else if (value.ToString() == AppTitles.ChargeTypeToString(0))
+                        {
+                            order.SetChargeType(0);
+                        }
+
+                        order.RestoreQuantity();
+                        basketItem.fireUpdate();
+                        break;
+                    case 20:
+                        if (decimal.TryParse(value.ToString(), out var commission))
+                        {
+                            order.SetDefaultInstrument(null);
+                            order.SetCommission(commission);
+                            order.RestoreQuantity();
+                            basketItem.fireUpdate();
+                        }
+
+                        break;
+                    case 21:
+                        if (DateTime.TryParse(value.ToString(), out var chargeDate))
+                        {
+                            order.SetDefaultInstrument(null);
+                            order.SetExpireTime(chargeDate);
+                            order.RestoreQuantity();
+                            basketItem.fireUpdate();
+                        }
+
+                        break;
+                    case 22:
+                        if (value != null && !string.IsNullOrEmpty(value as string))
+                        {
+                            var modeItems = new List<Utils.ComboItem>();
+                            for (var k = 0; k < order.PriceModes.Length; k++)
+                            {
+                                var key = "property." + order.PriceModes[k];
+                                if (!Localizer.IsHiddenKey(key))
+                                {
+                                    modeItems.Add(new Utils.ComboItem(Localizer.GetString(key), order.PriceModes[k]));
+                                }
+                            }
+
+                            for (var k = 0; k < modeItems.Count; k++)
+                            {
+                                if (modeItems[k].ToString() == (string) value)
+                                {
+                                    order.SetPriceMode((string) modeItems[k].value);
+                                    UpdatePriceModeEditable(basketItem, _tradeList2, item);
+                                    SetCellEditable(item, 23, order.GetPriceMode() != order.PriceModes[0]);
+                                    basketItem.fireUpdate();
+                                }
+                            }
+                        }
+
+                        break;
+                    case 23:
+                        if (double.TryParse(value.ToString(), out var priceOffset))
+                        {
+                            order.SetPriceOffset(order.GetInstrument() != null && Utils.StopOffsetMode == OffsetModeView.Ticks
+                                                     ? priceOffset / order.GetInstrument().PointSize
+                                                     : priceOffset);
+                            UpdatePriceModeEditable(basketItem, _tradeList2, item);
+                            basketItem.fireUpdate();
+                        }
+
+                        break;
+                    case 24:
+                        if (value != null && !string.IsNullOrEmpty(value as string))
+                        {
+                            order.SetUserComment((string) value);
+                            basketItem.fireUpdate();
+                        }
+
+                        break;
+                    case 29:
+                        if (order.GetInstrument() != null)
+                        {
+                            order.SetMaxQuantity(!_app.CurrentSessionSettings().CalculateInSum()
+                                                     ? (double) value / order.GetInstrument().LotSize
+                                                     : (double) value);
+                        }
+
+                        break;
+                    case 30:
+                        var stopLoss = (double) value;
+                        // A non-zero stop loss sets a price stop. When stop-limit is enabled, the
+                        // limit price is derived from the default offset, not from the entered
+                        // price. Zero clears the stop and its limit (NaN).
+                        if (stopLoss != 0d)
+                        {
+                            if (!order.StopsSettings.IsStopLimit())
+                            {
+                                order.StopsSettings.StopLimitValue = order.GetDefaultSlLimit();
+                            }
+
+                            order.StopsSettings.SlMode = OrderSide.Price;
+                            order.StopsSettings.SlValue = stopLoss;
+                            if (Utils.IsStopLimitEnabled() && order.StopsSettings.IsStopLimit())
+                            {
+                                order.StopsSettings.StopLimitValue = PriceCalculator.CalculateStopLimitPrice(order.GetInstrument(), order.GetSide() == 10000,
+                                                                                                             order.GetOpenPrice(), order.GetDefaultSlOffset(),
+                                                                                                             (double) Utils.DefaultStopLimitOffset,
+                                                                                                             OrderSide.Offset);
+                            }
+                        }
+                        else
+                        {
+                            order.StopsSettings.SlMode = OrderSide.Price;
+                            order.StopsSettings.SlValue = order.StopsSettings.StopLimitValue = double.NaN;
+                        }
+
+                        if (!order.StopsSettings.IsStopLimit())
+                        {
+                            UpdateGridViewRow(30, basketItem.Row);
+                        }
+
+                        UpdateGridViewRow(32, basketItem.Row);
+                        UpdateGridViewRow(38, basketItem.Row);
+                        UpdateGridViewRow(39, basketItem.Row);
+                        basketItem.fireUpdate();
+                        break;
+                    case 38:
+                        // A stop-limit price replaces the stop with the default stop price; on a
+                        // trailing order, or with 0, it clears both instead.
+                        if ((double) value != 0d && !order.IsTrailingStop())
+                        {
+                            order.StopsSettings.StopLimitValue = (double) value;
+                            order.StopsSettings.SlValue = order.GetDefaultSlPrice();
+                            order.StopsSettings.SlMode = OrderSide.Price;
+                        }
+                        else
+                        {
+                            order.StopsSettings.SlMode = OrderSide.Price;
+                            order.StopsSettings.SlValue = order.StopsSettings.StopLimitValue = double.NaN;
+                        }
+
+                        UpdateGridViewRow(30, basketItem.Row);
+                        UpdateGridViewRow(32, basketItem.Row);
+                        UpdateGridViewRow(38, basketItem.Row);
+                        UpdateGridViewRow(39, basketItem.Row);
+                        basketItem.fireUpdate();
+                        break;
+                    case 31:
+                        // Zero clears the take profit (NaN).
+                        order.StopsSettings.TpValue = (double) value == 0d ? double.NaN : (double) value;
+                        order.StopsSettings.TpMode = OrderSide.Price;
+                        UpdateGridViewRow(31, basketItem.Row);
+                        UpdateGridViewRow(33, basketItem.Row);
+                        basketItem.fireUpdate();
+                        break;
+                    case 32:
+                        var stopLossOffset = (double) value;
+                        // The offset is stored in the mode the stop settings already use; trailing
+                        // orders get a Trailing mode and no stop limit.
+                        if (stopLossOffset != 0d)
+                        {
+                            order.StopsSettings.StopLimitValue = order.IsTrailingStop() ? double.NaN : order.GetDefaultSlLimitOffset();
+                            var defaultMode = PriceCalculator.GetDefaultOffsetMode(order.GetInstrument());
+                            var offsetMode = PriceCalculator.GetSlOffsetMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
+                            order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToStopMode(offsetMode);
+                            order.StopsSettings.SlValue = PriceCalculator.ToOffsetValue(stopLossOffset, order.GetInstrument(), offsetMode);
+                            if (Utils.IsStopLimitEnabled() && order.StopsSettings.IsStopLimit() && !order.IsTrailingStop())
+                            {
+                                order.StopsSettings.StopLimitValue = Utils.DefaultStopLimitOffset;
+                            }
+                        }
+                        else
+                        {
+                            order.StopsSettings.SlMode = OrderSide.Price;
+                            order.StopsSettings.SlValue = order.StopsSettings.StopLimitValue = double.NaN;
+                        }
+
+                        UpdateGridViewRow(30, basketItem.Row);
+                        UpdateGridViewRow(32, basketItem.Row);
+                        UpdateGridViewRow(38, basketItem.Row);
+                        UpdateGridViewRow(39, basketItem.Row);
+                        basketItem.fireUpdate();
+                        break;
+                    case 39:
+                        // Setting a stop-limit offset also resets the stop loss to the default
+                        // offset.
+                        order.StopsSettings.SlValue = order.GetDefaultSlOffset();
+                        var stopLimitOffset = (double) value;
+                        var defaultStopMode = PriceCalculator.GetDefaultOffsetMode(order.GetInstrument());
+                        var stopOffsetMode = PriceCalculator.GetSlOffsetMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultStopMode);
+                        order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToStopMode(stopOffsetMode);
+                        order.StopsSettings.StopLimitValue = order.IsTrailingStop()
+                                                                 ? double.NaN
+                                                                 : PriceCalculator.ToOffsetValue(stopLimitOffset, order.GetInstrument(), stopOffsetMode);
+                        UpdateGridViewRow(30, basketItem.Row);
+                        UpdateGridViewRow(32, basketItem.Row);
+                        UpdateGridViewRow(38, basketItem.Row);
+                        UpdateGridViewRow(39, basketItem.Row);
+                        basketItem.fireUpdate();
+                        break;
+                    case 33:
+                        var takeProfitOffset = (double) value;
+                        if (takeProfitOffset != 0d)
+                        {
+                            var defaultMode = PriceCalculator.GetDefaultOffsetMode(order.GetInstrument());
+                            var offsetMode = PriceCalculator.GetTpOffsetMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
+                            order.StopsSettings.TpMode = PriceCalculator.ToStopMode(offsetMode);
+                            order.StopsSettings.TpValue = PriceCalculator.ToOffsetValue(takeProfitOffset, order.GetInstrument(), offsetMode);
+                        }
+                        else
+                        {
+                            order.StopsSettings.TpMode = OrderSide.Price;
+                            order.StopsSettings.TpValue = double.NaN;
+                        }
+
+                        UpdateGridViewRow(31, basketItem.Row);
+                        UpdateGridViewRow(33, basketItem.Row);
+                        basketItem.fireUpdate();
+                        break;
+                    case 34:
+                        order.ProductType = (ProductType) value;
+                        break;
+                    case 40:
+                        order.SetLeverage((short) value);
+                        break;
+                    case 41:
+                        order.SetFee((double) value);
+                        UpdateGridViewRow(41, basketItem.Row);
+                        basketItem.fireUpdate();
+                        break;
+                }
+
+                // Account and symbol changes alter lot limits, so the basket total bounds are
+                // recomputed.
+                if (index == 1 || index == 2)
+                {
+                    UpdateMaximalAmount();
+                }
+
+                _searchBar.RefreshList();
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex);
+            }
+            finally
+            {
+                if (_tradeList2 != null && basketItem.Row != null)
+                {
+                    basketItem.Row.RefreshColumns(basketItem);
+                    _tradeList2.RefreshAlerts();
+                    _tradeList2.RequestRepaint();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The price cell (6) and stop cell (17) are editable only in the first price mode and for
+        /// the order type that uses them; Recalculate runs first so the order reflects the new
+        /// mode.
+        /// </summary>
+        private void UpdatePriceModeEditable(BasketOrderItem basketItem, QuickTable quickTable, GridItem item)
+        {
+            if (basketItem == null || quickTable == null || item == null)
+            {
+                return;
+            }
+
+            var order = basketItem.Order;
+            order.Recalculate();
+            SetCellEditable(item, 6, order.GetPriceMode() == order.PriceModes[0] && OrderExecutionHelper.IsNormal(order.GetOrderType()));
+            SetCellEditable(item, 17, order.GetPriceMode() == order.PriceModes[0] && order.GetOrderType() == 10073);
+        }
+
+        /// <summary>
+        /// Lots/units display changed: the stop price, stop offset and price offset columns are
+        /// restyled for every row.
+        /// </summary>
+        public override void UpdateSettings(bool showLots)
+        {
+            base.UpdateSettings(showLots);
+            if (_tradeList2 == null)
+            {
+                return;
+            }
+
+            foreach (TableRow row in _tradeList2.Rows)
+            {
+                UpdateGridViewRow(17, row);
+                UpdateGridViewRow(18, row);
+                UpdateGridViewRow(23, row);
+            }
+
+            _tradeList2.UpdateAllItems(false);
+            _tradeList2.ProcessUpdates();
+        }
+
+        private void AddItemRow(BasketOrderItem item)
+        {
+            try
+            {
+                // The row limit blocks new rows quietly, with no message.
+                if (_tradeList2 == null || !Application2.CanAddRow(ToString(), _tradeList2))
+                {
+                    return;
+                }
+
+                var row = _tradeList2.GetOrCreateRow(item);
+                UpdateGridViewRow(row);
+            }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex);
+            }
+        }
+
+        private void OnAfterButtonItem(GridItem item, int index)
+        {
+            // Column 13 places just this row's order, and the row becomes _placingItem for status
+            // messages. Column 25 removes the row.
+            if (index == 13 && item is BasketOrderItem orderItem)
+            {
+                _placingItem = orderItem;
+                _basketService.SubmitOrders(new List<BasketOrder2> {orderItem.Order}, null, PlacedFrom.Basket);
+            }
+            else if (index == 25)
+            {
+                var removedItem = (BasketOrderItem) item;
+                removedItem.Dispose();
+                _tradeList2.RemoveRow(removedItem.ItemId);
+                UpdateMaximalAmount();
+                _searchBar.RefreshList();
+            }
+
+            _tradeList2?.ProcessUpdates();
+        }
+
+        /// <summary>
+        /// Ctrl+C copies clones of the selected orders; Ctrl+V adds fresh clones of that copy each
+        /// time, so one copy can be pasted many times without rows sharing order objects.
+        /// </summary>
+        public void HandleCopyPaste(object sender, PreviewKeyDownEventArgs e)
+        {
+            if (e.Control)
+            {
+                if (e.KeyCode == Keys.C)
+                {
+                    _copiedOrders.Clear();
+                    for (var i = 0; i < _tradeList2.SelectedRows.Count; i++)
+                    {
+                        var item = (BasketOrderItem) _tradeList2.SelectedRows[i];
+                        if (item.Order != null)
+                        {
+                            var clonedOrder = new BasketOrder2(item.Order.GetInstrument(), Core2.AppContext.AppSession());
+                            item.Order.CopyTo(clonedOrder);
+                            _copiedOrders.Add(clonedOrder);
+                        }
+                    }
+
+                    return;
+                }
+
+                if (e.KeyCode == Keys.V && _copiedOrders.Count > 0)
+                {
+                    for (var i = 0; i < _copiedOrders.Count; i++)
+                    {
+                        // Built without an instrument; CopyTo supplies it. The default instrument
+                        // is cleared and the quantity restored after the row is added.
+                        var clonedOrder = new BasketOrder2((TradableInstrument) null, Core);
+                        _copiedOrders[i].CopyTo(clonedOrder);
+                        AddBasketOrderToTable(clonedOrder);
+                        clonedOrder.SetDefaultInstrument(null);
+                        clonedOrder.RestoreQuantity();
+                    }
+
+                    _searchBar.RefreshList();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Accepts only BasketOrder2; any other object is ignored.
+        /// </summary>
+        public void AddBasketOrderFromItem(object item)
+        {
+            if (item is BasketOrder2 basketOrder)
+            {
+                OnCreateBasketOrder(basketOrder);
+            }
+        }
+    }
+}

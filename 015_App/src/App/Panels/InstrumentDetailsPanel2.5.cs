@@ -1,0 +1,526 @@
+using Resources;
+using Fees;
+using Controls2;
+using Microsoft.Win32;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.cache.Comissions;
+using com.TalnoNor.Trading.cache.history;
+using com.TalnoNor.Trading.cache.Instruments;
+using com.TalnoNor.Trading.controls.panels;
+using com.TalnoNor.Trading.controls.panels.PanelValues;
+using com.TalnoNor.Trading.DockPanels;
+using com.TalnoNor.Trading.util;
+using LorbeVik.Cache.Instruments;
+using EnumHelper;
+using System.Runtime.CompilerServices;
+using LorbeVik.Cache;
+using com.TalnoNor.Trading.handler;
+using Core2;
+using TradeGraphics;
+using Instruments2;
+using InstrumentLists;
+using MarketDepth;
+
+namespace App.Panels
+{
+    [ScreenName("InstrumentDetailsPanel")]
+    public partial class InstrumentDetailsPanel2 : VerticalApplicationPanel, ILocalizable, IThemeable, OffsetMode.IQuoteListener, IDetailsPanelProvider
+    {
+        #region VerticalPanelDataProvider
+        /// <summary>
+        /// Maps one details-panel row key to its display text for the shown instrument, account and
+        /// product type. Plain keys are matched first, then the margin, leverage, commission, swap
+        /// and additional-info keys, and anything left over is treated as a session period key. Any
+        /// exception is logged and the row shows an empty string, so a bad key or missing data
+        /// never breaks the panel.
+        /// </summary>
+        static string GetDetailValue(string key, VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett, ProductType productType)
+        {
+            try
+            {
+                var instrument = VerticalPanelDataProvider.DataObject as TradingInstrument;
+                var account = VerticalPanelDataProvider.Account;
+                if (instrument == null)
+                    return string.Empty;
+
+                if (key == KeySymbol)
+                    return instrument.DisplayName;
+                if (key == KeyDescription)
+                    return instrument.Description ?? string.Empty;
+                else if (key == KeyIssuer)
+                    return instrument.Issuer;
+                else if (key == KeySourceSymbol)//SourceSymbolName
+                    return instrument.SourceName;
+                else if (key == KeyTradingExchange)
+                    return instrument.TradingExchange;
+                else if (key == KeyMarketDataExchange)//MarketDataExchangeName
+                    return instrument.MarketDataExchange;
+                else if (key == KeyInstrumentType)
+                    return Utils.GetInstrumentTypeName(instrument);
+                else if (key == KeyBondType)
+                    return InstrumentFormatter.FormatBondType(instrument.BondType);
+                else if (key == KeyBondSubType)//BondSubType
+                    return InstrumentFormatter.FormatBondType(instrument.BondSubType);
+                else if (key == KeyFractionalTypes)//FractionalTypes
+                    return Localizer.GetString(EnumText.GetTextKey(instrument.FractionalTypes.GetValueOrDefault()));
+                else if (key == KeyBaseInstrument)//BaseInstrument
+                    return instrument.ForwardBaseInstrument != null ? instrument.ForwardBaseInstrument.ShortName : "";
+                else if (key == KeyDeliveryMethod)//DeliveryMethod
+                    return instrument.DeliveryMethod == DeliveryMethodType.Physically ? Localizer.GetString("InstrumentDetailsPanel.Physically") : Localizer.GetString("InstrumentDetailsPanel.Cash");
+                else if (key == KeyContractMonthDate)//ContractMonthDate
+                    return GetShortTradeDate(instrument.ContractMonthDate, instrument, SessionDirection.UTC, sett);
+                else if (key == KeyFirstTradeDate)//FirstTradeDate
+                    return instrument.FirstTradeDate == DateTime.MinValue
+                        ? string.Empty : GetShortTradeDate(instrument.FirstTradeDate, instrument, SessionDirection.None, sett);
+                else if (key == KeyLastTradeDate)//LastTradeDate
+                    return instrument.LastTradeDate != default 
+                        ? GetShortTradeDate(instrument.LastTradeDate, instrument, SessionDirection.UTC, sett) : "---";
+                else if (key == KeyNoticeDate)//NoticeDate
+                    return instrument.NoticeDate == DateTime.MinValue
+                        ? string.Empty : GetShortTradeDate(instrument.NoticeDate, instrument, SessionDirection.UTC, sett);
+                else if (key == KeySettlementDate)//SettlementDate
+                    return GetShortTradeDate(instrument.SettlementDate, instrument, SessionDirection.UTC, sett);
+                else if (key == KeyAutoCloseDate)//AutoCloseDate
+                    return GetShortTradeDate(instrument.AutoCloseDate, instrument, SessionDirection.UTC, sett);
+                else if (key == KeyStrikePrice)//StrikePrice
+                    return instrument.StrikePrice.ToString();
+                else if (key == KeyTradingBalance)//TradingBalance
+                    return instrument.TradingBalance == 254 ? Localizer.GetString("InstrumentDetailsPanel.immediate") :
+                        instrument.TradingBalance == 255 ? Localizer.GetString("InstrumentDetailsPanel.T+0") :
+                        "T + " + instrument.TradingBalance;
+                else if (key == KeyMaturityDate)//MaturityDate
+                    return instrument.MaturityDate != default 
+                        ? GetShortTradeDate(instrument.MaturityDate, instrument, SessionDirection.UTC, sett) : "---";
+                else if (key == KeyFaceValue)
+                    return instrument.FaceValue.ToString();
+                else if (key == KeyCouponRate)//CouponRate
+                    return instrument.CouponRate.ToString() + " %";
+                else if (key == KeyCouponCycle)
+                {
+                    return GetCouponCycleText(instrument.CouponCycle);
+                }
+                else if (key == KeyYieldRate)//YieldRate
+                    return instrument.YieldRate.ToString() + " %";
+                else if (key == KeyAccruedInterest)
+                    return instrument.formatPrice(instrument.AccruedInterest, includeSign: true) +
+                        " " + instrument.Exp2;
+                else if (key == KeyDaysPerMonth)
+                    return Localizer.GetString(EnumText.GetTextKey(instrument.DaysPerMonth));
+                else if (key == KeyDaysPerYear)
+                    return Localizer.GetString(EnumText.GetTextKey(instrument.DaysPerYear));
+                else if (key == KeyPreviousCouponDate)
+                    return instrument.CouponDatePrevUTC != default ? sett.ConvertFromUtc(instrument.CouponDatePrevUTC, ((CachedInstrument)instrument).DataCache).ToShortDateString() : "---";
+                else if (key == KeyNextCouponDate)
+                    return instrument.CouponDateNextUTC != default ? sett.ConvertFromUtc(instrument.CouponDateNextUTC, ((CachedInstrument)instrument).DataCache).ToShortDateString() : "---";
+                else if (key == KeyCurrency)
+                    return instrument.Exp1;
+                else if (key == KeyYield)//Yield
+                    return instrument.YieldRate.ToString() + " %";
+                else if (key == KeyIsin)
+                    return instrument.ISIN;
+                else if (key == KeyCategory)
+                    return InstrumentList.GetCategoryText(instrument);
+                else if (key == KeySubCategory)
+                    return InstrumentList.GetSubCategoryText(instrument);
+                else if (key == KeyExerciseStyle)
+                    return Localizer.GetString(EnumText.GetTextKey(instrument.ExerciseStyle.Value));
+                else if (key == KeySessionInfo)
+                    return InstrumentFormatter.GetSessionInfoText(instrument, sett);
+                else if (key == KeyAllowedOperations)
+                {
+                    string centers = GetAllowedOperationsText(instrument, sett);
+                    return !string.IsNullOrEmpty(centers) ? centers : Localizer.GetString("panel.watchlist.cell.Not allow");
+                }
+                else if (key == KeyAllowedOrderTypes)
+                {
+                    string centers = GetAllowedOrderTypesText(instrument, sett);
+                    return !string.IsNullOrEmpty(centers) ? centers : Localizer.GetString("panel.watchlist.cell.Not allow");
+                }
+                else if (key == KeyTradingType) // TradingType
+                {
+                    var productTypes = RiskPlan.GetAvailableProductTypes(account, instrument);
+                    if (productTypes.Count == 2)
+                        return string.Format("{0}/{1}", InstrumentFormatter.GetProductTypeName(instrument, productTypes[0]), InstrumentFormatter.GetProductTypeName(instrument, productTypes[1]));
+                    else
+                        return productTypes.Count > 0 ? InstrumentFormatter.GetProductTypeName(instrument, productTypes[0]) : string.Empty;
+                }
+                else if (key == KeyDeliveryStatus) // Delivery status
+                {
+                    // The delivery status only means something once the last trade date has
+                    // passed. Until then the row shows "---".
+                    return instrument.LastTradeDate < Utils.GetServerTime() ? GetDeliveryStatusText(instrument.DeliveryStatus) : "---";
+                }
+                else if (key == KeyExchangeSession)
+                    return instrument.ExchangeSessionName;
+                else if (key == KeyTradingStatus)
+                {
+                    // An explicit session status id of -1 means none is set. Open or closed is
+                    // then derived from the session, the same way as the halted row below.
+                    if (instrument.TradeSessionStatusId != -1)
+                        return Core2.AppContext.AppSession().AccountData.DCache.GetTradeSessionStatus(instrument.TradeSessionStatusId)?.Name;
+                    else
+                        return instrument.Session.BlockTrading || instrument.Session.CurrentSessionPeriod == null
+                            ? Localizer.GetString("InstrumentDetailsPanel.Close") : Localizer.GetString("InstrumentDetailsPanel.Open");
+                }
+                else if (key == KeyTradingHalted)
+                {
+                    return (instrument.Session.BlockTrading || instrument.Session.CurrentSessionPeriod == null)
+                            ? Localizer.GetString("InstrumentDetailsPanel.Yes")
+                            : Localizer.GetString("InstrumentDetailsPanel.No");
+                }
+                else if (key == KeyNextHoliday)
+                {
+                    // Holidays are already sorted, so the first one on or after the server's today
+                    // date is the next holiday. When none is found the row is empty.
+                    var sortedHolidays = instrument.Session.GetSortedHolidays();
+                    if (sortedHolidays.Count > 0)
+                    {
+                        HolidayDescription hol = null;
+                        var servTime = instrument.Session.ServerTodayDate;
+
+                        foreach (var holiday in sortedHolidays)
+                        {
+                            if (holiday.Date.Date >= servTime)
+                            {
+                                hol = holiday;
+                                break;
+                            }
+                        }
+                        if (hol != null)
+                            return hol.Date.ToShortDateString() + " (" + hol.Name + ")";
+                    }
+                    return "";
+                }
+                else if (key == KeyQuoteCurrency)
+                    return instrument.Exp2;
+                else if (key == KeyLotSize || key.Contains(KeyTickCost))
+                {
+                    // For equity, futures and commodity CFDs, and for tick cost on index futures,
+                    // the value comes from this branch and never reaches the generic lot size code
+                    // below. A lot size row is filled here only for quantity quoting, and
+                    // otherwise the row is empty.
+                    if (instrument.InstrType == InstrumentTypeEnum.VT_EquityCFD ||
+                        instrument.InstrType == InstrumentTypeEnum.VT_FuturesCFD ||
+                        instrument.InstrType == InstrumentTypeEnum.VT_CommodityCFD ||
+                        (instrument.InstrType == InstrumentTypeEnum.VT_IndexFuture && key.Contains(KeyTickCost)))
+                    {
+                        double tickCost = instrument.FuturesTickCoast;
+                        // A negative tick cost means none was supplied, so it is derived as lot
+                        // size times point size. For example, lot size 100 with point size 0.01
+                        // gives 1.
+                        if (tickCost < 0)
+                            tickCost = instrument.LotSize * instrument.PointSize;
+
+                        if (key.Contains(KeyTickCost))
+                        {
+                            string[] items = key.Split(CommissionItem.CommisionSplitterArr, StringSplitOptions.RemoveEmptyEntries);
+                            if (items.Length == 6)
+                            {
+                                var pn = Localizer.GetFeePlanCurrency();
+                                return CommissionItem.GetFeeString(items[1], items[2], items[3], Convert.ToBoolean(items[4]),
+                                    Convert.ToBoolean(items[5]), pn, FeeSource.Cache);
+                            }
+                            else
+                                return tickCost.ToString();
+                        }
+                        else if (key == KeyLotSize)
+                        {
+                            if (instrument.QuotingType == QuotingType.Qty)
+                                return instrument.LotSize.ToString() + (instrument.InstrType == InstrumentTypeEnum.VT_Equity ? " " + instrument.Exp2 : string.Empty);
+                        }
+                        return "";
+                    }
+
+                    // Lot size and tick cost for every other instrument type. A forex lot size
+                    // gets the base currency appended.
+                    string lotSizeString = instrument.LotSize.ToString();
+                    if (instrument.isForexSymbol())
+                        lotSizeString += " " + instrument.Exp1;
+                    if (key == KeyLotSize)
+                        return lotSizeString;
+
+                    // contract multiplier == tickCost
+                    var contractMutiplier = instrument.FuturesTickCoast;
+                    if (key.Contains(KeyTickCost))
+                        return contractMutiplier.ToString();
+                }
+                else if (key == KeyContractMultiplier)
+                {
+                    var contractMultiplier = instrument.ContractMultiplier;
+                    return contractMultiplier.ToString() + " " + instrument.Exp1;
+                }
+                else if (key.Contains(KeyTickSize))
+                {
+                    // Tick size keys use the same 6-part fee layout as tick cost. Otherwise only
+                    // the point size is shown.
+                    string[] items = key.Split(CommissionItem.CommisionSplitterArr, StringSplitOptions.RemoveEmptyEntries);
+                    double ps = instrument.PointSize;
+                    if (items.Length == 6)
+                    {
+                        var pn = Localizer.GetFeePlanCurrency();
+                        return CommissionItem.GetFeeString(items[1], items[2], items[3], Convert.ToBoolean(items[4]),
+                            Convert.ToBoolean(items[5]), pn, FeeSource.Cache);
+                    }
+                    else
+                        return ps < 0.0001 ? ps.ToString("0.###########") : ps.ToString();
+                }
+                else if (key == KeyMaxOrderQty)
+                {
+                    var maxQty = PriceFormatter.GetMaxOrderQty(instrument, account, productType);
+                    return maxQty.ToString();
+                }
+                else if (key == KeyMaxPositionQty)
+                {
+                    var maxQty = PriceFormatter.GetMaxPositionQty(instrument, account, productType);
+                    // int.MaxValue means there is no position limit.
+                    if (maxQty != int.MaxValue)
+                        return maxQty.ToString();
+                    else
+                        return Localizer.GetString("InstrumentDetailsPanel.None");
+                }
+                else if (key == KeyMaxLotInCash)
+                {
+                    var flv = instrument.MaxLotInCash;
+                    // A null value or -1 means no limit is set. Otherwise the number is shown with
+                    // the quote currency appended and no space between them.
+                    var strValue = (flv.HasValue && flv.Value != -1) ? $"{flv}{instrument.Exp2}" : Localizer.GetString("InstrumentDetailsPanel.None");
+
+                    return strValue;
+                }
+                else if (key == KeyMaxPositionQtyPerSymbol)
+                {
+                    int? maxLot = RiskPlan.GetMaxPositionQtyPerSymbol(account, instrument, productType);
+
+                    // -1 and null both mean no per-symbol limit.
+                    if (maxLot.HasValue && maxLot.Value != -1)
+                        return maxLot.Value.ToString();
+                    else
+                        return Localizer.GetString("InstrumentDetailsPanel.None");
+                }
+                else if (key == KeyMaxPositionValuePerSymbol)
+                {
+                    double? maxValue = RiskPlan.GetMaxPositionValuePerSymbol(account, instrument, productType);
+                    if (maxValue.HasValue && maxValue.Value != -1)
+                    {
+                        var currencyId = RiskPlan.GetPositionValueCurrencyId(account, instrument, productType);
+                        // The position value currency falls back to the account's default balance
+                        // asset. If that is null too, the raw number is shown.
+                        var currency = currencyId != null ? Core2.AppContext.AppSession().AccountData.DCache.GetAsset(currencyId.Value) : null;
+
+                        // if currency is null calculate it
+                        if (currency is null)
+                            currency = account.assetBalanceDefault.Asset;
+
+                        return currency is null ? maxValue.Value.ToString() : currency.formatPrice(maxValue.Value);
+                    }
+                    else
+                        return Localizer.GetString("InstrumentDetailsPanel.None");
+                }
+                else if (key == KeyQtyPerOrder)
+                {
+                    decimal qtyPerOrder = PriceFormatter.GetQtyPerOrder(account, instrument, productType);
+                    return qtyPerOrder.ToString();
+                }
+                else if (key == KeyLowLimit)
+                    return instrument.Limits.GetLowLimitText();
+                else if (key == KeyHighLimit)
+                    return instrument.Limits.GetHighLimitText();
+                else if (key == CommissionItem.KEY_ShortSwapInfo)
+                    return instrument.ShortSwapInfo;
+                else if (key == CommissionItem.KEY_SwapBuy || key == CommissionItem.KEY_SwapSell)
+                {
+                    // When both swap rates are zero, no swap applies in either direction, so both
+                    // rows show None.
+                    if (instrument.SwapBuy == 0 && instrument.SwapSell == 0)
+                        return Localizer.GetString("InstrumentDetailsPanel.None");
+
+                    return (key == CommissionItem.KEY_SwapBuy)
+                        ? FormatSwapPrice(instrument.SwapBuy, instrument.SwapType)
+                        : FormatSwapPrice(instrument.SwapSell, instrument.SwapType);
+                }
+                else if (key == "InstrumentDetailsPanel.AllowShortPositions")
+                {
+                    return GetShortPositionText(instrument, productType, account);
+                }
+                else if (key == KeyTradingSessionName)
+                    return instrument.ExchangeSessionName;
+                else if (key == KeyNormalMarketSize)
+                    return instrument.Level1.getNormalMarketSize;
+                else if (key == KeyAllowOvernight)
+                {
+                    var overnight = RiskPlan.AllowOvernightTradingNullable(account, instrument, productType);
+                    // A null overnight setting is shown as Disabled.
+                    return (overnight != null && overnight.Value) ? Localizer.GetString("panel.accounts.accountDetails.RiskManagement.Trading.State.Enabled") : Localizer.GetString("panel.accounts.accountDetails.RiskManagement.Trading.State.Disabled");
+                }
+                else if (key == KeyEtb)
+                    return instrument.Level1.GetETB();
+                else if (key == KeyDeliveryUnit)
+                    return instrument.Level1.GetDeliveryUnit();
+                else if (key == KeyLevel1LotSize)
+                    return instrument.Level1.GetLotSize();
+                else if (key == KeyPriceQuoteUnit)
+                    return instrument.Level1.GetPriceQuoteUnit();
+                else if (key == KeyTenderPeriodEndDate)
+                    return instrument.Level1.GetTenderPeriodEndDate();
+                else if (key == KeyTenderPeriodStartDate)
+                    return instrument.Level1.GetTenderPeriodStartDate();
+                else if (key == KeyTradingUnit)
+                    return instrument.Level1.GetTradingUnit();
+                else if (instrument.SMFlags.products.ContainsKey(key))
+                    return Localizer.GetString(instrument.SMFlags.products[key]);
+                // Calculate special key
+                var marginMultipliers = RiskPlan.GetMargin(account, instrument, productType);
+                var overnightMarginMultipliers = RiskPlan.GetOvernightMargin(account, instrument, productType);
+                var shortMarginMultipliers = RiskPlan.GetShortMargin(account, instrument, productType);
+                var overnightShortMarginMultipliers = RiskPlan.GetOvernightShortMargin(account, instrument, productType);
+                var graphInstr = VerticalPanelDataProvider.DataObject as TradingInstrument;
+
+                // Is variation margin calculate
+                var IsCalculateVarMargin = RiskPlan.GetCalculateMarginTypeNullable(account, instrument, productType);
+                var varCoeffs = RiskPlan.GetVarCoeffNullable(account, instrument, productType);
+                var useVarOnlyIntraday = RiskPlan.GetUseVarOnlyIntraday(account, instrument, productType);
+                var varCoeffsApply = RiskPlan.GetVarCoeffApplyingNullable(account, instrument, productType);
+
+                // The margin info row is just a heading text. Its values come from the prefixed
+                // margin keys below.
+                if (key == KeyMarginInfo)
+                    return Localizer.GetString("InstrumentDetailsPanel.Depend from account");
+
+                // Margin multipliers overnight
+                if (key.StartsWith(KeyOvernightMarginPrefix))
+                {
+                    int id = ParseCommissionIndex(key, KeyOvernightMarginPrefix);
+                    var mValue = overnightMarginMultipliers[id];
+                    return
+                        mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType, olVariant: true);
+                }
+                // Margin multipliers overnight short
+                if (key.StartsWith(KeyOvernightShortMarginPrefix))
+                {
+                    int id = ParseCommissionIndex(key, KeyOvernightShortMarginPrefix);
+                    var mValue = overnightShortMarginMultipliers[id];
+                    return
+                        mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType, olVariant: true);
+                }
+                // Margin multipliers
+                if (key.StartsWith(KeyMarginPrefix))
+                {
+                    int id = ParseCommissionIndex(key, KeyMarginPrefix);
+                    var mValue = marginMultipliers[id];
+                    return mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType);
+                }
+                // Margin multipliers short
+                if (key.StartsWith(KeyShortMarginPrefix))
+                {
+                    int id = ParseCommissionIndex(key, KeyShortMarginPrefix);
+                    var mValue = shortMarginMultipliers[id];
+                    return
+                        mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType);
+                }
+                // Margin multipliers
+                if (key.StartsWith(KeyIntradayMarginPrefix))
+                {
+                    int id = ParseCommissionIndex(key, KeyIntradayMarginPrefix);
+                    var mValue = marginMultipliers[id];
+                    return mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType);
+                }
+                // Margin multipliers overnight
+                if (key.StartsWith(KeyOvernightMarginPrefix2))
+                {
+                    int id = ParseCommissionIndex(key, KeyOvernightMarginPrefix2);
+                    var mValue = overnightMarginMultipliers[id];
+                    return
+                        mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType, olVariant: true);
+                }
+                if (key.StartsWith(KeyMarginPrefix2))
+                {
+                    int id = ParseCommissionIndex(key, KeyMarginPrefix2);
+                    var mValue = marginMultipliers[id];
+                    return
+                        mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType);
+                }
+                if (key.StartsWith(KeyShortMarginPrefix2))
+                {
+                    int id = ParseCommissionIndex(key, KeyShortMarginPrefix2);
+                    var mValue = shortMarginMultipliers[id];
+                    return mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType);
+                }
+                if (key.StartsWith(KeyMarginPrefix3))
+                {
+                    int id = ParseCommissionIndex(key, KeyMarginPrefix3);
+                    // Only this prefix checks the index against the list length, so a key past the
+                    // end gives an empty row instead of an exception. The other margin prefixes
+                    // rely on the catch block to turn an out-of-range index into an empty row.
+                    if (id >= marginMultipliers.Count)
+                        return string.Empty;
+
+                    var mValue = marginMultipliers[id];
+                    return mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType);
+                }
+                if (key == KeyInitMargin)
+                {
+                    var currency = account.BaseCurrency;
+                    return RiskPlan.GetInitMargin(account, instrument, productType) + " " + currency;
+                }
+                if (key.StartsWith(KeyLeveragePrefix))
+                {
+                    int id = ParseCommissionIndex(key, KeyLeveragePrefix);
+                    var format = Localizer.GetString("controls.LeverageListControl.LeverageFormat");
+                    var value = RiskPlan.GetLeverages(account, instrument, productType)[id];
+                    return string.Format(format, value.ToString());
+                }
+
+                // Comission
+                var res = CommissionPlan.TryGetComissionDataValue(key, account, instrument);
+                if (res.Item1)
+                    return res.Item2;
+                if (key == KeyCustodialPlan)
+                {
+                    var ap = ((CachedInstrument)instrument).DataCache.GetCustodialPlanCache().GetPlan(account.CustodialPlanId, instrument);
+                    return ap?.GetDescription();
+                }
+                if (key == KeyShortPositionInterest)
+                    return instrument.ShortPositionInterest.Value.ToString("N2") + "%";
+
+                if (CommissionItem.TryGetSwapCommission(key, instrument, out var commValue))
+                    return commValue;
+
+                if (instrument.InstrumentAdditionalInfo != null && instrument.InstrumentAdditionalInfo.TryGetValue(key, out var additionalInfo))
+                    return ((AdditionalInfoItem)additionalInfo).Value.ToString();
+                else if (key.Contains(KeyPriceChangeUp) || key.Contains(KeyPriceChangeDown))
+                {
+                    // Price change keys carry serialized pretrade risk data within the key itself.
+                    // An infinite right bound is passed to the fee string as "-1".
+                    var item = SymbolInfoDataContainer<PretradeRiskInfo>.Deserialize(key);
+                    var priceChange = item.Value;
+                    var sign = key.Contains(KeyPriceChangeUp) ? "+" : "-";
+                    // The percent is shown with as many decimal places as the value itself
+                    // carries.
+                    var decPer = Utils.GetDecimalPlaces((decimal)priceChange.LastChangePercent);
+                    return CommissionItem.GetFeeString(
+                        instrument.formatPrice(priceChange.LeftPrice, includeSign: true),
+                        double.IsPositiveInfinity(priceChange.RightPrice) ? "-1" : instrument.formatPrice(priceChange.RightPrice, includeSign: true),
+                        sign + InstrumentFormatter.FormatNumber(priceChange.LastChangePercent, decPer) + " %",
+                        true,
+                        false,
+                        Localizer.GetFeePlanCurrency(),
+                        FeeSource.Symbol);
+                }
+                else return GetSessionPeriodTime(key, VerticalPanelDataProvider, sett, true, false);
+            }
+            catch (Exception e)
+            {
+                Utils.LogException(e);
+                return "";
+            }
+        }
+
+        #endregion VerticalPanelDataProvider
+    }
+}

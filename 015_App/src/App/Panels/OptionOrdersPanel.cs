@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.util;
+using Accounts;
+using Controls2;
+using Core2;
+using Instruments2;
+using Positions;
+using PricingLibrary;
+using QuickTableControls;
+using Resources;
+using Screens;
+
+
+namespace App.Panels
+{
+    /// <summary>
+    /// Lists the pending orders from one option trader's data cache, including stop and take orders
+    /// attached to positions.
+    /// </summary>
+    [ScreenName("OrdersPanel")]
+    public class OptionOrdersPanel : OrdersPanel
+    {
+        private OptionTrader _optionTrader;
+
+        public OptionOrdersPanel(OptionTrader optionTrader) : base(Core2.AppContext.AppSession())
+        {
+            this._optionTrader = optionTrader;
+            // Any external update to the trader's cache triggers a full repopulate.
+            _optionTrader.DataCache.addExternalUpdateEventHandler(new RefreshHandler(populate));
+            _optionTrader.DataCache.addOrderCreatedEventHandler(new Action<Core2.DataCache, Order>(_optionTrader_OrderCreated));
+            _optionTrader.DataCache.addOrderRemovedEventHandler(new DataEventHandler(_optionTrader_OrderRemoved));
+            _optionTrader.DataCache.addStopOrderAddedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_StopOrderAdded));
+            _optionTrader.DataCache.addTakeOrderAddedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_TakeOrderAdded));
+            _optionTrader.DataCache.addTakeOrderRemovedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
+            _optionTrader.DataCache.addStopOrderRemovedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_StopOrderRemoved));
+
+            IsShouldAutoSelectNextRow = false;
+
+            IsUsingPLColumnColor = false;
+
+            IsShouldFlashInstruments = false;
+            IsUsingSlpTPColumnColors = false;
+
+            OrderFindOnMarket = false;
+            IsInitialized = false;
+            IsTrackingMarketChanges = false;
+            IsExternalDataSource = true;
+
+            var mi = GetMenuCommandById("panel.copypanel");
+            if (mi != null)
+            {
+                mi.Visible = false;
+            }
+            // Set once here, unlike the positions panel, which reassigns its footer callback on
+            // every populate.
+            tableTrades.FooterValueCallback = CellValueCallback;
+            tableTrades.AllowReorder = true;
+
+            // Column 6 is one of the two footer columns CellValueCallback totals.
+            tableTrades.tableColumns[6].IsUsingAddedColor = true;
+        }
+        public override void destroy()
+        {
+            if (_optionTrader?.DataCache != null)
+            {
+                // Must mirror the subscriptions in the constructor one for one.
+                _optionTrader.DataCache.removeExternalUpdateEventHandler(new RefreshHandler(populate));
+                _optionTrader.DataCache.removeOrderCreatedEventHandler(new Action<Core2.DataCache, Order>(_optionTrader_OrderCreated));
+                _optionTrader.DataCache.removeOrderRemovedEventHandler(new DataEventHandler(_optionTrader_OrderRemoved));
+                _optionTrader.DataCache.removeStopOrderAddedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_StopOrderAdded));
+                _optionTrader.DataCache.removeTakeOrderAddedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_TakeOrderAdded));
+                _optionTrader.DataCache.removeTakeOrderRemovedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
+                _optionTrader.DataCache.removeStopOrderRemovedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_StopOrderRemoved));
+                _optionTrader = null;
+            }
+            base.destroy();
+        }
+        private void _optionTrader_StopOrderRemoved(Core2.DataCache sender, IPosition position)
+        {
+            HandlePositionRemovedStopOrder(sender, position);
+        }
+        private void _optionTrader_TakeOrderRemoved(Core2.DataCache sender, IPosition position)
+        {
+            HandlePositionRemovedTakeOrder(sender, position);
+        }
+        private void _optionTrader_TakeOrderAdded(Core2.DataCache sender, IPosition position)
+        {
+            // Calls base directly because the override below is a no-op. Attached take and stop
+            // orders arrive only through these handlers.
+            base.BaseDataCache_AddOrderEvent(sender, position.GetTakeOrder());
+        }
+        private void _optionTrader_StopOrderAdded(Core2.DataCache sender, IPosition position)
+        {
+            base.BaseDataCache_AddOrderEvent(sender, position.GetStopOrder());
+        }
+        private void _optionTrader_OrderRemoved(Core2.DataCache sender, Order order)
+        {
+            base.BaseDataCache_RemoveOrderEvent(sender, order);
+        }
+        private void _optionTrader_OrderCreated(Core2.DataCache sender, Order order)
+        {
+            base.BaseDataCache_AddOrderEvent(sender, order);
+        }
+        #region Overrides
+        /// <summary>
+        /// With activeOnly true every order is returned. Otherwise orders flagged IsSLOrder or
+        /// IsTPOrder are left out.
+        /// </summary>
+        protected override List<Order> GetOrdersList(bool activeOnly)
+        {
+            // No null-conditional here, so after destroy has cleared _optionTrader this line
+            // throws instead of returning an empty list.
+            if (_optionTrader.DataCache == null)
+            {
+                return new List<Order>();
+            }
+            List<Order> list = new List<Order>();
+            foreach (Order order in _optionTrader.DataCache.GetOrderList())
+            {
+                if (activeOnly || (!order.IsSLOrder && !order.IsTPOrder))
+                {
+                    list.Add(order);
+                }
+            }
+            return list;
+        }
+        protected override void CancelAll_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                List<Order> ordersInCurrentView = GetOrdersList(true);
+                // Passes true so the cancel dialog also receives the attached stop and take
+                // orders. Exceptions are swallowed.
+                ClosePositionsForm.ShowCloseAllPositions(true, ordersInCurrentView.Cast<TradeItem>().ToList(), null, null);
+            }
+            catch { }
+        }
+        /// <summary>
+        /// Kept empty so shared session order events add no rows here.
+        /// </summary>
+        protected override void BaseDataCache_AddOrderEvent(Core2.DataCache sender, Order order)
+        {
+
+        }
+        public override string ToString()
+        {
+            return "OPTION_ORDERSPANEL";
+        }
+        #region FooterCustomization
+        /// <summary>
+        /// Columns 6 and 7 both show the same signed notional total. Other columns keep their
+        /// default footer.
+        /// </summary>
+        private bool CellValueCallback(QuickTableColumn col, out double totalValue, out string formatedTotalValue, int parTotalCount, double parTotalValue, double parAbsTotalValue)
+        {
+            totalValue = 0;
+            formatedTotalValue = string.Empty;
+
+            if (col.Index != 6 && col.Index != 7)
+                return false;
+            double total = 0;
+            int precCount = 0;
+            for (var i = 0; i < tableTrades.Rows.Count; i++)
+            {
+                if (tableTrades.Rows[i] is GroupRow)
+                    continue;
+
+                OrderTableModel rowOrder = tableTrades.Rows[i].rowBase as OrderTableModel;
+                if (rowOrder.GetCurrentInstrument() == _optionTrader.GetCurrentInstrument())
+                    continue;
+
+                // Orders of type 10076 add nothing. Types 10073 and 10034 get their price from the
+                // special-order helper, and all others from the regular one.
+                if (rowOrder.CurrentOrder.Type != 10076)
+                {
+                    double price;
+                    if (rowOrder.CurrentOrder.Type != 10073 && rowOrder.CurrentOrder.Type != 10034)
+                    {
+                        price = Utils.GetCorrectOrderPrice(rowOrder.CurrentOrder.Type, ((TradeItem)rowOrder.CurrentOrder).Transfer, rowOrder.CurrentOrder.Price);
+                    }
+                    else
+                    {
+                        price = Utils.GetCorrectSpecialOrderPrice(rowOrder.CurrentOrder.Type, ((TradeItem)rowOrder.CurrentOrder).Transfer, rowOrder.CurrentOrder.Price);
+                    }
+
+                    // The price is rounded to a whole number before it is multiplied into the
+                    // notional, e.g. 12.6 -> 13.
+                    total += OptionTraderPanel.SignedNotional(
+                        Utils.Roundd(price, 0),
+                        (double)tableTrades.Rows[i].cellsSource[5, true].Value,
+                        ((TradeItem)rowOrder.CurrentOrder).mTransferMode);
+
+                    precCount = Math.Max(((TradeItem)rowOrder.CurrentOrder).UnderlyingInstrumentInfo.getPrecision(), precCount);
+                }
+            }
+
+            totalValue = total;
+            formatedTotalValue = InstrumentFormatter.FormatValue(totalValue, precCount);
+            return true;
+        }
+        #endregion
+        public override void ResetToDefaults()
+        {
+            base.ResetToDefaults();
+            // Column 29 is hidden on top of the base defaults before the visibility, order and
+            // menu are rebuilt.
+            tableTrades.tableColumns[29].Hidden = true;
+
+            UpdateHiddenColumns();
+            SetColumnDisplayOrder();
+
+            tableTrades.CollectUpdateColumns();
+            tableTrades.SortColumns();
+            tableTrades.RebuildColumnMenu();
+            tableTrades.RequestRepaint();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.message;
+using Core2;
+using Instruments2;
+using Performance;
+
+namespace App.Panels
+{
+    // 
+    // Summary:
+    //     Summary of working Orders
+    public class OrdersPanel : Positions.OrdersPanel
+    {
+        /// <summary>
+        /// The strategy whose orders are listed; null leaves the table empty.
+        /// </summary>
+        private IAccountPerformItems orderSource;
+
+        public IAccountPerformItems OrderSource
+        {
+            get
+            {
+                return orderSource;
+            }
+            set
+            {
+                // Setting the source refills the table right away.
+                orderSource = value;
+                populate();
+            }
+        }
+
+        public OrdersPanel()
+            : base(AppContext.AppSession())
+        {
+            ShowHeader = (ShowToolBar = false);
+            AllowLinking = false;
+            AllowCopy = false;
+            AllowPrint = false;
+            IsInitialized = false;
+            ShowStatusBar = false;
+            // Hides column 29 only when the column list is long enough to contain it.
+            if (PositionStore != null && PositionStore.tableColumns != null && PositionStore.tableColumns.Count > 29)
+            {
+                PositionStore.tableColumns[29].Hidden = true;
+            }
+        }
+
+        public override void destroy()
+        {
+            orderSource = null;
+            base.destroy();
+        }
+
+        public void OnOrderMessage(IPerformItems sender, OpenOrderMessage message)
+        {
+            if (message == null || FeatureToggles == null)
+            {
+                return;
+            }
+
+            Order order = FeatureToggles.FeatureFlags.GetDataCache().FindOrder(message.OrderNumber);
+            if (order != null)
+            {
+                // Calls the base handler directly because this class overrides it with an empty
+                // body.
+                base.BaseDataCache_AddOrderEvent(((TradeItem)order).GetOwnerCache(), order);
+            }
+        }
+
+        /// <summary>
+        /// The activeOnly argument is ignored; true is always passed to GetOrders.
+        /// </summary>
+        protected override List<Order> GetOrdersList(bool activeOnly)
+        {
+            if (orderSource == null)
+            {
+                return new List<Order>();
+            }
+
+            // A null FDataCache makes the cast result null and throws here; only a null list from
+            // GetOrders falls back to an empty one.
+            return ((AccountDataCache)((DataCacheBusinessObject)orderSource.BusinessObject).FDataCache?.GetDataCache()).GetOrders(
+                (IPerformAccount)orderSource, true) ?? new List<Order>();
+        }
+
+        public override void preparePopup()
+        {
+            base.preparePopup();
+            if (toolBar != null)
+            {
+                ToolStripMenuItem menuItem = GetMenuCommandById("panel.copypanel");
+                if (menuItem != null)
+                {
+                    menuItem.Visible = false;
+                    ChartTools.ChartActionToolStrip.HideSeparators(menuItem.DropDownItems);
+                }
+            }
+        }
+        /// <summary>
+        /// Empty on purpose, so general data cache order events are ignored and only OnOrderMessage
+        /// adds orders.
+        /// </summary>
+        protected override void BaseDataCache_AddOrderEvent(DataCache sender, Order order)
+        {
+        }
+
+        public override string ToString()
+        {
+            return "TSL_ORDERSPANEL";
+        }
+    }
+}

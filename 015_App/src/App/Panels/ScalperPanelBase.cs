@@ -1,0 +1,553 @@
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.util;
+
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+using LorbeVik.Cache.Instruments;
+
+using Core2;
+
+using Resources;
+
+using Instruments2;
+
+using Controls2;
+
+using OrderEntry2;
+
+namespace App.Panels
+{
+	internal abstract partial class ScalperPanelBase : ApplicationPanelBase
+	{
+		private GAIB CurrentInstrument
+		{
+			get
+			{
+				AccountLookup.AdvancedSymbolLookup symbolLookup = this.xfs;
+				if (symbolLookup == null)
+				{
+					return null;
+				}
+				return symbolLookup.SelectedInstrument;
+			}
+		}
+
+		private bool AutoCenter
+		{
+			get
+			{
+				return this.xfq?.axxd ?? false;
+			}
+			set
+			{
+				if (this.xfq == null)
+				{
+					return;
+				}
+				this.xfq.axxd = value;
+			}
+		}
+
+		private bool MouseTrading
+		{
+			get
+			{
+				return this.xfq?.axxb ?? false;
+			}
+			set
+			{
+				if (this.xfq == null)
+				{
+					return;
+				}
+				this.xfq.axxb = value;
+			}
+		}
+
+		protected virtual int RightButtonsWidth
+		{
+			get
+			{
+				return 110;
+			}
+		}
+
+		/// <summary>
+		/// Registers the shared theme-resource loader once per type, before any scalper panel is
+		/// built.
+		/// </summary>
+		static ScalperPanelBase()
+		{
+			AppContext2.Current2().__n4c12a0aeaf298c198a002a0f(new __n3641184fedf08ab9ef04ae51(ApplicationPanelBase.LoadThemeResources), true);
+		}
+
+		/// <summary>
+		/// The three flags are set before jbInit runs; their meaning lives in the base class.
+		/// </summary>
+		public ScalperPanelBase(Core2.AppContext app) : base(app)
+		{
+			this.xfr = new ButtonPanel();
+			this.zcg = true;
+			this.zch = true;
+			this.zdk = true;
+		}
+
+		public override void jbInit()
+		{
+			this.xfr.Dock = DockStyle.Top;
+			// Keeps the existing left and top padding and sets a 2-pixel right gap. The bottom
+			// padding takes the old right value, not the old bottom value.
+			this.xfr.Padding = new Padding(this.xfr.Padding.Left, this.xfr.Padding.Top, 2, this.xfr.Padding.Right);
+			this.xfr.agjm = 1;
+			this.xfr.Height = 26;
+			// The symbol picker must exist before GetTopPanelButtons runs, because the buttons are
+			// added to the toolbar after both pickers.
+			this.xfs = new AccountLookup.AdvancedSymbolLookup(null, (ChartPane)33, this);
+			this.xfs.SetInstrumentTypeFilter(this.xfs.DataProvider.aeyg);
+			this.xfs.Size = new Size(200, 25);
+			ButtonPanel.agki(this.xfs, AutoHideToolstripPanelAlignment.Left);
+			this.xfs.SymbolChanged += this.OnSymbolChanged;
+			this.xfr.axix.Add(this.xfs);
+			this.xft = new AccountLookup.AccountLookup2();
+			this.xft.Size = new Size(200, 25);
+			ButtonPanel.agki(this.xft, AutoHideToolstripPanelAlignment.Left);
+			this.xft.SelectedItemsChanged += this.OnAccountsChanged;
+			// Starts disabled. PopulateAccounts enables it only once more than one account is
+			// listed.
+			this.xft.ShowEnabled = false;
+			this.xfr.axix.Add(this.xft);
+			foreach (Control value in this.GetTopPanelButtons())
+			{
+				this.xfr.axix.Add(value);
+			}
+			base.Controls.Add(this.xfr);
+			// Sending the toolbar to the back lets it dock first, so the other docked content
+			// fills the space below it.
+			this.xfr.SendToBack();
+			this.zfk = PanelMode.zfy;
+			this.PopulateContextMenu();
+			this.DragEnter += new DragEventHandler(this.OnPanelDragEnter);
+			this.DragDrop += new DragEventHandler(this.OnPanelDragDrop);
+		}
+
+		public override void populate()
+		{
+			// Sets zcb for the whole of base.populate and the account fill, then clears it. If
+			// either call throws, the flag stays true.
+			this.zcb = true;
+			base.populate();
+			if (this.xft != null)
+			{
+				this.PopulateAccounts();
+			}
+			this.zcb = false;
+		}
+
+		public override void ThemeChanged()
+		{
+			base.ThemeChanged();
+			this.xfq?.ThemeChanged();
+			AccountLookup.AccountLookup2 accountLookup = this.xft;
+			if (accountLookup != null)
+			{
+				accountLookup.ThemeChanged();
+			}
+			AccountLookup.AdvancedSymbolLookup symbolLookup = this.xfs;
+			if (symbolLookup != null)
+			{
+				symbolLookup.LoadThemeResources();
+			}
+			Theme theme = AppContext2.Current2().ThemeColors;
+			if (this.xfw != null)
+			{
+				AdvancedButton advancedButton = this.xfw;
+				ButtonStyle2 autoCenterStyle = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.One);
+				Bitmap bitmap = theme.GetBitmap("p_visual_trading.scalper_autoscale_toggle_16x16.png", false);
+				Bitmap bitmap2 = theme.GetBitmap("p_visual_trading.scalper_autoscale_default_16x16.png", false);
+				Bitmap bitmap3 = theme.GetBitmap("p_visual_trading.scalper_autoscale_hover_16x16.png", false);
+				Bitmap bitmap4 = theme.GetBitmap("p_visual_trading.scalper_autoscale_disabled_16x16.png", false);
+				autoCenterStyle.__n90961f441115d6ac4baa37a0(bitmap2, bitmap3, bitmap2, bitmap4);
+				autoCenterStyle.__n5bda381517ec0540ed97d6e9(bitmap, bitmap, bitmap, bitmap4);
+				advancedButton.ApplyStyles(autoCenterStyle);
+				this.xfw.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.autocenter_regular.png", false), theme.GetBitmap("b_toolbar.toolStripMenuIcons.autocenter_hover.png", false));
+			}
+			if (this.xfx != null)
+			{
+				Bitmap bitmap5 = theme.GetBitmap("p_visual_trading.mouse_trading_button_default.png", false);
+				Bitmap bitmap6 = theme.GetBitmap("p_visual_trading.mouse_trading_button_checked.png", false);
+				Bitmap bitmap7 = theme.GetBitmap("p_visual_trading.mouse_trading_button_hover.png", false);
+				Bitmap bitmap8 = theme.GetBitmap("p_visual_trading.mouse_trading_button_disabled.png", false);
+				Bitmap bitmap9 = theme.GetBitmap("p_visual_trading.mouse_trading_button_checked_disabled.png", false);
+				ButtonStyle2 mouseTradingStyle = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.One);
+				mouseTradingStyle.__n90961f441115d6ac4baa37a0(bitmap5, bitmap7, bitmap5, bitmap8);
+				mouseTradingStyle.__n5bda381517ec0540ed97d6e9(bitmap6, bitmap6, bitmap6, bitmap9);
+				this.xfx.ApplyStyles(mouseTradingStyle);
+				this.xfx.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.mouse_trading_regular.png", false), theme.GetBitmap("b_toolbar.toolStripMenuIcons.mouse_trading_hover.png", false));
+			}
+			// Re-applying the checked state after the new styles keeps each button's look in line
+			// with its toggle value.
+			this.SetCheckedButtons();
+		}
+
+		public override void Localize()
+		{
+			base.Localize();
+			// xfw and xfx are only assigned by GetTopPanelButtons. An override that skips them
+			// passes null here.
+			__n442dd2228e549e6ffad8b10a.__n1726a305706235c2965a0b20().__na406a6469ac23c2f3b6c4fc1(this.xft, Localizer.GetString("Scalper.usersLookup.tooltip"), false, false);
+			__n442dd2228e549e6ffad8b10a.__n1726a305706235c2965a0b20().__na406a6469ac23c2f3b6c4fc1(this.xfw, Localizer.GetString("Scalper.autoCenterButton.tooltip"), false, false);
+			__n442dd2228e549e6ffad8b10a.__n1726a305706235c2965a0b20().__na406a6469ac23c2f3b6c4fc1(this.xfx, Localizer.GetString("Scalper.mouseTradingButton.tooltip"), false, false);
+			AccountLookup.AdvancedSymbolLookup symbolLookup = this.xfs;
+			if (symbolLookup != null)
+			{
+				symbolLookup.Localize();
+			}
+			this.xfq?.Localize();
+			AccountLookup.AccountLookup2 accountLookup = this.xft;
+			if (accountLookup != null)
+			{
+				accountLookup.Localize();
+			}
+		}
+
+		public override void destroy()
+		{
+			base.destroy();
+			this.DragEnter -= new DragEventHandler(this.OnPanelDragEnter);
+			this.DragDrop -= new DragEventHandler(this.OnPanelDragDrop);
+			// The event handlers are removed after base.destroy, and xfq is disposed last.
+			this.xfq?.Dispose();
+		}
+
+		public override void OnModifierKeyPressed(Keys key, bool isKeyDown)
+		{
+			base.OnModifierKeyPressed(key, isKeyDown);
+			this.xfq?.alag(key, isKeyDown);
+		}
+
+		public override void preparePopup()
+		{
+			base.preparePopup();
+			this.xfp.Checked = this.AutoCenter;
+		}
+
+		public override void SymbolLinking_In(InstrumentDescription newName, ApplicationPanelBase app = null)
+		{
+			base.SymbolLinking_In(newName, app);
+			// Resolves the linked description through the session instrument cache. When no match
+			// is found, the current symbol is kept.
+			GAIB gaib = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetByDescription(newName);
+			// Skips reselecting the same instrument, which would raise SymbolChanged and echo the
+			// link straight back out.
+			if (gaib != null && this.xfs.SelectedInstrument != gaib)
+			{
+				// The result is not awaited, so selection completes after this method returns.
+				this.xfs.SelectInstrumentInternalAsync(gaib, false);
+			}
+		}
+
+		public override void AccountLinking_In(List<Account> accounts, ApplicationPanelBase app = null)
+		{
+			base.AccountLinking_In(accounts, app);
+			// A list standing for all accounts is ignored, so this panel keeps its single account.
+			if (Account.IsAllLookupAccount(accounts))
+			{
+				return;
+			}
+			AccountLookup.AccountLookup2 accountLookup = this.xft;
+			// Accepts the list only when it differs from the current selection, which prevents a
+			// linking loop.
+			if (accountLookup != null && !Account.IsEqualLists(accountLookup.SelectedItems, accounts))
+			{
+				this.xft.SelectedItems = accounts;
+				Account firstAccount = Account.GetFirstAccount(accounts);
+				// Stores the first login so the next PopulateAccounts reselects it, even if the
+				// items are rebuilt.
+				this.xfu = ((firstAccount != null) ? firstAccount.AccountLogin : null);
+			}
+		}
+
+		public override List<Account> GetLinkingAccount()
+		{
+			return (this.xft?.SelectedItem as Account)?.ToList();
+		}
+
+		public override GAIB GetLinkingSymbol()
+		{
+			AccountLookup.AdvancedSymbolLookup symbolLookup = this.xfs;
+			if (symbolLookup == null)
+			{
+				return null;
+			}
+			return symbolLookup.SelectedInstrument;
+		}
+
+		public override GAIB getInstrument()
+		{
+			return this.CurrentInstrument;
+		}
+
+		public override void UpdateTotal()
+		{
+			base.UpdateTotal();
+			// Mouse trading starts enabled only when the Utils check returns false. A chosen
+			// account must also allow FUNCTION_TRADING, and a missing permission cache counts as
+			// not allowed.
+			bool flag = !Utils.__n67a09f0df0ea8cd2a7085223();
+			Account account = this.xft.SelectedItem as Account;
+			if (account != null)
+			{
+				flag &= (account.FDataCache?.__nfe0dab164762fa59bab76427().IsAllowed("FUNCTION_TRADING", account) ?? false);
+			}
+			// NAMB instruments turn mouse trading off whatever the account allows.
+			if (flag && this.CurrentInstrument != null && this.CurrentInstrument is NAMB)
+			{
+				flag = false;
+			}
+			// Restyles only on an actual change, because UpdateTotal may run often.
+			if (this.xfx.Enabled != flag)
+			{
+				this.xfx.Enabled = flag;
+				this.SetCheckedButtons();
+			}
+		}
+
+		protected virtual void PopulateContextMenu()
+		{
+		}
+
+		/// <summary>
+		/// Choosing the login to select follows a fixed priority. A pending xfu, from linking or
+		/// restored settings, comes first and is used only once. Next is the current selection,
+		/// then the Utils default login.
+		/// </summary>
+		private void PopulateAccounts()
+		{
+			if (this.xft == null)
+			{
+				return;
+			}
+			Account firstAccount = Account.GetFirstAccount(this.xft.SelectedItems);
+			string text;
+			if (firstAccount == null)
+			{
+				text = null;
+			}
+			else
+			{
+				string accountLogin = firstAccount.AccountLogin;
+				text = ((accountLogin != null) ? accountLogin : null);
+			}
+			string text2 = text;
+			if (!string.IsNullOrEmpty(this.xfu))
+			{
+				text2 = this.xfu;
+				this.xfu = null;
+			}
+			if (string.IsNullOrEmpty(text2) && !string.IsNullOrEmpty(Utils.__nee5b038547bf41933753ef8c))
+			{
+				text2 = Utils.__nee5b038547bf41933753ef8c;
+			}
+			ApplicationHost host = Core2.AppContext.AppSession().AccountData;
+			List<Account> list = host.__n0b99000dc1daeae97c2eac74().oAwB(false, true, false);
+			Account account = host.__n0b99000dc1daeae97c2eac74().lQwB(text2);
+			this.xft.AddItems(list, true, account, true);
+			// The picker is enabled only when there is a real choice. With 0 or 1 accounts it
+			// stays disabled.
+			this.xft.ShowEnabled = (((ArrayList)this.xft.Items).Count > 1);
+		}
+
+		private async Task UpdateSymbolLookupAsync()
+		{
+			if (this.xfs == null)
+			{
+				return;
+			}
+			GAIB gaib = null;
+			// A symbol restored from settings is consumed once. Without one, ResetLookup gets
+			// null.
+			if (this.xfv != null)
+			{
+				// This is a continuation: xfs, which was checked before the await, is used again
+				// after it.
+				gaib = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetForLookupByDescriptionAsync(this.xfv);
+				this.xfv = null;
+			}
+			this.xfs.ResetLookup(gaib, false);
+		}
+
+		private void OnAccountsChanged(List<Account> s)
+		{
+			Account firstAccount = Account.GetFirstAccount(this.xft.SelectedItems);
+			if (this.xfq != null)
+			{
+				this.xfq.Account = firstAccount;
+			}
+			// Fire-and-forget: exceptions from the async symbol refresh are not observed here.
+			this.UpdateSymbolLookupAsync();
+			// Links out only a real account, so a cleared selection does not push an empty list to
+			// other panels.
+			if (firstAccount != null)
+			{
+				this.AccountLinking_Out(firstAccount.ToList());
+			}
+		}
+
+		private void OnSymbolChanged(object sender)
+		{
+			GAIB instrument = this.xfs.SelectedInstrument;
+			if (this.xfq != null)
+			{
+				this.xfq.Instrument = instrument;
+			}
+			// A cleared symbol is not linked out, but the panel name still refreshes.
+			if (instrument != null)
+			{
+				this.SymbolLinking_Out((instrument != null) ? instrument.InstrumentDescription : null);
+			}
+			this.UpdatePanelName();
+		}
+
+		protected virtual List<Control> GetTopPanelButtons()
+		{
+			List<Control> list = new List<Control>();
+			this.xfw = new AdvancedButton();
+			this.xfw.Style = AdvancedButtonStyle.One;
+			this.xfw.Size = new Size(25, 25);
+			this.xfw.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
+			this.xfw.ImageAlign = ContentAlignment.MiddleCenter;
+			this.xfw.Click += this.OnAutoCenterClicked;
+			ButtonPanel.agki(this.xfw, AutoHideToolstripPanelAlignment.Right);
+			list.Add(this.xfw);
+			this.xfx = new AdvancedButton();
+			this.xfx.Style = AdvancedButtonStyle.One;
+			this.xfx.Size = new Size(25, 25);
+			this.xfx.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
+			this.xfx.ImageAlign = ContentAlignment.MiddleCenter;
+			this.xfx.Click += this.OnMouseTradingClicked;
+			ButtonPanel.agki(this.xfx, AutoHideToolstripPanelAlignment.Right);
+			list.Add(this.xfx);
+			return list;
+		}
+
+		protected void OnAutoCenterClicked(object sender, EventArgs e)
+		{
+			this.AutoCenter = !this.AutoCenter;
+			this.SetCheckedButtons();
+		}
+
+		private void OnMouseTradingClicked(object sender, EventArgs e)
+		{
+			this.MouseTrading = !this.MouseTrading;
+			this.SetCheckedButtons();
+		}
+
+		/// <summary>
+		/// Returns early when xfx is null. xfw and xfq are assumed set whenever xfx is, and xfq is
+		/// then dereferenced without a check.
+		/// </summary>
+		protected virtual void SetCheckedButtons()
+		{
+			if (this.xfx == null)
+			{
+				return;
+			}
+			this.xfx.Checked = this.MouseTrading;
+			this.xfw.Checked = this.AutoCenter;
+			this.xfx.Refresh();
+			this.xfw.Refresh();
+			this.xfq.alad();
+		}
+
+		private void OnPanelDragEnter(object sender, DragEventArgs e)
+		{
+			if (PanelManager.PanelFactory != null)
+			{
+				PanelManager.PanelFactory.aacp(this, e);
+			}
+		}
+
+		private void OnPanelDragDrop(object sender, DragEventArgs e)
+		{
+			// A single string payload is wrapped in an array so both drop formats share one
+			// handler. A string payload that is present takes priority over an object array.
+			if (e.Data.GetDataPresent(typeof(string)))
+			{
+				object data = e.Data.GetData(typeof(string));
+				if (data != null)
+				{
+					object[] dropInstruments = new object[]
+					{
+						data
+					};
+					this.list1_DropOperation(dropInstruments);
+					return;
+				}
+			}
+			else if (e.Data.GetDataPresent(typeof(object[])))
+			{
+				object[] dropInstruments2 = (object[])e.Data.GetData(typeof(object[]));
+				if (dropInstruments2 != null)
+				{
+					this.list1_DropOperation(dropInstruments2);
+				}
+			}
+		}
+
+		public override ArrayList Properties
+		{
+			get
+			{
+				ArrayList properties = base.Properties;
+				foreach (PropertyItem item in properties)
+				{
+					if (item.__n945390382e282d9bd428a7b9() == "property.appearance")
+					{
+						// The "#1#" prefix is kept in front of the localized group name, and the
+						// base-settings label is swapped in.
+						item.__n84ef154e96b40e15e710ae06 = "#1#" + Localizer.GetString("property.SeparatorGroup.BaseSettings");
+					}
+				}
+				// Account and symbol are saved as hidden properties (type 3). callBack reads them
+				// back into xfu and xfv, which are consumed later.
+				PropertyItem propertyItem = new PropertyItem("account", (this.xft?.SelectedItem as Account)?.AccountLogin, 3, "property.hidden");
+				properties.Add(propertyItem);
+				propertyItem = new PropertyItem("symbol", InstrumentFormatter.__n175cd6b0ebbc105864ce8744(this.CurrentInstrument), 3, "property.hidden");
+				properties.Add(propertyItem);
+				if (this.xfq != null)
+				{
+					properties.AddRange(this.xfq.Properties);
+				}
+				return properties;
+			}
+		}
+
+		public override void callBack(ArrayList properties)
+		{
+			base.callBack(properties);
+			PropertyItem item = PropertyItem.__n15cc978ea4aca51199574e49(properties, "account");
+			if (item != null)
+			{
+				this.xfu = item.__n52a838dbc41e7db394fb808d().ToString();
+			}
+			item = PropertyItem.__n15cc978ea4aca51199574e49(properties, "symbol");
+			if (item != null)
+			{
+				// Only the parsed description is stored here. The instrument is looked up
+				// asynchronously on the next account change, in UpdateSymbolLookupAsync.
+				this.xfv = InstrumentFormatter.__n238dd3e5997a3a145657895e(item.__n52a838dbc41e7db394fb808d().ToString());
+			}
+			this.xfq?.callBack(properties);
+			this.SetCheckedButtons();
+		}
+	}
+}

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using AccountSelection;
+using Parties;
+using QuickTableControls;
+using QuickTables;
+
+namespace App.Panels
+{
+	[Controls2.ScreenNameAttribute("ViewServerHistoryPanel")]
+	internal partial class ServerHistoryPanel : ApplicationPanelBase
+	{
+		public ServerHistoryPanel(List<__na8d1d99ed35773c2630e31ed> history)
+			: base(Core2.AppContext.AppSession())
+		{
+			wvo = history;
+			GridItem gridItem = null;
+			// The row type is picked from the first item only, and every later item is cast to
+			// that type in populate.
+			if (history.Count > 0)
+			{
+				__na8d1d99ed35773c2630e31ed first = history[0];
+				if (!(first is __nc249e333fc123a0a591e68ac))
+				{
+					gridItem = new BarTableModel();
+					// For bars wvq is not set, so populate goes to the bar branch whatever its
+					// value.
+					wvp = 1;
+				}
+				else
+				{
+					wvp = 0;
+					// A first tick item whose data at 0 and 1 are equal is treated as a trade;
+					// otherwise as bid/ask quotes.
+					bool flag = first.GetData(0) == first.GetData(1);
+					wvq = (flag ? 4 : 1);
+					gridItem = ((!flag) ? ((GridItem)new QuoteTableModel()) : ((GridItem)new TradeTableModel()));
+				}
+			}
+			else
+			{
+				// An empty list still binds the bar model so the table has columns.
+				gridItem = new BarTableModel();
+			}
+			zeo = new QuickTable();
+			zeo.BindTable(gridItem, this);
+			zeo.Dock = DockStyle.Fill;
+			zeo.qjw = true;
+			zeo.qdv = true;
+			zeo.qkx = true;
+			zeo.qdi = SetAmountText;
+			base.Controls.Add(zeo);
+		}
+
+		public override string PanelHeader
+		{
+			get
+			{
+				return "View History";
+			}
+		}
+
+		public override string ToString()
+		{
+			return "NAME_VIEW_SERVER_HISTORY_PANEL";
+		}
+
+		public override void populate()
+		{
+			base.populate();
+			foreach (__na8d1d99ed35773c2630e31ed item in wvo)
+			{
+				TableRow row = null;
+				row = ((wvp != 0 || wvq != 1) ? ((wvp == 0 && wvq == 4) ? zeo.GetOrCreateRow(new TradeTableModel(((__ne2386634ce9636175c3de947)item).__n8d99553c35f99cfb06e65008())) : zeo.GetOrCreateRow(new BarTableModel(((__nd582eec1157d2bfd0270a6e9)item).__n49041ef8c8df9083ba525949()))) : zeo.GetOrCreateRow(new QuoteTableModel(((__nc249e333fc123a0a591e68ac)item).__n9ae0d3bf9d0ffffcc3c63aa3())));
+				// Rows whose items are not valid stay in the table but are marked red.
+				if (!item.IsValid && row != null)
+				{
+					row.BackColor = Color.Red;
+				}
+			}
+		}
+	}
+}

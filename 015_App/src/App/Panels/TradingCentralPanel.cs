@@ -1,0 +1,803 @@
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Xml;
+using AccountLookup;
+using Bindings2;
+using BlotterTabs;
+using ChartActions;
+using Charting;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.TradingCentral;
+using com.TalnoNor.Trading.util;
+using Controls2;
+using Core2;
+using Infrastructure;
+using Parties;
+using Placeholders;
+using Resources;
+using TableItems;
+using LorbeVik.Cache.Instruments;
+using TradingCentralClient;
+
+namespace App.Panels
+{
+    [ScreenName("TradingCentralControl")]
+    public class TradingCentralPanel : UserControl, IThemeable, ILocalizable, IPropertyProvider, CellBase
+    {
+        private readonly Dictionary<DateTime, DailyReportData> dailyData = new Dictionary<DateTime, DailyReportData>();
+        private readonly ConcurrentDictionary<DataType, ReportCollection> reportsCache = new ConcurrentDictionary<DataType, ReportCollection>();
+        private readonly String guid = GuidFactory.NewGuid();
+        private bool dataLoaded;
+        private System.ComponentModel.IContainer components;
+
+        private ChartActionToolStrip contextMenu;
+        private ToolStripMenuItem columnsManagerMenuItem;
+        private AdvancedButtonGroup viewButtonGroup;
+        private TradingCentralChartPanel chartPanel;
+        private TradingCentralInfoControl dailyInfoControl;
+        private TradingCentralInfoControl alertsInfoControl;
+        private TradingCentralInfoControl candlestickInfoControl;
+        private ReportRequest currentRequest;
+        private TradingCentralService service;
+        private String noDataText;
+
+        private Panel toolbarPanel;
+        private Panel contentPanel;
+        private Panel topContentPanel;
+        private AdvancedSplitter splitter;
+        private Panel bottomContentPanel;
+        private BlotterTabControl blotterControl;
+        private TextPictureBox pictureBox;
+        private AdvancedButton screenButton;
+        private AdvancedButton chartButton;
+        private AdvancedSymbolLookup symbolLookup;
+        private PlaceholderPanel placeholderPanel;
+
+        public String Guid => guid;
+
+        public InstrumentDescription Instrument
+        {
+            get => symbolLookup.SelectedInstrument?.InstrumentDescription;
+            set => symbolLookup.SelectInstrument(value);
+        }
+
+        public TradingCentralPanel(Core2.AppContext app)
+        {
+            InitializeComponent();
+
+            var showViewButtons = !Localizer.IsHidden("panel.tradingCentral.ScreenButton");
+
+            columnsManagerMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.menu.ColumnsManager"), null, OnColumnsManagerClick);
+            contextMenu = new ChartActionToolStrip { Renderer = MenuRenderer.Current2() };
+            contextMenu.Items.Add(columnsManagerMenuItem);
+
+            service = new TradingCentralService();
+
+            chartPanel = new TradingCentralChartPanel(app, true) { Visible = showViewButtons };
+            topContentPanel.Controls.Add(chartPanel);
+
+            viewButtonGroup = new AdvancedButtonGroup(new[] { screenButton, chartButton });
+
+            dailyInfoControl = new TradingCentralInfoControl { Dock = DockStyle.Fill, ContextMenuStrip = contextMenu };
+            alertsInfoControl = new TradingCentralInfoControl { Dock = DockStyle.Fill, ContextMenuStrip = contextMenu };
+            candlestickInfoControl = new TradingCentralInfoControl { Dock = DockStyle.Fill, ContextMenuStrip = contextMenu };
+
+            blotterControl.AddTab(dailyInfoControl, "panel.tradingCentral.TechnicalAnalysis", null);
+            blotterControl.AddTab(alertsInfoControl, "panel.tradingCentral.TechnicalAlerts", null);
+            blotterControl.AddTab(candlestickInfoControl, "panel.tradingCentral.CandlestickPatterns", null);
+
+            // Picking a daily report row shows its image, levels and term.
+            dailyInfoControl.DataItemsChanged += ShowDailyReport;
+
+            // When the screen button is hidden only the chart view is usable, so it is selected
+            // instead.
+            screenButton.Visible = chartButton.Visible = showViewButtons;
+            if (showViewButtons)
+                screenButton.PerformClick();
+            else
+                chartButton.PerformClick();
+
+            ThemeChanged();
+        }
+
+        internal void LoadXmlSettings(XmlElement el)
+        {
+            // Only the first child element of the first TradingCentralChartPanelSettings node is
+            // passed to the chart panel; anything else is ignored.
+            if (el is null) return;
+
+            var nodeList = el.GetElementsByTagName("TradingCentralChartPanelSettings");
+            if (nodeList is not null && nodeList.Count > 0 && nodeList[0].ChildNodes.Count > 0)
+                if (nodeList[0].ChildNodes[0] is XmlElement node)
+                    chartPanel.SetXmlSettings(node);
+        }
+
+        internal XmlNode CreateXmlSettings(Boolean isCommon, Boolean allowHidden, Boolean isTemplate)
+        {
+            var element = SettingsXml.XmlDocumentProvider.CreateElement("TradingCentralControlSettings");
+            var chartPanelSettings = SettingsXml.XmlDocumentProvider.CreateElement("TradingCentralChartPanelSettings");
+            chartPanelSettings.AppendChild(chartPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
+            element.AppendChild(chartPanelSettings);
+            return element;
+        }
+
+        public void ThemeChanged()
+        {
+            symbolLookup?.LoadThemeResources();
+            chartPanel?.ThemeChanged();
+            blotterControl?.ThemeChanged();
+            dailyInfoControl?.ThemeChanged();
+            alertsInfoControl?.ThemeChanged();
+            candlestickInfoControl?.ThemeChanged();
+            placeholderPanel?.ThemeChanged();
+
+            pictureBox.ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
+
+            splitter?.ThemeChanged();
+        }
+
+        public void Localize()
+        {
+            columnsManagerMenuItem.Text = Localizer.GetString("panel.menu.ColumnsManager");
+            screenButton.Text = Localizer.GetString("panel.tradingCentral.ScreenButton");
+            chartButton.Text = Localizer.GetString("panel.advancedChart");
+            noDataText = Localizer.GetString("Chart.No data to display!");
+            blotterControl.Localize();
+            placeholderPanel?.Localize();
+            dailyInfoControl?.Localize();
+            alertsInfoControl?.Localize();
+            candlestickInfoControl?.Localize();
+
+            // Labels hold localized text, so all reports are loaded again once data has been
+            // loaded.
+            if (dataLoaded)
+                Task.Run(LoadAllData);
+        }
+
+        /// <summary>
+        /// Also sets currentRequest to the request of the selected tab; callBack writes the edited
+        /// values into that request and then clears it.
+        /// </summary>
+        public ArrayList Properties
+        {
+            get
+            {
+                // Days can go up to 14 for alerts and candlesticks, and up to 7 on the daily tab,
+                // which also gets the Term option.
+                var termIndex = 14;
+
+                var collection = new List<PropertyItem>();
+                PropertyItem property;
+
+                if (blotterControl.SelectedTabContent == dailyInfoControl)
+                {
+                    currentRequest = service.DailyRequest;
+                    collection.Add(property = new PropertyItem("panel.tradingCentral.Term", service.DailyRequest.GetTerm(), 185, "property.Options")
+                    {
+                        Items = new Utils.ComboItem[]
+                        {
+                            new Utils.ComboItem(Localizer.GetString("panel.tradingCentral.Term.All"), Term.All),
+                            new Utils.ComboItem(Localizer.GetString("panel.tradingCentral.Term.Intraday"), Term.Intraday),
+                            new Utils.ComboItem(Localizer.GetString("panel.tradingCentral.Term.ST"), Term.ShortTerm),
+                            new Utils.ComboItem(Localizer.GetString("panel.tradingCentral.Term.MT"), Term.MediumTerm)
+                        }
+                    });
+
+                    termIndex = 7;
+                }
+                else if (blotterControl.ActiveControl == alertsInfoControl)
+                {
+                    currentRequest = service.AlertsRequest;
+                }
+                else
+                {
+                    currentRequest = service.CandlestickRequest;
+                }
+
+                var list = new ArrayList(collection);
+
+                property = new PropertyItem("panel.tradingCentral.Days", currentRequest.GetDays(), 0, "property.Options");
+                property.SetMinimum(1);
+                property.SetMaximum(termIndex);
+                list.Add(property);
+
+                property = new PropertyItem("panel.tradingCentral.LastOnly", currentRequest.GetLastOnly(), 4, "property.Options");
+                list.Add(property);
+
+                return list;
+            }
+        }
+
+        /// <summary>
+        /// Writes each changed value into the request and reloads only when something actually
+        /// changed. Values are cast directly, so the items must hold an Int32, a Boolean and a
+        /// Term.
+        /// </summary>
+        public void callBack(ArrayList properties)
+        {
+            if (currentRequest != null)
+            {
+                var send = false;
+                PropertyItem property;
+
+                if ((property = PropertyItem.Find(properties, "panel.tradingCentral.Days")) != null)
+                {
+                    send |= currentRequest.GetDays() != (Int32)property.GetValue();
+                    currentRequest.SetDays((Int32)property.GetValue());
+                }
+
+                if ((property = PropertyItem.Find(properties, "panel.tradingCentral.LastOnly")) != null)
+                {
+                    send |= currentRequest.GetLastOnly() != (Boolean)property.GetValue();
+                    currentRequest.SetLastOnly((Boolean)property.GetValue());
+                }
+
+                if ((property = PropertyItem.Find(properties, "panel.tradingCentral.Term")) != null)
+                    if (currentRequest is TermReportRequest tc)
+                    {
+                        send |= tc.GetTerm() != (Term)property.GetValue();
+                        tc.SetTerm((Term)property.GetValue());
+                    }
+
+                if (send)
+                    ReloadData(currentRequest);
+
+                currentRequest = null;
+            }
+        }
+
+        public void RefreshData()
+        {
+            chartPanel.populate();
+            symbolLookup.ResetLookup(null, false);
+        }
+
+        private void OnColumnsManagerClick(object sender, EventArgs e)
+        {
+            DialogService.ShowPropertiesDialog(new ObjectEditRequest(Properties, this, EditMode.Edit)
+            {
+                Title = blotterControl.SelectedTabText
+            }, ParentForm);
+        }
+
+        private void OnViewButtonCheckedChanged(object sender, EventArgs e)
+        {
+            if (sender == screenButton)
+            {
+                pictureBox.Visible = screenButton.Checked;
+            }
+            else
+            {
+                chartPanel.Visible = chartButton.Checked;
+            }
+        }
+
+        private void OnSymbolChanged(object sender)
+        {
+            chartPanel.Chart.AddRefreshHandler(OnChartRefreshed);
+            chartPanel.Instrument = symbolLookup.SelectedInstrument;
+        }
+
+        private void OnChartRefreshed()
+        {
+            LoadTickerDataAsync();
+        }
+
+        private async Task LoadTickerDataAsync()
+        {
+            chartPanel.Chart.RemoveRefreshHandler(OnChartRefreshed);
+            var instrumentDescription = symbolLookup.SelectedInstrument;
+            var additionalFields = instrumentDescription?.AdditionalFields;
+
+            // Reports are only requested when the instrument carries a non-empty "Ticker for TC"
+            // field; otherwise the placeholder panel replaces the content.
+            if (additionalFields != null && additionalFields.TryGetValue("Ticker for TC", out var ticker) && !string.IsNullOrEmpty(ticker))
+            {
+                service.SetTicker(ticker);
+                // LoadAllData blocks on Task.WaitAll, so it runs on a pool thread; the placeholder
+                // shows only when all three report kinds failed or came back null.
+                var result = await Task.Factory.StartNew(LoadAllData);
+                SetOpenAllSignalsMode(!result);
+                return;
+            }
+
+            SetOpenAllSignalsMode(true);
+        }
+
+        /// <summary>
+        /// A missing key clears the image and levels and shows the no-data text on the chart.
+        /// </summary>
+        private void ShowDailyReport(DateTime dateTime)
+        {
+            if (dailyData.TryGetValue(dateTime, out var data))
+            {
+                pictureBox.LoadAsync(data.ImageLink);
+                chartPanel.LevelsIndicator.ChartLevels = data.ChartLevels;
+                ApplyTerm(data.Term);
+            }
+            else
+            {
+                pictureBox.Image = null;
+                chartPanel.Chart.NoDataText = noDataText;
+                chartPanel.LevelsIndicator.ChartLevels = null;
+            }
+        }
+
+        /// <summary>
+        /// Called from pool threads after loading, so it marshals to the UI thread.
+        /// </summary>
+        private void SetOpenAllSignalsMode(Boolean isOpenAllSignalsMode)
+        {
+            if (InvokeRequired)
+            {
+                Invoke(new Action<Boolean>(SetOpenAllSignalsMode), new Object[] { isOpenAllSignalsMode });
+                return;
+            }
+
+            contentPanel.Visible = !isOpenAllSignalsMode;
+            placeholderPanel.Visible = isOpenAllSignalsMode;
+        }
+
+        /// <summary>
+        /// Clears the whole cache, then loads the three report kinds in parallel and waits for all
+        /// of them. Returns true if at least one kind produced a collection.
+        /// </summary>
+        private Boolean LoadAllData()
+        {
+            reportsCache.Clear();
+
+            var dailyReportTask = LoadDataAsync(DataType.Daily);
+            var technicalReportTask = LoadDataAsync(DataType.TechnicalAlerts);
+            var candlestickPatternsReportTask = LoadDataAsync(DataType.CandlestickPatterns);
+
+            Task.WaitAll(new Task[] { dailyReportTask, technicalReportTask, candlestickPatternsReportTask });
+
+            return dailyReportTask.Result || technicalReportTask.Result || candlestickPatternsReportTask.Result;
+        }
+
+        private void ReloadData(ReportRequest callbackRequest)
+        {
+            DataType dataType;
+
+            if (callbackRequest == service.DailyRequest)
+                dataType = DataType.Daily;
+            else if (callbackRequest == service.AlertsRequest)
+                dataType = DataType.TechnicalAlerts;
+            else
+                dataType = DataType.CandlestickPatterns;
+
+            // Only the changed report kind is dropped from the cache and reloaded; the other two
+            // tabs keep their data.
+            reportsCache.TryRemove(dataType, out _);
+
+            Task.Factory.StartNew(() => LoadDataAsync(dataType));
+        }
+
+        private async Task<Boolean> LoadDataAsync(DataType dataType)
+        {
+            try
+            {
+                var collection = await service.GetReportsAsync(dataType);
+
+                ShowReports(dataType, collection);
+                // TryAdd keeps any entry already present for this kind, so the cache is cleared or
+                // the kind removed before every load that should replace it.
+                reportsCache.TryAdd(dataType, collection);
+
+                // A null collection counts as failure, the same as an exception.
+                return collection is not null;
+            }
+            catch (Exception ex)
+            {
+                Utils.ShowException(ex);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// May run off the UI thread (from LoadDataAsync or LoadAllReports). Labels are always
+        /// cleared first, so an empty or null collection leaves the tab empty, with the empty state
+        /// shown for null.
+        /// </summary>
+        private void ShowReports(DataType dataType, ReportCollection collection)
+        {
+            var controlByDataType = GetInfoControl(dataType);
+
+            if (controlByDataType is not null)
+            {
+                controlByDataType.ClearLabels();
+                // Only the daily tab owns the picture, levels and dailyData, so only a daily load
+                // resets them.
+                if (dataType == DataType.Daily) ResetScreen(collection == null);
+                controlByDataType.ShowEmptyState = collection == null;
+
+                if (collection is null) return;
+
+                var dailyControl = GetInfoControl(dataType);
+                Term term = default;
+                foreach (var report in collection.Reports)
+                {
+                    var header = report.Analysis.Content.Header;
+                    // An unparsable date or hour gives DateTime.MinValue; the tick shift above
+                    // keeps those keys distinct too.
+                    var key = ParseDate(header.Date, header.Hour);
+                    if (dataType == DataType.Daily)
+                    {
+                        while (dailyData.ContainsKey(key)) key = key.AddTicks(1);
+                        // When the header term does not parse, the term from the current daily
+                        // request is used instead.
+                        if (!EnumParser.TryParse(header.Term, ref term))
+                            term = service.DailyRequest.GetTerm();
+
+                        dailyData.Add(key, new DailyReportData(header.Media.Link, term, header.Option.Chartlevels));
+                    }
+
+                    dailyControl.AddLabels(key, CreateLabels(dataType, key, report));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds the label rows for one report. Daily rows follow a fixed order: title, date,
+        /// period, the paragraphs found, pivot, last, expected moves, three resistances, three
+        /// supports. Returns null for an unknown kind.
+        /// </summary>
+        private List<LabelParams> CreateLabels(DataType dataType, DateTime dateTime, Report report)
+        {
+            var header = report.Analysis.Content.Header;
+            var option = header.Option;
+
+            switch (dataType)
+            {
+                case DataType.Daily:
+                    var chartLevels = option.Chartlevels;
+
+                    var recoDailyList = new List<LabelParams>
+                    {
+                        new LabelParams("panel.tradingCentral.Info.Title", report.Analysis.Content.Story.Title),
+                        new LabelParams("panel.tradingCentral.Info.Date", dateTime.ToString()),
+                        new LabelParams("panel.tradingCentral.Info.Period", header.Term.ToString())
+                    };
+
+                    // Paragraphs are matched by the localized prefix, so a report in another
+                    // language than the UI finds nothing and the row is skipped.
+                    var ourPreference = FindParagraph(Localizer.GetString("panel.tradingCentral.Info.OurPreference"), report.Analysis.Content.Story.Paragraph);
+                    if (!String.IsNullOrEmpty(ourPreference)) recoDailyList.Add(new LabelParams("panel.tradingCentral.Info.OurPreference", ourPreference));
+
+                    var alternateScenario = FindParagraph(Localizer.GetString("panel.tradingCentral.Info.AltScenario"), report.Analysis.Content.Story.Paragraph);
+                    if (!String.IsNullOrEmpty(alternateScenario)) recoDailyList.Add(new LabelParams("panel.tradingCentral.Info.AltScenario", alternateScenario));
+
+                    var comment = FindParagraph(Localizer.GetString("panel.tradingCentral.Info.Comment"), report.Analysis.Content.Story.Paragraph);
+                    if (!String.IsNullOrEmpty(comment)) recoDailyList.Add(new LabelParams("panel.tradingCentral.Info.Comment", comment));
+
+                    var longTermTrend = FindParagraph(Localizer.GetString("panel.tradingCentral.Info.Trend"), report.Analysis.Content.Story.Paragraph);
+                    if (!String.IsNullOrEmpty(longTermTrend)) recoDailyList.Add(new LabelParams("panel.tradingCentral.Info.Trend", longTermTrend));
+
+                    recoDailyList.Add(new LabelParams("panel.tradingCentral.Info.Pivot", chartLevels.Pivot.ToString()));
+                    recoDailyList.Add(new LabelParams("panel.tradingCentral.Info.Last", chartLevels.Last.ToString()));
+
+                    var expectedMovePr = Localizer.GetString("panel.tradingCentral.Info.ExpectedMovePr");
+                    if (option.ExpectedMove1_Percent.HasValue)
+                        recoDailyList.Add(new LabelParams(String.Format(expectedMovePr, 1), $"{option.ExpectedMove1_Percent}%"));
+                    if (option.ExpectedMove2_Percent.HasValue)
+                        recoDailyList.Add(new LabelParams(String.Format(expectedMovePr, 2), $"{option.ExpectedMove2_Percent}%"));
+
+                    var resistances = Localizer.GetString("panel.tradingCentral.Info.Resistances");
+                    recoDailyList.Add(new LabelParams(String.Format(resistances, 1), chartLevels.Resistance1.ToString()));
+                    recoDailyList.Add(new LabelParams(String.Format(resistances, 2), chartLevels.Resistance2.ToString()));
+                    recoDailyList.Add(new LabelParams(String.Format(resistances, 3), chartLevels.Resistance3.ToString()));
+
+                    var supports = Localizer.GetString("panel.tradingCentral.Info.Supports");
+                    recoDailyList.Add(new LabelParams(String.Format(supports, 1), chartLevels.Support1.ToString()));
+                    recoDailyList.Add(new LabelParams(String.Format(supports, 2), chartLevels.Support2.ToString()));
+                    recoDailyList.Add(new LabelParams(String.Format(supports, 3), chartLevels.Support3.ToString()));
+
+                    return recoDailyList;
+
+                case DataType.TechnicalAlerts:
+                    var technicalAnalysisList = new List<LabelParams>
+                    {
+                        new LabelParams("panel.tradingCentral.Info.Date", dateTime.ToString()),
+                        new LabelParams("panel.tradingCentral.Info.Period", $"{option.PeriodUnit} {option.PeriodUnitCount}")
+                    };
+
+                    // Zero values are skipped in each indicator group, so only rising or falling
+                    // signals appear.
+                    if (option.Trends != null)
+                        for (var j = 0; j < option.Trends.Count(); j++)
+                            if (option.Trends[j].Value != 0)
+                                technicalAnalysisList.Add(new LabelParams(option.Trends[j].Type, GetTrendSymbol(option.Trends[j].Value).ToString(), GetTrendColor(option.Trends[j].Value)));
+
+                    if (option.Volatilities != null)
+                        for (var j = 0; j < option.Volatilities.Count(); j++)
+                            if (option.Volatilities[j].Value != 0)
+                                technicalAnalysisList.Add(new LabelParams(option.Volatilities[j].Type, GetTrendSymbol(option.Volatilities[j].Value).ToString(), GetTrendColor(option.Volatilities[j].Value)));
+
+                    if (option.Momentums != null)
+                        for (var j = 0; j < option.Momentums.Count(); j++)
+                            if (option.Momentums[j].Value != 0)
+                                technicalAnalysisList.Add(new LabelParams(option.Momentums[j].Type, GetTrendSymbol(option.Momentums[j].Value).ToString(), GetTrendColor(option.Momentums[j].Value)));
+
+                    if (option.Strengths != null)
+                        for (var j = 0; j < option.Strengths.Count(); j++)
+                            if (option.Strengths[j].Value != 0)
+                                technicalAnalysisList.Add(new LabelParams(option.Strengths[j].Type, GetTrendSymbol(option.Strengths[j].Value).ToString(), GetTrendColor(option.Strengths[j].Value)));
+
+                    return technicalAnalysisList;
+
+                case DataType.CandlestickPatterns:
+                    var candlestickPatternsList = new List<LabelParams>
+                    {
+                        new LabelParams("panel.tradingCentral.Info.Title", report.Analysis.Content.Story.Title),
+                        new LabelParams("panel.tradingCentral.Info.Date", dateTime.ToString()),
+                        new LabelParams("panel.tradingCentral.Info.CandlestickName", option.CandleStickName),
+                        new LabelParams("panel.tradingCentral.Info.Trend", GetTrendSymbol(option.Watch[0].Value).ToString(), GetTrendColor(option.Watch[0].Value)),
+                        new LabelParams("panel.tradingCentral.Info.LastPrice", option.Last?.ToString()),
+                        new LabelParams("panel.tradingCentral.Info.InvalidationPrice", option.Invalidation?.ToString())
+                    };
+
+                    return candlestickPatternsList;
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Maps the report term to a chart period and history range: short term gives 1440, medium
+        /// term 10080, anything else 30. The commands run only when the period changes, so the
+        /// history range is not reset when the term keeps the same period.
+        /// </summary>
+        private void ApplyTerm(Term term)
+        {
+            var chart = chartPanel.Chart;
+            chart.NoDataText = null;
+
+            var newSettings = chart.Model.GetTimeFrame().Clone() as TimeFrame;
+            HistoryRange newFrequency;
+            switch (term)
+            {
+                case Term.ShortTerm:
+                    newSettings.SetPeriod(1440);
+                    newFrequency = new HistoryRange(1, 525960);
+                    break;
+                case Term.MediumTerm:
+                    newSettings.SetPeriod(10080);
+                    newFrequency = new HistoryRange(3, 525960);
+                    break;
+                default:
+                    newSettings.SetPeriod(30);
+                    newFrequency = new HistoryRange(3, 43200);
+                    break;
+            }
+            if (newSettings.GetPeriod() != chart.Model.GetTimeFrame().GetPeriod())
+            {
+                chart.CommandHandler.ExecuteCommand(new ChartCommand(ChartCommandType.SetTimeFrame), newSettings);
+                chart.CommandHandler.ExecuteCommand(new ChartCommand(ChartCommandType.SetHistoryRange), newFrequency);
+            }
+        }
+
+        /// <summary>
+        /// Shows cached collections again without fetching; kinds missing from the cache are left
+        /// as they are.
+        /// </summary>
+        public void LoadAllReports()
+        {
+            Task.Run(() =>
+            {
+                if (reportsCache.TryGetValue(DataType.Daily, out var daily) && daily is not null)
+                    ShowReports(DataType.Daily, daily);
+
+                if (reportsCache.TryGetValue(DataType.TechnicalAlerts, out var technicalAnalysis) && technicalAnalysis is not null)
+                    ShowReports(DataType.TechnicalAlerts, technicalAnalysis);
+
+                if (reportsCache.TryGetValue(DataType.CandlestickPatterns, out var candlestickPatterns) && candlestickPatterns is not null)
+                    ShowReports(DataType.CandlestickPatterns, candlestickPatterns);
+            });
+        }
+
+        private TradingCentralInfoControl GetInfoControl(DataType dataType)
+        {
+            switch (dataType)
+            {
+                case DataType.Daily: return dailyInfoControl;
+                case DataType.TechnicalAlerts: return alertsInfoControl;
+                case DataType.CandlestickPatterns: return candlestickInfoControl;
+                default: return null;
+            }
+        }
+
+        /// <summary>
+        /// Input is "yyyyMMdd" plus "HH:mm", read as server time and converted to local time, e.g.
+        /// "20240105" and "14:30" give 2024-01-05 14:30 before conversion.
+        /// </summary>
+        private static DateTime ParseDate(String date, String time)
+        {
+            if (DateTime.TryParseExact(String.Concat(date, " ", time), "yyyyMMdd HH:mm", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var dateTime))
+                return Core2.AppContext.AppSession().TimeConverter().ConvertFromServer(dateTime, Core2.AppContext.AppSession().AccountData.DCache);
+            return DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// Returns the text after the first ':' of the first paragraph starting with keyName, with
+        /// its first letter upper-cased. If the text after ':' is empty, First() throws. Returns an
+        /// empty string when nothing matches or the array is null.
+        /// </summary>
+        private static String FindParagraph(String keyName, String[] array)
+        {
+            if (array != null)
+                foreach (var str in array)
+                    if (str.StartsWith(keyName))
+                    {
+                        var s = str.Substring(str.IndexOf(":") + 1).Trim();
+                        return s.First().ToString().ToUpper() + s.Substring(1);
+                    }
+            return String.Empty;
+        }
+
+        /// <summary>
+        /// 1 gives up, -1 gives down, any other value gives a sideways arrow; GetTrendColor uses
+        /// the same codes.
+        /// </summary>
+        private static Char GetTrendSymbol(Int32 trendCode)
+        {
+            if (trendCode == 1) return '⯅';
+            if (trendCode == -1) return '⯆';
+            return '⯈';
+        }
+
+        private static Color GetTrendColor(Int32 trendCode)
+        {
+            if (trendCode == 1) return Color.Green;
+            if (trendCode == -1) return Color.Red;
+            return Color.Gray;
+        }
+
+        /// <summary>
+        /// The shared placeholder image is never disposed, because SetNoDataMode puts it back
+        /// later; any other image was loaded for one report and is disposed here.
+        /// </summary>
+        private void ResetScreen(Boolean isNoDataMode)
+        {
+            chartPanel.LevelsIndicator.ChartLevels = null;
+            if (pictureBox.Image is not null)
+            {
+                var image = pictureBox.Image;
+                pictureBox.Image = null;
+                if (!ReferenceEquals(image, ChartHost.Images.GetImage(AppImage.TradingCentralPlaceholder))) image.Dispose();
+            }
+            dailyData.Clear();
+
+            // ShowReports can run on a worker thread, so the picture box is updated through
+            // Invoke.
+            if (pictureBox.InvokeRequired)
+                pictureBox.Invoke(new Action<Boolean>(SetNoDataMode), new Object[] { isNoDataMode });
+            else
+                SetNoDataMode(isNoDataMode);
+        }
+
+        private void SetNoDataMode(Boolean isNoDataMode)
+        {
+            if (isNoDataMode)
+            {
+                pictureBox.Text = noDataText;
+                pictureBox.SetTextAlignment(StringAlignment.Center);
+                pictureBox.Image = ChartHost.Images.GetImage(AppImage.TradingCentralPlaceholder);
+                pictureBox.SetTextImageRelation(TextImageRelation.ImageBeforeText);
+            }
+            else
+            {
+                pictureBox.Text = null;
+                pictureBox.Image = null;
+                pictureBox.SetTextImageRelation(TextImageRelation.Overlay);
+            }
+        }
+
+        protected override void Dispose(Boolean disposing)
+        {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            toolbarPanel = new Panel();
+            contentPanel = new Panel();
+            placeholderPanel = new PlaceholderPanel();
+            topContentPanel = new Panel();
+            splitter = new AdvancedSplitter();
+            bottomContentPanel = new Panel();
+            blotterControl = new BlotterTabControl();
+            pictureBox = new TextPictureBox();
+            chartButton = new AdvancedButton();
+            screenButton = new AdvancedButton();
+            symbolLookup = new AdvancedSymbolLookup(null, ChartPane.TradingCentral, null);
+            chartButton.SuspendLayout();
+            screenButton.SuspendLayout();
+            symbolLookup.SuspendLayout();
+            SuspendLayout();
+
+            toolbarPanel.Controls.Add(symbolLookup);
+            toolbarPanel.Controls.Add(screenButton);
+            toolbarPanel.Controls.Add(chartButton);
+            toolbarPanel.Dock = DockStyle.Top;
+            toolbarPanel.Name = "toolbarPanel";
+            toolbarPanel.Height = 30;
+            toolbarPanel.TabIndex = 0;
+
+            contentPanel.Controls.Add(topContentPanel);
+            contentPanel.Controls.Add(splitter);
+            contentPanel.Controls.Add(bottomContentPanel);
+            contentPanel.Dock = DockStyle.Fill;
+            contentPanel.Name = "contentPanel";
+
+            topContentPanel.Controls.Add(pictureBox);
+            topContentPanel.Padding = new Padding(8, 0, 8, 0);
+            topContentPanel.Dock = DockStyle.Fill;
+            topContentPanel.Name = "topContentPanel";
+            topContentPanel.Height = 360;
+            topContentPanel.TabIndex = 1;
+
+            bottomContentPanel.Controls.Add(blotterControl);
+            bottomContentPanel.Dock = DockStyle.Bottom;
+            bottomContentPanel.Name = "bottomContentPanel";
+            bottomContentPanel.Height = 323;
+            bottomContentPanel.TabIndex = 2;
+
+            splitter.Dock = DockStyle.Bottom;
+            splitter.Name = "splitter";
+            splitter.Height = 5;
+            splitter.TabStop = false;
+
+            blotterControl.TabWidthStyle = AdvancedTabWidthStyle.AutoSize;
+            blotterControl.TabLeftPadding = 8;
+            blotterControl.TabOffset = 2;
+            blotterControl.Dock = DockStyle.Fill;
+            blotterControl.Name = "blotterControl";
+            blotterControl.TabStop = false;
+
+            pictureBox.Dock = DockStyle.Fill;
+            pictureBox.Name = "pictureBox";
+            pictureBox.SizeMode = PictureBoxSizeMode.CenterImage;
+            pictureBox.Visible = false;
+
+            symbolLookup.Name = "symbolLookup";
+            symbolLookup.Location = new Point(8, 2);
+            symbolLookup.MaximumSize = new Size(100, 25);
+            symbolLookup.Size = new Size(100, 25);
+            symbolLookup.SymbolChanged += OnSymbolChanged;
+
+            screenButton.Style = AdvancedButtonStyle.Toggle;
+            screenButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Left;
+            screenButton.Size = new Size(68, 23);
+            screenButton.Location = new Point(116, 3);
+            screenButton.Text = "Screen";
+            screenButton.CheckedChanged += OnViewButtonCheckedChanged;
+
+            chartButton.Style = AdvancedButtonStyle.Toggle;
+            chartButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
+            chartButton.Size = new Size(68, 23);
+            chartButton.Location = new Point(screenButton.Right, 3);
+            chartButton.CheckedChanged += OnViewButtonCheckedChanged;
+            chartButton.Text = "Chart";
+
+            Controls.Add(contentPanel);
+            Controls.Add(toolbarPanel);
+            Controls.Add(placeholderPanel);
+            Name = "TradingCentralControl";
+            Size = new Size(538, 652);
+            symbolLookup.ResumeLayout();
+            chartButton.ResumeLayout();
+            screenButton.ResumeLayout();
+            ResumeLayout(false);
+        }
+    }
+}

@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using QuickTableControls;
+using QuickTables;
+
+namespace App.Panels
+{
+	[Controls2.ScreenNameAttribute("ViewBinaryDataBasePanel")]
+	internal partial class ViewBinaryDataPanel : ApplicationPanelBase
+	{
+		public ViewBinaryDataPanel(Core2.AppContext app)
+			: base(app)
+		{
+			zeo = new QuickTable();
+			zeo.BindTable(new QuoteTableModel(), this);
+			zeo.Dock = DockStyle.Fill;
+			zeo.qjw = true;
+			zeo.qdv = true;
+			zeo.qkx = true;
+			base.Controls.Add(zeo);
+			ShowToolBar = true;
+			Panel panel = new Panel
+			{
+				Dock = DockStyle.Top,
+				Height = 30,
+				Visible = true
+			};
+			wvf = new AccountLookup.AdvancedSymbolLookup(Core2.AppContext.AppSession().AccountData, Core2.ChartPane.ScrollableComboBox, null);
+			wvf.Size = new Size(150, 30);
+			wvf.Location = new Point(0, 0);
+			wvf.TabStop = false;
+			wvg = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox();
+			wvg.Size = new Size(80, 30);
+			wvg.Location = new Point(180, 0);
+			wvh = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox();
+			wvh.Size = new Size(80, 30);
+			wvh.Location = new Point(100, 0);
+			wvh.Items.AddRange(new List<com.TalnoNor.Trading.util.Utils.ComboItem>
+			{
+				new com.TalnoNor.Trading.util.Utils.ComboItem("Ticks", 0),
+				new com.TalnoNor.Trading.util.Utils.ComboItem("Minutes", 1),
+				new com.TalnoNor.Trading.util.Utils.ComboItem("Days", 1440)
+			}.ToArray());
+			// The handler is attached before the index is set, so setting it fills the
+			// history-type combo straight away and wvg is never empty when GET is pressed.
+			wvh.SelectedIndexChanged += OnPeriodChanged;
+			// Index 0 is Ticks, so the combo starts with the Bid/Ask and Trades choices.
+			wvh.SelectedIndex = 0;
+			DateTime now = com.TalnoNor.Trading.util.Utils.__nfe29700118bbc0853ae6bbd5();
+			wvi = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedDateTimePicker(true);
+			wvi.Bounds = new Rectangle(260, 0, 400, 25);
+			wvi.DateTimePickerType = com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType.DateTimePickerDay;
+			// Counted from year 1, so the picker range runs from year 1951 to year 2031.
+			wvi.MinDate = DateTime.MinValue.AddYears(1950);
+			wvi.MaxDate = DateTime.MinValue.AddYears(2030);
+			wvi.Format = DateTimePickerFormat.Custom;
+			wvi.CustomFormat = "dd.MM.yyyy hh:mm:ss";
+			// The default range covers the whole current day, from 00:00:00 to 23:59:59.
+			wvi.Value = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0);
+			wvi.ToValue = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
+			com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton advancedButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
+			advancedButton.Location = new Point(660, 0);
+			advancedButton.Size = new Size(100, 25);
+			advancedButton.Text = "GET";
+			advancedButton.Click += OnGetClick;
+			wvj = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
+			wvj.AutoSize = true;
+			wvj.Location = new Point(760, 3);
+			wvj.Height = 25;
+			wvj.TextAlign = ContentAlignment.BottomLeft;
+			panel.Controls.Add(wvf);
+			panel.Controls.Add(wvh);
+			panel.Controls.Add(wvg);
+			panel.Controls.Add(wvi);
+			panel.Controls.Add(advancedButton);
+			panel.Controls.Add(wvj);
+			Controls.Add(panel);
+		}
+
+		private void OnGetClick(object sender, EventArgs e)
+		{
+			Instruments2.GAIB instrument = wvf.SelectedInstrument;
+			if (instrument == null)
+			{
+				return;
+			}
+			// The combo values are the bar length in minutes: 0 for ticks, 1 for minutes and 1440
+			// for days.
+			int period = (int)((com.TalnoNor.Trading.util.Utils.ComboItem)wvh.SelectedItem).value;
+			int historyType = (int)((com.TalnoNor.Trading.util.Utils.ComboItem)wvg.SelectedItem).value;
+			// Only tick history has its own quote and trade row types; every other pairing shows
+			// bars.
+			if (period == 0 && historyType == 1)
+			{
+				// Binding a new model first clears the table of the previous request's rows and
+				// sets its columns.
+				zeo.BindTable(new QuoteTableModel(), this);
+			}
+			else if (period == 0 && historyType == 4)
+			{
+				zeo.BindTable(new TradeTableModel(), this);
+			}
+			else
+			{
+				zeo.BindTable(new BarTableModel(), this);
+			}
+			Parties.__na3352957f0d2c28d331a7c23 request = new Parties.__na3352957f0d2c28d331a7c23();
+			request.__n949b9edb151ff1edcb1908ff(instrument);
+			request.__n899b3e39b712f549fc2ed9e0(new Parties.TimeFrame(period, historyType));
+			// The picker values are sent as raw DateTime ticks with no time zone conversion.
+			request.__ne6a95b2dfb83932c8b6c33f1 = wvi.Value.Ticks;
+			request.__ne4c756715a583f9be3423b0d = wvi.ToValue.Ticks;
+			foreach (Parties.__na8d1d99ed35773c2630e31ed item in Core2.__ndedc5a2273d8f4a8068139f1.__n512f9b27a7439f3bfa36efd1().__n5b5c7bac50107a9dff4f4a2a(request).__ncba34405cb8d4589c33b8d85)
+			{
+				// The casts below depend on the returned items matching the branch picked above; a
+				// wrong type throws InvalidCastException.
+				if (period == 0 && historyType == 1)
+				{
+					zeo.GetOrCreateRow(new QuoteTableModel(((Parties.__nc249e333fc123a0a591e68ac)item).__n9ae0d3bf9d0ffffcc3c63aa3()));
+				}
+				else if (period == 0 && historyType == 4)
+				{
+					zeo.GetOrCreateRow(new TradeTableModel(((Parties.__ne2386634ce9636175c3de947)item).__n8d99553c35f99cfb06e65008()));
+				}
+				else
+				{
+					zeo.GetOrCreateRow(new BarTableModel(((Parties.__nd582eec1157d2bfd0270a6e9)item).__n49041ef8c8df9083ba525949()));
+				}
+			}
+			string periodName = GetPeriodName(period);
+			string historyTypeName = GetHistoryTypeName(period, historyType);
+			wvj.Text = "Symbol: " + instrument.DisplayName + "; Period: " + periodName + "; History type: " + historyTypeName + "; " + $"Range: {wvi.Value} - {wvi.ToValue}; " + $"Count: {zeo.RowCount};  ";
+		}
+
+		private void OnPeriodChanged(object sender, EventArgs e)
+		{
+			// Keeps the old history type when the combo is refilled; before any selection it
+			// defaults to 1.
+			int previousType = ((int?)((com.TalnoNor.Trading.util.Utils.ComboItem)wvg.SelectedItem)?.value).GetValueOrDefault(1);
+			wvg.Items.Clear();
+			if ((int)((com.TalnoNor.Trading.util.Utils.ComboItem)wvh.SelectedItem).value == 0)
+			{
+				wvg.Items.AddRange(new List<com.TalnoNor.Trading.util.Utils.ComboItem>
+				{
+					new com.TalnoNor.Trading.util.Utils.ComboItem("Bid/Ask", 1),
+					new com.TalnoNor.Trading.util.Utils.ComboItem("Trades", 4)
+				}.ToArray());
+			}
+			else
+			{
+				// Bars split bid and ask, with Ask using its own value of 1000; ticks use 1 for
+				// both together.
+				wvg.Items.AddRange(new List<com.TalnoNor.Trading.util.Utils.ComboItem>
+				{
+					new com.TalnoNor.Trading.util.Utils.ComboItem("Bid", 1),
+					new com.TalnoNor.Trading.util.Utils.ComboItem("Ask", 1000),
+					new com.TalnoNor.Trading.util.Utils.ComboItem("Trades", 4)
+				}.ToArray());
+			}
+			// If the previous type is missing from the new list, the first entry is selected.
+			int selectedIndex = 0;
+			for (int i = 0; i < wvg.Items.Count; i++)
+			{
+				if ((int)((com.TalnoNor.Trading.util.Utils.ComboItem)wvg.Items[i]).value == previousType)
+				{
+					selectedIndex = i;
+					break;
+				}
+			}
+			wvg.SelectedIndex = selectedIndex;
+		}
+
+		private string GetPeriodName(int period)
+		{
+			if (period == 0)
+			{
+				return "Ticks";
+			}
+			if (period == 1)
+			{
+				return "Min";
+			}
+			// Every nonzero period other than 1 is named "Day".
+			return "Day";
+		}
+
+		private string GetHistoryTypeName(int period, int historyType)
+		{
+			if (period == 0 && historyType == 1)
+			{
+				return "Bid/Ask";
+			}
+			if (period != 0 && historyType == 1)
+			{
+				return "Bid";
+			}
+			// Value 1000 is only offered for bars, so the period does not matter here.
+			if (historyType == 1000)
+			{
+				return "Ask";
+			}
+			return "Trade";
+		}
+
+		public override string PanelHeader
+		{
+			get
+			{
+				return "View Binary DB";
+			}
+		}
+
+		public override string ToString()
+		{
+			return "NAME_VIEW_BINARY_DB_PANEL";
+		}
+
+		public override void populate()
+		{
+			base.populate();
+			wvf.ResetLookup(null, false);
+		}
+	}
+}

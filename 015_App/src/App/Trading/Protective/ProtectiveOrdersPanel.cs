@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.cache;
+using Bindings2;
+using Core2;
+using OrderEntry;
+using OrderEntry2;
+
+namespace App.Trading.Protective
+{
+    public partial class ProtectiveOrdersPanel : AdvancedOrderEntry
+    {
+        protected override bool IsProtectedOrdersMode => true;
+        public ProtectiveOrdersPanel(ApplicationHost app, SessionSettings sessionSettings, bool useDefaultSymbolLookupSelection)
+            : base(app, sessionSettings, useDefaultSymbolLookupSelection)
+        {
+            InitializeComponent();
+            // The quantity comes from the risk calculation, not from the lots input, which is
+            // hidden in UpdateControls.
+            IsQuantityLocked = false;
+            ((Control)lotsLabel).Visible = false;
+            IsAutoRefreshEnabled = false;
+            IsOrderTypeEnabled = false;
+            // The common params control shares the SL/TP control's calculator, so it must be
+            // created after InitializeSLTPControl has run in the base constructor.
+            commonParamsControl = new ProtectiveSlTpCommonParamsControl(sessionSettings, ((ProtectiveSlTpControl)slTpControl).Calculator);
+            Controls.Add(commonParamsControl);
+            commonParamsControl.BringToFront();
+            AccountList.AccountsChanged += OnAccountsChanged;
+            ThemeChanged();
+            Localize();
+        }
+
+        /// <summary>
+        /// This panel shows no margin info.
+        /// </summary>
+        protected override void InitializeMarginInfoControl()
+        {
+        }
+
+        protected override void InitializeSLTPControl(SltpMode mode)
+        {
+            // The panel always uses the risk calculator mode; SubmitOrder and the constructor cast
+            // slTpControl to ProtectiveSlTpControl.
+            slTpControl = new ProtectiveSlTpControl(ProtectiveOrdersMode.RiskCalculator, mode);
+            slTpControl.Operation = Operation;
+            slTpControl.OrderParamsChanged += RaiseUpdateOrderParams;
+            slTpControl.UpdateLayoutAction = UpdateControls;
+            Controls.Add(slTpControl);
+        }
+
+        protected override int LeftControlWidth => 120;
+
+        public override void UpdateControls()
+        {
+            ((Control)lotsInput).Visible = false;
+            commonParamsControl?.UpdateLayout(Width, IsOrderEntryReadOnly);
+            base.UpdateControls();
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            if (commonParamsControl != null)
+            {
+                commonParamsControl.ThemeChanged();
+            }
+        }
+
+        public override void Localize()
+        {
+            base.Localize();
+            if (commonParamsControl != null)
+            {
+                commonParamsControl.Localize();
+            }
+        }
+
+        protected override AdvancedPanelSettings GetAdvancedPanelSettings()
+        {
+            AdvancedPanelSettings advancedPanelSettings = base.GetAdvancedPanelSettings();
+            advancedPanelSettings.LeftColumnWidth = 120;
+            return advancedPanelSettings;
+        }
+
+        private void OnAccountsChanged(List<Account> accounts)
+        {
+            commonParamsControl.UpdateAccounts();
+        }
+
+        public void RefreshAdvancedPanel()
+        {
+            commonParamsControl.RefreshValues();
+        }
+
+        public override void SubmitOrder()
+        {
+            // The quantity is recalculated at submit time so the order uses current prices, not
+            // the last Tick value.
+            double num = ((ProtectiveSlTpControl)slTpControl).CalculateQuantity();
+            lotsInput.SetValue((decimal)num);
+            base.SubmitOrder();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            components = new Container();
+            AutoScaleMode = AutoScaleMode.Font;
+        }
+    }
+}

@@ -1,0 +1,212 @@
+using System;
+using System.Windows.Forms;
+
+namespace BuilderPanels;
+
+[Controls2.ScreenName("BuilderPositionPanel")]
+public partial class
+BuilderPositionPanel : App.Panels.ApplicationPanelBase
+,RssManagement.IPanel
+{
+    /// <summary>
+    /// Swapping the source detaches handlers from the old result before attaching to the new one,
+    /// so a panel never receives events from two runs. Any exception while switching is swallowed,
+    /// which can leave the panel half-switched.
+    /// </summary>
+    public BackTestingResult.IPerformItems CurrentPerformItems
+    {
+        get { return performItems; }
+        set
+        {
+            try
+            {
+                //events
+                if (performItems != null)
+                {
+                    // Removing with a new delegate instance works because delegate equality
+                    // compares target and method.
+                    performItems.PositionClosed -= new BackTestingResult.PositionClosedDelegate(OnPositionMessage);
+                    performItems.ClosedPositionEvent -= new BackTestingResult.ClosedPositionEventHandler(OnClosedPosition);
+                    ((Core2.AppContext)Core2.AppContext.GetInstance()).AccountData.DCache.TradeCache().FlatHoldingsBoxUpdated -= new Core2.PositionChangedHandler(OnPositionFlattened);
+                }
+                // Anything that is not an IAccountPerformItems is stored as null, so such a value
+                // shows an empty table and gets no subscriptions.
+                this.performItems = value as BackTestingResult.IAccountPerformItems;
+                populate();
+                // Live events are attached only when the run visualizes backtesting; otherwise the
+                // table holds just the snapshot taken by populate.
+                if (performItems != null && performItems.VisualizeBacktesting)
+                {
+                    performItems.PositionClosed += new BackTestingResult.PositionClosedDelegate(OnPositionMessage);
+                    performItems.ClosedPositionEvent += new BackTestingResult.ClosedPositionEventHandler(OnClosedPosition);
+                    ((Core2.AppContext)Core2.AppContext.GetInstance()).AccountData.DCache.TradeCache().FlatHoldingsBoxUpdated += new Core2.PositionChangedHandler(OnPositionFlattened);
+                }
+            }
+            catch
+            {
+            }
+        }
+    }
+    public BuilderPositionPanel(
+        Core2.AppContext app)
+    : base(app)
+    {
+
+        // Runner may be null when no builder manager exists; the close handlers treat a null
+        // runner as "not stepping" and still remove rows.
+        runner = Builder.BuilderManager.Instance != null ? Builder.BuilderManager.Instance.Runner : null;
+        jbInit();
+
+        HelpTopic = "BuilderPositionPanel.helpIndex";
+        Localize();
+        IsColumnManagerAvailable = false;
+        CanDelete = false;
+        CanError = false;
+        ThemeChanged();
+    }
+
+    protected override void OnConnectToCore()
+    {
+        base.OnConnectToCore();
+        // Unlike the constructor, this assumes BuilderManager.Instance is non-null once connected.
+        Builder.BuilderManager.Instance.Runner.ApplicationStateChanged += new EventHandler(OnRunnerStateChanged);
+    }
+
+    protected override void OnDisconnectFromCore()
+    {
+        base.OnDisconnectFromCore();
+        Builder.BuilderManager.Instance.Runner.ApplicationStateChanged -= new EventHandler(OnRunnerStateChanged);
+    }
+    public override void populate()
+    {
+        base.populate();
+
+        // The table is cleared even when there is no source, so switching to null leaves it empty.
+        PositionStore.ResetRows();
+        if (performItems != null && performItems.HoldingsBox != null)
+        {
+            // Rows are added in bulk with live updating on, then one repaint is requested at the
+            // end instead of one per row.
+            PositionStore.IsLiveUpdating = true;
+            foreach (Instruments2.IPosition pos in performItems.HoldingsBox.DataCache.TradeCache().PositionBox())
+            {
+                // Only positions whose id passes FlatIDs on this result are listed, not every
+                // position in the shared cache.
+                if (performItems.FlatIDs(((Instruments2.IIdentifiable)pos).GetId()))
+                {
+                    PositionStore.GetOrCreateRow(new Accounts.PositionRow(pos, FeatureToggles.CurrentSessionSettings()));
+                }
+            }
+            PositionStore.IsLiveUpdating = false;
+            PositionStore.RequestRepaint();
+        }
+    }
+    public override string ToString()
+    {
+        return "BUILDERPOSITIONPANEL";
+    }
+
+    public override string PanelHeader
+    {
+        get { return Resources.Localizer.GetString("builder.position"); }
+    }
+
+    public override void Localize()
+    {
+        base.Localize();
+    }
+    public override void jbInit()
+    {
+        PositionStore = new QuickTableControls.QuickTable();
+        PositionStore.BindTable(new Accounts.PositionRow(null, null), this);
+        PositionStore.Dock = System.Windows.Forms.DockStyle.Fill;
+        PositionStore.AmountTextCallback = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
+        PositionStore.ToolBar = toolBar;
+        PositionStore.FullRowSelect = true;
+        PositionStore.ShowFilterRow = false;
+        this.Controls.Add(PositionStore);
+
+        // Column indexes refer to the PositionRow layout bound above; changing that layout shifts
+        // which columns move or hide.
+        PositionStore.tableColumns[11].DisplayIndex = 6;
+        PositionStore.tableColumns[12].DisplayIndex = 8;
+
+        PositionStore.tableColumns[25].Hidden = true;
+        PositionStore.tableColumns[26].Hidden = true;
+
+        BuildPopupMenu(false);
+        HelpTopic = "positionPanel.helpIndex";
+        IsUndockable = false;
+
+        ProcessHotkeysMenu();
+    }
+
+    public override void destroy()
+    {
+        runner = null;
+        base.destroy();
+    }
+
+    public override void RecalculateTotal()
+    {
+        base.RecalculateTotal();
+
+    }
+
+    public override void preparePopup()
+    {
+        base.preparePopup();
+    }
+
+    public override void UpdateSettings(bool showLots)
+    {
+        if (PositionStore != null)
+        {
+            PositionStore.UpdateAllItems(false);
+        }
+        base.UpdateSettings(showLots);
+    }
+
+    private void OnClosedPosition(BackTestingResult.IPerformItems sender, com.TalnoNor.Trading.cache.ClosedPosition closedPosition)
+    {
+        // While a direct-market-access run is actively stepping (neither stopped nor paused),
+        // closes are ignored and the row stays until the next populate.
+        if (closedPosition == null || FeatureToggles == null || (runner != null && runner.DirectMarketAccess && runner.AppState != null
+                && runner.AppState.DebuggingStep != Debugging.DebuggingStep.Stop
+                && runner.AppState.DebuggingStep != Debugging.DebuggingStep.Pause))
+        {
+            return;
+        }
+        PositionStore.RemoveRow(closedPosition.ID);
+    }
+
+    private void OnPositionFlattened(Core2.DataCache sender, Instruments2.IPosition pos)
+    {
+        // Same stepping rule as OnClosedPosition, applied to positions flattened in the shared
+        // trade cache.
+        if (pos == null || FeatureToggles == null || (runner != null && runner.DirectMarketAccess && runner.AppState != null
+                && runner.AppState.DebuggingStep != Debugging.DebuggingStep.Stop
+                && runner.AppState.DebuggingStep != Debugging.DebuggingStep.Pause))
+        {
+            return;
+        }
+        PositionStore.RemoveRow(((Instruments2.IIdentifiable)pos).GetId());
+    }
+    private void OnPositionMessage(BackTestingResult.IPerformItems sender, com.TalnoNor.Trading.message.PositionMessage message)
+    {
+        if (message == null || FeatureToggles == null)
+        {
+            return;
+        }
+        // The row is built from the cache's current position for the message id; an id not found
+        // in the cache adds nothing.
+        Instruments2.IPosition npmi = performItems.HoldingsBox.DataCache.TradeCache().PositionByID(message.PositionId);
+        if (npmi != null)
+        {
+            PositionStore.GetOrCreateRow(new Accounts.PositionRow(npmi, FeatureToggles.CurrentSessionSettings()));
+        }
+    }
+    private void OnRunnerStateChanged(object sender, System.EventArgs e)
+    {
+    }
+}

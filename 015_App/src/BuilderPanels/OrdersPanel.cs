@@ -1,0 +1,266 @@
+using System;
+using System.Windows.Forms;
+using Accounts;
+using App.Panels;
+using Builder;
+using Connectivity;
+using Controls2;
+using Core2;
+using Debugging;
+using Instruments2;
+using PerformanceModel;
+using QuickTableControls;
+using Resources;
+using RssManagement;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.util;
+using AppContext = Core2.AppContext;
+using DataCache = Core2.DataCache;
+using Order = Instruments2.Order;
+
+namespace BuilderPanels
+{
+	[ScreenName("BuilderOrdersPanel")]
+	public partial class OrdersPanel : ApplicationPanelBase, IPanel
+	{
+        public IPerformItems CurrentPerformItems
+		{
+			get { return currentPerformItems; }
+			set
+			{
+				try
+				{
+					// Detaches from both the previous source and the shared data cache table
+					// before switching, so handlers never pile up across switches.
+					if (currentPerformItems != null)
+					{
+						currentPerformItems.AddOrderEvent -= AddOrderEvent;
+						DataCache cache = ((AppContext)AppContext.GetCurrent()).FeatureFlags.DCache;
+						cache.RequestTable().OrderRemoved -= OnOrderRemoved;
+						cache.RequestTable().HedgePositionClosed -= PositionHs_RemoveOrderEvent;
+						cache.RequestTable().NetPositionClosed -= PositionNett_RemoveOrderEvent;
+					}
+					// A value that is not an IAccountPerformItems becomes null here, which leaves
+					// the panel empty and unsubscribed.
+					currentPerformItems = value as IAccountPerformItems;
+					populate();
+					// Live order events are subscribed to only for a connected source; a
+					// disconnected source shows the snapshot from populate and nothing else.
+					if (currentPerformItems != null && ((IConnectable)currentPerformItems).IsConnected)
+					{
+						currentPerformItems.AddOrderEvent += AddOrderEvent;
+						DataCache cache = ((AppContext)AppContext.GetCurrent()).FeatureFlags.DCache;
+						cache.RequestTable().OrderRemoved += OnOrderRemoved;
+						cache.RequestTable().HedgePositionClosed += PositionHs_RemoveOrderEvent;
+						cache.RequestTable().NetPositionClosed += PositionNett_RemoveOrderEvent;
+					}
+				}
+				catch { }
+			}
+		}
+		
+		public OrdersPanel(AppContext app) : base(app)
+        {
+			runner = BuilderManager.Instance != null ? BuilderManager.Instance.Runner : null;
+			jbInit();
+			PositionStore.ShowTableDataLoadIndicator = false;
+			Localize();
+			IsColumnManagerAvailable = false;
+			ScrollAllowed = false;
+			MoveAllowed = false;
+			ThemeChanged();
+		}
+
+        protected override void OnConnectToCore()
+        {
+            base.OnConnectToCore();
+			BuilderManager.Instance.Runner.StateChanged += Runner_StateChanged;
+		}
+
+        protected override void OnDisconnectFromCore()
+        {
+            base.OnDisconnectFromCore();
+            BuilderManager.Instance.Runner.StateChanged -= Runner_StateChanged;
+        }
+
+        public override void populate()
+		{
+			base.populate();
+			PositionStore.ResetRows();
+			if (currentPerformItems != null && currentPerformItems.AccountValue != null)
+			{
+				PositionStore.IsLiveUpdating = true;
+				// Orders come from the account's own data cache, not the session cache, and only
+				// orders passing the source's currency filter are listed.
+				foreach (Order order in ((DataCacheBusinessObject)currentPerformItems.AccountValue).DataCache.RequestTable().OrdersList())
+				{
+					if (ShowSlTpOrders)
+					{
+						if (currentPerformItems.FilterByCurrency(((IKeyedItem)order).GetKey()))
+						{
+							PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, order, FeatureToggles.CurrentSessionSettings()));
+						}
+					}
+					else
+					{
+						// With SL/TP display off, stop-loss and take-profit orders are skipped;
+						// AddOrderEvent applies the same rule to orders added later.
+						if (currentPerformItems.FilterByCurrency(((IKeyedItem)order).GetKey()) && !order.IsSLOrder &&
+							!order.IsTPOrder)
+						{
+							PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, order, FeatureToggles.CurrentSessionSettings()));
+						}
+					}
+				}
+				PositionStore.IsLiveUpdating = false;
+				PositionStore.RequestRepaint();
+			}
+		}
+
+		public override String ToString()
+		{
+			return "BUILDERORDERSPANEL";
+		}
+
+		public override String PanelHeader
+		{
+			get { return Localizer.GetString("builder.orders"); }
+		}
+		
+		public override void Localize()
+		{
+			base.Localize();
+		}
+
+		public override void jbInit()
+		{
+			PositionStore = new QuickTable();
+			// Template row with null order and settings; it only defines the columns used by the
+			// index-based settings below.
+			PositionStore.BindTable(new OrderTableModel(AppContext.AppSession().FeatureFlags, (Order)null, (SessionSettings)null), this);
+			PositionStore.Dock = DockStyle.Fill;
+			PositionStore.SetAmountText = new QuickTable.AmountTextHandler(SetAmountText);
+			PositionStore.RightMouseButtonPopupMenu = toolBar;
+			PositionStore.SearchControlShowHideEnable = true;
+			this.Controls.Add(PositionStore);
+
+			PositionStore.tableColumns[11].DisplayIndex = 6;
+			PositionStore.tableColumns[12].DisplayIndex = 8;
+			PositionStore.tableColumns[26].Hidden = true;
+			PositionStore.tableColumns[29].Hidden = true;
+			PositionStore.tableColumns[30].Hidden = true;
+			PositionStore.SortColumns();
+			ToolStripMenuItem showSLTPMI = new ToolStripMenuItem(Localizer.GetString("panel.orders.menu.Show_SL/TP"));
+			showSLTPMI.Click += new EventHandler(this.OnShowSlTpToggled);
+			showSLTPMI.Tag = "panel.orders.menu.Show_SL/TP";
+			toolBar.Items.Add(showSLTPMI);
+			// The SL/TP toggle is shown only when the feature flag supports FUNCTION_SLTP;
+			// ShowSlTpOrders also checks that flag, so a hidden item never enables SL/TP rows.
+			showSLTPMI.Visible = FeatureToggles.FeatureFlags.SupportDependencyFunction("FUNCTION_SLTP", (Account)null);
+			showSLTPMI.Checked = true;
+			BuildPopupMenu(false);
+			HelpTopic = "builder.ordersPanel.helpIndex";
+			CanAutoHide = false;
+			ProcessHotkeysMenu();
+		}
+
+		public Boolean ShowSlTpOrders
+		{
+			get
+			{
+				ToolStripMenuItem item = GetMenuCommandById("panel.orders.menu.Show_SL/TP");
+				return FeatureToggles != null && FeatureToggles.FeatureFlags.SupportDependencyFunction("FUNCTION_SLTP", (Account)null) && item != null && item.Checked;
+			}
+		}
+		public void OnShowSlTpToggled(Object sender, EventArgs e)
+		{
+			// A null sender lets code call this without a menu event; the item is then looked up
+			// by its Tag id.
+			if (sender == null)
+			{
+				sender = GetMenuCommandById("panel.orders.menu.Show_SL/TP");
+				if (sender == null)
+					return;
+			}
+			ToolStripMenuItem mi = (ToolStripMenuItem)sender;
+			mi.Checked = !mi.Checked;
+			populate();
+		}
+		
+		public override void destroy()
+		{
+			runner = null;
+			base.destroy();
+		}
+
+		public override void RecalculateTotal()
+		{
+			base.RecalculateTotal();
+		}
+		
+		public override void preparePopup()
+		{
+			base.preparePopup();
+			GetMenuCommandById("panel.orders.menu.Show_SL/TP");
+		}
+
+		public override void UpdateSettings(Boolean showLots)
+		{
+			if(PositionStore != null)
+				PositionStore.UpdateAllItems(false);
+			base.UpdateSettings(showLots);
+		}
+
+		void AddOrderEvent(IPerformItems sender, OpenOrderMessage message)
+		{
+			if (message == null || FeatureToggles == null || PositionStore == null)
+			{
+				Utils.Dump("BuilderOrdersPanel::AddOrderEvent::Reason:message == null || FApp == null || quickTable == null");
+				return;
+			}
+			if (currentPerformItems == null || currentPerformItems.AccountValue == null || ((DataCacheBusinessObject)currentPerformItems.AccountValue).DataCache == null)
+			{
+				Utils.Dump("BuilderOrdersPanel::AddOrderEvent::Reason:currentPerformItems == null || currentPerformItems.AccountValue == null || currentPerformItems.AccountValue.DataCache == null");
+				return;
+			}
+
+			// The message only gives the ticket number; the full order is read from the account's
+			// cache, and unknown tickets are ignored.
+			Order rec = ((DataCacheBusinessObject)currentPerformItems.AccountValue).DataCache.RequestTable().GetOrderByTicket(message.OrderNumber);
+			if (rec == null)
+				return;
+			if (ShowSlTpOrders || (!rec.IsSLOrder && !rec.IsTPOrder))
+			{
+				PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, rec, FeatureToggles.CurrentSessionSettings()));
+			}
+        }
+
+        void OnOrderRemoved(DataCache sender, Order order)
+        {
+            // While the runner is active and debugging has gone past validation, removals are
+            // ignored so rows stay visible during a stepped run.
+            if (runner != null && runner.IsActive && runner.Analyzer != null &&
+                runner.Analyzer.DebuggingStep != DebuggingStep.BeforeStart &&
+                runner.Analyzer.DebuggingStep != DebuggingStep.PassedValidation)
+                return;
+            if (order == null)
+                return;
+            PositionStore.RemoveRow(((IKeyedItem)order).GetKey());
+        }
+        void PositionHs_RemoveOrderEvent(DataCache sender, IPosition position)
+        {
+            // Hedge positions remove their close order, whereas net positions remove their own
+            // order.
+            OnOrderRemoved(sender, position.GetCloseOrder());
+        }
+        void PositionNett_RemoveOrderEvent(DataCache sender, IPosition position)
+        {
+            OnOrderRemoved(sender, position.GetOrder());
+        }
+
+        private void Runner_StateChanged(object sender, EventArgs e)
+        {
+        }
+    }
+}

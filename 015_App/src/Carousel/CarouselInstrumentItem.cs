@@ -1,0 +1,295 @@
+namespace Carousel;
+
+using System;
+using System.Drawing;
+using Themes;
+using LorbeVik.Cache.Instruments;
+
+/// <summary>
+/// A carousel filter entry for one instrument type; Unknown stands for "All".
+/// </summary>
+internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparable<IListItem<InstrumentTypeEnum>>, IEquatable<IListItem<InstrumentTypeEnum>>, ITypedItem<InstrumentTypeEnum>
+{
+    private const int LineThickness = 2;
+    private Image _image;
+    private Image _hoverImage;
+    private InstrumentTypeEnum _type;
+    private bool _selected;
+
+    public InstrumentTypeEnum Type
+    {
+        get
+        {
+            return _type;
+        }
+        private set
+        {
+            _type = value;
+        }
+    }
+
+    public int Count
+    {
+        get
+        {
+            return _count;
+        }
+        set
+        {
+            _count = value;
+        }
+    }
+
+    public string Text
+    {
+        get
+        {
+            // Unknown has no type name of its own, so it shows the localized "All" label instead.
+            if (Type.Equals(InstrumentTypeEnum.Unknown))
+            {
+                return AppPaths.Localization.GetString("panel.tradingIdeasV2.CarouselControl.All");
+            }
+            return com.TalnoNor.Trading.util.Utils.GetInstrumentTypeName(Type, false);
+        }
+    }
+
+    public bool Selected
+    {
+        get
+        {
+            return _selected;
+        }
+        set
+        {
+            _selected = value;
+        }
+    }
+
+    /// <summary>
+    /// Returns 2, the same value as LineThickness; changing one does not change the other.
+    /// </summary>
+    public int SelectedLineThickness
+    {
+        get
+        {
+            return 2;
+        }
+    }
+
+    public CarouselInstrumentItem(InstrumentTypeEnum type)
+    {
+        // A new entry starts with a count of 1, which assumes it is created for at least one
+        // matching item.
+        _count = 1;
+        Type = type;
+        // Unknown gets no icons, so GetImage returns null for it in both states and callers must
+        // handle a missing image.
+        if (!Type.Equals(InstrumentTypeEnum.Unknown))
+        {
+            _image = IconProvider.GetInstrumentIcon(Type, false, IconKind.Default);
+            _hoverImage = IconProvider.GetInstrumentIcon(Type, true, IconKind.Default);
+        }
+    }
+
+    private int _count;
+
+    /// <summary>
+    /// Returns the hover icon only while hovered; both icons are fixed at construction and never
+    /// reloaded.
+    /// </summary>
+    public Image GetImage(bool isHovered)
+    {
+        if (!isHovered)
+        {
+            return _image;
+        }
+        return _hoverImage;
+    }
+
+    /// <summary>
+    /// The brush is looked up on every call from the current theme, so a theme switch takes effect
+    /// on the next paint without rebuilding items.
+    /// </summary>
+    public Brush GetBrush(bool isSelected, bool isHovered)
+    {
+        return GetStateBrush(Type, isSelected, isHovered);
+    }
+
+    public int CompareTo(IListItem<InstrumentTypeEnum> other)
+    {
+        if (other != null)
+        {
+            // Only another CarouselInstrumentItem is ordered by label; any other or null item
+            // compares as 0, so a mixed list has no total order.
+            CarouselInstrumentItem a = other as CarouselInstrumentItem;
+            if (a != null)
+            {
+                // Sorting uses the translated label, so the order changes with the UI language;
+                // the Unknown entry sorts by its "All" text, not first.
+                return Text.CompareTo(a.Text);
+            }
+        }
+        return 0;
+    }
+
+    public bool Equals(IListItem<InstrumentTypeEnum> other)
+    {
+        if (other != null)
+        {
+            CarouselInstrumentItem a = other as CarouselInstrumentItem;
+            if (a != null)
+            {
+                // Equality is by Type alone, so two items with the same type but different Count
+                // or Selected state are equal.
+                return a.Type == Type;
+            }
+        }
+        // A null or foreign IListItem is never equal, even when its Type matches.
+        return false;
+    }
+
+    private static Brush GetStateBrush(InstrumentTypeEnum type, bool isSelected, bool isHovered)
+    {
+        // Unknown never gets a type colour; when selected it falls through to the plain item
+        // brushes, so "All" looks unselected by colour.
+        if (isSelected && !type.Equals(InstrumentTypeEnum.Unknown))
+        {
+            return GetTypeBrush(type, isHovered);
+        }
+        if (!isHovered)
+        {
+            return ThemeManager.GetCurrent().ThemeBrushes.Brushes.ItemBrush();
+        }
+        return ThemeManager.GetCurrent().ThemeBrushes.Brushes.ItemHoverBrush();
+    }
+
+    /// <summary>
+    /// Each known type has a normal and a hover brush; the hover flag only chooses between the
+    /// pair.
+    /// </summary>
+    private static Brush GetTypeBrush(InstrumentTypeEnum type, bool isHovered)
+    {
+        switch (type)
+        {
+            case InstrumentTypeEnum.Currency:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CurrencyBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CurrencyHoverBrush();
+            }
+            case InstrumentTypeEnum.Metal:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.MetalBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.MetalHoverBrush();
+            }
+            case InstrumentTypeEnum.Index:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.IndexBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.IndexHoverBrush();
+            }
+            case InstrumentTypeEnum.CFD:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CfdBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CfdHoverBrush();
+            }
+            case InstrumentTypeEnum.Stock:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.StockBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.StockHoverBrush();
+            }
+            case InstrumentTypeEnum.Crypto:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CryptoBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CryptoHoverBrush();
+            }
+            case InstrumentTypeEnum.Energy:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.EnergyBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.EnergyHoverBrush();
+            }
+            case InstrumentTypeEnum.Option:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.OptionBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.OptionHoverBrush();
+            }
+            case InstrumentTypeEnum.Bond:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.BondBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.BondHoverBrush();
+            }
+            case InstrumentTypeEnum.Forward:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.ForwardBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.ForwardHoverBrush();
+            }
+            case InstrumentTypeEnum.Future:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.FutureBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.FutureHoverBrush();
+            }
+            case InstrumentTypeEnum.Spread:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.SpreadBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.SpreadHoverBrush();
+            }
+            case InstrumentTypeEnum.Combination:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CombinationBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CombinationHoverBrush();
+            }
+            case InstrumentTypeEnum.MutualFund:
+            {
+                if (!isHovered)
+                {
+                    return ThemeManager.GetCurrent().ThemeBrushes.Brushes.MutualFundBrush();
+                }
+                return ThemeManager.GetCurrent().ThemeBrushes.Brushes.MutualFundHoverBrush();
+            }
+        }
+        // Types with no case above, such as any added to the enum later, get the default type
+        // colours rather than failing.
+        if (!isHovered)
+        {
+            return ThemeManager.GetCurrent().ThemeBrushes.Brushes.DefaultTypeBrush();
+        }
+        return ThemeManager.GetCurrent().ThemeBrushes.Brushes.DefaultTypeHoverBrush();
+    }
+}

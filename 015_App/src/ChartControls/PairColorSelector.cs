@@ -1,0 +1,149 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Controls2;
+using Infrastructure;
+using OrderEntry2;
+using Resources;
+
+namespace ChartControls
+{
+    [ScreenName("PairColorSelector")]
+    public partial class PairColorSelector : UserControl, IThemeable, CellBase
+    {
+        public string Guid { get { return guid; } }
+        /// <summary>
+        /// Handlers are attached after InitializeComponent because the selectors are created there.
+        /// </summary>
+        public PairColorSelector()
+        {
+            guid = GuidFactory.NewGuid();
+            InitializeComponent();
+            firstSelector.SelectedColorChanged += OnFirstColorChanged;
+            secondSelector.SelectedColorChanged += OnSecondColorChanged;
+            FirstText = Localizer.GetString("PairColorSelector.FirstText");
+            SecondText = Localizer.GetString("PairColorSelector.SecondText");
+        }
+        public ColorPair Value
+        {
+            get { return colorPair; }
+            // An empty half hides its selector instead of showing a colour; a hidden selector is
+            // not shown again by a later assignment here.
+            set
+            {
+                colorPair = value;
+                if (colorPair.IsFirstEmpty())
+                {
+                    firstSelector.Visible = false;
+                }
+                else
+                {
+                    firstSelector.SelectedColor = colorPair.GetFirstColor();
+                }
+                if (colorPair.IsSecondEmpty())
+                {
+                    secondSelector.Visible = false;
+                }
+                else
+                {
+                    secondSelector.SelectedColor = colorPair.GetSecondColor();
+                }
+                // A null caption keeps the current localized caption.
+                if (colorPair.GetFirstText() != null)
+                {
+                    FirstText = colorPair.GetFirstText();
+                }
+                if (colorPair.GetSecondText() != null)
+                {
+                    SecondText = colorPair.GetSecondText();
+                }
+            }
+        }
+        /// <summary>
+        /// The pair is rebuilt with the new first colour and the unchanged second colour before
+        /// listeners are told.
+        /// </summary>
+        private void OnFirstColorChanged(object sender, EventArgs e)
+        {
+            colorPair = new ColorPair(firstSelector.SelectedColor, colorPair.GetSecondColor());
+            ColorsChanged?.Invoke(this, EventArgs.Empty);
+        }
+        private void OnSecondColorChanged(object sender, EventArgs e)
+        {
+            colorPair = new ColorPair(colorPair.GetFirstColor(), secondSelector.SelectedColor);
+            ColorsChanged?.Invoke(this, EventArgs.Empty);
+        }
+        public string FirstText { set => firstSelector.Caption = value; }
+        public string SecondText { set => secondSelector.Caption = value; }
+        /// <summary>
+        /// The same hint is copied to both selectors.
+        /// </summary>
+        public string Hint { get => hint; set { hint = value; firstSelector.Hint = value; secondSelector.Hint = value; } }
+        public event EventHandler ColorsChanged;
+        /// <summary>
+        /// Both child buttons get the theme change before this control repaints.
+        /// </summary>
+        public void ThemeChanged()
+        {
+            firstSelector.ThemeChanged();
+            secondSelector.ThemeChanged();
+            Refresh();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+        void InitializeComponent()
+        {
+            firstSelector = new ColorButton();
+            secondSelector = new ColorButton();
+            this.SuspendLayout();
+            // 
+            // colorAdvancedSelector1
+            // 
+            firstSelector.IsFirstInGroup = true;
+            firstSelector.AutoSize = true;
+            firstSelector.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            firstSelector.BackColor = Color.Transparent;
+            firstSelector.AllowTransparent = true;
+            firstSelector.SelectedColor = Color.Transparent;
+            firstSelector.Location = new Point(0, 0);
+            firstSelector.MinimumSize = new Size(0, 25);
+            firstSelector.Name = "colorAdvancedSelector1";
+            firstSelector.Size = new Size(52, 25);
+            firstSelector.TabIndex = 0;
+            // 
+            // colorAdvancedSelector2
+            // 
+            secondSelector.IsFirstInGroup = false;
+            secondSelector.AutoSize = true;
+            secondSelector.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            secondSelector.BackColor = Color.Transparent;
+            secondSelector.AllowTransparent = true;
+            secondSelector.SelectedColor = Color.Transparent;
+            secondSelector.Location = new Point(51, 0);
+            secondSelector.MinimumSize = new Size(0, 25);
+            secondSelector.Name = "colorAdvancedSelector2";
+            secondSelector.Size = new Size(35, 25);
+            secondSelector.TabIndex = 1;
+            // 
+            // PairColorSelector
+            // 
+            AutoScaleDimensions = new SizeF(6F, 13F);
+            AutoScaleMode = AutoScaleMode.Font;
+            Controls.Add(secondSelector);
+            Controls.Add(firstSelector);
+            Name = "PairColorSelector";
+            Size = new Size(200, 25);
+            ResumeLayout(false);
+            PerformLayout();
+
+        }
+    }
+
+}

@@ -1,0 +1,99 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace ControlLayout
+{
+    internal static class ProductNotificationSync
+    {
+        private static Products.ProductCache Cache
+        {
+            get { return TradingSession.ApplicationContext.TerminalContext().DataSource.DCache.GetProductCache(); }
+        }
+
+        public static ArrayList ProductProperties
+        {
+            get
+            {
+                var properties = new ArrayList();
+
+                var counter = 0;
+                foreach (var product in Cache.GetProducts())
+                {
+                    bool enabled = product.IsEnabled();
+                    // Order follows the order of the product list from the cache. Each field keeps
+                    // its product so ResolveDynamicProperty can find it.
+                    AppPaths.ConnectionField dynProp = new AppPaths.ConnectionField(product.GetName(), enabled, 4, "property.Notifications") { Order = counter++ };
+                    dynProp.RelatedObject = product;
+
+                    // An enabled product with fixed types is shown but cannot be changed, and it
+                    // gets no default value.
+                    if (enabled && product.HasFixedTypes())
+                    {
+                        dynProp.IsEnabled = false;
+                    }
+                    else
+                    {
+                        dynProp.SetDefaultValue(new AppPaths.PropertyValue(enabled));
+                    }
+                    properties.Add(dynProp);
+                }
+
+                return properties;
+            }
+        }
+
+        public static void SyncProperties(ArrayList properties)
+        {
+            var dynProperties = properties.Cast<AppPaths.ConnectionField>();
+            foreach (var product in Cache.GetProducts())
+            {
+                // A product is synced only if a field with its name holds a value that differs
+                // from its current state. The task is started and not awaited.
+                if (dynProperties.Any((p) => p.GetName() == product.GetName() && (bool)p.GetValue() != product.IsEnabled()))
+                {
+                    SyncProductAsync(product);
+                }
+            }
+        }
+
+        private static async Task SyncProductAsync(Products.ProductInfo product)
+        {
+            // Goes by the state before the change. Enabled products have their types reset, and
+            // the others load their types from the server.
+            if (product.IsEnabled())
+            {
+                Cache.ResetTypes(product.GetId());
+                return;
+            }
+
+            var serverConfig = await Cache.GetTypesAsync(product.GetId());
+
+            Cache.SetTypes(product.GetId(), serverConfig);
+        }
+
+        public static bool ResolveDynamicProperty(AppPaths.ConnectionField dynProperty)
+        {
+            var value = (bool)dynProperty.GetValue();
+            var product = dynProperty.RelatedObject as Products.ProductInfo;
+            if (value && !product.IsEnabled())
+            {
+                // Blocks until the types load. If there are types but none are active, the
+                // checkbox falls back to false.
+                List<Products.ProductSetting> types = Cache.GetTypesAsync(product.GetId()).Result;
+                dynProperty.SetValue(true);
+                if (types.Count > 0)
+                {
+                    types = AccountPerformance.MassAlertsForm.checkActiveTypes(types);
+                    if (types.Count == 0)
+                    {
+                        dynProperty.SetValue(false);
+                    }
+                }
+            }
+            // Always false; the result is passed on only through SetValue.
+            return false;
+        }
+    }
+}

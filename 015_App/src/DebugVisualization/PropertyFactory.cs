@@ -1,0 +1,140 @@
+using System;
+using System.Collections;
+using System.Drawing.Design;
+using System.Web;
+using com.TalnoNor.Trading.util;
+
+
+namespace DebugVisualization
+{
+    /// <summary>
+    /// Builds editable property items from plain optimizer settings, one item per key, grouped
+    /// under the general property category.
+    /// </summary>
+    internal class PropertyFactory
+    {
+        public static ConnectionField CreatePropertyItem(object key, object val)
+        {
+            ConnectionField p = null;
+            string k = key.ToString();
+
+            if (val is Boolean)
+            {
+                p = new ConnectionField(k, val, FPType.Boolean, "property.General");
+            }
+            else if (val is Int32)
+            {
+                p = new ConnectionField(k, val, FPType.Integer, "property.General");
+            }
+            else if (val is Double || val is Decimal)
+            {
+                p = new ConnectionField(k, val, FPType.Double, "property.General");
+                p.SetStep(0.01);
+                p.SetPrecision(2);
+            }
+            else if (val is string)
+            {
+                p = new ConnectionField(k, val, FPType.String, "property.General");
+            }
+            else
+            {
+                // Only bool, int, double, decimal and string values get an item; any other type
+                // yields null so the caller can tell it was skipped.
+                return null;
+            }
+            if (p != null)
+            {
+                p.SetValuesSource(p.GetValuesSource());
+            }
+            switch (k)
+            {
+                // This key replaces the item built above with an optimization-type field, so the
+                // values source set just before is not carried over.
+                case "Optimize":
+                    p = new ConnectionField(k, val, FPType.Optimization, "property.General");
+                    break;
+                // Probabilities are bounded to the closed range 0 to 1.
+                case "Mutation probability":
+                case "Crossover probability":
+                    p.SetMinimum(0);
+                    p.SetMaximum(1);
+                    break;
+                // Keys are matched by exact display text; a renamed setting loses its bounds
+                // silently.
+                case "Chromosomes count":
+                    p.SetMinimum(3);
+                    p.SetMaximum(999);
+                    break;
+                case "Particles count":
+                    p.SetMinimum(2);
+                    p.SetMaximum(999);
+                    break;
+                case "Maximum of iterations":
+                    p.SetMinimum(1);
+                    p.SetMaximum(9999);
+                    break;
+            }
+
+            return p;
+        }
+
+        /// <summary>
+        /// Enum values become string lists; everything else goes through CreatePropertyItem. Any
+        /// exception is handled once and the items built so far are returned.
+        /// </summary>
+        public static ArrayList CreatePropertyItems(Hashtable props, string parentGroup = "")
+        {
+            ArrayList list = new ArrayList();
+            try
+            {
+                ConnectionField spec;
+                foreach (object key in props.Keys)
+                {
+                    object val = props[key];
+                    if (val is Enum)
+                    {
+                        Type enumType = val.GetType();
+                        ArrayList mainsign = new ArrayList();
+                        // Walks enum values from 0 upward and stops at the first number with no
+                        // named member, whose ToString is just the digits. Only contiguous values
+                        // starting at 0 are listed, so an enum that starts at 1 gives an empty
+                        // list.
+                        for (int i = 0; i < int.MaxValue; i++)
+                        {
+                            object o = Enum.ToObject(enumType, i);
+                            if (o.ToString() == i.ToString())
+                            {
+                                break;
+                            }
+                            mainsign.Add(o.ToString());
+                        }
+
+                        spec = new ConnectionField(key.ToString(), val.ToString(), FPType.StringList,
+                            "property.General", (string[]) mainsign.ToArray(typeof(string)));
+                        spec.SetValuesSource(spec.GetValuesSource());
+                    }
+                    else
+                    {
+                        spec = CreatePropertyItem(key.ToString(), val);
+                    }
+
+                    // CreatePropertyItem returns null for unsupported types, so this call throws
+                    // there and the catch ends the whole loop early.
+                    if (!string.IsNullOrEmpty(parentGroup))
+                    {
+                        spec.SetParentGroup(parentGroup);
+                    }
+
+                    // Hashtable key order is not defined, so item order may differ between runs.
+                    list.Add(spec);
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.HandleException(ex);
+            }
+
+            return list;
+        }
+    }
+}

@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Controls2;
+using Resources;
+using Core;
+using Filters;
+using Maps;
+using Ui;
+using Coloring;
+using ScreenSettings;
+
+namespace GradationScale
+{
+    [ScreenName("HeatMapControl")]
+    internal partial class HeatMapControl : Control, ILocalizable, IThemeAware, CellBase
+    {
+        public event Action<List<FilterContainer>> AreaClicked;
+        public event Action<SymbolMapItem> SymbolClicked;
+        /// <see cref="CellBase.Guid"/>
+        public string Guid => _guid;
+
+        public HeatMapControl(HeatMapSettings settings)
+        {
+            _guid = GuidFactory.NewGuid();
+            Name = typeof(HeatMapControl).Name;
+            Dock = DockStyle.Fill;
+
+            _settings = settings;
+            _colorScale = new ColorScale();
+            _bottomControl = new HeatmapBottomControl(_colorScale, settings.ViewSettings);
+            _bottomControl.SizeChanged += OnBottomSizeChanged;
+            
+            _areaControl = new HeatmapAreaControl(new MapRenderer(_colorScale, settings.ViewSettings), settings);
+            _areaControl.Click += OnAreaClick;
+            _areaControl.MouseMove += OnAreaMouseMove;
+            _areaControl.MouseLeave += OnAreaMouseLeave;
+
+            // Queued to run after construction; no item is selected yet at this point, so the
+            // scale gets null data.
+            UiDispatcher.BeginInvoke(() => _bottomControl.UpdateHeatmapData(_selectedItem?.GetHeatmapData()));
+            Controls.Add(_areaControl);
+            Controls.Add(_bottomControl);
+            
+        }
+
+        /// <see cref="Control.OnResize"/>
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            
+            // Both children always span the full width; the bottom control keeps its own height
+            // and the area control takes the rest.
+            _areaControl.Width = _bottomControl.Width = Width;
+            LayoutChildren();
+        }
+
+        private void LayoutChildren()
+        {
+            // Also runs when the bottom control changes size, so the area shrinks or grows to
+            // match it.
+            _areaControl.Height = _bottomControl.Top = Height - _bottomControl.Height;
+        }
+
+        private void OnBottomSizeChanged(object sender, EventArgs e)
+        {
+            LayoutChildren();
+        }
+
+        private void OnAreaMouseLeave(object sender, EventArgs e)
+        {
+            // MouseLeave also fires when the pointer moves from the area onto one of its child
+            // controls; if the pointer is still inside the area's screen bounds, the hovered item
+            // is kept.
+            if (RectangleToScreen(_areaControl.ClientRectangle).Contains(MousePosition))
+            {
+                return;
+            }
+            
+            SelectItem(null);
+        }
+
+        private void OnAreaMouseMove(object sender, MouseEventArgs e)
+        {
+            var item = _areaControl.HitTest(e.Location);
+            
+            SelectItem(item as SymbolMapItem);
+        }
+
+        private void OnAreaClick(object sender, EventArgs e)
+        {
+            if (e is MouseEventArgs args)
+            {
+                // A click on a symbol raises SymbolClicked and then still goes on to report the
+                // areas under the same point.
+                if (_areaControl.HitTest(args.Location) is SymbolMapItem clickedSymbolMapItem)
+                {
+                    SymbolClicked?.Invoke(clickedSymbolMapItem);
+                }
+
+                // The first area is the outer area at the point and the second is the sub-area;
+                // the second may be null when the point lies in no sub-area.
+                var (firstAreaClicked, secondAreaClicked) = _areaControl.MapContainer.GetAreasAt(args.Location);
+                
+                if (firstAreaClicked == null)
+                {
+                    return;
+                }
+                
+                List<FilterContainer> containret = new List<FilterContainer>();
+
+                // In SubAreasOnly mode the outer area is left out, so the list can be empty when
+                // no sub-area was hit and AreaClicked is still raised with it.
+                if (_areaControl.FilterMode != AreaFilterMode.SubAreasOnly)
+                {
+                    containret.Add(firstAreaClicked);
+                }
+
+                if (secondAreaClicked != null)
+                {
+                    containret.Add(secondAreaClicked);
+                }
+
+                AreaClicked?.Invoke(containret);
+            }
+        }
+
+        public SymbolMapItem GetSelectedItem()
+        {
+            return _selectedItem;
+        }
+
+        public void SetFilter(FilterContainer filterContainer)
+        {
+            _areaControl.ApplyFilter(filterContainer);
+            UpdateData();
+        }
+
+        public void RefreshColors()
+        {
+            var minColor = _settings.ViewSettings.MinColor;
+            var midColor = _settings.ViewSettings.MidColor;
+            var maxColor = _settings.ViewSettings.MaxColor;
+            
+            // The scale colors must be set before the area and scale redraw, or they would paint
+            // with the old colors.
+            _colorScale.SetColors(minColor, midColor, maxColor);
+            
+            _areaControl.ApplyAllSettings();
+            _bottomControl.RefreshScale();
+        }
+
+        public void SetInfoState(EmptyStateKind infoState)
+        {
+            _areaControl.SetInfoState(infoState);
+        }
+
+        public void ClearHighlights()
+        {
+            _areaControl.ResetData();
+        }
+
+        public void UpdateIfNeeded()
+        {
+            // Dimensions and scale data are refreshed only when a reload actually happened.
+            if (_areaControl.TryReload())
+            {
+                UpdateData();
+            }
+        }
+
+        private void UpdateData()
+        {
+            _areaControl.GetDimensions();
+            _bottomControl.SetHeatmapData(_selectedItem?.GetHeatmapData());
+        }
+        
+        private void SelectItem(SymbolMapItem symbolMapItem)
+        {
+            // Mouse moves over the same tile would otherwise push the same data to the scale again
+            // on every move.
+            if (symbolMapItem == _selectedItem)
+            {
+                return;
+            }
+            
+            _selectedItem = symbolMapItem;
+            
+            _bottomControl.SetHeatmapData(_selectedItem?.GetHeatmapData());
+        }
+
+        public void Localize()
+        {
+            _areaControl.Localize();
+            _bottomControl.Localize();
+        }
+
+        public void ThemeChanged()
+        {
+            _areaControl.ThemeChanged();
+            _bottomControl.ThemeChanged();
+        }
+    }
+}

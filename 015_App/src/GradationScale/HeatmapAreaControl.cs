@@ -1,0 +1,392 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace GradationScale
+{
+    /// <summary>
+    /// The screen name matches the Name assigned in the constructor.
+    /// </summary>
+    [Controls2.ScreenNameAttribute("HeatmapAreaControl")]
+    internal class HeatmapAreaControl : Control, Resources.__nedcd7f000dc37cd1a53d757a, Resources.__n6c66def9cbe5f7eceb8dffaf, __nea952cebd9d84b68f296905b.CellBase
+    {
+        #region Fields
+        private string identifier;
+        private __nb55de7d91e5a9861e34f6897.MapRenderer mapContainer;
+        private Core2.ChartPanelHost hostSurface;
+        private List<HeatmapMessages.awn> sectorAreas;
+        private List<HeatmapMessages.awl> subsectorAreas;
+        private List<HeatmapMessages.awo> industryAreas;
+        private HeatmapMessages.HeatmapMessageRenderer overlay;
+        private __ndbedf393a7d59a472c390fdf.__naed5d9bc41cf4a3710becc1e settings;
+        private int width;
+        private int height;
+        private Point cursorLocation;
+        private __ndc05f121ce697de37cab6fb7.__n5b70f534abab1aa2bca21f58 filterMode;
+        private System.ComponentModel.IContainer components;
+        #endregion
+
+        #region Propertis
+        public string Guid { get { return identifier; } }
+        public __nb55de7d91e5a9861e34f6897.MapRenderer MapContainer { get { return mapContainer; } }
+        public __ndc05f121ce697de37cab6fb7.__n5b70f534abab1aa2bca21f58 FilterMode { get => filterMode; set => filterMode = value; }
+        #endregion
+        #region Constructors
+        public HeatmapAreaControl(__nb55de7d91e5a9861e34f6897.MapRenderer mapContainer, __ndbedf393a7d59a472c390fdf.__naed5d9bc41cf4a3710becc1e settings)
+        {
+            identifier = __nea952cebd9d84b68f296905b.GuidFactory.__nd271244bfa04d6a51a496c79();
+            sectorAreas = new List<HeatmapMessages.awn>();
+            subsectorAreas = new List<HeatmapMessages.awl>();
+            industryAreas = new List<HeatmapMessages.awo>();
+            // Point.Empty marks that the cursor is outside the control. OnMouseLeave sets it back
+            // to this value.
+            cursorLocation = Point.Empty;
+            Name = "HeatmapAreaControl";
+            this.settings = settings;
+            this.mapContainer = mapContainer;
+            overlay = new HeatmapMessages.HeatmapMessageRenderer(this);
+            DoubleBuffered = true;
+            hostSurface = new Core2.ChartPanelHost(this);
+            // Both handlers are attached before the host is registered, so the registry never
+            // holds a host without them.
+            hostSurface.__n33ca29e76d669177e9a4aefd = new Resources.PaintHandler(DrawArea);
+            hostSurface.__n5d2acd35484847a545fd2edd = new Resources.RefreshHandler(UploadOGL);
+            Core2.ChartHostRegistry.__n03960020febcb9a1ac761a4d(hostSurface);
+            InitializeComponent();
+        }
+        #endregion
+
+        #region Control events
+        protected override void OnResize(EventArgs e)
+        {
+            try
+            {
+                // These cached sizes are read by OnPaint. The host surface is resized only when
+                // both are positive, since a minimized or collapsed control reports zero.
+                width = Width;
+                height = Height;
+                if (width > 0 && height > 0)
+                {
+                    hostSurface.__nabb707aa5f0863ac11605217(width, height);
+                    hostSurface.__n9cc689f90e662860e9d20bd6 = true;
+                }
+                base.OnResize(e);
+            }
+            catch
+            { }
+            // Runs outside the try block, so the layout is recomputed even when resizing the host
+            // surface throws.
+            UpdateLocations();
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            try
+            {
+                Graphics gr = e.Graphics;
+                // The device context taken here is released at the end of the try block. The copy
+                // covers the cached width by height from the origin.
+                IntPtr dc = gr.GetHdc();
+                IntPtr baseAddr = Core2.ChartHostRegistry.__n26b4560431731c92d7d1d908(dc);
+                __nfdfecb5f156bc7d2d006942e.GdiNative.__nb9ae89bb1ae26ebf17c54000(baseAddr, hostSurface.__n4e87de748b1720f7b336c4b8);
+                Core2.ChartHostRegistry.__nf150b91e8901d368895080ec(dc, 0, 0, width, height, baseAddr, 0, 0, Core2.ChartHostRegistry.__n26ce2835bf2769de43f55b82.SRCCOPY);
+                Core2.ChartHostRegistry.__n62843453984e73448a68f7a4(baseAddr);
+                gr.ReleaseHdc(dc);
+            }
+            catch
+            { }
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            cursorLocation = e.Location;
+            hostSurface.__n9cc689f90e662860e9d20bd6 = true;
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            base.OnMouseLeave(e);
+            cursorLocation = Point.Empty;
+        }
+        #endregion
+
+        private void UpdateLocations()
+        {
+            if (mapContainer == null)
+            {
+                return;
+            }
+            // FilteredOut is shown only when at least one sector exists and none of them passes
+            // the check. An empty sector list gives None.
+            if (mapContainer.__n97a6b1d9c2544dfdc41aedcc().Count > 0 && mapContainer.__n97a6b1d9c2544dfdc41aedcc().All(sm => !sm.__na6fd15b10f33a7047d6079c5()))
+            {
+                SetInfoState(__ndc05f121ce697de37cab6fb7.EmptyStateKind.FilteredOut);
+            }
+            else
+            {
+                SetInfoState(__ndc05f121ce697de37cab6fb7.EmptyStateKind.None);
+            }
+            // The state is set before the map is laid out against the current client rectangle.
+            mapContainer.__n94eb6d196da4ecda5a677e24(ClientRectangle);
+            hostSurface.__n9cc689f90e662860e9d20bd6 = true;
+        }
+
+        public void ApplyFilter(__n51fc75d751b1dd0d75256dcb.FilterContainer filterContainer)
+        {
+            // The filter goes to the map before the mode is read back from it. The area lists are
+            // cleared before they are rebuilt, because the build methods only append and would
+            // otherwise duplicate every area.
+            mapContainer.__nb87ced2a7b8b97363fd38530(filterContainer);
+            FilterMode = filterContainer.__n26e91b97e71700f55ce47aee();
+            InitializeVisualElements();
+            InitializeSources();
+            UpdateLocations();
+        }
+
+        public void ApplyAllSettings()
+        {
+            UpdateLocations();
+            sectorAreas.ForEach(x => x.ApplySettings());
+            subsectorAreas.ForEach(x => x.ApplySettings());
+            industryAreas.ForEach(x => x.ApplySettings());
+        }
+
+        public void Localize()
+        {
+            overlay.Localize();
+        }
+
+        public void ThemeChanged()
+        {
+            overlay.ThemeChanged();
+            hostSurface.__n5f98e050ae4a068c5eb0bc86();
+            UpdateLocations();
+            hostSurface.__n9cc689f90e662860e9d20bd6 = true;
+        }
+        /// <summary>
+        /// The host is removed from the registry before it is disposed. Any exception here is
+        /// swallowed, so disposal of the control continues.
+        /// </summary>
+        private void Destroy()
+        {
+            try
+            {
+                mapContainer.Dispose();
+                Core2.ChartHostRegistry.__n9fbb502cda7ba1062ebd2667(hostSurface);
+                hostSurface?.Dispose();
+            }
+            catch
+            { }
+        }
+        public void DrawArea(Graphics gr)
+        {
+            try
+            {
+                // The background is cleared on every call, so a frame never keeps content from the
+                // previous layout.
+                gr.Clear(Core2.AppContext2.Current2().ThemeColors.Colors.ContentBackGroundColor);
+                gr.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+                // && binds tighter than ||, so the overlay is drawn when an empty state is set, or
+                // when the mode is Sectors and no sector area was built. Any other mode with empty
+                // lists still takes the normal path and draws only the background.
+                bool hasInfo = overlay.EmptyState != __ndc05f121ce697de37cab6fb7.EmptyStateKind.None || FilterMode == __ndc05f121ce697de37cab6fb7.__n5b70f534abab1aa2bca21f58.Sectors 
+                    && sectorAreas.Count == 0;
+                if (hasInfo)
+                {
+                    overlay.Draw(gr, cursorLocation);
+                    return;
+                }
+                // Fill passes run from sectors down to single symbols, so each deeper level paints
+                // over its parent's area.
+                for (int i = 0; i < sectorAreas.Count; i++)
+                {
+                    sectorAreas[i].Draw(gr, cursorLocation);
+                }
+                for (int i = 0; i < subsectorAreas.Count; i++)
+                {
+                    subsectorAreas[i].Draw(gr, cursorLocation);
+                }
+                // Symbol cells are drawn with nearest-neighbour interpolation and default
+                // smoothing. Both settings are restored afterwards, so the later passes draw with
+                // anti-aliasing again.
+                var interpMode = gr.InterpolationMode;
+                var sm = gr.SmoothingMode;
+                gr.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
+                gr.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.Default;
+                for (int i = 0; i < industryAreas.Count; i++)
+                {
+                    industryAreas[i].Draw(gr, cursorLocation);
+                }
+                gr.InterpolationMode = interpMode;
+                gr.SmoothingMode = sm;
+                // These second passes run only after all three fill loops, so whatever they draw
+                // lands on top of every fill, including child cells.
+                for (int i = 0; i < sectorAreas.Count; i++)
+                {
+                    sectorAreas[i].adas(gr, cursorLocation);
+                }
+                for (int i = 0; i < subsectorAreas.Count; i++)
+                {
+                    subsectorAreas[i].adae(gr, cursorLocation);
+                }
+                for (int i = 0; i < industryAreas.Count; i++)
+                {
+                    industryAreas[i].adba(gr, cursorLocation);
+                }
+            }
+            catch
+            { }
+        }
+
+        /// <summary>
+        /// Does nothing before the window handle exists. A call from another thread is queued onto
+        /// the UI thread with BeginInvoke, so the caller does not wait for the repaint.
+        /// </summary>
+        private void UploadOGL()
+        {
+            if (!Created)
+            {
+                return;
+            }
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Resources.RefreshHandler(UploadOGL));
+                return;
+            }
+            Refresh();
+        }
+
+        /// <summary>
+        /// Children are visited only when their parent passes the check. Sector areas exist only in
+        /// Sectors mode, and sub-sector areas in every mode except Industries. Symbol areas are
+        /// built for every passing item.
+        /// </summary>
+        private void InitializeSources()
+        {
+            foreach (var sector in mapContainer.__n97a6b1d9c2544dfdc41aedcc())
+            {
+                if (sector.__na6fd15b10f33a7047d6079c5())
+                {
+                    if (FilterMode == __ndc05f121ce697de37cab6fb7.__n5b70f534abab1aa2bca21f58.Sectors)
+                    {
+                        sectorAreas.Add(new HeatmapMessages.awn(sector, settings.ViewSettings));
+                    }
+                    CreateInsustries(sector);
+                }
+            }
+        }
+
+        private void CreateInsustries(__nb55de7d91e5a9861e34f6897.__ne3bd1f3aae50c271ec092a03 sectorMap)
+        {
+            foreach (var industry in sectorMap.__n9fa38136a7a5e1a5795909be())
+            {
+                if (industry.__na6fd15b10f33a7047d6079c5())
+                {
+                    if (FilterMode != __ndc05f121ce697de37cab6fb7.__n5b70f534abab1aa2bca21f58.Industries)
+                    {
+                        subsectorAreas.Add(new HeatmapMessages.awl(industry, settings.ViewSettings));
+                    }
+                    CreateCompanies(industry);
+                }
+            }
+        }
+
+        private void CreateCompanies(__nb55de7d91e5a9861e34f6897.__n356b793c37cd75b8ae88cbe0 industryMap)
+        {
+            foreach (var company in industryMap.__n9fa38136a7a5e1a5795909be())
+            {
+                if (company.__na6fd15b10f33a7047d6079c5())
+                {
+                    industryAreas.Add(new HeatmapMessages.awo(company, settings.ViewSettings));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns the deepest level that contains the point: a symbol, else its sub-sector, else
+        /// its sector. Returns null when no passing sector contains it. At each level, the first
+        /// match in enumeration order wins.
+        /// </summary>
+        internal __nbd344a21d3dfc49231e159de.MapHitResult HitTest(Point location)
+        {
+            var sector = mapContainer.__n97a6b1d9c2544dfdc41aedcc().FirstOrDefault(x => x.__na6fd15b10f33a7047d6079c5() && x.__n7917e90db1f0e9c080a717b6().Contains(location));
+            if (sector == null)
+            {
+                return null;
+            }
+            var industry = sector.__n9fa38136a7a5e1a5795909be().FirstOrDefault(x => x.__na6fd15b10f33a7047d6079c5() && x.__n7917e90db1f0e9c080a717b6().Contains(location));
+            if (industry == null)
+            {
+                return sector;
+            }
+            var company = industry.__n9fa38136a7a5e1a5795909be().FirstOrDefault(x => x.__na6fd15b10f33a7047d6079c5() && x.__n7917e90db1f0e9c080a717b6().Contains(location));
+            if (company == null)
+            {
+                return industry;
+            }
+            return company;
+        }
+
+        public void SetInfoState(__ndc05f121ce697de37cab6fb7.EmptyStateKind infoState)
+        {
+            overlay.EmptyState = infoState;
+            hostSurface.__n9cc689f90e662860e9d20bd6 = true;
+        }
+
+        /// <summary>
+        /// Returns false and changes nothing when the map's check fails. On success, the layout is
+        /// updated and the surface is reset before the area lists are cleared and rebuilt.
+        /// </summary>
+        public bool TryReload()
+        {
+            if (mapContainer.__nec87966df5c4f81020105f9b())
+            {
+                mapContainer.__n18969925962584527886ccc3();
+                UpdateLocations();
+                hostSurface.__n5f98e050ae4a068c5eb0bc86();
+                InitializeVisualElements();
+                InitializeSources();
+                hostSurface.__n9cc689f90e662860e9d20bd6 = true;
+                return true;
+            }
+            return false;
+        }
+
+        public (int, int) GetDimensions()
+        {
+            return mapContainer.__n6872e2bfff7b4d4ab526fc71();
+        }
+
+        public void ResetData()
+        {
+            mapContainer.__n1528cc166cfe8e9054b9eab1();
+        }
+
+        private void InitializeVisualElements()
+        { 
+            sectorAreas.Clear();
+            subsectorAreas.Clear();
+            industryAreas.Clear();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            // Runs whether or not disposing is true.
+            Destroy();
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            components = new System.ComponentModel.Container();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace GridCellEditors
+{
+	public class ToolItemOrderComparer : IComparer<ToolStripItem>
+	{
+		public int Compare(ToolStripItem x, ToolStripItem y)
+		{
+			// Items without a GridColumn tag compare as equal, so they keep no defined place
+			// relative to tagged items.
+			if (x != null && y != null && x.Tag is GridColumn && y.Tag is GridColumn)
+			{
+				return ((GridColumn)x.Tag).DisplayOrder.CompareTo(((GridColumn)y.Tag).DisplayOrder);
+			}
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,52 @@
+using System.Drawing;
+using Calendar;
+using AppContext2;
+
+namespace InfoBarRenderers
+{
+    /// <summary>
+    /// Draws a town label and then the time as HH:mm, on a 24-hour clock.
+    /// </summary>
+    public class ClockRenderer : InfoRenderer<InfoBarToggle>
+    {
+        public ClockRenderer(InfoBarToggle data)
+            : base(data)
+        {
+        }
+
+        public override void Draw(Graphics gr)
+        {
+            if ((object)data == null || !Visible)
+            {
+                return;
+            }
+
+            var gR = Bounds.X;
+            gR += 5;
+            gr.DrawString(data.__nac6ef720efcc6c0c9d62fcce(), regularFont11, labelBrush, gR, 12f, stringFormat);
+            // Needs UpdateSize to have run first; otherwise itemWidths is empty and this throws.
+            gR += itemWidths[0];
+            gR += 10;
+            gr.DrawString(data.__nc4e6b435509eded14e67e242().ToString("HH:mm"), boldFont12, valueBrush, gR, 11f, stringFormat);
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            labelBrush = ThemeManager.Current2().ThemePalette.ClockTownLabelBrush;
+            valueBrush = ThemeManager.Current2().ThemePalette.ClockTimeLabelBrush;
+            negativeBrush = ThemeManager.Current2().ThemePalette.ClockUTCLabelBrush;
+        }
+
+        public override void UpdateSize(Graphics gr)
+        {
+            base.UpdateSize(gr);
+            itemWidths.Add((int)gr.MeasureString(data.__nac6ef720efcc6c0c9d62fcce(), regularFont11, maxSize, stringFormat).Width);
+            itemWidths.Add((int)gr.MeasureString(data.__nc4e6b435509eded14e67e242().ToString("HH:mm"), boldFont12, maxSize, stringFormat)
+                .Width);
+            // Label 40 and time 35 give 5 + 40 + 10 + 35 + 5 = 95.
+            var num = 5 + itemWidths[0] + 10 + itemWidths[1] + 5;
+            Bounds = new Rectangle(Bounds.X, Bounds.Y, num, Bounds.Height);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Windows.Forms;
+using com.TalnoNor.Trading.util;
+using TalnoNor.Workspaces;
+
+namespace LoginForms
+{
+	public class LoginPrompt
+	{
+		/// <summary>
+		/// Returns true only when the dialog closes with OK; a null argument uses the AutoConnect
+		/// setting.
+		/// </summary>
+		public bool ShowLoginDialog(bool? needConnect)
+		{
+			// No dialog is shown while the workspace is shutting down.
+			if (WorkspaceManager.IsShuttingDown)
+			{
+				return false;
+			}
+			LoginFormBase loginForm = LoginFormBase.Create();
+			loginForm.NeedConnect = (needConnect ?? Utils.AutoConnect);
+			if (loginForm.ShowDialog() == DialogResult.OK)
+			{
+				loginForm.Dispose();
+				return true;
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,57 @@
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace LoginForms
+{
+	internal class ThemedComboBox : AdvancedComboBox
+	{
+		/// <summary>
+		/// Colours are refreshed first, then the state brushes and border pens are taken from the
+		/// new theme before repainting.
+		/// </summary>
+		public override void ThemeChanged()
+		{
+			UpdateColor();
+			normalStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundBrush();
+			hoverStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundHoverBrush();
+			editingStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundActiveBrush();
+			disabledStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundDisabledBrush();
+			BorderPen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderPen();
+			BorderHoverPen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderHoverPen();
+			BorderActivePen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderActivePen();
+			BorderDisabledPen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderDisabledPen();
+			Refresh();
+		}
+
+		/// <summary>
+		/// Priority is disabled, then focused, then hovered, otherwise normal; unlike the text box
+		/// there is no error state and the box is never hidden.
+		/// </summary>
+		public override void UpdateColor()
+		{
+			Color bColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Color;
+			Color foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Color;
+			if (!Enabled)
+			{
+				bColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Disabled_Color;
+				foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Disabled_Color;
+			}
+			else if (IsFocused)
+			{
+				bColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Active_Color;
+				foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Active_Color;
+			}
+			else if (IsHovered)
+			{
+				bColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Hover_Color;
+				foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Hover_Color;
+			}
+			// Only the inner text box is recoloured here; the frame is drawn with the brushes set
+			// in ThemeChanged.
+			comboTextBox.BackColor = bColor;
+			comboTextBox.ForeColor = foreColor;
+		}
+	}
+}

@@ -1,0 +1,75 @@
+using System.Drawing;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+
+namespace LoginForms
+{
+	internal class ThemedTextBox : AdvancedTextBox
+	{
+		/// <summary>
+		/// UpdateColor runs first so the text box colours match the new theme before the pens and
+		/// brushes are swapped and the control is repainted.
+		/// </summary>
+		public override void ThemeChanged()
+		{
+			UpdateColor();
+			textBox.WaterMarkColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_WaterMark_Font_Color;
+			BorderPen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderPen();
+			BorderHoverPen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderHoverPen();
+			BorderActivePen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderActivePen();
+			BorderDisabledPen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderDisabledPen();
+			defaultBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundBrush();
+			hoverBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundHoverBrush();
+			activeBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundActiveBrush();
+			disabledBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundDisabledBrush();
+			// The scroll bar may not exist, so it is refreshed only when created.
+			if (verticalScrollBar != null)
+			{
+				verticalScrollBar.Refresh();
+			}
+			Refresh();
+		}
+
+		protected override void UpdateColor()
+		{
+			// While this flag is set, colours are left as they are, including on a theme change.
+			if (disbaleHover)
+			{
+				return;
+			}
+			bool visible = true;
+			Color backColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Color;
+			Color foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Color;
+			// An error label is treated like a disabled control: disabled colours and the inner
+			// text box hidden, so the error text shows instead.
+			if (!Enabled || !string.IsNullOrEmpty(ErrorStateLabel))
+			{
+				backColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Disabled_Color;
+				foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Disabled_Color;
+				visible = false;
+			}
+			else if (focusIn && !HideFocuseBorder)
+			{
+				backColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Active_Color;
+				foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Active_Color;
+			}
+			else if (mouseIn)
+			{
+				backColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_BackGround_Hover_Color;
+				foreColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_ForeGround_Hover_Color;
+			}
+			textBox.BackColor = backColor;
+			textBox.ForeColor = foreColor;
+			textBox.Visible = visible;
+			Panel result;
+			// The scroll bar panel gets the same background so no strip of another colour shows
+			// beside the text.
+			if ((result = panelForFerticalScrollBar) != null)
+			{
+				result.BackColor = backColor;
+			}
+		}
+	}
+}

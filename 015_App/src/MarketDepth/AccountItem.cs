@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using Instruments2;
+using Resources;
+using ITableItem2;
+using com.TalnoNor.Trading.util;
+using Accounts;
+using AccountSelection;
+
+namespace MarketDepth
+{
+	public partial class AccountItem : TableItemBase, ITableItem, IDisposable
+	{
+		public OmnibusAccountData OmnibusAccount
+		{
+			get
+			{
+				return anwm;
+			}
+		}
+
+		/// <summary>
+		/// The item takes ownership of the account data and disposes it in Dispose.
+		/// </summary>
+		public AccountItem(OmnibusAccountData omnibusAccountData, Core2.SessionSettings sessionSettings)
+			: base(sessionSettings)
+		{
+			anwn = new List<IItemListener>();
+			anwo = new string[0];
+			anwm = omnibusAccountData;
+		}
+
+		/// <summary>
+		/// Without account data, ItemId and getValue's cases fail on null; getValue's try turns
+		/// that into an empty string.
+		/// </summary>
+		public AccountItem()
+			: base(null)
+		{
+			anwn = new List<IItemListener>();
+			anwo = new string[0];
+		}
+
+		public void Dispose()
+		{
+			// Disposing twice is harmless because the field is cleared and the call is
+			// null-conditional.
+			anwm?.Dispose();
+			anwm = null;
+		}
+
+		/// <summary>
+		/// Both the row id and column 0 are the same account value, so the row identity follows
+		/// that value.
+		/// </summary>
+		public string ItemId => anwm.TQQB;
+
+		public int ColumnCount()
+		{
+			return anwr.Length;
+		}
+
+		public virtual void addItemListener(IItemListener listener)
+		{
+			if (!anwn.Contains(listener))
+			{
+				anwn.Add(listener);
+			}
+		}
+
+		public virtual void removeItemListener(IItemListener listener)
+		{
+			if (anwn.Contains(listener))
+			{
+				anwn.Remove(listener);
+			}
+		}
+
+		public virtual void fireUpdate()
+		{
+			for (int i = 0; i < anwn.Count; i++)
+			{
+				anwn[i].updateItem(this);
+			}
+		}
+
+		public object getValue(int column)
+		{
+			// Any failure reading the account data is logged and shown as an empty cell instead of
+			// breaking the table draw.
+			try
+			{
+				switch (column)
+				{
+				case 0:
+					return anwm.TQQB;
+				case 1:
+					return anwm.__n70aa2e203575343b5743e44d;
+				case 2:
+					return anwm.__n8f8349d3ea247d059039fc00;
+				case 3:
+					return anwm.TgQB;
+				case 4:
+					return anwm.TwQB;
+				case 5:
+					return anwm.__n038bdcece0698e7e91ae1a23;
+				case 6:
+					return anwm.__ndc0128db5b53bdb27b007acf;
+				case 7:
+					return anwm.__nda2c1b1b1d957d4b178460f7;
+				case 8:
+					return anwm.UAQB;
+				case 9:
+					return anwm.UQQB;
+				case 10:
+					return anwm.UgQB;
+				case 11:
+					return anwm.UwQB;
+				default:
+					return "";
+				}
+			}
+			catch (Exception exception)
+			{
+				Utils.__n944d55e0c60248ead0057754(exception);
+				return "";
+			}
+		}
+
+		public virtual string getColumnLabel(int column, out object o)
+		{
+			// Columns beyond the fixed twelve are served from the extra value and label maps when
+			// present.
+			if (column >= anwr.Length && aoie.ContainsKey(column))
+			{
+				o = aoid[column];
+				return aoie[column];
+			}
+			o = getValue(column);
+			// Labels come pre-formatted from the account data, per column kind, rather than from
+			// the raw value returned in o.
+			return column switch
+			{
+				0 => anwm.XgQB(AccountColumn.Login),
+				1 => anwm.XgQB(AccountColumn.Balance),
+				2 => anwm.XgQB(AccountColumn.UnsettledCash),
+				3 => anwm.XgQB(AccountColumn.UnsettledLoss),
+				4 => anwm.XgQB(AccountColumn.UnsettledProfit),
+				5 => anwm.XgQB(AccountColumn.AvailableMargin),
+				6 => anwm.XgQB(AccountColumn.LockedBalance),
+				7 => anwm.XgQB(AccountColumn.CashBalance),
+				8 => anwm.XgQB(AccountColumn.OpenGrossPL),
+				9 => anwm.XgQB(AccountColumn.TodaysRealizedPL),
+				10 => anwm.XgQB(AccountColumn.Positions),
+				11 => anwm.XgQB(AccountColumn.Orders),
+				_ => "",
+			};
+		}
+
+		protected virtual string GetHeaderValue(int column)
+		{
+			return anwo[column];
+		}
+
+		protected virtual string GetHeaderColumnLabel(int column)
+		{
+			return Localizer.GetString(GetHeaderValue(column));
+		}
+
+		public bool IsSelected
+		{
+			get
+			{
+				return anwp;
+			}
+			set
+			{
+				anwp = value;
+			}
+		}
+
+		public override QuickTableComparingType GetDataType(int columnIndex)
+		{
+			// Indexes past the fixed type array sort as numbers, which covers the extra columns.
+			if (columnIndex < anwq.Length)
+			{
+				return anwq[columnIndex];
+			}
+			return QuickTableComparingType.TExchangeNumber;
+		}
+
+		public ColumnParams GetColumnParams(int i)
+		{
+			return anwr[i];
+		}
+
+		static AccountItem()
+		{
+			// Twelve entries in the same order as the column params and getValue; the last two,
+			// positions and orders, sort as strings holding numbers.
+			anwq = new QuickTableComparingType[12]
+			{
+				QuickTableComparingType.TExchangeString,
+				QuickTableComparingType.TExchangeNumber,
+				QuickTableComparingType.TExchangeNumber,
+				QuickTableComparingType.TExchangeNumber,
+				QuickTableComparingType.TExchangeNumber,
+				QuickTableComparingType.TExchangeNumber,
+				QuickTableComparingType.TExchangeNumber,
+				QuickTableComparingType.TExchangeNumber,
+				QuickTableComparingType.TExchangeNumber,
+				QuickTableComparingType.TExchangeNumber,
+				QuickTableComparingType.TExchangeStringNumbers,
+				QuickTableComparingType.TExchangeStringNumbers
+			};
+			anwr = new ColumnParams[12]
+			{
+				new ColumnParams("panel.accounts.Login", 40, ColumnAlignment.text, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.Balance", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.UnsettledCash", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.UnsettledLoss", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.UnsettledProfit", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.AvailableMargin", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.LockedBalance", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.CashBalance", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.OpenGrossPL", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.TodaysRealizedPL", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.Positions", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.Orders", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true)
+			};
+		}
+	}
+}

@@ -1,0 +1,191 @@
+using App.Panels;
+using com.TalnoNor.Trading.controls.cache;
+using Controls2;
+using QuickTableControls;
+using Resources;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+
+namespace MarketDepth
+{
+    [ScreenName("VerticalApplicationPanelNew")]
+    public class VerticalApplicationPanel : ApplicationPanelBase
+    {
+        /// <summary> Occurs after table has been populated just before displaying the panel.</summary>
+        public event System.Action PopulateTableCompleted;
+            
+        public static void CopyRowProperties(RowPropertyClass wr, VerticalPanelDataProviderItem dataItem)
+        {
+            dataItem.visible = wr.visible;
+            dataItem.SortIndex = wr.SortIndex;
+            dataItem.callBack(wr.Properties);
+        }
+        public VerticalApplicationPanel(Core2.AppContext baseApplication, Core2.SessionSettings sett) :
+            base(baseApplication)
+        {
+            anyk = sett;
+            InitializeDataProvider();
+
+        }
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            var themeColors = Core2.AppContext2.Current2().ThemeColors.Colors;
+            if (this.zeo != null)
+            {
+                this.zeo.tableColumns[0].avxu = themeColors.TableVerticalNameForegroundColor;
+                this.zeo.tableColumns[1].avxu = themeColors.TableVerticalValueForegroundColor;
+            }
+        }
+        public override void Localize()
+        {
+            base.Localize();
+            PopulateTable();
+        }
+        public override void RecalculateTotal()
+        {
+            base.RecalculateTotal();
+            if (this.anyj != null)
+                this.anyj.anzh();
+            if (this.zeo != null)
+                this.zeo.qtm(false);
+        }
+        /// <summary>
+        /// The saved settings append one hidden "dataItems" entry holding each row's own property
+        /// list, in the order of anyt; callBack below reads that entry back.
+        /// </summary>
+        public override ArrayList Properties
+        {
+            get
+            {
+                var properties = base.Properties;
+                var dataItems = anyj.anyt.Select(x => new PropertyItem(string.Empty, x.Properties, 221, "property.hidden")).ToList();
+                properties.Add(new PropertyItem("dataItems", new ArrayList(dataItems), 221, "property.hidden"));
+                return properties;
+            }
+            set => base.Properties = value;
+        }
+        public override void callBack(ArrayList properties)
+        {
+            base.callBack(properties);
+            try
+            {
+                // Restoring a panel with no "dataItems" entry leaves row settings unchanged and
+                // only rebuilds the table.
+                var propertyItems = PropertyItem.__n15cc978ea4aca51199574e49(properties, "dataItems");
+                if (propertyItems != null) {
+                    List<VerticalPanelDataProviderItem> items = null;
+                    // Type 221 means the entry holds nested PropertyItem lists as written by
+                    // Properties; any other type is read from its string form through the
+                    // deserialiser.
+                    if (propertyItems.__n26e91b97e71700f55ce47aee() == 221)
+                    {
+                        var subitems = ((ArrayList)propertyItems.__n52a838dbc41e7db394fb808d()).OfType<PropertyItem>();
+                        items = subitems.Select(x => new VerticalPanelDataProviderItem((ArrayList)x.__n52a838dbc41e7db394fb808d())).ToList();
+                    } else
+                    {
+                        items = __n26802bb78aabe429af9aea37.__n7cfd756c4b083def7b3c863e(propertyItems.__n52a838dbc41e7db394fb808d().ToString()) as List<VerticalPanelDataProviderItem>;
+                    }
+                    // Saved settings are matched to current rows by id, so rows added or removed
+                    // since saving are simply left at their defaults or ignored.
+                    ApplyItemSettings(items, anyj.anyt);
+                }
+                PopulateTable();
+            }
+            catch { }
+        }
+        public override void destroy()
+        {
+            // Clears anyj.ayhs before the base teardown runs.
+            if (this.anyj != null)
+                anyj.ayhs = null;
+            base.destroy();
+        }
+        /// <summary>
+        /// Здесь будет инициализироваться тот пользовательский источник данных, с которым будет работать панель
+        /// </summary>
+        public virtual void InitializeDataProvider()
+        {
+        }
+        /// <summary>
+        /// Заполняет элементы в таблице значениями из DataProvider.
+        /// </summary>
+        protected virtual void PopulateTable()
+        {
+            // The table and data provider may not exist yet, for example when Localize runs before
+            // initialisation, so populating quietly does nothing.
+            if (zeo == null || anyj == null) return;
+            anyj.ayhq = this.GetAccount();
+            anyj.ayhr = this.GetAssetBalance();
+            this.anyj.anzg(anyj, anyk);
+            this.zeo.qts();
+            // avul stays true for the whole refill and is reset only after the last row is added
+            // and qtr has run.
+            this.zeo.avul = true;
+            this.zeo.qox();
+            for (int i = 0; i < this.anyj.anyu.Count; i++)
+            {
+                TableRow row = this.zeo.qpf(this.anyj.anyu[i]);
+                // Color.Empty means no custom colour, so the cell gets a null brush rather than a
+                // transparent one.
+                row.rjl[0, true].qwv = this.anyj.anyu[i].aohu[0] == System.Drawing.Color.Empty ? null : new System.Drawing.SolidBrush(this.anyj.anyu[i].aohu[0]);
+                row.rjl[0, true].qwx = this.anyj.anyu[i].aohv[0] == System.Drawing.Color.Empty ? null : new System.Drawing.SolidBrush(this.anyj.anyu[i].aohv[0]);
+                row.rjl[1, true].qwv = this.anyj.anyu[i].aohu[1] == System.Drawing.Color.Empty ? null : new System.Drawing.SolidBrush(this.anyj.anyu[i].aohu[1]);
+                row.rjl[1, true].qwx = this.anyj.anyu[i].aohv[1] == System.Drawing.Color.Empty ? null : new System.Drawing.SolidBrush(this.anyj.anyu[i].aohv[1]);
+                // Both cells of the row get the same localised text when the row has a
+                // localisation key.
+                if (!string.IsNullOrEmpty(anyj.anyu[i].anzt))
+                    row.rjl[0, true].qwz = row.rjl[1, true].qwz = Localizer.GetString(anyj.anyu[i].anzt);
+
+                //Добавляет в ячейку значений контрол редактора.
+                AttachEditor(row, anyj.anyu[i].anzl);
+            }
+            this.zeo.avvv = 2;
+            this.zeo.qtr(null);
+            this.zeo.avul = false;
+            // Raised only after the table has been fully rebuilt, never when populating returned
+            // early.
+            if (PopulateTableCompleted != null)
+            {
+                PopulateTableCompleted();
+            }
+        }
+        /// <summary>
+        /// Создает редактор для ячейки значения.
+        /// </summary>
+        private void AttachEditor(TableRow row, int controlType) {
+            // Control type 3 is the default set by the row constructors and adds no editor; any
+            // other value makes the value cell use that editor type.
+            if (controlType != 3)
+            {
+                row.rjl[1, true].avxf = false;
+                row.rjl[1, true].qwy = new CellStyle { rgp = controlType };
+            }
+        }
+        /// <summary>
+        /// does transferring of dynamic properties from one list to another
+        /// </summary>
+        private static void ApplyItemSettings(List<VerticalPanelDataProviderItem> from, List<VerticalPanelDataProviderItem> targets)
+        {
+            // If the same id appears twice in the saved list, the later entry wins.
+            var dictionary = new Dictionary<string, VerticalPanelDataProviderItem>();
+            for (int i = 0; i < from.Count; i++)
+            {
+                dictionary[from[i].id] = from[i];
+            }
+            for (int i = 0; i < targets.Count; i++)
+            {
+                VerticalPanelDataProviderItem value = null;
+                // Only targets whose id was saved receive settings; the rest keep their current
+                // values.
+                if (dictionary.TryGetValue(targets[i].id, out value))
+                {
+                    targets[i].Apply(value);
+                }
+            }
+        }
+    }
+} // class VerticalApplicationPanel

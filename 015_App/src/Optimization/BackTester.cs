@@ -1,0 +1,3260 @@
+using System;
+using System.Xml;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Collections;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Runtime.Script;
+using Runtime.Shared;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.util;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.message;
+using LorbeVik.Cache.Routes;
+using LorbeVik.Cache.Instruments;
+using App.Grid;
+using App.Trading.Ui;
+using AppPaths;
+using BarData;
+using BrokerModels;
+using BrokerResponses;
+using DebugVisualization;
+using ScriptHistory;
+using Statistics;
+using TerminalCore;
+using ScriptRuntime;
+using Projects;
+using Debugging;
+using Scripting;
+using Algorithms;
+using Messages;
+using Emulation;
+using LargeData;
+using Caching;
+using Storage;
+
+namespace Optimization
+{
+    internal partial class BackTester : IDisposable, IBacktestQuoteState
+    {
+        private int totalIterations;
+        private Hashtable state;
+        public bool loadingHistory;
+        private RuntimeValueEvaluator debugController;
+        private OptimizationRunner optimizer;
+        private bool isTestRunning;
+        private EventHandler TestStarted;
+        private EventHandler LoadingHistoryStarted;
+        private EventHandler LoadingHistoryEnded;
+        private EventHandler TestFinished;
+        private DateTime startTime;
+        /// <summary>
+        /// Quote count from SendTestDataRequest, used as the denominator of backtest progress.
+        /// </summary>
+        private int totalQuotes;
+        /// <summary>
+        /// Quotes skipped by the session filter. They are added to the numerator so progress still
+        /// reaches 100 %.
+        /// </summary>
+        private int anotherSessionQuotes;
+        private bool isOptimizing;
+        private bool testingPause;
+        public bool notifyQuote;
+        public bool pendingProgressUpdate;
+        private DateTime lastUiUpdate;
+        private int lastPercent;
+        private long lastProgressTicks;
+        private long lastProcessedQuotes;
+        private Quote1Message quote1Message;
+        private const int QuoteWaitDelay = 100;
+        private bool currentQuoteProcessed;
+        public bool IsFinalizing;
+        public BackTestingProgressInfo ProgressInfo;
+        private EventHandler EndDebugEvent;
+        private const int DoEventsInterval = 2000;
+        private bool isIndicator;
+        private object debugLock;
+        private OptimizationEventHandler ExceptionEvent;
+        private ItemEventHandler AddScriptEvent;
+        private ItemEventHandler RemoveScriptEvent;
+        private OptimizerPassHandler OptimizationStateChanged;
+        private CashItemWindow testData;
+        public string pendingMessage;
+        private BacktestProgressHandler OnProgresInc;
+        private WalkForwardTester walkForward;
+        private bool isWalkForward;
+        private long optimizationStartTicks;
+        internal BackTester(TesterHost builder)
+        {
+            attachedCharts = new List<CashItem>();
+            lastPercent = -1;
+            debugLock = new object();
+            builderSettings = builder.Settings;
+            appContext = TerminalCore.ApplicationContext.Instance();
+            debugController = new RuntimeValueEvaluator(this);
+            debugController.StateChanged += new WorkerAction(OnDebuggerStateChanged);
+            optimizer = new OptimizationRunner(this);
+            walkForward = new WalkForwardTester(this);
+            state = new Hashtable();
+            state["Next"] = null;
+            ServerHost.AddProjectOpened(new ProjectEventHandler(OnProjectOpened));
+            ServerHost.AddProjectClosed(new ProjectEventHandler(OnProjectClosed));
+        }
+        /// <summary>
+        /// Lock-free accessor: the combined delegate is swapped in only if the field still holds
+        /// what was read, otherwise the loop retries, so concurrent subscriptions are not lost. The
+        /// other event accessors follow the same pattern.
+        /// </summary>
+        internal event EpochOptimizedHandler EpochOptimized
+        {
+            add
+            {
+                EpochOptimizedHandler a = OneEpochOptimize;
+                EpochOptimizedHandler b;
+                do
+                {
+                    b = a;
+                    EpochOptimizedHandler c = (EpochOptimizedHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OneEpochOptimize, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                EpochOptimizedHandler a = OneEpochOptimize;
+                EpochOptimizedHandler b;
+                do
+                {
+                    b = a;
+                    EpochOptimizedHandler c = (EpochOptimizedHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OneEpochOptimize, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        internal int TotalIterations
+        {
+            get
+            {
+                return totalIterations;
+            }
+        }
+        /// <summary>
+        /// Records one finished pass. The result is stored and the per-pass event raised even
+        /// without an algorithm; logging and progress need the algorithm's iteration. Without
+        /// currentItem, which is cleared when RunTest(StrategyItem, ScriptModule) returns, the
+        /// result is dropped.
+        /// </summary>
+        internal void ReportOptimizationResult(Strategy.OptimizedStrategy strat)
+        {
+            if (currentItem == null)
+            {
+                return;
+            }
+            GridItem a = (GridItem)(object)strat.OptimizationResult;
+            currentItem.Results.Add(a);
+            RaiseOneEpochOptimize(currentItem, strat);
+            if (Optimizer.Algorithm == null)
+            {
+                return;
+            }
+            int b = Optimizer.Algorithm.GetTask().GetIteration();
+            string c = null;
+            string d = null;
+            // The remaining time extrapolates the elapsed time linearly. Iteration 25 of 100 after
+            // 10 minutes is 25 %, so (100 - 25) * 10 / 25 = 30 minutes remain. At 0 % no estimate
+            // is produced.
+            double e = (double)b / (double)totalIterations * 100;
+            DateTime f = Utils.Now();
+            BackTestingProgressInfo g;
+            if (e != 0)
+            {
+                long i = (f - startTime).Ticks;
+                c = Utils.FormatTimeSpan(new TimeSpan((long)((100 - e) * i / e)), TimeFormat.Default);
+            }
+            d = Utils.FormatTimeSpan(f - startTime, TimeFormat.Default);
+            TesterHost.Current.Log(Localization.Get("builder.Tester.Optimization. Iteration:") + " " + b + "/" +
+                totalIterations + ". " + Localization.Get("builder.Processing time") + ": " + d +
+                ". " + Localization.Get("builder.Estimated time") + ": " + c);
+            g = new BackTestingProgressInfo((int)e);
+            g.OptimizationCurrentIteration = b.ToString();
+            g.OptimizationTotalIteration = totalIterations.ToString();
+            g.OptimizationProcessingTime = d;
+            g.OptimizationEstimatedTime = c;
+            RaiseProgress(g);
+        }
+        public void RaiseOneEpochOptimize(StrategyItem item, Strategy.OptimizedStrategy strat)
+        {
+            if (OneEpochOptimize != null)
+            {
+                OneEpochOptimize(currentItem, strat);
+            }
+        }
+        /// <summary>
+        /// A return to the Begin step stops the running test.
+        /// </summary>
+        private void OnDebuggerStateChanged()
+        {
+            if (debugController.Step == StepMode.Begin)
+            {
+                StopTest();
+            }
+        }
+        /// <summary>
+        /// Tears down connections, debugger, handlers and optimizer. An exception skips the
+        /// remaining steps and is swallowed.
+        /// </summary>
+        public void Dispose()
+        {
+            try
+            {
+                DisconnectAll();
+                appContext = null;
+                DisposeDebugger();
+                testConnection = null;
+                if (debugController != null)
+                {
+                    // A new delegate on the same method and target compares equal, so this removes
+                    // the handler added in the constructor.
+                    debugController.StateChanged -= new WorkerAction(OnDebuggerStateChanged);
+                    debugController.Dispose();
+                    debugController = null;
+                }
+                if (ServerHost != null)
+                {
+                    ServerHost.RemoveProjectOpened(new ProjectEventHandler(OnProjectOpened));
+                    ServerHost.RemoveProjectClosed(new ProjectEventHandler(OnProjectClosed));
+                }
+                if (optimizer != null)
+                {
+                    optimizer.Dispose();
+                    optimizer = null;
+                }
+                vendor = null;
+                sourceCache = null;
+                testerCache = null;
+                attachedCharts.Clear();
+            }
+            catch (Exception)
+            {
+            }
+        }
+        /// <summary>
+        /// Registers a new TESTER connection and rebuilds the connection list. Every connection not
+        /// currently connected is taken out and the tester is appended. Removal goes through a
+        /// separate list because the list cannot change inside foreach.
+        /// </summary>
+        internal Strategy.TestConnection CreateTestConnection()
+        {
+            testConnection = new Strategy.TestConnection(RouteNames.TESTER.ToString());
+            appContext.Connections().Register(testConnection);
+            var t = new List<ClientConnection>();
+            foreach (ClientConnection conn in appContext.Connections().List)
+            {
+                if (conn.GetState() != ConnectionState.Connected)
+                {
+                    t.Add(conn);
+                }
+            }
+            foreach (ClientConnection conn in t)
+            {
+                appContext.Connections().List.Remove(conn);
+            }
+            appContext.Connections().List.Add(testConnection);
+            testConnection.SetMode(ConnectionModes.Tester);
+            return testConnection;
+        }
+        internal bool IsConnected
+        {
+            get
+            {
+                if (testConnection == null)
+                {
+                    return false;
+                }
+                return testConnection.GetState() == ConnectionState.Connected;
+            }
+        }
+        /// <summary>
+        /// Reuses or creates the tester connection, makes sure it is registered and listed, and
+        /// reconnects it if it is already connected. On success the builder's connection settings
+        /// are applied and the tester caches fetched.
+        /// </summary>
+        internal bool ConnectTester()
+        {
+            if (testConnection == null)
+            {
+                CreateTestConnection();
+            }
+            appContext.Connections().Register(testConnection);
+            if (!appContext.Connections().List.Contains(testConnection))
+            {
+                appContext.Connections().List.Add(testConnection);
+            }
+            if (testConnection.GetState() == ConnectionState.Connected)
+            {
+                testConnection.Disconnect(null);
+            }
+            if (ConnectRoute(testConnection))
+            {
+                appContext.ApplyConnectionSettings(builderSettings.ConnectionSettings);
+                testerQuoteCache = appContext.Caches.GetQuoteCache(RouteNames.TESTER.ToString());
+                ((IDBOptimizerCache<QuoteMessage>)testerQuoteCache).Enabled = false;
+                testerDataCache = appContext.Caches.GetDataCache(RouteNames.TESTER.ToString());
+                return true;
+            }
+            return false;
+        }
+        /// <summary>
+        /// Any exception while connecting counts as not connected, and the user gets the update
+        /// message in that case too.
+        /// </summary>
+        internal bool ConnectRoute(ClientConnection conn)
+        {
+            bool a;
+            try
+            {
+                appContext.Connections().Connect(conn.GetName(), false);
+                a = this.IsConnected;
+            }
+            catch
+            {
+                a = false;
+            }
+            if (!a)
+            {
+                ShowMessage(Localization.Get("builder.needupdate"), PlacementInfo.ErrorCaption());
+            }
+            return a;
+        }
+        private void DisconnectAll()
+        {
+            if (appContext != null)
+            {
+                appContext.Connections().DisconnectAll();
+            }
+        }
+        internal IVendor TradeVendor
+        {
+            get
+            {
+                return (IVendor)(object)vendor;
+            }
+        }
+        internal IVendorChannel VendorChannel
+        {
+            get
+            {
+                return (IVendorChannel)(object)vendor;
+            }
+        }
+        internal ProjectHost ServerHost
+        {
+            get
+            {
+                return TesterHost.Current.Host;
+            }
+        }
+        internal Strategy.ScriptInstance CurrentIndicator
+        {
+            get
+            {
+                return currentProcess as Strategy.ScriptInstance;
+            }
+        }
+        internal Strategy.Strategy CurrentTestStrategy
+        {
+            get
+            {
+                return currentProcess as Strategy.Strategy;
+            }
+        }
+        internal RuntimeValueEvaluator DebugControllerAccess
+        {
+            get
+            {
+                return debugController;
+            }
+        }
+        /// <summary>
+        /// Ignored once the debugger has been disposed.
+        /// </summary>
+        internal void SubscribeDebugState(WorkerAction handler, bool subscribe)
+        {
+            if (subscribe)
+            {
+                if (debugController != null)
+                {
+                    debugController.StateChanged += handler;
+                }
+            }
+            else
+            {
+                if (debugController != null)
+                {
+                    debugController.StateChanged -= handler;
+                }
+            }
+        }
+        internal OptimizationRunner Optimizer
+        {
+            get
+            {
+                return optimizer;
+            }
+        }
+        internal bool IsTestRunning
+        {
+            get
+            {
+                return isTestRunning;
+            }
+        }
+        internal event EventHandler TestStartedEvent
+        {
+            add
+            {
+                EventHandler a = TestStarted;
+                EventHandler b;
+                do
+                {
+                    b = a;
+                    EventHandler c = (EventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref TestStarted, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                EventHandler a = TestStarted;
+                EventHandler b;
+                do
+                {
+                    b = a;
+                    EventHandler c = (EventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref TestStarted, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        /// <summary>
+        /// isTestRunning is set before the handlers run, so they already see the test as running.
+        /// </summary>
+        private void RaiseTestStarted()
+        {
+            isTestRunning = true;
+            if (TestStarted != null)
+            {
+                TestStarted(this, EventArgs.Empty);
+            }
+        }
+        internal event EventHandler LoadingHistoryBegun
+        {
+            add
+            {
+                EventHandler a = LoadingHistoryStarted;
+                EventHandler b;
+                do
+                {
+                    b = a;
+                    EventHandler c = (EventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref LoadingHistoryStarted, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                EventHandler a = LoadingHistoryStarted;
+                EventHandler b;
+                do
+                {
+                    b = a;
+                    EventHandler c = (EventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref LoadingHistoryStarted, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        private void RaiseLoadingHistoryStarted()
+        {
+            if (LoadingHistoryStarted != null)
+            {
+                LoadingHistoryStarted(this, EventArgs.Empty);
+            }
+        }
+        internal event EventHandler LoadingHistoryFinished
+        {
+            add
+            {
+                EventHandler a = LoadingHistoryEnded;
+                EventHandler b;
+                do
+                {
+                    b = a;
+                    EventHandler c = (EventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref LoadingHistoryEnded, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                EventHandler a = LoadingHistoryEnded;
+                EventHandler b;
+                do
+                {
+                    b = a;
+                    EventHandler c = (EventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref LoadingHistoryEnded, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        private void RaiseLoadingHistoryEnded()
+        {
+            if (LoadingHistoryEnded != null)
+            {
+                LoadingHistoryEnded(this, EventArgs.Empty);
+            }
+        }
+        public event LoadingProgressHandler LoadingHistoryProgressed
+        {
+            add
+            {
+                LoadingProgressHandler a = LoadingHistoryProgress;
+                LoadingProgressHandler b;
+                do
+                {
+                    b = a;
+                    LoadingProgressHandler c = (LoadingProgressHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref LoadingHistoryProgress, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                LoadingProgressHandler a = LoadingHistoryProgress;
+                LoadingProgressHandler b;
+                do
+                {
+                    b = a;
+                    LoadingProgressHandler c = (LoadingProgressHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref LoadingHistoryProgress, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        internal event EventHandler TestFinishedEvent
+        {
+            add
+            {
+                EventHandler a = TestFinished;
+                EventHandler b;
+                do
+                {
+                    b = a;
+                    EventHandler c = (EventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref TestFinished, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                EventHandler a = TestFinished;
+                EventHandler b;
+                do
+                {
+                    b = a;
+                    EventHandler c = (EventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref TestFinished, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        /// <summary>
+        /// Completes the test, then detaches an indicator from every attached chart and stores its
+        /// settings XML. The XML must be taken before ClearIndicators. Exceptions are swallowed.
+        /// </summary>
+        private void StopTest()
+        {
+            try
+            {
+                CompleteTest();
+                if (CurrentIndicator != null)
+                {
+                    for (int a = 0; a < attachedCharts.Count; a++)
+                    {
+                        attachedCharts[a].RemoveIndicator((Strategy.IChartIndicator)CurrentIndicator, true);
+                    }
+                    StoreIndicatorsXml();
+                    CurrentIndicator.ClearIndicators();
+                    attachedCharts.Clear();
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+        /// <summary>
+        /// Writes one "indicator" element per child indicator into currentItem.IndicatorsXml. An
+        /// indicator without a property list is left out entirely, and nothing happens without
+        /// currentItem.
+        /// </summary>
+        private void StoreIndicatorsXml()
+        {
+            if (currentItem != null)
+            {
+                XmlElement indicatorsElement = XmlDocumentFactory.Document.CreateElement("indicators");
+                for (int a = 0; a < CurrentIndicator.GetIndicators().Count; a++)
+                {
+                    var props = ((object)CurrentIndicator.GetIndicators()[a] as ISettingsGroup).Properties;
+                    XmlElement b = XmlDocumentFactory.Document.CreateElement("indicator");
+                    b.Attributes.Append(XmlDocumentFactory.Document.CreateAttribute("name"));
+                    b.Attributes["name"].Value = CurrentIndicator.GetIndicators()[a].Name;
+                    if (props != null)
+                    {
+                        indicatorsElement.AppendChild(AppendProperties(b, props));
+                    }
+                }
+                currentItem.IndicatorsXml = indicatorsElement;
+            }
+        }
+        /// <summary>
+        /// Entries that are not a ConnectionField, or that fail to serialize, are skipped silently.
+        /// </summary>
+        private XmlElement AppendProperties(XmlElement xml, ArrayList list)
+        {
+            for (int a = 0; a < list.Count; a++)
+            {
+                try
+                {
+                    var b = list[a] as ConnectionField;
+                    xml.AppendChild(b.ToXml());
+                }
+                catch
+                {
+                }
+            }
+            return xml;
+        }
+        /// <summary>
+        /// Unhooks the debug and exception handlers and clears the loaded data except streaming
+        /// items, leaving testData assigned but empty. The flags drop before TestFinished, so
+        /// handlers see the test as stopped.
+        /// </summary>
+        private void FinishTest()
+        {
+            if (currentProcess != null)
+            {
+                currentProcess.RemoveDebugStepHandler(HandleDebugStep);
+                currentProcess.RemoveExceptionHandler(HandleRuntimeException);
+            }
+            if (testData != null)
+            {
+                for (int a = 0; a < testData.Items.Count; a++)
+                {
+                    var b = testData.Items[a];
+                    if (!(b is StreamingCashItem))
+                    {
+                        b.Clear();
+                    }
+                }
+                testData.Items.Clear();
+            }
+            isTestRunning = false;
+            isWalkForward = false;
+            RaiseTestFinished();
+        }
+        private void RaiseTestFinished()
+        {
+            if (TestFinished != null)
+            {
+                TestFinished(this, EventArgs.Empty);
+            }
+        }
+        /// <summary>
+        /// The pause is lifted first, so a thread waiting in HandleDebugStep can go on.
+        /// OptimizationStopped fires only while a test is marked running, and progress -1 signals
+        /// idle.
+        /// </summary>
+        internal void CompleteTest()
+        {
+            if (TestingPause)
+            {
+                TestingPause = false;
+            }
+            if (isTestRunning)
+            {
+                if (OptimizationStopped != null)
+                {
+                    OptimizationStopped();
+                }
+            }
+            FinishTest();
+            RaiseProgress(new BackTestingProgressInfo(-1));
+        }
+        public void DisposeDebugger()
+        {
+            if (currentProcess != null)
+            {
+                currentProcess.RemoveDebugStepHandler(HandleDebugStep);
+                currentProcess.RemoveExceptionHandler(HandleRuntimeException);
+                currentProcess.Dispose();
+                currentProcess = null;
+            }
+        }
+        public int AnotherSessionQuotes
+        {
+            get
+            {
+                return anotherSessionQuotes;
+            }
+            set
+            {
+                anotherSessionQuotes = value;
+            }
+        }
+        /// <summary>
+        /// Runs a single backtest of currentProcess over testData. For an optimization pass it only
+        /// prepares the run and sends the data request. Returns false when there is no process, no
+        /// data or, for optimization, no quotes.
+        /// </summary>
+        private bool RunTest(bool isOptimize)
+        {
+            if (currentProcess == null)
+            {
+                return false;
+            }
+            Strategy.Strategy strat = CurrentTestStrategy;
+            isIndicator = currentProcess.GetProjectType() == ProjectType.Indicator;
+            loadingHistory = false;
+            // Item 0 is the instrument under test; additional items start at index 1 below.
+            var lastTestedInstrument = testData.Items[0];
+            if (isIndicator && (!CurrentIndicator.GetInstruments().Contains(lastTestedInstrument.GetInstrument())))
+            {
+                CurrentIndicator.GetInstruments().Add(lastTestedInstrument.GetInstrument());
+            }
+            RaiseTestStarted();
+            // The replay set-up runs only for a robot that no ScriptAdded handler cancelled.
+            // Everything else goes straight to the completion step at the end.
+            var eventCancelArgs = RaiseScriptAdded(CurrentIndicator);
+            if ((eventCancelArgs != null) &&
+                (!eventCancelArgs.Cancel) &&
+                (((ScriptProcess)eventCancelArgs.Script).GetProjectType() == ProjectType.Robot))
+            {
+                var addonsInfo = TalnoNor.Workspaces.TesterWorkspace.Current;
+                if (addonsInfo != null)
+                {
+                    // Both documents are tried in turn, so when both exist the test document's
+                    // chart is the one kept.
+                    foreach (var indadm in new DocumentVariantTwo[] { addonsInfo.OptimizationDocument, addonsInfo.TestDocument })
+                    {
+                        if (indadm != null)
+                        {
+                            try
+                            {
+                                ((Strategy.ScriptInstance)strat).MainChart = (IMainChart)indadm.Chart;
+                            }
+                            catch (Exception dc)
+                            {
+                                Utils.LogException(dc);
+                            }
+                        }
+                    }
+                }
+                startTime = Utils.Now();
+                if (testData == null || testData.Items.Count == 0)
+                {
+                    ShowMessage(Localization.Get("builder.NotEnoughData"), PlacementInfo.ErrorCaption());
+                    return false;
+                }
+                testerQuoteCache.Clear(false);
+                // The first user of the tester data cache supplies the account. Its balance comes
+                // from "Balance, USD" when that field exists.
+                var acc = testerDataCache.GetUsers().GetList()[0].Account;
+                var balanceField = ConnectionField.Find(strat.GetProperties(), "Balance, USD");
+                // MultiAsset defaults to false when the property is missing.
+                bool multiAsset = (bool)(object)ConnectionField.GetValue(strat.GetProperties(), "MultiAsset", false);
+                if (balanceField != null)
+                {
+                    acc.Balance = Convert.ToSingle(balanceField.GetFieldValue());
+                }
+                strat.SetAccount(acc.ToString());
+                strat.SetState(2);
+                // The default spread plan is applied first, then the strategy period together with
+                // the history type of item 0.
+                strat.TimeFrameInfo = strat.TimeFrameInfo.With(TerminalCore.ApplicationContext.TerminalContext().SpreadPlans().GetDefault());
+                int chartPeriod = testData.Items[0].HistoryType;
+                var currentDescr = lastTestedInstrument.GetInstrument().ChangeRouteToTESTER();
+                strat.TimeFrameInfo = strat.TimeFrameInfo.With(strat.Period, chartPeriod);
+                var resultData = testerQuoteCache.GetCashItem(currentDescr, strat.TimeFrameInfo);
+                strat.Parent = resultData;
+                strat.InstrumentDescription = currentDescr;
+                if (!strat.GetInstruments().Contains(lastTestedInstrument.GetInstrument()))
+                {
+                    strat.GetInstruments().Add(lastTestedInstrument.GetInstrument());
+                }
+                resultData.Clear();
+                // The strategy is attached to its result data only outside optimization.
+                if (!isOptimize)
+                {
+                    resultData.AddIndicator(strat);
+                }
+                resultData.PotentiallyBigData |= lastTestedInstrument.PotentiallyBigData;
+                // Walk-forward periods skip this reset. Otherwise all trading state is reset
+                // first, then the strategy's own.
+                if (!isWalkForward)
+                {
+                    ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.ResetTrading((Strategy.Strategy)null, ResetScope.All, ResetOptions.None);
+                    ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.ResetTrading(strat, ResetScope.Default, ResetOptions.None);
+                }
+                {
+                    // Each additional item gets its own cleared tester-route cash item. When it is
+                    // the window's main chart, MainItem is switched to that tester copy.
+                    for (int i = 1; i < testData.Items.Count; ++i)
+                    {
+                        var addingCashItem = testData.Items[i];
+                        var instr = addingCashItem.GetInstrument().ChangeRouteToTESTER();
+                        if (!strat.GetInstruments().Contains(addingCashItem.GetInstrument()))
+                        {
+                            strat.GetInstruments().Add(addingCashItem.GetInstrument());
+                        }
+                        var cx = testerQuoteCache.GetCashItem(instr, strat.TimeFrameInfo.With(addingCashItem.GetPeriod(), testData.Items[i].HistoryType));
+                        cx.Clear();
+                        cx.PotentiallyBigData = addingCashItem.PotentiallyBigData;
+                        resultData.PotentiallyBigData |= addingCashItem.PotentiallyBigData;
+                        if (Object.ReferenceEquals(addingCashItem, testData.MainItem))
+                        {
+                            testData.MainItem = cx;
+                        }
+                    }
+                }
+                if (this.OnAnimationStarted != null)
+                {
+                    if ((strat.VisualizeBacktesting) && !isOptimize)
+                    {
+                        // Animation shows the chosen main chart, or the result data when there is
+                        // none.
+                        this.OnAnimationStarted(this.currentItem, testData.MainItem == null ? resultData : testData.MainItem);
+                    }
+                }
+                // The source is the data cache of the instrument's vendor, falling back to the
+                // default data cache.
+                sourceCache = null;
+                var cache = TerminalCore.ApplicationContext.TerminalContext().Caches;
+                if (lastTestedInstrument.Instrument != null)
+                {
+                    string vendorName = lastTestedInstrument.Instrument.VendorName;
+                    sourceCache = cache.GetDataCache(vendorName);
+                }
+                if (sourceCache == null)
+                {
+                    sourceCache = cache.DCache;
+                }
+                testerCache = testerDataCache;
+                // Instruments and assets are copied only when the source differs from the tester
+                // cache. The instrument list is deduplicated first.
+                if (!Object.ReferenceEquals(sourceCache, testerCache))
+                {
+                    List<InstrumentDescription> subscribeInstruments =
+                        new List<InstrumentDescription>();
+                    foreach (var lastTestedInstr in testData.Items)
+                    {
+                        if (!subscribeInstruments.Contains(lastTestedInstr.GetInstrument()))
+                        {
+                            subscribeInstruments.Add(lastTestedInstr.GetInstrument());
+                        }
+                    }
+                    PrepareTesterInstruments(subscribeInstruments, sourceCache, testerCache, testerQuoteCache);
+                    testerCache.ResetAssets();
+                    acc.assetBalances.Clear();
+                    acc.assetBalanceDefault = null;
+                    // With MultiAsset every source asset is copied. Without it, the default asset
+                    // name is registered first with id 0 and any source asset of that name is
+                    // skipped, so it exists once.
+                    if (multiAsset)
+                    {
+                        var assets = sourceCache.GetAssets();
+                        foreach (var ass in assets)
+                        {
+                            var assMessage = ass.ToMessage();
+                            testerCache.newMessage(this, assMessage);
+                        }
+                    }
+                    else
+                    {
+                        var defAsMessage = new AssetMessage();
+                        defAsMessage.Name = sourceCache.DefaultAssetName;
+                        defAsMessage.Id = 0;
+                        testerCache.newMessage(this, defAsMessage);
+                        var assets = sourceCache.GetAssets();
+                        foreach (var ass in assets)
+                        {
+                            if (ass.Name == defAsMessage.Name)
+                            {
+                                continue;
+                            }
+                            var assMessage = ass.ToMessage();
+                            testerCache.newMessage(this, assMessage);
+                        }
+                    }
+                    testerCache.AssetRates = sourceCache.AssetRates;
+                }
+                Hashtable balances = (Hashtable)(object)ConnectionField.GetValue(strat.GetProperties(), "Balances");
+                // The initial balance is the normalized "Balances" table with MultiAsset,
+                // otherwise the "Balance, USD" value.
+                strat.Report.InitialBalance = multiAsset? StatisticReport.GetNormalizedBalance(balances): Convert.ToDouble(balanceField.GetFieldValue());
+                Hashtable settings = new Hashtable(1);
+                var modschema = ConnectionField.Find(strat.GetProperties(), "Modelling shema");
+                // The modelling scheme is normalized in place on the strategy's own property
+                // before being sent.
+                modschema.SetFieldValue(
+                    PeriodHelper.NormalizeScheme(modschema.GetFieldValue().ToString()));
+                settings.Add("Modelling shema", modschema);
+                settings.Add("Netting", ConnectionField.Find(strat.GetProperties(), "Netting"));
+                settings.Add("MultiAsset", ConnectionField.Find(strat.GetProperties(), "MultiAsset"));
+                settings.Add("OrderTriggerMode", ConnectionField.Find(strat.GetProperties(), "OrderTriggerMode"));
+                settings.Add("CancelDayOrdersTime", ConnectionField.Find(strat.GetProperties(), "CancelDayOrdersTime"));
+                // Only these five fields go to the vendor as run settings.
+                var updsettings = new UpdateSettingsRequest();
+                updsettings.SetParameters(new ArrayList(settings.Values));
+                ((ServerConnection)vendor).SendMessageToVendor(updsettings);
+                var accTypeQc = testerQuoteCache;
+                testerDataCache.PriceType =
+                    lastTestedInstrument.Instrument.GetDataCache().PriceType;
+                accTypeQc.PriceTypeId =
+                    lastTestedInstrument.Instrument.GetDataCache().PriceType;
+                // The request returns the number of quotes to replay. That becomes totalQuotes for
+                // progress, and 0 means no data in the range.
+                int requestId = SendTestDataRequest(testData);
+                if (!isOptimize)
+                {
+                    var inst = (sourceCache != null) ? ((IInstrumentCache)sourceCache.Instruments).Find(lastTestedInstrument.GetInstrument()) : null;
+                    totalQuotes = requestId;
+                    TesterHost.Current.Log(Localization.Get("builder.Tester.Testing strategy") + 
+                                   " '" + strat.Name + "' on " + (inst?.DisplayName ?? lastTestedInstrument.GetInstrument().Serialize()) + "...");
+                    RaiseProgress(new BackTestingProgressInfo(0));
+                }
+                isOptimizing = isOptimize;
+                if (requestId == 0)
+                {
+                    if (strat.Report != null)
+                    {
+                        strat.Report.Recalculate();
+                    }
+                    // A start after the end gets its own message; otherwise the plain
+                    // not-enough-data message is shown.
+                    if (testData.StartTime > testData.EndTime)
+                    {
+                        ShowMessage(Localization.Get("builder.NotEnoughData.Date"), PlacementInfo.ErrorCaption());
+                    }
+                    else
+                    {
+                        ShowMessage(Localization.Get("builder.NotEnoughData"), PlacementInfo.ErrorCaption());
+                    }
+                    // Only an optimization pass returns here. A backtest with no quotes still
+                    // logs, resets and stops below.
+                    if (isOptimize)
+                    {
+                        return false;
+                    }
+                }
+                else
+                {
+                    // An optimization pass returns right after the request, before StartTestRun,
+                    // so no quotes are replayed by this method.
+                    if (isOptimize)
+                    {
+                        return true;
+                    }
+                    StartTestRun(false);
+                }
+
+                string processingTime = Utils.FormatTimeSpan(Utils.Now() - startTime,
+                    TimeFormat.Default);
+                // An empty formatted time is shown as "1s".
+                if (string.IsNullOrEmpty(processingTime))
+                {
+                    processingTime = "1s";
+                }
+                string message = Localization.Get("builder.Testing") + " '" + strat.Name +
+                                 "' " + Localization.Get("builder.finished") + ".";
+                message += " " + Localization.Get("builder.Processed bars") + ": " +
+                                 resultData.Count + ".";
+                message += " " + Localization.Get("builder.Processing time") + ": " +
+                           processingTime + ".";
+                // resultData.Count has already been read into the message before these resets.
+                testerDataCache.Reset();
+                testerQuoteCache.Clear(false);
+                TesterHost.Current.Log(message);
+                // A strategy in RealTime mode is stopped here, without the progress reset that
+                // follows.
+                if (strat.ActiveMode == ExecutionMode.RealTime)
+                {
+                    StopTest();
+                    return true;
+                }
+                ResetProgress();
+                if (strat != null)
+                {
+                    if (isOptimize)
+                    {
+                        strat.Reinitialize();
+                    }
+                }
+            }
+            // An indicator ends with CompleteTest when the script reports completion, otherwise
+            // with FinishTest. Everything else, including a cancelled robot, sets the debugger to
+            // Begin and stops the test.
+            if ((eventCancelArgs != null) &&
+                (((ScriptProcess)eventCancelArgs.Script).GetProjectType() == ProjectType.Indicator))
+            {
+                if (((ScriptContext)CurrentIndicator).IsCompleted())
+                {
+                    CompleteTest();
+                }
+                else
+                {
+                    FinishTest();
+                }
+            }
+            else
+            {
+                DebugControllerAccess.DebuggingStep = StepMode.Begin;
+                StopTest();
+            }
+            return true;
+        }
+        /// <summary>
+        /// Rebuilds the tester's instrument set from the given descriptions. Each instrument
+        /// becomes a copy routed only to TESTER, inside one whole-day session with id 0.
+        /// </summary>
+        internal static void PrepareTesterInstruments(List<InstrumentDescription> instrumentDescriptions, DataCache source, DataCache tester, QuoteCache qc)
+        {
+            ((IClearableCollection)(object)tester.Instruments).ClearAll();
+            // Instrument types are copied only into an empty store, so repeated runs do not
+            // duplicate them.
+            if (tester.GetInstrumentTypeStore().GetTypes().Count == 0)
+            {
+                foreach (var it in source.GetInstrumentTypeStore().GetTypes())
+                {
+                    tester.newMessage(null,
+                        new InstrumentTypeMessage(it.SuperGroupId, it.GroupId, it.Name, it.SortId));
+                }
+            }
+            foreach (var instrument in instrumentDescriptions)
+            {
+                BrokerModels.Instrument instr = null;
+                if (source != null) instr = ((IInstrumentCache)source.Instruments).Find(instrument);
+                if (instr == null) instr = ((IInstrumentCache)TerminalCore.ApplicationContext.TerminalContext().Caches.GetInstruments()).Find(instrument);
+                // A description that neither cache knows ends the whole method, and instruments
+                // after it in the list are not prepared.
+                if (instr == null) return;
+                var instrMes = instr.CreateInstrumentMessage();
+                if (instrMes == null) return;
+                try
+                {
+                    int sessionId = 0;
+                    int sessionPeirodId = 0;
+                    var session = new TradingSessionMessage();
+                    session.Id = sessionId;
+                    session.Name = "TESTER SESSION";
+                    session.Periods = new List<SessionPeriod>()
+                        { new SessionPeriod(sessionPeirodId, "TESTER SESSION PERIOD", DayPeriods.Day, TimeSpan.Zero, new TimeSpan(24, 0, 0)) };
+                    session.MainPeriodId = sessionPeirodId;
+                    tester.newMessage(null, session);
+                    // A copy is sent, so the source message keeps its own routes and session.
+                    InstrumentMessage instrMesCopy = new InstrumentMessage();
+                    instrMes.CopyMessageTo(instrMesCopy);
+                    string name = instrMesCopy.Name;
+                    instrMesCopy.Name = name;
+                    var rshRoute = new List<int> { (int)RouteNames.TESTER };
+                    instrMesCopy.RoutesSupported = rshRoute;
+                    instrMesCopy.TradableRoutes = rshRoute;
+                    instrMesCopy.TradingSessionsId = sessionId;
+                    tester.newMessage(null, instrMesCopy);
+                    // The lookup goes by tradable id first, then by name, and a hit has its route
+                    // hidden. A failure for one instrument is swallowed and the loop moves on.
+                    BrokerModels.Instrument inst = tester.Instruments.FindByRoute(instrMesCopy.TradableId, (int)RouteNames.TESTER);
+                    if (inst == null)
+                    {
+                        inst = tester.Instruments.FindByRoute(name, (int)RouteNames.TESTER);
+                    }
+                    if (inst != null)
+                    {
+                        inst.SetHideRouteMode(true);
+                    }
+                }
+                catch { }
+            }
+        }
+        internal int SendTestDataRequest(CashItemWindow testData)
+        {
+            TestDataRequest req = new TestDataRequest();
+            req.SetItems(testData.Items);
+            // The ticks are kept and only relabelled UTC, with no conversion: 10:00 local is sent
+            // as 10:00 UTC.
+            req.SetFrom(new DateTime(testData.StartTime.Ticks, DateTimeKind.Utc));
+            req.SetTo(new DateTime(testData.EndTime.Ticks, DateTimeKind.Utc));
+            ((ServerConnection)vendor).SendMessageToVendor(req);
+            return req.GetQuotesCount();
+        }
+        public bool TestingPause
+        {
+            get
+            {
+                return testingPause;
+            }
+            set
+            {
+                testingPause = value;
+            }
+        }
+        public Quote1Message Quote1Message
+        {
+            get
+            {
+                return quote1Message;
+            }
+            set
+            {
+                quote1Message = value;
+            }
+        }
+        /// <summary>
+        /// Builds a new strategy instance for the next optimization pass from optimizationModule.
+        /// It carries over properties, time frame, instrument, initial balance and chart
+        /// attachment, and disposes the previous instance last, after everything has been read from
+        /// it. Without optimizationModule, which is set only for autonomous runs, the previous
+        /// instance is returned unchanged.
+        /// </summary>
+        private Strategy.Strategy RecreateStrategy(Strategy.Strategy previous)
+        {
+            if (optimizationModule == null)
+            {
+                return previous;
+            }
+            var strat =
+                (Strategy.Strategy)(object)this.CreateProcess(optimizationModule.GetModule(), true, optimizationModule.ModuleKind, optimizationModule.GetExeFileName(), optimizationModule.GetFileName());
+            currentItem.OptimizedStrategy = strat;
+            currentItem.ActiveProcess = strat;
+            strat.SetProperties(previous.GetProperties());
+            strat.TimeFrameInfo = previous.TimeFrameInfo;
+            var settings = previous.Properties;
+            // callBack applies the previous property list after SetProperties, and the time frame
+            // is assigned again after it.
+            strat.callBack(settings);
+            strat.InstrumentDescription = previous.InstrumentDescription;
+            strat.TimeFrameInfo = previous.TimeFrameInfo;
+            // "Balance, USD" wins when present; otherwise the previous initial balance is kept.
+            strat.Report.InitialBalance = (double)(object)ConnectionField.GetValue(settings, "Balance, USD", previous.Report.InitialBalance);
+            strat.RuntimeMode = ExecutionMode.Backtest;
+            strat.UpdateImmediately = false;
+            // The new instance joins the previous parent and chart. If it already shares the
+            // parent, it is added only when the chart does not contain it yet.
+            if (!ReferenceEquals(strat.Parent, previous.Parent))
+            {
+                if (strat.Parent != null)
+                {
+                    strat.Parent.RemoveIndicator(strat, false);
+                }
+                strat.Parent = previous.Parent;
+                previous.Chart.AddIndicator(strat);
+            }
+            else if (!strat.Chart.ContainsIndicator(strat))
+            {
+                previous.Chart.AddIndicator(strat);
+            }
+            ((OptimizationTask)(object)Optimizer.Algorithm.GetTask()).TestStrategy = strat;
+            if (previous != null)
+            {
+                previous.Dispose();
+            }
+            return strat;
+        }
+        public bool CurrentQuoteProcessed
+        {
+            get
+            {
+                return currentQuoteProcessed;
+            }
+            set
+            {
+                currentQuoteProcessed = value;
+            }
+        }
+        internal void MarkQuoteProcessed()
+        {
+            currentQuoteProcessed = true;
+        }
+        /// <summary>
+        /// Replays one run through the trade server emulator and then finalizes it. For an
+        /// optimization pass the strategy is first rebuilt by RecreateStrategy, so every pass runs
+        /// on a fresh instance carrying the previous settings.
+        /// </summary>
+        internal void StartTestRun(bool isOptimize)
+        {
+            Action freeQuoteProcessorAction = null;
+            try
+            {
+                if (isOptimize)
+                {
+                    currentProcess = this.RecreateStrategy(CurrentTestStrategy);
+                }
+                var testUnitStrategy = this.CurrentTestStrategy;
+                if (testUnitStrategy == null)
+                {
+                    return;
+                }
+                bool isMacros = testUnitStrategy.IsMacros();
+                // All tester caches are emptied before the settings request, so a run never sees
+                // data left by the previous one.
+                testerDataCache.Reset();
+                testerQuoteCache.Clear(false);
+                testerCache?.Reset();
+                // The request carries the strategy properties, the optimize flag and the script
+                // cache. The quote generator used below is read back from this same request after
+                // it has been sent.
+                TestDataRequest settings = new TestDataRequest();
+                settings.SetProperties(testUnitStrategy.GetProperties());
+                settings.SetOptimize(isOptimize);
+                settings.SetScriptCache(testUnitStrategy.CSharpScript?.ScriptCache);
+                ((ServerConnection)VendorChannel).SendMessageToVendor(settings);
+                // Drops a margin-call mark left in the shared state table by an earlier run.
+                state.Remove("isUnderMarginCall");
+                var instrumentInfo = ((Strategy.ScriptInstance)testUnitStrategy).MainInstrument;
+                var curScript = ((Strategy.ScriptInstance)testUnitStrategy).CSharpScript;
+                if (curScript != null)
+                {
+                    curScript.ScriptCache.IsOptimization = isOptimize;
+                }
+                // The skipped-quote counter and the quotes-per-second baseline restart with every
+                // run.
+                anotherSessionQuotes = 0;
+                var quoteGeneratorInfo = settings.GetQuoteGenerator();
+                lastUiUpdate = Utils.Now();
+                lastProcessedQuotes = 0;
+                var tradeServerEmulator = ((IEmulatorHost)(object)vendor).GetTradeServerEmulator();
+                // Without an emulator, nothing is replayed and FinalizeTestRun is not called.
+                if (tradeServerEmulator == null)
+                {
+                    return;
+                }
+                freeQuoteProcessorAction = 
+                    () => this.FinalizeTestRun(isOptimize, testUnitStrategy, quoteGeneratorInfo, tradeServerEmulator);
+                // PendingTicks carries the item latency only for period 0; other periods replay
+                // without the latency drain. IsInitialized decides whether the session filter in
+                // RunQuoteEmulator applies. The emulator loop runs synchronously, so
+                // FinalizeTestRun only starts after it has returned.
+                RunQuoteEmulator(new QuoteGeneratorState(quoteGeneratorInfo)
+                    {
+                        PendingTicks = currentItem.GetTimeFrameInfo().GetPeriod() == 0 ? currentItem.Latency.Ticks : 0,
+                        Instrument = instrumentInfo,
+                        TestStrategy = testUnitStrategy,
+                        QuoteCache = testerQuoteCache,
+                        TesterCache = testerDataCache,
+                        InstrumentInfo = ((IInstrumentCache)TerminalCore.ApplicationContext.TerminalContext().Caches.GetInstruments()).Find(instrumentInfo),
+                        ActiveGenerator = this,
+                        IsInitialized = !currentItem.AllSessions,
+                        SessionTimes = currentItem.SessionTimes,
+                        Emulator = tradeServerEmulator,
+                        IsRunning = isOptimize,
+                        IsCancelled = false,
+                        CurrentStep = () =>
+                        currentProcess.ActiveMode != ExecutionMode.RealTime &&
+                        debugController != null &&
+                        debugController.Step != StepMode.Begin && !isMacros,
+                        LastResult = (qm, isThisSession) =>
+                            {
+                                // pendingProgressUpdate and notifyQuote are one-shot flags raised
+                                // from outside this loop. Each is consumed on the next pack and
+                                // ignored during optimization.
+                                if (!isOptimize && pendingProgressUpdate)
+                                {
+                                    this.UpdateProgress(testUnitStrategy);
+                                    pendingProgressUpdate = false;
+                                }
+                                if (!isOptimize && notifyQuote)
+                                {
+                                    // Once currentProcess has been released, as in
+                                    // DisposeDebugger, the notification is dropped.
+                                    if (currentProcess == null)
+                                    {
+                                        return;
+                                    }
+                                    testUnitStrategy.IsSuspended = false;
+                                    if (testUnitStrategy.VisualizeBacktesting & isThisSession && this.OnQuoteProcessed != null)
+                                    {
+                                        this.OnQuoteProcessed(this.quote1Message, currentItem);
+                                    }
+                                    notifyQuote = false;
+                                }
+                            },
+                        UpdateCheck = strat => {
+                            return this.ShouldUpdateOnQuote(strat);
+                        }
+                    }
+                );
+                try
+                {
+                    // Finalization runs on the normal path, and a second time if it is interrupted
+                    // by a thread abort.
+                    freeQuoteProcessorAction();
+                }
+                catch (ThreadAbortException)
+                {
+                    freeQuoteProcessorAction();
+                }
+            }
+            catch (Exception ex)
+            {
+                // On any failure the run is still finalized if the emulator was reached, and
+                // errors from that are swallowed. The vendor is then told to stop testing and the
+                // exception is rethrown. The runtime raises a ThreadAbortException again at the
+                // end of each catch block that handles it, so an abort inside finalization also
+                // ends up here.
+                try
+                {
+                    if (freeQuoteProcessorAction != null)
+                    {
+                        freeQuoteProcessorAction();
+                    }
+                }
+                catch
+                {
+                }
+                ((ServerConnection)VendorChannel).SendMessageToVendor(new StopTestingRequest());
+                throw ex;
+            }
+        }
+        internal static void RunQuoteEmulator(QuoteGeneratorState emulatorParameters)
+        {
+            var quoteGeneratorInfo = emulatorParameters.GeneratorInfo;
+            long latency = emulatorParameters.PendingTicks;
+            InstrumentDescription stratSymbol = emulatorParameters.Instrument;
+            var testUnitStrategy = emulatorParameters.TestStrategy;
+            var netSc = testUnitStrategy?.CSharpScript;
+            var OfflineQuoteCache = emulatorParameters.QuoteCache;
+            var probe = emulatorParameters.ActiveGenerator;
+            bool queueStore = emulatorParameters.IsInitialized;
+            var tradeServerEmulator = emulatorParameters.Emulator;
+            var probeInvokerIsValid = emulatorParameters.CurrentStep;
+            var tester = emulatorParameters.TesterCache;
+            var isOptimize = emulatorParameters.IsRunning;
+            var emulate = emulatorParameters.IsCancelled;
+            QuotePack cacheMessage = null;
+            Quote1Message q1m = null;
+            Quote3Message q3m = null;
+            int processTicksCycle = 0;
+            // When PendingTicks is nonzero, every time advance first replays each queued pack
+            // stamped earlier than the current time plus that delay. With a delay of 50 ms at
+            // 10:00:00.000, packs before 10:00:00.050 are written to the caches. The first pack at
+            // or after that bound stays in cacheMessage, and the main loop takes it as its next
+            // pack instead of pulling a new one.
+            quoteGeneratorInfo.TimeAdvanced = new TimeAdvanceHandler(curTime =>
+            {
+                // A zero delay leaves this handler inert. Only tick-period runs get a nonzero
+                // delay (see PendingTicks in StartTestRun).
+                if (latency == 0)
+                {
+                    return;
+                }
+                DateTime toTime = curTime.AddTicks(latency);
+                do
+                {
+                    if (cacheMessage == null)
+                    {
+                        cacheMessage = quoteGeneratorInfo.NextQuotes();
+                    }
+                    if (cacheMessage == null)
+                    {
+                        return;
+                    }
+                    q1m = cacheMessage.Quote1;
+                    q3m = cacheMessage.Quote3;
+                    // Returning without clearing cacheMessage is what hands the pack over to the
+                    // main loop. A pack without Quote1 also ends the drain.
+                    if (q1m == null || q1m.cTime >= toTime)
+                    {
+                        return;
+                    }
+                    quoteGeneratorInfo.ProcessQuotes(cacheMessage);
+                    if (stratSymbol.Equals(q1m.quoteAdditionalInfo.InstrumentDescription))
+                    {
+                        if (netSc != null)
+                        {
+                            netSc.ScriptCache.AddQuote(q1m);
+                        }
+                    }
+                    if (testUnitStrategy != null)
+                    {
+                        // The delayed-quote flag is raised only for the duration of these cache
+                        // writes and is dropped before the next pack.
+                        testUnitStrategy.SetDelayedQuote(true);
+                    }
+                    // Quotes flagged Send are not written to the offline cache. The main loop
+                    // keeps the same rule.
+                    if (!q1m.quoteAdditionalInfo.Send)
+                    {
+                        OfflineQuoteCache.AddQuote(q1m);
+                    }
+                    if (!q3m.quoteAdditionalInfo.Send)
+                    {
+                        OfflineQuoteCache.AddQuote(q3m);
+                    }
+                    if (testUnitStrategy != null)
+                    {
+                        testUnitStrategy.SetDelayedQuote(false);
+                    }
+                    cacheMessage = null;
+                }
+                while (true);
+            }
+            );
+            Thread.Sleep(100);
+            QuotePack nextQuotes = null;
+            Quote1Message nextQ1m = null;
+            Quote3Message nextQ3m = null;
+            // A strategy that cannot be invoked for "Update" gets no quotes at all, and Finish is
+            // never called on the generator.
+            if (testUnitStrategy == null || testUnitStrategy.IsInvokatible("Update"))
+            {
+                // The loop runs until the generator is exhausted or CurrentStep returns false.
+                // StartTestRun makes it false in realtime mode, when the debugger is at Begin, or
+                // for a macro script, so a macro processes a single pack.
+                do
+                {
+                    // A pack left over by the latency drain is consumed first, so it is neither
+                    // lost nor read twice.
+                    if (cacheMessage != null)
+                    {
+                        nextQuotes = cacheMessage;
+                        nextQ1m = nextQuotes.Quote1;
+                        nextQ3m = nextQuotes.Quote3;
+                        if (probe != null)
+                        {
+                            probe.Quote1Message = nextQ1m;
+                        }
+                        cacheMessage = null;
+                    }
+                    else
+                    {
+                        nextQuotes = quoteGeneratorInfo.NextQuotes();
+                        nextQ1m = nextQuotes?.Quote1;
+                        nextQ3m = nextQuotes?.Quote3;
+                        if (probe != null)
+                        {
+                            probe.Quote1Message = nextQ1m;
+                        }
+                    }
+                    // When IsInitialized is true every pack is processed; StartTestRun sets it
+                    // from !currentItem.AllSessions. Otherwise the quote's time of day must fall
+                    // inside SessionTimes, both ends inclusive. From greater than To means the
+                    // window wraps past midnight: with From 22:00 and To 06:00, 23:30 and 05:00
+                    // pass and 12:00 does not. Equal From and To disable the window, and the
+                    // quote's session flag decides instead.
+                    bool writeToCache = queueStore;
+                    if (!queueStore)
+                    {
+                        bool fromHoursMore = false;
+                        var fromTime = emulatorParameters.SessionTimes.From;
+                        var toTime = emulatorParameters.SessionTimes.To;
+                        bool timesAreDifferent = fromTime != toTime;
+                        fromHoursMore = fromTime > toTime;
+                        if (timesAreDifferent && (nextQ1m != null))
+                        {
+                            var time = nextQ1m.cTime.TimeOfDay;
+                            writeToCache = (!fromHoursMore && time >= fromTime && time <= toTime)
+                                || (fromHoursMore && (time >= fromTime || time <= toTime));
+                        }
+                        else
+                        {
+                            writeToCache = nextQ1m != null && SessionPeriod.IsMainType(nextQ1m.SessionFlag.Value);
+                        }
+                    }
+                    if (writeToCache)
+                    {
+                        quoteGeneratorInfo.ProcessQuotes(nextQuotes);
+                    }
+                    else if (probe != null)
+                    {
+                        // Skipped packs are still counted, so progress (processed plus skipped
+                        // over the requested quote count) can reach 100 %.
+                        probe.AnotherSessionQuotes++;
+                    }
+                    // An empty balance stops the strategy with a message, then clears Quote1. That
+                    // calls Finish below and fails the loop condition.
+                    if (testUnitStrategy != null && tradeServerEmulator != null && tradeServerEmulator.IsEmptyBalance)
+                    {
+                        nextQ1m = null;
+                        if (probe != null)
+                        {
+                            probe.Quote1Message = null;
+                        }
+                        Strategy.StrategyRunnerExecutionBase.StopStrategy(testUnitStrategy.TerminalContext(),
+                            (Strategy.ScriptInstance)testUnitStrategy,
+                            Localization.Get("Panels.BackTester.EmptyBalance"), testUnitStrategy);
+                    }
+                    // Finish is called only when the generator runs dry or the balance is empty. A
+                    // stop through the CurrentStep callback leaves the loop without it.
+                    if (nextQ1m == null)
+                    {
+                        quoteGeneratorInfo.Finish();
+                    }
+                    else
+                    {
+                        // A pause request is consumed once here: the flag is cleared and the
+                        // strategy marked suspended. LastResult in StartTestRun lifts the
+                        // suspension when notifyQuote is set.
+                        if (probe != null && probe.TestingPause)
+                        {
+                            probe.TestingPause = false;
+                            if (testUnitStrategy != null)
+                            {
+                                testUnitStrategy.IsSuspended = true;
+                            }
+                        }
+                        // BestResult sees every pack, in session or not, before any cache write.
+                        emulatorParameters.BestResult?.Invoke(nextQ1m, writeToCache);
+                        bool send1_m = nextQ1m.quoteAdditionalInfo.Send;
+                        bool send3_m = nextQ3m.quoteAdditionalInfo.Send;
+                        if (writeToCache)
+                        {
+                            bool isStratSymbol = stratSymbol.Equals(nextQ1m.quoteAdditionalInfo.InstrumentDescription);
+                            if (isStratSymbol && netSc != null)
+                            {
+                                netSc.ScriptCache.AddQuote(nextQ1m);
+                            }
+                            if (testUnitStrategy != null)
+                            {
+                                // Once the strategy is started, quotes go straight to the cache,
+                                // and they always do for instruments other than the strategy's
+                                // own. The first in-session quote of its own instrument starts the
+                                // strategy instead.
+                                if (testUnitStrategy.IsStarted || (!isStratSymbol))
+                                {
+                                    if (!send1_m)
+                                    {
+                                        OfflineQuoteCache.AddQuote(nextQ1m);
+                                    }
+                                    if (!send3_m)
+                                    {
+                                        OfflineQuoteCache.AddQuote(nextQ3m);
+                                    }
+                                }
+                                else
+                                {
+                                    // Start sequence on the first own-instrument quote. With state
+                                    // 0 the quotes are written to the cache, then state goes to 2
+                                    // and Init runs with the UpdateCheck result. OnQuote is then
+                                    // called once on the chart, and the same quotes are handed to
+                                    // the strategy through newQuote. Init therefore runs after the
+                                    // cache already holds the quote.
+                                    testUnitStrategy.SetState(0);
+                                    if (!send1_m)
+                                    {
+                                        OfflineQuoteCache.AddQuote(nextQ1m);
+                                    }
+                                    if (!send3_m)
+                                    {
+                                        OfflineQuoteCache.AddQuote(nextQ3m);
+                                    }
+                                    testUnitStrategy.SetState(2);
+                                    bool updateWhenEmulation = emulatorParameters.UpdateCheck(testUnitStrategy);
+                                    testUnitStrategy.Init(updateWhenEmulation);
+                                    testUnitStrategy.OnQuote(testUnitStrategy.Chart, true, false);
+                                    if (!send1_m)
+                                    {
+                                        testUnitStrategy.newQuote(nextQ1m);
+                                    }
+                                    if (!send3_m)
+                                    {
+                                        testUnitStrategy.newQuote(nextQ3m);
+                                    }
+                                }
+                            }
+                            else if (!send1_m || !send3_m)
+                            {
+                                if (!send1_m)
+                                {
+                                    OfflineQuoteCache.AddQuote(nextQ1m);
+                                }
+                                if (!send3_m)
+                                {
+                                    OfflineQuoteCache.AddQuote(nextQ3m);
+                                }
+                            }
+                        }
+                        // Day bars go to the offline cache for every pack that has a quote,
+                        // whether or not it passed the session filter.
+                        var bars = nextQuotes?.DayBars;
+                        if (bars != null)
+                        {
+                            foreach (var ucbm in bars)
+                            {
+                                OfflineQuoteCache.AddQuote(ucbm);
+                            }
+                        }
+                        // Open positions and orders are repriced only when they match this quote's
+                        // tradable id and route. An exception here is logged and the run
+                        // continues.
+                        if ((testUnitStrategy == null || testUnitStrategy.UpdateImmediately) && writeToCache)
+                        {
+                            var tradingState = (TradingState)(object)tester.GetTradingState();
+                            try
+                            {
+                                foreach (OpenPosition curTrade in tradingState.GetPositions())
+                                {
+                                    if ((((PositionRecord)curTrade).GetTradableId() == nextQ1m.TradableId) &&
+                                        (((PositionRecord)curTrade).GetRouteId() == nextQ1m.QuoteRouteId))
+                                    {
+                                        curTrade.UpdatePrice();
+                                        ((PositionRecord)curTrade).Recalculate();
+                                    }
+                                }
+                                foreach (CachedOrder curBar in tradingState.GetOrders())
+                                {
+                                    if ((((PositionRecord)curBar).GetTradableId() == nextQ1m.TradableId) &&
+                                        (((PositionRecord)curBar).GetRouteId() == nextQ1m.QuoteRouteId))
+                                    {
+                                        curBar.UpdatePrice();
+                                        ((PositionRecord)curBar).Recalculate();
+                                    }
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                Utils.LogException(ex);
+                            }
+                        }
+                        // LastResult runs after the cache writes and repricing, so progress and
+                        // the quote notification reflect this pack.
+                        emulatorParameters.LastResult?.Invoke(nextQ1m, writeToCache);
+                        // Throttling applies only to a visible backtest. That means no
+                        // optimization pass, update-immediately on, OptimizationSpeed not 2, a
+                        // delay or manual stepping set, and the pack in session.
+                        if (!isOptimize &&
+                            (testUnitStrategy == null || testUnitStrategy.UpdateImmediately) &&
+                            (testUnitStrategy == null || testUnitStrategy.OptimizationSpeed != 2) &&
+                            (Utils.TestingDelay > 0 || (Utils.QuoteStepMode == QuoteStepping.Manual)) &&
+                            writeToCache)
+                        {
+                            // A delay above 1000 ms acts as a pause. The loop polls every 100 ms
+                            // until the delay is lowered, then goes on without sleeping for this
+                            // quote.
+                            if (Utils.TestingDelay > 1000)
+                            {
+                                //остановка вещания рынка пользователем: кнопкой
+                                while (Utils.TestingDelay > 1000)
+                                {
+                                    Thread.Sleep(100);
+                                }
+                            }
+                            else if (Utils.QuoteStepMode == QuoteStepping.Manual)
+                            {
+                                //остановка вещания рынка пользователем: кнопкой
+                                while (Utils.QuoteStepMode == QuoteStepping.Manual)
+                                {
+                                    Thread.Sleep(100);
+                                }
+                            }
+                            else if (Utils.TestingDelay == 1)
+                            {
+                                // A delay of 1 sleeps 1 ms only on every sixth quote. The counter
+                                // climbs to 6, sleeps once it passes 5, and restarts at 0.
+                                processTicksCycle++;
+                                if (processTicksCycle > 5)
+                                {
+                                    processTicksCycle = 0;
+                                    Thread.Sleep(1);
+                                }
+                            }
+                            else
+                            {
+                                Thread.Sleep(Utils.TestingDelay);
+                            }
+                        }
+                    }
+
+                    // Entered only when the caller passed IsCancelled as true. It waits in 10 ms
+                    // steps until the probe marks the quote processed or the stepping mode
+                    // changes. The flag is rearmed only while after-quote stepping is still on.
+                    if (emulate && Utils.QuoteStepMode == QuoteStepping.AfterQuote &&
+                        probe != null)
+                    {
+                        while (!probe.CurrentQuoteProcessed && Utils.QuoteStepMode == QuoteStepping.AfterQuote)
+                        {
+                            Thread.Sleep(10);
+                        }
+                        if (Utils.QuoteStepMode == QuoteStepping.AfterQuote)
+                        {
+                            probe.CurrentQuoteProcessed = false;
+                        }
+                    }
+                }
+                while (nextQ1m != null && (probeInvokerIsValid == null || probeInvokerIsValid()));
+            }
+        }
+        private bool ShouldUpdateOnQuote(Strategy.Strategy testUnitStrategy)
+        {
+            return !testUnitStrategy.UpdateImmediately || !TalnoNor.Workspaces.TesterWorkspace.Current.IsAnimationEnabled();
+        }
+        /// <summary>
+        /// Closing step of every run. Errors inside are swallowed, and the finally block always
+        /// clears the finalizing flags and raises TestFinished.
+        /// </summary>
+        private void FinalizeTestRun(bool isOptimize, Strategy.Strategy testUnitStrategy,
+            QuoteGeneratorInfo quoteGeneratorInfo,
+            TradeServerEmulator tradeServerEmulator)
+        {
+            try
+            {
+                this.IsFinalizing = true;
+                bool autoMode =
+                    testUnitStrategy.RuntimeMode == ExecutionMode.RealTime ||
+                    this.ShouldUpdateOnQuote(testUnitStrategy);
+                DateTime initTime = Utils.Now();
+                testUnitStrategy.SetFinishTime(initTime);
+                // The duration is recorded only when update-immediately is off.
+                if (!testUnitStrategy.UpdateImmediately)
+                {
+                    testUnitStrategy.SetDuration(initTime.Ticks - testUnitStrategy.GetStartTime().Ticks);
+                }
+                // A strategy that never started, because no in-session quote of its own instrument
+                // reached it, gets one more pack from the generator and Init(false). Stop and the
+                // report then run on an initialized strategy.
+                if (!testUnitStrategy.IsStarted)
+                {
+                    this.quote1Message = quoteGeneratorInfo.NextQuotes().Quote1;
+                    if (quote1Message != null)
+                    {
+                        testerQuoteCache.AddQuote(quote1Message);
+                    }
+                    testUnitStrategy.Init(false);
+                }
+                // During optimization the indicators are serialized into the item before
+                // ClearIndicators wipes them. Reversing these calls would store an empty list.
+                if (isOptimize)
+                {
+                    this.StoreIndicatorsXml();
+                    testUnitStrategy.Complete();
+                    testUnitStrategy.ClearIndicators();
+                    testUnitStrategy.ResetIndicator(0);
+                }
+                else if (testUnitStrategy != null && (testUnitStrategy.Chart != null))
+                {
+                    // Finish, detaching from the chart and the redraw apply only to a
+                    // non-optimization run that has a chart.
+                    testUnitStrategy.Finish(autoMode);
+                    testUnitStrategy.Chart.RemoveIndicator(testUnitStrategy, false);
+                    testUnitStrategy.RefreshFrom(-1);
+                }
+                if (testerCache != null)
+                {
+                    testUnitStrategy.Report.FinalizingStrategy = true;
+                    var initialMode = testUnitStrategy.RuntimeMode;
+                    // RealTime mode is switched to Backtest for this block and restored after it.
+                    if (testUnitStrategy.RuntimeMode == ExecutionMode.RealTime)
+                    {
+                        testUnitStrategy.RuntimeMode = ExecutionMode.Backtest;
+                    }
+                    // Between optimization passes the emulator closes all positions and the tester
+                    // cache is reset, so the next pass starts flat.
+                    if (isOptimize)
+                    {
+                        tradeServerEmulator.CloseAllPositions();
+                        testerCache.Reset();
+                    }
+                    if (testUnitStrategy.RuntimeMode != initialMode)
+                    {
+                        testUnitStrategy.RuntimeMode = initialMode;
+                    }
+                    testUnitStrategy.Report.FinalizingStrategy = false;
+                }
+                if (testUnitStrategy != null)
+                {
+                    testUnitStrategy.Stop();
+                }
+                ((ServerConnection)VendorChannel).SendMessageToVendor(new StopTestingRequest());
+                if (testUnitStrategy.Report != null)
+                {
+                    testUnitStrategy.Report.Recalculate();
+                }
+                // With visualization off, each indicator is updated once at the end of a
+                // non-optimization run.
+                if (!testUnitStrategy.VisualizeBacktesting && !isOptimize)
+                {
+                    foreach (Strategy.IChartIndicator indicator in testUnitStrategy.GetIndicators())
+                    {
+                        testUnitStrategy.UpdateIndicator(indicator, false, true);
+                    }
+                }
+            }
+            catch (Exception) { }
+            finally
+            {
+                // Cleared here as well, so an exception cannot leave IsFinalizing or
+                // FinalizingStrategy set.
+                IsFinalizing = false;
+                if ((testUnitStrategy != null) && (testUnitStrategy.Report != null))
+                {
+                    testUnitStrategy.Report.FinalizingStrategy = false;
+                }
+                RaiseTestFinished();
+            }
+        }
+        /// <summary>
+        /// Percent counts processed plus out-of-session quotes over totalQuotes. For example, 30
+        /// 000 processed and 10 000 skipped of 200 000 gives 20 %. After 2 minutes the estimate is
+        /// (100 - 20) * 2 / 20 = 8 minutes.
+        /// </summary>
+        private void UpdateProgress(Strategy.Strategy testUnitStrategy)
+        {
+            DateTime a = Utils.Now();
+            int b = testUnitStrategy.QuotesProcessed;
+            double d = (b + (double)anotherSessionQuotes) / totalQuotes * 100;
+            int e = (int)d;
+            lastPercent = e;
+            string f = null;
+            string g = null;
+            string h = null;
+            // No estimate is made until more than 1 % is done; estTime then stays unset.
+            if (d > 1)
+            {
+                long i = (a - startTime).Ticks;
+                f = Utils.FormatTimeSpan(new TimeSpan((long)((100 - d) * i / d)),
+                    TimeFormat.Default);
+            }
+            g = e + "%";
+            h = Utils.FormatTimeSpan(a - startTime, TimeFormat.Default);
+            // Seconds since the previous update, at 10 000 000 ticks per second. The rate uses
+            // only the strategy's own count, so 5 000 quotes in 0.5 s reports 10 000. On the very
+            // first call lastProgressTicks is still 0, so the rate comes out near zero.
+            double j = (a.Ticks - lastProgressTicks) / 10000000.0;
+            int quotesInSecond = j != 0.0 ? (int)((b - lastProcessedQuotes) / j) : 0;
+            var info = new BackTestingProgressInfo(0);
+            info.percent = e;
+            info.current = b + anotherSessionQuotes;
+            info.total = totalQuotes;
+            info.processedBars = g;
+            info.strategyName = testUnitStrategy.Name;
+            if (!(String.IsNullOrEmpty(f)))
+            {
+                info.estTime = f;
+            }
+            if (!(String.IsNullOrEmpty(h)))
+            {
+                info.processingTime = h;
+            }
+            info.quotesInSecond = quotesInSecond.ToString();
+            info.tradesCount = testUnitStrategy.TradeMessages.Count.ToString();
+            this.ProgressInfo = info;
+            RaiseProgress(info);
+            // Baselines for the next rate calculation.
+            lastProgressTicks = a.Ticks;
+            lastProcessedQuotes = b;
+        }
+        /// <summary>
+        /// Progress -1 signals idle. The strategy goes back to state 0 and the run's cache
+        /// references are dropped.
+        /// </summary>
+        private void ResetProgress()
+        {
+            ProgressInfo = new BackTestingProgressInfo(-1);
+            RaiseProgress(ProgressInfo);
+            if (currentProcess is Strategy.Strategy)
+            {
+                ((Strategy.Strategy)currentProcess).SetState(0);
+            }
+            sourceCache = null;
+            testerCache = null;
+        }
+        private XmlDocument GetXml(object what)
+        {
+            var xml = what as System.Xml.XmlDocument;
+            if (xml != null)
+            {
+                return xml;
+            }
+            var cscript = what as CSharpScript;
+            if (cscript != null)
+            {
+                return ScriptContext.ToXml(cscript);
+            }
+            return null;
+        }
+        internal ScriptProcess CreateProcess(ScriptModule testMod, bool allowNetProxy)
+        {
+            try
+            {
+                if (testMod == null)
+                {
+                    return null;
+                }
+                return this.CreateProcess(testMod.TestModule, allowNetProxy, testMod.ModuleType, testMod.ExeFileName, "");
+            }
+            catch (Exception ex)
+            {
+                Utils.LogException(ex);
+                return null;
+            }
+        }
+        /// <summary>
+        /// Module types other than indicator and robot yield null.
+        /// </summary>
+        private ScriptProcess CreateProcess(object testModule, bool allowNetProxy, ProjectType modType, string exeFileName, string className)
+        {
+            ScriptProcess strategy = null;
+            var runtimeMode = ExecutionMode.Backtest;
+            switch (modType)
+            {
+                case ProjectType.Indicator:
+                    strategy = new Strategy.ScriptInstance();
+                    strategy.RuntimeMode = runtimeMode;
+                    var isLoadedCS = ScriptProcess.TryLoad(exeFileName, testModule, ref strategy);
+                    if (isLoadedCS == LoadResult.NotFound)
+                    {
+                        var xml = this.GetXml(testModule);
+                        if (xml != null)
+                        {
+                            strategy = IndicatorFactory.FromXml(xml, (Strategy.ScriptInstance)(object)strategy);
+                        }
+                        else
+                        {
+                            strategy = null;
+                        }
+                        ((IModuleFileCache)appContext.Caches.ModuleFiles()).Invalidate(
+                            exeFileName, true);
+                    }
+                    else
+                    {
+                        strategy = null;
+                    }
+                    break;
+
+                case ProjectType.Robot:
+                    strategy =
+                        Strategy.Strategy.Create(exeFileName, testModule, runtimeMode);
+                    if (runtimeMode == ExecutionMode.Debug)
+                    {
+                        ((Strategy.Strategy)(object)strategy).SetRealTimeTrading(true);
+                    }
+                    break;
+
+                default:
+                    return null;
+            }
+            return strategy;
+        }
+        /// <summary>
+        /// Takes the vendor from the tester connection and returns the "__INIT__" list from the
+        /// "Users" field. The four run settings are appended when the vendor reports them, and the
+        /// list is changed in place.
+        /// </summary>
+        internal ArrayList GetTestSettings()
+        {
+            vendor = ((ClientConnection)testConnection).GetVendor();
+            TestSettingsRequest req = new TestSettingsRequest();
+            ((ServerConnection)vendor).SendMessageToVendor(req);
+            Hashtable users = req.GetSettings();
+            Hashtable loginUsers = (Hashtable)(object)((ConnectionField)users["Users"]).GetFieldValue();
+            var loginPairs = (ArrayList)loginUsers["__INIT__"];
+            if (users.ContainsKey("Modelling shema"))
+            {
+                loginPairs.Add(users["Modelling shema"]);
+            }
+            if (users.ContainsKey("Netting"))
+            {
+                loginPairs.Add(users["Netting"]);
+            }
+            if (users.ContainsKey("OrderTriggerMode"))
+            {
+                loginPairs.Add(users["OrderTriggerMode"]);
+            }
+            if (users.ContainsKey("CancelDayOrdersTime"))
+            {
+                loginPairs.Add(users["CancelDayOrdersTime"]);
+            }
+            return loginPairs;
+        }
+        /// <summary>
+        /// Vendor settings are fetched only when the strategy has no properties yet.
+        /// </summary>
+        private void PrepareStrategySettings()
+        {
+            Strategy.Strategy a = CurrentTestStrategy;
+            if (a != null)
+            {
+                if (a.GetProperties() == null)
+                {
+                    a.SetProperties(GetTestSettings());
+                }
+                if (currentProcess != null)
+                {
+                    if (currentProcess.GetSettingsKey() != null)
+                    {
+                        if (currentProcess.GetProjectType() == ProjectType.Indicator)
+                        {
+                            IndicatorSettingsStore.Instance().Apply(currentProcess.GetSettingsKey(), (ISettingsGroup)(Strategy.ScriptInstance)(object)currentProcess);
+                        }
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// History is loaded before the process is created, and the previous indicator is announced
+        /// as removed first. EndLoad runs even when the run throws.
+        /// </summary>
+        internal void RunTest(ScriptModule testMod, StrategyItem item)
+        {
+            if (testMod.TestModule != null)
+            {
+                this.testData = LoadTestData(item, LoadingHistoryProgress);
+                if (CurrentIndicator != null)
+                {
+                    this.RaiseScriptRemoved(CurrentIndicator);
+                }
+                var cscriptModule = testMod as CSharpModule;
+                if (cscriptModule != null)
+                {
+                    cscriptModule.Prepare();
+                }
+                currentProcess = CreateProcess(testMod, true);
+                item.ActiveProcess = currentProcess;
+                if (currentProcess == null)
+                {
+                    return;
+                }
+                var curCSharpStrat = currentProcess as Strategy.ScriptInstance;
+                if (curCSharpStrat != null)
+                {
+                    var settings = item.GetSettings(testMod);
+                    curCSharpStrat.callBack(settings);
+                    curCSharpStrat.BeginLoad();
+                }
+                if (indicatorLoaded != null)
+                {
+                    indicatorLoaded(CurrentIndicator);
+                }
+                try
+                {
+                    currentModule = testMod as ProjectModule;
+                    this.RunTest(currentProcess, false);
+                }
+                finally
+                {
+                    currentModule = null;
+                    curCSharpStrat?.EndLoad();
+                }
+            }
+        }
+        /// <summary>
+        /// Handlers are attached and the debugger reset before the run. A thread abort returns
+        /// false; any other exception stops the test, shows a message and returns false.
+        /// </summary>
+        internal bool RunTest(ScriptProcess proc, bool isOptimize)
+        {
+            currentProcess = proc;
+            this.PrepareStrategySettings();
+            if (currentProcess != null)
+            {
+                currentProcess.AddDebugStepHandler(this.HandleDebugStep);
+                currentProcess.AddExceptionHandler(this.HandleRuntimeException);
+                DebugControllerAccess.Reset();
+                try
+                {
+                    return RunTest(isOptimize);
+                }
+                catch (ThreadAbortException)
+                {
+                    return false;
+                }
+                catch (Exception ex)
+                {
+                    this.StopTest();
+                    ShowMessage("Error during the simulation!", PlacementInfo.ErrorCaption());
+                    Utils.LogException(ex);
+                }
+            }
+            else
+            {
+                ShowMessage("Testing failed: unable to load file", PlacementInfo.ErrorCaption() + " - Tester");
+            }
+            return false;
+        }
+        /// <summary>
+        /// Progress is reported as 0 of totalIterations before the run and as totalIterations of
+        /// totalIterations after it, whatever was reached. Any failure or abort resets progress and
+        /// completes the test.
+        /// </summary>
+        internal bool RunOptimization(Algorithms.Algorithm algo, CashItemWindow td)
+        {
+            try
+            {
+                TesterHost.Current.Log(Localization.Get("builder.Tester.Optimization started..."));
+                RaiseProgress(new BackTestingProgressInfo(0) { OptimizationCurrentIteration = "0", OptimizationTotalIteration = totalIterations.ToString() });
+                optimizationStartTicks = Utils.Now().Ticks;
+                bool isOk = optimizer.TryStartOptimization(algo, td);
+                TesterHost.Current.Log(Localization.Get("builder.Tester.Optimization finished.") + " " +
+                    Localization.Get("builder.Processing time") + ": " +
+                    Utils.FormatTimeSpan(Utils.Now() - startTime, TimeFormat.Default));
+                RaiseProgress(new BackTestingProgressInfo(0) { OptimizationCurrentIteration = totalIterations.ToString(), OptimizationTotalIteration = totalIterations.ToString() });
+                return isOk;
+            }
+            catch (ThreadAbortException)
+            {
+                this.AbortOptimization();
+                return false;
+            }
+            catch (Exception tx)
+            {
+                ShowMessage(Localization.Get("builder.Tester.Error during the optimization!"), PlacementInfo.ErrorCaption());
+                Utils.LogException("Error {0} during the optimization!", new object[] { tx.Message });
+                this.AbortOptimization();
+                return false;
+            }
+        }
+        private ProjectModule FindProjectModule(ScriptProcess sender)
+        {
+            return this.FindProjectModule(sender.GetFileName());
+        }
+        internal bool IsProjectModule(ProjectModule projModule)
+        {
+            return this.FindProjectModule(currentProcess) == projModule;
+        }
+        private void OnProjectClosed(object sender, ProjectEventArgs pea)
+        {
+
+        }
+
+        private void OnProjectOpened(object sender, ProjectEventArgs pea)
+        {
+
+        }
+        /// <summary>
+        /// Case-insensitive match of a file name to an open module. A C# module matches on "&lt;exe
+        /// folder&gt;\&lt;script type name&gt;.class" and any project module on its exe or file
+        /// name. An optimization script matches on the file name alone, without its folder. While a
+        /// test runs, only currentModule can match.
+        /// </summary>
+        internal ProjectModule FindProjectModule(string filename)
+        {
+            ProjectModule a = null;
+            foreach (ScriptModule curModule in ServerHost.GetModules())
+            {
+                var tm = curModule as CSharpModule;
+                if (tm != null)
+                {
+                    var curScript = curModule.TestModule as CSharpScript;
+                    if (curScript != null)
+                    {
+                        var name = curScript.GetType().Name;
+                        if (string.Compare(Path.Combine(Path.GetDirectoryName(tm.ExeFileName), name + ".class"), filename, true) == 0)
+                        {
+                            if (!isTestRunning || curModule == currentModule)
+                            {
+                                a = tm;
+                                break;
+                            }
+                        }
+                    }
+                }
+                var commonModule = curModule as ProjectModule;
+                if (commonModule != null)
+                {
+                    if (String.Compare(commonModule.ExeFileName, filename, true) == 0 || String.Compare(commonModule.FileName, filename, true) == 0)
+                    {
+                        if (!isTestRunning || curModule == currentModule)
+                        {
+                            a = commonModule;
+                            break;
+                        }
+                    }
+
+                    if (commonModule.ModuleType == ProjectType.CLROptimizationScript &&
+                        String.Compare(Path.GetFileName(commonModule.FileName), Path.GetFileName(filename), true) == 0)
+                    {
+                        if (!isTestRunning || curModule == currentModule)
+                        {
+                            a = commonModule;
+                            break;
+                        }
+                    }
+                }
+            }
+            return a;
+        }
+        internal event DebugStartHandler DebugStarted
+        {
+            add
+            {
+                DebugStartHandler a = StartDebugEvent;
+                DebugStartHandler b;
+                do
+                {
+                    b = a;
+                    DebugStartHandler c = (DebugStartHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref StartDebugEvent, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                DebugStartHandler a = StartDebugEvent;
+                DebugStartHandler b;
+                do
+                {
+                    b = a;
+                    DebugStartHandler c = (DebugStartHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref StartDebugEvent, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        internal void RaiseDebugStarted(DebugStartArgs dea)
+        {
+            if (StartDebugEvent != null)
+            {
+                StartDebugEvent(this, dea);
+            }
+        }
+        internal event EventHandler DebugEnded
+        {
+            add
+            {
+                EventHandler a = EndDebugEvent;
+                EventHandler b;
+                do
+                {
+                    b = a;
+                    EventHandler c = (EventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref EndDebugEvent, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                EventHandler a = EndDebugEvent;
+                EventHandler b;
+                do
+                {
+                    b = a;
+                    EventHandler c = (EventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref EndDebugEvent, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        protected void RaiseDebugEnded()
+        {
+            if (this.EndDebugEvent != null)
+            {
+                this.EndDebugEvent(this, EventArgs.Empty);
+            }
+        }
+        /// <summary>
+        /// Pumps the Windows message loop at most once every 2000 ms, the value of
+        /// DoEventsInterval.
+        /// </summary>
+        private void ProcessUiEvents()
+        {
+            DateTime now = Utils.Now();
+            if (lastUiUpdate.AddMilliseconds(2000.0) < now)
+            {
+                Application.DoEvents();
+                lastUiUpdate = now;
+            }
+        }
+        /// <summary>
+        /// Holds debugLock for its whole run, including the wait at a breakpoint, so a second
+        /// caller blocks until the first one resumes.
+        /// </summary>
+        internal void HandleDebugStep(ScriptProcess sender,
+            BreakpointInfo bpInfo,
+            DataSnapshotProvider getDataSnapShot,
+            out StepMode newDebuggingStep)
+        {
+            lock (debugLock)
+            {
+                var script = sender.Tag as ProjectModule;
+                if (script == null)
+                {
+                    // The module lookup result is cached in sender.Tag.
+                    sender.Tag = script = this.FindProjectModule(sender.GetFileName());
+                }
+                // Breakpoints are honoured only for a known module while a test runs or the
+                // debugger is active. Otherwise this only waits out a pause.
+                if (script != null && (isTestRunning || debugController.IsActive))
+                {
+                    if (bpInfo != null &&
+                        debugController.TryEnterBreakpoint(bpInfo, sender, script, getDataSnapShot))
+                    {
+                        var ss = sender as Strategy.Strategy;
+                        if (ss != null)
+                        {
+                            this.UpdateProgress(ss);
+                        }
+                        this.RaiseDebugStarted(new DebugStartArgs(sender.GetFileName(), bpInfo.Line, script));
+                        if (OnQuoteProcessed != null)
+                        {
+                            OnQuoteProcessed(quote1Message, currentItem);
+                        }
+                        // The debugger is set to Free, and this thread polls every 10 ms until
+                        // another step mode is chosen. For an indicator the Windows message loop
+                        // is pumped meanwhile.
+                        debugController.DebuggingStep = StepMode.Free;
+                        while (debugController.Step == StepMode.Free)
+                        {
+                            if (this.isIndicator)
+                            {
+                                Application.DoEvents();
+                            }
+                            Thread.Sleep(10);
+                        }
+                        // A module that needs compilation after the break marks the debugger as
+                        // stopped.
+                        if (script.NeedCompilation)
+                        {
+                            debugController.IsStopped = true;
+                        }
+                        this.RaiseDebugEnded();
+                    }
+                    else if (this.isIndicator)
+                    {
+                        // Outside a breakpoint, an indicator pumps messages at most every 2 s.
+                        this.ProcessUiEvents();
+                    }
+                }
+                else
+                {
+                    // Blocks in 50 ms steps until the pause is lifted, for example by
+                    // CompleteTest.
+                    while (TestingPause)
+                    {
+                        Thread.Sleep(50);
+                    }
+                }
+                // The caller continues with whatever step mode is current on exit.
+                newDebuggingStep = debugController.Step;
+            }
+        }
+        internal event OptimizationEventHandler ExceptionOccurred
+        {
+            add
+            {
+                OptimizationEventHandler a = ExceptionEvent;
+                OptimizationEventHandler b;
+                do
+                {
+                    b = a;
+                    OptimizationEventHandler c = (OptimizationEventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref ExceptionEvent, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                OptimizationEventHandler a = ExceptionEvent;
+                OptimizationEventHandler b;
+                do
+                {
+                    b = a;
+                    OptimizationEventHandler c = (OptimizationEventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref ExceptionEvent, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        protected void RaiseExceptionOccurred(ModuleMessageEventArgs eea)
+        {
+            if (ExceptionEvent != null)
+            {
+                ExceptionEvent(this, eea);
+            }
+        }
+        /// <summary>
+        /// stop stays false for realtime scripts and for scripts without a project module;
+        /// otherwise it follows StopOnException. The event carries the line when a breakpoint is
+        /// known, and is not raised for an empty message without one.
+        /// </summary>
+        internal void HandleRuntimeException(ScriptProcess sender, BreakpointInfo breakPoint, string excMessage, out bool stop)
+        {
+            stop = false;
+            if (sender == null || sender.ActiveMode == ExecutionMode.RealTime)
+            {
+                return;
+            }
+            if (!(sender.Tag is ProjectModule))
+            {
+                return;
+            }
+            if (builderSettings != null)
+            {
+                stop = builderSettings.StopOnException;
+            }
+            if (breakPoint != null)
+            {
+                this.RaiseExceptionOccurred(new ModuleMessageEventArgs(excMessage, sender.GetFileName(), breakPoint.Line));
+                return;
+            }
+            if (!String.IsNullOrEmpty(excMessage) && sender != null)
+            {
+                this.RaiseExceptionOccurred(new ModuleMessageEventArgs(excMessage, sender.GetFileName()));
+            }
+        }
+        internal event ItemEventHandler ScriptAdded
+        {
+            add
+            {
+                ItemEventHandler a = AddScriptEvent;
+                ItemEventHandler b;
+                do
+                {
+                    b = a;
+                    ItemEventHandler c = (ItemEventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref AddScriptEvent, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                ItemEventHandler a = AddScriptEvent;
+                ItemEventHandler b;
+                do
+                {
+                    b = a;
+                    ItemEventHandler c = (ItemEventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref AddScriptEvent, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        /// <summary>
+        /// For a strategy every ScriptAdded handler runs. For an indicator only handlers owned by
+        /// the optimization document are invoked, one by one, and none when that document is
+        /// absent; errors there are logged. The caller reads Cancel from the returned args, and
+        /// null input returns null.
+        /// </summary>
+        protected ScriptCancelEventArgs RaiseScriptAdded(Strategy.ScriptInstance indicator)
+        {
+            if (indicator == null)
+            {
+                return null;
+            }
+            var eventCancelArgs = new ScriptCancelEventArgs(indicator);
+            if (indicator is Strategy.Strategy)
+            {
+                if (this.AddScriptEvent != null)
+                {
+                    this.AddScriptEvent(this, eventCancelArgs);
+                }
+            }
+            else
+            {
+                try
+                {
+                    var curAO = TalnoNor.Workspaces.TesterWorkspace.Current;
+                    if (curAO.OptimizationDocument == null)
+                    {
+                        return eventCancelArgs;
+                    }
+                    var dels = AddScriptEvent.GetInvocationList();
+                    for (int i = 0; curAO != null && i < dels.Length; i++)
+                    {
+                        if (dels[i].Target == curAO.OptimizationDocument)
+                        {
+                            dels[i].DynamicInvoke(new object[] { this, eventCancelArgs });
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Utils.LogException(ex);
+                }
+            }
+            return eventCancelArgs;
+        }
+        internal event ItemEventHandler ScriptRemoved
+        {
+            add
+            {
+                ItemEventHandler a = RemoveScriptEvent;
+                ItemEventHandler b;
+                do
+                {
+                    b = a;
+                    ItemEventHandler c = (ItemEventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref RemoveScriptEvent, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                ItemEventHandler a = RemoveScriptEvent;
+                ItemEventHandler b;
+                do
+                {
+                    b = a;
+                    ItemEventHandler c = (ItemEventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref RemoveScriptEvent, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        protected void RaiseScriptRemoved(Strategy.ScriptInstance indicator)
+        {
+            if (this.RemoveScriptEvent != null)
+            {
+                this.RemoveScriptEvent(this, new ScriptCancelEventArgs(indicator));
+            }
+        }
+        internal event OptimizationStoppedHandler OptimizationStopping
+        {
+            add
+            {
+                OptimizationStoppedHandler a = OptimizationStopped;
+                OptimizationStoppedHandler b;
+                do
+                {
+                    b = a;
+                    OptimizationStoppedHandler c = (OptimizationStoppedHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OptimizationStopped, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                OptimizationStoppedHandler a = OptimizationStopped;
+                OptimizationStoppedHandler b;
+                do
+                {
+                    b = a;
+                    OptimizationStoppedHandler c = (OptimizationStoppedHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OptimizationStopped, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        internal void AbortOptimization()
+        {
+            this.ResetProgress();
+            this.CompleteTest();
+        }
+        internal event OptimizerPassHandler OptimizationStateUpdated
+        {
+            add
+            {
+                OptimizerPassHandler a = OptimizationStateChanged;
+                OptimizerPassHandler b;
+                do
+                {
+                    b = a;
+                    OptimizerPassHandler c = (OptimizerPassHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OptimizationStateChanged, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                OptimizerPassHandler a = OptimizationStateChanged;
+                OptimizerPassHandler b;
+                do
+                {
+                    b = a;
+                    OptimizerPassHandler c = (OptimizerPassHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OptimizationStateChanged, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        internal void RaiseOptimizationStateChanged(OptimizationProgressEventArgs oea)
+        {
+            if (OptimizationStateChanged != null)
+            {
+                OptimizationStateChanged(optimizer, oea);
+            }
+        }
+        /// <summary>
+        /// Used for a single pass: swaps in the data window and forces backtest mode.
+        /// </summary>
+        internal bool RunTest(Strategy.Strategy strat, CashItemWindow data, bool isOptimize)
+        {
+            testData = data;
+            currentProcess = strat;
+            strat.RuntimeMode = ExecutionMode.Backtest;
+            return RunTest(currentProcess, isOptimize);
+        }
+        /// <summary>
+        /// Entry point for a backtest or an autonomous optimization of an item. currentItem and
+        /// currentModule live only for this call; the finally clears them and balances BeginLoad
+        /// with EndLoad.
+        /// </summary>
+        internal bool RunTest(StrategyItem item, ScriptModule module)
+        {
+            try
+            {
+                this.currentModule = module as ProjectModule;
+                var addonsInfo = TalnoNor.Workspaces.TesterWorkspace.Current;
+                if (addonsInfo != null)
+                {
+                    addonsInfo.IsAnimationEnabled();
+                }
+                bool updateImmediately = (addonsInfo != null) ? addonsInfo.IsUpdateImmediately() : false;
+                int optimizationSpeed = (addonsInfo != null) ? (int)addonsInfo.Mode : 1;
+                ((IModuleFileCache)TerminalCore.ApplicationContext.TerminalContext().Caches.ModuleFiles()).Invalidate(module.ExeFileName, true);
+                // The module file cache entry was invalidated just above, so FindModule reads the
+                // module again.
+                string exeFileName = module.ExeFileName;
+                optimizationModule = null;
+                var finf = TerminalCore.ApplicationContext.TerminalContext().Caches.ModuleFiles().FindModule(exeFileName, module.ModuleType);
+                object testModule = (finf != null) ? finf.GetModule() : null;
+                if (testModule != null)
+                {
+                    this.RaiseOptimizationStarting(item);
+                    bool isAutonomous = (addonsInfo != null) ? addonsInfo.Mode == TalnoNor.Workspaces.TesterMode.Autonomous : false;
+                    bool isSaveResult = (addonsInfo != null) ? addonsInfo.ResultMode == TalnoNor.Workspaces.ResultStorage.Saved : false;
+                    if (isAutonomous)
+                    {
+                        bool optimizationOk = this.ValidateOptimizationParameters(item);
+                        if (!optimizationOk)
+                        {
+                            return false;
+                        }
+                        // optimizationModule is set only here, so RecreateStrategy builds new
+                        // instances only in autonomous mode.
+                        optimizationModule = finf;
+                    }
+                    if (CurrentIndicator != null)
+                    {
+                        this.RaiseScriptRemoved(CurrentIndicator);
+                    }
+                    Strategy.ScriptInstance chart = this.CurrentIndicator;
+                    if (chart != null && ((ScriptContext)chart).IsAttached() && chart.Chart != null)
+                    {
+                        TerminalCore.ApplicationContext.TerminalContext().Caches.RemoveIndicator((Strategy.IChartIndicator)chart, true);
+                    }
+                    // The previous instance is disposed only when it is this item's tested
+                    // strategy.
+                    if (item.TestedStrategy == currentProcess && currentProcess != null)
+                    {
+                        currentProcess.Dispose();
+                    }
+                    ProjectType projType = (finf != null) ? finf.ModuleKind : ProjectType.None;
+                    currentProcess = this.CreateProcess(testModule, true, projType, finf?.GetExeFileName(), finf?.GetFileName());
+                    currentProcess.UpdateImmediately = updateImmediately;
+                    currentProcess.OptimizationSpeed = optimizationSpeed;
+                    ((Strategy.ScriptInstance)(object)currentProcess).BeginLoad();
+                    item.ActiveProcess = currentProcess;
+                    System.Collections.ArrayList settings = item.GetSettings(module);
+                    Algorithms.Algorithm optAlgo = null;
+                    Strategy.Strategy testUnitStrategy = currentProcess as Strategy.Strategy;
+                    if (testUnitStrategy != null)
+                    {
+                        currentItem = item;
+                        if (isAutonomous)
+                        {
+                            item.RunCount = item.RunCount + 1;
+                            item.OptimizedStrategy = testUnitStrategy;
+                            OptimizationTask obsInt = new OptimizationTask(testUnitStrategy);
+                            obsInt.Tester = this;
+                            obsInt.Targets = item.Targets;
+                            obsInt.SetInstrumentIds(item.InstrumentIds.ToArray());
+                            obsInt.IsBacktest = true;
+                            List<OptimizationParameter2> pvs = new List<OptimizationParameter2>();
+                            foreach (ParameterUpdate paramUpdValue in item.ParameterUpdates)
+                            {
+                                if (paramUpdValue.Enabled)
+                                {
+                                    pvs.Add(paramUpdValue.Parameter);
+                                }
+                            }
+                            obsInt.SetParameters(pvs.ToArray());
+                            // Algorithm type 0 is sized by PopulationSize, every other type by
+                            // SampleSize.
+                            optAlgo = AlgorithmFactory.Create((int)item.AlgorithmType, ((int)item.AlgorithmType == 0) ? item.PopulationSize : item.SampleSize, obsInt);
+                            Hashtable algoParams = item.GetAlgorithmSettings();
+                            // MaxIterations overrides any "Maximum of iterations" value in the
+                            // stored settings.
+                            algoParams["Maximum of iterations"] = item.MaxIterations;
+                            ((IConfigurableAlgorithm)optAlgo).Configure(algoParams);
+                            totalIterations = CalculateIterations(item, obsInt);
+                        }
+                        testerQuoteCache.Clear(true);
+                        testUnitStrategy.SetProperties(TesterHost.Current.Tester.GetTestSettings());
+                        testUnitStrategy.callBack(settings);
+                        testUnitStrategy.TimeFrameInfo = testUnitStrategy.TimeFrameInfo.With(item.TimeFrameInfo.GetPeriod());
+                        testUnitStrategy.RuntimeMode = ExecutionMode.Backtest;
+                        try
+                        {
+                            TesterHost.Current.Log(Localization.Get("builder.Tester.Loading history..."));
+                            loadingHistory = true;
+                            // The loading-history events are raised only for a backtest without
+                            // update-immediately.
+                            if (!isAutonomous && !testUnitStrategy.UpdateImmediately)
+                            {
+                                this.RaiseLoadingHistoryStarted();
+                            }
+                            testUnitStrategy.TimeFrameInfo = item.TimeFrameInfo;
+                            this.testData = LoadTestData(item, this.LoadingHistoryProgress);
+                        }
+                        catch (ThreadAbortException)
+                        {
+                            // The cancellation is logged, and the runtime re-raises the abort at
+                            // the end of this block, so the code below does not run.
+                            if (!isAutonomous && !testUnitStrategy.UpdateImmediately)
+                            {
+                                this.RaiseLoadingHistoryEnded();
+                            }
+                            TesterHost.Current.Log(Localization.Get("builder.Tester.Cancelled by user..."));
+                        }
+                        item.TestedStrategy = testUnitStrategy;
+                        if (addonsInfo != null)
+                        {
+                            addonsInfo.SetActiveItem(item);
+                        }
+                    }
+                    ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.DCache.SetOptimizationMode(isAutonomous);
+                    // The data-cache optimization mode and the global Utils.IsOptimizing follow
+                    // the autonomous setting on every run, including a plain backtest.
+                    Utils.IsOptimizing = isAutonomous;
+                    if (currentProcess != null)
+                    {
+                        if (isAutonomous)
+                        {
+                            if (optAlgo == null)
+                            {
+                                this.ShowMessage(Localization.Get("optimizer.nostrategies"), PlacementInfo.ErrorCaption());
+                                return false;
+                            }
+                            if (IsTestRunning)
+                            {
+                                // A test still running is completed before the optimization
+                                // starts.
+                                this.CompleteTest();
+                            }
+                            // Saved results select walk-forward testing; otherwise a plain
+                            // optimization runs.
+                            if (isSaveResult)
+                            {
+                                return this.RunWalkForward(optAlgo, testData, item);
+                            }
+                            else
+                            {
+                                return this.RunOptimization(optAlgo, testData);
+                            }
+                        }
+                        else
+                        {
+                            return this.RunTest(currentProcess, false);
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                if (currentProcess != null)
+                {
+                    ((Strategy.ScriptInstance)(object)currentProcess).EndLoad();
+                }
+                currentItem = null;
+                currentModule = null;
+            }
+            return false;
+        }
+        /// <summary>
+        /// An enabled parameter with Min above Max fails at once, naming the parameter. With none
+        /// enabled, the message depends on whether any parameters exist.
+        /// </summary>
+        internal bool ValidateOptimizationParameters(StrategyItem item)
+        {
+            bool isEnabled = false;
+            for (int i = 0; i < item.ParameterUpdates.Count; i++)
+            {
+                ParameterUpdate paramUpdate = item.ParameterUpdates[i];
+                var p = paramUpdate.Parameter;
+                if (paramUpdate.Enabled && p.Min > p.Max)
+                {
+                    string msg = string.Format("{0} (\"{1}\")", Localization.Get("optimizator.invalidbounds"), p.DisplayName);
+                    ShowMessage(msg, PlacementInfo.WarningCaption());
+                    return false;
+                }
+                isEnabled = isEnabled || paramUpdate.Enabled;
+            }
+            if (!isEnabled)
+            {
+                if (item.ParameterUpdates.Count > 0)
+                {
+                    ShowMessage(Localization.Get("optimizator.noparameterschecked"), PlacementInfo.WarningCaption());
+                }
+                else
+                {
+                    ShowMessage(Localization.Get("optimizator.noparameters"), PlacementInfo.WarningCaption());
+                }
+                return false;
+            }
+            int totalPeriod = 0;
+            foreach (TargetWeight bound in item.Targets)
+            {
+                // Weights are summed by absolute value, so +2 and -2 give 4 and pass. A non-empty
+                // target list fails only when no used target has a nonzero weight, and an empty
+                // list passes.
+                if (bound.Use) totalPeriod += Math.Abs(bound.Weight);
+            }
+            if (item.Targets.Count > 0 && totalPeriod == 0)
+            {
+                ShowMessage(Localization.Get("optimizator.noTargetParameters"), PlacementInfo.WarningCaption());
+                return false;
+            }
+            return true;
+        }
+        /// <summary>
+        /// Builds the window of histories for a run: the main instrument first, then each
+        /// additional instrument. StartTime is shifted back by the history period unless the
+        /// interval is custom, and IsLoaded is true only for a custom interval.
+        /// </summary>
+        internal static CashItemWindow LoadTestData(StrategyItem item, LoadingProgressHandler LoadingHistoryProgress)
+        {
+            var cache = ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.GetQuoteCache(RouteNames.TESTER.ToString());
+            DateTime startTime = item.FromDate;
+            DateTime stopTime = item.ToDate;
+            if (item.HistoryPeriod != OptimizationParameter.Custom_Interval)
+            {
+                Utils.ShiftStartTime(ref startTime, stopTime, PeriodHelper.GetDaysCount(item.HistoryPeriod));
+            }
+            var mthost = TerminalCore.ApplicationContext.TerminalContext().Caches.CreateQuoteCache();
+            var allDesc = TerminalCore.ApplicationContext.TerminalContext().Caches;
+            var tt = item.GetTimeFrameInfo();
+            // useOnlyTrades holds only for history type 4 combined with the Auto data type.
+            bool useOnlyTrades = item.MainInstrument.DefaultChartHistoryType == 4 && item.DataType == PlacementInfo.DataTypeForVGConverter.Auto;
+            var history = new List<CashItem>(
+                    LoadHistories(item, tt, item.MainInstrument.DefaultChartHistoryType, allDesc, mthost, item.MainInstrument,
+                    item.FromDate, item.ToDate, item.HistoryPeriod == OptimizationParameter.Custom_Interval,
+                    PeriodHelper.GetDaysCount(item.HistoryPeriod),
+                    LoadingHistoryProgress
+                    , useOnlyTrades
+                    ));
+            CashItem nogChart = null;
+            for (int k = 0; k < item.AdditionalData.Count; k++)
+            {
+                var addingCashItem = item.AdditionalData[k];
+                int loadType = addingCashItem.HistoryType;
+                // An additional instrument with history type 0 takes the main instrument's type.
+                if (loadType == 0)
+                {
+                    loadType = item.MainInstrument.DefaultChartHistoryType;
+                }
+                if (loadType == 1 && item.MainInstrument.DefaultChartHistoryType == 1000)
+                {
+                    loadType = 1000; //get both trades and quotes for the ask/bid additional instrument
+                }
+                // Each additional instrument loads through its own new quote cache.
+                mthost = TerminalCore.ApplicationContext.TerminalContext().Caches.CreateQuoteCache();
+                bool usesOnlyTrades = loadType == 4 && item.DataType == PlacementInfo.DataTypeForVGConverter.Auto;
+                var histories = LoadHistories(item, tt, loadType, allDesc, mthost, addingCashItem.instrument,
+                        item.FromDate, item.ToDate, item.HistoryPeriod == OptimizationParameter.Custom_Interval,
+                        PeriodHelper.GetDaysCount(item.HistoryPeriod),
+                        LoadingHistoryProgress
+                        , usesOnlyTrades
+                        );
+                foreach (var addingHistoryItem in histories)
+                {
+                    if (addingHistoryItem == null)
+                    {
+                        continue;
+                    }
+                    // A history whose instrument, period and type are already in the list is
+                    // skipped.
+                    if (history.FirstOrDefault(x =>
+                        addingHistoryItem.GetInstrument() == x.GetInstrument() &&
+                        addingHistoryItem.GetPeriod() == x.GetPeriod() &&
+                        addingHistoryItem.HistoryType == x.HistoryType) != null)
+                    {
+                        continue;
+                    }
+                    history.Add(addingHistoryItem);
+                }
+                // For the additional entry at MainChartIndex, the main chart is the history
+                // matching the item's period and the main instrument's default type. Failing that,
+                // a tester-route cache item is built from its first history. With no match
+                // MainItem stays null, and RunTest falls back to the result data.
+                if (item.MainChartIndex >= 0 && k == item.MainChartIndex)
+                {
+                    foreach (var h in histories)
+                    {
+                        if (item.TimeFrameInfo.GetPeriod() == h.GetPeriod() &&
+                            item.MainInstrument.DefaultChartHistoryType == h.HistoryType)
+                        {
+                            nogChart = h;
+                            break;
+                        }
+                    }
+                    if (nogChart == null && histories.Length > 0 && histories[0].Instrument != null)
+                    {
+                        var h = histories[0];
+                        var nogDescr = 
+                            h.GetInstrument().ChangeRouteToTESTER();
+                        nogChart = cache.GetCashItem(nogDescr,
+                            h.TimeFrame.With
+                            (item.TimeFrameInfo.GetPeriod(),
+                            item.MainInstrument.DefaultChartHistoryType));
+                    }
+                }
+            }
+            return new CashItemWindow(history) { StartTime = startTime, EndTime = stopTime, IsLoaded = item.HistoryPeriod == OptimizationParameter.Custom_Interval, MainItem = nogChart };
+        }
+        /// <summary>
+        /// Expected pass count, used for progress. Genetic gives MaxIterations * Generations, or
+        /// MaxIterations * (Generations - 1) + 1 with KeepElite; with 20 and 10 that is 200 or 181.
+        /// Random uses the plain product and brute force counts the grid combinations. Any other
+        /// algorithm gives 0.
+        /// </summary>
+        internal static int CalculateIterations(StrategyItem item, OptimizationTask task)
+        {
+            if (item.AlgorithmType == OptimizationResult.Genetic)
+            {
+                if (!item.KeepElite)
+                {
+                    return item.MaxIterations * item.Generations;
+                }
+                return item.MaxIterations * (item.Generations - 1) + 1;
+            }
+            if (item.AlgorithmType == OptimizationResult.BruteForce)
+            {
+                return AlgorithmFactory.
+                    CountCombinations(task.GetStartValues(),
+                        task.GetEndValues(), task.GetSteps(),
+                        task.GetPrecisions());
+            }
+            if (item.AlgorithmType == OptimizationResult.Random)
+            {
+                return item.MaxIterations * item.Generations;
+            }
+            return 0;
+        }
+        /// <summary>
+        /// In silent mode only the last message is kept, in pendingMessage.
+        /// </summary>
+        private void ShowMessage(string message, string caption)
+        {
+            if (!Utils.IsSilentMode)
+            {
+                MessageBoxHelper.Show(message, caption);
+            }
+            else
+            {
+                pendingMessage = message;
+            }
+        }
+        /// <summary>
+        /// Decides whether history is streamed rather than held in memory. The day count is
+        /// multiplied by the number of instruments, main plus additional. Period 1 streams from 365
+        /// instrument-days and period 0 from 10, so period 0 over 4 days with 2 additional
+        /// instruments gives 12 and streams. Other periods never stream.
+        /// </summary>
+        private static bool IsLargeData(StrategyItem item, int period, int daysCount)
+        {
+            double iterationCount = 1 + item.AdditionalData.Count;
+            if (period == 1)
+            {
+                return daysCount * iterationCount >= 365;
+            }
+            return period == 0 && daysCount * iterationCount >= 10;
+        }
+        /// <summary>
+        /// Loads one history for the tester. A StreamingCashItem already in the quote cache is
+        /// returned as is, and large requests get a new StreamingCashItem fed by a HistoryLoader.
+        /// Otherwise the cache item is reloaded and its bars come back in a new CashItem built from
+        /// a new list.
+        /// </summary>
+        private static CashItem LoadHistory(StrategyItem item, BarData.TimeFrameInfo info,
+            int historyType,
+            CacheManager md,
+            QuoteCache quoteCashe,
+            BrokerModels.Instrument ins, DateTime startTime, DateTime stopTIme,
+            bool customTimeRange, int daysCount,
+            LoadingProgressHandler LoadingHistoryProgress)
+        {
+            // The period is read before Normalize and Validate. The request and the cache key use
+            // this raw value, while the log and the streaming item use the normalized one.
+            int periodId = info.GetPeriod();
+            info.Normalize();
+            info.Validate();
+            TesterHost.Current.Log(Localization.Get("builder.Tester.Loading history") +
+                " " + ins.ShortName + " " + ValueConverter.PeriodToString(info.GetPeriod()));
+            if (LoadingHistoryProgress != null)
+            {
+                LoadingHistoryProgress("");
+            }
+            // Without a custom range, the start time is recomputed from the stop time and
+            // daysCount.
+            if (!customTimeRange)
+            {
+                Utils.ShiftStartTime(ref startTime, stopTIme, daysCount);
+            }
+            long fi = startTime.ToUniversalTime().Ticks;
+            long ti = stopTIme.ToUniversalTime().Ticks;
+            var sp = TerminalCore.ApplicationContext.TerminalContext().SpreadPlans().GetDefault();
+            var addingCashItem = quoteCashe.GetCashItem(ins?.InstrumentDescription, new BarData.TimeFrameInfo(periodId, historyType, sp));
+            if (addingCashItem is StreamingCashItem)
+            {
+                return addingCashItem;
+            }
+            Utils.AdjustHistoryRange(ref fi, ref ti, ins?.InstrumentDescription,
+                addingCashItem, ((IDataCacheHolder)ins).DataCache != null ? ((IDataCacheHolder)ins).DataCache.GetHistorySource() : md.DataCache, false, customTimeRange);
+            var cs = new HistoryRequest();
+            cs.SetTimeFrame(new BarData.TimeFrameInfo(periodId, historyType, sp));
+            cs.FromTicks = fi;
+            cs.ToTicks = ti;
+            cs.SetInstrument(ins);
+            cs.SetUseCache(false);
+            cs.SetForTester(true);
+            // The account id is empty when there is no current user or account.
+            cs.AccountId = md?.GetCurrentUser()?.Account != null ? md.GetCurrentUser().Account.AccountId : "";
+            if (customTimeRange)
+            {
+                // For a custom range, the day count that IsLargeData sees is the number of whole
+                // days between start and stop.
+                daysCount = (stopTIme - startTime).Days;
+            }
+            if (IsLargeData(item, periodId, daysCount))
+            {
+                var tqc = new StreamingCashItem(ins?.InstrumentDescription, quoteCashe, new BarData.TimeFrameInfo(info.GetPeriod(), historyType));
+                cs.SetVendor(quoteCashe.GetDataCache().GetVendor());
+                cs.SetTradableId(ins.TradableId);
+                var hist = new HistoryLoader(cs);
+                tqc.Load((ExportDataSettings)null, true, hist);
+                return tqc;
+            }
+            addingCashItem.Reload(600, (EventHandler)null, true, cs);
+            var readyCash = new CashItem(addingCashItem.GetInstrument(), addingCashItem.GetPeriod(),
+                addingCashItem.HistoryType, addingCashItem.Instrument, false);
+            readyCash.Reload(new System.Collections.Generic.List<BarItem>(addingCashItem.GetBars()), 0);
+            return readyCash;
+        }
+        /// <summary>
+        /// Returns the histories a replay needs for one instrument, with the requested type first.
+        /// With useOnlyTrades only that one is returned. Type 4 or a tick period adds 1000 and 1,
+        /// type 1 adds 1000 and 4, and type 1000 adds 1 and 4. Any other type returns an empty
+        /// array, and the first history that was loaded is not passed on.
+        /// </summary>
+        private static CashItem[] LoadHistories(StrategyItem item, BarData.TimeFrameInfo info,
+            int historyType,
+            CacheManager md,
+            QuoteCache quoteCashe,
+            BrokerModels.Instrument ins, DateTime startTime, DateTime stopTIme,
+            bool customTimeRange, int daysCount,
+            LoadingProgressHandler LoadingHistoryProgress, bool useOnlyTrades)
+        {
+            var firstHistory = LoadHistory(item, info, historyType, md, quoteCashe, ins, startTime, stopTIme, customTimeRange, daysCount, LoadingHistoryProgress);
+            if (useOnlyTrades)
+            {
+                return new CashItem[] { firstHistory };
+            }
+            if (historyType == 4 || firstHistory.GetPeriod() == 0)
+            {
+                var additionalHistory = LoadHistory(item, info, 1000, md, quoteCashe, ins, startTime, stopTIme, customTimeRange, daysCount, LoadingHistoryProgress); //get quotes
+                var tradesHistory = LoadHistory(item, info, 1, md, quoteCashe, ins, startTime, stopTIme, customTimeRange, daysCount, LoadingHistoryProgress); //get trades
+                return new CashItem[] { firstHistory, additionalHistory, tradesHistory };
+            }
+            if (historyType == 1)
+            {
+                var askBidHistory = LoadHistory(item, info, 1000, md, quoteCashe, ins, startTime, stopTIme, customTimeRange, daysCount, LoadingHistoryProgress); //get quotes
+                var ohlcvHistory = LoadHistory(item, info, 4, md, quoteCashe, ins, startTime, stopTIme, customTimeRange, daysCount, LoadingHistoryProgress);
+                return new CashItem[] { firstHistory, askBidHistory, ohlcvHistory };
+            }
+            if (historyType == 1000)
+            {
+                var tradesHistory = LoadHistory(item, info, 1, md, quoteCashe, ins, startTime, stopTIme, customTimeRange, daysCount, LoadingHistoryProgress); //get trades
+                var ohlcvHistory = LoadHistory(item, info, 4, md, quoteCashe, ins, startTime, stopTIme, customTimeRange, daysCount, LoadingHistoryProgress);
+                return new CashItem[] { firstHistory, tradesHistory, ohlcvHistory };
+            }
+            return new CashItem[0];
+        }
+        public event QuoteProcessedHandler QuoteProcessed
+        {
+            add
+            {
+                QuoteProcessedHandler a = OnQuoteProcessed;
+                QuoteProcessedHandler b;
+                do
+                {
+                    b = a;
+                    QuoteProcessedHandler c = (QuoteProcessedHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OnQuoteProcessed, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                QuoteProcessedHandler a = OnQuoteProcessed;
+                QuoteProcessedHandler b;
+                do
+                {
+                    b = a;
+                    QuoteProcessedHandler c = (QuoteProcessedHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OnQuoteProcessed, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        public event BacktestProgressHandler ProgressIncremented
+        {
+            add
+            {
+                BacktestProgressHandler a = OnProgresInc;
+                BacktestProgressHandler b;
+                do
+                {
+                    b = a;
+                    BacktestProgressHandler c = (BacktestProgressHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OnProgresInc, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                BacktestProgressHandler a = OnProgresInc;
+                BacktestProgressHandler b;
+                do
+                {
+                    b = a;
+                    BacktestProgressHandler c = (BacktestProgressHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OnProgresInc, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        public event OptimizationStartingHandler OptimizationStarting
+        {
+            add
+            {
+                OptimizationStartingHandler a = OnOptimizationStarted;
+                OptimizationStartingHandler b;
+                do
+                {
+                    b = a;
+                    OptimizationStartingHandler c = (OptimizationStartingHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OnOptimizationStarted, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                OptimizationStartingHandler a = OnOptimizationStarted;
+                OptimizationStartingHandler b;
+                do
+                {
+                    b = a;
+                    OptimizationStartingHandler c = (OptimizationStartingHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OnOptimizationStarted, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        public event AnimationHandler AnimationStarting
+        {
+            add
+            {
+                AnimationHandler a = OnAnimationStarted;
+                AnimationHandler b;
+                do
+                {
+                    b = a;
+                    AnimationHandler c = (AnimationHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OnAnimationStarted, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+            remove
+            {
+                AnimationHandler a = OnAnimationStarted;
+                AnimationHandler b;
+                do
+                {
+                    b = a;
+                    AnimationHandler c = (AnimationHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    a = Interlocked.CompareExchange(ref OnAnimationStarted, c, b);
+                }
+                while ((object)a != (object)b);
+            }
+        }
+        internal void RaiseOptimizationStarting(StrategyItem item)
+        {
+            if (OnOptimizationStarted != null)
+            {
+                OnOptimizationStarted(item);
+            }
+        }
+        public void RaiseProgress(BackTestingProgressInfo info)
+        {
+            if (OnProgresInc != null)
+            {
+                OnProgresInc(info);
+            }
+        }
+        internal WalkForwardTester WalkForward
+        {
+            get
+            {
+                return walkForward;
+            }
+        }
+        internal bool IsWalkForward
+        {
+            get
+            {
+                return isWalkForward;
+            }
+        }
+        /// <summary>
+        /// isWalkForward stays set for the whole run, so RunTest skips the trading reset between
+        /// periods. AbortOptimization in finally always runs, on success too, and clears the flag
+        /// again through CompleteTest.
+        /// </summary>
+        internal bool RunWalkForward(Algorithms.Algorithm algo, CashItemWindow td, StrategyItem item)
+        {
+            try
+            {
+                TesterHost.Current.Log(Localization.Get("builder.Tester.Walk Forward testing started..."));
+                isWalkForward = true;
+                List<WalkForwardPeriod> periods = WalkForwardTester.BuildPeriods(td, item);
+                if (periods.Count == 0)
+                {
+                    ShowMessage(Localization.Get("optimizer.noperiods"), PlacementInfo.ErrorCaption());
+                    return false;
+                }
+                // GetOptimizationElapsedTicks measures from here, after the periods are built.
+                optimizationStartTicks = Utils.Now().Ticks;
+                bool isOk = this.walkForward.RunWalkForward(algo, td, periods);
+                TesterHost.Current.Log(Localization.Get("builder.Tester.Walk Forward testing finished."));
+                if (!isOk)
+                {
+                    ShowMessage(Localization.Get("optimizer.noperiods"), PlacementInfo.ErrorCaption());
+                }
+                return isOk;
+            }
+            catch (ThreadAbortException)
+            {
+                return false;
+            }
+            catch (Exception tx)
+            {
+                ShowMessage("Error during the Walk Forward testing!", PlacementInfo.ErrorCaption());
+                Utils.LogException("Error {0} during the Walk Forward testing!", new object[] { tx.Message });
+                return false;
+            }
+            finally
+            {
+                AbortOptimization();
+            }
+        }
+        /// <summary>
+        /// Measured from the last start of RunOptimization or RunWalkForward.
+        /// </summary>
+        internal long GetOptimizationElapsedTicks()
+        {
+            return Utils.Now().Ticks - optimizationStartTicks;
+        }
+    }
+}

@@ -1,0 +1,279 @@
+using System;
+using Statistics;
+using ScriptHistory;
+
+namespace Optimization
+{
+    /// <summary>Optimization manager adds and removes event handlers</summary>
+    internal partial class OptimizationRunner : IDisposable
+    {
+        /// <summary>Leading constructor</summary>
+        /// <remarks>Parameter is required because the Backtester's fields and methods aren't static</remarks>
+        internal OptimizationRunner(Backtester tester)
+        {
+            this.tester = tester;
+            // Unsubscribed in Dispose. Until then the tester's event keeps this runner reachable.
+            this.tester.OptimizationStopped += OnOptimizationStopped;
+        }//OptimizationRunner(..)
+        /// <summary>Callback of event <see cref="Backtester.OptimizationStopped"/></summary>
+        /// <remarks>Resets member fields when optimization was ended</remarks>
+        private void OnOptimizationStopped()
+        {
+            // The cancel flag stops the epoch loop after the current report and keeps
+            // RunOptimization from finishing a second time.
+            if (this.algorithm != null && this.algorithm.GetTask() != null)
+                ((OptimizationTask)this.algorithm.GetTask()).IsCanceled = true;
+            this.isRunning = false;
+        }//OnOptimizationStopped()
+        /// <summary>Backtester to which it is related</summary>
+        internal Backtester Tester
+        {
+            get { return this.tester; }
+        }
+        private Backtester tester;
+        /// <summary>Releases resources</summary>
+        public void Dispose()
+        {
+            if (this.tester != null)
+            {
+                this.tester.OptimizationStopped -= OnOptimizationStopped;
+                this.tester = null;
+            }
+            this.algorithm = null;
+        }//Dispose()
+        private bool isRunning;
+        /// <summary>True if optimization is running</summary>
+        internal bool IsRunning
+        {
+            get { return this.isRunning; }
+        }
+        internal Algorithm Algorithm
+        {
+            get { return this.algorithm; }
+        }
+        /// <summary>Sends a parameters set/job of an algorithm and data to optimization</summary>
+        internal bool TryStartOptimization(Algorithm algo, CashItemWindow data)
+        {
+            // The algorithm is stored even when the method returns false.
+            algorithm = algo;
+            OptimizationTask parameters = (OptimizationTask)algo.GetTask();
+            Strategy sgy = parameters.SourceStrategy;
+            if (data == null)
+                return false;
+            System.Collections.Generic.List<OptimizationParameter2> inputsInfo = parameters.InputsInfo;
+            // The first matrix row is written as input values before preparing, so the prepared
+            // copy starts from them.
+            if (parameters.GetMatrix().Length > 0)
+                for (int i = 0; i < inputsInfo.Count; i++)
+                {
+                    OptimizationParameter2 info = inputsInfo[i];
+                    InputParameter fInfo = ((ScriptProcess)sgy).GetInputParameter(info.Index);
+                    object value = info.ValueAt(parameters.GetMatrix()[0, i]);
+                    ((ScriptProcess)sgy).SetInputValue(fInfo.GetName(), value);
+                }
+            if (tester.TryPrepare(sgy, data, true))
+            {
+                // From here on, work is done on the tester's prepared copy, and the input values
+                // are read back from it.
+                sgy = parameters.SourceStrategy = tester.AlgorithmCopy;
+                double[,] bounds = new double[1, inputsInfo.Count];
+                for (int i = 0; i < inputsInfo.Count; i++)
+                    bounds[0, i] = Convert.ToDouble(((ScriptProcess)sgy).GetInputParameter(inputsInfo[i].Index).GetValue());
+                // An empty matrix is created from those values. A one-row matrix is overwritten
+                // with them. Larger matrices are kept as they are.
+                if (parameters.GetMatrix() == null || parameters.GetMatrix().GetLength(0) == 0)
+                    parameters.SetMatrix(bounds);
+                else if (parameters.GetMatrix().GetLength(0) == 1)
+                    for (int i = 0; i < inputsInfo.Count; i++)
+                        parameters.GetMatrix()[0, i] = bounds[0, i];
+                if (!tester.IsBatchMode)
+                    HistoryManager.Instance.Log(string.Format("Optimizing '{0}' strategy...", ((ScriptProcess)sgy).GetName()));
+                RunOptimization(algo);
+                return true;
+            }
+            else
+            {
+                if (tester != null)
+                    tester.FinishOptimization();
+                return false;
+            }
+        }//TryStartOptimization(..)
+        internal event OptimizationEventHandler2 EpochCompleted
+        {
+            add
+            {
+                // Same lock-free subscribe pattern as StateChanged.
+                OptimizationEventHandler2 evol = this.OneEpoch;
+                OptimizationEventHandler2 evol2;
+                do
+                {
+                    evol2 = evol;
+                    OptimizationEventHandler2 evol3 = (OptimizationEventHandler2)Delegate.Combine(evol2, value);
+                    evol = System.Threading.Interlocked.CompareExchange(ref this.OneEpoch, evol3, evol2);
+                } while (evol != evol2);
+            }
+            remove
+            {
+                OptimizationEventHandler2 evol = this.OneEpoch;
+                OptimizationEventHandler2 evol2;
+                do
+                {
+                    evol2 = evol;
+                    OptimizationEventHandler2 evol3 = (OptimizationEventHandler2)Delegate.Remove(evol2, value);
+                    evol = System.Threading.Interlocked.CompareExchange(ref this.OneEpoch, evol3, evol2);
+                } while (evol != evol2);
+            }
+        }//EpochCompleted(..)
+        /// <summary>Fires event <see cref="EpochCompleted"/></summary>
+        protected void RaiseEpochCompleted(Algorithm algo)
+        {
+            if (this.OneEpoch != null)
+                this.OneEpoch((algo.GetBestSolution().GetResult()) as StrategyResult);
+        }//RaiseEpochCompleted(..)
+        /// <summary>
+        /// Runs synchronously on the caller's thread; state is just the Algorithm.
+        /// </summary>
+        private void RunOptimization(object state)
+        {
+            isRunning = true;
+            Algorithm algo = (Algorithm)state;
+            OptimizationTask parameters = (OptimizationTask)algo.GetTask();
+            parameters.SetIteration(0);
+            ((ScriptProcess)parameters.SourceStrategy).RuntimeMode = ScriptRuntimeMode.Optimization;
+            parameters.IsCanceled = false;
+            try
+            {
+                algo.Start();
+                // Start produces the first epoch, which is reported before the loop.
+                RaiseEpochCompleted(algo);
+                while (algo.NextEpoch())
+                {
+                    RaiseEpochCompleted(algo);
+                    // Checked after each report, so the last epoch is always reported before
+                    // stopping.
+                    if (tester == null || tester.AlgorithmCopy == null || !tester.IsOptimizing || parameters.IsCanceled)
+                        break;
+                }
+            }
+            catch (Exception) { }
+            // Not finished here when canceled, because the stop path already ran, or in batch
+            // mode.
+            if (tester != null && !parameters.IsCanceled && !tester.IsBatchMode)
+                tester.FinishOptimization();
+        }//RunOptimization(..)
+        /// <summary>Represents a matrix as a view</summary>
+        /// <remarks>Counterpart of <see cref="ApplyMatrixXml"/></remarks>
+        /// <param name="algo">Optimized algorithm to which the matrix/input bounds information is related</param>
+        internal System.Xml.XmlDocument BuildMatrixXml(Algorithm algo)
+        {
+            double[,] matrix = algo.GetInputMatrix();
+            int rows = matrix.GetLength(0);
+            int cols = matrix.GetLength(1);
+            System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
+            // Layout: <matrix> holds one <vector> per row, each holding one <value> per column.
+            xmlDoc.LoadXml(@"<?xml version=""1.0"" encoding=""utf-8"" ?><matrix/>");
+            System.Xml.XmlNode nodeMatrix = xmlDoc.GetElementsByTagName("matrix")[0];
+            for (int iRow = 0; iRow < rows; iRow++)
+            {
+                System.Xml.XmlNode nodeRow = xmlDoc.ImportNode(ValueUtils.CreateXmlElement("vector", ""), true);
+                for (int iCol = 0; iCol < cols; iCol++)
+                    nodeRow.AppendChild(xmlDoc.ImportNode(ValueUtils.CreateXmlElement("value", matrix[iRow, iCol]), true));
+                nodeMatrix.AppendChild(nodeRow);
+            }
+            return xmlDoc;
+        }//BuildMatrixXml(..)
+        /// <summary>Represents a view as a matrix</summary>
+        /// <remarks>Counterpart of <see cref="BuildMatrixXml"/></remarks>
+        /// <param name="algo">Optimized algorithm to which the matrix/input bounds information is related</param>
+        /// <param name="xmlDoc">view data</param>
+        internal void ApplyMatrixXml(Algorithm algo, System.Xml.XmlDocument xmlDoc)
+        {
+            // Needs at least one vector. The column count comes from the first vector, so a
+            // shorter row throws.
+            System.Xml.XmlNode nodeMatrix = xmlDoc.GetElementsByTagName("matrix")[0];
+            int rows = nodeMatrix.ChildNodes.Count;
+            int cols = nodeMatrix.ChildNodes[0].ChildNodes.Count;
+            double[,] matrix = new double[rows, cols];
+            for (int iRow = 0; iRow < rows; iRow++)
+            {
+                System.Xml.XmlNode nodeRow = nodeMatrix.ChildNodes[iRow];
+                for (int iCol = 0; iCol < cols; iCol++)
+                    matrix[iRow, iCol] = com.TalnoNor.Trading.util.Utils.ParseDouble(nodeRow.ChildNodes[iCol].InnerText);
+            }
+            ((OptimizationTask)algo.GetTask()).SetMatrix(matrix);
+        }//ApplyMatrixXml(..)
+    }//OptimizationRunner
+    /// <summary>Arguments of optimization progress</summary>
+    internal class OptimizationProgressEventArgs : EventArgs
+    {
+        /// <summary>Leading constructor</summary>
+        /// <param name="curIteration"><see cref="Iteration"/></param>
+        /// <param name="processed"><see cref="Processed"/></param>
+        /// <param name="total"><see cref="Total"/></param>
+        internal OptimizationProgressEventArgs(int curIteration, int processed, int total)
+        {
+            this.Iteration = curIteration;
+            this.Processed = processed;
+            this.Total = total;
+        }//OptimizationProgressEventArgs(,,)
+        ///<summary>Number of current progress iteration</summary>
+        internal readonly int Iteration;
+        ///<summary>Number of calculations that has been processed</summary>
+        internal readonly int Processed;
+        /// <summary>Number steps in optimization process</summary>
+        internal readonly int Total;
+        /// <summary>String view of current step in form "Step #1 (50%)"</summary>
+        /// <returns>formatted string</returns>
+        public override string ToString()
+        {
+            // E.g. Iteration 3, Processed 5, Total 10 gives "Step #3 (50%)". The percentage is
+            // built into the format string.
+            return string.Format("Step #{0} (" + ((double)Processed / (double)Total * 100).ToString("N0") + "%)", Iteration, Processed, Total);
+        }//ToString()
+    }//OptimizationProgressEventArgs
+    /// <summary>Manager of optimization-worker application start</summary>
+    internal partial class BackTestResultPublisher : IDisposable
+    {
+        internal string CacheFileName
+        {
+            get { return this.cacheFileName; }
+        }
+        internal int CacheVersion
+        {
+            get { return this.cacheVersion;}
+        }
+        public System.Collections.ArrayList ResultFiles;
+        private string cacheFileName;
+        private int cacheVersion;
+        private string strategyName;
+        public bool TryCacheResult(Strategy strat)
+        {
+            ScriptModule optModuleInfo = null;
+            if (owner.ActiveScript != null)
+                optModuleInfo = owner.ActiveScript.Module;
+            // In batch mode the conversion is asked to create a data provider as well.
+            BacktestResultFile.ConversionFlags flags = HistoryManager.Instance.Tester.IsBatchMode ? BacktestResultFile.ConversionFlags.FCreateDataProvider : BacktestResultFile.ConversionFlags.FNone;
+            strategyName = BacktestResultFile.ConvertStrategyToFiles(strat, flags);
+            string path = ApplicationContext.TerminalContext().Paths.DCache.Folder;
+            // Starting the worker fills the cache file name and version exposed above.
+            return ControlLayout.AgentClient.Instance.StartOptimizationWorker(optModuleInfo == null ? null : optModuleInfo.ExeFileName, path, ResultFiles, strategyName, out cacheFileName, out cacheVersion, optModuleInfo == null ? null : optModuleInfo.FileName);
+        }//TryCacheResult(..)
+        public void SaveIfSuccessful(com.TalnoNor.Trading.BackTestingResultInfo info)
+        {
+            // Failed backtests are not added to the optimizer.
+            if (!info.Success)
+                return;
+            BacktestResultFile algo = new BacktestResultFile(strategyName, true, 0);
+            optimizer.AddResult(algo, data);
+        }//SaveIfSuccessful(..)
+        public void Dispose()
+        {
+            this.data = null;
+            this.owner = null;
+            this.optimizer = null;
+        }//Dispose()
+        public BackTestResultPublisher()
+        {
+        }
+    }//BackTestResultPublisher
+}//namespace

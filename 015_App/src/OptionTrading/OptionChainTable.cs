@@ -1,0 +1,1119 @@
+using App.Panels;
+using Bindings2;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.util;
+using OrderEntry2;
+using QuickTableControls;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace OptionTrading
+{
+    /// <summary>
+    /// Three tables side by side: calls, strikes and puts, kept on the same rows, columns and
+    /// scroll position.
+    /// </summary>
+    public class OptionChainTable : UserControl, Resources.__nedcd7f000dc37cd1a53d757a, Resources.__n6c66def9cbe5f7eceb8dffaf
+    {
+        private Panel headerPanel;
+        private AdvancedComboBox seriesComboBox;
+        private AdvancedLabel putLabel;
+        private AdvancedLabel callLabel;
+        private Panel callPanel;
+        private Panel strikesPanel;
+        private Panel putPanel;
+        private Core2.ScrollBarAdapter scrollBar;
+        private QuickTable strikeTable;
+        private OptionChainControl callTable;
+        private OptionChainControl putTable;
+        private PricingLibrary.OptionTrader optionTrader;
+        private SavedLayout savedLayout;
+        private System.Xml.XmlElement savedTableXml;
+        private Controls2.__n6837ac807bbada3d996f00c6 overlayPanel;
+        private string overlayText;
+        private IContainer extraDisposable;
+        /// <summary>
+        /// The first two flags are re-entrancy guards for column and selection syncing. The last
+        /// marks an underlier quote waiting for ApplyPendingUpdates.
+        /// </summary>
+        private bool isSyncingColumns;
+        private bool isSyncingScroll;
+        private bool isReloading;
+        private bool quotesChanged;
+
+        /// <summary>
+        /// The getter wraps the call table's layout in an innerTableClassic element. The setter
+        /// keeps only the first child. That child is applied on the next table rebuild and then
+        /// discarded.
+        /// </summary>
+        public System.Xml.XmlElement ClassicTableXml
+        {
+            get
+            {
+                System.Xml.XmlElement element = Resources.SettingsXml.XmlDocumentProvider.CreateElement("innerTableClassic");
+                if (callTable != null)
+                {
+                    element.InnerXml = callTable.agvq.AlertsXml.OuterXml;
+                }
+
+                return element;
+            }
+
+            set
+            {
+                if (value != null && value.ChildNodes.Count > 0)
+                {
+                    savedTableXml = (System.Xml.XmlElement)value.ChildNodes[0];
+                }
+            }
+        }
+
+        public OptionChainTable(PricingLibrary.OptionTrader optionTrader)
+        {
+            InitializeComponent();
+            this.optionTrader = optionTrader;
+            optionTrader.__nc4414c125c58d19ab2ce3e72(OrderManager_onAccountChanged);
+            optionTrader.__n726fe5e209243d490beeff95(OnStrikeInfoChanged);
+            optionTrader.__n859c76eb037956fe8b70e59a(ToolsControl_onUnloadTools);
+            optionTrader.__n6aba6ddff014d069340f7b61(Quote1Method);
+            optionTrader.__nb9c3bed5c3c6a82947483481(Quote3Method);
+            optionTrader.__n4a956029b3545e23c739f94c(InstrumentDayBarMsg);
+            optionTrader.__n41f4210bc4b83a78fd3cb663(LoadParmChanged);
+            optionTrader.__n26c75a7ec5dd7051240b43b4(OnPmTypeChanged);
+            optionTrader.__n84678bd7f9e860ebdd277506.TwYB(new Instruments2.PaperPositionHandler(onPaperExecute_Quote3Method));
+            optionTrader.__n84678bd7f9e860ebdd277506.VQYB(new Instruments2.PaperChangedHandler(onPaperExecute_Quote1Method));
+            optionTrader.__n84678bd7f9e860ebdd277506.UgYB(new Instruments2.PaperPositionHandler(OnPaperExecute_TtusType));
+            strikeTable = new QuickTable();
+            strikeTable.BindTable(new StrikePriceItem(null, null, Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e()), null);
+            // Column 0 is hidden; column 1 is the visible strike column styled here.
+            strikeTable.tableColumns[1].avxx = DataGridViewContentAlignment.MiddleCenter;
+            strikeTable.tableColumns[1].ram = new StrikeColumnStyle();
+            strikeTable.qdt = false;
+            strikeTable.Dock = DockStyle.Fill;
+            strikeTable.HeaderVisible = true;
+            strikeTable.qdz = false;
+            strikeTable.qhw = true;
+            strikeTable.qdv = false;
+            strikeTable.qiw = true;
+            strikeTable.qjs = false;
+            strikeTable.tableColumns[0].Hidden = true;
+            strikeTable.DisplayMode = TableSelectionMode.Single;
+            strikeTable.MouseWheel += TableStrikes_MouseWheel;
+            strikeTable.SelectionChanged += new EventHandler(Table_SelectionChanged);
+            strikesPanel.Controls.Add(strikeTable);
+            scrollBar.HandleCreated += Scrollbar_HandleCreated;
+            scrollBar.__ncaccfa215ced7e115a6647bd(Scrollbar_ValueChanged);
+            overlayPanel = new Controls2.__n6837ac807bbada3d996f00c6();
+            overlayPanel.Visible = false;
+            overlayPanel.Paint += NoData_Paint;
+            overlayPanel.__nf78f89b6e3e1d3fc84699423.__n08068ad98770b287471f0e69 = true;
+            overlayPanel.__ne04d7dbf055c54bfc94f7b29.__n08068ad98770b287471f0e69 = true;
+            overlayPanel.__n2013f7e71ba1c2b931b3e64f.__n08068ad98770b287471f0e69 = true;
+            overlayPanel.__n8dd2cb621a06dbc3dee22405.__n08068ad98770b287471f0e69 = true;
+            this.Controls.Add(overlayPanel);
+        }
+
+        /// <summary>
+        /// isReloading stays true while the combo box is refilled. The selection it triggers then
+        /// passes false as the last argument, and LoadParmChanged does not rebuild a second time
+        /// mid-reload.
+        /// </summary>
+        private void PopulateUi()
+        {
+            isReloading = true;
+            CreateSeries();
+            CreateStrikesList();
+            PopulateStrikesList();
+            strikeTable.ScheduleAfterPaint(delegate (QuickTable qt)
+            {
+                RecenterColumnWidths();
+            }, true);
+            isReloading = false;
+        }
+
+        private void CreateSeries()
+        {
+            seriesComboBox.Items.Clear();
+            seriesComboBox.Width = 200;
+            foreach (PricingLibrary.SeriesItem playList in optionTrader.__nb05cd79731d106b710779472.__n9fa38136a7a5e1a5795909be())
+            {
+                seriesComboBox.Items.Add(new Utils.ComboItem(playList.__n0a230322a202323c3b399276.ToString(), playList));
+            }
+
+            RecenterSeriesWidth();
+            // Picks the first selected series, else the first series, else selects nothing.
+            List<PricingLibrary.SeriesItem> playListIndexes = optionTrader.__nb05cd79731d106b710779472.__nd2cbd1e9763a96b8615ff62b(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359);
+            PricingLibrary.SeriesItem item = playListIndexes.Count > 0 ? playListIndexes[0] : optionTrader.__nb05cd79731d106b710779472.__n9fa38136a7a5e1a5795909be().Count > 0 ? optionTrader.__nb05cd79731d106b710779472.__n9fa38136a7a5e1a5795909be()[0] : null;
+            if (item != null)
+            {
+                ComboBoxHelper.gfp(seriesComboBox, item);
+            }
+        }
+
+        /// <summary>
+        /// Only ever widens the combo. CreateSeries resets it to 200 first, so text measuring 180
+        /// px plus padding stays at 200, while 230 px gives 235.
+        /// </summary>
+        private void RecenterSeriesWidth()
+        {
+            if (seriesComboBox.Items.Count == 0)
+            {
+                return;
+            }
+
+            int PAD = 5;
+            int maxWidth = 0;
+            foreach (object item in seriesComboBox.Items)
+            {
+                int width = System.Windows.Forms.TextRenderer.MeasureText(((Utils.ComboItem)item).Text, seriesComboBox.Font).Width;
+                if (width > maxWidth)
+                {
+                    maxWidth = width;
+                }
+            }
+
+            int newWidth = maxWidth + PAD;
+            if (newWidth > seriesComboBox.Width)
+            {
+                seriesComboBox.Width = newWidth;
+            }
+
+            panelLayout();
+        }
+
+        private void CreateStrikesList()
+        {
+            strikeTable.ResetRows();
+            foreach (StrikePriceSettings strike in optionTrader.__n63a6b2419ddbf7d5b3edf41e(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, PricingLibrary.__nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632))
+            {
+                strikeTable.GetOrCreateRow(new StrikePriceItem(optionTrader.__n5aa2db48b10cbe770b8ce85a(), strike, Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e()));
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds both chain tables for the first selected series. The call layout is captured
+        /// before disposal and applied to both new tables. savedTableXml is applied afterwards, so
+        /// it wins over the captured layout. It is used once and cleared even when applying it
+        /// fails.
+        /// </summary>
+        private void PopulateStrikesList()
+        {
+            if (callTable != null)
+            {
+                savedLayout = new SavedLayout(0, callTable.agvq.AlertsXml);
+                callPanel.Controls.Remove(callTable);
+                callTable.Dispose();
+            }
+
+            if (putTable != null)
+            {
+                putPanel.Controls.Remove(putTable);
+                putTable.Dispose();
+            }
+
+            List<PricingLibrary.SeriesItem> playListIndexes = optionTrader.__nb05cd79731d106b710779472.__nd2cbd1e9763a96b8615ff62b(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359);
+            // With no selected series, the tables are built for a default series value.
+            Instruments2.BAMB playListIndex = playListIndexes.Count > 0 ? playListIndexes[0].__n0a230322a202323c3b399276 : default(Instruments2.BAMB);
+            List<StrikePriceSettings> strikePrices = optionTrader.__nd2b2927c6fa6ca0d5da50a9d(playListIndex);
+            strikePrices.Sort();
+            // 0 marks the call side and 1 the put side, matching GetStrikeTableByPutCall.
+            callTable = new OptionChainControl(optionTrader, playListIndex, 0, strikePrices, null);
+            callTable.Dock = DockStyle.Fill;
+            callTable.PaperPositionChanged += CallsPutsTable_OnPaperClick;
+            callTable.ContextMenu = OptionTraderPanel.CreateContextMenu();
+            callTable.agvq.ColumnVisibleChanged += CallsPutsTable_OnColumnMoved;
+            callTable.agvq.ColumnWidthChanged += CallsPutsTable_OnColumnMoved;
+            callTable.agvq.ResetRequested += CallsPutsTable_OnReset;
+            callTable.agvq.ColumnDisplayIndexChanged += Table_OnColumnDisplayIndexChanged;
+            callTable.agvq.MouseWheel += TableStrikes_MouseWheel;
+            callTable.agvq.SelectionChanged += new EventHandler(Table_SelectionChanged);
+            callPanel.Controls.Add(callTable);
+            putTable = new OptionChainControl(optionTrader, playListIndex, 1, strikePrices, null);
+            putTable.Dock = DockStyle.Fill;
+            putTable.PaperPositionChanged += CallsPutsTable_OnPaperClick;
+            putTable.ContextMenu = OptionTraderPanel.CreateContextMenu();
+            putTable.agvq.ColumnVisibleChanged += CallsPutsTable_OnColumnMoved;
+            putTable.agvq.ColumnWidthChanged += CallsPutsTable_OnColumnMoved;
+            putTable.agvq.ColumnWidthChanged += CallsPutsTable_OnColumnMoved;
+            putTable.agvq.ResetRequested += CallsPutsTable_OnReset;
+            putTable.agvq.MouseWheel += TableStrikes_MouseWheel;
+            putTable.agvq.SelectionChanged += new EventHandler(Table_SelectionChanged);
+            // The put table always takes its column order from the call table, so the call table
+            // is the reference layout.
+            putTable.agvq.CopyColumnOrderFrom(callTable.agvq);
+            putPanel.Controls.Add(putTable);
+            if (savedLayout != null)
+            {
+                callTable.agvq.AlertsXml = savedLayout.akmo;
+                putTable.agvq.AlertsXml = savedLayout.akmo;
+                putTable.agvq.CopyColumnOrderFrom(callTable.agvq);
+            }
+
+            if (savedTableXml != null)
+            {
+                try
+                {
+                    callTable.agvq.AlertsXml = savedTableXml;
+                    putTable.agvq.AlertsXml = savedTableXml;
+                    putTable.agvq.CopyColumnOrderFrom(callTable.agvq);
+                }
+                catch (Exception ex)
+                {
+                    Utils.__n944d55e0c60248ead0057754(ex);
+                }
+
+                savedTableXml = null;
+            }
+
+            ThemeChanged();
+            ShowLayoutWarningToolTip();
+        }
+
+        private void Quote1Method(Quote1Message q1m)
+        {
+            AdvertiseQuote(q1m);
+        }
+
+        private void Quote3Method(Quote3Message q3m)
+        {
+            AdvertiseQuote(q3m);
+        }
+
+        /// <summary>
+        /// Rows are looked up by this string. Day, month and year are joined with no separators,
+        /// then the strike is formatted N5, whose group separator depends on the current culture:
+        /// 1250.5 gives "1,250.50000" under en-US.
+        /// </summary>
+        private static string CreateUniqueKey(Instruments2.GAIB instrument)
+        {
+            return instrument.ExpDate.Day.ToString() + instrument.ExpDate.Month.ToString() + instrument.ExpDate.Year.ToString() + instrument.StrikePrice.ToString("N5");
+        }
+
+        /// <summary>
+        /// The day bar carries nothing into the row; the row is re-rendered from its existing item.
+        /// </summary>
+        private void InstrumentDayBarMsg(InstrumentDayBarMessage idbm)
+        {
+            Instruments2.GAIB instrument = Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetInstrumentByTradableIdRouteId(idbm.TradableId, idbm.QuoteRouteId);
+            if (instrument == null)
+            {
+                return;
+            }
+
+            OptionChainControl chain = GetStrikeTableByPutCall(instrument.PutCall);
+            if (chain == null || idbm == null)
+            {
+                return;
+            }
+
+            string key = CreateUniqueKey(instrument);
+            TableRow row = chain.agvq.FindRow(key);
+            if (row != null)
+            {
+                row.updateItem(row.rjr);
+                chain.agvq.RequestRepaint();
+            }
+        }
+
+        private void AllCallsPuts_onInstrumentsImported(Instruments2.GAIB instr)
+        {
+            PopulateUi();
+        }
+
+        private void OrderManager_onAccountChanged(Account account)
+        {
+            RefreshTables(true);
+        }
+
+        /// <summary>
+        /// Rebuilds only when the change includes that flag and no reload is running.
+        /// </summary>
+        private void LoadParmChanged(PricingLibrary.__n1c24b4a8273c03cfaed76707 parameter)
+        {
+            if (!isReloading && parameter.__n2e6dceb6c0aa9e400234d3b5.HasFlag(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359))
+            {
+                CreateStrikesList();
+                PopulateStrikesList();
+                RecenterColumnWidths();
+            }
+        }
+
+        private void OnPmTypeChanged()
+        {
+            RefreshTables(true);
+        }
+
+        private void OnStrikeInfoChanged(PricingLibrary.__n5385095cdc3492f82940efd3 info)
+        {
+            callTable?.UpdateRowState(info.__n4978a404171ca9a39f64bdbe, info.__na5566a935159d1626e95d27f, info.__n070efe08181e382729f752d1, RowState.None);
+            putTable?.UpdateRowState(info.__n4978a404171ca9a39f64bdbe, info.__na5566a935159d1626e95d27f, info.__n070efe08181e382729f752d1, RowState.None);
+        }
+
+        private void ToolsControl_onUnloadTools()
+        {
+            callTable?.ResetRowStates();
+            putTable?.ResetRowStates();
+        }
+
+        /// <summary>
+        /// Papers that already have a Position are ignored here. The third handler below has no
+        /// such filter and passes true.
+        /// </summary>
+        private void onPaperExecute_Quote3Method(Instruments2.Paper paper)
+        {
+            if (paper.Position != null)
+            {
+                return;
+            }
+
+            GetStrikeTableByPutCall(paper.dAAB())?.UpdatePaper(paper, false);
+        }
+
+        private void onPaperExecute_Quote1Method(Instruments2.Paper paper, bool byQuote)
+        {
+            if (paper.Position != null)
+            {
+                return;
+            }
+
+            GetStrikeTableByPutCall(paper.dAAB())?.UpdatePaper(paper, false);
+        }
+
+        private void OnPaperExecute_TtusType(Instruments2.Paper paper)
+        {
+            GetStrikeTableByPutCall(paper.dAAB())?.UpdatePaper(paper, true);
+        }
+
+        private void CallsPutsTable_OnPaperClick(Instruments2.Paper PaperPosition, PricingLibrary.__nfee3ea63b336b9290e923e8d PaperPosMode)
+        {
+            optionTrader.__n4ec382c42addf97cf5d23920(PaperPosition, PaperPosMode);
+        }
+
+        /// <summary>
+        /// The table that raised the reset has already reset itself, so only the other one is
+        /// refreshed. Both then reapply their order, and the put table is aligned to the call table
+        /// last.
+        /// </summary>
+        private void CallsPutsTable_OnReset(object sender, EventArgs e)
+        {
+            if (sender as QuickTable == callTable.agvq)
+            {
+                putTable.agvq.RefreshColumns(false);
+            }
+            else
+            {
+                callTable.agvq.RefreshColumns(false);
+            }
+
+            callTable.ApplyColumnOrder();
+            putTable.ApplyColumnOrder();
+            putTable.agvq.CopyColumnOrderFrom(callTable.agvq);
+        }
+
+        /// <summary>
+        /// Copies position and visibility column by column, by index. Setting Visible on the other
+        /// table raises its own ColumnVisibleChanged, which the guard turns into a no-op. Both
+        /// tables must have at least as many columns as the source; otherwise the exception is
+        /// swallowed and only the leading columns are synced.
+        /// </summary>
+        private void CallsPutsTable_OnColumnMoved(QuickTable sourceTable, int index)
+        {
+            if (isSyncingColumns)
+            {
+                return;
+            }
+
+            try
+            {
+                isSyncingColumns = true;
+                QuickTable table = sourceTable == callTable.agvq ? putTable.agvq : callTable.agvq;
+                for (int a = 0; a < sourceTable.tableColumns.Count; a++)
+                {
+                    table.tableColumns[a].qyo = sourceTable.tableColumns[a].qyo;
+                    table.tableColumns[a].Visible = sourceTable.tableColumns[a].Visible;
+                }
+
+                table.RequestRepaint();
+                return;
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            finally
+            {
+                isSyncingColumns = false;
+            }
+        }
+
+        /// <summary>
+        /// Clears the existing selection first, so only the chosen series stays selected. The last
+        /// argument is false while a reload is in progress.
+        /// </summary>
+        private void SeriesComboBox_SelectionChanged(object sender, EventArgs e)
+        {
+            PricingLibrary.SeriesItem obj = (PricingLibrary.SeriesItem)((Utils.ComboItem)seriesComboBox.SelectedItem).value;
+            Instruments2.BAMB series = obj.__n0a230322a202323c3b399276;
+            optionTrader.__nb05cd79731d106b710779472.__n813c980e5655d96374ac6d3d(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, false);
+            optionTrader.__nb05cd79731d106b710779472.__n4a964cf2f95838f2f4be891d(series, PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, true, !isReloading);
+        }
+
+        /// <summary>
+        /// A standard wheel notch of 120 moves 2 rows. Wheeling down gives a negative delta, so the
+        /// value rises: -120 / 60 = -2, and the value goes up by 2.
+        /// </summary>
+        private void TableStrikes_MouseWheel(object sender, MouseEventArgs e)
+        {
+            if (!(sender is QuickTable))
+            {
+                return;
+            }
+
+            scrollBar.Value -= e.Delta / 60;
+        }
+
+        /// <summary>
+        /// Keeps the strike, call and put tables on the same row indexes. The guard stops the
+        /// SelectItem calls below from re-entering this handler. Indexes past the other table's row
+        /// count are skipped. Any exception is dropped, and finally always clears the guard,
+        /// including on the early return.
+        /// </summary>
+        private void Table_SelectionChanged(object sender, EventArgs e)
+        {
+            if (isSyncingScroll || callTable == null || putTable == null)
+            {
+                return;
+            }
+
+            try
+            {
+                isSyncingScroll = true;
+                QuickTable table = sender as QuickTable;
+                if (table == null)
+                {
+                    return;
+                }
+
+                int firstRowIndex = table.GetBorderWidth();
+                List<int> selectedIndexes = new List<int>();
+                foreach (TableRow selectedRow in table.SelectedTableRows)
+                {
+                    selectedIndexes.Add(table.Rows.IndexOf(selectedRow));
+                }
+
+                List<QuickTable> tables = new List<QuickTable>();
+                tables.Add(strikeTable);
+                tables.Add(callTable.agvq);
+                tables.Add(putTable.agvq);
+                if (sender != null)
+                {
+                    if (sender == callTable.agvq || sender == putTable.agvq)
+                    {
+                        // Both chain flags are set only while a call or put table drives the
+                        // change. They are cleared again before returning.
+                        callTable.agvu = (putTable.agvu = true);
+                    }
+                }
+
+                foreach (QuickTable otherTable in tables)
+                {
+                    if (otherTable != null && otherTable != table)
+                    {
+                        otherTable.ClearSelectedItems();
+                        foreach (int index in selectedIndexes)
+                        {
+                            if (otherTable.Rows.Count > index)
+                            {
+                                otherTable.SelectItem(otherTable.Rows[index]);
+                                otherTable.ScrollToPosition(firstRowIndex);
+                            }
+                        }
+                    }
+                }
+
+                callTable.agvu = putTable.agvu = false;
+                return;
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            finally
+            {
+                isSyncingScroll = false;
+            }
+        }
+
+        private void Table_OnColumnDisplayIndexChanged(QuickTable table, int index)
+        {
+            ((table == callTable.agvq) ? putTable.agvq : callTable.agvq).CopyColumnOrderFrom(table);
+        }
+
+        private void Scrollbar_HandleCreated(object sender, EventArgs e)
+        {
+            RecenterColumnWidths();
+        }
+
+        /// <summary>
+        /// The strike table scrolls immediately. The call and put tables follow after their next
+        /// paint.
+        /// </summary>
+        private void Scrollbar_ValueChanged(object sender, EventArgs e)
+        {
+            if (strikeTable != null)
+            {
+                strikeTable.ScrollToPosition(scrollBar.Value);
+                strikeTable.RequestRepaint();
+            }
+
+            UpdateScrollBar(callTable?.agvq);
+            UpdateScrollBar(putTable?.agvq);
+        }
+
+        /// <summary>
+        /// The overlay is resized to cover the whole control, header included.
+        /// </summary>
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            panelLayout();
+            RecenterColumnWidths();
+            if (overlayPanel != null)
+            {
+                overlayPanel.Bounds = new Rectangle(0, 0, Width, Height);
+            }
+        }
+
+        private void NoData_Paint(object sender, PaintEventArgs e)
+        {
+            e.Graphics.DrawString(overlayText, Font, Core2.AppContext2.Current2().ThemeColors.Brushes.__n2fbd52aed6e12e7ac83d19a4(), overlayPanel.ClientRectangle, __nea952cebd9d84b68f296905b.RenderResources.__n13eb390ebb577cfc2eaa6c36);
+        }
+
+        /// <summary>
+        /// Quotes for the underlier only raise a flag, and the heavy refresh happens in
+        /// ApplyPendingUpdates. Quotes for option instruments update their row at once.
+        /// </summary>
+        private void AdvertiseQuote(QuoteMessage quote)
+        {
+            if (quote == null || optionTrader == null)
+            {
+                return;
+            }
+
+            if (optionTrader.__n5aa2db48b10cbe770b8ce85a() != null && optionTrader.__n5aa2db48b10cbe770b8ce85a().TradableId == quote.TradableId && optionTrader.__n5aa2db48b10cbe770b8ce85a().QuoteRouteId == quote.QuoteRouteId)
+            {
+                HandleUnderlierQuote(quote);
+            }
+            else
+            {
+                HandleNonUnderlierQuote(quote);
+            }
+        }
+
+        private void HandleUnderlierQuote(QuoteMessage qm)
+        {
+            quotesChanged = true;
+        }
+
+        private void HandleNonUnderlierQuote(QuoteMessage qm)
+        {
+            // If the quote's own route finds nothing, the lookup is retried with the same tradable
+            // id on the alternate route, when one exists.
+            Instruments2.GAIB instrument = Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetInstrumentByTradableIdRouteId(qm.TradableId, qm.QuoteRouteId);
+            if (instrument == null)
+            {
+                if (optionTrader?.__ne584447a49de1f78ebb573ea() != null)
+                {
+                    instrument = Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetInstrumentByTradableIdRouteId(qm.TradableId, optionTrader.__ne584447a49de1f78ebb573ea().RouteId);
+                }
+            }
+
+            if (instrument == null)
+            {
+                return;
+            }
+
+            OptionChainControl chain = GetStrikeTableByPutCall(instrument.PutCall);
+            if (chain == null)
+            {
+                return;
+            }
+
+            string key = CreateUniqueKey(instrument);
+            TableRow row = chain.agvq.FindRow(key);
+            if (row != null)
+            {
+                ((OptionExpDateItem)row.rjr).ApplyQuote(qm);
+                row.updateItem(row.rjr);
+                chain.agvq.RequestRepaint();
+            }
+        }
+
+        /// <summary>
+        /// Flushes both tables' queued updates; any exception is ignored.
+        /// </summary>
+        public void StopTableUpdates()
+        {
+            try
+            {
+                callTable?.agvq?.ProcessUpdates();
+                putTable?.agvq?.ProcessUpdates();
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// The full refresh runs only if a flag was raised since the last call; aggregates update
+        /// on every call. The flag is cleared only at the end, so an exception part-way leaves it
+        /// set and the work is retried next time. Exceptions are dropped.
+        /// </summary>
+        public void ApplyPendingUpdates()
+        {
+            try
+            {
+                if (quotesChanged)
+                {
+                    RefreshTables(false);
+                    if (optionTrader.__nfef77236fd56758092d5b9a8() == PricingLibrary.__nb361ede055efb6092f7c2f89.__nf257cd8ea64f72a458c93ab7)
+                    {
+                        callTable?.UpdateQuote(optionTrader.__n587d5e202003d0acdc649b6b, optionTrader.__n4136a2263b2adfa3d51027cd());
+                        putTable?.UpdateQuote(optionTrader.__n587d5e202003d0acdc649b6b, optionTrader.__n4136a2263b2adfa3d51027cd());
+                    }
+                    else
+                    {
+                        PricingLibrary.HighlightData highlights = optionTrader.__n0882cf3116796945683b7179();
+                        if (highlights != null)
+                        {
+                            callTable?.ApplyHighlights(highlights);
+                            putTable?.ApplyHighlights(highlights);
+                        }
+                    }
+
+                    List<decimal> atmStrikes = optionTrader.__n89394aca6353851d162b5299();
+                    // With an empty at-the-money list, strike cells keep whatever colour they had.
+                    if (strikeTable != null && atmStrikes.Count > 0)
+                    {
+                        foreach (TableRow row in strikeTable.Rows)
+                        {
+                            StrikePriceItem rowData = row.rjr as StrikePriceItem;
+                            if (rowData != null && atmStrikes.Contains(rowData.StrikePrice))
+                            {
+                                row.rjl[1, true].avxg = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_AtmStrikeCellColor;
+                            }
+                            else
+                            {
+                                row.rjl[1, true].avxg = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_StrikeCellColor;
+                            }
+                        }
+
+                        strikeTable.RequestRepaint();
+                    }
+
+                    quotesChanged = false;
+                }
+
+                callTable?.agvq?.UpdateAggregates();
+                putTable?.agvq?.UpdateAggregates();
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Call and put split the remaining width equally, and integer division drops an odd pixel.
+        /// With 1007 width, 80 strikes and 6 scrollbar: (1007 - 86) / 2 = 460 each.
+        /// </summary>
+        private void panelLayout()
+        {
+            callPanel.Width = (putPanel.Width = (Width - strikesPanel.Width - scrollBar.Width) / 2);
+            callLabel.Location = new Point((callPanel.Right - callLabel.Width) / 2, callLabel.Location.Y);
+            putLabel.Location = new Point(putPanel.Location.X + (putPanel.Width - putLabel.Width) / 2, putLabel.Location.Y);
+            // Centres the combo over the strike column. With strikes at x 460, width 80, and a
+            // 200-wide combo: 460 - (200 - 80) / 2 = 400.
+            seriesComboBox.Location = new Point(strikesPanel.Location.X - (seriesComboBox.Width - strikesPanel.Width) / 2, seriesComboBox.Location.Y);
+        }
+
+        /// <summary>
+        /// Runs in two passes. The first defers itself until after the strike table has painted, so
+        /// ScrollRange reflects the laid-out rows. The second pass (waitForRedraw false) does the
+        /// work, marshalled onto the scrollbar's thread. Nothing happens until the scrollbar handle
+        /// exists; Scrollbar_HandleCreated covers the first layout.
+        /// </summary>
+        private void RecenterColumnWidths(bool centerScroll = true, bool waitForRedraw = true)
+        {
+            if (!scrollBar.Created)
+            {
+                return;
+            }
+
+            if (waitForRedraw)
+            {
+                strikeTable.ScheduleAfterPaint(delegate (QuickTable qt)
+                {
+                    RecenterColumnWidths(centerScroll, waitForRedraw: false);
+                }, false);
+                strikeTable.RequestRepaint();
+                return;
+            }
+
+            if (scrollBar.InvokeRequired)
+            {
+                scrollBar.Invoke(new Action<bool, bool>(RecenterColumnWidths), centerScroll, waitForRedraw);
+                return;
+            }
+
+            // For example, a ScrollRange of 30 gives 31 positions.
+            int visibleRowsCount = strikeTable.ScrollRange + 1;
+            _ = scrollBar.Value;
+            // The value is reset to 0 before the range is changed, so it cannot sit outside the
+            // new range.
+            scrollBar.Value = 0;
+            scrollBar.__nb1bffdd0c504bb64cfaac8ed(visibleRowsCount);
+            scrollBar.__n4681df32580fc8bad162b1ae(1);
+            scrollBar.__nd277ad38fb4c68d84736a225(1);
+            if (centerScroll)
+            {
+                UpdateTableScrollPositions();
+            }
+        }
+
+        /// <summary>
+        /// 0 maps to calls; every other value, including unexpected ones, maps to puts.
+        /// </summary>
+        private OptionChainControl GetStrikeTableByPutCall(int putCall)
+        {
+            switch (putCall)
+            {
+                default:
+                    return putTable;
+                case 0:
+                    return callTable;
+            }
+        }
+
+        /// <summary>
+        /// Scrolls so the selected strike lands near the middle of the view, then pushes the
+        /// position to all three tables. The early return skips that push.
+        /// </summary>
+        private void UpdateTableScrollPositions()
+        {
+            if (optionTrader.__n3fbcd42ea98cbd2ad51c9c7e() == PricingLibrary.__nc0ae90183da4574bb163e8f3.__ndced0aecbe99804163911bf5)
+            {
+                return;
+            }
+
+            List<decimal> selectedStrikes = optionTrader.__n6154ce3102db868a86e03f50(PricingLibrary.__nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632);
+            if (selectedStrikes != null && selectedStrikes.Count > 0)
+            {
+                int num = optionTrader.__n9539aa26969fc2ab82a163d7(PricingLibrary.__nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632);
+                if (strikeTable.ScrollRange > 0)
+                {
+                    // Shifts back by half the rows not covered by ScrollRange. With index 50, 40
+                    // rows whose rjf is set and a ScrollRange of 25: 50 - (40 - 25) / 2 = 50 - 7 =
+                    // 43. The result is then clamped to the two scrollbar bounds.
+                    num -= (strikeTable.Rows.Count((TableRow x) => x.rjf) - strikeTable.ScrollRange) / 2;
+                    if (num < 0)
+                    {
+                        scrollBar.Value = scrollBar.__n0f6a3e384c5018c4ec3a803a();
+                    }
+                    else if (num > scrollBar.__n0f3c4abec98204ec5ac252c9())
+                    {
+                        scrollBar.Value = scrollBar.__n0f3c4abec98204ec5ac252c9();
+                    }
+                    else
+                    {
+                        scrollBar.Value = num;
+                    }
+                }
+            }
+
+            Scrollbar_ValueChanged(scrollBar, EventArgs.Empty);
+        }
+
+        public void ThemeChanged()
+        {
+            ThemeColors colors = Core2.AppContext2.Current2().ThemeColors.Colors;
+            strikeTable.ThemeChanged();
+            strikeTable.HeaderBackColor = (strikeTable.AlternateRowBackColor = colors.OptionTraderClassicControl_TableStrikes_RowBackColor);
+            strikeTable.tableColumns[0].avxu = (strikeTable.tableColumns[1].avxu = colors.ContentColor);
+            strikeTable.SeparatorColor = colors.OptionTraderClassicControl_TableStrikes_TableBorderColor;
+            callTable?.ThemeChanged();
+            putTable?.ThemeChanged();
+            overlayPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableBackcolor;
+            overlayPanel.__nf78f89b6e3e1d3fc84699423.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
+            overlayPanel.__ne04d7dbf055c54bfc94f7b29.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
+            overlayPanel.__n2013f7e71ba1c2b931b3e64f.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
+            overlayPanel.__n8dd2cb621a06dbc3dee22405.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
+            // Setting the flag makes the next ApplyPendingUpdates repaint the strike cell colours
+            // with the new theme.
+            quotesChanged = true;
+        }
+
+        public void Localize()
+        {
+            callTable?.agvq.Localize();
+            putTable?.agvq.Localize();
+            strikeTable.Localize();
+            LocalizeSeries();
+        }
+
+        /// <summary>
+        /// Every item's value must be a SeriesItem; any other value fails on the text assignment.
+        /// </summary>
+        private void LocalizeSeries()
+        {
+            ArrayListCustom items = seriesComboBox?.Items;
+            if (items == null || items.Count == 0)
+            {
+                return;
+            }
+
+            foreach (Utils.ComboItem item in items)
+            {
+                PricingLibrary.SeriesItem series = item.value as PricingLibrary.SeriesItem;
+                item.Text = series.__n0a230322a202323c3b399276.ToString();
+            }
+
+            RecenterSeriesWidth();
+        }
+
+        private void RefreshTables(bool isRecenterScroll)
+        {
+            callTable?.agvq.UpdateAllItems(true);
+            putTable?.agvq.UpdateAllItems(true);
+            if (isRecenterScroll)
+            {
+                UpdateTableScrollPositions();
+            }
+        }
+
+        /// <summary>
+        /// Deferred until after paint so the table scrolls with its current layout.
+        /// </summary>
+        private void UpdateScrollBar(QuickTable table)
+        {
+            if (table == null)
+            {
+                return;
+            }
+
+            table.ScheduleAfterPaint(delegate (QuickTable qt)
+            {
+                qt.ScrollToPosition(scrollBar.Value);
+            }, true);
+            table.RequestRepaint();
+        }
+
+        /// <summary>
+        /// A null or empty text hides the overlay. Otherwise it is raised above the tables and
+        /// repainted at once.
+        /// </summary>
+        private void SetNoDataText(string text)
+        {
+            overlayText = text;
+            if (string.IsNullOrEmpty(text))
+            {
+                overlayPanel.Visible = false;
+            }
+            else
+            {
+                overlayPanel.Visible = true;
+                overlayPanel.BringToFront();
+                overlayPanel.Refresh();
+            }
+        }
+
+        /// <summary>
+        /// A null optionTrader makes the comparison false, so the notice is hidden.
+        /// </summary>
+        private void ShowLayoutWarningToolTip()
+        {
+            if (optionTrader?.__nb05cd79731d106b710779472.__n9fa38136a7a5e1a5795909be().Count == 0)
+            {
+                SetNoDataText("No options for this underlier.");
+            }
+            else
+            {
+                SetNoDataText(null);
+            }
+        }
+
+        public void SubscribeInstruments()
+        {
+            optionTrader.__n2e2b1576411fe308c5799623(AllCallsPuts_onInstrumentsImported);
+        }
+
+        public void UnsubscribeInstruments()
+        {
+            optionTrader.__nc161fc848dc43e28153287ef(AllCallsPuts_onInstrumentsImported);
+        }
+
+        /// <summary>
+        /// Unsubscribes from the trader before releasing it. AdvertiseQuote checks for the null
+        /// trader left behind.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            optionTrader.__nc161fc848dc43e28153287ef(AllCallsPuts_onInstrumentsImported);
+            optionTrader.__n6a3ccfd317165b6f53986d18(OrderManager_onAccountChanged);
+            optionTrader.__ncd5b0313757df66d657a534f(OnStrikeInfoChanged);
+            optionTrader.__n933c35cd6144633533770bff(ToolsControl_onUnloadTools);
+            optionTrader.__n1b52aed0864241258cd4c10f(Quote1Method);
+            optionTrader.__n849330a73ee0c39afef50dfe(InstrumentDayBarMsg);
+            optionTrader.__n1a06baefa67f60cfe5d6c9e8(LoadParmChanged);
+            optionTrader.__n23b2d91b84550b16e5e97e1e(OnPmTypeChanged);
+            optionTrader.__n84678bd7f9e860ebdd277506.UAYB(new Instruments2.PaperPositionHandler(onPaperExecute_Quote3Method));
+            optionTrader.__n84678bd7f9e860ebdd277506.VgYB(new Instruments2.PaperChangedHandler(onPaperExecute_Quote1Method));
+            optionTrader.__n84678bd7f9e860ebdd277506.UwYB(new Instruments2.PaperPositionHandler(OnPaperExecute_TtusType));
+            optionTrader = null;
+            if (disposing && extraDisposable != null)
+            {
+                extraDisposable.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            headerPanel = new Panel();
+            seriesComboBox = new AdvancedComboBox();
+            putLabel = new AdvancedLabel();
+            callLabel = new AdvancedLabel();
+            callPanel = new Panel();
+            strikesPanel = new Panel();
+            putPanel = new Panel();
+            scrollBar = new Core2.ScrollBarAdapter();
+            headerPanel.SuspendLayout();
+            SuspendLayout();
+            // 
+            // panelHeader
+            // 
+            headerPanel.BackColor = System.Drawing.Color.Transparent;
+            headerPanel.Controls.Add(seriesComboBox);
+            headerPanel.Controls.Add(putLabel);
+            headerPanel.Controls.Add(callLabel);
+            headerPanel.Dock = DockStyle.Top;
+            headerPanel.Location = new System.Drawing.Point(0, 0);
+            headerPanel.Name = "panelHeader";
+            headerPanel.Size = new System.Drawing.Size(1007, 25);
+            headerPanel.TabIndex = 0;
+            // 
+            // comboBoxSeries
+            // 
+            seriesComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            seriesComboBox.DroppedDown = false;
+            seriesComboBox.Location = new System.Drawing.Point(424, 2);
+            seriesComboBox.MaxDisplayedItems = 10;
+            seriesComboBox.MaxDropDownWidth = 400;
+            seriesComboBox.MinDropDownWidth = 20;
+            seriesComboBox.Name = "comboBoxSeries";
+            seriesComboBox.SelectedIndex = -1;
+            seriesComboBox.SelectedItem = null;
+            seriesComboBox.Size = new System.Drawing.Size(115, 21);
+            seriesComboBox.TabIndex = 2;
+            seriesComboBox.UseVisualStyleBackColor = true;
+            seriesComboBox.SelectedValueChanged += SeriesComboBox_SelectionChanged;
+            // 
+            // labelPut
+            // 
+            putLabel.AutoSize = true;
+            putLabel.CustomBackColor = System.Drawing.Color.Empty;
+            putLabel.CustomForeColor = System.Drawing.Color.Empty;
+            putLabel.CustomShadowColor = System.Drawing.Color.Empty;
+            putLabel.Location = new System.Drawing.Point(773, 5);
+            putLabel.Name = "labelPut";
+            putLabel.ShowToolTip = false;
+            putLabel.Size = new System.Drawing.Size(24, 13);
+            putLabel.TabIndex = 1;
+            putLabel.Text = "Put";
+            putLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            putLabel.TextAlignment = System.Drawing.StringAlignment.Near;
+            putLabel.TextLineAlignment = System.Drawing.StringAlignment.Center;
+            // 
+            // labelCall
+            // 
+            callLabel.AutoSize = true;
+            callLabel.CustomBackColor = System.Drawing.Color.Empty;
+            callLabel.CustomForeColor = System.Drawing.Color.Empty;
+            callLabel.CustomShadowColor = System.Drawing.Color.Empty;
+            callLabel.Location = new System.Drawing.Point(151, 5);
+            callLabel.Name = "labelCall";
+            callLabel.ShowToolTip = false;
+            callLabel.Size = new System.Drawing.Size(25, 13);
+            callLabel.TabIndex = 0;
+            callLabel.Text = "Call";
+            callLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            callLabel.TextAlignment = System.Drawing.StringAlignment.Near;
+            callLabel.TextLineAlignment = System.Drawing.StringAlignment.Center;
+            // 
+            // panelCall
+            // 
+            callPanel.BackColor = System.Drawing.Color.Transparent;
+            callPanel.Dock = DockStyle.Left;
+            callPanel.Location = new System.Drawing.Point(0, 25);
+            callPanel.Name = "panelCall";
+            callPanel.Padding = new Padding(1, 0, 2, 0);
+            callPanel.Size = new System.Drawing.Size(200, 427);
+            callPanel.TabIndex = 1;
+            // 
+            // panelStrikes
+            // 
+            strikesPanel.BackColor = System.Drawing.Color.Transparent;
+            strikesPanel.Dock = DockStyle.Left;
+            strikesPanel.Location = new System.Drawing.Point(200, 25);
+            strikesPanel.Name = "panelStrikes";
+            strikesPanel.Padding = new Padding(2, 0, 2, 0);
+            strikesPanel.Size = new System.Drawing.Size(80, 427);
+            strikesPanel.TabIndex = 2;
+            // 
+            // panelPut
+            // 
+            putPanel.BackColor = System.Drawing.Color.Transparent;
+            putPanel.Dock = DockStyle.Left;
+            putPanel.Location = new System.Drawing.Point(280, 25);
+            putPanel.Name = "panelPut";
+            putPanel.Padding = new Padding(2, 0, 1, 0);
+            putPanel.Size = new System.Drawing.Size(200, 427);
+            putPanel.TabIndex = 3;
+            // 
+            // scrollbar
+            // 
+            scrollBar.Dock = DockStyle.Right;
+            scrollBar.Location = new System.Drawing.Point(1003, 25);
+            scrollBar.Name = "scrollbar";
+            scrollBar.__nf838ee172ab2c5a613b6066b(Core2.__nfd92a0c8b7dc54b07567b03b.__nbf1d9d4b8f05fb0c5b39ebb0.Vertical);
+            scrollBar.Size = new System.Drawing.Size(6, 427);
+            scrollBar.TabIndex = 4;
+            scrollBar.ThumbDown = false;
+            scrollBar.ThumbDragging = false;
+            // 
+            // OptionTraderClassicControl
+            // 
+            AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
+            AutoScaleMode = AutoScaleMode.Font;
+            BackColor = System.Drawing.Color.Transparent;
+            Controls.Add(scrollBar);
+            Controls.Add(putPanel);
+            Controls.Add(strikesPanel);
+            Controls.Add(callPanel);
+            Controls.Add(headerPanel);
+            Name = "OptionTraderClassicControl";
+            Padding = new Padding(0, 0, 0, 4);
+            Size = new System.Drawing.Size(1007, 456);
+            headerPanel.ResumeLayout(false);
+            headerPanel.PerformLayout();
+            ResumeLayout(false);
+        }
+    }
+}

@@ -1,0 +1,765 @@
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using App.Panels;
+using Bindings2;
+using Cells;
+using Controls2;
+using Core2;
+using Instruments2;
+using OffsetMode;
+using OrderEntry2;
+using Resources;
+using Screens;
+using TableItems;
+namespace OrderEntry
+{
+    /// <summary>
+    /// Базовый класс для заявочных форм
+    /// </summary>
+    [ScreenName("AdvancedOE")]
+    public partial class AdvancedOrderEntry : UserControl, IQuoteListener, IOrderEntryView, ILayoutPersistable, ISelectionSource, ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost, IPropertyProvider, CellBase, ChartSymbol
+    {
+        private const int TifGoodTillDate = 11003;
+        private const int TifEndOfWeek = 11005;
+        private const int TifDay = 10011;
+        private const int AonOrderType = 10031;
+        private const int TrailingStopOrderType = 10034;
+
+        #region ADDITIONAL CONTROLS
+        /// <summary>
+        /// Заполнение доступных durations
+        /// </summary>
+        /// <param name="orderType"></param>
+        /// <param name="instrument"></param>
+        /// <param name="Account"></param>
+        /// <param name="currentTif">tif который проставляем у ордера, нужен для редактирования ордера без сброса времени экспирации</param>
+        /// <param name="setExpireTime">Указывает, нужно ли менять время экспирации. По умолчанию всегда нужно. Если мы меняем только Tif, то время менять не нужно.
+        /// В остальных случаях время меняется, т.к. при смене инструмента или типа ордера дефолтный Tif может измениться и желательно менять и время экспирации. 
+        /// А в случае если мы меняем только Tif, то нам ненужно переустанавливать время.</param>
+        protected virtual void PopulateTifs(int orderType, TradeInstrument instrument, string Account, int? currentTif = null, bool setExpireTime = true)
+        {
+            // Marshals to the UI thread with a blocking Invoke, so the caller sees the combo
+            // already rebuilt.
+            if (InvokeRequired)
+            {
+                // Вызываем метод PopulateTifs в потоке пользовательского интерфейса.
+                Invoke(new Action<int, TradeInstrument, string, int?, bool>(PopulateTifs), orderType, instrument, Account, currentTif, setExpireTime);
+                return;
+            }
+            // The flag marks the combo as being rebuilt programmatically and is cleared in
+            // finally, so an early return or exception cannot leave it set.
+            _updatingTifButtons = true;
+            try
+            {
+                // определяем текущее значение Tif
+                int currentTifValue = AppTitles.GetDefaultTifs(Utils.TifSettings).Item1;
+                // An explicit currentTif overrides the settings default; without one the
+                // instrument and order type decide the starting Tif.
+                if (currentTif != null)
+                {
+                    currentTifValue = (int)currentTif;
+                }
+                else
+                {
+                    currentTifValue = Utils.GetSuitableTif(orderType, instrument);
+                }
+                // A Tif already selected in the combo wins over both, so repopulating after an
+                // instrument or order type change keeps the user's choice when it is still
+                // offered.
+                if (_tifCombo.SelectedItem != null)
+                {
+                    currentTifValue = (int)((Utils.ComboItem)_tifCombo.SelectedItem).value;
+                }
+
+                // Clearing must follow reading the selection, since Items.Clear drops
+                // SelectedItem.
+                _tifCombo.Items.Clear();
+
+                OrderParams ot = Core2.AppContext.AppSession().AccountData.OrderTypesAll.GetOrderTypeById(orderType);
+                // When the order type is unknown or cannot run for this instrument, account and
+                // destination, the combo is left empty; the finally block still runs and appends
+                // the expiry dates.
+                if (ot == null || !ot.CanRun(new OrderValidationContext { Instrument = instrument, Account = SelectedAccount, Destination = _destination })) return;
+
+                // Добавляем
+                for (int z = 0; z < AppTitles.TifOrder.Length; z++)
+                {
+                    int Tif = AppTitles.TifOrder[z];
+                    // Tifs are added in AppTitles.TifOrder sequence, and TifNames is read with the
+                    // same index, so the two arrays must stay aligned.
+                    if (OrderBuilder.HasSuitableTif(instrument, Tif, orderType))
+                    {
+                        _tifCombo.Items.Add(new Utils.ComboItem(Localizer.GetString(AppTitles.TifNames[z]), Tif));
+                    }
+                }
+                // If the remembered Tif is not among the offered ones, the first offered item is
+                // taken; with an empty list nothing is selected.
+                if (!ComboBoxHelper.SelectValue(_tifCombo, currentTifValue) && _tifCombo.Items.Count > 0)
+                {
+                    _tifCombo.SelectedIndex = 0;
+                }
+
+                // Expiry time is recomputed only for Good Till Date and End Of Week, so an order
+                // being edited keeps its expiry when just the Tif changes.
+                if (setExpireTime)
+                {
+                    if (_tifCombo.SelectedItem != null && (
+                  (int)((Utils.ComboItem)_tifCombo.SelectedItem).value == TifGoodTillDate ||
+                  (int)((Utils.ComboItem)_tifCombo.SelectedItem).value == TifEndOfWeek))
+                    {
+                        ExpireTime = Utils.GetDateTimeByTifSetting(orderType, Utils.CutExpireTimeAtHourEnd, Utils.CutExpireTimeAtEvening, Utils.CutExpireTimeAtMorning, instrument);
+                    }
+                }
+            }
+            finally
+            {
+                _updatingTifButtons = false;
+                AppendTifDatesToCombo(ExpireTime, _tifCombo);
+            }
+
+            _tifCombo.Refresh();
+        }
+
+        /// <summary>
+        /// Rebuilds the advanced parameter panel for the selected order type, restoring earlier
+        /// values when they belong to the same order type, instrument and account.
+        /// </summary>
+        protected virtual void PopulateAdvancedControls()
+        {
+            OrderParams sQAUB = advancedOrderType;
+
+
+            var pendingParams = new ArrayList();
+            // Received quantity and price are reset on every rebuild, including when the order
+            // type has no advanced parameters.
+            ReceivedQuantity = null;
+            ReceivedPrice = null;
+            if (sQAUB != null && sQAUB.AdvancedParams.Count > 0)
+            {
+                OrderValidationContext aProperty = OrderTypeAdvancedParams;
+                var layoutSettings = GetAdvancedPanelSettings();
+                for (int p = 0; p < sQAUB.AdvancedParams.Count; p++)
+                {
+                    // Each parameter is cloned so edits on the panel do not change the order
+                    // type's own parameter definitions.
+                    PropertyItem pendingProp = sQAUB.CloneAdvancedParam(((PropertyItem)sQAUB.AdvancedParams[p]).GetName(), aProperty);
+                    if (layoutSettings.ShowBanner)
+                    {
+                        pendingProp.SideData = GetParamDescriptor(((PropertyItem)sQAUB.AdvancedParams[p]).GetName(), sQAUB.GetOrderType());
+                    }
+                    pendingParams.Add(pendingProp);
+                }
+                // Saved values are copied back only when order type, instrument description and
+                // account login all match, so values for another instrument are never carried
+                // over.
+                if (MatchesSavedParams(_savedAdvancedParams, sQAUB))
+                {
+                    foreach (PropertyItem prop in pendingParams)
+                    {
+                        var savedProp = PropertyItem.FindProperty(_savedAdvancedParams.AdvancedData, prop.GetName());
+                        if (savedProp != null)
+                        {
+                            prop.SetValue(savedProp.GetValue());
+                            prop.CustomState = savedProp.CustomState;
+                            prop.CustomData = savedProp.CustomData;
+                        }
+                    }
+                }
+
+                foreach (PropertyItem prop in pendingParams)
+                {
+                    // Values are applied before sorting and layout so the controls are created
+                    // with their final values.
+                    ApplyPropertyValue(prop);
+                }
+                
+                pendingParams.Sort(new ControlOrderComparer());
+                AdvancedLayoutHelper.UpdateValueListControl(advancedControlsPanel, pendingParams, () =>
+                        {
+                            // The panel rebuilds itself through this callback, with refresh frozen
+                            // to avoid flicker.
+                            AdvancedLayoutHelper.FreezeRefreshList(advancedControlsPanel, PopulateAdvancedControls);
+                        },
+                        UpdateDependentParams,
+                        false, true, false, 300, layoutSettings, 8, 0);
+            }
+            // Assigned even when the order type has no advanced parameters, so the list becomes
+            // empty rather than keeping the previous type's parameters.
+            advancedParamList = pendingParams;
+            if (_slTpPanel != null)
+                _slTpPanel.OrderList = advancedParamList;
+
+            if (sQAUB != null)
+                RefreshPropertyValues(sQAUB.GetOrderType(), advancedParamList);
+        }
+
+        /// <summary>
+        /// False when nothing is saved; instrument and account are compared by description and
+        /// login, not by reference.
+        /// </summary>
+        protected bool MatchesSavedParams(OrderValidationContext savedParams, OrderParams selectedOrderType)
+        {
+            return savedParams != null
+                && savedParams.OrderTypeId == selectedOrderType.GetOrderType()
+                && savedParams.Instrument != null && savedParams.Instrument.Description == OrderEntryState.GetInstrument().Description
+                && savedParams.Account != null && savedParams.Account.AccountLogin == OrderEntryState.GetAccountLogin();
+        }
+        #endregion PopulateADvancedControls
+
+        #region IListenerFor methods
+
+        protected virtual void Subscribe()
+        {
+            if (SelectedSymbol == null) { return; }
+            // After subscribing, the last known quote of any validity is pushed at once so the
+            // form shows prices before the next tick arrives.
+            SelectedSymbol.SubscribeListener(this, ChartPane.QUOTE, QuoteSubscriptionMode.SET, true);
+            this.newQuote(SelectedSymbol.GetLastQuote(QuoteValid.ANY));
+        }
+
+        /// <summary>
+        /// Unsubscribe targets the instrument held in OrderEntryState, which may differ from
+        /// SelectedSymbol if the symbol changed without the state being updated.
+        /// </summary>
+        protected virtual TradeInstrument UnsubscribeTarget => OrderEntryState?.GetInstrument();
+        protected virtual void Unsubscribe() =>
+                    UnsubscribeTarget?.UnsubscribeListener(this, ChartPane.QUOTE, QuoteSubscriptionMode.SET);
+        #endregion IListenerFor methods
+
+        protected virtual List<Account> GetAccountsListObj() => commandCache.Accounts().GetAccounts(false, true, false);
+
+        /// <summary>
+        /// Returns an empty list when leverage sorting is off or account, risk plan or instrument
+        /// is missing; callers then fall back to the default product type.
+        /// </summary>
+        protected virtual List<ProductType> GetAvailableProductTypes()
+        {
+            var result = new List<ProductType>();
+
+            var account = SelectedAccount;
+            var instrument = OrderEntryState.GetInstrument();
+            if (!Utils.SortAccordingToLeverage || account == null || account.RiskPlan == null || instrument == null)
+                return result;
+
+            // For options the result is the intersection of product types allowed for every leg; a
+            // multi-leg instrument with no legs yields nothing.
+            if (instrument.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.OPTIONS)
+            {
+                var instruments = (instrument as MultiLegInstrument).Legs;
+                if (instruments == null || instruments.Count == 0)
+                    return result;
+                var productTypes = RiskPlan.GetAvailableProductTypes(account, instruments[0]);
+                for (int i = 1; i < instruments.Count; i++)
+                {
+                    var container = RiskPlan.GetAvailableProductTypes(account, instruments[i]);
+                    for (int j = 0; j < productTypes.Count; j++)
+                    {
+                        if (!container.Contains(productTypes[j]))
+                            productTypes.RemoveAt(j--);
+                    }
+                }
+
+                result.AddRange(productTypes);
+            }
+            else
+                result.AddRange(RiskPlan.GetAvailableProductTypes(account, instrument));
+
+            return result;
+        }
+        protected virtual void UpdateInterface(DefaultValueUpdate updateToDefaultValue)
+        {
+            try
+            {
+                if (ComboBoxHelper.UiThreadControl.InvokeRequired)
+                {
+                    ComboBoxHelper.UiThreadControl.Invoke(new Action<DefaultValueUpdate>(UpdateInterface), updateToDefaultValue);
+                    return;
+                }
+                // A style-only update changes quantity display style and skips reading the control
+                // parameter table.
+                if ((updateToDefaultValue & DefaultValueUpdate.UPDATE_ONLY_STYLE) == DefaultValueUpdate.UPDATE_ONLY_STYLE)
+                {
+                    UpdateQuantityStyle(updateToDefaultValue, true);
+                    return;
+                }
+                var controlsParams = CreateParamSettings(OrderEntryState.GetAccountLogin(), OrderEntryState.GetInstrument(), OrderEntryState.GetOrderType(), OrderEntryState.GetProductType());
+                ApplyControlsParamsTable(controlsParams, updateToDefaultValue);
+            }
+            catch (Exception ex)
+            {
+                // Errors are logged asynchronously and not rethrown, so a failed refresh leaves
+                // the form in its previous state.
+                Utils.ErrorAsync($"OrderEntryBase::UpdateInterface() error: {ex.Message}");
+            }
+        }
+
+        protected virtual void UpdateIsAllowTS()
+        {
+            isAllowTS = IsTrailingStopAllowed(SelectedSymbol, SelectedAccount,
+                OrderEntryState?.GetProductType() ?? Utils.DefaultProductType);
+            // If trailing stop becomes disallowed for the new symbol, account or product type, the
+            // SL trailing flag is switched off so it cannot be sent.
+            if (_slTpPanel != null && _slTpPanel.IsSlTrailingStop && (!isAllowTS))
+                _slTpPanel.IsSlTrailingStop = false;
+        }
+
+        protected void ApplyQuantityParams(Dictionary<string, ControlParameter> controlsParams, DefaultValueUpdate updateToDefaultValue)
+        {
+            var instrument = SelectedSymbol;
+
+            // Starts from the table value; a valid quick lot or a stored point value replaces it.
+            double quantityValue = (double)controlsParams["Quantity"].CurrentValue;
+
+            // Если есть валидный текущий квик лот - записываем его в точку
+            if (lotsInput.IsLotStyle && lotsInput.Quantity.HasValue)
+                quantityValue = (double)lotsInput.Quantity.Value;
+            // В точке хранится кол-во в лотах, получаем кол-во в единицах и записываем в точку.
+            else if (lotsInput.QuantityPoint.HasValue)
+            {
+                // The point holds lots; when the account is not tradable in lots it is converted
+                // to units, for example 3 lots with lot size 100 gives 300.
+                quantityValue = (double)lotsInput.QuantityPoint.Value;
+                if (!IsAccountTradable)
+                    quantityValue *= SelectedSymbol.LotSize;
+            }
+
+            // In lot style, steps and limits come from the risk plan asset: the minimum change is
+            // both the step and the minimum, and the maximum is int.MaxValue.
+            if (lotsInput.IsLotStyle)
+            {
+                if (UsedRiskPlanCache != null)
+                {
+                    var asset = UsedRiskPlanCache.Asset;
+
+                    // заполняем контрол.
+                    decimal point = (decimal)asset.MinChange;
+
+                    // шаг стрелочек в количестве , которое перескок. обычно на кфд = lot size, для акций =1
+                    lotsInput.CountLots = asset.Point;
+
+                    // измнение значения при изменении стрелочками, число которых соответствует кол-ву Lots
+                    lotsInput.ChangeValue = point;
+
+                    // шаг ввода с клавиатуры
+                    lotsInput.Step = point;
+
+                    lotsInput.MinValue = point;
+
+                    // предел ввода
+                    lotsInput.MaxValue = int.MaxValue;
+                }
+            }
+            else
+            {
+                // иначе обновление кол-ва
+                lotsInput.CountLots = controlsParams["Quantity"].PointValue;
+                lotsInput.ChangeValue = controlsParams["Quantity"].ChangeValue;
+                lotsInput.Step = CalculateQuantityStep();
+
+                double currentQuantity = 0;
+                if (controlsParams.ContainsKey("Quantity"))
+                    currentQuantity = (double)controlsParams["Quantity"].CurrentValue;
+                // Asset limits are applied first and then replaced by the table limits when an
+                // instrument is selected.
+                lotsInput.UpdateAssetMinMax(instrument, (decimal)currentQuantity);
+                if (instrument != null)
+                {
+                    lotsInput.MinValue = controlsParams["Quantity"].MinValue;
+                    lotsInput.MaxValue = controlsParams["Quantity"].MaxValue;
+                }
+            }
+
+            // The quantity value is written only when an UPDATE_QUANTITY bit is set, so other
+            // refreshes keep what the user typed.
+            if ((updateToDefaultValue & DefaultValueUpdate.UPDATE_QUANTITY) == DefaultValueUpdate.UPDATE_QUANTITY)
+                AdvancedNumeric.SetNumericValue(lotsInput.GetNumericControl(), quantityValue);
+        }
+
+        protected virtual void ApplyControlsParamsTable(Dictionary<string, ControlParameter> controlsParams, DefaultValueUpdate updateToDefaultValue)
+        {
+            var instrument = SelectedSymbol;
+            bool disclosedQtyEnabled = controlsParams["DisclosedQty"].IsEnabled;
+
+            _disclosedQtyControls.Enabled = disclosedQtyEnabled;
+            _disclosedQtyControls.SetPointStep(controlsParams["Quantity"].PointValue);
+            _disclosedQtyControls.SetChangeStep(controlsParams["Quantity"].ChangeValue);
+            _disclosedQtyControls.SetStep(CalculateQuantityStep());
+            if (instrument != null)
+            {
+                _disclosedQtyControls.SetMinValue(controlsParams["Quantity"].MinValue);
+                _disclosedQtyControls.SetMaxValue(controlsParams["Quantity"].MaxValue);
+            }
+
+            if ((updateToDefaultValue & DefaultValueUpdate.UPDATE_QUANTITY) == DefaultValueUpdate.UPDATE_QUANTITY)
+                AdvancedNumeric.SetNumericValue(_disclosedQtyControls.Numeric, (double)controlsParams["Quantity"].CurrentValue);
+
+            if (_slTpPanel != null && _slTpPanel.IsAllowUpdateSLTP)
+                _slTpPanel.ApplyControlsParamsTable(controlsParams, _slTpPanel.GetSlTpHolder());
+
+            // Main quantity is applied after the disclosed quantity and SL/TP so recalculation
+            // below sees all updated limits.
+            ApplyQuantityParams(controlsParams, updateToDefaultValue);
+
+            RequestRecalculation(true);
+        }
+
+        /// <summary>
+        /// Returns -1 when caches or state are missing. Without an instrument the step is 1;
+        /// otherwise the lot step is multiplied by lot size for accounts not tradable in lots, for
+        /// example step 0.1 with lot size 100 gives 10.
+        /// </summary>
+        private decimal CalculateQuantityStep()
+        {
+            if (commandCache == null || commandCache.DCache == null || OrderEntryState == null)
+                return -1;
+
+            int lotSize;
+            decimal step;
+            if (OrderEntryState.GetInstrument() == null)
+                step = lotSize = 1;
+            else
+            {
+                step = PriceFormatter.GetLotStep(SelectedAccount, OrderEntryState.GetInstrument(), OrderEntryState.GetProductType());
+                lotSize = OrderEntryState.GetInstrument().LotSize;
+            }
+
+            if (!IsAccountTradable) // передается в едиинах, умножаем на лот
+                step *= lotSize;
+
+            return step;
+        }
+        protected virtual ValidationResult ProcessIsTrading()
+        {
+            return CheckOrderAllowed(SelectedSymbol, new List<Account> { SelectedAccount });
+        }
+
+        /// <summary>
+        /// Получение настроек с формы ввода
+        /// </summary>
+        protected virtual void GetDataFromForm()
+        {
+            try
+            {
+                var instrument = SelectedSymbol;
+                OrderEntryState.SetInstrument(instrument);
+
+                // Amount is reset so only the quantity set below defines order size.
+                OrderEntryState.SetAmount(0);
+                double quantityBase = (double)lotsInput.CurrentQuantity;
+                double quantityMarket = (double)_disclosedQtyControls.GetValue();
+
+                // если квантити контрол показывает не единицы а лоты , то конвертируем лоты в ед.
+                if (!IsAccountTradable)
+                {
+                    // Units are converted back to lots for accounts not tradable in lots, for
+                    // example 300 units with lot size 100 gives 3; a lot-style main quantity is
+                    // already in lots and is not divided.
+                    if (!lotsInput.IsLotStyle)
+                        quantityBase /= instrument.LotSize;
+                    quantityMarket /= instrument.LotSize;
+                }
+
+                OrderEntryState.SetQuantity(quantityBase);
+
+                if (lotsInput != null) 
+                    OrderEntryState.SetQuickLot(lotsInput.IsQuickLot);
+                // Pending click updates on the quantity input are stopped after its value has been
+                // read.
+                lotsInput.KillClickUpdates();
+
+                OrderEntryState.SetDisclosedQuantity(quantityMarket);
+
+                OrderEntryState.SetPrice(advancedOrderType.GetPrice(OrderTypeAdvancedParams));
+                OrderEntryState.SetStopPrice(OrderParams.GetPrice(advancedParamList, "StopPrice"));
+
+
+                // Trailing offset is set only for trailing stop orders and cleared otherwise, so a
+                // previous order's offset cannot leak.
+                if (advancedOrderType.GetOrderType() == TrailingStopOrderType)
+                {
+                    OrderEntryState.SetTrailingOffset((double?)Utils.GetControlPointParamCurrentValue(instrument, SelectedAccount, Operation, (decimal)OrderEntryState.GetTrailingDistance(), true));
+                }
+                else
+                    OrderEntryState.SetTrailingOffset(null);
+
+                // Spread Initialization
+                PropertyItem np = PropertyItem.FindProperty(advancedParamList, "controls.SpreadControl.Spread");
+                if (np != null)
+                {
+                    var type = (ManualSpread.SpreadType)(int)np.GetValue();
+                    var measure = default(ManualSpread.SpreadMeasure);
+                    double value = 0;
+
+                    np = PropertyItem.FindProperty(advancedParamList, "controls.SpreadControl.SpreadValue");
+                    // The spread value is read as a value and measure pair; if missing, value
+                    // stays 0 with the default measure.
+                    if (np != null && np.GetValue() is object[])
+                    {
+                        value = (double)((object[])np.GetValue())[0];
+                        measure = (ManualSpread.SpreadMeasure)(int)((object[])np.GetValue())[1];
+                    }
+                    OrderEntryState.SetSpread(new ManualSpread(type, measure, value));
+                }
+
+
+                np = PropertyItem.FindProperty(advancedParamList, "panel.newOrderEntry.Counterparty");
+                // A hidden counterparty or broker field is sent as null so the default is filled
+                // in.
+                if (np != null && np.GetTitleKey() != "property.hidden")
+                {
+                    OrderEntryState.SetCounterparty(np.GetValue()?.ToString());
+                }
+                else
+                {
+                    OrderEntryState.SetCounterparty(null);//null для заполнения default counterappty
+                }
+
+                np = PropertyItem.FindProperty(advancedParamList, "panel.newOrderEntry.ReceivedBy");
+                if (np != null && np.GetTitleKey() != "property.hidden")
+                {
+                    if (np.GetValue() is int id)
+                        OrderEntryState.SetReceivedBy(id);
+                    else
+                        OrderEntryState.SetReceivedBy(null);//null для заполнения default broker
+                }
+                else
+                    OrderEntryState.SetReceivedBy(null);//null для заполнения default broker
+
+                np = PropertyItem.FindProperty(advancedParamList, "controls.Manual.Comment");
+                if (np?.GetValue() != null)
+                    OrderEntryState.SetComment(np.GetValue().ToString());
+                // With no Tif selected, Day is used.
+                Duration = _tifCombo.SelectedItem != null ? (int)((Utils.ComboItem)_tifCombo.SelectedItem).value : TifDay;
+
+                if (advancedOrderType != null)
+                    OrderEntryState.SetOrderType(advancedOrderType.GetOrderType());
+
+                // For AON orders the price entered on the form is replaced by the current quote
+                // price for the operation side.
+                if (OrderEntryState.GetOrderType() == AonOrderType)
+                    OrderEntryState.SetPrice(OrderBuilder.GetPrice(OrderEntryState.GetInstrument(),
+                        Operation,
+                        SelectedAccount,
+                        QuoteValid.ASK_BID_SIZE));
+                if (_slTpPanel != null)
+                    OrderEntryState.SetSlTp(_slTpPanel.GetSlTpHolder());
+
+                OrderEntryState.SetAdvancedParams(advancedParamList);
+                OrderEntryState.SetSlTpOffset(SlTpOffset);
+                OrderEntryState.SetTag(_tagTextBox.Text);
+
+                if (CanTradeOtherSymbol)
+                    OrderEntryState.SetNotifyWhenTradable(new bool?(_notifyTool.IsEnabled));
+                else
+                    OrderEntryState.SetNotifyWhenTradable(null);
+            }
+            catch (Exception exh)
+            {
+                // Any failure is logged and swallowed, so OrderEntryState may be left partly
+                // filled.
+                Utils.ErrorAsync(exh);
+            }
+        }
+
+        #region ------------------ ADDITIONAL METHODS ----------------
+        /// <summary>
+        /// Позволяет переопределить значения настроек расширенной панели
+        /// </summary>
+        protected virtual AdvancedPanelSettings GetAdvancedPanelSettings() 
+            => new AdvancedPanelSettings
+        {
+            LeftControlWidth = 0,
+            LeftControlHeight = 200,
+            RowHeight = 21,
+            RightControlWidth = LeftControlWidth,
+            BannerWidth = LeftControlWidth,
+            ShowBanner = false,
+            Market = true
+        };
+
+        /// <summary>
+        /// Перезапись OnHandleCreated с добавлением в него инициализации контролов в потоке.
+        /// </summary>
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            // Controls are laid out once the handle exists; errors here are ignored on purpose, as
+            // the comment above explains.
+            base.OnHandleCreated(e);
+            try
+            {
+                UpdateControls();
+            }
+            // Если ошибка, то она проявиться в нужном месте в нормальном режиме работы приложения. 
+            // Поэтому, игнорируем.
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Перезапись OnResize с добавлением в него заморозки перерисовки панели OnResize.
+        /// Нужно для того, что бы избежать подергивания контролов при OnResize.
+        /// </summary>
+        /// <param name="e"></param>
+        protected override void OnResize(EventArgs e)
+        {
+            // Layout is suspended around the resize so controls and the care button move in a
+            // single pass.
+            this.SuspendLayout();
+            base.OnResize(e);
+            UpdateControls();
+            ArrangeCareButton();
+            this.ResumeLayout(true);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            // Quote listener is removed first so no quote reaches the control while it is being
+            // torn down.
+            Unsubscribe();
+            if (CancelRequestObject != null)
+            {
+                CancelRequestObject.RemoveRefreshHandler(RefreshControlsSafely);
+                CancelRequestObject = null;
+            }
+            if (_tifCombo != null)
+            {
+                _tifCombo.OnSameItemSelected -= tiffButtonList_OnSameItemSelected;
+            }
+            // The handler is only attached after initialization, so it is only removed then.
+            if (IsInitialized)
+                PlaceOrderRequested -= OnOrderParametersConfirmed;
+            // Global session and cache handlers must be detached, otherwise the shared caches keep
+            // this disposed control alive and keep calling it.
+            Core2.AppContext.AppSession().AccountData.InstrumentsCache().OnUpdateInstrumentEvent -= OnInstrumentUpdated;
+            Core2.AppContext.AppSession().AccountData.RemoveDataChangedHandler(OnDataChanged);
+
+            if (commandCache != null && commandCache.GetDataCaches() != null)
+            {
+                foreach (DataCache cache in commandCache.GetDataCaches())
+                {
+                    cache.RemoveRiskPlanHandler(OnRiskPlanChanged);
+                    cache.RemoveAccountHandler(OnAccountUpdated);
+                }
+            }
+
+            if (spread_Greeks_Urls != null)
+                spread_Greeks_Urls.Dispose();
+            if (_slTpPanel != null)
+            {
+                _slTpPanel.OrderParamsChanged -= RaiseUpdateOrderParams;
+                _slTpPanel.Dispose();
+                _slTpPanel = null;
+            }
+            if (lotsInput != null)
+            {
+                lotsInput.ValueChanged -= OnSubmitStateChanged;
+                lotsInput.Dispose();
+                lotsInput = null;
+            }
+            if (_counterpartyInfo != null)
+                _counterpartyInfo.OnRefreshOe -= OnRefreshRequested;
+            if (disposing && components != null)
+                components.Dispose();
+
+            roundingLotsProvider?.Dispose();
+            roundingLotsProvider = null;
+
+            // Cleared before the state handlers are removed; CalculateQuantityStep returns -1 once
+            // it is null.
+            commandCache = null;
+
+            if (OrderEntryState != null)
+            {
+                OrderEntryState.RemoveConfirmHandler(ConfirmOrderForAccounts);
+                OrderEntryState.RemoveOrderValidator(OrderTypeFilter.CheckOrder);
+                OrderEntryState.RemoveBlockedHandler(SetControlsBlocked);
+            }
+
+            if (_settingsSource != null)
+            {
+                _settingsSource.GetNotifier().RemoveRefreshHandler(ResetInterface);
+                _settingsSource = null;
+            }
+
+            // Detached from the main form tick so pending updates are not flushed into a disposed
+            // control.
+            MainForm.Instance.GuiTick1 -= FlushPendingUpdates;
+
+            base.Dispose(disposing);
+        }
+
+        #endregion
+
+
+        protected virtual void InitializeSLTPControl(SltpMode mode)
+        {
+            this._slTpPanel = new SlTpControl(mode);
+            _slTpPanel.Operation = this.Operation;
+            _slTpPanel.OrderParamsChanged += RaiseUpdateOrderParams;
+            _slTpPanel.RefreshControlsOnParentControl = UpdateControls;
+            Controls.Add(_slTpPanel);
+        }
+
+        protected void RefreshProductTypes()
+        {
+
+            // Rebuilding is queued on the UI thread without waiting for it.
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action(RefreshProductTypes));
+                return;
+            }
+            _productTypeComboBox.Items.Clear();
+            var prodTypes = GetAvailableProductTypes();
+
+            // With no product types, or only NONE, the combo stays empty and the state takes the
+            // default product type.
+            if (prodTypes.Count == 0 || (prodTypes.Count == 1 && prodTypes[0] == ProductType.NONE))
+            {
+                OrderEntryState.SetProductType(InstrumentFormatter.GetDefaultProductType(OrderEntryState.GetInstrument(), SelectedAccount));
+                this.UpdateControls();
+                return;
+            }
+            foreach (var pT in prodTypes)
+                _productTypeComboBox.Items.Add(new Utils.ComboItem(InstrumentFormatter.GetProductTypeName(OrderEntryState.GetInstrument(), pT), pT));
+            // A single product type is shown but locked; with several the default is preselected
+            // and can be changed.
+            if (prodTypes.Count == 1)
+            {
+                _productTypeComboBox.Enabled = false;
+                ComboBoxHelper.SelectValue(_productTypeComboBox, prodTypes[0]);
+            }
+            else
+            {
+                _productTypeComboBox.Enabled = true;
+                ComboBoxHelper.SelectValue(_productTypeComboBox, InstrumentFormatter.GetDefaultProductType(OrderEntryState.GetInstrument(), SelectedAccount));
+            }
+            RaiseUpdateOrderParams();
+            this.UpdateControls();
+
+        }
+
+        protected virtual void PopulateLeverages()
+        {
+            if (InvokeRequired)
+            {
+                // Queued on the UI thread without waiting, as in RefreshProductTypes.
+                BeginInvoke(new Action(PopulateLeverages));
+                return;
+            }
+
+            leverageComboBox.PopulateKeys(AvailableLeverages);
+
+            RaiseUpdateOrderParams();
+
+            this.UpdateControls();
+        }
+    }
+}

@@ -1,0 +1,565 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using App.Panels;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using Controls2;
+using Core2;
+using InstrumentLimits;
+using Instruments2;
+using Interfaces;
+using OffsetMode;
+using Resources;
+using TableItems;
+
+namespace OrderEntry
+{
+    /// <summary> Order entry form</summary>
+    [ScreenName("AdvancedOE")]
+    public partial class AdvancedOrderEntry : UserControl, IQuoteListener, UpdatablePanel, IInstrumentSettable, IAccountSettable, ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost, IPropertyProvider, CellBase, ChartSymbol
+    {
+
+        /// <summary>
+        /// Initializes quantity, price and stop price controls
+        /// </summary>
+        protected Dictionary<string, ControlParameter> CreateParamSettings(string Account, GAIB Instrument, int OrderType, ProductType productType)
+        {
+            Dictionary<string, ControlParameter> numericConfig = new Dictionary<string, ControlParameter>();
+            numericConfig.Add("Quantity", new ControlParameter());
+            numericConfig.Add("Price", new ControlParameter());
+            numericConfig.Add("StopPrice", new ControlParameter());
+            numericConfig.Add("DisclosedQty", new ControlParameter());
+
+            // A non-positive order type leaves every control at its default visibility; the limits
+            // below are still filled in whenever an instrument is given.
+            if (OrderType > 0)
+            {
+                numericConfig["Quantity"].visible = true;
+
+                // Price also shows when the current order type is 10034 and the order type is
+                // pegged to a price limit.
+                numericConfig["Price"].visible = AppTitles.IsPriceVisible(OrderType) || (OrderEntryState.GetOrderTypeId() == 10034 && AppTitles.IsPeggedToPriceLimit(OrderType));
+                numericConfig["StopPrice"].visible = AppTitles.IsStopPriceVisible(OrderType);
+                numericConfig["DisclosedQty"].visible = AccountFilterEvaluator.IsDisclosedVisibleByOrderType(OrderType, Duration, Instrument);
+
+            }
+            if (Instrument != null)
+            {
+                InstrumentDefaults instrumentLimits = Core2.AppContext.AppSession().GetServices().GetInstrumentDefaultsProvider().GetDefaults(Instrument);
+                Account account = cacheAccessor.GetCache().getAccount(Account);
+
+                // The cast truncates any fractional lot size.
+                int lotsize = (int)Instrument.LotSize;
+                // Order type 10070 uses the default formatter precision instead of the
+                // instrument's precision.
+                int precision = OrderType != 10070 ? Instrument.getPrecision() : InstrumentFormatter.DefaultPrecision;
+                decimal decimalInc = (decimal)Instrument.MinDelta;
+                decimal priceInc = instrumentLimits == null ? Instrument.getInstrumentTypeSettings().PriceIncKoef : (decimal)instrumentLimits.GetPriceInc();
+                // For order type 10034, precision and the price step are overwritten with
+                // market-price decimals, replacing the values computed above.
+                if (OrderType == 10034)
+                {
+                    Utils.GetMarketPriceDecimals(Instrument, out precision, out decimalInc, OrderType == 10034, -1, -1, -1, -1, -1, -1, null);
+                }
+                var instumtn = Instrument.getInstrumentTypeSettings();
+
+                double spread = 0;
+                var lastQuote = Instrument.GetLastQuote(OrderType);
+                if (lastQuote != null)
+                {
+
+                    spread = lastQuote.BidSpread(account, Instrument, true);
+
+                }
+                else
+                {
+                    // The time of the first attempt without a quote is recorded here; the
+                    // quote-dependent values below fall back to zero.
+                    noQuoteTimestamp = DateTime.UtcNow;
+                }
+
+                if (double.IsNaN(spread))
+                {
+                    spread = 0;
+                }
+
+                // A missing quote or a NaN spread both end up as zero here, so either one sets
+                // noQuote.
+                noQuote = spread == 0;
+
+
+                decimal min = (decimal)PriceFormatter.GetMinAmount(Instrument, account, productType);
+                decimal max = (decimal)PriceFormatter.GetMaxAmount(Instrument, account, productType);
+                int decimalPlace = PriceFormatter.GetQuantityDecimals(Instrument, IsAccountTradable, productType, account);
+
+                double price = (double)min;
+
+                if (instrumentLimits != null)
+                {
+                    // Picks the smallest enabled limit elevation that is not below the minimum
+                    // amount; with no such limit the minimum amount itself is used. For example,
+                    // min 100 and enabled elevations 50, 150 and 300 give 150.
+                    price = instrumentLimits.GetLimits().Where(l => l.IsEnabled() && l.getElevationValue() >= (double)min).Select(l => l.getElevationValue()).DefaultIfEmpty((double)min).Min();
+                }
+
+                decimal qtyInc = PriceFormatter.GetQuantityIncrement(SelectedAccount, Instrument, productType);
+                // With instrument defaults, their quantity increment multiplies the
+                // account/product increment from the line above. Without them, that value is
+                // replaced by the constant increment times the type settings' QtyInc, or times 1
+                // when the type settings are null.
+                qtyInc = instrumentLimits == null ? (decimal)PriceFormatter.getQuantityConstIncrement(Instrument, productType, SelectedAccount) * (Instrument.getInstrumentTypeSettings() != null ? Instrument.getInstrumentTypeSettings().QtyInc : 1) : (decimal)instrumentLimits.GetQtyInc() * qtyInc;
+
+                // Rounding to the quantity increment can land below the minimum, so the result is
+                // clamped back to min right after.
+                price = AdvancedNumeric.RoundTo(price, (double)qtyInc);
+                if (price < (double)min)
+                {
+                    price = (double)min;
+                }
+
+                // For a non-tradable account, min, max, default quantity and step are all scaled
+                // by the lot size together so they stay consistent. For example, a step of 0.5
+                // with lot size 100 becomes 50.
+                if (!IsAccountTradable)
+                {
+                    min = min * lotsize;
+                    max = max * lotsize;
+
+                    price = price * lotsize;
+                    qtyInc = qtyInc * lotsize;
+                }
+
+                numericConfig["Price"].precision = precision;
+                numericConfig["StopPrice"].precision = precision;
+                numericConfig["Quantity"].precision = decimalPlace;
+                numericConfig["Price"].maxIncrement = decimalInc;
+                numericConfig["StopPrice"].maxIncrement = decimalInc;
+
+                numericConfig["Price"].priceIncKoef = priceInc;
+                numericConfig["StopPrice"].priceIncKoef = priceInc;
+
+                numericConfig["Quantity"].maxIncrement = qtyInc;
+                numericConfig["Quantity"].minAmount = min;
+                numericConfig["Quantity"].maxAmount = max;
+                numericConfig["Price"].noQoute = (decimal)spread;
+                numericConfig["StopPrice"].noQoute = (decimal)spread;
+
+                // The Quantity entry's noQoute field carries the computed default quantity, not a
+                // spread.
+                numericConfig["Quantity"].noQoute = (decimal)price;
+            }
+            return numericConfig;
+        }
+
+        /// <summary>
+        /// Places the advanced parameter section and sets the widths of its controls.
+        /// </summary>
+        /// <param name="leftControlWidth">width of property naming</param>
+        /// <param name="rightControlWidth">width of property value</param>
+        /// <param name="controlHeight"></param>
+        /// <param name="HSeparator">padding between controls</param>
+        /// <param name="leftBorder">border from left</param>
+        /// <param name="curY">Y position of last control in account prop section</param>
+        protected void ArrangeParamControls(int leftControlWidth, int rightControlWidth,
+                int controlHeight, int HSeparator, int leftBorder, ref int curY)
+        {
+            /*  Calcs the size of the section */
+            if (advancedParamList != null && advancedParamList.Count > 0 && OrderParams.AmountOfRows(advancedParamList) > 0)
+            {
+                // The section height is rows times (control height + separator). For example, 3
+                // rows with height 20 and separator 4 give 72.
+                int layHeight = OrderParams.AmountOfRows(advancedParamList) * (controlHeight + HSeparator);
+                ((Control)advancedControlsPanel).Bounds = new Rectangle(leftBorder, curY, leftControlWidth + rightControlWidth,
+                    layHeight);
+
+                foreach (Control control in advancedControlsPanel.GetControls())
+                {
+                    if (control is AdvancedLabel)
+                    {
+                        control.Width = leftControlWidth;
+                    }
+                    else if (control is Controls2.AdvancedButton)
+                    {
+                        // Buttons span the whole panel width, while labels and value editors split
+                        // it into left and right columns.
+                        control.Width = ((Control)advancedControlsPanel).Width;
+                    }
+                    else
+                    {
+                        control.Width = rightControlWidth;
+                    }
+                }
+
+                /* in order not to overlap the dynamically added sections */
+                curY += layHeight;
+
+                ((Control)advancedControlsPanel).Visible = true;
+            }
+            else
+                ((Control)advancedControlsPanel).Visible = false;
+        }
+
+        /// <summary>
+        /// Validates data, that user is inputed.
+        /// </summary>
+        protected ValidationResult CheckOrderAllowed(GAIB symb, List<Account> accs)
+        {
+            // Checks run in order, and each one runs only while the earlier ones still allow the
+            // order, so the first failure's message is the one reported.
+            ValidationResult isAllowedResponce = AccountFilterEvaluator.CheckSubscription(accs);
+
+            if (isAllowedResponce.IsAllowed && advancedOrderType == null)
+            {
+                isAllowedResponce = ValidationResult.CreateIsAllowedResponse(Localizer.GetString("NoAllowedResponse.NotSelectedOrderType"));
+            }
+
+            if (isAllowedResponce.IsAllowed)
+            {
+                var value = ReceivedBy;
+                if (value.HasValue)
+                {
+                    isAllowedResponce = AccountFilterEvaluator.CheckReceivedBy(value.Value);
+                }
+            }
+
+            // The counterparty check only applies while the quantity is locked.
+            if (isAllowedResponce.IsAllowed && IsQuantityLocked)
+            {
+                var prop = PropertyItem.FindByName(advancedParamList, "panel.newOrderEntry.Counterparty");
+                if (prop != null)
+                {
+                    isAllowedResponce = AccountFilterEvaluator.CheckCounterparty(prop.GetValue()?.ToString(), prop.isMandatory);
+                }
+            }
+
+            if (isAllowedResponce.IsAllowed)
+            {
+                int orderTypeId = OrderEntryState.GetOrderTypeId();
+                AccountFilter info = new AccountFilter(accs, symb, orderTypeId, OrderEntryState.GetOrderCategory());
+                info.SetTIFRules(Duration);
+                info.SetStopLossEnabled(IsStopLossEnabled);
+                info.SetTrailingStopEnabled(IsTrailingStopEnabled);
+                info.SetBasket(orderBasket);
+                info.SetTakeProfitEnabled(IsTakeProfitEnabled);
+                // This result replaces any earlier result, but it is only reached when those
+                // earlier checks allowed the order.
+                isAllowedResponce = AccountFilterEvaluator.AllowedResponseOnGeneral(info);
+                // A non-empty SL/TP error overrides the general result even when that result
+                // allowed the order.
+                string tpslErrorMessage = sltpPanel.CheckSLTPOrderParams();
+                if (!string.IsNullOrEmpty(tpslErrorMessage))
+                {
+                    isAllowedResponce = ValidationResult.CreateIsAllowedResponse(tpslErrorMessage);
+                }
+            }
+
+            if (isAllowedResponce.IsAllowed && lotsInput != null && lotsInput.IsActive)
+            {
+                double actualQuantity = GetPositionSize();
+                isAllowedResponce = lotsInput.ValidateQuantity(actualQuantity);
+            }
+
+            if (isAllowedResponce.IsAllowed)
+            {
+                var comment = PropertyItem.FindByName(advancedParamList, "controls.Manual.Comment");
+                if (comment != null)
+                {
+                    AdvancedTextBox commentCtrl = FindControlForParam(comment) as AdvancedTextBox;
+                    if (commentCtrl != null && commentCtrl.State == AdvancedTextBoxState.Error)
+                    {
+                        isAllowedResponce = ValidationResult.CreateIsAllowedResponse(commentCtrl.ErrorStateLabel);
+                    }
+                }
+            }
+
+            // The panel buttons are enabled or disabled from the final result every time
+            // validation runs.
+            ApplyAllowedState(isAllowedResponce);
+            return isAllowedResponce;
+        }
+
+        protected void ApplyAllowedState(ValidationResult isAllowedResponce)
+        {
+            if (isAllowedResponce == null)
+                return;
+
+            panelButtons.SetEnabilityByIsAllowed(isAllowedResponce.IsAllowed, isAllowedResponce.GetMessage());
+
+            sltpPanel?.ProcessCustomErrors();
+        }
+
+        /// <summary>
+        /// Creates (if not exists)list, that contains properties regarding to specified order type. 
+        /// </summary>
+        /// <param name="orderType"></param>
+        protected void CacheOrderTypeParams(int orderType)
+        {
+            if (advancedParamList == null)
+                return;
+
+            // The existing list is cleared in place rather than replaced, so anything still
+            // holding it sees the new contents.
+            if (storedOrderTypeProperties.ContainsKey(orderType))
+                storedOrderTypeProperties[orderType].Clear();
+            else
+                storedOrderTypeProperties[orderType] = new ArrayList();
+
+            /* remember */
+            for (int i = 0; i < advancedParamList.Count; i++)
+            {
+                // Hidden parameters are not remembered.
+                if ((advancedParamList[i] as PropertyItem).mode != ParamMode.Hide)
+                    storedOrderTypeProperties[orderType].Add(advancedParamList[i]);
+            }
+        }
+
+        protected void RefreshPropertyValues(int orderType, ArrayList actualProps)
+        {
+            // When the account or symbol has changed since the last pass, multi-instrument
+            // properties are not restored.
+            bool onlyMultiInstrumentProps = LatestAccount != SelectedAccount || LatestSymb != SelectedSymbol;
+            if (advancedParamList == null || storedOrderTypeProperties == null ||
+                    !storedOrderTypeProperties.ContainsKey(orderType) ||
+                (storedOrderTypeProperties[orderType] == null))
+                return;
+
+            // Account properties are skipped only while processing account props with a
+            // non-standard saved layout.
+            bool processAccountPros = IsProcessAccountProps && customSaveLayoutLabel != Utils.StandardLayoutLabel;
+            ArrayList storedProps = storedOrderTypeProperties[orderType];
+            for (int i = 0; i < storedProps.Count; i++)
+            {
+                PropertyItem storedProp = storedProps[i] as PropertyItem;
+
+                // The skip conditions are checked before matching by name, so a skipped property
+                // keeps its current value in the actual list.
+                if ((storedProp.mode.HasFlag(ParamMode.MultiInstrument) && onlyMultiInstrumentProps) || (storedProp.mode.HasFlag(ParamMode.AccountProps) && processAccountPros))
+                    continue;
+
+                PropertyItem actualProp = PropertyItem.FindByName(actualProps, storedProp.GetName());
+                if (actualProp != null)
+                {
+                    // The model value is set first and the matching editor is then synced to it; a
+                    // property with no editor gets only the model value.
+                    actualProp.SetValue(storedProp.GetValue());
+                    AdvancedLayoutHelper.SetMainControlValue(actualProp, FindControlForParam(actualProp));
+                }
+            }
+        }
+
+        protected void RaiseUpdateOrderParams()
+        {
+            OnUpdateOrderParams?.Invoke();
+        }
+
+        protected void ApplyOperation()
+        {
+            if (sltpPanel != null)
+                sltpPanel.Operation = Operation;
+        }
+
+        protected void SetLoadingState(bool isLoading)
+        {
+            if (loadingController != null)
+            {
+                if (isLoading)
+                    loadingController.ShowLoadingControl();
+                else
+                    loadingController.HideLoadingControl();
+            }
+        }
+
+        protected void RefreshAccountSymbolState()
+        {
+            operationAssetBalance = GetAssetBalanceForOperation(SelectedAccount, SelectedSymbol, Operation);
+            accountAssetBalance = GetAssetBalanceForAccount(SelectedAccount, SelectedSymbol);
+            RequestRecalculation(true);
+
+            CommitAndHideEditor();
+            if (sltpPanel != null)
+                sltpPanel.AssetBalance = operationAssetBalance;
+            if (lotsInput != null)
+                lotsInput.AssetBalance = operationAssetBalance;
+        }
+
+        protected Control FindControlForParam(PropertyItem prop)
+        {
+            if (prop == null)
+                return null;
+
+            // Editors are matched by the parameter name stored in their AutoRowLayout tag; the
+            // first match wins.
+            for (int i = 0; i < advancedControlsPanel.GetControls().Count; i++)
+            {
+                if (advancedControlsPanel.GetControls()[i].Tag is AutoRowLayout &&
+                   ((AutoRowLayout)advancedControlsPanel.GetControls()[i].Tag).panelData.GetName() == prop.GetName())
+                {
+                    return advancedControlsPanel.GetControls()[i];
+                }
+            }
+            return null;
+        }
+
+        protected ParamDescriptor GetParamDescriptor(string parameter, int orderTypeId)
+        {
+            switch (parameter)
+            {
+                case "StopPrice":
+                    return new ParamDescriptor("STP", 32, 2);
+
+                case "Price":
+
+                    // Order type 10070 labels the price "MNL" with a wider field than the "LMT"
+                    // used by other types.
+                    if (orderTypeId == 10070)
+                        return new ParamDescriptor("MNL", 35, 2);
+                    else
+                        return new ParamDescriptor("LMT", 32, 2);
+
+                case "Tr. Stop Price":
+                    return new ParamDescriptor("Offset", 45, 2);
+
+                default:
+                    return null;
+            }
+        }
+
+        protected void UpdateDependentParams(PropertyItem prop)
+        {
+            OrderParams fisher = advancedOrderType;
+            if (fisher == null)
+                return;
+
+            ArrayList layoutProps = null;
+            // The order type returns the properties it changed as a side effect of prop; their
+            // editors are refreshed before prop itself is applied.
+            layoutProps = fisher.RaisePropsProcess(prop, advancedParamList, OrderTypeAdvancedParams);
+
+            for (int i = 0; i < layoutProps.Count; i++)
+            {
+                AdvancedLayoutHelper.SetMainControlValue((PropertyItem)layoutProps[i], FindControlForParam((PropertyItem)layoutProps[i]));
+            }
+
+            ApplyPropertyValue(prop);
+        }
+
+        /// <summary>
+        /// Checks the disclosed value and updates the error state and tooltip of its box.
+        /// </summary>
+        protected void UpdateDisclosedValidation()
+        {
+            decimal? minRatio = InstrumentFormatter.GetMinDisclosedRatio(SelectedSymbol);
+            string message = null;
+            // Below the minimum ratio times the stop-loss value, the message shows that bound
+            // rounded up to the box's increment. For example, ratio 0.1, value 1000 and increment
+            // 30 give 100/30 = 3.33, ceiling 4, shown as 120.
+            if (minRatio.HasValue && TakeProfitValue < minRatio.Value * StopLossValue)
+            {
+                decimal increment = disclosedBox.GetIncrement();
+                double minValue = 0;
+                // A zero increment would divide by zero, so the message shows 0 instead.
+                if (increment != 0)
+                    minValue = Math.Ceiling((double)(minRatio.Value * StopLossValue / increment)) * (double)increment;
+                message = Localizer.GetString("panel.newOrderEntry.disclosedPanel.ValueLess", new string[] { minValue.ToString() }, null);
+            }
+            else if (TakeProfitValue > StopLossValue)
+            {
+                message = Localizer.GetString("panel.newOrderEntry.disclosedPanel.ValueMore", new string[] { StopLossValue.ToString() }, null);
+            }
+
+            if (message != null)
+            {
+                disclosedBox.Validator.SetCustomError(message);
+                if (lotsInput.IsShown)
+                    lotsInput.Refresh();
+            }
+            else
+            {
+                message = Localizer.GetString("panel.newOrderEntry.disclosedPanel.descr");
+                disclosedBox.Validator.RemoveCustomError();
+                // The box is not repainted while the user is editing it, so typing is not
+                // disturbed.
+                if (!disclosedBox.IsEditing())
+                    ((Control)disclosedBox).Refresh();
+            }
+            // The tooltip always shows either the error text or the normal description.
+            TooltipManager.GetInstance().SetToolTip((Control)disclosedBox, message, false, false);
+        }
+
+        public virtual void Populate()
+        {
+            // Nothing is populated until account data has loaded.
+            if (!Core2.AppContext.AppSession().AccountData.IsLoaded())
+                return;
+
+            SetLoadingState(false);
+            PopulateAccounts();
+            PopulatePowerOfAttorneyCombo(powerOfAttorneyCombo, SelectedAccount);
+            infoPanel?.Populate();
+        }
+
+        public virtual void Reinitilize()
+        {
+        }
+
+        public virtual void Tick()
+        {
+            if (pendingQuote != null)
+            {
+                // Only the latest quote stored since the last tick is applied, and it is cleared
+                // so it is not applied twice.
+                newQuoteAction(pendingQuote);
+                pendingQuote = null;
+            }
+            if (sltpPanel != null)
+                sltpPanel.Tick();
+            if (lotsInput != null && lotsInput.IsActive)
+                RecalculatePositionSize();
+            UpdateDisclosedValidation();
+            ProcessIsTrading();
+            if (orderTypesDirty)
+            {
+                orderTypesDirty = false;
+                // A failure while refreshing order types is logged rather than thrown, so the tick
+                // still finishes; the dirty flag was already cleared, so the refresh is not
+                // retried unless it is set again.
+                try
+                {
+                    RefreshOrderTypes();
+                }
+                catch (Exception ex)
+                {
+                    Utils.LogException(ex);
+                }
+                // Trading state is evaluated again because the order types have just been
+                // refreshed.
+                ProcessIsTrading();
+            }
+        }
+
+        public virtual void UpdateGraphics()
+        {
+            if (infoPanel != null)
+                infoPanel.UpdateGraphics();
+        }
+
+        public virtual void UpdateLots(bool showLots)
+        {
+            // Account properties are processed only during this update; the flag is reset and the
+            // layout label set back to standard at the end.
+            IsProcessAccountProps = true;
+            UpdateControls();
+            InitializeMarginInfoControlState();
+            UpdateInterface(DefaultValueUpdate.All);
+            Localize();
+            IsProcessAccountProps = false;
+            customSaveLayoutLabel = Utils.StandardLayoutLabel;
+        }
+    }
+}

@@ -1,0 +1,716 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using AccountLookup;
+using App.Panels;
+using Bindings2;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using Controls2;
+using Instruments2;
+using OffsetMode;
+using OrderEntry2;
+using QuantityEnums;
+using Resources;
+using TableItems;
+using LorbeVik.Cache.Instruments;
+using UiCommon;
+
+namespace OrderEntry
+{
+	[ScreenName("AdvancedOE")]
+	public partial class AdvancedOrderEntry : UserControl, IQuoteListener, ISettingsPanel, IXmlSettingsProvider, IAccountPanel, ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost, IPropertyProvider, CellBase, ChartSymbol
+	{
+		#region IPropertyProvider Members
+
+		public virtual ArrayList Properties
+		{
+			get
+			{
+				ArrayList    result = new ArrayList();
+				try
+				{
+					result.Add(new PropertyItem("Symbol", (object)((symbolSelector != null) && (symbolSelector.SelectedInstrument != null) ? InstrumentFormatter.Format(symbolSelector.SelectedInstrument) : ""), 3, "property.hidden"));
+					result.Add(new PropertyItem("Account", (object)(com.TalnoNor.Trading.cache.Account.GetAccountsNames(AccountList.SelectedItems)), 3, "property.hidden"));
+					if (vwapPanel != null)
+						result.Add(new PropertyItem("vwapPanelVisible", (object)vwapPanel.VwapPanelVisible, 4, "property.hidden"));
+					if (lotsInput.ParamsList != null)
+						result.AddRange(lotsInput.ParamsList);
+
+					return result;
+				}
+				catch (Exception e)
+				{
+					Utils.handleException(e, "NewStyleOrderEntryPanel::Properties");
+				}
+				return result;
+			}
+		}
+
+		public virtual void callBack(ArrayList properties)
+		{
+			try
+			{
+				PropertyItem tmp = PropertyItem.GetParameter(properties, "Account");
+				if ((tmp != null) && ((tmp.GetValue() is string) && (AccountList != null)))
+				{
+					string    value = (string)tmp.GetValue();
+					com.TalnoNor.Trading.cache.Account account = accountSource.GetAccountManager().FindAccount(value);
+					if (account != null)
+					{
+						AccountList.SelectedItems = account.ToList();
+					}
+				}
+				if (vwapPanel != null)
+				{
+					tmp = PropertyItem.GetParameter(properties, "vwapPanelVisible");
+					if ((tmp != null) && (tmp.GetValue() is bool))
+					{
+						vwapPanel.VwapPanelVisible = (bool)tmp.GetValue();
+					}
+				}
+				tmp = PropertyItem.GetParameter(properties, "Symbol");
+				if ((tmp != null) && ((tmp.GetValue() != null) && (symbolSelector != null)))
+				{
+					// The symbol is only stored here; it is not applied to the selector at this
+					// point.
+					restoredSymbol = InstrumentFormatter.Parse(tmp.GetValue().ToString());
+				}
+				if (properties != null)
+					lotsInput.MergeParamsList(properties);
+			}
+			catch (Exception ex)
+			{
+				Utils.handleException(ex, "NewStyleOrderEntryPanel::callBack");
+			}
+		}
+
+		public virtual System.Xml.XmlElement XmlSettingsTemplate
+		{
+			get
+			{
+				System.Xml.XmlElement xmlElement = SettingsXml.XmlDocumentProvider.CreateElement("NewStyleOrderEntryPanel");
+				try
+				{
+					for (int i = 0; i < Properties.Count; i++)
+					{
+						PropertyItem prop = (PropertyItem)Properties[i];
+						// Account, ToAccount and Symbol are left out of saved XML, so restoring a
+						// layout never changes the account or symbol.
+						if ((prop.GetGroup() == "property.hidden") && (prop.GetName() != "Account") && (prop.GetName() != "ToAccount") && (prop.GetName() != "Symbol"))
+						xmlElement.AppendChild(SettingsXml.XmlDocumentProvider.ImportNode(prop.ToXmlElement(), true));
+					}
+				}
+				catch (Exception ex)
+				{
+					Utils.handleException(ex, "NewStyleOrderEntryPanel::XmlSettingsTemplate(get)");
+				}
+				return xmlElement;
+			}
+			set
+			{
+				try
+				{
+					ArrayList PropSet = new ArrayList();
+					for (int i = 0; i < value.ChildNodes.Count; i++)
+					{
+						if ((value.ChildNodes[i].NodeType == System.Xml.XmlNodeType.Element) && (value.ChildNodes[i].Name == "property"))
+						PropSet.Add((object)new PropertyItem(value.ChildNodes[i]));
+					}
+
+					callBack(PropSet);
+				}
+				catch (Exception ex)
+				{
+					Utils.handleException(ex, "NewStyleOrderEntryPanel::XmlSettingsTemplate(set)");
+				}
+			}
+		}
+
+		#endregion
+
+		#region --- NewStyleOrderEntryPanel Members ---
+
+		public void ApplyParams(OrderParameters param)
+		{
+			try
+			{
+				if (param == null)
+					return;
+
+				if (param.GetAccount() != null)
+					AccountList.SelectedItems = param.GetAccount().ToList();
+
+				if (param.GetInstrument() != null)
+					symbolSelector.SetSymbol(((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(param.GetInstrument()), false);
+
+				if (param.GetOperation() != null)
+				{
+					int operation = (int)param.GetOperation();
+					// 10000 is BUY; any other operation value is taken as SELL.
+					if (operation == 10000)//2	10000	BUY
+						rbBuy.Checked = true;
+					else//1	10001	SELL
+						rbSell.Checked = true;
+
+					Operation = operation;
+				}
+
+				// Order type errors are swallowed so that prices, expiry and quantity are still
+				// applied when the type cannot be resolved.
+				try
+				{
+					if (param.GetOrderType() != null)
+					{
+						int typ = (int)param.GetOrderType();
+						var orderName = OrderTypeText.GetOrderTypeName(typ, null);
+
+						OrderParams ordertype = null;
+						// Looks up by display name first; if that fails, scans the registry by
+						// numeric type and keeps the last entry with a matching type.
+						if (!Core2.AppContext.AppSession().AccountData.OrderTypeRegistry.GetOrderTypes().TryGetValue(orderName, out ordertype))
+						{
+							foreach (var orderTypeEntry in Core2.AppContext.AppSession().AccountData.OrderTypeRegistry.GetOrderTypes())
+							{
+								if (orderTypeEntry.Value.GetOrderType() == typ)
+									ordertype = orderTypeEntry.Value;
+							}
+						}
+
+						ComboBoxHelper.SelectValue(cboOrderTypes, ordertype);
+					}
+
+					if (advancedOrderType != null)
+						OrderEntryState.SetOrderType(advancedOrderType.GetOrderType());
+				}
+				catch { }
+
+				double stopPrice = 0;
+				if (param.GetStopPrice() != null)
+				{
+					// A NaN stop price is ignored and leaves the existing stop value unchanged.
+					if (!double.IsNaN((double)param.GetStopPrice()))
+					{
+						stopPrice = (double)param.GetStopPrice();
+						// Prices are written into the advanced parameters supplied with the order
+						// when there are any, otherwise into the panel's own list.
+						SetStopPrice((decimal)stopPrice, param.GetAdvancedParams()?.Items ?? advancedParamList);
+					}
+				}
+
+				double price = 0;
+				if (param.GetPrice() != null)
+				{
+					price = (double)param.GetPrice();
+					SetPrice((decimal)price, param.GetAdvancedParams()?.Items ?? advancedParamList);
+				}
+
+				if (param.GetExpireType() != null)
+				{
+					int exp = (int)param.GetExpireType();
+					// The flag stays set only while the combo selection changes, so its change
+					// handler can tell a programmatic change from a user one.
+					isSilentExpireTimeChange = true;
+					ComboBoxHelper.SelectValue(cboExpTime, exp);
+					isSilentExpireTimeChange = false;
+
+					if (param.GetExpireTime() != null)
+					{
+						// Only these two expiry types use an explicit time; for other types a
+						// supplied expire time is ignored.
+						if (exp == 11003 || exp == 11005)
+						{
+							ExpireTime = (DateTime)param.GetExpireTime();
+							AppendTifDatesToCombo(ExpireTime, this.cboExpTime);
+							cboExpTime.Refresh();
+						}
+					}
+				}
+
+				if (param.GetProductType() != null)
+				{
+					ComboBoxHelper.SelectValue(cboProductTypes, (int)param.GetProductType());
+				}
+
+				if (param.GetQuantity() != null)
+				{
+					// An explicit quantity switches the input to quantity mode before the value is
+					// set, so it is not read as lots.
+					lotsInput.BindQuantityInfo(DefaultQuantityType.Quantity);
+					UpdateQuantityStyle(DefaultValueUpdate.None, true);
+					lotsInput.Quantity = (decimal)param.GetQuantity();
+				}
+				else if (param.GetLots() != null)
+				{
+					decimal q = (decimal)param.GetLots();
+					// Lots become a quantity by multiplying by lot size when the account is not
+					// tradable in lots, e.g. 0.5 lots with LotSize 1000 gives 500.
+					if (!IsAccountTradable)
+						q = q * (decimal)SelectedSymbol.LotSize;
+
+					lotsInput.Quantity = q;
+				}
+
+				if (param.GetDisclosedQuantity() != null)
+				{
+					// A disclosed quantity is applied only when no explicit quantity was supplied.
+					if (param.GetQuantity() == null)
+					{
+						decimal q = (decimal)param.GetDisclosedQuantity();
+						if (!IsAccountTradable)
+							q = q * (decimal)SelectedSymbol.LotSize;
+
+						discQuantity.SetValue(q);
+					}
+				}
+
+				if (param.GetAdvancedParams() != null)
+				{
+					advancedParamSet = param.GetAdvancedParams();
+					PopulateAdvancedControls();
+				}
+
+				OrderEntryState.SetSltpMode(param.GetSltpMode());
+
+				if (param.GetAdditionalProperties() != null)
+				{
+					slTpControl.SetState(param.GetAdditionalProperties());
+				}
+
+				if (param.GetLeverage() != null && leverageControl != null && HasLeverages)
+				{
+					leverageControl.SelectLeverage(param.GetLeverage().Value);
+				}
+
+				if (!string.IsNullOrWhiteSpace(param.GetComment()))
+				{
+					if (IsCareCommentVisible)
+						tbComment.Text = param.GetComment();
+				}
+
+				if (loaSwitch != null)
+					loaSwitch.LOAChecked = param.GetLoaChecked() ?? Utils.defLOAChecked;
+
+				// When Utils.IsRoach() is false, a position id in the parameters submits the order
+				// straight away, so this step must stay last, after every other field has been
+				// applied.
+				if (!Utils.IsRoach())
+				{
+					if (param.GetPositionId() != null)
+					{
+						OrderEntryState.SetPositionId(param.GetPositionId().Value);
+						OnSubmitClicked(this.orderButton, System.EventArgs.Empty);
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Utils.handleException(ex);
+			}
+		}
+
+		public short? SlTpOffset
+		{
+			get
+			{
+				if (leverageControl != null && HasLeverages)
+					return leverageControl.SelectedValue;
+				return null;
+			}
+		}
+
+		public bool IsOrderTypeEnabled
+		{
+			get
+			{
+				if (advancedOrderType == null) return isOnflyCurrencyExchange;
+				return PriceFormatter.IsCrossCurrencyOrder(advancedOrderType.GetOrderType()) && isOnflyCurrencyExchange;
+			}
+			protected set
+			{
+				isOnflyCurrencyExchange = value;
+			}
+		}
+
+		public void SetAccount(com.TalnoNor.Trading.cache.Account acc)
+		{
+			if (com.TalnoNor.Trading.cache.Account.IsAllLookupAccount(acc))
+				return;
+
+			// An "all accounts" lookup entry is ignored before this point; the login is kept so
+			// PopulateAccounts can reselect it.
+			selectedAccountLogin = acc?.AccountLogin;
+
+			if (acc == null)
+			{
+				AccountList.SelectedIndex = -1;
+				return;
+			}
+
+			AccountList.SelectedItems = acc.ToList();
+		}
+
+		public void SetSymbol(SymbolInfo symbol)
+		{
+			try
+			{
+				symbolSelector.SetSymbol(symbol, false);
+			}
+			catch { }
+		}
+
+		public void ApplyPositionQuantity()
+		{
+			double qty = GetOpenPositionQuantity();
+			if (qty > 0)
+			{
+				OnQuantityChanged(this, System.EventArgs.Empty);
+
+				lotsInput.Quantity = (decimal)qty;
+				lotsInput.FocusElement("Quantity");
+			}
+		}
+
+		public void SetPrice(decimal price)
+		{
+			SetPrice(price, advancedParamList);
+		}
+
+		public void SetPrice(decimal price, ArrayList advancedParams)
+		{
+			// Trailing stop orders (type 10034) keep their price under a different parameter name.
+			string name = (OrderEntryState.GetOrderType() == 10034)? "Tr. Stop Price" : "Price";
+
+			PropertyItem priceItem = PropertyItem.GetParameter(advancedParams, name);
+			// If the parameter is missing, no value is set, but the display helper is still called
+			// with null.
+			priceItem?.SetValue((double)price);
+
+			AdvancedLayoutHelper.ShowParameterValue(priceItem, FindControlForParam(priceItem));
+		}
+
+		public void SetStopPrice(decimal price)
+		{
+			SetStopPrice(price, advancedParamList);
+		}
+
+		public void SetStopPrice(decimal price, ArrayList advancedParams)
+		{
+			PropertyItem priceItem = PropertyItem.GetParameter(advancedParams, "StopPrice");
+			priceItem?.SetValue((double)price);
+
+			AdvancedLayoutHelper.ShowParameterValue(priceItem, FindControlForParam(priceItem));
+		}
+
+		public void SelectOrderType(int OrderType)
+		{
+			for (int i = 0; i < cboOrderTypes.Items.Count; i++)
+			{
+				Utils.ComboItem cbi = cboOrderTypes.Items[i] as Utils.ComboItem;
+				if (cbi?.value != null)
+				{
+					// Selects the last matching type found, but a null-valued item stops the scan
+					// and is selected as soon as it is reached.
+					if ((cbi.value as OrderParams).GetOrderType() == OrderType)
+						cboOrderTypes.SelectedIndex = i;
+				}
+				else if (cbi != null && cbi.value == null)
+				{
+					cboOrderTypes.SelectedIndex = i;
+					break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Устанавливает фокус на указанный контрол.
+		/// </summary>
+		public void HandleControlChanged(string controlName)
+		{
+			switch (controlName)
+			{
+				case null:
+				case "":
+					defaultFocusControl.Focus();
+					break;
+				case "Quantity":
+					lotsInput.FocusElement(controlName);
+					break;
+				case "SL":
+				case "SLL":
+					if (isEnableSL)
+						slTpControl.SetFocusElement(controlName);
+					break;
+				case "TP":
+					if (isEnableTP)
+						slTpControl.SetFocusElement(controlName);
+					break;
+				case "Price":
+				case "StopPrice":
+					FocusHelper.FocusControl(this, controlName);
+					break;
+			}
+		}
+
+		public void FillSlTpParameters(OrderParameters orderParameters)
+		{
+			if (slTpControl != null)
+			{
+				orderParameters.SetSlTpHolder(slTpControl.GetSlTpHolder());
+			}
+		}
+
+		public void RefreshSlTp()
+		{
+			if (slTpControl != null)
+			{
+				slTpControl.ResetSLTPState();
+			}
+		}
+
+		public void ClearPendingRequests()
+		{
+			pendingRequests.Clear();
+		}
+
+		public void PrepareOrderAction(string placeOrderButtonText)
+		{
+			// Each call adds the handler again, so calling this more than once fires it once per
+			// call.
+			PlaceOrderRequested += OnOrderParametersConfirmed;
+			if (!string.IsNullOrEmpty(placeOrderButtonText))
+				orderButton.Text = placeOrderButtonText;
+
+			IsInitialized = true;
+
+			UpdateControls();
+		}
+
+		public bool ValidateInput(bool checkAmount, bool checkDisclosedQty, bool checkPrice, bool checkSLTP)
+		{
+			var advocType = advancedOrderType;
+			if (advocType == null)
+				return false;
+
+			// Type 10070 skips every other check; only the optional cross rate is validated, and
+			// only when it is enabled.
+			if (advocType.GetOrderType() == 10070)
+			{
+				var advControlCrossBuying = FindControlForParam(
+					PropertyItem.GetParameter(advancedParamList, "AdditionalProperty.crossrate"));
+
+				if (advControlCrossBuying is EnabilityControl enabilityControl)
+					if (enabilityControl.IsOptional && enabilityControl.CheckBox.Checked)
+					{
+						if (enabilityControl.Editor is NumericInput crossRateInput)
+						{
+							if (!crossRateInput.IsValid())
+							{
+								AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.OE.IncorrectCrossPrice"), null);
+								return false;
+							}
+						}
+					}
+
+				return true;
+			}
+
+			if (checkAmount)
+				if (!lotsInput.IsValueValid)
+				{
+					string errorString = lotsInput.ErrorText;
+					AdvancedMessageBox.ShowErrorDialog(String.IsNullOrEmpty(errorString) ? Localizer.GetString("panel.OE.IncorrectAmount") : errorString, null);
+					return false;
+				}
+
+			if (checkDisclosedQty)
+			{
+				// A disclosed quantity is only rejected when its control is visible.
+				if (!discQuantity.IsValid() && discQuantity.Visible)
+				{
+					var errorString = discQuantity.ValidationErrorProvider.ErrorText;
+					AdvancedMessageBox.ShowErrorDialog(String.IsNullOrEmpty(errorString) ? Localizer.GetString("panel.OE.IncorrectAmount") : errorString, null);
+					return false;
+				}
+			}
+
+			if (checkPrice)
+			{
+				List<PropertyItem> prcLs = new List<PropertyItem>();
+
+				// Which price fields are checked depends on the order type; types with no price
+				// field pass this step.
+				if (OrderExecutionHelper.IsPriceBased(advocType.GetOrderType()))
+					prcLs.Add(PropertyItem.GetParameter(advancedParamList, "Price"));
+				else if (advocType.GetOrderType() == 10073)
+					prcLs.Add(PropertyItem.GetParameter(advancedParamList, "StopPrice"));
+				else if (advocType.GetOrderType() == 10034)
+					prcLs.Add(PropertyItem.GetParameter(advancedParamList, "Tr. Stop Price"));
+				else if ((advocType.GetOrderType() == 10033) || (advocType.GetOrderType() == 10076))
+				{
+					prcLs.Add(PropertyItem.GetParameter(advancedParamList, "Price"));
+					prcLs.Add(PropertyItem.GetParameter(advancedParamList, "StopPrice"));
+				}
+
+				if (prcLs.Count > 0)
+				{
+					foreach (PropertyItem item in prcLs)
+					{
+						Control advControl = FindControlForParam(item);
+						// Price editors may sit inside a label host, so the inner control is the
+						// one validated.
+						if (advControl is LabelHostPanel hostPanel)
+						{
+							advControl = hostPanel.Content;
+						}
+
+						bool correctPrice = true;
+						if (advControl is NumericInput numericInput)
+						{
+							correctPrice = numericInput.IsValid();
+						}
+						else if (advControl is AdvancedNumeric advNumeric)
+						{
+							correctPrice = advNumeric.CorrectValue;
+						}
+
+						if (!correctPrice)
+						{
+							AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.OE.IncorrectPrice"), null);
+							return false;
+						}
+					}
+				}
+			}
+
+			if (checkSLTP)
+			{
+				// SL or TP fails only when it is filled but holds an incorrect value; empty fields
+				// pass.
+				if (slTpControl.HasStopLossFilled && !slTpControl.HasStopLossCorrectValues || slTpControl.HasTakeProfitFilled && !slTpControl.HasTakeProfitCorrectValues)
+				{
+					AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.OE.IncorrectSlTP"), null);
+					return false;
+				}
+			}
+
+			return true;
+		}
+
+		public double GetOpenPositionQuantity()
+		{
+			SymbolInfo    instrument = SelectedSymbol;
+			com.TalnoNor.Trading.cache.Account account = SelectedAccount;
+			// Only positions on the currently selected symbol and account are counted; references
+			// are compared, so an equal but distinct instrument object does not match.
+			var    ls = Core2.AppContext.AppSession().AccountData.GetPositionCache().GetAll().OfType<IPosition>().Where(pos => ((PositionInfo)pos).GetSymbol() == instrument && ((PositionInfo)pos).GetAccount() == account).ToList();
+
+			double result = 0;
+			// With no matching position the result stays 0, and ApplyPositionQuantity then leaves
+			// the quantity untouched.
+			if (ls.Count > 0)
+				switch (instrument.TradingPositionType)
+				{
+				// Net positions are taken from the first match only, on the assumption that a net
+				// symbol holds one position per account.
+				case TradingPositionType.Net:
+					{
+						IPosition posFirst = ls.First();
+						// In quantity mode lots are used as is; otherwise they are scaled by lot
+						// size, e.g. 2 lots with LotSize 100000 gives 200000.
+						result = Core2.AppContext.AppSession().GetTradingSettings().IsQuantityMode() ? ((PositionInfo)posFirst).GetLots()
+						: ((PositionInfo)posFirst).GetLots() * instrument.LotSize;
+						break;
+					}
+				case TradingPositionType.Gross:
+					{
+					// Gross takes only the most recently opened position, not the total.
+					IPosition posLast = ls.OrderBy(pos => pos.GetOpenTime()).Last();
+						result = Core2.AppContext.AppSession().GetTradingSettings().IsQuantityMode() ? ((PositionInfo)posLast).GetLots()
+						: ((PositionInfo)posLast).GetLots() * instrument.LotSize;
+						break;
+					}
+				case TradingPositionType.Hedge:
+					// Hedge adds up every matching position, e.g. 1.5 + 0.5 lots gives 2 before
+					// any lot-size scaling.
+					result = Core2.AppContext.AppSession().GetTradingSettings().IsQuantityMode() ? ls.Sum(pos => ((PositionInfo)pos).GetLots())
+					: ls.Sum(pos => ((PositionInfo)pos).GetLots()) * instrument.LotSize;
+					break;
+				}
+			return result;
+		}
+
+		public void ArrangeCareButton()
+		{
+			if (OrderEntryParametersControl == null)
+				return;
+
+			int ctrlsWidth = 0;
+			if (subPanelOrderEntry != null)
+			{
+				subPanelOrderEntry.UpdateBidAskAlignment(this.Width, IsOrderEntryReadOnly);
+				ctrlsWidth = subPanelOrderEntry.Width;
+			}
+
+			// Six pixels are reserved for a scrollbar only in a visible tab and when the sub-panel
+			// is absent or not in column layout.
+			int scrollBarWidth = ((IsHostedInVisibleTab == true) && ((subPanelOrderEntry == null) || (subPanelOrderEntry.IsColumnLayout == false))) ? 6 : 0;
+
+			OrderEntryParametersControl.Bounds = new Rectangle(this.Width - ctrlsWidth - OrderEntryParametersControl.Width - scrollBarWidth + 1, 0, 10, this.Height);
+
+			if (subPanelOrderEntry != null)
+			{
+				// In column layout the parameters control is moved left so it does not overlap the
+				// sub-panel.
+				if ((OrderEntryParametersControl.Bounds.Right > subPanelOrderEntry.Bounds.X) && (subPanelOrderEntry.IsColumnLayout == true))
+				{
+					OrderEntryParametersControl.Location = new Point(subPanelOrderEntry.Bounds.X - OrderEntryParametersControl.Bounds.Width + 1, OrderEntryParametersControl.Location.Y);
+				}
+			}
+		}
+
+		public void UpdateSettings()
+		{
+			UpdateLots(true);
+		}
+
+		public virtual void PopulateAccounts()
+		{
+			List<com.TalnoNor.Trading.cache.Account> accounts = GetAccountsListObj();
+			string accountLogin = selectedAccountLogin;
+
+			com.TalnoNor.Trading.cache.Account selectedAccount = null;
+			if (!string.IsNullOrEmpty(accountLogin))
+				selectedAccount = accountSource.GetAccountManager().FindAccount(accountLogin);
+
+			// Fallback order: the remembered login, then the first selected account, then the
+			// global selected login, but this last step only on exchanges that are neither back
+			// nor front office.
+			if (selectedAccount == null)
+				selectedAccount = com.TalnoNor.Trading.cache.Account.GetFirstAccount(AccountList.SelectedItems);
+
+			bool chNet;
+			ActionGate exch = Core2.AppContext.AppSession().AccountData.GetExchange();
+			chNet = exch != null && (exch.GetExchangeType() == ExchangeType.BackOffice || exch.GetExchangeType() == ExchangeType.FrontOffice);
+
+			if (selectedAccount == null && chNet == false)
+			{
+				selectedAccount = accountSource.GetAccountManager().FindAccount(Utils.SelectedAccountLogin);
+			}
+
+			AccountList.AddItems(accounts, true, selectedAccount, !chNet);
+
+			// The remembered login is used once and then cleared, so the next refill falls back to
+			// the current selection.
+			selectedAccountLogin = null;
+		}
+
+		#endregion --- /OrderEntryPanel Members ---
+	}
+}

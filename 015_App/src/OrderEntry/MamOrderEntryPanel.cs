@@ -1,0 +1,536 @@
+using Bindings2;
+using AccountLookup;
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.common;
+using System.Drawing;
+using System.Collections.Generic;
+using com.TalnoNor.Trading.messages;
+using com.TalnoNor.Trading.util;
+using com.TalnoNor.Trading.dictionary;
+using TradeControls.Channel;
+using TradeControls.Controls.OrderEntry;
+using Instruments2;
+using Core2;
+using Resources;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace OrderEntry
+{
+    public partial class MamOrderEntryPanel : AdvancedOrderEntry
+    {
+        public bool MamEnabled { get; set; } = false;
+
+        /// <summary>
+        /// The change handler moves from the old group to the new one. Without the removal the old
+        /// group would keep calling this panel after a switch. Product types are refreshed on every
+        /// assignment, including null.
+        /// </summary>
+        public AccountGroup SelectedMamGroup
+        {
+            get => selectedMamGroup;
+            set
+            {
+                if (selectedMamGroup != null)
+                    selectedMamGroup.RemoveChangedHandler(OnMamGroupChanged);
+
+                selectedMamGroup = value;
+
+                if (selectedMamGroup != null)
+                    selectedMamGroup.AddChangedHandler(OnMamGroupChanged);
+
+                this.RefreshProductTypes();
+            }
+        }
+
+        public override Account SelectedAccount
+        {
+            get
+            {
+                AccountGroup selectedAccountGroup = mamGroupLookup.SelectedItems?.FirstOrDefault();
+                if (selectedAccountGroup == null || application == null)
+                    return null;
+
+                // The group name is cleared first so that it stays empty when the lookup finds no
+                // user ids or no group.
+                OrderEntryState.SetGroupName(string.Empty);
+
+                string[] userIds = application.GetMamGroupManager().GetGroupUserIds(selectedAccountGroup.ToString());
+
+                Account tradingAccount = null;
+
+                // The group is looked up again by its name in the group manager, and the account
+                // is taken from that instance rather than from the lookup's selected item.
+                if (userIds != null && userIds.Length > 0)
+                {
+                    AccountGroup selectedGroup = application.GetMamGroupManager().FindGroup(selectedAccountGroup.ToString());
+
+                    if (selectedGroup != null)
+                    {
+                        // choose first enabled not empty account from selected group
+                        tradingAccount = selectedGroup.GetItems()?.FirstOrDefault(
+                            groupItem => groupItem.GetAccount() != null &&
+                                         groupItem.IsEnabled == true &&
+                                         groupItem.IsExcluded == false)?.GetAccount();
+
+                        // if there is no one fit account, chose first not empty account regardless enabled or disabled status
+                        if (tradingAccount == null)
+                            tradingAccount = selectedGroup.GetItems()?.FirstOrDefault(groupItem => groupItem.GetAccount() != null)?.GetAccount();
+
+                        // The group name is recorded even when no member has an account, in which
+                        // case the getter returns null.
+                        OrderEntryState.SetGroupName(selectedGroup.ToString());
+                    }
+                }
+
+                return tradingAccount;
+            }
+        }
+
+        /// <summary>
+        /// Only enabled members are listed; excluded members are not filtered out here, and a null
+        /// account on an enabled member is still added.
+        /// </summary>
+        private List<Account> SelectedGroupAccounts
+        {
+            get
+            {
+                List<Account> accountList = new List<Account>();
+
+                var selectedGroup = mamGroupLookup?.SelectedItems?.FirstOrDefault();
+                if (selectedGroup == null)
+                    return accountList;
+
+                foreach (var groupItem in selectedGroup.GetItems())
+                {
+                    if (groupItem.IsEnabled == true)
+                        accountList.Add(groupItem.GetAccount());
+                }
+
+                return accountList;
+            }
+        }
+
+        public override OrderEntryPanelKind OrderEntryPanelType => OrderEntryPanelKind.SimpleOrderEntryPanel;
+
+        /// <summary>
+        /// ctor.
+        /// </summary>
+        public MamOrderEntryPanel(ApplicationHost app, SessionSettings sessionSettings)
+            : base(app, sessionSettings)
+        {
+            mamGroupLookup = new MamGroupLookup();
+
+            IsQuantityLocked = false;
+            IsTakeProfitEnabled = true;
+
+            // Group mode is set on the shared order state before the child controls are
+            // configured.
+            OrderEntryState.SetMamMode(true);
+
+            sizeControl.IsGroupMode = true;
+            sizeControl.ShowMargin = false;
+
+            headerLabel.Visible = false;
+
+            quantityTypeControl.Visible = false;
+
+            quantityTypeLabel.Visible = false;
+
+            IsAdvancedQuantityVisible = false;
+            IsOrderTypeEnabled = false;
+
+            if (stopLossTakeProfitControl != null)
+                stopLossTakeProfitControl.AllowTrailingStop = false;
+
+            // Any change of group selection applies an empty account list; the group's own account
+            // is picked through the overridden getter.
+            mamGroupLookup.SelectedItemsChanged += (e) => ApplyAccountChange(new List<Account>());
+            IsAdvancedExpiryVisible = false;
+        }
+
+        /// <summary>
+        /// Updates controls.
+        /// </summary>
+        public override void UpdateControls()
+        {
+            // вычисляем геометрию компонентов ордер-тикета на основе его текущей ширины
+
+            int BorderOffset = 12;
+            int FormTop = 15;
+            int InversedInputWidth = 100;
+            int Top = FormTop + 9;
+
+            int FormWidth = this.Width - 3 , threadWidth = this.Width;
+            // A read-only ticket lays out at a fixed width instead of following the panel width.
+            if (IsOrderEntryReadOnly)
+            {
+                FormWidth = 332;
+                threadWidth = 335;
+            }
+
+            FormWidth -= BorderOffset;
+            FormWidth -= BorderOffset;
+            FormWidth -= InversedInputWidth;
+            int RemainingSpace = FormWidth;
+
+            int InputWidth = RemainingSpace;
+            if (InputWidth < 100)
+                InputWidth = 100;
+            else if (InputWidth > 200)
+            {
+                // Width over the 200 cap is split as extra margin on both sides; a remaining space
+                // of 260 adds 30 to the offset.
+                BorderOffset += (InputWidth - 200) / 2;
+                InputWidth = 200;
+            }
+
+            // These assignments overwrite the clamped width and offset worked out above, so the
+            // layout always uses a zero-width label column, 200-pixel inputs and a 4-pixel margin,
+            // whatever the panel width.
+            InversedInputWidth = 0;
+            InputWidth = 200;
+            BorderOffset = 4;
+
+            int InputLeft = BorderOffset + InversedInputWidth;
+            int Height = 25;
+            int VerticalGap = 6;
+
+
+            if (this.IsInitialized)
+            {
+                Top += 5;
+            }
+
+
+            headerLabel.Bounds = new Rectangle(BorderOffset + 1, Top - 22, InputWidth + InversedInputWidth, 15);
+            accountLabel.Visible = AccountList.IsShown = false;
+
+            durationLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
+            durationComboBox.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
+
+            Top += Height + VerticalGap;
+            durationLabel.Visible = durationComboBox.Visible = true;
+            if (IsAdvancedDurationVisible == false)
+            {
+                durationComboBox.Enabled = false;
+            }
+            sideLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
+            if (!Utils.IsReversedSideOrder)
+            {
+                sellButton.Bounds = new Rectangle(InputLeft - 3, Top, InputWidth / 2, Height);
+                buyButton.Bounds = new Rectangle(InputLeft + InputWidth / 2 - 5 , Top, InputWidth / 2, Height);
+            }
+            else
+            {
+                sellButton.Bounds = new Rectangle(InputLeft + InputWidth / 2 - 5, Top, InputWidth / 2, Height);
+                buyButton.Bounds = new Rectangle(InputLeft - 3, Top, InputWidth / 2, Height);
+            }
+            
+            Top += Height + VerticalGap;
+
+            if (lotsInput != null)
+            {
+                lotsInput.Bounds = new Rectangle(0, Top, this.Width, 0);
+                lotsInput.ArrangeControls(true, BorderOffset, InversedInputWidth, InputLeft, InputWidth, Height, VerticalGap);
+                Top += lotsInput.Height;
+            }
+
+            disclosedHintLabel.Visible = false;
+            if (!Localizer.IsEmpty("panel.newOrderEntry.disclosedLabel") && disclosedQuantityInput.Enabled && !IsPositionOpen)
+            {
+                disclosedQuantityLabel.Visible = disclosedQuantityInput.Visible = true;
+
+                disclosedQuantityLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
+                disclosedQuantityInput.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
+
+                Top += Height + VerticalGap;
+            }
+            else
+            {
+                disclosedQuantityLabel.Visible = disclosedQuantityInput.Visible = false;
+
+            }
+
+            orderTypeLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
+            orderTypeComboBox.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
+            Top += Height + VerticalGap;
+
+            orderTypeLabel.Visible = orderTypeComboBox.Visible = true;
+
+            bool b1;
+
+            b1 = true;
+
+            timeInForceComboBox.Visible = b1;
+            timeInForceLabel.Visible = b1;
+
+            if(b1)
+            {
+                timeInForceLabel.Bounds = new Rectangle(BorderOffset, Top , InversedInputWidth, Height);
+                timeInForceComboBox.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
+                Top += Height + VerticalGap;
+            }
+
+            if (HasPendingOrders)
+            {
+                pendingOrdersLabel.Visible = pendingOrdersComboBox.Visible = true;
+                pendingOrdersLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
+                pendingOrdersComboBox.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
+                Top += Height + VerticalGap;
+            }
+            else
+            {
+                pendingOrdersLabel.Visible = pendingOrdersComboBox.Visible = false;
+            }
+
+            if (orderTypeComboBox.SelectedItem != null)
+            {
+                ArrangeParamControls(InversedInputWidth, InputWidth, Height, VerticalGap, BorderOffset, ref Top);
+            }
+            else
+            {
+                advancedControlsPanel.Visible = false;
+            }
+
+            if (leverageControl != null)
+            {
+                if (HasLeverages)
+                {
+                    leverageControl.Bounds = new Rectangle(0, Top, this.Width, Height);
+                    leverageControl.ArrangeControls(BorderOffset, InversedInputWidth, InputLeft, InputWidth);
+
+                    leverageControl.Visible = true;
+
+                    Top += Height + VerticalGap;
+                }
+                else
+                {
+                    leverageControl.Visible = false;
+                }
+            }
+
+            if (stopLossTakeProfitControl != null)
+            {
+                stopLossTakeProfitControl.Bounds = new Rectangle(0, Top, this.Width, 0);
+                stopLossTakeProfitControl.UpdateControls(stopLossSettings, IsCareModeEnabled, minStopLevel, maxStopLevel, BorderOffset, InversedInputWidth, InputLeft, InputWidth, Height, VerticalGap);
+
+                Top += stopLossTakeProfitControl.Height;
+            }
+            #region Size Management
+
+            {
+                if (sizeControl != null)
+                {
+                    sizeControl.ArrangeControls(BorderOffset, ref Top, InversedInputWidth + InputWidth, true);
+                }
+            }
+
+            #endregion
+            Top += 16;
+            submitButtonPanel.Bounds = new Rectangle(0, Top, threadWidth, 26);
+            // While loading, the submit row is hidden, but its height has already been counted in
+            // Top.
+            if(isLoading)
+            {
+                submitButtonPanel.Visible = false;
+                SetLoadingState(true);
+            }
+            else
+            {
+                if (IsInitialized)
+                {
+                    // The submit button takes only the left half here, which leaves room for the
+                    // cancel button beside it.
+                    submitButton.Bounds = new Rectangle(BorderOffset + 1, 0, (InversedInputWidth + InputWidth) / 2 - 4, 26);
+                }
+                else
+                {
+                    submitButton.Bounds = new Rectangle(BorderOffset + 1, 0, InputWidth + InversedInputWidth, 26);
+                }
+                
+                submitButtonPanel.Visible = true;
+                SetLoadingState(false);
+            }
+            Top += Height + VerticalGap;
+
+            //Adding cancel request button;
+            if (IsInitialized || (CancelRequestObject != null && !CancelRequestObject.IsCancelled && CancelRequestObject.CanCancel()))
+            {
+                if (!IsInitialized)
+                {
+                    cancelRequestLabel.Text = Localizer.GetString("Panels.NewStyleOE.CanCancelRequest");
+                }
+                cancelRequestLabel.Bounds = new Rectangle(BorderOffset, 0, InversedInputWidth + InputWidth, 25);
+                int controlWidth = (InputWidth + InversedInputWidth) / 2;
+                cancelRequestButton.Bounds = new Rectangle(BorderOffset + controlWidth + 2, 0, controlWidth - 4, 26);
+                cancelRequestButton.Visible = true;
+                cancelRequestPanel.Bounds = submitButtonPanel.Bounds;
+                cancelRequestPanel.Visible = !IsInitialized;
+
+                Top += !IsInitialized ? Height + VerticalGap : 0;
+
+            }
+            else
+            {
+                cancelRequestPanel.Visible = false;
+                cancelRequestButton.Visible = false;
+            }
+
+            // The reported size is 2 wider and 15 taller than the laid-out area.
+            this.Height = Top;
+
+            RaiseHeightChanged2(new Size(threadWidth+2, Top + 15));
+        }
+
+        protected override AdvancedPanelSettings GetAdvancedPanelSettings()
+        {
+            return new AdvancedPanelSettings
+            {
+                PanelHeight = 200,
+                InverseInputWidth = 0,
+                LabelHeight = 21,
+                InputWidth = 100,
+                Top = 0,
+                DragToSubmit = false,
+                AllowSpin = true
+            };
+        }
+
+        public override void PopulateAccounts()
+        {
+            mamGroupLookup.AddItems(application.GetMamGroupManager().GetGroups(), true, null, true);
+        }
+
+        protected override void InitializeMarginInfoControl()
+        {
+        }
+
+        public override void SetPlacedFrom()
+        {
+            OrderEntryState.SetOrderSource(PlacedFrom.AutomatedMarketMaking);
+        }
+
+        protected override List<ProductType> GetAvailableProductTypes()
+        {
+            // A null or empty group has no accounts to query, so no product type is offered.
+            if (selectedMamGroup == null || selectedMamGroup.GetItems().Count == 0)
+                return new List<ProductType>();
+
+            // Product types are intersected across every member: start from the first account's
+            // list, then drop any type another member lacks. With members allowing {A,B,C}, {A,C}
+            // and {C,A}, the result is {A,C}.
+            List<ProductType> productTypes = RiskPlan.GetAvailableProductTypes(selectedMamGroup.GetItems()[0].GetAccount(), OrderEntryState.GetInstrumentType());
+
+            if (selectedMamGroup.GetItems().Count == 1)
+                return productTypes;
+
+            for (int i = 1; i < selectedMamGroup.GetItems().Count; i++)
+            {
+                List<ProductType> productTypesOther = RiskPlan.GetAvailableProductTypes(selectedMamGroup.GetItems()[i].GetAccount(), OrderEntryState.GetInstrumentType());
+
+                for (int j = 0; j < productTypes.Count; j++)
+                {
+                    if (!productTypesOther.Contains(productTypes[j]))
+                    {
+                        // Removing shifts later entries down one slot, so j steps back to re-test
+                        // the item that moved into this index; otherwise it would be skipped.
+                        productTypes.RemoveAt(j);
+                        j--;
+                    }
+                }
+            }
+
+            // When the members share no product type at all, the full cached product type list is
+            // offered instead of an empty one.
+            if (productTypes.Count == 0)
+            {
+                return Core2.AppContext.AppSession().AccountData.DCache.GetAllProductTypes();
+            }
+
+            return productTypes;
+        }
+
+        protected override void ApplyControlsParamsTable(Dictionary<string, ControlParameter> controlsParams, DefaultValueUpdate updateToDefaultValue)
+        {
+            base.ApplyControlsParamsTable(controlsParams, updateToDefaultValue);
+
+            lotsInputMode = lotsInput.InputMode;
+        }
+
+        protected override ValidationResult ProcessIsTrading()
+        {
+            // When this flag is set, trading is refused and the refusal is shown. Otherwise the
+            // order is checked against the enabled accounts of the selected group.
+            if (MamEnabled)
+            {
+                ValidationResult accounts = ValidationResult.Fail("MAM trading not allowed");
+                ApplyAllowedState(accounts);
+                return accounts;
+            }
+
+            return CheckOrderAllowed(SelectedSymbol, SelectedGroupAccounts);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            // The handler is detached so the group does not keep a reference to a disposed panel.
+            if (selectedMamGroup != null)
+            {
+                selectedMamGroup.RemoveChangedHandler(OnMamGroupChanged);
+            }
+
+            base.Dispose(disposing);
+        }
+
+        internal void SetMamLotRange(double minMamLots, double maxMamLots)
+        {
+            // The stop loss value is divided by the symbol's lot size only when quantities are not
+            // shown in lots and a symbol is chosen; otherwise the divisor is 1. A value of 500
+            // with a lot size of 100 gives 5.
+            double varCalLotValue = (double)StopLossValue / (Core2.AppContext.AppSession().GetUserSettings().IsQuantityInLots() || SelectedSymbol == null ? 1 : SelectedSymbol.LotSize);
+
+            lotsInput.SetLotRange(varCalLotValue, minMamLots, maxMamLots, lotsInputMode);
+        }
+
+        /// <summary>
+        /// The stop limits are worked out first, and the account is pushed to the size and stop
+        /// loss controls before the layout is rebuilt, so the new layout reflects the new account.
+        /// </summary>
+        private void OnMamGroupChanged()
+        {
+            minStopLevel = Utils.GetMinStopLevel(SelectedSymbol, SelectedAccount);
+            maxStopLevel = Utils.GetMaxStopLevel(SelectedSymbol, SelectedAccount);
+
+            Account onOrderAccount = this.SelectedAccount; //onOrderAccount if a group is selected
+
+            if (sizeControl != null)
+            {
+                var t = sizeControl;
+                t.Account = onOrderAccount;
+            }
+
+            if (stopLossTakeProfitControl != null)
+                stopLossTakeProfitControl.Account = onOrderAccount;
+
+            UpdateIsAllowTS();
+
+            UpdateControls();
+        }
+
+        public void SelectMamGroup(AccountGroup mamGroup)
+        {
+            // The current selection is cleared first, so passing null leaves no group selected.
+            mamGroupLookup.SelectedIndex = -1;
+
+            if (mamGroup == null)
+                return;
+
+            mamGroupLookup.SelectedItems = new List<AccountGroup>() { mamGroup };
+        }
+
+        private void OnSelectedGroupsChanged(List<AccountGroup> e) => ApplyAccountChange(new List<Account>());
+    }
+}

@@ -1,0 +1,165 @@
+using System.Drawing;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.controls.element;
+using OrderEntry;
+namespace OrderEntry
+{
+  public partial class MdTopPanel
+  {
+    /// <summary>
+    /// Controls are added to the toolstrip host in order, and each is aligned left or right. The
+    /// main panel is added before the header, so the header docks at the top and the main panel
+    /// fills the rest.
+    /// </summary>
+    private void InitializeComponent()
+    {
+      this.headerPanel = new Panel();
+      this.toolStripHost = new AutoHideToolstrip();
+      this.optionSettingsButton = new AdvancedButton();
+      this.optionInfoButton = new AdvancedButton();
+      this.symbolLookup = new AccountLookup.AdvancedSymbolLookup(OptionsMode ? new AccountLookup.SymbolLookupSourceAlternate() : new AccountLookup.InstrumentProvider(), (AppContext2.DataCache2) null);
+      this.accountLookup = new AccountLookup.AdvancedAccountLookup();
+      this.mouseTradingButton = new AdvancedButton();
+      this.orderEntryButton = new AdvancedButton();
+      this.mainPanel = new AppSettings.AdvancedPanel();
+      this.headerPanel.SuspendLayout();
+      this.optionSettingsButton.BeginInit();
+      this.optionInfoButton.BeginInit();
+      this.mouseTradingButton.BeginInit();
+      this.orderEntryButton.BeginInit();
+      this.SuspendLayout();
+      this.toolStripHost.RowCount = 1;
+      this.toolStripHost.Dock = DockStyle.Top;
+      this.toolStripHost.Height = 25;
+      AutoHideToolstrip.SetAlignment(this.symbolLookup, AutoHideToolstripPanelAlignment.Left);
+      AutoHideToolstrip.SetAlignment(this.accountLookup, AutoHideToolstripPanelAlignment.Left);
+      AutoHideToolstrip.SetAlignment(this.mouseTradingButton, AutoHideToolstripPanelAlignment.Right);
+      AutoHideToolstrip.SetAlignment(this.optionSettingsButton, AutoHideToolstripPanelAlignment.Right);
+      AutoHideToolstrip.SetAlignment(this.optionInfoButton, AutoHideToolstripPanelAlignment.Right);
+      AutoHideToolstrip.SetAlignment(this.orderEntryButton, AutoHideToolstripPanelAlignment.Right);
+      this.toolStripHost.HostedControls.Add((Control) this.symbolLookup);
+      this.toolStripHost.HostedControls.Add((Control) this.accountLookup);
+      this.toolStripHost.HostedControls.Add((Control) this.mouseTradingButton);
+      this.toolStripHost.HostedControls.Add((Control) this.orderEntryButton);
+      this.toolStripHost.HostedControls.Add((Control) this.optionInfoButton);
+      this.toolStripHost.HostedControls.Add((Control) this.optionSettingsButton);
+      this.headerPanel.Controls.Add((Control) this.toolStripHost);
+      this.headerPanel.Dock = DockStyle.Top;
+      this.headerPanel.Location = new Point(0, 0);
+      this.headerPanel.Name = "headerPanel";
+      this.headerPanel.Padding = new Padding(0, 0, 0, 0);
+      this.headerPanel.Size = new Size(518, 25);
+      this.headerPanel.TabIndex = 100;
+      this.optionSettingsButton.Checked = false;
+      this.optionSettingsButton.DialogResult = DialogResult.None;
+      this.optionSettingsButton.Image = (Image) null;
+      this.optionSettingsButton.ImageAlign = ContentAlignment.MiddleCenter;
+      this.optionSettingsButton.LinkArea = new LinkArea(0, 0);
+      this.optionSettingsButton.MaximumSize = new Size(25, 25);
+      this.optionSettingsButton.MinimumDropDownSize = new Size(0, 0);
+      this.optionSettingsButton.Name = "optionSettingsButton";
+      this.optionSettingsButton.Size = new Size(25, 25);
+      this.optionSettingsButton.TabIndex = 4;
+      this.optionSettingsButton.AdvancedButtonStyle = AdvancedButtonStyle.labelWithImageStyle;
+      this.optionSettingsButton.Tooltip = (string) null;
+      this.optionSettingsButton.TooltipSubButton = (AdvancedButton) null;
+      this.optionSettingsButton.Visible = false;
+      this.optionInfoButton.Checked = false;
+      this.optionInfoButton.DialogResult = DialogResult.None;
+      this.optionInfoButton.Image = (Image) null;
+      this.optionInfoButton.ImageAlign = ContentAlignment.MiddleCenter;
+      this.optionInfoButton.LinkArea = new LinkArea(0, 0);
+      this.optionInfoButton.MaximumSize = new Size(25, 25);
+      this.optionInfoButton.MinimumDropDownSize = new Size(0, 0);
+      this.optionInfoButton.Name = "optionInfoButton";
+      this.optionInfoButton.Size = new Size(25, 25);
+      this.optionInfoButton.TabIndex = 3;
+      this.optionInfoButton.AdvancedButtonStyle = AdvancedButtonStyle.labelWithImageStyle;
+      this.optionInfoButton.Tooltip = (string) null;
+      this.optionInfoButton.TooltipSubButton = (AdvancedButton) null;
+      this.optionInfoButton.Visible = false;
+      this.symbolLookup.MinimumSize = new Size(47, 21);
+      this.symbolLookup.Name = "MD_TOP_PANEL_INSTRUMENT_LOOKUP_NAME";
+      this.symbolLookup.Size = new Size(200, 25);
+      this.symbolLookup.TabIndex = 0;
+      this.symbolLookup.SymbolSelected += new Localization.SymbolEventHandler(this.OnSymbolSelected);
+      this.accountLookup.HasCorrectValue = false;
+      this.accountLookup.DropDownStyle = ComboBoxStyle.DropDownList;
+      this.accountLookup.DroppedDown = false;
+      this.accountLookup.MaxDisplayedItems = 10;
+      this.accountLookup.MaxDropDownWidth = 400;
+      this.accountLookup.MinDropDownWidth = 20;
+      this.accountLookup.MinimumSize = new Size(47, 25);
+      this.accountLookup.Name = "MD_TOP_PANEL_ACCOUNT_LOOKUP_NAME";
+      this.accountLookup.SelectedIndex = -1;
+      this.accountLookup.SelectedInstrument = null;
+      this.accountLookup.SelectedItem = (object) null;
+      this.accountLookup.SelectedItems = "";
+      this.accountLookup.Size = new Size(200, 25);
+      this.accountLookup.TabIndex = 1;
+      this.accountLookup.SelectedItemsChanged += new Localization.AccountChangedHandler(this.OnSelectedAccountChanged);
+      this.accountLookup.LostFocus += new System.EventHandler(this.OnAccountLookupLostFocus);
+      this.mouseTradingButton.Checked = false;
+      this.mouseTradingButton.DialogResult = DialogResult.None;
+      this.mouseTradingButton.Image = (Image) null;
+      this.mouseTradingButton.ImageAlign = ContentAlignment.MiddleLeft;
+      this.mouseTradingButton.LinkArea = new LinkArea(0, 0);
+      this.mouseTradingButton.MaximumSize = new Size(25, 25);
+      this.mouseTradingButton.MinimumDropDownSize = new Size(0, 0);
+      this.mouseTradingButton.Name = "mouseTradingButton";
+      this.mouseTradingButton.Size = new Size(25, 25);
+      this.mouseTradingButton.TabIndex = 2;
+      this.mouseTradingButton.TabStop = true;
+      this.mouseTradingButton.AdvancedButtonStyle = AdvancedButtonStyle.labelWithImageStyle;
+      this.mouseTradingButton.Tooltip = (string) null;
+      this.mouseTradingButton.TooltipSubButton = (AdvancedButton) null;
+      this.mouseTradingButton.Click += new System.EventHandler(this.OnMouseTradingButtonClick);
+      this.orderEntryButton.Checked = false;
+      this.orderEntryButton.DialogResult = DialogResult.None;
+      this.orderEntryButton.Image = (Image) null;
+      this.orderEntryButton.ImageAlign = ContentAlignment.MiddleLeft;
+      this.orderEntryButton.LinkArea = new LinkArea(0, 0);
+      this.orderEntryButton.MaximumSize = new Size(25, 25);
+      this.orderEntryButton.MinimumDropDownSize = new Size(0, 0);
+      this.orderEntryButton.Name = "oeButton";
+      this.orderEntryButton.Size = new Size(25, 25);
+      this.orderEntryButton.TabIndex = 3;
+      this.orderEntryButton.TabStop = true;
+      this.orderEntryButton.AdvancedButtonStyle = AdvancedButtonStyle.labelWithImageStyle;
+      this.orderEntryButton.Tooltip = (string) null;
+      this.orderEntryButton.TooltipSubButton = (AdvancedButton) null;
+      this.orderEntryButton.Click += new System.EventHandler(this.OnOrderEntryButtonClick);
+      this.mainPanel.Dock = DockStyle.Fill;
+      this.mainPanel.Location = new Point(0, 22);
+      this.mainPanel.Name = "mainPanel";
+      this.mainPanel.Padding = new Padding(0, 0, 0, 0);
+      this.mainPanel.Size = new Size(518, 57);
+      this.mainPanel.TabIndex = 4;
+      this.mainPanel.AutoSize = false;
+      this.mainPanel.Visible = true;
+      this.AutoScaleMode = AutoScaleMode.None;
+      this.Controls.Add((Control) this.mainPanel);
+      this.Controls.Add((Control) this.headerPanel);
+      this.Name = "MDTopPanel";
+      this.Size = new Size(718, 73);
+      this.headerPanel.ResumeLayout(false);
+      this.optionSettingsButton.EndInit();
+      this.optionInfoButton.EndInit();
+      this.mouseTradingButton.EndInit();
+      this.orderEntryButton.EndInit();
+      this.ResumeLayout(false);
+    }
+
+    private System.ComponentModel.IContainer components;
+    private AccountLookup.AdvancedAccountLookup accountLookup;
+    private AccountLookup.AdvancedSymbolLookup symbolLookup;
+    private AdvancedButton mouseTradingButton;
+    private AdvancedButton orderEntryButton;
+    private Panel headerPanel;
+    private AutoHideToolstrip toolStripHost;
+    private AppSettings.AdvancedPanel mainPanel;
+    private AdvancedButton optionSettingsButton;
+    private AdvancedButton optionInfoButton;
+  }
+}

@@ -1,0 +1,678 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using Controls2;
+using Core2;
+using Instruments2;
+using QuantityEnums;
+using Resources;
+using TableItems;
+using LorbeVik.Cache.Instruments;
+using Utils = com.TalnoNor.Trading.util.Utils;
+
+namespace OrderEntry
+{
+    public class ModifyOrderPanel2 : ModifyOrderPanel
+    {
+        /// <summary>
+        /// These are numeric order type and time in force codes, compared with GetOrderType() and
+        /// the selected duration.
+        /// </summary>
+        private const int OrderTypeLimit = 10031;
+        private const int OrderTypeStop = 10033;
+        private const int OrderTypeTrailingStop = 10034;
+        private const int OrderTypeCare = 10077;
+        private const int TifGoodTillCancel = 10011;
+
+        public override OrderEntryPanelKind OrderEntryPanelType => OrderEntryPanelKind.MODIFY;
+
+        /// <summary>
+        /// The care comment appears only for care orders whose symbol allows comments.
+        /// </summary>
+        protected override bool IsCareCommentVisible => _modifyOrder != null && _modifyOrder.GetOrderType() == OrderTypeCare && SelectedSymbol.IsCommentEnabled;
+        private Order _modifyOrder => (Order)OrderItem;
+
+        public ModifyOrderPanel2(Order order, CancelRequest cancelRequestObject, bool isByGroup) : base(order, cancelRequestObject, isByGroup)
+        {
+            // This subscribes to order changes. Dispose removes the handler.
+            Core2.AppContext.AppSession().AccountData.GetOrders().AddOrderChangedHandler(new DataEventHandler(OnOrderChanged));
+            // The quantity input is locked out of percent mode.
+            lotsInput.LockPercent = QuantityMode.Locked;
+            lotsInput.UpdateMaxQuantity();
+        }
+
+        protected override void UpdateQuantityStyle(DefaultValueUpdate updateToDefaultValue = DefaultValueUpdate.NONE, bool applyControlsParams = false)
+        {
+            if(applyControlsParams)
+            {
+                ApplyControlsParamsTable(CreateParamSettings(OrderEntryState.GetAccount(), OrderEntryState.GetInstrument(), OrderEntryState.GetOrderType(), OrderEntryState.GetProduct()), updateToDefaultValue);
+            }
+        }
+
+        public override void ModifyOrder(bool showConfirm = true)
+        {
+            // While a cancel request is active, no modify request is built here. The request is
+            // only flagged on the cancel object.
+            if(CancelRequestObject != null && CancelRequestObject.IsActive())
+            {
+                CancelRequestObject.ModifyRequested = true;
+                return;
+            }
+
+            try
+            {
+                var modifyParam = new OrderModifyRequest(_modifyOrder, ModifyContext);
+                // The type comes from the label Tag that Populate sets from the order, so a
+                // modification never changes the order type.
+                modifyParam.SetOrderType((int)orderTypeValueLabel.Tag);
+                modifyParam.SetByGroup(_isByGroup);
+                modifyParam.SetOpenPrice(_modifyOrder.GetOpenPrice());
+                modifyParam.SetTriggerPrice(_modifyOrder.GetTriggerPrice());
+                // If there is no advanced order type control, 0 is sent.
+                modifyParam.SetAdvancedValue(advancedOrderType?.GetValue(OrderTypeAdvancedParams) ?? 0d);
+                if(modifyParam.GetOrderType() == OrderTypeTrailingStop)
+                {
+                    modifyParam.SetTrailingOffset((double)Utils.ConvertTrailingDistance(SelectedSymbol, SelectedAccount, Operation, (decimal)modifyParam.GetTrailingDistance(), true));
+                }
+                modifyParam.SetStopPrice(OrderParams.GetParamValue(advancedParamList, "StopPrice"));
+                // StopLossValue and TakeProfitValue hold the quantity and disclosed quantity.
+                // LotsInput_ValueChanged and OnDisclosedQtyChanged keep them in step with the
+                // inputs.
+                decimal orderQty = StopLossValue;
+                // The disclosed quantity sent is the smaller of two values: the entered quantity
+                // minus the order's available quantity, and the disclosed field. For example,
+                // entered 10 with 4 available gives 6; with a disclosed field of 8, 6 is sent.
+                decimal newQty = orderQty - (decimal)_modifyOrder.GetAvailableQuantity();
+                decimal minQty = newQty < TakeProfitValue ? newQty : TakeProfitValue;
+                int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
+                if(!Core2.AppContext.AppSession().GetSessionSettings().IsQuantityInLots())
+                {
+                    // When quantities are shown in units, both values are divided by the lot size,
+                    // so the request always carries lots. For example, 5000 units with a lot size
+                    // of 1000 gives 5.
+                    orderQty = orderQty / lotSize;
+                    minQty = minQty / lotSize;
+                }
+                modifyParam.SetQuantity((double)orderQty);
+                modifyParam.SetDisclosedQuantity((double)minQty);
+                // If no duration is selected, the order's current time in force is kept.
+                int tif = tifComboBox.SelectedItem != null ? (int)(tifComboBox.SelectedItem as Utils.ComboItem).value : _modifyOrder.GetTimeInForce();
+                modifyParam.SetTimeInForce(tif);
+                string bindTo;
+                bindTo = bindToComboBox.SelectedItem != null ? bindToComboBox.SelectedItem.ToString() : Localizer.GetString("screen.modifyOrder.[none]");
+                // The comparison ignores case. Selecting the localized "none" item, or having no
+                // selection, sends "-1". Populate reads "-1" from GetBindToId() as "not bound".
+                if (bindTo.ToUpper() == Localizer.GetString("screen.modifyOrder.[none]").ToUpper())
+                {
+                    bindTo = "-1";
+                }
+                else
+                {
+                    // Display ids may contain "#". It is removed so only the id itself is sent.
+                    bindTo = bindTo.Replace("#", "");
+                }
+
+                modifyParam.SetBindTo(bindTo);
+                modifyParam.SetComment(commentTextBox.Text);
+                modifyParam.SetOvernight(_modifyOrder.IsOvernight());
+                SendModifyOrderAsync(modifyParam, showConfirm);
+            }
+            catch
+            {
+            }
+        }
+
+        public override void Populate()
+        {
+            base.Populate();
+
+            orderTypeValueLabel.Text = OrderTypeText.GetText(_modifyOrder.GetOrderType(), null);
+            orderTypeValueLabel.Tag = _modifyOrder.GetOrderType();
+            PopulateTifs(_modifyOrder.GetOrderType(), _modifyOrder.GetInstrument(), _modifyOrder.GetAccount().ToString(), _modifyOrder.GetTimeInForce(), false);
+            tifComboBox.Enabled = canModifyDuration;
+            setMarketPriceButton.Enabled = canSetMarketPrice;
+            AdvancedOrderEntry.PopulatePowerOfAttorneyCombo(powerOfAttorneyComboBox, SelectedAccount);
+
+            // The bind controls are enabled only when binding is allowed for the account and bind
+            // modification is not disabled.
+            if (_modifyOrder != null && _modifyOrder.GetConnection() != null && _modifyOrder.GetConnection().GetPermissions() != null)
+            {
+                var permissions = _modifyOrder.GetConnection().GetPermissions();
+                bool bindEnabled = permissions.IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !permissions.IsAllowed("FUNCTION_DISABLE_BINDORDER_MODIFY");
+                bindToLabel.Enabled = bindToComboBox.Enabled = bindEnabled;
+            }
+
+            // The list is rebuilt on every Populate, and Localize calls Populate. "None" is always
+            // item 0, so SelectedIndex 0 means "not bound".
+            bindToComboBox.Items.Clear();
+            bindToComboBox.Items.Add(Localizer.GetString("screen.modifyOrder.[none]"));
+            if (AccountFilterEvaluator.IsBindSupported(_modifyOrder.GetInstrument(), _modifyOrder.GetAccount()) && _modifyOrder.Session.GetOrders().HasBoundOrder(_modifyOrder))
+            {
+                IPosition boundOrder = _modifyOrder.GetBoundPosition();
+                if (boundOrder != null)
+                {
+                    bindToComboBox.Items.Add(boundOrder.GetDisplayId());
+                    bindToComboBox.SelectedItem = boundOrder.GetDisplayId();
+                    // An existing bound position cannot be changed. The combo is disabled even if
+                    // the permission check above enabled it.
+                    bindToComboBox.Enabled = false;
+                }
+            }
+            else if (Core2.AppContext.AppSession().AccountData.DCache.GetPermissions().isAllowedForMyUser("FUNCTION_ADVANCED_OCO_MODE"))
+            {
+                // A set is used so that an OCO group shared by several orders of this account
+                // appears once. Empty group ids are skipped below.
+                var existingLinkedOrderIds = new HashSet<string>();
+
+                foreach (Order order in _modifyOrder.GetConnection().GetOrders().GetAll())
+                {
+                    if (order.GetAccount() == _modifyOrder.GetAccount())
+                    {
+                        existingLinkedOrderIds.Add(order.GetOcoGroupId());
+                    }
+                }
+
+                foreach (string orderId in existingLinkedOrderIds)
+                {
+                    if (!string.IsNullOrEmpty(orderId))
+                    {
+                        bindToComboBox.Items.Add(orderId);
+                    }
+                }
+                if (string.IsNullOrEmpty(_modifyOrder.GetOcoGroupId()))
+                {
+                    bindToComboBox.SelectedIndex = 0;
+                }
+                else
+                {
+                    // An order in an OCO group starts with its own group selected.
+                    bindToComboBox.SelectedItem = _modifyOrder.GetOcoGroupId();
+                }
+            }
+            else
+            {
+                // Without advanced OCO mode, the candidate ids come from the order collection's
+                // binder.
+                foreach (string customId in ((IOrderBinder)_modifyOrder.GetConnection().GetOrders()).GetBindCandidates(_modifyOrder, true))
+                {
+                    bindToComboBox.Items.Add(customId);
+                }
+                if (_modifyOrder.GetBindToId() == "-1")
+                {
+                    bindToComboBox.SelectedIndex = 0;
+                }
+                else
+                {
+                    bindToComboBox.SelectedItem = _modifyOrder.GetBindToId().ToString();
+                }
+            }
+
+            var offsetMode = Core2.AppContext.AppSession().GetSessionSettings();
+            int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
+            decimal minAmount = (decimal)PriceFormatter.GetMinLot(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
+            decimal disclosedMinAmount = (decimal)PriceFormatter.GetMinLot(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
+            decimal maxAmount = (decimal)PriceFormatter.GetMaxLot(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
+            decimal disclosedMaxAmount = (decimal)PriceFormatter.GetMaxLot(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
+            // This captures the instrument's minimum lot before the line below can raise
+            // minAmount, and before any scaling to units.
+            decimal minAmountInLots = minAmount;
+            decimal stepAmount = (decimal)PriceFormatter.GetLotStep(_modifyOrder.Symbol, _modifyOrder.Product, _modifyOrder.GetAccount());
+            int digits = PriceFormatter.GetQuantityDigits(_modifyOrder.Symbol, offsetMode.IsQuantityInLots(), _modifyOrder.Product, _modifyOrder.GetAccount());
+            decimal compAmount = PriceFormatter.GetCompAmount(_modifyOrder.Symbol, _modifyOrder.Product, _modifyOrder.GetAccount());
+
+            // The minimum quantity is never below the quantity already available on the order. For
+            // example, with a minimum lot of 1 and 3 available, the minimum is 3.
+            minAmount = Math.Max((decimal)_modifyOrder.GetAvailableQuantity(), minAmount);
+
+            if (!offsetMode.IsQuantityInLots())
+            {
+                // These limits are converted to units when quantities are not shown in lots. For
+                // example, a maximum of 50 lots with a lot size of 100 becomes 5000.
+                minAmount *= lotSize;
+                maxAmount *= lotSize;
+                stepAmount *= lotSize;
+                compAmount *= lotSize;
+            }
+
+            lotsInput.Instrument = OrderItem?.GetInstrument();
+            lotsInput.Digits = digits;
+            lotsInput.StepAmount = stepAmount;
+            lotsInput.MaximumValue = maxAmount;
+            lotsInput.MinimumValue = minAmount;
+            lotsInput.CompAmount = compAmount;
+            lotsInput.LimitsEnabled = true;
+
+            if (_modifyOrder != null && _modifyOrder.GetInstrument() != null)
+            {
+                var instr = _modifyOrder.GetInstrument();
+                var subInstrumementsList = Core2.AppContext.AppSession().GetSessionSettings().GetInstrumentDefaults()
+                                  .Find(instr);
+
+                double idealQty = (double)minAmount;
+                if (subInstrumementsList != null)
+                {
+                    // The default quantity is the smallest default-size row at or above the
+                    // minimum lot, or the minimum lot itself if no such row exists. It is then
+                    // rounded to the lot step. For example, with default rows of 0.5, 2 and 5 and
+                    // a minimum of 1, the default is 2.
+                    idealQty = subInstrumementsList.GetRows()
+                        .Where(l => l.IsDefaultSize() && l.GetSize() >= (double)minAmountInLots)
+                        .Select(l => l.GetSize())
+                        .DefaultIfEmpty((double)minAmountInLots)
+                        .Min();
+                }
+                idealQty = AdvancedNumeric.RoundTo(idealQty, (double)stepAmount);
+                if (!IsAccountTradable)
+                {
+                    // For a non-tradable account the default is scaled from lots to units.
+                    idealQty *= lotSize;
+                }
+                lotsInput.SetDefaultValue(_modifyOrder.GetInstrument(), (decimal)idealQty);
+            }
+
+            disclosedQtyInput.SetDigits(digits);
+            disclosedQtyInput.SetStepAmount(stepAmount);
+            disclosedQtyInput.SetMaximumValue(disclosedMaxAmount);
+            disclosedQtyInput.SetMinimumValue(disclosedMinAmount);
+            disclosedQtyInput.SetCompAmount(compAmount);
+            disclosedQtyInput.SetLimitsEnabled(true);
+
+            if (!offsetMode.IsQuantityInLots())
+            {
+                AdvancedNumeric.SetNumericValue(lotsInput.GetNumeric(), _minAmount * lotSize);
+                AdvancedNumeric.SetNumericValue(disclosedQtyInput.Numeric, _disclosedQty * lotSize);
+            }
+            else
+            {
+                AdvancedNumeric.SetNumericValue(lotsInput.GetNumeric(), _minAmount);
+                AdvancedNumeric.SetNumericValue(disclosedQtyInput.Numeric, _disclosedQty);
+            }
+
+            // The backing values are seeded from the inputs. ModifyOrder then sends the populated
+            // quantities even if the user edits nothing.
+            StopLossValue = lotsInput.Value;
+            TakeProfitValue = disclosedQtyInput.GetValue();
+
+            lotsInput.Enabled = canModifyQuantity;
+            disclosedQtyInput.Enabled = canModifyQuantity && _modifyOrder != null && AccountFilterEvaluator.IsDisclosedQtySupported(_modifyOrder.GetOrderType(), Duration, _modifyOrder.GetInstrument());
+            commentTextBox.Text = _modifyOrder?.GetComment() ?? string.Empty;
+        }
+
+        protected override void jbInit()
+        {
+            base.jbInit();
+            
+            mainPanel.Paint += modifyPanel_Paint;
+
+            // BindTo Order
+            bindToLabel = new AdvancedLabel();
+            bindToLabel.CustomBackColor = Color.Empty;
+            bindToLabel.CustomForeColor = Color.Empty;
+            bindToLabel.CustomShadowColor = Color.Empty;
+            bindToLabel.Location = new Point(3, 198);
+            bindToLabel.Name = "bindToLabel";
+            bindToLabel.ShowToolTip = false;
+            bindToLabel.Size = new Size(100, 22);
+            bindToLabel.TabIndex = 17;
+            bindToLabel.Text = "NameBindTo";
+            bindToLabel.TextAlign = ContentAlignment.MiddleLeft;
+            bindToLabel.TextAlignment = StringAlignment.Near;
+            bindToLabel.TextLineAlignment = StringAlignment.Center;
+
+            bindToComboBox = new AdvancedComboBox();
+            bindToComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            bindToComboBox.DroppedDown = false;
+            bindToComboBox.Location = new Point(119, 201);
+            bindToComboBox.MaxDisplayedItems = 10;
+            bindToComboBox.MaxDropDownWidth = 400;
+            bindToComboBox.MinDropDownWidth = 20;
+            bindToComboBox.Name = "bindToNumeric";
+            bindToComboBox.SelectedIndex = -1;
+            bindToComboBox.SelectedItem = null;
+            bindToComboBox.Size = new Size(200, 21);
+            bindToComboBox.TabIndex = 0;
+
+            orderTypeValueLabel = new AdvancedLabel();
+            orderTypeValueLabel.CustomBackColor = Color.Empty;
+            orderTypeValueLabel.CustomForeColor = Color.Empty;
+            orderTypeValueLabel.CustomShadowColor = Color.Empty;
+            orderTypeValueLabel.Location = new Point(119, 44);
+            orderTypeValueLabel.Name = "OrderTypeInfo";
+            orderTypeValueLabel.ShowToolTip = false;
+            orderTypeValueLabel.AutoSize = true;
+            orderTypeValueLabel.MinimumSize = new Size(0, 22);
+            orderTypeValueLabel.TabIndex = 30;
+            orderTypeValueLabel.Text = "OrderType";
+            orderTypeValueLabel.TextAlign = ContentAlignment.MiddleLeft;
+            orderTypeValueLabel.TextAlignment = StringAlignment.Near;
+            orderTypeValueLabel.TextLineAlignment = StringAlignment.Center;
+
+            overnightPictureBox = new AdvancedPictureBox();
+            overnightPictureBox.Name = "overnightPictureBox";
+            overnightPictureBox.Size = new Size(22, 22);
+            overnightPictureBox.SizeMode = PictureBoxSizeMode.CenterImage;
+
+            marketPricePanel = new Panel();
+            marketPricePanel.Controls.Add(marketPriceValueLabel);
+            marketPricePanel.Controls.Add(setMarketPriceButton);
+            marketPricePanel.Location = new Point(116, 112);
+            marketPricePanel.Margin = new Padding(0, 2, 3, 2);
+            marketPricePanel.Name = "panel1";
+            marketPricePanel.Size = new Size(200, 22);
+            marketPricePanel.TabIndex = 35;
+
+            marketPriceValueLabel.Location = new Point(25, 0);
+            marketPriceValueLabel.Name = "marketPriceValue";
+            marketPriceValueLabel.ShowToolTip = false;
+            marketPriceValueLabel.Size = new Size(177, 22);
+            marketPriceValueLabel.Text = "";
+            marketPriceValueLabel.TextAlign = ContentAlignment.MiddleLeft;
+            marketPriceValueLabel.TextAlignment = StringAlignment.Near;
+            marketPriceValueLabel.TextLineAlignment = StringAlignment.Center;
+
+            setMarketPriceButton = new AdvancedButton();
+            setMarketPriceButton.AccessibleRole = AccessibleRole.PushButton;
+            setMarketPriceButton.Checked = false;
+            setMarketPriceButton.Cursor = Cursors.Default;
+            setMarketPriceButton.DialogResult = DialogResult.None;
+            setMarketPriceButton.Group = null;
+            setMarketPriceButton.ImageAlign = ContentAlignment.MiddleLeft;
+            setMarketPriceButton.ImageCheked = null;
+            setMarketPriceButton.Location = new Point(0, 0);
+            setMarketPriceButton.MinimumDropDownSize = new Size(0, 0);
+            setMarketPriceButton.Name = "SetMarketPriceButton";
+            setMarketPriceButton.Size = new Size(22, 21);
+            setMarketPriceButton.TabIndex = 11;
+            setMarketPriceButton.Tooltip = null;
+            setMarketPriceButton.TooltipSubButton = null;
+            setMarketPriceButton.Style = AdvancedButtonStyle.BUY;
+            setMarketPriceButton.Click += SetMarketPriceButton_Click;
+
+            lotsInput.ValueChanged += LotsInput_ValueChanged;
+            disclosedQtyInput.ValueChangedHandler += OnDisclosedQtyChanged;
+        }
+
+        protected override void AddStaticControls()
+        {
+            base.AddStaticControls();
+
+            mainPanel.Controls.Add(marketPriceLabel);
+            mainPanel.Controls.Add(marketPricePanel);
+            marketPricePanel.Controls.Add(marketPriceValueLabel);
+            marketPricePanel.Controls.Add(setMarketPriceButton);
+            // UpdateControls positions only rows registered in rowPositions. A control added here
+            // without its row keeps its designer location.
+            rowPositions.Add(OrderPanelRow.MarketPrice, 0);
+
+            mainPanel.Controls.Add(durationLabel);
+            mainPanel.Controls.Add(tifComboBox);
+            rowPositions.Add(OrderPanelRow.Duration, 0);
+
+            // The bind row is added only when binding is permitted for the account, the order is
+            // not a group order and the localizer has no "bind_to" key.
+            if(_modifyOrder.GetConnection().GetPermissions().IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !_modifyOrder.IsGroupOrder() && !Localizer.ContainsKey("screen.modifyOrder.bind_to"))
+            {
+                mainPanel.Controls.Add(bindToLabel);
+                mainPanel.Controls.Add(bindToComboBox);
+                rowPositions.Add(OrderPanelRow.BindTo, 0);
+            }
+
+            mainPanel.Controls.Add(orderTypeLabel);
+            mainPanel.Controls.Add(orderTypeValueLabel);
+            mainPanel.Controls.Add(overnightPictureBox);
+            rowPositions.Add(OrderPanelRow.OrderType, 0);
+
+            // Without quantity permission, a read-only label is shown instead of the inputs.
+            if (!canModifyQuantity)
+            {
+                mainPanel.Controls.Add(quantityValueLabel);
+            }
+            else
+            {
+                mainPanel.Controls.Add(lotsInput);
+                // The disclosed quantity input is added only when the localizer lacks the
+                // "disclosedQty" key.
+                if (!Localizer.ContainsKey("screen.modifyOrder.disclosedQty"))
+                {
+                    mainPanel.Controls.Add(disclosedQtyInput);
+                }
+            }
+
+            if (FeatureFlags.IsPowerOfAttorneyEnabled())
+            {
+                mainPanel.Controls.Add(powerOfAttorneyLabel);
+                mainPanel.Controls.Add(powerOfAttorneyComboBox);
+                rowPositions.Add(OrderPanelRow.PowerOfAttorney, 0);
+            }
+            mainPanel.Controls.Add(advancedControlsPanel);
+        }
+
+        public override void Localize()
+        {
+            base.Localize();
+
+            orderNumberLabel.Text = Localizer.GetString(_isByGroup ? "screen.modifyOrder.MAM Group ID" : "screen.modifyOrder.orderNumber");
+            durationLabel.Text = Localizer.GetString("screen.modifyOrder.duration");
+            bindToLabel.Text = Localizer.GetString("screen.modifyOrder.bind_to");
+            orderTypeLabel.Text = Localizer.GetString("screen.modifyOrder.ordertype");
+
+            TooltipManager.Instance().SetToolTip(lotsInput.GetNumeric(), Localizer.GetString("screen.modifyOrder.AmountNumeric.ToolTip"), false, false);
+            TooltipManager.Instance().SetToolTip(tifComboBox, Localizer.GetString("screen.modifyOrder.durationNumeric.ToolTip"), false, false);
+            TooltipManager.Instance().SetToolTip(bindToComboBox, Localizer.GetString("screen.modifyOrder.bindToNumeric.ToolTip"), false, false);
+            TooltipManager.Instance().SetToolTip(setMarketPriceButton, Localizer.GetString("screen.modifyOrder.setMarketPriceTooltip"), false, false);
+            TooltipManager.Instance().SetToolTip(disclosedQtyInput, Localizer.GetString("screen.modifyOrder.DisclosedQtyNumeric.ToolTip"), false, false);
+            TooltipManager.Instance().SetToolTip(orderTypePanel, Localizer.GetString("panel.newOrderEntry.typePanel.descr"), false, false);
+            TooltipManager.Instance().SetToolTip(tifComboBox, Localizer.GetString("panel.newOrderEntry.tifPanel.descr"), false, false);
+
+            // Populating again rebuilds the "none" item in the current language.
+            Populate();
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            mainPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+
+            lotsInput.ThemeChanged();
+            disclosedQtyInput.ThemeChanged();
+
+            orderTypeValueLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
+            orderTypeValueLabel.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
+            orderTypeLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
+            orderTypeValueLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
+            overnightPictureBox.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
+
+            overnightPictureBox.Image = (Image)AppContext2.Current2().ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", false);
+            setMarketPriceButton.Image = (Image)AppContext2.Current2().ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow.png", false);
+
+            if (advancedControlsPanel != null)
+            {
+                for (int i = 0; i < advancedControlsPanel.GetControls().Count; i++)
+                {
+                    if (advancedControlsPanel.GetControls()[i] != null && advancedControlsPanel.GetControls()[i] is IThemeable)
+                    {
+                        ((IThemeable)advancedControlsPanel.GetControls()[i]).ThemeChanged();
+                    }
+                }
+            }
+        }
+
+        public override void UpdateControls()
+        {
+            base.UpdateControls();
+
+            int left = 120;
+
+            if(rowPositions.ContainsKey(OrderPanelRow.PowerOfAttorney))
+            {
+                powerOfAttorneyComboBox.Width = 200;
+                powerOfAttorneyComboBox.Location = new Point(left, rowPositions[OrderPanelRow.PowerOfAttorney]);
+                powerOfAttorneyLabel.Location = new Point(9, rowPositions[OrderPanelRow.PowerOfAttorney]);
+                powerOfAttorneyLabel.Height = 22;
+                powerOfAttorneyLabel.Visible = powerOfAttorneyComboBox.Visible = true;
+            }
+
+            if(rowPositions.ContainsKey(OrderPanelRow.Quantity))
+            {
+                lotsInput.Bounds = new Rectangle(left, rowPositions[OrderPanelRow.Quantity], 200, 25);
+            }
+            // The disclosed quantity is shown only when its row exists, the input is enabled and
+            // no position is open.
+            if(rowPositions.ContainsKey(OrderPanelRow.DisclosedQuantity) && disclosedQtyInput.Enabled && !IsPositionOpen)
+            {
+                disclosedQtyLabel.Visible = disclosedQtyInput.Visible = true;
+                disclosedQtyInput.Location = new Point(left, rowPositions[OrderPanelRow.DisclosedQuantity]);
+                disclosedQtyInput.Width = 200;
+            }
+            else
+            {
+                disclosedQtyLabel.Visible = disclosedQtyInput.Visible = false;
+            }
+
+            if(rowPositions.ContainsKey(OrderPanelRow.OrderType))
+            {
+                orderTypeValueLabel.Location = new Point(left, rowPositions[OrderPanelRow.OrderType]);
+                orderTypeLabel.Location = new Point(9, rowPositions[OrderPanelRow.OrderType]);
+                orderTypeLabel.Height = 22;
+                // The icon sits right after the auto-sized type label, so it must be placed after
+                // that label is moved.
+                overnightPictureBox.Location = new Point(orderTypeValueLabel.Right, orderTypeValueLabel.Top);
+                // IsOvernight may be null. Null hides the icon.
+                overnightPictureBox.Visible = _modifyOrder.IsOvernight() ?? false;
+            }
+            else
+            {
+                overnightPictureBox.Visible = false;
+            }
+
+            if(rowPositions.ContainsKey(OrderPanelRow.MarketPrice))
+            {
+                marketPriceLabel.Location = new Point(9, rowPositions[OrderPanelRow.MarketPrice]);
+                marketPricePanel.Location = new Point(left, rowPositions[OrderPanelRow.MarketPrice]);
+                marketPriceLabel.Height = 22;
+            }
+            if(rowPositions.ContainsKey(OrderPanelRow.Duration))
+            {
+                tifComboBox.Width = 200;
+                tifComboBox.Location = new Point(left, rowPositions[OrderPanelRow.Duration]);
+                durationLabel.Location = new Point(9, rowPositions[OrderPanelRow.Duration]);
+                durationLabel.Height = 22;
+            }
+            if(rowPositions.ContainsKey(OrderPanelRow.BindTo))
+            {
+                bindToComboBox.Location = new Point(left, rowPositions[OrderPanelRow.BindTo]);
+                bindToLabel.Location = new Point(9, rowPositions[OrderPanelRow.BindTo]);
+                bindToLabel.Height = 22;
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            // The handler is removed after the base class has been disposed.
+            Core2.AppContext.AppSession().AccountData.GetOrders().RemoveOrderChangedHandler(new DataEventHandler(OnOrderChanged));
+        }
+
+        protected override void tiffButtonList_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            base.tiffButtonList_SelectedIndexChanged(sender, e);
+
+            int TIFValue = tifComboBox.SelectedItem != null ? (int)(tifComboBox.SelectedItem as Utils.ComboItem).value : _modifyOrder.GetTimeInForce();
+            // The disclosed quantity is editable only for limit or conditional limit orders with a
+            // good-till-cancel duration, and not for DEAL, FX or CFD instruments.
+            disclosedQtyInput.Enabled = canModifyQuantity && _modifyOrder != null &&
+                                     (_modifyOrder.GetOrderType() == OrderTypeLimit ||
+                                      OrderExecutionHelper.IsConditionalLimit(_modifyOrder.GetOrderType())) &&
+                                     TIFValue == TifGoodTillCancel &&
+                                     _modifyOrder.GetInstrument().InstrType != InstrumentTypeEnum.DEAL &&
+                                     _modifyOrder.GetInstrument().InstrType != InstrumentTypeEnum.FX &&
+                                     !_modifyOrder.GetInstrument().CFD;
+            // The layout is redone because disclosed quantity visibility depends on the Enabled
+            // flag just set.
+            UpdateControls();
+        }
+
+        private void modifyPanel_Paint(object sender, PaintEventArgs e)
+        {
+            Graphics g = e.Graphics;
+            // The info band ends 7 pixels below the stop price label when the order has a trigger
+            // price, otherwise below the order number.
+            int drawTo = (OrderItem.GetTriggerPrice().HasValue ? stopPriceValueLabel.Bottom : orderNumberValueLabel.Bottom) + 7;
+            int drawFrom = Width;
+            g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetInfoAreaBrush(), 0, 0, drawFrom, drawTo);
+        }
+
+        private void LotsInput_ValueChanged(object sender, EventArgs e)
+        {
+            StopLossValue = lotsInput.Value;
+            decimal quantityCondition = IsAccountTradable ? (decimal)_modifyOrder.GetAvailableQuantity() : (decimal)_modifyOrder.GetAvailableQuantity() * (decimal)_modifyOrder.GetInstrument().LotSize;
+            // The disclosed quantity follows the entered quantity minus the available quantity,
+            // converted to units for non-tradable accounts. For example, 2 available with a lot
+            // size of 100 and 500 entered gives 300.
+            AdvancedNumeric.SetNumericValue(disclosedQtyInput.Numeric, StopLossValue - quantityCondition);
+            // The form field manager is optional and is updated only when present.
+            if(_formFieldMngr != null)
+            {
+                _formFieldMngr.Quantity = lotsInput.Quantity;
+                _formFieldMngr.UpdateView();
+            }
+        }
+
+        private void OnDisclosedQtyChanged(object sender, EventArgs e)
+        {
+            TakeProfitValue = disclosedQtyInput.GetValue();
+        }
+
+        private void SetMarketPriceButton_Click(object sender, EventArgs e)
+        {
+            PropertyItem f = null;
+            if (_modifyOrder.GetOrderType() == OrderTypeTrailingStop)
+            {
+                // For trailing stops, the market price is the bid computed by CalculateSLTP, not
+                // the label text.
+                Utils.CalculateSLTP(_modifyOrder.Symbol, out int _, out decimal bid, _modifyOrder.GetOrderType() == OrderTypeTrailingStop, _modifyOrder.GetTrailingDistance(), _modifyOrder.GetStopLoss(), _modifyOrder.GetTakeProfit(), _modifyOrder.GetStopLossOffset(), _modifyOrder.GetTakeProfitOffset(), _modifyOrder.Side, default);
+                f = PropertyItem.Find(advancedParamList, "Tr. Stop Price");
+                f?.SetValue((double)bid);
+            }
+            else if (_modifyOrder.GetOrderType() == OrderTypeStop)
+            {
+                // An activated stop limit edits its limit price, otherwise its stop price.
+                f = PropertyItem.Find(advancedParamList, _modifyOrder.IsActivatedLimit ? "Price" : "StopPrice");
+                if (f != null && !string.IsNullOrEmpty(marketPriceValueLabel.Text))
+                {
+                    f.SetValue(double.Parse(marketPriceValueLabel.Text));
+                }
+            }
+            else
+            {
+                f = PropertyItem.Find(advancedParamList, "Price");
+                if (f != null && !string.IsNullOrEmpty(marketPriceValueLabel.Text))
+                {
+                    if (double.TryParse(marketPriceValueLabel.Text, out double price))
+                    {
+                        f.SetValue(price);
+                    }
+                }
+
+                // For other types without a "Price" parameter, the stop price is set instead.
+                if (f == null)
+                {
+                    f = PropertyItem.Find(advancedParamList, "StopPrice");
+                    if (f != null && !string.IsNullOrEmpty(marketPriceValueLabel.Text))
+                    {
+                        if (double.TryParse(marketPriceValueLabel.Text, out double stopPrice))
+                        {
+                            f.SetValue(stopPrice);
+                        }
+                    }
+                }
+            }
+            // f may still be null here when no matching parameter exists.
+            AdvancedLayoutHelper.RefreshParamControl(f, FindControlForParam(f));
+        }
+    }
+}

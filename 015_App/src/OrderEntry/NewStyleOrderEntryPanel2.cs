@@ -1,0 +1,491 @@
+using System;
+using System.Drawing;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+using Core2;
+using Instruments2;
+using Resources;
+
+namespace OrderEntry;
+
+public class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
+{
+	public override PlacedFrom PlacedFrom => PlacedFrom.PseudoOrderEntry;
+
+	public override OrderEntryPanelKind OrderEntryPanelType => OrderEntryPanelKind.NewStyleCompact;
+
+	public NewStyleOrderEntryPanel2(ApplicationHost app, SessionSettings sessionSettings)
+		: base(app, sessionSettings)
+	{
+		// The action buttons are ensured before ThemeChanged and any later layout, which reads
+		// them.
+		this.EnsureActionButtons();
+		this.MinimumSize = new Size(126, 0);
+		base.lblQuicks.Visible = false;
+		base.pnlQuicks.Visible = false;
+		IsAdvancedQuantityVisible = false;
+		IsOrderTypeEnabled = false;
+		lLabelOrders = true;
+		// The header can be null, so the title is hidden only when one exists.
+		if (bdlcSumQuantity?.Header != null)
+		{
+			bdlcSumQuantity.Header.ShowTitle = false;
+		}
+		ThemeChanged();
+	}
+
+	public override void UpdateControls()
+	{
+		int named525Offset = 12;
+		int num = 9;
+		int named525IconWidth = 100;
+		int named525Spacing = 4;
+		int yOffset = num;
+		int num2 = base.Width - 3;
+		int num3 = base.Width;
+		if (IsOrderEntryReadOnly)
+		{
+			// A read-only panel uses a fixed width of 335 instead of following the control width.
+			num2 = 332;
+			num3 = 335;
+		}
+		num2 -= named525Offset;
+		num2 -= named525IconWidth;
+		int named525Width = num2;
+		if (named525Width < 100)
+		{
+			named525Width = 100;
+		}
+		else if (named525Width > 200)
+		{
+			named525Offset += (named525Width - 200) / 2;
+			named525Width = 200;
+		}
+		// These fixed values replace the width computed above, so the layout always uses offset 6,
+		// icon width 0 and width 118, which makes the full offset 6.
+		named525IconWidth = 0;
+		named525Offset = 6;
+		named525Width = 118;
+		int named525FullOffset = named525Offset + named525IconWidth;
+		int ElementHeight = 25;
+		int num4 = 2;
+		int ElementSpacing = 10;
+		if (compoundingApplies)
+		{
+			yOffset += num4 + ElementSpacing - 3;
+		}
+		if (rdlcCompoundChange != null && rblCompoundPref != null && compoundingApplies)
+		{
+			pnlCompound.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, rdlcCompoundChange.Height);
+			rdlcCompoundChange.Bounds = new Rectangle(rdlcCompoundChange.Location, new Size(named525Width / 2, rdlcCompoundChange.Height));
+			rblCompoundPref.Bounds = new Rectangle(new Point(rdlcCompoundChange.Location.X + rdlcCompoundChange.Width, rblCompoundPref.Location.Y), new Size(named525Width - rdlcCompoundChange.Width, rblCompoundPref.Height));
+			yOffset += pnlCompound.Height + ElementSpacing;
+			pnlCompound.Visible = true;
+		}
+		else if (rdlcCompoundChange != null && rblCompoundPref != null)
+		{
+			pnlCompound.Visible = false;
+		}
+		if (lotsInput != null)
+		{
+			// The child control gets zero height, sizes itself in LayoutControls, and yOffset then
+			// advances by whatever height it chose.
+			lotsInput.Bounds = new Rectangle(0, yOffset, base.Width, 0);
+			lotsInput.LayoutControls(true, named525Offset, named525IconWidth, named525FullOffset, named525Width, ElementHeight, ElementSpacing);
+			yOffset += lotsInput.Height;
+		}
+		if (HasPendingOrders)
+		{
+			lblPendingOrdersCaption.Visible = lblPendingOrders.Visible = true;
+			lblPendingOrdersCaption.Bounds = new Rectangle(named525Offset, yOffset, named525IconWidth, 21);
+			lblPendingOrders.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 21);
+			yOffset += ElementHeight + ElementSpacing - 3;
+		}
+		else
+		{
+			lblPendingOrdersCaption.Visible = lblPendingOrders.Visible = false;
+		}
+		pnlLongShort.Bounds = new Rectangle(named525Spacing, yOffset, num3, num4);
+		yOffset += num4 + ElementSpacing;
+		pnlLongShort.Visible = true;
+		bool flag = true;
+		lblSymbolName.Visible = flag;
+		lblSelectedAccount.Visible = flag;
+		if (flag)
+		{
+			lblSelectedAccount.Bounds = new Rectangle(named525Offset, yOffset, named525IconWidth, ElementHeight);
+			lblSymbolName.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, ElementHeight);
+			yOffset += ElementHeight + ElementSpacing;
+		}
+		if (btnDurationTime != null)
+		{
+			if (HasLeverages)
+			{
+				btnDurationTime.Bounds = new Rectangle(0, yOffset, base.Width, ElementHeight);
+				btnDurationTime.LayoutControls(named525Offset, named525IconWidth, named525FullOffset, named525Width);
+				btnDurationTime.Visible = true;
+				yOffset += ElementHeight + ElementSpacing;
+			}
+			else
+			{
+				btnDurationTime.Visible = false;
+			}
+		}
+		if (mPctOut != null)
+		{
+			mPctOut.Bounds = new Rectangle(0, yOffset, base.Width, 0);
+			mPctOut.UpdateControls(cbxOut, IsCareModeEnabled, ShowPercentage, percentageNumber, named525Offset, named525IconWidth, named525FullOffset, named525Width, ElementHeight, ElementSpacing);
+			yOffset += mPctOut.Height;
+			// The extra spacing is added only while the percentage section is visible, but its own
+			// height is always added.
+			if (mPctOut.Visible)
+			{
+				yOffset += num4 + ElementSpacing;
+			}
+		}
+		yOffset += 2;
+		bool visible = false;
+		bool visible2 = false;
+		bool visible3 = false;
+		bool visible4 = false;
+		bool visible5 = false;
+		bool visible6 = false;
+		// r and r2 split the row into two halves. With icon width 0 and width 118, r starts at x 8
+		// and r2 at x 72, and each is 54 wide.
+		Rectangle r = new Rectangle(named525Offset + 2, yOffset, (named525IconWidth + named525Width) / 2 - 5, 26);
+		Rectangle r2 = new Rectangle(named525Offset + (named525IconWidth + named525Width) / 2 + 7, yOffset, (named525IconWidth + named525Width) / 2 - 5, 26);
+		if (renderMain && IsAdvancedCommentVisible)
+		{
+			if (btnBuy != null)
+			{
+				visible4 = true;
+				btnBuy.Visible = true;
+			}
+			if (mBtnBuy != null)
+			{
+				visible = true;
+				mBtnBuy.Visible = true;
+			}
+		}
+		else
+		{
+			bool bDisplay = IsAdvancedCommentVisible;
+			if (btnBuy != null)
+			{
+				// When the forced-render flag is off, a button needs both its visibility setting
+				// and permission for its order type.
+				visible4 = bDisplay && IsOrderTypeAllowed(10031, false);
+				btnBuy.Visible = visible4;
+			}
+			if (mBtnBuy != null)
+			{
+				visible = bDisplay && IsOrderTypeAllowed(10031, false);
+				mBtnBuy.Visible = visible;
+			}
+		}
+		if (renderOptional && IsLimitButtonVisible)
+		{
+			if (btnHybrid != null)
+			{
+				visible5 = true;
+				btnHybrid.Visible = true;
+			}
+			if (mBtnMidMarket != null)
+			{
+				visible2 = true;
+				mBtnMidMarket.Visible = true;
+			}
+		}
+		else
+		{
+			bool bDisplay = IsLimitButtonVisible;
+			if (btnHybrid != null)
+			{
+				visible5 = bDisplay && IsOrderTypeAllowed(10030, false);
+				btnHybrid.Visible = visible5;
+			}
+			if (mBtnMidMarket != null)
+			{
+				visible2 = bDisplay && IsOrderTypeAllowed(10030, false);
+				mBtnMidMarket.Visible = visible2;
+			}
+		}
+		if (renderOptional && IsMarketButtonVisible)
+		{
+			if (btnOnPrice != null)
+			{
+				visible6 = true;
+				btnOnPrice.Visible = true;
+			}
+			if (mBtnOnPrice != null)
+			{
+				visible3 = true;
+				mBtnOnPrice.Visible = true;
+			}
+		}
+		else
+		{
+			bool bDisplay = IsMarketButtonVisible;
+			if (btnOnPrice != null)
+			{
+				visible6 = bDisplay && IsOrderTypeAllowed(10030, false);
+				btnOnPrice.Visible = visible6;
+			}
+			if (mBtnOnPrice != null)
+			{
+				visible3 = bDisplay && IsOrderTypeAllowed(10030, false);
+				mBtnOnPrice.Visible = visible3;
+			}
+		}
+		// Both branches stack the same two button groups but in opposite order. r and r2 always
+		// follow the row below the last button placed from the first group.
+		if (!Utils.invertMarketOrderButtonPosition)
+		{
+			if (visible6)
+			{
+				btnOnPrice.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				// Each action button is 26 high plus an 8-pixel gap, giving a step of 34.
+				yOffset += 34;
+				r.Y = yOffset;
+				r2.Y = yOffset;
+			}
+			if (visible5)
+			{
+				btnHybrid.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				yOffset += 34;
+				r.Y = yOffset;
+				r2.Y = yOffset;
+			}
+			if (visible4)
+			{
+				btnBuy.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				yOffset += 34;
+				r.Y = yOffset;
+				r2.Y = yOffset;
+			}
+			// The gap between the two groups is 5 + 2 + 10 = 17 pixels, added only when the group
+			// above has a visible button.
+			if (visible6 || visible5 || visible4)
+			{
+				yOffset += 5 + num4 + ElementSpacing;
+			}
+			if (visible)
+			{
+				mBtnBuy.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				yOffset += 34;
+			}
+			if (visible2)
+			{
+				mBtnMidMarket.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				yOffset += 34;
+			}
+			if (visible3)
+			{
+				mBtnOnPrice.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				yOffset += 34;
+			}
+		}
+		else
+		{
+			if (visible3)
+			{
+				mBtnOnPrice.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				yOffset += 34;
+			}
+			if (visible2)
+			{
+				mBtnMidMarket.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				yOffset += 34;
+			}
+			if (visible)
+			{
+				mBtnBuy.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				yOffset += 34;
+			}
+			if (visible6 || visible5 || visible4)
+			{
+				yOffset += 5 + num4 + ElementSpacing;
+			}
+			if (visible4)
+			{
+				btnBuy.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				yOffset += 34;
+				r.Y = yOffset;
+				r2.Y = yOffset;
+			}
+			if (visible5)
+			{
+				btnHybrid.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				yOffset += 34;
+				r.Y = yOffset;
+				r2.Y = yOffset;
+			}
+			if (visible6)
+			{
+				btnOnPrice.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 26);
+				yOffset += 34;
+				r.Y = yOffset;
+				r2.Y = yOffset;
+			}
+		}
+		if (visible || visible2 || visible3)
+		{
+			yOffset += 5 + num4 + ElementSpacing;
+		}
+		// The cancel controls appear when the panel is initialized, or when a cancel request is
+		// pending and its cancel has not yet been pressed.
+		if (IsInitialized || (CancelRequestObject != null && !CancelRequestObject.cancelPressed && CancelRequestObject.IsPending()))
+		{
+			if (!IsInitialized)
+			{
+				// The request-cancel caption is set only in the pending-request case, so the
+				// initialized case keeps whatever text the label already has.
+				lblCanCancel.Text = Localizer.GetString("Panels.NewStyleOE.CanCancelRequest");
+			}
+			// These two controls are placed at y 0, not at the running yOffset.
+			lblCanCancel.Bounds = new Rectangle(named525Offset, 0, named525IconWidth + named525Width, 25);
+			int num5 = (named525Width + named525IconWidth) / 2;
+			btnCancelCancelTrade.Bounds = new Rectangle(named525Offset + num5 + 2, 0, num5 - 4, 25);
+			btnCancelCancelTrade.Visible = true;
+			btnCancel.Bounds = new Rectangle(0, btnBuy.Top, num3, mBtnOnPrice.Bottom - btnBuy.Top);
+			btnCancel.Visible = !IsInitialized;
+			// Space is reserved only in the pending-request case, where btnCancel is visible.
+			yOffset += (!IsInitialized ? ElementHeight + ElementSpacing : 0);
+		}
+		else
+		{
+			btnCancel.Visible = false;
+			btnCancelCancelTrade.Visible = false;
+		}
+		if (btnAccountButton != null)
+		{
+			if (aSettings)
+			{
+				btnAccountButton.Visible = true;
+				btnAccountButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
+				yOffset += 33;
+			}
+			else
+			{
+				btnAccountButton.Visible = false;
+			}
+		}
+		// This button can be removed through its localizer key, whatever the reverseBtn setting
+		// is.
+		if (btnEditButton != null && !Localizer.IsHidden("panel.newOrderEntry.reversePosButton"))
+		{
+			if (reverseBtn)
+			{
+				btnEditButton.Visible = true;
+				btnEditButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
+				yOffset += 33;
+			}
+			else
+			{
+				btnEditButton.Visible = false;
+			}
+		}
+		if (UpdateOrRealTradeBtn != null)
+		{
+			if (tpsl)
+			{
+				UpdateOrRealTradeBtn.Visible = true;
+				UpdateOrRealTradeBtn.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
+				yOffset += 33;
+			}
+			else
+			{
+				UpdateOrRealTradeBtn.Visible = false;
+			}
+		}
+		if (btnAccountSummary != null)
+		{
+			if (optsMsg)
+			{
+				btnAccountSummary.Visible = true;
+				btnAccountSummary.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
+				yOffset += 33;
+			}
+			else
+			{
+				btnAccountSummary.Visible = false;
+			}
+		}
+		if (btnClosePosition != null)
+		{
+			if (cBtnActions)
+			{
+				btnClosePosition.Visible = true;
+				btnClosePosition.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
+			}
+			else
+			{
+				btnClosePosition.Visible = false;
+			}
+		}
+		// The reported width is num3 + 2, and the height stays at the current Height instead of
+		// the computed yOffset.
+		RaiseHeightChanged2(new Size(num3 + 2, base.Height));
+	}
+
+	public override void SetPlacedFrom()
+	{
+		// An order already marked as placed from QuickApp keeps that origin, and every other
+		// origin is replaced.
+		if (OrderEntryState.GetPlacedFrom() != PlacedFrom.QuickApp)
+		{
+			OrderEntryState.SetPlacedFrom(PlacedFrom.PseudoOrderEntry);
+		}
+	}
+
+	protected override void GetDataFromForm()
+	{
+		base.GetDataFromForm();
+		// This runs after the base read so that the account key is built from the symbol the form
+		// has just stored.
+		OrderEntryState.SetAccountKey(Utils.GetAccountKey(SelectedAccount, OrderEntryState.GetSymbol()));
+	}
+
+	public OrderParameters BuildOrderRequest()
+	{
+		OrderParameters orderParameters = new OrderParameters();
+		if (OrderEntryState.GetOrderType() == 10031)
+		{
+			// For order type 10031, the live market price for the current operation and account is
+			// used, and 0.0 is sent when no price is available.
+			orderParameters.SetPrice(Utils.ValueOrDefault(OrderBuilder.GetMarketPrice(OrderEntryState.GetSymbol(), Operation, SelectedAccount, QuoteValid.LIVE), 0.0));
+			orderParameters.SetOperation(Operation);
+		}
+		else if (OrderEntryState.GetOrderType() == 10073)
+		{
+			orderParameters.SetStopPrice((double)ReceivedPrice.GetValueOrDefault());
+		}
+		else if (OrderEntryState.GetOrderType() == 10033 || OrderEntryState.GetOrderType() == 10076 || OrderEntryState.GetOrderType() == 10060)
+		{
+			// For these three order types, ReceivedQuantity becomes the price and ReceivedPrice
+			// the stop price, and each missing value falls back to 0.
+			orderParameters.SetPrice((double)ReceivedQuantity.GetValueOrDefault());
+			orderParameters.SetStopPrice((double)ReceivedPrice.GetValueOrDefault());
+		}
+		else
+		{
+			// For any other order type, a missing ReceivedQuantity gives a null price rather than
+			// zero.
+			orderParameters.SetPrice(ReceivedQuantity.HasValue ? (double)ReceivedQuantity.Value : (double?)null);
+		}
+		orderParameters.SetSlTp(mPctOut.GetSlTpHolder());
+		// The order quantity is read from StopLossValue, not from ReceivedQuantity.
+		decimal num = StopLossValue;
+		if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots() && SelectedSymbol != null)
+		{
+			// When the session setting says quantities are not entered in lots, the entered amount
+			// is divided by the symbol's lot size, so 500 with a LotSize of 100 is sent as 5 lots.
+			// With no selected symbol, the value is sent unchanged.
+			num /= (decimal)SelectedSymbol.LotSize;
+		}
+		orderParameters.SetQuantity((double)num);
+		orderParameters.SetDuration(Duration);
+		orderParameters.SetProductType(OrderEntryState.GetProductType());
+		return orderParameters;
+	}
+}

@@ -1,0 +1,435 @@
+using Accounts;
+using App.Panels;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.util;
+using Connection;
+using Core2;
+using Instruments2;
+using QuickTableControls;
+using Resources;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace OrderEntry2
+{
+    /// <summary>
+    /// Grid panel that lists account operations, keeps each row in step with server updates and
+    /// sends the operator's confirm or refuse decision. Column indexes used below follow the column
+    /// order declared in AccountOperationRow.
+    /// </summary>
+    public class AccountOperationControl : UserControl, IThemeable
+    {
+        private QuickTable table;
+        private AccountOperationPanel accountPanel;
+        private Bitmap approveImage;
+        private Bitmap approveHoverImage;
+        private Bitmap declineImage;
+        private Bitmap declineHoverImage;
+        private Thread requestThread;
+        private System.ComponentModel.IContainer components;
+        private Panel panelMain;
+
+        private void InitializeComponent()
+        {
+            this.panelMain = new System.Windows.Forms.Panel();
+            this.SuspendLayout();
+            // 
+            // panelMain
+            // 
+            this.panelMain.Location = new System.Drawing.Point(70, 41);
+            this.panelMain.Name = "panelMain";
+            this.panelMain.Size = new System.Drawing.Size(152, 86);
+            this.panelMain.TabIndex = 0;
+            // 
+            // AccountOperationCtrl
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.Controls.Add(this.panelMain);
+            this.Name = "AccountOperationCtrl";
+            this.Size = new System.Drawing.Size(512, 240);
+            this.ResumeLayout(false);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (this.components != null)) {
+                this.components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        public AccountOperationControl(AccountOperationPanel parentPanel)
+        {
+            this.InitializeComponent();
+            this.accountPanel = parentPanel;
+            this.table = new QuickTable();
+            this.table.BindTable(new AccountOperationRow(), this.accountPanel);
+            if (this.accountPanel.TableStyle != null) {
+                this.table.TableStyle = this.accountPanel.TableStyle;
+            }
+            this.table.AllowSorting = true;
+            this.table.AllowColumnFilter = true;
+            this.table.HeaderVisible = true;
+            this.table.ShowGroupHeaders = false;
+            this.table.FullRowSelect = true;
+            this.table.AllowRowDrag = false;
+            this.table.Dock = DockStyle.Fill;
+            if (FeatureToggles.IsMobile()) {
+                this.table.DisplayMode = TableSelectionMode.Touch;
+                this.table.TouchScrolling = true;
+            }
+            // Moves the counter-amount column (10) so it shows right after the cross price, next
+            // to the amount it is derived from, and then re-sorts the columns so the new display
+            // order takes effect.
+            this.table.tableColumns[10].DisplayIndex = 7;
+            this.table.SortColumns();
+            // Columns 8 and 9 are the confirm and refuse buttons. The user may not reorder or
+            // resize them, and they draw as buttons with no grid lines.
+            this.table.tableColumns[8].UserChange = false;
+            this.table.tableColumns[9].UserChange = false;
+            this.table.tableColumns[8].AllwaysDrawGrid = false;
+            this.table.tableColumns[9].AllwaysDrawGrid = false;
+            this.table.tableColumns[8].IsButton = true;
+            this.table.tableColumns[9].IsButton = true;
+            this.table.tableColumns[5].RendereNumberChanged = true;
+            this.table.tableColumns[10].RendereNumberChanged = true;
+            this.panelMain.Controls.Add(this.table);
+            this.table.BringToFront();
+            // Button clicks go to OnCellButtonClick and editor commits go to OnCellEdited. Both
+            // receive the row's item and the column index.
+            this.table.AfterButtonItem += new QuickTable.AfterButtonHandler(this.OnCellButtonClick);
+            this.table.AfterEditItem += new QuickTable.AfterEditHandler(this.OnCellEdited);
+            if (FeatureToggles.IsMobile()) {
+                this.table.AmountTextCallback = new QuickTable.AmountTextHandler(parentPanel.SetAmountText);
+            }
+            // Selection clicks are handled by the parent panel. This handler is not removed in
+            // Unsubscribe.
+            this.table.MouseClick += new MouseEventHandler(parentPanel.OnAccountSelectionClick);
+            if (this.accountPanel != null) {
+                this.accountPanel.Table = this.table;
+            }
+            this.panelMain.Dock = DockStyle.Fill;
+            // Subscribes to pushed account-operation updates. Unsubscribe removes the handler with
+            // a new delegate over the same method, which matches this one by target and method.
+            Core2.AppContext.AppSession().AccountData.AddAccountOperationHandler(new AccountOperationHandler(this.OnAccountOperationUpdated));
+            this.ThemeChanged();
+        }
+
+        /// <summary>
+        /// Detaches from the data feed and the parent panel. The control should not receive updates
+        /// after this call.
+        /// </summary>
+        public void Unsubscribe()
+        {
+            Core2.AppContext.AppSession().AccountData.RemoveAccountOperationHandler(new AccountOperationHandler(this.OnAccountOperationUpdated));
+            if (this.table != null) {
+                this.table.AmountTextCallback = null;
+            }
+            try {
+                if (this.requestThread != null) {
+                    // Aborts any confirm or refuse request that is still in flight. Abort throws
+                    // if the thread is not running, which is why the call is wrapped and the
+                    // exception ignored.
+                    this.requestThread.Abort();
+                    this.requestThread = null;
+                }
+            } catch {
+                //'There is no thread Status = Running'
+            }
+            this.accountPanel = null;
+        }
+
+        /// <summary>
+        /// Reloads the approve and decline icons for the current theme. Rows that already exist
+        /// keep the bitmaps they were given until UpdateRowEditors runs for them again.
+        /// </summary>
+        public void ThemeChanged()
+        {
+            if (this.table != null) {
+                this.table.ThemeChanged();
+            }
+            this.approveImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_apply_default.png", false);
+            this.approveHoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_apply_hover.png", false);
+            this.declineImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+            this.declineHoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+        }
+
+        /// <summary>
+        /// Rows are matched by RequestId. A known request refreshes its existing row, and an
+        /// unknown one gets a new row. The editors are rebuilt in both cases because Mode may have
+        /// changed, for example from pending to approved, which locks the cells.
+        /// </summary>
+        public void OnAccountOperationUpdated(DataCache sender, AccountOperationInfo accOperInfo)
+        {
+            try {
+                if (accOperInfo == null) {
+                    return;
+                }
+                TableRow iItem = null;
+                for (int i = 0; i < this.table.Rows.Count; i++) {
+                    if (this.table.Rows[i].Item is AccountOperationRow) {
+                        AccountOperationRow ao = (AccountOperationRow)this.table.Rows[i].Item;
+                        if (ao.AccountOperation != null && (ao.AccountOperation.RequestId == accOperInfo.RequestId)) {
+                            iItem = this.table.Rows[i];
+                            break;
+                        }
+                    }
+                }
+                if ((iItem != null)) {
+                    // The row item is passed back to itself, so the row redraws from the
+                    // AccountOperationInfo it already holds.
+                    iItem.updateItem(iItem.Item);
+                } else {
+                    AccountOperationRow fe = new AccountOperationRow(accOperInfo, Core2.AppContext.AppSession().GetSessionSettings());
+                    iItem = this.table.GetOrCreateRow(fe);
+                }
+                this.UpdateRowEditors(iItem);
+                this.table.ProcessUpdates();
+            } catch (Exception exc) {
+                Utils.HandleException(exc);
+            }
+        }
+
+        /// <summary>
+        /// Clears the table and rebuilds every row from the cached operation list. Exceptions are
+        /// reported and not rethrown, so a failure part way through leaves a partial list.
+        /// </summary>
+        public void LoadOperations()
+        {
+            try {
+                this.table.ResetRows();
+                List<AccountOperationInfo> vResult = Core2.AppContext.AppSession().AccountData.GetAccountOperations();
+                for (int i = 0; i < vResult.Count; i++) {
+                    AccountOperationRow ao = new AccountOperationRow(vResult[i], Core2.AppContext.AppSession().GetSessionSettings());
+                    TableRow iItem = this.table.GetOrCreateRow(ao);
+                    this.UpdateRowEditors(iItem);
+                }
+            } catch (Exception exc) {
+                Utils.HandleException(exc);
+            }
+        }
+
+        /// <summary>
+        /// Keeps cross price and counter amount consistent with each other: counter = |price ×
+        /// amount|. Editing either one recomputes the other.
+        /// </summary>
+        public void OnCellEdited(Object sender, AccountSelection.GridItem item, int index, Object value, int comboIndex)
+        {
+            AccountOperationRow ao = item as AccountOperationRow;
+            try {
+                if (ao == null) {
+                    return;
+                }
+                if (ao.AccountOperation == null) {
+                    return;
+                }
+                AccountOperationInfo accOperInfo = ao.AccountOperation;
+                Account account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(accOperInfo.CounterAccountId);
+                // Rounding precision comes from the counter account's default asset. If that
+                // account is missing, is a RepoRate account, or has no default balance, the
+                // registered asset of the operation is used instead.
+                Asset asset = account == null || account.AccountType == AccountType.RepoRate || account.assetBalanceDefault == null ? Core2.AppContext.AppSession().AccountData.DCache.GetRegisteredAsset(accOperInfo.AssetId) : account.assetBalanceDefault.Asset;
+
+                switch (index) {
+                    case 6:
+                        accOperInfo.CrossPrice = (double)value;
+                        // Example: a price of 1.25 and an amount of 100 give a counter amount of
+                        // 125, rounded to asset.Point decimal places.
+                        accOperInfo.CounterAmount = Math.Round(Math.Abs((double)value * accOperInfo.Amount), asset.Point);
+                        break;
+                    case 10:
+
+                        accOperInfo.CounterAmount = (double)value;
+                        // This is the inverse of the calculation above and is rounded to 5
+                        // decimals to match the price editor's 5 decimal places. An amount of 0
+                        // makes the result infinite or NaN.
+                        accOperInfo.CrossPrice = Math.Round(Math.Abs((double)value / accOperInfo.Amount), 5);
+                        break;
+                }
+            } catch (Exception exc) {
+                Utils.HandleException(exc);
+            } finally {
+                // The row is refreshed even when the edit threw an exception, so the cells show
+                // the stored values rather than whatever the user typed.
+                if (this.table != null) {
+                    if (ao?.OwnerRow != null) {
+                        ao.OwnerRow.RefreshColumns(ao);
+                        this.table.RequestRepaint();
+                    }
+                }
+            }
+        }
+
+        private void OnCellButtonClick(AccountSelection.GridItem item, int index)
+        {
+            if (!(item is AccountOperationRow)) {
+                return;
+            }
+            AccountOperationRow ao = (AccountOperationRow)item;
+            if (ao.Account == null || ao.AccountOperation == null) {
+                return;
+            }
+            // Column 8 sends action 1 (confirm) and column 9 sends action 2 (refuse). The request
+            // carries the possibly edited amount and cross price.
+            if (index == 8 || index == 9) {
+                AccountOperationRequest pReq = new AccountOperationRequest();
+                pReq.SetRequestId(ao.AccountOperation.RequestId);
+                pReq.SetAmount(ao.AccountOperation.Amount);
+                pReq.SetCrossPrice(ao.AccountOperation.CrossPrice);
+                pReq.SetAction(index == 8 ? 1 : 2);
+                try {
+                    // Only one request is in flight at a time. A new click aborts the previous
+                    // worker before queuing a new one.
+                    if (this.requestThread != null) {
+                        this.requestThread.Abort();
+                        this.requestThread = null;
+                    }
+                } catch {
+                    //'There is no thread Status = Running'
+                }
+                this.requestThread = ThreadPool2.QueueUserWorkItem(new WaitCallback(this.SendRequest), pReq);
+            }
+        }
+
+        /// <summary>
+        /// Runs on a worker thread. The request is sent only when a data cache exists, but the
+        /// result is shown in either case.
+        /// </summary>
+        private void SendRequest(Object obj)
+        {
+            try {
+                AccountOperationRequest vReq = obj as AccountOperationRequest;
+                if ((vReq == null)) {
+                    return;
+                }
+                if (((Core2.AppContext.AppSession().AccountData.DCache != null))) {
+                    Core2.AppContext.AppSession().AccountData.DCache.ConfirmAccountOperation(vReq);
+                }
+                this.ShowRequestResult(vReq);
+            } catch (Exception e) {
+                Utils.HandleException(e);
+            }
+        }
+
+        private void ShowRequestResult(Object obj)
+        {
+            try {
+                AccountOperationRequest vReq = obj as AccountOperationRequest;
+                if ((vReq == null)) {
+                    return;
+                }
+                // The message box must be shown on the UI thread, so this method re-posts itself
+                // through BeginInvoke with the same request.
+                if (((this.InvokeRequired))) {
+                    this.BeginInvoke(new WaitCallback(this.ShowRequestResult), new object[] { obj });
+                    return;
+                }
+                string s = vReq.GetResponseText();
+                bool success = true;
+                // An empty response counts as success. Otherwise the response text must contain
+                // "accepted", or the operator is shown an error.
+                if ((!string.IsNullOrEmpty(s))) {
+                    success = s.IndexOf("accepted") > -1;
+                }
+                if (success == false) {
+                    AdvancedMessageBox.ShowWithFocus(Utils.FormatServerMessage(s), "Request operation", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", MessageBoxOptions.None);
+                }
+            } catch (Exception e) {
+                Utils.HandleException(e);
+            }
+        }
+
+        /// <summary>
+        /// Sets up each cell's editor for a row. A cell is editable only while Mode is 0 (pending)
+        /// and its column has a style below. Every other cell is cleared and disabled.
+        /// </summary>
+        private void UpdateRowEditors(TableRow row)
+        {
+            try {
+                if (this.table == null || row == null || !(row.Item is AccountOperationRow)) {
+                    return;
+                }
+                AccountOperationInfo ai = ((AccountOperationRow)row.Item).AccountOperation;
+                if ((ai == null)) {
+                    return;
+                }
+                for (int i = 0; i < this.table.tableColumns.Count; i++) {
+                    CellStyle cmb = null;
+                    bool disable = false;
+                    switch (i) {
+                        case 6:
+                            // The cross price can be edited only for operation type 17, shown as a
+                            // transfer. The limits are in 5-decimal steps, matching the rounding
+                            // in OnCellEdited.
+                            if (ai.OperationType == 17) {
+                                cmb = new CellStyle();
+                                cmb.EditorType = 1;
+                                cmb.Maximum = new decimal(1316134902, 2328, 0, false, 1);
+                                cmb.Minimum = new decimal(1, 0, 0, false, 5);
+                                cmb.DecimalPlaces = 5;
+                                cmb.Increment = new decimal(1, 0, 0, false, 5);
+                                disable = true;
+                            }
+                            break;
+                        case 8:
+                            cmb = new CellStyle();
+                            cmb.EditorType = 174;
+                            // Here disable = true means enabled, because it is negated when
+                            // assigned to Disabled below.
+                            disable = true;
+                            cmb.Image = this.approveImage;
+                            cmb.HoverImage = this.approveHoverImage;
+                            break;
+                        case 9:
+                            cmb = new CellStyle();
+                            cmb.EditorType = 174;
+                            cmb.Image = this.declineImage;
+                            cmb.HoverImage = this.declineHoverImage;
+                            disable = true;
+                            break;
+                        case 10:
+                            cmb = new CellStyle();
+                            cmb.EditorType = 1;
+                            cmb.Maximum = new decimal(1316134902, 2328, 0, false, 1);
+                            // The minimum is the negative of the maximum, so the counter amount
+                            // may be entered as a negative value.
+                            cmb.Minimum = new decimal(1316134902, 2328, 0, true, 1);
+                            Account account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(ai.CounterAccountId);
+                            Asset asset = Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.GetRegisteredAsset(ai.AssetId) : null;
+                            if (account != null && account.AccountType != AccountType.RepoRate)
+                                asset = account.assetBalanceDefault.Asset;
+                            // When no asset is available, the counter amount falls back to 2
+                            // decimal places with a step of 0.01.
+                            cmb.DecimalPlaces = asset != null ? asset.Point : 2;
+                            cmb.Increment = asset != null ? (decimal)asset.MinChange : new decimal(1, 0, 0, false, 2);
+                            disable = true;
+                            break;
+                    }
+
+                    if (ai.Mode == (0) && cmb != null) {
+                        row.Cells[i, true].Disabled = !disable;
+                        row.Cells[i, true].Editor = cmb;
+                    } else {
+                        row.Cells[i, true].Disabled = true;
+                        row.Cells[i, true].Editor = null;
+                    }
+                }
+            } catch (Exception e) {
+                Utils.HandleException(e);
+            }
+        }
+
+        public void ApplyConditions(List<Condition2> conditions)
+        {
+            // A null list goes to ApplyFilter, but an empty list is skipped, so the current filter
+            // stays in place.
+            if (conditions == null || conditions.Count > 0) {
+                this.table.ApplyFilter(conditions, false, true);
+            }
+        }
+    }
+}

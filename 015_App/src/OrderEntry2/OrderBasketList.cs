@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Text;
+using System.Windows.Forms;
+using LorbeVik.Cache.Instruments;
+using LorbeVik.Cache.Positions;
+using LorbeVik.Enums;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.controls.element.baseTradeControl.grid;
+using com.TalnoNor.Trading.controls.order;
+using com.TalnoNor.Trading.util;
+
+namespace OrderEntry2
+{
+    /// <summary>
+    /// A list control that keeps named lists of prepared basket orders in the account data and
+    /// rebuilds itself when those lists change.
+    /// </summary>
+    public class OrderBasketList : BasketOrderListCtrl
+    {
+        public OrderBasketList() : base("panels.BasketOrder.BasketOrderListCtrl.AddOrder.tooltip")
+        {
+            Core2.AppContext.AppSession().AccountData.__n65d9c3fb3937a65a86c319b8(OnListsChanged);
+        }
+
+        protected override void RenameList(string newName, string oldName)
+        {
+            Core2.AppContext.AppSession().AccountData.__na2fefa89fdbba22be7c7a459(newName, oldName);
+        }
+
+        protected override bool ValidateListName(string newName, string oldName)
+        {
+            var equals = newName == oldName;
+
+            // A null old name means a new list, so any clash is an error; for a rename, keeping
+            // the same name is not reported as a clash.
+            if (Core2.AppContext.AppSession().AccountData.__n42a134fe1b47265bb6614d45().ContainsKey(newName) && (oldName == null || !equals))
+            {
+                AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newName),
+                    Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Caption.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
+                return false;
+            }
+
+            // Returns false for an unchanged name, so renaming a list to its own name is refused
+            // without a message.
+            return !equals;
+        }
+
+        protected override void CreateNewList(bool createDefault)
+        {
+            // The name entered by the user starts from the first free numbered default.
+            var newListName = createDefault ? Resources.Localizer.GetString("Panels.BasketOrders.BasketList.Default") : GenerateDefaultListName();
+            if (!createDefault)
+            {
+                newListName = ShowNameDialog(newListName, Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.List name"), ValidateNewName);
+            }
+
+            if (string.IsNullOrEmpty(newListName))
+            {
+                return;
+            }
+
+            if (Core2.AppContext.AppSession().AccountData.__n42a134fe1b47265bb6614d45().ContainsKey(newListName))
+            {
+                AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newListName),
+                    Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Create Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
+                return;
+            }
+
+            // The new list starts with no orders.
+            Core2.AppContext.AppSession().AccountData.__na94df973a3cda301ef60069e(newListName, new List<Instruments2.BasketOrder2>());
+            SelectedListName = newListName;
+        }
+
+        private bool ValidateNewName(string newName, string oldName)
+        {
+            return ValidateListName(newName, null);
+        }
+
+        /// <summary>
+        /// Returns the localized base name plus the lowest number not yet in use, e.g. "List1",
+        /// "List2" and then "List3" when the first two exist. Returns an empty string on failure.
+        /// </summary>
+        public static string GenerateDefaultListName()
+        {
+            try
+            {
+                if (Core2.AppContext.AppSession() != null && Core2.AppContext.AppSession().AccountData.__n3561baa9493f9d65e2a8f16b() != null)
+                {
+                    int num = 1;
+                    string text = Resources.Localizer.GetString("Panels.BasketOrders.BasketList.Name");
+                    // Counts up from 1 until the store has no list with that name, so gaps are
+                    // filled before higher numbers are used.
+                    while (Core2.AppContext.AppSession().AccountData.__n3561baa9493f9d65e2a8f16b().Contains(text + num.ToString()))
+                    {
+                        num++;
+                    }
+                    return text + num;
+                }
+                // Without a session or a list store, the first numbered name is used unchecked.
+                return Resources.Localizer.GetString("Panels.BasketOrders.BasketList.Name") + "1";
+            }
+            catch (Exception ex)
+            {
+                Utils.__n944d55e0c60248ead0057754(ex, "BasketPanel::getNameForList");
+                return "";
+            }
+        }
+
+        private static string ShowNameDialog(string oldName, string caption, Screens.NameValidator handler)
+        {
+            // A null caption falls back to the localized Save caption; names containing * $ : ;
+            // are refused.
+            return Screens.NameInputDialog.uim(oldName, false, caption ?? Resources.Localizer.GetString("Panels.BasketPanel.Save"), Resources.Localizer.GetString("Panels.BasketPanel.NameListOfBasketOrders"), new[] { '*', '$', ':', ';' }, handler, null);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            Core2.AppContext.AppSession().AccountData.__n9c4495153aa32c07fd92d7d5(OnListsChanged);
+            base.Dispose(disposing);
+        }
+
+        private void OnListsChanged(string nameList)
+        {
+            Repopulate();
+        }
+
+        public override void Repopulate()
+        {
+            if (Core2.AppContext.AppSession().AccountData.__n3561baa9493f9d65e2a8f16b().Count == 0)
+            {
+                // Keeps at least one list in existence, which also triggers a further change
+                // notification.
+                CreateNewList(createDefault: true);
+            }
+            List<Core2.ChartActionMenuItem> list = new List<Core2.ChartActionMenuItem>();
+            foreach (string item2 in Core2.AppContext.AppSession().AccountData.__n3561baa9493f9d65e2a8f16b())
+            {
+                Core2.ChartActionMenuItem menuItem = new Core2.ChartActionMenuItem(item2, "common_icons.16x16_icon_remove_default.png", "common_icons.16x16_icon_remove_hover.png", "common_icons.16x16_icon_rename_default.png", "common_icons.16x16_icon_rename_hover.png");
+                menuItem.__n03541253c4ccc1536f2a260d = true;
+
+                list.Add(menuItem);
+            }
+            Populate(list);
+        }
+
+        protected override void VirtSaveList()
+        {
+            try
+            {
+                string text = SelectedListName;
+                // Fallback order: the selected name, then a generated name, and only when both are
+                // empty a dialog asking the user.
+                if (string.IsNullOrEmpty(text))
+                {
+                    text = GenerateDefaultListName();
+                }
+                if (string.IsNullOrEmpty(text))
+                {
+                    text = ShowNameDialog(text, Resources.Localizer.GetString("Panels.BasketPanel.Save"), new Screens.NameValidator(ValidateListName));
+                }
+                if (string.IsNullOrEmpty(text))
+                {
+                    return;
+                }
+                // Saving over the selected list is allowed, but a name that belongs to a different
+                // existing list is refused.
+                if (Core2.AppContext.AppSession().AccountData.__n42a134fe1b47265bb6614d45().ContainsKey(text) && text != SelectedListName)
+                {
+                    AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), text), Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Save Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
+                    return;
+                }
+                // The name is checked before the items are fetched, so a refused name never calls
+                // the items provider.
+                var basketItems = aibe?.Invoke();
+                if (basketItems == null)
+                {
+                    return;
+                }
+                // Stores the orders under the name and only then selects it, so a failed store
+                // leaves the selection unchanged.
+                Core2.AppContext.AppSession().AccountData.__na94df973a3cda301ef60069e(text, basketItems);
+                SelectedListName = text;
+            }
+            catch (Exception ex)
+            {
+                Utils.__n944d55e0c60248ead0057754(ex, "BasketPanel::basketListCtrl_SaveListEvent");
+            }
+        }
+
+        protected override void RemoveList(string listName)
+        {
+            try
+            {
+                Core2.AppContext.AppSession().AccountData.__n6e084689a920e6c3f5b982f3(listName);
+            }
+            catch (Exception ex)
+            {
+                Utils.__n944d55e0c60248ead0057754(ex, "BasketPanel::basketListCtrl_RemoveListEvent");
+            }
+        }
+    }
+}

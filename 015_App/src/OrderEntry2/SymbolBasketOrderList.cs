@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using LorbeVik;
+using LorbeVik.Cache.Instruments;
+using LorbeVik.Cache.Positions;
+using LorbeVik.Enums;
+using com.TalnoNor.Services;
+using com.TalnoNor.Services.GridService;
+using com.TalnoNor.TradeLogic.Models.Helpers;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.cache.ContentDescription;
+using com.TalnoNor.Trading.cache.Expiration;
+using com.TalnoNor.Trading.cache.instruments;
+using com.TalnoNor.Trading.cache.instruments.InstrumentDescriptions;
+using com.TalnoNor.Trading.cache.instruments.LanguageAliases;
+using com.TalnoNor.Trading.cache.orders;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.controls.element.baseTradeControl.grid;
+using com.TalnoNor.Trading.controls.order;
+using com.TalnoNor.Trading.util;
+
+namespace OrderEntry2
+{
+    /// <summary>
+    /// A list control that keeps named symbol lists in the session's favorites store and rebuilds
+    /// itself whenever that store reports a refresh or a rename.
+    /// </summary>
+    public class SymbolBasketOrderList : BasketOrderListCtrl
+    {
+        public string SelectedListName2
+        {
+            get
+            {
+                // Takes the selected drop-down item's tag; if no item is selected, or the tag is
+                // not an api, the next line throws a NullReferenceException.
+                App.Panels.api api = ahzp.DropDownItems.FirstOrDefault((ToolStripItem it) => it.Selected).Tag as App.Panels.api;
+                return api.awmg;
+            }
+        }
+
+        public SymbolBasketOrderList()
+            : base("panels.BasketOrder.BasketOrderListCtrl.AddSymbol.tooltip")
+        {
+            PlaceAllVisible = false;
+            Dock = DockStyle.Top;
+            // Subscribes to store refreshes and renames; Dispose removes both handlers, so a
+            // disposed control is not kept alive or called by the store.
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nb2b7d9a110d28d44ff1b8f2c(new Resources.RefreshHandler(Repopulate));
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n8f5da595bfdf832b12453182(OnListRenamed);
+        }
+
+        protected override void RenameList(string newName, string oldName)
+        {
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nbc89aab53fe95cdad19e6ad5(oldName, newName);
+        }
+
+        protected override void CreateNewList(bool createDefault)
+        {
+            // The default name is a localized constant, while an entered name starts from the
+            // store's suggested name, which the dialog then offers for editing.
+            var newListName = createDefault ? Resources.Localizer.GetString("Panels.BasketOrders.BasketList.Default") : Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nae97e492bf2f0b70ae52e135();
+            if (!createDefault)
+            {
+                // The dialog rejects the characters * $ : ; and checks names with ValidateNewName,
+                // so a clash is reported while the user is still typing.
+                newListName = Screens.NameInputDialog.uim(Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nae97e492bf2f0b70ae52e135(), false, Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.List name"), Resources.Localizer.GetString("Panels.BasketPanel.NameListOfBasketOrders"), new[] { '*', '$', ':', ';' }, ValidateNewName, null);
+            }
+            // A cancelled dialog or an empty name creates nothing.
+            if (string.IsNullOrEmpty(newListName))
+            {
+                return;
+            }
+            // Checked again after the dialog because the default path never passes through
+            // validation.
+            if (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__na6d25b1ef882bcccfc6f4113(newListName))
+            {
+                AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newListName), Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Create Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
+                return;
+            }
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nf48ae6c9365a6d67f784fa08(newListName, new List<InstrumentItem>(), ugsB.wwsB.None, null, true);
+            // Selecting the new list after it is stored lets the control show it once the store
+            // refreshes.
+            SelectedListName = newListName;
+        }
+
+        private bool ValidateNewName(string newName, string oldName)
+        {
+            // Passes a null old name, so any existing name counts as a clash and no entered name
+            // is treated as unchanged.
+            return ValidateListName(newName, null);
+        }
+
+        protected override bool ValidateListName(string newName, string oldName)
+        {
+            // An unchanged name is rejected without a message; the duplicate message appears only
+            // when a different list already has the name.
+            bool flag = newName == oldName;
+            if (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__na6d25b1ef882bcccfc6f4113(newName) && !flag)
+            {
+                AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newName), Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Caption.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
+                return false;
+            }
+            return !flag;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            // Unsubscribes with a new delegate to the same method; delegate equality matches on
+            // target and method, so the original subscription is removed.
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__na0dccb3e32c543e0ac3e22ba(new Resources.RefreshHandler(Repopulate));
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__ne561e0c936fe9c86dea2de02(OnListRenamed);
+            base.Dispose(disposing);
+        }
+
+        public override void Repopulate()
+        {
+            try
+            {
+                // When the store holds no lists, building the items first creates a default list.
+                List<Core2.ChartActionMenuItem> _ = BuildListItems();
+                Populate(_);
+                // The selection changes only when every list has one of the two list types; a list
+                // of any other type leaves the current selection as it is.
+                if (_.Any((Core2.ChartActionMenuItem l) => (l.Tag as App.Panels.api)?.awmi != ugsB.wwsB.crxsB && (l.Tag as App.Panels.api)?.awmi != ugsB.wwsB.crwsB))
+                {
+                    return;
+                }
+                Core2.ChartActionMenuItem api = _.FirstOrDefault((Core2.ChartActionMenuItem l) => (l.Tag as App.Panels.api)?.awmi == ugsB.wwsB.crxsB);
+                if (!(api is null))
+                {
+                    // Refresh events can arrive on another thread, so the selection is posted to
+                    // the UI thread.
+                    if (InvokeRequired)
+                        BeginInvoke((Func<string>)delegate ()
+                        {
+                            return SelectedListName = api.ToString();
+                        });
+                    else
+                        SelectedListName = api.ToString();
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// The displayed list follows a rename only when it was the selected list; renames of other
+        /// lists are left to the refresh handler.
+        /// </summary>
+        public void OnListRenamed(string oldName, string newName)
+        {
+            if (SelectedListName == oldName)
+            {
+                SelectedListName = newName;
+                Repopulate();
+            }
+        }
+
+        private List<Core2.ChartActionMenuItem> BuildListItems()
+        {
+            if (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nd3abd070d6b90c02ccbea64b().Count == 0)
+            {
+                CreateNewList(true);
+            }
+            FavoritesList fobj = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nd3abd070d6b90c02ccbea64b();
+            var res = new List<Core2.ChartActionMenuItem>();
+            for (int i = 0; i < fobj.Count; i++)
+            {
+                Favorite item = fobj[i];
+                App.Panels.api api = new App.Panels.api();
+                api.awmh = item.Instruments.Select((InstrumentItem x) => x.InstrumentDescription).ToList();
+                api.awmg = item.Name;
+                api.awmi = item.ListType;
+                App.Panels.api api2 = api;
+                InstrumentTypeLanguageAliases instrumentTypeLanguageAliases = (InstrumentTypeLanguageAliases)item.LanguageAliases;
+                App.Panels.api tag = api2;
+                // Shows the current language alias when the list has one and falls back to the
+                // stored name otherwise.
+                Core2.ChartActionMenuItem _ = new Core2.ChartActionMenuItem(instrumentTypeLanguageAliases?.GetCurrentAlias() ?? api2.awmg, "common_icons.16x16_icon_remove_default.png", "common_icons.16x16_icon_remove_hover.png", "common_icons.16x16_icon_rename_default.png", "common_icons.16x16_icon_rename_hover.png")
+                {
+                    __n03541253c4ccc1536f2a260d = true,
+                    Tag = tag
+                };
+                res.Add(_);
+            }
+            return res;
+        }
+
+        protected override void VirtSaveList()
+        {
+            // With no items provider, or when it returns null, nothing is saved and the selection
+            // stays unchanged.
+            List<InstrumentItem> listBasketItems = aiax?.Invoke();
+            if (listBasketItems == null)
+            {
+                return;
+            }
+            string text = SelectedListName;
+            if (string.IsNullOrEmpty(text))
+            {
+                // With nothing selected, the items go under the store's suggested name, which
+                // becomes the selection.
+                text = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nae97e492bf2f0b70ae52e135();
+            }
+            SelectedListName = text;
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nf0ef202b712971b124c8432c(text, listBasketItems);
+        }
+
+        protected override void RemoveList(string listName)
+        {
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n1935060e5d20522624d10a8d(listName);
+        }
+
+        public void SaveSymbols(List<InstrumentItem> savedSymbols)
+        {
+            // Unlike VirtSaveList, this does nothing when no list is selected instead of picking a
+            // name.
+            string text = SelectedListName;
+            if (string.IsNullOrEmpty(text))
+            {
+                return;
+            }
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n0977f1a6e11de2a09bf30cc7(text, savedSymbols);
+        }
+
+        public static void PopulateFavoritesMenu(ToolStripMenuItem item, EventHandler onClick)
+        {
+            // Unhooks the handler from the old items before clearing, so items that are rebuilt
+            // again and again do not pile up handlers.
+            foreach (object dropDownItem in item.DropDownItems)
+            {
+                if (dropDownItem is ToolStripMenuItem toolStripMenuItem)
+                {
+                    toolStripMenuItem.Click -= onClick;
+                }
+            }
+            item.DropDownItems.Clear();
+            // A hidden menu stays empty and skips the store lookup.
+            if (!item.Available)
+            {
+                return;
+            }
+            List<string> list = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nd3abd070d6b90c02ccbea64b().Select((Favorite x) => x.Name).ToList();
+            // The menu is sorted by name whatever order the store keeps; each item's Tag holds the
+            // list name for the click handler.
+            list.Sort();
+            foreach (string item2 in list)
+            {
+                ToolStripMenuItem toolStripMenuItem2 = new ToolStripMenuItem(item2);
+                toolStripMenuItem2.Tag = item2;
+                ToolStripMenuItem toolStripMenuItem3 = toolStripMenuItem2;
+                toolStripMenuItem3.Click += onClick;
+                item.DropDownItems.Add(toolStripMenuItem3);
+            }
+        }
+    }
+}

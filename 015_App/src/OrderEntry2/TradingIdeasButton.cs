@@ -1,0 +1,34 @@
+namespace OrderEntry2 {
+  [Controls2.ScreenName("TradingIdeasButton")]
+  public class TradingIdeasButton: BadgeButton {
+    /// <summary>
+    /// Name is set first. ThemeChanged and Localize then load this button's bitmaps, badge colours
+    /// and caption.
+    /// </summary>
+    public TradingIdeasButton() {
+      Name = "TradingIdeas";
+
+      ThemeChanged();
+      Localize();
+    }
+
+    public override void ThemeChanged() {
+      base.ThemeChanged();
+
+      var theme  = Core2.AppContext2.Current2().ThemeColors;
+      var colors = theme.Colors;
+
+      NormalImage = theme.GetBitmap("a_header.account_details_widget_trading_ideas_default.png", false);
+      // The checked state reuses the hover bitmap.
+      CheckedImage = theme.GetBitmap("a_header.account_details_widget_trading_ideas_hover.png", false);
+      BadgeForeground = Resources.BrushFactory.ToColor(colors.TradingIdeas_ForeGround_CounterColor);
+      BadgeBackground = Resources.BrushFactory.ToColor(colors.TradingIdeas_BackGround_CounterColor);
+    }
+
+    public override void Localize() {
+      base.Localize();
+
+      ImageName = Resources.Localizer.GetString("panel.tradingIdeasV2");
+    }
+  }
+}

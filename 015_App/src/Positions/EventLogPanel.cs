@@ -1,0 +1,915 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.util;
+using Accounts;
+using AccountSelection;
+using App.Panels;
+using OrderEntry2;
+using QuickTableControls;
+using Screens;
+
+namespace Positions
+{
+	[Controls2.ScreenNameAttribute("EventsPanel")]
+	public class EventLogPanel : ApplicationPanelBase
+	{
+		public static readonly bool IsWorkspaceRestricted;
+
+		private NewTradeSelector selector;
+
+		private Panel selectorPanel;
+
+		private EventAdvancedCriteriaControl criteriaControl;
+
+		private ProgressOverlays.LoadingIndicator loadingIndicator;
+
+		private CancellationTokenSource refreshCancellation;
+
+		private ToolStripMenuItem sendEventMenuItem;
+
+		private ToolStripMenuItem clearMenuItem;
+
+		private Instruments2.EventColoring eventColoring;
+
+		/// <summary>
+		/// Showing or hiding the toolbar also shows or hides the selector, and the search control
+		/// is rebuilt with the selector only while the toolbar is visible.
+		/// </summary>
+		public override bool ShowToolBar
+		{
+			get
+			{
+				return base.ShowToolBar;
+			}
+			set
+			{
+				selector.Visible = base.ShowToolBar = value;
+				SetUpSearchControl(null, ShowToolBar ? selector : null, false);
+			}
+		}
+
+		/// <summary>
+		/// Theme colours overwrite every colour in eventColoring, so any custom colours from
+		/// CallbackColorProperties are replaced whenever the theme changes. The new colours are
+		/// then pushed to the rows that already exist.
+		/// </summary>
+		public override void ThemeChanged()
+		{
+			base.ThemeChanged();
+			if (selector != null)
+			{
+				selector.ThemeChanged();
+			}
+			if (criteriaControl != null)
+			{
+				criteriaControl.ThemeChanged();
+			}
+			if (loadingIndicator != null)
+			{
+				loadingIndicator.UpdateTheme();
+			}
+			eventColoring.RequestBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RequestBackColor;
+			eventColoring.RequestForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RequestForeColor;
+			eventColoring.MarginCallBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_MarginCallBackColor;
+			eventColoring.MarginCallForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_MarginCallForeColor;
+			eventColoring.RefusedBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RefusedBackColor;
+			eventColoring.RefusedForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RefusedForeColor;
+			eventColoring.FilledBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_FilledBackColor;
+			eventColoring.FilledForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_FilledForeColor;
+			eventColoring.ModifyBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_ModifyBackColor;
+			eventColoring.ModifyForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_ModifyForeColor;
+			eventColoring.CreateBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_CreateBackColor;
+			eventColoring.CreateForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_CreateForeColor;
+			eventColoring.RemoveBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RemoveBackColor;
+			eventColoring.RemoveForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RemoveForeColor;
+			eventColoring.RiskWarningForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RiskWarningForeColor;
+			eventColoring.RiskWarningBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RiskWarningBackColor;
+			ApplyEventColors();
+		}
+
+		/// <summary>
+		/// Recolours every row in place and finishes with one repaint. A failure on one row is
+		/// swallowed so the rest of the rows still get updated.
+		/// </summary>
+		public void ApplyEventColors()
+		{
+			if (PositionStore != null)
+			{
+				for (int i = 0; i < PositionStore.Rows.Count; i++)
+				{
+					try
+					{
+						EventLogItem item = PositionStore.Rows[i].Item as EventLogItem;
+						if (item != null)
+						{
+							(Color foreColor, Color backColor) colors = GetEventColors(item.Event, eventColoring);
+							Color foreColor = colors.foreColor;
+							Color backColor = colors.backColor;
+							item.EventForeColor = foreColor;
+							item.EventBackColor = backColor;
+							// ResetColors has to run after the new fore and back colours are set,
+							// so that the cell styles pick them up.
+							item.ResetColors(null);
+							object value;
+							string text = item.getColumnLabel(3, out value);
+							// Only rows that have a label in column 3 get the info icon again,
+							// because the themed bitmaps change along with the theme.
+							if (text != null && text.Length != 0)
+							{
+								item.Row.Cells[3, true].Style.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", Core2.ImageVariant.Themed);
+								item.Row.Cells[3, true].Style.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", Core2.ImageVariant.Themed);
+							}
+						}
+					}
+					catch
+					{ }
+				}
+				PositionStore.RequestRepaint();
+			}
+		}
+
+		/// <summary>
+		/// Maps an event type to its (fore, back) colour pair. Passing null reads the current theme
+		/// colours directly, so static callers get theme defaults without a panel. Types not listed
+		/// here get Color.Empty for both colours, which leaves the row's default colouring in
+		/// place.
+		/// </summary>
+		public static (Color foreColor, Color backColor) GetEventColors(Instruments2.AlertMessage ev, Instruments2.EventColoring eventColoring = null)
+		{
+			ev.Message.ToLower();
+			Instruments2.EventType eventType = ev.GetEventType();
+			Color backColor = Color.Empty;
+			Color foreColor = Color.Empty;
+			if (eventType == Instruments2.EventType.CallMargin)
+			{
+				backColor = ((eventColoring != null) ? eventColoring.MarginCallBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_MarginCallBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.MarginCallForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_MarginCallForeColor);
+			}
+			else if (eventType == Instruments2.EventType.RiskWarning)
+			{
+				backColor = ((eventColoring != null) ? eventColoring.RiskWarningBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RiskWarningBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.RiskWarningForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RiskWarningForeColor);
+			}
+			else if (eventType == Instruments2.EventType.Rejected)
+			{
+				backColor = ((eventColoring != null) ? eventColoring.RefusedBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RefusedBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.RefusedForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RefusedForeColor);
+			}
+			else if (eventType == Instruments2.EventType.Confirmed)
+			{
+				backColor = ((eventColoring != null) ? eventColoring.FilledBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_FilledBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.FilledForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_FilledForeColor);
+			}
+			else if (eventType == Instruments2.EventType.InsertConfirmed)
+			{
+				backColor = ((eventColoring != null) ? eventColoring.CreateBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_CreateBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.CreateForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_CreateForeColor);
+			}
+			else if (eventType == Instruments2.EventType.ModifyConfirmed)
+			{
+				backColor = ((eventColoring != null) ? eventColoring.ModifyBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_ModifyBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.ModifyForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_ModifyForeColor);
+			}
+			else if (eventType == Instruments2.EventType.CancelConfirmed)
+			{
+				backColor = ((eventColoring != null) ? eventColoring.RemoveBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RemoveBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.RemoveForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RemoveForeColor);
+			}
+			else if (eventType == Instruments2.EventType.Request)
+			{
+				backColor = ((eventColoring != null) ? eventColoring.RequestBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RequestBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.RequestForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RequestForeColor);
+			}
+			return (foreColor: foreColor, backColor: backColor);
+		}
+
+		public override void OnApplyAlert()
+		{
+			base.OnApplyAlert();
+		}
+
+		/// <summary>
+		/// IsConstructed is set before populate and ThemeChanged, and jbInit has to run before them
+		/// because they use the selector, the table and eventColoring.
+		/// </summary>
+		public EventLogPanel(Core2.AppContext app) : base(app)
+		{
+			selectorPanel = new Panel();
+			eventColoring = new Instruments2.EventColoring();
+			PanelIcon = Resources.Localizer.LoadIcon("resources.Panels.eventLogPanel.ico");
+			InactiveImage = Resources.Localizer.LoadImage("resources.Panels.eventLogPanel.ico");
+			ActiveImage = Resources.Localizer.LoadImage("resources.Panels.Inverse.eventLogPanel.png");
+			VisName = Resources.Localizer.GetString("panel.EventLog.NamePanel");
+			jbInit();
+			UpdatePanelName();
+			IsConstructed = true;
+			populate();
+			ThemeChanged();
+			Localize();
+		}
+
+		public override string PanelHeader
+		{
+			get
+			{
+				return Resources.Localizer.GetString("panel.log");
+			}
+		}
+
+		/// <summary>
+		/// Events are dropped silently when there is no table, when the criteria control has the
+		/// event's category unchecked, or when the account cache is not available yet. The same
+		/// filter therefore applies to live events and to loaded history.
+		/// </summary>
+		private void AddEvent(Instruments2.AlertMessage ev)
+		{
+			if (PositionStore == null)
+			{
+				return;
+			}
+			if (criteriaControl != null && !criteriaControl.IsCategoryChecked(ev))
+			{
+				return;
+			}
+			if (Core2.AppContext.AppSession().AccountData.DCache == null)
+			{
+				return;
+			}
+			(Color foreColor, Color backColor) colors = GetEventColors(ev, eventColoring);
+			Color foreColor = colors.foreColor;
+			Color backColor = colors.backColor;
+			// Colours are resolved before the row is built, so a new row starts with the current
+			// custom or theme colours instead of waiting for the next ApplyEventColors pass.
+			TableRow row = PositionStore.GetOrCreateRow(new EventLogItem(ev, FeatureToggles.CurrentSessionSettings(), Core2.AppContext.AppSession().AccountData.DCache, foreColor, backColor));
+			ApplyInfoIcon(row);
+		}
+
+		private void RemoveEvent(string id)
+		{
+			if (PositionStore == null)
+			{
+				return;
+			}
+			PositionStore.RemoveRow(id);
+		}
+
+		private void ClearEvents()
+		{
+			PositionStore.SaveGroupExpansion();
+			if (PositionStore != null)
+			{
+				PositionStore.ResetRows();
+			}
+		}
+
+		/// <summary>
+		/// Column 3 is the send/info button column, which is why it is not sortable and has a
+		/// button.
+		/// </summary>
+		public override void jbInit()
+		{
+			InitializeLayout();
+			PositionStore = new QuickTable();
+			PositionStore.BindTable(new EventLogItem(), this);
+			PositionStore.IsAddingRows = false;
+			PositionStore.AllowTotal = false;
+			PositionStore.Dock = DockStyle.Fill;
+			PositionStore.AllowMultiSelect = true;
+			PositionStore.FullRowSelect = true;
+			base.Controls.Add(PositionStore);
+			PositionStore.ToolBarMenu = toolBar;
+			PositionStore.AmountTextProvider = SetAmountText;
+			PositionStore.tableColumns[3].Sortable = false;
+			PositionStore.tableColumns[3].HasButton = true;
+			PositionStore.AfterButtonItem += new QuickTable.AfterButtonHandler(OnAfterButtonClick);
+			PositionStore.AllowGrouping = false;
+			loadingIndicator = new ProgressOverlays.LoadingIndicator(PositionStore);
+			clearMenuItem = new ToolStripMenuItem(Resources.Localizer.GetString("panel.EventLog.menu.Clear"));
+			clearMenuItem.Click += OnClearClick;
+			toolBar.Items.Add(clearMenuItem);
+			SetSizeLimited(794, 350);
+			PositionOnOwner();
+			selector = new NewTradeSelector(false, false);
+			selector.Dock = DockStyle.Fill;
+			selector.ReloadRequested += OnReloadRequested;
+			selector.ShowCriteriaText = Resources.Localizer.GetString("panel.EventLog.selector.criterias.show");
+			selector.HideCriteriaText = Resources.Localizer.GetString("panel.EventLog.selector.criterias.hide");
+			criteriaControl = new EventAdvancedCriteriaControl();
+			selector.AttachToHost(criteriaControl);
+			// The selector strip has a fixed height of 26 pixels and is docked at the top, above
+			// the table, which fills the rest of the panel.
+			selectorPanel.Dock = DockStyle.Top;
+			selectorPanel.Height = 26;
+			selectorPanel.Controls.Add(selector);
+			base.Controls.Add(selectorPanel);
+			InitializeSearchControl(null, selector);
+			SearchPanel.Padding = new Padding(0, 0, 0, 0);
+			BuildPopupMenu(true);
+			HelpTopic = "eventsPanel.helpIndex";
+			ProcessHotkeysMenu();
+		}
+
+		/// <summary>
+		/// Only clicks on the column 3 button count, and only events of kind ClientMsg are sent;
+		/// all other clicks do nothing.
+		/// </summary>
+		private void OnAfterButtonClick(GridItem item, int index)
+		{
+			if (index != 3)
+			{
+				return;
+			}
+			EventLogItem logItem = item as EventLogItem;
+			if (logItem != null && logItem.Event.Kind == Instruments2.EventKind.ClientMsg)
+			{
+				SendEvent(logItem.Event);
+			}
+		}
+
+		/// <summary>
+		/// Column 3 holds the info button. When the item returns a non-empty string value for that
+		/// column, the cell shows the themed icon and its text is hidden. Other columns get no
+		/// style and keep their existing one.
+		/// </summary>
+		private void ApplyInfoIcon(TableRow row)
+		{
+			try
+			{
+				if (!(PositionStore == null || row == null))
+				{
+					if (row.Item is EventLogItem)
+					{
+						bool flag = false;
+						for (int i = 0; i < PositionStore.tableColumns.Count; i++)
+						{
+							CellStyle style = null;
+							if (i == 3)
+							{
+								object value;
+								row.Cells[i, true].Text = row.Item.getColumnLabel(i, out value);
+								string text = value as string;
+								if (text != null && text.Length != 0)
+								{
+									style = new CellStyle();
+									style.Flags = 174;
+									style.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", Core2.ImageVariant.Themed);
+									style.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", Core2.ImageVariant.Themed);
+									flag = true;
+								}
+							}
+							// Hidden columns keep their style, so the icon is never attached to a
+							// column the user has hidden.
+							if (style != null && !PositionStore.tableColumns[i].IsHidden)
+							{
+								row.Cells[i, true].DrawText = !flag;
+								row.Cells[i, true].Style = style;
+							}
+						}
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				Utils.LogException(e);
+			}
+		}
+
+		protected void OnClearClick(object sender, EventArgs e)
+		{
+			if (PositionStore != null)
+			{
+				PositionStore.ResetRows();
+			}
+		}
+
+		public override ArrayList Properties
+		{
+			get
+			{
+				ArrayList properties = base.Properties;
+				if (selector != null)
+				{
+					properties.AddRange(selector.GetProperties());
+				}
+				return properties;
+			}
+			set
+			{
+				base.Properties = value;
+			}
+		}
+
+		/// <summary>
+		/// The criteria control loads before the selector applies its properties. The selector can
+		/// start a reload, and that reload reads the category checks.
+		/// </summary>
+		public override void callBack(ArrayList properties)
+		{
+			base.callBack(properties);
+			if (criteriaControl != null)
+			{
+				criteriaControl.LoadProperties(properties);
+			}
+			if (selector != null)
+			{
+				selector.ApplyProperties(properties);
+			}
+		}
+
+		/// <summary>
+		/// Each event type appears as one fore/back pair under a shared group. The "#1#" prefix is
+		/// part of the group text passed on to the property editor. The keys here must match the
+		/// ones read back in CallbackColorProperties, including "RiskWarning" and "FilledColor",
+		/// which have no "property." prefix.
+		/// </summary>
+		public override ArrayList ColorProperties
+		{
+			get
+			{
+				ArrayList colorProperties = base.ColorProperties;
+				if (PositionStore != null)
+				{
+					string group = "#1#" + Resources.Localizer.GetString("Eventlog.TradingEventsColors");
+					Resources.ColorPair colorPair = new Resources.ColorPair(eventColoring.RequestForeColor, eventColoring.RequestBackColor);
+					Resources.PropertyItem property = new Resources.PropertyItem("property.RequestColor", colorPair, 183, "property.colors_param");
+					property.SortOrder = 1;
+					property.Group = group;
+					colorProperties.Add(property);
+					colorPair = new Resources.ColorPair(eventColoring.MarginCallForeColor, eventColoring.MarginCallBackColor);
+					property = new Resources.PropertyItem("property.MarginCallColor", colorPair, 183, "property.colors_param");
+					property.SortOrder = 7;
+					property.Group = group;
+					colorProperties.Add(property);
+					colorPair = new Resources.ColorPair(eventColoring.RefusedForeColor, eventColoring.RefusedBackColor);
+					property = new Resources.PropertyItem("property.RefusedColor", colorPair, 183, "property.colors_param");
+					property.Group = group;
+					property.SortOrder = 5;
+					colorProperties.Add(property);
+					colorPair = new Resources.ColorPair(eventColoring.RiskWarningForeColor, eventColoring.RiskWarningBackColor);
+					property = new Resources.PropertyItem("RiskWarning", colorPair, 183, "property.colors_param");
+					property.Group = group;
+					property.SortOrder = 4;
+					colorProperties.Add(property);
+					colorPair = new Resources.ColorPair(eventColoring.FilledForeColor, eventColoring.FilledBackColor);
+					property = new Resources.PropertyItem("FilledColor", colorPair, 183, "property.colors_param");
+					property.Group = group;
+					property.SortOrder = 4;
+					colorProperties.Add(property);
+					colorPair = new Resources.ColorPair(eventColoring.ModifyForeColor, eventColoring.ModifyBackColor);
+					property = new Resources.PropertyItem("property.ModifyColor", colorPair, 183, "property.colors_param");
+					property.SortOrder = 3;
+					property.Group = group;
+					colorProperties.Add(property);
+					colorPair = new Resources.ColorPair(eventColoring.CreateForeColor, eventColoring.CreateBackColor);
+					property = new Resources.PropertyItem("property.CreateColor", colorPair, 183, "property.colors_param");
+					property.Group = group;
+					property.SortOrder = 2;
+					colorProperties.Add(property);
+					colorPair = new Resources.ColorPair(eventColoring.RemoveForeColor, eventColoring.RemoveBackColor);
+					property = new Resources.PropertyItem("property.RemoveColor", colorPair, 183, "property.colors_param");
+					property.SortOrder = 6;
+					property.Group = group;
+					colorProperties.Add(property);
+				}
+				return colorProperties;
+			}
+		}
+
+		/// <summary>
+		/// A type whose key is missing or whose value is not a ColorPair keeps its current colours.
+		/// The rows are recoloured once, after all types have been read.
+		/// </summary>
+		public override void CallbackColorProperties(ArrayList properties)
+		{
+			base.CallbackColorProperties(properties);
+			Resources.PropertyItem property = Resources.PropertyItem.Find(properties, "property.MarginCallColor");
+			if (property != null && property.GetValue() is Resources.ColorPair)
+			{
+				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				eventColoring.MarginCallForeColor = colors.GetForeColor();
+				eventColoring.MarginCallBackColor = colors.GetBackColor();
+			}
+			property = Resources.PropertyItem.Find(properties, "property.RefusedColor");
+			if (property != null && property.GetValue() is Resources.ColorPair)
+			{
+				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				eventColoring.RefusedForeColor = colors.GetForeColor();
+				eventColoring.RefusedBackColor = colors.GetBackColor();
+			}
+			property = Resources.PropertyItem.Find(properties, "FilledColor");
+			if (property != null && property.GetValue() is Resources.ColorPair)
+			{
+				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				eventColoring.FilledForeColor = colors.GetForeColor();
+				eventColoring.FilledBackColor = colors.GetBackColor();
+			}
+			property = Resources.PropertyItem.Find(properties, "RiskWarning");
+			if (property != null && property.GetValue() is Resources.ColorPair)
+			{
+				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				eventColoring.RiskWarningForeColor = colors.GetForeColor();
+				eventColoring.RiskWarningBackColor = colors.GetBackColor();
+			}
+			property = Resources.PropertyItem.Find(properties, "property.ModifyColor");
+			if (property != null && property.GetValue() is Resources.ColorPair)
+			{
+				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				eventColoring.ModifyForeColor = colors.GetForeColor();
+				eventColoring.ModifyBackColor = colors.GetBackColor();
+			}
+			property = Resources.PropertyItem.Find(properties, "property.CreateColor");
+			if (property != null && property.GetValue() is Resources.ColorPair)
+			{
+				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				eventColoring.CreateForeColor = colors.GetForeColor();
+				eventColoring.CreateBackColor = colors.GetBackColor();
+			}
+			property = Resources.PropertyItem.Find(properties, "property.RemoveColor");
+			if (property != null && property.GetValue() is Resources.ColorPair)
+			{
+				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				eventColoring.RemoveForeColor = colors.GetForeColor();
+				eventColoring.RemoveBackColor = colors.GetBackColor();
+			}
+			property = Resources.PropertyItem.Find(properties, "property.RequestColor");
+			if (property != null && property.GetValue() is Resources.ColorPair)
+			{
+				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				eventColoring.RequestForeColor = colors.GetForeColor();
+				eventColoring.RequestBackColor = colors.GetBackColor();
+			}
+			ApplyEventColors();
+		}
+
+		public override void Localize()
+		{
+			base.Localize();
+			if (clearMenuItem != null)
+			{
+				clearMenuItem.Text = Resources.Localizer.GetString("panel.EventLog.menu.Clear");
+			}
+			if (sendEventMenuItem != null)
+			{
+				sendEventMenuItem.Text = Resources.Localizer.GetString("panel.EventLog.menu.SendEvent");
+			}
+			if (selector != null)
+			{
+				selector.RefreshCaptions();
+				selector.ShowCriteriaText = Resources.Localizer.GetString("panel.EventLog.selector.criterias.show");
+				selector.HideCriteriaText = Resources.Localizer.GetString("panel.EventLog.selector.criterias.hide");
+			}
+			if (criteriaControl != null)
+			{
+				criteriaControl.UpdateCheckBoxLabels();
+			}
+			populate();
+		}
+
+		/// <summary>
+		/// Sends one event. A message with a single line goes out as a single entry, and a message
+		/// with several lines goes out as a field table. Any exception is logged, so a failed send
+		/// never reaches the UI caller.
+		/// </summary>
+		public static void SendEvent(Instruments2.AlertMessage ev)
+		{
+			try
+			{
+				EventMessage message = BuildEventMessage(ev);
+				if (message == null)
+				{
+					return;
+				}
+				// The flag is false only for the Bid and DecimalPercent statuses and true for
+				// every other status.
+				bool flag = ev.Status != Instruments2.EventStatus.Bid && ev.Status != Instruments2.EventStatus.DecimalPercent;
+				if (message.Lines.Length == 1)
+				{
+					EventSender.SendSingle(message.Title, message.Lines[0][0], ReportLayout.column_header, flag);
+				}
+				else
+				{
+					EventSender.SendMultiple(message.Title, ev.Id, message.Lines, Core2.AppContext.AppSession().CurrentSessionSettings(), Core2.AppContext.AppSession().AccountData.DCache, message.Instrument, flag);
+				}
+			}
+			catch (Exception ex)
+			{
+				Utils.LogException(ex);
+			}
+		}
+
+		/// <summary>
+		/// Returns null for a null event. An event with exactly one field produces one line, which
+		/// is translated unless the event is plain text. Otherwise it produces name/value pairs,
+		/// skipping fields whose name is empty or whose value is null or renders empty. With zero
+		/// fields, Lines is an empty array.
+		/// </summary>
+		public static EventMessage BuildEventMessage(Instruments2.AlertMessage ev)
+		{
+			if (ev == null)
+			{
+				return null;
+			}
+			EventMessage message = new EventMessage
+			{
+				Title = Resources.Localizer.TranslateMessage(ev.Message)
+			};
+			Instruments2.Instrument instrument = null;
+			// Without an account cache the instrument stays null, and the message is still built
+			// from the event text alone.
+			if (Core2.AppContext.AppSession().AccountData.DCache != null)
+			{
+				Core2.AppContext.AppSession().AccountData.DCache.Instruments.GetInstrumentFromData(ev.GetInstrumentName(), ref instrument);
+			}
+			message.Instrument = instrument;
+			if (ev.Fields.Count == 1)
+			{
+				string text;
+				if (!ev.IsPlainText())
+				{
+					text = Resources.Localizer.TranslateMessage(ev.Fields[0].Name);
+					// The ": value" suffix is added only when the value is a non-empty string; a
+					// value of any other type leaves the translated name alone.
+					if (!string.IsNullOrEmpty(ev.Fields[0].Value as string))
+					{
+						text = text + ": " + ev.Fields[0].Value.ToString();
+					}
+				}
+				else
+				{
+					text = ev.Fields[0].Value.ToString();
+				}
+				message.Lines = new string[][]
+				{
+					new string[]
+					{
+						text
+					}
+				};
+				return message;
+			}
+			List<Instruments2.EventField> list = new List<Instruments2.EventField>();
+			for (int i = 0; i < ev.Fields.Count; i++)
+			{
+				if (!string.IsNullOrEmpty(ev.Fields[i].Name) && ev.Fields[i].Value != null && !string.IsNullOrEmpty(ev.Fields[i].Value.ToString()))
+				{
+					list.Add(ev.Fields[i]);
+				}
+			}
+			string[][] array = new string[list.Count][];
+			for (int j = 0; j < list.Count; j++)
+			{
+				// DateTime values are sent as tick counts rather than formatted text, which keeps
+				// them independent of culture. For example, midnight on 1 January of year 1 is
+				// "0".
+				if (list[j].Value is DateTime)
+				{
+					array[j] = new string[]
+					{
+						list[j].Name,
+						((DateTime)list[j].Value).Ticks.ToString()
+					};
+				}
+				else
+				{
+					array[j] = new string[]
+					{
+						list[j].Name,
+						list[j].Value.ToString()
+					};
+				}
+			}
+			message.Lines = array;
+			return message;
+		}
+
+		/// <summary>
+		/// "Send event" is enabled only when a grid item is selected, and "Clear" only when the
+		/// table has rows.
+		/// </summary>
+		public override void preparePopup()
+		{
+			base.preparePopup();
+			if (PositionStore != null && PositionStore.SelectedRows != null && PositionStore.SelectedRows.Count > 0)
+			{
+				GridItem item = PositionStore.SelectedRows[0] as GridItem;
+				if (item != null && sendEventMenuItem != null)
+				{
+					sendEventMenuItem.Enabled = (item != null);
+				}
+			}
+			else if (sendEventMenuItem != null)
+			{
+				sendEventMenuItem.Enabled = false;
+			}
+			if (PositionStore != null && PositionStore.Rows.Count > 0)
+			{
+				clearMenuItem.Enabled = true;
+				return;
+			}
+			clearMenuItem.Enabled = false;
+		}
+
+		/// <summary>
+		/// Nothing is loaded until the panel is ready and account caching is possible. Calls from
+		/// the constructor or from Localize before that point return without doing anything.
+		/// </summary>
+		public override void populate()
+		{
+			if (CurrentState != FormActivation.PanelState.ready)
+			{
+				return;
+			}
+			if (!Core2.AppContext.AppSession().AccountData.IsCachingPossible())
+			{
+				return;
+			}
+			base.populate();
+			if (selector != null)
+			{
+				selector.RefreshSelection();
+			}
+		}
+
+		public override void UpdateSettings(bool showLots)
+		{
+			if (PositionStore != null)
+			{
+				PositionStore.UpdateAllItems(false);
+			}
+			base.UpdateSettings(showLots);
+		}
+
+		/// <summary>
+		/// The handlers attached here are removed in OnDisconnectFromCore using new delegates that
+		/// have the same target and method. Delegate equality makes the removal work.
+		/// </summary>
+		protected override void OnConnectToCore()
+		{
+			base.OnConnectToCore();
+			FeatureToggles.FeatureFlags.GetEventLog().AddEventAddedHandler(new Instruments2.EventAddedHandler(AddEvent));
+			FeatureToggles.FeatureFlags.GetEventLog().AddEventRemovedHandler(new Instruments2.EventRemovedHandler(RemoveEvent));
+			FeatureToggles.FeatureFlags.GetEventLog().AddEventClearedHandler(new Instruments2.EventClearedHandler(ClearEvents));
+		}
+
+		protected override void OnDisconnectFromCore()
+		{
+			base.OnDisconnectFromCore();
+			if (FeatureToggles != null)
+			{
+				FeatureToggles.FeatureFlags.GetEventLog().RemoveEventAddedHandler(new Instruments2.EventAddedHandler(AddEvent));
+				FeatureToggles.FeatureFlags.GetEventLog().RemoveEventRemovedHandler(new Instruments2.EventRemovedHandler(RemoveEvent));
+				FeatureToggles.FeatureFlags.GetEventLog().RemoveEventClearedHandler(new Instruments2.EventClearedHandler(ClearEvents));
+			}
+		}
+
+		public override string ToString()
+		{
+			return "EVENTSPANEL";
+		}
+
+		/// <summary>
+		/// The pending load is cancelled before the selector and indicator are disposed, so a load
+		/// that is still running stops at its next check.
+		/// </summary>
+		public override void destroy()
+		{
+			sendEventMenuItem = null;
+			if (refreshCancellation != null)
+			{
+				refreshCancellation.Cancel();
+				refreshCancellation.Dispose();
+				refreshCancellation = null;
+			}
+			if (PositionStore != null)
+			{
+				PositionStore.AfterButtonItem -= OnAfterButtonClick;
+				PositionStore.AmountTextProvider = null;
+			}
+			if (selector != null)
+			{
+				selector.ReloadRequested -= OnReloadRequested;
+				selector.DetachFromHost();
+				selector.Dispose();
+				selector = null;
+			}
+			criteriaControl = null;
+			if (sendEventMenuItem != null)
+			{
+				sendEventMenuItem.Click -= OnSendEventClick;
+				sendEventMenuItem = null;
+			}
+			loadingIndicator?.Dispose();
+			loadingIndicator = null;
+			base.destroy();
+		}
+
+		/// <summary>
+		/// Starting a new load cancels and disposes the previous token source first, so only the
+		/// newest date range can keep adding rows; a load that sees its token cancelled stops
+		/// before or between rows.
+		/// </summary>
+		private async void OnReloadRequested(DateRangeChangedArgs prms)
+		{
+			if (refreshCancellation != null)
+			{
+				refreshCancellation.Cancel();
+				refreshCancellation.Dispose();
+				refreshCancellation = null;
+			}
+			refreshCancellation = new CancellationTokenSource();
+			CancellationToken token = refreshCancellation.Token;
+			loadingIndicator.ShowLoading();
+			// Existing rows are cleared before the load starts, so the table only ever holds
+			// events from the range being loaded.
+			clickClearall(null, null);
+			// The event query and row insertion run on a thread-pool thread, so the loading
+			// overlay stays responsive while history loads.
+			Task loadTask = Task.Run(() => LoadEvents(prms, token));
+			await loadTask;
+			// A cancelled load returns without hiding the indicator, because the load that
+			// replaced it has already shown it again and will hide it when it finishes.
+			if (loadTask.IsCanceled)
+			{
+				return;
+			}
+			loadingIndicator.HideLoading();
+		}
+
+		private void LoadEvents(DateRangeChangedArgs prms, CancellationToken cancellationToken)
+		{
+			List<Instruments2.AlertMessage> list = FeatureToggles.FeatureFlags.GetEventLog().GetEvents(prms.From, prms.To, prms.Filter);
+			// The query itself can't be interrupted, so cancellation is checked after it returns
+			// and again before each row.
+			if (cancellationToken.IsCancellationRequested)
+			{
+				return;
+			}
+			// With no events in the range the overlay is hidden here; the method returns before
+			// the loop that would otherwise leave the table in live-update mode.
+			if (list.Count == 0)
+			{
+				loadingIndicator.HideLoading();
+				return;
+			}
+			// Live-update mode stays on for the whole batch and is turned off only after the last
+			// row, followed by a single repaint.
+			PositionStore.IsLiveUpdating = true;
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (cancellationToken.IsCancellationRequested)
+				{
+					return;
+				}
+				// IsAddingRows is true only around each insert and false otherwise, which matches
+				// the false value set in jbInit for normal use.
+				PositionStore.IsAddingRows = true;
+				AddEvent(list[i]);
+				PositionStore.IsAddingRows = false;
+			}
+			PositionStore.IsLiveUpdating = false;
+			PositionStore.RequestRepaint();
+		}
+
+		/// <summary>
+		/// Every selected row is cast to EventLogItem, and the report opens only when at least one
+		/// event is collected.
+		/// </summary>
+		private void OnSendEventClick(object sender, EventArgs e)
+		{
+			if (PositionStore == null)
+			{
+				return;
+			}
+			ArrayList selectedRows = PositionStore.SelectedRows;
+			List<Instruments2.AlertMessage> list = new List<Instruments2.AlertMessage>();
+			for (int i = 0; i < selectedRows.Count; i++)
+			{
+				list.Add(((EventLogItem)selectedRows[i]).Event);
+			}
+			if (list.Count > 0)
+			{
+				BugReportForm.ShowEventsReport(list);
+			}
+		}
+
+		private void InitializeLayout()
+		{
+			Name = "Logs";
+			base.StartPosition = FormStartPosition.Manual;
+		}
+
+		/// <summary>
+		/// Computed once per process. Restricted mode, or a resource flag set to false, keeps this
+		/// panel out of workspaces.
+		/// </summary>
+		static EventLogPanel()
+		{
+			IsWorkspaceRestricted = (Core2.FeatureToggles.IsRestrictedMode() || !Resources.Localizer.GetBoolean("panel.log.AllowAddToWorkspace"));
+		}
+	}
+}

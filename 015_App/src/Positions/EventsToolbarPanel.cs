@@ -1,0 +1,167 @@
+namespace Positions {
+	/// <summary>
+	/// Popup variant of the event log panel shown from a toolbar.
+	/// </summary>
+	[Controls2.ScreenName("EventsToolbarPanel")]
+	public class EventsToolbarPanel:EventLogPanel {
+		/// <summary>
+		/// True if it is visible.
+		/// </summary>
+		public static bool IsOpen => popupInstance != null && popupInstance.Visible;
+
+		public static void RepopulateItems() {
+			popupInstance?.populate();
+		}
+		public static void ReapplyLocalization() {
+			popupInstance?.Localize();
+		}
+		private EventsToolbarPanel(Core2.AppContext app) : base(app) {
+			this.initializing = true;
+			this.percentsOnContract = false;
+			this.IsInitialized = false;
+			this.priceCorrection = false;
+			this.persistLayout = false;
+			this.IsDetached = true;
+			SetPanelMode(default(FormActivation.PanelState?));
+
+			if (!isPropertyInitialized) {
+				SaveDeafaultSettings(true);
+			}
+
+			// Settings restored before the popup existed are applied once here, after the default
+			// settings are stored.
+			if (templatePropsTemp != null) {
+				callBack(templatePropsTemp);
+				templatePropsTemp = null;
+			}
+			this.MinimumSize = this.Size = new System.Drawing.Size(680, 300);
+			this.showTitleBar = false;
+			ShowInTaskbar = false;
+			this.initializing = false;
+			Core2.AppContext2.Current2().SubscribeThemeChanged(new Core2.ThemeChangedHandler(ThemeChanged));
+		}
+
+		public static void ShowAt(System.Drawing.Point location, System.Windows.Forms.Form owner) {
+			if (popupInstance == null) {
+				// The flag is set only around construction so the dock manager can tell this
+				// creation apart from user docking.
+				RssManagement.Application2.DockManager.isInternalEvent = true;
+				popupInstance = new EventsToolbarPanel(Core2.AppContext.AppSession());
+				RssManagement.Application2.DockManager.isInternalEvent = false;
+			}
+			// A repeat call while the popup is visible hides it, so one button toggles the window.
+			if (popupInstance.Visible) {
+				popupInstance.Visible = false;
+				return;
+			}
+
+			// Place the popup so its bottom-right corner sits at the given point, clamped to the
+			// screen origin; with a 680x300 window at (900, 400) the top-left lands at (220, 100).
+			var x = System.Math.Max(0, location.X - popupInstance.Width);
+			var y = System.Math.Max(0, location.Y - popupInstance.Height);
+			popupInstance.Location = new System.Drawing.Point(x, y);
+			popupInstance.Show(owner);
+		}
+		/// <summary>
+		/// Window Initialization Function
+		/// </summary>
+		public override void jbInit() {
+			base.jbInit();
+			PositionStore.pprcIncludeBaseForwards = false;
+			PositionStore.pprcIncludeForward90Days = false;
+			PositionStore.pprcIncludeForwards = false;
+			PositionStore.displayMode = 1;
+			PositionStore.showZeroRows = false;
+		}
+		protected override void OnDeactivate(System.EventArgs e) {
+			base.OnDeactivate(e);
+			// The popup stays open when focus moves away while the mouse is over a chart.
+			if (!((Controls2.PopupFormBase)Controls2.ShellServices.Current2()).mouseOverChart())
+				this.Visible = false;
+			if (popupInstance != null && popupInstance.toolbarButton != null)
+				popupInstance.toolbarButton.isPressed = false;
+		}
+
+		public override void preparePopup() {
+			base.preparePopup();
+			// Only separators and the filter, search, clear and options items stay available in
+			// the popup toolbar.
+			for (var i = 0; i < this.toolBar.Items.Count; i++) {
+				if (!(this.toolBar.Items[i] is System.Windows.Forms.ToolStripSeparator) && this.toolBar.Items[i] != this.filterButton && this.toolBar.Items[i] != this.searchBox && this.toolBar.Items[i] != this.clearButton && this.toolBar.Items[i] != this.optionsButton) {
+					this.toolBar.Items[i].Available = false;
+				}
+			}
+		}
+
+		public override void show_Popup(object sender, System.EventArgs e) {
+
+		}
+
+		/// <summary>
+		/// Closing only hides the popup, so the single static instance and its state survive for
+		/// the next ShowAt.
+		/// </summary>
+		public override bool CanClose() {
+			popupInstance.Visible = false;
+			return false;
+		}
+
+		protected override void WndProc(ref System.Windows.Forms.Message m) {
+			// For a hit-test message, returning without calling the base leaves the result unset,
+			// so the bottom, right and top-right edges and corners do not act as resize borders.
+			if (m.Msg == 0x84) {
+				//convert the screen coordinate in lParam to a client coordinate
+				var screenPoint = this.PointToClient(new System.Drawing.Point(m.LParam.ToInt32()));
+
+				switch (HitTestBorder(screenPoint)) {
+					case Controls2.Layout.HitTestArea.BottomLeft:
+					case Controls2.Layout.HitTestArea.Bottom:
+					case Controls2.Layout.HitTestArea.BottomRight:
+					case Controls2.Layout.HitTestArea.Right:
+					case Controls2.Layout.HitTestArea.TopRight:
+						//signal that user isn't trying to resize form
+						return;
+				}
+			}
+
+			base.WndProc(ref m);
+		}
+
+		public override System.Windows.Forms.FormWindowState WindowState {
+			get {
+				return base.WindowState;
+			}
+			set {
+				// Maximize and minimize requests are ignored, so the popup keeps its fixed
+				// placement.
+				if (value == System.Windows.Forms.FormWindowState.Maximized || value == System.Windows.Forms.FormWindowState.Minimized)
+					return;
+				base.WindowState = value;
+			}
+		}
+
+		public static System.Xml.XmlNode SavedProperties {
+			get {
+				var n0 = Resources.SettingsXml.XmlDocumentProvider.CreateElement("properties");
+				if (popupInstance != null) {
+					var arr = popupInstance.propertyList.GetItems();
+					for (int i = 0; i < arr.Count; i++) {
+						n0.AppendChild(Resources.SettingsXml.XmlDocumentProvider.ImportNode((arr[i] as Resources.PropertyItem).ToXml(), true));
+					}
+				}
+				return n0;
+			}
+			set {
+				System.Collections.ArrayList arr = new System.Collections.ArrayList();
+
+				for (var i = 0; i < value.ChildNodes.Count; i++) {
+					Resources.PropertyItem prop0 = new Resources.PropertyItem(value.ChildNodes[i]);
+					arr.Add(prop0);
+				}
+				// Restored properties are held until the instance is built, and the constructor
+				// applies and clears them.
+				templatePropsTemp = arr;
+			}
+		}
+	}
+}

@@ -1,0 +1,2984 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Xml;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.commons;
+using com.TalnoNor.Trading.gui.panel;
+using com.TalnoNor.Trading.util;
+using com.TalnoNor.Trading.util.Keyboard;
+using LorbeVik.Cache;
+using LorbeVik.Cache.Instruments;
+using Resources;
+
+namespace Positions;
+
+[Controls2.ScreenName("MarketDepthPanel")]
+public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapContracts.IVwapConsumer, IDisposable
+{
+    public Level2Panel DepthView
+    {
+        get => level2Panel;
+    }
+
+    public override bool ShowToolBar
+    {
+        get => showToolBar;
+        set
+        {
+            showToolBar = value;
+            // The stored flag is kept even when the header bar is missing; it is applied when the
+            // bar exists.
+            if (level2Panel.HeaderBar != null)
+            {
+                level2Panel.HeaderBar.ToolBarVisible = showToolBar;
+                level2Panel.HeaderBar.UpdateLayout();
+            }
+        }
+    }
+
+    public bool QuotesVisible
+    {
+        get => quotesVisible;
+        set
+        {
+            quotesVisible = value;
+            if (level1MenuItem != null)
+            {
+                level1MenuItem.Checked = quotesVisible;
+            }
+            if (level2Panel != null && level2Panel.HeaderBar != null)
+            {
+                level2Panel.HeaderBar.QuotesVisible = quotesVisible;
+            }
+        }
+    }
+
+    public bool InstrInfoVisible
+    {
+        get => instrInfoVisible;
+        set
+        {
+            instrInfoVisible = value;
+
+            if (instrInfoMenuItem != null)
+            {
+                // A hidden InstrInfo key forces the check and the title off, whatever the value.
+                instrInfoMenuItem.Checked = !"panel.Level2.menu.View.InstrInfo".IsHidden() ? instrInfoVisible : false;
+            }
+            if (level2Panel != null)
+            {
+                level2Panel.IsVisibleTableTitle = !"panel.Level2.menu.View.InstrInfo".IsHidden() ? instrInfoVisible : false;
+            }
+        }
+    }
+
+    public bool OrderEntryVisible
+    {
+        get => DepthView.IsFooterVisible;
+        set => DepthView.IsFooterVisible = value;
+    }
+
+    public LotsMode LotsMode
+    {
+        get => lotsMode;
+        set
+        {
+            lotsMode = value;
+            if (level2Panel != null)
+            {
+                level2Panel.OrderSettings = lotsMode;
+            }
+        }
+    }
+
+    public bool RoundLots
+    {
+        get => roundLots;
+        set
+        {
+            roundLots = value;
+            if (level2Panel != null)
+            {
+                level2Panel.IsOrderEntryEnabled = roundLots;
+            }
+        }
+    }
+
+    public int LotsPrecision
+    {
+        get => lotsPrecision;
+        set
+        {
+            lotsPrecision = value;
+            if (level2Panel != null)
+            {
+                level2Panel.OrderQuantityLimit = lotsPrecision;
+            }
+        }
+
+    }
+
+    public List<Condition<double>> VolumeConditions
+    {
+        get => volumeConditionList;
+        set
+        {
+            // Null input yields an empty list, never null. Symbols outside the four handled groups
+            // are dropped.
+            List<Condition<double>> lst = [];
+            if (value != null)
+            {
+                var tmp = value.Where(c => c.ComparingSymbol == ComparingSymbols.Equal);
+                lst.AddRange(tmp);
+
+                var tmp2 = value.Where(c => c.ComparingSymbol == ComparingSymbols.Less || c.ComparingSymbol == ComparingSymbols.LessOrEqual)
+                    .OrderBy(c => c.Value);
+                lst.AddRange(tmp2);
+
+                var tmp3 = value.Where(c => c.ComparingSymbol == ComparingSymbols.Greater || c.ComparingSymbol == ComparingSymbols.GreaterOrEqual)
+                    .OrderByDescending(c => c.Value);
+                lst.AddRange(tmp3);
+
+                var tmp4 = value.Where(c => c.ComparingSymbol == ComparingSymbols.Between);
+                lst.AddRange(tmp4);
+            }
+            volumeConditionList = lst;
+        }
+    }
+
+    /// <summary>
+    /// Constructor order matters: jbInit builds the menus before the depth view exists, and the
+    /// property setters later sync against both.
+    /// </summary>
+    public MarketDepthPanel(Core2.AppContext app) : base(app)
+    {
+        showToolBar = true;
+        quotesVisible = true;
+        instrInfoVisible = true;
+
+        // Overwritten to 2.5 below; only the later value survives construction.
+        rightPanelWidthRatio = 1.0D;
+        // The "#n#" prefixes order the color groups: table, tiers, monitors, trading.
+        tableGroupId = "#0#" + "tablesettings.tableGroup".GetString();
+        tiersGroupId = "#1#" + "tablesettings.tiersGroup".GetString();
+        monitorsGroupId = "#2#" + "tablesettings.monitorsGroup".GetString();
+        tradingGroupId = "#3#" + "tablesettings.tradingGroup".GetString();
+
+        vertScrollVisible = true;
+        ContextMenuStrip = null;
+        IsContextMenuHidden = true;
+        rightPanelWidthRatio = 2.5D;
+        jbInit();
+        ShowInstrumentInName = true;
+        UpdatePanelName();
+        SetSizeLimited(410, 450);
+        PositionOnOwner();
+        Panel panel = new()
+        {
+            Padding = new Padding(0),
+            Dock = DockStyle.Fill,
+        };
+        level2Panel = new Level2Panel(instrument, this)
+        {
+            Dock = DockStyle.Fill,
+            DragAllowedTypes = singleTypes,
+        };
+        level2Panel.DropOperation += list1_DropOperation;
+        level2Panel.SymbolPriceClicked += OnSymbolPriceClicked;
+        level2Panel.TableSelectionChanged += OnTableSelectionChanged;
+        level2Panel.TableScrolled += OnTableScrolled;
+        level2Panel.TabStop = false;
+        level2Panel.OrderEntryPanel.ContextMenuStrip = toolBar;
+        panel.TabStop = false;
+        if (level2Panel.OrderEntryPanel != null && level2Panel.OrderEntryPanel.OrderEntryState != null)
+        {
+            level2Panel.OrderEntryPanel.OrderTypeChanged += OnOrderTypeChanged;
+            if (level2Panel.OrderEntryPanel.AccountList != null)
+            {
+                // Registers the account selectors so account updates reach both the order entry
+                // and the header.
+                this.AccountListBoxes.Add(level2Panel.OrderEntryPanel.AccountList);
+            }
+
+        }
+        if (level2Panel.HeaderBar.AccountSelector != null)
+        {
+            this.AccountListBoxes.Add(level2Panel.HeaderBar.AccountSelector);
+        }
+        level2Panel.HeaderBar.SymbolChanged += OnSymbolChanged;
+        level2Panel.HeaderBar.AccountChanged += OnAccountChanged;
+        level2Panel.HeaderBar.AllowDrop = true;
+        level2Panel.HeaderBar.DragEnter += InstrCombo_DragEnter;
+        level2Panel.HeaderBar.DragDrop += InstrCombo_DragDrop;
+        level2Panel.HeaderBar.QuotePanel.SettingsChanged += OnQuoteSettingsChanged;
+        level2Panel.TableStyle = toolBar;
+        SetVwapCell(level2Panel.HeaderBar.QuotePanel.FindCell("VWAP+"));
+        ToolStripMenuItem toolStripMenuItem = GetMenuCommandById("panel.menu.view.layout.Grid");
+        if (toolStripMenuItem != null)
+        {
+            // The Grid menu check mirrors whether the table draws any cell borders.
+            toolStripMenuItem.Checked = !(level2Panel.TableMode == QuickTableControls.CellBorderStyle2.None);
+        }
+        panel.Controls.Add(level2Panel);
+        Controls.Add(panel);
+        panel.BringToFront();
+        level2Panel.HeaderBar.SendToBack();
+        level2Panel.OrderEntryPanel.SendToBack();
+        CanLinkSymbol = true;
+        CanLinkAccount = true;
+        // Set through the property so the menu check and the table title follow the same value.
+        InstrInfoVisible = false;
+        PopupForm = level2Panel.HeaderBar.LookupPopup;
+        level2Panel.HeaderBar.LookupPopup.LostFocus += OnLookupPopupLostFocus;
+        level2Panel.HeaderBar.LookupPopup.Closed += OnLookupPopupClosed;
+
+        // Goes through the setter so the list is empty, not null.
+        VolumeConditions = new List<Condition<double>>();
+
+        sourceConditionList = new List<Condition<string>>();
+        // Default hotkey quantities. Their count fixes how many WorkingQty properties exist.
+        workingQuantities = new List<double> { 1, 3, 5 };
+
+        ThemeChanged();
+        Localize();
+        TabStop = false;
+        UpdateTotal();
+        UpdateColumnsVisibility();
+        // The default VWAP interval spans from 0 to one day.
+        vwapInterval = new Interval<TimeSpan>(TimeSpan.FromMilliseconds(0), TimeSpan.FromDays(1));
+        tabOrderManager = new MarketDepthTabOrder.MarketDepthTabOrderManager<MarketDepthPanel>(this);
+        tabOrderManager.BuildControlList();
+    }
+
+    /// <summary>
+    /// The toolbar is hidden again only if the lookup showed it, so a toolbar the user opened stays
+    /// open.
+    /// </summary>
+    private void OnLookupPopupClosed(object sender)
+    {
+        if (toolBarShownByLookup)
+        {
+            ShowToolBar = false;
+            toolBarShownByLookup = false;
+            if (level2Panel != null)
+            {
+                level2Panel.Focus();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Shows the toolbar for the lookup and remembers that this call did so.
+    /// </summary>
+    protected override void OnLookupGetFocus(KeyPressEventArgs e)
+    {
+        if (!ShowToolBar)
+        {
+            ShowToolBar = true;
+            toolBarShownByLookup = true;
+        }
+        base.OnLookupGetFocus(e);
+    }
+
+    private void OnLookupPopupLostFocus(object sender, EventArgs e)
+    {
+        if (toolBarShownByLookup)
+        {
+            ShowToolBar = false;
+            toolBarShownByLookup = false;
+        }
+    }
+
+    private void SetSymbolDescription(InstrumentDescription s)
+    {
+        if (level2Panel != null && level2Panel.HeaderBar != null)
+        {
+            level2Panel.HeaderBar.SetSymbol(s);
+        }
+    }
+
+    #region Drag and Drop
+    private void InstrCombo_DragDrop(object sender, DragEventArgs e)
+    {
+        // Only object[] payloads are handled; anything else is ignored.
+        object[] data = null;
+        if (e.Data.GetDataPresent(typeof(object[])))
+        {
+            data = (object[])e.Data.GetData(typeof(object[]));
+        }
+        if (data == null)
+        {
+            return;
+        }
+
+        if (App.Panels.AccessControl.DropHandler != null)
+        {
+            App.Panels.AccessControl.DropHandler.ProcessDrop(this, data);
+        }
+    }
+
+    private void InstrCombo_DragEnter(object sender, DragEventArgs e)
+    {
+        object[] data = null;
+        if (e.Data.GetDataPresent(typeof(object[])))
+        {
+            data = (object[])e.Data.GetData(typeof(object[]));
+        }
+
+        if (data == null)
+            return;
+
+
+        // Copy is allowed as soon as one item is an instrument, watchlist item, user or account
+        // row. Other payloads leave Effect unchanged.
+        foreach (object o in data)
+        {
+            switch (o)
+            {
+                case Instruments2.Instrument:
+                    e.Effect = DragDropEffects.Copy;
+                    return;
+                case Accounts.WatchlistItem:
+                    e.Effect = DragDropEffects.Copy;
+                    return;
+                case User:
+                    e.Effect = DragDropEffects.Copy;
+                    return;
+                case Accounts.AccountRow:
+                    e.Effect = DragDropEffects.Copy;
+                    return;
+            }
+        }
+    }
+    #endregion
+
+    private void OnOrderTypeChanged()
+    {
+        level2Panel.PublishLastQuotePrice();
+        tabOrderManager.BuildControlList();
+    }
+
+    /// <summary>
+    /// Updates the totals and the depth view for the new account. Linking out is skipped while
+    /// actions are suppressed.
+    /// </summary>
+    private void OnAccountChanged(Account newAccount)
+    {
+        selectedAccount = newAccount;
+        if (level2Panel != null)
+        {
+            if (level2Panel.TotalPanel != null)
+            {
+                level2Panel.TotalPanel.Account = newAccount;
+            }
+            level2Panel.SetAccount(newAccount);
+        }
+        // newAccount must be non-null here, because ToList is called on it.
+        if (!Instruments2.ActionGate.IsSuppressed())
+        {
+            AccountLinking_Out(newAccount.ToList());
+        }
+    }
+
+    public void QuickBuy()
+    {
+        OrdersPanel.CancelMostRecent(instrument, level2Panel.OrderEntryPanel.SelectedAccount, PlacedFrom.LevelII);
+    }
+
+    public void QuickSell()
+    {
+        OrdersPanel.CancelAllForInstrument(instrument, level2Panel.OrderEntryPanel.SelectedAccount, PlacedFrom.LevelII);
+    }
+
+    #region Подготовка параметров заявки
+    /// <summary>
+    /// Returns the background task that hands the order to the order maker. Callers here do not
+    /// await it.
+    /// </summary>
+    public Task SubmitOrderAsync(
+        Instruments2.OrderParameters orderParameters,
+        bool isBuy,
+        double amount,
+        Account account,
+        int orderType,
+        Connection.CloseCallback callback)
+    {
+        // The side is passed as code 10000 for buy and 10001 for sell, both as the order side and
+        // on the extension.
+        int ClientCode = isBuy ? 10000 : 10001;
+
+        // The extension is cloned before the side code is written, so the order-entry state's own
+        // extension is not changed.
+        Instruments2.OrderExtension orderExtraParameters = level2Panel.OrderEntryPanel.OrderEntryState?.GetExtension()?.Clone() as Instruments2.OrderExtension;
+
+        if (orderExtraParameters != null)
+        {
+            orderExtraParameters.SideCode = ClientCode;
+        }
+
+        // Price, stop price, validity, expiration and product type are read through .Value, so the
+        // order parameters must carry all of them.
+        Orders.ClosePositionOrder submitOrderParams = account.DataCache?.GetOrderMaker().
+            CreatePlaceOrderParameters(instrument, ClientCode, amount,
+                orderParameters.GetPrice().Value,
+                orderParameters.GetStopPrice().Value,
+                orderParameters.GetValidity().Value,
+                orderType, account, instrument.RouteId, orderParameters.GetExpiration().Value,
+                string.Empty, string.Empty, orderParameters.GetComment(), -1, null, instrument.ExpDate, false, false,
+                PlacedFrom.LevelII, orderExtraParameters, -1.0,
+                callback, null, level2Panel.OrderEntryPanel.GetAttachedOrders(), null,
+                orderParameters.GetProductType().Value, "-1",
+                null, null, null, null, null, null,
+                orderParameters.GetLeverage(), null, null, null, null);
+        // The hold request runs on a thread-pool thread, not the UI thread.
+        Task<Connection.CloseRequest> findTask = Task.Run(() =>
+        {
+            return account.DataCache?.GetOrderMaker().HoldOrderParametersData(submitOrderParams);
+        });
+        return findTask;
+    }
+
+    /// <summary>
+    /// Uses the position quantity from order entry, converted to lots when the session does not use
+    /// lots. All exceptions are swallowed, so a failed placement is silent.
+    /// </summary>
+    public void PlaceOrderFromSelection(bool isBuy, int? selectedOrderType)
+    {
+        try
+        {
+            Account account = level2Panel.OrderEntryPanel.SelectedAccount;
+            double amount = level2Panel.OrderEntryPanel.GetOpenPositionQuantity();
+            if (!Core2.AppContext.AppSession().GetSettings().UseLots())
+            {
+                amount /= instrument.LotSize;
+            }
+            var orderParameters = level2Panel.OrderEntryPanel.GetOrderParameters();
+            if (amount > 0 && orderParameters != null)
+            {
+                // An explicit order type overrides the one chosen in order entry.
+                var orderType = selectedOrderType.GetValueOrDefault(orderParameters.GetOrderType().Value);
+                SubmitOrderAsync(orderParameters, isBuy, amount, account, orderType, null);
+            }
+        }
+        catch
+        {
+        }
+    }
+
+    /// <summary>
+    /// qtyIndex -1 takes the quantity typed in order entry; any other index selects a preset from
+    /// workingQuantities.
+    /// </summary>
+    public void PlaceOrderByQtyIndex(bool isBuy, int qtyIndex)
+    {
+        // Nothing is placed, and an error dialog is shown, while the instrument has no tradable
+        // session.
+        if (Instruments2.InstrumentFormatter.GetTradableSessions(instrument).Count == 0)
+        {
+            OrderEntry2.AdvancedMessageBox.ShowErrorDialog("general.trading.cantPlaceOrderWhileSessionStatus".GetString(),
+                "general.trading.refused".GetString());
+            return;
+        }
+        var account = level2Panel.OrderEntryPanel.SelectedAccount;
+        double amount;
+        if (qtyIndex == -1)
+        {
+            // With invalid input the method returns before any quantity is read.
+            if (!level2Panel.OrderEntryPanel.ValidateInput(true, false, false, false))
+            {
+                return;
+            }
+
+            amount = (double)level2Panel.OrderEntryPanel.StopLossValue;
+            if (!Core2.AppContext.AppSession().GetSettings().UseLots())
+            {
+                amount /= instrument.LotSize;
+            }
+        }
+        else
+        {
+            // The index must be within workingQuantities. Three presets exist by default: 1, 3 and
+            // 5.
+            amount = workingQuantities[qtyIndex];
+        }
+
+        var orderParameters = level2Panel.OrderEntryPanel.GetOrderParameters();
+        // Zero or negative quantities and missing parameters are dropped without a message.
+        if (amount > 0 && orderParameters != null)
+        {
+            try
+            {
+               // The result is shown through OnOrderSubmitted once the hold request calls back.
+               SubmitOrderAsync(orderParameters, isBuy, amount, account, orderParameters.GetOrderType().Value,
+                    OnOrderSubmitted);
+            }
+            catch
+            {
+            }
+        }
+    }
+
+    public void PrepareLimitOrder()
+    {
+        try
+        {
+            // The hotkey does nothing when order type 10030 has no handler. It then selects that
+            // type and focuses the Price control.
+            if (Core2.AppContext.AppSession().AccountData.OrderTypes.GetById(10030).
+                    GetHandler() == null)
+            {
+                return;
+            }
+
+            level2Panel.OrderEntryPanel.SelectOrderType(10030);
+            TabOrdering.TabOrderItem item = new TabOrdering.TabOrderItem();
+            item.SetName("Price");
+            TabOrdering.TabOrderManager<MarketDepthPanel>.FocusFirstControl(this, item);
+        }
+        catch (Exception exception)
+        {
+            Utils.Log("MarketDepthPanel", "MarketDepthPanel::PrepareLimitOrder::" + exception.Message, 
+                Instruments2.EventKind.Error);
+        }
+    }
+
+    private void OnOrderSubmitted(Connection.CloseRequest parameters)
+    {
+        if (parameters != null)
+        {
+            Utils.ShowOrderResult(parameters.Result);
+        }
+    }
+    #endregion
+
+    public void SendToTradingPanel(int buySell, PlacedFrom panel)
+	{
+        OrderEntry.AdvancedOrderEntry.CancelNearestPricedOrders(getInstrument(), GetAccount(), buySell, panel);
+	}
+
+    /// <summary>
+    /// The all-accounts lookup selection is not applied to this panel.
+    /// </summary>
+    public override void AccountLinking_In(List<Account> accounts, App.Panels.ApplicationPanelBase? app = null)
+    {
+        if (Account.IsAllLookupAccount(accounts))
+        {
+            return;
+        }
+        if (level2Panel != null && level2Panel.HeaderBar != null)
+        {
+            level2Panel.HeaderBar.SetAccounts(accounts);
+        }
+    }
+
+    public override List<Account>? GetLinkingAccount()
+    {
+        return level2Panel.OrderEntryPanel?.SelectedAccount?.ToList();
+    }
+
+    public override Instruments2.Instrument? GetLinkingSymbol()
+    {
+        return level2Panel.HeaderBar?.Instrument;
+    }
+    
+    // Back to default settings
+    public override void ResetToDefaults()
+	{
+		var xmlElement = Accounts.TemplateStore.Instance.GetUserTemplate(ToString());
+		var element1 = xmlElement?.ChildNodes.OfType<XmlElement>().FirstOrDefault(node => node.Name == "Level2");
+        var xmlElement2 = Accounts.TemplateStore.Instance.GetDefaultTemplate(ToString());
+        var element2 = xmlElement2?.ChildNodes.OfType<XmlElement>().FirstOrDefault(node => node.Name == "Level2");
+        if (element1 == null && element2 == null)
+		{
+			DepthView.ClearTables();
+			DepthView.UpdateTableTitles();
+			UpdateColumnsVisibility();
+		}
+		else
+		{
+			DepthView.LoadSettings(element1, true);
+			DepthView.LoadSettings(element2, true);
+			UpdateColumnsVisibility();
+		}
+
+	}
+
+    /// <summary>
+    /// A null instrument is stored and linked out as null without touching the view.
+    /// </summary>
+    private void OnSymbolChanged(Instruments2.Instrument instr)
+    {
+        instrument = instr;
+        if (instr != null)
+        {
+            if (level2Panel != null)
+            {
+                level2Panel.SetInstrument(instr);
+                UpdatePanelName();
+                RestartVwap();
+            }
+        }
+
+        if (instr == null)
+        {
+            SymbolLinking_Out(null);
+            return;
+        }
+
+        SymbolLinking_Out(instr?.InstrumentDescription);
+    }
+
+    // Panel Header
+    public override string PanelHeader => "panel.level2".GetString();
+
+    public void OnAccountNameChanged(string acc)
+    {
+    }
+
+    private void InitializeForm()
+    {
+        AutoScaleBaseSize = new Size(5, 13);
+        Name = "Market Depth";
+        StartPosition = FormStartPosition.Manual;
+    }
+
+	/// <summary>
+	/// Builds the monitor and view menus. The view menu is inserted before Export, or before
+	/// Columns when Export is absent, and is not added if neither is found.
+	/// </summary>
+	public override void jbInit()
+    {
+        InitializeForm();
+        monitorMenuItem = new ToolStripMenuItem("panel.Level2.menu.Monitor".GetString()) { Visible = !"panel.Level2.menu.Monitor".IsHidden() };
+        toolBar.Items.Add(monitorMenuItem);
+        addMmidMenuItem = new ToolStripMenuItem("panel.Level2.menu.AddMonitor".GetString());
+        addMmidMenuItem.Click += new EventHandler(addMMID);
+        monitorMenuItem.DropDownItems.Add(addMmidMenuItem);
+        addPriceMenuItem = new ToolStripMenuItem("panel.Level2.menu.AddMonitor".GetString());
+        addPriceMenuItem.Click += new EventHandler(addPrice);
+        monitorMenuItem.DropDownItems.Add(addPriceMenuItem);
+        removeMmidMenuItem = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitor".GetString());
+        removePriceMenuItem = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitor".GetString());
+        BuildPopupMenu(true);
+        toolBar.Opening += OnToolBarOpening;
+
+        ToolStripMenuItem viewMenu = new ToolStripMenuItem("panel.Level2.menu.View".GetString())
+        {
+            Tag = "panel.Level2.menu.View"
+        };
+        viewMenu.DropDownItems.Add(new ToolStripSeparator());
+        level1MenuItem = new ToolStripMenuItem("panel.Level2.menu.View.Level1".GetString())
+        {
+            Tag = "panel.Level2.menu.View.Level1"
+        };
+		level1MenuItem.Click += OnViewMenuItemClick;
+
+        level1MenuItem.Checked = true;
+        viewMenu.DropDownItems.Add(level1MenuItem);
+
+        instrInfoMenuItem = new ToolStripMenuItem("panel.Level2.menu.View.InstrInfo".GetString())
+        {
+            Tag = "panel.Level2.menu.View.InstrInfo"
+        };
+		instrInfoMenuItem.Click += OnViewMenuItemClick;
+
+        instrInfoMenuItem.Checked = true;
+        instrInfoMenuItem.Visible = !"panel.Level2.menu.View.InstrInfo".IsHidden();
+        viewMenu.DropDownItems.Add(instrInfoMenuItem);
+
+        showScrollMenuItem = new ToolStripMenuItem("panel.Level2.menu.View.showScroll".GetString())
+        {
+            Tag = "panel.Level2.menu.View.showScroll"
+        };
+		showScrollMenuItem.Click += OnViewMenuItemClick;
+
+        showScrollMenuItem.Checked = true;
+        showScrollMenuItem.CheckOnClick = false;
+        viewMenu.DropDownItems.Add(showScrollMenuItem);
+
+        var exportButtonMenuItem = GetMenuCommandById("panel.menu.export");
+
+        if (exportButtonMenuItem != null && toolBar.Items.IndexOf(exportButtonMenuItem) >= 0)
+        {
+            var toolBarButtonIndex = toolBar.Items.IndexOf(exportButtonMenuItem);
+            toolBar.Items.Insert(toolBarButtonIndex, viewMenu);
+        }
+        else
+        {
+            var columnMenuItem = GetMenuCommandById("panel.menu.ColumnsManager");
+            if (columnMenuItem != null && toolBar.Items.IndexOf(columnMenuItem) >= 0)
+            {
+                var columnIndex = toolBar.Items.IndexOf(columnMenuItem);
+                toolBar.Items.Insert(columnIndex, viewMenu);
+            }
+        }
+
+        var t4 = GetMenuCommandById("panel.menu.filter");
+        if (t4 != null)
+        {
+            t4.Visible = false;
+        }
+        t4 = GetMenuCommandById("panel.menu.filter.Find");
+        if (t4 != null)
+        {
+            t4.Visible = false;
+        }
+        t4 = GetMenuCommandById("panel.menu.view.layout.LockSort");
+        if (t4 != null)
+        {
+            t4.Visible = false;
+        }
+        t4 = GetMenuCommandById("panel.menu.view.layout.Scrolls");
+        if (t4 != null)
+        {
+            t4.Visible = false;
+        }
+        t4 = GetMenuCommandById("panel.menu.view.layout.Font");
+        if (t4 != null)
+        {
+            t4.Visible = false;
+        }
+        t4 = GetMenuCommandById("panel.menu.TableAlerts");
+        if (t4 != null)
+        {
+            t4.Visible = false;
+        }
+        t4 = GetMenuCommandById("panel.menu.GroupBy");
+        if (t4 != null)
+        {
+            t4.Visible = false;
+        }
+
+        ProcessHotkeysMenu();
+        HelpTopic = "marketDepthPanel.helpIndex";
+        HeaderButtons = App.Panels.HeaderButtonFlags.SymbolAndAccount;
+    }
+
+    public override void ThemeChanged()
+    {
+        base.ThemeChanged();
+        DepthView?.ThemeChanged();
+    }
+
+    private void LocalizeMonitorMenu()
+    {
+        if (addMmidMenuItem != null)
+        {
+            addMmidMenuItem.Text = "panel.Level2.menu.AddMonitor".GetString();
+        }
+        if (addPriceMenuItem != null)
+        {
+            addPriceMenuItem.Text = "panel.Level2.menu.AddMonitor".GetString();
+        }
+        if (removeMmidMenuItem != null)
+        {
+            removeMmidMenuItem.Text = "panel.Level2.menu.RemoveMonitor".GetString();
+        }
+        if (removePriceMenuItem != null)
+        {
+            removePriceMenuItem.Text = "panel.Level2.menu.RemoveMonitor".GetString();
+        }
+    }
+
+    public override void Localize()
+    {
+        base.Localize();
+        if (level2Panel != null)
+        {
+            level2Panel.Localize();
+        }
+        vwapCalculatingText = "property.MD.VWAP.Calculating".GetString();
+        vwapWaitingText = "property.MD.VWAP.WaitingForCalculating".GetString();
+
+        LocalizeMonitorMenu();
+    }
+
+    /// <summary>
+    /// The check is toggled by hand because these items do not use CheckOnClick.
+    /// </summary>
+    private void OnViewMenuItemClick(object sender, EventArgs e)
+    {
+        if (sender is ToolStripMenuItem item)
+        {
+            item.Checked = !item.Checked;
+            if (sender == level1MenuItem)
+            {
+                QuotesVisible = item.Checked;
+                return;
+            }
+            if (sender == instrInfoMenuItem)
+            {
+                InstrInfoVisible = item.Checked;
+                return;
+            }
+            if (sender == showScrollMenuItem)
+            {
+                VertScrollVisible = !vertScrollVisible;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The account filter uses only the selected account, or none when nothing is selected.
+    /// </summary>
+    public override void UpdateTotal()
+    {
+        base.UpdateTotal();
+        List<Account> lstAccs = [];
+        if (selectedAccount != null)
+        {
+            lstAccs.Add(selectedAccount);
+        }
+        accountFilterResult = Core2.AccountFilterEvaluator.Evaluate(
+            new Core2.AccountFilter(
+                lstAccs,
+                instrument,
+                level2Panel.OrderEntryPanel.OrderEntryState.GetOrderType(),
+                level2Panel.OrderEntryPanel.OrderEntryState.GetProductType()));
+        if (level2Panel != null)
+        {
+            level2Panel.RefreshTimerTick();
+        }
+    }
+
+    public override void UpdateGraphics()
+    {
+        base.UpdateGraphics();
+       level2Panel?.UpdateGraphics2();
+    }
+
+    public override void RecalculateTotal()
+    {
+        base.RecalculateTotal();
+        if (level2Panel != null && level2Panel.NeedsRedraw)
+        {
+            if (level2Panel.IsRefreshDue(true, out _))
+            {
+                level2Panel.NeedsRedraw = true;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Data reloads only once the panel state is Loaded. InstrInfoVisible is reapplied to resync
+    /// the title.
+    /// </summary>
+    public override void populate()
+    {
+        base.populate();
+        if (State != FormActivation.PanelState.Loaded)
+        {
+            return;
+        }
+        if (level2Panel != null)
+        {
+            level2Panel.ReloadData();
+        }
+        InstrInfoVisible = instrInfoVisible;
+    }
+
+    // Receive XML settings
+    public override XmlElement GetXmlSettings(bool isCommon, bool allowHidden, bool isTemplate)
+    {
+        XmlElement element = base.GetXmlSettings(isCommon, allowHidden, isTemplate);
+        try
+        {
+            if (level2Panel != null)
+            {
+                element.AppendChild(level2Panel.SaveSettings(isCommon));
+            }
+        }
+        catch
+        {
+
+        }
+        try
+        {
+            element.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("IsVisibleQuotes"));
+            element.Attributes["IsVisibleQuotes"].Value = QuotesVisible.ToString();
+            element.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("IsVisibleInstrInfo"));
+            element.Attributes["IsVisibleInstrInfo"].Value = InstrInfoVisible.ToString();
+            element.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("IsVisibleOE"));
+            element.Attributes["IsVisibleOE"].Value = OrderEntryVisible.ToString();
+        }
+        catch
+        {
+
+        }
+
+        return element;
+    }
+
+    //Set XML settings
+    public override void SetXmlSettings(XmlElement element)
+    {
+        try
+        {
+            base.SetXmlSettings(element);
+            for (int i = 0; i < element.ChildNodes.Count; i++)
+            {
+                if (element.ChildNodes[i].Name == "Level2" && level2Panel != null)
+                {
+                    level2Panel.LoadSettings((XmlElement)element.ChildNodes[i], false);
+                }
+            }
+
+            try
+            {
+                // Order entry is shown only if it was saved visible and the account has the
+                // trading function.
+                if (element.HasAttribute("IsVisibleOE"))
+                {
+                    OrderEntryVisible = bool.Parse(element.Attributes["IsVisibleOE"].Value) && 
+                        Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_TRADING");
+                }
+                if (element.HasAttribute("IsVisibleQuotes"))
+                {
+                    QuotesVisible = bool.Parse(element.Attributes["IsVisibleQuotes"].Value);
+                }
+                if (element.HasAttribute("IsVisibleInstrInfo"))
+                {
+                    InstrInfoVisible = bool.Parse(element.Attributes["IsVisibleInstrInfo"].Value);
+                }
+            }
+            catch (Exception e)
+            {
+                Utils.Log(e);
+            }
+        }
+        catch (Exception e)
+        {
+            Utils.Log(e);
+        }
+    }
+
+    /// <summary>
+    /// Reapplies the current instrument to refresh the view, then restarts VWAP.
+    /// </summary>
+    public override void ReInitialize()
+    {
+        base.ReInitialize();
+        if (level2Panel != null && level2Panel.OrderEntryPanel != null && level2Panel.Instrument2 != null)
+        {
+            level2Panel.SetInstrument(level2Panel.Instrument2);
+        }
+        RestartVwap();
+    }
+
+    internal virtual void removeMMID(object? event_sender, EventArgs? e)
+    {
+        ToolStripMenuItem item = (ToolStripMenuItem)event_sender;
+        if (item.Tag is string)
+        {
+            level2Panel.MarketMakerKeys.Remove((string)item.Tag);
+        }
+        level2Panel.NeedsRedraw = true;
+    }
+
+    internal virtual void removeMMIDAll(object? event_sender, EventArgs? e)
+    {
+        level2Panel.MarketMakerKeys.Clear();
+        level2Panel.NeedsRedraw = true;
+    }
+
+    /// <summary>
+    /// Tag must be a boxed double; PrepareMonitorMenu sets it that way.
+    /// </summary>
+    internal virtual void removePrice(object? event_sender, EventArgs? e)
+    {
+        ToolStripMenuItem item = (ToolStripMenuItem)event_sender;
+        level2Panel.RemovePriceLevel((double)item.Tag);
+        level2Panel.NeedsRedraw = true;
+    }
+
+    internal virtual void removePriceAll(object? event_sender, EventArgs? e)
+    {
+        level2Panel.PriceLevels.Clear();
+        level2Panel.NeedsRedraw = true;
+    }
+
+    internal virtual void removeAllMonitors(object? event_sender, EventArgs? e)
+    {
+        removeMMIDAll(event_sender, e);
+        removePriceAll(event_sender, e);
+    }
+
+    /// <summary>
+    /// The Tag prefix decides the action: "$$add$$X" adds key X, "$$remove$$X" removes it. Any
+    /// other tag only triggers a redraw.
+    /// </summary>
+    internal virtual void addMMID(object? event_sender, EventArgs? e)
+    {
+        string val = (string)((ToolStripMenuItem)event_sender).Tag;
+        if (val.StartsWith("$$add$$"))
+        {
+            level2Panel.AddMarketMakerKey(val.Replace("$$add$$", ""));
+        }
+        else if (val.StartsWith("$$remove$$"))
+        {
+            level2Panel.MarketMakerKeys.Remove(val.Replace("$$remove$$", ""));
+        }
+        level2Panel.NeedsRedraw = true;
+    }
+
+    /// <summary>
+    /// A positive Tag adds a price level and a negative one removes the level at its absolute
+    /// value. For example, -12.5 removes 12.5. Zero does nothing.
+    /// </summary>
+    internal virtual void addPrice(object? event_sender, EventArgs? e)
+    {
+        double val = (double)((ToolStripMenuItem)event_sender).Tag;
+        if (val > 0)
+        {
+            level2Panel.AddPriceLevel(val);
+        }
+        else if (val < 0)
+        {
+            level2Panel.RemovePriceLevel(-val);
+        }
+        level2Panel.NeedsRedraw = true;
+    }
+
+    /// <summary>
+    /// The Source column is hidden when its key is hidden or when rows are aggregated by price
+    /// level.
+    /// </summary>
+    private void UpdateColumnsVisibility()
+    {
+        if (level2Panel == null)
+        {
+            return;
+        }
+        bool isAgregateByPrice = level2Panel.ZeroPriceLevel == Parties.AggregationMethod.ByPriceLevel;
+        level2Panel.SetColumnVisibility(App.Tables.LevelItemColumn.Source, "panel.Level2.Source".IsHidden() || isAgregateByPrice);
+        level2Panel.SetColumnVisibility(App.Tables.LevelItemColumn.Value, "panel.level2.value".IsHidden());
+        level2Panel.SetColumnVisibility(App.Tables.LevelItemColumn.TotalValue, "panel.level2.Total value".IsHidden());
+    }
+
+    public override void clickColumnManager(object sender, EventArgs e)
+    {
+        if (level2Panel == null)
+        {
+            return;
+        }
+        base.clickColumnManager(sender, e);
+    }
+
+    public override Account GetAccount()
+    {
+        return selectedAccount;
+    }
+
+    public override Instruments2.Instrument getInstrument()
+    {
+        return instrument;
+    }
+
+    private void OnToolBarOpening(object? sender, CancelEventArgs e)
+    {
+        PrepareMonitorMenu(sender, e);
+        ChartTools.ChartActionToolStrip.UpdateTooltips(toolBar.Items);
+    }
+
+    /// <summary>
+    /// The monitor submenu is rebuilt on every toolbar opening from the current market-maker keys
+    /// and price levels, so it never shows stale entries.
+    /// </summary>
+    private void PrepareMonitorMenu(object? sender, EventArgs e)
+    {
+        try
+        {
+            List<string> lstMMID = level2Panel.MarketMakerKeys;
+            monitorMenuItem.DropDownItems.Clear();
+            monitorMenuItem.DropDownItems.Add(addMmidMenuItem);
+            monitorMenuItem.DropDownItems.Add(addPriceMenuItem);
+            bool itemsVisible = false;
+            if (lstMMID.Count > 0)
+            {
+                monitorMenuItem.DropDownItems.Add(new ToolStripSeparator());
+                var clearMmidItem = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitorAllByMPID".GetString());
+                clearMmidItem.Click += removeMMIDAll;
+                monitorMenuItem.DropDownItems.Add(clearMmidItem);
+                for (int i = 0; i < lstMMID.Count; i++)
+                {
+                    var tsi = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitor".GetString() + " " + lstMMID[i]);
+                    tsi.Tag = lstMMID[i];
+                    tsi.Click += removeMMID;
+                    monitorMenuItem.DropDownItems.Add(tsi);
+                }
+            }
+            removeMmidMenuItem.Visible = lstMMID.Count > 0;
+            if (lstMMID.Count > 0)
+            {
+                itemsVisible = true;
+            }
+            string currMMID = level2Panel.LastQuoteSource;
+
+            bool addToMMIDLabel = false;
+
+            // The add entry is offered only for a non-empty last quote source that is not already
+            // monitored. Its Tag carries a "$$add$$" prefix, which addMMID strips.
+            if (currMMID != null && currMMID != "")
+            {
+                if (!level2Panel.MarketMakerKeys.Contains(currMMID))
+                {
+                    addMmidMenuItem.Text = "panel.Level2.menu.AddMonitor".GetString() + " " + currMMID;
+                    addMmidMenuItem.Tag = "$$add$$" + currMMID;
+                    addMmidMenuItem.Visible = true;
+                    itemsVisible = true;
+                    addToMMIDLabel = true;
+                }
+                else
+                {
+                    addMmidMenuItem.Visible = false;
+                }
+            }
+            else
+            {
+                addMmidMenuItem.Visible = false;
+            }
+
+            List<double> lstPrices = level2Panel.PriceLevels;
+            removePriceMenuItem.DropDownItems.Clear();
+            if (lstPrices.Count > 0)
+            {
+                monitorMenuItem.DropDownItems.Add(new ToolStripSeparator());
+                var clearAllMonitor = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitorAllByPrice".GetString());
+                clearAllMonitor.Click += removePriceAll;
+                monitorMenuItem.DropDownItems.Add(clearAllMonitor);
+
+                for (int i = 0; i < lstPrices.Count; i++)
+                {
+                    double val = lstPrices[i];
+                    string priceRenderValue = level2Panel.Instrument2 != null
+                        ? level2Panel.Instrument2.formatPrice(val, true)
+                        : val.ToString("f4");
+                    var tsi = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitor".GetString() + " " + priceRenderValue);
+                    tsi.Click += removePrice;
+                    tsi.Tag = val;
+                    monitorMenuItem.DropDownItems.Add(tsi);
+                }
+            }
+            if (lstMMID.Count > 0 && lstPrices.Count > 0)
+            {
+                monitorMenuItem.DropDownItems.Add(new ToolStripSeparator());
+                var clearAllItem = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitorAll".GetString());
+                clearAllItem.Click += removeAllMonitors;
+                monitorMenuItem.DropDownItems.Add(clearAllItem);
+            }
+            removePriceMenuItem.Visible = lstPrices.Count > 0;
+            if (lstPrices.Count > 0)
+            {
+                itemsVisible = true;
+            }
+
+            double lastBuyPriceFromLevelI = level2Panel.LastClickedPrice;
+            bool addToPriceLabel = false;
+            // A price can be added only when a positive clicked price exists and is not already a
+            // level. The raw double goes into Tag for addPrice.
+            if (lastBuyPriceFromLevelI > 0)
+            {
+                if (level2Panel.FindPriceLevel(lastBuyPriceFromLevelI) < 0)
+                {
+                    string priceRenderValue = level2Panel.Instrument2 != null
+                        ? level2Panel.Instrument2.formatPrice(lastBuyPriceFromLevelI, true)
+                        : lastBuyPriceFromLevelI.ToString("f4");
+                    
+                    addPriceMenuItem.Text = "panel.Level2.menu.AddMonitor".GetString() + " " + priceRenderValue;
+                    addPriceMenuItem.Tag = lastBuyPriceFromLevelI;
+                    addPriceMenuItem.Visible = true;
+                    itemsVisible = true;
+                    addToPriceLabel = true;
+                }
+                else
+                {
+                    addPriceMenuItem.Visible = false;
+                }
+            }
+            else
+            {
+                addPriceMenuItem.Visible = false;
+            }
+
+            // When neither add entry is shown, the separator right after the add-price item is
+            // removed so the menu does not start with a divider.
+            if (!addToMMIDLabel && !addToPriceLabel && monitorMenuItem.DropDownItems.IndexOf(addPriceMenuItem) >= 0)
+            {
+                int indexOf = monitorMenuItem.DropDownItems.IndexOf(addPriceMenuItem);
+                if (monitorMenuItem.DropDownItems.Count > indexOf + 1 && monitorMenuItem.DropDownItems[indexOf + 1] is ToolStripSeparator labelSeparator)
+                {
+                    monitorMenuItem.DropDownItems.Remove(labelSeparator);
+                }
+            }
+            // The whole menu shows only if its key is not hidden and at least one entry is usable.
+            monitorMenuItem.Visible = !"panel.Level2.menu.Monitor".IsHidden() & itemsVisible;
+        }
+        catch (Exception ex)
+        {
+            Utils.Log(ex, "MarketDepthPanel::popupMenu1_TrackingPopup");
+        }
+    }
+
+    public override void preparePopup()
+    {
+        base.preparePopup();
+        var t = GetMenuCommandById("panel.menu.filter.Manager");
+        if (t != null)
+        {
+            t.Visible = true;
+        }
+    }
+
+    private void ExportData(App.MutualClosing.ExportType ExportType)
+    {
+        try
+        {
+            App.MutualClosing.Exporter.Export(ExportType, level2Panel.BidsTable, VisName, this, null, false);
+        }
+        catch
+        {
+
+            OrderEntry2.AdvancedMessageBox.ShowErrorDialog("panel.MarketDepthPanel.ErrorExporting".GetString(), VisName);
+        }
+    }
+
+    /// <summary>
+    /// Applies color properties to the depth view. Every failure is swallowed, so one bad value
+    /// leaves the remaining colors unchanged.
+    /// </summary>
+    public override void CallbackColorProperties(ArrayList properties)
+    {
+        try
+        {
+            #region Background
+            var bgColorProperties = PropertyItem.Find(properties, "property.backgroundColors");
+            if (bgColorProperties != null && bgColorProperties.GetValue() is ColorPair cc)
+            {
+                level2Panel.TableBackColor = cc.GetBackColor();
+            }
+            #endregion
+
+            #region Grid
+            var gridColorProperties = PropertyItem.Find(properties, "property.gridColors");
+            if (gridColorProperties != null && gridColorProperties.GetValue() is ColorPair cc1)
+            {
+                level2Panel.FocusedItemForeColor = cc1.GetBackColor();
+            }
+            #endregion
+            var oldBackColorProps = PropertyItem.Find(properties,
+                "property.quotes.tair_color1");
+            // The legacy single tier color takes precedence. The per-side keys are read only when
+            // it is absent.
+            if (oldBackColorProps != null && oldBackColorProps.GetValue() is ColorPair cc2)
+            {
+                level2Panel.BidTierForeBrush1.SetColor(cc2.GetForeColor());
+                level2Panel.BidTierBackBrush1.SetColor(cc2.GetBackColor());
+                level2Panel.OfferTierForeBrush1.SetColor(cc2.GetForeColor());
+                level2Panel.OfferTierBackBrush1.SetColor(cc2.GetBackColor());
+
+                var oldAltBackColorProps = PropertyItem.Find(
+                    properties,
+                    "property.quotes.tair_color2");
+                if (oldAltBackColorProps != null && oldAltBackColorProps.GetValue() is ColorPair cc3)
+                {
+                    level2Panel.BidTierForeBrush2.SetColor(cc3.GetForeColor());
+                    level2Panel.BidTierBackBrush2.SetColor(cc3.GetBackColor());
+                    level2Panel.OfferTierForeBrush2.SetColor(cc3.GetForeColor());
+                    level2Panel.OfferTierBackBrush2.SetColor(cc3.GetBackColor());
+                }
+
+                var oldAlt2BackColorProps = PropertyItem.Find(
+                    properties,
+                    "property.quotes.tair_color3");
+                if (oldAlt2BackColorProps != null && oldAlt2BackColorProps.GetValue() is ColorPair cc4)
+                {
+                    level2Panel.BidTierForeBrush3.SetColor(cc4.GetForeColor());
+                    level2Panel.BidTierBackBrush3.SetColor(cc4.GetBackColor());
+                    level2Panel.OfferTierForeBrush3.SetColor(cc4.GetForeColor());
+                    level2Panel.OfferTierBackBrush3.SetColor(cc4.GetBackColor());
+                }
+
+                var oldAlt3BackColorProps = PropertyItem.Find(
+                    properties,
+                    "property.quotes.tair_color4");
+                if (oldAlt3BackColorProps != null && oldAlt3BackColorProps.GetValue() is ColorPair cc5)
+                {
+                    level2Panel.BidTierForeBrush4.SetColor(cc5.GetForeColor());
+                    level2Panel.BidTierBackBrush4.SetColor(cc5.GetBackColor());
+                    level2Panel.OfferTierForeBrush4.SetColor(cc5.GetForeColor());
+                    level2Panel.OfferTierBackBrush4.SetColor(cc5.GetBackColor());
+                }
+
+                var oldAlt4BackColorProps = PropertyItem.Find(
+                    properties,
+                    "property.quotes.tair_color5");
+                if (oldAlt4BackColorProps != null && oldAlt4BackColorProps.GetValue() is ColorPair cc6)
+                {
+                    level2Panel.BidTierForeBrush5.SetColor(cc6.GetForeColor());
+                    level2Panel.BidTierBackBrush5.SetColor(cc6.GetBackColor());
+                    level2Panel.OfferTierForeBrush5.SetColor(cc6.GetForeColor());
+                    level2Panel.OfferTierBackBrush5.SetColor(cc6.GetBackColor());
+                }
+
+            }
+            else
+            {
+                var oldBackColorPropsBids = PropertyItem.Find(
+                    properties,
+                    "quotes.tair_color1_bids");
+                if (oldBackColorPropsBids != null && oldBackColorPropsBids.GetValue() is ColorPair cc2bids)
+                {
+                    level2Panel.BidTierForeBrush1.SetColor(cc2bids.GetForeColor());
+                    level2Panel.BidTierBackBrush1.SetColor(cc2bids.GetBackColor());
+                }
+                else
+                {
+                    var backColorProps = PropertyItem.Find(
+                        properties,
+                        "property.quotes.tair_color1");
+                    if (backColorProps != null && backColorProps.GetValue() is ColorPair cc2bidsFallback)
+                    {
+                        level2Panel.BidTierForeBrush1.SetColor(cc2bidsFallback.GetForeColor());
+                        level2Panel.BidTierBackBrush1.SetColor(cc2bidsFallback.GetBackColor());
+                        level2Panel.OfferTierForeBrush1.SetColor(cc2bidsFallback.GetForeColor());
+                        level2Panel.OfferTierBackBrush1.SetColor(cc2bidsFallback.GetBackColor());
+                    }
+                }
+
+                var oldAltBackColorPropsBids = PropertyItem.Find(
+                    properties,
+                    "quotes.tair_color2_bids");
+                if (oldAltBackColorPropsBids != null && oldAltBackColorPropsBids.GetValue() is ColorPair cc3bids)
+                {
+                    level2Panel.BidTierForeBrush2.SetColor(cc3bids.GetForeColor());
+                    level2Panel.BidTierBackBrush2.SetColor(cc3bids.GetBackColor());
+                }
+
+                var oldAlt2BackColorPropsBids = PropertyItem.Find(
+                    properties,
+                    "quotes.tair_color3_bids");
+                if (oldAlt2BackColorPropsBids != null && oldAlt2BackColorPropsBids.GetValue() is ColorPair cc4bids)
+                {
+                    level2Panel.BidTierForeBrush3.SetColor(cc4bids.GetForeColor());
+                    level2Panel.BidTierBackBrush3.SetColor(cc4bids.GetBackColor());
+                }
+
+                var oldAlt3BackColorPropsBids = PropertyItem.Find(
+                    properties,
+                    "quotes.tair_color4_bids");
+                if (oldAlt3BackColorPropsBids != null && oldAlt3BackColorPropsBids.GetValue() is ColorPair cc5bids)
+                {
+                    level2Panel.BidTierForeBrush4.SetColor(cc5bids.GetForeColor());
+                    level2Panel.BidTierBackBrush4.SetColor(cc5bids.GetBackColor());
+                }
+
+                var oldAlt4BackColorPropsBids = PropertyItem.Find(
+                    properties,
+                    "quotes.tair_color5_bids");
+                if (oldAlt4BackColorPropsBids != null && oldAlt4BackColorPropsBids.GetValue() is ColorPair cc6bids)
+                {
+                    level2Panel.BidTierForeBrush5.SetColor(cc6bids.GetForeColor());
+                    level2Panel.BidTierBackBrush5.SetColor(cc6bids.GetBackColor());
+                }
+
+                var oldBackColorPropsOffers = PropertyItem.Find(
+                    properties,
+                    "quotes.tair_color1_offers");
+                if (oldBackColorPropsOffers != null && oldBackColorPropsOffers.GetValue() is ColorPair cc2offers)
+                {
+                    level2Panel.OfferTierForeBrush1.SetColor(cc2offers.GetForeColor());
+                    level2Panel.OfferTierBackBrush1.SetColor(cc2offers.GetBackColor());
+                }
+
+                var oldAltBackColorPropsOffers = PropertyItem.Find(
+                    properties,
+                    "quotes.tair_color2_offers");
+                if (oldAltBackColorPropsOffers != null && oldAltBackColorPropsOffers.GetValue() is ColorPair cc3offers)
+                {
+                    level2Panel.OfferTierForeBrush2.SetColor(cc3offers.GetForeColor());
+                    level2Panel.OfferTierBackBrush2.SetColor(cc3offers.GetBackColor());
+                }
+
+                var oldAlt2BackColorPropsOffers = PropertyItem.Find(
+                    properties,
+                    "quotes.tair_color3_offers");
+                if (oldAlt2BackColorPropsOffers != null && oldAlt2BackColorPropsOffers.GetValue() is ColorPair cc4offers)
+                {
+                    level2Panel.OfferTierForeBrush3.SetColor(cc4offers.GetForeColor());
+                    level2Panel.OfferTierBackBrush3.SetColor(cc4offers.GetBackColor());
+                }
+
+                var oldAlt3BackColorPropsOffers = PropertyItem.Find(
+                    properties,
+                    "quotes.tair_color4_offers");
+                if (oldAlt3BackColorPropsOffers != null && oldAlt3BackColorPropsOffers.GetValue() is ColorPair cc5offers)
+                {
+                    level2Panel.OfferTierForeBrush4.SetColor(cc5offers.GetForeColor());
+                    level2Panel.OfferTierBackBrush4.SetColor(cc5offers.GetBackColor());
+                }
+
+                var oldAlt4BackColorPropsOffers = PropertyItem.Find(
+                    properties,
+                    "quotes.tair_color5_offers");
+                if (oldAlt4BackColorPropsOffers != null && oldAlt4BackColorPropsOffers.GetValue() is ColorPair cc6offers)
+                {
+                    level2Panel.OfferTierForeBrush5.SetColor(cc6offers.GetForeColor());
+                    level2Panel.OfferTierBackBrush5.SetColor(cc6offers.GetBackColor());
+                }
+            }
+
+            var tmp = PropertyItem.Find(properties, "property.quotes.monitor_color1");
+            if (tmp != null && tmp.GetValue() is ColorPair a)
+            {
+                level2Panel.BlackBackBrush.SetColor(a.GetForeColor());
+                level2Panel.NeutralBackBrush.SetColor(a.GetBackColor());
+            }
+
+
+            tmp = PropertyItem.Find(properties, "property.quotes.monitor_color2");
+            if (tmp != null && tmp.GetValue() is ColorPair b)
+            {
+                level2Panel.BlackForeBrush.SetColor(b.GetForeColor());
+                level2Panel.RedBackBrush.SetColor(b.GetBackColor());
+            }
+
+            tmp = PropertyItem.Find(properties, "quotes.LimitOrderColor");
+            if (tmp != null && tmp.GetValue() is ColorPair d)
+            {
+                level2Panel.BidOrderForeBrush.SetColor(d.GetForeColor());
+                level2Panel.BidOrderBackBrush.SetColor(d.GetBackColor());
+            }
+
+            tmp = PropertyItem.Find(properties, "quotes.StopOrderColor");
+            if (tmp != null && tmp.GetValue() is ColorPair e)
+            {
+                level2Panel.AskOrderForeBrush.SetColor(e.GetForeColor());
+                level2Panel.AskOrderBackBrush.SetColor(e.GetBackColor());
+            }
+            
+            
+            tmp = PropertyItem.Find(properties, "property.Selection");
+            if (tmp != null && tmp.GetValue() is ColorPair futureColor)
+            {
+                level2Panel.FocusedItemColor = futureColor.GetBackColor();
+            }
+            
+            tmp = PropertyItem.Find(properties, "property.quotes.MostSaturatedAskColor");
+            if (tmp != null && tmp.GetValue() is ColorPair c)
+            {
+                // Back takes the pair's fore color and fore takes its back color. This mirrors the
+                // getter, which builds the pair as (back, fore), so the values round-trip.
+                level2Panel.MostSaturatedAskBackBrush.SetColor(c.GetForeColor());
+                level2Panel.MostSaturatedAskForeBrush.SetColor(c.GetBackColor());
+            }
+
+            tmp = PropertyItem.Find(properties, "property.quotes.MostSaturatedBidColor");
+            if (tmp != null && tmp.GetValue() is ColorPair bidSaturated)
+            {
+                level2Panel.MostSaturatedBidBackBrush.SetColor(bidSaturated.GetForeColor());
+                level2Panel.MostSaturatedBidForeBrush.SetColor(bidSaturated.GetBackColor());
+            }
+
+            tmp = PropertyItem.Find(properties, "property.quotes.highlightColor");
+            if (tmp != null && tmp.GetValue() is ColorPair highlight)
+            {
+                // Same swapped order as in the getter's highlight pair, so the values round-trip.
+                level2Panel.NewOrderBackColor.SetColor(highlight.GetForeColor());
+                level2Panel.NewOrderForeColor.SetColor(highlight.GetBackColor());
+            }
+
+            tmp = PropertyItem.Find(properties, "quotes.SizeHistogramAskColor");
+            if (tmp != null && tmp.GetValue() is ColorPair histogramAsk)
+            {
+                level2Panel.MostSaturatedAskForeColor.SetColor(histogramAsk.GetForeColor());
+                level2Panel.MostSaturatedAskBackColor.SetColor(histogramAsk.GetBackColor());
+            }
+
+            tmp = PropertyItem.Find(properties, "quotes.SizeHistogramBidColor");
+            if (tmp != null && tmp.GetValue() is ColorPair histogramBid)
+            {
+                level2Panel.MostSaturatedBidForeColor.SetColor(histogramBid.GetForeColor());
+                level2Panel.MostSaturatedBidBackColor.SetColor(histogramBid.GetBackColor());
+            }
+
+            if (level2Panel.TotalPanel != null)
+            {
+                level2Panel.TotalPanel.callBack(properties);
+            }
+        }
+        catch
+        {
+
+            // ignored
+        }
+    }
+    
+
+    /// <summary>
+    /// Builds the color editor entries. DependsOnValue ties each entry's visibility to the value of
+    /// the controlling combo.
+    /// </summary>
+    public override ArrayList ColorProperties
+    {
+        get
+        {
+            ArrayList tmpColorProperties = base.ColorProperties;
+
+            PropertyItem p;
+            ColorPair cc = new ColorPair(Color.Empty, level2Panel.TableBackColor);
+            cc.SetSingleColor(true);
+            p = new PropertyItem("property.backgroundColors", cc, 183, "property.colors_param");
+            p.Group = tableGroupId;
+            p.SortIndex = 0;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(Color.Empty, level2Panel.FocusedItemForeColor);
+            cc.SetSingleColor(true);
+            p = new PropertyItem("property.gridColors", cc, 183, "property.colors_param");
+            p.Group = tableGroupId;
+            p.SortIndex = 1;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(Color.Empty, level2Panel.FocusedItemColor);
+            cc.SetSingleColor(true);
+            p = new PropertyItem("property.Selection", cc, 183, "property.colors_param");
+            p.Group = tableGroupId;
+            p.SortIndex = 2;
+            tmpColorProperties.Add(p);
+
+            // Bids/Offers selector. Its values 0 and 1 must match DependsOnValue on the per-side
+            // tier entries below.
+            p = new PropertyItem("property.quotes.MDOrderSide", (int)orderSide, 185, "property.colors_param");
+            p.SortIndex = 1;
+            p.Group = tiersGroupId;
+            p.SelectedIndex = 0;
+            p.Context = PropertyContext.MarketDepth;
+            p.Items = new object[]
+            {
+                new Utils.ComboItem("property.quotes.MDOrderSide.Bids".GetString(), 0),
+                new Utils.ComboItem("property.quotes.MDOrderSide.Offers".GetString(), 1)
+            };
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel;
+            p.DependsOnValue = 0;
+            p.EditorKind = EditorKind.FirstColumn;
+            // Listing the tier keys here lets the editor refresh their visibility when the side
+            // changes.
+            p.DependentProperties = new List<string> { "quotes.tair_color1_bids", "quotes.tair_color2_bids", "quotes.tair_color3_bids", "quotes.tair_color4_bids", "quotes.tair_color5_bids", "quotes.tair_color1_offers", "quotes.tair_color2_offers", "quotes.tair_color3_offers", "quotes.tair_color4_offers", "quotes.tair_color5_offers" };
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.BidTierForeBrush1.GetColor(), level2Panel.BidTierBackBrush1.GetColor());
+            p = new PropertyItem("quotes.tair_color1_bids", cc, 183, "property.colors_param");
+            p.SetDisplayName("property.quotes.tair_color1".GetString());
+            p.DependsOnValue = 0;
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
+            p.Group = tiersGroupId;
+            p.SortIndex = 2;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.BidTierForeBrush2.GetColor(), level2Panel.BidTierBackBrush2.GetColor());
+            p = new PropertyItem("quotes.tair_color2_bids", cc, 183, "property.colors_param");
+            p.SetDisplayName("property.quotes.tair_color2".GetString());
+            p.DependsOnValue = 0;
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
+            p.Group = tiersGroupId;
+            p.SortIndex = 3;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.BidTierForeBrush3.GetColor(), level2Panel.BidTierBackBrush3.GetColor());
+            p = new PropertyItem("quotes.tair_color3_bids", cc, 183, "property.colors_param");
+            p.SetDisplayName("property.quotes.tair_color3".GetString());
+            p.DependsOnValue = 0;
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
+            p.Group = tiersGroupId;
+            p.SortIndex = 4;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.BidTierForeBrush4.GetColor(), level2Panel.BidTierBackBrush4.GetColor());
+            p = new PropertyItem("quotes.tair_color4_bids", cc, 183, "property.colors_param");
+            p.SetDisplayName("property.quotes.tair_color4".GetString());
+            p.DependsOnValue = 0;
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
+            p.Group = tiersGroupId;
+            p.SortIndex = 5;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.BidTierForeBrush5.GetColor(), level2Panel.BidTierBackBrush5.GetColor());
+            p = new PropertyItem("quotes.tair_color5_bids", cc, 183, "property.colors_param");
+            p.SetDisplayName("property.quotes.tair_color5".GetString());
+            p.DependsOnValue = 0;
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
+            p.Group = tiersGroupId;
+            p.SortIndex = 6;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.OfferTierForeBrush1.GetColor(), level2Panel.OfferTierBackBrush1.GetColor());
+            p = new PropertyItem("quotes.tair_color1_offers", cc, 183, "property.colors_param");
+            p.SetDisplayName("property.quotes.tair_color1".GetString());
+            p.DependsOnValue = 1;
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
+            p.Group = tiersGroupId;
+            p.SortIndex = 2;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.OfferTierForeBrush2.GetColor(), level2Panel.OfferTierBackBrush2.GetColor());
+            p = new PropertyItem("quotes.tair_color2_offers", cc, 183, "property.colors_param");
+            p.SetDisplayName("property.quotes.tair_color2".GetString());
+            p.DependsOnValue = 1;
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
+            p.Group = tiersGroupId;
+            p.SortIndex = 3;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.OfferTierForeBrush3.GetColor(), level2Panel.OfferTierBackBrush3.GetColor());
+            p = new PropertyItem("quotes.tair_color3_offers", cc, 183, "property.colors_param");
+            p.SetDisplayName("property.quotes.tair_color3".GetString());
+            p.DependsOnValue = 1;
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
+            p.Group = tiersGroupId;
+            p.SortIndex = 4;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.OfferTierForeBrush4.GetColor(), level2Panel.OfferTierBackBrush4.GetColor());
+            p = new PropertyItem("quotes.tair_color4_offers", cc, 183, "property.colors_param");
+            p.SetDisplayName("property.quotes.tair_color4".GetString());
+            p.DependsOnValue = 1;
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
+            p.Group = tiersGroupId;
+            p.SortIndex = 5;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.OfferTierForeBrush5.GetColor(), level2Panel.OfferTierBackBrush5.GetColor());
+            p = new PropertyItem("quotes.tair_color5_offers", cc, 183, "property.colors_param");
+            p.SetDisplayName("property.quotes.tair_color5".GetString());
+            p.DependsOnValue = 1;
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
+            p.Group = tiersGroupId;
+            p.SortIndex = 6;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.MostSaturatedAskBackBrush.GetColor(), level2Panel.MostSaturatedAskForeBrush.GetColor());
+            p = new PropertyItem("property.quotes.MostSaturatedAskColor", cc, 183, "property.colors_param");
+            // Shown for the coloring-method values 1, 3 and 2, matching the IsVisible modes below.
+            p.DependsOnValue = new int[] { 1, 3, 2 };
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.RelativeToVolume ||
+                          level2Panel.DisplayMode == DepthMode.ByUpdateTime ||
+                          level2Panel.DisplayMode == DepthMode.StepToMaxVolume;
+            p.Group = tiersGroupId;
+            p.SortIndex = 7;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.MostSaturatedBidBackBrush.GetColor(), level2Panel.MostSaturatedBidForeBrush.GetColor());
+            p = new PropertyItem("property.quotes.MostSaturatedBidColor", cc, 183, "property.colors_param");
+            p.DependsOnValue = new int[] { 1, 3, 2 };
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.RelativeToVolume ||
+                          level2Panel.DisplayMode == DepthMode.ByUpdateTime ||
+                          level2Panel.DisplayMode == DepthMode.StepToMaxVolume;
+            p.Group = tiersGroupId;
+            p.SortIndex = 8;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.MostSaturatedAskForeColor.GetColor(), level2Panel.MostSaturatedAskBackColor.GetColor());
+            p = new PropertyItem("quotes.SizeHistogramAskColor", cc, 183, "property.colors_param");
+            p.DependsOnValue = new int[] { 7 };
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.SizeHistogram;
+            p.Group = tiersGroupId;
+            p.SortIndex = 9;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.MostSaturatedBidForeColor.GetColor(), level2Panel.MostSaturatedBidBackColor.GetColor());
+            p = new PropertyItem("quotes.SizeHistogramBidColor", cc, 183, "property.colors_param");
+            p.DependsOnValue = new int[] { 7 };
+            p.IsVisible = level2Panel.DisplayMode == DepthMode.SizeHistogram;
+            p.Group = tiersGroupId;
+            p.SortIndex = 10;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.NewOrderBackColor.GetColor(), level2Panel.NewOrderForeColor.GetColor());
+            p = new PropertyItem("property.quotes.highlightColor", cc, 183, "property.colors_param");
+            p.Group = tiersGroupId;
+            p.SortIndex = 12;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.BlackBackBrush.GetColor(), level2Panel.NeutralBackBrush.GetColor());
+            p = new PropertyItem("property.quotes.monitor_color1", cc, 183, "property.colors_param");
+            p.Group = monitorsGroupId;
+            p.SortIndex = 0;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.BlackForeBrush.GetColor(), level2Panel.RedBackBrush.GetColor());
+            p = new PropertyItem("property.quotes.monitor_color2", cc, 183, "property.colors_param");
+            p.SortIndex = 1;
+            p.Group = monitorsGroupId;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.BidOrderForeBrush.GetColor(), level2Panel.BidOrderBackBrush.GetColor());
+            p = new PropertyItem("quotes.LimitOrderColor", cc, 183, "property.colors_param");
+            p.Group = tradingGroupId;
+            p.SortIndex = 4;
+            tmpColorProperties.Add(p);
+
+            cc = new ColorPair(level2Panel.AskOrderForeBrush.GetColor(), level2Panel.AskOrderBackBrush.GetColor());
+            p = new PropertyItem("quotes.StopOrderColor", cc, 183, "property.colors_param");
+            p.Group = tradingGroupId;
+            p.SortIndex = 5;
+            tmpColorProperties.Add(p);
+
+            if (DepthView.TotalPanel != null)
+            {
+                var tclps = DepthView.TotalPanel.Properties;
+                foreach (PropertyItem tclp in tclps)
+                {
+                    tclp.Group = tradingGroupId;
+                }
+                tmpColorProperties.AddRange(tclps);
+            }
+
+            return tmpColorProperties;
+        }
+    }
+
+    public override string ToString()
+    {
+        return "LEVEL2PANEL";
+    }
+
+    public override void SymbolLinking_In(InstrumentDescription? newName, App.Panels.ApplicationPanelBase? app = null)
+    {
+        base.SymbolLinking_In(newName, app);
+
+        if (level2Panel != null && level2Panel.HeaderBar != null)
+        {
+            level2Panel.HeaderBar.SetSymbol(newName);
+        }
+    }
+
+    /// <summary>
+    /// Unhooks every event before disposing the view so no handler runs against a disposed panel.
+    /// Errors are swallowed.
+    /// </summary>
+    public override void destroy()
+    {
+        try
+        {
+            if (toolBar != null)
+            {
+                toolBar.Opening -= OnToolBarOpening;
+            }
+            if (level2Panel != null)
+            {
+                level2Panel.DropOperation -= list1_DropOperation;
+                level2Panel.SymbolPriceClicked -= OnSymbolPriceClicked;
+                level2Panel.TableSelectionChanged -= OnTableSelectionChanged;
+                level2Panel.TableScrolled -= OnTableScrolled;
+                if (level2Panel.HeaderBar != null)
+                {
+                    level2Panel.HeaderBar.SymbolChanged -= OnSymbolChanged;
+                    level2Panel.HeaderBar.AccountChanged -= OnAccountChanged;
+                    level2Panel.HeaderBar.DragEnter -= InstrCombo_DragEnter;
+                    level2Panel.HeaderBar.DragDrop -= InstrCombo_DragDrop;
+                }
+                if (level2Panel.OrderEntryPanel != null)
+                {
+                    level2Panel.OrderEntryPanel.OrderTypeChanged -= OnOrderTypeChanged;
+                }
+                level2Panel.Dispose();
+                level2Panel = null;
+            }
+            if (addMmidMenuItem != null)
+            {
+                addMmidMenuItem.Click -= new System.EventHandler(addMMID);
+                addMmidMenuItem = null;
+            }
+            if (addPriceMenuItem != null)
+            {
+                addPriceMenuItem.Click -= new System.EventHandler(addPrice);
+                addPriceMenuItem = null;
+            }
+            removeMmidMenuItem = null;
+            removePriceMenuItem = null;
+            StopVwap();
+            base.destroy();
+        }
+        catch { }
+    }
+
+    /// <summary>
+    /// Builds the editable and hidden properties. callBack reads them back by the same keys, so a
+    /// key renamed here must be renamed there too.
+    /// </summary>
+    public override ArrayList Properties
+    {
+        get
+        {
+            ArrayList myProperties = base.Properties;
+            PropertyItem p;
+            if (level2Panel.Font != null)
+            {
+                p = new PropertyItem("Font", level2Panel.TableFont, 26, "property.appearance");
+                p.SortIndex = -5;
+                myProperties.Add(p);
+
+                myProperties.Add(new PropertyItem("property.autosize", DepthView.AutoSize, 4, "property.hidden"));
+
+                p = new PropertyItem("property.gridShow", (int)DepthView.TableMode, 185, "property.appearance");
+                p.SortIndex = -4;
+                p.Items = new object[] {
+                    new Utils.ComboItem("property.gridType.none".GetString(), (int)QuickTableControls.CellBorderStyle2.None),
+                    new Utils.ComboItem("property.gridType.all".GetString(), (int)QuickTableControls.CellBorderStyle2.All),
+                    new Utils.ComboItem("property.gridType.vertical".GetString(), (int)QuickTableControls.CellBorderStyle2.Vertical),
+                    new Utils.ComboItem("property.gridType.horisontal".GetString(), (int)QuickTableControls.CellBorderStyle2.Horizontal)};
+                myProperties.Add(p);
+            }
+            PropertyItem lots;
+            lots = new PropertyItem("LotsMode", (int)LotsMode, 185, "property.appearance");
+            lots.SortIndex = -3;
+            lots.Items = new object[] {
+                new Utils.ComboItem("MDLotsMode.General".GetString(new[] { Core.GetSettings().UseLots() ? "MDLotsMode.General.lots".GetString() : "MDLotsMode.General.real size".GetString() }, null),
+                                              (int)LotsMode.General),
+                new Utils.ComboItem("MDLotsMode.Lots".GetString(), (int)LotsMode.Lots),
+                new Utils.ComboItem("MDLotsMode.RealSize".GetString(), (int)LotsMode.RealSize)};
+            myProperties.Add(lots);
+            PropertyItem ptrecis;
+            ptrecis = new PropertyItem(
+            	"property.RoundedLotsPrecision", new RoundingSetting(RoundLots, (double)LotsPrecision),
+            	186, "property.appearance");
+            ptrecis.SortIndex = -2;
+            // Rounding precision is limited to whole numbers from 0 to 10.
+            ptrecis.SetIncrement(1d);
+            ptrecis.SetMinimum(0d);
+            ptrecis.SetMaximum(10d);
+            ptrecis.SetDecimalPlaces(0);
+            myProperties.Add(ptrecis);
+
+            myProperties.Add(new PropertyItem("koefRightPanelWidth", rightPanelWidthRatio, 1, "property.hidden"));
+
+            if (level2Panel != null)
+            {
+                PropertyItem MirrorShowProperty = new PropertyItem("property.MirrorShow", level2Panel.IsRightAlignedAsks, 4, "property.appearance");
+                MirrorShowProperty.SortIndex = 20;
+                myProperties.Add(MirrorShowProperty);
+            }
+
+            if (level2Panel != null && !"MarketDepth.AggregateMethod".IsHidden())
+            {
+                PropertyItem aggregateByPriceOrOrdersProperty = new PropertyItem(
+                    "MarketDepth.AggregateMethod", (int)level2Panel.ZeroPriceLevel, 185, "property.appearance")
+                {
+                    SelectedIndex = 0,
+                };
+                aggregateByPriceOrOrdersProperty.SortIndex = 15;
+                aggregateByPriceOrOrdersProperty.Items = new object[]
+                {
+                    new Utils.ComboItem("MarketDepth.AggregateMethod.ByPriceLVL".GetString(), 0),
+                    new Utils.ComboItem("MarketDepth.AggregateMethod.None".GetString(), 1)
+                };
+
+                aggregateByPriceOrOrdersProperty.DependentProperties.AddRange(["property.marketDepth.highlightNewOrder"]);
+                myProperties.Add(aggregateByPriceOrOrdersProperty);
+            }
+
+
+            myProperties.Add(new PropertyItem("VertScrollShow", vertScrollVisible, 4, "property.hidden"));
+            myProperties.Add(new PropertyItem("IsVisibleQuotes", QuotesVisible, 4, "property.hidden"));
+            myProperties.Add(new PropertyItem("MarketDepth.VolumeCondition.Serialize", SettingsSerialization.SettingsSerializer.Serialize(VolumeConditions), 3, "property.hidden"));
+            
+            myProperties.Add(new PropertyItem("MarketDepth.SourceCondition.Serialize", SettingsSerialization.SettingsSerializer.Serialize(sourceConditionList), 3, "property.hidden"));
+
+
+            myProperties.Add(new PropertyItem("symbol", level2Panel.HeaderBar.LookupPopup != null ? Instruments2.InstrumentFormatter.FormatDescription(
+                level2Panel.HeaderBar.LookupPopup.Description) : "", 3, "property.hidden"));
+            myProperties.Add(new PropertyItem("account", selectedAccount == null
+                                                                            ? (object)level2Panel.HeaderBar.AccountSelector.SelectedItems
+                                                                            : selectedAccount.AccountLogin, 3, "property.hidden"));
+
+            PropertyItem tmp = new PropertyItem("property.MarketDepth.ColoringMethod", (int)level2Panel.DisplayMode, 185, "property.colors_param");
+            var lstCb = new List<Utils.ComboItem>
+            {
+                new("MarketDepthPanel.ColoringMethod.ByPriceLVL".GetString(), (int)DepthMode.ByPriceLevel),
+                new("MarketDepthPanel.ColoringMethod.RelativeToVolume".GetString(), (int)DepthMode.RelativeToVolume),
+                new("MarketDepthPanel.ColoringMethod.StepToMaxVolume".GetString(), (int)DepthMode.StepToMaxVolume),
+                new("MarketDepthPanel.ColoringMethod.ByUpdateTime".GetString(), (int)DepthMode.ByUpdateTime),
+                new("MarketDepthPanel.ColoringMethod.SizeHistogram".GetString(), (int)DepthMode.SizeHistogram)
+            };
+            if (IsSourceColoringAvailable(instrument))
+            {
+                lstCb.Add(new("MarketDepthPanel.ColoringMethod.BySorceAndVolumeConditions".GetString(), (int)DepthMode.BySourceAndVolumeConditions));
+            }
+            
+            tmp.Items = lstCb.Cast<object>().ToArray();
+            tmp.EditorKind = EditorKind.FirstColumn;
+            tmp.DependentProperties.AddRange([
+                "property.quotes.MDOrderSide",
+                "property.quotes.MostSaturatedAskColor",
+                "property.quotes.MostSaturatedBidColor",
+                "property.quotes.StepToMaxVolume",
+                "property.MarketDepth.VolumeCondition",
+                "property.MarketDepth.VolumeCondition.ColorWholeRow",
+                "property.MarketDepth.SourceCondition",
+                "property.MarketDepth.SourceCondition.ColorWholeRow",
+                "quotes.SizeHistogramAskColor",
+                "quotes.SizeHistogramBidColor",
+                ]);
+            tmp.Group = tiersGroupId;
+            tmp.SortIndex = 0;
+
+            myProperties.Add(tmp);
+
+            tmp = new PropertyItem("property.quotes.StepToMaxVolume", Convert.ToDecimal(level2Panel.FixedVolume).ToString(),
+                3, "property.colors_param");
+            tmp.DependsOnValue = 2;
+            tmp.IsVisible = level2Panel.DisplayMode == DepthMode.StepToMaxVolume;
+            tmp.Group = tiersGroupId;
+            tmp.SortIndex = 13;
+            // The step volume must be positive and, through ValidateNumericProperty, a multiple of
+            // 0.00000001.
+            tmp.SetMinimum(0.00000001);
+            tmp.Validator = ValidateNumericProperty;
+            myProperties.Add(tmp);
+
+            // Source and volume conditional coloring
+            List<Condition<string>> sourceConditions = [];
+            // The editor gets clones, so edits reach the live lists only through callBack.
+            sourceConditionList.ForEach(sc => sourceConditions.Add(sc.GetClone()));
+            tmp = new PropertyItem("property.MarketDepth.SourceCondition", new AccountSelection.SourceConditionsList(sourceConditions) { MarketMakers = level2Panel?.GetMarketMakers() },
+                211, "property.colors_param");
+            tmp.DependsOnValue = 6;
+            tmp.IsVisible = level2Panel != null &&
+                            level2Panel.DisplayMode == DepthMode.BySourceAndVolumeConditions;
+            tmp.Group = tiersGroupId;
+            tmp.Context = PropertyContext.Conditions;
+            tmp.SortIndex = 7;
+            myProperties.Add(tmp);
+
+            tmp = new PropertyItem("property.MarketDepth.SourceCondition.ColorWholeRow", sourceConditionWholeRow, 4, "property.colors_param");
+            tmp.DependsOnValue = 6;
+            tmp.IsVisible = level2Panel.DisplayMode == DepthMode.BySourceAndVolumeConditions;
+            // The two whole-row flags are mutually exclusive: each is disabled while the other is
+            // set.
+            tmp.IsEnabled = !volumeConditionWholeRow;
+            tmp.Group = tiersGroupId;
+            tmp.SortIndex = 8;
+            tmp.DependentProperties = ["property.MarketDepth.VolumeCondition.ColorWholeRow"];
+            tmp.IsMutuallyExclusive = true;
+
+            myProperties.Add(tmp);
+
+
+            List<Condition<double>> volumeConditions = [];
+            VolumeConditions.ForEach(vc => volumeConditions.Add(vc.GetClone()));
+            tmp = new PropertyItem("property.MarketDepth.VolumeCondition", new AccountSelection.VolumeConditionsList(volumeConditions), 211, "property.colors_param");
+            tmp.DependsOnValue = 6;
+            tmp.IsVisible = level2Panel.DisplayMode == DepthMode.BySourceAndVolumeConditions;
+            tmp.Group = tiersGroupId;
+            tmp.Context = PropertyContext.Conditions;
+            tmp.SortIndex = 9;
+            myProperties.Add(tmp);
+
+            tmp = new PropertyItem("property.MarketDepth.VolumeCondition.ColorWholeRow", volumeConditionWholeRow, 4, "property.colors_param");
+            tmp.DependsOnValue = 6;
+            tmp.IsVisible = level2Panel.DisplayMode == DepthMode.BySourceAndVolumeConditions;
+            tmp.IsEnabled = !sourceConditionWholeRow;
+            tmp.Group = tiersGroupId;
+            tmp.SortIndex = 10;
+            tmp.DependentProperties = ["property.MarketDepth.SourceCondition.ColorWholeRow"];
+            tmp.IsMutuallyExclusive = true;
+
+            myProperties.Add(tmp);
+
+            tmp = new PropertyItem("property.marketDepth.highlightNewOrder", level2Panel.ShowTimeHighlight, 4, "property.appearance");
+            tmp.DependsOnValue = 1;
+            // Highlighting new orders can be edited only when aggregation is None.
+            tmp.IsEnabled = level2Panel.ZeroPriceLevel == Parties.AggregationMethod.None;
+            tmp.SortIndex = 18;
+            myProperties.Add(tmp);
+
+            tmp = new PropertyItem("property.MD.ShowOwnOrders", level2Panel.IsRefreshPending, 4, "property.appearance");
+            tmp.SortIndex = 23;
+            myProperties.Add(tmp);
+
+
+            // The "#n#" prefix orders the groups. 0 is the quantity hotkeys, 1 substitution, 2
+            // VWAP.
+            string id = $"#{0}#{"property.OrderQtyHotkeyGroup".GetString()}";
+            for (int i = 0; i < workingQuantities.Count; i++)
+            {
+                tmp = new PropertyItem("property.WorkingQty" + i.ToString(), workingQuantities[i].ToString(), 3, "Market depth Additional");
+                tmp.Group = id;
+                tmp.SortIndex = i + 1;
+                tmp.SetMinimum(1d);
+                tmp.SetDisplayName($"{"property.WorkingQty".GetString()}{i + 1}");
+                tmp.Validator = ValidateNumericProperty;
+                myProperties.Add(tmp);
+            }
+
+            id = $"#{1}#{"property.autoSubstitutionParamsGroup".GetString()}";
+            tmp = new PropertyItem("property.MD.AutoSubOrderPrice", level2Panel.IsSymbolPriceClickEnabled, 4, "Market depth Additional");
+            tmp.Group = id;
+            myProperties.Add(tmp);
+
+            // The VWAP interval is offered only when the account has the VWAP chart function.
+            if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_CHART_VWAP"))
+            {
+                id = $"#{2}#{"VWAP"}";
+                tmp = new PropertyItem("property.MD.VWAP.TimeInterval", vwapInterval, 212, "Market depth Additional");
+                tmp.SortIndex = 0;
+                tmp.Group = id;
+                myProperties.Add(tmp);
+            }
+
+            // Tab order
+            tmp = new PropertyItem("Tab Order", null, 214, "Tab Order");
+            tmp.SetDisplayValue("");
+            tmp.Items = [
+                tabOrderManager.TabOrderList
+                ];
+            myProperties.Add(tmp);
+
+            return myProperties;
+        }
+    }
+
+
+    /// <summary>
+    /// Accepts a value only if it parses to a number, is at least the property's minimum, and, when
+    /// the minimum is non-zero, is an exact decimal multiple of it.
+    /// </summary>
+    public static bool ValidateNumericProperty(PropertyItem dp, object o, out string err)
+    {
+        double dv = 0;
+        try
+        {
+            dv = Utils.ParseDouble(o.ToString());
+            if (double.IsNaN(dv))
+            {
+                err = "marketDepth.properties.Could not parse value of '{1}'".GetString(new[] { dp.GetDisplayName() }, null);
+                return false;
+            }
+        }
+        catch (Exception)
+        {
+            err = "marketDepth.properties.Could not parse value of '{1}'".GetString(new[] { dp.GetDisplayName() }, null);
+            return false;
+        }
+        // Messages use as many decimals as the minimum has. A minimum of 0.00000001 gives format
+        // N8; a minimum of 1 gives N0.
+        int decimals = Utils.GetDecimalPlaces(new decimal(dp.GetMinimum()), 20);
+        string numFormat = "N" + decimals;
+        if (dv < dp.GetMinimum())
+        {
+            err = ("UserControl.AdvancedNumeric.ValueLessMin".GetString() + " " + dp.GetMinimum().ToString(numFormat));
+            return false;
+        }
+        // With minimum 1, as for the WorkingQty properties, 2.5 is rejected (2.5 % 1 = 0.5) and 3
+        // passes. With minimum 0.00000001 any value with at most 8 decimals passes.
+        if (dp.GetMinimum() != 0 && (decimal)dv % new decimal(dp.GetMinimum()) != decimal.Zero)
+        {
+            err = (Core2.AppContext2.Current2().GetString("UserControl.AdvancedNumeric.ValueNotMultiple") + dp.GetMinimum().ToString(numFormat));
+            return false;
+        }
+        err = "";
+        return true;
+    }
+
+    /// <summary>
+    /// Runs the numeric checks first. The value must then also parse as a decimal.
+    /// </summary>
+    public static bool ValidateDecimalProperty(PropertyItem dp, object o, out string err)
+    {
+        if (!ValidateNumericProperty(dp, o, out err))
+        {
+            return false;
+        }
+        try
+        {
+            if (!decimal.TryParse(o.ToString(), out _))
+            {
+                err = "marketDepth.properties.Could not parse value of '{1}'".GetString(new[] { dp.GetDisplayName() }, null);
+                return false;
+            }
+        }
+        catch
+        {
+            err = "marketDepth.properties.Could not parse value of '{1}'".GetString(new[] { dp.GetDisplayName() }, null);
+            return false;
+        }
+        err = "";
+        return true;
+    }
+    public override void callBack(ArrayList properties)
+    {
+        // IsBusy stays true for the whole apply and is cleared in finally, so a throw cannot leave
+        // the panel busy. The redraw request comes only after it is cleared.
+        level2Panel.IsBusy = true;
+        InstrumentDescription? newInstrument = null;
+
+        try
+        {
+            // Symbol and account are applied before base.callBack, so the base handling already
+            // sees the new instrument.
+            if (level2Panel.HeaderBar != null)
+            {
+                var tmpProperty = PropertyItem.Find(properties, "symbol");
+
+                if (tmpProperty != null && tmpProperty.GetValue() is string str)
+                {
+                    newInstrument = Instruments2.InstrumentFormatter.ParseDescription(
+                        str);
+                    if (newInstrument != null)
+                        level2Panel.HeaderBar.InstrumentDescription = newInstrument;
+                }
+                tmpProperty = PropertyItem.Find(properties, "account");
+                if (tmpProperty != null && tmpProperty.GetValue() is string acc)
+                {
+                    if (acc.Length > 0)
+                        level2Panel.HeaderBar.AccountName = acc;
+                }
+            }
+            base.callBack(properties);
+
+            try
+            {
+                var value = PropertyItem.FindValue(properties, "LotsMode");
+                int tmpValue = (int)LotsMode;
+                if (value is int i32)
+                    tmpValue = i32;
+                else if (value is string s)
+                {
+                    tmpValue = int.Parse(s);
+                }
+
+                LotsMode = (LotsMode)tmpValue;
+
+                var prop = PropertyItem.Find(
+                    properties,
+                	"property.RoundedLotsPrecision");
+                if (prop != null)
+                {
+                    RoundLots = ((RoundingSetting)prop.GetValue()).IsRounded;
+                    LotsPrecision = (int)((RoundingSetting)prop.GetValue()).Precision;
+                }
+
+                PropertyItem fontProp = null;
+                if (level2Panel != null)
+                {
+                    fontProp = PropertyItem.Find(properties, "Font");
+                    if (fontProp != null)
+                    {
+                        level2Panel.TableFont = (System.Drawing.Font)fontProp.GetValue();
+                    }
+
+                    fontProp = PropertyItem.Find(properties, "property.gridShow");
+                    if (fontProp != null)
+                    {
+                        int tmpVal = (int)DepthView.TableMode;
+                        if (fontProp.GetValue() is int v)
+                            tmpVal = v;
+                        else if (fontProp.GetValue() is string str)
+                        {
+                            tmpVal = int.Parse(str);
+                        }
+
+                        DepthView.TableMode = (QuickTableControls.CellBorderStyle2)tmpVal;
+                    }
+
+                    fontProp = PropertyItem.Find(properties, "property.autosize");
+                    if (fontProp != null)
+                    {
+                        level2Panel.AutoSize = (bool)fontProp.GetValue();
+                    }
+                }
+            }
+            catch
+            {
+                // ignored
+            }
+
+            try
+            {
+                PropertyItem p;
+                p = PropertyItem.Find(properties, "koefRightPanelWidth");
+                if (p != null)
+                {
+                    rightPanelWidthRatio = (double)p.GetValue();
+                }
+            }
+            catch
+            {
+                // ignored
+            }
+
+            try
+            {
+                PropertyItem p = PropertyItem.Find(properties,
+                                                                      "MarketDepth.AggregateMethod");
+
+                if (p != null)
+                {
+                    int value = -1;
+                    if (p.GetValue() is int result)
+                    {
+                        value = result;
+                    }
+                    else if (p.GetValue() is string strIndex)
+                    {
+                        if (int.TryParse(strIndex, out result))
+                        {
+                            value = result;
+                        }
+                    }
+                    // An undefined or unparsable aggregation value falls back to 1 rather than
+                    // failing. For example, 7 or "abc" both give 1.
+                    level2Panel.ZeroPriceLevel = (Parties.AggregationMethod)(Enum.IsDefined(typeof(Parties.AggregationMethod), value) ? value : 1);
+
+                    // Column visibility depends on the aggregation method, so it is refreshed
+                    // right after the method changes.
+                    UpdateColumnsVisibility();
+                }
+
+                bool is_coloring_by_cond = false;
+                p = PropertyItem.Find(
+                    properties, "property.MarketDepth.ColoringMethod");
+                if (p != null)
+                {
+                    DepthMode tmpcpt = (DepthMode)Convert.ToInt32(p.GetValue());
+                    // Condition-based modes are refused when source coloring is unavailable and
+                    // fall back to ByPriceLevel. When instrument is still null, availability is
+                    // checked against the instrument parsed from the "symbol" property above.
+                    if ((tmpcpt == DepthMode.BySourceConditionsWholeRow || tmpcpt == DepthMode.ByVolumeConditionsWholeRow || tmpcpt == DepthMode.BySourceAndVolumeConditions) 
+                        && !IsSourceColoringAvailable(instrument ??
+                                                      ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments()).
+                                                      GetByDescription(newInstrument)))
+                    {
+                        level2Panel.DisplayMode = DepthMode.ByPriceLevel;
+                    }
+                    else
+                    {
+                        // The two whole-row modes are folded into BySourceAndVolumeConditions plus
+                        // one whole-row flag. This sets is_coloring_by_cond, which keeps the
+                        // serialized conditions and the stored whole-row flags below from
+                        // overriding this mapping.
+                        if (tmpcpt == DepthMode.BySourceConditionsWholeRow || tmpcpt == DepthMode.ByVolumeConditionsWholeRow)
+                        {
+                            is_coloring_by_cond = true;
+                            level2Panel.DisplayMode = DepthMode.BySourceAndVolumeConditions;
+                            sourceConditionWholeRow = tmpcpt == DepthMode.BySourceConditionsWholeRow;
+                            volumeConditionWholeRow = tmpcpt == DepthMode.ByVolumeConditionsWholeRow;
+                        }
+                        else
+                        {
+                            level2Panel.DisplayMode = tmpcpt;
+                        }
+                    }
+                }
+
+
+                p = PropertyItem.Find(properties, "property.quotes.StepToMaxVolume");
+                if (p != null)
+                {
+                    level2Panel.FixedVolume = Utils.ParseDouble(
+                        (p.GetValue()).ToString());
+                }
+
+                // Serialized conditions load first. The editor-list properties further down are
+                // read afterwards, so they win when both are present.
+                if (!is_coloring_by_cond)
+                {
+                    p = PropertyItem.Find(properties, "MarketDepth.VolumeCondition.Serialize");
+                    if (p != null)
+                    {
+                        try
+                        {
+                            var d = SettingsSerialization.SettingsSerializer.Deserialize<List<Condition<double>>>((p.GetValue()).ToString());
+                            if (d != null)
+                            {
+                                List<Condition<double>> newConditions = [];
+                                // Conditions are cloned one by one, so the stored list shares no
+                                // instances with the deserialized or edited data.
+                                d.ForEach(c => newConditions.Add(c.GetClone()));
+                                VolumeConditions = newConditions;
+                            }
+                        }
+                        catch (Exception)
+                        {
+                            // ignored
+                        }
+                    }
+
+                    p = PropertyItem.Find(properties, "MarketDepth.SourceCondition.Serialize");
+                    if (p != null)
+                    {
+                        try
+                        {
+                            var d = SettingsSerialization.SettingsSerializer.Deserialize<List<Condition<string>>>((p.GetValue()).ToString());
+                            if (d != null)
+                            {
+                                sourceConditionList = [];
+                                d.ForEach(c => sourceConditionList.Add(c.GetClone()));
+                            }
+                        }
+                        catch (Exception)
+                        {
+                            // ignored
+                        }
+                    }
+                }
+
+                p = PropertyItem.Find(properties, "property.MarketDepth.VolumeCondition");
+                if (p != null)
+                {
+                    var cl = p.GetValue() as AccountSelection.VolumeConditionsList;
+                    if (cl != null)
+                    {
+                        List<Condition<double>> newConditions = [];
+                        cl.Conditions.ForEach(c => newConditions.Add(c.GetClone()));
+                        VolumeConditions = newConditions;
+                    }
+                }
+                p = PropertyItem.Find(properties, "property.MarketDepth.SourceCondition");
+                if (p != null)
+                {
+                    var cl = p.GetValue() as AccountSelection.SourceConditionsList;
+                    if (cl != null)
+                    {
+                        sourceConditionList = [];
+                        cl.Conditions.ForEach(c => sourceConditionList.Add(c.GetClone()));
+                    }
+                }
+
+                // Skipped for folded whole-row modes, whose flags were already derived from the
+                // coloring method.
+                if (!is_coloring_by_cond)
+                {
+                    p = PropertyItem.Find(properties, "property.MarketDepth.VolumeCondition.ColorWholeRow");
+                    if (p != null)
+                    {
+                        volumeConditionWholeRow = (bool)p.GetValue();
+                    }
+
+                    p = PropertyItem.Find(properties, "property.MarketDepth.SourceCondition.ColorWholeRow");
+                    if (p != null)
+                    {
+                        sourceConditionWholeRow = (bool)p.GetValue();
+                    }
+                }
+            }
+            catch
+            {
+                // ignored
+            }
+
+            try
+            {
+                PropertyItem scrollProp = PropertyItem.Find(properties, "VertScrollShow");
+                if (scrollProp != null)
+                {
+                    VertScrollVisible = (bool)scrollProp.GetValue();
+                }
+            }
+            catch
+            {
+                // ignored
+            }
+
+            try
+            {
+                PropertyItem visiblePriceProp = PropertyItem.Find(properties, "IsVisibleQuotes");
+                if (visiblePriceProp != null)
+                {
+                    QuotesVisible = (bool)visiblePriceProp.GetValue();
+                }
+            }
+            catch
+            {
+                // ignored
+            }
+
+            try
+            {
+                PropertyItem p = PropertyItem.Find(properties, "property.marketDepth.highlightNewOrder");
+                if (p != null)
+                {
+                    level2Panel.ShowTimeHighlight = (bool)p.GetValue();
+                }
+            }
+            catch
+            {
+                // ignored
+            }
+
+            try
+            {
+                PropertyItem p = PropertyItem.Find(
+                    properties, "property.MD.ShowOwnOrders");
+                if (p != null && p.GetValue() is bool b)
+                {
+                    level2Panel.IsRefreshPending = b;
+                }
+            }
+            catch
+            {
+                // ignored
+            }
+
+
+            // MirrorShow is applied outside any inner try, so a bad value there aborts the rest of
+            // the apply into the outer catch.
+            PropertyItem p2 = PropertyItem.Find(properties, "property.MirrorShow");
+            if (p2 != null && level2Panel != null)
+            {
+                level2Panel.IsRightAlignedAsks = (bool)p2.GetValue();
+            }
+
+            // Only as many WorkingQtyN entries as workingQuantities already holds are read. Extra
+            // properties are ignored, and the list length never changes here.
+            for (int i = 0; i < workingQuantities.Count; i++)
+            {
+                p2 = PropertyItem.Find(properties, "property.WorkingQty" + i.ToString());
+                if (p2 != null && p2.GetValue() != null)
+                {
+                    workingQuantities[i] = Utils.ParseDouble((string)p2.GetValue());
+                }
+
+            }
+            // VWAP settings are captured before and after applying the interval. The subscription
+            // restarts only when they differ.
+            var oldVWAPSettings = GetVWAPSettings();
+            p2 = PropertyItem.Find(properties, "property.MD.VWAP.TimeInterval");
+            if (p2 != null)
+            {
+                vwapInterval = (Interval<TimeSpan>)p2.GetValue();
+            }
+
+            var currentVWAPSettings = GetVWAPSettings();
+
+            if (!oldVWAPSettings.Equals(currentVWAPSettings))
+            {
+                RestartVwap();
+            }
+
+            p2 = PropertyItem.Find(properties, "property.MD.AutoSubOrderPrice");
+            if (p2 != null)
+            {
+                level2Panel.IsSymbolPriceClickEnabled = (bool)p2.GetValue();
+            }
+            tabOrderManager.LoadTabProperties(properties);
+        }
+        catch
+        {
+            // ignored
+        }
+        finally
+        {
+            level2Panel.IsBusy = false;
+        }
+        level2Panel.NeedsRedraw = true;
+    }
+
+    public override void AfterAppluColumnPropertiesCallback(ArrayList properties)
+    {
+        try
+        {
+            PropertyItem? p2 = PropertyItem.Find(properties, "property.MirrorShow");
+            if (p2 != null && level2Panel != null)
+            {
+                level2Panel.IsRightAlignedAsks = (bool)p2.GetValue();
+            }
+        }
+        catch
+        {
+            // ignored
+        }
+    }
+
+    public override XmlElement XmlSettings
+    {
+        get
+        {
+            XmlElement element = SettingsXml.XmlDocumentProvider.CreateElement("panel");
+            element.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("name"));
+            element.AppendChild(level2Panel.SaveSettings(true));
+            element.AppendChild(xmlProperties);
+            element.Attributes["name"].Value = ToString();
+            try
+            {
+                element.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("IsVisibleInstrInfo"));
+                element.Attributes["IsVisibleInstrInfo"].Value = InstrInfoVisible.ToString();
+                element.Attributes.Append(SettingsXml.XmlDocumentProvider.CreateAttribute("IsVisibleOE"));
+                element.Attributes["IsVisibleOE"].Value = OrderEntryVisible.ToString();
+            }
+            catch
+            {
+
+            }
+            return element;
+        }
+		// Takes the first "properties" element, then loads every "Level2" element in order, so
+		// later ones override earlier ones.
+		set
+        {
+            for (int i = 0; i < value.ChildNodes.Count; i++)
+            {
+                if (value.ChildNodes[i].NodeType == XmlNodeType.Element && value.ChildNodes[i].Name.Trim() == "properties")
+                {
+                    xmlProperties = (XmlElement)value.ChildNodes[i];
+                    break;
+                }
+            }
+            for (int i = 0; i < value.ChildNodes.Count; i++)
+            {
+                if (value.ChildNodes[i].NodeType == XmlNodeType.Element && value.ChildNodes[i].Name.Trim() == "Level2" && level2Panel != null)
+                {
+                    level2Panel.LoadSettings((XmlElement)value.ChildNodes[i], false);
+                }
+            }
+            try
+            {
+                if (value.HasAttribute("IsVisibleOE"))
+                {
+                    // As in SetXmlSettings, order entry needs both the saved flag and the trading
+                    // function.
+                    OrderEntryVisible = bool.Parse(value.Attributes["IsVisibleOE"].Value) && Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_TRADING");
+                }
+                if (value.HasAttribute("IsVisibleInstrInfo"))
+                {
+                    InstrInfoVisible = bool.Parse(value.Attributes["IsVisibleInstrInfo"].Value);
+                }
+            }
+            catch
+            {
+
+            }
+        }
+    }
+
+    /// <summary>
+    /// Also drives the menu check and the depth bar layout.
+    /// </summary>
+    public bool VertScrollVisible
+    {
+        get => vertScrollVisible;
+        private set
+        {
+            vertScrollVisible = value;
+            if (showScrollMenuItem != null)
+            {
+                showScrollMenuItem.Checked = value;
+            }
+            if (level2Panel != null)
+            {
+                level2Panel.UpdateDepthBar(false);
+            }
+        }
+
+    }
+
+    /// <summary>
+    /// Copies a clicked depth price into order entry. Unspread prices are used only when the
+    /// instrument asks for them and the click supplies them.
+    /// </summary>
+    private void OnSymbolPriceClicked(object sender, EventArgs e)
+    {
+        var ea = e as PriceClickArgs;
+        if (ea is null) return;
+        if (DepthView == null || DepthView.OrderEntryPanel == null) return;
+
+        bool unsProp = instrument.UseUnsprededPriceInMarketDepthOE;
+        double selectedPrice = !unsProp || !ea.UnspreadSelectedPrice.HasValue ? ea.SelectedPrice : (double)ea.UnspreadSelectedPrice.Value;
+        double currentPrice = !unsProp || !ea.UnspreadOppositePrice.HasValue ? ea.OppositePrice : (double)ea.UnspreadOppositePrice.Value;
+
+        // For order type 10034 the stop value becomes the distance between the two prices. For
+        // example, 101.5 against 100 gives 1.5.
+        if (DepthView.OrderEntryPanel.OrderEntryState.GetOrderType() == 10034)
+        {
+            selectedPrice = Math.Abs(selectedPrice - currentPrice);
+        }
+        else if (DepthView.OrderEntryPanel.OrderEntryState.GetOrderType() == 10033)
+        {
+            var multiplier = ea.Side == PriceClickArgs.ClickSide.Buy ? decimal.One : decimal.MinusOne;
+            selectedPrice = (double)instrument.CalculatePrice(selectedPrice, multiplier, false);
+        }
+        DepthView.OrderEntryPanel.SetStopPrice((decimal)selectedPrice);
+        // Type 10034 derives its limit price as an offset from the stop value. Other types use the
+        // stop value as the price directly.
+        if (DepthView.OrderEntryPanel.OrderEntryState.GetOrderType() == 10034)
+        {
+            DepthView.OrderEntryPanel.SetPrice(Utils.CalculateOffsetPrice(instrument, DepthView.OrderEntryPanel.SelectedAccount, DepthView.OrderEntryPanel.OrderEntryState.GetSide(), (decimal)selectedPrice, false));
+        }
+        else
+        {
+            DepthView.OrderEntryPanel.SetPrice((decimal)selectedPrice);
+        }
+    }
+
+    private void OnTableSelectionChanged(object sender, EventArgs e)
+    {
+        ResetToDefaults();
+    }
+
+    private void OnTableScrolled(object sender, EventArgs e)
+    {
+        clickProperties(null, EventArgs.Empty);
+    }
+
+    public override void UpdateSettings(bool showLots)
+    {
+        base.UpdateSettings(showLots);
+        level2Panel?.UpdateLotsDisplay(showLots);
+    }
+
+	/// <summary>
+	/// Uses the custom name when set, otherwise the header. The instrument name is appended only
+	/// when enabled and an instrument exists.
+	/// </summary>
+	public override void UpdatePanelName()
+	{
+		string str = "";
+
+		if (!string.IsNullOrEmpty(PanelName2))
+		{
+			str = PanelName2;
+		}
+		else
+		{
+			str = PanelHeader;
+		}
+
+        if (ShowInstrumentInName && instrument != null && level2Panel != null)
+        {
+            str += " " + instrument.DisplayName;
+        }
+		VisName = str;
+	}
+
+    #region Работа с горячими клавишами
+
+	public override void OnModifierKeyPressed(Keys KeysPressed, bool keyDown)
+	{
+		base.OnModifierKeyPressed(KeysPressed, keyDown);
+		if (level2Panel != null)
+		{
+		    level2Panel.ProcessKeys(KeysPressed, keyDown);
+		}
+	}
+
+    public override QuickTableControls.IQuickTableHost GetColumns()
+    {
+        return level2Panel.GetTable();
+    }
+
+    public override void ApplyColumns(List<QuickTableControls.ColumnDefinition> columns)
+    {
+        level2Panel.ApplyColumns(columns);
+    }
+
+    /// <summary>
+    /// Returns null when actions are disabled. With trading enabled all hotkeys apply; otherwise
+    /// only the listed action ids are kept, and null is returned if none remain.
+    /// </summary>
+    public override List<AccountSelection.ActionInfo>? GetActions
+    {
+        get
+        {
+            if (Utils.IsActionsDisabled())
+                return null;
+            
+            if (level2Panel != null && level2Panel.IsTradingEnabled)
+            {
+                return hotkeyActions;
+            }
+            
+            List<AccountSelection.ActionInfo> actions = [];
+            for (int i = 0; i < hotkeyActions.Count; i++)
+            {
+                var curAction = hotkeyActions[i].GetActionId();
+                switch (curAction)
+                {
+                    case 155:
+                    case 156:
+                    case 188:
+                    case 190:
+                    case 193:
+                    case 196:
+                    case 197:
+                    case 200:
+                    case 201:
+                    case 208:
+                    case 209:
+                    case 210:
+                    case 211:
+                    case 212:
+                    case 213:
+                    case 214:
+                    case 215:
+                    case 217:
+                    case 218:
+                    case 219:
+                        {
+                            actions.Add(hotkeyActions[i]);
+                        }
+                        break;
+                }
+            }
+            return actions.Count > 0 ? actions : null;
+        }
+    }
+
+    /// <summary>
+    /// Returns the first action whose key string matches, ignoring case, or null for an empty key
+    /// or no actions.
+    /// </summary>
+    private AccountSelection.ActionInfo? FindAction(KeyEventArgs e)
+    {
+        string key = AccountSelection.KeyGestureParser.Instance().GetKeyString(e);
+
+        if (string.IsNullOrEmpty(key) || hotkeyActions == null)
+        {
+            return null;
+        }
+
+        AccountSelection.ActionInfo? result = null;
+        for (int i = 0; i < hotkeyActions.Count; i++)
+        {
+            if (hotkeyActions[i].KeyString != null && hotkeyActions[i].KeyString.ToLower() == key.ToLower())
+            {
+                result = hotkeyActions[i];
+                break;
+            }
+        }
+        return result;
+    }
+
+    protected override void OnKeyUp(KeyEventArgs e)
+    {
+        base.OnKeyUp(e);
+
+        AccountSelection.ActionInfo? curr_action = FindAction(e);
+
+        if (curr_action == null)
+        {
+            return;
+        }
+        
+        // Releasing the key bound to action 153 ends the short-order mode.
+        if (curr_action.GetActionId() == 153)
+        {
+            level2Panel.IsShortOrderMode = false;
+            return;
+        }
+    }
+
+
+    protected override void OnKeyPress(KeyPressEventArgs e)
+    {
+        // While trading is enabled, key presses are not passed to the base handler.
+        if (level2Panel.IsTradingEnabled)
+        {
+            return;
+        }
+        base.OnKeyPress(e);
+    }
+
+    protected override void OnKeyDown(KeyEventArgs e)
+    {
+        base.OnKeyDown(e);
+
+        AccountSelection.ActionInfo? curr_action = FindAction(e);
+        if (curr_action == null)
+        {
+            return;
+        }
+
+        // Action 188 copies the position quantity into order entry on key down.
+        if (curr_action.GetActionId() == 188)
+        {
+            level2Panel.OrderEntryPanel.ApplyPositionQuantity();
+            return;
+        }
+    }
+    #endregion
+
+    #region VWAP
+
+    /// <summary>
+    /// The old visibility is compared before SetVwapCell stores the new one. Reversing these steps
+    /// would hide every change.
+    /// </summary>
+    private void OnQuoteSettingsChanged()
+    {
+        var vwapItem = level2Panel.HeaderBar.QuotePanel.FindCell("VWAP+");
+        if (vwapItem == null)
+        {
+            return;
+        }
+
+        if (vwapCellVisible != vwapItem.Info.IsVisible) 
+        {
+            RestartVwap();
+        }
+        
+        SetVwapCell(vwapItem);
+    }
+
+    /// <summary>
+    /// Only interval, instrument and account vary. callBack compares two of these snapshots to
+    /// decide whether to restart.
+    /// </summary>
+    public VwapData.VwapSettings GetVWAPSettings()
+	{
+        VwapData.VwapSettings instance = new();
+        instance.SetCycle(default(com.TalnoNor.Trading.VWAP.VWAPCalculationCycle));
+        instance.SetPeriod(1);
+        instance.SetUseSession(false);
+        instance.SetInterval(vwapInterval);
+        instance.SetRealtime(true);
+        instance.SetInstrument(instrument);
+        instance.SetAccount(GetAccount());
+        return instance;
+    }
+
+    /// <summary>
+    /// Waiting and Calculating show localized text. Ready reads the subscription's value at the
+    /// current server time. Updated uses the pushed point. A missing point or instrument shows
+    /// "N/A".
+    /// </summary>
+    public void UpdateVWAP(VwapData.VwapResult info)
+	{
+		if (info == null || vwapCell == null)
+		{
+			return;
+		}
+		bool flag = false;
+
+        switch (info.GetState())
+		{
+			case VwapData.VwapState.Waiting:
+				vwapCell.Info.Text = vwapWaitingText;
+				flag = true;
+				break;
+            case VwapData.VwapState.Calculating:
+                vwapCell.Info.Text = vwapCalculatingText;
+				flag = true;
+				break;
+			case VwapData.VwapState.Ready:
+                var point = vwapSubscription.GetValue(Utils.GetServerTime().Ticks);
+                if (point != null && instrument != null)
+                {
+                    string str = instrument.formatPrice(point.GetPrice(), true);
+                    vwapCell.Info.Text = str;
+                }
+                else
+                {
+                    vwapCell.Info.Text = "N/A";
+                }
+                flag = true;
+				break;
+			case VwapData.VwapState.Updated:
+				if (info.GetPoint() != null && instrument != null)
+				{
+					string str = instrument.formatPrice(info.GetPoint().GetPrice(), true);
+					vwapCell.Info.Text = str;
+				}
+                else
+                {
+                    vwapCell.Info.Text = "N/A";
+                }
+                flag = true;
+				break;
+		}
+		if (flag)
+		{
+            level2Panel.HeaderBar.QuotePanel.Redraw();
+		}
+	}
+
+    /// <summary>
+    /// Any existing subscription is always dropped first. A new one starts only while the VWAP cell
+    /// is visible.
+    /// </summary>
+    private void RestartVwap()
+	{
+		if (vwapCell == null)
+		{
+			return;
+		}
+		StopVwap();
+		if (!vwapCell.Info.IsVisible)
+		{
+            return;
+        }
+		StartVwap();
+	}
+
+    private void StartVwap()
+	{
+        vwapSubscription = Instruments2.VwapService.Current2().Subscribe(this);
+	}
+
+    /// <summary>
+    /// Safe to call repeatedly; after the first call the subscription is null and later calls
+    /// return early.
+    /// </summary>
+    private void StopVwap()
+	{
+		if (vwapSubscription == null)
+		{
+			return;
+		}
+        Instruments2.VwapService.Current2().Unsubscribe(vwapSubscription.GetId());
+        vwapSubscription = null;
+    }
+
+    private void SetVwapCell(OrderEntry2.DetailQuoteCell newItem)
+    {
+        vwapCell = newItem;
+        vwapCellVisible = vwapCell?.Info?.IsVisible ?? false;
+    }
+
+    #endregion
+
+    protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+    {
+        // Tab and Shift+Tab follow the panel's own tab order instead of the default control order.
+        if (keyData == Keys.Tab || keyData == (Keys.Shift | Keys.Tab))
+        {
+            return tabOrderManager.ProcessTabKey(ref msg, keyData);
+        }
+        return base.ProcessCmdKey(ref msg, keyData);
+    }
+
+    protected override void ShowExportScreen(object sender, EventArgs e)
+    {
+        ExportData(App.MutualClosing.ExportType.Excel);
+    }
+
+    #region Coloring method support
+    /// <summary>
+    /// Source coloring is offered when the instrument's route shows sources, or whenever the
+    /// forcibly-visible key is not hidden. A null instrument relies on that key alone.
+    /// </summary>
+    private static bool IsSourceColoringAvailable(Instruments2.Instrument? instrument)
+	{
+
+        bool forciblyVisible = !"MarketDepthPanel.ColoringMethod.BySorceAndVolumeConditionsForciblyVisible".IsHidden();
+
+        if (instrument != null)
+        {
+            var route = Route.FindRouteForSources(instrument);
+            if (route != null)
+            {
+                return (route.ShowMode == Instruments2.RouteShowMode.Sources) | forciblyVisible;
+            }
+            return forciblyVisible;
+        }
+        return forciblyVisible;
+    }
+    #endregion
+}

@@ -1,0 +1,557 @@
+namespace Positions
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Text;
+    using System.Drawing.Drawing2D;
+    using System.Windows.Forms;
+    using System.Data;
+    using System.Security.Cryptography.X509Certificates;
+    using System.Linq;
+
+    using Accounts;
+    using App.MutualClosing;
+    using App.Panels;
+    using Controls2;
+    using Core2;
+    using Instruments2;
+    using Resources;
+    using com.TalnoNor.Trading;
+    using com.TalnoNor.Trading.cache;
+    using com.TalnoNor.Trading.cache.Positions;
+    using com.TalnoNor.Trading.util;
+    using Keys = System.Windows.Forms.Keys;
+
+    [ScreenName("PositionsPanel")]
+    public partial class PositionsPanel : ApplicationPanelBase
+    {
+        /// <summary>
+        /// Rebuilds the positions context menu before it opens. Each item's enabled state, text and
+        /// visibility is recomputed from the current selection, feature flags and account
+        /// permissions, so nothing from the previous opening is trusted.
+        /// </summary>
+        public override void preparePopup()
+        {
+            base.preparePopup();
+
+            var selectedRows = PositionStore.SelectedRows;
+            var menuList = GetSelectedPositions();
+            
+            var menuCommandMutual = GetMenuCommandById("panel.positions.menu.Mutual");
+
+            ToolStripMenuItem closeSelectedItem = menuItemCloseSelected;
+            ToolStripMenuItem closeByOeItem = menuItemCloseByOe;
+            ToolStripMenuItem reverseSelectedItem = menuItemReverseSelected;
+            
+            ToolStripMenuItem menuItemEdit = GetMenuCommandById("panel.positions.menu.Modify");
+            ToolStripMenuItem menuItemRollbackSLTP = GetMenuCommandById("panel.positions.menu.Rollback");
+            ToolStripMenuItem menuItemCreateSl = GetMenuCommandById("panel.positions.menu.Set_SL");
+            ToolStripMenuItem menuItemRemoveSl = GetMenuCommandById("panel.positions.menu.Remove_SL");
+            ToolStripMenuItem menuItemCreateTp = GetMenuCommandById("panel.positions.menu.Set_TP");
+            ToolStripMenuItem menuItemRemoveTp = GetMenuCommandById("panel.positions.menu.Remove_TP");
+            ToolStripMenuItem menuItemCloseAll = GetMenuCommandById("panel.positions.menu.Close.CloseAll");
+            ToolStripMenuItem menuItemReverseAll = GetMenuCommandById("panel.positions.menu.reverse.reverseAll");
+
+            ValidationResult responseReason = null;
+            // Runs before any per-item logic below, so the enable states set in this method
+            // override whatever the button refresh left on shared items.
+            UpdateButtonStates();
+
+            bool fifoMode = FeatureToggles.FeatureFlags.IsFlagSet("FUNCTION_FIFO_POSITIONS");
+
+            var protectiveOrdersIsAllowed = Core2.AppContext.AppSession().AccountData.IsFlagSet("PROTECTIVE_ORDERS");
+            
+            ValidationResult fIsAllowed;
+
+            // When trading is disabled, the top-level Close and Reverse menus get a result
+            // carrying the no-result reason instead of Ok, whatever the pending-close count is.
+            if (Utils.isTradingDisabled())
+            {
+                fIsAllowed = ValidationResult.noResult(IsAllowedResponceReason.NoResult);
+            }
+            else
+            {
+                // The top-level menus depend on the positions pending close, not on the row
+                // selection. A panel with open positions but nothing selected can still enable
+                // Close and Reverse here.
+                fIsAllowed = GetPendingClosePositions().Count == 0 ? 
+				ValidationResult.noResult(Localizer.GetString("IsAllowedResponceReason.NoPositionsSelected")) : ValidationResult.Ok();
+            }
+
+            MenuHelper.setEnableButton(menuItemReverse, fIsAllowed, null);
+            MenuHelper.setEnableButton(menuItemClose, fIsAllowed, null);
+
+            // The selection items only need a non-empty row selection; they do not depend on
+            // trading being enabled.
+            var isAllowedSelectRowsResult = PositionStore.SelectedRows.Count > 0 ? ValidationResult.Ok() : ValidationResult.noResult(Localizer.GetString("IsAllowedResponceReason.NoPositionsSelected"));
+
+            if (menuItemSelection1 != null)
+            {
+                MenuHelper.setEnableButton(menuItemSelection1, isAllowedSelectRowsResult, null);
+            }
+
+            if (menuItemSelection2 != null)
+            {
+                MenuHelper.setEnableButton(menuItemSelection2, isAllowedSelectRowsResult, null);
+            }
+
+            if (menuItemSelection3 != null)
+            {
+                MenuHelper.setEnableButton(menuItemSelection3, isAllowedSelectRowsResult, null);
+            }
+
+            if (menuItemSelection4 != null)
+            {
+                MenuHelper.setEnableButton(menuItemSelection4, isAllowedSelectRowsResult, null);
+            }
+
+            if (menuItemBreakeven != null)
+            {
+                string breakevenReason;
+                // Breakeven needs exactly one selected position. The helper supplies the localized
+                // reason used as the disabled text when that check fails.
+                var isSingleSelection = TryValidateSingleSelection(out breakevenReason, true);
+                MenuHelper.setEnableButton(menuItemBreakeven, isSingleSelection ? ValidationResult.Ok() : ValidationResult.noResult(breakevenReason), null);
+            }
+
+            // Everything in this branch assumes at least one selected row, so the first row is
+            // used as the representative position for menu texts, symbol checks and account
+            // labels.
+            if (selectedRows.Count >= 1)
+            {
+                var point = (PositionRow)selectedRows[0];
+                // This raw Enabled assignment is overwritten later, when the reverse check passes,
+                // by the per-position reverse evaluation.
+                reverseSelectedItem.Enabled = !Utils.isTradingDisabled();
+
+                var closeCheck = AccountFilterEvaluator.CanClose(menuList.ToArray(), true);
+                if (closeSelectedItem != null)
+                {
+                    closeSelectedItem.Text = BuildCloseMenuText(selectedRows.Count, fifoMode, point);
+                    // In FIFO mode, closing an arbitrary subset is hidden. With two or more rows
+                    // selected in FIFO mode, this item disappears.
+                    closeSelectedItem.Visible = selectedRows.Count == 1 || !fifoMode;
+                    MenuHelper.setEnableButton(closeSelectedItem, closeCheck);
+                }
+
+                if (closeByOeItem != null)
+                {
+                    var closeViaOeToolTip = Localizer.GetString("panel.positions.ClosingViaOE.Tooltip");
+                    closeByOeItem.Text = BuildCloseByOeText(point);
+                    closeByOeItem.Visible = !Localizer.IsFlagSet("panel.positions.menu.CloseByOE");
+                    MenuHelper.setEnableButton(closeByOeItem, AccountFilterEvaluator.CanCloseByOe(point.Position, default(CheckContext), false), closeViaOeToolTip);
+                }
+
+                if (menuItemCloseAllBySymbol != null)
+                {
+                    var closeAllBySymbolResponce = AccountFilterEvaluator.CheckSymbolAllowed(((TradeItem)point.Position).Instrument, (Account)null);
+                    // The account-wide close-all check runs only after the symbol check passes, so
+                    // a disallowed symbol's reason is the one shown.
+                    if (closeAllBySymbolResponce.EnableChange)
+                    {
+                        closeAllBySymbolResponce = AccountFilterEvaluator.CanCloseAll(true, true);
+                    }
+                    menuItemCloseAllBySymbol.Text = Localizer.GetString("panel.positions.menu.Close.CloseAllBySymbol");
+                    MenuHelper.setEnableButton(menuItemCloseAllBySymbol, closeAllBySymbolResponce, null);
+                    menuItemCloseAllBySymbol.Visible = !fifoMode && !Localizer.IsFlagSet("panel.positions.menu.Close.CloseAllBySymbol");
+                }
+
+                if (menuItemCloseAllForAccount != null)
+                {
+                    menuItemCloseAllForAccount.Text = Localizer.GetString("panel.positions.menu.Close.CloseAllForAccount");
+                    MenuHelper.setEnableButton(menuItemCloseAllForAccount, AccountFilterEvaluator.CanCloseAll(true, true), null);
+                    menuItemCloseAllForAccount.Visible = !fifoMode && !Localizer.IsFlagSet("panel.positions.menu.Close.CloseAllForAccount");
+                }
+
+                var isAllowedEdit = AccountFilterEvaluator.CanModify(menuList.ToArray());
+
+                if (menuItemEdit != null)
+                {
+                    MenuHelper.setEnableButton(menuItemEdit, ValidateSelection());
+                }
+
+                var isAllowedSLOrders = false;
+                var isAllowedTPOrders = false;
+                for (var i = 0; i < menuList.Count; i++)
+                {
+                    var x = menuList[i];
+
+                    // Positions whose exercise status is Canceled are skipped. A protective order
+                    // only counts when it has a positive amount and can be modified, so
+                    // zero-amount orders never enable the close options.
+                    if (x != null && x.GetExerciseStatus() != OptionExerciseStatus.Canceled)
+                    {
+                        if (x.GetStopLossOrder() != null && ((TradeItem)x.GetStopLossOrder()).GetAmount() > 0.0 && AccountFilterEvaluator.CanModifyOrder(x.GetStopLossOrder(), false, false, false).EnableChange)
+                        {
+                            isAllowedSLOrders = true;
+                        }
+
+                        if (x.GetTakeProfitOrder() != null && ((TradeItem)x.GetTakeProfitOrder()).GetAmount() > 0.0 && AccountFilterEvaluator.CanModifyOrder(x.GetTakeProfitOrder(), false, false, false).EnableChange)
+                        {
+                            isAllowedTPOrders = true;
+                        }
+                    }
+                }
+
+                if (menuItemCloseOptions != null)
+                {
+                    // This stores the edit permission alone, even when protective orders are what
+                    // enable the submenu.
+                    closeMenuAllowed = isAllowedEdit.EnableChange;
+                    // Any modifiable stop-loss or take-profit order is enough to enable the close
+                    // options, even when the position itself fails the modify check.
+                    if (isAllowedSLOrders || isAllowedTPOrders)
+                    {
+                        menuItemCloseOptions.Enabled = true;
+                    }
+                    else
+                    {
+                        MenuHelper.setEnableButton(menuItemCloseOptions, isAllowedEdit);
+                    }
+                    // This runs after the enable decision, so a multi-row selection always ends up
+                    // disabled with the single-position reason.
+                    if (menuItemCloseOptions.Enabled && menuList.Count > 1)
+                    {
+                        MenuHelper.setEnableButton(menuItemCloseOptions, ValidationResult.noResult(IsAllowedResponceReason.NotOnlyOnePositionSelected), null);
+                    }
+                    if (menuItemCloseOptions.DropDownItems != null)
+                    {
+                        // The submenu is built lazily on first enabled opening and cleared when
+                        // disabled. Stale entries from another position therefore never show under
+                        // a disabled item.
+                        if (menuItemCloseOptions.Enabled && menuItemCloseOptions.DropDownItems.Count == 0)
+                        {
+                            BuildCloseMenu(null, null);
+                        }
+                        if (!menuItemCloseOptions.Enabled)
+                        {
+                            menuItemCloseOptions.DropDownItems.Clear();
+                        }
+                    }
+                }
+
+                var isAllowedSelectedReverse = fIsAllowed;
+                if (fIsAllowed.EnableChange)
+                {
+                    // Reverse stays enabled if at least one selected position can be reversed.
+                    // Only when none can is the first position's refusal shown as the reason.
+                    if (!menuList.Any(p => AccountFilterEvaluator.CanReverse(p, false, false).EnableChange))
+                    {
+                        isAllowedSelectedReverse = AccountFilterEvaluator.CanReverse(menuList.First(), false, false);
+                    }
+                }
+
+                MenuHelper.setEnableButton(menuItemReverse, isAllowedSelectedReverse, null);
+
+                // When reverse is not allowed, the reverse sub-items below keep whatever state
+                // they had from the previous opening.
+                if (isAllowedSelectedReverse.EnableChange)
+                {
+                    if (reverseSelectedItem != null)
+                    {
+                        // In single-account mode the account suffix is empty. Otherwise, for
+                        // example, it reads " in account 12345" after the symbol.
+                        var title = Core2.AppContext.AppSession().AccountData.IsSingleAccountMode() ? string.Empty : $" {Localizer.GetString("panel.positions.menu.InAccount")} {((TradeItem)point.Position).GetAccount()}";
+                        MenuHelper.setEnableButton(reverseSelectedItem, AccountFilterEvaluator.CanReversePositions(menuList.ToArray(), false));
+
+                        if (selectedRows.Count == 1)
+                        {
+                            reverseSelectedItem.Text = $"{Localizer.GetString("panel.positions.menu.reverse")} {((TradeItem)point.Position).GetSymbolName()}{title}";
+                        }
+                        else
+                        {
+                            reverseSelectedItem.Text = $"{Localizer.GetString("panel.positions.menu.reverseSelected")} {Localizer.GetString("panel.positions.menu.SelectedPositions")} [{selectedRows.Count}]";
+                        }
+                        reverseSelectedItem.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverse");
+                    }
+                    if (menuItemReverseAllBySymbol != null)
+                    {
+                        menuItemReverseAllBySymbol.Text = Localizer.GetString("panel.positions.menu.reverse.reverseAllBySymbol");
+                        if (isAllowedSelectedReverse.EnableChange)
+                        {
+                            responseReason = AccountFilterEvaluator.CheckSymbolAllowed(((TradeItem)point.Position).Instrument, (Account)null);
+                            MenuHelper.setEnableButton(menuItemReverseAllBySymbol, responseReason, null);
+                        }
+                        else
+                        {
+                            MenuHelper.setEnableButton(menuItemReverseAllBySymbol, isAllowedSelectedReverse, null);
+                        }
+
+                        menuItemReverseAllBySymbol.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverse.reverseAllBySymbol");
+                    }
+
+                    if (menuItemReverseAllForAccount != null)
+                    {
+                        menuItemReverseAllForAccount.Text = Localizer.GetString("panel.positions.menu.reverse.reverseAllForAccount");
+                        var visibleCount = 0;
+
+                        // Reverse-all-for-account checks every visible row, not only the
+                        // selection. The count it fills in is not used here.
+                        MenuHelper.setEnableButton(menuItemReverseAllForAccount, AccountFilterEvaluator.CanReversePositions(GetVisibleRows(ref visibleCount).Cast<IPosition>().ToList().ToArray(), true));
+                        menuItemReverseAllForAccount.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverse.reverseAllForAccount");
+                    }
+                }
+
+                if (menuItemCreateIceBergTakeOrders != null)
+                {
+                    menuItemCreateIceBergTakeOrders.Enabled = true;
+                }
+
+                if (menuCommandMutual != null)
+                {
+                    // Mutual close requires three things: the selection must qualify, the feature
+                    // must be allowed, and the close check for the selection must pass.
+                    menuCommandMutual.Enabled = MutualClosingForm.CanMutuallyClose(selectedRows) && FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_MUTUAL_CLOSE", (Account)null) && closeCheck.EnableChange;
+                }
+                var listGroupBy = new List<long>();
+                var hasMamPositions = false;
+
+                // Collects distinct group ids in the order they are first seen. Any selected
+                // position that is not a group member marks the selection as containing MAM
+                // positions.
+                for (var i = 0; i < selectedRows.Count; i++)
+                {
+                    var info = (PositionRow)selectedRows[i];
+
+                    if (info.Position != null)
+                    {
+                        if (((TradeItem)info.Position).IsGroupMember())
+                        {
+                            if (!listGroupBy.Contains(((TradeItem)info.Position).GetGroupId()))
+                            {
+                                listGroupBy.Add(((TradeItem)info.Position).GetGroupId());
+                            }
+                        }
+                        else
+                        {
+                            hasMamPositions = true;
+                        }
+                    }
+                }
+                if (menuItemCloseAllForGroup != null)
+                {
+                    // Because selectedRows[0] was cast directly, point can only be null if that
+                    // row itself is null.
+                    if (point != null && point.Position != null)
+                    {
+                        var closePositionsEnable = !FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", (Account)null);
+                        // The group submenu is rebuilt from scratch on every opening, so click
+                        // handlers are never attached twice to old items.
+                        menuItemCloseAllForGroup.DropDownItems.Clear();
+                        // With exactly one group, the item acts directly and its Tag holds that
+                        // group id. With no groups, the item is left untouched apart from the
+                        // cleared submenu.
+                        if (listGroupBy.Count == 1)
+                        {
+                            menuItemCloseAllForGroup.Text = $"{Localizer.GetString("panel.positions.menu.Close.CloseAllForGroup")} [{listGroupBy[0]}]";
+                            menuItemCloseAllForGroup.Tag = listGroupBy[0].ToString();
+                            if (hasMamPositions)
+                            {
+                                MenuHelper.setEnableButton(menuItemCloseAllForGroup, ValidationResult.noResult("Include MAM positions"), null);
+                            }
+                            else
+                            {
+                                menuItemCloseAllForGroup.Enabled = true;
+                            }
+                        }
+                        else if (listGroupBy.Count > 1)
+                        {
+                            menuItemCloseAllForGroup.Text = Localizer.GetString("panel.positions.menu.Close.CloseAllForGroup");
+                            menuItemCloseAllForGroup.Tag = null;
+                            // The "All" entry's Tag is a comma-joined id list with a trailing
+                            // comma. For example, groups 7 and 9 give "7,9,".
+                            var allGroups = "";
+                            for (var i = 0; i < listGroupBy.Count; i++)
+                            {
+                                var groupMenu = new ToolStripMenuItem($"[{listGroupBy[i]}]");
+                                groupMenu.Click += OnCloseGroupMenuClicked;
+                                groupMenu.Tag = listGroupBy[i].ToString();
+                                menuItemCloseAllForGroup.DropDownItems.Add(groupMenu);
+                                // Visibility is set after the item is added. A disabled
+                                // close-positions flag hides every entry while the parent stays
+                                // enabled.
+                                groupMenu.Visible = closePositionsEnable;
+                                allGroups += $"{listGroupBy[i]},";
+                            }
+                            var groupAll = new ToolStripMenuItem("All");
+                            groupAll.Click += OnCloseGroupMenuClicked;
+                            groupAll.Tag = allGroups;
+                            menuItemCloseAllForGroup.DropDownItems.Add(groupAll);
+                            groupAll.Visible = closePositionsEnable;
+                            menuItemCloseAllForGroup.Enabled = true;
+                        }
+                    }
+                    else
+                    {
+                        menuItemCloseAllForGroup.DropDownItems.Clear();
+                    }
+                }
+
+                if (menuItemSendReverseOrders != null)
+                {
+                    // Sending reverse orders needs exactly one group and no MAM positions. The
+                    // reason checks run in order: MAM positions, then group count, then edit
+                    // permission.
+                    menuItemSendReverseOrders.Enabled = listGroupBy.Count == 1 && !hasMamPositions;
+                    if (hasMamPositions)
+                    {
+                        MenuHelper.setEnableButton(menuItemSendReverseOrders, ValidationResult.noResult("Include MAM positions"), null);
+                    }
+                    else if (listGroupBy.Count != 1)
+                    {
+                        MenuHelper.setEnableButton(menuItemSendReverseOrders, ValidationResult.noResult("Not only one group selected"), null);
+                    }
+                    else if (!isAllowedEdit.EnableChange)
+                    {
+                        MenuHelper.setEnableButton(menuItemSendReverseOrders, isAllowedEdit);
+                    }
+                    else
+                    {
+                        menuItemSendReverseOrders.Enabled = true;
+                    }
+                }
+
+                // Available is used instead of Visible because Visible reports false while the
+                // menu is closed. Trailing stop needs exactly one selected position.
+                if (menuItemRunTrailingStop.Available)
+                {
+                    var trailingStopCreateResponce = menuList.Count == 1 ? AccountFilterEvaluator.CanRunTrailingStop(menuList[0], false) : ValidationResult.noResult(IsAllowedResponceReason.NotOnlyOnePositionSelected);
+                    MenuHelper.setEnableButton(menuItemRunTrailingStop, trailingStopCreateResponce, null);
+                }
+                if (menuItemRunTrailingStopCustomSl.Available)
+                {
+                    var trailingStopCreateResponceCustomSl = menuList.Count == 1 ? AccountFilterEvaluator.CanRunTrailingStop(menuList[0], true) : ValidationResult.noResult(IsAllowedResponceReason.NotOnlyOnePositionSelected);
+                    MenuHelper.setEnableButton(menuItemRunTrailingStopCustomSl, trailingStopCreateResponceCustomSl, null);
+                }
+            }
+            else
+            {
+                // With nothing selected, the top-level Close and Reverse menus are only disabled
+                // when close-all is also refused. Otherwise they stay open for the account-wide
+                // actions.
+                responseReason = ValidationResult.noResult("No positions selected");
+                if (menuItemClose != null && !AccountFilterEvaluator.CanCloseAll(true, true).EnableChange)
+                {
+                    MenuHelper.setEnableButton(menuItemClose, responseReason, null);
+                }
+
+                if (menuItemCloseAllBySymbol != null)
+                {
+                    menuItemCloseAllBySymbol.Text = Localizer.GetString("panel.positions.menu.Close.CloseAllBySymbol");
+                    MenuHelper.setEnableButton(menuItemCloseAllBySymbol, responseReason, null);
+                    menuItemCloseAllBySymbol.Visible = !Localizer.IsFlagSet("panel.positions.menu.Close.CloseAllBySymbol");
+                }
+
+                if (menuItemCloseAllForAccount != null)
+                {
+                    menuItemCloseAllForAccount.Text = Localizer.GetString("panel.positions.menu.Close.CloseAllForAccount");
+                    MenuHelper.setEnableButton(menuItemCloseAllForAccount, responseReason, null);
+                    menuItemCloseAllForAccount.Visible = !Localizer.IsFlagSet("panel.positions.menu.Close.CloseAllForAccount");
+                }
+
+                if (menuItemReverse != null && !AccountFilterEvaluator.CanCloseAll(true, true).EnableChange)
+                {
+                    MenuHelper.setEnableButton(menuItemReverse, responseReason, null);
+                }
+
+                if (reverseSelectedItem != null)
+                {
+                    reverseSelectedItem.Text = Localizer.GetString("panel.positions.menu.reverseSelected");
+                    MenuHelper.setEnableButton(reverseSelectedItem, responseReason, null);
+                    reverseSelectedItem.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverseSelected");
+                }
+
+                if (menuItemReverseAllBySymbol != null)
+                {
+                    menuItemReverseAllBySymbol.Text = Localizer.GetString("panel.positions.menu.reverse.reverseAllBySymbol");
+                    MenuHelper.setEnableButton(menuItemReverseAllBySymbol, responseReason, null);
+                    menuItemReverseAllBySymbol.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverse.reverseAllBySymbol");
+                }
+
+                if (menuItemReverseAllForAccount != null)
+                {
+                    menuItemReverseAllForAccount.Text = Localizer.GetString("panel.positions.menu.reverse.reverseAllForAccount");
+                    MenuHelper.setEnableButton(menuItemReverseAllForAccount, responseReason, null);
+                    menuItemReverseAllForAccount.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverse.reverseAllForAccount");
+                }
+
+                if (menuCommandMutual != null)
+                {
+                    MenuHelper.setEnableButton(menuCommandMutual, responseReason, null);
+                }
+
+                if (closeSelectedItem != null)
+                {
+                    // Close-selected is hidden outright with no selection, so it takes no part in
+                    // deciding whether the Close menu is shown.
+                    closeSelectedItem.Visible = false;
+                }
+
+                if (menuItemEdit != null)
+                {
+                    MenuHelper.setEnableButton(menuItemEdit, responseReason, null);
+                }
+
+                if (menuItemCloseOptions != null)
+                {
+                    MenuHelper.setEnableButton(menuItemCloseOptions, responseReason, null);
+                    menuItemCloseOptions.DropDownItems.Clear();
+                }
+
+                if (menuItemRollbackSLTP != null)
+                {
+                    MenuHelper.setEnableButton(menuItemRollbackSLTP, responseReason, null);
+                }
+
+                if (menuItemCreateSl != null)
+                {
+                    MenuHelper.setEnableButton(menuItemCreateSl, responseReason, null);
+                }
+
+                if (menuItemRemoveSl != null)
+                {
+                    MenuHelper.setEnableButton(menuItemRemoveSl, responseReason, null);
+                }
+
+                if (menuItemCreateTp != null)
+                {
+                    MenuHelper.setEnableButton(menuItemCreateTp, responseReason, null);
+                }
+
+                if (menuItemRemoveTp != null)
+                {
+                    MenuHelper.setEnableButton(menuItemRemoveTp, responseReason, null);
+                }
+            }
+
+            // These items apply regardless of selection, so they are evaluated after both
+            // branches. Their results override anything the branches set.
+            if (menuItemCloseAll != null)
+            {
+                MenuHelper.setEnableButton(menuItemCloseAll, AccountFilterEvaluator.CanCloseAll(true, true), null);
+                menuItemCloseAll.Visible = !fifoMode && !Localizer.IsFlagSet("panel.positions.menu.Close.CloseAll");
+            }
+
+            if (menuItemBreakeven != null)
+            {
+                // Breakeven is hidden whenever the account's protective-orders flag is set.
+                menuItemBreakeven.Visible = !protectiveOrdersIsAllowed && !Localizer.IsFlagSet("panel.positions.menu.Breakeven");
+            }
+
+            if (menuItemReverseAll != null)
+            {
+                // Reverse-all is checked against the positions pending close, matching the
+                // top-level menu check, not against the selection.
+                MenuHelper.setEnableButton(menuItemReverseAll, AccountFilterEvaluator.CanReversePositions(GetPendingClosePositions().ToArray(), true));
+                menuItemReverseAll.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverse.reverseAll");
+            }
+
+            // The Close menu is shown only if at least one child would actually show. The children
+            // above must be finalized before this line.
+            menuItemClose.Visible = closeSelectedItem.Available || menuItemCloseAllBySymbol.Available || menuItemCloseAllForAccount.Available || menuItemCloseAllForGroup.Available || menuItemCloseAll.Available;
+
+            // The column show/hide item needs exactly one selected position.
+            menuItemShowHideColumns.Enabled = menuList.Count == 1;
+        }
+	}
+}

@@ -1,0 +1,712 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Threading;
+using System.Threading.Tasks;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.util;
+using Accounts;
+using App.Panels;
+using Controls2;
+using Core2;
+using DateSelector;
+using Execution;
+using Instruments2;
+using OffsetMode;
+using OrderEntry2;
+using QuickTableControls;
+using Resources;
+using Routing;
+using Screens;
+
+namespace Positions
+{
+	[ScreenName("OrdersPanel")]
+	public partial class OrdersPanel : ApplicationPanelBase
+	{
+        /// <summary>
+        /// Checks a group SL/TP change before it is made, stopping at the first selected order that
+        /// fails. An empty selection is allowed.
+        /// </summary>
+        private ValidationResult ValidateSlTpModify()
+        {
+            ArrayList arrayList = orderGrid.SelectedRows;
+            // flag records that some SL or TP leg uses a percent offset and flag2 that some leg
+            // uses another offset mode. Neither is reset per row, so two orders with different
+            // modes also trip the check.
+            bool flag = false;
+            bool flag2 = false;
+            foreach (OrderTableModel row in arrayList)
+            {
+                var order = row.CurrentOrder;
+                if (order.IsSLOrder || order.IsTPOrder || (order.GetOrdType() == 10031 && order.getStopOrderType() != "-1" && order.getStopOrderType() != ""))
+                {
+                    return ValidationResult.PlainMessage("Selected no SLTP order");
+                }
+
+                SlTpHolder sltpHolder = ((TradeOrder)order).SlTpHolder;
+                // An order that has an offset but no price on either leg is refused.
+                if ((!sltpHolder.HasStopLossPrice() && sltpHolder.HasStopLossOffset()) || (!sltpHolder.HasTakeProfitPrice() && sltpHolder.HasTakeProfitOffset()))
+                {
+                    return ValidationResult.PlainMessage("To modify group of orders, each one has to take SL/TP values in offset");
+                }
+                if (sltpHolder.HasTakeProfitPrice() && (sltpHolder.HasStopLossPrice() || sltpHolder.HasStopLoss()) && !Utils.IsQuotedSLTPInOffsetMode())
+                {
+                    return ValidationResult.PlainMessage("To modify group of orders, the option Set SL/TP values in offset has to take value true");
+                }
+
+                // Only legs with no fixed price add to the offset mode tally. A leg set by price
+                // never counts as mixed.
+                if (!sltpHolder.HasStopLossPrice())
+                {
+                    if (!flag && sltpHolder.StopLossMode == OrderSide.OFFSET_PERCENT)
+                    {
+                        flag = true;
+                    }
+                    if (!flag2 && sltpHolder.StopLossMode != OrderSide.OFFSET_PERCENT)
+                    {
+                        flag2 = true;
+                    }
+                }
+                if (!sltpHolder.HasTakeProfitPrice())
+                {
+                    if (!flag && sltpHolder.TakeProfitMode == OrderSide.OFFSET_PERCENT)
+                    {
+                        flag = true;
+                    }
+                    if (!flag2 && sltpHolder.TakeProfitMode != OrderSide.OFFSET_PERCENT)
+                    {
+                        flag2 = true;
+                    }
+                }
+                // Both flags set means percent and non-percent offsets appear in the same
+                // selection, even if across different orders.
+                if (flag & flag2)
+                {
+                    return ValidationResult.PlainMessage("To modify group of orders, each one has to take SL/TP values in same offset");
+                }
+                // A percent offset is only accepted for a single order.
+                if (flag && arrayList.Count > 1)
+                {
+                    return ValidationResult.PlainMessage("Not allow modify group of orders in percent offset");
+                }
+            }
+
+            // The global percent offset setting blocks group edits even when no order carries its
+            // own percent leg.
+            if(Utils.OffsetInSLTP == OffsetModeView.PERCENT && arrayList.Count > 1)
+            {
+                return ValidationResult.PlainMessage("Not allow modify group of orders in percent offset");
+            }
+            return ValidationResult.Allowed();
+        }
+
+        /// <summary>
+        /// Counts the non-null orders where IsActiveOrder is false. singleOrderID gets the id of
+        /// the last such order, or stays null when none is found.
+        /// </summary>
+        private int CountSingleOrders(List<Order> ordersArray, out string singleOrderID)
+		{
+			int num = 0;
+			singleOrderID = null;
+			for (int i = 0; i < ordersArray.Count; i++)
+			{
+				Order order = ordersArray[i];
+				if (order != null && !((TradeOrder)order).IsActiveOrder())
+				{
+					num++;
+					singleOrderID = ((TradeOrder)order).GetOrderId();
+				}
+			}
+			return num;
+		}
+
+		/// <summary>
+		/// Restores menu check states from saved layout properties. Each key is optional. A value
+		/// that fails the bool cast ends the rest of the block without notice, but base.callBack
+		/// still runs.
+		/// </summary>
+		public override void callBack(ArrayList properties)
+		{
+			if (FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_SLTP", (Account)null))
+			{
+				try
+				{
+					// The SL/TP menu state is only restored while the SL/TP feature is allowed.
+					object boxValue = PropertyItem.GetBoxValue(properties, "show_sl_tp");
+					ToolStripMenuItem menuCommandById = GetMenuCommandById("panel.orders.menu.Show_SL/TP");
+					if (boxValue != null && menuCommandById != null && boxValue is bool)
+					{
+						menuCommandById.Checked = (bool)boxValue;
+					}
+				}
+				catch (Exception)
+				{
+				}
+			}
+			try
+			{
+				PropertyItem property = PropertyItem.GetProperty(properties, "CancelAllButtonMI");
+				if (property != null)
+				{
+					menuItem1.Checked = (bool)property.GetValue();
+				}
+				property = PropertyItem.GetProperty(properties, "CancelBuyButtonMI");
+				if (property != null)
+				{
+					menuItem2.Checked = (bool)property.GetValue();
+				}
+				property = PropertyItem.GetProperty(properties, "CancelSellButtonMI");
+				if (property != null)
+				{
+					menuItem3.Checked = (bool)property.GetValue();
+				}
+				property = PropertyItem.GetProperty(properties, "CancelStopsButtonMI");
+				if (property != null)
+				{
+					menuItem4.Checked = (bool)property.GetValue();
+				}
+				property = PropertyItem.GetProperty(properties, "CancelLimitsButtonMI");
+				if (property != null)
+				{
+					menuItem5.Checked = (bool)property.GetValue();
+				}
+				property = PropertyItem.GetProperty(properties, "CancelDayButtonMI");
+				if (property != null)
+				{
+					menuItem6.Checked = (bool)property.GetValue();
+				}
+				property = PropertyItem.GetProperty(properties, "CancelGTCButtonMI");
+				if (property != null)
+				{
+					menuItem7.Checked = (bool)property.GetValue();
+				}
+				property = PropertyItem.GetProperty(properties, "CancelSelectedButtonMI");
+				if (property != null)
+				{
+					menuItem8.Checked = (bool)property.GetValue();
+				}
+				property = PropertyItem.GetProperty(properties, "CancelByInstrumentButtonMI");
+				if (property != null)
+				{
+					menuItem9.Checked = (bool)property.GetValue();
+				}
+				property = PropertyItem.GetProperty(properties, "ModifyOrderButtonMI");
+				if (property != null)
+				{
+					menuItem10.Checked = (bool)property.GetValue();
+				}
+				property = PropertyItem.GetProperty(properties, "AsMarketButtonMI");
+				if (property != null)
+				{
+					menuItem11.Checked = (bool)property.GetValue();
+				}
+			}
+			catch
+			{
+			}
+			base.callBack(properties);
+		}
+
+		/// <summary>
+		/// Keys written here must match the ones read in callBack, or saved choices will not come
+		/// back.
+		/// </summary>
+		public override ArrayList Properties
+		{
+			get
+			{
+				var arrayList = base.Properties;
+				bool flag = false;
+				if (FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_SLTP", (Account)null))
+				{
+					ToolStripMenuItem menuCommandById = GetMenuCommandById("panel.orders.menu.Show_SL/TP");
+					if (menuCommandById != null)
+					{
+						flag = menuCommandById.Checked;
+					}
+				}
+				// show_sl_tp is always written. It is false when the feature is off or the menu
+				// item cannot be found.
+				arrayList.Add(new PropertyItem("show_sl_tp", flag, 4, "property.hidden"));
+				arrayList.Add(new PropertyItem("CancelAllButtonMI", menuItem1.Checked, 4, "property.hidden"));
+				arrayList.Add(new PropertyItem("CancelBuyButtonMI", menuItem2.Checked, 4, "property.hidden"));
+				arrayList.Add(new PropertyItem("CancelSellButtonMI", menuItem3.Checked, 4, "property.hidden"));
+				arrayList.Add(new PropertyItem("CancelStopsButtonMI", menuItem4.Checked, 4, "property.hidden"));
+				arrayList.Add(new PropertyItem("CancelLimitsButtonMI", menuItem5.Checked, 4, "property.hidden"));
+				arrayList.Add(new PropertyItem("CancelDayButtonMI", menuItem6.Checked, 4, "property.hidden"));
+				arrayList.Add(new PropertyItem("CancelGTCButtonMI", menuItem7.Checked, 4, "property.hidden"));
+				arrayList.Add(new PropertyItem("CancelSelectedButtonMI", menuItem8.Checked, 4, "property.hidden"));
+				arrayList.Add(new PropertyItem("CancelByInstrumentButtonMI", menuItem9.Checked, 4, "property.hidden"));
+				arrayList.Add(new PropertyItem("ModifyOrderButtonMI", menuItem10.Checked, 4, "property.hidden"));
+				arrayList.Add(new PropertyItem("AsMarketButtonMI", menuItem11.Checked, 4, "property.hidden"));
+				return arrayList;
+			}
+			set
+			{
+				base.Properties = value;
+			}
+		}
+
+		public void OnModifySelectedClick(object sender, EventArgs e)
+		{
+			try
+			{
+				ArrayList arrayList = orderGrid.SelectedRows;
+				if (arrayList.Count == 0)
+				{
+					return;
+				}
+				List<Order> list = new List<Order>();
+				for (int i = 0; i < arrayList.Count; i++)
+				{
+					list.Add(((OrderTableModel)arrayList[i]).CurrentOrder);
+				}
+				ModifyOrders(list, new Connection.CloseCallback(OnModifyCompleted));
+			}
+			catch
+			{
+			}
+		}
+
+		/// <summary>
+		/// Without advanced OCO mode, only a selection of exactly two orders is linked. Each order
+		/// is bound to the other's id, and any other count does nothing. In advanced mode the ids
+		/// are gathered in selection order, and the loop returns at the first order whose account
+		/// differs from the first order's account by !=.
+		/// </summary>
+		public static void ModifyOrders(List<Order> orders, Connection.CloseCallback ModifyCallback)
+		{
+			if (orders.Count == 0)
+			{
+				return;
+			}
+			Order order = orders[0];
+			Account account = ((TradeOrder)order).GetAccount();
+			if (Core2.AppContext.AppSession().AccountData.DCache.GetCachedWarehouseData().IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
+			{
+				string[] array = new string[orders.Count];
+				string[] array2 = new string[orders.Count];
+				array[0] = ((TradeOrder)order).GetOrderId();
+				array2[0] = ((TradeOrder)order).GetMirroredOrderId();
+				for (int j = 1; j < array.Length; j++)
+				{
+					order = orders[j];
+					array[j] = ((TradeOrder)order).GetOrderId();
+					array2[j] = ((TradeOrder)order).GetMirroredOrderId();
+					if (((TradeOrder)order).GetAccount() != account)
+					{
+						return;
+					}
+				}
+			}
+			else if (orders.Count == 2)
+			{
+				Order order2 = orders[0];
+				Order order3 = orders[1];
+				if (order2 != null && order3 != null)
+				{
+					ModifyOrder(order2, ((TradeOrder)order3).GetOrderId(), ModifyCallback);
+					ModifyOrder(order3, ((TradeOrder)order2).GetOrderId(), ModifyCallback);
+				}
+			}
+		}
+
+		public void OnCancelBoundClick(object sender, EventArgs e)
+		{
+			try
+			{
+				ArrayList arrayList = orderGrid.SelectedRows;
+				if (arrayList.Count == 0)
+				{
+					return;
+				}
+				List<Order> list = new List<Order>();
+				for (int i = 0; i < arrayList.Count; i++)
+				{
+					list.Add(((OrderTableModel)arrayList[i]).CurrentOrder);
+				}
+				CancelBoundOrders(list, new Connection.CloseCallback(OnModifyCompleted));
+			}
+			catch
+			{
+			}
+		}
+
+		/// <summary>
+		/// Sends "-1" as the bound id for each order. Without advanced OCO mode, this only happens
+		/// when exactly two orders are selected.
+		/// </summary>
+		public static void CancelBoundOrders(List<Order> orders, Connection.CloseCallback ModifyCallback)
+		{
+			if (orders.Count == 0)
+			{
+				return;
+			}
+			Order order = orders[0];
+			Account account = ((TradeOrder)order).GetAccount();
+			if (Core2.AppContext.AppSession().AccountData.DCache.GetCachedWarehouseData().IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
+			{
+				for (int i = 0; i < orders.Count; i++)
+				{
+					order = orders[i];
+					if (order != null)
+					{
+						ModifyOrder(order, "-1", ModifyCallback);
+					}
+				}
+			}
+			else if (orders.Count == 2)
+			{
+				Order order2 = orders[0];
+				Order order3 = orders[1];
+				if (order2 != null && order3 != null)
+				{
+					ModifyOrder(order2, "-1", ModifyCallback);
+					ModifyOrder(order3, "-1", ModifyCallback);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Router callbacks can arrive off the UI thread, so the call is re-posted through
+		/// BeginInvoke before the warning is shown.
+		/// </summary>
+		public void OnModifyCompleted(Connection.CloseRequest parameter)
+		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new Connection.CloseCallback(OnModifyCompleted), new object[]
+				{
+					parameter
+				});
+				return;
+			}
+			Utils.ShowWarningMesage(parameter.Message);
+		}
+
+		/// <summary>
+		/// Resends the order with its current fields and a new bound id.
+		/// </summary>
+		private static void ModifyOrder(Order order, string boundTo, Connection.CloseCallback ModifyCallback)
+		{
+			TradeOrder tradeOrder = (TradeOrder)order;
+			double num = tradeOrder.GetPrice();
+			// For this order type, the price is sent as a distance from the current
+			// spread-adjusted quote rather than as a level. For example, with a quote of 1.2000
+			// and a stored price of 1.1950, side 10001 sends 0.0050, while the other side sends
+			// -0.0050. The result is then converted through convertCurrency with the order's
+			// currency code and account.
+			if (order.GetOrdType() == 10034)
+			{
+				double num2 = 0.0;
+				if (tradeOrder.GetSide() == 10000)
+				{
+					num2 = tradeOrder.Instrument.LastQuote.AskSpread(tradeOrder.GetAccount(), tradeOrder.Instrument, true);
+				}
+				else
+				{
+					num2 = tradeOrder.Instrument.LastQuote.BidSpread(tradeOrder.GetAccount(), tradeOrder.Instrument, true);
+				}
+				if (tradeOrder.GetSide() == 10001)
+				{
+					num = num2 - num;
+				}
+				else
+				{
+					num -= num2;
+				}
+				num = (double)Utils.convertCurrency(tradeOrder.GetInstrumentCurrencyCode(), tradeOrder.GetAccount(), tradeOrder.GetSide(), (decimal)num, true);
+			}
+			OrderRouter orderRouter = tradeOrder.GetConnection().GetOrderRouter();
+			// A valid-until date is only passed for duration 11003. Every other duration sends
+			// DateTime.MinValue.
+			var request = OrderRouter.CreateModifyRequest(tradeOrder.GetOrderId(), tradeOrder.Instrument, tradeOrder.GetQty(), order.GetOrdType(), order.GetDurationInt(), num, order.GetStopPrice(), boundTo, tradeOrder.GetAccount(), tradeOrder.GetSide(), ModifyCallback, order.GetDurationInt() == 11003 ? order.GetValidUntilDate() : DateTime.MinValue, order.IsSLOrder || order.IsTPOrder, PlacedFrom.DRAG_MODIFY, -1.0, null, null, null, null, order.GetConditionOrder());
+			orderRouter.SendModify(request);
+		}
+
+		public override Orderbook GetLinkingSymbol()
+		{
+			return getInstrument();
+		}
+
+		/// <summary>
+		/// Uses the first selected row only. Returns null when nothing is selected.
+		/// </summary>
+		public override Orderbook getInstrument()
+		{
+			ArrayList arrayList = orderGrid.SelectedRows;
+			if (arrayList.Count > 0)
+			{
+				return ((TradeOrder)((OrderTableModel)arrayList[0]).CurrentOrder).Instrument;
+			}
+			return null;
+		}
+
+		public override void UpdateTotal()
+		{
+			UpdateButtonStates();
+			base.UpdateTotal();
+		}
+
+		/// <summary>
+		/// Rebuilds the grid from the order cache. A later call cancels this token, so an older
+		/// load stops between rows and leaves the grid to the newer run.
+		/// </summary>
+		private void LoadOrderItems()
+		{
+			ResetCancellationToken();
+			List<Order> ordersList = GetOrdersList(activeOnly: true);
+            var token = _cancellationTokenSource.Token;
+            Action<Order> addOrder = delegate (Order order)
+            {
+                TableRow row = orderGrid.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings()));
+                PopulateRow(row);
+            };
+
+            foreach (var order in ordersList)
+            {
+                if (token.IsCancellationRequested)
+                {
+                    return;
+                }
+                addOrder(order);
+            }
+            orderGrid.RebuildGroups(null);
+            // Live updating stays on during the bulk add and is turned off before sorting.
+            orderGrid.IsLiveUpdating = false;
+            orderGrid.SortRowsAsync(null);
+        }
+
+        /// <summary>
+        /// Cancels any running load before replacing the source, so only one load fills the rows at
+        /// a time.
+        /// </summary>
+        private void ResetCancellationToken()
+        {
+            if (_cancellationTokenSource != null && !_cancellationTokenSource.IsCancellationRequested)
+            {
+                _cancellationTokenSource.Cancel();
+            }
+            _cancellationTokenSource = new CancellationTokenSource();
+
+            // Group expansion is saved before ResetRows so that RebuildGroups can restore it after
+            // reloading.
+            orderGrid.SaveGroupExpansion();
+            orderGrid.IsLiveUpdating = true;
+            orderGrid.ResetRows();
+        }
+
+        protected virtual List<Order> GetOrdersList(bool activeOnly)
+        {
+            return Core2.AppContext.AppSession().AccountData.GetOrderCacheHandler().GetOrders(activeOnly);
+        }
+
+        /// <summary>
+        /// The work runs on a pool thread. PopulateInternal exceptions are logged inside the task,
+        /// so they do not reach this async void method.
+        /// </summary>
+        public async override void populate()
+        {
+            await StartPopulateTask();
+        }
+
+        private Task StartPopulateTask()
+        {
+            return Task.Run(() =>
+            {
+                try
+                {
+                    PopulateInternal();
+                }
+                catch (Exception ex)
+                {
+                    Utils.LogException(ex, "OrdersPanel::Populate");
+                }
+            });
+        }
+
+        private void PopulateInternal()
+        {
+            // Population is skipped until the panel is in the StaticData state and account data
+            // has finished initializing.
+            if (syncObject != PanelState.StaticData)
+            {
+                return;
+            }
+            if (!Core2.AppContext.AppSession().AccountData.IsInitializationCompleted())
+            {
+                return;
+            }
+            if (!FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_SHOW_ORDERS", (Account)null))
+            {
+                // When orders may not be shown, the grid is emptied instead of being left with
+                // stale rows.
+                orderGrid.ResetRows();
+                return;
+            }
+            // skipAfterLinkage is true only while the base populate and reload run, and it is
+            // cleared afterwards.
+            skipAfterLinkage = true;
+            base.populate();
+            LoadOrderItems();
+            orderGrid.SortRowsAsync(null);
+            UpdateButtonStates();
+            skipAfterLinkage = false;
+        }
+
+        public override void AccountLinking_In(List<Account> accounts, ApplicationPanelBase app = null)
+        {
+            // Under account link restriction, linking any number of accounts other than one clears
+            // the filter instead of applying it.
+            if (Core2.FeatureToggles.IsAccountLinkRestricted() && ActionGate.IsEnabled() && accounts.Count != 1)
+            {
+                orderGrid.ApplyFilter(null, false, true);
+                return;
+            }
+            base.AccountLinking_In(accounts, app);
+            List<Condition2> list = BuildAccountFilters(accounts, 16);
+            // A null list clears the filter. An empty list leaves the current filter in place.
+            if (list == null || list.Count > 0)
+            {
+                orderGrid.ApplyFilter(list, false, true);
+            }
+        }
+
+        private void OnOrderDoubleClick(QuickTable table, TableRow row)
+		{
+			// A true value for this localized setting turns double-click modify off.
+			if (Localizer.GetBool("panel.orders.doubleClickAvailability"))
+			{
+				return;
+			}
+			HandleDoubleClickAction();
+		}
+
+		private void HandleDoubleClickAction()
+		{
+			if (Utils.CheckSessionDownloading())
+			{
+				return;
+			}
+			placedFrom = PlacedFrom.DOUBLE_BUTTON;
+			ArrayList arrayList = orderGrid.SelectedRows;
+			if (arrayList.Count > 0)
+			{
+				Order order = ((OrderTableModel)arrayList[0]).CurrentOrder;
+				bool flag = Core2.AppContext.AppSession().AccountData.HasPermission("FUNCTION_TRADING");
+				ValidationResult validationResult = AccountFilterEvaluator.ValidateOrderBook(order, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false);
+				// A validation failure message takes precedence over the missing trading
+				// permission message.
+				if (flag && validationResult.IsAllowed)
+				{
+					OnModifyClick(null, EventArgs.Empty);
+				}
+				else if (!validationResult.IsAllowed)
+				{
+					AdvancedMessageBox.ShowWithFocus(validationResult.GetMessage(), Localizer.GetString("panel.orders.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+				}
+				else
+				{
+					AdvancedMessageBox.ShowWithFocus(Localizer.GetString("panel.orders.CancellingForbidden"), Localizer.GetString("panel.orders.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Returns "" when no row is selected.
+		/// </summary>
+		public virtual string SelectedRowId
+		{
+			get
+			{
+				if (orderGrid != null && orderGrid.SelectedTableRows != null && orderGrid.SelectedTableRows.Count > 0)
+				{
+					return orderGrid.SelectedTableRows[0].Item.ItemId;
+				}
+				return "";
+			}
+		}
+
+		public void OnModifyClick(object event_sender, EventArgs e)
+		{
+			ArrayList arrayList = orderGrid.SelectedRows;
+			if (arrayList != null)
+			{
+				// Callers with no sender use EventArgs.Empty to mark a double click. Any other
+				// args count as a menu action.
+				if (event_sender == null)
+				{
+					placedFrom = ((e == EventArgs.Empty) ? PlacedFrom.DOUBLE_BUTTON : PlacedFrom.MENU);
+				}
+				else
+				{
+					placedFrom = PlacedFrom.ORDER_HISTORY_MODIFY;
+				}
+				if (arrayList.Count > 1)
+				{
+					List<TradeOrder> list = new List<TradeOrder>();
+					for (int i = 0; i < arrayList.Count; i++)
+					{
+						// Only orders that pass validation go into the list. The account check
+						// always reads row 0, not row i. When no order passes, nothing is shown.
+						if (arrayList[i] is OrderTableModel && AccountFilterEvaluator.ValidateOrderBook(((OrderTableModel)arrayList[i]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.IsAccountNull(((OrderTableModel)arrayList[0]).GetCurrentAccount(), null))
+						{
+							list.Add((TradeOrder)((OrderTableModel)arrayList[i]).CurrentOrder);
+						}
+					}
+					if (list.Count > 0)
+					{
+						ClosePositionsForm.ShowCloseAllPositions(true, list, null, null);
+						return;
+					}
+				}
+				else if (arrayList.Count == 1 && arrayList[0] is OrderTableModel && AccountFilterEvaluator.ValidateOrderBook(((OrderTableModel)arrayList[0]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.IsAccountNull(((OrderTableModel)arrayList[0]).GetCurrentAccount(), null))
+				{
+					OrderActions.ModifyOrder(((OrderTableModel)arrayList[0]).CurrentOrder, placedFrom, this);
+					// placedFrom is set to ORDER_HISTORY_CANCEL after a single modify, so a later
+					// action does not reuse this source.
+					placedFrom = PlacedFrom.ORDER_HISTORY_CANCEL;
+				}
+			}
+		}
+
+		public void OnSetSlClick(object event_sender, EventArgs e)
+		{
+			ArrayList arrayList = orderGrid.SelectedRows;
+			// Only the first row's type is checked up front. Later rows of another type are
+			// skipped.
+			if (arrayList.Count > 0 && arrayList[0] is OrderTableModel)
+			{
+				List<Order> list = new List<Order>();
+				for (int i = 0; i < arrayList.Count; i++)
+				{
+					if (arrayList[i] is OrderTableModel)
+					{
+						list.Add(((OrderTableModel)arrayList[i]).CurrentOrder);
+					}
+				}
+				ClosePositionsForm.ShowCloseAllPositions(true, null, GetInstrumentDescriptions(list), null);
+			}
+		}
+
+		public void OnSetTpClick(object event_sender, EventArgs e)
+		{
+			ArrayList arrayList = orderGrid.SelectedRows;
+			if (arrayList.Count > 0 && arrayList[0] is OrderTableModel)
+			{
+				List<Order> list = new List<Order>();
+				for (int i = 0; i < arrayList.Count; i++)
+				{
+					if (arrayList[i] is OrderTableModel)
+					{
+						list.Add(((OrderTableModel)arrayList[i]).CurrentOrder);
+					}
+				}
+				ClosePositionsForm.ShowCloseAllPositions(true, null, null, GetAccounts(list));
+			}
+		}
+	}
+}

@@ -1,0 +1,455 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using AccountSelection;
+using Accounts;
+using App.Panels;
+using OrderEntry2;
+using QuickTableControls;
+using RssManagement;
+
+namespace Positions
+{
+    [Controls2.ScreenName("OrdersPanel")]
+    public partial class OrdersPanel : ApplicationPanelBase
+    {
+        public override List<ActionInfo> GetActions
+        {
+            // In the trading-state app the panel offers no actions.
+            get { return Utils.IsTradingStateApp() ? null : actionList; }
+        }
+
+        protected override void OnConnectToCore()
+        {
+            // Every handler added here is removed in OnDisconnectFromCore with the same delegate,
+            // so the two lists must be kept in step or the panel keeps receiving events after
+            // disconnect.
+            Core2.AppContext.AppSession().AccountData.GetDataCache().AdpriviTecddedHandler(BaseDataCache_AddOrderEvent);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().AddTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().AddStopOrderAddedHandler(HandlePositionAddedStopOrder);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().AddOrderUpdatedHandler(HandleOrderUpdated);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().AddOrderChangedHandler(HandleOrderChanged);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().AddOrderRemovedHandler(BaseDataCache_RemoveOrderEvent);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().AddTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().AddStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
+            Instruments2.ActionGate.SubscribeSessionChanged(ReloadIfVisible);
+            Instruments2.ActionGate.SubscribeSessionTypeChanged(ReloadIfVisible);
+
+            base.OnConnectToCore();
+        }
+
+        protected override void OnDisconnectFromCore()
+        {
+            Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveOrderAddedHandler(BaseDataCache_AddOrderEvent);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveStopOrderAddedHandler(HandlePositionAddedStopOrder);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveOrderUpdatedHandler(HandleOrderUpdated);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveOrderChangedHandler(HandleOrderChanged);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveOrderRemovedHandler(BaseDataCache_RemoveOrderEvent);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
+            Instruments2.ActionGate.UnsubscribeSessionChanged(ReloadIfVisible);
+            Instruments2.ActionGate.UnsubscribeSessionTypeChanged(ReloadIfVisible);
+
+            base.OnDisconnectFromCore();
+        }
+
+        public override void destroy()
+        {
+            // Clearing the owner first stops the order action service from calling back into a
+            // panel that is being torn down.
+            OrderActionService.Instance.Owner = null;
+            if (dropDownMenu != null)
+            {
+                dropDownMenu.DropDownItems.Clear();
+                dropDownMenu.Dispose();
+                dropDownMenu = null;
+            }
+
+            if (orderGrid != null)
+            {
+                // Grid event handlers are detached so the grid no longer holds references to this
+                // panel.
+                orderGrid.ContextMenuItem = null;
+                orderGrid.RowDoubleClicked -= OnOrderDoubleClick;
+                orderGrid.AfterButtonItem -= HandleColumnEdit;
+                orderGrid.MouseDown -= OnGridMouseDown;
+            }
+
+            if (subDropDownMenu != null)
+            {
+                subDropDownMenu.DropDownItems.Clear();
+                subDropDownMenu = null;
+            }
+            if (contextMenu != null)
+            {
+                contextMenu.Closing -= OnToolStripClosing;
+                contextMenu.Opening -= OnToolStripOpening;
+                // Each menu item's handlers are removed one by one because items added by the
+                // context menu are not ToolStripMenuItem in every case; those are skipped.
+                for (int i = 0; i < contextMenu.Items.Count; i++)
+                {
+                    ToolStripMenuItem tsmi = contextMenu.Items[i] as ToolStripMenuItem;
+                    if (tsmi != null)
+                    {
+                        tsmi.CheckedChanged -= OnMenuItemCheckedChanged;
+                        tsmi.MouseDown -= OnMenuItemMouseDown;
+                        tsmi = null;
+                    }
+                }
+                contextMenu = null;
+            }
+            base.destroy();
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            if (orderGrid != null)
+            {
+                foreach (TableRow row in orderGrid.Rows)
+                {
+                    // Column 46 holds the remove icon, and its bitmaps are theme-specific, so
+                    // every existing row is given the new images before the grid repaints; new
+                    // rows get them from PopulateRow.
+                    row.Cells[46, true].Style.BackgroundImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                    row.Cells[46, true].Style.BackgroundImageHover = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                }
+                orderGrid.ThemeChanged();
+                orderGrid.RequestRepaint();
+            }
+            toolBarPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+        }
+
+        private void RefreshOrderItem(Instruments2.Order order)
+        {
+            TableRow rw = orderGrid.FindRow(OrderTableModel.GetOrderId(order));
+            if (rw != null)
+            {
+                OrderTableModel item = rw.Item as OrderTableModel;
+                if (item != null)
+                    rw.updateItem(item);
+            }
+        }
+
+        protected void HandlePositionRemovedStopOrder(Core2.DataCache sender, Instruments2.IPosition position)
+        {
+            if (orderGrid == null)
+                return;
+            // Position events carry the position, so only a present stop or take order is
+            // forwarded, with a null sender, to the plain order handlers.
+            if (position.GetStopOrder() != null)
+                BaseDataCache_RemoveOrderEvent(null, position.GetStopOrder());
+        }
+
+        protected void HandlePositionRemovedTakeOrder(Core2.DataCache sender, Instruments2.IPosition position)
+        {
+            if (orderGrid == null)
+                return;
+            if (position.GetTakeOrder() != null)
+                BaseDataCache_RemoveOrderEvent(null, position.GetTakeOrder());
+        }
+
+        protected void HandlePositionAddedStopOrder(Core2.DataCache sender, Instruments2.IPosition position)
+        {
+            if (orderGrid == null)
+                return;
+            if (position.GetStopOrder() != null)
+                BaseDataCache_AddOrderEvent(null, position.GetStopOrder());
+        }
+
+        protected void HandleOrderUpdated(Core2.DataCache sender, Instruments2.Order order)
+        {
+            if (orderGrid == null)
+                return;
+            // The row is refreshed first, then the add path runs, which also creates the row if an
+            // update arrives for an order not yet in the grid.
+            RefreshOrderItem(order);
+            BaseDataCache_AddOrderEvent(null, order);
+        }
+
+        protected void HandlePositionAddedTakeOrder(Core2.DataCache sender, Instruments2.IPosition position)
+        {
+            if (orderGrid == null)
+                return;
+            if (position.GetTakeOrder() != null)
+                BaseDataCache_AddOrderEvent(null, position.GetTakeOrder());
+        }
+
+        protected void HandleOrderChanged(Core2.DataCache sender, Instruments2.Order order)
+        {
+            if (orderGrid == null)
+                return;
+            RefreshOrderItem(order);
+        }
+
+        protected virtual void BaseDataCache_RemoveOrderEvent(Core2.DataCache sender, Instruments2.Order order)
+        {
+            if (orderGrid == null)
+                return;
+            string orderId = OrderTableModel.GetOrderId(order);
+            // A missing row is only logged; RemoveRow still runs with the same id.
+            if (orderGrid.FindRow(orderId) == null)
+                Utils.TraceError("Can't remove order " + orderId + " becouse item isn't exist");
+            orderGrid.RemoveRow(orderId);
+        }
+
+        protected virtual void BaseDataCache_AddOrderEvent(Core2.DataCache sender, Instruments2.Order order)
+        {
+            if (orderGrid == null)
+                return;
+            Instruments2.ActionGate actionGate = FeatureToggles.FeatureFlags.GetActionGate();
+
+            // Orders whose state flags the action gate blocks are never added, but an existing row
+            // for such an order is neither updated nor removed here.
+            if (actionGate != null && actionGate.IsBlocked(((Instruments2.IOrderData)order).GetStateFlags(), false))
+                return;
+
+            TableRow rw = orderGrid.FindRow(OrderTableModel.GetOrderId(order));
+            // A new row returns straight after PopulateRow, so only an existing row reaches the
+            // PopulateRow call at the end; no row is populated twice.
+            if (rw == null)
+            {
+                rw = orderGrid.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings()));
+                PopulateRow(rw);
+                return;
+            }
+            else
+            {
+                GridItem orderItem = rw.Item;
+                if (orderItem is OrderTableModel)
+                {
+                    OrderTableModel item = (OrderTableModel)orderItem;
+                    // Replacing CurrentOrder only when the reference differs keeps the model
+                    // pointing at the instance from the latest event, and the ReadOnlyCondition
+                    // lambdas read it.
+                    if (object.ReferenceEquals(item.CurrentOrder, order) == false)
+                        item.CurrentOrder = order;
+                    rw.updateItem(orderItem);
+                }
+            }
+            PopulateRow(rw);
+        }
+
+        private void ReloadIfVisible()
+        {
+            // Session events are ignored while the panel is not docked in the host, which avoids
+            // rebuilding a grid nobody sees.
+            if (!Application2.DockManager.Host.Panels.Contains(this))
+                return;
+
+            // Rows are cleared before populate so orders from the previous session do not remain.
+            if (orderGrid != null)
+                orderGrid.ResetRows();
+            populate();
+        }
+
+        private void PopulateRow(TableRow row)
+        {
+            try
+            {
+                if (orderGrid == null || row == null)
+                    return;
+                OrderTableModel item = row.Item as OrderTableModel;
+                if (item == null)
+                    return;
+
+                // The switch keys on the column index, so the cases must match the column order
+                // produced by BindTable in the constructor; reordering columns there changes which
+                // cells get these rules.
+                for (int i = 0; i < orderGrid.tableColumns.Count; i++)
+                {
+                    CellStyle cp = null;
+                    switch (i)
+                    {
+                        case 0:
+                            UpdateInstrumentColumn(item);
+                            break;
+                        case 52:
+                            UpdateSecondaryColumn(item);
+                            break;
+                        case 5:
+                            cp = new CellStyle { Justify = 174, Wrap = false };
+                            if (item.CurrentOrder.IsStopOrder())
+                                row.Cells[i, true].ReadOnlyCondition = () => true;
+                            else
+                                row.Cells[i, true].ReadOnlyCondition = () => ((Instruments2.IOrderData)item.CurrentOrder).IsActivatedLimit;
+                            break;
+                        case 6:
+                            cp = new CellStyle { Justify = 174, Wrap = false };
+                            if (item.CurrentOrder.OrderType() == 10031 || item.CurrentOrder.OrderType() == 10034 || item.CurrentOrder.OrderType() == 10073)
+                                row.Cells[i, true].ReadOnlyCondition = () => true;
+                            else
+                                row.Cells[i, true].ReadOnlyCondition = () => !CanEditOrder(item, false);
+                            break;
+                        case 7:
+                            cp = new CellStyle { Justify = 174, Wrap = false };
+                            // This test runs once per PopulateRow, so an order that becomes an
+                            // activated limit later only turns read-only after the next add or
+                            // update event repopulates the row.
+                            if (Instruments2.OrderExecutionHelper.IsReadOnlyStopOrder(item.CurrentOrder.OrderType()) || item.CurrentOrder.OrderType() == 10031 || ((Instruments2.IOrderData)item.CurrentOrder).IsActivatedLimit)
+                                row.Cells[i, true].ReadOnlyCondition = () => true;
+                            else
+                                row.Cells[i, true].ReadOnlyCondition = () => !CanEditOrder(item, true);
+                            break;
+                        case 21:
+                        case 22:
+                            cp = new CellStyle();
+                            cp.Justify = 174;
+                            cp.Wrap = false;
+                            break;
+                        case 41:
+                        case 43:
+                        case 49:
+                        case 50:
+                            cp = new CellStyle();
+                            cp.Justify = 174;
+                            cp.Wrap = false;
+                            row.Cells[i, true].ReadOnlyCondition = () => !IsOrderActive(item);
+                            break;
+                        case 42:
+                        case 44:
+                            cp = new CellStyle();
+                            cp.Justify = 174;
+                            cp.Wrap = false;
+                            row.Cells[i, true].ReadOnlyCondition = () => !IsOrderEnabled(item);
+                            break;
+                        case 46:
+                            cp = new CellStyle();
+                            cp.Justify = 174;
+                            cp.BackgroundImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                            cp.BackgroundImageHover = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                            row.Cells[i, true].ReadOnlyCondition = () => !IsOrderActive(item);
+                            break;
+                    }
+                    // A cell that already had a style but gets none in this pass has its style
+                    // reset to null, so stale formatting from an earlier PopulateRow does not
+                    // linger.
+                    if (cp != null || row.Cells[i, true].Style != null)
+                    {
+                        row.Cells[i, true].Style = cp;
+                        // Columns 6 for order types 10034 and 10073, and column 7 for read-only
+                        // stop types, stay enabled even though their ReadOnlyCondition returns
+                        // true, so they render as normal cells rather than greyed ones.
+                        if ((i == 6 && (item.CurrentOrder.OrderType() == 10034 || item.CurrentOrder.OrderType() == 10073)) ||
+                            (i == 7 && Instruments2.OrderExecutionHelper.IsReadOnlyStopOrder(item.CurrentOrder.OrderType())))
+                            row.Cells[i, true].IsEnabled = true;
+                        else
+                            row.Cells[i, true].IsEnabled = !IsOrderEnabled(item) || cp == null;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Utils.TraceError(e);
+            }
+        }
+
+        private bool CanEditOrder(OrderTableModel item, bool checkSl)
+        {
+            if (Core2.AccountFilterEvaluator.HasSetPriceFlag(((Instruments2.IOrderData)item.CurrentOrder).GetActionFlags(), ((Instruments2.IOrderData)item.CurrentOrder).GetStateFlags()))
+            {
+                if (item.CurrentOrder.NewLimitPrice() != null)
+                    return false;
+            }
+            else
+            {
+                if (item.CurrentOrder.IsStopOrder())
+                    return false;
+
+                if (checkSl ? !Utils.HasSetSlFlag(((Instruments2.IOrderData)item.CurrentOrder).GetActionFlags(), ((Instruments2.IOrderData)item.CurrentOrder).GetStateFlags()) :
+                              !Utils.HasSetTpFlag(((Instruments2.IOrderData)item.CurrentOrder).GetActionFlags(), ((Instruments2.IOrderData)item.CurrentOrder).GetStateFlags()))
+                    return false;
+            }
+            return IsOrderEnabled(item);
+        }
+        private bool IsOrderActive(OrderTableModel item)
+        {
+            // An order counts as active only if it is present and the refresh check allows it.
+            return item.CurrentOrder != null && Core2.AccountFilterEvaluator.CheckRefresh(item.CurrentOrder, false, false, false).Enabled;
+        }
+        private static bool IsOrderEnabled(OrderTableModel item)
+        {
+            // An order counts as enabled only if it is present and the update check allows it.
+            return item.CurrentOrder != null && Core2.AccountFilterEvaluator.CheckUpdate(item.CurrentOrder).Enabled;
+        }
+        public override string ToString()
+        {
+            return "ORDERSPANEL";
+        }
+
+        public OrdersPanel(Core2.AppContext panel) : base(panel)
+        {
+            toolBarButton1 = new AdvancedButton { IsTradingButton = true };
+            toolBarButton2 = new AdvancedButton { IsTradingButton = true };
+            toolBarButton3 = new AdvancedButton { IsTradingButton = true };
+            toolBarButton4 = new AdvancedButton { IsTradingButton = true };
+            toolBarButton5 = new AdvancedButton { IsTradingButton = true };
+            toolBarButton6 = new AdvancedButton { IsTradingButton = true };
+            toolBarButton7 = new AdvancedButton { IsTradingButton = true };
+            toolBarButton8 = new AdvancedButton { IsTradingButton = true };
+            toolBarButton9 = new AdvancedButton { IsTradingButton = true };
+            toolBarButton10 = new AdvancedButton { IsTradingButton = true };
+            toolBarButton11 = new AdvancedButton { IsTradingButton = true };
+            menuItem1 = new ToolStripMenuItem();
+            menuItem2 = new ToolStripMenuItem();
+            menuItem3 = new ToolStripMenuItem();
+            menuItem4 = new ToolStripMenuItem();
+            menuItem5 = new ToolStripMenuItem();
+            menuItem6 = new ToolStripMenuItem();
+            menuItem7 = new ToolStripMenuItem();
+            menuItem8 = new ToolStripMenuItem();
+            menuItem9 = new ToolStripMenuItem();
+            menuItem10 = new ToolStripMenuItem();
+            menuItem11 = new ToolStripMenuItem();
+            toolBarPanel = new Panel();
+            contextMenu = new Charting.ChartActionToolStrip();
+            orderSource = new ButtonPanel();
+            placedFrom = PlacedFrom.OrdersPanel;
+            isTradingPanel = true;
+            panelMode = ApplicationPanelBase.PanelViewMode.Table;
+            orderGrid = new QuickTable();
+            // The grid is bound using a model with no order, which only sets up the columns; rows
+            // are created later per order.
+            orderGrid.BindTable(CreateOrderItem(panel.AccountData, null, FeatureToggles.CurrentSessionSettings()), this);
+            orderGrid.tableColumns[4].Renderer = new ColumnRenderer();
+            isGridReady = true;
+            isLayoutReady = true;
+            // The stored flag means hide when false, so it is inverted here and then ANDed in
+            // ShowToolBar.
+            hideToolBarSetting = !Resources.Localizer.GetFlag("panel.orders.menu.ShowToolbar");
+            jbInit();
+            UpdatePanelName();
+            SetUpSearchControl(null, toolBarPanel, false);
+            // Setting the property rather than the field also hides toolBarPanel and detaches the
+            // search control.
+            ShowToolBar = false;
+        }
+
+        public virtual OrderTableModel CreateOrderItem(Core2.ApplicationHost multiCache, Instruments2.Order order, Core2.SessionSettings sessionSettings)
+        {
+            return new OrderTableModel(multiCache, order, sessionSettings);
+        }
+
+        public override string PanelHeader
+        {
+            get { return Resources.Localizer.GetString("panel.orders"); }
+        }
+
+        public override bool ShowToolBar
+        {
+            get { return base.ShowToolBar; }
+            set
+            {
+                // The toolbar is shown only when both the caller asks for it and the localized
+                // ShowToolbar flag is on; the search control is attached to the toolbar only while
+                // it is visible.
+                toolBarPanel.Visible = base.ShowToolBar = value && hideToolBarSetting;
+                SetUpSearchControl(null, ShowToolBar ? toolBarPanel : null, false);
+            }
+        }
+    }
+}

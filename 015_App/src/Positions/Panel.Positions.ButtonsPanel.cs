@@ -1,0 +1,253 @@
+using Accounts;
+using App.Panels;
+using com.TalnoNor.Trading.util;
+using Controls2;
+using Instruments2;
+using QuickTableControls;
+using Resources;
+using System.Collections;
+using System.Windows.Forms;
+using TradeControlsBase;
+using TradeGraphics;
+
+namespace Positions
+{
+    [ScreenName("PositionsPanel")]
+    public partial class PositionsPanel : ApplicationPanelBase
+    {
+        public override ArrayList Properties
+        {
+            get
+            {
+                // Each entry's name is the key callBack looks up on restore; renaming one here
+                // without renaming it there drops that setting.
+                var list = base.Properties;
+                list.Add(new PropertyItem("panel.positions.properties.DisplayTrades", ShowZeroPositions, 4, "property.appearance")
+                {
+                    localizationId = 1
+
+                });
+                // The button toggles are stored under "property.hidden", so they are saved and
+                // restored with the panel but grouped apart from the visible appearance settings.
+                list.Add(new PropertyItem("CloseAllButtonMI", closeAllButtonMI.Checked, 4, "property.hidden"));
+                list.Add(new PropertyItem("CLXAllButtonMI", closeCLXAllButtonMI.Checked, 4, "property.hidden"));
+                list.Add(new PropertyItem("ReverseAllButtonMI", reverseAllButtonMI.Checked, 4, "property.hidden"));
+                list.Add(new PropertyItem("CloseNegativeButtonMI", closeNegativeButtonMI.Checked, 4, "property.hidden"));
+                list.Add(new PropertyItem("ClosePositiveButtonMI", closePositiveButtonMI.Checked, 4, "property.hidden"));
+                list.Add(new PropertyItem("CloseLongButtonMI", closeLongButtonMI.Checked, 4, "property.hidden"));
+                list.Add(new PropertyItem("CloseShortButtonMI", closeShortButtonMI.Checked, 4, "property.hidden"));
+                list.Add(new PropertyItem("CloseForInstrumentButtonMI", closeForInstrumentButtonMI.Checked, 4, "property.hidden"));
+                list.Add(new PropertyItem("CloseSelectedButtonMI", closeSelectedButtonMI.Checked, 4, "property.hidden"));
+                list.Add(new PropertyItem("ReverseForInstrumentButtonMI", reverseForInstrumentButtonMI.Checked, 4, "property.hidden"));
+                list.Add(new PropertyItem("ReverseSelectedButtonMI", reverseSelectedButtonMI.Checked, 4, "property.hidden"));
+                list.Add(new PropertyItem("CLXForInstrumentButtonMI", closeCLXForInstrumentButtonMI.Checked, 4, "property.hidden"));
+                list.Add(new PropertyItem("BreakevenButtonMI", breakevenButtonMI.Checked, 4, "property.hidden"));
+                return list;
+            }
+            set => base.Properties = value;
+        }
+
+        /// <summary>
+        /// Restores settings from the list. A key that is absent leaves that toggle unchanged, so
+        /// older saved lists still load.
+        /// </summary>
+        public override void callBack(ArrayList properties)
+        {
+            // One try covers every key, so the first value that is not a bool ends the restore
+            // there. Keys after it keep their current state, and the base call still runs.
+            try
+            {
+                PropertyItem property = PropertyItem.find(properties, "panel.positions.properties.DisplayTrades");
+                if (property != null)
+                {
+                    ShowZeroPositions = (bool)property.GetValue();
+                }
+                property = PropertyItem.find(properties, "CloseAllButtonMI");
+                if (property != null)
+                {
+                    closeAllButtonMI.Checked = (bool)property.GetValue();
+                }
+                property = PropertyItem.find(properties, "CLXAllButtonMI");
+                if (property != null)
+                {
+                    closeCLXAllButtonMI.Checked = (bool)property.GetValue();
+                }
+                property = PropertyItem.find(properties, "ReverseAllButtonMI");
+                if (property != null)
+                {
+                    reverseAllButtonMI.Checked = (bool)property.GetValue();
+                }
+                property = PropertyItem.find(properties, "CloseNegativeButtonMI");
+                if (property != null)
+                {
+                    closeNegativeButtonMI.Checked = (bool)property.GetValue();
+                }
+                property = PropertyItem.find(properties, "ClosePositiveButtonMI");
+                if (property != null)
+                {
+                    closePositiveButtonMI.Checked = (bool)property.GetValue();
+                }
+                property = PropertyItem.find(properties, "CloseLongButtonMI");
+                if (property != null)
+                {
+                    closeLongButtonMI.Checked = (bool)property.GetValue();
+                }
+                property = PropertyItem.find(properties, "CloseShortButtonMI");
+                if (property != null)
+                {
+                    closeShortButtonMI.Checked = (bool)property.GetValue();
+                }
+                property = PropertyItem.find(properties, "CloseForInstrumentButtonMI");
+                if (property != null)
+                {
+                    closeForInstrumentButtonMI.Checked = (bool)property.GetValue();
+                }
+                property = PropertyItem.find(properties, "CloseSelectedButtonMI");
+                if (property != null)
+                {
+                    closeSelectedButtonMI.Checked = (bool)property.GetValue();
+                }
+                property = PropertyItem.find(properties, "ReverseForInstrumentButtonMI");
+                if (property != null)
+                {
+                    reverseForInstrumentButtonMI.Checked = (bool)property.GetValue();
+                }
+                property = PropertyItem.find(properties, "ReverseSelectedButtonMI");
+                if (property != null)
+                {
+                    reverseSelectedButtonMI.Checked = (bool)property.GetValue();
+                }
+                property = PropertyItem.find(properties, "CLXForInstrumentButtonMI");
+                if (property != null)
+                {
+                    closeCLXForInstrumentButtonMI.Checked = (bool)property.GetValue();
+                }
+                property = PropertyItem.find(properties, "BreakevenButtonMI");
+                if (property != null)
+                {
+                    breakevenButtonMI.Checked = (bool)property.GetValue();
+                }
+            }
+            catch { }
+            // The base call comes after the panel's own keys, whether or not that block threw.
+            base.callBack(properties);
+        }
+
+        /// <summary>
+        /// This reuses the base color list and only relabels the "parentRowColors" entry. If the
+        /// base list lacks it, nothing changes.
+        /// </summary>
+        public override ArrayList ColorProperties
+        {
+            get
+            {
+                var list = base.ColorProperties;
+                PropertyItem property = PropertyItem.find(list, "parentRowColors");
+                if (property != null)
+                {
+                    property.SetDisplayName(Localizer.GetString("panel.positions.properties.highlightSuperposition"));
+                }
+                return list;
+            }
+        }
+
+        /// <summary>
+        /// Re-runs on every language change. Menu items, toolbar buttons and tooltips read the same
+        /// keys, so a label change needs only the resource entry.
+        /// </summary>
+        public override void Localize()
+        {
+            // The menu items keep no tooltip, so only their Text is set here.
+            breakevenButtonMI.Text = Localizer.GetString("panels.positions.buttons.breakeven");
+            closeAllButtonMI.Text = Localizer.GetString("panels.positions.buttons.closeAll");
+            closeCLXAllButtonMI.Text = Localizer.GetString("panels.positions.buttons.clxAll");
+            reverseAllButtonMI.Text = Localizer.GetString("panels.positions.buttons.reverseAll");
+            closeNegativeButtonMI.Text = Localizer.GetString("panels.positions.buttons.closeNegative");
+            closePositiveButtonMI.Text = Localizer.GetString("panels.positions.buttons.closePositive");
+            closeLongButtonMI.Text = Localizer.GetString("panels.positions.buttons.closeLong");
+            closeShortButtonMI.Text = Localizer.GetString("panels.positions.buttons.closeShort");
+            closeForInstrumentButtonMI.Text = Localizer.GetString("panels.positions.buttons.closeForInstrument");
+            closeSelectedButtonMI.Text = Localizer.GetString("panels.positions.buttons.closeSelected");
+            reverseForInstrumentButtonMI.Text = Localizer.GetString("panels.positions.buttons.reverseForInstrument");
+            reverseSelectedButtonMI.Text = Localizer.GetString("panels.positions.buttons.reverseSelected");
+            closeCLXForInstrumentButtonMI.Text = Localizer.GetString("panels.positions.buttons.clxForInstrument");
+
+            ((Control)cb_breakeven).Text = Localizer.GetString("panels.positions.buttons.breakeven");
+            ((Control)cb_closeAll).Text = Localizer.GetString("panels.positions.buttons.closeAll");
+            ((Control)cb_closeCLXAll).Text = Localizer.GetString("panels.positions.buttons.clxAll");
+            ((Control)cb_reverseAll).Text = Localizer.GetString("panels.positions.buttons.reverseAll");
+            ((Control)cb_closeNegative).Text = Localizer.GetString("panels.positions.buttons.closeNegative");
+            ((Control)cb_closePositive).Text = Localizer.GetString("panels.positions.buttons.closePositive");
+            ((Control)cb_closeLong).Text = Localizer.GetString("panels.positions.buttons.closeLong");
+            ((Control)cb_closeShort).Text = Localizer.GetString("panels.positions.buttons.closeShort");
+            ((Control)cb_closeForInstrument).Text = Localizer.GetString("panels.positions.buttons.closeForInstrument");
+            ((Control)cb_closeSelected).Text = Localizer.GetString("panels.positions.buttons.closeSelected");
+            ((Control)cb_reverseForInstrument).Text = Localizer.GetString("panels.positions.buttons.reverseForInstrument");
+            ((Control)cb_reverseSelected).Text = Localizer.GetString("panels.positions.buttons.reverseSelected");
+            ((Control)cb_closeCLXForInstrument).Text = Localizer.GetString("panels.positions.buttons.clxForInstrument");
+
+            cb_breakeven.Tooltip = Localizer.GetString("panels.positions.buttons.breakeven.tooltip");
+            cb_closeAll.Tooltip = Localizer.GetString("panels.positions.buttons.closeAll.tooltip");
+            cb_closeCLXAll.Tooltip = Localizer.GetString("panels.positions.buttons.clxAll.tooltip");
+            cb_reverseAll.Tooltip = Localizer.GetString("panels.positions.buttons.reverseAll.tooltip");
+            cb_closeNegative.Tooltip = Localizer.GetString("panels.positions.buttons.closeNegative.tooltip");
+            cb_closePositive.Tooltip = Localizer.GetString("panels.positions.buttons.closePositive.tooltip");
+            cb_closeLong.Tooltip = Localizer.GetString("panels.positions.buttons.closeLong.tooltip");
+            cb_closeShort.Tooltip = Localizer.GetString("panels.positions.buttons.closeShort.tooltip");
+            cb_closeForInstrument.Tooltip = Localizer.GetString("panels.positions.buttons.closeForInstrument.tooltip");
+            cb_closeSelected.Tooltip = Localizer.GetString("panels.positions.buttons.closeSelected.tooltip");
+            cb_reverseForInstrument.Tooltip = Localizer.GetString("panels.positions.buttons.reverseForInstrument.tooltip");
+            cb_reverseSelected.Tooltip = Localizer.GetString("panels.positions.buttons.reverseSelected.tooltip");
+            cb_closeCLXForInstrument.Tooltip = Localizer.GetString("panels.positions.buttons.clxForInstrument.tooltip");
+
+            ((Control)helpLabelButtonsPanel).Text = Localizer.GetString("panels.positions.ButtonsPanel.helpLabel");
+
+            // The table may not exist yet when Localize runs during setup. In that case only the
+            // buttons are translated, and rows are filled later.
+            if (quickTable != null)
+            {
+                // Selection is cleared before the row text is rewritten.
+                quickTable.deselectAll();
+                // Column 0 holds the label for the total row, which also comes from the resources.
+                quickTable.tableColumns[0].LastPriceText = Localizer.GetString("panels.positions.quickTable.totalText");
+                // A failure while walking the rows stops the refresh for the rows after it. The
+                // base Localize still runs afterward.
+                try
+                {
+                    foreach (TableRow liveTableItem in quickTable.allItems)
+                    {
+                        // Rows whose UserData is not a PositionRow are skipped, so only position
+                        // rows get their profit text rebuilt.
+                        if (liveTableItem.UserData is PositionRow pti)
+                        {
+                            ApplyItemText(pti);
+                        }
+                    }
+                }
+                catch { }
+            }
+            // The base runs last, after this panel's own labels are set.
+            base.Localize();
+        }
+
+        /// <summary>
+        /// Rewrites the first cell of a row with the position's total profit, formatted as an
+        /// amount. Re-formatting on a language change lets the amount's text follow the new
+        /// language.
+        /// </summary>
+        private static void ApplyItemText(PositionRow positionItem)
+        {
+            var item = positionItem?.tableItem;
+
+            // A row that is null or not yet bound to a table item is skipped without error.
+            if (item is null)
+            {
+                return;
+            }
+
+            // A null Position yields a null profit, which is passed to getAmountValue as is. A
+            // Position that is not a PositionInfo throws, and that ends the loop in Localize.
+            item.Cell[0, true].text = Utils.getAmountValue(((PositionInfo)positionItem.Position)?.GetTotalProfit());
+        }
+    }
+}

@@ -1,0 +1,533 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Accounts;
+using App.MutualClosing;
+using App.Panels;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.cache.Positions;
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.util;
+using DateSelector;
+using Instruments2;
+using OrderEntry2;
+using Screens;
+
+namespace Positions
+{
+	[ScreenName("PositionsPanel")]
+	public partial class PositionsPanel : ApplicationPanelBase
+	{
+		private string BuildCloseMenuText(int positionsCount, bool isFIFO, PositionRow position)
+		{
+			// Zero selected rows also take this branch and show a count of 0.
+			if (positionsCount != 1)
+			{
+				return Localizer.GetString("panel.positions.menu.CloseSelected") + " " + Localizer.GetString("panel.positions.menu.SelectedPositions") + " [" + positionsCount + "]";
+			}
+			// The account suffix is built before the FIFO check but is used only in the
+			// market-close text.
+			string text = this.BuildInAccountSuffix(position);
+			if (isFIFO)
+			{
+				return Localizer.GetString("panel.positions.menu.CloseFifo", new string[]
+				{
+					((TradePosition)position.Position).GetQuantity().ToString(),
+					((TradePosition)position.Position).GetInstrument().DisplayName
+				}, null);
+			}
+			return string.Format(Localizer.GetString("panel.positions.menu.CloseByMkt"), ((TradePosition)position.Position).GetOrderType()) + text;
+		}
+
+		private string BuildCloseByOeText(PositionRow position)
+		{
+			return string.Format(Localizer.GetString("panel.positions.menu.CloseByOE"), ((TradePosition)position.Position).GetOrderType()) + this.BuildInAccountSuffix(position);
+		}
+
+		private string BuildInAccountSuffix(PositionRow position)
+		{
+			if (AppContext.AppSession().FeatureFlags.IsSingleAccount())
+			{
+				return string.Empty;
+			}
+			return " " + Localizer.GetString("panel.positions.menu.InAccount") + " " + ((TradePosition)position.Position).GetAccount()?.ToString();
+		}
+
+		public AccountCheckResult ValidateSelection()
+		{
+			AccountCheckResult result = AccountFilterEvaluator.CheckPositions(this.GetSelectedPositions().ToArray());
+			bool flag = false;
+			ArrayList selectedRows = PositionStore.SelectedRows;
+			if (selectedRows != null)
+			{
+				foreach (PositionRow row in selectedRows)
+				{
+					// An existing stop-loss or take-profit only counts when the account check
+					// itself already allowed the selection, so the override cannot turn a refusal
+					// into an allowance.
+					if (row.Position != null && (row.Position.GetStopLossOrder() != null || row.Position.GetTakeProfitOrder() != null) && result.IsAllowed)
+					{
+						flag = true;
+						break;
+					}
+				}
+			}
+			// The replacement result carries only IsAllowed, so any message or reason held by the
+			// original check result is not returned.
+			if (flag)
+			{
+				return new AccountCheckResult
+				{
+					IsAllowed = true
+				};
+			}
+			return result;
+		}
+
+		public void OnRefreshRequested(object event_sender, EventArgs e)
+		{
+			this.ClosePositions(true);
+		}
+
+		public void OnCloseSelectedPositions(object sender, EventArgs e)
+		{
+			ArrayList arrayList = PositionStore.SelectedRows;
+			bool flag = false;
+			// Any failure while reading the instrument is swallowed and the batch is treated as
+			// not FIFO.
+			try
+			{
+				// Only the first selected row decides the FIFO case; when it is FIFO the whole
+				// batch is skipped.
+				if (arrayList.Count > 0)
+				{
+					flag = (((PositionRow)arrayList[0]).GetCurrentInstrument().TradingPositionType == TradingPositionType.FIFO);
+				}
+			}
+			catch
+			{
+			}
+			if (flag || !AppContext.AppSession().FeatureFlags.HasFunction("FUNCTION_TRADING") || !FeatureToggles.FeatureFlags.HasFunction("FUNCTION_POSITIONSADMIN"))
+			{
+				return;
+			}
+			// A null sender marks a call from the stop-loss/take-profit popup rather than the
+			// context menu.
+			PlacedFrom placedFrom = (sender == null) ? PlacedFrom.SlTp_Popup_Positions_panel : PlacedFrom.Position_panel_cm;
+			foreach (object item in arrayList)
+			{
+				PositionsAdminForm.Open(((PositionRow)item).Position, placedFrom);
+			}
+		}
+
+		public override List<Account> GetLinkingAccount()
+		{
+			return this.GetAccount()?.ToList<Account>();
+		}
+
+		public override TradeInstrument GetLinkingSymbol()
+		{
+			return this.getInstrument();
+		}
+
+		public override TradeInstrument getInstrument()
+		{
+			ArrayList arrayList = PositionStore.SelectedRows;
+			// The linked symbol and account come from the first selected row only.
+			if (arrayList.Count > 0)
+			{
+				return ((TradePosition)((PositionRow)arrayList[0]).Position).GetInstrument();
+			}
+			return null;
+		}
+
+		public override Account GetAccount()
+		{
+			ArrayList arrayList = PositionStore.SelectedRows;
+			if (arrayList.Count > 0)
+			{
+				return ((TradePosition)((PositionRow)arrayList[0]).Position).GetAccount();
+			}
+			return null;
+		}
+
+		public override void AccountLinking_In(List<Account> accounts, ApplicationPanelBase app = null)
+		{
+			// With single-account linking active, anything other than exactly one account clears
+			// the account filter instead of applying a partial one.
+			if (FeatureToggles.IsSingleAccountLinking() && ActionGate.IsActive() && accounts.Count != 1)
+			{
+				PositionStore.ApplyAccountFilters(null, false, true);
+				return;
+			}
+			base.AccountLinking_In(accounts, app);
+			List<Condition2> list = this.BuildAccountFilters(accounts, 1);
+			// An empty filter list is not applied, which leaves the previous filter in place; a
+			// null list is applied and clears it.
+			if (list == null || list.Count > 0)
+			{
+				PositionStore.ApplyAccountFilters(list, false, true);
+			}
+			this.IsInitialLoad = true;
+		}
+
+		public void OnGridMouseDown(object sender, MouseEventArgs e)
+		{
+			try
+			{
+				if (PositionStore == null)
+				{
+					return;
+				}
+				PositionStore.HitTest(e.Location);
+			}
+			catch (Exception ex)
+			{
+				Utils.LogException(ex);
+			}
+		}
+
+		private void CaptureSelectedInstrument()
+		{
+			if (PositionStore.SelectedRows.Count > 0)
+			{
+				PositionRow row = (PositionRow)PositionStore.SelectedRows[0];
+				this.currentInstrument = ((TradePosition)row.Position).GetInstrument();
+				this.savedInstrument = true;
+			}
+		}
+
+		private bool TryValidateSingleSelection(out string message, bool checkPrice = false)
+		{
+			message = null;
+			// The checks run in a fixed order and the first failing one supplies the message, so
+			// only one reason is reported.
+			if (PositionStore.SelectedRows == null || PositionStore.SelectedRows.Count == 0)
+			{
+				message = ValidationResult.Create("No positions selected").GetMessage();
+				return false;
+			}
+			if (PositionStore.SelectedRows.Count > 1)
+			{
+				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_SelectedFew).GetMessage();
+				return false;
+			}
+			PositionRow row = (PositionRow)PositionStore.SelectedRows[0];
+			if (!Utils.SupportsOrderTypes(((TradePosition)row.Position).GetInstrument(), new int[]
+			{
+				10073,
+				10030
+			}))
+			{
+				message = Localizer.GetString("panel.positions.breakeven.routeOrderType");
+				return false;
+			}
+			// Break-even moves the existing stop-loss, so a position without one cannot proceed to
+			// the modification check below.
+			if (row.Position.GetStopLossOrder() == null)
+			{
+				message = Localizer.GetString("panel.positions.breakeven.slOrderIsNotExists");
+				return false;
+			}
+			ValidationResult showMessage = AccountFilterEvaluator.CheckOrderModification(row.Position.GetStopLossOrder());
+			if (!showMessage.IsAllowed)
+			{
+				message = showMessage.GetMessage();
+				return false;
+			}
+			// The price check runs only when the caller asks for it.
+			if (checkPrice && !Utils.CanModifySlPrice(row.Position))
+			{
+				message = Localizer.GetString("breakeven.slModificationPriceWarning");
+				return false;
+			}
+			OptionExerciseStatus? num = row.Position.GetOptionExerciseStatus();
+			OptionExerciseStatus optionExerciseStatus = OptionExerciseStatus.none;
+			// Only a status explicitly equal to none is rejected; a null status passes, because
+			// both the value and HasValue must match.
+			if (num.GetValueOrDefault() == optionExerciseStatus && num != null)
+			{
+				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_OPT_EXPIRE).GetMessage();
+				return false;
+			}
+			if (((TradePosition)row.Position).ProductType == ProductType.WARRANTS)
+			{
+				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_WARR_OR_CFD).GetMessage();
+				return false;
+			}
+			return true;
+		}
+
+		public void OnModifyClick(object sender, EventArgs e)
+		{
+			// Both arguments null marks a call from the stop-loss/take-profit popup; any other
+			// call counts as the context menu.
+			PlacedFrom placed_from = (sender == null && e == null) ? PlacedFrom.SlTp_Popup_Positions_panel : PlacedFrom.Position_panel_cm;
+			bool isByGroup = sender == this.byGroupMenuItem;
+			bool isProductTypeQty = sender == this.productTypeQtyMenuItem;
+			this.ModifyPositions(false, false, isProductTypeQty, isByGroup, false, 0.0, placed_from, null);
+		}
+
+		public static bool CanClosePosition(IPosition p)
+		{
+			return !AppContext.AppSession().FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsScreenDisabled("screen.closePosition.title") && !Utils.IsReadOnlyMode() && AccountFilterEvaluator.CheckCanClose(p, default(CheckContext), true).IsAllowed;
+		}
+
+		private void ModifyPositions(bool isSLselected, bool isTPselected, bool isProductTypeQtySelected, bool isByGroup, bool isQuickSLTP, double offset, PlacedFrom inModifyFromScreen, string focusControl = null)
+		{
+			PlacedFrom inModifyFromScreen2 = inModifyFromScreen;
+			// An unset origin falls back to the context menu, so the dispatched action always has
+			// a concrete source.
+			if (inModifyFromScreen2 == default(PlacedFrom))
+			{
+				inModifyFromScreen2 = PlacedFrom.Position_panel_cm;
+			}
+			ArrayList selectedRows = PositionStore.SelectedRows;
+			if (selectedRows == null)
+			{
+				return;
+			}
+			// Rows are collected first and removed in a second loop because removing from the list
+			// while indexing through it would skip elements.
+			ArrayList excludedRows = new ArrayList();
+			for (int i = 0; i < selectedRows.Count; i++)
+			{
+				if (!AccountFilter.Matches(((PositionRow)selectedRows[i]).GetCurrentAccount(), null))
+				{
+					excludedRows.Add(selectedRows[i]);
+				}
+			}
+			for (int i = 0; i < excludedRows.Count; i++)
+			{
+				// This removes rows from the store's own selected list, so callers of SelectedRows
+				// see the filtered selection afterwards.
+				selectedRows.Remove(excludedRows[i]);
+			}
+			if (isByGroup)
+			{
+				// Keying by position id keeps one row per group; a later row with the same id
+				// replaces an earlier one, and rows that are not grouped are dropped.
+				Dictionary<long, PositionRow> dictionary = new Dictionary<long, PositionRow>();
+				foreach (PositionRow row in selectedRows)
+				{
+					if (row.Position != null && ((TradePosition)row.Position).IsGrouped())
+					{
+						dictionary[((TradePosition)row.Position).GetPositionId()] = row;
+					}
+				}
+				// After clearing, the order follows the dictionary's key enumeration, not the
+				// original selection order.
+				selectedRows.Clear();
+				foreach (long key in dictionary.Keys)
+				{
+					selectedRows.Add(dictionary[key]);
+				}
+			}
+			List<TradePosition> list2 = (from PositionRow row in selectedRows
+			select (TradePosition)row.Position).ToList<TradePosition>();
+			if (isQuickSLTP && !ModifyOrderScreen.ConfirmSltpChange(list2, isSLselected, isTPselected, offset))
+			{
+				return;
+			}
+			foreach (PositionRow row2 in selectedRows)
+			{
+				// A row is dispatched if modification is allowed or if it already has a stop-loss
+				// or take-profit order, so a position with attached orders is passed on even when
+				// the modify check fails.
+				if (AccountFilterEvaluator.CheckModify(row2.Position).IsAllowed || (row2.Position != null && (row2.Position.GetStopLossOrder() != null || row2.Position.GetTakeProfitOrder() != null)))
+				{
+					ActionDispatcher.Dispatch(new PositionActionArgs
+					{
+						Position = row2.Position,
+						CanModify = true,
+						CanClose = PositionsPanel.CanClosePosition(row2.Position),
+						Owner = this,
+						Offset = offset,
+						IsByGroup = isByGroup,
+						SltpSelection = new SltpSelection(isQuickSLTP, isSLselected, isTPselected),
+						CheckQuantity = false,
+						PlacedFrom = inModifyFromScreen2,
+						FocusControl = focusControl,
+						IsProductTypeQty = isProductTypeQtySelected
+					});
+				}
+			}
+		}
+
+		private void OnOpenPositionsDialogClick(object event_sender, EventArgs e)
+		{
+			if (MutualClosingForm.CanMutuallyClose(PositionStore.SelectedRows))
+			{
+				List<IPosition> list = new List<IPosition>();
+				foreach (PositionRow row in PositionStore.SelectedRows)
+				{
+					list.Add(row.Position);
+				}
+				PositionsPanel.ShowPositionsDialog(this, list);
+			}
+		}
+
+		public override void UpdateSettings(bool showLots)
+		{
+			if (PositionStore != null)
+			{
+				PositionStore.Refresh(false);
+			}
+			base.UpdateSettings(showLots);
+		}
+
+		public static void ShowPositionsDialog(object owner, List<IPosition> posList)
+		{
+			// Forms are kept per owner so each owner has at most one dialog; an existing one is
+			// just focused.
+			MutualClosingForm mutualClosingForm = (MutualClosingForm)PositionsPanel.mutualClosingForms[owner];
+			if (mutualClosingForm == null)
+			{
+				mutualClosingForm = new MutualClosingForm(posList);
+				mutualClosingForm.Closed += PositionsPanel.OnPositionsDialogClosed;
+				mutualClosingForm.OpenIfPermitted();
+			}
+			mutualClosingForm.Focus();
+		}
+
+		public static void OnPositionsDialogClosed(object sender, EventArgs e)
+		{
+			object obj = null;
+			// The owner is found by scanning for the closed form, so the entry is removed even
+			// though the handler only gets the form.
+			foreach (object obj2 in PositionsPanel.mutualClosingForms)
+			{
+				DictionaryEntry dictionaryEntry = (DictionaryEntry)obj2;
+				if (dictionaryEntry.Value == sender)
+				{
+					obj = dictionaryEntry.Key;
+					break;
+				}
+			}
+			if (obj != null)
+			{
+				PositionsPanel.mutualClosingForms.Remove(obj);
+			}
+		}
+
+		public static void ClosePosition(IPosition position, PlacedFrom Placed_from = default(PlacedFrom))
+		{
+			PositionsPanel.ClosePosition(position, (double)((TradePosition)position).GetQuantity(), Placed_from);
+		}
+
+		public static ClosePositionMessage BuildClosePositionMessage(IPosition position, double amount)
+		{
+			ClosePositionMessage message = new ClosePositionMessage();
+			// Any failure is logged and the partly filled message is still returned, so callers
+			// cannot tell a complete message from an incomplete one.
+			try
+			{
+				TradePosition tradePosition = (TradePosition)position;
+				IClosePositionFields fields = message;
+				fields.SetInstrument(tradePosition.GetInstrument());
+				fields.SetInstrumentName(tradePosition.Instrument.InstrumentDescription);
+				// An amount of zero means close the full position quantity.
+				fields.SetAmount((amount == 0.0) ? ((double)tradePosition.GetQuantity()) : amount);
+				message.Coid = 0L;
+				fields.SetOrderType(tradePosition.GetOrderType());
+				fields.Account = tradePosition.GetAccount();
+				fields.SetDealSide(tradePosition.GetSide());
+				fields.SetPriceMultiplier(50000);
+				message.DealId = tradePosition.GetPositionId().ToString();
+				fields.TradeSide = AppTitles.TradeSide.Close;
+				fields.SetProductType(tradePosition.ProductType);
+				TradeInstrument instrument = tradePosition.GetInstrument();
+				Quote1Message quote = instrument.LastQuote;
+				// The instrument's own last quote is preferred; the session lookup is the
+				// fallback.
+				if (quote == null)
+				{
+					quote = AppContext.AppSession().FeatureFlags.GetLastQuote(instrument);
+				}
+				// Without any quote the spread is left unset rather than sent as zero.
+				if (quote != null)
+				{
+					// Side 10000 takes the bid spread; every other side takes the ask spread.
+					if (tradePosition.GetSide() == 10000)
+					{
+						fields.SetSpread(Utils.NormalizeValue(quote.BidSpread(tradePosition.GetAccount(), instrument, true), 0.0));
+					}
+					else
+					{
+						fields.SetSpread(Utils.NormalizeValue(quote.AskSpread(tradePosition.GetAccount(), instrument, true), 0.0));
+					}
+				}
+				(int? sessionId, DateTime? sessionDate) = OrderTimingHelper.GetSessionTiming(instrument);
+				fields.SetSessionId(sessionId);
+				fields.SetSessionDate(sessionDate);
+				fields.SetInstrumentType(Utils.GetInstrumentType(tradePosition.GetAccount(), tradePosition.GetInstrument()));
+			}
+			catch (Exception ex)
+			{
+				Utils.LogException(ex);
+			}
+			return message;
+		}
+
+		public static void ClosePosition(IPosition position, double amount, PlacedFrom Placed_from)
+		{
+			ClosePositionMessage closePositionVendorMessage = PositionsPanel.BuildClosePositionMessage(position, amount);
+			IClosePositionFields fields = closePositionVendorMessage;
+			fields.SetPlacedFrom(Placed_from);
+			fields.Callback = OrderEligibility.HandleCloseResponse;
+			// The request is sent on a worker thread so the UI does not wait; the caller is not
+			// told when it finishes or whether it fails.
+			Task.Run(() => ((TradePosition)position).GetConnection().GetOrderService().ClosePosition(closePositionVendorMessage));
+		}
+
+		public static void ShowClosePositionDialog(IPosition position, PlacedFrom Placed_from = default(PlacedFrom), Form owner = null, bool showNextTimeCheckbox = true, bool ignoreLockTrading = false, double? qtyToClose = null)
+		{
+			// The dialog is not opened while disconnected, since the close could not be sent.
+			if (AppContext.AppSession().GetConnectionStatus().IsDisconnected())
+			{
+				AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("general.messageBox.Function is not allowed in disconnected mode!"), null);
+				return;
+			}
+			TradePosition tradePosition = (TradePosition)position;
+			ActionDispatcher.Dispatch(new PositionActionArgs
+			{
+				CanClose = true,
+				CanModify = AccountFilterEvaluator.CanModify(position) && !Localizer.IsScreenDisabled("screen.modifyOrder.modifyPosition"),
+				CloseMode = true,
+				PlacedFrom = Placed_from,
+				Position = position,
+				CheckQuantity = !Utils.IsFixedQuantity(tradePosition.Instrument, tradePosition.GetAccount()) && !Utils.IsQuantityCheckDisabled && !ignoreLockTrading && !OrderEligibility.IsRestricted(position),
+				Owner = owner,
+				ShowNextTimeCheckbox = showNextTimeCheckbox,
+				IgnoreLockTrading = ignoreLockTrading,
+				QuantityToClose = qtyToClose
+			});
+		}
+
+		public static Task ClosePositionsAsync(List<IPosition> positions, PlacedFrom placedFrom)
+		{
+			// Positions are closed one after another on one worker thread; positions that fail the
+			// close check are skipped without notice.
+			return Task.Run(delegate()
+			{
+				if (positions.Count == 0)
+				{
+					return;
+				}
+				for (int index = 0; index < positions.Count; index++)
+				{
+					IPosition position = positions[index];
+					if (AccountFilterEvaluator.CheckClosePosition(position, false, false).IsAllowed)
+					{
+						ClosePositionOrder closePositionOrder = OrderFactories.ClosePositionOrderFactory.Create(position, placedFrom);
+						((TradePosition)position).GetConnection().GetOrderService().PlaceCloseOrder(closePositionOrder);
+					}
+				}
+			});
+		}
+	}
+}

@@ -1,0 +1,364 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using App.Panels;
+using Accounts;
+using Controls2;
+using DateSelector;
+using Instruments2;
+using OrderEntry2;
+using QuickTableControls;
+using Resources;
+using com.TalnoNor.Trading.util;
+using ListPos = System.Collections.Generic.List<Instruments2.IPosition>;
+
+namespace Positions
+{
+    //=================================================================
+
+    [ScreenName("PositionsPanel")]
+    public partial class PositionsPanel : ApplicationPanelBase
+    {
+        public void ReversePositionItemClick(object event_sender, System.EventArgs e)
+        {
+            try
+            {
+                // Nothing happens when there is no grid or no right-clicked rows.
+                if (visibleGrid == null || visibleGrid.contextClickedRows == null)
+                    return;
+
+                ArrayList selRows = visibleGrid.contextClickedRows;
+                // A drop-down menu sender decides whether confirmation may be shown and which
+                // PlacedFrom value is sent.
+                bool is2click = event_sender is ToolStripDropDownItem;
+                int groupPartCount = 0;
+                List<IPosition> myPos = new List<IPosition>();
+                for (int i = 0; i < selRows.Count; i++)
+                {
+                    if (selRows[i] is PositionRow
+                        && ((PositionRow)selRows[i]).Position.IsMine()
+                        && !((Position)((PositionRow)selRows[i]).Position).IsMasterSubGroupPart())
+                        myPos.Add(((PositionRow)selRows[i]).Position);
+
+                    // Subgroup parts are counted whether or not the position is the user's own.
+                    if (selRows[i] is PositionRow
+                        && ((Position)((PositionRow)selRows[i]).Position).IsMasterSubGroupPart())
+                        groupPartCount++;
+                }
+                // The warning number adds subgroup parts and positions for which IsPositionInvalid
+                // returns false. For example, 2 parts plus 1 such position gives "3". A count of
+                // zero leaves reverseCheckMessage null, so no warning is shown.
+                foreach (IPosition pos in myPos)
+                    if (!IsPositionInvalid(pos))
+                        groupPartCount++;
+
+                string reverseCheckMessage = ((groupPartCount == 0) ? null : Localizer.GetString("positions.reverseError", new string[] { groupPartCount.ToString() }, null));
+
+                DialogResult dr = DialogResult.Yes;
+
+                // The dialog appears only for drop-down menu items, and then only when popup
+                // routing is on or a warning exists. Otherwise dr stays Yes and the positions are
+                // sent without asking. The flag is passed by ref, so the dialog can change the
+                // shared setting.
+                if ((Utils.needUseOrderPopupRouting || !String.IsNullOrEmpty(reverseCheckMessage)) && is2click)
+                {
+                    string message;
+                    // The plural wording depends on all context-clicked rows, not only the user's
+                    // own positions.
+                    if (visibleGrid.contextClickedRows.Count > 1)
+                        message = Localizer.GetString("panel.positions.confirmation.ReverseSelectedPositions");
+                    else
+                        message = Localizer.GetString("panel.positions.confirmation.ReversePosition");
+                    dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(message, Localizer.GetString("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
+                }
+                // Excluded accounts are filtered out after the dialog has been built, so its count
+                // and wording still reflect the unfiltered list. The filter applies only to users
+                // who have both the phone-dealer and users-admin functions.
+                if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.HasAccountFunction("FUNCTION_USERSADMIN", null))
+                    myPos = AccountFilter.ExcludeSelectedRows<IPosition>(myPos);
+                if (dr == DialogResult.Yes)
+                {
+                    // Sending depends on the first context-clicked row holding a position, not on
+                    // myPos being non-empty.
+                    if (((PositionRow)selRows[0]).Position != null)
+                    {
+                        // Drop-down menu clicks are tagged PositionsPanelMenu, and any other
+                        // sender is tagged PositionItemMenu.
+                        ClosePositionsAsync(myPos, is2click ? PlacedFrom.PositionsPanelMenu : PlacedFrom.PositionItemMenu);
+                    }
+                    // The reject warning is logged after sending as well, not only when nothing
+                    // was sent.
+                    if (!String.IsNullOrEmpty(reverseCheckMessage))
+                        Utils.Log("Position reverse reject", reverseCheckMessage, EventKind.Warning);
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.Log(ex, "PositionsPanel::ReversePositionItem_Click");
+            }
+        }
+        public void ReverseBySymbolItemClick(object event_sender, System.EventArgs e)
+        {
+            try
+            {
+                ArrayList selRows = visibleGrid.contextClickedRows;
+                bool is2click = event_sender is ToolStripDropDownItem;
+
+                List<string[]> instruments = new List<string[]>();
+                for (int i = 0; i < selRows.Count; i++)
+                    if (selRows[i] is PositionRow
+                        && ((PositionRow)selRows[i]).Position.IsMine()
+                        && ((PositionRow)selRows[i]).Position != null
+                        && ((Position)((PositionRow)selRows[i]).Position).GetInstrument() != null)
+                    {
+                        instruments.Add(new string[] { ((Position)((PositionRow)selRows[i]).Position).GetInstrumentFullName(), ((Position)((PositionRow)selRows[i]).Position).GetAccount().AccountLogin });
+                        // Only the first qualifying selected row is used. Reversing by instrument
+                        // therefore covers one instrument and account pair, even when several rows
+                        // are selected.
+                        break;
+                    }
+
+                List<IPosition> myPos = new List<IPosition>();
+                List<IPosition> myPositions = Core2.AppContext.AppSession().AccountData.GetPositions().GetListOpenMine();
+                for (int i = 0; i < myPositions.Count; i++)
+                {
+                    // A failure on one position skips only that position, and the loop continues.
+                    try
+                    {
+                        IPosition pos = myPositions[i];
+                        if (pos != null && instruments.Find(
+                                    delegate(string[] p)
+                                    {
+                                        // A position matches only when both the instrument full
+                                        // name and the account login are equal.
+                                        return p[0] ==
+                                                 ((Position)pos).GetInstrumentFullName()
+                                                 && p[1] == ((Position)pos).GetAccount().AccountLogin;
+                                    }) != null
+                                    && !(((Position)pos).IsMasterSubGroupPart()))
+                            myPos.Add(pos);
+                    }
+                    catch { }
+                }
+
+                string reverseCheckMessage = "";
+                // Only the first collected position is checked. An empty list, or a first position
+                // that fails the check, produces a warning built with the "All" text instead of a
+                // number.
+                if (myPos.Count > 0 && IsPositionInvalid(myPos[0]))
+                    reverseCheckMessage = null;
+                else
+                    reverseCheckMessage = Localizer.GetString("positions.reverseError", new string[] { Localizer.GetString("PammPerformanceCtrl.All") }, null);
+
+                DialogResult dr = DialogResult.Yes;
+                if ((Utils.needUseOrderPopupRouting || !String.IsNullOrEmpty(reverseCheckMessage)) && is2click)
+                {
+                    dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Localizer.GetString("panel.positions.confirmation.ReverseByInstrument"), Localizer.GetString("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
+                }
+                if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.HasAccountFunction("FUNCTION_USERSADMIN", null))
+                    myPos = AccountFilter.ExcludeSelectedRows<IPosition>(myPos);
+                if (dr == DialogResult.Yes)
+                {
+                    if (myPos.Count > 0)
+                    {
+                        ClosePositionsAsync(myPos, is2click ? PlacedFrom.PositionsPanelMenu : PlacedFrom.PositionItemMenu);
+                    }
+                    if (!String.IsNullOrEmpty(reverseCheckMessage))
+                        Utils.Log("Position reverse reject", reverseCheckMessage, EventKind.Warning);
+                }
+
+            }
+            catch (Exception ex)
+            {
+                Utils.Log(ex, "PositionsPanel::ReverseBySymbolItem_Click");
+            }
+        }
+
+
+
+        public void ReverseByAccountItemClick(object event_sender, System.EventArgs e)
+        {
+            try
+            {
+                bool is2click = event_sender is ToolStripDropDownItem;
+                int groupPartCount = 0;
+                List<IPosition> myPositions = GetPositionsByAccount(ref groupPartCount);
+             
+                // The error count starts from the subgroup parts that GetPositionsByAccount
+                // skipped.
+                int errorCount = groupPartCount;
+                foreach(IPosition pos in myPositions)
+                    if(!IsPositionInvalid(pos))
+                        errorCount++;
+
+                string reverseCheckMessage = ((errorCount == 0) ? null : Localizer.GetString("positions.reverseError", new string[] { errorCount.ToString() }, null));
+                DialogResult dr = DialogResult.Yes;
+                if ((Utils.needUseOrderPopupRouting || !String.IsNullOrEmpty(reverseCheckMessage)) && is2click)
+                {
+                    dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Localizer.GetString("panel.positions.confirmation.ReverseByAccount"), Localizer.GetString("screen.confirmation.ReversePosition"),
+                          MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
+                }
+                if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.HasAccountFunction("FUNCTION_USERSADMIN", null))
+                    myPositions = AccountFilter.ExcludeSelectedRows<IPosition>(myPositions);
+                if (dr == DialogResult.Yes)
+                {
+                    // Here the warning is logged only when no position was sent, unlike in the
+                    // other reverse handlers.
+                    if (myPositions.Count > 0)
+                    {
+                        ClosePositionsAsync(myPositions, is2click ? PlacedFrom.PositionsPanelMenu : PlacedFrom.PositionItemMenu);
+                    }
+                    else if(!String.IsNullOrEmpty(reverseCheckMessage))
+                        Utils.Log("Position reverse reject", reverseCheckMessage, EventKind.Warning);
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.Log(ex, "PositionsPanel::ReverseBySymbolItem_Click");
+            }
+        }
+
+        /// <summary>
+        /// Collects the distinct account logins of the user's own selected rows, then every open
+        /// own position in those accounts. Subgroup parts are counted through groupPartCount and
+        /// left out of the list. On an exception the error is logged and the positions gathered so
+        /// far are returned.
+        /// </summary>
+        private ListPos GetPositionsByAccount(ref int groupPartCount)
+        {
+            ListPos myPositions = new ListPos();
+            ArrayList selRows = visibleGrid.contextClickedRows;
+            try
+            {
+                List<string> accounts = new List<string>();
+                for (int i = 0; i < selRows.Count; i++)
+                {
+                    if (selRows[i] is PositionRow 
+                        && ((PositionRow)selRows[i]).Position.IsMine()
+                        && ((PositionRow)selRows[i]).Position != null 
+                        && ((Position)((PositionRow)selRows[i]).Position).GetAccount() != null
+                        && !accounts.Contains(((Position)((PositionRow)selRows[i]).Position).GetAccount().AccountLogin))
+                        accounts.Add(((Position)((PositionRow)selRows[i]).Position).GetAccount().AccountLogin);
+                }
+                ListPos allPositions = Core2.AppContext.AppSession().AccountData.GetPositions().GetListOpenMine();
+                for (int i = 0; i < allPositions.Count; i++)
+                {
+                    IPosition pos = allPositions[i];
+                    if (pos != null && ((Position)pos).GetAccount() != null && accounts.Contains(((Position)pos).GetAccount().AccountLogin))
+                        if (!((Position)pos).IsMasterSubGroupPart())
+                            myPositions.Add(pos);
+                        else
+                            groupPartCount++;
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.Log(ex, "PositionsPanel::GetPostitionsByAccount");
+            }
+            return myPositions;
+        }
+
+
+        public void ReverseAllPositionsClick(object event_sender, System.EventArgs e)
+        {
+            try
+            {
+                ListPos positions = new ListPos();
+                bool is2click = event_sender is ToolStripDropDownItem;
+
+                ArrayList gridRows = new ArrayList(); 
+                int groupPartCount = 0;
+
+               // Only rows that are visible and whose group row is expanded are taken, so
+               // positions in collapsed groups are never reversed. Subgroup parts and blocked
+               // positions are counted as unreversible instead.
+               foreach(TableRow row in visibleGrid.rowsCollection)
+                {   
+                    if(row.DataItem is PositionRow)
+                    {
+                        IPosition pos = ((PositionRow)row.DataItem).Position;
+
+                        if (row.visible && ((PositionRow)row.DataItem).groupRow.Expand)
+                        {
+                            if (!((Position)pos).IsMasterSubGroupPart() && !pos.IsBlocked())
+                                gridRows.Add(pos);
+                            else
+                                groupPartCount++;
+                        }
+                    }
+                }
+                // Null positions are dropped here and are not counted in the warning.
+                for (int i = 0; i < gridRows.Count; i++)
+                {
+                    IPosition pos = (IPosition)gridRows[i];
+                    if (pos != null)
+                        positions.Add(pos);
+                }
+                string reverseCheckMessage = "";
+                foreach (IPosition position in positions)
+                    if (!IsPositionInvalid(position))
+                        groupPartCount++;
+                reverseCheckMessage = ((groupPartCount == 0) ? null : Localizer.GetString("positions.reverseError", new string[] { groupPartCount.ToString() }, null));
+                DialogResult dr = DialogResult.Yes;
+
+                if ((Utils.needUseOrderPopupRouting || !String.IsNullOrEmpty(reverseCheckMessage)) && is2click)
+                {
+                    dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Localizer.GetString("panel.positions.confirmation.ReverseAllPositions"), Localizer.GetString("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
+                }
+                if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.HasAccountFunction("FUNCTION_USERSADMIN", null))
+                    positions = AccountFilter.ExcludeSelectedRows<IPosition>(positions);
+                if (dr == DialogResult.Yes)
+                {
+                    if (positions.Count > 0)
+                    {
+                        ClosePositionsAsync(positions, is2click ? PlacedFrom.PositionsPanelMenu : PlacedFrom.PositionItemMenu);
+                    }
+                    if (!String.IsNullOrEmpty(reverseCheckMessage))
+                        Utils.Log("Position reverse reject", reverseCheckMessage, EventKind.Warning);
+                }
+
+
+            }
+            catch (Exception ex)
+            {
+                Utils.Log(ex, "PositionsPanel::ReverseAllPositions");
+            }
+        }
+
+
+
+
+        /// <summary>
+        /// _releasedIds is created once and shared by every panel instance.
+        /// </summary>
+        static PositionsPanel()
+        {
+            _releasedIds = new Hashtable();
+        }
+  
+        private void RefreshPositions()
+        {
+            RefreshCommandButtons();
+        }
+    
+        private void AddPositionRow(IPosition position)
+        {
+            TableRow graphicRow =
+             visibleGrid.AddValue(CreatePositionItem(position, FeatureToggles.CurrentSessionSettings()));
+
+            ApplyPositionTags(graphicRow, position);
+            BuildPositionRow(graphicRow);
+        }
+
+        private void RefreshAllRows()
+        {
+            PopulatePositions();
+        }
+        [System.Diagnostics.DebuggerHidden]
+        private void Populate()
+        {
+            base.populate();
+        }
+    }
+}

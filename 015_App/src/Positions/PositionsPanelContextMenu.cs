@@ -1,0 +1,388 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Accounts;
+using AccountImport;
+using App.Panels;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.cache.Positions;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.util;
+using Connection;
+using Controls2;
+using Core2;
+using Instruments2;
+using OrderEntry2;
+using Resources;
+using Screens;
+
+namespace Positions
+{
+    [ScreenName("PositionsPanel")]
+    public partial class PositionsPanel : ApplicationPanelBase
+    {
+        private void UpdateButtonStates()
+        {
+            List<IPosition> selectedPositions = GetSelectedPositions();
+
+            List<long> shareSecurityIds = new List<long>();
+            foreach (IPosition item in selectedPositions)
+            {
+                if (item.Account() != null)
+                {
+                    // The account filter is checked against this position's own account, security
+                    // and amount. A share only counts toward the share-based items when that check
+                    // passes.
+                    ValidationResult validationResult = AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account>
+                    {
+                        item.Account()
+                    }, item.Security(), 10031, item.Amount));
+                    // Security ids are kept distinct, so the count reflects distinct shares rather
+                    // than rows. Rows without an account are skipped.
+                    if (item.IsShare() && validationResult.Result && !shareSecurityIds.Contains(item.SecurityId()))
+                    {
+                        shareSecurityIds.Add(item.SecurityId());
+                    }
+                }
+            }
+
+            bool isTransferAllowed = false;
+            bool marketClosed = IsSelectionMarketClosed(PositionStore.SelectedRows);
+            placeOrderMenuItem.Available = !Localizer.IsHidden(placeOrderMenuItem.Tag.ToString()) & marketClosed;
+            allocateSharesMenuItem.Available = (FeatureToggles.FeatureFlags.HasFunction("FUNCTION_POSITIONSADMIN") || FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null)) && (!Localizer.IsHidden(allocateSharesMenuItem.Tag.ToString()) && shareSecurityIds.Count > 0)
+                && FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_MAM", null);
+            modifyMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null) && !Localizer.IsHidden(modifyMenuItem.Tag.ToString()) & marketClosed;
+            sltpMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null) && !Localizer.IsHidden(sltpMenuItem.Tag.ToString()) & marketClosed;
+            closeMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeMenuItem.Tag.ToString());
+            closeAllMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeAllMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            reverseMenuItem.Available = AccountFilterEvaluator.EvaluateTrading(true, true).Result && !Localizer.IsHidden(reverseMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            reverseAllMenuItem.Available = AccountFilterEvaluator.EvaluateTrading(true, true).Result && !Localizer.IsHidden(reverseAllMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            closeMamMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && shareSecurityIds.Count > 0 && FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_MAM", null)
+                && !Utils.IsViewOnly();
+            doubleMenuItem.Available = AccountFilterEvaluator.EvaluateTrading(true, true).Result && !Localizer.IsHidden(doubleMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            transferMenuItem.Available = isTransferAllowed && !Localizer.IsHidden(transferMenuItem.Tag.ToString());
+            mutualCloseMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_MUTUAL_CLOSE", null) && !Localizer.IsHidden(mutualCloseMenuItem.Tag.ToString()) && FeatureToggles.FeatureFlags.HasFunction("FUNCTION_MUTUAL_CLOSE");
+            // Partial close is hidden when FIFO positions apply. The toolbar block below reads
+            // this same flag.
+            bool fifoPositions = FeatureToggles.FeatureFlags.HasFunction("FUNCTION_FIFO_POSITIONS");
+            closeByMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeByMenuItem.Tag.ToString());
+            partialCloseMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(partialCloseMenuItem.Tag.ToString()) && !Utils.IsViewOnly() && !fifoPositions;
+            closeLongMenuItem.Available = AccountFilterEvaluator.EvaluateTrading(true, true).Result && !Localizer.IsHidden(closeLongMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            closeShortMenuItem.Available = AccountFilterEvaluator.EvaluateTrading(true, true).Result && !Localizer.IsHidden(closeShortMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            closeNegativeMenuItem.Available = AccountFilterEvaluator.EvaluateTrading(true, true).Result && !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null)
+                && !Localizer.IsHidden(closeNegativeMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            adminMenuItem.Visible = FeatureToggles.FeatureFlags.HasFunction("FUNCTION_POSITIONSADMIN") && !Localizer.IsHidden(adminMenuItem.Tag.ToString());
+            exportMenuItem.Available = !Localizer.IsHidden(exportMenuItem.Tag.ToString());
+            showTotalsMenuItem.Checked = PositionStore.ShowTotals;
+            showToolBarMenuItem.Checked = ShowToolBar;
+            showZeroPositionsMenuItem.Checked = ShowZeroPositions;
+            showToolBarMenuItem.Available = CanShowToolBar;
+            abandonMenuItem.Available = CanAbandonPositions(selectedPositions);
+            exerciseMenuItem.Available = CanExercisePositions(selectedPositions);
+            // An empty selection hides this item. Otherwise every selected position must pass the
+            // position filter.
+            closeSelectedMenuItem.Available = selectedPositions.Count > 0 && selectedPositions.All((IPosition pos) => AccountFilterEvaluator.EvaluatePosition(pos).Result);
+            // Without the toolbar buttons menu, only the context menu items are updated. The
+            // toolbar part below runs only when that menu exists.
+            if ((object)toolbarButtonsMenu == null)
+            {
+                return;
+            }
+
+            bool tradingAllowed = AccountFilterEvaluator.EvaluateTrading(true, false).Result;
+            try
+            {
+                // This pass first sets each toolbar entry from its localizer hidden flag. The
+                // passes that follow can then only narrow that result.
+                for (int j = 0; j < ((ToolStrip)toolbarButtonsMenu).Items.Count; j++)
+                {
+                    ((ToolStrip)toolbarButtonsMenu).Items[j].Available = !Localizer.IsHidden(((ToolStrip)toolbarButtonsMenu).Items[j].Tag.ToString());
+                }
+
+                ToolStripMenuItem[] array = new ToolStripMenuItem[8] { showCloseAllButtonItem, showCloseSelectedButtonItem, showReverseSelectedButtonItem, showReverseAllButtonItem, showCloseNegativeButtonItem, showClosePositiveButtonItem, showCloseLongButtonItem, showCloseShortButtonItem };
+                for (int k = 0; k < array.Length; k++)
+                {
+                    ToolStripMenuItem toolStripMenuItem = array[k];
+                    // Entries already hidden are skipped. When trading is not allowed, each
+                    // remaining entry is disabled, hidden and unchecked, so its button stays
+                    // hidden below even after trading returns, until the user checks it again.
+                    if (toolStripMenuItem != null && toolStripMenuItem.Available)
+                    {
+                        toolStripMenuItem.Enabled = tradingAllowed;
+                        if (!tradingAllowed)
+                        {
+                            toolStripMenuItem.Available = (toolStripMenuItem.Checked = false);
+                        }
+                    }
+                }
+
+                // With FIFO positions the close-positive, close-negative, close-by and
+                // partial-close entries are always hidden, whatever the earlier passes set.
+                if (fifoPositions)
+                {
+                    showClosePositiveButtonItem.Available = (showCloseNegativeButtonItem.Available = (showCloseByButtonItem.Available = (showPartialCloseButtonItem.Available = false)));
+                }
+
+                showSltpButtonItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null) && !Localizer.IsHidden(sltpMenuItem.Tag.ToString());
+                // A button shows only when its entry is both checked by the user and available.
+                // Each button's state therefore depends on the passes above running first.
+                sltpButton.Visible = showSltpButtonItem.Checked && showSltpButtonItem.Available;
+                closeAllButton.Visible = showCloseAllButtonItem.Checked && showCloseAllButtonItem.Available;
+                closeSelectedButton.Visible = showCloseSelectedButtonItem.Checked && showCloseSelectedButtonItem.Available;
+                reverseAllButton.Visible = showReverseAllButtonItem.Checked && showReverseAllButtonItem.Available;
+                closeNegativeButton.Visible = showCloseNegativeButtonItem.Checked && showCloseNegativeButtonItem.Available;
+                closePositiveButton.Visible = showClosePositiveButtonItem.Checked && showClosePositiveButtonItem.Available;
+                modifyButton.Visible = showModifyButtonItem.Checked && showModifyButtonItem.Available;
+                closeByButton.Visible = showCloseByButtonItem.Checked && showCloseByButtonItem.Available;
+                exportButton.Visible = showExportButtonItem.Checked && showExportButtonItem.Available;
+                partialCloseButton.Visible = showPartialCloseButtonItem.Checked && showPartialCloseButtonItem.Available;
+                reverseSelectedButton.Visible = showReverseSelectedButtonItem.Checked && showReverseSelectedButtonItem.Available;
+                RefreshCommandButtons();
+
+            }
+            catch (Exception exception)
+            {
+                Utils.LogError(exception);
+            }
+        }
+
+        private bool CanExercisePositions(List<IPosition> selectedPositions)
+        {
+            if (!selectedPositions.Any())
+            {
+                return false;
+            }
+
+            // An American option qualifies only while no exercise status is recorded and
+            // CheckAmount is false. The whole selection must pass, so one failing row falls
+            // through to the European test below.
+            if (selectedPositions.All((IPosition pos) => pos.Security().ExerciseStyle == ExerciseStyleOption.American &&
+                                                   pos.OptionExerciseStatus() == OptionExerciseStatus.None &&
+                                                   !pos.CheckAmount()))
+            {
+                return true;
+            }
+
+            // This fallback also needs every row to pass. A European option qualifies only on its
+            // last trade date by server date, and only while the current session period allows
+            // exercise on that date. A null session period means not allowed.
+            return selectedPositions.All(delegate(IPosition pos)
+            {
+                if (pos.Security().ExerciseStyle == ExerciseStyleOption.European && pos.Security().LastTradeDate == pos.Security().Session.ServerTodayDate)
+                {
+                    SessionPeriod currentSessionPeriod = pos.Security().Session.CurrentSessionPeriod;
+                    if (currentSessionPeriod != null && currentSessionPeriod.IsAllowedExerciseOnLastTradeDate)
+                    {
+                        return pos.OptionExerciseStatus() == OptionExerciseStatus.None;
+                    }
+                }
+                return false;
+            });
+        }
+
+        private bool CanAbandonPositions(List<IPosition> selectedPositions)
+        {
+            if (!selectedPositions.Any())
+            {
+                return false;
+            }
+
+            // This mirrors CanExercisePositions with the status test reversed. Abandon is offered
+            // only for rows that already carry an exercise status, so the two items never both
+            // apply to the same single row.
+            if (selectedPositions.All((IPosition pos) => pos.Security().ExerciseStyle == ExerciseStyleOption.American &&
+                                                   pos.OptionExerciseStatus() != OptionExerciseStatus.None &&
+                                                   !pos.CheckAmount()))
+            {
+                return true;
+            }
+
+            // A mixed selection of American and European rows fails both checks and hides the
+            // item, because each check needs every row to pass.
+            return selectedPositions.All(delegate(IPosition pos)
+            {
+                if (pos.Security().ExerciseStyle == ExerciseStyleOption.European && pos.Security().LastTradeDate == pos.Security().Session.ServerTodayDate)
+                {
+                    SessionPeriod currentSessionPeriod = pos.Security().Session.CurrentSessionPeriod;
+                    if (currentSessionPeriod != null && currentSessionPeriod.IsAllowedExerciseOnLastTradeDate)
+                    {
+                        return pos.OptionExerciseStatus() != OptionExerciseStatus.None;
+                    }
+                }
+                return false;
+            });
+        }
+
+        private static bool IsSelectionMarketClosed(ArrayList selPositions)
+        {
+            // The result stays false for a null list, an empty list, or rows that all lack a
+            // position.
+            bool result = false;
+            if (selPositions != null)
+            {
+                foreach (object item in selPositions)
+                {
+                    // The cast assumes every entry in SelectedRows is a PositionRow. Any other
+                    // type throws here, unlike the type test in BuildCloseMenu.
+                    IPosition position = ((PositionRow)item).Position;
+                    if (position != null)
+                    {
+                        // Only the first row with a non-null position decides the result. Later
+                        // rows are never checked, so a mixed selection takes the market state of
+                        // that first row.
+                        result = !AccountFilterEvaluator.IsMarketOpen(position.Security(), position.Account());
+                        break;
+                    }
+                }
+            }
+
+            return result;
+        }
+
+        private void BuildCloseMenu(object sender, EventArgs e)
+        {
+            ArrayList selectedRows = PositionStore.SelectedRows;
+            List<IPositionBase> list = new List<IPositionBase>();
+            for (int i = 0; i < selectedRows.Count; i++)
+            {
+                // Rows that are not PositionRow, or that have no position, are left out of the
+                // list handed to the menu.
+                if (selectedRows[i] is PositionRow row && row.Position != null)
+                {
+                    list.Add(row.Position);
+                }
+            }
+
+            // The modify submenu is rebuilt from the current selection only while the item is
+            // enabled. Otherwise its old entries are cleared, so stale actions do not stay listed.
+            if (modifyMenuItem.Enabled)
+            {
+                OrderActionService.PopulateMenu(modifyMenuItem, new OrderActionCallback(ModifyPositions), PlacedFrom.INSTRUMENTS_PANEL_CONTEXT_MENU, list);
+            }
+            else
+            {
+                modifyMenuItem.DropDownItems.Clear();
+            }
+        }
+
+        private void ImportPositionsClick(object sender, EventArgs e)
+        {
+            try
+            {
+                ImportPositionsScreen positionImporter = new ImportPositionsScreen();
+                List<ImportPositionItem> list = TableImportForm<ImportPositionItem>.ShowImportDialog(positionImporter);
+                // Count runs the import for every row, so every row is attempted even after a
+                // failure. The count holds only the rows that succeeded.
+                int importedCount = list.Count((ImportPositionItem data) => positionImporter.ImportPositionFromRows(data));
+                // When nothing was imported, including an empty or cancelled import, no message is
+                // shown.
+                if (importedCount <= 0)
+                {
+                    return;
+                }
+
+                if (importedCount == list.Count)
+                {
+                    AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.ImportPositions.ImportSuccess"),
+                        Localizer.GetString("screen.ImportPositions.Title"), MessageBoxButtons.OK,
+                        AdvancedMessageBoxIcon.Information, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                }
+                else
+                {
+                    // For a partial import the message gives the counts. For example, 3 of 5 rows
+                    // imported reads "3 <of> 5 <imported>".
+                    AdvancedMessageBox.ShowWithFocus($"{importedCount} {Localizer.GetString("screen.ImportPositions.ImportOf")} {list.Count} {Localizer.GetString("screen.ImportPositions.PositionImportedSuccess")}",
+                        Localizer.GetString("screen.ImportPositions.Title"), MessageBoxButtons.OK,
+                        AdvancedMessageBoxIcon.Information, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                }
+            }
+            catch (Exception ex)
+            {
+                // Import errors are written to the console only, and the user sees no message.
+                Console.WriteLine(ex.Message);
+            }
+        }
+
+        private void ShowPositionDetailsClick(object sender, EventArgs e)
+        {
+            IPosition position = GetSelectedPositions().FirstOrDefault();
+            PositionActions.ShowDetails(this, position);
+        }
+
+        private void CancelExerciseClick(object sender, EventArgs e)
+        {
+            // Only the first selected position is used, even when several rows are selected.
+            IPosition position = GetSelectedPositions().FirstOrDefault();
+            if (position == null)
+            {
+                return;
+            }
+
+            if (AdvancedMessageBox.ShowOnUiThread(
+                    $"{Localizer.GetString("screen.exerciseOption.Confirmation.CancelExercise")} {position.FormattedShortName()}",
+                    string.Empty, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question) == DialogResult.Yes)
+            {
+                // The request is sent off the UI thread after the user confirms. The click handler
+                // does not wait for it to finish.
+                Task.Run(delegate
+                {
+                    PositionActions.SendExerciseRequest(position, ExerciseRequestType.RequestedExercise);
+                });
+            }
+        }
+
+        public void OnPopupOpening(object sender, CancelEventArgs e)
+        {
+            UpdateButtonStates();
+        }
+
+        public override void ReInitialize()
+        {
+            base.ReInitialize();
+            // Button states are refreshed before the store applies its settings and reloads its
+            // data.
+            UpdateButtonStates();
+            if (PositionStore != null)
+            {
+                ApplyColumnVisibility();
+                PositionStore.ApplySettings();
+                PositionStore.RefreshData();
+            }
+        }
+
+        private void OnToolStripDropDownClosing(object sender, ToolStripDropDownClosingEventArgs e)
+        {
+            // keepMenuOpen applies to a single closing attempt. It is reset after every close
+            // event, so whoever sets it must set it again before the next one.
+            if (keepMenuOpen)
+            {
+                e.Cancel = true;
+            }
+
+            keepMenuOpen = false;
+        }
+
+        public override void SetAmountText(string text, bool hasFilter, string filterStr)
+        {
+            base.SetAmountText(text, hasFilter, filterStr);
+            string filterSuffix = "";
+            if (hasFilter)
+            {
+                // The filter suffix is empty when no filter is active, so the captions then show
+                // only the localized text.
+                filterSuffix = " " + Localizer.GetString("panels.positions.buttons.filtered");
+            }
+
+            reverseAllButton.Text = Localizer.GetString("panels.positions.buttons.reverseAll") + filterSuffix;
+            closeAllButton.Text = Localizer.GetString("panels.positions.buttons.closeAll") + " " + filterSuffix;
+            closeNegativeButton.Text = Localizer.GetString("panels.positions.buttons.closeNegative") + " " + filterSuffix;
+            closePositiveButton.Text = Localizer.GetString("panels.positions.buttons.closePositive") + " " + filterSuffix;
+            closeShortButton.Text = Localizer.GetString("panels.positions.buttons.closeShort") + " " + filterSuffix;
+            closeLongButton.Text = Localizer.GetString("panels.positions.buttons.closeLong") + " " + filterSuffix;
+        }
+    }
+}

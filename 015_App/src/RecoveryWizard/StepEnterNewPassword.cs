@@ -1,0 +1,87 @@
+using System;
+using System.Windows.Forms;
+
+using com.TalnoNor.Trading;
+using Core2;
+using Resources;
+
+namespace RecoveryWizard
+{
+    public partial class StepEnterNewPassword : UserControl, ILocalized, IThemeable
+    {
+		#region Public. Properties
+
+		public string NewPasswordText
+		{
+			get
+			{
+				return this.newPasswordPasswordBox.Text;
+			}
+		}
+
+		public string ConfirmPasswordText
+		{
+			get
+			{
+				return this.confirmNewPasswordPasswordBox.Text;
+			}
+		}
+
+		/// <summary>
+		/// Raised when either box changes. Nothing in this step compares the two texts.
+		/// </summary>
+		public event Action AnyPasswordBoxChanged;
+
+		#endregion
+
+
+
+
+		#region Public. Methods
+
+		/// <summary>
+		/// ThemeChanged and Localize set properties on the designer-created labels, so they must
+		/// run after InitializeComponent.
+		/// </summary>
+		public StepEnterNewPassword()
+		{
+			InitializeComponent();
+			this.ThemeChanged();
+			this.Localize();
+		}
+
+		public void ThemeChanged()
+		{
+			ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
+			this.BackColor = colors.Window_BackgroundColor;
+			this.newPasswordLabel.CustomForeColor = colors.LabelForeColor;
+			this.newPasswordLabel.CustomShadowColor = colors.LabelShadowColor;
+			this.confirmNewPasswordLabel.CustomForeColor = colors.LabelForeColor;
+			this.confirmNewPasswordLabel.CustomShadowColor = colors.LabelShadowColor;
+			ThemeFonts fonts = AppContext2.Current2().GetFonts();
+			this.newPasswordLabel.Font = this.confirmNewPasswordLabel.Font = fonts.RegularBoldText();
+		}
+
+		public void Localize()
+		{
+			this.newPasswordLabel.Text = Localizer.GetString("screen.RecoveryPassForm.New password");
+			this.confirmNewPasswordLabel.Text = Localizer.GetString("screen.changepass.confirm");
+		}
+
+		#endregion
+
+
+
+
+		#region Private. Methods
+
+		private void AnyPasswordBox_PasswordChanged(object sender, EventArgs e)
+		{
+			// The null-conditional call keeps typing harmless before anyone subscribes.
+			this.AnyPasswordBoxChanged?.Invoke();
+		}
+
+		#endregion
+
+	}
+}

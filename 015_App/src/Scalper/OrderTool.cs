@@ -1,0 +1,291 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+#pragma warning disable CS1591, CS0162, CS1573, CS8019, CS0105, CS8981, IDE0060, RS0016, RS0017, CS0108, CS0114, CS8600 
+namespace Scalper
+{
+	/// <summary>
+	/// Графическое представление заявки в списке заявок
+	/// </summary>
+	internal class OrderTool : OrderLevelTool
+	{
+		private const int StopLimitOrderType = 10033;
+		private const int TimeInForceGtd = 11003;
+		private const int TimeInForceGtt = 11005;
+
+		protected Instruments2.Order Order;
+		private bool isAbbreviate;
+
+		/// <summary>
+		/// Текстовое представление типа заявки
+		/// </summary>
+		protected virtual string OrderTypeString
+		{
+			get
+			{
+				if (Order == null)
+					return string.Empty;
+				return GetStopLimitOrActivationOrderTypeString(Order.GetOrderType());
+			}
+		}
+		/// <summary>
+		/// Идентификатор заявки
+		/// </summary>
+		public override string Id
+		{
+			get
+			{
+				return ((Instruments2.OrderInfo)this.Order).GetId();
+			}
+		}
+		/// <summary>
+		/// Количество заявки
+		/// </summary>
+		public virtual double OrderQty
+		{
+			get
+			{
+				if (!Core2.AppContext.AppSession().GetSettings().ShowQuantityInLots())
+					return ((Instruments2.OrderInfo)this.Order).GetQuantity() * ((Instruments2.OrderInfo)this.Order).GetInstrument().LotSize;
+				else
+					return ((Instruments2.OrderInfo)this.Order)?.GetQuantity() ?? 0;
+			}
+		}
+		protected override int IconWidth
+		{
+			get
+			{
+				return 42;
+			}
+		}
+		public OrderTool(Instruments2.Order order, ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)
+		{
+            this.Order = order;
+			ThemeChanged();
+		}
+		protected override string ToolInfoText
+		{
+			get
+			{
+                return getInfoText(isAbbreviate);
+			}
+		}
+		public override bool AllowDrag
+		{
+			get
+			{
+				com.TalnoNor.Trading.cache.Route route = ((Instruments2.OrderInfo)Order).GetAccount().GetRoutes().FindRoute(((Instruments2.OrderInfo)Order).GetRouteId());
+				bool allowed = ((Instruments2.OrderInfo)Order).GetAccount().GetPermissions().IsAllowed("FUNCTION_MODIFY_PRICE") && (route == null || route.AllowPriceModify);
+				return Core2.AccountFilterEvaluator.CanModify(Order).Allowed && allowed;
+			}
+		}
+		public override bool AllowClose
+		{
+			get
+			{
+				return Core2.AccountFilterEvaluator.CanCancel(Order, false, false, false).Allowed;
+			}
+		}
+		public override bool AllowSL
+		{
+			get
+			{
+				// Не доступно для стоп-лимита (так как будет доступно только из уровня активации)
+				if (this.Order.GetOrderType() == StopLimitOrderType)
+					return false;
+				return base.AllowSL;
+			}
+		}
+		public override bool AllowTP
+		{
+			get
+			{
+				// Не доступно для стоп-лимита (так как будет доступно только из уровня активации)
+				if (this.Order.GetOrderType() == StopLimitOrderType)
+					return false;
+				return base.AllowTP;
+			}
+		}
+		public override void ThemeChanged()
+		{
+			base.ThemeChanged();
+			// RendererType at its default value gets the blue palette, and any other value gets
+			// the red one.
+			this.OrderBackBrush = new SolidBrush(TradingRenderer.RendererType == default ? Color.FromArgb(30, 81, 134) : Color.FromArgb(113, 42, 42));
+			this.AskBackBrush = new SolidBrush(TradingRenderer.RendererType == default ? Color.FromArgb(49, 135, 223) : Color.FromArgb(190, 70, 70));
+		}
+		protected override void DrawIcon(Graphics gr, Brush backBrush, Rectangle iconRect)
+		{
+			gr.FillRectangle(backBrush, iconRect);
+			gr.DrawImageUnscaledAndClipped(BaseTradingTool.orderImage,
+				new Rectangle(iconRect.X + 1, iconRect.Y + (iconRect.Height - BaseTradingTool.orderImage.Height) / 2, BaseTradingTool.orderImage.Width,
+					BaseTradingTool.orderImage.Height));
+			Rectangle textRectangle = new Rectangle(iconRect.X + 15, iconRect.Y, iconRect.Width - 17, iconRect.Height);
+			gr.DrawString(OrderTypeString, TradingRenderer.Font, AskForeBrush, textRectangle, ForeStringFormat);
+		}
+		public override void Draw(Graphics gr, Rectangle cellRect, DrawOptions advParam)
+		{
+			// A further 15 pixels are kept for the cancel button when the tool is in a non-default
+			// state. ProcessButtonXClick uses the same 15-pixel strip at the right edge.
+			int infoWidth = cellRect.Width - IconWidth - (State != default ? 15 : 0);
+			int infoTextWidth = (int)Math.Floor(gr.MeasureString(getInfoText(false), TradingRenderer.Font).Width);
+			// The text is abbreviated when the full text is as wide as the space or wider. For
+			// example, a full text of 80 pixels in a 120-pixel cell with a 42-pixel icon leaves 78
+			// pixels, so it is abbreviated.
+			isAbbreviate = infoWidth <= infoTextWidth;
+			base.Draw(gr, cellRect, advParam);
+		}
+		/// <summary>
+		/// Функция возвращает текстовую строку типа заявки
+		/// </summary>
+		private static string GetStopLimitOrActivationOrderTypeString(int orderType)
+		{
+			switch (orderType)
+			{
+				case 10030:
+				case 10077:
+					return "LMT";
+				case 10073:
+					return "STP";
+				case 10034:
+					return "Tr-S";
+				case StopLimitOrderType:
+					return "STS";
+			}
+
+			// Every order type not listed is shown as a market order.
+			return "MKT";
+		}
+		public override BaseTradingTool AddTool(BaseTradingTool newTool)
+		{
+			if (newTool is OrderTool)
+			{
+				// The same order added again replaces this tool instead of forming a group with
+				// itself.
+				if (this.Id == newTool.Id)
+					return newTool;
+				// Two different orders at one price are merged into a group, and an order meeting
+				// a position is combined into a split tool.
+				ToolGroup toolInfo = new ToolGroup(this.TradingRenderer);
+				toolInfo.AddTool(newTool);
+				toolInfo.AddTool(this);
+				return toolInfo;
+			}
+			if (newTool is PositionTool)
+			{
+				SplitTool orderBundle = new SplitTool(this.TradingRenderer);
+				orderBundle.AddTool(newTool);
+				orderBundle.AddTool(this);
+				return orderBundle;
+			}
+			if (newTool is ToolGroup)
+				return newTool.AddTool(this);
+			return base.AddTool(newTool);
+		}
+		public override void ProcessMoveFinish(Resources.VisualTradingController visualTradingController, double newPrice)
+		{
+			Resources.RefreshHandler acceptMoveHandler = () =>
+			{
+                // The marker moves back to the order's confirmed price only after the modification
+                // is accepted. For a stop-limit that is the activation price, rounded to the
+                // instrument's price step.
+                if (this.TradingRenderer.TryRemoveToolAt(newPrice, this))
+                {
+                    double price = this.Order.GetOrderType() == StopLimitOrderType
+                        ? this.Order.GetActivationPrice()
+                        : ((Instruments2.OrderInfo) this.Order).GetPrice();
+                    price = ((Instruments2.OrderInfo) this.Order).Instrument.RoundPriceToNearestPointSize(price); // округляем до точности инструмента
+                    this.TradingRenderer.PlaceTool(price, this);
+                }
+
+                ResetAssignedTools(this.assignedTools);
+			};
+			Resources.RefreshHandler declineMoveHandler = () =>
+			{
+				// When the modification is declined, the drag flag is cleared and the marker is
+				// not moved.
+				IsDragging = false;
+			};
+			IsDragging = true;
+			visualTradingController.VisualTrading(Order, Resources.VisualTradingAction.ModifyPrice,
+				new Resources.VisualTradingArgs {Price = newPrice, OnAccept = acceptMoveHandler, OnDecline = declineMoveHandler});
+		}
+		/// <summary>
+		/// Возвращает вложенные отложенные заявки на их исходные цены
+		/// </summary>
+		/// <param name="assignedTools">Другие объекты рендеринга, лежащие в инструменте</param>
+		protected static void ResetAssignedTools(List<BaseTradingTool> assignedTools)
+		{
+			if (assignedTools == null || assignedTools.Count == 0)
+				return;
+			foreach (BaseTradingTool tool in assignedTools)
+			{
+				// Nested tools are reset first, depth first, before their parent.
+				ResetAssignedTools(tool.assignedTools);
+
+				if (tool is PendingOrderTool pendingTool)
+				{
+					double value;
+					// Only pending orders with an id and a recorded starting price are moved back
+					// to their valid price. Their starting price then becomes the valid one.
+					if (!string.IsNullOrEmpty(tool.Id) && pendingTool.TradingRenderer.InitialPrices.TryGetValue(tool.Id, out value))
+					{
+						// изменяем начальную цену и конечную цену заявки
+						pendingTool.TradingRenderer.TryRemoveToolAt(value, tool);
+						pendingTool.TradingRenderer.PlaceTool(pendingTool.ValidPrice, tool);
+						pendingTool.OriginalPrice = pendingTool.ValidPrice;
+					}
+				}
+			}
+		}
+		public override bool ProcessButtonXClick(Point location, int cellRectWidth, Resources.VisualTradingController visualTradingController)
+		{
+			// The click falls in the 15-pixel strip at the cell's right edge. It counts as handled
+			// even if cancelling is not allowed.
+			if (location.X > cellRectWidth - 15 && location.X < cellRectWidth)
+			{
+				if (AllowClose && visualTradingController != null)
+				{
+					visualTradingController.VisualTrading(Order, Resources.VisualTradingAction.Cancel, null);
+				}
+				return true;
+			}
+			return false;
+		}
+
+		
+		/// <summary>
+		/// получить текстовую подпись с информацией о заявке
+		/// </summary>
+		/// <param name="isAbbreviate"></param>
+		/// <returns></returns>
+		private string getInfoText(bool isAbbreviate)
+		{
+			// информация об объеме и сроке действия заявки
+			if (Order == null)
+				return string.Empty;
+			string quantityInfo = Instruments2.PriceFormatter.FormatQuantity(((Instruments2.OrderInfo)this.Order).Instrument, OrderQty,
+				Core2.AppContext.AppSession().GetSettings().ShowQuantityInLots(),
+				((Instruments2.OrderInfo)Order).QuantityFormat);
+			if (isAbbreviate)
+			{
+				quantityInfo = com.TalnoNor.Trading.util.Utils.AbbreviateQuantity(OrderQty, quantityInfo, true);
+			}
+
+			string validityInfo = Resources.Localizer.GetString("property." + Resources.AppTitles.GetTimeInForceKey(Order.GetTimeInForce()));
+			if (Order.GetTimeInForce() == TimeInForceGtd ||
+			    Order.GetTimeInForce() == TimeInForceGtt)
+			{
+				DateTime expDatetime = Core2.AppContext.AppSession().GetSettings().ConvertToAccountTime(Order.GetExpirationTime(), ((Instruments2.OrderInfo) Order).GetAccount());
+				// GTT expiry always shows the time. GTD shows the time only when the account has
+				// the matching function, and otherwise shows just the date.
+				string expDatetimeString = Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_SHOW_TIME_FOR_GTD") || Order.GetTimeInForce() == TimeInForceGtt
+					? expDatetime.ToString("dd.MM.yyyy HH:mm")
+					: expDatetime.ToShortDateString();
+				validityInfo += " (" + expDatetimeString + ")";
+			}
+
+			return quantityInfo + ' ' + validityInfo;
+		}
+	}
+}

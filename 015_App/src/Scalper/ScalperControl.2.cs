@@ -1,0 +1,1090 @@
+using com.TalnoNor.Trading.controls.element.Scalper;
+using com.TalnoNor.Trading.util;
+using Instruments2;
+using OffsetMode;
+using Pricing;
+using Resources;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using LorbeVik.Cache.Instruments;
+
+namespace Scalper
+{
+    public partial class ScalperControl : Control, IPreferencesTarget, IQuoteListener, IPropertyProvider, ISettingsHolder
+    {
+        /// <summary>
+        /// Applies each recognised preference from the list to this control. A key that is absent,
+        /// or a value of an unexpected type, leaves the current setting as it is. Most keys are
+        /// type-checked, but some are cast or converted directly and throw if the stored value has
+        /// another type. After all keys are read, it refreshes colours, layout and drawing once.
+        /// </summary>
+        public void callBack(ArrayList properties)
+        {
+            // Set when an impulse bar indicator changes instrument, max volume, mode or time
+            // interval. When set, every bar indicator resets its volumes at the same timestamp
+            // further down.
+            bool isChanged;
+            // The colour is stored as a packed ARGB int. A value of any other type, including a
+            // boxed long, is skipped.
+            var flag2 = PropertyItem.FindProperty(properties, "property.BackGrounColor");
+            if (flag2 != null)
+            {
+                object obj3 = flag2.GetValue();
+                if (obj3 is int)
+                {
+                    this.HighlightColor = Color.FromArgb((int)obj3);
+                }
+            }
+            flag2 = PropertyItem.FindProperty(properties, "property.weakGrid");
+            if (flag2 != null)
+            {
+                // A single PenSettings value feeds four separate members here: grid colour, width,
+                // dash style and visibility.
+                var bckg = flag2.GetValue();
+                if (bckg is PenSettings s)
+                {
+                    this.GridColor = s.Color;
+                    this.LevelSpacing = s.Width;
+                    this.BottomPadding = s.DashStyle;
+                    this.weakGridVisible = s.Enabled;
+                }
+            }
+            flag2 = PropertyItem.FindProperty(properties, "property.strongGrid");
+            if (flag2 != null)
+            {
+                var bckg = flag2.GetValue();
+                if (bckg is PenSettings s)
+                {
+                    this.TextColor = s.Color;
+                    this.TopPadding = s.Width;
+                    this.LeftPadding = s.DashStyle;
+                    this.strongGridVisible = s.Enabled;
+                }
+            }
+            flag2 = PropertyItem.FindProperty(properties, "property.weakGridStep");
+            if (flag2 != null)
+            {
+                object obj3 = flag2.GetValue();
+                if (obj3 is int)
+                {
+                    this.RowHeight = (int)obj3;
+                }
+            }
+            flag2 = PropertyItem.FindProperty(properties, "property.strongGridStep");
+            if (flag2 != null)
+            {
+                object obj3 = flag2.GetValue();
+                if (obj3 is int)
+                {
+                    this.ColumnWidth = (int)obj3;
+                }
+            }
+            flag2 = PropertyItem.FindProperty(properties, "property.Autocenter");
+            if (flag2 != null)
+            {
+                object obj3 = flag2.GetValue();
+                if (obj3 is bool)
+                {
+                    this.AutocenterState = (bool)obj3;
+                }
+            }
+            flag2 = PropertyItem.FindProperty(properties, "property.AutocenterType");
+            if (flag2 != null)
+            {
+                object obj3 = flag2.GetValue();
+                if (obj3 is int)
+                {
+                    this.AutocenterType = (AutocenterType)(int)obj3;
+                }
+            }
+
+            // Order-entry flags are applied only when order entry is shown and the arm menu
+            // exists. Otherwise these keys are ignored until the next callback.
+            if (this.showOrderEntry && this.pmMenuArm != null)
+            {
+                if (this.pmMenuArm != null)
+                {
+                    // Missing keys fall back to true rather than keeping the current value. The
+                    // unboxing cast throws if the stored value is not a bool.
+                    this.pmMenuArm.hide_qty_flag = (bool)PropertyItem.GetValueOrDefault(properties, "property.OE_ShowBuyMarketSellMarket", true);
+                }
+                if (this.pmMenuArm != null)
+                {
+                    this.pmMenuArm.hide_stop_flag = (bool)PropertyItem.GetValueOrDefault(properties, "property.OE_ShowSellBidBuyASk", true);
+                }
+                if (this.pmMenuArm != null)
+                {
+                    this.pmMenuArm.manage_flag = (bool)PropertyItem.GetValueOrDefault(properties, "property.OE_AddBidAddAsk", true);
+                }
+
+                // These keys have no "property." prefix, unlike most others. A key that is present
+                // but holds null is ignored.
+                flag2 = PropertyItem.FindProperty(properties, "OE_ClosePos");
+                if (this.pmMenuArm != null && flag2 != null && flag2.GetValue() != null)
+                {
+                    this.pmMenuArm.modify_flag = (bool)flag2.GetValue();
+                }
+
+                flag2 = PropertyItem.FindProperty(properties, "OE_ReversePos");
+                if (this.pmMenuArm != null && flag2 != null && flag2.GetValue() != null)
+                {
+                    this.pmMenuArm.instrument_flag = (bool)flag2.GetValue();
+                }
+
+                flag2 = PropertyItem.FindProperty(properties, "OE_CancelBids");
+                if (this.pmMenuArm != null && flag2 != null && flag2.GetValue() != null)
+                {
+                    this.pmMenuArm.buyquantity_flag = (bool)flag2.GetValue();
+                }
+
+                flag2 = PropertyItem.FindProperty(properties, "OE_CancelAsks");
+                if (this.pmMenuArm != null && flag2 != null && (flag2.GetValue() != null))
+                {
+                    this.pmMenuArm.sellquantity_flag = (bool)flag2.GetValue();
+                }
+
+                flag2 = PropertyItem.FindProperty(properties, "OE_CancelAll");
+                if (this.pmMenuArm != null && flag2 != null && (flag2.GetValue() != null))
+                {
+                    this.pmMenuArm.setupinstr_flag = (bool)flag2.GetValue();
+                }
+
+                // Runs after all the flags are assigned, so the menu refreshes once with the
+                // complete set.
+                this.pmMenuArm.UpdateControls();
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.scalper.setup.comboCancelPopType");
+            if (flag2 != null)
+            {
+                object obj3 = flag2.GetValue();
+                if (obj3 is int)
+                {
+                    this.PrimarySwitcher = (PopUpType)(int)obj3;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.scalper.setup.comboReplacePopType");
+            if (flag2 != null)
+            {
+                object obj3 = flag2.GetValue();
+                if (obj3 is int)
+                {
+                    this.SecondarySwitcher = (PopUpType)(int)obj3;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.ScalperProductType");
+            if (flag2 != null)
+            {
+                object obj3 = flag2.GetValue();
+                if (obj3 is int)
+                {
+                    this.ScalperProductType = (ScalperProductType)(int)obj3;
+                }
+            }
+            flag2 = PropertyItem.FindProperty(properties, "property.LimitPosition");
+            if (flag2 != null)
+            {
+                object obj3 = flag2.GetValue();
+                if (obj3 is string)
+                {
+                    // The quantity is stored as text and parsed with ParseLongHard. Values that
+                    // are not strings are ignored.
+                    this.ClosePositionVolume = Utils.ParseLongHard((string)obj3);
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.CancewelroTofterClosePos");
+            if (flag2 != null)
+            {
+                object obj3 = flag2.GetValue();
+                if (obj3 is bool)
+                {
+                    this.CancewelroTofterClosing = (bool)obj3;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.CancelOrdersBeforeOpenPos");
+            if (flag2 != null)
+            {
+                object obj3 = flag2.GetValue();
+                if (obj3 is bool)
+                {
+                    this.CancelOrderBeforeOpening = (bool)obj3;
+                }
+            }
+
+            // The null check guards against a null value only. A non-bool value makes the unboxing
+            // cast throw.
+            flag2 = PropertyItem.FindProperty(properties, "property.SL_Enabled");
+            if (flag2 != null && flag2.GetValue() != null)
+            {
+                this.IsStopLossEnabled = (bool)flag2.GetValue();
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.OffsetIn");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                // The same offset mode is written to both stop-loss and take-profit.
+                if (check is int i)
+                {
+                    OffsetModeView f = (OffsetModeView)i;
+                    // TICKS applies only to forex. For other instruments it is replaced with
+                    // POINTS, so TICKS is never stored for them. For example, a saved TICKS on a
+                    // non-forex instrument becomes POINTS.
+                    this.StopLossMode = this.TakeProfitMode = (!PriceCalculator.IsForex() && f == OffsetModeView.TICKS) ? OffsetModeView.POINTS : f;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.SL_VALUE");
+            if (flag2 != null && flag2.GetValue() != null)
+            {
+                // The value must be a NumericValue. Any other non-null type throws
+                // InvalidCastException at this cast.
+                this.StopLossValue = Convert.ToDouble(((NumericValue)flag2.GetValue()).ToNumber());
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.SL_VALUE_PERCENT");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                // The percentage is accepted only as a boxed double. An int stored here is
+                // ignored.
+                if (check is double d)
+                {
+                    this.StopLossValuePercent = d;
+                }
+            }
+            flag2 = PropertyItem.FindProperty(properties, "property.TP_Enabled");
+            if (flag2 != null && flag2.GetValue() != null)
+            {
+                this.IsTakeProfitEnabled = (bool)flag2.GetValue();
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.TP_VALUE");
+            if (flag2 != null && flag2.GetValue() != null)
+            {
+                this.TakeProfitValue = Convert.ToDouble(((NumericValue)flag2.GetValue()).ToNumber());
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.TP_VALUE_PERCENT");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is double d)
+                {
+                    this.TakeProfitValuePercent = d;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.TR_ST_Value");
+            if (flag2 != null && flag2.GetValue() != null)
+            {
+                this.TrialingStop = Convert.ToDouble(((NumericValue)flag2.GetValue()).ToNumber());
+            }
+
+            // Key suffixes start at 0 here, e.g. "property.WorkingQty0". The bar and overlay
+            // indicator keys below start at 1. Only indices below workingQuantities.Length are
+            // read.
+            for (int i = 0; i < this.workingQuantities.Length; i++)
+            {
+                flag2 = PropertyItem.FindProperty(properties, "property.WorkingQty" + i);
+                if (flag2 != null)
+                {
+                    var check = flag2.GetValue();
+                    if (check is string s)
+                    {
+                        this.workingQuantities[i].lotQty = Utils.ParseLongHard((string)s);
+                    }
+                }
+
+                flag2 = PropertyItem.FindProperty(properties, "property.IncreaseQty" + i);
+                if (flag2 != null)
+                {
+                    var check = flag2.GetValue();
+                    if (check is string s)
+                    {
+                        this.workingQuantities[i].lotQtyPlusStep = Utils.ParseLongHard(s);
+                    }
+                }
+
+                flag2 = PropertyItem.FindProperty(properties, "property.DecreaseQty" + i);
+                if (flag2 != null)
+                {
+                    var check = flag2.GetValue();
+                    if (check is string s)
+                    {
+                        this.workingQuantities[i].lotQtyMinusStep = Utils.ParseLongHard(s);
+                    }
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "ScalperTradingModel");
+            if (flag2 != null)
+            {
+                var check1 = flag2.GetValue();
+                // The list must hold at least four models in a fixed order: primary 1, primary 2,
+                // alternate 1, alternate 2. A shorter list throws ArgumentOutOfRangeException.
+                if (check1 is List<ScalperTradingModel> smm)
+                {
+                    this.scalpMode_1 = smm[0];
+                    this.scalpMode_2 = smm[1];
+                    this.scalpMode_alt1 = smm[2];
+                    this.scalpMode_alt2 = smm[3];
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.TicksMode");
+            if (flag2 != null)
+            {
+                // Convert.ToInt32 accepts int, string or bool values. Only 1 turns ticks mode on,
+                // and any other number turns it off. A null value converts to 0, which also turns
+                // it off.
+                this.quoteMode.Checked = (Convert.ToInt32(flag2.GetValue()) == 1);
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.TicksMode.QuoteShift");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int i)
+                {
+                    this.quoteMode.quoteShift = i;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.MinShownSize");
+            if (flag2 != null)
+            {
+                // The value is parsed from its ToString form, so strings and numbers are both
+                // accepted. A null value throws here.
+                this.ScalperTradingPanel.TreshertMinOrderSize = Utils.ParseLongHard((flag2.GetValue()).ToString());
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.MonitoredSize");
+            if (flag2 != null)
+            {
+                this.ScalperTradingPanel.TreshertMaxOrderSize = Utils.ParseLongHard((flag2.GetValue()).ToString());
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.TradeBidColors");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.ScalperTradingPanel.BuyBackground = c.GetBackground();
+                    this.ScalperTradingPanel.BuyForeground = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.TradeAskColors");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.ScalperTradingPanel.SellBackground = c.GetBackground();
+                    this.ScalperTradingPanel.SellForeground = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.TradeSpreadColors");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.ScalperTradingPanel.SpreadBackground = c.GetBackground();
+                    this.ScalperTradingPanel.SpreadForeground = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.TickBidStyle");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is PenSettings p)
+                {
+                    this.quoteMode.tickBidColor = p.Color;
+                    this.quoteMode.tickBidWidth = p.Width;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.TickAskStyle");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is PenSettings p)
+                {
+                    this.quoteMode.tickAskColor = p.Color;
+                    this.quoteMode.tickAskWidth = p.Width;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.Font");
+            // The font is rebuilt only when the size actually changes, which avoids creating a new
+            // Font object on every callback. The size is compared as a whole number, e.g. a stored
+            // 9 against a current 9.0f counts as equal and leaves the font in place.
+            if (flag2 != null && flag2.GetValue() is int && (int)flag2.GetValue() != this.depthChart.ChartFont.Size)
+            {
+                this.depthChart.ChartFont = new System.Drawing.Font(this.depthChart.ChartFont.FontFamily, (float)(int)flag2.GetValue());
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.TickHeightPixel");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int i)
+                {
+                    // The stored int is written to nbTicksPerOrder on the collapse-spread object.
+                    this.collapseSpread.nbTicksPerOrder = i;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.VolumeColoringMode");
+            // The mode may be saved either as an int or as its numeric text; both are converted to
+            // an int before being cast to the enum.
+            if (flag2 != null && (flag2.GetValue() is int || flag2.GetValue() is string))
+            {
+                this.depthChart.MaxVolumeSizeMode = (VolumeColoringMode)((int)Convert.ToInt32(flag2.GetValue()));
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.CustomMaxVolumeSize");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int i)
+                {
+                    this.depthChart.CustomMaxVolumeSize = i;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.ShowVerticalGrid");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is bool b)
+                {
+                    this.depthChart.ShowGrid = b;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.ShowSizeInLots");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int i)
+                {
+                    this.depthChart.SizeValueUnit = (Positions.LotsMode)i;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.RoundSizeWithPrecision");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                // RoundingSetting carries both an on/off switch and a numeric value. Its value is
+                // truncated to an int for the digit count.
+                if (check is RoundingSetting v)
+                {
+                    this.depthChart.RoundSizeToPrecision = v.Enabled;
+                    this.depthChart.RoundSizeToPrecisionDigits = (int)v.Value;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.HighLightOrders");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is RoundingSetting v)
+                {
+                    this.depthChart.HighlightMyOrders = v.Enabled;
+                    this.depthChart.HighlightMyOrdersThreshold = (int)v.Value;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.ShowPricesInSpread");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is bool b)
+                {
+                    this.depthChart.ShowPricesInSpreadZone = b;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.CollapseSpread");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is bool collapsespread)
+                {
+                    this.collapseSpread.collapseSpread = collapsespread;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.ReverseSizeBar");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is bool b)
+                {
+                    this.depthChart.ReverseSizeBar = b;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Visible");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is bool b)
+                {
+                    this.volumeIndicator.Visible = b;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.WidthPercent");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int i)
+                {
+                    this.volumeIndicator.WidthPercent = i;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Asks");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int argb)
+                {
+                    this.volumeIndicator.ColorBuy = Color.FromArgb((int)argb);
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.Bids");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int argb)
+                {
+                    this.volumeIndicator.ColorSell = Color.FromArgb((int)argb);
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.AskFullSumColor");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.volumeIndicator.FsumBuyBackground = c.GetBackground();
+                    this.volumeIndicator.FsumBuyForeground = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.increaseVolumeIndicatorRenderer.BidFullSumColor");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.volumeIndicator.FsumSellBackground = c.GetBackground();
+                    this.volumeIndicator.FsumSellForeground = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.Asks");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.depthChart.ORDER_ASKS_BACK_COLOR = c.GetBackground();
+                    this.depthChart.ORDER_ASKS_FORE_COLOR = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.Bids");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.depthChart.ORDER_BIDS_BACK_COLOR = c.GetBackground();
+                    this.depthChart.ORDER_BIDS_FORE_COLOR = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.BestAsk");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.depthChart.ORDER_ASK1_BACK_COLOR = c.GetBackground();
+                    this.depthChart.ORDER_ASK1_FORE_COLOR = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.BestBid");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.depthChart.ORDER_BID1_BACK_COLOR = c.GetBackground();
+                    this.depthChart.ORDER_BID1_FORE_COLOR = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.Spreads");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.depthChart.SPREAD_AND_ORDERS_BACK_COLOR = c.GetBackground();
+                    this.depthChart.SPREAD_AND_ORDERS_FORE_COLOR = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is PenSettings p)
+                {
+                    this.depthChart.CHART_LINE_COLOR = p.Color;
+                    this.depthChart.CHART_LINE_WEIGHT = p.Width;
+                    this.depthChart.CHART_LINE_STYLE = p.DashStyle;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.Grid");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int icolor)
+                {
+                    this.depthChart.CHART_GRID_COLOR = System.Drawing.Color.FromArgb((int)icolor);
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.VolumeAskTextColor");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    // The background and foreground of this pair are assigned to the FORE and BACK
+                    // members respectively.
+                    this.depthChart.MAX_VOLUME_ASK_FORE_COLOR = c.GetBackground();
+                    this.depthChart.MAX_VOLUME_ASK_BACK_COLOR = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.VolumeBidTextColor");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.depthChart.MAX_VOLUME_BID_FORE_COLOR = c.GetBackground();
+                    this.depthChart.MAX_VOLUME_BID_BACK_COLOR = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.PlusOrderTextColor");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.depthChart.CLUSTER_BUY_BACK = c.GetBackground();
+                    this.depthChart.CLUSTER_BUY_FORE = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.MinusOrderTextColor");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.depthChart.CLUSTER_SELL_BACK = c.GetBackground();
+                    this.depthChart.CLUSTER_SELL_FORE = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.MaxVolumeAskBackgroundColor");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int icolor)
+                {
+                    this.depthChart.MAX_VOLUME_ASK_COLOR = Color.FromArgb((int)icolor);
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.MaxVolumeBidBackgroundColor");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int icolor)
+                {
+                    this.depthChart.MAX_VOLUME_BID_COLOR = Color.FromArgb((int)icolor);
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.BuyColor");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    // Each ColorPair feeds two independent colours, taken from its background and
+                    // foreground.
+                    this.AskColor = c.GetBackground();
+                    this.BidColor = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.SellColor");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.PositionColor = c.GetBackground();
+                    this.LastTradeColor = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.ProfitColor");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.SellOrderColor = c.GetBackground();
+                    this.BuyOrderColor = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.LossColor");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is ColorPair c)
+                {
+                    this.TargetColor = c.GetBackground();
+                    this.StopColor = c.GetForeground();
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.PositionPenStyle");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is PenSettings p)
+                {
+                    this.depthChart.POSITION_LINE_VISIBLE = p.Enabled;
+                    this.depthChart.POSITION_LINE_PEN_WEIGHT = p.Width;
+                    this.depthChart.POSITION_LINE_PEN_STYLE = p.DashStyle;
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.OrderPenStyle");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is PenSettings p)
+                {
+                    this.depthChart.ORDER_LINE_VISIBLE = p.Enabled;
+                    this.depthChart.ORDER_LINE_PEN_WEIGHT = p.Width;
+                    this.depthChart.ORDER_LINE_PEN_STYLE = p.DashStyle;
+                }
+            }
+
+            // The linked object receives the same full property list and applies its own keys from
+            // it.
+            if (PreferencesLinkToObject != null)
+            {
+                PreferencesLinkToObject.callBack(properties);
+            }
+
+            isChanged = false;
+            for (int index = 0; index < this.barsIndicators.Length; index++)
+            {
+                flag2 = PropertyItem.FindProperty(properties, "property.SymbolEnabled" + (index + 1));
+                if (flag2 != null)
+                {
+                    var check = flag2.GetValue();
+                    if (check is bool)
+                    {
+                        this.barsIndicators[index].rectangeEditable = (bool)check;
+                    }
+                }
+
+                flag2 = PropertyItem.FindProperty(properties, "property.Symbol" + (index + 1));
+                if (flag2 != null)
+                {
+                    var check = flag2.GetValue();
+                    if (check is InstrumentDescription desc)
+                    {
+                        // The instrument is resolved through the session's instrument cache. Only
+                        // a change in object identity counts as a change.
+                        InstrumentInfo instrument = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(desc);
+                        if (!object.ReferenceEquals(instrument, this.barsIndicators[index].DataSource))
+                        {
+                            this.barsIndicators[index].DataSource = instrument;
+                            isChanged = true;
+                        }
+                    }
+                }
+
+                flag2 = PropertyItem.FindProperty(properties, "property.BarMaxVolume" + (index + 1));
+                if (flag2 != null)
+                {
+                    var check = flag2.GetValue();
+                    if (check is double)
+                    {
+                        // Computed before the assignment, so the comparison is against the
+                        // previous value.
+                        isChanged |= (this.barsIndicators[index].MaxVolumeSize != (double)check);
+                        this.barsIndicators[index].MaxVolumeSize = (double)check;
+                    }
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.Mode");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int)
+                {
+                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    {
+                        isChanged |= (panel.mode != (ImpulseIndicatorType)((int)check));
+                        panel.mode = (ImpulseIndicatorType)((int)check);
+                    }
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.TimeInterval, s");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int)
+                {
+                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    {
+                        // The setting is in seconds and the panel stores milliseconds, e.g. 5 s
+                        // becomes 5000.
+                        isChanged |= (panel.timeInterval != ((int)check * 1000));
+                        panel.timeInterval = (int)check * 1000;
+                    }
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.BarHeight, %");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int)
+                {
+                    // Bar height does not set isChanged, so changing it alone never triggers a
+                    // volume reset.
+                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    {
+                        panel.barHeightPercent = (int)check;
+                    }
+                }
+            }
+
+            // All bar indicators are reset together with one shared timestamp, even if only one of
+            // them changed. This keeps their volume windows aligned.
+            if (isChanged)
+            {
+                long timer2 = Utils.UnixTimeStampUTC().Ticks;
+                foreach (ImpulseIndicator panel in this.barsIndicators)
+                {
+                    panel.ResetVolumes(timer2);
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.BuyBar");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int)
+                {
+                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    {
+                        panel.BuyBarColor = Color.FromArgb((int)check);
+                    }
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.BuyBarOverflow");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int)
+                {
+                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    {
+                        panel.BuyOverflowColor = Color.FromArgb((int)check);
+                    }
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.SellBar");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int)
+                {
+                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    {
+                        panel.SellBarColor = Color.FromArgb((int)check);
+                    }
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.SellBarOverflow");
+            if (flag2 != null)
+            {
+                var check = flag2.GetValue();
+                if (check is int)
+                {
+                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    {
+                        panel.SellOverflowColor = Color.FromArgb((int)check);
+                    }
+                }
+            }
+
+            for (int index = 0; index < this.overlayIndicators.Length; index++)
+            {
+                flag2 = PropertyItem.FindProperty(properties, "property.OverlayVisible" + (index + 1));
+                if (flag2 != null)
+                {
+                    var check = flag2.GetValue();
+                    if (check is bool)
+                    {
+                        this.overlayIndicators[index].beeps = (bool)check;
+                    }
+                }
+
+                flag2 = PropertyItem.FindProperty(properties, "property.OverlaySymbol" + (index + 1));
+                if (flag2 != null)
+                {
+                    var check = flag2.GetValue();
+                    if (check is InstrumentDescription desc)
+                    {
+                        var tmp = (InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache();
+                        this.overlayIndicators[index].Instrument = tmp.GetByDescription(desc);
+                    }
+                }
+
+                // The data type may be stored as an int or as numeric text.
+                flag2 = PropertyItem.FindProperty(properties, "property.OverlayDataType" + (index + 1));
+                if (flag2 != null)
+                {
+                    var tmp = flag2.GetValue();
+                    if (tmp is int || tmp is string)
+                    {
+                        this.overlayIndicators[index].PriceSource = Convert.ToInt32(tmp);
+                    }
+                }
+
+                flag2 = PropertyItem.FindProperty(properties, "property.OverlayStyle" + (index + 1));
+                if (flag2 != null)
+                {
+                    var tmp = flag2.GetValue();
+
+                    if (tmp is PenSettings style1)
+                    {
+                        this.overlayIndicators[index].OverlayColor = style1.Color;
+                        this.overlayIndicators[index].LineWidth = style1.Width;
+                        this.overlayIndicators[index].LineDash = style1.DashStyle;
+                    }
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.OverlayShift");
+            if (flag2 != null)
+            {
+                var tmp = flag2.GetValue();
+                if (tmp is int intVal)
+                {
+                    foreach (ScalperOverlayIndicator panel in this.overlayIndicators)
+                    {
+                        panel.cursorShift = (int)intVal;
+                    }
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.PriceMarkerVisible");
+            if (flag2 != null)
+            {
+                var tmp = flag2.GetValue();
+                if (tmp is bool boolval)
+                {
+                    foreach (ScalperOverlayIndicator panel in this.overlayIndicators)
+                    {
+                        panel.showPriceMarker = (bool)boolval;
+                    }
+                }
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "property.RightMarginPercent");
+            if (flag2 != null)
+            {
+                var tmp = flag2.GetValue();
+                if (tmp is int intval)
+                {
+                    foreach (ScalperOverlayIndicator panel in this.overlayIndicators)
+                    {
+                        panel.cursorShiftPercent = (int)intval;
+                    }
+                }
+            }
+
+            // This key has no prefix. A present key holding null throws at ToString.
+            flag2 = PropertyItem.FindProperty(properties, "symbol");
+            if (flag2 != null)
+            {
+                symbol = InstrumentFormatter.Parse(flag2.GetValue().ToString());
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "MARKET_DEPTH_CHART_WIDTH");
+            if (flag2 != null)
+            {
+                // This is a direct unboxing cast. The value must be a boxed int, or the cast
+                // throws.
+                this.marketDepthChartWidth = (int)flag2.GetValue();
+            }
+
+            flag2 = PropertyItem.FindProperty(properties, "account");
+            if (flag2 != null)
+            {
+                this.acc = flag2.GetValue().ToString();
+            }
+
+            // These run last, so colours, layout and drawing reflect every value applied above.
+            ApplyColorsToChildren();
+            LayoutControls();
+            RequestRedraw();
+        }
+    }
+}

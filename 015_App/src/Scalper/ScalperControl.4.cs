@@ -1,0 +1,705 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Scalper
+{
+    public partial class ScalperControl : Control, OffsetMode.IQuoteListener, Resources.IPropertyProvider
+    {
+        /// <summary>
+        /// Periodic refresh: advances the indicator bars, then keeps stop-loss and take-profit
+        /// orders in line with the tracked position, and finally records the current order as the
+        /// position.
+        /// </summary>
+        public void UpdateLadder()
+        {
+            var utcTicks = com.TalnoNor.Trading.util.Utils.GetServerNow().Ticks;
+
+            // The indicator bars are advanced before the trading-allowed check so they keep moving
+            // even when trading is off.
+            foreach (var s in indicatorBars)
+                s.Tick(utcTicks);
+
+            if (!Core2.AppContext.AppSession().AccountData.IsTradingAllowed())
+                return;
+
+            // Read once so that every branch below, and the final comparison, sees the same order.
+            var order = FindOrder;
+            overlayPanel.Update();
+
+            // While the cooldown counts down, the SL/TP handling is skipped for that many
+            // refreshes, which gives the ladder time to settle after a reset.
+            if (cooldownTicks > 0)
+            {
+                cooldownTicks--;
+            }
+            else if (showPosition && !isBookerMode)
+            {
+                // A position has just appeared: pending orders are cancelled first, then any
+                // missing stop-loss and take-profit orders are placed.
+                if (currentPosition == null && order != null)
+                {
+                    CancelOrdersBeforeOpen();
+                    if (IsStopLossEnabled && order.GetSLOrder() == null)
+                        MoveOrderAway();
+                    if (IsTakeProfitEnabled && order.GetTPOrder() == null)
+                        MoveOrderCloser();
+                }
+                else if (currentPosition != null && order == null)
+                    CancelOrdersAfterClose();
+                else if (currentPosition != null && order != null && ((Instruments2.OrderBase)currentPosition).GetUniqueId() != ((Instruments2.OrderBase)order).GetUniqueId())
+                {
+                    if (cancelOrdersOnClose)
+                    {
+                        com.TalnoNor.Trading.util.Utils.LogUserAction("Cancel all orders",
+                            new object[]
+                            {
+                                "Scalper: Cancel all orders after close position",
+                                RssManagement.EventCategory.Trading
+                            });
+                        CancelOrders();
+                    }
+
+                    if (IsStopLossEnabled && order.GetSLOrder() == null)
+                        MoveOrderAway();
+                    if (IsTakeProfitEnabled && order.GetTPOrder() == null)
+                        MoveOrderCloser();
+                }
+
+                // Same position as last time: SL/TP are re-placed when its price has moved or one
+                // of them is gone.
+                if (currentPosition != null && order == currentPosition)
+                {
+                    if (positionPrice != ((Instruments2.OrderBase)currentPosition).GetPrice() || order.GetSLOrder() == null || order.GetTPOrder() == null)
+                    {
+                        positionPrice = ((Instruments2.OrderBase)currentPosition).GetPrice();
+                        if (IsStopLossEnabled && order.GetSLOrder() == null)
+                            MoveOrderAway();
+                        if (IsTakeProfitEnabled && order.GetTPOrder() == null)
+                            MoveOrderCloser();
+                    }
+                }
+            }
+
+            orderSettingsPanel?.UpdateState();
+
+            // The position is recorded only at the end, so the branches above compare the new
+            // order against the previous refresh.
+            if (currentPosition != order)
+            {
+                currentPosition = order;
+                positionPrice = currentPosition != null ? ((Instruments2.OrderBase)currentPosition).GetPrice() : 0.0;
+                chartHost.NeedsRedraw = true;
+            }
+        }
+
+        public void ResetLadder()
+        {
+            StartCooldown();
+            orderSettingsPanel?.Reinitilize();
+        }
+
+        public void PopulateLadder() => orderSettingsPanel?.Populate();
+
+        /// <summary>
+        /// Refresh passes skipped after a reset.
+        /// </summary>
+        private void StartCooldown() => cooldownTicks = 6;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (refreshTimer != null)
+            {
+                // Stops the timer before disposing it, so no further callbacks fire during
+                // teardown.
+                refreshTimer.Change(-1, -1);
+                refreshTimer.Dispose();
+                refreshTimer = null;
+            }
+
+            var dataCache = Core2.AppContext.AppSession().AccountData.GetDataCache();
+            // Each removal passes a fresh delegate for the same method and target; delegate
+            // equality matches these against the handlers that were added.
+            dataCache.RemoveOrderAddedHandler(new Action<Core2.DataCache, Instruments2.Order>(HandleBaseOrderChanged));
+            dataCache.RemovePositionAddedHandler(new Action<Core2.DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+            dataCache.RemovePositionClosedHandler(new Action<Core2.DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+            dataCache.RemoveOrderUpdatedHandler(new Core2.DataEventHandler(HandleOrderUpdated));
+            dataCache.RemovePositionRemovedHandler(new Core2.PositionChangedHandler(HandleOrderRemoved));
+            dataCache.RemovePositionUpdatedHandler(new Action<Core2.DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+            dataCache.RemovePositionReplacedHandler(new Action<Core2.DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+            dataCache.RemoveOrderRemovedHandler(new Action<Core2.DataCache, Instruments2.Order>(HandleBaseOrderChanged));
+
+            if (orderBuilder != null)
+            {
+                orderBuilder.RemoveOpenedOrderHandler(ParseOpenedOrderId);
+                orderBuilder.RemoveGroupValidator(OrderEntry.OrderValidation.ValidateAccountGroup);
+                orderBuilder.RemoveOrderValidator(OrderEntry.OrderValidation.ValidateOrder);
+            }
+
+            if (orderSettingsPanel != null)
+            {
+                orderSettingsPanel.OrderTypeChanged -= OnOrderTypeChanged;
+                orderSettingsPanel.OrderChanged -= RefreshFromOrder;
+                orderSettingsPanel = null;
+            }
+
+            UnsubscribeQuotes();
+            // Unregistered before disposal so the registry no longer holds a disposed host.
+            Core2.ChartHostRegistry.Unregister(chartHost);
+
+            chartHost?.Dispose();
+
+            ((Charting.IInstrumentView)infoOverlay).Dispose();
+
+            base.Dispose(disposing);
+        }
+
+        private void LayoutControls()
+        {
+            // The layout is computed top-down from the client size: ladder, header, splitter, side
+            // panel, info cells, buttons and indicator strips.
+            int priceFieldWidth = 15;
+            int topPanelLayoutMargin = 4;
+            int traderButtonsAreaHeight = 23 + topPanelLayoutMargin;
+            int infoPanelAreaHeight = 30;
+            int orderControlSeparatorHeightOffset = 1;
+
+            if (isBookerMode)
+            {
+                infoPanelAreaHeight = 0;
+                orderControlSeparatorHeightOffset = 0;
+            }
+
+            int headerHeight = (priceScale != null) ? priceScale.LineHeight : 16;
+
+            ladderRect.Y = isBookerMode ? headerHeight : 0;
+            if (showSidePanel)
+            {
+                ladderRect.X = clientWidth - ladderWidth;
+                ladderRect.Width = ladderWidth;
+            }
+            else
+            {
+                ladderRect.X = 0;
+                ladderRect.Width = clientWidth;
+            }
+            // In booker mode there is no info panel or separator, but the header row takes space
+            // above the ladder.
+            ladderRect.Height = clientHeight - traderButtonsAreaHeight - infoPanelAreaHeight - orderControlSeparatorHeightOffset - (isBookerMode ? headerHeight : 0);
+
+            headerRect = isBookerMode
+                ? new Rectangle(ladderRect.X, 0, ladderRect.Width, headerHeight)
+                : Rectangle.Empty;
+
+            splitterRect = showSidePanel
+                ? new Rectangle(ladderRect.X - 2, ladderRect.Y, 4, ladderRect.Height)
+                : Rectangle.Empty;
+
+            sidePanelRect = showSidePanel
+                ? new Rectangle(0, 0, clientWidth - ladderWidth, clientHeight - traderButtonsAreaHeight - infoPanelAreaHeight - orderControlSeparatorHeightOffset)
+                : Rectangle.Empty;
+
+            profileRect = sidePanelRect;
+
+            infoOverlay.Layout(
+                new Rectangle(0, 
+                    clientHeight - traderButtonsAreaHeight - infoPanelAreaHeight - 94,
+                    300,
+                    94),
+                new Rectangle(
+                    0, 
+                    clientHeight - traderButtonsAreaHeight - infoPanelAreaHeight - 24,
+                    92,
+                    24));
+
+            if (!isBookerMode)
+            {
+                infoPanelRect = new Rectangle(0, clientHeight - traderButtonsAreaHeight - infoPanelAreaHeight, clientWidth, infoPanelAreaHeight);
+                var wideFieldsWidth = infoPanelRect.Width / 3;
+                var halfFieldsHeight = infoPanelRect.Height / 2;
+                infoCell1Rect = new Rectangle(infoPanelRect.X, infoPanelRect.Y, wideFieldsWidth, halfFieldsHeight);
+                infoCell2Rect = new Rectangle(infoPanelRect.X + wideFieldsWidth, infoPanelRect.Y, wideFieldsWidth, halfFieldsHeight);
+                infoCell3Rect = new Rectangle(infoPanelRect.X + 2 * wideFieldsWidth, infoPanelRect.Y, infoPanelRect.Width - 2 * wideFieldsWidth, halfFieldsHeight);
+                // The bottom row splits the first two thirds into halves. For example, with a
+                // width of 300 the wide cells are 100 each, and the halves start at 0, 50, 100 and
+                // 150.
+                infoCell4Rect = new Rectangle(infoPanelRect.X, infoPanelRect.Y + halfFieldsHeight, wideFieldsWidth / 2, halfFieldsHeight);
+                infoCell5Rect = new Rectangle(infoPanelRect.X + wideFieldsWidth / 2, infoPanelRect.Y + halfFieldsHeight, infoCell1Rect.Right - (infoPanelRect.X + wideFieldsWidth / 2), halfFieldsHeight);
+                infoCell6Rect = new Rectangle(infoPanelRect.X + 2 * wideFieldsWidth / 2, infoPanelRect.Y + halfFieldsHeight, 2 * wideFieldsWidth / 2, halfFieldsHeight);
+                infoCell7Rect = new Rectangle(infoPanelRect.X + 3 * wideFieldsWidth / 2, infoPanelRect.Y + halfFieldsHeight, infoCell2Rect.Right - (infoPanelRect.X + 3 * wideFieldsWidth / 2), halfFieldsHeight);
+                var fieldWidth1 = (infoPanelRect.Width - 2 * wideFieldsWidth) / 2;
+                infoCell8Rect = new Rectangle(infoPanelRect.X + 2 * wideFieldsWidth, infoPanelRect.Y + halfFieldsHeight, fieldWidth1, halfFieldsHeight);
+                infoCell9Rect = new Rectangle(infoCell8Rect.Right, infoPanelRect.Y + halfFieldsHeight, infoPanelRect.Width - infoCell8Rect.Right, halfFieldsHeight);
+            }
+            else
+                infoPanelRect = infoCell1Rect = infoCell2Rect = infoCell3Rect = infoCell4Rect = infoCell5Rect = infoCell6Rect = infoCell7Rect = infoCell8Rect = infoCell9Rect = rightButtonRect = Rectangle.Empty;
+
+            buttonsRect = new Rectangle(1, clientHeight - traderButtonsAreaHeight, clientWidth + 1, traderButtonsAreaHeight);
+            // One pixel is taken off each button's width so there is room for a one-pixel gap
+            // between buttons; the last button takes the rest of the width.
+            var buttonWidth = buttonsRect.Width / 3;
+            buttonWidth--;
+            leftButtonRect = new Rectangle(buttonsRect.X, buttonsRect.Y + topPanelLayoutMargin, buttonWidth, buttonsRect.Height);
+            middleButtonRect = new Rectangle(buttonsRect.X + buttonWidth + 1, buttonsRect.Y + topPanelLayoutMargin, buttonWidth, buttonsRect.Height);
+            rightButtonRect = new Rectangle(buttonsRect.X + 2 * buttonWidth + 2, buttonsRect.Y + topPanelLayoutMargin, buttonsRect.Width - (2 * buttonWidth + 2), buttonsRect.Height);
+            overlayPanel.Bounds = buttonsRect;
+
+            // Strips are inset from the top and bottom by this amount, which is why their height
+            // subtracts it twice.
+            int indicatorTop = priceScale.LineHeight + orderControlSeparatorHeightOffset + 3;
+            if (showSidePanel)
+            {
+                indicatorRect0.X = sidePanelRect.X + priceFieldWidth;
+                indicatorRect0.Y = indicatorTop;
+                indicatorRect0.Width = priceFieldWidth;
+                indicatorRect0.Height = clientHeight - indicatorTop * 2 - traderButtonsAreaHeight - infoPanelAreaHeight - orderControlSeparatorHeightOffset;
+
+                indicatorRect1.X = sidePanelRect.X + 3 * priceFieldWidth;
+                indicatorRect1.Y = indicatorTop;
+                indicatorRect1.Width = priceFieldWidth;
+                indicatorRect1.Height = clientHeight - indicatorTop * 2 - traderButtonsAreaHeight - infoPanelAreaHeight - orderControlSeparatorHeightOffset;
+
+                indicatorRect2.X = sidePanelRect.X + 5 * priceFieldWidth;
+                indicatorRect2.Y = indicatorTop;
+                indicatorRect2.Width = priceFieldWidth;
+                indicatorRect2.Height = clientHeight - indicatorTop * 2 - traderButtonsAreaHeight - infoPanelAreaHeight - orderControlSeparatorHeightOffset;
+            }
+            else
+            {
+                indicatorRect0 = Rectangle.Empty;
+                indicatorRect1 = Rectangle.Empty;
+                indicatorRect2 = Rectangle.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Move price chart and center price for delta point ticks.
+        /// </summary>
+        public void ScrollDown(int deltaTicks)
+        {
+            if (instrument == null)
+                return;
+            // Negative delta because scrolling down moves the centre toward lower prices.
+            var cp = priceScale.ShiftCenterPrice(priceScale.GetCenterPrice(), -deltaTicks, topPrice, bottomPrice, ladderRect.Height);
+            var minDelta = priceScale.GetTickSize(priceScale.GetCenterPrice(), Instruments2.PriceDirection.Up);
+            // Keeps the centre at least one tick from zero while keeping its sign, so a small
+            // scroll cannot leave it at or near zero.
+            if (Math.Abs(cp) < minDelta)
+                cp = Math.Sign(cp) * minDelta;
+            priceScale.SetCenterPrice(cp);
+            chartHost.NeedsRedraw = true;
+        }
+
+        /// <summary>
+        /// Calculate center price which is located at delta price ticks.
+        /// ATTENTION: This calculation will use "top" and "bottom" boundaries of the price chart!
+        /// </summary>
+        public void ScrollUp(int deltaTicks)
+        {
+            if (instrument == null)
+                return;
+            var cp = priceScale.ShiftCenterPrice(priceScale.GetCenterPrice(), deltaTicks, topPrice, bottomPrice, ladderRect.Height);
+            priceScale.SetCenterPrice(cp);
+            chartHost.NeedsRedraw = true;
+        }
+
+        private void SubscribeQuotes() => instrument?.SubscribeListener(this, Core2.ChartPane.Quote1, 0, true);
+
+        private void UnsubscribeQuotes() => instrument?.UnsubscribeListener(this, Core2.ChartPane.Quote1, 0);
+
+        #region IListener Members
+
+        public void newQuote(com.TalnoNor.Trading.message.QuoteMessage message)
+        {
+            if (message is com.TalnoNor.Trading.message.Quote1Message)
+            {
+                OnQuote1Received((com.TalnoNor.Trading.message.Quote1Message)message);
+                chartHost.NeedsRedraw = true;
+                return;
+            }
+
+            if (message is com.TalnoNor.Trading.message.Quote2Message)
+            {
+                // Quote2 messages only mark the ladder as stale; they do not ask for a redraw
+                // here.
+                quotesChanged = true;
+                return;
+            }
+        
+            if (message is com.TalnoNor.Trading.message.Quote3Message)
+            {
+                // The quote is dropped only when both its tradable id and its route id differ from
+                // the instrument's.
+                if (instrument != null && 
+                    instrument.TradableId != message.TradableId && 
+                    instrument.QuoteRouteId != message.QuoteRouteId)
+                    return;
+
+                OnQuote3Received((com.TalnoNor.Trading.message.Quote3Message)message);
+                chartHost.NeedsRedraw = true;
+            }
+        }
+
+        #endregion
+
+        #region Mouse handlers
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+
+            Focus();
+            // Capture keeps the mouse-up event coming here even if the pointer leaves the control
+            // during a drag.
+            Capture = true;
+
+            if (infoOverlay.HandleClick(true))
+                return;
+            dragStarted = false;
+
+            mouseDownCenterPrice = priceScale.GetCenterPrice();
+            dragMode = DragMode.None;
+
+            var hoverObject = HitTest(e.X, e.Y);
+            mouseDownHit = hoverObject;
+
+            var selectedAccounts = new List<com.TalnoNor.Trading.cache.Account> { TradingAccount };
+
+            var areSelectedAccountVerified = HasTradableAccounts(selectedAccounts);
+            var canShowOrderCancelConfirmationWindow = areSelectedAccountVerified && !com.TalnoNor.Trading.util.Utils.IsOneClickTradingEnabled() && hoverObject.Area == ChartMode.CancelButton;
+            // Without one-click trading, a left click on a cancel button at a price with no orders
+            // does nothing else.
+            if (canShowOrderCancelConfirmationWindow && e.Button == MouseButtons.Left && hoverObject.Price != 0.0 && IsOrderingEnabled)
+            {
+                var ordersToCancel = GroupOrdersByPrice(account, instrument, GetOrderPrice, hoverObject.Price, null, SelectedProductType);
+                if (ordersToCancel.Count == 0)
+                    return;
+                else
+                    dragMode = DragMode.ContextMenu;
+            }
+
+            if (hoverObject.Area == ChartMode.ProfitLossLevel || isBookerMode && !IsOrderingEnabled && (hoverObject.Area == ChartMode.CancelButton || hoverObject.Area == ChartMode.ModifyButton || hoverObject.Area == ChartMode.ReverseButton))
+                dragMode = DragMode.Drag;
+
+            if (hoverObject.Area == ChartMode.VolumeProfile)
+                dragMode = DragMode.VolumeProfileDrag;
+
+            void handleOverlayMouseDown() { 
+                if(e.Button == MouseButtons.Right) {
+                    ContextMenuStrip = overlayPanel != null 
+                        ? new System.Windows.Forms.ContextMenuStrip()
+                        : null;
+                }
+
+                if(e.Button == MouseButtons.Left)
+                    overlayPanel?.HandleMouseDown(e);
+                
+            }
+            // Any click outside the overlay clears the context menu set by an earlier right-click
+            // on it.
+            if(hoverObject.Area == ChartMode.OverlayControl) { 
+
+                handleOverlayMouseDown();
+            }
+            else {
+                ContextMenuStrip = null;
+            }
+
+            if (areSelectedAccountVerified && !com.TalnoNor.Trading.util.Utils.IsOneClickTradingEnabled() && IsOrderingEnabled && ShowLots && hoverObject.Price != 0.0)
+                if (hoverObject.Area == ChartMode.ModifyButton || hoverObject.Area == ChartMode.ReverseButton)
+                    highlightedPrice = hoverObject.Price;
+            chartHost.NeedsRedraw = true;
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+
+            Capture = false;
+            dragMode = DragMode.None;
+            highlightedPrice = -1;
+
+            if (draggedOrders.Count > 0)
+            {
+                var modifyToPrice = draggedOrders[0].TargetPrice;
+                var rcHover = ClientRectangle.Contains(hoverInfo.X, hoverInfo.Y);
+                // A modify request is sent only when the drop price differs from the press price
+                // and the pointer is still inside the control.
+                if (mouseDownHit.Price != modifyToPrice && rcHover)
+                {
+                    var orderToModify = new List<Instruments2.Order>();
+                    for (int i = 0; i < draggedOrders.Count; ++i)
+                        if (!draggedOrders[i].Order.IsSLOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToLeft(((Instruments2.OrderBase)draggedOrders[i].Order).TriggerPrice, ((Instruments2.OrderBase)draggedOrders[i].Order).GetCurrentPrice()))
+                            if (!draggedOrders[i].Order.IsTPOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToRight(((Instruments2.OrderBase)draggedOrders[i].Order).TriggerPrice, ((Instruments2.OrderBase)draggedOrders[i].Order).GetCurrentPrice()))
+                            {
+                                orderToModify.Add(draggedOrders[i].Order);
+                                pendingModifications.Add(draggedOrders[i]);
+                            }
+                    
+                    var sendFrom = isBookerMode  ? com.TalnoNor.Trading.util.PlacedFrom.Booker : com.TalnoNor.Trading.util.PlacedFrom.MobileScalper;
+                    // The modify runs off the UI thread; the pending entries are removed later
+                    // through the callback.
+                    System.Threading.Tasks.Task.Run(() => RunModifyOrdersAsync(new object[] { orderToModify, modifyToPrice, new PendingOrderCallback(RemovePendingOrder), new Connection.CloseCallback(OnOrderResponse), sendFrom }));
+                }
+            }
+            // The drag list is cleared on every mouse-up, whether or not a modify was sent.
+            draggedOrders.Clear();
+            chartHost.NeedsRedraw = true;
+        }
+
+        protected override void OnMouseEnter(EventArgs e)
+        {
+            base.OnMouseEnter(e);
+            isMouseOver = true;
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            base.OnMouseLeave(e);
+            overlayPanel.HandleMouseLeave(e);
+
+            isMouseOver = false;
+            chartHost.NeedsRedraw = true;
+        }
+
+        #endregion
+
+        public void RequestRedraw()
+        {
+            if (chartHost != null)
+                chartHost.NeedsRedraw = true;
+        }
+
+        /// <summary>
+        /// Painting only copies the off-screen bitmap to the screen; the content is drawn elsewhere
+        /// into that bitmap.
+        /// </summary>
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            var gr = e.Graphics;
+            var gr_hdc = gr.GetHdc();
+            var tmp = Core2.ChartHostRegistry.CreateCompatibleDc(gr_hdc);
+            Native.GdiNative.SelectObject(tmp, chartHost.BitmapHandle);
+            Core2.ChartHostRegistry.BitBlt(gr_hdc, 0, 0, clientWidth, clientHeight, tmp, 0, 0, Core2.ChartHostRegistry.RasterOperation.SourceCopy);
+            Core2.ChartHostRegistry.DeleteDc(tmp);
+            // The device context must be released before the Graphics object can be used again.
+            gr.ReleaseHdc(gr_hdc);
+        }
+
+        private void PaintContent(Graphics gr)
+        {
+            gr.Clear(backgroundColor);
+            var dataCopy = new List<LadderItem>();
+
+            // The items are copied under the lock so drawing does not hold it while other code
+            // updates the list.
+            if (ladderItems != null)
+                lock (ladderItems)
+                    dataCopy.AddRange(ladderItems);
+
+            if (instrument == null || dataCopy == null || dataCopy.Count == 0)
+            {
+                if (useAlternateMessage)
+                    DrawMessage(gr, alternateMessage);
+                else
+                    DrawMessage(gr, defaultMessage);
+
+                // Marks the data as changed, so the next pass builds the ladder again.
+                quotesChanged = true;
+                return;
+            }
+
+            // Rows that fit in the ladder height; the cached items are reused only when their
+            // first price equals the centre price and their count equals this row count, otherwise
+            // they are rebuilt.
+            var closest4PriceToCenter = priceScale.GetRowCount(ladderRect.Height);
+            var needToRecalc = false;
+            if (dataCopy.Count > 0 && dataCopy[0].Price != priceScale.GetCenterPrice())
+                needToRecalc = true;
+            else if (dataCopy.Count != closest4PriceToCenter)
+                needToRecalc = true;
+
+            if (needToRecalc)
+            {
+                dataCopy = BuildLadderItems(ref maxBidVolume, ref maxAskVolume, dataCopy);
+                // Fewer rebuilt rows than one short of the row count means quotes are not in yet,
+                // so a placeholder message and the info overlay are drawn and the rest of the
+                // frame is skipped.
+                if (dataCopy.Count < closest4PriceToCenter - 1)
+                {
+                    DrawMessage(gr, "Loading data...");
+                    ((Charting.IInstrumentView)infoOverlay).Draw(gr);
+                    return;
+                }
+
+                quotesChanged = true;
+            }
+
+            ordersByPrice = GroupOrdersByPrice(account, instrument, GetOrderPrice, -1, ladderRenderer, SelectedProductType);
+
+            // Auto-centering runs only once per request and never while a queued move is still
+            // playing out; a zero tick size, centre or top/bottom price would make the tick counts
+            // below meaningless.
+            if (priceScale.TickSize != 0 && !centeringInProgress && bottomPrice != 0 && topPrice != 0 && priceScale.GetCenterPrice() != 0 && needsAutocenter)
+            {
+                var linesToBottomLine = (int)instrument.CaclulateTicks(priceScale.GetCenterPrice(), (decimal)bottomPrice - (decimal)priceScale.GetCenterPrice(), true) * Math.Sign(priceScale.GetCenterPrice() - bottomPrice);
+                var linesToTopLine = (int)instrument.CaclulateTicks(topPrice, (decimal)priceScale.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice) - (decimal)topPrice, true) * Math.Sign(topPrice - priceScale.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice));
+                if (CenterOnPrice || autocenterType == AutocenterType.Bottom)
+                    linesToTopLine = (int)instrument.CaclulateTicks(bottomPrice, (decimal)priceScale.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice) - (decimal)bottomPrice, true) * Math.Sign(bottomPrice - priceScale.GetBottomPrice(ladderRect.Height, topPrice, bottomPrice));
+                else if (autocenterType == AutocenterType.Top)
+                    linesToBottomLine = (int)instrument.CaclulateTicks(priceScale.GetCenterPrice(), (decimal)topPrice - (decimal)priceScale.GetCenterPrice(), true) * Math.Sign(priceScale.GetCenterPrice() - topPrice);
+
+                var removeTopLines = false;
+                var removeBottomLines = false;
+                if (needsAutocenter)
+                {
+                    // When auto-centering is requested one side is always chosen: top lines are
+                    // removed if the bottom line is nearer the centre than the top line is to the
+                    // bottom edge.
+                    removeTopLines = linesToBottomLine < linesToTopLine;
+                    removeBottomLines = !removeTopLines;
+                }
+
+                if ((linesToBottomLine < 3 || removeTopLines))
+                {
+                    var center = priceScale.AlignCenterPrice(ladderRect, (topPrice + bottomPrice) / 2);
+                    if (CenterOnPrice || autocenterType == AutocenterType.Bottom)
+                        center = priceScale.AlignCenterPrice(ladderRect, bottomPrice);
+                    else if (autocenterType == AutocenterType.Top)
+                        center = priceScale.AlignCenterPrice(ladderRect, topPrice);
+
+                    // The centre moves in steps of three ticks, one step per painted frame. If it
+                    // is more than 50 such steps away, it jumps in one go instead. For example,
+                    // with a tick of 0.25 the step is 0.75, so any distance over 37.5 jumps.
+                    if (Math.Abs((decimal)(center - priceScale.GetCenterPrice()) / (decimal)(priceScale.TickSize * 3)) > 50)
+                        centerQueue.Enqueue(center);
+                    else
+                    {
+                        // Walking upward in decimal avoids adding float steps over and over; the
+                        // exact target is added last if the steps do not land on it.
+                        decimal centerUP = (decimal)priceScale.GetCenterPrice();
+                        while (centerUP < (decimal)center)
+                        {
+                            centerQueue.Enqueue((double)centerUP);
+                            centerUP += (decimal)(priceScale.TickSize * 3);
+                        }
+                        if ((double)centerUP != center)
+                            centerQueue.Enqueue(center);
+                    }
+                }
+                else if (linesToTopLine <= 3 || removeBottomLines)
+                {
+                    var center = priceScale.AlignCenterPrice(ladderRect, (topPrice + bottomPrice) / 2);
+                    if (CenterOnPrice || autocenterType == AutocenterType.Bottom)
+                        center = priceScale.AlignCenterPrice(ladderRect, bottomPrice);
+                    else if (autocenterType == AutocenterType.Top)
+                        center = priceScale.AlignCenterPrice(ladderRect, topPrice);
+
+                    if (Math.Abs((decimal)(center - priceScale.GetCenterPrice()) / (decimal)(priceScale.TickSize * 3)) > 50)
+                        centerQueue.Enqueue(center);
+                    else
+                    {
+                        // Walking downward includes the target itself when a step lands on it
+                        // exactly, so the trailing enqueue only adds the target when it was
+                        // overshot.
+                        decimal centerDown = (decimal)priceScale.GetCenterPrice();
+                        while (centerDown >= (decimal)center)
+                        {
+                            centerQueue.Enqueue((double)centerDown);
+                            centerDown -= (decimal)(priceScale.TickSize * 3);
+                        }
+                        if ((double)centerDown != center)
+                            centerQueue.Enqueue(center);
+                    }
+                }
+                // Set after every auto-center pass, even when nothing was queued; the end of this
+                // method clears it again once the queue is empty.
+                centeringInProgress = true;
+                needsAutocenter = false;
+            }
+
+            DrawTickGrid(gr); // Grid
+
+            if (showSidePanel)
+                volumeProfile.Draw(gr, profileRect, dataCopy.ToArray(), maxBidVolume, maxAskVolume, ladderRenderer.BuyBrush, ladderRenderer.SellBrush, ladderRenderer.MainFont, instrument, ladderRenderer.BuyVolumeColor, ladderRenderer.SellVolumeColor);
+
+            if (showSidePanel)
+            {
+                priceMarkers[0].Draw(gr, sidePanelRect, priceScale.LineHeight, ladderRect.Height);
+                priceMarkers[1].Draw(gr, sidePanelRect, priceScale.LineHeight, ladderRect.Height);
+                priceMarkers[2].Draw(gr, sidePanelRect, priceScale.LineHeight, ladderRect.Height);
+            }
+
+            if (showSidePanel)
+            {
+                indicatorBars[0].Draw(gr, indicatorRect0);
+                indicatorBars[1].Draw(gr, indicatorRect1);
+                indicatorBars[2].Draw(gr, indicatorRect2);
+            }
+
+            if (showSidePanel)
+                tradesStrip.Draw(gr, sidePanelRect, recentTrades.ToArray(), ladderRect.Height);
+
+            List<Instruments2.IPosition> positions = null;
+            if (isBookerMode && account != null)
+                positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.GetAccountData().GetDataCache().GetPositions(instrument, account) ?? new List<Instruments2.IPosition>();
+            ladderRenderer.Draw(gr, ladderRect, instrument, account, topPrice, bottomPrice, dataCopy.ToArray(), showPosition ? currentPosition : null, hoverInfo, ordersByPrice, isMouseOver, IsOrderingEnabled, ShowLots ? highlightedPrice : -1, draggedOrders, headerRect, positions);
+
+            historyRenderer.Draw(gr, sidePanelRect, historyItems.ToArray(), topPrice, bottomPrice, instrument, ladderRenderer.MainFont, ladderRenderer.BuyBrush, ladderRenderer.SellBrush, ladderRect.Height);
+
+            overlayPanel.Draw(gr);
+
+            var overlayRect = overlayPanel.Bounds;
+            gr.DrawLine(separatorPen, overlayRect.X - 1, overlayRect.Y, overlayRect.X - 1, overlayRect.Y + overlayRect.Height);
+
+            DrawLadderCells(gr);
+
+            DrawHoverTooltip(gr);
+
+            ((Charting.IInstrumentView)infoOverlay).Draw(gr);
+
+            // One queued centre is applied per frame and another redraw is requested, so a long
+            // move is animated over several frames rather than shown at once.
+            if (centerQueue.Count > 0)
+            {
+                double dataCenter = centerQueue.Dequeue();
+                priceScale.SetCenterPrice(dataCenter);
+                chartHost.NeedsRedraw = true;
+            }
+            else
+                centeringInProgress = false;
+        }
+
+        private void DrawMessage(Graphics gr, string txt = "Loading data...")
+        {
+            gr.DrawString(txt, Font, textBrush, ClientRectangle, Rendering.RenderResources.CenterFormat);
+        }
+
+        private void DrawTickGrid(Graphics gr)
+        {
+            var rowCount = priceScale.GetRowCount(clientHeight);
+            int y;
+            double price;
+            // Grid lines are drawn half a row below each row's top.
+            var stepToTickOffset = (int)Math.Round(priceScale.LineHeight / 2d);
+            for (int i = 0; i < rowCount; ++i)
+            {
+                y = sidePanelRect.Y + ladderRect.Y + i * priceScale.LineHeight;
+                price = (double)instrument.CalculatePrice(priceScale.GetCenterPrice(), -i, true);
+
+                var ticksize = priceScale.GetTickSize(price, 0);
+                var largeStepInTick = RowHeight * ticksize;
+                var bigStepInTicks = ColumnWidth * ticksize;
+
+                // A row gets a line when its price is an exact multiple of the step, with the
+                // comparison done in decimal so float error does not hide matches; major lines
+                // take priority over minor ones.
+                if ((decimal)price % (decimal)bigStepInTicks == 0 && showMajorGridLines)
+                    gr.DrawLine(majorGridPen, 0, y + stepToTickOffset, clientWidth, y + stepToTickOffset);
+                else if ((decimal)price % (decimal)largeStepInTick == 0 && showMinorGridLines)
+                    gr.DrawLine(minorGridPen, 0, y + stepToTickOffset, clientWidth, y + stepToTickOffset);
+            }
+        }
+    }
+}

@@ -1,0 +1,400 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+using com.TalnoNor.Trading.cache;
+
+namespace Scalper
+{
+	public partial class ScalperControl : Control, Resources.IInstrumentHost, OffsetMode.IQuoteListener, Resources.IPropertyProvider, Resources.IAccountHost
+	{
+		public int RowHeight
+		{
+			get
+			{
+				return rowHeight;
+			}
+			set
+			{
+				rowHeight = value;
+				RecalculateRanges();
+			}
+		}
+		public int ColumnWidth
+		{
+			get
+			{
+				return columnWidth;
+			}
+			set
+			{
+				columnWidth = value;
+				RecalculateRanges();
+			}
+		}
+		public Color GridColor
+		{
+			get
+			{
+				return gridColor;
+			}
+			set
+			{
+				gridColor = value;
+				RecalculateRanges();
+			}
+		}
+		public Color TextColor
+		{
+			get
+			{
+				return textColor;
+			}
+			set
+			{
+				textColor = value;
+				RecalculateRanges();
+			}
+		}
+		public int LevelSpacing
+		{
+			get
+			{
+				return levelSpacing;
+			}
+			set
+			{
+				levelSpacing = value;
+				RecalculateRanges();
+			}
+		}
+		public int TopPadding
+		{
+			get
+			{
+				return topPadding;
+			}
+			set
+			{
+				topPadding = value;
+				RecalculateRanges();
+			}
+		}
+		public int BottomPadding
+		{
+			get
+			{
+				return bottomPadding;
+			}
+			set
+			{
+				bottomPadding = value;
+				RecalculateRanges();
+			}
+		}
+		public int LeftPadding
+		{
+			get
+			{
+				return leftPadding;
+			}
+			set
+			{
+				leftPadding = value;
+				RecalculateRanges();
+			}
+		}
+		public bool CenterOnPrice
+		{
+			get
+			{
+				return priceScale.CenterOnPrice;
+			}
+			set
+			{
+				if (priceScale.CenterOnPrice != value)
+				{
+					priceScale.CenterOnPrice = value;
+					// Set before UpdatePrices so the next layout pass recentres the ladder.
+					needsRecenter = true;
+					UpdatePrices(instrument);
+				}
+			}
+		}
+		public Color BidColor
+		{
+			get
+			{
+				return bidColor;
+			}
+			set
+			{
+				bidColor = value;
+				// A new brush is made on every set; the previous one is not disposed here.
+				bidBrush = new SolidBrush(bidColor);
+			}
+		}
+		public Color AskColor
+		{
+			get
+			{
+				return askColor;
+			}
+			set
+			{
+				askColor = value;
+				askBrush = new SolidBrush(askColor);
+			}
+		}
+		public Color LastTradeColor
+		{
+			get
+			{
+				return lastTradeColor;
+			}
+			set
+			{
+				lastTradeColor = value;
+				lastTradeBrush = new SolidBrush(lastTradeColor);
+			}
+		}
+		public Color PositionColor
+		{
+			get
+			{
+				return positionColor;
+			}
+			set
+			{
+				positionColor = value;
+				positionBrush = new SolidBrush(positionColor);
+			}
+		}
+		public Color BuyOrderColor
+		{
+			get
+			{
+				return buyOrderColor;
+			}
+			set
+			{
+				buyOrderColor = value;
+				buyOrderBrush = new SolidBrush(buyOrderColor);
+			}
+		}
+		public Color SellOrderColor
+		{
+			get
+			{
+				return sellOrderColor;
+			}
+			set
+			{
+				sellOrderColor = value;
+				sellOrderBrush = new SolidBrush(sellOrderColor);
+			}
+		}
+		public Color StopColor
+		{
+			get
+			{
+				return stopColor;
+			}
+			set
+			{
+				stopColor = value;
+				stopBrush = new SolidBrush(stopColor);
+			}
+		}
+		public Color TargetColor
+		{
+			get
+			{
+				return targetColor;
+			}
+			set
+			{
+				targetColor = value;
+				targetBrush = new SolidBrush(targetColor);
+			}
+		}
+
+		internal Color HighlightColor
+		{
+			get
+			{
+				return highlightColor;
+			}
+			set
+			{
+				highlightColor = value;
+			}
+		}
+
+		public Instruments2.TradeInstrument Instrument
+		{
+			get
+			{
+				return instrument;
+			}
+			set
+			{
+				// Setting the same instrument again returns early, keeping markers, selections and
+				// subscriptions as they are.
+				if (instrument == value)
+				{
+					return;
+				}
+				// Read again on every instrument change, so a flag altered during the session
+				// takes effect at the next switch.
+				copyLevel2Items = Core2.AppContext.AppSession().AccountData.
+					GetFunctionFlag("FUNCTION_NEED_COPY_LEVEL2ITEMS_IN_SCALPER", null);
+				StartCooldown();
+				UnsubscribeQuotes();
+				instrument = value;
+				// The order panel takes the new instrument only after the old quotes are
+				// unsubscribed and before new ones are subscribed, so it never sees the switch
+				// half done.
+				orderPanel.Instrument = instrument;
+				SubscribeQuotes();
+				UpdatePrices(instrument);
+				isDerivative = instrument != null && (instrument.TradingPositionType == TradingPositionType.Future || instrument.TradingPositionType == TradingPositionType.Option);
+				// Markers, cooldown orders and selected levels belong to the old instrument and
+				// are cleared so none carry over.
+				orderMarkers.Clear();
+				cooldownOrders.Clear();
+				selectedLevels.Clear();
+				if (detailsPanel != null)
+				{
+					detailsPanel.SetInstrument(instrument);
+				}
+				volumeProfile.SetInstrument(instrument);
+				priceLadder.NeedsRebuild = true;
+				renderState.NeedsRedraw = true;
+			}
+		}
+		/// <summary>
+		/// Any missing input (no instrument, no last quote, or a NaN bid or ask) resets the
+		/// reference price and sets bid and ask to zero instead of keeping stale prices.
+		/// </summary>
+		private void UpdatePrices(Instruments2.TradeInstrument ins)
+		{
+			if (ins == null)
+			{
+				priceScale.SetReferencePrice(0);
+				priceScale.PointSize = 0;
+				ask = (bid = 0);
+				return;
+			}
+			priceScale.SetInstrument(ins);
+			priceScale.PointSize = ins.PointSize;
+			if (ins.LastQuote == null)
+			{
+				priceScale.SetReferencePrice(0);
+				ask = (bid = 0);
+				return;
+			}
+			// Bid and ask depend on the account, which is why changing TradingAccount calls this
+			// again.
+			double val = instrument.Level1.getBid(TradingAccount);
+			double val2 = instrument.Level1.getAsk(TradingAccount);
+			if (double.IsNaN(val) || double.IsNaN(val2))
+			{
+				priceScale.SetReferencePrice(0);
+				ask = (bid = 0);
+				return;
+			}
+			val = instrument.RoundPriceToNearestPointSize(val);
+			val2 = instrument.RoundPriceToNearestPointSize(val2);
+			priceScale.SetReferencePrice(val);
+			bid = val;
+			ask = val2;
+			// Centres on the rounded mid price; with bid 100.25 and ask 100.75 the centre level
+			// gets 100.50, which need not lie on a point step.
+			priceScale.CenterAt(centerLevel, (decimal)(bid + ask) / 2m);
+		}
+		public com.TalnoNor.Trading.cache.Account TradingAccount
+		{
+			get
+			{
+				return account;
+			}
+			set
+			{
+				// Unlike Instrument, the account setter has no early return, so assigning the same
+				// account still restarts the cooldown and refreshes prices.
+				StartCooldown();
+				account = value;
+				orderPanel.Account = account;
+				for (int i = 0; i < orderButtons.Length; i++)
+				{
+					orderButtons[i].Account = account;
+				}
+				for (int j = 0; j < quickButtons.Length; j++)
+				{
+					quickButtons[j].Account = account;
+				}
+				if (detailsPanel != null)
+				{
+					detailsPanel.SetAccount(account);
+				}
+				UpdatePrices(instrument);
+				renderState.NeedsRedraw = true;
+			}
+		}
+		/// <summary>
+		/// Returns the first position in the account's store that matches the instrument, the
+		/// account and SelectedProductType, or null if none does or the account has no data cache.
+		/// </summary>
+		private Instruments2.IPosition FindOrder
+		{
+			get
+			{
+				Instruments2.IPosition fallbackTask = null;
+
+				if (account != null && instrument != null)
+				{
+					foreach (Instruments2.IPosition task in account.FDataCache?.GetPositionStore().GetAll()
+						?? new List<Instruments2.IPosition>()
+					)
+					{
+						if (Instruments2.InstrumentFormatter.Matches(task.InstrumentKey, instrument) &&
+						task.GetAccount() == account &&
+						task.ProductType == SelectedProductType) {
+							fallbackTask = task;
+							break;
+						}
+					}
+				}
+
+				return fallbackTask;
+			}
+		}
+
+		/// <summary>
+		/// False when no matching position exists or its order type is not allowed; otherwise the
+		/// account's stop-loss or take-profit rule decides.
+		/// </summary>
+		private bool CanModifyProtection(bool isSL)
+		{
+			Instruments2.IPosition task = FindOrder;
+			if (task == null)
+			{
+				return false;
+			}
+			if (!allowedOrderTypes.Contains(task.GetOrderType()))
+			{
+				return false;
+			}
+			if (isSL)
+			{
+				return
+				Core2.AccountFilterEvaluator.GetStopLossRule(task)
+				.IsEnabled;
+			}
+			return
+			Core2.AccountFilterEvaluator.GetTakeProfitRule(task)
+			.IsEnabled;
+		}
+	}
+}

@@ -1,0 +1,304 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using com.TalnoNor.Trading.commons;
+using com.TalnoNor.Trading.util;
+using Connection;
+using Core2;
+using Instruments2;
+using OffsetMode;
+using PositionFields;
+using Pricing;
+using Rules;
+
+namespace Scalper
+{
+	public partial class ScalperControl
+	{
+		/// <summary>
+		/// Moves each listed order to modifyToPrice. Arguments are orders, price, and optionally
+		/// the remove callback, response callback and placement source, in that order. Orders are
+		/// sent one at a time, each awaited before the next. Any exception stops the loop without a
+		/// report.
+		/// </summary>
+		private static async Task RunModifyOrdersAsync(object obj)
+		{
+			try
+			{
+				if (obj == null)
+				{
+					return;
+				}
+
+				// the arguments arrive packed in an object array to avoid delegate ambiguity
+				object[] args = (object[])obj;
+				List<Order> orders = args[0] as List<Order>;
+				double modifyToPrice = (double)args[1];
+				RemoveOrderCallback onRemove = null;
+				if (args.Length > 2)
+				{
+					onRemove = (RemoveOrderCallback)args[2];
+				}
+
+				CloseCallback onResponse = null;
+				if (args.Length > 3)
+				{
+					onResponse = (CloseCallback)args[3];
+				}
+
+				for (int index = 0; index < orders.Count; index++)
+				{
+					Order order = orders[index];
+					double stopPrice = 0d;
+					bool isDirectionValid = true;
+					string externalId = order.GetExternalId();
+
+					// The parent trade is looked up by linked id, then by external id.
+					ITrade current = Core2.AppContext.AppSession().AccountData.GetTrades().FindById(order.GetLinkedId());
+					if (current == null)
+					{
+						current = Core2.AppContext.AppSession().AccountData.GetTrades().FindByExternalId(externalId);
+					}
+
+					Order linkedOrder = current as Order;
+					// Two orders linked to each other are peers, such as an OCO pair, not a parent
+					// and child, so the order is handled as standalone.
+					if (linkedOrder != null && linkedOrder.GetLinkedId() == ((ITrade)order).GetId() && order.GetLinkedId() == ((ITrade)linkedOrder).GetId())
+					{
+						current = null;
+					}
+
+					// A standalone order whose new price the rules reject gets a null response and
+					// is skipped.
+					if (current == null && !PriceRules.IsPriceAllowed(((ITrade)order).GetInstrument(), ((ITrade)order).GetAccount(), order.GetOrderType(), ((ITrade)order).GetSide(), modifyToPrice))
+					{
+						onResponse?.Invoke(null);
+						continue;
+					}
+
+					// SL and TP here are recognised only by the id suffix and only when a parent
+					// exists.
+					bool isSl = current != null && ((ITrade)order).GetId().Contains("-SL");
+					bool isTp = current != null && ((ITrade)order).GetId().Contains("-TP");
+
+					if (!isSl && !isTp && !AccountFilterEvaluator.Evaluate(order).IsMatch)
+					{
+						onResponse?.Invoke(null);
+						continue;
+					}
+
+					double? originalPrice = null;
+					// For type 10034 the price is sent as a tick distance. A buy with base 100
+					// moved to 100.5 gives a distance of 0.5 before tick conversion. A zero or
+					// negative result marks the direction as invalid.
+					if (order.GetOrderType() == 10034)
+					{
+						double basePrice = order.BasePrice;
+						if (order.IsSLOrder)
+						{
+							// A stop-loss measures from the parent's open price when the parent is
+							// a position, and from its price otherwise.
+							basePrice = current is IPosition ? current.GetOpenPrice() : current.GetPrice();
+						}
+
+						originalPrice = modifyToPrice;
+
+						// the new price becomes a distance in ticks from the base price
+						modifyToPrice = ((ITrade)order).GetSide() == 10000
+							? (double)((decimal)modifyToPrice - (decimal)basePrice)
+							: (double)((decimal)basePrice - (decimal)modifyToPrice);
+						modifyToPrice = (double)((ITrade)order).GetInstrument().CaclulateTicks(basePrice, (decimal)modifyToPrice, true);
+						isDirectionValid = modifyToPrice > 0d;
+					}
+					else if (!order.IsSLOrder && order.GetOrderType() == 10033)
+					{
+						// keep the limit price at the same distance from the moved stop price
+						double limitShift = modifyToPrice - order.GetStopPrice();
+						stopPrice = modifyToPrice;
+						modifyToPrice = ((ITrade)order).GetPrice() + limitShift;
+					}
+
+					if (isSl || isTp)
+					{
+						OrderModifyRequest request = new OrderModifyRequest(current, PlacedFrom.ORDER_SCALPER);
+						double currentPrice = current.GetPrice();
+
+						if (isSl)
+						{
+							if (modifyToPrice != 0d)
+							{
+								if (!request.SlTp.IsSlEmpty())
+								{
+									if (request.SlTp.IsSlPriceMode())
+									{
+										// In price mode the activation price moves by the same
+										// amount as the stop-loss, so their gap stays the same.
+										double slShift = (double)((decimal)modifyToPrice - (decimal)request.SlTp.SlValue);
+										request.SlTp.SlValue = modifyToPrice;
+										if (!request.SlTp.IsActivationEmpty())
+										{
+											request.SlTp.ActivationPrice = (double)((decimal)request.SlTp.ActivationPrice + (decimal)slShift);
+										}
+									}
+									else
+									{
+										request.SlTp.SlValue = request.SlTp.SlMode == OrderSide.Points
+											? PriceCalculator.PointsBetween(currentPrice, modifyToPrice)
+											: PriceCalculator.TicksBetween(currentPrice, modifyToPrice, current.GetInstrument());
+									}
+								}
+								else
+								{
+									request.SlTp.SlValue = modifyToPrice;
+									request.SlTp.SlMode = OrderSide.Price;
+									// A new stop-loss gets an activation price only when auto
+									// activation is on.
+									if (Utils.IsAutoActivationEnabled())
+									{
+										double distance = PriceCalculator.GetDistance(current.GetInstrument(), currentPrice, request.SlTp.SlValue, request.SlTp.SlMode);
+										request.SlTp.ActivationPrice = PriceCalculator.GetActivationPrice(current.GetInstrument(), current.GetSide() == 10000, currentPrice, distance, (double)Utils.DefaultActivationOffset, OrderSide.Ticks);
+									}
+								}
+							}
+							else
+							{
+								// A price of zero clears the stop-loss and its activation by
+								// setting both to NaN.
+								request.SlTp.SlValue = double.NaN;
+								request.SlTp.ActivationPrice = double.NaN;
+							}
+						}
+						else if (isTp)
+						{
+							if (modifyToPrice != 0d)
+							{
+								if (!request.SlTp.IsTpEmpty())
+								{
+									if (request.SlTp.IsTpPriceMode())
+									{
+										request.SlTp.TpValue = modifyToPrice;
+									}
+									else
+									{
+										request.SlTp.TpValue = request.SlTp.TpMode == OrderSide.Points
+											? PriceCalculator.PointsBetween(currentPrice, modifyToPrice)
+											: PriceCalculator.TicksBetween(currentPrice, modifyToPrice, current.GetInstrument());
+									}
+								}
+								else
+								{
+									request.SlTp.TpValue = modifyToPrice;
+									request.SlTp.TpMode = OrderSide.Price;
+								}
+							}
+							else
+							{
+								request.SlTp.TpValue = double.NaN;
+							}
+						}
+
+						request.SetRequiresConfirmation(false);
+						string result = await request.SendAsync();
+						onResponse?.Invoke(new CloseRequest(result, (IClosePositionFields)null, true));
+						continue;
+					}
+
+					if (current != null)
+					{
+						if (order.IsSLOrder || order.IsTPOrder)
+						{
+							double marketPrice = current.GetPrice();
+							if (order.TriggerPriceType.HasValue)
+							{
+								// The trigger price type decides the side of the quote; otherwise
+								// a position checks against the close side, bid for side 10000.
+								marketPrice = order.TriggerPriceType.Value == TriggerPrice.BID
+									? current.Symbol.LastQuote.BidSpread(current.GetAccount(), current.Symbol, true)
+									: current.Symbol.LastQuote.AskSpread(current.GetAccount(), current.Symbol, true);
+							}
+							else if (current is IPosition)
+							{
+								marketPrice = current.GetSide() == 10000
+									? current.Symbol.LastQuote.BidSpread(current.GetAccount(), current.Symbol, true)
+									: current.Symbol.LastQuote.AskSpread(current.GetAccount(), current.Symbol, true);
+							}
+							else
+							{
+								marketPrice = current.GetPrice();
+							}
+
+							if (order.GetOrderType() == 10034)
+							{
+								isDirectionValid = modifyToPrice > 0d;
+							}
+							else
+							{
+								Order parentOrder = order.IsSLOrder ? current as Order : null;
+								// A stop-loss on a pending stop-limit parent is checked against
+								// the parent's stop price, because the market price does not apply
+								// yet.
+								if (parentOrder != null && parentOrder.GetOrderType() == 10033)
+								{
+									isDirectionValid = !Utils.IsPriceCrossed(parentOrder.GetStopPrice(), current.GetSide(), modifyToPrice, order.IsSLOrder);
+								}
+								else
+								{
+									isDirectionValid = !Utils.IsPriceCrossed(marketPrice, current.GetSide(), modifyToPrice, order.IsSLOrder);
+								}
+							}
+						}
+					}
+
+					// An order moved across the market, or left with no positive tick distance,
+					// goes to the remove callback and is not sent.
+					if (!isDirectionValid)
+					{
+						onRemove?.Invoke(order);
+						continue;
+					}
+
+					double newPrice = (double)((ITrade)order).GetInstrument().RoundPriceToNearestPointSize(modifyToPrice);
+					// stopPrice stays 0 unless the stop-limit branch set it.
+					double newStopPrice = (double)((ITrade)order).GetInstrument().RoundPriceToNearestPointSize(stopPrice);
+					PlacedFrom placedFrom = PlacedFrom.ORDER_SCALPER;
+					if (args.Length > 4)
+					{
+						placedFrom = (PlacedFrom)args[4];
+					}
+
+					OrderModifyRequest modifyRequest = new OrderModifyRequest(current != null ? current : order, placedFrom);
+					// Standalone orders change their own prices; attached ones change the parent's
+					// SL or TP value instead.
+					if (!order.IsAttachedOrder())
+					{
+						modifyRequest.SetPrice(newPrice);
+						modifyRequest.SetStopPrice(newStopPrice);
+					}
+					else if (order.IsSLOrder)
+					{
+						decimal activationShift = (decimal)newPrice - (decimal)modifyRequest.SlTp.SlValue;
+						modifyRequest.SlTp.SlValue = newPrice;
+						modifyRequest.SetModifyTarget(ModifyTarget.StopLoss);
+						if (!modifyRequest.SlTp.IsActivationEmpty())
+						{
+							modifyRequest.SlTp.ActivationPrice = (double)((decimal)modifyRequest.SlTp.ActivationPrice + activationShift);
+						}
+					}
+					else if (order.IsTPOrder)
+					{
+						modifyRequest.SlTp.TpValue = newPrice;
+						modifyRequest.SetModifyTarget(ModifyTarget.TakeProfit);
+					}
+
+					modifyRequest.SetOriginalPrice(originalPrice);
+					modifyRequest.SetRequiresConfirmation(false);
+					string modifyResult = await modifyRequest.SendAsync();
+					onResponse?.Invoke(new CloseRequest(modifyResult, (IClosePositionFields)null, true));
+				}
+			}
+			catch
+			{
+			}
+		}
+	}
+}

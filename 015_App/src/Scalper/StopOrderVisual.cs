@@ -1,0 +1,491 @@
+namespace Scalper
+{
+    using System;
+    using System.Drawing;
+    using System.Collections.Generic;
+    using com.TalnoNor.Trading.cache;
+    using com.TalnoNor.Trading.util;
+    using Instruments2;
+    using Core2;
+    using Calculations;
+    using Charting;
+    using Execution;
+    using Resources;
+    using ScalperRenderers;
+
+    /// <summary>
+    /// Cell for a position's or order's stop-loss, or for the stop-limit variant when isStopLimit
+    /// is set; stopOrder is the child stop order when one exists.
+    /// </summary>
+    internal class StopLossOrderCell : PendingOrderTool
+    {
+        protected override string OrderTypeString
+        {
+            get
+            {
+                return this.isStopLimit ? "SLL" : "SL";
+            }
+        }
+
+        public override String Id
+        {
+            get
+            {
+                // A stop-limit cell with its own stop order gets a suffixed id so it does not
+                // share an id with the plain stop-loss cell of the same parent.
+                return (!this.isStopLimit || this.stopOrder == null) ? base.Id : base.Id + "-" + this.OrderTypeString;
+            }
+        }
+
+        public override bool AllowDrag
+        {
+            get
+            {
+                return base.AllowDrag && Utils.CanTrade(this.parentPosition.Symbol, this.parentPosition.GetAccount());
+            }
+        }
+
+        public override bool AllowSL
+        {
+            get
+            {
+                // Adding a stop-loss from this cell is offered only for orders, never for an open
+                // position, and only when trading the symbol is allowed for the account.
+                return !(this.parentPosition is IPosition) && Utils.CanTrade(this.parentPosition.Symbol, this.parentPosition.GetAccount());
+            }
+        }
+
+        public override bool AllowClose
+        {
+            get
+            {
+                // A stop-limit cell can be cancelled only after its limit is activated; this cast
+                // assumes stopOrder is set whenever isStopLimit is true.
+                return  (!this.isStopLimit || ((BaseOrderPosition) this.stopOrder).IsActivatedLimit) && base.AllowClose;
+            }
+        }
+
+        public override double ValidPrice
+        {
+            get
+            {
+                // Stop-limit shows the limit price; plain stop shows the stop price, or the
+                // activation price when the stop order type is 10033. Without a stop order, the
+                // parent order's price is used, and NaN when the parent is not an Order.
+                return this.isStopLimit ? ((this.stopOrder == null) ? (this.parentPosition as Order)?.GetLimitPrice() ?? double.NaN : this.stopOrder.GetPrice()) : ((this.stopOrder != null) ? ((this.stopOrder.GetOrderType() == 10033) ? this.stopOrder.GetActivationPrice() : this.stopOrder.GetPrice()) : (this.parentPosition as Order)?.GetStopPrice() ?? double.NaN);
+            }
+        }
+
+        protected override string ToolInfoText
+        {
+            get
+            {
+                BaseOrderPosition parentBaseOrderPosition = this.ParentBaseOrderPosition;
+                if (parentBaseOrderPosition != null)
+                {
+                    double num = parentBaseOrderPosition.GetPrice();
+                    double num2;
+                    // With no drag in progress, the tooltip price comes from the SL settings: a
+                    // percent or step offset from the parent price, else the fixed valid price,
+                    // else the parent price itself.
+                    if (double.IsNaN(this.pendingPrice))
+                    {
+                        SlTpHolder slTpHolder = parentBaseOrderPosition.SlTpHolder;
+                        if (!slTpHolder.IsFixedPrice())
+                        {
+                            if (slTpHolder.IsPercentOffset())
+                            {
+                                num2 = PriceCalculator.GetPercentOffsetPrice(parentBaseOrderPosition.GetInstrument(), parentBaseOrderPosition.GetSide() == 10000, true, num, slTpHolder.SL, slTpHolder.SLMinDelta);
+                            }
+                            else
+                            {
+                                num2 = PriceCalculator.GetOffsetPrice(parentBaseOrderPosition.GetInstrument(), parentBaseOrderPosition.GetSide() == 10000, num, slTpHolder.SL, slTpHolder.SLSteps, slTpHolder.SLMinDelta);
+                            }
+                        }
+                        else if (!double.IsNaN(this.ValidPrice))
+                        {
+                            num2 = this.ValidPrice;
+                        }
+                        else
+                        {
+                            num2 = num;
+                        }
+                    }
+                    else
+                    {
+                        // While dragging, the pending price is snapped to the instrument's point
+                        // size so the tooltip matches what would be sent.
+                        num2 = (double) parentBaseOrderPosition.GetInstrument().RoundPriceToNearestPointSize(this.pendingPrice);
+                    }
+                    return ToolInfoFormatter.Format(parentBaseOrderPosition, num, num2, parentBaseOrderPosition.GetQuantity());
+                }
+                return String.Empty;
+            }
+        }
+
+        private bool IsTrailing
+        {
+            get
+            {
+                return this.parentPosition.SlTpHolder.IsTrailing();
+            }
+        }
+
+        private bool CanToggleTrailing
+        {
+            get
+            {
+                // Toggling trailing needs the same activation rule as closing for stop-limit, plus
+                // an account filter check for action 10034 on this account and instrument.
+                return (!this.isStopLimit || this.stopOrder != null && ((BaseOrderPosition) this.stopOrder).IsActivatedLimit) && this.parentPosition != null && AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { this.parentPosition.GetAccount() }, this.parentPosition.GetInstrument(), 10034, this.parentPosition.Exchange)).IsAllowed;
+            }
+        }
+
+        public StopLossOrderCell(Order order, BaseOrderPosition parent, MouseTradingRenderer traidingRenderer) : base(order, parent, traidingRenderer)
+        {
+            if (this.stopOrder != null)
+            {
+                this.stopOrder.AddChangedHandler(new RefreshHandler(this.OnStopOrderChanged));
+            }
+            this.ThemeChanged();
+        }
+
+        /// <summary>
+        /// A trailing stop moves by itself, so on every change the cell is removed and placed again
+        /// at the stop's current rounded price.
+        /// </summary>
+        private void OnStopOrderChanged()
+        {
+            if (this.IsTrailing)
+            {
+                base.renderer.TryRemoveToolAt(double.NaN, this);
+                base.renderer.PlaceTool((double) ((BaseOrderPosition) this.stopOrder).GetInstrument().RoundPriceToNearestPointSize(((BaseOrderPosition) this.stopOrder).GetPrice()), this);
+            }
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            if (this.stopOrder != null)
+            {
+                // Passes a fresh delegate; removal relies on delegate equality by target and
+                // method, matching the one added in the constructor.
+                this.stopOrder.RemoveChangedHandler(new RefreshHandler(this.OnStopOrderChanged));
+            }
+        }
+
+        public override void ProcessMoveFinish(VisualTradingController visualTradingController, double newPrice)
+        {
+            RefreshHandler @object = delegate
+            {
+                this.isBusy = false;
+                this.pendingPrice = double.NaN;
+                if (this.childTools != null && this.childTools.Count > 0)
+                {
+                    PendingOrderTool tool = this.childTools[0] as PendingOrderTool;
+                    if (tool != null)
+                    {
+                        tool.pendingPrice = double.NaN;
+                    }
+                }
+            };
+            this.isBusy = true;
+            // A fixed-price SL is attached to the parent and modified as such; on success the
+            // paired renderer's copy of the child tool at the new price is removed.
+            if (this.ParentBaseOrderPosition.SlTpHolder.IsFixedPrice())
+            {
+                RefreshHandler handler = delegate
+                {
+                    if (this.childTools != null)
+                    {
+                        if (this.childTools.Count > 0)
+                        {
+                            base.renderer.PairedRenderer.TryRemoveToolAt(newPrice, this.childTools[0]);
+                        }
+                    }
+
+                    this.pendingPrice = double.NaN;
+                };
+                visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.ModifyAttachedStopLoss, new VisualTradingArgs
+                {
+                    Price = newPrice,
+                    OnSuccess = handler,
+                    OnComplete = @object
+                });
+                return;
+            }
+            // On success the cell is moved from the dropped price to the price the server now
+            // reports, which may differ from newPrice.
+            RefreshHandler handler2 = delegate
+            {
+                if (base.renderer.TryRemoveToolAt(newPrice, this))
+                {
+                    base.renderer.PlaceTool(this.ValidPrice, this);
+                }
+                this.pendingPrice = double.NaN;
+            };
+            visualTradingController.VisualTrading(this.parentPosition, this.isStopLimit ? VisualTradingAction.ModifyStopLossLimit : VisualTradingAction.ModifyStopLoss, new VisualTradingArgs
+            {
+                Price = newPrice,
+                SlMode = this.IsTrailing,
+                OnSuccess = handler2,
+                OnComplete = @object
+            });
+        }
+
+        public override bool ProcessButtonXClick(System.Drawing.Point location, int cellRectWidth, VisualTradingController visualTradingController)
+        {
+            // Only the rightmost 15 pixels of the cell count as the close button; returning true
+            // there consumes the click even if cancelling is not allowed.
+            if (location.X <= cellRectWidth - 15 || location.X >= cellRectWidth)
+            {
+                return false;
+            }
+            if (this.AllowClose && visualTradingController != null)
+            {
+                visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.CancelStopLoss, null);
+            }
+            return true;
+        }
+
+        public override BaseTradingTool ProcessAdditionalButtonClick(System.Drawing.Point location, System.Drawing.Rectangle cellRect, VisualTradingController visualTradingController)
+        {
+            if (!this.CanToggleTrailing)
+            {
+                return null;
+            }
+            if (visualTradingController == null)
+            {
+                return null;
+            }
+            if (this.GetTrailingButtonRect(cellRect).Contains(location))
+            {
+                RefreshHandler @object = delegate
+                {
+                    this.isBusy = false;
+                };
+                RefreshHandler object2 = delegate
+                {
+                    this.isBusy = false;
+                };
+                // Flips trailing mode while keeping the current stop price, so only the mode
+                // changes.
+                bool slMode = !this.IsTrailing;
+                double price = (this.stopOrder == null) ? (this.parentPosition as Order)?.GetStopPrice() ?? double.NaN : this.stopOrder.GetPrice();
+                visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.ModifyStopLoss, new VisualTradingArgs
+                {
+                    Price = price,
+                    SlMode = slMode,
+                    OnSuccess = @object,
+                    OnComplete = object2
+                });
+                // Busy is set after the call; if the controller runs its callbacks synchronously,
+                // the cell stays busy.
+                this.isBusy = true;
+                return this;
+            }
+            return null;
+        }
+
+        public override bool IsValidNewPrice(double newPrice)
+        {
+            if (this.isStopLimit)
+            {
+                return true;
+            }
+            bool flag = false;
+            if (this.parentPosition is IPosition)
+            {
+                // For an open position the stop must lie on the loss side of the open price; a buy
+                // (side 10000) stop at or above the open price is rejected.
+                flag = ((this.parentPosition.GetSide() == 10000) ? (newPrice > this.parentPosition.GetOpenPrice()) : (newPrice < this.parentPosition.GetOpenPrice()));
+            }
+            else
+            {
+                double num = this.parentPosition.GetPrice();
+                // For an order the rounded stop must not reach the order price on the profitable
+                // side: a buy stop at or above the price is rejected, and a sell stop at or below
+                // it.
+                flag = ((this.parentPosition.GetSide() == 10000) ? ((double) this.parentPosition.GetInstrument().RoundPriceToNearestPointSize(newPrice) >= num) : ((double) this.parentPosition.GetInstrument().RoundPriceToNearestPointSize(newPrice) <= num));
+            }
+            return !flag;
+        }
+
+        private bool ShowTrailingButton
+        {
+            get
+            {
+                return this.CanToggleTrailing && (this.State == CellState.Hover || this.State == CellState.Selected);
+            }
+        }
+
+        protected override void DrawAdditionalButton(Graphics gr, Rectangle cellRect, SolidBrush backBrush, ref int restWidth)
+        {
+            if (this.IsTrailing)
+            {
+                backBrush = ((this.parentPosition.GetSide() == 10000) ? this.trailingBuyBrush : this.trailingSellBrush);
+            }
+            // The 15 pixel strip left of the remaining width is painted in the trailing colour
+            // when trailing is on, so trailing is visible even without hover.
+            Rectangle destRect = new Rectangle(cellRect.Left + restWidth - 15, cellRect.Y, 15, cellRect.Height);
+            gr.FillRectangle(backBrush, destRect);
+            if (this.ShowTrailingButton)
+            {
+                Rectangle rectangle = this.GetTrailingButtonRect(cellRect);
+                gr.FillRectangle(backBrush, rectangle);
+                gr.DrawImageUnscaledAndClipped(this.trailingImage, rectangle);
+                // 15 pixels of button plus 1 pixel gap are taken from the width left for later
+                // drawing.
+                restWidth -= 16;
+            }
+        }
+
+        protected override void DrawButton(Graphics gr, Rectangle cellRect, SolidBrush backBrush, ref int restWidth, Image buttonImage)
+        {
+            // An inactive stop-limit cannot be cancelled, so no close button is drawn.
+            if (isStopLimit && (stopOrder == null || !((BaseOrderPosition)stopOrder).IsActivatedLimit))
+                return;
+            if (this.ShowTrailingButton && this.State != CellState.Hover)
+            {
+                cellRect = new Rectangle(cellRect.X + 1, cellRect.Y, cellRect.Width, cellRect.Height);
+            }
+            base.DrawButton(gr, cellRect, backBrush, ref restWidth, buttonImage);
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            this.trailingImage = AppContext2.Current2().ThemeColors.GetBitmap("p_visual_trading.superDomTrStop_14x14.png", false);
+            this.trailingBuyBrush = AppContext2.Current2().ThemeColors.Brushes.GetTrailingBuyBrush();
+            this.trailingSellBrush = AppContext2.Current2().ThemeColors.Brushes.GetTrailingSellBrush();
+        }
+
+        public override bool StillHover(Point location, Rectangle cellRect)
+        {
+            // Hover is kept while the pointer is over the trailing button, even though it can
+            // stick out of the cell.
+            return cellRect.Contains(location) || this.GetTrailingButtonRect(cellRect).Contains(location);
+        }
+
+        private Rectangle GetTrailingButtonRect(Rectangle cellRect)
+        {
+            // Sits just left of the 15 pixel close button, with a 1 pixel gap.
+            return new Rectangle(cellRect.Right - 30 - 1, cellRect.Top, 15, cellRect.Height);
+        }
+    }
+
+    /// <summary>
+    /// Cell for a stop-limit order; parentPosition can be swapped through SetOrder.
+    /// </summary>
+    internal class StopLimitOrderCell : PendingOrderTool
+    {
+        protected override string OrderTypeString => "STL";
+
+        public override double ValidPrice => ((BaseOrderPosition) this.stopOrder)?.GetPrice() ?? this.parentPosition.GetPrice();
+
+        public override bool AllowClose
+        {
+            get
+            {
+                return AccountFilterEvaluator.CanCancel((Order) this.parentPosition, false, false, false).IsAllowed;
+            }
+        }
+
+        protected override string ToolInfoText
+        {
+            get
+            {
+                if (this.ParentOrder == null)
+                {
+                    return String.Empty;
+                }
+                String str = PriceFormatter.FormatQuantity(this.ParentOrder.Symbol, this.OrderQty, Core2.AppContext.AppSession().GetSettings().GetQuantityFormat(), this.ParentOrder.Exchange);
+                string key = "property." + AppTitles.GetTimeInForceKey(this.ParentOrder.GetTimeInForce());
+                string str2 = Localizer.GetString(key);
+                // For TIF codes 11003 and 11005 the expiry is appended. Code 11005 always shows
+                // time; 11003 shows time only when the account has FUNCTION_SHOW_TIME_FOR_GTD.
+                if (this.ParentOrder.GetTimeInForce() == 11003 || this.ParentOrder.GetTimeInForce() == 11005)
+                {
+                    DateTime expiry = Core2.AppContext.AppSession().GetSettings().ToLocalDateTime(this.ParentOrder.GetExpireDate(), this.ParentOrder.GetExpireTime());
+                    string str3 = !Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_SHOW_TIME_FOR_GTD") && this.ParentOrder.GetTimeInForce() != 11005 ? expiry.ToShortDateString() : expiry.ToString("dd.MM.yyyy HH:mm");
+                    str2 = str2 + " (" + str3 + ")";
+                }
+                return str + " " + str2;
+            }
+        }
+
+        private Order ParentOrder
+        {
+            get
+            {
+            	return this.ParentBaseOrderPosition as Order;
+            }
+        }
+
+        public override bool AllowSL
+        {
+            get
+            {
+                return AccountFilterEvaluator.CanAddStopLoss(this.ParentOrder).IsAllowed;
+            }
+        }
+
+        public override bool AllowTP
+        {
+            get
+            {
+                return AccountFilterEvaluator.CanAddTakeProfit(this.ParentOrder).IsAllowed;
+            }
+        }
+
+        protected override BaseOrderPosition ParentBaseOrderPosition => this.parentPosition;
+
+        public void SetOrder(Order order)
+        {
+            this.parentPosition = order;
+        }
+
+        public StopLimitOrderCell(Order order, Order parent, MouseTradingRenderer traidingRenderer) : base(order, parent, traidingRenderer)
+        {
+            this.ThemeChanged();
+        }
+
+        public override bool ProcessButtonXClick(System.Drawing.Point location, int cellRectWidth, VisualTradingController visualTradingController)
+        {
+            if (location.X <= cellRectWidth - 15 || location.X >= cellRectWidth)
+            {
+                return false;
+            }
+            if (this.AllowClose && visualTradingController != null)
+            {
+                visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.CancelOrder, null);
+            }
+            return true;
+        }
+
+        public override void ProcessMoveFinish(VisualTradingController visualTradingController, double newPrice)
+        {
+            // On success the cell moves to the order's reported price and assigned child tools are
+            // reset; busy clears on completion regardless of success.
+            RefreshHandler @object = delegate
+            {
+                if (this.renderer.TryRemoveToolAt(newPrice, this))
+                {
+                    this.renderer.PlaceTool(this.parentPosition.GetPrice(), this);
+                }
+                OrderTool.ResetAssignedTools(this.childTools);
+            };
+            RefreshHandler object2 = delegate
+            {
+                this.isBusy = false;
+            };
+            this.isBusy = true;
+            visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.ModifyStopLimit, new VisualTradingArgs
+            {
+                Price = newPrice,
+                OnSuccess = @object,
+                OnComplete = object2
+            });
+        }
+    }
+}

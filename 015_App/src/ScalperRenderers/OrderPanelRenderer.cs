@@ -1,0 +1,97 @@
+namespace ScalperRenderers
+{
+    using System.Drawing;
+    using System.Windows.Forms;
+    using Charting;
+    using Instruments2;
+
+    internal partial class OrderPanelRenderer : RendererBase
+    {
+        /// <summary>
+        /// Fixed button block sizes, anchored to the bottom-left corner of the render area.
+        /// </summary>
+        private const int buttonsWidth = 300;
+        private const int buttonsHeight = 94;
+        private const int myOrderPositionButtonWidth = 92;
+        private const int myOrderPositionButtonHeight = 24;
+
+        /// <summary>
+        /// The presenter gets its theme and localization applied up front so it can draw before any
+        /// ThemeChanged or Localize call.
+        /// </summary>
+        public OrderPanelRenderer(Control parentControl)
+        {
+            placeOrderRenderer = new InfoPresenter(parentControl);
+            ((IInstrumentView)placeOrderRenderer).ThemeChanged();
+            ((IInstrumentView)placeOrderRenderer).Localize();
+        }
+
+        public bool ContainsPoint(int x, int y) => this.placeOrderRenderer.IsInPlaceOrderButtonsArea(x, y);
+
+        public override void Draw(Graphics gr)
+        {
+            base.Draw(gr);
+            Rectangle screenRect = RenderArea;
+            var sendOrderButtonsRectangle = new Rectangle(0, screenRect.Height - buttonsHeight, buttonsWidth, buttonsHeight);
+            var myOrderPositionButtonRectangle = new Rectangle(0, screenRect.Height - myOrderPositionButtonHeight, myOrderPositionButtonWidth, myOrderPositionButtonHeight);
+            this.placeOrderRenderer.SetRectangle(sendOrderButtonsRectangle, myOrderPositionButtonRectangle);
+            ((IInstrumentView)this.placeOrderRenderer).Draw(gr);
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            ((IInstrumentView)this.placeOrderRenderer).ThemeChanged();
+        }
+
+        public override void Localize()
+        {
+            base.Localize();
+            ((IInstrumentView)this.placeOrderRenderer).Localize();
+        }
+
+        /// <summary>
+        /// Consumes only left clicks on the order buttons; all other clicks fall through to the
+        /// base.
+        /// </summary>
+        public override bool ProcessMouseClick(MouseEventArgs e) =>
+            this.placeOrderRenderer.IsInPlaceOrderButtonsArea(e.X, e.Y) && e.Button == MouseButtons.Left || base.ProcessMouseClick(e);
+
+        public override bool ProcessMouseDown(MouseEventArgs e)
+        {
+            if (!placeOrderRenderer.IsInPlaceOrderButtonsArea(e.X, e.Y) || e.Button != MouseButtons.Left)
+            {
+                return base.ProcessMouseDown(e);
+            }
+
+            placeOrderRenderer.ProcessMouseDown(true);
+            return true;
+        }
+
+        /// <summary>
+        /// The presenter always sees the move so its hover state updates; the event is consumed
+        /// only over the buttons.
+        /// </summary>
+        public override bool ProcessMouseMove(MouseEventArgs e)
+        {
+            ((IInstrumentView)this.placeOrderRenderer).MouseMove(e.X, e.Y);
+            return this.placeOrderRenderer.IsInPlaceOrderButtonsArea(e.X, e.Y);
+        }
+
+        public override bool ProcessMouseUp(MouseEventArgs e)
+        {
+            return this.placeOrderRenderer.IsInPlaceOrderButtonsArea(e.X, e.Y);
+        }
+
+        public override void Dispose()
+        {
+            ((IInstrumentView)placeOrderRenderer).Dispose();
+            base.Dispose();
+        }
+
+        public void SetInstrument(GAIB instrument)
+        {
+            placeOrderRenderer.SetInstrument(instrument);
+        }
+    }
+}

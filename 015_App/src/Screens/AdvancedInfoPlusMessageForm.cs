@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace Screens
+{
+    [Controls2.ScreenName("AdvancedInfoPlusMessageForm")]
+    public class AdvancedInfoPlusMessageForm : AdvancedForm, Resources.ILocalisable
+    {
+        private string _redText;
+        private string _message;
+        private List<string[]> _fields;
+        private int _messageHeight;
+        private int _textWidth;
+        private IContainer components;
+        private AdvancedButton okButton;
+        private Controls2.AdvancedCheckBox showNextTimeCheckBox;
+
+        public AdvancedInfoPlusMessageForm(List<string[]> fields, string redText, string message, string caption) : base(false)
+        {
+            _redText = "";
+            _message = "";
+            _fields = new List<string[]>();
+
+            InitializeComponent();
+            FormBorderStyle = FormBorderStyle.FixedSingle;
+            DrawThemeFooter = true;
+            Text = caption;
+            _fields = fields;
+            _redText = redText;
+            _message = message;
+            _textWidth = 400;
+            // Message height is measured at the fixed 400 px text width plus 15 px for the red
+            // headline line above it.
+            _messageHeight = (int)CreateGraphics().MeasureString(message, Font, _textWidth).Height + 15;
+            // Form height is 45 px of header, 20 px per field row, the message and 82 px for the
+            // divider, list padding and buttons; with 3 fields and a 40 px message that gives 45 +
+            // 60 + 55 + 82 = 242.
+            Height = 45 + fields.Count * 20 + _messageHeight + 82;
+            // The check box is shown only while the message is still enabled, so it appears
+            // checked whenever it is visible.
+            showNextTimeCheckBox.Checked = com.TalnoNor.Trading.util.Utils.ShowInfoPlusMessage;
+            showNextTimeCheckBox.Visible = com.TalnoNor.Trading.util.Utils.ShowInfoPlusMessage;
+            ThemeChanged();
+            LocalizeTexts();
+        }
+
+        private void LocalizeTexts()
+        {
+
+            showNextTimeCheckBox.Text = Resources.Localizer.GetString("general.messageBox.showNextTime");
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
+        }
+
+        private void OkButtonClick(object sender, EventArgs e)
+        {
+            // Unchecking before OK saves the choice, so the message stops showing later.
+            com.TalnoNor.Trading.util.Utils.ShowInfoPlusMessage = showNextTimeCheckBox.Checked;
+            Close();
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+
+            //Important Message
+            e.Graphics.DrawImageUnscaled((Image)Core2.AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false), 20, 38 + (_messageHeight - 32) / 2);
+            var yPos = 18;
+            yPos += 20;
+            Brush textBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.TextBrush();
+            Brush textShadowBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.TextShadowBrush();
+            // The light theme uses the value brushes for the message so it contrasts with the
+            // window background.
+            if (Core2.AppContext2.Current2().ThemeColors.Name == "light")
+            {
+                textBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.ValueTextBrush();
+                textShadowBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.ValueTextShadowBrush();
+            }
+            // The red headline and the message share a rectangle; the message is drawn 15 px
+            // lower, and that offset is the extra 15 px added to the measured height.
+            Core2.AppContext2.DrawShadowedString(_redText, Font, e.Graphics, Core2.AppContext2.Current2().ThemeColors.Brushes.WarningTextBrush(), null, new Rectangle(70, yPos, _textWidth, _messageHeight), null, Core2.TextAlignment.Near);
+            Core2.AppContext2.DrawShadowedString(_message, Font, e.Graphics, textBrush, textShadowBrush, new Rectangle(70, yPos + 15, _textWidth, _messageHeight), null, Core2.TextAlignment.Near);
+            // Moves below the message block so the divider follows the same height used to size
+            // the form.
+            yPos += _messageHeight + 15;
+
+            // Divider
+            yPos += 2;
+            // A dark line with a light line under it gives a 2 px etched divider.
+            e.Graphics.DrawLine(Core2.AppContext2.Current2().ThemeColors.Brushes.DividerDarkPen(), 2, yPos, Width - 3, yPos);
+            e.Graphics.DrawLine(Core2.AppContext2.Current2().ThemeColors.Brushes.DividerLightPen(), 2, yPos + 1, Width - 3, yPos + 1);
+            yPos += 2;
+
+            //Confirm List
+            e.Graphics.FillRectangle(Core2.AppContext2.Current2().ThemeColors.Brushes.ConfirmAreaBrush(), new Rectangle(2, yPos, Width - 3, _fields.Count * 20 + 27));
+            yPos += 17;
+            foreach (var confirmField in _fields)
+            {
+                // Each field is a label at index 0 and a value at index 1; an array shorter than
+                // two throws here.
+                Core2.AppContext2.DrawShadowedString(confirmField[0], Font, e.Graphics, Core2.AppContext2.Current2().ThemeColors.Brushes.TextBrush(), Core2.AppContext2.Current2().ThemeColors.Brushes.TextShadowBrush(), 70f, yPos, null, Core2.TextAlignment.Near);
+                Core2.AppContext2.DrawShadowedString(confirmField[1], Font, e.Graphics, Core2.AppContext2.Current2().ThemeColors.Brushes.ValueTextBrush(), Core2.AppContext2.Current2().ThemeColors.Brushes.ValueTextShadowBrush(), 267f, yPos, null, Core2.TextAlignment.Near);
+                yPos += 20;
+            }
+        }
+
+
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+
+        private void InitializeComponent()
+        {
+            okButton = new AdvancedButton();
+            showNextTimeCheckBox = new Controls2.AdvancedCheckBox();
+
+            ((ISupportInitialize)okButton).BeginInit();
+            SuspendLayout();
+
+            okButton.Anchor = (AnchorStyles.Bottom | AnchorStyles.Left);
+            okButton.Checked = false;
+            okButton.Cursor = Cursors.Default;
+            okButton.DialogResult = DialogResult.OK;
+            okButton.Image = null;
+            okButton.ImageAlign = ContentAlignment.MiddleLeft;
+            okButton.LinkArea = new LinkArea(0, 0);
+            okButton.Location = new Point(371, 230);
+            okButton.MinimumDropDownSize = new Size(0, 0);
+            okButton.Name = "okButton";
+            okButton.Size = new Size(98, 25);
+            okButton.TabIndex = 0;
+            okButton.Style = AdvancedButtonStyle.BLUE;
+            okButton.Text = "OK";
+            okButton.Tooltip = null;
+            okButton.Click += new EventHandler(OkButtonClick);
+
+            showNextTimeCheckBox.Anchor = (AnchorStyles.Bottom | AnchorStyles.Left);
+            showNextTimeCheckBox.Location = new Point(13, 233);
+            showNextTimeCheckBox.Name = "showNextTimeCheckBox";
+            showNextTimeCheckBox.Size = new Size(140, 17);
+            showNextTimeCheckBox.TabIndex = 3;
+            showNextTimeCheckBox.Text = "Show next time";
+            this.AutoScaleMode = AutoScaleMode.None;
+            base.ClientSize = new Size(480, 264);
+            base.Controls.Add(this.showNextTimeCheckBox);
+            base.Controls.Add(this.okButton);
+            base.Name = "AdvancedInfoPlusMessageForm";
+            Text = "AdvancedInfoPlusMessageForm";
+
+            ((ISupportInitialize)okButton).EndInit();
+            base.ResumeLayout(false);
+        }
+    }
+}

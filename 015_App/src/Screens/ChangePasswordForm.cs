@@ -1,0 +1,507 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.controls.element;
+using Connection;
+using Controls2;
+using Core2;
+using OrderEntry2;
+using Resources;
+using SecurityUtils;
+
+namespace Screens
+{
+	[ScreenName("ChangePassScr")]
+	public partial class ChangePasswordForm : AdvancedForm, IGraphicsProvider, ITranslatableWindow
+	{
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && components != null)
+			{
+				components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
+		private void InitializeComponent()
+		{
+			oldPasswordLabel = new AdvancedLabel();
+			oldPasswordTextBox = new AdvancedPasswordBox();
+			newPasswordLabel = new AdvancedLabel();
+			confirmPasswordLabel = new AdvancedLabel();
+			newPasswordTextBox = new AdvancedPasswordBox();
+			confirmPasswordTextBox = new AdvancedPasswordBox();
+			okButton = new AdvancedButton();
+			cancelButton = new AdvancedButton();
+			((ISupportInitialize)okButton).BeginInit();
+			((ISupportInitialize)cancelButton).BeginInit();
+			base.SuspendLayout();
+			oldPasswordLabel.CustomBackColor = Color.Empty;
+			oldPasswordLabel.CustomForeColor = Color.Empty;
+			((Control)oldPasswordLabel).Location = new Point(12, 16);
+			((Control)oldPasswordLabel).Name = "OldPasswordLabel";
+			((Control)oldPasswordLabel).Size = new Size(150, 25);
+			((Control)oldPasswordLabel).TabIndex = 5;
+			((Control)oldPasswordLabel).Text = "OldPassword";
+			((Label)oldPasswordLabel).TextAlign = ContentAlignment.MiddleLeft;
+			oldPasswordLabel.TextAlignment = StringAlignment.Near;
+			oldPasswordLabel.TextLineAlignment = StringAlignment.Center;
+			((AdvancedTextBox)oldPasswordTextBox).AutoCompleteSource = AutoCompleteSource.None;
+			((Control)oldPasswordTextBox).BackColor = Color.Transparent;
+			((Control)oldPasswordTextBox).Location = new Point(183, 16);
+			((AdvancedTextBox)oldPasswordTextBox).MaxLength = 32767;
+			((AdvancedTextBox)oldPasswordTextBox).Multiline = false;
+			((AdvancedTextBox)oldPasswordTextBox).Name = "OldPasswordTextBox";
+			((AdvancedTextBox)oldPasswordTextBox).PasswordChar = '●';
+			((AdvancedTextBox)oldPasswordTextBox).ReadOnly = false;
+			((AdvancedTextBox)oldPasswordTextBox).ScrollBars = ScrollBars.Vertical;
+			((AdvancedTextBox)oldPasswordTextBox).SelectionLength = 0;
+			((AdvancedTextBox)oldPasswordTextBox).SelectionStart = 0;
+			((Control)oldPasswordTextBox).Size = new Size(200, 25);
+			((Control)oldPasswordTextBox).TabIndex = 0;
+			((AdvancedTextBox)oldPasswordTextBox).WordWrap = true;
+			oldPasswordTextBox.ShowPasswordAllowed = PasswordSettings.IsShowPasswordEnabled();
+			newPasswordLabel.CustomBackColor = Color.Empty;
+			newPasswordLabel.CustomForeColor = Color.Empty;
+			((Control)newPasswordLabel).Location = new Point(12, 49);
+			((Control)newPasswordLabel).Name = "NewPasswordLabel";
+			((Control)newPasswordLabel).Size = new Size(150, 25);
+			((Control)newPasswordLabel).TabIndex = 6;
+			((Control)newPasswordLabel).Text = "NewPassword";
+			((Label)newPasswordLabel).TextAlign = ContentAlignment.MiddleLeft;
+			newPasswordLabel.TextAlignment = StringAlignment.Near;
+			newPasswordLabel.TextLineAlignment = StringAlignment.Center;
+			confirmPasswordLabel.CustomBackColor = Color.Empty;
+			confirmPasswordLabel.CustomForeColor = Color.Empty;
+			((Control)confirmPasswordLabel).Location = new Point(12, 82);
+			((Control)confirmPasswordLabel).Name = "ComfirmPasswordLabel";
+			((Control)confirmPasswordLabel).Size = new Size(150, 25);
+			((Control)confirmPasswordLabel).TabIndex = 7;
+			((Control)confirmPasswordLabel).Text = "ConfirmPassword";
+			((Label)confirmPasswordLabel).TextAlign = ContentAlignment.MiddleLeft;
+			confirmPasswordLabel.TextAlignment = StringAlignment.Near;
+			confirmPasswordLabel.TextLineAlignment = StringAlignment.Center;
+			((AdvancedTextBox)newPasswordTextBox).AutoCompleteSource = AutoCompleteSource.None;
+			((Control)newPasswordTextBox).BackColor = Color.Transparent;
+			((Control)newPasswordTextBox).Location = new Point(183, 49);
+			((AdvancedTextBox)newPasswordTextBox).MaxLength = 32767;
+			((AdvancedTextBox)newPasswordTextBox).Multiline = false;
+			((AdvancedTextBox)newPasswordTextBox).Name = "NewPasswordTextBox";
+			((AdvancedTextBox)newPasswordTextBox).PasswordChar = '●';
+			((AdvancedTextBox)newPasswordTextBox).ReadOnly = false;
+			((AdvancedTextBox)newPasswordTextBox).ScrollBars = ScrollBars.Vertical;
+			((AdvancedTextBox)newPasswordTextBox).SelectionLength = 0;
+			((AdvancedTextBox)newPasswordTextBox).SelectionStart = 0;
+			((Control)newPasswordTextBox).Size = new Size(200, 25);
+			((Control)newPasswordTextBox).TabIndex = 1;
+			((AdvancedTextBox)newPasswordTextBox).WordWrap = true;
+			newPasswordTextBox.ShowPasswordAllowed = PasswordSettings.IsShowPasswordEnabled();
+			((AdvancedTextBox)confirmPasswordTextBox).AutoCompleteSource = AutoCompleteSource.None;
+			((Control)confirmPasswordTextBox).BackColor = Color.Transparent;
+			((Control)confirmPasswordTextBox).Location = new Point(183, 82);
+			((AdvancedTextBox)confirmPasswordTextBox).MaxLength = 32767;
+			((AdvancedTextBox)confirmPasswordTextBox).Multiline = false;
+			((AdvancedTextBox)confirmPasswordTextBox).Name = "ConfirmPasswordTextBox";
+			((AdvancedTextBox)confirmPasswordTextBox).ReadOnly = false;
+			((AdvancedTextBox)confirmPasswordTextBox).ScrollBars = ScrollBars.Vertical;
+			((AdvancedTextBox)confirmPasswordTextBox).SelectionLength = 0;
+			((AdvancedTextBox)confirmPasswordTextBox).SelectionStart = 0;
+			((Control)confirmPasswordTextBox).Size = new Size(200, 25);
+			((Control)confirmPasswordTextBox).TabIndex = 2;
+			((AdvancedTextBox)confirmPasswordTextBox).WordWrap = true;
+			confirmPasswordTextBox.ShowPasswordAllowed = PasswordSettings.IsShowPasswordEnabled();
+			((Control)okButton).AccessibleRole = AccessibleRole.PushButton;
+			((Control)okButton).Anchor = AnchorStyles.Left | AnchorStyles.Bottom;
+			okButton.Checked = false;
+			((Control)okButton).Cursor = Cursors.Default;
+			okButton.DialogResult = DialogResult.None;
+			okButton.Image = null;
+			((Label)okButton).ImageAlign = ContentAlignment.MiddleLeft;
+			((Control)okButton).Location = new Point(14, 261);
+			okButton.MinimumDropDownSize = new Size(0, 0);
+			((Control)okButton).Name = "OKButton";
+			((Control)okButton).Size = new Size(182, 25);
+			okButton.StandartContextMenuBehaviour = true;
+			((Control)okButton).TabIndex = 3;
+			((LinkLabel)okButton).TabStop = true;
+			okButton.Style = AdvancedButtonStyle.Accept;
+			((Control)okButton).Text = "Change";
+			((Control)okButton).Click += new EventHandler(OkButton_Click);
+			((Control)cancelButton).AccessibleRole = AccessibleRole.PushButton;
+			((Control)cancelButton).Anchor = AnchorStyles.Left | AnchorStyles.Bottom;
+			cancelButton.Checked = false;
+			((Control)cancelButton).Cursor = Cursors.Default;
+			cancelButton.DialogResult = DialogResult.Cancel;
+			cancelButton.Image = null;
+			((Label)cancelButton).ImageAlign = ContentAlignment.MiddleLeft;
+			((Control)cancelButton).Location = new Point(201, 261);
+			cancelButton.MinimumDropDownSize = new Size(0, 0);
+			((Control)cancelButton).Name = "CancelButton2";
+			((Control)cancelButton).Size = new Size(182, 25);
+			cancelButton.StandartContextMenuBehaviour = true;
+			((Control)cancelButton).TabIndex = 4;
+			((LinkLabel)cancelButton).TabStop = true;
+			cancelButton.Style = AdvancedButtonStyle.Cancel;
+			((Control)cancelButton).Text = "Cancel";
+			((Control)cancelButton).Click += new EventHandler(CancelButton_Click);
+			base.AcceptButton = (IButtonControl)okButton;
+			this.AutoSize = false;
+			base.CancelButton = (IButtonControl)cancelButton;
+			base.ClientSize = new Size(401, 194);
+			base.Controls.Add((Control)newPasswordTextBox);
+			base.Controls.Add((Control)oldPasswordTextBox);
+			base.Controls.Add((Control)oldPasswordLabel);
+			base.Controls.Add((Control)confirmPasswordLabel);
+			base.Controls.Add((Control)newPasswordLabel);
+			base.Controls.Add((Control)confirmPasswordTextBox);
+			base.Controls.Add((Control)okButton);
+			base.Controls.Add((Control)cancelButton);
+			base.MaximizeBox = false;
+			base.MinimizeBox = false;
+			base.Name = "ChangePassScr";
+			base.StartPosition = FormStartPosition.CenterScreen;
+			((ISupportInitialize)okButton).EndInit();
+			((ISupportInitialize)cancelButton).EndInit();
+			base.ResumeLayout(false);
+		}
+
+		public override void ThemeChanged()
+		{
+			base.ThemeChanged();
+			this.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
+			AdvancedTextBox obj = (AdvancedTextBox)confirmPasswordTextBox;
+			if (obj != null)
+			{
+				obj.ThemeChanged();
+			}
+			obj = (AdvancedTextBox)newPasswordTextBox;
+			if (obj != null)
+			{
+				obj.ThemeChanged();
+			}
+			obj = (AdvancedTextBox)oldPasswordTextBox;
+			if (obj != null)
+			{
+				obj.ThemeChanged();
+			}
+		}
+
+		/// <summary>
+		/// Localize must run after InitializeComponent, because it writes to the controls created
+		/// there. ThemeChanged comes after that.
+		/// </summary>
+		protected ChangePasswordForm()
+		{
+			InitializeComponent();
+			base.FormBorderStyle = FormBorderStyle.FixedSingle;
+			isDrawCaptionSeparator = true;
+			base.ShowIcon = true;
+			Localize();
+			ThemeChanged();
+			base.BringToFront();
+		}
+
+		/// <summary>
+		/// Stops a request still running on the worker thread, so it cannot touch the form after it
+		/// closes.
+		/// </summary>
+		protected override void OnClosed(EventArgs e)
+		{
+			if (changePasswordThread != null)
+			{
+				changePasswordThread.Abort();
+				changePasswordThread = null;
+			}
+			base.OnClosed(e);
+		}
+
+		public ChangePasswordForm(DataCache dataCache)
+			: this()
+		{
+			cache = dataCache;
+			// On a trade server other than the main one, the server name is appended to the title
+			// so the user sees which account is being changed.
+			if (cache.GetTradeServerByID() != null && !cache.GetTradeServerByID().IsMainServer())
+			{
+				this.Text = this.Text + "(" + cache.GetTradeServerNameByID() + ")";
+			}
+		}
+
+		public virtual void Localize()
+		{
+			this.Text = Localizer.GetString("screen.changepass.title");
+			((Control)oldPasswordLabel).Text = Localizer.GetString("screen.changepass.old");
+			((Control)newPasswordLabel).Text = Localizer.GetString("screen.changepass.new");
+			((Control)confirmPasswordLabel).Text = Localizer.GetString("screen.changepass.confirm");
+			((Control)okButton).Text = Localizer.GetString("screen.changepass.ok");
+			((Control)cancelButton).Text = Localizer.GetString("screen.changepass.cancel");
+			((AdvancedTextBox)oldPasswordTextBox).WatermarkText = Localizer.GetString("screen.changepass.watermark_old");
+			((AdvancedTextBox)newPasswordTextBox).WatermarkText = Localizer.GetString("screen.changepass.watermark_new");
+			((AdvancedTextBox)confirmPasswordTextBox).WatermarkText = Localizer.GetString("screen.changepass.watermark_confirm");
+		}
+
+		/// <summary>
+		/// The checks run in order: the old password must match the stored one, the confirmation
+		/// must match, the new password must not be blank after trimming, and neither password may
+		/// exceed 255 characters. Only when all of them pass is the request sent, on a background
+		/// thread.
+		/// </summary>
+		protected virtual void changePwd(object obj)
+		{
+			try
+			{
+				string text = ((Control)oldPasswordTextBox).Text;
+				System.Security.SecureString storedPassword = cache.GetAccountManager().GetPasswordSecure();
+				// A null stored password becomes null here, so the old-password check passes only
+				// when it equals the entered text.
+				string text2 = storedPassword == null ? null : SecureStringHelper.ToUnsecureString(storedPassword);
+				if (!string.Equals(text, text2))
+				{
+					AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.wrong_old"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					((Control)oldPasswordTextBox).Text = "";
+					((Control)newPasswordTextBox).Text = "";
+					((Control)confirmPasswordTextBox).Text = "";
+					((Control)oldPasswordTextBox).Focus();
+				}
+				else if (((Control)newPasswordTextBox).Text != ((Control)confirmPasswordTextBox).Text)
+				{
+					AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.wrong_confirm"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					((Control)newPasswordTextBox).Text = "";
+					((Control)confirmPasswordTextBox).Text = "";
+					((Control)newPasswordTextBox).Focus();
+				}
+				else if (string.IsNullOrEmpty(((Control)newPasswordTextBox).Text.Trim()))
+				{
+					AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.wrong_confirm0smb"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					((Control)oldPasswordTextBox).Text = "";
+					((Control)newPasswordTextBox).Text = "";
+					((Control)confirmPasswordTextBox).Text = "";
+					((Control)oldPasswordTextBox).Focus();
+				}
+				else if (((Control)newPasswordTextBox).Text.Length > 255 || ((Control)oldPasswordTextBox).Text.Length > 255)
+				{
+					AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.passwordIdIsTooLong"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					((Control)newPasswordTextBox).Text = "";
+					((Control)confirmPasswordTextBox).Text = "";
+					((Control)newPasswordTextBox).Focus();
+				}
+				else
+				{
+					// Disabled so a second request cannot start while one is running. ShowResult
+					// enables it again.
+					okButton.Enabled = false;
+					changePasswordThread = ThreadPool2.StartThread(new WaitCallback(SendChangeRequest), null);
+					changePasswordThread.Name = "threadChangePassword";
+				}
+			}
+			catch
+			{
+			}
+		}
+
+		/// <summary>
+		/// Runs on the worker thread that changePwd starts. Without a connected vendor session it
+		/// reports the "not changed" text and sends nothing. Every path ends in ShowResult.
+		/// </summary>
+		private void SendChangeRequest(object obj)
+		{
+			string text = null;
+			if (cache != null && cache.GetConnection() != null && ((VendorConnection)cache.GetConnection()).Connected)
+			{
+				PasswordChangeRequest changePasswordRequest = BuildChangeRequest(cache, ((Control)oldPasswordTextBox).Text, ((Control)newPasswordTextBox).Text);
+				ChangeResult err = changePasswordRequest.GetErr();
+				text = changePasswordRequest.GetResult();
+				if (Localizer.TranslationExists(text))
+				{
+					text = Localizer.GetString(text);
+				}
+				if (err == ChangeResult.CHPWD_OK)
+				{
+					// A successful result text may contain a {0} placeholder, which is filled with
+					// the value returned by GetPasswordFromPm.
+					text = string.Format(text, cache.GetAccountManager().GetPasswordFromPm());
+					ApplyNewPassword(text);
+				}
+				else if (err != ChangeResult.CHPWD_OK)
+				{
+					if (err == ChangeResult.CHPWD_WrongPM)
+					{
+						// The server asked for a confirmation code. If the user declines,
+						// "ERROR_CLOSE" tells ShowResult to close the dialog as cancelled.
+						if (ConfirmCodeForm.Confirm(changePasswordRequest))
+						{
+							if (cache.GetConnection() != null)
+							{
+								((VendorConnection)cache.GetConnection()).SendMessageToVendor((IBrokerResponseCase)changePasswordRequest);
+							}
+							if (err == ChangeResult.CHPWD_OK)
+							{
+								text = string.Format(text, cache.GetAccountManager().GetPasswordFromPm());
+								ApplyNewPassword(text);
+							}
+							else
+							{
+								text = Localizer.GetString(changePasswordRequest.GetResult());
+								if (string.IsNullOrEmpty(changePasswordRequest.GetConfirmCode()))
+								{
+									changePasswordRequest.SetConfirmCode(null);
+								}
+							}
+						}
+						else
+						{
+							text = "ERROR_CLOSE";
+						}
+					}
+					else if (changePasswordRequest.GetErrorParameter() != -1)
+					{
+						text = string.Format(text, changePasswordRequest.GetErrorParameter());
+					}
+					else if (changePasswordRequest.GetAdditionalParameter() != -1)
+					{
+						text = string.Format(text, changePasswordRequest.GetAdditionalParameter());
+					}
+				}
+			}
+			else
+			{
+				text = Localizer.GetString("screen.changepass.not_changed");
+			}
+			ShowResult(text);
+		}
+
+		/// <summary>
+		/// Runs on the UI thread: a call from the worker thread is re-posted with BeginInvoke, so
+		/// the control access below never happens on the background thread. The value "ERROR_CLOSE"
+		/// closes the dialog instead of showing a message, and an empty or null text shows nothing.
+		/// In every case the OK button is enabled again.
+		/// </summary>
+		protected void ShowResult(object obj)
+		{
+			string text = obj?.ToString();
+			if (base.InvokeRequired)
+			{
+				base.BeginInvoke(new WaitCallback(ShowResult), new object[] { obj });
+				return;
+			}
+			if (text == "ERROR_CLOSE")
+			{
+				base.DialogResult = DialogResult.Cancel;
+				base.Close();
+			}
+			else if (!string.IsNullOrEmpty(text))
+			{
+				AdvancedMessageBox.ShowWithFocus(text, this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+				((Control)oldPasswordTextBox).Text = "";
+				((Control)newPasswordTextBox).Text = "";
+				((Control)confirmPasswordTextBox).Text = "";
+				((Control)oldPasswordTextBox).Focus();
+			}
+			okButton.Enabled = true;
+		}
+
+		/// <summary>
+		/// Sends the request synchronously through the vendor connection and normalises its result
+		/// text into something the dialog can show. Before sending, the error is preset to
+		/// UnknownError with the text "Error", so an unanswered request does not read as a success.
+		/// Without a session the text is "Connection lost." and nothing is sent.
+		/// </summary>
+		public static PasswordChangeRequest BuildChangeRequest(DataCache dataCache, string oldPassword, string newPassword)
+		{
+			PasswordChangeRequest changePasswordRequest = new PasswordChangeRequest();
+			changePasswordRequest.SetNewPassword(newPassword);
+			changePasswordRequest.SetOldPassword(oldPassword);
+			changePasswordRequest.SetErr(ChangeResult.CHPWD_UnknownError);
+			changePasswordRequest.SetResult("Error");
+			VendorSession session = dataCache?.GetConnection();
+			if (session == null)
+			{
+				changePasswordRequest.SetResult("Connection lost.");
+				return changePasswordRequest;
+			}
+			((VendorConnection)session).SendMessageToVendor((IBrokerResponseCase)changePasswordRequest);
+			string result = changePasswordRequest.GetResult();
+			if (!string.IsNullOrEmpty(result))
+			{
+				// A server result gets the "AdditionalProperty." prefix only if a translation
+				// exists under that key. Otherwise the raw text is kept.
+				if (Localizer.TranslationExists("AdditionalProperty." + result))
+				{
+					changePasswordRequest.SetResult("AdditionalProperty." + result);
+				}
+			}
+			else if (!string.IsNullOrEmpty(changePasswordRequest.GetUserMessage()))
+			{
+				changePasswordRequest.SetResult(changePasswordRequest.GetUserMessage());
+			}
+			else
+			{
+				changePasswordRequest.SetResult("screen.changepass.not_changed");
+			}
+			return changePasswordRequest;
+		}
+
+		/// <summary>
+		/// Stores the new password in the account manager, then in the first auto-connecting
+		/// connection whose id equals the trade server name. Because this runs on the worker
+		/// thread, the message box and Close are marshalled with Invoke.
+		/// </summary>
+		private void ApplyNewPassword(string message)
+		{
+			cache.GetAccountManager().SetPasswordFromPm(SecureStringHelper.ToSecureString(((Control)newPasswordTextBox).Text));
+			try
+			{
+				for (int i = 0; i < Core2.AppContext.AppSession().GetVendorConnectionManager().Connections.Count; i++)
+				{
+					if (Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i].GetId() == cache.GetTradeServerNameByID()
+						&& Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i].IsAuto())
+					{
+						Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[i]
+							.SetPasswordSecure(SecureStringHelper.ToSecureString(((Control)newPasswordTextBox).Text));
+						break;
+					}
+				}
+			}
+			catch
+			{
+			}
+			base.DialogResult = DialogResult.OK;
+			base.Invoke(new Action(() => AdvancedMessageBox.ShowErrorDialog(message, Localizer.GetString("screen.changepass.title"))));
+			base.Invoke(new Action(() => ((Form)this).Close()));
+		}
+
+		/// <summary>
+		/// Shown modeless. The result is reported by the form itself, not returned to the caller.
+		/// </summary>
+		public static void ShowChangePassword(DataCache dataCache)
+		{
+			ChangePasswordForm obj = new ChangePasswordForm(dataCache);
+			obj.Show();
+		}
+
+		private void OkButton_Click(object sender, EventArgs e)
+		{
+			// Only the first connection decides the server type. On a Single-type server, a change
+			// is allowed only when the account data contains ALLOW_CHANGE_PASSWORD.
+			if (Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[0]
+				.GetTradeServerType() != TradeServerType.Single
+				|| Core2.AppContext.AppSession().AccountData.Exists("ALLOW_CHANGE_PASSWORD"))
+			{
+				changePwd(null);
+			}
+			else
+			{
+				AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.notAvalible"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+			}
+		}
+
+		private void CancelButton_Click(object sender, EventArgs e)
+		{
+			base.DialogResult = DialogResult.Cancel;
+			base.Close();
+		}
+	}
+}

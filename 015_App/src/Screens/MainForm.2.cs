@@ -1,0 +1,645 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using App.Panels;
+using AccountLookup;
+using BlotterRenderers;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.controls.element.OnBoarding;
+using com.TalnoNor.Trading.util;
+using Controls2;
+using WeifenLuo.WinFormsUI.Docking;
+
+namespace Screens {
+	[ScreenName("NewNetTrader")]
+	public partial class MainForm : MainFormBase, Resources.IBrushableForm {
+		/// <summary>
+		/// A null or empty language leaves everything unchanged. The language is set before any
+		/// control is localized, and the right-to-left flag is set before the menu renderer reads
+		/// it.
+		/// </summary>
+		public void ApplyLanguage(string lang) {
+			if (string.IsNullOrEmpty(lang)) return;
+
+			Resources.Localizer.SetLanguage(lang);
+
+			if (Resources.Localizer.IsRightToLeft())
+				RightToLeft = RightToLeft.Yes;
+			else
+				RightToLeft = RightToLeft.No;
+
+			Core2.MenuRenderer.Current().SetRightToLeft(this.RightToLeft == System.Windows.Forms.RightToLeft.Yes);
+
+			base.Localize();
+
+			if (mainToolStrip != null)
+				mainToolStrip.Localize();
+
+			if (Builder.BuilderManager.Instance != null)
+				Builder.BuilderManager.Instance.RelocalizeUi();
+
+			if (sidePanel != null)
+				sidePanel.UpdateCaptions();
+			headerPanel?.Localize();
+
+			// Cached texts are cleared before the docked windows re-read them, so they pick up the
+			// new language rather than stale strings.
+			Resources.TextCache.ResetCache();
+			try
+			{
+				foreach (RssManagement.DockPanel mdiWindow in tabbedMdi.Windows)
+				{
+					foreach (var element in mdiWindow.Elements)
+					{
+						if (element is Resources.ILocalizable)
+							((Resources.ILocalizable)element).Localize();
+					}
+				}
+				Positions.EventsToolbarPanel.ReapplyLocalization();
+			}
+			catch (Exception ex)
+			{
+				com.TalnoNor.Trading.util.Utils.Log(ex);
+			}
+
+			AdvancedChartContextMenu.Reset();
+			Instruments2.InstrumentTexts.ResetCache();
+			Instruments2.OrderExecutionHelper.ResetCache();
+
+			foreach (Form openForm in Application.OpenForms)
+			{
+				// The main form was already localized above, and application panels are handled
+				// through the docked windows, so both are skipped here.
+				if (openForm != this)
+				{
+					if (!(openForm is ApplicationPanelBase))
+					{
+						Resources.ILocalizable advancedForm = openForm as Resources.ILocalizable;
+						if (advancedForm != null) advancedForm.Localize();
+					}
+				}
+			}
+
+			if (actionToolStrip != null)
+			{
+				// Toolbar items carry their command in Tag; only items with a RibbonCommand get a
+				// new title, so separators and other items keep their text.
+				for (int i = 0; i < actionToolStrip.Items.Count; i++)
+				{
+					RibbonCommand tradeToolBarButton = actionToolStrip.Items[i].Tag as RibbonCommand;
+					if (tradeToolBarButton != null)
+						actionToolStrip.Items[i].Text = Resources.Localizer.GetString(tradeToolBarButton.TitleKey);
+				}
+			}
+
+			if (toolbarContextMenu != null)
+				toolbarContextMenu.Items["it"].Text = Resources.Localizer.GetString("general.NewNetTrader.ToolStripMenuItem.it.Customize");
+
+			if (workspaceTabs != null)
+			{
+				workspaceTabs.moreButton.Tooltip = Resources.Localizer.GetString("workspace.MoreButton.Tooltip");
+				workspaceTabs.AddButtonTooltip = Resources.Localizer.GetString("workspace.AddButton.Tooltip");
+				workspaceTabs.ActionButtonTooltip = Resources.Localizer.GetString("workspace.ActionButton.Tooltip");
+				workspaceTabs.ActionTabTooltip = Resources.Localizer.GetString("workspace.ActionTab.Tooltip");
+				workspaceTabs.CloseTabTooltip = Resources.Localizer.GetString("workspace.CloseTab.Tooltip");
+				workspaceTabs.MoreTabTooltip = Resources.Localizer.GetString("workspace.MoreTab.Tooltip");
+				workspaceTabs.Font = Core2.AppContext2.Current2().Fonts().WorkspaceTabFont();
+				workspaceTabs.OffsetBetweenTabs = 4;
+				workspaceTabs.UpdateTooltips();
+			}
+
+			if (versionLabel != null)
+				versionLabel.Text = Resources.Localizer.GetString("AboutScr.ProductVersion") + " " + Utils.GetProductVersion();
+
+			if (infoBar != null)
+				infoBar.Localize();
+			centerControl?.Localize();
+			// Localized captions can change the centre control's width, so the caption controls
+			// are laid out again after the texts change.
+			ResizeCaptionControls();
+			((Controls2.PopupFormBase)Controls2.NotificationPopup.Current()).Localize();
+			OrderEntry2.OrderActionService.Instance.Localize();
+			AccountLookupComboBox<com.TalnoNor.Trading.cache.Account>.AccountLookupForm.Instance.Localize();
+			((Controls2.PopupFormBase)Controls2.ShellServices.Current()).Localize();
+			com.TalnoNor.Trading.util.Utils.ResetCache();
+			Core2.ValidationResult.ResetCache();
+			ActionDispatcher.RelocalizeActions();
+			PanelTitles.Refresh();
+			Alerts.AlertCenter.LocalizeTexts();
+			com.TalnoNor.Trading.cache.Level1Calculator.LocalizeStatic();
+			AccountMenu.AccountTypeMenuItem.LoadAccountTypeLabels();
+		}
+
+		protected override void ResizeCaptionControls()
+		{
+			base.ResizeCaptionControls();
+			if (centerControl != null)
+			{
+				// When the caption panel is no wider than the centre control there is no room to
+				// centre it, so it is pinned to the panel's left edge.
+				if (captionPanel.Width <= centerControl.Width)
+					centerControl.Left = 0;
+				else
+				{
+					// Centres on the whole form rather than on the caption panel, then clamps into
+					// the panel. Example: form width 1000 and control width 200 give left 400;
+					// with the panel spanning 450 to 900 this is raised to 450 and stored as 0
+					// relative to the panel.
+					var left = (int)(this.Width / 2 - centerControl.Width / 2);
+					if (left > captionPanel.Right)
+						left = captionPanel.Right - centerControl.Width;
+					if (left <= captionPanel.Left)
+						left = captionPanel.Left;
+					// Left is computed in form coordinates, but the control sits inside
+					// captionPanel, so the panel's offset is subtracted.
+					centerControl.Left = left - captionPanel.Left;
+				}
+			}
+		}
+
+		protected override int CenterControlWidth => centerControl?.Width ?? 0;
+
+		public override void ThemeChanged() {
+			base.ThemeChanged();
+
+			headerPanel?.ThemeChanged();
+
+			ApplyTheme();
+			if (mainToolStrip != null) mainToolStrip.ThemeChanged();
+			if (infoBar != null) infoBar.ThemeChanged();
+			if (sidePanel != null) sidePanel.ThemeChanged();
+			// Accesses bottomWindowPanel and workspaceTabs without a null check, unlike the
+			// optional controls above, so ThemeChanged expects both to exist.
+			bottomWindowPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_BottomWindowPanel_BackColor;
+			if (versionLabel != null)
+			{
+				versionLabel.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.ContentColor;
+				versionLabel.Font = Core2.AppContext2.Current2().Fonts().SmallFont();
+			}
+			workspaceTabs.ThemeChanged();
+			foreach (AdvancedTabItem advancedTabItem in workspaceTabs.TabItems)
+				RssManagement.Application2.ApplyTabTheme(advancedTabItem, (RssManagement.DockPanel)advancedTabItem.Tag);
+			toolStripContainer.TopToolStripPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_ToolStripContainer_TopToolStripPanel_BackColor;
+			toolStripContainer.ContentPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_ToolStripContainer_ContentPanel_BackColor;
+			toolStripContainer.BottomToolStripPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_ToolStripContainer_BottomToolStripPanel_BackColor;
+			toolStripContainer.RightToolStripPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_ToolStripContainer_RightToolStripPanel_BackColor;
+			toolStripContainer.LeftToolStripPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_ToolStripContainer_LeftToolStripPanel_BackColor;
+			SetLogos(Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.logo.png", false), Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.logo_right.png", true));
+			toolStripContainer.ContentPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.App_BackgroundColor;
+			RefreshExternalMenuIcons();
+
+			this.Refresh();
+		}
+
+		protected override void OnLoad(EventArgs e) {
+			// Maximizing is done once, before base.OnLoad, so the docked windows restored below
+			// are laid out for the final window size.
+			if (maximizeOnLoad) {
+				maximizeOnLoad = false;
+				WindowState = FormWindowState.Maximized;
+			}
+			base.OnLoad(e);
+
+			RefreshPanelBounds();
+
+			foreach (RssManagement.DockPanel mdiWindow in tabbedMdi.Windows) {
+				// Only windows marked open are shown, but every window restores its layout.
+				if (mdiWindow.IsOpen) {
+					mdiWindow.Host.Show();
+					mdiWindow.Host.BringToFront();
+
+					foreach (ApplicationPanelBase element in mdiWindow.Panels)
+						element.Visible = true;
+				}
+				mdiWindow.RestoreLayout();
+			}
+			// Report messages that arrived before loading finished were queued; they are replayed
+			// in arrival order once isLoaded is set, then cleared so they are not replayed again.
+			isLoaded = true;
+
+			if (pendingReportMessages.Count > 0) {
+				for (int i = 0; i < pendingReportMessages.Count; i++) {
+					OnReportMessage(global::AppContext.AccountData.DCache, pendingReportMessages[i]);
+				}
+
+				pendingReportMessages.Clear();
+			}
+
+			if (startEvoCodeOnLoad)
+				StartEvoCode(evoCodeArguments, null);
+		}
+
+		/// <summary>
+		/// Completes once the form is first shown; the handler detaches itself so later Shown
+		/// events do not touch the finished task source.
+		/// </summary>
+		public async Task RunAsync()
+		{
+			TaskCompletionSource<object> tcs = new TaskCompletionSource<object>();
+			void EventHandler(object sender, EventArgs e)
+			{
+				Shown -= EventHandler;
+				tcs.TrySetResult(null);
+			}
+
+			Shown += EventHandler;
+			await tcs.Task;
+		}
+		
+		/// <summary>
+		/// async void: exceptions after the try block would not reach a caller, which is why
+		/// everything after the first await is wrapped and logged.
+		/// </summary>
+		private async void ReloadAsync()
+		{
+			await RunAsync();
+			var watch = Stopwatch.StartNew();
+			// Both waits are started before any await, so their handlers are attached before the
+			// custom-group request runs and an early echo for either list is not missed.
+			var initPositionRequestCache = LoadUserListAsync(global::AppContext.AccountData.DCache, 0, UserLists.UserListType.PositionRequest);
+			var initOrderRequestCache = LoadUserListAsync(global::AppContext.AccountData.DCache, 0, UserLists.UserListType.OrderRequest);
+			try
+			{
+				if (HasCustomGroupCache())
+					await LoadUserListAsync(global::AppContext.AccountData.DCache, 1, UserLists.UserListType.CustomGroupRequest);
+
+				await initPositionRequestCache;
+				await initOrderRequestCache;
+			}
+			catch (Exception ex)
+			{
+				com.TalnoNor.Trading.util.Utils.Log(ex);
+			}
+			finally
+			{
+				watch.Stop();
+				CommonGlobalData.Session.DebugLog($"Time -> {watch.ElapsedMilliseconds} ms");
+			}
+		}
+
+		/// <summary>
+		/// Waits for the data cache to echo a command line starting with the JSON prefix built from
+		/// userID and listType, e.g. userID 0 and a list type of 3 gives the prefix
+		/// {"iu":0,"ia":0,"pi":3}. The handler removes itself on the first match, so one call
+		/// completes on one echo; if no matching line ever arrives, the returned task never
+		/// completes.
+		/// </summary>
+		private async Task LoadUserListAsync(Core2.DataCache dCache, int userID, UserLists.UserListType listType)
+		{
+			TaskCompletionSource<object> tcs = new TaskCompletionSource<object>();
+			string commandLine = JsonFormatter.Format("{\"iu\":{0},\"ia\":0,\"pi\":{1}}", userID, (int)listType);
+
+			void OnPreviewCommandLine(object sender, CommandLineEventArgs e)
+			{
+				// StartsWith is ordinal-insensitive here only as far as the culture rules of the
+				// default string comparison; the prefix form lets trailing fields of the echoed
+				// line vary.
+				if (e.CommandLine.StartsWith(commandLine))
+				{
+					dCache.CommandLinePreview -= OnPreviewCommandLine;
+					tcs.SetResult(e);
+				}
+			}
+
+			dCache.CommandLinePreview += OnPreviewCommandLine;
+			await tcs.Task;
+		}
+
+		protected void OnMainFormClosing(object sender, CancelEventArgs e) {
+			// A minimized form is restored first so the confirmation dialog and the saved window
+			// state are not taken from the minimized window.
+			Activate();
+			if (WindowState == FormWindowState.Minimized)
+				WindowState = restoreWindowState;
+			Core2.ChartHostRegistry.ReleaseAll();
+
+			// BackTesting
+			try {
+				if (RssManagement.AppContext.BackTesting != null && RssManagement.AppContext.BackTesting.IsRunning) {
+					var dlgResult = OrderEntry2.AdvancedMessageBox.ShowWithFocus(Resources.Localizer.GetString(Resources.Localizer.GetString("general.youHaveActiveBackTesting") + "\n" + Resources.Localizer.GetString("general.areYouShureExit")), Resources.AppTitles.MainTitle(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					// No or Cancel keeps the application open and skips all saving; only Yes stops
+					// the running back-test.
+					if (dlgResult == DialogResult.No || dlgResult == DialogResult.Cancel) {
+						e.Cancel = true;
+						return;
+					}
+					RssManagement.AppContext.BackTesting.Stop();
+				}
+			}
+			catch (Exception ex) {
+				Utils.Log(ex);
+			}
+
+			// Closing the back-test runs even if the prompt above threw, since each step has its
+			// own handler.
+			try {
+				RssManagement.AppContext.BackTesting?.Close();
+			}
+			catch (Exception ex) {
+				Utils.Log(ex);
+			}
+
+
+			// Workspace saving and shutdown happen only when the main panel is visible.
+			if (mainPanel.Visible)
+				ConfirmClose(e);
+		}
+
+		public void ConfirmClose(CancelEventArgs e) => ConfirmCloseAndSave(e, false);
+
+		public override bool Save(bool show) {
+			// The settings document is cleared and refilled in one pass, so the lock keeps two
+			// saves from interleaving their nodes. Any exception is logged and reported as false.
+			lock (saveLock) {
+				try {
+					Resources.SettingsXml.Clear();
+
+					Resources.SettingsXml.Add(WorkspaceState);
+					Resources.SettingsXml.Add(tabbedMdi.LayoutNode);
+					var ofd = Core2.AppContext.AppSession().AccountData.SaveToXml();
+					if (ofd != null)
+						Resources.SettingsXml.Add(ofd);
+
+					Resources.SettingsXml.Add(global::AppContext.UserSettings().ToXml());
+					Resources.SettingsXml.Add(AccountSelection.KeyGestureParser.Current().SettingsNode);
+
+					if (sidePanel != null)
+						Resources.SettingsXml.Add(sidePanel.SettingsNode);
+					if (centerControl != null)
+						Resources.SettingsXml.Add(centerControl.SettingsNode);
+
+					Resources.SettingsXml.Add(ApplicationPanelBase.SavedLinkedSymbols);
+
+					Resources.SettingsXml.Add(Preferences.DisplayPreferences.Current().ToXml());
+					Resources.SettingsXml.Add(Notifications.NotificationCenter.Current().Settings.ToXml());
+
+					return Resources.ProjectPaths.SaveWorkspace(show);
+				}
+				catch (Exception ex) {
+					Utils.Log($"Save::Exception {ex}");
+					return false;
+				}
+			}
+		}
+
+		internal void ConfirmCloseAndSave(CancelEventArgs e, bool forceSaveWorkspace) {
+			try {
+				bool forceSave = false;
+				// A window holding a trade grid forces the full save, including back-test state;
+				// otherwise only the windows are saved, and only when one is active.
+				foreach (RssManagement.DockPanel mdiWindow in tabbedMdi.Windows) {
+					if (mdiWindow.ContainsTradeGrid())
+					{
+						forceSave = true;
+						break;
+					}
+				}
+
+				if (forceSave || forceSaveWorkspace) {
+					Cursor = Cursors.WaitCursor;
+					tabbedMdi.SaveAll(true);
+					RssManagement.AppContext.BackTesting?.SaveState();
+					Cursor = Cursors.Default;
+				}
+				else if (tabbedMdi.ActiveWindow != null)
+				{
+					Cursor = Cursors.WaitCursor;
+					tabbedMdi.SaveAll(true);
+					Cursor = Cursors.Default;
+				}
+
+				Utils.Log(Resources.Localizer.GetString("MainFrame.closeApplication")); // write for debug.
+
+				AccountPerformance.IAccountPerformItems.Flush();
+
+				Save(false);
+				global::AppContext.Shutdown();
+			}
+			catch { }
+		}
+
+		protected override void OnActivated(EventArgs e)
+		{
+			if (RssManagement.Application2.DockManager.FullscreenPanel != null) RssManagement.Application2.DockManager.FullscreenPanel.IsFullscreen = false;
+			AdvancedForm.IAmActiveForm(this);
+			base.OnActivated(e);
+		}
+
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			// Only the first handle creation marks the UI thread; a recreated handle does not
+			// reset it.
+			if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+			{
+			  com.TalnoNor.Trading.util.Utils.SetMainThread(true);
+			  Bindings2.ComboBoxHelper.UiThreadControl = this;
+			  if (tabbedMdi.ActiveWindow != null) tabbedMdi.ActiveWindow.ActivateWindow();
+			  Utils.Log(Utils.IsEvoCode ? "EvoCode started..." : "Application started...");
+			}
+		}
+
+		public void UpdateTitle()
+		{
+			// Can be called from any thread; the call is marshalled to the UI thread before Text
+			// is set.
+			if (InvokeRequired)
+			{
+				BeginInvoke((MethodInvoker)UpdateTitle);
+				return;
+			}
+			Text = Resources.AppTitles.MainTitle();
+		}
+
+		protected override void OnShown(EventArgs e) {
+			base.OnShown(e);
+
+			try {
+				// Messages queued before the form was shown are delivered once, then the list is
+				// set to null so a later OnShown does not repeat them.
+				if (pendingMessageInfos != null) {
+					for (int i = 0; i < pendingMessageInfos.Count; i++)
+						QueueMessageInfo(pendingMessageInfos[i]);
+					pendingMessageInfos = null;
+				}
+			}
+			catch (Exception ex) {
+				Utils.Log(ex);
+			}
+
+			Sounds.SoundPlayer.Play("sound.intro");
+
+			try {
+				warmUpQueued = Core2.ThreadPool2.QueueUserWorkItem((o) => {
+					Utils.WarmUp();
+				});
+			}
+			catch { }
+
+			if (!OnBoardingWindow.IsShown && !Core2.FeatureToggles.IsOnBoardingDisabled())
+				OnBoardingWindow.ShowWindow();
+		}
+
+		/// <summary>
+		/// Reports the magnitude only, in whole seconds. Example: -2500 gives "2" plus the seconds
+		/// label; anything above 60000 ms is shown as "&gt; 1" minute instead.
+		/// </summary>
+		public static string FormatTimeOffset(int milisecondtOffset) {
+			milisecondtOffset = Math.Abs(milisecondtOffset);
+			var str = milisecondtOffset / 1000 + " " + Resources.Localizer.GetString("TimeSynchronization.Tooltip.Second");
+			if (milisecondtOffset > 60000)
+				str = "> 1 " + Resources.Localizer.GetString("TimeSynchronization.Tooltip.Minute");
+
+			return str;
+		}
+
+		void CreateInfoBar() {
+			infoBar = new InfoBarStrip();
+			infoBar.Move += HandleBarMoved;
+			infoBar.BeginDrag += HideSideToolStripPanels;
+			infoBar.EndDrag += ShowSideToolStripPanels;
+			infoBar.Name = "InfoBar";
+			toolStripContainer.TopToolStripPanel.Controls.Add(infoBar);
+
+			AdminPanelVisible = false;
+		}
+
+		void HideSideToolStripPanels(object sender, EventArgs e) {
+			toolStripContainer.LeftToolStripPanel.Visible = toolStripContainer.RightToolStripPanel.Visible = false;
+		}
+
+		void ShowSideToolStripPanels(object sender, EventArgs e) {
+			toolStripContainer.LeftToolStripPanel.Visible = toolStripContainer.RightToolStripPanel.Visible = true;
+			// After a drag the side panels are shown again; reassigning ToolbarVisible to its own
+			// true value re-applies the toolbar's visibility when it is docked to a side.
+			if (mainToolStrip.Parent.Dock == DockStyle.Left || mainToolStrip.Parent.Dock == DockStyle.Right) {
+				if (ToolbarVisible)
+					ToolbarVisible = true;
+			}
+		}
+
+		public void InitializeToolbars() {
+			mainToolStrip = new AdvancedToolStrip();
+			// The toolbar starts hidden and is added before ControlAdded is hooked, so its own
+			// addition does not raise OnControlAdded.
+			mainToolStrip.Visible = false;
+			mainToolStrip.Renderer = ToolbarRenderer.Instance;
+			toolStripContainer.TopToolStripPanel.Controls.Add(mainToolStrip);
+
+			toolStripContainer.TopToolStripPanel.ControlAdded += OnControlAdded;
+
+			toolbarButtonKeys = new List<string>{ "PANELS_NAME_TERCERACHART_PANEL",
+									"PANELS_NAME_ADVANCED_ORDER_ENTRY_PANEL",
+									"PANELS_INFORMERPANEL",
+									"PANELS_LEVEL2PANEL",
+									"PANELS_TRADESPANEL",
+									"PANELS_LADDER_VIEW",
+									"PANELS_POSITIONSPANEL",
+									"PANELS_ORDERSPANEL",
+									"PANELS_NAME_ORDERHISTORY_PANEL",
+									"PANELS_OPTIONSPANEL",
+									"PANELS_NEWREPORTSPANEL"};
+
+			mainToolStrip.ButtonKeys = toolbarButtonKeys;
+			mainToolStrip.ButtonClicked += ActionRegistry.ActionDispatcher.Execute;
+			mainToolStrip.ButtonDragged += ShowActionPopup;
+
+			mainToolStrip.Move += HandleBarMoved;
+
+			toolbarContextMenu = new ChartActions.ChartActionToolStrip();
+			((ToolStrip)toolbarContextMenu).Renderer = Core2.MenuRenderer.Current();
+
+			mainToolStrip.ContextMenuStrip = toolbarContextMenu;
+
+			ToolStripMenuItem itCustomize = new ToolStripMenuItem();
+			itCustomize.Name = "it";
+			itCustomize.Text = Resources.Localizer.GetString("general.NewNetTrader.ToolStripMenuItem.it.Customize");
+			itCustomize.Click += CustomizeToolbar;
+
+			((ToolStrip)toolbarContextMenu).Items.Add(itCustomize);
+			LoadToolbarActions();
+		}
+
+		void LoadToolbarActions()
+		{
+			closeAllPositionsButton = mainToolStrip.FindButton("ACCOUNT_CLOSEALLPOS");
+			closeAllOrdersButton = mainToolStrip.FindButton("ACCOUNT_CLOSEALLORDERS");
+			mamManagerButton = mainToolStrip.FindButton("PANELS_NAMEMAMMANAGERPANEL");
+		}
+
+		void ShowActionPopup(RibbonCommand action)
+		{
+			FloatingWindow.Instance.Command = action;
+			FloatingWindow.Instance.Text = Resources.Localizer.GetString(action.TitleKey);
+
+			// The popup opens as a small rectangle at the cursor, inside the active docked
+			// window's container, so ActiveWindow is expected to be set here.
+			FloatingWindow.Instance.ShowAt(RssManagement.Application2.DockManager.ActiveWindow.Host.DockContainer, new Rectangle(MousePosition.X, MousePosition.Y, 10, 10));
+			if (FloatingWindow.Instance.DockArea.ActiveContent != null && FloatingWindow.Instance.DockArea.ActiveContent.DockHandler != null)
+			{
+				FloatingWindow.Instance.DockArea.ActiveContent.DockHandler.AllowedAreas = DockAreas.Float | DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | 
+																DockAreas.DockBottom | DockAreas.Document;
+			}
+			FloatingWindow.Instance.DockArea.FloatPane.AddContent(FloatingWindow.Instance.DockArea.ActiveContent.DockHandler);
+			FloatingWindow.Instance.ShowPopup();
+		}
+
+		private void CustomizeToolbar(object sender, EventArgs e)
+		{
+			try
+			{
+				var tbButtons = new List<RibbonCommand>();
+				for (int i = 0; i < toolbarButtonKeys.Count; i++)
+				{
+					// The key "SEPARATOR" becomes a menu separator; keys with no registered
+					// command are dropped and so disappear from the saved list after editing.
+					if (toolbarButtonKeys[i] == "SEPARATOR")
+						tbButtons.Add(new MenuSeparator());
+					else
+					{
+						RibbonCommand tbButton;
+						if (RibbonCommand.commandsById.TryGetValue(toolbarButtonKeys[i], out tbButton))
+							tbButtons.Add(tbButton);
+					}
+
+				}
+				// The editor changes tbButtons in place; the new key order is read back from that
+				// list once it closes.
+				ToolbarEditorForm.ShowEditor(RibbonCommand.allCommands.ToList(), tbButtons, toolbarEditorOwner, false, null); // displays the editing form.
+
+				var buttons = new List<string>();
+				for (int i = 0; i < tbButtons.Count; i++)
+				{
+					buttons.Add(tbButtons[i].Key);
+				}
+
+				toolbarButtonKeys = buttons;
+				mainToolStrip.ButtonKeys = buttons;
+
+				// Button references are looked up again because the old buttons were replaced when
+				// the key list changed.
+				LoadToolbarActions();
+				mainToolStrip.UpdateVisibility();
+			}
+			catch (Exception ex)
+			{
+				Utils.Log(ex);
+			}
+		}
+
+		private void HandleBarMoved(object sender, EventArgs e)
+		{
+			RefreshPanelBounds();
+		}
+
+		public void ReservedHook() {
+		}
+	}
+}

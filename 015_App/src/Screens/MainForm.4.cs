@@ -1,0 +1,454 @@
+using App.Panels;
+using be;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+using Controls2;
+using Core2;
+using OffsetMode;
+using Resources;
+using RssManagement;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Screens
+{
+	[ScreenName("NewNetTrader")]
+	public partial class MainForm : MainFormBase, IMain
+    {
+	    /// <summary>
+	    /// Runs on every GUI timer tick. Nothing is done until the form is initialized and a
+	    /// current panel exists. Item refreshes run every 3rd tick, totals and menu states every
+	    /// 7th, and graphics on every tick.
+	    /// </summary>
+	    protected override void GuiTimer_Tick(object sender, EventArgs e)
+		{
+			if (!initialized)
+			{
+				return;
+			}
+			DockPanel currentPanel = _panelSelector.CurrentPanel;
+			if (currentPanel == null)
+			{
+				return;
+			}
+			DockPanel workspace = CurrentWorkspace;
+			// When the workspace is the current panel, it is dropped so its totals are not updated
+			// twice in one pass.
+			if (currentPanel == workspace)
+			{
+				workspace = null;
+			}
+			List<MarginNotification> list = null;
+			if (global::AppContext.AccountData.DCache != null && global::AppContext.AccountData.DCache.MessageCache.Count > 0)
+			{
+				// The queue is copied and cleared under its own lock, so notifications added by
+				// other threads are neither lost nor shown twice. Pop-ups are shown only after the
+				// lock is released.
+				lock (global::AppContext.AccountData.DCache.MessageCache)
+				{
+					// Admin users have the queue cleared without seeing it, so their notifications
+					// are dropped rather than kept for later.
+					if (!Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_USERSADMIN"))
+					{
+						list = new List<MarginNotification>(global::AppContext.AccountData.DCache.MessageCache);
+					}
+					global::AppContext.AccountData.DCache.MessageCache.Clear();
+				}
+				// When the handler flag is off, the copied notifications are discarded, because
+				// the queue has already been cleared.
+				if (list != null && list.Count > 0 && Utils.RunOverNightMarginNotificationMessageHandler)
+				{
+					foreach (MarginNotification body in list)
+					{
+						string text = string.Empty;
+						string message = string.Empty;
+						string title = string.Empty;
+						AdvancedInfoPlusMessageForm overnightMarginNotificationMessagePopUp = new AdvancedInfoPlusMessageForm(BuildMarginMessageRows(body, out text, out message, out title), text, message, title);
+						overnightMarginNotificationMessagePopUp.Show();
+					}
+					list.Clear();
+					list = null;
+				}
+			}
+			guiIterator++;
+			cacheIterator++;
+			base.GuiTimer_Tick(sender, e);
+			// Toggling to another state and back, with a bounds refresh after each change, forces
+			// the panels to lay out again against the toolbars.
+			if (shouldWindowStateUpdate)
+			{
+				if (base.WindowState == FormWindowState.Maximized)
+				{
+					base.WindowState = FormWindowState.Normal;
+					RefreshPanelBounds();
+					base.WindowState = FormWindowState.Maximized;
+					RefreshPanelBounds();
+				}
+				else if (base.WindowState == FormWindowState.Minimized)
+				{
+					// The window is restored to its last non-minimized state, not always to
+					// Normal, so the refresh runs with real dimensions before it is minimized
+					// again.
+					base.WindowState = _fwsLastStateNonMinimazed;
+					RefreshPanelBounds();
+					base.WindowState = FormWindowState.Minimized;
+					RefreshPanelBounds();
+				}
+				else if (base.WindowState == FormWindowState.Normal)
+				{
+					base.WindowState = FormWindowState.Maximized;
+					RefreshPanelBounds();
+					base.WindowState = FormWindowState.Normal;
+					RefreshPanelBounds();
+				}
+				// Maximized child windows are toggled Normal and back to Maximized so they fit the
+				// new client area again.
+				if (RssManagement.AppContext.OrdersFloatingWindow != null && RssManagement.AppContext.OrdersFloatingWindow.WindowState == FormWindowState.Maximized)
+				{
+					RssManagement.AppContext.OrdersFloatingWindow.WindowState = FormWindowState.Normal;
+					RssManagement.AppContext.OrdersFloatingWindow.WindowState = FormWindowState.Maximized;
+				}
+				foreach (DockPanel nTabStrip in _panelSelector.AllPanels)
+				{
+					foreach (ApplicationPanelBase extWindow in nTabStrip.ExtWindows)
+					{
+						if (extWindow.WindowState == FormWindowState.Maximized)
+						{
+							extWindow.WindowState = FormWindowState.Normal;
+							extWindow.WindowState = FormWindowState.Maximized;
+						}
+					}
+				}
+				// The flag is cleared only after all windows have been toggled, so a request made
+				// during this pass is not lost.
+				shouldWindowStateUpdate = false;
+			}
+			if (pnlTabsMdiSynchronize != null)
+			{
+				pnlTabsMdiSynchronize.PTUpdateChildrenStates();
+			}
+			RaiseGuiTick1();
+			// cacheIterator counts 1 to 7, so this block runs on every 7th tick. Any exception is
+			// logged and the rest of the tick still runs.
+			if (cacheIterator > 6)
+			{
+				cacheIterator = 0;
+				try
+				{
+					tsPanels?.UpdateConnectionStatus();
+					currentPanel.UpdateTotal();
+					if (workspace != null)
+					{
+						workspace.UpdateTotal();
+					}
+					if (RssManagement.AppContext.OrdersFloatingWindow != null)
+					{
+						RssManagement.AppContext.OrdersFloatingWindow.UpdateState();
+					}
+					Services.HotUpdateTimer.UpdateOldMessagesStatus();
+					Tooltiper.Instance.Tick();
+					if (_miGraphics != null)
+					{
+						_miGraphics.UpdateManagers();
+					}
+					if (_fMessageList != null)
+					{
+						_fMessageList.UpdateMessages();
+					}
+					if (_miInsertOrders != null)
+					{
+						_miInsertOrders.Enabled = (Core2.AppContext.AppSession().AccountData.GetSelection().GetSelectedItems().Count > 0);
+					}
+					if (_miInsertProtectiveOrders != null)
+					{
+						_miInsertProtectiveOrders.Enabled = (Core2.AppContext.AppSession().AccountData.GetSelection().GetSelectedItems(true).Count > 0);
+					}
+					if (_quickOrdering != null)
+					{
+						_quickOrdering.Enabled = (AccessControl.GetManagerByFeedConnectionForm() == null);
+					}
+					if (_miChart != null)
+					{
+						_miChart.Enabled = (Core2.AppContext.AppSession().AccountData.GetSelection().GetSelectedItems().Count > 0);
+					}
+					if (_miChartProtected != null)
+					{
+						_miChartProtected.Enabled = (Core2.AppContext.AppSession().AccountData.GetSelection().GetSelectedItems(true).Count > 0);
+					}
+					if (_quickOrderingProtected != null)
+					{
+						_quickOrderingProtected.Enabled = (AccessControl.GetManagerByFeedConnectionForm() == null);
+					}
+					if (Instance._panelSelector.BalloonVisible)
+					{
+						Instance._panelSelector.HideBalloon();
+					}
+					RaiseGuiTick6();
+				}
+				catch (Exception ex)
+				{
+					Utils.Log("Panels synchronize error! Exception " + ex.Message);
+				}
+			}
+			// These values fall between resets at 7, so order query buttons are refreshed twice
+			// per cycle, out of step with the block above.
+			if (cacheIterator == 3 || cacheIterator == 6)
+			{
+				JalleTor.UpdateOrderQueryButtonsDisableStatus();
+			}
+		    // guiIterator counts 1 to 3, so items are refreshed on every 3rd tick. The current
+		    // panel is always updated, and the other panels only if they need it.
+		    if (guiIterator > 2)
+			{
+				guiIterator = 0;
+                currentPanel.UpdateItems();
+				if (RssManagement.AppContext.OrdersFloatingWindow != null)
+				{
+					RssManagement.AppContext.OrdersFloatingWindow.UpdateLists();
+				}
+				for (int i = 0; i < _panelSelector.AllPanels.Count; i++)
+				{
+					if (_panelSelector.AllPanels[i] != currentPanel)
+					{
+						_panelSelector.AllPanels[i].UpdateItemsIfNeccesary();
+					}
+				}
+			}
+			currentPanel.UpdateGraphics();
+			if (RssManagement.AppContext.OrdersFloatingWindow != null)
+			{
+				RssManagement.AppContext.OrdersFloatingWindow.UpdateGraphics();
+			}
+			if (_miGraphics != null)
+			{
+				_miGraphics.UpdateTotal();
+			}
+			if (commanderWindow != null)
+			{
+				commanderWindow.UpdateAppBarItems();
+			}
+		}
+
+	    /// <summary>
+	    /// Returns true once when the counter equals CycleLength times 60, and again on every
+	    /// multiple of 3600. Any exception from reading CycleLength is ignored, and the counter
+	    /// still advances.
+	    /// </summary>
+	    private bool IsPeriodicTick()
+	    {
+	        var result = false;
+	        int min = 60;
+				        try
+                        {
+                            if (iCycleWaiting == ConsoleForm.CycleLength * min || iCycleWaiting % (min * 60) == 0)
+                            {
+                                result = true;
+                            }
+                        }
+                        catch
+                        {
+                        }
+
+                        iCycleWaiting++;
+	        return result;
+	    }
+
+        /// <summary>
+        /// Builds the label/value rows for an overnight margin pop-up and fills the warning, body
+        /// text and caption. An unknown account shows an empty login.
+        /// </summary>
+        public static List<string[]> BuildMarginMessageRows(MarginNotification msg, out string redText, out string message, out string caption)
+        {
+            List<string[]> strings = new List<string[]>();
+
+            redText = string.Empty;
+            message = string.Empty;
+            caption = string.Empty;
+
+            Account account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetByAccountLogin(msg.AccountId.ToString());
+
+            strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Account:"), account != null ? account.AccountLogin : "" });
+            strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Margin available:"), msg.MarginAvailable.ToString("f2") });
+            strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Maintenance margin:"), msg.MaintenanceMargin.ToString("f2") });
+
+            // Sub-client accounts, and a balance of zero, fall back to the margin reported in the
+            // message. For example, balance 1000 and maintenance 250 give 750.00.
+            double bpar = account != null && account.AccountType != AccountType.SubClient ? account.BalancePlusAllRisks : 0;
+            double ovmarginAv = (account != null && bpar != 0 ? bpar : msg.MarginAvailable) - msg.MaintenanceMargin;
+            strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Overnight margin available:"), ovmarginAv.ToString("f2") });
+
+            redText = string.Format(Localizer.GetString("OvernightMarginNotificationMessage.Warning",
+                new string[] { Core2.AppContext.AppSession().GetHolidays().GetLastTradingTime(msg.ValueDate.AddYears(4), Core2.AppContext.AppSession().AccountData.DCache).ToShortTimeString() }, null));
+
+            caption = Localizer.GetString("OvernightMarginNotificationMessage.Overnight coeficient changing");
+            // A negative overnight margin picks the long message, and zero or more picks the short
+            // one.
+            if (ovmarginAv < 0)
+            {
+                message = Localizer.GetString("OvernightMarginNotificationMessage.LongMessage");
+            }
+            else
+            {
+                message = Localizer.GetString("OvernightMarginNotificationMessage.ShortMessage");
+            }
+
+            return strings;
+        }
+
+        /// <summary>
+        /// Places every MDI synchronizer inside the form bounds, below a fixed 53 px header and any
+        /// toolbars docked at the top. The bottom toolbar, the bars docked at the bottom or sides,
+        /// and a 1 px margin on each side are subtracted. The method does nothing if either bar has
+        /// no parent.
+        /// </summary>
+        public void RefreshPanelBounds()
+		{
+			if (skipBoundsRecalc || !_panelSelector.IsReady)
+			{
+				return;
+			}
+			Rectangle bounds = Bounds;
+			int num = 53;
+			if (window != null && window.Parent != null && commanderWindow != null && commanderWindow.Parent != null)
+			{
+				if (window.Visible && window.Parent.Dock == DockStyle.Top && !window.InHeaderNow)
+				{
+					num += window.Height;
+				}
+				if (commanderWindow.Visible && commanderWindow.Parent.Dock == DockStyle.Top && !commanderWindow.InHeaderNow)
+				{
+					num += commanderWindow.Height;
+				}
+				bounds.Y += num;
+				bounds.Height -= num;
+				bounds.Height -= (toolBar.Visible ? toolBar.Height : 0);
+				bounds.Height -= (window.Visible && window.Parent.Dock == DockStyle.Bottom ? window.Height : 0);
+				bounds.Height -= (commanderWindow.Visible && commanderWindow.Parent.Dock == DockStyle.Bottom ? commanderWindow.Height : 0);
+				int num2 = 1;
+				int num3 = num2 + tsPanels.Width;
+				if (window.Parent != null)
+				{
+					if (window.Visible && window.Parent.Dock == DockStyle.Left)
+					{
+						num3 += window.Width;
+					}
+					bounds.X += num3;
+					bounds.Width -= num3 + num2 + (window.Visible && window.Parent.Dock == DockStyle.Right ? window.Width : 0);
+				}
+				// If the docked bars take more height than the form has, the panels keep their
+				// previous bounds rather than get a negative height.
+				if (bounds.Height < 0)
+				{
+					return;
+				}
+				for (int i = 0; i < _panelSelector.AllPanels.Count; i++)
+				{
+					if (_panelSelector.AllPanels[i].MdiSynchronizer != null)
+					{
+						_panelSelector.AllPanels[i].MdiSynchronizer.Bounds = bounds;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Every state change goes through here, so panel bounds follow maximize, minimize and
+		/// restore.
+		/// </summary>
+		public override FormWindowState WindowState
+		{
+			get
+			{
+				return base.WindowState;
+			}
+			set
+			{
+				base.WindowState = value;
+				if (_miGraphics != null)
+				{
+					_miGraphics.AdjustState();
+				}
+				RefreshPanelBounds();
+				Refresh();
+			}
+		}
+
+		protected override void OnResize(EventArgs e)
+		{
+		    if (_bInMoveOrResize) //избавляет от рекурсии
+            {
+                return;
+            }
+		    try
+		    {
+		        _bInMoveOrResize = true;
+		        base.OnResize(e);
+		        // The last non-minimized state is saved so the timer can restore it before
+		        // re-laying out a minimized window.
+		        FormWindowState windowState = WindowState;
+		        if (windowState != FormWindowState.Minimized)
+		        {
+		            _fwsLastStateNonMinimazed = windowState;
+		        }
+		        ResizeTabStrip();
+		        // The size is saved only in the Normal state, so a maximized size does not replace
+		        // the restore size.
+		        if (windowState == FormWindowState.Normal)
+		        {
+		            _mainFormPrewidth = Width;
+		            _mainFormPreheight = Height;
+		        }
+		        if (Utils.bMainFormCanBeHiddenFromTaskbar)
+		        {
+		            // m_bRefsh tracks whether the window is already in the tray, so a repeated
+		            // resize in the same state does not toggle InTray again.
+		            if (windowState == FormWindowState.Minimized && !m_bRefsh)
+		            {
+		                InTray = true;
+		            }
+		            else if (windowState != FormWindowState.Minimized && m_bRefsh)
+		            {
+		                InTray = false;
+		            }
+		        }
+		        if (bUpRecalcOnResize)
+		        {
+		            RefreshPanelBounds();
+		        }
+		    }
+		    catch
+		    {
+                //подавляем все исключения, что бы процесс ресайза не вылетал
+            }
+		    finally
+		    {
+		        _bInMoveOrResize = false;
+		    }
+		    
+		}
+
+		protected override void OnMove(EventArgs e)
+		{
+			base.OnMove(e);
+			// The position is saved only in the Normal state, for the same reason as the size in
+			// OnResize.
+			if (base.WindowState == FormWindowState.Normal)
+			{
+				_mainFormPreX = Left;
+				_mainFormPreY = Top;
+			}
+			RefreshPanelBounds();
+		}
+
+		public override ArrayList Properties
+		{
+			set
+			{
+				_htProperties = value;
+			}
+		}
+    }
+}

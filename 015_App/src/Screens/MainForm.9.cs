@@ -1,0 +1,142 @@
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+using Controls2;
+using Core2;
+using Data2;
+using Instruments2;
+using Resources;
+using LorbeVik.Cache.Instruments;
+using AppContext = Core2.AppContext;
+
+namespace Screens
+{
+	[ScreenName("NewNetTrader")]
+	public partial class MainForm : MainFormBase, IRequiresResources
+	{
+		private async Task LoadLanguageAsync(ArrayList properties)
+		{
+			string language = (string)PropertyItem.GetValue(properties, "Language");
+			SetLocale(string.IsNullOrEmpty(language) ? "en" : language);
+			await LoadStaticPropertiesAsync(properties);
+		}
+
+		/// <summary>
+		/// Async void: callers cannot await it, so progress is reported only through
+		/// startupListener.
+		/// </summary>
+		private async void StartSession()
+		{
+			// Captured before the finally block sets isInitialized, so listeners can tell a first
+			// start from a restart.
+			bool wasInitialized = isInitialized;
+			try
+			{
+				FilterDataLoader filterDataLoader = new FilterDataLoader();
+				startupListener?.OnStarting(wasInitialized);
+				await AppContext.AppSession().AccountData.InitializeAsync();
+				Account account = null;
+				if (!string.IsNullOrEmpty(Utils.CurrentAccountLogin))
+				{
+					account = AppContext.AppSession().AccountData.GetAccountProvider().FindByLogin(Utils.CurrentAccountLogin);
+				}
+
+				// With no stored login, or one that no longer matches, the first listed account
+				// becomes the current login.
+				if (account == null)
+				{
+					List<Account> accounts = await Task.Run(() => AppContext.AppSession().AccountData.GetAccountProvider().GetAccounts(true, true, false));
+					if (accounts.Count > 0)
+					{
+						Utils.CurrentAccountLogin = accounts[0].AccountLogin;
+					}
+				}
+
+				AppContext.AppSession().AccountData.PrepareSession();
+				AppContext.AppSession().AccountData.StartUpdates();
+				// ReloadAsync runs on a pool thread and its returned task is awaited by Task.Run's
+				// unwrapping overload.
+				await Task.Run(() => ReloadAsync());
+				OnDataCacheUpdated(null);
+
+				startupListener?.OnDataLoaded();
+				// When the instrument list is fixed and the default instrument is not found by
+				// description, the sorted list is built off the UI thread.
+				if (AppContext.AppSession().AccountData.DCache != null && !((InstrumentCache)AppContext.AppSession().AccountData.DCache.Instruments).NonFixedList && (await ((InstrumentCache)AppContext.AppSession().AccountData.GetInstruments()).GetForLookupByDescriptionAsync(InstrumentDescription.DefaultInstrumentDescription)) == null)
+				{
+					await Task.Run(() => ((InstrumentCache)AppContext.AppSession().AccountData.GetInstruments()).getSortedInstruments(default(InstrumentSortType)));
+				}
+
+				Reinitialize();
+				RebuildExternalMenus();
+				RefreshLayout();
+				App.Alerts.AlertManager.Start();
+				Telemetry.UsageStatistics.GetInstance().MarkStarted();
+				startupListener?.OnReady();
+				if (playStartupSound)
+				{
+					cv.SoundPlayer.PlayStartup();
+				}
+
+				Recovery.RecoveryService.StartRecovery();
+				TableItems.ProcedureRunner.Run();
+				if (FeatureToggles.IsOrderFilteringEnabled() && ActionGate.IsEnabled() && Positions.PositionsView.GetCurrent() == null)
+				{
+					// The provider is read again for the mode below; only the cached field is
+					// null-checked.
+					filterDataLoader.filterDataProvider = AppContext.AppSession().AccountData.GetFilterDataProvider();
+					if (filterDataLoader.filterDataProvider != null)
+					{
+						FilterMode filterMode = AppContext.AppSession().AccountData.GetFilterDataProvider().GetFilterMode();
+						switch (filterMode)
+						{
+						case FilterMode.Account:
+						case FilterMode.Group:
+							filterDataLoader.filterDataProvider.SetFilter(string.Empty);
+							await Task.Run(() => filterDataLoader.LoadFilterData());
+							break;
+						case FilterMode.All:
+							// A single id of -1 is passed as the account set in All mode, and then
+							// the copy loader is used.
+							filterDataLoader.filterDataProvider.SetAccountIds(new ConcurrentBag<long>
+							{
+								-1L
+							});
+							await Task.Run(() => filterDataLoader.LoadFilterDataCopy());
+							break;
+						}
+					}
+				}
+
+				await Task.Run(delegate
+				{
+					RssManagement.RssFeeds.Refresh(false);
+				});
+			}
+			catch (Exception ex)
+			{
+				startupListener?.OnError(ex);
+			}
+			finally
+			{
+				// Set even after an error, so a later call is treated as a restart.
+				isInitialized = true;
+				startupListener?.OnFinished(wasInitialized);
+			}
+		}
+
+		private async void RenameWorkspace(TabPage tabItem)
+		{
+			// The rename action runs only when the key is not disabled.
+			if (!Localizer.IsDisabled("workspace.Rename"))
+			{
+				await AccountLookup.ActionRegistry.ActionDispatcher.Execute("WORKSPACE_RENAME", tabItem.Tag);
+			}
+		}
+	}
+}

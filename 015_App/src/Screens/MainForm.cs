@@ -1,0 +1,581 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Xml;
+using AccountLookup;
+using AccountSelection;
+using Accounts;
+using Alerts;
+using App.Panels;
+using Bindings2;
+using com.TalnoNor.Trading.util;
+using Controls2;
+using Instruments2;
+using Integration;
+using Messaging;
+using Microsoft.Win32;
+using OrderEntry2;
+using Resources;
+using RssManagement;
+using Security;
+using Tools;
+using TradingServices;
+namespace Screens
+{
+	[ScreenName("NewNetTrader")]
+	public partial class MainForm : MainFormBase, IInitialize
+	{
+		public bool ToolbarVisible
+		{
+			get
+			{
+				return toolbarVisible;
+			}
+			set
+			{
+				// A feature toggle overrides the requested value, so setting true can still leave
+				// the toolbar hidden; the getter then reports false.
+				if (Core2.FeatureToggles.IsToolbarHidden())
+				{
+					toolbarVisible = false;
+				}
+				else
+				{
+					toolbarVisible = value;
+				}
+				if (toolbar != null)
+				{
+					toolbar.Visible = toolbarVisible;
+				}
+				// Every visibility change re-lays out the docked panels so they fill the space the
+				// bar gave up or now takes.
+				RefreshPanelBounds();
+			}
+		}
+		public bool AdminPanelVisible
+		{
+			get
+			{
+				return adminPanelVisible;
+			}
+			set
+			{
+				adminPanelVisible = value;
+				UpdateAdminPanelVisibility();
+			}
+		}
+		public void UpdateAdminPanelVisibility()
+		{
+			// The stored flag is ANDed with the account permission, so once the user-admin
+			// function is disabled the flag stays false even after the permission returns, until
+			// the property is set again.
+			adminPanelVisible = !Core2.AppContext.AppSession().AccountData.IsFunctionDisabled("FUNCTION_USERSADMIN") && adminPanelVisible;
+			if (adminPanel != null)
+			{
+				adminPanel.Visible = adminPanelVisible;
+			}
+			RefreshPanelBounds();
+		}
+		public bool StatusBarVisible
+		{
+			get
+			{
+				return statusBarVisible;
+			}
+			set
+			{
+				statusBarVisible = value;
+				if (statusBar != null)
+				{
+					statusBar.Visible = statusBarVisible;
+				}
+				RefreshPanelBounds();
+			}
+		}
+		public DockPanel CurrentWorkspace
+		{
+			get
+			{
+				// Always returns null.
+				return null;
+			}
+		}
+
+		public event EventHandler Reinitialized
+		{
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			add
+			{
+				ReinitializeEvent = (EventHandler)Delegate.Combine(ReinitializeEvent, value);
+			}
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			remove
+			{
+				ReinitializeEvent = (EventHandler)Delegate.Remove(ReinitializeEvent, value);
+			}
+		}
+
+		public static bool HasInstance
+		{
+			get
+			{
+				return instance != null;
+			}
+		}
+
+		public static MainForm Instance
+		{
+			get
+			{
+				if (instance == null)
+				{
+					instance = new MainForm();
+				}
+				return instance;
+			}
+		}
+		public bool IsLocked
+		{
+			get
+			{
+				return isLocked;
+			}
+			set
+			{
+				isLocked = value;
+			}
+		}
+
+		internal AccountDetailsWidget AccountDetailsWidget
+		{
+			get
+			{
+				return accountDetailsWidget;
+			}
+		}
+
+		public event Action SettingsChanged
+		{
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			add
+			{
+				SettingsUpdated = (Action)Delegate.Combine(SettingsUpdated, value);
+			}
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			remove
+			{
+				SettingsUpdated = (Action)Delegate.Remove(SettingsUpdated, value);
+			}
+		}
+		public MainForm()
+		{
+			childForms = new HashSet<Form>();
+			statusBarVisible = true;
+			displayMode = 1;
+			session = Core2.AppContext.AppSession();
+			dockManager = Application2.DockManager;
+			loadedModuleFiles = new List<string>();
+			pendingMessages = new List<ReportMessage>();
+			InitializeComponent();
+			connectionStatusBox.ConnectionStatusChanged += connectionIndicator.UpdateConnectionState;
+			CloseOnEscape = false;
+			Closing += OnMainFormClosing;
+			BuildTabStrip();
+			session.AccountData.GetMessageQueue().Subscribe(QueueMessageInfo);
+			session.AccountData.SetReportMessageHandler(OnReportMessage);
+			base.AllowDrop = true;
+			SystemEvents.DisplaySettingsChanged += OnDisplaySettingsChanged;
+			CreateStartupScreen();
+			session.AccountData.SetEventNoticeHandler(ShowEventNotice);
+			session.AccountData.SetProductsErrorHandler(ShowProductsError);
+			session.AccountData.SetDealMessageHandler(ShowDealMessage);
+			session.AccountData.SetLayoutRefreshHandler(RefreshLayoutAsync);
+			session.AccountData.SetMessageBoxHandler(ShowMessageBox);
+			session.GetLoginManager().SetLogoutHandler(OnLogout);
+			SubscribeTimeChanged();
+			MinimumSize = new Size(790, base.MinimumSize.Height);
+		}
+
+		private void OnLogout()
+		{
+			ActionRegistry.ActionDispatcher.Execute("ENVIROMENT_LOGOUT", null);
+		}
+
+		private void OnDisplaySettingsChanged(object sender, EventArgs e)
+		{
+			displaySettingsChanged = true;
+			floatingWindow?.UpdatePosition();
+		}
+
+		public override void Initialize()
+		{
+			// Runs once; a second call returns at once, and because the flag is set before most
+			// steps, a call after a failed run does not retry either.
+			if (initialized)
+			{
+				return;
+			}
+			try
+			{
+				initializing = true;
+				new AccessControl(session);
+				Core2.AppContext.AppSession().AccountData.AddLoginCompletedHandler(OnLoginCompleted);
+				// Set before the remaining steps, so an exception later still leaves the form
+				// marked as initialized.
+				initialized = true;
+				ActionRegistry.ActionDispatcher = new ActionRegistry(this);
+				base.Initialize();
+				CreateInfoBar();
+				InitializeToolbars();
+				AddAccountBar();
+				InitializeMenuStrip();
+				if (!Core2.FeatureToggles.IsTabMenuDisabled())
+				{
+					BuildTabContextMenu();
+				}
+				// Caption layout depends on the menu strip and toolbar built just above, so these
+				// calls must follow them.
+				ArrangeCaptionControls(mainMenu, captionPanel, null, toolbar);
+				ResizeCaptionControls();
+				ThemeChanged();
+				StartTimers();
+				LookAndFeel.Load();
+				XmlNode xmlNode = SettingsXml.GetNode("properties");
+				if (xmlNode != null)
+				{
+					// Saved workspace properties are applied only when present; otherwise the
+					// defaults from construction stay.
+					WorkspaceState = xmlNode;
+				}
+				Core2.AppContext2.Current2().AddThemeChangedHandler(ThemeChanged);
+				// "workspaseMgr" and "AccoutDetailsWidget" are the stored settings keys as
+				// written; renaming them would stop existing settings from loading.
+				dockManager.Settings = SettingsXml.GetNode("workspaseMgr");
+				XmlNode xmlNode2 = SettingsXml.GetNode("BasketOrderSettings");
+				if (xmlNode2 != null)
+				{
+					Core2.AppContext.AppSession().AccountData.LoadBasketOrderSettings(xmlNode2);
+				}
+				XmlNode xmlNode3 = SettingsXml.GetNode("NewStatusBar");
+				if (statusBar != null)
+				{
+					statusBar.Settings = xmlNode3 as XmlElement;
+				}
+				XmlNode xmlNode4 = SettingsXml.GetNode("AccoutDetailsWidget");
+				if (accountDetailsWidget != null)
+				{
+					accountDetailsWidget.SerializedState = xmlNode4 as XmlElement;
+				}
+				XmlNode xmlNode5 = SettingsXml.GetNode("LinkingSymbolStoreXml");
+				if (xmlNode5 != null)
+				{
+					ApplicationPanelBase.SavedLinkedSymbols = xmlNode5;
+				}
+				// A bad hotkey section is ignored so that it cannot stop the rest of the startup.
+				try
+				{
+					KeyGestureParser.GetInstance().HotkeySettings = SettingsXml.GetNode("Hotkeys");
+				}
+				catch
+				{
+				}
+				// Workspaces load only after the dock manager settings are assigned above.
+				dockManager.LoadWorkspaces();
+				// This uses statusBar without the null check applied above, so a missing status
+				// bar fails here and lands in the catch.
+				Utils.PropertiesChanged = statusBar.OnPropertiesChanged;
+				Icon = Localizer.GetIcon("resources.Icon.ico");
+				trayIcon.Icon = Localizer.GetIcon("resources.Icon.ico");
+				trayIcon.BalloonTipIcon = ToolTipIcon.Info;
+				trayIcon.BalloonTipText = AppTitles.GetProductName();
+				trayIcon.Text = Localizer.GetString("general.statusbar.clickToRestore") + " " + AppTitles.GetProductName();
+				UpdateTitle();
+				Core2.AppContext.AppSession().AccountData.GetModuleLoader().AddModuleLoadedHandler(OnModuleLoaded);
+				Core2.AppContext.AppSession().AccountData.GetModuleLoader().AddModuleReloadedHandler(OnModuleLoaded);
+				ToolsManager.Current().LoadSettings(SettingsXml.GetNode("ToolsCache") as XmlElement);
+				AlertManager.Current().InstrumentAlerts.LoadSettings(SettingsXml.GetNode("InstrumentAlertSettings") as XmlElement);
+				// Marks that saved settings have been read; any exception earlier leaves this
+				// false.
+				settingsLoaded = true;
+				TradeActions.Register(TradeCallbacks.Instance.PlaceOrder, ClosePositionsForm.ShowCloseAllPositions, TradeCallbacks.Instance.ClosePosition);
+				AccountFormatter.SetDetailsProvider(AccountRow.BuildAccountDetails);
+				InstrumentFormatter.SetDetailsBuilder(InstrumentDetailsPanel2.CreateDetailsDictionary);
+				AccountAvailability.Register(TradeCallbacks.Instance.IsAccountAvailable);
+				ScreenshotProvider.Register(ScreenshotService.Capture);
+				Connection.LoginRequester.SetHandler(TradeCallbacks.Instance.RequestLogin);
+				PropertyItem.ValueApplier = ComboBoxHelper.ApplyValue;
+				initializeCompleted?.Invoke();
+			}
+			catch (Exception exc)
+			{
+				Utils.Report("NewNetTrader", "Initialize", EventCategory.Error);
+				Utils.Report(exc);
+				AdvancedMessageBox.ShowErrorDialog("NewNetTrader::Initilize::" + exc.Message, null);
+			}
+			finally
+			{
+				initializing = false;
+			}
+			// Global hooks are turned on even if initialization failed, and any error doing so is
+			// ignored.
+			try
+			{
+				GlobalHooks.SetActive(true);
+			}
+			catch
+			{
+			}
+		}
+		private void OnControlAdded(object sender, ControlEventArgs e)
+		{
+			RefreshPanelBounds();
+		}
+		private void OnControlRemoved(object sender, ControlEventArgs e)
+		{
+			HeaderControl headerControl = e.Control as HeaderControl;
+			if (headerControl != null)
+			{
+				headerControl.InHeaderNow = false;
+			}
+		}
+		private void OnModuleLoaded(ScriptLookupMode mode, string fileName, string moduleName)
+		{
+			// Only compiled modules are tracked. The list is locked because the callback may
+			// arrive off the UI thread, and the same file name is recorded only once.
+			if (mode != ScriptLookupMode.Compiled)
+			{
+				return;
+			}
+			lock (loadedModuleFiles)
+			{
+				if (!loadedModuleFiles.Contains(fileName))
+				{
+					loadedModuleFiles.Add(fileName);
+				}
+				modulesChanged = true;
+			}
+		}
+		public virtual void InitializeLocale()
+		{
+			XmlNode node = SettingsXml.GetNode("properties");
+			LoadLocaleProperties(node);
+		}
+		public void LoadLocaleProperties(XmlNode node)
+		{
+			// Without a properties node the language falls back to "en".
+			if (node == null)
+			{
+				SetLocale("en");
+				return;
+			}
+			ArrayList arrayList = new ArrayList();
+			try
+			{
+				for (int i = 0; i < node.ChildNodes.Count; i++)
+				{
+					// Each property is parsed on its own so that one malformed entry is skipped
+					// while the rest still load.
+					try
+					{
+						if (node.ChildNodes[i].Name == "property")
+						{
+							arrayList.Add(new PropertyItem(node.ChildNodes[i]));
+						}
+					}
+					catch
+					{
+					}
+				}
+			}
+			catch
+			{
+			}
+			LoadPropertiesAsync(arrayList);
+		}
+
+		public void SetLocale(string name)
+		{
+			if (string.IsNullOrEmpty(name))
+			{
+				return;
+			}
+			Localizer.SetLanguage(name);
+			ApplyLanguage(Localizer.GetLanguage());
+		}
+		private void OnLoginCompleted(object sender, EventArgs e)
+		{
+			// The login callback may come from another thread, so it is re-posted to the UI thread
+			// before touching controls.
+			if (base.InvokeRequired)
+			{
+				BeginInvoke(new EventHandler(OnLoginCompleted), sender, e);
+				return;
+			}
+			// If the dock layout is not loaded yet, the run is deferred by setting a flag instead
+			// of running it now.
+			if (dockManager.IsLoaded)
+			{
+				RunAsync();
+			}
+			else
+			{
+				runPending = true;
+			}
+			Utils.ReadFormat(session.AccountData.DCache.GetNumberFormat(), ref TableItemBase.DefaultFormat, "N");
+			if (session.AccountData.IsFunctionEnabled("CA_LOGIN_CHECK") && !session.GetLoginManager().IsLoginChecked())
+			{
+				// The login check runs on a worker thread; the hidden-start branch showing all
+				// forms is reached only when no check is needed.
+				Task.Run(CheckLoginAsync);
+			}
+			else if (StartupMode.IsHiddenStart())
+			{
+				ShowAllForms();
+			}
+		}
+
+		protected override void SetVisibleCore(bool value)
+		{
+			// In hidden-start mode any attempt to show the form is ignored until showing has been
+			// allowed.
+			if (!showAllowed && StartupMode.IsHiddenStart())
+			{
+				return;
+			}
+			base.SetVisibleCore(value);
+		}
+
+		protected override void Destroy()
+		{
+			// Hooks are released first so no global input reaches a form that is being torn down.
+			GlobalHooks.SetActive(false);
+			base.Destroy();
+			if (trayIcon != null)
+			{
+				trayIcon.Visible = false;
+			}
+			try
+			{
+				// Errors while stopping the worker thread are ignored so that teardown always
+				// finishes.
+				if (workerThread != null && workerThread.IsAlive)
+				{
+					workerThread.Abort();
+				}
+				workerThread = null;
+			}
+			catch
+			{
+			}
+		}
+		protected override void OnClosed(EventArgs e)
+		{
+			base.OnClosed(e);
+			Destroy();
+		}
+		public void CloseIfNoChildForms()
+		{
+			// Returns only when there are no child forms and the form is visible; in every other
+			// case the form closes.
+			if (!childForms.Any() && base.Visible)
+			{
+				return;
+			}
+			Close();
+		}
+		private void ApplyTheme()
+		{
+			GroupedDataGridView.LoadFilterIcons();
+			if (statusBar != null)
+			{
+				statusBar.ThemeChanged();
+			}
+			for (int i = 0; i < dockManager.Panels.Count; i++)
+			{
+				dockManager.Panels[i].UpdateTheme();
+			}
+			if (RssManagement.AppContext.MainPanel != null)
+			{
+				RssManagement.AppContext.MainPanel.ThemeChanged();
+			}
+			ToolsManager.Current().ThemeChanged();
+			accountDetailsWidget?.ThemeChanged();
+		}
+		public override void Reinitialize()
+		{
+			// Actions are reset before the base reinitialization so nothing dispatches stale
+			// actions.
+			ActionRegistry.ActionDispatcher.ResetActions();
+			base.Reinitialize();
+			connectionIndicator?.Reset();
+			statusBar.Clear();
+			statusBar.ShowMessage("dealTicket.messages.connectedSuccessfullyMessage");
+			adminPanel?.Reload();
+			Tooltiper.Instance.ClearQueue();
+			toolbar.Rebuild();
+			toolbar.Localize();
+			accountDetailsWidget?.RefreshAll();
+			Charting.ChartSettings.VolumeBarsDisabled = Core2.AppContext.AppSession().AccountData.IsFunctionDisabled("FUNCTION_CHART_VOLUME_BARS");
+			ResizeCaptionControls();
+			ReinitializeModules();
+			// The basket is fetched a second time for the reload; when it is null no reload
+			// happens.
+			if (Core2.AppContext.AppSession().AccountData.GetOrderBasket() != null)
+			{
+				Core2.AppContext.AppSession().AccountData.GetOrderBasket().Reload();
+			}
+			if (ReinitializeEvent != null)
+			{
+				ReinitializeEvent(this, null);
+			}
+			// Run last so the admin panel reflects the permissions of the account just connected.
+			UpdateAdminPanelVisibility();
+		}
+		protected void ReinitializeModules()
+		{
+			for (int i = 0; i < dockManager.Panels.Count; i++)
+			{
+				dockManager.Panels[i].ReInitialize();
+			}
+			if (RssManagement.AppContext.MainPanel != null)
+			{
+				RssManagement.AppContext.MainPanel.Reinitialize();
+			}
+		}
+
+		public event EventHandler Repopulated
+		{
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			add
+			{
+				RePopulate = (EventHandler)Delegate.Combine(RePopulate, value);
+			}
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			remove
+			{
+				RePopulate = (EventHandler)Delegate.Remove(RePopulate, value);
+			}
+		}
+		/// <summary>
+		/// Subscribers are notified first, then the dock panels and the RSS panel repopulate from
+		/// the new cache.
+		/// </summary>
+		private void OnDataCacheUpdated(Core2.DataCache dataCache)
+		{
+			if (RePopulate != null)
+			{
+				RePopulate(null, null);
+			}
+			dockManager.Repopulate(dataCache);
+			if (RssManagement.AppContext.MainPanel != null)
+			{
+				RssManagement.AppContext.MainPanel.Repopulate();
+			}
+		}
+	}
+}

@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Text;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.orders;
+using com.TalnoNor.Trading.util;
+using Resources;
+using __n6d2962fbb52b06bc1e11cf67;
+using Connection;
+using System.Threading.Tasks;
+using __n703841a823fdae69c88b983d;
+using __n91b1ae632f1d7cfa6b0f5729;
+using Bindings2;
+using OrderEntry2;
+using Core2;
+using Instruments2;
+using Controls2;
+using __n0908984526987eec96e00687;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.cache;
+using LorbeVik.Cache.Orders;
+using LorbeVik.Cache.Prices;
+using Order = Instruments2.Order;
+
+namespace Screens
+{
+    [ScreenName("CancelOrderScreen")]
+    public partial class OrderActions : ConfirmationDialog<OrderConfirmationParameter>
+    {
+        /// <summary>
+        /// Builds a dialog around one order and its own CancelRequest; the request reports its
+        /// state back through UpdateOkButton.
+        /// </summary>
+        private OrderActions(Order order, __nbca9a96154a4b57ccbef8511<OrderConfirmationParameter> confirmationParams, string message, string caption, MessageBoxButtons buttons) : base(confirmationParams, message, caption, buttons)
+        {
+            tdt = order;
+            tds = new CancelRequest();
+            tds.__n35d998a2afdad89bb8f047c1(new RefreshHandler(UpdateOkButton));
+            // With no DialogResult on the button, a click does not close the form by itself, so
+            // okButton_Click alone decides whether the dialog closes or stays open.
+            agch.DialogResult = DialogResult.None;
+        }
+
+        protected override void okButton_Click(object sender, EventArgs e)
+        {
+            // While the request reports a pending state, OK only raises the flag and leaves the
+            // dialog open; nothing new is sent.
+            if (tds != null && tds.__n84c696fe716b75ce7f804ef9())
+            {
+                tds.__naac8aa403f0b59b723c2b35d = true;
+            }
+            else
+            {
+                // Disabled before sending so a second click cannot send the same cancel twice.
+                agch.Enabled = false;
+                CancelRequest toCancelListener = null;
+                // The dialog's CancelRequest is handed over only for this instrument and account
+                // check. The flag is cleared first so an earlier press does not carry into the new
+                // request.
+                if (Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)tdt).__n3259053d94716964532a4b80, ((__na7f8801c06be0fead0fb6cf4)tdt).__n658a64658c17640dc4d8facf()))
+                {
+                    tds.__naac8aa403f0b59b723c2b35d = false;
+                    toCancelListener = tds;
+                }
+                __n5a075586583024f5c5aaf831 cancelOrderParams = __n9c7c7a9fe14cf7d7fffea94d.__na68c70cdea1ed6ca437883a9(tdt, new CloseCallback(OnCloseResult), toCancelListener, tdu);
+                // Sent on the thread pool so the UI thread is not blocked; any callback from it
+                // may arrive on another thread.
+                Task.Run(() => ((__na7f8801c06be0fead0fb6cf4)tdt).__ne4cfb5278dac8913346954f4.__ne21e858161918dd63e54476c().__na37de03d7d43de508c2dccfa(cancelOrderParams));
+                base.DialogResult = DialogResult.OK;
+            }
+        }
+
+        protected override void cancelButton_Click(object sender, EventArgs e)
+        {
+            // Closing with the other button also sets the flag while a request is pending.
+            if (tds != null && tds.__n84c696fe716b75ce7f804ef9())
+            {
+                tds.__naac8aa403f0b59b723c2b35d = true;
+            }
+            base.DialogResult = DialogResult.Cancel;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            // Unsubscribing and clearing tds keeps late notifications from touching a closed form;
+            // UpdateOkButton returns early once tds is null.
+            if (tds != null)
+            {
+                tds.__n70494aa4c963fc2192c9c136(new RefreshHandler(UpdateOkButton));
+                tds = null;
+            }
+            Utils.__nee86881e128fc520df3cc46e = agck.Checked;
+        }
+
+        private void UpdateOkButton()
+        {
+            if (tds == null)
+            {
+                return;
+            }
+            // The request may report from a background thread. BeginInvoke does not block the
+            // caller and reruns this on the UI thread.
+            if (agch.InvokeRequired)
+            {
+                agch.BeginInvoke(new RefreshHandler(UpdateOkButton));
+                return;
+            }
+            // While pending, the OK button is relabelled and enabled so pressing it raises the
+            // flag; otherwise it stays disabled.
+            if (tds.__n84c696fe716b75ce7f804ef9())
+            {
+                agch.Text = Localizer.GetString("screen.cancelOrder.cancelRequest");
+                agch.Enabled = true;
+                return;
+            }
+            agch.Text = Localizer.GetString("screen.cancelOrder.ok");
+            agch.Enabled = false;
+        }
+
+        private void OnCloseResult(CloseRequest parameter)
+        {
+            // The text must not be null. The check only passes when "symbol" is found after the
+            // first character. It shows the localized message plus " EURUSD on 12345" for symbol
+            // EURUSD and account 12345.
+            if (Utils.__n3181bcc94ab4962869d7ceb8 && parameter.__n95b407c67deb319cba343b03.IndexOf("symbol") > 0)
+            {
+                string value = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.__n95b407c67deb319cba343b03, "position-closed", "symbol");
+                string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.__n95b407c67deb319cba343b03, "position-closed", "account");
+                AdvancedMessageBox.ShowErrorDialog(string.Concat(new string[]
+                {
+                    Localizer.GetString("screen.closePosition.positionWasClose"),
+                    " ",
+                    value,
+                    " on ",
+                    value2
+                }), Localizer.GetString("Confirmation"));
+                return;
+            }
+            Utils.__nd0e018ec58899ee2e8c73d2a(parameter.__n95b407c67deb319cba343b03);
+        }
+
+        /// <summary>
+        /// Static twin of OnCloseResult for cancels sent without a dialog. It runs on the calling
+        /// thread when no UI control is registered.
+        /// </summary>
+        public static void DispatchClosedPositionNotice(CloseRequest parameter)
+        {
+            if (ComboBoxHelper.UiThreadControl != null && ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                ComboBoxHelper.UiThreadControl.BeginInvoke(new CloseCallback(DispatchClosedPositionNotice), new object[]
+                {
+                    parameter
+                });
+                return;
+            }
+            if (Utils.__n3181bcc94ab4962869d7ceb8 && parameter.__n95b407c67deb319cba343b03.IndexOf("symbol") > 0)
+            {
+                string value = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.__n95b407c67deb319cba343b03, "position-closed", "symbol");
+                string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.__n95b407c67deb319cba343b03, "position-closed", "account");
+                AdvancedMessageBox.ShowErrorDialog(string.Concat(new string[]
+                {
+                    Localizer.GetString("screen.closePosition.positionWasClose"),
+                    " ",
+                    value,
+                    " on ",
+                    value2
+                }), Localizer.GetString("Confirmation"));
+                return;
+            }
+            Utils.__nd0e018ec58899ee2e8c73d2a(parameter.__n95b407c67deb319cba343b03);
+        }
+
+        public static __n4e74aa5d6a9b20dc7c6b3f2c CreateConfirmationParameters(Order order)
+        {
+            // flag is passed on into the parameters; only type 10034 without the rule gets the
+            // computed distance below.
+            bool flag = order.__nb38883ae72b76fad18e0034c() == 10034 && Rules.isAllowedRule("FUNCTION_TRAILING_STOP_BY_PRICE");
+            string chars;
+            if (order.__nb38883ae72b76fad18e0034c() == 10034 && !flag)
+            {
+                int num;
+                decimal num2;
+                Utils.__n0bb0c6472437db633f0adf31(((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, out num, out num2, true, ((__na7f8801c06be0fead0fb6cf4)order).__n6f52a8b3e53f75240b006b37(), ((__na7f8801c06be0fead0fb6cf4)order).__n6f4cc4c922e8884b9cc43a38(), ((__na7f8801c06be0fead0fb6cf4)order).__n4dcbd6f8c0011eb30815696b(), ((__na7f8801c06be0fead0fb6cf4)order).__nccfaa1b14471eda20a07ea53(), ((__na7f8801c06be0fead0fb6cf4)order).__n0767ba0cbd11495f9400e132(), ((__na7f8801c06be0fead0fb6cf4)order).__n62507d35b59cad21af91f41a, null);
+                // With no last quote, num3 stays 0, so the distance becomes the absolute value of
+                // the order's own price.
+                double num3 = 0.0;
+                if (((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80.LastQuote != null)
+                {
+                    // Side 10000 measures against the ask spread, any other side against the bid.
+                    if (((__na7f8801c06be0fead0fb6cf4)order).__nec9f1523eea6516abace8136() == 10000)
+                    {
+                        num3 = ((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80.LastQuote.AskSpread(((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf(), ((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, true);
+                    }
+                    else
+                    {
+                        num3 = ((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80.LastQuote.BidSpread(((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf(), ((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, true);
+                    }
+                }
+                if (((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915().isOptionSymbol())
+                {
+                    Utils.__n7015ffd495ffe4d3ab1c1c18(((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915(), ((__na7f8801c06be0fead0fb6cf4)order).__n6f52a8b3e53f75240b006b37(), ((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915().ExpDate.Month, ((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915().ExpDate.Year, ((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915().ExpDate.Day, (double)((__na7f8801c06be0fead0fb6cf4)order).__n0767ba0cbd11495f9400e132(), ((__na7f8801c06be0fead0fb6cf4)order).__n62507d35b59cad21af91f41a);
+                }
+                decimal value = Utils.__nd74ec05836726f2594bb4a63(((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, ((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf(), ((__na7f8801c06be0fead0fb6cf4)order).__nec9f1523eea6516abace8136(), (decimal)Math.Abs(num3 - ((__na7f8801c06be0fead0fb6cf4)order).__n6f52a8b3e53f75240b006b37()), true);
+                // Rounded to the digit count from the call above, e.g. 0.00503 with num = 4 gives
+                // 0.0050.
+                value = Math.Round(value, num);
+                chars = value.ToString();
+            }
+            else
+            {
+                chars = order.__nabe658e9c1994dc92172d4f1();
+            }
+            // Quantity is multiplied by 1 when the session flag is set, otherwise by the lot size,
+            // e.g. 3 × 100 = 300. Type 10073 shows the same text as chars instead of a formatted
+            // price.
+            return Utils.__n02f17d1735d8e6bace559bed(order.__nb38883ae72b76fad18e0034c(), ((__na7f8801c06be0fead0fb6cf4)order).__nec9f1523eea6516abace8136(), ((__na7f8801c06be0fead0fb6cf4)order).__n2f8dacb0ce92d9fac07219d6() * (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1() ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915().LotSize), order.__n48c401d693ed44880c68e4fc(), chars, (order.__nb38883ae72b76fad18e0034c() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915().formatPrice(order.__ncd55bc2928ef6614e242b7d0(), true) : order.__nabe658e9c1994dc92172d4f1(), ((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915(), ((__na7f8801c06be0fead0fb6cf4)order).__n94a81c7e9f8adf0c97a25d64, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).__n50c0b9e3a622ecd0e471e551(), null, null, null, null, null, order.__n016f7fd394792cbbf002f2e4());
+        }
+
+        public static void ShowCancelOrder(Order order, PlacedFrom Placed_from = PlacedFrom.CHART_SCREEN, Form owner = null)
+        {
+            // A null order is ignored without any message.
+            if (order == null)
+            {
+                return;
+            }
+            // No dialog is shown unless the stored checkbox value or the instrument check asks for
+            // one; otherwise the cancel is sent straight away below.
+            if (Utils.__nee86881e128fc520df3cc46e || Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, ((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf()))
+            {
+                string warningMessage = "";
+                List<Order> list = order.__ndb200ed7b77246e32ac7fd0d();
+                if (list.Count > 0)
+                {
+                    warningMessage = Utils.__n3243c8fe8e55962f22d9bad4(order, list);
+                }
+                // Auto-press only when the check passes and the stored value is off; the request
+                // is then already sent when the dialog appears.
+                bool autoPressButtonOk = Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, ((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf()) && !Utils.__nee86881e128fc520df3cc46e;
+                ShowCancelConfirmation(order, Placed_from, autoPressButtonOk, owner, warningMessage);
+                return;
+            }
+            // With no dialog to receive the result, the static handler reports it.
+            __n5a075586583024f5c5aaf831 cancelOrderParams = __n9c7c7a9fe14cf7d7fffea94d.__na68c70cdea1ed6ca437883a9(order, new CloseCallback(DispatchClosedPositionNotice), null, Placed_from);
+            Task.Run(() => ((__na7f8801c06be0fead0fb6cf4)order).__ne4cfb5278dac8913346954f4.__ne21e858161918dd63e54476c().__na37de03d7d43de508c2dccfa(cancelOrderParams));
+        }
+
+        public static DialogResult ShowCancelConfirmation(Order order, PlacedFrom Placed_from, bool autoPressButtonOk, IWin32Window owner = null, string warningMessage = "")
+        {
+            __nbca9a96154a4b57ccbef8511<OrderConfirmationParameter> confirmationParams = CreateConfirmationParameters(order).__n23eed16013deb7eda05db269();
+            confirmationParams.__n2e3e94591b487201d54c1605()[OrderConfirmationParameter.CANCEL_ORDER] = ((__na7f8801c06be0fead0fb6cf4)order).__nb4423d8dd23c9c5c8b2fce91();
+            DialogResult dialogResult;
+            // The using block disposes the dialog after ShowDialog returns; only the result is
+            // kept.
+            using (OrderActions dialog = new OrderActions(order, confirmationParams, Localizer.GetString("screen.confirmation.CancelOrder.Message"), Localizer.GetString("screen.confirmation.CancelOrder"), MessageBoxButtons.YesNo))
+            {
+                dialog.Icon = AdvancedMessageBoxIcon.Question;
+                dialog.Warnings = warningMessage;
+                dialog.tdu = Placed_from;
+                dialog.Warnings = warningMessage;
+                dialog.ShowInTaskbar = true;
+                // The checkbox starts from the stored value and is saved again from
+                // ShowNextChecked once the dialog closes.
+                dialog.agck.Checked = Utils.__nee86881e128fc520df3cc46e;
+                dialog.ThemeChanged();
+                if (autoPressButtonOk)
+                {
+                    // Runs the same path as a user click, before the dialog is shown.
+                    dialog.okButton_Click(null, null);
+                }
+                dialogResult = dialog.ShowDialog(owner);
+                Utils.__nee86881e128fc520df3cc46e = dialog.ShowNextChecked;
+            }
+            return dialogResult;
+        }
+    }
+}

@@ -1,0 +1,227 @@
+using System;
+using System.Windows.Forms;
+
+namespace Screens
+{
+    /// <summary>
+    /// One table row per account position, with six fixed columns: active flag, quantity, close
+    /// quantity, login, balance and current balance. Column indexes used in getValue,
+    /// getColumnLabel, FormatTotal and the static arrays must stay in step.
+    /// </summary>
+    public class PositionRow : Accounts.TableItemBase, ITableItem2.ITableItem
+    {
+        private static int instanceCounter;
+
+        private static com.TalnoNor.Trading.util.QuickTableComparingType[] columnDataTypes;
+
+        private static readonly AccountSelection.ColumnParams[] columnParams;
+
+        private string itemId;
+
+        public override CheckState CheckedState
+        {
+            get
+            {
+                // The check state mirrors isActive; the setter ignores assignments, so checking
+                // the box in the grid does not change it here.
+                if (!isActive)
+                {
+                    return CheckState.Unchecked;
+                }
+                return CheckState.Checked;
+            }
+            set
+            {
+            }
+        }
+
+        public string ItemId
+        {
+            get
+            {
+                return itemId;
+            }
+        }
+
+        /// <summary>
+        /// Parameterless row with no position or session settings; cells that read the position
+        /// fall into the exception path in getValue.
+        /// </summary>
+        public PositionRow()
+            : base(null)
+        {
+            isActive = true;
+            // Every row gets a distinct id from a shared counter, e.g. the third row created gets
+            // "3". The increment is not synchronized.
+            instanceCounter++;
+            itemId = instanceCounter.ToString();
+        }
+
+        public PositionRow(Instruments2.IPosition position, bool UseAccCurr, Core2.SessionSettings sessionSettings)
+            : base(sessionSettings)
+        {
+            isActive = true;
+            instanceCounter++;
+            itemId = instanceCounter.ToString();
+            useAccountCurrency = UseAccCurr;
+            if (position != null)
+            {
+                tradePosition = position;
+                // The asset balance is looked up only when both the instrument and the account are
+                // known; otherwise it stays unset and the balance columns show zero.
+                if (((Instruments2.Position)position).GetInstrument() != null && ((Instruments2.Position)position).GetAccount() != null)
+                {
+                    // Product type 10000 is passed as the flag to GetAssetBalanceCorrect.
+                    assetBalance = ((Instruments2.Position)position).GetAccount().GetAssetBalanceCorrect(((Instruments2.Position)position).GetInstrument(), ((Instruments2.Position)position).GetProductType() == 10000);
+                }
+            }
+        }
+
+        public int ColumnCount()
+        {
+            return columnParams.Length;
+        }
+
+        /// <summary>
+        /// Rows raise no change events, so listener registration is ignored.
+        /// </summary>
+        public void addItemListener(AccountSelection.IItemListener listener)
+        {
+        }
+
+        public void removeItemListener(AccountSelection.IItemListener listener)
+        {
+        }
+
+        public object getValue(int column)
+        {
+            try
+            {
+                switch (column)
+                {
+                    case 0:
+                        return isActive;
+                    case 1:
+                        // When quantity is shown in lots the raw amount is used, otherwise it is
+                        // multiplied by the instrument lot size, e.g. amount 2 with lot size
+                        // 100000 gives 200000.
+                        return (Calculations.IsQuantityInLots() ? 1 : ((Instruments2.Position)tradePosition).GetInstrument().LotSize) * ((Instruments2.Position)tradePosition).GetAmount();
+                    case 2:
+                        return closeQuantity;
+                    case 3:
+                        return ((Instruments2.Position)tradePosition).GetAccount().AccountLogin;
+                    case 4:
+                        if (assetBalance != null && ((Instruments2.Position)tradePosition).GetAccount() != null)
+                        {
+                            if (useAccountCurrency)
+                            {
+                                return assetBalance.Balance;
+                            }
+                            return assetBalance.BalanceCrossPrice;
+                        }
+                        // Rows with no asset balance or no account show zero rather than throwing,
+                        // so totals still add up.
+                        return 0.0;
+                    case 5:
+                        if (assetBalance != null && ((Instruments2.Position)tradePosition).GetAccount() != null)
+                        {
+                            if (useAccountCurrency)
+                            {
+                                return com.TalnoNor.Trading.util.Utils.GetAssetFieldValue(Instruments2.AssetField.CurrentBalance, ((Instruments2.Position)tradePosition).GetAccount(), assetBalance, null);
+                            }
+                            // Without account currency the current balance is converted by
+                            // multiplying with the cross price, matching column 4, which switches
+                            // to BalanceCrossPrice.
+                            return com.TalnoNor.Trading.util.Utils.GetAssetFieldValue(Instruments2.AssetField.CurrentBalance, ((Instruments2.Position)tradePosition).GetAccount(), assetBalance, null) * assetBalance.getCrossPrice();
+                        }
+                        return 0.0;
+                    default:
+                        return "";
+                }
+            }
+            catch (Exception exc)
+            {
+                com.TalnoNor.Trading.util.Utils.LogException(exc);
+                return "";
+            }
+        }
+
+        public string getColumnLabel(int column, out object value)
+        {
+            value = getValue(column);
+            // Balance columns get their label from the asset's own price formatting instead of
+            // value.ToString(), so the text can differ from the raw value used for sorting and
+            // totals. Column 4's label always formats the account-currency Balance, even when the
+            // value is the cross-price figure.
+            if (column == 4)
+            {
+                if (assetBalance != null && ((Instruments2.Position)tradePosition).GetAccount() != null)
+                {
+                    return assetBalance.formatTruncatePrice(assetBalance.Balance);
+                }
+                return "0.0";
+            }
+            if (column == 5)
+            {
+                if (assetBalance != null && ((Instruments2.Position)tradePosition).GetAccount() != null)
+                {
+                    return com.TalnoNor.Trading.util.Utils.FormatAssetFieldValue(Instruments2.AssetField.CurrentBalance, ((Instruments2.Position)tradePosition).GetAccount(), assetBalance, null);
+                }
+                return "0.0";
+            }
+            if (value == null)
+            {
+                return "";
+            }
+            return value.ToString();
+        }
+
+        public override com.TalnoNor.Trading.util.QuickTableComparingType GetDataType(int columnIndex)
+        {
+            // Columns past the typed range fall back to numeric comparison.
+            if (columnIndex < columnDataTypes.Length)
+            {
+                return columnDataTypes[columnIndex];
+            }
+            return com.TalnoNor.Trading.util.QuickTableComparingType.NUMBER;
+        }
+
+        public AccountSelection.ColumnParams GetColumnParams(int i)
+        {
+            return columnParams[i];
+        }
+
+        public override string FormatTotal(double result, int column)
+        {
+            string text = base.FormatTotal(result, column);
+            // Only the two money columns get the currency name appended to their totals.
+            if (column == 4 || column == 5)
+            {
+                return text + " " + currencyName;
+            }
+            return text;
+        }
+
+        /// <summary>
+        /// The order of the data types and the column params must match the column indexes in
+        /// getValue.
+        /// </summary>
+        static PositionRow()
+        {
+            instanceCounter = 0;
+            columnDataTypes = new com.TalnoNor.Trading.util.QuickTableComparingType[6]
+            {
+                com.TalnoNor.Trading.util.QuickTableComparingType.METHOD, com.TalnoNor.Trading.util.QuickTableComparingType.NUMBER, com.TalnoNor.Trading.util.QuickTableComparingType.NUMBER, com.TalnoNor.Trading.util.QuickTableComparingType.METHOD, com.TalnoNor.Trading.util.QuickTableComparingType.NUMBER, com.TalnoNor.Trading.util.QuickTableComparingType.NUMBER
+            };
+            columnParams = new AccountSelection.ColumnParams[6]
+            {
+                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.Active", 45, AccountSelection.ColumnAlignment.CHECKBOX, false, true, false, false, deprecated: false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, is_number_or_percent: true),
+                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.Qty", 70, AccountSelection.ColumnAlignment.TEXT, center: true, right_border: true, sortable: false, primary: false, deprecated: false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, is_number_or_percent: true),
+                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.closeQty", 70, AccountSelection.ColumnAlignment.TEXT, center: true, right_border: true, sortable: false, primary: false, deprecated: false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, is_number_or_percent: true),
+                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.Account", 70, AccountSelection.ColumnAlignment.CHECKBOX, center: false, right_border: true, sortable: false, primary: false, deprecated: false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, is_number_or_percent: true),
+                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.Balance", 70, AccountSelection.ColumnAlignment.TEXT, center: true, right_border: true, sortable: false, primary: false, deprecated: false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, is_number_or_percent: true),
+                new AccountSelection.ColumnParams("panel.accounts.CurBalance", 70, AccountSelection.ColumnAlignment.TEXT, center: true, right_border: true, sortable: false, primary: false, deprecated: false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, is_number_or_percent: true)
+            };
+        }
+    }
+}

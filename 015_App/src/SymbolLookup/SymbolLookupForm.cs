@@ -1,0 +1,554 @@
+using AccountLookup;
+using App.Trees;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using Core2;
+using Instruments2;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using System.Drawing;
+using System.Runtime.InteropServices;
+
+namespace SymbolLookup
+{
+    public class SymbolLookupForm : AdvancedSymbolLookupDropDownForm
+    {
+        private const int HWND_TOPMOST = -1;
+        private const uint SWP_NOACTIVATE = 0x0010;
+        private const int WH_KEYBOARD_LL = 13;
+        private const int WM_KEYDOWN = 0x0100;
+        private const int WM_NCLBUTTONDOWN = 0x00A2;
+        private const int WM_MOUSEMOVE = 0x0200;
+        private const int WM_LBUTTONDOWN = 0x0201;
+        private const int WM_LBUTTONUP = 0x0202;
+        private const int WM_MBUTTONDOWN = 0x0207;
+
+        private static SymbolLookupForm instance;
+        private AdvancedSymbolLookup activeLookup;
+        private Controls2.NativeMethods.HookProc keyboardHook;
+        private IntPtr hookHandle = IntPtr.Zero;
+        private Point lastMousePoint;
+
+        // Lazy load
+        public static SymbolLookupForm Instance2 { get { if (instance == null) instance = new SymbolLookupForm(); return instance; } }
+
+        public override AdvancedSymbolLookup ActiveLookup { get => activeLookup; set => activeLookup = value; }
+
+        public SymbolLookupForm()
+        {
+            this.MinimumSize = new System.Drawing.Size(382, 25);
+            focusOnShow = false;
+            base.HasCaption = false;
+            base.ShowInTaskbar = false;
+            base.FormBorderStyle = FormBorderStyle.None;
+
+            instrumentTree.IsSmallLookup = true;
+            instrumentTree.SelectionMode = App.Trees.SelectionMode.Single;
+            this.collapseAllButton.Visible = this.typeFilterButton.Visible = this.exchangeFilterButton.Visible = false;
+            this.headerPanel.Padding = Padding.Empty;
+            this.filterTextBox.TextChanged -= OnFilterTextChanged;
+            SetPadding(new Padding(1));
+
+            // makes the search control not to resive focus
+            Controls2.NativeMethods.SetWindowPos(
+                this.Handle, new IntPtr(HWND_TOPMOST), 0, 0, 0, 0,
+                SWP_NOACTIVATE
+            );
+        }
+
+        
+        public override async void ShowForm(Point Location, object parameter = null)
+        {
+            // The search text is taken only when the parameter is an AdvancedSymbolLookup; if the
+            // popup is already visible, the data is reloaded in place instead of the popup being
+            // shown again.
+            if (parameter is AdvancedSymbolLookup) searchText = (parameter as AdvancedSymbolLookup).Text;
+
+            if (Visible) await ReloadDataAsync();
+            else base.ShowForm(Location, parameter);
+        }
+        protected override void UpdateLocation()
+        {
+            if (ActiveLookup != null)
+            {
+                // The lookup's Location is relative to its parent, so it is converted through the
+                // parent to get screen coordinates; the popup opens directly below the search box.
+                Point point = ActiveLookup.Parent.PointToScreen(ActiveLookup.Location);
+                point.Y += ActiveLookup.Height;
+                this.Width = 382;
+                // The popup height is the summed height of the visible rows, capped at 250 px, so
+                // a 24 px row height with 3 rows gives 72 px; a larger list scrolls inside the
+                // tree.
+                int currentItemsWidth = instrumentTree.VisibleNodes.Sum(node => node.Height);
+                if (currentItemsWidth > 250)
+                    currentItemsWidth = 250;
+                // Padding is only added when rows exist, so an empty result list makes the height
+                // 0 and the popup collapses instead of showing a bare 2 px border.
+                if (currentItemsWidth > 0)
+                    currentItemsWidth += Padding.Top + Padding.Bottom;
+                this.Height = currentItemsWidth;
+                Rectangle screenBounds = new Rectangle(
+                    point.X, point.Y, this.Width, this.Height
+                );
+                // The final position is left to CorrectPopupLocation, which receives the intended
+                // screen rectangle and may move the popup to keep it on screen.
+                point = AdvancedComboBox.CorrectPopupLocation(
+                    ActiveLookup, screenBounds, false
+                );
+                this.Location = point;
+            }
+        }
+
+
+        protected override void DisposeStatic()
+        {
+            instance = null;
+        }
+
+        protected override void updateShowingItems()
+        {
+            base.updateShowingItems();
+            this.UpdateLocation();
+        }
+
+        protected override void Populate(
+            InstrumentQuickTree quickTree,
+            List<GAIB> populateList, string currentNameFilter,
+            Func<string, GAIB, bool> customFilter,
+            List<string> currentExchangesFilter,
+            List<LorbeVik.Cache.Instruments.InstrumentTypeEnum> currentTypeFilter,
+            List<GAIB> lastSelectedInstruments,
+            HashSet<LorbeVik.Cache.Instruments.InstrumentTypeEnum> instrTypesToIgnore = null,
+            bool isInstrumentsDefaultsMode = false,
+            HashSet<LorbeVik.Cache.Instruments.InstrumentTypeEnum> existingInstumentTypes = null,
+            UpdateUiCallback UpdateUICallback = null,
+            bool showInstrumentsCount = true,
+            List<string> AllExchanges = null,
+            LookupSelectionMode selectionMode = LookupSelectionMode.Single,
+            bool showCheckBoxes = false)
+        {
+            try
+            {
+                quickTree.PaintSuspended = true;
+                quickTree.RootNodes.Clear();
+
+                quickTree.FilterText = currentNameFilter;
+
+                if (populateList != null)
+                {
+                    for (int i = 0; i < populateList.Count; i++)
+                    {
+                        if (instrTypesToIgnore != null && instrTypesToIgnore.Contains(populateList[i].InstrType))
+                            continue;
+                        if (ActiveLookup != null && ActiveLookup.InstrumentTypeFilter == Resources.InstrumentFilterMode.OptionsOnly && populateList[i].InstrType != LorbeVik.Cache.Instruments.InstrumentTypeEnum.OPTIONS)
+                            continue;
+                        // The custom filter is called with an empty name, so only its
+                        // instrument-based part can reject an entry here; name filtering goes
+                        // through FilterText.
+                        if (!customFilter(string.Empty, populateList[i]))
+                            continue;
+                        // CFD instruments are classified as CFD_with_LMT regardless of their own
+                        // InstrType, and every later type check uses this value.
+                        LorbeVik.Cache.Instruments.InstrumentTypeEnum typeEnum =
+                            populateList[i].CFD ?
+                            LorbeVik.Cache.Instruments.InstrumentTypeEnum.CFD_with_LMT :
+                            populateList[i].InstrType;
+                        // The loop skips the instrument when IsInstrumentTypeAllowed returns true,
+                        // so whatever that method reports is what gets excluded from the list.
+                        if (IsInstrumentTypeAllowed(typeEnum))
+                            continue;
+                        if (typeEnum == LorbeVik.Cache.Instruments.InstrumentTypeEnum.SYNTHETIC &&
+                            populateList[i].DisplayName.Contains("SYNTHETIC_HIDDEN"))
+                            continue;
+
+                        string displayName = populateList[i].DisplayName;
+                        string description = populateList[i].Description;
+                        string exchanges = populateList[i].TradingExchange;
+                        Image flag = InstrumentImageProvider.GetFlagCountry(populateList[i], false, InstrumentImageSize.Small);
+                        InstrumentTreeNode item = null;
+
+                        // Options with a base instrument are grouped under one root node per base,
+                        // and unless option-master mode is on, under one child node per expiry
+                        // date.
+                        if (typeEnum == LorbeVik.Cache.Instruments.InstrumentTypeEnum.OPTIONS &&
+                            populateList[i].ForwardBaseInstrument != null)
+                        {
+                            GAIB strikeInstrumet = populateList[i];
+                            string baseName = (!string.IsNullOrEmpty(strikeInstrumet.ForwardBaseInstrument.SourceName) ?
+                                strikeInstrumet.ForwardBaseInstrument.SourceName :
+                                strikeInstrumet.ForwardBaseInstrument.DisplayName);
+                            string baseDescription = (strikeInstrumet.ForwardBaseInstrument.SourceDescription != null ?
+                                strikeInstrumet.ForwardBaseInstrument.SourceDescription :
+                                strikeInstrumet.ForwardBaseInstrument.Description);
+                            string baseExchanges = strikeInstrumet.ForwardBaseInstrument.TradingExchange;
+                            int basCountryId = strikeInstrumet.ForwardBaseInstrument.CountryId;
+
+                            // The first lookup matches by base tradable and route id; the
+                            // name-based lookup is only a fallback, and only when a base name
+                            // exists.
+                            InstrumentTreeNode parent = findParenNode(strikeInstrumet);
+                            if (parent == null && !string.IsNullOrEmpty(baseName))
+                                parent = findParenNode(strikeInstrumet, baseName);
+                            if (parent == null)
+                            {
+                                if (strikeInstrumet.ForwardBaseInstrument.isFutureSymbol())
+                                {
+                                    parent = new InstrumentTreeNode(
+                                        strikeInstrumet.ForwardBaseInstrument.DisplayName,
+                                        strikeInstrumet.ForwardBaseInstrument.Description,
+                                        baseExchanges);
+                                    parent.BaseName = baseName;
+                                    parent.Data = strikeInstrumet.SourceName;
+                                    parent.FlagImage = flag;
+                                    parent.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(basCountryId, InstrumentImageSize.Small);
+                                }
+                                else
+                                {
+                                    parent = new InstrumentTreeNode(
+                                        baseName,
+                                        baseDescription,
+                                        baseExchanges);
+                                    parent.FlagImage = flag;
+                                    parent.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(basCountryId, InstrumentImageSize.Small);
+                                }
+                                instrumentTree.RootNodes.Add(parent);
+                            }
+                            if (ActiveLookup == null || !ActiveLookup.IsOptionMasterMode)
+                            {
+                                // Expiry nodes are matched by the short date string, so two
+                                // expiries that format the same under the current culture share
+                                // one node.
+                                InstrumentTreeNode expParent = parent.Children.Find(a => a.DisplayName == strikeInstrumet.ExpDate.ToShortDateString());
+
+                                if (expParent == null)
+                                {
+                                    expParent = new InstrumentTreeNode(strikeInstrumet.ExpDate.ToShortDateString(), strikeInstrumet.SeriesDescription);
+                                    expParent.FlagImage = flag;
+                                    parent.Children.Add(expParent);
+                                }
+
+                                item = new InstrumentTreeNode(strikeInstrumet.DisplayName, strikeInstrumet.Description, strikeInstrumet.TradingExchange)
+                                {
+                                    Data = strikeInstrumet
+                                };
+                                item.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(strikeInstrumet.CountryId, InstrumentImageSize.Small);
+                                expParent.Children.Add(item);
+
+                                // A strike of -1 or 0 together with this Exp2 marker flags a
+                                // placeholder entry, and its expiry node is tagged so strikes can
+                                // be loaded when it is expanded.
+                                if (
+                                    (strikeInstrumet.StrikePrice == -1 || strikeInstrumet.StrikePrice == 0) &&
+                                    strikeInstrumet.Exp2 == "fakeNonFixedInstrument"
+                                    )
+                                {
+                                    expParent.LoadTag = "LazyLoadStrikeOnExpand";
+                                }
+
+                                // The root's Data holds the last strike node added, which lets
+                                // findParenNode reach a real option instrument through the root.
+                                parent.Data = item;
+                            }
+                            else
+                            {
+                                if (strikeInstrumet.ForwardBaseInstrument.isFutureSymbol())
+                                {
+                                    // add strikeInstrument as a child to the futuresymbol node - the looking code need it in order to choose the right instrument
+                                    item = new InstrumentTreeNode(displayName, description, exchanges);
+                                    item.FlagImage = flag;
+                                    item.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(basCountryId, InstrumentImageSize.Small);
+                                    item.Data = strikeInstrumet;
+                                    parent.Children.Add(item);
+
+                                    // In option-master mode the root is relabelled with the source
+                                    // name of the futures base instrument.
+                                    parent.DisplayName = strikeInstrumet.ForwardBaseInstrument.SourceName;
+                                    parent.Data = item;
+                                }
+                                else
+                                {
+                                    // In option-master mode a non-futures root takes on the
+                                    // option's own name, description and exchange, so each root
+                                    // ends up showing the last option processed for that base.
+                                    parent.DisplayName = displayName;
+                                    parent.Description = description;
+                                    parent.Exchange = exchanges;
+                                    parent.Data = strikeInstrumet;
+                                }
+                            }
+                        }
+                        else
+                        {
+                            item = new InstrumentTreeNode(displayName, description, exchanges);
+                            item.FlagImage = flag;
+                            item.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(populateList[i].CountryId, InstrumentImageSize.Small);
+                            item.Data = populateList[i];
+                            instrumentTree.RootNodes.Add(item);
+                        }
+                    }
+                }
+
+                // All nodes are collapsed after every repopulation, so the groups always start
+                // closed.
+                OnCollapseAllClicked(null, null);
+                updateRTNodesCheck();
+
+                if (quickTree.SelectedNodes.Count > 0)
+                {
+                    quickTree.ScrollIntoView(quickTree.SelectedNodes[0]);
+
+                }
+            }
+            catch (Exception ee)
+            {
+                Utils.ReportException(ee, "Error populating symbol lookup:");
+            }
+            finally
+            {
+                // Painting is resumed in finally so that an exception during population cannot
+                // leave the tree frozen.
+                quickTree.PaintSuspended = false;
+                quickTree.RequestRedraw();
+            }
+
+            // The callback always gets empty counts and false flags, because this popup shows no
+            // type or exchange filter counters.
+            if (UpdateUICallback != null)
+            {
+                UpdateUICallback(new List<string>(),
+                 new Dictionary<LorbeVik.Cache.Instruments.InstrumentTypeEnum, int>(),
+                new Dictionary<LorbeVik.Cache.Instruments.InstrumentTypeEnum, int>(),
+                 false,
+                false);
+            }
+        }
+
+        protected override void OnPaintBackground(PaintEventArgs e)
+        {
+            base.OnPaintBackground(e);
+            // paint border
+            System.Drawing.Pen pen = Core2.AppContext2.Current2().ThemeColors.Brushes.BorderPen();
+            Rectangle borderRect = this.ClientRectangle;
+            // The pen width is subtracted so that the right and bottom edges of the border fall
+            // inside the client area.
+            borderRect.Width -= (int)pen.Width;
+            borderRect.Height -= (int)pen.Width;
+            e.Graphics.DrawRectangle(pen, borderRect);
+        }
+
+        // make "Type to search..." text not to be translated
+        public override void Localize()
+        {
+            base.Localize();
+            instrumentTree.PlaceholderText = string.Empty;
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            // Enter with no tree selection confirms the typed text and closes the popup; the
+            // confirm call is not awaited.
+            if (e.KeyCode == Keys.Enter && instrumentTree.SelectedNode == null)
+            {
+                ActiveLookup?.ConfirmSearchAsync();
+                base.HideForm(null);
+                return;
+            }
+
+            base.OnKeyDown(e);
+        }
+
+        // finds a node with a given strikeInstrument as child
+        private InstrumentTreeNode findParenNode(GAIB strikeInstrument)
+        {
+            if (strikeInstrument?.ForwardBaseInstrument == null) return null;
+
+            foreach (var n in instrumentTree.RootNodes)
+            {
+                // Only roots whose Data is a strike node are compared, because option roots store
+                // their last strike node in Data.
+                if (n.Data is InstrumentTreeNode parent)
+                {
+                    GAIB parentData = parent.Data as GAIB;
+                    if (parentData?.ForwardBaseInstrument != null &&
+                        parentData.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.OPTIONS &&
+                        parentData.ForwardBaseInstrument.TradableId == strikeInstrument.ForwardBaseInstrument.TradableId &&
+                        parentData.ForwardBaseInstrument.RouteId == strikeInstrument.ForwardBaseInstrument.RouteId)
+                    {
+                        return n;
+                    }
+                }
+            }
+            return null;
+        }
+
+        private InstrumentTreeNode findParenNode(GAIB instrument, string baseInstrumentName)
+        {
+            if (instrument == null)
+                return null;
+
+            foreach (var n in instrumentTree.RootNodes)
+            {
+                if (n.DisplayName == baseInstrumentName)
+                {
+                    InstrumentTreeNode parent = n.Data as InstrumentTreeNode;
+
+                    if (parent != null)
+                    {
+                        GAIB parentData = parent.Data as GAIB;
+                        if (parentData != null && parentData.TradingExchange == instrument.TradingExchange &&
+                            parentData.InstrType == instrument.InstrType &&
+                            parentData.getInstrumentGroupName() == instrument.getInstrumentGroupName())
+                            return n;
+                    }
+                }
+            }
+            return null;
+        }
+
+        private void updateRTNodesCheck()
+        {
+            foreach (var n in instrumentTree.RootNodes)
+            {
+                if (n.HasChildren)
+                {
+                    InstrumentTreeNode parent = n.Data as InstrumentTreeNode;
+                    if (parent != null)
+                    {
+                        GAIB parentData = parent.Data as GAIB;
+                        if (parentData != null && parentData.isFutureSymbol())
+                        {
+                            // Roots grouping options on a futures base are forced unchecked after
+                            // every repopulation.
+                            n.Checked = false;
+                        }
+                    }
+                }
+            }
+        }
+
+
+        public override int MouseHookProc(int nCode, IntPtr wParam, IntPtr lParam) 
+        {
+            try
+            {
+                // The struct is read before nCode is checked; if the read throws, the catch still
+                // passes the message on down the hook chain.
+                var mouseHookStruct = (Controls2.NativeMethods.MouseHookStruct)Marshal.PtrToStructure(lParam, typeof(Controls2.NativeMethods.MouseHookStruct));
+
+                if (nCode < 0) return Controls2.NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam);
+
+                if (wParam.ToInt32() == WM_LBUTTONDOWN)
+                {
+                    // The click position is the last point seen in WM_MOUSEMOVE, not this
+                    // message's own point; a click inside the popup is passed to the tree and
+                    // swallowed by returning -1.
+                    if (this.Bounds.Contains(lastMousePoint))
+                    {
+                        Point convertedLocation = instrumentTree.PointToClient(lastMousePoint);
+                        instrumentTree.HandleMouseDown(new MouseEventArgs(MouseButtons.Left, 1, convertedLocation.X, convertedLocation.Y, 0));
+                        return -1;
+                    }
+                    else
+                    {
+                        HideForm(null);
+                    }
+                }
+                else if (wParam.ToInt32() == WM_LBUTTONUP)
+                {
+                    // Button-up is always swallowed, so other windows never get an up event
+                    // without the matching down.
+                    return -1;
+                }
+                else if (wParam.ToInt32() == WM_MOUSEMOVE)
+                {
+                    lastMousePoint = new Point(mouseHookStruct.pt.x, mouseHookStruct.pt.y);
+                    this.OnMouseMove(new MouseEventArgs(MouseButtons.None, 1, lastMousePoint.X, lastMousePoint.Y, 0));
+                    this.Refresh();
+                }
+                else if (wParam.ToInt32() == WM_NCLBUTTONDOWN || wParam.ToInt32() == WM_MBUTTONDOWN)
+                {
+                    HideForm(null);
+                }
+
+                return Controls2.NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam);
+            }
+            catch { return Controls2.NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam); }
+        }
+        public int HandleKeyboardHook(int nCode, IntPtr wParam, IntPtr lParam)
+        {
+            // This check passes mouseHookHandle to CallNextHookEx while the end of the method
+            // passes hookHandle.
+            if (nCode < 0) return Controls2.NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam);
+
+            // Keys is key pressed
+            var key = (Keys)Marshal.ReadInt32(lParam);
+
+            if (wParam == (IntPtr)WM_KEYDOWN)
+            {
+                // Enter and Escape are taken by the popup and kept from the window that has focus,
+                // which is the search box.
+                if (key == Keys.Enter || key == Keys.Escape)
+                {
+                    OnKeyDown(new KeyEventArgs(key));
+                    return -1;
+                }
+                else if (instrumentTree.ProcessNavigationKey(key))
+                {
+                    return -1;
+                }
+            }
+
+            return Controls2.NativeMethods.CallNextHookEx(hookHandle, nCode, wParam, lParam);
+        }
+        public override void HookState(bool state)
+        {
+            base.HookState(state);
+            try
+            {
+                if (state == true)
+                {
+                    // A hook is installed only when none is held; any leftover handle is released
+                    // first so two hooks are never active at once.
+                    if (keyboardHook == null)
+                    {
+                        if (hookHandle != IntPtr.Zero)
+                        {
+                            Controls2.NativeMethods.UnhookWindowsHookEx(hookHandle);
+                        }
+
+                        // The delegate is kept in a field so the garbage collector cannot reclaim
+                        // it while native code still calls it.
+                        keyboardHook = HandleKeyboardHook;
+                        IntPtr wndProcAddress = Interop.NativeMethods.GetModuleHandle("user32.dll");
+                        hookHandle = Controls2.NativeMethods.SetWindowsHookEx(WH_KEYBOARD_LL, keyboardHook, wndProcAddress, 0);
+                    }
+                }
+                else
+                {
+                    if (hookHandle != IntPtr.Zero)
+                    {
+                        Controls2.NativeMethods.UnhookWindowsHookEx(hookHandle);
+                        hookHandle = IntPtr.Zero;
+                        keyboardHook = null;
+                    }
+                }
+            }
+            catch{}
+
+        }
+
+        public void RefreshItems()
+        {
+            if (this.Visible)
+            {
+                instrumentTree.RootNodes.Clear();
+                instrumentTree.RequestRedraw();
+                // The loading flag is set on the main form's thread through Invoke, so
+                // RefreshItems can be called from other threads.
+                Screens.MainForm.Instance.Invoke(new Func<bool>(() => IsLoading = true));
+            }
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+
+namespace TableAlerts
+{
+public abstract partial class AlertAction2 : Instruments2.ActionBase
+{
+	public static string GetActionLabel(int code)
+	{
+		switch (code)
+		{
+		case 2:
+			return Resources.Localizer.GetString("screen.tableAlerts.action.sound");
+		case 4:
+			return Resources.Localizer.GetString("screen.tableAlerts.action.coloring");
+		case 5:
+			// Unlike the other labels, this one is not localized.
+			return "Hiding";
+		case 6:
+			return Resources.Localizer.GetString("screen.tableAlerts.action.placeOrder");
+		case 7:
+			return Resources.Localizer.GetString("screen.tableAlerts.action.cancelOrder");
+		case 8:
+			return Resources.Localizer.GetString("screen.tableAlerts.action.closePosition");
+		default:
+			return string.Empty;
+		}
+	}
+
+	public override string ToString()
+	{
+		return this.cya;
+	}
+
+	public static AlertAction2 CreateActionByCode2(int code, Instruments2.Alert alert)
+	{
+		switch (code)
+		{
+		case 2:
+			return new PlaySoundAction(alert);
+		case 4:
+			return new ColoringAlert(alert);
+		case 5:
+			return new HidingAlert(alert);
+		case 6:
+			return new PlaceOrderAlert(alert);
+		case 7:
+			return new CancewelroToction(alert);
+		case 8:
+			return new ClosePositionAction(alert);
+		default:
+			// Only codes 2 and 4 to 8 are valid; code 1, code 3 and any other value throw here.
+			throw new Exception("CreateActionByCode(): Illegal code");
+		}
+	}
+
+	protected void ShowAlertMessage(string text)
+	{
+		// The message is posted only when a session, account data and its message sink exist and
+		// the action has an owning alert; otherwise nothing is shown.
+		if (Core2.AppContext.AppSession() != null && Core2.AppContext.AppSession().AccountData != null && Core2.AppContext.AppSession().AccountData.__nf9946c5c3d614da1d68e2e35() != null && this.__n53507f72adaab92d57758a79 != null)
+		{
+			Core2.AppContext.AppSession().AccountData.__nf9946c5c3d614da1d68e2e35().__n62ea3aae0d2d4fd07c266ed7(new Instruments2.AlertMessage(com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b(), "Alert: " + this.__n53507f72adaab92d57758a79.__nee47ce80ab0280bff948b5c1, text, Instruments2.EventKind.Alert, false));
+		}
+	}
+
+	public AlertAction2(Instruments2.Alert alert)
+		: base(alert)
+	{
+		this.cya = "";
+	}
+
+	public string GetDefaultText()
+	{
+		return "";
+	}
+
+	public void RunManually()
+	{
+		// Runs with no row, so an action run manually must accept null.
+		this.Run(null);
+	}
+}
+}

@@ -1,0 +1,312 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Xml;
+using Alert = Instruments2.Alert;
+using ColorPair = Resources.ColorPair;
+using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
+using Localizer = Resources.Localizer;
+using PropertyItem = Resources.PropertyItem;
+using TableItemBase = Accounts.TableItemBase;
+namespace TableAlerts;
+
+public partial class ColoringAlert : AlertAction2
+{
+	/// <summary>
+	/// Fill colour applied by Run; defaults to yellow and is restored as Color.Empty when the saved
+	/// ARGB value is 0.
+	/// </summary>
+	public Color BackColor
+	{
+		get
+		{
+			return cyp;
+		}
+		set
+		{
+			cyp = value;
+		}
+	}
+
+	public Color ForeColor
+	{
+		get
+		{
+			return cyq;
+		}
+		set
+		{
+			cyq = value;
+		}
+	}
+
+	[Browsable(false)]
+	public List<int> ColumnIndexes
+	{
+		get
+		{
+			return cyr;
+		}
+		set
+		{
+			cyr = value;
+		}
+	}
+
+	/// <summary>
+	/// New actions colour the whole row (cyt true) with black on yellow until settings or the
+	/// property grid change that.
+	/// </summary>
+	public ColoringAlert(Alert alert)
+		: base(alert)
+	{
+		cyp = Color.Yellow;
+		cyq = Color.Black;
+		cyr = new List<int>();
+		cya = Localizer.GetString("screen.tableAlerts.action.coloring");
+		cyt = true;
+	}
+
+	public override int GetActionCode()
+	{
+		return 4;
+	}
+
+	public override void Run(object obj)
+	{
+		// Anything other than a table item is ignored, so Run is a no-op for other targets.
+		if (!(obj is TableItemBase item))
+		{
+			return;
+		}
+		if (item.aohz != null)
+		{
+			// Selecting every column is treated like "all columns": the row-level colours are set
+			// instead of each cell.
+			if (cyt || cyr.Count == item.aohz.rjl.avub)
+			{
+				item.aohz.avys = cyp;
+				item.aohz.avyt = cyq;
+				return;
+			}
+			for (int i = 0; i < cyr.Count; i++)
+			{
+				int num = cyr[i];
+				// Indexes at or beyond the column count are skipped, so a saved selection from a
+				// wider table cannot throw.
+				if (num < item.aohz.rjl.avub)
+				{
+					item.aohz.rjl[num, true].avxg = cyp;
+					item.aohz.rjl[num, true].avxh = cyq;
+				}
+			}
+			return;
+		}
+		// Without aohz the colours go into per-column maps keyed by column index, guarded by the
+		// same bounds check.
+		for (int j = 0; j < cyr.Count; j++)
+		{
+			int num2 = cyr[j];
+			if (num2 < item.aohu.Count)
+			{
+				item.aohu[num2] = cyp;
+				item.aohv[num2] = cyq;
+			}
+		}
+	}
+
+	public override void AntiRun(object obj)
+	{
+		if (!(obj is TableItemBase item))
+		{
+			return;
+		}
+		// Undo mirrors Run's branch choice, so the same cyt and column-count test must stay in
+		// both methods.
+		if (item.aohz != null)
+		{
+			if (cyt || cyr.Count == item.aohz.rjl.avub)
+			{
+				// Null resets the whole row; passing cyr resets only the chosen cells.
+				item.ResetColors(null);
+			}
+			else
+			{
+				item.ResetColors(cyr);
+			}
+			return;
+		}
+		for (int i = 0; i < cyr.Count; i++)
+		{
+			int num = cyr[i];
+			if (num < item.aohu.Count)
+			{
+				// Removing the keys drops the per-column override rather than writing a default
+				// colour back.
+				item.aohu.Remove(num);
+				item.aohv.Remove(num);
+			}
+		}
+	}
+
+	public override object Clone(Alert newAlert)
+	{
+		return new ColoringAlert(newAlert)
+		{
+			__n866206a12f8f714adbf577d7 = __n866206a12f8f714adbf577d7,
+			cyt = cyt,
+			cyp = cyp,
+			cyq = cyq,
+			cyr = new List<int>(cyr)
+		};
+	}
+
+	/// <summary>
+	/// Produces a comma list with no trailing comma, e.g. [1, 3, 7] gives "1,3,7"; an empty list
+	/// gives "".
+	/// </summary>
+	private static string JoinIndexes(List<int> arr)
+	{
+		string text = string.Empty;
+		for (int i = 0; i < arr.Count; i++)
+		{
+			text = text + arr[i] + ",";
+		}
+		return text.TrimEnd(',');
+	}
+
+	/// <summary>
+	/// Empty entries and non-numeric pieces are dropped, e.g. "1,,x,4" gives [1, 4].
+	/// </summary>
+	private static List<int> ParseIndexes(string st)
+	{
+		List<int> list = new List<int>();
+		string[] array = st.Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+		int result;
+		for (int i = 0; i < array.Length; i++)
+		{
+			if (int.TryParse(array[i], out result))
+			{
+				list.Add(result);
+			}
+		}
+		return list;
+	}
+
+	[Browsable(false)]
+	public override XmlElement XmlSettings
+	{
+		get
+		{
+			XmlElement xmlSettings = base.XmlSettings;
+			xmlSettings.SetAttribute("ActionCode", GetActionCode().ToString());
+			xmlSettings.SetAttribute("ColumnIndex", JoinIndexes(cyr));
+			xmlSettings.SetAttribute("BackColor", cyp.ToArgb().ToString());
+			xmlSettings.SetAttribute("ForeColor", cyq.ToArgb().ToString());
+			xmlSettings.SetAttribute("allColumns", cyt.ToString());
+			return xmlSettings;
+		}
+		set
+		{
+			base.XmlSettings = value;
+			// ColumnIndex and BackColor are required; ForeColor and allColumns are optional and
+			// keep their current values when absent.
+			cyr = ParseIndexes(value.Attributes["ColumnIndex"].Value);
+			int num = int.Parse(value.Attributes["BackColor"].Value);
+			cyp = ((num == 0) ? Color.Empty : Color.FromArgb(num));
+			if (value.Attributes["ForeColor"] != null)
+			{
+				num = int.Parse(value.Attributes["ForeColor"].Value);
+				cyq = ((num == 0) ? Color.Empty : Color.FromArgb(num));
+			}
+			if (value.Attributes["allColumns"] != null)
+			{
+				// An unparseable allColumns value sets cyt to false, because TryParse writes false
+				// on failure.
+				bool.TryParse(value.Attributes["allColumns"].Value, out cyt);
+			}
+		}
+	}
+
+	public override System.Collections.ArrayList Properties
+	{
+		get
+		{
+			System.Collections.ArrayList properties = base.Properties;
+			// The base "disable after run" option is removed from the grid for this action.
+			PropertyItem obj = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.disableAfetrRun");
+			if (obj != null)
+			{
+				properties.Remove(obj);
+			}
+			ColorPair colors = new ColorPair(cyq, cyp);
+			obj = new PropertyItem("property.Coloring.Colors", colors, 183, "property.appearance")
+			{
+				__nc75f4c28d7117cb51695ecb2 = 0
+			};
+			properties.Add(obj);
+			List<ComboItem> list = new List<ComboItem>();
+			// With cyt set the editor text starts empty and is filled with every listed column, so
+			// "all" shows as a full selection.
+			string text = (cyt ? string.Empty : JoinIndexes(cyr));
+			for (int i = 0; i < cys.Count; i++)
+			{
+				// Columns the Localizer check flags are left out of the choices and out of the
+				// "all" list.
+				if (!Localizer.__n9c0e0d9d41a49cdf79fdce12(cys[i]))
+				{
+					list.Add(new ComboItem(cys[i], i));
+					if (cyt)
+					{
+						text = text + i + ",";
+					}
+				}
+			}
+			text = text.TrimEnd(',');
+			obj = new PropertyItem("columnIndex", text, 21, "property.appearance", list.ToArray())
+			{
+				__n84ef154e96b40e15e710ae06 = "#1#" + Localizer.GetString("Property.ColumnIndex"),
+				__nc75f4c28d7117cb51695ecb2 = 1
+			};
+			obj.__n65c267927cd92d4decd92b62(" ");
+			properties.Add(obj);
+			return properties;
+		}
+	}
+
+	public override void callBack(System.Collections.ArrayList v)
+	{
+		base.callBack(v);
+		PropertyItem obj = PropertyItem.__n15cc978ea4aca51199574e49(v, "property.Coloring.Colors");
+		if (obj != null && obj.__n52a838dbc41e7db394fb808d() is ColorPair colors)
+		{
+			ForeColor = colors.__nd33fa3850ca81cb4bd5079b6();
+			BackColor = colors.__n66c702d7d4b7c4184dae33e2();
+		}
+		obj = PropertyItem.__n15cc978ea4aca51199574e49(v, "columnIndex");
+		if (obj == null)
+		{
+			return;
+		}
+		cyr.Clear();
+		List<int> list = ParseIndexes(obj.__n52a838dbc41e7db394fb808d().ToString());
+		// The expected count excludes the same flagged columns, so picking every offered column
+		// sets cyt again.
+		int num = cys.Count;
+		for (int i = 0; i < cys.Count; i++)
+		{
+			if (Localizer.__n9c0e0d9d41a49cdf79fdce12(cys[i]))
+			{
+				num--;
+			}
+		}
+		cyt = list.Count == num;
+		if (!cyt)
+		{
+			// When all columns are chosen cyr stays cleared, because row-level colouring does not
+			// use it.
+			cyr = list;
+		}
+	}
+}

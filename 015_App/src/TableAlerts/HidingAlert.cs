@@ -1,0 +1,61 @@
+using System.ComponentModel;
+using System.Xml;
+using Alert = Instruments2.Alert;
+using TableItemBase = Accounts.TableItemBase;
+namespace TableAlerts;
+
+public class HidingAlert : AlertAction2
+{
+	public HidingAlert(Alert alert)
+		: base(alert)
+	{
+		// Unlike the other actions this name is a fixed string, not looked up through the
+		// Localizer.
+		cya = "Hiding";
+	}
+
+	public override int GetActionCode()
+	{
+		return 5;
+	}
+
+	public override void Run(object obj)
+	{
+		// Run sets aohr and AntiRun clears it; other targets are ignored.
+		if (obj is TableItemBase)
+		{
+			((TableItemBase)obj).aohr = true;
+		}
+	}
+
+	public override void AntiRun(object obj)
+	{
+		if (obj is TableItemBase)
+		{
+			((TableItemBase)obj).aohr = false;
+		}
+	}
+
+	public override object Clone(Alert newAlert)
+	{
+		return new HidingAlert(newAlert)
+		{
+			__n866206a12f8f714adbf577d7 = __n866206a12f8f714adbf577d7
+		};
+	}
+
+	[Browsable(false)]
+	public override XmlElement XmlSettings
+	{
+		get
+		{
+			XmlElement xmlSettings = base.XmlSettings;
+			xmlSettings.SetAttribute("ActionCode", GetActionCode().ToString());
+			return xmlSettings;
+		}
+		set
+		{
+			base.XmlSettings = value;
+		}
+	}
+}

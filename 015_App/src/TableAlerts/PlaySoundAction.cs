@@ -1,0 +1,105 @@
+using System.ComponentModel;
+using System.Collections;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace TableAlerts
+{
+public partial class PlaySoundAction : AlertAction2
+{
+	public PlaySoundAction(Instruments2.Alert alert)
+		: base(alert)
+	{
+		this.cym = "";
+		this.cya = AlertAction2.GetActionLabel(2);
+		// The default sound is used only if it exists beside the executable; otherwise the path
+		// stays empty.
+		if (File.Exists(Application.StartupPath + "\\Sounds\\alert.wav"))
+		{
+			this.cym = Application.StartupPath + "\\Sounds\\alert.wav";
+		}
+	}
+
+	public string SoundPath
+	{
+		get
+		{
+			return this.cym;
+		}
+		set
+		{
+			this.cym = value;
+		}
+	}
+
+	public override int GetActionCode()
+	{
+		return 2;
+	}
+
+	public override void Run(object obj)
+	{
+		// The second argument is false; the sound plays once each time the row starts matching.
+		cv.SoundPlayer.guf(this.cym, false);
+	}
+
+	/// <summary>
+	/// Nothing to undo: a sound that has played cannot be withdrawn when the row stops matching.
+	/// </summary>
+	public override void AntiRun(object obj)
+	{
+	}
+
+	public override object Clone(Instruments2.Alert newAlert)
+	{
+		return new PlaySoundAction(newAlert)
+		{
+			__n866206a12f8f714adbf577d7 = this.__n866206a12f8f714adbf577d7,
+			cym = this.cym
+		};
+	}
+
+	[Browsable(false)]
+	public override XmlElement XmlSettings
+	{
+		get
+		{
+			XmlElement xmlSettings = base.XmlSettings;
+			xmlSettings.SetAttribute("ActionCode", this.GetActionCode().ToString());
+			xmlSettings.SetAttribute("SoundPath", this.cym);
+			return xmlSettings;
+		}
+		set
+		{
+			base.XmlSettings = value;
+			// Throws if saved settings lack a SoundPath attribute.
+			this.cym = value.Attributes["SoundPath"].Value;
+		}
+	}
+
+	public override ArrayList Properties
+	{
+		get
+		{
+			ArrayList properties = base.Properties;
+			Resources.PropertyItem pathProperty = new Resources.PropertyItem("path", (object)this.cym, 17, "property.appearance", (object)com.TalnoNor.Trading.util.FileTypesClassifier.Sound);
+			pathProperty.__n65c267927cd92d4decd92b62(Resources.Localizer.GetString("property.PathToFile"));
+			properties.Add(pathProperty);
+			return properties;
+		}
+	}
+
+	public override void callBack(ArrayList v)
+	{
+		base.callBack(v);
+		Resources.PropertyItem pathProperty = Resources.PropertyItem.__n15cc978ea4aca51199574e49(v, "path");
+		if (pathProperty != null)
+		{
+			// Only a property named "path" in the list is applied; without one the current path is
+			// kept.
+			this.SoundPath = pathProperty.__n52a838dbc41e7db394fb808d().ToString();
+		}
+	}
+}
+}

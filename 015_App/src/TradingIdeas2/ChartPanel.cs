@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.cache;
+
+namespace TradingIdeas2
+{
+    /// <summary>
+    /// Embedded read-only chart with no header, toolbar, legend, status bar or navigator, used
+    /// inside the trading idea control.
+    /// </summary>
+    internal class ChartPanel : App.Panels.AdvancedChartPanel2
+    {
+        public ChartPanel()
+            : base(Core2.AppContext.AppSession(), false, App.Panels.ChartOrientation.Horizontal)
+        {
+            this.ShowHeader = false;
+            this.ShowToolbar = false;
+            this.ReadOnlyMode = true;
+            this.ShowLegend = false;
+            this.ShowStatusBar = false;
+
+            // TopLevel is false so the form can be hosted as a child control inside the container.
+            this.TopLevel = false;
+            this.AllowMaximize = this.AllowMinimize = false;
+            this.ShowStatusBar = false;
+            this.ShowToolbar = false;
+            this.ShowLegend = false;
+            this.IsInitialized = false;
+            this.AllowUndock = false;
+
+            this.Visible = true;
+            this.Display = true;
+            this.FormBorderStyle = FormBorderStyle.None;
+            this.Embedded = true;
+            this.SaveDeafaultSettings(true);
+            this.ShowNavigator = false;
+
+            this.SetPanelPadding(new Padding(0));
+            // Clearing every action series holder removes per-action overlays from the chart.
+            foreach (Charting.ChartActionType aux in Enum.GetValues(typeof(Charting.ChartActionType)))
+            {
+                this.ChartView.SeriesHolders[aux] = null;
+            }
+
+            this.ChartView.PriceLabel.Visible = false;
+            this.ChartView.VolumeWindow.Visible = false;
+            this.ChartView.SessionBreaksWindow.Visible = false;
+            this.ChartView.GetChartInfoPanel().Visible = false;
+
+            // Hides the high/low, range and bar count readouts while leaving other calculations
+            // visible.
+            foreach (Charting.ChartElement element in this.ChartView.CalcsPanel.Elements)
+            {
+                if (element is Charting.HighLowLabel || element is Charting.RangeCalculation || element is Charting.BarCountCalculation)
+                {
+                    element.Visible = false;
+                }
+            }
+
+            this.ChartView.CursorLayer.Crosshair.Visible = false;
+        }
+
+        public void SetTimeFrame(Parties.TimeFrame tfInfo)
+        {
+            // The time frame is sent as a chart command rather than set directly, so it goes
+            // through the chart's command processing.
+            this.ChartView.CommandProcessor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandKind.TimeFrame), tfInfo);
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+
+            // The chain stops at null because ThemeChanged can run before ChartView or its calcs
+            // panel exists.
+            this.ChartView?.CalcsPanel?.SetSeparatorColor(Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_ChartControl_BorderColor);
+        }
+
+        /// <summary>
+        /// Account changes from this chart are not sent to linked panels; the account is chosen
+        /// only in the control's own picker.
+        /// </summary>
+        public override void AccountLinking_Out(List<Account> accounts)
+        {
+            // ignore this, do nothing
+        }
+    }
+}

@@ -1,0 +1,724 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+using App.Panels;
+using Bindings2;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.commons;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.util;
+using Controls2;
+using Core2;
+using Execution;
+using Ideas;
+using Instruments2;
+using OffsetMode;
+using OrderChecks;
+using OrderEntry;
+using OrderEntry2;
+using Resources;
+using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace TradingIdeas2
+{
+    [ScreenName("TradingIdeaAdvancedOE")]
+    public partial class TradingIdeaAdvancedOrderEntry : AdvancedOrderEntry
+    {
+        public TradingIdeaData TradingIdea { get { return tradingIdea; } set { tradingIdea = value; Populate(); } }
+        public bool ValidateIdeaRemoval { get { return ideaWasRemoved; } set { ideaWasRemoved = value; } }
+        /// <summary>
+        /// Space callers reserve for the expiry control, including a 10-pixel margin, or 0 when it
+        /// is hidden.
+        /// </summary>
+        public int ReservedHeight { get { return advancedExpiryControl.Visible ? advancedExpiryControl.Height + 10 : 0; } }
+        /// <summary>
+        /// Lock-free add and remove: the loop retries the compare-exchange until no concurrent
+        /// subscriber change happened in between.
+        /// </summary>
+        public event EventHandler DataTelroNexteChanged { add { EventHandler e, f; do { e = OnDataTelroNexteChanged; f = (EventHandler)Delegate.Combine(e, value); } while ((object)e != (object)Interlocked.CompareExchange(ref OnDataTelroNexteChanged, f, e)); } remove { EventHandler e, f; do { e = OnDataTelroNexteChanged; f = (EventHandler)Delegate.Remove(e, value); } while ((object)e != (object)Interlocked.CompareExchange(ref OnDataTelroNexteChanged, f, e)); } }
+        public event Action QuantityTypeChanged { add { Action a, b; do { a = OnQuantityTypeChanged; b = (Action)Delegate.Combine(a, value); } while ((object)a != (object)Interlocked.CompareExchange(ref OnQuantityTypeChanged, b, a)); } remove { Action a, b; do { a = OnQuantityTypeChanged; b = (Action)Delegate.Remove(a, value); } while ((object)a != (object)Interlocked.CompareExchange(ref OnQuantityTypeChanged, b, a)); } }
+
+        private void OnProductTypeChanged(object sender, EventArgs e)
+        {
+            // Product type changes can arrive off the UI thread; they are marshalled before
+            // touching controls.
+            if (InvokeRequired) { BeginInvoke(new Action(HandleProductTypeChanged)); }
+            else { HandleProductTypeChanged(); }
+        }
+        
+        private void HandleProductTypeChanged()
+        {
+            // previousProductType is kept so a declined change can restore the combo.
+            previousProductType = currentProductType;
+            currentProductType = OrderEntryState.GetSelectedProductType();
+            if (!isReadOnly && productTypeEventsEnabled)
+            {
+                string text = string.Format(Localizer.GetString("panel.tradingIdeasV2.ModifyProductType"), InstrumentFormatter.FormatProductType(TradingIdea.GetInstrument(), previousProductType), InstrumentFormatter.FormatProductType(TradingIdea.GetInstrument(), currentProductType));
+                TotalPanel.ShortcutsEnabled = false;
+                if (AdvancedMessageBox.ShowWithFocus(text, Localizer.GetString("general.confirmation"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", default(OrderEntry2.MessageBoxOptions)) != DialogResult.Yes)
+                {
+                    // Events are suppressed while reverting, otherwise setting the combo would
+                    // re-enter this handler and ask again.
+                    productTypeEventsEnabled = false;
+                    ComboBoxHelper.SetSelectedValue(productTypeCombo, previousProductType);
+                    productTypeEventsEnabled = true;
+                }
+                else
+                {
+                    TradingIdea.SelectedProductType = OrderEntryState.GetSelectedProductType();
+                }
+                TotalPanel.ShortcutsEnabled = true;
+            }
+        }
+
+        private void MarkForRefresh(object sender, EventArgs e) { needsRefresh = true; }
+
+        protected override void OnResize(EventArgs e) { base.OnResize(e); Invalidate(); }
+
+        protected override void QtyControl_QuantityTypeChanged() { base.QtyControl_QuantityTypeChanged(); if (OnQuantityTypeChanged != null) { OnQuantityTypeChanged(); } }
+
+        public override void Populate()
+        {
+            try
+            {
+                // Product type events stay off during Populate so that applying the idea's
+                // parameters raises no confirmation. The finally block re-enables them even on the
+                // early return.
+                productTypeEventsEnabled = false;
+                if (TradingIdea.GetInstrument() != null) { SetSymbol(TradingIdea.GetInstrument()); }
+                else { return; }
+                // The null check after base.Populate comes too late to guard the GetInstrument
+                // call above, which already dereferences TradingIdea.
+                base.Populate(); if (TradingIdea == null) return;
+                Localize();
+                btnBuySellOrder.Style = TradingIdea.Side == 10000 ? AdvancedStyle.AdvancedButtonStyle.HighlightedGreen : AdvancedStyle.AdvancedButtonStyle.HighlightedRed;
+                lblLimitPriceValue.Text = TradingIdea.GetInstrument().formatPrice(TradingIdea.Price, true);
+                UpdateSlTpLabels();
+                OrderParameters orderParameters = new OrderParameters();
+                orderParameters.SetInstrumentDescription(tradingIdea.GetInstrument()?.InstrumentDescription);
+                orderParameters.SetSide(tradingIdea.Side);
+                orderParameters.SetPrice(tradingIdea.Price);
+                orderParameters.SetStopPrice(tradingIdea.StopPrice);
+                orderParameters.SetOrderType(tradingIdea.OrderType);
+                orderParameters.SetTimeInForce(tradingIdea.TimeInForce);
+                orderParameters.SetExpirationDate(tradingIdea.ExpirationDate);
+                orderParameters.SetProductType(tradingIdea.ProductType);
+                ApplyParams(orderParameters);
+            }
+            finally { productTypeEventsEnabled = true; }
+        }
+
+        protected override ValidationResult ProcessIsTrading()
+        {
+            ValidationResult result = base.ProcessIsTrading();
+            // A removed idea blocks trading only when the base check would otherwise allow it, so
+            // the base denial message takes precedence.
+            if (result.IsAllowed && ideaWasRemoved)
+            {
+                result = ValidationResult.Deny(Localizer.GetString("panel.tradingIdeasV2.AnalystOE.Errors.IdeaWasRemoved"));
+            }
+            if (btnBuySellOrder != null)
+            {
+                btnBuySellOrder.SetEnabilityByIsAllowed(result.IsAllowed, result.GetMessage());
+                btnBuySellOrder.Tooltip = btnBuySellOrder.Text;
+            }
+            return result;
+        }
+        
+        private void BtnBuySellOrder_Click(object sender, EventArgs e)
+        {
+            if (tradingIdea == null) { return; }
+            if (tradingIdea.GetInstrument() == null) return;
+            // Quantity is always stored on the idea in lots, whatever unit the input shows.
+            double value = (double)GetQuantityInLots();
+            tradingIdea.SetAccount(SelectedAccount);
+            tradingIdea.Quantity = new double?(value);
+            tradingIdea.TrailingPercent = TrailingPercent;
+            tradingIdea.SelectedProductType = OrderEntryState.GetSelectedProductType();
+            if (leverageControl != null && HasLeverages)
+            {
+                tradingIdea.SetLeverage(leverageControl.Leverage);
+            }
+            // Shortcuts are suspended while modal dialogs are open and restored afterwards. An
+            // exception from the dialog would leave them disabled.
+            TotalPanel.ShortcutsEnabled = false;
+            // The title and action keys are passed in swapped order relative to the parameter
+            // names. They are kept as they are because the callee's use depends on that order.
+            ConfirmAndPlaceOrder("tradingIdeas.OE.Modify.PlaceOrder", "tradingIdeas.OE.ConfirmTitles.Placement", ref com.TalnoNor.Trading.util.Utils.ShowIdeaOrderConfirmation);
+            TotalPanel.ShortcutsEnabled = true;
+        }
+
+        private void ConfirmAndPlaceOrder(string title, string action, ref bool showNext)
+        {
+            SlTpHolder slTp = CalculateSlTp();
+            string text = IdeaMessageBuilder.BuildConfirmation(TradingIdea, action, slTp, SelectedAccount);
+            string localizedTitle = Localizer.GetString(title);
+            // The confirmation text is built before this point, so it still shows unchecked legs.
+            // Only the request sent on has them cleared to NaN.
+            if (!slTpControl.IsStopLossChecked) { slTp.SlPrice = slTp.SlLimitPrice = double.NaN; }
+            if (!slTpControl.IsTakeProfitChecked) { slTp.TpPrice = double.NaN; }
+            OrderRequest request = new OrderRequest();
+            request.SetInstrument(SelectedSymbol);
+            request.SetAccount(SelectedAccount);
+            request.SetSide(Operation);
+            request.SetOrderType(tradingIdea.OrderType);
+            request.SetIsIdeaOrder(true);
+            request.SetSlTp(slTp);
+            request.SetIsModify(false);
+            request.SetQuantity(tradingIdea.Quantity.Value);
+            request.SetPrice(tradingIdea.Price);
+            request.SetStopPrice(tradingIdea.StopPrice);
+            string warnings = request.GetWarnings(false, null, null, null);
+            // The dialog is shown when confirmations are enabled, or whenever warnings exist even
+            // if they are turned off. showNext is passed by ref, so the user can switch off later
+            // confirmations from the dialog.
+            if (showNext || !string.IsNullOrEmpty(warnings))
+            {
+                string productName = Utils.GetProductName(tradingIdea.GetInstrument(), tradingIdea.OrderType);
+                PopupManager.Current2().HideAll();
+                if (AdvancedMessageBox.ShowWithInstrumentAndWarnings(text, localizedTitle, MessageBoxButtons.YesNo, ref showNext, tradingIdea.GetInstrument(), tradingIdea.GetAccount(), this, warnings, showNext, productName) != DialogResult.Yes) { return; }
+            }
+            // A declined dialog returns early above, so the order is only placed after Yes or when
+            // no dialog was needed.
+            Core2.AppContext.AppSession().AccountData.DCache.TradingIdeas.PlaceOrderByIdea(TradingIdea, warnings);
+        }
+
+        public override void Tick()
+        {
+            base.Tick();
+            // Quote updates only set a flag. Labels are recomputed once per Tick, however many
+            // quotes arrived.
+            if (needsRefresh) { UpdateSlTpLabels(); needsRefresh = false; }
+        }
+
+        public void RefreshLots(bool showLots)
+        {
+            RefreshSlTp();
+            UpdateLots(showLots);
+            UpdateSlTpLabels();
+        }
+
+        public override void newQuote(QuoteMessage message)
+        {
+            base.newQuote(message);
+            // Only Quote1Message quotes trigger a risk refresh.
+            if (message is Quote1Message) { needsRefresh = true; }
+        }
+
+        private void UpdateSlTpLabels()
+        {
+            if (TradingIdea.GetInstrument() == null) { return; }
+            bool offsetView = Utils.IsOffsetModeEnabled() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
+            bool trailingStop = TradingIdea.StopLossOffsetType == OrderSide.TRAILING;
+            SlTpHolder slTp = CalculateSlTp();
+            double slPrice = slTp.SlPrice;
+            double tpPrice = slTp.TpPrice;
+            double slLimitPrice = slTp.SlLimitPrice;
+            OrderSide slOffsetType = slTp.SlOffsetType;
+            OrderSide tpOffsetType = slTp.TpOffsetType;
+            Instrument instrument = TradingIdea.GetInstrument();
+            Account account = SelectedAccount;
+            int orderType = 10030;
+            int side = TradingIdea.Side;
+            decimal price = (decimal)TradingIdea.Price;
+            decimal stopPrice = (decimal)TradingIdea.StopPrice;
+            ProductType productType = TradingIdea.SelectedProductType ?? OrderEntryState.GetSelectedProductType();
+            decimal quantity = lotsInput.Quantity;
+            double slValue = slPrice;
+            if (!double.IsNaN(slLimitPrice))
+            {
+                // For a stop-limit in offset form the limit is relative to the stop, so risk is
+                // computed on stop plus limit. For example, a stop offset 3 with limit offset 1
+                // gives a risk distance of 4. In price form the limit price itself is used.
+                slValue = ((slTp.SlOffsetType == OrderSide.OFFSET) ? (slPrice + slLimitPrice) : slLimitPrice);
+            }
+            string slRiskText;
+            string tpRiskText;
+            // The quantity passed on is in units. When settings are in lots it is multiplied by
+            // LotSize, for example 2 lots × 100000 = 200000.
+            Utils.CalculateSlTpRisks(true, true, orderType, side == 10000, offsetView || trailingStop, offsetView, (decimal)slValue, (decimal)tpPrice, instrument, account, GetAssetBalanceForOperation(account, instrument, side), price, stopPrice, Core2.AppContext.AppSession().GetSettings().IsInLots() ? quantity * (decimal)instrument.LotSize : quantity, productType, out slRiskText, out tpRiskText, -1m, true, null, -1.0, true, null, default(double?), default(TriggerPrice?), default(TriggerPrice?));
+            string text = (slOffsetType == OrderSide.PRICE) ? instrument.formatPrice(slPrice, true) : instrument.formatOffset(instrument.CaclulateTicks((double)price, (decimal)slPrice, true), true, false);
+            if (!double.IsNaN(slLimitPrice))
+            {
+                string limitText;
+                if (slOffsetType == OrderSide.PRICE)
+                {
+                    limitText = instrument.formatPrice(slLimitPrice, true);
+                }
+                else
+                {
+                    decimal value = instrument.CaclulateTicks((double)price, (decimal)slLimitPrice, true);
+                    // CaclulateTicks drops the sign, so a negative limit offset is restored here
+                    // as in CalculateSlTp.
+                    if (slLimitPrice < 0.0)
+                    {
+                        value = -value;
+                    }
+                    limitText = instrument.formatOffset(value, true, false);
+                }
+                text = text + "/" + limitText;
+            }
+            lblStopLossPrice.Text = text;
+            lblStopLossRisks.Text = slRiskText;
+            lblTakeProfitPrice.Text = ((tpOffsetType == OrderSide.PRICE) ? instrument.formatPrice(tpPrice, true) : instrument.formatOffset(instrument.CaclulateTicks((double)price, (decimal)tpPrice, true), true, false));
+            lblTakeProfitRisks.Text = tpRiskText;
+            // Re-anchored to the right edge because the risk text width changes with each update.
+            lblStopLossRisks.Location = new Point(Width - lblStopLossRisks.Width, lblStopLossRisks.Top);
+        }
+
+        /// <summary>
+        /// Converts the idea's stop loss and take profit into the mode the panel shows: offsets
+        /// when offset view is on (and not SPREAD), prices otherwise. The returned holder's offset
+        /// types describe the converted values, not the idea's stored types.
+        /// </summary>
+        private SlTpHolder CalculateSlTp()
+        {
+            bool offsetView = Utils.IsOffsetModeEnabled() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
+            OrderSide tpOffsetType = TradingIdea.TakeProfitOffsetType;
+            OrderSide slOffsetType = TradingIdea.StopLossOffsetType;
+            Instrument instrument = TradingIdea.GetInstrument();
+            Account account = SelectedAccount;
+            int orderType = 10030;
+            int side = TradingIdea.Side;
+            decimal price = (decimal)TradingIdea.Price;
+            decimal stopPrice = (decimal)TradingIdea.StopPrice;
+            double slPrice = double.NaN;
+            double stopLoss = tradingIdea.StopLoss;
+            double slLimitPrice = TradingIdea.StopLossLimit;
+            OrderSide resultTpOffsetType;
+            double tpPrice;
+            if (offsetView && tpOffsetType == OrderSide.OFFSET)
+            {
+                // The take profit offset is made negative for any side other than 10000, so the
+                // offset points in the profit direction for both buys and sells.
+                decimal signedTakeProfit = (decimal)TradingIdea.TakeProfit * ((side != 10000) ? -1m : 1m);
+                // orderType is fixed at 10030 above, so the 10076 branch is never taken here and
+                // CalculateOffset always runs.
+                tpPrice = ((orderType != 10076) ? ((double)Utils.CalculateOffset(instrument, account, orderType, side, price, stopPrice, signedTakeProfit, new bool?(false), true)) : TradingIdea.TakeProfit);
+                resultTpOffsetType = OrderSide.OFFSET;
+            }
+            else if (!offsetView && tpOffsetType == OrderSide.PRICE)
+            {
+                tpPrice = TradingIdea.TakeProfit;
+                resultTpOffsetType = OrderSide.PRICE;
+            }
+            else if (offsetView && tpOffsetType == OrderSide.PRICE)
+            {
+                // Price-to-offset distance measured toward profit. For example, on side 10000 with
+                // price 100 and take profit 105 the offset is 5; on the other side with take
+                // profit 95 it is also 5.
+                tpPrice = (double)((side == 10000) ? ((decimal)TradingIdea.TakeProfit - price) : (price - (decimal)TradingIdea.TakeProfit));
+                resultTpOffsetType = OrderSide.OFFSET;
+            }
+            else if (!offsetView && tpOffsetType == OrderSide.OFFSET)
+            {
+                decimal signedTakeProfit = (decimal)TradingIdea.TakeProfit * ((side != 10000) ? -1m : 1m);
+                decimal tpOffset = (orderType != 10076) ? Utils.CalculateOffset(instrument, account, orderType, side, price, stopPrice, signedTakeProfit, new bool?(false), true) : ((decimal)TradingIdea.TakeProfit);
+                tpPrice = (double)Utils.TakeProfitOffsetToPrice(orderType, side == 10000, true, tpOffset, instrument, account, price, stopPrice, null);
+                resultTpOffsetType = OrderSide.PRICE;
+            }
+            else
+            {
+                tpPrice = TradingIdea.TakeProfit;
+                resultTpOffsetType = TradingIdea.TakeProfitOffsetType;
+            }
+            // A trailing stop is always shown as an offset, whether offset view is on or not,
+            // because a trailing distance has no fixed price.
+            if ((offsetView && slOffsetType == OrderSide.OFFSET) || slOffsetType == OrderSide.TRAILING)
+            {
+                // The stop distance is signed against the side: negative for side 10000, positive
+                // otherwise, the opposite of the take profit sign. For example, a stop of 5 on
+                // side 10000 is passed as -5.
+                slPrice = (double)Utils.CalculateOffset(instrument, account, orderType, side, price, stopPrice, (decimal)stopLoss * ((side != 10000) ? 1m : -1m), new bool?(true), true);
+                OrderSide offsetSlType = OrderSide.OFFSET;
+                double limitValue = slLimitPrice;
+                if (!double.IsNaN(limitValue))
+                {
+                    slLimitPrice = (double)Utils.CalculateOffset(instrument, account, orderType, side, price, stopPrice, (decimal)limitValue, new bool?(true), true);
+                    // CalculateOffset's result loses the limit's sign, so a negative limit offset
+                    // is negated back to keep its direction.
+                    if (limitValue < 0.0)
+                    {
+                        slLimitPrice = -slLimitPrice;
+                    }
+                }
+                return new SlTpHolder
+                {
+                    SlOffsetType = offsetSlType,
+                    SlPrice = slPrice,
+                    SlLimitPrice = slLimitPrice,
+                    TpOffsetType = resultTpOffsetType,
+                    TpPrice = tpPrice
+                };
+            }
+            if (!offsetView && slOffsetType == OrderSide.PRICE)
+            {
+                slPrice = stopLoss;
+                OrderSide priceSlType = OrderSide.PRICE;
+                return new SlTpHolder
+                {
+                    SlOffsetType = priceSlType,
+                    SlPrice = slPrice,
+                    SlLimitPrice = slLimitPrice,
+                    TpOffsetType = resultTpOffsetType,
+                    TpPrice = tpPrice
+                };
+            }
+            if (offsetView && slOffsetType == OrderSide.PRICE)
+            {
+                if (side == 10000)
+                {
+                    // Stop distance is measured toward loss. For example, on side 10000 with price
+                    // 100 and stop 97 the offset is 3. The stop-limit then becomes its distance
+                    // from the stop price, not from the order price.
+                    slPrice = (double)(price - (decimal)stopLoss);
+                    if (!double.IsNaN(slLimitPrice))
+                    {
+                        slLimitPrice = stopLoss - slLimitPrice;
+                    }
+                }
+                else
+                {
+                    slPrice = (double)((decimal)stopLoss - price);
+                    if (!double.IsNaN(slLimitPrice))
+                    {
+                        slLimitPrice = slLimitPrice - stopLoss;
+                    }
+                }
+                OrderSide convertedSlType = OrderSide.OFFSET;
+                return new SlTpHolder
+                {
+                    SlOffsetType = convertedSlType,
+                    SlPrice = slPrice,
+                    SlLimitPrice = slLimitPrice,
+                    TpOffsetType = resultTpOffsetType,
+                    TpPrice = tpPrice
+                };
+            }
+            if (!offsetView && slOffsetType == OrderSide.OFFSET)
+            {
+                // direction is -1 for side 10000 and 1 otherwise, the same stop sign used in the
+                // trailing branch.
+                int direction = (side == 10000) ? -1 : 1;
+                decimal slOffset = Utils.CalculateOffset(instrument, account, orderType, side, price, stopPrice, (decimal)stopLoss * direction, new bool?(true), true);
+                slPrice = (double)Utils.StopLossOffsetToPrice(orderType, side == 10000, true, slOffset, instrument, account, price, stopPrice, null);
+                if (!double.IsNaN(slLimitPrice))
+                {
+                    // The limit offset is measured from the converted stop price, not from the
+                    // idea price, so the stop-limit follows the stop.
+                    decimal limitOffset = Utils.CalculateOffset(instrument, account, orderType, side, (decimal)slPrice, stopPrice, (decimal)slLimitPrice * direction, new bool?(true), true);
+                    if (slLimitPrice < 0.0)
+                    {
+                        limitOffset = -limitOffset;
+                    }
+                    slLimitPrice = (double)Utils.StopLossOffsetToPrice(orderType, side == 10000, true, limitOffset, instrument, account, (decimal)slPrice, stopPrice, null);
+                }
+                OrderSide absoluteSlType = OrderSide.PRICE;
+                return new SlTpHolder
+                {
+                    SlOffsetType = absoluteSlType,
+                    SlPrice = slPrice,
+                    SlLimitPrice = slLimitPrice,
+                    TpOffsetType = resultTpOffsetType,
+                    TpPrice = tpPrice
+                };
+            }
+            // Remaining combinations (for example other offset types) pass the stored stop loss
+            // through with its original type unchanged.
+            slPrice = stopLoss;
+            return new SlTpHolder
+            {
+                SlOffsetType = slOffsetType,
+                SlPrice = slPrice,
+                SlLimitPrice = slLimitPrice,
+                TpOffsetType = resultTpOffsetType,
+                TpPrice = tpPrice
+            };
+        }
+        
+        private decimal GetQuantityInLots()
+        {
+            if (quantityTypeControl != null && !quantityTypeControl.IsInLots())
+            {
+                // Converts units to lots. For example, 50000 units with LotSize 100000 gives 0.5
+                // lots.
+                return lotsInput.Quantity / (decimal)TradingIdea.GetInstrument().LotSize;
+            }
+            return lotsInput.Quantity;
+        }
+
+        public override void UpdateControls()
+        {
+            if (panel1 != null)
+            {
+                panel1.Location = new Point(0, 0);
+                panel1.Width = Width;
+            }
+            accountLabel.Visible = AccountList.IsVisible = false;
+            orderTypeLabel.Visible = orderTypeCombo.Visible = false;
+            priceLabel.Visible = (priceInput.Visible = priceTypeLabel.Visible = false);
+            stopPriceLabel.Visible = false;
+            stopPriceTypeLabel.Visible = (stopPriceInput.Visible = false);
+            validityPanel.Visible = false;
+            validityCombo.Visible = false;
+            if (slTpControl != null) { slTpControl.Visible = false; }
+            expirationLabel.Visible = false;
+            expirationPicker.Visible = false;
+            sideLabel.Visible = false;
+            sideSelector.Visible = false;
+            productTypeLabel.Visible = (productTypeCombo.Visible = HasPendingOrders && !isReadOnly);
+            commentLabel.Visible = false;
+            commentInput.Visible = false;
+            advancedControlsPanel.Visible = false;
+            if (marginInfoControl != null) { marginInfoControl.Visible = false; }
+            bool showExpiry = IsAdvancedExpiryVisible && advancedExpiryControl != null && advancedExpiryControl.HasCustomExpiry;
+            if (advancedExpiryControl != null) { advancedExpiryControl.Visible = showExpiry; }
+            SetLoadingState(false);
+            // Layout stacks rows downward in top. Each visible row adds its height plus spacing,
+            // and the order button goes last at the final top.
+            if (lblTakeProfit == null) return;
+            int left = 0; int top = 10;
+            lblTakeProfit.Location = new Point(left, top);
+            lblLimitPrice.Location = new Point(Width / 2 - lblLimitPrice.Width / 2, top);
+            lblStopLoss.Location = new Point(Width - lblStopLoss.Width, top);
+            top += lblTakeProfit.Height;
+            lblTakeProfitPrice.Location = new Point(left, top);
+            lblLimitPriceValue.Location = new Point(Width / 2 - lblLimitPriceValue.Width / 2, top);
+            lblStopLossPrice.Location = new Point(Width - lblStopLossPrice.Width, top);
+            top += lblTakeProfitPrice.Height;
+            lblTakeProfitRisks.Visible = (lblStopLossRisks.Visible = (!isReadOnly));
+            if (!isReadOnly)
+            {
+                lblTakeProfitRisks.Location = new Point(left, top);
+                lblStopLossRisks.Location = new Point(Width - lblStopLossRisks.Width, top);
+                top += lblTakeProfitRisks.Height;
+            }
+            int inputWidth = 200; int inputLeft = Width - inputWidth;
+            if (IsOcoEnabled)
+            {
+                // lotsInput is shown only when IsOcoEnabled, so quantity entry depends on that
+                // flag.
+                top += 16;
+                lotsInput.Bounds = new Rectangle(0, top, Width, 0);
+                lotsInput.ArrangeRow(true, left + 2, inputWidth, inputLeft, inputWidth, 25, 0);
+                top += lotsInput.Height + 8;
+            }
+            else { lotsInput.Visible = false; }
+            if (!isReadOnly && HasPendingOrders)
+            {
+                productTypeLabel.Location = new Point(left, top + 4);
+                productTypeCombo.Width = inputWidth;
+                productTypeCombo.Location = new Point(inputLeft, top);
+                top += productTypeCombo.Height + 8;
+            }
+            if (!isReadOnly && leverageControl != null)
+            {
+                if (HasLeverages)
+                {
+                    leverageControl.Bounds = new Rectangle(0, top, Width, 25);
+                    leverageControl.ArrangeColumns(left, inputWidth, inputLeft, inputWidth);
+                    leverageControl.Visible = true;
+                    top += leverageControl.Height + 8;
+                }
+                else { leverageControl.Visible = false; }
+            }
+            if (showExpiry)
+            {
+                if (isReadOnly) { top += 16; }
+                else { top += 8; }
+                advancedExpiryControl.ArrangeBelow(0, ref top, Width);
+                top += 16;
+            }
+            btnBuySellOrder.Visible = (!isReadOnly && !Localizer.IsHidden("panel.tradingIdeasV2.SubscriberOE.PlaceBuyOrder"));
+            if (!isReadOnly) { btnBuySellOrder.Width = Width; btnBuySellOrder.Location = new Point(0, top); }
+        }
+        
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            if (lblStopLoss != null) { lblStopLoss.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
+            if (lblTakeProfit != null) { lblTakeProfit.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
+            if (lblLimitPrice != null) { lblLimitPrice.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
+            if (lblTakeProfitRisks != null) { lblTakeProfitRisks.CustomForeColor = (lblTakeProfitPrice.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_TpValueColor); }
+            if (lblStopLossRisks != null) { lblStopLossRisks.CustomForeColor = (lblStopLossPrice.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_SlValueColor); }
+            if (btnBuySellOrder != null) { btnBuySellOrder.Font = Core2.AppContext2.Current2().GetFonts().GetButtonFont(); }
+            if (lblLimitPriceValue != null) { lblLimitPriceValue.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LimitValueColor; }
+            BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_TradingIdeaControl_BackgroundColor;
+            if (lotsInput != null) { lotsInput.SetBackColor(BackColor); }
+        }
+        public override void Localize()
+        {
+            base.Localize(); if (TradingIdea == null) return;
+            if (btnBuySellOrder != null) { btnBuySellOrder.Text = TradingIdea.Side == 10000 ? Localizer.GetString("panel.tradingIdeasV2.SubscriberOE.PlaceBuyOrder") : Localizer.GetString("panel.tradingIdeasV2.SubscriberOE.PlaceSellOrder"); }
+            // The heading switches to the stop-limit text when the idea carries a stop-limit
+            // value, one that is not NaN.
+            if (lblStopLoss != null) { lblStopLoss.Text = Localizer.GetString(double.IsNaN(TradingIdea.StopLossLimit) ? "panel.tradingIdeasV2.SubscriberOE.StopLoss" : "panel.tradingIdeasV2.SubscriberOE.StopLossLimit"); }
+            if (lblTakeProfit != null) { lblTakeProfit.Text = Localizer.GetString("panel.tradingIdeasV2.SubscriberOE.TakeProfit"); }
+            if (lblLimitPrice != null) { lblLimitPrice.Text = Localizer.GetString("panel.tradingIdeasV2.SubscriberOE.LimitPrice"); }
+            // This appends to the existing text, so every Localize call adds another colon unless
+            // base.Localize resets lotsLabel.
+            if (lotsLabel != null) { lotsLabel.Text += ":"; }
+        }
+
+
+        protected override void Dispose(bool disposing) { if (disposing && components != null) { components.Dispose(); } base.Dispose(disposing); }
+
+        private void InitializeComponent()
+        {
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(TradingIdeaAdvancedOrderEntry));
+            lblTakeProfit = new AdvancedStyle.AdvancedLabel();
+            lblStopLoss = new AdvancedStyle.AdvancedLabel();
+            lblTakeProfitPrice = new AdvancedStyle.AdvancedLabel();
+            lblStopLossPrice = new AdvancedStyle.AdvancedLabel();
+            lblTakeProfitRisks = new AdvancedStyle.AdvancedLabel();
+            lblStopLossRisks = new AdvancedStyle.AdvancedLabel();
+            lblLimitPrice = new AdvancedStyle.AdvancedLabel();
+            lblLimitPriceValue = new AdvancedStyle.AdvancedLabel();
+            btnBuySellOrder = new AdvancedStyle.AdvancedButton { IsTradingButton = true };
+            panel1 = new System.Windows.Forms.Panel();
+            panel1.SuspendLayout();
+            SuspendLayout();
+            lblTakeProfit.AutoSize = true;
+            lblTakeProfit.CustomBackColor = Color.Empty;
+            lblTakeProfit.CustomForeColor = Color.Empty;
+            lblTakeProfit.CustomShadowColor = Color.Empty;
+            lblTakeProfit.Location = new Point(4, 15);
+            lblTakeProfit.Name = "lblTakeProfit";
+            lblTakeProfit.ShowToolTip = false;
+            lblTakeProfit.Size = new Size(62, 13);
+            lblTakeProfit.TabIndex = 0;
+            lblTakeProfit.Text = "Take profit:";
+            lblTakeProfit.TextAlign = ContentAlignment.MiddleLeft;
+            lblTakeProfit.TextAlignment = StringAlignment.Near;
+            lblTakeProfit.TextLineAlignment = StringAlignment.Center;
+            lblStopLoss.AutoSize = true;
+            lblStopLoss.CustomBackColor = Color.Empty;
+            lblStopLoss.CustomForeColor = Color.Empty;
+            lblStopLoss.CustomShadowColor = Color.Empty;
+            lblStopLoss.Location = new Point(265, 15);
+            lblStopLoss.Name = "lblStopLoss";
+            lblStopLoss.ShowToolTip = false;
+            lblStopLoss.Size = new Size(58, 13);
+            lblStopLoss.TabIndex = 4;
+            lblStopLoss.Text = "Stop Loss:";
+            lblStopLoss.TextAlign = ContentAlignment.MiddleRight;
+            lblStopLoss.TextAlignment = StringAlignment.Near;
+            lblStopLoss.TextLineAlignment = StringAlignment.Center;
+            lblTakeProfitPrice.AutoSize = true;
+            lblTakeProfitPrice.CustomBackColor = Color.Empty;
+            lblTakeProfitPrice.CustomForeColor = Color.Empty;
+            lblTakeProfitPrice.CustomShadowColor = Color.Empty;
+            lblTakeProfitPrice.Location = new Point(66, 10);
+            lblTakeProfitPrice.Name = "lblTakeProfitPrice";
+            lblTakeProfitPrice.ShowToolTip = false;
+            lblTakeProfitPrice.Size = new Size(65, 13);
+            lblTakeProfitPrice.TabIndex = 5;
+            lblTakeProfitPrice.Text = "1.12345678";
+            lblTakeProfitPrice.TextAlign = ContentAlignment.MiddleCenter;
+            lblTakeProfitPrice.TextAlignment = StringAlignment.Near;
+            lblTakeProfitPrice.TextLineAlignment = StringAlignment.Center;
+            lblStopLossPrice.AutoSize = true;
+            lblStopLossPrice.CustomBackColor = Color.Empty;
+            lblStopLossPrice.CustomForeColor = Color.Empty;
+            lblStopLossPrice.CustomShadowColor = Color.Empty;
+            lblStopLossPrice.Location = new Point(322, 10);
+            lblStopLossPrice.Name = "lblStopLossPrice";
+            lblStopLossPrice.ShowToolTip = false;
+            lblStopLossPrice.Size = new Size(65, 13);
+            lblStopLossPrice.TabIndex = 6;
+            lblStopLossPrice.Text = "1.12345678";
+            lblStopLossPrice.TextAlign = ContentAlignment.MiddleCenter;
+            lblStopLossPrice.TextAlignment = StringAlignment.Near;
+            lblStopLossPrice.TextLineAlignment = StringAlignment.Center;
+            lblTakeProfitRisks.AutoSize = true;
+            lblTakeProfitRisks.CustomBackColor = Color.Empty;
+            lblTakeProfitRisks.CustomForeColor = Color.Empty;
+            lblTakeProfitRisks.CustomShadowColor = Color.Empty;
+            lblTakeProfitRisks.Location = new Point(66, 23);
+            lblTakeProfitRisks.Name = "lblTakeProfitRisks";
+            lblTakeProfitRisks.ShowToolTip = false;
+            lblTakeProfitRisks.Size = new Size(79, 13);
+            lblTakeProfitRisks.MaximumSize = new Size(100, 20);
+            lblTakeProfitRisks.TabIndex = 8;
+            lblTakeProfitRisks.Text = "R$ 100000000";
+            lblTakeProfitRisks.TextAlign = ContentAlignment.MiddleCenter;
+            lblTakeProfitRisks.TextAlignment = StringAlignment.Near;
+            lblTakeProfitRisks.TextLineAlignment = StringAlignment.Center;
+            lblStopLossRisks.AutoSize = true;
+            lblStopLossRisks.CustomBackColor = Color.Empty;
+            lblStopLossRisks.CustomForeColor = Color.Empty;
+            lblStopLossRisks.CustomShadowColor = Color.Empty;
+            lblStopLossRisks.Location = new Point(322, 23);
+            lblStopLossRisks.Name = "lblStopLossRisks";
+            lblStopLossRisks.ShowToolTip = false;
+            lblStopLossRisks.Size = new Size(79, 13);
+            lblStopLossRisks.MaximumSize = new Size(100, 20);
+            lblStopLossRisks.TabIndex = 9;
+            lblStopLossRisks.Text = "R$ 100000000";
+            lblStopLossRisks.TextAlign = ContentAlignment.MiddleCenter;
+            lblStopLossRisks.TextAlignment = StringAlignment.Near;
+            lblStopLossRisks.TextLineAlignment = StringAlignment.Center;
+            btnBuySellOrder.Location = new Point(107, 138);
+            btnBuySellOrder.Name = "btnBuySellOrder";
+            btnBuySellOrder.Size = new Size(188, 25);
+            btnBuySellOrder.TabIndex = 14;
+            btnBuySellOrder.Text = "Place buy order";
+            lblLimitPrice.AutoSize = true;
+            lblLimitPrice.CustomBackColor = Color.Empty;
+            lblLimitPrice.CustomForeColor = Color.Empty;
+            lblLimitPrice.CustomShadowColor = Color.Empty;
+            lblLimitPrice.Location = new Point(4, 15);
+            lblLimitPrice.Name = "lblLimitPrice";
+            lblLimitPrice.ShowToolTip = false;
+            lblLimitPrice.Size = new Size(62, 13);
+            lblLimitPrice.TabIndex = 0;
+            lblLimitPrice.Text = "Limit Price:";
+            lblLimitPrice.TextAlign = ContentAlignment.MiddleCenter;
+            lblLimitPrice.TextAlignment = StringAlignment.Near;
+            lblLimitPrice.TextLineAlignment = StringAlignment.Center;
+            lblLimitPriceValue.AutoSize = true;
+            lblLimitPriceValue.CustomBackColor = Color.Empty;
+            lblLimitPriceValue.CustomForeColor = Color.Empty;
+            lblLimitPriceValue.CustomShadowColor = Color.Empty;
+            lblLimitPriceValue.Location = new Point(4, 15);
+            lblLimitPriceValue.Name = "lblLimitPriceValue";
+            lblLimitPriceValue.ShowToolTip = false;
+            lblLimitPriceValue.Size = new Size(62, 13);
+            lblLimitPriceValue.TabIndex = 0;
+            lblLimitPriceValue.Text = "N/A";
+            lblLimitPriceValue.TextAlign = ContentAlignment.MiddleCenter;
+            lblLimitPriceValue.TextAlignment = StringAlignment.Near;
+            lblLimitPriceValue.TextLineAlignment = StringAlignment.Center;
+            panel1.Controls.Add(lblLimitPriceValue);
+            panel1.Controls.Add(lblLimitPrice);
+            panel1.Controls.Add(btnBuySellOrder);
+            panel1.Controls.Add(lblTakeProfitPrice);
+            panel1.Controls.Add(lblStopLossRisks);
+            panel1.Controls.Add(lblStopLossPrice);
+            panel1.Controls.Add(lblTakeProfitRisks);
+            panel1.Controls.Add(lblStopLoss);
+            panel1.Controls.Add(lblTakeProfit);
+            panel1.Location = new Point(3, 3);
+            panel1.Name = "panel1";
+            panel1.Size = new Size(400, 400);
+            panel1.TabIndex = 15;
+            AutoScaleDimensions = new SizeF(6f, 13f);
+            AutoScaleMode = AutoScaleMode.Font;
+            Controls.Add(panel1);
+            Name = "TradingIdeaAdvancedOE";
+            Size = new Size(397, 168);
+            panel1.ResumeLayout(false);
+            panel1.PerformLayout();
+            ResumeLayout(false);
+        }
+        
+        private void RaiseDataTelroNexteChanged(object sender, EventArgs args)
+        {
+            if (OnDataTelroNexteChanged == null) return;
+            OnDataTelroNexteChanged(sender, args);
+        }
+    }
+}

@@ -1,0 +1,101 @@
+using System;
+using System.Text;
+using System.Reflection;
+using LorbeVik.Cache.Instruments;
+using Runtime.Script;
+using App.Grid;
+using OrderEntry;
+using VerticalPanelProviders;
+
+namespace com.TalnoNor.Trading.controls.builder.screens
+{
+    /// <summary>
+    /// Kept out of renaming because templates reach this class by its member names.
+    /// </summary>
+    [Obfuscation(Exclude=true, ApplyToMembers=true)]
+    public class ProjectScreenWizardNewHelper
+    {
+        /// <summary>
+        /// Builds the column table inserted as doc comments into a generated script; every line
+        /// starts with eight spaces and /// so it sits inside a class body.
+        /// </summary>
+        public static string AllItemsDescription(PanelType PanelType)
+        {
+            GridItem item = GetItemForPanelType(PanelType);
+            if (item != null)
+            {
+                StringBuilder str_builder = new StringBuilder();
+                str_builder.Append("        /// \r\n        /// Index       Name                        Localization                 Type\r\n        /// -------------------------------------------------------------------------\r\n");
+                for (int i = 0; i < item.ColumnCount(); i++)
+                {
+                    ColumnParams colParam = item.GetColumnParams(i);
+                    if (!colParam.IsHidden && !AppPaths.GenericHelper.IsIgnoredColumn(colParam.SystemName))
+                    {
+                        // Indexes 0 to 9 get one extra space so names line up with two-digit
+                        // indexes, e.g. "[3]" and "[12]" both end in the same column.
+                        string s = string.Format("        /// [{0}]        {1}", i, (i > 9 ? "" : " "));
+                        s += AppPaths.GenericHelper.GetOriginColumnName(colParam.SystemName, "en");
+                        // Pads the English name out to column 52 and the localized name to column
+                        // 81; a longer value is left as is and pushes later columns right.
+                        if (s.Length < 52)
+                            s = s.PadRight(52);
+                        s += AppPaths.GenericHelper.GetColumnName(colParam.SystemName);
+                        if (s.Length < 81)
+                            s = s.PadRight(81);
+                        
+                        // Only alert rows know per-column data types, so other panels leave the
+                        // Type column empty.
+                        if (item is AlertRowBase)
+                            s += ((AlertRowBase)item).GetDataType(i).ToString();
+                        
+                        str_builder.Append(s);
+                        // No newline after the last column; if the last column is hidden, the text
+                        // ends with a trailing newline from the previous visible one.
+                        if (i + 1 < item.ColumnCount())
+                            str_builder.Append(Environment.NewLine);
+                    }
+                }
+                return str_builder.ToString();
+            }
+            // Returned for NotSpecified and for any panel type without a template row.
+            return "        /// PanelType is NotSpecified.";
+        }
+
+        /// <summary>
+        /// Creates a throwaway row only to read its column layout; rows are given null data objects
+        /// because only column parameters are queried.
+        /// </summary>
+        private static GridItem GetItemForPanelType(PanelType panelType)
+        {
+            switch (panelType)
+            {
+                case PanelType.NotSpecified:
+                    return null;
+                case PanelType.Chart:
+                    return new ChartListViewItem();
+                case PanelType.TimeAndSales:
+                    return new TimeAndSalesListViewItem((InstrumentDescription)null, ApplicationContext.TerminalContext().CurrentSettings());
+                case PanelType.ConnectionStatus:
+                    return new ConnectionStatusListViewItem();
+                case PanelType.VolumeAtPrice:
+                    return new VolumeAtPriceListViewItem(ApplicationContext.TerminalContext().CurrentSettings());
+                case PanelType.Orders:
+                    return new OrderRow(ApplicationContext.TerminalContext().QueueManager, (BrokerModels.CachedOrder)null, ApplicationContext.TerminalContext().CurrentSettings());
+                case PanelType.Position:
+                    return new InstrumentRow(ApplicationContext.TerminalContext().QueueManager, (BrokerModels.CachedPosition)null, ApplicationContext.TerminalContext().CurrentSettings());
+                case PanelType.OrderHistory:
+                    return new OrderHistoryListViewItem(ApplicationContext.TerminalContext().QueueManager, (com.TalnoNor.Trading.cache.OrderHistory)null, ApplicationContext.TerminalContext().CurrentSettings());
+                case PanelType.TradeMonitorStackGrid:
+                    return new TradeMonitorStackListViewItem();
+                case PanelType.TradeMonitorLineGrid:
+                    return new TradeMonitorLineListViewItem();
+                case PanelType.Levels2:
+                    return new Levels2ListViewItem(ApplicationContext.TerminalContext().CurrentSettings(), null);
+                case PanelType.NodeCoBMatrixGrid:
+                    return new NodeCoBMatrixListViewItem((CoBMatrixProvider)null);
+                default:
+                    return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,138 @@
+using System.Drawing;
+using System.Drawing.Text;
+using System.Windows.Forms;
+
+using App.Runtime;
+using App.Shared;
+
+namespace AdvancedControls {
+
+	/// <summary>
+	/// A panel with two-line borders per side and optional shadowed text.
+	/// </summary>
+	[ComponentName("AdvancedPanel")]
+	public class AdvancedPanel : Panel, IIdentifiedItem {
+		/// <summary>
+		/// Параметры верхней границы
+		/// </summary>
+		public BorderSide TopBorder = new BorderSide();
+
+		/// <summary>
+		/// Параметры нижней границы
+		/// </summary>
+		public BorderSide BottomBorder = new BorderSide();
+
+		/// <summary>
+		/// Параметры левой границы
+		/// </summary>
+		public BorderSide LeftBorder = new BorderSide();
+
+		/// <summary>
+		/// Параметры правой границы
+		/// </summary>
+		public BorderSide RightBorder = new BorderSide();
+
+		/// <summary>
+		/// Color.Empty skips that line, and Visible set to false skips both lines of the side.
+		/// </summary>
+		public class BorderSide {
+			public Color OuterColor {
+				get => outerColor;
+				set => outerColor = value;
+			}
+
+			public Color InnerColor = Color.Empty;
+			private Color outerColor = Color.Empty;
+			public bool Visible = true;
+		}
+
+		protected StringFormat textFormat;
+
+		/// <summary>
+		/// Указывает, нужно ли рисовать текст
+		/// </summary>
+		public bool TextShadow = false;
+
+		private readonly string guid;
+
+		public string Guid {
+			get => guid;
+		}
+
+		public AdvancedPanel() {
+			guid = SessionIdProvider.CreateSessionGuid();
+			textFormat = new StringFormat {
+				FormatFlags = StringFormatFlags.NoWrap,
+				Trimming = StringTrimming.EllipsisCharacter,
+				Alignment = StringAlignment.Near,
+				LineAlignment = StringAlignment.Center,
+			};
+
+			// Together with ResizeRedraw, this repaints the whole panel on resize, so borders are
+			// not left at their old positions.
+			DoubleBuffered = true;
+
+			SetStyle(ControlStyles.ResizeRedraw, true);
+		}
+
+		/// <summary>
+		/// Задает цвета границ
+		/// </summary>
+		/// <param name="outer">Внешний цвет</param>
+		/// <param name="inner">Внутренний цвет</param>
+		public void SetBorderColors(Color outer, Color inner) {
+			TopBorder.OuterColor = LeftBorder.OuterColor = BottomBorder.OuterColor = RightBorder.OuterColor = outer;
+			TopBorder.InnerColor = LeftBorder.InnerColor = BottomBorder.InnerColor = RightBorder.InnerColor = inner;
+		}
+
+		protected override void OnPaint(PaintEventArgs e) {
+			base.OnPaint(e);
+
+			var gr = e.Graphics;
+
+			var area = ClientRectangle;
+			// Shrinks the area by one pixel, so Right and Bottom fall on the last visible pixel:
+			// width 100 gives Right 99.
+			area.Width--;
+			area.Height--;
+
+			if (TopBorder.Visible) {
+				if (TopBorder.OuterColor != Color.Empty)
+					gr.DrawLine(new Pen(TopBorder.OuterColor), area.X, area.Y, area.Right, area.Y);
+				// The inner line is drawn one pixel inside the outer line, here and on every side.
+				if (TopBorder.InnerColor != Color.Empty)
+					gr.DrawLine(new Pen(TopBorder.InnerColor), area.X, area.Y + 1, area.Right, area.Y + 1);
+			}
+
+			if (BottomBorder.Visible) {
+				if (BottomBorder.OuterColor != Color.Empty)
+					gr.DrawLine(new Pen(BottomBorder.OuterColor), area.X, area.Bottom, area.Right, area.Bottom);
+				if (BottomBorder.InnerColor != Color.Empty)
+					gr.DrawLine(new Pen(BottomBorder.InnerColor), area.X, area.Bottom - 1, area.Right, area.Bottom - 1);
+			}
+
+			if (LeftBorder.Visible) {
+				if (LeftBorder.OuterColor != Color.Empty)
+					gr.DrawLine(new Pen(LeftBorder.OuterColor), area.X, area.Y, area.X, area.Bottom);
+				if (LeftBorder.InnerColor != Color.Empty)
+					gr.DrawLine(new Pen(LeftBorder.InnerColor), area.X + 1, area.Y, area.X + 1, area.Bottom);
+			}
+
+			if (RightBorder.Visible) {
+				if (RightBorder.OuterColor != Color.Empty)
+					gr.DrawLine(new Pen(RightBorder.OuterColor), area.Right, area.Y, area.Right, area.Bottom);
+				if (RightBorder.InnerColor != Color.Empty)
+					gr.DrawLine(new Pen(RightBorder.InnerColor), area.Right - 1, area.Y, area.Right - 1, area.Bottom);
+			}
+
+			// Text is drawn only when TextShadow is true: first the shadow 1 px lower, then the
+			// text on top of it.
+			if (TextShadow) {
+				area.Y++;
+				e.Graphics.DrawString(Text, Font, ThemeManager.Instance.ActiveTheme.Brushes.PanelTextShadow, area, textFormat);
+				area.Y--;
+				e.Graphics.DrawString(Text, Font, ThemeManager.Instance.ActiveTheme.Brushes.PanelText, area, textFormat);
+			}
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace AdvancedControls
+{
+    /// <summary>
+    /// Flags, so a hit may cover both the text and the icon at once.
+    /// </summary>
+    [Flags]
+    public enum HitArea
+    {
+        None = 0,
+        
+        Text = 1,
+        
+        Icon = 2
+	}
+}

@@ -1,0 +1,12 @@
+namespace AdvancedControls
+{
+    /// <summary>
+    /// Internal two-position switch; Off is 0 and therefore the default.
+    /// </summary>
+    internal enum ToggleState
+    {
+        Off,
+        
+        On
+	}
+}

@@ -1,0 +1,11 @@
+namespace App.Runtime
+{
+    /// <summary>
+    /// Internal; chooses between the arrow cursor and the hand cursor.
+    /// </summary>
+    internal enum CursorStyle
+    {
+        Arrow,
+        Hand
+    }
+}

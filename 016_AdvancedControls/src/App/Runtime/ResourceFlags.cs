@@ -1,0 +1,18 @@
+using System;
+
+namespace App.Runtime
+{
+    /// <summary>
+    /// Values are distinct bits and may be combined; All is the union of the four.
+    /// </summary>
+    [Flags]
+    public enum ResourceFlags
+    {
+        None = 0,
+        Cached = 1,
+        Embedded = 2,
+        Localized = 4,
+        Compressed = 8,
+        All = Cached | Embedded | Localized | Compressed
+    }
+}

@@ -1,0 +1,242 @@
+using System.Drawing;
+
+namespace Drawing
+{
+	/// <summary>
+	/// used to store the fonts in memory
+	/// </summary>
+	public class AppFonts
+	{
+		internal Font TrebuchetFont7Bold;
+		internal Font TrebuchetFont9;
+		internal Font TrebuchetFont9Bold;
+		internal Font TrebuchetFont10;
+		internal Font TrebuchetFont10Bold;
+		internal Font TrebuchetFont10_25;
+		internal Font TrebuchetFont10_3;
+		internal Font TrebuchetFont11;
+		internal Font TrebuchetFont11_25;
+		internal Font TrebuchetFont11_25Bold;
+		internal Font TrebuchetFont12;
+		internal Font TrebuchetFont12Bold;
+		internal Font TrebuchetFont13;
+		internal Font TrebuchetFont14;
+		internal Font TrebuchetFont14Bold;
+		internal Font TrebuchetFont15;
+		internal Font TrebuchetFont15Bold;
+		internal Font TrebuchetFont16Bold;
+		internal Font TrebuchetFont16;
+		internal Font TrebuchetFont17_5;
+		internal Font TrebuchetFont18Bold;
+		internal Font TrebuchetFont20;
+		internal Font TahomaFont7;
+		internal Font TahomaFont9;
+		internal Font TahomaFont10;
+		internal Font TahomaFont10_25;
+		internal Font TahomaFont10_3;
+		internal Font TahomaFont11;
+		internal Font TahomaFont11_25;
+		internal Font TahomaFont12;
+		internal Font TahomaFont13;
+		internal Font TahomaFont14;
+		internal Font TahomaFont15;
+		internal Font TahomaFont16;
+		internal Font TahomaFont17_5;
+		internal Font TahomaFont18;
+		internal Font TahomaFont20;
+		internal System.Windows.Media.FontFamily TrebuchetMediaFontFamily;
+
+		/// <summary>
+		/// Static and shared by every AppFonts instance, so a change switches all of them at once;
+		/// fonts already assigned to controls stay unchanged.
+		/// </summary>
+		private static bool useTahoma = false;
+		public static bool UseTahoma
+		{
+			set { useTahoma = value; }
+			get { return useTahoma; }
+		}
+
+		/// <summary>
+		/// Built once per process; a missing typeface makes the FontFamily constructor throw when
+		/// the type is first used.
+		/// </summary>
+		public static readonly FontFamily TrebuchetFamily = new FontFamily("Trebuchet MS");
+
+		public static readonly FontFamily TahomaFamily = new FontFamily("Tahoma");
+		public FontFamily DrawingFontFamily
+		{
+			get { return !UseTahoma ? TrebuchetFamily : TahomaFamily; }
+		}
+
+		public System.Windows.Media.FontFamily MediaFontFamily
+		{
+			get { return !UseTahoma ? MediaTrebuchetFamily : MediaTahomaFamily; }
+		}
+
+		public static readonly System.Windows.Media.FontFamily MediaTrebuchetFamily = new System.Windows.Media.FontFamily("Trebuchet MS");
+
+		public static readonly System.Windows.Media.FontFamily MediaTahomaFamily = new System.Windows.Media.FontFamily("Tahoma");
+
+		/// <summary>
+		/// Font7 returns the bold Trebuchet variant, and every Bold property maps to the regular
+		/// Tahoma font of the same size, since no bold Tahoma fonts exist.
+		/// </summary>
+		public Font Font7
+		{
+			get { return !UseTahoma ? TrebuchetFont7Bold : TahomaFont7; }
+		}
+
+		public Font Font9
+		{
+			get { return !UseTahoma ? TrebuchetFont9 : TahomaFont9; }
+		}
+
+		public Font Font9Bold
+		{
+			get { return !UseTahoma ? TrebuchetFont9Bold : TahomaFont9; }
+		}
+
+		public Font Font10
+		{
+			get { return !UseTahoma ? TrebuchetFont10 : TahomaFont10; }
+		}
+
+		public Font Font10_25
+		{
+			get { return !UseTahoma ? TrebuchetFont10_25 : TahomaFont10_25; }
+		}
+
+		public Font Font10Bold
+		{
+			get { return !UseTahoma ? TrebuchetFont10Bold : TahomaFont10; }
+		}
+
+		public Font Font10_3
+		{
+			get { return !UseTahoma ? TrebuchetFont10_3 : TahomaFont10_3; }
+		}
+
+		public Font Font11
+		{
+			get { return !UseTahoma ? TrebuchetFont11 : TahomaFont11; }
+		}
+
+		public Font Font11_25
+		{
+			get { return !UseTahoma ? TrebuchetFont11_25 : TahomaFont11_25; }
+		}
+
+		public Font Font11_25Bold
+		{
+			get { return !UseTahoma ? TrebuchetFont11_25Bold : TahomaFont11_25; }
+		}
+
+		public Font Font12
+		{
+			get { return !UseTahoma ? TrebuchetFont12 : TahomaFont12; }
+		}
+
+		public Font Font12Bold
+		{
+			get { return !UseTahoma ? TrebuchetFont12Bold : TahomaFont12; }
+		}
+
+		public Font Font13
+		{
+			get { return !UseTahoma ? TrebuchetFont13 : TahomaFont13; }
+		}
+
+		public Font Font14
+		{
+			get { return !UseTahoma ? TrebuchetFont14 : TahomaFont14; }
+		}
+
+		public Font Font14Bold
+		{
+			get { return !UseTahoma ? TrebuchetFont14Bold : TahomaFont14; }
+		}
+
+		public Font Font15
+		{
+			get { return !UseTahoma ? TrebuchetFont15 : TahomaFont15; }
+		}
+
+		public Font Font15Bold
+		{
+			get { return !UseTahoma ? TrebuchetFont15Bold : TahomaFont15; }
+		}
+
+		public Font Font16Bold
+		{
+			get { return !UseTahoma ? TrebuchetFont16Bold : TahomaFont16; }
+		}
+
+		public Font Font16
+		{
+			get { return !UseTahoma ? TrebuchetFont16 : TahomaFont16; }
+		}
+
+		public Font Font17_5
+		{
+			get { return !UseTahoma ? TrebuchetFont17_5 : TahomaFont17_5; }
+		}
+
+		public Font Font18Bold
+		{
+			get { return !UseTahoma ? TrebuchetFont18Bold : TahomaFont18; }
+		}
+
+		public Font Font20
+		{
+			get { return !UseTahoma ? TrebuchetFont20 : TahomaFont20; }
+		}
+
+		/// <summary>
+		/// All properties return null until this has run; the fonts are kept for the life of the
+		/// object and not disposed here.
+		/// </summary>
+		internal void CreateFonts()
+		{
+			TrebuchetMediaFontFamily = new System.Windows.Media.FontFamily("Trebuchet MS");
+			// Sizes are in pixels, so they do not scale with the system DPI setting.
+			TrebuchetFont7Bold = new Font(TrebuchetFamily, 7f, FontStyle.Bold, GraphicsUnit.Pixel);
+			TrebuchetFont9 = new Font(TrebuchetFamily, 9f, GraphicsUnit.Pixel);
+			TrebuchetFont9Bold = new Font(TrebuchetFamily, 9f, FontStyle.Bold, GraphicsUnit.Pixel);
+			TrebuchetFont10_25 = new Font(TrebuchetFamily, 10.25f, GraphicsUnit.Pixel);
+			TrebuchetFont10_3 = new Font(TrebuchetFamily, 10.3f, GraphicsUnit.Pixel);
+			TrebuchetFont10 = new Font(TrebuchetFamily, 10f, FontStyle.Regular, GraphicsUnit.Pixel);
+			TrebuchetFont10Bold = new Font(TrebuchetFamily, 10f, FontStyle.Bold, GraphicsUnit.Pixel);
+			TrebuchetFont11 = new Font(TrebuchetFamily, 11f, GraphicsUnit.Pixel);
+			TrebuchetFont11_25 = new Font(TrebuchetFamily, 11.25f, GraphicsUnit.Pixel);
+			TrebuchetFont11_25Bold = new Font(TrebuchetFamily, 11.25f, FontStyle.Bold, GraphicsUnit.Pixel);
+			TrebuchetFont12 = new Font(TrebuchetFamily, 12f, GraphicsUnit.Pixel);
+			TrebuchetFont12Bold = new Font(TrebuchetFamily, 12f, FontStyle.Bold, GraphicsUnit.Pixel);
+			TrebuchetFont13 = new Font(TrebuchetFamily, 13f, GraphicsUnit.Pixel);
+			TrebuchetFont14 = new Font(TrebuchetFamily, 14f, GraphicsUnit.Pixel);
+			TrebuchetFont14Bold = new Font(TrebuchetFamily, 14f, FontStyle.Bold, GraphicsUnit.Pixel);
+			TrebuchetFont15 = new Font(TrebuchetFamily, 15f, GraphicsUnit.Pixel);
+			TrebuchetFont15Bold = new Font(TrebuchetFamily, 15f, FontStyle.Bold, GraphicsUnit.Pixel);
+			TrebuchetFont16Bold = new Font(TrebuchetFamily, 16f, FontStyle.Bold, GraphicsUnit.Pixel);
+			TrebuchetFont16 = new Font(TrebuchetFamily, 16f, GraphicsUnit.Pixel);
+			TrebuchetFont17_5 = new Font(TrebuchetFamily, 17.5f, GraphicsUnit.Pixel);
+			TrebuchetFont18Bold = new Font(TrebuchetFamily, 18f, FontStyle.Bold, GraphicsUnit.Pixel);
+			TrebuchetFont20 = new Font(TrebuchetFamily, 20f, GraphicsUnit.Pixel);
+			TahomaFont7 = new Font(TahomaFamily, 7f, GraphicsUnit.Pixel);
+			TahomaFont9 = new Font(TahomaFamily, 9f, GraphicsUnit.Pixel);
+			TahomaFont10 = new Font(TahomaFamily, 10f, GraphicsUnit.Pixel);
+			TahomaFont10_25 = new Font(TahomaFamily, 10.25f, GraphicsUnit.Pixel);
+			TahomaFont10_3 = new Font(TahomaFamily, 10.3f, GraphicsUnit.Pixel);
+			TahomaFont11 = new Font(TahomaFamily, 11f, GraphicsUnit.Pixel);
+			TahomaFont11_25 = new Font(TahomaFamily, 11.25f, GraphicsUnit.Pixel);
+			TahomaFont12 = new Font(TahomaFamily, 12f, GraphicsUnit.Pixel);
+			TahomaFont13 = new Font(TahomaFamily, 13f, GraphicsUnit.Pixel);
+			TahomaFont14 = new Font(TahomaFamily, 14f, GraphicsUnit.Pixel);
+			TahomaFont15 = new Font(TahomaFamily, 15f, GraphicsUnit.Pixel);
+			TahomaFont16 = new Font(TahomaFamily, 16f, GraphicsUnit.Pixel);
+			TahomaFont17_5 = new Font(TahomaFamily, 17.5f, GraphicsUnit.Pixel);
+			TahomaFont18 = new Font(TahomaFamily, 18f, GraphicsUnit.Pixel);
+			TahomaFont20 = new Font(TahomaFamily, 20f, GraphicsUnit.Pixel);
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace Rendering
+{
+    /// <summary>
+    /// Mixes horizontal and vertical values, so a caller must handle both groups.
+    /// </summary>
+    public enum MenuAlignment
+    {
+        Left,
+        Center,
+        Right,
+        Top,
+        Bottom,
+        Stretch
+    }
+}

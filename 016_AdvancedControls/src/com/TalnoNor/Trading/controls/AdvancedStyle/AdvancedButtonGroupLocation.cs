@@ -1,0 +1,15 @@
+using System.Reflection;
+
+
+namespace com.TalnoNor.Trading.controls.AdvancedStyle {
+	/// <summary>
+	/// Position of a button within a group; None means the button is not grouped.
+	/// </summary>
+	[Obfuscation(ApplyToMembers = true, Exclude = true)]
+	public enum AdvancedButtonGroupLocation {
+		None,
+		First,
+		Last,
+		Middle
+	}
+}

@@ -1,0 +1,18 @@
+using System.Reflection;
+
+namespace com.TalnoNor.Trading.controls.AdvancedStyle
+{
+	/// <summary>
+	/// Layout presets for a tab strip; Standard is 0 and therefore the default.
+	/// </summary>
+	[Obfuscation(ApplyToMembers = true, Exclude = true)]
+	public enum AdvancedTabStripStyle
+	{
+		Standard,
+		Workspace,
+		EvoCode,
+		StandardBottom,
+		DynProperty,
+		Products
+	}
+}

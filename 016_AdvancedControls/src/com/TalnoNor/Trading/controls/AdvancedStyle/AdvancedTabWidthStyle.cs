@@ -1,0 +1,13 @@
+using System.Reflection;
+
+
+namespace com.TalnoNor.Trading.controls.AdvancedStyle {
+	/// <summary>
+	/// With Fit, the tab width follows its content; Default uses the standard width.
+	/// </summary>
+	[Obfuscation(ApplyToMembers = true, Exclude = true)]
+	public enum AdvancedTabWidthStyle {
+		Default,
+		Fit
+	}
+}

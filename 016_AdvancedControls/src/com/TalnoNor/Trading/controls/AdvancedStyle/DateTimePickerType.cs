@@ -1,0 +1,17 @@
+using System.Reflection;
+
+namespace com.TalnoNor.Trading.controls.AdvancedStyle
+{
+	/// <summary>
+	/// Range selects both ends, while From and To each select only one end.
+	/// </summary>
+	[Obfuscation(ApplyToMembers = true, Exclude = true)]
+	public enum DateTimePickerType
+	{
+		Single,
+		From,
+		To,
+		Range,
+		TradingIdeas
+	}
+}

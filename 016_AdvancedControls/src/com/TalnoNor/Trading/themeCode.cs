@@ -1,0 +1,18 @@
+using System.Reflection;
+
+namespace com.TalnoNor.Trading {
+	/// <summary>
+	/// Dark is 0 and is therefore the default for uninitialised theme fields.
+	/// </summary>
+	[Obfuscation(ApplyToMembers = true, Exclude = true)]
+	public enum ThemeCode {
+		/// <summary>
+		/// Темная тема
+		/// </summary>
+		Dark,
+		/// <summary>
+		/// Светлая тема
+		/// </summary>
+		Light
+	}
+}

@@ -1,0 +1,113 @@
+using System;
+using System.Drawing;
+using App.ChartButtons;
+using Charting;
+
+namespace AdvancedCharts;
+
+[TooltipTypes.Localize("AdvancedCumulativePLChart")]
+public partial class CumulativePlChart : AdvancedSeriesChart
+{
+	/// <summary>
+	/// Raised with the scale type picked on the grouping buttons. This chart only forwards it.
+	/// </summary>
+	public event Action<ScaleType> HorizontalScaleTypeChanged;
+
+	/// <summary>
+	/// Write-only. The value is dropped unless the crosshair from AdvancedCrosshairFactory is a
+	/// PerformanceCrosshair.
+	/// </summary>
+	public string Title
+	{
+		set
+		{
+			if (crosshair is PerformanceCrosshair performanceCrosshair)
+			{
+				performanceCrosshair.Title = value;
+			}
+		}
+	}
+
+	public CumulativePlChart(ChartSeries series)
+		: base(series)
+	{
+		// Reserves room on the right equal to the zoom buttons' width so the newest points are not
+		// drawn under them.
+		advChart.RightPadding = advancedChartContainer.SeriesZoomButtons.ButtonsWidth;
+		// Redraw requests go through this invoker. While one is pending, DrawNoData draws nothing,
+		// so the empty-state text does not flash between range changes.
+		timeRangeDebouncer = new UiHelpers.DelayedInvoker(this, MarkChartDirty);
+		advChart.Optimized = true;
+		advancedChartContainer.SeriesScrollBar.Visible = (advancedChartContainer.SeriesZoomButtons.Visible = true);
+		advWindow.UseInAutoscale = false;
+		// Price labels and crosshair share one two-decimal currency format. SetValueFormat keeps
+		// them in step afterwards.
+		crosshair.YFormat = (scaleSettings.YLabelFormat = ChartStyles.StringFormatTool.Currency(2, ""));
+		crosshair.XFormat = ChartStyles.StringFormatTool.Currency(0, "");
+		MainWindow.CellSizeWidth = 4.0;
+		xScaleRenderer.Size = new Size(xScaleRenderer.Size.Width, 18);
+		advancedChartContainer.LayoutWindows();
+		AssignSeries(series);
+		Localize();
+	}
+
+	protected override void InitDrawingRenderers()
+	{
+		scaleButtons = new GroupingButtons(true);
+		scaleButtons.ScaleTypeChanged += ScaleButtons_ScaleTypeChanged;
+		advChart.Renderers.Add(new VisibleBarLineRenderer(2));
+		advChart.Renderers.Add(new BiColorLineSeries(1));
+		advChart.Renderers.Add(scaleButtons);
+	}
+
+	private void ScaleButtons_ScaleTypeChanged(object sender, ScaleType scaleType)
+	{
+		HorizontalScaleTypeChanged?.Invoke(scaleType);
+	}
+
+	protected override PriceScaleMarker AdvancedCrosshairFactory()
+	{
+		return new PerformanceCrosshair(this);
+	}
+
+	protected override HorizontalScaleRenderer TimeRendererFactory(ChartScaleSettings settings)
+	{
+		return new FixedStepAxis(settings);
+	}
+
+	/// <summary>
+	/// Skips the "no data" text while a delayed redraw is still pending.
+	/// </summary>
+	protected override void DrawNoData(Graphics gr)
+	{
+		if (!timeRangeDebouncer.IsPending)
+		{
+			base.DrawNoData(gr);
+		}
+	}
+
+	public override void ThemeChanged()
+	{
+		base.ThemeChanged();
+		BottomBrushColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CumulativePlChartBackColor;
+		// Theme colours can arrive before scale settings exist, so those are applied only once
+		// they do.
+		if (scaleSettings != null)
+		{
+			scaleSettings.GridColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CumulativePlChartGridColor;
+			scaleSettings.PriceScaleBackColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CumulativePlChartScaleBackColor;
+			scaleSettings.PriceScaleTextColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CumulativePlChartScaleTextColor;
+		}
+	}
+
+	public void SetValueFormat(string format)
+	{
+		crosshair.YFormat = (scaleSettings.YLabelFormat = format);
+	}
+
+	public override void Localize()
+	{
+		base.Localize();
+		lblNoData = ChartStyles.Localizer.GetString("chart.NoData");
+	}
+}

@@ -1,0 +1,45 @@
+using Charting;
+
+namespace AdvancedCharts
+{
+	[TooltipTypes.Localize("AdvancedDrawDownChart")]
+	public partial class DrawDownChart : CumulativePlChart
+	{
+		public DrawDownChart(ChartSeries series) : base(series)
+		{
+			// No empty bars are kept to the right of the last point; 35.0 is the offset limit.
+			advChart.offsetNumberBarsFromRight = 0;
+			advChart.maxBarOffset = 35.0;
+			Title = ChartStyles.Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Drawdown");
+			if (crosshair is PerformanceCrosshair performanceCrosshair)
+				performanceCrosshair.ShowTime = false;
+		}
+
+		/// <summary>
+		/// Replaces the base renderers entirely, so this chart has no grouping buttons and
+		/// ScaleTypeChanged is never raised here.
+		/// </summary>
+		protected override void InitDrawingRenderers()
+		{
+			advChart.Renderers.Add(new VisibleBarLineRenderer(2));
+			advChart.Renderers.Add(new GradientAreaSeries(1));
+			maximalLine = new DrawDownMaximalLine();
+			averageLine = new DrawDownAverageLine();
+			advChart.Renderers.Add(maximalLine);
+			advChart.Renderers.Add(averageLine);
+		}
+
+		/// <summary>
+		/// The arguments are passed unchanged to the maximal-drawdown line.
+		/// </summary>
+		public void UpdateDrawDownPoints(double[] vx, double vy, double vp)
+		{
+			maximalLine.SetMaximal(vx, vy, vp);
+		}
+
+		public void UpdateDrawDownValue(double vy, double vp)
+		{
+			averageLine.SetAverage(vy, vp);
+		}
+	}
+}

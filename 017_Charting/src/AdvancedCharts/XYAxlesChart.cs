@@ -1,0 +1,181 @@
+using System.Drawing;
+using System.Windows.Forms;
+using Charting;
+
+namespace AdvancedCharts;
+
+[TooltipTypes.Localize("AdvancedXYAxlesChart")]
+public partial class XYAxlesChart : AdvancedDiagramChart, ChartControl
+{
+	public string BottomAxisTitle
+	{
+		set
+		{
+			// Null is ignored, so a title cannot be cleared by setting null.
+			if (value != null && advInfoLayer != null)
+			{
+				advInfoLayer.LabelText = value;
+			}
+		}
+	}
+
+	public string LeftAxisTitle
+	{
+		set
+		{
+			if (value != null && yInfoLayer != null)
+			{
+				yInfoLayer.LabelText = value;
+			}
+		}
+	}
+
+	public int XPrecision
+	{
+		get
+		{
+			return numPrecision;
+		}
+		set
+		{
+			// An unchanged value returns early, keeping formats as they are.
+			if (numPrecision == value)
+			{
+				return;
+			}
+			numPrecision = value;
+			stringFormatNumPrecision = ChartStyles.StringFormatTool.Currency(numPrecision, "");
+			if (crosshair != null)
+			{
+				crosshair.XFormat = stringFormatNumPrecision;
+			}
+			if (advSettings != null)
+			{
+				advSettings.XLabelFormat = stringFormatNumPrecision;
+			}
+		}
+	}
+
+	public virtual int YPrecision
+	{
+		get
+		{
+			return yAxisPrecision;
+		}
+		set
+		{
+			if (yAxisPrecision == value)
+			{
+				return;
+			}
+			yAxisPrecision = value;
+			yAxisPrecisionFormat = ChartStyles.StringFormatTool.Currency(yAxisPrecision, "");
+			if (crosshair != null)
+			{
+				crosshair.YFormat = yAxisPrecisionFormat;
+			}
+			if (advSettings != null)
+			{
+				advSettings.YLabelFormat = yAxisPrecisionFormat;
+			}
+		}
+	}
+
+	/// <summary>
+	/// TimeRendererFactory and PointsCoverterFactory are virtual and called here, so overrides run
+	/// before the derived constructor body. Derived charts later remove some of these containers by
+	/// reference.
+	/// </summary>
+	protected XYAxlesChart(ChartSeries series)
+	{
+		mainChart.CoordinatesConverter = PointsCoverterFactory(series);
+		verticalPanel = new CountSpacingScaler();
+		verticalPanel.UseInAutoscale = true;
+		legendRenderer = new LegendRenderer();
+		legendRenderer.Docking = DockStyle.Bottom;
+		legendRenderer.Size = new Size(0, 30);
+		legendRenderer.LegendItemSize = new Size(150, 9);
+		legendRenderer.Orientation = LegendOrientation.Horizontal;
+		advInfoLayer = new ChartTextLabel();
+		advInfoLayer.Docking = DockStyle.Bottom;
+		advInfoLayer.Size = new Size(0, 12);
+		advInfoLayer.LabelAlignment = ContentAlignment.BottomRight;
+		yInfoLayer = new ChartTextLabel();
+		yInfoLayer.Docking = DockStyle.Left;
+		yInfoLayer.Size = new Size(48, 0);
+		yInfoLayer.LabelAlignment = ContentAlignment.MiddleLeft;
+		advSettings = new ChartScaleSettings();
+		advTimeRenderer = TimeRendererFactory(advSettings);
+		advTimeRenderer.Docking = DockStyle.Bottom;
+		advTimeRenderer.Size = new Size(0, 25);
+		yScaleRenderer = new VerticalScaleRenderer(advSettings);
+		yScaleRenderer.Docking = DockStyle.Left;
+		yScaleRenderer.Size = new Size(25, 0);
+		yScaleRenderer.Owner = ScalerFactory(series);
+		advancedChartContainer.Containers.Add(verticalPanel);
+		advancedChartContainer.Containers.Add(legendRenderer);
+		advancedChartContainer.Containers.Add(advInfoLayer);
+		advancedChartContainer.Containers.Add(advTimeRenderer);
+		advancedChartContainer.Containers.Add(yInfoLayer);
+		advancedChartContainer.Containers.Add(yScaleRenderer);
+		AssignSeriesToAll(series);
+	}
+
+	/// <summary>
+	/// The crosshair exists only after InitWindows, which is why setters null-check it.
+	/// </summary>
+	protected override void InitWindows()
+	{
+		base.InitWindows();
+		crosshair = CrossHairFactory(this);
+		mainChart.Overlays.Add(crosshair);
+	}
+
+	protected virtual PriceScaleMarker CrossHairFactory(ChartControl chart)
+	{
+		return new PriceScaleMarker(chart);
+	}
+
+	protected virtual HorizontalScaleRenderer TimeRendererFactory(ChartScaleSettings settings)
+	{
+		return new StepPointAxis(settings);
+	}
+
+	protected virtual ChartScale PointsCoverterFactory(SeriesBase series)
+	{
+		return new SeriesScale(mainChart, series);
+	}
+
+	protected virtual Scaler ScalerFactory(SeriesBase series)
+	{
+		return new SeriesSource(series);
+	}
+
+	public override void ThemeChanged()
+	{
+		base.ThemeChanged();
+		if (advSettings != null)
+		{
+			advSettings.ThemeChanged();
+		}
+	}
+
+	/// <summary>
+	/// Both views return the same settings object.
+	/// </summary>
+	public ChartScaleSettings priceScaleRendererSettings => advSettings;
+
+	public GridSettings timeScaleRendererSettings => advSettings;
+
+	public void TrackCursorInvert()
+	{
+		if (crosshair != null)
+		{
+			// Toggles X and Y tracking together. Starting from unequal flags, they stay unequal.
+			crosshair.ignoreMouseX = !crosshair.ignoreMouseX;
+			crosshair.ignoreMouseY = !crosshair.ignoreMouseY;
+		}
+	}
+
+	public Rectangle TimeScaleRect => advTimeRenderer.Rectangle;
+}

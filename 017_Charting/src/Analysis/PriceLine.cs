@@ -1,0 +1,71 @@
+using System;
+using System.Drawing;
+using Charting;
+using ChartStyles;
+using com.TalnoNor.Trading.util;
+namespace Analysis
+{
+  public class PriceLine : ChartIndicatorBase
+  {
+    private double price;
+    private LineStyle style;
+    private Pen linePen;
+
+    public double Price
+    {
+      get
+      {
+        return this.price;
+      }
+      set
+      {
+        this.price = value;
+      }
+    }
+
+    public LineStyle Style
+    {
+      get
+      {
+        return this.style;
+      }
+      set
+      {
+        this.style = value;
+        if (this.linePen != null)
+          this.linePen.Dispose();
+        // The previous pen is disposed before a new one is built, so each style change leaves a
+        // single live pen.
+        this.linePen = new Pen(this.style.__n23678201ae93645cc0a9d6ca, (float) this.style.__n739f906d556e1f467ee202f8);
+        Utils.__n66fb7215b9c86894b0b5526a(this.linePen, this.style.__ne61631db7c874126156ed601);
+      }
+    }
+
+    public PriceLine()
+    {
+      this.Style = new LineStyle(Color.Gray, 0, 1);
+    }
+
+    /// <summary>
+    /// The vertical range is fixed at the price itself, so the line never widens the chart's scale.
+    /// </summary>
+    public override bool FindMinMax(out double min, out double max, ChartWindow wnd)
+    {
+      max = min = this.Price;
+      return true;
+    }
+
+    public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)
+    {
+      // Negative or NaN prices are treated as "no price" and nothing is drawn.
+      if (!this.Visible || this.price < 0.0 || double.IsNaN(this.price))
+        return;
+      Rectangle bounds = window.ClientRectangle;
+      int x = (int) window.fie.__n84cfae9b5d274466348d3427((Decimal) this.price, (ConversionOptions) null);
+      // Lines that fall outside the client area horizontally are skipped, not clamped.
+      if (bounds.X > x || x > bounds.Right)
+        return;
+      gr.DrawLine(this.linePen, (float) x, (float) bounds.Top, (float) x, (float) bounds.Bottom);
+    }
+  }
+}

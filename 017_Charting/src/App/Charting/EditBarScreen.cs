@@ -1,0 +1,429 @@
+using Charting;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace App.Charting {
+	
+	public partial class EditBarScreen : AdvancedForm {
+		
+		private int barIndex;
+
+		private double[] originalValues;
+
+		private double[] previousValues;
+
+		private double[] nextValues;
+
+		private bool isTickData;
+
+		private bool valuesLoaded;
+
+		private double initialOpen;
+
+		private double initialHigh;
+
+		private double initialLow;
+
+		private double initialClose;
+
+		/// <summary>
+		/// Opens the editor on the bar at index, registering an EditedBar for it in
+		/// series.EditedBars if none exists yet. Because the dialog edits that stored instance in
+		/// place, the chart previews every change and cancel has to write the old values back.
+		/// </summary>
+		internal EditBarScreen(ChartControl chart, int index, double leftTime, double rightTime) : base() {
+			this.InitializeComponent();
+			this.separatorPanel.Border.BottomColor = ThemeProvider.GetInstance().CurrentTheme.Colors.Window_SeparatorBottomColor;
+			this.separatorPanel.Border.SetTopColor(ThemeProvider.GetInstance().CurrentTheme.Colors.Window_SeparatorTopColor);
+			chartControl = chart;
+			series = chart.Data.Series as PriceSeries;
+			this.ApplyTranslations();
+			// Bar type 0 is treated as tick data: only the bid (openNumeric) and ask
+			// (closeNumeric) fields stay visible, and the lower controls and the form move up by
+			// 85 pixels to close the gap.
+			if (this.chartControl.Period.GetBarType() == 0) {
+				this.highLabel.Text = "";
+				this.closeLabel.Text = AppResources.GetText("chart.screen.editBar.Ask");
+				this.openLabel.Text = AppResources.GetText("chart.screen.editBar.Bid");
+				this.lowLabel.Text = "";
+				this.maxNumeric.Visible = false;
+				this.minNumeric.Visible = false;
+				isTickData = true;
+				this.closeLabel.Location = this.highLabel.Location;
+				this.closeNumeric.Location = this.maxNumeric.Location;
+				int offset = 85;
+				this.separatorPanel.Top -= offset;
+				this.sourceLabel.Top -= offset;
+				this.sourceCombo.Top -= offset;
+				this.okButton.Top -= offset;
+				this.cancelButton.Top -= offset;
+				base.Height -= offset;
+			}
+			int nearestIndex = index;
+			bool isEdited = series.EditedBars.ContainsKey(index);
+			if (isEdited) {
+				editedBar = series.EditedBars[index];
+			} else {
+				// A bar at index 0 is built from the leftTime and rightTime arguments instead of a
+				// stored interval, and the scans below start from the bar nearest leftTime.
+				bool hasInterval = index > 0;
+				if (hasInterval) {
+					editedBar = new EditedBar(series.Bars.GetInterval(index));
+				} else {
+					editedBar = new EditedBar {
+						StartTime = (long)leftTime,
+						EndTime = (long)rightTime
+					};
+					nearestIndex = BarSearch.FindNearest(series.Bars.GetIntervals(), (long)leftTime, 0, series.Bars.Count - 1, false);
+				}
+				bool useTickLayout = isTickData;
+				if (useTickLayout) {
+					// Edited values are ordered open, high, low, close, while raw bars are read as
+					// column 1 = open, 2 = close, 3 = high, 4 = low. For tick data, slot 1 and
+					// slot 3 both hold column 2, so the ask reads the same as high and close.
+					editedBar.Values[0] = series.Bars[index, 1];
+					editedBar.Values[1] = (editedBar.Values[3] = series.Bars[index, 2]);
+				} else {
+					editedBar.Values[0] = series.Bars[index, 1];
+					editedBar.Values[1] = series.Bars[index, 3];
+					editedBar.Values[2] = series.Bars[index, 4];
+					editedBar.Values[3] = series.Bars[index, 2];
+				}
+				series.EditedBars[index] = editedBar;
+			}
+			barIndex = index;
+			this.infoLabel.Text = "";
+			this.dateTimeLabel.Text = ((AppResources.GetText("chart.screen.editBar.DateTime") + " ") + MarketContext.GetInstance().GetTimeZoneConverter().Convert(new DateTime(((long)leftTime)), MarketContext.GetInstance().Settings.DCache).ToString());
+			this.Icon = AppResources.GetIcon("resources.Panels.misc.editBar.ico");
+			int precision = 0;
+			decimal increment = ((decimal)0);
+			bool noInstrument = chart.Instrument == null;
+			if (noInstrument) {
+				precision = 4;
+				increment = new decimal(1, 0, 0, false, 4);
+			} else {
+				precision = chart.Instrument.getPrecision();
+				increment = ((decimal)(chart.Instrument.MinDelta));
+			}
+			// These initial values are never read in this class; cancel restores from
+			// originalValues instead.
+			initialOpen = editedBar.Values[0];
+			initialHigh = editedBar.Values[1];
+			initialLow = editedBar.Values[2];
+			initialClose = editedBar.Values[3];
+			// Setting these overrides the designer maximum of 1000000000 with 1000000.
+			this.maxNumeric.Minimum = decimal.Zero;
+			this.maxNumeric.Maximum = new decimal(1000000);
+			this.maxNumeric.Increment = increment;
+			this.maxNumeric.DecimalPlaces = precision;
+			this.openNumeric.Minimum = decimal.Zero;
+			this.openNumeric.Maximum = new decimal(1000000);
+			this.openNumeric.Increment = increment;
+			this.openNumeric.DecimalPlaces = precision;
+			this.closeNumeric.Minimum = decimal.Zero;
+			this.closeNumeric.Maximum = new decimal(1000000);
+			this.closeNumeric.Increment = increment;
+			this.closeNumeric.DecimalPlaces = precision;
+			this.minNumeric.Minimum = decimal.Zero;
+			this.minNumeric.Maximum = new decimal(1000000);
+			this.minNumeric.Increment = increment;
+			this.minNumeric.DecimalPlaces = precision;
+			this.sourceCombo.SelectedIndex = 0;
+			// Called last so that the numeric ranges and DecimalPlaces are already set when the
+			// fields get their values.
+			this.LoadBarValues(nearestIndex);
+		}
+
+		private void ApplyTranslations() {
+			this.Text = AppResources.GetText("chart.screen.editBar(s)");
+			this.highLabel.Text = AppResources.GetText("chart.screen.editBar.maximum");
+			this.closeLabel.Text = AppResources.GetText("chart.screen.editBar.close");
+			this.openLabel.Text = AppResources.GetText("chart.screen.editBar.open");
+			this.lowLabel.Text = AppResources.GetText("chart.screen.editBar.minimum");
+			this.sourceLabel.Text = AppResources.GetText("chart.screen.editBar.sourceForBar");
+			this.okButton.Text = AppResources.GetText("chart.screen.editBar.okButton");
+			this.cancelButton.Text = AppResources.GetText("chart.screen.editBar.cancelButton");
+			this.sourceCombo.Items.Clear();
+			this.sourceCombo.Items.Add(AppResources.GetText("chart.screen.editBar.None"));
+			this.sourceCombo.Items.Add(AppResources.GetText("chart.screen.editBar.PreviuosNonEmptyBar"));
+			this.sourceCombo.Items.Add(AppResources.GetText("chart.screen.editBar.NextNonEmptyBar"));
+		}
+
+		/// <summary>
+		/// Snapshots the current values for cancel, then looks for the nearest non-empty bar before
+		/// and after the edited one to supply the source combo.
+		/// </summary>
+		private void LoadBarValues(int nearestIndex) {
+			bool tickData = isTickData;
+			if (tickData) {
+				originalValues = new double[] {
+					editedBar.Values[0],
+					editedBar.Values[1]
+				};
+			} else {
+				originalValues = new double[] {
+					editedBar.Values[0],
+					editedBar.Values[1],
+					editedBar.Values[2],
+					editedBar.Values[3]
+				};
+			}
+			try {
+				// When the bar was located by time, the backward scan includes nearestIndex
+				// itself. The loop stops above 0, so bar 0 is never used as a source.
+				int i = ((nearestIndex != barIndex) ? nearestIndex : (barIndex - 1));
+				while(i > 0){
+					bool isEdited = series.EditedBars.ContainsKey(i);
+					if (isEdited) {
+						// An open or bid of 0 marks an empty bar; an empty edited bar is skipped
+						// without looking at its raw data.
+						bool isEmpty = series.EditedBars[i].Values[0] == 0.0;
+						if (!isEmpty) {
+							bool tickPrevious = isTickData;
+							if (tickPrevious) {
+								previousValues = new double[] {
+									series.EditedBars[i].Values[0],
+									series.EditedBars[i].Values[1]
+								};
+							} else {
+								previousValues = new double[] {
+									series.EditedBars[i].Values[0],
+									series.EditedBars[i].Values[1],
+									series.EditedBars[i].Values[2],
+									series.EditedBars[i].Values[3]
+								};
+							}
+							break;
+						} else {
+							i--;
+							continue;
+						}
+					}
+					// An index with no edit is judged by its raw bar.
+					bool hasPrice = series.Bars[i, 1] != 0.0;
+					if (hasPrice) {
+						bool tickPreviousRaw = isTickData;
+						if (tickPreviousRaw) {
+							previousValues = new double[] {
+								series.Bars[i, 1],
+								series.Bars[i, 2]
+							};
+						} else {
+							previousValues = new double[] {
+								series.Bars[i, 1],
+								series.Bars[i, 3],
+								series.Bars[i, 4],
+								series.Bars[i, 2]
+							};
+						}
+						break;
+					}
+					i--;
+				}
+			} catch {
+			}
+			try {
+				// The forward scan always starts one past the bar it began from.
+				int k = ((nearestIndex != barIndex) ? (nearestIndex + 1) : (barIndex + 1));
+				while(k < series.Bars.Count){
+					// Unlike the backward scan, an empty edited bar falls through to its raw bar,
+					// which is still accepted if nonzero.
+					bool isEditedNonEmpty = series.EditedBars.ContainsKey(k) && series.EditedBars[k].Values[0] != 0.0;
+					if (isEditedNonEmpty) {
+						bool tickNext = isTickData;
+						if (tickNext) {
+							nextValues = new double[] {
+								series.EditedBars[k].Values[0],
+								series.EditedBars[k].Values[1]
+							};
+						} else {
+							nextValues = new double[] {
+								series.EditedBars[k].Values[0],
+								series.EditedBars[k].Values[1],
+								series.EditedBars[k].Values[2],
+								series.EditedBars[k].Values[3]
+							};
+						}
+						break;
+					}
+					bool hasNextPrice = series.Bars[k, 1] != 0.0;
+					if (hasNextPrice) {
+						bool tickNextRaw = isTickData;
+						if (tickNextRaw) {
+							nextValues = new double[] {
+								series.Bars[k, 1],
+								series.Bars[k, 2]
+							};
+						} else {
+							nextValues = new double[] {
+								series.Bars[k, 1],
+								series.Bars[k, 3],
+								series.Bars[k, 4],
+								series.Bars[k, 2]
+							};
+						}
+						break;
+					}
+					k++;
+				}
+			} catch {
+			}
+			// Clearing the flag keeps the ValueChanged handlers from writing back into editedBar
+			// and redrawing while the fields are filled.
+			valuesLoaded = false;
+			AdvancedNumeric.SetNumericValue(this.openNumeric, (decimal)editedBar.Values[0]);
+			AdvancedNumeric.SetNumericValue(this.maxNumeric, (decimal)editedBar.Values[1]);
+			AdvancedNumeric.SetNumericValue(this.minNumeric, (decimal)editedBar.Values[2]);
+			AdvancedNumeric.SetNumericValue(this.closeNumeric, (decimal)editedBar.Values[3]);
+			valuesLoaded = true;
+		}
+
+		private void maxNumeric_ValueChanged(object sender, EventArgs e) {
+			bool loading = !valuesLoaded;
+			if (!loading) {
+				editedBar.Values[1] = (double)this.maxNumeric.Value;
+				this.UpdateChart();
+			}
+		}
+
+		private void openNumeric_ValueChanged(object sender, EventArgs e) {
+			bool loading = !valuesLoaded;
+			if (!loading) {
+				editedBar.Values[0] = (double)this.openNumeric.Value;
+				this.UpdateChart();
+			}
+		}
+
+		private void closeNumeric_ValueChanged(object sender, EventArgs e) {
+			bool loading = !valuesLoaded;
+			if (!loading) {
+				bool fullBar = !isTickData;
+				if (fullBar) {
+					editedBar.Values[3] = (double)this.closeNumeric.Value;
+				} else {
+					// For tick data the ask is stored in both slot 1 and slot 3, the same way it
+					// was loaded.
+					editedBar.Values[3] = (editedBar.Values[1] = (double)this.closeNumeric.Value);
+				}
+				this.UpdateChart();
+			}
+		}
+
+		private void minNumeric_ValueChanged(object sender, EventArgs e) {
+			bool loading = !valuesLoaded;
+			if (!loading) {
+				editedBar.Values[2] = (double)this.minNumeric.Value;
+				this.UpdateChart();
+			}
+		}
+
+		private void UpdateChart() {
+			this.chartControl.RefreshChart();
+		}
+
+		private void okButton_Click(object sender, EventArgs e) {
+			string text = "";
+			bool checkRanges = !isTickData;
+			if (checkRanges) {
+				// Every comparison rounds to the low field's DecimalPlaces, so differences below
+				// the instrument precision raise no warning. For example, with 4 places, 1.23454
+				// and 1.2345 compare as equal.
+				decimal low = Math.Round(this.minNumeric.Value, this.minNumeric.DecimalPlaces), high = Math.Round(this.maxNumeric.Value, this.minNumeric.DecimalPlaces);
+				bool lowAboveHigh = low > high;
+				if (lowAboveHigh) {
+					text = text + (AppResources.GetText("screen.editbar.maxMoreMin") + "\n");
+				}
+				decimal open = Math.Round(this.openNumeric.Value, this.minNumeric.DecimalPlaces), lowForOpen = Math.Round(this.minNumeric.Value, this.minNumeric.DecimalPlaces);
+				bool openBelowLow = open < lowForOpen;
+				if (openBelowLow) {
+					text = text + (AppResources.GetText("screen.editbar.openLessMin") + "\n");
+				}
+				decimal openForHigh = Math.Round(this.openNumeric.Value, this.minNumeric.DecimalPlaces), highForOpen = Math.Round(this.maxNumeric.Value, this.minNumeric.DecimalPlaces);
+				bool openAboveHigh = openForHigh > highForOpen;
+				if (openAboveHigh) {
+					text = text + (AppResources.GetText("screen.editbar.openMoreMax") + "\n");
+				}
+				decimal close = Math.Round(this.closeNumeric.Value, this.minNumeric.DecimalPlaces), lowForClose = Math.Round(this.minNumeric.Value, this.minNumeric.DecimalPlaces);
+				bool closeBelowLow = close < lowForClose;
+				if (closeBelowLow) {
+					text = text + (AppResources.GetText("screen.editbar.closeLessMin") + "\n");
+				}
+				decimal closeForHigh = Math.Round(this.closeNumeric.Value, this.minNumeric.DecimalPlaces), highForClose = Math.Round(this.maxNumeric.Value, this.minNumeric.DecimalPlaces);
+				bool closeAboveHigh = closeForHigh > highForClose;
+				if (closeAboveHigh) {
+					text = text + (AppResources.GetText("screen.editbar.closeMoreMax") + "\n");
+				}
+			}
+			// Inconsistent prices only warn. The dialog closes with OK unless the user answers No,
+			// and any other result confirms.
+			bool hasWarnings = !string.IsNullOrEmpty(text);
+			if (hasWarnings) {
+				bool dontAskAgain = false;
+				bool confirmed = MessageDialog.Show(AppResources.GetText("screen.editbar.areYouShure"), this.Text, MessageBoxOptions.Question, ref dontAskAgain, null, null, null, text.Trim(), false, "") != DialogResultCode.No;
+				bool cancelled = !confirmed;
+				if (cancelled) {
+					return;
+				}
+			}
+			base.DialogResult = DialogResult.OK;
+		}
+
+		private void cancelButton_Click(object sender, EventArgs e) {
+			bool tickData = isTickData;
+			if (tickData) {
+				// Writes the snapshot back into the shared EditedBar, since the previews already
+				// changed it in place. The entry added to series.EditedBars stays in the
+				// dictionary.
+				editedBar.Values[0] = originalValues[0];
+				editedBar.Values[1] = originalValues[1];
+			} else {
+				editedBar.Values[0] = originalValues[0];
+				editedBar.Values[1] = originalValues[1];
+				editedBar.Values[2] = originalValues[2];
+				editedBar.Values[3] = originalValues[3];
+			}
+			base.DialogResult = DialogResult.Cancel;
+		}
+
+		private void sourceCombo_SelectedIndexChanged(object sender, EventArgs e) {
+			// Index 0 (None) reloads the fields from editedBar's current values rather than from
+			// the snapshot.
+			bool keepCurrent = this.sourceCombo.SelectedIndex == 0;
+			if (keepCurrent) {
+				bool hasOriginal = originalValues != null;
+				if (hasOriginal) {
+					this.openNumeric.Value = (decimal)editedBar.Values[0];
+					this.maxNumeric.Value = (decimal)editedBar.Values[1];
+					this.minNumeric.Value = (decimal)editedBar.Values[2];
+					this.closeNumeric.Value = (decimal)editedBar.Values[3];
+				}
+			}
+			bool usePrevious = this.sourceCombo.SelectedIndex == 1;
+			if (usePrevious) {
+				bool hasPrevious = previousValues != null;
+				if (hasPrevious) {
+					// Assigning Value fires the ValueChanged handlers, so each field is stored
+					// into editedBar and redrawn one by one. Four slots are read, which tick-data
+					// arrays of length 2 don't have.
+					this.openNumeric.Value = (decimal)previousValues[0];
+					this.maxNumeric.Value = (decimal)previousValues[1];
+					this.minNumeric.Value = (decimal)previousValues[2];
+					this.closeNumeric.Value = (decimal)previousValues[3];
+				}
+			}
+			bool useNext = this.sourceCombo.SelectedIndex == 2;
+			if (useNext) {
+				bool hasNext = nextValues != null;
+				if (hasNext) {
+					this.openNumeric.Value = (decimal)nextValues[0];
+					this.maxNumeric.Value = (decimal)nextValues[1];
+					this.minNumeric.Value = (decimal)nextValues[2];
+					this.closeNumeric.Value = (decimal)nextValues[3];
+				}
+			}
+			this.UpdateChart();
+		}
+	}
+}

@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+using System.Drawing;
+using AdvancedCharts;
+using Charting;
+using com.TalnoNor.Trading.AdvancedChartNamespace;
+using com.TalnoNor.Trading.util;
+
+namespace App.CumulativeCharts
+{
+	public partial class DateRangeController : DateRangeRenderer
+	{
+		public DateRangeController(AdvancedChartBase chart, DateRangeSettings settings) : base(chart, settings)
+		{
+			advancedChart = (AdvancedChartAnalyzer) chart;
+		}
+
+		public override void SetRange(double from, double to, IPeriodLimited pc = null)
+		{
+
+			double oldFrom = stickDate.startDate[0].Data;
+			double oldTo = stickDate.startDate[1].Data;
+			// The new range is applied first so the period check sees it; if the check fails, the
+			// old ends are restored.
+			stickDate.startDate[0].Data = from;
+			stickDate.startDate[1].Data = to;
+			if (CheckPeriodLenth(pc))
+			{
+				stickDate.startDate[0].Data = oldFrom;
+				stickDate.startDate[1].Data = oldTo;
+			}
+			// The change event fires even when the range was rejected, reporting the restored
+			// ends.
+			FireOnRangeChanged();
+		}
+
+		protected override void FireOnRangeChanged()
+		{
+			RaiseRangeChanged(stickDate.startDate[0].Data, stickDate.startDate[1].Data);
+		}
+
+		protected override void InitializeDateRange()
+		{
+			stickDate.startDate = new List<DateRangeStick>
+			{
+				new DateRangeStick {Data = 0},
+				new DateRangeStick {Data = 0}
+			};
+		}
+
+		protected override void SetData(int index, double data)
+		{
+			stickDate.startDate[index].Data = data;
+		}
+
+		protected override string GetFormatedData(double data)
+		{
+			return data.ToString(advancedChart.GetAxisText());
+		}
+
+		protected override Font ScaleFont()
+		{
+			return advancedChart.GetAxisFont();
+		}
+
+		protected override bool CheckPeriodLenth(IPeriodLimited pc)
+		{
+			if (type == ProbabilityCalculationType.period)
+			{
+				// The stick on the right side is taken as the limit; the range is rejected when
+				// the limit lies after dateTime or the other end lies before it.
+				DateRangeStick limitDate = stickDate.startDate[0].Side == StickSide.rigth
+					? stickDate.startDate[0]
+					: stickDate.startDate[1];
+				DateRangeStick currentDate = stickDate.startDate[0].Side == StickSide.rigth
+					? stickDate.startDate[1]
+					: stickDate.startDate[0];
+				if (limitDate.Data > dateTime || currentDate.Data < dateTime)
+					return true;
+				return false;
+			}
+			return false;
+		}
+
+		protected override void CheckZeroBar(ChartWindow window)
+		{
+		}
+
+		protected override bool DrawName(DateRangeStick stick)
+		{
+			// A stick's label is drawn only when it has data.
+			return !stick.NoData;
+		}
+	}
+}

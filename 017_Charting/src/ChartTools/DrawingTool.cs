@@ -1,0 +1,1415 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.IO;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Xml;
+using Runtime.Script.Charts.Drawings;
+using LorbeVik.Cache.Instruments;
+using ChartStyles;
+using ChartTools2;
+using Dialogs;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.cache.Tools;
+using com.TalnoNor.Trading.util;
+
+namespace ChartTools
+{
+    //Base class for all drawing objects.
+    public class DrawingTool :
+        ChildTool,
+        IDrawableObject,
+        IDrawableMouse,
+        ICloneable,
+        ISchemeTemplate
+    {
+        protected static Pen shadowPen = new Pen(Color.FromArgb(70, 119, 161, 246), 2f);
+
+        protected int windowNumber;
+        private string objectFullName;
+        protected Cursor hoverCursor;
+        protected Cursor crossCursor;
+        protected Cursor billetHoverCursor;
+        protected Cursor cloneCursor;
+        protected Cursor lockCursor;
+        private Cursor grabCursor;
+        protected bool backColorEnable;
+        protected TimeframeList visibilityList;
+        protected RayDirection rayDirection;
+        protected double minDelta;
+        protected int minDeltaPrecision;
+        protected double[][] points;
+        protected Font textFont;
+        protected int fillAlpha;
+        protected DataCacheToolToolType toolType;
+        protected AnchorMode anchorMode;
+        protected bool isEnabled;
+        protected bool allowSynchronize;
+        protected CreationMode creationMode;
+        protected DrawingState state;
+
+        //The name, which is saved in the file settings.
+        public virtual string ObjectDescription
+        {
+            get { return objectFullName; }
+            set { objectFullName = value; }
+        }
+
+        public virtual Cursor GrabCursor
+        {
+            get { return grabCursor; }
+        }
+
+        private int stickTo = 0;
+
+        public int StickTo
+        {
+            get { return stickTo; }
+            set
+            {
+                // Setting the same value again is ignored.
+                if (stickTo == value)
+                {
+                    return;
+                }
+
+                stickTo = value;
+            }
+        }
+
+        public long? ChartId { get; set; }
+
+        /// <summary>
+        /// Points reserved by a subclass through AdditionalPointsCount sit at the end of the array
+        /// and are not counted, shown in the panel or saved as X/Y.
+        /// </summary>
+        public int BasePointsCount { get { return points.Length - AdditionalPointsCount; } }
+
+        #region Functions already prescribed in the interface
+
+        private InstrumentDescription symbol = null;
+
+        //Ticker
+        public InstrumentDescription Instrument
+        {
+            get { return this.symbol; }
+            set { this.symbol = value; }
+        }
+
+        //Loads the instrument bound to the drawing and takes its minimal price step and precision.
+        public async Task LoadInstrumentPrecisionAsync()
+        {
+            // When the instrument is not found, minDelta and minDeltaPrecision keep their previous
+            // values. These are the step and precision used later for the Y price fields in
+            // Properties.
+            var keyValuePair = await ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCatalog()).GetForLookupByDescriptionAsync(this.symbol);
+            if (keyValuePair != null)
+            {
+                this.minDelta = keyValuePair.MinDelta;
+                this.minDeltaPrecision = keyValuePair.getPrecision();
+            }
+        }
+
+        /// <summary>
+        /// Deep copy: each (x, y) pair is a new array, so editing the copy never moves this tool.
+        /// </summary>
+        public double[][] ClonePoints()
+        {
+            double[][] points1 = new double[points.Length][];
+            for (int i = 0; i < this.points.Length; i++)
+            {
+                points1[i] = (double[])this.points[i].Clone();
+            }
+            return points1;
+        }
+
+        public virtual int MaxPointsCount
+        {
+            get { return points.Length; }
+        }
+
+        public virtual int MinPointsCount
+        {
+            get { return 1; }
+        }
+
+        public virtual int AdditionalPointsCount { get { return 0; } }
+
+        /// <summary>
+        /// Keeps the existing points and appends count zeroed pairs. Only the first two values of
+        /// each point are copied. Zero or a negative count does nothing.
+        /// </summary>
+        public void AddPoints(int count)
+        {
+            if (count <= 0)
+            {
+                return;
+            }
+
+            double[][] array = new double[points.Length + count][];
+            for (int i = 0; i < points.Length; i++)
+            {
+                array[i] = new double[] { points[i][0], points[i][1] };
+            }
+
+            for (int i = points.Length; i < points.Length + count; i++)
+            {
+                array[i] = new double[2];
+            }
+            this.points = array;
+        }
+
+        /// <summary>
+        /// Drops the last count points and keeps the first ones. A count larger than the array
+        /// gives a negative length, which makes the array creation throw OverflowException.
+        /// </summary>
+        public void RemovePoints(int count)
+        {
+            if (count <= 0)
+            {
+                return;
+            }
+
+            double[][] array = new double[this.points.Length - count][];
+            for (int i = 0; i < array.Length; i++)
+            {
+                array[i] = new double[] { points[i][0], points[i][1] };
+            }
+
+            this.points = array;
+        }
+
+        #endregion
+
+        #region Colors and default properties
+
+        private Pen dotsPen;
+        private Pen selectPen;
+        private Brush selectBrush;
+        private Color foreColor;
+        private Color backColor;
+        private Brush foreBrushHigh;
+        private Brush foreBrushLight;
+        private Brush backBrush;
+        private Brush backBrushHigh;
+        private Color colorHighligth;
+        private int fatLine;
+        private int styleId;
+        private int rayStyle;
+        private int hitRadius;
+        private Pen dottedPen;
+        private Pen linePen;
+        private Pen rayPen;
+        private Pen highlightPen;
+        private Pen selectFatPen;
+
+        /// <summary>
+        /// IdNumber is taken from the tool manager before InitBlock runs, so every instance starts
+        /// with a free index even if callBack replaces it later.
+        /// </summary>
+        protected DrawingTool()
+        {
+            visibilityList = new TimeframeList();
+            isEnabled = true;
+            IdNumber = ToolManager.Instance.GetFreeToolIndex();
+            backColorEnable = true;
+            creationMode = default(CreationMode);
+            state = DrawingState.UnlockedLocation;
+            allowSynchronize = true;
+            InitBlock();
+        }
+
+        /// <summary>
+        /// Order matters here. The pens must exist before ThemeChanged, because the Color setter
+        /// and selectFatPen.Color write into them. LineWidth comes after Color so that widths and
+        /// the hit radius are set on pens that are already coloured.
+        /// </summary>
+        public virtual void InitBlock()
+        {
+            hitRadius = 0;
+            dottedPen = new Pen(Color.Empty);
+            linePen = new Pen(Color.Empty);
+            rayPen = new Pen(Color.Empty);
+            highlightPen = new Pen(Color.Empty);
+            selectFatPen = new Pen(Color.Empty);
+
+            selectPen = new Pen(new SolidBrush(Color.FromArgb(178, 119, 161, 246)), 2f);
+            selectBrush = new SolidBrush(Color.White);
+            // Round caps on the handle pen, whose width is LineWidth + 4, so handles and the hit
+            // area have rounded ends.
+            selectFatPen.SetLineCap(LineCap.Round, LineCap.Round, DashCap.Round);
+
+            ThemeChanged();
+            // Style and StyleRay are write-only and only restyle existing pens, so they also
+            // depend on the pens created above.
+            Style = 0;
+            StyleRay = 4;
+
+            LineWidth = 1;
+            rayDirection = RayDirection.None;
+            anchorMode = AnchorMode.None;
+
+            Localize();
+            isBackgroundFilled = false;
+
+            IsSyncActive = false;
+
+            visibilityList = new TimeframeList();
+            state = DrawingState.UnlockedLocation;
+        }
+
+        /// <summary>
+        /// Reloads every theme-dependent value. The Color setter here restyles the line, ray,
+        /// highlight and dotted pens in one step.
+        /// </summary>
+        public virtual void ThemeChanged()
+        {
+            ThemeColors colors = AppHost.AppContext2.Instance().AppTheme.Colors;
+            Color = colors.Chart_ToolsDefaultColor;
+            selectFatPen.Color = colors.Chart_ToolsSelectionColor;
+            ForeColor = colors.Chart_BilletForeColor;
+            BackColor = colors.Chart_BilletBackColor;
+            textFont = new Font(AppHost.AppContext2.Instance().GetSettings().GetChartFont(), FontStyle.Regular);
+            // 128 is about half opacity out of 255.
+            fillAlpha = 128;
+            grabCursor = Assets.ImageCache.LoadCursor(AppHost.AppContext2.Instance().AppTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
+            crossCursor = AppHost.AppContext2.Instance().AppTheme.GetCursor(AppHost.AppContext2.Instance().AppTheme.Chart_CrossCursor);
+            cloneCursor = Assets.ImageCache.LoadCursor(AppHost.AppContext2.Instance().AppTheme.Chart_CloneModeCursor, 0, 0);
+            dotsPen = PenCache.GetPen(colors.Chart_DotsColor, 2f);
+            hoverCursor = Assets.ImageCache.LoadCursor(AppHost.AppContext2.Instance().AppTheme.Chart_HoverCursor, 0, 0);
+            billetHoverCursor = AppHost.AppContext2.Instance().AppTheme.GetCursor(AppHost.AppContext2.Instance().AppTheme.Chart_BilletHoverCursor);
+            lockCursor = Assets.ImageCache.LoadCursor(AppHost.AppContext2.Instance().AppTheme.Chart_LockCursor, 0, 0);
+        }
+
+        public virtual void Localize()
+        {
+        }
+
+        private void SetPen()
+        {
+            try
+            {
+                linePen.Color = colorHighligth;
+                linePen.Width = fatLine;
+                Utils.ApplyDashStyle(linePen, styleId);
+            }
+            catch
+            {
+            }
+        }
+
+        private void RecalcHitPath()
+        {
+            // The radius is the square of the handle pen width. Example: LineWidth 1 gives a pen
+            // width of 5 and a radius of 25.
+            hitRadius = (int)Math.Pow(HandlePen.Width, 2);
+        }
+
+        private void SetSelectStyle()
+        {
+            try
+            {
+                dottedPen.Color = colorHighligth;
+                dottedPen.Width = fatLine;
+                // The dotted pen always uses dash style 6, whatever style the user picked.
+                Utils.ApplyDashStyle(dottedPen, 6);
+            }
+            catch
+            {
+            }
+        }
+
+        private void SetPenStyle()
+        {
+            try
+            {
+                rayPen.Color = colorHighligth;
+                rayPen.Width = fatLine;
+                Utils.ApplyDashStyle(rayPen, rayStyle);
+            }
+            catch
+            {
+            }
+        }
+
+        private void SetSelectPen()
+        {
+            try
+            {
+                highlightPen.Color = ColorHighlight;
+                highlightPen.Width = fatLine;
+                Utils.ApplyDashStyle(highlightPen, styleId);
+            }
+            catch
+            {
+            }
+        }
+
+        public Pen LinePen
+        {
+            get { return dotsPen; }
+        }
+
+        public Pen HoverPen
+        {
+            get { return selectPen; }
+        }
+
+        public Brush WhiteBrush
+        {
+            get { return selectBrush; }
+        }
+
+        public Color ForeColor
+        {
+            get { return foreColor; }
+            // Setting the same colour again returns early, so the brushes are not disposed and
+            // rebuilt.
+            set
+            {
+                if (foreColor == value)
+                {
+                    return;
+                }
+
+                foreColor = value;
+                if (foreBrushHigh != null)
+                {
+                    foreBrushHigh.Dispose();
+                }
+                foreBrushHigh = new SolidBrush(foreColor);
+                if (foreBrushLight != null)
+                {
+                    foreBrushLight.Dispose();
+                }
+                // The light brush follows the colour just set: LightenColor of the new fore
+                // colour.
+                foreBrushLight = new SolidBrush(ForeColorLight);
+            }
+        }
+
+        public Color ForeColorLight
+        {
+            get
+            {
+                return LightenColor(foreColor);
+            }
+        }
+
+        public Brush FillBrush
+        {
+            get { return backBrush; }
+        }
+
+        public Brush HighlightBrush
+        {
+            get { return backBrushHigh; }
+        }
+
+        public Color BackColor
+        {
+            get { return backColor; }
+            set
+            {
+                backColor = value;
+
+                // An empty colour gives fully transparent fill brushes. Any other colour gives a
+                // fill at alpha 127 (about half) and a highlight at the colour's own alpha.
+                if (this.BackColor.IsEmpty)
+                {
+                    this.backBrush = new SolidBrush(Color.Transparent);
+                    this.backBrushHigh = new SolidBrush(Color.Transparent);
+                }
+                else
+                {
+                    this.backBrush = new SolidBrush(Color.FromArgb(127, this.backColor));
+                    this.backBrushHigh = new SolidBrush(this.backColor);
+                }
+            }
+        }
+
+        public Brush BackBrush
+        {
+            get { return foreBrushHigh; }
+        }
+
+        public Brush BackBrushLight
+        {
+            get { return foreBrushLight; }
+        }
+
+        //Drawing color.
+        public virtual Color Color
+        {
+            get { return colorHighligth; }
+            set
+            {
+                colorHighligth = value;
+
+                SetPen();
+                SetSelectPen();
+                SetPenStyle();
+                SetSelectStyle();
+            }
+        }
+
+        // Color for selecting drawing.
+        public virtual Color ColorHighlight
+        {
+            get { return LightenColor(colorHighligth); }
+        }
+
+        //Drawing thickness.
+        public int LineWidth
+        {
+            get { return fatLine; }
+            set
+            {
+
+                try
+                {
+
+                    fatLine = value;
+                    SetPen();
+                    SetPenStyle();
+                    SetSelectPen();
+                    SetSelectStyle();
+                    // The handle pen is 4 pixels wider than the line, and the hit radius is
+                    // derived from it, so it must be updated before RecalcHitPath.
+                    selectFatPen.Width = fatLine + 4;
+                    RecalcHitPath();
+                }
+                catch
+                {
+
+                }
+
+            }
+        }
+
+        //Drawing appearance.
+        public virtual int Style
+        {
+            set
+            {
+                styleId = value;
+                SetPen();
+                SetSelectPen();
+            }
+        }
+
+        //Ray appearance.
+        public virtual int StyleRay
+        {
+            set
+            {
+                rayStyle = value;
+                SetPenStyle();
+            }
+        }
+
+        public int HandleRadius
+        {
+            get { return hitRadius; }
+        }
+
+        public Pen ToolPen
+        {
+            get { return dottedPen; }
+        }
+        #endregion
+
+        #region The auxiliary value
+
+        public Pen BorderPen { get { return linePen; } }
+        public Pen SelectionPen { get { return rayPen; } }
+        public Pen HoverPen2 { get { return highlightPen; } }
+        public Pen HandlePen { get { return selectFatPen; } }
+        #endregion
+
+        #region Highlighted properties
+
+        private string listID;
+
+        //String ID of the state. To save in the scheme file.
+        public string DisplayName
+        {
+            get { return listID; }
+        }
+
+        private int idNumber;
+
+        //Unique ID.
+        public int IdNumber
+        {
+            get { return idNumber; }
+            set
+            {
+                idNumber = value;
+                // DisplayName is the key saved in the scheme file and always follows IdNumber, for
+                // example 7 gives "Drawing_7".
+                listID = "Drawing_" + idNumber.ToString();
+            }
+        }
+
+        protected bool isBackgroundFilled;
+        private bool isSyncActive;
+
+        public bool IsSyncActive
+        {
+            get
+            {
+                return this.isSyncActive;
+            }
+            set
+            {
+                this.isSyncActive = value;
+                // A synced drawing belongs to no single chart, so its chart binding is dropped.
+                // Setting false leaves ChartId as it is.
+                if (this.isSyncActive)
+                {
+                    this.ChartId = null;
+                }
+            }
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Replaces all points with level zeroed (x, y) pairs. A level of 0 gives an empty array.
+        /// </summary>
+        protected void AllocatePoints(int level)
+        {
+            points = new double[level][];
+            for (int i = 0; i < points.Length; i++)
+            {
+                points[i] = new double[2];
+            }
+        }
+
+        #region toolBar - properties
+        public virtual ArrayList Properties
+        {
+            get
+            {
+                ArrayList properties = new ArrayList();
+
+                // hidden ID
+                ToolProperty property = new ToolProperty("IdNumber", idNumber, 0, "property.hidden");
+                properties.Add(property);
+
+                ToolProperty tmpProp = new ToolProperty("chartID", this.ChartId, (int)ToolProperty.ControlTypes.TextBox, "property.hidden");
+                properties.Add(tmpProp);
+
+                property = new ToolProperty("ToolType", (int)toolType, 0, "property.hidden");
+                properties.Add(property);
+
+                //Menu - Stick To
+                property = new ToolProperty("property.Stick to", stickTo, (int)ToolProperty.ControlTypes.ComboBox, "property.hidden");
+                property.SetDescription(Localizer.GetState("property.chart.stickTo"));
+                properties.Add(property);
+
+                property = new ToolProperty("CreationMode", (int)creationMode, 0, "property.hidden");
+                properties.Add(property);
+                property = new ToolProperty("State", (int)state, 0, "property.hidden");
+                properties.Add(property);
+                // Synchronize State of a Drawing
+                property = new ToolProperty("AllowSynchronize", allowSynchronize, (int)ToolProperty.ControlTypes.CheckBox, "property.hidden");
+                properties.Add(property);
+
+                //Background color filled
+                property = new ToolProperty("IsBackground", isBackgroundFilled, (int)ToolProperty.ControlTypes.CheckBox,
+                    backColorEnable == true ? "property.appearance" : "property.hidden");
+                property.SubIndex = 1;
+                property.SetDescription(Localizer.GetState("property.chart.isBackground"));
+                properties.Add(property);
+
+                //Lock of the location.
+                property = new ToolProperty("IsLockLocation", state == DrawingState.LockedLocation, (int)ToolProperty.ControlTypes.CheckBox,
+                    "property.appearance");
+                property.SubIndex = 2;
+                property.ToolTip = Localizer.GetState("chart.tools.new_toolbar.buttons.remove.tooltip");
+                property.SetDescription(Localizer.GetState("property.chart.isLockLocation"));
+                properties.Add(property);
+
+                //Line color, style and thickness.
+                property = new ToolProperty("Line", new LineStyle(colorHighligth, styleId, fatLine), (int)(ToolProperty.TypeProperty.Color | ToolProperty.TypeProperty.Style |
+                    ToolProperty.TypeProperty.Thickness), "property.appearance");
+                property.SubIndex = 30;
+                // The current width is appended so that it always appears among the choices, even
+                // when it is not one of the preset sizes.
+                property.Items = new object[] { 1, 2, 4, 6, 8, 10, fatLine };
+                property.SetDescription(Localizer.GetState("property.chart.line"));
+                properties.Add(property);
+
+                property = new ToolProperty("property.IsSyncActive", IsSyncActive, (int)ToolProperty.ControlTypes.CheckBox,
+                        this.allowSynchronize && ToolManager.Instance.DrawingList.Contains(this) ? "property.appearance" : "property.hidden");
+                property.SubIndex = 0;
+                properties.Add(property);
+
+                property = new ToolProperty("ChartObjectTFList", visibilityList, (int)ToolProperty.TypeProperty.Visibility_TF, "property.Visibility");
+                properties.Add(property);
+
+                if (this.symbol != null)
+                {
+                    // Added only when an instrument is bound, so callBack keeps the current symbol
+                    // when the entry is absent.
+                    properties.Add(new ToolProperty("AssignedSymbol", this.symbol.Serialize(), (int)ToolProperty.ControlTypes.TextBox, "property.hidden"));
+                }
+
+                if (points != null)
+                {
+                    properties.Add(new ToolProperty("Points.Length", points.Length, 0, "property.hidden"));
+                    // Base points only. X values are stored as bar positions and Y values as
+                    // prices, rounded to the instrument's step and precision.
+                    for (int i = 0; i < points.Length - AdditionalPointsCount; i++)
+                    {
+                        var prop1 = new ToolProperty("X" + i.ToString(), points[i][0], (int)ToolProperty.TypeProperty.ValueAfterPoint, "property.Points");
+                        prop1.IsSynchro = true;
+                        var prop2 = new ToolProperty("Y" + i.ToString(), points[i][1], (int)ToolProperty.TypeProperty.ValuePrices, "property.Points");
+                        prop2.SetMinDelta(this.minDelta);
+                        prop2.SetPrecision(this.minDeltaPrecision);
+                        prop2.IsSynchro = true;
+                        properties.Add(prop1);
+                        properties.Add(prop2);
+                    }
+                }
+
+                property = new ToolProperty("WinNum", windowNumber, 0, "property.hidden");
+                properties.Add(property);
+
+                // Subclasses add their own entries after the common ones, so names must not
+                // collide with those above.
+                OnPropertiesBuilt(properties);
+                return properties;
+            }
+        }
+
+        /// <summary>
+        /// load settings
+        /// </summary>
+        /// <param name="properties">
+        /// ArrayList
+        /// </param>
+        public virtual void callBack(ArrayList properties)
+        {
+
+            // Each lookup is null-checked, so a partial list (for example a template that holds
+            // only appearance entries) changes only the fields it contains and leaves the rest as
+            // they are.
+            ToolProperty property = (ToolProperty)ToolProperty.Find(properties, "IdNumber");
+            if (property != null)
+            {
+                IdNumber = (int)property.GetValue();
+            }
+
+            property = (ToolProperty)ToolProperty.Find(properties, "chartID");
+            if (property != null)
+            {
+                if (property.GetValue() != null)
+                {
+                    long chartId;
+                    // A value that cannot be parsed as a long clears the binding instead of
+                    // keeping the old chart.
+                    if (long.TryParse(property.GetValue().ToString(), out chartId))
+                    {
+                        this.ChartId = chartId;
+                    }
+                    else
+                    {
+                        this.ChartId = null;
+                    }
+                }
+                else
+                {
+                    this.ChartId = null;
+                }
+
+            }
+
+            property = (ToolProperty)ToolProperty.Find(properties, "AllowSynchronize");
+            if (property != null)
+            {
+                this.allowSynchronize = (bool)property.GetValue();
+            }
+
+            property = (ToolProperty)ToolProperty.Find(properties, "ChartObjectTFList");
+            if (property != null && property.GetValue() is TimeframeList)
+            {
+                visibilityList = (TimeframeList)property.GetValue();
+            }
+
+            //The type of drawing
+            property = (ToolProperty)ToolProperty.Find(properties, "ToolType");
+            if (property != null)
+            {
+                // The saved integer is cast straight to the enum, with no check that the value is
+                // defined.
+                toolType = (DataCacheToolToolType)property.GetValue();
+            }
+
+            //Background color filled
+            property = (ToolProperty)ToolProperty.Find(properties, "IsBackground");
+            if (property != null)
+            {
+                isBackgroundFilled = (bool)property.GetValue();
+            }
+
+            //Drawings Color, appearance,
+            property = (ToolProperty)ToolProperty.Find(properties, "Line");
+            if (property != null)
+            {
+                if (property.GetValue() is LineStyle)
+                {
+                    LineStyle e = property.GetValue() as LineStyle;
+                    this.Color = e.LColor;
+
+                    // Line style 1 coming from the panel is stored as 3. Every other style id is
+                    // passed through unchanged.
+                    int style = e.LStyle;
+                    if (style == 1)
+                    {
+                        style = 3;
+                    }
+                    this.Style = style;
+
+                    this.LineWidth = e.LWidth;
+                }
+            }
+
+            //Menu for synchronizing window.
+            property = (ToolProperty)ToolProperty.Find(properties, "property.IsSyncActive");
+            if (property != null && property.GetValue() is bool)
+            {
+                this.IsSyncActive = (bool)property.GetValue();
+            }
+
+            //Menu - Tighten up to.
+            property = (ToolProperty)ToolProperty.Find(properties, "property.Stick to");
+            if (property != null)
+            {
+                StickTo = (int)property.GetValue();
+            }
+
+            property = (ToolProperty)ToolProperty.Find(properties, "CreationMode");
+            if (property != null)
+            {
+                this.creationMode = (CreationMode)((int)property.GetValue());
+            }
+
+            property = (ToolProperty)ToolProperty.Find(properties, "State");
+            if (property != null)
+            {
+                this.state = (DrawingState)((int)property.GetValue());
+            }
+
+            property = (ToolProperty)ToolProperty.Find(properties, "AssignedSymbol");
+            if (property != null)
+            {
+                this.symbol = InstrumentComparer.Deserialize((string)property.GetValue());
+            }
+
+            // Allocates a new array of the saved length, so every old point is discarded. Only
+            // base points are read back from X<i>/Y<i>. Additional points, and any coordinate
+            // whose property is missing or not a double, stay at 0.
+            property = (ToolProperty)ToolProperty.Find(properties, "Points.Length");
+            if (property != null && property.GetValue() != null)
+            {
+                this.AllocatePoints((int)property.GetValue());
+                for (int i = 0; i < this.points.Length - AdditionalPointsCount; i++)
+                {
+                    property = (ToolProperty)ToolProperty.Find(properties, "X" + i.ToString());
+                    if (property != null && property.GetValue() is double)
+                    {
+                        points[i][0] = (double)property.GetValue();
+                    }
+
+                    property = (ToolProperty)ToolProperty.Find(properties, "Y" + i.ToString());
+                    if (property != null && property.GetValue() is double)
+                    {
+                        points[i][1] = (double)property.GetValue();
+                    }
+                }
+            }
+
+            // Runs after "State", so when both are present the lock checkbox decides between
+            // LockedLocation and UnlockedLocation, and any other saved state is replaced.
+            property = (ToolProperty)ToolProperty.Find(properties, "IsLockLocation");
+            if (property != null)
+            {
+                this.state = ((bool)property.GetValue() == true ? DrawingState.LockedLocation : DrawingState.UnlockedLocation);
+            }
+
+            property = (ToolProperty)ToolProperty.Find(properties, "WinNum");
+            if (property != null)
+            {
+                windowNumber = (int)property.GetValue();
+            }
+
+            OnPropertiesApplied(properties);
+        }
+        /// <summary>
+        /// added specific property for drawings
+        /// </summary>
+        /// <param name="props">
+        /// ArrayList
+        /// </param>
+        protected void OnPropertiesBuilt(ArrayList props)
+        {
+
+        }
+        /// <summary>
+        /// load seting for specific props
+        /// </summary>
+        /// <param name="props">
+        /// </param>
+        protected void OnPropertiesApplied(ArrayList props)
+        {
+
+        }
+        #endregion
+
+        #region clone
+
+        public object Clone()
+        {
+            // CreateTool draws a fresh index from ToolManager, and callBack below overwrites
+            // IdNumber with this tool's value. The fresh index is saved here and put back
+            // afterwards so the copy never shares an ID with its source.
+            DrawingTool obj = CreateTool(toolType);
+            int id = obj.IdNumber;
+            // Copies the state through the same property list the settings panel uses. A field
+            // that is not in Properties is not carried over to the copy.
+            obj.callBack(Properties);
+            // ChartId is set again after callBack because callBack applies "property.IsSyncActive"
+            // after "chartID". When sync is active, that step clears ChartId, so without this line
+            // a synced copy would lose its chart.
+            obj.ChartId = this.ChartId;
+            // Puts back the index taken from the tool manager. IdNumber also rebuilds DisplayName,
+            // so the copy gets its own "Drawing_<n>" key.
+            obj.IdNumber = id;
+            return obj;
+        }
+
+        /// <summary>
+        /// Create copy this object for another chart.
+        /// </summary>
+        /// <param name="chartId">
+        /// The chart Id.
+        /// </param>
+        /// <returns>
+        /// DrawingTool clone
+        /// </returns>
+        public DrawingTool CloneForChart(long chartId)
+        {
+            // Clone can return null only when CreateTool knows no class for toolType, which is why
+            // the result is checked before use.
+            DrawingTool drawingBase = this.Clone() as DrawingTool;
+            if (drawingBase != null)
+            {
+                drawingBase.ChartId = chartId;
+            }
+
+            return drawingBase;
+        }
+
+        #endregion
+
+        #region left&right ray switch
+
+        /// <summary>
+        /// A missing ray property counts as off, so an empty list gives RayDirection.None.
+        /// </summary>
+        public static RayDirection ParseRayMode(ArrayList properties)
+        {
+            RayDirection ce = RayDirection.None;
+            bool ls = false;
+            bool rs = false;
+
+            ToolProperty prop = (ToolProperty)ToolProperty.Find(properties, "property.Left ray");
+            if (prop != null)
+            {
+                ls = (bool)prop.GetValue();
+            }
+
+            prop = (ToolProperty)ToolProperty.Find(properties, "property.Right ray");
+            if (prop != null)
+            {
+                rs = (bool)prop.GetValue();
+            }
+
+            if (ls && rs)
+            {
+                ce = RayDirection.LeftRightRay;
+            }
+            else if (ls == true)
+            {
+                ce = RayDirection.LeftRay;
+            }
+            else if (rs == true)
+            {
+                ce = RayDirection.RightRay;
+            }
+            else
+            {
+                ce = RayDirection.None;
+            }
+
+            return ce;
+        }
+
+        /// <summary>
+        /// Works out the ray mode after one side is switched on (active true) or off (active
+        /// false). Example: LeftRay with the right side on gives LeftRightRay, and LeftRightRay
+        /// with the left side off gives RightRay. Requests that change nothing return the current
+        /// mode.
+        /// </summary>
+        public RayDirection GetRayModeAfterToggle(bool isLeft, bool active)
+        {
+            switch (rayDirection)
+            {
+
+                case RayDirection.None:
+                    if (isLeft)
+                    {
+                        return active != true ? rayDirection : RayDirection.LeftRay;
+                    }
+
+                    return active != true ? rayDirection : RayDirection.RightRay;
+
+                case RayDirection.LeftRay:
+                    if (isLeft)
+                    {
+                        return active != true ? RayDirection.None : rayDirection;
+                    }
+
+                    return active != true ? rayDirection : RayDirection.LeftRightRay;
+
+                case RayDirection.RightRay:
+                    if (isLeft)
+                    {
+                        return active != true ? rayDirection : RayDirection.LeftRightRay;
+                    }
+
+                    return active != true ? RayDirection.None : rayDirection;
+
+                case RayDirection.LeftRightRay:
+                    if (isLeft)
+                    {
+                        return active != true ? RayDirection.RightRay : rayDirection;
+                    }
+
+                    return active != true ? RayDirection.LeftRay : rayDirection;
+            }
+
+            // Reached only for a value outside the four known modes, which is then kept unchanged.
+            return rayDirection;
+        }
+        #endregion
+
+        #region Graphic support
+
+        /// <summary>
+        /// Moves each RGB channel halfway toward 255 and keeps alpha, truncating the result.
+        /// Example: (0, 100, 200) becomes (127, 177, 227), and white stays white.
+        /// </summary>
+        public static Color LightenColor(Color srcColor)
+        {
+            float delta = 0.5f;
+            float r = ((255 - srcColor.R) * delta) + srcColor.R;
+            float g = ((255 - srcColor.G) * delta) + srcColor.G;
+            float b = ((255 - srcColor.B) * delta) + srcColor.B;
+            return Color.FromArgb(srcColor.A, (int)r, (int)g, (int)b);
+        }
+        #endregion
+
+        #region Factory
+
+        /// <summary>
+        /// Maps a saved tool type to its class. A type with no case leaves the result null. Note
+        /// that FibonacciExpansion builds FibonacciRetracementTool and FibonacciRetracement builds
+        /// FibonacciRetracementTool2.
+        /// </summary>
+        public static DrawingTool CreateTool(DataCacheToolToolType toolType, bool isUseFactoryProperties = false)
+        {
+            DrawingTool drawingBase = null;
+
+            switch (toolType)
+            {
+                case DataCacheToolToolType.Text:
+                    drawingBase = new TextTool();
+                    break;
+
+                case DataCacheToolToolType.Arrow:
+                    drawingBase = new ArrowTool();
+                    break;
+
+                case DataCacheToolToolType.Symbol:
+                    drawingBase = new SymbolTool();
+                    break;
+
+                case DataCacheToolToolType.InfoLine:
+                    drawingBase = new InfoLineTool();
+                    break;
+
+                case DataCacheToolToolType.GannGrid:
+                    drawingBase = new GannGridTool();
+                    break;
+
+                case DataCacheToolToolType.GannFan:
+                    drawingBase = new GannFanTool();
+                    break;
+
+                case DataCacheToolToolType.GannLine:
+                    drawingBase = new GannLineTool();
+                    break;
+
+                case DataCacheToolToolType.FibonacciTimeZone:
+                    drawingBase = new FibonacciTimeZoneTool();
+                    break;
+
+                case DataCacheToolToolType.FibonacciTimeGoal:
+                    drawingBase = new FibonacciTimeGoalTool();
+                    break;
+
+                case DataCacheToolToolType.FibonacciPhiChannel:
+                    drawingBase = new FibonacciPhiChannelTool();
+                    break;
+
+                case DataCacheToolToolType.FibonacciFans:
+                    drawingBase = new FibonacciFanTool();
+                    break;
+
+                case DataCacheToolToolType.FibonacciEllipse:
+                    drawingBase = new FibonacciEllipseTool();
+                    break;
+
+                case DataCacheToolToolType.FibonacciSpiral:
+                    drawingBase = new FibonacciSpiralTool();
+                    break;
+
+                case DataCacheToolToolType.FibonacciArc:
+                    drawingBase = new FibonacciArcTool();
+                    break;
+
+                case DataCacheToolToolType.FibonacciExpansion:
+                    drawingBase = new FibonacciRetracementTool();
+                    break;
+
+                case DataCacheToolToolType.FibonacciRetracement:
+                    drawingBase = new FibonacciRetracementTool2();
+                    break;
+
+                case DataCacheToolToolType.PriceChannel:
+                    drawingBase = new PriceChannelTool();
+                    break;
+
+                case DataCacheToolToolType.AndrewsPitchFork:
+                    drawingBase = new AndrewsPitchforkTool();
+                    break;
+
+                case DataCacheToolToolType.Ellipse:
+                    drawingBase = new EllipseTool();
+                    break;
+
+                case DataCacheToolToolType.Circle:
+                    drawingBase = new CircleTool();
+                    break;
+
+                case DataCacheToolToolType.VerticalLine:
+                    drawingBase = new VerticalLineTool();
+                    break;
+
+                case DataCacheToolToolType.HorizontalLine:
+                    drawingBase = new HorizontalLineTool();
+                    break;
+
+                case DataCacheToolToolType.Line:
+                    drawingBase = new LineTool();
+                    break;
+
+                case DataCacheToolToolType.LineArrow:
+                    drawingBase = new ArrowLineTool();
+                    break;
+
+                case DataCacheToolToolType.Rectangle:
+                    drawingBase = new RectangleTool();
+                    break;
+
+                case DataCacheToolToolType.Triangle:
+                    drawingBase = new TriangleTool();
+                    break;
+
+                case DataCacheToolToolType.Polygon:
+                    drawingBase = new PolygonTool();
+                    break;
+
+                case DataCacheToolToolType.LineByAngle:
+                    drawingBase = new AngleLineTool();
+                    break;
+
+                case DataCacheToolToolType.Label:
+                    drawingBase = new CornerLabelTool();
+                    break;
+
+                case DataCacheToolToolType.PriceLabel:
+                    drawingBase = new PriceLabelTool();
+                    break;
+
+                case DataCacheToolToolType.RegressionChanel:
+                    drawingBase = new RegressionChannelTool();
+                    break;
+
+                case DataCacheToolToolType.ABCPatern:
+                    drawingBase = new AbcPatternTool();
+                    break;
+
+                case DataCacheToolToolType.PPZ:
+                    drawingBase = new PriceProjectionZoneTool();
+                    break;
+
+                case DataCacheToolToolType.TopBottomPattern:
+                    drawingBase = new TopBottomPatternTool();
+                    break;
+
+                case DataCacheToolToolType.ButterflyGartley:
+                    drawingBase = new ButterflyGartleyTool();
+                    break;
+
+                case DataCacheToolToolType.CustomVolumeProfile:
+                    drawingBase = new CustomVolumeProfile();
+                    break;
+
+                case DataCacheToolToolType.ElliottImpulse:
+                case DataCacheToolToolType.ElliottCorrection:
+                case DataCacheToolToolType.ElliottTriangle:
+                case DataCacheToolToolType.ElliottTripleCombo:
+                case DataCacheToolToolType.ElliottDoubleCombo:
+                    // All Elliott wave kinds share one class, which is told which kind to draw
+                    // through its constructor argument.
+                    drawingBase = new ElliottTool(toolType);
+                    break;
+
+                case DataCacheToolToolType.LongPosition:
+                case DataCacheToolToolType.ShortPosition:
+                    drawingBase = new LongShortPositionTool(toolType);
+                    break;
+            }
+
+            // A newly created tool takes the user's saved default for its type unless the caller
+            // asks for the built-in defaults.
+            if (!isUseFactoryProperties && drawingBase != null)
+            {
+                drawingBase.LoadSchemeMyProperties();
+            }
+
+            return drawingBase;
+        }
+        #endregion
+
+        #region settings clipboard
+        /// <summary>
+        /// Template settings.
+        /// </summary>
+        public virtual XmlElement XmlSettingsTemplate
+        {
+            get
+            {
+                XmlElement returnValue = TradingPlatform.XmlDocument.CreateElement("tool");
+
+                try
+                {
+                    ArrayList prop;
+                    prop = Properties;
+
+                    for (int i = 0; i < prop.Count; i++)
+                    {
+                        ToolProperty prop1 = prop[i] as ToolProperty;
+
+                        if (prop1 != null)
+                        {
+                            // Only appearance, colour, visibility, point-group, level, arc, "K"
+                            // and "Reverse" entries go into a template. Hidden entries such as
+                            // IdNumber, chartID, State and WinNum are left out, so applying a
+                            // template never moves a tool to another chart or changes its
+                            // identity.
+                            if (prop1.GetSubIndexName() == "property.appearance"
+                                || prop1.GetSubIndexName() == "property.colors_param"
+                                || prop1.GetIndexName() == "chart.tools.points"
+                                || prop1.GetIndexName().Contains("Level")
+                                || prop1.GetIndexName().Contains("property.fib.Arc")
+                                || prop1.GetIndexName() == "K"
+                                || prop1.GetIndexName() == "Reverse"
+                                || prop1.GetSubIndexName() == "property.Visibility")
+                            {
+                                returnValue.AppendChild(TradingPlatform.XmlDocument.ImportNode(((ToolProperty)prop[i]).ToXmlElement(), true));
+                            }
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+
+                    // Any failure is logged and the element built so far is returned, so a
+                    // template can end up incomplete rather than missing.
+                    Utils.ShowDebug(e);
+                }
+
+                return returnValue;
+            }
+            set
+            {
+
+                try
+                {
+
+                    // A null element means there is no template to apply, and the tool is left
+                    // unchanged.
+                    if (value == null)
+                    {
+                        return;
+                    }
+
+                    ArrayList p = new ArrayList();
+                    for (int i = 0; i < value.ChildNodes.Count; i++)
+                    {
+                        // Only element children named "property" are read. Comments, text and
+                        // other tags are skipped.
+                        if (value.ChildNodes[i].NodeType == XmlNodeType.Element && value.ChildNodes[i].Name == "property")
+                        {
+                            p.Add(new ToolProperty(value.ChildNodes[i]));
+                        }
+                    }
+
+                    callBack(p);
+                }
+                catch (Exception e)
+                {
+
+                    Utils.ShowDebug(e);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Save to file setting by default.
+        /// </summary>
+        public void SaveSchemeDefault()
+        {
+            try
+            {
+                // One default file per tool type, for example "default.Line.<SchemeExtension>" in
+                // the schemes folder. LoadSchemeMyProperties reads the same name, so both must
+                // build it the same way.
+                string file = Path.Combine(SelectDrawingSchemeForm.GetSchemesPath(), "default." + toolType.ToString() + "." + DrawingSchemes.SchemeExtension);
+
+
+                Utils.ShowDebug("SAVE setting to file:{0}", file);
+
+                if (!SelectDrawingSchemeForm.SaveXml(XmlSettingsTemplate, file))
+                {
+                    MessageWindow.ShowWindowForm(
+                                        Localizer.GetState("workspace.errorSavingFile"),
+                                        "Error",
+                                        MessageIcons.None,
+                                        MessageButtons.OK,
+                                        true,
+                                        null,
+                                        null,
+                                        true
+                                        );
+
+                    return;
+                }
+
+                MessageWindow.ShowWindowForm(
+                                        Localizer.GetState("panel.settings.saveDefault"),
+                                        Localizer.GetState("panel.settings.Information"),
+                                        MessageIcons.None,
+                                        MessageButtons.OK,
+                                        true,
+                                        null,
+                                        null,
+                                        true
+                                        );
+
+            }
+            catch (Exception e)
+            {
+
+                Utils.ShowDebug(e);
+            }
+        }
+
+
+        /// <summary>
+        /// Custom properties are loaded.
+        /// </summary>
+        public void LoadSchemeMyProperties()
+        {
+            try
+            {
+                string file = Path.Combine(SelectDrawingSchemeForm.GetSchemesPath(), "default." + toolType.ToString() + "." + DrawingSchemes.SchemeExtension);
+
+                // With no saved default, the tool keeps the values set by InitBlock.
+                if (!File.Exists(file))
+                {
+                    return;
+                }
+
+                XmlElement settings;
+                settings = (XmlElement)SelectDrawingSchemeForm.GetSetting("tool", file);
+
+                if (settings != null)
+                {
+                    XmlSettingsTemplate = settings;
+                }
+            }
+            catch (Exception e)
+            {
+
+                Utils.ShowDebug(e);
+            }
+        }
+
+        /// <summary>
+        /// Download the embedded properties.
+        /// </summary>
+        /// <returns>
+        /// ArrayList
+        /// </returns>
+        public virtual ArrayList LoadSchemeDefaultProperties()
+        {
+            try
+            {
+                // Passing true skips the user's saved default file, so the properties returned are
+                // the built-in ones.
+                DrawingTool tmpObject = CreateTool(toolType, true);
+                tmpObject.ChartId = ChartId;
+                tmpObject.IdNumber = IdNumber;
+                // Resets colours, pens and styles to the theme values, whatever the tool's
+                // constructor may have loaded.
+                tmpObject.InitBlock();
+
+                tmpObject.points = new double[points.Length][];
+                // CopyTo copies the references to the inner arrays, so the temporary tool shares
+                // its coordinate arrays with this one.
+                points.CopyTo(tmpObject.points, 0);
+                return tmpObject.Properties;
+            }
+            catch (Exception e)
+            {
+
+                Utils.ShowDebug(e);
+            }
+
+            // Returned only when something above threw an exception. Callers must handle null.
+            return null;
+        }
+        #endregion
+
+        public bool TemplateMode { get; set; }
+    }
+}

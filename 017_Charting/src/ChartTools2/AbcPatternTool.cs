@@ -1,0 +1,116 @@
+using System.Drawing;
+using System.Collections;
+using ChartStyles;
+using com.TalnoNor.Trading.cache.Tools;
+using com.TalnoNor.Trading.util.Utils;
+
+namespace ChartTools2 {
+	public partial class AbcPatternTool : ChartTools.DrawingTool {
+		public AbcPatternTool() {
+			dataFormat = DataFormat.Price;
+			toolType = DataCacheToolToolType.ABCPatern;
+			AllocatePoints(3);
+			// InitBlock sets the wave defaults. It runs after the points are allocated.
+			InitBlock();
+		}
+
+		public override void InitBlock() {
+			base.InitBlock();
+			// Defaults are 61.8 for wave B and 161.8 for wave C. Both editors allow a minimum of 0
+			// and one decimal.
+			waveB = 61.8;
+			waveC = 161.8;
+		}
+
+		public override int MinPointsCount {
+			get { return 3; }
+		}
+
+		public override int MaxPointsCount {
+			get { return 3; }
+		}
+
+		public override System.Collections.ArrayList Properties {
+			get {
+				System.Collections.ArrayList result = base.Properties;
+				PropertyItem waveBProperty = new PropertyItem("property.chart.WaveB", waveB, 1, "property.appearance");
+				waveBProperty.SetMinimum(0);
+				waveBProperty.SetDecimals(1);
+				waveBProperty.SetIncrement(0.1);
+				waveBProperty.Order = 3;
+				result.Add(waveBProperty);
+				PropertyItem waveCProperty = new PropertyItem("property.chart.WaveC", waveC, 1, "property.appearance");
+				waveCProperty.SetMinimum(0);
+				waveCProperty.SetDecimals(1);
+				waveCProperty.SetIncrement(0.1);
+				waveCProperty.Order = 4;
+				result.Add(waveCProperty);
+				result.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") { Order = 32 });
+				// Text and background colors are edited together as one ColorPair under the key
+				// "LableColors", and callBack reads that same key.
+				PropertyItem labelColorsProperty = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
+				labelColorsProperty.SetCaption("chart.tools.labelcolors".Localize());
+				labelColorsProperty.Order = 33;
+				result.Add(labelColorsProperty);
+				// The label position is enabled only while the data format is Price (value 1).
+				// With None it stays disabled.
+				result.Add(new PropertyItem("chart.tools.label.labelLocation", (int)labelLocation, 185, "property.appearance"){ ComboItems = new ComboItem[] { new ComboItem("chart.tools.label.labelLocation.fixedLeft".Localize(), 0), new ComboItem("chart.tools.label.labelLocation.fixedRight".Localize(), 1), new ComboItem("chart.tools.label.labelLocation.floatingLeft".Localize(), 2), new ComboItem("chart.tools.label.labelLocation.floatingRight".Localize(), 3) }, SelectedIndex = 0, EnablingValue = new int[] { 1 }, Enabled = dataFormat != DataFormat.None, Order = 31 });
+				// Changing the data format re-evaluates the label-location property that depends
+				// on it.
+				result.Add(new PropertyItem("chart.tools.ABCPatern.DataFormat", (int)dataFormat, 185, "property.appearance"){ ComboItems = new ComboItem[] { new ComboItem("chart.tools.ABCPatern.DataFormat.None".Localize(), 0), new ComboItem("chart.tools.ABCPatern.DataFormat.Price".Localize(), 1) }, SelectedIndex = 0, DependentProperties = { "chart.tools.label.labelLocation" }, Order = 29 });
+				return result;
+			}
+		}
+
+		public override void callBack(ArrayList properties) {
+			base.callBack(properties);
+
+			var prop = PropertyItem.Find(properties, "property.chart.WaveB");
+			if (prop != null) {
+				// This cast assumes the editor returns a double. Any other boxed type throws.
+				this.waveB = (double)prop.GetValue();
+			}
+
+			prop = PropertyItem.Find(properties, "property.chart.WaveC");
+			if (prop != null) {
+				this.waveC = (double)prop.GetValue();
+			}
+
+			prop = PropertyItem.Find(properties, "chart.drawing.font");
+			if (prop != null) {
+				font = (System.Drawing.Font)prop.GetValue();
+			}
+
+			prop = PropertyItem.Find(properties, "LableColors");
+			if (prop != null && prop.GetValue() is ColorPair) {
+				var borderColor = ((ColorPair)prop.GetValue()).GetForeColor();
+				var innerColor = ((ColorPair)prop.GetValue()).GetBackColor();
+				this.ForeColor = borderColor;
+				this.BackColor = innerColor;
+			}
+
+			prop = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
+			if (prop != null && prop.GetValue() is int) {
+				labelLocation = (ChartTools.LabelLocation)((int)prop.GetValue());
+			}
+
+			prop = PropertyItem.Find(properties, "chart.tools.ABCPatern.DataFormat");
+			if (prop != null && prop.GetValue() is int) {
+				dataFormat = (DataFormat)((int)prop.GetValue());
+			}
+
+			// "billet.backgr" and "chart.drawing.fontColor" are read last, so when present they
+			// override the colors taken from the ColorPair.
+			prop = PropertyItem.Find(properties, "billet.backgr");
+			if (prop != null) {
+				int intcol = (int)prop.GetValue();
+				this.BackColor = Color.FromArgb(intcol);
+			}
+			prop = PropertyItem.Find(properties, "chart.drawing.fontColor");
+			if (prop != null) {
+				int intcol = (int)prop.GetValue();
+				this.ForeColor = Color.FromArgb(intcol);
+			}
+		}
+	}
+}

@@ -1,0 +1,56 @@
+using DrawingDrawing2D = System.Drawing.Drawing2D;
+using System.Collections;
+using ChartStyles;
+using ChartTools;
+using com.TalnoNor.Trading.cache.Tools;
+#region
+
+#endregion
+
+namespace ChartTools2
+{
+	public class ArrowLineTool : LineTool
+	{
+		public ArrowLineTool()
+		{
+			ToolType = DataCacheToolToolType.LineArrow ;
+			// An arrow cap of width 5 and height 5 on the end of the border pen draws the arrow
+			// head at the second point.
+			DrawingDrawing2D::AdjustableArrowCap lineCap = new DrawingDrawing2D::AdjustableArrowCap(5, 5);
+			BorderPen.CustomEndCap = lineCap;
+			lineType = LineDataFormat.None;
+		}
+
+
+		#region override ToolBasic
+		/// <summary>
+		/// Only points, hidden, visibility, line, background, sync and lock items from the base are
+		/// kept.
+		/// </summary>
+		public override ArrayList Properties 
+		{
+			get 
+			{
+				ArrayList props = base.Properties;
+				ArrayList res = new ArrayList();
+				foreach (PropertyItem prop in props)
+				{
+					if (prop.GetGroup() == "property.Points" ||
+						prop.GetGroup() == "property.hidden" ||
+						prop.GetName() == "Line" ||
+						prop.GetName() == "IsBackground"||
+						prop.GetName() == "property.IsSyncActive"||
+						prop.GetGroup() == "property.Visibility"||
+						prop.GetName() == "IsLockLocation"
+						)
+					{
+						res.Add(prop);
+					}
+				}
+				return res;
+			}
+		}
+
+		#endregion
+	}
+}

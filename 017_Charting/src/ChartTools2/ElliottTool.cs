@@ -1,0 +1,188 @@
+using System.Collections;
+using ChartStyles;
+using AppHost;
+using System.Drawing;
+using ChartTools;
+using com.TalnoNor.Trading.cache.Tools;
+
+namespace ChartTools2
+{
+    /// <summary>
+    /// Elliott wave pattern whose point count and default colour depend on the tool type passed in.
+    /// Every allocated point is required.
+    /// </summary>
+    class ElliottTool : DrawingTool
+    {
+        private Font textFont;
+
+        private Color labelForeColor;
+
+        private Brush labelForeBrush;
+
+        private Color labelBackColor;
+
+        private Brush labelBackBrush;
+
+        public Font TextFont
+        {
+            get
+            {
+                return textFont;
+            }
+            set
+            {
+                textFont = value;
+            }
+        }
+
+        /// <summary>
+        /// Setting a label colour also builds a new SolidBrush, so the brush always matches the
+        /// colour. The brush it replaces is not disposed here.
+        /// </summary>
+        Color LabelForeColor
+        {
+            get
+            {
+                return labelForeColor;
+            }
+            set
+            {
+                labelForeColor = value;
+                LabelForeBrush = new SolidBrush(labelForeColor);
+            }
+        }
+
+        public Brush LabelForeBrush
+        {
+            get
+            {
+                return labelForeBrush;
+            }
+            set
+            {
+                labelForeBrush = value;
+            }
+        }
+
+        Color LabelBackColor
+        {
+            get
+            {
+                return labelBackColor;
+            }
+            set
+            {
+                labelBackColor = value;
+                LabelBackBrush = new SolidBrush(labelBackColor);
+            }
+        }
+
+        public Brush LabelBackBrush
+        {
+            get
+            {
+                return labelBackBrush;
+            }
+            set
+            {
+                labelBackBrush = value;
+            }
+        }
+
+        public override int MinPointsCount
+        {
+            get
+            {
+                return gcq.Length;
+            }
+        }
+
+        public ElliottTool(DataCacheToolToolType toolType)
+        {
+            gdp = toolType;
+            TextFont = new Font(AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__ndc8c91e615d59441d478f8bf(),
+                    FontStyle.Regular);
+            LabelForeColor = AppContext2.__n1726a305706235c2965a0b20().__nad44f279040a831499b25bdf.Colors.Chart_BilletForeColor;
+            LabelBackColor = AppContext2.__n1726a305706235c2965a0b20().__nad44f279040a831499b25bdf.Colors.Chart_BilletBackColor;
+
+            // Impulse, triangle and triple combo patterns take 6 points; correction and double
+            // combo patterns take 4. Any other type allocates nothing here.
+            switch (gdp)
+            {
+                case DataCacheToolToolType.ElliottImpulse:
+                    AllocatePoints(6);
+                    this.Color = System.Drawing.ColorTranslator.FromHtml("#00FF0D");
+                    break;
+
+                case DataCacheToolToolType.ElliottCorrection:
+                    AllocatePoints(4);
+                    this.Color = System.Drawing.ColorTranslator.FromHtml("#EBB400");
+                    break;
+
+                case DataCacheToolToolType.ElliottTriangle:
+                    AllocatePoints(6);
+                    this.Color = System.Drawing.ColorTranslator.FromHtml("#EB3300");
+                    break;
+
+                case DataCacheToolToolType.ElliottTripleCombo:
+                    AllocatePoints(6);
+                    this.Color = System.Drawing.ColorTranslator.FromHtml("#EB00C8");
+                    break;
+
+                case DataCacheToolToolType.ElliottDoubleCombo:
+                    AllocatePoints(4);
+                    this.Color = System.Drawing.ColorTranslator.FromHtml("#00FFE1");
+                    break;
+            }
+        }
+
+        public override ArrayList Properties
+        {
+            get
+            {
+                ArrayList v = base.Properties;
+
+                PropertyItem prop = new PropertyItem(
+                                    "chart.drawing.font",
+                                    TextFont,
+                                    26,
+                                    "property.appearance");
+                v.Add(prop);
+
+                prop = new PropertyItem("chart.tools.labelcolors",
+                       new ColorPair(this.LabelForeColor, this.LabelBackColor), 183, "property.appearance");
+                v.Add(prop);
+
+                return v;
+            }
+        }
+
+        /// <summary>
+        /// A wrong-typed or missing font or colour pair keeps the current value, so a bad item
+        /// cannot null the label settings.
+        /// </summary>
+        public override void callBack(ArrayList properties)
+        {
+            base.callBack(properties);
+
+            PropertyItem prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "chart.drawing.font");
+            if (prop != null)
+            {
+                Font font = prop.__n52a838dbc41e7db394fb808d() as Font;
+                if (font != null)
+                    this.TextFont = font;
+            }
+
+            prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "chart.tools.labelcolors");
+            if (prop != null)
+            {
+                ColorPair colors = prop.__n52a838dbc41e7db394fb808d() as ColorPair;
+                if (colors != null)
+                {
+                    this.LabelForeColor = colors.__nd33fa3850ca81cb4bd5079b6();
+                    this.LabelBackColor = colors.__n66c702d7d4b7c4184dae33e2();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,143 @@
+using com.TalnoNor.Trading.util;
+using System.Collections;
+using System.Drawing;
+
+namespace ChartTools2
+{
+    public partial class FibonacciEllipseTool : FibonacciToolBase
+    {
+        public FibonacciEllipseTool() : base()
+        {
+            this.labelAlignment = LabelAlignment.FixedBottom;
+            // The format starts as Percent, so the label location starts out editable.
+            this.labelDataFormat = FibEllipseDataFormat.Percent;
+
+            this.toolType = com.TalnoNor.Trading.cache.Tools.DataCacheToolToolType.FibonacciEllipse;
+            // Only the two placed points are allocated; no additional points are reserved.
+            this.AllocatePoints(2);
+        }
+
+        public override void InitBlock()
+        {
+            base.InitBlock();
+            SetLevels(new double[] { 61.8, 100.0, 161.8 });
+        }
+
+        public override int MaxPointsCount
+        {
+            get { return 2; }
+        }
+
+        public override int MinPointsCount
+        {
+            get { return 2; }
+        }
+
+        public override ArrayList Properties
+        {
+            get
+            {
+                ArrayList properties = base.Properties;
+                // Added with a fixed false value and never read back in callBack.
+                var propEnableNegative = new ChartStyles.PropertyItem(ChartStyles.Localizer.GetString("EnableNegativeFibonacciValue"), false, 4, "property.Fibonacci");
+                properties.Add(propEnableNegative);
+                properties.Add(new ChartStyles.PropertyItem("property.chart.tools.fibretr.font", this.font, 26, "property.appearance")
+                {
+                    SortIndex = 32
+                });
+                // The same item is added a second time, so the list holds it twice.
+                properties.Add(propEnableNegative);
+                var cp = new ChartStyles.PropertyItem("LableColors", new ChartStyles.ColorPair(this.ForeColor, this.BackColor), 183, "property.appearance");
+                cp.SetDisplayName(ChartStyles.Localizer.GetString("chart.tools.labelcolors"));
+                cp.SortIndex = 33;
+                properties.Add(cp);
+                var labelLocation = new ChartStyles.PropertyItem("chart.tools.label.labelLocation", (int) this.labelAlignment, 185, "property.appearance");
+                labelLocation.ComboItems = new Utils.ComboItem[]
+                {
+                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.label.labelLocation.fixedTop"), (int) LabelAlignment.FixedTop),
+                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.label.labelLocation.fixedBottom"), (int) LabelAlignment.FixedBottom),
+                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.label.labelLocation.floatingTop"), (int) LabelAlignment.FloatingTop),
+                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.label.labelLocation.floatingBottom"), (int) LabelAlignment.FloatingBottom),
+                };
+                labelLocation.DefaultIndex = 0;
+                // Only item 1 (FixedBottom) is disabled, even though it is the default alignment.
+                labelLocation.DisabledItems = new int[] { 1 };
+                // Label location can be edited only when a data format other than None, the zero
+                // value, is chosen.
+                labelLocation.IsEnabled = (uint)this.labelDataFormat > 0;
+                labelLocation.SortIndex = 31;
+                properties.Add(labelLocation);
+                var dataFormat = new ChartStyles.PropertyItem("chart.tools.FibEllipses.dataFormat", (int) this.labelDataFormat, 185, "property.appearance");
+                dataFormat.ComboItems = new Utils.ComboItem[]
+                {
+                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.FibEllipses.dataFormat.none"), (int)FibEllipseDataFormat.None),
+                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.FibEllipses.dataFormat.percent"), (int)FibEllipseDataFormat.Percent)
+                };
+                dataFormat.DependentProperties.Add("chart.tools.label.labelLocation");
+                dataFormat.DefaultIndex = 0;
+                dataFormat.SortIndex = 7;
+                properties.Add(dataFormat);
+                return properties;
+            }
+        }
+
+        /// <summary>
+        /// Each value is applied only if found; a missing key keeps the current value.
+        /// </summary>
+        public override void callBack(ArrayList properties)
+        {
+            base.callBack(properties);
+
+            var prop = ChartStyles.PropertyItem.FindProperty(properties, "property.chart.tools.fibretr.font");
+            if (prop != null)
+            {
+                this.font = (Font) prop.GetValue();
+            }
+
+            prop = ChartStyles.PropertyItem.FindProperty(properties, "LableColors");
+            if (prop != null)
+            {
+                if (prop.GetValue() is ChartStyles.ColorPair)
+                {
+                    var boxf = (ChartStyles.ColorPair) prop.GetValue();
+                    var dFormat = boxf.GetForeColor();
+                    var background = boxf.GetBackColor();
+                    this.ForeColor = dFormat;
+                    this.BackColor = background;
+                }
+            }
+
+            prop = ChartStyles.PropertyItem.FindProperty(properties, "chart.tools.label.labelLocation");
+            if (prop != null)
+            {
+                if (prop.GetValue() is int)
+                {
+                    this.labelAlignment = (LabelAlignment) ((int) prop.GetValue());
+                }
+            }
+
+            prop = ChartStyles.PropertyItem.FindProperty(properties, "chart.tools.FibEllipses.dataFormat");
+            if (prop != null)
+            {
+                if (prop.GetValue() is int)
+                {
+                    this.labelDataFormat = (FibEllipseDataFormat) ((int) prop.GetValue());
+                }
+            }
+
+            // Runs after LableColors, so these single integer colours win over the pair when both
+            // are present.
+            prop = ChartStyles.PropertyItem.FindProperty(properties, "billet.backgr");
+            if (prop != null)
+            {
+                BackColor = Color.FromArgb((int) prop.GetValue());
+            }
+
+            prop = ChartStyles.PropertyItem.FindProperty(properties, "property.chart.tools.fibretr.fontcolor");
+            if (prop != null)
+            {
+                ForeColor = Color.FromArgb((int) prop.GetValue());
+            }
+        }
+    }
+}

@@ -1,0 +1,128 @@
+using System.Collections;
+using System.Drawing;
+using com.TalnoNor.Trading.cache.Tools;
+using com.TalnoNor.Trading.util.Utils;
+using ChartStyles;
+
+namespace ChartTools2
+{
+    /// <summary>
+    /// Инструмент "Фибо-веер".
+    /// </summary>
+    public partial class FibonacciFanTool : FibonacciToolBase
+    {
+        /// <summary>
+        /// The fan shows percent labels unless the user picks "None" from the data format combo.
+        /// </summary>
+        public FibonacciFanTool()
+        {
+            FibanacciDataFormat = FanDataFormat.Percent;
+            cDataCacheTool = DataCacheToolToolType.FibonacciFans;
+            // Both point count limits are 2, so the fan always has exactly one base point and one
+            // end point.
+            AllocatePoints(2);
+        }
+
+        public override void InitBlock()
+        {
+            base.InitBlock();
+            // The fan levels are percentages, like the expansion's, and the defaults are only
+            // these three.
+            SetLevels(new double[] { 38.2, 50, 61.8 });
+        }
+
+        /// <summary>
+        /// Максимально допустимое кол-во точек
+        /// </summary>
+        public override int MaxPointsCount
+        {
+            get { return 2; }
+        }
+        /// <summary>
+        /// Минимально допустимое кол-во точек
+        /// </summary>
+        public override int MinPointsCount
+        {
+            get { return 2; }
+        }
+
+        /// <summary>
+        /// Кастомные параметры
+        /// </summary>
+        public override ArrayList Properties
+        {
+            get
+            {
+                var properties = base.Properties;
+                // This entry holds a fixed true value. callBack never reads it back into the tool.
+                var enableNegativeFibonacciValue = new PropertyItem(Localizer.Language("EnableNegativeFibonacciValue"), true, 4,
+                    "property.Fibonacci");
+                properties.Add(enableNegativeFibonacciValue);
+
+                properties.Add(new PropertyItem("property.chart.tools.fibretr.font",
+                    this.lFont,
+                    26, "property.appearance") { SortOrder = 31 });
+
+                var labelColorProperty = new PropertyItem("LableColors",
+                    new ColorPair(ForeColor, BackColor),
+                    183, "property.appearance");
+                labelColorProperty.Fill(Localizer.Language("chart.tools.labelcolors"));
+                labelColorProperty.SortOrder = 32 ;
+
+                properties.Add(labelColorProperty);
+
+                // The combo values 0 and 1 are cast directly to FanDataFormat in callBack, so they
+                // must follow that enum's order.
+                properties.Add(new PropertyItem("chart.tools.FibFan.DataFormat", (int)FibanacciDataFormat, 185, "property.appearance")
+                {
+                    ComboItems = new ComboItem[] {
+                        new ComboItem(Localizer.Language("chart.tools.FibFan.DataFormat.None"), 0),
+                        new ComboItem(Localizer.Language("chart.tools.FibFan.DataFormat.Percent"), 1)
+                    },
+                    DefaultIndex = 0, SortOrder = 29
+                });
+
+                return properties;
+            }
+        }
+
+        /// <summary>
+        /// Метод колбека для кастомных свойств
+        /// </summary>
+        public override void callBack(ArrayList properties)
+        {
+            base.callBack(properties);
+
+            var property = PropertyItem.getProperty(properties, "property.chart.tools.fibretr.font");
+            if (property != null)
+                lFont = (Font)property.GetPropertyValue();
+
+            // Цвет меток
+            property = PropertyItem.getProperty(properties, "LableColors");
+            // The colour pair is applied before the single colour properties. If "fontcolor" or
+            // "billet.backgr" is present, it overwrites the pair's result.
+            if (property != null && property.GetPropertyValue() is ColorPair)
+            {
+                Color regular = ((ColorPair)property.GetPropertyValue()).GetPositiveColor();
+                Color alternative = ((ColorPair)property.GetPropertyValue()).GetNegativeColor();
+                ForeColor = regular;
+                BackColor = alternative;
+            }
+
+            property = PropertyItem.getProperty(properties, "chart.tools.FibFan.DataFormat");
+            // Only an int value is accepted. Any other type keeps the current data format.
+            if ((property != null) && (property.GetPropertyValue() is int))
+                FibanacciDataFormat = (FanDataFormat)((int)property.GetPropertyValue());
+            // Цвет шрифта
+            property = PropertyItem.getProperty(properties, "property.chart.tools.fibretr.fontcolor");
+            // This cast is unchecked, so "fontcolor" must carry an ARGB int when present.
+            if (property != null)
+                ForeColor = Color.FromArgb((int)property.GetPropertyValue());
+
+            // Цвет фона
+            property = PropertyItem.getProperty(properties, "billet.backgr");
+            if (property != null)
+                BackColor = Color.FromArgb((int)property.GetPropertyValue());
+        }
+    }
+}

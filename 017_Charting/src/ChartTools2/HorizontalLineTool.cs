@@ -1,0 +1,176 @@
+#region
+
+using System.Collections;
+using System.Drawing;
+using ChartStyles;
+using ChartTools;
+using com.TalnoNor.Trading.cache.Tools;
+using com.TalnoNor.Trading.util;
+
+#endregion
+
+namespace ChartTools2
+{
+    public partial class HorizontalLineTool : DrawingTool
+    {
+        /// <summary>
+        /// Horizontal line anchored at one point; by default the price label floats at the right
+        /// and shows the price.
+        /// </summary>
+        public HorizontalLineTool()
+        {
+            labelLocation = LabelLocation.FloatingRight;
+            dataFormat = HorizontalLineDataFormat.Price;
+            ToolType = DataCacheToolToolType.HorizontalLine;
+            // Exactly one anchor point, matching MinPointsCount and MaxPointsCount.
+            AllocatePoints(1);
+        }
+
+        public override void InitBlock()
+        {
+            base.InitBlock();
+            // Set after base.InitBlock so the base setup cannot overwrite the price anchoring.
+            anchorMode = AnchorMode.Price;
+        }
+
+        public override int MinPointsCount => 1;
+
+        public override int MaxPointsCount => 1;
+
+        /// <summary>
+        /// Adds the left-ray switch, font, ray style, label colours, label location and data format
+        /// to the base list; Order sets where each item appears.
+        /// </summary>
+        public override ArrayList Properties
+        {
+            get
+            {
+                ArrayList res = base.Properties;
+                PropertyItem leftRayProp = new PropertyItem("property.HorizontalLine.LeftRay", leftRay, 4,
+                    "property.appearance") { Order = 3 };
+                res.Add(leftRayProp);
+                res.Add(new PropertyItem("chart.drawing.font", Font, 26, "property.appearance") { Order = 32 });
+
+                // Colour Empty with datacolor set, so only the ray style is edited here and the
+                // line keeps its own colour.
+                PropertyItem rayStyle = new PropertyItem("property.Ray style", new LineStyle(Color.Empty, styleRay, 1)
+                {
+                    datacolor = true,
+                    widthptr = true
+                }, 187, "property.appearance");
+                rayStyle.Order = 4;
+                res.Add(rayStyle);
+
+                PropertyItem colors = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183,
+                    "property.appearance");
+                colors.SetTooltip(Localizer.GetString("chart.tools.labelcolors"));
+                colors.Order = 32;
+                res.Add(colors);
+
+                PropertyItem location = new PropertyItem("chart.tools.label.labelLocation", (int)labelLocation, 185,
+                    "property.appearance");
+                // Combo values 0 to 3 follow the LabelLocation order that callBack casts back from
+                // the stored int.
+                location.ComboValues = new object[]
+                {
+                    new Utils.ComboItem(Localizer.GetString("chart.tools.label.labelLocation.fixedLeft"), 0),
+                    new Utils.ComboItem(Localizer.GetString("chart.tools.label.labelLocation.fixedRight"), 1),
+                    new Utils.ComboItem(Localizer.GetString("chart.tools.label.labelLocation.floatingLeft"), 2),
+                    new Utils.ComboItem(Localizer.GetString("chart.tools.label.labelLocation.floatingRight"), 3)
+                };
+                // Location shows only while the data format is not None; the format item lists it
+                // as dependent so the pair is re-evaluated together.
+                location.VisibleWhen = new int[] { 1 };
+                location.Visible = dataFormat != HorizontalLineDataFormat.None;
+                location.Indent = 0;
+                location.Order = 31;
+                res.Add(location);
+
+                PropertyItem format = new PropertyItem("property.HorizontalLine.DataFormat", (int)dataFormat, 185,
+                    "property.appearance");
+                format.ComboValues = new object[]
+                {
+                    new Utils.ComboItem(Localizer.GetString("property.HorizontalLine.DataFormat.None"), 0),
+                    new Utils.ComboItem(Localizer.GetString("property.HorizontalLine.DataFormat.Price"), 1)
+                };
+                format.Indent = 0;
+                format.DependentProperties.Add("chart.tools.label.labelLocation");
+                format.Order = 5;
+                res.Add(format);
+
+                return res;
+            }
+        }
+
+        /// <summary>
+        /// Each setting is applied only when its item is present, so a partial list leaves the
+        /// other settings unchanged.
+        /// </summary>
+        public override void callBack(ArrayList properties)
+        {
+            base.callBack(properties);
+            PropertyItem prop = PropertyItem.GetByName(properties, "property.HorizontalLine.LeftRay");
+            if (prop != null)
+            {
+                leftRay = (bool)prop.GetValue();
+            }
+
+            prop = PropertyItem.GetByName(properties, "chart.drawing.font");
+            if (prop != null)
+            {
+                Font = (Font)prop.GetValue();
+            }
+
+            prop = PropertyItem.GetByName(properties, "property.Ray style");
+            if (prop != null)
+            {
+                // The ray style may come back as a LineStyle or as a plain int; both forms are
+                // accepted.
+                if (prop.GetValue() is LineStyle)
+                {
+                    StyleRay = ((LineStyle)prop.GetValue()).StyleRay;
+                }
+
+                if (prop.GetValue() is int)
+                {
+                    StyleRay = (int)prop.GetValue();
+                }
+            }
+
+            prop = PropertyItem.GetByName(properties, "LableColors");
+            if (prop != null && prop.GetValue() is ColorPair)
+            {
+                Color font = ((ColorPair)prop.GetValue()).GetForeColor();
+                Color back = ((ColorPair)prop.GetValue()).GetBackColor();
+                ForeColor = font;
+                BackColor = back;
+            }
+
+            prop = PropertyItem.GetByName(properties, "chart.tools.label.labelLocation");
+            if (prop != null && prop.GetValue() is int)
+            {
+                labelLocation = (LabelLocation)(int)prop.GetValue();
+            }
+
+            prop = PropertyItem.GetByName(properties, "property.HorizontalLine.DataFormat");
+            if (prop != null && prop.GetValue() is int)
+            {
+                dataFormat = (HorizontalLineDataFormat)(int)prop.GetValue();
+            }
+
+            // "billet.backgr" and "chart.drawing.fontColor" are read after "LableColors", so when
+            // both are present these ARGB ints win.
+            prop = PropertyItem.GetByName(properties, "billet.backgr");
+            if (prop != null)
+            {
+                BackColor = Color.FromArgb((int)prop.GetValue());
+            }
+
+            prop = PropertyItem.GetByName(properties, "chart.drawing.fontColor");
+            if (prop != null)
+            {
+                ForeColor = Color.FromArgb((int)prop.GetValue());
+            }
+        }
+    }
+}

@@ -1,0 +1,306 @@
+using System;
+using System.Drawing;
+using System.Collections;
+using System.Collections.Generic;
+using ChartStyles;
+using System.Drawing.Drawing2D;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.cache.Tools;
+using com.TalnoNor.Trading.util.Utils;
+
+namespace ChartTools2 {
+	partial class LongShortPositionTool : ChartTools.DrawingTool {
+		public PositionRenderer PositionRenderer {
+			get {
+				return positionRenderer;
+			}
+			set {
+				positionRenderer = value;
+			}
+		}
+		public SolidBrush StopLossBrush {
+			get {
+				return stopLossBrush;
+			}
+			private set {
+				stopLossBrush = value;
+			}
+		}
+		public SolidBrush StopLossOpaqueBrush {
+			get {
+				return stopLossOpaqueBrush;
+			}
+			private set {
+				stopLossOpaqueBrush = value;
+			}
+		}
+		public SolidBrush TakeProfitBrush {
+			get {
+				return takeProfitBrush;
+			}
+			private set {
+				takeProfitBrush = value;
+			}
+		}
+		public SolidBrush TakeProfitOpaqueBrush {
+			get {
+				return takeProfitOpaqueBrush;
+			}
+			private set {
+				takeProfitOpaqueBrush = value;
+			}
+		}
+		public SolidBrush OpenPricePlateBrush {
+			get {
+				return openPricePlateBrush;
+			}
+			private set {
+				openPricePlateBrush = value;
+			}
+		}
+		public Pen SltpSeparatorPen {
+			get {
+				return sltpSeparatorPen;
+			}
+			private set {
+				sltpSeparatorPen = value;
+			}
+		}
+		public bool ShowPlaceOrderButton {
+			get {
+				return showPlaceOrderButton;
+			}
+			private set {
+				showPlaceOrderButton = value;
+			}
+		}
+		public bool ShowPricesOnPriceScale {
+			get {
+				return showPricesOnPriceScale;
+			}
+			private set {
+				showPricesOnPriceScale = value;
+			}
+		}
+
+		public override int MaxPointsCount {
+			get { return 1; }
+		}
+
+		/// <summary>
+		/// Starts with both display toggles on and a 25 risk value. It allocates four points but
+		/// reports one as the maximum the user places.
+		/// </summary>
+		public LongShortPositionTool(DataCacheToolToolType toolType) {
+			showPlaceOrderButton = true;
+			showPricesOnPriceScale = true;
+			isEditable = false;
+			IsSyncActive = false;
+			this.toolType = toolType;
+			AllocatePoints(4);
+			
+			positionCalculator = new PositionCalculator();
+			positionCalculator.SetRiskValue(25d);
+			PositionRenderer = new PositionRenderer(positionCalculator);
+			// Must run after the calculator and renderer exist, because it fills the brushes and
+			// pen that the Properties getter reads.
+			ThemeChanged();
+		}
+
+		public override void ThemeChanged() {
+			base.ThemeChanged();
+			ThemeColors c = AppHost.AppContext2.GetInstance().AppTheme.Colors;
+
+			StopLossBrush = GraphicsCache.GetBrush(c.LongShortPositionToolView_SL_BackgroundColor);
+			// Same theme color with alpha forced to 255, so the opaque brush ignores the theme's
+			// transparency.
+			StopLossOpaqueBrush = GraphicsCache.GetBrush(Color.FromArgb(255, c.LongShortPositionToolView_SL_BackgroundColor));
+			TakeProfitBrush = GraphicsCache.GetBrush(c.LongShortPositionToolView_TP_BackgroundColor);
+			TakeProfitOpaqueBrush = GraphicsCache.GetBrush(Color.FromArgb(255, c.LongShortPositionToolView_TP_BackgroundColor));
+			SltpSeparatorPen = GraphicsCache.GetPen(c.LongShortPositionToolView_SLTP_SeparatorColor);
+			Color = c.LongShortPositionToolView_ExecutePosition_LineColor;
+			OpenPricePlateBrush = GraphicsCache.GetBrush(Color.FromArgb(255, c.LongShortPositionToolView_OpenPricePlate_BackgroundColor));
+		}
+
+		public override void InitBlock() {
+			base.InitBlock();
+			// Gives the border pen an arrowhead at its end. This is set after base.InitBlock so
+			// the base setup cannot replace it.
+			BorderPen.CustomEndCap = new AdjustableArrowCap(10, 10);
+		}
+
+		public override ArrayList Properties {
+			get {
+				ArrayList propertyList = base.Properties;
+				// Tool settings take Order 20 upward. After the take-profit color the order jumps
+				// to 35.
+				int index = 20;
+				// Changing the calculation mode re-evaluates Qty and RiskValue, which are listed
+				// as dependents. Combo value 0 means available funds and 1 means set quantity.
+				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.CalculateBy", (int)positionCalculator.GetCalculateBy(), 185, "property.appearance") {
+					DependentProperties = new List<string>() { "chart.tools.LongSortPositionTool.Qty", "chart.tools.LongSortPositionTool.RiskValue" },
+					Order = index++,
+					ComboItems = new List<ComboItem> { new ComboItem("chart.tools.LongSortPositionTool.CalculateBy.AvailableFunds".Localize(), 0), new ComboItem("chart.tools.LongSortPositionTool.CalculateBy.SetQty".Localize(), 1) }.ToArray()
+				});
+				PropertyItem qtyProperty = new PropertyItem("chart.tools.LongSortPositionTool.Qty", positionCalculator.GetQty(), 1, "property.appearance");
+				// Whole quantities only, from 1 up to int.MaxValue.
+				qtyProperty.SetDecimals(0);
+				qtyProperty.SetMinimum(1.0);
+				qtyProperty.SetIncrement(1.0);
+				qtyProperty.SetMaximum(2147483647.0);
+				qtyProperty.Order = index++;
+				// Enabled only while the mode is SetQty. EnablingValue lets the editor switch the
+				// field when the combo changes.
+				qtyProperty.Enabled = positionCalculator.GetCalculateBy() == PositionCalculator.CalculateBy.SetQty;
+				qtyProperty.EnablingValue = (int)PositionCalculator.CalculateBy.SetQty;
+				propertyList.Add(qtyProperty);
+
+				PropertyItem riskValueProperty = new PropertyItem("chart.tools.LongSortPositionTool.RiskValue", positionCalculator.GetRiskValue(), 1, "property.appearance");
+				// Range is 1E-09 to 100 with nine decimals, so the value can never be zero.
+				riskValueProperty.SetDecimals(9);
+				riskValueProperty.SetMinimum(1E-09);
+				riskValueProperty.SetIncrement(1E-09);
+				riskValueProperty.SetMaximum(100);
+				riskValueProperty.Tooltip = "chart.tools.LongSortPositionTool.RiskValue.Tooltip".Localize();
+				riskValueProperty.Order = index++;
+				riskValueProperty.Enabled = positionCalculator.GetCalculateBy() == PositionCalculator.CalculateBy.AvailableFunds;
+				riskValueProperty.EnablingValue = (int)PositionCalculator.CalculateBy.AvailableFunds;
+				propertyList.Add(riskValueProperty);
+
+				// Order takes index without incrementing it, because index is reset to 35 on the
+				// next line.
+				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.TPBackground", TakeProfitBrush.Color.ToArgb(), 2, "property.appearance") { Order = index });
+				index = 35;
+				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.SLBackground", StopLossBrush.Color.ToArgb(), 2, "property.appearance"){Order = index++});
+				propertyList.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") {Order = index++});
+				propertyList.Add(new PropertyItem("chart.tools.labelcolors", ForeColor.ToArgb(), 2, "property.appearance") {Order = index++});
+				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.ShowPlaceOrderButton", this.ShowPlaceOrderButton, 4, "property.appearance") {Order = index++});
+				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.ShowPricesOnPriceScale", this.ShowPricesOnPriceScale, 4, "property.appearance") {Order = index});
+				if (points != null) {
+					// Only X of points 0 and 2 and Y of points 0, 1 and 3 stay editable. Every
+					// other coordinate is disabled.
+					for (int i = 0; i < points.Length; i++) {
+						var propertyX = PropertyItem.Find(propertyList, "X" + i.ToString());
+						var propertyY = PropertyItem.Find(propertyList, "Y" + i.ToString());
+						if (propertyX != null) {
+							propertyX.Enabled = (i == 0 || i == 2);
+						}
+						if (propertyY != null) {
+							propertyY.Enabled = (i == 3 || i == 1 || i == 0);
+						}
+					}
+				}
+
+				// Sync is turned off in the constructor, and removing this entry keeps the user
+				// from turning it back on.
+				var isSyncActiveProperty = PropertyItem.Find(propertyList, "property.IsSyncActive");
+				if (isSyncActiveProperty != null) {
+					propertyList.Remove(isSyncActiveProperty);
+				}
+
+				return propertyList;
+			}
+		}
+
+		public override void callBack(ArrayList properties) {
+			base.callBack(properties);
+
+			var calcByProp = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.CalculateBy");
+			// The mode may arrive as an int or as a string. Any other value, or no entry at all,
+			// resets the mode to AvailableFunds.
+			if (calcByProp != null && (calcByProp.GetValue() is int || calcByProp.GetValue() is string)) {
+				positionCalculator.SetCalculateBy((PositionCalculator.CalculateBy)Convert.ToInt32(calcByProp.GetValue()));
+			}
+			else {
+				positionCalculator.SetCalculateBy(PositionCalculator.CalculateBy.AvailableFunds);
+			}
+
+			var numOfLotsCtx = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.Qty");
+			if (numOfLotsCtx != null) {
+				var numOfLots = numOfLotsCtx.GetValue();
+				// Only a double is applied. Any other value type leaves the current quantity in
+				// place.
+				if (numOfLots is double) {
+					var numOfLotsD = (double)numOfLots;
+					positionCalculator.SetQty(numOfLotsD);
+				}
+			}
+
+			var planLossCtx = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.RiskValue");
+			if (planLossCtx != null) {
+				var planLoss = planLossCtx.GetValue();
+				if (planLoss is double) {
+					var planLossD = (double)planLoss;
+					positionCalculator.SetRiskValue(planLossD);
+				}
+			}
+
+			var tpBackgroundCtx = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.TPBackground");
+			if (tpBackgroundCtx != null) {
+				var value = tpBackgroundCtx.GetValue();
+				if (value is int) {
+					int col = (int)value;
+					TakeProfitBrush = GraphicsCache.GetBrush(Color.FromArgb(col));
+					// The opaque brush is rebuilt from the same ARGB with alpha forced to 255, so
+					// both brushes stay in step.
+					TakeProfitOpaqueBrush = GraphicsCache.GetBrush(Color.FromArgb(255, Color.FromArgb(col)));
+				}
+			}
+
+			var SLBackgroundCtx = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.SLBackground");
+			if (SLBackgroundCtx != null) {
+				var value = SLBackgroundCtx.GetValue();
+				if (value is int) {
+					int col = (int)value;
+					StopLossBrush = GraphicsCache.GetBrush(Color.FromArgb(col));
+					StopLossOpaqueBrush = GraphicsCache.GetBrush(Color.FromArgb(255, Color.FromArgb(col)));
+				}
+			}
+
+
+			var prop = PropertyItem.Find(properties, "chart.drawing.font");
+			if (prop != null) {
+				var f = prop.GetValue() as Font;
+				if (f != null) {
+					this.font = f;
+				}
+			}
+
+			prop = PropertyItem.Find(properties, "chart.tools.labelcolors");
+			if (prop != null) {
+				var lable = prop.GetValue();
+				if (lable is int) {
+					int col = (int)lable;
+					ForeColor = Color.FromArgb(col);
+				}
+			}
+
+			var showPlaceOrderButtonProp = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.ShowPlaceOrderButton");
+			if (showPlaceOrderButtonProp != null) {
+				var value = showPlaceOrderButtonProp.GetValue();
+				if (value is bool) {
+					var show = (bool)value;
+					ShowPlaceOrderButton = show;
+				}
+			}
+
+			var showPricesOnPriceScaleProp = PropertyItem.Find(properties, "chart.tools.LongSortPositionTool.ShowPricesOnPriceScale");
+			if (showPricesOnPriceScaleProp != null) {
+				var value = showPricesOnPriceScaleProp.GetValue();
+				if (value is bool) {
+					var show = (bool)value;
+					ShowPricesOnPriceScale = show;
+				}
+			}
+		}
+
+		public static bool IsValidPeriod(int period) {
+			int minPeriod = 1;
+			int maxPeriod = 1;
+			TimeIntervalUtils.PeriodHelper.GetPeriodRange(period, ref minPeriod, ref maxPeriod);
+			// Reports validity by whether GetPeriodRange set the minimum to 0. The maximum it
+			// returns is not used.
+			return minPeriod != 0;
+		}
+	}
+}

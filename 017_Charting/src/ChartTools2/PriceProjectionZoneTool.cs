@@ -1,0 +1,286 @@
+#region
+
+using System;
+using System.Collections;
+using System.Drawing;
+using ChartStyles;
+using ChartTools;
+using com.TalnoNor.Trading.cache.Tools;
+using com.TalnoNor.Trading.controls;
+using com.TalnoNor.Trading.util;
+
+#endregion
+
+namespace ChartTools2
+{
+    public partial class PriceProjectionZoneTool : GrabbableTool
+    {
+        #region constructors
+
+        /// <summary>
+        /// InitBlock runs here to set the zone defaults after the two points are allocated.
+        /// </summary>
+        public PriceProjectionZoneTool()
+        {
+            ToolType = DataCacheToolToolType.PPZ;
+            AllocatePoints(2);
+            InitBlock();
+        }
+
+        #endregion
+
+        #region public properties
+
+        public override int MinPointsCount => 2;
+
+        public override int MaxPointsCount => 2;
+
+
+        /// <summary>
+        /// Once ready, auto-resize is switched off; setting false again leaves autoResize as it is.
+        /// </summary>
+        public bool IsReady
+        {
+            get => this.isReady;
+            set
+            {
+                this.isReady = value;
+                if (this.isReady)
+                {
+                    this.autoResize = false;
+                }
+            }
+        }
+
+        public bool IsFixedHeight => this.fixedHeight;
+
+
+        public Color FillColor
+        {
+            get => this._fillColor;
+            set
+            {
+                if (this._fillColor == value)
+                {
+                    return;
+                }
+
+                this._fillColor = value;
+                if (this._backgroundBrush != null)
+                {
+                    this._backgroundBrush.Dispose();
+                }
+
+                // The fill brush uses COUNT as its alpha, so the fill is partly see-through; COUNT
+                // is 50 after InitBlock.
+                this._backgroundBrush = new SolidBrush(Color.FromArgb(COUNT, this._fillColor));
+            }
+        }
+
+
+        public Brush FillBrush3 => this._backgroundBrush;
+
+        #endregion
+
+        #region public methods
+
+        public override ArrayList Properties
+        {
+            get
+            {
+                PropertyItem prop = null;
+                ArrayList res = base.Properties;
+
+                // Height, response time and action value must be at least 1, control points at
+                // least 2 and fractal dimension at least 3.
+                prop = new PropertyItem("PPZHeight", pHeightZone, 0, "property.appearance");
+                prop.Order = 3;
+                prop.SetMin(1d);
+                prop.SetTooltip(Localizer.GetString("property.chart.ppz.PPZHeight"));
+                res.Add(prop);
+
+                prop = new PropertyItem("PriceResponseTime", pResponseTime, 0, "property.appearance");
+                prop.Order = 6;
+                prop.SetMin(1d);
+                prop.SetTooltip(Localizer.GetString("property.chart.ppz.PriceResponseTime"));
+                res.Add(prop);
+
+                prop = new PropertyItem("PriceActionValue", pActionValue, 0, "property.appearance");
+                prop.Order = 7;
+                prop.SetMin(1d);
+                prop.SetTooltip(Localizer.GetString("property.chart.ppz.PriceActionValue"));
+                res.Add(prop);
+
+                prop = new PropertyItem("ControlPoints", pControlPoints, 0, "property.appearance");
+                prop.Order = 4;
+                prop.SetMin(2d);
+                prop.SetTooltip(Localizer.GetString("property.chart.ppz.ControlPoints"));
+                res.Add(prop);
+
+                prop = new PropertyItem("FractalDimension", pFractalDimension, 0, "property.appearance");
+                prop.Order = 5;
+                prop.SetMin(3d);
+                prop.ComboValues = new object[]
+                {
+                    AdvancedStyle.EvenOddMode.Even_and_Odd_Number
+                };
+                prop.SetTooltip(Localizer.GetString("property.chart.ppz.FractalDimension"));
+                res.Add(prop);
+
+                prop = new PropertyItem("PriceType", (int)pType, 185, "property.appearance");
+                prop.ComboValues = new object[]
+                {
+                    new Utils.ComboItem(
+                        Localizer.GetString(
+                                 "property.PPZPriceType.Close"),
+                             (int) ZonePriceType.close),
+                    new Utils.ComboItem(
+                        Localizer.GetString(
+                                 "property.PPZPriceType.HighLow"),
+                             (int) ZonePriceType.profile)
+                };
+                prop.Order = 8;
+                prop.SetTooltip(Localizer.GetString("property.chart.ppz.PriceType"));
+                res.Add(prop);
+                
+                prop = new PropertyItem("FillColor", FillColor.ToArgb(), 2, "property.appearance");
+                prop.Order = 10;
+                prop.SetTooltip(Localizer.GetString("property.chart.ppz.PPZArea"));
+                res.Add(prop);
+
+                prop = new PropertyItem("ShowControlPoints", this.showControlPointsWidgets, 4, "property.appearance");
+                prop.SetTooltip(Localizer.GetString("property.chart.ppz.ControlPounts"));
+                prop.Order = 2;
+                res.Add(prop);
+
+                // The line item and the per-point Y items stay in the list but are hidden from the
+                // editor.
+                prop = PropertyItem.GetByName(res, "Line");
+                if (prop != null)
+                {
+                    prop.SetGroup("property.hidden");
+                }
+
+                if (_propArr != null)
+                {
+                    for (var i = 0; i < _propArr.Length; i++)
+                    {
+                        prop = PropertyItem.GetByName(res, $"Y{i}");
+                        if (prop != null)
+                        {
+                            prop.VisibleWhen = prop.Visible = false;
+                        }
+                    }
+                }
+
+                ColorPair colors = new ColorPair(ForeColor, BackColor);
+                prop = new PropertyItem("LableColors", colors, 183, "property.appearance");
+                prop.SetTooltip(Localizer.GetString("chart.tools.labelcolors"));
+                prop.Order = 9;
+                res.Add(prop);
+                return res;
+            }
+        }
+
+        public override void callBack(ArrayList properties)
+        {
+            base.callBack(properties);
+            PropertyItem prop = PropertyItem.GetByName(properties, "PPZHeight");
+            if (prop != null)
+            {
+                pHeightZone = (int) prop.GetValue();
+            }
+
+            prop = PropertyItem.GetByName(properties, "PriceResponseTime");
+            if (prop != null)
+            {
+                pResponseTime = (int) prop.GetValue();
+            }
+
+            prop = PropertyItem.GetByName(properties, "PriceActionValue");
+            if (prop != null)
+            {
+                pActionValue = (int) prop.GetValue();
+            }
+
+            prop = PropertyItem.GetByName(properties, "ControlPoints");
+            if (prop != null)
+            {
+                pControlPoints = (int) prop.GetValue();
+            }
+
+            prop = PropertyItem.GetByName(properties, "FractalDimension");
+            if (prop != null)
+            {
+                pFractalDimension = (int) prop.GetValue();
+            }
+
+            prop = PropertyItem.GetByName(properties, "PriceType");
+            if (prop != null)
+            {
+                // Convert.ToInt32 accepts the combo value whatever numeric type it comes back as.
+                pType = (ZonePriceType) Convert.ToInt32(prop.GetValue());
+            }
+
+            prop = PropertyItem.GetByName(properties, "FillColor");
+            if (prop != null)
+            {
+                FillColor = Color.FromArgb((int) prop.GetValue());
+            }
+
+            prop = PropertyItem.GetByName(properties, "ShowControlPoints");
+            if (prop != null)
+            {
+                this.showControlPointsWidgets = (bool) prop.GetValue();
+            }
+
+            prop = PropertyItem.GetByName(properties, "LableColors");
+            if (prop != null)
+            {
+                if (prop.GetValue() is ColorPair)
+                {
+                    Color back = ((ColorPair) prop.GetValue()).GetBackColor();
+                    Color font = ((ColorPair) prop.GetValue()).GetForeColor();
+
+                    ForeColor = font;
+                    BackColor = back;
+                }
+            }
+
+            // Read after "LableColors", so this background wins when both are present.
+            prop = PropertyItem.GetByName(properties, "billet.backgr");
+            if (prop != null)
+            {
+                this.BackColor = Color.FromArgb((int) prop.GetValue());
+            }
+
+            // Any applied edit marks the zone ready, which also stops auto-resize.
+            IsReady = true;
+		}
+		#endregion
+
+        #region initialization
+
+        public override void InitBlock()
+        {
+            base.InitBlock();
+            // COUNT is set before FillColor so the first brush is built with this alpha.
+            COUNT = 50;
+            FillColor = base.Color;
+            _changeEnterResize = true;
+            fixedHeight = false;
+            // Starts not ready so the zone can still resize until the first edit is applied.
+            IsReady = false;
+            pFractalDimension = 3;
+            pHeightZone = 50;
+            pResponseTime = 10;
+            pActionValue = 50;
+            pControlPoints = 3;
+            showControlPointsWidgets = false;
+            pType = ZonePriceType.close;
+            anchorMode = AnchorMode.Time;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,278 @@
+using System.Collections;
+using System.Drawing;
+using com.TalnoNor.Trading.cash;
+using com.TalnoNor.Trading.cache.Tools;
+using ChartTools;
+using PropertyItem = ChartStyles.PropertyItem;
+using Localizer = ChartStyles.Localizer;
+using LineStyle = ChartStyles.LineStyle;
+using Utils = com.TalnoNor.Trading.util.Utils;
+using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
+
+namespace ChartTools2
+{
+    public partial class RegressionChannelTool : DrawingTool, IChartTool
+    {
+        /// <summary>
+        /// Regression channel: a two-point regression line with upper and lower deviation lines and
+        /// shaded top and bottom areas.
+        /// </summary>
+        public RegressionChannelTool()
+        {
+            chartToolType = DataCacheToolToolType.RegressionChanel;
+            AllocatePoints(2);
+            InitBlock();
+        }
+
+        public override void InitBlock()
+        {
+            base.InitBlock();
+            // Alpha must be set before the area colors below, because their setters build the
+            // brushes with the current Alpha.
+            Alpha = 50;
+            AllowTextLabel = true;
+            // The pens must exist before Properties reads them. The names are crossed: the
+            // "UpLine" row edits _penFirstPositiveDownDeviation and the "DownLine" row edits
+            // _penFirstPositiveUpDeviation.
+            _penFirstPositiveUpDeviation = new Pen(Color.Red);
+            _penFirstPositiveDownDeviation = new Pen(Color.Red);
+            TopAreaColor = Color.Blue;
+            BottomAreaColor = Color.Red;
+            // These fields hold the "UpperDeviation" and "LowerDeviation" editor values despite
+            // their names. The default -1 matches the lower row's MaxValue of -1.
+            _lineWidth = 1;
+            _lineType = -1;
+            _drawpreliminaryData = true;
+            _penFirstPositiveUpDeviation.Width = 2;
+            _penFirstPositiveDownDeviation.Width = 2;
+        }
+        /// <summary>
+        /// External numeric code for the price source, for example Medium gives 8 and Weighted
+        /// gives 10. Codes 5 to 7 are not produced, and anything unmapped gives -1.
+        /// </summary>
+        public int PriceTypeCode
+        {
+            get
+            {
+                switch (_priceType)
+                {
+                    case PriceType.Open:
+                        return 1;
+                    case PriceType.Close:
+                        return 2;
+                    case PriceType.High:
+                        return 3;
+                    case PriceType.Low:
+                        return 4;
+                    case PriceType.Medium:
+                        return 8;
+                    case PriceType.Typical:
+                        return 9;
+                    case PriceType.Weighted:
+                        return 10;
+                    default:
+                        return -1;
+                }
+            }
+        }
+        /// <summary>
+        /// Equal colors return early, so the brush is rebuilt only on a real change, and the old
+        /// brush is disposed before it is replaced.
+        /// </summary>
+        public Color TopAreaColor
+        {
+            set
+            {
+                if (_TopColor == value) return;
+
+                _TopColor = value;
+                if (_FillBrush != null) _FillBrush.Dispose();
+                // Alpha 50 gives a mostly transparent fill, for example Blue with alpha 50 out of
+                // 255.
+                _FillBrush = new SolidBrush(Color.FromArgb(Alpha, _TopColor));
+            }
+            get
+            {
+                return _TopColor;
+            }
+        }
+        public Color BottomAreaColor
+        {
+            set
+            {
+                if (_BottomColor == value) return;
+
+                _BottomColor = value;
+                if (_FillBrush2 != null) _FillBrush2.Dispose();
+                _FillBrush2 = new SolidBrush(Color.FromArgb(Alpha, _BottomColor));
+            }
+            get
+            {
+                return _BottomColor;
+            }
+        }
+        /// <summary>
+        /// TopColor and BottomColor are aliases; all writes go through the area setters so the
+        /// brushes stay in sync.
+        /// </summary>
+        public Color TopColor
+        {
+            set
+            {
+                TopAreaColor = value;
+            }
+            get
+            {
+                return TopAreaColor;
+            }
+        }
+        public Color BottomColor
+        {
+            set
+            {
+                BottomAreaColor = value;
+            }
+            get
+            {
+                return BottomAreaColor;
+            }
+        }
+
+        public override int MinPointsCount
+        {
+            get
+            {
+                return 2;
+            }
+        }
+
+        public override ArrayList Properties
+        {
+            get
+            {
+                PropertyItem property = null;
+                ArrayList properties = base.Properties;
+
+                // The inherited "Line" row is relabeled as the regression line. It shares Position
+                // 5 with "UpLine".
+                property = PropertyItem.GetPropertyByName(properties, "Line");
+                if (property != null)
+                {
+                    property.Description = Localizer.GetString("property.chart.regression.RegressionLine");
+                    property.Position = 5;
+                }
+                // Upper deviation is kept at 1 or more, lower deviation at -1 or less, so the two
+                // lines fall on opposite sides of the regression line.
+                property = new PropertyItem("UpperDeviation", this._lineWidth, 0, "property.appearance");
+                property.MinValue = 1;
+                property.Position = 2;
+                property.Description = Localizer.GetString("property.chart.regression.UpperDeviation");
+                properties.Add(property);
+                property = new PropertyItem("LowerDeviation", this._lineType, 0, "property.appearance");
+                property.MaxValue = -1;
+                property.Position = 3;
+                property.Description = Localizer.GetString("property.chart.regression.LowerDeviation");
+                properties.Add(property);
+
+                // Type code 185 is a combo box. Items carry the enum values, and callBack casts
+                // the chosen int straight back to PriceType.
+                property = new PropertyItem("PriceType", (int)_priceType, 185, "property.appearance"
+                    , new ComboItem(Localizer.GetString("property.Open"), (int)PriceType.Open)
+                    , new ComboItem(Localizer.GetString("property.Close"), (int)PriceType.Close)
+                    , new ComboItem(Localizer.GetString("property.High"), (int)PriceType.High)
+                    , new ComboItem(Localizer.GetString("property.Low"), (int)PriceType.Low)
+                    , new ComboItem(Localizer.GetString("property.Typical"), (int)PriceType.Typical)
+                    , new ComboItem(Localizer.GetString("property.Medium"), (int)PriceType.Medium)
+                    , new ComboItem(Localizer.GetString("property.Weighted"), (int)PriceType.Weighted)
+                    );
+
+                property.Position = 4;
+                property.OptionalIndex = 0;
+                property.Description = Localizer.GetString("property.chart.regression.PriceType");
+                properties.Add(property);
+                // Line styles (type code 187) hold color, dash style and width. The width is cast
+                // to int, so fractional pen widths are truncated in the editor.
+                property = new PropertyItem("UpLine", new LineStyle(_penFirstPositiveDownDeviation.Color, (int)_penFirstPositiveDownDeviation.DashStyle
+                    , (int)_penFirstPositiveDownDeviation.Width), 187, "property.appearance");
+                property.Position = 5;
+                property.Description = Localizer.GetString("property.chart.regression.UpLine");
+                properties.Add(property);
+                property = new PropertyItem("DownLine", new LineStyle(_penFirstPositiveUpDeviation.Color, (int)_penFirstPositiveUpDeviation.DashStyle
+                    , (int)_penFirstPositiveUpDeviation.Width), 187, "property.appearance");
+                property.Position = 7;
+                property.Description = Localizer.GetString("property.chart.regression.DownLine");
+                properties.Add(property);
+                property = new PropertyItem("AreaTop", _TopColor.ToArgb(), 2, "property.appearance");
+                property.Description = Localizer.GetString("property.chart.regression.Area.Top");
+                property.Position = 8;
+                properties.Add(property);
+                property = new PropertyItem("AreaBottom", _BottomColor.ToArgb(), 2, "property.appearance");
+                property.Description = Localizer.GetString("property.chart.regression.Area.Bottom");
+                property.Position = 9;
+                properties.Add(property);
+                return properties;
+            }
+        }
+
+        public override void callBack(ArrayList properties)
+        {
+            PropertyItem property;
+
+            base.callBack(properties);
+
+            property = PropertyItem.GetPropertyByName(properties, "UpperDeviation");
+            if (property != null)
+            {
+                _lineWidth = (int)property.Value;
+            }
+            property = PropertyItem.GetPropertyByName(properties, "LowerDeviation");
+            if (property != null)
+            {
+                _lineType = (int)property.Value;
+            }
+            property = PropertyItem.GetPropertyByName(properties, "PriceType");
+            // The value is applied only when it is boxed as an int; any other type leaves the
+            // price type unchanged.
+            if (property != null && property.Value is int)
+                _priceType = (PriceType)property.Value;
+
+            property = PropertyItem.GetPropertyByName(properties, "UpLine");
+            if (property != null)
+            {
+                LineStyle style = property.Value as LineStyle;
+                if (style != null)
+                {
+                    _penFirstPositiveDownDeviation.Color = style.lineColor;
+                    _penFirstPositiveDownDeviation.Width = style.size;
+                    Utils.SetDashStyle(_penFirstPositiveDownDeviation, style.style);
+                }
+            }
+            property = PropertyItem.GetPropertyByName(properties, "DownLine");
+            if (property != null)
+            {
+                LineStyle style = property.Value as LineStyle;
+                if (style != null)
+                {
+                    _penFirstPositiveUpDeviation.Color = style.lineColor;
+                    _penFirstPositiveUpDeviation.Width = style.size;
+                    Utils.SetDashStyle(_penFirstPositiveUpDeviation, style.style);
+                }
+            }
+            property = PropertyItem.GetPropertyByName(properties, "AreaTop");
+            if (property != null)
+            {
+                TopAreaColor = System.Drawing.Color.FromArgb((int)property.Value);
+            }
+            property = PropertyItem.GetPropertyByName(properties, "AreaBottom");
+            if (property != null)
+            {
+                BottomAreaColor = System.Drawing.Color.FromArgb((int)property.Value);
+            }
+            // Forces the preliminary data to be recalculated after any edit, since the deviations
+            // or price source may have changed.
+            _drawpreliminaryData = true;
+        }
+
+
+    }
+}

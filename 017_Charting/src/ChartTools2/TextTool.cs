@@ -1,0 +1,120 @@
+using System;
+using System.Collections;
+using com.TalnoNor.Trading.cache.Tools;
+using ChartTools;
+using PropertyItem = ChartStyles.PropertyItem;
+using AppContext2 = AppHost.AppContext2;
+
+namespace ChartTools2
+{
+    public partial class TextTool : DrawingTool
+    {
+        /// <summary>
+        /// Text tool: one anchored point showing editable text. Its Color is redirected to
+        /// ForeColor so the text color and the tool color stay one value.
+        /// </summary>
+        public TextTool()
+        {
+            chartToolType = DataCacheToolToolType.Text;
+            AllocatePoints(1);
+            m_Text = "Text";
+        }
+
+        public override string ObjectDescription
+        {
+            get
+            {
+                return base.ObjectDescription;
+            }
+            set
+            {
+                // Setting the description also replaces the shown text, keeping the two in step.
+                base.ObjectDescription = value;
+                m_Text = value;
+            }
+        }
+
+        public override System.Drawing.Color Color
+        {
+            get
+            {
+                return ForeColor;
+            }
+            set
+            {
+                ForeColor = value;
+            }
+        }
+
+        public override int MaxPointsCount
+        {
+            get
+            {
+                return 1;
+            }
+        }
+
+        public override int MinPointsCount
+        {
+            get
+            {
+                return 1;
+            }
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            // A theme change overwrites font, text color and background with theme values,
+            // discarding any user edits to them.
+            m_font = AppContext2.ThemeManager.FontList.Chart_General;
+            ForeColor = AppContext2.ThemeManager.AppTheme.Colors.Chart_TextToolForeColor;
+            m_TextbackColor = AppContext2.ThemeManager.AppTheme.Colors.Chart_TextToolBackColor;
+        }
+
+        public override ArrayList Properties
+        {
+            get
+            {
+                ArrayList properties = base.Properties;
+                ArrayList result = new ArrayList();
+                result.Add(new PropertyItem("Font", m_font, 26, "property.appearance"));
+                result.Add(new PropertyItem("chart.tools.Text", m_Text, 3, "property.appearance"));
+                // Type code 3 is a text field and 2 an ARGB color; the color is read through
+                // Color, which returns ForeColor.
+                result.Add(new PropertyItem("Font Color", this.Color.ToArgb(), 2, "property.appearance"));
+                foreach (PropertyItem property in properties)
+                {
+                    if (property.Name == "property.Points" || property.Name == "property.hidden" || property.GroupName == "Stick to period" || property.GroupName == "IsBackground"
+                        || property.GroupName == "property.IsSyncActive" || property.Name == "property.Visibility"
+                        || property.GroupName == "IsLockLocation")
+                        result.Add(property);
+                }
+                return result;
+            }
+        }
+        public override void callBack(ArrayList properties)
+        {
+            base.callBack(properties);
+            PropertyItem property = PropertyItem.GetPropertyByName(properties, "Font");
+            if (property != null)
+            {
+                m_font = (System.Drawing.Font)property.Value;
+            }
+            property = PropertyItem.GetPropertyByName(properties, "Font Color");
+            if (property != null)
+            {
+                // Goes through Color, so this ends up in ForeColor.
+                this.Color = System.Drawing.Color.FromArgb((int)property.Value);
+            }
+            property = PropertyItem.GetPropertyByName(properties, "chart.tools.Text");
+            if (property != null)
+            {
+                // A null text value is stored unchanged.
+                m_Text = (System.String)property.Value;
+            }
+
+        }
+
+    }
+}

@@ -1,0 +1,63 @@
+using System.Collections;
+using com.TalnoNor.Trading.cache.Tools;
+using ChartTools;
+using PropertyItem = ChartStyles.PropertyItem;
+
+namespace ChartTools2
+{
+    /// <summary>
+    /// Vertical line: a single time point, anchored in locked mode by default.
+    /// </summary>
+    public class VerticalLineTool : GrabbableTool
+    {
+        public VerticalLineTool()
+        {
+            chartToolType = DataCacheToolToolType.VerticalLine;
+            AllocatePoints(1);
+        }
+
+        public override void InitBlock()
+        {
+            base.InitBlock();
+            Anchor = AnchorMode.Locked;
+        }
+
+        public override int MinPointsCount
+        {
+            get
+            {
+                return 1;
+            }
+        }
+        public override int MaxPointsCount
+        {
+            get
+            {
+                return 1;
+            }
+        }
+
+        public override ArrayList Properties
+        {
+            get
+            {
+                PropertyItem property = null;
+                ArrayList properties = base.Properties;
+                // For each alert manager, the matching "Y" row (Y0, Y1, ...) is disabled and
+                // hidden, since a vertical line has no price level to edit. With no alert managers
+                // nothing changes.
+                if (_AlertManagers != null)
+                    for (int i = 0; i < _AlertManagers.Length; i++)
+                    {
+                        property = PropertyItem.GetPropertyByName(properties, "Y" + i.ToString());
+                        if (property != null)
+                        {
+                            property.IsEnable = false;
+                            property.IsVisible = false;
+                        }
+                    }
+                return properties;
+            }
+        }
+    }
+}

@@ -1,0 +1,280 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Linq;
+using com.TalnoNor.Trading.commons.other;
+using com.TalnoNor.Trading.util;
+using com.TalnoNor.Trading.commons.options;
+using ImageCommon;
+using Shared.Services;
+using com.TalnoNor.Trading.common;
+
+namespace Charting
+{
+    [TooltipTypes.AssociatedComponentRenderer("AdvancedChartBaseIndicatorRenderer")]
+    public abstract partial class AdvancedChartBaseIndicatorRenderer : ChartIndicatorBase, ITooltipable
+    {
+        protected string _guid;
+
+        public string Guid
+        {
+            get { return _guid; }
+            private set { _guid = value; }
+        }
+
+        public string Text
+        {
+            get { return Indicator?.Name;}
+        }
+
+        protected AdvancedChartBaseIndicatorRenderer(AdvancedChartControl chart, bool isSeparateWindow)
+            :base()
+        {
+            _active = true;
+            // Each renderer gets its own new GUID when it is built.
+            Guid = StringHelper.NewGuid();
+            _colorTradeChart = chart;
+            if (isSeparateWindow)
+            {
+                // A separate-window indicator takes the next window index, meaning the window that
+                // will be added after the current ones.
+                _line = chart.WindowManager.Windows.Count;
+            }
+        }
+
+        public override bool UseInAutoscale
+        {
+            get
+            {
+                if (_skipDraw)
+                {
+                    return false;
+                }
+                // While the window for _line does not exist yet, the renderer stays out of
+                // autoscaling rather than indexing past the list.
+                if (_colorTradeChart.WindowManager.Windows.Count <= _line)
+                {
+                    return false;
+                }
+                return _colorTradeChart.WindowManager.Windows[_line].ChartControl._useInAuto;
+            }
+            // The setter does no bounds check and needs the window at _line to exist.
+            set { _colorTradeChart.WindowManager.Windows[_line].ChartControl._useInAuto = value; }
+        }
+
+        public bool ShowPropertiesScreen(ChartStyles.ScreenContext context, AdvancedChartControl chart)
+        {
+            var param = new Hashtable();
+            param["Properties"] = this.Properties;
+            param["caller"] = this;
+            param["allowResetToDefault"] = true;
+            return (bool)context.ShowScreen(ChartStyles.ScreenTypes.INDICATOR_PROPERTY_DIALOG, param); 
+        }
+
+        public override void Dispose()
+        {
+            // The chart reference is cleared first; UseInAutoscale must not be read after Dispose.
+            _colorTradeChart = null;
+            base.Dispose();
+        }
+
+        /// <summary>
+        /// Рисует кривую
+        /// </summary>
+        /// <param name="indicatorIsSelected">Выбран ли индикатор в настройках гарфика</param>
+        protected static void DrawCurve(Graphics gr, AppHost.DataSeries arraypoint, bool indicatorIsSelected, ChartWindow window, bool isSeparateWindow, ChartSeries2 cashItemSeries, int drawBegin, double emptyValue, int width, int chcolor, int chstyle, bool UseRound, bool mergeLineParts, CommonVectorStorage markersVector, ValueConverter converter = null)
+        {
+            if (gr == null || arraypoint == null || arraypoint.Length == 0)
+            {
+                return;
+            }
+
+            var array = arraypoint as AppHost.CacheVector;
+            int arraypointShiftIndex = array?.GetShiftIndex() ?? 0;
+
+            var curvePoints = new List<CurvePoint>();
+
+            int MinVisibleOffset = (int)(window.LastVisibleIndex);
+            // The walk runs from the last visible bar back to one bar before the first visible
+            // one, placing points right to left.
+            int mi = (int)(window.LastVisibleIndex - window.VisibleBarCount);
+
+            // X begins one bar spacing left of the client right edge, and each point is set half a
+            // spacing further right, at the bar centre.
+            double Right = window.ClientRectangle.Right - window.ScaleX;
+
+            double hs = window.ScaleX / 2;
+
+            for (int i = MinVisibleOffset; i >= mi; i--)
+            {
+                // The series index is shifted by the vector's own offset before the exact lookup;
+                // a miss gives -1, which the check below turns into a break in the line.
+                int j = cashItemSeries.GetIndex(i - arraypointShiftIndex, CompareMode.Exact);
+
+                var val = arraypoint[j];
+
+                // A marker colour for a bar overrides the line colour; empty or missing markers
+                // fall back to chcolor.
+                Color color = j >= 0 && markersVector != null && j < markersVector.GetCount() && markersVector.GetColor(j) != Color.Empty ? markersVector.GetColor(j) : Color.FromArgb(chcolor);
+
+                // A point is drawn only when it is in range, past drawBegin, not the empty value,
+                // below Int32.MaxValue in size, and either positive or in a separate window where
+                // zero and negatives are allowed.
+                if (j < arraypoint.Length && j >= drawBegin && j != -1 && (val > 0 || isSeparateWindow) && Math.Abs(val) < Int32.MaxValue && val != emptyValue)
+                {
+                    if (converter != null)
+                    {
+                        val = converter.ConvertBack(val);
+                    }
+                    var y = window.Converter.CalcY(val);
+                    if (double.IsNaN(y))
+                    {
+                        continue;
+                    }
+
+                    var newPoint = new PointF((float)(Right + hs), (float)(y));
+                    if (curvePoints.Count == 0)
+                    {
+                        curvePoints.Add(new CurvePoint(newPoint, color));
+                    }
+                    else
+                    {
+                        var lastPoint = curvePoints[curvePoints.Count - 1]._point;
+                        var newPointDeltaX = Math.Abs(lastPoint.X - newPoint.X);
+                        var newPointDeltaY = Math.Abs(lastPoint.Y - newPoint.Y);
+                        // A point at the same pixel as the previous one is skipped, so repeated
+                        // values do not make zero-length segments.
+                        if (newPointDeltaX > 0 || newPointDeltaY > 0)
+                        {
+                            curvePoints.Add(new CurvePoint(newPoint, color));
+                        }
+                    }
+                }
+                else
+                {
+                    // Without merging, an invalid value ends the current run; runs of more than
+                    // one point are drawn, and a single point is dropped.
+                    if (!mergeLineParts && curvePoints.Count >= 1)
+                    {
+                        if (curvePoints.Count > 1)
+                        {
+                            DrawCurveSegments(gr, indicatorIsSelected, chstyle, curvePoints, chcolor, width, UseRound);
+                        }
+                        curvePoints.Clear();
+                    }
+                }
+                // Moves one bar spacing left for every index, drawn or not, so x stays tied to the
+                // bar position.
+                Right -= window.ScaleX;
+            }
+            if (curvePoints.Count > 1)
+            {
+                DrawCurveSegments(gr, indicatorIsSelected, chstyle, curvePoints, chcolor, width, UseRound);
+            }
+        }
+
+        /// <summary>
+        /// Splits the point list into runs of one colour and draws each run as a polyline. The
+        /// point where the colour changes ends one run and starts the next, so colours join without
+        /// a gap.
+        /// </summary>
+        protected static void DrawCurveSegments(Graphics gr, bool indicatorIsSelected, int chstyle, List<CurvePoint> curvePoints, int chcolor, int width, bool UseRound)
+        {
+            if (indicatorIsSelected)
+            {
+                // A selected indicator draws 2 px wider in the theme hover colour, whatever colour
+                // its markers have.
+                width += 2;
+            }
+            var baseColor = Color.FromArgb(chcolor);
+            var pointsToDraw = new List<PointF>();
+            var drawColor = curvePoints[0]._pointColor == Color.Empty ? Color.FromArgb(chcolor) : curvePoints[0]._pointColor;
+            for (int pointIndex = 0; pointIndex < curvePoints.Count; pointIndex++)
+            {
+                // The last point always closes the current run, so the final segment gets drawn.
+                if (curvePoints[pointIndex]._pointColor == drawColor && pointIndex != curvePoints.Count - 1)
+                {
+                    pointsToDraw.Add(curvePoints[pointIndex]._point);
+                }
+                else
+                {
+                    var pen = new Pen(indicatorIsSelected ? AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_IndicatorLineHover : drawColor, width);
+                    Utils.SetTradeStyle(pen, chstyle);
+                    if (UseRound)
+                    {
+                        pen.LineJoin = LineJoin.Round;
+                    }
+                    pointsToDraw.Add(curvePoints[pointIndex]._point);
+                    if (pointsToDraw.Count > 1)
+                    {
+                        gr.DrawLines(pen, pointsToDraw.ToArray());
+                    }
+                    pointsToDraw.Clear();
+                    pointsToDraw.Add(curvePoints[pointIndex]._point);
+                    drawColor = curvePoints[pointIndex]._pointColor == Color.Empty ? baseColor : curvePoints[pointIndex]._pointColor;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Пишет в скейле последнее значение осцилатора
+        /// </summary>
+        /// <param name="vector">Индикатор</param>
+        /// <param name="color">Цвет индикатора</param>
+        protected void AddValuePlate(ChartWindow window, DrawParams p, AppHost.DataSeries vector, int color)
+        {
+            var s = (ChartSeries2)p.ChartControl.Series;
+            // The plate shows the value at the last bar; no plate is added when that bar cannot be
+            // found.
+            int index = s.GetIndex(s.Count - 1, CompareMode.Exact);
+            if (index >= 0)
+            {
+                var val = vector[index];
+                var str = "";
+                // In percent or points mode the raw value is turned back into that unit so it
+                // lines up with the scale.
+                switch (window.numbersPresentation && window.Owner.Settings.Prefs != null ? window.Owner.Settings.Prefs.mode : DataMode.DEFAULT)
+                {
+                    case DataMode.PERCENTS:
+                        val = window.Owner.Settings.Prefs.percents.ConvertBack(val);
+                        break;
+                    case DataMode.POINTS:
+                        val = window.Owner.Settings.Prefs.points.ConvertBack(val);
+                        break;
+                }
+                // The plate is added only when the value lies strictly inside the visible Y range.
+                if (val > window.MinY && val < window.MaxY)
+                {
+                    if (string.IsNullOrEmpty(str))
+                    {
+                        str = FormatPlateText(val, p, s.Scale.mode, window.ScaleRenderer);
+                    }
+                    p.Plates.Add(new ChartDrawItem(MarkerKind.LeftPlate, val, new SolidBrush(Color.FromArgb(color)), str, null, null, null, -1));
+                }
+            }
+        }
+
+        protected virtual string FormatPlateText(double value, DrawParams advParamsObj, DataMode seriesDataType, PriceScaleRenderer2 scaleRenderer)
+        {
+            var result = PriceScaleRenderer2.FormatScaleLabel(value, advParamsObj, seriesDataType, scaleRenderer);
+
+            // When the scale gives no text, the value is rounded to 5 places instead.
+            if (!string.IsNullOrEmpty(result))
+            {
+                return result;
+            }
+            return InstrumentComparer.RoundDouble(value, 5);
+        }
+
+        public virtual bool AllowDublicate
+        {
+            get { return false; }
+        }
+
+        public virtual void UpdateIndicatorProperties()
+        {
+        }
+    }
+}

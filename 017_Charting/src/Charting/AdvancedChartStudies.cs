@@ -1,0 +1,714 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Collections.Generic;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+
+namespace Charting
+{
+    /// <summary>
+    /// Base for the information plates drawn on a chart: a name, one rounded value box per line,
+    /// then edit and close buttons. Drawing objects are static and shared by every plate.
+    /// </summary>
+    public abstract class PlateBase : IDisposable
+    {
+        #region Статические поля
+
+        public static Font TextFont;
+
+        public static StringFormat TextFormat;
+
+        public static Image CloseImage;
+
+        public static Image CloseHoverImage;
+
+        public static Image EditImage;
+
+        public static Image EditHoverImage;
+
+        public static Image HiddenImage;
+
+        public static Image HiddenHoverImage;
+
+        public static SolidBrush DefaultBrush;
+
+        public static SolidBrush HoverBrush;
+
+        public static SolidBrush SelectedBrush;
+
+        public static SolidBrush TextBrush;
+
+        public static Pen SelectedPen;
+
+        public static Pen SelectionHoverPen;
+
+        /// <summary>
+        /// Высота области одной studies
+        /// </summary>
+        private const int StudyAreaHeight = 45;
+
+        /// <summary>
+        /// Минимальная ширина studies
+        /// </summary>
+        protected const int MinWidth = 80;
+
+        /// <summary>
+        /// Максимальная ширина studies
+        /// </summary>
+        protected const int MaxWidth = 480;
+
+        #endregion
+
+        #region Статические функции
+
+        /// <summary>
+        /// Brushes and pens are created once here; the scheme handler later only recolours them, so
+        /// it never replaces these instances.
+        /// </summary>
+        static PlateBase()
+        {
+            DefaultBrush = new SolidBrush(ResourceProvider.GetInstance().Theme.Colors.Chart_DefaultPlateColor);
+            HoverBrush = new SolidBrush(ResourceProvider.GetInstance().Theme.Colors.Chart_HoverPlateColor);
+            SelectedBrush = new SolidBrush(ResourceProvider.GetInstance().Theme.Colors.Chart_SelectedPlateColor);
+            TextBrush = new SolidBrush(ResourceProvider.GetInstance().Theme.Colors.Button_Standard_ForegroundDefaultColor);
+            SelectedPen = new Pen(ResourceProvider.GetInstance().Theme.Colors.Chart_SelectedPlateColor);
+            SelectionHoverPen = new Pen(ResourceProvider.GetInstance().Theme.Colors.Chart_SelectionHoverPlateColor);
+            TextFormat = (StringFormat)Elements.SF.Clone();
+            TextFormat.Trimming = StringTrimming.EllipsisCharacter;
+            TextFormat.FormatFlags = StringFormatFlags.NoWrap;
+            // Loads the fonts and images for the current scheme at once, then follows later scheme
+            // changes.
+            OnTQSchemeChanged();
+            ResourceProvider.GetInstance().AddSchemeChangedHandler(OnTQSchemeChanged);
+        }
+
+        /// <summary>
+        /// Runs on every scheme change. It swaps the font and images for new objects but only
+        /// recolours the brushes and pens, so references to them taken earlier stay valid.
+        /// </summary>
+        private static void OnTQSchemeChanged()
+        {
+            TextFont = ResourceProvider.GetInstance().GetStandardFonts().Medium();
+            CloseImage = ResourceProvider.GetInstance().Theme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_default.png", false);
+            CloseHoverImage = ResourceProvider.GetInstance().Theme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_hover.png", false);
+            EditImage = ResourceProvider.GetInstance().Theme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_default.png", false);
+            EditHoverImage = ResourceProvider.GetInstance().Theme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_hover.png", false);
+            HiddenImage = ResourceProvider.GetInstance().Theme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_default.png", false);
+            HiddenHoverImage = ResourceProvider.GetInstance().Theme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_hover.png", false);
+
+            HoverBrush.Color = ResourceProvider.GetInstance().Theme.Colors.Chart_HoverPlateColor;
+            SelectedBrush.Color = ResourceProvider.GetInstance().Theme.Colors.Chart_SelectedPlateColor;
+            TextBrush.Color = ResourceProvider.GetInstance().Theme.Colors.Button_Standard_ForegroundDefaultColor;
+            SelectedPen.Color = ResourceProvider.GetInstance().Theme.Colors.Chart_SelectedPlateColor;
+            SelectionHoverPen.Color = ResourceProvider.GetInstance().Theme.Colors.Chart_SelectionHoverPlateColor;
+            DefaultBrush.Color = ResourceProvider.GetInstance().Theme.Colors.Chart_DefaultPlateColor;
+        }
+
+        #endregion
+
+        #region Поля
+
+        public Rectangle Bounds;
+        public Rectangle CloseButtonBounds;
+        public Rectangle TextBounds;
+        public Rectangle EditButtonBounds;
+        public Rectangle VisibilityButtonBounds;
+
+        private bool hover;
+        private bool selectionHover;
+        private bool selected;
+        private bool visible;
+
+        public bool CanDraw;
+        protected int contentWidth;
+        private int maxValuesWidth;
+        private int cachedWidth;
+        #endregion
+
+        #region Виртуальные свойства
+
+        /// <summary>
+        /// Плашка находится в фокусе
+        /// </summary>
+        public virtual bool Hover
+        {
+            get { return hover; }
+            set { hover = value; }
+        }
+
+        /// <summary>
+        /// Плашка выделена на графике
+        /// </summary>
+        public virtual bool SelectionHover
+        {
+            get { return selectionHover; }
+            set { selectionHover = value; }
+        }
+
+        /// <summary>
+        /// Плашка выделена в списке плашек
+        /// </summary>
+        public virtual bool Selected
+        {
+            get { return selected; }
+            set { selected = value; }
+        }
+
+        /// <summary>
+        /// Индикация включена или нет
+        /// </summary>
+        public virtual bool Visible
+        {
+            get { return visible; }
+            set { visible = value; }
+        }
+
+        public virtual int Width
+        {
+            get
+            {
+                // The width is clamped to MinWidth..MaxWidth and is never allowed to shrink until
+                // Draw resets cachedWidth. This keeps the plate from jittering as the values under
+                // the cursor change length. Example: content widths of 150 and then 120 both
+                // return 150.
+                int width = Math.Max(contentWidth, MinWidth);
+                width = Math.Min(width, MaxWidth);
+                if (cachedWidth < width)
+                    cachedWidth = width;
+                return cachedWidth;
+            }
+        }
+        #endregion
+
+        #region Абстрактные методы
+        /// <summary>
+        /// Имя Study-и
+        /// </summary>
+        /// <returns>Имя Study-и</returns>
+        public abstract string getTextName();
+
+        /// <summary>
+        /// Текст значения Study-и
+        /// </summary>
+        /// <param name="lastMouseHoverBarIndex">Индекс под курсором</param>
+        /// <param name="lineNumber">Номер линии</param>
+        /// <param name="seriesSettings"></param>
+        /// <returns>Текст значения Study-и</returns>
+        public abstract string getTextValue(int lastMouseHoverBarIndex, int lineNumber,  ChartSettings seriesSettings = null);
+
+        /// <summary>
+        /// Кисть для текста линии
+        /// </summary>
+        /// <param name="lineNumber">Номер линии</param>
+        public abstract Brush getBrush(int lineNumber);
+
+        /// <summary>
+        /// Количество линий в выводимом тексте
+        /// </summary>
+        public abstract int getLinesCount();
+
+        public abstract void Dispose();
+
+        /// <summary>
+        /// Clears the measured widths, so the next Draw measures the plate again from scratch.
+        /// </summary>
+        public void ResetLayout()
+        {
+            maxValuesWidth = 0;
+            contentWidth = 0;
+        }
+
+        #endregion
+
+        #region Функции
+
+        /// <summary>
+        /// Draws the plate and, as a side effect, lays out the button and text rectangles used for
+        /// hit testing, then updates contentWidth for the next Width query. It does nothing until
+        /// Bounds is set and CanDraw is true.
+        /// </summary>
+        public virtual void Draw(
+            Graphics gr,
+            ChartWindow window,
+            CashItemSeries cashItemSeries,
+            int lastMouseHoverBarIndex,
+            Point lastMouseMovePt)
+        {
+            if (Bounds == Rectangle.Empty || !CanDraw)
+                return;
+
+            // Starts from the fixed 45 px reserved for the buttons, and the plate width is built
+            // up from it. The 45 used in the checks below is the same reserve.
+            int top = 45;
+            int linesMaxWidth = 0;
+
+            if (Hover)
+                gr.FillRectangle(HoverBrush, Bounds.Left + 1, Bounds.Top + 1, Bounds.Width - 1, Bounds.Height - 1);
+            else
+                gr.FillRectangle(DefaultBrush, Bounds.Left + 1, Bounds.Top + 1, Bounds.Width - 1, Bounds.Height - 1);
+
+            var orgSmooth = gr.SmoothingMode;
+            gr.SmoothingMode = SmoothingMode.HighQuality;
+
+            var outputRect = Bounds;
+            // Overlay plates get a selection circle on the left and a 21 px indent
+            // (OverlayPlate.PlateIndent) before the text.
+            bool isBrandPlate = this is OverlayPlate;
+            if (isBrandPlate)
+            {
+                if (Selected)
+                    gr.FillEllipse(SelectedBrush, Bounds.Left + 6, Bounds.Top + 6, Bounds.Height - 12, Bounds.Height - 12);
+                else
+                    gr.DrawEllipse(SelectionHover ? SelectionHoverPen : SelectedPen, Bounds.Left + 6, Bounds.Top + 6, Bounds.Height - 12, Bounds.Height - 12);
+
+                outputRect.X += 21;
+            }
+            else
+                outputRect.X += 8;
+
+            outputRect.Width -= Bounds.Height;
+            top += 8;
+            gr.SmoothingMode = orgSmooth;
+
+            var left = outputRect.X;
+
+            string text = getTextName();
+            // Bounds is shifted temporarily and restored after drawing the name; the height
+            // increase is not undone and stays on the plate.
+            Bounds.X += 2;
+            Bounds.Height += 1;
+            {
+                gr.DrawString(text, TextFont, TextBrush, outputRect, TextFormat);
+            } 
+            Bounds.X -= 2;
+
+            linesMaxWidth = (int)gr.MeasureString(text, TextFont).Width + 2;
+
+            top += linesMaxWidth;
+            left += linesMaxWidth;
+
+            int count = getLinesCount();
+            bool skip = false;
+            int length = 0;
+
+            // Value boxes are laid out left to right after the name. Lines with empty text are
+            // skipped entirely. When a box would reach into the 45 px button area it is cut short
+            // and the remaining lines are dropped.
+            for (int i = 0; i < count; i++)
+            {
+                var str = getTextValue(lastMouseHoverBarIndex, i, (cashItemSeries != null) ? cashItemSeries.Settings : null);
+                if (string.IsNullOrEmpty(str))
+                {
+                    continue;
+                }
+
+                linesMaxWidth = (int)gr.MeasureString(str, TextFont).Width + 2;
+
+                length += linesMaxWidth;
+                if ((left + linesMaxWidth) > Bounds.Right - 45)
+                {
+                    linesMaxWidth = Bounds.Right - left - 45;
+                    skip = true;
+                }
+
+                var valueRect = new Rectangle(left, Bounds.Y + 2, linesMaxWidth, Bounds.Height - 5);
+                var brush = getBrush(i);
+
+                ResourceProvider.DrawRoundRectangle(gr, brush, null, valueRect, null, AdvancedButtonGroupLocation.Single, true, 7);
+
+                // The text colour is derived from the box fill, so the line brush must be a
+                // SolidBrush.
+                var p = new SolidBrush(((brush as System.Drawing.SolidBrush).Color).WithNegativeLuminosity(true));
+
+                {
+                    gr.DrawString(str, TextFont, p, valueRect, TextFormat);
+                }
+
+                left += linesMaxWidth + 2;
+
+                if (skip)
+                    break;
+            }
+
+            // The buttons are laid out only when the plate is wider than the button reserve;
+            // otherwise all hit rectangles are emptied so clicks do not land on hidden buttons.
+            if (Bounds.Width > 45)
+            {
+                var image = Visible ? EditImage : HiddenImage;
+                // The hover images are chosen from the rectangles of the previous draw, because
+                // the new ones are computed only after this point.
+                if (EditButtonBounds.Contains(lastMouseMovePt))
+                    image = Visible ? EditHoverImage : HiddenHoverImage;
+
+                var image2 = CloseImage;
+                if (CloseButtonBounds.Contains(lastMouseMovePt))
+                    image2 = CloseHoverImage;
+
+                CloseButtonBounds = new Rectangle(Bounds.Right - image2.Width - 3, Bounds.Y, image2.Width, Bounds.Height);
+                EditButtonBounds = new Rectangle(CloseButtonBounds.Left - image.Width - 3, Bounds.Y, image.Width, Bounds.Height);
+
+                int zeroOy = Bounds.X + (isBrandPlate ? 21 : 0);
+                TextBounds = new Rectangle(zeroOy, Bounds.Y, EditButtonBounds.Left - zeroOy - 5, Bounds.Height);
+
+                VisibilityButtonBounds = isBrandPlate ?
+                    new Rectangle(Bounds.Left, Bounds.Y, 21, Bounds.Height) :
+                    Rectangle.Empty;
+
+                gr.DrawImageUnscaledAndClipped(image, ResourceProvider.CorrectImageForRectangle(EditButtonBounds, image.Size));
+                gr.DrawImageUnscaledAndClipped(image2, ResourceProvider.CorrectImageForRectangle(CloseButtonBounds, image2.Size));
+            }
+            else
+                VisibilityButtonBounds = EditButtonBounds = CloseButtonBounds = TextBounds = Rectangle.Empty;
+
+            // The widest total of values seen since ResetLayout is kept, so the width does not
+            // collapse when values shorten. Example: name 60, values 50+40 gives contentWidth =
+            // 45+8+60+90+3 = 206.
+            maxValuesWidth = Math.Max(maxValuesWidth, length);
+            top += maxValuesWidth;
+
+            contentWidth = top + 3;
+
+            // Drops the cached width so that Width can return the newly measured content width.
+            if (count != 0)
+                cachedWidth = 0;
+        }
+        #endregion
+    }
+
+    public abstract partial class RendererPlate : PlateBase
+    {
+        #region Конструкторы
+
+        protected RendererPlate(PlateRenderer renderer)
+        {
+            this.renderer = renderer;
+        }
+
+        #endregion
+
+        #region Переопределяемые свойства
+
+        /// <summary>
+        /// Hover and visibility are stored on the renderer rather than on the plate. Selection is
+        /// never reported for these plates, and setting it is ignored.
+        /// </summary>
+        public override bool Hover
+        {
+            get
+            {
+                return renderer.IsHovered;
+            }
+            set
+            {
+                renderer.IsHovered = value;
+            }
+        }
+
+        public override bool Selected
+        {
+            get
+            {
+                return false;
+            }
+            set
+            {
+            }
+        }
+
+        public override bool Visible
+        {
+            get
+            {
+                return renderer.Visible;
+            }
+            set
+            {
+                renderer.Visible = value;
+            }
+        }
+        #endregion
+
+        public override void Dispose()
+        {
+            renderer = null;
+        }
+    }
+
+    public partial class IndicatorPlate : RendererPlate
+    {
+        private List<SolidBrush> brushes;
+
+        public IndicatorPlate(IndicatorRenderer AdvancedChartIndicatorRenderer)
+            : base(AdvancedChartIndicatorRenderer)
+        {
+            // One brush per indicator line. An empty or transparent colour falls back to violet so
+            // the value box stays visible.
+            indicator = AdvancedChartIndicatorRenderer.Indicator;
+
+            brushes = new List<SolidBrush>();
+            for (int i = 0; i < indicator.Length; i++)
+            {
+                Color color = Color.FromArgb(indicator.gIndColor[i]);
+                if (color.IsEmpty || color == Color.Transparent)
+                    color = Color.Violet;
+                brushes.Add(new SolidBrush(color));
+            }
+        }
+
+        public override string getTextName()
+        {
+            return indicator.GetName();
+        }
+
+        public override string getTextValue(int lastMouseHoverBarIndex, int lineNumber, ChartSettings seriesSettings = null)
+        {
+            // A hidden line returns empty text, which makes Draw skip its box.
+            if (!indicator.gIndVisibility[lineNumber])
+                return string.Empty;
+
+            if (lastMouseHoverBarIndex < 0)
+                return "---";
+
+            var data = (indicator[lineNumber] as IndicatorBuffer);
+
+            double priceStudy = data[lastMouseHoverBarIndex];
+            // A value of ±int.MaxValue or NaN is shown as 0.
+            if (Math.Abs(priceStudy) == int.MaxValue || double.IsNaN(priceStudy))
+                priceStudy = 0;
+
+            // A gEndPoint outside 0..8 is treated as unset. Then the value follows the series
+            // scale when the renderer uses the main scale (ScaleKind 0): kind 1 is shown as a
+            // percentage, anything else with 5 decimals.
+            if ((indicator.gEndPoint < 0) || (indicator.gEndPoint > 8))
+            {
+                var eScaleType = (seriesSettings != null && renderer.ScaleKind == 0)
+                    ? (int)seriesSettings.Kind
+                    : 0;
+
+                if (eScaleType == 1)
+                    return seriesSettings?.Ticks?.ToScale(priceStudy).ToString("N2") + "%";
+
+                return priceStudy.formatPrice(5);
+            }
+
+            return priceStudy.formatPrice(indicator.gEndPoint);
+        }
+
+        public override System.Drawing.Brush getBrush(int lineNumber)
+        {
+            // If the indicator colour has changed since the last call, the cached brush is
+            // replaced.
+            if (Color.FromArgb(indicator.gIndColor[lineNumber]) != brushes[lineNumber].Color)
+                brushes[lineNumber] = new SolidBrush(Color.FromArgb(indicator.gIndColor[lineNumber]));
+
+            return brushes[lineNumber];
+        }
+
+        public override int getLinesCount()
+        {
+            return indicator.Length;
+        }
+
+        public override void Dispose()
+        {
+            indicator = null;
+            base.Dispose();
+        }
+    }
+
+    internal partial class BuiltinIndicatorPlate : RendererPlate
+    {
+        private List<SolidBrush> brushes;
+
+        public BuiltinIndicatorPlate(BuiltinRenderer AdvancedChartBuiltinRenderer)
+            : base(AdvancedChartBuiltinRenderer)
+        {
+            indicator = AdvancedChartBuiltinRenderer.BuiltinIndicator;
+            brushes = new List<SolidBrush>();
+            for (int i = 0; i < indicator.Data.Length; i++)
+            {
+                Color color = Color.FromArgb(AdvancedChartBuiltinRenderer.LineColors[i]);
+                brushes.Add(new SolidBrush(color));
+            }
+        }
+
+        public override string getTextName()
+        {
+            string textName = indicator.Name;
+
+            // A trailing "Ex" is removed from the displayed name.
+            if (textName != null && textName.EndsWith("Ex"))
+                return textName.Substring(0, textName.Length - 2);
+
+            return textName;
+        }
+
+        public override string getTextValue(int lastMouseHoverBarIndex, int lineNumber, ChartSettings seriesSettings = null)
+        {
+            if (lastMouseHoverBarIndex < 0)
+                return "---";
+
+            double lastValue = indicator.Data[lineNumber][lastMouseHoverBarIndex];
+            // int.MinValue, ±int.MaxValue and NaN are all shown as 0.
+            if (lastValue == int.MinValue || Math.Abs(lastValue) == int.MaxValue || double.IsNaN(lastValue))
+                lastValue = 0;
+
+            ChartControl mainChart = indicator.MainChart as ChartControl;
+
+            // On a price chart the value is formatted with the symbol's precision. Without a
+            // ChartControl it falls back to 5 decimals.
+            if (mainChart != null)
+            {
+                int eScaleType = (seriesSettings != null && renderer.ScaleKind == 0)
+                   ? (int)seriesSettings.Kind
+                   : 0;
+
+                if (eScaleType == 1)
+                    return seriesSettings?.Ticks?.ToScale(lastValue).ToString("N2") + "%";
+
+                return mainChart.Symbol.formatPrice(lastValue, true);
+            }
+
+            //не для ценового графика
+            return lastValue.formatPrice(5);
+        }
+
+        public override System.Drawing.Brush getBrush(int lineNumber)
+        {
+            int indColor = ((BuiltinRenderer)renderer).LineColors[lineNumber];
+
+            if (Color.FromArgb(indColor) != brushes[lineNumber].Color)
+                brushes[lineNumber] = new SolidBrush(Color.FromArgb(indColor));
+
+            return brushes[lineNumber];
+        }
+
+        public override int getLinesCount()
+        {
+            return indicator.Data.Length;
+        }
+
+        public override void Dispose()
+        {
+            indicator = null;
+            base.Dispose();
+        }
+    }
+
+    public partial class OverlayPlate : PlateBase
+    {
+        public const int PlateIndent = 21;
+
+        public OverlayPlate(ChartOverlay advancedChartOverlay)
+        {
+            overlay = advancedChartOverlay;
+        }
+
+        #region Свойства
+
+        public override bool Hover
+        {
+            get
+            {
+                return overlay.IsHovered;
+            }
+            set
+            {
+                overlay.IsHovered = value;
+            }
+        }
+
+        /// <summary>
+        /// An overlay is selected when it is its chart's SelectedOverlay. Setting the property to
+        /// any value makes it both selected and active, so false does not deselect it.
+        /// </summary>
+        public override bool Selected
+        {
+            get
+            {
+                return (overlay.Chart.SelectedOverlay == overlay);
+            }
+            set
+            {
+                overlay.Chart.ActiveOverlay = overlay.Chart.SelectedOverlay = overlay;
+            }
+        }
+
+        public override bool Visible
+        {
+            get
+            {
+                return overlay.Renderer.Visible;
+            }
+            set
+            {
+                overlay.Renderer.Visible = value;
+            }
+        }
+
+        /// <summary>
+        /// Adds the indent taken by the selection circle.
+        /// </summary>
+        public override int Width
+        {
+            get { return base.Width + PlateIndent; }
+        }
+        #endregion
+
+        public override string getTextName()
+        {
+            return overlay.Symbol == null
+                ? "Empty symbol"
+                : Elements.ToolWindow.GetDictionaryValue("chart.menu.PlateOverlay.Overlay") +
+                  ": " +
+                  overlay.Symbol.ShortName;
+        }
+
+        public override string getTextValue(int lastMouseHoverBarIndex, int lineNumber, ChartSettings seriesSettings = null)
+        {
+            if (overlay.Renderer.Series == null)
+                return string.Empty;
+
+            if (lastMouseHoverBarIndex < 0)
+                return "---";
+
+            // Reads Values[1] of the hovered bar, which requires the renderer series to be a
+            // PriceSeries with that bar index.
+            double lastValue = (overlay.Renderer.Series as PriceSeries).Bars.GetItems()[lastMouseHoverBarIndex].Values[1];
+            if (Math.Abs(lastValue) == int.MaxValue || double.IsNaN(lastValue))
+                lastValue = 0;
+
+            if (overlay.Symbol != null)
+            {
+                // Unlike the indicator plates, the series scale kind applies here whatever the
+                // renderer's scale kind is.
+                int eScaleType = (seriesSettings != null)
+                   ? (int)seriesSettings.Kind
+                   : 0;
+
+                if (eScaleType == 1)
+                    return seriesSettings?.Ticks?.ToScale(lastValue).ToString("N2") + "%";  
+
+                return overlay.Symbol.formatPrice(lastValue, true);
+            }
+
+            return lastValue.formatPrice(5);
+        }
+
+        public override System.Drawing.Brush getBrush(int lineNumber)
+        {
+            return overlay.Brush;
+        }
+
+        public override int getLinesCount()
+        {
+            return 1;
+        }
+
+        public override void Dispose()
+        {
+            overlay = null;
+        }
+    }
+}

@@ -1,0 +1,200 @@
+using __n162bae62d219b375fa2ecb22;
+using __n3c2acbbd33134d44b42e9fe7;
+using __n47aad0e00e4dd8088fc2d12d;
+using __n4d7058b255da3cec590db0c7;
+using __n63a4027e11aeab4498d90b82;
+using __n9c8ab9dd2ef65b60f2d3958e;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Charting
+{
+    public partial class BrokerInfoWindow : DataBoxWindow
+    {
+        /// <summary>
+        /// Setting the data rebuilds the item list and then reapplies localization, so the box
+        /// always reflects the latest broker selection.
+        /// </summary>
+        public TimeIntervalUtils.__n1669c9fe2c168cbe9a72ca14 Data
+        {
+            get
+            {
+                return biv;
+            }
+            set
+            {
+                biv = value;
+                cry = InitItems();
+                Localize();
+            }
+        }
+
+        public DataBoxWindow.DockMode Dock
+        {
+            get
+            {
+                return csj;
+            }
+        }
+
+        public BrokerInfoWindow(ChartWindow window) : base(window)
+        {
+            // The box starts in dock mode 3; GetDockedCorrection only adds an offset when both
+            // boxes share mode 1 or 2.
+            csj = (DataBoxWindow.DockMode)3;
+            // The initial position sits one pixel right of the window origin and 15 pixels below
+            // the top correction.
+            csb.Location = new Point(window.fhe + 1, window.fhf + GetTopCorrection() + 15);
+            csa = (DataBoxWindow.ItemGroup)(-1);
+        }
+
+        protected override List<DataBoxWindow.InfoWindowItem> GetCandidatesToDraw()
+        {
+            List<DataBoxWindow.InfoWindowItem> list = new List<DataBoxWindow.InfoWindowItem>();
+            foreach (KeyValuePair<DataBoxWindow.InfoWindowItemType, DataBoxWindow.InfoWindowItem> item in cry)
+            {
+                list.Add(cry[item.Key]);
+            }
+            return list;
+        }
+
+        public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)
+        {
+            // Nothing is drawn while the data is missing or its check fails, so an empty selection
+            // leaves no box on the chart.
+            if (biv == null || !biv.__n84c696fe716b75ce7f804ef9())
+            {
+                return;
+            }
+            base.Draw(gr, window, windowsContainer, advParams);
+        }
+
+        internal override int GetBottomCorrection()
+        {
+            return GetDockedCorrection() + base.GetBottomCorrection();
+        }
+
+        internal override int GetTopCorrection()
+        {
+            return GetDockedCorrection() + base.GetTopCorrection();
+        }
+
+        /// <summary>
+        /// When the chart's own data box is docked on the same side as this box, this box shifts by
+        /// that box's height plus one pixel so the two do not overlap. Otherwise the offset is 1.
+        /// </summary>
+        private int GetDockedCorrection()
+        {
+            DataBoxWindow dataBox = ctg.fih?.hzz?.fab;
+            if (dataBox == null)
+            {
+                return 1;
+            }
+            if ((dataBox.Docked == (DataBoxWindow.DockMode)2 && Dock == (DataBoxWindow.DockMode)2) || (dataBox.Docked == (DataBoxWindow.DockMode)1 && Dock == (DataBoxWindow.DockMode)1))
+            {
+                return dataBox.csb.Height + 1;
+            }
+            return 1;
+        }
+
+        protected override void UpdateData(object obj)
+        {
+        }
+
+        /// <summary>
+        /// Items carry no separate value, so this only moves the cursor down one row and back to
+        /// the start column.
+        /// </summary>
+        protected override void DrawItemValue(Graphics gr, DataBoxWindow.InfoWindowItem item, ref int curX, ref int curY, int xCached, Rectangle rect)
+        {
+            curY += csp;
+            curX = xCached;
+        }
+
+        /// <summary>
+        /// Keys are string hash codes cast to the item type, so two broker names with equal hashes
+        /// would overwrite each other. An empty or missing selection yields an empty dictionary.
+        /// </summary>
+        protected override Dictionary<DataBoxWindow.InfoWindowItemType, DataBoxWindow.InfoWindowItem> InitItems()
+        {
+            Dictionary<DataBoxWindow.InfoWindowItemType, DataBoxWindow.InfoWindowItem> items = new Dictionary<DataBoxWindow.InfoWindowItemType, DataBoxWindow.InfoWindowItem>();
+            if (biv == null || biv.__n24b1a91fe3d81b95e078b169() == 0)
+            {
+                return items;
+            }
+            string text = "Selected brokers:";
+            Color headerColor = Color.FromArgb(255, 179, 0);
+            items[(DataBoxWindow.InfoWindowItemType)text.GetHashCode()] = new DataBoxWindow.InfoWindowItem
+            {
+                haa = text,
+                KeyBrush = headerColor,
+                hac = Font,
+                hab = ""
+            };
+            // A blank spacer row sits between the header and the broker lines.
+            items[(DataBoxWindow.InfoWindowItemType)"empty".GetHashCode()] = new DataBoxWindow.InfoWindowItem
+            {
+                haa = " ",
+                hac = Font,
+                hab = ""
+            };
+            Color itemColor = Color.FromArgb(228, 226, 226);
+            string bullet = "●";
+            foreach (string item in biv.__n7b60ea34767ebfd309c84602(Instrument))
+            {
+                string line = bullet + " " + item;
+                items[(DataBoxWindow.InfoWindowItemType)item.GetHashCode()] = new DataBoxWindow.InfoWindowItem
+                {
+                    haa = line,
+                    KeyBrush = itemColor,
+                    hac = Font,
+                    hab = ""
+                };
+            }
+            return items;
+        }
+
+        public override ContextMenuStrip GetContextMenu(MouseEventArgs e, AdvancedChartBase chart)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Restores the saved box position from the hidden properties, then clears the items so
+        /// they are rebuilt.
+        /// </summary>
+        public override void callBack(ArrayList properties)
+        {
+            ChartStyles.PropertyItem property = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "broker_infowindow_fx");
+            if (property != null)
+            {
+                csb.X = (int)(object)property.__n52a838dbc41e7db394fb808d();
+            }
+            property = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "broker_infowindow_fy");
+            if (property != null)
+            {
+                csb.Y = (int)(object)property.__n52a838dbc41e7db394fb808d();
+            }
+            ClearItems();
+        }
+
+        public override ArrayList Properties
+        {
+            get
+            {
+                return new ArrayList
+                {
+                    new ChartStyles.PropertyItem("broker_infowindow_fx", (object)csb.X, 0, "property.hidden"),
+                    new ChartStyles.PropertyItem("broker_infowindow_fy", (object)csb.Y, 0, "property.hidden")
+                };
+            }
+        }
+
+        protected override ArrayList GetFontColorsProperties(string group, string separatorGroup = null)
+        {
+            return new ArrayList();
+        }
+    }
+}

@@ -1,0 +1,43 @@
+namespace Charting
+{
+    /// <summary>
+    /// Advanced chart action descriptor
+    /// </summary>
+    public class ChartAction
+    {
+        /// <summary>
+        /// Action type
+        /// </summary>
+        public ChartProperty ActionType;
+
+        /// <summary>
+        /// Details object
+        /// </summary>
+        public object Details = null;
+
+        /// <summary>
+        /// Shows whether the action must be closed after action processing.
+        /// </summary>
+        public bool CloseWhenDone = true;
+
+        /// <summary>
+        /// The constructor is private, so every instance comes from Create.
+        /// </summary>
+        private ChartAction()
+        {
+        }
+
+        /// <summary>
+        /// Gets new advanced chart action
+        /// </summary>
+        /// <param name="type">Action type</param>
+        /// <param name="details">Details</param>
+        /// <param name="usualClosing">Close after processing</param>
+        /// <returns></returns>
+        public static ChartAction Create(ChartProperty type, object details = null, bool usualClosing = true)
+        {
+            // Details is never checked here; each handler casts or tests it by ActionType.
+            return new ChartAction { ActionType = type, Details = details, CloseWhenDone = usualClosing };
+        }
+    }
+}

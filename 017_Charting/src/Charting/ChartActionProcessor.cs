@@ -1,0 +1,2723 @@
+namespace Charting {
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.AdvancedChartNamespace;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.cache.Tools;
+using com.TalnoNor.Trading.cash;
+using com.TalnoNor.Trading.util;
+using Runtime.Script.Charts.Drawings;
+using Charting.Caching;
+using App.Charting;
+
+public partial class ChartActionProcessor : IAdvancedChartActions, IDisposable{
+/// <summary>
+/// Tracks one processor's own chart; zoom and rect-zoom state here belong to that chart alone. Set
+/// when zooming in hits the limit while rect zoom is on: rect zoom is then switched off, and the
+/// next zoom-out switches it back on and clears this flag.
+/// </summary>
+private bool rectZoomSuspended;
+/// <summary>
+/// Link key of the refresh chain this processor started. Removed from refreshingKeys once its last
+/// chart has reloaded.
+/// </summary>
+private string activeLinkKey;
+/// <summary>
+/// Read once per process from the "en" resources. When it reads "true", Refresh reloads only the
+/// clicked chart and never walks the linked charts.
+/// </summary>
+private static bool disableRefreshAllCharts = Localizer.GetString("ChartPanel.DisableRefreshAllCharts", "en") == "true";
+/// <summary>
+/// Shared by every processor in the process. Holds the link keys whose chain of reloads is still
+/// running, so a Refresh on any chart of the same link group does not start a second chain.
+/// </summary>
+private static List<string> refreshingKeys = new List<string>();
+
+public ChartActionProcessor(ChartControl chart) {
+pendingCharts = new List<ChartControl>();
+this.chart = chart;
+}
+/// <summary>
+/// Runs one menu or toolbar command and returns whether something changed, though many cases never
+/// set the result. Pass recursive = true for internal calls: that skips the tool-cancel redirect,
+/// the reset to the default tool and the StateChanged event. The chart is redrawn even on the early
+/// returns, because they sit inside the try.
+/// </summary>
+public bool ProcessAdvancedChartAction(ChartAction action, bool recursive = false)
+{
+bool anyAction = false;
+try
+{
+if (action == null)
+return false;
+
+// 检查该操作当前是否允许执行
+ChartActionState state = GetAdvancedChartActionState(action);
+// A null state comes only from a null action. Actions hidden by DisabledActions still run here
+// unless they are also disabled, because only IsEnabled is tested.
+if (state == null || !state.IsEnabled)
+return false;
+
+// A bool in Details forces a toggle tool on or off. Without one, the tool flips its current state.
+bool? checkedEnabled = null;
+if (action.Details is bool)
+checkedEnabled = (bool)action.Details;
+DrawingTool tool = action.Details as DrawingTool;
+
+// A second click on a mode that is already on (eraser, selection, rect zoom, drawing tool, trading
+// tool) switches back to the default tool instead of re-entering the mode. Recursive calls skip
+// this, so the forced-off calls made by DefaultTool are not redirected back into it.
+if (IsCanceAction(action) && !recursive &&
+GetAdvancedChartActionState(action).IsChecked)
+{
+ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.DefaultTool, true, true), true);
+return true;
+}
+
+// Any other top-level command first drops a pending tool mode by resetting to the default tool,
+// unless that tool is already active. The excluded types may run while a tool stays armed.
+// DefaultTool is among them so that it does not call itself.
+if (action.ActionType != ChartProperty.DefaultTool &&
+action.ActionType != ChartProperty.Zoom &&
+action.ActionType != ChartProperty.SnapToCandle &&
+action.ActionType != ChartProperty.InfoWindowDisplayMode &&
+!GetAdvancedChartActionState(ChartAction.Create(ChartProperty.DefaultTool, null, true)).IsChecked &&
+!recursive)
+{
+ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.DefaultTool, true, true), true);
+}
+
+bool enabled = false;
+Hashtable ht = new Hashtable();
+switch (action.ActionType)
+{
+case ChartProperty.DefaultTool:
+{
+// With any SnapMode other than All, the trading tool is left as it is. Only the drawing and zoom
+// modes are cancelled.
+SnapMode mode = SnapMode.All;
+if (action.Details is SnapMode) {
+mode = (SnapMode)action.Details;
+}
+// Each mode is forced off with an explicit false, so none of them is toggled on by mistake. OR-ing
+// the results reports whether any mode was actually on.
+anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.ZoomByRect, false, true), true);
+anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Eraser, false, true), true);
+anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Selection, false, true), true);
+if (mode == SnapMode.All)
+anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.TradingTool, false, true), true);
+anyAction |= chart.ToolManager.Cancel();
+anyAction |= chart.MainWindow.ToolsRenderer.CancelDrawing();
+anyAction |= chart.TradingRenderer.Deactivate();
+}
+break;
+case ChartProperty.Eraser:
+if (chart != null && chart.MainWindow != null && chart.Eraser != null)
+{
+EraserTool eraser = chart.Eraser;
+// An explicit value wins, otherwise the state flips. anyAction is true only when Enabled really
+// changes, so forcing off an eraser that is already off reports nothing.
+enabled = checkedEnabled.HasValue ? checkedEnabled.Value : !eraser.Enabled;
+anyAction = eraser.Enabled != enabled;
+eraser.Enabled = enabled;
+}
+break;
+case ChartProperty.SnapToCandle:
+if (chart != null)
+chart.SnapToCandle = !chart.SnapToCandle;
+break;
+case ChartProperty.StayDrawingMode:
+if (chart != null)
+{
+// Works only if the main window holds a StayInDrawingModeTool. Without one the command does
+// nothing.
+StayInDrawingModeTool stayTool = chart.MainWindow.Objects.Where(x => x is StayInDrawingModeTool).FirstOrDefault() as StayInDrawingModeTool;
+if (stayTool != null)
+stayTool.StayInDrawingMode = !stayTool.StayInDrawingMode;
+}
+break;
+case ChartProperty.Selection:
+if (chart != null && chart.MainWindow != null && chart.Selection != null)
+{
+SelectionTool selection = chart.Selection;
+enabled = checkedEnabled.HasValue ? checkedEnabled.Value : !selection.Enabled;
+anyAction = selection.Enabled != enabled;
+selection.Enabled = enabled;
+}
+break;
+case ChartProperty.InstrumentsLookup:
+if (chart != null)
+{
+// The lookup screen returns the chosen instrument as a string. Null or empty means nothing was
+// picked, so no change is reported.
+anyAction = !string.IsNullOrEmpty(chart.Screens.ShowScreen(ScreenType.InstrumentLookup, null) as string);
+}
+break;
+case ChartProperty.ObjectManager:
+if (chart != null)
+{
+// An ObjectManagerType in Details is passed on to the screen. Any other Details opens the manager
+// without a preset.
+if (action.Details is ObjectManagerType) {
+chart.Screens.ShowScreen(ScreenType.ObjectManager, new Hashtable() { { "objectManagerType", action.Details } });
+}
+else {
+chart.Screens.ShowScreen(ScreenType.ObjectManager, null);
+}
+}
+break;
+case ChartProperty.LayerManager:
+chart.Screens.ShowScreen(ScreenType.PanelSettings, null);
+break;
+case ChartProperty.DeleteTool:
+if (tool != null)
+{
+// Every window's renderer gets the removal call, since the tool may sit in any window of the
+// layout.
+for (int i = 0; i < chart.Layout.Windows.Count; i++) {
+chart.Layout.Windows[i].ToolsRenderer.RemoveTool(tool);
+}
+}
+break;
+case ChartProperty.DeleteAllTools:
+if (chart != null) {
+for (int i = 0; i < chart.Layout.Windows.Count; i++) {
+chart.Layout.Windows[i].ToolsRenderer.RemoveAllTools();
+}
+}
+break;
+case ChartProperty.DeleteSelectedTools:
+for (int i = 0; i < chart.Layout.Windows.Count; i++) {
+chart.Layout.Windows[i].ToolsRenderer.RemoveSelectedTools();
+}
+break;
+case ChartProperty.LockSelectedTools:
+{
+// Collects the tools whose hit area is Body or Point. If even one of them is unlocked, all of them
+// get state 1. Only when all are already locked do they all get state 0. Example: with three such
+// tools and two locked, all three get 1; a second click then sets all to 0. This matches the
+// checked state, which is shown only when every selected tool is locked.
+List<DrawingTool> tools = new List<DrawingTool>();
+bool lockTools = false;
+for (int i = 0; i < chart.Layout.Windows.Count; i++) {
+for (int j = 0; j < chart.Layout.Windows[i].ToolsRenderer.Tools.Count; j++) {
+DrawingTool drawingTool = chart.Layout.Windows[i].ToolsRenderer.Tools[j];
+if (drawingTool.SelectionInfo.Area == HitArea.Body || drawingTool.SelectionInfo.Area == HitArea.Point) {
+tools.Add(drawingTool);
+if (!drawingTool.IsLocked) {
+lockTools = true;
+}
+}
+}
+}
+for (int i = 0; i < tools.Count; i++) {
+tools[i].Model.State = lockTools ? (DrawingState)1 : (DrawingState)0;
+}
+}
+break;
+case ChartProperty.DeleteToolsByType:
+if (chart != null && action.Details is DataCacheToolToolType) {
+for (int i = 0; i < chart.Layout.Windows.Count; i++) {
+chart.Layout.Windows[i].ToolsRenderer.RemoveToolsByType((DataCacheToolToolType)action.Details);
+}
+}
+break;
+case ChartProperty.CloneTool:
+if (tool != null)
+{
+for (int i = 0; i < chart.Layout.Windows.Count; i++) {
+if (chart.Layout.Windows[i].ToolsRenderer.ContainsTool(tool)) {
+chart.Layout.Windows[i].ToolsRenderer.IsFrozen = !chart.Layout.Windows[i].ToolsRenderer.IsFrozen;
+}
+}
+}
+break;
+case ChartProperty.ToolColor:
+{
+// Details must hold a Color. Only selected tools that expose a "Color" property take it; the
+// others are skipped without notice.
+Color color = (Color)action.Details;
+foreach (DrawingTool selectedTool in chart.SelectedTools)
+{
+if (PropertyItem.Find(selectedTool.Properties, "Color") != null)
+selectedTool.Model.Color = color;
+}
+}
+break;
+case ChartProperty.ToolWidth:
+{
+// Details must hold an int. It is applied only to selected tools that expose a "Width" property.
+int width = (int)action.Details;
+foreach (DrawingTool selectedTool in chart.SelectedTools)
+{
+if (PropertyItem.Find(selectedTool.Properties, "Width") != null)
+selectedTool.Model.Width = width;
+}
+}
+break;
+case ChartProperty.ToolProperties:
+// With no tool in Details, the first selected tool is used. With no selection, nothing opens.
+if (tool == null) {
+tool = chart.SelectedTools.FirstOrDefault();
+}
+if (tool != null)
+{
+ArrayList properties = tool.Properties;
+if (chart != null)
+{
+// Adds a ChartCurrentTF item that carries the chart's current time frame to the list handed to the
+// properties screen.
+PropertyItem tfi = new PropertyItem("ChartCurrentTF", chart.TimeFrame, 207, "property.Visibility");
+properties.Add(tfi);
+}
+ht["Properties"] = properties;
+ht["caller"] = tool;
+// Lets the properties screen redraw the chart as values change.
+ht["refreshHandler"] = new RefreshHandler(chart.RefreshChart);
+ht["allowResetToDefault"] = true;
+chart.Screens.ShowScreen(ScreenType.Properties, ht);
+}
+break;
+case ChartProperty.InfoWindowHide:
+((InfoWindow)action.Details).DisplayMode = InfoWindow.InfoWindowDisplayMode.Hidden;
+break;
+case ChartProperty.InfoWindowShortMode:
+((InfoWindow)action.Details).ShortMode = !((InfoWindow)action.Details).ShortMode;
+break;
+case ChartProperty.InfoWindowSettings:
+ht["PanelSettingsDefaultPage"] = 8;
+chart.Screens.ShowScreen(ScreenType.PanelSettings, ht);
+break;
+case ChartProperty.PlateOverlayVisible:
+((ChartOverlay)action.Details).Renderer.Visible = !((ChartOverlay)action.Details).Renderer.Visible;
+break;
+case ChartProperty.PlateOverlayRemove:
+chart.RemoveOverlay((ChartOverlay)action.Details);
+break;
+case ChartProperty.PlateOverlaySettings:
+ht["overlay"] = (ChartOverlay)action.Details;
+chart.Screens.ShowScreen(ScreenType.OverlaySettings, ht);
+break;
+case ChartProperty.PlateIndicatorVisible:
+((IndicatorPlate2)action.Details).Visible = !((IndicatorPlate2)action.Details).Visible;
+break;
+case ChartProperty.PlateIndicatorRemove:
+chart.RemoveIndicator((IndicatorPlate2)action.Details, true, true, false);
+break;
+case ChartProperty.PlateIndicatorDuplicate:
+try
+{
+// Duplicating means fetching a new module by the same indicator name, copying the source's
+// properties into it through callBack and adding it with the source's visibility. A failure is
+// only logged; the chart keeps its current indicators.
+Indicator im = MarketContext.GetInstance().Config.GetIndicatorModule(((PlateIndicatorHost)action.Details).Indicator.Name) as Indicator;
+if (im != null)
+{
+PlateIndicatorHost i = (PlateIndicatorHost)action.Details;
+im.callBack(i.Indicator.Properties);
+chart.AddIndicator(im, true, i.Visible, true, false);
+}
+}
+catch (Exception ex)
+{
+Utils.LogException(ex);
+}
+break;
+case ChartProperty.PlateIndicatorEdit:
+if (chart != null && action.Details is PlateIndicatorHost) {
+// The script editor is opened on the indicator's source file. Details must wrap a
+// ProtectedIndicator.
+ht["fileName"] = ((ProtectedIndicator)((PlateIndicatorHost)action.Details).Indicator).GetFileName();
+chart.Screens.ShowScreen(ScreenType.ScriptEditor, ht);
+anyAction = true;
+}
+break;
+case ChartProperty.PlateIndicatorSettings:
+{
+IndicatorPlate2 g = action.Details as IndicatorPlate2;
+// Refreshes the indicator's properties before reading them, so the screen opens with current
+// values.
+g.UpdateIndicatorProperties();
+ArrayList properties = g.Properties;
+if (chart != null)
+{
+PropertyItem tfi = new PropertyItem("ChartCurrentTF", chart.TimeFrame, 207, "property.Visibility");
+properties.Add(tfi);
+}
+ht["Properties"] = properties;
+ht["caller"] = g;
+ht["allowResetToDefault"] = true;
+chart.Screens.ShowScreen(ScreenType.Properties, ht);
+// Runs after the settings screen closes, so the layout reflects any edited properties.
+chart.UpdateLayout();
+if (g.NeedRecalc)
+{
+((PlateIndicatorHost)action.Details).Indicator.SetCalculated(false);
+ThreadHost.QueueWork(new WaitCallback(ExportService.CompleteAndRefresh), ((PlateIndicatorHost)action.Details).Indicator);
+}
+}
+break;
+case ChartProperty.CancelOrderItem:
+chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.CancelOrder, null);
+break;
+case ChartProperty.CancelByAccount:
+chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.CancelByAccount, null);
+break;
+case ChartProperty.Breakeven:
+chart.Screens.ChartVisualTrading((Position)action.Details, VisualTradingAction.Breakeven, null);
+break;
+case ChartProperty.CancelByInstrument:
+chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.CancelByInstrument, null);
+break;
+case ChartProperty.ClosePosition:
+chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.ClosePosition, null);
+break;
+case ChartProperty.CloseAll:
+chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.CloseAll, null);
+break;
+// Both modify commands send the same Modify request with Details read as an Order.
+case ChartProperty.ModifyOrder:
+case ChartProperty.ModifyPosition:
+chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.Modify, null);
+break;
+case ChartProperty.ExecuteAsMarket:
+chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.ExecuteAsMarket, null);
+break;
+case ChartProperty.ZoomByRect:
+// Same force-or-flip rule as the eraser. Setting the value it already has reports no change.
+enabled = checkedEnabled.HasValue ? checkedEnabled.Value : !chart.RectZoom.Enabled;
+anyAction = chart.RectZoom.Enabled != enabled;
+chart.RectZoom.Enabled = enabled;
+break;
+case ChartProperty.DrawingTool:
+if (action.Details is DataCacheToolToolType)
+{
+DataCacheToolToolType toolType = (DataCacheToolToolType)action.Details;
+if (chart != null) {
+chart.ToolManager.Reset(toolType);
+}
+}
+break;
+case ChartProperty.DrawingType:
+if (action.Details is AdvancedChartDrawingType) {
+chart.Commands.ExecuteCommand(new ChartCommand(ChartRegion.DrawingType), (AdvancedChartDrawingType)action.Details);
+}
+else {
+return false;
+}
+break;
+case ChartProperty.EditBars:
+if (action.Details is AdvancedChartEditBarsEnum) {
+chart.EditBars.Apply((AdvancedChartEditBarsEnum)action.Details);
+}
+else {
+return false;
+}
+break;
+case ChartProperty.TimeFrame:
+if (action.Details is ChartData.TimeFrameInfo) {
+ChartData.TimeFrameInfo timeFrame = (ChartData.TimeFrameInfo)action.Details;
+if (chart != null) {
+ChartData.TimeFrameInfo newTimeFrame = timeFrame;
+// The chosen time frame is not used as given. It is rebuilt through Derive on the chart's current
+// time frame: from period and range for data type 1, otherwise from period, data type and
+// parameter.
+if (timeFrame.GetDataType() == (ChartDataType)1) {
+newTimeFrame = chart.TimeFrame.Derive(timeFrame.GetPeriod(), timeFrame.Range);
+}
+else {
+newTimeFrame = chart.TimeFrame.Derive(timeFrame.GetPeriod(), timeFrame.GetDataType(), timeFrame.GetParameter());
+}
+chart.Commands.ExecuteCommand(new ChartCommand(ChartRegion.TimeFrame), newTimeFrame);
+}
+}
+else if (chart != null) {
+// Without a TimeFrameInfo the command opens the time frame editor instead.
+chart.Screens.ShowScreen(ScreenType.TimeFrameEditor, null);
+}
+break;
+case ChartProperty.ScrollToNextBar:
+if (chart != null) {
+// Moves the main window's position forward by one.
+chart.CheckAndSeti1(chart.MainWindow.Position + 1d, false, null, null, false, false);
+}
+break;
+case ChartProperty.Zoom:
+if (chart != null)
+{
+ChartMouseEvent mouseEvent = action.Details as ChartMouseEvent;
+if (mouseEvent != null)
+{
+switch (mouseEvent.Type)
+{
+case AlertFlags.ZoomIn:
+{
+// Keeps the bar under the cursor fixed. The cursor's bar is read before and after the zoom, and
+// the position is shifted by the difference. Example: bar 120 under the cursor before and bar 110
+// after gives position + 10. Point.Empty is (0, 0), so a real click at that exact point counts as
+// "no location".
+if (mouseEvent.MouseLocation != Point.Empty) {
+decimal timeBefore = chart.MainWindow.Scale.XToTime(mouseEvent.MouseLocation.X);
+double barBefore = Math.Round(chart.MainWindow.Scale.TimeToBar(timeBefore));
+chart.MainWindow.ZoomIn();
+decimal timeAfter = chart.MainWindow.Scale.XToTime(mouseEvent.MouseLocation.X);
+double barAfter = Math.Round(chart.MainWindow.Scale.TimeToBar(timeAfter));
+chart.CheckAndSeti1(chart.MainWindow.Position + (barBefore - barAfter), true, null, null, false, false);
+}
+else {
+// Without a cursor location, the zoom keeps the current position.
+chart.MainWindow.ZoomIn();
+chart.CheckAndSeti1(chart.MainWindow.Position, false, null, null, false, false);
+}
+// Once no further zoom-in is possible, rect zoom is switched off through its normal toggle and the
+// flag records this, so the next zoom-out can switch it back on.
+ChartActionState rectState = GetAdvancedChartActionState(ChartAction.Create(ChartProperty.Zoom, new ChartMouseEvent(AlertFlags.ZoomByRect), true));
+if (!chart.MainWindow.CanZoomIn && rectState.IsChecked) {
+ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Zoom, new ChartMouseEvent(AlertFlags.ZoomByRect), true), false);
+rectZoomSuspended = true;
+}
+if (chart.ScrollBar != null) {
+chart.ScrollBar.UpdateState();
+}
+anyAction = true;
+}
+break;
+case AlertFlags.ZoomOut:
+{
+if (mouseEvent.MouseLocation != Point.Empty) {
+decimal timeBefore = chart.MainWindow.Scale.XToTime(mouseEvent.MouseLocation.X);
+double barBefore = Math.Round(chart.MainWindow.Scale.TimeToBar(timeBefore));
+chart.MainWindow.ZoomOut();
+decimal timeAfter = chart.MainWindow.Scale.XToTime(mouseEvent.MouseLocation.X);
+double barAfter = Math.Round(chart.MainWindow.Scale.TimeToBar(timeAfter));
+chart.CheckAndSeti1(chart.MainWindow.Position + (barBefore - barAfter), true, null, null, false, false);
+}
+else {
+chart.MainWindow.ZoomOut();
+chart.CheckAndSeti1(chart.MainWindow.Position, false, null, null, false, false);
+}
+if (chart.ScrollBar != null) {
+chart.ScrollBar.UpdateState();
+}
+// Restores rect zoom that was switched off at the zoom-in limit. The zoom-out has just made
+// zooming in possible again, so the ZoomByRect branch below turns it on.
+if (rectZoomSuspended) {
+rectZoomSuspended = false;
+ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Zoom, new ChartMouseEvent(AlertFlags.ZoomByRect), true), false);
+}
+anyAction = true;
+}
+break;
+case AlertFlags.ZoomByRect:
+// Rect zoom can only be toggled while more zoom-in is possible. At the limit the click does
+// nothing.
+if (chart.MainWindow.CanZoomIn) {
+if (chart.RectZoom.Enabled) {
+// Switching off goes through DefaultTool, so every other mode is reset at the same time.
+anyAction = ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.DefaultTool, true, true), false);
+}
+else {
+// Null Details makes ZoomByRect flip, which here turns rect zoom on.
+anyAction = ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.ZoomByRect, null, true), false);
+if (chart.ScrollBar != null) {
+chart.ScrollBar.UpdateState();
+}
+}
+}
+break;
+default:
+anyAction = false;
+break;
+}
+}
+}
+break;
+case ChartProperty.AutoScale:
+{
+// AutoScale and ManualScale set a fixed value instead of toggling. Details must be the target
+// ChartWindow, otherwise nothing happens.
+ChartWindow window = action.Details as ChartWindow;
+if (window != null) {
+window.AutoScale = true;
+}
+}
+break;
+case ChartProperty.ManualScale:
+{
+ChartWindow window = action.Details as ChartWindow;
+if (window != null) {
+window.AutoScale = false;
+}
+}
+break;
+case ChartProperty.RecenterChart:
+{
+ChartWindow window = action.Details as ChartWindow;
+if (window != null) {
+// Recenter flips for the given window only.
+window.Recenter = !window.Recenter;
+}
+}
+break;
+case ChartProperty.FitIndicators:
+{
+ChartWindow window = action.Details as ChartWindow;
+if (window != null && chart != null) {
+window.AutoscaleOptions.FitIndicators = !window.AutoscaleOptions.FitIndicators;
+}
+}
+break;
+case ChartProperty.FitOrdersPositions:
+if (chart != null) {
+chart.TradingRenderer.FitOrdersPositions = !chart.TradingRenderer.FitOrdersPositions;
+}
+break;
+case ChartProperty.FitDay:
+if (chart != null) {
+chart.DayRange.UseInAutoscale = !chart.DayRange.UseInAutoscale;
+}
+break;
+case ChartProperty.FitDrawings:
+{
+ChartWindow window = action.Details as ChartWindow;
+if (window != null) {
+// The command does nothing when the window has no DrawingAutoscale renderer. The state then hides
+// the item.
+DrawingAutoscale drawings = window.GetRenderer<DrawingAutoscale>();
+if (drawings != null) {
+drawings.UseInAutoscale = !drawings.UseInAutoscale;
+}
+}
+}
+break;
+case ChartProperty.FitAlerts:
+if (chart != null) {
+chart.TradingRenderer.FitAlerts = !chart.TradingRenderer.FitAlerts;
+}
+break;
+case ChartProperty.ScaleType:
+{
+// Details is an object[] of { new ExportFormat, ChartSettings, ChartWindow } in that order. All
+// three are cast directly.
+ExportFormat scaleType = (ExportFormat)((object[])action.Details)[0];
+ChartSettings settings = (ChartSettings)((object[])action.Details)[1];
+ChartWindow window = (ChartWindow)((object[])action.Details)[2];
+// The old kind must be read before Kind is overwritten, because the conversion below needs both
+// kinds.
+ExportFormat previousType = settings.Kind;
+settings.Kind = scaleType;
+// Only a window on manual scale with a kind that really changed gets its bounds converted.
+// Relative uses settings.Ticks and Logarithmic uses settings.Bars; any other kind passes a null
+// converter for that side.
+if (!window.AutoScale && previousType != scaleType) {
+ValueConverter from = null;
+if (previousType == ExportFormat.Relative) {
+from = settings.Ticks;
+}
+else if (previousType == ExportFormat.Logarithmic) {
+from = settings.Bars;
+}
+ValueConverter to = null;
+if (settings.Kind == ExportFormat.Relative) {
+to = settings.Ticks;
+}
+else if (settings.Kind == ExportFormat.Logarithmic) {
+to = settings.Bars;
+}
+window.Maximum = ValueConverter.ChainConvert(window.Maximum, from, to);
+window.Minimum = ValueConverter.ChainConvert(window.Minimum, from, to);
+}
+if (chart != null) {
+chart.RecalculateScales();
+}
+}
+break;
+case ChartProperty.InvertScale:
+{
+ChartWindow window = action.Details as ChartWindow;
+// Inversion flips only for a window that has a Scale.
+if (window?.Scale != null) {
+window.Inverted = !window.Inverted;
+}
+}
+break;
+case ChartProperty.SelectOverlay:
+{
+ChartOverlay overlay = action.Details as ChartOverlay;
+if (overlay != null && chart != null) {
+// The overlay becomes active only when Details is a ChartOverlay and the chart exists.
+chart.ActiveOverlay = overlay;
+}
+}
+break;
+case ChartProperty.HistorySource:
+if (action.Details is ChartDataTypeResolver) {
+chart.Commands.ExecuteCommand(new ChartCommand(ChartRegion.HistoryType), ((ChartDataTypeResolver)action.Details).Kind);
+}
+break;
+case ChartProperty.Indicators:
+if (chart != null && action.Details is ScreenType) {
+// The picker returns the indicator name. Null or empty means it was cancelled. Details true
+// instead means "remove all".
+string indicatorName = chart.Screens.ShowScreen((ScreenType)action.Details, new Hashtable() { { "ScriptLookupMode", ScriptLookupMode.Indicators } }) as string;
+if (!string.IsNullOrEmpty(indicatorName)) {
+Indicator indicator = MarketContext.GetInstance().Config.GetIndicatorModule(indicatorName) as Indicator;
+if (indicator != null) {
+chart.AddIndicator(indicator, false, true, true, false);
+}
+}
+}
+else if (action.Details is bool && (bool)action.Details && chart != null) {
+chart.RemoveAllIndicators(true, false);
+}
+break;
+case ChartProperty.View:
+if (action.Details is CursorMode && chart != null) {
+ChartObject chartObject;
+switch ((CursorMode)action.Details) {
+case CursorMode.DrawingToolbar:
+case CursorMode.Toolbar:
+case CursorMode.OrderEntry:
+// isSet = true toggles the given toolbar. The state side sends the same screen request with isSet
+// = false to read whether it is shown.
+chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", true }, { "toolBarType", (CursorMode)action.Details } });
+break;
+case CursorMode.PreviousCloseLine:
+// First needs a PreviousCloseLine in the price window. Without one it throws, and the empty catch
+// swallows the error.
+chartObject = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine);
+(chartObject as PreviousCloseLine).ShowPreviousClose = !(chartObject as PreviousCloseLine).ShowPreviousClose;
+break;
+case CursorMode.TimeToNextBar:
+chartObject = chart.Layout.PriceWindow.Objects.First(x => x is TimeToNextBarLine);
+chartObject.Visible = !chartObject.Visible;
+break;
+case CursorMode.DayHighLow:
+chartObject = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine);
+chartObject.Visible = !chartObject.Visible;
+break;
+case CursorMode.InfoWindow:
+chartObject = chart?.InfoWindow;
+if (chartObject != null) {
+chartObject.Visible = !chartObject.Visible;
+}
+break;
+case CursorMode.VolumeBars:
+chart.VolumeBars.Visible = !chart.VolumeBars.Visible;
+break;
+case CursorMode.TimeGrid:
+chart.Layout.TimeScale.Options.ShowGrid = !chart.Layout.TimeScale.Options.ShowGrid;
+break;
+case CursorMode.PriceGrid:
+chart.PriceGrid.ShowGrid = !chart.PriceGrid.ShowGrid;
+break;
+case CursorMode.Crosshair:
+// Both crosshair lines take the inverse of the horizontal flag, so they end up in step even if
+// they differed before.
+chart.Crosshair.ShowHorizontal = chart.Crosshair.ShowVertical = !chart.Crosshair.ShowHorizontal;
+break;
+case CursorMode.SettlementPrice:
+chartObject = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine);
+(chartObject as PreviousCloseLine).ShowSettlementPrice = !(chartObject as PreviousCloseLine).ShowSettlementPrice;
+break;
+case CursorMode.PrevSettlementPrice:
+chartObject = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine);
+(chartObject as PreviousCloseLine).ShowPrevSettlementPrice = !(chartObject as PreviousCloseLine).ShowPrevSettlementPrice;
+break;
+case CursorMode.Dividends:
+chart.Dividends.Visible = !chart.Dividends.Visible;
+break;
+}
+}
+break;
+case ChartProperty.Overlays:
+if (chart != null && action.Details is ScreenType) {
+chart.Screens.ShowScreen(ScreenType.OverlayLookup, null);
+}
+else if (action.Details is bool && (bool)action.Details && chart != null) {
+chart.RemoveAllOverlays();
+}
+break;
+case ChartProperty.TimeSeparators:
+if (action.Details is IndicatorKind) {
+TimeScale timeScale = chart.Layout.TimeScale;
+if (timeScale != null) {
+switch ((IndicatorKind)action.Details) {
+case IndicatorKind.Day:
+timeScale.Options.ShowDaySeparator = !timeScale.Options.ShowDaySeparator;
+break;
+case IndicatorKind.Week:
+timeScale.Options.ShowWeekSeparator = !timeScale.Options.ShowWeekSeparator;
+break;
+case IndicatorKind.Month:
+timeScale.Options.ShowMonthSeparator = !timeScale.Options.ShowMonthSeparator;
+break;
+case IndicatorKind.Year:
+timeScale.Options.ShowYearSeparator = !timeScale.Options.ShowYearSeparator;
+break;
+}
+}
+}
+break;
+case ChartProperty.ShowEmptyBars:
+if (chart != null) {
+// Sends the inverse of Settings.ShouldRecalc, which is also the value the state shows as checked.
+chart.Commands.ExecuteCommand(new ChartCommand(ChartRegion.EmptyBars), !chart.Settings.ShouldRecalc);
+}
+break;
+case ChartProperty.ShowAllSessions:
+if (chart != null) {
+chart.Commands.ExecuteCommand(new ChartCommand(ChartRegion.AllSessions), !chart.ShowAllSessions);
+}
+break;
+case ChartProperty.Refresh:
+if (chart != null) {
+// The command reports a change whether or not a reload starts. A click while this link group's
+// chain is still running is dropped.
+if (disableRefreshAllCharts) {
+chart.Reload(true, false, false);
+}
+else if (!refreshingKeys.Contains(chart.LinkKey)) {
+RefreshLinkedCharts();
+}
+anyAction = true;
+}
+break;
+case ChartProperty.VolumeModeSelection:
+{
+VolumeMode volumeMode = (VolumeMode)action.Details;
+// Flips one mode. The state side disables the item for the last checked mode, so at least one mode
+// stays on.
+chart.VolumeSettings.Modes[volumeMode].IsChecked = !chart.VolumeSettings.Modes[volumeMode].IsChecked;
+anyAction = true;
+}
+break;
+case ChartProperty.NewOrder:
+if (chart != null) {
+chart.Screens.ShowScreen(ScreenType.Panel, new Hashtable() { { "panelName", "NAME_ORDERCOMPOSIT_PANEL" } });
+}
+break;
+case ChartProperty.TradingTool:
+if (chart != null) {
+if (action.Details != null) {
+chart.Screens.ShowScreen(ScreenType.TradingTool, new Hashtable() { { "tradingFlag", action.Details } });
+}
+else {
+chart.Screens.ShowScreen(ScreenType.TradingTool, null);
+}
+}
+break;
+case ChartProperty.RecalculateBarPattern:
+chart.RecalculateBarPattern();
+break;
+case ChartProperty.TimeAndSalesAnalysis:
+if (chart != null) {
+chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", true }, { "toolBarType", CursorMode.TimeAndSales } });
+}
+break;
+case ChartProperty.PriceStatistic:
+if (chart != null) {
+chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", true }, { "toolBarType", CursorMode.PriceStatistic } });
+}
+break;
+case ChartProperty.VolumeProfile:
+if (chart != null) {
+chart.VolumeProfileVisible = !chart.VolumeProfileVisible;
+// When the profile is turned on with none of its three kinds visible, the visible-range profile is
+// shown so that something appears.
+if (chart.VolumeProfileVisible && !chart.SessionVolumeProfile.Visible && !chart.VisibleVolumeProfile.Visible && !chart.PeriodVolumeProfile.Visible) {
+chart.VisibleVolumeProfile.Visible = true;
+}
+}
+break;
+case ChartProperty.ExternalAction1:
+case ChartProperty.ExternalAction2:
+case ChartProperty.ExternalAction3:
+chart?.Screens?.ProcessAction((int)action.ActionType);
+break;
+case ChartProperty.VolumeBars:
+if (chart != null) {
+// The flag is read before the toggle, so trades are requested only when analysis renderers go from
+// none to some. OnAnalysisHidden runs once none are left.
+bool hadAnalysis = chart.HasAnalysisRenderers;
+chart.VolumeBars.Visible = !chart.VolumeBars.Visible;
+if (!chart.HasAnalysisRenderers) {
+chart.OnAnalysisHidden();
+}
+if (!hadAnalysis && chart.HasAnalysisRenderers) {
+chart.TradesLoader.Request(false);
+}
+}
+break;
+case ChartProperty.Vwap:
+case ChartProperty.VwapBands:
+if (chart != null) {
+VwapIndicator vwap = chart.Vwap;
+if (action.ActionType == ChartProperty.Vwap) {
+vwap.Visible = !vwap.Visible;
+// Showing VWAP with no bands adds one band through AddBand(0, true).
+if (vwap.Visible && vwap.BandsCount == 0) {
+vwap.AddBand(0, true);
+}
+}
+else {
+vwap.ShowBands = !vwap.ShowBands;
+}
+}
+break;
+case ChartProperty.BarStatistics:
+if (chart != null) {
+bool hadAnalysis = chart.HasAnalysisRenderers;
+chart.BarStatistics.Visible = !chart.BarStatistics.Visible;
+if (chart.BarStatistics.Visible) {
+// When the statistics are wider than a bar, a confirmation offers to switch the main window to the
+// zoom level at index 9 of ZoomLevels.
+if (chart.BarStatistics.BarSize.Width > chart.MainWindow.BarWidth) {
+chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localizer.GetString("chart.barStatitics.ErrorScreen.message") },
+{ "caption", Localizer.GetString("chart.barStatitics.ErrorScreen.caption") },
+{ "yesText", Localizer.GetString("chart.barStatitics.ErrorScreen.yesText") },
+{ "noText", Localizer.GetString("chart.barStatitics.ErrorScreen.noText") },
+{ "action", new Action(() =>
+{
+chart.MainWindow.SetZoomLevel(chart.MainWindow.ZoomLevels[9]);
+}) } });
+}
+}
+if (!chart.HasAnalysisRenderers) {
+chart.OnAnalysisHidden();
+}
+if (!hadAnalysis && chart.HasAnalysisRenderers) {
+chart.TradesLoader.Request(false);
+}
+}
+break;
+case ChartProperty.Seasonality:
+if (chart != null) {
+chart.Seasonality.Visible = !chart.Seasonality.Visible;
+}
+if (chart.Seasonality.Visible)
+{
+if (chart.Seasonality.Error == SesonalityErrorEnum.WrongAgregation || chart.Seasonality.Error == SesonalityErrorEnum.WrongPeriod)
+{
+chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localizer.GetString("chart.sesonality.ErrorScreen.message") },
+{ "caption", Localizer.GetString("chart.sesonality.ErrorScreen.caption") },
+{ "yesText", Localizer.GetString("chart.sesonality.ErrorScreen.yesText") },
+{ "noText", Localizer.GetString("chart.sesonality.ErrorScreen.noText") },
+{ "action", new Action(() =>
+{
+// The time frame switch goes through the normal TimeFrame command with recursive = false, so the
+// default-tool reset and StateChanged both happen.
+chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.TimeFrame,
+new ChartData.TimeFrameInfo(1440, -1, (ChartDataType)0, string.Empty), true), false);
+}) } });
+}
+}
+break;
+case ChartProperty.BarPattern:
+if (chart != null)
+{
+chart.BarPattern.Visible = !chart.BarPattern.Visible;
+// The pattern is recalculated right after every toggle. If it is visible but not calculated, a
+// confirmation offers RecalculateBarPattern.
+chart.BarPattern.Recalculate();
+if (chart.BarPattern.Visible && !chart.BarPatternCalculated)
+{
+chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localizer.GetString("chart.barPattern.ErrorScreen.message") },
+{ "caption", Localizer.GetString("chart.barPattern.ErrorScreen.caption") },
+{ "yesText", Localizer.GetString("chart.barPattern.ErrorScreen.yesText") },
+{ "noText", Localizer.GetString("chart.barPattern.ErrorScreen.noText") },
+{ "action", new Action(() =>
+{
+ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.RecalculateBarPattern, null, true), false);
+}) } });
+}
+}
+break;
+case ChartProperty.PriceStatisticSettings:
+if (chart != null) {
+chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 9 } });
+}
+break;
+case ChartProperty.VolumeProfileSettings:
+if (chart != null) {
+chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 10 } });
+}
+break;
+case ChartProperty.VolumeBarsSettings:
+if (chart != null) {
+chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 12 } });
+}
+break;
+case ChartProperty.VwapSettings:
+if (chart != null) {
+chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 18 } });
+}
+break;
+case ChartProperty.BarStatisticsSettings:
+if (chart != null) {
+chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 11 } });
+}
+break;
+case ChartProperty.SeasonalitySettings:
+if (chart != null) {
+chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 13 } });
+}
+break;
+case ChartProperty.TimeAndSalesAnalysisSettings:
+if (chart != null) {
+chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 14 } });
+}
+break;
+case ChartProperty.BarPatternSettings:
+if (chart != null) {
+chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 15 } });
+}
+break;
+case ChartProperty.CancelStopLoss:
+chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.CancelStopLoss, null);
+break;
+case ChartProperty.CancelTakeProfit:
+chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.CancelTakeProfit, null);
+break;
+case ChartProperty.InfoWindowDisplayMode:
+{
+InfoWindow infoWindow = chart?.InfoWindow;
+// A DisplayMode in Details is applied as given. Null toggles between Floated and Default, so a
+// Hidden window becomes Floated.
+if (action.Details != null) {
+if (infoWindow != null) {
+infoWindow.DisplayMode = (InfoWindow.InfoWindowDisplayMode)action.Details;
+}
+}
+else if (infoWindow != null) {
+if (infoWindow.DisplayMode == InfoWindow.InfoWindowDisplayMode.Floated) {
+infoWindow.DisplayMode = InfoWindow.InfoWindowDisplayMode.Default;
+}
+else {
+infoWindow.DisplayMode = InfoWindow.InfoWindowDisplayMode.Floated;
+}
+}
+}
+break;
+case ChartProperty.InfoWindowDefaultLocation:
+if (chart?.InfoWindow != null) {
+chart?.InfoWindow.ResetLocation(chart.MainWindow);
+}
+break;
+case ChartProperty.AnalysisSettings:
+if (chart != null) {
+chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 19 } });
+}
+break;
+case ChartProperty.CancelOrder:
+break;
+}
+}
+catch
+{
+}
+finally
+{
+// Runs on every exit, including the early returns. Only the outermost call raises StateChanged, so
+// a DefaultTool reset with its four nested calls notifies listeners once.
+chart?.RefreshChart();
+if (!recursive)
+RaiseStateChanged();
+}
+
+return anyAction;
+}
+
+/// <summary>
+/// Reloads every chart with this chart's link key, one at a time. If this key is already in
+/// refreshingKeys, another chain is reloading the group and this call returns.
+/// </summary>
+private void RefreshLinkedCharts()
+{
+activeLinkKey = chart.LinkKey;
+if (!refreshingKeys.Contains(activeLinkKey)) {
+refreshingKeys.Add(activeLinkKey);
+}
+else {
+return;
+}
+// Searches only open forms whose ToString is one of the two panel names, then takes the
+// ChartControls inside them that share the link key.
+foreach (Form form in Application.OpenForms.OfType<Form>().Where(f => f.ToString() == "NAME_TERCERACHART_PANEL" || f.ToString() == "AUTOTRADINGPANEL").ToList())
+{
+pendingCharts.AddRange(ControlHelper.FindAll<ChartControl>(form.Controls.OfType<Control>().ToList()).Where(ch => ch.LinkKey == chart.LinkKey).ToList());
+}
+ReloadNextChart();
+}
+
+private void ReloadNextChart()
+{
+// Each reload's Reloaded event calls back here. The handler is detached first, so a chart advances
+// the queue only once.
+if (reloadingChart != null) {
+reloadingChart.Reloaded -= new RefreshHandler(ReloadNextChart);
+reloadingChart = null;
+}
+// This processor's own chart goes first, then the others in the order found.
+ChartControl next = pendingCharts.Where(c => c == chart).FirstOrDefault() ?? pendingCharts.FirstOrDefault();
+if (next != null) {
+reloadingChart = next;
+reloadingChart.Reloaded += new RefreshHandler(ReloadNextChart);
+// The chart leaves the queue before Reload starts, so a Reloaded raised during Reload moves on to
+// the next chart.
+pendingCharts.Remove(reloadingChart);
+reloadingChart.Reload(true, false, false);
+return;
+}
+// The queue is empty, so the key is released and a later Refresh on this link group can start a
+// new chain.
+refreshingKeys.Remove(activeLinkKey);
+activeLinkKey = null;
+}
+
+/// <summary>
+/// Builds a new state for each call: menu key, image names, tooltip key, payload, and the enabled,
+/// visible and checked flags. In many cases Caption and HintKey hold image resource names rather
+/// than text.
+/// </summary>
+public ChartActionState GetAdvancedChartActionState(ChartAction action)
+{
+if (action == null)
+return null;
+
+ChartActionState advancedChartActionState = new ChartActionState();
+
+// 如果该操作已经被禁用，则直接返回
+if (chart.DisabledActions.ContainsKey(action.ActionType))
+{
+// A null value hides every variant of the action type. An ArrayList value hides only the listed
+// Details. This early return skips the hidden-key check at the end.
+object obj = chart.DisabledActions[action.ActionType];
+if (obj == null || obj is ArrayList && ((ArrayList)obj).Contains(action.Details))
+{
+advancedChartActionState.IsVisible = false;
+return advancedChartActionState;
+}
+}
+switch (action.ActionType)
+{
+case ChartProperty.DefaultTool:
+advancedChartActionState.MenuKey = "chart.tools.default";
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_moving_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_moving_checked.png";
+advancedChartActionState.Payload = "arrow_icon";
+// The default tool counts as active only when no drawing tool is set and none of the four modes is
+// on. ProcessAdvancedChartAction relies on this to skip a needless reset.
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool == null &&
+!GetAdvancedChartActionState(ChartAction.Create(ChartProperty.ZoomByRect, null, true)).IsChecked &&
+!GetAdvancedChartActionState(ChartAction.Create(ChartProperty.Eraser, null, true)).IsChecked &&
+!GetAdvancedChartActionState(ChartAction.Create(ChartProperty.Selection, null, true)).IsChecked &&
+!GetAdvancedChartActionState(ChartAction.Create(ChartProperty.TradingTool, null, true)).IsChecked;
+break;
+case ChartProperty.Eraser:
+advancedChartActionState.MenuKey = "chart.tools.eraser";
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_erase_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_erase_checked.png";
+if (chart != null && chart.MainWindow != null && chart.Eraser != null)
+{
+advancedChartActionState.IsChecked = chart.Eraser.Enabled;
+}
+else
+{
+advancedChartActionState.IsChecked = false;
+}
+break;
+case ChartProperty.SnapToCandle:
+advancedChartActionState.MenuKey = "chart.tools.snapToCandle";
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_snap_to_candle_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_snap_to_candle_checked.png";
+advancedChartActionState.Payload = "snap_to_candle";
+if (chart != null)
+advancedChartActionState.IsChecked = chart.SnapToCandle;
+else
+advancedChartActionState.IsChecked = false;
+break;
+case ChartProperty.StayDrawingMode:
+advancedChartActionState.MenuKey = "chart.tools.StayDrawingMode";
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_stay_in_drawind_mode_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_stay_in_drawind_mode_checked.png";
+advancedChartActionState.Payload = "stay_in_drawing_mode";
+if (chart != null)
+{
+StayInDrawingModeTool stayTool = chart.MainWindow.Objects.Where(x => x is StayInDrawingModeTool).FirstOrDefault() as StayInDrawingModeTool;
+advancedChartActionState.IsChecked = stayTool != null ? stayTool.StayInDrawingMode : false;
+}
+else
+advancedChartActionState.IsChecked = false;
+break;
+case ChartProperty.Selection:
+advancedChartActionState.MenuKey = "chart.tools.selection";
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_selection_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_selection_checked.png";
+advancedChartActionState.Payload = "selection";
+if (chart != null && chart.MainWindow != null && chart.Selection != null)
+{
+advancedChartActionState.IsChecked = chart.Selection.Enabled;
+}
+else
+advancedChartActionState.IsChecked = false;
+break;
+case ChartProperty.InstrumentsLookup:
+advancedChartActionState.MenuKey = "chart.instrumentsLookup";
+break;
+case ChartProperty.ObjectManager:
+advancedChartActionState.MenuKey = "chart.menu.ObjectManager";
+break;
+case ChartProperty.LayerManager:
+if (chart != null)
+{
+// Disabled while the chart is loading.
+advancedChartActionState.IsEnabled = !chart.IsLoading;
+}
+advancedChartActionState.MenuKey = "chart.layerManager";
+break;
+case ChartProperty.DeleteTool:
+advancedChartActionState.MenuKey = "chart.tool.delete";
+advancedChartActionState.IsVisible = chart.SelectedTools.Count > 0;
+break;
+case ChartProperty.DeleteSelectedTools:
+advancedChartActionState.MenuKey = "chart.tool.deleteSelected";
+// The selection count is passed as a format argument of the caption.
+advancedChartActionState.ItemKeys = new string[] { chart.SelectedTools.Count.ToString() };
+advancedChartActionState.IsVisible = chart.SelectedTools.Count > 0;
+break;
+case ChartProperty.LockSelectedTools:
+advancedChartActionState.MenuKey = "chart.tool.lockSelected";
+advancedChartActionState.ItemKeys = new string[] { chart.SelectedTools.Count.ToString() };
+advancedChartActionState.IsVisible = chart.SelectedTools.Count > 0;
+// Checked when no selected tool is unlocked. With an empty selection this is true, but the item is
+// hidden then.
+advancedChartActionState.IsChecked = !chart.SelectedTools.Any(tool => !tool.IsLocked);
+break;
+case ChartProperty.DeleteAllTools:
+if (chart != null)
+{
+// Enabled only if some window holds at least one tool.
+advancedChartActionState.IsEnabled = false;
+for (int i = 0; i < chart.Layout.Windows.Count; i++) {
+if (chart.Layout.Windows[i].ToolsRenderer.Tools.Count > 0)
+{
+advancedChartActionState.IsEnabled = true;
+break;
+}
+}
+}
+advancedChartActionState.MenuKey = "chart.tool.deleteAll";
+break;
+case ChartProperty.DeleteToolsByType:
+if (chart != null && action.Details is DataCacheToolToolType) {
+DataCacheToolToolType toolType = (DataCacheToolToolType)action.Details;
+// Visible only when some window holds a tool of that type.
+advancedChartActionState.MenuKey = GetToolTypeKey(toolType) + ".deleteByType";
+if (chart != null) {
+advancedChartActionState.IsVisible = false;
+for (int i = 0; i < chart.Layout.Windows.Count; i++) {
+if (chart.Layout.Windows[i].ToolsRenderer.Tools.Where(x => x.Model.ToolType == toolType).Count() > 0) {
+advancedChartActionState.IsVisible = true;
+break;
+}
+}
+}
+}
+else {
+advancedChartActionState.MenuKey = "chart.tool.delete";
+}
+break;
+case ChartProperty.CloneTool:
+advancedChartActionState.MenuKey = "chart.tool.clone";
+break;
+case ChartProperty.ToolProperties:
+advancedChartActionState.MenuKey = "chart.tool.properties";
+advancedChartActionState.IsVisible = chart.SelectedTools.Count > 0;
+break;
+case ChartProperty.ToolColor:
+{
+advancedChartActionState.IsVisible = false;
+List<DrawingTool> selectedTools = chart.SelectedTools;
+if (selectedTools.Count > 0)
+{
+// Only the first selected tool's property sets the payload and the visibility.
+PropertyItem tfi = PropertyItem.Find(selectedTools[0].Properties, "Color");
+if (tfi != null && tfi.GetValue() != null)
+{
+advancedChartActionState.IsVisible = true;
+// The property holds the colour as an ARGB int.
+advancedChartActionState.Payload = Color.FromArgb((int)tfi.GetValue());
+}
+}
+}
+break;
+case ChartProperty.ToolWidth:
+{
+advancedChartActionState.IsVisible = false;
+List<DrawingTool> selectedTools = chart.SelectedTools;
+if (selectedTools.Count > 0)
+{
+PropertyItem tfi = PropertyItem.Find(selectedTools[0].Properties, "Width");
+if (tfi != null && tfi.GetValue() != null)
+{
+advancedChartActionState.IsVisible = true;
+advancedChartActionState.Payload = (int)tfi.GetValue();
+}
+}
+}
+break;
+case ChartProperty.InfoWindowHide:
+advancedChartActionState.MenuKey = "chart.menu.InfoWindowHide";
+if (action.Details is InfoWindow) {
+advancedChartActionState.IsChecked = ((InfoWindow)action.Details).DisplayMode == InfoWindow.InfoWindowDisplayMode.Hidden;
+}
+break;
+case ChartProperty.InfoWindowShortMode:
+advancedChartActionState.MenuKey = "chart.menu.InfoWindowShortMode";
+if (action.Details is InfoWindow) {
+advancedChartActionState.IsChecked = ((InfoWindow)action.Details).ShortMode;
+}
+break;
+case ChartProperty.InfoWindowSettings:
+advancedChartActionState.MenuKey = "chart.menu.InfoWindowSettings";
+break;
+case ChartProperty.PlateOverlayVisible:
+advancedChartActionState.MenuKey = "chart.menu.PlateOverlayVisible";
+advancedChartActionState.IsChecked = ((ChartOverlay)action.Details).Renderer.Visible;
+break;
+case ChartProperty.PlateOverlayRemove:
+advancedChartActionState.MenuKey = "chart.menu.PlateOverlayRemove";
+break;
+case ChartProperty.PlateOverlaySettings:
+advancedChartActionState.MenuKey = "chart.menu.PlateOverlaySettings";
+break;
+case ChartProperty.PlateIndicatorVisible:
+advancedChartActionState.MenuKey = "chart.menu.PlateIndicatorVisible";
+if (chart != null && action.Details is IndicatorPlate2) {
+advancedChartActionState.IsChecked = ((IndicatorPlate2)action.Details).Visible;
+}
+break;
+case ChartProperty.PlateIndicatorDuplicate:
+advancedChartActionState.IsVisible = ((IndicatorPlate2)action.Details).AllowDublicate;
+advancedChartActionState.MenuKey = "chart.menu.PlateIndicatorDublicate";
+break;
+case ChartProperty.PlateIndicatorRemove:
+advancedChartActionState.MenuKey = "chart.menu.PlateIndicatorRemove";
+break;
+case ChartProperty.PlateIndicatorEdit:
+advancedChartActionState.MenuKey = "chart.menu.PlateIndicatorEdit";
+if (chart != null && action.Details is PlateIndicatorHost) {
+string currentPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+// The screen call answers with a bool for whether script editing is available here. Editing is
+// enabled only for indicators whose file lies outside the directory of the running assembly; the
+// tooltip explains when the item is shown but disabled.
+advancedChartActionState.IsVisible = (bool)chart.Screens.ShowScreen(ScreenType.ScriptEditorAllowed, new Hashtable());
+advancedChartActionState.IsEnabled = !((ProtectedIndicator)((PlateIndicatorHost)action.Details).Indicator).GetFileName().StartsWith(currentPath);
+if (advancedChartActionState.IsVisible && !advancedChartActionState.IsEnabled)
+advancedChartActionState.ButtonKey = "chart.menu.PlateIndicatorEdit.NotAllowed.ToolTip";
+}
+else {
+advancedChartActionState.IsEnabled = advancedChartActionState.IsVisible = false;
+}
+break;
+case ChartProperty.PlateIndicatorSettings:
+advancedChartActionState.MenuKey = "chart.menu.PlateIndicatorSettings";
+break;
+case ChartProperty.CancelOrder:
+advancedChartActionState.MenuKey = "chart.menu.cancelOrder";
+advancedChartActionState.IsEnabled = TradingRules.CanCancelOrder((Order)action.Details, false, false, false).Allowed;
+advancedChartActionState.IsVisible = true;
+break;
+case ChartProperty.CancelOrderItem:
+// MenuKey here holds finished display text, not a resource key.
+advancedChartActionState.MenuKey = Localizer.GetString("chart.menu.cancelOrder") + " " +
+(action.Details is Position ? ((Order)action.Details).GetShortName() : ((Order)action.Details).GetDisplayText());
+advancedChartActionState.IsEnabled = TradingRules.CanCancelOrder((Order)action.Details, false, false, false).Allowed;
+advancedChartActionState.IsVisible = true;
+break;
+case ChartProperty.CancelByAccount:
+advancedChartActionState.MenuKey = "chart.menu.cancelByAccount";
+advancedChartActionState.IsEnabled = TradingRules.CanCancelAll(false, true).Allowed;
+advancedChartActionState.IsVisible = true;
+break;
+case ChartProperty.Breakeven:
+{
+Position position = action.Details as Position;
+if (position != null)
+{
+bool allowed = Utils.IsBreakevenAllowed(position);
+advancedChartActionState.MenuKey = "chart.menu.breakevenPoint";
+// The warning tooltip appears only when breakeven is not allowed. The item is visible only with
+// FUNCTION_SLTP and a modifiable order.
+advancedChartActionState.ButtonKey = allowed ? null : "breakeven.slModificationPriceWarning";
+advancedChartActionState.IsEnabled = allowed;
+advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_SLTP") &&
+TradingRules.CanModifyOrder(position.GetOrder()).Allowed;
+}
+else
+{
+advancedChartActionState.IsVisible = false;
+}
+}
+break;
+case ChartProperty.CancelByInstrument:
+advancedChartActionState.MenuKey = "chart.menu.cancelByInstrument";
+advancedChartActionState.IsEnabled = TradingRules.CanCancelAll(false, true).Allowed;
+advancedChartActionState.IsVisible = true;
+break;
+case ChartProperty.ClosePosition:
+advancedChartActionState.MenuKey = "chart.menu.close";
+advancedChartActionState.IsEnabled = TradingRules.CanClosePosition((Position)action.Details, false, false, false).Allowed;
+advancedChartActionState.IsVisible = true;
+break;
+case ChartProperty.CloseAll:
+advancedChartActionState.MenuKey = "chart.menu.closeall";
+advancedChartActionState.IsEnabled = !Utils.IsViewOnly() &&
+!MarketContext.GetInstance().Config.CheckRule("TERMINAL_HTML", null) &&
+TradingRules.CanCancelAll(true, false).Allowed;
+// Hidden when FIFO positions are in use.
+advancedChartActionState.IsVisible = !MarketContext.GetInstance().Config.HasFunction("FUNCTION_FIFO_POSITIONS");
+break;
+case ChartProperty.ModifyOrder:
+{
+advancedChartActionState.MenuKey = "chart.menu.modify";
+Position position = action.Details as Position;
+if (position != null)
+advancedChartActionState.IsEnabled = TradingRules.CanModifyPosition(position).Allowed;
+else
+advancedChartActionState.IsEnabled = TradingRules.CanModifyOrder((Order)action.Details).Allowed;
+advancedChartActionState.IsVisible = true;
+}
+break;
+case ChartProperty.ModifyPosition:
+{
+advancedChartActionState.MenuKey = "chart.menu.modify";
+Position position = action.Details as Position;
+advancedChartActionState.IsEnabled = position != null && TradingRules.CanModifyPosition(position).Allowed;
+advancedChartActionState.IsVisible = true;
+}
+break;
+case ChartProperty.ExecuteAsMarket:
+advancedChartActionState.MenuKey = "panel.orders.menu.ExecuteAsMarket";
+advancedChartActionState.IsEnabled = TradingRules.CanExecuteAsMarket((Order)action.Details).Allowed;
+advancedChartActionState.IsVisible = true;
+break;
+case ChartProperty.ZoomByRect:
+advancedChartActionState.ButtonKey = "chart.tools.ScalingByRect";
+advancedChartActionState.IsChecked = chart.RectZoom.Enabled;
+// Exposes rectZoomSuspended so a caller can tell that rect zoom was switched off at the zoom
+// limit.
+advancedChartActionState.Payload = rectZoomSuspended;
+break;
+case ChartProperty.DrawingTool:
+if (action.Details is DataCacheToolToolType) {
+DataCacheToolToolType xw = (DataCacheToolToolType)action.Details;
+// Each tool type has its own image names and payload. The item is checked when the armed tool is
+// of this type. Details holding a DataCacheToolGroup gives a group submenu key instead, and
+// anything else gives the head menu key.
+advancedChartActionState.MenuKey = GetToolTypeKey(xw);
+switch (xw)
+{
+case DataCacheToolToolType.Line:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_line_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_line_checked.png";
+advancedChartActionState.Payload = "lines_group.line";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Line;
+break;
+case DataCacheToolToolType.LineArrow:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_arrow_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_arrow_default.png";
+advancedChartActionState.Payload = "icons_group.narrow_arrow";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.LineArrow;
+break;
+case DataCacheToolToolType.HorizontalLine:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_horizontal_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_horizontal_checked.png";
+advancedChartActionState.Payload = "lines_group.horizontal_line";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.HorizontalLine;
+break;
+case DataCacheToolToolType.VerticalLine:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_vertical_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_vertical_checked.png";
+advancedChartActionState.Payload = "lines_group.vertical_line";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.VerticalLine;
+break;
+case DataCacheToolToolType.Triangle:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_triangle_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_triangle_checked.png";
+advancedChartActionState.Payload = "figure_group.triangle";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Triangle;
+break;
+case DataCacheToolToolType.Rectangle:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_rectangle_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_rectangle_checked.png";
+advancedChartActionState.Payload = "figure_group.rectangle";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Rectangle;
+break;
+case DataCacheToolToolType.Polygon:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_poligon_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_poligon_checked.png";
+advancedChartActionState.Payload = "figure_group.poligon";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Polygon;
+break;
+case DataCacheToolToolType.Circle:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_circle_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_circle_checked.png";
+advancedChartActionState.Payload = "figure_group.circle";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Circle;
+break;
+case DataCacheToolToolType.Ellipse:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_ellipse_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_ellipse_checked.png";
+advancedChartActionState.Payload = "figure_group.elipse";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Ellipse;
+break;
+case DataCacheToolToolType.AndrewsPitchFork:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_andrew_pitchfork_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_andrew_pitchfork_checked.png";
+advancedChartActionState.Payload = "lines_group.andrews_pitchfork";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.AndrewsPitchFork;
+break;
+case DataCacheToolToolType.PriceChannel:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_price_channel_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_price_channel_checked.png";
+advancedChartActionState.Payload = "lines_group.price_chanel";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.PriceChannel;
+break;
+case DataCacheToolToolType.FibonacciRetracement:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fibretr_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fibretr_checked.png";
+advancedChartActionState.Payload = "fib_group.fibonacci_retracement";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciRetracement;
+break;
+case DataCacheToolToolType.FibonacciExpansion:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_exp_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_exp_checked.png";
+advancedChartActionState.Payload = "fib_group.fibonacci_expansion";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciExpansion;
+break;
+case DataCacheToolToolType.FibonacciArc:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_arc_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_arc_checked.png";
+advancedChartActionState.Payload = "fib_group.fibonacci_ark";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciArc;
+break;
+case DataCacheToolToolType.FibonacciSpiral:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_spiral_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_spiral_checked.png";
+advancedChartActionState.Payload = "fib_group.fibonacci_spiral";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciSpiral;
+break;
+case DataCacheToolToolType.FibonacciEllipse:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_ellipses_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_ellipses_checked.png";
+advancedChartActionState.Payload = "fib_group.fibonacci_ellipses";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciEllipse;
+break;
+case DataCacheToolToolType.FibonacciFans:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_fan_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_fan_checked.png";
+advancedChartActionState.Payload = "fib_group.fibonacci_fans";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciFans;
+break;
+case DataCacheToolToolType.FibonacciPhiChannel:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_phi_channel_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_phi_channel_checked.png";
+advancedChartActionState.Payload = "fib_group.fibonacci_phichannel";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciPhiChannel;
+break;
+case DataCacheToolToolType.FibonacciTimeGoal:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_tga_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_tga_checked.png";
+advancedChartActionState.Payload = "fib_group.fibonacci_time_goal_analysis";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciTimeGoal;
+break;
+case DataCacheToolToolType.FibonacciTimeZone:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_fib_tz_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_fib_tz_checked.png";
+advancedChartActionState.Payload = "fib_group.fibonacci_time_zone";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.FibonacciTimeZone;
+break;
+case DataCacheToolToolType.GannLine:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_gann_line_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_gann_line_checked.png";
+advancedChartActionState.Payload = "gann_group.gann_line";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.GannLine;
+break;
+case DataCacheToolToolType.GannFan:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_gann_fan_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_gann_fan_checked.png";
+advancedChartActionState.Payload = "gann_group.gann_fan";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.GannFan;
+break;
+case DataCacheToolToolType.GannGrid:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_gann_grid_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_gann_grid_checked.png";
+advancedChartActionState.Payload = "gann_group.gann_grid";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.GannGrid;
+break;
+case DataCacheToolToolType.InfoLine:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_infoline_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_infoline_checked.png";
+advancedChartActionState.Payload = "ruler";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.InfoLine;
+break;
+case DataCacheToolToolType.Symbol:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_symbol_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_symbol_checked.png";
+advancedChartActionState.Payload = "lines_group.line";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Symbol;
+break;
+case DataCacheToolToolType.Text:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_text_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_text_checked.png";
+advancedChartActionState.Payload = "text";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.Text;
+break;
+case DataCacheToolToolType.RegressionChanel:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_regression_chanel_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_regression_chanel_checked.png";
+advancedChartActionState.Payload = "lines_group.regression_channel";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.RegressionChanel;
+break;
+case DataCacheToolToolType.ABCPatern:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_abc_patern_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_abc_patern_checked.png";
+advancedChartActionState.Payload = "abc_group.abc";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ABCPatern;
+break;
+case DataCacheToolToolType.PPZ:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_ppz_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_ppz_checked.png";
+advancedChartActionState.Payload = "abc_group.ppz";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.PPZ;
+break;
+case DataCacheToolToolType.TopBottomPattern:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_top_bottom_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_top_bottom_checked.png";
+advancedChartActionState.Payload = "abc_group.top_bottom";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.TopBottomPattern;
+break;
+case DataCacheToolToolType.ButterflyGartley:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_butterfly_gartley_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_butterfly_gartley_checked.png";
+advancedChartActionState.Payload = "abc_group.gartley";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ButterflyGartley;
+break;
+case DataCacheToolToolType.CustomVolumeProfile:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_custom_volume_profile_default.png";
+advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_custom_volume_profile_checked.png";
+// Shown only when the volume profile function is present.
+advancedChartActionState.IsChecked = chart.ToolManager?.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.CustomVolumeProfile;
+advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_PROFILE");
+advancedChartActionState.ButtonKey = "chart.tools.VolumeProfile.ToolTip";
+break;
+case DataCacheToolToolType.PriceLabel:
+advancedChartActionState.Caption = "h_chart.tools.16x16_icon_price_label_default.png";
+advancedChartActionState.Payload = "price_label";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.PriceLabel;
+break;
+case DataCacheToolToolType.ElliottImpulse:
+advancedChartActionState.Payload = "elliott_waves_group.impulse";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ElliottImpulse;
+break;
+case DataCacheToolToolType.ElliottCorrection:
+advancedChartActionState.Payload = "elliott_waves_group.correction";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ElliottCorrection;
+break;
+case DataCacheToolToolType.ElliottTriangle:
+advancedChartActionState.Payload = "elliott_waves_group.triangle";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ElliottTriangle;
+break;
+case DataCacheToolToolType.ElliottTripleCombo:
+advancedChartActionState.Payload = "elliott_waves_group.triple_combo";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ElliottTripleCombo;
+break;
+case DataCacheToolToolType.ElliottDoubleCombo:
+advancedChartActionState.Payload = "elliott_waves_group.double_combo";
+advancedChartActionState.IsChecked = chart.ToolManager.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.ElliottDoubleCombo;
+break;
+default:
+break;
+}
+}
+else if (action.Details is DataCacheToolGroup)
+{
+switch ((DataCacheToolGroup)action.Details)
+{
+case DataCacheToolGroup.Fibonacci:
+advancedChartActionState.MenuKey = "chart.tools.groups.fibonacci";
+break;
+case DataCacheToolGroup.Gann:
+advancedChartActionState.MenuKey = "chart.tools.groups.gann";
+break;
+case DataCacheToolGroup.Geometry:
+advancedChartActionState.MenuKey = "chart.tools.groups.geometry";
+break;
+case DataCacheToolGroup.Patterns:
+advancedChartActionState.MenuKey = "chart.tools.groups.patterns";
+break;
+case DataCacheToolGroup.Trend:
+advancedChartActionState.MenuKey = "chart.tools.groups.trend";
+break;
+case DataCacheToolGroup.Misc:
+advancedChartActionState.MenuKey = "chart.tools.groups.misc";
+break;
+case DataCacheToolGroup.ElliottWaves:
+advancedChartActionState.MenuKey = "chart.tools.groups.elliottWaves";
+break;
+default:
+break;
+}
+}
+else
+{
+advancedChartActionState.MenuKey = "chart.head.line";
+}
+break;
+case ChartProperty.DrawingType:
+{
+object details = action.Details;
+if (details is AdvancedChartDrawingType)
+{
+AdvancedChartDrawingType drawingType = (AdvancedChartDrawingType)details;
+advancedChartActionState.MenuKey = EnumHelper.GetKey<AdvancedChartDrawingType>(drawingType);
+if (chart != null && chart.TimeFrame != null)
+{
+// A drawing type is offered only if the data source supports it for the current time frame. The
+// head item is enabled only when there is more than one type to choose from.
+advancedChartActionState.IsVisible = chart.DataSource.GetDrawingTypes(chart.TimeFrame).Contains(drawingType);
+}
+advancedChartActionState.IsChecked = chart.Drawer.DrawingType == drawingType;
+}
+else
+{
+advancedChartActionState.MenuKey = "chart.head.charttype";
+if (chart != null && chart.TimeFrame != null)
+{
+advancedChartActionState.IsEnabled = chart.DataSource.GetDrawingTypes(chart.TimeFrame).Count > 1;
+}
+}
+}
+break;
+case ChartProperty.EditBars:
+if (action.Details is AdvancedChartEditBarsEnum)
+{
+AdvancedChartEditBarsEnum editBars = (AdvancedChartEditBarsEnum)action.Details;
+advancedChartActionState.MenuKey = Localizer.GetString("chart.head." + editBars.ToString());
+}
+else
+{
+advancedChartActionState.MenuKey = "chart.head.editBars";
+advancedChartActionState.IsVisible = chart.EditBars != null && chart.EditBars.IsAvailable;
+}
+break;
+case ChartProperty.TimeFrame:
+if (action.Details is ChartData.TimeFrameInfo)
+{
+ChartData.TimeFrameInfo timeFrame = (ChartData.TimeFrameInfo)action.Details;
+// The key is the text before the first '-' of the time frame's string, trimmed. For example "A -
+// B" gives "A".
+advancedChartActionState.MenuKey = timeFrame.ToString().Split(new char[] { '-' })[0].Trim();
+}
+else
+advancedChartActionState.MenuKey = "chart.head.agregation";
+break;
+case ChartProperty.Zoom:
+if (chart != null) {
+ChartMouseEvent info = action.Details as ChartMouseEvent;
+if (info != null) {
+switch (info.Type) {
+case AlertFlags.ZoomIn:
+advancedChartActionState.ButtonKey = "chart.chartScroll.zoomInButton";
+advancedChartActionState.IsEnabled = chart.MainWindow != null && chart.MainWindow.CanZoomIn;
+break;
+case AlertFlags.ZoomOut:
+advancedChartActionState.ButtonKey = "chart.chartScroll.zoomOutButton";
+advancedChartActionState.IsEnabled = chart.MainWindow != null && chart.MainWindow.CanZoomOut;
+break;
+case AlertFlags.ZoomByRect:
+// Replaces the whole state with the ZoomByRect state, so both entry points show the same checked
+// flag and payload.
+advancedChartActionState = chart.ActionProcessor.GetAdvancedChartActionState(ChartAction.Create(ChartProperty.ZoomByRect, null, true));
+break;
+}
+}
+}
+break;
+case ChartProperty.HistorySource:
+if (action.Details is ChartDataTypeResolver && chart.Instrument != null && chart.TimeFrame != null) {
+advancedChartActionState = GetHistoryTelroNexte(
+(ChartDataTypeResolver)action.Details,
+chart.TimeFrame.GetPeriod(),
+chart.Instrument, chart.HistoryType);
+}
+else
+{
+advancedChartActionState.MenuKey = "chart.view.source";
+}
+// Overwrites any IsEnabled set by GetHistoryTelroNexte. Source choice is then disabled only for
+// tick time frames.
+advancedChartActionState.IsEnabled = true;
+if (chart != null && chart.DataSource != null && chart.DataSource.CurrentTimeFrame != null)
+{
+advancedChartActionState.IsEnabled = !(chart.DataSource.CurrentTimeFrame.GetKind() == ChartData.TimeFrameKind.Tick);
+}
+break;
+case ChartProperty.Indicators:
+if (action.Details is ScreenType)
+{
+advancedChartActionState.MenuKey = "chart.indicatorAdd";
+}
+else if (action.Details is bool && (bool)action.Details)
+{
+if (chart != null)
+{
+advancedChartActionState.IsEnabled = chart.Indicators.Count > 0;
+}
+advancedChartActionState.MenuKey = "chart.indicatorRemoveAll";
+}
+else
+{
+advancedChartActionState.MenuKey = "chart.indicators";
+}
+break;
+case ChartProperty.View:
+if (action.Details is CursorMode && chart != null)
+{
+switch ((CursorMode)action.Details)
+{
+case CursorMode.DrawingToolbar:
+advancedChartActionState.MenuKey = "chart.view.drawingtoolbar";
+// isSet = false asks the toolbar whether it is shown, and the answer is a bool.
+advancedChartActionState.IsChecked = (bool)chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.DrawingToolbar } });
+break;
+case CursorMode.Toolbar:
+advancedChartActionState.MenuKey = "chart.view.toolbar";
+advancedChartActionState.IsChecked = (bool)chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.Toolbar } });
+break;
+case CursorMode.OrderEntry:
+advancedChartActionState.MenuKey = "chart.view.orderEntry";
+advancedChartActionState.IsChecked = (bool)chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.OrderEntry } });
+advancedChartActionState.IsVisible = !ChartControl.HideOrderEntry && !MarketContext.GetInstance().Config.IsDisabled("PROTECTIVE_ORDERS");
+break;
+case CursorMode.PreviousCloseLine:
+{
+advancedChartActionState.MenuKey = "chart.view.previousCloseLine";
+PreviousCloseLine previousClose = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
+if (previousClose == null)
+break;
+advancedChartActionState.IsEnabled = previousClose.IsAvailable;
+advancedChartActionState.IsChecked = previousClose.ShowPreviousClose;
+}
+break;
+case CursorMode.TimeToNextBar:
+advancedChartActionState.MenuKey = "chart.view.TimeToNextBar";
+advancedChartActionState.IsChecked = chart.Layout.PriceWindow.Objects.First(x => x is TimeToNextBarLine).Visible;
+break;
+case CursorMode.DayHighLow:
+{
+advancedChartActionState.MenuKey = "chart.view.Day_HighLow";
+PreviousCloseLine previousClose = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
+if (previousClose == null)
+break;
+advancedChartActionState.IsEnabled = previousClose.IsAvailable;
+advancedChartActionState.IsChecked = previousClose.Visible;
+}
+break;
+case CursorMode.VolumeBars:
+advancedChartActionState.MenuKey = "chart.mainlayer.volume";
+advancedChartActionState.IsChecked = chart.VolumeBars.Visible;
+// Visible only when FUNCTION_CHART_VOLUME_BARS is absent. The VolumeBars analysis item needs that
+// function, so exactly one of the two is shown.
+advancedChartActionState.IsVisible = !MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_BARS");
+break;
+case CursorMode.TimeGrid:
+advancedChartActionState.MenuKey = "chart.mainlayer.gridTime";
+advancedChartActionState.IsChecked = chart.TimeGrid.ShowGrid;
+break;
+case CursorMode.PriceGrid:
+advancedChartActionState.MenuKey = "chart.mainlayer.gridPrice";
+advancedChartActionState.IsChecked = chart.PriceGrid.ShowGrid;
+break;
+case CursorMode.Crosshair:
+advancedChartActionState.MenuKey = "chart.mainlayer.crosshair";
+advancedChartActionState.IsChecked = chart.Crosshair.ShowHorizontal;
+break;
+case CursorMode.SettlementPrice:
+{
+advancedChartActionState.MenuKey = "chart.view.SettlementPriceLine";
+PreviousCloseLine previousClose = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
+if (previousClose == null)
+break;
+advancedChartActionState.IsEnabled = previousClose.IsAvailable;
+advancedChartActionState.IsChecked = previousClose.ShowSettlementPrice;
+}
+break;
+case CursorMode.PrevSettlementPrice:
+{
+advancedChartActionState.MenuKey = "chart.view.PrevSettlementPriceLine";
+PreviousCloseLine previousClose = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
+if (previousClose == null)
+break;
+advancedChartActionState.IsEnabled = previousClose.IsAvailable;
+advancedChartActionState.IsChecked = previousClose.ShowPrevSettlementPrice;
+}
+break;
+case CursorMode.Dividends:
+advancedChartActionState.MenuKey = "panel.DividendsCalendar.AdvancedChartDividendsRenderer.DividendPaymentHistory";
+advancedChartActionState.IsChecked = chart.Dividends.Visible;
+advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_DIVIDENDS");
+break;
+}
+}
+else {
+advancedChartActionState.MenuKey = "chart.view";
+}
+break;
+case ChartProperty.Overlays:
+if (action.Details is ScreenType) {
+advancedChartActionState.MenuKey = "chart.head.addOverlay";
+}
+else if (action.Details is bool && (bool)action.Details) {
+if (chart != null) {
+advancedChartActionState.IsEnabled = chart.Overlays.Count > 0;
+}
+advancedChartActionState.MenuKey = "chart.head.overlayRemoveAll";
+}
+else {
+advancedChartActionState.MenuKey = "chart.head.overlays";
+}
+break;
+case ChartProperty.TimeSeparators:
+if (action.Details is IndicatorKind) {
+TimeScale dateTimePane = chart.Layout.TimeScale;
+if (dateTimePane != null) {
+switch ((IndicatorKind)action.Details) {
+case IndicatorKind.Day:
+advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowDaySeparator";
+advancedChartActionState.IsChecked = dateTimePane.Options.ShowDaySeparator;
+break;
+case IndicatorKind.Week:
+advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowWeeksSeparator";
+advancedChartActionState.IsChecked = dateTimePane.Options.ShowWeekSeparator;
+break;
+case IndicatorKind.Month:
+advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowMonthSeparator";
+advancedChartActionState.IsChecked = dateTimePane.Options.ShowMonthSeparator;
+break;
+case IndicatorKind.Year:
+advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowYearSeparator";
+advancedChartActionState.IsChecked = dateTimePane.Options.ShowYearSeparator;
+break;
+}
+}
+}
+else {
+advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowTimePeriodsSeparator";
+}
+break;
+case ChartProperty.ShowEmptyBars:
+if (chart != null) {
+// Disabled when the current time frame has data type 2.
+advancedChartActionState.IsEnabled = !(chart.TimeFrame.GetDataType() == (ChartDataType)2);
+advancedChartActionState.IsChecked = chart.Settings.ShouldRecalc;
+}
+advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowEmptyBars";
+break;
+case ChartProperty.ShowAllSessions:
+if (chart != null) {
+advancedChartActionState.IsChecked = chart.ShowAllSessions;
+}
+advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowAllSessions";
+break;
+case ChartProperty.ManualScale:
+{
+ChartWindow window = action.Details as ChartWindow;
+if (window != null) {
+advancedChartActionState.IsChecked = !window.AutoScale;
+}
+advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.ManualScale";
+advancedChartActionState.ButtonKey = "chart.chartWindowManager.SetAuto";
+}
+break;
+case ChartProperty.AutoScale:
+{
+ChartWindow window = action.Details as ChartWindow;
+if (window != null) {
+advancedChartActionState.IsChecked = window.AutoScale;
+}
+advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.AutoScale";
+advancedChartActionState.ButtonKey = "chart.chartWindowManager.SetManual";
+}
+break;
+case ChartProperty.RecenterChart:
+{
+ChartWindow window = action.Details as ChartWindow;
+if (window != null) {
+advancedChartActionState.IsChecked = window.Recenter;
+}
+advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.RecenterChart";
+advancedChartActionState.ButtonKey = "chart.chartWindowManager.RecenterChart";
+}
+break;
+case ChartProperty.FitIndicators:
+{
+ChartWindow window = action.Details as ChartWindow;
+if (window != null) {
+advancedChartActionState.IsChecked = window.AutoscaleOptions.FitIndicators;
+}
+advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitIndicators";
+}
+break;
+case ChartProperty.FitOrdersPositions:
+if (chart != null) {
+advancedChartActionState.IsChecked = chart.TradingRenderer.FitOrdersPositions;
+}
+advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitOrdersPositions";
+break;
+case ChartProperty.FitDay:
+if (chart != null) {
+advancedChartActionState.IsChecked = chart.DayRange.UseInAutoscale;
+}
+advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitDay";
+break;
+case ChartProperty.FitDrawings:
+{
+ChartWindow window = action.Details as ChartWindow;
+if (window != null) {
+DrawingAutoscale drawings = window.GetRenderer<DrawingAutoscale>();
+if (drawings != null) {
+advancedChartActionState.IsChecked = drawings.UseInAutoscale;
+}
+else {
+advancedChartActionState.IsVisible = false;
+}
+}
+advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitDrawings";
+}
+break;
+case ChartProperty.FitAlerts:
+if (chart != null) {
+advancedChartActionState.IsChecked = chart.TradingRenderer.FitAlerts;
+advancedChartActionState.IsVisible = AlertManager.GetInstance().IsAvailable();
+}
+advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitAlerts";
+break;
+case ChartProperty.ScaleType:
+{
+object[] args = action.Details as object[];
+if (args != null) {
+ChartSettings settings = args[1] as ChartSettings;
+if (args[0] is ExportFormat) {
+switch ((ExportFormat)args[0]) {
+case ExportFormat.Absolute:
+advancedChartActionState.MenuKey = "property.GraphicType.Absolute";
+break;
+case ExportFormat.Relative:
+// Relative and logarithmic scales are disabled for tick and range time frames.
+advancedChartActionState.IsEnabled = chart.TimeFrame.GetKind() != ChartData.TimeFrameKind.Tick &&
+!(chart.TimeFrame.GetKind() == ChartData.TimeFrameKind.Range);
+advancedChartActionState.MenuKey = "property.GraphicType.Relative";
+break;
+case ExportFormat.Logarithmic:
+advancedChartActionState.IsEnabled = chart.TimeFrame.GetKind() != ChartData.TimeFrameKind.Tick &&
+!(chart.TimeFrame.GetKind() == ChartData.TimeFrameKind.Range);
+advancedChartActionState.MenuKey = "property.GraphicType.Log";
+break;
+}
+}
+// Details is laid out as in ProcessAdvancedChartAction. The item is checked when the settings
+// already use this kind.
+advancedChartActionState.IsChecked = settings != null && settings.Kind == (ExportFormat)args[0];
+}
+}
+break;
+case ChartProperty.InvertScale:
+{
+ChartWindow window = action.Details as ChartWindow;
+if (window?.Scale != null)
+advancedChartActionState.IsChecked = window.Inverted;
+advancedChartActionState.MenuKey = "property.ScaleType.IsInverted";
+advancedChartActionState.ButtonKey = "property.ScaleType.IsInverted";
+}
+break;
+case ChartProperty.SelectOverlay:
+{
+ChartOverlay overlay = action.Details as ChartOverlay;
+if (overlay != null && chart != null) {
+advancedChartActionState.IsChecked = chart.ActiveOverlay == overlay;
+advancedChartActionState.MenuKey = overlay.Info.DisplayName;
+}
+}
+break;
+case ChartProperty.Refresh:
+if (chart != null) {
+advancedChartActionState.IsEnabled = !chart.IsLoading;
+}
+advancedChartActionState.MenuKey = "chart.refresh";
+break;
+case ChartProperty.VolumeModeSelection:
+{
+VolumeMode psp = (VolumeMode)action.Details;
+switch (psp)
+{
+case (VolumeMode)11:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.Trades";
+break;
+case (VolumeMode)2:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.TotalVolume";
+break;
+case (VolumeMode)3:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.BuyVolume";
+break;
+case (VolumeMode)4:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.SellVolume";
+break;
+case (VolumeMode)13:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.BuyVolumePercent";
+break;
+case (VolumeMode)14:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.SellVolumePercent";
+break;
+case (VolumeMode)0:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.Delta";
+break;
+case (VolumeMode)1:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.DeltaPercent";
+break;
+case (VolumeMode)5:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.AverageTotalSize";
+break;
+case (VolumeMode)6:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.AverageBuySize";
+break;
+case (VolumeMode)7:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.AverageSellSize";
+break;
+case (VolumeMode)8:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.CustomTotalVolumePercent";
+break;
+case (VolumeMode)9:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.CustomBuyVolumePercent";
+break;
+case (VolumeMode)10:
+advancedChartActionState.MenuKey = "property.VolumeMode.Short.CustomSellVolumePercent";
+break;
+}
+advancedChartActionState.IsChecked = chart.VolumeSettings.Modes[psp].IsChecked;
+// Lists the modes that are checked now.
+IEnumerable<VolumeMode> checkedTitle = chart.VolumeSettings.Modes.Where(el => el.Value.IsChecked).Select(el => el.Key);
+// 如果只选中当前选择的，则当前不能取消选择
+if (checkedTitle.Count() == 1 && checkedTitle.First() == psp)
+advancedChartActionState.IsEnabled = false;
+}
+break;
+case ChartProperty.NewOrder:
+advancedChartActionState.MenuKey = "panel.neworder";
+advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.CheckRule("FUNCTION_TRADING", null);
+break;
+case ChartProperty.TradingTool:
+advancedChartActionState.IsEnabled = chart.HasCorrectData;
+advancedChartActionState.IsChecked = chart.TradingRenderer.IsToolActive;
+break;
+case ChartProperty.RecalculateBarPattern:
+advancedChartActionState.IsEnabled = !chart.BarPatternCalculated;
+break;
+case ChartProperty.AnalyseGroup:
+advancedChartActionState.MenuKey = "chart.view.analyseGroupMenu";
+if (!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_PRICE_STATISTIC") &&
+!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_BAR_PATTERN") &&
+!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_BAR_STATISTIC") &&
+!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_SEASONALITY") &&
+!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_TIME_AND_SALES") &&
+!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_BARS") &&
+!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_PROFILE") &&
+!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VWAP") &&
+!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_DOTS"))
+{
+advancedChartActionState.IsVisible = false;
+}
+else
+{
+advancedChartActionState.IsVisible = true;
+}
+break;
+case ChartProperty.PriceStatistic:
+advancedChartActionState.MenuKey = "panel.AllPrice.Name";
+advancedChartActionState.ButtonKey = "panel.AllPrice.ToolTip";
+if (chart?.Screens != null)
+{
+// The toolbar query returns an object[]: [0] is the checked flag. When checked, [1] false sets the
+// no-history payload, and otherwise [2] true sets the out-of-range payload.
+object[] toolbarState = (object[])chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.PriceStatistic } });
+advancedChartActionState.IsChecked = (bool)toolbarState[0];
+if (advancedChartActionState.IsChecked)
+{
+if (!(bool)toolbarState[1]) {
+advancedChartActionState.Payload = "chart.PriceStatistic.NoTradeHistory";
+}
+else if ((bool)toolbarState[2]) {
+advancedChartActionState.Payload = "chart.VolumeProfile.OutOfChartRange";
+}
+}
+advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_PRICE_STATISTIC");
+}
+break;
+case ChartProperty.VolumeProfile:
+advancedChartActionState.MenuKey = "chart.volumeProfile.Name";
+advancedChartActionState.ButtonKey = "chart.volumeProfile.Tooltip";
+if (chart != null) {
+advancedChartActionState.IsChecked = chart.VolumeProfileVisible;
+}
+if (advancedChartActionState.IsChecked) {
+// Payload priority among the visible profiles: loading first, then a wrong period, then missing
+// data, then out of range on both sides.
+if (chart.SessionVolumeProfile.Visible && chart.SessionVolumeProfile.IsLoading ||
+chart.VisibleVolumeProfile.Visible && chart.VisibleVolumeProfile.IsLoading ||
+chart.PeriodVolumeProfile.Visible && chart.PeriodVolumeProfile.IsLoading) {
+advancedChartActionState.Payload = "Loading";
+}
+else if (chart.PeriodVolumeProfile.Visible && chart.PeriodVolumeProfile.IsIncorrectPeriod) {
+advancedChartActionState.Payload = "chart.volumeProfile.IncorrectPeriod";
+}
+else if (chart.SessionVolumeProfile.Visible && !chart.SessionVolumeProfile.HasData ||
+chart.VisibleVolumeProfile.Visible && !chart.VisibleVolumeProfile.HasData ||
+chart.PeriodVolumeProfile.Visible && !chart.PeriodVolumeProfile.HasData) {
+advancedChartActionState.Payload = "chart.VolumeProfile.NoTradeHistory";
+}
+else if (chart.SessionVolumeProfile.Visible && chart.SessionVolumeProfile.IsLeftOutOfRange && chart.SessionVolumeProfile.IsRightOutOfRange ||
+chart.VisibleVolumeProfile.Visible && chart.VisibleVolumeProfile.IsLeftOutOfRange && chart.VisibleVolumeProfile.IsRightOutOfRange) {
+advancedChartActionState.Payload = "chart.VolumeProfile.OutOfChartRange";
+}
+}
+advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_PROFILE");
+break;
+case ChartProperty.VolumeBars:
+advancedChartActionState.MenuKey = "chart.mainlayer.volume";
+advancedChartActionState.ButtonKey = "chart.mainlayer.volume.Tooltip";
+if (chart != null)
+{
+advancedChartActionState.IsChecked = chart.VolumeBars.Visible;
+// The payload is set only while the bars are shown and report no trades.
+if (advancedChartActionState.IsChecked && chart.VolumeBars.HasNoTrades)
+advancedChartActionState.Payload = "chart.VolumeBars.NoTradeHostory";
+advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_BARS");
+}
+break;
+case ChartProperty.Vwap:
+advancedChartActionState.MenuKey = "chart.mainlayer.vwap";
+advancedChartActionState.ButtonKey = "chart.mainlayer.vwap.Tooltip";
+if (chart != null)
+{
+advancedChartActionState.IsChecked = chart.Vwap.Visible;
+if (advancedChartActionState.IsChecked && !string.IsNullOrEmpty(chart.Vwap.ErrorMessage))
+advancedChartActionState.Payload = chart.Vwap.ErrorMessage;
+advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VWAP");
+}
+break;
+case ChartProperty.BarStatistics:
+advancedChartActionState.MenuKey = "chart.barStatitics.Name";
+if (chart != null)
+{
+advancedChartActionState.IsChecked = chart.BarStatistics.Visible;
+if (advancedChartActionState.IsChecked)
+{
+if (chart.BarStatistics.BarSize.Width > chart.MainWindow.BarWidth)
+advancedChartActionState.Payload = "chart.BarStatistics.IncorrectZoom";
+}
+advancedChartActionState.ButtonKey = "chart.barStatitics.Tooltip";
+advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_BAR_STATISTIC");
+}
+break;
+case ChartProperty.Seasonality:
+advancedChartActionState.MenuKey = "chart.sesonality.Name";
+advancedChartActionState.ButtonKey = "chart.sesonality.Tooltip";
+if (chart != null && chart.Seasonality != null)
+{
+advancedChartActionState.IsChecked = chart.Seasonality.Visible;
+}
+else
+{
+advancedChartActionState.IsEnabled = false;
+}
+if (advancedChartActionState.IsChecked && (int)chart.Seasonality.Error != 0)
+advancedChartActionState.Payload = "chart.sesonality." + chart.Seasonality.Error.ToString();
+// Always hidden from menus, whatever the checks above found.
+advancedChartActionState.IsVisible = false;
+break;
+case ChartProperty.TimeAndSalesAnalysis:
+advancedChartActionState.MenuKey = "chart.timeAndSalesBarAnalysis.Name";
+advancedChartActionState.ButtonKey = "chart.timeAndSalesBarAnalysis.Tooltip";
+if (chart?.Screens != null)
+{
+object[] toolbarState = (object[])chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.TimeAndSales } });
+advancedChartActionState.IsChecked = (bool)toolbarState[0];
+if (advancedChartActionState.IsChecked)
+{
+if (!(bool)toolbarState[1])
+{
+advancedChartActionState.Payload = "chart.TimeAndSales.NoTradeHistory";
+}
+else if ((bool)toolbarState[2])
+{
+advancedChartActionState.Payload = "chart.VolumeProfile.OutOfChartRange";
+}
+}
+advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_TIME_AND_SALES");
+}
+break;
+case ChartProperty.BarPattern:
+advancedChartActionState.MenuKey = "chart.barPattern.Name";
+advancedChartActionState.ButtonKey = "chart.barPattern.Tooltip";
+if (chart != null && chart.BarPattern != null)
+{
+advancedChartActionState.IsChecked = chart.BarPattern.Visible;
+}
+else
+{
+advancedChartActionState.IsEnabled = false;
+}
+// Payload priority: wrong time frame first, then still calculating, then too few experiments.
+if (advancedChartActionState.IsChecked)
+{
+if (chart.BarPattern.IsWrongTimeFrame)
+{
+advancedChartActionState.Payload = "chart.BarPattern.WrongTimeFrame";
+}
+else if (!chart.BarPattern.IsCalculated)
+{
+advancedChartActionState.Payload = "chart.barPatternRenderer.CalculatingString";
+}
+else if (!chart.BarPattern.HasEnoughExperiments)
+{
+advancedChartActionState.Payload = "chart.barPatternRenderer.NotEnoughExperimentsString";
+}
+}
+// Always hidden from menus, whatever the checks above found.
+advancedChartActionState.IsVisible = false;
+break;
+case ChartProperty.PriceStatisticSettings:
+advancedChartActionState.ButtonKey = "panel.AllPrice.Settings.Tooltip";
+break;
+case ChartProperty.VolumeProfileSettings:
+advancedChartActionState.ButtonKey = "chart.volumeProfile.Settings.Tooltip";
+advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_PROFILE");
+break;
+case ChartProperty.VwapSettings:
+advancedChartActionState.ButtonKey = "chart.VWAPRenderer.Settings.Tooltip";
+break;
+case ChartProperty.VolumeBarsSettings:
+advancedChartActionState.ButtonKey = "chart.mainlayer.volume.Settings.Tooltip";
+break;
+case ChartProperty.BarStatisticsSettings:
+advancedChartActionState.ButtonKey = "chart.barStatitics.Settings.Tooltip";
+break;
+case ChartProperty.SeasonalitySettings:
+advancedChartActionState.ButtonKey = "chart.sesonality.Settings.Tooltip";
+break;
+case ChartProperty.TimeAndSalesAnalysisSettings:
+advancedChartActionState.ButtonKey = "chart.timeAndSalesBarAnalysis.Settings.Tooltip";
+break;
+case ChartProperty.BarPatternSettings:
+advancedChartActionState.ButtonKey = "chart.barPattern.Settings.Tooltip";
+break;
+case ChartProperty.CancelStopLoss:
+advancedChartActionState.MenuKey = "TradeTool.Cancel SL";
+break;
+case ChartProperty.CancelTakeProfit:
+advancedChartActionState.MenuKey = "TradeTool.Cancel TP";
+break;
+case ChartProperty.InfoWindow:
+advancedChartActionState.MenuKey = "chart.infowindow.infoWindow";
+break;
+case ChartProperty.InfoWindowDisplayMode:
+{
+InfoWindow infologic = chart?.InfoWindow;
+if (action.Details is InfoWindow.InfoWindowDisplayMode)
+{
+switch ((InfoWindow.InfoWindowDisplayMode)action.Details)
+{
+case InfoWindow.InfoWindowDisplayMode.Floated:
+advancedChartActionState.MenuKey = "chart.infoWindow.displayVariants.AttachedToCursor";
+break;
+case InfoWindow.InfoWindowDisplayMode.Default:
+advancedChartActionState.MenuKey = "chart.infoWindow.displayVariants.SeparateWindow";
+break;
+case InfoWindow.InfoWindowDisplayMode.Hidden:
+advancedChartActionState.MenuKey = "chart.infoWindow.displayVariants.Hidden";
+break;
+}
+
+// Checked only for the variant that matches the current display mode.
+if (infologic != null && infologic.DisplayMode == (InfoWindow.InfoWindowDisplayMode)action.Details)
+advancedChartActionState.IsChecked = true;
+}
+else
+{
+advancedChartActionState.MenuKey = "chart.infoWindow.contextMenu.attachToCursor";
+if (infologic != null && infologic.DisplayMode == InfoWindow.InfoWindowDisplayMode.Floated)
+advancedChartActionState.IsChecked = true;
+}
+}
+break;
+case ChartProperty.InfoWindowDefaultLocation:
+advancedChartActionState.MenuKey = "chart.infowindow.infoWindow.defaultLocation";
+break;
+case ChartProperty.ResetToDefault:
+advancedChartActionState.MenuKey = "panel.menu.resetToDefault";
+break;
+}
+
+// Can only clear visibility, never set it. A menu key hidden by the localizer hides the item.
+advancedChartActionState.IsVisible &= !Localizer.IsKeyHidden(advancedChartActionState.MenuKey);
+
+return advancedChartActionState;
+}
+
+
+/// <summary>
+/// Builds the entry for one history source. With a null instrument it returns a blank state. Period
+/// 0 counts as tick data.
+/// </summary>
+public static ChartActionState GetHistoryTelroNexte(ChartDataTypeResolver historyType, int period, Instrument ins, HistoryType currentHisotryType)
+{
+ChartActionState advancedChartActionState = new ChartActionState();
+
+if (ins == null) return advancedChartActionState;
+List<int> availableTypes = new List<int>(((CachedInstrument)ins).DataCache.GetAvailableHistoryTypes(period));
+bool isTick = period == 0;
+
+switch (historyType.Kind)
+{
+case HistoryType.Default:
+// The Default caption is display text: the localized default label followed by the localized name
+// of the instrument's default type in parentheses. Type 1 on tick data uses the "BID/ASK" name, so
+// a default type of 4 looks up "chart.view.source4".
+int defaultType = ins.DefaultChartHistoryType;
+advancedChartActionState.MenuKey = Localizer.GetString("chart.view.source0") + " (" + Localizer.GetString("chart.view.source"
++ ((defaultType == 1 & isTick) ? "BID/ASK" : defaultType.ToString())) + ")";
+break;
+case HistoryType.Bid:
+advancedChartActionState.MenuKey = "chart.view.source" + 1;
+break;
+case HistoryType.BidAsk:
+advancedChartActionState.MenuKey = "chart.view.sourceBID/ASK";
+break;
+case HistoryType.Trades:
+advancedChartActionState.MenuKey = "chart.view.source" + 4;
+break;
+case HistoryType.Custom:
+advancedChartActionState.MenuKey = "chart.view.source" + 1000;
+break;
+}
+// Checked when the chart's current history type equals this resolver's kind.
+advancedChartActionState.IsChecked = currentHisotryType == historyType.Kind;
+if (historyType.Kind == HistoryType.Default)
+{
+// Default is always offered unless its key is hidden.
+advancedChartActionState.IsVisible = !Localizer.IsKeyHidden("chart.view.source0");
+}
+else if (historyType.Kind == HistoryType.Bid)
+{
+// Bid is never offered on tick data, and BID/ASK is offered only on tick data. Both also need the
+// resolver's type among the available history types.
+advancedChartActionState.IsVisible = availableTypes.Contains(historyType.DefaultHistoryType) && !isTick
+&& !Localizer.IsKeyHidden(advancedChartActionState.MenuKey);
+}
+else if (historyType.Kind == HistoryType.BidAsk)
+{
+advancedChartActionState.IsVisible = availableTypes.Contains(historyType.DefaultHistoryType) & isTick &&
+!Localizer.IsKeyHidden(advancedChartActionState.MenuKey);
+}
+else
+{
+// Every other kind is offered only when its type is among the available history types.
+advancedChartActionState.IsVisible = availableTypes.Contains(historyType.DefaultHistoryType)
+&& !Localizer.IsKeyHidden(advancedChartActionState.MenuKey);
+}
+return advancedChartActionState;
+}
+/// <summary>
+/// Maps a tool type to its resource key. Types not listed get null.
+/// </summary>
+public static string GetToolTypeKey(DataCacheToolToolType toolType)
+{
+switch (toolType)
+{
+case DataCacheToolToolType.Line:
+return "chart.tools.Line";
+case DataCacheToolToolType.LineArrow:
+return "chart.tools.LineArrow";
+case DataCacheToolToolType.HorizontalLine:
+return "chart.tools.horizontal";
+case DataCacheToolToolType.VerticalLine:
+return "chart.tools.vertical";
+case DataCacheToolToolType.Triangle:
+return "chart.tools.Triangle";
+case DataCacheToolToolType.Rectangle:
+return "chart.tools.Rectangle";
+case DataCacheToolToolType.Polygon:
+return "chart.tools.Polygon";
+case DataCacheToolToolType.Circle:
+return "chart.tools.Circle";
+case DataCacheToolToolType.Ellipse:
+return "chart.tools.Ellipse";
+case DataCacheToolToolType.AndrewsPitchFork:
+return "chart.tools.AndrewPitchfork";
+case DataCacheToolToolType.PriceChannel:
+return "chart.tools.PriceChannel";
+case DataCacheToolToolType.FibonacciRetracement:
+return "chart.tools.Fibretr";
+case DataCacheToolToolType.FibonacciExpansion:
+return "chart.tools.FibExp";
+case DataCacheToolToolType.FibonacciArc:
+return "chart.tools.FibArc";
+case DataCacheToolToolType.FibonacciSpiral:
+return "chart.tools.FibSpiral";
+case DataCacheToolToolType.FibonacciEllipse:
+return "chart.tools.FibEllipses";
+case DataCacheToolToolType.FibonacciFans:
+return "chart.tools.FibFan";
+case DataCacheToolToolType.FibonacciPhiChannel:
+return "chart.tools.FibPhiChannel";
+case DataCacheToolToolType.FibonacciTimeGoal:
+return "chart.tools.FibTga";
+case DataCacheToolToolType.FibonacciTimeZone:
+return "chart.tools.FibTz";
+case DataCacheToolToolType.GannLine:
+return "chart.tools.GannLine";
+case DataCacheToolToolType.GannFan:
+return "chart.tools.GannFan";
+case DataCacheToolToolType.GannGrid:
+return "chart.tools.GannGrid";
+case DataCacheToolToolType.InfoLine:
+return "chart.tools.infoline";
+case DataCacheToolToolType.Symbol:
+return "chart.tools.symbol";
+case DataCacheToolToolType.Text:
+return "chart.tools.text";
+case DataCacheToolToolType.RegressionChanel:
+return "chart.tools.RegressionChanel";
+case DataCacheToolToolType.ABCPatern:
+return "chart.tools.ABCPatern";
+case DataCacheToolToolType.PPZ:
+return "chart.tools.PPZ";
+case DataCacheToolToolType.TopBottomPattern:
+return "chart.tools.TopBottomPattern";
+case DataCacheToolToolType.ButterflyGartley:
+return "chart.tools.ButterflyGartley";
+case DataCacheToolToolType.CustomVolumeProfile:
+return "chart.tools.VolumeProfile";
+case DataCacheToolToolType.PriceLabel:
+return "chart.tools.PriceLabel";
+case DataCacheToolToolType.ElliottImpulse:
+return "chart.tools.ElliottWaves.Impulse";
+case DataCacheToolToolType.ElliottCorrection:
+return "chart.tools.ElliottWaves.Correction";
+case DataCacheToolToolType.ElliottTriangle:
+return "chart.tools.ElliottWaves.Triangle";
+case DataCacheToolToolType.ElliottTripleCombo:
+return "chart.tools.ElliottWaves.TripleCombo";
+case DataCacheToolToolType.ElliottDoubleCombo:
+return "chart.tools.ElliottWaves.DoubleCombo";
+}
+return null;
+}
+
+public event EventHandler StateChanged;
+
+public void RaiseStateChanged()
+{
+if (StateChanged != null)
+StateChanged(this, EventArgs.Empty);
+}
+
+/// <summary>
+/// Lists the modes a second click switches off instead of re-entering: eraser, selection, rect
+/// zoom, drawing tools and the trading tool.
+/// </summary>
+bool IsCanceAction(ChartAction action)
+{
+if (action.ActionType == ChartProperty.Eraser || action.ActionType == ChartProperty.Selection)
+return true;
+
+if (action.ActionType == ChartProperty.Zoom)
+{
+ChartMouseEvent mouseEvent = action.Details as ChartMouseEvent;
+if (mouseEvent != null && mouseEvent.Type == AlertFlags.ZoomByRect)
+return true;
+}
+
+if (action.ActionType == ChartProperty.DrawingTool)
+return true;
+
+if (action.ActionType == ChartProperty.TradingTool) {
+return true;
+}
+return false;
+}
+
+/// <summary>
+/// Fills the strip from the item tree and wires clicks to OnContextMenuItemClicked. Tag stores the
+/// owner so the click handler can reach its action processor. Errors are logged, and the menu may
+/// then be partly built.
+/// </summary>
+public static void BuildContextMenu(ContextMenuStrip menuStrip, List<ChartMenuItem> items, IActionProcessorOwner owner)
+{
+try
+{
+menuStrip.Renderer = MenuRenderer.GetInstance();
+if (menuStrip is ChartContextMenu) {
+((ChartContextMenu)menuStrip).SetItemClickedHandler(new ToolStripItemClickedEventHandler(OnContextMenuItemClicked));
+}
+else {
+menuStrip.ItemClicked += new ToolStripItemClickedEventHandler(OnContextMenuItemClicked);
+}
+menuStrip.Tag = owner;
+BuildContextMenu(menuStrip.Items, items, owner);
+}
+catch (Exception ex)
+{
+Utils.LogException(ex);
+}
+}
+
+private static void BuildContextMenu(ToolStripItemCollection toolStripItems, List<ChartMenuItem> items, IActionProcessorOwner owner)
+{
+try
+{
+// Rebuilds from scratch on each call, so each item's state is read again every time the menu is
+// built.
+toolStripItems.Clear();
+List<ToolStripItem> menuItems = new List<ToolStripItem>();
+for (int i = 0; i < items.Count; i++)
+{
+ChartAction action = items[i].Action;
+if (action != null)
+{
+ChartActionState state = owner.ActionProcessor.GetAdvancedChartActionState(action);
+if (state != null)
+{
+// Items without an action or without a state are left out.
+if (action.ActionType == ChartProperty.Separator)
+{
+ToolStripSeparator separator = new ToolStripSeparator();
+separator.Tag = action;
+menuItems.Add(separator);
+}
+else
+{
+// Uses the formatting overload only when ItemKeys supplies arguments.
+ToolStripMenuItem menuItem = new ToolStripMenuItem(state.ItemKeys == null ? Localizer.GetString(state.MenuKey) : Localizer.GetString(state.MenuKey, state.ItemKeys, null));
+if (!string.IsNullOrEmpty(state.Caption))
+{
+// Caption holds an image resource name, not the item's text.
+menuItem.Image = ResourceProvider.GetInstance().Images.GetBitmap(state.Caption, false);
+}
+menuItem.Tag = action;
+menuItem.Checked = state.IsChecked;
+menuItem.Enabled = state.IsEnabled;
+menuItem.Visible = state.IsVisible;
+if (state.ButtonKey != null)
+{
+menuItem.ToolTipText = Localizer.GetString(state.ButtonKey);
+}
+menuItems.Add(menuItem);
+// Children are built before the handlers are attached, so the drop-down click handler is added
+// only to items that really have subitems.
+BuildContextMenu(menuItem.DropDownItems, items[i].Children, owner);
+if (!action.CloseWhenDone)
+{
+// Keeps the drop-down open after a click on an item that does not close when done.
+menuItem.DropDown.Closing += OnDropDownClosing;
+}
+if (menuItem.DropDownItems.Count > 0)
+{
+menuItem.DropDownItemClicked += new ToolStripItemClickedEventHandler(OnContextMenuItemClicked);
+}
+}
+}
+}
+}
+toolStripItems.AddRange(menuItems.ToArray());
+// Runs after all items are added, so it works on the final list.
+MenuHelper.Normalize(toolStripItems);
+}
+catch (Exception ex)
+{
+Utils.LogException(ex);
+}
+}
+
+/// <summary>
+/// Cancels only the close caused by an item click. Closes for other reasons still happen.
+/// </summary>
+private static void OnDropDownClosing(object sender, ToolStripDropDownClosingEventArgs e)
+{
+if (e.CloseReason == ToolStripDropDownCloseReason.ItemClicked)
+{
+e.Cancel = true;
+}
+}
+
+public static void OnContextMenuItemClicked(object sender, ToolStripItemClickedEventArgs e)
+{
+try
+{
+ContextMenuStrip menuStrip;
+if (sender is ToolStripMenuItem)
+{
+ToolStrip owner = ((ToolStripMenuItem)sender).Owner;
+// A click in a submenu comes from a drop-down. The loop climbs the owner items up to the root
+// ContextMenuStrip, whose Tag holds the processor owner.
+while (owner is ToolStripDropDownMenu && !(owner is ContextMenuStrip))
+{
+owner = (owner as ToolStripDropDownMenu).OwnerItem.Owner;
+}
+menuStrip = (ContextMenuStrip)owner;
+}
+else
+{
+menuStrip = (ContextMenuStrip)sender;
+}
+IActionProcessorOwner processorOwner = (IActionProcessorOwner)menuStrip.Tag;
+ChartAction action = (ChartAction)e.ClickedItem.Tag;
+if (processorOwner == null || action == null)
+return;
+ToolStripMenuItem menuItem = e.ClickedItem as ToolStripMenuItem;
+// Leaf items that keep the menu open flip their check mark at once, because the strip is not
+// rebuilt while it stays open.
+if (menuItem != null && !menuItem.HasDropDownItems && !action.CloseWhenDone)
+{
+menuItem.Checked = !menuItem.Checked;
+}
+// After a command takes effect on a strip that is not a ChartContextMenu, Tag is cleared. Later
+// clicks on that strip then return at the null check above.
+if (processorOwner.ActionProcessor.ProcessAdvancedChartAction(action, false) && !(sender is ChartContextMenu))
+{
+menuStrip.Tag = null;
+}
+}
+catch (Exception ex)
+{
+Utils.LogException(ex);
+}
+}
+
+public void Dispose()
+{
+// Drops the chart reference. Later calls reach a null chart, and most cases then fail inside the
+// empty catch.
+chart = null;
+}
+}
+}

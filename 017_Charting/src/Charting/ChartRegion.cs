@@ -1,0 +1,18 @@
+namespace Charting
+{
+    /// <summary>
+    /// Nine chart regions, numbered 0 to 8.
+    /// </summary>
+    public enum ChartRegion
+    {
+        Value0 = 0,
+        Value1 = 1,
+        Value2 = 2,
+        Value3 = 3,
+        Value4 = 4,
+        Value5 = 5,
+        Value6 = 6,
+        Value7 = 7,
+        Value8 = 8,
+    }
+}

@@ -1,0 +1,112 @@
+using System.Collections;
+using System.Drawing;
+using com.TalnoNor.Trading.util;
+
+namespace Charting
+{
+    public class ChartScaleSettings : GridSettings
+    {
+        #region Data
+
+        private string axisFormatOne = ChartStyles.FormatUtils.GetFormat(4, "");
+        private string axisFormatTwo = ChartStyles.FormatUtils.GetFormat(4, "");
+        private string axisFormatFour = ChartStyles.FormatUtils.GetFormat(4, "");
+        private Color gridPenColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_GridPriceColor;
+        private int gridPenWidth = 1;
+        internal Pen gridPen = Utils.ConfigurePen(new Pen(AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_GridPriceColor), 1);
+        internal Font labelFont = new Font(AppHost.AppContext2.GetDefault().GetFontResource().GetFixedFont(), FontStyle.Regular);
+
+        #endregion
+
+		#region Angler properties
+
+		/// <summary>
+		/// Setting the colour also updates the shared gridPen, so existing references to the pen
+		/// pick up the change.
+		/// </summary>
+		public Color GridLineColor
+		{
+			get { return gridPenColor; }
+			set
+			{
+				gridPenColor = value;
+				gridPen.Color = gridPenColor;
+			}
+		}
+
+		/// <summary>
+		/// Same as GridLineColor: the width is copied into gridPen at once.
+		/// </summary>
+		public int GridLineWidth {
+			get { return gridPenWidth; }
+			set
+			{
+				gridPenWidth = value;
+				gridPen.Width = gridPenWidth;
+			}
+		}
+
+		#endregion
+
+        #region Public methods
+
+        /// <summary>
+        /// Возвращает строку вывода для выбранной оси
+        /// </summary>
+        /// <param name="axis"></param>
+        /// <returns></returns>
+        public string GetAxisFormat(AxisKind axis)
+        {
+            // Unknown axis kinds fall back to the right-axis format.
+            switch (axis)
+            {
+                case AxisKind.LEFT:
+                    return axisFormatOne;
+                case AxisKind.RIGHT:
+                    return axisFormatTwo;
+                case AxisKind.CONCURRENT:
+                    return axisFormatFour;
+                default:
+                    return axisFormatTwo;
+            }
+        }
+
+        #endregion
+
+
+        /// <summary>
+        /// Тема изменилась.
+        /// </summary>
+        public override void ThemeChanged()
+        {
+            // Base colours are refreshed first; the scale colours below then override them with
+            // the chart theme.
+            base.ThemeChanged();
+            PriceScaleAxisColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_PriceScaleAxisColor;
+            PriceScaleBackColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_BackgroundColor;
+            PriceScaleTextColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.TableForeColor;
+           
+            GridColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_GridPriceColor;
+			GridLineColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_GridPriceColor;            
+            // A new Font is created on each theme change and the previous one is not disposed
+            // here.
+            labelFont = new Font(AppHost.AppContext2.GetDefault().GetFontResource().GetFixedFont(), FontStyle.Regular);
+        }
+
+        #region GridSettings override
+        public override ArrayList Properties
+        {
+            get
+            {
+                // Returns a new empty list on every call, so derived classes can add items without
+                // touching shared state.
+                return new ArrayList();
+            }
+        }
+
+        public override void callBack(ArrayList props)
+        {
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,210 @@
+#region
+
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using com.TalnoNor.Trading.util;
+
+#endregion
+
+namespace Charting {
+    public partial class CustomMarkingsIndicator : ChartScaleSettings {
+        #region Public fields
+
+        public ae.RelativeCalcType CalcType {
+            get {
+                return calcType;
+            }
+            set {
+                calcType = value;
+            }
+        }
+
+        #endregion
+
+        #region Constructors
+
+        public CustomMarkingsIndicator() {
+            // The property grid edits this step through "property.CustomYMarkingValue" with a
+            // minimum of 0 and one decimal.
+            customYMarkingValue = 1; //CustomYMarkingValue
+            customXMarkingValue = 10;
+            highlightMarkingsStep = 100;
+            markingsEnabled = true;
+            showPriceScale = true;
+            menuActions = new List<MenuAction>();
+            // Assigned through the property so that scaleFormat is rebuilt from the width as well.
+            HighlightWidth = 3;
+        }
+
+        #endregion
+
+        #region Public members
+
+        public int HighlightWidth {
+            get {
+                return highlightWidth;
+            }
+            set {
+                highlightWidth = value;
+                // Every width change rebuilds scaleFormat, so the format always follows the
+                // current highlight width.
+                scaleFormat = Utils.UpdateFormat(scaleFormat, highlightWidth);
+            }
+        }
+
+        public bool ShowPriceScale {
+            get {
+                return showPriceScale;
+            }
+            set {
+                showPriceScale = value;
+            }
+        }
+
+        /// <summary>
+        /// Reloads the price-scale and grid colours from the current theme, replacing any colours
+        /// the user chose earlier.
+        /// </summary>
+        public override void ThemeChanged() {
+            base.ThemeChanged();
+            PriceScaleAxisColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_PriceScaleAxisColor;
+            PriceScaleBackColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_PriceScaleBackColor;
+            PriceScaleTextColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_PriceScaleTextColor;
+            GridColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_GridPriceColor;
+            GridLineColor = AppHost.AppContext2.Current().AppTheme.Colors.Chart_GridPriceColor;
+        }
+
+        /// <summary>
+        /// Adds the grid line, the three price-scale colours and the marking settings to the base
+        /// list. The "#n#" prefix on each Tag names the separator group the item is drawn under.
+        /// </summary>
+        public override ArrayList Properties {
+            get {
+                ArrayList pl = base.Properties;
+
+                ChartStyles.PropertyItem main;
+                var gridSep = "#-3#" + ChartStyles.Localizer.Translate("property.SeparatorGroup.Grid");
+                var gridPriceLineProp = new ChartStyles.LineStyle(
+                    GridColor, GridLineStyle, GridWidth) {
+                        ShowApply = true,
+                        AllowNoneColor = gridAllowNoneColor
+                    };
+                main = new ChartStyles.PropertyItem("GridPrice", gridPriceLineProp, 187, "property.appearance");
+                main.Tag = gridSep;
+                main.SortOrder = 0;
+                pl.Add(main);
+
+                string appearanceHeader = "#3#" + ChartStyles.Localizer.Translate("property.SeparatorGroup.Appearance");
+                main = new ChartStyles.PropertyItem("property.PriceScaleTextColor", PriceScaleTextColor.ToArgb(), 2, "property.Price Scale");
+                main.SortOrder = 1;
+                main.Tag = appearanceHeader;
+                pl.Add(main);
+                main = new ChartStyles.PropertyItem("property.PriceScaleAxisColor", PriceScaleAxisColor.ToArgb(), 2, "property.Price Scale");
+                main.SortOrder = 2;
+                main.Tag = appearanceHeader;
+                pl.Add(main);
+                main = new ChartStyles.PropertyItem("property.PriceScaleBackColor", PriceScaleBackColor.ToArgb(), 2, "property.Price Scale");
+                main.SortOrder = 3;
+                main.Tag = appearanceHeader;
+                pl.Add(main);
+
+                // When the price scale is hidden, the marking items are filed under
+                // "property.hidden" rather than removed, so callBack still finds them by name.
+                string pscateg = ShowPriceScale ? "property.Price Scale" : "property.hidden";
+                string scaleMarkSep = "#2#" + ChartStyles.Localizer.Translate("property.SeparatorGroup.ScaleMarkings");
+
+                main = new ChartStyles.PropertyItem("property.UseCustomYMarkings", useCustomYMarkings, 4, pscateg);
+                main.SortOrder = 0;
+                main.Tag = scaleMarkSep;
+                // Lets the editor enable or disable the step value when the checkbox changes; the
+                // initial state comes from Enabled below.
+                main.DependantProperties.Add("property.CustomYMarkingValue");
+                pl.Add(main);
+                main = new ChartStyles.PropertyItem("property.CustomYMarkingValue", customYMarkingValue, 1, pscateg);
+                main.SortOrder = 1;
+                main.Enabled = useCustomYMarkings;
+                main.SetMin(0);
+                main.SetDecimals(1);
+                main.SetStep(1);
+                main.Tag = scaleMarkSep;
+                pl.Add(main);
+
+                main = new ChartStyles.PropertyItem("property.HighlightMarkingsStep", new ChartStyles.ohlcAreaHighlightStepProperties(highlightMarkingsEnabled, highlightMarkingsStep), 186, pscateg);
+                main.SortOrder = 2;
+                main.SetDecimals(0);
+                main.SetStep(1);
+                main.SetMin(0);
+                // The highlight line item depends on this one, because its Enabled flag follows
+                // highlightMarkingsEnabled.
+                main.DependantProperties.Add("GridPriceHighLight");
+                main.Tag = scaleMarkSep;
+                pl.Add(main);
+
+                // The second argument fills the LineStyle style slot with HighlightWidth. callBack
+                // reads it back from Style, so both sides must keep this pairing.
+                var gridPriceHighlightLineProperty = new ChartStyles.LineStyle(
+                    GridLineColor, HighlightWidth, GridLineWidth) {
+                        ShowApply = false
+                    };
+                main = new ChartStyles.PropertyItem("GridPriceHighLight", gridPriceHighlightLineProperty, 187, pscateg);
+                main.Tag = scaleMarkSep;
+                main.Enabled = highlightMarkingsEnabled;
+                main.SortOrder = 3;
+                pl.Add(main);
+                return pl;
+            }
+        }
+
+        /// <summary>
+        /// Reads edited values back by property name. Each missing name keeps the current field
+        /// value as its default. Any exception, such as a bad cast, is swallowed and leaves the
+        /// fields assigned so far in place.
+        /// </summary>
+        public override void callBack(ArrayList properties) {
+            try {
+                // The enum arrives boxed and may not be an int, so it is converted before the
+                // cast.
+                CalcType = (ae.RelativeCalcType)Convert.ToInt32(ChartStyles.PropertyItem.GetPropertyValue(properties, "relativeCalcType", (int)calcType));
+
+                useCustomYMarkings = (bool)ChartStyles.PropertyItem.GetPropertyValue(properties, "property.UseCustomYMarkings", useCustomYMarkings);
+                useCustomXMarkings = (bool)ChartStyles.PropertyItem.GetPropertyValue(properties, "UseCustomXMarkings", useCustomXMarkings);
+                customYMarkingValue = (double)ChartStyles.PropertyItem.GetPropertyValue(properties, "property.CustomYMarkingValue", customYMarkingValue);
+                customXMarkingValue = (double)ChartStyles.PropertyItem.GetPropertyValue(properties, "CustomXMarkingValue", customXMarkingValue);
+
+                ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.FindProperty(properties, "property.HighlightMarkingsStep");
+                if (prop != null) {
+                    // The highlight flag travels in the AllowNoneColor field of the step object.
+                    highlightMarkingsEnabled = ((ChartStyles.ohlcAreaHighlightStepProperties)prop.GetValue()).AllowNoneColor;
+                    highlightMarkingsStep = ((ChartStyles.ohlcAreaHighlightStepProperties)prop.GetValue()).Step;
+                }
+
+                prop = ChartStyles.PropertyItem.FindProperty(properties, "GridPriceHighLight");
+                if (prop != null && prop.GetValue() != null) {
+                    GridLineWidth = ((ChartStyles.LineStyle)prop.GetValue()).Width;
+                    GridLineColor = ((ChartStyles.LineStyle)prop.GetValue()).Color;
+                    // Style carries the highlight width, matching how Properties builds the item,
+                    // and the setter also updates scaleFormat.
+                    HighlightWidth = ((ChartStyles.LineStyle)prop.GetValue()).Style;
+                }
+                customYMarkingValue = (double)ChartStyles.PropertyItem.GetPropertyValue(properties, "property.CustomYMarkingValue", customYMarkingValue);
+                prop = ChartStyles.PropertyItem.FindProperty(properties, "GridPrice");
+                if (prop != null && prop.GetValue() != null) {
+                    GridColor = ((ChartStyles.LineStyle)prop.GetValue()).Color;
+                    GridLineStyle = ((ChartStyles.LineStyle)prop.GetValue()).Style;
+                    gridAllowNoneColor = ((ChartStyles.LineStyle)prop.GetValue()).AllowNoneColor;
+                    GridWidth = ((ChartStyles.LineStyle)prop.GetValue()).Width;
+                }
+
+                // Colours travel as ARGB ints, so they are unboxed as int and rebuilt here.
+                PriceScaleAxisColor = Color.FromArgb((int)ChartStyles.PropertyItem.GetPropertyValue(properties, "property.PriceScaleAxisColor", PriceScaleAxisColor.ToArgb()));
+                PriceScaleBackColor = Color.FromArgb((int)ChartStyles.PropertyItem.GetPropertyValue(properties, "property.PriceScaleBackColor", PriceScaleBackColor.ToArgb()));
+                PriceScaleTextColor = Color.FromArgb((int)ChartStyles.PropertyItem.GetPropertyValue(properties, "property.PriceScaleTextColor", PriceScaleTextColor.ToArgb()));
+            } catch {
+            }
+        }
+
+        #endregion
+    }
+}

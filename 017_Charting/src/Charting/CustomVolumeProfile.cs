@@ -1,0 +1,253 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Linq;
+using System.Windows.Forms;
+using System.Collections.Concurrent;
+using System.Linq.Expressions;
+using ChartStyles;
+using com.TalnoNor.Trading.util.Utils;
+
+namespace Charting
+{
+    /// <summary>
+    /// Volume profile drawn over a user-selected chart area rather than the whole visible range;
+    /// refreshes itself whenever the chart finishes loading history.
+    /// </summary>
+    public class CustomVolumeProfile : VolumeProfileRenderer
+    {
+        /// <summary>
+        /// Static, so loads from every instance of this renderer are serialised, not only loads of
+        /// one profile.
+        /// </summary>
+        private static readonly object _lockObj = new object();
+
+        private int _iterateState;
+        private Font _loadingFont;
+        private Brush _loadingBrush;
+        private Color _loadingTextColor;
+        private string _loadingText;
+
+        protected override bool IsCustomVolumeProfileRenderer => true;
+
+
+        /// <summary>
+        /// Subscribes to the chart's history event; Dispose must unsubscribe, or the chart keeps
+        /// this instance alive.
+        /// </summary>
+        public CustomVolumeProfile(AdvancedChartControl chart) : base(chart, null, chart.RendererUpdater, chart.GraphicsUtil, chart.Themes)
+        {
+            _protoBarWidth = 100;
+            Visible = true;
+            _wheelEnabled = false;
+            Docking = DockStyle.Left;
+            chart.LoadHistoryNewFinished += OnHistoricalDataUpdate;
+        }
+
+        public void SetRectangle(int x1, int x2, int y1, int y2)
+        {
+            // Expects x1 <= x2 and y1 <= y2; reversed arguments give a negative width or height.
+            Rectangle = new Rectangle(x1, y1, x2 - x1, y2 - y1);
+        }
+
+        /// <summary>
+        /// Converts the rectangle's left and right pixel edges into ticks and reloads the profile
+        /// for that span.
+        /// </summary>
+        public void UpdateTimeRange()
+        {
+            var x1 = (long)_window.dateComparer.GetCursorTick(Rectangle.X);
+            var x2 = (long)_window.dateComparer.GetCursorTick(Rectangle.X + Rectangle.Width);
+
+            // A negative tick means the edge lies outside the time scale; the old dates and data
+            // are kept rather than building a DateTime from it.
+            if (x1 < 0 || x2 < 0)
+            {
+                return;
+            }
+
+            StartDate = new DateTime(x1);
+            EndDate = new DateTime(x2);
+
+
+            if (_chart != null && _chart.CurrentSeries != null)
+            {
+                // The period is taken from the current series so the profile uses the same bar
+                // interval as the chart.
+                DataSource = _chart.CurrentSeries.Period;
+                RequestLoad();
+            }
+        }
+
+        protected override void LoadData(object obj)
+        {
+            lock (_lockObj)
+            {
+                base.LoadData(obj);
+            }
+        }
+
+        public override void Draw(global::System.Drawing.Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)
+        {
+            // The loading label is drawn before the empty check, so it still shows while no points
+            // are cached yet.
+            if (IsLoading)
+            {
+                _chart.DrawLoadingLabel(gr, _loadingText, _loadingFont, _loadingBrush, _loadingTextColor, new Point(Rectangle.Left + 20, Rectangle.Bottom - 25), _iterateState);
+            }
+
+            if (_cachedPoints.Count == 0)
+            {
+                return;
+            }
+
+            DrawParams advCore = (DrawParams)advParams;
+
+            // Level positions depend on the date comparer, so they are rebuilt here from the draw
+            // parameters when flagged.
+            if (needToCache)
+            {
+                CacheData(advCore.dateComparer);
+            }
+
+            DrawBars(gr, window, Rectangle, _levelPrices, _levelVolumes, _cachedPoints.Count, _levelStep, advCore.dateComparer, _maxValue, _minValue);
+        }
+
+        public override void Dispose()
+        {
+            // Unsubscribe before nulling _chart; the reverse order would throw on the null
+            // reference.
+            _chart.LoadHistoryNewFinished -= OnHistoricalDataUpdate;
+            _chart = null;
+            base.Dispose();
+        }
+
+        private void OnHistoricalDataUpdate(TimeIntervalUtils.CashItem obj)
+        {
+            DataSource = obj;
+            RequestLoad();
+        }
+
+        public override ArrayList Properties
+        {
+            get
+            {
+                var properties = base.Properties;
+                // Only Left and Right are offered, and callBack casts the stored int straight back
+                // to DockStyle.
+                var p = new PropertyItem("property.CustomVolumeProfile.Position", (int)Docking, 185, "property.appearance")
+                {
+                    SortOrder = 17,
+                    GroupOrder = 0,
+                    Value = new object[]
+                {
+                    new ComboItem("property.DockStyle.Left".Localized(), (int)DockStyle.Left),
+                    new ComboItem("property.DockStyle.Right".Localized(), (int)DockStyle.Right)
+                }
+                };
+                properties.Add(p);
+                
+                // This key name is what callBack reads, even though the value it holds is
+                // UseCustomBars.
+                p = new PropertyItem("property.CustomVolumeProfile.IsDrawPOCRay", UseCustomBars, 4, "property.appearance")
+                {
+                    SortOrder = 18
+                };
+                properties.Add(p);
+
+                p = new PropertyItem("property.CustomVolumeProfile.Font", _fontCache, 26, "property.appearance") { SortOrder = 19 };
+                properties.Add(p);
+
+                p = new PropertyItem("property.CustomVolumeProfile.FontColor", FontColor.ToArgb(), 2, "property.appearance") { SortOrder = 21 };
+                properties.Add(p);
+
+                return properties;
+            }
+        }
+
+        public override void callBack(ArrayList properties)
+        {
+            PropertyItem p = PropertyItem.GetElement(properties, "property.CustomVolumeProfile.Position");
+            if (p != null)
+            {
+                Docking = (DockStyle)p.GetValue();
+            }
+
+            p = PropertyItem.GetElement(properties, "property.CustomVolumeProfile.IsDrawPOCRay");
+            if (p != null)
+            {
+                UseCustomBars = (bool)p.GetValue();
+            }
+
+            p = PropertyItem.GetElement(properties, "property.CustomVolumeProfile.Font");
+            if (p != null)
+            {
+                _fontCache = (Font)p.GetValue();
+            }
+
+            p = PropertyItem.GetElement(properties, "property.CustomVolumeProfile.FontColor");
+            if (p != null)
+            {
+                FontColor = Color.FromArgb((int)p.GetValue());
+            }
+
+            // Derived settings are applied before the base so the base callback sees the new
+            // docking, font and colour.
+            base.callBack(properties);
+        }
+
+        protected override ArrayList AdditionalProperties(string prefix, string separatorGroup, string group, bool visible)
+        {
+            return new ArrayList();
+        }
+
+        protected override void AdditionalCallback(ArrayList properties, string prefix)
+        {
+            // Data is cleared only when the period no longer matches; a load is requested either
+            // way.
+            if (!TimeIntervalUtils.BarStatisticsData.IsEqualPeriods(DataSource, true))
+            {
+                ClearData();
+            }
+
+            RequestLoad();
+        }
+
+        protected override void GetPropertiesSettings(ref string group, ref string separatorGroup, ref string prefix, ref bool visible)
+        {
+            group = "property.appearance";
+            // This prefix separates these settings' keys from those of other volume profile
+            // renderers.
+            prefix = "Custom";
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            // Loading-label resources are refreshed only here, so ThemeChanged must run before the
+            // first draw while loading.
+            _loadingFont = new Font(AppHost.AppContext2.GetCurrent().GetFonts().GetSmallFont(), FontStyle.Regular);
+            _loadingBrush = AppHost.AppContext2.GetCurrent().AppTheme.Brushes.Chart_LoadIndicatorBackColor();
+            _loadingTextColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_LoadIndicatorForeColor;
+        }
+
+        public override void Localize()
+        {
+            base.Localize();
+            _loadingText = "chart.loadingTickData".Localized();
+        }
+
+        /// <summary>
+        /// Cycles the loading animation frame through 0, 1, 2, 3 and back to 0.
+        /// </summary>
+        public void AdvanceIndicatorFrame()
+        {
+            _iterateState++;
+            if (_iterateState > 3)
+            {
+                _iterateState = 0;
+            }
+        }
+    }
+}

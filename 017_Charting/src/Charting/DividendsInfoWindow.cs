@@ -1,0 +1,346 @@
+using __n162bae62d219b375fa2ecb22;
+using AppHost;
+using __n63a4027e11aeab4498d90b82;
+using com.TalnoNor.Trading;
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Charting
+{
+    internal partial class DividendsInfoWindow : ChartIndicatorBase
+    {
+        public override ChartSeries Series
+        {
+            get
+            {
+                return base.Series;
+            }
+            set
+            {
+                base.Series = value;
+                StartLoading();
+            }
+        }
+
+        public override bool Visible
+        {
+            get
+            {
+                return base.Visible;
+            }
+            set
+            {
+                base.Visible = value;
+                StartLoading();
+            }
+        }
+
+        public override ArrayList Properties
+        {
+            get
+            {
+                ArrayList properties = base.Properties;
+                ChartStyles.PropertyItem item = new ChartStyles.PropertyItem("IsVisibleDividendsInfoWindow", (object)Visible, 4, "property.hidden");
+                properties.Add((object)item);
+                return properties;
+            }
+        }
+
+        /// <summary>
+        /// The constructor sets Visible to false, so no load starts until the window is shown and
+        /// given a series.
+        /// </summary>
+        public DividendsInfoWindow(AdvancedChartControl advancedChart, AppHost.__n2e9dfd72c0448d36dd52540b multiDataCache)
+        {
+            bkb = new ConcurrentDictionary<long, List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>>();
+            bkd = new CancellationTokenSource();
+            bjz = advancedChart;
+            bjy = multiDataCache;
+            bjm = (__nea952cebd9d84b68f296905b.__ne2ee6395ca9542a2d0ddc712.__n13eb390ebb577cfc2eaa6c36.Clone() as StringFormat);
+            bjn = (__nea952cebd9d84b68f296905b.__ne2ee6395ca9542a2d0ddc712.__na62ff7c38adc395bc4375382.Clone() as StringFormat);
+            bjn.FormatFlags = StringFormatFlags.NoWrap;
+            bjn.Trimming = StringTrimming.EllipsisCharacter;
+            // This setter also calls StartLoading, but it exits early because Visible is false.
+            Visible = false;
+        }
+
+        public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)
+        {
+            if (!Visible)
+            {
+                return;
+            }
+            // While a load is still running, nothing is drawn, so markers never come from a
+            // half-filled dictionary.
+            if (bkc != null && !bkc.IsCompleted)
+            {
+                return;
+            }
+            // With no dividends, the remembered selection and pending click are reset so a stale
+            // popup does not reappear.
+            if (bkb.Count == 0)
+            {
+                bka = 0L;
+                bjx = Point.Empty;
+                return;
+            }
+            ChartSeries2 series = (ChartSeries2)(object)Series;
+            Rectangle clientRectangle = window.ClientRectangle;
+            bool noneSelected = true;
+            foreach (KeyValuePair<long, List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>> entry in bkb)
+            {
+                int barIndex = series.FindIndexAt(entry.Key);
+                if (barIndex == -1)
+                {
+                    continue;
+                }
+                // The screen bar is matched on its index plus one, taken from the series index
+                // found for the dividend's date ticks.
+                BarInfo bar = series.ecb.FirstOrDefault((BarInfo screenData) => screenData.efh == barIndex + 1);
+                if (bar != null)
+                {
+                    int barWidth;
+                    int barOffset;
+                    AdvancedChartRenderer.CalculateBarMetrics(window, out barWidth, out barOffset);
+                    int x = (int)(window.fie.__n84cfae9b5d274466348d3427(bar.eel) + barWidth / 2 + barOffset);
+                    Rectangle iconRectangle = new Rectangle(x - 9, clientRectangle.Bottom - 19, 18, 18);
+                    bool isHovered = iconRectangle.Contains(bjw);
+                    // A bar counts as selected if this frame's click hit its icon. With no click
+                    // pending, the bar selected last frame stays selected.
+                    bool isSelected = iconRectangle.Contains(bjx) || (bjx == Point.Empty && bka == bar.eel);
+                    DrawIcon(gr, iconRectangle, clientRectangle, isHovered);
+                    if (isSelected)
+                    {
+                        Rectangle infoWindowClientRectangle = new Rectangle(x, clientRectangle.Top, clientRectangle.Right - x, iconRectangle.Top);
+                        bka = bar.eel;
+                        DrawInfoWindow(gr, infoWindowClientRectangle, entry.Value);
+                        noneSelected = false;
+                    }
+                }
+            }
+            if (noneSelected)
+            {
+                bka = 0L;
+            }
+            // The click point is used for one frame only. Later frames keep the selection through
+            // the remembered bar.
+            bjx = Point.Empty;
+        }
+
+        public override bool ProcessMouseMove(ChartHitMouseEventArgs e)
+        {
+            bjw = e.Location;
+            return base.ProcessMouseMove(e);
+        }
+
+        public override bool ProcessMouseClick(ChartHitMouseEventArgs e)
+        {
+            bjx = e.Location;
+            return base.ProcessMouseClick(e);
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            ThemeColors colors = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors;
+            bju = ChartStyles.__ne4a08aaf792b9c56e27395d9.__n60f7f40d3deb6c735073f2e5(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
+            bjv = ChartStyles.__ne4a08aaf792b9c56e27395d9.__n60f7f40d3deb6c735073f2e5(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
+            bjv.DashStyle = DashStyle.Dash;
+            bjs = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
+            bjt = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_DividendsIconHover);
+            bjr = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_Background);
+            bjo = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_HeaderForeground);
+            bjp = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_ItemForeground);
+            bjq = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_ItemAmountForeground);
+        }
+
+        public override void Localize()
+        {
+            base.Localize();
+            bjh = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("panel.DividendsCalendar.AdvancedChartDividendsRenderer.D");
+            bji = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("panel.DividendsCalendar.DividendsTableItem.Dividends");
+            bjj = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("panel.DividendsCalendar.DividendsTableItem.EXDate");
+            bjk = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("panel.DividendsCalendar.AdvancedChartDividendsRenderer.Amount");
+            bjl = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("panel.DividendsCalendar.DividendsTableItem.PaymentDate");
+        }
+
+        public override void callBack(ArrayList v)
+        {
+            base.callBack(v);
+            ChartStyles.PropertyItem property = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(v, "IsVisibleDividendsInfoWindow");
+            if (property != null)
+            {
+                object value = property.__n52a838dbc41e7db394fb808d();
+                if (value is bool flag)
+                {
+                    // The window is only shown when the saved flag is true and the dividends
+                    // function is available.
+                    Visible = (flag && bjy.__n9d581b699a5ab479f645985c("FUNCTION_DIVIDENDS"));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Any running load is cancelled, and its token source replaced, before a new load starts.
+        /// </summary>
+        private void StartLoading()
+        {
+            if (Visible && Series != null)
+            {
+                if (bkc != null && !bkc.IsCompleted)
+                {
+                    bkd.Cancel();
+                    bkd.Dispose();
+                    bkd = new CancellationTokenSource();
+                }
+                bkc = LoadDividendsAsync(bkd.Token);
+            }
+        }
+
+        private async Task<List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>> LoadDividendsAsync(CancellationToken cancellationToken)
+        {
+            // The shared dictionary is cleared before fetching. Dividends are grouped by the ticks
+            // of their date, and that key is matched against bar times.
+            bkb.Clear();
+            DateTime from = new DateTime(Series.GetTimeExact(0));
+            DateTime to = new DateTime(Series.GetTimeExact(Series.Count - 1));
+            __n63a4027e11aeab4498d90b82.__n968048ab5b5407c09f73e1b9 data = await Task.Run(() => bjy.DCache.__n232d3d27bf2b5dd0193fc207().__n980c2904c6c48fff8b18c47f(from, to, long.Parse(bjz.CurrentInstrument.TradableId)));
+            // Results are discarded if cancelled or if the response does not report success. The
+            // returned list is always empty, because the data lives in the dictionary.
+            if (!cancellationToken.IsCancellationRequested && data.__n4522cb7f9084aae71883e73a)
+            {
+                foreach (__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85 current in data.__n0dc1303b8aeabeb5ee69b61c)
+                {
+                    bkb.GetOrAdd(current.__n5f556f9fee67faeb610a0649().Ticks, new List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>()).Add(current);
+                }
+                return await Task.FromResult(new List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>());
+            }
+            return await Task.FromResult(new List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>());
+        }
+
+        private void DrawIcon(Graphics gr, Rectangle iconRectangle, Rectangle clientRectangle, bool isHovered)
+        {
+            AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, iconRectangle, 7, null, null, Color.Empty, bju, isHote: false, null, null, isHovered: false, isActive: false);
+            if (isHovered)
+            {
+                // The hover fill is inset by one pixel so it stays inside the border, then the
+                // rectangle is restored.
+                iconRectangle.Inflate(-1, -1);
+                gr.FillRectangle(bjs, iconRectangle);
+                iconRectangle.Inflate(1, 1);
+            }
+            iconRectangle.Y--;
+            Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__na32a24f50efae18f22a83863();
+            Brush brush = isHovered ? bjt : bjs;
+            gr.DrawString(bjh, font, brush, iconRectangle, bjm);
+            int lineX = iconRectangle.X + iconRectangle.Width / 2;
+            // A dashed guide runs from the chart top down to the icon.
+            gr.DrawLine(bjv, lineX, clientRectangle.Top, lineX, iconRectangle.Top);
+        }
+
+        private void DrawInfoWindow(Graphics gr, Rectangle infoWindowClientRectangle, List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85> dividendsItems)
+        {
+            if (dividendsItems.Count == 0)
+            {
+                return;
+            }
+            // The window needs 67 px: a 20 px header plus one 47 px row. Each item cell is 163 by
+            // 47 px.
+            if (infoWindowClientRectangle.Height < 67)
+            {
+                return;
+            }
+            int maxRows = Math.Max((infoWindowClientRectangle.Height - 20) / 47, 1);
+            int maxColumns = Math.Max(infoWindowClientRectangle.Width / 163, 1);
+            int rows = (dividendsItems.Count > maxRows) ? maxRows : dividendsItems.Count;
+            // Items fill columns top to bottom. For example, 5 items with 2 rows fit give 3
+            // columns, capped by the available width.
+            int columns = Math.Min((int)Math.Ceiling((double)dividendsItems.Count / (double)maxRows), maxColumns);
+            int itemsCount = Math.Min(rows * columns, dividendsItems.Count);
+            // The popup is anchored to the bottom of the area, just above the icon, and grows
+            // upward.
+            int headerTop = infoWindowClientRectangle.Bottom - 20 - rows * 47;
+            int width = Math.Min(infoWindowClientRectangle.Width, columns * 163);
+            Rectangle headerRectangle = new Rectangle(infoWindowClientRectangle.X, headerTop, width, 20);
+            Rectangle infoWindowRectangle = new Rectangle(headerRectangle.X, headerRectangle.Y, headerRectangle.Width, infoWindowClientRectangle.Bottom - headerRectangle.Y);
+            DrawInfoWindowBackground(gr, infoWindowRectangle);
+            DrawHeader(gr, headerRectangle);
+            int itemX = headerRectangle.X;
+            int itemY = headerRectangle.Bottom;
+            for (int i = 0; i < itemsCount; i++)
+            {
+                Rectangle itemRectangle = new Rectangle(itemX, itemY, 163, 47);
+                if (itemRectangle.Right > infoWindowClientRectangle.Right)
+                {
+                    // A cell that would pass the right edge is narrowed to fit.
+                    itemRectangle.Width -= itemRectangle.Right - infoWindowClientRectangle.Right;
+                }
+                DrawDividendsItem(gr, itemRectangle, dividendsItems[i]);
+                if ((i + 1) % rows == 0)
+                {
+                    itemX += 163;
+                    itemY = headerRectangle.Bottom;
+                }
+                else
+                {
+                    itemY += 47;
+                }
+            }
+        }
+
+        private void DrawHeader(Graphics gr, Rectangle headerRectangle)
+        {
+            Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__n96d125b3837960c7ec6897b7();
+            headerRectangle.Inflate(-6, 0);
+            headerRectangle.Y += 6;
+            headerRectangle.Height -= 6;
+            gr.DrawString(bji, font, bjo, headerRectangle, bjn);
+        }
+
+        private void DrawDividendsItem(Graphics gr, Rectangle dividendsItemItemRectangle, __n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85 dividendsItem)
+        {
+            Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__n6832f73a7ee28651a2aa7c1e();
+            // Each cell holds three 12 px lines: labels in the left half, values in the right
+            // half.
+            dividendsItemItemRectangle.Inflate(-6, -6);
+            int labelX = dividendsItemItemRectangle.X;
+            int valueX = labelX + dividendsItemItemRectangle.Width / 2;
+            int lineY = dividendsItemItemRectangle.Y;
+            int width = dividendsItemItemRectangle.Width / 2;
+            int lineHeight = 12;
+            Rectangle layoutRectangle = new Rectangle(labelX, lineY, width, lineHeight);
+            Rectangle layoutRectangle2 = new Rectangle(valueX, lineY, width, lineHeight);
+            gr.DrawString(bjj, font, bjp, layoutRectangle, bjn);
+            gr.DrawString(dividendsItem.__n5f556f9fee67faeb610a0649().ToShortDateString(), font, bjp, layoutRectangle2, bjn);
+            lineY += lineHeight;
+            Rectangle layoutRectangle3 = new Rectangle(labelX, lineY, width, lineHeight);
+            Rectangle layoutRectangle4 = new Rectangle(valueX, lineY, width, lineHeight);
+            gr.DrawString(bjk, font, bjp, layoutRectangle3, bjn);
+            gr.DrawString(__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85.__nd21a10d62a71a052bf160d64(dividendsItem.__n2f8dacb0ce92d9fac07219d6(), dividendsItem.__n99d8b076ac532a489fea21ac()), font, bjq, layoutRectangle4, bjn);
+            lineY += lineHeight;
+            Rectangle layoutRectangle5 = new Rectangle(labelX, lineY, width, lineHeight);
+            Rectangle layoutRectangle6 = new Rectangle(valueX, lineY, width, lineHeight);
+            gr.DrawString(bjl, font, bjp, layoutRectangle5, bjn);
+            gr.DrawString(dividendsItem.__n0fbf2836ecdf66f18f58d1b5().ToShortDateString(), font, bjp, layoutRectangle6, bjn);
+        }
+
+        private void DrawInfoWindowBackground(Graphics gr, Rectangle infoWindowRectangle)
+        {
+            gr.FillRectangle(bjr, infoWindowRectangle);
+            Rectangle stripRectangle = new Rectangle(infoWindowRectangle.X, infoWindowRectangle.Y, 3, infoWindowRectangle.Height);
+            gr.FillRectangle(bjs, stripRectangle);
+            // The outline is drawn one pixel smaller so its right and bottom edges stay inside the
+            // filled area.
+            infoWindowRectangle.Width--;
+            infoWindowRectangle.Height--;
+            gr.DrawRectangle(bju, infoWindowRectangle);
+        }
+    }
+}

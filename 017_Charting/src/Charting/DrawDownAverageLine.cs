@@ -1,0 +1,58 @@
+using System.Drawing;
+
+namespace Charting {
+    public partial class DrawDownAverageLine : ChartIndicatorBase {
+        #region templates
+        //************************************************
+        public DrawDownAverageLine() {
+            this.LabelFont = AppHost.AppContext2.GetInstance().GetFontSet().GetLabelFont();
+            this.ValueFont = AppHost.AppContext2.GetInstance().GetFontSet().GetValueFont();
+            this.LabelBrush = new SolidBrush(Color.White);
+            this.PercentBrush = new SolidBrush(Color.Gray);
+            this.AverageLabelBrush = new SolidBrush(Color.Orange);
+            this.LinePen = new Pen(Color.Orange, 2F);
+            this.AverageLabel = ChartStyles.Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Average");
+        }
+        //***********************************************
+        //***********************************************
+        public override bool UseInAutoscale {
+            get {
+                return false;
+            }
+        }
+        public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null) {
+            if (!base.Visible || !(this.AverageValue > 0))
+                return;
+            gr.SetClip(window.ClientRectangle);
+            float y = (float)window.Converter.DataToScreenY(this.AverageValue);
+            gr.DrawLine(this.LinePen, window.ClientRectangle.Left, y, window.ClientRectangle.Right, y);
+            // The caption sits 2 px below the line instead of at the top, so it does not collide
+            // with the maximal caption.
+            y += 2;
+            float left = (float)window.ClientRectangle.Right - gr.MeasureString(this.PercentText, this.ValueFont).Width - 5;
+            gr.DrawString(this.PercentText, this.ValueFont, this.PercentBrush, left, y);
+            left -= gr.MeasureString(this.ValueText, this.ValueFont).Width;
+            gr.DrawString(this.ValueText, this.ValueFont, this.LabelBrush, left, y);
+            left -= gr.MeasureString(this.AverageLabel, this.LabelFont).Width;
+            gr.DrawString(this.AverageLabel, this.LabelFont, this.AverageLabelBrush, left, y);
+            gr.ResetClip();
+        }
+        /// <summary>
+        /// Values are preformatted to two decimals. The percent is wrapped as " (x.xx%)".
+        /// </summary>
+        public void SetAverage(double vy, double vp) {
+            this.AverageValue = vy;
+            this.AveragePercent = vp;
+            this.ValueText = this.AverageValue.ToString("F2");
+            this.PercentText = " (" + this.AveragePercent.ToString("F2") + "%)";
+        }
+        public override void ThemeChanged() {
+            base.ThemeChanged();
+            this.LabelBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsAverageValueColor;
+            this.PercentBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsAverageValuePercentColor;
+            this.AverageLabelBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsAverageLabelColor;
+            this.LinePen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsAverageLineColor;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,81 @@
+using System.Collections;
+using System.Collections.Generic;
+using com.TalnoNor.Setup;
+using com.TalnoNor.Trading;
+using ChartStyles;
+
+namespace Charting
+{
+	/// <summary>
+	/// Info box showing the date and drawdown percent for the bar under the cursor, or the last
+	/// bar.
+	/// </summary>
+	internal class DrawdownInfoWindow : DataBoxWindow
+	{
+		public DrawdownInfoWindow(ChartWindow window)
+			: base(window)
+		{
+			group = ItemGroup.Drawdown;
+		}
+
+		protected override Dictionary<InfoWindowItemType, InfoWindowItem> InitItems()
+		{
+			return new Dictionary<InfoWindowItemType, InfoWindowItem>
+			{
+				{
+					InfoWindowItemType.Date,
+					new InfoWindowItem()
+				},
+				{
+					InfoWindowItemType.Drawdown,
+					new InfoWindowItem()
+				}
+			};
+		}
+
+		protected override void UpdateData(object obj)
+		{
+			if (chartWindow == null)
+			{
+				return;
+			}
+			// Throws if obj is not a DrawParams; only a null or non-ChartSeries2 series is
+			// tolerated.
+			ChartSeries2 series = ((DrawParams)obj).Source.Series as ChartSeries2;
+			if (series == null)
+			{
+				return;
+			}
+			int count = series.Count;
+			int index = count - 1;
+			// Following the cursor, the index can fall outside the series; both items then show
+			// "---".
+			if (!showLastValue)
+			{
+				index = (int)series.TimeToIndex(chartWindow.Scaler.XToTime(cursorLocation.X), null);
+			}
+			items[InfoWindowItemType.Date].Text = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().TimeConverter().ConvertTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
+				.ToShortDateString() : "---");
+			// Drawdown is read from value field 3 of the series and printed as a percent.
+			items[InfoWindowItemType.Drawdown].Text = ((index >= 0 && index < count) ? (series.GetValue(index, 3).ToString("N2") + "%") : "---");
+		}
+
+		protected override ArrayList GetVisibilityProperties(string group, string separatorGroup = null)
+		{
+			ArrayList visibilityProperties = base.GetVisibilityProperties(group, separatorGroup);
+			// Short mode is not offered for this box, so it is taken out of the list.
+			PropertyItem value = PropertyItem.Find(visibilityProperties, "chart.infoWindow.shortMode");
+			if (value != null)
+			{
+				visibilityProperties.Remove(value);
+			}
+			return visibilityProperties;
+		}
+
+		protected override ArrayList GetViewProperties(string group, string separatorGroup = null)
+		{
+			// This box exposes no view properties.
+			return new ArrayList();
+		}
+	}
+}

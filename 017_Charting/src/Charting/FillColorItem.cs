@@ -1,0 +1,56 @@
+using System.Windows.Forms;
+using System.Drawing;
+using com.TalnoNor.Trading.cache.Tools;
+using Statistics;
+
+namespace Charting
+{
+    /// <summary>
+    /// Toolbar button for the fill colour. On a TradeLevelLine it edits the stop zone colour
+    /// instead.
+    /// </summary>
+    class FillColorItem : ColorToolbarButton
+    {
+        private readonly string ImageKeyM1 = "fill_color";
+        private readonly string TooltipKeyM1 = "fill_color";
+        protected override string ImageKey { get { return ImageKeyM1; } }
+        protected override string TooltipKey { get { return TooltipKeyM1; } }
+        public override bool IsVisible
+        {
+            get
+            {
+                // PPZ always shows and TopBottomPattern never shows, whatever Fillable says. Any
+                // other plot needs to be a FilledPlot with Fillable set.
+                DataCacheToolToolType toolType = Chart.Plot.ToolType;
+                if (toolType == DataCacheToolToolType.PPZ)
+                    return true;
+                if (toolType == DataCacheToolToolType.TopBottomPattern)
+                    return false;
+                return (Chart.Plot is FilledPlot && (Chart.Plot as FilledPlot).Fillable == true);
+            }
+        }
+        public override System.Drawing.Color Color
+        {
+            get
+            {
+                if (Chart.Plot is FilledPlot)
+                    return ((Chart.Plot as FilledPlot)).FillColor;
+                if (Chart.Plot is TradeLevelLine)
+                    return (Chart.Plot as TradeLevelLine).StopZoneColor;
+                // A plot that is neither type gets default(Color), which is an empty colour, not
+                // black.
+                return default(System.Drawing.Color);
+            }
+            protected set
+            {
+                // These are separate ifs, not else-if, so a plot that is both types gets both
+                // colours set.
+                if (Chart.Plot is FilledPlot)
+                    (Chart.Plot as FilledPlot).FillColor = (value);
+                if (Chart.Plot is TradeLevelLine)
+                    (Chart.Plot as TradeLevelLine).StopZoneColor = (value);
+            }
+        }
+
+    }
+}

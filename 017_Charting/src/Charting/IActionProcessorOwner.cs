@@ -1,0 +1,10 @@
+namespace Charting
+{
+    /// <summary>
+    /// Exposes the chart action processor.
+    /// </summary>
+    public interface IActionProcessorOwner
+    {
+        IAdvancedChartActions ActionProcessor { get; }
+    }
+}

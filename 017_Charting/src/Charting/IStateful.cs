@@ -1,0 +1,10 @@
+namespace Charting
+{
+    /// <summary>
+    /// Exposes a single read-only boolean state.
+    /// </summary>
+    internal interface IStateful
+    {
+        bool State { get; }
+    }
+}

@@ -1,0 +1,1041 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+
+namespace Charting {
+    public partial class IndicatorPlate : AdvancedChartBaseIndicatorRenderer, ChartStyles.__nec5542474818adc98636b3ca, ChartStyles.ChildTool,
+        ChartStyles.__nd0ad90fc11ac1208faa4c6f2 {
+
+        public override __n0908984526987eec96e00687.IndicatorBase Indicator {
+            get { return indicatorModule; }
+        }
+
+        public override bool UseInAutoscale {
+            get {
+                // If the indicator has no data for the current timeframe, it must stay out of
+                // autoscale. Otherwise stale or empty values would stretch the price range.
+                if (HasValidIndicatorData == false) {
+                    return false;
+                }
+                return base.UseInAutoscale;
+            }
+            set { base.UseInAutoscale = value; }
+        }
+
+        public bool HasValidIndicatorData {
+            get {
+                // Data is valid only when it exists for the chart's current timeframe. The check
+                // is repeated on every draw and every autoscale pass.
+                if (indicatorModule != null && indicatorModule.__n8216e8b044f26b59c0fb83e8 != null && indicatorModule.__n8216e8b044f26b59c0fb83e8.__n54042078ee2b5f084e6e82d0(cne.CurrentTimeFrame)) {
+                    return true;
+                }
+                return false;
+            }
+        }
+
+        public IndicatorPlate(__n0908984526987eec96e00687.ChartObject indicatorModule, AdvancedChartControl chart)
+            : base(chart, indicatorModule.__nc12719a405060cac56439f00) {
+            this.indicatorModule = indicatorModule;
+            // This renderer is owned by the plate and used only for the custom candles drawn in
+            // DrawCustomMarks. It is disposed in Dispose.
+            ohlcRenderer = new AdvancedChartRenderer(chart);
+        }
+
+        public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null) {
+            if (Visible == false) {
+                return;
+            }
+            // Drawing is skipped once the module reports this state or has been released by
+            // Dispose, which sets it to null.
+            if (indicatorModule == null || indicatorModule.__n643d4d084c56970ff9ad132d()) {
+                return;
+            }
+            if (HasValidIndicatorData == false) {
+                return;
+            }
+            DrawParams mqWindowParams = advParams as DrawParams;
+            // A window shorter than 2 px has no room to plot, and without DrawParams there is no
+            // series to map bars.
+            if (mqWindowParams == null || window.ClientRectangle.Height < 2) {
+                return;
+            }
+            // Clipping keeps lines and marks that are projected outside this window from painting
+            // over neighbouring panes. The clip is cleared at the end of Draw.
+            gr.SetClip(window.ClientRectangle);
+            ChartSeries2 cashItemSeries = (ChartSeries2)mqWindowParams.ess.Series;
+            // The value converter applies only in the main window, where cnd is 0. Sub-windows
+            // plot raw indicator values.
+            ValueConverter converter = cnd == 0 ? mqWindowParams.esx.eki.hvr : null;
+            if (indicatorModule.__n1699433869c15bf2b11ee40e.__n61255ee82a64515442a5b8f9()) {
+                DrawCustomMarks(gr, window, cashItemSeries, converter, mqWindowParams);
+            }
+            // Each of these entries pairs two buffers, [0] and [1]. The band between them is
+            // filled bar by bar, shifted by the entry's index delta and value offset.
+            foreach (
+                __n0908984526987eec96e00687.__nc17d429b0f739e3857310529 shadow in indicatorModule.__n986a14532dd6f68be9ae1d99().Values) {
+                int indicatorDeltaIndex = shadow.__ne650944ef606514ef1b2fda0();
+                double shadowShift = shadow.__n0762b9d56d799d4109eeba3e();
+                int colorInt = shadow.__n3614387c41de3928f93c8ad0();
+                int colorBgInt = shadow.__n9324ee5b3a0c4ea18dff203c();
+                Color colorShadow = Color.Transparent;
+                Color colorBgShadow = Color.Transparent;
+                int width = shadow.__ned5f8227c41acaa2c4be9214();
+                // A band gets colors only when both color ints are non-zero. A zero in either
+                // leaves the band transparent, and bShowShadow skips it.
+                if (colorInt != 0 && colorBgInt != 0) {
+                    colorShadow = Color.FromArgb(colorInt);
+                    colorBgShadow = Color.FromArgb(colorBgInt);
+                }
+                int max = window.fhi;
+                // Bars are walked right to left, from the newest visible bar back VisibleBarCount
+                // bars. This gives VisibleBarCount + 1 iterations.
+                int min = (int)(window.fhi - window.VisibleBarCount);
+                double xFirst = window.ClientRectangle.Right - window.fhk;
+                double halfTickSize = window.fhk / 2;
+                for (int i = max; i >= min; i--) {
+                    // The step happens before drawing, so the first bar's x is the right edge
+                    // minus two bar widths. Its previous point sits one bar to the left.
+                    xFirst -= window.fhk;
+                    int index = cashItemSeries.GetIndex(i - indicatorDeltaIndex, CompareMode.Exact) +
+                                indicatorDeltaIndex;
+                    double currentVal = shadow[0][index] + shadowShift;
+                    // Reads index - 1 for the previous bar. The value at index 0 would need the
+                    // buffer to handle -1.
+                    double prevVal = shadow[0][index - 1] + shadowShift;
+                    double currentValBg = shadow[1][index] + shadowShift;
+                    double prevValBg = shadow[1][index - 1] + shadowShift;
+                    // A segment is drawn only when both the current bar and the previous bar have
+                    // at least one positive, finite value among the pair. Values at or above
+                    // Int32.MaxValue act as "no value" markers.
+                    if (((!(currentVal <= 0) && !(Math.Abs(currentVal) >= Int32.MaxValue))
+                         || (!(currentValBg <= 0) && !(Math.Abs(currentValBg) >= Int32.MaxValue)))
+                        && ((!(prevVal <= 0) && !(Math.Abs(prevVal) >= Int32.MaxValue))
+                            || (!(prevValBg <= 0) && !(Math.Abs(prevValBg) >= Int32.MaxValue)))) {
+                        double currentVal2, prevVal2, currentValBg2, prevValBg2;
+                        if (converter != null) {
+                            currentVal2 = converter.__n4cd32d07bbc7153f194c1531(currentVal);
+                            prevVal2 = converter.__n4cd32d07bbc7153f194c1531(prevVal);
+                            currentValBg2 = converter.__n4cd32d07bbc7153f194c1531(currentValBg);
+                            prevValBg2 = converter.__n4cd32d07bbc7153f194c1531(prevValBg);
+                        } else {
+                            currentVal2 = currentVal;
+                            prevVal2 = prevVal;
+                            currentValBg2 = currentValBg;
+                            prevValBg2 = prevValBg;
+                        }
+                        // The segment runs from the centre of the previous bar (rightSide2) to the
+                        // centre of the current bar (rightSide), one bar width apart.
+                        double rightSide = xFirst + halfTickSize + window.fhk;
+                        double left = window.fie.__n79042287831d5148e29f7352(currentVal2);
+                        double rightSide2 = xFirst + halfTickSize;
+                        double left2 = window.fie.__n79042287831d5148e29f7352(prevVal2);
+                        bool bShowShadow = width > 0 &&
+                                           colorInt != 0 && colorBgInt != 0 &&
+                                           (currentVal != 0 || currentValBg != 0 || prevVal != 0 ||
+                                            prevValBg != 0);
+                        if (bShowShadow) {
+                            double topLeft = window.fie.__n79042287831d5148e29f7352(currentValBg2);
+                            double topLeft2 = window.fie.__n79042287831d5148e29f7352(prevValBg2);
+                            ae.cl.ank(gr, rightSide, rightSide2, left, left2, topLeft, topLeft2, colorShadow,
+                                      colorBgShadow, width);
+                        }
+                    }
+                }
+            }
+            // Only buffers whose visibility flag is set are drawn. lineType picks the style: 7 for
+            // vertical bars between paired buffers, 8 for arrows, 9 for horizontal steps, 10 for
+            // connected steps, and anything else as a curve.
+            for (int i = 0; i < indicatorModule.Length; i++) {
+                if (indicatorModule.__n94138082096dae22952e5205[i]) {
+                    AppHost.__n405a86561966ba089d79090c newsItemsArray = indicatorModule[i] as AppHost.__n405a86561966ba089d79090c;
+                    // Buffers of this type can be shifted by a number of bars. Bar positions are
+                    // offset by this delta before they are looked up in the series.
+                    int baseItemsDeltaIndex = newsItemsArray != null ? newsItemsArray.__nc1b8f95fc0f1ca6acecb436c() : 0;
+                    int startIndex = indicatorModule.__n798e2550a2a304cb9231d5f7[i];
+                    int lineType = indicatorModule.__n26f84deacee0fb94960d906b[i];
+                    double emptyValue = indicatorModule.__n23649e4960b9ed2b9c48f351[i];
+                    switch (lineType) {
+                        case 7: {
+                            int tickSize = (int) window.fhk;
+                            Color color = cnf
+                                              ? AppHost.AppContext2.__n1726a305706235c2965a0b20().__nad44f279040a831499b25bdf.Colors.
+                                                  Chart_IndicatorLineHover
+                                              : Color.FromArgb(indicatorModule.__n88725131b16ea8c5722a1edb[i]);
+                            // Bar width is capped at the bar spacing so neighbouring bars never
+                            // overlap. Hovering adds 1 px.
+                            int width = Math.Min(tickSize,
+                                                 indicatorModule.__nf7cef0b8ad27d604d2da8ed4[i] + (cnf ? 1 : 0));
+                            int penStyle = indicatorModule.__naf4717f091e39be7f6adf56c[i];
+                            __n0908984526987eec96e00687.__n44c256b6202cb26dab11edf6 barsColorGradientProc =
+                                indicatorModule.__n5813d01ed0165bd6ddbd2edc[i];
+                            int max = window.fhi;
+                            int min = (int) (window.fhi - window.VisibleBarCount);
+                            double xFirst = window.ClientRectangle.Right - window.fhk;
+                            double halfTickSize = window.fhk / 2;
+                            for (int i1 = max; i1 >= min; i1--) {
+                                int lootX = (int) (xFirst + halfTickSize);
+                                int index = cashItemSeries.GetIndex(i1 - baseItemsDeltaIndex, CompareMode.Exact);
+                                // Index is read before the startIndex and -1 checks below, so the
+                                // buffer must accept whatever GetIndex returns.
+                                double y = newsItemsArray[index];
+                                // A value is skipped when it is before the buffer's start index,
+                                // or is the empty marker, or is ±Int32.MaxValue. In the main
+                                // window, 0 also counts as empty.
+                                if (index < startIndex ||
+                                    (y == 0 && cnd == 0) ||
+                                    (Math.Abs(y) == Int32.MaxValue || y == emptyValue)) {
+                                    xFirst -= window.fhk;
+                                    continue;
+                                }
+                                double yPrev = 0;
+                                // The bar is drawn only if the paired buffer supplies the other
+                                // end. See TryGetBuddyPrice.
+                                if (TryGetBuddyPrice(i, index, out yPrev) == false) {
+                                    xFirst -= window.fhk;
+                                    continue;
+                                }
+                                if (converter != null) {
+                                    y = converter.__n4cd32d07bbc7153f194c1531(y);
+                                    yPrev = converter.__n4cd32d07bbc7153f194c1531(yPrev);
+                                }
+
+                                int y1 = (int) window.fie.__n79042287831d5148e29f7352(y);
+                                int y2 = (int) window.fie.__n79042287831d5148e29f7352(yPrev);
+
+                                // A per-bar gradient color is used when it exists for this index
+                                // and is not Empty. Otherwise the line color is used.
+                                Pen pen = new Pen((index >= 0 && barsColorGradientProc != null &&
+                                                   index < barsColorGradientProc.__n24b1a91fe3d81b95e078b169() &&
+                                                   barsColorGradientProc.__nf77f9a998f32cec01ce7cf18(index) !=
+                                                   Color.Empty)
+                                                      ? barsColorGradientProc.__nf77f9a998f32cec01ce7cf18(index)
+                                                      : color, width);
+                                if (penStyle >= 0) {
+                                    com.TalnoNor.Trading.util.Utils.__n66fb7215b9c86894b0b5526a(pen, penStyle);
+                                }
+                                // Draws a vertical bar at the bar centre between this buffer's
+                                // value and its partner's.
+                                gr.DrawLine(pen, lootX, y1, lootX, y2);
+                                xFirst -= window.fhk;
+                            }
+                            if (indicatorModule.__ncdedaf6b3e5e4e5865db343e[i]) {
+                                AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.__n88725131b16ea8c5722a1edb[i]);
+                            }
+                            break;
+                        }
+                        case 8: {
+                            ChartTools2.ArrowTool line = new ChartTools2.ArrowTool();
+                            line.ArrowCode = indicatorModule.__n32c9c0db4f4e2c25ac6d5cf8[i];
+                            int width = indicatorModule.__nf7cef0b8ad27d604d2da8ed4[i];
+                            if (width > 0) {
+                                // The arrow glyph grows by 3 points for each width step above 1.
+                                // Width 3 adds 6 points.
+                                line.FontSize += (3 * (width - 1));
+                            }
+                            App.Drawing.ArrowMarker indicator = new App.Drawing.ArrowMarker(line);
+                            // The upper bound is capped at the last bar that exists after the
+                            // shift, so no arrow is placed past the series end.
+                            int max = Math.Min(window.fhi, cashItemSeries.Count + baseItemsDeltaIndex - 1);
+                            int min = (int) (window.fhi - window.VisibleBarCount);
+                            double halfTickSize = window.fhk / 2;
+                            __n0908984526987eec96e00687.__n44c256b6202cb26dab11edf6 barsColorGradientProc =
+                                indicatorModule.__n5813d01ed0165bd6ddbd2edc[i];
+                            for (int i1 = max; i1 >= min; i1--) {
+                                int index = cashItemSeries.GetIndex(i1 - baseItemsDeltaIndex, CompareMode.Exact);
+                                if (index < startIndex || index == -1) {
+                                    continue;
+                                }
+                                double y = newsItemsArray[index];
+                                if (index < 0 || Math.Abs(y) >= Int32.MaxValue || y == emptyValue) {
+                                    continue;
+                                }
+                                if (converter != null) {
+                                    y = converter.__n4cd32d07bbc7153f194c1531(y);
+                                }
+                                line.gcq[0][0] = cashItemSeries.GetValue(i1, 0) + halfTickSize;
+                                line.gcq[0][1] = y;
+                                // Here the gradient source is used without a null check, unlike
+                                // types 7 and default. This means type 8 needs one.
+                                Color gradienColor = barsColorGradientProc.__nf77f9a998f32cec01ce7cf18(index);
+                                line.Color = (gradienColor != Color.Empty)
+                                                 ? gradienColor
+                                                 : Color.FromArgb(indicatorModule.__n88725131b16ea8c5722a1edb[i]);
+                                indicator.UpdateScreenPoints(window, null);
+                                indicator.Draw(gr, window, mqWindowParams);
+                            }
+                            break;
+                        }
+                        case 9:
+                        case 10:
+                        {
+                            int width = indicatorModule.__nf7cef0b8ad27d604d2da8ed4[i];
+                            // Hover thickens step lines by 2 px, against 1 px for type 7.
+                            width += cnf ? 2 : 0;
+                            Pen linePen = new Pen(cnf
+                                                      ? AppHost.AppContext2.__n1726a305706235c2965a0b20()
+                                                            .__nad44f279040a831499b25bdf.Colors.Chart_IndicatorLineHover
+                                                      : Color.FromArgb(indicatorModule.__n88725131b16ea8c5722a1edb[i]), width);
+                            int tickSize = (int) window.fhk;
+                            int max = window.fhi;
+                            int min = (int) (window.fhi - window.VisibleBarCount);
+                            double xFirst = window.ClientRectangle.Right - window.fhk;
+                            for (int i1 = max; i1 >= min; i1--) {
+                                int index = cashItemSeries.GetIndex(i1 - baseItemsDeltaIndex, CompareMode.Exact);
+                                double y = newsItemsArray[index];
+                                if (index < startIndex ||
+                                    (y == 0 && cnd == 0) ||
+                                    (Math.Abs(y) == Int32.MaxValue || y == emptyValue || double.IsNaN(y))) {
+                                    xFirst -= window.fhk;
+                                    continue;
+                                }
+                                if (converter != null) {
+                                    y = converter.__n4cd32d07bbc7153f194c1531(y);
+                                }
+
+                                int y1 = (int) window.fie.__n79042287831d5148e29f7352(y);
+                                // Type 9 draws a horizontal segment one bar wide at the value's y,
+                                // from the bar's left edge.
+                                gr.DrawLine(linePen, (int) xFirst, y1, (int) (xFirst + tickSize), y1);
+                                if (lineType == 10) {
+                                    // Type 10 also joins this step to the previous bar's step with
+                                    // a vertical line at the shared edge. It uses the same
+                                    // emptiness rules as the current bar.
+                                    int index2 = cashItemSeries.GetIndex(i1 - baseItemsDeltaIndex - 1, CompareMode.Exact);
+                                    double y12 = newsItemsArray[index2];
+                                    if (index2 >= startIndex &&
+                                        (y12 != 0 || cnd != 0) &&
+                                        (Math.Abs(y12) != Int32.MaxValue && y12 != emptyValue)) {
+                                        if (converter != null) {
+                                            y12 = converter.__n4cd32d07bbc7153f194c1531(y12);
+                                        }
+                                        int pY = (int) (window.fie.__n79042287831d5148e29f7352(y12));
+                                        gr.DrawLine(linePen, (int) (xFirst), pY, (int) (xFirst), y1);
+                                    }
+                                }
+                                xFirst -= window.fhk;
+                            }
+                            if (indicatorModule.__ncdedaf6b3e5e4e5865db343e[i]) {
+                                AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.__n88725131b16ea8c5722a1edb[i]);
+                            }
+                            break;
+                        }
+                        default: {
+                            System.Drawing.Drawing2D.SmoothingMode oldSm = gr.SmoothingMode;
+                            // Curves are drawn anti-aliased. The previous mode is restored so
+                            // later drawing keeps its own setting.
+                            gr.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
+                            AdvancedChartBaseIndicatorRenderer.DrawCurve(gr, indicatorModule[i], cnf, window, cnd != 0, cashItemSeries, startIndex, emptyValue,
+                                   indicatorModule.__nf7cef0b8ad27d604d2da8ed4[i],
+                                   indicatorModule.__n88725131b16ea8c5722a1edb[i], lineType, true,
+                                   indicatorModule.__nddd68959fe99edca475e453f[i], indicatorModule.__n5813d01ed0165bd6ddbd2edc[i],
+                                   converter);
+                            gr.SmoothingMode = oldSm; 
+                            if (indicatorModule.__ncdedaf6b3e5e4e5865db343e[i]) {
+                                AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.__n88725131b16ea8c5722a1edb[i]);
+                            }
+                            break;
+                        }
+                    }
+                }
+
+            }
+            gr.ResetClip();
+        }
+
+        private void DrawCustomMarks(Graphics gr, ChartWindow window, ChartSeries2 cashItemSeries, ValueConverter converter,
+                                  DrawParams drawParams) {
+            __n0908984526987eec96e00687.__nda7f33b882c198137d1d77a2 bLscData =
+                indicatorModule.__n1699433869c15bf2b11ee40e;
+            // These use the same right-to-left bar walk as Draw. Here xFirst is the bar's left
+            // edge, moved back one bar width after each bar.
+            int max = window.fhi;
+            int min = (int) (window.fhi - window.VisibleBarCount);
+            double halfTickSize = window.fhk / 2;
+            double xFirst = window.ClientRectangle.Right - window.fhk;
+            for (int i = max; i >= min; i--) {
+                // Every mark list is looked up by the series index of the bar. Marks set on bars
+                // missing from this timeframe are not found.
+                int index = cashItemSeries.GetIndex(i, CompareMode.Exact);
+                __n0908984526987eec96e00687.__nb12c55cb80f1a147a6c94318 bLscDescr =
+                    bLscData.__n6c71c98084cfeb6faf3ac203(index);
+                List<__n0908984526987eec96e00687.__n5e61a48a6bed8ab305b7e558> plateshItems =
+                    bLscData.__n55e75382af733add6e133a46(index);
+                List<__n0908984526987eec96e00687.__ndfc3fb8dd3f417c0f774c159> labelsItems =
+                    bLscData.__nc608ff06c038174673e881ac(index);
+                List<__n0908984526987eec96e00687.__n893178b28f9809d5c32051a6> imageItems =
+                    bLscData.__nb59e3935c37641a224fe7066(index);
+                List<__n0908984526987eec96e00687.__n214ca13bacfee53097348c79> txtPlateItems =
+                    bLscData.__n622a76ef401ce53782b5f8b3(index);
+                List<__n0908984526987eec96e00687.__n4b07c73f0a322b6a2b5c8fe1> lineItems =
+                    bLscData.__nc031626744ec60d006478e1e(index);
+                if (bLscDescr != null) {
+                    TimeIntervalUtils.CashItem cashItemPseudo = cashItemSeries.CashItem;
+                    double open = cashItemPseudo[index, com.TalnoNor.Trading.cash.PriceType.Open];
+                    double high = cashItemPseudo[index, com.TalnoNor.Trading.cash.PriceType.Low];
+                    double close = cashItemPseudo[index, com.TalnoNor.Trading.cash.PriceType.Close];
+                    double low = cashItemPseudo[index, com.TalnoNor.Trading.cash.PriceType.High];
+                    // The candle pens and brushes are replaced per bar from the mark's colors. The
+                    // renderer keeps the last ones assigned.
+                    ohlcRenderer.dhw = ohlcRenderer.diu = ohlcRenderer.dit = new Pen(bLscDescr.__nf199adc5fe5eae7a4fcadef0);
+                    ohlcRenderer.dhz = ohlcRenderer.dhy = new Pen(bLscDescr.__nf199adc5fe5eae7a4fcadef0);
+                    ohlcRenderer.UpBrush = ohlcRenderer.DownBrush = new SolidBrush(bLscDescr.__ne755cde8a9dc0eda1043dcaf);
+                    ohlcRenderer.UpdateDrawContext(window, drawParams);
+                    ohlcRenderer.DrawCandle(gr, window, xFirst, open, high, low, close);
+                }
+                if (plateshItems != null) {
+                    foreach (__n0908984526987eec96e00687.__n5e61a48a6bed8ab305b7e558 plateshItem in plateshItems) {
+                        // The font is created lazily once, kept in a field and disposed in
+                        // Dispose.
+                        if (titleFont == null) {
+                            titleFont = new Font("Times New Roman", 12, FontStyle.Bold);
+                        }
+                        // One brush is cached and recreated only when a plate's color differs from
+                        // it, so repeated colors reuse it.
+                        if (titleBrush != null && plateshItem.__n23678201ae93645cc0a9d6ca != titleBrush.Color) {
+                            titleBrush.Dispose();
+                            titleBrush = null;
+                        }
+                        if (titleBrush == null) {
+                            titleBrush = new SolidBrush(plateshItem.__n23678201ae93645cc0a9d6ca);
+                        }
+                        if (index != -1) {
+                            double value = plateshItem.__n94b2ba1017db750750e2cd7e;
+                            if (index >= 0 && Math.Abs(value) < Int32.MaxValue) {
+                                if (converter != null) {
+                                    value = converter.__n4cd32d07bbc7153f194c1531(value);
+                                }
+                                string txt = plateshItem.__n8c693d864d1910a41160ad0c();
+                                SizeF sf = gr.MeasureString(txt, titleFont);
+                                // Centres the text on the bar horizontally and on the value
+                                // vertically.
+                                float nx = (float) (xFirst + halfTickSize - Math.Round(sf.Width / 2));
+                                float ny = (float) (window.fie.__n79042287831d5148e29f7352(value) +
+                                                    (-sf.Height / 2));
+                                gr.DrawString(txt, titleFont, titleBrush, nx, ny);
+                            }
+                        }
+                    }
+                }
+                if (labelsItems != null) {
+                    System.Drawing.Drawing2D.SmoothingMode sm = gr.SmoothingMode;
+                    gr.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+                    foreach (
+                        __n0908984526987eec96e00687.__ndfc3fb8dd3f417c0f774c159 labelItem in labelsItems) {
+                        Pen labPen = new Pen(labelItem.__n23678201ae93645cc0a9d6ca, 2);
+
+                        System.Drawing.Drawing2D.GraphicsPath path = labelItem.__n069f9620296eb086b50e0ff7;
+                        if (path != null) {
+                            // The label path points are offsets from the bar's left edge and the
+                            // value's y. They are shifted into chart coordinates before drawing.
+                            PointF[] points = path.PathPoints;
+                            double value = labelItem.__n94b2ba1017db750750e2cd7e; 
+                            if (index >= 0) {
+                                if (converter != null) {
+                                    value = converter.__n4cd32d07bbc7153f194c1531(value);
+                                }
+
+                                float nx = (float) xFirst;
+                                float ny = (float) (window.fie.__n79042287831d5148e29f7352(value));
+                                for (int j = 0; j < points.Length; j++) {
+                                    points[j].X += nx;
+                                    points[j].Y += ny;
+                                }
+
+                                gr.DrawPath(labPen,
+                                            new System.Drawing.Drawing2D.GraphicsPath(points, path.PathTypes));
+
+                            }
+                        }
+                    }
+                    gr.SmoothingMode = sm;
+                }
+                if (imageItems != null) {
+                    foreach (__n0908984526987eec96e00687.__n893178b28f9809d5c32051a6 imageItem in imageItems) {
+                        if (imageItem.__n9b113fc09abaaf76b8e8b6a5 != null) {
+                            double value = imageItem.__n94b2ba1017db750750e2cd7e; 
+                            if (index >= 0 && Math.Abs(value) < Int32.MaxValue) {
+                                if (converter != null) {
+                                    value = converter.__n4cd32d07bbc7153f194c1531(value);
+                                }
+
+                                // Centres the image on the bar horizontally. Its top edge sits at
+                                // the value.
+                                float nx = (float) (xFirst + halfTickSize -
+                                                    Math.Round((Double) (imageItem.__n9b113fc09abaaf76b8e8b6a5.Width / 2)));
+                                float ny = (float) (window.fie.__n79042287831d5148e29f7352(value));
+                                gr.DrawImage(imageItem.__n9b113fc09abaaf76b8e8b6a5, new PointF(nx, ny)); 
+                            }
+                        }
+                    }
+                }
+
+                if (txtPlateItems != null) {
+                    foreach (
+                        __n0908984526987eec96e00687.__n214ca13bacfee53097348c79 txtPlateItem in
+                            txtPlateItems) {
+                        string text = txtPlateItem.__n7b5240a600ea3986044107b7;
+                        double value = txtPlateItem.__n94b2ba1017db750750e2cd7e; 
+                        Font font = txtPlateItem.__n5a8088ca479097c9e6424b31;
+                        Color fgColor = txtPlateItem.__nf6412a04f2f2624264fd4831;
+                        Color bgColor = txtPlateItem.__n8ee44b0dd5ed648cd51197a8;
+
+                        if (index >= 0) {
+                            if (converter != null) {
+                                value = converter.__n4cd32d07bbc7153f194c1531(value);
+                            }
+
+                            float x = (float) xFirst;
+                            float nY = (float) (window.fie.__n79042287831d5148e29f7352(value));
+                            SizeF textSize = gr.MeasureString(text, font);
+                            // Adds 3 px padding to the measured text. The box is drawn upward from
+                            // the value's y, anchored at its bottom left.
+                            int dy = (int) textSize.Height + 3;
+                            int dx = (int) textSize.Width + 3;
+                            Brush bgBrush = new SolidBrush(bgColor);
+                            Rectangle textRectangle = new Rectangle((int) x, (int) nY - dy, dx, dy);
+                            AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, textRectangle, 5,
+                                                                            text, bgBrush,
+                                                                            fgColor, null, false,
+                                                                            new StringFormat(),
+                                                                            font,
+                                                                            AppHost.TextAnchor.LeftBottom,
+                                                                            Point.Empty,
+                                                                            1, 0);
+                            bgBrush.Dispose();
+                        }
+                    }
+                }
+
+                if (lineItems != null) {
+                    foreach (__n0908984526987eec96e00687.__n4b07c73f0a322b6a2b5c8fe1 lineItem in lineItems) {
+                        if (index >= 0) {
+                            double value = lineItem.__n94b2ba1017db750750e2cd7e;
+                            // NaN marks "no level" for a line item. Other values draw a horizontal
+                            // line from the bar centre to the window's right edge.
+                            if (!double.IsNaN(value)) {
+                                Pen labPen = new Pen(lineItem.__n23678201ae93645cc0a9d6ca, 2);
+                                if (converter != null) {
+                                    value = converter.__n4cd32d07bbc7153f194c1531(value);
+                                }
+                                float nx = (float) xFirst;
+                                float ny = (float) (window.fie.__n79042287831d5148e29f7352(value));
+                                gr.DrawLine(labPen, nx + (float) halfTickSize, ny, window.ClientRectangle.Right, ny);
+                            }
+                        }
+                    }
+                }
+                xFirst -= window.fhk;
+            }
+        }
+
+        protected override string FormatPlateText(double value, DrawParams advParamsObj,
+                                                  DataMode seriesDataType,
+                                                  PriceScaleRenderer2 scaleRenderer) {
+            // A precision in 0..8 formats the plate text with that many digits. Outside that range
+            // the base formatting applies.
+            if (indicatorModule.__n48dd2d9f0159902f9e7dd5f6 < 0 || indicatorModule.__n48dd2d9f0159902f9e7dd5f6 > 8) {
+                return base.FormatPlateText(value, advParamsObj, seriesDataType, scaleRenderer);
+            } 
+            return __n207e792794091da86ed3932c.InstrumentComparer.__n517f90cf668437fd0e2ffde0(value, indicatorModule.__n48dd2d9f0159902f9e7dd5f6);
+            
+        }
+
+        public override bool FindMinMax(out double min, out double max, ChartWindow window) {
+            // The start values are inverted, so any real value replaces them. When false is
+            // returned they stay unchanged and must not be used.
+            min = double.MaxValue;
+            max = double.MinValue;
+
+            if (indicatorModule == null || indicatorModule.__n643d4d084c56970ff9ad132d() || indicatorModule.Length == 0 ||
+                indicatorModule[0] == null || Visible == false) {
+                return false;
+            }
+            ChartSeries2 cashItemSeries = Series as ChartSeries2;
+            if (cashItemSeries == null) {
+                return false;
+            }
+            int max1 = window.fhi;
+            int min1 = (int) (window.fhi - window.VisibleBarCount);
+            bool isSuccess = false;
+            // The conversion rule matches Draw, so the autoscale range lines up with what is
+            // plotted.
+            ValueConverter converter = cnd == 0 ? cashItemSeries.ecc.hvr : null; 
+            for (int i = 0; i < indicatorModule.Length; i++) {
+                if (indicatorModule[i] == null || indicatorModule.__n94138082096dae22952e5205[i] == false) {
+                    continue;
+                }
+                double emptyValue = indicatorModule.__n23649e4960b9ed2b9c48f351[i];
+                double startPos = indicatorModule.__n798e2550a2a304cb9231d5f7[i];
+                AppHost.__n405a86561966ba089d79090c newsItemsArray = indicatorModule[i] as AppHost.__n405a86561966ba089d79090c;
+                int baseItemsDeltaIndex = newsItemsArray != null ? newsItemsArray.__nc1b8f95fc0f1ca6acecb436c() : 0;
+                for (int j = max1; j >= min1; j--) {
+                    int index = cashItemSeries.GetIndex(j - baseItemsDeltaIndex, CompareMode.Exact);
+                    if (index == -1) {
+                        continue;
+                    }
+                    double value = indicatorModule[i][index];
+                    // Zero is skipped unless the module's flag (the same one passed to the base
+                    // constructor) is set, so zero-filled gaps do not pull the range to 0.
+                    if (value == 0 && indicatorModule.__nc12719a405060cac56439f00 == false) {
+                        continue;
+                    }
+                    if (value == emptyValue) {
+                        continue;
+                    }
+                    if (index < startPos) {
+                        continue;
+                    }
+                    if (Double.IsInfinity(value)) {
+                        continue;
+                    }
+                    if (Double.IsNaN(value)) {
+                        continue;
+                    }
+                    if (Math.Abs(value) == Int32.MaxValue) {
+                        continue;
+                    }
+                    if (converter != null) {
+                        value = converter.__n4cd32d07bbc7153f194c1531(value);
+                    }
+                    isSuccess = true;
+                    if (value < min) {
+                        min = value;
+                    }
+                    if (value > max) {
+                        max = value;
+                    }
+                }
+            }
+            return isSuccess;
+        }
+
+        public override bool WindowFind(
+            __n0908984526987eec96e00687.ChartObject sender, string name,
+            ref int winNum) {
+            // A match needs the same name and the same module instance.
+            if (WindowFindByName(name, ref winNum) == false) {
+                return false;
+            }
+            return indicatorModule == sender;
+        }
+
+        public override bool WindowFindByName(string name,
+                                              ref int winNum) {
+            if (indicatorModule == null || indicatorModule.__ndaa7683ada1ff625c1652055() != name) {
+                return false;
+            }
+            // Reports the window number this plate is drawn in.
+            winNum = cnd;
+            return true;
+        }
+
+        internal override global::IndicatorPlate PlateFactory() {
+            return new ok(this);
+        }
+
+        public override bool NeedRecalc {
+            get { return indicatorModule.__n7c7b3a345d87cb633208e6ee(); }
+        }
+
+        public override bool AllowDublicate {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// Finds the partner buffer for type-7 bars. Buffers pair as 0/1, 2/3 and so on. Returns
+        /// true when drawing may go ahead. Price stays 0 in sub-windows, when there is no partner,
+        /// or when the partner is empty. Price is set to the partner's value when this value is
+        /// above it and the partner is non-zero. Otherwise returns false and the bar is skipped.
+        /// </summary>
+        private bool TryGetBuddyPrice(int i, int index, out double price) {
+            price = 0;
+            if (cnd != 0) {
+                return true;
+            }
+            // Even i pairs with i + 1 and odd i pairs with i - 1. For example, 4 pairs with 5 and
+            // 5 pairs with 4.
+            int buddyCandle = i % 2 == 0 ? i + 1 : i - 1;
+            if (buddyCandle < 0 || buddyCandle >= indicatorModule.Length) {
+                return true;
+            }
+            double val0 = indicatorModule[i][index];
+            double val1 = indicatorModule[buddyCandle][index];
+            if ((val0 > val1) && val1 != 0) {
+                price = val1;
+                return true;
+            }
+            if (val1 == indicatorModule.__n23649e4960b9ed2b9c48f351[buddyCandle]) {
+                price = 0;
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Gradien drawing of two dimentional line
+        /// </summary>
+        /// <param name="gr">Graphics</param>
+        /// <param name="x0">X0</param>
+        /// <param name="x1">X1</param>
+        /// <param name="y0">First line, y0</param>
+        /// <param name="y1">First line, y1</param>
+        /// <param name="y2">Second line, y0</param>
+        /// <param name="y3">Second line, y1</param>
+        /// <param name="color1">First color</param>
+        /// <param name="color2">Second color</param>
+        /// <param name="gradienMethod">
+        /// Gradiend method, 1 - single color fill, 
+        /// otherwise - color gradient </param>
+        public static void DrawGradientFill(Graphics gr, double x0, double x1, double y0, double y1, double y2,
+                                  double y3, Color color1, Color color2,
+                                  int gradienMethod) {
+            // Fills the band between two paired lines across one bar, x0 down to x1 with x0 on the
+            // right. When both lines are flat over the bar, one gradient is computed once for the
+            // whole bar. Otherwise each pixel column gets its own interpolated top and bottom. All
+            // fills use alpha 128, so layered bands stay translucent.
+            int size = 4;
+            // Both lines flat in whole pixels, and x0 is not just one pixel past x1. A one-pixel
+            // step takes the sloped branch instead.
+            if ((int) y0 == (int) y1 && (int) y2 == (int) y3 && (int) x0 != (int) (x1 + 1)) {
+                if (gradienMethod == 1) {
+                    // The loop runs from x0 down to x1 but excludes x1. With x0 = 20 and x1 = 10,
+                    // columns 20 to 11 are drawn.
+                    for (var i = (int) x0; i > x1; i--) {
+                        int y1Local = (int) y1;
+                        int y2Local = (int) y3;
+                        // Color1 is used when the first line is above the second on screen, where
+                        // a smaller y means higher. Otherwise color2 is used, so the band color
+                        // shows which series leads.
+                        Color colorFrom = y1Local < y2Local ? color1 : color2;
+                        Pen lTarget2 = new Pen(Color.FromArgb(128, colorFrom));
+                        gr.DrawLine(lTarget2, i, y1Local, i, y2Local);
+                    }
+                }
+                else {
+                    int flag = (int) y1;
+                    int flag1 = (int) y3;
+                    Color colorFrom = flag < flag1 ? color1 : color2;
+                    Color colorTo = flag < flag1 ? color2 : color1;
+                    Pen lTarget1 = new Pen(Color.FromArgb(128, colorFrom));
+                    int red = colorFrom.R;
+                    int green = colorFrom.G;	//now going to create graduiend colors
+                    int blue = colorFrom.B;
+                    byte red2 = colorTo.R;
+                    int green2 = colorTo.G;
+                    int blue2 = colorTo.B;
+                    int num;
+                    int num1;
+                    int num2;
+                    // This is the band height in pixels and the divisor for the per-pixel color
+                    // step. If flag equals flag1 it is zero, the steps become infinite or NaN, and
+                    // the loop below does not run.
+                    int num3 = Math.Abs(flag - flag1);
+                    // This is the color change per pixel row. From red 0 to red 200 over 100 px,
+                    // the step is 2.0 per row.
+                    double num4 = (double) (red2 - red) / num3;
+                    double num5 = (double) (green2 - green) / num3;
+                    double num6 = (double) (blue2 - blue) / num3;
+                    int index = 0;
+                    int min = Math.Min(flag, flag1);
+                    int num9 = (int) x0;
+                    int num10 = (int) x1 + 1;
+                    // Rows are drawn in strips of size pixels, one color per strip, instead of one
+                    // color per row. With size 4 the strips start at rows 1, 5, 9 and so on.
+                    for (var i = 1; i < num3; i += size) {
+                        index = i + min;
+                        num = red + (int) (i * num4);
+                        num2 = green + (int) (i * num5);
+                        num1 = blue + (int) (i * num6);
+                        lTarget1 = new Pen(Color.FromArgb(128, num, num2, num1));
+                        int num11 = index + size - 1;
+                        if (size == 1) {
+                            num11 = index + 1;
+                        }
+                        // Clamps the last strip so it never goes past the lower edge of the band.
+                        if (num11 > min + num3) {
+                            num11 = num3 + min;
+                        }
+                        for (int i1 = index; i1 <= num11; i1++) {
+                            gr.DrawLine(lTarget1, num9, i1, num10, i1);
+                        }
+                    }
+                }
+            }
+            else {
+                for (var i = (int) x0; i > x1; i--) {
+                    // Linearly interpolates each line's y at column i. With x1 = 10, x0 = 20, y1 =
+                    // 100, y0 = 50 and i = 15, the result is 75.
+                    int num12 = (int) (y1 + ((i - x1)*(y0 - y1)/(x0 - x1)));
+                    int num13 = (int) (y3 + ((i - x1)*(y2 - y3)/(x0 - x1)));
+                    Color colorFrom = num12 < num13 ? color1 : color2;
+                    Color colorTo = num12 < num13 ? color2 : color1;
+                    Pen pen = new Pen(Color.FromArgb(128, colorFrom));
+                    if (gradienMethod == 1) {
+                        gr.DrawLine(pen, i, num12, i, num13);
+                    }
+                    else {
+                        // A zero-height band would divide by zero below, so a single short segment
+                        // is drawn instead.
+                        if (num12 == num13) {
+                            gr.DrawLine(pen, i, num12, i + 1, num13);
+                            continue;
+                        }
+                        int red = colorFrom.R;
+                        int green = colorFrom.G;
+                        int blue = colorFrom.B;
+                        byte red2 = colorTo.R;
+                        int green2 = colorTo.G;
+                        int blue2 = colorTo.B;
+                        int num14;
+                        int num15;
+                        int num16;
+                        int num17 = Math.Abs(num12 - num13);
+                        double num18 = (double) (red2 - red)/num17;
+                        double num19 = (double) (green2 - green)/num17;
+                        double num20 = (double) (blue2 - blue)/num17;
+                        int index = 0;
+                        int min = Math.Min(num12, num13);
+                        for (var j = 1; j < num17; j += size) {
+                            index = j + min;
+                            num14 = red + (int) (j*num18);
+                            num16 = green + (int) (j*num19);
+                            num15 = blue + (int) (j*num20);
+                            pen = new Pen(Color.FromArgb(128, num14, num16, num15));
+                            int num22 = index + size - 1;
+                            if (size == 1) {
+                                num22 = index + 1;
+                            }
+                            if (num22 > min + num17) {
+                                num22 = num17 + min;
+                            }
+                            gr.DrawLine(pen, i, index, i, num22);
+                        }
+                    }
+                }
+            }
+        }
+
+        public override System.Collections.ArrayList Properties {
+            get {
+                ArrayList props = base.Properties;
+                if (indicatorModule != null) {
+                    props.AddRange(indicatorModule.Properties);
+                }
+                // The window number is limited to 1 through the current window count.
+                ChartStyles.PropertyItem pty = new ChartStyles.PropertyItem("property.Win num", cnd, 180,
+                                       "property.Parameters");
+                pty.__n6a3a39b0f7063eb8b5a13caa(1);
+                pty.__n31f7d6dbb5b94618597bff55(cne.eir.gat.Count);
+                pty.__nc75f4c28d7117cb51695ecb2 = 100000;
+                props.Add(pty);
+                // The OnTop flag is read back in callBack as cng. The older "IsBackground" key,
+                // when present, is applied inverted.
+                pty = new ChartStyles.PropertyItem("OnTop", cng, 4, "property.Parameters");
+                pty.__nc75f4c28d7117cb51695ecb2 = -100000;
+                props.Add(pty);
+                pty = new ChartStyles.PropertyItem("indicator.visible", Visible, 4,
+                                    "property.hidden");
+                props.Add(pty);
+                return props;
+            }
+        }
+
+        public override void callBack(ArrayList props) {
+            ChartStyles.PropertyItem plate =
+                ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(props, "property.Win num");
+            if (plate != null) {
+                cnd = Convert.ToInt32(plate.__n52a838dbc41e7db394fb808d());
+            }
+            plate =
+                ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(props,
+                                                "IsBackground");
+            // "IsBackground" takes precedence. OnTop is read only when that key is absent.
+            if (plate != null) {
+                cng = !((bool) plate.__n52a838dbc41e7db394fb808d());
+            }
+            else {
+                plate =
+                    ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(props,
+                                                    "OnTop");
+                if (plate != null) {
+                    object tag = plate.__n52a838dbc41e7db394fb808d();
+                    if (tag is bool) {
+                        bool tb = (bool) tag;
+                        cng = tb;
+                    }
+                }
+            }
+            // The module reads its own settings before visibility and before the base class.
+            if (indicatorModule != null) {
+                indicatorModule.callBack(props);
+            }
+            plate = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(props,
+                                                    "indicator.visible");
+            if (plate != null && plate.__n52a838dbc41e7db394fb808d() != null) {
+                Visible = (bool) (plate.__n52a838dbc41e7db394fb808d());
+            }
+            base.callBack(props);
+        }
+
+        public virtual System.Xml.XmlElement XmlSettingsTemplate {
+            get {
+                System.Xml.XmlElement tmp =
+                    ChartStyles.__n6c23707a209ca83317c7d793.__n79f3a13074e1f39c99c3b034.
+                                                                             CreateElement("tool");
+
+                try {
+                    ArrayList props = Properties;
+                    for (int i = 0; i < props.Count; i++) {
+                        ChartStyles.PropertyItem prop = props[i] as ChartStyles.PropertyItem;
+                        // The window number is left out of templates, so loading a template never
+                        // moves the indicator to another window.
+                        if (prop != null && prop.__n8c77df1b0434302e427dc16f() == "property.Win num") {
+                            continue;
+                        }
+                        tmp.AppendChild(
+                            ChartStyles.__n6c23707a209ca83317c7d793.__n79f3a13074e1f39c99c3b034.
+                                                               ImportNode((props[i] as ChartStyles.PropertyItem).
+                                                                              __nc47095a09e6208dafdcc3601(), true));
+                    }
+                }
+                catch (Exception ex) {
+                    com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ex);
+                }
+                return tmp;
+            }
+            set {
+                try {
+                    if (value == null) {
+                        return;
+                    }
+                    ArrayList tmp = new ArrayList();
+                    // Only child elements named "property" are applied. Other nodes are ignored.
+                    for (int i = 0; i < value.ChildNodes.Count; i++) {
+                        if (value.ChildNodes[i].NodeType ==
+                            System.Xml.XmlNodeType.Element &&
+                            value.ChildNodes[i].Name == "property") {
+                            tmp.Add(new ChartStyles.PropertyItem(value.ChildNodes[i]));
+                        }
+                    }
+                    callBack(tmp);
+                }
+                catch (Exception ex) {
+                    com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ex);
+                }
+            }
+        }
+
+        public void SaveSchemeDefault() {
+            try {
+                // The template file is named "default.<indicator name>.<extension>" in the
+                // templates folder. Load reads the same path.
+                string fileName =
+                    System.IO.Path.Combine(
+                        ChartStyles.__n683e5bee92d118d7adf2108c.__nf974201579455b5f7c7708e3(),
+                        "default." + System.IO.Path.GetFileNameWithoutExtension(indicatorModule.Name) +
+                        "." + ChartStyles.__n94bdddab7c72a99f8a2f5ccd.__n16ccdc871a827267ce16722b);
+                if (ChartStyles.__n683e5bee92d118d7adf2108c.__ne094c0314587e84cd1cc62e5
+                                                (XmlSettingsTemplate,
+                                                 fileName) == false) {
+                    __n6d2962fbb52b06bc1e11cf67.__n904b6423d57eb75ee28ab448.__n4dce790768c4e0d20435614d(
+                        ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("workspace.errorSavingFile"),
+                        "Error",
+                        __n6d2962fbb52b06bc1e11cf67.__n64755e25ae5eee38f50c9df0.OK1,
+                        __n6d2962fbb52b06bc1e11cf67.__n2ed30b6f42ada15dfb1b8692.None,
+                        true, null, null, true);
+                }
+                else {
+
+                    __n6d2962fbb52b06bc1e11cf67.__n904b6423d57eb75ee28ab448.__n4dce790768c4e0d20435614d(
+                        ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("panel.settings.saveDefault"),
+                        ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40(
+                            "panel.settings.Information"),
+                        __n6d2962fbb52b06bc1e11cf67.__n64755e25ae5eee38f50c9df0.OK1,
+                        __n6d2962fbb52b06bc1e11cf67.__n2ed30b6f42ada15dfb1b8692.None,
+                        true, null, null, true);
+                }
+            }
+            catch (Exception ec) {
+                com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ec);
+            }
+        }
+
+
+        public void LoadSchemeMyProperties() {
+            try {
+                string fileName =
+                    System.IO.Path.Combine(
+                        ChartStyles.__n683e5bee92d118d7adf2108c.__nf974201579455b5f7c7708e3(),
+                        "default." + System.IO.Path.GetFileNameWithoutExtension(indicatorModule.Name) +
+                        "." + ChartStyles.__n94bdddab7c72a99f8a2f5ccd.__n16ccdc871a827267ce16722b);
+                // Without a saved default nothing is changed and no message is shown.
+                if (!System.IO.File.Exists(fileName)) {
+                    return;
+                }
+                System.Xml.XmlElement q =
+                    (System.Xml.XmlElement) ChartStyles.__n683e5bee92d118d7adf2108c.__n0a1f53dec358926f2496731a(
+                        "tool", fileName);
+                if (q != null) {
+                    XmlSettingsTemplate = q;
+                }
+            }
+            catch (Exception ec) {
+                com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ec);
+            }
+        }
+
+        public virtual ArrayList LoadSchemeDefaultProperties() {
+            try {
+                return indicatorModule.__nf663719903131b4e61704b9e();
+            }
+            catch (Exception ec) {
+                com.TalnoNor.Trading.util.Utils.__n944d55e0c60248ead0057754(ec);
+            }
+            return null;
+        }
+
+        public bool TemplateMode {
+            get { return templateMode; }
+            set { templateMode = value; }
+        }
+
+        public override void Dispose() {
+            // The module reference is dropped first, so a Draw after Dispose returns early.
+            indicatorModule = null;
+            if (titleBrush != null) {
+                titleBrush.Dispose();
+            }
+            if (titleFont != null) {
+                titleFont.Dispose();
+            }
+            if (ohlcRenderer != null) {
+                ohlcRenderer.Dispose();
+            }
+            base.Dispose();
+        }
+
+        public override void UpdateIndicatorProperties() {
+            if (indicatorModule != null) {
+                ((__n8b294d955e647b670a5d8282.__n41b450f5d2b6f31e97120975)indicatorModule).__nce22325f07dda3f2320c1b4c();
+            }
+        }
+
+        public override void ReplaceIndicator(__n0908984526987eec96e00687.IndicatorBase indicator) {
+            if (indicator == null) {
+                return;
+            }
+            if (!(indicator is __n0908984526987eec96e00687.ChartObject)) {
+                return;
+            }
+
+            // Only ChartObject instances are taken. Anything else leaves the current module in
+            // place.
+            indicatorModule = (__n0908984526987eec96e00687.ChartObject)indicator;
+        }
+
+        public string Name {
+            get { return indicatorModule?.Name; }
+        }
+    }
+}

@@ -1,0 +1,1648 @@
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Charting
+{
+    internal class OrderChartTool : TradingChartTool, IDisposable
+    {
+        private const int SideBuy = 10000;
+        private const int SideSell = 10001;
+        private const int OrderTypeLimit = 10030;
+        private const int OrderTypeMarket = 10031;
+        private const int OrderTypeStop = 10033;
+        private const int OrderTypeTrailingStop = 10034;
+        private const int OrderTypeStopLimit = 10073;
+        private const int OrderTypeLimitOther = 10077;
+
+        protected Order order;
+        protected bool visible;
+        private bool isToolCollapsed = true;
+        protected SlTpOrderTool tpTool;
+        protected SlTpOrderTool slTool;
+        protected SlTpOrderTool slTpLine;
+        protected bool isNewPosOutOfGraph;
+        protected bool isMoving;
+        protected Rectangle slTpRect;
+        protected Rectangle tpRect;
+        protected bool isSlNewPosSet;
+        protected bool isTpNewPosSet;
+        protected double priceSl = -1d;
+        protected double priceTp = -1d;
+        protected double startPosSl = -1d;
+        protected double startPosTp = -1d;
+        protected double newPrice = -1d;
+        protected double pendingPrice = -1d;
+        protected double startPos = -1d;
+        protected int auxiliaryIndex = -1;
+        protected ChartStyles.AdvancedChartPanelContext context;
+        protected Rectangle offscreenRect = Rectangle.Empty;
+        protected Rectangle overnightRejectionTxtRect = Rectangle.Empty;
+        private HitArea moveFinishArea;
+
+        public TradeOrder ParentOrder
+        {
+            get
+            {
+                return order as TradeOrder;
+            }
+        }
+
+        protected PositionItem PositionHolder
+        {
+            get
+            {
+                return order as PositionItem;
+            }
+        }
+
+        protected virtual bool AllowCancelOrder
+        {
+            get
+            {
+                return AppHost.OrderValidator.CheckCancel(ParentOrder, false, false, false).allow;
+            }
+        }
+
+        protected virtual bool AllowModify
+        {
+            get
+            {
+                if (order == null)
+                {
+                    return false;
+                }
+                if (AppHost.AppContext.CurrentContext().RestrictedFeatures.Contains("PROTECTIVE_ORDERS"))
+                {
+                    return false;
+                }
+                Route route = order.getPair().getLockedPair().getTradedRouteRow(order.getSymbolOrPairId());
+                bool priceModifyPermission = order.getPair().getAccessFeatureManager().IsAllowed("FUNCTION_MODIFY_PRICE")
+                    && (route == null || route.AllowPriceModify);
+
+                return AppHost.OrderValidator.CheckModifyPrice(ParentOrder).allow && priceModifyPermission;
+            }
+        }
+
+        protected bool CanModifyStopLoss
+        {
+            get
+            {
+                return renderer != null && AppHost.OrderValidator.CheckStopLoss(order).allow && renderer.OrdersVisible;
+            }
+        }
+
+        protected bool CanModifyTakeProfit
+        {
+            get
+            {
+                return renderer != null && AppHost.OrderValidator.CheckTakeProfit(order).allow && renderer.OrdersVisible;
+            }
+        }
+
+        protected virtual bool AllowClosePosition
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        protected bool CanShowCloseButton
+        {
+            get
+            {
+                return AppHost.OrderValidator.CheckChangeToMarket(ParentOrder).allow && !AppHost.AppContext.CurrentContext()
+                    .GetAccountMode().IsTrialMode();
+            }
+        }
+
+        /// <summary>
+        /// Collapsing cascades to the attached protective tools. A position finds them through its
+        /// child orders in the cache. A plain order finds them under its id with the suffix "-SL"
+        /// or "-TP". Setting the value it already has does nothing.
+        /// </summary>
+        public override bool Collapsed
+        {
+            get
+            {
+                return isToolCollapsed;
+            }
+            set
+            {
+                if (isToolCollapsed == value)
+                {
+                    return;
+                }
+
+                isToolCollapsed = value;
+                if (PositionHolder != null)
+                {
+                    foreach (TradeOrder slTpOrder in PositionHolder.getPair().getOrderCache()
+                        .getOrdersByParent(PositionHolder.getId()))
+                    {
+                        if (slTpOrder.IsSLOrder || slTpOrder.IsTPOrder)
+                        {
+                            TradingChartTool tool = renderer.FindTool(slTpOrder.getId(),
+                                typeof(SlTpOrderTool));
+
+                            if (tool != null)
+                            {
+                                tool.Collapsed = isToolCollapsed;
+                            }
+                        }
+                    }
+                }
+                else if (ParentOrder != null)
+                {
+                    Trade trades = ParentOrder.SlTpHolder;
+
+                    if (!trades.isSlTradeEmpty())
+                    {
+                        TradingChartTool slTool = renderer.FindTool(order.getId() + "-SL", typeof(SlTpOrderTool));
+
+                        if (slTool != null)
+                        {
+                            slTool.Collapsed = isToolCollapsed;
+                        }
+                    }
+                    if (!trades.isTpTradeEmpty())
+                    {
+                        TradingChartTool tpTool = renderer.FindTool(order.getId() + "-TP", typeof(SlTpOrderTool));
+
+                        if (tpTool != null)
+                        {
+                            tpTool.Collapsed = isToolCollapsed;
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Hover is mirrored onto the attached stop-loss and take-profit tools. The tool id is the
+        /// child order's id for a position, or the order id plus a suffix otherwise. The lookup
+        /// result is used without a null check, so any non-empty level must have a registered tool.
+        /// </summary>
+        public override bool Hovered
+        {
+            get
+            {
+                return base.Hovered;
+            }
+            set
+            {
+                if (base.Hovered != value)
+                {
+                    base.Hovered = value;
+                    Trade trades = order.SlTpHolder;
+
+                    if (!trades.isSlTradeEmpty())
+                    {
+                        // When the holder is not a position, or has no stop-loss order, the id
+                        // falls back to the suffixed form used for plain orders.
+                        string toolId = PositionHolder?.getSlOrder()?.getId() ?? order.getId() + "-SL";
+                        renderer.FindTool(toolId, typeof(SlTpOrderTool)).Hovered = base.Hovered;
+                    }
+                    if (!trades.isTpTradeEmpty())
+                    {
+                        string toolId = PositionHolder?.getTpOrder()?.getId() ?? order.getId() + "-TP";
+                        renderer.FindTool(toolId, typeof(SlTpOrderTool)).Hovered = base.Hovered;
+                    }
+                }
+            }
+        }
+
+        public override string ID
+        {
+            get
+            {
+                return order == null ? "-2" : order.getId();
+            }
+        }
+
+        /// <summary>
+        /// A stop order is plotted at its stop price. Every other type is plotted at its limit
+        /// price.
+        /// </summary>
+        public override double Price
+        {
+            get
+            {
+                return ParentOrder.getTypeId() != OrderTypeStop ? ParentOrder.getPrice()
+                    : ParentOrder.getStopPrice();
+            }
+        }
+
+        public override bool? IsAllowOTHTrading => ParentOrder.getAllowOvernightTrading();
+        public override bool? IsAllowOTHTradingSL => IsAllowOTHTrading;
+        public override bool? IsAllowOTHTradingTP => IsAllowOTHTrading;
+
+        public virtual double SlComparePrice
+        {
+            get
+            {
+                return ParentOrder.getPrice();
+            }
+        }
+
+        public virtual double TpComparePrice
+        {
+            get
+            {
+                return ParentOrder.getPrice();
+            }
+        }
+
+        public override bool Visible
+        {
+            get
+            {
+                return renderer != null && renderer.OrdersVisible;
+            }
+        }
+
+        public OrderChartTool(Order order, ChartStyles.AdvancedChartPanelContext advancedChartPanelContext, VisualTradingChartTool renderer)
+        {
+            this.order = order;
+            this.context = advancedChartPanelContext;
+            this.renderer = renderer;
+
+            pointDirection = PointDirection.Vertical;
+            Updated();
+        }
+
+        /// <summary>
+        /// Stores the order time and plotted price as the tool's single anchor point. Any drag
+        /// preview is dropped unless the mouse is moving, so a server update during a drag does not
+        /// cancel it.
+        /// </summary>
+        public override void Updated()
+        {
+            if (order == null)
+            {
+                return;
+            }
+            toolData.Values[0][0] = order.getTime().Ticks;
+            toolData.Values[0][1] = Price;
+
+            if (!mouseState.IsMoving)
+            {
+                CancelMoving();
+            }
+        }
+
+        /// <summary>
+        /// Resets this tool and every attached tool. The new-position flags are cleared before
+        /// ResetMouse, so the stop-loss and take-profit preview prices are wiped too.
+        /// </summary>
+        public override void CancelMoving()
+        {
+            base.ProcessMoveFinish();
+            slTool?.CancelMoving();
+            slTpLine?.CancelMoving();
+            tpTool?.CancelMoving();
+            isSlNewPosSet = false;
+            isTpNewPosSet = false;
+            ResetMouse();
+            isMoving = false;
+        }
+
+        /// <summary>
+        /// Quantity is shown in lots or in units, as the user's order settings choose. Units are
+        /// the lot count times the symbol's lot size; for example, 2 lots with a lot size of 100000
+        /// shows as 200000.
+        /// </summary>
+        public override string DescriptionText()
+        {
+            bool quantityInLots = AppHost.AppContext.CurrentContext().GetOrderSettings().ShowQuantityInLots();
+            double orderQuantity = quantityInLots ? order.getQuantity() : order.getQuantity() * order
+                .getSymbol().LotSize;
+
+            return AccountMetrics.FormatQuantity(order.Instrument, orderQuantity, quantityInLots, order.Account);
+        }
+
+        public override void Draw(Graphics gr, ChartWindow window, DrawParams param)
+        {
+            // visible stays false unless the label is actually drawn on screen. The linked-order
+            // tag and the hit test both read it.
+            visible = false;
+
+            // Each tool type hides with its own visibility toggle: positions with
+            // PositionsVisible, orders and order lines with OrdersVisible.
+            if (renderer == null || (!renderer.PositionsVisible && GetType() == typeof(PositionOverlay)
+                || (!renderer.OrdersVisible && GetType() == typeof(OrderChartTool)
+                || !renderer.OrdersVisible && GetType() == typeof(TradingOrderLine))))
+            {
+                return;
+            }
+            if (order == null)
+            {
+                return;
+            }
+
+            int Left = (int)gr.ClipBounds.Left;
+            int Right = (int)gr.ClipBounds.Right;
+            try
+            {
+                if (screenPoints == null)
+                {
+                    return;
+                }
+
+                int lblMaxX = screenPoints[0][0];
+                // The label is pinned at least 9 px inside the left clip edge. In a horizontal
+                // layout it is always drawn 15 px in from the left.
+                if (lblMaxX < Left + 9)
+                {
+                    lblMaxX = Left + 9;
+                }
+
+                if (renderer.IsHorizontalLayout)
+                {
+                    lblMaxX = Left + 15;
+                }
+
+                int lblY = screenPoints[0][1];
+
+                if (lblMaxX < 0 && Right < 0
+                    || lblY >= 9.999999999999999E+08
+                    || lblY >= 9.999999999999999E+08
+                    || lblY <= -9.999999999999999E+08
+                    || lblY <= -9.999999999999999E+08)
+                {
+                    return;
+                }
+
+                // When the order's own point is outside the visible area, only a tag is drawn, and
+                // only when there is a linked order whose tool is on screen. The tag sits at the
+                // top edge when this order's price is above the linked order's price, and at the
+                // bottom edge otherwise. All the hit rectangles are emptied first so that stale
+                // areas do not catch clicks.
+                if (!gr.ClipBounds.Contains(lblMaxX, lblY))
+                {
+                    if (ParentOrder != null)
+                    {
+                        TradeOrder linkedOrder = ParentOrder.getLinkedOrder() as TradeOrder;
+                        if (linkedOrder != null)
+                        {
+                            OrderChartTool linkedTool = renderer.FindTool(linkedOrder.getId(), linkedOrder
+                                .getTypeId() == OrderTypeStop
+                                ? typeof(TradingOrderLine) : typeof(OrderChartTool)) as OrderChartTool;
+
+                            typeRect = arrowRect = overnightRect = qtyRect = leverageRect = closeOrderImageRect
+                                = slTpRect = tpRect = offscreenRect = Rectangle.Empty;
+
+                            if (linkedTool != null && linkedTool.visible)
+                            {
+                                bool highlighted = selection.Mode != 0
+                                    || linkedTool.selection.Mode != 0;
+
+                                bool above = ParentOrder.getPrice() > linkedOrder.getPrice();
+
+                                string qty = ParentOrder.getSymbol().formatPrice(ParentOrder.getPrice(), true);
+
+                                // The tag is 23 px tall with a 5 px margin from the edge. Its
+                                // width is 55 px for the type, plus the measured price text, plus
+                                // 10 px padding.
+                                offscreenRect = new Rectangle(lblMaxX - 8, (int)(above ? gr.ClipBounds.Top + 5f
+                                    : gr.ClipBounds.Bottom - 23f - 5f), 55 + (int)gr.MeasureString(qty, LabelFont).Width + 10,
+                                    23);
+
+                                TradingOrderLine.DrawOrderTag(gr, above, highlighted, offscreenRect, ParentOrder.getTypeId(), qty);
+                            }
+                        }
+                    }
+                    return;
+                }
+
+                offscreenRect = Rectangle.Empty;
+                visible = true;
+
+                bool isHighlighted = selection.Mode != 0;
+                bool isBuy = order.getSide() == SideBuy;
+                bool isPair = order is PositionItem;
+
+                SolidBrush backgroundBrush = null;
+                Brush foregroundBrush = null;
+                Pen linePen = null;
+                Pen separatorPen = null;
+                Image orderImage = null;
+                Image overnightImage = null;
+                Image closeOrderImage = null;
+                GetToolViewStyle(out backgroundBrush, out foregroundBrush, out linePen, out separatorPen, out orderImage,
+                                out overnightImage, out closeOrderImage);
+
+                // Only orders get the grip button at the left. Positions start straight with a
+                // narrower 20 px icon cell, while orders get a 55 px cell that also holds the type
+                // text.
+                if (!isPair)
+                {
+                    typeRect.Width = 11;
+                    typeRect.Height = 24;
+                    typeRect.X = lblMaxX - 8;
+                    typeRect.Y = lblY - typeRect.Height / 2;
+
+                    DrawCloseButton(gr, backgroundBrush, separatorPen, typeRect);
+                }
+                else
+                {
+                    typeRect = Rectangle.Empty;
+                }
+
+                arrowRect.Width = isPair ? 20 : 55;
+                arrowRect.Height = 23;
+                arrowRect.X = isPair ? lblMaxX - 8 : typeRect.Right;
+                arrowRect.Y = lblY - arrowRect.Height / 2;
+
+                // The overnight cell takes up width only when overnight trading is allowed.
+                // Otherwise it is zero wide and is never painted or hit.
+                overnightRect.Width = IsAllowOTHTrading.GetValueOrDefault(false) ? 23 : 0;
+                overnightRect.Height = 23;
+                overnightRect.X = arrowRect.Right;
+                overnightRect.Y = arrowRect.Top;
+
+                int nextX = 0;
+                if (!Collapsed)
+                {
+                    string qty = DescriptionText();
+
+                    qtyRect = new Rectangle(overnightRect.Right, overnightRect.Top,
+                        (int)gr.MeasureString(qty, LabelFont).Width + 10, overnightRect.Height);
+
+                    gr.FillRectangle(backgroundBrush, qtyRect);
+                    gr.DrawLine(separatorPen, qtyRect.Right - 1, qtyRect.Top, qtyRect.Right - 1, qtyRect.Bottom - 1);
+                    gr.DrawString(qty, LabelFont, foregroundBrush, qtyRect, TextFormats.CenterCenter);
+
+                    int rightBound = qtyRect.Right;
+
+                    if (order.getLeverage().HasValue)
+                    {
+                        string leverageTxt = string.Format(ChartStyles.Localizer.Get("controls.LeverageListControl.LeverageFormat"), order.getLeverage().Value);
+                        leverageRect = new Rectangle(qtyRect.Right, qtyRect.Top,
+                        (int)gr.MeasureString(leverageTxt, LabelFont).Width + 10, qtyRect.Height);
+
+                        gr.FillRectangle(backgroundBrush, leverageRect);
+                        gr.DrawLine(separatorPen, leverageRect.Right - 1, leverageRect.Top, leverageRect.Right - 1, leverageRect.Bottom - 1);
+                        gr.DrawString(leverageTxt, LabelFont, foregroundBrush, leverageRect, TextFormats.CenterCenter);
+                        rightBound = leverageRect.Right;
+                    }
+
+                    // The change-to-market button is half as wide as the row is tall. While it is
+                    // hovered it is painted in the side colour. Setting closeOrderRect to
+                    // LeftBottom makes the cancel button that follows join it as one rounded group
+                    // with no separator between them.
+                    if (CanShowCloseButton)
+                    {
+                        Brush background = backgroundBrush;
+                        if (isOvernightTradingMode)
+                        {
+                            background = isBuy ? ChangeToMarketBuyBrush : ChangeToMarketSellBrush;
+                        }
+
+                        overnightRejectionTxtRect = qtyRect;
+                        overnightRejectionTxtRect.Width = overnightRejectionTxtRect.Height / 2;
+                        overnightRejectionTxtRect.Height += 1;
+                        overnightRejectionTxtRect.Y -= 1;
+                        overnightRejectionTxtRect.X = rightBound;
+                        AppHost.AppContext2.DrawButtonRect(gr, background, null, overnightRejectionTxtRect, null,
+                                                AdvancedButtonGroupLocation.RightBottom, true, 7);
+                        gr.DrawLine(separatorPen, overnightRejectionTxtRect.Left - 1, overnightRejectionTxtRect.Top + 1
+                            , overnightRejectionTxtRect.Left - 1, overnightRejectionTxtRect.Bottom - 1);
+                        gr.DrawImageUnscaled(ChangeToMarketImage,
+                            AppHost.AppContext2.GetCenterImagePosition(overnightRejectionTxtRect, ChangeToMarketImage.Size));
+
+                        closeOrderRect = AdvancedButtonGroupLocation.LeftBottom;
+                        rightBound = overnightRejectionTxtRect.Right + 3;
+                    }
+
+
+                    // In performance mode, or while a price is being picked, no cancel button is
+                    // drawn and its hit area is emptied.
+                    if (!param.Settings.Performance.Enabled)
+                    {
+                        if (AllowCancelOrder || AllowClosePosition)
+                        {
+                            if (!Utils.isPriceSelectionMode())
+                            {
+                                closeOrderImageRect = qtyRect;
+                                closeOrderImageRect.Width = closeOrderImageRect.Height;
+                                closeOrderImageRect.Height += 1;
+                                closeOrderImageRect.Y -= 1;
+                                closeOrderImageRect.X = rightBound;
+
+                                AppHost.AppContext2.DrawButtonRect(gr, backgroundBrush, null, closeOrderImageRect, null,
+                                                           closeOrderRect, true, 7);
+
+                                if (closeOrderRect != AdvancedButtonGroupLocation.LeftBottom)
+                                {
+                                    gr.DrawLine(separatorPen, closeOrderImageRect.Left - 1, closeOrderImageRect.Top + 1
+                                        , closeOrderImageRect.Left - 1, closeOrderImageRect.Bottom - 1);
+                                }
+
+                                gr.DrawImageUnscaled(CloseOrderImage,
+                                    AppHost.AppContext2.GetCenterImagePosition(closeOrderImageRect, CloseOrderImage.Size));
+                                rightBound = closeOrderImageRect.Right;
+                            }
+                            else
+                            {
+                                closeOrderImageRect = Rectangle.Empty;
+                            }
+                        }
+                        else
+                        {
+                            closeOrderImageRect = Rectangle.Empty;
+                        }
+                    }
+                    else
+                    {
+                        closeOrderImageRect = Rectangle.Empty;
+                    }
+
+
+                    // nextX is where the long price line starts, just after the label. It is the
+                    // sum of the cell widths from the label's left edge.
+                    nextX = closeOrderImageRect.Width + qtyRect.Width + overnightRect.Width + arrowRect.Width + typeRect.Width + leverageRect.Width
+                        + (typeRect == Rectangle.Empty ? arrowRect.Left : typeRect.Left);
+
+                    // The SL and TP handles are offered only when that level is not set yet and
+                    // can be modified. Stop orders never get them.
+                    if (!order.HasSL && CanModifyStopLoss && !param.Settings.Performance.Enabled)
+                    {
+                        if (isPair || ParentOrder.getTypeId() != OrderTypeStop)
+                        {
+                            DrawSltpLevel(gr, true, window.IsPlotEnabled,
+                                              ref priceSl, ref slTpRect, arrowRect);
+                        }
+                    }
+                    else
+                    {
+                        slTpRect = Rectangle.Empty;
+                        priceSl = -1;
+                    }
+
+                    if (!order.HasTP && CanModifyTakeProfit && !param.Settings.Performance.Enabled)
+                    {
+                        if (isPair || ParentOrder.getTypeId() != OrderTypeStop)
+                        {
+                            DrawSltpLevel(gr, false, window.IsPlotEnabled,
+                                              ref priceTp, ref tpRect, arrowRect);
+                        }
+                    }
+                    else
+                    {
+                        tpRect = Rectangle.Empty;
+                        priceTp = -1;
+                    }
+                }
+                else
+                {
+                    qtyRect = Rectangle.Empty;
+                    closeOrderImageRect = Rectangle.Empty;
+                    slTpRect = Rectangle.Empty;
+                    tpRect = Rectangle.Empty;
+                    nextX = overnightRect.Right;
+                }
+
+                if (nextX <= Right - 3)
+                {
+                    gr.DrawLine(linePen, nextX, lblY, Right, lblY);
+                }
+
+                // During a drag, a line also runs from the label to the left edge so the dragged
+                // level can be read across the chart.
+                if (newPrice != -1)
+                {
+                    gr.DrawLine(linePen, lblMaxX - 8 - 5, lblY, 0, lblY);
+                }
+                gr.FillRectangle(backgroundBrush, arrowRect);
+                gr.DrawLine(separatorPen, arrowRect.Right - 1, arrowRect.Top, arrowRect.Right - 1, arrowRect.Bottom - 1);
+                gr.DrawImageUnscaledAndClipped(orderImage, new Rectangle(
+                    AppHost.AppContext2.GetCenterImagePosition(new Rectangle(arrowRect.Location,
+                        new Size(20, arrowRect.Height)), orderImage.Size), orderImage.Size));
+
+                if (ParentOrder != null)
+                {
+                    gr.DrawString(OrderTypeText(ParentOrder.getTypeId()),
+                        LabelFont, foregroundBrush, new Rectangle(arrowRect.X + 20, arrowRect.Y, arrowRect.Width - 20,
+                        arrowRect.Height), TextFormats.CenterCenter);
+                }
+
+                if (overnightRect.Width != 0)
+                {
+                    gr.FillRectangle(backgroundBrush, overnightRect);
+                    gr.DrawImage(overnightImage, AppHost.AppContext2
+                        .GetCenterImageLocation(overnightRect, overnightImage.Size));
+                    gr.DrawLine(separatorPen, overnightRect.Right - 1, overnightRect.Top,
+                        overnightRect.Right - 1, overnightRect.Bottom - 1);
+                }
+
+                // A linked order is joined by a tail from this label, drawn toward the linked
+                // label when it is on screen. Otherwise the tail goes toward the top or bottom
+                // edge where its off-screen tag is drawn.
+                if (ParentOrder != null)
+                {
+                    TradeOrder linkedOrder = ParentOrder.getLinkedOrder() as TradeOrder;
+                    if (linkedOrder != null)
+                    {
+                        OrderChartTool linkedTool = renderer.FindTool(linkedOrder.getId(), linkedOrder
+                            .getTypeId() == OrderTypeStop
+                            ? typeof(TradingOrderLine) : typeof(OrderChartTool)) as OrderChartTool;
+                        bool higher = ParentOrder.getPrice() > linkedOrder.getPrice();
+
+                        int lineY = linkedTool != null && linkedTool.visible
+                            ? (int)window.PriceScale.PriceToY(linkedOrder.getPrice())
+                            : (int)(higher ? gr.ClipBounds.Bottom - arrowRect.Height + 5f
+                            : gr.ClipBounds.Top + arrowRect.Height - 5f);
+
+                        gr.DrawLine(TailPen, arrowRect.Left + 5, higher ? arrowRect.Bottom : arrowRect.Top,
+                            arrowRect.Left + 5, higher ? lineY - arrowRect.Height / 2 : lineY + arrowRect.Height / 2);
+                    }
+                }
+
+                if (!Collapsed || isHighlighted || Hovered)
+                {
+                    SolidBrush dragPointColor = order.getSide() == SideBuy
+                        ? BuyPriceBrush : SellPriceBrush;
+
+                    if (isMoving)
+                    {
+                        dragPointColor = MovingPriceBrush;
+                    }
+
+                    // The axis label shows the pending price, then the dragged price, then the
+                    // order price, whichever is set first.
+                    double yPrice = pendingPrice != -1 ? pendingPrice
+                        : newPrice != -1 ? newPrice
+                        : Price;
+
+                    string yText = order.Instrument.formatPrice(yPrice, true);
+
+                    double yPriceLine = priceSl;
+                    double nPriceLine = priceTp;
+
+                    DataMode scaleMode = window.ToolManager.Chart.Scaling != null
+                        ? (DataMode)window.ToolManager.Chart.Scaling.Mode : DataMode.Linear;
+
+                    // Axis labels are placed in scaled coordinates, so each price goes through the
+                    // chart's log or inverse-log transform. A -1 placeholder is left as is and not
+                    // transformed.
+                    switch (scaleMode)
+                    {
+                        case DataMode.Logarithmic:
+                            yPrice = window.ToolManager.Chart.Scaling.Log.ToScale(yPrice);
+                            if (yPriceLine != -1)
+                            {
+                                yPriceLine = window.ToolManager.Chart.Scaling.Log.ToScale(yPriceLine);
+                            }
+                            if (nPriceLine != -1)
+                            {
+                                nPriceLine = window.ToolManager.Chart.Scaling.Log.ToScale(nPriceLine);
+                            }
+                            break;
+                        case DataMode.InverseLogarithmic:
+                            yPrice = window.ToolManager.Chart.Scaling.InverseLog.ToScale(yPrice);
+                            if (yPriceLine != -1)
+                            {
+                                yPriceLine = window.ToolManager.Chart.Scaling.InverseLog.ToScale(yPriceLine);
+                            }
+                            if (nPriceLine != -1)
+                            {
+                                nPriceLine = window.ToolManager.Chart.Scaling.InverseLog.ToScale(nPriceLine);
+                            }
+                            break;
+                        case DataMode.Linear:
+                            break;
+                    }
+
+                    param.PriceLabels.Add(new ChartDrawItem(MarkerKind.Order, yPrice,
+                           dragPointColor, yText, null, null, null, -1));
+
+                    if (priceSl != -1)
+                    {
+                        param.PriceLabels.Add(new ChartDrawItem(MarkerKind.Order, yPriceLine,
+                            NeutralBackground, order.Instrument.formatPrice(priceSl, true),
+                            null, null, null, -1));
+                    }
+                    if (priceTp != -1)
+                    {
+                        param.PriceLabels.Add(new ChartDrawItem(MarkerKind.Order, nPriceLine,
+                            NeutralBackground, order.Instrument.formatPrice(priceTp, true),
+                            null, null, null, -1));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
+        }
+
+        public override bool IsSelectCheck(int x, int y, Rectangle screenRect)
+        {
+            if (isMoving || renderer == null || (!renderer.PositionsVisible && GetType() == typeof(PositionOverlay)
+                || (!renderer.OrdersVisible && GetType() == typeof(OrderChartTool)
+                || !renderer.OrdersVisible && GetType() == typeof(TradingOrderLine))))
+            {
+                return false;
+            }
+
+            // A tool that is off screen can still be hit through its tag, but only stop orders or
+            // orders with a linked order have one.
+            if (!visible)
+            {
+                if (ParentOrder == null
+                    || (ParentOrder.getTypeId() != OrderTypeStop
+                    && ParentOrder.getLinkedOrder() == null))
+                {
+                    return false;
+                }
+            }
+            return GetCurrentSelection(x, y) != HitArea.None;
+        }
+
+        /// <summary>
+        /// The icon cell is grown by 4 px vertically for the test only, then shrunk back. The areas
+        /// are checked in a fixed order, so the first match wins where rectangles overlap.
+        /// </summary>
+        protected override HitArea GetCurrentSelection(int x, int y)
+        {
+            HitArea ret = HitArea.None;
+
+            arrowRect.Inflate(0, 4);
+            if (arrowRect.Contains(x, y) || overnightRect.Contains(x, y))
+            {
+                ret = HitArea.RejectTypeIcon;
+            }
+            else if (closeOrderImageRect.Contains(x, y))
+            {
+                ret = HitArea.CancelOrderIcon;
+            }
+            else if (qtyRect.Contains(x, y))
+            {
+                ret = HitArea.QuantityRect;
+            }
+            else if (slTpRect.Contains(x, y))
+            {
+                ret = HitArea.SlRect;
+            }
+            else if (tpRect.Contains(x, y))
+            {
+                ret = HitArea.TpRect;
+            }
+            else if (offscreenRect.Contains(x, y))
+            {
+                ret = HitArea.OffscreenLabel;
+            }
+            else if (typeRect.Contains(x, y))
+            {
+                ret = HitArea.TypeMove;
+            }
+            else if (overnightRejectionTxtRect.Contains(x, y))
+            {
+                ret = HitArea.ChangeToMarket;
+            }
+            else if (leverageRect.Contains(x, y))
+            {
+                ret = HitArea.Leverage;
+            }
+            arrowRect.Inflate(0, -4);
+
+            return ret;
+        }
+
+        /// <summary>
+        /// A drag starts only after a vertical move of at least the minimum distance, and only on
+        /// an area the user is allowed to change. No drag starts while a price is being picked.
+        /// </summary>
+        public override bool CheckMinDistanceForStartMoving(int x, int y)
+        {
+            HitArea selectionMode = ((SelectionState)selection).ActiveArea;
+
+            bool isMovingPendingOrder = (selectionMode == HitArea.RejectTypeIcon
+                || selectionMode == HitArea.QuantityRect || selectionMode == HitArea.TypeMove) && AllowModify;
+
+            bool isModifyingSlOrTp = selectionMode == HitArea.SlRect && CanModifyStopLoss
+                || selectionMode == HitArea.TpRect && CanModifyTakeProfit;
+
+            return !Utils.isPriceSelectionMode() && (isMovingPendingOrder || isModifyingSlOrTp)
+                && Math.Abs(mouseState.StartY - y) >= MinDistanceForStartMoving;
+        }
+
+        /// <summary>
+        /// The attached tools are looked up once at drag start. A position uses its child order
+        /// ids; a plain order uses its id plus "-SL" or "-TP". The cast and the read of
+        /// lossLimitTool assume the tool exists whenever the level is set.
+        /// </summary>
+        public override void ProcessMoveStart(int x, int y)
+        {
+            base.ProcessMoveStart(x, y);
+            Trade slTpHolder = order.SlTpHolder;
+            if (!slTpHolder.isSlTradeEmpty())
+            {
+                PositionItem position = order as PositionItem;
+                string key = position != null ? position.getSlOrder().getId()
+                    : order.getId() + "-SL";
+                slTool = (SlTpOrderTool)renderer.FindTool(key, typeof(SlTpOrderTool));
+                slTpLine = slTool.lossLimitTool;
+            }
+            else
+            {
+                slTool = slTpLine = null;
+            }
+            if (!slTpHolder.isTpTradeEmpty())
+            {
+                PositionItem position = order as PositionItem;
+                string key = position != null ? position.getTpOrder().getId()
+                   : order.getId() + "-TP";
+                tpTool = (SlTpOrderTool)renderer.FindTool(key, typeof(SlTpOrderTool));
+            }
+            else
+            {
+                tpTool = null;
+            }
+        }
+
+        public override void ProcessNewPosition(ChartWindow window, int x, int y, ChartSeries2 cashItemSeries = null)
+        {
+            Order orderLc = order;
+            if (orderLc == null)
+            {
+                return;
+            }
+            HitArea mode = ((SelectionState)selection).ActiveArea;
+            // The cursor Y is turned into a price through the series scaling. Under a log scale
+            // the axis value is converted back from scaled space. With no scaling, the result is
+            // treated as linear.
+            isMoving = true;
+            isNewPosOutOfGraph = false;
+            double newP = 0;
+            DataMode dataType = cashItemSeries?.Scaling != null ?
+                  (DataMode)cashItemSeries.Scaling.Mode : DataMode.Linear;
+            switch (dataType)
+            {
+                case DataMode.Linear:
+                    newP = window.PriceScale.YToPrice(y);
+                    break;
+                case DataMode.Logarithmic:
+                    if (cashItemSeries?.Scaling != null)
+                    {
+                        newP = cashItemSeries.Scaling.Log.FromScale(window.PriceScale.YToPrice(y));
+                    }
+                    break;
+                case DataMode.InverseLogarithmic:
+                    if (cashItemSeries?.Scaling != null)
+                    {
+                        newP = cashItemSeries.Scaling.InverseLog.FromScale(window.PriceScale.YToPrice(y));
+                    }
+                    break;
+            }
+            if (mode == HitArea.SlRect)
+            {
+                priceSl = newP;
+                startPosSl = y;
+                // A stop-loss is rejected when it lands on the wrong side of the compare price: at
+                // or above it for a buy, at or below it for a sell. The price is rounded to the
+                // point size before the comparison, so a level that rounds onto the compare price
+                // also counts as invalid. The flag makes the move finish discard the drag and
+                // turns the cursor into Cursors.No.
+                isNewPosOutOfGraph = orderLc.getSide() == SideBuy ? (double)orderLc.Instrument.RoundPriceToNearestPointSize(priceSl) >= SlComparePrice
+                    : (double)orderLc.Instrument.RoundPriceToNearestPointSize(priceSl) <= SlComparePrice;
+            }
+            else if (mode == HitArea.TpRect)
+            {
+                priceTp = newP;
+                startPosTp = y;
+                // This is the mirror rule for take-profit. It is invalid at or below the compare
+                // price for a buy and at or above it for a sell.
+                isNewPosOutOfGraph = orderLc.getSide() == SideBuy ? (double)orderLc.Instrument.RoundPriceToNearestPointSize(priceTp) <= TpComparePrice
+                    : (double)orderLc.Instrument.RoundPriceToNearestPointSize(priceTp) >= TpComparePrice;
+            }
+            else if (AllowModify)
+            {
+                base.ProcessNewPosition(window, x, y, cashItemSeries);
+                newPrice = newP;
+                startPos = y;
+
+                // Only pending orders move their attached stop-loss and take-profit previews along
+                // with the dragged price.
+                if (orderLc.isPending())
+                {
+                    if (CanModifyStopLoss)
+                    {
+                        UpdateStopLossTools(slTool, slTpLine, window, y, cashItemSeries, dataType);
+                    }
+                    if (CanModifyTakeProfit)
+                    {
+                        UpdateTakeProfitTool(tpTool, window, y, cashItemSeries, dataType);
+                    }
+                }
+            }
+        }
+
+        protected void UpdateStopLossTools(SlTpOrderTool slTool, SlTpOrderTool sllTool,
+            ChartWindow window, int y, ChartSeries2 cashItemSeries, DataMode dataType)
+        {
+            if (slTool == null)
+            {
+                return;
+            }
+            Instrument symbat = order.Instrument;
+            Trade orderTrade = order.SlTpHolder;
+            double originalPrice = ParentOrder.getPrice();
+            // For a stop order the dragged line sits at the stop price, so the stop-to-limit gap
+            // is subtracted to get the new limit price. For example, with limit 100.0, stop 101.5
+            // and the line dragged to 103.0, the base price is 103.0 - 1.5 = 101.5. Stop-loss and
+            // take-profit levels are then rebuilt around that base.
+            double newBasePrice = (double)symbat.RoundPriceToNearestPointSize(ParentOrder.getTypeId() == OrderTypeStop
+                ? newPrice - (ParentOrder.getStopPrice() - ParentOrder.getPrice()) : newPrice);
+            double slTger;
+            if (orderTrade.isSlCalcByPriceDistance())
+            {
+                // In distance mode the stop-loss shifts by exactly as much as the base price
+                // moved. The arithmetic is done in decimal so that repeated drags do not gather
+                // binary rounding noise. For example, a distance of 0.0020, a new base of 1.1050
+                // and an original of 1.1000 give 0.0070.
+                slTger = (double)((decimal)orderTrade.SlDistance + (decimal)newBasePrice - (decimal)originalPrice);
+            }
+            else
+            {
+                slTger = PriceUtils.CalculateSlTpPrice(symbat, order.getSide() == SideBuy,
+                    true, newBasePrice, orderTrade.SlDistance,
+                    orderTrade.SlValue);
+            }
+
+            createTool(slTool, window, y, cashItemSeries, dataType, newBasePrice, slTger);
+
+            if (sllTool == null)
+            {
+                return;
+            }
+            double sllTger;
+            if (orderTrade.isSlCalcByPriceDistance())
+            {
+                // The stop-limit leg follows the same shift rule as the stop-loss above. Which
+                // rule applies is still decided by the stop-loss's distance flag.
+                sllTger = (double)((decimal)orderTrade.SllDistance + (decimal)newBasePrice - (decimal)originalPrice);
+            }
+            else
+            {
+                sllTger = PriceUtils.CalculateSllPrice(symbat, order.getSide() == SideBuy,
+                    newBasePrice, orderTrade.SlDistance, orderTrade.SllDistance, orderTrade.SlValue);
+            }
+            createTool(sllTool, window, y, cashItemSeries, dataType, newBasePrice, sllTger);
+        }
+
+        protected void UpdateTakeProfitTool(SlTpOrderTool tpTool,
+            ChartWindow window, int y, ChartSeries2 cashItemSeries, DataMode dataType)
+        {
+            if (tpTool == null)
+            {
+                return;
+            }
+            Instrument symbat = order.Instrument;
+            Trade orderTrade = order.SlTpHolder;
+            // The original price is read from the order itself, not from the drag start, so the
+            // shift is always relative to the price the server last reported.
+            double originalPrice = ParentOrder.getPrice();
+            double newBasePrice = (double)symbat.RoundPriceToNearestPointSize(ParentOrder.getTypeId() == OrderTypeStop
+                ? newPrice - (ParentOrder.getStopPrice() - ParentOrder.getPrice()) : newPrice);
+            double tpTger;
+            if (orderTrade.isTpCalcByPriceDistance())
+            {
+                // Take-profit shifts by the base-price move in decimal, the same way the stop-loss
+                // does.
+                tpTger = (double)((decimal)orderTrade.TpDistance + (decimal)newBasePrice - (decimal)originalPrice);
+            }
+            else
+            {
+                tpTger = PriceUtils.CalculateSlTpPrice(symbat, order.getSide() == SideBuy,
+                    false, newBasePrice, orderTrade.TpDistance,
+                    orderTrade.TpValue);
+            }
+            createTool(tpTool, window, y, cashItemSeries, dataType, newBasePrice, tpTger);
+        }
+
+        /// <summary>
+        /// Puts an attached stop-loss or take-profit tool into preview mode. It records the target
+        /// price, its screen Y under the active scale, the base price and the drag start Y. The
+        /// scaled cases read cashItemSeries.Scaling, so they need a series whenever the mode is not
+        /// linear.
+        /// </summary>
+        private void createTool(SlTpOrderTool trade, ChartWindow window, int y, ChartSeries2 cashItemSeries, DataMode dataType, double newBasePrice, double newSLTPPrice)
+        {
+            trade.stopPrice = newSLTPPrice;
+            switch (dataType)
+            {
+                case DataMode.Linear:
+                    {
+                        trade.stopYTarget = (int)Math.Round(window.PriceScale.PriceToY(trade.stopPrice), 0);
+                        break;
+                    }
+                case DataMode.Logarithmic:
+                    {
+                        trade.stopYTarget = (int)Math.Round(window.PriceScale.PriceToY(cashItemSeries.Scaling.Log.ToScale(trade.stopPrice)), 0);
+                        break;
+                    }
+                case DataMode.InverseLogarithmic:
+                    {
+                        trade.stopYTarget = (int)Math.Round(window.PriceScale.PriceToY(cashItemSeries.Scaling.InverseLog.ToScale(trade.stopPrice)), 0);
+                        break;
+                    }
+            }
+            // stopMode stays set until ResetMoveState clears it. Until then the attached tool
+            // keeps drawing the preview position.
+            trade.stopMode = true;
+            trade.stopBasePrice = newBasePrice;
+            trade.stopStart = y;
+        }
+
+        public override void ProcessMoveFinish()
+        {
+            try
+            {
+                ChartStyles.UpdateCallback cancel = new ChartStyles.UpdateCallback(ResetMoveState);
+                // The hit area is saved because the completion and cancel callbacks run later,
+                // after the selection may have changed. ResetMoveState uses the saved area to
+                // decide whether the attached tools' previews must be cleared.
+                HitArea mode = moveFinishArea = ((SelectionState)selection).ActiveArea;
+                // An invalid stop-loss or take-profit drop sends no request. The drag state is
+                // reset at once, and the new-position flags are cleared so ResetMouse also wipes
+                // the preview prices.
+                if (isNewPosOutOfGraph)
+                {
+                    base.ProcessMoveFinish();
+                    isSlNewPosSet = false;
+                    isTpNewPosSet = false;
+                    isMoving = false;
+                    ResetMouse();
+                    return;
+                }
+                if (order != null)
+                {
+                    if (mode == HitArea.TypeMove || mode == HitArea.RejectTypeIcon || mode == HitArea.QuantityRect
+                        || mode == HitArea.Date || mode == HitArea.SlRect || mode == HitArea.TpRect)
+                    {
+                        if (mode == HitArea.SlRect)
+                        {
+                            // The price is rounded to the instrument's precision before it is
+                            // sent. If no instrument is available, the raw dragged value goes
+                            // through as is.
+                            priceSl = order.Instrument != null ? order.Instrument.roundPrice(priceSl) : priceSl;
+                            ((ChartStyles.IVisualTradingHost)context).VisualTrading(order, ChartStyles.VisualTradingAction.ORDER_SL, new ChartStyles.TradingContext()
+                            {
+                                NewPrice = priceSl,
+                                AllowOvernightTrading = IsAllowOTHTradingSL,
+                                OnComplete = new ChartStyles.UpdateCallback(CancelMoveAndRefresh),
+                                OnCancel = cancel
+                            });
+                            isMoving = false;
+                            // Setting this flag keeps priceSl and startPosSl alive through
+                            // ResetMouse. The SL marker then stays at the dropped level while the
+                            // host request is pending. ResetMoveState or CancelMoving clears it.
+                            isSlNewPosSet = true;
+                        }
+                        else if (mode == HitArea.TpRect)
+                        {
+                            priceTp = order.Instrument != null ? order.Instrument.roundPrice(priceTp) : priceTp;
+                            ((ChartStyles.IVisualTradingHost)context).VisualTrading(order, ChartStyles.VisualTradingAction.ORDER_TP, new ChartStyles.TradingContext()
+                            {
+                                NewPrice = priceTp,
+                                AllowOvernightTrading = IsAllowOTHTradingTP,
+                                OnComplete = new ChartStyles.UpdateCallback(CancelMoveAndRefresh),
+                                OnCancel = cancel
+                            });
+                            isMoving = false;
+                            // This keeps the take-profit preview for the pending request, in the
+                            // same way as the stop-loss case.
+                            isTpNewPosSet = true;
+                        }
+                        else
+                        {
+                            double newPrice = order.Instrument != null ? order.Instrument.roundPrice(this.newPrice) : this.newPrice;
+                            ChartStyles.UpdateCallback onComplete = new ChartStyles.UpdateCallback(CancelMoveAndRefresh);
+                            // The attached tools are re-anchored to the new price only when the
+                            // holder is a position with its own stop-loss or take-profit orders.
+                            // Each tool's Updated is chained onto the completion callback so it
+                            // redraws after the host confirms.
+                            if (PositionHolder?.getSlOrder() != null)
+                            {
+                                if (slTool != null)
+                                {
+                                    slTool.changeOriginPrice = newPrice;
+                                    onComplete += new ChartStyles.UpdateCallback(slTool.Updated);
+                                }
+
+                                if (slTpLine != null)
+                                {
+                                    slTpLine.changeOriginPrice = newPrice;
+                                    onComplete += new ChartStyles.UpdateCallback(slTpLine.Updated);
+                                }
+                            }
+                            if (PositionHolder?.getTpOrder() != null && tpTool != null)
+                            {
+                                tpTool.changeOriginPrice = newPrice;
+                                onComplete += new ChartStyles.UpdateCallback(tpTool.Updated);
+                            }
+
+                            // pendingPrice keeps the price label at the dropped level until
+                            // completion or cancel. It takes priority over newPrice and Price in
+                            // Draw.
+                            pendingPrice = newPrice;
+                            ((ChartStyles.IVisualTradingHost)context).VisualTrading(order, ChartStyles.VisualTradingAction.ORDER_PENDING_PRICE_MODIFY, new ChartStyles.TradingContext()
+                            {
+                                NewPrice = newPrice,
+                                OnComplete = onComplete,
+                                OnCancel = cancel
+                            });
+                        }
+                        // The return skips the base move finish. The host's OnComplete or OnCancel
+                        // callback finishes the move later through ResetMoveState.
+                        return;
+                    }
+                }
+                base.ProcessMoveFinish();
+            }
+            catch
+            {
+                ClearToolPrices();
+                base.ProcessMoveFinish();
+            }
+        }
+
+        protected void CancelMoveAndRefresh()
+        {
+            ResetMoveState();
+            Updated();
+        }
+
+        /// <summary>
+        /// This runs as the host's cancel callback and as part of the completion path. The attached
+        /// tools' previews are cleared only for a drag of the order line itself. A stop-loss or
+        /// take-profit drag leaves its own tool alone.
+        /// </summary>
+        protected void ResetMoveState()
+        {
+            if (isNewPosOutOfGraph)
+            {
+                isSlNewPosSet = false;
+                isTpNewPosSet = false;
+            }
+
+            if (moveFinishArea != HitArea.SlRect && moveFinishArea != HitArea.TpRect && order != null)
+            {
+                if (slTool != null)
+                {
+                    slTool.stopMode = false;
+                    slTool.stopPrice = -1;
+                }
+                if (slTpLine != null)
+                {
+                    slTpLine.stopMode = false;
+                    slTpLine.stopPrice = -1;
+                }
+                if (tpTool != null)
+                {
+                    tpTool.stopMode = false;
+                    tpTool.stopPrice = -1;
+                }
+            }
+            isMoving = false;
+            base.ProcessMoveFinish();
+            ClearToolPrices();
+            moveFinishArea = HitArea.None;
+        }
+
+        /// <summary>
+        /// -1 is the "no value" marker that all the price and position fields here use.
+        /// </summary>
+        protected void ClearToolPrices()
+        {
+            if (slTool != null)
+            {
+                slTool.stopYNew = -1;
+                slTool.changeOriginPrice = -1;
+            }
+            if (slTpLine != null)
+            {
+                slTpLine.stopYNew = -1;
+                slTpLine.changeOriginPrice = -1;
+            }
+            if (tpTool != null)
+            {
+                tpTool.stopYNew = -1;
+                tpTool.changeOriginPrice = -1;
+            }
+            pendingPrice = -1;
+            ResetMouse();
+        }
+
+        public override void ProcessClick()
+        {
+            SelectionState state = (SelectionState)selection;
+            // A click counts only when the press and the release land on the same area. Every
+            // click then ends with a mouse reset, whatever area it hit.
+            if (state.ActiveArea == state.HoverArea)
+            {
+                HitArea mode = state.ActiveArea;
+                switch (mode)
+                {
+                    case HitArea.RejectTypeIcon:
+                    case HitArea.Leverage:
+                        // Leverage and the type icon both toggle the collapsed state. That in turn
+                        // collapses or expands the attached stop-loss and take-profit tools.
+                        Collapsed = !Collapsed;
+                        break;
+                    case HitArea.CancelOrderIcon:
+                        if (Utils.isPriceSelectionMode())
+                        {
+                            break;
+                        }
+                        ((ChartStyles.IVisualTradingHost)context).VisualTrading(order, ChartStyles.VisualTradingAction.ORDER_CANCEL, null);
+                        break;
+                    // Clicking the off-screen tag of a linked order sends a to-market request at
+                    // the order's current price.
+                    case HitArea.OffscreenLabel:
+                        ChartStyles.TradingContext info = new ChartStyles.TradingContext() { NewPrice = order.getPrice() };
+                        ((ChartStyles.IVisualTradingHost)context).VisualTrading(order, ChartStyles.VisualTradingAction.ORDER_MOBILE_TO_MARKET, info);
+                        ResetMouse();
+                        break;
+                    case HitArea.QuantityRect:
+                    // Both areas open the protective-order editor. QantityRect is overridable, so
+                    // subclasses can choose where the editor is anchored.
+                    case HitArea.SlTpRect:
+                        if (Utils.isPriceSelectionMode())
+                        {
+                            break;
+                        }
+                        System.Collections.Hashtable ht = new System.Collections.Hashtable();
+                        ht["rectArea"] = QantityRect;
+                        ht["order"] = order;
+                        context.ShowScreen(ChartStyles.GUIScreenType.SL_TP_CHANGE, ht);
+                        break;
+                    case HitArea.ChangeToMarket:
+                        // The synthetic left click at (-1,-1) opens the chart's context menu
+                        // without a real mouse position.
+                        renderer.Chart.GetContextMenu(new MouseEventArgs(MouseButtons.Left, 1, -1, -1, 0)
+                            , renderer.Chart);
+                        break;
+                    default:
+                        break;
+                }
+            }
+            ResetMouse();
+        }
+
+        /// <summary>
+        /// Clears the per-drag state. The stop-loss and take-profit preview prices survive only
+        /// while their new-position flag is set, meaning a request for that level is in flight.
+        /// </summary>
+        protected override void ResetMouse()
+        {
+            ((SelectionState)selection).ActiveArea = HitArea.None;
+            isNewPosOutOfGraph = false;
+            newPrice = -1;
+            if (!isSlNewPosSet)
+            {
+                priceSl = startPosSl = -1;
+            }
+            if (!isTpNewPosSet)
+            {
+                priceTp = startPosTp = -1;
+            }
+            if (slTool != null)
+            {
+                slTool.stopBasePrice = -1;
+            }
+            if (slTpLine != null)
+            {
+                slTpLine.stopBasePrice = -1;
+            }
+            if (tpTool != null)
+            {
+                tpTool.stopBasePrice = -1;
+            }
+        }
+
+        internal override Cursor GetCursor(ChartHitMouseEventArgs e)
+        {
+            SelectionState state = (SelectionState)selection;
+            switch (state.ActiveArea == HitArea.None ? state.HoverArea : state.ActiveArea)
+            {
+                case HitArea.TypeMove:
+                case HitArea.RejectTypeIcon:
+                    if (!AllowModify)
+                    {
+                        return null;
+                    }
+                    return !mouseState.IsMoving ? MoveCursor : MovingCursor;
+                case HitArea.QuantityRect:
+                    if (!AllowModify)
+                    {
+                        return null;
+                    }
+                    return QuantityCursor;
+                case HitArea.SlRect:
+                    if (!CanModifyStopLoss)
+                    {
+                        return null;
+                    }
+                    // While a stop-loss or take-profit drag is on an invalid side, the cursor
+                    // shows "not allowed".
+                    return !isNewPosOutOfGraph ? (!mouseState.IsMoving ? MoveCursor : MovingCursor)
+                        : Cursors.No;
+
+                case HitArea.TpRect:
+                    if (!CanModifyTakeProfit)
+                    {
+                        return null;
+                    }
+                    return !isNewPosOutOfGraph ? (!mouseState.IsMoving ? MoveCursor : MovingCursor)
+                        : Cursors.No;
+                default:
+                    return null;
+            }
+        }
+
+        internal override ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
+        {
+            string tooltip = string.Empty;
+            switch (((SelectionState)selection).HoverArea)
+            {
+                case HitArea.RejectTypeIcon:
+                    tooltip = ChartStyles.Localizer.Get("TradeTool.Order");
+                    break;
+                case HitArea.QuantityRect:
+                    tooltip = ChartStyles.Localizer.Get("TradeTool.Amount of order");
+                    break;
+                case HitArea.CancelOrderIcon:
+                    tooltip = ChartStyles.Localizer.Get("TradeTool.Cancel order");
+                    break;
+                case HitArea.ChangeToMarket:
+                    tooltip = ChartStyles.Localizer.Get("TradeTool.ChangeToMarket");
+                    break;
+                case HitArea.Leverage:
+                    tooltip = ChartStyles.Localizer.Get("AdditionalProperty.Leverage");
+                    break;
+                default:
+                    tooltip = null;
+                    break;
+            }
+            if (!string.IsNullOrEmpty(tooltip))
+            {
+                return new ChartTooltip(tooltip, TooltipTypes.TooltipAlignment.Bottom, Rectangle.Empty);
+            }
+            return base.GetTooltip(e);
+        }
+
+        protected virtual Rectangle QantityRect
+        {
+            get
+            {
+                return qtyRect;
+            }
+        }
+
+        /// <summary>
+        /// A pending order being dragged loses its buy or sell colours and turns neutral. Positions
+        /// keep their side colours. The line uses the tail pen while moving.
+        /// </summary>
+        protected virtual void GetToolViewStyle(out SolidBrush backgroundBrush, out Brush foregroundBrush, out Pen connectionLinesPen, out Pen separatorPen,
+            out Image orderImage, out Image overnightImage, out Image closeOrderImage)
+        {
+            bool enabled = selection.Mode != 0;
+            bool isBuyOrder = order.getSide() == SideBuy;
+            bool isOrderTool = order is PositionItem;
+
+            connectionLinesPen = isOrderTool ? renderer.PositionBuyPen : renderer.OrderBuyPen;
+            if (!isBuyOrder)
+            {
+                connectionLinesPen = isOrderTool ? renderer.PositionSellPen : renderer.OrderSellPen;
+            }
+            if (isMoving)
+            {
+                connectionLinesPen = TailPen;
+            }
+
+            if (!isOrderTool && isMoving)
+            {
+                backgroundBrush = enabled ? NeutralBackgroundHighlighted : NeutralBackground;
+                separatorPen = NeutralSeparatorPen;
+            }
+            else if (isBuyOrder)
+            {
+                backgroundBrush = enabled ? BuyBackgroundHighlighted : BuyBackground;
+                separatorPen = BuySeparatorPen;
+            }
+            else
+            {
+                backgroundBrush = enabled ? SellBackgroundHighlighted : SellBackground;
+                separatorPen = SellSeparatorPen;
+            }
+
+            orderImage = isOrderTool ? PositionImage
+                        : ParentOrder.getTypeId() == OrderTypeStop || ParentOrder.getLinkedOrder() != null ? StopOrderImage
+                        : PendingOrderImage;
+
+            overnightImage = OvernightImage;
+            closeOrderImage = CloseOrderImage;
+            foregroundBrush = Brushes.White;
+        }
+
+        /// <summary>
+        /// With no preview price, the SL or TP handle sits 26 px above or below the label. The
+        /// direction depends on side and level (for a buy, SL goes down and TP up) and flips on an
+        /// inverted plot. Once dragged, the handle follows the drag Y minus 8 px so it centres on
+        /// the cursor.
+        /// </summary>
+        public void DrawSltpLevel(Graphics gr, bool isSl, bool isInverted, ref double priceValue,
+            ref Rectangle sltpRect, Rectangle orderRect)
+        {
+            bool enabled = selection.Mode != 0;
+            int length = isSl ? 26 : -26;
+            if (order.getSide() == SideSell)
+            {
+                length = isSl ? -26 : 26;
+            }
+            if (isInverted)
+            {
+                length *= -1;
+            }
+
+            sltpRect = orderRect;
+            if (priceValue == -1)
+            {
+                sltpRect.Y += length;
+            }
+            else
+            {
+                sltpRect.Y = (isSl ? (int)startPosSl : (int)startPosTp) - 8;
+            }
+
+            sltpRect.Width = sltpRect.Height = 21;
+            sltpRect.X += 9;
+            var originalRect = sltpRect;
+
+            var isAllowed = isSl ? IsAllowOTHTradingSL.GetValueOrDefault(false) : IsAllowOTHTradingTP.GetValueOrDefault(false);
+            if (isAllowed)
+            {
+                // With overnight trading allowed, the handle widens from 21 to 57 px to fit the
+                // overnight icon. The connection line still uses the narrow rectangle.
+                sltpRect.Width = 57;
+            }
+
+            drawSlTpRect(gr, enabled ? NeutralBackgroundHighlighted : NeutralBackground, isSl, isAllowed, sltpRect);
+            DrawConnectionLine(gr, enabled ? ConnectionPenHighlighted : ConnectionPen, originalRect, orderRect);
+
+            if (priceValue != -1)
+            {
+                var smbt = order.Instrument;
+                // The preview value is rounded to the point size in place through the ref
+                // parameter, so the price that is later sent is already on the instrument's grid.
+                priceValue = (double)order.Instrument.RoundPriceToNearestPointSize(priceValue);
+
+                double basePrice = order.getPrice();
+                string priceStr = FormatProfitLoss(order, basePrice, priceValue, order.getQuantity());
+
+                OffsetModeView offsetMode = PriceUtils.GetOffsetMode(smbt);
+                string priceW = PriceUtils.FormatOffset(PriceUtils.ConvertOffset((double)PriceUtils.GetTickDistance(basePrice, priceValue, smbt), smbt, offsetMode), smbt, offsetMode)
+                    + PriceUtils.GetOffsetSuffix(offsetMode);
+                string pipW = PriceUtils.FormatOffset(PriceUtils.GetPriceDistance(basePrice, priceValue), smbt, OffsetModeView.POINTS)
+                    + PriceUtils.GetOffsetSuffix(OffsetModeView.POINTS);
+
+                string priceValueStr = priceStr + " " + priceW + " " + pipW;
+                // An invalid level replaces the profit text with a localized "Invalid price"
+                // message.
+                if (isNewPosOutOfGraph)
+                {
+                    priceStr = "";
+                    priceValueStr = ChartStyles.Localizer.Get("chart.visualTrading.Invalid price");
+                }
+
+                int priceWidth = (int)gr.MeasureString(priceValueStr, LabelFont).Width + 10;
+
+                var path = sltpRect;
+                path.X = sltpRect.Right + 2;
+                path.Width = priceWidth;
+
+                gr.FillRectangle(NeutralBackground, path);
+                gr.DrawString(priceStr, LabelFont, Brushes.White,
+                    new PointF(path.X + 5, path.Y + path.Height / 2),
+                    TextFormats.LeftCenter);
+                gr.DrawString(priceValueStr, LabelFont, Brushes.White,
+                    new PointF(path.X + 5, path.Y + path.Height / 2),
+                    TextFormats.LeftCenter);
+
+                gr.DrawLine(new Pen(Color.DarkGray), path.Right + 5, path.Top + path.Height / 2,
+                    (int)gr.ClipBounds.Right, path.Top + path.Height / 2);
+                gr.DrawLine(new Pen(Color.DarkGray), originalRect.Left - 5,
+                    path.Top + path.Height / 2, 0, path.Top + path.Height / 2);
+            }
+        }
+
+        private static void drawSlTpRect(Graphics gr, Brush background,
+            bool isSl, bool isAllowOTHTrading, Rectangle sltpRect)
+        {
+            string text = isSl ? "SL" : "TP";
+            // Anti-aliasing is switched on only for the rounded shape. The caller's smoothing mode
+            // is put back afterwards.
+            System.Drawing.Drawing2D.SmoothingMode smoothingMode = gr.SmoothingMode;
+            gr.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+
+            if (isAllowOTHTrading)
+            {
+                Assets.Shapes.FillRoundRect(gr, background, sltpRect, 10);
+                sltpRect.X += 2;
+                sltpRect.Width -= 2;
+
+                Rectangle textRect = new Rectangle(sltpRect.Location, new Size(sltpRect.Width / 2, sltpRect.Height));
+                Rectangle logoRect = new Rectangle(textRect.Right, textRect.Top + 1, textRect.Width, textRect.Height - 1);
+
+                gr.DrawString(text, LabelFont, Brushes.White, textRect, TextFormats.CenterCenter);
+                gr.DrawLine(NeutralSeparatorPen, textRect.Right - (int)NeutralSeparatorPen.Width, textRect.Top,
+                    textRect.Right - (int)NeutralSeparatorPen.Width, textRect.Bottom);
+                gr.DrawImage(OvernightImage, AppHost.AppContext2.GetCenterImageLocation(logoRect, OvernightImage.Size));
+            }
+            else
+            {
+                gr.FillEllipse(background, sltpRect);
+                sltpRect.X += 2;
+                sltpRect.Width -= 2;
+                gr.DrawString(text, LabelFont, Brushes.White, sltpRect, TextFormats.CenterCenter);
+            }
+
+            gr.SmoothingMode = smoothingMode;
+        }
+
+        public static void DrawConnectionLine(Graphics gr, Pen linePen, Rectangle sltpRect, Rectangle parentOrderRect)
+        {
+            // The line leaves the label from whichever edge faces the handle, then runs to the
+            // handle's vertical centre.
+            int yPos = parentOrderRect.Top < sltpRect.Top ? parentOrderRect.Bottom : parentOrderRect.Top;
+            gr.DrawLines(linePen, new Point[]{
+                new Point(parentOrderRect.X + 5, yPos),
+                    new Point(parentOrderRect.X + 5, sltpRect.Y + sltpRect.Height/2),
+                    new Point(sltpRect.X, sltpRect.Y + sltpRect.Height/2)
+            });
+        }
+
+        protected static void DrawCloseButton(Graphics gr, Brush backgroundBrush, Pen linePen, Rectangle rect)
+        {
+            AppHost.AppContext2.DrawButtonRect(gr, backgroundBrush, null, rect, null, AdvancedButtonGroupLocation.CenterBottom, true, 7);
+
+            gr.DrawLine(linePen, rect.X + 4, rect.Y + 4, rect.X + 4, rect.Bottom - 4);
+            gr.DrawLine(linePen, rect.X + 7, rect.Y + 4, rect.X + 7, rect.Bottom - 4);
+            gr.DrawLine(linePen, rect.Right - 1, rect.Top + 1, rect.Right - 1, rect.Bottom - 1);
+        }
+
+        /// <summary>
+        /// This is true while the change-to-market button is hovered. Draw uses it to colour that
+        /// button.
+        /// </summary>
+        private bool isOvernightTradingMode
+        {
+            get
+            {
+                SelectionState state = selection as SelectionState;
+                return state != null && state.HoverArea == HitArea.ChangeToMarket;
+            }
+        }
+
+        protected static string OrderTypeText(int orderType)
+        {
+            switch (orderType)
+            {
+                case OrderTypeLimit:
+                case OrderTypeLimitOther:
+                    return "LMT";
+                // Stop-limit and stop orders both show "STP". Unknown types show no text.
+                case OrderTypeStopLimit:
+                    return "STP";
+                case OrderTypeTrailingStop:
+                    return "Tr-S";
+                case OrderTypeStop:
+                    return "STP";
+                case OrderTypeMarket:
+                    return "MKT";
+                default:
+                    return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// References are dropped so that a tool which has been disposed cannot reach its order or
+        /// the attached tools.
+        /// </summary>
+        public override void Dispose()
+        {
+            slTool = null;
+            slTpLine = null;
+            tpTool = null;
+            order = null;
+            base.Dispose();
+        }
+    }
+}

@@ -1,0 +1,263 @@
+using System;
+using System.Drawing;
+using com.TalnoNor.Trading.commons;
+using com.TalnoNor.Trading.util;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.cache;
+
+namespace Charting
+{
+    class PositionOverlay : OrderChartTool
+    {
+        /// <summary>
+        /// Hidden when no model is attached or open positions are switched off.
+        /// </summary>
+        public override bool Visible { get { return model != null && model.VisibleOpenPosition; } }
+
+        protected override bool AllowCancelOrder { get { return false; } }
+        protected override bool AllowModify { get { return false; } }
+        /// <summary>
+        /// The close permission is re-evaluated by the validator on every read, using a default
+        /// request.
+        /// </summary>
+        protected override bool AllowClosePosition { get { return AppHost.OrderValidator.ValidateClosePosition((PositionItem)Value, default(AppHost.OrderRequest), true).AllowClosePosition; } }
+
+        public override double Price
+        {
+            get
+            {
+                var p = Value as PositionItem;
+                // Falls back to the base price when Value is not a PositionItem.
+                return p == null ? base.Price : p.GetPositionOpenPrice();
+            }
+        }
+
+        /// <summary>
+        /// Trading on other instruments is never allowed from this line itself, while SL and TP
+        /// changes follow the ModifyOtherInstrument permission.
+        /// </summary>
+        public override bool? IsAllowOTHTrading { get { return false; } }
+        public override bool? IsAllowOTHTradingSL { get { return controller.IsAllowedAction(ActionType.ModifyOtherInstrument); } }
+        public override bool? IsAllowOTHTradingTP { get { return controller.IsAllowedAction(ActionType.ModifyOtherInstrument); } }
+        public override double SlComparePrice
+        {
+            get
+            {
+                // With a trigger price set, AskStop compares against the ask and any other trigger
+                // against the bid. With none, the side is chosen from GetBuySell() instead.
+                var trigger = SLTPTriggerParameters.GetDefaultTriggerPrice(Value, true);
+                var q = Value.GetInstrument().GetLastQuote(QuoteValid.BidAsk);
+                if (trigger != null)
+                {
+                    if (trigger == TriggerPrice.AskStop)
+                        return q.AskSpread(Value.GetFormatter(), Value.GetInstrument(), true);
+
+                    return q.BidSpread(Value.GetFormatter(), Value.GetInstrument(), true);
+                }
+                else
+                {
+                    if (Value.GetBuySell() == 10000)
+                        return q.BidSpread(Value.GetFormatter(), Value.GetInstrument(), true);
+
+                    return q.AskSpread(Value.GetFormatter(), Value.GetInstrument(), true);
+                }
+            }
+        }
+        public override double TpComparePrice
+        {
+            get
+            {
+                // Same rule as SlComparePrice, but it reads the take-profit trigger (false
+                // argument).
+                var trigger = SLTPTriggerParameters.GetDefaultTriggerPrice(Value, false);
+                var q = Value.GetInstrument().GetLastQuote(QuoteValid.BidAsk);
+                if (trigger != null)
+                {
+                    if (trigger == TriggerPrice.AskStop)
+                        return q.AskSpread(Value.GetFormatter(), Value.GetInstrument(), true);
+
+                    return q.BidSpread(Value.GetFormatter(), Value.GetInstrument(), true);
+                }
+                else
+                {
+                    if (Value.GetBuySell() == 10000)
+                        return q.BidSpread(Value.GetFormatter(), Value.GetInstrument(), true);
+
+                    return q.AskSpread(Value.GetFormatter(), Value.GetInstrument(), true);
+                }
+            }
+        }
+
+        public PositionOverlay(PositionItem pos, ChartStyles.AdvancedChartPanelContext advancedChartPanelContext, VisualTradingChartTool renderer)
+            : base(pos, advancedChartPanelContext, renderer)
+        {
+            // Add subscription for description change
+            Value.OnDescriptionChanged += new EventHandler(Value_OnDescriptionChanged);
+            // Set Instrument Description - used in Drag&Drop
+            dragLabel.InstrumentDescription = pos.GetInstrument().InstrumentDescription;
+        }
+
+        void Value_OnDescriptionChanged(object sender, EventArgs e)
+        {
+            // A collapsed label does not show the description, so no redraw is needed.
+            if (!Collapsed) NotifyChartUpdate();
+        }
+
+        public override string ID
+        {
+            get
+            {
+                var p = Value as PositionItem;
+                // "-2" stands as the ID when Value is not a PositionItem.
+                return p == null ? "-2" : p.Nnumber;
+            }
+        }
+
+        public override string DescriptionText()
+        {
+            var p = (PositionItem)Value;
+            var value = p.GetPositionOpenPrice(true);
+            // For contracts that carry currency objects, the price is formatted by the position's
+            // currency asset. If that asset is not in the cache, it falls back to two decimals
+            // plus the currency code, e.g. 1234.5 gives "1,234.50 " followed by the code under
+            // en-US formatting.
+            if (p.GetMasterContractDescriptor().IsContractContainsCurrencyObjects)
+            {
+                var asset = AppHost.AppContext.CurrentContext().DateCache.DCache.getAssetBySN(p.GetCurrency());
+                return asset != null ? asset.formatPrice(value) : value.ToString("N2") + " " + p.GetCurrency();
+            }
+
+            // Other contracts use the instrument formatter, which truncates rather than rounds.
+            return p.GetFormatter().formatTruncatePrice(value);
+        }
+
+        public override void Draw(System.Drawing.Graphics gr, ChartWindow window, DrawParams param)
+        {
+            // Drawing is skipped when open positions are switched off, even if the base would
+            // draw.
+            if (!model.VisibleOpenPosition) return;
+            base.Draw(gr, window, param);
+        }
+
+        public override void Dispose()
+        {
+            // A new delegate built on the same target and method compares equal, so this removes
+            // the handler added in the constructor. Without it, the position would keep this
+            // overlay referenced after disposal.
+            if (Value != null) Value.OnDescriptionChanged -= new EventHandler(Value_OnDescriptionChanged);
+            base.Dispose();
+        }
+
+        public override bool CheckMinDistanceForStartMoving(int x, int y)
+        {
+            HitArea sh = DragMouse.LastHitProperties;
+            // Dragging starts only from the SL or TP hot spots, and only once the pointer has
+            // moved vertically at least MinDistanceForStartMoving pixels from where it was
+            // pressed.
+            return (sh == HitArea.HotSpotSLTrigger || sh == HitArea.HotSpotTPTrigger) && Math.Abs(dragMouse.StartY - y) >= MinDistanceForStartMoving;
+        }
+
+        public override void ProcessClick()
+        {
+            // A click that ends a drag must not also toggle the label or close the position.
+            if (IsDraggableStarted) return;
+
+            var sh = DragMouse.LastHitProperties;
+            switch (sh)
+            {
+                case HitArea.LineOnly:
+                case HitArea.LineLeftLabel:
+                case HitArea.LineLeftLabelAndButtons:
+                case HitArea.HotSpotSLTrigger:
+                case HitArea.HotSpotTPTrigger:
+                case HitArea.LineRightLabel:
+                case HitArea.LineRightLabelAndButtons:
+                case HitArea.LineCenterLabel:
+                case HitArea.LineCenterLabelAndButtons:
+                case HitArea.LineLeftLabelOnly:
+                case HitArea.LineRightLabelOnly:
+                case HitArea.LineCenterLabelOnly:
+                case HitArea.LineCenterLabelOutside:
+                default:
+                    return;
+
+                case HitArea.Id:
+                case HitArea.ButtonsOnly:
+                case HitArea.LineCenterLabelButtonsOnly:
+                    // Clicking the ID or button area toggles the collapsed label; ResetMouse
+                    // follows so the stale hit state does not carry into the next click.
+                    Collapsed = !Collapsed;
+                    ResetMouse();
+                    break;
+
+                case HitArea.ButtonClose:
+                    // No close request is sent while Utils.ImCheckSuspended() returns true.
+                    if (!Utils.ImCheckSuspended()) controller.VisualTrading(Value, ChartStyles.VisualTradingAction.PositionClose, null);
+                    break;
+            }
+        }
+
+        internal override Cursor GetCursor(ChartHitMouseEventArgs e)
+        {
+            // The hit from the last press wins; the hover hit is used only when no press is
+            // recorded.
+            switch (DragMouse.LastHitProperties == HitArea.None ? DragMouse.HitPropertiesByMouseAt : DragMouse.LastHitProperties)
+            {
+                case HitArea.HotSpotSLTrigger:
+                    // A locked line shows the "No" cursor instead of the vertical-move cursor;
+                    // null leaves the cursor to the default.
+                    return !CanModifyStopLoss ? null : !IsLocked ? Cursors.NoMoveVert : Cursors.No;
+
+                case HitArea.HotSpotTPTrigger:
+                    return !CanModifyTakeProfit ? null : !IsLocked ? Cursors.NoMoveVert : Cursors.No;
+
+                case HitArea.Id: return null;
+
+                case HitArea.None:
+                case HitArea.LineOnly:
+                case HitArea.ButtonClose:
+                case HitArea.LineLeftLabel:
+                case HitArea.LineLeftLabelAndButtons:
+                case HitArea.ButtonsOnly:
+                case HitArea.LineRightLabel:
+                case HitArea.LineRightLabelAndButtons:
+                case HitArea.LineCenterLabel:
+                case HitArea.LineCenterLabelAndButtons:
+                case HitArea.LineLeftLabelOnly:
+                case HitArea.LineRightLabelOnly:
+                case HitArea.LineCenterLabelOnly:
+                case HitArea.LineCenterLabelOutside:
+                case HitArea.LineCenterLabelButtonsOnly:
+                default:
+                    return null;
+            }
+        }
+        internal override ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
+        {
+            var tt = String.Empty;
+            switch (DragMouse.HitPropertiesByMouseAt)
+            {
+                case HitArea.Id:
+                    tt = ChartStyles.Localizer.GetMessage("TradeTool.Position");
+                    break;
+                case HitArea.ButtonsOnly:
+                    tt = ChartStyles.Localizer.GetMessage("TradeTool.Position P/L");
+                    break;
+                case HitArea.ButtonClose:
+                    tt = ChartStyles.Localizer.GetMessage("TradeTool.Close position");
+                    break;
+                default:
+                    tt = null;
+                    break;
+            }
+
+            // Only the ID, button and close areas have their own tooltip; every other area falls
+            // back to the base tooltip.
+            if (!string.IsNullOrEmpty(tt))
+                return new ChartTooltip(tt, TooltipTypes.TooltipAlignment.TL, new Rectangle());
+
+            return base.GetTooltip(e);
+        }
+    }
+}

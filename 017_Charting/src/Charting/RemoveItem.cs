@@ -1,0 +1,22 @@
+using System.Windows.Forms;
+using com.TalnoNor.Trading.cache.Tools;
+
+namespace Charting
+{
+    /// <summary>
+    /// Removes the drawing by sending a REMOVE chart action for this chart through the event
+    /// handling manager.
+    /// </summary>
+    class RemoveItem : ToolbarButtonBase
+    {
+        private readonly string ImageKeyM1 = "remove";
+        private readonly string TooltipKeyM1 = "remove";
+        protected override string ImageKey { get { return ImageKeyM1; } }
+        protected override string TooltipKey { get { return TooltipKeyM1; } }
+        public override void ProcessAction()
+        {
+            ChartAction action = ChartAction.Create(ChartProperty.REMOVE, Chart, true);
+            Toolbar.m_advancedChart.m_advancedChartEventHandlingManager.ProcessAdvancedChartAction(action, false);
+        }
+    }
+}

@@ -1,0 +1,153 @@
+using System;
+using System.Windows.Forms;
+
+namespace Charting
+{
+    public class ChartItemValue : __na43e6be863ee91756b2a6f23.ChartItemBase<ChartPropertyKey>
+    {
+        public ChartItemValue( ChartPropertyKey value )
+            : base( value )
+        { }
+    }
+
+    public partial class ChartCommandExecutor : __na43e6be863ee91756b2a6f23.__nfdfeface729ed9ea8c79170e<ChartPropertyKey>
+    {
+        public ChartCommandExecutor( AdvancedChartControl chart )
+            : base()
+        {
+            this.chart = chart;
+        }
+
+        /// <summary>
+        /// Выполняет определенное действие с конкретным свойством
+        /// </summary>
+        protected override void ExecuteCommandInner( __na43e6be863ee91756b2a6f23.ChartCommand<ChartPropertyKey> command, object value )
+        {
+            // The command is assumed to be an item command; any other command type throws
+            // InvalidCastException here.
+            ChartPropertyKey itemType = ( (__na43e6be863ee91756b2a6f23.ChartItemCommandBase<ChartPropertyKey>)command ).__n33be0a275f31440b7e9d714b().__nfc809310bfbdbcfa934a07c2();
+            switch ( itemType )
+            {
+                case ChartPropertyKey.Gaib:
+                    {
+                        // Each case casts value to the property's type; a mismatched or null value
+                        // for a value type throws before any state changes.
+                        chart.eil.hxs = (__n207e792794091da86ed3932c.GAIB)value;
+                        break;
+                    }
+                case ChartPropertyKey.Account:
+                    {
+                        chart.eil.hxt = (com.TalnoNor.Trading.cache.Account)value;
+                        break;
+                    }
+                case ChartPropertyKey.Selection:
+                    {
+                        chart.eil.hxu = (TimeIntervalUtils.ChartSelection)value;
+                        break;
+                    }
+                case ChartPropertyKey.DrawingType:
+                    {
+                        chart.eil.hxv = (com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType)value;
+                        break;
+                    }
+                case ChartPropertyKey.Scale:
+                    {
+                        chart.eil.hxw = (ChartStyles.ChartScale)value;
+                        break;
+                    }
+                case ChartPropertyKey.ExtendedMode:
+                    {
+                        chart.eil.hya = (bool)value;
+                        break;
+                    }
+                // Besides storing the flag, indices of the current series, the info renderer's
+                // series and every drawing in eld are recalculated so gap skipping takes effect at
+                // once; SkipGaps is not in RequiresRepaint, so no reload follows.
+                case ChartPropertyKey.SkipGaps:
+                    {
+                        chart.eil.hxz = (bool)value;
+                        if ( chart.CurrentSeries != null )
+                            chart.CurrentSeries.RecalcIndices();
+
+                        if ( chart.InfoRenderer.bxb.Series != null )
+                        {
+                            ChartSeries2 series = chart.InfoRenderer.bxb.Series as ChartSeries2;
+                            if ( series != null )
+                                series.RecalcIndices();
+                        }
+
+                        for ( int i = 0; i < chart.eld.Count; i++ )
+                        {
+                            ChartSeries2 series = chart.eld[i].drawing.Series as ChartSeries2;
+                            if ( series != null )
+                                series.RecalcIndices();
+                        }
+                        break;
+                    }
+                case ChartPropertyKey.SeriesKind:
+                    {
+                        chart.eil.hxy = (__n96041a226a964465808f2859.ChartSeriesKind)value;
+                        break;
+                    }
+                case ChartPropertyKey.StartDate:
+                    {
+                        chart.eil.hxx = (DateTime)value;
+                        break;
+                    }
+            }
+            // The cast assumes every command reaching here is a ChartItemCommand.
+            if ( ( (ChartItemCommand)command ).RequiresRepaint )
+            {
+                // When fdg is false the chart is fully reloaded; otherwise only a refresh is
+                // requested.
+                if ( fdg == false )
+                    chart.ReloadChart( false, false, false );
+                else
+                    chart.RaiseRefreshIsRequired();
+            }
+        }
+
+        /// <summary>
+        /// Dropping the chart reference before base disposal stops further commands from touching
+        /// the chart.
+        /// </summary>
+        public override void Dispose()
+        {
+            chart = null;
+            base.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Command for a single chart property, keyed by ChartPropertyKey.
+    /// </summary>
+    public class ChartItemCommand : __na43e6be863ee91756b2a6f23.ChartItemCommandBase<ChartPropertyKey>
+    {
+        public ChartItemCommand( ChartPropertyKey itemType )
+            : base( new ChartItemValue( itemType ) )
+        { }
+
+        /// <summary>
+        /// Нужно ли инвалидировать график.
+        /// </summary>
+        public bool RequiresRepaint
+        {
+            get
+            {
+                switch ( __n33be0a275f31440b7e9d714b().__nfc809310bfbdbcfa934a07c2() )
+                {
+                    case ChartPropertyKey.Selection:
+                    case ChartPropertyKey.Scale:
+                    case ChartPropertyKey.Gaib:
+                    case ChartPropertyKey.Account:
+                    case ChartPropertyKey.SeriesKind:
+                    case ChartPropertyKey.ExtendedMode:
+                    case ChartPropertyKey.StartDate:
+                        return true;
+                    default:
+                        return false;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System.Collections;
+using System.Drawing;
+using ChartStyles;
+
+namespace Charting
+{
+    public class TimeScaleSettings : ChartScaleSettings
+    {
+        public override ArrayList Properties
+        {
+            get
+            {
+                // Starts from the base list, which is freshly created per call.
+                ArrayList properties = base.Properties;
+
+                //GridTime
+                LineStyle pattern = new LineStyle(GridColor, GridLineStyle, GridWidth);
+                pattern.ShowCheckBox = true;
+                // The check box in the line-style editor toggles gridTimeVisible.
+                pattern.Visible = gridTimeVisible;
+
+                // The name "GridTime" must match the lookup in callBack.
+                PropertyItem gridTime = new PropertyItem("GridTime", pattern, 187, "property.appearance");
+                gridTime.LabelText = "#-3#" + Localizer.GetString("property.SeparatorGroup.Grid");
+                gridTime.PropertyOrderInGroup = 1;
+                properties.Add(gridTime);
+
+                //TimeScaleTextColor
+                PropertyItem timeScaleFrontColor = new PropertyItem("property.TimeScaleTextColor",
+                                                            PriceScaleTextColor.ToArgb(), 2,
+                                                            "property.Time Scale");
+                timeScaleFrontColor.PropertyOrderInGroup = 2;
+                properties.Add(timeScaleFrontColor);
+
+                //TimeScaleAxisColor
+                PropertyItem timeScaleBrdColor = new PropertyItem("property.TimeScaleAxisColor",
+                                                            PriceScaleAxisColor.ToArgb(), 2,
+                                                            "property.Time Scale");
+                timeScaleBrdColor.PropertyOrderInGroup = 3;
+                properties.Add(timeScaleBrdColor);
+
+                //TimeScaleBackColor
+                PropertyItem timeScaleBgColor = new PropertyItem("property.TimeScaleBackColor",
+                                                            PriceScaleBackColor.ToArgb(), 2,
+                                                            "property.Time Scale");
+                timeScaleBgColor.PropertyOrderInGroup = 4;
+                properties.Add(timeScaleBgColor);
+
+                return properties;
+            }
+        }
+
+        public override void callBack(ArrayList props)
+        {
+            //GridTime
+            PropertyItem prop = PropertyItem.GetPropertyByName(props, "GridTime");
+            if (prop != null && prop.GetValue() is LineStyle)
+            {
+                GridColor = ((LineStyle)prop.GetValue()).Color;
+                GridLineStyle = ((LineStyle)prop.GetValue()).Style;
+                gridTimeVisible = ((LineStyle)prop.GetValue()).Visible;
+                GridWidth = ((LineStyle)prop.GetValue()).Width;
+            }
+
+            // Keys must match those used in Properties; if a key is absent, the current colour is
+            // kept as the default.
+            PriceScaleAxisColor = Color.FromArgb((int)PropertyItem.GetPropertyValueByName(props, "property.TimeScaleAxisColor", PriceScaleAxisColor.ToArgb()));
+            PriceScaleBackColor = Color.FromArgb((int)PropertyItem.GetPropertyValueByName(props, "property.TimeScaleBackColor", PriceScaleBackColor.ToArgb()));
+            PriceScaleTextColor = Color.FromArgb((int)PropertyItem.GetPropertyValueByName(props, "property.TimeScaleTextColor", PriceScaleTextColor.ToArgb()));
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using Trade;
+using TradeModelView;
+using System.Drawing;
+
+namespace Charting {
+	/// <summary>
+	/// A single tooltip in the graph/figure.
+	/// </summary>
+	public partial class TooltipInfo : IEquatable<TooltipInfo> {
+		public readonly string Text;
+		public readonly Rectangle Area;
+
+		public TooltipInfo( string tooltip, TooltipDirection tooltipDirection = TooltipDirection.Auto, Rectangle tooltipArea = default ) {
+			Text = tooltip;
+			Direction = tooltipDirection;
+			Area = tooltipArea;
+		}
+
+		public override bool Equals( object obj ) => Equals( obj as TooltipInfo );
+
+		public bool Equals( TooltipInfo other ) => other != null && Text == other.Text && Direction == other.Direction && EqualityComparer<Rectangle>.Default.Equals( Area, other.Area );
+
+		/// <summary>
+		/// Hashes the same three fields that Equals compares, so equal tooltips hash alike. The
+		/// constant product overflows int, so it needs unchecked to compile.
+		/// </summary>
+		public override int GetHashCode() => ( ( unchecked( 556681938 * -1521134295 ) + EqualityComparer<string>.Default.GetHashCode( Text ) ) * -1521134295 + Direction.GetHashCode() ) * -1521134295 + EqualityComparer<Rectangle>.Default.GetHashCode( Area );
+
+		/// <summary>
+		/// The comparer checks for null first: two nulls are equal, and a single null is unequal.
+		/// </summary>
+		public static bool operator ==( TooltipInfo params1, TooltipInfo params2 ) => EqualityComparer<TooltipInfo>.Default.Equals( params1, params2 );
+
+		public static bool operator !=( TooltipInfo params1, TooltipInfo params2 ) => !( params1 == params2 );
+	}
+}

@@ -1,0 +1,84 @@
+using System.Drawing;
+
+namespace Charting
+{
+    public abstract partial class ToolbarButtonBase
+    {
+        private string _toolTip;
+
+        public virtual System.Drawing.Image DefaultImage { get; protected set; }
+
+        public virtual System.Drawing.Image CheckedImage { get; protected set; }
+
+        public virtual string ToolTip
+        {
+            get { return _toolTip; }
+            protected set { _toolTip = value; }
+        }
+
+        protected virtual string ImageKey { get; } = string.Empty;
+
+        protected virtual string TooltipKey { get; } = string.Empty;
+
+        public ChartModel2 Chart { get { return renderer.ToolsRenderer; } }
+
+        public IDrawingStyle ChartSettings { get { return (renderer as ChartWindowRenderer)?.Scaling; } }
+
+        public virtual bool IsVisible { get; } = true;
+
+
+        public virtual void ProcessAction() { }
+
+        public virtual void Initialize(ToolbarRenderer renderer)
+        {
+            this.renderer = renderer;
+            
+        }
+
+        /// <summary>
+        /// Bitmap keys are built from ImageKey, so a subclass that leaves it empty gets the bare
+        /// "h_chart.new_toolbar..png" names.
+        /// </summary>
+        public virtual void ThemeChanged()
+        {
+            string toolKey = ImageKey ?? string.Empty;
+            DefaultImage = ResourceProvider.GetInstance().CurrentTheme.GetBitmap("h_chart.new_toolbar." + toolKey + ".png", false);
+            CheckedImage = ResourceProvider.GetInstance().CurrentTheme.GetBitmap("h_chart.new_toolbar." + toolKey + "_checked.png", false);
+        }
+
+        /// <summary>
+        /// Has to run again after a language change, since the tooltip is stored, not looked up on
+        /// each read.
+        /// </summary>
+        public virtual void Localize()
+        {
+            ToolTip = Localizer.Translate("chart.tools.new_toolbar.buttons." + TooltipKey);
+        }
+    }
+
+    internal abstract class ColorToolbarButton : ToolbarButtonBase, IColored
+    {
+        public abstract Color Color { get; protected set; }
+
+        /// <summary>
+        /// The selector form is shared. Its size is read first so the renderer can place it; the
+        /// chosen colour comes back through the callback.
+        /// </summary>
+        public override void ProcessAction()
+        {
+            ColorSelector.SelectColorCallback callback = HandleSelectedColor;
+            var selectorSize = ((System.Windows.Forms.Form)ColorSelector.ColorSelectorForm.GetInstance()).Size;
+            var showLocation = renderer.GetLastLocation(selectorSize);
+            ((ColorSelector.IColorSelector)ColorSelector.ColorSelectorForm.GetInstance()).ShowForm(showLocation, new ColorSelector.SelectorParams
+            {
+                SelectedColor = Color,
+                Callback = callback
+            });
+        }
+
+        private void HandleSelectedColor(Color value)
+        {
+            Color = value;
+        }
+    }
+}

@@ -1,0 +1,274 @@
+using System;
+using System.Drawing;
+
+using com.TalnoNor.Trading.cache;
+using System.Windows.Forms;
+
+namespace Charting
+{
+    public abstract partial class TradingChartTool: ChartDrawing, IDisposable
+    {
+        /// <summary>
+        /// Hover flag for the tool; the setter writes only on a real change, so setting the same
+        /// value repeatedly does nothing.
+        /// </summary>
+        public virtual bool Hovered
+        {
+            get => isHovered;
+            set
+            {
+                if(isHovered != value)
+                {
+                    isHovered = value;
+                }
+            }
+        }
+
+        public virtual bool Visible => true;
+
+        /// <summary>
+        /// Null means the tool takes no position on out-of-hours trading; the tooltip code reads a
+        /// null here as false.
+        /// </summary>
+        public virtual bool? IsAllowOTHTrading => null;
+        public virtual bool? IsAllowOTHTradingSL => null;
+        public virtual bool? IsAllowOTHTradingTP => null;
+
+        /// <summary>
+        /// Runs once per process: captures the current theme style, builds every shared resource,
+        /// then registers the same builder so a theme change rebuilds them all.
+        /// </summary>
+        static TradingChartTool()
+        {
+            themeStyle = AppHost.AppContext2.GetUiContext().GetThemeManager().GetCurrentStyle();
+            InitializeResources();
+            AppHost.AppContext2.GetUiContext().AddThemeChangedHandler(InitializeResources);
+        }
+
+        protected override ToolState CreateSetection() => new SelectionState(this);
+
+        /// <summary>
+        /// Rebuilds all static pens, brushes, bitmaps and cursors from the current theme. It
+        /// replaces every field each time, so anything drawing with these fields picks up new theme
+        /// colours on its next paint.
+        /// </summary>
+        public static void InitializeResources()
+        {
+            grayPen = new Pen(Color.Gray);
+
+            grayBrush = new SolidBrush(Color.Gray);
+            buyBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.BuyColor);
+            sellBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.SellColor);
+
+            // Matrix33 scales the alpha channel, so 0.5 draws the label images at half opacity for
+            // the faded variants.
+            var colorMatrix = new System.Drawing.Imaging.ColorMatrix
+            {
+                Matrix33 = 0.5f
+            };
+            var imageAttributes = new System.Drawing.Imaging.ImageAttributes();
+            imageAttributes.SetColorMatrix(colorMatrix);
+            buyLabelImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.trade_label_buy.png", false);
+            sellLabelImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.trade_label_sell.png", false);
+            // The faded copies are the same size as the source label, drawn pixel for pixel
+            // through the half-alpha attributes.
+            buyLabelImageFaded = new Bitmap(buyLabelImage.Width, buyLabelImage.Height);
+            Graphics grP = Graphics.FromImage(buyLabelImageFaded);
+            grP.DrawImage(buyLabelImage, new Rectangle(0, 0, buyLabelImage.Width, buyLabelImage.Height), 0, 0, buyLabelImage.Width, buyLabelImage.Height, GraphicsUnit.Pixel, imageAttributes);
+            grP.Dispose();
+            sellLabelImageFaded = new Bitmap(sellLabelImage.Width, sellLabelImage.Height);
+            Graphics grN = Graphics.FromImage(sellLabelImageFaded);
+            grN.DrawImage(sellLabelImage, new Rectangle(0, 0, sellLabelImage.Width, sellLabelImage.Height), 0, 0, sellLabelImage.Width, sellLabelImage.Height, GraphicsUnit.Pixel, imageAttributes);
+            grN.Dispose();
+            hoverCursor = AppHost.AppContext2.GetUiContext().AppTheme.GetCursor(AppHost.AppContext2.GetUiContext().AppTheme.Chart_BilletHoverCursor);
+            sellBackgroundActive = ChartStyles.ColorUtils.Convert(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_sellBackgroundActiveColor);
+            sellBackgroundDefault = ChartStyles.ColorUtils.Convert(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_sellBackgroundDefaultColor);
+            sellTextBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetSellTextBrush();
+            sellTextActiveBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetSellTextActiveBrush();
+            sellHoverBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetSellHoverBrush();
+            labelTextBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetLabelTextBrush();
+            labelTextActiveBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetLabelTextActiveBrush();
+            buyBackgroundActive = ChartStyles.ColorUtils.Convert(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_buyBackgroundActiveColor);
+            buyBackgroundDefault = ChartStyles.ColorUtils.Convert(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_buyBackgroundDefaultColor);
+            buyBorderBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetBuyBorderBrush();
+            sellBorderBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetSellBorderBrush();
+            buyBorderPen = new Pen(buyBorderBrush);
+            sellBorderPen = new Pen(sellBorderBrush);
+            buyTextBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetBuyTextBrush();
+            buyTextActiveBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetBuyTextActiveBrush();
+            buyHoverBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetBuyHoverBrush();
+            separatorBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetSeparatorBrush();
+            profitBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetProfitBrush();
+            lossBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetLossBrush();
+            positionIcon = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.scalper_position_white.png", false);
+            orderIcon = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.scalper_order_white.png", false);
+            overnightButtonImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", AppHost.MarketType.future);
+            // These two bitmaps are cloned, so the tool holds its own copies rather than the
+            // instances returned by the theme.
+            trailingIcon = (Image)AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("components.sl_tp.10x14_tr_default.png", false).Clone();
+            menuButtonImage = (Image)AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("components.buttons.14x22_three_dots_button.png", false).Clone();
+            closeIcon = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.icon_close.png", false);
+            closeLinkedIcon = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.icon_close_linked.png", false);
+            linkedOrderIcon = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.icon_linked_order.png", false);
+            linkepriviTecltIcon = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.icon_linked_order_alt.png", false);
+            overnightButtonCheckedImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_checked.png", AppHost.MarketType.future);
+            moveCursorImage = Assets.ImageCache.Load("p_visual_trading.cursor-move.png", 0, 0);
+            moveCursorActiveImage = Assets.ImageCache.Load("p_visual_trading.cursor-move-active.png", 0, 0);
+        }
+
+        internal override void SelectionChanged(ChartMode state)
+        {
+        }
+
+        /// <summary>
+        /// Any click inside the chart panel's client area counts as a hit on the chart; with no
+        /// selector or panel the tool reports no hit.
+        /// </summary>
+        protected override int FindSelectedPoint(int x, int y)
+        {
+            if(VisualTradingSelector?.ChartPanel != null && IsSelectCheck(x, y, VisualTradingSelector.ChartPanel.ClientRectangle))
+                return (int)HitArea.Chart;
+            return (int)HitArea.No;
+        }
+
+        /// <summary>
+        /// Formats the profit or loss of an order or position for closing at closePrice. When the
+        /// quote-currency function is allowed, the result is formatted with the balance of the
+        /// instrument's Exp2 asset; otherwise, or if that balance is missing, with the account's
+        /// default asset balance.
+        /// </summary>
+        public static string FormatProfitLoss(TradeItem ordOrPos, double openPrice, double closePrice, double amount)
+        {
+            bool loadProfitInQuoteCurrency =
+                AppHost.AppContext.CurrentContext().DateCache.IsFunctionAllowed("FUNCTION_PL_IN_QUOTE_CURRENCY");
+
+            var assetBalance = loadProfitInQuoteCurrency
+                                   ? ordOrPos.GetAccount().GetAssetBalanceByName(ordOrPos.GetInstrument().Exp2)
+                                   : null;
+            // A position's own nonzero cross-price coefficient wins; otherwise the coefficient is
+            // 1 in quote-currency mode, since no conversion is needed, or the connection's cross
+            // rate for this side, account and symbol.
+            double amountCalcCoef;
+            if (ordOrPos is PositionItem java && java.CrossPriceCoef != 0d)
+                amountCalcCoef = java.CrossPriceCoef;
+            else
+                amountCalcCoef = loadProfitInQuoteCurrency
+                                     ? 1d
+                                     : ordOrPos.GetConnection().CrossRates.GetCrossPriceForPositionType(ordOrPos.Side, ordOrPos.GetAccount(),
+                                         ordOrPos.GetSymbol());
+
+            // Values go through decimal for the calculation and back to double only for
+            // formatting; only Item2 of the calculator result is used.
+            decimal retVal = ProfitCalculator.Calculate(new ProfitCalculationRequest(ordOrPos.Side, ordOrPos.GetAccount(), ordOrPos.GetSymbol(),
+                (decimal)amount, (decimal)openPrice,
+                (decimal)amountCalcCoef,
+                (decimal)closePrice,
+                null, null, ordOrPos.CalcType)).Item2;
+
+            return null != assetBalance
+                       ? assetBalance.formatTruncatePrice((double)retVal)
+                       : ordOrPos.GetAccount().assetBalanceDefault.formatTruncatePrice((double)retVal);
+        }
+
+        #region Функции для работы функционала перетаскивания и щелчка по меткам. Общие для разных инструментов.
+
+        /// <summary>
+        /// The pointer must travel 5 pixels after press before a drag starts, so a plain click is
+        /// not taken as a move.
+        /// </summary>
+        protected override int MinDistanceForStartMoving => 5;
+
+        /// <summary>
+        /// On activation, remembers which part of the label was pressed and the start Y, which
+        /// later drag handling measures against.
+        /// </summary>
+        public override bool ProcessActivate(int x, int y, Rectangle screenRect)
+        {
+            if(base.ProcessActivate(x, y, screenRect))
+            {
+                ((SelectionState)Selection).ActivePoint = GetCurrentSelection(x, y);
+                MoveState.StartY = y;
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Enter and move share the same rule: redraw is requested only when the hovered part
+        /// actually changes, which keeps plain mouse movement from repainting every time.
+        /// </summary>
+        internal override void OnMouseEnter(ChartHitMouseEventArgs e)
+        {
+            HitArea selectionPoint = GetCurrentSelection(e.Location.X, e.Location.Y);
+            if(((SelectionState)Selection).HoverPoint != selectionPoint)
+            {
+                ((SelectionState)Selection).HoverPoint = selectionPoint;
+                e.NeedRedraw = true;
+            }
+        }
+
+        internal override void OnMouseMove(ChartHitMouseEventArgs e)
+        {
+            HitArea selectionPoint = GetCurrentSelection(e.Location.X, e.Location.Y);
+            if(((SelectionState)Selection).HoverPoint != selectionPoint)
+            {
+                ((SelectionState)Selection).HoverPoint = selectionPoint;
+                e.NeedRedraw = true;
+            }
+        }
+
+        /// <summary>
+        /// Leaving resets the hover to the plain chart area, not to no hit, so hover-specific
+        /// drawing and tooltips turn off.
+        /// </summary>
+        internal override void OnMouseLeave(ChartHitMouseEventArgs e)
+        {
+            if(HitArea.Chart != ((SelectionState)Selection).HoverPoint)
+            {
+                ((SelectionState)Selection).HoverPoint = HitArea.Chart;
+                e.NeedRedraw = true;
+            }
+        }
+
+        internal virtual Cursor GetCursor(ChartHitMouseEventArgs e) => null;
+
+        /// <summary>
+        /// Tooltips exist only for the trailing-stop, stop-loss and take-profit parts; the SL and
+        /// TP text names an overnight order when the matching flag is true. An empty rectangle is
+        /// passed as the anchor.
+        /// </summary>
+        internal virtual ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
+        {
+            switch(((SelectionState)Selection).HoverPoint)
+            {
+                case HitArea.TrailingStop:
+                    return new ChartTooltip(ChartStyles.Localizer.Translate("TradeTool.Trailing Stop"), TooltipTypes.TooltipAlignment.Top, new Rectangle());
+                case HitArea.StopLoss:
+                    return new ChartTooltip(IsAllowOTHTradingSL.GetValueOrDefault() ? ChartStyles.Localizer.Translate("TradeTool.Drag to set SL overnight order") : ChartStyles.Localizer.Translate("TradeTool.Drag to set SL order"), TooltipTypes.TooltipAlignment.Top, new Rectangle());
+                case HitArea.TakeProfit:
+                    return new ChartTooltip(IsAllowOTHTradingTP.GetValueOrDefault() ? ChartStyles.Localizer.Translate("TradeTool.Drag to set TP overnight order") : ChartStyles.Localizer.Translate("TradeTool.Drag to set TP order"), TooltipTypes.TooltipAlignment.Top, new Rectangle());
+            }
+            return null;
+        }
+        #endregion
+
+        /// <summary>
+        /// Only detaches the selector; the shared static resources stay alive for the other tools.
+        /// </summary>
+        public virtual void Dispose()
+        {
+            VisualTradingSelector = null;
+        }
+
+        #region Selection class
+
+        protected class SelectionState : ToolState
+        {
+            public SelectionState(ChartDrawing tool) : base(tool)
+            {
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,1163 @@
+using com.TalnoNor.Trading.cash;
+using com.TalnoNor.Trading.util;
+using com.TalnoNor.Trading.VWAP;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Linq;
+
+namespace Charting
+{
+    public partial class VwapRenderer : ChartIndicatorBase
+    {
+        public ChartSeries2 ChartSeries
+        {
+            private get
+            {
+                return Series as ChartSeries2;
+            }
+            // Setting the series unsubscribes from the old cash item first, so the handler is
+            // never attached to two items at once. Without a cash item the old instrument and
+            // flags are kept, and no new subscription is made.
+            set
+            {
+                Unsubscribe();
+                Series = value;
+                if (ChartSeries.CashItem == null)
+                {
+                    return;
+                }
+                // The instrument is resolved before the checks, because Subscribe and the line
+                // refreshes depend on the flags those checks set.
+                instrument = ((ChartStyles.CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(ChartSeries.CashItem.GetDescription());
+                CheckAggregationSupport();
+                CheckInstrument();
+                Subscribe();
+            }
+        }
+
+        public int VisibleLineCount
+        {
+            get
+            {
+                return lines.Count(lr => lr.isVisible);
+            }
+        }
+
+        public bool HasPendingUpdate
+        {
+            get
+            {
+                return lines.Any(lr => lr.isLoading);
+            }
+        }
+
+        public string StatusText
+        {
+            get
+            {
+                return statusText;
+            }
+            set
+            {
+                statusText = value;
+                chart?.VwapPlate?.UpdatePlate();
+            }
+        }
+
+        public override bool Visible
+        {
+            get
+            {
+                return base.Visible;
+            }
+            set
+            {
+                // Setting the same value again is ignored, so lines do not reload for nothing. In
+                // the constructor this also makes Visible = false skip the reload while the base
+                // value is already false.
+                if (base.Visible == value)
+                {
+                    return;
+                }
+                base.Visible = value;
+                ReloadLines(false);
+                toggleVwapPlate?.Invoke();
+            }
+        }
+
+        public bool ShowLines
+        {
+            get
+            {
+                return showLines;
+            }
+            set
+            {
+                showLines = value;
+                toggleVwapPlate?.Invoke();
+            }
+        }
+
+        /// <summary>
+        /// Autoscale follows visibility; the value set here is stored in the base class but the
+        /// getter does not read it back.
+        /// </summary>
+        public override bool UseInAutoscale
+        {
+            get
+            {
+                return Visible;
+            }
+            set
+            {
+                base.UseInAutoscale = value;
+            }
+        }
+
+        public string LayerTitle
+        {
+            get
+            {
+                return layerTitle;
+            }
+            private set
+            {
+                layerTitle = value;
+            }
+        }
+
+        public VwapRenderer(AdvancedChartControl chart, Action toogleVWAPPlate)
+        {
+            showLines = true;
+            timeZone = AppHost.AppContext.CurrentContext().getSettings().getTimeZoneInfo();
+            this.chart = chart;
+            toggleVwapPlate = toogleVWAPPlate;
+            lines = new List<VwapLineRenderer>();
+            // There are always exactly three lines, numbered from 1. ThemeChanged indexes 0 to 2
+            // directly.
+            for (int lineNumber = 0; lineNumber < 3; lineNumber++)
+                lines.Add(new VwapLineRenderer(lineNumber + 1, this));
+            Visible = false;
+            cycleNames = new Dictionary<VWAPCalculationCycle, string>();
+        }
+
+        public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)
+        {
+            // Nothing is drawn while the aggregation is unsupported, the instrument is missing or
+            // the lines are hidden. Loading lines skip themselves in DrawLine.
+            if (!Visible || aggregationNotSupported || instrumentMissing || !ShowLines)
+            {
+                return;
+            }
+            DrawParams parameters = advParams as DrawParams;
+            if (parameters == null)
+            {
+                return;
+            }
+            ChartSeries2 series = ChartSeries;
+            if (series == null)
+            {
+                return;
+            }
+            // The clip and smoothing mode are set around all three lines and restored afterwards,
+            // because the Graphics object is shared with other layers.
+            gr.SetClip(window.ClientRectangle);
+            SmoothingMode previousMode = gr.SmoothingMode;
+            gr.SmoothingMode = SmoothingMode.HighQuality;
+            foreach (VwapLineRenderer line in lines)
+                line.DrawLine(gr, window, series, parameters);
+            gr.SmoothingMode = previousMode;
+            gr.ResetClip();
+        }
+
+        public override bool FindMinMax(out double min, out double max, ChartWindow window)
+        {
+            ChartSeries2 series = ChartSeries;
+            if (series != null)
+            {
+                ChartStyles.ValueRange<long> interval = default(ChartStyles.ValueRange<long>);
+                decimal start = default(decimal);
+                decimal end = default(decimal);
+                // The window's time span runs from the open of the first visible bar to the open
+                // of the last bar.
+                series.GetBarBounds(window.LastBarIndex - (int)window.VisibleBarCount, ref start, ref end);
+                interval.Min = (long)start;
+                series.GetBarBounds(window.LastBarIndex, ref start, ref end);
+                interval.Max = (long)start;
+                if (ChartStyles.ValueRange<long>.AreDifferent(interval, ChartStyles.ValueRange<long>.Empty()))
+                {
+                    List<double> minValues = new List<double>();
+                    List<double> maxValues = new List<double>();
+                    foreach (VwapLineRenderer line in lines)
+                    {
+                        ChartStyles.ValueRange<double> lineRange = line.GetRange(interval);
+                        if (ChartStyles.ValueRange<double>.AreDifferent(lineRange, ChartStyles.ValueRange<double>.Empty()))
+                        {
+                            minValues.Add(lineRange.Min);
+                            maxValues.Add(lineRange.Max);
+                        }
+                    }
+                    // A line adds to the range only when it has values inside the window. If none
+                    // does, the base range is used.
+                    if (minValues.Count > 0 && maxValues.Count > 0)
+                    {
+                        min = minValues.Min();
+                        max = maxValues.Max();
+                        return true;
+                    }
+                }
+            }
+            return base.FindMinMax(out min, out max, window);
+        }
+
+        /// <summary>
+        /// Tick data with zero minutes is always supported. Otherwise the interval is split into
+        /// days and weeks; a days value of 0 or 10093 is rejected, and the data type decides the
+        /// rest. Among minute kinds only 1 and 2 minutes pass.
+        /// </summary>
+        private void CheckAggregationSupport()
+        {
+            bool isSupport = false;
+            TimeIntervalUtils.ChartSelection seriesInterval = ChartSeries.CashItem.Selection;
+            int days = 0;
+            int weeks = 0;
+            TimeIntervalUtils.IntervalConverter.SplitMinutes(seriesInterval.GetMinutes(), ref days, ref weeks, null);
+
+            if (seriesInterval.GetMinutes() == 0 && seriesInterval.GetDataType() == ChartDataType.Ticks)
+            {
+                isSupport = true;
+            }
+            else if (days == 0 || days == 10093)
+            {
+                isSupport = false;
+            }
+            else
+            {
+                switch (seriesInterval.GetDataType())
+                {
+                    case ChartDataType.Minutes:
+                        switch (seriesInterval.GetKind())
+                        {
+                            case TimeIntervalUtils.SelectionKind.Minute_1:
+                            case TimeIntervalUtils.SelectionKind.Minute_2:
+                                isSupport = true;
+                                break;
+                        }
+                        break;
+                    case ChartDataType.Hours:
+                    case ChartDataType.Days:
+                    case ChartDataType.Months:
+                        isSupport = true;
+                        break;
+                    case ChartDataType.Ticks:
+                        isSupport = false;
+                        break;
+                }
+            }
+            // The flag is only ever set here, from the current series. The status text is set but
+            // never cleared at this point.
+            aggregationNotSupported = !isSupport;
+            if (aggregationNotSupported)
+            {
+                StatusText = "VWAPRenderer.Error.NotSupportedAggregation";
+            }
+        }
+
+        /// <summary>
+        /// This only clears the flag when an instrument exists; it never sets it back to true.
+        /// </summary>
+        private void CheckInstrument()
+        {
+            if (instrument == null)
+                return;
+            instrumentMissing = false;
+        }
+
+        public void ReloadLines(bool forceReload)
+        {
+            lines.ForEach(lr => lr.Refresh(forceReload));
+        }
+
+        /// <summary>
+        /// Only the newest bar is passed on, so each length change is taken as one appended bar.
+        /// </summary>
+        private void OnCashItemLengthChanged(TimeIntervalUtils.CashItem cashItem, int oldLength, int newLength)
+        {
+            TimeIntervalUtils.BarItem interval = cashItem.GetInterval(newLength - 1);
+            if (interval != null)
+            {
+                lines.ForEach(lr => lr.AddBar(interval));
+            }
+        }
+
+        public override ArrayList Properties
+        {
+            get
+            {
+                ArrayList properties = base.Properties;
+                ChartStyles.PropertyItem visibleProperty = new ChartStyles.PropertyItem("VWAPRenderer.Visible", Visible, 4, "property.VWAP")
+                {
+                    id = 10
+                };
+                properties.Add(visibleProperty);
+                ChartStyles.PropertyItem historicalProperty = new ChartStyles.PropertyItem("VWAPRenderer.IsHistoricalMode", isHistoricalMode, 4, "property.VWAP")
+                {
+                    id = 30,
+                    tooltip = ChartStyles.Localizer.GetString("VWAPRenderer.IsHistoricalMode.Tooltip")
+                };
+                properties.Add(historicalProperty);
+                ChartStyles.PropertyItem hiddenLinesProperty = new ChartStyles.PropertyItem("WAPRenderer.IsVisibleLines", ShowLines, 4, "property.hidden");
+                properties.Add(hiddenLinesProperty);
+                foreach (VwapLineRenderer item in lines)
+                {
+                    properties.AddRange(item.PropertyItems);
+                }
+                return properties;
+            }
+        }
+
+        public override void callBack(ArrayList properties)
+        {
+            base.callBack(properties);
+            // Line 0 stands in for the shared settings, because it reads the parent's instrument,
+            // historical mode and account. Comparing its settings before and after tells every
+            // line whether the parent changed.
+            VwapData.VWAPSettings oldSettings = lines[0].GetVWAPSettings();
+            ChartStyles.PropertyItem property = ChartStyles.PropertyItem.getProperty(properties, "VWAPRenderer.Visible");
+            if (property != null)
+            {
+                Visible = (bool)property.getValue();
+            }
+            property = ChartStyles.PropertyItem.getProperty(properties, "VWAPRenderer.IsHistoricalMode");
+            if (property != null)
+            {
+                isHistoricalMode = (bool)property.getValue();
+            }
+            property = ChartStyles.PropertyItem.getProperty(properties, "WAPRenderer.IsVisibleLines");
+            if (property != null)
+            {
+                object val = property.getValue();
+                if (val is bool)
+                {
+                    bool barsVisibleVal = (bool)val;
+                    ShowLines = barsVisibleVal;
+                }
+            }
+            CheckInstrument();
+            VwapData.VWAPSettings newSettings = lines[0].GetVWAPSettings();
+            // Parent visibility is already applied above. The lines then refresh once more if the
+            // parent settings changed.
+            bool parentSettingsChanged = !oldSettings.Equals(newSettings);
+            foreach (VwapLineRenderer item in lines)
+            {
+                item.ApplySettings(properties, parentSettingsChanged);
+            }
+            toggleVwapPlate?.Invoke();
+        }
+
+        public void RefreshTimeZone()
+        {
+            TimeZoneInfo current = AppHost.AppContext.CurrentContext().getSettings().getTimeZoneInfo();
+            if (timeZone != current)
+            {
+                timeZone = current;
+                ReloadLines(false);
+            }
+        }
+
+        public void SetLineEnabled(int lineIndex, bool value)
+        {
+            if (lineIndex >= lines.Count)
+            {
+                return;
+            }
+            VwapLineRenderer line = lines[lineIndex];
+            line.isVisible = value;
+            line.Refresh(false);
+        }
+
+        public string GetLineLabel(int barIndex, int lineIndex)
+        {
+            ChartSeries2 series = ChartSeries;
+            // lineIndex counts visible lines only, so index 0 is the first enabled line, whichever
+            // number it has.
+            VwapLineRenderer line = lines.Where(lr => lr.isVisible).ToList()[lineIndex];
+            // cycleNames is filled by Localize. A cycle missing from it throws here.
+            string cycleType = cycleNames[line.calculationCycle];
+            if (line.calculationCycle == VWAPCalculationCycle.Intraday)
+            {
+                cycleType = $"{line.GetPeriodMinutes()}{cycleType}";
+            }
+            else if (line.calculationCycle == VWAPCalculationCycle.Custom)
+            {
+                cycleType = $"{line.CustomCycleLength} {cycleType}";
+            }
+            string priceToShow = "---";
+            if (series != null && instrument != null)
+            {
+                VwapData.VWAPDataItem item;
+                // An index equal to the series count means the position after the last bar, which
+                // shows the live value.
+                if (barIndex == series.Count)
+                {
+                    item = line.LatestValue;
+                }
+                else
+                {
+                    long time = series.CashItem.GetOpenTime(barIndex);
+                    item = line.GetValueAt(time);
+                }
+                if (item != null)
+                {
+                    priceToShow = instrument.formatPrice(item.GetValue(), true);
+                }
+            }
+            return $"{cycleType}: {priceToShow}";
+        }
+
+        public SolidBrush GetLineBrush(int lineIndex)
+        {
+            if (lineIndex >= lines.Count)
+            {
+                return null;
+            }
+            return lines.Where(lr => lr.isVisible).ToList()[lineIndex].brush;
+        }
+
+        /// <summary>
+        /// Values are transformed only in candle and bar modes. Other modes draw raw prices.
+        /// </summary>
+        public double ConvertValue(double value)
+        {
+            switch (chart.Settings.DrawMode)
+            {
+                case DataMode.CandleChart:
+                    value = chart.CurrentSeries.Transforms.CandleTransform.Transform(value);
+                    break;
+                case DataMode.BarChart:
+                    value = chart.CurrentSeries.Transforms.BarTransform.Transform(value);
+                    break;
+            }
+            return value;
+        }
+
+        private void Subscribe()
+        {
+            // The length handler is attached only when calculation is possible, so live bars never
+            // reach lines that cannot compute.
+            if (ChartSeries?.CashItem != null && !aggregationNotSupported && !instrumentMissing)
+            {
+                ChartSeries.CashItem.AddLengthChangedHandler(OnCashItemLengthChanged);
+            }
+        }
+
+        private void Unsubscribe()
+        {
+            if (ChartSeries?.CashItem != null)
+            {
+                ChartSeries.CashItem.RemoveLengthChangedHandler(OnCashItemLengthChanged);
+            }
+        }
+
+        public override void ThemeChanged()
+        {
+            base.ThemeChanged();
+            lines[0].LineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VWAPRenderer_Line1Color;
+            lines[1].LineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VWAPRenderer_Line2Color;
+            lines[2].LineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VWAPRenderer_Line3Color;
+        }
+
+        public override void Localize()
+        {
+            base.Localize();
+            Dictionary<VWAPCalculationCycle, string> cycles = new Dictionary<VWAPCalculationCycle, string>();
+            foreach (VWAPCalculationCycle value in Enum.GetValues(typeof(VWAPCalculationCycle)))
+            {
+                cycles.Add(value, ChartStyles.Localizer.GetString($"VWAPRenderer.Plate.CalculationCycle.{value.ToString()}"));
+            }
+            cycleNames = cycles;
+            LayerTitle = ChartStyles.Localizer.GetString("chart.mainlayer.vwap");
+        }
+
+        /// <summary>
+        /// The base is disposed first, then the cash item handler is removed, then each line
+        /// releases its calculator.
+        /// </summary>
+        public override void Dispose()
+        {
+            base.Dispose();
+            Unsubscribe();
+            foreach (VwapLineRenderer item in lines)
+            {
+                item.Dispose();
+            }
+        }
+
+        private partial class VwapLineRenderer : VwapSubscriptions.Renderer, IDisposable
+        {
+            #region Args
+
+            public int CustomCycleLength
+            {
+                get
+                {
+                    return customCycleLength;
+                }
+                private set
+                {
+                    customCycleLength = value;
+                }
+            }
+
+            /// <summary>
+            /// Setting the style always rebuilds the pen and brush and disposes the old ones. Style
+            /// objects are cloned on the way in and out so outside edits cannot change them.
+            /// </summary>
+            private ChartStyles.LineStyle Appearance
+            {
+                get
+                {
+                    return lineStyle;
+                }
+                set
+                {
+                    lineStyle = value;
+                    pen?.Dispose();
+                    brush?.Dispose();
+                    pen = new Pen(lineStyle.Color, (float)lineStyle.Width);
+                    Utils.ApplyLineStyle(pen, lineStyle.Style);
+                    brush = new SolidBrush(lineStyle.Color);
+                }
+            }
+
+            public Color LineColor
+            {
+                set
+                {
+                    ChartStyles.LineStyle appearance = lineStyle.Clone();
+                    appearance.Color = value;
+                    Appearance = appearance;
+                }
+            }
+
+            public VwapData.VWAPDataItem LatestValue
+            {
+                get
+                {
+                    return latestValue;
+                }
+                private set
+                {
+                    latestValue = value;
+                }
+            }
+
+            #endregion
+
+            #region Init
+
+            /// <summary>
+            /// Line 1 defaults to a 1-day custom cycle, line 2 to 7 days and line 3 to 30 days. The
+            /// default time window runs from 0 minutes to one day.
+            /// </summary>
+            public VwapLineRenderer(int lineNumber, VwapRenderer parent)
+            {
+                number = lineNumber;
+                owner = parent;
+                calculationCycle = VWAPCalculationCycle.Custom;
+                timeInterval = new ChartStyles.ValueRange<TimeSpan>(TimeSpan.FromMinutes(0), TimeSpan.FromDays(1));
+                intradayCycle = 1;
+                CustomCycleLength = GetDefaultCycleLength(lineNumber);
+                Appearance = new ChartStyles.LineStyle(Color.Blue, 0, 3);
+                items = new Dictionary<long, VwapData.VWAPDataItem>();
+            }
+
+            private int GetDefaultCycleLength(int lineNumber)
+            {
+                switch (lineNumber)
+                {
+                    case 1: return 1;
+                    case 2: return 7;
+                    case 3: return 30;
+                    default: return 1;
+                }
+            }
+
+            #endregion
+
+            #region Render
+
+            public void DrawLine(Graphics gr, ChartWindow window, ChartSeries2 series, DrawParams parameters)
+            {
+                if (!isVisible || isLoading)
+                {
+                    return;
+                }
+                AdvancedChartRenderer.CalculateBarMetrics(window, out int candleWidth, out int indentBetweenCandles);
+                List<List<Point>> polylines = new List<List<Point>>();
+                long lastCycleOn = -1;
+                List<Point> currentPolyline = null;
+                for (int i = 0; i < series.Bars.Count; i++)
+                {
+                    BarInfo part = series.Bars[i];
+                    if (items.TryGetValue(part.OpenTime, out VwapData.VWAPDataItem item) && item.GetValue() != 0.0)
+                    {
+                        Point newPoint = default(Point);
+                        newPoint.X = (int)window.Scaler.TimeToX((decimal)part.Position, null) + indentBetweenCandles + candleWidth / 2;
+                        newPoint.Y = (int)window.Scaler.PriceToY(owner.ConvertValue(item.GetValue()));
+                        // A new cycle start closes the current polyline. A finished polyline is
+                        // kept only if it has at least two points, except for a one-minute
+                        // intraday cycle, where single points are kept too.
+                        if (lastCycleOn != item.GetCycleStart())
+                        {
+                            if (currentPolyline != null)
+                            {
+                                if (currentPolyline.Count > 1 || calculationCycle == VWAPCalculationCycle.Intraday && intradayCycle == 1)
+                                {
+                                    polylines.Add(currentPolyline);
+                                }
+                            }
+                            currentPolyline = new List<Point>();
+                            lastCycleOn = item.GetCycleStart();
+                        }
+                        // A point joins the polyline of its own cycle, so a line breaks wherever
+                        // the cycle start changes between bars.
+                        currentPolyline?.Add(newPoint);
+                    }
+                    // The last bar closes the open polyline. The live value is added only when it
+                    // belongs to the same cycle as that polyline; otherwise the line would jump
+                    // into the next cycle.
+                    if (i == series.Bars.Count - 1)
+                    {
+                        if (currentPolyline != null && currentPolyline.Count > 0)
+                        {
+                            if (LatestValue != null && LatestValue.GetValue() != 0.0 && lastCycleOn == LatestValue.GetCycleStart())
+                            {
+                                Point newPoint = default(Point);
+                                // The live point is placed at latestTime. This is the open time of
+                                // the last update, which can lie past the last drawn bar.
+                                newPoint.X = (int)window.Scaler.TimeToX((decimal)latestTime, null) + indentBetweenCandles + candleWidth / 2;
+                                newPoint.Y = (int)window.Scaler.PriceToY(owner.ConvertValue(LatestValue.GetValue()));
+                                currentPolyline.Add(newPoint);
+                            }
+                            polylines.Add(currentPolyline);
+                        }
+                    }
+                }
+
+                // hasNormalLines looks at every polyline except the last, because the last one may
+                // still be growing and hold only the live point. Example: polylines of 1, 1 and 3
+                // points give false, so all five points are joined into one line.
+                bool hasNormalLines;
+                if (polylines.Count > 1)
+                {
+                    hasNormalLines = polylines.Take(polylines.Count - 1).Any(pl => pl.Count > 1);
+                }
+                else
+                {
+                    hasNormalLines = polylines.Any(pl => pl.Count > 1);
+                }
+
+                // When no finished cycle has two points, every point is drawn as one continuous
+                // line. This keeps sparse per-bar cycles visible instead of drawing nothing.
+                if (!hasNormalLines)
+                {
+                    Point[] points = polylines.SelectMany(pl => pl).ToArray();
+                    if (points.Length > 1)
+                    {
+                        gr.DrawLines(pen, points);
+                    }
+                }
+                else
+                {
+                    foreach (List<Point> pl in polylines)
+                    {
+                        if (pl.Count > 1)
+                        {
+                            gr.DrawLines(pen, pl.ToArray());
+                        }
+                    }
+                }
+
+                // The label price is rounded and formatted in instrument terms first and converted
+                // to chart space afterwards. The text shows the real price, and the marker sits at
+                // the transformed position.
+                if (LatestValue != null && owner.instrument != null)
+                {
+                    double labelPrice = owner.instrument.RoundFloatPrice(LatestValue.GetValue());
+                    string newPriceString = owner.instrument.formatPrice(labelPrice, true);
+                    labelPrice = owner.ConvertValue(labelPrice);
+                    // A new brush is created here because the label list holds its own copy. The
+                    // line brush is disposed whenever Appearance changes.
+                    parameters.Labels.Add(new ChartDrawItem(MarkerKind.HorizontalLine, labelPrice, new SolidBrush(brush.Color), newPriceString, null, null, null, -1));
+                }
+            }
+
+            #endregion
+
+            #region Item range
+
+            /// <summary>
+            /// A pending live item is applied before the range is read, so autoscale includes the
+            /// newest value. Zero values count as missing, here and in DrawLine.
+            /// </summary>
+            public ChartStyles.ValueRange<double> GetRange(ChartStyles.ValueRange<long> windowInterval)
+            {
+                if (!isVisible || isLoading)
+                    return ChartStyles.ValueRange<double>.Empty();
+                ApplyPendingItem();
+                IEnumerable<double> values = items.Where(i => i.Value.GetValue() != 0.0 && windowInterval.Contains(i.Key)).Select(i => i.Value.GetValue());
+                if (values.Count() == 0)
+                {
+                    return ChartStyles.ValueRange<double>.Empty();
+                }
+                return new ChartStyles.ValueRange<double> { Min = owner.ConvertValue(values.Min()), Max = owner.ConvertValue(values.Max()) };
+            }
+
+            /// <summary>
+            /// A stored zero means no value, so it returns null just like a missing key.
+            /// </summary>
+            public VwapData.VWAPDataItem GetValueAt(long ticks)
+            {
+                if (items.TryGetValue(ticks, out VwapData.VWAPDataItem value))
+                {
+                    if (value.GetValue() != 0.0)
+                    {
+                        return value;
+                    }
+                }
+                return null;
+            }
+
+            #endregion
+
+            #region VWAP data processing
+            /// <summary>
+            /// Refresh always drops the subscription and the values first, so a hidden or
+            /// unsupported line ends up empty rather than stale. isLoading is set only after a new
+            /// subscription, which keeps DrawLine and GetRange idle until the first full response.
+            /// </summary>
+            public void Refresh(bool forceReload = false)
+            {
+                Unsubscribe();
+                ClearValues(false);
+                if (!owner.Visible || !isVisible || owner.aggregationNotSupported || owner.instrumentMissing || owner.ChartSeries == null)
+                {
+                    return;
+                }
+                // The force flag is stored and used once by the next GetVWAPSettings call, which
+                // resets it.
+                reloadRequested = forceReload;
+                Subscribe();
+                isLoading = true;
+            }
+
+            /// <summary>
+            /// Clearing on dispose leaves the status text alone. Otherwise the text is cleared only
+            /// while no error flag is set, so aggregation and instrument errors stay visible.
+            /// </summary>
+            public void ClearValues(bool isDispose = false)
+            {
+                items.Clear();
+                LatestValue = null;
+                pendingItem = null;
+                if (!isDispose && !owner.aggregationNotSupported && !owner.instrumentMissing)
+                {
+                    owner.StatusText = null;
+                }
+            }
+
+            public void AddBar(TimeIntervalUtils.BarItem bi)
+            {
+                if (bi == null || calculator == null || !isVisible)
+                    return;
+                // A live bar is looked up by its close time but stored by its open time, the same
+                // key DrawLine reads through bar OpenTime.
+                VwapData.VWAPDataItem data = calculator.GetItem(bi.CloseTime);
+                if (data != null)
+                {
+                    // Dictionary.Add throws on a duplicate key. It relies on each open time
+                    // arriving only once through the length-changed event.
+                    items.Add(bi.OpenTime, data);
+                }
+                else
+                {
+                    // When the bar's own period is longer than the line's cycle, the bar has no
+                    // calculator item. The last known value is carried onto it instead. Custom
+                    // cycles count 1440 minutes per day, so a 7-day line uses 10080.
+                    if (LatestValue != null && owner.ChartSeries.CashItem.GetMinutes() > GetPeriodMinutes())
+                    {
+                        items.Add(bi.OpenTime, LatestValue);
+                    }
+                }
+            }
+
+            private void LoadValues()
+            {
+                items.Clear();
+                ChartSeries2 series = owner.ChartSeries;
+                if (series == null || calculator == null)
+                {
+                    return;
+                }
+                for (int i = 0; i < series.Count; i++)
+                {
+                    // Positions are mapped to cash item indices by time. A negative result means
+                    // no matching bar, and that position is skipped.
+                    int seriesIndex = series.GetIndex(i, CompareMode.Time);
+                    if (seriesIndex >= 0)
+                    {
+                        TimeIntervalUtils.BarItem interval = series.CashItem.GetInterval(seriesIndex);
+                        if (interval != null)
+                        {
+                            long time = interval.CloseTime;
+                            VwapData.VWAPDataItem item;
+                            // On daily or longer bars (1440 minutes and up) the calculator is
+                            // asked for the whole open-to-close span. On shorter bars it is asked
+                            // for the close time alone.
+                            if (series.CashItem.Selection.GetMinutes() >= 1440)
+                            {
+                                item = calculator.GetItem(interval.OpenTime, time);
+                            }
+                            else
+                            {
+                                item = calculator.GetItem(time);
+                            }
+                            if (item != null)
+                            {
+                                items.Add(interval.OpenTime, item);
+                            }
+                        }
+                    }
+                }
+            }
+
+            /// <summary>
+            /// A pending live item replaces the last stored value when both share an interval time.
+            /// Otherwise it is stored under its own interval time as a new key. Nothing is applied
+            /// while items is empty, so the item waits for LoadValues.
+            /// </summary>
+            private void ApplyPendingItem()
+            {
+                if (pendingItem != null && items.Count > 0)
+                {
+                    // Last() follows the insertion order of the dictionary. LoadValues adds keys
+                    // in bar order, so this is the latest bar only while nothing has been removed.
+                    KeyValuePair<long, VwapData.VWAPDataItem> last = items.Last();
+                    if (pendingItem.GetIntervalTime() == last.Value.GetIntervalTime())
+                    {
+                        items[last.Key] = pendingItem;
+                    }
+                    else
+                    {
+                        items[pendingItem.GetIntervalTime()] = pendingItem;
+                    }
+                    pendingItem = null;
+                }
+            }
+
+            /// <summary>
+            /// These settings are also compared with Equals to decide whether a line must reload.
+            /// Any field added here changes that decision.
+            /// </summary>
+            public VwapData.VWAPSettings GetVWAPSettings()
+            {
+                VwapData.VWAPSettings vwapSettings = new VwapData.VWAPSettings();
+                vwapSettings.SetCalculationCycle(calculationCycle);
+                vwapSettings.SetInstrument(owner.instrument);
+                vwapSettings.SetIntradayCycle(intradayCycle);
+                vwapSettings.SetCustomCycle(CustomCycleLength);
+                vwapSettings.SetHistoricalMode(owner.isHistoricalMode);
+                vwapSettings.SetTimeInterval(timeInterval);
+                vwapSettings.SetFromChart(true);
+                vwapSettings.SetAccount(owner.chart.CurrentAccount);
+                ChartSeries2 series = owner.ChartSeries;
+                if (series != null)
+                {
+                    if (series.CashItem != null)
+                    {
+                        vwapSettings.SetRange(new VwapData.IntervalByTime(new DateTime(series.StartTicks), new DateTime(series.EndTicks)));
+                        vwapSettings.GetRequestInfo().SetDataSource(series.CashItem.DataSource);
+                        // The flag is cleared right after it is read, so only the first settings
+                        // built after Refresh(true) ask for a reload.
+                        vwapSettings.GetRequestInfo().SetForceReload(reloadRequested);
+                        reloadRequested = false;
+                    }
+                }
+                return vwapSettings;
+            }
+
+            public void UpdateVWAP(VwapData.VWAPResponceInfo info)
+            {
+                if (info == null)
+                {
+                    return;
+                }
+                switch (info.GetResponceType())
+                {
+                    // A full response rebuilds items from the calculator and takes the newest
+                    // stored value as the live one. Loading ends even when an error key comes
+                    // back, so drawing starts again with whatever data exists.
+                    case VwapData.VWAPResponceType.LastRequestedData:
+                        {
+                            LoadValues();
+                            if (items.Count > 0)
+                            {
+                                KeyValuePair<long, VwapData.VWAPDataItem> last = items.Last();
+                                LatestValue = last.Value;
+                                latestTime = last.Key;
+                            }
+                            if (!string.IsNullOrEmpty(info.GetErrorKey()))
+                            {
+                                owner.StatusText = ChartStyles.Localizer.GetString(info.GetErrorKey());
+                            }
+                            isLoading = false;
+                        }
+                        break;
+                    case VwapData.VWAPResponceType.UpdateLastData:
+                        if (info.GetDataItem() != null)
+                        {
+                            // The first live update reloads all values, because before it no
+                            // calculator data may have been cached. Later updates only patch the
+                            // last point.
+                            bool isFirst = LatestValue == null;
+                            LatestValue = info.GetDataItem();
+                            latestTime = info.GetDataItem().GetOpenTime();
+                            // The item is kept as pending as well as latest, so GetRange can still
+                            // apply it if the patch below finds no items.
+                            pendingItem = info.GetDataItem();
+                            if (isFirst)
+                            {
+                                LoadValues();
+                            }
+                            else
+                            {
+                                ApplyPendingItem();
+                            }
+                        }
+                        break;
+                }
+            }
+
+            #endregion
+            #region VWAP plot
+
+            public ArrayList PropertyItems
+            {
+                get
+                {
+                    ArrayList plot = new ArrayList();
+                    string prefix = GetPropertyPrefix();
+                    string plotName = $"#{number}#{ChartStyles.Localizer.GetString("VWAPLineRenderer.Line")} #{number}";
+                    ChartStyles.PropertyItem visible = new ChartStyles.PropertyItem($"{prefix}Visible", isVisible, 4, "property.VWAP")
+                    {
+                        id = 10
+                    };
+                    visible.setDescription(ChartStyles.Localizer.GetString("VWAPLineRenderer.Visible"));
+                    visible.hasNotDefaultValue = plotName;
+                    plot.Add(visible);
+                    ChartStyles.PropertyItem cycle = new ChartStyles.PropertyItem($"{prefix}CalculationCycle", (int)calculationCycle, 185, "property.VWAP")
+                    {
+                        id = 20
+                    };
+                    cycle.setDescription(ChartStyles.Localizer.GetString("VWAPLineRenderer.CalculationCycle"));
+                    cycle.tooltip = ChartStyles.Localizer.GetString("VWAPLineRenderer.CalculationCycle.Tooltip");
+                    cycle.order = 0;
+                    cycle.hasNotDefaultValue = plotName;
+                    List<object> lineCycles = new List<object>();
+                    foreach (VWAPCalculationCycle type in Enum.GetValues(typeof(VWAPCalculationCycle)))
+                    {
+                        lineCycles.Add(new Utils.ComboItem(ChartStyles.Localizer.GetString($"VWAPLineRenderer.CalculationCycle.{type.ToString()}"), (int)type));
+                    }
+                    cycle.variableValuesList = lineCycles.ToArray();
+                    // These names point to the dependent fields that the cycle combo shows or
+                    // hides.
+                    cycle.possibleValues = new List<string> { $"{prefix}IntradayCycle", $"{prefix}CustomCycle" };
+                    plot.Add(cycle);
+                    ChartStyles.PropertyItem customCycle = new ChartStyles.PropertyItem($"{prefix}CustomCycle", CustomCycleLength, 0, "property.VWAP")
+                    {
+                        id = 25
+                    };
+                    customCycle.setDescription(ChartStyles.Localizer.GetString("VWAPLineRenderer.CustomCycle"));
+                    // Custom cycles are limited to 1 to 30 days, and intraday cycles to 1 to 1440
+                    // minutes.
+                    customCycle.setMinimum(1);
+                    customCycle.setMaximum(30);
+                    customCycle.condition = calculationCycle == VWAPCalculationCycle.Custom;
+                    customCycle.conditionedPropertyTabIndex = 0;
+                    customCycle.tooltip = ChartStyles.Localizer.GetString("VWAPLineRenderer.CustomCycle.Tooltip");
+                    customCycle.hasNotDefaultValue = plotName;
+                    plot.Add(customCycle);
+                    ChartStyles.PropertyItem timeIntervalProperty = new ChartStyles.PropertyItem($"{prefix}TimeInterval", timeInterval, 212, "property.VWAP")
+                    {
+                        id = 30
+                    };
+                    timeIntervalProperty.setDescription(ChartStyles.Localizer.GetString("VWAPLineRenderer.TimeInterval"));
+                    timeIntervalProperty.hasNotDefaultValue = plotName;
+                    plot.Add(timeIntervalProperty);
+                    ChartStyles.PropertyItem intradayCycleThreshold = new ChartStyles.PropertyItem($"{prefix}IntradayCycle", intradayCycle, 0, "property.VWAP")
+                    {
+                        id = 40
+                    };
+                    intradayCycleThreshold.setMinimum(1);
+                    intradayCycleThreshold.setMaximum(1440);
+                    intradayCycleThreshold.condition = calculationCycle == VWAPCalculationCycle.Intraday;
+                    intradayCycleThreshold.conditionedPropertyTabIndex = 1;
+                    intradayCycleThreshold.setDescription(ChartStyles.Localizer.GetString("VWAPLineRenderer.IntradayCycle"));
+                    intradayCycleThreshold.tooltip = ChartStyles.Localizer.GetString("VWAPLineRenderer.IntradayCycle.Tooltip");
+                    intradayCycleThreshold.hasNotDefaultValue = plotName;
+                    plot.Add(intradayCycleThreshold);
+                    ChartStyles.PropertyItem penStyle = new ChartStyles.PropertyItem($"{prefix}LineSettings", Appearance.Clone(), 187, "property.VWAP")
+                    {
+                        id = 50
+                    };
+                    penStyle.setDescription(ChartStyles.Localizer.GetString("VWAPLineRenderer.LineSettings"));
+                    penStyle.hasNotDefaultValue = plotName;
+                    plot.Add(penStyle);
+                    return plot;
+                }
+            }
+
+            public void ApplySettings(ArrayList properties, bool parentChanged)
+            {
+                // The settings are taken before and after the properties are applied. Any
+                // difference, a visibility change or a change in the parent triggers a full
+                // Refresh.
+                VwapData.VWAPSettings oldSettings = GetVWAPSettings();
+                bool needsUpdate = false;
+                string prefix = GetPropertyPrefix();
+                ChartStyles.PropertyItem property = ChartStyles.PropertyItem.getProperty(properties, $"{prefix}Visible");
+                if (property != null)
+                {
+                    bool visible = (bool)property.getValue();
+                    needsUpdate = isVisible != visible;
+                    isVisible = visible;
+                }
+                property = ChartStyles.PropertyItem.getProperty(properties, $"{prefix}CalculationCycle");
+                if (property != null)
+                {
+                    object val = property.getValue();
+                    if (val is int)
+                    {
+                        int calcCycleType = (int)val;
+                        // Stored cycle values are remapped: 2 and any value above 3 become Custom,
+                        // 3 becomes Intraday, and 0 and 1 pass through unchanged.
+                        calcCycleType = NormalizeCycleType(calcCycleType);
+                        calculationCycle = (VWAPCalculationCycle)calcCycleType;
+                    }
+                }
+                property = ChartStyles.PropertyItem.getProperty(properties, $"{prefix}IntradayCycle");
+                if (property != null)
+                {
+                    intradayCycle = (int)property.getValue();
+                }
+                property = ChartStyles.PropertyItem.getProperty(properties, $"{prefix}CustomCycle");
+                if (property != null)
+                {
+                    CustomCycleLength = (int)property.getValue();
+                }
+                property = ChartStyles.PropertyItem.getProperty(properties, $"{prefix}TimeInterval");
+                if (property != null)
+                {
+                    timeInterval = (ChartStyles.ValueRange<TimeSpan>)property.getValue();
+                }
+                property = ChartStyles.PropertyItem.getProperty(properties, $"{prefix}LineSettings");
+                if (property != null)
+                {
+                    Appearance = ((ChartStyles.LineStyle)property.getValue()).Clone();
+                }
+                VwapData.VWAPSettings newSettings = GetVWAPSettings();
+                bool anySettingsChanged = !oldSettings.Equals(newSettings);
+                if (anySettingsChanged || needsUpdate || parentChanged)
+                {
+                    Refresh();
+                }
+            }
+
+            #endregion
+
+            #region Local VWAP data processing
+
+            private void Subscribe()
+            {
+                calculator = VwapService.VwapManager.GetInstance().Subscribe(this);
+            }
+
+            /// <summary>
+            /// Dropping the calculator also ends loading, so a line that unsubscribes is never
+            /// stuck in the loading state.
+            /// </summary>
+            private void Unsubscribe()
+            {
+                if (calculator != null)
+                {
+                    VwapService.VwapManager.GetInstance().Unsubscribe(calculator.GetId());
+                    calculator = null;
+                }
+                isLoading = false;
+            }
+
+            #endregion
+
+            #region Utils
+
+            /// <summary>
+            /// The prefix is built from the line number, so the property names of each line stay
+            /// distinct between the three lines.
+            /// </summary>
+            private string GetPropertyPrefix()
+            {
+                return $"VWAPLineRenderer_{number}.";
+            }
+
+            /// <summary>
+            /// Custom cycles are counted in whole days of 1440 minutes, for example 30 days give
+            /// 43200. Intraday cycles use their minutes as they are. Any other cycle returns -1, so
+            /// the check in AddBar that compares bar minutes with this value passes for every
+            /// positive bar length.
+            /// </summary>
+            public int GetPeriodMinutes()
+            {
+                switch (calculationCycle)
+                {
+                    case VWAPCalculationCycle.Custom:
+                        return 1440 * CustomCycleLength;
+                    case VWAPCalculationCycle.Intraday:
+                        return intradayCycle;
+                    default:
+                        return -1;
+                }
+            }
+
+            #endregion
+
+            #region Dispose
+
+            public void Dispose()
+            {
+                Unsubscribe();
+                ClearValues(true);
+            }
+
+            #endregion
+
+            #region Private
+
+            /// <summary>
+            /// The result is always 0, 1, or the int value of Custom or Intraday.
+            /// </summary>
+            private int NormalizeCycleType(int cycleType)
+            {
+                if (cycleType == 2) return (int)VWAPCalculationCycle.Custom;
+                if (cycleType == 3) return (int)VWAPCalculationCycle.Intraday;
+                if (cycleType > 1) return (int)VWAPCalculationCycle.Custom;
+                return cycleType;
+            }
+
+            #endregion
+        }
+    }
+}

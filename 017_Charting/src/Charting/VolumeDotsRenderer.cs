@@ -1,0 +1,293 @@
+using com.TalnoNor.Trading.util;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using TradingData;
+
+namespace Charting
+{
+    public partial class VolumeDotsRenderer : ChartIndicatorBase
+	{
+		public TimeIntervalUtils.CashItem BarData
+		{
+			get
+			{
+				return this.barData;
+			}
+			set
+			{
+				this.barData = value;
+				// Only a null bar source or one whose interval and own length are both 0 is
+				// supported; for any other data nothing is drawn and the calculator is not fed.
+				this.isDataSupported = (value == null || (value.Interval.GetLength() == 0 && value.GetLength() == 0));
+				if (this.Visible && this.isDataSupported)
+				{
+					this.calculator.SetData(value);
+				}
+			}
+		}
+
+		public override bool Visible
+		{
+			get
+			{
+				return this.chart.VolumeDotsVisible;
+			}
+			set
+			{
+				// Visibility is stored on the chart, so the getter reads the chart's flag rather
+				// than the base value.
+				base.Visible = (this.chart.VolumeDotsVisible = value);
+				// Hiding or unsupported data clears the calculator's data, and showing again
+				// reloads the current bars.
+				if (this.Visible && this.isDataSupported)
+				{
+					this.calculator.SetData(this.barData);
+					return;
+				}
+				this.calculator.SetData(null);
+			}
+		}
+
+		public VolumeDotsRenderer(AdvancedChartControl advancedChart)
+		{
+			this.scaleFactor = 1f;
+			this.minDisplayedVolume = 40;
+			this.mouseLocation = Point.Empty;
+			this.tooltipRectangle = Rectangle.Empty;
+			this.buyHoverBrush = new SolidBrush(Color.Empty);
+			this.sellHoverBrush = new SolidBrush(Color.Empty);
+			this.buyBrush = new SolidBrush(Color.Empty);
+			this.sellBrush = new SolidBrush(Color.Empty);
+			this.chart = advancedChart;
+			this.calculator = new VolumeDotCalculator();
+			// Runs through the property setter so the chart flag starts off and the calculator
+			// holds no data.
+			this.Visible = false;
+			this.ThemeChanged();
+		}
+
+		public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)
+		{
+			// Nothing is drawn while the calculator is still working, so dots from half-finished
+			// results never appear.
+			if (!this.Visible || this.calculator.IsCalculating || !this.isDataSupported)
+			{
+				return;
+			}
+			// Screen X values on this axis are DateTime ticks, which gives the visible time span.
+			DateTime from = new DateTime((long)window.DrawingInfo.ConvertScreenXCoordinateToValue(window.ChartArea.Left));
+			DateTime to = new DateTime((long)window.DrawingInfo.ConvertScreenXCoordinateToValue(window.ChartArea.Right));
+			VolumeDot hoveredDot = null;
+			Rectangle hoveredRectangle = Rectangle.Empty;
+			List<VolumeDot> dots = this.calculator.GetDots();
+			if (this.calculator.GetCurrentDot() != null)
+			{
+				// The dot still being built is appended so the latest level shows before it is
+				// complete.
+				dots.Add(this.calculator.GetCurrentDot());
+			}
+			foreach (VolumeDot current in dots)
+			{
+				if (current.GetVolume() >= (double)this.minDisplayedVolume)
+				{
+					if (current.GetTime() >= from && current.GetTime() <= to)
+					{
+						int size = this.GetDotSize((double)current.GetVolume());
+						if (size != 0)
+						{
+							int halfSize = size / 2;
+							bool isSingleTick = current.GetTime() == current.GetLastTime();
+							// A dot with a single tick is shifted back by one tick so it is placed
+							// just before its time rather than exactly on it.
+							int x = (int)window.DrawingInfo.ConvertXValueToScreenCoordinate((decimal)(current.GetTime().Ticks - (long)(isSingleTick ? 1 : 0)), null) - halfSize;
+							int y = (int)window.DrawingInfo.ConvertYValueToScreenCoordinate(current.GetPrice()) - halfSize;
+							Rectangle rectangle = new Rectangle(x, y, size, size);
+							bool isHovered = rectangle.Contains(this.mouseLocation);
+							this.DrawDot(gr, window, rectangle, current.GetBuyVolume(), current.GetSellVolume(), isHovered);
+							if (isHovered)
+							{
+								hoveredDot = current;
+								hoveredRectangle = rectangle;
+							}
+						}
+					}
+				}
+			}
+			// Only the last hovered dot in drawing order supplies the tooltip; the tooltip is
+			// cleared when the mouse leaves, not here.
+			if (hoveredDot != null)
+			{
+				this.tooltipRectangle = hoveredRectangle;
+				DateTime dateTime = Utils.minLocal(hoveredDot.GetLastTime().Ticks, AppHost.AppContext.CurrentContext().DateCache.DCache, AppHost.AppContext.CurrentContext().TimeSettings().GetTimeZone(), AppHost.AppContext.CurrentContext().TimeSettings().GetDaylightSaving());
+				this.tooltipText = string.Format("{0}{1}{2} {3}@{4}", new object[]
+				{
+					dateTime,
+					Environment.NewLine,
+					this.volumeText,
+					hoveredDot.GetVolume(),
+					this.calculator.GetInstrument().formatPrice(hoveredDot.GetPrice(), true)
+				});
+			}
+		}
+
+		public override bool ProcessMouseMove(ChartHitMouseEventArgs e)
+		{
+			this.mouseLocation = e.Location;
+			return base.ProcessMouseMove(e);
+		}
+
+		public override void ProcessMouseLeave(EventArgs e)
+		{
+			this.mouseLocation = Point.Empty;
+			this.tooltipRectangle = Rectangle.Empty;
+			this.tooltipText = null;
+			base.ProcessMouseLeave(e);
+		}
+
+		internal override ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
+		{
+			if (!string.IsNullOrEmpty(this.tooltipText) && this.tooltipRectangle.Contains(e.Location))
+			{
+				return new ChartTooltip(this.tooltipText, TooltipTypes.TooltipAlignment.FollowCursor, this.tooltipRectangle);
+			}
+			return null;
+		}
+
+		public override void Dispose()
+		{
+			this.calculator.SetData(null);
+			base.Dispose();
+		}
+
+		private int GetDotSize(double currentValue)
+		{
+			// Maps volume linearly between the calculator's min and max to 10–100 px before
+			// scaling; for example, min 0, max 200 and volume 100 give ratio 0.5, so 55 px at
+			// scale 1.
+			double ratio = (currentValue - this.calculator.GetMinVolume()) / (this.calculator.GetMaxVolume() - this.calculator.GetMinVolume());
+			return (int)((10.0 + 90.0 * ratio) * this.scaleFactor);
+		}
+
+		private void DrawDot(Graphics gr, ChartWindow window, Rectangle rectangle, double buyVolume, double sellVolume, bool isHovered)
+		{
+			SmoothingMode smoothingMode = gr.SmoothingMode;
+			gr.SmoothingMode = SmoothingMode.AntiAlias;
+			gr.SetClip(window.ClientRectangle);
+			// The buy share sets the pie angle, centred on the top of the circle; for example, buy
+			// 30 and sell 10 give 270°, starting at -90 - 135 = -225°. The sell slice sweeps
+			// backwards from the same start to fill the rest.
+			double buyAngle = buyVolume / (buyVolume + sellVolume) * 360.0;
+			int startAngle = (int)(-90.0 - buyAngle / 2.0);
+			gr.FillPie(isHovered ? this.buyHoverBrush : this.buyBrush, rectangle, (float)startAngle, (float)((int)buyAngle));
+			gr.FillPie(isHovered ? this.sellHoverBrush : this.sellBrush, rectangle, (float)startAngle, (float)(-360 + (int)buyAngle));
+			gr.SmoothingMode = smoothingMode;
+			gr.ResetClip();
+		}
+
+		public override void Localize()
+		{
+			this.volumeText = ChartStyles.Localizer.Text("Volume");
+		}
+
+		public override void ThemeChanged()
+		{
+			this.buyBrush.Color = AppHost.AppContext2.Instance().AppTheme.Colors.BuyColor;
+			this.sellBrush.Color = AppHost.AppContext2.Instance().AppTheme.Colors.SellColor;
+			this.buyHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.buyBrush.Color, 50);
+			this.sellHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.sellBrush.Color, 50);
+		}
+
+		public override ArrayList Properties
+		{
+			get
+			{
+				ArrayList result = base.Properties;
+				ChartStyles.PropertyItem editorItem = new ChartStyles.PropertyItem("property.VolumeDots.MinDisplayedVolume", this.minDisplayedVolume, 0, "property.VolumeDots");
+				editorItem.limitMin(0.0);
+				editorItem.DisplayOrder = 50;
+				editorItem.Tooltip = ChartStyles.Localizer.Text("property.VolumeDots.MinDisplayedVolume.Tooltip");
+				result.Add(editorItem);
+				ChartStyles.ColorPair sellColor = new ChartStyles.ColorPair(this.sellBrush.Color, Color.Empty);
+				sellColor.SetEnabled(true);
+				sellColor.SetText(string.Empty);
+				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.SellColor", sellColor, 183, "property.VolumeDots");
+				editorItem.DisplayOrder = 60;
+				editorItem.Tooltip = ChartStyles.Localizer.Text("property.VolumeDots.SellColor.Tooltip");
+				result.Add(editorItem);
+				ChartStyles.ColorPair buyColor = new ChartStyles.ColorPair(this.buyBrush.Color, Color.Empty);
+				buyColor.SetEnabled(true);
+				buyColor.SetText(string.Empty);
+				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.BuyColor", buyColor, 183, "property.VolumeDots");
+				editorItem.DisplayOrder = 70;
+				editorItem.Tooltip = ChartStyles.Localizer.Text("property.VolumeDots.BuyColor.Tooltip");
+				result.Add(editorItem);
+				// The scale is edited as a whole number equal to ten times the factor, in the
+				// range 1–40, so 0.1x to 4x.
+				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.ScaleFactor", (int)(this.scaleFactor * 10f), 218, "property.VolumeDots");
+				editorItem.DisplayOrder = 80;
+				editorItem.limitMin(1.0);
+				editorItem.limitMax(40.0);
+				result.Add(editorItem);
+				if (this.calculator != null)
+				{
+					result.AddRange(this.calculator.Properties);
+				}
+				return result;
+			}
+		}
+
+		public override void callBack(ArrayList v)
+		{
+			base.callBack(v);
+			ChartStyles.PropertyItem editorItem = ChartStyles.PropertyItem.RetrieveWith(v, "property.VolumeDots.MinDisplayedVolume");
+			if (editorItem != null)
+			{
+				this.minDisplayedVolume = (int)editorItem.GetValue();
+			}
+			editorItem = ChartStyles.PropertyItem.RetrieveWith(v, "property.VolumeDots.SellColor");
+			ChartStyles.ColorPair colorPair;
+			if (editorItem != null)
+			{
+				colorPair = (editorItem.GetValue() as ChartStyles.ColorPair);
+				if (colorPair != null)
+				{
+					this.sellBrush.Color = colorPair.GetColor();
+					this.sellHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.sellBrush.Color, 50);
+				}
+			}
+			editorItem = ChartStyles.PropertyItem.RetrieveWith(v, "property.VolumeDots.BuyColor");
+			if (editorItem != null)
+			{
+				colorPair = (editorItem.GetValue() as ChartStyles.ColorPair);
+				if (colorPair != null)
+				{
+					this.buyBrush.Color = colorPair.GetColor();
+					this.buyHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.buyBrush.Color, 50);
+				}
+			}
+			editorItem = ChartStyles.PropertyItem.RetrieveWith(v, "property.VolumeDots.ScaleFactor");
+			int scale;
+			if (editorItem != null && editorItem.GetValue() != null && int.TryParse(editorItem.GetValue().ToString(), out scale))
+			{
+				// Converts the edited integer back; for example, 15 becomes 1.5.
+				this.scaleFactor = (float)scale / 10f;
+			}
+			if (this.calculator != null)
+			{
+				this.calculator.callBack(v);
+			}
+		}
+
+		private static Color Desaturate(Color originalColor, int percentage)
+		{
+			double factor = (double)percentage / 100.0;
+			// Weighted grey is 0.3 R + 0.6 G + 0.1 B; each channel moves toward it by the given
+			// percentage, so 50 lands halfway. Alpha is dropped and comes out opaque.
+			double gray = 0.3 * (double)originalColor.R + 0.6 * (double)originalColor.G + 0.1 * (double)originalColor.B;
+			return Color.FromArgb((int)((double)originalColor.R + factor * (gray - (double)originalColor.R)), (int)((double)originalColor.G + factor * (gray - (double)originalColor.G)), (int)((double)originalColor.B + factor * (gray - (double)originalColor.B)));
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace Presentation
+{
+    /// <summary>
+    /// Toggles whether additional points are updated.
+    /// </summary>
+    internal interface IAdditionalPointsUpdater
+    {
+        bool UpdateAdditionalPoints { get; set; }
+    }
+}

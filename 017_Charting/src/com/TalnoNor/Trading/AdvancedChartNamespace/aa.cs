@@ -1,0 +1,55 @@
+using System.ComponentModel;
+using System.Reflection;
+
+namespace com.TalnoNor.Trading.AdvancedChartNamespace
+{
+    /// <summary>
+    /// Chart drawing types. Each Description holds a resource key rather than display text.
+    /// </summary>
+    [Obfuscation(ApplyToMembers = true, Exclude = true)]
+    public enum AdvancedChartDrawingType
+    {
+        [Description("chart.tool.line")] Line = 0,
+        [Description("chart.tool.bar")] Bar = 1,
+        [Description("chart.tool.candle")] Candle = 2,
+        [Description("chart.tool.dot")] Dot = 3,
+        [Description("chart.tool.dotline")] DotLine = 4,
+        [Description("chart.tool.forest")] Forest = 5,
+        [Description("chart.tool.solid")] Solid = 6,
+
+        /// <summary>
+        /// The numbering skips 7 and 8, so the explicit values must be kept as they are.
+        /// </summary>
+        [Description("chart.tool.tictac")] TicTac = 9,
+        [Description("chart.tool.kagi")] Kagi = 10,
+        [Description("chart.tool.linesbreak")] LinesBreak = 11,
+        [Description("chart.tool.renko")] Renko = 12,
+        [Description("chart.tool.cluster")] Cluster = 13,
+        [Description("chart.tool.profile")] Profile = 14
+    }
+
+    /// <summary>
+    /// Members are numbered from 0 in declaration order, so reordering them changes their values.
+    /// </summary>
+    [Obfuscation(ApplyToMembers = true, Exclude = true)]
+    public enum AdvancedChartEditBarsEnum
+    {
+        EditBar,
+        RemoveBar,
+        ResetAllChanges,
+        FinishEditing
+    }
+
+    /// <summary>
+    /// Seasonality errors. None is 0 and is the default value.
+    /// </summary>
+    [Obfuscation(ApplyToMembers = true, Exclude = true)]
+    public enum SesonalityErrorEnum
+    {
+        None,
+        HistoryLess,
+        WrongPeriod,
+        DayHistoryNotAvailable,
+        WrongAgregation
+    }
+}

@@ -1,0 +1,20 @@
+using hv;
+
+namespace AccountCache {
+    internal static class FeatureFlags {
+        private static bool linkedWorkspaceOverride;
+
+        /// <summary>
+        /// True when the setting is on or the override is set; the override only adds, it cannot
+        /// turn the setting off.
+        /// </summary>
+        public static bool IsAccountLinkedWorkspace =>
+            (
+                AppContext.axjs.ugo.vnx("ACCOUNT_LINKED_WORKSPACE")) || (LinkedWorkspaceOverride);
+
+        public static bool LinkedWorkspaceOverride {
+            get => linkedWorkspaceOverride;
+            internal set => linkedWorkspaceOverride = value;
+        }
+    }
+}

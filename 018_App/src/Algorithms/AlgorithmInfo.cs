@@ -1,0 +1,62 @@
+using Charting;
+using com.TalnoNor.Trading.commons.cache.Algorithm;
+using System.Collections.Generic;
+
+namespace Algorithms
+{
+    /// <summary>
+    /// Describes one algorithm. Id is set only by the constructor, while the other fields are
+    /// replaced when an update arrives.
+    /// </summary>
+    public class AlgorithmInfo
+    {
+        public readonly long Id = -1L;
+
+        public AlgorithmType Type = AlgorithmType.Unknown;
+
+        public string Name;
+
+        public AlgorithmStatus Status;
+
+        public List<AlgorithmDataRange> DataRanges = new List<AlgorithmDataRange>();
+
+        public List<int> RouteIds = new List<int>();
+
+        public List<int> ExcludedIds = new List<int>();
+
+        public AlgorithmInfo(long AlgorithmId, AlgorithmType AlgorithmType, string AlgorithmName, AlgorithmStatus AlgorithmStatus)
+        {
+            Id = AlgorithmId;
+            Type = AlgorithmType;
+            Name = AlgorithmName;
+            Status = AlgorithmStatus;
+        }
+
+        /// <summary>
+        /// Formats a range as its count plus a localized unit, singular only when the value is
+        /// exactly 1. Day with 3 gives "3" followed by the translation of "period.Days". Unknown
+        /// range types give an empty string.
+        /// </summary>
+        public static string FormatRange(AlgorithmDataRange range)
+        {
+            string result;
+            switch (range.Type)
+            {
+                case AlgorithmRangeType.Day:
+                    result = range.Value + " " + ((range.Value == 1) ? Localization2.Translate("period.Day") : Localization2.Translate("period.Days"));
+                    break;
+                case AlgorithmRangeType.Week:
+                    result = range.Value + " " + ((range.Value == 1) ? Localization2.Translate("period.Week") : Localization2.Translate("period.Weeks"));
+                    break;
+                case AlgorithmRangeType.Month:
+                    result = range.Value + " " + ((range.Value == 1) ? Localization2.Translate("period.Month") : Localization2.Translate("period.Months"));
+                    break;
+                default:
+                    result = string.Empty;
+                    break;
+            }
+
+            return result;
+        }
+    }
+}

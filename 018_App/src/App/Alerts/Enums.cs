@@ -1,0 +1,113 @@
+using System;
+
+namespace App.Alerts
+{
+    public enum CommissionPlanType
+    {
+        Kind0 = 0,
+        Kind1 = 1,
+    }
+
+    /// <summary>
+    /// The byte underlying type limits values to 0–255.
+    /// </summary>
+    public enum CommissionLevel : byte
+    {
+        Priority0 = 0,
+        Priority1 = 1,
+        Priority2 = 2,
+        Priority3 = 3,
+    }
+
+    public enum ConnectionErrorCode
+    {
+        Type0 = 0,
+        Type1 = 1,
+        Type2 = 2,
+        Type3 = 3,
+        Type4 = 4,
+        Type5 = 5,
+        Type6 = 6,
+        Type7 = 7,
+        Type8 = 8,
+        Type9 = 9,
+        Type10 = 10,
+    }
+
+    public enum ModelKind
+    {
+        State0 = 0,
+        State1 = 1,
+        State2 = 2,
+    }
+
+    public enum AccountStatus
+    {
+        State0 = 0,
+        State1 = 1,
+    }
+
+    /// <summary>
+    /// No member is zero, so default(AccountVisibility) has no name.
+    /// </summary>
+    [Flags]
+    public enum AccountVisibility
+    {
+        Flag1 = 1,
+        Flag2 = 2,
+        Flag4 = 4,
+        Flag8 = 8,
+    }
+
+    public enum ConfigurationSettings
+    {
+        Status0 = 0,
+        Status1 = 1,
+        Status2 = 2,
+        Status3 = 3,
+        Status4 = 4,
+    }
+
+    public enum QuoteLevel
+    {
+        Level0 = 0,
+        Level1 = 1,
+        Level2 = 2,
+        Level3 = 3,
+    }
+
+    /// <summary>
+    /// Flag3 equals Flag1 | Flag2 and is not a separate bit.
+    /// </summary>
+    [Flags]
+    public enum ReportFilter
+    {
+        Flag1 = 1,
+        Flag2 = 2,
+        Flag3 = 3,
+    }
+
+    public enum MetadataClass
+    {
+        State0 = 0,
+        State1 = 1,
+        State2 = 2,
+        State3 = 3,
+    }
+
+    /// <summary>
+    /// The only member is 75, so default(MetadataScope), which is 0, is not a defined value.
+    /// </summary>
+    public enum MetadataScope
+    {
+        Code75 = 75,
+    }
+
+    public enum OffsetType
+    {
+        State0 = 0,
+        State1 = 1,
+        State2 = 2,
+        State3 = 3,
+    }
+}

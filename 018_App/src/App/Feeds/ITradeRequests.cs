@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Connections;
+
+namespace App.Feeds
+{
+	public interface ITradeRequests
+	{
+		Connections.DateRangeRequest GetQuotesRange(System.DateTime from, System.DateTime to);
+		/// <summary>
+		/// Returns a list, so one tradable id can map to several instruments.
+		/// </summary>
+		List<OrderTypes.IInstrument> GetInstrumentsByTradableId(long tradableId);
+	}
+}

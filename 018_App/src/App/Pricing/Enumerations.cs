@@ -1,0 +1,61 @@
+using System;
+
+namespace App.Pricing
+{
+	public enum ViewMode
+	{
+		Normal = 0,
+		Compact = 1,
+		Detailed = 2,
+	}
+
+	public enum SortOrder
+	{
+		Ascending = 0,
+		Descending = 1,
+	}
+
+	public enum LabelPosition
+	{
+		Top = 0,
+		Bottom = 1,
+		Left = 2,
+		Right = 3,
+	}
+
+	public enum ExportFormat
+	{
+		Text = 0,
+		Xml = 1,
+		Binary = 2,
+	}
+
+	public enum BorderStyle
+	{
+		Solid = 0,
+		Dashed = 1,
+		Dotted = 2,
+		Double = 3,
+	}
+
+	public enum AlignmentMode
+	{
+		Start = 0,
+		Center = 1,
+		End = 2,
+	}
+
+	/// <summary>
+	/// Execute is 3, the same bits as Read | Write, so a HasFlag(Execute) test is also true for any
+	/// value holding both Read and Write.
+	/// </summary>
+	[Flags]
+	public enum PermissionFlags
+	{
+		None = 0,
+		Read = 1,
+		Write = 2,
+		Execute = 3,
+		Administer = 4,
+	}
+}

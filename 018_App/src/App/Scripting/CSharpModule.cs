@@ -1,0 +1,73 @@
+using Runtime.Script;
+using Runtime.Shared;
+using ScriptHosting;
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
+namespace App.Scripting
+{
+    internal class CSharpModule : ProjectModule
+    {
+        private ICSharpScript testModule;
+
+        internal CSharpModule(Solution parent) : base(parent) { }
+
+        public override ProgramLanguage ModuleLanguage => ProgramLanguage.CSharp;
+
+        public override object TestModule
+        {
+            get => testModule;
+            set => testModule = (ICSharpScript)value;
+        }
+
+        public override string ExeFileName => label;
+
+        /// <summary>
+        /// Opens a c# script
+        /// </summary>
+        /// <param name="fileName"></param>
+        internal override bool Load(string fileName, bool isTestingMode = false)
+        {
+            // Takes the first constructor found. When none is found, testModule keeps any earlier
+            // value, so a prior script can make Load return true.
+            List<ConstructorInfo> constructors = ScriptHost.FindScriptConstructors(fileName, false, isTestingMode);
+            if (constructors.Count > 0)
+            {
+                Exception ex = null;
+                var constructor = constructors[0];
+                testModule = ScriptHost.CreateScript(constructor, out ex);
+            }
+
+            if (testModule == null)
+                return false;
+
+            // Copies project type and credential fields from the script. This runs before label is
+            // set, so outputDirectory comes from the previous label, if any.
+            ApplyCredentials(testModule);
+            label = fileName;
+            return true;
+        }
+        internal void ApplyCredentials(ICSharpScript moduleText)
+        {
+            projectType = moduleText.ProjectType;
+
+            company = moduleText.Credentials.Company;
+            copyrights = moduleText.Credentials.Copyrights;
+            version = moduleText.Credentials.Version;
+            author = moduleText.Credentials.Author;
+            projectName = moduleText.Credentials.ProjectName;
+            dateOfCreation = moduleText.Credentials.DateOfCreation;
+            expirationDate = moduleText.Credentials.ExpirationDate;
+            password = moduleText.Credentials.Password;
+
+            // An empty or null label leaves outputDirectory unchanged.
+            if (!string.IsNullOrEmpty(label))
+            {
+                outputDirectory = Path.GetDirectoryName(label);
+            }
+        }
+    }
+}

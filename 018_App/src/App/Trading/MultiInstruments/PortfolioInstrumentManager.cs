@@ -1,0 +1,505 @@
+namespace App.Trading.MultiInstruments
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Threading.Tasks;
+    using global::Trading.Orders;
+    using hv;
+    using LorbeVik.Cache.Instruments;
+    
+    /// <summary>
+    /// Keeps synthetic instruments keyed by display name, raises events when they are registered,
+    /// dropped, renamed or change symbols, and converts them to and from SyntheticInstrument lists
+    /// for saving.
+    /// </summary>
+    public class PortfolioInstrumentManager : IInstrumentListManager
+    {
+        #region Fields
+
+        /// <summary>
+        /// On instrument added to portfolio.
+        /// </summary>
+        public event Action<InstrumentDescription> InstrumentAdded;
+
+        /// <summary>
+        /// On instrument removed form portfolio.
+        /// </summary>
+        public event Action<InstrumentDescription> InstrumentRemoved;
+
+        /// <summary>
+        /// Portfolio instrument change name.
+        /// </summary>
+        public event Action<InstrumentDescription, InstrumentDescription> InstrumentReplaced;
+
+        /// <summary>
+        /// Portfolio instrument symbols have been changed.
+        /// </summary>
+        public event Action<InstrumentDescription> InstrumentUpdated;
+
+        /// <summary>
+        /// Raised after the instruments' cached data has been cleared.
+        /// </summary>
+        public event Action CacheCleared;
+
+        /// <summary>
+        /// Symbols that are not allowed in instrument names.
+        /// </summary>
+        private char[] forbiddenNamesSymbols = new char[] { ',', ':', ';', '$', '(', ')', '%', '.', '/', '\'', '*', '|' };
+
+        #endregion Fields
+
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PortfolioInstrumentManager"/> class.
+        /// </summary>
+        /// <param name="multiDataCache">The multiDataCache.</param>
+        /// <param name="instruments">The instruments.</param>
+        public PortfolioInstrumentManager(MultiDataCache multiDataCache, MultiInstrumentService instruments)
+        {
+            // Keys are display names. Renaming re-keys the entry, and the name helpers check this
+            // dictionary for uniqueness.
+            this.instruments = new Dictionary<string, Portfolio>();
+            this.multiDataCache = multiDataCache;
+            this.instrumentsResponseCache = instruments;
+        }
+
+        #endregion Constructors
+
+        #region Methods
+
+        /// <summary>
+        /// Determines whether the list contains an instrument with the specified name.
+        /// </summary>
+        /// <param name="symbol">instrument symbol.</param>
+        /// <returns>True - if instrument contains.</returns>
+        public bool ContainsName(string symbol)
+        {
+            if (this.instruments.ContainsKey(symbol))
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Rename the specified instrument.
+        /// </summary>
+        /// <param name="mlt">MultyLegInstrument.</param>
+        /// <param name="newName">New name.</param>
+        /// <returns>Error text, or an empty string.</returns>
+        public async Task<string> RenameInstrumentAsync(Portfolio mlt, string newName)
+        {
+            // Every outcome returns a string, and only two checks return text: a name already in
+            // use and a forbidden symbol. Exceptions are swallowed and also give an empty string,
+            // so an empty result does not prove the rename happened.
+            try
+            {
+                if (string.IsNullOrEmpty(newName))
+                {
+                    return string.Empty;
+                }
+
+                // Renaming to the current name needs no work, so it returns before any lookup.
+                if (mlt == null || mlt.DisplayName == newName)
+                {
+                    return string.Empty;
+                }
+
+                InstrumentDescription oldName = mlt.InstrumentDescription;
+                InstrumentDescription newInstrumentDescr = oldName.ChangeName(newName);
+
+                // Uniqueness is checked against the instrument service by full description, not
+                // only against this list.
+                var instrumentDescriptor = await instrumentsResponseCache.GetByDescriptionAsync(newInstrumentDescr);
+                
+                if (instrumentDescriptor != null)
+                {
+                    return bq.Localizer.Localize("panel.PortfolioInstruments.NameIsUsed");
+                }
+
+                if (newName.IndexOfAny(forbiddenNamesSymbols) != -1)
+                {
+                    // Builds the list of banned characters to append to the message. For example
+                    // "'," , "':'" ... with the trailing ", " trimmed.
+                    var symbols = new System.Text.StringBuilder();
+                    foreach (var sym in forbiddenNamesSymbols)
+                    {
+                        symbols.Append("'" + sym + "', ");
+                    }
+
+                    return bq.Localizer.Localize("panel.PortfolioInstruments.ForbiddenSymbols") + symbols.ToString().TrimEnd(new char[] { ' ', ',' });
+                }
+
+                // A name made only of spaces is turned away quietly. This comes after the symbol
+                // check, so a name like " ." reports the forbidden symbol first.
+                if (newName.Trim() == string.Empty)
+                {
+                    return string.Empty;
+                }
+
+                string oldname = mlt.DisplayName;
+
+                // The new key is added before the old one is removed, so the instrument is always
+                // reachable under one of the two names.
+                this.instruments[newName] = mlt;
+                this.instruments.Remove(oldname);
+
+                // Every cross-rate terminal and its synthetic terminal must learn the new pair
+                // name. Otherwise they would keep pointing at the old key.
+                foreach (var mdc in this.multiDataCache.crossRatesTerminals.Values)
+                {
+                    mdc.UpdatePortfolioPairName(oldname, newName);
+                    mdc.instrumentSynthTerminal.UpdatePortfolioPairName(oldname, newName);
+                }
+
+                // The old description is captured before Rename, because the event needs both the
+                // old and the new value.
+                mlt.Rename(newName);
+                this.InstrumentReplaced?.Invoke(oldName, mlt.InstrumentDescription);
+            }
+            catch
+            {
+            }
+
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// Clears the cached data of every instrument.
+        /// </summary>
+        public void ClearCache()
+        {
+            try
+            {
+                // ElementAt walks the value collection on each pass. If an instrument's ClearCache
+                // changes the dictionary, enumeration can throw, and the catch below would end the
+                // loop early.
+                for (int i = 0; i < this.instruments.Values.Count; i++)
+                {
+                    this.instruments.Values.ElementAt(i).ClearCache();
+                }
+
+                // Raised only if every instrument cleared without an exception.
+                this.CacheCleared?.Invoke();
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Reloads the application's instrument list.
+        /// </summary>
+        public void Reload()
+        {
+            // The global list is enabled only while it is reloaded, then switched off again.
+            hv.AppContext.Instance.DataCache.PortfolioInstruments.IsEnabled = true;
+
+            if (hv.AppContext.Instance.DataCache.PortfolioInstruments.PinnedItems != null)
+            {
+                // Whatever was pinned is pushed through the HiddenItems setter, which builds and
+                // registers instruments. PinnedItems is then nulled so the same items are not
+                // loaded twice.
+                hv.AppContext.Instance.DataCache.PortfolioInstruments.HiddenItems = hv.AppContext.Instance.DataCache.PortfolioInstruments.PinnedItems;
+                hv.AppContext.Instance.DataCache.PortfolioInstruments.PinnedItems = null;
+            }
+
+            hv.AppContext.Instance.DataCache.PortfolioInstruments.ClearCache();
+            hv.AppContext.Instance.DataCache.PortfolioInstruments.IsEnabled = false;
+        }
+
+        /// <summary>
+        /// The get instrument.
+        /// </summary>
+        /// <param name="name">The name.</param>
+        /// <returns>The <see cref="BInstrument"/>.</returns>
+        public BInstrument FindInstrument2(string name)
+        {
+            if (this.instruments.ContainsKey(name))
+            {
+                return this.instruments[name];
+            }
+            else
+            {
+                return null;
+            }
+        }
+
+        #endregion
+
+
+        #region fileds
+
+        /// <summary>
+        /// The instruments.
+        /// </summary>
+        private Dictionary<string, Portfolio> instruments;
+
+        /// <summary>
+        /// The multi data cache.
+        /// </summary>
+        private MultiDataCache multiDataCache;
+
+        /// <summary>
+        /// The instruments response cache.
+        /// </summary>
+        private MultiInstrumentService instrumentsResponseCache;
+
+        /// <summary>
+        /// The pinned items.
+        /// </summary>
+        private List<SyntheticInstrument> pinnedItems;
+
+        /// <summary>
+        /// The enabled flag.
+        /// </summary>
+        private bool isEnabled;
+
+        #endregion
+
+        public List<SyntheticInstrument> PinnedItems
+        {
+            get
+            {
+                return this.pinnedItems;
+            }
+
+            set
+            {
+                this.pinnedItems = value;
+            }
+        }
+
+        public bool IsEnabled
+        {
+            get
+            {
+                return this.isEnabled;
+            }
+
+            set
+            {
+                this.isEnabled = value;
+            }
+        }
+
+        /// <summary>
+        /// The getter snapshots every instrument whose SkipSymbolRegistration is false, which
+        /// leaves out ones created with isHidden. The setter rebuilds instruments from such a
+        /// snapshot.
+        /// </summary>
+        public List<SyntheticInstrument> HiddenItems
+        {
+            get
+            {
+                var ibcl = new List<SyntheticInstrument>();
+
+                foreach (var portfolio in this.instruments.Values)
+                {
+                    if (portfolio.SkipSymbolRegistration == false)
+                    {
+                        SyntheticInstrument ibc = new SyntheticInstrument();
+
+                        ibc.Name = portfolio.FullName;
+                        ibc.Operation = portfolio.Mode;
+                        ibc.Summand = portfolio.Offset;
+                        ibc.Multiplier = portfolio.Scale;
+                        ibc.DestinationPanel = portfolio.DestinationPanelValueProperty;
+
+                        // Each leg records its weight as it is at the moment of the snapshot.
+                        for (int i = 0; i < portfolio.Instruments.Count; i++)
+                        {
+                            SyntheticLeg mlib = new SyntheticLeg();
+                            mlib.Instrument = portfolio.Instruments[i];
+                            mlib.Weight = portfolio.GetWeight(portfolio.Instruments[i]);
+                            ibc.Symbols.Add(mlib);
+                        }
+
+                        ibcl.Add(ibc);
+                    }
+                }
+
+                return ibcl;
+            }
+
+            set
+            {
+                var ibcl = value;
+                
+                // A null list is ignored and changes nothing already registered.
+                if(ibcl == null)
+                {
+                    return;
+                }
+
+                foreach (SyntheticInstrument ibc in ibcl)
+                {
+                    // Operation, Summand and Multiplier from the snapshot are not applied here.
+                    // Only the name, destination panel and legs are restored.
+                    Portfolio instrument = new Portfolio(this.multiDataCache, ibc.Name);
+                    instrument.DestinationPanelValueProperty = ibc.DestinationPanel;
+                    
+                    foreach (SyntheticLeg leg in ibc.Symbols)
+                    {
+                        // TryAddInstrument may decline a leg. No error is raised, so a restored
+                        // instrument can have fewer legs than were saved.
+                        instrument.TryAddInstrument(leg.Instrument, leg.Weight);
+                    }
+
+                    // RemoveInstrument stores the instrument under its name, replacing any entry
+                    // with that name, and raises InstrumentAdded.
+                    this.RemoveInstrument(instrument);
+                }
+            }
+        }
+
+        public List<string> InstrumentNames
+        {
+            get
+            {
+                return new List<string>(this.instruments.Keys);
+            }
+        }
+
+        /// <summary>
+        /// Picks the first free name of the form SYNTHETIC0, SYNTHETIC1 and so on, or
+        /// SYNTHETIC_HIDDEN0 and so on when hidden. For example, if SYNTHETIC0 and SYNTHETIC1
+        /// exist, the result is SYNTHETIC2.
+        /// </summary>
+        public Portfolio CreateInstrument(bool isHidden = false)
+        {
+            // This is a copy of the keys, so the loop below is not affected by later changes to
+            // the dictionary.
+            var mailingList = InstrumentNames;
+
+            string creatingName = "SYNTHETIC";
+            if (isHidden)
+            {
+                creatingName += "_HIDDEN";
+            }
+
+            int i = 0;
+            while (mailingList.Contains(creatingName + i.ToString()))
+            {
+                i++;
+            }
+
+            var instrument = new Portfolio(this.multiDataCache, creatingName + i.ToString());
+            // Hidden instruments are kept out of the HiddenItems snapshot and so are not saved.
+            instrument.SkipSymbolRegistration = isHidden;
+            instrument.Create();
+            // Registers the new instrument and raises InstrumentAdded before it is returned.
+            this.RemoveInstrument(instrument);
+
+            return instrument;
+        }
+
+        public Portfolio FindInstrument(InstrumentDescription instrDescr)
+        {
+            if (instrDescr == null)
+            {
+                return null;
+            }
+
+            return this.FindInstrument(instrDescr.InstrumentName);
+        }
+
+        public Portfolio FindInstrument(string instrumentName)
+        {
+            // Throws if instrumentName is null, because Dictionary does not accept null keys.
+            if(this.instruments.ContainsKey(instrumentName) == false)
+            {
+                return null;
+            }
+
+            return this.instruments[instrumentName];
+        }
+
+        public bool ContainsInstrument(InstrumentDescription instrDescr)
+        {
+            if (instrDescr == null)
+            {
+                return false;
+            }
+
+            // Only PORTFOLIO descriptions can match, even when a name collides with an instrument
+            // of another type.
+            if (instrDescr.InstrumentType != InstrumentTypeEnum.PORTFOLIO)
+            {
+                return false;
+            }
+
+            return this.instruments.ContainsKey(instrDescr.InstrumentName);
+        }
+
+        public bool ContainsInstrument(string tradableId)
+        {
+            return this.instruments.ContainsKey(tradableId);
+        }
+
+        /// <summary>
+        /// Inserts or overwrites the entry keyed by DisplayName and subscribes to its symbol
+        /// changes. Calling this twice for the same instance subscribes twice, so InstrumentUpdated
+        /// fires twice.
+        /// </summary>
+        public void RemoveInstrument(Portfolio instr)
+        {
+            // instr.DisplayName is read before the null checks below, so a null instr throws here.
+            this.instruments[instr.DisplayName] = instr;
+
+            if (this.InstrumentAdded != null && instr != null)
+            {
+                this.InstrumentAdded(instr?.InstrumentDescription);
+            }
+
+            if (instr != null)
+            {
+                instr.SymbolsChangedEvent += this.OnSymbolsChanged;
+            }
+        }
+
+        private void OnSymbolsChanged(InstrumentDescription instrDescr)
+        {
+            this.InstrumentUpdated?.Invoke(instrDescr);
+        }
+
+        /// <summary>
+        /// Drops the entry, raises InstrumentRemoved, unsubscribes and disposes the instance. The
+        /// instance cannot be used afterwards.
+        /// </summary>
+        public void AddInstrument(Portfolio instr)
+        {
+            // The entry is removed by name, even if that name belongs to a different instance.
+            if (this.instruments.ContainsKey(instr.DisplayName))
+            {
+                this.instruments.Remove(instr.DisplayName);
+            }
+
+            if (this.InstrumentRemoved != null && instr != null)
+            {
+                this.InstrumentRemoved(instr?.InstrumentDescription);
+            }
+
+            if (instr != null)
+            {
+                instr.SymbolsChangedEvent -= this.OnSymbolsChanged;
+            }
+
+            // Dispose runs even when the name was not registered.
+            instr.Dispose();
+        }
+
+        public List<Portfolio> Instruments
+        {
+            get
+            {
+                return new List<Portfolio>(this.instruments.Values);
+            }
+        }
+    }
+}

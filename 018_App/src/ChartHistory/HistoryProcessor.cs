@@ -1,0 +1,73 @@
+using com.TalnoNor.Trading.cache;
+using TradeHistory;
+using Charting3;
+using OrderTypes;
+using System.Collections.Generic;
+
+namespace ChartHistory {
+    public static class HistoryProcessor {
+        public static List<BaseInterval> ProcessHistory(List<BaseInterval> history, int step, int originalPeriod, HistoryRequest historyParams) {
+            TimeFrameInfo timeFrame = historyParams.Options;
+            IInstrument instrument = historyParams.Instrument;
+            if (timeFrame.Period == 1 && HistoryAggregator.IsSessionPeriodEnabled(instrument, originalPeriod)) {
+                HistoryAggregator.RemoveNonTradingBars(history, instrument);
+            }
+
+            if (step == 1) {
+                return history;
+            }
+
+            int resultLastRecord = 0;
+            history = ChartHost.Normalize(history, ref resultLastRecord);
+            return ResampleHistory(history, instrument, originalPeriod, timeFrame.HistoryType, timeFrame.OnlyMainSession == false);
+        }
+
+        public static List<BaseInterval> ResampleHistory(List<BaseInterval> baseHistory, IInstrument instr, int newPeriod, int historyType, bool showExtendedSession = true) {
+            if (baseHistory == null || baseHistory.Count == 0) {
+                return new List<BaseInterval>();
+            }
+
+            if (newPeriod <= 0) {
+                return HistoryCopier.Resample(baseHistory, newPeriod, historyType);
+            }
+
+            if (newPeriod % 10093 == 0) {
+                return StepBarAggregator.AggregateSteps(baseHistory, newPeriod / 10093, historyType);
+            }
+
+            return HistoryAggregator.BuildHistory(baseHistory, instr, newPeriod, historyType, showExtendedSession);
+        }
+    }
+    internal static class StepBarAggregator {
+        public static List<BaseInterval> AggregateSteps(List<BaseInterval> data, int step, int HistoryType) {
+            List<BaseInterval> list = new List<BaseInterval>();
+            BaseInterval current = null;
+            for (int i = 0; i < data.Count; i++) {
+                BaseInterval bar = data[i];
+
+                var currentDateTime = bar.LeftTime;
+                if (current == null || currentDateTime >= current.RightTime) {
+                    currentDateTime = AlignToStep(new System.DateTime(currentDateTime.Year, currentDateTime.Month, currentDateTime.Day,
+                        currentDateTime.Hour, currentDateTime.Minute, currentDateTime.Second), step);
+                    BaseInterval newBar = new BaseInterval(currentDateTime, 10093 * step);
+                    newBar.SetBordersFromTimes(currentDateTime, currentDateTime.AddSeconds(step));
+                    newBar.MergeFrom(bar, HistoryType);
+                    newBar.InstrumentKey = bar.InstrumentKey;
+                    list.Add(newBar);
+                    current = newBar;
+                } else {
+                    current.MergeFrom(bar, HistoryType);
+                }
+            }
+
+            return list;
+        }
+
+        private static System.DateTime AlignToStep(System.DateTime time, int newPeriod) {
+            double num = (double)time.TimeOfDay.Ticks / ((double)newPeriod * com.TalnoNor.Trading.util.Utils.LastMessageId);
+            int num2 = (int)System.Math.Round((num - System.Math.Truncate(num)) * newPeriod);
+            time = time.AddSeconds(-num2);
+            return time;
+        }
+    }
+}

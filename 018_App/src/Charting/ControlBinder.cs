@@ -1,0 +1,17 @@
+using System;
+
+namespace Charting
+{
+	/// <summary>
+	/// Visible is implicitly 1, a bit distinct from Enabled = 2 and ReadOnly = 4; Visible | Enabled
+	/// = 3.
+	/// </summary>
+	[Flags]
+	public enum ControlBinder
+	{
+		None = 0,
+		Visible,
+		Enabled = 2,
+		ReadOnly = 4
+	}
+}

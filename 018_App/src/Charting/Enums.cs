@@ -1,0 +1,180 @@
+namespace Charting
+{
+    public enum ItemKind
+    {
+        Frame0 = 0,
+        Frame1 = 1,
+        Frame2 = 2,
+        Frame3 = 3,
+    }
+
+    /// <summary>
+    /// These actions are what ItemChangedHandler reports, together with a ChangeType.
+    /// </summary>
+    public enum ItemAction
+    {
+        Action0 = 0,
+        Action1 = 1,
+        Action2 = 2,
+        Action3 = 3,
+        Action4 = 4,
+        Action5 = 5,
+        Action6 = 6,
+    }
+
+    /// <summary>
+    /// Both TooltipType and TooltipDrawType on ITooltipProvider use this enum.
+    /// </summary>
+    public enum TooltipKind
+    {
+        Kind0 = 0,
+        Kind1 = 1,
+        Kind2 = 2,
+        Kind3 = 3,
+        Kind4 = 4,
+        Kind5 = 5,
+        Kind6 = 6,
+        Kind7 = 7,
+        Kind8 = 8,
+    }
+
+    public enum ChangeType
+    {
+        Change0 = 0,
+        Change1 = 1,
+        Change2 = 2,
+        Change3 = 3,
+        Change4 = 4,
+    }
+
+    public enum PeriodKind
+    {
+        Mode0 = 0,
+        Mode1 = 1,
+        Mode2 = 2,
+        Mode3 = 3,
+        Mode4 = 4,
+        Mode5 = 5,
+        Mode6 = 6,
+    }
+
+    /// <summary>
+    /// The values are powers of two, and Flag31 combines all five. Without [Flags], ToString of a
+    /// combination such as 3 prints the number, not member names.
+    /// </summary>
+    public enum ModuleMode
+    {
+        Flag1 = 1,
+        Flag2 = 2,
+        Flag4 = 4,
+        Flag8 = 8,
+        Flag16 = 16,
+        Flag31 = 31,
+    }
+
+    public enum PanelMode
+    {
+        Mode0 = 0,
+        Mode1 = 1,
+        Mode2 = 2,
+        Mode3 = 3,
+        Mode4 = 4,
+        Mode5 = 5,
+        Mode6 = 6,
+    }
+
+    public enum PropertyKindA
+    {
+        Marker0 = 0,
+        Marker1 = 1,
+        Marker2 = 2,
+        Marker3 = 3,
+    }
+
+    public enum PropertyKindB
+    {
+        Shape0 = 0,
+        Shape1 = 1,
+        Shape2 = 2,
+        Shape3 = 3,
+    }
+
+    /// <summary>
+    /// Passed to IAdvancedChartHost.ChartAlerts to select the alert action.
+    /// </summary>
+    public enum AlertOperation
+    {
+        Operation0 = 0,
+        Operation1 = 1,
+        Operation2 = 2,
+    }
+
+    /// <summary>
+    /// Passed to IAdvancedChartHost.ChartVisualTrading to select the chart-trading action.
+    /// </summary>
+    public enum ChartTradingOperation
+    {
+        Operation0 = 0,
+        Operation1 = 1,
+        Operation2 = 2,
+        Operation3 = 3,
+        Operation4 = 4,
+        Operation5 = 5,
+        Operation6 = 6,
+        Operation7 = 7,
+        Operation8 = 8,
+        Operation9 = 9,
+        Operation10 = 10,
+        Operation11 = 11,
+        Operation12 = 12,
+        Operation13 = 13,
+        Operation14 = 14,
+        Operation15 = 15,
+        Operation16 = 16,
+        Operation17 = 17,
+        Operation18 = 18,
+        Operation19 = 19,
+        Operation20 = 20,
+        Operation21 = 21,
+        Operation22 = 22,
+    }
+
+    public enum SortDirection
+    {
+        Direction0 = 0,
+        Direction1 = 1,
+    }
+
+    public enum WorkspaceState
+    {
+        Field0 = 0,
+        Field1 = 1,
+        Field2 = 2,
+    }
+
+    /// <summary>
+    /// Selects the screen opened by IAdvancedChartHost.ShowScreen.
+    /// </summary>
+    public enum ScreenType
+    {
+        Screen0 = 0,
+        Screen1 = 1,
+        Screen2 = 2,
+        Screen3 = 3,
+        Screen4 = 4,
+        Screen5 = 5,
+        Screen6 = 6,
+        Screen7 = 7,
+        Screen8 = 8,
+        Screen9 = 9,
+        Screen10 = 10,
+        Screen11 = 11,
+        Screen12 = 12,
+        Screen13 = 13,
+        Screen14 = 14,
+        Screen15 = 15,
+        Screen16 = 16,
+        Screen17 = 17,
+        Screen18 = 18,
+    }
+}

@@ -1,0 +1,34 @@
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Charting
+{
+    /// <summary>
+    /// Keeps listeners in insertion order in a list and in a hashtable for fast Contains lookups.
+    /// </summary>
+    public class ListenerList<T>
+    {
+        public List<T> Listeners = new List<T>();
+        public Hashtable ListenerIndex = new Hashtable();
+
+        public void Remove(T listener)
+        {
+            this.Listeners.Remove(listener);
+            // Removing from the hashtable drops the key even when the list still holds another
+            // copy of the same listener.
+            this.ListenerIndex.Remove((object)listener);
+        }
+
+        public void Add(T listener)
+        {
+            this.Listeners.Add(listener);
+            // Adding a listener twice puts it in the list twice but only once in the index.
+            this.ListenerIndex[(object)listener] = (object)true;
+        }
+
+        public bool Contains(T listener)
+        {
+            return this.ListenerIndex.ContainsKey((object)listener);
+        }
+    }
+}

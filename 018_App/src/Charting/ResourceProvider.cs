@@ -1,0 +1,10 @@
+namespace Charting
+{
+	/// <summary>
+	/// An interface despite the name; Localize maps a resource name to text.
+	/// </summary>
+	public interface ResourceProvider
+	{
+		string Localize(string name);
+	}
+}

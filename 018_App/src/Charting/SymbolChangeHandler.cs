@@ -1,0 +1,7 @@
+namespace Charting
+{
+	/// <summary>
+	/// Argument order is new symbol first, then old; swapping them still compiles.
+	/// </summary>
+	public delegate void SymbolChangeHandler(object sender, OrderTypes.IInstrument newSymbol, OrderTypes.IInstrument oldSymbol);
+}

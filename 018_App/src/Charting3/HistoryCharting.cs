@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+
+namespace Charting3
+{
+	public enum HistoryPeriod
+	{
+		Tick = 0,
+		Minute = 1,
+		Hour = 2,
+		Day = 3,
+		Week = 4,
+		Month = 5,
+		Year = 6,
+	}
+
+	[Flags]
+	public enum ChartElements
+	{
+		None = 0,
+		Open = 1,
+		High = 2,
+		Low = 4,
+		All = 7,
+	}
+
+	public interface IBarInfo
+	{
+		/// <summary>
+		/// Only Info is settable; the time bounds are fixed per bar.
+		/// </summary>
+		VolumeStatistics Info { get; set; }
+		System.DateTime LeftTime{ get; }
+		System.DateTime RightTime{ get; }
+	}
+
+	public interface IBarCollection
+	{
+		int Count { get; }
+		IBarInfo this[int index]{ get; }
+		VolumeHistoryMode GetVolumeHistoryMode();
+		/// <summary>
+		/// Tells whether a bar's RightTime belongs to that bar or to the next one.
+		/// </summary>
+		bool IsIncludeRightBorder { get; }
+	}
+
+	public enum VolumeHistoryMode
+	{
+		Cumulative = 0,
+		Snapshot = 1,
+	}
+
+	public enum SeriesType
+	{
+		Line = 0,
+		Bar = 1,
+		Candle = 2,
+	}
+
+	public delegate void QuoteHandler(App.Alerts.QuoteController quoteController, ChartHost sender);
+	/// <summary>
+	/// The data list is passed by ref, so a handler may replace the list itself, not just change
+	/// what it contains.
+	/// </summary>
+	public delegate void HistoryLoadingHandler(App.Alerts.QuoteController quoteController, ref System.Collections.Generic.List<BaseInterval> data, HistoryRequest historyParams);
+
+	public enum VolumeMode2
+	{
+		Absolute = 0,
+		Relative = 1,
+		Hidden = 2,
+	}
+
+	/// <summary>
+	/// Reports the old and new lengths of the resized chart host.
+	/// </summary>
+	public delegate void CashItemResizedHandler(ChartHost cashItem, int oldLength, int newLength);
+
+	public enum LoadState
+	{
+		Idle = 0,
+		Loading = 1,
+	}
+
+	internal interface IHistoryChartSource : App.Alerts.IQuoteListener
+	{
+		event System.Action BeforeLoadHistory;
+		event System.Action AfterLoadHistory;
+		event System.Action<BaseInterval, DateTime> OnNextBarOnQuote;
+		event System.Action<BaseInterval, DateTime> OnModifyBarOnQuote;
+		event System.Action<BaseInterval> OnNextBarOnHistory;
+		event System.Action<BaseInterval> OnLastBarUncompletedOnHistory;
+		event System.Action<com.TalnoNor.Trading.message.QuoteMessage> OnQuoteProcessed;
+		event System.Action<BaseInterval> OnLastBIChanged;
+		event System.Action<System.Collections.Generic.List<BaseInterval>> OnApplyBuildedBarsOnHistory;
+
+		/// <summary>
+		/// Begin prefixes the asynchronous form; callBack is the completion notice, and the bool
+		/// reports whether the request started.
+		/// </summary>
+		bool BeginReload(int count, System.EventHandler callBack, bool forceDownload, HistoryRequest historyParams);
+		bool Reload(int count, System.EventHandler callBack, bool forceDownload, HistoryRequest historyParams);
+		/// <summary>
+		/// Replaces the history with bars already built, shifted by the server offset.
+		/// </summary>
+		void Reload(System.Collections.Generic.List<BaseInterval> data, int serverOffset);
+		void Remove();
+	}
+
+	internal enum PaintStage
+	{
+		Background = 0,
+		Grid = 1,
+		Series = 2,
+		Overlay = 3,
+	}
+
+	internal enum PaintLayer
+	{
+		Back = 0,
+		Middle = 1,
+		Front = 2,
+	}
+
+	public enum ScaleMode
+	{
+		Linear = 0,
+		Logarithmic = 1,
+	}
+
+	public enum AxisSide
+	{
+		Left = 0,
+		Right = 1,
+	}
+
+	[Flags]
+	public enum GridFlags
+	{
+		None = 0,
+		/// <summary>
+		/// Value 1 is unused, and Both is its own bit (8), not Horizontal | Vertical (6).
+		/// </summary>
+		Horizontal = 2,
+		Vertical = 4,
+		Both = 8,
+	}
+
+	public enum LabelVisibility
+	{
+		Hidden = 0,
+		Shown = 1,
+	}
+
+	public enum DrawTool
+	{
+		Cursor = 0,
+		Crosshair = 1,
+		Line = 2,
+	}
+}

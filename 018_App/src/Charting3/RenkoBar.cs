@@ -1,0 +1,36 @@
+using com.TalnoNor.Trading.cache;
+
+namespace Charting3
+{
+  public class RenkoBar : BaseInterval
+  {
+    private bool _forcedClosed;
+    public bool IsClosed = true;
+
+    public bool ForcedClosed
+    {
+      set => this._forcedClosed = value;
+      // A bar that is closed always reads as force-closed.
+      get => this.IsClosed || this._forcedClosed;
+    }
+
+    public RenkoBar(BaseInterval bi)
+      : base(bi)
+    {
+      this.ailk = bi.ailk;
+      // The same price array is shared with the source bar, not copied.
+      this.aile = bi.aile;
+      this.ailf = bi.ailf;
+      this.ailr = bi.ailr;
+    }
+
+    public RenkoBar()
+    {
+    }
+
+    public RenkoBar(double[] valueRec, int period, int serverOffset)
+      : base(valueRec, period, serverOffset)
+    {
+    }
+  }
+}

@@ -1,0 +1,11 @@
+namespace Common.Model
+{
+	/// <summary>
+	/// Unlinked = 0 is the default; IMarketInfo.Session uses this type.
+	/// </summary>
+	public enum LinkState
+	{
+		Unlinked = 0,
+		Linked
+	}
+}

@@ -1,0 +1,11 @@
+namespace Layout2
+{
+    /// <summary>
+    /// Mode0 is the default, 0.
+    /// </summary>
+    internal enum LayoutModeB : int
+    {
+        Mode0 = 0,
+        Mode1 = 1
+    }
+}

@@ -1,0 +1,165 @@
+using Optimization.Representation;
+using Trading.Extras;
+
+using System;
+
+namespace Optimization.Algorithms
+{
+    /// <summary>
+    /// Provides an exhaustive search.
+    /// </summary>
+    internal class SequentialOptimizer : OptimizerBase, IDataSeriesSource, IDataBag
+    {
+        private Chromosome best; // current best chromosome
+        private Chromosome current;
+        private int step;
+        private int combinationCount;
+        /// <summary>
+        /// Number of grid points evaluated on each call to IsReady.
+        /// </summary>
+        private int batchSize = 20;
+
+        /// <summary>
+        /// Create instance of object.
+        /// </summary>
+        /// <param name="pTask">the task of optimization process.</param>
+        internal SequentialOptimizer(OptimizationProblem pTask)
+            :base()
+        {
+            double[] lbound = pTask.axga;
+            double[] hbound = pTask.axgb;
+            int[] precision = pTask.axgc;
+            current = new Chromosome(pTask.axfx, lbound, hbound, precision);
+            // Best and current start as the same object until a better point replaces best.
+            best = current; 
+            Task = pTask; 
+
+            Refresh();
+            // Total grid points across all genes; the last batch is cut to this count.
+            combinationCount =  CountGridPoints(Task.axfx,Task.axga,Task.axgb,Task.axgc);
+        }
+
+        /// <summary>
+        /// Initializes the search process.
+        /// </summary>
+        public void Refresh()
+        {
+            best.Fitness = Task.tvl(best); 
+        }
+
+        /// <summary>
+        /// Denotes individual with best fitness function value.
+        /// </summary>
+        internal Chromosome this[int index]
+        {
+            get
+            {
+                // A null argument makes the check return true, so this always returns current and
+                // never throws.
+                if (Chromosome.IsNotSameAs(current, null))
+                    return current;
+                else throw new IndexOutOfRangeException("Invalid chromosome's number");
+            }
+        }
+        
+        #region IDataSeriesSource Members
+
+        /// <summary>
+        /// Makes next step of exhaustive search optimizer.
+        /// </summary>
+        /// <returns>True if step is success; false if optimization process is complete.</returns>
+        public bool IsReady()
+        {
+            double[] startValue = new double[Task.axfx];
+            double[] lowBound = Task.axga;
+            int[] values = new int[Task.axfx];
+            for (int i = 0; i < Task.axfx; i++)
+                values[i] = (int)((Task.axgb[i] - Task.axga[i]) * (int)Math.Pow(10, Task.axgc[i]) + 1);
+
+            int[] resIndex = new int[startValue.Length];
+            int start = batchSize*step;
+            int iterateValue = 0;
+            bool rv = true;
+            // Returns false on the batch that reaches the end, e.g. 45 points with batch 20 give
+            // batches of 20, 20 and 5.
+            if (batchSize* (step + 1) < combinationCount)
+            {
+                iterateValue = batchSize;
+                rv = true;
+            }
+            else
+            {
+               iterateValue = combinationCount - batchSize * step;        
+               rv = false; 
+            }
+            for (int i = 0; i < iterateValue; i++)
+            {
+                resIndex = Bytecode.ScriptUtilities.ComputeIndices(start+i,values);
+                for (int j = 0; j < resIndex.Length; j++)
+                    startValue[j] = (double)(resIndex[j]) / (Math.Pow(10, Task.axgc[j]));
+
+                for (int j = 0; j < startValue.Length;j++ )
+                    startValue[j] += lowBound[j];
+                current = new Chromosome(Task.axfx, startValue, Task.axgb, Task.axgc);
+                for (int j = 0; j < startValue.Length; j++)
+                {
+                    // Pins both bounds to the point so the indexer cannot clamp it elsewhere.
+                    current.MinimumBounds[j] = startValue[j];
+                    current.MaximumBounds[j] = startValue[j];
+                    current[j] = startValue[j];
+                }
+                current.Fitness = Task.tvl(current);
+                UpdateBest();
+            }
+            step++;
+            // Blocks until the problem reports the batch of evaluations finished.
+            Task.WaitForEnditeration();
+            return rv;
+        }
+
+        /// <summary>
+        /// Updates the information about best individ if individ with better fitness 
+        /// function value is found.
+        /// </summary>
+        private void UpdateBest()
+        {
+            if (Chromosome.IsBetterThan(current, best))
+                best = current;                       
+        }
+        #endregion
+
+        /// <summary>
+        /// Returns a string that represents the current object.
+        /// </summary>
+        public override string ToString()
+        {
+            // With the direction as 1 the score sign flips back, since fitness is stored for
+            // minimisation.
+            string output = string.Format("{0:G}\n\n", Math.Pow(-1, (int)ObjectiveDirection) * best.Fitness);
+            output += best.ToString() + "\n";
+            if (Problem.axfr != null)
+            {
+                for (int i = 0; i < Problem.axfr.Length; ++i)
+                    output += string.Format("{0:G}\n", Problem.axfr[i]);
+            }
+            else
+                output += " \n\n";
+            return output;
+        }
+
+        #region IDataSeriesSource Members
+
+        public double[,] PopulationMatrix
+        {
+            // The grid search keeps no population, so this is always an empty matrix.
+            get { return new double[0,0];}
+        }
+
+        public Chromosome Best
+        {
+            get { return best; }
+        }
+
+        #endregion
+    }
+}

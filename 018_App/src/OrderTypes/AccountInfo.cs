@@ -1,0 +1,20 @@
+using App.Messages;
+
+namespace OrderTypes
+{
+    public class AccountInfo
+    {
+        public long Number;
+        public string Description;
+
+        /// <summary>
+        /// Overwrites both fields from the plan message.
+        /// </summary>
+        public void Update(SwapPlanMessage message)
+        {
+            this.Number = message.PlanId;
+            this.Description = message.PlanDescription;
+        }
+
+    }
+}

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using LorbeVik.Cache;
+using LorbeVik.Cache.Instruments;
+
+namespace OrderTypes
+{
+    /// <summary>
+    /// The state of one group operation for an account, tracked per instrument.
+    /// </summary>
+    public class GroupOperation
+    {
+        #region public vars
+
+        public string account;
+        public AccountGroup group;
+        public MamAccountSettings accountSettings;
+        public int operation;
+        public Dictionary<InstrumentDescription, OrderQuantity> balances = new Dictionary<InstrumentDescription, OrderQuantity>();
+        public Dictionary<InstrumentDescription, TimedSequence> sequences = new Dictionary<InstrumentDescription, TimedSequence>();
+        public Dictionary<InstrumentDescription, int> counts = new Dictionary<InstrumentDescription, int>();
+        public Dictionary<InstrumentDescription, com.TalnoNor.Trading.cache.ProductType> productTypes = new Dictionary<InstrumentDescription, com.TalnoNor.Trading.cache.ProductType>();
+        public int lastSequence = -1;
+        public bool isProcessed;
+
+        #endregion
+
+        public GroupOperation(string account, AccountGroup group, int operation)
+        {
+            this.account = account;
+            this.group = group;
+            this.operation = operation;
+        }
+
+        /// <summary>
+        /// Stores the amounts scaled by koef and overwrites any previous entry for the symbol. For
+        /// example, 10 × 0.5 gives 5.
+        /// </summary>
+        public void SetAmounts(InstrumentDescription symbol, double amount, double disclosedQty, double koef)
+        {
+            if (!balances.ContainsKey(symbol))
+                balances.Add(symbol, new OrderQuantity());
+            balances[symbol].Amount = amount * koef;
+            balances[symbol].DisclosedQuantity = disclosedQty * koef;
+        }
+
+    }
+}

@@ -1,0 +1,24 @@
+namespace OrderTypes
+{
+	public class MarketOrderType2 : MarketOrderType
+	{
+		public override int OrderTypeId
+		{
+			get
+			{
+				// Id 0 is resolved to 10031 by OrderTypeCollection.FindOrderType.
+				return 0;
+			}
+		}
+
+		public MarketOrderType2()
+		{
+			this.InitializeProperties();
+		}
+
+		public override OrderTypeBase CreateInstance()
+		{
+			return new MarketOrderType2();
+		}
+	}
+}

@@ -1,0 +1,142 @@
+using System;
+using System.ComponentModel;
+
+namespace OrderTypes
+{
+	public delegate void BasketOrderHandler(BasketOrder basketOrder);
+
+	public enum TradeSide
+	{
+		Side0 = 0,
+		Side1 = 1
+	}
+
+	public enum OrderRole
+	{
+		Role0 = 0,
+		Role1 = 1,
+		Role4 = 4,
+		Role3 = 3,
+		Role5 = 4,
+		Role6 = 5,
+		Role7 = 6,
+		Role8 = 7
+	}
+
+	public delegate void PaperHandler(Position paper);
+
+	/// <summary>
+	/// Each Description carries the operator text. Values 0 to 7 are explicit.
+	/// </summary>
+	public enum ComparisonOperator
+	{
+		[Description("=")]
+		Equal = 0,
+		[Description("!=")]
+		NotEqual = 1,
+		[Description("PRESENT")]
+		Present = 2,
+		[Description("NOT PRESENT")]
+		NotPresent = 3,
+		[Description(">")]
+		Greater = 4,
+		[Description(">=")]
+		GreaterOrEqual = 5,
+		[Description("<")]
+		Less = 6,
+		[Description("<=")]
+		LessOrEqual = 7
+	}
+
+	public delegate void PaperQuoteHandler(Position paper, bool byQuote);
+
+	public enum TimeFrame
+	{
+		Frame0 = 0,
+		Frame1 = 1,
+		Frame2 = 2,
+		Frame3 = 3
+	}
+
+	public enum ChartKind
+	{
+		Kind0 = 0,
+		Kind1 = 1
+	}
+
+	public delegate void AccountGroupHandler(AccountGroup accGroup);
+
+	public delegate void AccountHandler(AccountGroup accGroup, string account);
+
+	/// <summary>
+	/// Both methods receive bid and ask, so either computed side can depend on the other.
+	/// </summary>
+	public interface IPriceCalculator
+	{
+		double CalcBid(double bid, double ask, IInstrument ins);
+		double CalcAsk(double bid, double ask, IInstrument ins);
+	}
+
+	/// <summary>
+	/// Only None (0) exists.
+	/// </summary>
+	public enum ExecutionFlag
+	{
+		None = 0
+	}
+
+	public enum ValidityType
+	{
+		Type0 = 0,
+		Type1 = 1,
+		Type2 = 2,
+		Type3 = 3,
+		Type4 = 4,
+		Type5 = 5,
+		Type6 = 6,
+		Type7 = 7,
+		Type8 = 8,
+		Type9 = 9,
+		Type10 = 10
+	}
+
+	public delegate void StartHandler();
+
+	public delegate void StopHandler();
+
+	public delegate void ObjectHandler(object obj);
+
+	public enum AlertLevel2
+	{
+		Level0 = 0,
+		Level1 = 1,
+		Level2 = 2
+	}
+
+	public delegate AlertAction2 AlertResponseHandler(int code, Alert alert);
+
+	public enum AlertKind
+	{
+		Kind0 = 0,
+		Kind1 = 1,
+		Kind2 = 2,
+		Kind3 = 3,
+		Kind4 = 4,
+		Kind5 = 5,
+		Kind6 = 6,
+		Kind7 = 7,
+		Kind8 = 8
+	}
+
+	public delegate Alert AlertFactory();
+
+	/// <summary>
+	/// Mutable struct: changing a field on a copy taken from a list or property leaves the stored
+	/// value unchanged.
+	/// </summary>
+	public struct TimedSequence
+	{
+		public int Number;
+		public DateTime Time;
+	}
+}

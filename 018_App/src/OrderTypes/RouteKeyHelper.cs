@@ -1,0 +1,9 @@
+namespace OrderTypes
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class RouteKeyHelper
+    {
+    }
+}

@@ -1,0 +1,147 @@
+using be;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+using OrderEditing;
+using System.Collections;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace Reports
+{
+    /// <summary>
+    /// Exposes the reports of several data caches as one: lookups search each cache in order, while
+    /// trade and order book requests go only to the main cache.
+    /// </summary>
+    public class MultiReportCache : ReportCacheBase
+    {
+        private MultiDataCache multiDataCache;
+
+        public MultiReportCache(MultiDataCache multiDataCache)
+        {
+            this.multiDataCache = multiDataCache;
+        }
+
+        /// <summary>
+        /// The first cache holding the key wins, so the same key in a later cache is not reachable
+        /// here.
+        /// </summary>
+        public AllowedReport FindReportByKey(string reportType)
+        {
+            foreach (DataCache cache in this.Caches)
+            {
+                AllowedReport report = cache.axqp.FindReportByKey(reportType);
+                if (report != null)
+                {
+                    return report;
+                }
+            }
+            return null;
+        }
+
+        public AllowedReport FindReportById(int reportType)
+        {
+            foreach (DataCache cache in this.Caches)
+            {
+                AllowedReport report = cache.axqp.FindReportById(reportType);
+                if (report != null)
+                {
+                    return report;
+                }
+            }
+            return null;
+        }
+
+        public bool GetNewTrades(System.DateTime startTime, System.DateTime newTime, WaitCallback callback)
+        {
+            // Returns false without calling back when there is no main cache.
+            return (this.MainCache?.axqp.GetNewTrades(startTime, newTime, callback) ?? false);
+        }
+
+        public bool GetOrderBook(System.DateTime startTime, System.DateTime endTime, WaitCallback callback)
+        {
+            return (this.MainCache?.axqp.GetOrderBook(startTime, endTime, callback) ?? false);
+        }
+
+        /// <summary>
+        /// One entry per cache, keyed by axqf; Add throws if two caches share that key.
+        /// </summary>
+        public Hashtable GetReports()
+        {
+            Hashtable hashtable = new Hashtable();
+            foreach (DataCache cache in this.Caches)
+            {
+                hashtable.Add(cache.axqf, cache.axqp.GetReports());
+            }
+            return hashtable;
+        }
+
+        /// <summary>
+        /// Sorted within each cache only; the caches keep their own order.
+        /// </summary>
+        public ArrayList SortedReports
+        {
+            get
+            {
+                ArrayList list = new ArrayList();
+                foreach (DataCache dataCache in this.Caches)
+                {
+                    ArrayList list2 = new ArrayList();
+                    foreach (object obj2 in dataCache.axqp.GetReports().Values)
+                    {
+                        list2.Add(obj2);
+                    }
+                    list2.Sort(new ReportComparer());
+                    list.AddRange(list2);
+                }
+                return list;
+            }
+        }
+
+        /// <summary>
+        /// Results are merged in cache order, so a name reported by a later cache replaces the
+        /// earlier entry.
+        /// </summary>
+        public Dictionary<string, OmnibusStatistics> GetOmnibusStatistics(List<string> omnibusAccounts)
+        {
+            Dictionary<string, OmnibusStatistics> dictionary = new Dictionary<string, OmnibusStatistics>();
+            foreach (DataCache cache in this.Caches)
+            {
+                foreach (KeyValuePair<string, OmnibusStatistics> pair in cache.axqp.GetOmnibusStatistics(omnibusAccounts))
+                {
+                    dictionary[pair.Key] = pair.Value;
+                }
+            }
+            return dictionary;
+        }
+
+        public Dictionary<string, OmnibusStatement> GetOmnibusStatements(List<string> omnibusAccounts)
+        {
+            Dictionary<string, OmnibusStatement> dictionary = new Dictionary<string, OmnibusStatement>();
+            foreach (DataCache cache in this.Caches)
+            {
+                foreach (KeyValuePair<string, OmnibusStatement> pair in cache.axqp.GetOmnibusStatements(omnibusAccounts))
+                {
+                    dictionary[pair.Key] = pair.Value;
+                }
+            }
+            return dictionary;
+        }
+
+        private List<DataCache> Caches
+        {
+            get
+            {
+                return this.multiDataCache.axtf;
+            }
+        }
+
+        private DataCache MainCache
+        {
+            get
+            {
+                return this.multiDataCache.DCache;
+            }
+        }
+    }
+}

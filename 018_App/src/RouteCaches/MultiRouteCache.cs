@@ -1,0 +1,118 @@
+using System.Collections.Generic;
+using System.Linq;
+using LorbeVik.Cache.Routes;
+using hv;
+using com.TalnoNor.Trading.cache;
+
+namespace RouteCaches
+{
+    /// <summary>
+    /// Route lookup across all connections; single-route lookups return the first match in
+    /// connection order.
+    /// </summary>
+    public class MultiRouteCache : IRouteLookup
+    {
+        private MultiDataCache multiDataCache;
+
+        private List<DataCache2> DataCaches => multiDataCache.axoe;
+
+        public MultiRouteCache(MultiDataCache multiDataCache)
+        {
+            this.multiDataCache = multiDataCache;
+        }
+
+        public Route FindRouteByName(string name)
+        {
+            foreach (var dataCache in DataCaches)
+            {
+                var route = dataCache.axlp.FindRouteByName(name);
+                if (route != null)
+                {
+                    return route;
+                }
+            }
+
+            return null;
+        }
+
+        public Route FindRouteByAlias(string name)
+        {
+            foreach (var dataCache in DataCaches)
+            {
+                var route = dataCache.axlp.FindRouteByAlias(name);
+                if (route != null)
+                {
+                    return route;
+                }
+            }
+
+            return null;
+        }
+
+        public Route FindRouteByKey(string name)
+        {
+            // All connections are searched by name before any alias is considered.
+            return FindRouteByName(name) ?? FindRouteByAlias(name);
+        }
+
+        public Route FindRouteById(int id)
+        {
+            foreach (var dataCache in DataCaches)
+            {
+                var route = dataCache.axlp.FindRouteById(id);
+                if (route != null)
+                {
+                    return route;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Names are concatenated across connections, so a name present in several appears more
+        /// than once.
+        /// </summary>
+        public string[] RouteNames
+        {
+            get
+            {
+                var result = new List<string>();
+                foreach (var dataCache in this.DataCaches)
+                {
+                    result.AddRange(dataCache.axlp.RouteNames);
+                }
+                return result.ToArray();
+            }
+        }
+
+        public List<Route> Routes
+        {
+            get
+            {
+                var result = new List<Route>();
+                foreach (var dataCache in this.DataCaches)
+                {
+                    result.AddRange(dataCache.axlp.Routes);
+                }
+
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// Because each connection falls back to the quote route id itself, the id can repeat once
+        /// per connection.
+        /// </summary>
+        public List<int> GetRouteIdsForQuoteRoute(int quoteRouteId)
+        {
+            var result = new List<int>();
+            foreach (var dataCache in this.DataCaches)
+            {
+                result.AddRange(dataCache.axlp.GetRouteIdsForQuoteRoute(quoteRouteId));
+            }
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Reflection;
+
+namespace Runtime.Script
+{
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+	[Obfuscation(ApplyToMembers = true, Exclude = true)]
+	public class IndicatorMaximumAttribute : Attribute
+	{
+		private double _value;
+
+		/// <summary>
+		/// Read by the host only; scripts set it through the constructor.
+		/// </summary>
+		internal double Value
+		{
+			get
+			{
+				return _value;
+			}
+		}
+
+		public IndicatorMaximumAttribute(double value)
+		{
+			_value = value;
+		}
+	}
+}

@@ -1,0 +1,95 @@
+using System.Runtime.CompilerServices;
+
+namespace Runtime.Shared
+{
+	using System;
+	using System.Reflection;
+
+	/// <summary>
+	/// Values are sparse (0, 1, 2, 10, 100, 0x65 = 101); do not assume a contiguous range.
+	/// </summary>
+	[Obfuscation(ApplyToMembers=true, Exclude=true)]
+	public enum ProgramLanguage
+	{
+		OLDLanguage = 0,
+		SELNOVIK = 1,
+		SELNOVIK_NOV = 2,
+		EasyLanguage = 10,
+		CSharp = 100,
+		VB = 0x65
+	}
+
+    /// <summary>
+    /// Implicit values; Empty sits at 4, not zero, so the default value is Strategy.
+    /// </summary>
+    [Obfuscation(ApplyToMembers = true, Exclude = true)]
+    public enum ProjectType
+    {
+        Strategy,
+        Indicator,
+        Autobroker,
+        Package,
+        Empty,
+        Macros,
+        NinjaIndicator,
+        CustomColumn,
+        SDK,
+        Plugin,
+        TableIndicator
+    }
+
+	/// <summary>
+	/// Value order is shared with array DataType reports, so it must not be reordered.
+	/// </summary>
+	[Obfuscation(ApplyToMembers=true, Exclude=true)]
+	public enum ScriptDataTypes
+	{
+		Int,
+		Double,
+		String,
+		Boolean,
+		Color,
+		DateTime,
+		Char,
+		Void,
+		Object,
+		TimeSpan,
+		ScriptInstrument,
+		ScriptAccount,
+		TimeInterval,
+		TimeZoneInfo
+	}
+
+	[Obfuscation(ApplyToMembers=true, Exclude=true)]
+	public enum ScriptFuncType
+	{
+		Internal,
+		Imported,
+		Exported,
+		System
+	}
+
+	[Obfuscation(ApplyToMembers=true, Exclude=true)]
+	public enum ScriptVarStruct
+	{
+		Scalar,
+		StaticArray,
+		DynamicArray
+	}
+
+	/// <summary>
+	/// ReturnValue is last; the trailing comma is allowed and adds no member.
+	/// </summary>
+	[Obfuscation(ApplyToMembers=true, Exclude=true)]
+	public enum ScriptVarTypes
+	{
+		Internal,
+		Imported,
+		Exported,
+		Input,
+		Local,
+		ParamByVal,
+		ParamByRef,
+		ReturnValue,
+	}
+}

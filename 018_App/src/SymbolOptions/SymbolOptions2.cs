@@ -1,0 +1,19 @@
+using System;
+
+namespace SymbolOptions
+{
+    /// <summary>
+    /// Partial is Fast | Deferred (1 + 2 = 3) and All is every single flag (1 + 2 + 4 = 7); keep
+    /// them in step if a flag is added.
+    /// </summary>
+    [Flags]
+    public enum SymbolOptions2
+    {
+        None = 0,
+        Fast = 1,
+        Deferred = 2,
+        Verbose = 4,
+        Partial = 3,
+        All = 7
+    }
+}

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+
+using com.TalnoNor.Trading.message;
+using System;
+using OrderTypes;
+
+namespace TradeHistory
+{
+	/// <summary>
+	/// Order and position lookups plus change notifications. The Action-based events pass the
+	/// DataCache2 as sender; the other events use named delegate types.
+	/// </summary>
+	public interface IOrderBook
+	{
+		/// <summary>
+		/// Here addSLTP must be given. GetOrdersFor defaults it to true.
+		/// </summary>
+		List<ProtectiveOrder> GetAllOrders(bool addSLTP);
+		List<ProtectiveOrder> Orders { get; }
+		List<ProtectiveOrder> GetActiveOrders();
+		ProtectiveOrder FindOrder(string id);
+		Position2 FindPositionById(string posId);
+		Position2 FindPositionByKey(string key);
+		/// <summary>
+		/// buySell null leaves the side unfiltered. searchBy defaults to ByAccount, although that
+		/// enum's zero value is ByInstrument.
+		/// </summary>
+		List<ProtectiveOrder> GetOrdersFor(IInstrument instrument, global::com.TalnoNor.Trading.cache.Account account, int? buySell = default(int?), bool addSLTP = true, PositionSearchMode searchBy = PositionSearchMode.ByAccount);
+		/// <summary>
+		/// buySell defaults to null, as in GetOrdersFor.
+		/// </summary>
+		bool HasOrders(IInstrument instrument, global::com.TalnoNor.Trading.cache.Account account, int? buySell = null);
+		List<Position2> GetPositions(IInstrument instrument, global::com.TalnoNor.Trading.cache.Account account);
+		List<Position2> GetPendingPositions(IInstrument instrument, global::com.TalnoNor.Trading.cache.Account account);
+		bool HasPosition(IInstrument instrument, global::com.TalnoNor.Trading.cache.Account account);
+		bool HasPendingPosition(IInstrument instrument, global::com.TalnoNor.Trading.cache.Account account);
+		bool IsOrderActive(ProtectiveOrder order);
+		List<Position2> Positions { get; }
+		Position2 FindPositionBy(string bindTo);
+		List<Position2> ActivePositions { get; }
+		List<Position2> ClosedPositions { get; }
+		int OrderCount { get; }
+		int PositionCount { get; }
+		/// <summary>
+		/// Group ids are long, while position and order ids are strings.
+		/// </summary>
+		List<ProtectiveOrder> GetGroupOrders(long groupId);
+		List<Position2> GetGroupPositions(long groupId);
+		List<ProtectiveOrder> GetOrdersByPosition(string positionId);
+		event Action<DataCache2, ProtectiveOrder> OrderOpened;
+		event OrderEventHandler OrderChanged;
+		event OrderUpdateHandler PositionOpened;
+		event OrderUpdateHandler PositionClosed;
+		event Action<DataCache2, Position2> PositionUpdated;
+		event Action<DataCache2, Position2> PositionModified;
+		event PositionEventHandler OrderFilled;
+		event PositionEventHandler OrderCancelled;
+		event PositionEventHandler OrderRejected;
+		event PositionEventHandler OrderReplaced;
+		event PositionEventHandler OrderExpired;
+		event Action<DataCache2, Position2> PositionLimitChanged;
+		event Action<DataCache2, Position2> PositionStopChanged;
+		event Action<DataCache2, ProtectiveOrder> OrderStatusChanged;
+		event Action<DataCache2, ProtectiveOrder> OrderPriceChanged;
+		event Action<DataCache2, ProtectiveOrder> OrderQuantityChanged;
+	}
+}

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using com.TalnoNor.Trading.util;
+using App.Alerts;
+using App.Messages;
+using Connections;
+using LorbeVik.Cache.Instruments;
+
+namespace TradeHistory
+{
+    /// <summary>
+    /// Application setup for test runs: routes every instrument to the tester and holds quote
+    /// subscriptions while TradeManager.axnp is set.
+    /// </summary>
+    public class TesterConfigurator : TradeApplication
+    {
+        public static readonly string OfflineUserName = "OFFLINE-USER";
+
+        public override String ConfigFileName => "builder.ini";
+
+        public override InstrumentDescription TransformInstrument(InstrumentDescription insDescription)
+        {
+            // Every instrument description passes through here, so all of them end up on the
+            // TESTER route.
+            return insDescription.ChangeRouteToTESTER();
+        }
+
+        protected override void OnSubscribeQuote(QuoteController sender, SubscriptionList subscribeVendorMessage)
+        {
+            // While axnp is set, subscribe requests are dropped rather than queued, so they are
+            // not replayed when the flag clears.
+            if (!TradeManager.axnp)
+            {
+                base.OnSubscribeQuote(sender, subscribeVendorMessage);
+            }
+        }
+
+        protected override void OnUnsubscribeQuote(QuoteController sender, SubscriptionList subscribeVendorMessage)
+        {
+            if (!TradeManager.axnp)
+            {
+                base.OnUnsubscribeQuote(sender, subscribeVendorMessage);
+            }
+        }
+        public override void __nc2f040afa2d33dbac7c5fdb0()
+        {
+            // vgo is set before vqa runs and before the base call, so both see the new value.
+            TradeManager.vgo = true;
+            TradeManager.vqa();
+            base.__nc2f040afa2d33dbac7c5fdb0();
+        }
+
+        /// <summary>
+        /// Expects args as "\c" (any case) followed by a connection name, with "&lt;SPC&gt;"
+        /// standing for a space, for example "\c My&lt;SPC&gt;Feed" gives "My Feed".
+        /// </summary>
+        public bool TryConnectFromArgs(string[] args)
+        {
+            if (args.Length >= 2)
+            {
+                if (args[0].ToLower() == "\\c")
+                {
+                    string connectionName = args[1].Replace("<SPC>", " ");
+
+                    for (int i = 0; i < Connections.ayzj.Count; i++)
+                    {
+                        // Each entry is assumed to be a VendorConnection; any other type gives
+                        // null and the Name access throws.
+                        VendorConnection entryPoint = Connections.ayzj[i] as VendorConnection;
+
+                        if (entryPoint.Name == connectionName)
+                        {
+                            // The Contains check keeps a connection from being added twice when
+                            // the same name is requested again.
+                            if (!Connections.afjo.Contains(entryPoint))
+                                Connections.afjo.Add(entryPoint);
+
+                            Connections.aflb();
+
+                            return true;
+                        }
+                    }
+
+                    // Only an unknown name is reported; too few args or a different first switch
+                    // return false without a message.
+                    Utils.aaqm("Connecting by command line failed: connection "
+                        + connectionName + " not found!");
+                }
+
+            }
+
+            return false;
+        }
+
+        public void DisconnectAll()
+        {
+            if (Connections == null || Connections.afjo == null)
+                return;
+
+            // This is the live list rather than a copy, so clearing it also empties
+            // Connections.afjo.
+            List<VendorConnection> tmp = Connections.afjo;
+            for (int i = 0; i < tmp.Count; i++)
+                tmp[i].Disconnect(null);
+            tmp.Clear();
+        }
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using Common.Model;
+using LorbeVik.Cache.Instruments;
+
+namespace TradeHistory
+{
+    /// <summary>
+    /// Source defaults to Source0 when a caller omits it.
+    /// </summary>
+    internal delegate void InstrumentResubscribeHandler(InstrumentDescription fullName, int service, App.Alerts.IQuoteListener listener, SubscriptionSource source = SubscriptionSource.Source0);
+
+    /// <summary>
+    /// Values are not single bits: 33 = 32|1, 34 = 32|2, 36 = 32|4, sharing bit 32; Flag64 and
+    /// Flag16 are single bits.
+    /// </summary>
+    [Flags]
+    public enum SubscriptionFlags
+    {
+        Flag33 = 33,
+        Flag34 = 34,
+        Flag36 = 36,
+        Flag16 = 16,
+        Flag64 = 64
+    }
+
+    public enum SubscriptionSource
+    {
+        Source0 = 0,
+        Source1 = 1
+    }
+
+    /// <summary>
+    /// Bit 8 is skipped; there is no member with value 8.
+    /// </summary>
+    [Flags]
+    internal enum ListenerFlags2
+    {
+        Flag1 = 1,
+        Flag2 = 2,
+        Flag4 = 4,
+        Flag16 = 16,
+        Flag32 = 32,
+        Flag64 = 64
+    }
+
+    public interface IResubscribable
+    {
+        void Resubscribe(QuoteCache.SubscribeKind subscribeType, List<InstrumentDescription> customResubscribeList);
+    }
+
+    public delegate void OrderEventHandler(DataCache2 sender, OrderTypes.ProtectiveOrder order);
+
+    public delegate void PositionEventHandler(DataCache2 sender, OrderTypes.Position2 position);
+
+    public delegate void AssetEventHandler(DataCache2 sender, com.TalnoNor.Trading.cache.Asset asset);
+
+
+    /// <summary>
+    /// AccessSync is the object to lock on while reading or writing the vector from several
+    /// threads.
+    /// </summary>
+    public interface IDoubleVector
+    {
+        double this[int index] { get; set; }
+
+        int Length { get; }
+
+        object AccessSync { get; }
+    }
+
+    /// <summary>
+    /// Named for orders but passes a Position2.
+    /// </summary>
+    public delegate void OrderUpdateHandler(DataCache2 sender, OrderTypes.Position2 order);
+
+    public delegate void TradeEventHandler(DataCache2 sender, OrderTypes.TimestampedItem trade);
+
+    public delegate void OrderIdEventHandler(DataCache2 sender, string orderId);
+
+    /// <summary>
+    /// Lock AccessSync for the collection; each vector has its own lock as well.
+    /// </summary>
+    public interface IVectorCollection
+    {
+        IDoubleVector this[int index] { get; set; }
+
+        int Length { get; }
+
+        object AccessSync { get; }
+    }
+
+    public delegate void InstrumentsEventHandler(DataCache2 sender, OrderTypes.IInstrument[] instr);
+
+    public delegate void OrderHistoryEventHandler(DataCache2 sender, com.TalnoNor.Trading.cache.OrderHistory orderHistory);
+
+    public delegate void OrderNumberEventHandler(DataCache2 sender, string orderNumber);
+
+    public delegate void AccountsEventHandler(DataCache2 sender, object[] accounts);
+
+    public delegate void InstrumentEventHandler(DataCache2 sender, OrderTypes.IInstrument instr);
+
+    public delegate void ReportMessageEventHandler(DataCache2 sender, App.Messages2.DetailMessage reportMessage);
+
+    public delegate void TextMessageEventHandler(DataCache2 sender, com.TalnoNor.Trading.xmlmessage.TextMessage textMessage);
+
+    public delegate void AccountOperationEventHandler(DataCache2 sender, com.TalnoNor.Trading.message.AccountOperationMessage accOperMessage);
+
+    /// <summary>
+    /// Returns the intervals synchronously; the token lets a long request be cancelled.
+    /// </summary>
+    public delegate List<Charting3.BaseInterval> HistoryRequestHandler(Charting3.HistoryRequest historyParams, System.Threading.CancellationToken token);
+
+    public delegate void FundamentalInfoEventHandler(DataCache2 sender, OrderTypes.MarketMessageBase fundamentInfo);
+
+    public delegate void HighLowMessageEventHandler(DataCache2 sender, App.Alerts.HighLowDataMessage highLowMessage);
+
+    public delegate void TopListMessageEventHandler(DataCache2 sender, App.Alerts.TopListMessage topListMessage);
+}

@@ -1,0 +1,9 @@
+namespace Trading.Orders
+{
+    public enum BasketMode
+    {
+        BasketModeValue0,
+
+        BasketModeValue1
+    }
+}

@@ -1,0 +1,6 @@
+using com.TalnoNor.Trading.message;
+
+namespace Trading.Orders
+{
+    public delegate void NotifyHandler();
+}

@@ -1,0 +1,16 @@
+namespace Trading.Orders
+{
+    /// <summary>
+    /// Unset is -1, so Value0 is 0 and default(OptionStyleKind) is Value0, not Unset.
+    /// </summary>
+    public enum OptionStyleKind
+    {
+        OptionStyleKindUnset = -1,
+
+        OptionStyleKindValue0,
+
+        OptionStyleKindValue1,
+
+        OptionStyleKindValue2
+    }
+}

@@ -1,0 +1,12 @@
+namespace Trading.Orders
+{
+    /// <summary>
+    /// Backed by byte, so the range is 0 to 255. IInstrument.PricingType wraps it as nullable.
+    /// </summary>
+    public enum PricingKind : byte
+    {
+        PricingKindValue0,
+
+        PricingKindValue1
+    }
+}

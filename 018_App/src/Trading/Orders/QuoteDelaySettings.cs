@@ -1,0 +1,82 @@
+using System;
+
+namespace Trading.Orders
+{
+	/// <summary>
+	/// Holds the quote delay for each quote level.
+	/// </summary>
+	public class QuoteDelaySettings : ICloneable
+	{
+		private int level1Delay;
+		private int level2Delay;
+		private int depthQuoteDelay;
+
+		public void SetDelay(int delay, int quoteLevel)
+		{
+			// Levels other than these three are ignored, and their delays stay as they were.
+			switch (quoteLevel)
+			{
+				case (int) hv.InstrumentEvent.VtspHtspFull:
+					level1Delay = delay;
+					break;
+
+				case (int) hv.InstrumentEvent.Level2:
+					level2Delay = delay;
+					break;
+
+				case (int) hv.InstrumentEvent.VtspHtspLevel2DepthQuote:
+					depthQuoteDelay = delay;
+					break;
+			}
+		}
+
+		public int GetMaxDelay(hv.InstrumentEvent subscriptions = hv.InstrumentEvent.BshServiceAggregated)
+		{
+			int maxDelay = 0;
+
+			// Takes the largest delay among the aggregated kinds that wfk expands from the mask.
+			// Example: level 1 at 500 and level 2 at 1500 with both kinds present gives 1500. If
+			// no kind matches, the result is 0.
+			foreach (hv.InstrumentEvent s in hv.HistoryTypeConverter.wfk(subscriptions))
+			{
+				switch (s)
+				{
+					case hv.InstrumentEvent.BshServiceAggregated:
+						maxDelay = Math.Max(level1Delay, maxDelay);
+						break;
+
+					case hv.InstrumentEvent.Level2Aggregated:
+						maxDelay = Math.Max(level2Delay, maxDelay);
+						break;
+
+					case hv.InstrumentEvent.DepthQuoteAggregated:
+						maxDelay = Math.Max(depthQuoteDelay, maxDelay);
+						break;
+				}
+			}
+
+			return maxDelay;
+		}
+
+		public int GetDelayForLevel(int quoteLevel)
+		{
+			// Any level other than Level2 or depth quote, including unknown ones, gets the level 1
+			// delay.
+			switch(quoteLevel)
+			{
+				case (int)hv.InstrumentEvent.Level2:
+					return level2Delay;
+				case (int)hv.InstrumentEvent.VtspHtspLevel2DepthQuote:
+					return depthQuoteDelay;
+				default:
+					return level1Delay;
+			}
+		}
+
+		public object Clone()
+		{
+			// A shallow copy is enough because every field is an int.
+			return MemberwiseClone();
+		}
+	}
+}

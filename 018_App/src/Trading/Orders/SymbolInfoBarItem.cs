@@ -1,0 +1,30 @@
+using System;
+using LorbeVik.Cache.Instruments;
+
+namespace Trading.Orders
+{
+	/// <summary>
+	/// Item for one instrument, fixed at construction.
+	/// </summary>
+	public class SymbolInfoBarItem : InfoBarItem
+	{
+		public readonly InstrumentDescription Instrument;
+		
+		public SymbolInfoBarItem(int sortIndex, InstrumentDescription instrDescr) : base(sortIndex)
+		{
+			Instrument = instrDescr;
+			Update();
+		}
+
+		public override InfoBarItem GetCopy()
+		{
+			return new SymbolInfoBarItem(SortIndex, Instrument) {DisplayText = DisplayText};
+		}
+
+		public override void Update()
+		{
+			// DisplayText becomes null if the instrument service finds no match.
+			DisplayText = hv.AppContext.axjs.ugo.InstrumentService.GetByDescription(Instrument)?.DisplayName; 
+		}
+	}
+}

@@ -1,0 +1,4 @@
+namespace Trading.Orders
+{
+    public delegate void TextHandler(string id);
+}

@@ -1,0 +1,13 @@
+namespace Visuals
+{
+    /// <summary>
+    /// Mode0 is the default, 0.
+    /// </summary>
+    public enum VisualModeA:int
+    {
+        Mode0=0,
+        Mode1=1,
+        Mode2=2,
+        Mode3=3
+    }
+}

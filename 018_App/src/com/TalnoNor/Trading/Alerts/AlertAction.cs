@@ -1,0 +1,9 @@
+namespace com.TalnoNor.Trading.Alerts
+{
+    [System.Reflection.Obfuscation(ApplyToMembers = true, Exclude = true)]
+    public enum AlertAction : byte
+    {
+        PlaceOrderAndNotify,
+        Notify
+    }
+}

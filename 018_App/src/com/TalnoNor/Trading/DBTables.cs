@@ -1,0 +1,10 @@
+namespace com.TalnoNor.Trading
+{
+    [System.Reflection.Obfuscation(ApplyToMembers = true, Exclude = true)]
+    public enum DbTables
+    {
+        BAR,
+        TICK,
+        TRADE
+    }
+}

@@ -1,0 +1,11 @@
+namespace com.TalnoNor.Trading.cache
+{
+    [System.Reflection.Obfuscation(ApplyToMembers = true, Exclude = true)]
+    public enum CalculationType
+    {
+        ByTime,
+        ByVolume,
+        ByPrice,
+        None
+    }
+}

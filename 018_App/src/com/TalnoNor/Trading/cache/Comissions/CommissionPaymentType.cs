@@ -1,0 +1,11 @@
+using System;
+
+namespace com.TalnoNor.Trading.cache.Comissions
+{
+    [Serializable]
+    public enum CommissionPaymentType
+    {
+        Absolute,
+        VolumePercent
+    }
+}

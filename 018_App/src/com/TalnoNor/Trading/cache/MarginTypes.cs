@@ -1,0 +1,24 @@
+using System;
+
+namespace com.TalnoNor.Trading.cache
+{
+    [Serializable]
+    public enum MarginTypes
+    {
+        /// <summary>
+        /// Values are not contiguous; they are fixed numbers and must not be renumbered.
+        /// </summary>
+        MARGIN_GARRIVIK = 0,
+        MARGIN_FIXED = 2,
+        MARGIN_FULL = 4,
+        MARGIN_PT_RISK_MODULE = 6,
+        MARGIN_PRICE_LIMIT = 7,
+        MARGIN_STOCK = 12,
+        MARGIN_NSE_VAR = 13,
+        MARGIN_PT_RISK_MODULE_EXPOSURE = 14,
+        MARGIN_NONE = 16,
+        MARGIN_CUSTOM_COEF_WITH_FIXED_VALUE = 17,
+        LONG_OPTIONS_FULLY_PAID_MARGIN = 18,
+        TIERED_PRICE_BASED_CUSTOM_COEF = 19
+    }
+}

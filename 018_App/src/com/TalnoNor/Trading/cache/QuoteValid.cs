@@ -1,0 +1,16 @@
+using System;
+
+namespace com.TalnoNor.Trading.cache
+{
+    [Serializable]
+    public enum QuoteValid
+    {
+        /// <summary>
+        /// Last is zero, so an unset field reads as Last.
+        /// </summary>
+        Last = 0,
+        Valid = 1,
+        Invalid = 2,
+        ValidForMarket = 3
+    }
+}

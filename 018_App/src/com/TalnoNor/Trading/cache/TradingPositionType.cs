@@ -1,0 +1,13 @@
+using System;
+
+namespace com.TalnoNor.Trading.cache
+{
+    [Serializable]
+    public enum TradingPositionType
+    {
+        MultyPosition,
+        OnePosition,
+        MultyPositionPerSide,
+        NotPositionByFIFO
+    }
+}

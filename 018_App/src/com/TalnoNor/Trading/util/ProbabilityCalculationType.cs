@@ -1,0 +1,16 @@
+using System.Reflection;
+
+namespace com.TalnoNor.Trading.util
+{
+    /// <summary>
+    /// NONE = 0 is the default, meaning no probability combination is chosen.
+    /// </summary>
+    [Obfuscation(ApplyToMembers = true, Exclude = true)]
+    public enum ProbabilityCalculationType
+    {
+        NONE = 0,
+        SINGLE = 1,
+        OR = 2,
+        AND = 3
+    }
+}

@@ -1,0 +1,7 @@
+namespace cr
+{
+	/// <summary>
+	/// Arguments and result are object, so value types are boxed on the way through.
+	/// </summary>
+	public delegate object ScriptFunction(object[] args);
+}

@@ -1,0 +1,409 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using CommandLine;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+
+namespace RREB
+{
+    public class Starter : TradeCore.BaseAppHost
+    {
+        /// <summary>
+        /// The static constructor runs before Main, so integrity is verified before any startup
+        /// step.
+        /// </summary>
+        static Starter()
+        {
+            Bootstrapper.Initialize();
+            IntegrityMonitor.VerifyIntegrity();
+        }
+
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            try
+            {
+
+                // "/compile" runs the console compiler and exits before any UI or single-instance
+                // setup.
+                if (argumentsForBreakExecution(args))
+                {
+                    return 0;
+                }
+
+                Application.EnableVisualStyles();
+                Application.SetCompatibleTextRenderingDefault(false);
+
+                ConfigureRuntime();
+                // A true result here means another instance is handling startup, so this process
+                // exits with 0.
+                if (Instances.InstanceGuard.CheckInstanceCount(null))
+                {
+                    return 0;
+                }
+
+
+                if (!IsFontsCorrectlyInstalled())
+                {
+                    return -1;
+                }
+
+                TradeCore.AppEnvironment.Prepare();
+                com.TalnoNor.Trading.VendorServices.ClearTmp();
+                com.TalnoNor.Trading.VendorServices.LoadVendors();
+                TradeServices.AppInfo.VersionLogging();
+
+                if (!TradeCore.AppEnvironment.CheckEnvironment())
+                {
+                    return -1;
+                }
+
+                if (!TradeCore.ArgumentValidator.CheckArguments())
+                {
+                    return -1;
+                }
+
+                // The TradePanelApp instance must exist before argument parsing, because ParseArgs
+                // writes its static StartupFilePath.
+                new TradeCore.TradePanelApp();
+                CommandLineOptions options = new CommandLineOptions();
+                options.ParseArgs(args);
+
+                // A detection run stops here with exit code 1, after environment checks but before
+                // callbacks and UI.
+                if (options.DetectionRequested)
+                {
+                    return 1;
+                }
+
+                // Failures while wiring callbacks are swallowed, so startup continues even if some
+                // callbacks stay unset.
+                try
+                {
+                    TradeCore.CallbackRegistry.Callback1 = new TradeCore.Callback1Handler(TradeServices.ServiceCallbacks.OnCallback1);
+                    TradeCore.CallbackRegistry.Callback2 = new TradeCore.Callback2Handler(TradeCore.CoreCallbacks.OnCallback2);
+                    TradeCore.CallbackRegistry.Callback3 = new TradeCore.Callback3Handler(TradeServices.ServiceCallbacks.OnCallback3);
+                    TradeCore.CallbackRegistry.Callback4 = new TradeCore.Callback4Handler(TradeServices.ServiceCallbacks.OnCallback4);
+                    TradeCore.CallbackRegistry.Callback5 = new TradeCore.Callback5Handler(TradeServices.ServiceCallbacks.OnCallback5);
+                    TradeCore.CallbackRegistry.Callback6 = new TradeCore.Callback6Handler(TradeServices.ServiceCallbacks.OnCallback6);
+                    TradeCore.CallbackRegistry.Callback7 = new TradeCore.Callback7Handler(TradeCore.AppEnvironment.OnCallback7);
+                    TradeCore.CallbackRegistry.Callback8 = new TradeCore.Callback8Handler(TradeServices.ServiceCallbacks.OnCallback8);
+                    TradeCore.CallbackRegistry.Callback9 = new TradeCore.Callback9Handler(TradeServices.DataCallbacks.OnCallback9);
+                    TradeCore.CallbackRegistry.Callback10 = new TradeCore.Callback10Handler(TradeServices.DataCallbacks.OnCallback10);
+                    ChartHooks.HookRegistry.Callback = new ChartHooks.CallbackHandler(ChartServices.ChartProvider.OnCallback);
+                    AdvancedForm.myDesignMode = false;
+                }
+                catch { }
+
+                if (!TradeCore.AppEnvironment.CheckSavedApplicationArguments())
+                {
+                    return -1;
+                }
+
+                TransferOldSettings();
+
+                try
+                {
+                    // Creating a WPF Window early sets up WPF on this STA thread. Any failure is
+                    // ignored.
+                    new System.Windows.Window();
+                }
+                catch { }
+
+                UiHost.ControlRegistry.Register((Control)UiHost.HostWindow.GetInstance());
+
+                TradeCore.IndicatorRegistry.Initialize();
+                Utils.Initialize();
+                Utils.ctrlShiftNumpadEnter();
+
+                TradeServices.AppInfo.NetFramework46Logging();
+
+                TradeServices.AppInfo.LogPaths(TradeCore.TradePanelApp.GetCurrent());
+                TradeCore.TradePanelApp.GetCurrent().CheckTransferSettings();
+
+                Preloading.Preloader.Initialize();
+
+                MainWindows.MainForm mainForm = MainWindows.MainForm.GetInstance();
+
+                mainForm.InitializeLocale();
+
+                Modules.ModuleManager.Initialize();
+
+                TradeCore.AppEnvironment.MessageHandler = new Action<string>(TradePanels.PanelMessages.Show);
+
+                TradeServices.AppInfo.EnsureDirectory(TradeServices.AppInfo.GetDataFolder());
+
+                // Reading Visible forces the status form to be created now, and the value is
+                // discarded.
+                _ = MainWindows.StatusForm.GetInstance().Visible;
+
+                BackgroundWorkers.WorkerManager.Start();
+
+                // The exception handlers are attached only after initialization. Errors before
+                // this point go to the catch below.
+                Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(OnThreadException);
+                AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnUnhandledException);
+
+                TradeCore.StartUpObserverHandler.Complete();
+
+                if (mainForm == null)
+                {
+
+                }
+                else
+                {
+                    mainForm.Launch(options.AutoConnect);
+                }
+            }
+            catch (Exception eddd)
+            {
+                Utils.ShowException(eddd, "Starter");
+
+                if (!Instances.InstanceGuard.IsQuietMode())
+                {
+                    MessageBox.Show("An error occured during starting application. Error message: " + eddd.Message + " Inner exception: " + eddd.InnerException, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+            }
+
+            // Failures caught below still return 0. Only the explicit checks above return -1.
+            return 0;
+        }
+
+        /// <summary>
+        /// Both Tahoma and Microsoft Sans Serif must support Bold and Regular. A FontFamily
+        /// constructor failure lands in the same catch, and lastFontName names the font that
+        /// failed.
+        /// </summary>
+        private static bool IsFontsCorrectlyInstalled()
+        {
+            string[] afonts = { "Tahoma", "Microsoft Sans Serif" };
+            string lastFontName = string.Empty;
+            try
+            {
+                foreach (var af in afonts)
+                {
+                    lastFontName = af;
+                    System.Drawing.FontFamily fontC = new System.Drawing.FontFamily(lastFontName);
+                    if (!fontC.IsStyleAvailable(System.Drawing.FontStyle.Bold))
+                    {
+                        throw new Exception();
+                    }
+
+                    if (!fontC.IsStyleAvailable(System.Drawing.FontStyle.Regular))
+                    {
+                        throw new Exception();
+                    }
+
+                }
+                return true;
+            }
+            catch
+            {
+                MessageBox.Show("An error occured during starting application. Error message:\n Font \"" + lastFontName + "\" is not correctly installed on PC. You need reinstall this font", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+
+        private static bool argumentsForBreakExecution(string[] args)
+        {
+            // The match on "/compile" is case-sensitive and only checks the first argument.
+            if (args != null && args.Length > 0 && args[0] == "/compile")
+            {
+                try
+                {
+                    AttachConsole(-1);
+                    Console.WriteLine("");
+                    Console.WriteLine("-----------------------------------------------------------");
+                    Console.WriteLine("For compilation use '/compile' command, then if you need specific");
+                    Console.WriteLine("output directory you may use '\"/out:PATH\"', then list of files");
+                    Console.WriteLine("to compile separated by space characters");
+                    Console.WriteLine("-----------------------------------------------------------");
+                    List<string> listSources = new List<string>();
+                    string outputFolder = null;
+                    if (args.Length > 1)
+                    {
+                        // The loop covers all arguments, so "/compile" itself is skipped by name.
+                        // A later "/out:" replaces an earlier one. An invalid "/out:" path resets
+                        // the folder to null.
+                        foreach (var arg in args)
+                        {
+                            if (arg.StartsWith("/out:"))
+                            {
+                                outputFolder = arg.Substring("/out:".Length);
+                                if (Directory.Exists(outputFolder))
+                                {
+                                    Console.WriteLine("output directory is set to: " + outputFolder);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("\"/out:PATH\" is not valid PATH: " + outputFolder);
+                                    outputFolder = null;
+                                }
+                            }
+                            else if (arg != "/compile")
+                            {
+                                listSources.Add(arg);
+                            }
+                        }
+                    }
+                    if (listSources.Count > 0)
+                    {
+                        Scripting.ScriptCompiler.Compile(listSources, outputFolder);
+                    }
+                    else
+                    {
+                        Console.WriteLine("Some parameters are incorrect, at least 1 filename expected.");
+                    }
+                }
+                catch { }
+                // This returns true even when compilation throws, so Main always exits after
+                // "/compile".
+                return true;
+            }
+            return false;
+        }
+
+        private static void TransferOldSettings()
+        {
+            try
+            {
+                if (!File.Exists(TradeServices.AppInfo.GetRenameInfoFile()))
+                {
+                    return;
+                }
+
+                var allLines = File.ReadAllLines(TradeServices.AppInfo.GetRenameInfoFile());
+
+                string afPath = null;
+
+                for (int i = 0; i < allLines.Length; i++)
+                {
+                    if (allLines[i].StartsWith("oldname"))
+                    {
+                        // The last "oldname" line wins. For "oldname = Foo", this yields "Foo".
+                        afPath = allLines[i].Substring("oldname".Length).Trim().TrimStart(new char[] { '=' });
+                    }
+                }
+
+                if (string.IsNullOrEmpty(afPath))
+                {
+                    return;
+                }
+
+                // The marker holds the name that was already transferred, which prevents repeating
+                // the copy on later starts.
+                if (File.Exists(TradeServices.AppInfo.GetTransferMarkerFile()) && File.ReadAllText(TradeServices.AppInfo.GetTransferMarkerFile()) == afPath)
+                {
+                    return;
+                }
+
+                string dataPath = TradeServices.AppInfo.GetSpecialFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + afPath + "\\";
+
+                if (Directory.Exists(dataPath))
+                {
+                    List<string> filesToCopy = new List<string>();
+
+                    filesToCopy.AddRange(new string[]
+                    {
+                        "program.ini",
+                        "proxy.ini",
+                        "scripts.dat",
+                        "detachedPanels.dat",
+                    });
+
+                    var files = Directory.GetFiles(dataPath, "*.ttp");
+                    for (int n = 0; n < files.Length; n++)
+                    {
+                        filesToCopy.Add(Path.GetFileName(files[n]));
+                    }
+
+                    // GetFiles throws if the Layouts folder is missing. The outer catch then skips
+                    // the rest of the transfer, including writing the marker.
+                    files = Directory.GetFiles(dataPath + "Layouts\\", "*.ttp");
+                    for (int n = 0; n < files.Length; n++)
+                    {
+                        if (Path.GetFileName(files[n]).StartsWith("custom."))
+                        {
+                            filesToCopy.Add("Layouts\\" + Path.GetFileName(files[n]));
+                        }
+                    }
+
+                    for (int i = 0; i < filesToCopy.Count; i++)
+                    {
+                        try
+                        {
+                            if (File.Exists(Path.Combine(dataPath, filesToCopy[i])))
+                            {
+                                string pathDest = Path.Combine(TradeServices.AppInfo.GetSettingsFolder(), filesToCopy[i]);
+                                TradeServices.AppInfo.EnsureDirectory(Path.GetDirectoryName(pathDest));
+                                // Existing files in the settings folder are overwritten. A failed
+                                // file is reported and the loop goes on to the next one.
+                                File.Copy(Path.Combine(dataPath, filesToCopy[i]), pathDest, true);
+                            }
+                        }
+                        catch (Exception eddd)
+                        {
+                            Utils.ShowException(eddd, "Error on copy: " + filesToCopy[i]);
+                        }
+                    }
+                }
+
+                try
+                {
+                    string dataPath1 = TradeServices.AppInfo.GetSpecialFolderPath(Environment.SpecialFolder.Personal) + "\\" + afPath + "\\";
+                    if (Directory.Exists(dataPath1))
+                    {
+                        Utils.CopyDirectory(dataPath1, TradeServices.AppInfo.GetDataFolder(), true, false);
+                    }
+                }
+                catch (Exception eddd)
+                {
+                    Utils.ShowException(eddd, "Copy full \"My documents\"");
+                }
+                // AppendAllText adds to any existing marker text. A marker from a different older
+                // name then holds both names and no longer equals afPath.
+                File.AppendAllText(TradeServices.AppInfo.GetTransferMarkerFile(), afPath);
+            }
+            catch (Exception eddd)
+            {
+                Utils.ShowException(eddd, "CheckTransferSettings");
+            }
+        }
+
+        public override void StartBaseApplicationInstance(TradeCore.BaseApplication baseApplication)
+        {
+            new TradeCore.TradePanelApp();
+        }
+
+        public override void StartTradePanelInstance(TradeCore.TradePanelApp app)
+        {
+            new TradePanels.TradePanelHost(app);
+        }
+
+        public static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
+        {
+            MainWindows.MainForm.HandleUnhandledException(sender, e);
+        }
+
+        public static void OnThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
+        {
+            MainWindows.MainForm.HandleThreadException(sender, e);
+        }
+
+        public static void ConfigureRuntime()
+        {
+            try
+            {
+                // All failures here are ignored, so startup never depends on these settings.
+                ApplyRuntimeSettings(21, 2, true);
+            }
+            catch
+            {
+
+            }
+        }
+
+    }
+}
