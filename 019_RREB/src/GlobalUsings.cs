@@ -1,0 +1,1 @@
+// Names that mean one class everywhere in the terminal and are declared nowhere under that name.
