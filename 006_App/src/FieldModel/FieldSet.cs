@@ -728,7 +728,7 @@ namespace FieldModel
                         else if (field.FieldId == Schema.ClientPanelId)
                         {
                             sbres.Append('\'');
-                            sbres.Append(field.Value != null ? AdditionalProperties.Web.GetLocalizedString("AdditionalProperty." + Enum.GetName(typeof(AdditionalProperties.PlacedFrom.PlacedFrom), field.Value)) : "");
+                            sbres.Append(field.Value != null ? Localization.Localizer.GetString("AdditionalProperty." + Enum.GetName(typeof(com.TalnoNor.Trading.util.PlacedFrom), field.Value)) : "");
                             sbres.Append('\'');
                         }
                         else if (field.FieldId == Schema.Timestamp || field.FieldId == Schema.FieldBrokerMessageResponseCases)
@@ -793,7 +793,7 @@ namespace FieldModel
                     }
                     else if (field.FieldId == Schema.ClientPanelId)
                     {
-                        item += string.Format("'{0}'", field.Value != null ? AdditionalProperties.Web.GetLocalizedString("AdditionalProperty." + Enum.GetName(typeof(AdditionalProperties.PlacedFrom.PlacedFrom), field.Value)) : "");
+                        item += string.Format("'{0}'", field.Value != null ? Localization.Localizer.GetString("AdditionalProperty." + Enum.GetName(typeof(com.TalnoNor.Trading.util.PlacedFrom), field.Value)) : "");
                     }
                     else if (field.FieldId == Schema.Timestamp || field.FieldId == Schema.FieldBrokerMessageResponseCases || field.FieldId == Schema.Content || field.FieldId == Schema.FieldTradingExchanges)
                     {
@@ -811,7 +811,7 @@ namespace FieldModel
                     {
                         item += string.Format("'{0}'", field.Value != null ? string.Join(",", (long[])field.Value) : string.Empty);
                     }
-                    else if (field.FieldId == Schema._serverOffsetTimeFieldNumber)
+                    else if (field.FieldId == Schema.FieldTimeOffset)
                     {
                         item += string.Format("'{0}'", field.Value != null ? field.ToDisplayString() : string.Empty);
                     }

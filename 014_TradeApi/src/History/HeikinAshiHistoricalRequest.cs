@@ -1,6 +1,6 @@
 namespace TradeApi.History
 {
-    using cash;
+    using ChartDataType = com.TalnoNor.Trading.cash.ChartDataType;
     using Instruments;
 
     /// <summary>
@@ -33,19 +33,16 @@ namespace TradeApi.History
         #endregion
         #region internal methods
 
-        #pragma warning disable 618
         internal override string GetAdditionalData()
         {
-            // Uses an empty volume-profile key, so every Heikin Ashi request shares the same
-            // additional data.
-            return ((AdditionalData)new VolumeProfileAdditionalData("")).AdditionalKey;
+            // Every Heikin Ashi request shares the same, empty, additional key.
+            return "";
         }
-        #pragma warning restore 618
 
         internal override int GetPeriod()
         {
             // Period and Value are encoded into one custom period number.
-            return AbstractTimeFrame.GetCustomPeriod(Period, Value);
+            return GetCustomPeriod(Period, Value);
         }
 
         internal override ChartDataType GetChartDataType()

@@ -34,7 +34,7 @@ namespace TradeApi.Indicators
                     BarStampPrimitiveFigure bpf = barStampElement as BarStampPrimitiveFigure;
                     // Note the argument order: the value comes before the bar index in this call,
                     // unlike the stamp's constructor.
-                    indicator.BarStampSetPrimitiveFigure(bpf.Figure, bpf.Color, bpf.Value, 
+                    indicator.BarStampSetPrimitiveFigure((global::Indicators.RuntimeStage)bpf.Figure, bpf.Color, bpf.Value, 
                         bpf.BarIndex);
                     break;
                 case BarStampType.GraphicPath:

@@ -20,7 +20,7 @@ namespace AccountDetails {
     using Positions;
     using Session;
 
-    [PanelNameAttribute.PanelName("AdvancedChartPanel")]
+    [PanelName("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel : ChartPanelBase, IChartPanel, IChartTradingHost, ChartEvents.IChartEventListener<ChartDrawing.ChartEventArgs>, Executors.IExecutorTargetProvider<ChartsExecutorTarget>, Executors.IExecutorTarget {
         /// <summary>
         /// This metod is called after an 'operation' relating to the editing or placing

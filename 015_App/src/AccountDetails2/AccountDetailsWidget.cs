@@ -20,7 +20,7 @@ using OptionBasketUi;
 
 namespace AccountDetails2
 {
-    [PanelNameAttribute.PanelName("AccountDetailsWidget")]
+    [PanelName("AccountDetailsWidget")]
     public class AccountDetailsWidget : UserControl, Globals.IThemeLocalizable, Globals.ILocalizableScreen, Common.IMultiSelector, Common.IWindowState<ChangeStateCommand>, Common.IWidgetItem
     {
         #region Fields

@@ -276,11 +276,11 @@ namespace AccountDetails2
         /// </summary>
         /// <param name="i">Index of column</param>
         /// <returns>Column params</returns>
-        public TradeSelectors.ColumnParams GetColumnParams(int i)
+        public AccountSelection.ColumnParams GetColumnParams(int i)
         {
             // ColumnParams is shared static data. If it is a class, setting itz here changes the
             // shared entry for every row, and the change stays in place.
-            TradeSelectors.ColumnParams cp = columnParams[i];
+            AccountSelection.ColumnParams cp = columnParams[i];
             if (i == ITime)
             {
                 cp.itz = true;
@@ -292,18 +292,18 @@ namespace AccountDetails2
         /// There is one entry per column constant, and ColumnCount is this array's length. An entry
         /// added here needs a matching index constant, getValue case and columnDataTypes entry.
         /// </summary>
-        private static readonly TradeSelectors.ColumnParams[] columnParams = new TradeSelectors.ColumnParams[]
+        private static readonly AccountSelection.ColumnParams[] columnParams = new AccountSelection.ColumnParams[]
         {
-            new TradeSelectors.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Date"), 80, TradeSelectors.ColumnAlignment.Right, false, true, false, false, false, 0d, 30, TradeSelectors.ColumnAlignment2.Left, true),
-            new TradeSelectors.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Time"), 110, TradeSelectors.ColumnAlignment.Right, false, true, false, false, false, 0d, 30, TradeSelectors.ColumnAlignment2.Left, true),
-            new TradeSelectors.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Country"), 110, TradeSelectors.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, TradeSelectors.ColumnAlignment2.Left, true),
-            new TradeSelectors.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Period"), 110, TradeSelectors.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, TradeSelectors.ColumnAlignment2.Left, true),
-            new TradeSelectors.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Event"), 110, TradeSelectors.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, TradeSelectors.ColumnAlignment2.Left, true),
-            new TradeSelectors.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Importance"), 110, TradeSelectors.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, TradeSelectors.ColumnAlignment2.Left, true),
-            new TradeSelectors.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Actual"), 110, TradeSelectors.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, TradeSelectors.ColumnAlignment2.Left, true),
-            new TradeSelectors.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Forecast"), 110, TradeSelectors.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, TradeSelectors.ColumnAlignment2.Left, true),
-            new TradeSelectors.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Previous"), 110, TradeSelectors.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, TradeSelectors.ColumnAlignment2.Left, true),
-            new TradeSelectors.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Remark"), 110, TradeSelectors.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, TradeSelectors.ColumnAlignment2.Left, true)
+            new AccountSelection.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Date"), 80, AccountSelection.ColumnAlignment.Right, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.Left, true),
+            new AccountSelection.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Time"), 110, AccountSelection.ColumnAlignment.Right, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.Left, true),
+            new AccountSelection.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Country"), 110, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.Left, true),
+            new AccountSelection.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Period"), 110, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.Left, true),
+            new AccountSelection.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Event"), 110, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.Left, true),
+            new AccountSelection.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Importance"), 110, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.Left, true),
+            new AccountSelection.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Actual"), 110, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.Left, true),
+            new AccountSelection.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Forecast"), 110, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.Left, true),
+            new AccountSelection.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Previous"), 110, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.Left, true),
+            new AccountSelection.ColumnParams(Globals.__ncfbf4520ddaead025cb19016.__n01c83de7c1aac08453d55a2f("EconomicCalendar.Remark"), 110, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.Left, true)
         };
 
         /// <summary>

@@ -7,7 +7,7 @@ using com.TalnoNor.Trading.util;
 
 namespace AccountDetails2
 {
-    [PanelNameAttribute.__n667c300cf966e3cf89787893("AdvancedVerticalScrollbar")]
+    [ScreenName("AdvancedVerticalScrollbar")]
     public class FibLevelControl : UserControl, __n6a1868a0fd57a17d5e7a0a07.IMultiSelector
     {
         private System.String guid;

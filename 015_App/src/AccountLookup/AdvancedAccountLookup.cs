@@ -16,7 +16,7 @@ using System.Windows.Forms;
 
 namespace AccountLookup
 {
-	[AppSettings.ControlNameAttribute("AdvancedAccountLookup")]
+	[ControlNameAttribute("AdvancedAccountLookup")]
 	public class AdvancedAccountLookup :
 	  AdvancedLookup,
 	  AppSettings.IToolStripItemProvider

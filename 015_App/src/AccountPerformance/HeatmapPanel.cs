@@ -11,7 +11,7 @@ namespace AccountPerformance
   using com.TalnoNor.Trading.controls.AdvancedStyle;
   using InstrumentLists;
 
-[Forms2.ControlAlias("HeatmapPanel")]
+[ControlAlias("HeatmapPanel")]
 	internal class HeatmapPanel : TradePanel, Algorithms.IGroupSubscriber
 	{
 		public HeatmapPanel(TerminalCore.ApplicationContext app) : base(app)

@@ -6,7 +6,7 @@ namespace AccountPerformance
   using System.Xml;
   using LorbeVik.Cache.Instruments;
 
-  [Forms2.ControlAlias("IPOCalendarPanel")]
+  [ControlAlias("IPOCalendarPanel")]
   public class IpoCalendarPanel : TradePanel
   {
     public IpoCalendarPanel(TerminalCore.ApplicationContext app, TerminalCore.SessionSettings sessionSettings) : base(app)

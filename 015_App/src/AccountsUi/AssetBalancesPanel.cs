@@ -27,7 +27,7 @@ using Calendar;
 namespace AccountsUi
 {
 	// AssetBalances_Panel
-	[AppSettings.ControlName("AssetBalancesPanel")]
+	[ControlName("AssetBalancesPanel")]
 	public partial class AssetBalancesPanel : ApplicationPanel
     {
 		private void OnSelectionChanged(object sender, EventArgs e)

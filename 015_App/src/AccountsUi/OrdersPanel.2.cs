@@ -26,7 +26,7 @@ namespace AccountsUi
     using Instrument2 = Calendar.Instrument2;
     using Localizer = Localization.Localizer;
 
-    [AppSettings.ControlName("OrdersPanel")]
+    [ControlName("OrdersPanel")]
     public partial class OrdersPanel : ApplicationPanel
     {
         /// <summary>

@@ -25,7 +25,7 @@ namespace AccountsUi
     /// <summary>
     /// Panel that displays all open positions along with some information about them
     /// </summary>
-    [AppSettings.ControlName("PositionsPanel")]
+    [ControlName("PositionsPanel")]
     public partial class PositionsPanel : ApplicationPanel
     {
         #region Override of Methods of UserControl-Related to Customizing UI

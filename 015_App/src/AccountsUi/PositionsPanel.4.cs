@@ -10,7 +10,7 @@ using QuickTables;
 
 namespace AccountsUi
 {
-   [AppSettings.ControlName("PositionsPanel")]
+   [ControlName("PositionsPanel")]
    public partial class PositionsPanel : ApplicationPanel
    {
       #region Events

@@ -21,7 +21,7 @@ using com.TalnoNor.Trading.util;
 
 namespace AccountsUi
 {
-    [AppSettings.ControlName("PositionsPanel")]
+    [ControlName("PositionsPanel")]
     public partial class PositionsPanel : ApplicationPanel
     {
         //Check stop loss and take profit modification for the selected positions

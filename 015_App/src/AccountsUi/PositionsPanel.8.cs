@@ -7,7 +7,7 @@ using com.TalnoNor.Trading.util;
 
 namespace AccountsUi
 {
-    [AppSettings.ControlName("PositionsPanel")]
+    [ControlName("PositionsPanel")]
     public partial class PositionsPanel : Panels.ApplicationPanel
     {
         private async Task PlaceOrderAsync(Calendar.Order _product, __n91962bd20190edd52cac00f5._12._f placedFrom)

@@ -30,7 +30,7 @@ using Ui2;
 
 namespace AccountsUi
 {
-    [AppSettings.ControlNameAttribute("WatchListPanel")]
+    [ControlNameAttribute("WatchListPanel")]
     public class WatchlistPanel : ApplicationPanel
     {
         private static bool orderButtonsVisible;

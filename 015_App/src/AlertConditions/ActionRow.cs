@@ -32,14 +32,14 @@ namespace AlertConditions
 			// Six entries match the six column definitions below. Their order fixes the cell
 			// indexes used by the manager.
 			dataTypes = new QuickTableComparingType[6];
-			columnParams = new HotKeys.ColumnParams[]
+			columnParams = new AccountSelection.ColumnParams[]
 			{
-				new HotKeys.ColumnParams("ID", 25, HotKeys.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, HotKeys.ColumnFormat.None, true),
-				new HotKeys.ColumnParams("State", 25, HotKeys.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, HotKeys.ColumnFormat.None, true),
-				new HotKeys.ColumnParams("Name", 100, HotKeys.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, HotKeys.ColumnFormat.None, true),
-				new HotKeys.ColumnParams("Description", 100, HotKeys.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, HotKeys.ColumnFormat.None, true),
-				new HotKeys.ColumnParams("Edit", 25, HotKeys.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, HotKeys.ColumnFormat.None, true),
-				new HotKeys.ColumnParams("Remove", 25, HotKeys.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, HotKeys.ColumnFormat.None, true)
+				new AccountSelection.ColumnParams("ID", 25, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnFormat.None, true),
+				new AccountSelection.ColumnParams("State", 25, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnFormat.None, true),
+				new AccountSelection.ColumnParams("Name", 100, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnFormat.None, true),
+				new AccountSelection.ColumnParams("Description", 100, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnFormat.None, true),
+				new AccountSelection.ColumnParams("Edit", 25, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnFormat.None, true),
+				new AccountSelection.ColumnParams("Remove", 25, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnFormat.None, true)
 			};
 		}
 
@@ -105,7 +105,7 @@ namespace AlertConditions
 			return 0;
 		}
 
-		public HotKeys.ColumnParams GetColumnParams(int i)
+		public AccountSelection.ColumnParams GetColumnParams(int i)
 		{
 			return columnParams[i];
 		}

@@ -54,15 +54,15 @@ namespace AlertConditions
 		/// The order of these entries sets the column indexes that getValue and getColumnLabel
 		/// switch on.
 		/// </summary>
-		private static HotKeys.ColumnParams[] columnParams = new HotKeys.ColumnParams[]
+		private static AccountSelection.ColumnParams[] columnParams = new AccountSelection.ColumnParams[]
 		{
-			new HotKeys.ColumnParams("ID", 25, HotKeys.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, HotKeys.ColumnFormat.General, true),
-			new HotKeys.ColumnParams("orAnd", 40, HotKeys.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, HotKeys.ColumnFormat.General, true),
-			new HotKeys.ColumnParams("Value1", 105, HotKeys.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, HotKeys.ColumnFormat.General, true),
-			new HotKeys.ColumnParams("ConditionType", 60, HotKeys.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, HotKeys.ColumnFormat.General, true),
-			new HotKeys.ColumnParams("Value2", 140, HotKeys.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, HotKeys.ColumnFormat.General, true),
-			new HotKeys.ColumnParams("Remove", 25, HotKeys.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, HotKeys.ColumnFormat.General, true),
-			new HotKeys.ColumnParams("groupId", 25, HotKeys.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, HotKeys.ColumnFormat.General, true)
+			new AccountSelection.ColumnParams("ID", 25, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnFormat.General, true),
+			new AccountSelection.ColumnParams("orAnd", 40, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnFormat.General, true),
+			new AccountSelection.ColumnParams("Value1", 105, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnFormat.General, true),
+			new AccountSelection.ColumnParams("ConditionType", 60, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnFormat.General, true),
+			new AccountSelection.ColumnParams("Value2", 140, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnFormat.General, true),
+			new AccountSelection.ColumnParams("Remove", 25, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnFormat.General, true),
+			new AccountSelection.ColumnParams("groupId", 25, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnFormat.General, true)
 		};
 		/// <summary>
 		/// Any exception is logged and turns into an empty string, so callers never see a throw
@@ -153,7 +153,7 @@ namespace AlertConditions
 			}
 			return o.ToString();
 		}
-		public HotKeys.ColumnParams GetColumnParams(int i)
+		public AccountSelection.ColumnParams GetColumnParams(int i)
 		{
 			return ConditionRow.columnParams[i];
 		}

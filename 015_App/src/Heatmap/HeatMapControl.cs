@@ -6,7 +6,7 @@ using TradeControlsBase;
 using TradeGraphics;
 
 namespace HeatMap {
-    [Forms2.ControlAliasAttribute("HeatMapControl")]
+    [ControlAliasAttribute("HeatMapControl")]
     internal class HeatMapControl :  Control, AppPaths.IAreaSelector, AppPaths.IAreaLayer, IComponentIdentity
     {
         private readonly HeatMapBottomControl bottomControl;

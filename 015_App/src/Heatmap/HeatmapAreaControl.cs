@@ -18,7 +18,7 @@ using Win32Interop;
 
 namespace HeatMap
 {
-    [Forms2.ControlAlias("HeatmapAreaControl")]
+    [ControlAlias("HeatmapAreaControl")]
     class HeatmapAreaControl : Control, AppPaths.IAreaSelector, AppPaths.IAreaLayer, IComponentIdentity
     {
         string areaGuid;

@@ -8,7 +8,7 @@ namespace HotKeys
     /// <summary>
     /// Two-option selector. Value is true exactly when trueCheckBox is checked.
     /// </summary>
-    [AppSettings.ControlName("CheckRadioButton")]
+    [ControlName("CheckRadioButton")]
     public class CheckRadioButton : UserControl, Theming.IContentControl
     {
         private string guid;

@@ -9,7 +9,7 @@ using QuickTables;
 
 namespace HotKeys
 {
-    [AppSettings.ControlName("HotkeyManager")]
+    [ControlName("HotkeyManager")]
     public partial class HotkeyManagerControl : UserControl, Ui3.IVisibleControl, Localization.ILocalizable, Ui3.IConfigurable, Theming.IContentControl
     {
         public string

@@ -215,18 +215,18 @@ namespace MarketDepth
 			};
 			anwr = new ColumnParams[12]
 			{
-				new ColumnParams("panel.accounts.Login", 40, ColumnAlignment.text, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.accounts.Balance", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.accounts.UnsettledCash", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.accounts.UnsettledLoss", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.accounts.UnsettledProfit", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.accounts.AvailableMargin", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.accounts.LockedBalance", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.accounts.CashBalance", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.accounts.OpenGrossPL", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.accounts.TodaysRealizedPL", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.accounts.Positions", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.accounts.Orders", 40, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true)
+				new ColumnParams("panel.accounts.Login", 40, ColumnAlignment.text, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.Balance", 40, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.UnsettledCash", 40, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.UnsettledLoss", 40, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.UnsettledProfit", 40, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.AvailableMargin", 40, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.LockedBalance", 40, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.CashBalance", 40, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.OpenGrossPL", 40, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.TodaysRealizedPL", 40, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.Positions", 40, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.accounts.Orders", 40, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true)
 			};
 		}
 	}

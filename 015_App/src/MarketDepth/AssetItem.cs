@@ -284,7 +284,7 @@ namespace MarketDepth
 			// ColumnParams is copied out and given its menu index from the header key each time it
 			// is read.
 			ColumnParams rw = anvz[i];
-			rw.iwv = GetMenuIndex(rw.iwj);
+			rw.MenuIndex = GetMenuIndex(rw.HeaderKey);
 			return rw;
 		}
 
@@ -353,21 +353,21 @@ namespace MarketDepth
 			// requires the same change in getValue, getColumnLabel and GetDataType.
 			anvz = new ColumnParams[15]
 			{
-				new ColumnParams("panel.Assets.QuickTable.Column.Account", 100, ColumnAlignment.text, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.Assets.QuickTable.Column.AssetName", 100, ColumnAlignment.text, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: true, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.Assets.QuickTable.Column.DefaultSymbol", 100, ColumnAlignment.text, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.Assets.QuickTable.Column.ExchangeTrading", 100, ColumnAlignment.text, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.Assets.QuickTable.Column.StartDayQty", 100, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: true, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.Assets.QuickTable.Column.StartDayQtyMargin", 100, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.Assets.QuickTable.Column.LiquidityRate", 100, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, false),
-				new ColumnParams("panel.Assets.QuickTable.Column.TodayTradedQty", 100, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.Assets.QuickTable.Column.AvailableQtySell", 100, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.Assets.QuickTable.Column.CurrentPrice", 100, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, -1.0, 30, ColumnAlignment2.none, false),
-				new ColumnParams("panel.Assets.QuickTable.Column.CurrentValueSell", 100, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, -1.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.Assets.QuickTable.Column.SellAsset", 100, ColumnAlignment.text, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.Assets.QuickTable.Column.CurrentQty", 100, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, -1.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.Assets.QuickTable.Column.CurrentValue", 100, ColumnAlignment.number, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true),
-				new ColumnParams("panel.Assets.QuickTable.Column.SellExchange", 100, ColumnAlignment.text, isAmount: false, isFixed: true, isHidden: false, showInDecimals: false, isFixedDecimals: false, 0.0, 30, ColumnAlignment2.none, true)
+				new ColumnParams("panel.Assets.QuickTable.Column.Account", 100, ColumnAlignment.text, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.Assets.QuickTable.Column.AssetName", 100, ColumnAlignment.text, false, true, false, false, true, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.Assets.QuickTable.Column.DefaultSymbol", 100, ColumnAlignment.text, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.Assets.QuickTable.Column.ExchangeTrading", 100, ColumnAlignment.text, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.Assets.QuickTable.Column.StartDayQty", 100, ColumnAlignment.number, false, true, false, false, true, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.Assets.QuickTable.Column.StartDayQtyMargin", 100, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.Assets.QuickTable.Column.LiquidityRate", 100, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, false),
+				new ColumnParams("panel.Assets.QuickTable.Column.TodayTradedQty", 100, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.Assets.QuickTable.Column.AvailableQtySell", 100, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.Assets.QuickTable.Column.CurrentPrice", 100, ColumnAlignment.number, false, true, false, false, false, -1.0, 30, ColumnAlignment2.none, false),
+				new ColumnParams("panel.Assets.QuickTable.Column.CurrentValueSell", 100, ColumnAlignment.number, false, true, false, false, false, -1.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.Assets.QuickTable.Column.SellAsset", 100, ColumnAlignment.text, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.Assets.QuickTable.Column.CurrentQty", 100, ColumnAlignment.number, false, true, false, false, false, -1.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.Assets.QuickTable.Column.CurrentValue", 100, ColumnAlignment.number, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true),
+				new ColumnParams("panel.Assets.QuickTable.Column.SellExchange", 100, ColumnAlignment.text, false, true, false, false, false, 0.0, 30, ColumnAlignment2.none, true)
 			};
 			// Menu order of header keys; GetMenuIndex uses positions in this list, not positions
 			// in the column array.

@@ -132,7 +132,7 @@ namespace MarketDepth
               if (i == 2 || i == 3)
               {
                   // Group and sort index columns are always forced to have iwr set.
-                  columnParams.iwr = true;
+                  columnParams.Hidden = true;
               }
             return columnParams;
         }

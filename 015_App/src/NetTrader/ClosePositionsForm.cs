@@ -9,7 +9,7 @@ using LorbeVik.Cache.Instruments;
 
 namespace NetTrader
 {
-	[AppSettings.ControlName("ClosePosScr")]
+	[ControlName("ClosePosScr")]
 	public partial class ClosePositionsForm : AdvancedForm, Localization.ILocalizable
 	{
 		private ClosePositionsForm(bool orders, List<Calendar.Order> selectedOrders)

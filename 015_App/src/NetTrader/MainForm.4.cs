@@ -10,7 +10,7 @@ using RssManagement;
 
 namespace NetTrader
 {
-	[AppSettings.ControlName("NewNetTrader")]
+	[ControlName("NewNetTrader")]
 	public partial class MainForm : MainFormBase, Localization.ILocalizable
 	{
 		/// <summary>

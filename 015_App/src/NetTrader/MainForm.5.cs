@@ -14,7 +14,7 @@ using ZstdNet;
 
 namespace NetTrader
 {
-	[AppSettings.ControlName("NewNetTrader")]
+	[ControlName("NewNetTrader")]
 	public partial class MainForm : MainFormBase, Localization.ISettingsReceiver
 	{
 		/// <summary>

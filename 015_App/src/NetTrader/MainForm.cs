@@ -10,7 +10,7 @@ using Utils = com.TalnoNor.Trading.util.Utils;
 
 namespace NetTrader
 {
-    [AppSettings.ControlNameAttribute("NewNetTrader")]
+    [ControlNameAttribute("NewNetTrader")]
     public partial class MainForm : MainFormBase, Localization.IApp
     {
         public bool ToolbarVisible

@@ -8,7 +8,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 namespace NetTrader {
-	[AppSettings.ControlNameAttribute("OptionCalculatorScreen")]
+	[ControlNameAttribute("OptionCalculatorScreen")]
 	public partial class OptionCalculatorForm : AdvancedForm, Localization.ILocalizable, Localization.IThemeChangeListener {
 		private const decimal MinStrikePrice = 0.00001m;
 		private const decimal MinUnderlyingPrice = 0.00001m;

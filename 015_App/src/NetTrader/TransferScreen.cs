@@ -10,7 +10,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 
 namespace NetTrader
 {
-    [AppSettings.ControlName("TransferScreen")]
+    [ControlName("TransferScreen")]
     public partial class TransferScreen : AdvancedForm, Localization.ILocalizable, Localization.IThemeChangeable
     {
         private Account asset1;

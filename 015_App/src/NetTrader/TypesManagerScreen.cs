@@ -14,7 +14,7 @@ namespace NetTrader
     /// <summary>
     /// Окно настройки параметров типов инструментов.
     /// </summary>
-    [AppSettings.ControlName("TypesManagerScreen")]
+    [ControlName("TypesManagerScreen")]
     public partial class TypesManagerScreen : AdvancedForm, Localization.ILocalizable, Localization.IThemeable
     {
         /// <summary>

@@ -555,20 +555,20 @@ namespace OptionTrading
 		{
 			if (i == 12)
 			{
-				columnParams[i].iwr = true;
+				columnParams[i].Hidden = true;
 			}
 			if (i == 14)
 			{
-				columnParams[i].iwr = true;
+				columnParams[i].Hidden = true;
 			}
 			// This covers columns 17 through 23, whose getValue is a constant placeholder.
 			if (i > 16 && i < 24)
 			{
-				columnParams[i].iwr = false;
+				columnParams[i].Hidden = false;
 			}
 			if (i == 3)
 			{
-				columnParams[i].iwr = !Core2.AppContext.AppSession().AccountData.__n9d581b699a5ab479f645985c("FUNCTION_OPTION_TRADER_TEST_ON_PAPER");
+				columnParams[i].Hidden = !Core2.AppContext.AppSession().AccountData.__n9d581b699a5ab479f645985c("FUNCTION_OPTION_TRADER_TEST_ON_PAPER");
 			}
 			return columnParams[i];
 		}

@@ -8,7 +8,7 @@ using CommonLib.ExternalLinks;
 
 namespace OrderEntry
 {
-	[AppSettings.ControlName("AccountDetailsWidget")]
+	[ControlName("AccountDetailsWidget")]
 	public partial class AccountDetailsWidget : UserControl, Localization.IThemeChangeAware, Localization.ILocalizable, Theming.IContentControl
 	{
 		public Grid.AccountToolStrip Toolbar { get; private set; }

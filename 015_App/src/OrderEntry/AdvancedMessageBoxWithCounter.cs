@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace OrderEntry
 {
-    [AppSettings.ControlName("AdvancedMessageBoxWithCounter")]
+    [ControlName("AdvancedMessageBoxWithCounter")]
     public class AdvancedMessageBoxWithCounter : AdvancedMessageBox
     {
         private int counter;

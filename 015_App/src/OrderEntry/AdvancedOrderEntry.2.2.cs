@@ -20,7 +20,7 @@ using UiCommon;
 
 namespace OrderEntry
 {
-	[PanelNameAttribute.PanelName("AdvancedOE")]
+	[PanelName("AdvancedOE")]
 	public partial class AdvancedOrderEntry : UserControl, IQuoteListener, ISettingsHolder, IThemeLocalizable, ILocalizableScreen, ICommandReceiver<AdvancedComboBoxCommand>, ISelectionProvider, IStateHolder, IMultiSelector, IOrderEntryPanel
 	{
 		#region Методы

@@ -17,7 +17,7 @@ using Orders2;
 
 namespace OrderEntry
 {
-    [PanelNameAttribute.PanelName("AdvancedOE")]
+    [PanelName("AdvancedOE")]
     public partial class AdvancedOrderEntry : UserControl, IOrderEntry.IQuoteListener, IPanel, IThemeLocalizable, ILocalizableScreen, ICommandHandler<AdvancedComboBoxCommand>, IInputFieldHost, IParamsReceiver, IMultiSelector, IOrderEntryPanel
     {
         #region Public Functions

@@ -227,7 +227,7 @@ namespace OrderEntry2
             // row of this type.
             if(i == 6 || i == 7)
             {
-                columns[i].iwr = true;
+                columns[i].Hidden = true;
             }
             return columns[i];
         }

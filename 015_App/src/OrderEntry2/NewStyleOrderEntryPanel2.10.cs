@@ -7,7 +7,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 
 namespace OrderEntry2
 {
-    [AppSettings.ControlName("AdvancedOE")]
+    [ControlName("AdvancedOE")]
     public partial class NewStyleOrderEntryPanel2 : Panels.OrderEntryBase, IOrderEntryView.IQuoteListener, Localization.IPriceEditable, Localization.IInstrumentSelector, Localization.IMultiAccountControl
     {
         protected void InitializeComponent2()

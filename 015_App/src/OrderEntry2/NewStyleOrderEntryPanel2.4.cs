@@ -13,7 +13,7 @@ namespace OrderEntry2
 {
     #region Advanced Order Entry - AdvancedOE
 
-    [AppSettings.ControlName("AdvancedOE")]
+    [ControlName("AdvancedOE")]
     public partial class NewStyleOrderEntryPanel2 : Panels.OrderEntryBase, IOrderEntryView.IQuoteListener, Localization.IPriceEditable, Localization.INotifyTabCreated, Localization.IHotKeyable
     {
         #region Order State

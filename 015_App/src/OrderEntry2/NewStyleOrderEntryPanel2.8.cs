@@ -12,7 +12,7 @@ namespace OrderEntry2
 	/// <summary>
 	/// Данный входной ордер имеет дополнительные поля, упрощающие работу со стоповыми ордерами.
 	/// </summary>
-	[AppSettings.ControlName("AdvancedOE")]
+	[ControlName("AdvancedOE")]
 	public class NewStyleOrderEntryPanel2 :
 		Panels.OrderEntryBase,
 		IOrderEntryView.IQuoteListener,

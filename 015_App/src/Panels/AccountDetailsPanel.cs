@@ -20,7 +20,7 @@ namespace Panels
     /// <summary>
     /// Accounts details panel class object
     /// </summary>
-    [AppSettings.ControlName("AccountDetailsPanel")]
+    [ControlName("AccountDetailsPanel")]
     public partial class AccountDetailsPanel : VerticalApplicationPanel
     {
         #region account linking

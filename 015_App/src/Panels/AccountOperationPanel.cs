@@ -12,7 +12,7 @@ namespace Panels
     /// <summary>
     ///     Панель операций с аккаунтами
     /// </summary>
-    [AppSettings.ControlName("AccountOperationPanel")]
+    [ControlName("AccountOperationPanel")]
     public partial class AccountOperationPanel : ApplicationPanel
     {
         #region | Инициализация |

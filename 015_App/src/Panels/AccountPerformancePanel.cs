@@ -21,7 +21,7 @@ using OrderEntry;
 using HotKeys;
 namespace Panels //NewAccountPerfomance
 {
-	[AppSettings.ControlName("AccountPerfomancePanel")]
+	[ControlName("AccountPerfomancePanel")]
 	public partial class AccountPerformancePanel : ApplicationPanel, RssManagement.IPanelSubscriber
 	{
 		public override bool ShowToolBar

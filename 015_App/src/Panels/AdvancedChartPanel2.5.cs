@@ -14,7 +14,7 @@ namespace Panels
     /// <summary>
     /// AdvancedChartPanel
     /// </summary>
-    [AppSettings.ControlName("AdvancedChartPanel")]
+    [ControlName("AdvancedChartPanel")]
     public partial class AdvancedChartPanel2 : ApplicationPanel, Localization.IChartPanelHost, IChartPanelHost, ModelBinding.IPanelDataSource<WidgetKit.ChartModel>
     {
         private const int SideBuy = 10000;

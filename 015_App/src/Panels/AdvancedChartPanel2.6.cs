@@ -11,7 +11,7 @@ using HotKeys;
 
 namespace Panels
 {
-    [AppSettings.ControlNameAttribute("AdvancedChartPanel")]
+    [ControlNameAttribute("AdvancedChartPanel")]
     public partial class AdvancedChartPanel2 : ApplicationPanel, Localization.IChartPanelHost, IChartPanelHost, ModelBinding.IPanelDataSource<WidgetKit.__n2559a552279b1f748d904c8f>
     {
         /// <summary>

@@ -4,7 +4,7 @@ using LorbeVik.Cache.Instruments;
 
 namespace Panels
 {
-    [AppSettings.ControlName("AdvancedChartPanel")]
+    [ControlName("AdvancedChartPanel")]
     public partial class AdvancedChartPanel2 :
         ApplicationPanel,
         Localization.IChartPanelHost,

@@ -9,7 +9,7 @@ using Runtime.Shared;
 
 namespace Panels
 {
-    [AppSettings.ControlName("AdvancedChartPanel")]
+    [ControlName("AdvancedChartPanel")]
     public partial class AdvancedChartPanel2 : ApplicationPanel, Localization.IChartPanelHost, IChartPanelHost, ModelBinding.IPanelDataSource<WidgetKit.ChartCommandKind> {
         /// <summary>
         /// The settings are stored even before the view exists, and they are pushed to the view

@@ -11,7 +11,7 @@ using Microsoft.Web.WebView2.WinForms;
 
 namespace Panels;
 
-[AppSettings.ControlName("BrowserPanel")]
+[ControlName("BrowserPanel")]
 public partial class BrowserPanel : ApplicationPanel
 {
     public ExternalLinkBase ExternalLink

@@ -11,7 +11,7 @@ using com.TalnoNor.Trading;
 namespace Panels
 {
     #pragma warning disable CA1416
-    [AppSettings.ControlName("OmnibusAccountsManagementPanel")]
+    [ControlName("OmnibusAccountsManagementPanel")]
     internal partial class OmnibusAccountsManagementPanel : ApplicationPanel
     {
         /// <summary>

@@ -15,7 +15,7 @@ using NetTrader;
 
 namespace Panels
 {
-	[AppSettings.ControlName("OptionTraderPanel")]
+	[ControlName("OptionTraderPanel")]
 	public partial class OptionTraderPanel : ApplicationPanel, Localization.IChartPanelHost
 	{
 		public override bool ShowToolBar

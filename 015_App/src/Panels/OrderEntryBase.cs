@@ -12,7 +12,7 @@ namespace Panels
 	using com.TalnoNor.Trading.util;
 	using com.TalnoNor.Trading.controls.AdvancedStyle;
 	#region formType
-	[AppSettings.ControlName("OrderEntryBase")]
+	[ControlName("OrderEntryBase")]
 	public class OrderEntryBase : System.Windows.Forms.UserControl, Localization.IThemeable, Localization.ILocalizable, Calendar.IOrderEntryView, Theming.IContentControl
 	{
 		private const int LimitOrderType = 10031;

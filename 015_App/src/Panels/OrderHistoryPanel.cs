@@ -13,7 +13,7 @@ using Panels.Loading;
 
 namespace Panels
 {
-    [AppSettings.ControlName("OrderBookPanel")]
+    [ControlName("OrderBookPanel")]
     public partial class OrderHistoryPanel : ApplicationPanel
     {
 

@@ -1,6 +1,6 @@
 namespace Panels;
 
-[AppSettings.ControlName("BalancePanel")]
+[ControlName("BalancePanel")]
 public partial class PositionBalancePanel : ApplicationPanel
 {
 	public override bool ShowToolBar

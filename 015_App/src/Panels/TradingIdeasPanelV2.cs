@@ -17,7 +17,7 @@ using LorbeVik.util;
 
 namespace Panels
 {
-    [AppSettings.ControlName("TradingIdeasPanelV2")]
+    [ControlName("TradingIdeasPanelV2")]
     public class TradingIdeasPanelV2 : ApplicationPanel
     {
         private AnalystOEPanel analystPanel;

@@ -11,7 +11,7 @@ namespace Panels
     /// <summary>
     /// Wraps the instrument-details panel as a standalone window opened from the watchlist.
     /// </summary>
-    [AppSettings.ControlName("InstrumentDatailsPanelForWathlist")]
+    [ControlName("InstrumentDatailsPanelForWathlist")]
     public class WatchlistInstrumentDetailsPanel : InstrumentDetailsPanel
     {
         protected override LorbeVik.Cache.Instruments.InstrumentCache.InstrumentTypes AvailableInstrumentTypes

@@ -36,7 +36,7 @@ namespace Positions
     /// <summary>
     /// Окно, отражающее актуальные остатки по счетам
     /// </summary>
-    [PanelNameAttribute.Alias("AssetBalancesPanel")]
+    [ScreenName("AssetBalancesPanel")]
     public class AssetBalancesPanel : PanelBase
     {
         private ToolStripSeparator webSeparatorCommand = new ToolStripSeparator();

@@ -12,7 +12,7 @@ using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
 namespace Positions
 {
-    [PanelNameAttribute.PanelName("OrdersPanel")]
+    [PanelName("OrdersPanel")]
     public partial class OrdersPanel : ChartPanelBase
     {
         /// <summary>

@@ -21,7 +21,7 @@ using LorbeVik.Cache.Instruments;
 using MessageBox = AccountDetails2.MessageBox;
 
 namespace Positions {
-	[PanelNameAttribute.PanelName("PositionsPanel")]
+	[PanelName("PositionsPanel")]
 	public partial class PositionsPanel : ChartPanelBase {
 		private void RebuildPositions() {
 			BeginLoad();

@@ -18,7 +18,7 @@ using Position2 = Orders2.Position2;
 using Position3 = Orders2.Position3;
 using FeatureFlags = ywi.FeatureFlags;
 
-[PanelNameAttribute.PanelXmlString("PositionsPanel")]
+[ScreenName("PositionsPanel")]
 public partial class PositionsPanel : ChartPanelBase
 {
 	/// <summary>

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 namespace QuickTables
 {
-	[AppSettings.ControlName("QuickTableWithCheckBoxControl")]
+	[ControlName("QuickTableWithCheckBoxControl")]
 	public partial class CheckBoxQuickTable : QuickTable2
 	{
 		public CheckBoxQuickTable()

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace QuickTables
 {
-    [AppSettings.ControlName("QuickTable")]
+    [ControlName("QuickTable")]
     public partial class QuickTable2 : Control, Localization.ILocalizable, Localization.IThemeable, Localization.ITranslatable, ColumnSet, ICellRenderer, IGridExportable, Theming.IContentControl
     {
         #region Объявление класса и конструкторы

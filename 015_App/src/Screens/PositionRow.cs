@@ -215,12 +215,12 @@ namespace Screens
             };
             columnParams = new AccountSelection.ColumnParams[6]
             {
-                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.Active", 45, AccountSelection.ColumnAlignment.CHECKBOX, false, true, false, false, deprecated: false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, is_number_or_percent: true),
-                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.Qty", 70, AccountSelection.ColumnAlignment.TEXT, center: true, right_border: true, sortable: false, primary: false, deprecated: false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, is_number_or_percent: true),
-                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.closeQty", 70, AccountSelection.ColumnAlignment.TEXT, center: true, right_border: true, sortable: false, primary: false, deprecated: false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, is_number_or_percent: true),
-                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.Account", 70, AccountSelection.ColumnAlignment.CHECKBOX, center: false, right_border: true, sortable: false, primary: false, deprecated: false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, is_number_or_percent: true),
-                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.Balance", 70, AccountSelection.ColumnAlignment.TEXT, center: true, right_border: true, sortable: false, primary: false, deprecated: false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, is_number_or_percent: true),
-                new AccountSelection.ColumnParams("panel.accounts.CurBalance", 70, AccountSelection.ColumnAlignment.TEXT, center: true, right_border: true, sortable: false, primary: false, deprecated: false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, is_number_or_percent: true)
+                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.Active", 45, AccountSelection.ColumnAlignment.CHECKBOX, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, true),
+                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.Qty", 70, AccountSelection.ColumnAlignment.TEXT, true, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, true),
+                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.closeQty", 70, AccountSelection.ColumnAlignment.TEXT, true, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, true),
+                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.Account", 70, AccountSelection.ColumnAlignment.CHECKBOX, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, true),
+                new AccountSelection.ColumnParams("panel.MamManagerPanel.account.Balance", 70, AccountSelection.ColumnAlignment.TEXT, true, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, true),
+                new AccountSelection.ColumnParams("panel.accounts.CurBalance", 70, AccountSelection.ColumnAlignment.TEXT, true, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.CENTER, true)
             };
         }
     }

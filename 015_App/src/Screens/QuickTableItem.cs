@@ -154,7 +154,7 @@ namespace Screens
             AccountSelection.ColumnParams columnParams = _columns[i];
             if (i == 0 || i == 5)
             {
-                columnParams.iwr = true;
+                columnParams.Hidden = true;
             }
             return columnParams;
         }

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace TradingCentralSignals
 {
-    [AppSettings.ControlName("OpenAllSignalsControl")]
+    [ControlName("OpenAllSignalsControl")]
     public partial class OpenAllSignalsPanel : Panel, Localization.IGuidProvider, OrderEntry.ILocalizable, Theming.IContentControl
     {
         public string Guid => guid;

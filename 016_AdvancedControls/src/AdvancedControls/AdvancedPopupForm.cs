@@ -1,4 +1,5 @@
 using System;
+using Interop;
 using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.InteropServices;
@@ -171,7 +172,7 @@ namespace AdvancedControls
 				{
 					return NativeMethods.CallNextHookEx(hookHandle, nCode, wParam, lParam);
 				}
-				Point pointMouse = new Point(mstrc.pt.x, mstrc.pt.y);
+				Point pointMouse = new Point(mstrc.Pt.X, mstrc.Pt.Y);
 				Point clientPointMouse = PointToClient(pointMouse);
 
 				// Clicks on a child control are passed straight through so the child handles them

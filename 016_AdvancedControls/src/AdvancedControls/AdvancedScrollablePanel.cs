@@ -1,4 +1,5 @@
 using System;
+using Interop;
 using System.Windows.Forms;
 using App.Runtime;
 
@@ -114,27 +115,27 @@ namespace AdvancedControls
 				updatingBars = true;
 				NativeMethods.ScrollInfo scrollInfo;
 				scrollInfo = new NativeMethods.ScrollInfo();
-				scrollInfo.dyh = System.Runtime.InteropServices.Marshal.SizeOf(scrollInfo);
-				scrollInfo.dyi = 23;
-				NativeMethods.dib(contentPanel.Handle, 1, ref scrollInfo);
+				scrollInfo.cbSize = System.Runtime.InteropServices.Marshal.SizeOf(scrollInfo);
+				scrollInfo.fMask = 23;
+				NativeMethods.GetScrollInfo(contentPanel.Handle, 1, ref scrollInfo);
 				verticalBar.enz = 0;
 				// Native maximum is inclusive, hence +1 for the bar range; a bar is shown only
 				// when range exceeds the page by more than 1, e.g. max 499 and page 400 gives 100.
-				verticalBar.eoa = scrollInfo.dyk + 1;
-				verticalBar.enx = scrollInfo.dyl;
+				verticalBar.eoa = scrollInfo.nMax + 1;
+				verticalBar.enx = scrollInfo.nPage;
 				verticalBar.eny = 10;
-				verticalBar.Value = scrollInfo.dym;
-				Boolean verticalVisible = ((contentPanel.VerticalScroll.Visible) && (Visible) && (scrollInfo.dyk + 1 - scrollInfo.dyl > 1));
+				verticalBar.Value = scrollInfo.nPos;
+				Boolean verticalVisible = ((contentPanel.VerticalScroll.Visible) && (Visible) && (scrollInfo.nMax + 1 - scrollInfo.nPage > 1));
 				verticalBar.Visible = verticalVisible && (!HideVerticalBar);
 				// Same structure is reused for the horizontal query; every field is refilled by
 				// the call.
-				NativeMethods.dib(contentPanel.Handle, 0, ref scrollInfo);
+				NativeMethods.GetScrollInfo(contentPanel.Handle, 0, ref scrollInfo);
 				horizontalBar.enz = 0;
-				horizontalBar.eoa = scrollInfo.dyk + 1;
-				horizontalBar.enx = scrollInfo.dyl;
+				horizontalBar.eoa = scrollInfo.nMax + 1;
+				horizontalBar.enx = scrollInfo.nPage;
 				horizontalBar.eny = 1;
-				horizontalBar.Value = scrollInfo.dym;
-				Boolean horizontalVisible = ((contentPanel.HorizontalScroll.Visible) && (Visible) && (scrollInfo.dyk + 1 - scrollInfo.dyl > 1));
+				horizontalBar.Value = scrollInfo.nPos;
+				Boolean horizontalVisible = ((contentPanel.HorizontalScroll.Visible) && (Visible) && (scrollInfo.nMax + 1 - scrollInfo.nPage > 1));
 				horizontalBar.Visible = horizontalVisible && (!HideHorizontalBar);
 			}
 			catch

@@ -15,6 +15,13 @@ namespace AdvancedControls
 
         Outlined,
 
-        Rounded
+        Rounded,
+
+        // InfoPopupForm's arrow positions; defaultloc lets the form choose.
+        defaultloc = Plain,
+        right,
+        bottom_left,
+        bottom_right,
+        bottom_center
     }
 }

@@ -13,5 +13,13 @@ namespace AdvancedControls
 
         Ghost,
 
+        // AdvancedNumericWithButton's visual states.
+        Normal = Default,
+
+        Disable,
+
+        Focus,
+
+        Error
 	}
 }

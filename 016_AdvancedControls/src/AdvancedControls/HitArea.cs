@@ -12,6 +12,11 @@ namespace AdvancedControls
         
         Text = 1,
         
-        Icon = 2
+        Icon = 2,
+
+        // AdvancedNumeric.LostFocusAction: round to the increment, rewrite the text.
+        Correct = 4,
+
+        ResetText = 8
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using Interop;
 using System.Collections.Concurrent;
 using System.Drawing;
 using System.Drawing.Drawing2D;

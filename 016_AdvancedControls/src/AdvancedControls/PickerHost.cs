@@ -1,4 +1,5 @@
 using System;
+using Interop;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -725,16 +726,16 @@ namespace AdvancedControls
                 this.pipetteTimer.Start();
                 // Tells the screen picker form which screen area the eyedropper button covers.
                 ScreenPickerForm.Instance.IgnoredBounds = base.RectangleToScreen(this.pipetteButton.Bounds);
-                NativeMethods.djd(ScreenPickerForm.Instance.Handle, new IntPtr((int)(-1)), ScreenPickerForm.Instance.Location.X, ScreenPickerForm.Instance.Location.Y, ScreenPickerForm.Instance.Width, ScreenPickerForm.Instance.Height, 16u);
-                NativeMethods.dje(ScreenPickerForm.Instance.Handle, 4);
+                NativeMethods.SetWindowPos(ScreenPickerForm.Instance.Handle, new IntPtr((int)(-1)), ScreenPickerForm.Instance.Location.X, ScreenPickerForm.Instance.Location.Y, ScreenPickerForm.Instance.Width, ScreenPickerForm.Instance.Height, 16u);
+                NativeMethods.ShowWindow(ScreenPickerForm.Instance.Handle, 4);
             }
         }
 
         private void OnPipetteTick(object sender, EventArgs e)
         {
-            IntPtr screenDc = NativeMethods.die(IntPtr.Zero);
-            uint pixel = NativeMethods.did(screenDc, Cursor.Position.X, Cursor.Position.Y);
-            NativeMethods.dif(IntPtr.Zero, screenDc);
+            IntPtr screenDc = NativeMethods.GetDC(IntPtr.Zero);
+            uint pixel = NativeMethods.GetPixel(screenDc, Cursor.Position.X, Cursor.Position.Y);
+            NativeMethods.ReleaseDC(IntPtr.Zero, screenDc);
             // The sampled value is unpacked with red in the low byte, green in the next and blue
             // in the third. The result is always opaque.
             byte red = (byte)(pixel & 255u);

@@ -7,6 +7,9 @@ namespace AdvancedControls
     {
         Fixed,
         
-        Resizable
+        Resizable,
+
+        // A spinner that takes whole numbers only.
+        Int
 	}
 }

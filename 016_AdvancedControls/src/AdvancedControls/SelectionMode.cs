@@ -8,6 +8,11 @@ namespace AdvancedControls
     {
         Single,
         
-        Multiple
+        Multiple,
+
+        // PickerHost's modes: the colour palette and the hue/saturation spectrum.
+        cjw,
+
+        cjv
 	}
 }

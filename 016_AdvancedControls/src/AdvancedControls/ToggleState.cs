@@ -7,6 +7,10 @@ namespace AdvancedControls
     {
         Off,
         
-        On
+        On,
+
+        // AdvancedForm's hovered caption button.
+        None = Off,
+        Close = On
 	}
 }

@@ -13,6 +13,13 @@ namespace AdvancedControls
 
         Right,
 
-        Auto
+        Auto,
+
+        // The names ToolTipForm uses for the same sides.
+        up = Top,
+        down = Bottom,
+        left = Left,
+        right = Right,
+        defaultloc = Auto
     }
 }

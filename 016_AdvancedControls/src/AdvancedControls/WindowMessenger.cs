@@ -1,4 +1,5 @@
 using System;
+using Interop;
 using System.Diagnostics;
 using System.Linq;
 

@@ -1,4 +1,5 @@
 using System;
+using Interop;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
 
 namespace Interop
 {
@@ -45,8 +49,17 @@ namespace Interop
 		[DllImport("User32.dll", CharSet = CharSet.Auto)]
 		public static extern Int32 GetCursorPos(ref Dimensions pos);
 
-		[DllImport("User32.dll", CharSet = CharSet.Auto)]
-		public static extern Int32 SetWindowLong(IntPtr hWnd, int nIndex, int newLong);
+		[DllImport("User32.dll", CharSet = CharSet.Auto, EntryPoint = "SetWindowLong")]
+		private static extern Int32 SetWindowLongNative(IntPtr hWnd, int nIndex, int newLong);
+
+		/// <summary>
+		/// Without Win32 a window has no native style to change, so nothing is set and 0 (no
+		/// previous value) comes back.
+		/// </summary>
+		public static Int32 SetWindowLong(IntPtr hWnd, int nIndex, int newLong)
+		{
+			return IsWin32 ? SetWindowLongNative(hWnd, nIndex, newLong) : 0;
+		}
 
 		[DllImport("User32.dll", CharSet = CharSet.Auto)]
 		public static extern Int32 GetSystemMetrics(int dwFlags);
@@ -127,8 +140,24 @@ namespace Interop
 		[DllImport("User32.dll", CharSet = CharSet.Auto)]
 		public static extern Int32 ReleaseDC(IntPtr hWnd, IntPtr hDC);
 
-		[DllImport("User32.dll", CharSet = CharSet.Auto)]
-		public static extern Int32 ShowWindow(IntPtr hWnd, Int32 cmdShow);
+		[DllImport("User32.dll", CharSet = CharSet.Auto, EntryPoint = "ShowWindow")]
+		private static extern Int32 ShowWindowNative(IntPtr hWnd, Int32 cmdShow);
+
+		/// <summary>
+		/// Without Win32 the window is shown through its control (4, SW_SHOWNOACTIVATE, and every
+		/// other show command) or hidden (0, SW_HIDE); the result says whether it was visible.
+		/// </summary>
+		public static Int32 ShowWindow(IntPtr hWnd, Int32 cmdShow)
+		{
+			if (IsWin32)
+				return ShowWindowNative(hWnd, cmdShow);
+			Control control = Control.FromHandle(hWnd);
+			if (control == null)
+				return 0;
+			bool wasVisible = control.Visible;
+			control.Visible = cmdShow != 0;
+			return wasVisible ? 1 : 0;
+		}
 
 		[DllImport("User32.dll", CharSet = CharSet.Auto)]
 		public static extern Boolean MoveWindow(IntPtr hWnd, Int32 x, Int32 y, Int32 width, Int32 height, Boolean repaint);
@@ -186,5 +215,344 @@ namespace Interop
 
 		[DllImport("User32.dll", CharSet = CharSet.Auto)]
 		public static extern Boolean DrawEdge(IntPtr hdc, ref IntRect qrc, UInt32 edge, UInt32 grfFlags);
+
+		/// <summary>
+		/// Win32 is there only on Windows. Under Mono on Linux user32 is a handful of stubs and
+		/// dwmapi is missing, so the members below fall back to what plain managed WinForms does
+		/// there: no desktop composition and no system menu; mouse hooks run as message filters of
+		/// the thread's message loop; messages to the program's own windows go to their WndProc.
+		/// </summary>
+		private static readonly bool IsWin32 = Environment.OSVersion.Platform == PlatformID.Win32NT;
+
+		public const int WM_MOUSEWHEEL = 0x020A;
+
+		/// <summary>
+		/// Non-client hit-test codes (HT*): AdvancedForm sends them with WM_NCLBUTTONDOWN to start
+		/// the native move or size loop, so the values are the system's.
+		/// </summary>
+		public enum MouseAction
+		{
+			None = 0,
+			Caption = 2,
+			Left = 10,
+			Right = 11,
+			Top = 12,
+			TopLeft = 13,
+			TopRight = 14,
+			Bottom = 15,
+			BottomLeft = 16,
+			BottomRight = 17
+		}
+
+		public delegate int HookProcedure(int nCode, IntPtr wParam, IntPtr lParam);
+
+		/// <summary>
+		/// MOUSEHOOKSTRUCT: the cursor in screen coordinates and the window that gets the message.
+		/// </summary>
+		[StructLayout(LayoutKind.Sequential)]
+		public struct MouseHookStruct
+		{
+			public Point Pt;
+			public IntPtr Hwnd;
+			public int HitTestCode;
+			public IntPtr ExtraInfo;
+		}
+
+		/// <summary>
+		/// SCROLLINFO; fMask 0x17 asks for range, page, position and track position.
+		/// </summary>
+		[StructLayout(LayoutKind.Sequential)]
+		public struct ScrollInfo
+		{
+			public int cbSize;
+			public int fMask;
+			public int nMin;
+			public int nMax;
+			public int nPage;
+			public int nPos;
+			public int nTrackPos;
+		}
+
+		/// <summary>
+		/// MARGINS of DwmExtendFrameIntoClientArea.
+		/// </summary>
+		[StructLayout(LayoutKind.Sequential)]
+		public struct FrameExtents
+		{
+			public int LeftWidth;
+			public int RightWidth;
+			public int TopHeight;
+			public int BottomHeight;
+		}
+
+		/// <summary>
+		/// COPYDATASTRUCT of WM_COPYDATA.
+		/// </summary>
+		[StructLayout(LayoutKind.Sequential)]
+		public struct CopyDataStruct
+		{
+			public IntPtr dwData;
+			public int cbData;
+			public IntPtr lpData;
+		}
+
+		[DllImport("user32.dll", EntryPoint = "SetWindowsHookEx")]
+		private static extern int SetWindowsHookExNative(int idHook, HookProcedure lpfn, IntPtr hMod, int dwThreadId);
+
+		[DllImport("user32.dll", EntryPoint = "CallNextHookEx")]
+		private static extern int CallNextHookExNative(int idHook, int nCode, IntPtr wParam, IntPtr lParam);
+
+		[DllImport("user32.dll", EntryPoint = "UnhookWindowsHookEx")]
+		private static extern bool UnhookWindowsHookExNative(int idHook);
+
+		/// <summary>
+		/// Installs a hook for the calling thread; the caller keeps the delegate alive until it
+		/// unhooks. Without Win32 a mouse hook (7, WH_MOUSE) is a filter of the thread's message
+		/// loop that hands each mouse message to lpfn and drops it when lpfn returns non-zero;
+		/// other hook types are not installed (0).
+		/// </summary>
+		public static int SetWindowsHookEx(int idHook, HookProcedure lpfn, IntPtr hMod, int dwThreadId)
+		{
+			if (IsWin32)
+				return SetWindowsHookExNative(idHook, lpfn, hMod, dwThreadId);
+			if (idHook != 7 || lpfn == null)
+				return 0;
+			MouseHookFilter filter = new MouseHookFilter(lpfn);
+			Application.AddMessageFilter(filter);
+			mouseHookFilters[++lastHookId] = filter;
+			return lastHookId;
+		}
+
+		/// <summary>
+		/// Without Win32 there is no further hook in the chain, so 0 lets the message through.
+		/// </summary>
+		public static int CallNextHookEx(int idHook, int nCode, IntPtr wParam, IntPtr lParam)
+		{
+			return IsWin32 ? CallNextHookExNative(idHook, nCode, wParam, lParam) : 0;
+		}
+
+		public static bool UnhookWindowsHookEx(int idHook)
+		{
+			if (IsWin32)
+				return UnhookWindowsHookExNative(idHook);
+			if (!mouseHookFilters.TryGetValue(idHook, out MouseHookFilter filter))
+				return false;
+			Application.RemoveMessageFilter(filter);
+			mouseHookFilters.Remove(idHook);
+			return true;
+		}
+
+		/// <summary>
+		/// The managed thread id is the one a thread hook takes: on Windows it is the native id.
+		/// </summary>
+		public static int GetCurrentThreadId()
+		{
+#pragma warning disable 618
+			return AppDomain.GetCurrentThreadId();
+#pragma warning restore 618
+		}
+
+		[ThreadStatic]
+		private static Dictionary<int, MouseHookFilter> mouseHookFiltersOfThread;
+
+		private static int lastHookId;
+
+		private static Dictionary<int, MouseHookFilter> mouseHookFilters
+		{
+			get { return mouseHookFiltersOfThread ?? (mouseHookFiltersOfThread = new Dictionary<int, MouseHookFilter>()); }
+		}
+
+		/// <summary>
+		/// A WH_MOUSE hook of the message loop: client mouse messages (0x200-0x20E) carry client
+		/// coordinates, non-client ones (0xA0-0xAD) screen coordinates; the hook gets the screen
+		/// point, as a native hook does.
+		/// </summary>
+		private sealed class MouseHookFilter : IMessageFilter
+		{
+			private readonly HookProcedure procedure;
+
+			public MouseHookFilter(HookProcedure procedure)
+			{
+				this.procedure = procedure;
+			}
+
+			public bool PreFilterMessage(ref Message m)
+			{
+				bool client = m.Msg >= 0x200 && m.Msg <= 0x20E;
+				if (!client && (m.Msg < 0xA0 || m.Msg > 0xAD))
+					return false;
+				int lParam = unchecked((int)m.LParam.ToInt64());
+				Point point = new Point((short)(lParam & 0xFFFF), (short)((lParam >> 16) & 0xFFFF));
+				if (client)
+				{
+					Control control = Control.FromHandle(m.HWnd);
+					point = control != null ? control.PointToScreen(point) : Control.MousePosition;
+				}
+				MouseHookStruct data = new MouseHookStruct { Pt = point, Hwnd = m.HWnd };
+				IntPtr pointer = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MouseHookStruct)));
+				try
+				{
+					Marshal.StructureToPtr(data, pointer, false);
+					return procedure(0, new IntPtr(m.Msg), pointer) != 0;
+				}
+				finally
+				{
+					Marshal.FreeHGlobal(pointer);
+				}
+			}
+		}
+
+		[DllImport("user32.dll", CharSet = CharSet.Auto, EntryPoint = "SendMessage")]
+		private static extern IntPtr SendMessageNative(IntPtr hWnd, Int32 Msg, IntPtr wParam, IntPtr lParam);
+
+		/// <summary>
+		/// Without Win32 a message to one of the program's own windows goes straight to that
+		/// control's WndProc, as SendMessage does within a process; other windows give 0.
+		/// </summary>
+		public static int SendMessage(IntPtr hWnd, Int32 Msg, IntPtr wParam, IntPtr lParam)
+		{
+			if (IsWin32)
+				return unchecked((int)SendMessageNative(hWnd, Msg, wParam, lParam).ToInt64());
+			Control control = Control.FromHandle(hWnd);
+			if (control == null)
+				return 0;
+			object[] args = { Message.Create(hWnd, Msg, wParam, lParam) };
+			typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, args);
+			return unchecked((int)((Message)args[0]).Result.ToInt64());
+		}
+
+		[DllImport("user32.dll", CharSet = CharSet.Auto)]
+		public static extern bool PostMessage(IntPtr hWnd, Int32 Msg, IntPtr wParam, IntPtr lParam);
+
+		/// <summary>
+		/// The high word of a message parameter, e.g. the wheel delta of WM_MOUSEWHEEL.
+		/// </summary>
+		public static int HighWord(IntPtr value)
+		{
+			return (int)((value.ToInt64() >> 16) & 0xFFFF);
+		}
+
+		[DllImport("user32.dll", EntryPoint = "GetScrollInfo")]
+		private static extern bool GetScrollInfoNative(IntPtr hwnd, int fnBar, ref ScrollInfo lpsi);
+
+		/// <summary>
+		/// Without Win32 the range, page and position come from the managed scroll bars of a
+		/// scrollable control (fnBar 1 vertical, 0 horizontal); any other window gives false.
+		/// </summary>
+		public static bool GetScrollInfo(IntPtr hwnd, int fnBar, ref ScrollInfo lpsi)
+		{
+			if (IsWin32)
+				return GetScrollInfoNative(hwnd, fnBar, ref lpsi);
+			ScrollableControl control = Control.FromHandle(hwnd) as ScrollableControl;
+			if (control == null)
+				return false;
+			ScrollProperties bar = fnBar == 1 ? (ScrollProperties)control.VerticalScroll : control.HorizontalScroll;
+			lpsi.nMin = bar.Minimum;
+			lpsi.nMax = bar.Maximum;
+			lpsi.nPage = bar.LargeChange;
+			lpsi.nPos = bar.Value;
+			lpsi.nTrackPos = bar.Value;
+			return true;
+		}
+
+		[DllImport("user32.dll")]
+		public static extern int SetScrollInfo(HandleRef hwnd, int fnBar, ref ScrollInfo lpsi, bool fRedraw);
+
+		[DllImport("dwmapi.dll")]
+		public static extern int DwmSetWindowAttribute(IntPtr hwnd, int attr, ref int attrValue, int attrSize);
+
+		[DllImport("dwmapi.dll")]
+		public static extern int DwmExtendFrameIntoClientArea(IntPtr hWnd, ref FrameExtents pMarInset);
+
+		[DllImport("dwmapi.dll")]
+		private static extern int DwmIsCompositionEnabled(out bool enabled);
+
+		/// <summary>
+		/// Desktop composition (Windows Vista and later, with DWM on); never without Win32.
+		/// </summary>
+		public static bool IsAeroEnabled
+		{
+			get
+			{
+				if (!IsWin32 || Environment.OSVersion.Version.Major < 6)
+					return false;
+				bool enabled;
+				DwmIsCompositionEnabled(out enabled);
+				return enabled;
+			}
+		}
+
+		/// <summary>
+		/// A borderless window can keep the system frame's shadow only through DWM.
+		/// </summary>
+		public static bool ExtendFrameIntoClientAreaSupported
+		{
+			get { return IsAeroEnabled; }
+		}
+
+		/// <summary>
+		/// Popups ask for CS_DROPSHADOW only where the system draws window shadows.
+		/// </summary>
+		public static bool NoDropShadow
+		{
+			get { return !SystemInformation.IsDropShadowEnabled; }
+		}
+
+		[DllImport("user32.dll", EntryPoint = "GetSystemMenu")]
+		private static extern IntPtr GetSystemMenuNative(IntPtr hWnd, bool bRevert);
+
+		/// <summary>
+		/// Without Win32 a window has no system menu (IntPtr.Zero).
+		/// </summary>
+		public static IntPtr GetSystemMenu(IntPtr hWnd, bool bRevert)
+		{
+			return IsWin32 ? GetSystemMenuNative(hWnd, bRevert) : IntPtr.Zero;
+		}
+
+		/// <summary>
+		/// Enables (0, MF_ENABLED) or greys (2, MF_DISABLED) a system-menu command; it is the
+		/// system's EnableMenuItem.
+		/// </summary>
+		[DllImport("user32.dll", EntryPoint = "EnableMenuItem")]
+		public static extern bool SetMenuDefaultItem(IntPtr hMenu, uint uIDEnableItem, uint uEnable);
+
+		[DllImport("user32.dll", EntryPoint = "TrackPopupMenuEx")]
+		private static extern uint TrackPopupMenuNative(IntPtr hMenu, uint uFlags, int x, int y, IntPtr hWnd, IntPtr lptpm);
+
+		/// <summary>
+		/// Shows a menu and, with 0x100 (TPM_RETURNCMD), returns the chosen command; without a
+		/// menu (no Win32) it is dismissed at once (0).
+		/// </summary>
+		public static uint TrackPopupMenu(IntPtr hMenu, uint uFlags, int x, int y, IntPtr hWnd, IntPtr lptpm)
+		{
+			return IsWin32 && hMenu != IntPtr.Zero ? TrackPopupMenuNative(hMenu, uFlags, x, y, hWnd, lptpm) : 0;
+		}
+
+		[DllImport("gdi32.dll")]
+		public static extern uint GetPixel(IntPtr hdc, int nXPos, int nYPos);
+
+		/// <summary>
+		/// Whether the control is shown: it and all its parents are visible.
+		/// </summary>
+		public static bool IsControlVisible(Control control)
+		{
+			return control != null && control.Visible;
+		}
+
+		/// <summary>
+		/// While a spin button repeats, the edit box hides its caret so it does not blink between
+		/// the fast updates; without Win32 there is no native caret to hide.
+		/// </summary>
+		public static void TextBoxSetUpdateState(IntPtr hWnd)
+		{
+			if (IsWin32)
+				HideCaret(hWnd);
+		}
+
+		public static void TextBoxResetUpdateState(IntPtr hWnd)
+		{
+			if (IsWin32)
+				ShowCaret(hWnd);
+		}
 	}
 }

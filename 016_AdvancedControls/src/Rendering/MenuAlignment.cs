@@ -10,6 +10,14 @@ namespace Rendering
         Right,
         Top,
         Bottom,
-        Stretch
+        Stretch,
+
+        // The parts of MatrixCellControl under the mouse.
+        None,
+        Cell,
+        Separator,
+        ApplyButton,
+        CancelButton,
+        Basket
     }
 }

@@ -210,7 +210,7 @@ namespace AdvancedCharts
             // script adds levels through property 200, which keeps Args the same length.
             if ((ctsc != null) && (ctsc.ExtremumsLevels != null) && ctsc.ExtremumsLevels.Length > 0)
             {
-                ctsc.ExtremumsLevels = new ChartStyles.FibonacciLevel[0];
+                ctsc.ExtremumsLevels = new global::Charting.FibonacciLevel[0];
                 ctsc.Args = new string[0];
             }
 
@@ -900,7 +900,7 @@ namespace AdvancedCharts
                         ((ScriptRuntime)sender).SetRuntimeError(ErrorCodes.ERR_WRONG_PARAMETERS_COUNT);//для других ошибка
                         return false;
                     }
-                    Array.Resize<ChartStyles.FibonacciLevel>(ref ctl.ExtremumsLevels, countLevel);//изменение размера
+                    Array.Resize<global::Charting.FibonacciLevel>(ref ctl.ExtremumsLevels, countLevel);//изменение размера
                     int lenOLev = ctl.Args.Length;
                     Array.Resize<string>(ref ctl.Args, countLevel);
                     for (int i = lenOLev; i < countLevel; i++)

@@ -3,6 +3,7 @@ using System.Drawing;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
 using ChartStyles;
+using ColorPair = Charting.ColorPair;
 
 namespace ChartTools
 {

@@ -4,7 +4,7 @@ using System.Drawing;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.util;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using App.Charts.Drawings;
 
 namespace ChartTools

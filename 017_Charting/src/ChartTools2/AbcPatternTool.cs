@@ -2,7 +2,8 @@ using System.Drawing;
 using System.Collections;
 using ChartStyles;
 using com.TalnoNor.Trading.cache.Tools;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
+using ColorPair = Charting.ColorPair;
 
 namespace ChartTools2 {
 	public partial class AbcPatternTool : ChartTools.DrawingTool {

@@ -4,6 +4,7 @@ using AppHost;
 using System.Drawing;
 using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
+using ColorPair = Charting.ColorPair;
 
 namespace ChartTools2
 {

@@ -69,7 +69,7 @@ namespace ChartTools2
                 });
                 // Labels take their foreground and background from one ColorPair, written back in
                 // callBack.
-                var cp = new ChartStyles.PropertyItem("LableColors", new ChartStyles.ColorPair(this.ForeColor, this.BackColor), 183, "property.appearance");
+                var cp = new ChartStyles.PropertyItem("LableColors", new global::Charting.ColorPair(this.ForeColor, this.BackColor), 183, "property.appearance");
                 cp.SetDisplayName(ChartStyles.Localizer.GetString("chart.tools.labelcolors"));                cp.SortIndex = 33; properties.Add(cp);
                 var labelLocation = new ChartStyles.PropertyItem("chart.tools.label.labelLocation", (int) this.labelAlignment, 185, "property.appearance");
                 labelLocation.ComboItems = new Utils.ComboItem[]
@@ -129,9 +129,9 @@ namespace ChartTools2
             prop = ChartStyles.PropertyItem.FindProperty(properties, "LableColors");
             if (prop != null)
             {
-                if (prop.GetValue() is ChartStyles.ColorPair)
+                if (prop.GetValue() is global::Charting.ColorPair)
                 {
-                    var boxf = (ChartStyles.ColorPair) prop.GetValue();
+                    var boxf = (global::Charting.ColorPair) prop.GetValue();
                     var dFormat = boxf.GetForeColor();
                     var background = boxf.GetBackColor();
                     this.ForeColor = dFormat;

@@ -47,7 +47,7 @@ namespace ChartTools2
                 });
                 // The same item is added a second time, so the list holds it twice.
                 properties.Add(propEnableNegative);
-                var cp = new ChartStyles.PropertyItem("LableColors", new ChartStyles.ColorPair(this.ForeColor, this.BackColor), 183, "property.appearance");
+                var cp = new ChartStyles.PropertyItem("LableColors", new global::Charting.ColorPair(this.ForeColor, this.BackColor), 183, "property.appearance");
                 cp.SetDisplayName(ChartStyles.Localizer.GetString("chart.tools.labelcolors"));
                 cp.SortIndex = 33;
                 properties.Add(cp);
@@ -97,9 +97,9 @@ namespace ChartTools2
             prop = ChartStyles.PropertyItem.FindProperty(properties, "LableColors");
             if (prop != null)
             {
-                if (prop.GetValue() is ChartStyles.ColorPair)
+                if (prop.GetValue() is global::Charting.ColorPair)
                 {
-                    var boxf = (ChartStyles.ColorPair) prop.GetValue();
+                    var boxf = (global::Charting.ColorPair) prop.GetValue();
                     var dFormat = boxf.GetForeColor();
                     var background = boxf.GetBackColor();
                     this.ForeColor = dFormat;

@@ -1,9 +1,10 @@
 using System.Collections;
 using System.Drawing;
 using com.TalnoNor.Trading.cache.Tools;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using ChartStyles;
 using ChartTools;
+using ColorPair = Charting.ColorPair;
 
 namespace ChartTools2
 {

@@ -3,8 +3,9 @@ using System.Drawing;
 using ChartStyles;
 using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using Color = System.Drawing.Color;
+using ColorPair = Charting.ColorPair;
 
 namespace ChartTools2 {
     /// <summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using ChartStyles;
 using ChartTools;
 using com.TalnoNor.Trading.util;
+using FibonacciLevel = Charting.FibonacciLevel;
 
 namespace ChartTools2
 {

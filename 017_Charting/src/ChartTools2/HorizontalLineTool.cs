@@ -6,6 +6,7 @@ using ChartStyles;
 using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
+using ColorPair = Charting.ColorPair;
 
 #endregion
 

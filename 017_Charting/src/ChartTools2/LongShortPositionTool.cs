@@ -6,7 +6,7 @@ using ChartStyles;
 using System.Drawing.Drawing2D;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache.Tools;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 
 namespace ChartTools2 {
 	partial class LongShortPositionTool : ChartTools.DrawingTool {

@@ -1,7 +1,7 @@
 using System.Collections;
 using com.TalnoNor.Trading.cache.Tools;
 using PropertyItem = ChartStyles.PropertyItem;
-using ColorPair = ChartStyles.ColorPair;
+using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2
 {

@@ -2253,14 +2253,14 @@ namespace Charting
 
                     properities.Add(obj);
 
-                    obj = new ChartStyles.PropertyItem("property.Cluster.HighlightMax.Colors", new ChartStyles.ColorPair(this.maxTextBrush.GetColor(), this.maxBackBrush.GetColor()), 183, type);
+                    obj = new ChartStyles.PropertyItem("property.Cluster.HighlightMax.Colors", new global::Charting.ColorPair(this.maxTextBrush.GetColor(), this.maxBackBrush.GetColor()), 183, type);
                     obj.CategoryType = 8;
                     obj.ConditionalPropObject = true;
                     obj.ConditionalProp = this.highlightMax && this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() != VolumeMode.OnlyDelta;
                     properities.Add(obj);
 
                     var rodName = "property.Cluster.BorderBuySellMaxValue.Colors";
-                    var rodPair = new ChartStyles.ColorPair(maxDeltaBorderPen.Color, Color.Empty);
+                    var rodPair = new global::Charting.ColorPair(maxDeltaBorderPen.Color, Color.Empty);
                     rodPair.SetSecondAsCheckbox(true);
                     rodPair.SetFirstText(ChartStyles.Localizer.Translate("property.borderColor"));
                     obj = new ChartStyles.PropertyItem(rodName, rodPair, 183, type);
@@ -2270,7 +2270,7 @@ namespace Charting
                     properities.Add(obj);
 
                     string clusterName = "property.Cluster.ClusterUpDownColors";
-                    ChartStyles.ColorPair clusterPair = new ChartStyles.ColorPair(clusterUpPen.GetColor(), clusterDownPen.GetColor());
+                    global::Charting.ColorPair clusterPair = new global::Charting.ColorPair(clusterUpPen.GetColor(), clusterDownPen.GetColor());
                     clusterPair.SetFirstText(ChartStyles.Localizer.Translate("property.Cluster.Up"));
                     clusterPair.SetSecondText(ChartStyles.Localizer.Translate("property.Cluster.Down"));
                     obj = new ChartStyles.PropertyItem(clusterName, clusterPair, 183, type);
@@ -2300,7 +2300,7 @@ namespace Charting
                     properities.Add(obj);
 
                     string colorComboName = "property.Cluster.ColorScheme.ByDelta.Colors";
-                    ChartStyles.ColorPair deltaPair = new ChartStyles.ColorPair(deltaBuyBrush.Color, deltaSellBrush.Color);
+                    global::Charting.ColorPair deltaPair = new global::Charting.ColorPair(deltaBuyBrush.Color, deltaSellBrush.Color);
                     deltaPair.SetFirstText(ChartStyles.Localizer.Translate("property.Cluster.ColorScheme.ByDelta.Colors.BuyColor"));
                     deltaPair.SetSecondText(ChartStyles.Localizer.Translate("property.Cluster.ColorScheme.ByDelta.Colors.SellColor"));
                     obj = new ChartStyles.PropertyItem(colorComboName, deltaPair, 183, type);
@@ -2334,7 +2334,7 @@ namespace Charting
                     useBodyColorText = ChartStyles.Localizer.Translate("PairColorSelector.SecondText");
 
                     string PairColorSelectName = "property.Cluster.StrongBuy.Colors";
-                    var fromNow = new ChartStyles.ColorPair(this.strongBuyBrush.GetColor(), Color.Empty);
+                    var fromNow = new global::Charting.ColorPair(this.strongBuyBrush.GetColor(), Color.Empty);
                     fromNow.SetSecondAsCheckbox(true);
                     fromNow.SetFirstText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(PairColorSelectName, fromNow, 183, type);
@@ -2343,7 +2343,7 @@ namespace Charting
                     properities.Add(obj);
 
                     string strongSellNanme = "property.Cluster.StrongSell.Colors";
-                    var fromNow2 = new ChartStyles.ColorPair(this.strongSellBrush.GetColor(), Color.Empty);
+                    var fromNow2 = new global::Charting.ColorPair(this.strongSellBrush.GetColor(), Color.Empty);
                     fromNow2.SetSecondAsCheckbox(true);
                     fromNow2.SetFirstText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(strongSellNanme, fromNow2, 183, type);
@@ -2352,7 +2352,7 @@ namespace Charting
                     properities.Add(obj);
 
                     string neutralNanme = "property.Cluster.Neutral.Colors";
-                    var fromNow3 = new ChartStyles.ColorPair(this.neutralBrush.GetColor(), Color.Empty);
+                    var fromNow3 = new global::Charting.ColorPair(this.neutralBrush.GetColor(), Color.Empty);
                     fromNow3.SetSecondAsCheckbox(true);
                     fromNow3.SetFirstText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(neutralNanme, fromNow3, 183, type);
@@ -2458,7 +2458,7 @@ namespace Charting
                     properities.Add(obj);
 
                     string nameBPP = "property.MarketProfile.ColorScheme.PairColor.Color";
-                    var pairColor = new ChartStyles.ColorPair(positiveBrush.Color, negativeBrush.Color);
+                    var pairColor = new global::Charting.ColorPair(positiveBrush.Color, negativeBrush.Color);
                     pairColor.SetFirstText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Positive"));
                     pairColor.SetSecondText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Negative"));
                     obj = new ChartStyles.PropertyItem(nameBPP, pairColor, 183, type);
@@ -2471,7 +2471,7 @@ namespace Charting
                 type = drawingType == AdvancedChartDrawingType.Cluster || drawingType == AdvancedChartDrawingType.Profile ? "property.hidden" : "property.Data Style";
 
                 string name324 = "property.bodyColor";
-                var pair32 = new ChartStyles.ColorPair(UpBrush.Color, DownBrush.Color);
+                var pair32 = new global::Charting.ColorPair(UpBrush.Color, DownBrush.Color);
                 pair32.SetFirstText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Up"));
                 pair32.SetSecondText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Down"));
                 obj = new ChartStyles.PropertyItem(name324, pair32, 183, type);
@@ -2483,7 +2483,7 @@ namespace Charting
                 properities.Add(obj);
 
                 string name33 = "property.borderColor";
-                ChartStyles.ColorPair pair33 = new ChartStyles.ColorPair(upBorderPen.Color, downBorderPen.Color);
+                global::Charting.ColorPair pair33 = new global::Charting.ColorPair(upBorderPen.Color, downBorderPen.Color);
                 pair33.SetFirstText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Up"));
                 pair33.SetSecondText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Down"));
                 obj = new ChartStyles.PropertyItem(name33, pair33, 183, type);
@@ -2495,7 +2495,7 @@ namespace Charting
                 properities.Add(obj);
 
                 string name34 = "property.wickColor";
-                ChartStyles.ColorPair pair34 = new ChartStyles.ColorPair(wickUpPen.Color, wickDownPen.Color);
+                global::Charting.ColorPair pair34 = new global::Charting.ColorPair(wickUpPen.Color, wickDownPen.Color);
                 pair34.SetFirstText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Up"));
                 pair34.SetSecondText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Down"));
                 obj = new ChartStyles.PropertyItem(name34, pair34, 183, type);
@@ -2603,7 +2603,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.HighlightMax.Colors");
             if (obj != null)
             {
-                var selector1 = (ChartStyles.ColorPair)obj.GetValue();
+                var selector1 = (global::Charting.ColorPair)obj.GetValue();
                 this.maxTextBrush.SetColor(selector1.GetFirstColor());
                 this.maxBackBrush.SetColor(selector1.GetSecondColor());
             }
@@ -2611,14 +2611,14 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.BorderBuySellMaxValue.Colors");
             if (obj != null)
             {
-                var selector1 = (ChartStyles.ColorPair)obj.GetValue();
+                var selector1 = (global::Charting.ColorPair)obj.GetValue();
                 this.maxDeltaBorderPen.Color = selector1.GetFirstColor();
             }
 
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ClusterUpDownColors");
             if (obj != null)
             {
-                var selector = (ChartStyles.ColorPair)obj.GetValue();
+                var selector = (global::Charting.ColorPair)obj.GetValue();
                 clusterUpPen.SetColor(selector.GetFirstColor());
                 clusterDownPen.SetColor(selector.GetSecondColor());
             }
@@ -2646,7 +2646,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.ColorScheme.ByDelta.Colors");
             if (obj != null)
             {
-                var delta = (ChartStyles.ColorPair)obj.GetValue();
+                var delta = (global::Charting.ColorPair)obj.GetValue();
                 deltaBuyBrush.Color = delta.GetFirstColor();
                 deltaSellBrush.Color = delta.GetSecondColor();
             }
@@ -2766,7 +2766,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ColorScheme.PairColor.Color");
             if (obj != null)
             {
-                var friendlyPair = (ChartStyles.ColorPair)obj.GetValue();
+                var friendlyPair = (global::Charting.ColorPair)obj.GetValue();
                 positiveBrush.Color = friendlyPair.GetFirstColor();
                 negativeBrush.Color = friendlyPair.GetSecondColor();
             }
@@ -2775,27 +2775,27 @@ namespace Charting
 
             // FindValue falls back to the theme colours when the property is absent, so the
             // brushes and the dot pens are then reset to theme values.
-            resultSmth1 = ChartStyles.PropertyItem.FindValue(properties, "property.bodyColor", new ChartStyles.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownColor));
-            if (resultSmth1 is ChartStyles.ColorPair)
+            resultSmth1 = ChartStyles.PropertyItem.FindValue(properties, "property.bodyColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownColor));
+            if (resultSmth1 is global::Charting.ColorPair)
             {
-                UpBrush = new System.Drawing.SolidBrush(((ChartStyles.ColorPair)resultSmth1).GetFirstColor());
-                DownBrush = new System.Drawing.SolidBrush(((ChartStyles.ColorPair)resultSmth1).GetSecondColor());
-                dotUpPen.Color = ((ChartStyles.ColorPair)resultSmth1).GetFirstColor();
-                dotDownPen.Color = ((ChartStyles.ColorPair)resultSmth1).GetSecondColor();
+                UpBrush = new System.Drawing.SolidBrush(((global::Charting.ColorPair)resultSmth1).GetFirstColor());
+                DownBrush = new System.Drawing.SolidBrush(((global::Charting.ColorPair)resultSmth1).GetSecondColor());
+                dotUpPen.Color = ((global::Charting.ColorPair)resultSmth1).GetFirstColor();
+                dotDownPen.Color = ((global::Charting.ColorPair)resultSmth1).GetSecondColor();
             }
 
-            resultSmth1 = ChartStyles.PropertyItem.FindValue(properties, "property.borderColor", new ChartStyles.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownBorderColor));
-            if (resultSmth1 is ChartStyles.ColorPair)
+            resultSmth1 = ChartStyles.PropertyItem.FindValue(properties, "property.borderColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownBorderColor));
+            if (resultSmth1 is global::Charting.ColorPair)
             {
-                upBorderPen = new System.Drawing.Pen(((ChartStyles.ColorPair)resultSmth1).GetFirstColor());
-                downBorderPen = new System.Drawing.Pen(((ChartStyles.ColorPair)resultSmth1).GetSecondColor());
+                upBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetFirstColor());
+                downBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetSecondColor());
             }
 
-            resultSmth1 = ChartStyles.PropertyItem.FindValue(properties, "property.wickColor", new ChartStyles.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickDownBorderColor));
-            if (resultSmth1 is ChartStyles.ColorPair)
+            resultSmth1 = ChartStyles.PropertyItem.FindValue(properties, "property.wickColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickDownBorderColor));
+            if (resultSmth1 is global::Charting.ColorPair)
             {
-                wickUpPen = new System.Drawing.Pen(((ChartStyles.ColorPair)resultSmth1).GetFirstColor());
-                wickDownPen = new System.Drawing.Pen(((ChartStyles.ColorPair)resultSmth1).GetSecondColor());
+                wickUpPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetFirstColor());
+                wickDownPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetSecondColor());
             }
 
             resultSmth1 = ChartStyles.PropertyItem.FindValue(properties, "property.Doji");
@@ -2848,7 +2848,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.StrongBuy.Colors");
             if (obj != null)
             {
-                var selector2 = obj.GetValue() as ChartStyles.ColorPair;
+                var selector2 = obj.GetValue() as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
                     this.strongBuyBrush.SetColor(selector2.GetFirstColor());
@@ -2858,7 +2858,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.StrongSell.Colors");
             if (obj != null)
             {
-                var selector2 = obj.GetValue() as ChartStyles.ColorPair;
+                var selector2 = obj.GetValue() as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
                     this.strongSellBrush.SetColor(selector2.GetFirstColor());
@@ -2868,7 +2868,7 @@ namespace Charting
             obj = ChartStyles.PropertyItem.Find(properties, "property.Cluster.Neutral.Colors");
             if (obj != null)
             {
-                var selector2 = obj.GetValue() as ChartStyles.ColorPair;
+                var selector2 = obj.GetValue() as global::Charting.ColorPair;
                 if (selector2 != null)
                 {
                     this.neutralBrush.SetColor(selector2.GetFirstColor());

@@ -807,7 +807,7 @@ namespace Charting
                         continue;
 
                     string name = $"property.BarStatistics.{mode}";
-                    var val = new ChartStyles.ColorPair(modeSettings[mode].PositiveColor, modeSettings[mode].NegativeColor);
+                    var val = new global::Charting.ColorPair(modeSettings[mode].PositiveColor, modeSettings[mode].NegativeColor);
                     val.SetPositiveDescription(modeSettings[mode].HasPositiveNegative ? ChartStyles.Localizer.getText("property.BarStatistics.Positive") : "");
                     val.SetNegativeDescription(modeSettings[mode].HasPositiveNegative ? ChartStyles.Localizer.getText("property.BarStatistics.Negative") : "");
                     // The colour picker's flag is set from the inverse of HasPositiveNegative, so
@@ -871,8 +871,8 @@ namespace Charting
                 pt = ChartStyles.PropertyItem.GetProperty(v, $"property.BarStatistics.{mode}");
                 if (pt != null)
                 {
-                    modeSettings[mode].PositiveColor = ((ChartStyles.ColorPair)pt.getValueByType()).GetPositiveColor();
-                    modeSettings[mode].NegativeColor = ((ChartStyles.ColorPair)pt.getValueByType()).GetNegativeColor();
+                    modeSettings[mode].PositiveColor = ((global::Charting.ColorPair)pt.getValueByType()).GetPositiveColor();
+                    modeSettings[mode].NegativeColor = ((global::Charting.ColorPair)pt.getValueByType()).GetNegativeColor();
                 }
                 pt = ChartStyles.PropertyItem.GetProperty(v, $"property.BarStatistics.{mode}.Visability");
                 if (pt != null)

@@ -2,7 +2,7 @@
 using System.Drawing;
 using System.Linq;
 using com.TalnoNor.Trading.cache.Tools;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 #endregion
 
 namespace Charting

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Collections.Concurrent;
 using System.Linq.Expressions;
 using ChartStyles;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 
 namespace Charting
 {

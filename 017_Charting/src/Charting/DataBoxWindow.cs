@@ -1078,9 +1078,9 @@ namespace Charting
                 // Each saved property is optional; types are checked before casting, and any
                 // failure leaves the remaining settings unread.
                 ChartStyles.PropertyItem item = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.infoWindow_fore_back_color");
-                if (item != null && item.__n52a838dbc41e7db394fb808d() is ChartStyles.ColorPair)
+                if (item != null && item.__n52a838dbc41e7db394fb808d() is global::Charting.ColorPair)
                 {
-                    ChartStyles.ColorPair share_color = (ChartStyles.ColorPair)item.__n52a838dbc41e7db394fb808d();
+                    global::Charting.ColorPair share_color = (global::Charting.ColorPair)item.__n52a838dbc41e7db394fb808d();
                     KeyForeColor = share_color.__nd33fa3850ca81cb4bd5079b6();
                     BackColor = share_color.__n66c702d7d4b7c4184dae33e2();
                 }
@@ -1256,7 +1256,7 @@ namespace Charting
         {
             ArrayList result = new ArrayList();
 
-            ChartStyles.PropertyItem bp = new ChartStyles.PropertyItem("property.infoWindow_fore_back_color", new ChartStyles.ColorPair(KeyForeColor, BackColor), 183, group)
+            ChartStyles.PropertyItem bp = new ChartStyles.PropertyItem("property.infoWindow_fore_back_color", new global::Charting.ColorPair(KeyForeColor, BackColor), 183, group)
             {
                 __nd608bf9d82fc7a01f64ebe2d = new int[]
                     {

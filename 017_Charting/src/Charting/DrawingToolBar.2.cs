@@ -8,7 +8,7 @@ using System.Linq;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 #endregion
 
 namespace Charting

@@ -333,9 +333,9 @@ namespace Charting
             base.callBack(v);
             ChartStyles.PropertyItem property = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(v,
                 "property.infoWindow_fore_back_color");
-            if (property != null && property.__n52a838dbc41e7db394fb808d() is ChartStyles.ColorPair)
+            if (property != null && property.__n52a838dbc41e7db394fb808d() is global::Charting.ColorPair)
             {
-                ChartStyles.ColorPair colors = (ChartStyles.ColorPair)property.__n52a838dbc41e7db394fb808d();
+                global::Charting.ColorPair colors = (global::Charting.ColorPair)property.__n52a838dbc41e7db394fb808d();
                 czp = new SolidBrush(colors.__nd33fa3850ca81cb4bd5079b6());
                 SolidBrush backBrush = new SolidBrush(colors.__n66c702d7d4b7c4184dae33e2());
                 // The point and line colours follow the background colour only when it changes, so

@@ -7,7 +7,7 @@ using AppCore;
 using ChartModel;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.cash;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using Localization;
 using TimeUtils;
 

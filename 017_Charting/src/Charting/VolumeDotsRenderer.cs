@@ -210,14 +210,14 @@ namespace Charting
 				editorItem.DisplayOrder = 50;
 				editorItem.Tooltip = ChartStyles.Localizer.Text("property.VolumeDots.MinDisplayedVolume.Tooltip");
 				result.Add(editorItem);
-				ChartStyles.ColorPair sellColor = new ChartStyles.ColorPair(this.sellBrush.Color, Color.Empty);
+				global::Charting.ColorPair sellColor = new global::Charting.ColorPair(this.sellBrush.Color, Color.Empty);
 				sellColor.SetEnabled(true);
 				sellColor.SetText(string.Empty);
 				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.SellColor", sellColor, 183, "property.VolumeDots");
 				editorItem.DisplayOrder = 60;
 				editorItem.Tooltip = ChartStyles.Localizer.Text("property.VolumeDots.SellColor.Tooltip");
 				result.Add(editorItem);
-				ChartStyles.ColorPair buyColor = new ChartStyles.ColorPair(this.buyBrush.Color, Color.Empty);
+				global::Charting.ColorPair buyColor = new global::Charting.ColorPair(this.buyBrush.Color, Color.Empty);
 				buyColor.SetEnabled(true);
 				buyColor.SetText(string.Empty);
 				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.BuyColor", buyColor, 183, "property.VolumeDots");
@@ -248,10 +248,10 @@ namespace Charting
 				this.minDisplayedVolume = (int)editorItem.GetValue();
 			}
 			editorItem = ChartStyles.PropertyItem.RetrieveWith(v, "property.VolumeDots.SellColor");
-			ChartStyles.ColorPair colorPair;
+			global::Charting.ColorPair colorPair;
 			if (editorItem != null)
 			{
-				colorPair = (editorItem.GetValue() as ChartStyles.ColorPair);
+				colorPair = (editorItem.GetValue() as global::Charting.ColorPair);
 				if (colorPair != null)
 				{
 					this.sellBrush.Color = colorPair.GetColor();
@@ -261,7 +261,7 @@ namespace Charting
 			editorItem = ChartStyles.PropertyItem.RetrieveWith(v, "property.VolumeDots.BuyColor");
 			if (editorItem != null)
 			{
-				colorPair = (editorItem.GetValue() as ChartStyles.ColorPair);
+				colorPair = (editorItem.GetValue() as global::Charting.ColorPair);
 				if (colorPair != null)
 				{
 					this.buyBrush.Color = colorPair.GetColor();

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.util;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 #endregion
 
 namespace Charting

@@ -1,7 +1,7 @@
 using Charting;
 using ChartStyles;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using PortfolioData;
 using System;
 using System.Collections.Generic;

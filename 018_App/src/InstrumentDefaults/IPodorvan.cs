@@ -54,7 +54,7 @@ namespace InstrumentDefaults
             items[TypeKeyPrefix + InstrumentTypeEnum.CORPORATE.ToString()] = new InstrumentTypeDefaults(DefaultLotSets.CorporateLots, DefaultLotSets.CorporateLots[0], 2, InstrumentTypeEnum.CORPORATE);
         }
 
-        public InstrumentTypeDefaults GetItemForInstrument(OrderTypes.IInstrument instrument)
+        public InstrumentTypeDefaults GetItemForInstrument(IInstrument instrument)
         {
             string key = GetKey(instrument);
             InstrumentTypeDefaults item = null;
@@ -68,7 +68,7 @@ namespace InstrumentDefaults
             return item;
         }
 
-        private static string GetKey(OrderTypes.IInstrument instrument)
+        private static string GetKey(IInstrument instrument)
         {
             // The key depends on the instrument's ToString(). If two instruments give the same
             // text, they share one entry.
@@ -79,7 +79,7 @@ namespace InstrumentDefaults
         /// Unlike GetItemForInstrument, this returns only a per-instrument entry and gives null
         /// instead of falling back to the type defaults.
         /// </summary>
-        public InstrumentTypeDefaults FindItemForInstrument(OrderTypes.IInstrument instrument)
+        public InstrumentTypeDefaults FindItemForInstrument(IInstrument instrument)
         {
             string key = GetKey(instrument);
             InstrumentTypeDefaults item = null;
@@ -97,13 +97,13 @@ namespace InstrumentDefaults
         /// <summary>
         /// Removing an instrument that has no entry does nothing.
         /// </summary>
-        public void RemoveInstrument(OrderTypes.IInstrument instrument)
+        public void RemoveInstrument(IInstrument instrument)
         {
             string key = GetKey(instrument);
             items.Remove(key);
         }
 
-        public void AddInstrumentDefault(OrderTypes.IInstrument instrument)
+        public void AddInstrumentDefault(IInstrument instrument)
         {
             string key = GetKey(instrument);
             // An existing per-instrument entry is kept as it is and is not reset to the type
@@ -129,7 +129,7 @@ namespace InstrumentDefaults
         /// <summary>
         /// Update Increment and Digits for instrument.
         /// </summary>
-        public static void ApplyLotSettings(OrderTypes.IInstrument forInstrument, InstrumentTypeDefaults insDefItem)
+        public static void ApplyLotSettings(IInstrument forInstrument, InstrumentTypeDefaults insDefItem)
         {
             if (forInstrument == null)
             {

@@ -65,7 +65,7 @@ namespace ScriptHosting
             {
                 // While the watch mode is non-zero the script is only flagged as disposed rather
                 // than disposed outright.
-                if (sil != (WatchKind)0)
+                if (CurrentMode != (WatchKind)0)
                 {
                     Script.Disposed = true;
                 }
@@ -87,13 +87,13 @@ namespace ScriptHosting
             if (Script != null)
             {
                 Dictionary<string, object> dictionary = new Dictionary<string, object>();
-                foreach (Bytecode.InputItem item in sif)
+                foreach (Bytecode.InputItem item in inputParams)
                 {
                     dictionary[item.Address] = item.Value;
                 }
                 // The block below always returns, so base.InitModules runs only when no script is
                 // attached.
-                Script.InitModules(useTimeout: true);
+                Script.InitModules(true);
                 {
                     foreach (KeyValuePair<string, object> item2 in dictionary)
                     {
@@ -111,10 +111,10 @@ namespace ScriptHosting
         /// </summary>
         internal void SortInputs()
         {
-            sif.Sort();
-            for (int i = 0; i < sif.Count; i++)
+            inputParams.Sort();
+            for (int i = 0; i < inputParams.Count; i++)
             {
-                ((Bytecode.InputItem)sif[i]).OrderNumber = i + 1;
+                ((Bytecode.InputItem)inputParams[i]).OrderNumber = i + 1;
             }
         }
 
@@ -129,7 +129,7 @@ namespace ScriptHosting
             // another entry.
             inputBindings[inputVarDescr.Address] = binding;
             inputVarDescr.Value = binding.ReadValue(binder);
-            sif.Add(inputVarDescr);
+            inputParams.Add(inputVarDescr);
         }
 
         internal void BindInput(Bytecode.InputItem inputVarDescr, PropertyInfo pi, object binder)
@@ -137,7 +137,7 @@ namespace ScriptHosting
             MemberBinding binding = new MemberBinding(pi);
             inputBindings[inputVarDescr.Address] = binding;
             inputVarDescr.Value = binding.ReadValue(binder);
-            sif.Add(inputVarDescr);
+            inputParams.Add(inputVarDescr);
         }
 
         public sealed override Bytecode.InputItem GetInputParameter(int index)
@@ -146,7 +146,7 @@ namespace ScriptHosting
             {
                 return base.GetInputParameter(index);
             }
-            return (Bytecode.InputItem)sif[index];
+            return (Bytecode.InputItem)inputParams[index];
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace ScriptHosting
                     binding.WriteValue(Script, value);
                     // The descriptor is refreshed from a read-back rather than from the argument,
                     // so it holds the converted value.
-                    slv(name).Value = binding.ReadValue(Script);
+                    FindInputParameter(name).Value = binding.ReadValue(Script);
                     return true;
                 }
                 return false;
@@ -187,7 +187,7 @@ namespace ScriptHosting
         /// </summary>
         public override object Invoke(string funcName, params object[] args)
         {
-            if (sil == (WatchKind)2)
+            if (CurrentMode == (WatchKind)2)
             {
                 return null;
             }
@@ -195,7 +195,7 @@ namespace ScriptHosting
             {
                 return base.Invoke(funcName, args);
             }
-            MethodInfo methodInfo = sjv[funcName] as MethodInfo;
+            MethodInfo methodInfo = entryPoints[funcName] as MethodInfo;
             if (methodInfo == null)
             {
                 return null;
@@ -204,14 +204,14 @@ namespace ScriptHosting
             {
                 // This flag marks that a script call is in progress and is cleared in finally even
                 // if the call throws.
-                sjz = true;
+                isBusy = true;
                 // In watch mode 1 the call is bracketed by the two watcher calls; if the call
                 // throws, the closing call is skipped.
-                if (sil == (WatchKind)1)
+                if (CurrentMode == (WatchKind)1)
                 {
-                    sjm.sml(funcName);
+                    GetRootProject().BeginFunctionProfile(funcName);
                     object result = methodInfo.Invoke(Script, args);
-                    sjm.smm(funcName);
+                    GetRootProject().EndFunctionProfile(funcName);
                     return result;
                 }
                 return methodInfo.Invoke(Script, args);
@@ -222,7 +222,7 @@ namespace ScriptHosting
             }
             finally
             {
-                sjz = false;
+                isBusy = false;
             }
             return null;
         }
@@ -437,7 +437,7 @@ namespace ScriptHosting
             }
             ICSharpScript script = Script;
             Type type = script.GetType();
-            sif.Clear();
+            inputParams.Clear();
             MemberInfo[] array = type.FindMembers(MemberTypes.Field | MemberTypes.Property, BindingFlags.Instance | BindingFlags.Public, null, null);
             foreach (MemberInfo memberInfo in array)
             {
@@ -583,7 +583,7 @@ namespace ScriptHosting
                     if (memberInfo.MemberType == MemberTypes.Field)
                     {
                         FieldInfo fieldInfo2 = memberInfo as FieldInfo;
-                        inputItem = inputParameterAttribute.GetInputVarDescriptor(sht, fieldInfo2.Name, fieldInfo2.FieldType);
+                        inputItem = inputParameterAttribute.GetInputVarDescriptor(ProjectName, fieldInfo2.Name, fieldInfo2.FieldType);
                         if (inputItem == null)
                         {
                             continue;
@@ -598,17 +598,17 @@ namespace ScriptHosting
                             continue;
                         }
                         PropertyInfo propertyInfo = memberInfo as PropertyInfo;
-                        inputItem = inputParameterAttribute.GetInputVarDescriptor(sht, propertyInfo.Name, propertyInfo.PropertyType);
+                        inputItem = inputParameterAttribute.GetInputVarDescriptor(ProjectName, propertyInfo.Name, propertyInfo.PropertyType);
                         if (inputItem == null)
                         {
                             continue;
                         }
                         BindInput(inputItem, propertyInfo, script);
                     }
-                    // Without an explicit order, the input's order number comes from axbs.
+                    // Without an explicit order, the input is numbered after the inputs bound so far.
                     if (!inputParameterAttribute.CustomOrder)
                     {
-                        inputItem.OrderNumber = axbs + 1;
+                        inputItem.OrderNumber = inputParams.Count;
                     }
                 }
                 catch (Exception ex3)

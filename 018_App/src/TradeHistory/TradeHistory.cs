@@ -90,7 +90,7 @@ namespace TradeHistory
         object AccessSync { get; }
     }
 
-    public delegate void InstrumentsEventHandler(DataCache2 sender, OrderTypes.IInstrument[] instr);
+    public delegate void InstrumentsEventHandler(DataCache2 sender, IInstrument[] instr);
 
     public delegate void OrderHistoryEventHandler(DataCache2 sender, com.TalnoNor.Trading.cache.OrderHistory orderHistory);
 
@@ -98,7 +98,7 @@ namespace TradeHistory
 
     public delegate void AccountsEventHandler(DataCache2 sender, object[] accounts);
 
-    public delegate void InstrumentEventHandler(DataCache2 sender, OrderTypes.IInstrument instr);
+    public delegate void InstrumentEventHandler(DataCache2 sender, IInstrument instr);
 
     public delegate void ReportMessageEventHandler(DataCache2 sender, App.Messages2.DetailMessage reportMessage);
 

@@ -343,7 +343,7 @@ namespace TradeHistory
             }
         }
 
-        public Quote1Message GetInstrumentLastQuote(OrderTypes.IInstrument ins)
+        public Quote1Message GetInstrumentLastQuote(IInstrument ins)
         {
             if (ins == null)
             {
@@ -402,7 +402,7 @@ namespace TradeHistory
 
         public virtual double RoundPrice(InstrumentDescription instrDescr, double price)
         {
-            OrderTypes.IInstrument instrument = this.PortfolioStore.FindInstrument(instrDescr);
+            IInstrument instrument = this.PortfolioStore.FindInstrument(instrDescr);
             if (instrument == null)
             {
                 return price;
@@ -1216,7 +1216,7 @@ namespace TradeHistory
             {
                 return string.Empty;
             }
-            OrderTypes.IInstrument instrument = TradeApplication.Instance.TradeManager.PortfolioStore.FindInstrument(instrDescr.TradableId, instrDescr.RouteId);
+            IInstrument instrument = TradeApplication.Instance.TradeManager.PortfolioStore.FindInstrument(instrDescr.TradableId, instrDescr.RouteId);
             if (instrument == null)
             {
                 return "";
@@ -2350,7 +2350,7 @@ namespace TradeHistory
             foreach (DataCache2 current in this.DataCaches)
             {
                 Dictionary<InstrumentTypeSettings, List<OrderTypes.NumberFormatter>> dictionary = new Dictionary<InstrumentTypeSettings, List<OrderTypes.NumberFormatter>>();
-                List<OrderTypes.IInstrument> list = current.Instruments.GetInstruments(SymbolOptions.SymbolOptions2.All);
+                List<IInstrument> list = current.Instruments.GetInstruments(SymbolOptions.SymbolOptions2.All);
                 for (int j = 0; j < list.Count; j++)
                 {
                     InstrumentTypeSettings instrumentTypeSttings = list[j].getInstrumentTypeSttings();
@@ -2449,7 +2449,7 @@ namespace TradeHistory
         /// </summary>
         public bool IsSltpAllowedFor(InstrumentTypeEnum instrumentType)
         {
-            return SLTPTriggerParameters.IsAllowedForUser && this.PortfolioStore.GetAllInstruments().FirstOrDefault((OrderTypes.IInstrument instrument) => instrument.InstrType == instrumentType && instrument.IsAllowCustomSLTPTriggerPrice) != null;
+            return SLTPTriggerParameters.IsAllowedForUser && this.PortfolioStore.GetAllInstruments().FirstOrDefault((IInstrument instrument) => instrument.InstrType == instrumentType && instrument.IsAllowCustomSLTPTriggerPrice) != null;
         }
 
         public List<ExternalLinkBase> GetExternalLinks()

@@ -31,7 +31,7 @@ namespace CommandLine
             }
             else if (argValue == CollectMessagesArg)
             {
-                MessageLogging.MessageCollector.SetEnabled(true);
+                App.Content2.CollectionSwitch.IsCollecting = true;
                 return;
             }
 
@@ -43,11 +43,11 @@ namespace CommandLine
             {
                 // StartupFilePath is set only when the file exists. Otherwise it is cleared, so it
                 // never points at a missing file.
-                TradeCore.TradePanelApp.StartupFilePath = argValue;
+                AppCore.ApplicationContext.StartupWorkspaceFile = argValue;
             }
             else
             {
-                TradeCore.TradePanelApp.StartupFilePath = null;
+                AppCore.ApplicationContext.StartupWorkspaceFile = null;
             }
         }
     }

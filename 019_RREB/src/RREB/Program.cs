@@ -8,7 +8,7 @@ using com.TalnoNor.Trading.util;
 
 namespace RREB
 {
-    public class Starter : TradeCore.BaseAppHost
+    public class Starter : TradeHistory.ApplicationHost
     {
         /// <summary>
         /// The static constructor runs before Main, so integrity is verified before any startup
@@ -67,7 +67,7 @@ namespace RREB
 
                 // The TradePanelApp instance must exist before argument parsing, because ParseArgs
                 // writes its static StartupFilePath.
-                new TradeCore.TradePanelApp();
+                new TradeHistory.TradeApplication();
                 CommandLineOptions options = new CommandLineOptions();
                 options.ParseArgs(args);
 
@@ -108,24 +108,24 @@ namespace RREB
                 {
                     // Creating a WPF Window early sets up WPF on this STA thread. Any failure is
                     // ignored.
-                    new System.Windows.Window();
+                    CreateWpfWindow();
                 }
                 catch { }
 
-                UiHost.ControlRegistry.Register((Control)UiHost.HostWindow.GetInstance());
+                ControlLayout.UiHelper.MainInvokeControl = (Control)Screens.MainForm.Instance;
 
-                TradeCore.IndicatorRegistry.Initialize();
+                TradeHistory.TradeApplication.Instance.Initialize();
                 Utils.Initialize();
                 Utils.ctrlShiftNumpadEnter();
 
                 TradeServices.AppInfo.NetFramework46Logging();
 
-                TradeServices.AppInfo.LogPaths(TradeCore.TradePanelApp.GetCurrent());
-                TradeCore.TradePanelApp.GetCurrent().CheckTransferSettings();
+                TradeServices.AppInfo.LogPaths(TradeHistory.TradeApplication.Instance);
+                TradeHistory.TradeApplication.Instance.CheckTransferSettings();
 
                 Preloading.Preloader.Initialize();
 
-                MainWindows.MainForm mainForm = MainWindows.MainForm.GetInstance();
+                Screens.MainForm mainForm = Screens.MainForm.Instance;
 
                 mainForm.InitializeLocale();
 
@@ -133,11 +133,11 @@ namespace RREB
 
                 TradeCore.AppEnvironment.MessageHandler = new Action<string>(TradePanels.PanelMessages.Show);
 
-                TradeServices.AppInfo.EnsureDirectory(TradeServices.AppInfo.GetDataFolder());
+                Charting.AppConfig.EnsureDirectory(Charting.AppConfig.DocumentsAppFolder);
 
                 // Reading Visible forces the status form to be created now, and the value is
                 // discarded.
-                _ = MainWindows.StatusForm.GetInstance().Visible;
+                _ = Screens.Tooltiper.Instance.Visible;
 
                 BackgroundWorkers.WorkerManager.Start();
 
@@ -146,7 +146,7 @@ namespace RREB
                 Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(OnThreadException);
                 AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnUnhandledException);
 
-                TradeCore.StartUpObserverHandler.Complete();
+                Charting.AppConfig.IsStartupComplete = true;
 
                 if (mainForm == null)
                 {
@@ -154,7 +154,7 @@ namespace RREB
                 }
                 else
                 {
-                    mainForm.Launch(options.AutoConnect);
+                    mainForm.Run(options.AutoConnect);
                 }
             }
             catch (Exception eddd)
@@ -269,12 +269,12 @@ namespace RREB
         {
             try
             {
-                if (!File.Exists(TradeServices.AppInfo.GetRenameInfoFile()))
+                if (!File.Exists(Charting.AppConfig.ExecutableTransferIniPath))
                 {
                     return;
                 }
 
-                var allLines = File.ReadAllLines(TradeServices.AppInfo.GetRenameInfoFile());
+                var allLines = File.ReadAllLines(Charting.AppConfig.ExecutableTransferIniPath);
 
                 string afPath = null;
 
@@ -294,12 +294,12 @@ namespace RREB
 
                 // The marker holds the name that was already transferred, which prevents repeating
                 // the copy on later starts.
-                if (File.Exists(TradeServices.AppInfo.GetTransferMarkerFile()) && File.ReadAllText(TradeServices.AppInfo.GetTransferMarkerFile()) == afPath)
+                if (File.Exists(Charting.AppConfig.TransferFinishedPath) && File.ReadAllText(Charting.AppConfig.TransferFinishedPath) == afPath)
                 {
                     return;
                 }
 
-                string dataPath = TradeServices.AppInfo.GetSpecialFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + afPath + "\\";
+                string dataPath = Charting.AppConfig.GetSpecialFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + afPath + "\\";
 
                 if (Directory.Exists(dataPath))
                 {
@@ -336,8 +336,8 @@ namespace RREB
                         {
                             if (File.Exists(Path.Combine(dataPath, filesToCopy[i])))
                             {
-                                string pathDest = Path.Combine(TradeServices.AppInfo.GetSettingsFolder(), filesToCopy[i]);
-                                TradeServices.AppInfo.EnsureDirectory(Path.GetDirectoryName(pathDest));
+                                string pathDest = Path.Combine(Charting.AppConfig.AppDataAppFolder, filesToCopy[i]);
+                                Charting.AppConfig.EnsureDirectory(Path.GetDirectoryName(pathDest));
                                 // Existing files in the settings folder are overwritten. A failed
                                 // file is reported and the loop goes on to the next one.
                                 File.Copy(Path.Combine(dataPath, filesToCopy[i]), pathDest, true);
@@ -352,10 +352,10 @@ namespace RREB
 
                 try
                 {
-                    string dataPath1 = TradeServices.AppInfo.GetSpecialFolderPath(Environment.SpecialFolder.Personal) + "\\" + afPath + "\\";
+                    string dataPath1 = Charting.AppConfig.GetSpecialFolderPath(Environment.SpecialFolder.Personal) + "\\" + afPath + "\\";
                     if (Directory.Exists(dataPath1))
                     {
-                        Utils.CopyDirectory(dataPath1, TradeServices.AppInfo.GetDataFolder(), true, false);
+                        Utils.CopyDirectory(dataPath1, Charting.AppConfig.DocumentsAppFolder, true, false);
                     }
                 }
                 catch (Exception eddd)
@@ -364,7 +364,7 @@ namespace RREB
                 }
                 // AppendAllText adds to any existing marker text. A marker from a different older
                 // name then holds both names and no longer equals afPath.
-                File.AppendAllText(TradeServices.AppInfo.GetTransferMarkerFile(), afPath);
+                File.AppendAllText(Charting.AppConfig.TransferFinishedPath, afPath);
             }
             catch (Exception eddd)
             {
@@ -372,24 +372,24 @@ namespace RREB
             }
         }
 
-        public override void StartBaseApplicationInstance(TradeCore.BaseApplication baseApplication)
+        public override void StartBaseApplicationInstance(TradeHistory.ISymbolFinder baseApplication)
         {
-            new TradeCore.TradePanelApp();
+            new TradeHistory.TradeApplication();
         }
 
-        public override void StartTradePanelInstance(TradeCore.TradePanelApp app)
+        public override void StartTradePanelInstance(TradeHistory.TradeApplication app)
         {
             new TradePanels.TradePanelHost(app);
         }
 
         public static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            MainWindows.MainForm.HandleUnhandledException(sender, e);
+            Screens.MainForm.OnUnhandledException(sender, e);
         }
 
         public static void OnThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
         {
-            MainWindows.MainForm.HandleThreadException(sender, e);
+            Screens.MainForm.OnThreadException(sender, e);
         }
 
         public static void ConfigureRuntime()

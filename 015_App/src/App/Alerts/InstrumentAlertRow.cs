@@ -24,11 +24,11 @@ namespace App.Alerts
 		/// </summary>
 		private static ColumnParams[] columns = new ColumnParams[5]
 		{
-			new ColumnParams("general.Instrument", 117, ValueFormat.LEFT, compareable: false, resizable: true, highlightable: false, updateable: false, printable: false, 0.0, 30, ChartStyle.ALIGN_CENTER, required: true),
-			new ColumnParams("screen.Alerts.TableItem.Condition", 180, ValueFormat.LEFT, compareable: false, resizable: true, highlightable: false, updateable: false, printable: false, 0.0, 30, ChartStyle.ALIGN_LEFT, required: true),
-			new ColumnParams(string.Empty, 25, ValueFormat.LEFT, compareable: false, resizable: true, highlightable: false, updateable: false, printable: false, 0.0, 30, ChartStyle.ALIGN_LEFT, required: true),
-			new ColumnParams(string.Empty, 25, ValueFormat.LEFT, compareable: false, resizable: true, highlightable: false, updateable: false, printable: false, 0.0, 30, ChartStyle.ALIGN_LEFT, required: true),
-			new ColumnParams(string.Empty, 25, ValueFormat.LEFT, compareable: false, resizable: true, highlightable: false, updateable: false, printable: false, 0.0, 30, ChartStyle.ALIGN_LEFT, required: true)
+			new ColumnParams("general.Instrument", 117, ValueFormat.LEFT, false, true, false, false, false, 0.0, 30, ChartStyle.ALIGN_CENTER, true),
+			new ColumnParams("screen.Alerts.TableItem.Condition", 180, ValueFormat.LEFT, false, true, false, false, false, 0.0, 30, ChartStyle.ALIGN_LEFT, true),
+			new ColumnParams(string.Empty, 25, ValueFormat.LEFT, false, true, false, false, false, 0.0, 30, ChartStyle.ALIGN_LEFT, true),
+			new ColumnParams(string.Empty, 25, ValueFormat.LEFT, false, true, false, false, false, 0.0, 30, ChartStyle.ALIGN_LEFT, true),
+			new ColumnParams(string.Empty, 25, ValueFormat.LEFT, false, true, false, false, false, 0.0, 30, ChartStyle.ALIGN_LEFT, true)
 		};
 
 		public InstrumentAlertRow(InstrumentAlert alert, SessionSettings sessionSettings)

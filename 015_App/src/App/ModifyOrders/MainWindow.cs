@@ -33,7 +33,7 @@ using LorbeVik.GeneralDataProvider;
 using AppContext = Session.AppContext;
 namespace App.ModifyOrders
 {
-	[PanelNameAttribute.Control("NewNetTrader")]
+	[ScreenName("NewNetTrader")]
 	public partial class MainWindow : HeaderForm, IThemeLocalizable
 	{
 		public async void callBack(ArrayList properties)

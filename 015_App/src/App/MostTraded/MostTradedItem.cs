@@ -97,10 +97,10 @@ namespace App.MostTraded
 
 		private static readonly ColumnParams[] columns = new ColumnParams[4]
 		{
-			new ColumnParams("AdditionalProperty.Instrument", 105, ColumnAlignment.STRING, is_status_column: false, can_be_customized: true, default_visibility: true, flashing_enabled: false, is_visible: false, 0.0, 30, ColumnAlignment2.none, can_customize: true),
-			new ColumnParams("AdditionalProperty.Trades", 105, ColumnAlignment.INTEGER, is_status_column: false, can_be_customized: true, default_visibility: true, flashing_enabled: false, is_visible: false, 0.0, 30, ColumnAlignment2.none, can_customize: true),
-			new ColumnParams("AdditionalProperty.ChangePR", 105, ColumnAlignment.INTEGER, is_status_column: false, can_be_customized: true, default_visibility: true, flashing_enabled: false, is_visible: false, 0.0, 30, ColumnAlignment2.none, can_customize: true),
-			new ColumnParams("AdditionalProperty.Last", 105, ColumnAlignment.INTEGER, is_status_column: false, can_be_customized: true, default_visibility: true, flashing_enabled: false, is_visible: false, 0.0, 30, ColumnAlignment2.none, can_customize: true)
+			new ColumnParams("AdditionalProperty.Instrument", 105, ColumnAlignment.STRING, false, true, true, false, false, 0.0, 30, ColumnAlignment2.none, true),
+			new ColumnParams("AdditionalProperty.Trades", 105, ColumnAlignment.INTEGER, false, true, true, false, false, 0.0, 30, ColumnAlignment2.none, true),
+			new ColumnParams("AdditionalProperty.ChangePR", 105, ColumnAlignment.INTEGER, false, true, true, false, false, 0.0, 30, ColumnAlignment2.none, true),
+			new ColumnParams("AdditionalProperty.Last", 105, ColumnAlignment.INTEGER, false, true, true, false, false, 0.0, 30, ColumnAlignment2.none, true)
 		};
 	}
 }

@@ -113,7 +113,7 @@ namespace App.ResultPanels
 			return text;
 		}
 
-		public HotKeys.ColumnParams GetColumnParams(int i)
+		public AccountSelection.ColumnParams GetColumnParams(int i)
 		{
 			return columnParams[i];
 		}
@@ -122,16 +122,16 @@ namespace App.ResultPanels
 		{
 			// The order of these eight entries must match the case numbers in getValue and the
 			// column checks in GetDataType and getColumnLabel.
-			columnParams = new HotKeys.ColumnParams[8]
+			columnParams = new AccountSelection.ColumnParams[8]
 			{
-				new HotKeys.ColumnParams("panel.synolio.resultTable.IbovOnline", 110, ColumnAlignment.Start, omitFromMenu: false, allowSsetMerge: true, isFixable: false, isCleared: false, alwaysVisibleInMenu: false, 0.0, 30, ColumnFormat.Normal, isCellHighlightingAllowed: true),
-				new HotKeys.ColumnParams("panel.synolio.resultTable.SynolioWinfut", 110, ColumnAlignment.Start, omitFromMenu: false, allowSsetMerge: true, isFixable: false, isCleared: false, alwaysVisibleInMenu: false, 0.0, 30, ColumnFormat.Normal, isCellHighlightingAllowed: true),
-				new HotKeys.ColumnParams("panel.synolio.resultTable.WinDistortion", 110, ColumnAlignment.Start, omitFromMenu: false, allowSsetMerge: true, isFixable: false, isCleared: false, alwaysVisibleInMenu: false, 0.0, 30, ColumnFormat.Normal, isCellHighlightingAllowed: true),
-				new HotKeys.ColumnParams("panel.synolio.resultTable.Winfut", 110, ColumnAlignment.Start, omitFromMenu: false, allowSsetMerge: true, isFixable: false, isCleared: false, alwaysVisibleInMenu: false, 0.0, 30, ColumnFormat.Normal, isCellHighlightingAllowed: true),
-				new HotKeys.ColumnParams("panel.synolio.resultTable.Ibov", 110, ColumnAlignment.Start, omitFromMenu: false, allowSsetMerge: true, isFixable: false, isCleared: false, alwaysVisibleInMenu: false, 0.0, 30, ColumnFormat.Normal, isCellHighlightingAllowed: true),
-				new HotKeys.ColumnParams("panel.synolio.resultTable.WinDistInd", 110, ColumnAlignment.Start, omitFromMenu: false, allowSsetMerge: true, isFixable: false, isCleared: false, alwaysVisibleInMenu: false, 0.0, 30, ColumnFormat.Normal, isCellHighlightingAllowed: true),
-				new HotKeys.ColumnParams("panel.synolio.additionalResultTable.PelaSelic", 110, ColumnAlignment.Start, omitFromMenu: false, allowSsetMerge: true, isFixable: false, isCleared: false, alwaysVisibleInMenu: false, 0.0, 30, ColumnFormat.Normal, isCellHighlightingAllowed: true),
-				new HotKeys.ColumnParams("panel.synolio.additionalResultTable.ByTheRollingPoints", 110, ColumnAlignment.Start, omitFromMenu: false, allowSsetMerge: true, isFixable: false, isCleared: false, alwaysVisibleInMenu: false, 0.0, 30, ColumnFormat.Normal, isCellHighlightingAllowed: true)
+				new AccountSelection.ColumnParams("panel.synolio.resultTable.IbovOnline", 110, ColumnAlignment.Start, false, true, false, false, false, 0.0, 30, ColumnFormat.Normal, true),
+				new AccountSelection.ColumnParams("panel.synolio.resultTable.SynolioWinfut", 110, ColumnAlignment.Start, false, true, false, false, false, 0.0, 30, ColumnFormat.Normal, true),
+				new AccountSelection.ColumnParams("panel.synolio.resultTable.WinDistortion", 110, ColumnAlignment.Start, false, true, false, false, false, 0.0, 30, ColumnFormat.Normal, true),
+				new AccountSelection.ColumnParams("panel.synolio.resultTable.Winfut", 110, ColumnAlignment.Start, false, true, false, false, false, 0.0, 30, ColumnFormat.Normal, true),
+				new AccountSelection.ColumnParams("panel.synolio.resultTable.Ibov", 110, ColumnAlignment.Start, false, true, false, false, false, 0.0, 30, ColumnFormat.Normal, true),
+				new AccountSelection.ColumnParams("panel.synolio.resultTable.WinDistInd", 110, ColumnAlignment.Start, false, true, false, false, false, 0.0, 30, ColumnFormat.Normal, true),
+				new AccountSelection.ColumnParams("panel.synolio.additionalResultTable.PelaSelic", 110, ColumnAlignment.Start, false, true, false, false, false, 0.0, 30, ColumnFormat.Normal, true),
+				new AccountSelection.ColumnParams("panel.synolio.additionalResultTable.ByTheRollingPoints", 110, ColumnAlignment.Start, false, true, false, false, false, 0.0, 30, ColumnFormat.Normal, true)
 			};
 		}
 	}

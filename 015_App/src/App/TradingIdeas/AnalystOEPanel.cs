@@ -17,7 +17,7 @@ using Ui2;
 
 namespace App.TradingIdeas
 {
-	[AppSettings.ControlNameAttribute("TradingIdeaAnalystAdvancedOE")]
+	[ControlNameAttribute("TradingIdeaAnalystAdvancedOE")]
 	partial class AnalystOEPanel : NewStyleOrderEntryPanel2
 	{
 		internal override bool CounterpartyIsAllowed

@@ -18,7 +18,7 @@ using OrderValidation;
 
 namespace App.TradingIdeas
 {
-    [AppSettings.ControlName("TradingIdeaAdvancedOE")]
+    [ControlName("TradingIdeaAdvancedOE")]
     public class TradingIdeaAdvancedOrderEntry : NewStyleOrderEntryPanel2
     {
         private ActionActionPanel actionPanel;

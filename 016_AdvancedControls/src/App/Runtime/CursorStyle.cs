@@ -6,6 +6,10 @@ namespace App.Runtime
     internal enum CursorStyle
     {
         Arrow,
-        Hand
+        Hand,
+
+        // ToggleButton's hover state.
+        Normal = Arrow,
+        MouseOver = Hand
     }
 }

@@ -7,6 +7,13 @@ namespace App.Runtime
     {
         Left,
         Center,
-        Right
+        Right,
+
+        // Shadow directions of ThemeManager.DrawShadowedText: Default takes the theme's direction,
+        // Bottom (SouthEast) puts the shadow below the text, any other above it.
+        None,
+        Default,
+        Bottom,
+        SouthEast = Bottom
     }
 }

@@ -13,6 +13,11 @@ namespace App.Runtime
         Embedded = 2,
         Localized = 4,
         Compressed = 8,
-        All = Cached | Embedded | Localized | Compressed
+        All = Cached | Embedded | Localized | Compressed,
+
+        // The corners ThemeManager.CreateRoundedPath rounds: 1 top-left, 2 top-right, 4
+        // bottom-left, 8 bottom-right.
+        Left = Cached | Localized,
+        Right = Embedded | Compressed
     }
 }

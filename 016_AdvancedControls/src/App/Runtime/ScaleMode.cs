@@ -6,6 +6,14 @@ namespace App.Runtime
     public enum ScaleMode
     {
         Normal,
-        Scaled
+        Scaled,
+
+        // The names callers use for the calling thread: the UI thread (0) draws with the theme's
+        // own bitmaps, pens and brushes; Control asks for the copies made for other threads.
+        MainThread = Normal,
+        UI = Normal,
+        Default = Normal,
+        None = Normal,
+        Control = Scaled
     }
 }

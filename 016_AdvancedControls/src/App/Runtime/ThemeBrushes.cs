@@ -256,15 +256,15 @@ namespace App.Runtime {
         private System.Drawing.Brush updaterProgressLineEmptyBrush;
         private System.Drawing.Brush updaterProgressBackgroundBrush;
         private System.Drawing.Brush updaterTextBrush;
-        private System.Windows.Media.Brush onBoardingBackDefaultBrush;
-        private System.Windows.Media.Brush onBoardingButtonBackHoverBrush;
-        private System.Windows.Media.Brush onBoardingCloseButtonBackHoverBrush;
-        private System.Windows.Media.Brush onBoardingStartButtonHoverBrush;
-        private System.Windows.Media.Brush onBoardingButtonTextDefaultBrush;
-        private System.Windows.Media.Brush onBoardingPagingPointBrush;
-        private System.Windows.Media.Brush onBoardingButtonBackDefaultBrush;
-        private System.Windows.Media.Brush onBoardingHeaderBrush;
-        private System.Windows.Media.Brush onBoardingTextBrush;
+        private object onBoardingBackDefaultBrush;
+        private object onBoardingButtonBackHoverBrush;
+        private object onBoardingCloseButtonBackHoverBrush;
+        private object onBoardingStartButtonHoverBrush;
+        private object onBoardingButtonTextDefaultBrush;
+        private object onBoardingPagingPointBrush;
+        private object onBoardingButtonBackDefaultBrush;
+        private object onBoardingHeaderBrush;
+        private object onBoardingTextBrush;
         private Pen alertImportanceMediumDefaultPen;
         private System.Drawing.Brush alertImportanceMediumDefaultBrush;
         private Pen alertImportanceMediumHoverPen;
@@ -2470,7 +2470,7 @@ namespace App.Runtime {
         /// </summary>
         public System.Windows.Media.Brush OnBoardingBackDefaultBrush {
             get {
-                return this.onBoardingBackDefaultBrush;
+                return (System.Windows.Media.Brush)this.onBoardingBackDefaultBrush;
             }
             set {
                 this.onBoardingBackDefaultBrush = value;
@@ -2479,7 +2479,7 @@ namespace App.Runtime {
 
         public System.Windows.Media.Brush OnBoardingButtonBackHoverBrush {
             get {
-                return this.onBoardingButtonBackHoverBrush;
+                return (System.Windows.Media.Brush)this.onBoardingButtonBackHoverBrush;
             }
             set {
                 this.onBoardingButtonBackHoverBrush = value;
@@ -2488,7 +2488,7 @@ namespace App.Runtime {
 
         public System.Windows.Media.Brush OnBoardingCloseButtonBackHoverBrush {
             get {
-                return this.onBoardingCloseButtonBackHoverBrush;
+                return (System.Windows.Media.Brush)this.onBoardingCloseButtonBackHoverBrush;
             }
             set {
                 this.onBoardingCloseButtonBackHoverBrush = value;
@@ -2497,7 +2497,7 @@ namespace App.Runtime {
 
         public System.Windows.Media.Brush OnBoardingStartButtonHoverBrush {
             get {
-                return this.onBoardingStartButtonHoverBrush;
+                return (System.Windows.Media.Brush)this.onBoardingStartButtonHoverBrush;
             }
             set {
                 this.onBoardingStartButtonHoverBrush = value;
@@ -2506,7 +2506,7 @@ namespace App.Runtime {
 
         public System.Windows.Media.Brush OnBoardingButtonTextDefaultBrush {
             get {
-                return this.onBoardingButtonTextDefaultBrush;
+                return (System.Windows.Media.Brush)this.onBoardingButtonTextDefaultBrush;
             }
             set {
                 this.onBoardingButtonTextDefaultBrush = value;
@@ -2515,7 +2515,7 @@ namespace App.Runtime {
 
         public System.Windows.Media.Brush OnBoardingPagingPointBrush {
             get {
-                return this.onBoardingPagingPointBrush;
+                return (System.Windows.Media.Brush)this.onBoardingPagingPointBrush;
             }
             set {
                 this.onBoardingPagingPointBrush = value;
@@ -2524,7 +2524,7 @@ namespace App.Runtime {
 
         public System.Windows.Media.Brush OnBoardingButtonBackDefaultBrush {
             get {
-                return this.onBoardingButtonBackDefaultBrush;
+                return (System.Windows.Media.Brush)this.onBoardingButtonBackDefaultBrush;
             }
             set {
                 this.onBoardingButtonBackDefaultBrush = value;
@@ -2533,7 +2533,7 @@ namespace App.Runtime {
 
         public System.Windows.Media.Brush OnBoardingHeaderBrush {
             get {
-                return this.onBoardingHeaderBrush;
+                return (System.Windows.Media.Brush)this.onBoardingHeaderBrush;
             }
             set {
                 this.onBoardingHeaderBrush = value;
@@ -2542,7 +2542,7 @@ namespace App.Runtime {
 
         public System.Windows.Media.Brush OnBoardingTextBrush {
             get {
-                return this.onBoardingTextBrush;
+                return (System.Windows.Media.Brush)this.onBoardingTextBrush;
             }
             set {
                 this.onBoardingTextBrush = value;
@@ -3024,20 +3024,11 @@ namespace App.Runtime {
             this.UpdaterProgressLineEmptyBrush = new SolidBrush(colors.UpdaterScreenProgressLineEmpty_Color);
             this.UpdaterProgressBackgroundBrush = new SolidBrush(colors.UpdaterScreenProgressBackground_Color);
             this.UpdaterTextBrush = new SolidBrush(colors.UpdaterScreenText_Color);
-            // These brushes are WPF SolidColorBrush, not GDI+ brushes. The matching theme colours
-            // must therefore be System.Windows.Media.Color values. They cannot be shared with the
-            // Windows Forms drawing code above.
-            this.OnBoardingBackDefaultBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingBackDefaultColor);
-            this.OnBoardingButtonBackHoverBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingButtonBackHoverColor);
-            this.OnBoardingButtonTextDefaultBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingButtonTextDefaultColor);
-            this.OnBoardingCloseButtonBackHoverBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingCloseButtonBackHoverColor);
-            this.OnBoardingStartButtonHoverBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingStartButtonHoverColor);
-            this.OnBoardingPagingPointBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingPagingPointDefaultColor);
-            this.OnBoardingButtonBackDefaultBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingButtonBackDefaultColor);
-            // The member name without the second g is the one the theme class exposes. Correcting
-            // the spelling here alone would not compile.
-            this.OnBoardingHeaderBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardinHeaderColor);
-            this.OnBoardingTextBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardinTextColor);
+            // Where WPF is absent (Mono) only the WPF brushes are left unset.
+            try {
+                this.ApplyMediaBrushes(colors);
+            } catch (System.IO.FileNotFoundException) {
+            }
             this.AlertImportanceMediumDefaultPen = new Pen(colors.AlertScreen_ImportanceMedium_DefaultColor);
             this.AlertImportanceMediumDefaultBrush = new SolidBrush(colors.AlertScreen_ImportanceMedium_DefaultColor);
             this.AlertImportanceMediumHoverPen = new Pen(colors.AlertScreen_ImportanceMedium_HoverColor);
@@ -3117,6 +3108,27 @@ namespace App.Runtime {
             // The same ordering rule applies here: UnselectedBorderBrush must be assigned on the
             // line before.
             this.EntitlementProgressBarUnselectedBorderPen = new Pen(this.EntitlementProgressBarUnselectedBorderBrush);
+        }
+
+        /// <summary>
+        /// The WPF brushes are built in a method of their own: a method that names a WPF type fails
+        /// as a whole where WPF is absent (Mono).
+        /// </summary>
+        private void ApplyMediaBrushes(com.TalnoNor.Trading.ThemeColors colors) {
+            // These brushes are WPF SolidColorBrush, not GDI+ brushes. The matching theme colours
+            // must therefore be System.Windows.Media.Color values. They cannot be shared with the
+            // Windows Forms drawing code above.
+            this.OnBoardingBackDefaultBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingBackDefaultColor);
+            this.OnBoardingButtonBackHoverBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingButtonBackHoverColor);
+            this.OnBoardingButtonTextDefaultBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingButtonTextDefaultColor);
+            this.OnBoardingCloseButtonBackHoverBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingCloseButtonBackHoverColor);
+            this.OnBoardingStartButtonHoverBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingStartButtonHoverColor);
+            this.OnBoardingPagingPointBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingPagingPointDefaultColor);
+            this.OnBoardingButtonBackDefaultBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardingButtonBackDefaultColor);
+            // The member name without the second g is the one the theme class exposes. Correcting
+            // the spelling here alone would not compile.
+            this.OnBoardingHeaderBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardinHeaderColor);
+            this.OnBoardingTextBrush = new System.Windows.Media.SolidColorBrush(colors.OnBoardinTextColor);
         }
     }
 }

@@ -1,5 +1,5 @@
-using aa;
 using com.TalnoNor.Trading;
+using Drawing;
 using System.Drawing;
 
 namespace App.Runtime
@@ -345,12 +345,6 @@ namespace App.Runtime
             colors.DockingTextColor = Color.FromArgb(0, 0, 0);
 
             colors.LoginScreen_Border_Color = ColorTranslator.FromHtml("#3EA7DE");
-            // #DEFFFFFF is white with alpha 0xDE (222 of 255, about 87%), so the login background
-            // is slightly translucent. The result goes through ColorHelper.jb before it is stored,
-            // as do the next two colours.
-            colors.LoginScreen_Background_Color = ColorHelper.jb(ColorTranslator.FromHtml("#DEFFFFFF"));
-            colors.LoginScreen_CloseButton_DefaultColor = ColorHelper.jb(ColorTranslator.FromHtml("#1F1F1F"));
-            colors.LoginScreen_CloseButton_HoverColor = ColorHelper.jb(ColorTranslator.FromHtml("#FF0000"));
 
             //Depth Color
             colors.MarketDepth_Layer0_Bids_BackColor = Color.FromArgb(84, 199, 252);
@@ -2052,18 +2046,15 @@ namespace App.Runtime
             colors.Chart_SM_StatisticsRenderer_ValueForeColor = ColorTranslator.FromHtml("#FFFFFF");
             colors.Chart_SM_StatisticsRenderer_HeaderForeColor = ColorTranslator.FromHtml("#FFFFFF");
 
-            //OnBoarding Screen
-            colors.OnBoardingBackDefaultColor = System.Windows.Media.Color.FromArgb(0xB2, 0x1F, 0x24, 0x20);
-            // FromRgb sets alpha to 255, so these onboarding colours are opaque.
-            colors.OnBoardingButtonBackDefaultColor = System.Windows.Media.Color.FromRgb(0x4D, 0x5B, 0x78);
-            colors.OnBoardingButtonBackHoverColor = System.Windows.Media.Color.FromRgb(0x1F, 0x2C, 0x4E);
-            colors.OnBoardingCloseButtonBackHoverColor = System.Windows.Media.Color.FromRgb(0xFF, 0x28, 0x51);
-            colors.OnBoardingStartButtonHoverColor = System.Windows.Media.Color.FromRgb(0x1F, 0x2C, 0x4E);
-            colors.OnBoardingButtonTextDefaultColor = System.Windows.Media.Color.FromRgb(0xFF, 0xFF, 0xFF);
-            // 0x4C alpha is 76 of 255, about 30%, so inactive paging points are faint white.
-            colors.OnBoardingPagingPointDefaultColor = System.Windows.Media.Color.FromArgb(0x4C, 0xFF, 0xFF, 0xFF);
-            colors.OnBoardinHeaderColor = System.Windows.Media.Color.FromRgb(0xFF, 0xB3, 0x00);
-            colors.OnBoardinTextColor = System.Windows.Media.Color.FromRgb(0xFF, 0xFF, 0xFF);
+            // The WPF colours (login screen, onboarding) are set in a method of their own, so that
+            // where WPF is absent (Mono) only they stay unset.
+            try
+            {
+                SetMediaColors2(colors);
+            }
+            catch (System.IO.FileNotFoundException)
+            {
+            }
 
             //Updater progreesbar
             colors.UpdaterScreenProgressBar_Color = Color.FromArgb(62, 167, 222);
@@ -2325,6 +2316,32 @@ namespace App.Runtime
             // The caller receives the fully populated instance. Every call builds a new one, so
             // caching the result is up to the caller.
             return colors;
+        }
+
+        /// <summary>
+        /// The WPF colours of the light palette; see CreateDefaultTheme2.
+        /// </summary>
+        private static void SetMediaColors2(ThemeColors colors)
+        {
+            // #DEFFFFFF is white with alpha 0xDE (222 of 255, about 87%), so the login background
+            // is slightly translucent. The result goes through ToMediaColor before it is stored,
+            // as do the next two colours.
+            colors.LoginScreen_Background_Color = ColorExtensions.ToMediaColor(ColorTranslator.FromHtml("#DEFFFFFF"));
+            colors.LoginScreen_CloseButton_DefaultColor = ColorExtensions.ToMediaColor(ColorTranslator.FromHtml("#1F1F1F"));
+            colors.LoginScreen_CloseButton_HoverColor = ColorExtensions.ToMediaColor(ColorTranslator.FromHtml("#FF0000"));
+
+            //OnBoarding Screen
+            colors.OnBoardingBackDefaultColor = System.Windows.Media.Color.FromArgb(0xB2, 0x1F, 0x24, 0x20);
+            // FromRgb sets alpha to 255, so these onboarding colours are opaque.
+            colors.OnBoardingButtonBackDefaultColor = System.Windows.Media.Color.FromRgb(0x4D, 0x5B, 0x78);
+            colors.OnBoardingButtonBackHoverColor = System.Windows.Media.Color.FromRgb(0x1F, 0x2C, 0x4E);
+            colors.OnBoardingCloseButtonBackHoverColor = System.Windows.Media.Color.FromRgb(0xFF, 0x28, 0x51);
+            colors.OnBoardingStartButtonHoverColor = System.Windows.Media.Color.FromRgb(0x1F, 0x2C, 0x4E);
+            colors.OnBoardingButtonTextDefaultColor = System.Windows.Media.Color.FromRgb(0xFF, 0xFF, 0xFF);
+            // 0x4C alpha is 76 of 255, about 30%, so inactive paging points are faint white.
+            colors.OnBoardingPagingPointDefaultColor = System.Windows.Media.Color.FromArgb(0x4C, 0xFF, 0xFF, 0xFF);
+            colors.OnBoardinHeaderColor = System.Windows.Media.Color.FromRgb(0xFF, 0xB3, 0x00);
+            colors.OnBoardinTextColor = System.Windows.Media.Color.FromRgb(0xFF, 0xFF, 0xFF);
         }
     }
 }

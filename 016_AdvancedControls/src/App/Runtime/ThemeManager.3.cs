@@ -6,9 +6,7 @@ using System.Linq;
 using System.Reflection;
 using APNGLib;
 using Interop;
-using com.TalnoNor.Common;
 using com.TalnoNor.Trading;
-using com.TalnoNor.TradingAPI;
 
 namespace App.Runtime
 {

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using com.TalnoNor.Trading;
 using MediaColor = System.Windows.Media.Color;
+using ColorHelper = Drawing.ColorExtensions;
 
 namespace App.Runtime
 {
@@ -272,13 +273,6 @@ namespace App.Runtime
 
                 // LoginScreen
                 theme.LoginScreen_Border_Color = Color.FromArgb(98, 183, 255);
-                // The login screen colours pass through ColorHelper.ToMediaColor instead of being
-                // stored as System.Drawing colours like the rest. Alpha 0x7F in this string is
-                // 127, about half opacity.
-                theme.LoginScreen_Background_Color = ColorHelper.ToMediaColor(ColorTranslator.FromHtml("#7F000000"));
-                // Six hex digits, so this reaches ToMediaColor fully opaque.
-                theme.LoginScreen_CloseButton_DefaultColor= ColorHelper.ToMediaColor(ColorTranslator.FromHtml("#62B7FF"));
-                theme.LoginScreen_CloseButton_HoverColor= ColorHelper.ToMediaColor(ColorTranslator.FromHtml("#FF0000"));
                 ///Market depth
                 theme.MarketDepth_Layer0_Bids_BackColor = Color.FromArgb(31, 143, 231);
                 theme.MarketDepth_Layer1_Bids_BackColor = Color.FromArgb(29, 133, 215);
@@ -1838,17 +1832,15 @@ namespace App.Runtime
                 theme.Chart_SM_StatisticsRenderer_ValueForeColor = ColorTranslator.FromHtml("#FFFFFF");
                 theme.Chart_SM_StatisticsRenderer_HeaderForeColor = Color.FromArgb(98, 230, 217);
 
-                //OnBoarding
-                theme.OnBoardingBackDefaultColor = MediaColor.FromArgb(178, 31, 36, 32);
-                theme.OnBoardingButtonBackDefaultColor = MediaColor.FromRgb(77, 91, 120);
-                theme.OnBoardingButtonBackHoverColor = MediaColor.FromRgb(31, 44, 78);
-                theme.OnBoardingCloseButtonBackHoverColor = MediaColor.FromRgb(194, 26, 45);
-                theme.OnBoardingStartButtonHoverColor = MediaColor.FromRgb(31, 44, 78);
-                theme.OnBoardingButtonTextDefaultColor = MediaColor.FromRgb(255, 255, 255);
-                // White at alpha 76, about 30%, for inactive paging points.
-                theme.OnBoardingPagingPointDefaultColor = MediaColor.FromArgb(76, 255, 255, 255);
-                theme.OnBoardinHeaderColor = MediaColor.FromRgb(255, 179, 0);
-                theme.OnBoardinTextColor = MediaColor.FromRgb(255, 255, 255);
+                // The WPF colours (login screen, onboarding) are set in a method of their own, so
+                // that where WPF is absent (Mono) only they stay unset.
+                try
+                {
+                    SetMediaColors(theme);
+                }
+                catch (System.IO.FileNotFoundException)
+                {
+                }
 
                 //Updater Screen
                 theme.UpdaterScreenProgressBar_Color = Color.FromArgb(0x3e, 0xa7, 0xde);
@@ -2088,6 +2080,32 @@ namespace App.Runtime
             // Every property the method sets is filled in on the returned object. Properties it
             // never touches keep whatever ThemeColors gives them on construction.
             return theme;
+        }
+
+        /// <summary>
+        /// The WPF colours of the dark palette; see CreateDefaultTheme.
+        /// </summary>
+        static void SetMediaColors(ThemeColors theme)
+        {
+            // The login screen colours pass through ColorHelper.ToMediaColor instead of being
+            // stored as System.Drawing colours like the rest. Alpha 0x7F in this string is
+            // 127, about half opacity.
+            theme.LoginScreen_Background_Color = ColorHelper.ToMediaColor(ColorTranslator.FromHtml("#7F000000"));
+            // Six hex digits, so this reaches ToMediaColor fully opaque.
+            theme.LoginScreen_CloseButton_DefaultColor= ColorHelper.ToMediaColor(ColorTranslator.FromHtml("#62B7FF"));
+            theme.LoginScreen_CloseButton_HoverColor= ColorHelper.ToMediaColor(ColorTranslator.FromHtml("#FF0000"));
+
+            //OnBoarding
+            theme.OnBoardingBackDefaultColor = MediaColor.FromArgb(178, 31, 36, 32);
+            theme.OnBoardingButtonBackDefaultColor = MediaColor.FromRgb(77, 91, 120);
+            theme.OnBoardingButtonBackHoverColor = MediaColor.FromRgb(31, 44, 78);
+            theme.OnBoardingCloseButtonBackHoverColor = MediaColor.FromRgb(194, 26, 45);
+            theme.OnBoardingStartButtonHoverColor = MediaColor.FromRgb(31, 44, 78);
+            theme.OnBoardingButtonTextDefaultColor = MediaColor.FromRgb(255, 255, 255);
+            // White at alpha 76, about 30%, for inactive paging points.
+            theme.OnBoardingPagingPointDefaultColor = MediaColor.FromArgb(76, 255, 255, 255);
+            theme.OnBoardinHeaderColor = MediaColor.FromRgb(255, 179, 0);
+            theme.OnBoardinTextColor = MediaColor.FromRgb(255, 255, 255);
         }
 
     }

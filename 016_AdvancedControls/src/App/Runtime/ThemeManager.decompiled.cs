@@ -679,7 +679,7 @@ namespace App.Runtime
             if (this.ThemeCode != code || resetLayouts)
             {
                 this.ThemeCode = code;
-                this.ActiveTheme = this.CreateTheme((int)code, true);
+                this.ActiveTheme = ThemeManager.CreateTheme((int)code, true);
                 // During the constructor the static instance is still null, so the initial Dark
                 // theme is applied without notifying anyone.
                 if (ThemeManager.instance != null)
@@ -776,8 +776,6 @@ namespace App.Runtime
         private AppFonts themeState;
 
         private static ContextMenuStrip contextMenu;
-
-        private static ThemeManager instance;
 
         private Timer refreshTimer;
 

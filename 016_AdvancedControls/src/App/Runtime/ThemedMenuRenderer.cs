@@ -6,10 +6,7 @@ using System.Windows.Forms;
 using APNGLib;
 using AdvancedControls;
 using Drawing;
-using com.TalnoNor.Common;
-using com.TalnoNor.Properties;
 using com.TalnoNor.Trading;
-using com.TalnoNor.TradingAPI;
 
 namespace App.Runtime
 {

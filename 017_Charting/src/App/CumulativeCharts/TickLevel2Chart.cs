@@ -717,7 +717,7 @@ namespace App.CumulativeCharts
                 typedProperty.visible = this.chart.Level2Visible;
                 arrayList.Add(typedProperty);
                 string caption = "property.tickLevel2.LimitOrders";
-                ChartStyles.ColorPair value = new ChartStyles.ColorPair(this.bidColorNew.Color, this.askColorNew.Color);
+                global::Charting.ColorPair value = new global::Charting.ColorPair(this.bidColorNew.Color, this.askColorNew.Color);
                 value.SetBidCaption("Buy");
                 value.SetAskCaption("Sell");
                 typedProperty = new ChartStyles.PropertyItem(caption, value, 183, "property.Data Style");
@@ -725,7 +725,7 @@ namespace App.CumulativeCharts
                 typedProperty.visible = this.chart.Level2Visible;
                 arrayList.Add(typedProperty);
                 string caption2 = "property.tickLevel2.NewLimitOrders";
-                ChartStyles.ColorPair value2 = new ChartStyles.ColorPair(this.bidMarkerColor.Color, this.askMarkerColor.Color);
+                global::Charting.ColorPair value2 = new global::Charting.ColorPair(this.bidMarkerColor.Color, this.askMarkerColor.Color);
                 value2.SetBidCaption("Buy");
                 value2.SetAskCaption("Sell");
                 typedProperty = new ChartStyles.PropertyItem(caption2, value2, 183, "property.Data Style");
@@ -784,18 +784,18 @@ namespace App.CumulativeCharts
                 this.numberOfLevels = (int)typedProperty.GetValue();
             }
             typedProperty = ChartStyles.PropertyItem.getTypedProperty(properties, "property.tickLevel2.LimitOrders");
-            if (typedProperty != null && typedProperty.GetValue() is ChartStyles.ColorPair)
+            if (typedProperty != null && typedProperty.GetValue() is global::Charting.ColorPair)
             {
-                ChartStyles.ColorPair limitColors = (ChartStyles.ColorPair)typedProperty.GetValue();
+                global::Charting.ColorPair limitColors = (global::Charting.ColorPair)typedProperty.GetValue();
                 // Colours are changed on the existing brushes and pens rather than through the
                 // setters, so no new GDI objects are created.
                 this.bidColorNew.Color = limitColors.BidColor();
                 this.askColorNew.Color = limitColors.AskColor();
             }
             typedProperty = ChartStyles.PropertyItem.getTypedProperty(properties, "property.tickLevel2.NewLimitOrders");
-            if (typedProperty != null && typedProperty.GetValue() is ChartStyles.ColorPair)
+            if (typedProperty != null && typedProperty.GetValue() is global::Charting.ColorPair)
             {
-                ChartStyles.ColorPair markerColors = (ChartStyles.ColorPair)typedProperty.GetValue();
+                global::Charting.ColorPair markerColors = (global::Charting.ColorPair)typedProperty.GetValue();
                 this.bidMarkerColor.Color = markerColors.BidColor();
                 this.askMarkerColor.Color = markerColors.AskColor();
             }

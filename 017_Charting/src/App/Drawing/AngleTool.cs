@@ -4,7 +4,7 @@ using System.Linq;
 using ChartTools;
 using Charting;
 using ChartTools2;
-using FibonacciLevel = ChartStyles.FibonacciLevel;
+using FibonacciLevel = global::Charting.FibonacciLevel;
 using LevelStyle = ChartTools2.FibonacciToolBase.LevelStyle;
 
 namespace App.Drawing

@@ -3,7 +3,7 @@ using ChartTools;
 using Charting;
 using LorbeVik.Cache.Instruments;
 using ChartTools2;
-using FibonacciLevel = ChartStyles.FibonacciLevel;
+using FibonacciLevel = global::Charting.FibonacciLevel;
 using LevelStyle = ChartTools2.FibonacciToolBase.LevelStyle;
 
 namespace App.Drawing

@@ -35,7 +35,7 @@ namespace App.Drawing
 		{
 			GraphicsPath gp = new GraphicsPath(); 
 
-			ChartStyles.FibonacciLevel[] genLines = ((FibonacciEllipseTool)Tool).Levels;
+			global::Charting.FibonacciLevel[] genLines = ((FibonacciEllipseTool)Tool).Levels;
 
 			// Assumes Levels is non-empty; with no levels p is -1 and the indexing throws.
 			int p = genLines.Length - 1; // Если последняя
@@ -56,7 +56,7 @@ namespace App.Drawing
 		{
 			FibonacciEllipseTool ifibDC = ((FibonacciEllipseTool)Tool);
 
-			ChartStyles.FibonacciLevel[] genLines = ifibDC.Levels;
+			global::Charting.FibonacciLevel[] genLines = ifibDC.Levels;
 
 			double[][] userAnchorPoints = ifibDC.AnchorPoints;
 

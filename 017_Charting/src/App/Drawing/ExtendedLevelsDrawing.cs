@@ -34,7 +34,7 @@ namespace App.Drawing {
 		void DrawLevels(Graphics gr, ChartWindow ww, bool highlight)
 		{
 			FibonacciFanTool fanDC = ((FibonacciFanTool)Tool);
-			ChartStyles.FibonacciLevel[] genLines = fanDC.Levels;
+			global::Charting.FibonacciLevel[] genLines = fanDC.Levels;
 			double[][] fanPoints = fanDC.AnchorPoints;
 			Rectangle screenRect = ww.ClientRectangle;
 
@@ -217,9 +217,9 @@ namespace App.Drawing {
 
 		public override bool IsSelectCheck(int x, int y, Rectangle screenRect)
 		{
-			ChartStyles.FibonacciLevel[] genLines = ((FibonacciFanTool)Tool).Levels;
+			global::Charting.FibonacciLevel[] genLines = ((FibonacciFanTool)Tool).Levels;
 
-			foreach (ChartStyles.FibonacciLevel line in genLines)
+			foreach (global::Charting.FibonacciLevel line in genLines)
 			{
 				// The ray's end must use the same 20 times extension as DrawLevels, or hits will
 				// not match what is drawn.

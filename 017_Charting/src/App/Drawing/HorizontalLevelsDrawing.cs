@@ -29,7 +29,7 @@ namespace App.Drawing {
 		void DrawLevels(Graphics gr, ChartWindow ww, bool highlight)
 		{
 			FibonacciRetracementTool fanDC = ((FibonacciRetracementTool)Tool);
-			ChartStyles.FibonacciLevel[] genLines = fanDC.Levels;
+			global::Charting.FibonacciLevel[] genLines = fanDC.Levels;
 			double[][] fanPoints = fanDC.AnchorPoints;
 			Rectangle screenRect = ww.ClientRectangle;
 
@@ -232,7 +232,7 @@ namespace App.Drawing {
 
 		public override bool IsSelectCheck(int x, int y, Rectangle screenRect)
 		{
-			ChartStyles.FibonacciLevel[] genLines = ((FibonacciRetracementTool)Tool).Levels;
+			global::Charting.FibonacciLevel[] genLines = ((FibonacciRetracementTool)Tool).Levels;
 
 			for (int i = 0; i < genLines.Length; i++)
 			{

@@ -3,7 +3,7 @@ using System.Drawing;
 using ChartTools;
 using Charting;
 using ChartTools2;
-using FibonacciLevel = ChartStyles.FibonacciLevel;
+using FibonacciLevel = global::Charting.FibonacciLevel;
 using LevelStyle = ChartTools2.FibonacciToolBase.LevelStyle;
 
 namespace App.Drawing

@@ -99,12 +99,18 @@ namespace Runtime.Script
 		MasterPosition
 	}
 
+    /// <summary>
+    /// Public: TradeApi's Clouds and the scripts name it. FirstOverSecond colours the cloud by
+    /// which line is on top (Simple); Horizontal fills it with a linear gradient.
+    /// </summary>
     [Serializable, Obfuscation(ApplyToMembers=true, Exclude=true)]
-    internal enum GradientMode
+    public enum GradientMode
     {
         None,
         Simple,
-        Linear
+        Linear,
+        FirstOverSecond = Simple,
+        Horizontal = Linear
     }
 
     [Obfuscation(ApplyToMembers=true, Exclude=true)]
@@ -224,11 +230,28 @@ namespace Runtime.Script
 		DateTime,
 		TimeSpan,
 		TimeInterval,
-		TimeZoneInfo
+		TimeZoneInfo,
+		// Names the scripts use for the same input kinds.
+		ComboBox = Combobox,
+		ComboList = Combobox,
+		Boolean = Checkbox,
+		Bool = Checkbox,
+		SimpleBool = Checkbox,
+		Integer = Numeric,
+		Number = Numeric,
+		SimpleNumeric = Numeric,
+		DoubleNumber = Numeric,
+		Generic = Numeric,
+		Date = DateTime,
+		Time = TimeInterval
 	}
 
+   /// <summary>
+   /// Public: TradeApi's Lines and Thresholds hand it to scripts. The codes are the chart's line
+   /// styles (Charting.ChartToolLabels): Dash is 6, Histogram 7, Symbols 8, Ladder 10.
+   /// </summary>
    [Obfuscation(ApplyToMembers=true, Exclude=true)]
-   internal enum LineStyle
+   public enum LineStyle
    {
       SimpleChart,
       DotChart,
@@ -240,7 +263,17 @@ namespace Runtime.Script
       HistogrammChart,
       ArrowChart,
       HorizontalLine,
-      Ladder
+      Ladder,
+      // Names the scripts use for the same styles.
+      Solid = SimpleChart,
+      Dot = DotChart,
+      DotLine = DotLineChart,
+      IsoDot = IsoDotChart,
+      Dash = ShapedDoubleDotChart,
+      Dashed = ShapedDoubleDotChart,
+      Histogram = HistogrammChart,
+      Symbol = ArrowChart,
+      Stair = Ladder
    }
 
 	[Obfuscation(ApplyToMembers=true, Exclude=true)]
@@ -312,6 +345,18 @@ namespace Runtime.Script
 	{
 		IsHistory,
 		IsBar,
-		IsQuote
+		IsQuote,
+		// A bar replayed from history (the host's NextBar while it recalculates).
+		History = IsHistory,
+		NewBar = IsHistory,
+		NewCandle = IsHistory,
+		FullRecalculation = IsHistory,
+		// A new bar opened live: the previous one is complete.
+		RealTime = IsBar,
+		Completed = IsBar,
+		AddLast = IsBar,
+		Close = IsBar,
+		// A quote on the open bar (the host's OnQuote, also once a bar in a replay).
+		Opened = IsQuote
 	}
 }

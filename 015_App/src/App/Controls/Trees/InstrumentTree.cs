@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace App.Controls.Trees
 {
-    [AppSettings.ControlName("InstrumentQuickTree")]
+    [ControlName("InstrumentQuickTree")]
     public class InstrumentTree : TreeViewBase<TreeNodeItem>
     {
         /// <summary>

@@ -9,7 +9,7 @@ namespace App.Omnibus.Panels
     /// Asset balances panel that lists only the accounts handed to SetAssetBalancesAccounts. It
     /// starts with an empty list, so no rows appear until that call.
     /// </summary>
-    [AppSettings.ControlName("OmnibusAssetBalancesPanel")]
+    [ControlName("OmnibusAssetBalancesPanel")]
     class OmnibusAssetBalancesPanel : AccountsUi.AssetBalancesPanel
     {
         /// <summary>
@@ -109,7 +109,7 @@ namespace App.Omnibus.Panels
     /// Assets panel limited to the accounts passed to SetAssetsAccounts. It has no column setup of
     /// its own.
     /// </summary>
-    [AppSettings.ControlName("OmnibusAssetsPanel")]
+    [ControlName("OmnibusAssetsPanel")]
     class OmnibusAssetsPanel : global::Panels.AssetsPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
@@ -169,7 +169,7 @@ namespace App.Omnibus.Panels
     /// <summary>
     /// Filled orders panel that shows trades only for the chosen accounts.
     /// </summary>
-    [AppSettings.ControlName("OmnibusFilledOrdersPanel")]
+    [ControlName("OmnibusFilledOrdersPanel")]
     class OmnibusFilledOrdersPanel : global::Panels.FilledOrdersPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
@@ -220,7 +220,7 @@ namespace App.Omnibus.Panels
     /// <summary>
     /// Order history panel restricted to the chosen accounts.
     /// </summary>
-    [AppSettings.ControlName("OmnibusOrderBookPanel")]
+    [ControlName("OmnibusOrderBookPanel")]
     class OmnibusOrderBookPanel : global::Panels.OrderHistoryPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
@@ -276,7 +276,7 @@ namespace App.Omnibus.Panels
     /// <summary>
     /// Open orders panel restricted to the chosen accounts.
     /// </summary>
-    [AppSettings.ControlName("OmnibusOrdersPanel")]
+    [ControlName("OmnibusOrdersPanel")]
     class OmnibusOrdersPanel : AccountsUi.OrdersPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
@@ -345,7 +345,7 @@ namespace App.Omnibus.Panels
     /// <summary>
     /// Positions panel restricted to the chosen accounts. It passes true to the base constructor.
     /// </summary>
-    [AppSettings.ControlName("OmnibusPositionsPanel")]
+    [ControlName("OmnibusPositionsPanel")]
     class OmnibusPositionsPanel : AccountsUi.PositionsPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();

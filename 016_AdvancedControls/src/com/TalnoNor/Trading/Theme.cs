@@ -5,7 +5,6 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
-using com.TalnoNor.SharedComponents;
 using App.Runtime;
 
 namespace com.TalnoNor.Trading
@@ -156,7 +155,7 @@ namespace com.TalnoNor.Trading
             try
             {
                 path = path.TrimStart('.');
-                return ThemeManager.CursorGetterCallback("resources.theme." + Name + "." + path) ?? ThemeManager.CursorGetterCallback("resources.theme.dark." + path);
+                return ThemeManager.CursorSource("resources.theme." + Name + "." + path) ?? ThemeManager.CursorSource("resources.theme.dark." + path);
             }
             catch
             {

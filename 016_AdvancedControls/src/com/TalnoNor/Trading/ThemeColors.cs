@@ -1962,13 +1962,13 @@ public class ThemeColors
     /// it.
     /// </summary>
     [WPFColor]
-    public System.Windows.Media.Color LoginScreen_Background_Color { get; set; }
+    public System.Windows.Media.Color LoginScreen_Background_Color { get => GetMediaColor<System.Windows.Media.Color>(); set => SetMediaColor(value); }
 
     [WPFColor]
-    public System.Windows.Media.Color LoginScreen_CloseButton_DefaultColor { get; set; }
+    public System.Windows.Media.Color LoginScreen_CloseButton_DefaultColor { get => GetMediaColor<System.Windows.Media.Color>(); set => SetMediaColor(value); }
 
     [WPFColor]
-    public System.Windows.Media.Color LoginScreen_CloseButton_HoverColor { get; set; }
+    public System.Windows.Media.Color LoginScreen_CloseButton_HoverColor { get => GetMediaColor<System.Windows.Media.Color>(); set => SetMediaColor(value); }
 
     public Color MainFormBase_BackgroundColor { get; set; }
 
@@ -3449,23 +3449,23 @@ public class ThemeColors
     /// The OnBoarding slots are WPF media colours with no DisplayName. Theme XML never saves or
     /// restores them.
     /// </summary>
-    public System.Windows.Media.Color OnBoardingBackDefaultColor { get; set; }
+    public System.Windows.Media.Color OnBoardingBackDefaultColor { get => GetMediaColor<System.Windows.Media.Color>(); set => SetMediaColor(value); }
 
-    public System.Windows.Media.Color OnBoardingButtonBackDefaultColor { get; set; }
+    public System.Windows.Media.Color OnBoardingButtonBackDefaultColor { get => GetMediaColor<System.Windows.Media.Color>(); set => SetMediaColor(value); }
 
-    public System.Windows.Media.Color OnBoardingButtonBackHoverColor { get; set; }
+    public System.Windows.Media.Color OnBoardingButtonBackHoverColor { get => GetMediaColor<System.Windows.Media.Color>(); set => SetMediaColor(value); }
 
-    public System.Windows.Media.Color OnBoardingButtonTextDefaultColor { get; set; }
+    public System.Windows.Media.Color OnBoardingButtonTextDefaultColor { get => GetMediaColor<System.Windows.Media.Color>(); set => SetMediaColor(value); }
 
-    public System.Windows.Media.Color OnBoardingCloseButtonBackHoverColor { get; set; }
+    public System.Windows.Media.Color OnBoardingCloseButtonBackHoverColor { get => GetMediaColor<System.Windows.Media.Color>(); set => SetMediaColor(value); }
 
-    public System.Windows.Media.Color OnBoardingPagingPointDefaultColor { get; set; }
+    public System.Windows.Media.Color OnBoardingPagingPointDefaultColor { get => GetMediaColor<System.Windows.Media.Color>(); set => SetMediaColor(value); }
 
-    public System.Windows.Media.Color OnBoardingStartButtonHoverColor { get; set; }
+    public System.Windows.Media.Color OnBoardingStartButtonHoverColor { get => GetMediaColor<System.Windows.Media.Color>(); set => SetMediaColor(value); }
 
-    public System.Windows.Media.Color OnBoardinHeaderColor { get; set; }
+    public System.Windows.Media.Color OnBoardinHeaderColor { get => GetMediaColor<System.Windows.Media.Color>(); set => SetMediaColor(value); }
 
-    public System.Windows.Media.Color OnBoardinTextColor { get; set; }
+    public System.Windows.Media.Color OnBoardinTextColor { get => GetMediaColor<System.Windows.Media.Color>(); set => SetMediaColor(value); }
 
     public Color ChartQuantityBar_SeparatorColor { get; set; }
 
@@ -3536,10 +3536,9 @@ public class ThemeColors
                 color = RgbToHex(clr.R, clr.G, clr.B);
                 opacity = OpacityToString(clr.A);
             }
-            else if (propertyInfo?.GetValue(this) is System.Windows.Media.Color media)
+            else if (propertyInfo != null)
             {
-                color = RgbToHex(media.R, media.G, media.B);
-                opacity = OpacityToString(media.A);
+                MediaColorToXml(propertyInfo.GetValue(this), ref color, ref opacity);
             }
 
             // Skips BaseColor names whose property had neither colour type, rather than writing an
@@ -3632,20 +3631,54 @@ public class ThemeColors
                         ColorTranslator.FromHtml(color));
                     propertyInfo.SetValue(this, newColor);
                 }
-                else if (propertyInfo.PropertyType == typeof(System.Windows.Media.Color))
+                else
                 {
-                    // ConvertFromString on "#RRGGBB" produces a fully opaque colour, so alpha is
-                    // overwritten on the next line. The result is unboxed into a local copy that
-                    // can be changed.
-                    System.Windows.Media.Color newColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(color);
-                    // Same truncating scale as the System.Drawing branch, so both colour types
-                    // reload with identical alpha for the same entry.
-                    newColor.A = (byte)(ToDouble(opacity) * 255);
-                    // SetValue boxes the changed struct. Without this call the local change would
-                    // never reach the property.
-                    propertyInfo.SetValue(this, newColor);
+                    MediaColorFromXml(propertyInfo, color, opacity);
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// The WPF colour slots live in methods of their own: a method that names a WPF type fails as
+    /// a whole where WPF is absent (Mono), and ToXml, FromXml and the class itself must work there.
+    /// The slots keep their values boxed, keyed by property name.
+    /// </summary>
+    private readonly System.Collections.Generic.Dictionary<string, object> mediaColors = new();
+
+    private T GetMediaColor<T>([System.Runtime.CompilerServices.CallerMemberName] string name = null)
+    {
+        return mediaColors.TryGetValue(name, out object value) ? (T)value : default(T);
+    }
+
+    private void SetMediaColor(object value, [System.Runtime.CompilerServices.CallerMemberName] string name = null)
+    {
+        mediaColors[name] = value;
+    }
+
+    private static void MediaColorToXml(object value, ref string color, ref string opacity)
+    {
+        if (value is System.Windows.Media.Color media)
+        {
+            color = RgbToHex(media.R, media.G, media.B);
+            opacity = OpacityToString(media.A);
+        }
+    }
+
+    private void MediaColorFromXml(PropertyInfo propertyInfo, string color, string opacity)
+    {
+        if (propertyInfo.PropertyType == typeof(System.Windows.Media.Color))
+        {
+            // ConvertFromString on "#RRGGBB" produces a fully opaque colour, so alpha is
+            // overwritten on the next line. The result is unboxed into a local copy that
+            // can be changed.
+            System.Windows.Media.Color newColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(color);
+            // Same truncating scale as the System.Drawing branch, so both colour types
+            // reload with identical alpha for the same entry.
+            newColor.A = (byte)(ToDouble(opacity) * 255);
+            // SetValue boxes the changed struct. Without this call the local change would
+            // never reach the property.
+            propertyInfo.SetValue(this, newColor);
         }
     }
 }

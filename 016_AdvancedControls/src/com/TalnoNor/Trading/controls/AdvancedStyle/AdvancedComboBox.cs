@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using App.Shared;
 using AdvancedControls;
-using static AdvancedControls.NativeMethods;
+using static Interop.NativeMethods;
 using Drawing;
 
 namespace com.TalnoNor.Trading.controls.AdvancedStyle

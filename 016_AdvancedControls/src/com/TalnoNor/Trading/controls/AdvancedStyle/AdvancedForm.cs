@@ -1,6 +1,7 @@
 namespace com.TalnoNor.Trading.controls.AdvancedStyle
 {
   using System;
+  using Interop;
   using System.Drawing;
   using System.Drawing.Drawing2D;
   using System.Windows.Forms;

@@ -1,5 +1,6 @@
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using System;
+using Interop;
 using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.InteropServices;

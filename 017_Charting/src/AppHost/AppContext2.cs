@@ -1,0 +1,262 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using App.Runtime;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace AppHost
+{
+    /// <summary>
+    /// The chart's access to the look of the program: the active theme (colours, brushes, images),
+    /// its fonts, the theme-changed notification, and the drawing helpers for rounded labels and
+    /// buttons. One instance; the chart reaches it under several names (GetInstance, GetCurrent,
+    /// GetUiContext, ...). Everything comes from App.Runtime.ThemeManager.
+    /// </summary>
+    public class AppContext2
+    {
+        private static readonly AppContext2 instance = new AppContext2();
+        private readonly FontSet fonts = new FontSet();
+
+        protected AppContext2()
+        {
+        }
+
+        #region The instance
+
+        public static AppContext2 GetInstance() { return instance; }
+        public static AppContext2 getInstance() { return instance; }
+        public static AppContext2 GetCurrent() { return instance; }
+        public static AppContext2 Current() { return instance; }
+        public static AppContext2 Instance() { return instance; }
+        public static AppContext2 GetUiContext() { return instance; }
+        public static AppContext2 GetDefault() { return instance; }
+        public static AppContext2 GetSettings() { return instance; }
+        public static AppContext2 __n1726a305706235c2965a0b20() { return instance; }
+
+        /// <summary>
+        /// The instance as a static member (AppContext2.ThemeManager.AppTheme).
+        /// </summary>
+        public static AppContext2 ThemeManager { get { return instance; } }
+
+        #endregion
+
+        #region Theme
+
+        public Theme AppTheme
+        {
+            get { return App.Runtime.ThemeManager.Instance.ActiveTheme; }
+        }
+
+        public Theme Theme { get { return AppTheme; } }
+        public Theme __nad44f279040a831499b25bdf { get { return AppTheme; } }
+
+        public ThemeCode __nc0c339170ebaa2456c605a1a()
+        {
+            return App.Runtime.ThemeManager.Instance.ThemeCode;
+        }
+
+        public AppContext2 GetThemeManager() { return this; }
+
+        /// <summary>
+        /// The code of the active theme (dark or light), for parts that draw differently per theme.
+        /// </summary>
+        public ThemeCode GetCurrentStyle() { return __nc0c339170ebaa2456c605a1a(); }
+
+        public string GetText(string key)
+        {
+            return Localization.Localizer.GetString(key);
+        }
+
+        /// <summary>
+        /// Calls the handler whenever the theme changes. A base handler runs before the others,
+        /// so shared resources are reloaded before the parts that use them repaint.
+        /// </summary>
+        public void AddThemeChangedHandler(RefreshCallback handler, bool baseType)
+        {
+            App.Runtime.ThemeManager.Instance.AddBaseThemeHandler(handler, baseType);
+        }
+
+        public void AddThemeChangedHandler(RefreshCallback handler) { AddThemeChangedHandler(handler, false); }
+        public void AddThemeChangedHandler(ThemeChangedHandler handler) { AddThemeChangedHandler(new RefreshCallback(handler), false); }
+        public void AddThemeChangeListener(RefreshCallback handler) { AddThemeChangedHandler(handler, false); }
+        public void SubscribeThemeChanged(RefreshCallback handler) { AddThemeChangedHandler(handler, false); }
+        public void AddPropertiesChangedHandler(PropertiesChangedHandler handler) { AddThemeChangedHandler(new RefreshCallback(handler), false); }
+        public void RegisterResourceReloader(ReloadResourcesHandler handler, bool baseType) { AddThemeChangedHandler(new RefreshCallback(handler), baseType); }
+        public void __n4c12a0aeaf298c198a002a0f(__n3641184fedf08ab9ef04ae51 handler, bool baseType) { AddThemeChangedHandler(new RefreshCallback(handler), baseType); }
+        public void __n4c12a0aeaf298c198a002a0f(__n3641184fedf08ab9ef04ae51 handler) { AddThemeChangedHandler(new RefreshCallback(handler), false); }
+
+        #endregion
+
+        #region Fonts
+
+        public FontSet GetFonts() { return fonts; }
+        public FontSet Fonts() { return fonts; }
+        public FontSet GetFontSet() { return fonts; }
+        public FontSet GetFontSettings() { return fonts; }
+        public FontSet GetFontResource() { return fonts; }
+        public FontSet GetFontsAndThemes() { return fonts; }
+        public FontSet GetFontProvider() { return fonts; }
+        public FontSet GetAppearance() { return fonts; }
+        public FontSet ActiveLayout() { return fonts; }
+        public FontSet FontList { get { return fonts; } }
+        public FontSet __nfaa755ef422f60b294179d41() { return fonts; }
+
+        #endregion
+
+        #region Placing images
+
+        /// <summary>
+        /// The rectangle of the given size centred in the area.
+        /// </summary>
+        public static Rectangle GetCenteredRectangle(Rectangle area, Size size)
+        {
+            return App.Runtime.ThemeManager.CenterImageRect(area, size);
+        }
+
+        public static Rectangle CenterRectangle(Rectangle area, Size size) { return GetCenteredRectangle(area, size); }
+        public static Rectangle CenterRect(Rectangle area, Size size) { return GetCenteredRectangle(area, size); }
+        public static Rectangle MiddleInRectangle(Rectangle area, Size size) { return GetCenteredRectangle(area, size); }
+
+        /// <summary>
+        /// The top-left point where an image of the given size sits centred in the area.
+        /// </summary>
+        public static Point GetCenterImagePosition(Rectangle area, Size size)
+        {
+            return App.Runtime.ThemeManager.CenterImageOrigin(area, size);
+        }
+
+        public static Point GetCenterImageLocation(Rectangle area, Size size) { return GetCenterImagePosition(area, size); }
+        public static Point CenterPoint(Rectangle area, Size size) { return GetCenterImagePosition(area, size); }
+
+        #endregion
+
+        #region Rounded labels
+
+        private static ResourceFlags Corners(TextAnchor anchor)
+        {
+            ResourceFlags corners = ResourceFlags.None;
+            if ((anchor & TextAnchor.TopLeft) != 0) corners |= (ResourceFlags)1;
+            if ((anchor & TextAnchor.TopRight) != 0) corners |= (ResourceFlags)2;
+            if ((anchor & TextAnchor.BottomLeft) != 0) corners |= (ResourceFlags)4;
+            if ((anchor & TextAnchor.BottomRight) != 0) corners |= (ResourceFlags)8;
+            return corners;
+        }
+
+        /// <summary>
+        /// A rounded box with the given corners and text. With a pointer flag the box gets a small
+        /// triangle on its top or bottom edge that points at the price it labels.
+        /// </summary>
+        public static void DrawRoundedRectangle(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, TextAnchor anchor, Point textCoords, int yDelta, int xDelta)
+        {
+            App.Runtime.ThemeManager.DrawRoundedPanel(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, Corners(anchor), textCoords, yDelta, xDelta);
+            if (br != null && (anchor & (TextAnchor)48) != 0 && rect.Height > 0)
+            {
+                int half = Math.Max(2, rect.Height / 4);
+                int middle = rect.X + rect.Width / 2;
+                Point[] pointer = (anchor & (TextAnchor)16) != 0
+                    ? new[] { new Point(middle - half, rect.Top), new Point(middle + half, rect.Top), new Point(middle, rect.Top - half) }
+                    : new[] { new Point(middle - half, rect.Bottom), new Point(middle + half, rect.Bottom), new Point(middle, rect.Bottom + half) };
+                gr.FillPolygon(br, pointer);
+            }
+        }
+
+        public static void DrawPriceFlag(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, TextAnchor anchor, Point textCoords, int yDelta, int xDelta)
+        {
+            DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, anchor, textCoords, yDelta, xDelta);
+        }
+
+        public static void DrawRoundRect(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, TextAnchor anchor, Point textCoords, int yDelta, int xDelta)
+        {
+            DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, anchor, textCoords, yDelta, xDelta);
+        }
+
+        /// <summary>
+        /// A label whose background is a brush, or (with BackgroundIsColor) the solid colour of
+        /// the brush; the text is centred when the anchor asks for it.
+        /// </summary>
+        public static void GradientRectWithText(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, TextAnchor anchor, Point textCoords, int yDelta, int xDelta)
+        {
+            if ((anchor & TextAnchor.TextVCenter) != 0)
+                sf.LineAlignment = StringAlignment.Center;
+            if ((anchor & TextAnchor.TextHCenter) != 0)
+                sf.Alignment = StringAlignment.Center;
+            if ((anchor & (TextAnchor.TextVCenter | TextAnchor.TextHCenter)) != 0)
+                textCoords = Point.Empty;
+            TextAnchor corners = anchor & TextAnchor.All;
+            DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, corners == TextAnchor.None ? TextAnchor.All : corners, textCoords, yDelta, xDelta);
+        }
+
+        /// <summary>
+        /// A rounded box, all corners round unless one side is skipped.
+        /// </summary>
+        public static void DrawRoundedRectangle(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool isHote, StringFormat sf, Font font, bool isHovered, bool isActive)
+        {
+            App.Runtime.ThemeManager.DrawRoundedPanelCorners(gr, rect, rad, text, br, textColor, borderPen, isHote, sf, font, isHovered, isActive);
+        }
+
+        public static void __n853d04a1d6443ea5afe2f326(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool isHote, StringFormat sf, Font font, bool isHovered, bool isActive)
+        {
+            DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, isHote, sf, font, isHovered, isActive);
+        }
+
+        public static void DrawRoundedLabel(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, bool leftSkip, bool rightSkip)
+        {
+            DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, leftSkip, rightSkip);
+        }
+
+        public static void DrawRectangle(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, bool leftSkip, bool rightSkip)
+        {
+            DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, leftSkip, rightSkip);
+        }
+
+        public static void DrawLabel(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font)
+        {
+            DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, false, false);
+        }
+
+        /// <summary>
+        /// A rounded box filled top to bottom from the first colour to the second.
+        /// </summary>
+        public static void DrawRoundedRectangle(Graphics gr, Rectangle rect, int rad, string text, Color color1, Color color2, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, bool leftSkip, bool rightSkip)
+        {
+            if (rect.Width <= 0 || rect.Height <= 0)
+                return;
+            App.Runtime.ThemeManager.DrawGradientRoundedPanel(gr, rect, rad, text, color1, color2, textColor, borderPen, showOutLine, sf, font, leftSkip, rightSkip);
+        }
+
+        public static void __n853d04a1d6443ea5afe2f326(Graphics gr, Rectangle rect, int rad, string text, Color color1, Color color2, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, bool leftSkip, bool rightSkip)
+        {
+            DrawRoundedRectangle(gr, rect, rad, text, color1, color2, textColor, borderPen, showOutLine, sf, font, leftSkip, rightSkip);
+        }
+
+        public static GraphicsPath CreateRoundedPath(Rectangle rect, int rad, TextAnchor corners, bool isFill)
+        {
+            return App.Runtime.ThemeManager.CreateRoundedPath(rect, rad, Corners(corners), isFill);
+        }
+
+        #endregion
+
+        #region Buttons
+
+        /// <summary>
+        /// A button face: the background in the shape its place in a button group gives it.
+        /// </summary>
+        public static void DrawButtonRect(Graphics gr, Brush background, Pen border, Rectangle rect, Image image, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines, int rad)
+        {
+            App.Runtime.ThemeManager.DrawButtonFrame(gr, background, border, rect, image, groupLocation, drawVerticalLines, rad);
+        }
+
+        public static void DrawButton(Graphics gr, Brush background, Pen border, Rectangle rect, Image image, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines, int rad) { DrawButtonRect(gr, background, border, rect, image, groupLocation, drawVerticalLines, rad); }
+        public static void DrawRoundedRectangle(Graphics gr, Brush background, Pen border, Rectangle rect, Image image, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines, int rad) { DrawButtonRect(gr, background, border, rect, image, groupLocation, drawVerticalLines, rad); }
+        public static void FillRoundRect(Graphics gr, Brush background, Pen border, Rectangle rect, Image image, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines, int rad) { DrawButtonRect(gr, background, border, rect, image, groupLocation, drawVerticalLines, rad); }
+        public static void BlendingRectangle(Graphics gr, Brush background, Pen border, Rectangle rect, Image image, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines, int rad) { DrawButtonRect(gr, background, border, rect, image, groupLocation, drawVerticalLines, rad); }
+
+        public static void DrawButtonBackground(Graphics gr, Image image, Rectangle rect, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines)
+        {
+            App.Runtime.ThemeManager.DrawButtonImage(gr, image, rect, groupLocation, drawVerticalLines);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,6 @@
+namespace ChartStyles
+{
+    public interface IAdvancedChartBase
+    {
+    }
+}

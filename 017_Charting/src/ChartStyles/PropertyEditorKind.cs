@@ -1,0 +1,17 @@
+namespace ChartStyles
+{
+    /// <summary>
+    /// How the property editor shows a setting and the settings that depend on it.
+    /// </summary>
+    public enum PropertyEditorKind
+    {
+        None = 0,
+        Visible = 1,
+        Hidden = 2,
+        Indented = 3,
+        Toggle = 4,
+        ShowDependents = 5,
+        EnableDependents = 6,
+        HideandShowProps = 7,
+    }
+}

@@ -1,0 +1,4 @@
+namespace ChartStyles
+{
+    public delegate void UpdateCallback();
+}

@@ -1,0 +1,518 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using ProjectModel;
+using Runtime.Script;
+using ScriptHosting;
+using TradeHistory;
+
+namespace Indicators
+{
+    /// <summary>
+    /// A script that runs as an indicator on a chart. The chart's series (Parent) gives the bars;
+    /// each output line is a vector that gets one slot a bar, written by the script through
+    /// ScriptContext.SetValue. Refresh re-initialises the script and replays the bars: every bar
+    /// is NextBar (Update with TickStatus.History) followed by OnQuote (Update with
+    /// TickStatus.IsQuote), as IndicatorBase.Refresh_Action does for the built-in indicators.
+    /// Live, the series calls NextBar(…, false) on a new bar and OnQuote on each quote; Complete
+    /// runs when the indicator is removed.
+    /// </summary>
+    public class ScriptIndicator : ScriptHost, IScriptItem, IVectorCollection
+    {
+        private ObjectVector lines = new ObjectVector(0);
+        private int linesCount;
+        private string[] lineNames = new string[0];
+        private int[] lineColors = new int[0];
+        private int[] lineWidths = new int[0];
+        private Charting3.ChartHost parent;
+        private Charting3.TimeFrameInfo timeFrameInfo = new Charting3.TimeFrameInfo();
+        private LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription;
+        private string name;
+        private ScriptErrorHandler onError;
+        private readonly object accessSync = new object();
+
+        public ScriptIndicator()
+        {
+            BarStamps = new IndicatorBarStamps(this);
+            LinesCount = 1;
+        }
+
+        #region Lines
+
+        /// <summary>
+        /// Number of output lines. Setting it keeps the values and settings of the lines that stay
+        /// and adds empty lines up to the new count.
+        /// </summary>
+        public virtual int LinesCount
+        {
+            get { return linesCount; }
+            set
+            {
+                int count = Math.Max(0, value);
+                var newLines = new ObjectVector(count);
+                for (int i = 0; i < count; i++)
+                    newLines[i] = i < lines.Length ? lines[i] : NewLine();
+                lines = newLines;
+                lineNames = Resize(lineNames, count, i => "line" + (i + 1));
+                lineColors = Resize(lineColors, count, i => Color.Blue.ToArgb());
+                lineWidths = Resize(lineWidths, count, i => 1);
+                LineStyles = Resize(LineStyles, count, i => 0);
+                ShowLines = Resize(ShowLines, count, i => true);
+                LineArrowCode = Resize(LineArrowCode, count, i => 0);
+                BeginLineIndex = Resize(BeginLineIndex, count, i => 0);
+                EmptyIndicatorValue = Resize(EmptyIndicatorValue, count, i => 0.0);
+                var newMarkers = new IndicatorLine[count];
+                for (int i = 0; i < count; i++)
+                    newMarkers[i] = Lines != null && i < Lines.Length ? Lines[i] : new IndicatorLine(this, i);
+                Lines = newMarkers;
+                while (FirstBar.Count < count) FirstBar.Add(0);
+                while (LastBar.Count < count) LastBar.Add(0);
+                linesCount = count;
+            }
+        }
+
+        private IDoubleVector NewLine()
+        {
+            var line = new VectorBase();
+            // A line added while bars exist starts with one empty slot a bar.
+            int bars = linesCount > 0 && lines.Length > 0 ? lines[0].Length : 0;
+            for (int i = 0; i < bars; i++)
+                line.Add(0);
+            return line;
+        }
+
+        private static T[] Resize<T>(T[] array, int count, Func<int, T> fill)
+        {
+            var result = new T[count];
+            for (int i = 0; i < count; i++)
+                result[i] = array != null && i < array.Length ? array[i] : fill(i);
+            return result;
+        }
+
+        public virtual string[] LineNames => lineNames;
+
+        /// <summary>
+        /// Chart style code of each line (Runtime.Script.LineStyle).
+        /// </summary>
+        public int[] LineStyles = new int[0];
+
+        /// <summary>
+        /// Whether each line is drawn.
+        /// </summary>
+        public bool[] ShowLines = new bool[0];
+
+        /// <summary>
+        /// Symbol code of each line's markers.
+        /// </summary>
+        public int[] LineArrowCode = new int[0];
+
+        /// <summary>
+        /// Per line, the offset of the bar from which the line is drawn.
+        /// </summary>
+        public int[] BeginLineIndex = new int[0];
+
+        /// <summary>
+        /// Per line, the value at which the line is not drawn.
+        /// </summary>
+        public double[] EmptyIndicatorValue = new double[0];
+
+        /// <summary>
+        /// Per line, the time shift in bars (the first-bar shift of each line).
+        /// </summary>
+        public List<int> FirstBar = new List<int>();
+
+        /// <summary>
+        /// Per line, the value shift added when the line is drawn.
+        /// </summary>
+        public List<double> LastBar = new List<double>();
+
+        /// <summary>
+        /// Markers of each line.
+        /// </summary>
+        public IndicatorLine[] Lines;
+
+        public IndicatorBarStamps BarStamps { get; private set; }
+
+        /// <summary>
+        /// Whether the indicator is drawn in a window of its own.
+        /// </summary>
+        public bool SeparateWindow;
+
+        public int[] LineColors => lineColors;
+
+        public int[] LineWidths => lineWidths;
+
+        public void SetLineColor(int index, int color)
+        {
+            if (index >= 0 && index < lineColors.Length)
+                lineColors[index] = color;
+        }
+
+        public void SetLineWidth(int index, int width)
+        {
+            if (index >= 0 && index < lineWidths.Length)
+                lineWidths[index] = width;
+        }
+
+        // The line settings under the names IndicatorManager.LoadIndicatorSettings uses.
+        internal int[] akbq => LineStyles;
+        internal bool[] akbu => ShowLines;
+        internal int[] akcd => LineArrowCode;
+        internal bool akca { get { return SeparateWindow; } set { SeparateWindow = value; } }
+        internal ICSharpScript akaw => Script;
+        internal void akem(int index, int color) => SetLineColor(index, color);
+        internal void akel(int index, int width) => SetLineWidth(index, width);
+
+        /// <summary>
+        /// Short name shown on the chart; the script's project name when none is set.
+        /// </summary>
+        public string ShortName { get; set; }
+
+        /// <summary>
+        /// Digits of the values shown in the data window; -1 takes the instrument's.
+        /// </summary>
+        public int IndicatorsDigits { get; set; } = -1;
+
+        #endregion
+
+        #region Data
+
+        public IVectorCollection Data => this;
+
+        IDoubleVector IVectorCollection.this[int index]
+        {
+            get { return lines[index]; }
+            set { lines[index] = value; }
+        }
+
+        int IVectorCollection.Length => lines.Length;
+
+        object IVectorCollection.AccessSync => accessSync;
+
+        /// <summary>
+        /// Bars computed so far.
+        /// </summary>
+        public int BarCount => lines.Length > 0 ? lines[0].Length : 0;
+
+        public int Count => BarCount;
+
+        public double GetValue(int index)
+        {
+            return lines[0][lines[0].Length - 1 - index];
+        }
+
+        public double GetValue()
+        {
+            return GetValue(0);
+        }
+
+        public void SetValue(int index, double value)
+        {
+            lines[0][lines[0].Length - 1 - index] = value;
+        }
+
+        public void SetValue(double value)
+        {
+            SetValue(0, value);
+        }
+
+        #endregion
+
+        #region Chart
+
+        public virtual Charting3.ChartHost Parent
+        {
+            get { return parent; }
+            set { parent = value; }
+        }
+
+        /// <summary>
+        /// The series the script reads as its history.
+        /// </summary>
+        public Charting3.ChartHost MainSeries => parent;
+
+        /// <summary>
+        /// Series the script uses besides its main one.
+        /// </summary>
+        public List<Charting3.ChartHost> UsedSeries { get; } = new List<Charting3.ChartHost>();
+
+        public Charting.ChartView MainChart { get; set; }
+
+        public Charting3.TimeFrameInfo TimeFrameInfo
+        {
+            get { return timeFrameInfo; }
+            set { timeFrameInfo = value; }
+        }
+
+        public int Period => timeFrameInfo.Period;
+
+        public int HistoryType => timeFrameInfo.HistoryType;
+
+        public LorbeVik.Cache.Instruments.InstrumentDescription InstrumentDescription
+        {
+            get { return instrumentDescription; }
+            set { instrumentDescription = value; }
+        }
+
+        public com.TalnoNor.Trading.cash.PriceType PriceType { get; set; }
+
+        public virtual string Name
+        {
+            get { return name ?? Script?.Credentials?.ProjectName ?? ""; }
+            set { name = value; }
+        }
+
+        public string Key => Name + InstrumentDescription + Period;
+
+        public bool RecalculateRange => false;
+
+        /// <summary>
+        /// Lines of another indicator this one reads (the chart's price lines for the price
+        /// indicator).
+        /// </summary>
+        public IVectorCollection LinkedIndicator { get; set; }
+
+        /// <summary>
+        /// Name of the module (file) the script was loaded from.
+        /// </summary>
+        public string ModuleName { get; set; }
+
+        public ScriptContextKind UsingContext { get; set; }
+
+        public CacheLinkKind CasheItemLinkingType { get; set; }
+
+        /// <summary>
+        /// The script this indicator runs.
+        /// </summary>
+        public ICSharpScript Script => IScript;
+
+        public ProjectType ScriptType => ProjectType;
+
+        /// <summary>
+        /// How the script runs (live, debugged, in a backtest).
+        /// </summary>
+        public WatchKind WatchKind
+        {
+            get { return CurrentMode; }
+            set { CurrentMode = value; }
+        }
+
+        public WatchKind mode => CurrentMode;
+
+        public bool IsVisual => MainChart != null;
+
+        public int InputParametersCount => InputCount;
+
+        #endregion
+
+        #region Running
+
+        /// <summary>
+        /// Re-initialises the script, then its Init runs. True when the script has an Init or
+        /// needs none.
+        /// </summary>
+        public bool Init(bool async)
+        {
+            // ScriptHost.InitModules resets the script and attaches it to this indicator again.
+            InitModules();
+            Invoke("Init");
+            return true;
+        }
+
+        private ScriptEngine.ScriptContext ScriptCache => (Script as CSharpScript)?.ScriptCache;
+
+        public void Complete()
+        {
+            Invoke("Complete");
+        }
+
+        /// <summary>
+        /// Adds one empty slot a line for the new bar, then runs Update for it.
+        /// </summary>
+        public override void NextBar(bool callBound, bool isHistory)
+        {
+            for (int i = 0; i < lines.Length; i++)
+            {
+                var line = lines[i] as VectorBase;
+                if (line != null)
+                    line.Add(0);
+            }
+            ScriptCache?.RefreshBarCount();
+            base.NextBar(callBound, isHistory);
+        }
+
+        /// <summary>
+        /// A quote on the open bar: Update with TickStatus.IsQuote.
+        /// </summary>
+        public virtual void OnQuote(Charting3.ChartHost ci, bool callBound, bool callFromRefresh = false)
+        {
+            if (callBound)
+                Invoke(UpdateFunctionName, new object[] { TickStatus.IsQuote });
+        }
+
+        public void Refresh(bool newThread)
+        {
+            Refresh(parent != null ? parent.Count : 0, newThread);
+        }
+
+        /// <summary>
+        /// Recomputes the indicator over the first count bars of its series.
+        /// </summary>
+        public void Refresh(int count, bool newThread)
+        {
+            if (newThread)
+            {
+                ThreadRunner.StartBackground(state => RefreshAction((int)state), count);
+                return;
+            }
+            RefreshAction(count);
+        }
+
+        private void RefreshAction(int count)
+        {
+            lock (accessSync)
+            {
+                for (int i = 0; i < lines.Length; i++)
+                {
+                    var line = lines[i] as VectorBase;
+                    if (line != null)
+                        line.Length = 0;
+                }
+                BarStamps.Clear();
+                Init(false);
+                for (int i = 0; i < count; i++)
+                {
+                    NextBar(true, true);
+                    OnQuote(parent, true, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Recomputes the indicators that this one built for itself.
+        /// </summary>
+        public void RecalcSubIndicators()
+        {
+            foreach (ErrorReporter child in ChildProjects.Values)
+            {
+                var item = child as IScriptItem;
+                if (item != null)
+                    item.Refresh(false);
+            }
+        }
+
+        public event ScriptErrorHandler OnError
+        {
+            add { onError += value; }
+            remove { onError -= value; }
+        }
+
+        /// <summary>
+        /// A message of the script, or an exception it raised, for the chart's script log.
+        /// </summary>
+        public void ReportMessage(object message, bool isError)
+        {
+            var ex = message as Exception ?? new Exception(Convert.ToString(message));
+            Messages.Add(ex.Message);
+            if (isError || message is Exception)
+                onError?.Invoke(this, ex);
+        }
+
+        /// <summary>
+        /// Messages the script reported.
+        /// </summary>
+        public List<string> Messages { get; } = new List<string>();
+
+        protected override void OnInvokeException(Exception ex)
+        {
+            ReportMessage(ex.InnerException ?? ex, true);
+        }
+
+        #endregion
+
+        #region Clouds
+
+        /// <summary>
+        /// Clouds between two values, by number.
+        /// </summary>
+        public Dictionary<int, TwoLineSeries> Clouds { get; } = new Dictionary<int, TwoLineSeries>();
+
+        private TwoLineSeries Cloud(int number)
+        {
+            TwoLineSeries cloud;
+            if (!Clouds.TryGetValue(number, out cloud))
+                Clouds[number] = cloud = new TwoLineSeries(0, 0, 0, 0);
+            // The cloud has a slot a bar, like the lines.
+            while (cloud[0].Length < BarCount)
+                cloud.AddValue(double.NaN);
+            return cloud;
+        }
+
+        public void osSetCloudGradient(int number, int gradient)
+        {
+            Cloud(number).GradientMethod = gradient;
+        }
+
+        public void osSetCloudColors(int number, int color1, int color2)
+        {
+            var cloud = Cloud(number);
+            cloud.FirstLineColor = color1;
+            cloud.SecondLineColor = color2;
+        }
+
+        public void osSetCloudValueShift(int number, double valueShift)
+        {
+            Cloud(number).Weight = valueShift;
+        }
+
+        public void osSetCloudTimeShift(int number, int timeShift)
+        {
+            Cloud(number).Capacity = timeShift;
+        }
+
+        /// <summary>
+        /// Sets the cloud's two values at a bar position (0 the oldest bar).
+        /// </summary>
+        public void osSetCloud(int number, int index, double value1, double value2, int color1, int color2, int gradient, int timeShift)
+        {
+            var cloud = Cloud(number);
+            cloud.FirstLineColor = color1;
+            cloud.SecondLineColor = color2;
+            cloud.GradientMethod = gradient;
+            if (index >= 0 && index < cloud[0].Length)
+            {
+                cloud[0][index] = value1;
+                cloud[1][index] = value2;
+            }
+        }
+
+        #endregion
+
+        #region Properties
+
+        public virtual void callBack(ArrayList properties)
+        {
+        }
+
+        public virtual ArrayList Properties
+        {
+            get
+            {
+                var list = new ArrayList();
+                list.AddRange(AdditionalProperties);
+                return list;
+            }
+        }
+
+        protected virtual ArrayList AdditionalProperties => new ArrayList();
+
+        #endregion
+
+        public override void Dispose()
+        {
+            onError = null;
+            base.Dispose();
+        }
+    }
+}

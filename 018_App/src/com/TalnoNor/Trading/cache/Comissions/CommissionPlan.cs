@@ -1,0 +1,8 @@
+using System;
+
+namespace com.TalnoNor.Trading.cache.Comissions
+{
+    public class CommissionPlan
+    {
+    }
+}

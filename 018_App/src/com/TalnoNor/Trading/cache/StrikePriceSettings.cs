@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+
+namespace com.TalnoNor.Trading.cache
+{
+    /// <summary>
+    /// One strike of an option series, with the put and the call side side by side: each side has
+    /// its own tradable id, ticker, lot limits, price bands, session and extra fields.
+    /// </summary>
+    [Serializable]
+    public class StrikePriceSettings
+    {
+        public string StrikeVersion = string.Empty;
+        public decimal StrikePrice;
+        public bool PutEnabled;
+        public bool CallEnabled;
+        public string PutTicker;
+        public string CallTicker;
+        public string TradableIdPut;
+        public string TradableIdCall;
+        public double? MinimalLotPut;
+        public double? MinimalLotCall;
+        public int? MaximalLotPut;
+        public int? MaximalLotCall;
+        public double? MaxLotInCashPut;
+        public double? MaxLotInCashCall;
+        public string DescriptionPut;
+        public string DescriptionCall;
+        public string ISINPut;
+        public string ISINCall;
+        public int? TradeSessionStatusIdPut;
+        public int? TradeSessionStatusIdCall;
+        public string ExchangeSessionNamePut;
+        public string ExchangeSessionNameCall;
+        public PriceLimitMeasureOption? PriceLimitMeasurePut;
+        public PriceLimitMeasureOption? PriceLimitMeasureCall;
+        public double? LowLimitPut;
+        public double? LowLimitCall;
+        public double? HighLimitPut;
+        public double? HighLimitCall;
+        public bool? IsLowLimitFrontEndValidationEnabledPut;
+        public bool? IsLowLimitFrontEndValidationEnabledCall;
+        public bool? IsHighLimitFrontEndValidationEnabledPut;
+        public bool? IsHighLimitFrontEndValidationEnabledCall;
+        public TradingMode? TradingModePut;
+        public TradingMode? TradingModeCall;
+        public Dictionary<string, string> ExtFieldsPut;
+        public Dictionary<string, string> ExtFieldsCall;
+
+        public StrikePriceSettings(decimal strikePrice, bool putEnabled, bool callEnabled, string putTicker, string callTicker)
+        {
+            StrikePrice = strikePrice;
+            PutEnabled = putEnabled;
+            CallEnabled = callEnabled;
+            PutTicker = putTicker;
+            CallTicker = callTicker;
+        }
+
+        public StrikePriceSettings(string strikeVersion, decimal strikePrice, bool putEnabled, bool callEnabled, string putTicker, string callTicker)
+            : this(strikePrice, putEnabled, callEnabled, putTicker, callTicker)
+        {
+            StrikeVersion = strikeVersion ?? string.Empty;
+        }
+    }
+}

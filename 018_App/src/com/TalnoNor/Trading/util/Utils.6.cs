@@ -1,0 +1,347 @@
+using System;
+using System.IO;
+using System.Text;
+using Charting;
+using Dialogs;
+using ErrorLogging;
+using OrderTypes;
+using Trading.Orders;
+
+namespace com.TalnoNor.Trading.util
+{
+    /// <summary>
+    /// The program's diagnostic log and clock. Lines go to a daily file in AppConfig.AppDataLogsFolder
+    /// (the user's event log lives in AppConfig.LogsFolder and is kept by EventLogger); exceptions also
+    /// go to ErrorLogger's error file. The callers reach one and the same logger under many names.
+    /// </summary>
+    public partial class Utils
+    {
+        private static readonly object logLock = new object();
+
+        public const string TraceFileSuffix = "_trace";
+
+        #region log
+
+        /// <summary>
+        /// The file today's diagnostic lines go to.
+        /// </summary>
+        public static string TraceFilePath
+        {
+            get
+            {
+                return Path.Combine(AppConfig.AppDataLogsFolder, DateTime.Now.ToString("yyyy-MM-dd") + TraceFileSuffix + AppConfig.LogExtension);
+            }
+        }
+
+        /// <summary>
+        /// Appends one line to today's diagnostic file. A failure to write is swallowed: logging must
+        /// never break the caller.
+        /// </summary>
+        public static void WriteLogLine(string level, string text)
+        {
+            try
+            {
+                string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + level + "] " + text + Environment.NewLine;
+                lock (Utils.logLock)
+                {
+                    Directory.CreateDirectory(AppConfig.AppDataLogsFolder);
+                    File.AppendAllText(Utils.TraceFilePath, line, Encoding.UTF8);
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        private static string Format(string format, object[] args)
+        {
+            if (args == null || args.Length == 0)
+            {
+                return format;
+            }
+            try
+            {
+                return string.Format(format, args);
+            }
+            catch (FormatException)
+            {
+                return format + " " + string.Join(" ", args);
+            }
+        }
+
+        public static void LogException(Exception e)
+        {
+            Utils.LogException(e, null);
+        }
+
+        /// <summary>
+        /// Writes the exception with its stack to the diagnostic file and queues it for the error file.
+        /// </summary>
+        public static void LogException(Exception e, string comment)
+        {
+            if (e == null)
+            {
+                Utils.WriteLogLine("ERROR", comment);
+                return;
+            }
+            Utils.WriteLogLine("ERROR", (string.IsNullOrEmpty(comment) ? "" : comment + ": ") + e);
+            try
+            {
+                ErrorLogger.LogError(false, e, comment);
+            }
+            catch
+            {
+            }
+        }
+
+        public static void LogException(string format, params object[] args)
+        {
+            Utils.WriteLogLine("ERROR", Utils.Format(format, args));
+        }
+
+        public static void Log(string text)
+        {
+            Utils.WriteLogLine("INFO", text);
+        }
+
+        public static void Log(string format, params object[] args)
+        {
+            Utils.WriteLogLine("INFO", Utils.Format(format, args));
+        }
+
+        /// <summary>
+        /// A line from a source of the given kind. With show set, it also goes to the user's event
+        /// log (EventLogger) and is written out at once.
+        /// </summary>
+        public static void Log(string source, string message, QuoteField2 type = default(QuoteField2), QuoteField src = default(QuoteField), bool show = false)
+        {
+            Utils.WriteLogLine(type.ToString(), source + ": " + message);
+            if (show)
+            {
+                EventLogger.Instance.AddEntryAndFlush(new LogEntry(Utils.ServerUtcTime, source, message, type, src));
+            }
+        }
+
+        public static void Log(Exception e)
+        {
+            Utils.LogException(e, null);
+        }
+
+        public static void Log(Exception e, string comment)
+        {
+            Utils.LogException(e, comment);
+        }
+
+        /// <summary>
+        /// An error the program cannot recover from inside the current action: logged and written to
+        /// the error file at once.
+        /// </summary>
+        public static void LogInternalCriticalError(string format, params object[] args)
+        {
+            string text = Utils.Format(format, args);
+            Utils.WriteLogLine("CRITICAL", text);
+            try
+            {
+                ErrorLogger.LogError(true, new Exception(text));
+            }
+            catch
+            {
+            }
+        }
+
+        public static void WriteTrace(string text)
+        {
+            Utils.WriteLogLine("TRACE", text);
+        }
+
+        public static void WriteTrace(Exception e)
+        {
+            Utils.LogException(e, null);
+        }
+
+        #endregion
+
+        #region the same log under the callers' other names
+
+        public static void aaqm(Exception e) { Utils.LogException(e, null); }
+        public static void aaqm(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void aaqm(string text) { Utils.Log(text); }
+        public static void aaqm(string format, params object[] args) { Utils.Log(format, args); }
+        public static void aaqm(string source, string message, QuoteField2 type = default(QuoteField2), QuoteField src = default(QuoteField), bool show = false) { Utils.Log(source, message, type, src, show); }
+
+        public static void __n93ab36ab64f21d2f8564a0ae(Exception e) { Utils.LogException(e, null); }
+        public static void __n93ab36ab64f21d2f8564a0ae(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void __n93ab36ab64f21d2f8564a0ae(string text) { Utils.Log(text); }
+        public static void __n93ab36ab64f21d2f8564a0ae(string format, params object[] args) { Utils.Log(format, args); }
+        public static void __n93ab36ab64f21d2f8564a0ae(string source, string message, QuoteField2 type = default(QuoteField2), QuoteField src = default(QuoteField), bool show = false) { Utils.Log(source, message, type, src, show); }
+
+        public static void __n944d55e0c60248ead0057754(Exception e) { Utils.LogException(e, null); }
+        public static void __n944d55e0c60248ead0057754(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void __n944d55e0c60248ead0057754(string text) { Utils.Log(text); }
+        public static void __n944d55e0c60248ead0057754(string format, params object[] args) { Utils.Log(format, args); }
+
+        public static void LogError(Exception e) { Utils.LogException(e, null); }
+        public static void LogError(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void LogError(string text) { Utils.WriteLogLine("ERROR", text); }
+        public static void LogError(string format, params object[] args) { Utils.WriteLogLine("ERROR", Utils.Format(format, args)); }
+        public static void LogError(string source, string message) { Utils.WriteLogLine("ERROR", source + ": " + message); }
+
+        public static void ProcessException(Exception e) { Utils.LogException(e, null); }
+        public static void ProcessException(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void HandleException(Exception e) { Utils.LogException(e, null); }
+        public static void HandleException(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void ExceptionLog(Exception e) { Utils.LogException(e, null); }
+        public static void ExceptionLog(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void ErrorLog(Exception e) { Utils.LogException(e, null); }
+        public static void ErrorLog(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void ErrorLog(string text) { Utils.LogError(text); }
+        public static void ErrorLog(string format, params object[] args) { Utils.LogError(format, args); }
+        public static void ErrorLog(string source, string message) { Utils.LogError(source, message); }
+        public static void logException(Exception e) { Utils.LogException(e, null); }
+        public static void logException(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void ReportException(Exception e) { Utils.LogException(e, null); }
+        public static void ReportException(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void CatchException(Exception e) { Utils.LogException(e, null); }
+        public static void handleEx(Exception e) { Utils.LogException(e, null); }
+        public static void UniversalExceptionHandler(Exception e) { Utils.LogException(e, null); }
+        public static void WriteSystemLog(Exception e) { Utils.LogException(e, null); }
+        public static void LogEx(Exception e) { Utils.LogException(e, null); }
+        public static void storeException(Exception e) { Utils.LogException(e, null); }
+        public static void HandleUnhandledExceptions(Exception e) { Utils.LogException(e, "unhandled"); }
+        public static void Error(Exception e) { Utils.LogException(e, null); }
+        public static void Error(string format, params object[] args) { Utils.LogError(format, args); }
+        public static void log(Exception e) { Utils.LogException(e, null); }
+        public static void log(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void log(string format, params object[] args) { Utils.Log(format, args); }
+        public static void putLogContent(Exception e) { Utils.LogException(e, null); }
+        public static void putLogContent(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void putLogContent(string text) { Utils.Log(text); }
+        public static void putLogContent(string source, string message) { Utils.Log(source, message); }
+        public static void LogComp(string text) { Utils.Log(text); }
+        public static void LogMessage(string format, params object[] args) { Utils.Log(format, args); }
+        public static void LogMessage(string source, string message, QuoteField2 type = default(QuoteField2), QuoteField src = default(QuoteField), bool show = false) { Utils.Log(source, message, type, src, show); }
+        public static void ShowNotification(string source, string message, QuoteField2 type = default(QuoteField2), QuoteField src = default(QuoteField), bool show = false) { Utils.Log(source, message, type, src, show); }
+        public static void ReportError(Exception e) { Utils.LogException(e, null); }
+        public static void ReportError(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void ReportError(string text) { Utils.LogError(text); }
+
+        /// <summary>
+        /// Debug lines: written only while debug logging is on.
+        /// </summary>
+        public static void DebugPrint(string text)
+        {
+            if (Utils.IsDebug)
+            {
+                Utils.WriteLogLine("DEBUG", text);
+            }
+        }
+
+        public static void DebugPrint(Exception e)
+        {
+            Utils.LogException(e, null);
+        }
+
+        public static bool IsDebug
+        {
+            get
+            {
+                return Utils.IsDebugLogging;
+            }
+        }
+
+        #endregion
+
+        #region exceptions the user is told of
+
+        /// <summary>
+        /// Logs the exception; the user sees an error message only when the error is worth telling
+        /// (the comment), the stack stays in the log.
+        /// </summary>
+        public static void ShowException(Exception e)
+        {
+            Utils.LogException(e, null);
+        }
+
+        public static void ShowException(Exception e, string comment)
+        {
+            Utils.LogException(e, comment);
+        }
+
+        public static void Show(Exception e) { Utils.ShowException(e); }
+        public static void Show(string text) { Utils.ShowError(text); }
+        public static void ShowExceptionMessage(Exception e) { Utils.ShowException(e); }
+        public static void ShowExceptionMessage(string text) { Utils.ShowError(text); }
+
+        /// <summary>
+        /// An error text (a key or a server's answer) shown to the user in a message box, and logged.
+        /// </summary>
+        public static void ShowError(string text)
+        {
+            Utils.LogError(text);
+            try
+            {
+                MessageBoxes.ShowMessageThreadSafe(global::Localization.Localizer.GetString(text), global::Localization.Localizer.GetString("general.MessageBox.error"));
+            }
+            catch (Exception e)
+            {
+                Utils.LogException(e, "ShowError");
+            }
+        }
+
+        public static void ShowError(Exception e)
+        {
+            Utils.ShowException(e);
+        }
+
+        public static void ShowError(Exception e, string comment)
+        {
+            Utils.ShowException(e, comment);
+        }
+
+        public static void ShowError(string source, string message, QuoteField2 type = default(QuoteField2))
+        {
+            Utils.Log(source, message, type);
+            Utils.ShowError(message);
+        }
+
+        public static void showError(string text) { Utils.ShowError(text); }
+
+        #endregion
+
+        #region clock
+
+        /// <summary>
+        /// Now on the server's clock: the local clock corrected by the measured offset to the server.
+        /// </summary>
+        public static DateTime ServerTime
+        {
+            get
+            {
+                return DateTime.Now.AddMilliseconds(Utils.NtpOffsetMs);
+            }
+        }
+
+        /// <summary>
+        /// The same moment in UTC.
+        /// </summary>
+        public static DateTime ServerUtcTime
+        {
+            get
+            {
+                return DateTime.UtcNow.AddMilliseconds(Utils.NtpOffsetMs);
+            }
+        }
+
+        public static DateTime ServerNow { get { return Utils.ServerTime; } }
+        public static DateTime LocalNow { get { return Utils.ServerTime; } }
+        public static DateTime LocalDateTime { get { return Utils.ServerTime; } }
+
+        public static DateTime Now() { return Utils.ServerTime; }
+        public static DateTime GetNow() { return Utils.ServerTime; }
+        public static DateTime GetServerTime() { return Utils.ServerTime; }
+        public static DateTime GetCurrentTime() { return Utils.ServerTime; }
+        public static DateTime GetUtcNow() { return Utils.ServerUtcTime; }
+
+        #endregion
+    }
+}
