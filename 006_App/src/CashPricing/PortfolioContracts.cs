@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using OrderResult = Connections.OrderResult;
+using Quote = Charting.QuoteSnapshot;
 
 namespace CashPricing
 {
@@ -25,6 +27,18 @@ namespace CashPricing
         Order GetPosition(string id);
 
         string GetFreeOrderID();
+
+        /// <summary>
+        /// Cancels the order with the id and reports it; the text says why it could not, or is
+        /// null.
+        /// </summary>
+        string CancelOrder(string orderId, Quote quoteHolder, OrderResult parameter = null);
+
+        /// <summary>
+        /// Sends the terminal the message of the code (27 order, 50 trade, 17 position, 14 account
+        /// ...) for the order at the quote.
+        /// </summary>
+        bool SendSystemMessage(int code, Order argument, Quote quoteHolder);
     }
 
     internal interface IPortfolio : IOrderStore

@@ -1,7 +1,7 @@
 using com.TalnoNor.Trading.message;
 using CashPricing;
-using AdditionalProperties;
-using static AdditionalProperties.PlacedFrom;
+using PriceSide = Builder.OrderTriggerMode;
+using Quote = Charting.QuoteSnapshot;
 
 namespace Connectivity
 {
@@ -20,17 +20,17 @@ namespace Connectivity
 		{
 			Order order = orderParams.Order;
 			Quote quote = orderParams.MarketQuote;
-			Quote1Message bidAsk = quote.__ncfbda24f23bef6e1891c9db5;
+			Quote1Message bidAsk = quote.Quote1;
 			PriceSide side = orderParams.Side;
-			LinkState priceSource = ((side != PriceSide.__n57036ee2a3bfd178eb01dd50) ? LinkState.gs : LinkState.gr);
-			if (side == PriceSide.__n57036ee2a3bfd178eb01dd50)
+			LinkState priceSource = ((side != PriceSide.BidAsk) ? LinkState.Connected : LinkState.Disconnected);
+			if (side == PriceSide.BidAsk)
 			{
 				// In bid/ask mode the whole quantity fills once the ask falls to the limit for
 				// standard orders, or the bid rises to it for the rest.
 				return new OrderCheckResult((order.IsStandard ? (bidAsk.Ask <= order.FilledQuantity) : (bidAsk.Bid >= order.FilledQuantity)), order.Quantity, priceSource);
 			}
 			// Other modes need a last trade; without one nothing fills.
-			if (quote.__n418bdb6b9d3f29067871685b == null)
+			if (quote.Quote3 == null)
 			{
 				return null;
 			}
@@ -40,19 +40,19 @@ namespace Connectivity
 				return null;
 			}
 			double price = fillPrice.Price;
-			bool bidAskReached = side != PriceSide.__n7b62a3e10bb3b32b5e06f277 && (order.IsStandard ? (bidAsk.Ask <= order.FilledQuantity) : (bidAsk.Bid >= order.FilledQuantity));
+			bool bidAskReached = side != PriceSide.Trades && (order.IsStandard ? (bidAsk.Ask <= order.FilledQuantity) : (bidAsk.Bid >= order.FilledQuantity));
 			bool priceReached = (order.IsStandard ? (price <= order.FilledQuantity) : (price >= order.FilledQuantity));
 			// When bid/ask has crossed but the trade price is not at the limit, it fills in full
 			// at bid/ask, skipping size limits.
 			if (bidAskReached && price != order.FilledQuantity)
 			{
-				return new OrderCheckResult(bidAskReached, order.Quantity, LinkState.gr);
+				return new OrderCheckResult(bidAskReached, order.Quantity, LinkState.Disconnected);
 			}
 			if (!bidAskReached && !priceReached)
 			{
 				return null;
 			}
-			double size = quote.__n418bdb6b9d3f29067871685b.Size;
+			double size = quote.Quote3.Size;
 			OrderCheckResult policyResult = CheckPartialFill(orderParams);
 			if (policyResult != null)
 			{
@@ -79,8 +79,8 @@ namespace Connectivity
 			Order order = orderParams.Order;
 			Quote quote = orderParams.MarketQuote;
 			double amount = order.Quantity;
-			double size = quote.__n418bdb6b9d3f29067871685b.Size;
-			LinkState priceSource = ((orderParams.Side != PriceSide.__n57036ee2a3bfd178eb01dd50) ? LinkState.gs : LinkState.gr);
+			double size = quote.Quote3.Size;
+			LinkState priceSource = ((orderParams.Side != PriceSide.BidAsk) ? LinkState.Connected : LinkState.Disconnected);
 			if (order.Revision == 10010)
 			{
 				if (order.Quantity > size)

@@ -1,7 +1,7 @@
 using com.TalnoNor.Trading.message;
 using CashPricing;
-using AdditionalProperties;
-using static AdditionalProperties.PlacedFrom;
+using PriceSide = Builder.OrderTriggerMode;
+using Quote = Charting.QuoteSnapshot;
 
 namespace Connectivity
 {
@@ -34,25 +34,25 @@ namespace Connectivity
 		{
 			Quote quote = orderParams.MarketQuote;
 			Order order = orderParams.Order;
-			if (orderParams.Side == PriceSide.__n7b62a3e10bb3b32b5e06f277)
+			if (orderParams.Side == PriceSide.Trades)
 			{
-				if (quote == null || quote.__n418bdb6b9d3f29067871685b == null)
+				if (quote == null || quote.Quote3 == null)
 				{
 					return null;
 				}
 				return new FillPrice
 				{
-					Price = quote.__n418bdb6b9d3f29067871685b.Price,
-					PriceSource = LinkState.gs
+					Price = quote.Quote3.Price,
+					PriceSource = LinkState.Connected
 				};
 			}
-			Quote1Message bidAsk = quote.__ncfbda24f23bef6e1891c9db5;
+			Quote1Message bidAsk = quote.Quote1;
 			// Standard orders fill at the ask, the rest at the bid.
 			double price = (order.IsStandard ? bidAsk.Ask : bidAsk.Bid);
 			return new FillPrice
 			{
 				Price = price,
-				PriceSource = LinkState.gr
+				PriceSource = LinkState.Disconnected
 			};
 		}
 	}
@@ -80,25 +80,25 @@ namespace Connectivity
 			Order order = orderParams.Order;
 			double price;
 			LinkState priceSource;
-			if (orderParams.Side != PriceSide.__n57036ee2a3bfd178eb01dd50)
+			if (orderParams.Side != PriceSide.BidAsk)
 			{
-				Quote3Message lastTrade = quote.__n418bdb6b9d3f29067871685b;
+				Quote3Message lastTrade = quote.Quote3;
 				if (lastTrade == null)
 				{
 					return null;
 				}
 				price = lastTrade.Price;
-				priceSource = LinkState.gs;
+				priceSource = LinkState.Connected;
 			}
 			else
 			{
-				Quote1Message bidAsk = quote.__ncfbda24f23bef6e1891c9db5;
+				Quote1Message bidAsk = quote.Quote1;
 				if (bidAsk == null)
 				{
 					return null;
 				}
 				price = (order.IsStandard ? bidAsk.Ask : bidAsk.Bid);
-				priceSource = LinkState.gr;
+				priceSource = LinkState.Disconnected;
 			}
 			return new FillPrice
 			{

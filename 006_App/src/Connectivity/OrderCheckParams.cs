@@ -1,6 +1,6 @@
-using AdditionalProperties;
 using CashPricing;
-using static AdditionalProperties.PlacedFrom;
+using PriceSide = Builder.OrderTriggerMode;
+using Quote = Charting.QuoteSnapshot;
 
 namespace Connectivity
 {

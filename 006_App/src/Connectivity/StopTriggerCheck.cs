@@ -1,7 +1,7 @@
 using com.TalnoNor.Trading.message;
 using CashPricing;
-using AdditionalProperties;
-using static AdditionalProperties.PlacedFrom;
+using PriceSide = Builder.OrderTriggerMode;
+using Quote = Charting.QuoteSnapshot;
 
 namespace Connectivity
 {
@@ -21,10 +21,10 @@ namespace Connectivity
 			Order order = orderParams.Order;
 			Quote quote = orderParams.MarketQuote;
 			PriceSide side = orderParams.Side;
-			if (side == PriceSide.__n57036ee2a3bfd178eb01dd50)
+			if (side == PriceSide.BidAsk)
 			{
 				bool filled = false;
-				Quote1Message bidAsk = quote.__ncfbda24f23bef6e1891c9db5;
+				Quote1Message bidAsk = quote.Quote1;
 				// Triggers when standard orders see the ask at or above the stop price, or others
 				// see the bid at or below it.
 				if ((order.IsStandard && bidAsk.Ask >= order.Price) || (!order.IsStandard && bidAsk.Bid <= order.Price))
@@ -38,17 +38,17 @@ namespace Connectivity
 						Engine.SendSystemMessage(27, order, quote);
 					}
 				}
-				return new OrderCheckResult(filled, order.Quantity, LinkState.gr);
+				return new OrderCheckResult(filled, order.Quantity, LinkState.Disconnected);
 			}
 			bool openPosition = false;
 			// Other modes need a last trade and do not check for null.
-			double price = quote.__n418bdb6b9d3f29067871685b.Price;
+			double price = quote.Quote3.Price;
 			if ((order.IsStandard && price >= order.Price) || (!order.IsStandard && price <= order.Price))
 			{
 				order.SourceId = 10030;
 				Engine.SendSystemMessage(27, order, quote);
 			}
-			return new OrderCheckResult(openPosition, order.Quantity, (side != PriceSide.__n7b62a3e10bb3b32b5e06f277) ? LinkState.gr : LinkState.gs);
+			return new OrderCheckResult(openPosition, order.Quantity, (side != PriceSide.Trades) ? LinkState.Disconnected : LinkState.Connected);
 		}
 	}
 }

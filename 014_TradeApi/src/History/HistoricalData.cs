@@ -3,14 +3,9 @@ namespace TradeApi.History
     using System;
     using System.Collections.Generic;
     using Instruments;
-    using ToolBelt;
-    using cash;
-    using CashManager;
-    using com.TalnoNor.Trading.cash;
-    using Enums;
-    using LorbeVik.Cache.Instruments;
-    using Runtime.Shared;
-    using PriceType = TradeApi.Enums.PriceType;
+    using ChartDataType = com.TalnoNor.Trading.cash.ChartDataType;
+    using ScriptCache = ScriptEngine.ScriptContext;
+    using HistoriConsumeItem = Charting3.ChartHost;
 
     /// <summary>
     /// Base for market data storage classes
@@ -34,14 +29,10 @@ namespace TradeApi.History
         {
             get
             {
-                // In testing, the virtual chart item reports the script manager's bar count
-                // instead of the stored count.
-                if (((IProjectSettings)cache.ScriptManager).GetProjectType() == Runtime.Shared.ProjectType.Testing && cashItem == cache.ScriptManager.TestingVirtualChartCashItem)
-                {
-                    return cache.ScriptManager.HistoryBarsCount;
-                }
+                // The script's own series counts the bars the host has run the script on so far,
+                // which during a recalculation is fewer than the series holds.
                 // A missing item counts as empty, so Check then rejects every offset.
-                return cashItem == null ? 0 : cashItem.Count;
+                return cashItem == null ? 0 : cache != null ? cache.GetCount(cashItem) : cashItem.Count;
             }
         }
         /// <summary>
@@ -83,11 +74,11 @@ namespace TradeApi.History
             Check(offset);
             // Bar and non-regular items are indexed by price type. Regular tick or quote items
             // always read a fixed column, whatever the price type.
-            if (cashItem.ChartType != 0 || cashItem.ChartDataType != ChartDataType.Regular)
+            if (cashItem.ChartType != 0 || cashItem.ChartDataType != ChartDataType.Default)
             {
                 // Offsets count back from the newest entry. With Count 100, offset 0 reads index
                 // 99 and offset 99 reads index 0.
-                return cashItem[Count - 1 - offset, priceType];
+                return cashItem[Count - 1 - offset, (com.TalnoNor.Trading.cash.PriceType)priceType];
             }
             return cashItem[Count - 1 - offset, 2];
         }
@@ -139,12 +130,12 @@ namespace TradeApi.History
                 return new List<int>();
             }
             // Non-bar items are always searched on Close, whatever the price type requested.
-            TradeApi.Enums.PriceType directed = ((cashItem.GetChartType() != 0) ? type : PriceType.Close);
+            PriceType directed = ((cashItem.GetChartType() != 0) ? type : PriceType.Close);
             // Inclusive range. From index 10 to index 14 covers 5 bars.
             int count = toIndex - fromIndex + 1;
             List<int> list2 = new List<int>();
-            // The list holds only one index, the extremum that the cache finds.
-            list2.Add(cache.GetHistoryBarExtremumIndexD(cashItem, directed, count, fromIndex, hl == HL.Lowest));
+            // The list holds only one offset, the extremum that the script context finds.
+            list2.Add(cache.BarsSinceExtreme(cashItem, (com.TalnoNor.Trading.cash.PriceType)directed, count, fromIndex, hl == HL.Lowest));
             return list2;
         }
         #region internal constructors
@@ -158,26 +149,26 @@ namespace TradeApi.History
             this.historicalRequest = historicalRequest;
         }
 
-        internal static HistoricalData HistoricalDataFactory(ScriptCache ScriptCache, InternalInstrument instr)
+        internal static HistoricalData HistoricalDataFactory(ScriptCache ScriptCache, Instrument instrument)
         {
-            if (ScriptCache == null || ScriptCache.ScriptManager == null)
+            // The script's series is the main series of the indicator the script runs in.
+            if (ScriptCache == null || ScriptCache.Indicator == null)
             {
                 return null;
             }
-            var histori = ScriptCache.ScriptManager.Parent;
+            var histori = ScriptCache.Indicator.MainSeries;
             if (histori == null)
             {
                 return null;
             }
-            var instrument = Instrument.InstrumentFactory(instr);
-            return HistoricalDataFactory(ScriptCache, histori, instrument, History.HistoricalRequest.GetHistoricalRequest(histori));
+            return HistoricalDataFactory(ScriptCache, histori, instrument, History.HistoricalRequest.GetHistoricalRequest(histori, instrument));
         }
         internal static HistoricalData HistoricalDataFactory(ScriptCache ScriptCache, HistoriConsumeItem ci, Instrument instrument,
             HistoricalRequest historicalRequest)
         {
             // Only regular items of chart type 0 map to trades or quotes. Every other item becomes
             // BarData.
-            if (ci.GetChartType() == 0 && ci.ChartDataType == ChartDataType.Regular)
+            if (ci.GetChartType() == 0 && ci.ChartDataType == ChartDataType.Default)
             {
                 // Items whose data source equals TicksDataSource hold trades. Any other source
                 // gives best bid/offer data.

@@ -1,5 +1,4 @@
 using System;
-using TradeLogic.NotifyLogic;
 using Runtime.Script;
 
 namespace TradeApi.Indicators

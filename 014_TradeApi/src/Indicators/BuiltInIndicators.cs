@@ -1,15 +1,11 @@
 using System;
 using TradeApi.History;
-using com.TalnoNor.Charts.Strategy;
-using com.TalnoNor.Instruments;
-using com.TalnoNor.Trading.cache;
-using com.TalnoNor.DataLoader;
-using TradeApi.Annotations;
 using TradeApi.Instruments;
-using com.TalnoNor.Trading.cash;
-using TradeApi.One;
 using Runtime.Script;
 using Runtime.Script.Charts;
+using DataCachingManager = ScriptEngine.ScriptContext;
+using DataVector = TradeHistory.IDoubleVector;
+using IScriptItem = global::Indicators.IScriptItem;
 
 namespace TradeApi.Indicators
 {
@@ -34,7 +30,7 @@ namespace TradeApi.Indicators
 		/// Количество значений индикатора
 		/// </summary>
 		public int Count =>
-			useCiCount ? cache.historyItemCount : indicator.Count;
+			useCiCount ? cache.GetCount(indicator.Parent) : indicator.Count;
 
 		/// <summary>
 		/// Исторические данные на основе которых строится индикатора.
@@ -90,23 +86,23 @@ namespace TradeApi.Indicators
 		/// <summary>
 		/// Конструктор класса
 		/// </summary>
-		internal BuiltInIndicator(DataCachingManager cache, HistoricalData historicalData, com.TalnoNor.Lib.Public.Indicator.Indicator indicator, object[] parameters)
+		internal BuiltInIndicator(DataCachingManager cache, HistoricalData historicalData, IScriptItem indicator, object[] parameters)
 		{
 			this.indicator = indicator;
 			this.historicalData = historicalData;
 			this.cache = cache;
 			// The terminal's built-in indicators keep their own parameter array, which takes
 			// precedence over the one passed in.
-			var temp = indicator as com.TalnoNor.BuiltInIndicators.BuiltInIndicator;
+			var temp = indicator as global::Indicators.IndicatorBase;
 			if (temp != null)
 				this.parameters = temp.parameters;
 			else
 				this.parameters = parameters;
 
 			builtInLines = new BuiltInLines(cache, indicator);
-			// Uses the cache item count only with no current instrument and a parent that does not
-			// report this indicator through IsBack; otherwise the indicator's own Count.
-			useCiCount = cache.currentInstrument == null && indicator.Parent != null && !indicator.Parent.IsBack(indicator);
+			// The built-in indicator is moved on to the script's bar before each read, so its own
+			// Count is the script's.
+			useCiCount = false;
 		}
 	}
 
@@ -145,7 +141,7 @@ namespace TradeApi.Indicators
 			// The function is wrapped as history tied to the current script indicator's parent, so
 			// that indicator must exist.
 			FuncCashItem item = new FuncCashItem(func, 
-				this.indicatorsManager.Script.ScriptCache.currentIndicator.Parent);
+				this.indicatorsManager.Script.ScriptCache.Indicator.MainSeries);
 			return indicatorsManager.CreateInstance(name, arguments, 
 				new FuncHistoricalData(item));
 		}
@@ -779,8 +775,8 @@ namespace TradeApi.Indicators
 		{
 			// The same array goes to the terminal and is kept in the wrapper.
 			object[] parameters = { period, (int)mode, deviation, 0 };
-			com.TalnoNor.Lib.Public.Indicator.Indicator ind = 
-				indicatorsManager.Script.ScriptCache.currentIndicator.FuncIndicator("iBands", func, parameters);
+			IScriptItem ind = 
+				indicatorsManager.FuncIndicator("iBands", func, parameters);
 			// Null from the terminal is passed to the caller instead of being thrown.
 			if (ind == null)
 				return null;
@@ -800,8 +796,8 @@ namespace TradeApi.Indicators
 			int period, MAMode mode)
 		{
 			object[] parameters = { period, (int)mode };
-			com.TalnoNor.Lib.Public.Indicator.Indicator ind =
-				indicatorsManager.Script.ScriptCache.currentIndicator.FuncIndicator("iCCI", func, parameters);
+			IScriptItem ind =
+				indicatorsManager.FuncIndicator("iCCI", func, parameters);
 			if (ind == null)
 				return null;
 			else
@@ -825,8 +821,8 @@ namespace TradeApi.Indicators
 				throw new ArgumentNullException("func");
 
 			object[] parameters = { period, (int)mode, deviation, 0 };
-			com.TalnoNor.Lib.Public.Indicator.Indicator ind = 
-				indicatorsManager.Script.ScriptCache.currentIndicator.FuncIndicator("iEnvelopes", func, parameters);
+			IScriptItem ind = 
+				indicatorsManager.FuncIndicator("iEnvelopes", func, parameters);
 
 			if (ind == null)
 				return null;
@@ -847,8 +843,8 @@ namespace TradeApi.Indicators
 				throw new ArgumentNullException("func");
 
 			object[] parameters = { period, (int)mode };
-			com.TalnoNor.Lib.Public.Indicator.Indicator ind = 
-				indicatorsManager.Script.ScriptCache.currentIndicator.FuncIndicator("iMA", func, parameters);
+			IScriptItem ind = 
+				indicatorsManager.FuncIndicator("iMA", func, parameters);
 
 			// Indicators built only from a function carry no historical data.
 			if (ind == null)
@@ -872,8 +868,8 @@ namespace TradeApi.Indicators
 
 			// The trailing 0 follows ma_shift.
 			object[] parameters = { period, (int)mode, ma_shift, 0 };
-			com.TalnoNor.Lib.Public.Indicator.Indicator ind = 
-				indicatorsManager.Script.ScriptCache.currentIndicator.FuncIndicator("iMA", func, parameters);
+			IScriptItem ind = 
+				indicatorsManager.FuncIndicator("iMA", func, parameters);
 
 			if (ind == null)
 				return null;
@@ -893,8 +889,8 @@ namespace TradeApi.Indicators
 				throw new ArgumentNullException("func");
 
 			object[] parameters = { period };
-			com.TalnoNor.Lib.Public.Indicator.Indicator ind = 
-				indicatorsManager.Script.ScriptCache.currentIndicator.FuncIndicator("iMom", func, parameters);
+			IScriptItem ind = 
+				indicatorsManager.FuncIndicator("iMom", func, parameters);
 
 			if (ind == null)
 				return null;
@@ -915,8 +911,8 @@ namespace TradeApi.Indicators
 				throw new ArgumentNullException("func");
 
 			object[] parameters = { period, (int)mode };
-			com.TalnoNor.Lib.Public.Indicator.Indicator ind = 
-				indicatorsManager.Script.ScriptCache.currentIndicator.FuncIndicator("iRSI", func, parameters);
+			IScriptItem ind = 
+				indicatorsManager.FuncIndicator("iRSI", func, parameters);
 
 			if (ind == null)
 				return null;
@@ -937,8 +933,8 @@ namespace TradeApi.Indicators
 
 			// The terminal receives a separate array with the same contents as this one.
 			object[] parameters = { period, (int)mode, 0 };
-			com.TalnoNor.Lib.Public.Indicator.Indicator ind 
-				= indicatorsManager.Script.ScriptCache.currentIndicator.FuncIndicator("iStdDev", func, 
+			IScriptItem ind 
+				= indicatorsManager.FuncIndicator("iStdDev", func, 
 				new object[]{ period , (int)mode, 0 });
 			if (ind == null)
 				return null;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using TradeLogic.Data.Indicators;
-using TradeLogic.Interface;
+using CachingTool = ScriptEngine.ScriptContext;
+using IRuntimeIndicator = global::Indicators.IScriptItem;
 
 namespace TradeApi.Indicators
 {

@@ -1,10 +1,7 @@
 using System;
-using com.TalnoNor.Charts.Strategy;
-using com.TalnoNor.Lib.Public;
-using com.TalnoNor.Lib.Public.BasicTypes;
-using com.TalnoNor.Lib.Public.Indicator.Xml;
-using com.TalnoNor.Trading.cache;
-using TradeApi.Annotations;
+using DataCachingManager = ScriptEngine.ScriptContext;
+using DataVector = TradeHistory.IDoubleVector;
+using IScriptItem = global::Indicators.IScriptItem;
 
 namespace TradeApi.Indicators
 {
@@ -37,16 +34,16 @@ namespace TradeApi.Indicators
 		}
 
 		internal BuiltInLine(DataVector vector, DataCachingManager cache, 
-			com.TalnoNor.Lib.Public.Indicator.Indicator indicator)
+			IScriptItem indicator)
 		{
 			this.vector = vector;
 			this.cache = cache;
 			this.indicator = indicator;
 			// Same rule as BuiltInIndicator, so a line and its indicator report the same Count.
-			useCiCount = cache.currentInstrument == null && indicator.Parent != null && !indicator.Parent.IsBack((com.TalnoNor.Lib.Public.Indicator.Indicator)indicator);
+			useCiCount = false;
 		}
 
 		private int Count => 
-			useCiCount ? cache.historyItemCount : indicator.Count;
+			useCiCount ? cache.GetCount(indicator.Parent) : indicator.Count;
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using TradeLogic.NotifyLogic;
 using Runtime.Script;
 
 namespace TradeApi.Indicators

@@ -1,7 +1,4 @@
 using TradeApi.ToolBelt;
-using TradeLogic.Interface;
-using TradeLogic.MockCore;
-using TradeLogic.NotifyLogic;
 
 namespace TradeApi.Indicators
 {
@@ -44,7 +41,7 @@ namespace TradeApi.Indicators
             // Returns null while no main chart exists, so callers must check for null before use.
             get
             {
-                var cs = ScriptCache.ScriptsCache.MainChart;
+                var cs = ScriptCache.Indicator.MainChart;
                 if (cs == null)
                     return null;
                 // The Chart wrapper is cached and rebuilt only when the main chart object changes.
@@ -70,14 +67,14 @@ namespace TradeApi.Indicators
             // nothing.
             get
             {
-                if (ScriptCache.ScriptsCache != null)
-                    return ScriptCache.ScriptsCache.GetIndicatorShortName();
+                if (ScriptCache.Indicator != null)
+                    return ScriptCache.Indicator.GetIndicatorShortName();
                 return "";
             }
             set
             {
-                if (ScriptCache.ScriptsCache != null)
-                    ScriptCache.ScriptsCache.SetIndicatorShortName(value);
+                if (ScriptCache.Indicator != null)
+                    ScriptCache.Indicator.SetIndicatorShortName(value);
             }
         }
         #endregion
@@ -89,8 +86,8 @@ namespace TradeApi.Indicators
         public void SetIndicatorsDigits(int digits)
         {
             // The call is silently ignored when no scripts cache exists yet.
-            if (ScriptCache.ScriptsCache != null)
-                ScriptCache.ScriptsCache.IndicatorsDigits = digits;
+            if (ScriptCache.Indicator != null)
+                ScriptCache.Indicator.IndicatorsDigits = digits;
         }
         #endregion
 

@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Linq;
-using TradeLogic.NotifyLogic;
 using Runtime.Script;
 
 namespace TradeApi.Indicators
@@ -80,7 +79,7 @@ namespace TradeApi.Indicators
         {
             get
             {
-                var LineDisplayTimeFrameList = indicator.ScriptCache.ScriptsCache.LineDisplayTimeFrame;
+                var LineDisplayTimeFrameList = indicator.ScriptCache.Indicator.LineDisplayTimeFrame;
                 // Lines without an entry read as 0, and writes to them are dropped silently.
                 if (lineIndex >= LineDisplayTimeFrameList.Count)
                     return 0;
@@ -88,7 +87,7 @@ namespace TradeApi.Indicators
             }
             set
             {
-                var LineDisplayTimeFrameList = indicator.ScriptCache.ScriptsCache.LineDisplayTimeFrame;
+                var LineDisplayTimeFrameList = indicator.ScriptCache.Indicator.LineDisplayTimeFrame;
                 if (lineIndex >= LineDisplayTimeFrameList.Count)
                     return;
                 LineDisplayTimeFrameList[lineIndex] = value;
@@ -102,7 +101,7 @@ namespace TradeApi.Indicators
         {
             get
             {
-                var LineShiftValueList = indicator.ScriptCache.ScriptsCache.LineShiftValue;
+                var LineShiftValueList = indicator.ScriptCache.Indicator.LineShiftValue;
                 // Lines without an entry read as 0, and writes to them are dropped silently.
                 if (lineIndex >= LineShiftValueList.Count)
                     return 0;
@@ -110,7 +109,7 @@ namespace TradeApi.Indicators
             }
             set
             {
-                var LineShiftValueList = indicator.ScriptCache.ScriptsCache.LineShiftValue;
+                var LineShiftValueList = indicator.ScriptCache.Indicator.LineShiftValue;
                 if (lineIndex >= LineShiftValueList.Count)
                     return;
                 LineShiftValueList[lineIndex] = value;
@@ -124,12 +123,21 @@ namespace TradeApi.Indicators
         {
             get
             {
+                // Before the host attaches the script (in its constructor) visibility is a line
+                // setting, which the host reads as lineN.Visible when it attaches.
+                if (indicator.ScriptCache.Indicator == null)
+                    return indicator.getValue("Visible", lineIndex + 1) != false.ToString();
                 // No bounds guard here, unlike TimeShift. An index past ShowLines is not caught.
-                return indicator.ScriptCache.ScriptsCache.ShowLines[lineIndex];
+                return indicator.ScriptCache.Indicator.ShowLines[lineIndex];
             }
             set
             {
-                indicator.ScriptCache.ScriptsCache.ShowLines[lineIndex] = value;
+                if (indicator.ScriptCache.Indicator == null)
+                {
+                    indicator.setValue("Visible", lineIndex + 1, value.ToString());
+                    return;
+                }
+                indicator.ScriptCache.Indicator.ShowLines[lineIndex] = value;
             }
         }
 
@@ -171,7 +179,7 @@ namespace TradeApi.Indicators
         public void SetLineBegin(int offset = 0)
         {
             // The begin bar is stored per line in the scripts cache.
-            indicator.ScriptCache.ScriptsCache.BeginLineIndex[lineIndex] = offset;
+            indicator.ScriptCache.Indicator.BeginLineIndex[lineIndex] = offset;
         }
 
         /// <summary>
@@ -199,8 +207,8 @@ namespace TradeApi.Indicators
             {
                 // The scripts cache, when present, holds the width. Otherwise the width is parsed
                 // from line settings, and text that does not parse gives 0.
-                if (indicator.ScriptCache.ScriptsCache != null)
-                    return indicator.ScriptCache.ScriptsCache.LineWidths[lineIndex];
+                if (indicator.ScriptCache.Indicator != null)
+                    return indicator.ScriptCache.Indicator.LineWidths[lineIndex];
 
                 int tmp;
                 int.TryParse(indicator.getValue("Width", lineIndex + 1), out tmp);
@@ -208,8 +216,8 @@ namespace TradeApi.Indicators
             }
             set
             {
-                if (indicator.ScriptCache.ScriptsCache != null)
-                    indicator.ScriptCache.ScriptsCache.LineWidths[lineIndex] = value;
+                if (indicator.ScriptCache.Indicator != null)
+                    indicator.ScriptCache.Indicator.LineWidths[lineIndex] = value;
 
                 // The width is written to both stores so they agree when the cache is later
                 // missing or present.
@@ -226,8 +234,8 @@ namespace TradeApi.Indicators
             {
                 // Same rule as Width: cache first, then the "Symbol" setting. Text that does not
                 // parse gives 0.
-                if (indicator.ScriptCache.ScriptsCache != null)
-                    return indicator.ScriptCache.ScriptsCache.LineArrowCode[lineIndex];
+                if (indicator.ScriptCache.Indicator != null)
+                    return indicator.ScriptCache.Indicator.LineArrowCode[lineIndex];
 
                 int tmp;
                 int.TryParse(indicator.getValue("Symbol", lineIndex + 1), out tmp);
@@ -235,8 +243,8 @@ namespace TradeApi.Indicators
             }
             set
             {
-                if (indicator.ScriptCache.ScriptsCache != null)
-                    indicator.ScriptCache.ScriptsCache.LineArrowCode[lineIndex] = value;
+                if (indicator.ScriptCache.Indicator != null)
+                    indicator.ScriptCache.Indicator.LineArrowCode[lineIndex] = value;
 
                 indicator.setValue("Symbol", lineIndex + 1, value.ToString());
             }

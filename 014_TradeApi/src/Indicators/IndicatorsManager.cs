@@ -1,9 +1,7 @@
 using System;
 using TradeApi.History;
-using TradeLogic.Interface;
-using TradeLogic.MockCore;
-using TradeLogic.NotifyLogic;
 using Runtime.Script;
+using IRuntimeIndicator = global::Indicators.IScriptItem;
 
 namespace TradeApi.Indicators
 {
@@ -49,11 +47,9 @@ namespace TradeApi.Indicators
 
             IRuntimeIndicator indicator = null;
 
-            // Custom and function-based data pass their own cache item, because they are not
-            // loaded from plain history parameters.
-            if (data is CustomData || data is FuncHistoricalData)
-                indicator = _script.ScriptCache.ScriptsCache.CreateIndicatorInstance(IndicatorClass, data.CashItem, data.GetHistoricalDataParams(), parameters);
-            else indicator = _script.ScriptCache.ScriptsCache.CreateIndicatorInstance(IndicatorClass, data.GetHistoricalDataParams(), parameters);
+            // The indicator reads the bars of the data's own series (custom and function-based
+            // data included).
+            indicator = _script.ScriptCache.Indicator?.CreateIndicatorInstance(IndicatorClass, data.CashItem, parameters);
 
             // A null result means the class was not found or the parameters were rejected. It is
             // reported as null, not as an exception.
@@ -71,7 +67,7 @@ namespace TradeApi.Indicators
         /// </summary>
         public BuiltInIndicator CreateInstance(IndicatorBuilder indicatorBuilder, object[] parameters, HistoricalData data)
         {
-            var indicator = _script.ScriptCache.ScriptsCache.CreateIndicatorInstance(indicatorBuilder, data.GetHistoricalDataParams(), parameters);
+            var indicator = _script.ScriptCache.Indicator?.CreateIndicatorInstance(indicatorBuilder, data.CashItem, parameters);
 
             if (indicator == null)
                 return null;
@@ -87,5 +83,17 @@ namespace TradeApi.Indicators
         }
 
         internal CSharpScript Script { get { return _script; } }
+
+        /// <summary>
+        /// A built-in indicator computed on the values of func (func(offset), offset 0 being the
+        /// script's current bar) instead of on prices.
+        /// </summary>
+        internal IRuntimeIndicator FuncIndicator(string name, Func<int, double> func, object[] parameters)
+        {
+            var host = _script.ScriptCache.Indicator;
+            if (host == null)
+                return null;
+            return host.CreateIndicatorInstance(name, new FuncCashItem(func, host.MainSeries), parameters);
+        }
     }
 }

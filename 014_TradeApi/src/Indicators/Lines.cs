@@ -1,5 +1,4 @@
 using System.Drawing;
-using TradeLogic.NotifyLogic;
 using Runtime.Script;
 using System.Collections.Generic;
 using System;

@@ -1,7 +1,6 @@
 using System.Drawing;
-using TradeLogic.Interface;
-using TradeLogic.NotifyLogic;
 using Runtime.Script;
+using LevelLine = Runtime.Script.CSharpIndicator.LevelLine;
 
 namespace TradeApi.Indicators
 {
@@ -34,8 +33,8 @@ namespace TradeApi.Indicators
         {
             // The colour is kept as an ARGB integer in the level line and converted on every get
             // and set.
-            get { return Color.FromArgb(LevelLine.LineColor); }
-            set { LevelLine.LineColor = value.ToArgb(); }
+            get { return Color.FromArgb(LevelLine.ColorArgb); }
+            set { LevelLine.ColorArgb = value.ToArgb(); }
         }
 
         /// <summary>
@@ -44,8 +43,8 @@ namespace TradeApi.Indicators
         public double Level
         {
             // Level is in price units.
-            get { return LevelLine.GetValue(); }
-            set { LevelLine.SetValue(value); }
+            get { return LevelLine.LevelValue; }
+            set { LevelLine.LevelValue = value; }
         }
 
 
@@ -65,6 +64,15 @@ namespace TradeApi.Indicators
         {
             get { return LevelLine.Style; }
             set { LevelLine.Style = value; }
+        }
+
+        /// <summary>
+        /// Видимость пороговой линии.
+        /// </summary>
+        public bool Visible
+        {
+            get { return LevelLine.Visible; }
+            set { LevelLine.Visible = value; }
         }
 
         internal Threshold(CSharpIndicator indicator, int index)

@@ -106,7 +106,7 @@ namespace AccountDetails2
             fireUpdate();
         }
 
-        private List<TradeSelectors.IItemListener> listeners = new List<TradeSelectors.IItemListener>();
+        private List<AccountSelection.IItemListener> listeners = new List<AccountSelection.IItemListener>();
 
         /// <summary>
         /// Notify listeners
@@ -141,7 +141,7 @@ namespace AccountDetails2
         /// Add item listener
         /// </summary>
         /// <param name="listener"></param>
-        public void addItemListener(TradeSelectors.IItemListener listener)
+        public void addItemListener(AccountSelection.IItemListener listener)
         {
             // Listeners are kept unique, so adding the same listener twice still gives one notice
             // per update.
@@ -151,7 +151,7 @@ namespace AccountDetails2
             }
         }
 
-        public void removeItemListener(TradeSelectors.IItemListener listener)
+        public void removeItemListener(AccountSelection.IItemListener listener)
         {
             if (listeners.Contains(listener))
             {

@@ -224,7 +224,7 @@ namespace AccountLookup
 		/// every caller reconfigures it through PrepareForLookup or PrepareForDialog before showing
 		/// it.
 		/// </summary>
-		public class AdvancedAccountLookupForm : AppSettings.MyBaseForm, Localization.ILocalizable
+		public class AdvancedAccountLookupForm : AppSettings.MyBaseForm, ILocalizable
 		{
 			private static AdvancedAccountLookupForm instance;
 			private static AdvancedAccountLookup currentLookup;

@@ -8,7 +8,7 @@ using com.TalnoNor.Trading.util;
 
 namespace AccountLookup
 {
-    public partial class AdvancedToolStrip : ToolStrip, Resources.IThemeable, Resources.ILocalizable, HeaderControl, Controls2.IToolTipHost
+    public partial class AdvancedToolStrip : ToolStrip, Resources.IThemeable, ILocalizable, HeaderControl, Controls2.IToolTipHost
     {
         /// <summary>
         /// Saved command list as ids, in display order. Separators read back as the id of the

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace AccountLookup
 {
-    public partial class GroupedMenuStrip : MenuStrip, Resources.IThemeable, Resources.ILocalizable
+    public partial class GroupedMenuStrip : MenuStrip, Resources.IThemeable, ILocalizable
     {
         /// <summary>
         /// Write-only: assigning replaces the whole group list and rebuilds every top-level item at

@@ -12,7 +12,7 @@ namespace AccountSelection
     {
         public ColumnParams(string headerKey, int width, ColumnAlignment alignment = ColumnAlignment.Left,
             bool showAggregated = false, bool isShown = true, bool isGroupable = false, bool isClickable = false,
-            bool frozen = false, double precision = 0.0, int weight = 30,
+            bool frozen = false, double weight = 0.0, int priority = 30,
             ColumnAlignment2 kind = ColumnAlignment2.None, bool showValuesToolTip = true)
         {
             HeaderKey = headerKey;
@@ -23,8 +23,9 @@ namespace AccountSelection
             IsGroupable = isGroupable;
             IsClickable = isClickable;
             Frozen = frozen;
-            Precision = precision;
             Weight = weight;
+            Priority = priority;
+            Precision = -1;
             Kind = kind;
             ShowValuesToolTip = showValuesToolTip;
             IsComparable = true;
@@ -69,9 +70,13 @@ namespace AccountSelection
         public bool SupportCommentMode { get; set; }
 
         /// <summary>Digits after the point; a negative value takes the instrument's precision.</summary>
-        public double Precision { get; set; }
+        public int Precision { get; set; }
 
-        public int Weight { get; set; }
+        /// <summary>The value that counts as "no change" when cells are coloured by sign (usually 0).</summary>
+        public double Weight { get; set; }
+
+        /// <summary>Order of the column among the optional ones; int.MaxValue puts it last.</summary>
+        public int Priority { get; set; }
 
         /// <summary>Position of the column in the column menu; -1 keeps the column order.</summary>
         public int MenuIndex { get; set; }
@@ -80,7 +85,7 @@ namespace AccountSelection
 
         public string GroupKey { get; set; }
 
-        public double AggregatedPrice { get; set; }
+        public bool AggregatedPrice { get; set; }
 
         /// <summary>Number format of the cells (e.g. "N2"); null leaves the row's own text.</summary>
         public string Format { get; set; }
@@ -121,10 +126,10 @@ namespace AccountSelection
 
         public object Menu { get; set; }
 
-        /// <summary>The localized header text.</summary>
+        /// <summary>The header as the table first shows it: the key, which the table's Localize() translates.</summary>
         public string HeaderText
         {
-            get { return HeaderKey == null ? "" : Localizer.GetString(HeaderKey); }
+            get { return HeaderKey; }
         }
 
         // The same values under the rows' other names.

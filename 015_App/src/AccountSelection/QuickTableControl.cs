@@ -12,7 +12,7 @@ namespace AccountSelection
     /// </summary>
     [Controls2.ScreenName("QuickTableControl")]
     public class QuickTableControl
-        : UserControl, Resources.IThemeable, Resources.ILocalizable, Utilities.CellBase
+        : UserControl, Resources.IThemeable, ILocalizable, CellBase
     {
         #region Private members
         /// <summary>
@@ -62,7 +62,7 @@ namespace AccountSelection
         /// </summary>
         public QuickTableControl(ItemProvider data)
         {
-            guid = Utilities.GuidFactory.NewGuid();
+            guid = GuidFactory.NewGuid();
 
             // Must run before the table is added to panelTable and before ThemeChanged and
             // Localize, which use buttonAdd and labelHeader created here.

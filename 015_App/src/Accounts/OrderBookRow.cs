@@ -12,7 +12,7 @@ using System.Collections.Generic;
 
 namespace Accounts
 {
-    public class OrderBookRow : TableItemBase, ITableItem2.ITableItem, AccountSelection.IItemFormatter
+    public class OrderBookRow : TableItemBase, ITableItem2.ITableItem, IItemFormatter
     {
         /// <summary>
         /// Resolves both expirations up front so the profit and loss columns can format without a

@@ -194,6 +194,9 @@ namespace Accounts
 		protected bool totalsEnabled;
 
 		// Token: 0x040008AE RID: 2222
-		private static readonly string numberFormat = "N";
+		private static string numberFormat
+		{
+			get { return TableRowModel.DefaultFormat; }
+		}
 	}
 }

@@ -6,7 +6,7 @@ using com.TalnoNor.Trading.util;
 
 namespace AccountsUi
 {
-	public class Level2Panel : System.Windows.Forms.Panel, IOrderEntryView.IQuoteListener, Localization.ILocalizable, Localization.IThemeAware, Theming.IContentControl
+	public class Level2Panel : System.Windows.Forms.Panel, IOrderEntryView.IQuoteListener, ILocalizable, Localization.IThemeAware, Theming.IContentControl
 	{
 		private System.Collections.Generic.Dictionary<OrderSide, AppContext2.ColorBrush[]> backBrushes;
 		private System.Collections.Generic.Dictionary<OrderSide, AppContext2.ColorBrush[]> foreBrushes;

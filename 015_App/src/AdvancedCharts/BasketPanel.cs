@@ -1467,7 +1467,7 @@ namespace AdvancedCharts
                     continue;
                 }
                 // Rows whose item is not a BasketItem are removed by their plain grid item ID.
-                this.ypj.qku(((j.GridItem) objArray[k]).ItemId);
+                this.ypj.qku(((GridItem) objArray[k]).ItemId);
             }
         }
 
@@ -2153,7 +2153,7 @@ namespace AdvancedCharts
             }
         }
 
-        protected void SetCellEditable(j.GridItem item, int index, bool isEditable)
+        protected void SetCellEditable(GridItem item, int index, bool isEditable)
         {
             try
             {
@@ -2301,7 +2301,7 @@ namespace AdvancedCharts
             return false;
         }
 
-        protected virtual void list2_AfterEditItem(object sender, j.GridItem item, int index, object value, int comboIndex)
+        protected virtual void list2_AfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
         {
             dx.BasketItem infor = item as dx.BasketItem;
             if (infor != null)
@@ -2896,7 +2896,7 @@ namespace AdvancedCharts
             }
         }
 
-        private void UpdateLinkedPriceEditable(dx.BasketItem infor, dh.OrderGridView quickTable, j.GridItem item)
+        private void UpdateLinkedPriceEditable(dx.BasketItem infor, dh.OrderGridView quickTable, GridItem item)
         {
             if (((infor != null) && (quickTable != null)) && (item != null))
             {
@@ -2943,7 +2943,7 @@ namespace AdvancedCharts
             }
         }
 
-        private void OnTableCellAction(j.GridItem item, int index)
+        private void OnTableCellAction(GridItem item, int index)
         {
             if ((index == 13) && (item is dx.BasketItem))
             {

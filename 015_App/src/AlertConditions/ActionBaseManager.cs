@@ -5,7 +5,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 
 namespace AlertConditions
 {
-	public partial class ActionBaseManager : UserControl, Localization.ILocalizable, Localization.IChangeNotifier
+	public partial class ActionBaseManager : UserControl, ILocalizable, Localization.IChangeNotifier
 	{
 		public string TextKey
 		{
@@ -47,7 +47,7 @@ namespace AlertConditions
 			ThemeChanged();
 		}
 
-		private void OnAfterEdit(object sender, HotKeys.GridItem item, int index, object value, int comboIndex)
+		private void OnAfterEdit(object sender, GridItem item, int index, object value, int comboIndex)
 		{
 			// Only column 1, the state toggle, is handled here. The edit flips Enabled rather than
 			// applying value, so each edit inverts the current state.
@@ -101,7 +101,7 @@ namespace AlertConditions
 			}
 		}
 
-		private void OnAfterButton(HotKeys.GridItem item, int index)
+		private void OnAfterButton(GridItem item, int index)
 		{
 			switch (index)
 			{

@@ -43,11 +43,11 @@ namespace AlertConditions
 			};
 		}
 
-		public void addItemListener(HotKeys.IItemListener listener)
+		public void addItemListener(AccountSelection.IItemListener listener)
 		{
 		}
 
-		public void removeItemListener(HotKeys.IItemListener listener)
+		public void removeItemListener(AccountSelection.IItemListener listener)
 		{
 		}
 

@@ -9,7 +9,7 @@ using System.Collections;
 using QuickTables;
 
 namespace AlertConditions {
-    public partial class ConditionBaseManager : UserControl, Localization.ILocalizable, Localization.IThemeChangedListener {
+    public partial class ConditionBaseManager : UserControl, ILocalizable, Localization.IThemeChangedListener {
         /// <summary>
         /// Setting a title shows the check box in place of the conditions label. The label comes
         /// back only after the control is recreated.
@@ -252,7 +252,7 @@ namespace AlertConditions {
         /// stores an empty string. Indexes 2 and 3 ignore a null value, yet ConditionsChanged is
         /// still raised for every edit.
         /// </summary>
-        private void OnAfterEdit(object sender, HotKeys.GridItem item, int index, object value, int comboIndex) {
+        private void OnAfterEdit(object sender, GridItem item, int index, object value, int comboIndex) {
             if (index == 4) {
                 ConditionRow obj = (ConditionRow)item;
                 obj.Condition.GetValue().Text = ((value == null) ? string.Empty : value.ToString());
@@ -285,7 +285,7 @@ namespace AlertConditions {
         /// taken out of the alert, so an empty group never stays in ConditionGroups. The condition
         /// is removed from its group before the row is removed from the table.
         /// </summary>
-        private void OnAfterButton(HotKeys.GridItem item, int index) {
+        private void OnAfterButton(GridItem item, int index) {
             if (index == 5) {
                 ConditionRow obj = (ConditionRow)item;
                 Calendar.ConditionGroup group = obj.Group;

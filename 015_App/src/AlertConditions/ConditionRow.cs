@@ -35,10 +35,10 @@ namespace AlertConditions
 			this.condition = conditionBase;
 			this.group = group;
 		}
-		public void addItemListener(HotKeys.IItemListener listener)
+		public void addItemListener(AccountSelection.IItemListener listener)
 		{
 		}
-		public void removeItemListener(HotKeys.IItemListener listener)
+		public void removeItemListener(AccountSelection.IItemListener listener)
 		{
 		}
 		public int ColumnCount()

@@ -30,7 +30,7 @@ using Instruments2;
 using Data2;
 using InstrumentRules;
 using AppContext = Core2.AppContext;
-using GridItem = AccountSelection.GridItem;
+using GridItem = GridItem;
 
 namespace AssetAllocation
 {

@@ -148,7 +148,7 @@ namespace BasketPanel
 		/// <summary>
 		/// Duplicates are ignored, so a listener is registered at most once.
 		/// </summary>
-		public virtual void addItemListener(TradeSelectors.IItemListener listener)
+		public virtual void addItemListener(AccountSelection.IItemListener listener)
 		{
 			if (!itemListeners.Contains(listener))
 			{
@@ -156,7 +156,7 @@ namespace BasketPanel
 			}
 		}
 
-		public virtual void removeItemListener(TradeSelectors.IItemListener listener)
+		public virtual void removeItemListener(AccountSelection.IItemListener listener)
 		{
 			if (itemListeners.Contains(listener))
 			{

@@ -8,7 +8,7 @@ using System.Drawing;
 namespace BuilderPanels
 {
 	[Controls2.ScreenName("WatchPanel")]
-	public partial class BuilderWatchPanel : App.Panels.ApplicationPanelBase, Resources.ILocalizable, AccountSelection.IKeyPanel
+	public partial class BuilderWatchPanel : App.Panels.ApplicationPanelBase, ILocalizable, AccountSelection.IKeyPanel
 	{
 		/// <summary>
 		/// Read on every use, so after the runner changes sessions it always reflects the current

@@ -16,7 +16,7 @@ namespace ChartControls
     /// Контрол для настройки цвета, стиля и толщины линии.
     /// </summary>
     public class AdvancedVerticalScrollbar : UserControl, Resources.IThemeable,
-        CommonTypes.CellBase
+        CellBase
     {
         /*==============================================
          * ПРИВАТНЫЕ ПЕРЕМЕННЫЕ
@@ -114,7 +114,7 @@ namespace ChartControls
 
             checkBox = new Controls2.AdvancedCheckBox();
             label = new AdvancedLabel();
-            guid = CommonTypes.GuidFactory.NewGuid();
+            guid = GuidFactory.NewGuid();
             InitializeComponent();
             // An empty or null caption falls back to the localized property name.
             if (!string.IsNullOrEmpty(prop.GetCaption()))

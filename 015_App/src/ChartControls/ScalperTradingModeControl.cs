@@ -11,7 +11,7 @@ namespace ChartControls {
 	using com.TalnoNor.Trading.util;
 
 	[Controls2.ScreenNameAttribute("ScalperTradingModeCtrl")]
-	public class ScalperTradingModeControl : UserControl, Resources.IThemeable, Common.CellBase {
+	public class ScalperTradingModeControl : UserControl, Resources.IThemeable, CellBase {
 
 		private System.ComponentModel.IContainer components = null;
 		private string guid;
@@ -68,7 +68,7 @@ namespace ChartControls {
 
 		public ScalperTradingModeControl(Resources.PropertyItem prop) {
 			// Each instance gets its own identifier, which Guid exposes.
-			guid = Common.GuidFactory.NewGuid();
+			guid = GuidFactory.NewGuid();
 			InitializeComponent();
 			InitControls(prop);
 			PropertyItem = prop;

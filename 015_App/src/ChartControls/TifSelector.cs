@@ -11,6 +11,7 @@ using Controls2;
 using Core2;
 using Resources;
 using Widgets;
+using App.Shared;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 using static OrderEntry.AdvancedOrderEntry;
 using static Bindings2.ComboBoxHelper;

@@ -13,6 +13,7 @@ using Core2;
 using OrderEntry2;
 using Resources;
 using Screens;
+using App.Shared;
 
 namespace ChartTemplates
 {

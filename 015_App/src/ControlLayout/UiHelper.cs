@@ -49,13 +49,13 @@ namespace ControlLayout
         /// </summary>
         static UiHelper()
         {
-            Utils.dispatcherDoEvents = () => Application.DoEvents();
-            Utils.createNumericEntry = (id, description, localize, minimum, maximum, decimalPlaces, increment, roundToValue, btnImage, getResource) => new MenuTag(id, description, localize, minimum, maximum, decimalPlaces, increment, roundToValue, btnImage, getResource);
-            Utils.refreshThemeSpecificSettings = (isHieroglyphStyle) => ThemeManager.GetInstance().UpdateStyleProperties(isHieroglyphStyle);
-            Utils.chartToolsDefaultColor = () => ThemeManager.GetInstance().ThemeBrushes.Colors.Chart_ToolsDefaultColor;
-            Utils.addUpdateLabel = () => ThemeManager.GetInstance().GetFontSet().GetMainFont();
-            Utils.addUpdateLabelColor = () => ThemeManager.GetInstance().ThemeBrushes.Colors.Chart_ToolsDefaultColor;
-            Utils.addDeleteInCorner = delegate (Bitmap bmp) {
+            Utils.OnCompleted = () => Application.DoEvents();
+            Utils.FormatterFunc = (id, description, localize, minimum, maximum, decimalPlaces, increment, roundToValue, btnImage, getResource) => new MenuTag(id, description, localize, minimum, maximum, decimalPlaces, increment, roundToValue, btnImage, getResource);
+            Utils.BoolCallback = (isHieroglyphStyle) => ThemeManager.GetInstance().UpdateStyleProperties(isHieroglyphStyle);
+            Utils.ColorProvider = () => ThemeManager.GetInstance().ThemeBrushes.Colors.Chart_ToolsDefaultColor;
+            Utils.FontProvider = () => ThemeManager.GetInstance().GetFontSet().GetMainFont();
+            Utils.BackColorProvider = () => ThemeManager.GetInstance().ThemeBrushes.Colors.Chart_ToolsDefaultColor;
+            Utils.BitmapTransformer = delegate (Bitmap bmp) {
                 return AddDeleteLabel(bmp);
             };
             // When the system time changes, cached culture data is cleared so later
@@ -64,9 +64,9 @@ namespace ControlLayout
                 CultureInfo.CurrentCulture.ClearCachedData();
             };
             VendorServices.CheckAssemblies = (assemlyStorage, vendorBaseType, filesInfo) => CheckVendorAssemblies(assemlyStorage, vendorBaseType, filesInfo);
-            Utils.playSoundFile = (fileName) => SoundManager.PlayFile(fileName, false);
+            Utils.StringCallback = (fileName) => SoundManager.PlayFile(fileName, false);
             LocalizationService.RegisterImageLoaders(new Func<string, Size, Image>(LoadImageFile), new Func<string, Bitmap>(LoadSvgFromPath), new Func<string, Size, Bitmap>(LoadSvgBitmap));
-            Utils.refreshChartsSpotAgentPriceSource = instrumentDescriptions => RefreshChartsSpotAgentPriceSource(instrumentDescriptions);
+            Utils.InstrumentsUpdatedHandler = instrumentDescriptions => RefreshChartsSpotAgentPriceSource(instrumentDescriptions);
         }
 
         public static void Noop()

@@ -78,7 +78,7 @@ namespace DebugVisualization
 
         }
 
-        private void RightArrowClicked(App.Grid.GridItem row, int index)
+        private void RightArrowClicked(GridItem row, int index)
         {
             VisualizerListViewItem vitem = row as VisualizerListViewItem;
             if(vitem != null)

@@ -10,7 +10,7 @@ using com.TalnoNor.Trading;
 
 namespace GoogleAuthUi
 {
-    public partial class GoogleAuthConfigureForm : AdvancedForm, Resources.ILocalizable
+    public partial class GoogleAuthConfigureForm : AdvancedForm, ILocalizable
     {
         
         /// <summary>

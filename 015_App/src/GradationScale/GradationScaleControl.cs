@@ -11,6 +11,7 @@ using System.Drawing.Drawing2D;
 using Core2;
 using Controls2;
 using Resources;
+using App.Shared;
 
 namespace GradationScale
 {

@@ -10,7 +10,7 @@ namespace GradationScale
     /// The screen name matches the Name assigned in the constructor.
     /// </summary>
     [Controls2.ScreenNameAttribute("HeatmapAreaControl")]
-    internal class HeatmapAreaControl : Control, Resources.__nedcd7f000dc37cd1a53d757a, Resources.__n6c66def9cbe5f7eceb8dffaf, __nea952cebd9d84b68f296905b.CellBase
+    internal class HeatmapAreaControl : Control, Resources.__nedcd7f000dc37cd1a53d757a, Resources.__n6c66def9cbe5f7eceb8dffaf, CellBase
     {
         #region Fields
         private string identifier;
@@ -36,7 +36,7 @@ namespace GradationScale
         #region Constructors
         public HeatmapAreaControl(__nb55de7d91e5a9861e34f6897.MapRenderer mapContainer, __ndbedf393a7d59a472c390fdf.__naed5d9bc41cf4a3710becc1e settings)
         {
-            identifier = __nea952cebd9d84b68f296905b.GuidFactory.__nd271244bfa04d6a51a496c79();
+            identifier = GuidFactory.__nd271244bfa04d6a51a496c79();
             sectorAreas = new List<HeatmapMessages.awn>();
             subsectorAreas = new List<HeatmapMessages.awl>();
             industryAreas = new List<HeatmapMessages.awo>();

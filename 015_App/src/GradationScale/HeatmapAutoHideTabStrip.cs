@@ -5,7 +5,7 @@ namespace GradationScale
     using com.TalnoNor.Trading.controls.AdvancedStyle;
     
     [Controls2.ScreenName("HeatmapAutoHideTabStrip")]
-    internal class HeatmapAutoHideTabStrip : Panel, OrderEntry2.IPasswordEntry, Resources.IThemeable, Common.CellBase
+    internal class HeatmapAutoHideTabStrip : Panel, OrderEntry2.IPasswordEntry, Resources.IThemeable, CellBase
     {
         private readonly AdvancedTabStrip tabStrip = new AdvancedTabStrip();
 
@@ -75,7 +75,7 @@ namespace GradationScale
 
         public HeatmapAutoHideTabStrip()
         {
-            this.guid = Common.GuidFactory.NewGuid();
+            this.guid = GuidFactory.NewGuid();
             this.Name = "HeatmapAutoHideTabStrip";
             this.DoubleBuffered = true;
             this.Padding = this.Margin = Padding.Empty;

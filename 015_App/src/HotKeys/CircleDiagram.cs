@@ -14,7 +14,7 @@ namespace HotKeys
     /// item's colour index, drawing order and legend row. itemPaths is rebuilt on every paint and
     /// used for hover hit-testing, so an item can only be hovered after it has been painted once.
     /// </summary>
-    public class CircleDiagram : UserControl, Localization.IThemeable
+    public class CircleDiagram : UserControl, IThemeable
     {
         /// <summary>
         /// Заголовок диаграммы

@@ -7,7 +7,7 @@ using System.Globalization;
 
 [Controls2.ScreenName("IPOMonthCalendar")]
 
-public class IpoMonthCalendarView : UserControl, Resources.IThemeable, Resources.ILocalizable, Utilities.CellBase {
+public class IpoMonthCalendarView : UserControl, Resources.IThemeable, ILocalizable, CellBase {
     public event EventHandler SelectedDateChanged;
 
     public event EventHandler SelectedTypeChanged;
@@ -65,7 +65,7 @@ public class IpoMonthCalendarView : UserControl, Resources.IThemeable, Resources
     /// InitializeComponent must run first.
     /// </summary>
     public IpoMonthCalendarView() {
-        Guid = Utilities.GuidFactory.NewGuid();
+        Guid = GuidFactory.NewGuid();
         InitializeComponent();
         InitDayWeekSwitcher();
         InitIpoAdvancedCalendar();

@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using com.TalnoNor.Trading.util;
 using TalnoNor.Workspaces;
+using LoginFormBase = App.MutualClosing.LoginScreen;
 
 namespace LoginForms
 {
@@ -17,7 +18,7 @@ namespace LoginForms
 			{
 				return false;
 			}
-			LoginFormBase loginForm = LoginFormBase.Create();
+			LoginFormBase loginForm = LoginFormBase.CreateLoginScreen();
 			loginForm.NeedConnect = (needConnect ?? Utils.AutoConnect);
 			if (loginForm.ShowDialog() == DialogResult.OK)
 			{

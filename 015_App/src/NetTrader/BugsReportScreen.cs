@@ -351,7 +351,7 @@ namespace NetTrader
             this.Close();
 		}
 
-		private void Table_OnRightClicked(HotKeys.GridItem item, int index)
+		private void Table_OnRightClicked(GridItem item, int index)
 		{
 			// Rows are removed by the unique id from AttachedImage, not by index, so the index
 			// argument is not used.

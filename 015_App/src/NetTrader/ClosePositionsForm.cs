@@ -10,7 +10,7 @@ using LorbeVik.Cache.Instruments;
 namespace NetTrader
 {
 	[ControlName("ClosePosScr")]
-	public partial class ClosePositionsForm : AdvancedForm, Localization.ILocalizable
+	public partial class ClosePositionsForm : AdvancedForm, ILocalizable
 	{
 		private ClosePositionsForm(bool orders, List<Calendar.Order> selectedOrders)
 		{

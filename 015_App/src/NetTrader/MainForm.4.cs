@@ -11,7 +11,7 @@ using RssManagement;
 namespace NetTrader
 {
 	[ControlName("NewNetTrader")]
-	public partial class MainForm : MainFormBase, Localization.ILocalizable
+	public partial class MainForm : MainFormBase, ILocalizable
 	{
 		/// <summary>
 		/// Runs on every GUI timer tick. timer2_tick counts 1..7, so totals refresh every 7th tick

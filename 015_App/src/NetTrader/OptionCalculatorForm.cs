@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace NetTrader {
 	[ControlNameAttribute("OptionCalculatorScreen")]
-	public partial class OptionCalculatorForm : AdvancedForm, Localization.ILocalizable, Localization.IThemeChangeListener {
+	public partial class OptionCalculatorForm : AdvancedForm, ILocalizable, Localization.IThemeChangeListener {
 		private const decimal MinStrikePrice = 0.00001m;
 		private const decimal MinUnderlyingPrice = 0.00001m;
 		private const decimal MinImpliedVolatility = 0.00001m;

@@ -1394,7 +1394,7 @@ namespace NetTrader
             columnsView.UpdateHeaderCheckState(columnsView.tableColumns[1]);
         }
 
-        void columnsView_ItemClicked(HotKeys.GridItem item, int index)
+        void columnsView_ItemClicked(GridItem item, int index)
         {
             // Cell index 4 is the remove button, which SetGridRowAction only gives to columns with
             // custom properties.
@@ -1406,7 +1406,7 @@ namespace NetTrader
             OnPropChanged(null);
         }
 
-        void columnsView_ColumnsDisplayOrderChanged(object sender, HotKeys.GridItem item, int index, object value, int comboIndex)
+        void columnsView_ColumnsDisplayOrderChanged(object sender, GridItem item, int index, object value, int comboIndex)
         {
             // Cell 1 is the visibility checkbox; its new value is copied onto the row item, and
             // the column itself takes it in ColumnsForApply.
@@ -1708,7 +1708,7 @@ namespace NetTrader
             rowsView.ApplySort(null);
         }
 
-        void rowsView_ColumnsDisplayOrderChanged(object sender, HotKeys.GridItem item, int index, object value, int comboIndex)
+        void rowsView_ColumnsDisplayOrderChanged(object sender, GridItem item, int index, object value, int comboIndex)
         {
             if (index == 1)
             {

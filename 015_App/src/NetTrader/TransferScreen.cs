@@ -11,7 +11,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 namespace NetTrader
 {
     [ControlName("TransferScreen")]
-    public partial class TransferScreen : AdvancedForm, Localization.ILocalizable, Localization.IThemeChangeable
+    public partial class TransferScreen : AdvancedForm, ILocalizable, Localization.IThemeChangeable
     {
         private Account asset1;
         private Account asset2;

@@ -15,7 +15,7 @@ namespace NetTrader
     /// Окно настройки параметров типов инструментов.
     /// </summary>
     [ControlName("TypesManagerScreen")]
-    public partial class TypesManagerScreen : AdvancedForm, Localization.ILocalizable, Localization.IThemeable
+    public partial class TypesManagerScreen : AdvancedForm, ILocalizable, IThemeable
     {
         /// <summary>
         /// Only one window exists at a time. ShowScreen reuses it and OnClosed clears it.
@@ -356,7 +356,7 @@ namespace NetTrader
         /// <param name="index">Индекс столбца.</param>
         /// <param name="value">Новое значение.</param>
         /// <param name="comboIndex">Индекс в выпадающем списке.</param>
-        private void GridViewCellValueChanged(object sender, HotKeys.GridItem item, int index, object value,
+        private void GridViewCellValueChanged(object sender, GridItem item, int index, object value,
             int comboIndex)
         {
             var mltMarksItem = (LevelGridItem)item;

@@ -9,7 +9,7 @@ using CommonLib.ExternalLinks;
 namespace OrderEntry
 {
 	[ControlName("AccountDetailsWidget")]
-	public partial class AccountDetailsWidget : UserControl, Localization.IThemeChangeAware, Localization.ILocalizable, Theming.IContentControl
+	public partial class AccountDetailsWidget : UserControl, Localization.IThemeChangeAware, ILocalizable, Theming.IContentControl
 	{
 		public Grid.AccountToolStrip Toolbar { get; private set; }
 		/// <summary>
@@ -1131,7 +1131,7 @@ namespace OrderEntry
 
 		private void ShowPanel() => accountPanel.ShowPopup();
 
-		private partial class WidgetRow : Localization.ILocalizable
+		private partial class WidgetRow : ILocalizable
 		{
 			public WidgetRow(string descriptionKey, string valueId, string tooltipKey)
 			{

@@ -24,8 +24,8 @@ namespace OrderEntry
 {
     [ScreenName("AdvancedOE")]
     public partial class AdvancedOrderEntry : UserControl, OffsetMode.IQuoteListener, Resources.ITopBaseControlCommandReceiver,
-        Resources.ISecurityChanger, Resources.ICCYPairSubscriberBasePanel, Common.ICommandHandler<AdvancedComboBoxCommand>,
-        Common.IChartQuantityHost, Resources.IPropertyProvider, Common.CellBase, App.Panels.ChartSymbol
+        Resources.ISecurityChanger, Resources.ICCYPairSubscriberBasePanel, App.Shared.ICommandHandler<AdvancedComboBoxCommand>,
+        IChartQuantityHost, Resources.IPropertyProvider, CellBase, App.Panels.ChartSymbol
     {
         public AdvancedOrderEntry(ApplicationHost app, SessionSettings sessionSettings)
         {
@@ -54,7 +54,7 @@ namespace OrderEntry
             this.settingEnabled17 = true;
             this.settingEnabled18 = true;
             this.settingEnabled19 = true;
-            this.instanceId = Common.GuidFactory.NewId();
+            this.instanceId = GuidFactory.NewId();
             this.app = app;
             this.sessionSettings = sessionSettings;
             this.OrderEntryState = new OrderBuilder(this.app);

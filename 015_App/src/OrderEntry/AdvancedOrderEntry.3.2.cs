@@ -14,6 +14,7 @@ using AccountDetails;
 using CommonControls;
 using Globals;
 using Orders2;
+using App.Shared;
 
 namespace OrderEntry
 {

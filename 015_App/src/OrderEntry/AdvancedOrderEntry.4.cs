@@ -17,6 +17,7 @@ using OrderEntry2;
 using Resources;
 using Screens;
 using TableItems;
+using App.Shared;
 namespace OrderEntry
 {
     /// <summary>

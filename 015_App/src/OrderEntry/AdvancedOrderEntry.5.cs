@@ -17,6 +17,7 @@ using Interfaces;
 using OffsetMode;
 using Resources;
 using TableItems;
+using App.Shared;
 
 namespace OrderEntry
 {

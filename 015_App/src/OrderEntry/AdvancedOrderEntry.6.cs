@@ -16,6 +16,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using UiContracts;
+using App.Shared;
 using Control = System.Windows.Forms.Control;
 using Utils = com.TalnoNor.Trading.util.Utils;
 

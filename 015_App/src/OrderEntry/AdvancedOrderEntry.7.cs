@@ -21,6 +21,7 @@ using Resources;
 using TableItems;
 using LorbeVik.Cache.Instruments;
 using UiCommon;
+using App.Shared;
 
 namespace OrderEntry
 {

@@ -20,8 +20,8 @@ namespace OrderEntry
  [Controls2.ScreenName("AdvancedOE")]
   public partial class AdvancedOrderEntry : UserControl, OffsetMode.IQuoteListener,
       Resources.IInstrumentConsumer, Resources.IAccountConsumer, Resources.IOrderTicket,
-      Common.ICommandHandler<AdvancedComboBoxCommand>, Common.IChartQuantityHost,
-      Resources.IPropertyProvider, Common.CellBase, App.Panels.ChartSymbol
+      App.Shared.ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost,
+      Resources.IPropertyProvider, CellBase, App.Panels.ChartSymbol
     {
   public void ProcessCommand(AdvancedComboBoxCommand command, params object[] parameters)
 		{

@@ -15,6 +15,7 @@ using OrderEntry2;
 using Resources;
 using LorbeVik.Cache.Instruments;
 using UiCommands;
+using App.Shared;
 
 namespace OrderEntry
 {

@@ -504,7 +504,7 @@ namespace OrderEntry {
         /// Column 0 carries a bool (the selection), and column 5 carries a double (the quantity).
         /// Edits to other columns change nothing, but they still run the finally block.
         /// </summary>
-        public void OnCellValueChanged(object sender, HotKeys.GridItem item, int index, object value, int comboIndex) {
+        public void OnCellValueChanged(object sender, GridItem item, int index, object value, int comboIndex) {
             if ((table == null)) {
                 return;
             }

@@ -280,7 +280,7 @@ public partial class OptionChainControl : System.Windows.Forms.Control, Localiza
 		table?.srn(true);
 	}
 
-	private void OnCellEdited(object sender, HotKeys.GridItem item, int index, object value, int comboIndex)
+	private void OnCellEdited(object sender, GridItem item, int index, object value, int comboIndex)
 	{
 		try
 		{

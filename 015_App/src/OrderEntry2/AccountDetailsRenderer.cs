@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace OrderEntry2
 {
-    public partial class AccountDetailsRenderer : Resources.IThemeable, Resources.ILocalizable
+    public partial class AccountDetailsRenderer : Resources.IThemeable, ILocalizable
     {
         /// <summary>
         /// The key is a primary value id and the value is the id shown after a slash next to it.

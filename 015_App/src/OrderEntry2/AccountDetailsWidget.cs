@@ -15,7 +15,7 @@ using System.Xml;
 
 namespace OrderEntry2 {
     [Controls2.ScreenNameAttribute("AccountDetailsWidget")]
-    public partial class AccountDetailsWidget : UserControl, Resources.IThemeable, Resources.ILocalizable, Infrastructure.CellBase, Infrastructure.ICommandHandler<ChangeStateCommand>, Infrastructure.IChartQuantityHost, Infrastructure.ICommandHandler<AccountsMenuCommand> {
+    public partial class AccountDetailsWidget : UserControl, Resources.IThemeable, ILocalizable, CellBase, App.Shared.ICommandHandler<ChangeStateCommand>, IChartQuantityHost, App.Shared.ICommandHandler<AccountsMenuCommand> {
         public ChartTools.ChartActionToolStrip AccountsMenu {
             get {
                 return accountsMenu;
@@ -98,7 +98,7 @@ namespace OrderEntry2 {
             dragPreview = new DragPreviewWindow();
             headerText = String.Empty;
             tooltipText = String.Empty;
-            Guid = Infrastructure.GuidFactory.NewGuid();
+            Guid = GuidFactory.NewGuid();
             DoubleBuffered = true;
             AllowDrop = true;
             headerFormat = new StringFormat {
@@ -1162,7 +1162,7 @@ namespace OrderEntry2 {
 
         #region Wiget
 
-        partial class WidgetItem : Resources.ILocalizable {
+        partial class WidgetItem : ILocalizable {
             /// <summary>
             /// Title and Tooltip start empty and are filled only when their keys are present.
             /// </summary>

@@ -217,7 +217,7 @@ namespace OrderEntry2
         /// Keeps cross price and counter amount consistent with each other: counter = |price ×
         /// amount|. Editing either one recomputes the other.
         /// </summary>
-        public void OnCellEdited(Object sender, AccountSelection.GridItem item, int index, Object value, int comboIndex)
+        public void OnCellEdited(Object sender, GridItem item, int index, Object value, int comboIndex)
         {
             AccountOperationRow ao = item as AccountOperationRow;
             try {
@@ -264,7 +264,7 @@ namespace OrderEntry2
             }
         }
 
-        private void OnCellButtonClick(AccountSelection.GridItem item, int index)
+        private void OnCellButtonClick(GridItem item, int index)
         {
             if (!(item is AccountOperationRow)) {
                 return;

@@ -18,6 +18,7 @@ using Instruments2;
 using ITableItem2;
 using Resources;
 using Screens;
+using App.Shared;
 
 namespace OrderEntry2
 {

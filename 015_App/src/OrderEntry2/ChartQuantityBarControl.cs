@@ -12,7 +12,7 @@ using com.TalnoNor.Trading.util;
 
 namespace OrderEntry2
 {
-    public class ChartQuantityBarControl : UserControl, Resources.IThemedControl, ICommandTarget, Common.ICommandHandler<AdvancedComboBoxCommand>, Common.IChartQuantityHost
+    public class ChartQuantityBarControl : UserControl, Resources.IThemedControl, ICommandTarget, App.Shared.ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost
     {
         public event EventHandler SingleOcoCheckedChanged;
 

@@ -7,8 +7,8 @@ using com.TalnoNor.Trading.controls;
 
 namespace OrderEntry2 {
   [Controls2.ScreenName("OeDataSourceControl")]
-  public partial class DataSourceControl: UserControl, Resources.IThemeable, Resources.ILocalizable, Infrastructure.CellBase, Infrastructure.ICommandHandler<DataSourceCommand>,
-                                     Infrastructure.IChartQuantityHost {
+  public partial class DataSourceControl: UserControl, Resources.IThemeable, ILocalizable, CellBase, App.Shared.ICommandHandler<DataSourceCommand>,
+                                     IChartQuantityHost {
     public event EventHandler StateChanged;
 
     /// <summary>
@@ -67,7 +67,7 @@ namespace OrderEntry2 {
     /// </summary>
     public DataSourceControl(bool isAllowedByParent) {
       isCollapsed       = true;
-      guid              = Infrastructure.GuidFactory.NewGuid();
+      guid              = GuidFactory.NewGuid();
       DoubleBuffered    = true;
       this.isAllowedByParent = isAllowedByParent;
       instrumentView    = new Charting.IInstrumentView(this);

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace OrderEntry2
 {
-	public partial class ModifyProductTypeControl : UserControl, Resources.IThemeable, Resources.ILocalizable
+	public partial class ModifyProductTypeControl : UserControl, Resources.IThemeable, ILocalizable
 	{
 		public event Action ModifyQuantityCheckedChanged;
 

@@ -17,7 +17,7 @@ namespace OrderEntry2
 	/// Quantity control
 	/// </summary>
 	[Controls2.ScreenName("QuantityControl")]
-	public partial class QuantityControl : UserControl, Resources.ILocalizable, Resources.IThemeAware
+	public partial class QuantityControl : UserControl, ILocalizable, Resources.IThemeAware
 	{
 		#region Events
 

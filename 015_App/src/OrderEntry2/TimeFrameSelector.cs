@@ -10,7 +10,7 @@ namespace OrderEntry2
     /// <summary>
     /// Control for selecting a timeframe.
     /// </summary>
-    public partial class TimeFrameSelector : System.Windows.Forms.UserControl, Controls2.IThemeable, Controls2.IToolTipHost, Resources.ILocalizable
+    public partial class TimeFrameSelector : System.Windows.Forms.UserControl, Controls2.IThemeable, Controls2.IToolTipHost, ILocalizable
     {
         /// <summary>
         /// Action for changed value

@@ -15,7 +15,7 @@ namespace OrderEntry3
     /// Order-entry strip with a delayed-data notice on the left and a snapshot button aligned to
     /// the right.
     /// </summary>
-    public class SnapshotControl : UserControl, Resources.ILocalizable, Resources.IThemeEnable
+    public class SnapshotControl : UserControl, ILocalizable, Resources.IThemeEnable
     {
         private Instruments2.Instrument instrument;
         private int? availableRequests;

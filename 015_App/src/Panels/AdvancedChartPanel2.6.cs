@@ -47,7 +47,7 @@ namespace Panels
                         // on unboxing.
                         ArrayList properties = (ArrayList)parameters["Properties"];
 
-                        var caller = (Localization.IThemeable)parameters["caller"];
+                        var caller = (IThemeable)parameters["caller"];
                         var refreshHandler = (Localization.ActionCallback)parameters["refreshHandler"];
                         var allowResetToDefault = (bool)parameters["allowResetToDefault"];
                         Ui3.ActionDispatcher.rpy(new Ui2.ColumnsDialogRequest(properties, caller, Ui2.ColumnsDialogKind.Properties)
@@ -62,7 +62,7 @@ namespace Panels
                     {
                         ArrayList properties = (ArrayList)parameters["Properties"];
 
-                        var caller = (Localization.IThemeable)parameters["caller"];
+                        var caller = (IThemeable)parameters["caller"];
                         var allowResetToDefault = (bool)parameters["allowResetToDefault"];
                         // Unlike ScriptProperties, this request is handled synchronously and its
                         // bool result is returned to the caller after the chart is notified.

@@ -13,7 +13,7 @@ namespace Panels
 	using com.TalnoNor.Trading.controls.AdvancedStyle;
 	#region formType
 	[ControlName("OrderEntryBase")]
-	public class OrderEntryBase : System.Windows.Forms.UserControl, Localization.IThemeable, Localization.ILocalizable, Calendar.IOrderEntryView, Theming.IContentControl
+	public class OrderEntryBase : System.Windows.Forms.UserControl, IThemeable, ILocalizable, Calendar.IOrderEntryView, Theming.IContentControl
 	{
 		private const int LimitOrderType = 10031;
 		private const int TrailingStopOrderType = 10034;

@@ -46,7 +46,7 @@ namespace Panels
         #endregion
 
         #region order book history
-        OrderHistory GetOrderHistory(HotKeys.GridItem it)
+        OrderHistory GetOrderHistory(GridItem it)
         {
             if ((object)it is AccountsPanel.OrderBookRow row)
                 return row.OrderHistory;

@@ -1081,7 +1081,7 @@ namespace Positions
         /// Only edits to column 0, the selection checkbox, toggle the broker. Errors are logged and
         /// not propagated.
         /// </summary>
-        private void OnAfterEditItem(object sender, AccountSelection.GridItem item, int index, object value, int comboIndex)
+        private void OnAfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
         {
             try
             {
@@ -1830,7 +1830,7 @@ namespace Positions
         /// Clicking a row flips its broker's state. The color is left empty so that one is taken
         /// from the pool.
         /// </summary>
-        private void ToggleBroker(AccountSelection.GridItem item)
+        private void ToggleBroker(GridItem item)
         {
             Accounts.AggressoBalanceItem balanceItem = (Accounts.AggressoBalanceItem)item;
             bool state = !balanceItem.aofu.IsChecked;

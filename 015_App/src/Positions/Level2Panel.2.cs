@@ -1611,7 +1611,7 @@ namespace Positions
 
 						list.qvw.__nb299d4890e130e8d3d3862e4(item);
 						row.saw = item.akve;
-						row.scc((App.Grid.GridItem)item);
+						row.scc((GridItem)item);
 						row.updateItem(item);
 						rowIndex++;
 					}

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace Positions
 {
-    internal partial class QuotePanel : Control, Resources.ILocalizable, Resources.IThemeable
+    internal partial class QuotePanel : Control, ILocalizable, Resources.IThemeable
     {
         public Instruments2.Instrument Instrument
         {

@@ -4,7 +4,7 @@ namespace QuickTableColumns
     /// Column settings for a grid: header text, width, visibility, display order and a pair of
     /// colours, stored to and restored from a "column" XML element.
     /// </summary>
-    public class QuickTableColumn : Localization.IStoreableItem, Localization.IThemeable
+    public class QuickTableColumn : Localization.IStoreableItem, IThemeable
     {
         #region members
         private string _HeaderText;

@@ -7,11 +7,12 @@ using Controls2;
 using Instruments2;
 using TableAlerts;
 using TableInterfaces;
+using App.Shared;
 
 namespace QuickTableControls
 {
     [ScreenName("QuickTable")]
-    public partial class QuickTable : Control, Resources.ILocalizable, Resources.IPropertyProvider, Resources.ILayoutSerializable, IQuickTableHost, IColumnSource, IColumnStateProvider, CellBase, ICommandHandler<com.TalnoNor.Trading.controls.QuickTableCommand>, IChartQuantityHost
+    public partial class QuickTable : Control, ILocalizable, Resources.IPropertyProvider, Resources.ILayoutSerializable, IQuickTableHost, IColumnSource, IColumnStateProvider, CellBase, ICommandHandler<com.TalnoNor.Trading.controls.QuickTableCommand>, IChartQuantityHost
     {
         private void SetColumnColouring(QuickTableColumn column)
         {

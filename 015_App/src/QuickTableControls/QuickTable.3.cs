@@ -17,6 +17,7 @@ using com.TalnoNor.Trading.util;
 using Instruments2;
 using TradeLogic;
 using TradeGraphics;
+using App.Shared;
 
 namespace QuickTableControls
 {
@@ -562,12 +563,12 @@ namespace QuickTableControls
 			// The HDC must be released before the Graphics is used again. DeleteDC frees the
 			// memory DC each paint.
 			IntPtr hdc = graphics.GetHdc();
-			IntPtr memoryDc = JalleTor.CreateCompatibleDC(hdc);
+			IntPtr memoryDc = GdiNative.CreateCompatibleDC(hdc);
 			GdiNative.SelectObject(memoryDc, tableView.BitmapHandle);
 			// Copies the off-screen buffer to the screen in one step. Only bufferWidth by
 			// bufferHeight pixels are copied.
-			JalleTor.BitBlt(hdc, 0, 0, bufferWidth, bufferHeight, memoryDc, 0, 0, JalleTor.TernaryRasterOperations.SRCCOPY);
-			JalleTor.DeleteDC(memoryDc);
+			GdiNative.BitBlt(hdc, 0, 0, bufferWidth, bufferHeight, memoryDc, 0, 0, 0x00CC0020);
+			GdiNative.DeleteDC(memoryDc);
 			graphics.ReleaseHdc(hdc);
 		}
 

@@ -4,11 +4,12 @@ using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.util;
+using App.Shared;
 
 namespace QuickTableControls
 {
     [Controls2.ScreenName("QuickTable")]
-    public partial class QuickTable : Control, Resources.ILocalizable, Resources.IPropertyProvider, Resources.IThemeable,
+    public partial class QuickTable : Control, ILocalizable, Resources.IPropertyProvider, Resources.IThemeable,
         IQuickTableHost, IColumnSource, IColumnStateProvider, CellBase, ICommandHandler<QuickTableCommand>, IChartQuantityHost
     {
         /// <summary>

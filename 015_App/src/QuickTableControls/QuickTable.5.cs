@@ -18,6 +18,7 @@ using Resources;
 using Runtime.Script;
 using TableAlerts;
 using TradeContracts;
+using App.Shared;
 
 namespace QuickTableControls {
 

@@ -15,6 +15,7 @@ using Instruments2;
 using Resources;
 using Screens;
 using TableAlerts;
+using App.Shared;
 
 #pragma warning disable CS0168, CS0169, CS0414, CS0219, CS0649
 namespace QuickTableControls

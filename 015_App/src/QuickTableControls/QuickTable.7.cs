@@ -21,6 +21,7 @@ using TableAlerts;
 using AccountSelection;
 using RssManagement;
 using Parsing;
+using App.Shared;
 
 namespace QuickTableControls
 {

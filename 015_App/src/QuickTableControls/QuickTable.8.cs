@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.util;
+using App.Shared;
 
 namespace QuickTableControls
 {
@@ -638,7 +639,7 @@ namespace QuickTableControls
 				for (int j = 0; j < this.aggregatedColumnIndexes.Count; j++) {
 					int columnIndex = this.aggregatedColumnIndexes[j];
 					QuickTableColumn col = this.columns[columnIndex];
-					this.ComputeColumnTotal(col, out col.TotalValue, out col.TotalText, col.RowCount, col.ValueSum, col.AbsValueSum);
+					this.ComputeColumnTotal(col, out col.TotalValue, out string totalText, col.RowCount, col.ValueSum, col.AbsValueSum); col.TotalText = totalText;
 				}
 				if (isIntColumn) {
 					foreach (System.Collections.Generic.KeyValuePair<string, GroupRow> e in this.visibleRows) {

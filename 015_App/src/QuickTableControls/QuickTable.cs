@@ -17,6 +17,7 @@ using Menus2;
 using Resources;
 using Shared2;
 using TableAlerts;
+using App.Shared;
 
 namespace QuickTableControls
 {
@@ -818,7 +819,7 @@ namespace QuickTableControls
 			tableView = new ChartPanelHost(this);
 			tableView.PaintCallback = new PaintHandler(PaintTable);
 			tableView.RefreshCallback = new RefreshHandler(RefreshOnUiThread);
-			JalleTor.Register(tableView);
+			ChartPanelHost.Register(tableView);
 			// These three colours are set through their properties so that the matching brushes
 			// get created too.
 			SelectionForeColor = AppContext2.Current2().ThemeColors.Colors.TableSelectionForeColor;
@@ -1016,7 +1017,7 @@ namespace QuickTableControls
 				}
 			}
 			disposed = true;
-			JalleTor.Unregister(tableView);
+			ChartPanelHost.Unregister(tableView);
 			if (SynhrExcelExporter != null)
 			{
 				SynhrExcelExporter.CloseSynhrExcelExporter();
@@ -1136,6 +1137,9 @@ namespace QuickTableControls
 
 		private void ApplyColumnParams(QuickTableColumn column, ColumnParams par)
 		{
+			column.Key = par.HeaderKey;
+			column.Alignment = par.Alignment;
+			column.Kind = par.Kind;
 			column.Frozen = par.Frozen;
 			column.Width = par.Width;
 			column.HeaderText = par.HeaderText;

@@ -22,6 +22,7 @@ using System.Data;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.controls;
 using Runtime.Script;
+using App.Shared;
 
 namespace QuickTableControls
 {

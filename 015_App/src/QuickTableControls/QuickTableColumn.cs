@@ -20,6 +20,7 @@ using Instruments2;
 using OrderEntry2;
 using Resources;
 using TableAlerts;
+using App.Shared;
 
 namespace QuickTableControls {
     /// <summary>
@@ -229,7 +230,7 @@ namespace QuickTableControls {
             {
                 headerAlignment = value;
                 // The string format is rebuilt with the alignment, so the two always stay in step.
-                headerStringFormat = JalleTor.CreateStringFormat(value);
+                headerStringFormat = CreateStringFormat(value);
             }
         }
 
@@ -246,7 +247,7 @@ namespace QuickTableControls {
             {
                 cellAlignment = value;
                 // The cell string format follows the alignment and is rebuilt on every set.
-                cellStringFormat = JalleTor.CreateStringFormat(value);
+                cellStringFormat = CreateStringFormat(value);
             }
         }
 

@@ -68,7 +68,7 @@ namespace QuickTables
 				row.Cells[4].Format.HoverImage = AppContext2.ThemeManager.Current2().ThemePalette.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 			}
 		}
-		private void OnCellEdited(object sender, HotKeys.GridItem item, int index, object value, int comboIndex)
+		private void OnCellEdited(object sender, GridItem item, int index, object value, int comboIndex)
 		{
 			// Only the checkbox column carries a bool; edits to other columns just refresh the
 			// row.

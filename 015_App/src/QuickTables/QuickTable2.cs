@@ -14,7 +14,7 @@ using System.Windows.Forms;
 namespace QuickTables
 {
     [ControlName("QuickTable")]
-    public partial class QuickTable2 : Control, Localization.ILocalizable, Localization.IThemeable, Localization.ILayoutPersistable, ColumnSet, ICellRenderer, IGridExportable, Theming.IContentControl
+    public partial class QuickTable2 : Control, ILocalizable, IThemeable, Localization.ILayoutPersistable, ColumnSet, ICellRenderer, IGridExportable, Theming.IContentControl
     {
 		/// <summary>
 		/// Paints the whole grid in layered passes: header cells, body rows, then column overlays

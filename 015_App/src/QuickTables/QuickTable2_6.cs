@@ -7,7 +7,7 @@ using System.Windows.Forms;
 namespace QuickTables
 {
     [ControlName("QuickTable")]
-    public partial class QuickTable2 : Control, Localization.ILocalizable, Localization.IThemeable, Localization.ITranslatable, ColumnSet, ICellRenderer, IGridExportable, Theming.IContentControl
+    public partial class QuickTable2 : Control, ILocalizable, IThemeable, Localization.ITranslatable, ColumnSet, ICellRenderer, IGridExportable, Theming.IContentControl
     {
         #region Объявление класса и конструкторы
 

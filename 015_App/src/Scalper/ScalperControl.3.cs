@@ -4,7 +4,7 @@ using com.TalnoNor.Trading.util;
 
 namespace Scalper
 {
-	public partial class ScalperControl : System.Windows.Forms.Control, Resources.ILocalizable, OffsetMode.IQuoteListener, Resources.IPropertyProvider, Resources.IThemeable
+	public partial class ScalperControl : System.Windows.Forms.Control, ILocalizable, OffsetMode.IQuoteListener, Resources.IPropertyProvider, Resources.IThemeable
 	{
 		/// <summary>
 		/// Pushes the current colours and the main renderer's font to every child painter. It does

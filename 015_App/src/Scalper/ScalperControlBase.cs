@@ -9,7 +9,7 @@ namespace Scalper
 	/// <summary>
 	/// Базовый класс для скальпера
 	/// </summary>
-	internal abstract class ScalperControlBase : Control, Resources.IThemeAware, Resources.ILocalizable, Resources.IPropertyProvider, OffsetMode.IQuoteListener, IDisposable
+	internal abstract class ScalperControlBase : Control, Resources.IThemeAware, ILocalizable, Resources.IPropertyProvider, OffsetMode.IQuoteListener, IDisposable
 	{
 		/// <summary>
 		/// Рабочий инструмент

@@ -6,7 +6,7 @@ using com.TalnoNor.Trading.util;
 
 namespace Scalper
 {
-    internal partial class ScalperSettings : Localization.IObjectPropertiesProvider, Localization.IThemeable
+    internal partial class ScalperSettings : Localization.IObjectPropertiesProvider, IThemeable
     {
         /// <summary>
         /// Each colour setter rebuilds its brush, so the colour and its brush always stay in step;

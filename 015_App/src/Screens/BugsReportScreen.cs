@@ -4,7 +4,7 @@ namespace Screens
 {
 	[Controls2.ScreenNameAttribute("BugsReportScreen")]
 	public partial class BugReportForm : com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm
-        , Resources.ILocalizable
+        , ILocalizable
         , Resources.IThemeable
     {
         public string Title
@@ -257,7 +257,7 @@ namespace Screens
             base.Close();
         }
 
-        private void OnRemoveButtonClick(AccountSelection.GridItem item, int index)
+        private void OnRemoveButtonClick(GridItem item, int index)
         {
             // Removes the row by the id AttachmentItem assigned, and does not rely on the row's
             // index.

@@ -20,7 +20,7 @@ namespace Screens {
 	/// Summary description for AdvancedChartObjectManagerScreen.
 	/// </summary>
 	[Controls2.ScreenNameAttribute("AdvancedChartObjectManagerScreen")]
-	public class ChartObjectManagerForm : AdvancedForm, Resources.ILocalizable, Resources.IThemeable {
+	public class ChartObjectManagerForm : AdvancedForm, ILocalizable, Resources.IThemeable {
 		/// <summary>
 		/// Holds one manager per chart panel. ShowForPanel reuses an entry that is already here,
 		/// and OnFormClosed removes it, so a chart never gets a second window.

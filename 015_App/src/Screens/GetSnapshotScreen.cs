@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using Message = com.TalnoNor.Trading.message.Message;
 namespace Screens
 {
-    internal partial class GetSnapshotScreen : AdvancedForm, Resources.ILocalizable, Resources.IThemeable
+    internal partial class GetSnapshotScreen : AdvancedForm, ILocalizable, Resources.IThemeable
     {
         /// <summary>
         /// Dialog that fetches and shows one market-data snapshot for a single instrument. The

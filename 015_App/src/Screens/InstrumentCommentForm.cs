@@ -6,7 +6,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 namespace Screens
 {
 	[Controls2.ScreenNameAttribute("InstrumentCommentScreen")]
-	public class InstrumentCommentForm : AdvancedForm, Resources.ILocalizable
+	public class InstrumentCommentForm : AdvancedForm, ILocalizable
 	{
 		private string Comment
 		{

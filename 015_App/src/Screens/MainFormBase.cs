@@ -25,7 +25,7 @@ namespace Screens
 
             InitializeCaptionPanel();
 
-            captionMaximizeButton = maximizeButton;
+            buttonMaximizeRestore = maximizeButton;
 
             cacheBridge = new Bindings2.CacheBridge(this);
             Core2.AppContext.AppSession().ClientSizeChanged += new System.EventHandler(cacheBridge.ClientSizeSync);
@@ -308,16 +308,17 @@ namespace Screens
 
         #region Init, clear orders
 
-        bool trayVisible = false;
+        // MainForm's InTray setter keeps its state in this field, so the getter here reads it.
+        protected bool inTray = false;
         public virtual bool InTray
         {
             get
             {
-                return trayVisible;
+                return inTray;
             }
             set
             {
-                trayVisible = value;
+                inTray = value;
             }
         }
 
@@ -363,12 +364,9 @@ namespace Screens
 
         internal static bool TryLogin(bool? needConnect = null)
         {
-            if (com.TalnoNor.Trading.controls.screen.LoginScreens.LoginScreenWPF.IsAllowed)
-            {
-                return com.TalnoNor.Trading.controls.screen.LoginScreens.LoginScreenWPF.ProcessLogin(needConnect, null);
-            }
-            App.MutualClosing.LoginForm loginForm = new App.MutualClosing.LoginForm();
-            return loginForm.ProcessLogin(needConnect);
+            // The WPF login screen (LoginScreenWPF) is not part of this build: the WinForms login
+            // screen always takes the login.
+            return new LoginForms.LoginPrompt().ShowLoginDialog(needConnect);
         }
         #endregion
 

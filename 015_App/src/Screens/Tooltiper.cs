@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Screens
 {
     [Controls2.ScreenNameAttribute("Tooltiper")]
-    public partial class Tooltiper : Form, Resources.IThemeListener, Infrastructure.CellBase
+    public partial class Tooltiper : Form, Resources.IThemeListener, CellBase
     {
         public string Guid
         {
@@ -33,7 +33,7 @@ namespace Screens
         {
             stringFormat = new StringFormat();
             pendingTooltips = new Queue<TooltipEntry>();
-            guid = Infrastructure.GuidFactory.NewGuid();
+            guid = GuidFactory.NewGuid();
             InitializeComponent();
             base.DoubleBuffered = true;
             base.TopMost = true;

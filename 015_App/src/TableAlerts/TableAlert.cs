@@ -16,7 +16,7 @@ public partial class TableAlert : Instruments2.Alert
 		bool result = false;
 		try
 		{
-			AccountSelection.GridItem item = (AccountSelection.GridItem)obj;
+			GridItem item = (GridItem)obj;
 			if (item == null)
 			{
 				return result;
@@ -79,7 +79,7 @@ public partial class TableAlert : Instruments2.Alert
 		return result;
 	}
 
-	private static bool MatchesConditionGroups(AccountSelection.GridItem item, System.Collections.Generic.List<Instruments2.ConditionGroup> conditionGroups, bool isFilterAlert)
+	private static bool MatchesConditionGroups(GridItem item, System.Collections.Generic.List<Instruments2.ConditionGroup> conditionGroups, bool isFilterAlert)
 	{
 		try
 		{
@@ -320,7 +320,7 @@ public partial class TableAlert : Instruments2.Alert
 		return result;
 	}
 
-	public void RerunAntiActions(AccountSelection.GridItem item)
+	public void RerunAntiActions(GridItem item)
 	{
 		for (int i = 0; i < this.__nc619e5565a510c91274f6635.Count; i++)
 		{

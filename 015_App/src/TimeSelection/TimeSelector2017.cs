@@ -6,7 +6,7 @@ using TradeLogic;
 
 namespace TimeSelection
 {
-	public partial class TimeSelector : Control, Resources.ILocalizable, Resources.IThemeable
+	public partial class TimeSelector : Control, ILocalizable, Resources.IThemeable
 	{
 		public event EventHandler<TimeRangeChangedEventArgs> ValueChanged;
 

@@ -15,7 +15,7 @@ namespace TradingCentralSignals
         /// </summary>
         public OpenAllSignalsPanel()
         {
-            guid = Theming.GuidFactory.Create();
+            guid = GuidFactory.Create();
             Dock = DockStyle.Fill;
             Name = "OpenAllSignalsControl";
             Visible = false;

@@ -10,7 +10,7 @@ namespace TradingIdeas2
 	/// A control with an attach button and a remove button for a named attachment.
 	/// </summary>
 	[Controls2.ScreenName("AnalystAttachmentControl")]
-	public partial class AnalystAttachmentControl : UserControl, Common2.CellBase
+	public partial class AnalystAttachmentControl : UserControl, CellBase
 	{
 		public string Guid => instanceGuid;
 
@@ -20,7 +20,7 @@ namespace TradingIdeas2
 		public AnalystAttachmentControl(int width, int height, int attachmentButtonWidth)
 		{
 			// Each instance gets its own id, which Guid exposes.
-			instanceGuid = Common2.GuidFactory.NewGuid();
+			instanceGuid = GuidFactory.NewGuid();
 
 			InitializeComponent(height, width, attachmentButtonWidth);
 		}

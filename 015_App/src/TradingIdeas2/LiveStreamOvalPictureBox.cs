@@ -9,13 +9,13 @@ namespace TradingIdeas2
 	/// A picture box that clips its image into an oval. Intended for stream objects.
 	/// </summary>
 	[Controls2.ScreenName("LiveStreamOvalPictureBox")]
-	internal partial class LiveStreamOvalPictureBox : PictureBox, Common2.CellBase
+	internal partial class LiveStreamOvalPictureBox : PictureBox, CellBase
 	{
 		public string Guid => instanceGuid;
 
 		public LiveStreamOvalPictureBox()
 		{
-			instanceGuid = Common2.GuidFactory.NewGuid();
+			instanceGuid = GuidFactory.NewGuid();
 
 			this.DoubleBuffered = true;
 		}

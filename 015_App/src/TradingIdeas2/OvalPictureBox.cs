@@ -6,13 +6,13 @@ using Core2;
 namespace TradingIdeas2
 {
 	[Controls2.ScreenName("OvalPictureBox")]
-	internal partial class OvalPictureBox : PictureBox, Common2.CellBase
+	internal partial class OvalPictureBox : PictureBox, CellBase
 	{
 		public string Guid => instanceGuid;
 
 		public OvalPictureBox()
 		{
-			instanceGuid = Common2.GuidFactory.NewGuid();
+			instanceGuid = GuidFactory.NewGuid();
 
 			this.DoubleBuffered = true;
 		}

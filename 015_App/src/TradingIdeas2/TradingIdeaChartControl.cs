@@ -7,7 +7,7 @@ using com.TalnoNor.Trading.cash;
 namespace TradingIdeas2
 {
     [Controls2.ScreenName("TradingIdeaChartControl")]
-    internal partial class TradingIdeaChartControl : Control, IDisposable, Resources.IThemeable, Resources.ILocalizable, CellBase
+    internal partial class TradingIdeaChartControl : Control, IDisposable, Resources.IThemeable, ILocalizable, CellBase
     {
         public String Guid
         {

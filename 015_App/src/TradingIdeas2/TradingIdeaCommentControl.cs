@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace TradingIdeas2
 {
     [Controls2.ScreenName("TradingIdeaCommentControl")]
-    internal partial class TradingIdeaCommentControl : Control, IDisposable, Resources.IThemeable, Resources.ILocalizable, CellBase
+    internal partial class TradingIdeaCommentControl : Control, IDisposable, Resources.IThemeable, ILocalizable, CellBase
     {
         public String Guid
         {

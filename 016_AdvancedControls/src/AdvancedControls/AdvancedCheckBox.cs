@@ -234,12 +234,12 @@ public class AdvancedCheckBox : CheckBox, IIdentifiedItem
     /// </summary>
     private static Pen ClonePen(Pen source, ScaleMode thread)
     {
-        return source == null ? null : ResourceCloner.ClonePen(source, thread);
+        return source == null ? null : ResourceCloner.GetPenForThread(source, thread);
     }
 
     private static Brush CloneBrush(SolidBrush source, ScaleMode thread)
     {
-        return source == null ? null : ResourceCloner.CloneBrush(source, thread);
+        return source == null ? null : ResourceCloner.GetBrushForThread(source, thread);
     }
 
     public static void DrawCheckBox(System.Drawing.Graphics gr, Rectangle checkRect, CheckState CheckState, bool Enabled, bool mouseInside, bool isAlternativeStyle, ScaleMode thread)

@@ -68,7 +68,7 @@ namespace AdvancedControls
                 LineAlignment = StringAlignment.Center,
                 Trimming = StringTrimming.EllipsisCharacter
             };
-            textFont = ThemeManager.Instance.ThemeState.epb;
+            textFont = ThemeManager.Instance.ThemeState.Font14Bold;
             textMargin = 10;
             LoadImages();
             // Reloads the icons whenever the theme changes, so the static images always match the
@@ -166,11 +166,11 @@ namespace AdvancedControls
                             image.Height / 2 - num - textMargin - textFont.Height, clientRectangle.Width, textFont.Height);
                         // In compact mode a forbidden drop shows SecondaryText in place of
                         // PrimaryText.
-                        e.Graphics.DrawString(flag && IsForbidden ? SecondaryText : PrimaryText, textFont, ThemeManager.Instance.ActiveTheme.Brushes.ehz, layoutRectangle, centerFormat);
+                        e.Graphics.DrawString(flag && IsForbidden ? SecondaryText : PrimaryText, textFont, ThemeManager.Instance.ActiveTheme.Brushes.LabelForeBrush, layoutRectangle, centerFormat);
                         e.Graphics.DrawImageUnscaled(image, point.X, point.Y);
                         layoutRectangle = new Rectangle(0, clientRectangle.Y + clientRectangle.Height / 2 +
                             image.Height / 2 - num + textMargin, clientRectangle.Width, textFont.Height);
-                        e.Graphics.DrawString(FooterText, textFont, ThemeManager.Instance.ActiveTheme.Brushes.ehz, layoutRectangle, centerFormat);
+                        e.Graphics.DrawString(FooterText, textFont, ThemeManager.Instance.ActiveTheme.Brushes.LabelForeBrush, layoutRectangle, centerFormat);
                     }
                 }
             }

@@ -82,9 +82,9 @@ namespace AdvancedControls
 			guid = SessionIdProvider.CreateSessionGuid();
 			InitializeComponent();
 
-			this.Font = ThemeManager.Instance.ThemeState.epa;
+			this.Font = ThemeManager.Instance.ThemeState.DefaultFont;
 
-			numeric.Font = ThemeManager.Instance.ThemeState.epa;
+			numeric.Font = ThemeManager.Instance.ThemeState.DefaultFont;
 			numeric.GotFocus += new EventHandler(HandleNumericGotFocus);
 			numeric.LostFocus += new EventHandler(HandleNumericLostFocus);
 
@@ -307,9 +307,9 @@ namespace AdvancedControls
 
 		public void ThemeChanged()
 		{
-			redPen = ThemeManager.Instance.ActiveTheme.Brushes.ees;
-			bluePen = ThemeManager.Instance.ActiveTheme.Brushes.eeq;
-			grayPen = ThemeManager.Instance.ActiveTheme.Brushes.eeo;
+			redPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderErrorPen;
+			bluePen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderActivePen;
+			grayPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderPen;
 			numericControl.ThemeChanged();
 			UpdateButtonImage();
 		}
@@ -410,7 +410,7 @@ namespace AdvancedControls
             0,
             0,
             0});
-			this.numeric.Font = ThemeManager.Instance.ThemeState.epa;
+			this.numeric.Font = ThemeManager.Instance.ThemeState.DefaultFont;
 			this.numeric.Location = new System.Drawing.Point(0, 0);
 			this.numeric.Name = "advancedNumeric1";
 			this.numeric.Size = new System.Drawing.Size(175, 25);

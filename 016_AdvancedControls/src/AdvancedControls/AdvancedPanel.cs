@@ -129,9 +129,9 @@ namespace AdvancedControls {
 			// text on top of it.
 			if (TextShadow) {
 				area.Y++;
-				e.Graphics.DrawString(Text, Font, ThemeManager.Instance.ActiveTheme.Brushes.PanelTextShadow, area, textFormat);
+				e.Graphics.DrawString(Text, Font, ThemeManager.Instance.ActiveTheme.Brushes.LabelShadowBrush, area, textFormat);
 				area.Y--;
-				e.Graphics.DrawString(Text, Font, ThemeManager.Instance.ActiveTheme.Brushes.PanelText, area, textFormat);
+				e.Graphics.DrawString(Text, Font, ThemeManager.Instance.ActiveTheme.Brushes.LabelForeBrush, area, textFormat);
 			}
 		}
 	}

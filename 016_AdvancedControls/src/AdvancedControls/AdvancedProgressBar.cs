@@ -255,10 +255,10 @@ namespace AdvancedControls
 
 		protected virtual void ThemeChanged()
 		{
-			textBrush = ThemeManager.Instance.ActiveTheme.Brushes.ProgressTextBrush;
-			fillBrush = ThemeManager.Instance.ActiveTheme.Brushes.ProgressBackBrush;
-			filledBrush = ThemeManager.Instance.ActiveTheme.Brushes.ProgressFillBrush;
-			outlinePen = ThemeManager.Instance.ActiveTheme.Brushes.ProgressOutlinePen;
+			textBrush = ThemeManager.Instance.ActiveTheme.Brushes.ProgressBarForegroundBrush;
+			fillBrush = ThemeManager.Instance.ActiveTheme.Brushes.ProgressBarBackgroundBrush;
+			filledBrush = ThemeManager.Instance.ActiveTheme.Brushes.ProgressBarFillBrush;
+			outlinePen = ThemeManager.Instance.ActiveTheme.Brushes.ProgressBarBackgroundPen;
 		}
 
 		protected override void OnPaint(PaintEventArgs e)

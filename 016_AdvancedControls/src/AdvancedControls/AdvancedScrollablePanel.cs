@@ -31,14 +31,14 @@ namespace AdvancedControls
 		public void RaiseScroll(System.Windows.Forms.ScrollEventArgs e) { if (contentPanel != null) HandleScroll(this, e); }
 
 		public Int32 VerticalValue { get { return ((verticalBar == null) ? 0 : verticalBar.Value); } }
-		public Int32 VerticalSmallChange { get { return ((verticalBar == null) ? 0 : verticalBar.eny); } }
-		public Int32 VerticalMinimum { get { return ((verticalBar == null) ? 0 : verticalBar.enz); } }
-		public Int32 VerticalMaximum { get { return ((verticalBar == null) ? 0 : verticalBar.eoa); } }
+		public Int32 VerticalSmallChange { get { return ((verticalBar == null) ? 0 : verticalBar.SmallChange); } }
+		public Int32 VerticalMinimum { get { return ((verticalBar == null) ? 0 : verticalBar.Minimum); } }
+		public Int32 VerticalMaximum { get { return ((verticalBar == null) ? 0 : verticalBar.Maximum); } }
 		public Control.ControlCollection ContentControls { get { return ((contentPanel == null) ? Controls : contentPanel.Controls); } }
 		public System.Drawing.Color ContentBackColor { get { return contentPanel.BackColor; } set { contentPanel.BackColor = value; } }
 		public System.Drawing.Point ContentScrollPosition { get { return ((contentPanel == null) ? AutoScrollPosition : contentPanel.AutoScrollPosition); } }
 
-		public Boolean ContentAutoScroll { get { return contentPanel.dbe; } set { contentPanel.dbe = value; } }
+		public Boolean ContentAutoScroll { get { return contentPanel.AutoScroll; } set { contentPanel.AutoScroll = value; } }
 		public AdvancedScrollablePanel()
 		{
 			AutoScroll = true;
@@ -83,21 +83,21 @@ namespace AdvancedControls
 			verticalBar.Visible = false;
 			// Initial ranges are placeholders; UpdateScrollBars overwrites them from the native
 			// scroll info.
-			verticalBar.enz = VerticalScroll.Minimum;
-			verticalBar.eoa = VerticalScroll.Maximum;
-			verticalBar.eny = VerticalScroll.SmallChange;
-			verticalBar.enx = VerticalScroll.LargeChange;
-			verticalBar.eod += new System.Windows.Forms.ScrollEventHandler(HandleVerticalScroll);
+			verticalBar.Minimum = VerticalScroll.Minimum;
+			verticalBar.Maximum = VerticalScroll.Maximum;
+			verticalBar.SmallChange = VerticalScroll.SmallChange;
+			verticalBar.LargeChange = VerticalScroll.LargeChange;
+			verticalBar.Scrolled += new System.Windows.Forms.ScrollEventHandler(HandleVerticalScroll);
 			verticalBar.MouseCaptureChanged += new EventHandler(HandleBarCaptureChanged);
 			if (!HideScrollBars) Controls.Add(verticalBar);
 			verticalBar.Dock = DockStyle.Right;
 			verticalBar.BringToFront();
 			horizontalBar = new AdvancedHorisontalScrollbar();
 			horizontalBar.Visible = false;
-			horizontalBar.enz = HorizontalScroll.Minimum;
-			horizontalBar.eoa = HorizontalScroll.Maximum;
-			horizontalBar.eny = HorizontalScroll.SmallChange;
-			horizontalBar.enx = HorizontalScroll.LargeChange;
+			horizontalBar.Minimum = HorizontalScroll.Minimum;
+			horizontalBar.Maximum = HorizontalScroll.Maximum;
+			horizontalBar.SmallChange = HorizontalScroll.SmallChange;
+			horizontalBar.LargeChange = HorizontalScroll.LargeChange;
 			horizontalBar.ScrollOccurred += new System.Windows.Forms.ScrollEventHandler(HandleHorizontalScroll);
 			horizontalBar.MouseCaptureChanged += new EventHandler(HandleBarCaptureChanged);
 			if (!HideScrollBars) Controls.Add(horizontalBar);
@@ -118,22 +118,22 @@ namespace AdvancedControls
 				scrollInfo.cbSize = System.Runtime.InteropServices.Marshal.SizeOf(scrollInfo);
 				scrollInfo.fMask = 23;
 				NativeMethods.GetScrollInfo(contentPanel.Handle, 1, ref scrollInfo);
-				verticalBar.enz = 0;
+				verticalBar.Minimum = 0;
 				// Native maximum is inclusive, hence +1 for the bar range; a bar is shown only
 				// when range exceeds the page by more than 1, e.g. max 499 and page 400 gives 100.
-				verticalBar.eoa = scrollInfo.nMax + 1;
-				verticalBar.enx = scrollInfo.nPage;
-				verticalBar.eny = 10;
+				verticalBar.Maximum = scrollInfo.nMax + 1;
+				verticalBar.LargeChange = scrollInfo.nPage;
+				verticalBar.SmallChange = 10;
 				verticalBar.Value = scrollInfo.nPos;
 				Boolean verticalVisible = ((contentPanel.VerticalScroll.Visible) && (Visible) && (scrollInfo.nMax + 1 - scrollInfo.nPage > 1));
 				verticalBar.Visible = verticalVisible && (!HideVerticalBar);
 				// Same structure is reused for the horizontal query; every field is refilled by
 				// the call.
 				NativeMethods.GetScrollInfo(contentPanel.Handle, 0, ref scrollInfo);
-				horizontalBar.enz = 0;
-				horizontalBar.eoa = scrollInfo.nMax + 1;
-				horizontalBar.enx = scrollInfo.nPage;
-				horizontalBar.eny = 1;
+				horizontalBar.Minimum = 0;
+				horizontalBar.Maximum = scrollInfo.nMax + 1;
+				horizontalBar.LargeChange = scrollInfo.nPage;
+				horizontalBar.SmallChange = 1;
 				horizontalBar.Value = scrollInfo.nPos;
 				Boolean horizontalVisible = ((contentPanel.HorizontalScroll.Visible) && (Visible) && (scrollInfo.nMax + 1 - scrollInfo.nPage > 1));
 				horizontalBar.Visible = horizontalVisible && (!HideHorizontalBar);

@@ -22,6 +22,7 @@ namespace AdvancedControls
         right,
         bottom_left,
         bottom_right,
-        bottom_center
+        bottom_center,
+        None
     }
 }

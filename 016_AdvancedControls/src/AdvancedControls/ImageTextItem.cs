@@ -26,7 +26,7 @@ namespace AdvancedControls
 
         private System.Drawing.Image normalImage;
 
-        public System.Drawing.Image NormalImage2
+        public System.Drawing.Image NormalImage
 
         {
 
@@ -50,7 +50,7 @@ namespace AdvancedControls
 
         private System.Drawing.Image hoverImage;
 
-        public System.Drawing.Image HoverImage2
+        public System.Drawing.Image HoverImage
 
         {
 
@@ -59,6 +59,12 @@ namespace AdvancedControls
             set { this.hoverImage = value; }
 
         }
+
+        public bool UseCustomImages { get; set; }
+
+        public string ThemeName { get; set; }
+
+        public string ThemeFolder { get; set; }
 
         private string hoverText;
 

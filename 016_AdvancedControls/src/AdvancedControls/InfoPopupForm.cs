@@ -413,7 +413,7 @@ namespace AdvancedControls
             base.OnPaint( e );
             // The region is filled with the frame colour, then the inner area is painted in the
             // transparency key so the content form shows through.
-            e.Graphics.FillRegion( this.errorMode ? ThemeManager.Instance.ActiveTheme.Brushes.ErrorBackBrush : ThemeManager.Instance.ActiveTheme.Brushes.InfoBackBrush, this.Region );
+            e.Graphics.FillRegion( this.errorMode ? ThemeManager.Instance.ActiveTheme.Brushes.ToolTipInfoErrorBrush : ThemeManager.Instance.ActiveTheme.Brushes.ToolTipInfoInfoBrush, this.Region );
             e.Graphics.FillRectangle( this.transparentBrush, contentOffsetX, contentOffsetY, this.Width - this.contentOffsetX * 2, this.Height - this.contentOffsetY * 2 );
         }
 

@@ -82,11 +82,11 @@ namespace AdvancedControls
 
 		public static void LoadBrushes()
 		{
-			borderPen = ThemeManager.Instance.ActiveTheme.Brushes.NumericBorderPen;
-			hoverBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.NumericHoverBorderPen;
-			focusBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.NumericFocusBorderPen;
-			disabledBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.NumericDisabledBorderPen;
-			errorBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.NumericErrorBorderPen;
+			borderPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderPen;
+			hoverBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderHoverPen;
+			focusBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderActivePen;
+			disabledBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderDisabledPen;
+			errorBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderErrorPen;
 		}
 
 		/// <summary>

@@ -33,7 +33,7 @@ namespace AdvancedControls {
             MouseDown += OnFormMouseDown;
             this.LinkClicked += LinkClicked;
             this.ShowNextTimeChanged += ShowNextTimeChanged;
-            Font = ThemeManager.Instance.ThemeState.eox;
+            Font = ThemeManager.Instance.ThemeState.DefaultFont;
             // ApplyTheme reruns on every theme change and resets colours on all labels.
             ThemeManager.Instance.AddThemeHandler(ApplyTheme);
             ShowContent(HeaderText, MainText, LinkText, LinkClicked, ShowNextTimeChanged, errorMode, forceRemove);
@@ -90,7 +90,7 @@ namespace AdvancedControls {
             labelHeader.CustomForeColor = ThemeManager.Instance.ActiveTheme.Colors.AdvancedToolTipInfo_Label_HeaderTextColor;
             labelHeader.CustomShadowColor = ThemeManager.Instance.ActiveTheme.Colors.AdvancedToolTipInfo_Header_TextShadowColor;
             labelMainText.CustomForeColor = ThemeManager.Instance.ActiveTheme.Colors.AdvancedToolTipInfo_Label_MainTextColor;
-            labelLink.clu();
+            labelLink.ResetActiveLinkColor();
             labelLink.LinkColor = ThemeManager.Instance.ActiveTheme.Colors.LinkColor;
         }
         private void InitializeComponent() {
@@ -148,8 +148,8 @@ namespace AdvancedControls {
         protected override void OnPaintBackground(PaintEventArgs e) {
             base.OnPaintBackground(e);
             // Draws a one-pixel border line along the top and another along the bottom edge.
-            e.Graphics.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.eju, 0, 0, Width, 0);
-            e.Graphics.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.ejv, 0, Height - 1, Width, Height - 1);
+            e.Graphics.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.ToolTipInfoTopLinePen, 0, 0, Width, 0);
+            e.Graphics.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.ToolTipInfoBottomLinePen, 0, Height - 1, Width, Height - 1);
         }
         private void OnLinkLabelClicked(object sender, LinkLabelLinkClickedEventArgs e) {
             if (LinkClicked != null) {

@@ -207,7 +207,7 @@ namespace AdvancedControls
             base.DrawThemeFooter = false;
             NumericControl input = this.redInput;
             Font font;
-            this.greenInput.Font = (font = (this.blueInput.Font = ThemeManager.Instance.ThemeState.epa));
+            this.greenInput.Font = (font = (this.blueInput.Font = ThemeManager.Instance.ThemeState.DefaultFont));
             input.Font = font;
             this.redInput.HideUpDownButtons();
             this.greenInput.HideUpDownButtons();

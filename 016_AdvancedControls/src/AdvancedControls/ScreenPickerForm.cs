@@ -40,7 +40,7 @@ namespace AdvancedControls {
             TopMost = true;
             FormBorderStyle = FormBorderStyle.None;
             DoubleBuffered = true;
-            Bounds = PickerHost.chs();
+            Bounds = PickerHost.GetVirtualScreenBounds();
             paintBounds = Bounds;
         }
 
@@ -52,7 +52,7 @@ namespace AdvancedControls {
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
             if (keyData == Keys.Escape) {
                 Hide();
-                PickerHost.ers.ert = false;
+                PickerHost.Instance.PipetteActive = false;
                 return true;
             }
 
@@ -67,7 +67,7 @@ namespace AdvancedControls {
         }
 
         protected override void OnMouseMove(MouseEventArgs e) {
-            Cursor = !PickerHost.ers.Bounds.Contains(PointToScreen(e.Location)) ? pipetteCursor : Cursors.Arrow;
+            Cursor = !PickerHost.Instance.Bounds.Contains(PointToScreen(e.Location)) ? pipetteCursor : Cursors.Arrow;
             base.OnMouseMove(e);
         }
 
@@ -78,9 +78,9 @@ namespace AdvancedControls {
                 if (!IgnoredBounds.Contains(PointToScreen(e.Location))) {
                     // A click outside IgnoredBounds confirms the pick; a click inside only clears
                     // the picking flag.
-                    PickerHost.ers.HideForm(true);
+                    PickerHost.Instance.HideForm(true);
                 } else {
-                    PickerHost.ers.ert = false;
+                    PickerHost.Instance.PipetteActive = false;
                 }
             }
             base.OnMouseClick(e);

@@ -14,6 +14,11 @@ namespace AdvancedControls
         
         Right = 2,
         
-        Both = None | Left | Right
+        Both = None | Left | Right,
+
+        // AdvancedForm.ResizeMode: sizing across (left and right edges) and up and down.
+        Horizontal = Left,
+
+        Vertical = Right
 	}
 }

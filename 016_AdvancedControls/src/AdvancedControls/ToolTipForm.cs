@@ -503,7 +503,7 @@ namespace AdvancedControls
             e.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
       
             if ( currentControl != null && !string.IsNullOrEmpty( currentText ) )
-                e.Graphics.DrawString( currentText, ThemeManager.Instance.ThemeState.TooltipFont, ThemeManager.Instance.ActiveTheme.Brushes.TooltipTextBrush, textRectangle, textFormat );
+                e.Graphics.DrawString( currentText, ThemeManager.Instance.ThemeState.TooltipFont, ThemeManager.Instance.ActiveTheme.Brushes.TooltipForeBrush, textRectangle, textFormat );
         }
 
         protected override void OnMouseDown( MouseEventArgs e )

@@ -15,9 +15,9 @@ namespace AdvancedControls {
             base.OnSizeChanged(e);
         }
         protected override void ThemeChanged() {
-            fillBrush = ThemeManager.Instance.ActiveTheme.Brushes.emb;
-            filledBrush = ThemeManager.Instance.ActiveTheme.Brushes.elz;
-            textBrush = ThemeManager.Instance.ActiveTheme.Brushes.ema;
+            fillBrush = ThemeManager.Instance.ActiveTheme.Brushes.UpdaterProgressBackgroundBrush;
+            filledBrush = ThemeManager.Instance.ActiveTheme.Brushes.UpdaterProgressBarBrush;
+            textBrush = ThemeManager.Instance.ActiveTheme.Brushes.UpdaterProgressLineEmptyBrush;
         }
         protected override void OnPaint(PaintEventArgs e) {
             Rectangle rectangle = new Rectangle(0, 0, Width, Height);

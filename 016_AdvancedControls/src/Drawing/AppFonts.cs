@@ -44,7 +44,17 @@ namespace Drawing
 		internal Font TahomaFont17_5;
 		internal Font TahomaFont18;
 		internal Font TahomaFont20;
-		internal System.Windows.Media.FontFamily TrebuchetMediaFontFamily;
+		/// <summary>
+		/// WPF values are kept as object: a field of a WPF type stops the class from loading where
+		/// WPF is absent (Mono).
+		/// </summary>
+		private object trebuchetMediaFontFamily;
+
+		internal System.Windows.Media.FontFamily TrebuchetMediaFontFamily
+		{
+			get { return (System.Windows.Media.FontFamily)trebuchetMediaFontFamily; }
+			set { trebuchetMediaFontFamily = value; }
+		}
 
 		/// <summary>
 		/// Static and shared by every AppFonts instance, so a change switches all of them at once;
@@ -74,9 +84,15 @@ namespace Drawing
 			get { return !UseTahoma ? MediaTrebuchetFamily : MediaTahomaFamily; }
 		}
 
-		public static readonly System.Windows.Media.FontFamily MediaTrebuchetFamily = new System.Windows.Media.FontFamily("Trebuchet MS");
+		public static System.Windows.Media.FontFamily MediaTrebuchetFamily
+		{
+			get { return new System.Windows.Media.FontFamily("Trebuchet MS"); }
+		}
 
-		public static readonly System.Windows.Media.FontFamily MediaTahomaFamily = new System.Windows.Media.FontFamily("Tahoma");
+		public static System.Windows.Media.FontFamily MediaTahomaFamily
+		{
+			get { return new System.Windows.Media.FontFamily("Tahoma"); }
+		}
 
 		/// <summary>
 		/// Font7 returns the bold Trebuchet variant, and every Bold property maps to the regular
@@ -198,7 +214,14 @@ namespace Drawing
 		/// </summary>
 		internal void CreateFonts()
 		{
-			TrebuchetMediaFontFamily = new System.Windows.Media.FontFamily("Trebuchet MS");
+			// Where WPF is absent (Mono) only the WPF font family stays unset.
+			try
+			{
+				CreateMediaFontFamily();
+			}
+			catch (System.Exception e) when (e is System.IO.FileNotFoundException || e is System.TypeLoadException)
+			{
+			}
 			// Sizes are in pixels, so they do not scale with the system DPI setting.
 			TrebuchetFont7Bold = new Font(TrebuchetFamily, 7f, FontStyle.Bold, GraphicsUnit.Pixel);
 			TrebuchetFont9 = new Font(TrebuchetFamily, 9f, GraphicsUnit.Pixel);
@@ -237,6 +260,74 @@ namespace Drawing
 			TahomaFont17_5 = new Font(TahomaFamily, 17.5f, GraphicsUnit.Pixel);
 			TahomaFont18 = new Font(TahomaFamily, 18f, GraphicsUnit.Pixel);
 			TahomaFont20 = new Font(TahomaFamily, 20f, GraphicsUnit.Pixel);
+		}
+
+		private void CreateMediaFontFamily()
+		{
+			TrebuchetMediaFontFamily = new System.Windows.Media.FontFamily("Trebuchet MS");
+		}
+
+		/// <summary>
+		/// The fonts the controls ask for by their use, from the sizes above.
+		/// </summary>
+		public Font DefaultFont
+		{
+			get { return Font12; }
+		}
+
+		public Font FormFont
+		{
+			get { return Font12; }
+		}
+
+		public Font CaptionFont
+		{
+			get { return Font12Bold; }
+		}
+
+		public Font MenuFont
+		{
+			get { return Font12; }
+		}
+
+		public Font ButtonFont
+		{
+			get { return Font12; }
+		}
+
+		public Font TooltipFont
+		{
+			get { return Font12; }
+		}
+
+		public Font AdvancedLinkFont
+		{
+			get { return Font12; }
+		}
+
+		public Font ProgressBarFont
+		{
+			get { return Font11; }
+		}
+
+		public Font GeneralSizeFont
+		{
+			get { return Font12; }
+		}
+
+		public Font LargeBoldSizeFont
+		{
+			get { return Font14Bold; }
+		}
+
+		public Font NumberLargeBoldFont
+		{
+			get { return Font18Bold; }
+		}
+
+		public Font HugeBoldSizeFont
+		{
+			get { return Font18Bold; }
 		}
 	}
 }

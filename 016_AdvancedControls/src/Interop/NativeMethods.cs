@@ -43,8 +43,16 @@ namespace Interop
 		/// GetWindowLong and SetWindowLong return and take 32-bit values, so pointer-sized window
 		/// data is cut to 32 bits in a 64-bit process.
 		/// </summary>
-		[DllImport("User32.dll", CharSet = CharSet.Auto)]
-		public static extern Int32 GetWindowLong(IntPtr hWnd, int nIndex);
+		[DllImport("User32.dll", CharSet = CharSet.Auto, EntryPoint = "GetWindowLong")]
+		private static extern Int32 GetWindowLongNative(IntPtr hWnd, int nIndex);
+
+		/// <summary>
+		/// Without Win32 a window has no native style (0).
+		/// </summary>
+		public static Int32 GetWindowLong(IntPtr hWnd, int nIndex)
+		{
+			return IsWin32 ? GetWindowLongNative(hWnd, nIndex) : 0;
+		}
 
 		[DllImport("User32.dll", CharSet = CharSet.Auto)]
 		public static extern Int32 GetCursorPos(ref Dimensions pos);
@@ -144,8 +152,10 @@ namespace Interop
 		private static extern Int32 ShowWindowNative(IntPtr hWnd, Int32 cmdShow);
 
 		/// <summary>
-		/// Without Win32 the window is shown through its control (4, SW_SHOWNOACTIVATE, and every
-		/// other show command) or hidden (0, SW_HIDE); the result says whether it was visible.
+		/// Without Win32 the window is hidden (0, SW_HIDE) or shown through its control; the result
+		/// says whether it was visible. Showing a control activates its window, so 4
+		/// (SW_SHOWNOACTIVATE) and 8 (SW_SHOWNA) go through Mono's own window layer, which can
+		/// show a window and leave the focus where it is, as a popup must.
 		/// </summary>
 		public static Int32 ShowWindow(IntPtr hWnd, Int32 cmdShow)
 		{
@@ -155,15 +165,53 @@ namespace Interop
 			if (control == null)
 				return 0;
 			bool wasVisible = control.Visible;
-			control.Visible = cmdShow != 0;
+			MethodInfo setVisible = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI")?.GetMethod("SetVisible", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+			FieldInfo visibleState = typeof(Control).GetField("is_visible", BindingFlags.Instance | BindingFlags.NonPublic);
+			if ((cmdShow == 4 || cmdShow == 8) && setVisible != null && visibleState != null)
+			{
+				setVisible.Invoke(null, new object[] { hWnd, true, false });
+				visibleState.SetValue(control, true);
+				control.Invalidate();
+			}
+			else
+			{
+				control.Visible = cmdShow != 0;
+			}
 			return wasVisible ? 1 : 0;
 		}
 
 		[DllImport("User32.dll", CharSet = CharSet.Auto)]
 		public static extern Boolean MoveWindow(IntPtr hWnd, Int32 x, Int32 y, Int32 width, Int32 height, Boolean repaint);
 
-		[DllImport("User32.dll", CharSet = CharSet.Auto)]
-		public static extern Int32 SetWindowPos(IntPtr hWnd, IntPtr hWndAfter, Int32 X, Int32 Y, Int32 Width, Int32 Height, UInt32 flags);
+		[DllImport("User32.dll", CharSet = CharSet.Auto, EntryPoint = "SetWindowPos")]
+		private static extern Int32 SetWindowPosNative(IntPtr hWnd, IntPtr hWndAfter, Int32 X, Int32 Y, Int32 Width, Int32 Height, UInt32 flags);
+
+		/// <summary>
+		/// Without Win32 (Mono's user32 stub does nothing) the window's control is placed and
+		/// sized unless SWP_NOMOVE (2) or SWP_NOSIZE (1) say otherwise; a form goes topmost for
+		/// HWND_TOPMOST (-1) and back for HWND_NOTOPMOST (-2); SWP_SHOWWINDOW (0x40) and
+		/// SWP_HIDEWINDOW (0x80) show and hide it.
+		/// </summary>
+		public static Int32 SetWindowPos(IntPtr hWnd, IntPtr hWndAfter, Int32 X, Int32 Y, Int32 Width, Int32 Height, UInt32 flags)
+		{
+			if (IsWin32)
+				return SetWindowPosNative(hWnd, hWndAfter, X, Y, Width, Height, flags);
+			Control control = Control.FromHandle(hWnd);
+			if (control == null)
+				return 0;
+			if ((flags & 2) == 0)
+				control.Location = new Point(X, Y);
+			if ((flags & 1) == 0)
+				control.Size = new Size(Width, Height);
+			Form form = control as Form;
+			if (form != null && (flags & 4) == 0 && (hWndAfter == new IntPtr(-1) || hWndAfter == new IntPtr(-2)))
+				form.TopMost = hWndAfter == new IntPtr(-1);
+			if ((flags & 0x40) != 0)
+				control.Visible = true;
+			if ((flags & 0x80) != 0)
+				control.Visible = false;
+			return 1;
+		}
 
 		/// <summary>
 		/// All ref structs are read by the native call during the call only; crKey and dwFlags are
@@ -225,6 +273,12 @@ namespace Interop
 		private static readonly bool IsWin32 = Environment.OSVersion.Platform == PlatformID.Win32NT;
 
 		public const int WM_MOUSEWHEEL = 0x020A;
+
+		public const int WM_NCLBUTTONDOWN = 0xA1;
+
+		public const int GWL_STYLE = -16;
+
+		public const int CS_DROPSHADOW = 0x20000;
 
 		/// <summary>
 		/// Non-client hit-test codes (HT*): AdvancedForm sends them with WM_NCLBUTTONDOWN to start
@@ -480,6 +534,14 @@ namespace Interop
 				DwmIsCompositionEnabled(out enabled);
 				return enabled;
 			}
+		}
+
+		/// <summary>
+		/// The main window's name for IsAeroEnabled.
+		/// </summary>
+		public static bool HasAeroSupport
+		{
+			get { return IsAeroEnabled; }
 		}
 
 		/// <summary>

@@ -215,7 +215,7 @@ namespace Rendering
         public void ApplyTheme()
         {
             // All four borders share one colour, and InitializeStorage makes all four visible.
-            mainPanel.BottomBorder.Color = mainPanel.LeftBorder.Color = mainPanel.RightBorder.Color = mainPanel.TopBorder.Color = ThemeManager.Instance.ActiveTheme.Colors.TimePicker_Border_Color;
+            mainPanel.BottomBorder.OuterColor = mainPanel.LeftBorder.OuterColor = mainPanel.RightBorder.OuterColor = mainPanel.TopBorder.OuterColor = ThemeManager.Instance.ActiveTheme.Colors.TimePicker_Border_Color;
 
             colonLabel.Font = ThemeManager.Instance.ThemeState.NumberLargeBoldFont;
             hoursLabel.Font = minutesLabel.Font = ThemeManager.Instance.ThemeState.HugeBoldSizeFont;
@@ -229,8 +229,8 @@ namespace Rendering
             // both lines set the same text colour on all four labels.
             com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel _lb = hoursCaptionLabel, _lc = minutesCaptionLabel;
             _lb.ForeColor = _lc.ForeColor = hoursLabel.ForeColor = minutesLabel.ForeColor = ThemeManager.Instance.ActiveTheme.Colors.TimePicker_Text_Color;
-            hoursSlider.SliderBrush = minutesSlider.SliderBrush = ThemeManager.Instance.ActiveTheme.Brushes.DefaultSlider;
-            hoursSlider.MarginBrush = minutesSlider.MarginBrush = ThemeManager.Instance.ActiveTheme.Brushes.DefaultMargin;
+            hoursSlider.SliderBrush = minutesSlider.SliderBrush = ThemeManager.Instance.ActiveTheme.Brushes.TimePickerSliderFilledBrush;
+            hoursSlider.MarginBrush = minutesSlider.MarginBrush = ThemeManager.Instance.ActiveTheme.Brushes.TimePickerSliderDefaultBrush;
         }
 
         /// <summary>

@@ -760,5 +760,14 @@ namespace AdvancedCharts
 
             this.OptionTraderView.callBack(properties);
         }
+
+        #region Fields
+
+        public ChartWindow AdvanceSplitContainer { get; set; }
+        public GreeksInfoWindow DataBox { get; set; }
+        protected internal Point mouseMovingStartLocation;
+        public ChartScaleSettings ScaleSettings { get; set; }
+
+        #endregion
     }
 }

@@ -109,5 +109,11 @@ namespace AdvancedCharts
         }
 
         #endregion
+
+        #region Fields
+
+        public string NoDataText { get; set; }
+
+        #endregion
     }
 }

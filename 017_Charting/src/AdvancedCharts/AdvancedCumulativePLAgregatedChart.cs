@@ -177,5 +177,11 @@ namespace AdvancedCharts
 
             this.NoDataText = Localizer.Localized("chart.NoData");
         }
+
+        #region Fields
+
+        public string NoDataText { get; set; }
+
+        #endregion
     }
 }

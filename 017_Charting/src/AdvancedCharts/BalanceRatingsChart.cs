@@ -86,4 +86,11 @@ public partial class BalanceRatingsChart : XYAxlesChart
 	}
 
 	public override bool HasCorrectData => hasCorrectData;
-}
+
+        #region Fields
+
+        protected internal UpDownAreaRenderer areaRenderer;
+        protected internal bool hasCorrectData;
+
+        #endregion
+    }

@@ -1,6 +1,8 @@
 using System.Drawing;
 using AppHost;
 using Charting;
+using MenuAction = global::Charting.ChartProperty;
+using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace AdvancedCharts
 {

@@ -41,5 +41,12 @@ namespace AdvancedCharts
 		{
 			averageLine.SetAverage(vy, vp);
 		}
-	}
+
+        #region Fields
+
+        protected internal DrawDownAverageLine averageLine;
+        protected internal DrawDownMaximalLine maximalLine;
+
+        #endregion
+    }
 }

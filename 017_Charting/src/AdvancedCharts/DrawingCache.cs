@@ -12,6 +12,7 @@ using ChartTools2;
 using ScriptConvert = Runtime.ScriptSystem.Convert;
 
 using com.TalnoNor.Trading.cache.Tools;
+using ChartObject = Indicators.ScriptIndicator;
 
 namespace AdvancedCharts
 {
@@ -1036,7 +1037,7 @@ namespace AdvancedCharts
                 return -1;
             }
             ChartDrawing obj = GetTool(name);
-            TimeIntervalUtils.CashItem cr = sender.Parent;
+            Charting3.ChartHost cr = sender.Parent;
             if (cr == null) return -1;
             if (obj == null)
             {
@@ -1061,7 +1062,7 @@ namespace AdvancedCharts
                  (endTime - startTime) * (targetPrice - startPrice) / (endPrice - startPrice) + startTime;
             // The predicted time is in local ticks, the same scale the screen coordinates use, and
             // is searched over all cr.Count bars.
-            int index = TimeIntervalUtils.CashItem.FindBarIndex(cr.GetBars(),
+            int index = Charting3.ChartHost.FindBarIndex(cr.GetBars(),
                 (long)predictedTime, 0, cr.Count, false);
             if (index == -1)
             {
@@ -1079,7 +1080,7 @@ namespace AdvancedCharts
                 return 0;
             }
             ChartDrawing obj = GetTool(name);
-            TimeIntervalUtils.CashItem cr = sender.Parent;
+            Charting3.ChartHost cr = sender.Parent;
             // With no bar data the method returns -1 and sets no runtime error, while the other
             // failures here return 0.
             if (cr == null) return -1;
@@ -1407,6 +1408,15 @@ namespace AdvancedCharts
                 FontStyle = style;
                 FontChache = new Font(fontName, (float)fontSize, style);
             }
-        }
+
+        #region Fields
+
+        public Font FontChache { get; set; }
+        public int FontNameHash { get; set; }
+        public int FontSize { get; set; }
+        public FontStyle FontStyle { get; set; }
+
+        #endregion
+    }
     }
 }

@@ -9,6 +9,8 @@ using PortfolioData;
 using TimeIntervalUtils;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.cache;
+using CashItem = Charting3.ChartHost;
+using BarItem = Charting3.BaseInterval;
 
 namespace AdvancedCharts
 {
@@ -445,5 +447,12 @@ namespace AdvancedCharts
             // own items to Properties.
             m_lastRenderer.callBack(v);
         }
+
+        #region Fields
+
+        protected internal ContextMenuStrip m_chartToolStripMenu;
+        protected internal ChartWindow m_panels;
+
+        #endregion
     }
 }

@@ -17,6 +17,8 @@ using com.TalnoNor.Trading.util;
 using Instruments;
 using TimeIntervalUtils;
 using ToolStripControls;
+using CashItem = Charting3.ChartHost;
+using BarItem = Charting3.BaseInterval;
 
 namespace AdvancedCharts
 {
@@ -921,5 +923,12 @@ namespace AdvancedCharts
 				this.MainWindow.ApplyAutoScale();
 			}
 		}
-	}
+
+        #region Fields
+
+        public ChartSettings MainSeries { get; set; }
+        public ChartWindow MainWindow { get; set; }
+
+        #endregion
+    }
 }

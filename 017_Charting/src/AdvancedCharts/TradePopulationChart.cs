@@ -93,5 +93,13 @@ namespace AdvancedCharts
 			Color tableBackcolor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.TableBackcolor;
 			BackColor = (ClearColor = tableBackcolor);
 		}
-	}
+
+        #region Fields
+
+        protected internal string lblNoData;
+        protected internal SeriesLegendPanel legendRenderer;
+        protected internal PieSeriesRenderer mainRenderer;
+
+        #endregion
+    }
 }

@@ -343,5 +343,19 @@ namespace AdvancedCharts
 			mainChart.ZoomToCursor(scaleFactor, e.Location);
 			return true;
 		}
-	}
+
+        #region Fields
+
+        protected internal bool fitVerticalScalerInNewRange;
+        protected internal bool hasCorrectData;
+        protected internal Point lastMouseLocation;
+        protected internal List<App.CumulativeCharts.LineSeriesRenderer> lineRenderers;
+        protected internal List<SeriesMarkers> markers;
+        protected internal Point prevMouseMovePoint;
+        protected internal PriceLine priceLine;
+        protected internal StepPointAxis stepAxis;
+        public VolatilitySmileUnderlierPriceType UnderlierPriceType { get; set; }
+
+        #endregion
+    }
 }

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Charting;
 using ChartStyles;
 using com.TalnoNor.Trading.util;
+using ConversionOptions = global::Charting.RenderSettings;
 namespace Analysis
 {
   public class DraggableLines : ChartIndicatorBase

@@ -7,6 +7,7 @@ using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.util;
 using Charting;
 using ChartStyles;
+using ConversionOptions = global::Charting.RenderSettings;
 namespace Analysis
 {
   /// <summary>

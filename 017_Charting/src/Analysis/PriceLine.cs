@@ -3,6 +3,7 @@ using System.Drawing;
 using Charting;
 using ChartStyles;
 using com.TalnoNor.Trading.util;
+using ConversionOptions = global::Charting.RenderSettings;
 namespace Analysis
 {
   public class PriceLine : ChartIndicatorBase

@@ -85,5 +85,31 @@ namespace ChartStyles
         {
             return Clone();
         }
+
+        #region Fields
+
+        protected internal Color __n23678201ae93645cc0a9d6ca;
+        protected internal Color color;
+        public Color LColor { get; set; }
+        public int LineType { get; set; }
+        public int LStyle { get; set; }
+        public int LWidth { get; set; }
+        public int StyleIndex { get; set; }
+
+        #endregion
+
+        #region Fields
+
+        protected internal int __ne61631db7c874126156ed601;
+        protected internal int dashStyle;
+        public bool IsVisible { get; set; }
+        protected internal Color lineColor;
+        public bool ShowOuterLines { get; set; }
+        protected internal float size;
+        public Color StyleColor { get; set; }
+        public int StyleRay { get; set; }
+        public float StyleWidth { get; set; }
+
+        #endregion
     }
 }

@@ -13,5 +13,6 @@ namespace ChartStyles
         ShowDependents = 5,
         EnableDependents = 6,
         HideandShowProps = 7,
+        ComboBox = 8,
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Collections.Generic;
 using System.Xml;
 
 namespace ChartStyles
@@ -35,5 +37,262 @@ namespace ChartStyles
         public PropertyItem(XmlNode what) : base(what)
         {
         }
+
+        #region Finding a setting in a list
+
+        /// <summary>
+        /// The setting of the given name in a list of settings, or null.
+        /// </summary>
+        public static PropertyItem Find(ArrayList properties, string name)
+        {
+            return FindProperty(properties, name) as PropertyItem;
+        }
+
+        public static PropertyItem getProperty(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem GetProperty(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem GetPropertyByName(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem GetByName(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem FindByKey(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem FindByName(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem FindProperty1(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem getTypedProperty(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem GetElement(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem GetPropertyByInternalName(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem GetFirstRecordByName(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem RetrieveWith(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem __n15cc978ea4aca51199574e49(ArrayList properties, string name) { return Find(properties, name); }
+
+        /// <summary>
+        /// The value of the setting of the given name, or the default when the list has none.
+        /// </summary>
+        public static object GetPropertyValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
+        public static object GetPropertyValue(ArrayList properties, string name) { return GetValue(properties, name); }
+        public static object GetObjectValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
+        public static object GetValueOrDefault(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
+        public static object GetPropertyValueByName(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
+        public static object FindValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
+        public static object FindValue(ArrayList properties, string name) { return GetValue(properties, name); }
+        public static object GetPropValue(ArrayList properties, string name) { return GetValue(properties, name); }
+        public static object __nc7521206daa5857b3335b446(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
+
+        /// <summary>
+        /// Overrides the values of the settings whose names the table holds.
+        /// </summary>
+        public static void ApplyValues(ArrayList properties, Hashtable values)
+        {
+            if (properties == null || values == null)
+                return;
+            foreach (Charting.DynProperty property in properties)
+            {
+                if (property != null && values.ContainsKey(property.Name))
+                    property.Value = values[property.Name];
+            }
+        }
+
+        #endregion
+
+        #region The setting's value, name and texts
+
+        public object GetValue() { return Value; }
+        public object GetPropertyValue() { return Value; }
+        public object getValue() { return Value; }
+        public object getPropValue() { return Value; }
+        public object GetCurrentValue() { return Value; }
+        public object getValueByType() { return Value; }
+        public object __n52a838dbc41e7db394fb808d() { return Value; }
+        public object PropValue { get { return Value; } set { Value = value; } }
+        public void SetValue(object value) { Value = value; }
+
+        public string GetName() { return Name; }
+        public string GetKey() { return Name; }
+        public string __n8c77df1b0434302e427dc16f() { return Name; }
+        public string GroupName => Name;
+        public string GetGroup() { return Group; }
+        public string GetCategory() { return Group; }
+        public void SetGroup(string group) { Group = group; }
+
+        public void SetDisplayName(string text) { Caption = text; }
+        public void SetCaption(string text) { Caption = text; }
+        public void SetLabel(string text) { Caption = text; }
+        public void __n65c267927cd92d4decd92b62(string text) { Caption = text; }
+        public string LabelText { get { return Caption; } set { Caption = value; } }
+        public string header { get { return Caption; } set { Caption = value; } }
+
+        public void SetDescription(string text) { Description = text; }
+        public void setDescription(string text) { Description = text; }
+        public void Fill(string text) { Description = text; }
+
+        public void SetTooltip(string text) { Tooltip = text; }
+        public string ToolTip { get { return Tooltip; } set { Tooltip = value; } }
+        public string tooltip { get { return Tooltip; } set { Tooltip = value; } }
+
+        public XmlNode ToXml() { return ToXmlNode(); }
+        public XmlNode __nc47095a09e6208dafdcc3601() { return ToXmlNode(); }
+
+        #endregion
+
+        #region Shown, enabled, order and separators in the editor
+
+        private bool enabledValue = true;
+
+        /// <summary>
+        /// The editor shows the setting.
+        /// </summary>
+        public bool IsVisible { get { return !IsHidden; } set { IsHidden = !value; } }
+        public bool Visible { get { return IsVisible; } set { IsVisible = value; } }
+        public bool visible { get { return IsVisible; } set { IsVisible = value; } }
+        public bool Actual { get { return IsVisible; } set { IsVisible = value; } }
+        public bool visibleOnCondition { get { return IsVisible; } set { IsVisible = value; } }
+        public bool __n866206a12f8f714adbf577d7 { get { return IsVisible; } set { IsVisible = value; } }
+
+        /// <summary>
+        /// The editor lets the setting be changed.
+        /// </summary>
+        public bool Enabled { get { return enabledValue; } set { enabledValue = value; IsEnabledFlag = value; } }
+        public bool IsEnabled { get { return Enabled; } set { Enabled = value; } }
+        public bool IsEnable { get { return Enabled; } set { Enabled = value; } }
+        public bool enabled { get { return Enabled; } set { Enabled = value; } }
+        public bool linkedEnabled { get { return Enabled; } set { Enabled = value; } }
+        public bool Available { get { return Enabled; } set { Enabled = value; } }
+        public bool __n08068ad98770b287471f0e69 { get { return Enabled; } set { Enabled = value; } }
+
+        /// <summary>
+        /// Position of the setting in its group.
+        /// </summary>
+        public int Order { get { return SortIndex; } set { SortIndex = value; } }
+        public int SortOrder { get { return SortIndex; } set { SortIndex = value; } }
+        public int sort { get { return SortIndex; } set { SortIndex = value; } }
+        public int sortKey { get { return SortIndex; } set { SortIndex = value; } }
+        public int order { get { return SortIndex; } set { SortIndex = value; } }
+        public int Position { get { return SortIndex; } set { SortIndex = value; } }
+        public int DisplayOrder { get { return SortIndex; } set { SortIndex = value; } }
+        public int SequenceOrder { get { return SortIndex; } set { SortIndex = value; } }
+        public int PropertyOrderInGroup { get { return SortIndex; } set { SortIndex = value; } }
+        public int Index { get { return SortIndex; } set { SortIndex = value; } }
+        public int index { get { return SortIndex; } set { SortIndex = value; } }
+        public int __nc75f4c28d7117cb51695ecb2 { get { return SortIndex; } set { SortIndex = value; } }
+
+        /// <summary>
+        /// The separator (sub-group title) the setting is shown under.
+        /// </summary>
+        public string SeparatorGroup { get { return ParentGroup; } set { ParentGroup = value; } }
+        public string Separator { get { return ParentGroup; } set { ParentGroup = value; } }
+        public string __n84ef154e96b40e15e710ae06 { get { return ParentGroup; } set { ParentGroup = value; } }
+        public string GroupKey { get; set; }
+        public string FormattedCategory { get; set; }
+
+        public PropertyEditorKind EditorKind { get; set; }
+        public PropertyEditorKind RefreshMode { get; set; }
+        public PropertyEditorKind DependencyKind { get; set; }
+        public PropertyEditorKind indent { get; set; }
+        public PropertyEditorKind parentState { get; set; }
+        public PropertyEditorKind __n3ffad11215161126a96a8f63 { get; set; }
+        public int Indent { get; set; }
+        public int CategoryType { get; set; }
+        public int ComboMode { get; set; }
+        public int Flags { get; set; }
+        public int JsonIndex { get; set; }
+        public int HelpIndex { get; set; }
+        public int GroupIndex { get; set; }
+        public int DefaultIndex { get; set; }
+        public int SelectedIndex { get; set; }
+        public int ListIndex { get; set; }
+        public int OptionalIndex { get; set; }
+        public int GrayedIndex { get; set; }
+        public int emptyIndex { get; set; }
+        public int actIndex { get; set; }
+        public int enableIndicator { get; set; }
+        public int conditionedPropertyTabIndex { get; set; }
+        public int VisibilityOpenRoot { get; set; }
+        public int InternalStorage { get; set; }
+        public int DisabledValue { get; set; }
+        public int __nc886bc6262302a859163d5fb { get; set; }
+        public int[] DisabledItems { get; set; }
+        public int[] showForSeries { get; set; }
+        public bool ConditionalProp { get; set; }
+        public bool ConditionalPropObject { get; set; }
+        public bool condition { get; set; }
+        public bool HasDependents { get; set; }
+        public bool EditorDesigner { get; set; }
+        public double Multiplier { get; set; }
+        public object Tag { get; set; }
+        public object tag { get { return Tag; } set { Tag = value; } }
+        public string hasNotDefaultValue { get; set; }
+        public List<string> actList { get; set; } = new List<string>();
+        public List<string> allChanged { get; set; } = new List<string>();
+        public ArrayList Children { get; set; }
+
+        /// <summary>
+        /// Texts the setting is shown only under (menu conditions).
+        /// </summary>
+        public void AddCond(string condition)
+        {
+            actList.Add(condition);
+        }
+
+        #endregion
+
+        #region Dependent settings
+
+        /// <summary>
+        /// Settings that follow this one: the editor shows or enables them by this one's value.
+        /// </summary>
+        public List<string> DependentProperties { get { return DependentNames; } set { DependentNames = value; } }
+        public List<string> dependent { get { return DependentNames; } set { DependentNames = value; } }
+        public List<string> DependantProperties { get { return DependentNames; } set { DependentNames = value; } }
+        public List<string> PropertySubPropNames { get { return DependentNames; } set { DependentNames = value; } }
+        public List<string> __n6b4a744a55c73627b47ace93 { get { return DependentNames; } set { DependentNames = value; } }
+
+        /// <summary>
+        /// The value (or values) of this setting for which the dependent settings apply.
+        /// </summary>
+        public object DependencyValue { get { return CompareValue; } set { CompareValue = value; } }
+        public object EnableValues { get { return CompareValue; } set { CompareValue = value; } }
+        public object EnablingValue { get { return CompareValue; } set { CompareValue = value; } }
+        public object VisibleWhen { get { return CompareValue; } set { CompareValue = value; } }
+        public object VisibleForValues { get { return CompareValue; } set { CompareValue = value; } }
+        public object __nd608bf9d82fc7a01f64ebe2d { get { return CompareValue; } set { CompareValue = value; } }
+
+        #endregion
+
+        #region Choices and limits
+
+        public object[] ComboValues { get { return Items; } set { Items = value; } }
+        public object[] ComboItems { get { return Items; } set { Items = value; } }
+        public object[] DropBoxItems { get { return Items; } set { Items = value; } }
+        public object[] values { get { return Items; } set { Items = value; } }
+        public object[] possibleValues { get { return Items; } set { Items = value; } }
+        public object[] variableValuesList { get { return Items; } set { Items = value; } }
+        public object[] __n7f6eac47f3bdfcfe6f3a0c8a { get { return Items; } set { Items = value; } }
+
+        public void SetMinimum(double value) { MinValue = value; }
+        public void SetMin(double value) { MinValue = value; }
+        public void SetMinValue(double value) { MinValue = value; }
+        public void setMinimum(double value) { MinValue = value; }
+        public void setMinValue(double value) { MinValue = value; }
+        public void __n6a3a39b0f7063eb8b5a13caa(double value) { MinValue = value; }
+        public void SetMaximum(double value) { MaxValue = value; }
+        public void SetMax(double value) { MaxValue = value; }
+        public void SetMaxValue(double value) { MaxValue = value; }
+        public void setMaximum(double value) { MaxValue = value; }
+        public void setMaxValue(double value) { MaxValue = value; }
+        public void SetDoubleMaxValue(double value) { MaxValue = value; }
+        public void __n31f7d6dbb5b94618597bff55(double value) { MaxValue = value; }
+        public void SetDoubleLimits(double min, double max) { MinValue = min; MaxValue = max; }
+        public void SetIncrement(double value) { Increment = value; }
+        public void SetStep(double value) { Increment = value; }
+        public void SetDoubleStep(double value) { Increment = value; }
+        public void __nfc7f216bed26945c690f11bb(double value) { Increment = value; }
+        public void SetDecimals(int value) { DecimalPlaces = value; }
+        public void SetDecimalPlaces(int value) { DecimalPlaces = value; }
+        public void SetPrecision(int value) { DecimalPlaces = value; }
+        public void __n3c531ca13e70c004d184a6a4(int value) { DecimalPlaces = value; }
+
+        /// <summary>
+        /// The number of decimals follows a scale's number of points (0: whole numbers).
+        /// </summary>
+        public void SetPointsCount(int count) { DecimalPlaces = count; }
+
+        #endregion
     }
 }

@@ -60,5 +60,11 @@ namespace ChartTools
 			Angle = (double)DynProperty.getPropValue(prop, "Angle", angle);
 			base.callBack(prop);
 		}
-	}
+
+        #region Fields
+
+        protected internal double angle;
+
+        #endregion
+    }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
@@ -1411,5 +1412,139 @@ namespace ChartTools
         #endregion
 
         public bool TemplateMode { get; set; }
+
+        #region The model's data under the names the chart uses
+
+        /// <summary>
+        /// The drawing's points in data coordinates, {time or bar position, price} each.
+        /// </summary>
+        public double[][] Points
+        {
+            get { return points; }
+            set { points = value; }
+        }
+
+        public double[][] DataPoints => points;
+        public double[][] ValuePoints => points;
+        public int PointsCount => points == null ? 0 : points.Length;
+        public int PointCount => PointsCount;
+        public int TotalPointsCount => PointsCount;
+
+        /// <summary>
+        /// Points placed so far while the drawing is being created.
+        /// </summary>
+        public int PlacedPointsCount { get; set; }
+
+        /// <summary>
+        /// Extremes of the bars the drawing was computed from (patterns, channels), in data and in
+        /// screen coordinates.
+        /// </summary>
+        public double[][] ExtremumsCoordinates { get; set; }
+        public int[][] ExtremumsScreenCoordinates { get; set; }
+
+        public DataCacheToolToolType ToolType
+        {
+            get { return toolType; }
+            set { toolType = value; }
+        }
+
+        public RayDirection Ray
+        {
+            get { return rayDirection; }
+            set { rayDirection = value; }
+        }
+
+        public RayDirection RayType { get { return rayDirection; } set { rayDirection = value; } }
+        public RayDirection Direction { get { return rayDirection; } set { rayDirection = value; } }
+
+        public DrawingState State
+        {
+            get { return state; }
+            set { state = value; }
+        }
+
+        public DrawingState DrawingState { get { return state; } set { state = value; } }
+
+        public AnchorMode AnchorMode
+        {
+            get { return anchorMode; }
+            set { anchorMode = value; }
+        }
+
+        public CreationMode CreationMode
+        {
+            get { return creationMode; }
+            set { creationMode = value; }
+        }
+
+        public Font TextFont
+        {
+            get { return textFont; }
+            set { textFont = value; }
+        }
+
+        public Font Font { get { return textFont; } set { textFont = value; } }
+
+        public int LineStyle { get { return Style; } set { Style = value; } }
+
+        /// <summary>
+        /// The time frames the drawing is shown on.
+        /// </summary>
+        public TimeframeList VisibilityOfItemsOnTimeFrames => visibilityList;
+        public TimeframeList Timeframe => visibilityList;
+
+        /// <summary>
+        /// Hidden on the time frames its visibility list leaves out (else hidden only when the
+        /// chart hides all drawings).
+        /// </summary>
+        public bool HideOnTimeFrame => visibilityList != null && visibilityList.Count > 0;
+
+        /// <summary>
+        /// The periods the drawing is drawn on; null or empty: all.
+        /// </summary>
+        public List<int> APPS => visibilityList;
+
+        public int window_number
+        {
+            get { return windowNumber; }
+            set { windowNumber = value; }
+        }
+
+        /// <summary>
+        /// The points changed and screen points and derived points must be computed again.
+        /// </summary>
+        public bool NeedsRecalculation { get; set; } = true;
+
+        /// <summary>
+        /// Drawn under the bars.
+        /// </summary>
+        public bool OnBackground { get; set; }
+
+        /// <summary>
+        /// The drawing is one of a set linked across charts.
+        /// </summary>
+        public bool IsLinked { get; set; }
+
+        public bool Synchronized
+        {
+            get { return allowSynchronize; }
+            set { allowSynchronize = value; }
+        }
+
+        public string Text { get; set; }
+
+        public LabelLocation BilletLocation { get; set; }
+
+        public event EventHandler PointsChanged;
+
+        protected void OnPointsChanged()
+        {
+            NeedsRecalculation = true;
+            PointsChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public static Pen SelectedPointPen = new Pen(Color.FromArgb(255, 119, 161, 246), 2f);
+
+        #endregion
     }
 }

@@ -28,5 +28,11 @@ namespace ChartTools
 				return 3;
 			}
 		}
-	}
+
+        #region Fields
+
+        protected internal DataCacheToolToolType gdp;
+
+        #endregion
+    }
 }

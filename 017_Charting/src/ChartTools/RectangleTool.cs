@@ -106,5 +106,12 @@ namespace ChartTools
             }
             return false;
         }
+
+        #region Fields
+
+        protected internal double[][] gcq;
+        protected internal DataCacheToolToolType gdp;
+
+        #endregion
     }
 }

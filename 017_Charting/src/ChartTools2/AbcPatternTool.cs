@@ -3,7 +3,7 @@ using System.Collections;
 using ChartStyles;
 using com.TalnoNor.Trading.cache.Tools;
 using static com.TalnoNor.Trading.util.Utils;
-using ColorPair = Charting.ColorPair;
+using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2 {
 	public partial class AbcPatternTool : ChartTools.DrawingTool {
@@ -113,5 +113,21 @@ namespace ChartTools2 {
 				this.ForeColor = Color.FromArgb(intcol);
 			}
 		}
-	}
+
+        #region Fields
+
+        protected internal Font font;
+        public Font Font { get; set; }
+        protected internal double waveB;
+        protected internal double waveC;
+
+        #endregion
+
+        #region Fields
+
+        protected internal ChartTools.LabelLocation labelLocation;
+        public ChartTools.LabelLocation PriceLocation { get; set; }
+
+        #endregion
+    }
 }

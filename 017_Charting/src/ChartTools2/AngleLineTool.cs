@@ -57,5 +57,11 @@ namespace ChartTools2
             this.Angle = (double) PropertyItem.PropValue(prop, "Angle", this.angle);
             base.callBack(prop);
         }
+
+        #region Fields
+
+        protected internal double angle;
+
+        #endregion
     }
 }

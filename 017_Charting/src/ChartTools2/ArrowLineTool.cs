@@ -52,5 +52,11 @@ namespace ChartTools2
 		}
 
 		#endregion
-	}
+
+        #region Fields
+
+        protected internal LineTool.LineDataFormat lineType;
+
+        #endregion
+    }
 }

@@ -8,7 +8,7 @@ using ChartStyles;
 using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
-using ColorPair = Charting.ColorPair;
+using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2
 {
@@ -316,5 +316,15 @@ namespace ChartTools2
             get { return BottomAreaColor; }
             set { BottomAreaColor = value; }
         }
+
+        #region Fields
+
+        protected internal int areaAlpha;
+        protected internal bool canResizable;
+        public bool ChangePointsArtLaw { get; set; }
+        protected internal bool isNumbersVisible;
+        public bool NeedRecalculate { get; set; }
+
+        #endregion
     }
 }

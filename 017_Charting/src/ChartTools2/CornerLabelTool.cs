@@ -78,5 +78,13 @@ namespace ChartTools2
             this.YDistance = (int) PropertyItem.PropValue(prop, "YDistance", this.yDistance);
             base.callBack(prop);
         }
+
+        #region Fields
+
+        protected internal int cornerNum;
+        protected internal int xDistance;
+        protected internal int yDistance;
+
+        #endregion
     }
 }

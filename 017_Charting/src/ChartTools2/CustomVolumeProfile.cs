@@ -200,7 +200,7 @@ namespace ChartTools2
         /// </summary>
         public void UpdateProfileBounds(Charting.ChartSeries2 cashItemSeries, Charting.CustomVolumeProfile volumeRenderer)
         {
-            TimeIntervalUtils.CashItem allCash = cashItemSeries?.CashItem;
+            Charting3.ChartHost allCash = cashItemSeries?.CashItem;
             if (allCash == null || allCash.Count == 0)
             {
                 return;
@@ -294,5 +294,23 @@ namespace ChartTools2
         {
             MoveFinished?.Invoke();
         }
+
+        #region Fields
+
+        protected internal List<ChartStyles.ChildRenderer> childRenderers;
+        protected internal List<ChartStyles.ChildTool> childTools;
+        protected internal bool fillBackground;
+        protected internal bool needConvertOldRenderer;
+        protected internal ArrayList pendingProperties;
+        protected internal bool showLabels;
+        protected internal bool updateAdditionalPoints;
+
+        #endregion
+
+        #region Fields
+
+        protected internal Hashtable schemeOverrides;
+
+        #endregion
     }
 }

@@ -4,10 +4,11 @@ using AppHost;
 using System.Drawing;
 using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
-using ColorPair = Charting.ColorPair;
+using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2
 {
+    using AppContext2 = AppHost.AppContext2;
     /// <summary>
     /// Elliott wave pattern whose point count and default colour depend on the tool type passed in.
     /// Every allocated point is required.
@@ -185,5 +186,11 @@ namespace ChartTools2
                 }
             }
         }
+
+        #region Fields
+
+        protected internal DataCacheToolToolType gdp;
+
+        #endregion
     }
 }

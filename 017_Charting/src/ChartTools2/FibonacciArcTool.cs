@@ -171,5 +171,14 @@ namespace ChartTools2
                 ForeColor = Color.FromArgb((int) prop.GetValue());
             }
         }
+
+        #region Fields
+
+        public bool DrawEllipse { get; set; }
+        protected internal Font font;
+        protected internal bool gmh;
+        protected internal bool showFullArc;
+
+        #endregion
     }
 }

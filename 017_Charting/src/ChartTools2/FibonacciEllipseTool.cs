@@ -139,5 +139,12 @@ namespace ChartTools2
                 ForeColor = Color.FromArgb((int) prop.GetValue());
             }
         }
+
+        #region Fields
+
+        public double[][] AnchorPoints { get; set; }
+        protected internal Font font;
+
+        #endregion
     }
 }

@@ -3,7 +3,7 @@ using System.Drawing;
 using com.TalnoNor.Trading.cache.Tools;
 using static com.TalnoNor.Trading.util.Utils;
 using ChartStyles;
-using ColorPair = Charting.ColorPair;
+using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2
 {
@@ -125,5 +125,13 @@ namespace ChartTools2
             if (property != null)
                 BackColor = Color.FromArgb((int)property.GetPropertyValue());
         }
+
+        #region Fields
+
+        public double[][] AnchorPoints { get; set; }
+        protected internal DataCacheToolToolType cDataCacheTool;
+        protected internal Font lFont;
+
+        #endregion
     }
 }

@@ -4,7 +4,7 @@ using com.TalnoNor.Trading.cache.Tools;
 using static com.TalnoNor.Trading.util.Utils;
 using ChartStyles;
 using ChartTools;
-using ColorPair = Charting.ColorPair;
+using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2
 {
@@ -199,5 +199,18 @@ namespace ChartTools2
                 ToolLabelLocation = (LabelLocation)(int)property.GetPropertyValue();
         }
 
+        #region Fields
+
+        protected internal DataCacheToolToolType cDataCacheTool;
+        protected internal Font lFont;
+
+        #endregion
+
+        #region Fields
+
+        public RayDirection RayMode { get; set; }
+        public LabelLocation ToolLabelLocation { get; set; }
+
+        #endregion
     }
 }

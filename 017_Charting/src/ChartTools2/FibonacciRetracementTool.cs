@@ -4,7 +4,7 @@ using com.TalnoNor.Trading.cache.Tools;
 using static com.TalnoNor.Trading.util.Utils;
 using ChartStyles;
 using ChartTools;
-using ColorPair = Charting.ColorPair;
+using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2
 {
@@ -243,5 +243,20 @@ namespace ChartTools2
                 ForeColor = Color.FromArgb((int)property.GetPropertyValue());
         }
 
+        #region Fields
+
+        public double[][] AnchorPoints { get; set; }
+        protected internal DataCacheToolToolType cDataCacheTool;
+        protected internal Font lFont;
+
+        #endregion
+
+        #region Fields
+
+        public LabelLocation CaptionLocation { get; set; }
+        public LabelLocation FibonacciLvlsLabelLocation { get; set; }
+        public RayDirection RayMode { get; set; }
+
+        #endregion
     }
 }

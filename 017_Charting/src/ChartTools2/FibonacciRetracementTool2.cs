@@ -5,7 +5,7 @@ using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
 using static com.TalnoNor.Trading.util.Utils;
 using Color = System.Drawing.Color;
-using ColorPair = Charting.ColorPair;
+using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2 {
     /// <summary>
@@ -167,5 +167,19 @@ namespace ChartTools2 {
             if (propertyBase != null)
                 ForeColor = Color.FromArgb((int)propertyBase.GetValue());
         }
+
+        #region Fields
+
+        protected internal Font font;
+
+        #endregion
+
+        #region Fields
+
+        public LabelLocation CaptionLocation { get; set; }
+        protected internal LabelLocation labelLocations;
+        protected internal RayDirection rayType;
+
+        #endregion
     }
 }

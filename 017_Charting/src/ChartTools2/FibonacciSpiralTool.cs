@@ -51,5 +51,12 @@ namespace ChartTools2 {
             // This must stay equal to the allocation in the constructor minus the two user points.
             get { return 220; }
         }
+
+        #region Fields
+
+        protected internal int orientation;
+        protected internal double spWidth;
+
+        #endregion
     }
 }

@@ -5,7 +5,7 @@ using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
 using static com.TalnoNor.Trading.util.Utils;
 using Color = System.Drawing.Color;
-using ColorPair = Charting.ColorPair;
+using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2 {
     /// <summary>
@@ -128,5 +128,18 @@ namespace ChartTools2 {
                 dataTgaFormat = (FibArcDataFormat)(int)propertyBase.GetValue();
 
         }
+
+        #region Fields
+
+        public int CaptionMode { get; set; }
+        protected internal Font font;
+
+        #endregion
+
+        #region Fields
+
+        protected internal LabelLocation labelLocations;
+
+        #endregion
     }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 using ChartStyles;
 using ChartTools;
 using com.TalnoNor.Trading.util;
-using FibonacciLevel = Charting.FibonacciLevel;
+using FibonacciLevel = global::Charting.FibonacciLevel;
 
 namespace ChartTools2
 {

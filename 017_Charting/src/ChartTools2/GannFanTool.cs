@@ -5,7 +5,7 @@ using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
 using static com.TalnoNor.Trading.util.Utils;
 using Color = System.Drawing.Color;
-using ColorPair = Charting.ColorPair;
+using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2 {
     /// <summary>
@@ -96,5 +96,12 @@ namespace ChartTools2 {
             if (propertyBase != null)
                 BackColor = Color.FromArgb((int)propertyBase.GetValue());
         }
+
+        #region Fields
+
+        protected internal Font defaultDrawFont;
+        protected internal Font font;
+
+        #endregion
     }
 }

@@ -54,5 +54,12 @@ namespace ChartTools2 {
                 mirrored = (bool)propertyBase.GetValue();
             }
         }
+
+        #region Fields
+
+        protected internal bool extendRightSide;
+        protected internal bool mirrored;
+
+        #endregion
     }
 }

@@ -6,7 +6,7 @@ using ChartStyles;
 using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
-using ColorPair = Charting.ColorPair;
+using ColorPair = global::Charting.ColorPair;
 
 #endregion
 
@@ -173,5 +173,20 @@ namespace ChartTools2
                 ForeColor = Color.FromArgb((int)prop.GetValue());
             }
         }
+
+        #region Fields
+
+        protected internal bool extendRightSide;
+        protected internal bool leftRay;
+        public bool ShowPriceLabel { get; set; }
+
+        #endregion
+
+        #region Fields
+
+        protected internal LabelLocation labelLocation;
+        protected internal LabelLocation rulesTextAlignment;
+
+        #endregion
     }
 }

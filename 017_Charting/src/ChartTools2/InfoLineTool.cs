@@ -118,5 +118,11 @@ namespace ChartTools2
                 Font = (Font)val.GetValue();
             }
         }
+
+        #region Fields
+
+        protected internal Color _backgroundColor;
+
+        #endregion
     }
 }

@@ -302,5 +302,20 @@ namespace ChartTools2 {
 			// returns is not used.
 			return minPeriod != 0;
 		}
-	}
+
+        #region Fields
+
+        protected internal Font font;
+        protected internal bool isEditable;
+        protected internal SolidBrush openPricePlateBrush;
+        protected internal bool showPlaceOrderButton;
+        protected internal bool showPricesOnPriceScale;
+        protected internal Pen sltpSeparatorPen;
+        protected internal SolidBrush stopLossBrush;
+        protected internal SolidBrush stopLossOpaqueBrush;
+        protected internal SolidBrush takeProfitBrush;
+        protected internal SolidBrush takeProfitOpaqueBrush;
+
+        #endregion
+    }
 }

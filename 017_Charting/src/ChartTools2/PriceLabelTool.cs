@@ -83,5 +83,12 @@ namespace ChartTools2
                 FillColor = colors.BackColor;
             }
         }
+
+        #region Fields
+
+        protected internal DataCacheToolToolType chartToolType;
+        protected internal System.Drawing.Font m_font;
+
+        #endregion
     }
 }

@@ -8,7 +8,7 @@ using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.util;
-using ColorPair = Charting.ColorPair;
+using ColorPair = global::Charting.ColorPair;
 
 #endregion
 

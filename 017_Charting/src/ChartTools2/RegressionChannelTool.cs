@@ -273,6 +273,23 @@ namespace ChartTools2
             _drawpreliminaryData = true;
         }
 
+        #region Fields
 
+        protected internal Color _BottomColor;
+        protected internal bool _drawpreliminaryData;
+        protected internal SolidBrush _FillBrush;
+        protected internal SolidBrush _FillBrush2;
+        protected internal int _lineType;
+        protected internal int _lineWidth;
+        protected internal Pen _penFirstPositiveDownDeviation;
+        protected internal Pen _penFirstPositiveUpDeviation;
+        protected internal PriceType _priceType;
+        protected internal Color _TopColor;
+        public bool AllowTextLabel { get; set; }
+        public int Alpha { get; set; }
+        protected internal DataCacheToolToolType chartToolType;
+        protected internal bool drawLine;
+
+        #endregion
     }
 }

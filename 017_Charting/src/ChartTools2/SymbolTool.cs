@@ -108,6 +108,14 @@ namespace ChartTools2
                 return _Bitmapidx;
             }
         }
+
+        #region Fields
+
+        protected internal System.Drawing.Bitmap _Bitmap;
+        protected internal int _Bitmapidx;
+        protected internal DataCacheToolToolType chartToolType;
+
+        #endregion
     }
 
 }

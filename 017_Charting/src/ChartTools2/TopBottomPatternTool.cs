@@ -135,5 +135,12 @@ namespace ChartTools2
 
         }
 
+        #region Fields
+
+        protected internal bool _drawpreliminaryData;
+        protected internal Color _FillcolorTop;
+        protected internal DataCacheToolToolType chartToolType;
+
+        #endregion
     }
 }

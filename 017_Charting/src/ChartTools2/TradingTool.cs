@@ -22,5 +22,11 @@ namespace ChartTools2
                 return 1;
             }
         }
+
+        #region Fields
+
+        protected internal DataCacheToolToolType chartToolType;
+
+        #endregion
     }
 }

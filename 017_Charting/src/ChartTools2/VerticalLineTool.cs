@@ -59,5 +59,17 @@ namespace ChartTools2
                 return properties;
             }
         }
+
+        #region Fields
+
+        protected internal DataCacheToolToolType chartToolType;
+
+        #endregion
+
+        #region Fields
+
+        public AnchorMode Anchor { get; set; }
+
+        #endregion
     }
 }

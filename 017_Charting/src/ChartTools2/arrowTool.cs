@@ -110,5 +110,13 @@ namespace ChartTools2 {
 		/// </summary>
 		public override void ThemeChanged() {
 		}
-	}
+
+        #region Fields
+
+        protected internal int arrowCode;
+        protected internal Font font;
+        protected internal string text;
+
+        #endregion
+    }
 }

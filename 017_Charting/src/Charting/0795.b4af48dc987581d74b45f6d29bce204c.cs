@@ -430,5 +430,54 @@ namespace Charting
             {
             }
         }
+
+        #region Fields
+
+        protected internal Color dayColor;
+        protected internal bool daySeparatorsAvailable;
+        protected internal int daySeparatorWidth;
+        protected internal Pen dayTextPen;
+        protected internal Font labelFont;
+        protected internal Color monthColor;
+        protected internal int monthSeparatorWidth;
+        protected internal Pen monthTextPen;
+        protected internal Font separatorFont;
+        protected internal Color separatorTextColor;
+        protected internal bool showDaySeparators;
+        protected internal bool showMonthSeparators;
+        protected internal bool showSeparatorText;
+        protected internal bool showWeekSeparators;
+        protected internal bool showYearSeparators;
+        protected internal Color weekColor;
+        protected internal int weekSeparatorWidth;
+        protected internal Pen weekTextPen;
+        protected internal Color yearColor;
+        protected internal int yearSeparatorWidth;
+        protected internal Pen yearTextPen;
+
+        #endregion
+
+        #region Fields
+
+        protected internal bool dcd;
+        protected internal Font dck;
+        protected internal bool dsq;
+        protected internal bool dsr;
+        protected internal bool dss;
+        protected internal bool dst;
+        protected internal Pen dsz;
+        protected internal Pen dta;
+        protected internal Pen dtb;
+        protected internal Pen dtc;
+        protected internal Pen dtd;
+        protected internal Pen dte;
+        protected internal Pen dtf;
+        protected internal Pen dtg;
+        protected internal Color dth;
+        protected internal Font dti;
+        protected internal bool dtj;
+        protected internal string dtk;
+
+        #endregion
     }
 }

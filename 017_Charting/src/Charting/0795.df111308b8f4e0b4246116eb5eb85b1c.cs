@@ -136,5 +136,13 @@ namespace Charting
             chartControl = null!;
             base.Dispose();
         }
+
+        #region Fields
+
+        protected internal AdvancedChartControl chartControl;
+        protected internal SolidBrush timeBrush;
+        protected internal Font timeFont;
+
+        #endregion
     }
 }

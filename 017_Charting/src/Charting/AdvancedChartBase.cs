@@ -17,7 +17,7 @@ using Bitmap = System.Drawing.Bitmap;
 namespace Charting
 {
     [TooltipTypes.SourceInfo("AdvancedChartBase")] 
-    public partial class AdvancedChartBase : Control, ChartStyles.IAdvancedChartBase, IApplicationCompanent, ChartStyles.IBackgroundDrawer, Localization.ILocalizable
+    public partial class AdvancedChartBase : Control, ChartStyles.IAdvancedChartBase, IApplicationCompanent, ChartStyles.IBackgroundDrawer, Charting.ILocalizable
     {
 
         #region === Properties ===

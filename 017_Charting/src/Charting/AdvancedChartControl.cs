@@ -37,9 +37,17 @@ namespace Charting
     using TimeIntervalUtils;
     using LorbeVik.Cache.Instruments;
     using UiServices;
+    using CashItem = Charting3.ChartHost;
+    using ChartSelection = Charting3.TimeFrameInfo;
+    using IQuoteListener = App.Alerts.IQuoteListener;
+    using MenuAction = global::Charting.ChartProperty;
+    using ContextMenuFactory = global::Charting.ChartAction;
+    using ChartObject = Indicators.ScriptIndicator;
+    using ChartIndicator = Indicators.IndicatorBase;
+    using ChartHost = global::Charting.IChartHost;
 
     [TooltipTypes.ControlKey("AdvancedChart")]
-    public partial class AdvancedChartControl : AdvancedChartBase, IQuoteListener, ChildTool, global::ChartControl, ChartControl, IItemChangedListener<ChartPropertyKey>, ChartHost, IChartHost
+    public partial class AdvancedChartControl : AdvancedChartBase, IQuoteListener, ChildTool, global::ChartControl, IItemChangedListener<ChartPropertyKey>, IChartHost
     {
         /// <summary>
         /// Gets or sets the background image path.

@@ -239,7 +239,7 @@ namespace Charting
             gr.SetClip(clientRect);
 
             ChartSeries2 chartSeries = Series as ChartSeries2;
-            TimeIntervalUtils.CashItem historySourceStub = chartSeries?.CashItem;
+            Charting3.ChartHost historySourceStub = chartSeries?.CashItem;
 
             int scrollPix = (int)window.BarSpacing;
             // Drawing starts one spacing left of the right edge and each loop moves left per bar,
@@ -2035,7 +2035,7 @@ namespace Charting
         /// Lists the chart-style ids for which a colour property is shown, depending on the time
         /// frame's data type. A null time frame gives an empty list.
         /// </summary>
-        private int[] GetVisibleDataStyles(TimeIntervalUtils.ChartSelection historyItem, ChartPropertyKind prop)
+        private int[] GetVisibleDataStyles(Charting3.TimeFrameInfo historyItem, ChartPropertyKind prop)
         {
             List<int> result = new List<int>();
             if (historyItem == null)

@@ -83,6 +83,12 @@ namespace Charting
             var rectangle = window.ChartArea;
             return rectangle.X + rectangle.Width - (window.LastVisibleBar - barIndex + 1) * window.BarWidth;
         }
+
+        #region Fields
+
+        protected internal ChartWindow window;
+
+        #endregion
     }
 
     /// <summary>

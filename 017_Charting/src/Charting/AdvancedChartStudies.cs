@@ -710,5 +710,11 @@ namespace Charting
         {
             overlay = null;
         }
+
+        #region Fields
+
+        public InstrumentChartController Overlay { get; set; }
+
+        #endregion
     }
 }

@@ -1,5 +1,7 @@
 using System.Drawing;
 using System.Linq;
+using MenuAction = global::Charting.ChartProperty;
+using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting
 {

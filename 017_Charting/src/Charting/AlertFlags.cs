@@ -3,15 +3,14 @@ using System;
 namespace Charting
 {
     /// <summary>
-    /// Bit flags. Value15 has bits 1, 2, 4 and 8 set, and bit 1 has no member of its own.
+    /// The zoom actions of the chart's zoom buttons.
     /// </summary>
-    [Flags]
+        [Flags]
     public enum AlertFlags
     {
-        Value0 = 0,
-        Value2 = 2,
-        Value4 = 4,
-        Value8 = 8,
-        Value15 = 15,
+        ZoomIn = 0,
+        ZoomOut = 1,
+        FitToRectangle = 2,
+        ZoomByRect = 3,
     }
 }

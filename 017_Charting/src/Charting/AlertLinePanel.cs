@@ -502,5 +502,12 @@ namespace Charting
                     return null;
             }
         }
+
+        #region Fields
+
+        protected internal VisualTradingChartTool chartRenderer;
+        protected internal Rectangle grabHandle;
+
+        #endregion
     }
 }

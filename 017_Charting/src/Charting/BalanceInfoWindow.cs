@@ -75,5 +75,11 @@ namespace Charting
 		{
 			return new ArrayList();
 		}
-	}
+
+        #region Fields
+
+        protected internal bool showLastValue;
+
+        #endregion
+    }
 }

@@ -449,7 +449,7 @@ namespace Charting
 
             // A bar is marked removed by storing an interval item for it in editedDates under its
             // index, so an index already present is overwritten.
-            TimeIntervalUtils.BarItem candle = new TimeIntervalUtils.IntervalBarItem(series.CashItem.GetInterval(index));
+            Charting3.BaseInterval candle = new TimeIntervalUtils.IntervalBarItem(series.CashItem.GetInterval(index));
             series.editedDates[index] = candle;
             this.index = -1;
             this.advancedChart.RequestRedraw();
@@ -461,7 +461,7 @@ namespace Charting
             return chart != null && chart.editedDates.Count > 0;
         }
 
-        public List<TimeIntervalUtils.BarItem> GetCustomBars()
+        public List<Charting3.BaseInterval> GetCustomBars()
         {
             var chart = this.mainPriceRenderer.Series as ExtraDataSeries;
             if (chart != null)

@@ -9,6 +9,9 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
+using IQuoteListener = App.Alerts.IQuoteListener;
+using MenuAction = global::Charting.ChartProperty;
+using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting
 {
@@ -40,7 +43,14 @@ namespace Charting
             public CellDrawInfo()
             {
             }
-        }
+
+        #region Fields
+
+        public SolidBrush Background { get; set; }
+        public string Str { get; set; }
+
+        #endregion
+    }
 
         public partial class VolumeModeStyle
         {
@@ -49,7 +59,14 @@ namespace Charting
                 PositiveColor = Color.Empty;
                 NegativeColor = Color.Empty;
             }
-        }
+
+        #region Fields
+
+        public Color NegativeColor { get; set; }
+        public Color PositiveColor { get; set; }
+
+        #endregion
+    }
 
         System.Drawing.Color fontColor { get => fontBrush.Color; set => fontBrush.Color = value; }
         System.Drawing.Color gridColor { get => gridPen.Color; set => gridPen.Color = value; }
@@ -82,7 +99,7 @@ namespace Charting
             set
             {
                 Series = value;
-                TimeIntervalUtils.CashItem newItem = value?.CashItem;
+                Charting3.ChartHost newItem = value?.CashItem;
                 // The table listener is moved only when the cash item really changes. It must be
                 // unregistered before cashItem is replaced, because GetTableFromInfo reads the
                 // current cashItem.
@@ -335,7 +352,7 @@ namespace Charting
                 for (int i = 0; i < window.VisibleBarCount; i++)
                 {
                     int index = serie.GetIndex(window.LastVisibleBar - i, CompareMode.Exact);
-                    TimeIntervalUtils.BarItem interval = cashItem.GetInterval(index);
+                    Charting3.BaseInterval interval = cashItem.GetInterval(index);
                     TimeIntervalUtils.BarStatisticsData info;
                     if (interval == null || skipCalculations)
                         info = null;
@@ -595,7 +612,7 @@ namespace Charting
             for (int n = 0; n < ActiveSeries.IndicatorItems.Count; n++)
             {
                 int index = ActiveSeries.IndicatorItems[n].ItemIndex;
-                TimeIntervalUtils.CashItem item = cashItem;
+                Charting3.ChartHost item = cashItem;
                 if (index >= 0 && item != null)
                 {
                     if (item.GetItems().Count > index)
@@ -611,7 +628,7 @@ namespace Charting
         /// seen for a mode seeds both Min and Max. A null bar, or a bar with null Info, adds
         /// nothing.
         /// </summary>
-        void DetermineBoundaries(TimeIntervalUtils.BarItem bi)
+        void DetermineBoundaries(Charting3.BaseInterval bi)
         {
             if (bi == null)
                 return;
@@ -934,5 +951,36 @@ namespace Charting
 
             return base.GetTooltip(e);
         }
+
+        #region Fields
+
+        protected internal DataGridViewContentAlignment alignment;
+        protected internal Dictionary<VolumeMode, VolumeRange> calculatedVolumeModes;
+        protected internal CancellationToken cancellationToken;
+        protected internal Charting3.ChartHost cashItem;
+        protected internal CashItemSettings cashSettings;
+        protected internal string cautionText;
+        protected internal float cellHeight;
+        protected internal float cellWidth;
+        protected internal AdvancedChartControl chart;
+        protected internal ContextMenuStrip contextMenuStrip;
+        protected internal Font font;
+        protected internal SolidBrush fontBrush;
+        protected internal SolidBrush headerBrush;
+        protected internal SolidBrush headerFontBrush;
+        protected internal int lastPanelRows;
+        protected internal Dictionary<VolumeMode, string> modeNames;
+        protected internal Rectangle panelRect;
+        protected internal float panelWidthScreen;
+        protected internal Rectangle rectangle;
+        protected internal Trading.Orders.IInstrument tableSettings;
+
+        #endregion
+
+        #region Fields
+
+        protected internal float panelWidth;
+
+        #endregion
     }
 }

@@ -355,5 +355,11 @@ namespace Charting
         }
 
         #endregion
+
+        #region Fields
+
+        protected internal ChartControl fhb;
+
+        #endregion
     }
 }

@@ -196,5 +196,11 @@ namespace Charting
         {
             return new ArrayList();
         }
+
+        #region Fields
+
+        protected internal int csp;
+
+        #endregion
     }
 }

@@ -10,6 +10,7 @@ using DataProviders;
 
 namespace Charting
 {
+    using AppContext2 = AppHost.AppContext2;
     /// <summary>
     /// Extension class for chart. Represents the functionality for displaying of info window of chart.
     /// </summary>
@@ -473,5 +474,15 @@ namespace Charting
             ApplyFont();
             Localize();
         }
+
+        #region Fields
+
+        protected internal Font boldFont;
+        protected internal bool isPinned;
+        protected internal int itemsWidth;
+        protected internal int lineHeight;
+        protected internal int visibleItemCount;
+
+        #endregion
     }
 }

@@ -246,5 +246,11 @@ namespace Charting
 
             base.Dispose();
         }
+
+        #region Fields
+
+        protected internal bool isPinned;
+
+        #endregion
     }
 }

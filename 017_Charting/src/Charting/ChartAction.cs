@@ -39,5 +39,20 @@ namespace Charting
             // Details is never checked here; each handler casts or tests it by ActionType.
             return new ChartAction { ActionType = type, Details = details, CloseWhenDone = usualClosing };
         }
+
+        public static ChartAction CreateAction(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction CreateActionInfo(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction CreateActionKey(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction CreateActionMessage(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction CreateEvent(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction CreateMenuItem(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction ezc(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+
+        #region Fields
+
+        public static ChartAction Default { get; set; }
+        public static ChartAction RightMouseUp { get; set; }
+
+        #endregion
     }
 }

@@ -16,6 +16,7 @@ using com.TalnoNor.Trading.util;
 using Runtime.Script.Charts.Drawings;
 using Charting.Caching;
 using App.Charting;
+using ChartObject = Indicators.ScriptIndicator;
 
 public partial class ChartActionProcessor : IAdvancedChartActions, IDisposable{
 /// <summary>
@@ -2719,5 +2720,13 @@ public void Dispose()
 // empty catch.
 chart = null;
 }
-}
+
+        #region Fields
+
+        protected internal ChartControl chart;
+        protected internal List<ChartControl> pendingCharts;
+        protected internal ChartControl reloadingChart;
+
+        #endregion
+    }
 }

@@ -49,5 +49,12 @@ namespace Charting
         /// Some details
         /// </summary>
         public object Payload = null;
+
+        #region Fields
+
+        public bool Enabled { get; set; }
+        public bool IsActive { get; set; }
+
+        #endregion
     }
 }

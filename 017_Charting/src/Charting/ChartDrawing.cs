@@ -9,6 +9,7 @@ using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading.cache.Tools;
 using Runtime.Script.Charts.Drawings;
 using Vector = System.Windows.Vector;
+using DrawingState = ChartTools.DrawingState;
 
 namespace Charting
 {
@@ -1360,5 +1361,100 @@ namespace Charting
         public virtual void OnFinishCreationTool()
         {
         }
+
+        #region Fields
+
+        /// <summary>
+        /// The drawing's model: its points, type and settings.
+        /// </summary>
+        protected ChartTools.DrawingTool drawingTool;
+
+        /// <summary>
+        /// The model's points on the screen, {x, y} each.
+        /// </summary>
+        protected int[][] screenPoints;
+        protected Rectangle[] billetRects = new Rectangle[0];
+        protected ToolState selection;
+        protected MovementController movement;
+        protected PointDirection pointDirection;
+        protected long chartId;
+        protected bool isDisposed;
+        protected static ChartTools.ToolManager toolManager;
+
+        #endregion
+
+        #region The same members under the names the drawings use
+
+        public ChartTools.DrawingTool Tool => drawingTool;
+        public ChartTools.DrawingTool TradeLogicTool => drawingTool;
+        public int[][] ScreenPoints => screenPoints;
+        public ToolState State => selection;
+        public ToolState Selection => selection;
+        public MovementController Movement => movement;
+        public MovementController MouseState => movement;
+        public long ChartId => chartId;
+
+        #endregion
+
+        #region Selection and movement state
+
+        /// <summary>
+        /// The selection state of a drawing: whether it is hovered, selected or being edited, which
+        /// handle is selected or dragged, and which of its areas the mouse is over or pressed.
+        /// </summary>
+        public class ToolState
+        {
+            private readonly ChartDrawing owner;
+
+            public ToolState(ChartDrawing owner)
+            {
+                this.owner = owner;
+                SelectedPoint = -1;
+                DraggedPoint = -1;
+            }
+
+            /// <summary>
+            /// Hovered (Selected), being edited (CreatedAndActivated) or neither.
+            /// </summary>
+            public ChartMode State
+            {
+                get { return Mode; }
+                set
+                {
+                    if (Mode == value)
+                        return;
+                    Mode = value;
+                    owner?.SelectionChanged(value);
+                }
+            }
+
+            public ChartMode Mode { get; set; } = ChartMode.NotCreatedNotSelected;
+
+            /// <summary>
+            /// The handle under the mouse, or -1.
+            /// </summary>
+            public int SelectedPoint { get; set; }
+
+            /// <summary>
+            /// The handle being dragged, or -1.
+            /// </summary>
+            public int DraggedPoint { get; set; }
+
+            public bool IsDragging => DraggedPoint != -1 || owner != null && owner.movement != null && owner.movement.IsMoving;
+
+            public bool IsCreating => owner?.drawingTool != null && owner.drawingTool.State == ChartTools.DrawingState.Creating;
+
+            public int HoverArea { get; set; }
+            public int PressedArea { get; set; }
+
+            public void Deselect()
+            {
+                State = ChartMode.NotCreatedNotSelected;
+                SelectedPoint = -1;
+                DraggedPoint = -1;
+            }
+        }
+
+        #endregion
     }
 }

@@ -12,5 +12,27 @@ namespace Charting
             CursorInObject = ww;
         }
 
+        #region Fields
+
+        public bool CursorChanged { get; set; }
+        public ChartWindow CursorInObject { get; set; }
+        protected internal bool eventValid;
+        protected internal ChartWindow eventWindow;
+        protected internal bool fat;
+        public bool Handled { get; set; }
+        public bool IsToolActivityUpdated { get; set; }
+        protected internal bool mgrHandled;
+        public bool NeedRedraw { get; set; }
+        protected internal bool needRepaint;
+        public bool NeedsRedraw { get; set; }
+        protected internal bool needUpdate;
+        public bool OverButton { get; set; }
+        public bool Redraw { get; set; }
+        public bool SkipRender { get; set; }
+        public ChartWindow TimeWindow { get; set; }
+        public bool UpdateCrossHair { get; set; }
+        public ChartWindow Window { get; set; }
+
+        #endregion
     }
 }

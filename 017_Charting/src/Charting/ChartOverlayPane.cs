@@ -47,5 +47,11 @@ namespace Charting
             base.ThemeChanged();
             Chart?.ApplyTheme();
         }
+
+        #region Fields
+
+        public Rectangle Frame { get; set; }
+
+        #endregion
     }
 }

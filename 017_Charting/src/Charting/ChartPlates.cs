@@ -9,6 +9,8 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Runtime.Script.Charts;
+using MenuAction = global::Charting.ChartProperty;
+using ContextMenuFactory = global::Charting.ChartAction;
 namespace Charting {
 
 
@@ -26,7 +28,7 @@ namespace Charting {
 			if (window == null)
 				return false;
 
-			System.Collections.Generic.List<ChartStyles.ChartHost> list = ((ScriptObjects.ChartObject)strat).GetHosts();
+			System.Collections.Generic.List<Charting3.ChartHost> list = ((Indicators.ScriptIndicator)strat).GetHosts();
 			if (list == null || list.Count == 0) {
 				return false;
 			}
@@ -82,7 +84,7 @@ namespace Charting {
 					// skipped and every renderer is painted.
 					if (c.window.IsMainWindow && !((rk.DrawAbove || ba != DrawMode.AboveChart) && (!rk.DrawAbove || ba != DrawMode.BelowChart)))
 						continue;
-					var gg = rk.Indicator as ScriptObjects.ChartObject;
+					var gg = rk.Indicator as Indicators.ScriptIndicator;
 					// A renderer is painted only when its object has a time-frame filter that
 					// matches the chart's current frame. A null filter means it is not painted at
 					// all.
@@ -90,11 +92,11 @@ namespace Charting {
 						gg.Paint(chart, clipp);
 				}
 				foreach (ScriptObjects.ScriptStrategy closedInd_ in closedInd) {
-					((ScriptObjects.ChartObject)closedInd_).Paint(chart, clipp);
+					((Indicators.ScriptIndicator)closedInd_).Paint(chart, clipp);
 				}
 
 				foreach (ScriptObjects.ScriptStrategy closedInd_2 in closedInd2) {
-					((ScriptObjects.ChartObject)closedInd_2).Paint(chart, clipp);
+					((Indicators.ScriptIndicator)closedInd_2).Paint(chart, clipp);
 				}
 			} catch { }
 		}
@@ -113,8 +115,21 @@ namespace Charting {
 			internal bool IsVisibleForWindow(ScriptObjects.ScriptStrategy x) {
 				return owner.IsIndicatorOnWindow(x, window);
 			}
-		}
-	}
+
+        #region Fields
+
+        protected internal IndicatorLayer owner;
+        protected internal ChartWindow window;
+
+        #endregion
+    }
+
+        #region Fields
+
+        protected internal AdvancedChartControl chart;
+
+        #endregion
+    }
 
 	//======================================================================================
 	// Главный контейнер плашек индикаторов на графике
@@ -684,7 +699,13 @@ namespace Charting {
 			internal bool MatchesOverlay(OverlayPlate m) {
 				return m.Overlay == overlay;
 			}
-		}
+
+        #region Fields
+
+        protected internal InstrumentChartController overlay;
+
+        #endregion
+    }
 
 		private sealed partial class IndicatorPlateMatcher {
 			public IndicatorPlateMatcher() { }
@@ -692,7 +713,13 @@ namespace Charting {
 			internal bool MatchesRenderer(IndicatorPlate m) {
 				return m.Renderer == renderer;
 			}
-		}
+
+        #region Fields
+
+        protected internal AdvancedChartBaseIndicatorRenderer renderer;
+
+        #endregion
+    }
 
 		private sealed partial class PlateSelectionToggle {
 			public PlateSelectionToggle() { }
@@ -701,7 +728,25 @@ namespace Charting {
 				plate.Selected = !plate.Selected;
 			}
 		}
-	}
+
+        #region Fields
+
+        protected internal Rectangle activeHitArea;
+        protected internal List<BasePlate> allPlates;
+        protected internal SolidBrush backgroundBrush;
+        protected internal int chartWindowIndex;
+        protected internal SolidBrush hoverBrush;
+        protected internal List<IndicatorPlate> indicatorPlates;
+        protected internal bool isMoreHovered;
+        protected internal Rectangle layoutBounds;
+        protected internal Rectangle moreButtonBounds;
+        protected internal Point mouseLocation;
+        protected internal List<OverlayPlate> overlayPlates;
+        protected internal AdvancedChartControl ownerChart;
+        public int WindowIndex { get; set; }
+
+        #endregion
+    }
 
 	//======================================================================================
 	public partial class ZoomSelectionTool : ChartIndicatorBase {
@@ -797,5 +842,14 @@ namespace Charting {
 
             return null;
 		}
-	}
+
+        #region Fields
+
+        protected internal ChartControl chartHost;
+        protected internal bool isZoomEnabled;
+        protected internal Point zoomEnd;
+        protected internal Point zoomStart;
+
+        #endregion
+    }
 }

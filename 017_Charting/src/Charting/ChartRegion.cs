@@ -1,18 +1,14 @@
 namespace Charting
 {
     /// <summary>
-    /// Nine chart regions, numbered 0 to 8.
+    /// The chart settings a click on the chart's top bar can open.
     /// </summary>
     public enum ChartRegion
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
-        Value3 = 3,
-        Value4 = 4,
-        Value5 = 5,
-        Value6 = 6,
-        Value7 = 7,
-        Value8 = 8,
+        DrawingType = 0,
+        TimeFrame = 1,
+        HistoryType = 2,
+        EmptyBars = 3,
+        AllSessions = 4,
     }
 }

@@ -80,5 +80,11 @@ namespace Charting
         {
             return false;
         }
+
+        #region Fields
+
+        protected internal int _minX;
+
+        #endregion
     }
 }

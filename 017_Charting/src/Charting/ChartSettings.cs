@@ -6,6 +6,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using LorbeVik.Cache.Instruments;
+using ChartSelection = Charting3.TimeFrameInfo;
+using ChildTool = ChartStyles.ChildTool;
+using MenuAction = global::Charting.ChartProperty;
 
 namespace Charting
 {

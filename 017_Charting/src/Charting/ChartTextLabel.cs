@@ -140,5 +140,25 @@ namespace Charting
             // Any alignment not listed falls back to the top-left corner without padding.
             return new PointF(Rectangle.X, Rectangle.Y);
         }
+
+        #region Fields
+
+        protected internal ContentAlignment _align;
+        protected internal SolidBrush _background;
+        protected internal SolidBrush _brush;
+        protected internal bool _fillBackground;
+        protected internal Font _font;
+        protected internal StringFormat _format;
+        protected internal bool _rotate;
+        protected internal string _text;
+
+        #endregion
+
+        #region Fields
+
+        public bool IsMovable { get; set; }
+        public bool IsSelectable { get; set; }
+
+        #endregion
     }
 }

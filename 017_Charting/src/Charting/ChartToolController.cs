@@ -288,5 +288,13 @@ namespace Charting
         {
             snapBehavior = SnapBehaviorFactory.Create(useSnap);
         }
+
+        #region Fields
+
+        protected internal ChartControl chart;
+        protected internal Func<DataCacheToolToolType, DrawingTool> toolBuilder;
+        protected internal ChartWindow toolWindow;
+
+        #endregion
     }
 }

@@ -9,6 +9,8 @@ using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.cache.Tools;
 using ChartTools;
 using App.Drawing;
+using MenuAction = global::Charting.ChartProperty;
+using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting
 {

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.commons.options;
+using MenuAction = global::Charting.ChartProperty;
+using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting
 {
@@ -50,5 +52,11 @@ namespace Charting
             }
             return base.GetContextMenu(e, chart);
         }
+
+        #region Fields
+
+        public ChartWindow Window { get; set; }
+
+        #endregion
     }
 }

@@ -550,7 +550,7 @@ namespace Charting
         /// </summary>
         public ZoomMode ZoomState => this.currentZoomMode;
 
-        public void ApplyZoomMode(TimeIntervalUtils.ChartSelection tfi, Font font)
+        public void ApplyZoomMode(Charting3.TimeFrameInfo tfi, Font font)
         {
             ZoomMode zoomMode = ZoomMode.scsUseCommon;
             if (tfi != null && tfi.GetKind() == TimeIntervalUtils.SelectionKind.scmTick)
@@ -577,7 +577,7 @@ namespace Charting
                         Graphics gr = UiServices.ScreenContext.GetInstance().CreateGraphics();
                         TimeIntervalUtils.IntervalSettings intervalSupplier = (TimeIntervalUtils.IntervalSettings)tfi.Source;
                         var barsInInterval = tfi.GetBarsCount();
-                        var barsInTimeFrame = TimeIntervalUtils.ChartSelection.GetBarsInTimeFrame(intervalSupplier.Interval,
+                        var barsInTimeFrame = Charting3.TimeFrameInfo.GetBarsInTimeFrame(intervalSupplier.Interval,
                             intervalSupplier.Unit);
                         // For a non-positive bar count with no bars per time frame the negated
                         // count is used; otherwise bars are rounded up per time frame, e.g. 10
@@ -821,5 +821,387 @@ namespace Charting
             commonZoomSteps = new List<int>(new[] { 1, 2, 3, 4, 6, 8, 12, 16, 25, 50, 100, 200 });
             tickZoomSteps = new List<int>(new[] { 70, 75, 80, 85, 90, 95, 100, 105, 110, 115, 120, 125 });
         }
+            #region Fields
+
+        protected bool showBorder;
+        protected Pen borderPen;
+        protected bool headerVisible;
+        protected int headerHeight;
+
+        protected int leftOffset;
+        protected int topOffset;
+        protected int rightOffset;
+        protected int bottomOffset;
+        protected int dockLeft;
+        protected int dockTop;
+        protected int dockRight;
+        protected int dockBottom;
+        protected internal bool isMainWindow;
+
+        /// <summary>
+        /// Pixels per bar.
+        /// </summary>
+        protected double xScale;
+
+        /// <summary>
+        /// Pixels per value unit (CalcScales).
+        /// </summary>
+        protected double yScale;
+
+        /// <summary>
+        /// The value range the window shows, bottom to top.
+        /// </summary>
+        protected double cMinFloatY;
+        protected double cMaxFloatY;
+        protected double autoMinValue;
+        protected double autoMaxValue;
+        protected double minIndent;
+        protected double maxIndent;
+        protected double paddingPixels;
+        protected double paddingPercent;
+        protected bool plotEnabled;
+        protected RenderCache renderCache;
+        protected List<ChartIndicatorBase> primaryRenderers;
+        protected List<ChartIndicatorBase> renderers;
+        protected List<ChartIndicatorBase> dockedElements;
+        protected bool autoscaleEnabled;
+        protected bool autoscaleRequested;
+        protected bool allowScroll;
+        protected bool allowSelection;
+        protected bool scalesOnly;
+        protected List<int> intervalZoomSteps;
+        protected List<int> fixedZoomSteps;
+        protected static List<int> commonZoomSteps;
+        protected static List<int> tickZoomSteps;
+        protected PriceScaleRenderer2 priceScale;
+        protected PriceScaleRenderer2 leftPriceScale;
+        protected ChartToolManager toolsRenderer;
+        protected WindowSeriesGroup seriesGroup;
+
+        /// <summary>
+        /// The window manager that holds this window.
+        /// </summary>
+        protected internal ChartWindowManager layout;
+        protected int lastPriceAxisWidth;
+        protected ZoomMode currentZoomMode;
+
+        /// <summary>
+        /// Index of the bar at the right edge of the client area.
+        /// </summary>
+        protected double lastBarIndex;
+
+        protected double minValue
+        {
+            get { return cMinFloatY; }
+            set { cMinFloatY = value; }
+        }
+
+        protected double maxValue
+        {
+            get { return cMaxFloatY; }
+            set { cMaxFloatY = value; }
+        }
+
+        #endregion
+
+        #region Layout by the window manager
+
+        /// <summary>
+        /// The window's place in its manager (the manager stacks the windows in it).
+        /// </summary>
+        public Rectangle mgrRectangle;
+        public bool mgrIsVisible = true;
+        public bool mgrShowHeader;
+        public int mgrHeaderHeight;
+        public bool mgrCollapsed;
+
+        /// <summary>
+        /// A fixed window can't be collapsed or resized with the splitter.
+        /// </summary>
+        public bool mgrIsFixed;
+
+        protected Rectangle windowRect => mgrRectangle;
+
+        /// <summary>
+        /// Renderers drawn in this window after its own (zoom buttons, ...).
+        /// </summary>
+        public List<ChartIndicatorBase> OverlayRenderers => renderers;
+
+        #endregion
+
+        #region The window as the chart's parts see it
+
+        protected ICoordinateMapper converter;
+        protected bool inverted;
+        protected bool useSeriesScale;
+
+        /// <summary>
+        /// Maps data to screen and back in this window (bars and times along x, values along y).
+        /// The chart sets it; the other names below are the same converter.
+        /// </summary>
+        public ICoordinateMapper Converter
+        {
+            get { return converter; }
+            set { converter = value; }
+        }
+
+        public ICoordinateMapper PointsConverter
+        {
+            get { return converter; }
+            set { converter = value; }
+        }
+
+        public ICoordinateMapper Scale => converter;
+        public ICoordinateMapper Scaler => converter;
+        public ICoordinateMapper Axes => converter;
+        public ICoordinateMapper Mapper => converter;
+        public ICoordinateMapper PriceArea => converter;
+        public ICoordinateMapper PriceScaler => converter;
+        public ICoordinateMapper ValueAxis => converter;
+        public ICoordinateMapper YAxis => converter;
+        public ICoordinateMapper YScaler => converter;
+        public ICoordinateMapper CoordinateConverter => converter;
+        public ICoordinateMapper DrawingInfo => converter;
+        public ICoordinateMapper FastReverseTimeScale => converter;
+        public ICoordinateMapper PositionToPixels => converter;
+        public ICoordinateMapper valueConvert => converter;
+        public ICoordinateMapper scaler => converter;
+        public ICoordinateMapper fie => converter;
+        public ICoordinateMapper ffb => converter;
+
+        /// <summary>
+        /// Index of the bar at the right edge of the plot.
+        /// </summary>
+        public int LastBar
+        {
+            get { return (int)lastBarIndex; }
+            set { lastBarIndex = value; }
+        }
+
+        public int LastBarIndex => LastBar;
+        public int LastVisibleIndex => LastBar;
+        public int LastVisibleBar => LastBar;
+        public int EndPosition => LastBar;
+        public int i1 => LastBar;
+        public int fhi => LastBar;
+
+        /// <summary>
+        /// A scroll asked for while the chart is busy; the chart applies it on its next paint.
+        /// </summary>
+        public int? PendingLastBar { get; set; }
+
+        /// <summary>
+        /// Index of the bar at the left edge of the plot.
+        /// </summary>
+        public int FirstIndex => (int)(lastBarIndex - VisibleBarCount + 1);
+
+        /// <summary>
+        /// Pixels per bar.
+        /// </summary>
+        public double BarWidth => xScale;
+        public double BarSpacing => xScale;
+        public double FastBarSpace => xScale;
+        public double barWidthPixel => xScale;
+
+        public int ScaleX
+        {
+            get { return (int)xScale; }
+            set { xScale = value; }
+        }
+
+        public int XScale => (int)xScale;
+
+        public double CellSizeWidth
+        {
+            get { return xScale; }
+            set { xScale = value; }
+        }
+
+        /// <summary>
+        /// Pixels per value unit.
+        /// </summary>
+        public double PixelsPerPrice => yScale;
+        public double ScaleY => yScale;
+        public double YScale => yScale;
+
+        public double MaxValue
+        {
+            get { return maxValue; }
+            set { maxValue = value; }
+        }
+
+        public double MinValue
+        {
+            get { return minValue; }
+            set { minValue = value; }
+        }
+
+        public double Maximum { get { return maxValue; } set { maxValue = value; } }
+        public double Minimum { get { return minValue; } set { minValue = value; } }
+        public double PriceMax { get { return maxValue; } set { maxValue = value; } }
+        public double PriceMin { get { return minValue; } set { minValue = value; } }
+        public double MaxPrice => maxValue;
+        public double MinPrice => minValue;
+        public double MaxY => maxValue;
+        public double MinY => minValue;
+        public double MaxValueForRediwie => maxValue;
+        public double MinValueForRediwie => minValue;
+
+        /// <summary>
+        /// The current value range, e.g. for a converter that maps it linearly.
+        /// </summary>
+        public void GetMinMaxPrice(ref double min, ref double max)
+        {
+            min = minValue;
+            max = maxValue;
+        }
+
+        public void AddPixelPadding(ref double min, ref double max)
+        {
+            ExpandRangeByPadding(ref min, ref max);
+        }
+
+        public Rectangle Bounds => windowRect;
+        public Rectangle ChartArea => ClientRectangle;
+        public Rectangle PlotBounds => ClientRectangle;
+        public Rectangle PlotRectangle => ClientRectangle;
+        public Rectangle AreaRectangle => ClientRectangle;
+        public Rectangle Rectangle => ClientRectangle;
+        public Rectangle InfoRectangle => ClientRectangle;
+        public int ClientX => ClientRectangle.X;
+        public int fhe => ClientRectangle.X;
+        public int fhf => ClientRectangle.Y;
+
+        /// <summary>
+        /// Width of the right price scale.
+        /// </summary>
+        public int PriceAxisWidth => rightOffset;
+        public int PriceScaleWidth => rightOffset;
+        public int ScaleWidth => rightOffset;
+        public int RightMarginWidth => rightOffset;
+        public int LeftScaleWidth => leftOffset;
+
+        public int LeftIndent
+        {
+            get { return leftOffset; }
+            set { leftOffset = value; }
+        }
+
+        public int ChartPanelHeaderHeight => headerHeight;
+
+        public bool IsMain
+        {
+            get { return isMainWindow; }
+            set { isMainWindow = value; }
+        }
+
+        public bool IsMainWindow => isMainWindow;
+        public bool IsPriceWindow => isMainWindow;
+
+        public bool Auto
+        {
+            get { return autoscaleEnabled; }
+            set { autoscaleEnabled = value; }
+        }
+
+        public bool AutoScale
+        {
+            get { return autoscaleEnabled; }
+            set { autoscaleEnabled = value; }
+        }
+
+        /// <summary>
+        /// Values grow downwards.
+        /// </summary>
+        public bool Inverted
+        {
+            get { return inverted; }
+            set { inverted = value; }
+        }
+
+        public bool IsInverted => inverted;
+
+        /// <summary>
+        /// The value range is fixed by the user: neither autoscale nor dragging the scale changes it.
+        /// </summary>
+        public bool IsLocked { get; set; }
+
+        /// <summary>
+        /// The window follows new bars: the last bar stays at the right edge.
+        /// </summary>
+        public bool StickToEnd { get; set; }
+
+        /// <summary>
+        /// The user's space to the right of the last bar is kept when bars come in.
+        /// </summary>
+        public bool KeepRightOffset { get; set; }
+
+        /// <summary>
+        /// The next paint centres the value range on the last price.
+        /// </summary>
+        public bool Recenter { get; set; }
+
+        public bool DrawCrossHair { get; set; } = true;
+
+        public bool UseSeriesScale
+        {
+            get { return useSeriesScale; }
+            set { useSeriesScale = value; }
+        }
+
+        public bool Collapsed => mgrCollapsed;
+        public bool IsCollapsed => mgrCollapsed;
+
+        public PriceScaleRenderer2 PriceScale => priceScale;
+        public PriceScaleRenderer2 ScaleRenderer => priceScale;
+        public PriceScaleRenderer2 LeftPriceScale => leftPriceScale;
+
+        /// <summary>
+        /// Renderers of the window in drawing order.
+        /// </summary>
+        public List<ChartIndicatorBase> Renderers => renderers;
+
+        /// <summary>
+        /// The window's header and its information plates (data box, ...).
+        /// </summary>
+        public List<ChartIndicatorBase> Plates => primaryRenderers;
+
+        public ChartToolManager Tools => toolsRenderer;
+        public ChartToolManager ToolManager => toolsRenderer;
+        public ChartToolManager ToolsController => toolsRenderer;
+
+        public WindowSeriesGroup SeriesGroup
+        {
+            get { return seriesGroup; }
+            set { seriesGroup = value; }
+        }
+
+        public ChartWindowManager Container
+        {
+            get { return layout; }
+            set { layout = value; }
+        }
+
+        public ChartWindowManager Layout => layout;
+
+        /// <summary>
+        /// The main chart that owns the window (windows of the main chart's layout).
+        /// </summary>
+        public AdvancedChartControl Host => layout?.Chart;
+        public AdvancedChartControl Chart => layout?.Chart;
+        public AdvancedChartControl Owner => layout?.Chart;
+        public AdvancedChartControl Control => layout?.Chart;
+        public AdvancedChartControl fid => layout?.Chart;
+
+        public bool HasMainSeries => Chart?.CurrentSeries != null;
+
+        public PlateToolbar TitleArea => FindPrimaryRenderer<PlateToolbar>();
+
+        public T GetRenderer<T>() where T : ChartIndicatorBase
+        {
+            return FindRendererOfType<T>();
+        }
+
+        #endregion
     }
 }

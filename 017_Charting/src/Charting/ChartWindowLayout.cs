@@ -11,6 +11,10 @@ namespace Charting
     {
         internal AdvancedChartControl Chart { get; private set; }
 
+        private ChartScrollBar mScrollBar;
+        private TimeScaleDrawer mTimeScaleDrawer;
+        private ZoomButtonsRenderer mZoomButtons;
+
         #region Constructors
         public ChartWindowLayout(AdvancedChartControl advancedChart)
         {

@@ -644,5 +644,91 @@ namespace Charting
             // The base manager has no x axis, so it reserves no height for one.
             return 0;
         }
+
+        #region Fields
+
+        /// <summary>
+        /// The windows, top to bottom.
+        /// </summary>
+        protected List<ChartWindow> windows;
+
+        /// <summary>
+        /// Renderers drawn over the whole area before the windows (scroll bar, time scale, ...).
+        /// </summary>
+        protected List<ChartIndicatorBase> overlays;
+
+        /// <summary>
+        /// The area the windows are laid out in.
+        /// </summary>
+        protected Rectangle bounds;
+
+        /// <summary>
+        /// The main window: overlays draw against its scales.
+        /// </summary>
+        protected ChartWindow chart;
+
+        protected static Bitmap arrowUpDefaultImage;
+        protected static Bitmap arrowUpHoverImage;
+        protected static Bitmap arrowDownDefaultImage;
+        protected static Bitmap arrowDownHoverImage;
+        protected SolidBrush headerBrush;
+        protected Point lastMouseLocation;
+        protected bool isDraggingSplitter;
+        protected int dragWindowIndex;
+        protected int totalAvailableHeight;
+        protected double totalWeight;
+        protected string clickToExpandTooltip;
+        protected string clickToCollapseTooltip;
+        protected string expandOrResizeTooltip;
+        protected string dragToResizeTooltip;
+
+        #endregion
+
+        #region The same members under the names the chart's parts use
+
+        public List<ChartWindow> Windows => windows;
+        public List<ChartWindow> Windows2 => windows;
+        public List<ChartIndicatorBase> SharedRenderers => overlays;
+        protected List<ChartIndicatorBase> mRenderers => overlays;
+
+        public ChartWindow MainWindow
+        {
+            get { return chart; }
+            set { chart = value; }
+        }
+
+        protected ChartWindow mChart
+        {
+            get { return chart; }
+            set { chart = value; }
+        }
+
+        /// <summary>
+        /// The first window, or the main one when there is none yet.
+        /// </summary>
+        public ChartWindow PrimaryWindow => windows.Count > 0 ? windows[0] : chart;
+
+        public Rectangle LayoutRect
+        {
+            get { return bounds; }
+            set { bounds = value; }
+        }
+
+        public Rectangle LocationContainer
+        {
+            get { return bounds; }
+            set { bounds = value; }
+        }
+
+        protected Rectangle mWidgetRect => bounds;
+        public Rectangle Bounds => bounds;
+        public Rectangle ClientArea => bounds;
+
+        /// <summary>
+        /// The chart whose main window this layout arranges (the main chart's layout only).
+        /// </summary>
+        public AdvancedChartControl Chart => (this as ChartWindowLayout)?.Chart;
+
+        #endregion
     }
 }

@@ -486,6 +486,27 @@ namespace Charting
                 }
             }
         }
+
+        #region Fields
+
+        public bool AdditionalValuesVisible { get; set; }
+        protected internal DateTimePeriodType calculatingPeriod;
+        protected internal ChartSettings chartSettings;
+        protected internal double customBuyAmount;
+        protected internal double customSellAmount;
+        protected internal double customStep;
+        protected internal double customTotalAmount;
+        protected internal DateRangeSettings dateRange;
+        protected internal bool highlightPriceLevels;
+        protected internal DockStyle panelPosition;
+        protected internal DateTime periodEnd;
+        protected internal DateTime periodStart;
+        protected internal DateTime priceRangeEnd;
+        protected internal DateTime priceRangeStart;
+        protected internal LineStyle style;
+        protected internal bool visible;
+
+        #endregion
     }
 
     public partial class TimeAndSalesGroup : ChildTool
@@ -606,5 +627,14 @@ namespace Charting
                 this.dateRange.callBack(properties);
             }
         }
+
+        #region Fields
+
+        protected internal DateRangeSettings dateRange;
+        protected internal DockStyle panelPosition;
+        protected internal RenderSettings renderSettings;
+        protected internal bool visible;
+
+        #endregion
     }
 }

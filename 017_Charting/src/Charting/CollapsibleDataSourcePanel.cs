@@ -9,6 +9,7 @@ using AppHost;
 
 namespace Charting
 {
+    using AppContext2 = AppHost.AppContext2;
     /// <summary>
     /// Кнопка пользовательского источника данных
     /// </summary>

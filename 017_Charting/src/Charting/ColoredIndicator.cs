@@ -4,6 +4,8 @@ using AppHost;
 using __n0908984526987eec96e00687;
 using ChartStyles;
 using System.Drawing;
+using ChartObject = Indicators.ScriptIndicator;
+using ChartIndicator = Indicators.IndicatorBase;
 
 namespace Charting
 {
@@ -191,5 +193,16 @@ namespace Charting
             for (int lineIndex = 0; lineIndex < coc.Length; lineIndex++)
                 coc[lineIndex] = lineIndex < cof.Length ? cof[lineIndex] : cof[0];
         }
+
+        #region Fields
+
+        protected internal int cnd;
+        protected internal bool cnf;
+        protected internal int[] coc;
+        protected internal int cod;
+        protected internal double coe;
+        protected internal static int[] cof;
+
+        #endregion
     }
 }

@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using com.TalnoNor.Trading.util;
+using MenuAction = global::Charting.ChartProperty;
 
 #endregion
 
@@ -204,6 +205,30 @@ namespace Charting {
             } catch {
             }
         }
+
+        #endregion
+
+        #region Fields
+
+        public bool AllowAxisAutomation { get; set; }
+        protected internal double customXMarkingValue;
+        protected internal double customYMarkingValue;
+        protected internal bool gridTimeVisible;
+        protected internal int highlightMarkingsStep;
+        protected internal int highlightWidth;
+        public bool IsCustomDrawingLineOn { get; set; }
+        public bool IsMinAxisStepDeltaUsed { get; set; }
+        protected internal bool markingsEnabled;
+        protected internal List<MenuAction> menuActions;
+        protected internal bool showPriceScale;
+        protected internal bool useCustomXMarkings;
+        protected internal bool useCustomYMarkings;
+
+        #endregion
+
+        #region Fields
+
+        protected internal bool highlightMarkingsEnabled;
 
         #endregion
     }

@@ -123,7 +123,7 @@ namespace Charting
             base.Dispose();
         }
 
-        private void OnHistoricalDataUpdate(TimeIntervalUtils.CashItem obj)
+        private void OnHistoricalDataUpdate(Charting3.ChartHost obj)
         {
             DataSource = obj;
             RequestLoad();
@@ -249,5 +249,19 @@ namespace Charting
                 _iterateState = 0;
             }
         }
+
+        #region Fields
+
+        protected internal Font _fontCache;
+        protected internal double[] _levelPrices;
+        protected internal double _levelStep;
+        protected internal double[] _levelVolumes;
+        protected internal double _maxValue;
+        protected internal double _minValue;
+        protected internal int _protoBarWidth;
+        protected internal bool _wheelEnabled;
+        protected internal bool needToCache;
+
+        #endregion
     }
 }

@@ -8,6 +8,8 @@ using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading.cash;
 using __n207e792794091da86ed3932c;
 using __n96041a226a964465808f2859;
+using MenuAction = global::Charting.ChartProperty;
+using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting
 {
@@ -1595,7 +1597,21 @@ namespace Charting
 
                 return valueWidth;
             }
-        }
+
+        #region Fields
+
+        public bool IsAvailable { get; set; }
+        public bool IsVisible { get; set; }
+        protected internal List<bool> lineFlags;
+        protected internal List<int> lineOffsets;
+        protected internal List<string> lines;
+        protected internal int maxStrLegth;
+        protected internal List<SolidBrush> valueBrushes;
+        protected internal List<Color> valueColors;
+        public string ValueText { get; set; }
+
+        #endregion
+    }
         #endregion
 
     }

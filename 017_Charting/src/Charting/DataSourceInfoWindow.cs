@@ -119,5 +119,11 @@ namespace Charting
             base.Dispose();
             bkl.Dispose();
         }
+
+        #region Fields
+
+        protected internal CollapsibleDataSourcePanel bkl;
+
+        #endregion
     }
 }

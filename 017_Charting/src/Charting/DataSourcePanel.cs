@@ -13,6 +13,7 @@ using Styles;
 
 namespace Charting
 {
+    using AppContext2 = AppHost.AppContext2;
     /// <summary>
     /// Отображает информацию об источнике данных
     /// </summary>

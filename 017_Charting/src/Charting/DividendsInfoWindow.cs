@@ -342,5 +342,29 @@ namespace Charting
             infoWindowRectangle.Height--;
             gr.DrawRectangle(bju, infoWindowRectangle);
         }
+
+        #region Fields
+
+        protected internal string bjh;
+        protected internal string bji;
+        protected internal string bjj;
+        protected internal string bjk;
+        protected internal string bjl;
+        protected internal StringFormat bjm;
+        protected internal StringFormat bjn;
+        protected internal SolidBrush bjo;
+        protected internal SolidBrush bjp;
+        protected internal SolidBrush bjq;
+        protected internal SolidBrush bjr;
+        protected internal SolidBrush bjs;
+        protected internal SolidBrush bjt;
+        protected internal Point bjw;
+        protected internal Point bjx;
+        protected internal AdvancedChartControl bjz;
+        protected internal long bka;
+        protected internal Task<List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>> bkc;
+        protected internal CancellationTokenSource bkd;
+
+        #endregion
     }
 }

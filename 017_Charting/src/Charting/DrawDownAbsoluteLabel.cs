@@ -43,5 +43,22 @@ namespace Charting {
             this.ValueBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsAbsoluteValueColor;
         }
         #endregion
+
+        #region Fields
+
+        public string AbsoluteLabel { get; set; }
+        public double AbsoluteValue { get; set; }
+        public SolidBrush LabelBrush { get; set; }
+        public Font LabelFont { get; set; }
+        public SolidBrush ValueBrush { get; set; }
+        public Font ValueFont { get; set; }
+
+        #endregion
+
+        #region Fields
+
+        public string ValueText { get; set; }
+
+        #endregion
     }
 }

@@ -54,5 +54,26 @@ namespace Charting {
             this.LinePen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsAverageLineColor;
         }
         #endregion
+
+        #region Fields
+
+        public string AverageLabel { get; set; }
+        public SolidBrush AverageLabelBrush { get; set; }
+        public double AveragePercent { get; set; }
+        public double AverageValue { get; set; }
+        public SolidBrush LabelBrush { get; set; }
+        public Font LabelFont { get; set; }
+        public Pen LinePen { get; set; }
+        public SolidBrush PercentBrush { get; set; }
+        public Font ValueFont { get; set; }
+
+        #endregion
+
+        #region Fields
+
+        public string PercentText { get; set; }
+        public string ValueText { get; set; }
+
+        #endregion
     }
 }

@@ -70,5 +70,27 @@ namespace Charting {
             this.PointBrush.Color = this.LinePen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsMaximalLineColor;
         }
         #endregion
+
+        #region Fields
+
+        public SolidBrush LabelBrush { get; set; }
+        public Font LabelFont { get; set; }
+        public Pen LinePen { get; set; }
+        public string MaximalLabel { get; set; }
+        public SolidBrush MaximalLabelBrush { get; set; }
+        public double MaximalPercent { get; set; }
+        public double MaximalValue { get; set; }
+        public SolidBrush PercentBrush { get; set; }
+        public SolidBrush PointBrush { get; set; }
+        public Font ValueFont { get; set; }
+
+        #endregion
+
+        #region Fields
+
+        public string PercentText { get; set; }
+        public string ValueText { get; set; }
+
+        #endregion
     }
 }

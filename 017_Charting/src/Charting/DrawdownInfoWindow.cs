@@ -77,5 +77,11 @@ namespace Charting
 			// This box exposes no view properties.
 			return new ArrayList();
 		}
-	}
+
+        #region Fields
+
+        protected internal bool showLastValue;
+
+        #endregion
+    }
 }

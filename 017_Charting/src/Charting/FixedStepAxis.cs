@@ -39,5 +39,11 @@ namespace Charting {
         }
         //***********************************************
         #endregion
+
+        #region Fields
+
+        public static double[] FixedStepValues { get; set; }
+
+        #endregion
     }
 }

@@ -179,6 +179,26 @@ namespace Charting
         {
             drawing.ThemeChanged();
         }
+
+        #region Fields
+
+        protected internal bool active;
+        protected internal AdvancedChartControl chart;
+        protected internal PriceScaleRenderer2 dataSource;
+        protected internal AdvancedChartRenderer drawing;
+        protected internal bool enabled;
+        protected internal SolidBrush fillBrush;
+        public int HistoryType { get; set; }
+        protected internal InstrumentDescription instrumentDescription;
+        public Trading.Orders.IInstrument InstrumentItem { get; set; }
+        public bool IsVisible { get; set; }
+        protected internal int scale;
+        protected internal SubWindow seriesHost;
+        public CashItemSettings Settings { get; set; }
+        public bool ShowMarker { get; set; }
+        public ChartWindow Window { get; set; }
+
+        #endregion
     }
 
     public partial class DateRangeSettings : ChartStyles.ChildTool
@@ -288,5 +308,18 @@ namespace Charting
                 }
             }
         }
+
+        #region Fields
+
+        protected internal SolidBrush brush;
+        protected internal Color color;
+        protected internal System.Collections.Generic.List<DateRangeStick> dateRangeSticks;
+        protected internal bool fff;
+        protected internal bool keepRange;
+        protected internal string namePrefix;
+        protected internal Pen pen;
+        protected internal string propertyGroup;
+
+        #endregion
     }
 }

@@ -11,6 +11,9 @@ namespace Charting {
     using AppHost;
     using TimeIntervalUtils;
     using PriceUtils;
+    using ChartSelection = Charting3.TimeFrameInfo;
+    using MenuAction = global::Charting.ChartProperty;
+    using ContextMenuFactory = global::Charting.ChartAction;
     /// <summary>在图表上叠加显示最高/最低价以及昨收价、结算价、昨结价。</summary>
     public class HighLowOverlay : ChartIndicatorBase {
         private string highCaption;

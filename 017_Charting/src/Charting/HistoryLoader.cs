@@ -397,5 +397,10 @@ namespace Charting
             }
         }
 
+        #region Fields
+
+        protected internal ChartControl chartBox;
+
+        #endregion
     }
 }

@@ -1,12 +1,60 @@
 namespace Charting
 {
     /// <summary>
-    /// Three hit areas, used only inside this assembly.
+    /// The part of a trading line, label or tool the mouse is over; None is no part.
     /// </summary>
-    internal enum HitArea 
+    internal enum HitArea
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2
+        None = 0,
+        Body = 1,
+        Point = 2,
+        RejectTypeIcon = 3,
+        CancelOrderIcon = 4,
+        QuantityRect = 5,
+        SlRect = 6,
+        TpRect = 7,
+        OffscreenLabel = 8,
+        TypeMove = 9,
+        ChangeToMarket = 10,
+        Leverage = 11,
+        Date = 12,
+        SlTpRect = 13,
+        HotSpotSLTrigger = 14,
+        HotSpotTPTrigger = 15,
+        LineOnly = 16,
+        LineLeftLabel = 17,
+        LineLeftLabelAndButtons = 18,
+        LineRightLabel = 19,
+        LineRightLabelAndButtons = 20,
+        LineCenterLabel = 21,
+        LineCenterLabelAndButtons = 22,
+        LineLeftLabelOnly = 23,
+        LineRightLabelOnly = 24,
+        LineCenterLabelOnly = 25,
+        LineCenterLabelOutside = 26,
+        Id = 27,
+        ButtonsOnly = 28,
+        LineCenterLabelButtonsOnly = 29,
+        ButtonClose = 30,
+        NoSelection = 31,
+        EffectiveTime = 32,
+        CloseAll = 33,
+        StopLoss = 34,
+        TrailingStop = 35,
+        Breakeven = 36,
+        TakeProfit = 37,
+        Chart = 38,
+        No = 39,
+        LimitCashRectangle = 40,
+        LimitInfoRectangle = 41,
+        LimitQuantityRectangle = 42,
+        LimitEntryPriceRectangle = 43,
+        LimitOrderInfoLabelLinkRectangle = 44,
+        CloseButton = 45,
+        EntryOrder = 46,
+        EntryLimitOrder = 47,
+        Order = 48,
+        LimitSLOrderInfoLabelLinkRectangle = 49,
+        LimitTPOrderInfoLabelLinkRectangle = 50,
     }
 }

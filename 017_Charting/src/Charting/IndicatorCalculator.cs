@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using com.TalnoNor.Trading.cash;
+using CashItem = Charting3.ChartHost;
 
 namespace Charting
 {

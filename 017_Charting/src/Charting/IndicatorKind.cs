@@ -1,14 +1,13 @@
 namespace Charting
 {
     /// <summary>
-    /// Five indicator kinds, numbered 0 to 4.
+    /// The period of a seasonality or session comparison.
     /// </summary>
     public enum IndicatorKind
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
-        Value3 = 3,
-        Value4 = 4,
+        Day = 0,
+        Week = 1,
+        Month = 2,
+        Year = 3,
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using ChartObject = Indicators.ScriptIndicator;
 
 namespace Charting {
     public partial class IndicatorPlate : AdvancedChartBaseIndicatorRenderer, ChartStyles.__nec5542474818adc98636b3ca, ChartStyles.ChildTool,
@@ -34,7 +35,7 @@ namespace Charting {
             }
         }
 
-        public IndicatorPlate(__n0908984526987eec96e00687.ChartObject indicatorModule, AdvancedChartControl chart)
+        public IndicatorPlate(Indicators.ScriptIndicator indicatorModule, AdvancedChartControl chart)
             : base(chart, indicatorModule.__nc12719a405060cac56439f00) {
             this.indicatorModule = indicatorModule;
             // This renderer is owned by the plate and used only for the custom candles drawn in
@@ -370,7 +371,7 @@ namespace Charting {
                 List<__n0908984526987eec96e00687.__n4b07c73f0a322b6a2b5c8fe1> lineItems =
                     bLscData.__nc031626744ec60d006478e1e(index);
                 if (bLscDescr != null) {
-                    TimeIntervalUtils.CashItem cashItemPseudo = cashItemSeries.CashItem;
+                    Charting3.ChartHost cashItemPseudo = cashItemSeries.CashItem;
                     double open = cashItemPseudo[index, com.TalnoNor.Trading.cash.PriceType.Open];
                     double high = cashItemPseudo[index, com.TalnoNor.Trading.cash.PriceType.Low];
                     double close = cashItemPseudo[index, com.TalnoNor.Trading.cash.PriceType.Close];
@@ -611,7 +612,7 @@ namespace Charting {
         }
 
         public override bool WindowFind(
-            __n0908984526987eec96e00687.ChartObject sender, string name,
+            Indicators.ScriptIndicator sender, string name,
             ref int winNum) {
             // A match needs the same name and the same module instance.
             if (WindowFindByName(name, ref winNum) == false) {
@@ -1025,13 +1026,13 @@ namespace Charting {
             if (indicator == null) {
                 return;
             }
-            if (!(indicator is __n0908984526987eec96e00687.ChartObject)) {
+            if (!(indicator is Indicators.ScriptIndicator)) {
                 return;
             }
 
             // Only ChartObject instances are taken. Anything else leaves the current module in
             // place.
-            indicatorModule = (__n0908984526987eec96e00687.ChartObject)indicator;
+            indicatorModule = (Indicators.ScriptIndicator)indicator;
         }
 
         public string Name {

@@ -47,6 +47,12 @@ namespace Charting
 
             return settings;
         }
+
+        #region Fields
+
+        public static ChartMode Editable { get; set; }
+
+        #endregion
     }
 
     /// <summary>

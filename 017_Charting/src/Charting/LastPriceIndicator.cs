@@ -6,6 +6,8 @@ using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.util;
+using MenuAction = global::Charting.ChartProperty;
+using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting
 {

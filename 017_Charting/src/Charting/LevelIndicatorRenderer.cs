@@ -150,5 +150,12 @@ namespace Charting
 				IndicatorColor = Color.FromArgb(argb);
 			}
 		}
-	}
+
+        #region Fields
+
+        public double? LastValue { get; set; }
+        protected internal double? m_LineValue;
+
+        #endregion
+    }
 }

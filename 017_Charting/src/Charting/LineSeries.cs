@@ -58,5 +58,11 @@ namespace Charting
 
             return points;
         }
+
+        #region Fields
+
+        public int Y { get; set; }
+
+        #endregion
     }
 }

@@ -154,5 +154,11 @@ namespace Charting
         {
             throw new Exception("Need to implement");
         }
+
+        #region Fields
+
+        public ChartWindow Window { get; set; }
+
+        #endregion
     }
 }

@@ -1,12 +1,12 @@
 namespace Charting
 {
     /// <summary>
-    /// Three marker shapes, numbered 0 to 2.
+    /// The shape of a marker drawn at a series point.
     /// </summary>
     public enum MarkerShape
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2
+        Triangle = 0,
+        Square = 1,
+        Circle = 2,
     }
 }

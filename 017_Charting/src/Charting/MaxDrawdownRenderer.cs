@@ -6,6 +6,7 @@ using AppHost;
 
 namespace Charting
 {
+    using AppContext2 = AppHost.AppContext2;
 	/// <summary>
 	/// Marks the maximum drawdown with a line and a "max" label at its left end; NaN hides both.
 	/// </summary>

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using TimeIntervalUtils;
+using CashItem = Charting3.ChartHost;
+using BarItem = Charting3.BaseInterval;
 
 namespace Charting
 {
@@ -88,7 +90,17 @@ namespace Charting
 		{
 			RecalcIndices();
 		}
-	}
+
+        #region Fields
+
+        protected internal List<int> ebp;
+        protected internal long ebv;
+        protected internal long ebx;
+        protected internal long eby;
+        protected internal List<SeriesPoint> eca;
+
+        #endregion
+    }
 
 	public class ExtraDataSeries : ChartSeries2
 	{
@@ -179,7 +191,13 @@ namespace Charting
 				return;
 			}
 		}
-	}
+
+        #region Fields
+
+        protected internal Dictionary<int, BarItem> eeg;
+
+        #endregion
+    }
 
 	public class LinkedSeries : ChartSeries2
 	{
@@ -281,5 +299,13 @@ namespace Charting
 		{
 			RecalcIndices();
 		}
-	}
+
+        #region Fields
+
+        protected internal List<int> ebp;
+        protected internal List<long> ebq;
+        protected internal bool ebt;
+
+        #endregion
+    }
 }

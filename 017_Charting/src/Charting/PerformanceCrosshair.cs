@@ -261,5 +261,27 @@ namespace Charting {
             return false;
         }
         #endregion
+
+        #region Fields
+
+        public StringFormat BottomLeftFormat { get; set; }
+        public Pen DashPen { get; set; }
+        public SolidBrush DataBrush { get; set; }
+        public SolidBrush HaloBrush { get; set; }
+        public SolidBrush LabelBrush { get; set; }
+        public Font LabelFont { get; set; }
+        public StringFormat MiddleLeftFormat { get; set; }
+        public SolidBrush NegativeBrush { get; set; }
+        public SolidBrush PointBrush { get; set; }
+        public SolidBrush PositiveBrush { get; set; }
+        public string ReturnLabel { get; set; }
+        public bool ReverseSideLabels { get; set; }
+        public bool ShowAtFirstBar { get; set; }
+        public bool ShowTime { get; set; }
+        public string Title { get; set; }
+        public StringFormat TopLeftFormat { get; set; }
+        public Font ValueFont { get; set; }
+
+        #endregion
     }
 }

@@ -628,5 +628,28 @@ namespace Charting
             ReleaseCenterBrush();
             base.Dispose();
         }
+
+        #region Fields
+
+        protected internal int borderWidth;
+        protected internal bool canDraw;
+        protected internal SolidBrush centerBrush;
+        protected internal Color centerColor;
+        protected internal string centerText;
+        protected internal SolidBrush collapsedBackBrush;
+        protected internal SolidBrush contentBrush;
+        protected internal Pen contentPen;
+        protected internal bool highlightSelected;
+        protected internal int hoveredIndex;
+        protected internal SolidBrush markerBrush;
+        protected internal int mouseX;
+        protected internal int mouseY;
+        protected internal int pieDiameter;
+        protected internal int selectedIndex;
+        protected internal bool showHoverLabel;
+        protected internal bool showOutsideLabels;
+        protected internal List<GraphicsPath> slicePaths;
+
+        #endregion
     }
 }

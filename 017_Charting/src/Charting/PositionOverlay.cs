@@ -259,5 +259,13 @@ namespace Charting
 
             return base.GetTooltip(e);
         }
+
+        #region Fields
+
+        public bool IsDraggableStarted { get; set; }
+        public bool IsLocked { get; set; }
+        public OrderTypes.PositionBase Value { get; set; }
+
+        #endregion
     }
 }

@@ -7,6 +7,8 @@ using com.TalnoNor.Trading.util;
 using Instruments;
 using TooltipTypes;
 using MenuItem = Menus.MenuItem;
+using MenuAction = global::Charting.ChartProperty;
+using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting
 {
@@ -792,5 +794,23 @@ namespace Charting
 			manualText = Localizer.GetString("Chart.chartWindow.manual");
 		}
 		#endregion
-	}
+
+        #region Fields
+
+        public double MarginBottom { get; set; }
+        public double MarginTop { get; set; }
+        public int MaxPrecision { get; set; }
+        public ChartWindow Window { get; set; }
+
+        #endregion
+
+        #region Fields
+
+        protected internal SubWindow dnt;
+        public Func<double, string> LabelFormatter { get; set; }
+        public double MinChange { get; set; }
+        public double MinStep { get; set; }
+
+        #endregion
+    }
 }

@@ -103,5 +103,13 @@ namespace Charting
             this.UpdateAdditionalPoints(null, 0, null);
             this.UpdateAdditionalPoints(null, 1, null);
         }
+
+        #region Fields
+
+        protected internal bool creationFinished;
+        protected internal ChartTools.IAdditionalPointsTool rectangleTool;
+        protected internal Point[] screenCorners;
+
+        #endregion
     }
 }

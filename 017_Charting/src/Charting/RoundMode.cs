@@ -1,11 +1,11 @@
 namespace Charting
 {
     /// <summary>
-    /// Two round modes.
+    /// Whether a bar is complete or still being built.
     /// </summary>
     public enum RoundMode
     {
-        Value0 = 0,
-        Value1 = 1
+        Completed = 0,
+        Continue = 1,
     }
 }

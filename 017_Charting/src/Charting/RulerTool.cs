@@ -358,5 +358,18 @@ namespace Charting
             czq = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Brushes.__n4dce84401e3a6e28a2a546c0();
             czr = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Brushes.__ned664bd0be583d28a61e6162();
         }
+
+        #region Fields
+
+        protected internal SolidBrush czo;
+        protected internal SolidBrush czp;
+        protected internal SolidBrush czq;
+        protected internal Pen czr;
+        protected internal bool czs;
+        protected internal Point czt;
+        protected internal Point czu;
+        protected internal bool czv;
+
+        #endregion
     }
 }

@@ -1,14 +1,13 @@
 namespace Charting
 {
     /// <summary>
-    /// Five scale types, numbered 0 to 4.
+    /// The unit of the time scale's separators.
     /// </summary>
     public enum ScaleType
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
-        Value3 = 3,
-        Value4 = 4,
+        Trade = 0,
+        Month = 1,
+        Day = 2,
+        Hour = 3,
     }
 }

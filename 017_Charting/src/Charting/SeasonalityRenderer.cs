@@ -246,7 +246,7 @@ namespace Charting
                 m_HistoryParams = m_Chart.CreateHistoryParams();
                 m_HistoryParams.DateFrom = new DateTime(1972, 1, 1).Ticks;
                 m_HistoryParams.DateTo = new DateTime(Utils.AdjustedNow().Year - 1, 12, 31).Ticks;
-                TimeIntervalUtils.CashItem item = AppHost.AppContext.CurrentContext().DateCache.GetCashItem(m_Chart.CashItem.Instrument?.InstrumentDescription, m_Chart.CashItem.TimeFrame.GetPeriodMinutes(), 0, null, false, m_HistoryParams);
+                Charting3.ChartHost item = AppHost.AppContext.CurrentContext().DateCache.GetCashItem(m_Chart.CashItem.Instrument?.InstrumentDescription, m_Chart.CashItem.TimeFrame.GetPeriodMinutes(), 0, null, false, m_HistoryParams);
                 SetNewCashItem(item);
             }
             catch { }
@@ -256,7 +256,7 @@ namespace Charting
         /// Rebuilds every line from the loaded bars. A null item only clears the lines and leaves
         /// SeasonalityError as it was.
         /// </summary>
-        private void SetNewCashItem(TimeIntervalUtils.CashItem newCashItem)
+        private void SetNewCashItem(Charting3.ChartHost newCashItem)
         {
             m_NewCashItem = newCashItem;
 
@@ -291,7 +291,7 @@ namespace Charting
             {
                 int year = maxDate.Year;
                 DateTime seasonalityDate = newCashItem.GetItems()[newCashItem.Count - 1].RightTime.Date;
-                foreach (TimeIntervalUtils.BarItem t in newCashItem.GetItems())
+                foreach (Charting3.BaseInterval t in newCashItem.GetItems())
                 {
                     for (int j = 0; j < m_Settings.Count; j++)
                     {
@@ -471,7 +471,7 @@ namespace Charting
         /// <summary>
         /// Drops the old projection on new chart data and reloads only when the renderer is shown.
         /// </summary>
-        private void Chart_DataReceived(TimeIntervalUtils.CashItem obj)
+        private void Chart_DataReceived(Charting3.ChartHost obj)
         {
             SetNewCashItem(null);
             if(Visible)
@@ -667,7 +667,7 @@ namespace Charting
 
         private CalcType m_CalcType;
 
-        private TimeIntervalUtils.CashItem m_NewCashItem;
+        private Charting3.ChartHost m_NewCashItem;
 
         private TimeIntervalUtils.HistoryParams m_HistoryParams;
 

@@ -1,12 +1,16 @@
 namespace Charting
 {
     /// <summary>
-    /// Three selection kinds, numbered 0 to 2.
+    /// The kind of data a chart shows: standard bars, clusters, profiles, range or volume bars.
     /// </summary>
     public enum SelectionKind
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2
-}
+        Standard = 0,
+        Cluster = 1,
+        Profile = 2,
+        VolumeProfile = 3,
+        Base = 4,
+        Range = 5,
+        Volume = 6,
+    }
 }

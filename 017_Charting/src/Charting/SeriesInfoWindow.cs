@@ -13,6 +13,7 @@ using AdvancedCharts;
 
 namespace Charting
 {
+    using AppContext2 = AppHost.AppContext2;
     class SeriesInfoWindow : DataBoxWindow
     {
         private Dictionary<DateTime, List<InstrumentInfo>> seriesByDate;
@@ -142,6 +143,13 @@ namespace Charting
             seriesByDate = series;
             legendBrushes = legend;
         }
+        #endregion
+
+        #region Fields
+
+        public bool IsLast { get; set; }
+        protected internal int tableCellSize;
+
         #endregion
     }
 }

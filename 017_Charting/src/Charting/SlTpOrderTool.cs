@@ -11,6 +11,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 
 namespace Charting
 {
+    using AppContext2 = AppHost.AppContext2;
     internal partial class SlTpOrderTool : TradingChartTool, IDisposable
     {
         protected virtual bool AllowCancelOrder
@@ -1046,5 +1047,46 @@ namespace Charting
             if (sllOrderTool != null)
                 sllOrderTool.ftm = null;
         }
+
+        #region Fields
+
+        protected internal double changeOriginPrice;
+        protected internal bool fsy;
+        protected internal int fsz;
+        protected internal double fta;
+        protected internal double ftb;
+        protected internal double ftc;
+        protected internal bool ftf;
+        protected internal bool ftg;
+        protected internal double fth;
+        protected internal int fti;
+        protected internal SLTPOrder ftk;
+        protected internal SlTpOrderTool ftl;
+        protected internal SlTpOrderTool ftm;
+        protected internal Rectangle ftn;
+        protected internal Rectangle fto;
+        protected internal VisualTradingChartTool fuv;
+        protected internal Pen fuw;
+        protected internal Brush fux;
+        protected internal Image fvj;
+        protected internal Brush fvt;
+        protected internal Pen fwe;
+        protected internal Pen fwf;
+        protected internal Pen fwg;
+        protected internal Rectangle fwq;
+        protected internal Rectangle fwr;
+        protected internal Rectangle fws;
+        protected internal Rectangle fwu;
+        protected internal AdvancedButtonGroupLocation fwv;
+        protected internal SlTpOrderTool lossLimitTool;
+        public SlTpOrderTool SlLimitTool { get; set; }
+        protected internal double stopBasePrice;
+        protected internal bool stopMode;
+        protected internal double stopPrice;
+        protected internal int stopStart;
+        protected internal int stopYNew;
+        protected internal int stopYTarget;
+
+        #endregion
     }
 }

@@ -1,12 +1,11 @@
 namespace Charting
 {
     /// <summary>
-    /// Three snap modes, numbered 0 to 2.
+    /// Which points a drawing snaps to.
     /// </summary>
     public enum SnapMode
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
+        All = 0,
+        Normal = 1,
     }
 }

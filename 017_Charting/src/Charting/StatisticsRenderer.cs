@@ -507,6 +507,49 @@ namespace Charting
 				this.IsMissing = !ChartStyles.Localizer.ContainsText(this.localizationKey);
 				this.Description = ChartStyles.Localizer.Text(this.localizationKey);
 			}
-		}
-	}
+
+        #region Fields
+
+        public string Description { get; set; }
+        public bool IsMissing { get; set; }
+        protected internal string localizationKey;
+        public string Value { get; set; }
+
+        #endregion
+    }
+
+        #region Fields
+
+        protected internal SolidBrush backgroundBrush;
+        protected internal AdvancedChartControl chart;
+        protected internal SolidBrush closeHoverBrush;
+        protected internal Rectangle closeRect;
+        protected internal Rectangle collapsedRect;
+        protected internal string collapsedTooltip;
+        protected internal SolidBrush descriptionBrush;
+        protected internal SolidBrush headerBrush;
+        protected internal Font headerFont;
+        protected internal Rectangle headerRect;
+        protected internal string headerText;
+        protected internal int idleTicks;
+        protected internal bool isCloseHovered;
+        protected internal bool isCollapsed;
+        protected internal bool isHovered;
+        protected internal bool isPinHovered;
+        protected internal bool isPinned;
+        protected internal SolidBrush pinHoverBrush;
+        protected internal Bitmap pinImage;
+        protected internal Rectangle pinRect;
+        protected internal string pinTooltip;
+        protected internal int refreshCounter;
+        protected internal Dictionary<StatisticsRenderer.StatisticType, StatisticsRenderer.StatisticRow> rows;
+        protected internal Rectangle statisticsRect;
+        protected internal StringFormat stringFormat;
+        protected internal Font textFont;
+        protected internal Bitmap unpinImage;
+        protected internal string unpinTooltip;
+        protected internal SolidBrush valueBrush;
+
+        #endregion
+    }
 }

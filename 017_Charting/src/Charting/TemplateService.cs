@@ -42,7 +42,7 @@ namespace Charting
                     }
                 case ChartPropertyKey.Selection:
                     {
-                        chart.eil.hxu = (TimeIntervalUtils.ChartSelection)value;
+                        chart.eil.hxu = (Charting3.TimeFrameInfo)value;
                         break;
                     }
                 case ChartPropertyKey.DrawingType:

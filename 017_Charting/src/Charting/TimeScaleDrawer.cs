@@ -3,6 +3,8 @@ namespace Charting {
     using System.Collections.Generic;
     using System.Drawing;
     using System.Windows.Forms;
+    using MenuAction = global::Charting.ChartProperty;
+    using ContextMenuFactory = global::Charting.ChartAction;
 
     /// <summary>
     /// Time axis strip for a chart: draws labels per bar, boundary separators and badges, handles
@@ -439,5 +441,15 @@ namespace Charting {
             DataProcessor.etw(strip2, tabButtons, (IChartHost)(AdvancedChartControl)(object)chart);
             return strip2;
         }
+
+        #region Fields
+
+        protected internal TimeScaleSeparators drx;
+        protected internal Point dry;
+        protected internal int dsa;
+        protected internal int[] dsb;
+        protected internal ChartActionProcessor dsc;
+
+        #endregion
     }
 }

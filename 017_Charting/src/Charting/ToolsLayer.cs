@@ -34,5 +34,11 @@ namespace Charting
                 }
             }
         }
+
+        #region Fields
+
+        public bool UseScreenOfPoints { get; set; }
+
+        #endregion
     }
 }

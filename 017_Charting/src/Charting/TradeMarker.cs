@@ -12,6 +12,7 @@ using AppHost;
 
 namespace Charting
 {
+    using AppContext2 = AppHost.AppContext2;
     internal partial class TradeMarker : TradingChartTool
     {
         #region current drawing logic
@@ -321,5 +322,30 @@ namespace Charting
 
             }
         }
+
+        #region Fields
+
+        protected internal int arrowTipX;
+        protected internal int arrowTipY;
+        protected internal int barIndex;
+        protected internal Dictionary<int, List<TradeMarker>> buyTradesByBar;
+        protected internal bool isCollapsed;
+        public bool IsDragging { get; set; }
+        protected internal bool isDrawn;
+        public bool IsExecuted { get; set; }
+        protected internal bool isPositioned;
+        public int ItemX { get; set; }
+        public int ItemY { get; set; }
+        protected internal int labelY;
+        public VisualTradingChartTool Renderer { get; set; }
+        protected internal Dictionary<int, List<TradeMarker>> sellTradesByBar;
+
+        #endregion
+
+        #region Fields
+
+        protected internal int labelX;
+
+        #endregion
     }
 }

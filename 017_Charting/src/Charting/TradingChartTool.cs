@@ -267,7 +267,22 @@ namespace Charting
             public SelectionState(ChartDrawing tool) : base(tool)
             {
             }
-        }
+
+        #region Fields
+
+        public HitArea ActiveArea { get; set; }
+        protected internal HitArea hjb;
+        protected internal HitArea hjc;
+        public HitArea HoverArea { get; set; }
+
+        #endregion
+
+        #region Fields
+
+        public HitArea HoverPoint { get; set; }
+
+        #endregion
+    }
 
         #endregion
     }

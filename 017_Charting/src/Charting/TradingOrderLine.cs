@@ -11,6 +11,7 @@ using TradeLogic;
 
 namespace Charting
 {
+    using AppContext2 = AppHost.AppContext2;
     internal partial class TradingOrderLine : OrderChartTool
     {
         /// <summary>
@@ -810,5 +811,42 @@ namespace Charting
             // Loaded here, so the text stays empty until Localize has run.
             m_invalidPriceText = Localizer.GetString("chart.visualTrading.Invalid price");
         }
+
+        #region Fields
+
+        protected internal int _entryPriceY;
+        protected internal bool _isClippedByGraphArea;
+        protected internal bool m_alertCannotMove;
+        protected internal Rectangle m_CloseRectangle;
+        protected internal Rectangle m_entryCashItemRectangle;
+        protected internal Rectangle m_entryPriceRectangle;
+        protected internal Rectangle m_InfoRectangle;
+        protected internal string m_invalidPriceText;
+        protected internal bool m_isMoveStarted;
+        protected internal bool m_isMovingLimit;
+        protected internal bool m_isResetMouse;
+        protected internal Rectangle m_LimitOrderInfoRectangle;
+        protected internal double m_LimitPriceAtMove;
+        protected internal Rectangle m_OvernightRectangle;
+        protected internal Rectangle m_QuantityRectangle;
+        protected internal int m_requestedLimitPrice;
+        protected internal bool m_showOnlyPrice;
+        protected internal double m_SlHandlePrice;
+        protected internal Rectangle m_SlRectangle;
+        protected internal SlTpOrderTool m_StopLossTool;
+        protected internal SlTpOrderTool m_TakeProfitTool;
+        protected internal double m_TpHandlePrice;
+        protected internal Rectangle m_TpRectangle;
+        protected internal SlTpOrderTool m_TrailingStopTool;
+        public int PendingLimitPrice { get; set; }
+        public int PriceAtDragMove { get; set; }
+
+        #endregion
+
+        #region Fields
+
+        protected internal Rectangle m_OrderInfoRectangle;
+
+        #endregion
     }
 }

@@ -221,7 +221,7 @@ namespace Charting
         private void CheckAggregationSupport()
         {
             bool isSupport = false;
-            TimeIntervalUtils.ChartSelection seriesInterval = ChartSeries.CashItem.Selection;
+            Charting3.TimeFrameInfo seriesInterval = ChartSeries.CashItem.Selection;
             int days = 0;
             int weeks = 0;
             TimeIntervalUtils.IntervalConverter.SplitMinutes(seriesInterval.GetMinutes(), ref days, ref weeks, null);
@@ -284,9 +284,9 @@ namespace Charting
         /// <summary>
         /// Only the newest bar is passed on, so each length change is taken as one appended bar.
         /// </summary>
-        private void OnCashItemLengthChanged(TimeIntervalUtils.CashItem cashItem, int oldLength, int newLength)
+        private void OnCashItemLengthChanged(Charting3.ChartHost cashItem, int oldLength, int newLength)
         {
-            TimeIntervalUtils.BarItem interval = cashItem.GetInterval(newLength - 1);
+            Charting3.BaseInterval interval = cashItem.GetInterval(newLength - 1);
             if (interval != null)
             {
                 lines.ForEach(lr => lr.AddBar(interval));
@@ -770,7 +770,7 @@ namespace Charting
                 }
             }
 
-            public void AddBar(TimeIntervalUtils.BarItem bi)
+            public void AddBar(Charting3.BaseInterval bi)
             {
                 if (bi == null || calculator == null || !isVisible)
                     return;
@@ -810,7 +810,7 @@ namespace Charting
                     int seriesIndex = series.GetIndex(i, CompareMode.Time);
                     if (seriesIndex >= 0)
                     {
-                        TimeIntervalUtils.BarItem interval = series.CashItem.GetInterval(seriesIndex);
+                        Charting3.BaseInterval interval = series.CashItem.GetInterval(seriesIndex);
                         if (interval != null)
                         {
                             long time = interval.CloseTime;
@@ -1159,5 +1159,21 @@ namespace Charting
 
             #endregion
         }
+
+        #region Fields
+
+        protected internal bool aggregationNotSupported;
+        protected internal AdvancedChartControl chart;
+        protected internal Dictionary<VWAPCalculationCycle, string> cycleNames;
+        protected internal bool instrumentMissing;
+        protected internal bool isHistoricalMode;
+        protected internal string layerTitle;
+        protected internal List<VwapRenderer.VwapLineRenderer> lines;
+        protected internal bool showLines;
+        protected internal string statusText;
+        protected internal TimeZoneInfo timeZone;
+        protected internal Action toggleVwapPlate;
+
+        #endregion
     }
 }

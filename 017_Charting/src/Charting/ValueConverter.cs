@@ -25,6 +25,14 @@ namespace Charting
             return value;
         }
 
+        /// <summary>
+        /// The value as the scale shows it (ToScale).
+        /// </summary>
+        public double ToDisplayValue(double originalValue)
+        {
+            return ToScale(originalValue);
+        }
+
 
         /// <summary>
         /// Converts a value from the scale of the first converter to the scale of the second one.

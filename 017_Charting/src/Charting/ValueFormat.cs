@@ -1,11 +1,11 @@
 namespace Charting
 {
     /// <summary>
-    /// Two value formats.
+    /// Why the chart loads history: a regular update or a deeper load.
     /// </summary>
     public enum ValueFormat
     {
-        Value0 = 0,
-        Value1 = 1,
+        GenericUpdate = 0,
+        DeepHistory = 1,
     }
 }

@@ -13,6 +13,8 @@ using com.TalnoNor.Trading.util;
 using QuickTrading;
 using LorbeVik.Cache.Instruments;
 using TradeModel;
+using MenuAction = global::Charting.ChartProperty;
+using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting
 {
@@ -1825,6 +1827,54 @@ namespace Charting
                 return DateTime.Compare(x.Date, y.Date);
             }
         }
+        #endregion
+
+        #region Fields
+
+        protected internal Account _account;
+        protected internal bool _allowQuickOrders;
+        protected internal List<TradingChartTool> _allTools;
+        protected internal bool _autoscaleOrders;
+        protected internal bool _autoscalePositions;
+        protected internal ChartWindow _instanceWindow;
+        protected internal bool _isDragTradeEnabled;
+        protected internal bool _isReadOnly;
+        protected internal bool _isTradeListTable;
+        protected internal bool _isTradePanelEnabled;
+        protected internal string _label;
+        protected internal Point _mouseLocation;
+        protected internal int _orderBuyStyleIndex;
+        protected internal Pen _orderBuyStylePen;
+        protected internal int _orderSellStyleIndex;
+        protected internal Pen _orderSellStylePen;
+        protected internal int _positionBuyStyleIndex;
+        protected internal int _positionSellStyleIndex;
+        protected internal static Cursor _quickTradingCursor;
+        protected internal double _quickTransactionValue;
+        protected internal bool _showAlerts;
+        protected internal bool _showEvents;
+        protected internal bool _showOnLeftSide;
+        protected internal bool _showOrders;
+        protected internal bool _showPositions;
+        protected internal bool _showQuickTradingButtons;
+        protected internal Point _startPosition;
+        protected internal Hashtable _toolsGroups;
+        protected internal Dictionary<int, List<TradeMarker>> _validTrades;
+        protected internal Dictionary<int, List<TradeMarker>> _validTradesInverted;
+        protected internal bool _visible;
+        protected internal double _visualTradingDelta;
+        protected internal int _yClick;
+
+        #endregion
+
+        #region Fields
+
+        protected internal Pen dxc;
+        protected internal Pen dxd;
+        protected internal bool dxi;
+        protected internal bool dxj;
+        protected internal bool dxk;
+
         #endregion
     }
 }

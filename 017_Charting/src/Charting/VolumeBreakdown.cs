@@ -90,5 +90,11 @@ namespace Charting
                 }
             }
         }
+
+        #region Fields
+
+        protected internal Dictionary<double, ChartData.PriceLevelVolume> _historicalPnLCumulated;
+
+        #endregion
     }
 }

@@ -10,7 +10,7 @@ namespace Charting
 {
     public partial class VolumeDotsRenderer : ChartIndicatorBase
 	{
-		public TimeIntervalUtils.CashItem BarData
+		public Charting3.ChartHost BarData
 		{
 			get
 			{
@@ -289,5 +289,23 @@ namespace Charting
 			double gray = 0.3 * (double)originalColor.R + 0.6 * (double)originalColor.G + 0.1 * (double)originalColor.B;
 			return Color.FromArgb((int)((double)originalColor.R + factor * (gray - (double)originalColor.R)), (int)((double)originalColor.G + factor * (gray - (double)originalColor.G)), (int)((double)originalColor.B + factor * (gray - (double)originalColor.B)));
 		}
-	}
+
+        #region Fields
+
+        protected internal Charting3.ChartHost barData;
+        protected internal SolidBrush buyBrush;
+        protected internal SolidBrush buyHoverBrush;
+        protected internal AdvancedChartControl chart;
+        protected internal bool isDataSupported;
+        protected internal int minDisplayedVolume;
+        protected internal Point mouseLocation;
+        protected internal float scaleFactor;
+        protected internal SolidBrush sellBrush;
+        protected internal SolidBrush sellHoverBrush;
+        protected internal Rectangle tooltipRectangle;
+        protected internal string tooltipText;
+        protected internal string volumeText;
+
+        #endregion
+    }
 }

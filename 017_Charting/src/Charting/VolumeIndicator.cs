@@ -10,6 +10,8 @@ using System.Drawing.Drawing2D;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading;
+using MenuAction = global::Charting.ChartProperty;
+using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting
 {
@@ -334,7 +336,7 @@ namespace Charting
             if (cashItemSeries == null || instrument == null || cashItemSeries.CashItem == null)
                 return;
 
-            TimeIntervalUtils.BarItem item = cashItemSeries.CashItem.GetInterval(index);
+            Charting3.BaseInterval item = cashItemSeries.CashItem.GetInterval(index);
             TimeIntervalUtils.BarStatisticsData info = item != null &&
                 (cashItemSeries.CashItem.UID.GetIntervalType() != 0
                 || cashItemSeries.CashItem.UID.Level3Type == 4) ?
@@ -363,7 +365,7 @@ namespace Charting
             }
         }
 
-        void IntervalChanged(TimeIntervalUtils.CashItem cashItem, int oldLength, int newLength)
+        void IntervalChanged(Charting3.ChartHost cashItem, int oldLength, int newLength)
         {
             if (Series == null)
                 return;
@@ -391,7 +393,7 @@ namespace Charting
             movingAverageCache.Add(newLength - 1, 0);
         }
 
-        void QuoteReceived(TimeIntervalUtils.CashItem arg1, QuoteMessage arg2)
+        void QuoteReceived(Charting3.ChartHost arg1, QuoteMessage arg2)
         {
             if (Series == null)
                 return;
@@ -787,5 +789,29 @@ namespace Charting
             // colouring mode may change what the cache must hold.
             RecalcMovingAverage();
         }
+
+        #region Fields
+
+        protected internal ChartActionProcessor actionProcessor;
+        protected internal CashItemSettings cashSettings;
+        protected internal SolidBrush downBrush;
+        protected internal bool drawMovingAverageMarker;
+        protected internal bool filterActive;
+        protected internal ComparingSymbols filterOperator;
+        protected internal int filterValue;
+        protected internal SolidBrush fixedColorBrush;
+        protected internal double maxVolume;
+        protected internal Dictionary<int, double> movingAverageCache;
+        protected internal ChartStyles.LineStyle movingAverageLineStyle;
+        protected internal Pen movingAveragePen;
+        protected internal int movingAveragePeriod;
+        protected internal int movingAverageSum;
+        protected internal bool showVolumeMarker;
+        protected internal SolidBrush textBrushVal;
+        protected internal Font textFont;
+        protected internal SolidBrush upBrush;
+        protected internal int volumeHeightPercent;
+
+        #endregion
     }
 }

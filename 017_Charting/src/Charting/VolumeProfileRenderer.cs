@@ -12,6 +12,7 @@ using com.TalnoNor.Trading.instruments;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.streaming;
 using com.TalnoNor.Trading.util;
+using IQuoteListener = App.Alerts.IQuoteListener;
 
 namespace Charting
 {
@@ -21,7 +22,7 @@ namespace Charting
 		/// Setting an invalid source clears the profile. Setting the same instance again keeps the
 		/// existing subscription.
 		/// </summary>
-		public TimeIntervalUtils.CashItem DataSource
+		public Charting3.ChartHost DataSource
 		{
 			get
 			{

@@ -4,6 +4,8 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.util;
+using MenuAction = global::Charting.ChartProperty;
+using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting
 {

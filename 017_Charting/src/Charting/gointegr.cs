@@ -11,6 +11,8 @@ using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using ChartStyles;
 using TimeIntervalUtils;
+using ConversionOptions = global::Charting.RenderSettings;
+using ChartSelection = Charting3.TimeFrameInfo;
 
 namespace Charting
 {
@@ -282,6 +284,13 @@ namespace Charting
             chartPlot = null;
             base.Dispose();
         }
+
+        #region Fields
+
+        public List<SubWindow> AdvChartItems { get; set; }
+        protected internal AdvancedChartControl chartPlot;
+
+        #endregion
     }
     public partial class TimelinePreview : ChartIndicatorBase, ChildTool
     {
@@ -454,6 +463,22 @@ namespace Charting
         {
             timelinePreview = enabled;
         }
+
+        #region Fields
+
+        protected internal AdvancedChartControl chartPlot;
+        protected internal Rectangle containerBounds;
+        protected internal StringFormat formatStr;
+        public ClusterPreview InfoItem { get; set; }
+        protected internal Rectangle infoItemBounds;
+        protected internal int mouseCoordinate;
+        protected internal Font timelineFont;
+        protected internal bool timelinePreview;
+        protected internal Pen tooltipBorderPen;
+        protected internal Rectangle tooltipBounds;
+        public ChartWindow Window { get; set; }
+
+        #endregion
     }
 
     public class PreviewPanel : ChartWindow
@@ -479,6 +504,19 @@ namespace Charting
             this.MinFontSize = 2;
             this.MaxFontSize = this.DefaultFontSize = this.FontStep = 1;
         }
+
+        #region Fields
+
+        public int FontStep { get; set; }
+        public int MinFontSize { get; set; }
+
+        #endregion
+
+        #region Fields
+
+        public int DefaultFontSize { get; set; }
+
+        #endregion
     }
 
 
@@ -495,6 +533,12 @@ namespace Charting
         {
                 
         }
+
+        #region Fields
+
+        public Font InfoFont { get; set; }
+
+        #endregion
     }
 
     public partial class VolumeProfileIndicator : VolumeProfileRenderer
@@ -902,5 +946,15 @@ namespace Charting
             return new string[] { prefix + "VolumeProfile.Filter.Active", prefix + "VolumeProfile.PriceStep", prefix + "VolumeProfile.HistogramColor.Positive", prefix + "VolumeProfile.HistogramColor.Negative",  prefix + "VolumeProfile.HistogramColor.MaxValue", 
                 prefix + "VolumeProfile.LabelVisibility", prefix + "property.VolumeProfile.FontColor", prefix + "VolumeProfile.ResultType", prefix + "VolumeProfile.CalculatingPeriod", prefix + "VolumeProfile.StepValue"};
         }
+
+        #region Fields
+
+        protected internal ConversionOptions bytesestimator;
+        protected internal TimePeriods calcPeriod;
+        protected internal int stepVal;
+        protected internal bool useTickPriceMode;
+        public List<VolumeBin> VolumeProfiles { get; set; }
+
+        #endregion
     }
 }

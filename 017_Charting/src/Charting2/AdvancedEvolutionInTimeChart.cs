@@ -315,5 +315,14 @@ namespace Charting2
 			}
 		}
 
-	}
+        #region Fields
+
+        public bool HasData { get; set; }
+        public ChartScaleSettings ScaleSettings { get; set; }
+        public PlainValueAxis ValueAxis { get; set; }
+        public ChartTextLabel XAxisLabel { get; set; }
+        public ChartTextLabel YAxisLabel { get; set; }
+
+        #endregion
+    }
 }

@@ -11,6 +11,8 @@ using System.Windows.Forms;
 using TimeIntervalUtils;
 using TooltipTypes;
 using UiControls;
+using CashItem = Charting3.ChartHost;
+using BarItem = Charting3.BaseInterval;
 
 namespace Charting2
 {
@@ -598,5 +600,11 @@ namespace Charting2
 			// values are passed back to it here as well.
 			levelRenderer.callBack(v);
 		}
+
+        #region Fields
+
+        protected internal DrawdownInfoWindow infoWindow;
+
+        #endregion
     }
 }

@@ -81,5 +81,11 @@ namespace Charting2
             return currentValue;
 
         }
+
+        #region Fields
+
+        protected internal CashItemSettings chartSettings;
+
+        #endregion
     }
 }

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using Charting;
 using ChartStyles;
+using ConversionOptions = global::Charting.RenderSettings;
 namespace Charts
 {
   public class SeriesMarkers : DockableChartElement
@@ -186,5 +187,18 @@ namespace Charts
       lock (this.syncLock)
         base.Dispose();
     }
-  }
+
+        #region Fields
+
+        public bool BorderByLineColor { get; set; }
+        public MarkerShape Shape { get; set; }
+
+        #endregion
+
+        #region Fields
+
+        public Point MouseLocation { get; set; }
+
+        #endregion
+    }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using Charting;
+using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Menus;
 

@@ -77,7 +77,7 @@ namespace Accounts2
             accountsByNumber.Clear();
         }
 
-        private Account FindAccountById(string accountId)
+        public Account FindAccountById(string accountId)
         {
             accounts.TryGetValue(accountId, out var res);
             return res;

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 
 namespace ChartHistory {
+    using Session = com.TalnoNor.Trading.cache.Session;
     internal abstract class PeriodHistoryBuilder {
         private readonly BarHistory baseHistory;
         protected abstract int PeriodLength { get; }

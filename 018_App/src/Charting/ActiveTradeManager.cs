@@ -419,6 +419,36 @@ namespace Charting
             return "Unknown Option Type";
         }
 
+        /// <summary>
+        /// The time-in-force codes in the order they are offered (same as TifCodes).
+        /// </summary>
+        public static int[] TifValues => TifCodes;
+
+        public static string GetOperationName(int bs) => GetOrderSideName(bs);
+
+        public static string GetPutCallName(int code) => GetOptionTypeName(code);
+
+        /// <summary>
+        /// Whether option expiries are shown on the last business day of their month (the server
+        /// rule USE_LAST_BUSINESS_DAY_FOR_OPTIONS, off when absent).
+        /// </summary>
+        public static bool UseLastBusinessDayForOptions()
+        {
+            string value = CurrentSession?.GetRuleValue("USE_LAST_BUSINESS_DAY_FOR_OPTIONS", null);
+            return value != null && (value.ToLower() == "true" || value == "1");
+        }
+
+        /// <summary>
+        /// The last weekday (Monday to Friday) of the month of the given date.
+        /// </summary>
+        public static int GetLastBusinessDay(int year, int month, int day)
+        {
+            DateTime date = new DateTime(year, month, DateTime.DaysInMonth(year, month));
+            while (date.DayOfWeek == DayOfWeek.Saturday || date.DayOfWeek == DayOfWeek.Sunday)
+                date = date.AddDays(-1);
+            return date.Day;
+        }
+
         public static int GetExpirationDay(int year, int month, int day)
         {
             try
@@ -471,6 +501,10 @@ namespace Charting
             Reverse = 6,
             Split = 7,
             Other = 8,
+            ModifyOrder = Modify,
+            ModifyPosition = Modify,
+            MutualClose = Close,
+            AnyPrice = Place,
         }
 
         public delegate void DroppedItemsHandler(object[] droppedItems);

@@ -14,6 +14,8 @@ using TradeHistory;
 using Connections;
 using App.Security;
 using Runtime.Shared;
+using SettingsTemplateKind = Charting.SettingsTemplate;
+using ProxySettings = Charting.ProxyIni;
 
 
 namespace Charting

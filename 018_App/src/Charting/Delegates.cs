@@ -7,14 +7,6 @@ namespace Charting
 
     public delegate void ItemChangedHandler(object sender, ItemAction action, object element, ChangeType changesType);
 
-    public delegate void ChartSettings(QuoteSnapshot quotesContainer);
-
-    /// <summary>
-    /// If several handlers are attached, invoking the delegate returns only the last handler's
-    /// QuoteSnapshot.
-    /// </summary>
-    public delegate QuoteSnapshot ChartHost();
-
     public delegate void SettingsChangedHandler();
 
     public delegate void SenderHandler(object sender);

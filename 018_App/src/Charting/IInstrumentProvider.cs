@@ -12,15 +12,15 @@ namespace Charting
 	{
 		event TradeHistory.InstrumentsEventHandler InstrumentChanged;
 
-		Task<OrderTypes.IInstrument> GetInstrumentAsync(InstrumentDescription instrumentDescription);
+		Task<IInstrument> GetInstrumentAsync(InstrumentDescription instrumentDescription);
 
-		OrderTypes.IInstrument GetInstrument(InstrumentDescription instrumentDescription);
+		IInstrument GetInstrument(InstrumentDescription instrumentDescription);
 
-		Task<OrderTypes.IInstrument> FindInstrumentAsync(InstrumentDescription instrumentDescription);
+		Task<IInstrument> FindInstrumentAsync(InstrumentDescription instrumentDescription);
 
-		OrderTypes.IInstrument FindInstrument(InstrumentDescription instrumentDescription);
+		IInstrument FindInstrument(InstrumentDescription instrumentDescription);
 
-		List<OrderTypes.IInstrument> GetInstrumentsByType(SymbolOptions.SymbolOptions2 lookupInstrumentType);
+		List<IInstrument> GetInstrumentsByType(SymbolOptions.SymbolOptions2 lookupInstrumentType);
 
 		bool IsLoaded
 		{
@@ -30,24 +30,24 @@ namespace Charting
 		/// <summary>
 		/// Results reach the callback; the bool return is separate from that list.
 		/// </summary>
-		bool LoadOptionChain(System.Action<List<OrderTypes.IInstrument>> callback, long contractID, OrderTypes.IInstrument baseOptInstrument);
+		bool LoadOptionChain(System.Action<List<IInstrument>> callback, long contractID, IInstrument baseOptInstrument);
 
-		List<OrderTypes.IInstrument> GetInstrumentsByQuery(MarketDataSource param);
+		List<IInstrument> GetInstrumentsByQuery(MarketDataSource param);
 
-		List<OrderTypes.IInstrument> FindInstrumentsByQuery(MarketDataSource param);
+		List<IInstrument> FindInstrumentsByQuery(MarketDataSource param);
 
 		/// <summary>
 		/// Defaults such as generateStrikes = true are compiled into each call site, so changing
 		/// one needs callers rebuilt.
 		/// </summary>
-		List<OrderTypes.IInstrument> SearchInstruments(System.Threading.WaitCallback callback,
+		List<IInstrument> SearchInstruments(System.Threading.WaitCallback callback,
 			System.Threading.CancellationToken cancellationToken, string filterName = "", List<string> exchanges = null,
 			List<LorbeVik.Cache.Instruments.InstrumentTypeEnum> instrumentTypes = null, bool generateStrikes = true, bool OptionMasterLookupMode = false,
 			byte? delivery = null);
 
-		OrderTypes.IInstrument GetInstrumentByName(string instrumentName, bool useDisplayName = false);
+		IInstrument GetInstrumentByName(string instrumentName, bool useDisplayName = false);
 
-		OrderTypes.IInstrument GetInstrumentByTradableId(long tradableID, int routeID);
+		IInstrument GetInstrumentByTradableId(long tradableID, int routeID);
 
 		List<string> GetExchanges();
         App.DataSource.IInstrumentRegistry InstrumentCache { get; }

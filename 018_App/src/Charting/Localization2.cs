@@ -13,8 +13,12 @@ namespace Charting
 	/// Static hub for translated texts and UI images. Per-locale tables are loaded lazily on first
 	/// use; missing keys fall back to English, then to the key itself.
 	/// </summary>
-	public static class Localization2
+	public class Localization2
 	{
+		protected Localization2()
+		{
+		}
+
 		private static bool keyMarkersEnabled;
 
 		public static bool KeyMarkersEnabled

@@ -45,10 +45,17 @@ namespace Charting3
 		bool IsIncludeRightBorder { get; }
 	}
 
+	/// <summary>
+	/// Where an instrument's volume comes from: the actual traded volume, or a count of the quotes
+	/// (ticks).
+	/// </summary>
 	public enum VolumeHistoryMode
 	{
 		Cumulative = 0,
 		Snapshot = 1,
+		Actual = Cumulative,
+		FromQuotes = Snapshot,
+		TickCount = Snapshot,
 	}
 
 	public enum SeriesType

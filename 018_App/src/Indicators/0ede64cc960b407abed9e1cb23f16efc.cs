@@ -110,7 +110,7 @@ namespace Indicators
 
         void Complete();
 
-        Charting.ChartView MainChart { get; set; }
+        Charting.IChartHost MainChart { get; set; }
 
         Charting3.TimeFrameInfo TimeFrameInfo { get; set; }
 

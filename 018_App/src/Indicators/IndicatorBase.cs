@@ -85,7 +85,7 @@ namespace Indicators
 		private bool isMarked;
 		public int selectedLine;
 		public object[] parameters;
-		private Charting.ChartView mainChart;
+		private Charting.IChartHost mainChart;
 		private int chartOffset;
 		private bool isDisposed;
 		#endregion
@@ -597,7 +597,7 @@ namespace Indicators
 			}
 		}
 
-		public Charting.ChartView MainChart
+		public Charting.IChartHost MainChart
 		{
 			get
 			{

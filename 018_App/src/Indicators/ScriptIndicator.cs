@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using ProjectModel;
 using Runtime.Script;
+using Runtime.Shared;
 using ScriptHosting;
 using TradeHistory;
 
@@ -164,10 +165,30 @@ namespace Indicators
         internal void akem(int index, int color) => SetLineColor(index, color);
         internal void akel(int index, int width) => SetLineWidth(index, width);
 
+        private string shortName;
+
         /// <summary>
-        /// Short name shown on the chart; the script's project name when none is set.
+        /// Short name shown on the chart; the script's name when none is set.
         /// </summary>
-        public string ShortName { get; set; }
+        public string GetIndicatorShortName()
+        {
+            return string.IsNullOrEmpty(shortName) ? Name : shortName;
+        }
+
+        public void SetIndicatorShortName(string value)
+        {
+            shortName = value;
+        }
+
+        /// <summary>
+        /// Per line time shifts, under the name the script API reads them by.
+        /// </summary>
+        public List<int> LineDisplayTimeFrame => FirstBar;
+
+        /// <summary>
+        /// Per line value shifts, under the name the script API reads them by.
+        /// </summary>
+        public List<double> LineShiftValue => LastBar;
 
         /// <summary>
         /// Digits of the values shown in the data window; -1 takes the instrument's.
@@ -237,7 +258,7 @@ namespace Indicators
         /// </summary>
         public List<Charting3.ChartHost> UsedSeries { get; } = new List<Charting3.ChartHost>();
 
-        public Charting.ChartView MainChart { get; set; }
+        public Charting.IChartHost MainChart { get; set; }
 
         public Charting3.TimeFrameInfo TimeFrameInfo
         {
@@ -249,7 +270,7 @@ namespace Indicators
 
         public int HistoryType => timeFrameInfo.HistoryType;
 
-        public LorbeVik.Cache.Instruments.InstrumentDescription InstrumentDescription
+        public virtual LorbeVik.Cache.Instruments.InstrumentDescription InstrumentDescription
         {
             get { return instrumentDescription; }
             set { instrumentDescription = value; }
@@ -278,6 +299,11 @@ namespace Indicators
         /// </summary>
         public string ModuleName { get; set; }
 
+        /// <summary>
+        /// Name with the module it comes from.
+        /// </summary>
+        public virtual string FullName => string.IsNullOrEmpty(ModuleName) ? Name : Name + " (" + ModuleName + ")";
+
         public ScriptContextKind UsingContext { get; set; }
 
         public CacheLinkKind CasheItemLinkingType { get; set; }
@@ -298,9 +324,16 @@ namespace Indicators
             set { CurrentMode = value; }
         }
 
-        public WatchKind mode => CurrentMode;
-
         public bool IsVisual => MainChart != null;
+
+        /// <summary>
+        /// Number of leading bars of the series that indicators skip: none, they are computed over
+        /// the whole series.
+        /// </summary>
+        public static int GetChartOffset(Charting3.ChartHost source, Charting.IChartHost chart)
+        {
+            return 0;
+        }
 
         public int InputParametersCount => InputCount;
 
@@ -312,7 +345,7 @@ namespace Indicators
         /// Re-initialises the script, then its Init runs. True when the script has an Init or
         /// needs none.
         /// </summary>
-        public bool Init(bool async)
+        public virtual bool Init(bool async)
         {
             // ScriptHost.InitModules resets the script and attaches it to this indicator again.
             InitModules();
@@ -322,7 +355,7 @@ namespace Indicators
 
         private ScriptEngine.ScriptContext ScriptCache => (Script as CSharpScript)?.ScriptCache;
 
-        public void Complete()
+        public virtual void Complete()
         {
             Invoke("Complete");
         }
@@ -351,7 +384,7 @@ namespace Indicators
                 Invoke(UpdateFunctionName, new object[] { TickStatus.IsQuote });
         }
 
-        public void Refresh(bool newThread)
+        public virtual void Refresh(bool newThread)
         {
             Refresh(parent != null ? parent.Count : 0, newThread);
         }
@@ -359,7 +392,7 @@ namespace Indicators
         /// <summary>
         /// Recomputes the indicator over the first count bars of its series.
         /// </summary>
-        public void Refresh(int count, bool newThread)
+        public virtual void Refresh(int count, bool newThread)
         {
             if (newThread)
             {
@@ -390,16 +423,31 @@ namespace Indicators
         }
 
         /// <summary>
-        /// Recomputes the indicators that this one built for itself.
+        /// Moves the indicators that this one built for itself on to the series' current bar.
         /// </summary>
-        public void RecalcSubIndicators()
+        protected virtual void RecalcSubIndicators(Charting3.ChartHost ci, bool callBound)
         {
             foreach (ErrorReporter child in ChildProjects.Values)
             {
                 var item = child as IScriptItem;
                 if (item != null)
-                    item.Refresh(false);
+                    item.OnQuote(ci, callBound);
             }
+        }
+
+        /// <summary>
+        /// A copy that shares the script and takes the line settings of this one.
+        /// </summary>
+        public virtual ScriptIndicator Copy()
+        {
+            var copy = (ScriptIndicator)MemberwiseClone();
+            copy.LineStyles = (int[])LineStyles.Clone();
+            copy.ShowLines = (bool[])ShowLines.Clone();
+            copy.LineArrowCode = (int[])LineArrowCode.Clone();
+            copy.lineColors = (int[])lineColors.Clone();
+            copy.lineWidths = (int[])lineWidths.Clone();
+            copy.lineNames = (string[])lineNames.Clone();
+            return copy;
         }
 
         public event ScriptErrorHandler OnError
@@ -485,6 +533,64 @@ namespace Indicators
                 cloud[0][index] = value1;
                 cloud[1][index] = value2;
             }
+        }
+
+        #endregion
+
+        #region Built from the script
+
+        /// <summary>
+        /// A built-in indicator of the name (IndicatorBase.CreateIndicator), or an indicator module
+        /// of that name through the series' quote cache, computed on source. It is not attached to
+        /// the series: the script API moves it on with the script (TradeApi's BuiltInIndicator).
+        /// </summary>
+        public IScriptItem CreateIndicatorInstance(string name, Charting3.ChartHost source, object[] args)
+        {
+            if (source == null)
+                return null;
+            args = args ?? new object[0];
+            IScriptItem item = source.Quotes != null
+                ? source.Quotes.InitializeIndicator(name, source.InstrumentDescription, source.Period, 0, WatchKind, args)
+                : IndicatorBase.CreateIndicator(name, args);
+            return Bind(item, source);
+        }
+
+        /// <summary>
+        /// An indicator run by another script instance, computed on source; args set its inputs in
+        /// their order.
+        /// </summary>
+        public IScriptItem CreateIndicatorInstance(ICSharpScript script, Charting3.ChartHost source, object[] args)
+        {
+            var item = FromScript(script);
+            if (item == null || source == null)
+                return null;
+            for (int i = 0; args != null && i < args.Length && i < item.InputParametersCount; i++)
+                item.SetInputValue(item.GetInputParameter(i).Address, args[i]);
+            Bind(item, source);
+            item.Init(false);
+            return item;
+        }
+
+        private static IScriptItem Bind(IScriptItem item, Charting3.ChartHost source)
+        {
+            if (item == null)
+                return null;
+            item.InstrumentDescription = source.InstrumentDescription;
+            item.TimeFrameInfo = source.TimeFrame;
+            item.Parent = source;
+            return item;
+        }
+
+        /// <summary>
+        /// The indicator that runs a script instance, with the line settings the script declares
+        /// (as IndicatorManager.CreateFromScript builds it).
+        /// </summary>
+        public static ScriptIndicator FromScript(ICSharpScript script)
+        {
+            ErrorReporter proc = new ScriptIndicator();
+            if (ErrorReporter.LoadScript(script, ref proc) != ConnectionMode.Success)
+                return null;
+            return IndicatorManager.LoadIndicatorSettings(ParseGenInfo(script), (ScriptIndicator)proc);
         }
 
         #endregion

@@ -202,7 +202,7 @@ namespace InstrumentBuilding
                     return null;
                 }
 
-                var route = dataCache.RouteCache.__n46f702c2ef91d8048594c683(routeID);
+                var route = dataCache.RouteCache.FindRouteById(routeID);
                 if (route == null)
                 {
                     return null;

@@ -6,6 +6,7 @@ namespace InstrumentLimits
     public enum QuoteFeedState
     {
         Unknown = -1,
+        NotDefined = Unknown,
         Idle = 0,
         Connecting = 1,
         Connected = 2,

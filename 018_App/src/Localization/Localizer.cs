@@ -88,6 +88,7 @@ namespace Localization
 		public static string text(string key) { return GetString(key); }
 		public static string getProperty(string key) { return GetString(key); }
 		public static string aaqt(string key) { return GetString(key); }
+		public static string aajr(string key) { return GetString(key); }
 		public static string aari(string key) { return GetString(key); }
 		public static string aaqn(string key) { return GetString(key); }
 		public static string __n8d65d341c7c2363f50df522e(string key) { return GetString(key); }
@@ -156,6 +157,7 @@ namespace Localization
 		}
 
 		public static bool IsKeyHidden(string key) { return IsHidden(key); }
+		public static bool isHidden(string key) { return IsHidden(key); }
 		public static bool IsEmpty(string key) { return IsHidden(key); }
 		public static bool IsNoAccess(string key) { return IsHidden(key); }
 		public static bool IsMenuCommandDisabled(string key) { return IsHidden(key); }

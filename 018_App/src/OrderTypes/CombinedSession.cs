@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 namespace OrderTypes
 {
+    using Session = com.TalnoNor.Trading.cache.Session;
 	/// <summary>
 	/// Session for a multi-leg instrument that merges the current periods of its legs.
 	/// </summary>

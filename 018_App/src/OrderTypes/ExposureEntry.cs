@@ -1,3 +1,4 @@
+using AlertLevel = com.TalnoNor.Trading.cache.AlertLevel;
 using TradeHistory;
 using System;
 

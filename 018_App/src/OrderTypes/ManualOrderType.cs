@@ -1,3 +1,4 @@
+using AlertLevel = com.TalnoNor.Trading.cache.AlertLevel;
 using App.Messages;
 using Charting;
 using com.TalnoNor.Trading.cache;

@@ -106,11 +106,21 @@ namespace OrderTypes
 
 	public delegate void ObjectHandler(object obj);
 
+	/// <summary>
+	/// The price an order type is placed at: the open (market) price, its limit price (a take
+	/// profit), or its stop price (a stop loss; a trailing stop floats as one).
+	/// </summary>
 	public enum AlertLevel2
 	{
 		Level0 = 0,
 		Level1 = 1,
-		Level2 = 2
+		Level2 = 2,
+		OpenPrice = Level0,
+		LimitPrice = Level1,
+		TakeProfit = Level1,
+		StopPrice = Level2,
+		StopLoss = Level2,
+		Float = Level2
 	}
 
 	public delegate AlertAction2 AlertResponseHandler(int code, Alert alert);

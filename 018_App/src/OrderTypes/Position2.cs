@@ -298,11 +298,11 @@ namespace OrderTypes
 
 		public bool IsFuturesInstrument()
 		{
-			if (alwg == null)
+			if (this.instrument == null)
 			{
 				return false;
 			}
-			if (alwg.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.FUTURES)
+			if (this.instrument.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.FUTURES)
 			{
 				return true;
 			}
@@ -311,11 +311,11 @@ namespace OrderTypes
 
 		public bool IsForwardInstrument()
 		{
-			if (alwg == null)
+			if (this.instrument == null)
 			{
 				return false;
 			}
-			if (alwg.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.FORWARD)
+			if (this.instrument.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.FORWARD)
 			{
 				return true;
 			}
@@ -359,24 +359,24 @@ namespace OrderTypes
         /// </summary>
         public void UpdateFromMessage(com.TalnoNor.Trading.message.PositionMessage posMsg)
         {
-            if (alwh != null && alwh.TradeConnection == TradeHistory.TradeApplication.TradePanel.TradeManager)
+            if (this.dataCache != null && this.dataCache.TradeConnection == TradeHistory.TradeApplication.TradePanel.TradeManager)
             {
                 // Under the trade manager connection the instrument is re-resolved only when both
                 // tradable id and route differ, without resubscribing.
                 if (TradableId != posMsg.TradableId && RouteId != posMsg.RouteId)
                 {
-                    alwg = alwh.Instruments.__n6f43aa4e9e98a042f5aa9a11(posMsg.TradableId, posMsg.RouteId);
+                    this.instrument = this.dataCache.Instruments.__n6f43aa4e9e98a042f5aa9a11(posMsg.TradableId, posMsg.RouteId);
                 }
             }
             else
             {
-                IInstrument instrument = alwh?.Instruments.__n6f43aa4e9e98a042f5aa9a11(posMsg.TradableId, posMsg.RouteId);
+                IInstrument instrument = this.dataCache?.Instruments.__n6f43aa4e9e98a042f5aa9a11(posMsg.TradableId, posMsg.RouteId);
                 // Resubscribes only when both tradable id and route change, so quote handlers
                 // follow the new instrument.
-                if (instrument != null && alwg != null && alwg.TradableId != instrument.TradableId && alwg.RouteId != instrument.RouteId)
+                if (instrument != null && this.instrument != null && this.instrument.TradableId != instrument.TradableId && this.instrument.RouteId != instrument.RouteId)
                 {
                     Unsubscribe();
-                    alwg = instrument;
+                    this.instrument = instrument;
                     Subscribe();
                 }
 
@@ -432,7 +432,7 @@ namespace OrderTypes
             }
 
             // Relies on the instrument being resolved at this point.
-            com.TalnoNor.Trading.message.Quote1Message quote = alwg.GetLastQuote(com.TalnoNor.Trading.cache.QuoteValid.Last);
+            com.TalnoNor.Trading.message.Quote1Message quote = this.instrument.GetLastQuote(com.TalnoNor.Trading.cache.QuoteValid.Last);
 
             if (quote != null)
             {
@@ -440,16 +440,16 @@ namespace OrderTypes
             }
             // For session-quote instruments the last trade is applied after the quote, so its
             // price wins.
-            if (ProtectiveOrder.ShouldUseSessionQuotes(alwg))
+            if (ProtectiveOrder.ShouldUseSessionQuotes(this.instrument))
             {
-                com.TalnoNor.Trading.message.Quote3Message lastTrade = alwh.TradeConnection.axnk.GetLastTrade(alwg?.InstrumentDescription);
+                com.TalnoNor.Trading.message.Quote3Message lastTrade = this.dataCache.TradeConnection.axnk.GetLastTrade(this.instrument?.InstrumentDescription);
                 if (lastTrade != null)
                 {
                     newQuote(lastTrade);
                 }
             }
-            ExpiryPrimary = alwg.Exp1;
-            ExpirySecondary = alwg.Exp2;
+            ExpiryPrimary = this.instrument.Exp1;
+            ExpirySecondary = this.instrument.Exp2;
             // Positive for operation 10000, negative otherwise, e.g. 3 lots of size 100 give -300.
             signedAmount = (Operation == 10000) ? LotNotional : (-LotNotional);
             TradableId = posMsg.TradableId;
@@ -476,6 +476,69 @@ namespace OrderTypes
             }
             ApplyOpenValues(Price, signedAmount);
         }
+
+		// The members below are the names the order cache (PositionOrderCache) gives the figures
+		// and steps of this position.
+
+		public ProtectiveOrder StopLossOrder
+		{
+			get { return StopLoss2; }
+			set { StopLoss2 = value; }
+		}
+
+		public ProtectiveOrder TakeProfitOrder
+		{
+			get { return TakeProfit2; }
+			set { TakeProfit2 = value; }
+		}
+
+		public double OpenCrossPrice
+		{
+			get { return openCrossPrice; }
+			set { openCrossPrice = value; }
+		}
+
+		public com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus? OptionExerciseStatus => ExerciseStatus;
+
+		/// <summary>
+		/// A leg of another (super) position; its figures count through that position.
+		/// </summary>
+		public bool IsAuxiliary => HasSuperPosition;
+
+		public bool HasQuote => quoteUpdated;
+
+		public double InitialAmount { get; set; }
+
+		public DateTime ClosedAt { get; set; }
+
+		/// <summary>
+		/// Profit and loss from the open price to the current price (in the account currency when
+		/// asked), without swaps and commissions.
+		/// </summary>
+		public double GetProfit(bool useAccountCurr) => GetOpenValue(useAccountCurr);
+
+		public double GetGrossProfit(bool useAccountCurr) => GetOpenValue(useAccountCurr);
+
+		/// <summary>
+		/// The profit after swaps and commissions.
+		/// </summary>
+		public double ApplyFees(double profit) => profit + Utils.ValueOrDefault(GetSwaps(true), 0.0) - Utils.ValueOrDefault(GetCommission(true), 0.0);
+
+		public double GetPositionValue(bool useAccountCurr) => GetTotalValue(useAccountCurr);
+
+		public double GetCrossPriceAdjustment() => GetMarkupAmount();
+
+		public void ResetCalculation() => RecalculateValues();
+
+		public double CalculateProfit() => RefreshQuoteValues();
+
+		public void ApplyMessage(com.TalnoNor.Trading.message.PositionMessage message) => ApplyExtendedData(message);
+
+		public void UpdateFrom(com.TalnoNor.Trading.message.PositionMessage message) => UpdateFromMessage(message);
+
+		public void SetAvailableForSell(double amount) => SetAmountForSellOrders(amount);
+
+		public void StartTracking() => Subscribe();
 
 		public ProtectiveOrder StopLoss2
 		{
@@ -568,26 +631,27 @@ namespace OrderTypes
             SuperPositionId = superPositionId;
 			OpenTime = created;
 			UpdatedAt = closeTime;
+			ClosedAt = closeTime;
 			OpenOrderId = openOrderId;
 			// A non-numeric or null order id gives tag 0.
 			int.TryParse(openOrderId, out int tag);
 			Tag = tag;
-			if (alwg != null)
+			if (this.instrument != null)
 			{
-				lotSize = alwg.LotSize;
-				com.TalnoNor.Trading.message.Quote1Message quote = alwg.GetLastQuote(com.TalnoNor.Trading.cache.QuoteValid.Last);
-				if (quote == null && alwg.DataCache.TradeConnection != null)
+				lotSize = this.instrument.LotSize;
+				com.TalnoNor.Trading.message.Quote1Message quote = this.instrument.GetLastQuote(com.TalnoNor.Trading.cache.QuoteValid.Last);
+				if (quote == null && this.instrument.DataCache.TradeConnection != null)
 				{
-					quote = alwg.DataCache.TradeConnection.vjp(alwg);
+					quote = this.instrument.DataCache.TradeConnection.vjp(this.instrument);
 				}
 				// Forwards and the trade manager connection skip the initial quote.
-				if (quote != null && alwg.InstrType != LorbeVik.Cache.Instruments.InstrumentTypeEnum.FORWARD && alwh.TradeConnection != TradeHistory.TradeApplication.TradePanel.TradeManager)
+				if (quote != null && this.instrument.InstrType != LorbeVik.Cache.Instruments.InstrumentTypeEnum.FORWARD && this.dataCache.TradeConnection != TradeHistory.TradeApplication.TradePanel.TradeManager)
 				{
 					newQuote(quote);
 				}
-				if (alwh.TradeConnection != null && ProtectiveOrder.ShouldUseSessionQuotes(alwg))
+				if (this.dataCache.TradeConnection != null && ProtectiveOrder.ShouldUseSessionQuotes(this.instrument))
 				{
-					com.TalnoNor.Trading.message.Quote3Message lastTrade = alwh.TradeConnection.axnk.GetLastTrade(alwg?.InstrumentDescription);
+					com.TalnoNor.Trading.message.Quote3Message lastTrade = this.dataCache.TradeConnection.axnk.GetLastTrade(this.instrument?.InstrumentDescription);
 					if (lastTrade != null)
 					{
 						newQuote(lastTrade);
@@ -600,10 +664,10 @@ namespace OrderTypes
 			double openAmount = (operation == 10000) ? LotNotional : (-LotNotional);
 			// Without an instrument, open values stay at their defaults (0 or NaN) until
 			// RefreshOpenPrice or an update message.
-			if (alwg != null)
+			if (this.instrument != null)
 			{
-				ExpiryPrimary = alwg.Exp1;
-				ExpirySecondary = alwg.Exp2;
+				ExpiryPrimary = this.instrument.Exp1;
+				ExpirySecondary = this.instrument.Exp2;
 				ApplyOpenValues(openPrice, openAmount);
 			}
 			RealizedPl = realizedPL;
@@ -657,7 +721,7 @@ namespace OrderTypes
 					}
 					return null;
 				}
-				com.TalnoNor.Trading.cache.AssetBalance assetBalance = Account.GetAssetBalanceCorrect(alwg, Operation == 10000);
+				com.TalnoNor.Trading.cache.AssetBalance assetBalance = Account.GetAssetBalanceCorrect(this.instrument, Operation == 10000);
 				if (assetBalance == null)
 				{
 					assetBalance = Account.assetBalanceDefault;
@@ -688,9 +752,9 @@ namespace OrderTypes
 			return totalValueAccount;
 		}
 
-		public double NetValue => (double)PositionCalc.aovg(this);
+		public double NetValue => (double)global::Trading.Orders.PositionCalculator.OppositeNotional(this);
 
-		public double GrossValue => (double)PositionCalc.aovh(this);
+		public double GrossValue => (double)global::Trading.Orders.PositionCalculator.MarketValue(this);
 
 		private void ApplyOpenValues(double openPrice, double amountExp1)
 		{
@@ -722,7 +786,7 @@ namespace OrderTypes
 		/// </summary>
 		public double GetMarkupAmount()
 		{
-			double crossPrice = DataCache.crossRatesCache.GetCrossPrice(alwg.Exp2, Account.BaseCurrency);
+			double crossPrice = DataCache.crossRatesCache.GetCrossPrice(this.instrument.Exp2, Account.BaseCurrency);
 			if (Account.AccountType == com.TalnoNor.Trading.cache.AccountType.MultiAsset)
 			{
 				crossPrice = 1.0;
@@ -730,7 +794,7 @@ namespace OrderTypes
 			double result = 0.0;
 			if (Account != null && Account.CrossratesPlan != null)
 			{
-				result = Account.CrossratesPlan.GetMarkup(alwg.Exp2, Account.BaseCurrency, crossPrice, alwg, Operation == 10000, out _);
+				result = Account.CrossratesPlan.GetMarkup(this.instrument.Exp2, Account.BaseCurrency, crossPrice, this.instrument, Operation == 10000, out _);
 			}
 			return result;
 		}
@@ -755,7 +819,7 @@ namespace OrderTypes
 			decimal? previousValueAccount = valueAccount;
 			double previousTotalValue = totalValue;
 			double previousTotalValueAccount = totalValueAccount;
-			(decimal, decimal, decimal?, decimal?) tuple = PositionCalc.aovj(this);
+			(decimal, decimal, decimal?, decimal?) tuple = global::Trading.Orders.PositionCalculator.CalculateProfit(this);
 			openValue = tuple.Item1;
 			openValueAccount = tuple.Item2;
 			value = tuple.Item3;
@@ -781,12 +845,12 @@ namespace OrderTypes
 		{
 			double previousRiskBase = riskBase;
 			double previousRiskBaseAccount = riskBaseAccount;
-			double contractFactor = GetContractFactor(alwg);
+			double contractFactor = GetContractFactor(this.instrument);
 			double accountCrossPrice;
 			double instrumentCrossPrice;
-			if (com.TalnoNor.Trading.cache.RiskPlan.GetUseSameCrossPriceForOpenClose(Account, alwg, ProductCategory) || openCrossPrice == 0.0)
+			if (com.TalnoNor.Trading.cache.RiskPlan.GetUseSameCrossPriceForOpenClose(Account, this.instrument, ProductCategory) || openCrossPrice == 0.0)
 			{
-				double crossPrice = alwh.crossRatesCache.GetCrossPrice(alwg.Exp2, Account.BaseCurrency);
+				double crossPrice = this.dataCache.crossRatesCache.GetCrossPrice(this.instrument.Exp2, Account.BaseCurrency);
 				if (Account.AccountType == com.TalnoNor.Trading.cache.AccountType.MultiAsset)
 				{
 					crossPrice = 1.0;
@@ -797,7 +861,7 @@ namespace OrderTypes
 			{
 				accountCrossPrice = openCrossPrice;
 			}
-			instrumentCrossPrice = alwh.crossRatesCache.GetCrossPrice(alwg);
+			instrumentCrossPrice = this.dataCache.crossRatesCache.GetCrossPrice(this.instrument);
 			// Example: |−300| × 2 × 1.1 × 1 = 660.
 			riskBase = Math.Abs(signedAmount) * Price * instrumentCrossPrice * contractFactor;
 			riskBaseAccount = Math.Abs(signedAmount) * Price * accountCrossPrice * contractFactor;
@@ -814,21 +878,21 @@ namespace OrderTypes
 			com.TalnoNor.Trading.message.Quote1Message sessionQuote = null;
 			if (mess.Type == 32 || mess.Type == 4)
 			{
-				sessionQuote = alwg.GetLastQuote(com.TalnoNor.Trading.cache.QuoteValid.Last);
+				sessionQuote = this.instrument.GetLastQuote(com.TalnoNor.Trading.cache.QuoteValid.Last);
 			}
 			if (mess.Type == 1 || sessionQuote != null)
 			{
 				com.TalnoNor.Trading.message.Quote1Message quote = (mess.Type != 1) ? sessionQuote : ((com.TalnoNor.Trading.message.Quote1Message)mess);
-				double lastPrice = alwg.Level1.getLastPrice(Account);
-				if (!ProtectiveOrder.ShouldUseSessionQuotes(alwg) && quote != null)
+				double lastPrice = this.instrument.Level1.getLastPrice(Account);
+				if (!ProtectiveOrder.ShouldUseSessionQuotes(this.instrument) && quote != null)
 				{
 					if (Operation == 10000)
 					{
-						AveragePrice = (double.IsNaN(quote.Bid) ? lastPrice : quote.BidSpread(Account, alwg));
+						AveragePrice = (double.IsNaN(quote.Bid) ? lastPrice : quote.BidSpread(Account, this.instrument));
 					}
 					else
 					{
-						AveragePrice = (double.IsNaN(quote.Ask) ? lastPrice : quote.AskSpread(Account, alwg));
+						AveragePrice = (double.IsNaN(quote.Ask) ? lastPrice : quote.AskSpread(Account, this.instrument));
 					}
 					quoteUpdated = true;
 					if (double.IsNaN(AveragePrice))
@@ -855,9 +919,9 @@ namespace OrderTypes
 			}
 			// Session-quote instruments take the last price, and only when it differs from the
 			// current value.
-			if (alwg != null && (alwg.InstrumentDayBarMessageUpdateMode || mess.Type == 32) && ProtectiveOrder.ShouldUseSessionQuotes(alwg))
+			if (this.instrument != null && (this.instrument.InstrumentDayBarMessageUpdateMode || mess.Type == 32) && ProtectiveOrder.ShouldUseSessionQuotes(this.instrument))
 			{
-				double sessionLastPrice = alwg.Level1.getLastPrice(Account);
+				double sessionLastPrice = this.instrument.Level1.getLastPrice(Account);
 				if (!double.IsNaN(sessionLastPrice) && sessionLastPrice != AveragePrice)
 				{
 					AveragePrice = sessionLastPrice;
@@ -868,7 +932,7 @@ namespace OrderTypes
 			{
 				// Type 4 messages are cast to trade messages.
 				com.TalnoNor.Trading.message.Quote3Message trade = (com.TalnoNor.Trading.message.Quote3Message)mess;
-				if (ProtectiveOrder.ShouldUseSessionQuotes(alwg))
+				if (ProtectiveOrder.ShouldUseSessionQuotes(this.instrument))
 				{
 					AveragePrice = trade.Price;
 					quoteUpdated = true;
@@ -887,10 +951,10 @@ namespace OrderTypes
 			{
 				return (double)openValue;
 			}
-			com.TalnoNor.Trading.message.Quote1Message lastQuote = alwg.LastQuote;
-			if (ProtectiveOrder.ShouldUseSessionQuotes(alwg))
+			com.TalnoNor.Trading.message.Quote1Message lastQuote = this.instrument.LastQuote;
+			if (ProtectiveOrder.ShouldUseSessionQuotes(this.instrument))
 			{
-				double lastPrice = alwg.Level1.getLastPrice(Account);
+				double lastPrice = this.instrument.Level1.getLastPrice(Account);
 				if (!double.IsNaN(lastPrice))
 				{
 					AveragePrice = lastPrice;
@@ -904,13 +968,13 @@ namespace OrderTypes
 				}
 				AveragePrice = ((Operation == 10000) ? lastQuote.Bid : lastQuote.Ask);
 			}
-			decimal baseValue = PositionCalc.aovi(this);
-			decimal grossValue = PositionCalc.aovh(this);
+			decimal baseValue = global::Trading.Orders.PositionCalculator.OpeningValue(this);
+			decimal grossValue = global::Trading.Orders.PositionCalculator.MarketValue(this);
 			decimal total = Math.Round(baseValue + grossValue, 2);
 			// The cross price is read once and reused on later refreshes.
 			if (cachedCrossPrice == 0.0)
 			{
-				cachedCrossPrice = alwh.crossRatesCache.GetCrossPrice(alwg);
+				cachedCrossPrice = this.dataCache.crossRatesCache.GetCrossPrice(this.instrument);
 			}
 			totalValueAccount = (totalValue = Math.Abs((double)grossValue) * cachedCrossPrice);
 			openValueAccount = (openValue = total * (decimal)cachedCrossPrice);
@@ -927,9 +991,9 @@ namespace OrderTypes
 		{
 			StopLoss = 0.0;
 			TakeProfit = 0.0;
-			if (alwh != null && alwh.crossRatesCache != null)
+			if (this.dataCache != null && this.dataCache.crossRatesCache != null)
 			{
-				alwh.crossRatesCache.Updated -= RaiseChanged;
+				this.dataCache.crossRatesCache.Updated -= RaiseChanged;
 			}
 			base.Dispose();
 		}

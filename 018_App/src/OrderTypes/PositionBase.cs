@@ -101,7 +101,16 @@ namespace OrderTypes
 			{
 				return this.instrument;
 			}
+			set
+			{
+				this.instrument = value;
+			}
 		}
+
+		/// <summary>
+		/// The instrument, under the name the order cache uses.
+		/// </summary>
+		public IInstrument Symbol => this.instrument;
 
 		public DataCache2 DataCache
 		{

@@ -590,6 +590,10 @@ namespace com.TalnoNor.Trading.cache
 		}
 		public virtual void Dispose()
 		{
+			Dispose(true);
+		}
+		protected virtual void Dispose(bool disposing)
+		{
 		}
 	}
 }

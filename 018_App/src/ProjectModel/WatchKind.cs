@@ -1,14 +1,33 @@
 namespace ProjectModel
 {
     /// <summary>
-    /// How a script runs. ScriptHost treats 0 as the plain run, 1 as the watched (debugged) run in
-    /// which calls are reported to the watcher, and 2 as an aborted run that invokes nothing more.
+    /// How a script runs. ErrorReporter starts a script in Normal and sets Stopped when it halts;
+    /// ScriptHost treats 0 as the plain run, 1 as the debugged run whose calls are reported, and
+    /// 2 as a stopped run that invokes nothing more.
     /// </summary>
     public enum WatchKind
     {
-        Live = 0,
+        Normal = 0,
         Debug = 1,
-        Abort = 2,
-        Backtest = 3
+        Stopped = 2,
+        /// <summary>
+        /// Running on live quotes (a chart, a trading strategy).
+        /// </summary>
+        RealTime = 3,
+        /// <summary>
+        /// Running in the strategy tester.
+        /// </summary>
+        Testing = 4,
+        Optimization = 5,
+        /// <summary>
+        /// Evaluating script code outside a project run.
+        /// </summary>
+        Script = 6,
+        NormalRunning = 7,
+        sip = 8,
+        Abort = Stopped,
+        Live = RealTime,
+        Tester = Testing,
+        Backtest = Testing
     }
 }

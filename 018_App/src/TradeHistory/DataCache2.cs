@@ -46,12 +46,17 @@ using com.TalnoNor.Trading.xmlmessage;
 
 namespace TradeHistory
 {
+    using Session = com.TalnoNor.Trading.cache.Session;
+    using AccountCache = Accounts2.AccountCache;
+    using InstrumentCache = App.DataSource.InstrumentCache;
 	public class DataCache2 : ConnectionBase
 	{
 		public SettingsChangedHandler SyncCallback;
 		private bool rulesChanged;
 		public bool ignoreTradeSessionTime;
 		public CrossRatesCache crossRatesCache;
+		public CrossRatesCache CrossPrices => crossRatesCache;
+		public CrossRatesCache CrossRates => crossRatesCache;
 		public QuoteStore quoteCache;
 		public AlgorithmCache marketDepthCache;
 		public bool plInQuoteCurrency;
@@ -945,11 +950,13 @@ namespace TradeHistory
 
 		private InstrumentCache instrumentCache;
 
-		public virtual InstrumentCache2 Instruments => instrumentCache;
+		public virtual InstrumentCache Instruments => instrumentCache;
 
 		private InstrumentTypeRepository instrumentTypeRepository;
 
 		public IInstrumentTypeRepository InstrumentTypeCache => instrumentTypeRepository;
+
+		public IInstrumentTypeRepository InstrumentTypes => instrumentTypeRepository;
 
 		private readonly PositionOrderCache positionOrderCache;
 

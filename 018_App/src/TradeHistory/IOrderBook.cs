@@ -19,6 +19,8 @@ namespace TradeHistory
 		List<ProtectiveOrder> Orders { get; }
 		List<ProtectiveOrder> GetActiveOrders();
 		ProtectiveOrder FindOrder(string id);
+		ProtectiveOrder GetOrderById(string id);
+		Position2 FindPosition(string key);
 		Position2 FindPositionById(string posId);
 		Position2 FindPositionByKey(string key);
 		/// <summary>

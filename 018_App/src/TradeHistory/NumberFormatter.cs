@@ -80,6 +80,11 @@ namespace TradeHistory
 			return returnValue + f.ToString("N0", numberFormat);
 		}
 
+		public string Format(long f)
+		{
+			return FormatLong(f);
+		}
+
 		public void SetDecimals(int t)
 		{
 			if (lastDecimals!=t)
@@ -124,6 +129,11 @@ namespace TradeHistory
 				formatters[precision] = formatter;
 			}
 			return formatter.FormatNumber(price);
+		}
+
+		public static string ToPriceString(double price, int precision)
+		{
+			return FormatPrice(price, precision);
 		}
 
 		private static System.Collections.Concurrent.ConcurrentDictionary<int, NumberFormatter> formatters = new System.Collections.Concurrent.ConcurrentDictionary<int, NumberFormatter>();

@@ -7,11 +7,12 @@ using com.TalnoNor.Trading.util;
 
 using Runtime;
 using TradeLogic = TradeHistory;
-using Gateway = Connections;
 using HistoryProvider = Charting3;
 
 namespace TradeHistory
 {
+    using Gateway = Connections;
+
     public class TradeApplication
     {
         #region Variables, Properties, Events
@@ -418,6 +419,14 @@ namespace TradeHistory
         /// The base version passes the description through unchanged; subclasses may override it to
         /// adjust instruments.
         /// </summary>
+        /// <summary>
+        /// Moves settings files of an earlier version to where this version reads them. The
+        /// terminal keeps its files where they were; the code application moves its config.
+        /// </summary>
+        public virtual void CheckTransferSettings()
+        {
+        }
+
         public virtual LorbeVik.Cache.Instruments.InstrumentDescription TransformInstrument(LorbeVik.Cache.Instruments.InstrumentDescription insDescription)
         {
             return insDescription;
@@ -431,6 +440,11 @@ namespace TradeHistory
         {
             get { return "CodeConfig.ini"; }
         }
+
+        public override void CheckTransferSettings()
+        {
+            Charting.AppConfig.MigrateCodeConfig();
+        }
     }
 
     public abstract class ApplicationHost : MarshalByRefObject
@@ -438,5 +452,20 @@ namespace TradeHistory
         public abstract void StartBaseApplicationInstance(ISymbolFinder h);
 
         public abstract void StartTradePanelInstance(TradeApplication app);
+
+        /// <summary>
+        /// Sets the minimum worker and I/O completion threads of the thread pool that the host
+        /// starts with. With raiseOnly a minimum the pool already exceeds is kept.
+        /// </summary>
+        protected static void ApplyRuntimeSettings(int minWorkerThreads, int minIoThreads, bool raiseOnly)
+        {
+            ThreadPool.GetMinThreads(out int workers, out int ioThreads);
+            if (raiseOnly)
+            {
+                minWorkerThreads = Math.Max(workers, minWorkerThreads);
+                minIoThreads = Math.Max(ioThreads, minIoThreads);
+            }
+            ThreadPool.SetMinThreads(minWorkerThreads, minIoThreads);
+        }
     }
 }

@@ -1,3 +1,5 @@
+using OrderDetailsMessage = App.Messages.OrderDetailsMessage;
+using AlertLevel = com.TalnoNor.Trading.cache.AlertLevel;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -2602,6 +2604,102 @@ namespace TradeHistory
       }
       return list;
     }
+
+    // IOrderBook under the names the order book gives these lists and events. The events the
+    // cache has no source for (an order filled, cancelled, rejected, replaced or expired as a
+    // position, a price or quantity change) are not raised.
+
+    public ProtectiveOrder GetOrderById(string id) => this.FindOrder(id);
+
+    public Position2 FindPosition(string key) => this.FindAnyPosition(key);
+
+    public List<ProtectiveOrder> Orders => this.Orders2;
+
+    public List<Position2> Positions => this.Positions2;
+
+    public List<Position2> ActivePositions => this.Positions2.Where(p => p.Amount != 0.0).ToList();
+
+    List<Position2> IOrderBook.ClosedPositions => this.Positions2.Where(p => p.Amount == 0.0).ToList();
+
+    public int OrderCount => this.OrderCount2;
+
+    public int PositionCount => this.PositionCount2;
+
+    public List<ProtectiveOrder> GetAllOrders(bool addSLTP) => this.GetWorkingOrders(addSLTP);
+
+    public Position2 FindPositionById(string posId) => this.FindAnyPosition(posId);
+
+    public bool HasPendingPosition(IInstrument instrument, Account account) => this.GetPendingPositions(instrument, account).Count > 0;
+
+    public List<ProtectiveOrder> GetOrdersByPosition(string positionId) => this.GetOrdersForPosition(positionId);
+
+    public event Action<DataCache2, ProtectiveOrder> OrderOpened
+    {
+      add { this.OrderCreated += value; }
+      remove { this.OrderCreated -= value; }
+    }
+
+    public event OrderEventHandler OrderChanged
+    {
+      add { this.OrderUpdated += new Action<DataCache2, ProtectiveOrder>(value); }
+      remove { this.OrderUpdated -= new Action<DataCache2, ProtectiveOrder>(value); }
+    }
+
+    public event OrderUpdateHandler PositionOpened
+    {
+      add { this.PositionOpened2 += new PositionEventHandler(value); }
+      remove { this.PositionOpened2 -= new PositionEventHandler(value); }
+    }
+
+    public event OrderUpdateHandler PositionClosed
+    {
+      add { this.PositionClosed2 += value; }
+      remove { this.PositionClosed2 -= value; }
+    }
+
+    public event Action<DataCache2, Position2> PositionUpdated
+    {
+      add { this.PositionUpdated2 += new PositionEventHandler(value); }
+      remove { this.PositionUpdated2 -= new PositionEventHandler(value); }
+    }
+
+    public event Action<DataCache2, Position2> PositionModified
+    {
+      add { this.PositionUpdated2 += new PositionEventHandler(value); }
+      remove { this.PositionUpdated2 -= new PositionEventHandler(value); }
+    }
+
+    public event Action<DataCache2, Position2> PositionLimitChanged
+    {
+      add { this.TakeProfitChanged += value; }
+      remove { this.TakeProfitChanged -= value; }
+    }
+
+    public event Action<DataCache2, Position2> PositionStopChanged
+    {
+      add { this.StopLossChanged += value; }
+      remove { this.StopLossChanged -= value; }
+    }
+
+    public event Action<DataCache2, ProtectiveOrder> OrderStatusChanged
+    {
+      add { this.OrderStatusChanged2 += value; }
+      remove { this.OrderStatusChanged2 -= value; }
+    }
+
+    public event PositionEventHandler OrderFilled;
+
+    public event PositionEventHandler OrderCancelled;
+
+    public event PositionEventHandler OrderRejected;
+
+    public event PositionEventHandler OrderReplaced;
+
+    public event PositionEventHandler OrderExpired;
+
+    public event Action<DataCache2, ProtectiveOrder> OrderPriceChanged;
+
+    public event Action<DataCache2, ProtectiveOrder> OrderQuantityChanged;
 
     /// <summary>
     /// Running sums for one account during a single recalculation. The net profits start at 0

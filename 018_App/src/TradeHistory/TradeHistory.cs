@@ -21,13 +21,31 @@ namespace TradeHistory
         Flag34 = 34,
         Flag36 = 36,
         Flag16 = 16,
-        Flag64 = 64
+        Flag64 = 64,
+        /// <summary>
+        /// Level-one quotes, the order book (level two) and trades share the quote bit 32.
+        /// </summary>
+        Quote1 = Flag33,
+        Quotes = Flag33,
+        Quote2 = Flag34,
+        Level2 = Flag34,
+        Quote3 = Flag36,
+        Trades = Flag36,
+        Instrument = Flag16,
+        DayBars = Flag64
     }
 
+    /// <summary>
+    /// Default: the instrument's own quotes; DataSource: those of its data-source instrument.
+    /// </summary>
     public enum SubscriptionSource
     {
         Source0 = 0,
-        Source1 = 1
+        Source1 = 1,
+        Default = Source0,
+        Void = Source0,
+        DataSource = Source1,
+        NEW = Source1
     }
 
     /// <summary>

@@ -82,17 +82,10 @@ namespace RREB
                 // callbacks stay unset.
                 try
                 {
-                    TradeCore.CallbackRegistry.Callback1 = new TradeCore.Callback1Handler(TradeServices.ServiceCallbacks.OnCallback1);
-                    TradeCore.CallbackRegistry.Callback2 = new TradeCore.Callback2Handler(TradeCore.CoreCallbacks.OnCallback2);
-                    TradeCore.CallbackRegistry.Callback3 = new TradeCore.Callback3Handler(TradeServices.ServiceCallbacks.OnCallback3);
-                    TradeCore.CallbackRegistry.Callback4 = new TradeCore.Callback4Handler(TradeServices.ServiceCallbacks.OnCallback4);
-                    TradeCore.CallbackRegistry.Callback5 = new TradeCore.Callback5Handler(TradeServices.ServiceCallbacks.OnCallback5);
-                    TradeCore.CallbackRegistry.Callback6 = new TradeCore.Callback6Handler(TradeServices.ServiceCallbacks.OnCallback6);
-                    TradeCore.CallbackRegistry.Callback7 = new TradeCore.Callback7Handler(TradeCore.AppEnvironment.OnCallback7);
-                    TradeCore.CallbackRegistry.Callback8 = new TradeCore.Callback8Handler(TradeServices.ServiceCallbacks.OnCallback8);
-                    TradeCore.CallbackRegistry.Callback9 = new TradeCore.Callback9Handler(TradeServices.DataCallbacks.OnCallback9);
-                    TradeCore.CallbackRegistry.Callback10 = new TradeCore.Callback10Handler(TradeServices.DataCallbacks.OnCallback10);
-                    ChartHooks.HookRegistry.Callback = new ChartHooks.CallbackHandler(ChartServices.ChartProvider.OnCallback);
+                    // The lower layers' hooks are handed their UI handlers where the program
+                    // keeps them: UiHelper's static constructor (AppEnvironment.Prepare touches it),
+                    // the message boxes' (AdvancedMessageBox.RegisterCallbacks, by the login screen)
+                    // and the chart renderer's log provider.
                     AdvancedForm.myDesignMode = false;
                 }
                 catch { }
@@ -131,7 +124,7 @@ namespace RREB
 
                 Modules.ModuleManager.Initialize();
 
-                TradeCore.AppEnvironment.MessageHandler = new Action<string>(TradePanels.PanelMessages.Show);
+                ControlLayout.UiHelper.HelpLinkHandler = new Action<string>(App.Panels.BrowserPanel.OpenUrl);
 
                 Charting.AppConfig.EnsureDirectory(Charting.AppConfig.DocumentsAppFolder);
 
@@ -379,7 +372,9 @@ namespace RREB
 
         public override void StartTradePanelInstance(TradeHistory.TradeApplication app)
         {
-            new TradePanels.TradePanelHost(app);
+            // An application's trade panel (TradeApplication.TradePanel) is the tester
+            // configuration, which registers itself when it is made.
+            new TradeHistory.TesterConfigurator();
         }
 
         public static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
@@ -391,6 +386,33 @@ namespace RREB
         {
             Screens.MainForm.OnThreadException(sender, e);
         }
+
+        /// <summary>
+        /// Apart from Main because the runtime loads the WPF assemblies a method names when it
+        /// compiles the method: where WPF is absent only this call fails, inside Main's catch.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void CreateWpfWindow()
+        {
+            new System.Windows.Window();
+        }
+
+        /// <summary>
+        /// The console of the process that started the program (-1: the parent's) takes the
+        /// "/compile" output. A Windows GUI program has no console of its own; elsewhere the output
+        /// already goes to the terminal that started it.
+        /// </summary>
+        private static bool AttachConsole(int processId)
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                return true;
+            }
+            return AttachConsoleNative(processId);
+        }
+
+        [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "AttachConsole")]
+        private static extern bool AttachConsoleNative(int processId);
 
         public static void ConfigureRuntime()
         {

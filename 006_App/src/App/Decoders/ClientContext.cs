@@ -123,13 +123,13 @@ namespace App.Decoders
             return codes;
         }
 
-        public System.Collections.Hashtable CodecNames {
+        public System.Collections.Hashtable LegacyTable {
             get {
                 return codec_name;
             }
         }
 
-        public System.Collections.Generic.Dictionary<int, string> CodeNames {
+        public System.Collections.Generic.Dictionary<int, string> NameById {
             get {
                 return code_name;
             }
@@ -274,13 +274,13 @@ namespace App.Decoders
             code_name.Clear();
         }
 
-        public System.Collections.Concurrent.ConcurrentDictionary<int, string> CodeNameCache {
+        public System.Collections.Concurrent.ConcurrentDictionary<int, string> IdToName {
             get {
                 return code_name_cache;
             }
         }
 
-        public System.Collections.Concurrent.ConcurrentDictionary<string, int> CipherNameCache {
+        public System.Collections.Concurrent.ConcurrentDictionary<string, int> NameToId {
             get {
                 return cipher_name_cache;
             }
@@ -317,8 +317,8 @@ namespace App.Decoders
             return 0;
         }
 
-        public int InstrumLimit { get { return instrum_limit; } set { instrum_limit = value; } }
-        public string InstrumCurr { get { return instrum_curr; } set { instrum_curr = value; } }
+        public int MaxRetries { get { return instrum_limit; } set { instrum_limit = value; } }
+        public string SessionId { get { return instrum_curr; } set { instrum_curr = value; } }
 
         internal IMessageConverter GetFallbackDecoder(int code)
         {
@@ -328,7 +328,7 @@ namespace App.Decoders
             return null;
         }
 
-        public System.Collections.Generic.Dictionary<int, System.Collections.Generic.Dictionary<int, string>> Groups { get { return groups; } }
+        public System.Collections.Generic.Dictionary<int, System.Collections.Generic.Dictionary<int, string>> RouteTable { get { return groups; } }
 
         // Поиск имени сообщения по Id
         public string GetRouteName(int routeId, int sourceId)

@@ -8,18 +8,18 @@ namespace TalnoNor.Messages {
 	internal class AccountDetailsRequest : TradeMessageBase {
 		public string Login {
 			get {
-				return this.fields.GetValueAs<string>((fieldIds.cih));
+				return this.fields.GetValueAs<string>((fieldIds.Login));
 			}
 			set {
-				this.fields.SetValue((fieldIds.cih), value);
+				this.fields.SetValue((fieldIds.Login), value);
 			}
 		}
 		public string AccountCode {
 			get {
-				return this.fields.GetValueAs<string>((fieldIds.cqz));
+				return this.fields.GetValueAs<string>((fieldIds.Email));
 			}
 			set {
-				this.fields.SetValue((fieldIds.cqz), value);
+				this.fields.SetValue((fieldIds.Email), value);
 			}
 		}
 

@@ -20,7 +20,7 @@ namespace TalnoNor.Messages
         {
              // Marks the copied alert as a reset request. The marker has to be set after CopyFrom
              // so that the copy does not overwrite it.
-             this.SetField(fieldIds.dao, (byte)105);
+             this.SetField(fieldIds.ClientPanelId, (byte)105);
         }
 
         internal static void Process(MessageProcessor2 selviFenMsgProcessor, Messages3.__n1cdcf6301e0c8cb3551e6cac message)
@@ -38,8 +38,8 @@ namespace TalnoNor.Messages
     {
         public long AlertId
         {
-            get { return (long)this.GetField(fieldIds.dlr); }
-            set { this.SetField(fieldIds.dlr, value); }
+            get { return (long)this.GetField(fieldIds.FieldAlertId); }
+            set { this.SetField(fieldIds.FieldAlertId, value); }
         }
 
         public AlertAcknowledgement()
@@ -70,11 +70,11 @@ namespace TalnoNor.Messages
 			{
                 // The field is stored as a byte, so it is unboxed as byte before the enum cast. A
                 // direct enum cast would throw.
-                return (com.TalnoNor.Trading.commons.cache.Algorithm.AlgorithmSubscribeType)(byte) GetField(fieldIds.cmm);
+                return (com.TalnoNor.Trading.commons.cache.Algorithm.AlgorithmSubscribeType)(byte) GetField(fieldIds.SubscriptionAction);
 			}
 			set
 			{
-				SetField(fieldIds.cmm, (byte) value);
+				SetField(fieldIds.SubscriptionAction, (byte) value);
 			}
 		}
 
@@ -82,11 +82,11 @@ namespace TalnoNor.Messages
 		{
 			get
 			{
-				return (long) GetField(fieldIds.diy);
+				return (long) GetField(fieldIds.FieldAlgorithmId);
 			}
 			set
 			{
-				SetField(fieldIds.diy, value);
+				SetField(fieldIds.FieldAlgorithmId, value);
 			}
 		}
 
@@ -127,12 +127,12 @@ namespace TalnoNor.Messages
 
         public void SetBrandingKey(string brandingKey)
         {
-            this.SetField(fieldIds.crc, brandingKey);
+            this.SetField(fieldIds.Key, brandingKey);
         }
 
         public void SetMode(byte mode)
         {
-            this.SetField(fieldIds.ckf, mode);
+            this.SetField(fieldIds.Type, mode);
         }
     }
 
@@ -150,24 +150,24 @@ namespace TalnoNor.Messages
 
         public long GetMessageId()
         {
-            return (long)GetField(fieldIds.cik);
+            return (long)GetField(fieldIds.Id);
         }
 
         public void SetMessageId(long id)
         {
-            SetField(fieldIds.cik, id);
+            SetField(fieldIds.Id, id);
         }
 
         public string GetComment()
         {
-            return (string)GetField(fieldIds.civ);
+            return (string)GetField(fieldIds.Comment);
         }
 
         public RejectReason GetRejectReason()
         {
             // A reason field that is absent or not stored as a short maps to Undefined (-1), which
             // has no Description and is not in refusedReasons.
-            object test = this.GetField(fieldIds.cxu);
+            object test = this.GetField(fieldIds.ErrorCode);
 
             if (test is short value)
                 return (RejectReason)value;
@@ -177,7 +177,7 @@ namespace TalnoNor.Messages
 
         public void SetComment(string comment)
         {
-            SetField(fieldIds.civ, comment);
+            SetField(fieldIds.Comment, comment);
         }
 
         #region RejectReason enum
@@ -326,42 +326,42 @@ namespace TalnoNor.Messages
 
         public long GetOrderId()
         {
-            return (long)GetField(fieldIds.ciw);
+            return (long)GetField(fieldIds.OrderId);
         }
 
         public void SetOrderId(long orderId)
         {
-            SetField(fieldIds.ciw, orderId);
+            SetField(fieldIds.OrderId, orderId);
         }
 
         public int GetOnBehalfId()
         {
-            return (int)GetField(fieldIds.cqa);
+            return (int)GetField(fieldIds.OnBehalfUserId);
         }
 
         public void SetOnBehalfId(int onBehalfId)
         {
-            SetField(fieldIds.cqa, onBehalfId);
+            SetField(fieldIds.OnBehalfUserId, onBehalfId);
         }
 
         public int GetAccountId()
         {
-            return (int)GetField(fieldIds.clp);
+            return (int)GetField(fieldIds.AccountId);
         }
 
         public void SetAccountId(int id)
         {
-            SetField(fieldIds.clp, id);
+            SetField(fieldIds.AccountId, id);
         }
 
         public int GetTargetId()
         {
-            return (int)GetField(fieldIds.cjd);
+            return (int)GetField(fieldIds.InstrumentId);
         }
 
         public void SetTargetId(int id)
         {
-            SetField(fieldIds.cjd, id);
+            SetField(fieldIds.InstrumentId, id);
         }
     }
 
@@ -396,58 +396,58 @@ namespace TalnoNor.Messages
 
         public void SetUserId(int userId)
         {
-            SetField(fieldIds.clq, userId);
+            SetField(fieldIds.UserId, userId);
         }
 
         public string GetPassword()
         {
-            return (string)GetField(fieldIds.cii);
+            return (string)GetField(fieldIds.Password);
         }
 
         public void SetPassword(string password)
         {
-            SetField(fieldIds.cii, password);
+            SetField(fieldIds.Password, password);
         }
 
         public string GetNewPassword()
         {
-            return (string)GetField(fieldIds.cqp);
+            return (string)GetField(fieldIds.NewPassword);
         }
 
         public void SetNewPassword(string password)
         {
-            SetField(fieldIds.cqp, password);
+            SetField(fieldIds.NewPassword, password);
         }
 
         public void SetVerificationPassword(string verificationPassword)
         {
-            SetField(fieldIds.clv, verificationPassword);
+            SetField(fieldIds.VerificationPassword, verificationPassword);
         }
 
         public void SetRequestId(int requestId)
         {
-            SetField(fieldIds.cix, requestId);
+            SetField(fieldIds.RequestId, requestId);
         }
 
         public int GetStatus()
         {
             // The status is stored as a byte and widened to int.
-            return (byte)GetField(fieldIds.cvy);
+            return (byte)GetField(fieldIds.ChangePwdStatus);
         }
 
         public int GetSessionIndex()
         {
             // An absent session index reads as 0.
-            if (!HasField(fieldIds.dnt))
+            if (!HasField(fieldIds.FieldMinPasswordLength))
                 return 0;
 
-            return (int)GetField(fieldIds.dnt);
+            return (int)GetField(fieldIds.FieldMinPasswordLength);
         }
 
         public string Token
         {
-            get { return GetField(fieldIds.dil) as string; }
-            set { SetField(fieldIds.dil, value); }
+            get { return GetField(fieldIds.AccessToken) as string; }
+            set { SetField(fieldIds.AccessToken, value); }
         }
     }
 
@@ -467,27 +467,27 @@ namespace TalnoNor.Messages
 
         public string GetPassword()
         {
-            return (string)GetField(fieldIds.cii);
+            return (string)GetField(fieldIds.Password);
         }
 
         public void SetPassword(string password)
         {
-            SetField(fieldIds.cii, password);
+            SetField(fieldIds.Password, password);
         }
 
         public string GetNewPassword()
         {
-            return (string)GetField(fieldIds.cqp);
+            return (string)GetField(fieldIds.NewPassword);
         }
 
         public void SetNewPassword(string password)
         {
-            SetField(fieldIds.cqp, password);
+            SetField(fieldIds.NewPassword, password);
         }
 
         public byte GetStatus()
         {
-            return (byte)GetField(fieldIds.cvy);
+            return (byte)GetField(fieldIds.ChangePwdStatus);
         }
 
         public static void Process(MessageProcessor2 processor, Messages3.__nfd8ad86ec400bd5c6131d595 message)
@@ -553,202 +553,202 @@ namespace TalnoNor.Messages
 
         public string GetAccounts()
         {
-            return (string)GetField(fieldIds.cmh);
+            return (string)GetField(fieldIds.Accounts);
         }
 
         public void SetAccounts(string accounts)
         {
-            SetField(fieldIds.cmh, accounts);
+            SetField(fieldIds.Accounts, accounts);
         }
 
         public string GetAllowedAccounts()
         {
-            return (string)GetField(fieldIds.cqs);
+            return (string)GetField(fieldIds.Accs);
         }
 
         public void SetAllowedAccounts(string accs)
         {
-            SetField(fieldIds.cqs, accs);
+            SetField(fieldIds.Accs, accs);
         }
 
         public string GetRoutes()
         {
-            return (string)GetField(fieldIds.cjl);
+            return (string)GetField(fieldIds.RouteList);
         }
 
         public void SetRoutes(string routes)
         {
-            SetField(fieldIds.cjl, routes);
+            SetField(fieldIds.RouteList, routes);
         }
 
         public string GetInstruments()
         {
-            return (string)GetField(fieldIds.cqt);
+            return (string)GetField(fieldIds.InstrumentList);
         }
 
         public void SetInstruments(string instruments)
         {
-            SetField(fieldIds.cqt, instruments);
+            SetField(fieldIds.InstrumentList, instruments);
         }
 
         public string GetRules()
         {
-            return (string)GetField(fieldIds.cqu);
+            return (string)GetField(fieldIds.RulesList);
         }
 
         public void SetRules(string rules)
         {
-            SetField(fieldIds.cqu, rules);
+            SetField(fieldIds.RulesList, rules);
         }
 
         public string GetReports()
         {
-            return (string)GetField(fieldIds.cqv);
+            return (string)GetField(fieldIds.Reports);
         }
 
         public void SetReports(string reports)
         {
-            SetField(fieldIds.cqv, reports);
+            SetField(fieldIds.Reports, reports);
         }
 
         public bool IsPasswordExpired()
         {
-            return (bool)GetField(fieldIds.cqw);
+            return (bool)GetField(fieldIds.IsPwdExpired);
         }
 
         public void SetPasswordExpired(bool isPwdExpired)
         {
-            SetField(fieldIds.cqw, isPwdExpired);
+            SetField(fieldIds.IsPwdExpired, isPwdExpired);
         }
 
         public string GetFirstName()
         {
-            return (string)GetField(fieldIds.clz);
+            return (string)GetField(fieldIds.Firstname);
         }
 
         public void SetFirstName(string firstName)
         {
-            SetField(fieldIds.clz, firstName);
+            SetField(fieldIds.Firstname, firstName);
         }
 
         public string GetLastName()
         {
-            return (string)GetField(fieldIds.cma);
+            return (string)GetField(fieldIds.Lastname);
         }
 
         public void SetLastName(string lastName)
         {
-            SetField(fieldIds.cma, lastName);
+            SetField(fieldIds.Lastname, lastName);
         }
 
         public string GetMiddleName()
         {
-            return (string)GetField(fieldIds.cmb);
+            return (string)GetField(fieldIds.Middlename);
         }
 
         public void SetMiddleName(string middleName)
         {
-            SetField(fieldIds.cmb, middleName);
+            SetField(fieldIds.Middlename, middleName);
         }
 
         public string GetAddress()
         {
-            return (string)GetField(fieldIds.cmc);
+            return (string)GetField(fieldIds.StreetAddress);
         }
 
         public void SetAddress(string address)
         {
-            SetField(fieldIds.cmc, address);
+            SetField(fieldIds.StreetAddress, address);
         }
 
         public string GetCity()
         {
-            return (string)GetField(fieldIds.cmd);
+            return (string)GetField(fieldIds.City);
         }
 
         public void SetCity(string city)
         {
-            SetField(fieldIds.cmd, city);
+            SetField(fieldIds.City, city);
         }
 
         public string GetCountry()
         {
-            return (string)GetField(fieldIds.cme);
+            return (string)GetField(fieldIds.Country);
         }
 
         public void SetCountry(string conntry)
         {
-            SetField(fieldIds.cme, conntry);
+            SetField(fieldIds.Country, conntry);
         }
 
         public string GetZip()
         {
-            return (string)GetField(fieldIds.cmf);
+            return (string)GetField(fieldIds.Zip);
         }
 
         public void SetZip(string zip)
         {
-            SetField(fieldIds.cmf, zip);
+            SetField(fieldIds.Zip, zip);
         }
 
         public string GetState()
         {
-            return (string)GetField(fieldIds.cmg);
+            return (string)GetField(fieldIds.State);
         }
 
         public void SetState(string state)
         {
-            SetField(fieldIds.cmg, state);
+            SetField(fieldIds.State, state);
         }
 
         public string GetPhone()
         {
-            return (string)GetField(fieldIds.cqx);
+            return (string)GetField(fieldIds.Phone);
         }
 
         public void SetPhone(string phone)
         {
-            SetField(fieldIds.cqx, phone);
+            SetField(fieldIds.Phone, phone);
         }
 
         public string GetPhonePassword()
         {
-            return (string)GetField(fieldIds.cqy);
+            return (string)GetField(fieldIds.PhonePwd);
         }
 
         public void SetPhonePassword(string phonePwd)
         {
-            SetField(fieldIds.cqy, phonePwd);
+            SetField(fieldIds.PhonePwd, phonePwd);
         }
 
         public string GetEmail()
         {
-            return (string)GetField(fieldIds.cqz);
+            return (string)GetField(fieldIds.Email);
         }
 
         public void SetEmail(string email)
         {
-            SetField(fieldIds.cqz, email);
+            SetField(fieldIds.Email, email);
         }
 
         public bool IsBlocked()
         {
-            return (bool)GetField(fieldIds.cra);
+            return (bool)GetField(fieldIds.IsBlocked);
         }
 
         public void SetBlocked(bool blocked)
         {
-            SetField(fieldIds.cra, blocked);
+            SetField(fieldIds.IsBlocked, blocked);
         }
 
         public bool NeedsVerification()
         {
-            return (bool)GetField(fieldIds.cmi);
+            return (bool)GetField(fieldIds.NeedVerificationPwd);
         }
 
         public void SetNeedsVerification(bool needVerification)
         {
-            SetField(fieldIds.cmi, needVerification);
+            SetField(fieldIds.NeedVerificationPwd, needVerification);
         }
     }
 
@@ -769,14 +769,14 @@ namespace TalnoNor.Messages
         public TradeDirection Status
         {
             // The status is unboxed as a byte first, then cast to TradeDirection.
-            get { return (TradeDirection)(byte)GetField(fieldIds.cvr); }
+            get { return (TradeDirection)(byte)GetField(fieldIds.NodeId); }
         }
 
         public byte Flags
         {
             get
             {
-                return (byte)GetField(fieldIds.dib);
+                return (byte)GetField(fieldIds.NodeState);
             }
         }
     }
@@ -823,12 +823,12 @@ namespace TalnoNor.Messages
             {
                 // An absent request id is reported as -1, not 0. The id is stored as an int, so
                 // the setter narrows the long and values outside the int range do not round-trip.
-                var isAnyId = Fields.HasField(fieldIds.cix);
+                var isAnyId = Fields.HasField(fieldIds.RequestId);
                 if (!isAnyId)
                     return -1;
-                return (int)GetField(fieldIds.cix);
+                return (int)GetField(fieldIds.RequestId);
             }
-            set { SetField(fieldIds.cix, (int)value); }
+            set { SetField(fieldIds.RequestId, (int)value); }
         }
     }
 
@@ -839,33 +839,33 @@ namespace TalnoNor.Messages
             get
             {
                 // An absent user id reads as 0.
-                if (!HasField(fieldIds.clq))
+                if (!HasField(fieldIds.UserId))
                     return 0;
                 else
-                    return (int)GetField(fieldIds.clq);
+                    return (int)GetField(fieldIds.UserId);
             }
-            set { SetField(fieldIds.clq, value); }
+            set { SetField(fieldIds.UserId, value); }
         }
 
         public long? Quantity
         {
-            get { return this.fields.GetValueAs<long?>(fieldIds.dhl); }
+            get { return this.fields.GetValueAs<long?>(fieldIds.TradableInstrumentId); }
             // A null value leaves any existing field untouched, so a null here does not clear it.
             set
             {
                 if (value.HasValue)
-                    fields.SetValue(fieldIds.dhl, value.Value);
+                    fields.SetValue(fieldIds.TradableInstrumentId, value.Value);
             }
         }
 
         public byte? Mode
         {
-            get { return this.fields.GetValueAs<byte?>(fieldIds.ckf); }
+            get { return this.fields.GetValueAs<byte?>(fieldIds.Type); }
             // A null here likewise leaves the field as it was.
             set
             {
                 if (value.HasValue)
-                    fields.SetValue(fieldIds.ckf, value.Value);
+                    fields.SetValue(fieldIds.Type, value.Value);
             }
         }
 
@@ -873,18 +873,18 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return (DateTime)GetField(fieldIds.cjj);
+                return (DateTime)GetField(fieldIds.BeginDayDate);
             }
-            set { SetField(fieldIds.cjj, value); }
+            set { SetField(fieldIds.BeginDayDate, value); }
         }
 
         public DateTime EndTime
         {
             get
             {
-                return (DateTime)GetField(fieldIds.cjk);
+                return (DateTime)GetField(fieldIds.EndDayDate);
             }
-            set { SetField(fieldIds.cjk, value); }
+            set { SetField(fieldIds.EndDayDate, value); }
         }
         private TimeWindowRequest()
             : this(new FieldSet())
@@ -916,9 +916,9 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return (int)GetField(fieldIds.dmk);
+                return (int)GetField(fieldIds.FieldProductId);
             }
-            set { SetField(fieldIds.dmk, value); }
+            set { SetField(fieldIds.FieldProductId, value); }
         }
 
         public SequenceUpdate()
@@ -959,14 +959,14 @@ namespace TalnoNor.Messages
             // The getter reads the field as a tick count (long), while the setter stores a
             // DateTime. A read after a local set succeeds only if the field set converts between
             // the two.
-            get { return new DateTime((long)GetField(fieldIds.ckl)); }
-            set { SetField(fieldIds.ckl, value); }
+            get { return new DateTime((long)GetField(fieldIds.StartTime)); }
+            set { SetField(fieldIds.StartTime, value); }
         }
 
         private DateTime ToDate
         {
-            get { return new DateTime((long)GetField(fieldIds.cty)); }
-            set { SetField(fieldIds.cty, value); }
+            get { return new DateTime((long)GetField(fieldIds.EndTime)); }
+            set { SetField(fieldIds.EndTime, value); }
         }
 
         internal static void Process(MessageProcessor2 selviFenMsgProcessor, Messages3.__n2950be32b2da208a1eae8f48 message)
@@ -988,9 +988,9 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return (int)GetField(fieldIds.dmk);
+                return (int)GetField(fieldIds.FieldProductId);
             }
-            set { SetField(fieldIds.dmk, value); }
+            set { SetField(fieldIds.FieldProductId, value); }
         }
 
         private com.TalnoNor.Trading.commons.cache.EntitlementSystem.EntitlementProductRequestType ProductRequestType
@@ -999,11 +999,11 @@ namespace TalnoNor.Messages
             {
                 // The field is unboxed as a byte before the enum cast, matching the setter's byte
                 // storage.
-                return (com.TalnoNor.Trading.commons.cache.EntitlementSystem.EntitlementProductRequestType)(byte)GetField(fieldIds.dmr);
+                return (com.TalnoNor.Trading.commons.cache.EntitlementSystem.EntitlementProductRequestType)(byte)GetField(fieldIds.FieldProductRequestType);
             }
             set
             {
-                SetField(fieldIds.dmr, (byte)value);
+                SetField(fieldIds.FieldProductRequestType, (byte)value);
             }
         }
 
@@ -1059,22 +1059,22 @@ namespace TalnoNor.Messages
         public void SetPlaceholderPassword()
         {
             // A fixed literal password is stored in the password field.
-            SetField(fieldIds.cii, "hello");
+            SetField(fieldIds.Password, "hello");
         }
 
         public string GetPassword()
         {
-            return (string)GetField(fieldIds.cii);
+            return (string)GetField(fieldIds.Password);
         }
 
         public string GetVersion()
         {
-            return (string)GetField(fieldIds.clu);
+            return (string)GetField(fieldIds.ProtocolId);
         }
 
         public void SetVersion(string version)
         {
-            SetField(fieldIds.clu, version);
+            SetField(fieldIds.ProtocolId, version);
         }
 
         /// <summary>
@@ -1083,21 +1083,21 @@ namespace TalnoNor.Messages
         /// </summary>
         public int GetBuildNumber()
         {
-            if (!Fields.HasField(fieldIds.crt))
+            if (!Fields.HasField(fieldIds.MaxSelvifenFieldIndex))
                 return Int32.MaxValue;
 
-            return (int)GetField(fieldIds.crt);
+            return (int)GetField(fieldIds.MaxSelvifenFieldIndex);
         }
 
         public void SetBuildNumber(int number)
         {
-            SetField(fieldIds.crt, number);
+            SetField(fieldIds.MaxSelvifenFieldIndex, number);
         }
 
         /// <summary>
         /// An absent message id reads as 0.
         /// </summary>
-        public long MessageId { get { return Fields.HasField(fieldIds.cik) ? Fields.GetLong(fieldIds.cik) : default(long); } }
+        public long MessageId { get { return Fields.HasField(fieldIds.Id) ? Fields.GetLong(fieldIds.Id) : default(long); } }
     }
 
     internal class CodeListRequest : TradeMessageBase
@@ -1118,20 +1118,20 @@ namespace TalnoNor.Messages
         /// </summary>
         public int GetNumber()
         {
-            if (!Fields.HasField(fieldIds.crt))
+            if (!Fields.HasField(fieldIds.MaxSelvifenFieldIndex))
                 return Int32.MaxValue;
 
-            return (int)GetField(fieldIds.crt);
+            return (int)GetField(fieldIds.MaxSelvifenFieldIndex);
         }
 
         public void SetNumber(int number)
         {
-            SetField(fieldIds.crt, number);
+            SetField(fieldIds.MaxSelvifenFieldIndex, number);
         }
 
         public void SetCodes(int[] codes)
         {
-            SetField(fieldIds.dgm, codes);
+            SetField(fieldIds.MessageCode, codes);
         }
     }
 
@@ -1141,12 +1141,12 @@ namespace TalnoNor.Messages
         {
             get
             {
-                if (!HasField(fieldIds.clq))
+                if (!HasField(fieldIds.UserId))
                     return 0;
                 else
-                    return (int)GetField(fieldIds.clq);
+                    return (int)GetField(fieldIds.UserId);
             }
-            set { SetField(fieldIds.clq, value); }
+            set { SetField(fieldIds.UserId, value); }
         }
 
 
@@ -1154,17 +1154,17 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return (DateTime)GetField(fieldIds.cjj);
+                return (DateTime)GetField(fieldIds.BeginDayDate);
             }
-            set { SetField(fieldIds.cjj, value); }
+            set { SetField(fieldIds.BeginDayDate, value); }
         }
 
         public DateTime EndTime
         {
             get          {
-                return (DateTime) GetField(fieldIds.cjk);
+                return (DateTime) GetField(fieldIds.EndDayDate);
             }
-            set { SetField(fieldIds.cjk, value); }
+            set { SetField(fieldIds.EndDayDate, value); }
         }
 
         private TimeWindowNotice()
@@ -1206,70 +1206,70 @@ namespace TalnoNor.Messages
 
         public string GetVerificationPassword()
         {
-            return (string)GetField(fieldIds.clv);
+            return (string)GetField(fieldIds.VerificationPassword);
         }
 
         public void SetVerificationPassword(string verificationPassword)
         {
-            SetField(fieldIds.clv, verificationPassword);
+            SetField(fieldIds.VerificationPassword, verificationPassword);
         }
 
         public void SetTokenId(string tokenID)
         {
-            SetField(fieldIds.dhi, tokenID);
+            SetField(fieldIds.TokenId, tokenID);
         }
 
         public string GetTokenId()
         {
-            if (!Fields.HasField(fieldIds.dhi))
+            if (!Fields.HasField(fieldIds.TokenId))
                 return null;
 
-            return (string)GetField(fieldIds.dhi);
+            return (string)GetField(fieldIds.TokenId);
         }
 
         public void SetBuildDate(string dateOfBuild)
         {
-            SetField(fieldIds.clw, dateOfBuild);
+            SetField(fieldIds.DateOfBuild, dateOfBuild);
         }
 
         public void SetConnectionMode(ServerConnectionMode mode)
         {
-            SetField(fieldIds.clx, (int)mode);
+            SetField(fieldIds.ConnectionMode, (int)mode);
         }
 
         public void SetToken(string token)
         {
-            SetField(fieldIds.dil, token);
+            SetField(fieldIds.AccessToken, token);
         }
 
         public void SetClientType(int ctype)
         {
-            SetField(fieldIds.cly, ctype);
+            SetField(fieldIds.ClientType, ctype);
         }
 
         public string GetLogin()
         {
-            return (string)GetField(fieldIds.cih);
+            return (string)GetField(fieldIds.Login);
         }
 
         public void SetLogin(string login)
         {
-            SetField(fieldIds.cih, login);
+            SetField(fieldIds.Login, login);
         }
 
         public void SetPassword(string password)
         {
-            SetField(fieldIds.cii, password);
+            SetField(fieldIds.Password, password);
         }
 
         public string GetSessionId()
         {
-            return (string)GetField(fieldIds.cij);
+            return (string)GetField(fieldIds.SessionId);
         }
 
         public void SetSessionId(string sessionId)
         {
-            SetField(fieldIds.cij, sessionId);
+            SetField(fieldIds.SessionId, sessionId);
         }
 
         /// <summary>
@@ -1278,79 +1278,79 @@ namespace TalnoNor.Messages
         /// </summary>
         public int? GetUserId()
         {
-            return (int?)GetField(fieldIds.clq);
+            return (int?)GetField(fieldIds.UserId);
         }
 
         public void SetUserId(int id)
         {
-            SetField(fieldIds.clq, id);
+            SetField(fieldIds.UserId, id);
         }
 
         public string GetFirstName()
         {
-            return (string)GetField(fieldIds.clz);
+            return (string)GetField(fieldIds.Firstname);
         }
 
         public byte GetAccessLevel()
         {
             // Convert.ToByte accepts any convertible numeric type stored in the field, but it
             // throws if the value lies outside 0 to 255.
-            return Convert.ToByte(GetField(fieldIds.dgd));
+            return Convert.ToByte(GetField(fieldIds.TradingUnlockLogic));
         }
 
         public string GetLastName()
         {
-            return (string)GetField(fieldIds.cma);
+            return (string)GetField(fieldIds.Lastname);
         }
 
         public string GetMiddleName()
         {
-            return (string)GetField(fieldIds.cmb);
+            return (string)GetField(fieldIds.Middlename);
         }
 
         public string GetAddress()
         {
-            return (string)GetField(fieldIds.cmc);
+            return (string)GetField(fieldIds.StreetAddress);
         }
 
         public string GetCity()
         {
-            return (string)GetField(fieldIds.cmd);
+            return (string)GetField(fieldIds.City);
         }
 
         public string GetCountry()
         {
-            return (string)GetField(fieldIds.cme);
+            return (string)GetField(fieldIds.Country);
         }
 
         public string GetZip()
         {
-            return (string)GetField(fieldIds.cmf);
+            return (string)GetField(fieldIds.Zip);
         }
 
         public string GetState()
         {
-            return (string)GetField(fieldIds.cmg);
+            return (string)GetField(fieldIds.State);
         }
 
         public string GetAccounts()
         {
-            return (string)GetField(fieldIds.cmh);
+            return (string)GetField(fieldIds.Accounts);
         }
 
         public void SetAccounts(string accounts)
         {
-            SetField(fieldIds.cmh, accounts);
+            SetField(fieldIds.Accounts, accounts);
         }
 
         public bool NeedsVerification()
         {
             // A missing flag counts as false, so a server that omits the field means no
             // verification and not blocked.
-            if (!Fields.HasField(fieldIds.cmi))
+            if (!Fields.HasField(fieldIds.NeedVerificationPwd))
                 return false;
 
-            return (bool)GetField(fieldIds.cmi);
+            return (bool)GetField(fieldIds.NeedVerificationPwd);
         }
 
         public VerificationMode GetVerificationMode()
@@ -1359,8 +1359,8 @@ namespace TalnoNor.Messages
             // missing, VerificationMode.enm is used. When no verification is needed the result is
             // always 0.
             if (NeedsVerification())
-                if (Fields.HasField(fieldIds.ddm))
-                    return (VerificationMode)((byte)GetField(fieldIds.ddm));
+                if (Fields.HasField(fieldIds.TwoFaType))
+                    return (VerificationMode)((byte)GetField(fieldIds.TwoFaType));
                 else
                     return VerificationMode.enm;
 
@@ -1369,43 +1369,43 @@ namespace TalnoNor.Messages
 
         public bool IsBlocked()
         {
-            if (!Fields.HasField(fieldIds.cmj))
+            if (!Fields.HasField(fieldIds.PwdExpired))
                 return false;
 
-            return (bool)GetField(fieldIds.cmj);
+            return (bool)GetField(fieldIds.PwdExpired);
         }
 
         public int GetOffset()
         {
-            if (!Fields.HasField(fieldIds.cmk))
+            if (!Fields.HasField(fieldIds.TimeZoneOffset))
                 return 0;
 
-            return (int)GetField(fieldIds.cmk);
+            return (int)GetField(fieldIds.TimeZoneOffset);
         }
 
         public void SetOffset(int offset)
         {
-            SetField(fieldIds.cmk, offset);
+            SetField(fieldIds.TimeZoneOffset, offset);
         }
 
         public string GetIdentifier()
         {
             // An absent identifier reads as an empty string, while absent token and note read as
             // null.
-            if (!Fields.HasField(fieldIds.cxy))
+            if (!Fields.HasField(fieldIds.TimeZoneId))
                 return "";
 
-            return (string)GetField(fieldIds.cxy);
+            return (string)GetField(fieldIds.TimeZoneId);
         }
 
         public void SetIdentifier(string id)
         {
-            SetField(fieldIds.cxy, id);
+            SetField(fieldIds.TimeZoneId, id);
         }
 
         public void SetBrandingKey(string brandingKey)
         {
-            SetField(fieldIds.crj, brandingKey);
+            SetField(fieldIds.BrandingKey, brandingKey);
         }
 
         /// <summary>
@@ -1413,57 +1413,57 @@ namespace TalnoNor.Messages
         /// </summary>
         public void SetIpAddress(string IP)
         {
-            SetField(fieldIds.cmr, IP);
+            SetField(fieldIds.Source, IP);
         }
 
         public void SetRememberMe(bool value)
         {
             // Remember-me goes on the wire as a byte, 1 or 0, not as a bool, unlike keep-alive
             // below.
-            fields.SetByte(fieldIds.ciu, value ? (byte)1 : (byte)0);
+            fields.SetByte(fieldIds.None, value ? (byte)1 : (byte)0);
         }
 
         public bool? GetKeepAlive()
         {
-            return fields.GetNullableBool(fieldIds.cld);
+            return fields.GetNullableBool(fieldIds.IsUnfixedList);
         }
 
         public void SetKeepAlive(bool value)
         {
-            fields.SetBool(fieldIds.cld, value );
+            fields.SetBool(fieldIds.IsUnfixedList, value );
         }
 
         public void SetExternalResourceId(byte extResId)
         {
-            fields.SetByte(fieldIds.dhk, extResId);
+            fields.SetByte(fieldIds.ExtResource, extResId);
         }
 
         public string GetNote()
         {
-            if (!Fields.HasField(fieldIds.dic))
+            if (!Fields.HasField(fieldIds.VerificationDescription))
                 return null;
 
-            return fields.GetString(fieldIds.dic);
+            return fields.GetString(fieldIds.VerificationDescription);
         }
 
         public void SetNote(string text)
         {
-            SetField(fieldIds.dic, text);
+            SetField(fieldIds.VerificationDescription, text);
         }
 
         public string GetKind()
         {
-            return fields.GetString(fieldIds.did);
+            return fields.GetString(fieldIds.VerificationType);
         }
 
         public void SetKind(string type)
         {
-            SetField(fieldIds.did, type);
+            SetField(fieldIds.VerificationType, type);
         }
 
         public void SetCustomerNumber(string customerNo)
         {
-            SetField(fieldIds.dmt, customerNo);
+            SetField(fieldIds.FieldExternalAccount, customerNo);
         }
 
         public override string ToString()
@@ -1488,27 +1488,27 @@ namespace TalnoNor.Messages
 
         public string GetText()
         {
-            return (string)GetField(fieldIds.cmp);
+            return (string)GetField(fieldIds.Text);
         }
 
         public void SetText(string text)
         {
-            SetField(fieldIds.cmp, text);
+            SetField(fieldIds.Text, text);
         }
 
         public string GetSessionId()
         {
-            return (string)GetField(fieldIds.cij);
+            return (string)GetField(fieldIds.SessionId);
         }
 
         public void SetSessionId(string sessionId)
         {
-            SetField(fieldIds.cij, sessionId);
+            SetField(fieldIds.SessionId, sessionId);
         }
 
         public void SetUserId(int userId)
         {
-            SetField(fieldIds.clq, userId);
+            SetField(fieldIds.UserId, userId);
         }
 
         /// <summary>
@@ -1516,7 +1516,7 @@ namespace TalnoNor.Messages
         /// </summary>
         public short? GetCode()
         {
-            object test = this.GetField(fieldIds.cxu);
+            object test = this.GetField(fieldIds.ErrorCode);
 
             if (test == null)
                 return default;
@@ -1527,7 +1527,7 @@ namespace TalnoNor.Messages
         public byte? GetStatusCode()
         {
             // This cast throws if the field is stored as anything but a byte.
-            return (byte?)this.GetField(fieldIds.ckf);
+            return (byte?)this.GetField(fieldIds.Type);
         }
     }
 }

@@ -18,14 +18,14 @@ namespace TalnoNor.Messages
     {
         public double Price
         {
-            get { return GetDouble(Schema.dkh); }
-            set { SetDouble(Schema.dkh, value); }
+            get { return GetDouble(Schema.FieldPercent); }
+            set { SetDouble(Schema.FieldPercent, value); }
         }
 
         public DateTime Timestamp
         {
-            get { return GetDateTime(Schema.ciq); }
-            set { SetDateTime(Schema.ciq, value); }
+            get { return GetDateTime(Schema.Date); }
+            set { SetDateTime(Schema.Date, value); }
         }
 
         public QuoteSnapshot() : base(87)
@@ -41,26 +41,26 @@ namespace TalnoNor.Messages
     {
         public double Price
         {
-            get { return GetDouble(Schema.dkh); }
-            set { SetDouble(Schema.dkh, value); }
+            get { return GetDouble(Schema.FieldPercent); }
+            set { SetDouble(Schema.FieldPercent, value); }
         }
 
         public DateTime Timestamp
         {
-            get { return GetDateTime(Schema.ciq); }
-            set { SetDateTime(Schema.ciq, value); }
+            get { return GetDateTime(Schema.Date); }
+            set { SetDateTime(Schema.Date, value); }
         }
 
         public long Volume
         {
-            get { return GetLong(Schema.dhl); }
-            set { SetLong(Schema.dhl, value); }
+            get { return GetLong(Schema.TradableInstrumentId); }
+            set { SetLong(Schema.TradableInstrumentId, value); }
         }
 
         public int QuoteRouteId
         {
-            get { return GetInt(Schema.cll); }
-            set { SetInt(Schema.cll, value); }
+            get { return GetInt(Schema.RouteId); }
+            set { SetInt(Schema.RouteId, value); }
         }
 
         public QuoteDetails() : base(88)
@@ -88,37 +88,37 @@ namespace TalnoNor.Messages
 
         public string GetName()
         {
-            return GetString(Schema.cja);
+            return GetString(Schema.Name);
         }
 
         public DateTime GetCreatedAt()
         {
-            return GetDateTime(Schema.ckl);
+            return GetDateTime(Schema.StartTime);
         }
 
         public DateTime GetExpiresAt()
         {
-            return GetDateTime(Schema.cty);
+            return GetDateTime(Schema.EndTime);
         }
 
         public string GetCode()
         {
-            return GetString(Schema.crj);
+            return GetString(Schema.BrandingKey);
         }
 
         public long GetQuantity()
         {
-            return GetLong(Schema.cpy);
+            return GetLong(Schema.Size);
         }
 
         public int GetStatus()
         {
-            return GetInt(Schema.ctz);
+            return GetInt(Schema.Version);
         }
 
         public bool IsActive()
         {
-            return GetBool(Schema.cua);
+            return GetBool(Schema.IsCompressed);
         }
     }
 
@@ -138,52 +138,52 @@ namespace TalnoNor.Messages
 
         public DateTime GetTradeTime()
         {
-            return GetDateTime(Schema.cqk);
+            return GetDateTime(Schema.Timestamp);
         }
 
         public byte? GetPriority()
         {
-            return GetNullableByte(Schema.cjh);
+            return GetNullableByte(Schema.BarsType);
         }
 
         public double? GetBidPrice()
         {
-            return GetNullableDouble(Schema.cpo);
+            return GetNullableDouble(Schema.Open);
         }
 
         public double? GetAskPrice()
         {
-            return GetNullableDouble(Schema.cpp);
+            return GetNullableDouble(Schema.High);
         }
 
         public double? GetLastPrice()
         {
-            return GetNullableDouble(Schema.cpq);
+            return GetNullableDouble(Schema.Low);
         }
 
         public double? GetOpenPrice()
         {
-            return GetNullableDouble(Schema.cnl);
+            return GetNullableDouble(Schema.ClosePrice);
         }
 
         public double? GetClosePrice()
         {
-            return GetNullableDouble(Schema.cza);
+            return GetNullableDouble(Schema.MainClosePrice);
         }
 
         public double? GetHighPrice()
         {
-            return GetNullableDouble(Schema.cpl);
+            return GetNullableDouble(Schema.Ask);
         }
 
         public double? GetLowPrice()
         {
             // The double field is preferred; the integer field is a fallback, and null means
             // neither is present.
-            if (HasField(Schema.cyn))
-                return GetDouble(Schema.cyn);
-            if (HasField(Schema.cpn))
-                return GetInt(Schema.cpn);
+            if (HasField(Schema.AskVolume))
+                return GetDouble(Schema.AskVolume);
+            if (HasField(Schema.AskSize))
+                return GetInt(Schema.AskSize);
             return null;
         }
 
@@ -191,21 +191,21 @@ namespace TalnoNor.Messages
         {
             // This is not a nullable read, so the result is never null, even though the return
             // type allows it.
-            return GetDouble(Schema.cpk);
+            return GetDouble(Schema.Bid);
         }
 
         public double? GetMinPrice()
         {
-            if (HasField(Schema.cym))
-                return GetDouble(Schema.cym);
-            if (HasField(Schema.cpm))
-                return GetInt(Schema.cpm);
+            if (HasField(Schema.BidVolume))
+                return GetDouble(Schema.BidVolume);
+            if (HasField(Schema.BidSize))
+                return GetInt(Schema.BidSize);
             return null;
         }
 
         public double? GetPointSize()
         {
-            return GetNullableDouble(Schema.cir);
+            return GetNullableDouble(Schema.Price);
         }
 
         /// <summary>
@@ -214,44 +214,44 @@ namespace TalnoNor.Messages
         /// </summary>
         public double? GetMaxPrice()
         {
-            if (HasField(Schema.cyl))
-                return GetDouble(Schema.cyl);
-            if (HasField(Schema.cpy))
-                return GetLong(Schema.cpy);
+            if (HasField(Schema.Volume))
+                return GetDouble(Schema.Volume);
+            if (HasField(Schema.Size))
+                return GetLong(Schema.Size);
             return null;
         }
 
         public byte? GetSide()
         {
-            return GetNullableByte(Schema.cwv);
+            return GetNullableByte(Schema.SessionPeriodType);
         }
 
         public long GetVolume()
         {
-            return GetLong(Schema.cyd);
+            return GetLong(Schema.Ticks);
         }
 
         public byte? GetStatusCode()
         {
-            return GetNullableByte(Schema.ckf);
+            return GetNullableByte(Schema.Type);
         }
 
         public PositionKind? GetKind()
         {
             if (
-                HasField(Schema.ddf))
-                return new PositionKind(GetInt(Schema.ddf));
+                HasField(Schema.SourceBuyerSellerId))
+                return new PositionKind(GetInt(Schema.SourceBuyerSellerId));
             return null;
         }
 
         public short? GetDecimals()
         {
-            return GetNullableShort(Schema.dku);
+            return GetNullableShort(Schema.FieldSubId);
         }
 
         public long? GetSequence()
         {
-            return GetNullableLong(Schema.dkv);
+            return GetNullableLong(Schema.FieldSubIdDate);
         }
     }
 
@@ -271,22 +271,22 @@ namespace TalnoNor.Messages
 
         public void SetName(string name)
         {
-            SetValue(Schema.cja, name);
+            SetValue(Schema.Name, name);
         }
 
         public void SetDescription(string name)
         {
-            SetValue(Schema.crb, name);
+            SetValue(Schema.Value, name);
         }
 
         public void SetRestriction(int restriction)
         {
-            SetValue(Schema.djn, restriction);
+            SetValue(Schema.FieldRestriction, restriction);
         }
 
         public void SetOverridden(bool isOverriden)
         {
-            SetValue(Schema.djo, isOverriden);
+            SetValue(Schema.FieldIsOverridden, isOverriden);
         }
     }
 
@@ -302,26 +302,26 @@ namespace TalnoNor.Messages
 
         public int AccountId
         {
-            get { return GetInt(Schema.clp); }
-            set { SetInt(Schema.clp, value); }
+            get { return GetInt(Schema.AccountId); }
+            set { SetInt(Schema.AccountId, value); }
         }
 
         public int Quantity
         {
-            get { return GetInt(Schema.dkg); }
-            set { SetInt(Schema.dkg, value); }
+            get { return GetInt(Schema.FieldPortfolioModelId); }
+            set { SetInt(Schema.FieldPortfolioModelId, value); }
         }
 
         public int Side
         {
-            get { return OrderEntryMessage.ToOrderTypeCode(GetByte(Schema.clb)); }
-            set { SetByte(Schema.clb, OrderEntryMessage.ToOrderTypeByte(value)); }
+            get { return OrderEntryMessage.ToOrderTypeCode(GetByte(Schema.OrderType)); }
+            set { SetByte(Schema.OrderType, OrderEntryMessage.ToOrderTypeByte(value)); }
         }
 
         public int TimeInForce
         {
-            get { return OrderEntryMessage.ToValidityCode(GetByte(Schema.clf)); }
-            set { SetByte(Schema.clf, OrderEntryMessage.ToValidityByte(value)); }
+            get { return OrderEntryMessage.ToValidityCode(GetByte(Schema.Validity)); }
+            set { SetByte(Schema.Validity, OrderEntryMessage.ToValidityByte(value)); }
         }
     }
 
@@ -337,21 +337,21 @@ namespace TalnoNor.Messages
 
         public long? TradableId
         {
-            get { return GetNullableLong(Schema.dhl); }
+            get { return GetNullableLong(Schema.TradableInstrumentId); }
             // Assigning null throws, because .Value is read before the field is set.
-            set { SetLong(Schema.dhl, value.Value); }
+            set { SetLong(Schema.TradableInstrumentId, value.Value); }
         }
 
         public int? QuoteRouteId
         {
-            get { return GetNullableInt(Schema.cll); }
-            set { SetInt(Schema.cll, value.Value); }
+            get { return GetNullableInt(Schema.RouteId); }
+            set { SetInt(Schema.RouteId, value.Value); }
         }
 
         public double Price
         {
-            get { return GetDouble(Schema.dkh); }
-            set { SetDouble(Schema.dkh, value); }
+            get { return GetDouble(Schema.FieldPercent); }
+            set { SetDouble(Schema.FieldPercent, value); }
         }
     }
 
@@ -405,68 +405,68 @@ namespace TalnoNor.Messages
 
         public int AccountId
         {
-            get { return GetInt(Schema.clp); }
-            set { SetInt(Schema.clp, value); }
+            get { return GetInt(Schema.AccountId); }
+            set { SetInt(Schema.AccountId, value); }
         }
 
         public long TradableId
         {
-            get { return GetLong(Schema.dhl); }
-            set { SetLong(Schema.dhl, value); }
+            get { return GetLong(Schema.TradableInstrumentId); }
+            set { SetLong(Schema.TradableInstrumentId, value); }
         }
 
         public double Amount
         {
-            get { return GetDouble(Schema.cil); }
-            set { SetDouble(Schema.cil, value); }
+            get { return GetDouble(Schema.Amount); }
+            set { SetDouble(Schema.Amount, value); }
         }
 
         public int Side
         {
-            get { return OrderEntryMessage.ToOrderTypeCode(GetByte(Schema.clb)); }
-            set { SetByte(Schema.clb, OrderEntryMessage.ToOrderTypeByte(value)); }
+            get { return OrderEntryMessage.ToOrderTypeCode(GetByte(Schema.OrderType)); }
+            set { SetByte(Schema.OrderType, OrderEntryMessage.ToOrderTypeByte(value)); }
         }
 
         public int Direction
         {
-            get { return OrderEntryMessage.ToSideCode(GetByte(Schema.clc)); }
-            set { SetByte(Schema.clc, OrderEntryMessage.ToSideByte(value)); }
+            get { return OrderEntryMessage.ToSideCode(GetByte(Schema.OperationType)); }
+            set { SetByte(Schema.OperationType, OrderEntryMessage.ToSideByte(value)); }
         }
 
         public double PointSize
         {
-            get { return GetDouble(Schema.cir); }
-            set { SetDouble(Schema.cir, value); }
+            get { return GetDouble(Schema.Price); }
+            set { SetDouble(Schema.Price, value); }
         }
 
         public int TimeInForce
         {
-            get { return OrderEntryMessage.ToValidityCode(GetByte(Schema.clf)); }
-            set { SetByte(Schema.clf, OrderEntryMessage.ToValidityByte(value)); }
+            get { return OrderEntryMessage.ToValidityCode(GetByte(Schema.Validity)); }
+            set { SetByte(Schema.Validity, OrderEntryMessage.ToValidityByte(value)); }
         }
 
         public int QuoteRouteId
         {
-            get { return GetInt(Schema.cll); }
-            set { SetInt(Schema.cll, value); }
+            get { return GetInt(Schema.RouteId); }
+            set { SetInt(Schema.RouteId, value); }
         }
 
         public DateTime Date
         {
-            get { return GetDateTime(Schema.cqk); }
-            set { SetDateTime(Schema.cqk, value); }
+            get { return GetDateTime(Schema.Timestamp); }
+            set { SetDateTime(Schema.Timestamp, value); }
         }
 
         public com.TalnoNor.Trading.cache.ProductType ProductType
         {
-            get { return (com.TalnoNor.Trading.cache.ProductType) GetByte(Schema.deu); }
-            set { SetByte(Schema.deu, (byte) value); }
+            get { return (com.TalnoNor.Trading.cache.ProductType) GetByte(Schema.ProductType); }
+            set { SetByte(Schema.ProductType, (byte) value); }
         }
 
         public bool IsEnabled {
             // An absent flag counts as enabled; only an explicit false disables it.
-            get { return !HasField(Schema.coa) || GetBool(Schema.coa); }
-            set { SetBool(Schema.coa, value); }
+            get { return !HasField(Schema.IsOpen) || GetBool(Schema.IsOpen); }
+            set { SetBool(Schema.IsOpen, value); }
         }
     }
 
@@ -486,7 +486,7 @@ namespace TalnoNor.Messages
 
         public DateTime CreatedAt
         {
-            get { return GetDateTime(Schema.ciq); }
+            get { return GetDateTime(Schema.Date); }
         }
     }
 
@@ -498,12 +498,12 @@ namespace TalnoNor.Messages
 
         public int StatusCode
         {
-            get { return GetByte(Schema.ckf); }
+            get { return GetByte(Schema.Type); }
         }
 
         public string Name
         {
-            get { return GetString(Schema.cja); }
+            get { return GetString(Schema.Name); }
         }
     }
 
@@ -515,7 +515,7 @@ namespace TalnoNor.Messages
 
         public string Label
         {
-            get { return GetStringOrNull(Schema.cja); }
+            get { return GetStringOrNull(Schema.Name); }
         }
 
         public EntryGroupFields Child
@@ -549,7 +549,7 @@ namespace TalnoNor.Messages
 
         public List<string> GetValues()
         {
-            return GetValueAs<List<string>>(Schema.din);
+            return GetValueAs<List<string>>(Schema.Content);
         }
     }
 
@@ -565,12 +565,12 @@ namespace TalnoNor.Messages
 
         public int GetQuoteRouteId()
         {
-            return GetInt(Schema.cll);
+            return GetInt(Schema.RouteId);
         }
 
         public void SetQuoteRouteId(int id)
         {
-            SetValue(Schema.cll, id);
+            SetValue(Schema.RouteId, id);
         }
     }
 
@@ -590,22 +590,22 @@ namespace TalnoNor.Messages
 
         public string GetText()
         {
-            return GetString(Schema.csq);
+            return GetString(Schema.SessionDescr);
         }
 
         public int GetCount()
         {
-            return GetInt(Schema.cst);
+            return GetInt(Schema.SessionType);
         }
 
         public DateTime GetStartTime()
         {
-            return GetDateTime(Schema.csr);
+            return GetDateTime(Schema.SessionBegin);
         }
 
         public DateTime GetEndTime()
         {
-            return GetDateTime(Schema.css);
+            return GetDateTime(Schema.SessionEnd);
         }
     }
 
@@ -621,17 +621,17 @@ namespace TalnoNor.Messages
 
         public string GetReference()
         {
-            return GetString(Schema.cmr);
+            return GetString(Schema.Source);
         }
 
         public short GetShortCode()
         {
-            return GetShort(Schema.ddd);
+            return GetShort(Schema.SourceId);
         }
 
         public string GetDescription()
         {
-            return GetString(Schema.dfx);
+            return GetString(Schema.SourceExtId);
         }
     }
 
@@ -647,42 +647,42 @@ namespace TalnoNor.Messages
 
         public long GetOrderNumber()
         {
-            return GetLong(Schema.cik);
+            return GetLong(Schema.Id);
         }
 
         public int GetLotSize()
         {
-            return GetInt(Schema.cje);
+            return GetInt(Schema.FieldInstrumentTypeId);
         }
 
         public int GetDecimalPlaces()
         {
-            return GetInt(Schema.cjd);
+            return GetInt(Schema.InstrumentId);
         }
 
         public double GetLowerLimit()
         {
-            return GetDouble(Schema.ckt);
+            return GetDouble(Schema.Spread);
         }
 
         public double GetUpperLimit()
         {
-            return GetDouble(Schema.cku);
+            return GetDouble(Schema.BidShift);
         }
 
         public double GetTheoreticalPrice()
         {
-            return GetDouble(Schema.ckv);
+            return GetDouble(Schema.AskShift);
         }
 
         public int GetFlags()
         {
-            return GetInt(Schema.ckr);
+            return GetInt(Schema.SpreadMode);
         }
 
         public ReportState GetState()
         {
-            return (ReportState) GetInt(Schema.cks);
+            return (ReportState) GetInt(Schema.SpreadMeasure);
         }
     }
 
@@ -698,17 +698,17 @@ namespace TalnoNor.Messages
 
         public double GetTolerance()
         {
-            return GetDouble(Schema.clj);
+            return GetDouble(Schema.StrikePrice);
         }
 
         public bool IsAutoCancel()
         {
-            return GetBool(Schema.czm);
+            return GetBool(Schema.EnableCall);
         }
 
         public bool IsPartialFill()
         {
-            return GetBool(Schema.czn);
+            return GetBool(Schema.EnablePut);
         }
     }
 
@@ -726,59 +726,59 @@ namespace TalnoNor.Messages
 
         public string GetTradableIdText()
         {
-            return GetLong(Schema.dhl).ToString();
+            return GetLong(Schema.TradableInstrumentId).ToString();
         }
 
         public void SetTradableId(string tradableId)
         {
             // The sign is dropped, so "-42" and "42" store the same id; text that is not a number
             // makes Convert throw.
-            SetValue(Schema.dhl, Math.Abs(Convert.ToInt64(tradableId)));
+            SetValue(Schema.TradableInstrumentId, Math.Abs(Convert.ToInt64(tradableId)));
         }
 
         public int GetQuoteRouteId()
         {
-            return GetInt(Schema.cll);
+            return GetInt(Schema.RouteId);
         }
 
         public void SetQuoteRouteId(int quoteRouteId)
         {
-            SetValue(Schema.cll, quoteRouteId);
+            SetValue(Schema.RouteId, quoteRouteId);
         }
 
         public int GetRequestType()
         {
-            return GetInt(Schema.cml);
+            return GetInt(Schema.SubscriptionType);
         }
 
         public short? GetLeverage()
         {
-            return GetNullableShort(Schema.cxu);
+            return GetNullableShort(Schema.ErrorCode);
         }
 
         public void SetRequestType(int type)
         {
-            SetValue(Schema.cml, type);
+            SetValue(Schema.SubscriptionType, type);
         }
 
         public void SetLightMode(bool light)
         {
-            SetValue(Schema.cmz, light);
+            SetValue(Schema.LightSubs, light);
         }
 
         public void SetGroupId(int groupID)
         {
-            SetValue(Schema.cov, groupID);
+            SetValue(Schema.GroupId, groupID);
         }
 
         public int GetGroupId()
         {
-            return GetInt(Schema.cov);
+            return GetInt(Schema.GroupId);
         }
 
         public void SetPriority(byte value)
         {
-            SetValue(Schema.ddj, value);
+            SetValue(Schema.SubscriptionPeriodicity, value);
         }
 
         public void MarkSourceConfirmed(SourceKind source)
@@ -786,7 +786,7 @@ namespace TalnoNor.Messages
             // Only the primary source sets this flag; other sources leave the field unset.
             if (source != SourceKind.Primary) return;
 
-            SetValue(Schema.dnh, true);
+            SetValue(Schema.FieldIsDataSource, true);
         }
 
         /// <summary>
@@ -801,7 +801,7 @@ namespace TalnoNor.Messages
 
             if (string.IsNullOrEmpty(targetTradableId)) return;
 
-            SetValue(Schema.dnk, Convert.ToInt64(targetTradableId));
+            SetValue(Schema.FieldTargetTrInstrId, Convert.ToInt64(targetTradableId));
         }
     }
 
@@ -817,12 +817,12 @@ namespace TalnoNor.Messages
 
         public int GetQuoteRouteId()
         {
-            return GetInt(Schema.cll);
+            return GetInt(Schema.RouteId);
         }
 
         public void SetQuoteRouteId(int id)
         {
-            SetValue(Schema.cll, id);
+            SetValue(Schema.RouteId, id);
         }
     }
 
@@ -839,12 +839,12 @@ namespace TalnoNor.Messages
         public int GetSequenceNumber()
         {
             // The field is stored as a byte, so the sequence number is limited to 0..255.
-            return GetByte(Schema.cvt);
+            return GetByte(Schema.AddressProtocol);
         }
 
         public string GetDescription()
         {
-            return GetString(Schema.crb);
+            return GetString(Schema.Value);
         }
     }
 
@@ -862,37 +862,37 @@ namespace TalnoNor.Messages
 
         public void SetLimitPrice(double value)
         {
-            SetDouble(Schema.cxo, value);
+            SetDouble(Schema.PriceLowLimit, value);
         }
 
         public double GetLimitPrice()
         {
-            return GetDouble(Schema.cxo);
+            return GetDouble(Schema.PriceLowLimit);
         }
 
         public void SetTriggered(bool value)
         {
-            SetBool(Schema.con, value);
+            SetBool(Schema.AllowLimit, value);
         }
 
         public bool? GetTriggered()
         {
-            return GetNullableBool(Schema.con);
+            return GetNullableBool(Schema.AllowLimit);
         }
 
         public void SetPointSize(double pointsize)
         {
-            SetDouble(Schema.ciz, pointsize);
+            SetDouble(Schema.PointSize, pointsize);
         }
 
         public double GetPointSize()
         {
-            return GetDouble(Schema.ciz);
+            return GetDouble(Schema.PointSize);
         }
 
         public void SetTickCost(double tickCost)
         {
-            SetDouble(Schema.cud, tickCost);
+            SetDouble(Schema.TickCoast, tickCost);
         }
 
         /// <summary>
@@ -901,7 +901,7 @@ namespace TalnoNor.Messages
         /// </summary>
         public double GetTickCost()
         {
-            var value = GetDouble(Schema.cud);
+            var value = GetDouble(Schema.TickCoast);
             if (value == 0)
             {
                 value = 1;
@@ -967,9 +967,9 @@ namespace TalnoNor.Messages
     internal class PretradeRiskFields : FieldSet
     {
 
-        public double? LimitPrice => GetValueAs<double?>(Schema.cxo);
+        public double? LimitPrice => GetValueAs<double?>(Schema.PriceLowLimit);
 
-        public double Margin => GetValueAs<double>(Schema.dpd);
+        public double Margin => GetValueAs<double>(Schema.FieldLastChange);
         
         public PretradeRiskFields() : base(110)
         {
@@ -1019,7 +1019,7 @@ namespace TalnoNor.Messages
 
         public void SetAssetId(int assetId)
         {
-            SetField(fieldIds.czc, assetId);
+            SetField(fieldIds.AssetId, assetId);
         }
 
         /// <summary>
@@ -1028,32 +1028,32 @@ namespace TalnoNor.Messages
         /// </summary>
         public void SetOperationType(int operationType, int serverMaxField)
         {
-            if (serverMaxField >= fieldIds.dnd)
+            if (serverMaxField >= fieldIds.FieldOperationType2)
             {
-                SetField(fieldIds.dnd, (short)operationType);
+                SetField(fieldIds.FieldOperationType2, (short)operationType);
                 return;
             }
-            SetField(fieldIds.clc, (byte)operationType);
+            SetField(fieldIds.OperationType, (byte)operationType);
         }
 
         public void SetAccountId(int accountId)
         {
-            SetField(fieldIds.clp, accountId);
+            SetField(fieldIds.AccountId, accountId);
         }
 
         public void SetCounterId(long counterId)
         {
-            SetField(fieldIds.cue, counterId);
+            SetField(fieldIds.CounterId, counterId);
         }
 
         public void SetAmount(double amount)
         {
-            SetField(fieldIds.cil, amount);
+            SetField(fieldIds.Amount, amount);
         }
 
         public void SetComment(string comment)
         {
-            SetField(fieldIds.civ, comment);
+            SetField(fieldIds.Comment, comment);
         }
 
         public static void HandleOrderRequest(MessageProcessor2 processor, OrderRequestData hash)
@@ -1142,22 +1142,22 @@ namespace TalnoNor.Messages
 
         public void SetOrderId(long orderId)
         {
-            SetField(fieldIds.ciw, orderId);
+            SetField(fieldIds.OrderId, orderId);
         }
 
         public void SetCrossPrice(double crossPrice)
         {
-            SetField(fieldIds.cqg, crossPrice);
+            SetField(fieldIds.CrossPrice, crossPrice);
         }
 
         public void SetCrossAmount(double amount)
         {
-            SetField(fieldIds.cil, amount);
+            SetField(fieldIds.Amount, amount);
         }
 
         public void SetMode(int mode)
         {
-            SetField(fieldIds.cqq, mode);
+            SetField(fieldIds.Mode, mode);
         }
 
         public static void HandleCrossRequest(MessageProcessor2 processor, CrossRequestData hash)
@@ -1222,68 +1222,68 @@ namespace TalnoNor.Messages
         {
             // These direct casts throw if the field is missing, because GetField yields an object
             // that is unboxed to the exact type, including the byte-backed enums below.
-            get { return (long)this.GetField(fieldIds.dhl); }
-            set { this.SetField(fieldIds.dhl, value); }
+            get { return (long)this.GetField(fieldIds.TradableInstrumentId); }
+            set { this.SetField(fieldIds.TradableInstrumentId, value); }
         }
 
         public int QuoteRouteId
         {
-            get { return (int)this.GetField(fieldIds.cll); }
-            set { this.SetField(fieldIds.cll, value); }
+            get { return (int)this.GetField(fieldIds.RouteId); }
+            set { this.SetField(fieldIds.RouteId, value); }
         }
 
         public AlertType Type
         {
-            get { return (AlertType)(byte)this.GetField(fieldIds.dlk); }
-            set { this.SetField(fieldIds.dlk, (byte)(int)value); }
+            get { return (AlertType)(byte)this.GetField(fieldIds.FieldAlertType); }
+            set { this.SetField(fieldIds.FieldAlertType, (byte)(int)value); }
         }
 
         public AlertCondition Condition
         {
-            get { return (AlertCondition)(byte)this.GetField(fieldIds.dll); }
-            set { this.SetField(fieldIds.dll, (byte)(int)value); }
+            get { return (AlertCondition)(byte)this.GetField(fieldIds.FieldAlertCondition); }
+            set { this.SetField(fieldIds.FieldAlertCondition, (byte)(int)value); }
         }
 
         public double Threshold
         {
-            get { return (double)this.GetField(fieldIds.dlm); }
-            set { this.SetField(fieldIds.dlm, value); }
+            get { return (double)this.GetField(fieldIds.FieldAlertValue); }
+            set { this.SetField(fieldIds.FieldAlertValue, value); }
         }
 
         public AlertImportance Importance
         {
-            get { return (AlertImportance)(byte)this.GetField(fieldIds.dln); }
-            set { this.SetField(fieldIds.dln, (byte)(int)value); }
+            get { return (AlertImportance)(byte)this.GetField(fieldIds.FieldAlertImportance); }
+            set { this.SetField(fieldIds.FieldAlertImportance, (byte)(int)value); }
         }
 
         public AlertAfterExecuteAction AfterExecuteAction
         {
-            get { return (AlertAfterExecuteAction)(byte)this.GetField(fieldIds.dlo); }
-            set { this.SetField(fieldIds.dlo, (byte)(int)value); }
+            get { return (AlertAfterExecuteAction)(byte)this.GetField(fieldIds.FieldAlertAfterExecute); }
+            set { this.SetField(fieldIds.FieldAlertAfterExecute, (byte)(int)value); }
         }
 
         public AlertAction Action
         {
-            get { return (AlertAction)(byte)this.GetField(fieldIds.dlp); }
-            set { this.SetField(fieldIds.dlp, (byte)(int)value); }
+            get { return (AlertAction)(byte)this.GetField(fieldIds.FieldAlertAction); }
+            set { this.SetField(fieldIds.FieldAlertAction, (byte)(int)value); }
         }
 
         public AlertNotification Notification
         {
-            get { return (AlertNotification)(int)this.GetField(fieldIds.dlq); }
-            set { this.SetField(fieldIds.dlq, (int)value); }
+            get { return (AlertNotification)(int)this.GetField(fieldIds.FieldAlertNotification); }
+            set { this.SetField(fieldIds.FieldAlertNotification, (int)value); }
         }
 
         public string Comment
         {
-            get { return (string)this.GetField(fieldIds.cmp); }
-            set { this.SetField(fieldIds.cmp, value); }
+            get { return (string)this.GetField(fieldIds.Text); }
+            set { this.SetField(fieldIds.Text, value); }
         }
 
         public DateTime CreatedAt
         {
-            get { return (DateTime)this.GetField(fieldIds.ciq); }
-            set { this.SetField(fieldIds.ciq, value); }
+            get { return (DateTime)this.GetField(fieldIds.Date); }
+            set { this.SetField(fieldIds.Date, value); }
         }
 
         public OrderEntryMessage Order
@@ -1360,8 +1360,8 @@ namespace TalnoNor.Messages
     {
         public long AlertId
         {
-            get { return (long)this.GetField(fieldIds.dlr); }
-            set { this.SetField(fieldIds.dlr, value); }
+            get { return (long)this.GetField(fieldIds.FieldAlertId); }
+            set { this.SetField(fieldIds.FieldAlertId, value); }
         }
 
         public AlertEvent? Event
@@ -1370,7 +1370,7 @@ namespace TalnoNor.Messages
             {
                 // The event is optional on the wire; an absent field is passed on as a null event,
                 // not as a default enum value.
-                var value = (byte?) this.GetField(fieldIds.dls);
+                var value = (byte?) this.GetField(fieldIds.FieldAlertEvent);
                 if (value == null)
                     return null;
                 return (AlertEvent) value.GetValueOrDefault();
@@ -1379,7 +1379,7 @@ namespace TalnoNor.Messages
 
         public AlertState State
         {
-            get { return (AlertState)(byte)this.GetField(fieldIds.dlt); }
+            get { return (AlertState)(byte)this.GetField(fieldIds.FieldAlertStatus); }
         }
 
         public TriggeredAlertMessage(FieldSet fieldSet) : base(fieldSet)
@@ -1403,16 +1403,16 @@ namespace TalnoNor.Messages
     {
         public long AlertId
         {
-            get { return (long)this.GetField(fieldIds.dlr); }
-            set { this.SetField(fieldIds.dlr, value); }
+            get { return (long)this.GetField(fieldIds.FieldAlertId); }
+            set { this.SetField(fieldIds.FieldAlertId, value); }
         }
 
         public AlertCommand Command
         {
             // The setter stores a byte, so the getter's direct cast to AlertCommand depends on how
             // the enum unboxes from that stored byte.
-            get { return (AlertCommand)this.GetField(fieldIds.dlu); }
-            set { this.SetField(fieldIds.dlu, (byte)(int)value); }
+            get { return (AlertCommand)this.GetField(fieldIds.FieldAlertCommand); }
+            set { this.SetField(fieldIds.FieldAlertCommand, (byte)(int)value); }
         }
 
         public AlertCommandMessage()

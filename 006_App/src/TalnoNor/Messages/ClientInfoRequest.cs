@@ -8,26 +8,26 @@ namespace TalnoNor.Messages {
 	internal class ClientInfoRequest : TradeMessageBase {
 		public string UserName {
 			get {
-				return this.fields.GetValueAs<string>((fieldIds.cih));
+				return this.fields.GetValueAs<string>((fieldIds.Login));
 			}
 			set {
-				this.fields.SetValue((fieldIds.cih), value);
+				this.fields.SetValue((fieldIds.Login), value);
 			}
 		}
 		public string Password {
 			get {
-				return this.fields.GetValueAs<string>((fieldIds.cii));
+				return this.fields.GetValueAs<string>((fieldIds.Password));
 			}
 			set {
-				this.fields.SetValue((fieldIds.cii), value);
+				this.fields.SetValue((fieldIds.Password), value);
 			}
 		}
 		public string Token {
 			get {
-				return this.fields.GetValueAs<string>((fieldIds.crc));
+				return this.fields.GetValueAs<string>((fieldIds.Key));
 			}
 			set {
-				this.fields.SetValue((fieldIds.crc), value);
+				this.fields.SetValue((fieldIds.Key), value);
 			}
 		}
 

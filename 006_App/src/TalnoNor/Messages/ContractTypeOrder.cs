@@ -17,15 +17,15 @@ namespace TalnoNor.Messages {
         /// fail.
         /// </summary>
         public Switch GetContractType() {
-            return (Switch)(byte)this.GetField((fieldIds.cmm));
+            return (Switch)(byte)this.GetField((fieldIds.SubscriptionAction));
         }
         
         public void SetContractType(Switch type) {
-            this.SetField((fieldIds.cmm), (byte)type);
+            this.SetField((fieldIds.SubscriptionAction), (byte)type);
         }
 
         public void SetRequestId(int p) {
-            this.SetField((fieldIds.cix), p);
+            this.SetField((fieldIds.RequestId), p);
         }
     }
 }

@@ -17,11 +17,11 @@ namespace TalnoNor.Messages {
         /// Unboxes to byte first, because the field holds a boxed byte.
         /// </summary>
         public Switch GetContractType() {
-            return (Switch)(byte)this.GetField((fieldIds.cmm));
+            return (Switch)(byte)this.GetField((fieldIds.SubscriptionAction));
         }
         
         public void SetContractType(Switch type) {
-            this.SetField((fieldIds.cmm), (byte)type);
+            this.SetField((fieldIds.SubscriptionAction), (byte)type);
         }
         #endregion
     }

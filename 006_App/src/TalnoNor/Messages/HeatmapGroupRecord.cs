@@ -13,7 +13,7 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return this.GetLong(FieldIds.dhl);
+                return this.GetLong(FieldIds.TradableInstrumentId);
             }
         }
 
@@ -22,7 +22,7 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return this.GetInt(FieldIds.cll);
+                return this.GetInt(FieldIds.RouteId);
             }
         }
 
@@ -35,7 +35,7 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return this.GetDouble(FieldIds.cps);
+                return this.GetDouble(FieldIds.LastPrice);
             }
         }
 
@@ -44,7 +44,7 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return this.GetDouble(FieldIds.djf);
+                return this.GetDouble(FieldIds.FieldInterestChange);
             }
         }
 
@@ -53,7 +53,7 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return this.GetDouble(FieldIds.djh);
+                return this.GetDouble(FieldIds.FieldAbsoluteChange);
             }
         }
 

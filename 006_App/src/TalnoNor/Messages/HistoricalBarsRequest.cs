@@ -16,11 +16,11 @@ namespace TalnoNor.Messages {
 		}
 
         public long GetSeqNum() {
-            return (long)this.GetField((fieldIds.dgr));
+            return (long)this.GetField((fieldIds.LastHistoryChangeSequenceNum));
         }
 
         public void SetSeqNum(long seqNum) {
-            this.SetField((fieldIds.dgr), seqNum);
+            this.SetField((fieldIds.LastHistoryChangeSequenceNum), seqNum);
         }
 
         /// <summary>
@@ -28,21 +28,21 @@ namespace TalnoNor.Messages {
         /// use it before sending that field.
         /// </summary>
         public bool IsWithinServerFields(int maxServerFieldNumer) {
-            return maxServerFieldNumer >= fieldIds.dgr;
+            return maxServerFieldNumer >= fieldIds.LastHistoryChangeSequenceNum;
         }
 
         /// <summary>
         /// A missing start time is returned as DateTime.MinValue rather than throwing.
         /// </summary>
         public DateTime GetStartTime() {
-            if(!Fields.HasField((fieldIds.dgc)))
+            if(!Fields.HasField((fieldIds.LastHistoryChangeDate)))
                 return DateTime.MinValue;
 
-            return (DateTime)this.GetField((fieldIds.dgc));
+            return (DateTime)this.GetField((fieldIds.LastHistoryChangeDate));
         }
 
         public void SetInstrumentId(int instrumentID) {
-            this.SetField((fieldIds.cjd), instrumentID);
+            this.SetField((fieldIds.InstrumentId), instrumentID);
         }
 
         /// <summary>
@@ -50,23 +50,23 @@ namespace TalnoNor.Messages {
         /// and returns 0 for null.
         /// </summary>
         public void SetTradableId(string tradableId) {
-            this.SetField((fieldIds.dhl), Convert.ToInt64(tradableId));
+            this.SetField((fieldIds.TradableInstrumentId), Convert.ToInt64(tradableId));
         }
 
         public void SetRouteId(int routeID) {
-            this.SetField((fieldIds.cll), routeID);
+            this.SetField((fieldIds.RouteId), routeID);
         }
 
         public void SetBarsType(byte barsType) {
-            this.SetField((fieldIds.cjh), barsType);
+            this.SetField((fieldIds.BarsType), barsType);
         }
 
         public void SetHistPeriod(short histPeriod) {
-            this.SetField((fieldIds.cub), histPeriod);
+            this.SetField((fieldIds.HistoryPerionType), histPeriod);
         }
 
         public void SetRequestId(int reqID) {
-            this.SetField((fieldIds.cix), reqID);
+            this.SetField((fieldIds.RequestId), reqID);
         }
 		#endregion
     }

@@ -90,30 +90,25 @@ namespace TalnoNor.Messages
             SetField(FieldTags.Comment, comment);
         }
 
-        /// <summary>
-        /// The side and order type are stored through the opposite converters, side with the
-        /// OrderType helpers and order type with the Side helpers. The getter and setter of each
-        /// property use the matching pair, so a round trip returns the same value.
-        /// </summary>
         public int GetSide()
         {
-            return OrderEntryMessage.ToOrderTypeCode((byte)GetField(FieldTags.Side));
+            return OrderEntryMessage.ToSideCode((byte)GetField(FieldTags.Side));
         }
 
         public void SetSide(int type)
         {
-            byte code = OrderEntryMessage.ToOrderTypeByte(type);
+            byte code = OrderEntryMessage.ToSideByte(type);
             SetField(FieldTags.Side, code);
         }
 
         public int GetOrderType()
         {
-            return OrderEntryMessage.ToSideCode((byte)GetField(FieldTags.OrderType));
+            return OrderEntryMessage.ToOrderTypeCode((byte)GetField(FieldTags.OrderType));
         }
 
         public void SetOrderType(int type)
         {
-            byte code = OrderEntryMessage.ToSideByte(type);
+            byte code = OrderEntryMessage.ToOrderTypeByte(type);
             SetField(FieldTags.OrderType, code);
         }
 

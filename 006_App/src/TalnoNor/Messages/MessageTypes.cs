@@ -340,7 +340,7 @@ namespace TalnoNor.Messages
 
         public bool IsActive
         {
-            get { return this.GetValueAs<bool>(Schema.dot); }
+            get { return this.GetValueAs<bool>(Schema.FieldAlgorithmTopLongTopShortExpertChoice); }
         }
     }
 
@@ -688,7 +688,7 @@ namespace TalnoNor.Messages
 
         public string Title
         {
-            get { return this.GetValueAs<string>(Schema.dom); }
+            get { return this.GetValueAs<string>(Schema.FieldUnit); }
         }
 
         public string Label

@@ -64,11 +64,11 @@ namespace TalnoNor.Messages
     {
       get
       {
-        return (byte[]) this.GetField(this.fieldIds.ctx);
+        return (byte[]) this.GetField(this.fieldIds.RawBytes);
       }
       set
       {
-        this.SetField(this.fieldIds.ctx, (object) value);
+        this.SetField(this.fieldIds.RawBytes, (object) value);
       }
     }
 

@@ -17,19 +17,19 @@ namespace TalnoNor.Messages {
         /// The cast throws if no order id has been set.
         /// </summary>
         public long GetOrderId() {
-            return (long)this.GetField((fieldIds.ciw));
+            return (long)this.GetField((fieldIds.OrderId));
         }
         
         public void SetOrderId(long orderId) {
-            this.SetField((fieldIds.ciw), orderId);
+            this.SetField((fieldIds.OrderId), orderId);
         }
         
         public string GetComment() {
-            return (string)this.GetField((fieldIds.civ));
+            return (string)this.GetField((fieldIds.Comment));
         }
         
         public void SetComment(string comment) {
-            this.SetField((fieldIds.civ), comment);
+            this.SetField((fieldIds.Comment), comment);
         }
 	}
 }

@@ -14,11 +14,11 @@ namespace TalnoNor.Messages {
         }
 
         public void SetStrategyId(long strategyId) {
-            this.SetField((fieldIds.dfh), strategyId);
+            this.SetField((fieldIds.TradingSystemId), strategyId);
         }
 
         public void SetStatus(byte status) {
-            this.SetField((fieldIds.dfj), status);
+            this.SetField((fieldIds.TradingStrategySubscriptionStatus), status);
         }
 
         /// <summary>

@@ -16,43 +16,43 @@ namespace TalnoNor.Messages {
         }
 
         public void SetStrategyId(long strategyId) {
-            this.SetField((fieldIds.dfh), strategyId);
+            this.SetField((fieldIds.TradingSystemId), strategyId);
         }
 
         public void SetPrice(double price) {
-            this.SetField((fieldIds.clm), price);
+            this.SetField((fieldIds.SlPrice), price);
         }
 
         public void SetStopPrice(double price) {
-            this.SetField((fieldIds.dkq), price);
+            this.SetField((fieldIds.SlLimitPrice), price);
         }
 
         public void SetPriceType(byte priceType) {
-            this.SetField((fieldIds.ddq), priceType);
+            this.SetField((fieldIds.SlPriceType), priceType);
         }
 
         public void SetLimitPrice(double price) {
-            this.SetField((fieldIds.cln), price);
+            this.SetField((fieldIds.TpPrice), price);
         }
 
         public void SetLimitPriceType(byte priceType) {
-            this.SetField((fieldIds.ddr), priceType);
+            this.SetField((fieldIds.TpPriceType), priceType);
         }
 
         public void SetTradableId(long tradableId) {
-            this.SetField((fieldIds.dhl), tradableId);
+            this.SetField((fieldIds.TradableInstrumentId), tradableId);
         }
 
         public void SetRouteId(int routeId) {
-            this.SetField((fieldIds.cll), routeId);
+            this.SetField((fieldIds.RouteId), routeId);
         }
 
         public void SetOpenPrice(double openPrice) {
-            this.SetField((fieldIds.cnk), openPrice);
+            this.SetField((fieldIds.OpenPrice), openPrice);
         }
 
         public void SetLifeTime(int lifeTime) {
-            this.SetField((fieldIds.dfk), lifeTime);
+            this.SetField((fieldIds.FieldTradingSignalLifetime), lifeTime);
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace TalnoNor.Messages {
         /// </summary>
         public void SetOperationType(int operationType) {
             var op = OrderEntryMessage.ToSideByte(operationType);
-            this.SetField((fieldIds.clc), op);
+            this.SetField((fieldIds.OperationType), op);
         }
 
         /// <summary>
@@ -68,55 +68,55 @@ namespace TalnoNor.Messages {
         /// </summary>
         public void SetTimeInForce(int tif) {
             var tifSet = OrderEntryMessage.ToValidityByte(tif);
-            this.SetField((fieldIds.clf), tifSet);
+            this.SetField((fieldIds.Validity), tifSet);
         }
 
         public void SetRawBytes(byte[] rawBytes) {
-            this.SetField((fieldIds.ctx), rawBytes);
+            this.SetField((fieldIds.RawBytes), rawBytes);
         }
 
         public void SetComment(string comment) {
-            this.SetField((fieldIds.civ), comment);
+            this.SetField((fieldIds.Comment), comment);
         }
 
         public void SetTitle(string title) {
-            this.SetField((fieldIds.dfi), title);
+            this.SetField((fieldIds.TradingSignalTitle), title);
         }
 
         public void SetOptionType(byte optionType) {
-            this.SetField((fieldIds.clk), optionType);
+            this.SetField((fieldIds.OptionType), optionType);
         }
 
         public void SetDay(byte day) {
-            this.SetField((fieldIds.clg), day);
+            this.SetField((fieldIds.ExpDay), day);
         }
 
         public void SetMonth(byte month) {
-            this.SetField((fieldIds.clh), month);
+            this.SetField((fieldIds.ExpMonth), month);
         }
 
         public void SetYear(short year) {
-            this.SetField((fieldIds.cli), year);
+            this.SetField((fieldIds.ExpYear), year);
         }
 
         public void SetStrikePrice(double strikePrice) {
-            this.SetField((fieldIds.clj), strikePrice);
+            this.SetField((fieldIds.StrikePrice), strikePrice);
         }
 
         public void SetExpireAt(DateTime expireAt) {
-            this.SetField((fieldIds.crq), expireAt);
+            this.SetField((fieldIds.ExpireAt), expireAt);
         }
 
         public void SetByteArray(byte[] byteArray) {
-            this.SetField((fieldIds.djp), byteArray);
+            this.SetField((fieldIds.FieldRawBytesAttachment), byteArray);
         }
 
         public void SetExtension(string extension) {
-            this.SetField((fieldIds.djq), extension);
+            this.SetField((fieldIds.FieldAttachmentMetadata), extension);
         }
 
         public void SetProductType(byte productType) {
-            this.SetField((fieldIds.deu), productType);
+            this.SetField((fieldIds.ProductType), productType);
         }
 
         /// <summary>

@@ -13,10 +13,10 @@ namespace TalnoNor.Messages {
     class PortfolioStatisticsRequest : TradeMessageBase {
         public int PortfolioId {
             get {
-                return (int)this.GetField(fieldIds.clp);
+                return (int)this.GetField(fieldIds.AccountId);
             }
             set {
-                this.SetField(fieldIds.clp, value);
+                this.SetField(fieldIds.AccountId, value);
             }
         }
         /// <summary>
@@ -24,10 +24,10 @@ namespace TalnoNor.Messages {
         /// </summary>
         public PortfolioStatisticsType StatisticsType {
             get {
-                return (PortfolioStatisticsType)this.GetField(fieldIds.ckf);
+                return (PortfolioStatisticsType)this.GetField(fieldIds.Type);
             }
             set {
-                this.SetField(fieldIds.ckf, (byte)value);
+                this.SetField(fieldIds.Type, (byte)value);
             }
         }
         /// <summary>
@@ -35,11 +35,11 @@ namespace TalnoNor.Messages {
         /// </summary>
         public DateTime? FromDate {
             get {
-                return ((DateTime?)this.GetField(fieldIds.ckl));
+                return ((DateTime?)this.GetField(fieldIds.StartTime));
             }
             set {
                 if(value.HasValue) {
-                    this.SetField(fieldIds.ckl, value.Value);
+                    this.SetField(fieldIds.StartTime, value.Value);
                 }
             }
         }
@@ -48,11 +48,11 @@ namespace TalnoNor.Messages {
         /// </summary>
         public DateTime? ToDate {
             get {
-                return ((DateTime?)this.GetField(fieldIds.cty));
+                return ((DateTime?)this.GetField(fieldIds.EndTime));
             }
             set {
                 if(value.HasValue) {
-                    this.SetField(fieldIds.cty, value.Value);
+                    this.SetField(fieldIds.EndTime, value.Value);
                 }
             }
         }

@@ -18,15 +18,15 @@ namespace TalnoNor.Messages {
         }
 
         public void SetId(int id) {
-            this.SetField((fieldIds.cix), id);
+            this.SetField((fieldIds.RequestId), id);
         }
 
         public void SetInstrumentId(int instrumentId) {
-            this.SetField((fieldIds.cjd), instrumentId);
+            this.SetField((fieldIds.InstrumentId), instrumentId);
         }
 
         public void SetRouteId(int routeId) {
-            this.SetField((fieldIds.cll), routeId);
+            this.SetField((fieldIds.RouteId), routeId);
         }
 
         /// <summary>

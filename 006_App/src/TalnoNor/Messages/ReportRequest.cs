@@ -7,10 +7,10 @@ namespace TalnoNor.Messages {
     class ReportRequest : TradeMessageBase {
         public int RequestId {
             get {
-                return (int)this.GetField((fieldIds.cix));
+                return (int)this.GetField((fieldIds.RequestId));
             }
             set {
-                this.SetField((fieldIds.cix), value);
+                this.SetField((fieldIds.RequestId), value);
             }
         }
 
@@ -22,15 +22,15 @@ namespace TalnoNor.Messages {
         }
 
         public void SetReportId(int reportId) {
-            this.SetField((fieldIds.dki), reportId);
+            this.SetField((fieldIds.FieldReportId), reportId);
         }
         
         public void SetLanguage(string language) {
-            this.SetField((fieldIds.dgy), language);
+            this.SetField((fieldIds.Lang), language);
         }
         
         public void SetIsTechnical(bool isTechnical) {
-            this.SetField((fieldIds.djw), isTechnical);
+            this.SetField((fieldIds.FieldIsTechnicalReport), isTechnical);
         }
         
         /// <summary>

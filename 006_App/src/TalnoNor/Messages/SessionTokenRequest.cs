@@ -17,18 +17,18 @@ namespace TalnoNor.Messages {
 		}
 
         public void SetToken(string token) {
-            this.SetField((fieldIds.diu), token);
+            this.SetField((fieldIds.FieldRefreshToken), token);
         }
 
         public string GetToken() {
-            return (string)this.GetField((fieldIds.diu));
+            return (string)this.GetField((fieldIds.FieldRefreshToken));
         }
 
         /// <summary>
         /// The session key sits in a field separate from the token and has no setter in this class.
         /// </summary>
         public string GetSessionKey() {
-            return (string)this.GetField((fieldIds.dil));
+            return (string)this.GetField((fieldIds.AccessToken));
         }
         #endregion
 
@@ -39,12 +39,12 @@ namespace TalnoNor.Messages {
         /// </summary>
         public long MinSeqNum {
             get {
-                return (long)this.GetField((fieldIds.dit));
+                return (long)this.GetField((fieldIds.FieldAccessTokenLifeTime));
             }
         }
         public long MaxSeqNum {
             get {
-                return (long)this.GetField((fieldIds.div));
+                return (long)this.GetField((fieldIds.FieldRefreshTokenLifeTime));
             }
         }
         #endregion

@@ -14,7 +14,7 @@ namespace TalnoNor.Messages {
         }
 
         public void SetSignalId(long signalId) {
-            this.SetField((fieldIds.dfg), signalId);
+            this.SetField((fieldIds.TradingSignalId), signalId);
         }
 
         /// <summary>

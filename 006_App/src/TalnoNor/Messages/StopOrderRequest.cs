@@ -7,10 +7,10 @@ namespace TalnoNor.Messages {
     class StopOrderRequest : TradeMessageBase {
         public int RequestId {
             get {
-                return (int)this.GetField((fieldIds.cix));
+                return (int)this.GetField((fieldIds.RequestId));
             }
             set {
-                this.SetField((fieldIds.cix), value);
+                this.SetField((fieldIds.RequestId), value);
             }
         }
         /// <summary>
@@ -18,22 +18,22 @@ namespace TalnoNor.Messages {
         /// </summary>
         public byte OrderType {
             set {
-                this.SetField((fieldIds.ckf), value);
+                this.SetField((fieldIds.Type), value);
             }
         }
         public string Language {
             set {
-                this.SetField((fieldIds.dgy), value);
+                this.SetField((fieldIds.Lang), value);
             }
         }
         public bool IsTechnical {
             set {
-                this.SetField((fieldIds.djw), value);
+                this.SetField((fieldIds.FieldIsTechnicalReport), value);
             }
         }
         public string Description {
             set {
-                this.SetField((fieldIds.crd), value);
+                this.SetField((fieldIds.Template), value);
             }
         }
         /// <summary>
@@ -41,10 +41,10 @@ namespace TalnoNor.Messages {
         /// </summary>
         public bool IsEnabled {
             get {
-                return (byte)this.GetField((fieldIds.ciu)) == 1;
+                return (byte)this.GetField((fieldIds.None)) == 1;
             }
             set {
-                this.SetField((fieldIds.ciu), value ? (byte)1 : (byte)0);
+                this.SetField((fieldIds.None), value ? (byte)1 : (byte)0);
             }
         }
 

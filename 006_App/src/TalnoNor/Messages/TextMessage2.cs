@@ -15,11 +15,11 @@ namespace TalnoNor.Messages {
 		}
 
         public string GetText() {
-            return (string)this.GetField((fieldIds.cja));
+            return (string)this.GetField((fieldIds.Name));
         }
         
         public void SetText(string text) {
-            this.SetField((fieldIds.cja), text);
+            this.SetField((fieldIds.Name), text);
         }
         #endregion
     }

@@ -129,6 +129,17 @@ namespace TalnoNor.Messages
     /// </summary>
     public int SequenceNumber = -1;
 
+    /// <summary>
+    /// The field table under the name the broker messages use.
+    /// </summary>
+    protected ProtocolFields FieldTags
+    {
+      get
+      {
+        return this.fieldIds;
+      }
+    }
+
     public FieldSet Fields
     {
       get
@@ -150,20 +161,20 @@ namespace TalnoNor.Messages
         try
         {
           var fields = typeof(TradeMessageBase).GetFields(BindingFlags.FlattenHierarchy | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-          // ClientContext is built only to ask cfc for the set of codes it knows; fields declared
-          // on this class are included even when cfc does not list them.
+          // ClientContext is built only to ask GetCodes for the set of codes it knows; fields declared
+          // on this class are included even when GetCodes does not list them.
           var context = new ClientContext(null);
-          var knownCodes = new List<int>(context.cfc());
-          foreach (var field in fields)
+          var knownCodes = new List<int>(context.GetCodes());
+          foreach (var @field in fields)
           {
-            if (field.FieldType == typeof(int))
+            if (@field.FieldType == typeof(int))
             {
-              int num = (int)field.GetValue(null);
-              if (knownCodes.Contains(num) || field.DeclaringType == typeof(TradeMessageBase))
+              int num = (int)@field.GetValue(null);
+              if (knownCodes.Contains(num) || @field.DeclaringType == typeof(TradeMessageBase))
               {
                 // FUNDAMENTAL_TYPE_ constants reuse small ints that would collide with message
                 // codes, so they are left out.
-                if (!field.Name.StartsWith("FUNDAMENTAL_TYPE_"))
+                if (!@field.Name.StartsWith("FUNDAMENTAL_TYPE_"))
                 {
                   if (knownCodeNames.ContainsKey(num))
                   {
@@ -174,12 +185,12 @@ namespace TalnoNor.Messages
                     // Strips the prefixes: "CODE_SELVIFEN_" is 10 characters and "CODE_" is 5, so
                     // CODE_SELVIFEN_FOO becomes FOO. The order of the checks matters, because
                     // CODE_SELVIFEN_ also starts with CODE_.
-                    if (field.Name.StartsWith("CODE_SELVIFEN_"))
-                      result[num] = field.Name.Remove(0, 10);
-                    else if (field.Name.StartsWith("CODE_"))
-                      result[num] = field.Name.Remove(0, 5);
+                    if (@field.Name.StartsWith("CODE_SELVIFEN_"))
+                      result[num] = @field.Name.Remove(0, 10);
+                    else if (@field.Name.StartsWith("CODE_"))
+                      result[num] = @field.Name.Remove(0, 5);
                     else
-                      result[num] = field.Name;
+                      result[num] = @field.Name;
                   }
                 }
               }

@@ -15,15 +15,15 @@ namespace TalnoNor.Messages {
         }
 
         public void SetPassword(string password) {
-            this.SetField((fieldIds.cii), password);
+            this.SetField((fieldIds.Password), password);
         }
 
         public string GetPassword() {
-            return (string)this.GetField((fieldIds.cii));
+            return (string)this.GetField((fieldIds.Password));
         }
 
         public void SetExternalId(byte externalID) {
-            this.SetField((fieldIds.dhk), externalID);
+            this.SetField((fieldIds.ExtResource), externalID);
         }
 
         public static void SendTradingUnlock(MessageProcessor2 processor, Messages3.__n087197687bc707a0e63a7923 tradingUnlockMsg) {

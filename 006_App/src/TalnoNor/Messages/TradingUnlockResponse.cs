@@ -16,11 +16,11 @@ namespace TalnoNor.Messages {
         /// The cast throws if the reply has no unlock field.
         /// </summary>
         public bool IsUnlocked() {
-            return (bool)this.GetField((fieldIds.dge));
+            return (bool)this.GetField((fieldIds.TradingUnlockMessageResponse));
         }
         
         public void SetUnlock(bool unlock) {
-            this.SetField((fieldIds.dge), unlock);
+            this.SetField((fieldIds.TradingUnlockMessageResponse), unlock);
         }
 	}
 }

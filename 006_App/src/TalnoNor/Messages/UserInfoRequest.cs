@@ -16,30 +16,30 @@ namespace TalnoNor.Messages {
         /// Each getter casts directly and throws if its field was never set.
         /// </summary>
         public int GetUserId() {
-            return (int)this.GetField((fieldIds.clq));
+            return (int)this.GetField((fieldIds.UserId));
         }
 
         public void SetUserId(int userId) {
-            this.SetField((fieldIds.clq), userId);
+            this.SetField((fieldIds.UserId), userId);
         }
 
         /// <summary>
         /// Uses the same field id as PortfolioId in PortfolioStatisticsRequest.
         /// </summary>
         public int GetId() {
-            return (int)this.GetField((fieldIds.clp));
+            return (int)this.GetField((fieldIds.AccountId));
         }
 
         public void SetId(int id) {
-            this.SetField((fieldIds.clp), id);
+            this.SetField((fieldIds.AccountId), id);
         }
 
         public int GetInstrumentId() {
-            return (int)this.GetField((fieldIds.cjd));
+            return (int)this.GetField((fieldIds.InstrumentId));
         }
 
         public void SetInstrumentId(int id) {
-            this.SetField((fieldIds.cjd), id);
+            this.SetField((fieldIds.InstrumentId), id);
         }
     }
 }

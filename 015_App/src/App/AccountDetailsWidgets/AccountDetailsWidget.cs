@@ -12,8 +12,8 @@ using Timer = System.Windows.Forms.Timer;
 
 namespace App.AccountDetailsWidgets {
     [PanelName("AccountDetailsWidget")]
-    public partial class AccountDetailsWidget : UserControl, Core.IThemeable, Core.ILocalizable, Widgets.IWidget {
-        private partial class AccountWidgetItem : Core.ILocalizable {
+    public partial class AccountDetailsWidget : UserControl, IThemeable, ILocalizable, Widgets.IWidget {
+        private partial class AccountWidgetItem : ILocalizable {
             /// <summary>
             /// Nested item for one of the two values shown in the strip. It is built from the row
             /// that the panel returns or that the user drops. The keys stay as given, and only the

@@ -22,7 +22,7 @@ using GridCellEditors;
 using Timing;
 using TimeFrames;
 using ApplicationContext = AppCore.ApplicationContext;
-using GridItem = App.Grid.GridItem;
+using GridItem = ITableItem2.ITableItem;
 
 namespace App.Binding
 {

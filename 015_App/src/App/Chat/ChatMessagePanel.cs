@@ -10,7 +10,7 @@ using Drawing = System.Drawing;
 
 namespace App.Chat
 {
-    public class ChatMessagePanel : Control, Localization.IThemeChangeHandler, Localization.ILocalizable
+    public class ChatMessagePanel : Control, Localization.IThemeChangeHandler, ILocalizable
     {
         private const int WrongConnectionImageWidth = 42;
         private const int WrongConnectionImageHalfHeight = 16;

@@ -111,7 +111,7 @@ namespace App.ConnectionSetup {
             timeZoneGrid.RefreshRows();
         }
 
-        private void TimeZoneGrid_RowCheckChanged(object sender, App.Grid.GridItem item, int index, object value, int comboIndex) {
+        private void TimeZoneGrid_RowCheckChanged(object sender, GridItem item, int index, object value, int comboIndex) {
             TimeZoneItem zoneItem = item as TimeZoneItem;
             // Checking a row can add the same id twice if it is already in the list; Remove drops
             // only one occurrence.

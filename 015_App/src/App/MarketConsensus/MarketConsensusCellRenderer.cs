@@ -10,7 +10,7 @@ namespace App.MarketConsensus
     /// <summary>
     /// Dynamic Cell formatter for use with the market consensus panel
     /// </summary>
-    public class MarketConsensusCellRenderer : CellRendererBase, IDisposable, Resources.IThemeChangeable, Resources.ILocalizable, Resources.IPropertyHolder
+    public class MarketConsensusCellRenderer : CellRendererBase, IDisposable, Resources.IThemeChangeable, ILocalizable, Resources.IPropertyHolder
     {
         private bool isLong;
         private Image infoIcon;

@@ -11,7 +11,7 @@ namespace App.MutualClosing;
 [ScreenName("LoginScreenBase")]
 public class LoginForm : Form, CellBase
 {
-    private ConnectList connections;
+    protected ConnectList connections;
 
     private IContainer components;
 

@@ -10,9 +10,9 @@ namespace App.MutualClosing {
             base.ThemeChanged();
             // Set after base.ThemeChanged() so this background resource replaces whatever the base
             // assigned; assigning it earlier would be overwritten.
-            hmj = "g_login.login_background_evoCode.png";
-            // hmr may be null, so the branding logo is only applied when that control exists.
-            if (hmr != null) hmr.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("g_login.login_branding_evo_code.png", false);
+            backgroundImageName = "g_login.login_background_evoCode.png";
+            // logoPictureBox may be null, so the branding logo is only applied when that control exists.
+            if (logoPictureBox != null) logoPictureBox.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("g_login.login_branding_evo_code.png", false);
             Icon = Core2.AppContext2.Current2().ThemeColors.GetIcon("j_evocode.evocode_icon.ico");
         }
 
@@ -20,11 +20,11 @@ namespace App.MutualClosing {
             base.UpdateControlsLocation();
             // Runs after the base layout so the logo keeps a fixed 109x42 size at (101, 45)
             // regardless of base positioning.
-            if (hmr != null) {
+            if (logoPictureBox != null) {
                 int top = 45;
                 int left = 101;
-                hmr.Size = new Size(109, 42);
-                hmr.Location = new Point(left, top);
+                logoPictureBox.Size = new Size(109, 42);
+                logoPictureBox.Location = new Point(left, top);
             }
         }
     }

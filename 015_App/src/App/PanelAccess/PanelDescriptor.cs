@@ -51,7 +51,7 @@ namespace App.PanelAccess
 			case "INSTRUMENTDETAILSPANEL":
 				return (Rules.isAllowedRule("FUNCTION_SYMBOL_INFO", user) ? PanelMode.Allowed : PanelMode.Denied);
 			case "NAMEMAMMANAGERPANEL":
-				return (UserPermissions.IsMamManager(user) ? PanelMode.Allowed : PanelMode.Denied);
+				return (TradeHistory.TradeAllowance.IsMamUser(user) ? PanelMode.Allowed : PanelMode.Denied);
 			case "SYSTEMMONITORPANEL":
 				return (Rules.isAllowedRule("TERMINAL_HTML", user) ? PanelMode.Allowed : PanelMode.Denied);
 			case "PORTFOLIOINSTRUMENTPANEL":

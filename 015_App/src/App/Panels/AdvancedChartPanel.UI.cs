@@ -17,6 +17,7 @@ using Interfaces;
 using OrderEntry;
 using OrderEntry2;
 using Resources;
+using App.Shared;
 
 namespace App.Panels
 {

@@ -8,6 +8,7 @@ using Resources;
 using __nd2716bc18dd2c4f79f2704ca;
 using __nea952cebd9d84b68f296905b;
 using com.TalnoNor.Trading.controls;
+using App.Shared;
 
 namespace App.Panels
 {

@@ -641,7 +641,7 @@ namespace App.Panels
             PositionStore.AfterEditItem += new QuickTableControls.QuickTable.AfterEditHandler(_assetsDataGrid_AfterEditItem);
         }
 
-        private void _assetsDataGrid_AfterEditItem(object sender, AccountSelection.GridItem item, int index, object value, int comboIndex)
+        private void _assetsDataGrid_AfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
         {
             // Index 14 is the exchange combo. The chosen value becomes the exchange used for
             // selling this row.
@@ -654,7 +654,7 @@ namespace App.Panels
             }
         }
 
-        private void _assetsDataGrid_AfterButtonItem(AccountSelection.GridItem tableItem, int index)
+        private void _assetsDataGrid_AfterButtonItem(GridItem tableItem, int index)
         {
             // In read-only mode a click on the sell button is ignored. The table's pending updates
             // are still processed below.

@@ -26,7 +26,7 @@ using com.TalnoNor.Trading.util;
 namespace App.Panels
 {
     [Controls2.ScreenName("InstrumentDetailsPanel")]
-    public partial class InstrumentDetailsPanel2 : MarketDepth.VerticalApplicationPanel, Resources.ILocalizable, Resources.IThemeable, OffsetMode.IQuoteListener, IDetailsPanelProvider
+    public partial class InstrumentDetailsPanel2 : MarketDepth.VerticalApplicationPanel, ILocalizable, Resources.IThemeable, OffsetMode.IQuoteListener, IDetailsPanelProvider
     {
         /// <summary>
         /// Builds the same rows the details panel shows for this instrument and account, then

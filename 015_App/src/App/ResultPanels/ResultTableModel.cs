@@ -33,11 +33,11 @@ namespace App.ResultPanels
 			return columnParams.Length;
 		}
 
-		public void addItemListener(HotKeys.IItemListener listener)
+		public void addItemListener(AccountSelection.IItemListener listener)
 		{
 		}
 
-		public void removeItemListener(HotKeys.IItemListener listener)
+		public void removeItemListener(AccountSelection.IItemListener listener)
 		{
 		}
 

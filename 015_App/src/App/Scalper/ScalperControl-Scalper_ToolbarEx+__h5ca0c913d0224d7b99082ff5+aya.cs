@@ -11,7 +11,7 @@ using com.TalnoNor.Trading.util;
 
 namespace App.Scalper
 {
-	public partial class ScalperControl : Control, Localization.IDrawable, IOrderEntryView.IQuoteListener, Localization.IThemeable, Localization.ICommandsRelateableObject
+	public partial class ScalperControl : Control, Localization.IDrawable, IOrderEntryView.IQuoteListener, IThemeable, Localization.ICommandsRelateableObject
 	{
 		#region Methods
 

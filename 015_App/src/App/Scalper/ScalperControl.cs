@@ -6,7 +6,7 @@ using com.TalnoNor.Trading.cache;
 
 namespace App.Scalper
 {
-	public partial class ScalperControl : Control, Localization.ILocalizable, IOrderEntryView.IQuoteListener, Localization.IThemeable, Localization.ILanguageAware
+	public partial class ScalperControl : Control, ILocalizable, IOrderEntryView.IQuoteListener, IThemeable, Localization.ILanguageAware
 	{
 		[Category("Appearance")]
 		public int ColumnWidth

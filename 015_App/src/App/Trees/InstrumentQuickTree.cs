@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls;
 using Controls2;
+using App.Shared;
 
 namespace App.Trees
 {

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Controls2;
+using App.Shared;
 
 namespace App.Trees
 {

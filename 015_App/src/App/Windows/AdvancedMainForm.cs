@@ -9,7 +9,8 @@ using Controls2;
 using Core2;
 using OrderEntry2;
 using Resources;
-using HitTestArea = Controls2.PInvoke.HitTestArea;
+using HitTestArea = Interop.NativeMethods.MouseAction;
+using PInvoke = Interop.NativeMethods;
 
 namespace App.Windows
 {
@@ -78,25 +79,25 @@ namespace App.Windows
         protected virtual HitTestArea GetMouseAction(Point e)
         {
             if (WindowState != FormWindowState.Normal)
-                return HitTestArea.HTNOWHERE;
+                return HitTestArea.None;
 
             // Only the outermost 1-pixel column on each side counts as a resize edge. The top and
             // bottom 20 pixels of that column act as corners. Nothing is hit unless the window is
             // Normal.
             if (e.X >= 0 && e.X < 1 && e.Y < 20)
-                return HitTestArea.HTTOPLEFT;
+                return HitTestArea.TopLeft;
             else if (e.X >= 0 && e.X < 1 && e.Y > (Height - 20))
-                return HitTestArea.HTBOTTOMLEFT;
+                return HitTestArea.BottomLeft;
             else if (e.X >= 0 && e.X < 1)
-                return HitTestArea.HTLEFT;
+                return HitTestArea.Left;
             else if (e.X >= this.Width - 1 && e.Y < 20)
-                return HitTestArea.HTTOPRIGHT;
+                return HitTestArea.TopRight;
             else if (e.X >= this.Width - 1 && e.Y > (Height - 20))
-                return HitTestArea.HTBOTTOMRIGHT;
+                return HitTestArea.BottomRight;
             else if (e.X >= this.Width - 1)
-                return HitTestArea.HTRIGHT;
+                return HitTestArea.Right;
 
-            return HitTestArea.HTNOWHERE;
+            return HitTestArea.None;
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
@@ -104,7 +105,7 @@ namespace App.Windows
             base.OnMouseDown(e);
             captionAction = GetMouseAction(e.Location);
 
-            if (captionAction != HitTestArea.HTNOWHERE)
+            if (captionAction != HitTestArea.None)
             {
                 // Releasing capture lets the following non-client message sent in OnMouseMove
                 // start the system resize loop.
@@ -118,7 +119,7 @@ namespace App.Windows
 
             // Once a resize edge is pressed, the next move passes that hit code to the system,
             // which takes over the drag.
-            if (captionAction != HitTestArea.HTNOWHERE)
+            if (captionAction != HitTestArea.None)
                 StartNonClientDrag(e, captionAction);
 
             HitTestArea action = GetMouseAction(e.Location);
@@ -135,13 +136,13 @@ namespace App.Windows
             base.OnMouseLeave(e);
 
             this.Cursor = Cursors.Default;
-            oldAction = HitTestArea.HTNOWHERE;
+            oldAction = HitTestArea.None;
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
-            captionAction = HitTestArea.HTNOWHERE;
+            captionAction = HitTestArea.None;
             this.Cursor = Cursors.Default;
         }
 
@@ -365,7 +366,7 @@ namespace App.Windows
 
             // A press in the top 3 pixels of the header resizes from the top edge, unless the
             // window is maximized. Any other press moves the window like a caption.
-            captionAction = e.Y < 3 && this.WindowState != FormWindowState.Maximized ? HitTestArea.HTTOPBORDER : HitTestArea.HTCAPTION;
+            captionAction = e.Y < 3 && this.WindowState != FormWindowState.Maximized ? HitTestArea.Top : HitTestArea.Caption;
 
             ((Control)sender).Capture = false;
         }
@@ -373,7 +374,7 @@ namespace App.Windows
         private void PrmsHeaderOnMouseLeave(object sender, EventArgs e)
         {
             prmsPoint = Point.Empty;
-            captionAction = HitTestArea.HTNOWHERE;
+            captionAction = HitTestArea.None;
         }
 
         private void OnMouseDown(object sender, MouseEventArgs e)
@@ -385,9 +386,9 @@ namespace App.Windows
                 // Only the bottom 6 pixels of the footer start a resize, and only while the window
                 // is Normal.
                 if (prmsFooter.Height - e.Location.Y < 6)
-                    captionAction = HitTestArea.HTBOTTOM;
+                    captionAction = HitTestArea.Bottom;
                 else
-                    captionAction = HitTestArea.HTNOWHERE;
+                    captionAction = HitTestArea.None;
 
                 ((Control)sender).Capture = false;
 
@@ -403,8 +404,8 @@ namespace App.Windows
         {
             // A caption drag waits for the pointer to move more than 1 pixel. Top and bottom edge
             // resizes start at once. prmsPoint is cleared so the drag starts only once.
-            if (((captionAction == HitTestArea.HTCAPTION && prmsPoint != Point.Empty) && (Math.Abs(prmsHeader.PointToScreen(e.Location).X - prmsPoint.X) > 1 || Math.Abs(prmsHeader.PointToScreen(e.Location).Y - prmsPoint.Y) > 1))
-                || (captionAction == HitTestArea.HTTOPBORDER || captionAction == HitTestArea.HTBOTTOM))
+            if (((captionAction == HitTestArea.Caption && prmsPoint != Point.Empty) && (Math.Abs(prmsHeader.PointToScreen(e.Location).X - prmsPoint.X) > 1 || Math.Abs(prmsHeader.PointToScreen(e.Location).Y - prmsPoint.Y) > 1))
+                || (captionAction == HitTestArea.Top || captionAction == HitTestArea.Bottom))
             {
                 prmsPoint = Point.Empty;
                 StartNonClientDrag(e, captionAction);
@@ -412,9 +413,9 @@ namespace App.Windows
 
             if (sender == prmsHeader)
                 if (e.Y < 3 && this.WindowState != FormWindowState.Maximized)
-                    ((Control)sender).Cursor = AdvancedForm.ProcessCursor(HitTestArea.HTTOPBORDER);
+                    ((Control)sender).Cursor = AdvancedForm.ProcessCursor(HitTestArea.Top);
                 else
-                    ((Control)sender).Cursor = AdvancedForm.ProcessCursor(HitTestArea.HTNOWHERE);
+                    ((Control)sender).Cursor = AdvancedForm.ProcessCursor(HitTestArea.None);
         }
 
         protected override void WndProc(ref Message m)
@@ -433,7 +434,7 @@ namespace App.Windows
            
             if (m.Msg == 0x232)
             {
-                captionAction = HitTestArea.HTNOWHERE;
+                captionAction = HitTestArea.None;
                 this.Cursor = Cursors.Default;
             }
             

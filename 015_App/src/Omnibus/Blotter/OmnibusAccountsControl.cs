@@ -9,7 +9,7 @@ namespace Omnibus.Blotter {
     /// Control wrapper for an omnibus accounts data grid panel.
     /// </summary>
     [Controls2.ScreenName("OmnibusAccountsControl")]
-    partial class OmnibusAccountsControl : System.Windows.Forms.Control, Common.CellBase {
+    partial class OmnibusAccountsControl : System.Windows.Forms.Control, CellBase {
 
 
         ///<summary>
@@ -25,7 +25,7 @@ namespace Omnibus.Blotter {
         ///<param name="parentPanel">Parent panel</param>
         public OmnibusAccountsControl(Core2.AppContext application, App.Panels.ApplicationPanelBase parentPanel) {
             // A fresh id per instance, so two accounts controls never share one.
-            _guid = Common.GuidFactory.NewGuid();
+            _guid = GuidFactory.NewGuid();
 
             _appLink = application;
             _parentPanel = parentPanel;

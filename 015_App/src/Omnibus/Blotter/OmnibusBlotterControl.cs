@@ -10,7 +10,7 @@ namespace Omnibus.Blotter
     /// Hosts and synchronizes the omnibus blotter panels.
     /// </summary>
     [Controls2.ScreenName("OmnibusBlotterControl")]
-    partial class OmnibusBlotterControl : System.Windows.Forms.Control, Resources.ILocalizable, Resources.IThemeable, Common.CellBase
+    partial class OmnibusBlotterControl : System.Windows.Forms.Control, ILocalizable, Resources.IThemeable, CellBase
     {
         ///<summary>
         /// Panels guid 
@@ -24,7 +24,7 @@ namespace Omnibus.Blotter
         public OmnibusBlotterControl(Core2.AppContext application)
         {
             // A fresh id per instance, so two blotters never share one.
-            _guid = Common.GuidFactory.NewGuid();
+            _guid = GuidFactory.NewGuid();
             __appLink = application;
 
             // Docked to the bottom with a starting height of 300; the tab control fills whatever

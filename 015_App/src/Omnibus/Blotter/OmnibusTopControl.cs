@@ -12,7 +12,7 @@ namespace Omnibus.Blotter {
     /// Top panel control for omnibus account selection.
     /// </summary>
     [Controls2.ScreenName("OmnibusTopControl")]
-    partial class OmnibusTopControl : System.Windows.Forms.Control, Resources.ILocalizable, Resources.IThemeable, Resources.IPropertyProvider, Common.CellBase {
+    partial class OmnibusTopControl : System.Windows.Forms.Control, ILocalizable, Resources.IThemeable, Resources.IPropertyProvider, CellBase {
 
         ///<summary>
         /// Panels guid 
@@ -32,7 +32,7 @@ namespace Omnibus.Blotter {
         ///<param name="application">Parent app</param>
         public OmnibusTopControl(Core2.AppContext application) {
             // A fresh id per instance, so two top bars never share one.
-            _guid = Common.GuidFactory.NewGuid();
+            _guid = GuidFactory.NewGuid();
             _appLink = application;
 
             Dock = DockStyle.Top;

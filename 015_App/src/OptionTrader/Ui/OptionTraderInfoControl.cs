@@ -9,7 +9,7 @@ using com.TalnoNor.Trading.util;
 
 namespace OptionTrader.Ui
 {
-	public class OptionTraderInfoControl : UserControl, Resources.ILocalizable
+	public class OptionTraderInfoControl : UserControl, ILocalizable
 	{
 		private InfoCell currentAvailableMarginCell = new InfoCell();
 

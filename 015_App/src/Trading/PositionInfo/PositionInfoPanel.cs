@@ -10,7 +10,7 @@ using System.Collections;
 
 namespace Trading.PositionInfo
 {
-    public partial class PositionInfoPanel : Localization.IPanelElement, Localization.IThemeable, Localization.IDynPropertyHolder
+    public partial class PositionInfoPanel : Localization.IPanelElement, IThemeable, Localization.IDynPropertyHolder
     {
         /// <summary>
         /// Long, Neutral and Short positions show average open price and net quantity. Fixed shows

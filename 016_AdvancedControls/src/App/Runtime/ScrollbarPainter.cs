@@ -101,7 +101,9 @@ namespace App.Runtime
             private static object syncRoot = new object();
         }
 
-        public enum ThumbState { Normal = 0, Hover = 1 };
-        public enum PartState { Idle = 0, Pressed = 1, Disabled = 2 };
+        // TextBoxScrollBar names the thumb states Active (under the mouse) and Inactive, and its
+        // pending repeat scroll Off, UpSmall and DownSmall.
+        public enum ThumbState { Normal = 0, Hover = 1, Inactive = Normal, Active = Hover };
+        public enum PartState { Idle = 0, Pressed = 1, Disabled = 2, Off = Idle, UpSmall = 3, DownSmall = 4 };
     }
 }

@@ -256,6 +256,12 @@ namespace App.Runtime {
         private System.Drawing.Brush updaterProgressLineEmptyBrush;
         private System.Drawing.Brush updaterProgressBackgroundBrush;
         private System.Drawing.Brush updaterTextBrush;
+        private System.Drawing.Brush headerVertGradientDefault;
+        private System.Drawing.Brush headerVertGradientHover;
+        private System.Drawing.Brush headerVertGradientDisabled;
+        private System.Drawing.Brush arrowFile;
+        private System.Drawing.Brush ejj_;
+        private System.Drawing.Brush ejl_;
         private object onBoardingBackDefaultBrush;
         private object onBoardingButtonBackHoverBrush;
         private object onBoardingCloseButtonBackHoverBrush;
@@ -2464,6 +2470,62 @@ namespace App.Runtime {
             }
         }
 
+        // The backgrounds of AdvancedNumeric's spin buttons, its disabled text, and the state
+        // label of AdvancedTextBox (ejj all right, ejl error).
+        public System.Drawing.Brush Header_VertGradient_Default {
+            get {
+                return this.headerVertGradientDefault;
+            }
+            set {
+                this.headerVertGradientDefault = value;
+            }
+        }
+
+        public System.Drawing.Brush Header_VertGradient_Hover {
+            get {
+                return this.headerVertGradientHover;
+            }
+            set {
+                this.headerVertGradientHover = value;
+            }
+        }
+
+        public System.Drawing.Brush Header_VertGradient_Disabled {
+            get {
+                return this.headerVertGradientDisabled;
+            }
+            set {
+                this.headerVertGradientDisabled = value;
+            }
+        }
+
+        public System.Drawing.Brush ArrowFile {
+            get {
+                return this.arrowFile;
+            }
+            set {
+                this.arrowFile = value;
+            }
+        }
+
+        public System.Drawing.Brush ejj {
+            get {
+                return this.ejj_;
+            }
+            set {
+                this.ejj_ = value;
+            }
+        }
+
+        public System.Drawing.Brush ejl {
+            get {
+                return this.ejl_;
+            }
+            set {
+                this.ejl_ = value;
+            }
+        }
+
         /// <summary>
         /// WPF brush type, for use only by the WPF onboarding views. It cannot be handed to
         /// System.Drawing calls.
@@ -3024,10 +3086,17 @@ namespace App.Runtime {
             this.UpdaterProgressLineEmptyBrush = new SolidBrush(colors.UpdaterScreenProgressLineEmpty_Color);
             this.UpdaterProgressBackgroundBrush = new SolidBrush(colors.UpdaterScreenProgressBackground_Color);
             this.UpdaterTextBrush = new SolidBrush(colors.UpdaterScreenText_Color);
+            // AdvancedNumeric's spin buttons and disabled text; AdvancedTextBox's state label.
+            this.Header_VertGradient_Default = new SolidBrush(colors.Button_NumericButton_BackgroundDefaultColor);
+            this.Header_VertGradient_Hover = new SolidBrush(colors.Button_NumericButton_BackgroundHoverColor);
+            this.Header_VertGradient_Disabled = new SolidBrush(colors.Button_NumericButton_BackgroundDisabledColor);
+            this.ArrowFile = new SolidBrush(colors.AdvancedNumeric_ForegroundDisabledColor);
+            this.ejj = new SolidBrush(colors.Input_Border_Ok_Color);
+            this.ejl = new SolidBrush(colors.Input_Border_Error_Color);
             // Where WPF is absent (Mono) only the WPF brushes are left unset.
             try {
                 this.ApplyMediaBrushes(colors);
-            } catch (System.IO.FileNotFoundException) {
+            } catch (System.Exception e) when (e is System.IO.FileNotFoundException || e is System.TypeLoadException) {
             }
             this.AlertImportanceMediumDefaultPen = new Pen(colors.AlertScreen_ImportanceMedium_DefaultColor);
             this.AlertImportanceMediumDefaultBrush = new SolidBrush(colors.AlertScreen_ImportanceMedium_DefaultColor);

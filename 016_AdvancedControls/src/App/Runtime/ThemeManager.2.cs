@@ -2052,7 +2052,7 @@ namespace App.Runtime
             {
                 SetMediaColors2(colors);
             }
-            catch (System.IO.FileNotFoundException)
+            catch (System.Exception e) when (e is System.IO.FileNotFoundException || e is System.TypeLoadException)
             {
             }
 

@@ -154,12 +154,12 @@ namespace App.Runtime
                     {
                         try
                         {
-                            // Keys must match public instance field names of Theme exactly, case
+                            // Keys must match colour property names of ThemeColors exactly, case
                             // included; unknown keys are skipped.
-                            FieldInfo info = typeof(Theme).GetField(key);
-                            if (info != null)
+                            PropertyInfo info = typeof(ThemeColors).GetProperty(key);
+                            if (info != null && info.PropertyType == typeof(Color))
                             {
-                                info.SetValue(theme, (Color)colorsForApplication[key]);
+                                info.SetValue(theme.Colors, (Color)colorsForApplication[key]);
                             }
                         }
                         catch
@@ -200,6 +200,62 @@ namespace App.Runtime
             // failure.
             try { return Lookup(name); }
             catch { return null; }
+        }
+
+        // The names the rest of the program reaches the theme by. Each accessor is the one manager,
+        // each theme name its active theme (ThemePalette: the active theme's colours).
+        public static ThemeManager Current2() { return Instance; }
+
+        public static ThemeManager Current() { return Instance; }
+
+        public static ThemeManager GetInstance() { return Instance; }
+
+        public static ThemeManager getInstance() { return Instance; }
+
+        public static ThemeManager GetCurrent() { return Instance; }
+
+        public static ThemeManager GetCurrentTheme() { return Instance; }
+
+        public static ThemeManager GetCurrentSkin() { return Instance; }
+
+        public Theme CurrentTheme => ActiveTheme;
+
+        public Theme ThemeBrushes => ActiveTheme;
+
+        public ThemeColors ThemePalette => ActiveTheme.Colors;
+
+        public ThemeColors Palette => ActiveTheme.Colors;
+
+        public global::Drawing.AppFonts GetFonts() { return ThemeState; }
+
+        public ThemeCode GetThemeCode() { return ThemeCode; }
+
+        public void SetTheme(ThemeCode code, bool resetLayouts) { ApplyTheme(code, resetLayouts); }
+
+        public static Theme GetTheme(int themeCode, bool cachePensAndBrushes = true) { return CreateTheme(themeCode, cachePensAndBrushes); }
+
+        /// <summary>
+        /// Takes a handler of any parameterless delegate type (the callers name it
+        /// ThemeChangedHandler, RefreshCallback or pass a method); it runs after every theme switch.
+        /// baseType handlers run before the others.
+        /// </summary>
+        public void AddThemeChangedHandler(Delegate handler, bool baseType = false)
+        {
+            AddBaseThemeHandler(ToRefreshCallback(handler), baseType);
+        }
+
+        public void RemoveThemeChangedHandler(Delegate handler)
+        {
+            RemoveThemeHandler(ToRefreshCallback(handler));
+        }
+
+        /// <summary>
+        /// The same target and method give an equal RefreshCallback, so a handler added through
+        /// one delegate type is removed through another.
+        /// </summary>
+        private static RefreshCallback ToRefreshCallback(Delegate handler)
+        {
+            return handler as RefreshCallback ?? (RefreshCallback)Delegate.CreateDelegate(typeof(RefreshCallback), handler.Target, handler.Method);
         }
     }
 }

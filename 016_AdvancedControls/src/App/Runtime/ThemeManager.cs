@@ -1838,7 +1838,7 @@ namespace App.Runtime
                 {
                     SetMediaColors(theme);
                 }
-                catch (System.IO.FileNotFoundException)
+                catch (Exception e) when (e is System.IO.FileNotFoundException || e is TypeLoadException)
                 {
                 }
 

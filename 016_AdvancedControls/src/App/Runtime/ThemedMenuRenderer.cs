@@ -118,10 +118,10 @@ namespace App.Runtime
                 var rect = e.AffectedBounds;
                 rect.Width -= 1;
                 rect.Height -= 1;
-                e.Graphics.DrawRectangle(ThemeManager.Instance.ActiveTheme.Brushes.edj, rect);
+                e.Graphics.DrawRectangle(ThemeManager.Instance.ActiveTheme.Brushes.DropdownMenuBorderPen, rect);
                 // Second, inner border one pixel inside the first.
                 rect.Inflate(-1, -1);
-                e.Graphics.DrawRectangle(ThemeManager.Instance.ActiveTheme.Brushes.edh, rect);
+                e.Graphics.DrawRectangle(ThemeManager.Instance.ActiveTheme.Brushes.DropdownMenuBackgroundPen, rect);
             }
         }
 
@@ -132,7 +132,7 @@ namespace App.Runtime
             {
                 if (e.Item.Selected && e.Item.Enabled)
                 {
-                    e.Graphics.FillRectangle(ThemeManager.Instance.ActiveTheme.Brushes.edl, new Rectangle(0, 0, e.Item.Width, e.Item.Height));
+                    e.Graphics.FillRectangle(ThemeManager.Instance.ActiveTheme.Brushes.DropdownMenuActiveItemBackBrush, new Rectangle(0, 0, e.Item.Width, e.Item.Height));
                 }
             }
             else if (e.Item.Selected || e.Item.Pressed)
@@ -141,10 +141,10 @@ namespace App.Runtime
                 // the content area.
                 var hlt = (e.Item.ContentRectangle.Height - (int)e.Item.Font.SizeInPoints) / 2;
                 var rect = new Rectangle(1, hlt - 3, e.Item.ContentRectangle.Width - 6, e.Item.ContentRectangle.Height - hlt + 1);
-                e.Graphics.FillRectangle(ThemeManager.Instance.ActiveTheme.Brushes.edn, rect);
+                e.Graphics.FillRectangle(ThemeManager.Instance.ActiveTheme.Brushes.DropdownMenuMainMenuActiveItemBackBrush, rect);
 
-                e.Graphics.DrawString(e.Item.Text, e.Item.Font, ThemeManager.Instance.ActiveTheme.Brushes.edm, e.Item.ContentRectangle, centerFormat);
-                e.Graphics.DrawRectangle(ThemeManager.Instance.ActiveTheme.Brushes.edo, rect);
+                e.Graphics.DrawString(e.Item.Text, e.Item.Font, ThemeManager.Instance.ActiveTheme.Brushes.DropdownMenuMainMenuActiveItemForeBrush, e.Item.ContentRectangle, centerFormat);
+                e.Graphics.DrawRectangle(ThemeManager.Instance.ActiveTheme.Brushes.DropdownMenuMainMenuActiveItemForePen, rect);
             }
             // Items that draw their own image do so after the background, so it sits on top of the
             // highlight.
@@ -158,9 +158,9 @@ namespace App.Runtime
         //  Переопределение события - отрисовка separator в контекстном меню
         protected override void OnRenderSeparator(ToolStripSeparatorRenderEventArgs e)
         {
-            e.Graphics.FillRectangle(ThemeManager.Instance.ActiveTheme.Brushes.edi, new Rectangle(0, 0, e.Item.Width, e.Item.Height));
+            e.Graphics.FillRectangle(ThemeManager.Instance.ActiveTheme.Brushes.DropdownMenuBackgroundBrush, new Rectangle(0, 0, e.Item.Width, e.Item.Height));
             // The separator line is fixed at y = 3 whatever the item height.
-            e.Graphics.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.edk, 0, 3, e.Item.Width, 3);
+            e.Graphics.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.DropdownMenuSplitterTopPen, 0, 3, e.Item.Width, 3);
         }
 
         //  Переопределение события - отрисовка стрелки контекстного меню
@@ -243,7 +243,7 @@ namespace App.Runtime
             if (e.Item.OwnerItem == null && !(e.Item.Owner is ContextMenuStrip))
             {
                 // The SolidBrush made here is not cached and a new one is created on every paint.
-                Brush brush = info != null && info.UseCustomImages ? ThemeManager.Instance.ActiveTheme.Brushes.edt : new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.menuUnreadedStateColor);
+                Brush brush = info != null && info.UseCustomImages ? ThemeManager.Instance.ActiveTheme.Brushes.AppWindowMenuTextBrush : new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.menuUnreadedStateColor);
                 if (!e.Item.Selected && !e.Item.Pressed)
                 {
                     ThemeManager.DrawShadowedText(e.Item.Text, e.Item.Font, e.Graphics, brush, null, e.Item.ContentRectangle, centerFormat, default(ImageAlignment));
@@ -359,7 +359,7 @@ namespace App.Runtime
             // The fill covers the whole strip width, so it also paints the background behind the
             // text.
             rect.Width = e.ToolStrip.Width;
-            e.Graphics.FillRectangle(ThemeManager.Instance.ActiveTheme.Brushes.edi, rect);
+            e.Graphics.FillRectangle(ThemeManager.Instance.ActiveTheme.Brushes.DropdownMenuBackgroundBrush, rect);
         }
 
         /// <summary>

@@ -425,5 +425,12 @@ namespace App.Charting {
 			}
 			this.UpdateChart();
 		}
-	}
+
+        #region Fields
+
+        protected internal ChartControl chartControl;
+        protected internal Control separatorPanel;
+
+        #endregion
+    }
 }

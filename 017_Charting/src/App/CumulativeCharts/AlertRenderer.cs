@@ -225,7 +225,21 @@ namespace App.CumulativeCharts
 			base.callBack(v);
 			userProperties.callBack(v);
 		}
-	}
+
+        #region Fields
+
+        protected internal bool accessAccountCheck;
+        protected internal Bitmap addNewAlertIconBmp;
+        protected internal Rectangle addNewAlertIconRect;
+        protected internal Rectangle addNewAlertRect;
+        protected internal AdvancedChartControl advancedChart;
+        protected internal double hoverPlotValue;
+        protected internal bool isMouseOver;
+        protected internal bool visibleCross;
+        protected internal Account visibleForAccount;
+
+        #endregion
+    }
 	#endregion
 
 	#region SUB CHART RENDERER
@@ -248,6 +262,12 @@ namespace App.CumulativeCharts
 			((ZoomableChartWindow)chartWindow).SetXRange(zoomableWindow.minX, zoomableWindow.maxX, true);
 			chartWindow.DrawWindow(gr, windowsContainer, advParams);
 		}
-	}
+
+        #region Fields
+
+        public ChartWindow TargetWindow { get; set; }
+
+        #endregion
+    }
 	#endregion
 }

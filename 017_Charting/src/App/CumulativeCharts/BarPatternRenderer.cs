@@ -35,7 +35,7 @@ namespace App.CumulativeCharts
         private int startIndex;
         private int endIndex;
         private CumulativeDateRange dateRange;
-        private TimeIntervalUtils.CashItem barData;
+        private Charting3.ChartHost barData;
         private List<double>[] moves;
         private bool calculated;
         private double[] pattern;
@@ -96,7 +96,7 @@ namespace App.CumulativeCharts
             ThemeChanged();
         }
 
-        public TimeIntervalUtils.CashItem BarData
+        public Charting3.ChartHost BarData
         {
             get { return barData; }
             set

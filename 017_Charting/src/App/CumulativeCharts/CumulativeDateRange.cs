@@ -149,7 +149,7 @@ namespace App.CumulativeCharts
                     int idx = prChart.CurrentSeries.GetIndex(from, CompareMode.Exact);
                     if (idx >= 0)
                     {
-                        TimeIntervalUtils.BarItem p = prChart.CurrentSeries.CashItem.GetInterval(idx);
+                        Charting3.BaseInterval p = prChart.CurrentSeries.CashItem.GetInterval(idx);
                         if (p != null)
                         {
                             RaiseRangeChanged(p.From, p.To);
@@ -206,8 +206,8 @@ namespace App.CumulativeCharts
                 int toBar = (int) pc.Number((decimal) RangeData.Sticks[1].Data);
                 // plen is the series period measured in unit periods; it is 0 for a series with no
                 // period, and the bar count is compared instead.
-                long plen = TimeIntervalUtils.BarItem.valueOf(prChart.CurrentSeries.CashItem.GetPeriod()) /
-                            TimeIntervalUtils.BarItem.valueOf(1);
+                long plen = Charting3.BaseInterval.valueOf(prChart.CurrentSeries.CashItem.GetPeriod()) /
+                            Charting3.BaseInterval.valueOf(1);
 
                 int cnt = Math.Abs(fromBar - toBar);
                 // Example: 5 bars with plen 60 gives 300, which is compared against
@@ -242,5 +242,12 @@ namespace App.CumulativeCharts
                 }
             }
         }
+
+        #region Fields
+
+        public bool EnableRangeChangedSend { get; set; }
+        public string Header { get; set; }
+
+        #endregion
     }
 }

@@ -90,5 +90,13 @@ namespace App.CumulativeCharts
 			// A stick's label is drawn only when it has data.
 			return !stick.NoData;
 		}
-	}
+
+        #region Fields
+
+        protected internal AdvancedChartAnalyzer advancedChart;
+        protected internal double dateTime;
+        public string Title { get; set; }
+
+        #endregion
+    }
 }

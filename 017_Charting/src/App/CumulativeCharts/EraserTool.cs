@@ -88,5 +88,11 @@ namespace App.CumulativeCharts
 
             base.Dispose();
         }
+
+        #region Fields
+
+        protected internal bool _enableSettings;
+
+        #endregion
     }
 }

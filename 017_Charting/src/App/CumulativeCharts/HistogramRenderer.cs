@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using Charting;
+using ConversionOptions = global::Charting.RenderSettings;
 
 namespace App.CumulativeCharts
 {

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using Charting;
 using com.TalnoNor.Trading.util;
+using ConversionOptions = global::Charting.RenderSettings;
 
 namespace App.CumulativeCharts
 {
@@ -173,5 +174,13 @@ namespace App.CumulativeCharts
                 base.Dispose();
             }
         }
+
+        #region Fields
+
+        public Pen Pen { get; set; }
+        public bool ShowLabel { get; set; }
+        public bool StepMode { get; set; }
+
+        #endregion
     }
 }

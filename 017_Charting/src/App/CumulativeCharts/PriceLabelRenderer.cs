@@ -136,5 +136,12 @@ namespace App.CumulativeCharts
 
             base.Dispose();
         }
+
+        #region Fields
+
+        protected internal System.Collections.Generic.List<double> _data;
+        public System.Collections.Generic.List<double> Levels { get; set; }
+
+        #endregion
     }
 }

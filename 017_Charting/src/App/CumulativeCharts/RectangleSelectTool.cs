@@ -134,5 +134,11 @@ namespace App.CumulativeCharts
 
             return null;
         }
+
+        #region Fields
+
+        protected internal bool _enableSettings;
+
+        #endregion
     }
 }

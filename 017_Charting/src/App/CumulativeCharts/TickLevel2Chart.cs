@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.lang;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading;
+using IQuoteListener = App.Alerts.IQuoteListener;
 
 namespace App.CumulativeCharts
 {
@@ -21,7 +22,7 @@ namespace App.CumulativeCharts
         /// </summary>
         private Dictionary<long, List<TimeIntervalUtils.DepthEntry>> allLevelData;
         private BaseInstrument baseInstrument;
-        private TimeIntervalUtils.CashItem sharedCashItem;
+        private Charting3.ChartHost sharedCashItem;
         private bool isRealData;
         private long lastUpdate;
         private long updateInterval;
@@ -40,7 +41,7 @@ namespace App.CumulativeCharts
         private bool showVolumeMarkers;
         private AdvancedChartControl chart;
 
-        public TimeIntervalUtils.CashItem DepthSource
+        public Charting3.ChartHost DepthSource
         {
             get
             {
@@ -84,7 +85,7 @@ namespace App.CumulativeCharts
         /// Depth is always regenerated for the newest bar (newLength - 1), whatever range changed;
         /// lastUpdate is reset so quote-driven refreshes wait a full updateInterval after this.
         /// </summary>
-        void mainItemChanged_DEBUGHandler(TimeIntervalUtils.CashItem cashItem, int oldLength, int newLength)
+        void mainItemChanged_DEBUGHandler(Charting3.ChartHost cashItem, int oldLength, int newLength)
         {
             if (cashItem == null || cashItem.Count == 0 || (object)this.baseInstrument == null)
             {
@@ -300,7 +301,7 @@ namespace App.CumulativeCharts
             for (int barIndex = bars.Count - 1; barIndex >= 0; barIndex--)
             {
                 List<TimeIntervalUtils.DepthEntry> entries = null;
-                TimeIntervalUtils.BarItem interval = this.sharedCashItem.GetInterval(bars[barIndex].Index);
+                Charting3.BaseInterval interval = this.sharedCashItem.GetInterval(bars[barIndex].Index);
                 if ((object)interval == null || !this.allLevelData.TryGetValue(interval.Start, out entries))
                 {
                     columnX -= (double)barWidth;
@@ -588,7 +589,7 @@ namespace App.CumulativeCharts
         /// </summary>
         private void generateLevel2Data(int index)
         {
-            TimeIntervalUtils.BarItem interval = this.sharedCashItem.GetInterval(index);
+            Charting3.BaseInterval interval = this.sharedCashItem.GetInterval(index);
             if ((object)interval == null)
             {
                 return;

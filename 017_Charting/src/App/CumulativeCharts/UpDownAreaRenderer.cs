@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using Charting;
 using com.TalnoNor.Trading.util;
+using ConversionOptions = global::Charting.RenderSettings;
 
 namespace App.CumulativeCharts
 {

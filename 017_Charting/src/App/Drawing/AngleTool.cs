@@ -313,5 +313,12 @@ namespace App.Drawing
 			}
 			return false;
 		}
-	}
+
+        #region Fields
+
+        protected internal double angle;
+        protected internal Point[] billetAnchors;
+
+        #endregion
+    }
 }

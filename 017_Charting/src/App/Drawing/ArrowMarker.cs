@@ -62,5 +62,11 @@ namespace App.Drawing
 
             DrawText(gr, false, ScreenPoints[0][0] - modelX, ScreenPoints[0][1] - modelY);
         }
+
+        #region Fields
+
+        public ArrowTool Arrow { get; set; }
+
+        #endregion
     }
 }

@@ -366,6 +366,20 @@ namespace App.Drawing
             base.OnFinishCreationTool();
             (Tool as ButterflyGartleyTool).NeedRecalculate = true;
         }
-        #endregion   
+        #endregion
+
+        #region Fields
+
+        protected internal string _notFoundText;
+        protected internal List<ChartStyles.ChartPoint> allExtremumsMixed;
+        protected internal List<Rectangle> rectangles;
+
+        #endregion
+
+        #region Fields
+
+        protected internal Rectangle[] textRectangles;
+
+        #endregion
     }
 }

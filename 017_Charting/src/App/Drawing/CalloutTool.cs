@@ -183,5 +183,14 @@ namespace App.Drawing
 			}
 			Tool.PointCount = 2;
 		}
-	}
+
+        #region Fields
+
+        protected internal bool isJustCreated;
+        protected internal bool isLeftSide;
+        protected internal PriceLabelTool labelTool;
+        protected internal object regionLock;
+
+        #endregion
+    }
 }

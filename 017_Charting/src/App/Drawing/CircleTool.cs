@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Collections;
 using com.TalnoNor.Trading.util;
 using ChartTools;
+using ConversionOptions = global::Charting.RenderSettings;
 
 namespace App.Drawing
 {

@@ -47,5 +47,12 @@ namespace App.Drawing
 
             base.DrawSelection(gr, ww);
         }
+
+        #region Fields
+
+        protected internal Point endPoint;
+        protected internal Point startPoint;
+
+        #endregion
     }
 }

@@ -8,6 +8,7 @@ using Charting;
 using ChartTools2;
 
 namespace App.Drawing {
+    using AppContext2 = AppHost.AppContext2;
     partial class ElliottLabelTool : ChartDrawing {
         public ElliottLabelTool(DrawingTool tool) : base(tool) {
             labelFormat = new StringFormat() {
@@ -138,5 +139,13 @@ namespace App.Drawing {
                 gr.DrawString(label, textAr.TextFont, textAr.LabelForeBrush, rect, labelFormat);
             }
         }
+
+        #region Fields
+
+        public bool IsHidden { get; set; }
+        protected internal StringFormat labelFormat;
+        protected internal Dictionary<int, string> labelTexts;
+
+        #endregion
     }
 }

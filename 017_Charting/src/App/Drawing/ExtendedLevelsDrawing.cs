@@ -241,6 +241,12 @@ namespace App.Drawing {
 				ScreenPoints[1][0], ScreenPoints[1][1],
 				Tool.Direction);
 		}
-	}
+
+        #region Fields
+
+        public StringFormat TextFormat { get; set; }
+
+        #endregion
+    }
 
 }

@@ -139,5 +139,11 @@ namespace App.Drawing
 
             base.DrawSelection(gr, ww);
         }
+
+        #region Fields
+
+        protected internal StringFormat labelFormat;
+
+        #endregion
     }
 }

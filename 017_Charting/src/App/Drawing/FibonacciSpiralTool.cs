@@ -337,5 +337,11 @@ namespace App.Drawing
 			}
 			return list;
 		}
-	}
+
+        #region Fields
+
+        protected internal ChartSeries2 series;
+
+        #endregion
+    }
 }

@@ -128,5 +128,11 @@ namespace App.Drawing
 
             base.DrawSelection(gr, ww);
         }
+
+        #region Fields
+
+        protected internal int rulesTextSize;
+
+        #endregion
     }
 }

@@ -784,5 +784,17 @@ namespace App.Drawing
             }
             return account.GetAssetBalanceByName(account.BaseCurrency);
         }
+
+        #region Fields
+
+        public bool IsHidden { get; set; }
+
+        #endregion
+
+        #region Fields
+
+        public PointDirection Direction { get; set; }
+
+        #endregion
     }
 }

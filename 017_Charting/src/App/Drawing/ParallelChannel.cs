@@ -84,5 +84,19 @@ namespace App.Drawing
             DrawLineWithRay(gr, ww, ScreenPoints[0][0], ScreenPoints[0][1], ScreenPoints[1][0], ScreenPoints[1][1], Tool.Ray);
             DrawLineWithRay(gr, ww, ScreenPoints[0][0], ScreenPoints[0][1], ScreenPoints[2][0], ScreenPoints[2][1], Tool.Ray);
         }
+
+        #region Fields
+
+        public double MidX { get; set; }
+        public double MidY { get; set; }
+
+        #endregion
+
+        #region Fields
+
+        public double DeltaX { get; set; }
+        public double DeltaY { get; set; }
+
+        #endregion
     }
 }

@@ -522,5 +522,12 @@ namespace App.Drawing
 			incorrectDataText = Localizer.GetString("chart.ppz.incorrectData");
 			noZonesText = Localizer.GetString("chart.ppz.noPPZ");
 		}
-	}
+
+        #region Fields
+
+        protected internal string incorrectDataText;
+        protected internal string noZonesText;
+
+        #endregion
+    }
 }

@@ -347,5 +347,13 @@ namespace App.Drawing
                 }
             }
         }
-	}
+
+        #region Fields
+
+        public Point[] DrawPoints { get; set; }
+        public DrawParams LastParams { get; set; }
+        public double LevelEnd { get; set; }
+
+        #endregion
+    }
 }

@@ -234,5 +234,20 @@ namespace App.Drawing
         {
             return "(" + InstrumentComparer.ToScreen(ChangeCalculator.neededPercentForPriceDiffCash(startPrice, endPrice), 2) + "%)";
         }
+
+        #region Fields
+
+        protected internal StringBuilder columnsTimeString;
+        public string DateDays { get; set; }
+        public string DateHours { get; set; }
+        public string DateMinutes { get; set; }
+        public string DateSeconds { get; set; }
+        protected internal StringFormat labelFormat;
+        protected internal string percentPrefix;
+        protected internal SizeF prefixSize;
+        protected internal string timePrefix;
+        protected internal SizeF valueSize;
+
+        #endregion
     }
 }

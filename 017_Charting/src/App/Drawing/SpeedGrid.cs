@@ -219,5 +219,11 @@ namespace App.Drawing
                 DrawLineWithRay(gr, ww, drawScreenPoints[0][0], drawScreenPoints[0][1], drawScreenPoints[1][0], drawScreenPoints[1][1], RayDirection.None);
             }
         }
+
+        #region Fields
+
+        protected internal List<int[]> hysList;
+
+        #endregion
     }
 }

@@ -74,5 +74,11 @@ namespace App.Drawing
 				DrawZones(gr, ww, true);
 			}
 		}
-	}
+
+        #region Fields
+
+        protected internal List<int[]> lineSegments;
+
+        #endregion
+    }
 }

@@ -12,6 +12,12 @@ namespace App.Alerts
 	{
 		public CrossRate[] CrossRates;
 		public AlertLevel Level;
+		/// <summary>
+		/// Which rates the message carries (mid, bid or ask); the cross-rate cache files them by it.
+		/// </summary>
+		public com.TalnoNor.Trading.cache.AlertLevel CrossType;
+
+		public CrossRate[] Rates => CrossRates;
 
 		public CrossRatesMessage()
 		{
@@ -49,6 +55,8 @@ namespace App.Alerts
 		public string Base;
 		public string Quote;
 		public double Price;		
+
+		public double Rate => Price;
 
 		public override string ToString()
 		{

@@ -23,6 +23,7 @@ using System.Collections;
 
 namespace App.DataSource
 {
+    using Session = com.TalnoNor.Trading.cache.Session;
     public class InstrumentCache : InstrumentCacheBase, IInstrumentProvider
     {
         private readonly ConcurrentDictionary<int, ConcurrentDictionary<string, IInstrument>> instrumentsByRoute =
@@ -416,6 +417,27 @@ namespace App.DataSource
 			IInstrument batchInstrOpt = GetInstrumentByTradableRoute("-" + underlierInstrument.TradableId, underlier.RouteId);
 			return batchInstrOpt?.InstrumentDescription;
 		}	
+	public IInstrument FindUnderlier(string instrumentID, int routeID, string underlierTradableID) => FindInstrumentForUnderlier(instrumentID, routeID, underlierTradableID);
+
+	/// <summary>
+	/// The instruments of the id; when none is loaded yet they are asked from the server on each
+	/// route until one answers.
+	/// </summary>
+	public List<IInstrument> GetNonFixedInstrumentsByInstrumentId(string instrumentID)
+		{
+			List<IInstrument> list = GetInstrumentsById(instrumentID);
+			if (list.Count > 0 || dataCache.RouteCache == null)
+				return list;
+			foreach (Route route in dataCache.RouteCache.Routes)
+			{
+				if (instrumentLookup.ResolveInstrumentId(instrumentID, route.RouteId) != null)
+					break;
+			}
+			return GetInstrumentsById(instrumentID);
+		}
+
+	public IInstrument GetInstrumentByTradableIdRouteId(string tradableID, int routeID) => GetInstrumentByTradableRoute(tradableID, routeID);
+
 	public IInstrument FindInstrumentForUnderlier(string instrumentID, int routeID, string underlierTradableID)
 		{
 			List<IInstrument> instrList = GetInstrumentsByIdRoute(instrumentID, routeID);

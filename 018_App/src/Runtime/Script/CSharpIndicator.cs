@@ -173,6 +173,7 @@ namespace Runtime.Script
                         levelLine.ColorArgb);
 
                     target.LineNames[levelLine.LineNumber] = levelLine.Name;
+                    target.ShowLines[levelLine.LineNumber] = levelLine.Visible;
                 }
                 else
                 {
@@ -367,7 +368,7 @@ namespace Runtime.Script
         [PlatformFunctionAttribute("Group: CustomIndicators; Type: Indicator; The function sets a new style, width and color for the specified horizontal level of indicator to be output in a separate window;")]
         internal void SetLevelStyle(int levelIndex, int draw_style, int line_width, int clr)
         {
-            ScriptCache.osSetLevelStyle(levelIndex, draw_style, line_width, clr);
+            ScriptCache.SetLineStyle(levelIndex, draw_style, line_width, clr);
         }
 
         /// <summary>
@@ -382,7 +383,7 @@ namespace Runtime.Script
         [PlatformFunctionAttribute("Group: CustomIndicators; Type: Indicator; The function sets a value for a given horizontal level of the indicator to be output in a separate window;")]
         internal void SetLevelValue(int index, double value)
         {
-            ScriptCache.osSetLevelValue(index, value);
+            ScriptCache.SetRowValue(index, value);
         }
         #endregion
 
@@ -411,6 +412,11 @@ namespace Runtime.Script
             }
 
             internal int LineNumber { get; set; } = -1;
+
+            /// <summary>
+            /// Whether the level is drawn.
+            /// </summary>
+            internal bool Visible { get; set; } = true;
 
             public double LevelValue
             {

@@ -8,7 +8,7 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
 using App.Security;
-using be;
+using ScriptSupport;
 using Bytecode;
 using Charting;
 using Indicators;
@@ -279,7 +279,7 @@ namespace Runtime.Script
             prevCol = prevLine = -1;
             if (methodsDump.ContainsKey(name))
             {
-                methodsDump[name].variables.Clear();
+                methodsDump[name].Accessors.Clear();
             }
             else
             {
@@ -294,14 +294,14 @@ namespace Runtime.Script
         {
             if (methodsDump.ContainsKey(methodSignature))
             {
-                methodsDump[methodSignature].variables[name] = new LocalVariableEntry(handl, null);
+                methodsDump[methodSignature].Accessors[name] = new LocalVariableEntry(handl, null);
             }
         }
         protected void RegisterLocalVariable(string name, Func<object> handl, Action<object> seter, string methodSignature)
         {
             if (methodsDump.ContainsKey(methodSignature))
             {
-                methodsDump[methodSignature].variables[name] = new LocalVariableEntry(handl, seter);
+                methodsDump[methodSignature].Accessors[name] = new LocalVariableEntry(handl, seter);
             }
         }
         CodeLocation breakPointInfo = new CodeLocation(-1, -1, "");
@@ -328,18 +328,18 @@ namespace Runtime.Script
             prevCol = column;
             prevLine = line;
 
-            if (proc != null && proc.mode == WatchKind.Debug)
+            if (proc != null && proc.CurrentMode == WatchKind.Debug)
             {
                 // The line is stored zero-based, so a compiler line of 10 is reported as 9. The
                 // column is stored in Lexeme.
                 breakPointInfo.Line = line - 1;
                 breakPointInfo.Lexeme = column;
                 breakPointInfo.FunctionName = signature;
-                proc.OnDebug(breakPointInfo, getDataSnapShot);
+                proc.RaiseBreakPoint(breakPointInfo, getDataSnapShot);
                 // proc is checked again because the debugger callback may change the mode. An
                 // abort is thrown only when the call stack shows one of the two known script entry
                 // points.
-                if (proc != null && proc.mode == WatchKind.Abort)
+                if (proc != null && proc.CurrentMode == WatchKind.Abort)
                 {
                     var stackTrace = Environment.StackTrace;
                     if (stackTrace.Contains("com.TalnoNor.Trading.cash.indicators.ScriptIndicator.CallOnQuoteMethod()") || stackTrace.Contains("ScriptRuntime.Script.NETProcessor.Invoke(String funcName, Object[] args)"))
@@ -410,19 +410,19 @@ namespace Runtime.Script
                 }
             }
             if (methodsDump.ContainsKey(methoName))
-                foreach (var localVarData in methodsDump[methoName].variables)
+                foreach (var localVarData in methodsDump[methoName].Accessors)
                 {
                     var lvData = localVarData.Value;
                     string key = string.Join(string.Empty, "local.", localVarData.Key);
                     // Locals without a setter are read at snapshot time. Locals with a setter get
                     // an editable proxy.
-                    if (lvData.setter == null)
+                    if (lvData.Setter == null)
                     {
-                        dataTable[key] = lvData.handler();
+                        dataTable[key] = lvData.Getter();
                     }
                     else
                     {
-                        dataTable[key] = new LocalValueProxy(key, lvData.handler, lvData.setter);
+                        dataTable[key] = new LocalValueProxy(key, lvData.Getter, lvData.Setter);
                     }
                 }
             return dataTable;
@@ -454,8 +454,8 @@ namespace Runtime.Script
                 }
                 statement.timesCalled++;
                 long executionID = StatementExecutionID++;
-                statement.executions[executionID] = new Stopwatch();
-                statement.executions[executionID].Start();
+                statement.Stopwatches[executionID] = new Stopwatch();
+                statement.Stopwatches[executionID].Start();
                 return executionID;
             }
         }
@@ -471,11 +471,11 @@ namespace Runtime.Script
             }
             StatementProfile statement = null;
             Stopwatch watch;
-            if (debugScript.profilingStatements.TryGetValue(id, out statement) && statement.executions.TryGetValue(executionId, out watch))
+            if (debugScript.profilingStatements.TryGetValue(id, out statement) && statement.Stopwatches.TryGetValue(executionId, out watch))
             {
                 watch.Stop();
                 statement.ticks += watch.ElapsedTicks;
-                statement.executions.Remove(executionId);
+                statement.Stopwatches.Remove(executionId);
             }
         }
         internal Dictionary<int, StatementProfile> profilingStatements = new Dictionary<int, StatementProfile>();
@@ -485,7 +485,7 @@ namespace Runtime.Script
         protected object LoadAndInvoke(string module, bool isDllFunction, string functionName, params object[] arguments)
         {
             if (proc != null)
-                return proc.LoadAndInvoke(module, isDllFunction, functionName, arguments);
+                return proc.CallFunction(module, isDllFunction, functionName, arguments);
             return null;
         }
 
@@ -554,7 +554,7 @@ namespace Runtime.Script
         /// <summary>
         /// Debug mode requires events to run on a single thread.
         /// </summary>
-        internal bool SingleThreadEvents => ScriptCache != null && ScriptCache.Indicator != null && ScriptCache.Indicator.mode == WatchKind.Debug ? true : false;
+        internal bool SingleThreadEvents => ScriptCache != null && ScriptCache.Indicator != null && ScriptCache.Indicator.CurrentMode == WatchKind.Debug ? true : false;
         #endregion
     }
     /// <summary>

@@ -12,10 +12,21 @@ using Trading.Localization;
 using Trading.Offsets;
 using Trading.Options;
 using Trading.Orders.Quotes;
+using App.Alerts;
+using App.Pricing;
+using Charting;
+using OrderTypes;
+using TradeHistory;
 using AppContext = Trading.Core.AppContext;
+using NumberFormatter = TradeHistory.NumberFormatter;
+using PriceFormatting = TradeHistory.PriceFormatter;
+using QuoteCache = App.Alerts.QuoteController;
+using BindingRules = Charting.ActiveTradeManager;
+using MarketDataSource = TradeHistory.QuoteCache;
 
 namespace Trading.Orders
 {
+    using Session = com.TalnoNor.Trading.cache.Session;
     /// <summary>
     /// Cached state for one tradable instrument on one route. The constructor fills it from an
     /// InstrumentMessage, and later messages refresh it through UpdateByMessage. Price, tick and
@@ -1214,7 +1225,7 @@ namespace Trading.Orders
             messageInstrument.TradingExchange = TradingExchange;
             messageInstrument.MarketDataExchange = MarketDataExchange;
             messageInstrument.CountryId = CountryId;
-            messageInstrument.PriceLimitMeasure = Limits.LimitKind;
+            messageInstrument.PriceLimitMeasure = (global::Trading.PriceLimits.ResultCode)Limits.LimitKind;
             messageInstrument.HightLimit = Limits.UpperLimit;
             messageInstrument.LowLimit = Limits.LowerLimit;
             messageInstrument.IsHighLimitFrontEndValidationEnabled = Limits.CheckUpperLimit;
@@ -1234,7 +1245,7 @@ namespace Trading.Orders
             messageInstrument.ExchangeSessionName = ExchangeSessionName;
             messageInstrument.MaturityDate = MaturityDate;
             messageInstrument.PricingType = PricingType;
-            messageInstrument.FaceValue = FaceValue;
+            messageInstrument.FaceValue = (long)FaceValue;
             messageInstrument.CouponRate = CouponRate;
             messageInstrument.CouponCycle = CouponCycle;
             messageInstrument.YieldRate = YieldRate;
@@ -2041,7 +2052,7 @@ namespace Trading.Orders
             {
                 exp2 = value;
                 if(DataCache != null)
-                    asset = DataCache.GetAsset(exp2);
+                    asset = DataCache.FindAssetByName(exp2);
             }
         }
 
@@ -2213,7 +2224,7 @@ namespace Trading.Orders
 
         public void SubscribeListener(IQuoteListener listener, QuoteFlag flag, SubscriptionSource source = default(SubscriptionSource), bool removeOnWorkspaceChange = true)
         {
-            quoteCache?.SubscribeListener(instrumentDescription, listener, flag, source, removeOnWorkspaceChange);
+            quoteCache?.SubscribeListener(instrumentDescription, listener, flag, source);
         }
 
         public void UnsubscribeListener(IQuoteListener listener, QuoteFlag flag, SubscriptionSource source = default(SubscriptionSource))
@@ -2223,12 +2234,12 @@ namespace Trading.Orders
 
         public void SubscribeQuoteRequestListener(IQuoteListener listener)
         {
-            quoteCache.SubscribeQuoteRequestListener(instrumentDescription, listener);
+            quoteCache?.SubscribeListener(instrumentDescription, listener, SubscriptionFlags.Quote1);
         }
 
         public void UnsubscribeQuoteRequestListener(IQuoteListener listener)
         {
-            quoteCache.UnsubscribeQuoteRequestListener(instrumentDescription, listener);
+            quoteCache?.UnsubscribeListener(instrumentDescription, listener, SubscriptionFlags.Quote1);
         }
 
 

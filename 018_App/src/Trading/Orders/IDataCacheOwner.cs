@@ -8,7 +8,7 @@ namespace Trading.Orders
     /// </summary>
     public interface IDataCacheOwner:IDisposable
     {
-        hv.DataCache2 DataCache{get;}
+        TradeHistory.DataCache2 DataCache{get;}
 
         string Id { get; }
     }

@@ -1,15 +1,16 @@
 using System;
 using System.Collections.Generic;
-using ap;
+using App.Alerts;
 using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading;
-using hv;
+using TradeHistory;
 
 namespace Trading.Orders
 {
+    using Session = com.TalnoNor.Trading.cache.Session;
     /// <summary>
     /// IDisposable is listed here and again through IDataCacheOwner, and one Dispose implementation
     /// satisfies both.
@@ -361,13 +362,13 @@ namespace Trading.Orders
 
         bool IsAllowCustomSLTPTriggerPrice { get; set; }
 
-        fn.FractionalSetting? FractionalTypes { get; set; }
+        Trading.Fractions.FractionalSetting? FractionalTypes { get; set; }
 
         Dictionary<string, InstrumentAdditionalInfoItem> InstrumentAdditionalInfo { get; }
 
         bool AllExpDateLoaded { get; }
 
-        ef.OptionStrikesData OptionExpDateStrikesData { get; set; }
+        OptionStrikesData OptionExpDateStrikesData { get; set; }
 
         bool AllContractsLoaded { get; }
 
@@ -387,7 +388,7 @@ namespace Trading.Orders
 
         OptionStyleKind OptionTradingStyle { get; set; }
 
-        av.VolumeHistoryKind VolumeHistoryMode { get; set; }
+        VolumeHistoryKind VolumeHistoryMode { get; set; }
 
         int TradeSessionStatusId { get; set; }
 

@@ -4,6 +4,7 @@ using System.Linq;
 
 namespace Trading.Orders
 {
+    using Session = com.TalnoNor.Trading.cache.Session;
     //multiple instruments based on syntetic instrument
     class MultiInstrumentSession : Session
     {

@@ -26,25 +26,25 @@ namespace Trading.Orders
 			return NotionalValue(amount, lotSize);
 		}
 
-		public static decimal SignedNotional(OpenPosition position)
+		public static decimal SignedNotional(OrderTypes.Position2 position)
 		{
-			return SignedNotional(position.Side, (decimal)position.Amount, position.Instrument.LotSize);
+			return SignedNotional(position.Operation, (decimal)position.Amount, position.Instrument.LotSize);
 		}
 
 		/// <summary>
 		/// Same magnitude as the signed notional with the sign flipped, the amount that would
 		/// offset the position.
 		/// </summary>
-		public static decimal OppositeNotional(OpenPosition position)
+		public static decimal OppositeNotional(OrderTypes.Position2 position)
 		{
 			return -SignedNotional(position);
 		}
 
-		public static decimal MarketValue(OpenPosition position)
+		public static decimal MarketValue(OrderTypes.Position2 position)
 		{
-			// A missing last price is valued as zero, so the market value is zero rather than an
-			// error.
-			return MarketValue(position.Instrument, position.Side, (decimal)position.Amount, (decimal)Utils.ValueOrDefault(position.LastPrice, 0.0));
+			// A missing current price is valued as zero, so the market value is zero rather than
+			// an error.
+			return MarketValue(position.Instrument, position.Operation, (decimal)position.Amount, double.IsNaN(position.AveragePrice) ? decimal.Zero : (decimal)position.AveragePrice);
 		}
 
 		public static decimal MarketValue(Instrument instrument, int side, decimal amount, decimal closePrice)
@@ -66,9 +66,9 @@ namespace Trading.Orders
 			return -SignedNotional(side, amount, lotSize) * price;
 		}
 
-		public static decimal OpeningValue(OpenPosition position)
+		public static decimal OpeningValue(OrderTypes.Position2 position)
 		{
-			return OpeningValue(position.Side, (decimal)position.Amount, position.Instrument.LotSize, (decimal)position.OpenPrice);
+			return OpeningValue(position.Operation, (decimal)position.Amount, position.Instrument.LotSize, (decimal)position.Price);
 		}
 
 		public static (decimal grossPL, decimal commissionsAndSwaps, decimal? accountGrossPL, decimal? accountCommissionsAndSwaps) CalculateProfit(PositionValuationInput inputParams)
@@ -86,7 +86,7 @@ namespace Trading.Orders
 			// account needs both present.
 			decimal accountCrossPrice = ((account != null) ? ((decimal)account.DataCache.CrossPrices.GetCrossPrice(account.BaseCurrency, side, instrument.CrossRateForPositionsType, instrument.CrossRateKey)) : decimal.One);
 			decimal closeCrossPrice = ((instrument != null) ? ((decimal)(instrument.DataCache?.CrossPrices.GetCrossPrice(instrument, side) ?? 1.0)) : decimal.One);
-			decimal contractValue = (decimal)OpenPosition.GetContractValue(instrument);
+			decimal contractValue = (decimal)OrderTypes.Position2.GetContractFactor(instrument);
 			decimal amount = inputParams.Amount;
 			int lotSize = instrument?.LotSize ?? 1;
 			decimal openingValue = OpeningValue(side, amount, lotSize, inputParams.OpenPrice);
@@ -148,15 +148,15 @@ namespace Trading.Orders
 			return (grossPL, commissionsAndSwaps, accountGrossPL, accountCommissionsAndSwaps);
 		}
 
-		public static (decimal grossPL, decimal commissionsAndSwaps, decimal? accountGrossPL, decimal? accountCommissionsAndSwaps) CalculateProfit(OpenPosition position)
+		public static (decimal grossPL, decimal commissionsAndSwaps, decimal? accountGrossPL, decimal? accountCommissionsAndSwaps) CalculateProfit(OrderTypes.Position2 position)
 		{
 			Instrument instrument = position.Instrument;
 			Account account = position.Account;
-			int side = position.Side;
+			int side = position.Operation;
 			decimal amount = (decimal)position.Amount;
-			decimal openPrice = (decimal)position.OpenPrice;
+			decimal openPrice = (decimal)position.Price;
 			decimal openCrossPrice = (decimal)position.openCrossPrice;
-			decimal closePrice = (decimal)position.ClosePrice;
+			decimal closePrice = double.IsNaN(position.AveragePrice) ? decimal.Zero : (decimal)position.AveragePrice;
 			// Null swap or commission values pass through as null, which later makes the account
 			// totals null.
 			double? value = position.GetSwaps(true);
@@ -169,7 +169,7 @@ namespace Trading.Orders
 			{
 				swaps = (decimal)value.GetValueOrDefault();
 			}
-			value = position.GetCommissionAccount(true);
+			value = position.GetCommission(true);
 			decimal? commissions;
 			if (!value.HasValue)
 			{
@@ -179,7 +179,7 @@ namespace Trading.Orders
 			{
 				commissions = (decimal)value.GetValueOrDefault();
 			}
-			return CalculateProfit(new PositionValuationInput(instrument, account, side, amount, openPrice, openCrossPrice, closePrice, swaps, commissions, position.ProductType));
+			return CalculateProfit(new PositionValuationInput(instrument, account, side, amount, openPrice, openCrossPrice, closePrice, swaps, commissions, position.ProductCategory));
 		}
 	}
 }

@@ -9,6 +9,16 @@ namespace Trading.Orders
 
         PriceModeValue1,
 
-        PriceModeValue2
+        PriceModeValue2,
+
+        /// <summary>
+        /// Regular: prices as they are; Up and Down: the direction a price is stepped through
+        /// the tick table.
+        /// </summary>
+        Regular = PriceModeValue0,
+
+        Up = PriceModeValue1,
+
+        Down = PriceModeValue2
     }
 }

@@ -7,6 +7,11 @@ namespace Trading.Orders
     {
         PricingKindValue0,
 
-        PricingKindValue1
+        PricingKindValue1,
+
+        /// <summary>
+        /// Prices are percents of the face value (bonds).
+        /// </summary>
+        Percentage = PricingKindValue1
     }
 }

@@ -3640,6 +3640,27 @@ public class ThemeColors
     }
 
     /// <summary>
+    /// ThemeManager.ThemePalette hands out the active theme's colours, and its callers take the
+    /// theme's images and cursors from the same object; these go to the active theme.
+    /// </summary>
+    public Bitmap GetBitmap(string path, bool onlySpecificTheme = false)
+    {
+        return App.Runtime.ThemeManager.Instance.ActiveTheme.GetBitmap(path, onlySpecificTheme);
+    }
+
+    public Icon GetIcon(string path)
+    {
+        return App.Runtime.ThemeManager.Instance.ActiveTheme.GetIcon(path);
+    }
+
+    public System.Windows.Forms.Cursor GetCursor(string path)
+    {
+        return App.Runtime.ThemeManager.Instance.ActiveTheme.GetCursor(path);
+    }
+
+    public string Chart_BilletHoverCursor => App.Runtime.ThemeManager.Instance.ActiveTheme.Chart_BilletHoverCursor;
+
+    /// <summary>
     /// The WPF colour slots live in methods of their own: a method that names a WPF type fails as
     /// a whole where WPF is absent (Mono), and ToXml, FromXml and the class itself must work there.
     /// The slots keep their values boxed, keyed by property name.

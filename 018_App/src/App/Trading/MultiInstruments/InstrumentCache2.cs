@@ -17,6 +17,7 @@ using InstrumentMessage = com.TalnoNor.Trading.message.InstrumentMessage;
 
 namespace App.Trading.MultiInstruments
 {
+    using Session = com.TalnoNor.Trading.cache.Session;
 	public class InstrumentCache2 : IInstrumentRepository, bq.IInstrumentProvider
 	{
 		private readonly InstrumentCache.InstrumentCache2 nonFixedCache;

@@ -156,14 +156,14 @@ namespace LorbeVik.Cache.Instruments
         /// </summary>
         public string GetTradableIdForSubscribe(TradeHistory.SubscriptionSource source)
         {
-            if (source == TradeHistory.SubscriptionSource.Source1 && !IsDataSourceEmpty())
+            if (source == TradeHistory.SubscriptionSource.DataSource && !IsDataSourceEmpty())
                 return SourceDataTradableId;
             return GetCorrectTradableId();
         }
 
         public int GetQuoteRouteIdForSubscribe(TradeHistory.SubscriptionSource source)
         {
-            if (source == TradeHistory.SubscriptionSource.Source1 && !IsDataSourceEmpty() && SourceDataQuoteRouteId.HasValue)
+            if (source == TradeHistory.SubscriptionSource.DataSource && !IsDataSourceEmpty() && SourceDataQuoteRouteId.HasValue)
                 return SourceDataQuoteRouteId.Value;
             return QuoteRouteId;
         }

@@ -28,5 +28,7 @@ namespace LorbeVik.Cache.Instruments
         TBILL = 14,
         SPOT = 15,
         CORPORATE = 16,
+        FIXED_INCOME = 17,
+        FUND = 18,
     }
 }

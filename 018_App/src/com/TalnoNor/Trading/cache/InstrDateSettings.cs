@@ -32,7 +32,7 @@ namespace com.TalnoNor.Trading.cache
         public DateTime AutoCloseDate;
         public double? LowLimit;
         public double? HightLimit;
-        public PriceLimitMeasureOption? PriceLimitMeasure;
+        public global::Trading.PriceLimits.ResultCode? PriceLimitMeasure;
         public bool? IsLowLimitFrontEndValidationEnabled;
         public bool? IsHighLimitFrontEndValidationEnabled;
         public TradingMode TradingMode;

@@ -569,6 +569,11 @@ namespace com.TalnoNor.Trading.cache
         /// BID and OFFER history instruments show the current bid or ask as their last price; all
         /// other types use getLastPrice.
         /// </summary>
+        public double getLastPrice(Account account, bool byInstrumentHistoryType)
+        {
+            return byInstrumentHistoryType ? getLastPriceByInstrumentHistoryType(account) : getLastPrice(account);
+        }
+
         public double getLastPriceByInstrumentHistoryType(Account account)
         {
             if (instrument.HistoryType == HistoryTypes.BID)

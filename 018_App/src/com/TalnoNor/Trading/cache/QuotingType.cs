@@ -10,6 +10,12 @@ namespace com.TalnoNor.Trading.cache
         /// </summary>
         None = -1,
         TickCost_TickSize = 0,
-        LotSize = 1
+        LotSize = 1,
+        /// <summary>
+        /// The names the instrument gives the two kinds: derivatives (futures, options, spread
+        /// bets, forwards) quote by tick cost and size, the others by lot.
+        /// </summary>
+        Both = TickCost_TickSize,
+        Bid = LotSize
     }
 }

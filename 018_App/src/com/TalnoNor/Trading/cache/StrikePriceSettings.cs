@@ -32,8 +32,8 @@ namespace com.TalnoNor.Trading.cache
         public int? TradeSessionStatusIdCall;
         public string ExchangeSessionNamePut;
         public string ExchangeSessionNameCall;
-        public PriceLimitMeasureOption? PriceLimitMeasurePut;
-        public PriceLimitMeasureOption? PriceLimitMeasureCall;
+        public global::Trading.PriceLimits.ResultCode? PriceLimitMeasurePut;
+        public global::Trading.PriceLimits.ResultCode? PriceLimitMeasureCall;
         public double? LowLimitPut;
         public double? LowLimitCall;
         public double? HighLimitPut;

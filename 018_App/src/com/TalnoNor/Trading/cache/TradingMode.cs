@@ -7,6 +7,8 @@ namespace com.TalnoNor.Trading.cache
     {
         FullyClosed,
         FullyOpen,
-        TradingHalt
+        TradingHalt,
+        LiquidationOnly,
+        CAMaintenance
     }
 }

@@ -249,6 +249,42 @@ namespace com.TalnoNor.Trading.message
 
 		public double? MinimalLot { get; set; }
 
+		public double? MaxLotInCash { get; set; }
+
+		public bool? IsHighLimitFrontEndValidationEnabled { get; set; }
+
+		public bool? IsLowLimitFrontEndValidationEnabled { get; set; }
+
+		public string ShortSwapInfo { get; set; }
+
+		public global::Trading.Orders.PricingKind? PricingType { get; set; }
+
+		public DaysPerMonthType DaysPerMonth { get; set; }
+
+		public DaysPerYearType DaysPerYear { get; set; }
+
+		public string Issuer { get; set; }
+
+		public string BondType { get; set; }
+
+		public string BondSubType { get; set; }
+
+		public global::Trading.Fractions.FractionalSetting? FractionalTypes { get; set; }
+
+		public bool AllowExerciseForItmOption { get; set; }
+
+		public bool IsHistorySavingDisabled { get; set; }
+
+		public bool IsCommentEnabled { get; set; }
+
+		public bool IsAllowOTHTrading { get; set; }
+
+		public global::Trading.Orders.CrossRateMode CrossRateForPositionsType { get; set; }
+
+		public DateTime CouponDatePrevUTC { get; set; }
+
+		public DateTime CouponDateNextUTC { get; set; }
+
 		/// <summary>
 		/// Reperesent additional fileds for all instruments.
 		/// </summary>

@@ -814,6 +814,15 @@ namespace com.TalnoNor.Trading.util
         }
 
         /// <summary>
+        /// Prepares what the formatting helpers read (the time-span suffixes); the start calls it
+        /// once the program's settings are loaded.
+        /// </summary>
+        public static void Initialize()
+        {
+            LoadTimeSpanStrings();
+        }
+
+        /// <summary>
         /// The null check makes repeated calls start only one thread. Items enqueued before the
         /// start simply wait in the queue.
         /// </summary>

@@ -211,6 +211,12 @@ namespace com.TalnoNor.Trading.util
             return value;
         }
 
+        public static double NaNToValue(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
+        public static double NanToDefault(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
+        public static double GetValueOrDefault(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
+        public static double nullToZero(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
+        public static double ReplaceNaN(double value) { return Utils.ValueOrDefault(value, 0d); }
+
         /// <summary>
         /// Returns NaN only when both inputs are NaN. Otherwise a NaN side counts as 0, so NaN + 5
         /// gives 5.

@@ -1,18 +1,16 @@
 using System;
 using System.IO;
 using System.Text;
-using Charting;
-using Dialogs;
-using ErrorLogging;
 using OrderTypes;
-using Trading.Orders;
+using QuoteField = Trading.Orders.QuoteField;
 
 namespace com.TalnoNor.Trading.util
 {
     /// <summary>
     /// The program's diagnostic log and clock. Lines go to a daily file in AppConfig.AppDataLogsFolder
     /// (the user's event log lives in AppConfig.LogsFolder and is kept by EventLogger); exceptions also
-    /// go to ErrorLogger's error file. The callers reach one and the same logger under many names.
+    /// go to ErrorLogger's error file, events shown to the user to EventLogger (Utils.7.cs). The
+    /// callers reach one and the same logger under many names.
     /// </summary>
     public partial class Utils
     {
@@ -29,9 +27,25 @@ namespace com.TalnoNor.Trading.util
         {
             get
             {
-                return Path.Combine(AppConfig.AppDataLogsFolder, DateTime.Now.ToString("yyyy-MM-dd") + TraceFileSuffix + AppConfig.LogExtension);
+                return Path.Combine(Utils.LogsFolder, DateTime.Now.ToString("yyyy-MM-dd") + TraceFileSuffix + ".log");
             }
         }
+
+        /// <summary>
+        /// The program's log folder: AppConfig.AppDataLogsFolder (Utils.10.cs), else "logs" in the
+        /// temporary folder.
+        /// </summary>
+        public static string LogsFolder
+        {
+            get
+            {
+                string folder = null;
+                Utils.GetLogsFolder(ref folder);
+                return folder ?? Path.Combine(Path.GetTempPath(), "logs");
+            }
+        }
+
+        static partial void GetLogsFolder(ref string folder);
 
         /// <summary>
         /// Appends one line to today's diagnostic file. A failure to write is swallowed: logging must
@@ -44,7 +58,7 @@ namespace com.TalnoNor.Trading.util
                 string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + level + "] " + text + Environment.NewLine;
                 lock (Utils.logLock)
                 {
-                    Directory.CreateDirectory(AppConfig.AppDataLogsFolder);
+                    Directory.CreateDirectory(Utils.LogsFolder);
                     File.AppendAllText(Utils.TraceFilePath, line, Encoding.UTF8);
                 }
             }
@@ -85,14 +99,23 @@ namespace com.TalnoNor.Trading.util
                 return;
             }
             Utils.WriteLogLine("ERROR", (string.IsNullOrEmpty(comment) ? "" : comment + ": ") + e);
-            try
-            {
-                ErrorLogger.LogError(false, e, comment);
-            }
-            catch
-            {
-            }
+            Utils.OnExceptionLogged(false, e, comment);
         }
+
+        /// <summary>
+        /// Hands a logged exception on to the error file (Utils.7.cs).
+        /// </summary>
+        static partial void OnExceptionLogged(bool critical, Exception e, string comment);
+
+        /// <summary>
+        /// Hands a line the user is to see on to the event log (Utils.7.cs).
+        /// </summary>
+        static partial void OnEventLogged(string source, string message, QuoteField2 type, QuoteField src);
+
+        /// <summary>
+        /// Shows an error text to the user (Utils.7.cs).
+        /// </summary>
+        static partial void OnErrorShown(string text);
 
         public static void LogException(string format, params object[] args)
         {
@@ -118,7 +141,7 @@ namespace com.TalnoNor.Trading.util
             Utils.WriteLogLine(type.ToString(), source + ": " + message);
             if (show)
             {
-                EventLogger.Instance.AddEntryAndFlush(new LogEntry(Utils.ServerUtcTime, source, message, type, src));
+                Utils.OnEventLogged(source, message, type, src);
             }
         }
 
@@ -140,13 +163,7 @@ namespace com.TalnoNor.Trading.util
         {
             string text = Utils.Format(format, args);
             Utils.WriteLogLine("CRITICAL", text);
-            try
-            {
-                ErrorLogger.LogError(true, new Exception(text));
-            }
-            catch
-            {
-            }
+            Utils.OnExceptionLogged(true, new Exception(text), null);
         }
 
         public static void WriteTrace(string text)
@@ -179,6 +196,14 @@ namespace com.TalnoNor.Trading.util
         public static void __n944d55e0c60248ead0057754(Exception e, string comment) { Utils.LogException(e, comment); }
         public static void __n944d55e0c60248ead0057754(string text) { Utils.Log(text); }
         public static void __n944d55e0c60248ead0057754(string format, params object[] args) { Utils.Log(format, args); }
+
+        public static void abmf(Exception e) { Utils.LogException(e, null); }
+        public static void abmf(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void abmf(string text) { Utils.Log(text); }
+        public static void abfs(Exception e) { Utils.LogException(e, null); }
+        public static void abfs(Exception e, string comment) { Utils.LogException(e, comment); }
+        public static void abfs(string text) { Utils.Log(text); }
+        public static void Trace_Log(string source, object message, QuoteField2 type) { Utils.Log(source, Convert.ToString(message), type); }
 
         public static void LogError(Exception e) { Utils.LogException(e, null); }
         public static void LogError(Exception e, string comment) { Utils.LogException(e, comment); }
@@ -241,13 +266,10 @@ namespace com.TalnoNor.Trading.util
             Utils.LogException(e, null);
         }
 
-        public static bool IsDebug
-        {
-            get
-            {
-                return Utils.IsDebugLogging;
-            }
-        }
+        /// <summary>
+        /// Whether debug lines and the wire trace are written.
+        /// </summary>
+        public static bool IsDebug { get; set; }
 
         #endregion
 
@@ -278,14 +300,7 @@ namespace com.TalnoNor.Trading.util
         public static void ShowError(string text)
         {
             Utils.LogError(text);
-            try
-            {
-                MessageBoxes.ShowMessageThreadSafe(global::Localization.Localizer.GetString(text), global::Localization.Localizer.GetString("general.MessageBox.error"));
-            }
-            catch (Exception e)
-            {
-                Utils.LogException(e, "ShowError");
-            }
+            Utils.OnErrorShown(text);
         }
 
         public static void ShowError(Exception e)
@@ -311,13 +326,13 @@ namespace com.TalnoNor.Trading.util
         #region clock
 
         /// <summary>
-        /// Now on the server's clock: the local clock corrected by the measured offset to the server.
+        /// Now on the clock the program keeps its times by (the local wall clock).
         /// </summary>
         public static DateTime ServerTime
         {
             get
             {
-                return DateTime.Now.AddMilliseconds(Utils.NtpOffsetMs);
+                return DateTime.Now;
             }
         }
 
@@ -328,7 +343,7 @@ namespace com.TalnoNor.Trading.util
         {
             get
             {
-                return DateTime.UtcNow.AddMilliseconds(Utils.NtpOffsetMs);
+                return DateTime.UtcNow;
             }
         }
 

@@ -114,6 +114,29 @@ namespace com.TalnoNor.Trading.util
         public static string ProxyUser;
         public static string ProxyPassword;
         public static string ProxyDomain;
+        #region the proxy the web requests go through (proxy.ini), under the names its readers use
+        public static int ProxyPort;
+        public static bool UseProxy;
+        public static bool NoProxy;
+        public static bool ProxyUseAuthentication;
+        public static string ProxyLogin { get { return ProxyUser; } set { ProxyUser = value; } }
+        public static string proxyAddress { get { return ProxyAddress; } set { ProxyAddress = value; } }
+        public static string ayjc { get { return ProxyAddress; } set { ProxyAddress = value; } }
+        public static int proxyPort { get { return ProxyPort; } set { ProxyPort = value; } }
+        public static int ayje { get { return ProxyPort; } set { ProxyPort = value; } }
+        public static string proxyUsername { get { return ProxyUser; } set { ProxyUser = value; } }
+        public static string ayjf { get { return ProxyUser; } set { ProxyUser = value; } }
+        public static string proxyPassword { get { return ProxyPassword; } set { ProxyPassword = value; } }
+        public static string ayjg { get { return ProxyPassword; } set { ProxyPassword = value; } }
+        public static bool useProxy { get { return UseProxy; } set { UseProxy = value; } }
+        public static bool ayja { get { return UseProxy; } set { UseProxy = value; } }
+        public static bool useProxyAuthentication { get { return ProxyUseAuthentication; } set { ProxyUseAuthentication = value; } }
+        public static bool ayjb { get { return ProxyUseAuthentication; } set { ProxyUseAuthentication = value; } }
+        /// <summary>
+        /// The proxy of the machine, used when no proxy of the program's own is set.
+        /// </summary>
+        public static System.Net.IWebProxy systemProxy { get { return System.Net.WebRequest.DefaultWebProxy; } }
+        #endregion
         public const string TradingPathSuffix = "/Trading";
         public static int SelectedTabIndex;
         public static bool IsSplitterLocked;
@@ -532,15 +555,15 @@ namespace com.TalnoNor.Trading.util
 
         public static bool IsPriceValidForOrder(Position2 p)
         {
-            // A position whose bays is null is never valid. The quote used is the instrument's
+            // A position whose StopLossOrder is null is never valid. The quote used is the instrument's
             // last quote, and it may be null, which makes IsOpenPriceValid return false.
-            if (p.bays == null)
+            if (p.StopLossOrder == null)
             {
                 return false;
             }
             // The price is first moved onto the tick grid by GetRoundedPrice, so the validation
             // sees the price that would actually be sent.
-            return IsOpenPriceValid(p.bajx.LastQuote, p.bakc, Utils.GetRoundedPrice(p), p.baka, p.bajx);
+            return IsOpenPriceValid(p.Instrument.LastQuote, p.Operation, Utils.GetRoundedPrice(p), p.Account, p.Instrument);
         }
 
         //Round the Price value in type double
@@ -552,26 +575,26 @@ namespace com.TalnoNor.Trading.util
             if (p == null) { return Double.NaN; }
             // Keep this as double. The decimal casts below are used only to compare and to round,
             // and the result goes back out as double.
-            double openPriceD = p.bake; //Do not cast it as decimal, opening price could be big
+            double openPriceD = p.Price; //Do not cast it as decimal, opening price could be big
             // The price is snapped to the instrument's point grid. If it was already on the grid,
             // the original value is returned untouched.
-            decimal rpPrice = p.bajx.RoundPriceToNearestPointSize(p.bake);
-            if ((decimal)p.bake != rpPrice)
+            decimal rpPrice = p.Instrument.RoundPriceToNearestPointSize(p.Price);
+            if ((decimal)p.Price != rpPrice)
             {
                 decimal newPrice;
                 // When rounding went down, the 10000 side is moved up one tick and the other side
                 // keeps the lower grid price. When rounding went up, the 10000 side keeps it and
                 // the other side is moved down one tick. The 10000 side therefore never ends up
                 // below the entered price, and the other side never above it.
-                if (rpPrice < (decimal)p.bake)
+                if (rpPrice < (decimal)p.Price)
                 {
                     // With a point size of 0.0001, an entered 1.23454 rounds down to 1.2345. The
                     // 10000 side then gets 1.2346 and the other side gets 1.2345.
-                    newPrice = (p.bakc == 10000) ? p.bajx.CalculatePrice((double)rpPrice, 1, false) : rpPrice;
+                    newPrice = (p.Operation == 10000) ? p.Instrument.CalculatePrice((double)rpPrice, 1, false) : rpPrice;
                 }
                 else
                 {
-                    newPrice = (p.bakc == 10000) ? rpPrice : p.bajx.CalculatePrice((double)rpPrice, -1, false);
+                    newPrice = (p.Operation == 10000) ? rpPrice : p.Instrument.CalculatePrice((double)rpPrice, -1, false);
                 }
                 openPriceD = (double)newPrice;
             }
@@ -825,8 +848,8 @@ namespace com.TalnoNor.Trading.util
 
                 // Only instruments that also implement OrderTypes.NumberFormatter get the
                 // premium-based point size. Other instruments keep MinDelta.
-                if (instrument is OrderTypes.NumberFormatter)
-                    resultMinDelta = (decimal)((OrderTypes.NumberFormatter)instrument).PointSizeOption(premium);
+                if (instrument is IInstrument)
+                    resultMinDelta = (decimal)instrument.PointSizeOption(premium);
             }
 
             return resultMinDelta;

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using AdvancedControls;
 using App.Runtime;
 using App.Shared;
-using h;
+using TradingServices;
 
 namespace com.TalnoNor.Trading.controls.AdvancedStyle {
     [Obfuscation(ApplyToMembers = true, Exclude = true)]

@@ -168,7 +168,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             {
                 try
                 {
-                    if (m.Msg == 133 && DwmEnabled)
+                    if (m.Msg == 133 && IsAeroEnabled)
                     {
                         int pvAttribute = 2;
                         DwmSetWindowAttribute(Handle, 2, ref pvAttribute, 4);
@@ -607,7 +607,19 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             TopLeft,
             TopRight,
             BottomLeft,
-            BottomRight
+            BottomRight,
+
+            // InfoPopupForm names the same results by where the popup ends up beside its control:
+            // pushed off the bottom edge it goes up, off the right edge it goes left.
+            defaultLocation = None,
+            down = Top,
+            right = Left,
+            downRight = TopLeft,
+            downLeft = TopRight,
+            left = Right,
+            up = Bottom,
+            upRight = BottomLeft,
+            upLeft = BottomRight
         }
 
         private const int POPUP_TOP_OFFSET = 25;
@@ -743,15 +755,15 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         {
             UpdateColor();
 
-            normalStateBrush = ThemeManager.Instance.ActiveTheme.Brushes.ComboBoxNormalBrush;
-            hoverStateBrush = ThemeManager.Instance.ActiveTheme.Brushes.ComboBoxHoverBrush;
-            editingStateBrush = ThemeManager.Instance.ActiveTheme.Brushes.ComboBoxEditingBrush;
-            disabledStateBrush = ThemeManager.Instance.ActiveTheme.Brushes.ComboBoxDisabledBrush;
+            normalStateBrush = ThemeManager.Instance.ActiveTheme.Brushes.InputAlternativeBackgroundBrush;
+            hoverStateBrush = ThemeManager.Instance.ActiveTheme.Brushes.InputAlternativeBackgroundHoverBrush;
+            editingStateBrush = ThemeManager.Instance.ActiveTheme.Brushes.InputAlternativeBackgroundActiveBrush;
+            disabledStateBrush = ThemeManager.Instance.ActiveTheme.Brushes.InputAlternativeBackgroundDisabledBrush;
 
-            BorderPen = ThemeManager.Instance.ActiveTheme.Brushes.ComboBoxBorderPen;
-            BorderHoverPen = ThemeManager.Instance.ActiveTheme.Brushes.ComboBoxBorderHoverPen;
-            BorderActivePen = ThemeManager.Instance.ActiveTheme.Brushes.ComboBoxBorderActivePen;
-            BorderDisabledPen = ThemeManager.Instance.ActiveTheme.Brushes.ComboBoxBorderDisabledPen;
+            BorderPen = ThemeManager.Instance.ActiveTheme.Brushes.InputAlternativeBorderPen;
+            BorderHoverPen = ThemeManager.Instance.ActiveTheme.Brushes.InputAlternativeBorderHoverPen;
+            BorderActivePen = ThemeManager.Instance.ActiveTheme.Brushes.InputAlternativeBorderActivePen;
+            BorderDisabledPen = ThemeManager.Instance.ActiveTheme.Brushes.InputAlternativeBorderDisabledPen;
             textDefaultBrush = ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.AdvancedCombobox_ForegroundDefaultColor);
             textDisabledBrush = ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.AdvancedCombobox_ForegroundDisabledColor);
             Refresh();

@@ -257,7 +257,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             this.Size = new System.Drawing.Size(200, 25);
             this.MaximumSize = new System.Drawing.Size(500, 25);
             SetStyle(ControlStyles.UserMouse | ControlStyles.OptimizedDoubleBuffer, true);
-            this.Font = ThemeManager.Instance.ThemeState.FontRegular12;
+            this.Font = ThemeManager.Instance.ThemeState.Font12;
 
             this.ButtonDropDown = new AdvancedButton();
             this.ButtonDropDown.Size = new System.Drawing.Size(25, 25);
@@ -737,15 +737,15 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             normalStateImageDropDownTo = ThemeManager.Instance.ActiveTheme.GetBitmap("components.date_picker.combobox_button_datepicker_part_to_default.png", false);
             disabledStateImageDropDownTo = ThemeManager.Instance.ActiveTheme.GetBitmap("components.date_picker.combobox_button_datepicker_part_to_disabled.png", false);
 
-            defaultBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.BdrFrm_Default;
-            activeBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.BdrFrm_Active;
-            disabledBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.BdrFrm_Disabled;
-            hoverBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.BdrFrm_Hover1stLvl;
+            defaultBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderPen;
+            activeBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderActivePen;
+            disabledBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderDisabledPen;
+            hoverBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderHoverPen;
 
-            defaultBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.Fill_Default;
-            disabledBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.Fill_Disabled;
-            editingBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.Fill_Hover2ndLvl;
-            hoverBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.Fill_Hover1stLvl;
+            defaultBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.TextBoxBackgroundBrush;
+            disabledBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.TextBoxBackgroundDisabledBrush;
+            editingBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.TextBoxBackgroundActiveBrush;
+            hoverBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.TextBoxBackgroundHoverBrush;
         }
 
         /// <summary>
@@ -805,19 +805,19 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             if (!this.Enabled)
             {
                 this.ButtonDropDown.CustomBorderPen = disabledBorderPen;
-                this.ButtonDropDown.ApplyCustomBackgroundStyle(ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundDefaultColor), ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundHoverColor), ThemeManager.Instance.ActiveTheme.Brushes.Fill_Disabled, ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundPressedColor), null);
+                this.ButtonDropDown.ApplyCustomBackgroundStyle(ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundDefaultColor), ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundHoverColor), ThemeManager.Instance.ActiveTheme.Brushes.TextBoxBackgroundDisabledBrush, ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundPressedColor), null);
             }
             // Active or Hover
             else if (this.Focused || this.ButtonDropDown.Focused || this.mouseIn)
             {
                 this.ButtonDropDown.CustomBorderPen = this.Focused || this.ButtonDropDown.Focused ? activeBorderPen : hoverBorderPen;
-                this.ButtonDropDown.ApplyCustomBackgroundStyle(ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundHoverColor), ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundHoverColor), ThemeManager.Instance.ActiveTheme.Brushes.Fill_Disabled, ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundPressedColor), null);
+                this.ButtonDropDown.ApplyCustomBackgroundStyle(ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundHoverColor), ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundHoverColor), ThemeManager.Instance.ActiveTheme.Brushes.TextBoxBackgroundDisabledBrush, ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundPressedColor), null);
             }
             // base
             else
             {
                 this.ButtonDropDown.CustomBorderPen = defaultBorderPen;
-                this.ButtonDropDown.ApplyCustomBackgroundStyle(ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundDefaultColor), ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundHoverColor), ThemeManager.Instance.ActiveTheme.Brushes.Fill_Disabled, ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundPressedColor), null);
+                this.ButtonDropDown.ApplyCustomBackgroundStyle(ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundDefaultColor), ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundHoverColor), ThemeManager.Instance.ActiveTheme.Brushes.TextBoxBackgroundDisabledBrush, ColorExtensions.ToSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_NumericButton_BackgroundPressedColor), null);
             }
 
             this.Refresh();

@@ -558,9 +558,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
       try
       {
         var footerRect = new Rectangle(clientRect.X, clientRect.Bottom - 43, clientRect.Width, 43);
-        gr.FillRectangle(ThemeManager.Instance.ActiveTheme.Brushes.FooterBackground, footerRect);
-        gr.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.FooterDarkLine, footerRect.X, footerRect.Y, footerRect.Right, footerRect.Y);
-        gr.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.FooterLightLine, footerRect.X, footerRect.Y + 1, footerRect.Right, footerRect.Y + 1);
+        gr.FillRectangle(ThemeManager.Instance.ActiveTheme.Brushes.WindowConfirmAreaBackgroundBrush, footerRect);
+        gr.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.WindowSeparatorConfirmTopPen, footerRect.X, footerRect.Y, footerRect.Right, footerRect.Y);
+        gr.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.WindowSeparatorConfirmBottomPen, footerRect.X, footerRect.Y + 1, footerRect.Right, footerRect.Y + 1);
       }
       catch
       {
@@ -873,18 +873,18 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         if (activeFormHandle == this.Handle)
         {
           //  window is active
-          borderPen = ThemeManager.Instance.ActiveTheme.Brushes.ActiveBorder;
+          borderPen = ThemeManager.Instance.ActiveTheme.Brushes.WindowActiveBorderPen;
         }
         else
         {
           // window is not active
-          borderPen = ThemeManager.Instance.ActiveTheme.Brushes.InactiveBorder;
+          borderPen = ThemeManager.Instance.ActiveTheme.Brushes.WindowBorderDefaultPen;
         }
 
         // A flashing modal form is drawn with the inactive pen even when it is active, so the
         // flash can be seen.
         if (this.IsFlashing)
-          borderPen = ThemeManager.Instance.ActiveTheme.Brushes.InactiveBorder;
+          borderPen = ThemeManager.Instance.ActiveTheme.Brushes.WindowBorderDefaultPen;
 
 
         Rectangle borderRect = this.ClientRectangle;

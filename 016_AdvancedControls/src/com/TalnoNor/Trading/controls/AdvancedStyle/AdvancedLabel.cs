@@ -47,7 +47,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
 
 
-        protected StringFormat sf, noWrapSf;
+        // Created with the object: Mono's Label constructor already sets TextAlign, whose setter
+        // writes into both, before this class's constructor runs.
+        protected StringFormat sf = new StringFormat(), noWrapSf = new StringFormat();
 
         public BorderStyle BorderStyle;
 
@@ -393,7 +395,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
                 ThemeManager.DrawButtonImage(e.Graphics, drawBorderDisabled, rect, AdvancedButtonGroupLocation.None, true);
 
-                ThemeManager.DrawShadowedText(Text, this.Font, e.Graphics, ThemeManager.Instance.ActiveTheme.Brushes.LabelForeDisabledBrush, null, rect, WordWrap ? sf : noWrapSf, ImageAlignment.None);
+                ThemeManager.DrawShadowedText(Text, this.Font, e.Graphics, ThemeManager.Instance.ActiveTheme.Brushes.TextBoxForegroundDisabledBrush, null, rect, WordWrap ? sf : noWrapSf, ImageAlignment.None);
 
 
 

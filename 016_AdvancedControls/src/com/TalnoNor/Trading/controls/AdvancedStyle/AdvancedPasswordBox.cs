@@ -2,8 +2,8 @@ using System;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
-using j;
-using ac;
+using AdvancedControls;
+using OriginalName = AdvancedControls.ComponentNameAttribute;
 
 // ReSharper disable ConditionIsAlwaysTrueOrFalse
 namespace com.TalnoNor.Trading.controls.AdvancedStyle
@@ -114,7 +114,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         {
             // The tooltip names the action a click will take: when the password is shown it offers
             // to hide it.
-            ToolTipService.Instance.ShowToolTip(_showPasswordPictureBox, ShowPassword ? (string)_showPasswordOffToolTip : (string)_showPasswordOnToolTip, ToolTipDirection.Top, Rectangle.Empty, false, false);
+            ToolTipForm.Instance.ShowTipDirected(_showPasswordPictureBox, ShowPassword ? (string)_showPasswordOffToolTip : (string)_showPasswordOnToolTip, TooltipPlacement.Top, Rectangle.Empty, false, false);
 
             Image dataOff, dataOn;
             if (_isShowPasswordImageHovered)

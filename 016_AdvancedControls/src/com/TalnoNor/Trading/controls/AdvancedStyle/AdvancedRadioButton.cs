@@ -71,7 +71,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 				sf.Alignment = StringAlignment.Near;
 				sf.LineAlignment = StringAlignment.Center;
 				sf.FormatFlags = StringFormatFlags.NoWrap;
-				this.Font = ThemeManager.Instance.ThemeState.epa;
+				this.Font = ThemeManager.Instance.ThemeState.DefaultFont;
 			}
 			catch
 			{

@@ -617,7 +617,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             if (moreButton.Visible || addButton.Visible || !fit)
             {
                 x += SEPARATOR_OFFSET - 1;
-                e.Graphics.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.SeparatorPen, x, 0, x, Height);
+                e.Graphics.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.ToolStripSeparatorPen, x, 0, x, Height);
                 x += SEPARATOR_OFFSET + 1;
             }
 
@@ -1039,33 +1039,33 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                 case AdvancedTabStripStyle.DynProperty:
                     if (!this.Enabled)
                     {
-                        brush = ThemeManager.Instance.ActiveTheme.Brushes.StandardTab_disabled;
+                        brush = ThemeManager.Instance.ActiveTheme.Brushes.TabTextDisabledBrush;
                     }
                     else if (tabItem.Selected)
                     {
-                        brush = ThemeManager.Instance.ActiveTheme.Brushes.StandardTab_selected;
+                        brush = ThemeManager.Instance.ActiveTheme.Brushes.TabTextActiveBrush;
                     }
                     else if (tabItemIsHovered)
                     {
-                        brush = ThemeManager.Instance.ActiveTheme.Brushes.StandardTab_hover;
+                        brush = ThemeManager.Instance.ActiveTheme.Brushes.TabTextHoveredBrush;
                     }
                     else
                     {
-                        brush = ThemeManager.Instance.ActiveTheme.Brushes.StandardTab_default;
+                        brush = ThemeManager.Instance.ActiveTheme.Brushes.TabTextDefaultBrush;
                     }
                     break;
                 case AdvancedTabStripStyle.EvoCode:
                     if (tabItem.Selected)
                     {
-                        brush = ThemeManager.Instance.ActiveTheme.Brushes.EvoCodeTab_foreground_selected;
+                        brush = ThemeManager.Instance.ActiveTheme.Brushes.EvoCodeTabTextActiveBrush;
                     }
                     else if (tabItemIsHovered)
                     {
-                        brush = ThemeManager.Instance.ActiveTheme.Brushes.EvoCodeTab_foreground_hover;
+                        brush = ThemeManager.Instance.ActiveTheme.Brushes.EvoCodeTabTextHoveredBrush;
                     }
                     else
                     {
-                        brush = ThemeManager.Instance.ActiveTheme.Brushes.EvoCodeTab_foreground_default;
+                        brush = ThemeManager.Instance.ActiveTheme.Brushes.EvoCodeTabTextDefaultBrush;
                     }
                     break;
                 case AdvancedTabStripStyle.Products:
@@ -1085,15 +1085,15 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                 default:
                     if (tabItem.Selected)
                     {
-                        brush = ThemeManager.Instance.ActiveTheme.Brushes.WorkspaceTab_foreground_selected;
+                        brush = ThemeManager.Instance.ActiveTheme.Brushes.WorkspaceTabTextActiveBrush;
                     }
                     else if (tabItemIsHovered)
                     {
-                        brush = ThemeManager.Instance.ActiveTheme.Brushes.WorkspaceTab_foreground_hover;
+                        brush = ThemeManager.Instance.ActiveTheme.Brushes.WorkspaceTabTextHoveredBrush;
                     }
                     else
                     {
-                        brush = ThemeManager.Instance.ActiveTheme.Brushes.WorkspaceTab_foreground_default;
+                        brush = ThemeManager.Instance.ActiveTheme.Brushes.WorkspaceTabTextDefaultBrush;
                     }
                     break;
             }

@@ -8,6 +8,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 	[Obfuscation(ApplyToMembers = true, Exclude = true)]
 	public enum AdvancedTabWidthStyle {
 		Default,
-		Fit
+		Fit,
+
+		// AdvancedTabStrip's name for the standard, text-based width.
+		Fixed = Default
 	}
 }

@@ -23,6 +23,11 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             public System.Drawing.Color PlaceholderColor;
             public const int WmPaint = 0xF;
 
+            /// <summary>
+            /// Pasted text loses its spaces, e.g. a copied code "123 456" arrives as "123456".
+            /// </summary>
+            public bool RemoveSpacesWhenPasting;
+
             public WatermarkTextBox()
             {
             }
@@ -31,6 +36,11 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             {
                 try
                 {
+                    if (m.Msg == 0x302 && RemoveSpacesWhenPasting && Clipboard.ContainsText()) //WM_PASTE
+                    {
+                        SelectedText = Clipboard.GetText().Replace(" ", "");
+                        return;
+                    }
                     if (m.Msg == WmPaint)
                     {
                         base.Invalidate();
@@ -179,17 +189,17 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             UpdateColor();
 
             textBox.PlaceholderColor = ThemeManager.Instance.ActiveTheme.Colors.TextBox_Foreground_WaterMark_Color;
-            BorderPen = ThemeManager.Instance.ActiveTheme.Brushes.eeo;
-            BorderHoverPen = ThemeManager.Instance.ActiveTheme.Brushes.eep;
-            BorderActivePen = ThemeManager.Instance.ActiveTheme.Brushes.eeq;
-            BorderDisabledPen = ThemeManager.Instance.ActiveTheme.Brushes.eer;
-            BorderErrorPen = ThemeManager.Instance.ActiveTheme.Brushes.ees;
-            BorderOkPen = ThemeManager.Instance.ActiveTheme.Brushes.eet;
+            BorderPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderPen;
+            BorderHoverPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderHoverPen;
+            BorderActivePen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderActivePen;
+            BorderDisabledPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderDisabledPen;
+            BorderErrorPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderErrorPen;
+            BorderOkPen = ThemeManager.Instance.ActiveTheme.Brushes.InputBorderOkPen;
 
-            defaultBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.eff;
-            hoverBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.efg;
-            activeBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.efh;
-            disabledBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.efi;
+            defaultBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.TextBoxBackgroundBrush;
+            hoverBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.TextBoxBackgroundHoverBrush;
+            activeBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.TextBoxBackgroundActiveBrush;
+            disabledBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.TextBoxBackgroundDisabledBrush;
 
             if (verticalScrollBar != null)
                 verticalScrollBar.Refresh();
@@ -200,9 +210,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             if (this.Multiline)
             {
                 if (e.Delta > 0)
-                    verticalScrollBar.bag();
+                    verticalScrollBar.ScrollUp();
                 else
-                    verticalScrollBar.bah();
+                    verticalScrollBar.ScrollDown();
             }
         }
 
@@ -776,6 +786,12 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             }
         }
 
+        public bool RemoveSpacesWhenPasting
+        {
+            get { return textBox.RemoveSpacesWhenPasting; }
+            set { textBox.RemoveSpacesWhenPasting = value; }
+        }
+
         public string WatermarkText
         {
             get
@@ -848,7 +864,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                 verticalScrollBar.SmallChange = (int)si.nPage;
                 verticalScrollBar.LargeChange = 1;
                 verticalScrollBar.Value = si.nPos;
-                verticalScrollBar.Visible = !verticalScrollBar.IsMaximum && !forceHideScrollbar;
+                verticalScrollBar.Visible = !verticalScrollBar.IsScrollDisabled && !forceHideScrollbar;
             }
             catch { }
         }

@@ -12,6 +12,10 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 		From,
 		To,
 		Range,
-		TradingIdeas
+		TradingIdeas,
+
+		// The button images of AdvancedDateTimePicker: Standard is the plain single picker.
+		Standard = Single,
+		NoImages
 	}
 }

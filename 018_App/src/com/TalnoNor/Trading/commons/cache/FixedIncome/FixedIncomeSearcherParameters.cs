@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Reflection;
-using fn;
+using Trading.Fractions;
 using Newtonsoft.Json;
 
 namespace com.TalnoNor.Trading.commons.cache.FixedIncome

@@ -1,0 +1,12 @@
+namespace AppPaths
+{
+	/// <summary>
+	/// The program's Localizer (Localization.Localizer) under the name these files use.
+	/// </summary>
+	public class LocalizedStrings : global::Localization.Localizer
+	{
+		protected LocalizedStrings()
+		{
+		}
+	}
+}

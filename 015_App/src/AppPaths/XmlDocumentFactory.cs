@@ -1,0 +1,20 @@
+namespace AppPaths
+{
+	/// <summary>
+	/// The program's settings document (Charting.SettingsXmlStore) under the name these files use.
+	/// </summary>
+	public class XmlDocumentFactory : global::Charting.SettingsXmlStore
+	{
+		protected XmlDocumentFactory()
+		{
+		}
+
+		public static System.Xml.XmlDocument xmlDoc
+		{
+			get
+			{
+				return global::Charting.SettingsXmlStore.Document;
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace QuickTableControls
+{
+    /// <summary>The mark a column header shows for its menu.</summary>
+    public enum HeaderAction
+    {
+        None,
+        Dot
+    }
+}

@@ -1,0 +1,246 @@
+using System.Collections.Generic;
+using System.Drawing;
+using Accounts;
+
+namespace QuickTableControls
+{
+    /// <summary>
+    /// The state of a table row, and the names under which the table's pieces and the panels
+    /// reach it (Item is also RowItem, Data, DataSource, Tag ...; Cells is also cells).
+    /// </summary>
+    public partial class TableRow
+    {
+        internal QuickTable _table;
+        internal GridItem _item;
+        internal CellCollection _cells;
+        internal List<TableRow> _children;
+        internal TableRow _parent;
+        internal string _parentId;
+        internal bool _isVisible;
+        private string _guid;
+        private Color _backColor;
+        private Color _foreColor;
+        private SolidBrush _backBrush;
+        private SolidBrush _foreBrush;
+        private Rectangle _bounds;
+        private bool _filterState;
+        private bool _filterFlag;
+        private bool _hasRowColour;
+        private bool _isActive;
+        private bool _isDirty;
+        private bool _isExpanded;
+        private bool _isSelectable;
+        private bool _isShown;
+        private bool _needsRefresh;
+        private bool _valuesChanged;
+        private bool _isMatch = true;
+
+        /// <summary>The item the row shows; null for a group row.</summary>
+        public GridItem Item
+        {
+            get { return _item; }
+        }
+
+        public GridItem RowItem
+        {
+            get { return _item; }
+        }
+
+        public object Data
+        {
+            get { return _item; }
+        }
+
+        public object DataSource
+        {
+            get { return _item; }
+        }
+
+        public object Tag
+        {
+            get { return _item; }
+        }
+
+        public object SourceItem
+        {
+            get { return _item; }
+        }
+
+        public object BoundItem
+        {
+            get { return _item; }
+        }
+
+        public TableItemBase rowBase
+        {
+            get { return _item as TableItemBase; }
+        }
+
+        public bool HasData
+        {
+            get { return _item != null; }
+        }
+
+        /// <summary>The row's cells, one per column of the table.</summary>
+        public CellCollection Cells
+        {
+            get { return _cells; }
+        }
+
+        public CellCollection cells
+        {
+            get { return _cells; }
+        }
+
+        public QuickTable Table
+        {
+            get { return _table; }
+        }
+
+        public QuickTable Owner
+        {
+            get { return _table; }
+        }
+
+        public QuickTable hostingTable
+        {
+            get { return _table; }
+        }
+
+        /// <summary>The row of a tree the row hangs under (null at the top).</summary>
+        public TableRow ParentRow
+        {
+            get { return _parent; }
+        }
+
+        public List<TableRow> Children
+        {
+            get { return _children; }
+        }
+
+        public List<TableRow> ChildRows
+        {
+            get { return _children; }
+        }
+
+        /// <summary>The rows and the groups above this one are expanded, so the row can be shown.</summary>
+        public bool ParentExpanded
+        {
+            get { return _isVisible; }
+            set { _isVisible = value; }
+        }
+
+        public bool IsParentExpanded
+        {
+            get { return _isVisible; }
+        }
+
+        public bool Displayed
+        {
+            get { return _isVisible; }
+        }
+
+        /// <summary>The alerts allow the row and it matches the filters.</summary>
+        public bool IsVisible
+        {
+            get { return _filterState; }
+            set { _filterState = value; }
+        }
+
+        public bool Visible
+        {
+            get { return _filterState; }
+        }
+
+        /// <summary>The row matches the table's filters.</summary>
+        public bool MatchesFilter
+        {
+            get { return _filterFlag; }
+            set { _filterFlag = value; }
+        }
+
+        /// <summary>The row matches the current search (true while there is none).</summary>
+        public bool IsMatch
+        {
+            get { return _isMatch; }
+            set { _isMatch = value; }
+        }
+
+        public bool IsDirty
+        {
+            get { return _isDirty; }
+            set { _isDirty = value; }
+        }
+
+        /// <summary>The values changed since the alerts were last checked.</summary>
+        public bool NeedsAlertCheck
+        {
+            get { return _valuesChanged; }
+            set { _valuesChanged = value; }
+        }
+
+        /// <summary>Some child of this (group) row has an alert.</summary>
+        public bool HasAlert { get; set; }
+
+        /// <summary>The row is shown without a group header above it.</summary>
+        public bool existHeaderRow { get; set; }
+
+        public bool IsSummary
+        {
+            get { return false; }
+        }
+
+        public bool IsHoverable
+        {
+            get { return _isSelectable; }
+        }
+
+        public bool IsSelectable
+        {
+            get { return _isSelectable; }
+            set { _isSelectable = value; }
+        }
+
+        /// <summary>The row shows no values yet (a placeholder line of a depth table).</summary>
+        public bool IsBlank { get; set; }
+
+        /// <summary>Where the row was drawn last.</summary>
+        public Rectangle Bounds
+        {
+            get { return _bounds; }
+            set { _bounds = value; }
+        }
+
+        public SolidBrush BackBrush
+        {
+            get { return _backBrush; }
+        }
+
+        public SolidBrush ForeBrush
+        {
+            get { return _foreBrush; }
+        }
+
+        public Color CustomBackColor
+        {
+            get { return BackColor; }
+            set { BackColor = value; }
+        }
+
+        public Color CustomForeColor
+        {
+            get { return ForeColor; }
+            set { ForeColor = value; }
+        }
+
+        public SolidBrush CustomBackBrush
+        {
+            get { return _backBrush; }
+        }
+
+        public SolidBrush CustomForeBrush
+        {
+            get { return _foreBrush; }
+        }
+    }
+}

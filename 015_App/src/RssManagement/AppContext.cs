@@ -1,0 +1,12 @@
+namespace RssManagement
+{
+	/// <summary>
+	/// The application context (Charting.AppContext) under the name these files use.
+	/// </summary>
+	public class AppContext : AppCore.ApplicationContext
+	{
+		protected AppContext()
+		{
+		}
+	}
+}

@@ -1,0 +1,17 @@
+namespace TerminalCore
+{
+	/// <summary>
+	/// The application context (Charting.AppContext) under the name these files use.
+	/// </summary>
+	public class ApplicationContext : Session.AppContext
+	{
+		protected ApplicationContext()
+		{
+		}
+
+		public static Charting.AppContext TerminalContext()
+		{
+			return Charting.AppContext.Instance;
+		}
+	}
+}

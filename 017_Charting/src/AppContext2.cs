@@ -1,0 +1,92 @@
+using App.Runtime;
+
+/// <summary>
+/// The user-interface context as the panels and charts reach it (AppContext2.Current2()...): the
+/// active theme (its colours, brushes and images) and the theme's fonts, kept by 016's ThemeManager.
+/// The callers also use the name as a prefix of the application context (AppContext2.AppContext),
+/// of the session settings and of the theme manager: the nested classes are those.
+/// </summary>
+public class AppContext2
+{
+	private static readonly AppContext2 instance = new AppContext2();
+
+	protected AppContext2()
+	{
+	}
+
+	#region the instance
+
+	public static AppContext2 Instance { get { return AppContext2.instance; } }
+	public static AppContext2 Current { get { return AppContext2.instance; } }
+
+	public static AppContext2 Current2() { return AppContext2.instance; }
+	public static AppContext2 GetInstance() { return AppContext2.instance; }
+	public static AppContext2 getInstance() { return AppContext2.instance; }
+	public static AppContext2 GetCurrent() { return AppContext2.instance; }
+	public static AppContext2 GetUiContext() { return AppContext2.instance; }
+	public static AppContext2 GetDefault() { return AppContext2.instance; }
+	public static AppContext2 __n1726a305706235c2965a0b20() { return AppContext2.instance; }
+
+	#endregion
+
+	#region the active theme and its fonts
+
+	public com.TalnoNor.Trading.Theme ThemeColors { get { return global::App.Runtime.ThemeManager.Instance.ActiveTheme; } }
+	public com.TalnoNor.Trading.Theme AppTheme { get { return this.ThemeColors; } }
+	public com.TalnoNor.Trading.Theme Theme { get { return this.ThemeColors; } }
+	public com.TalnoNor.Trading.Theme CurrentTheme { get { return this.ThemeColors; } }
+	public com.TalnoNor.Trading.Theme GetTheme() { return this.ThemeColors; }
+
+	public Drawing.AppFonts GetFonts() { return global::App.Runtime.ThemeManager.Instance.ThemeState; }
+	public Drawing.AppFonts GetFontSettings() { return this.GetFonts(); }
+	public Drawing.AppFonts GetFontSet() { return this.GetFonts(); }
+	public Drawing.AppFonts Fonts { get { return this.GetFonts(); } }
+	public Drawing.AppFonts FontSettings { get { return this.GetFonts(); } }
+	public Drawing.AppFonts FontsScheme { get { return this.GetFonts(); } }
+
+	/// <summary>
+	/// The handler runs each time the theme changes.
+	/// </summary>
+	public void AddThemeChangedHandler(RefreshCallback handler) { global::App.Runtime.ThemeManager.Instance.AddThemeHandler(handler); }
+	public void RemoveThemeChangedHandler(RefreshCallback handler) { global::App.Runtime.ThemeManager.Instance.RemoveThemeHandler(handler); }
+	public void AddThemeHandler(RefreshCallback handler) { this.AddThemeChangedHandler(handler); }
+	public void AddThemeListener(RefreshCallback handler) { this.AddThemeChangedHandler(handler); }
+	public void AddThemeChangedListener(RefreshCallback handler) { this.AddThemeChangedHandler(handler); }
+	public void SubscribeThemeChanged(RefreshCallback handler) { this.AddThemeChangedHandler(handler); }
+
+	#endregion
+
+	#region the names used with the prefix AppContext2
+
+	/// <summary>
+	/// The application context (Charting.AppContext).
+	/// </summary>
+	public class AppContext : Core2.AppContext
+	{
+		protected AppContext()
+		{
+		}
+	}
+
+	/// <summary>
+	/// The user's session settings (TradeHistory.SessionSettings).
+	/// </summary>
+	public class SessionSettings : Core2.SessionSettings
+	{
+		protected SessionSettings()
+		{
+		}
+	}
+
+	/// <summary>
+	/// 016's theme manager (its statics: Current2(), Instance ...).
+	/// </summary>
+	public class ThemeManager : global::App.Runtime.ThemeManager
+	{
+		protected ThemeManager()
+		{
+		}
+	}
+
+	#endregion
+}

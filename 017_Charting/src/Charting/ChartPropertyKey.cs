@@ -1,0 +1,24 @@
+namespace Charting
+{
+    /// <summary>
+    /// The settings of a chart's model (ChartSettings) whose changes the chart follows.
+    /// </summary>
+    public enum ChartPropertyKey
+    {
+        Gaib = 0,
+        Account = 1,
+        Selection = 2,
+        DrawingType = 3,
+        Scale = 4,
+        ExtendedMode = 5,
+        SkipGaps = 6,
+        SeriesKind = 7,
+        StartDate = 8,
+        Instrument = 9,
+        TimeFrame = 10,
+        Interval = 11,
+        HistoryMode = 12,
+        ShowEmptyBars = 13,
+        ShowAllSessions = 14,
+    }
+}

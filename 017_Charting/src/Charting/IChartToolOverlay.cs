@@ -1,0 +1,10 @@
+namespace Charting
+{
+    /// <summary>
+    /// A tool layer drawn over the bars (trading lines).
+    /// </summary>
+    public interface IChartToolOverlay
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace Charting
+{
+    /// <summary>
+    /// A drawing whose text is edited on the chart.
+    /// </summary>
+    public interface ITextEditor
+    {
+
+    }
+}

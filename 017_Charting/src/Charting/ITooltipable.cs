@@ -1,0 +1,10 @@
+namespace Charting
+{
+    /// <summary>
+    /// A renderer that shows tooltips.
+    /// </summary>
+    public interface ITooltipable
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace Charting
+{
+    /// <summary>
+    /// A series of values by level (indicator lines, chart data).
+    /// </summary>
+    public interface IValueSeries
+    {
+
+    }
+}

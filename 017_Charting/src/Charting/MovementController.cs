@@ -1,0 +1,25 @@
+using System.Drawing;
+
+namespace Charting
+{
+    /// <summary>
+    /// How a drawing is being moved with the mouse: one handle (MovingPointIndex) or the whole
+    /// drawing (IsMovingWhole), from where (StartX, StartY) and with which points at the start.
+    /// </summary>
+    public class MovementController
+    {
+        public bool ShowAllPoints;
+        public int MovingPointIndex = -1;
+        public bool IsMoving;
+        public bool IsMovingWhole;
+        public Point LastMouseLocation;
+        public int StartX;
+        public int StartY;
+        public double[][] InitialPoints;
+
+        /// <summary>
+        /// The drawing's body is being dragged.
+        /// </summary>
+        public bool BodyDragged => IsMovingWhole;
+    }
+}

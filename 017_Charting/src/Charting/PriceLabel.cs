@@ -1,0 +1,29 @@
+using System.Drawing;
+
+namespace Charting
+{
+    /// <summary>
+    /// A label on a window's price scale that points at a price (last price, an order, a line).
+    /// Renderers collect them while drawing; the window draws them after all renderers, so they
+    /// stay on top.
+    /// </summary>
+    public class PriceLabel
+    {
+        public double Price;
+        public string Text;
+        public Color BackColor;
+        public Color TextColor;
+        public Color BorderColor;
+        public bool IsLeftSide;
+        public ValueConverter Converter;
+
+        #region Fields
+
+        public int Height { get; set; }
+        public bool IsVisible { get; set; }
+        public int Left { get; set; }
+        public int Right { get; set; }
+
+        #endregion
+    }
+}

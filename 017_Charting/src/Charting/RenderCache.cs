@@ -1,0 +1,9 @@
+namespace Charting
+{
+    /// <summary>
+    /// Per-window store of things renderers keep between paints.
+    /// </summary>
+    public class RenderCache
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace Charting
+{
+    /// <summary>
+    /// The kind of a chart window: the main price window or an indicator window.
+    /// </summary>
+    public enum WindowType
+    {
+        ChartWindow = 0,
+        IndicatorWindow = 1,
+        NetMonitorWindow = 2,
+        Main = 3,
+        Indicator = 4,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Resources
+{
+    /// <summary>A control that can be asked to redraw itself.</summary>
+    public interface IRefreshable
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Resources
+{
+	/// <summary>
+	/// The program's Localizer (Localization.Localizer) under the name these files use.
+	/// </summary>
+	public class Strings : global::Localization.Localizer
+	{
+		protected Strings()
+		{
+		}
+	}
+}

@@ -1,0 +1,201 @@
+using System;
+using System.Reflection;
+using System.Xml;
+using TradeHistory;
+
+namespace Charting
+{
+	/// <summary>
+	/// The application context the whole program reaches its state through: the logged-in user's
+	/// session (UserSession: the data manager, the active data cache, the function rights), the
+	/// user's session settings (SessionSettings) and the program's settings document
+	/// (SettingsXmlStore). The callers name it under several namespaces (hv, Core2, AppContext2,
+	/// Session, RssManagement ...); those classes derive from this one in a single line, and the one
+	/// instance is of the last of them, so that it is accepted wherever any of the names is expected
+	/// (panels take it as their constructor's "app").
+	/// </summary>
+	public class AppContext
+	{
+		private static AppContext instance;
+
+		private static TradeHistory.SessionSettings settings;
+
+		private static readonly object creationLock = new object();
+
+		protected AppContext()
+		{
+		}
+
+		#region the instance
+
+		public static AppContext Instance
+		{
+			get
+			{
+				if (AppContext.instance == null)
+				{
+					lock (AppContext.creationLock)
+					{
+						if (AppContext.instance == null)
+						{
+							AppContext.instance = AppContext.CreateLast<AppContext>();
+						}
+					}
+				}
+				return AppContext.instance;
+			}
+		}
+
+		public static AppContext Current { get { return AppContext.Instance; } }
+		public static AppContext Core { get { return AppContext.Instance; } }
+		public static AppContext axjs { get { return AppContext.Instance; } }
+		public static AppContext axju { get { return AppContext.Instance; } }
+
+		public static AppContext AppSession() { return AppContext.Instance; }
+		public static AppContext CurrentUser() { return AppContext.Instance; }
+		public static AppContext GetInstance() { return AppContext.Instance; }
+		public static AppContext getInstance() { return AppContext.Instance; }
+		public static AppContext CurrentContext() { return AppContext.Instance; }
+		public static AppContext GetCurrent() { return AppContext.Instance; }
+		public static AppContext GetDefault() { return AppContext.Instance; }
+		public static AppContext GetSharedContext() { return AppContext.Instance; }
+		public static AppContext __ncd62758df94e5f052056185f() { return AppContext.Instance; }
+
+		/// <summary>
+		/// An instance of the last class of the line that derives from T (T itself when none does).
+		/// The classes are the names the callers reach the context by; they add nothing, so the last
+		/// one can stand for all.
+		/// </summary>
+		internal static T CreateLast<T>() where T : class
+		{
+			Type[] types;
+			try
+			{
+				types = typeof(T).Assembly.GetTypes();
+			}
+			catch (ReflectionTypeLoadException e)
+			{
+				types = e.Types;
+			}
+			Type last = typeof(T);
+			bool found = true;
+			while (found)
+			{
+				found = false;
+				foreach (Type type in types)
+				{
+					if (type != null && type.BaseType == last)
+					{
+						last = type;
+						found = true;
+						break;
+					}
+				}
+			}
+			return (T)Activator.CreateInstance(last, true);
+		}
+
+		#endregion
+
+		#region the user's session
+
+		public UserSession AccountData { get { return UserSession.Current; } }
+		public UserSession Session { get { return UserSession.Current; } }
+		public UserSession Cache { get { return UserSession.Current; } }
+		public UserSession DataCache { get { return UserSession.Current; } }
+		public UserSession DateCache { get { return UserSession.Current; } }
+		public UserSession Connection { get { return UserSession.Current; } }
+		public UserSession FunctionAccess { get { return UserSession.Current; } }
+		public UserSession FeatureFlags { get { return UserSession.Current; } }
+		public UserSession Business { get { return UserSession.Current; } }
+		public UserSession Services { get { return UserSession.Current; } }
+		public UserSession Context { get { return UserSession.Current; } }
+		public UserSession ugo { get { return UserSession.Current; } }
+		public UserSession Caches { get { return UserSession.Current; } }
+		public UserSession UserCore { get { return UserSession.Current; } }
+		public UserSession MultiDataCache { get { return UserSession.Current; } }
+		public UserSession DataSource { get { return UserSession.Current; } }
+		public UserSession ModuleBrokerage { get { return UserSession.Current; } }
+		public UserSession __n01dfe710683c3796b364e396 { get { return UserSession.Current; } }
+		public UserSession __n9da5bb750a8199ca7dc13853 { get { return UserSession.Current; } }
+
+		/// <summary>
+		/// The main connection's data manager.
+		/// </summary>
+		public static ConnectionReference MainConnection
+		{
+			get
+			{
+				return ConnectionReference.Main;
+			}
+		}
+
+		#endregion
+
+		#region the user's session settings
+
+		public TradeHistory.SessionSettings GetSettings()
+		{
+			if (AppContext.settings == null)
+			{
+				lock (AppContext.creationLock)
+				{
+					if (AppContext.settings == null)
+					{
+						AppContext.settings = AppContext.CreateLast<TradeHistory.SessionSettings>();
+					}
+				}
+			}
+			return AppContext.settings;
+		}
+
+		public TradeHistory.SessionSettings GetSessionSettings() { return this.GetSettings(); }
+		public TradeHistory.SessionSettings getSessionSettings() { return this.GetSettings(); }
+		public TradeHistory.SessionSettings __ne4c9b87fb64783130bfcac02() { return this.GetSettings(); }
+		public TradeHistory.SessionSettings CurrentSessionSettings { get { return this.GetSettings(); } }
+		public TradeHistory.SessionSettings ListService { get { return this.GetSettings(); } }
+		public TradeHistory.SessionSettings TimeSettings { get { return this.GetSettings(); } }
+		public TradeHistory.SessionSettings CurrentSettings { get { return this.GetSettings(); } }
+		public TradeHistory.SessionSettings Timezones { get { return this.GetSettings(); } }
+		public TradeHistory.SessionSettings TimeManager { get { return this.GetSettings(); } }
+		public TradeHistory.SessionSettings GetTimeConverter() { return this.GetSettings(); }
+		public TradeHistory.SessionSettings GetTimeZoneConverter() { return this.GetSettings(); }
+		public TradeHistory.SessionSettings GetRegionalSettings() { return this.GetSettings(); }
+		public TradeHistory.SessionSettings GetAccountSettings() { return this.GetSettings(); }
+
+		#endregion
+
+		#region the program's settings document (SettingsXmlStore)
+
+		public static XmlDocument Document { get { return SettingsXmlStore.Document; } }
+		public static XmlDocument SettingsDocument { get { return SettingsXmlStore.Document; } }
+		public static XmlDocument Xml { get { return SettingsXmlStore.Document; } }
+		public static XmlDocument yzd { get { return SettingsXmlStore.Document; } }
+		public static XmlDocument NEW_DOC { get { return SettingsXmlStore.Document; } }
+		public static XmlDocument TempDoc { get { return SettingsXmlStore.Document; } }
+		public static XmlDocument ConfigDocument { get { return SettingsXmlStore.Document; } }
+		public static XmlDocument XmlConfigDoc { get { return SettingsXmlStore.Document; } }
+
+		public static XmlNode yzl(string name) { return SettingsXmlStore.GetNode(name); }
+		public static XmlDocument yzp(string path) { return SettingsXmlStore.LoadDocument(path); }
+		public static bool yzr(XmlDocument doc, string path) { return SettingsXmlStore.SaveDocument(doc, path); }
+		public static XmlDocument loadXmlWithDecrypt(string path) { return SettingsXmlStore.LoadDocument(path); }
+		public static bool saveXmlWithEncrypt(XmlDocument doc, string path) { return SettingsXmlStore.SaveEncrypted(doc, path); }
+		public static string GetTemplate(SettingsTemplate kind) { return SettingsXmlStore.GetTemplate(kind); }
+
+		/// <summary>
+		/// The settings file as it is on disk (path null: the file the settings were loaded from).
+		/// </summary>
+		public static XmlDocument LoadSettings(string path)
+		{
+			return SettingsXmlStore.LoadDocument(path ?? SettingsXmlStore.FilePath);
+		}
+
+		public static bool SaveSettings(XmlDocument doc, string path)
+		{
+			return SettingsXmlStore.SaveDocument(doc, path ?? SettingsXmlStore.FilePath);
+		}
+
+		#endregion
+	}
+}

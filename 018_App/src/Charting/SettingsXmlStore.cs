@@ -1,0 +1,188 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Xml;
+using App.Security;
+using com.TalnoNor.Trading.util;
+
+namespace Charting
+{
+	/// <summary>
+	/// The program's settings document (program.ini, an XML file in AppConfig.AppDataAppFolder).
+	/// AppConfig.LoadSettings loads it into Document; the main window reads its parts by GetNode, and
+	/// on exit puts the parts to save into Nodes (Clear, Add) for AppConfig.SaveSettingsOnExit. The
+	/// document is also the factory of the XML elements the settings parts build.
+	/// </summary>
+	public class SettingsXmlStore
+	{
+		private static readonly XmlDocument document = SettingsXmlStore.NewDocument(SettingsTemplate.Default);
+
+		private static readonly ArrayList nodes = new ArrayList();
+
+		private static string filePath;
+
+		protected SettingsXmlStore()
+		{
+		}
+
+		public static XmlDocument Document
+		{
+			get
+			{
+				return SettingsXmlStore.document;
+			}
+		}
+
+		public static XmlDocument XmlDocumentProvider
+		{
+			get
+			{
+				return SettingsXmlStore.document;
+			}
+		}
+
+		/// <summary>
+		/// The file Document was loaded from, and where it is saved.
+		/// </summary>
+		public static string FilePath
+		{
+			get
+			{
+				return SettingsXmlStore.filePath;
+			}
+			set
+			{
+				SettingsXmlStore.filePath = value;
+			}
+		}
+
+		/// <summary>
+		/// The parts to be written by the next save.
+		/// </summary>
+		public static ArrayList Nodes
+		{
+			get
+			{
+				return SettingsXmlStore.nodes;
+			}
+		}
+
+		public static void Add(XmlNode node)
+		{
+			if (node != null)
+			{
+				SettingsXmlStore.nodes.Add(node);
+			}
+		}
+
+		public static void Clear()
+		{
+			SettingsXmlStore.nodes.Clear();
+		}
+
+		/// <summary>
+		/// The first element of that name in the loaded settings, or null.
+		/// </summary>
+		public static XmlNode GetNode(string name)
+		{
+			XmlNodeList list = SettingsXmlStore.document.GetElementsByTagName(name);
+			return list.Count > 0 ? list[0] : null;
+		}
+
+		public static string GetTemplate(SettingsTemplate kind)
+		{
+			string root = kind == SettingsTemplate.Scheme ? "scheme" : "settings";
+			return "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<!-- " + kind + " -->\n<" + root + " />";
+		}
+
+		private static XmlDocument NewDocument(SettingsTemplate kind)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml(SettingsXmlStore.GetTemplate(kind));
+			return doc;
+		}
+
+		/// <summary>
+		/// Reads a settings file; one the program wrote encrypted (saveXmlWithEncrypt) is decrypted
+		/// with the program's key first. Null when the file is missing or unreadable.
+		/// </summary>
+		public static XmlDocument LoadDocument(string path)
+		{
+			try
+			{
+				if (string.IsNullOrEmpty(path) || !File.Exists(path))
+				{
+					return null;
+				}
+				string text = File.ReadAllText(path).Trim();
+				if (!text.StartsWith("<"))
+				{
+					text = CryptoHelper.DecryptTripleDes(text, true, false);
+				}
+				XmlDocument doc = new XmlDocument();
+				doc.LoadXml(text);
+				return doc;
+			}
+			catch (Exception e)
+			{
+				Utils.LogException(e, "SettingsXmlStore.LoadDocument " + path);
+				return null;
+			}
+		}
+
+		public static bool SaveDocument(XmlDocument doc, string path)
+		{
+			try
+			{
+				string dir = Path.GetDirectoryName(path);
+				if (!string.IsNullOrEmpty(dir))
+				{
+					Directory.CreateDirectory(dir);
+				}
+				doc.Save(path);
+				return true;
+			}
+			catch (Exception e)
+			{
+				Utils.LogException(e, "SettingsXmlStore.SaveDocument " + path);
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// Writes the document encrypted with the program's key (null path: FilePath).
+		/// </summary>
+		public static bool SaveEncrypted(XmlDocument doc, string path)
+		{
+			try
+			{
+				path = path ?? SettingsXmlStore.filePath;
+				string dir = Path.GetDirectoryName(path);
+				if (!string.IsNullOrEmpty(dir))
+				{
+					Directory.CreateDirectory(dir);
+				}
+				File.WriteAllText(path, CryptoHelper.EncryptTripleDes(doc.OuterXml, true));
+				return true;
+			}
+			catch (Exception e)
+			{
+				Utils.LogException(e, "SettingsXmlStore.SaveEncrypted " + path);
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// Writes an empty settings file there.
+		/// </summary>
+		public static void CreateDefault(string path)
+		{
+			SettingsXmlStore.SaveDocument(SettingsXmlStore.NewDocument(SettingsTemplate.Default), path);
+		}
+
+		public static XmlDocument Load(string path)
+		{
+			return SettingsXmlStore.LoadDocument(path);
+		}
+	}
+}

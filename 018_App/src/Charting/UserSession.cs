@@ -1,0 +1,183 @@
+using System.Collections.Generic;
+using com.TalnoNor.Trading.cache;
+using TradeHistory;
+
+namespace Charting
+{
+	/// <summary>
+	/// The logged-in user's session as the panels reach it through AppContext (AccountData, Session,
+	/// Cache, Connection ...): the application's TradingDataManager and its active DataCache2, and the
+	/// function rights of the user. Every member reads the current state, so the object stays valid
+	/// across reconnects.
+	/// </summary>
+	public class UserSession
+	{
+		private static readonly UserSession current = new UserSession();
+
+		protected UserSession()
+		{
+		}
+
+		public static UserSession Current
+		{
+			get
+			{
+				return UserSession.current;
+			}
+		}
+
+		/// <summary>
+		/// The application's data manager (all connections); null before the application starts.
+		/// </summary>
+		public TradingDataManager Manager
+		{
+			get
+			{
+				return TradeApplication.Instance?.TradeManager;
+			}
+		}
+
+		#region the active connection's data cache
+
+		public DataCache2 DCache
+		{
+			get
+			{
+				return this.Manager?.DCache;
+			}
+		}
+
+		public DataCache2 GetDataCache() { return this.DCache; }
+		public DataCache2 GetTradingData() { return this.DCache; }
+		public DataCache2 GetCache() { return this.DCache; }
+
+		public bool IsConnected
+		{
+			get
+			{
+				DataCache2 dc = this.DCache;
+				return dc != null && dc.isLoggedIn;
+			}
+		}
+
+		public bool IsReady
+		{
+			get
+			{
+				TradingDataManager manager = this.Manager;
+				return manager != null && manager.IsReady;
+			}
+		}
+
+		#endregion
+
+		#region rights: functions the server allows the user, feature flags
+
+		public bool IsFunctionAllowed(string name)
+		{
+			TradingDataManager manager = this.Manager;
+			return manager != null && manager.IsFunctionAllowed(name);
+		}
+
+		public bool IsFunctionAllowed(string name, Account account)
+		{
+			TradingDataManager manager = this.Manager;
+			return manager != null && manager.IsFunctionAllowed(name, account);
+		}
+
+		public bool HasFunction(string name) { return this.IsFunctionAllowed(name); }
+		public bool HasFunction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool IsAllowed(string name) { return this.IsFunctionAllowed(name); }
+		public bool IsAllowed(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool HasPermission(string name) { return this.IsFunctionAllowed(name); }
+		public bool HasPermission(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool IsFunctionEnabled(string name) { return this.IsFunctionAllowed(name); }
+		public bool IsFunctionEnabled(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool IsFunctionAvailable(string name) { return this.IsFunctionAllowed(name); }
+		public bool IsFunctionAvailable(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool HasAccountFunction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool IsEnabled(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool AreFunctionsEnabled(string name) { return this.IsFunctionAllowed(name); }
+		public bool isGranted(string name, object account) { return this.IsFunctionAllowed(name, account as Account); }
+		public bool IsEntitled(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool isFunctionAllowed(string name) { return this.IsFunctionAllowed(name); }
+		public bool isFunctionAllowed(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+
+		public bool HasFeatureFlag(string name)
+		{
+			TradingDataManager manager = this.Manager;
+			return manager != null && manager.HasFeatureFlag(name);
+		}
+
+		public bool vnx(string name) { return this.HasFeatureFlag(name); }
+
+		/// <summary>
+		/// A feature the server does not allow the user.
+		/// </summary>
+		public bool isFeatureDisabled(string name) { return !this.HasFeatureFlag(name); }
+
+		public bool IsSingleAccount
+		{
+			get
+			{
+				TradingDataManager manager = this.Manager;
+				return manager != null && manager.IsSingleAccountUser;
+			}
+		}
+
+		#endregion
+
+		#region the caches of the active connection
+
+		public App.DataSource.InstrumentCache GetInstrumentCache() { return this.DCache?.Instruments; }
+		public App.DataSource.InstrumentCache GetInstrumentsCache() { return this.GetInstrumentCache(); }
+		public App.DataSource.InstrumentCache GetInstruments() { return this.GetInstrumentCache(); }
+		public App.DataSource.InstrumentCache Instruments { get { return this.GetInstrumentCache(); } }
+		public App.DataSource.InstrumentCache InstrumentCache { get { return this.GetInstrumentCache(); } }
+		public App.DataSource.InstrumentCache instrumentCache { get { return this.GetInstrumentCache(); } }
+
+		public IOrderBook GetTradingCache() { return this.DCache?.OpenOrdersCache; }
+		public IOrderBook GetOrderCache() { return this.GetTradingCache(); }
+		public IOrderBook GetPositionCache() { return this.GetTradingCache(); }
+		public IOrderBook GetTradeCache() { return this.GetTradingCache(); }
+
+		public Accounts2.IAccountRepository GetAccountCache() { return this.DCache?.AccountCache; }
+		public Accounts2.IAccountRepository GetAccountsCache() { return this.GetAccountCache(); }
+		public Accounts2.IAccountRepository GetAccountsRegister() { return this.GetAccountCache(); }
+		public Accounts2.IAccountRepository GetAccountStore() { return this.GetAccountCache(); }
+		public Accounts2.IAccountRepository Accounts { get { return this.GetAccountCache(); } }
+
+		/// <summary>
+		/// The accounts of the logged-in user by account name.
+		/// </summary>
+		public Dictionary<string, Account> GetAccounts()
+		{
+			return this.Manager?.GetAccountsOfCurrentUser() ?? new Dictionary<string, Account>();
+		}
+
+		public Trading.Routing.IRouteProvider GetRoutes() { return this.DCache?.RouteCache; }
+
+		public global::OrderTypes.OrderTypeCollection OrderTypes { get { return this.Manager?.sessionCalendar; } }
+		public global::OrderTypes.OrderTypeCollection OrderTypeRegistry { get { return this.OrderTypes; } }
+
+		public global::OrderTypes.AccountGroupManager AccountGroups { get { return this.Manager?.AccountGroups; } }
+		public global::OrderTypes.AccountGroupManager GetGroupManager() { return this.AccountGroups; }
+
+		public global::OrderTypes.EventLogger GetEventLog() { return this.Manager?.ReportLog; }
+
+		public User GetCurrentUser() { return this.Manager?.CurrentUser; }
+		public User User { get { return this.GetCurrentUser(); } }
+		public User getUser() { return this.GetCurrentUser(); }
+
+		/// <summary>
+		/// The manager raises the session's events (orders, accounts, messages).
+		/// </summary>
+		public TradingDataManager Hub { get { return this.Manager; } }
+		public TradingDataManager Events { get { return this.Manager; } }
+		public TradingDataManager GetEventHub() { return this.Manager; }
+		public TradingDataManager GetEvents() { return this.Manager; }
+		public TradingDataManager GetOrderEvents() { return this.Manager; }
+
+		#endregion
+	}
+}

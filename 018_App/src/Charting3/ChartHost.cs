@@ -1,0 +1,631 @@
+using System;
+using System.Collections.Generic;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.cash;
+using com.TalnoNor.Trading.message;
+using Indicators;
+using LorbeVik.Cache.Instruments;
+using OrderTypes;
+using TradeHistory;
+
+namespace Charting3
+{
+    /// <summary>
+    /// The bars of one instrument and time frame, and the indicators attached to them. Bars are
+    /// kept oldest first; the subclasses fill them from history and quotes (ForwardingChart,
+    /// MultiInstrumentChart, DirectChartSource) and tell the indicators of each new bar and quote:
+    /// a new bar is NextBar(…) on every indicator, a quote OnQuote(this, …).
+    /// </summary>
+    public abstract class ChartHost
+    {
+        /// <summary>
+        /// Most bars one history request asks the server for.
+        /// </summary>
+        public const int MaxBarsCount = 5000;
+
+        /// <summary>
+        /// Most bars a series built from other bars keeps; older ones are dropped (TrimHistory).
+        /// </summary>
+        protected const int MaxAllowedBars = 1000000;
+
+        /// <summary>
+        /// Bars kept whole when the history is compacted.
+        /// </summary>
+        private const int CompactKeep = 2000;
+
+        protected readonly object syncRoot = new object();
+
+        protected List<BaseInterval> bars = new List<BaseInterval>();
+        protected int barsCount;
+        protected long firstBarTicks;
+        protected bool compactHistory;
+        protected int compactedIndex;
+        protected BaseInterval emptyBar = new BaseInterval();
+
+        protected InstrumentDescription instrumentDescription;
+        protected QuoteCache parentCache;
+        protected TimeFrameInfo timeFrameInfo;
+        protected int period;
+        protected int dataType;
+        protected ChartDataType chartDataType;
+        protected SpreadItem spread;
+        protected IInstrument baseInstrument;
+        protected bool useSessions;
+        protected long serverOffset;
+
+        /// <summary>
+        /// The indicators that run on these bars.
+        /// </summary>
+        protected List<IScriptItem> listeners = new List<IScriptItem>();
+
+        protected ChartHost(InstrumentDescription instrDescr, QuoteCache parent, TimeFrameInfo timeFrameInfo, bool compactHistory, bool potentiallyBigData)
+        {
+            this.instrumentDescription = instrDescr;
+            this.parentCache = parent;
+            this.timeFrameInfo = timeFrameInfo ?? new TimeFrameInfo();
+            this.period = this.timeFrameInfo.Period;
+            this.dataType = this.timeFrameInfo.HistoryType;
+            this.chartDataType = this.timeFrameInfo.ChartDataType;
+            this.compactHistory = compactHistory;
+            this.PotentiallyBigData = potentiallyBigData;
+            this.useSessions = true;
+        }
+
+        #region Identity
+
+        public InstrumentDescription InstrumentDescription => instrumentDescription;
+
+        /// <summary>
+        /// Key of the instrument in the catalogs.
+        /// </summary>
+        public string Symbol => instrumentDescription != null ? instrumentDescription.InstrumentName : null;
+
+        public string InstrumentName => Symbol;
+
+        /// <summary>
+        /// The quote cache the bars come from.
+        /// </summary>
+        public QuoteCache Quotes => parentCache;
+
+        public QuoteCache QuoteCache => parentCache;
+
+        protected QuoteCache parent => parentCache;
+
+        public TimeFrameInfo TimeFrame => timeFrameInfo;
+
+        public TimeFrameInfo GetTimeFrame()
+        {
+            return timeFrameInfo;
+        }
+
+        /// <summary>
+        /// Period code (Charting3.PeriodHelper): minutes, 0 for ticks, negative for tick bars.
+        /// </summary>
+        public int Period => period;
+
+        public int GetPeriod()
+        {
+            return period;
+        }
+
+        /// <summary>
+        /// History type: 1 bid, 1000 ask, 4 trades.
+        /// </summary>
+        public int HistoryType => dataType;
+
+        public int DataType => dataType;
+
+        /// <summary>
+        /// The source of the bars (the history type), as the script API reads it.
+        /// </summary>
+        public int DataSource => dataType;
+
+        public ChartDataType ChartDataType => chartDataType;
+
+        /// <summary>
+        /// 0 for bars of single quotes (tick charts), 1 for bars that span a period.
+        /// </summary>
+        public int ChartType => period == 0 ? 0 : 1;
+
+        public int GetChartType()
+        {
+            return ChartType;
+        }
+
+        /// <summary>
+        /// Spread plan applied to the quotes of this series.
+        /// </summary>
+        public SpreadItem SpreadSettings => spread;
+
+        /// <summary>
+        /// Whether the series may hold so many bars that indicator lines should not be kept in
+        /// memory (IndicatorBase swaps their vectors when it is set).
+        /// </summary>
+        public bool PotentiallyBigData { get; set; }
+
+        /// <summary>
+        /// The instrument of the bars; the series built on a vendor's catalog look it up there.
+        /// </summary>
+        public virtual IInstrument GetInstrument()
+        {
+            return baseInstrument;
+        }
+
+        /// <summary>
+        /// Whether a history load is running.
+        /// </summary>
+        public bool Loading { get; protected set; }
+
+        #endregion
+
+        #region Bars
+
+        public virtual int Count => barsCount;
+
+        /// <summary>
+        /// The price of bar index (0 the oldest): open, close, high and low are the bar's values;
+        /// median, typical and weighted are computed from them.
+        /// </summary>
+        public virtual double this[int index, PriceType priceType]
+        {
+            get
+            {
+                var values = bars[index].Values;
+                int column = (int)priceType;
+                if (column < values.Length && column <= (int)PriceType.Low)
+                    return values[column];
+                if (values.Length < 4)
+                    return values[values.Length - 1];
+                double open = values[0], close = values[1], high = values[2], low = values[3];
+                switch (priceType)
+                {
+                    case PriceType.Medium:
+                        return (high + low) / 2;
+                    case PriceType.Typical:
+                        return (high + low + close) / 3;
+                    case PriceType.Weihgted:
+                        return (high + low + close + close) / 4;
+                    default:
+                        return close;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A column of bar index as the bar records hold them: 0 the open time, then the values
+        /// (open, close, high, low; bid and ask for quote bars), then the volume.
+        /// </summary>
+        public virtual double this[int index, int column]
+        {
+            get
+            {
+                var bar = bars[index];
+                if (column == 0)
+                    return bar.LeftTicks;
+                if (column <= bar.Values.Length)
+                    return bar.Values[column - 1];
+                return bar.Volume;
+            }
+        }
+
+        public BaseInterval GetInterval(int index)
+        {
+            return bars[index];
+        }
+
+        public List<BaseInterval> GetItems()
+        {
+            return bars;
+        }
+
+        /// <summary>
+        /// The bars under the name the multi-instrument chart reads them by.
+        /// </summary>
+        internal List<BaseInterval> b => bars;
+
+        protected int cashCount
+        {
+            get { return barsCount; }
+            set { barsCount = value; }
+        }
+
+        /// <summary>
+        /// Open time of bar index in ticks.
+        /// </summary>
+        public long GetOpenTime(int index)
+        {
+            return bars[index].LeftTicks;
+        }
+
+        public double GetVolume(int index)
+        {
+            return bars[index].Volume;
+        }
+
+        /// <summary>
+        /// Ask-side volume of bar index (the bid-side volume is GetVolume).
+        /// </summary>
+        public double GetVolumeAsk(int index)
+        {
+            return bars[index].AskVolume;
+        }
+
+        /// <summary>
+        /// Volume and tick count of bar index; null where the bar has none.
+        /// </summary>
+        public void GetVolumeAndTicks(int index, out double? volume, out double? ticks)
+        {
+            var bar = bars[index];
+            volume = double.IsNaN(bar.Volume) ? (double?)null : bar.Volume;
+            ticks = bar.TickCount > 0 ? bar.TickCount : (double?)null;
+        }
+
+        /// <summary>
+        /// True range of bar index: from the lower of its low and the previous close to the higher
+        /// of its high and the previous close.
+        /// </summary>
+        public double GetTrueRange(int index)
+        {
+            double high = this[index, PriceType.High];
+            double low = this[index, PriceType.Low];
+            if (index > 0)
+            {
+                double previousClose = this[index - 1, PriceType.Close];
+                high = Math.Max(high, previousClose);
+                low = Math.Min(low, previousClose);
+            }
+            return high - low;
+        }
+
+        internal double aiqv(int index) => GetTrueRange(index);
+
+        /// <summary>
+        /// Index of the bar that holds the time, -1 when none does.
+        /// </summary>
+        public int FindIntervalBE(long ticks)
+        {
+            int index = IndexOf(ticks);
+            return index >= 0 && bars[index].LeftTicks <= ticks && (ticks < bars[index].RightTicks || index == barsCount - 1 || bars[index].LeftTicks == ticks) ? index : -1;
+        }
+
+        public int FindIndex(long ticks)
+        {
+            return FindIntervalBE(ticks);
+        }
+
+        /// <summary>
+        /// The last bar that opens at or before the time, -1 when the time is before every bar.
+        /// </summary>
+        public int IndexOf(long ticks)
+        {
+            return IndexOf(bars, ticks, 0, barsCount - 1, false);
+        }
+
+        /// <summary>
+        /// Binary search of bars from..to (opening times ascending): with exact the bar that opens
+        /// at the time, else the last bar that opens at or before it; -1 when there is none.
+        /// </summary>
+        public static int IndexOf(List<BaseInterval> list, long ticks, int from, int to, bool exact)
+        {
+            int found = -1;
+            while (from <= to)
+            {
+                int middle = (from + to) / 2;
+                long left = list[middle].LeftTicks;
+                if (left == ticks)
+                    return middle;
+                if (left < ticks)
+                {
+                    found = middle;
+                    from = middle + 1;
+                }
+                else
+                {
+                    to = middle - 1;
+                }
+            }
+            return exact ? -1 : found;
+        }
+
+        /// <summary>
+        /// Drops the bars after index.
+        /// </summary>
+        public void Truncate(int index)
+        {
+            lock (syncRoot)
+            {
+                int keep = Math.Max(0, Math.Min(index + 1, bars.Count));
+                bars.RemoveRange(keep, bars.Count - keep);
+                barsCount = bars.Count;
+            }
+        }
+
+        /// <summary>
+        /// Adds the quote's volume to the bar it falls in.
+        /// </summary>
+        public void UpdateVolume(QuoteMessage message, BaseInterval interval)
+        {
+            var trade = message as Quote3Message;
+            if (trade != null && interval != null && !double.IsNaN(trade.Size))
+                interval.Volume = double.IsNaN(interval.Volume) ? trade.Size : interval.Volume + trade.Size;
+        }
+
+        /// <summary>
+        /// The bar changed in place (a quote modified it).
+        /// </summary>
+        public event Action<BaseInterval> IntervalModified;
+
+        internal void aipm(BaseInterval interval)
+        {
+            IntervalModified?.Invoke(interval);
+        }
+
+        /// <summary>
+        /// Start of the period that holds the time.
+        /// </summary>
+        public static DateTime AlignTime(DateTime time, int period, long serverOffset)
+        {
+            return new DateTime(BaseInterval.AlignToPeriodStart(time.Ticks + serverOffset, period) - serverOffset);
+        }
+
+        public static DateTime RoundTime(DateTime time, int period)
+        {
+            return AlignTime(time, period, 0L);
+        }
+
+        /// <summary>
+        /// Keeps the newest bars when the history is compacted: older ones become one empty bar.
+        /// </summary>
+        protected void CompactHistory()
+        {
+            int last = barsCount - 1 - CompactKeep;
+            for (int i = compactedIndex; i < last; i++)
+                bars[i] = emptyBar;
+            compactedIndex = Math.Max(compactedIndex, last);
+        }
+
+        #endregion
+
+        #region Vectors for indicators
+
+        /// <summary>
+        /// A line vector for an indicator computed on the series.
+        /// </summary>
+        public static VectorBase CreateDataVector(ChartHost host)
+        {
+            return new VectorBase();
+        }
+
+        public static VectorBase CreateVector(ChartHost host)
+        {
+            return CreateDataVector(host);
+        }
+
+        public static VectorBase CreateSeries(ChartHost host)
+        {
+            return CreateDataVector(host);
+        }
+
+        internal static VectorBase aiqk(ChartHost host) => CreateDataVector(host);
+
+        #endregion
+
+        #region Indicators
+
+        /// <summary>
+        /// The indicators attached to the series.
+        /// </summary>
+        public List<IScriptItem> Indicators => listeners;
+
+        /// <summary>
+        /// Attaches the indicator; the caller refreshes it (Refresh) to compute its history.
+        /// </summary>
+        public IScriptItem AddIndicator(IScriptItem indicator)
+        {
+            if (indicator == null)
+                return null;
+            lock (listeners)
+            {
+                if (!listeners.Contains(indicator))
+                    listeners.Add(indicator);
+            }
+            indicator.Parent = this;
+            return indicator;
+        }
+
+        public IScriptItem AttachIndicator(IScriptItem indicator)
+        {
+            return AddIndicator(indicator);
+        }
+
+        /// <summary>
+        /// Detaches the indicator; with dispose its Complete runs and it is disposed.
+        /// </summary>
+        public IScriptItem RemoveIndicator(IScriptItem indicator, bool dispose)
+        {
+            if (indicator == null)
+                return null;
+            lock (listeners)
+                listeners.Remove(indicator);
+            if (dispose)
+            {
+                indicator.Complete();
+                indicator.Dispose();
+            }
+            return indicator;
+        }
+
+        public IScriptItem DetachIndicator(IScriptItem indicator, bool dispose)
+        {
+            return RemoveIndicator(indicator, dispose);
+        }
+
+        /// <summary>
+        /// A new bar: every indicator adds its slot and, with callBound, runs on it (as history
+        /// while a load is running).
+        /// </summary>
+        protected void RefreshWithNewBar(bool callBound)
+        {
+            foreach (var indicator in listeners.ToArray())
+                indicator.NextBar(callBound, Loading);
+            OnNewBarIsAdded?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Recomputes every indicator over all the bars.
+        /// </summary>
+        protected void RefreshIndicators()
+        {
+            foreach (var indicator in listeners.ToArray())
+                indicator.Refresh(false);
+        }
+
+        protected void ReLoadIndicators()
+        {
+            RefreshIndicators();
+        }
+
+        /// <summary>
+        /// A quote changed the last bar: every indicator runs on it, then QuoteReceived is raised.
+        /// </summary>
+        protected void RaiseQuote(QuoteMessage message)
+        {
+            OnSetQuoteMessage?.Invoke(this, message);
+            QuoteReceived?.Invoke(this, message);
+        }
+
+        /// <summary>
+        /// The chart is told to redraw the bars.
+        /// </summary>
+        protected void RefreshBars(bool all)
+        {
+            BarsChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Bars were added (history grew from oldCount to newCount).
+        /// </summary>
+        protected virtual void OnHistoryExpanded(int oldCount, int newCount)
+        {
+            backupedModified?.Invoke(this, oldCount, newCount);
+            BarsChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The history finished loading: the indicators are computed on it.
+        /// </summary>
+        protected virtual void OnHistoryLoaded()
+        {
+            RefreshIndicators();
+            HistoryLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Called with each live quote before it builds bars.
+        /// </summary>
+        protected virtual void PrepareQuote(QuoteMessage message)
+        {
+        }
+
+        public event EventHandler OnNewBarIsAdded;
+
+        public event Action<ChartHost, QuoteMessage> OnSetQuoteMessage;
+
+        public event Action<ChartHost, QuoteMessage> QuoteReceived;
+
+        public event EventHandler BarsChanged;
+
+        public event EventHandler HistoryLoaded;
+
+        /// <summary>
+        /// The bars were replaced by a history reload.
+        /// </summary>
+        public event EventHandler UCashItem;
+
+        /// <summary>
+        /// Bars were added: the old and the new count.
+        /// </summary>
+        public event HistoryBackupedModified backupedModified;
+
+        #endregion
+
+        #region Loading
+
+        /// <summary>
+        /// Loads count bars of history in the background; callBack runs when they are there.
+        /// </summary>
+        public virtual bool BeginReload(int count, EventHandler callBack, bool forceDownload, HistoryRequest historyParams)
+        {
+            return Reload(count, callBack, forceDownload, historyParams);
+        }
+
+        public virtual bool Reload(int count, EventHandler callBack, bool forceDownload, HistoryRequest historyParams)
+        {
+            callBack?.Invoke(this, EventArgs.Empty);
+            return true;
+        }
+
+        /// <summary>
+        /// Loads the history from the time on, in the background.
+        /// </summary>
+        public bool BeginReloadMe(long fromTicks)
+        {
+            var request = new HistoryRequest();
+            return BeginReload(barsCount + 1, null, true, request);
+        }
+
+        /// <summary>
+        /// Replaces the bars with the given history (oldest first) and computes the indicators on
+        /// them.
+        /// </summary>
+        public virtual void Reload(List<BaseInterval> data, int serverOffset)
+        {
+            lock (syncRoot)
+            {
+                bars = new List<BaseInterval>(data ?? new List<BaseInterval>());
+                barsCount = bars.Count;
+                firstBarTicks = barsCount > 0 ? bars[0].LeftTicks : 0;
+                this.serverOffset = serverOffset;
+                compactedIndex = 0;
+            }
+            UCashItem?.Invoke(this, EventArgs.Empty);
+            OnHistoryLoaded();
+        }
+
+        /// <summary>
+        /// A live quote for the instrument.
+        /// </summary>
+        public virtual void newQuote(QuoteMessage message)
+        {
+        }
+
+        /// <summary>
+        /// The series is no longer used: its indicators are completed and detached.
+        /// </summary>
+        public virtual void Remove()
+        {
+            foreach (var indicator in listeners.ToArray())
+                RemoveIndicator(indicator, false);
+        }
+
+        /// <summary>
+        /// Runs load on a worker and hands its bars to apply.
+        /// </summary>
+        public static void LoadAsync(Func<HistoryRequest, List<BaseInterval>> load, HistoryRequest request, Action<List<BaseInterval>> apply)
+        {
+            ThreadRunner.StartBackground(state =>
+            {
+                try
+                {
+                    apply(load(request));
+                }
+                catch (Exception ex)
+                {
+                    com.TalnoNor.Trading.util.Utils.LogException(ex);
+                }
+            });
+        }
+
+        #endregion
+    }
+}

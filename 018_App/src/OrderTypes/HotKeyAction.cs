@@ -1,0 +1,56 @@
+namespace OrderTypes
+{
+	/// <summary>
+	/// The figures of an account that Utils.GetAccountValue and GetAccountValueText compute (balance,
+	/// equity, margins, limits ...), in the order that switch lists them.
+	/// </summary>
+	public enum HotKeyAction
+	{
+		Balance,
+		Equity,
+		BalancePlusAllRisks,
+		CreditValue,
+		AvailableMargin,
+		BlockedSum,
+		Cash,
+		Withdrawal,
+		DailyInterest,
+		EstimatedEquity,
+		BlockedMargin,
+		MarginUsage,
+		MarginLevel,
+		LossesAlert,
+		LossesAlertLevel,
+		PreAlertSafetyFunds,
+		BalanceAllRisksSurplus,
+		WarningLevel,
+		WarningLevelMargin,
+		MaintanceMargin,
+		BlockedForStocks,
+		Reserved,
+		StockValue,
+		StockOrdersReq,
+		OptionValue,
+		StocksLiquidity,
+		StockVolumeLimit,
+		FuturesVolumeLimit,
+		OptionsVolumeLimit,
+		PowerOfAttorney,
+		MTDDrawDown,
+		MTDDrawDownCurrent,
+		InitialMargin,
+		FreeMarginPerc,
+		PositionMarginUsage,
+		ProfitTargetsPerc,
+		MarginFactor,
+		ProfitTargetsValue,
+		GrossInitialMargin,
+		LossLimitPerTrade,
+		MaxDailyLossLimit,
+		AcctAvailableDeposit,
+		AccountValue,
+		BalancePlusMtm,
+		Net,
+		fin_balance
+	}
+}

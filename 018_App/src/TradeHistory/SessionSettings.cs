@@ -1,0 +1,170 @@
+using System;
+using com.TalnoNor.Trading.cache;
+using Charting;
+
+namespace TradeHistory
+{
+	/// <summary>
+	/// The user's session settings as the panels read them (AppContext...GetSettings()): the display
+	/// language, whether quantities are shown in lots, and the times converted to the user's time
+	/// zone. The time zone, the favourites and the selected account are those of the application's
+	/// ClientSettings (TradeApplication.Session), which this forwards to.
+	/// </summary>
+	public class SessionSettings
+	{
+		private bool quantityInLots = true;
+
+		private bool volumeInMillions;
+
+		protected SessionSettings()
+		{
+		}
+
+		/// <summary>
+		/// The application's client settings; null before the application starts.
+		/// </summary>
+		public ClientSettings Client
+		{
+			get
+			{
+				return TradeApplication.Instance?.Session;
+			}
+		}
+
+		#region language
+
+		/// <summary>
+		/// The display language (a locale code such as "en"); setting it switches the texts.
+		/// </summary>
+		public string Language
+		{
+			get
+			{
+				return Localization2.CurrentLocale;
+			}
+			set
+			{
+				Localization2.CurrentLocale = value;
+			}
+		}
+
+		public string GetLanguage() { return this.Language; }
+
+		#endregion
+
+		#region quantities: in lots or in units
+
+		/// <summary>
+		/// Whether quantities and amounts are shown and entered in lots (else in units).
+		/// </summary>
+		public bool IsQuantityInLots
+		{
+			get
+			{
+				return this.quantityInLots;
+			}
+			set
+			{
+				this.quantityInLots = value;
+			}
+		}
+
+		public bool IsAmountInLots { get { return this.IsQuantityInLots; } set { this.IsQuantityInLots = value; } }
+		public bool IsLotMode { get { return this.IsQuantityInLots; } }
+		public bool IsLotsMode { get { return this.IsQuantityInLots; } }
+		public bool UseLots { get { return this.IsQuantityInLots; } }
+		public bool ShowInLots { get { return this.IsQuantityInLots; } }
+		public bool ShowLots { get { return this.IsQuantityInLots; } }
+		public bool IsShowLots { get { return this.IsQuantityInLots; } }
+		public bool IsVolumeInLots { get { return this.IsQuantityInLots; } }
+		public bool QuantityInLots { get { return this.IsQuantityInLots; } }
+		public bool ShowQuantityInLots { get { return this.IsQuantityInLots; } }
+		public bool PanelShowAsLots { get { return this.IsQuantityInLots; } }
+		public bool IsInLots { get { return this.IsQuantityInLots; } }
+		public bool axxc { get { return this.IsQuantityInLots; } }
+		public bool GetShowLots() { return this.IsQuantityInLots; }
+		public bool AmountInUnit() { return !this.IsQuantityInLots; }
+
+		/// <summary>
+		/// Whether large volumes are shown in millions.
+		/// </summary>
+		public bool isShowVolumeInMillions()
+		{
+			return this.volumeInMillions;
+		}
+
+		public void SetShowVolumeInMillions(bool value)
+		{
+			this.volumeInMillions = value;
+		}
+
+		#endregion
+
+		#region the account prices and spreads are shown for
+
+		public Account CurAccount
+		{
+			get
+			{
+				return this.Client?.SelectedAccount;
+			}
+		}
+
+		public Account QuoteLevel { get { return this.CurAccount; } }
+
+		#endregion
+
+		#region times in the user's time zone
+
+		public TimeZoneInfo GetTimeZone()
+		{
+			return this.Client?.ActiveTimeZone ?? TimeZoneInfo.Local;
+		}
+
+		/// <summary>
+		/// A UTC time as the user sees it.
+		/// </summary>
+		public DateTime ToLocalTime(DateTime utc, DataCache2 dc)
+		{
+			ClientSettings client = this.Client;
+			return client != null ? client.ToLocalTime(utc, dc) : utc.ToLocalTime();
+		}
+
+		/// <summary>
+		/// A time the user entered, in UTC as the server keeps it.
+		/// </summary>
+		public DateTime ToServerTime(DateTime time, DataCache2 dc, bool checkTimeForDayHighLight = false)
+		{
+			ClientSettings client = this.Client;
+			return client != null ? client.ToUtcTime(time, dc, checkTimeForDayHighLight) : time.ToUniversalTime();
+		}
+
+		public DateTime ConvertToLocalTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime FromUTCToClientTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime ToUserTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime ConvertUtcToLocal(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime ToLocalDateTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime ServerTimeToTerminalTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime ConvertLocalToUtc(DateTime time, DataCache2 dc) { return this.ToServerTime(time, dc); }
+		public DateTime wxt(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+
+		/// <summary>
+		/// Milliseconds since 1970-01-01 UTC as the user sees them.
+		/// </summary>
+		public DateTime FromUnixTime(long unixMilliseconds, DataCache2 dc)
+		{
+			return this.ToLocalTime(new DateTime(com.TalnoNor.Trading.util.Utils.tomilliseconds(unixMilliseconds), DateTimeKind.Utc), dc);
+		}
+
+		#endregion
+
+		#region favourites
+
+		public LorbeVik.Cache.Instruments.FavoritesList GetFavorites()
+		{
+			return this.Client?.Favorites;
+		}
+
+		#endregion
+	}
+}

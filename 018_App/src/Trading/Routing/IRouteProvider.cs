@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using com.TalnoNor.Trading.cache;
+
+namespace Trading.Routing
+{
+    /// <summary>
+    /// Lookup of the routes of one connection (or of all of them). The Find, Get and get forms
+    /// are one lookup each under the names the callers use; all return null for an unknown route.
+    /// </summary>
+    public interface IRouteProvider
+    {
+        List<Route> Routes { get; }
+
+        Route FindRouteById(int routeId);
+
+        Route FindRouteByName(string name);
+
+        Route FindRoute(string name);
+
+        Route GetRoute(string name);
+
+        Route GetRoute(int routeId);
+
+        Route Get(string name);
+
+        Route getRouteById(int routeId);
+
+        Route getRouteByName(string name);
+
+        string[] GetRoutesShortNames();
+
+        /// <summary>
+        /// Ids of the trading routes whose quotes come from the quote route; a quote route no
+        /// trading route names stands for itself.
+        /// </summary>
+        List<int> GetQuoteRouteIds(int quoteRouteId);
+    }
+}

@@ -1,0 +1,129 @@
+using System;
+using System.Drawing;
+using System.Globalization;
+
+namespace com.TalnoNor.Trading.util
+{
+    /// <summary>
+    /// Number helpers (parsing stored numbers, rounding to a price step, decimal places) and the time
+    /// format of the history files (milliseconds since 1970-01-01 UTC, as on the wire).
+    /// </summary>
+    public partial class Utils
+    {
+        #region numbers
+
+        /// <summary>
+        /// A number as the program writes it into its settings and messages: "." or "," as the
+        /// decimal point, no grouping. Throws FormatException on anything else.
+        /// </summary>
+        public static double ParseNumber(string text)
+        {
+            return double.Parse(text.Trim().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+
+        public static double ParseDouble(string text)
+        {
+            return Utils.ParseNumber(text);
+        }
+
+        /// <summary>
+        /// Cuts the value after that many decimals (towards zero), e.g. 1.239 to 2 decimals is 1.23.
+        /// </summary>
+        public static double TruncateDecimals(double value, int decimals)
+        {
+            return (double)Utils.TruncateDecimal((decimal)value, decimals);
+        }
+
+        public static decimal TruncateDecimal(decimal value, int decimals)
+        {
+            decimal factor = 1m;
+            for (int i = 0; i < decimals; i++)
+            {
+                factor *= 10m;
+            }
+            return Math.Truncate(value * factor) / factor;
+        }
+
+        /// <summary>
+        /// The multiple of step nearest to value (value itself when step is not positive).
+        /// </summary>
+        public static double RoundToNearestStep(double value, double step)
+        {
+            if (!(step > 0) || double.IsNaN(value) || double.IsInfinity(value))
+            {
+                return value;
+            }
+            return (double)(Math.Round((decimal)value / (decimal)step, MidpointRounding.AwayFromZero) * (decimal)step);
+        }
+
+        public static double RoundToStep(double value, double step) { return Utils.RoundToNearestStep(value, step); }
+        public static double NormalizeToStep(double value, double step) { return Utils.RoundToNearestStep(value, step); }
+
+        /// <summary>
+        /// The multiple of step at or below value.
+        /// </summary>
+        public static double RoundDownToStep(double value, double step)
+        {
+            if (!(step > 0) || double.IsNaN(value) || double.IsInfinity(value))
+            {
+                return value;
+            }
+            return (double)(Math.Floor((decimal)value / (decimal)step) * (decimal)step);
+        }
+
+        public static decimal RoundToTick(decimal value, decimal tick)
+        {
+            if (tick <= 0m)
+            {
+                return value;
+            }
+            return Math.Round(value / tick, MidpointRounding.AwayFromZero) * tick;
+        }
+
+        /// <summary>
+        /// How many decimals the value has, at most max (0.001 has 3).
+        /// </summary>
+        public static int CountDecimals(decimal value, int max)
+        {
+            value = Math.Abs(value);
+            int count = 0;
+            while (count < max && value != Math.Truncate(value))
+            {
+                value *= 10m;
+                count++;
+            }
+            return count;
+        }
+
+        public static int GetDecimalPlaces(decimal value, int max) { return Utils.CountDecimals(value, max); }
+        public static int GetDecimalPlaces(decimal value) { return Utils.CountDecimals(value, 28); }
+        public static int GetCountDigitsAfterPoint(decimal value) { return Utils.CountDecimals(value, 28); }
+        public static int GetDigitsAfterPoint(decimal value) { return Utils.CountDecimals(value, 28); }
+
+        /// <summary>
+        /// The colour shown for an item in the background: its alpha divided by the factor.
+        /// </summary>
+        public static Color FadeColor(Color color, double factor)
+        {
+            if (!(factor > 0))
+            {
+                return color;
+            }
+            return Color.FromArgb((int)(color.A / factor), color.R, color.G, color.B);
+        }
+
+        #endregion
+
+        #region times in the history files: milliseconds since 1970-01-01 UTC
+
+        public static long ToStorageTime(long dotNetTicks) { return Utils.toTicks(dotNetTicks); }
+        public static long ToStoredTicks(long dotNetTicks) { return Utils.toTicks(dotNetTicks); }
+        public static long ToUnixMillis(long dotNetTicks) { return Utils.toTicks(dotNetTicks); }
+
+        public static long FromStorageTime(long unixMilliseconds) { return Utils.tomilliseconds(unixMilliseconds); }
+        public static long FromStoredTime(long unixMilliseconds) { return Utils.tomilliseconds(unixMilliseconds); }
+        public static long MillisecondsToTicks(long unixMilliseconds) { return Utils.tomilliseconds(unixMilliseconds); }
+
+        #endregion
+    }
+}

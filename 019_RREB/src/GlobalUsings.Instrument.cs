@@ -1,0 +1,13 @@
+// The instrument (Trading.Orders.IInstrument, implemented by CachedInstrument) under the other names the program gives it.
+// Kept apart from GlobalUsings.cs so that these compile (or not) with their own targets.
+global using IInstrument = Trading.Orders.IInstrument;
+global using GAIB = Trading.Orders.IInstrument;
+global using Instrument = Trading.Orders.IInstrument;
+global using Instrument2 = Trading.Orders.IInstrument;
+global using TradingInstrument = Trading.Orders.IInstrument;
+global using TradeInstrument = Trading.Orders.IInstrument;
+global using TradableInstrument = Trading.Orders.IInstrument;
+global using InstrumentBase = Trading.Orders.IInstrument;
+global using InternalInstrument = Trading.Orders.IInstrument;
+global using MarketInstrument = Trading.Orders.IInstrument;
+global using IDataCacheHolder = Trading.Orders.IDataCacheOwner;

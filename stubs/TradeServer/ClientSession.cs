@@ -1,0 +1,369 @@
+// Stand-in for the broker's trading server: one terminal connection. It answers hello (75), logon
+// (42, or the reject 56), ping (57), subscribe (71), history (403), new order (73), cancel (46),
+// replace (47) and logout (56), and streams quotes of the subscribed instruments.
+using System;
+using System.Collections.Generic;
+using System.Net.Sockets;
+using FieldModel;
+
+namespace TradeServer
+{
+    internal class ClientSession
+    {
+        private static readonly Dictionary<string, TradingAccount> accounts = new Dictionary<string, TradingAccount>();
+
+        private readonly TcpClient client;
+        private readonly Market market;
+        private readonly ServerOptions options;
+        private readonly FrameChannel channel;
+        private readonly ProtocolFields f = ProtocolFields.Instance;
+        private readonly Dictionary<long, int> subscriptions = new Dictionary<long, int>();
+        private TradingAccount account;
+        private bool closed;
+
+        public ClientSession(TcpClient client, Market market, ServerOptions options)
+        {
+            this.client = client;
+            this.market = market;
+            this.options = options;
+            client.NoDelay = true;
+            channel = new FrameChannel(client.GetStream());
+        }
+
+        public void Run()
+        {
+            market.Stepped += OnStepped;
+            try
+            {
+                FieldSet request;
+                while (!closed && (request = channel.Read()) != null)
+                    Handle(request);
+            }
+            catch (Exception ex)
+            {
+                if (!closed)
+                    Console.WriteLine("connection ended: " + ex.Message);
+            }
+            finally
+            {
+                closed = true;
+                market.Stepped -= OnStepped;
+                if (account != null && account.Send == (Action<FieldSet>)Send)
+                    account.Send = null;
+                client.Close();
+            }
+        }
+
+        private void Handle(FieldSet request)
+        {
+            short code = request.GetShort(f.MsgType);
+            // The terminal matches an answer to its request by the request's sequence id, echoed in
+            // the request id field.
+            int requestId = request.HasField(f.SequenceId) ? (int)request.GetLong(f.SequenceId) : -1;
+            switch (code)
+            {
+                case 75:
+                    Hello();
+                    break;
+                case 42:
+                    Logon(request, requestId);
+                    break;
+                case 57:
+                    Send(TradingAccount.Message(57, requestId));
+                    break;
+                case 71:
+                    Subscribe(request, requestId);
+                    break;
+                case 403:
+                    History(request, requestId);
+                    break;
+                case 73:
+                    account?.Place(request, requestId);
+                    break;
+                case 46:
+                    account?.Cancel(request.GetLong(f.OrderId), requestId);
+                    break;
+                case 47:
+                    account?.Replace(request, requestId);
+                    break;
+                case 56:
+                    closed = true;
+                    break;
+                default:
+                    FieldSet reject = TradingAccount.Message(49, requestId);
+                    reject.SetString(f.Comment, "The stand-in server does not handle message " + code);
+                    Send(reject);
+                    break;
+            }
+        }
+
+        private void Hello()
+        {
+            // No encryption key: the terminal then sends the password as it is.
+            FieldSet answer = TradingAccount.Message(75, -1);
+            answer.SetString(f.ProtocolId, ProtocolFields.ProtocolVersion);
+            answer.SetInt(f.MaxSelvifenFieldIndex, f.LastFieldIndex);
+            Send(answer);
+        }
+
+        private void Logon(FieldSet request, int requestId)
+        {
+            string login = request.GetString(f.Login);
+            string password = request.GetString(f.Password);
+            string token = request.GetStringOrNull(f.AccessToken);
+            bool tokenValid = token != null && token == Token(login);
+            if (!tokenValid && !options.Accepts(login, password))
+            {
+                FieldSet reject = TradingAccount.Message(56, requestId);
+                reject.SetString(f.Text, "Login/password combination is not valid.");
+                reject.SetShort(f.ErrorCode, 1);
+                Send(reject);
+                Console.WriteLine("logon rejected: " + login);
+                return;
+            }
+
+            // A cluster login (connection mode 0) gets the access tokens and the servers that serve
+            // trades, quotes and history, which are all this one.
+            if (request.GetInt(f.ConnectionMode) == 0 && !tokenValid)
+            {
+                FieldSet tokens = TradingAccount.Message(42, requestId);
+                tokens.SetString(f.AccessToken, Token(login));
+                tokens.SetLong(f.FieldAccessTokenLifeTime, 3600);
+                tokens.SetString(f.FieldRefreshToken, Token(login) + ".refresh");
+                tokens.SetLong(f.FieldRefreshTokenLifeTime, 86400);
+                int node = 1;
+                foreach (int mode in new[] { 2, 1, 4 })
+                {
+                    FieldSet group = new FieldSet(30);
+                    group.SetInt(f.NodeId, node++);
+                    group.SetBool(f.NodeReportable, true);
+                    group.SetInt(f.ConnectionMode, mode);
+                    FieldSet address = new FieldSet(12);
+                    address.SetByte(f.AddressProtocol, 0);
+                    address.SetString(f.Value, "127.0.0.1:" + options.Port);
+                    group.AddGroup(address);
+                    tokens.AddGroup(group);
+                }
+                Send(tokens);
+                Console.WriteLine("cluster logon: " + login);
+                return;
+            }
+
+            lock (accounts)
+            {
+                if (!accounts.TryGetValue(login, out account))
+                {
+                    account = new TradingAccount(accounts.Count + 1, login, market);
+                    accounts[login] = account;
+                }
+            }
+            FieldSet answer = TradingAccount.Message(42, requestId);
+            answer.SetString(f.SessionId, Guid.NewGuid().ToString("N"));
+            answer.SetInt(f.UserId, account.UserId);
+            answer.SetString(f.Login, login);
+            answer.SetInt(f.TimeZoneOffset, 0);
+            answer.SetString(f.TimeZoneId, "UTC");
+            Send(answer);
+            Console.WriteLine("logon: " + login);
+
+            account.Send = Send;
+            SendInitialData();
+        }
+
+        /// <summary>
+        /// What the server sends after a logon: the route, the instrument type and the instruments,
+        /// the account with its balance, its positions and working orders, and the property that ends
+        /// the initial transfer.
+        /// </summary>
+        private void SendInitialData()
+        {
+            FieldSet route = TradingAccount.Message(105, -1);
+            route.SetInt(f.RouteId, Market.RouteId);
+            route.SetString(f.Name, Market.RouteName);
+            route.SetByte(f.ActiveFlag, 1);
+            route.SetByte(f.TradeMode, 1);
+            route.SetInt(f.QuoteRouteId, Market.RouteId);
+            Send(route);
+
+            FieldSet type = TradingAccount.Message(31, -1);
+            type.SetString(f.Name, "Forex");
+            type.SetInt(f.FieldInstrumentTypeId, 1);
+            type.SetInt(f.SuperId, -1);
+            Send(type);
+
+            foreach (StandInInstrument instrument in market.Instruments)
+            {
+                FieldSet m = TradingAccount.Message(2, -1);
+                m.SetInt(f.InstrumentId, instrument.InstrumentId);
+                m.SetLong(f.TradableInstrumentId, instrument.TradableId);
+                m.SetString(f.Name, instrument.Name);
+                m.SetString(f.NameExp1, instrument.Exp1);
+                m.SetString(f.NameExp2, instrument.Exp2);
+                m.SetString(f.Description, instrument.Description);
+                m.SetDouble(f.PointSize, instrument.PointSize);
+                m.SetLong(f.LotSize, instrument.LotSize);
+                m.SetDouble(f.LotStep, 0.01);
+                m.SetDouble(f.MinimalLot, 0.01);
+                m.SetDouble(f.TickCoast, instrument.PointSize * instrument.LotSize);
+                m.SetByte(f.Type, 1);
+                m.SetInt(f.FieldInstrumentTypeId, 1);
+                m.SetByte(f.TradeMode, 1);
+                m.SetInt(f.BaseInstrumentId, -1);
+                m.SetValue(f.RouteIds, new[] { Market.RouteId });
+                m.SetValue(f.TradeRouteIds, new[] { Market.RouteId });
+                Send(m);
+            }
+
+            foreach (FieldSet m in account.Snapshot())
+                Send(m);
+
+            FieldSet finish = TradingAccount.Message(68, -1);
+            finish.SetString(f.Name, "finishblocktransfer");
+            finish.SetString(f.Value, "true");
+            Send(finish);
+        }
+
+        /// <summary>
+        /// Subscribe or unsubscribe (action 1) the instruments of the request's groups; the answer
+        /// (84) lists them back, and a subscribed instrument gets its quote at once.
+        /// </summary>
+        private void Subscribe(FieldSet request, int requestId)
+        {
+            bool unsubscribe = request.GetByte(f.SubscriptionAction) == 1;
+            FieldSet answer = TradingAccount.Message(84, requestId);
+            answer.SetInt(f.DelayPeriod, 0);
+            foreach (FieldSet item in request.GetGroups(2))
+            {
+                long tradableId = item.GetLong(f.TradableInstrumentId);
+                lock (subscriptions)
+                {
+                    if (unsubscribe)
+                        subscriptions.Remove(tradableId);
+                    else
+                        subscriptions[tradableId] = item.GetInt(f.SubscriptionType);
+                }
+                FieldSet echo = new FieldSet(2);
+                echo.SetLong(f.TradableInstrumentId, tradableId);
+                echo.SetInt(f.RouteId, item.GetInt(f.RouteId));
+                echo.SetInt(f.SubscriptionType, item.GetInt(f.SubscriptionType));
+                if (item.HasField(f.GroupId))
+                    echo.SetInt(f.GroupId, item.GetInt(f.GroupId));
+                answer.AddGroup(echo);
+            }
+            Send(answer);
+            if (!unsubscribe)
+                OnStepped(DateTime.UtcNow);
+        }
+
+        private void OnStepped(DateTime time)
+        {
+            if (closed)
+                return;
+            KeyValuePair<long, int>[] subscribed;
+            lock (subscriptions)
+                subscribed = new List<KeyValuePair<long, int>>(subscriptions).ToArray();
+            long step = market.StepAt(time);
+            try
+            {
+                foreach (KeyValuePair<long, int> item in subscribed)
+                {
+                    StandInInstrument instrument = market.Find(item.Key);
+                    if (instrument == null)
+                        continue;
+                    double bid = market.Bid(instrument, step);
+                    double ask = market.Ask(instrument, step);
+
+                    FieldSet quote = TradingAccount.Message(1, -1);
+                    quote.SetLong(f.TradableInstrumentId, instrument.TradableId);
+                    quote.SetInt(f.RouteId, Market.RouteId);
+                    quote.SetDouble(f.Bid, bid);
+                    quote.SetDouble(f.Ask, ask);
+                    quote.SetDouble(f.BidVolume, 1000000);
+                    quote.SetDouble(f.AskVolume, 1000000);
+                    quote.SetDateTime(f.Date, time);
+                    Send(quote);
+
+                    // Every fourth step also trades, at the mid.
+                    if (step % 4 == 0)
+                    {
+                        FieldSet trade = TradingAccount.Message(103, -1);
+                        trade.SetLong(f.TradableInstrumentId, instrument.TradableId);
+                        trade.SetInt(f.RouteId, Market.RouteId);
+                        trade.SetDouble(f.Price, instrument.Round((bid + ask) / 2));
+                        trade.SetDouble(f.Volume, 100000);
+                        trade.SetDateTime(f.Date, time);
+                        Send(trade);
+                    }
+
+                    // Level 2: five levels a side around the quote.
+                    FieldSet depth = TradingAccount.Message(111, -1);
+                    depth.SetLong(f.TradableInstrumentId, instrument.TradableId);
+                    depth.SetInt(f.RouteId, Market.RouteId);
+                    depth.SetByte(f.Type, 1);
+                    for (int level = 0; level < 5; level++)
+                    {
+                        foreach (byte side in new byte[] { 0, 1 })
+                        {
+                            FieldSet row = new FieldSet(7);
+                            row.SetByte(f.Side, side);
+                            row.SetString(f.QuoteId, Market.RouteName);
+                            row.SetDouble(f.Price, instrument.Round(side == 0 ? bid - level * instrument.PointSize : ask + level * instrument.PointSize));
+                            row.SetDouble(f.Volume, 1000000 * (level + 1));
+                            row.SetInt(f.NumbersOfOrders, level + 1);
+                            row.SetDateTime(f.Date, time);
+                            depth.AddGroup(row);
+                        }
+                    }
+                    Send(depth);
+                }
+            }
+            catch (Exception)
+            {
+                closed = true;
+            }
+        }
+
+        /// <summary>
+        /// Bars of the walk for the asked instrument and range (404), one tick group each. The
+        /// period is in minutes; 0 gets one-minute bars.
+        /// </summary>
+        private void History(FieldSet request, int requestId)
+        {
+            StandInInstrument instrument = null;
+            foreach (long id in new[] { request.GetLong(f.TradableInstrumentId), (long)request.GetInt(f.Number) })
+                instrument = instrument ?? market.Find(id);
+            if (instrument == null && market.Instruments.Count > 0)
+                instrument = market.Instruments.Find(x => x.InstrumentId == request.GetInt(f.InstrumentId));
+            FieldSet answer = TradingAccount.Message(404, requestId);
+            if (instrument != null)
+            {
+                DateTime to = request.HasField(f.EndTime) ? request.GetDateTime(f.EndTime) : DateTime.UtcNow;
+                DateTime from = request.HasField(f.StartTime) ? request.GetDateTime(f.StartTime) : to.AddDays(-1);
+                int minutes = request.HasField(f.HistoryPerionType) ? request.GetShort(f.HistoryPerionType) : 1;
+                foreach (Market.Bar bar in market.Bars(instrument, from, to, TimeSpan.FromMinutes(Math.Max(1, minutes)), 5000))
+                {
+                    FieldSet tick = new FieldSet(23);
+                    tick.SetDateTime(f.Timestamp, bar.Time);
+                    tick.SetDouble(f.Open, bar.Open);
+                    tick.SetDouble(f.High, bar.High);
+                    tick.SetDouble(f.Low, bar.Low);
+                    tick.SetDouble(f.ClosePrice, bar.Close);
+                    tick.SetLong(f.Ticks, bar.Ticks);
+                    answer.AddGroup(tick);
+                }
+            }
+            Send(answer);
+        }
+
+        private void Send(FieldSet message)
+        {
+            if (!closed)
+                channel.Write(message);
+        }
+
+        private static string Token(string login)
+        {
+            return "standin-" + login;
+        }
+    }
+}

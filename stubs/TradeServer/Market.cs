@@ -1,0 +1,162 @@
+// Stand-in for the broker's trading server: the prices. Each instrument follows a seeded random walk
+// of its mid price, one step every Interval milliseconds from the server's start; the walk is defined
+// for every step before the start too, so history and live quotes come from the same walk.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace TradeServer
+{
+    internal class Market
+    {
+        public readonly List<StandInInstrument> Instruments = new List<StandInInstrument>
+        {
+            new StandInInstrument { InstrumentId = 1, TradableId = 1001, Name = "EUR/USD", Exp1 = "EUR", Exp2 = "USD", Description = "Euro vs US Dollar", PointSize = 0.00001, LotSize = 100000, StartPrice = 1.08500, HalfSpreadPoints = 5, StepPoints = 8 },
+            new StandInInstrument { InstrumentId = 2, TradableId = 1002, Name = "GBP/USD", Exp1 = "GBP", Exp2 = "USD", Description = "British Pound vs US Dollar", PointSize = 0.00001, LotSize = 100000, StartPrice = 1.27000, HalfSpreadPoints = 7, StepPoints = 10 },
+            new StandInInstrument { InstrumentId = 3, TradableId = 1003, Name = "USD/JPY", Exp1 = "USD", Exp2 = "JPY", Description = "US Dollar vs Japanese Yen", PointSize = 0.001, LotSize = 100000, StartPrice = 151.500, HalfSpreadPoints = 6, StepPoints = 9 },
+        };
+
+        public const int RouteId = 1;
+        public const string RouteName = "STANDIN";
+
+        /// <summary>
+        /// Raised after every step with the step's time.
+        /// </summary>
+        public event Action<DateTime> Stepped;
+
+        public readonly DateTime Start;
+        private readonly int seed;
+        private readonly int interval;
+        private readonly Dictionary<int, Walk> mids = new Dictionary<int, Walk>();
+        private Timer timer;
+
+        public Market(int seed, int interval)
+        {
+            this.seed = seed;
+            this.interval = interval;
+            DateTime now = DateTime.UtcNow;
+            Start = new DateTime(now.Ticks - now.Ticks % (TimeSpan.TicksPerMillisecond * interval), DateTimeKind.Utc);
+        }
+
+        public void Start()
+        {
+            timer = new Timer(_ => Stepped?.Invoke(DateTime.UtcNow), null, interval, interval);
+        }
+
+        public StandInInstrument Find(long tradableId)
+        {
+            return Instruments.Find(x => x.TradableId == tradableId);
+        }
+
+        public long StepAt(DateTime time)
+        {
+            return (long)Math.Floor((time - Start).TotalMilliseconds / interval);
+        }
+
+        public DateTime TimeOf(long step)
+        {
+            return Start.AddMilliseconds(step * (double)interval);
+        }
+
+        /// <summary>
+        /// The mid price of the walk at a step (negative steps lie before the start).
+        /// </summary>
+        public double Mid(StandInInstrument instrument, long step)
+        {
+            lock (mids)
+            {
+                if (!mids.TryGetValue(instrument.InstrumentId, out Walk walk))
+                {
+                    walk = new Walk();
+                    walk.Forward.Add(instrument.StartPrice);
+                    walk.Backward.Add(instrument.StartPrice);
+                    mids[instrument.InstrumentId] = walk;
+                }
+                // Extends the walk step by step from the start up to the asked step; a move is undone
+                // going back. The walk stays above a tenth of its start price.
+                List<double> prices = step >= 0 ? walk.Forward : walk.Backward;
+                long index = Math.Abs(step);
+                while (prices.Count <= index)
+                {
+                    long next = prices.Count;
+                    double previous = prices[prices.Count - 1];
+                    double price = step >= 0 ? previous + Move(instrument, next) : previous - Move(instrument, 1 - next);
+                    prices.Add(Math.Max(price, instrument.StartPrice / 10));
+                }
+                return prices[(int)index];
+            }
+        }
+
+        public double Bid(StandInInstrument instrument, long step)
+        {
+            return instrument.Round(Mid(instrument, step) - instrument.HalfSpreadPoints * instrument.PointSize);
+        }
+
+        public double Ask(StandInInstrument instrument, long step)
+        {
+            return instrument.Round(Mid(instrument, step) + instrument.HalfSpreadPoints * instrument.PointSize);
+        }
+
+        /// <summary>
+        /// Bars of the walk's bid from one time to another, one per period; each bar samples at most
+        /// 64 steps of the walk, so long ranges stay cheap.
+        /// </summary>
+        public List<Bar> Bars(StandInInstrument instrument, DateTime from, DateTime to, TimeSpan period, int maxBars)
+        {
+            List<Bar> bars = new List<Bar>();
+            DateTime last = to < DateTime.UtcNow ? to : DateTime.UtcNow;
+            long periodTicks = Math.Max(period.Ticks, TimeSpan.TicksPerMillisecond * interval);
+            DateTime open = new DateTime(from.Ticks - from.Ticks % periodTicks, DateTimeKind.Utc);
+            // Only the latest bars are kept when the range holds more than asked.
+            long count = (last.Ticks - open.Ticks) / periodTicks + 1;
+            if (count > maxBars)
+                open = open.AddTicks((count - maxBars) * periodTicks);
+            for (; open <= last; open = open.AddTicks(periodTicks))
+            {
+                long first = StepAt(open);
+                long end = StepAt(open.AddTicks(periodTicks)) - 1;
+                long stride = Math.Max(1, (end - first + 1) / 64);
+                Bar bar = new Bar { Time = open };
+                for (long step = first; step <= end; step += stride)
+                {
+                    double price = Bid(instrument, step);
+                    if (step == first)
+                        bar.Open = bar.High = bar.Low = price;
+                    bar.High = Math.Max(bar.High, price);
+                    bar.Low = Math.Min(bar.Low, price);
+                    bar.Close = price;
+                    bar.Ticks++;
+                }
+                bars.Add(bar);
+            }
+            return bars;
+        }
+
+        private double Move(StandInInstrument instrument, long step)
+        {
+            // SplitMix64 of (seed, instrument, step): the same inputs always give the same move.
+            ulong z = (ulong)seed * 0x9E3779B97F4A7C15UL ^ (ulong)instrument.InstrumentId * 0xBF58476D1CE4E5B9UL ^ (ulong)step * 0x94D049BB133111EBUL;
+            z = (z ^ (z >> 30)) * 0xBF58476D1CE4E5B9UL;
+            z = (z ^ (z >> 27)) * 0x94D049BB133111EBUL;
+            z ^= z >> 31;
+            int points = (int)(z % (ulong)(2 * instrument.StepPoints + 1)) - instrument.StepPoints;
+            return points * instrument.PointSize;
+        }
+
+        private class Walk
+        {
+            public readonly List<double> Forward = new List<double>();
+            public readonly List<double> Backward = new List<double>();
+        }
+
+        internal class Bar
+        {
+            public DateTime Time;
+            public double Open;
+            public double High;
+            public double Low;
+            public double Close;
+            public long Ticks;
+        }
+    }
+}

@@ -1,0 +1,376 @@
+// Stand-in for the broker's trading server: one user's account, its working orders and open
+// positions. Market orders fill at once at the current quote (buy at the ask, sell at the bid); limit
+// and stop orders fill when the walk crosses their price; stop-limit orders become limit orders when
+// the stop is crossed. Positions are netted first in, first out against the opposite side.
+using System;
+using System.Collections.Generic;
+using FieldModel;
+using TalnoNor.Messages;
+
+namespace TradeServer
+{
+    internal class TradingAccount
+    {
+        // Codes the terminal uses for order types, sides and order states (OpenOrderDecoder).
+        public const int Market = 10031;
+        public const int Limit = 10030;
+        public const int Stop = 10073;
+        public const int StopLimit = 10033;
+        public const int Buy = 10000;
+        public const int StatusNew = 10;
+        public const int StatusReplaced = 11;
+        public const int StatusFilled = 31;
+        public const int StatusCancelled = 40;
+        public const int StatusRejected = 41;
+
+        public readonly int AccountId;
+        public readonly int UserId;
+        public readonly string Login;
+        public double Balance = 100000;
+        public readonly double BeginBalance = 100000;
+
+        /// <summary>
+        /// Where the account's reports go; replaced on every logon of the user.
+        /// </summary>
+        public Action<FieldSet> Send;
+
+        private readonly Market market;
+        private readonly List<WorkingOrder> orders = new List<WorkingOrder>();
+        private readonly List<OpenPosition> positions = new List<OpenPosition>();
+        private static long nextId = 1;
+        private readonly object sync = new object();
+
+        public TradingAccount(int accountId, string login, Market market)
+        {
+            AccountId = accountId;
+            UserId = accountId;
+            Login = login;
+            this.market = market;
+            market.Stepped += OnStepped;
+        }
+
+        public IEnumerable<FieldSet> Snapshot()
+        {
+            lock (sync)
+            {
+                List<FieldSet> result = new List<FieldSet> { AccountMessage() };
+                foreach (OpenPosition position in positions)
+                    result.Add(PositionMessage(position));
+                foreach (WorkingOrder order in orders)
+                    result.Add(OrderMessage(order, StatusNew, 1, 0, 0, DateTime.UtcNow));
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// A new order (73), read in the fields the terminal's OnBehalfRequest writes.
+        /// </summary>
+        public void Place(FieldSet request, int requestId)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            StandInInstrument instrument = market.Find(request.GetLong(f.TradableInstrumentId));
+            WorkingOrder order = new WorkingOrder
+            {
+                OrderId = NextId(),
+                ClientOrderId = request.GetStringOrNull(f.ClientOrderId),
+                Instrument = instrument,
+                Side = OrderEntryMessage.ToSideCode(request.GetByte(f.OperationType)),
+                Type = OrderEntryMessage.ToOrderTypeCode(request.GetByte(f.OrderType)),
+                Amount = request.GetDouble(f.Amount),
+                Price = request.GetDouble(f.Price),
+                StopPrice = request.GetDouble(f.StopPrice),
+                Validity = OrderEntryMessage.ToValidityCode(request.GetByte(f.Validity)),
+                Comment = request.GetString(f.Comment),
+                Created = DateTime.UtcNow,
+                RequestId = requestId
+            };
+            lock (sync)
+            {
+                if (instrument == null || order.Amount <= 0 || (order.Type != Market && order.Type != Limit && order.Type != Stop && order.Type != StopLimit))
+                {
+                    Send(OrderMessage(order, StatusRejected, 4, 0, 0, DateTime.UtcNow));
+                    return;
+                }
+                orders.Add(order);
+                Send(OrderMessage(order, StatusNew, 1, 0, 0, DateTime.UtcNow));
+                TryFill(order, market.StepAt(DateTime.UtcNow));
+            }
+        }
+
+        /// <summary>
+        /// A cancel (46): the order leaves the book, or is rejected when it is no longer there.
+        /// </summary>
+        public void Cancel(long orderId, int requestId)
+        {
+            lock (sync)
+            {
+                WorkingOrder order = orders.Find(x => x.OrderId == orderId);
+                if (order == null)
+                {
+                    Send(Reject(requestId, "Order " + orderId + " is not working"));
+                    return;
+                }
+                orders.Remove(order);
+                order.RequestId = requestId;
+                Send(OrderMessage(order, StatusCancelled, 3, 0, 0, DateTime.UtcNow));
+            }
+        }
+
+        /// <summary>
+        /// A replace (47, the terminal's OrderRequest2): new amount, prices and type for a working
+        /// order.
+        /// </summary>
+        public void Replace(FieldSet request, int requestId)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            lock (sync)
+            {
+                long orderId = request.GetLong(f.OrderId);
+                WorkingOrder order = orders.Find(x => x.OrderId == orderId);
+                if (order == null)
+                {
+                    Send(Reject(requestId, "Order " + orderId + " is not working"));
+                    return;
+                }
+                if (request.HasField(f.Amount))
+                    order.Amount = request.GetDouble(f.Amount);
+                if (request.HasField(f.Price))
+                    order.Price = request.GetDouble(f.Price);
+                if (request.HasField(f.StopPrice))
+                    order.StopPrice = request.GetDouble(f.StopPrice);
+                if (request.HasField(f.OrderType))
+                    order.Type = OrderEntryMessage.ToOrderTypeCode(request.GetByte(f.OrderType));
+                order.RequestId = requestId;
+                Send(OrderMessage(order, StatusReplaced, 2, 0, 0, DateTime.UtcNow));
+                TryFill(order, market.StepAt(DateTime.UtcNow));
+            }
+        }
+
+        private void OnStepped(DateTime time)
+        {
+            if (Send == null)
+                return;
+            lock (sync)
+            {
+                long step = market.StepAt(time);
+                foreach (WorkingOrder order in orders.ToArray())
+                    TryFill(order, step);
+            }
+        }
+
+        private void TryFill(WorkingOrder order, long step)
+        {
+            bool buy = order.Side == Buy;
+            double bid = market.Bid(order.Instrument, step);
+            double ask = market.Ask(order.Instrument, step);
+            double price = buy ? ask : bid;
+            if (order.Type == Stop || order.Type == StopLimit)
+            {
+                bool crossed = buy ? ask >= order.StopPrice : bid <= order.StopPrice;
+                if (!crossed)
+                    return;
+                if (order.Type == StopLimit)
+                {
+                    order.Type = Limit;
+                    Send(OrderMessage(order, StatusReplaced, 2, 0, 0, DateTime.UtcNow));
+                }
+            }
+            if (order.Type == Limit && !(buy ? ask <= order.Price : bid >= order.Price))
+                return;
+            orders.Remove(order);
+            Fill(order, price, market.TimeOf(step));
+        }
+
+        private void Fill(WorkingOrder order, double price, DateTime time)
+        {
+            long tradeId = NextId();
+            double left = order.Amount;
+            double pnl = 0;
+            long positionId = 0;
+            // Closes opposite positions first in, first out; what is left opens a new position.
+            foreach (OpenPosition position in positions.FindAll(x => x.Instrument == order.Instrument && x.Side != order.Side))
+            {
+                if (left <= 0)
+                    break;
+                double closed = Math.Min(left, position.Amount);
+                double move = position.Side == Buy ? price - position.OpenPrice : position.OpenPrice - price;
+                pnl += move * closed * order.Instrument.LotSize;
+                position.Amount -= closed;
+                left -= closed;
+                positionId = position.PositionId;
+                if (position.Amount <= 1e-9)
+                {
+                    positions.Remove(position);
+                    Send(ClosePositionMessage(position, time));
+                }
+                else
+                {
+                    Send(PositionMessage(position));
+                }
+            }
+            if (left > 1e-9)
+            {
+                OpenPosition opened = new OpenPosition { PositionId = NextId(), Instrument = order.Instrument, Side = order.Side, Amount = left, OpenPrice = price, OpenTime = time, OrderId = order.OrderId };
+                positions.Add(opened);
+                positionId = opened.PositionId;
+                Send(PositionMessage(opened));
+            }
+            Balance += Math.Round(pnl, 2);
+            Send(OrderMessage(order, StatusFilled, 1, order.Amount, price, time));
+            Send(TradeMessage(order, tradeId, positionId, price, pnl, time));
+            Send(AccountMessage());
+        }
+
+        private FieldSet OrderMessage(WorkingOrder order, int status, byte executionType, double filled, double fillPrice, DateTime time)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            FieldSet m = Message(27, order.RequestId);
+            m.SetInt(f.OrderStatus, status);
+            m.SetByte(f.ExecutionType, executionType);
+            m.SetLong(f.OrderId, order.OrderId);
+            if (order.ClientOrderId != null)
+                m.SetString(f.ClientOrderId, order.ClientOrderId);
+            m.SetByte(f.OrderType, OrderEntryMessage.ToOrderTypeByte(order.Type));
+            m.SetByte(f.OperationType, OrderEntryMessage.ToSideByte(order.Side));
+            m.SetByte(f.Validity, OrderEntryMessage.ToValidityByte(order.Validity));
+            m.SetDouble(f.Amount, order.Amount);
+            m.SetDouble(f.FilledAmount, filled);
+            m.SetDouble(f.AverageFilledPrice, fillPrice);
+            m.SetDouble(f.Price, order.Price);
+            m.SetDouble(f.StopPrice, order.StopPrice);
+            m.SetInt(f.AccountId, AccountId);
+            m.SetInt(f.RouteId, Market.RouteId);
+            if (order.Instrument != null)
+                m.SetLong(f.TradableInstrumentId, order.Instrument.TradableId);
+            bool working = status == StatusNew || status == StatusReplaced;
+            m.SetByte(f.ActiveFlag, (byte)(working ? 1 : 0));
+            m.SetBool(f.IsOpen, working);
+            m.SetString(f.Comment, order.Comment ?? "");
+            m.SetString(f.Login, Login);
+            m.SetDateTime(f.CreatedAt, order.Created);
+            m.SetDateTime(f.Timestamp, time);
+            return m;
+        }
+
+        private FieldSet TradeMessage(WorkingOrder order, long tradeId, long positionId, double price, double pnl, DateTime time)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            FieldSet m = Message(50, order.RequestId);
+            m.SetLong(f.TradeId, tradeId);
+            m.SetLong(f.OrderId, order.OrderId);
+            m.SetLong(f.TradableInstrumentId, order.Instrument.TradableId);
+            m.SetInt(f.AccountId, AccountId);
+            m.SetDouble(f.Amount, order.Amount);
+            m.SetDouble(f.Price, price);
+            m.SetDouble(f.Commision, 0);
+            m.SetDouble(f.Pnl, Math.Round(pnl, 2));
+            m.SetDateTime(f.Date, time);
+            m.SetBool(f.IsBuy, order.Side == Buy);
+            m.SetInt(f.RouteId, Market.RouteId);
+            m.SetByte(f.OrderType, OrderEntryMessage.ToOrderTypeByte(order.Type));
+            m.SetLong(f.PositionId, positionId);
+            return m;
+        }
+
+        private FieldSet PositionMessage(OpenPosition position)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            FieldSet m = Message(17, -1);
+            m.SetLong(f.PositionId, position.PositionId);
+            m.SetLong(f.TradableInstrumentId, position.Instrument.TradableId);
+            m.SetInt(f.RouteId, Market.RouteId);
+            m.SetInt(f.AccountId, AccountId);
+            m.SetByte(f.OperationType, OrderEntryMessage.ToSideByte(position.Side));
+            m.SetDouble(f.Amount, position.Amount);
+            m.SetLong(f.OrderId, position.OrderId);
+            m.SetDouble(f.OpenPrice, position.OpenPrice);
+            m.SetDateTime(f.Date, position.OpenTime);
+            m.SetDouble(f.Commision, 0);
+            m.SetDouble(f.Swap, 0);
+            return m;
+        }
+
+        private FieldSet ClosePositionMessage(OpenPosition position, DateTime time)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            FieldSet m = Message(18, -1);
+            m.SetLong(f.PositionId, position.PositionId);
+            m.SetDateTime(f.Date, time);
+            return m;
+        }
+
+        public FieldSet AccountMessage()
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            FieldSet m = Message(14, -1);
+            m.SetInt(f.AccountId, AccountId);
+            m.SetString(f.Name, Login);
+            m.SetInt(f.UserId, UserId);
+            m.SetString(f.Login, Login);
+            m.SetString(f.Currency, "USD");
+            FieldSet asset = new FieldSet(37);
+            asset.SetInt(f.AssetId, 1);
+            asset.SetDouble(f.Balance, Balance);
+            asset.SetDouble(f.BeginBalance, BeginBalance);
+            asset.SetDouble(f.LockedForOrders, 0);
+            asset.SetDouble(f.AvailableMargin, Balance);
+            asset.SetDouble(f.UsedMargin, 0);
+            m.AddGroup(asset);
+            return m;
+        }
+
+        private static FieldSet Reject(int requestId, string text)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            FieldSet m = Message(49, requestId);
+            m.SetString(f.Comment, text);
+            return m;
+        }
+
+        /// <summary>
+        /// A message of the code; a request id of 0 or more is echoed so that the terminal can match
+        /// the answer to its request.
+        /// </summary>
+        public static FieldSet Message(int code, int requestId)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            FieldSet m = new FieldSet();
+            m.SetShort(f.MsgType, (short)code);
+            if (requestId >= 0)
+                m.SetInt(f.RequestId, requestId);
+            return m;
+        }
+
+        private static long NextId()
+        {
+            return System.Threading.Interlocked.Increment(ref nextId);
+        }
+
+        private class WorkingOrder
+        {
+            public long OrderId;
+            public string ClientOrderId;
+            public StandInInstrument Instrument;
+            public int Side;
+            public int Type;
+            public double Amount;
+            public double Price;
+            public double StopPrice;
+            public int Validity;
+            public string Comment;
+            public DateTime Created;
+            public int RequestId;
+        }
+
+        private class OpenPosition
+        {
+            public long PositionId;
+            public StandInInstrument Instrument;
+            public int Side;
+            public double Amount;
+            public double OpenPrice;
+            public DateTime OpenTime;
+            public long OrderId;
+        }
+    }
+}
