@@ -48,6 +48,11 @@ namespace TradeApi
         public HistoricalDataManager HistoricalDataManager => historicalDataManager ?? (historicalDataManager = new HistoricalDataManager(this));
 
         /// <summary>
+        /// The instrument of the chart the script runs on.
+        /// </summary>
+        internal Trading.Orders.IInstrument currentInternalInstrument => ScriptCache?.Indicator?.MainSeries?.GetInstrument();
+
+        /// <summary>
         /// Alerts and messages of the script.
         /// </summary>
         public Notification Notification => notification ?? (notification = new Notification(this));

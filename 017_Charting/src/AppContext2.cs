@@ -35,7 +35,12 @@ public class AppContext2
 	public com.TalnoNor.Trading.Theme AppTheme { get { return this.ThemeColors; } }
 	public com.TalnoNor.Trading.Theme Theme { get { return this.ThemeColors; } }
 	public com.TalnoNor.Trading.Theme CurrentTheme { get { return this.ThemeColors; } }
-	public com.TalnoNor.Trading.Theme GetTheme() { return this.ThemeColors; }
+
+	/// <summary>
+	/// Which theme is active, and switching to another (resetLayouts: the panels' layouts too).
+	/// </summary>
+	public com.TalnoNor.Trading.ThemeCode GetTheme() { return global::App.Runtime.ThemeManager.Instance.ThemeCode; }
+	public void SetTheme(com.TalnoNor.Trading.ThemeCode code, bool resetLayouts) { global::App.Runtime.ThemeManager.Instance.ApplyTheme(code, resetLayouts); }
 
 	public Drawing.AppFonts GetFonts() { return global::App.Runtime.ThemeManager.Instance.ThemeState; }
 	public Drawing.AppFonts GetFontSettings() { return this.GetFonts(); }
@@ -45,14 +50,16 @@ public class AppContext2
 	public Drawing.AppFonts FontsScheme { get { return this.GetFonts(); } }
 
 	/// <summary>
-	/// The handler runs each time the theme changes.
+	/// The handler (any parameterless delegate) runs each time the theme changes.
 	/// </summary>
-	public void AddThemeChangedHandler(RefreshCallback handler) { global::App.Runtime.ThemeManager.Instance.AddThemeHandler(handler); }
-	public void RemoveThemeChangedHandler(RefreshCallback handler) { global::App.Runtime.ThemeManager.Instance.RemoveThemeHandler(handler); }
-	public void AddThemeHandler(RefreshCallback handler) { this.AddThemeChangedHandler(handler); }
-	public void AddThemeListener(RefreshCallback handler) { this.AddThemeChangedHandler(handler); }
-	public void AddThemeChangedListener(RefreshCallback handler) { this.AddThemeChangedHandler(handler); }
-	public void SubscribeThemeChanged(RefreshCallback handler) { this.AddThemeChangedHandler(handler); }
+	public void AddThemeChangedHandler(System.Delegate handler) { global::App.Runtime.ThemeManager.Instance.AddThemeChangedHandler(handler); }
+	public void RemoveThemeChangedHandler(System.Delegate handler) { global::App.Runtime.ThemeManager.Instance.RemoveThemeChangedHandler(handler); }
+	public void AddThemeHandler(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
+	public void AddThemeListener(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
+	public void AddThemeChangedListener(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
+	public void SubscribeThemeChanged(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
+	public void AddThemeChangedHandler(RefreshCallback handler) { this.AddThemeChangedHandler((System.Delegate)handler); }
+	public void RemoveThemeChangedHandler(RefreshCallback handler) { this.RemoveThemeChangedHandler((System.Delegate)handler); }
 
 	#endregion
 

@@ -24,7 +24,7 @@ namespace TradeServer
         /// </summary>
         public event Action<DateTime> Stepped;
 
-        public readonly DateTime Start;
+        public readonly DateTime Origin;
         private readonly int seed;
         private readonly int interval;
         private readonly Dictionary<int, Walk> mids = new Dictionary<int, Walk>();
@@ -35,7 +35,7 @@ namespace TradeServer
             this.seed = seed;
             this.interval = interval;
             DateTime now = DateTime.UtcNow;
-            Start = new DateTime(now.Ticks - now.Ticks % (TimeSpan.TicksPerMillisecond * interval), DateTimeKind.Utc);
+            Origin = new DateTime(now.Ticks - now.Ticks % (TimeSpan.TicksPerMillisecond * interval), DateTimeKind.Utc);
         }
 
         public void Start()
@@ -50,12 +50,12 @@ namespace TradeServer
 
         public long StepAt(DateTime time)
         {
-            return (long)Math.Floor((time - Start).TotalMilliseconds / interval);
+            return (long)Math.Floor((time - Origin).TotalMilliseconds / interval);
         }
 
         public DateTime TimeOf(long step)
         {
-            return Start.AddMilliseconds(step * (double)interval);
+            return Origin.AddMilliseconds(step * (double)interval);
         }
 
         /// <summary>

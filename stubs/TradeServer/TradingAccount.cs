@@ -239,7 +239,7 @@ namespace TradeServer
             m.SetDouble(f.Price, order.Price);
             m.SetDouble(f.StopPrice, order.StopPrice);
             m.SetInt(f.AccountId, AccountId);
-            m.SetInt(f.RouteId, Market.RouteId);
+            m.SetInt(f.RouteId, TradeServer.Market.RouteId);
             if (order.Instrument != null)
                 m.SetLong(f.TradableInstrumentId, order.Instrument.TradableId);
             bool working = status == StatusNew || status == StatusReplaced;
@@ -266,7 +266,7 @@ namespace TradeServer
             m.SetDouble(f.Pnl, Math.Round(pnl, 2));
             m.SetDateTime(f.Date, time);
             m.SetBool(f.IsBuy, order.Side == Buy);
-            m.SetInt(f.RouteId, Market.RouteId);
+            m.SetInt(f.RouteId, TradeServer.Market.RouteId);
             m.SetByte(f.OrderType, OrderEntryMessage.ToOrderTypeByte(order.Type));
             m.SetLong(f.PositionId, positionId);
             return m;
@@ -278,7 +278,7 @@ namespace TradeServer
             FieldSet m = Message(17, -1);
             m.SetLong(f.PositionId, position.PositionId);
             m.SetLong(f.TradableInstrumentId, position.Instrument.TradableId);
-            m.SetInt(f.RouteId, Market.RouteId);
+            m.SetInt(f.RouteId, TradeServer.Market.RouteId);
             m.SetInt(f.AccountId, AccountId);
             m.SetByte(f.OperationType, OrderEntryMessage.ToSideByte(position.Side));
             m.SetDouble(f.Amount, position.Amount);

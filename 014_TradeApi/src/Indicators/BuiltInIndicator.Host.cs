@@ -13,7 +13,7 @@ namespace TradeApi.Indicators
 		private IScriptItem item;
 		private DataCachingManager cache;
 
-		private IScriptItem indicator
+		internal IScriptItem indicator
 		{
 			get { return Advance(cache, item); }
 			set { item = value; }

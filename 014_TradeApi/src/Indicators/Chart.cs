@@ -2,18 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using com.TalnoNor.Charts.Strategy;
+using ChartStrategy = Charting.IChartHost;
+using ChartWindow = App.Panels.IChartWindow;
+using CurrentInstrument = Trading.Orders.IInstrument;
 using TradeApi.History;
 using TradeApi.Instruments;
-using com.TalnoNor.Charts.Strategy.Settings;
-using com.TalnoNor.Instruments;
 using Runtime.Script;
 using Runtime.Script.Charts;
 
 namespace TradeApi.Indicators
 {
 	/// <summary>
-	/// Обертка вокруг объекта класса com.TalnoNor.Charts.Strategy.ChartStrategy, 
+	/// Обертка вокруг объекта класса ChartStrategy, 
 	/// представляющего "видимое" окно (рабочее место) графика
 	/// </summary>
 	public sealed partial class Chart : IDisposable
@@ -57,7 +57,7 @@ namespace TradeApi.Indicators
 		public int BarsWidth =>
 			chart.BarsWidth;
 
-		#region Методы-обертки для методов com.TalnoNor.Charts.Strategy.ChartStrategy
+		#region Методы-обертки для методов ChartStrategy
 		/// <summary>
 		/// Находит окно с индикатором по его названию и имени инструмента
 		/// </summary>
@@ -68,12 +68,12 @@ namespace TradeApi.Indicators
 			if (indicator == null)
 				throw new ArgumentNullException("indicator");
 
-			com.TalnoNor.Lib.Public.Indicator.ScriptIndicator tempInd =
-				indicator.indicator as com.TalnoNor.Lib.Public.Indicator.ScriptIndicator;
+			global::Indicators.ScriptIndicator tempInd =
+				indicator.indicator as global::Indicators.ScriptIndicator;
 			// Script indicators are matched by full name; other indicators by their plain Name.
-			string indicatorName = tempInd != null ? tempInd.GetFullName() : indicator.Name;
+			string indicatorName = tempInd != null ? tempInd.FullName : indicator.Name;
 
-			return chart.WindowFind(script.ScriptCache.currentIndicator, indicatorName);
+			return chart.WindowFind(script.ScriptCache.Indicator, indicatorName);
 		}
 
 		/// <summary>
@@ -86,15 +86,15 @@ namespace TradeApi.Indicators
 			if(indicator == null)
 				throw new ArgumentNullException("indicator");
 
-			com.TalnoNor.Lib.Public.Indicator.ScriptIndicator tempInd = 
-				((CSharpScript)indicator).ScriptCache.currentIndicator;
+			global::Indicators.ScriptIndicator tempInd = 
+				((CSharpScript)indicator).ScriptCache.Indicator;
 
 			// An indicator builder with no current indicator is reported as not found, the same -1
 			// as a failed search.
 			if (tempInd == null)
 				return -1;
 
-			return chart.WindowFind(script.ScriptCache.currentIndicator, tempInd.GetFullName());
+			return chart.WindowFind(script.ScriptCache.Indicator, tempInd.FullName);
 		}
 
 		/// <summary>
@@ -115,7 +115,7 @@ namespace TradeApi.Indicators
 		{
 			// Each call returns new Window wrappers, not cached ones.
 			List<Window> windowList = new List<Window>();
-			foreach (com.TalnoNor.Charts.Window i in chart.Windows)
+			foreach (ChartWindow i in chart.Windows)
 			{
 				windowList.Add(new Window(i));
 			}
@@ -123,9 +123,9 @@ namespace TradeApi.Indicators
 		}
 
 		/// <summary>
-		/// Возвращает объект com.TalnoNor.Charts.Strategy.ChartStrategy, обернутый объектом класса Chart
+		/// Возвращает объект ChartStrategy, обернутый объектом класса Chart
 		/// </summary>
-		/// <returns>Объект com.TalnoNor.Charts.Strategy.ChartStrategy</returns>
+		/// <returns>Объект ChartStrategy</returns>
 		public object GetChartControl()
 		{
 			// Returns the raw chart strategy as object; callers must cast it themselves.
@@ -208,18 +208,18 @@ namespace TradeApi.Indicators
 			settings = null;
 		}
 
-		internal com.TalnoNor.Charts.Strategy.ChartStrategy ChartStrategy =>
+		internal ChartStrategy ChartStrategy =>
 			chart;
 
-		private Chart(com.TalnoNor.Charts.Strategy.ChartStrategy chart)
+		private Chart(ChartStrategy chart)
 		{
 			this.chart = chart;
 			// Settings are bound to the chart given here, before script and instrument are set.
 			settings = new Runtime.Script.Charts.ChartSettings(chart);
 		}
 
-		internal Chart(com.TalnoNor.Charts.Strategy.ChartStrategy chart, CSharpScript script,
-			com.TalnoNor.Instruments.Instrument curInstr) : this(chart)
+		internal Chart(ChartStrategy chart, CSharpScript script,
+			CurrentInstrument curInstr) : this(chart)
 		{
 			this.script = script;
 			currentInstrument = curInstr;

@@ -51,7 +51,7 @@ namespace TradeApi.Indicators
                 {
                     // The old wrapper is disposed before being replaced, so that it does not stay
                     // attached to the previous chart.
-                    currentChart.Dispose();
+                    ((System.IDisposable)currentChart).Dispose();
                     currentChart = new Chart(cs, this, currentInternalInstrument);
                 }
                 return currentChart;

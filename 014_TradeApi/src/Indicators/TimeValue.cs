@@ -1,6 +1,4 @@
 using System;
-using com.TalnoNor.Charts.Calcs;
-using com.TalnoNor.Symbols.TypeAndPeriodSymbols.Filters;
 
 namespace TradeApi.Indicators
 {

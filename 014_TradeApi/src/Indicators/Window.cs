@@ -1,5 +1,5 @@
 using System.Drawing;
-using com.TalnoNor.Charts;
+using ChartWindow = App.Panels.IChartWindow;
 
 namespace TradeApi.Indicators
 {
@@ -30,7 +30,7 @@ namespace TradeApi.Indicators
 		/// <summary>
 		/// Window only wraps the terminal window and reads its properties live.
 		/// </summary>
-		internal Window(com.TalnoNor.Charts.Window window)
+		internal Window(ChartWindow window)
 		{
 			this.window = window;	
 		}

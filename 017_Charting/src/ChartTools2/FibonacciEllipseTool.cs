@@ -146,5 +146,11 @@ namespace ChartTools2
         protected internal Font font;
 
         #endregion
+
+        #region Fields
+
+        public Charting.LabelAlignment TextAlignment { get; set; }
+
+        #endregion
     }
 }

@@ -479,5 +479,11 @@ namespace Charting
         protected internal string dtk;
 
         #endregion
+
+        #region Fields
+
+        protected internal bool gridVisible;
+
+        #endregion
     }
 }

@@ -832,6 +832,34 @@ namespace Charting
         }
 
         #endregion
+
+        #region Fields
+
+        /// <summary>
+        /// The window managers (layouts) of the chart; each lays out and draws its windows.
+        /// </summary>
+        protected List<ChartWindowManager> windowsContainers;
+
+        /// <summary>
+        /// Draws the chart off screen and keeps the picture OnPaint shows.
+        /// </summary>
+        protected Assets.ChartEngine applicationClient;
+        protected In.ContextMenu contextMenu;
+        protected ContextMenuStrip GenericContextMenu;
+        protected string Guid_;
+        protected string noDataMessage;
+        protected static AppHost.ThemedImage lgTradeConnected;
+        protected int chartWidth;
+        protected int chartHeight;
+        protected ChartWindow hoverWindow;
+        protected Point mouseLocation;
+        protected double mouseValueX;
+        protected double mouseValueY;
+        protected bool isMouseInside;
+        protected bool m_bCalculateProcessing;
+        protected ChartTooltip tooltip;
+
+        #endregion
     }
 
 }

@@ -45,6 +45,7 @@ namespace Charting
     using ChartObject = Indicators.ScriptIndicator;
     using ChartIndicator = Indicators.IndicatorBase;
     using ChartHost = global::Charting.IChartHost;
+    using ChartItems;
 
     [TooltipTypes.ControlKey("AdvancedChart")]
     public partial class AdvancedChartControl : AdvancedChartBase, IQuoteListener, ChildTool, global::ChartControl, IItemChangedListener<ChartPropertyKey>, IChartHost

@@ -484,5 +484,11 @@ namespace Charting
         protected internal int visibleItemCount;
 
         #endregion
+
+        #region Fields
+
+        protected internal DockMode dockMode;
+
+        #endregion
     }
 }

@@ -252,5 +252,11 @@ namespace Charting
         protected internal bool isPinned;
 
         #endregion
+
+        #region Fields
+
+        protected internal DockMode dockMode;
+
+        #endregion
     }
 }

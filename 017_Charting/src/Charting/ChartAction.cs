@@ -54,5 +54,11 @@ namespace Charting
         public static ChartAction RightMouseUp { get; set; }
 
         #endregion
+
+        #region Fields
+
+        public ChartProperty Action { get; set; }
+
+        #endregion
     }
 }

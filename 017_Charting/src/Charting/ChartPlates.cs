@@ -746,6 +746,12 @@ namespace Charting {
         public int WindowIndex { get; set; }
 
         #endregion
+
+        #region Fields
+
+        protected internal DragState dragState;
+
+        #endregion
     }
 
 	//======================================================================================

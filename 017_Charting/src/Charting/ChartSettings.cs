@@ -9,6 +9,7 @@ using LorbeVik.Cache.Instruments;
 using ChartSelection = Charting3.TimeFrameInfo;
 using ChildTool = ChartStyles.ChildTool;
 using MenuAction = global::Charting.ChartProperty;
+using ChartItems;
 
 namespace Charting
 {

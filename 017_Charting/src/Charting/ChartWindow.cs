@@ -1203,5 +1203,26 @@ namespace Charting
         }
 
         #endregion
+
+        #region Seen from the chart control
+
+        protected readonly List<ChartIndicatorBase> priceRenderers = new List<ChartIndicatorBase>();
+
+        public bool IsVisible => mgrIsVisible;
+        public Rectangle LocationWindow => windowRect;
+        public List<ChartIndicatorBase> WindowRenderers => renderers;
+
+        /// <summary>
+        /// Renderers the control draws straight on the screen over the chart's picture on every
+        /// paint (cursor-bound marks), not into the picture.
+        /// </summary>
+        public List<ChartIndicatorBase> PriceRenderers => priceRenderers;
+
+        /// <summary>
+        /// Maps screen pixels to the window's units (x: bar position, y: value).
+        /// </summary>
+        public ScaleConverter ScaleConverter => new ScaleConverter(this);
+
+        #endregion
     }
 }

@@ -730,5 +730,7 @@ namespace Charting
         public AdvancedChartControl Chart => (this as ChartWindowLayout)?.Chart;
 
         #endregion
+
+        public List<ChartIndicatorBase> GeneralRenderers => overlays;
     }
 }

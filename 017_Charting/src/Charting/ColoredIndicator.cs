@@ -204,5 +204,11 @@ namespace Charting
         protected internal static int[] cof;
 
         #endregion
+
+        #region Fields
+
+        protected internal ChartIndicator cob;
+
+        #endregion
     }
 }

@@ -137,5 +137,11 @@ namespace Charting
                 _intrinsicSerie.ColorStyleWidth = new LineStyle(AppHost.AppContext2.GetCurrent().AppTheme.Colors.OptionMasterAnalyzerIntrinsicPnLColor, 0, 2);
             }
         }
+
+        #region Fields
+
+        public ChartWindow PnLWindow { get; set; }
+
+        #endregion
     }
 }

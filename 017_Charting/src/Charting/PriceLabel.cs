@@ -25,5 +25,11 @@ namespace Charting
         public int Right { get; set; }
 
         #endregion
+
+        #region Fields
+
+        public LabelType Type { get; set; }
+
+        #endregion
     }
 }

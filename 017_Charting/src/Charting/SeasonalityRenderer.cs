@@ -11,6 +11,7 @@ using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.localize;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
+using ChartItems;
 
 namespace Charting
 {

@@ -1088,5 +1088,11 @@ namespace Charting
         protected internal int stopYTarget;
 
         #endregion
+
+        #region Fields
+
+        public object Order { get; set; }
+
+        #endregion
     }
 }

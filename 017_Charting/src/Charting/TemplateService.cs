@@ -3,14 +3,14 @@ using System.Windows.Forms;
 
 namespace Charting
 {
-    public class ChartItemValue : __na43e6be863ee91756b2a6f23.ChartItemBase<ChartPropertyKey>
+    public class ChartItemValue : ChartItems.ChartItemBase<ChartPropertyKey>
     {
         public ChartItemValue( ChartPropertyKey value )
             : base( value )
         { }
     }
 
-    public partial class ChartCommandExecutor : __na43e6be863ee91756b2a6f23.__nfdfeface729ed9ea8c79170e<ChartPropertyKey>
+    public partial class ChartCommandExecutor : ChartItems.__nfdfeface729ed9ea8c79170e<ChartPropertyKey>
     {
         public ChartCommandExecutor( AdvancedChartControl chart )
             : base()
@@ -21,11 +21,11 @@ namespace Charting
         /// <summary>
         /// Выполняет определенное действие с конкретным свойством
         /// </summary>
-        protected override void ExecuteCommandInner( __na43e6be863ee91756b2a6f23.ChartCommand<ChartPropertyKey> command, object value )
+        protected override void ExecuteCommandInner( ChartItems.ChartCommand<ChartPropertyKey> command, object value )
         {
             // The command is assumed to be an item command; any other command type throws
             // InvalidCastException here.
-            ChartPropertyKey itemType = ( (__na43e6be863ee91756b2a6f23.ChartItemCommandBase<ChartPropertyKey>)command ).__n33be0a275f31440b7e9d714b().__nfc809310bfbdbcfa934a07c2();
+            ChartPropertyKey itemType = ( (ChartItems.ChartItemCommandBase<ChartPropertyKey>)command ).__n33be0a275f31440b7e9d714b().__nfc809310bfbdbcfa934a07c2();
             switch ( itemType )
             {
                 case ChartPropertyKey.Gaib:
@@ -116,12 +116,19 @@ namespace Charting
             chart = null;
             base.Dispose();
         }
+
+        #region Fields
+
+        protected internal AdvancedChartControl chart;
+        protected internal bool fdg;
+
+        #endregion
     }
 
     /// <summary>
     /// Command for a single chart property, keyed by ChartPropertyKey.
     /// </summary>
-    public class ChartItemCommand : __na43e6be863ee91756b2a6f23.ChartItemCommandBase<ChartPropertyKey>
+    public class ChartItemCommand : ChartItems.ChartItemCommandBase<ChartPropertyKey>
     {
         public ChartItemCommand( ChartPropertyKey itemType )
             : base( new ChartItemValue( itemType ) )

@@ -451,5 +451,11 @@ namespace Charting {
         protected internal ChartActionProcessor dsc;
 
         #endregion
+
+        #region Fields
+
+        protected internal DragState dsd;
+
+        #endregion
     }
 }

@@ -848,5 +848,11 @@ namespace Charting
         protected internal Rectangle m_OrderInfoRectangle;
 
         #endregion
+
+        #region Fields
+
+        protected internal Rectangle m_OrderSymbolRectangle;
+
+        #endregion
     }
 }

@@ -523,5 +523,11 @@ namespace Charting
 			}
 			return null;
 		}
-	}
+
+        #region Fields
+
+        public ChartDragDirection Buttons { get; set; }
+
+        #endregion
+    }
 }

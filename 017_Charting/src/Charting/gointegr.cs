@@ -517,6 +517,12 @@ namespace Charting
         public int DefaultFontSize { get; set; }
 
         #endregion
+
+        #region Fields
+
+        public int MaxFontSize { get; set; }
+
+        #endregion
     }
 
 

@@ -464,7 +464,7 @@ namespace Accounts2
             try
             {
                 var isSpreadInstalled = Utils.IsReadOnlyMode;
-                var linkedUser = dataCache.LoginInfo.bbaa;
+                var linkedUser = dataCache.LoginInfo.CurrentUser;
                 foreach (var acc in GetSortedAccounts())
                 {
                     // MAM is excluded only when that flag is the account's sole visibility flag.

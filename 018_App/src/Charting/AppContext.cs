@@ -152,6 +152,7 @@ namespace Charting
 		public TradeHistory.SessionSettings GetSessionSettings() { return this.GetSettings(); }
 		public TradeHistory.SessionSettings getSessionSettings() { return this.GetSettings(); }
 		public TradeHistory.SessionSettings __ne4c9b87fb64783130bfcac02() { return this.GetSettings(); }
+		public TradeHistory.SessionSettings __nd5c86dd62025526d7412c49e() { return this.GetSettings(); }
 		public TradeHistory.SessionSettings CurrentSessionSettings { get { return this.GetSettings(); } }
 		public TradeHistory.SessionSettings ListService { get { return this.GetSettings(); } }
 		public TradeHistory.SessionSettings TimeSettings { get { return this.GetSettings(); } }

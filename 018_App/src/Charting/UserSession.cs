@@ -156,6 +156,12 @@ namespace Charting
 		}
 
 		public Trading.Routing.IRouteProvider GetRoutes() { return this.DCache?.RouteCache; }
+		public Trading.Routing.IRouteProvider Routes { get { return this.GetRoutes(); } }
+
+		/// <summary>
+		/// The instruments cache, asked which instruments are non-fixed (stand for a series).
+		/// </summary>
+		public App.DataSource.InstrumentCache NonFixedInstruments { get { return this.GetInstrumentCache(); } }
 
 		public global::OrderTypes.OrderTypeCollection OrderTypes { get { return this.Manager?.sessionCalendar; } }
 		public global::OrderTypes.OrderTypeCollection OrderTypeRegistry { get { return this.OrderTypes; } }

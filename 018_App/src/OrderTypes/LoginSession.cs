@@ -30,6 +30,13 @@ namespace OrderTypes
             private set { this.password = value; }
         }
 
+        // The names other parts give the logged-in user and login.
+        public User User => this.CurrentUser;
+
+        public User Account => this.CurrentUser;
+
+        public string UserName => this.Login;
+
         public void SetLogin(string login)
         {
             this.Login = login;

@@ -27,7 +27,7 @@ namespace OrderTypes
             MessageType = message.width;
             Content = message.label;
             Height = message.height;
-            Version = message.ahnd;
+            Version = message.order;
             Left = message.left;
             Revision = message.top;
         }

@@ -128,6 +128,13 @@ namespace TradeHistory
 			}
 		}
 		
+		/// <summary>
+		/// Resolves the display zone again (the server zone may have changed).
+		/// </summary>
+		public void ResetTimeZone() => ApplyTimeZone();
+
+		public void SetTimeZone(string serverTimeZoneId) => SetServerTimeZone(serverTimeZoneId);
+
 		public void SetServerTimeZone(string serverTimeZoneId)
 		{
 			if (!string.IsNullOrEmpty(serverTimeZoneId))
@@ -501,6 +508,13 @@ namespace TradeHistory
 		{
 			SelectedAccount = account;
 		}
+
+		// The names the login and the data cache give the selected account and spread plan.
+		public Account CurrentAccount => SelectedAccount;
+
+		public void SetCurrentAccount(Account account) => SetAccount(account);
+
+		public void SetCurrentPlan(SpreadPlan spreadPlan) => SetSpreadPlan(spreadPlan);
 		
 		public void SetSpreadPlan(SpreadPlan spreadPlan)
 		{

@@ -147,6 +147,7 @@ namespace TradeHistory
 		public DateTime ServerTimeToTerminalTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		public DateTime ConvertLocalToUtc(DateTime time, DataCache2 dc) { return this.ToServerTime(time, dc); }
 		public DateTime wxt(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime __nbadb628f5ede346e70c3451c(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 
 		/// <summary>
 		/// Milliseconds since 1970-01-01 UTC as the user sees them.

@@ -82,10 +82,16 @@ namespace RREB
                 // callbacks stay unset.
                 try
                 {
-                    // The lower layers' hooks are handed their UI handlers where the program
-                    // keeps them: UiHelper's static constructor (AppEnvironment.Prepare touches it),
-                    // the message boxes' (AdvancedMessageBox.RegisterCallbacks, by the login screen)
-                    // and the chart renderer's log provider.
+                    App.Runtime.ThemeManager.Colors = new App.Runtime.BitmapLoader(Charting.Localization2.GetBitmap);
+                    App.Runtime.ThemeManager.CursorSource = new App.Runtime.CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+                    App.Runtime.ThemeManager.Buttons = new App.Runtime.IconLoader(Charting.Localization2.GetIcon);
+                    App.Runtime.ThemeManager.Lookup = new App.Runtime.StringLoader(Charting.Localization2.Translate);
+                    App.Runtime.ThemeManager.Grids = new App.Runtime.CultureProvider(Charting.Localization2.GetCulture);
+                    App.Runtime.ThemeManager.Menus = new App.Runtime.ResourceExistsCheck(Localization.Localizer.IsHidden);
+                    App.Runtime.ThemeManager.Toolbars = new App.Runtime.ResourceNameAction(topic => ControlLayout.UiHelper.OpenHelpTopic(Form.ActiveForm, topic));
+                    App.Runtime.ThemeManager.StatusBars = new App.Runtime.StreamLoader(Charting.Localization2.GetResourceStream);
+                    App.Runtime.ThemeManager.ThemeNameProvider = new App.Runtime.ThemeColorMapProvider(Charting.ThemeLoader.ListThemes);
+                    App.Runtime.ThemeManager.Images = new App.Runtime.XmlThemeLoader(Charting.ThemeLoader.LoadThemeXml);
                     AdvancedForm.myDesignMode = false;
                 }
                 catch { }

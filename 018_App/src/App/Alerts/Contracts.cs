@@ -54,7 +54,7 @@ namespace App.Alerts
         IScriptItem RemoveIndicator(IScriptItem indicator, bool dispose);
         IScriptItem ReplaceIndicator(IScriptItem indicator, InstrumentDescription symbol, TimeFrameInfo tfInfo, bool offline, bool refreshInNewThread);
         ErrorReporter GetIndicatorModule(string name);
-        ErrorReporter GetIndicatorModule(string name, Runtime.Shared.ProjectType projType);
+        ErrorReporter GetIndicatorModule(string name, global::Runtime.Shared.ProjectType projType);
         /// <summary>
         /// Subscribe and unsubscribe share the same flag type and the same default source. A call
         /// that omits source on both sides passes the same value each time.

@@ -12,6 +12,11 @@ namespace App.Alerts {
         public string Description;
         public List<InterestTier> Tiers;
 
+        // The names the interest tracker reads: the plan code, and the rate per asset.
+        public string PlanCode => Description;
+
+        public List<InterestTier> Assets => Tiers;
+
         public InterestsOnBalanceMessage() {
             this.Code = com.TalnoNor.Trading.message.Message.CODE_SELVIFEN_INTERESTS_ON_BALANCE_PLAN_MESSAGE;
             this.Tiers = new List<InterestTier>();
@@ -24,5 +29,9 @@ namespace App.Alerts {
     public class InterestTier {
         public int Level;
         public double Rate;
+
+        public int AssetId => Level;
+
+        public double Amount => Rate;
     }
 }

@@ -11,6 +11,14 @@ namespace App.Alerts
         public List<int> SessionIds;
         public SessionOpeartions Operations;
         public bool IsConfirmed;
+
+        // The names the session infos read: the id of the operations entry and whether fees are
+        // charged on buys only.
+        public long Id => RequestId;
+
+        public long SessionId => RequestId;
+
+        public bool FeeOnBuyOnly => IsConfirmed;
         public SessionOperationsMessage()
         {
             SessionIds = new List<int>();

@@ -22,6 +22,20 @@ namespace App.Caching
         public event OrderHistoryEventHandler AggregatedOrderHistoryUpdated;
         public event OrderNumberEventHandler AggregatedOrderRemoved;
 
+        public override ArrayList OrderHistories => AllOrders;
+
+        public override event OrderHistoryEventHandler OnUpdateOrderHistory
+        {
+            add { AggregatedOrderHistoryUpdated += value; }
+            remove { AggregatedOrderHistoryUpdated -= value; }
+        }
+
+        public override event OrderNumberEventHandler OnHistoryRemoved
+        {
+            add { AggregatedOrderRemoved += value; }
+            remove { AggregatedOrderRemoved -= value; }
+        }
+
         /// <summary>
         /// Forwards the originating data cache as sender, so listeners can tell which connection
         /// the entry came from.

@@ -40,6 +40,20 @@ namespace App.Caching
         #region [ cache event support ]
         public event OrderHistoryEventHandler OrderHistoryUpdated;
         public event OrderNumberEventHandler OrderRemoved;
+
+        public override ArrayList OrderHistories => Orders;
+
+        public override event OrderHistoryEventHandler OnUpdateOrderHistory
+        {
+            add { OrderHistoryUpdated += value; }
+            remove { OrderHistoryUpdated -= value; }
+        }
+
+        public override event OrderNumberEventHandler OnHistoryRemoved
+        {
+            add { OrderRemoved += value; }
+            remove { OrderRemoved -= value; }
+        }
         private void onUpdateOrderHistory(OrderHistory orderHistory)
         {
             // Listeners are told nothing until the data cache reports ready, so entries stored

@@ -85,10 +85,17 @@ namespace App.Messages2
     /// <summary>
     /// State0 is the default, 0.
     /// </summary>
+    /// <summary>
+    /// Severity of a report: information, warning or error.
+    /// </summary>
     public enum ConnectionState : int
     {
         State0 = 0,
         State1 = 1,
-        State2 = 2
+        State2 = 2,
+        Information = State0,
+        Debug = State0,
+        Warning = State1,
+        Error = State2
     }
 }

@@ -327,9 +327,9 @@ namespace com.TalnoNor.Trading.cache
             if (cache == null)
                 return false;
 
-            var user = cache.LoginInfo.bbaa;
+            var user = cache.LoginInfo.CurrentUser;
             if (user == null)
-                user = cache.AccountCache.__n9324ee5b3a0c4ea18dff203c(cache.LoginInfo.bbab);
+                user = cache.AccountCache.FindUserByLogin(cache.LoginInfo.Login);
             return isAllowedForUser(name, user);
         }
 

@@ -7,6 +7,7 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
 using OrderTypes;
 using TradeHistory;
+using AlertLevel = com.TalnoNor.Trading.cache.AlertLevel;
 
 namespace com.TalnoNor.Trading.util
 {

@@ -1,0 +1,15 @@
+namespace ChartItems
+{
+    /// <summary>
+    /// One item of a chart's model that changed or that a command acts on, named by its key.
+    /// </summary>
+    public interface IChartItem<T>
+    {
+        T GetKey();
+
+        /// <summary>
+        /// The key (hashed name of GetKey).
+        /// </summary>
+        T __nfc809310bfbdbcfa934a07c2();
+    }
+}

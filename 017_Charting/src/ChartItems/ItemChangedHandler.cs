@@ -1,0 +1,4 @@
+namespace ChartItems
+{
+    public delegate void ItemChangedHandler<T>(IChartItem<T> item);
+}

@@ -1,0 +1,29 @@
+using System;
+using com.TalnoNor.Trading.message;
+
+namespace App.Messages2
+{
+    /// <summary>
+    /// A report the server or the terminal itself sends to the user (code 313): a title and rows of
+    /// name/value cells, with a severity; the event log and the report panels show it. An
+    /// instrument named in the rows is resolved on arrival.
+    /// </summary>
+    public class DetailMessage : Message
+    {
+        public string Name;
+        public string[][] Data;
+        public byte Severity;
+        public string LogCateg;
+        public ConnectionState LogLevel;
+        public DateTime Time;
+        public string VendorName;
+        public IInstrument Instrument;
+
+        public DetailMessage()
+        {
+            Code = CODE_XML_REPORT;
+        }
+
+        public ConnectionState State => LogLevel;
+    }
+}

@@ -1,0 +1,12 @@
+namespace Trading.Core
+{
+	/// <summary>
+	/// The application context (Charting.AppContext) under the name these files use.
+	/// </summary>
+	public class AppContext : AppHost.AppContext
+	{
+		protected AppContext()
+		{
+		}
+	}
+}

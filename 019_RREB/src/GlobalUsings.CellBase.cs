@@ -1,0 +1,2 @@
+// Names that mean CellBase everywhere in the terminal and are declared nowhere under that name.
+global using CellBase = Infrastructure.CellBase;

@@ -1,0 +1,2 @@
+// Names that mean ColumnAlignment everywhere in the terminal and are declared nowhere under that name.
+global using ColumnAlignment = AccountSelection.ColumnAlignment;

@@ -1,0 +1,2 @@
+// Names that mean ILocalizable everywhere in the terminal and are declared nowhere under that name.
+global using ILocalizable = Charting.ILocalizable;

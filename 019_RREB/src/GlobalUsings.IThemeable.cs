@@ -1,0 +1,2 @@
+// Names that mean IThemeable everywhere in the terminal and are declared nowhere under that name.
+global using IThemeable = Resources.IThemeable;
