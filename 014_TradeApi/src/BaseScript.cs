@@ -50,7 +50,7 @@ namespace TradeApi
         /// <summary>
         /// The instrument of the chart the script runs on.
         /// </summary>
-        internal Trading.Orders.IInstrument currentInternalInstrument => ScriptCache?.Indicator?.MainSeries?.GetInstrument();
+        internal global::Trading.Orders.IInstrument currentInternalInstrument => ScriptCache?.Indicator?.MainSeries?.GetInstrument();
 
         /// <summary>
         /// Alerts and messages of the script.

@@ -11,6 +11,7 @@ using __n2959dba4728dcb5ede474769;
 
 namespace Messaging2
 {
+    using ByteBuffer = Events.ByteBuffer;
     /// <summary>
     /// Socket transport that reads 4-byte big-endian length-prefixed frames and pushes each
     /// complete frame body to Proc.
@@ -97,7 +98,7 @@ namespace Messaging2
                         // same buffer.
                         lock (syncRoot)
                         {
-                            receivedData.__nbd56731223b3eb56de5347d1(readBuffer, bytesRead);
+                            receivedData.Append(readBuffer, bytesRead);
                         }
                         OnAppendData();
                     }
@@ -140,7 +141,7 @@ namespace Messaging2
         {
             lock (syncRoot)
             {
-                receivedData?.__n6c695af16b18338f01f6fc11(0, count);
+                receivedData?.Remove(0, count);
             }
         }
 
@@ -148,7 +149,7 @@ namespace Messaging2
         {
             lock (syncRoot)
             {
-                return receivedData.__na25346b4e9b1c5c1dd7e877c();
+                return receivedData.Slice();
             }
         }
 
@@ -253,7 +254,7 @@ namespace Messaging2
         /// </summary>
         internal static void LogMessageDump(byte[] data, int length)
         {
-            Utils.__n944d55e0c60248ead0057754($"reading message with length= {length}");
+            Utils.LogDebug($"reading message with length= {length}");
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append("First data is: ");
             for (int i = 0; i < data.Length && i < 100; i++)
@@ -261,7 +262,7 @@ namespace Messaging2
                 sb.Append(data[i]);
                 sb.Append(' ');
             }
-            Utils.__n944d55e0c60248ead0057754(sb.ToString());
+            Utils.LogDebug(sb.ToString());
         }
 
         /// <summary>
@@ -343,7 +344,7 @@ namespace Messaging2
                 // Runs even on a repeated Dispose call; exceptions are swallowed.
                 Proc = null;
                 Disconnect();
-                receivedData?.__n763af7db63ef532d56a0200d();
+                receivedData?.Reset();
                 receivedData = null;
             }
             catch

@@ -13,6 +13,8 @@ using System.Threading.Tasks;
 
 namespace Messaging2
 {
+    using ByteBuffer = Events.ByteBuffer;
+    using IWebSocket = Connections.IWebSocketChannel;
     /// <summary>
     /// WebSocket transport with the same length-prefixed framing as SocketConnection, fed by a
     /// background receive loop.
@@ -83,7 +85,7 @@ namespace Messaging2
                             offset + WEB_SOCKET_CHUNK_SIZE
                             : bytes.Length;
                 bool lastPart = count == bytes.Length;
-                webSocket.__nf42f7e16bffb2244ac351b70(
+                webSocket.SendAsync(
                     new ArraySegment<byte>(bytes, offset, count - offset),
                     WebSocketMessageType.Binary,
                     lastPart,
@@ -108,12 +110,12 @@ namespace Messaging2
             this.Proc = null;
             this.Disconnect();
 
-            this.receivedData?.__n763af7db63ef532d56a0200d();
+            this.receivedData?.Reset();
         }
 
         public override bool Connected
         {
-            get { return webSocket.__n0dd1bce9e5eab53671ff8b02() == WebSocketState.Open; }
+            get { return webSocket.State == WebSocketState.Open; }
         }
 
 
@@ -127,7 +129,7 @@ namespace Messaging2
 
         public void Disconnect()
         {
-            webSocket.__n5d84ef1deeef4c01420a122f(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+            webSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
         }
 
         public bool SendData(byte[] message)
@@ -173,14 +175,14 @@ namespace Messaging2
 
                 // Blocks until the handshake finishes; a failure surfaces as an exception and
                 // becomes ERR_CANT_CONNECT.
-                webSocketConnection.__n3d9f95d5418f7a1d43cf454f(url, CancellationToken.None).Wait();
+                webSocketConnection.ConnectAsync(url, CancellationToken.None).Wait();
 
                 streamParam = new ConnectionStream(uriStr, null);
                 return new ConnectResult() { xx = new WebSocketConnection(webSocketConnection) };
             }
             catch (Exception ex)
             {
-                Utils.__n944d55e0c60248ead0057754(ex);
+                Utils.LogDebug(ex);
                 return new ConnectResult()
                 {
                     xz = ConnectionErrorCode.ERR_CANT_CONNECT,
@@ -201,21 +203,21 @@ namespace Messaging2
         {
             // Whole WebSocket messages are collected, but frame boundaries come only from the
             // length prefixes, which may span several messages.
-            while (webSocket.__n0dd1bce9e5eab53671ff8b02() == WebSocketState.Open)
+            while (webSocket.State == WebSocketState.Open)
             {
                 WebSocketReceiveResult bytesresult = null;
                 do
                 {
                     // A new 32 KB array for every receive call.
                     var bytes = new byte[32768];
-                    bytesresult = webSocket.__nbb68b596b4e15ce51372e178(new ArraySegment<byte>(bytes), CancellationToken.None).Result;
+                    bytesresult = webSocket.ReceiveAsync(new ArraySegment<byte>(bytes), CancellationToken.None).Result;
 
-                    receivedData.__nbd56731223b3eb56de5347d1(bytes, bytesresult.Count);
+                    receivedData.Append(bytes, bytesresult.Count);
                 } while (!bytesresult.EndOfMessage);
 
                 // The buffer length check includes leftover bytes from an earlier incomplete
                 // frame.
-                if (receivedData.__nbbfd1b491522228c5de62446() > 0)
+                if (receivedData.Count > 0)
                 {
                     OnAppendData();
                 }
@@ -234,7 +236,7 @@ namespace Messaging2
 
         protected virtual void OnAppendData()
         {
-            byte[] bytes = receivedData.__na25346b4e9b1c5c1dd7e877c();
+            byte[] bytes = receivedData.Slice();
             if (bytes == null)
             {
                 return;
@@ -271,7 +273,7 @@ namespace Messaging2
                     break;
                 }
             }
-            receivedData.__n6c695af16b18338f01f6fc11(0, pointer);
+            receivedData.Remove(0, pointer);
         }
 
         byte[] CopyData(byte[] data, ref int curIndex, int count)

@@ -1,26 +1,30 @@
 namespace Vendor
 {
-    using AdditionalProperties;
     using com.TalnoNor.Trading;
     using Gateway;
-    using Messages3;
     using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.Reflection;
     using LorbeVik.Cache.Routes;
+    using LorbeVik.Connection;
     using TalnoNor.Messages;
+    using TradeHistory;
+    using txtUsernameHint = Charting.DynProperty;
+    using VendorConnection = TradingGateway.VendorGateway;
+    using VendorSession = Connections.TradeSession;
 
     [Obfuscation(ApplyToMembers=true, Exclude=true)]
+    [Vendor]
     public class VendorServices
     {
         public static ArrayList GetConnectionParameters()
         {
             // Each entry is a connection setting shown in the General group, ordered by
-            // PropertySortOrder; "password" and "passwordNew" share order 1.
+            // SortIndex; "password" and "passwordNew" share order 1.
             return new ArrayList { 
-                new txtUsernameHint("user", "", 3, "property.General") { PropertySortOrder = 0 }, new txtUsernameHint("password", "", 50, "property.General") { PropertySortOrder = 1 }, new txtUsernameHint("passwordNew", "", 0xdb, "property.General") { PropertySortOrder = 1 }, new txtUsernameHint("hostName", "", 0xc9, "property.General") { PropertySortOrder = 2 }, new txtUsernameHint("useSSL", false, 4, "property.General") { 
-                    PropertySortOrder = 3
+                new txtUsernameHint("user", "", 3, "property.General") { SortIndex = 0 }, new txtUsernameHint("password", "", 50, "property.General") { SortIndex = 1 }, new txtUsernameHint("passwordNew", "", 0xdb, "property.General") { SortIndex = 1 }, new txtUsernameHint("hostName", "", 0xc9, "property.General") { SortIndex = 2 }, new txtUsernameHint("useSSL", false, 4, "property.General") { 
+                    SortIndex = 3
                 }
              };
         }
@@ -40,7 +44,7 @@ namespace Vendor
             }
         }
 
-        public static VendorSession CreateVendorInstance(string name, int mode)
+        public static VendorSession CreateVendorInstance(string name, ServerConnectionMode mode)
         {
             // A constructor failure is swallowed and reported as null, so callers must check for
             // null rather than catch.

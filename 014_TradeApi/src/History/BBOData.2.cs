@@ -1,6 +1,7 @@
 using System;
-using TradeLogic.Cache;
-using TradeLogic.Cash;
+using CashBar = ScriptEngine.ScriptContext;
+using CashItem = Charting3.ChartHost;
+using HistoryBackupedModified = Charting3.HistoryBackupedModified;
 namespace TradeApi.History
 {
     /// <summary>
@@ -72,7 +73,7 @@ namespace TradeApi.History
         /// Index is flipped to an offset before GetValue; out-of-range positions return 0 instead
         /// of throwing.
         /// </summary>
-        public override double this[int index, com.TalnoNor.Trading.cash.PriceType priceType] { get { var new_index = Count - 1 - index;  if (new_index >=0 && new_index < Count) return GetValue(priceType, new_index); else return 0; } }
+        public override double this[int index, com.TalnoNor.Trading.cash.PriceType priceType] { get { var new_index = Count - 1 - index;  if (new_index >=0 && new_index < Count) return GetValue((PriceType)priceType, new_index); else return 0; } }
         /// <summary>
         /// Column mapping: 1 Open, 2 Close, 3 High, 4 Low; any other column or out-of-range
         /// position yields 0.
@@ -263,7 +264,7 @@ namespace TradeApi.History
     /// <summary>
     /// History view over a computed series; it passes no cache and no request to the base.
     /// </summary>
-    internal class FuncHistoricalData : HistoricalData
+    internal partial class FuncHistoricalData : HistoricalData
     {
         public FuncHistoricalData(FuncCashItem funcCashItem) : base(null, Instruments.Instrument.InstrumentFactory(funcCashItem.GetInstrument()), funcCashItem, null)
         {
@@ -279,7 +280,9 @@ namespace TradeApi.History
         {
             get
             {
-                return _func(index);
+                // The function takes offsets from the script's current bar, as CustomDataCashItem's
+                // indexers convert them.
+                return _func(Count - 1 - index);
             }
         }
 
@@ -287,16 +290,18 @@ namespace TradeApi.History
         {
             get
             {
-                return _func(index);
+                return _func(Count - 1 - index);
             }
         }
 
         /// <summary>
         /// Shares the source item's locker, instrument and price with it.
         /// </summary>
-        public FuncCashItem(Func<int, double> func, CashItem cashItem) : base(cashItem.getLocker(), cashItem._instrument, cashItem._newPrice, false, false)
+        public FuncCashItem(Func<int, double> func, CashItem cashItem, CashBar script = null) : base(cashItem.InstrumentDescription, cashItem.Quotes, cashItem.TimeFrame, false, false)
         {
             _func = func;
+            source = cashItem;
+            this.script = script;
         }
     }
 }

@@ -85,9 +85,9 @@ namespace TradeApi.History
             return ticks ?? double.NaN;
         }
 
-        internal BarData(com.TalnoNor.Trading.cache.managers.CashManager.DataCashInfo cache,
+        internal BarData(ScriptEngine.ScriptContext cache,
             Instruments.Instrument instrument,
-            com.TalnoNor.Trading.cash.CandleCashStorageInstance cashItem, HistoricalRequest historicalRequest) : base(cache,
+            Charting3.ChartHost cashItem, HistoricalRequest historicalRequest) : base(cache,
             instrument, cashItem, historicalRequest)
         {
 

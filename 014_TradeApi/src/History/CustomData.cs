@@ -4,9 +4,7 @@ namespace TradeApi.History
 {
     using System;
     using System.Collections.Generic;
-    using cash;
     using com.TalnoNor.Trading.cash;
-    using PriceType = TradeApi.Enums.PriceType;
 
     /// <summary>
     /// History price settings and user data
@@ -72,12 +70,12 @@ namespace TradeApi.History
         /// <summary>
         /// Highest means the strictly greater comparison x &gt; y.
         /// </summary>
-        public override List<int> GetHighest(TradeApi.Enums.PriceType type, Interval interval)
+        public override List<int> GetHighest(PriceType type, Interval interval)
         {
             // The lambda decides which of two prices wins when the extremum is searched.
             return CustomDataCashItem.GetHighestLowest(type, interval, (x, y) => x > y);
         }
-        public override List<int> GetLowest(TradeApi.Enums.PriceType type, Interval interval)
+        public override List<int> GetLowest(PriceType type, Interval interval)
         {
             return CustomDataCashItem.GetHighestLowest(type, interval, (x, y) => x < y);
         }

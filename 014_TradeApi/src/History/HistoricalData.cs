@@ -185,17 +185,6 @@ namespace TradeApi.History
 
         #endregion
         #region internal properties
-        internal HistoricalDataParams GetHistoricalDataParams()
-        {
-            HistoricalDataParams hdp = new HistoricalDataParams();
-            hdp.SetInstrumentId(cashItem.GetInstrumentId());
-            hdp.SetInstrumentType(cashItem.GetChartType());
-            hdp.SetPeriod(cashItem.Period);
-            hdp.SetDataSource(cashItem.DataSource);
-            hdp.SetChartDataType(cashItem.ChartDataType);
-            return hdp;
-        }
-
         internal HistoriConsumeItem CashItem => cashItem;
 
         internal ScriptCache Cache => cache;

@@ -4,13 +4,10 @@ namespace TradeApi.History
     using System.Collections.Generic;
     using System.Linq;
     using TradeApi.Instruments;
-    using TradeApi.ToolBelt;
-    using cash;
-    using CashManager;
-    using com.TalnoNor.Trading.cash;
-    using LorbeVik.Cache.Instruments;
     using Runtime.Script;
-    using Runtime.Shared;
+    using HistoriConsumeItem = Charting3.ChartHost;
+    using ReloadHistoryParams = Charting3.HistoryRequest;
+    using Instrument = TradeApi.Instruments.Instrument;
 
     /// <summary>
     /// Manages historical instruments data and custom data stores
@@ -64,47 +61,31 @@ namespace TradeApi.History
             // chart's instrument is looked up instead.
             var desc = request.Instrument.InternalInstrument?.InstrumentDescription;
 
-            var chartDataTimeFrames = scriptCache.ScriptManager.TimeFrameInfo;
             var additionalData = request.GetAdditionalData();
             var period = request.GetPeriod();
-            // Reuses the shared time-frame key for this period, data type and additional data if
-            // one exists, and creates it otherwise. Equal requests therefore share a key.
-            var additionalDataAndPeriodKey = chartDataTimeFrames.ReadTimeFrameKeyOrCreate(period, (int)request.DataType,
-                request.GetChartDataType(), additionalData);
-
-            // Extended-session hours are filtered out of larger periods unless the request asks to
-            // load them.
-            additionalDataAndPeriodKey.FilterHoursForLargerPeriod(!request.LoadExtendedSession);
+            // The time frame of the series: period, data type and additional data. Extended-session
+            // hours are left out unless the request asks to load them.
+            var additionalDataAndPeriodKey = new Charting3.TimeFrameInfo(period, (int)request.DataType,
+                request.GetChartDataType(), additionalData, null, !request.LoadExtendedSession);
             
             HistoriConsumeItem cashItem;
             var loadQuotes = request.SubscribeToQuotes;
 
-            // In testing mode the item is always built from the script manager's own instrument,
-            // whatever the request names, and is tagged with the connection's consumer id instead
-            // of the script id.
+            // In testing mode the item is always built from the script's own instrument, whatever
+            // the request names.
             if (IsTesting())
             {
-                cashItem = HistoriConsumeItem.CopyHCI(scriptCache.ScriptManager.InstrumentDescriptionList()
-                    .Where(
-                        i =>
-                            i.TradableId == scriptCache.ScriptManager.InstrumentDescription.TradableId)
-                    .FirstOrDefault(), additionalDataAndPeriodKey,
-                    SessionManager.GetCurrentSession().Connection.GetConsumerId(), loadQuotes, true,
-                    false);
+                desc = scriptCache.Indicator.InstrumentDescription;
             }
-            else
-            {
-                // Outside testing the item is tagged with the script id, so it can be matched to
-                // this script later.
-                cashItem = HistoriConsumeItem.CopyHCI(desc, additionalDataAndPeriodKey, scriptCache.ScriptId,
-                    loadQuotes, true, false);
-            }
+            cashItem = HistoriConsumeItem.GetOrCreate(desc, additionalDataAndPeriodKey, scriptCache.Session,
+                loadQuotes, true, false);
 
             // The owned list can be reached from other threads, for example by Remove. Every
-            // access to it takes this same lock.
-            lock (scriptCache.OwnedHistoricalData)
+            // access to it takes this same lock. The script context removes these series when the
+            // script ends.
+            lock (scriptCache.AttachedSeries)
             {
-                scriptCache.OwnedHistoricalData.Add(cashItem);
+                scriptCache.AttachedSeries.Add(cashItem);
             }
 
             if (cashItem == null)
@@ -155,11 +136,11 @@ namespace TradeApi.History
                 return;
             }
             // Takes the same lock as Get, so adding and removing owned items cannot interleave.
-            lock (scriptCache.OwnedHistoricalData)
+            lock (scriptCache.AttachedSeries)
             {
-                if (scriptCache.OwnedHistoricalData.Contains(historicalData.CashItem))
+                if (scriptCache.AttachedSeries.Contains(historicalData.CashItem))
                 {
-                    scriptCache.OwnedHistoricalData.Remove(historicalData.CashItem);
+                    scriptCache.AttachedSeries.Remove(historicalData.CashItem);
                 }
             }
             // The item is released outside the lock and whether or not it was found in the owned
@@ -246,24 +227,23 @@ namespace TradeApi.History
         #region private methods
 
         /// <summary>
-        /// No script manager is treated as testing. Callers on the testing path then read
-        /// ScriptManager members.
+        /// A script not yet attached to an indicator is treated as testing; otherwise the
+        /// indicator's run mode decides.
         /// </summary>
         private bool IsTesting()
         {
-            if (scriptCache.ScriptManager == null)
+            if (scriptCache.Indicator == null)
             {
                 return true;
             }
-
-            return ((IProjectSettings)scriptCache.ScriptManager).ProjectType == ScriptProjectType.Testing;
+            return scriptCache.Indicator.WatchKind == ProjectModel.WatchKind.Testing;
         }
 
         private void LoadHistory(HistoriConsumeItem ci, ReloadHistoryParams rhp)
         {
             // The item and the parameters travel as one object array. LoadHistoryAsync unpacks
             // them by position, so the order is item first, then parameters.
-            WorkerPool.QueueUserWorkItem(LoadHistoryAsync, new object[2] { ci, rhp });
+TradeHistory.ThreadRunner.StartBackground(LoadHistoryAsync, new object[2] { ci, rhp });
         }
 
         private void LoadHistoryAsync(object obj)
@@ -282,65 +262,34 @@ namespace TradeApi.History
                 return;
             }
             var ci = sender as HistoriConsumeItem;
-            Instrument instr = null;
-            // The instrument stays null when the item has no data feed or description. Subscribers
-            // must accept a null instrument.
-            if (ci != null && ci.DataFeed != null && ci.DataFeed.GetInstrumentDescription() != null)
-            {
-                instr =
-                    Instrument.InstrumentFactory(
-                        ((InstrumentsProvider) (ci.DataFeed.GetInstrumentDescription().GetBroker()))
-                            .GetOrCreateInternalInstrument(ci.GetInstrumentId()));
-            }
+            // The instrument stays null when the series has none. Subscribers must accept a null
+            // instrument.
+            Instrument instr = ci != null ? Instrument.InstrumentFactory(ci.GetInstrument()) : null;
 
             // A subscriber's exception is reported to the script messenger, then rethrown wrapped,
             // with the original kept as the inner exception.
             try
             {
                 OnLoaded(HistoricalData.HistoricalDataFactory(scriptCache, ci, instr,
-                    HistoricalRequest.GetHistoricalRequest(ci)));
+                    HistoricalRequest.GetHistoricalRequest(ci, instr)));
             }
             catch (Exception ex)
             {
                 var message = "Exception has occurred in OnLoaded event. Try to check HistoricalDataManager.OnLoad subscribtion(s)";
-                scriptCache.Messenger?.AddMessage(message + ": " + ex.Message, false);
+scriptCache.Indicator?.ReportMessage(message + ": " + ex.Message, false);
                 throw new Exception(message, ex);
             }
         }
 
         /// <summary>
-        /// Builds the reload parameters for one item and interval. The account is an empty string
-        /// when no session or account is available.
+        /// Builds the reload parameters for one item and interval.
         /// </summary>
         private ReloadHistoryParams GetReloadHistoryParams(HistoriConsumeItem ci, Interval interval)
         {
+            // The series knows its instrument and time frame; the request gives the time range.
             var rhp = new ReloadHistoryParams();
-            rhp.SetInstrumentType(ci.TimeFrameInfoItem.GetInstrumentType());
-            rhp.FromDate = interval.ToUtc.Ticks;
-            rhp.ToDate = interval.FromUtc.Ticks;
-            if (IsTesting())
-            {
-                var description = scriptCache.ScriptManager.InstrumentDescriptionList()
-                    .FirstOrDefault(
-                        i =>
-                            i.TradableId == scriptCache.ScriptManager.InstrumentDescription.TradableId);
-
-                // Testing mode resolves the instrument through the current connection's broker
-                // instead of through the item.
-                var provider = (InstrumentsProvider)SessionManager.GetCurrentSession().Connection.GetBroker();
-                rhp.SetInstrument(provider.GetOrCreateInternalInstrument(description));
-            }
-            else
-            {
-                rhp.SetInstrument(ci.GetInstrument());
-            }
-
-            // Each step of this chain can be null, so every part is checked before AccountId is
-            // read.
-            var ctr = SessionManager.GetCurrentSession()?.Connection;
-            rhp.Account = ctr != null && ctr.GetAccountInfo() != null && ctr.GetAccountInfo().Account != null
-                ? ctr.GetAccountInfo().Account.AccountId
-                : "";
+            rhp.StartTicks = interval.FromUtc.Ticks;
+            rhp.EndTicks = interval.ToUtc.Ticks;
             return rhp;
         }
 

@@ -20,6 +20,16 @@ namespace TradeApi.History
         /// </summary>
         public DataType DataType { get; }
 
+        /// <summary>
+        /// Whether the bars include the hours outside the main session.
+        /// </summary>
+        public bool LoadExtendedSession { get; set; }
+
+        /// <summary>
+        /// Whether the series keeps updating with live quotes after it loads.
+        /// </summary>
+        public bool SubscribeToQuotes { get; set; } = true;
+
         protected HistoricalRequest(Instrument instrument, DataType dataType)
         {
             Instrument = instrument;

@@ -2,13 +2,9 @@ namespace TradeApi.History
 {
     using System;
     using Instruments;
-    using Quotes;
-    using ToolBelt;
-    using cash;
-    using com.TalnoNor.Trading.cash;
-    using Enums;
-    using LorbeVik.Cache.Instruments;
-    using Runtime.Shared;
+    using ScriptCache = ScriptEngine.ScriptContext;
+    using HistoriConsumeItem = Charting3.ChartHost;
+    using AggressorFlag = com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType;
 
     /// <summary>
     /// Ticks history holder
@@ -26,7 +22,7 @@ namespace TradeApi.History
         {
             // No offset check is made here. A missing interval gives NotSet.
             var interval = cashItem.GetInterval(Count - 1 - offset);
-            return interval == null ? AggressorFlag.NotSet : interval.Aggressor;
+            return interval == null ? AggressorFlag.NotSet : interval.AgressorFlag;
         }
 
         /// <summary>

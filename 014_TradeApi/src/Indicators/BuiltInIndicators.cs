@@ -141,7 +141,7 @@ namespace TradeApi.Indicators
 			// The function is wrapped as history tied to the current script indicator's parent, so
 			// that indicator must exist.
 			FuncCashItem item = new FuncCashItem(func, 
-				this.indicatorsManager.Script.ScriptCache.Indicator.MainSeries);
+				this.indicatorsManager.Script.ScriptCache.Indicator.MainSeries, this.indicatorsManager.Script.ScriptCache);
 			return indicatorsManager.CreateInstance(name, arguments, 
 				new FuncHistoricalData(item));
 		}

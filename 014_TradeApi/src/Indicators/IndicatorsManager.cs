@@ -93,7 +93,7 @@ namespace TradeApi.Indicators
             var host = _script.ScriptCache.Indicator;
             if (host == null)
                 return null;
-            return host.CreateIndicatorInstance(name, new FuncCashItem(func, host.MainSeries), parameters);
+            return host.CreateIndicatorInstance(name, new FuncCashItem(func, host.MainSeries, _script.ScriptCache), parameters);
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.util;
 using App.Shared;
+using ItemInfo = QuickTableControls.ColumnSetting;
 
 namespace QuickTableControls
 {

@@ -19,6 +19,7 @@ using Runtime.Script;
 using TableAlerts;
 using TradeContracts;
 using App.Shared;
+using ItemInfo = QuickTableControls.ColumnSetting;
 
 namespace QuickTableControls {
 

@@ -27,6 +27,20 @@ namespace QuickTableControls
 
         public delegate void AmountTextHandler(string text, bool hasFilter, string filterStr);
 
+        public partial class BeforeScrollingRowEventArgs
+        {
+            private readonly bool isUp;
+
+            /// <summary>The table scrolls up (else down).</summary>
+            public bool IsUp
+            {
+                get { return isUp; }
+            }
+
+            /// <summary>Set by a handler to keep the table from scrolling.</summary>
+            public bool Cancel { get; set; }
+        }
+
         private List<TableRow> rows;
         private List<QuickTableColumn> columns;
         private ChartPanelHost tableView;

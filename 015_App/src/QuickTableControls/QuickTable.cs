@@ -18,6 +18,7 @@ using Resources;
 using Shared2;
 using TableAlerts;
 using App.Shared;
+using TableColumn = QuickTableControls.QuickTableColumn;
 
 namespace QuickTableControls
 {

@@ -224,20 +224,20 @@ namespace QuickTableControls
         }
 
         // Where the parts of the column were drawn last.
-        public Rectangle HeaderBounds { get; set; }
+        public Rectangle HeaderBounds;
 
         public Rectangle Bounds
         {
             get { return HeaderBounds; }
         }
 
-        public Rectangle ButtonBounds { get; set; }
+        public Rectangle ButtonBounds;
 
-        public Rectangle HeaderCheckBoxBounds { get; set; }
+        public Rectangle HeaderCheckBoxBounds;
 
-        public Rectangle FilterButtonBounds { get; set; }
+        public Rectangle FilterButtonBounds;
 
-        public Rectangle SortMarkerBounds { get; set; }
+        public Rectangle SortMarkerBounds;
 
         public Font CellFont { get; set; }
 

@@ -58,8 +58,8 @@ namespace Screens {
 				{
 					foreach (var element in mdiWindow.Elements)
 					{
-						if (element is Resources.ILocalizable)
-							((Resources.ILocalizable)element).Localize();
+						if (element is ILocalizable)
+							((ILocalizable)element).Localize();
 					}
 				}
 				Positions.EventsToolbarPanel.ReapplyLocalization();
@@ -81,7 +81,7 @@ namespace Screens {
 				{
 					if (!(openForm is ApplicationPanelBase))
 					{
-						Resources.ILocalizable advancedForm = openForm as Resources.ILocalizable;
+						ILocalizable advancedForm = openForm as ILocalizable;
 						if (advancedForm != null) advancedForm.Localize();
 					}
 				}

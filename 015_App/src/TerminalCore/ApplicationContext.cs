@@ -9,7 +9,7 @@ namespace TerminalCore
 		{
 		}
 
-		public static Charting.AppContext TerminalContext()
+		public static global::Trading.Core.AppContext TerminalContext()
 		{
 			return Charting.AppContext.Instance;
 		}

@@ -46,6 +46,9 @@ namespace Charting
     using ChartIndicator = Indicators.IndicatorBase;
     using ChartHost = global::Charting.IChartHost;
     using ChartItems;
+    using DataProcessor = global::Charting.ChartActionProcessor;
+    using ToolFactory = global::Charting.ChartToolController;
+    using ITerminalScreens = ChartStyles.ChartPanelContext;
 
     [TooltipTypes.ControlKey("AdvancedChart")]
     public partial class AdvancedChartControl : AdvancedChartBase, IQuoteListener, ChildTool, global::ChartControl, IItemChangedListener<ChartPropertyKey>, IChartHost
@@ -5238,5 +5241,185 @@ namespace Charting
         {
             return !this.DisabledActions.ContainsKey(action);
         }
+
+        #region Fields
+
+        private ChartWindow mainWindow;
+        private ChartWindowManager windowsContainer;
+
+        /// <summary>
+        /// The chart's model: instrument, account, time frame, style and range (the other names
+        /// the chart's parts give it are the same object).
+        /// </summary>
+        protected internal ChartSettings ChartModel;
+
+        /// <summary>
+        /// The main window: bars, volume, drawings, trading lines.
+        /// </summary>
+        public ChartWindow MainWindow2
+        {
+            get { return mainWindow; }
+            set { mainWindow = value; }
+        }
+
+        public ChartWindow MainWindow { get { return mainWindow; } set { mainWindow = value; } }
+        public ChartWindow ChartWindow => mainWindow;
+        public ChartWindow MainWindowRef => mainWindow;
+
+        /// <summary>
+        /// The layout of the main window and the indicator windows under it (time scale, scroll bar).
+        /// </summary>
+        public ChartWindowManager WindowsContainer
+        {
+            get { return windowsContainer; }
+            set { windowsContainer = value; }
+        }
+
+        public ChartWindowManager WindowManager => windowsContainer;
+        public ChartWindowManager ChartContainer => windowsContainer;
+        public ChartWindowManager Layout => windowsContainer;
+        public ChartWindowManager PlotInfo => windowsContainer;
+
+        /// <summary>
+        /// All window managers of the chart (AdvancedChartBase.windowsContainers).
+        /// </summary>
+        public List<ChartWindowManager> Containers => windowsContainers;
+        public List<ChartWindowManager> WindowManagers => windowsContainers;
+
+        public ChartSettings eil => ChartModel;
+        public ChartSettings ViewSettings => ChartModel;
+
+        /// <summary>
+        /// Renderers drawn by the control itself over the windows (crosshair, alerts, selection).
+        /// </summary>
+        public List<ChartIndicatorBase> Renderers;
+
+        /// <summary>
+        /// The indicator windows under the main one.
+        /// </summary>
+        public IEnumerable<ChartWindow> IndicatorWindows => windowsContainer == null ? Enumerable.Empty<ChartWindow>() : windowsContainer.Windows.Where(w => w != mainWindow);
+
+        public ChartSeries2 MainSeries => CurrentSeries;
+        public ChartSeries2 Series => CurrentSeries;
+
+        protected internal AppHost.AppContext AppContext;
+        protected internal AppHost.AppContext CurrentAppContext;
+        protected internal TradeHistory.UserSession DataCache;
+        protected internal ChartStyles.ChartPanelContext TerminalScreens;
+        protected internal ChartActionProcessor ActionProcessorField;
+        protected internal ChartActionProcessor Host => ActionProcessorField;
+        protected internal ChartCommandExecutor CommandExecutor;
+        protected internal ChartToolController ToolCreator;
+        protected internal CashItemSettings ScaleSettings;
+        protected internal CustomMarkingsIndicator PriceScaleSettings;
+        protected internal TimeScaleSeparators TimeScaleSettings;
+        protected internal TimeScaleSeparators TimeScaler => TimeScaleSettings;
+        protected internal Dictionary<MenuAction, object> DisabledActions;
+        protected internal List<InstrumentChartController> Overlays;
+        protected internal InstrumentChartController SelectedOverlayItem;
+        protected internal InstrumentChartController SelectedOverlayWrapper { get { return SelectedOverlayItem; } set { SelectedOverlayItem = value; } }
+        protected internal CashItem CurrentCashItemRef;
+        protected internal CashItemSource CashItemState;
+        protected internal ChartWatch ChartActions;
+        protected internal Assets.ChartEngine RenderTimer => applicationClient;
+
+        protected internal AdvancedChartRenderer CurrentSeriesRenderer;
+        protected internal AdvancedChartRenderer Renderer => CurrentSeriesRenderer;
+        protected internal ChartToolManager SignalRenderer;
+        protected internal DrawingToolBar TrackCursorRenderer;
+        protected internal BarSelectionTool BarSelection;
+        protected internal SeasonalityRenderer ChangeSymbolRenderer;
+        protected internal VolumeProfileRenderer LeftVolumeProfile;
+        protected internal VolumeProfileRenderer RightVolumeProfile;
+        protected internal VolumeProfileIndicator FillVolumeProfile;
+        protected internal App.CumulativeCharts.BarPatternRenderer DragRenderer;
+        protected internal TimelinePreview MiniChartRenderer;
+        protected internal App.CumulativeCharts.TickLevel2Chart BidAskRenderer;
+        protected internal DataBoxWindow ChartSession;
+        protected internal BrokerInfoWindow ProfileScaleRenderer;
+        protected internal VwapRenderer CrosshairRenderer;
+        protected internal VolumeDotsRenderer MarkerRenderer;
+        protected internal DividendsInfoWindow TimeLabelRenderer;
+        protected internal IndicatorsRenderer IndicatorsRenderer;
+        protected internal VolumeIndicator VolumeRenderer;
+        protected internal ZoomSelectionTool ZoomSelection;
+        protected internal HighLowOverlay HighLowRenderer;
+        protected internal VisualTradingChartTool OrdersRenderer;
+        protected internal AdvancedCharts.ChartIconButton AlertRenderer;
+        protected internal DataSourceInfoWindow DataSourceInfo;
+        protected internal RulerTool Ruler;
+        protected internal CrossHairRenderer GridRenderer;
+        protected internal App.CumulativeCharts.NewAlertRenderer AlertsRenderer;
+        protected internal App.CumulativeCharts.RectangleSelectTool ClickOverlay;
+        protected internal App.CumulativeCharts.EraserTool InfoOverlay;
+        protected internal BarStatisticsIndicator JumpRenderer;
+
+        protected internal static List<long> UsedChartIds = new List<long>();
+        protected internal static Random IdRandom = new Random();
+        protected internal static bool TradingLimitingEnabled;
+        protected internal long ChartIdValue;
+        protected internal double BarsToRightValue;
+        protected internal double BarsToRightOffsetValue;
+        protected internal int BarsToRightBars;
+        protected internal int BarsToRightOffsetBars;
+        protected internal bool SnapModeValue;
+        protected internal bool ShowLevel2Value;
+        protected internal bool Level2Flag;
+        protected internal bool VolumeDotsFlag;
+        protected internal bool VolumeProfileFlag;
+        protected internal DockStyle VolumeProfileDocking;
+        protected internal bool ShowHistoryStatusFlag;
+        protected internal bool ShowExtendedHours;
+        protected internal bool UseExtraDataSeries;
+        protected internal bool IsRendering;
+        protected internal bool IsShown;
+        protected internal bool IsLocked;
+        protected internal bool IsMouseInside => isMouseInside;
+        protected internal bool LoadingFlag;
+        protected internal bool InitialLoadDone;
+        protected internal bool AutoscaleNeeded;
+        protected internal bool CenterPending;
+        protected internal bool CashPreviewActive;
+        protected internal bool TradingMode;
+        protected internal int PulseTick;
+        protected internal int WidthBase;
+        protected internal int HeightBase;
+        protected internal DrawingBehavior SyncDrawingsMode;
+        protected internal MouseMode MouseDragState;
+        protected internal double DragStartBar;
+        protected internal double DragStartMin;
+        protected internal double DragStartMax;
+        protected internal Point MouseDownPoint;
+        protected internal Point DropPoint;
+        protected internal string DropMessage;
+        protected internal ChartHitMouseEventArgs LastMouseEvent;
+        protected internal ChartHitMouseEventArgs LastMouseArgs { get { return LastMouseEvent; } set { LastMouseEvent = value; } }
+        protected internal ChartTooltip LastTooltip;
+        protected internal ContextMenuStrip ContextMenuOverride;
+        protected internal Control ChartPanel => this;
+        protected internal Rectangle ChartRect => ClientRectangle;
+        protected internal Point MouseLocation => mouseLocation;
+        protected internal Font SmallFont;
+        protected internal new Font DefaultFont;
+        protected internal Color LoadingForeColor;
+        protected internal Color ChartBackgroundColor;
+        protected internal Color BackgroundColor { get { return ChartBackgroundColor; } set { ChartBackgroundColor = value; } }
+        protected internal Brush OverlayBackBrush;
+        protected internal Brush BackgroundBrush;
+        protected internal TextureBrush BackgroundTexture;
+        protected internal string BackgroundImagePathValue;
+        protected internal Bitmap DragOverImage;
+        protected internal string LoadingDataText;
+        protected internal string VwapCalculatingText;
+        protected internal string NoDataText;
+        protected internal string NoDataMessage { get { return noDataMessage; } set { noDataMessage = value; } }
+        protected internal string ErrorText;
+        protected internal DateTime LoadStartTime;
+        protected internal System.Threading.Tasks.Task LoadThread;
+        protected internal System.Threading.Tasks.Task IndicatorThread;
+        protected internal System.Threading.Tasks.Task OverlayThread;
+        protected internal System.Threading.CancellationTokenSource CancellationSource;
+
+        #endregion
     }
 }

@@ -2450,6 +2450,14 @@ return advancedChartActionState;
 /// <summary>
 /// Maps a tool type to its resource key. Types not listed get null.
 /// </summary>
+/// <summary>
+/// The tool's name in the user's language.
+/// </summary>
+public static string GetToolName(DataCacheToolToolType toolType)
+{
+return Localizer.GetString(GetToolTypeKey(toolType));
+}
+
 public static string GetToolTypeKey(DataCacheToolToolType toolType)
 {
 switch (toolType)

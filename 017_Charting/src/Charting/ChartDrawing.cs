@@ -10,6 +10,7 @@ using com.TalnoNor.Trading.cache.Tools;
 using Runtime.Script.Charts.Drawings;
 using Vector = System.Windows.Vector;
 using DrawingState = ChartTools.DrawingState;
+using DataProcessor = global::Charting.ChartActionProcessor;
 
 namespace Charting
 {

@@ -15,6 +15,8 @@ namespace Charting
         private TimeScaleDrawer mTimeScaleDrawer;
         private ZoomButtonsRenderer mZoomButtons;
 
+        public override ChartScrollBar Navigator => mScrollBar;
+
         #region Constructors
         public ChartWindowLayout(AdvancedChartControl advancedChart)
         {

@@ -660,7 +660,7 @@ namespace Charting
         /// <summary>
         /// The area the windows are laid out in.
         /// </summary>
-        protected Rectangle bounds;
+        public Rectangle LayoutRect;
 
         /// <summary>
         /// The main window: overlays draw against its scales.
@@ -708,21 +708,22 @@ namespace Charting
         /// </summary>
         public ChartWindow PrimaryWindow => windows.Count > 0 ? windows[0] : chart;
 
-        public Rectangle LayoutRect
-        {
-            get { return bounds; }
-            set { bounds = value; }
-        }
+        protected Rectangle bounds => LayoutRect;
 
         public Rectangle LocationContainer
         {
-            get { return bounds; }
-            set { bounds = value; }
+            get { return LayoutRect; }
+            set { LayoutRect = value; }
         }
 
-        protected Rectangle mWidgetRect => bounds;
-        public Rectangle Bounds => bounds;
-        public Rectangle ClientArea => bounds;
+        protected Rectangle mWidgetRect => LayoutRect;
+        public Rectangle Bounds => LayoutRect;
+        public Rectangle ClientArea => LayoutRect;
+
+        /// <summary>
+        /// The scroll bar of the layout (the main chart's layout has one).
+        /// </summary>
+        public virtual ChartScrollBar Navigator => null;
 
         /// <summary>
         /// The chart whose main window this layout arranges (the main chart's layout only).

@@ -6,6 +6,7 @@ using ChartTools;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.util;
+using ToolsRenderer = global::Charting.ChartToolController;
 
 namespace Charting
 {

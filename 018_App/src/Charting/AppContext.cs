@@ -11,14 +11,15 @@ namespace Charting
 	/// user's session settings (SessionSettings) and the program's settings document
 	/// (SettingsXmlStore). The callers name it under several namespaces (hv, Core2, AppContext2,
 	/// Session, RssManagement ...); those classes derive from this one in a single line, and the one
-	/// instance is of the last of them, so that it is accepted wherever any of the names is expected
-	/// (panels take it as their constructor's "app").
+	/// instance is of the last of them (Trading.Core.AppContext), which the accessors return, so that
+	/// it is accepted wherever any of the names is expected (panels take it as their constructor's
+	/// "app"). The session settings are made the same way (the last: Session.SessionSettings).
 	/// </summary>
 	public class AppContext
 	{
-		private static AppContext instance;
+		private static global::Trading.Core.AppContext instance;
 
-		private static TradeHistory.SessionSettings settings;
+		private static global::Session.SessionSettings settings;
 
 		private static readonly object creationLock = new object();
 
@@ -28,7 +29,7 @@ namespace Charting
 
 		#region the instance
 
-		public static AppContext Instance
+		public static global::Trading.Core.AppContext Instance
 		{
 			get
 			{
@@ -38,7 +39,7 @@ namespace Charting
 					{
 						if (AppContext.instance == null)
 						{
-							AppContext.instance = AppContext.CreateLast<AppContext>();
+							AppContext.instance = (global::Trading.Core.AppContext)AppContext.CreateLast<AppContext>();
 						}
 					}
 				}
@@ -46,20 +47,20 @@ namespace Charting
 			}
 		}
 
-		public static AppContext Current { get { return AppContext.Instance; } }
-		public static AppContext Core { get { return AppContext.Instance; } }
-		public static AppContext axjs { get { return AppContext.Instance; } }
-		public static AppContext axju { get { return AppContext.Instance; } }
+		public static global::Trading.Core.AppContext Current { get { return AppContext.Instance; } }
+		public static global::Trading.Core.AppContext Core { get { return AppContext.Instance; } }
+		public static global::Trading.Core.AppContext axjs { get { return AppContext.Instance; } }
+		public static global::Trading.Core.AppContext axju { get { return AppContext.Instance; } }
 
-		public static AppContext AppSession() { return AppContext.Instance; }
-		public static AppContext CurrentUser() { return AppContext.Instance; }
-		public static AppContext GetInstance() { return AppContext.Instance; }
-		public static AppContext getInstance() { return AppContext.Instance; }
-		public static AppContext CurrentContext() { return AppContext.Instance; }
-		public static AppContext GetCurrent() { return AppContext.Instance; }
-		public static AppContext GetDefault() { return AppContext.Instance; }
-		public static AppContext GetSharedContext() { return AppContext.Instance; }
-		public static AppContext __ncd62758df94e5f052056185f() { return AppContext.Instance; }
+		public static global::Trading.Core.AppContext AppSession() { return AppContext.Instance; }
+		public static global::Trading.Core.AppContext CurrentUser() { return AppContext.Instance; }
+		public static global::Trading.Core.AppContext GetInstance() { return AppContext.Instance; }
+		public static global::Trading.Core.AppContext getInstance() { return AppContext.Instance; }
+		public static global::Trading.Core.AppContext CurrentContext() { return AppContext.Instance; }
+		public static global::Trading.Core.AppContext GetCurrent() { return AppContext.Instance; }
+		public static global::Trading.Core.AppContext GetDefault() { return AppContext.Instance; }
+		public static global::Trading.Core.AppContext GetSharedContext() { return AppContext.Instance; }
+		public static global::Trading.Core.AppContext __ncd62758df94e5f052056185f() { return AppContext.Instance; }
 
 		/// <summary>
 		/// An instance of the last class of the line that derives from T (T itself when none does).
@@ -134,7 +135,7 @@ namespace Charting
 
 		#region the user's session settings
 
-		public TradeHistory.SessionSettings GetSettings()
+		public global::Session.SessionSettings GetSettings()
 		{
 			if (AppContext.settings == null)
 			{
@@ -142,27 +143,27 @@ namespace Charting
 				{
 					if (AppContext.settings == null)
 					{
-						AppContext.settings = AppContext.CreateLast<TradeHistory.SessionSettings>();
+						AppContext.settings = (global::Session.SessionSettings)AppContext.CreateLast<TradeHistory.SessionSettings>();
 					}
 				}
 			}
 			return AppContext.settings;
 		}
 
-		public TradeHistory.SessionSettings GetSessionSettings() { return this.GetSettings(); }
-		public TradeHistory.SessionSettings getSessionSettings() { return this.GetSettings(); }
-		public TradeHistory.SessionSettings __ne4c9b87fb64783130bfcac02() { return this.GetSettings(); }
-		public TradeHistory.SessionSettings __nd5c86dd62025526d7412c49e() { return this.GetSettings(); }
-		public TradeHistory.SessionSettings CurrentSessionSettings { get { return this.GetSettings(); } }
-		public TradeHistory.SessionSettings ListService { get { return this.GetSettings(); } }
-		public TradeHistory.SessionSettings TimeSettings { get { return this.GetSettings(); } }
-		public TradeHistory.SessionSettings CurrentSettings { get { return this.GetSettings(); } }
-		public TradeHistory.SessionSettings Timezones { get { return this.GetSettings(); } }
-		public TradeHistory.SessionSettings TimeManager { get { return this.GetSettings(); } }
-		public TradeHistory.SessionSettings GetTimeConverter() { return this.GetSettings(); }
-		public TradeHistory.SessionSettings GetTimeZoneConverter() { return this.GetSettings(); }
-		public TradeHistory.SessionSettings GetRegionalSettings() { return this.GetSettings(); }
-		public TradeHistory.SessionSettings GetAccountSettings() { return this.GetSettings(); }
+		public global::Session.SessionSettings GetSessionSettings() { return this.GetSettings(); }
+		public global::Session.SessionSettings getSessionSettings() { return this.GetSettings(); }
+		public global::Session.SessionSettings __ne4c9b87fb64783130bfcac02() { return this.GetSettings(); }
+		public global::Session.SessionSettings __nd5c86dd62025526d7412c49e() { return this.GetSettings(); }
+		public global::Session.SessionSettings CurrentSessionSettings { get { return this.GetSettings(); } }
+		public global::Session.SessionSettings ListService { get { return this.GetSettings(); } }
+		public global::Session.SessionSettings TimeSettings { get { return this.GetSettings(); } }
+		public global::Session.SessionSettings CurrentSettings { get { return this.GetSettings(); } }
+		public global::Session.SessionSettings Timezones { get { return this.GetSettings(); } }
+		public global::Session.SessionSettings TimeManager { get { return this.GetSettings(); } }
+		public global::Session.SessionSettings GetTimeConverter() { return this.GetSettings(); }
+		public global::Session.SessionSettings GetTimeZoneConverter() { return this.GetSettings(); }
+		public global::Session.SessionSettings GetRegionalSettings() { return this.GetSettings(); }
+		public global::Session.SessionSettings GetAccountSettings() { return this.GetSettings(); }
 
 		#endregion
 

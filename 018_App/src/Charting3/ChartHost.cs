@@ -609,6 +609,25 @@ namespace Charting3
         }
 
         /// <summary>
+        /// The series of the instrument and time frame: the quote cache's own when there is one
+        /// (it feeds it quotes), else a new one. subscribe asks for live quotes.
+        /// </summary>
+        public static ChartHost GetOrCreate(InstrumentDescription instrDescr, TimeFrameInfo timeFrameInfo, QuoteCache cache, bool subscribe, bool loadHistory, bool onlyCached)
+        {
+            var existing = cache != null && instrDescr != null ? cache[instrDescr, timeFrameInfo] : null;
+            return existing ?? CreateCashItem(instrDescr, timeFrameInfo, cache, subscribe, loadHistory, onlyCached);
+        }
+
+        /// <summary>
+        /// A new series of the instrument and time frame, of the kind its chart data type asks
+        /// for (ForwardingChart.CreateChartSource).
+        /// </summary>
+        public static ChartHost CreateCashItem(InstrumentDescription instrDescr, TimeFrameInfo timeFrameInfo, QuoteCache cache, bool subscribe, bool loadHistory, bool onlyCached)
+        {
+            return ForwardingChart.CreateChartSource(instrDescr, cache, timeFrameInfo, subscribe);
+        }
+
+        /// <summary>
         /// Runs load on a worker and hands its bars to apply.
         /// </summary>
         public static void LoadAsync(Func<HistoryRequest, List<BaseInterval>> load, HistoryRequest request, Action<List<BaseInterval>> apply)

@@ -28,7 +28,8 @@ namespace Connections {
     public enum MessageReadStatus {
         Mode1 = 1,
         Mode2 = 2,
-        Mode3 = 3
+        Mode3 = 3,
+        DeleteMessage = Mode3
     }
 
     /// <summary>

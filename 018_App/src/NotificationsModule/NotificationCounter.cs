@@ -13,6 +13,12 @@ namespace NotificationsModule {
         public event Action<int> UnreadCountChanged;
         public event Action<IpoEntry> MessageReceived;
 
+        public event Action<IpoEntry> MessageInfoReceived
+        {
+            add { MessageReceived += value; }
+            remove { MessageReceived -= value; }
+        }
+
         public int UnreadCount {
             get { return unreadCount; }
         }

@@ -20,6 +20,13 @@ namespace OrderTypes
         /// если true - то биржа взиамет УГР на позиции, удлавшиеся только по цене покупки, если false - то биржа взимает данный сбор на все позиции
         /// </summary>
         public bool FeeOnBuyOnly;
+        public List<int> SecondaryIds = new List<int>();
+
+        // The names the instrument reads: the allowed order types, and whether only positions
+        // may be decreased.
+        public List<int> PrimaryIds => SessionIds;
+
+        public bool IsActive => FeeOnBuyOnly;
     
         /// <summary>
         /// The Id is set only at construction. A null message would throw on msg.Id before
@@ -40,6 +47,7 @@ namespace OrderTypes
             this.Operations = msg.Operations;
             // Holds the message's list itself; no copy is made here.
             this.SessionIds = msg.SessionIds;
+            this.SecondaryIds = msg.SecondaryIds;
         }
     }
 }

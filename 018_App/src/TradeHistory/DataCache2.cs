@@ -49,6 +49,12 @@ namespace TradeHistory
     using Session = com.TalnoNor.Trading.cache.Session;
     using AccountCache = Accounts2.AccountCache;
     using InstrumentCache = App.DataSource.InstrumentCache;
+    using GroupRegistry = OrderTypes.GroupRegistry;
+    using ChartPeriods = Charting4.ChartPeriods;
+    using OrderRequestMessage = App.Alerts.OrderRequestMessage;
+    using Rules = com.TalnoNor.Trading.cache.Rules;
+    using TradeDirection = Trading.Orders.OptionStyleKind;
+    using ViewMode = OrderTypes.ViewMode;
 	public class DataCache2 : ConnectionBase
 	{
 		public SettingsChangedHandler SyncCallback;
@@ -136,6 +142,11 @@ namespace TradeHistory
 		public bool isLoggedIn;
 
 		public int serverTimeZone;
+
+		/// <summary>
+		/// Hours from UTC to the server's time.
+		/// </summary>
+		public int TimeZoneOffset => serverTimeZone;
 
 		public string serverTimeZoneId;
 
@@ -3292,6 +3303,11 @@ namespace TradeHistory
 			value = new SessionInfo(msg);
 			sessionInfos.TryAdd(value.Id, value);
 		}
+
+		/// <summary>
+		/// The operations of a trading-session status (the orders and times in force it allows).
+		/// </summary>
+		public SessionInfo GetSessionOperations(long id) => FindOptionSeries(id);
 
 		public SessionInfo FindOptionSeries(long id)
 		{

@@ -1,3 +1,4 @@
+using TradeDirection = Trading.Orders.OptionStyleKind;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,3 +1,4 @@
+using TradeDirection = Trading.Orders.OptionStyleKind;
 using OrderDetailsMessage = App.Messages.OrderDetailsMessage;
 using AlertLevel = com.TalnoNor.Trading.cache.AlertLevel;
 using System;

@@ -115,7 +115,6 @@ namespace RREB
 
                 TradeHistory.TradeApplication.Instance.Initialize();
                 Utils.Initialize();
-                Utils.ctrlShiftNumpadEnter();
 
                 TradeServices.AppInfo.NetFramework46Logging();
 

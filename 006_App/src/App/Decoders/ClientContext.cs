@@ -36,11 +36,11 @@ namespace App.Decoders
             {
                 if (msg.Length >= 4)
                 {
-                    com.TalnoNor.Trading.util.Utils.__n93ab36ab64f21d2f8564a0ae("Critical error during message parsing. Length is {0}. Head is {1} {2} {3} {4}",
+                    com.TalnoNor.Trading.util.Utils.Log("Critical error during message parsing. Length is {0}. Head is {1} {2} {3} {4}",
                        msg.Length, msg[0], msg[1], msg[2], msg[3]);
                 } else
                 {
-                    com.TalnoNor.Trading.util.Utils.__n93ab36ab64f21d2f8564a0ae("Critical error during message parsing. Length is {0}.", msg.Length);
+                    com.TalnoNor.Trading.util.Utils.Log("Critical error during message parsing. Length is {0}.", msg.Length);
                 }
                 return new com.TalnoNor.Trading.message.Message[0];
             }
@@ -73,10 +73,10 @@ namespace App.Decoders
                 ReqID = (long)aValue.Value;
             }
 
-            if (com.TalnoNor.Trading.util.Utils.__n3f1056edbb0bd67b4510d16e)
+            if (com.TalnoNor.Trading.util.Utils.IsDebug)
             {
-                if (com.TalnoNor.Trading.util.Utils.__nbb0a8e3ab75bbae6f5aa3bcb(msgtype))
-                    com.TalnoNor.Trading.util.Utils.__n93ab36ab64f21d2f8564a0ae(" in: " + fieldSet.ToString());
+                if (com.TalnoNor.Trading.util.Utils.IsLoggedMessageType(msgtype))
+                    com.TalnoNor.Trading.util.Utils.Log(" in: " + fieldSet.ToString());
             }
 
             if (__n6cd6b45813f26736c09c6dae.__n915790033354c6f22f8ff477.__ne8b309f737159718afeb0bd3 != null)
@@ -88,7 +88,7 @@ namespace App.Decoders
             var decoder = (IMessageConverter)decoders[(int)msgtype];
             if (decoder == null)
             {
-                com.TalnoNor.Trading.util.Utils.__n93ab36ab64f21d2f8564a0ae("Unknown message: " + msgtype);
+                com.TalnoNor.Trading.util.Utils.Log("Unknown message: " + msgtype);
                 return null;
             }
 

@@ -8,21 +8,23 @@ namespace App.Messaging
 {
     internal partial class HeartbeatChecker : IDisposable
     {       
+        private Connections.PingMonitor _pingDispatcher;
+        private MessageProcessor2 _parent;
         private MessageCaches _wrapperManager;
         private bool _isCreatorWorking;
         private double _roundTripDelay;
 
         public bool KeepAlive
         {
-            get { return _pingDispatcher.__ndeca3a2f2b5283ad93026424(); }
-            set { _pingDispatcher.__n602271bc4675c6f45323e930(value); }
+            get { return _pingDispatcher.IsMonitoring; }
+            set { _pingDispatcher.IsMonitoring = value; }
         }
 
         public HeartbeatChecker(MessageProcessor2 parent, MessageCaches wrapperManager)
         {
-            _pingDispatcher = new Messages3.__n03f454e613628a564c0b9298();
-            _pingDispatcher.__n6f58ae72c21a037c4a2b19e8(Ping);
-            _pingDispatcher.__n61b6126c2ed629aae6faf573(OnDisconnect);
+            _pingDispatcher = new Connections.PingMonitor();
+            _pingDispatcher.PingRequested += Ping;
+            _pingDispatcher.Disconnected += OnDisconnect;
             _parent = parent;
             _wrapperManager = wrapperManager;
         }
@@ -32,8 +34,8 @@ namespace App.Messaging
         /// </summary>
         public void Dispose()
         {
-            _pingDispatcher.__n1c2ff6577694a3eb91f9d997(Ping);
-            _pingDispatcher.__nf615271c735d28d1d9c2885f(OnDisconnect);
+            _pingDispatcher.PingRequested -= Ping;
+            _pingDispatcher.Disconnected -= OnDisconnect;
             _pingDispatcher.Dispose();
         }
 

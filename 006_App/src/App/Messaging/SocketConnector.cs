@@ -28,6 +28,7 @@ using RuntimeInfo;
 using Tracing;
 using LorbeVik.Connection;
 using TalnoNor.Messages;
+using EndpointInfo = Connections.HostEndpoint;
 
 namespace App.Messaging {
 internal class SocketConnector {
@@ -72,15 +73,15 @@ internal class SocketConnector {
 		streamParam = new EndpointInfo(targetAddress, port);
 		usessl = connectionsParameters.GetUseSsl();
 		if (Utils.IsDebug == true) {
-			Utils.DebugPrint(string.Concat("connecting to ", streamParam.GetEndpoint()));
+			Utils.DebugPrint(string.Concat("connecting to ", streamParam.Endpoint));
 		}
-		connectedTo = streamParam.GetEndpoint();
+		connectedTo = streamParam.Endpoint;
 		try {
 			this.CloseTcpClient();
 			try {
-				this.tcpClient = new TcpClient(streamParam.GetHost(), streamParam.GetPort());
+				this.tcpClient = new TcpClient(streamParam.Host, streamParam.Port);
 			} catch (Exception ex) {
-				string address = streamParam == null ? "UNKNOWN" : streamParam.GetEndpoint() ?? "";
+				string address = streamParam == null ? "UNKNOWN" : streamParam.Endpoint ?? "";
 				string mode = this.owner?.ParentConnection != null ? this.owner.ParentConnection.Mode.ToString() : "UNKNOWN";
 				Utils.DebugPrint("Cannot create TcpClient; Address: " + address + "; Mode: " + mode + "; Error: " + ex.Message);
 				return result;
@@ -139,7 +140,7 @@ internal class SocketConnector {
 		string[] array = connectionsParameters.GetAddress()
 			.Split(new char[] { ' ', ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
 		if (array.Length == 0) return (string.Empty, null, string.Empty);
-		return AddressParser.Parse(array[0], useSsl);
+		return Connections.WebSocketUrl.ParseAddress(array[0], useSsl);
 	}
 
 	private bool ValidateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) {

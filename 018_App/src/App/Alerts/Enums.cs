@@ -6,6 +6,9 @@ namespace App.Alerts
     {
         Kind0 = 0,
         Kind1 = 1,
+        Commission = Kind0,
+        Standard = Kind0,
+        Spread = Kind1,
     }
 
     /// <summary>
@@ -32,6 +35,11 @@ namespace App.Alerts
         Type8 = 8,
         Type9 = 9,
         Type10 = 10,
+        Success = Type0,
+        Error = Type1,
+        ERR_CANT_CONNECT = Type2,
+        MultiLoginPolicy = Type3,
+        MultiPolicyLastIsValid = Type4,
     }
 
     public enum ModelKind
@@ -57,6 +65,10 @@ namespace App.Alerts
         Flag2 = 2,
         Flag4 = 4,
         Flag8 = 8,
+        Mam = Flag1,
+        Linked = Flag2,
+        InLinkedWorkspace = Flag4,
+        Masked = Flag8,
     }
 
     public enum ConfigurationSettings
@@ -101,13 +113,29 @@ namespace App.Alerts
     public enum MetadataScope
     {
         Code75 = 75,
+        PortfolioGroup = Code75,
+        PortfolioManagement = Code75,
     }
 
+    /// <summary>
+    /// How a stop-loss or take-profit price is given: as the price itself, as an offset level, as
+    /// a distance in points, or trailing.
+    /// </summary>
     public enum OffsetType
     {
         State0 = 0,
         State1 = 1,
         State2 = 2,
         State3 = 3,
+        Price = State0,
+        Absolute = State0,
+        AbsolutePrice = State0,
+        Offset = State1,
+        OFFSET = State1,
+        POINTS = State2,
+        POINTS_OFFSET = State2,
+        Trailing = State3,
+        TrailingOffset = State3,
+        TrailingStop = State3,
     }
 }

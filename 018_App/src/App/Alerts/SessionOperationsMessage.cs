@@ -9,6 +9,10 @@ namespace App.Alerts
         public long RequestId;
         public string SessionName;
         public List<int> SessionIds;
+        /// <summary>
+        /// The times in force the session allows (SessionIds are its order types).
+        /// </summary>
+        public List<int> SecondaryIds = new List<int>();
         public SessionOpeartions Operations;
         public bool IsConfirmed;
 

@@ -79,7 +79,12 @@ namespace App.Messages2
         Code3 = 3,
         Code4 = 4,
         Code5 = 5,
-        Code97 = 97
+        Code97 = 97,
+        // What a property message is about.
+        Account = Code0,
+        User = Code1,
+        UserGroup = Code2,
+        FeatureFlag = Code3
     }
 
     /// <summary>

@@ -3487,7 +3487,7 @@ namespace Trading.Orders
             {
                 if (res.IsContiniousContract)
                 {
-                    IInstrument fixedInstrument = instrument.DataCache?.Context.InstrumentStore.GetInstrumentByTradableIdRouteId(res.TradableId, res.RouteId);
+                    IInstrument fixedInstrument = instrument.DataCache?.Instruments.GetInstrumentByTradableIdRouteId(res.InstrumentDescription.GetCorrectTradableId(), res.RouteId);
                     if (fixedInstrument != null)
                     {
                         res = fixedInstrument;

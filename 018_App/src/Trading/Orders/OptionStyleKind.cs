@@ -11,6 +11,13 @@ namespace Trading.Orders
 
         OptionStyleKindValue1,
 
-        OptionStyleKindValue2
+        OptionStyleKindValue2,
+
+        // The styles under the names the margin and profit rules use (TradeDirection there).
+        NONNCES = OptionStyleKindValue0,
+        European = OptionStyleKindValue1,
+        bdce = OptionStyleKindValue1,
+        BUT_FULL = OptionStyleKindValue2,
+        bdcg = OptionStyleKindValue2
     }
 }

@@ -17,6 +17,7 @@ namespace com.TalnoNor.Trading.util
     using com.TalnoNor.Trading.cache;
     using com.TalnoNor.Trading.message;
     using LorbeVik.Cache.Instruments;
+    using ChartPeriods = Charting4.ChartPeriods;
 
     public partial class Utils
     {

@@ -12,6 +12,8 @@ using Charting;
 
 namespace com.TalnoNor.Trading.util
 {
+    using Rules = com.TalnoNor.Trading.cache.Rules;
+
     public partial class Utils
     {
         /// <summary>
@@ -216,6 +218,7 @@ namespace com.TalnoNor.Trading.util
         public static double GetValueOrDefault(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
         public static double nullToZero(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
         public static double ReplaceNaN(double value) { return Utils.ValueOrDefault(value, 0d); }
+        public static double Round(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
 
         /// <summary>
         /// Returns NaN only when both inputs are NaN. Otherwise a NaN side counts as 0, so NaN + 5

@@ -21,6 +21,14 @@ namespace com.TalnoNor.Trading.util
             return double.Parse(text.Trim().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// The value rounded to that many decimals (half away from zero).
+        /// </summary>
+        public static double Round(double value, int decimals)
+        {
+            return Math.Round(value, decimals, MidpointRounding.AwayFromZero);
+        }
+
         public static double ParseDouble(string text)
         {
             return Utils.ParseNumber(text);

@@ -1,5 +1,4 @@
-// The instrument (Trading.Orders.IInstrument, implemented by CachedInstrument) under the other names the program gives it.
-// Kept apart from GlobalUsings.cs so that these compile (or not) with their own targets.
+// The other names of Trading.Orders.IInstrument.
 global using IInstrument = Trading.Orders.IInstrument;
 global using GAIB = Trading.Orders.IInstrument;
 global using Instrument = Trading.Orders.IInstrument;
@@ -10,4 +9,3 @@ global using TradableInstrument = Trading.Orders.IInstrument;
 global using InstrumentBase = Trading.Orders.IInstrument;
 global using InternalInstrument = Trading.Orders.IInstrument;
 global using MarketInstrument = Trading.Orders.IInstrument;
-global using IDataCacheHolder = Trading.Orders.IDataCacheOwner;

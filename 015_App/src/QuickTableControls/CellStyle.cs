@@ -1,0 +1,247 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace QuickTableControls
+{
+    /// <summary>
+    /// How a table cell is drawn and edited beyond plain text. Kind says what the cell is:
+    /// 4 a check box (a click reports the inverted value), 51 and 208 a link or two-part button
+    /// (a click reports the value), 174 a button (a click runs the column's action), 2 a colour;
+    /// any other kind is edited in place: a list when Items are given, a number box when a range
+    /// or a step is given, else a text box. The rows name Kind also EditorType, CellType,
+    /// IconIndex, Flags ...
+    /// </summary>
+    public class CellStyle
+    {
+        public CellStyle()
+        {
+            IsActive = true;
+            Increment = 1m;
+            Minimum = decimal.MinValue;
+            Maximum = decimal.MaxValue;
+            ClickedIndex = -1;
+        }
+
+        public int Kind { get; set; }
+
+        public int EditorType
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public int CellType
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public int IconIndex
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public int Flags
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public int ButtonFlags
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public int ImageOffset
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public int Alignment
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        /// <summary>The style applies (an inactive style leaves the cell plain).</summary>
+        public bool IsActive { get; set; }
+
+        public bool IsReadOnly { get; set; }
+
+        public bool Editable
+        {
+            get { return !IsReadOnly; }
+            set { IsReadOnly = !value; }
+        }
+
+        /// <summary>The cell's renderer draws it (the table draws no image).</summary>
+        public bool IsCustomPainted { get; set; }
+
+        public bool IsCheckBox { get; set; }
+
+        public string ButtonText { get; set; }
+
+        public Image Image { get; set; }
+
+        public Image HoverImage { get; set; }
+
+        public Image HotImage
+        {
+            get { return HoverImage; }
+            set { HoverImage = value; }
+        }
+
+        public Image ImageDefault
+        {
+            get { return Image; }
+            set { Image = value; }
+        }
+
+        public Image ImageHover
+        {
+            get { return HoverImage; }
+            set { HoverImage = value; }
+        }
+
+        public Image AlternateImage { get; set; }
+
+        public Image ActiveImage { get; set; }
+
+        public Image ActiveHotImage { get; set; }
+
+        public Color ForeColor { get; set; }
+
+        public Color BackColor { get; set; }
+
+        public Font Font { get; set; }
+
+        /// <summary>Digits after the point of the number box.</summary>
+        public int DecimalPlaces { get; set; }
+
+        public decimal Increment { get; set; }
+
+        public decimal Step
+        {
+            get { return Increment; }
+            set { Increment = value; }
+        }
+
+        public decimal Minimum { get; set; }
+
+        public decimal MinValue
+        {
+            get { return Minimum; }
+            set { Minimum = value; }
+        }
+
+        public decimal Maximum { get; set; }
+
+        public decimal MaxValue
+        {
+            get { return Maximum; }
+            set { Maximum = value; }
+        }
+
+        /// <summary>How the number is shown (0 plain, 1 as an offset).</summary>
+        public int Format { get; set; }
+
+        /// <summary>The choices of a list cell.</summary>
+        public List<string> Items { get; set; }
+
+        public List<string> ComboItems
+        {
+            get { return Items; }
+            set { Items = value; }
+        }
+
+        /// <summary>The parts of a two-part cell where it was drawn, by part index.</summary>
+        public Dictionary<int, Rectangle> HitRegions { get; set; }
+
+        /// <summary>The part of the cell last clicked (-1 none).</summary>
+        public int ClickedIndex { get; set; }
+
+        /// <summary>The cell being edited with this style, and the table that edits it.</summary>
+        public QuickTableCell EditingCell { get; set; }
+
+        public QuickTable Owner { get; set; }
+
+        /// <summary>The part of the cell under a point (-1 none).</summary>
+        public int HitTest(Point point)
+        {
+            if (HitRegions != null)
+            {
+                foreach (KeyValuePair<int, Rectangle> region in HitRegions)
+                {
+                    if (region.Value.Contains(point))
+                        return region.Key;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>The control that edits a cell of this style, holding the cell's value.</summary>
+        public static Control CreateEditor(CellStyle style, GridItem item)
+        {
+            object value = style.EditingCell == null ? null : style.EditingCell.Value;
+            string text = style.EditingCell == null ? "" : style.EditingCell.Text;
+            if (style.Items != null)
+            {
+                ComboBox combo = new ComboBox();
+                combo.DropDownStyle = ComboBoxStyle.DropDownList;
+                combo.Items.AddRange(style.Items.ToArray());
+                combo.SelectedIndex = style.Items.IndexOf(text);
+                return combo;
+            }
+            if (value is double || value is decimal || value is int || value is long || style.DecimalPlaces > 0)
+            {
+                NumericUpDown number = new NumericUpDown();
+                number.DecimalPlaces = style.DecimalPlaces;
+                number.Minimum = style.Minimum;
+                number.Maximum = style.Maximum;
+                number.Increment = style.Increment;
+                decimal current = 0m;
+                if (value != null)
+                {
+                    try
+                    {
+                        current = Convert.ToDecimal(value);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                number.Value = Math.Max(number.Minimum, Math.Min(number.Maximum, current));
+                return number;
+            }
+            TextBox box = new TextBox();
+            box.Text = text;
+            return box;
+        }
+
+        /// <summary>The value an editor holds (the chosen index of a list in selIndex, else -1).</summary>
+        public static object GetEditorValue(Control editor, out int selIndex)
+        {
+            selIndex = -1;
+            ComboBox combo = editor as ComboBox;
+            if (combo != null)
+            {
+                selIndex = combo.SelectedIndex;
+                return combo.SelectedItem;
+            }
+            NumericUpDown number = editor as NumericUpDown;
+            if (number != null)
+                return (double)number.Value;
+            return editor.Text;
+        }
+
+        public static void ReleaseEditor(Control editor)
+        {
+            editor.Dispose();
+        }
+    }
+}

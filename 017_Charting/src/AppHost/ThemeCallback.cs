@@ -1,0 +1,4 @@
+namespace AppHost
+{
+    public delegate void ThemeCallback();
+}

@@ -1,0 +1,92 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Threading;
+
+namespace com.TalnoNor.Trading.util
+{
+    /// <summary>
+    /// Trading switches the panels share (stop-limit orders, read-only mode), line dash styles by
+    /// their index in the settings, and small helpers of the panels.
+    /// </summary>
+    public partial class Utils
+    {
+        #region stop orders sent as stop-limit
+
+        /// <summary>
+        /// Stop orders are sent as stop-limit orders, the limit StopLimitOffset ticks beyond the stop.
+        /// </summary>
+        public static bool UseStopLimitOrders;
+
+        public static int StopLimitOffset = 3;
+
+        public static bool UseStopLimit() { return Utils.UseStopLimitOrders; }
+        public static bool IsStopLimitEnabled() { return Utils.UseStopLimitOrders; }
+        public static int StopLimitOffsetTicks { get { return Utils.StopLimitOffset; } }
+        public static int StopLimitOffsetPoints { get { return Utils.StopLimitOffset; } }
+
+        #endregion
+
+        #region read-only mode: the terminal shows but does not trade
+
+        public static bool IsTradingLocked() { return Utils.IsReadOnlyMode; }
+        public static bool IsViewOnly() { return Utils.IsReadOnlyMode; }
+        public static bool IsLite() { return Utils.IsReadOnlyMode; }
+        public static bool IsTradingDisabled() { return Utils.IsReadOnlyMode; }
+        public static bool IsLiteMode { get { return Utils.IsReadOnlyMode; } }
+
+        #endregion
+
+        #region dash styles by their index (0 solid, 1 dash, 2 dot, 3 dash-dot, 4 dash-dot-dot)
+
+        public static Pen ApplyLineStyle(Pen pen, int style)
+        {
+            pen.DashStyle = style >= (int)DashStyle.Solid && style <= (int)DashStyle.DashDotDot ? (DashStyle)style : DashStyle.Solid;
+            return pen;
+        }
+
+        public static Pen SetDashStyle(Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
+        public static Pen ApplyDashStyle(Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
+        public static Pen SetDashedStyle(Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
+
+        #endregion
+
+        #region panels' helpers
+
+        /// <summary>
+        /// Text centred both ways.
+        /// </summary>
+        public static readonly StringFormat CenteredFormat = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
+
+        /// <summary>
+        /// The pause between the bars a backtest replays (0: as fast as it can).
+        /// </summary>
+        public static int BacktestingDelay;
+
+        public static double ValidOrDefault(double value, double defaultValue)
+        {
+            return double.IsNaN(value) || double.IsInfinity(value) ? defaultValue : value;
+        }
+
+        /// <summary>
+        /// Decimals to show a value with: at least min, more for small values (up to max), so that
+        /// two significant digits remain.
+        /// </summary>
+        public static int GetDecimals(double value, int min, int max)
+        {
+            double abs = Math.Abs(value);
+            int decimals = min;
+            while (decimals < max && abs > 0 && abs < Math.Pow(10, 1 - decimals))
+            {
+                decimals++;
+            }
+            return decimals;
+        }
+
+        public static void LogDebug(string text) { Utils.DebugPrint(text); }
+        public static void __na36b0b87ae01c2d8a882d64f(Exception e) { Utils.LogException(e, null); }
+        public static void __na36b0b87ae01c2d8a882d64f(Exception e, string comment) { Utils.LogException(e, comment); }
+
+        #endregion
+    }
+}

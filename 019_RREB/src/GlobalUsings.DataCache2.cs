@@ -1,0 +1,2 @@
+// The other names of TradeHistory.DataCache2.
+global using DataCache = TradeHistory.DataCache2;

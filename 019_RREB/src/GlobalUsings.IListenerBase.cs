@@ -1,0 +1,2 @@
+// The other names of App.Alerts.IListenerBase.
+global using IQuoteSubscriber = App.Alerts.IListenerBase;

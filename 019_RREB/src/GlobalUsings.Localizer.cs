@@ -1,0 +1,2 @@
+// The other names of Localization.Localizer.
+global using Localizer = Localization.Localizer;

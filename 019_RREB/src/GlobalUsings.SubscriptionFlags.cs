@@ -1,0 +1,3 @@
+// The other names of TradeHistory.SubscriptionFlags.
+global using QuoteFlag = TradeHistory.SubscriptionFlags;
+global using InstrumentEvent = TradeHistory.SubscriptionFlags;

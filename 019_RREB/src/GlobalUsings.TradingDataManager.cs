@@ -1,0 +1,2 @@
+// The other names of TradeHistory.TradingDataManager.
+global using MultiDataCache = TradeHistory.TradingDataManager;
