@@ -551,3 +551,4 @@ namespace selraren.tradingtechnologies.utilities { }
 namespace tcgui.table { }
 namespace ugsB { }
 namespace yup { }
+namespace TradeGraphics { }

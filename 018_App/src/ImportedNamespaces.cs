@@ -87,3 +87,6 @@ namespace ho { }
 namespace hr { }
 namespace hw { }
 namespace ib { }
+namespace Calendar { }
+namespace Instruments2 { }
+namespace Orders2 { }

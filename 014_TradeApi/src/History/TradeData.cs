@@ -101,9 +101,8 @@ namespace TradeApi.History
 
         private string GetSourceName(BuyerSeller bs, int offset)
         {
-            // Without a session, a connection, a cache or a client for this instrument, the name
-            // is null.
-            var client = SessionManager.GetCurrentSession()?.Connection?.DCache?.FindClient(instrument?.InternalInstrument);
+            // Without the program's data cache or brokers for this instrument, the name is null.
+            var client = TradeHistory.TradeApplication.Instance?.TradeManager?.DCache?.GetBrokers(cashItem.GetInstrument());
             if (client == null)
             {
                 return null;
@@ -113,15 +112,15 @@ namespace TradeApi.History
             {
                 return null;
             }
-            // Only entries that carry price points have buyer and seller ids. Every other entry
-            // gives null.
-            if (!interval.PricePoints.HasValue)
+            // Only trades that carry broker ids have a buyer and a seller: the buyer's id is the
+            // high 16 bits, the seller's the low 16. Every other entry gives null.
+            if (!interval.Brokers.HasValue)
             {
                 return null;
             }
-            return client.GetSource(bs == BuyerSeller.Buyer
-                ? interval.PricePoints.Value.Buyer
-                : interval.PricePoints.Value.Seller);
+            return client[bs == BuyerSeller.Buyer
+                ? interval.Brokers.Value.High16
+                : interval.Brokers.Value.Low16].DisplayText;
         }
 
         #endregion

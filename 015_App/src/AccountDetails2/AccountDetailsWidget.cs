@@ -969,7 +969,7 @@ namespace AccountDetails2
             if (accountNumberWidgetItemText != widgetItemText)
             {
                 accountNumberWidgetItemText = widgetItemText;
-                PanelNameAttribute.TooltipManager.GetInstance().ShowTooltip(this, accountNumberWidgetItemText, PanelNameAttribute.TooltipKind.Simple, RectangleToScreen(nameArea), true, false);
+                TooltipManager.GetInstance().ShowTooltip(this, accountNumberWidgetItemText, PanelNameAttribute.TooltipKind.Simple, RectangleToScreen(nameArea), true, false);
             }
         }
 
@@ -1479,46 +1479,46 @@ namespace AccountDetails2
             // The alpha of 61 out of 255 makes the account-type background roughly 24% opaque.
             int transparency = 61;
 
-            backDefaultTPButtonBrush = Globals.BrushFactory.CreateSolidBrush(
+            backDefaultTPButtonBrush = BrushFactory.CreateSolidBrush(
                 Color.FromArgb(transparency, colors.AccountDetailsWidget_DemoColor));
 
-            columnSplitterUnsensitivePen = Globals.BrushFactory.CreatePen(
+            columnSplitterUnsensitivePen = BrushFactory.CreatePen(
                 colors.AccountDetailsWidget_DemoColor);
 
-            backLiveTPButtonBrush = Globals.BrushFactory.CreateSolidBrush(
+            backLiveTPButtonBrush = BrushFactory.CreateSolidBrush(
                 Color.FromArgb(transparency, colors.AccountDetailsWidget_LiveColor));
 
-            columnSplitterUnsensitivePenLive = Globals.BrushFactory.CreatePen(
+            columnSplitterUnsensitivePenLive = BrushFactory.CreatePen(
                 colors.AccountDetailsWidget_LiveColor);
 
-            backContestTPButtonBrush = Globals.BrushFactory.CreateSolidBrush(
+            backContestTPButtonBrush = BrushFactory.CreateSolidBrush(
                 Color.FromArgb(transparency, colors.AccountDetailsWidget_ContestColor));
 
-            columnSplitterUnsensitivePenContest = Globals.BrushFactory.CreatePen(
+            columnSplitterUnsensitivePenContest = BrushFactory.CreatePen(
                 colors.AccountDetailsWidget_ContestColor);
 
-            nameColorBrush = Globals.BrushFactory.CreateSolidBrush(
+            nameColorBrush = BrushFactory.CreateSolidBrush(
                 colors.AccountDetailsWidget_ForegroundColor);
 
-            accountTypeTextBrush = Globals.BrushFactory.CreateSolidBrush(
+            accountTypeTextBrush = BrushFactory.CreateSolidBrush(
                 colors.AccountDetailsWidget_AccountTypeForegroundColor);
 
-            accountNumberBrush = Globals.BrushFactory.CreateSolidBrush(
+            accountNumberBrush = BrushFactory.CreateSolidBrush(
                 colors.AccountDetailsWidget_AccountForegroundColor);
 
-            columnSplitterDarkPen = Globals.BrushFactory.CreatePen(
+            columnSplitterDarkPen = BrushFactory.CreatePen(
                 colors.Window_DarkBorderColor);
-            columnSplitterPen = Globals.BrushFactory.CreatePen(
+            columnSplitterPen = BrushFactory.CreatePen(
                 colors.Window_ActiveBorderColor);
 
-            selectedItemRowForegroundBrush = Globals.BrushFactory.CreateSolidBrush(
+            selectedItemRowForegroundBrush = BrushFactory.CreateSolidBrush(
                 colors.AccountDetailsWidget_SelectedItem_DefaultRow_ForegroundColor);
 
-            selectedItemForegroundBrush = Globals.BrushFactory.CreateSolidBrush(
+            selectedItemForegroundBrush = BrushFactory.CreateSolidBrush(
                 colors.AccountDetailsWidget_SelectedItem_SelectedRow_ForegroundColor);
 
-            positiveValueBrush = Globals.BrushFactory.CreateSolidBrush(colors.TableValueUpForeColor);
-            negativeValueBrush = Globals.BrushFactory.CreateSolidBrush(colors.TableValueDownForeColor);
+            positiveValueBrush = BrushFactory.CreateSolidBrush(colors.TableValueUpForeColor);
+            negativeValueBrush = BrushFactory.CreateSolidBrush(colors.TableValueDownForeColor);
 
             // hoverBrush and unhoverBrush are readonly instances created once. Only their colors
             // change on a theme switch.

@@ -6,7 +6,6 @@ using Accounts;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using Instruments2;
-using OffsetMode;
 using Resources;
 
 namespace AccountImport

@@ -148,7 +148,7 @@ namespace AccountLookup
             setDropDownStyle();
         }
 
-        private void Instance_AccountAdded(Core2.DataCache sender, com.TalnoNor.Trading.cache.Account acc)
+        private void Instance_AccountAdded(DataCache sender, com.TalnoNor.Trading.cache.Account acc)
         {
             setDropDownStyle();
         }

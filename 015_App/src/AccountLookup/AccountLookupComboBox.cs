@@ -11,7 +11,6 @@ using App.Trees;
 using Bindings2;
 using Controls2;
 using Instruments2;
-using OffsetMode;
 using Resources;
 using Screens;
 using TextSearch.Filters;

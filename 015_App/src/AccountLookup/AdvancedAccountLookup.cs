@@ -566,7 +566,7 @@ namespace AccountLookup
 						// cannot be found the group falls back to the root.
 						if (userGroup.GetParentId() > 0L)
 						{
-							AppContext2.DataCache dataCache = AppContext2.AppContext.CurrentUser().Session.FindDataCache(((com.TalnoNor.Trading.message.Message)userGroup).VendorName);
+							DataCache dataCache = AppContext2.AppContext.CurrentUser().Session.FindDataCache(((com.TalnoNor.Trading.message.Message)userGroup).VendorName);
 							if (dataCache != null)
 							{
 								IOrderEntryView.ComboItem2 parentGroup = dataCache.GetGroups().Get(userGroup.GetParentId());

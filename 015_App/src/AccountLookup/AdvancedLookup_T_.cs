@@ -323,7 +323,7 @@ internal partial class AdvancedLookup<T> : AdvancedComboBox, ILocalizable, ICont
     AutoComplete = true;
     OneItemMode = true;
     SelectAlways = false;
-    Controls2.TooltipManager.Current2().SetTooltip(this.comboTextBox, string.Empty, false, false);
+    TooltipManager.Current2().SetTooltip(this.comboTextBox, string.Empty, false, false);
     ThemeChanged();
     Localize();
   }
@@ -412,10 +412,10 @@ internal partial class AdvancedLookup<T> : AdvancedComboBox, ILocalizable, ICont
     // would be clipped.
     if (TextRenderer.MeasureText(this.comboTextBox.Text, this.comboTextBox.Font).Width > base.Width - 22)
     {
-      Controls2.TooltipManager.Current2().SetTooltip(this.comboTextBox, this.comboTextBox.Text, base.TooltipDirection, default(Rectangle), false, false);
+      TooltipManager.Current2().SetTooltip(this.comboTextBox, this.comboTextBox.Text, base.TooltipDirection, default(Rectangle), false, false);
       return;
     }
-    Controls2.TooltipManager.Current2().RemoveTooltip(this.comboTextBox);
+    TooltipManager.Current2().RemoveTooltip(this.comboTextBox);
   }
 
   public event EventHandler StandardSelectedItemsChanged;

@@ -12,7 +12,6 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox;
 
 using AppSettings;
-using AppContext2;
 using Calendar;
 using InstrumentFilters;
 using Localization;

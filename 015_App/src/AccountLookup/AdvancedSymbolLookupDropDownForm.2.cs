@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using App.Controls.Trees;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using Localization;

@@ -195,10 +195,10 @@ namespace AccountLookup
             // often, and most of those events do not change the text.
             if (currentToolTip != toolTip)
             {
-                global::Controls2.TooltipManager.Current2().SetToolTip(this, toolTip, false, false);
+                global::TooltipManager.Current2().SetToolTip(this, toolTip, false, false);
                 // The overflow dropdown is a separate window, so it needs its own registration for
                 // hidden buttons to show a tooltip.
-                global::Controls2.TooltipManager.Current2().SetToolTip(this.OverflowButton.DropDown, toolTip, false, false);
+                global::TooltipManager.Current2().SetToolTip(this.OverflowButton.DropDown, toolTip, false, false);
                 currentToolTip = toolTip;
             }
         }
@@ -458,8 +458,8 @@ namespace AccountLookup
         {
             // Both tooltip registrations made in ShowToolTip are removed. This runs on every
             // Dispose call, whether or not disposing is true.
-            global::Controls2.TooltipManager.Current2().RemoveToolTip(this);
-            global::Controls2.TooltipManager.Current2().RemoveToolTip(this.OverflowButton.DropDown);
+            global::TooltipManager.Current2().RemoveToolTip(this);
+            global::TooltipManager.Current2().RemoveToolTip(this.OverflowButton.DropDown);
             base.Dispose(disposing);
         }
         #endregion

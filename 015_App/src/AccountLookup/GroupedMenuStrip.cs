@@ -124,23 +124,23 @@ namespace AccountLookup
 
             // With DWM composition on, the drop-down's own shadow is turned off and the window
             // frame is styled on every paint of the drop-down.
-            if (Controls2.NativeMethods.IsDwmEnabled)
+            if (NativeMethods.IsDwmEnabled)
             {
                 groupItem.DropDown.DropShadowEnabled = false;
 
                 groupItem.DropDown.Paint += (object sender, PaintEventArgs e) =>
                 {
                     int useRoundedCorners = 2;
-                    Controls2.NativeMethods.DwmSetWindowAttribute(groupItem.DropDown.Handle, 2, ref useRoundedCorners, 4);
-                    Controls2.NativeMethods.ApplyFrameStyle(groupItem.DropDown.Handle);
-                    Controls2.NativeMethods.DwmMargins margins = new Controls2.NativeMethods.DwmMargins
+                    NativeMethods.DwmSetWindowAttribute(groupItem.DropDown.Handle, 2, ref useRoundedCorners, 4);
+                    NativeMethods.ApplyFrameStyle(groupItem.DropDown.Handle);
+                    NativeMethods.DwmMargins margins = new NativeMethods.DwmMargins
                     {
                         LeftWidth = 1,
                         RightWidth = 0,
                         TopHeight = 0,
                         BottomHeight = 0
                     };
-                    Controls2.NativeMethods.DwmExtendFrameIntoClientArea(groupItem.DropDown.Handle, ref margins);
+                    NativeMethods.DwmExtendFrameIntoClientArea(groupItem.DropDown.Handle, ref margins);
                 };
             }
 

@@ -14,7 +14,6 @@ using HotKeys;
 using AppSettings;
 using Localization;
 using Contracts;
-using AppContext2;
 using System.Collections.Concurrent;
 
 namespace AccountLookup

@@ -7,7 +7,7 @@ namespace AccountLookup
     using System.Windows.Forms;
     using com.TalnoNor.Trading.controls.AdvancedStyle;
 
-    public partial class RefreshableNumericPanel : UserControl, Localization.IThemeAware
+    public partial class RefreshableNumericPanel : UserControl, IThemeAware
     {
         public AdvancedNumeric NumericInput => numericInput?.InnerNumeric;
 

@@ -53,5 +53,16 @@ namespace AccountLookup
         public bool AlignRight { get { return rightAligned; } }
         public ToolStripItemDisplayStyle DisplayStyle { get { return displayStyle; } }
         public bool Visible { get { return visible; } set { visible = value; } }
+
+        /// <summary>
+        /// What the caller of the command hands it with the click, e.g. the workspace of the tab
+        /// whose menu was opened.
+        /// </summary>
+        public object Context { get; set; }
+
+        // The text key under the other names its callers use.
+        public string TitleKey { get { return text; } }
+        public string NameKey { get { return text; } }
+        public string Key { get { return id; } }
     }
 }

@@ -1,5 +1,4 @@
 using Controls2;
-using OffsetMode;
 
 namespace AccountLookup
 {

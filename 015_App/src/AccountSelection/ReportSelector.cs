@@ -14,7 +14,6 @@ using App.Panels;
 using Controls2;
 using Instruments2;
 using LoadingIndicators;
-using OffsetMode;
 using OrderEntry2;
 using QuickTableControls;
 using ReportRequests;
@@ -563,7 +562,7 @@ namespace AccountSelection
 					foreach (DictionaryEntry table in requestTable)
 					{
 						ReportRequest pTable2 = (ReportRequest)table.Value;
-						Core2.DataCache dataCache = (Core2.DataCache)table.Key;
+						DataCache dataCache = (DataCache)table.Key;
 						// Non-external reports make no server call; CompleteReport runs straight
 						// away, with a null response, on the worker thread.
 						if (allowedReport.ExternalType)
@@ -947,7 +946,7 @@ namespace AccountSelection
 			case AllowedReportParamType.AccountGroup:
 			case AllowedReportParamType.AccountsAndGroups:
 			{
-				Core2.DataCache userDC = Core2.AppContext.AppSession().AccountData.GetDataCache(currentDataCacheKey);
+				DataCache userDC = Core2.AppContext.AppSession().AccountData.GetDataCache(currentDataCacheKey);
 				// Returns null when the cache has exactly one account; the caller then skips the
 				// param.
 				if (userDC == null || userDC.GetAccounts().GetAccountList(true, true, false).Count != 1)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Instruments2;
-using OffsetMode;
 using AccountSelection;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;

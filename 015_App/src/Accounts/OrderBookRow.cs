@@ -39,7 +39,7 @@ namespace Accounts
         /// <summary>
         /// This overload keeps only a fallback cache and leaves both expirations null.
         /// </summary>
-        public OrderBookRow(Core2.DataCache dataCache, OrderHistory ordHist, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        public OrderBookRow(DataCache dataCache, OrderHistory ordHist, Core2.SessionSettings sessionSettings) : base(sessionSettings)
         {
             this.itemKey = "";
             this.listeners = new ArrayList();
@@ -616,7 +616,7 @@ namespace Accounts
 
         private Core2.ApplicationHost dataCache { get; }
         
-        private Core2.DataCache fallbackDataCache
+        private DataCache fallbackDataCache
         {
             get;
         }

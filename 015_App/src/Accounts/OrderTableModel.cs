@@ -24,7 +24,7 @@ namespace Accounts
         /// The listener list and header keys are set before CurrentOrder so that the setter's
         /// handler hookup and balance lookup run on a fully set up object.
         /// </summary>
-        public OrderTableModel(Core2.DataCache baseDataCache, Order order, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        public OrderTableModel(DataCache baseDataCache, Order order, Core2.SessionSettings sessionSettings) : base(sessionSettings)
         {
             accountData = Core2.AppContext.AppSession().AccountData;
             itemListeners = new ArrayList(10);

@@ -3,7 +3,6 @@
 using Core2;
 using Instruments2;
 using ITableItem2;
-using OffsetMode;
 using Resources;
 using System;
 using System.Collections;

@@ -9,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using PricingLibrary;
 using Resources;
-using OffsetMode;
 using AccountSelection;
 using ITableItem2;
 

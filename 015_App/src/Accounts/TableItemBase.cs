@@ -183,9 +183,9 @@ namespace Accounts
 
 		protected bool updatesEnabled;
 
-		protected Dictionary<int, Color> backColors;
+		public Dictionary<int, Color> backColors;
 
-		protected Dictionary<int, Color> foreColors;
+		public Dictionary<int, Color> foreColors;
 
 		protected Dictionary<int, object> cellValues;
 

@@ -17,7 +17,7 @@ using QuickTableControls;
 
 namespace Accounts
 {
-	public class WatchlistItem : TableItemBase, ITableItem2.ITableItem, OffsetMode.IQuoteListener, IDisposable, IItemFormatter
+	public class WatchlistItem : TableItemBase, ITableItem2.ITableItem, IQuoteListener, IDisposable, IItemFormatter
 	{
 		private string comment;
 		private InstrumentDescription description;

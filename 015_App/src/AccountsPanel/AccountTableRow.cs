@@ -1,4 +1,3 @@
-using AppContext2;
 using Calendar;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;

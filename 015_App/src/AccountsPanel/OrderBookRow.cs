@@ -5,7 +5,6 @@ using HotKeys;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Orders;
-using AppContext2;
 using LorbeVik.Cache.Instruments;
 using System.Drawing.Printing;
 using Calendar;
@@ -22,7 +21,7 @@ namespace AccountsPanel
         /// Either format stays null when the order, its instrument or the global cache is missing,
         /// and the label code then falls back to appending the raw Exp1 or Exp2 text.
         /// </summary>
-        public OrderBookRow(AppContext2.DataCache2 dataCache, com.TalnoNor.Trading.cache.OrderHistory ordHist,
+        public OrderBookRow(DataCache dataCache, com.TalnoNor.Trading.cache.OrderHistory ordHist,
             AppContext2.SessionSettings sessionSettings) :
             base(sessionSettings)
 
@@ -50,7 +49,7 @@ namespace AccountsPanel
         /// This overload leaves both price formats null, so every amount label for such a row takes
         /// the "value plus Exp1/Exp2" fallback.
         /// </summary>
-        public OrderBookRow(AppContext2.DataCache dataCache, com.TalnoNor.Trading.cache.OrderHistory ordHist,
+        public OrderBookRow(DataCache dataCache, com.TalnoNor.Trading.cache.OrderHistory ordHist,
             AppContext2.SessionSettings sessionSettings) :
             base(sessionSettings)
         {

@@ -134,7 +134,7 @@ namespace AccountsPanel
         /// Rows built with a DataCache resolve SL/TP and bound-order rights through that cache in
         /// GetColumnParams; permissions is still set so the fallback branches have a source.
         /// </summary>
-        public OrderRow(AppContext2.DataCache baseDataCache, Calendar.Order order, AppContext2.SessionSettings sessionSettings) : base(sessionSettings)
+        public OrderRow(DataCache baseDataCache, Calendar.Order order, AppContext2.SessionSettings sessionSettings) : base(sessionSettings)
         {
             permissions = AppContext2.AppContext.CurrentUser().MultiCache;
 
@@ -151,7 +151,7 @@ namespace AccountsPanel
         /// Rows built with a DataCache2 leave dataCache null, so GetColumnParams checks rights
         /// through permissions, which here is the passed cache rather than the current user's.
         /// </summary>
-        public OrderRow(AppContext2.DataCache2 multiCache, Calendar.Order order, AppContext2.SessionSettings sessionSettings) : base(sessionSettings)
+        public OrderRow(DataCache multiCache, Calendar.Order order, AppContext2.SessionSettings sessionSettings) : base(sessionSettings)
         {
             permissions = AppContext2.AppContext.CurrentUser().MultiCache;
 

@@ -35,9 +35,9 @@ namespace AccountsPanel
             }
         }
 
-        private AppContext2.DataCache FOMSDataCache;
-        private AppContext2.DataCache2 dg;
-        private AppContext2.DataCache greeksDataCache;
+        private DataCache FOMSDataCache;
+        private DataCache dg;
+        private DataCache greeksDataCache;
         private string wrongPriceString;
         private List<HotKeys.IItemListener> itemListeners;
 
@@ -77,7 +77,7 @@ namespace AccountsPanel
         /// FOMSDataCache and greeksDataCache null, and because greeksDataCache is null the greek
         /// columns show their default values.
         /// </summary>
-        public PositionItem(AppContext2.DataCache2 dataCache, Calendar.IPosition pos, AppContext2.SessionSettings sessionSettings) : base(sessionSettings)
+        public PositionItem(DataCache dataCache, Calendar.IPosition pos, AppContext2.SessionSettings sessionSettings) : base(sessionSettings)
         {
             dg = AppContext2.AppContext.CurrentUser().CurrentServer;
             wrongPriceString = Localization.Localizer.GetString("general.trading.priceNotAvailable");
@@ -97,7 +97,7 @@ namespace AccountsPanel
         /// server. greeksDataCache is never set, so GetGreek always gets null and returns its
         /// defaults: delta 1, everything else 0.
         /// </summary>
-        public PositionItem(AppContext2.DataCache dataCache, Calendar.IPosition pos, AppContext2.SessionSettings sessionSettings) : base(sessionSettings)
+        public PositionItem(DataCache dataCache, Calendar.IPosition pos, AppContext2.SessionSettings sessionSettings) : base(sessionSettings)
         {
             dg = AppContext2.AppContext.CurrentUser().CurrentServer;
             wrongPriceString = Localization.Localizer.GetString("general.trading.priceNotAvailable");
@@ -249,7 +249,7 @@ namespace AccountsPanel
         /// scaled by the signed amount. Rho and IV are left unscaled. When there is no cache, no
         /// position or no instrument, it returns delta = 1 and 0 for everything else.
         /// </summary>
-        double GetGreek(string type, AppContext2.DataCache greeksCache)
+        double GetGreek(string type, DataCache greeksCache)
         {
             double res = 0;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using AccountsUi;
-using AppContext2;
 using Calendar;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;

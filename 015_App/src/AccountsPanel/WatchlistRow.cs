@@ -12,7 +12,6 @@ using IOrderEntryView;
 using HotKeys;
 using QuickTables;
 using Localization;
-using AppContext2;
 using Calendar;
 using AccountLookup;
 using AccountsUi;

@@ -7,7 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using AppContext2;
 using Calendar;
 using Contracts;
 using System.Linq;

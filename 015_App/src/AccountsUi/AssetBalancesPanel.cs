@@ -21,7 +21,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Localization;
 using Orders2;
-using AppContext2;
 using Calendar;
 
 namespace AccountsUi

@@ -15,7 +15,6 @@ using QuickTables;
 using Dialogs;
 using AppSettings;
 using Localization;
-using AppContext2;
 using Calendar;
 using AppContext = AppContext2.AppContext;
 

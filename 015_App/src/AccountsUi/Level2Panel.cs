@@ -6,7 +6,7 @@ using com.TalnoNor.Trading.util;
 
 namespace AccountsUi
 {
-	public class Level2Panel : System.Windows.Forms.Panel, IOrderEntryView.IQuoteListener, ILocalizable, Localization.IThemeAware, Theming.IContentControl
+	public class Level2Panel : System.Windows.Forms.Panel, IQuoteListener, ILocalizable, IThemeAware, Theming.IContentControl
 	{
 		private System.Collections.Generic.Dictionary<OrderSide, AppContext2.ColorBrush[]> backBrushes;
 		private System.Collections.Generic.Dictionary<OrderSide, AppContext2.ColorBrush[]> foreBrushes;
@@ -1206,7 +1206,7 @@ namespace AccountsUi
 			// right-align bars in the bids table.
 			this.RightToLeftBars = true;
 			this.ThemeChanged();
-			System.Action<AppContext2.DataCache, Calendar.Order> orderHandler = new System.Action<AppContext2.DataCache, Calendar.Order>(this.OnOrderChanged);
+			System.Action<DataCache, Calendar.Order> orderHandler = new System.Action<DataCache, Calendar.Order>(this.OnOrderChanged);
 			this.scrollBar.SubscribeForParentContainerMouseEvents(null);
 			AppContext2.AppContext.CurrentUser().Connection.GetOrderEvents().AdpriviTecddedHandler(orderHandler);
 			AppContext2.AppContext.CurrentUser().Connection.GetOrderEvents().AddOrderChangedHandler(orderHandler);
@@ -2471,7 +2471,7 @@ namespace AccountsUi
 			this.timerBusy = false;
 		}
 		
-		private void OnOrderChanged(AppContext2.DataCache sender, Calendar.Order order)
+		private void OnOrderChanged(DataCache sender, Calendar.Order order)
 		{
 			if (order != null && Calendar.NumberFormat.IsSameInstrument(order.InstrumentId, this.instrument))
 			{
@@ -2736,7 +2736,7 @@ namespace AccountsUi
 				}
 				// Delegates compare equal by target and method, so freshly created ones remove the
 				// handlers added in the constructor.
-				System.Action<AppContext2.DataCache, Calendar.Order> orderHandler = new System.Action<AppContext2.DataCache, Calendar.Order>(this.OnOrderChanged);
+				System.Action<DataCache, Calendar.Order> orderHandler = new System.Action<DataCache, Calendar.Order>(this.OnOrderChanged);
 				AppContext2.AppContext.CurrentUser().Connection.GetOrderEvents().RemoveOrderAddedHandler(orderHandler);
 				AppContext2.AppContext.CurrentUser().Connection.GetOrderEvents().RemoveOrderChangedHandler(orderHandler);
 				AppContext2.AppContext.CurrentUser().Connection.GetOrderEvents().RemoveOrderRemovedHandler(orderHandler);

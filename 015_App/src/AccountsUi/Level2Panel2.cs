@@ -12,7 +12,7 @@ using com.TalnoNor.Trading.util;
 
 namespace AccountsUi
 {
-	public partial class Level2Panel2 : Panel, IOrderEntryView.IQuoteListener, Localization.__nac9fcda32dec521f4f588b94, Localization.__n07ce217700cedcf606d48afb, Theming.IContentControl
+	public partial class Level2Panel2 : Panel, IQuoteListener, Localization.__nac9fcda32dec521f4f588b94, Localization.__n07ce217700cedcf606d48afb, Theming.IContentControl
 	{
 		public string Guid
 		{
@@ -506,13 +506,13 @@ namespace AccountsUi
 			this.ColumnsRightAligned = true;
 			this.ThemeChanged();
 			this.knx.SubscribeForParentContainerMouseEvents(null);
-			AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__nb965f0886b25bae4051d323f(new Action<AppContext2.DataCache, Calendar.Order>(this.OnOrderChanged));
-			AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__n39cc01ae48947ce2cf2ff991(new Action<AppContext2.DataCache, Calendar.Order>(this.OnOrderChanged));
-			AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__ndc4b4fe1440bd2489916fe29(new Action<AppContext2.DataCache, Calendar.Order>(this.OnOrderChanged));
+			AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__nb965f0886b25bae4051d323f(new Action<DataCache, Calendar.Order>(this.OnOrderChanged));
+			AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__n39cc01ae48947ce2cf2ff991(new Action<DataCache, Calendar.Order>(this.OnOrderChanged));
+			AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__ndc4b4fe1440bd2489916fe29(new Action<DataCache, Calendar.Order>(this.OnOrderChanged));
 			AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__n54430646a62fdd7a4ad856dc(new AppContext2.OrderEventHandler(this.OnOrderChanged));
 			AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__nf4200125d37d2c834a82fb9b(new AppContext2.OrderEventHandler(this.OnOrderChanged));
 			AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__n626258c47216449f2cf76a46(new AppContext2.OrderEventHandler(this.OnOrderChanged));
-			AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__n49a215bc806cfc04581f01aa(new Action<AppContext2.DataCache, Calendar.Order>(this.OnOrderChanged));
+			AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__n49a215bc806cfc04581f01aa(new Action<DataCache, Calendar.Order>(this.OnOrderChanged));
 			this.kmx = new System.Threading.Timer(new TimerCallback(this.OnTimerTick));
 			this.kmx.Change(100, 200);
 		}
@@ -542,7 +542,7 @@ namespace AccountsUi
 			}
 		}
 
-		private void OnOrderChanged(AppContext2.DataCache sender, Calendar.Order order)
+		private void OnOrderChanged(DataCache sender, Calendar.Order order)
 		{
 			if (order != null && Calendar.NumberFormat.__n8ebf538347f40bb3130aa1cb(order.__n62d729e887ecb3c3c72bf706, this.knj))
 			{
@@ -778,13 +778,13 @@ namespace AccountsUi
 				}
 				// Removes the same seven order handlers that the constructor added, so the user's
 				// cache stops calling back into a disposed panel.
-				AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__n3d3eb41831ad6a67fd944048(new Action<AppContext2.DataCache, Calendar.Order>(this.OnOrderChanged));
-				AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__n3d057ca1be55770cbc9c46e3(new Action<AppContext2.DataCache, Calendar.Order>(this.OnOrderChanged));
-				AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__ncf095f6ed0c145205af79d88(new Action<AppContext2.DataCache, Calendar.Order>(this.OnOrderChanged));
+				AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__n3d3eb41831ad6a67fd944048(new Action<DataCache, Calendar.Order>(this.OnOrderChanged));
+				AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__n3d057ca1be55770cbc9c46e3(new Action<DataCache, Calendar.Order>(this.OnOrderChanged));
+				AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__ncf095f6ed0c145205af79d88(new Action<DataCache, Calendar.Order>(this.OnOrderChanged));
 				AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__nbb22018178b4541cd2ded11a(new AppContext2.OrderEventHandler(this.OnOrderChanged));
 				AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__ne9e7630c9a50fa0046a459d4(new AppContext2.OrderEventHandler(this.OnOrderChanged));
 				AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__n1c8d844f25108fa445024d37(new AppContext2.OrderEventHandler(this.OnOrderChanged));
-				AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__nac2b63d93a2c5d02f2bc5946(new Action<AppContext2.DataCache, Calendar.Order>(this.OnOrderChanged));
+				AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n769bb4e9e05346d497e66106().__nac2b63d93a2c5d02f2bc5946(new Action<DataCache, Calendar.Order>(this.OnOrderChanged));
 				this.UnsubscribeInstrument(this.knj);
 				if (disposing)
 				{

@@ -10,7 +10,6 @@ using System.Xml;
 using AccountLookup;
 using AccountsPanel;
 using App.Gui.Login;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using com.TalnoNor.Trading.cache;

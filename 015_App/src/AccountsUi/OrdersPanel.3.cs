@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using AccountsPanel;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using Dispatch;

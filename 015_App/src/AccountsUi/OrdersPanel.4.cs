@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using Localization;

@@ -18,7 +18,6 @@ using NetTrader;
 using AppSettings;
 using Dispatch;
 using Localization;
-using AppContext2;
 using Calendar;
 
 #endregion

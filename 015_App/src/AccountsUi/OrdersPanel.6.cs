@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows.Forms;
 using AccountsPanel;
 using App.Gui.Login;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using com.TalnoNor.Trading.cache;

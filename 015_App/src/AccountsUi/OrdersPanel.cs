@@ -125,7 +125,7 @@ namespace AccountsUi {
         /// <summary>
         /// A cancelled order also takes its linked row off the grid when SL/TP rows are shown.
         /// </summary>
-        protected void OnOrderCancelled(AppContext2.DataCache sender, Calendar.Order order) {
+        protected void OnOrderCancelled(DataCache sender, Calendar.Order order) {
             if (ahmt == null) return;
             UpdateOrderRow(order);
             if (SltpEnabled && (order.__naf35d92c226e1f6decf26b25() != null)) BaseDataCache_RemoveOrderEvent(null, order.__naf35d92c226e1f6decf26b25());
@@ -134,7 +134,7 @@ namespace AccountsUi {
         /// <summary>
         /// A closed order also takes its other linked row off the grid when SL/TP rows are shown.
         /// </summary>
-        protected void OnOrderClosed(AppContext2.DataCache sender, Calendar.Order order) {
+        protected void OnOrderClosed(DataCache sender, Calendar.Order order) {
             if (ahmt == null) return;
             UpdateOrderRow(order);
             if (SltpEnabled && (order.__n36482e35f392709b98b3f805() != null)) BaseDataCache_RemoveOrderEvent(null, order.__n36482e35f392709b98b3f805());
@@ -144,7 +144,7 @@ namespace AccountsUi {
         /// A modification can bring a new linked order, so it is added or refreshed rather than
         /// only updated.
         /// </summary>
-        protected void OnOrderModified(AppContext2.DataCache sender, Calendar.Order order) {
+        protected void OnOrderModified(DataCache sender, Calendar.Order order) {
             if (ahmt == null) return;
             UpdateOrderRow(order);
             if (SltpEnabled && (order.__naf35d92c226e1f6decf26b25() != null)) BaseDataCache_AddOrderEvent(null, order.__naf35d92c226e1f6decf26b25());
@@ -154,7 +154,7 @@ namespace AccountsUi {
         /// An added order is refreshed if present, then added or rebound through the common add
         /// path.
         /// </summary>
-        protected void OnOrderAdded(AppContext2.DataCache sender, Calendar.Order order) {
+        protected void OnOrderAdded(DataCache sender, Calendar.Order order) {
             if (ahmt == null) return;
             UpdateOrderRow(order);
 
@@ -164,13 +164,13 @@ namespace AccountsUi {
         /// <summary>
         /// Linked-order additions bring in the related row only when SL/TP display is on.
         /// </summary>
-        protected void OnOrderAddedLinked(AppContext2.DataCache sender, Calendar.Order order) {
+        protected void OnOrderAddedLinked(DataCache sender, Calendar.Order order) {
             if (ahmt == null) return;
             UpdateOrderRow(order);
             if (SltpEnabled && (order.__n36482e35f392709b98b3f805() != null)) BaseDataCache_AddOrderEvent(null, order.__n36482e35f392709b98b3f805());
         }
 
-        protected void OnOrderUpdated(AppContext2.DataCache sender, Calendar.Order order) {
+        protected void OnOrderUpdated(DataCache sender, Calendar.Order order) {
             if (ahmt == null) return;
             UpdateOrderRow(order);
         }
@@ -179,12 +179,12 @@ namespace AccountsUi {
         /// Removal is by item id, so a row goes away even when a different order instance is
         /// passed.
         /// </summary>
-        protected virtual void BaseDataCache_RemoveOrderEvent(AppContext2.DataCache sender, Calendar.Order order) {
+        protected virtual void BaseDataCache_RemoveOrderEvent(DataCache sender, Calendar.Order order) {
             if (ahmt == null) return;
             ahmt.snl(OrderRow.GetItemId(order));
         }
 
-        protected virtual void BaseDataCache_AddOrderEvent(AppContext2.DataCache sender, Calendar.Order order) {
+        protected virtual void BaseDataCache_AddOrderEvent(DataCache sender, Calendar.Order order) {
             if (ahmt == null) return;
             // Orders failing the first check are shown only when SL/TP display is on; with it off
             // they are never added.
@@ -382,7 +382,7 @@ namespace AccountsUi {
             ShowToolBar = false;
         }
 
-        public virtual OrderRow CreateOrderItem(AppContext2.DataCache2 multiCache, Calendar.Order order, AppContext2.SessionSettings sessionSettings) {
+        public virtual OrderRow CreateOrderItem(DataCache multiCache, Calendar.Order order, AppContext2.SessionSettings sessionSettings) {
             return new OrderRow(multiCache, order, sessionSettings);
         }
 

@@ -8,7 +8,6 @@ using NetTrader;
 using Panels;
 using AccountsPanel;
 using AppSettings;
-using AppContext2;
 using Calendar;
 using Localization;
 

@@ -13,7 +13,6 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 
 using AccountsPanel;
-using AppContext2;
 using Calendar;
 using Localization;
 using OrderEntry;

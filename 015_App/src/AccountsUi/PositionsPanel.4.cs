@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using AppContext2;
 using com.TalnoNor.Trading.util;
 using Panels;
 using PositionRequests;

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using __nd8aa1a29706ec8940577419e;
 using ae;
 using AccountsPanel;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using com.TalnoNor.Trading.cache;

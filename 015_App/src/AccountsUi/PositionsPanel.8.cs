@@ -58,7 +58,7 @@ namespace AccountsUi
         private async Task RefreshPositionsAsync()
         {
             // On the positions panel, a user lacking the show-positions function gets no rebuild.
-            if (ahlh == PanelEnums.PanelState.PositionsPanel && AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n3da1af5a18c5eb2093c4ca3f() && !ahry.__n9da5bb750a8199ca7dc13853.__nb961f9c3f98c7ace7eb4e4cb("FUNCTION_SHOW_POSITIONS", (Account)null))
+            if (ahlh == PanelState.PositionsPanel && AppContext2.AppContext.CurrentUser().__n9da5bb750a8199ca7dc13853.__n3da1af5a18c5eb2093c4ca3f() && !ahry.__n9da5bb750a8199ca7dc13853.__nb961f9c3f98c7ace7eb4e4cb("FUNCTION_SHOW_POSITIONS", (Account)null))
             {
                 ahmt.smz();
                 return;

@@ -9,7 +9,6 @@ using AccountsPanel;
 using Panels;
 using Grid;
 using Calendar;
-using AppContext2;
 using Localization;
 using AppSettings;
 using com.TalnoNor.Trading.util;

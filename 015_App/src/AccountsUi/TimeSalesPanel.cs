@@ -14,7 +14,6 @@ using Runtime.Script.Settings;
 using AccountLookup;
 using AccountsPanel;
 using Alerts;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using CoreTypes;

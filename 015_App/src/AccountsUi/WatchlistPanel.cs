@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.Xml;
 using AccountLookup;
 using AccountsPanel;
-using AppContext2;
 using Calendar;
 using CommonLib.ExternalLinks;
 using com.TalnoNor.Trading.cache;

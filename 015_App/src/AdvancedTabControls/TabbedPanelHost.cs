@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Localization;
-using AppContext2;
 using AppSettings;
 
 namespace AdvancedTabControls

@@ -1,6 +1,5 @@
 using System;
 using com.TalnoNor.Trading.util;
-using AppContext2;
 using Calendar;
 
 namespace AlertConditions

@@ -10,7 +10,6 @@ using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.Alerts;
 
 using AccountLookup;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using IOrderEntryView;

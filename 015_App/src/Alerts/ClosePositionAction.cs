@@ -9,7 +9,6 @@ using Alerts;
 using OrderEntry;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
-using AppContext2;
 
 namespace Alerts
 {

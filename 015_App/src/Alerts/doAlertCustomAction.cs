@@ -529,7 +529,7 @@ namespace Alerts
     }
   }
 
-  public partial class PlaceOrderAction : AlertAction2, IOrderEntryView.IQuoteListener
+  public partial class PlaceOrderAction : AlertAction2, IQuoteListener
   {
     public Hashtable Parameters
     {

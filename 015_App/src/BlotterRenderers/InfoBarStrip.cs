@@ -27,7 +27,7 @@ namespace BlotterRenderers
             DataCollection.__n62ea3aae0d2d4fd07c266ed7(new Instruments2.jQEB(2, Instruments2.jQEB.kgEB().ToArray()));
             tickCounter = 0;
             contentWidth = 0;
-            contextMenu = new __nd2716bc18dd2c4f79f2704ca.ChartActionToolStrip();
+            contextMenu = new ChartActionToolStrip();
             contextMenu.Renderer = Core2.__n3f26cdcbbf4cbffec763e1a9.__n1726a305706235c2965a0b20();
             ContextMenuStrip = contextMenu;
             tapeRollingItem = new ToolStripMenuItem
@@ -557,7 +557,7 @@ namespace BlotterRenderers
 
         private Cursor grabCursor;
 
-        private __nd2716bc18dd2c4f79f2704ca.ChartActionToolStrip contextMenu;
+        private ChartActionToolStrip contextMenu;
 
         private ToolStripMenuItem tapeRollingItem;
 

@@ -10,7 +10,7 @@ namespace BovespaAuction
     /// One row of the auction table; column indexes 0 to 9 must line up across getValue,
     /// getColumnLabel, columnTypes and columns.
     /// </summary>
-    internal class BovespaAuctionItem : AccountsPanel.ItemBase, Contracts.IQuickTableItem, IOrderEntryView.IQuoteListener, IDisposable
+    internal class BovespaAuctionItem : AccountsPanel.ItemBase, Contracts.IQuickTableItem, IQuoteListener, IDisposable
     {
         #region members
         private BovespaItem bovespaItem;

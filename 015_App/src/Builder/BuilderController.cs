@@ -1,4 +1,3 @@
-using AppContext2;
 using AppSettings;
 using AppSettings2;
 using BuilderPanels;

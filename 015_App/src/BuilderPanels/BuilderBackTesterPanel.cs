@@ -350,7 +350,7 @@ namespace BuilderPanels
                 ArrayList prps = base.Properties;
                 // HistoryType is added to the persisted keys on top of the base panel's
                 // properties.
-                Resources.PropertyItem.AddKey(prps, "HistoryType");
+                PropertyItem.AddKey(prps, "HistoryType");
 
                 return prps;
             }
@@ -997,7 +997,7 @@ namespace BuilderPanels
                             {
                                 for (int iP = 0; iP < argums.Length; iP++)
                                 {
-                                    Resources.PropertyItem rdr = new Resources.PropertyItem(parms[iP]);
+                                    PropertyItem rdr = new PropertyItem(parms[iP]);
                                     argums[iP] = rdr.GetValue();
                                 }
                                 ind = Indicators.IndicatorBase.Create(nam, argums);
@@ -1015,7 +1015,7 @@ namespace BuilderPanels
                         ArrayList argums = new ArrayList();
                         for (int iP = 0; iP < parms.Count; iP++)
                         {
-                            argums.Add(new Resources.PropertyItem(parms[iP]));
+                            argums.Add(new PropertyItem(parms[iP]));
                         }
 
                         act.callBack(argums);

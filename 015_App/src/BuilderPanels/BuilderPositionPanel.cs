@@ -180,7 +180,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         PositionStore.RemoveRow(closedPosition.ID);
     }
 
-    private void OnPositionFlattened(Core2.DataCache sender, Instruments2.IPosition pos)
+    private void OnPositionFlattened(DataCache sender, Instruments2.IPosition pos)
     {
         // Same stepping rule as OnClosedPosition, applied to positions flattened in the shared
         // trade cache.

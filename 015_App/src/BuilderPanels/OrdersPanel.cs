@@ -16,7 +16,7 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using AppContext = Core2.AppContext;
-using DataCache = Core2.DataCache;
+using DataCache = TradeHistory.DataCache2;
 using Order = Instruments2.Order;
 
 namespace BuilderPanels

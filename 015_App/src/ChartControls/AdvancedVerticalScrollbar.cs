@@ -104,7 +104,7 @@ namespace ChartControls
         /// Конструктор.
         /// </summary>
         public AdvancedVerticalScrollbar(Resources.PenSettings colorStyleWidth,
-            Resources.PropertyItem prop)
+            PropertyItem prop)
         {
             colorButton = new ColorButton();
 

@@ -65,7 +65,7 @@ namespace ChartControls
         }
         #endregion
 
-        public BoolNumericControl(Resources.PropertyItem property)
+        public BoolNumericControl(PropertyItem property)
         {
             _Guid = GuidFactory.NewGuid();
             InitializeComponent();

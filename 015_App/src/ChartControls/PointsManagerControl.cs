@@ -52,11 +52,11 @@ namespace ChartControls
             qt.ResetRows();
             // Assumes two properties per point (an X and a Y); an odd count drops the last
             // half-pair from the array size.
-            Resources.PropertyItem[,] points = new Resources.PropertyItem[propertiesForPoints.Count / 2, 2];
+            PropertyItem[,] points = new PropertyItem[propertiesForPoints.Count / 2, 2];
 
             for (int i = 0; i < propertiesForPoints.Count; i++)
             {
-                Resources.PropertyItem property = propertiesForPoints[i] as Resources.PropertyItem;
+                PropertyItem property = propertiesForPoints[i] as PropertyItem;
                 int n;
                 // Names are expected as a letter then a zero-based index, for example "X0" and
                 // "Y0". An index at or beyond Count/2 throws IndexOutOfRangeException.
@@ -226,22 +226,22 @@ namespace ChartControls
             new AccountSelection.ColumnParams("panel.chart.pointsManager.Price", 25, AccountSelection.ColumnAlignment.Left, false,true,false,false,false,0.0d,30, AccountSelection.ColumnAlignment2.Left, true)
         };
 
-        private Resources.PropertyItem _xproperty;
-        private Resources.PropertyItem _yproperty;
+        private PropertyItem _xproperty;
+        private PropertyItem _yproperty;
 
-        public Resources.PropertyItem XProperty
+        public PropertyItem XProperty
         {
             get { return _xproperty; }
             set { _xproperty = value; }
         }
 
-        public Resources.PropertyItem YProperty
+        public PropertyItem YProperty
         {
             get { return _yproperty; }
             set { _yproperty = value; }
         }
 
-        public PointTableItem(Resources.PropertyItem xProperty, Resources.PropertyItem yProperty)
+        public PointTableItem(PropertyItem xProperty, PropertyItem yProperty)
             : this()
         {
             XProperty = xProperty;

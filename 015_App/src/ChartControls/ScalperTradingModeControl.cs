@@ -16,7 +16,7 @@ namespace ChartControls {
 		private System.ComponentModel.IContainer components = null;
 		private string guid;
 		private Resources.NumericValue offsetLimitPrice;
-		private Resources.PropertyItem propertyItem;
+		private PropertyItem propertyItem;
 		private List<ScalperTradingModel> models;
 		private ScalperTradingModel currentModel;
 		private bool updating;
@@ -31,7 +31,7 @@ namespace ChartControls {
 			}
 		}
 
-		public Resources.PropertyItem PropertyItem {
+		public PropertyItem PropertyItem {
 			get { return propertyItem; }
 			set {
 				propertyItem = value;
@@ -66,7 +66,7 @@ namespace ChartControls {
 			offsetNumeric_ValueChanged(null, null);
 		}
 
-		public ScalperTradingModeControl(Resources.PropertyItem prop) {
+		public ScalperTradingModeControl(PropertyItem prop) {
 			// Each instance gets its own identifier, which Guid exposes.
 			guid = GuidFactory.NewGuid();
 			InitializeComponent();
@@ -77,7 +77,7 @@ namespace ChartControls {
 			UpdateTexts();
 		}
 		
-		private void InitControls(Resources.PropertyItem prop) {
+		private void InitControls(PropertyItem prop) {
 
 			// With no instrument in prop.Args, the offset uses step 1, zero decimals and
 			// NumericValue(1, 1, Step). Otherwise the point size and step come from the

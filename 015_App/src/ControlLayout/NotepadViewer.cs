@@ -26,10 +26,10 @@ namespace ControlLayout
                         // child may not exist yet.
                         proc.WaitForInputIdle();
 
-                        Forms2.NativeMethods.SetWindowText(proc.MainWindowHandle, "text info");
+                        NativeMethods.SetWindowText(proc.MainWindowHandle, "text info");
                         // The text goes into Notepad's Edit child control. The window title is set
                         // just before.
-                        Forms2.NativeMethods.SendMessage(Forms2.NativeMethods.FindWindowEx(proc.MainWindowHandle, IntPtr.Zero, "Edit", null), WmSetText, 0u, text);
+                        NativeMethods.SendMessage(NativeMethods.FindWindowEx(proc.MainWindowHandle, IntPtr.Zero, "Edit", null), WmSetText, 0u, text);
                     }
                     else
                     {

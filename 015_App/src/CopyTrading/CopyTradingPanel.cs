@@ -19,7 +19,6 @@ using Connection;
 using Controls2;
 using Core2;
 using Instruments2;
-using OffsetMode;
 using OrderEntry2;
 using Resources;
 using __nea952cebd9d84b68f296905b;

@@ -1,5 +1,4 @@
 using AccountLookup;
-using AppContext2;
 using AppSettings;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;

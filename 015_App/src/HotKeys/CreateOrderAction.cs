@@ -10,7 +10,6 @@ namespace HotKeys
     using com.TalnoNor.Trading.message;
     using com.TalnoNor.Trading.util;
     using LorbeVik.Cache.Instruments;
-    using AppContext2;
     using Calendar;
     using Dispatch;
     using Localization;
@@ -22,7 +21,7 @@ namespace HotKeys
     /// Hot-key action that places one preset order from the settings in orderParams. It keeps a
     /// quote subscription on that order's instrument while settings exist.
     /// </summary>
-    public class CreateOrderAction : OrderActionBase, global::IQuoteListener, IOrderEntryView.IQuoteListener, IDisposable
+    public class CreateOrderAction : OrderActionBase, global::IQuoteListener, IQuoteListener, IDisposable
     {
         public CreateOrderAction()
         {

@@ -1,4 +1,3 @@
-using AppContext2;
 using AppSettings;
 using Grid;
 using Localization;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using AccountLookup;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using com.TalnoNor.Trading;
@@ -564,7 +563,7 @@ namespace HotKeys
                     foreach (DictionaryEntry dataCachesTable in reportTable)
                     {
                         ReportRequest reportParams = (ReportRequest)dataCachesTable.Value;
-                        AppContext2.DataCache dataCache = (AppContext2.DataCache)dataCachesTable.Key;
+                        DataCache dataCache = (DataCache)dataCachesTable.Key;
 
                         // Non-external reports get no server call. They complete at once with a
                         // null response, and the handler still runs.
@@ -1028,7 +1027,7 @@ namespace HotKeys
                 case AllowedReportParamType.AccountID:
                     // When the selected cache has exactly one account, no selector is returned.
                     // The caller then adds nothing, and the report gets no account parameter.
-                    AppContext2.DataCache symbolCache = AppContext2.AppContext.CurrentUser().MainDataCache.FindDataCache(currentDataCache);
+                    DataCache symbolCache = AppContext2.AppContext.CurrentUser().MainDataCache.FindDataCache(currentDataCache);
                     if (symbolCache == null || symbolCache.GetAccountList(true, true).Count != 1)
                     {
                         control = new AccountSelector(currentDataCache, param.ParamType)

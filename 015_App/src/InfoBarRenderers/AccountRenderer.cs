@@ -4,7 +4,6 @@ using System.Linq;
 using AccountsPanel;
 using Calendar;
 using Panels;
-using AppContext2;
 
 namespace InfoBarRenderers
 {

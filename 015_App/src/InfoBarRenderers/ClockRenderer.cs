@@ -1,6 +1,5 @@
 using System.Drawing;
 using Calendar;
-using AppContext2;
 
 namespace InfoBarRenderers
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Drawing;
-using AppContext2;
 using Localization;
 
 namespace InfoBarRenderers

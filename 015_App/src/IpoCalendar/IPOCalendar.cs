@@ -9,7 +9,7 @@ namespace IpoCalendar;
 /// <summary>
 /// Table row for a listed offering; it follows live quotes so the price and change columns refresh.
 /// </summary>
-internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem, OffsetMode.IQuoteListener, IDisposable {
+internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem, IQuoteListener, IDisposable {
     private static long counter;
     private readonly List<IItemListener> listeners = new List<IItemListener>();
 

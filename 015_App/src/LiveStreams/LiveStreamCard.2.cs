@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using AppContext2;
 using AppSettings;
 using Localization;
 using com.TalnoNor.Trading.controls.AdvancedStyle;

@@ -4,7 +4,6 @@ using System.Linq;
 using Instruments2;
 using Core2;
 using ITableItem2;
-using OffsetMode;
 using Resources;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;

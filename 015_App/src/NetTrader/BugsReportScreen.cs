@@ -26,7 +26,6 @@ using Calendar;
 using Localization;
 
 using AppSettings;
-using AppContext2;
 using Contracts;
 using System.Text;
 

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
 using System.Threading;
-using AppContext2;
 using Dispatch;
 using Localization;
 using Ui2;

@@ -4,7 +4,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
-using AppContext2;
 using AppSettings;
 using Dispatch;
 using Localization;

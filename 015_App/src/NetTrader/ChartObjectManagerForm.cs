@@ -7,7 +7,6 @@ using com.TalnoNor.Trading.util;
 using System.Collections.Generic;
 using System.Linq;
 using AccountsPanel;
-using AppContext2;
 using AppSettings;
 using ChartNavigation;
 using Contracts;

@@ -8,7 +8,6 @@ using TradeLogic;
 using TradeControlsBase;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
-using AppContext2;
 using Localization;
 using AppSettings;
 namespace NetTrader

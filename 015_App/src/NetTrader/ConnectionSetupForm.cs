@@ -19,7 +19,6 @@ using Ui3;
 using Ui2;
 using OrderEntry;
 using Dispatch;
-using AppContext2;
 using AppSettings;
 using Localization;
 using Grid;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using HotKeys;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using QuickTables;
-using AppContext2;
 using AppSettings;
 using OrderEntry;
 using Localization;

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
-using AppContext2;
 using AppSettings;
 using Localization;
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using Dispatch;
@@ -152,14 +151,14 @@ namespace NetTrader
         }
 
         private static void OptionExercisedChanged(
-            AppContext2.DataCache sender,
+            DataCache sender,
             IPosition position)
         {
             // The data cache may raise this on a background thread; the call is re-posted to the
             // main trade form's UI thread before any message box is shown.
             if (ComboHelper.MainTradeForm.InvokeRequired)
             {
-                ComboHelper.MainTradeForm.BeginInvoke(new Action<AppContext2.DataCache, IPosition>(OptionExercisedChanged), sender, position);
+                ComboHelper.MainTradeForm.BeginInvoke(new Action<DataCache, IPosition>(OptionExercisedChanged), sender, position);
             }
             else if (position.GetOptionExerciseStatus() is OptionExerciseStatus.EXERCISED)
                 AdvancedMessageBox.ShowWithOptions(

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using AppSettings;
-using AppContext2;
 using Localization;
 
 namespace NetTrader

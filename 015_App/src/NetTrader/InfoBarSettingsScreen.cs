@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows.Forms;
 using AccountsPanel;
 using App.Controls.Trees;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using com.TalnoNor.Trading.cache;

@@ -7,7 +7,6 @@ using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using AccountLookup;
-using AppContext2;
 using AppSettings;
 using Localization;
 using InstrumentFilters;

@@ -1,6 +1,5 @@
 using com.TalnoNor.Trading.util;
 using AccountsPanel;
-using AppContext2;
 using Contracts;
 using HotKeys;
 using Localization;

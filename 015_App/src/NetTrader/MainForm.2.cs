@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Xml;
 using AppSettings;
 using Localization;
-using AppContext2;
 using Builder;
 using RssManagement;
 using AccountsUi;

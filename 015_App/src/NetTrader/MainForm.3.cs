@@ -1,6 +1,5 @@
 using ai;
 using AccountLookup;
-using AppContext2;
 using AppSettings;
 using Builder;
 using com.TalnoNor.Trading.controls.AdvancedStyle;

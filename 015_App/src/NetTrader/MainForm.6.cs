@@ -13,7 +13,6 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using ai;
 using AccountLookup;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using Dispatch;

@@ -210,14 +210,14 @@ namespace NetTrader
             }
         }
 
-        private void ShowTradingHaltWarning(AppContext2.DataCache dCach, string instr)
+        private void ShowTradingHaltWarning(DataCache dCach, string instr)
         {
             // BeginInvoke does not block the caller, so the warning is queued for the UI thread
             // and the caller returns at once. The message box is modeless, so several halt
             // warnings can be open at the same time.
             if (this.InvokeRequired)
             {
-                this.BeginInvoke((Action<AppContext2.DataCache, string>)ShowTradingHaltWarning, new object[] { dCach, instr });
+                this.BeginInvoke((Action<DataCache, string>)ShowTradingHaltWarning, new object[] { dCach, instr });
                 return;
             }
             OrderEntry.AdvancedMessageBox.ShowModeless(Localization.Localizer.GetString("InstrumentHalt.WarningMessage.Warning.message", new string[] { instr }, null), Localization.Localizer.GetString("InstrumentHalt.WarningMessage.Warning: Trading halt - '{1}'", new string[] { instr }, null), MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Exclamation);
@@ -609,7 +609,7 @@ namespace NetTrader
 
         public event EventHandler RepopulateRequested;
 
-        private void RepopulateFromCache(AppContext2.DataCache dataCache)
+        private void RepopulateFromCache(DataCache dataCache)
         {
             MainWindowHost.Repopulate(dataCache);
 

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using System.Xml;
 using AccountLookup;
 using App.Gui.Login;
-using AppContext2;
 using AppSettings;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;

@@ -5,7 +5,6 @@ using AccountsPanel;
 using HotKeys;
 using com.TalnoNor.Trading.util;
 using Calendar;
-using AppContext2;
 
 namespace NetTrader;
 

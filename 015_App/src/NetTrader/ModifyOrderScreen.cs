@@ -7,7 +7,6 @@ namespace NetTrader
     using System.Threading;
     using System.Windows.Forms;
     using AppSettings;
-    using AppContext2;
     using Calendar;
     using Localization;
     using OrderEntry;

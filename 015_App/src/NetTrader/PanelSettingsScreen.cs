@@ -15,7 +15,6 @@ using AlertConditions;
 using Alerts;
 using App.Assets;
 using App.ResultPanels;
-using AppContext2;
 using AppSettings;
 using Builder;
 using Calendar;

@@ -2,7 +2,6 @@ using System;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using AccountsPanel;
-using AppContext2;
 using Calendar;
 using Contracts;
 using HotKeys;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.ReportMessageManagement;
-using AppContext2;
 using AppSettings;
 using Localization;
 using Theming;

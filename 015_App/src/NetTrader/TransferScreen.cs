@@ -677,7 +677,7 @@ namespace NetTrader
                 string result = "";
 
                 // храним копии исходных данных ..
-                AppContext2.DataCache dataCache = asset1.DataCache;
+                DataCache dataCache = asset1.DataCache;
                 Orders2.AccountQueries queries = dataCache?.getAccountQueries();
                 // For a master account, the asset picked in the combo is sent. Otherwise the
                 // default balance asset is used.

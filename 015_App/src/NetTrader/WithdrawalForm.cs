@@ -7,7 +7,6 @@ using System.Threading;
 using System.Windows.Forms;
 
 using AccountLookup;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using com.TalnoNor.Trading.cache;

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 
 using AccountLookup;
 using AppSettings;
-using AppContext2;
 using Localization;
 using Theming;
 using HotKeys;

@@ -11,7 +11,6 @@ using OrderEntry;
 using Contracts;
 using Calendar;
 using Localization;
-using AppContext2;
 using OptionTrading;
 
 namespace OptionTraderPanels

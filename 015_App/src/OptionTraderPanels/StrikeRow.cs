@@ -1,5 +1,4 @@
 using AccountsPanel;
-using AppContext2;
 using com.TalnoNor.Trading.util;
 using Contracts;
 using HotKeys;

@@ -593,7 +593,7 @@ namespace OptionTrading
 
         private void NoData_Paint(object sender, PaintEventArgs e)
         {
-            e.Graphics.DrawString(overlayText, Font, Core2.AppContext2.Current2().ThemeColors.Brushes.__n2fbd52aed6e12e7ac83d19a4(), overlayPanel.ClientRectangle, __nea952cebd9d84b68f296905b.RenderResources.__n13eb390ebb577cfc2eaa6c36);
+            e.Graphics.DrawString(overlayText, Font, Core2.AppContext2.Current2().ThemeColors.Brushes.__n2fbd52aed6e12e7ac83d19a4(), overlayPanel.ClientRectangle, RenderResources.__n13eb390ebb577cfc2eaa6c36);
         }
 
         /// <summary>

@@ -167,7 +167,7 @@ namespace OrderEntry
 		public void RefreshState()
 		{
 			accountPanel?.ReInitialize();
-			tradingIdeasVisible = !com.TalnoNor.Trading.util.Utils.IsLiteMode && PanelEnums.SettingsStore.GetPanelState("TRADING_IDEAS_PANEL_V2", null) == PanelEnums.PanelState.Enabled && !Panels.TradingIdeasAccess.IsBlocked;
+			tradingIdeasVisible = !com.TalnoNor.Trading.util.Utils.IsLiteMode && PanelEnums.SettingsStore.GetPanelState("TRADING_IDEAS_PANEL_V2", null) == PanelState.Enabled && !Panels.TradingIdeasAccess.IsBlocked;
 			alertsVisible = !Localization.Localizer.IsHidden("screen.Alerts");
 			UpdateToolbarItems();
 			UpdateButtonPositions();

@@ -1,5 +1,4 @@
 using Localization;
-using AppContext2;
 using AppSettings;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;

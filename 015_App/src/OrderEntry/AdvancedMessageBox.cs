@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using IOrderEntryView;

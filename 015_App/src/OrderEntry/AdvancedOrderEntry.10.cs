@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace OrderEntry
 {
     [Controls2.ScreenName("AdvancedOE")]
-    public partial class AdvancedOrderEntry : System.Windows.Forms.UserControl, OffsetMode.IQuoteListener, Resources.CustomCancellationProvider, Resources.INameOfRequestScopeProvider, Resources.OrderEntryComponentReference, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.AdvancedComboBoxCommand>, IChartQuantityHost, Resources.IPropertyProvider, CellBase, App.Panels.ChartSymbol
+    public partial class AdvancedOrderEntry : System.Windows.Forms.UserControl, IQuoteListener, Resources.CustomCancellationProvider, Resources.INameOfRequestScopeProvider, Resources.OrderEntryComponentReference, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.AdvancedComboBoxCommand>, IChartQuantityHost, Resources.IPropertyProvider, CellBase, App.Panels.ChartSymbol
     {
         /// <summary>
         /// All child controls are constructed before any of them is configured, because

@@ -16,7 +16,7 @@ using LorbeVik.Cache.Instruments;
 namespace OrderEntry
 {
     [ScreenName("AdvancedOE")]
-    public partial class AdvancedOrderEntry : UserControl, IOrderEntry.IQuoteListener, Globals.__n53705e8fbd83fb672ab82f6b, Globals.IThemeLocalizable, Globals.ILocalizableScreen,
+    public partial class AdvancedOrderEntry : UserControl, IQuoteListener, Globals.__n53705e8fbd83fb672ab82f6b, Globals.IThemeLocalizable, Globals.ILocalizableScreen,
                                __n6a1868a0fd57a17d5e7a0a07.__ncee7b150aea0143ccc2c17bd<AdvancedComboBoxCommand>, __n6a1868a0fd57a17d5e7a0a07.__n5c339980d9ead08420fb0539, Globals.__ne9b17a32304386237736ec94, __n6a1868a0fd57a17d5e7a0a07.IMultiSelector, AccountDetails.IOrderEntryPanel
     {
         private static AssetBalance ResolveAssetBalance(Account account, Orders2.Instrument2 instrument)

@@ -23,7 +23,7 @@ using LorbeVik.Cache.Instruments;
 namespace OrderEntry
 {
     [ScreenName("AdvancedOE")]
-    public partial class AdvancedOrderEntry : UserControl, OffsetMode.IQuoteListener, Resources.ITopBaseControlCommandReceiver,
+    public partial class AdvancedOrderEntry : UserControl, IQuoteListener, Resources.ITopBaseControlCommandReceiver,
         Resources.ISecurityChanger, Resources.ICCYPairSubscriberBasePanel, App.Shared.ICommandHandler<AdvancedComboBoxCommand>,
         IChartQuantityHost, Resources.IPropertyProvider, CellBase, App.Panels.ChartSymbol
     {

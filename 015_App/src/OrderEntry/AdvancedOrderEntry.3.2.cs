@@ -19,7 +19,7 @@ using App.Shared;
 namespace OrderEntry
 {
     [PanelName("AdvancedOE")]
-    public partial class AdvancedOrderEntry : UserControl, IOrderEntry.IQuoteListener, IPanel, IThemeLocalizable, ILocalizableScreen, ICommandHandler<AdvancedComboBoxCommand>, IInputFieldHost, IParamsReceiver, IMultiSelector, IOrderEntryPanel
+    public partial class AdvancedOrderEntry : UserControl, IQuoteListener, IPanel, IThemeLocalizable, ILocalizableScreen, ICommandHandler<AdvancedComboBoxCommand>, IInputFieldHost, IParamsReceiver, IMultiSelector, IOrderEntryPanel
     {
         #region Public Functions
 

@@ -10,7 +10,6 @@ using Controls2;
 using Core2;
 using Instruments2;
 using Interaction;
-using OffsetMode;
 using OrderEntry2;
 using Resources;
 using com.TalnoNor.Trading.cache;

@@ -12,7 +12,6 @@ using Cells;
 using Controls2;
 using Core2;
 using Instruments2;
-using OffsetMode;
 using OrderEntry2;
 using Resources;
 using Screens;

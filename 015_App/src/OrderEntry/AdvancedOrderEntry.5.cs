@@ -14,7 +14,6 @@ using Core2;
 using InstrumentLimits;
 using Instruments2;
 using Interfaces;
-using OffsetMode;
 using Resources;
 using TableItems;
 using App.Shared;

@@ -8,7 +8,6 @@ using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using Controls2;
 using Instruments2;
-using OffsetMode;
 using OrderEntry2;
 using Resources;
 using System;

@@ -14,7 +14,6 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using Controls2;
 using Instruments2;
-using OffsetMode;
 using OrderEntry2;
 using QuantityEnums;
 using Resources;

@@ -18,7 +18,7 @@ using Utils = com.TalnoNor.Trading.util.Utils;
 namespace OrderEntry
 {
  [Controls2.ScreenName("AdvancedOE")]
-  public partial class AdvancedOrderEntry : UserControl, OffsetMode.IQuoteListener,
+  public partial class AdvancedOrderEntry : UserControl, IQuoteListener,
       Resources.IInstrumentConsumer, Resources.IAccountConsumer, Resources.IOrderTicket,
       App.Shared.ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost,
       Resources.IPropertyProvider, CellBase, App.Panels.ChartSymbol
@@ -409,7 +409,7 @@ namespace OrderEntry
 				Invoke(new Action(UpdateControls));
 			}
 		}
-      private void OnInstrumentUpdated(Core2.DataCache sender, Instruments2.InstrumentInfo instr)
+      private void OnInstrumentUpdated(DataCache sender, Instruments2.InstrumentInfo instr)
 		{
 			// Updates for other instruments are ignored. For the selected one only a flag is set,
 			// and nothing is refreshed here.

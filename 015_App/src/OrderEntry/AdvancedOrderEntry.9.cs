@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace OrderEntry
 {
 	[Controls2.ScreenNameAttribute("AdvancedOE")]
-	public partial class AdvancedOrderEntry : System.Windows.Forms.UserControl, OffsetMode.IQuoteListener, ILocalizable, Resources.IThemeable, Resources.ISettingsHolder, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.AdvancedComboBoxCommand>, IChartQuantityHost, Resources.IPropertyProvider, CellBase, App.Panels.ChartSymbol
+	public partial class AdvancedOrderEntry : System.Windows.Forms.UserControl, IQuoteListener, ILocalizable, Resources.IThemeable, Resources.ISettingsHolder, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.AdvancedComboBoxCommand>, IChartQuantityHost, Resources.IPropertyProvider, CellBase, App.Panels.ChartSymbol
 	{
 		/// <summary>
 		/// Builds child controls, then suspends layout so the many property sets below apply in one

@@ -10,7 +10,6 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls;
 using Controls2;
 using Instruments2;
-using OffsetMode;
 using OrderEntry2;
 using Resources;
 using LorbeVik.Cache.Instruments;

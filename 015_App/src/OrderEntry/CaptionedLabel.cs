@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.ComponentModel;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
-using AppContext2;
 using AppSettings;
 using Localization;
 

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using AppContext2;
 using AppSettings;
 using com.TalnoNor.Trading.util;
 using Dispatch;

@@ -1,6 +1,5 @@
 using Theming;
 using Localization;
-using AppContext2;
 using AppSettings;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using System;

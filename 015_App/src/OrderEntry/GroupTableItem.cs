@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AccountsPanel;
-using AppContext2;
 using Calendar;
 using com.TalnoNor.Trading.util;
 using Contracts;

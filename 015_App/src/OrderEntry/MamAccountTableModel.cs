@@ -5,7 +5,6 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using AccountsPanel;
-using AppContext2;
 using Calendar;
 using Contracts;
 using HotKeys;

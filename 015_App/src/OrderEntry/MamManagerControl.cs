@@ -11,7 +11,6 @@ using com.TalnoNor.Trading.util;
 using QuickTables;
 using LorbeVik.Cache.Instruments;
 using OrderEntry2;
-using AppContext2;
 using AppSettings;
 using AccountLookup;
 using Calendar;

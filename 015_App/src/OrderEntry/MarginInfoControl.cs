@@ -10,7 +10,6 @@ using System.Linq;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.cache.Comissions;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using Localization;

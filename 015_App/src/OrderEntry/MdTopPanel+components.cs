@@ -18,7 +18,7 @@ namespace OrderEntry
       this.toolStripHost = new AutoHideToolstrip();
       this.optionSettingsButton = new AdvancedButton();
       this.optionInfoButton = new AdvancedButton();
-      this.symbolLookup = new AccountLookup.AdvancedSymbolLookup(OptionsMode ? new AccountLookup.SymbolLookupSourceAlternate() : new AccountLookup.InstrumentProvider(), (AppContext2.DataCache2) null);
+      this.symbolLookup = new AccountLookup.AdvancedSymbolLookup(OptionsMode ? new AccountLookup.SymbolLookupSourceAlternate() : new AccountLookup.InstrumentProvider(), (DataCache) null);
       this.accountLookup = new AccountLookup.AdvancedAccountLookup();
       this.mouseTradingButton = new AdvancedButton();
       this.orderEntryButton = new AdvancedButton();

@@ -11,14 +11,14 @@ using LorbeVik.Cache.Instruments;
 namespace OrderEntry
 {
   public partial class MdTopPanel : UserControl, 
-    IOrderEntryView.IQuoteListener,
+    IQuoteListener,
     Localization.IThemeListener,
     Localization.IStatusListener
   {
     bool itemsPanelVisible;
     bool tradingButtonsVisible;
     bool headerVisible;
-    AppContext2.DataCache dataCache;
+    DataCache dataCache;
     string pendingAccountName;
     InstrumentDescription instrument;
     InstrumentDescription instrumentDescription;
@@ -502,7 +502,7 @@ namespace OrderEntry
           this.quotePanel.Release();
           this.quotePanel = (QuotePanel) null;
         }
-        this.dataCache = (AppContext2.DataCache) null;
+        this.dataCache = (DataCache) null;
       }
       catch
       {
@@ -516,7 +516,7 @@ namespace OrderEntry
     /// </summary>
     private void RefreshAccounts()
     {
-      List<Account> accounts = Orders2.AccountQueries.GetAccounts(this.dataCache, (AppContext2.DataCache) null, false);
+      List<Account> accounts = Orders2.AccountQueries.GetAccounts(this.dataCache, (DataCache) null, false);
       string selectedItems = this.accountLookup.SelectedItems;
       Account accountById = (Account) null;
       if (!string.IsNullOrEmpty(this.pendingAccountName))
@@ -634,7 +634,7 @@ namespace OrderEntry
     {
       if (!this.itemsPanelVisible)
         return;
-      this.symbolSource?.SubscribeListener((IOrderEntryView.IQuoteListener) this, AppContext2.QuoteEvent.Level1);
+      this.symbolSource?.SubscribeListener((IQuoteListener) this, AppContext2.QuoteEvent.Level1);
     }
 
     private void OnSymbolUpdate(object sender, EventArgs e)
@@ -663,7 +663,7 @@ namespace OrderEntry
 
     private void RemoveQuoteListener()
     {
-      this.symbolSource?.UnsubscribeListener((IOrderEntryView.IQuoteListener) this, AppContext2.QuoteEvent.Level1);
+      this.symbolSource?.UnsubscribeListener((IQuoteListener) this, AppContext2.QuoteEvent.Level1);
     }
 
     /// <summary>

@@ -15,7 +15,6 @@ using Controls2;
 using Core2;
 using Execution;
 using Instruments2;
-using OffsetMode;
 using OrderEntry2;
 using Pricing;
 using Resources;
@@ -1028,7 +1027,7 @@ namespace OrderEntry
 			}
 		}
 		
-		protected void OnOrderChanged(Core2.DataCache sender, Order order)
+		protected void OnOrderChanged(DataCache sender, Order order)
 		{
 			// Waiting and releasing at once makes order updates block while a modify request is in
 			// flight, so a fill or cancel that arrives mid-send is checked only after requestState

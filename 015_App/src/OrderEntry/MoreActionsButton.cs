@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Linq;
-using AppContext2;
 using Localization;
 using Grid;
 using AccountLookup;

@@ -14,7 +14,6 @@ using Panels;
 using Grid;
 using Orders2;
 using Localization;
-using AppContext2;
 
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using com.TalnoNor.Trading.controls.element;

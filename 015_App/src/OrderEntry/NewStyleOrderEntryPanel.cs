@@ -12,7 +12,6 @@ using Controls2;
 using Core2;
 using Execution;
 using Instruments2;
-using OffsetMode;
 using OrderEntry2;
 using Positions;
 using Pricing;

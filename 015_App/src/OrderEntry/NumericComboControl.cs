@@ -8,7 +8,6 @@ using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using Localization;
-using AppContext2;
 using Calendar;
 using AppSettings;
 using MarketData;

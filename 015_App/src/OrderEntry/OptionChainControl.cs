@@ -78,7 +78,7 @@ public partial class OptionChainControl : System.Windows.Forms.Control, Localiza
 		table.ski();
 		table.ssd();
 		table.spe();
-		AppContext2.DataCache dataCache = ((Calendar.__n0ce9f1bb822788dcca55e969)optionTrader.__n739bf869415965297caa802f())?.DataCache;
+		DataCache dataCache = ((Calendar.__n0ce9f1bb822788dcca55e969)optionTrader.__n739bf869415965297caa802f())?.DataCache;
 		// The dataCache lookups below tolerate null; rows still get added, just without a first
 		// quote.
 		dataCache?.__n4d6e2a57ceead00b4505786a();

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
-using AppContext2;
 using Calendar;
 using Localization;
 using NetTrader;

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Calendar;
 
 using Localization;
-using AppContext2;
 
 namespace OrderEntry
 {

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.util;
 using AppSettings;
-using AppContext2;
 using Localization;
 using WidgetKit;
 

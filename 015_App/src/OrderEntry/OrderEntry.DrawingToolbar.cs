@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
 using AppSettings;
-using AppContext2;
 using Localization;
 using WidgetKit;
 using RssManagement;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
 using com.TalnoNor.Trading.cache.Tools;
-using AppContext2;
 using WidgetKit;
 
 namespace OrderEntry

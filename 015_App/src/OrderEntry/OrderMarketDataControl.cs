@@ -8,7 +8,7 @@ using com.TalnoNor.Trading.util;
 
 namespace OrderEntry
 {
-    public partial class OrderMarketDataControl : UserControl, IOrderEntryView.IQuoteListener, ILocalizable, Localization.IThemeAware
+    public partial class OrderMarketDataControl : UserControl, IQuoteListener, ILocalizable, IThemeAware
     {
         /// <summary>
         /// Holds the last Quote1Message seen for the current instrument. It is cleared when the

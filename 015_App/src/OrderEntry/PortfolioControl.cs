@@ -13,7 +13,6 @@ using com.TalnoNor.Trading.util;
 using QuickTables;
 using LorbeVik.Cache.Instruments;
 using AccountLookup;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using Grid;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AccountsPanel;
-using AppContext2;
 using Calendar;
 using HotKeys;
 using Localization;
@@ -13,7 +12,7 @@ namespace OrderEntry
     public partial class PortfolioGroupItem : ItemBase,
         Contracts.IAccountTableRow,
         IDisposable,
-        IOrderEntryView.IQuoteListener
+        IQuoteListener
     {
         public override QuickTableComparingType GetDataType(int columnIndex)
         {

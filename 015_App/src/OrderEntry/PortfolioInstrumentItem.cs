@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AccountsPanel;
-using AppContext2;
 using Calendar;
 using HotKeys;
 using Localization;
@@ -13,7 +12,7 @@ namespace OrderEntry
 {
     public partial class PortfolioInstrumentItem : ItemBase,
         Contracts.IAccountTableRow,
-        IOrderEntryView.IQuoteListener,
+        IQuoteListener,
         IDisposable
     {
 

@@ -4,7 +4,6 @@ using com.TalnoNor.Trading.util;
 using HotKeys;
 using Localization;
 using AccountsPanel;
-using AppContext2;
 using Contracts;
 
 namespace OrderEntry{

@@ -1,5 +1,4 @@
 using Localization;
-using AppContext2;
 using AppSettings;
 using System;
 using System.ComponentModel;

@@ -10,7 +10,6 @@ using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using System.Drawing.Drawing2D;
-using AppContext2;
 using Calendar;
 using WidgetKit;
 using CoreTypes;

@@ -11,7 +11,6 @@ namespace OrderEntry
     using Calendar;
     using AppSettings;
     using Localization;
-    using AppContext2;
 
     /// <summary>
     /// Lets the trader pick a spread type and, for a fixed value, its measure, and turns that into

@@ -8,7 +8,6 @@ using com.TalnoNor.Trading.cache.instruments;
 using com.TalnoNor.Trading.controls.element;
 using NetTrader;
 using Localization;
-using AppContext2;
 
 namespace OrderEntry
 {

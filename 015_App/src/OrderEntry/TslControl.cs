@@ -6,7 +6,6 @@ using ck;
 using Panels;
 using AppSettings;
 using Localization;
-using AppContext2;
 
 
 namespace OrderEntry

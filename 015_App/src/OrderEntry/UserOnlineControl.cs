@@ -1,7 +1,6 @@
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using AccountsPanel;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using HotKeys;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.util;
 using Localization;
-using AppContext2;
 
 namespace OrderEntry
 {

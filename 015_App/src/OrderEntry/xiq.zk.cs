@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Ui2;
 using HotKeys;
 using Calendar;
-using AppContext2;
 using Localization;
 using Contracts;
 using com.TalnoNor.Trading.util;

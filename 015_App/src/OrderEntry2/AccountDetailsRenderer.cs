@@ -411,9 +411,9 @@ namespace OrderEntry2
 
             // The plain up, down and default brushes come from BrushFactory instead of being
             // updated in place like the widget brushes.
-            upBrush = Resources.BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor);
-            downBrush = Resources.BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor);
-            defaultBrush = Resources.BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidget_ForegroundColor);
+            upBrush = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor);
+            downBrush = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor);
+            defaultBrush = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidget_ForegroundColor);
         }
 
         public void Localize()

@@ -16,7 +16,7 @@ using System.Xml;
 namespace OrderEntry2 {
     [Controls2.ScreenNameAttribute("AccountDetailsWidget")]
     public partial class AccountDetailsWidget : UserControl, Resources.IThemeable, ILocalizable, CellBase, App.Shared.ICommandHandler<ChangeStateCommand>, IChartQuantityHost, App.Shared.ICommandHandler<AccountsMenuCommand> {
-        public ChartTools.ChartActionToolStrip AccountsMenu {
+        public ChartActionToolStrip AccountsMenu {
             get {
                 return accountsMenu;
             }
@@ -118,7 +118,7 @@ namespace OrderEntry2 {
             compactFormat.Trimming = StringTrimming.EllipsisCharacter;
             compactFormat.Alignment = StringAlignment.Near;
             compactFormat.LineAlignment = StringAlignment.Near;
-            badgeFormat = Infrastructure.RenderResources.CenterFormat.Clone() as StringFormat;
+            badgeFormat = RenderResources.CenterFormat.Clone() as StringFormat;
             previewFormat = new StringFormat {
                 FormatFlags = StringFormatFlags.NoWrap,
                 Trimming = StringTrimming.EllipsisCharacter,
@@ -200,7 +200,7 @@ namespace OrderEntry2 {
             linkControl.AccountChanged += OnAccountChanged;
             linkControl.AccountLinkingChanged += OnAccountLinkingChanged;
             linkControl.ClearRequested += OnClearRequested;
-            AccountsMenu = new ChartTools.ChartActionToolStrip();
+            AccountsMenu = new ChartActionToolStrip();
             AccountsMenu.Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current2();
             var menuItems = BuildMenuItems();
             AccountsMenu.Items.AddRange(Screens.MainForm.CreateMenuItems<ToolStripMenuItem>(menuItems, null).ToArray());
@@ -710,7 +710,7 @@ namespace OrderEntry2 {
 
             if (tooltipText != toolTipMessage) {
                 tooltipText = toolTipMessage;
-                Controls2.TooltipManager.Current2().ShowTooltip(
+                TooltipManager.Current2().ShowTooltip(
                     this, tooltipText,
                     Controls2.TooltipDirection2.Below,
                     RectangleToScreen(toolTipBounds),
@@ -1077,23 +1077,23 @@ namespace OrderEntry2 {
             // 255 * 24 / 100 = 61 in integer math, which is about 24% opacity for the account type
             // fills.
             var alpha = 255 * 24 / 100;
-            demoBrush = Resources.BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_DemoColor));
-            demoPen = Resources.BrushFactory.ToPen(colors.AccountDetailsWidget_DemoColor);
-            liveBrush = Resources.BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_LiveColor));
-            livePen = Resources.BrushFactory.ToPen(colors.AccountDetailsWidget_LiveColor);
-            contestBrush = Resources.BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_ContestColor));
-            contestPen = Resources.BrushFactory.ToPen(colors.AccountDetailsWidget_ContestColor);
-            challengeBrush = Resources.BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_ChallengeColor));
-            challengePen = Resources.BrushFactory.ToPen(colors.AccountDetailsWidget_ChallengeColor);
-            fundedBrush = Resources.BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_FundedColor));
-            fundedPen = Resources.BrushFactory.ToPen(colors.AccountDetailsWidget_FundedColor);
-            foregroundBrush = Resources.BrushFactory.ToColor(colors.AccountDetailsWidget_ForegroundColor);
-            accountTypeTextBrush = Resources.BrushFactory.ToColor(colors.AccountDetailsWidget_AccountTypeForegroundColor);
-            accountBrush = Resources.BrushFactory.ToColor(colors.AccountDetailsWidget_AccountForegroundColor);
-            borderPen = Resources.BrushFactory.ToPen(colors.Window_DarkBorderColor);
-            activeBorderPen = Resources.BrushFactory.ToPen(colors.Window_ActiveBorderColor);
-            defaultRowBrush = Resources.BrushFactory.ToColor(colors.AccountDetailsWidget_SelectedItem_DefaultRow_ForegroundColor);
-            selectedRowBrush = Resources.BrushFactory.ToColor(colors.AccountDetailsWidget_SelectedItem_SelectedRow_ForegroundColor);
+            demoBrush = BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_DemoColor));
+            demoPen = BrushFactory.ToPen(colors.AccountDetailsWidget_DemoColor);
+            liveBrush = BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_LiveColor));
+            livePen = BrushFactory.ToPen(colors.AccountDetailsWidget_LiveColor);
+            contestBrush = BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_ContestColor));
+            contestPen = BrushFactory.ToPen(colors.AccountDetailsWidget_ContestColor);
+            challengeBrush = BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_ChallengeColor));
+            challengePen = BrushFactory.ToPen(colors.AccountDetailsWidget_ChallengeColor);
+            fundedBrush = BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_FundedColor));
+            fundedPen = BrushFactory.ToPen(colors.AccountDetailsWidget_FundedColor);
+            foregroundBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_ForegroundColor);
+            accountTypeTextBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_AccountTypeForegroundColor);
+            accountBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_AccountForegroundColor);
+            borderPen = BrushFactory.ToPen(colors.Window_DarkBorderColor);
+            activeBorderPen = BrushFactory.ToPen(colors.Window_ActiveBorderColor);
+            defaultRowBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_SelectedItem_DefaultRow_ForegroundColor);
+            selectedRowBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_SelectedItem_SelectedRow_ForegroundColor);
 
             accountIcon = theme.GetBitmap("a_header.account_details_widget_account.png");
             linkedAccountIcon = theme.GetBitmap("a_header.account_details_widget_account_linked.png");

@@ -45,10 +45,10 @@ namespace OrderEntry2
         public static void LoadThemeResources()
         {
             var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
-            hoverBorderPen = Resources.BrushFactory.ToPen(colors.ColorAdvancedSelector_BorderHoverColor);
-            defaultBorderPen = Resources.BrushFactory.ToPen(colors.ColorAdvancedSelector_BorderDefaultColor);
-            disableBorderPen = Resources.BrushFactory.ToPen(colors.ColorAdvancedSelector_BorderDisabledColor);
-            disableBrush = Resources.BrushFactory.ToColor(colors.ColorAdvancedSelector_DisabledColor);
+            hoverBorderPen = BrushFactory.ToPen(colors.ColorAdvancedSelector_BorderHoverColor);
+            defaultBorderPen = BrushFactory.ToPen(colors.ColorAdvancedSelector_BorderDefaultColor);
+            disableBorderPen = BrushFactory.ToPen(colors.ColorAdvancedSelector_BorderDisabledColor);
+            disableBrush = BrushFactory.ToColor(colors.ColorAdvancedSelector_DisabledColor);
             noColor = new Core2.ImageResource("components.ColorPicker.49x20_emptyColor.png");
         }
 

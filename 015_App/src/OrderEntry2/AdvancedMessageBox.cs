@@ -16,7 +16,6 @@ using Bindings2;
 using Controls2;
 using Core2;
 using Instruments2;
-using OffsetMode;
 using Resources;
 
 namespace OrderEntry2

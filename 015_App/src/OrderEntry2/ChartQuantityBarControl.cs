@@ -703,14 +703,14 @@ namespace OrderEntry2
 
             this.BackColor = themeColors.ChartQuantityBar_BackgroundColor;
 
-            var backgroundBrush = Resources.BrushFactory.ToColor(themeColors.ChartQuantityBar_BackgroundColor);
-            var backgroundHoverBrush = Resources.BrushFactory.ToColor(themeColors.Button_Toolbar_BackgroundHoverColor);
-            var backgroundDisabledBrush = Resources.BrushFactory.ToColor(themeColors.Button_Toolbar_BackgroundDisabledColor);
-            var backgroundPressedBrush = Resources.BrushFactory.ToColor(themeColors.Button_Toolbar_BackgroundPressedColor);
-            var backgroundCheckedHoverBrush = Resources.BrushFactory.ToColor(themeColors.Button_Toolbar_BackgroundCheckedHoverColor);
+            var backgroundBrush = BrushFactory.ToColor(themeColors.ChartQuantityBar_BackgroundColor);
+            var backgroundHoverBrush = BrushFactory.ToColor(themeColors.Button_Toolbar_BackgroundHoverColor);
+            var backgroundDisabledBrush = BrushFactory.ToColor(themeColors.Button_Toolbar_BackgroundDisabledColor);
+            var backgroundPressedBrush = BrushFactory.ToColor(themeColors.Button_Toolbar_BackgroundPressedColor);
+            var backgroundCheckedHoverBrush = BrushFactory.ToColor(themeColors.Button_Toolbar_BackgroundCheckedHoverColor);
 
             // The pen is recreated on every theme change; the previous pen is not disposed here.
-            this.separatorPen = Resources.BrushFactory.CreatePen(themeColors.ChartQuantityBar_SeparatorColor);
+            this.separatorPen = BrushFactory.CreatePen(themeColors.ChartQuantityBar_SeparatorColor);
 
             var newButtonUnchechedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", false);
             var newButtonChechedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_checked.png", false);

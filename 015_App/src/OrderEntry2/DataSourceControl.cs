@@ -113,11 +113,11 @@ namespace OrderEntry2 {
 
       BackColor  = backColorDefault = IsTradingIdeaMode ? colors.DataSourceTradingIdeaOeBackgroundColor : colors.OeMarketDataControl_BackgroundDefaultColor;
       backColorHovered       =        IsTradingIdeaMode ? colors.DataSourceTradingIdeaOeBackgroundHoveredColor : colors.OeMarketDataControl_BackgroundHoverColor;
-      hoveredTextBrush       = Resources.BrushFactory.ToColor(colors.DataSourceOeHoveredTextColor);
-      disabledTextBrush      = Resources.BrushFactory.ToColor(colors.DataSourceOeDisabledTextColor);
-      defaultTextBrush       = Resources.BrushFactory.ToColor(colors.DataSourceOeDefaultTextColor);
-      hoveredBorderPen       = Resources.BrushFactory.ToPen(colors.DataSourceOeHoveredBorderPenColor);
-      defaultBorderPen       = Resources.BrushFactory.ToPen(colors.DataSourceOeDefaultBorderPenColor);
+      hoveredTextBrush       = BrushFactory.ToColor(colors.DataSourceOeHoveredTextColor);
+      disabledTextBrush      = BrushFactory.ToColor(colors.DataSourceOeDisabledTextColor);
+      defaultTextBrush       = BrushFactory.ToColor(colors.DataSourceOeDefaultTextColor);
+      hoveredBorderPen       = BrushFactory.ToPen(colors.DataSourceOeHoveredBorderPenColor);
+      defaultBorderPen       = BrushFactory.ToPen(colors.DataSourceOeDefaultBorderPenColor);
       separatorBrush         = theme.Brushes.SeparatorBrush();
 
       collapseImage = theme.GetBitmap("components.DataSource.9x5_oe_arrow_collapse_default.png", false);
@@ -126,8 +126,8 @@ namespace OrderEntry2 {
       expandHoverImage = theme.GetBitmap("components.DataSource.9x5_oe_arrow_expand_hover.png", false);
       expandDisabledImage = theme.GetBitmap("components.DataSource.9x5_oe_arrow_expand_disabled.png", false);
 
-      instrumentView.SetLabelBrush(Resources.BrushFactory.ToColor(colors.DataSourceOeLabelTextColor));
-      instrumentView.SetValueBrush(Resources.BrushFactory.ToColor(colors.DataSourceOeValueTextColor));
+      instrumentView.SetLabelBrush(BrushFactory.ToColor(colors.DataSourceOeLabelTextColor));
+      instrumentView.SetValueBrush(BrushFactory.ToColor(colors.DataSourceOeValueTextColor));
     }
 
     protected override void OnMouseEnter(EventArgs e) {
@@ -210,7 +210,7 @@ namespace OrderEntry2 {
       var penBounds = isHeaderHovered ? hoveredBorderPen : defaultBorderPen;
 
       if (penBounds != null) {
-        Core2.GraphicsHelper.DrawBorder(g, penBounds, headerBounds, 0, 0, 0, 0);
+        GraphicsHelper.DrawBorder(g, penBounds, headerBounds, 0, 0, 0, 0);
       }
 
       instrumentView.Draw(g);
@@ -267,14 +267,14 @@ namespace OrderEntry2 {
       currentTooltip = tooltip;
 
       if (tooltip == null) {
-        Controls2.TooltipManager.Current2().SetTooltip(this, string.Empty, true, false);
+        TooltipManager.Current2().SetTooltip(this, string.Empty, true, false);
 
         return;
       }
 
       var location = RectangleToScreen(tooltip.Bounds);
 
-      Controls2.TooltipManager.Current2().SetTooltip(this, tooltip.Text, tooltip.Direction, location, false, false);
+      TooltipManager.Current2().SetTooltip(this, tooltip.Text, tooltip.Direction, location, false, false);
     }
 
     private void ReleaseInstrument() {

@@ -43,7 +43,7 @@ namespace OrderEntry2
             detailQuote = detailQuoteInfo;
             // Cloned so each cell owns its own format, and changes to it never reach the shared
             // resource.
-            cellStringFormat = (StringFormat)Rendering.RenderResources.CellStringFormat.Clone();
+            cellStringFormat = (StringFormat)RenderResources.CellStringFormat.Clone();
             InitializeGraphics();
         }
 

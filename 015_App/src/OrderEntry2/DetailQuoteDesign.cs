@@ -11,7 +11,7 @@ using com.TalnoNor.Trading.util;
 
 namespace OrderEntry2
 {
-	public partial class DetailQuoteDesign : UserControl, Resources.IThemeAware, CellBase
+	public partial class DetailQuoteDesign : UserControl, IThemeAware, CellBase
 	{
 		public string Guid
 		{
@@ -1201,7 +1201,7 @@ namespace OrderEntry2
 		/// Only sets a flag. The high/low limit text is recomputed later, on the next
 		/// RequestLimitRefresh.
 		/// </summary>
-		private void OnInstrumentUpdated(Core2.DataCache sender, Instruments2.TradingInstrument instr)
+		private void OnInstrumentUpdated(DataCache sender, Instruments2.TradingInstrument instr)
 		{
 			if (instr != instrument)
 			{

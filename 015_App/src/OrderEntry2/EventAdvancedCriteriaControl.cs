@@ -14,7 +14,7 @@ namespace OrderEntry2
     /// <summary>
     /// Summary description for EventAdvancedCriteriaControl.
     /// </summary>
-    public class EventAdvancedCriteriaControl : UserControl, Resources.IThemeAware
+    public class EventAdvancedCriteriaControl : UserControl, IThemeAware
     {
         // Designer
         private System.Windows.Forms.CheckBox updaterCB;
@@ -128,13 +128,13 @@ namespace OrderEntry2
         // Design
         public ArrayList BuildProperties() => new ArrayList()
         {
-            new Resources.PropertyItem("Exception", exceptionCB.Checked,
+            new PropertyItem("Exception", exceptionCB.Checked,
                 4, "property.hidden"),
-            new Resources.PropertyItem("System", systemCB.Checked,
+            new PropertyItem("System", systemCB.Checked,
                 4,"property.hidden"),
-            new Resources.PropertyItem("Trading", tradingCB.Checked,
+            new PropertyItem("Trading", tradingCB.Checked,
                 4,"property.hidden"),
-            new Resources.PropertyItem("Updater", updaterCB.Checked,
+            new PropertyItem("Updater", updaterCB.Checked,
                 4,"property.hidden")
         };
 
@@ -152,25 +152,25 @@ namespace OrderEntry2
             // while reading a layout. ..this way he can hide/get hidden columns by loading layouts from
             // different Frontdoor versions.. )
 
-            Resources.PropertyItem p;
+            PropertyItem p;
 
             // We can check, but we don't set default since this is the default
 
-            p = Resources.PropertyItem.Find(properties, "Exception");
+            p = PropertyItem.Find(properties, "Exception");
             // Each assignment that changes a checkbox raises CriteriaChanged, so one load can
             // raise it up to four times.
             if (p != null)
                 exceptionCB.Checked = (bool)p.GetValue();
 
-            p = Resources.PropertyItem.Find(properties, "System");
+            p = PropertyItem.Find(properties, "System");
             if (p != null)
                 systemCB.Checked = (bool)p.GetValue();
 
-            p = Resources.PropertyItem.Find(properties, "Trading");
+            p = PropertyItem.Find(properties, "Trading");
             if (p != null)
                 tradingCB.Checked = (bool)p.GetValue();
 
-            p = Resources.PropertyItem.Find(properties, "Updater");
+            p = PropertyItem.Find(properties, "Updater");
             if (p != null)
                 updaterCB.Checked = (bool)p.GetValue();
         }

@@ -21,7 +21,7 @@ namespace OrderEntry2
 
         public InfoBlockCellRenderer()
         {
-            textFormat = TableRendering.RenderResources.DefaultStringFormat.Clone() as StringFormat;
+            textFormat = RenderResources.DefaultStringFormat.Clone() as StringFormat;
             textFormat.Trimming = StringTrimming.EllipsisCharacter;
             textFormat.FormatFlags = StringFormatFlags.LineLimit;
 
@@ -34,7 +34,7 @@ namespace OrderEntry2
         {
             var theme = Core2.AppContext2.Current2().ThemeColors;
             infoIcon = theme.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", Core2.BitmapType.Themed);
-            textBrush = Resources.BrushFactory.ToColor(theme.Colors.TableForeColor);
+            textBrush = BrushFactory.ToColor(theme.Colors.TableForeColor);
         }
 
         public void DrawCell(Graphics gr, CellPaintEventArgs ev)

@@ -10,7 +10,6 @@ using com.TalnoNor.Trading.util;
 using Core2;
 using Instruments2;
 using ITableItem2;
-using OffsetMode;
 using Resources;
 
 namespace OrderEntry2

@@ -540,11 +540,11 @@ namespace OrderEntry2
                 // drawn whenever it fits alone.
                 if (textSize.Width + captionSize.Width < Width)
                 {
-                    e.Graphics.DrawString(text, textFont, textBrush, new Rectangle(0, 0, Width - 5, Height), Rendering.RenderResources.FarCenterFormat);
+                    e.Graphics.DrawString(text, textFont, textBrush, new Rectangle(0, 0, Width - 5, Height), RenderResources.FarCenterFormat);
                 }
                 if (captionSize.Width < Width)
                 {
-                    e.Graphics.DrawString(caption, textFont, textBrush, new Rectangle(5, 0, Width - 5, Height), Rendering.RenderResources.NearCenterFormat);
+                    e.Graphics.DrawString(caption, textFont, textBrush, new Rectangle(5, 0, Width - 5, Height), RenderResources.NearCenterFormat);
                 }
             }
             catch

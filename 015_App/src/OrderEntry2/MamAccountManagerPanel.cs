@@ -12,7 +12,6 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using Instruments2;
-using OffsetMode;
 using QuickTableControls;
 
 namespace OrderEntry2
@@ -758,7 +757,7 @@ namespace OrderEntry2
 			}
 		}
 
-		private void TradeCacheObject_OnAccountChanged(Core2.DataCache sender, AccountOperationMessage accOperMessage)
+		private void TradeCacheObject_OnAccountChanged(DataCache sender, AccountOperationMessage accOperMessage)
 		{
 			if (accountGroup == null)
 				return;

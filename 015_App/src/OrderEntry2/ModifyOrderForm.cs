@@ -21,7 +21,6 @@ using System.Linq;
 using Ui2;
 using Localization;
 using Calendar;
-using AppContext2;
 using AppSettings;
 using IOrderEntryView;
 using TradeModels;

@@ -6,7 +6,6 @@ namespace OrderEntry2
     using System.Collections;
     using System.Drawing;
     using com.TalnoNor.Trading.cache;
-    using AppContext2;
     using Calendar;
     using Localization;
 

@@ -7,7 +7,6 @@ using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using Localization;

@@ -6,7 +6,7 @@ using System.Drawing;
 
 namespace OrderEntry2
 {
-	public partial class MoreActionButton : Control, Resources.IThemeAware
+	public partial class MoreActionButton : Control, IThemeAware
 	{
 
 		/// <summary>
@@ -151,7 +151,7 @@ namespace OrderEntry2
 			defaultImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.more_action_default_button.png", false);
 			hoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.more_action_hover_button.png", false);
 			defaultBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.MoreActionBackground();
-			hoverBrush = Resources.BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.AppWindow_MoreActionBackColor);
+			hoverBrush = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.AppWindow_MoreActionBackColor);
 		}
 	}
 }

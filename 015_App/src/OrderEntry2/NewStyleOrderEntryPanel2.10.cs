@@ -8,7 +8,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 namespace OrderEntry2
 {
     [ControlName("AdvancedOE")]
-    public partial class NewStyleOrderEntryPanel2 : Panels.OrderEntryBase, IOrderEntryView.IQuoteListener, Localization.IPriceEditable, Localization.IInstrumentSelector, Localization.IMultiAccountControl
+    public partial class NewStyleOrderEntryPanel2 : Panels.OrderEntryBase, IQuoteListener, Localization.IPriceEditable, Localization.IInstrumentSelector, Localization.IMultiAccountControl
     {
         protected void InitializeComponent2()
         {

@@ -10,7 +10,6 @@ using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 
 using AccountLookup;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using Hints;
@@ -22,7 +21,7 @@ using Ui2;
 namespace OrderEntry2
 {
 	[ControlName("AdvancedOE")]
-	public partial class NewStyleOrderEntryPanel2 : OrderEntryBase, IOrderEntryView.IQuoteListener, IPriceEditable, IOrderSubmitter, ILocalizable
+	public partial class NewStyleOrderEntryPanel2 : OrderEntryBase, IQuoteListener, IPriceEditable, IOrderSubmitter, ILocalizable
 	{
 		private bool showMenu = true;
 		private bool showAccount = true;

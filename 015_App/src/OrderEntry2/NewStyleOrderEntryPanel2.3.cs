@@ -14,7 +14,6 @@ using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using Localization;
-using AppContext2;
 using IOrderEntryView;
 using LorbeVik.Cache.Accounts;
 using LorbeVik.Cache.Instruments;
@@ -575,7 +574,7 @@ namespace OrderEntry2
         /// <returns></returns>
         protected virtual List<Object> GetAccountsListObj()
         {
-            return new List<object>(AccountQueries.GetAccountNames(accountFilter, (AppContext2.DataCache)null, false));
+            return new List<object>(AccountQueries.GetAccountNames(accountFilter, (DataCache)null, false));
         }
 
         /// <summary>

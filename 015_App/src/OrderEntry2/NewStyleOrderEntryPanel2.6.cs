@@ -8,7 +8,6 @@ using Panels;
 using OrderEntry;
 using System.Threading;
 using AppSettings;
-using AppContext2;
 using Calendar;
 using Localization;
 using Ui3;
@@ -20,7 +19,7 @@ using LorbeVik.Cache.Instruments;
 namespace OrderEntry2
 {
     [ControlName("AdvancedOE")]
-    public partial class NewStyleOrderEntryPanel2 : OrderEntryBase, IOrderEntryView.IQuoteListener, IPriceEditable, IThemeChanged, ISelectableAccount
+    public partial class NewStyleOrderEntryPanel2 : OrderEntryBase, IQuoteListener, IPriceEditable, IThemeChanged, ISelectableAccount
     {
         /// <summary>
         /// The order type is read from the order before the combo, so currentOrderType holds the

@@ -17,7 +17,7 @@ using Ui3;
 namespace OrderEntry2
 {
     [ControlName("AdvancedOE")]
-    public partial class NewStyleOrderEntryPanel2 : Panels.OrderEntryBase, IOrderEntryView.IQuoteListener, IPriceEditable, Localization.IAdvancedTradePanel, Localization.IOrderEntryPanel
+    public partial class NewStyleOrderEntryPanel2 : Panels.OrderEntryBase, IQuoteListener, IPriceEditable, Localization.IAdvancedTradePanel, Localization.IOrderEntryPanel
     {
         /// <summary>
         /// Puts the position amount into the amount field and focuses it.
@@ -83,7 +83,7 @@ namespace OrderEntry2
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="instr"></param>
-        public void HandleInstrumentUpdate(AppContext2.DataCache sender, Instrument2 instr)
+        public void HandleInstrumentUpdate(DataCache sender, Instrument2 instr)
         {
             // Updates for other instruments are ignored.
             if (SelectedSymbol != instr)

@@ -15,7 +15,7 @@ namespace OrderEntry2
 	[ControlName("AdvancedOE")]
 	public class NewStyleOrderEntryPanel2 :
 		Panels.OrderEntryBase,
-		IOrderEntryView.IQuoteListener,
+		IQuoteListener,
 		#region Дополнительный интерфейс:
 		Localization.IPriceEditable,
 		Localization.ICommandWording, // Используемая при пересылке формулировка команды

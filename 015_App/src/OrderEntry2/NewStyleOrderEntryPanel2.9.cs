@@ -6,7 +6,7 @@ using System.ComponentModel;
 namespace OrderEntry2
 {
 	[global::AppSettings.ControlNameAttribute("AdvancedOE")]
-	public partial class NewStyleOrderEntryPanel2 : global::Panels.OrderEntryBase, global::IOrderEntryView.IQuoteListener, global::Localization.IPriceEditable, global::Localization.IOrderSideEditable, global::Localization.IAccountEditable
+	public partial class NewStyleOrderEntryPanel2 : global::Panels.OrderEntryBase, global::IQuoteListener, global::Localization.IPriceEditable, global::Localization.IOrderSideEditable, global::Localization.IAccountEditable
 	{
 		/// <summary>
 		/// Builds the panel's controls; InitializeComponent2 must run before layout is suspended,

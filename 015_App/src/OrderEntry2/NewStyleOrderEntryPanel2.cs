@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using AccountLookup;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using com.TalnoNor.Trading.cache;
@@ -753,7 +752,7 @@ namespace OrderEntry2
                 // An empty order list sends no cancel request at all.
                 if (orders.Count > 0)
                 {
-                    AppContext2.DataCache dataCache = instrument.DataCache;
+                    DataCache dataCache = instrument.DataCache;
                     if (dataCache != null)
                     {
                         AccountQueries accountQueries = dataCache.GetAccountQueries();

@@ -48,8 +48,8 @@ namespace OrderEntry2
 			NormalImage = theme.GetBitmap("a_header.account_details_widget_notifications_default.png", negative: false);
 			CheckedImage = theme.GetBitmap("a_header.account_details_widget_notifications_hover.png", negative: false);
 			// The badge colours come from the theme's counter colours.
-			BadgeForeground = Resources.BrushFactory.ToColor(colors.TradingIdeas_ForeGround_CounterColor);
-			BadgeBackground = Resources.BrushFactory.ToColor(colors.TradingIdeas_BackGround_CounterColor);
+			BadgeForeground = BrushFactory.ToColor(colors.TradingIdeas_ForeGround_CounterColor);
+			BadgeBackground = BrushFactory.ToColor(colors.TradingIdeas_BackGround_CounterColor);
 		}
 
 		public override void Localize()

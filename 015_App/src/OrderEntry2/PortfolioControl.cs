@@ -94,8 +94,8 @@ namespace OrderEntry2
 		/// </summary>
 		public PortfolioControl()
 		{
-			instrumentsMenu = new ChartTools.ChartActionToolStrip();
-			portfoliosMenu = new ChartTools.ChartActionToolStrip();
+			instrumentsMenu = new ChartActionToolStrip();
+			portfoliosMenu = new ChartActionToolStrip();
 
 			// The remove icons are loaded before any row gets a style. ThemeChanged reloads them
 			// and updates rows that already exist.
@@ -1117,8 +1117,8 @@ namespace OrderEntry2
 		private Instruments2.PortfolioInstrument currentPortfolio;
 		private QuickTableControls.QuickTable instrumentsTable;
 		private QuickTableControls.QuickTable portfoliosTable;
-		private ChartTools.ChartActionToolStrip instrumentsMenu;
-		private ChartTools.ChartActionToolStrip portfoliosMenu;
+		private ChartActionToolStrip instrumentsMenu;
+		private ChartActionToolStrip portfoliosMenu;
 		private System.Windows.Forms.ToolStripMenuItem removeInstrumentItem;
 		private System.Windows.Forms.ToolStripMenuItem removePortfolioItem;
 		private System.Windows.Forms.ToolStripMenuItem fromLookupMenuItem;

@@ -314,7 +314,7 @@ namespace OrderEntry2
                 string text = "#1#" + Resources.Localizer.GetString("property.SeparatorGroup.ProbabilitySimulations");
 				// Combo values 0 to 2 must match the enum values, since callBack casts the stored
 				// int straight back to ProbabilitySimulationModel.
-				Resources.PropertyItem property = new Resources.PropertyItem(settingsPrefix + "SimulationModel", (int)simulationModel, 185, "property.Options analyzer");
+				PropertyItem property = new PropertyItem(settingsPrefix + "SimulationModel", (int)simulationModel, 185, "property.Options analyzer");
 				property.SeparatorGroup = text;
 				property.SortIndex = 0;
 				property.DisplayStyle = 0;
@@ -325,7 +325,7 @@ namespace OrderEntry2
 				new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property." + settingsPrefix + ProbabilitySimulationModel.LogarithmicPrices), 2)
 				};
 				arrayList.Add(property);
-                Resources.PropertyItem property2 = new Resources.PropertyItem(settingsPrefix + "SimulationExamples", simulationExamples, 0, "property.Options analyzer");
+                PropertyItem property2 = new PropertyItem(settingsPrefix + "SimulationExamples", simulationExamples, 0, "property.Options analyzer");
 				property2.SeparatorGroup = text;
 				property2.SortIndex = 1;
 				// A minimum of 100 samples keeps the hit fraction from resting on a handful of
@@ -333,7 +333,7 @@ namespace OrderEntry2
 				property2.SetMinimum(100.0);
 				property2.SetIncrement(1.0);
 				arrayList.Add(property2);
-                Resources.PropertyItem property3 = new Resources.PropertyItem(settingsPrefix + "Scenario", (int)scenario, 185, "property.Options analyzer");
+                PropertyItem property3 = new PropertyItem(settingsPrefix + "Scenario", (int)scenario, 185, "property.Options analyzer");
 				property3.SeparatorGroup = text;
 				property3.SortIndex = 2;
 				property3.DisplayStyle = 0;
@@ -346,11 +346,11 @@ namespace OrderEntry2
 
                 // Calculation type and days are stored under "property.hidden", so they persist
                 // with the other settings without appearing as editable rows.
-                var property4 = new Resources.PropertyItem(settingsPrefix + "CalculationType", (int)calculationType, 0, "property.hidden");
+                var property4 = new PropertyItem(settingsPrefix + "CalculationType", (int)calculationType, 0, "property.hidden");
 				arrayList.Add(property4);
-				var property5 = new Resources.PropertyItem(settingsPrefix + "Days", days, 0, "property.hidden");
+				var property5 = new PropertyItem(settingsPrefix + "Days", days, 0, "property.hidden");
 				arrayList.Add(property5);
-				var property6 = new Resources.PropertyItem(settingsPrefix + "HistoryPeriod", historyYears, 0, "property.Options analyzer");
+				var property6 = new PropertyItem(settingsPrefix + "HistoryPeriod", historyYears, 0, "property.Options analyzer");
 				property6.SeparatorGroup = text;
 				property6.SortIndex = 3;
 				property6.SetMinimum(1.0);
@@ -361,37 +361,37 @@ namespace OrderEntry2
 		}
         public void callBack(ArrayList properties)
         {
-            var property = Resources.PropertyItem.FindProperty(properties, settingsPrefix + "SimulationModel");
+            var property = PropertyItem.FindProperty(properties, settingsPrefix + "SimulationModel");
             if (property != null)
             {
                 simulationModel = (ProbabilitySimulationModel)(int)property.GetValue();
             }
-            property = Resources.PropertyItem.FindProperty(properties, settingsPrefix + "SimulationExamples");
+            property = PropertyItem.FindProperty(properties, settingsPrefix + "SimulationExamples");
 			if (property != null)
 			{
 				simulationExamples = (int)property.GetValue();
 			}
-            property = Resources.PropertyItem.FindProperty(properties, settingsPrefix + "Scenario");
+            property = PropertyItem.FindProperty(properties, settingsPrefix + "Scenario");
 			if (property != null)
 			{
 				scenario = (ProbabilityScenario)(int)property.GetValue();
 			}
-			property = Resources.PropertyItem.FindProperty(properties, settingsPrefix + "Scenario");
+			property = PropertyItem.FindProperty(properties, settingsPrefix + "Scenario");
 			if (property != null)
 			{
 				scenario = (ProbabilityScenario)(int)property.GetValue();
 			}
-			property = Resources.PropertyItem.FindProperty(properties, settingsPrefix + "HistoryPeriod");
+			property = PropertyItem.FindProperty(properties, settingsPrefix + "HistoryPeriod");
 			if (property != null)
 			{
 				historyYears = (int)property.GetValue();
 			}
-            property = Resources.PropertyItem.FindProperty(properties, settingsPrefix + "CalculationType");
+            property = PropertyItem.FindProperty(properties, settingsPrefix + "CalculationType");
 			if (property != null)
 			{
 				calculationType = (com.TalnoNor.Trading.util.ProbabilityCalculationType)(int)property.GetValue();
 			}
-            property = Resources.PropertyItem.FindProperty(properties, settingsPrefix + "Days");
+            property = PropertyItem.FindProperty(properties, settingsPrefix + "Days");
 			if (property != null)
 			{
 				days = (int)property.GetValue();

@@ -125,11 +125,11 @@ namespace OrderEntry2
         static void ThemeChanged()
         {
             var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
-            AA_BackColor1 = Resources.BrushFactory.ToColor(colors.TimerRefresh_BackgroundColor_Default);
-            BB_BackgroundPen = Resources.BrushFactory.ToPen(colors.TimerRefresh_BorderColor);
-            DD_FillPieColor = Resources.BrushFactory.ToColor(colors.TimerRefresh_FillPieColor_Default);
-            AA_BackColor2 = Resources.BrushFactory.ToColor(colors.TimerRefresh_BackgroundColor_Hover);
-            CC_FillPieColor = Resources.BrushFactory.ToColor(colors.TimerRefresh_FillPieColor_Hover);
+            AA_BackColor1 = BrushFactory.ToColor(colors.TimerRefresh_BackgroundColor_Default);
+            BB_BackgroundPen = BrushFactory.ToPen(colors.TimerRefresh_BorderColor);
+            DD_FillPieColor = BrushFactory.ToColor(colors.TimerRefresh_FillPieColor_Default);
+            AA_BackColor2 = BrushFactory.ToColor(colors.TimerRefresh_BackgroundColor_Hover);
+            CC_FillPieColor = BrushFactory.ToColor(colors.TimerRefresh_FillPieColor_Hover);
         }
         /// <summary>
         /// The hover flag selects the hover brushes; Invalidate queues one repaint.

@@ -17,7 +17,7 @@ namespace OrderEntry2
 	/// Quantity control
 	/// </summary>
 	[Controls2.ScreenName("QuantityControl")]
-	public partial class QuantityControl : UserControl, ILocalizable, Resources.IThemeAware
+	public partial class QuantityControl : UserControl, ILocalizable, IThemeAware
 	{
 		#region Events
 
@@ -222,7 +222,7 @@ namespace OrderEntry2
 				{
 					if (quantityTypeCombo != null)
 					{
-						Resources.PropertyItem item = new Resources.PropertyItem("_defaultQuantityType", quantityTypeCombo.SelectedIndex, 0, "property.hidden");
+						PropertyItem item = new PropertyItem("_defaultQuantityType", quantityTypeCombo.SelectedIndex, 0, "property.hidden");
 						accumProps.Add(item);
 					}
 					if (amountNumeric.HiddenAmountProperties != null)
@@ -608,7 +608,7 @@ namespace OrderEntry2
 		{
 			try
 			{
-				var defaultQtyType = Resources.PropertyItem.FindValue(properties, "defaultQuantityType");
+				var defaultQtyType = PropertyItem.FindValue(properties, "defaultQuantityType");
 				if (defaultQtyType is QuantityEnums.DefaultQuantityType)
 				{
 					var quantityType = (QuantityEnums.DefaultQuantityType)defaultQtyType;

@@ -9,7 +9,6 @@ using Bindings2;
 using Controls2;
 using Execution;
 using Instruments2;
-using OffsetMode;
 using OrderEntry;
 using Pricing;
 using Resources;

@@ -276,7 +276,7 @@ namespace OrderEntry2
         { 
             try
             {
-                var l = Resources.PropertyItem.Find(properties, "TFInfoCellPopupScreen.tfInfoList");
+                var l = PropertyItem.Find(properties, "TFInfoCellPopupScreen.tfInfoList");
                 if(l != null)
                 {
                     // The list is cleared before parsing, so a bad saved value can leave it empty
@@ -350,7 +350,7 @@ namespace OrderEntry2
                 }
 
                 string tfInfo = SettingsSerializer.Serialize(tfInfoList);
-                li.Add(new Resources.PropertyItem("TFInfoCellPopupScreen.tfInfoList", tfInfo, 3, "property.hidden"));
+                li.Add(new PropertyItem("TFInfoCellPopupScreen.tfInfoList", tfInfo, 3, "property.hidden"));
 
                 return li;
             }

@@ -26,7 +26,7 @@ namespace OrderEntry2
     /// </summary>
     public class TopPanel :
                                 UserControl,
-                                OffsetMode.IQuoteListener,
+                                IQuoteListener,
                                 Resources.IThemeChangeListener,
                                 Resources.IStatusListener,
                                 App.Panels.ChartSymbol

@@ -21,8 +21,8 @@ namespace OrderEntry2 {
       NormalImage = theme.GetBitmap("a_header.account_details_widget_trading_ideas_default.png", false);
       // The checked state reuses the hover bitmap.
       CheckedImage = theme.GetBitmap("a_header.account_details_widget_trading_ideas_hover.png", false);
-      BadgeForeground = Resources.BrushFactory.ToColor(colors.TradingIdeas_ForeGround_CounterColor);
-      BadgeBackground = Resources.BrushFactory.ToColor(colors.TradingIdeas_BackGround_CounterColor);
+      BadgeForeground = BrushFactory.ToColor(colors.TradingIdeas_ForeGround_CounterColor);
+      BadgeBackground = BrushFactory.ToColor(colors.TradingIdeas_BackGround_CounterColor);
     }
 
     public override void Localize() {

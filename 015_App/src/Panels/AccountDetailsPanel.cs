@@ -9,7 +9,6 @@ using com.TalnoNor.Trading.controls.cache;
 using com.TalnoNor.Trading.util;
 using AccountsPanel;
 using App.Assets;
-using AppContext2;
 using Calendar;
 using HotKeys;
 using Localization;
@@ -1964,7 +1963,7 @@ namespace Panels
         public override void populate()
         {
             base.populate();
-            if (CurrentState != PanelEnums.PanelState.Running)
+            if (CurrentState != PanelState.Running)
                 return;
 
             #region account linking

@@ -80,7 +80,7 @@ namespace Panels
             base.populate();
             // Only in the POPULATE state does the table reload, because base.populate() may leave
             // the panel in another state.
-            if (ahlh != PanelEnums.PanelState.POPULATE)
+            if (ahlh != PanelState.POPULATE)
             {
                 return;
             }

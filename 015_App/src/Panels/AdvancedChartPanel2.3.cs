@@ -1,7 +1,6 @@
 using System;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using Dispatch;

@@ -2,7 +2,6 @@ namespace Panels
 {
     using AccountsUi;
     using App.Gui.Login;
-    using AppContext2;
     using AppSettings;
     using Calendar;
     using com.TalnoNor.Trading.cache;

@@ -10,7 +10,6 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.element;
 using LorbeVik.Cache.Instruments;
 using AccountsPanel;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using HotKeys;
@@ -344,7 +343,7 @@ namespace Panels
 			// Nothing is populated until the panel is connected and the account set has been
 			// granted. This stops the form from loading instruments for a session that cannot
 			// trade.
-			if (connected != PanelEnums.PanelState.Connected)
+			if (connected != PanelState.Connected)
 			{
 				return;
 			}

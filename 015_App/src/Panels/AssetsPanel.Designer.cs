@@ -19,7 +19,6 @@ using Panels;
 using Panels.Loading;
 using RssManagement;
 using AppSettings;
-using AppContext2;
 using Localization;
 using Calendar;
 
@@ -179,12 +178,12 @@ namespace Panels
             }
         }
         
-        private void orderCallback(AppContext2.DataCache sender, TradeRecord trade)
+        private void orderCallback(DataCache sender, TradeRecord trade)
         {
             SelectionState?.UpdateRows(true);
         }
 
-        private void assetsCallback(AppContext2.DataCache sender, Asset asset)
+        private void assetsCallback(DataCache sender, Asset asset)
         {
             if (SelectionState == null)
             {
@@ -202,7 +201,7 @@ namespace Panels
             }
         }
 
-        private void accountDataCallback(AppContext2.DataCache sender, Account acc)
+        private void accountDataCallback(DataCache sender, Account acc)
         {
             if (accountSelector.GetSelectedAccounts(false).Contains(acc.AccountLogin))
             {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using AccountsPanel;
-using AppContext2;
 using Backtesting;
 using Calendar;
 using com.TalnoNor.Trading.cache;

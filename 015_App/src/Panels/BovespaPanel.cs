@@ -12,7 +12,6 @@ using BovespaData;
 using Quotes;
 using AppSettings;
 using Localization;
-using AppContext2;
 using Calendar;
 using static App.Gui.Login.PanelExport;
 using System.Threading.Tasks;

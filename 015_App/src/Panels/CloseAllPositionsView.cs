@@ -4,7 +4,6 @@ namespace Panels{
     using Contracts;
     using Calendar;
     using Localization;
-    using AppContext2;
     using com.TalnoNor.Trading.cache;
     using com.TalnoNor.Trading.util;
     using System;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.util;
 using AppSettings;
 using Localization;
-using AppContext2;
 
 namespace Panels
 {

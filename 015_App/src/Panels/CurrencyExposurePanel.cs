@@ -1,5 +1,4 @@
 using AccountsPanel;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using HotKeys;

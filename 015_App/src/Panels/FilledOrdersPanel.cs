@@ -7,7 +7,6 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using System.Threading;
 using AccountsPanel;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using Localization;

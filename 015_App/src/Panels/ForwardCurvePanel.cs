@@ -11,7 +11,6 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using LorbeVik.Cache.Instruments;
 using AppSettings;
-using AppContext2;
 using Localization;
 using Calendar;
 using CoreTypes;

@@ -7,7 +7,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using AccountsPanel;
-using AppContext2;
 using AppSettings;
 using Contracts;
 using HotKeys;

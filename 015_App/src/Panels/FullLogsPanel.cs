@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using AccountLookup;
 using Alerts;
 using AppSettings;
-using AppContext2;
 using Calendar;
 using Localization;
 using Orders2;

@@ -19,7 +19,6 @@ using HotKeys;
 using NetTrader;
 using QuickTables;
 using Localization;
-using AppContext2;
 using Calendar;
 using AppSettings;
 using IOrderEntryView;

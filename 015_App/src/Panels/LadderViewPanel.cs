@@ -1,4 +1,3 @@
-using AppContext2;
 using AppSettings;
 using HotKeys;
 using Localization;

@@ -3,7 +3,6 @@ namespace Panels
     using AccountLookup;
     using AccountsPanel;
     using App.Assets;
-    using AppContext2;
     using AppSettings;
     using Calendar;
     using HotKeys;

@@ -7,7 +7,6 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
 using AccountsUi;
-using AppContext2;
 using AppSettings;
 using HotKeys;
 using Localization;

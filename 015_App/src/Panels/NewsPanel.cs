@@ -10,7 +10,6 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using AppSettings;
 using Localization;
-using AppContext2;
 using Calendar;
 using Dispatch;
 using AccountsPanel;

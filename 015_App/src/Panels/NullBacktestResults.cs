@@ -1,4 +1,3 @@
-using AppContext2;
 using Backtesting;
 using Calendar;
 using com.TalnoNor.Trading.cache;

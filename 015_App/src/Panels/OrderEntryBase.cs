@@ -22,7 +22,7 @@ namespace Panels
 		private const int GoodTillDateTimeDuration = 11005;
 
 		private string guid;
-		protected AppContext2.DataCache2 multiDataCache;
+		protected DataCache multiDataCache;
 		protected AppContext2.SessionSettings sessionSettings;
 		protected Calendar.IOrderProcessor orderProcessor;
 		private bool studatAfterFirstTrading;
@@ -30,7 +30,7 @@ namespace Panels
 		protected bool isBidSpreadFilters;
 		private ArrayList properties;
 
-		public OrderEntryBase(AppContext2.DataCache2 multiDataCache, AppContext2.SessionSettings sessionSettings)
+		public OrderEntryBase(DataCache multiDataCache, AppContext2.SessionSettings sessionSettings)
 		{
 			properties = new System.Collections.ArrayList();
 			guid = Theming.GuidProvider.NewGuid();
@@ -295,7 +295,7 @@ namespace Panels
 				{
 					orderTypeButtonList.Items.Clear();
 				}
-				AppContext2.DataCache2 userCache = AppContext2.AppContext.CurrentUser().DataCache;
+				DataCache userCache = AppContext2.AppContext.CurrentUser().DataCache;
 				Route route = selectedInstrument == null ? null : ((Calendar.IDataCacheHolder)selectedInstrument).DataCache.GetRoutes().FindRoute(selectedInstrument.RouteName);
 				// With no route nothing can be validated, so an empty list returns and the combo
 				// stays cleared.
@@ -493,7 +493,7 @@ namespace Panels
 		/// A failed account conversion is logged and treated as no accounts, which falls back to
 		/// the user-level rule check.
 		/// </summary>
-		public static bool IsRuleAllowed(string rule, List<Calendar.AccountInfo> listAccInfo, AppContext2.DataCache2 multiDataCache)
+		public static bool IsRuleAllowed(string rule, List<Calendar.AccountInfo> listAccInfo, DataCache multiDataCache)
 		{
 			List<Account> accounts = new List<Account>();
 			try
@@ -511,7 +511,7 @@ namespace Panels
 		/// All accounts must allow the rule; null entries are skipped, so a list of only nulls
 		/// counts as allowed.
 		/// </summary>
-		public static bool IsRuleAllowed(string rule, List<Account> accounts, AppContext2.DataCache2 multiDataCache)
+		public static bool IsRuleAllowed(string rule, List<Account> accounts, DataCache multiDataCache)
 		{
 			bool allowed = true;
 			if (accounts.Count == 0)
@@ -980,7 +980,7 @@ namespace Panels
 		}
 
 
-		public AppContext2.DataCache2 DataCache
+		public DataCache DataCache
 		{
 			get
 			{

@@ -311,7 +311,7 @@ namespace Panels
             this.HelpTopic = "orderBookPanel.helpIndex";
         }
         protected virtual bool AddMenuNew { get { return true; } }
-        public virtual AccountsPanel.OrderBookRow CreateOrderBookItem(AppContext2.DataCache2 dataCache, OrderHistory ordHist, AppContext2.SessionSettings sessionSettings)
+        public virtual AccountsPanel.OrderBookRow CreateOrderBookItem(DataCache dataCache, OrderHistory ordHist, AppContext2.SessionSettings sessionSettings)
         {
             return new AccountsPanel.OrderBookRow(dataCache, ordHist, sessionSettings);
         }
@@ -506,7 +506,7 @@ namespace Panels
         }
 
         #region Events
-        void OnOrderHistoryUpdated(AppContext2.DataCache sender, OrderHistory orderHistory)
+        void OnOrderHistoryUpdated(DataCache sender, OrderHistory orderHistory)
         {
             if (quickTable == null)
                 return;
@@ -521,7 +521,7 @@ namespace Panels
             }
         }
 
-        protected void OnOrderNumberRemoved(AppContext2.DataCache sender, string orderNumber)
+        protected void OnOrderNumberRemoved(DataCache sender, string orderNumber)
         {
             if (quickTable == null)
                 return;
@@ -544,7 +544,7 @@ namespace Panels
             }
         }
 
-        protected virtual void BaseDataCache_AddOrderHistoryEvent(AppContext2.DataCache sender, OrderHistory orderHistory)
+        protected virtual void BaseDataCache_AddOrderHistoryEvent(DataCache sender, OrderHistory orderHistory)
         {
             if (quickTable == null)
                 return;
@@ -564,7 +564,7 @@ namespace Panels
         {
             // Populating waits until the panel is ready and instrument data is loaded;
             // RefreshSelection then starts the search control's range selection.
-            if (panelState != PanelEnums.PanelState.Ready)
+            if (panelState != PanelState.Ready)
                 return;
             if (!AppContext2.AppContext.CurrentUser().FunctionAccess.IsInstrumentDataInitialized())
                 return;

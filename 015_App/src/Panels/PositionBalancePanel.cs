@@ -341,7 +341,7 @@ public partial class PositionBalancePanel : ApplicationPanel
 		}
 	}
 
-	private void OnPositionRemoved(AppContext2.DataCache sender, Calendar.IPosition position)
+	private void OnPositionRemoved(DataCache sender, Calendar.IPosition position)
 	{
 		try
 		{
@@ -368,7 +368,7 @@ public partial class PositionBalancePanel : ApplicationPanel
 		}
 	}
 
-	private void OnPositionChanged(AppContext2.DataCache sender, Calendar.IPosition position)
+	private void OnPositionChanged(DataCache sender, Calendar.IPosition position)
 	{
 		try
 		{
@@ -720,7 +720,7 @@ public partial class PositionBalancePanel : ApplicationPanel
 	{
 		// Populate does nothing for an inactive panel or while disconnected, so no rebuild is
 		// queued.
-		if (panelState != PanelEnums.PanelState.Active)
+		if (panelState != PanelState.Active)
 		{
 			return;
 		}

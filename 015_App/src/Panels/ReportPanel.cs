@@ -10,7 +10,6 @@ using System.Collections.Generic;
 
 using AccountLookup;
 using App.Gui.Login;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using com.TalnoNor.Trading;

@@ -18,7 +18,6 @@ using AccountsPanel;
 using Contracts;
 using AppSettings;
 using Localization;
-using AppContext2;
 using Calendar;
 using Serialization2;
 using Ui3;

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Xml;
 using AccountLookup;
 using AccountsPanel;
-using AppContext2;
 using AppSettings;
 using AppStates;
 using Calendar;
@@ -142,7 +141,7 @@ namespace Panels
             // Handlers are created as new delegates. destroy removes equal delegates built the
             // same way.
             tradingForm_.DataCacheInstance.GetOrderEvents()
-                .AddOrderUpdated(new Action<AppContext2.DataCache, Order>(CreateBasketOrder_BasketOrderWasChanged));
+                .AddOrderUpdated(new Action<DataCache, Order>(CreateBasketOrder_BasketOrderWasChanged));
             tradingForm_.DataCacheInstance.GetOrderEvents()
                 .AddPositionUpdated(new PositionChangedHandler(App_BasketOrderWasChanged));
             tradingForm_.DataCacheInstance.GetOrderEvents()
@@ -213,12 +212,12 @@ namespace Panels
             get { return Localizer.GetString("panel.basket"); }
         }
 
-        private void App_BasketOrderWasChanged(AppContext2.DataCache sender, IPosition position)
+        private void App_BasketOrderWasChanged(DataCache sender, IPosition position)
         {
             SynchronizeBasketOrder(position);
         }
 
-        private void CreateBasketOrder_BasketOrderWasChanged(AppContext2.DataCache sender, Order order)
+        private void CreateBasketOrder_BasketOrderWasChanged(DataCache sender, Order order)
         {
             SynchronizeBasketOrder(order);
         }
@@ -869,7 +868,7 @@ namespace Panels
             if (tradingForm_ != null)
             {
                 tradingForm_.DataCacheInstance.GetOrderEvents()
-                    .RemoveOrderUpdated(new Action<AppContext2.DataCache, Order>(CreateBasketOrder_BasketOrderWasChanged));
+                    .RemoveOrderUpdated(new Action<DataCache, Order>(CreateBasketOrder_BasketOrderWasChanged));
                 tradingForm_.DataCacheInstance.GetOrderEvents()
                     .RemovePositionUpdated(new PositionChangedHandler(App_BasketOrderWasChanged));
                 tradingForm_.DataCacheInstance.GetOrderEvents()

@@ -11,7 +11,6 @@ using AccountLookup;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.element;
 using Localization;
-using AppContext2;
 using HotKeys;
 using com.TalnoNor.Trading.util;
 using AppSettings;
@@ -614,7 +613,7 @@ namespace Panels
                 scalperKeyboardTrading.SetFullAmount();
             }
 
-            List<Account> users = AccountQueries.GetAvailableAccounts(_application, (AppContext2.DataCache)null, false);
+            List<Account> users = AccountQueries.GetAvailableAccounts(_application, (DataCache)null, false);
             PopulateComboUsers(new List<object>(users));
         }
 

@@ -12,7 +12,6 @@ using com.TalnoNor.Trading.util;
 using System.Xml;
 using TradingCentralSignals;
 using AppSettings;
-using AppContext2;
 using Localization;
 using Theming;
 

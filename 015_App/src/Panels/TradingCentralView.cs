@@ -16,7 +16,6 @@ using com.TalnoNor.Trading.util.Utils;
 
 using AccountLookup;
 using AdvancedTabControls;
-using AppContext2;
 using AppSettings;
 using CoreTypes;
 using Grid;

@@ -1,4 +1,3 @@
-using AppContext2;
 using AppSettings;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.cash;

@@ -8,7 +8,6 @@ using com.TalnoNor.Trading.util;
 using LorbeVik.Cache;
 using AccountsPanel;
 using AccountsUi;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using Localization;

@@ -281,7 +281,7 @@ namespace PositionPanels
 		/// <summary>
 		/// Positions added live are run through the same filter as the initial list.
 		/// </summary>
-		protected override void BaseDataCache_AddPositionEvent(Core2.DataCache sender, Instruments2.IPosition position)
+		protected override void BaseDataCache_AddPositionEvent(DataCache sender, Instruments2.IPosition position)
         {
             if (!MatchesFilter(position.GetAccount()))
 				return;

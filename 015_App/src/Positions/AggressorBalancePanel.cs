@@ -736,7 +736,7 @@ namespace Positions
             {
                 this.kff.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
             }
-            this.kgk = Resources.BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.SplitterHoverColor);
+            this.kgk = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.SplitterHoverColor);
             base.ThemeChanged();
         }
 
@@ -803,9 +803,9 @@ namespace Positions
             get
             {
                 global::System.Collections.ArrayList properties = base.Properties;
-                properties.Add(new Resources.PropertyItem("Symbol", Instruments2.InstrumentFormatter.__n175cd6b0ebbc105864ce8744(this.kew?.SelectedInstrument), 3, "property.hidden"));
+                properties.Add(new PropertyItem("Symbol", Instruments2.InstrumentFormatter.__n175cd6b0ebbc105864ce8744(this.kew?.SelectedInstrument), 3, "property.hidden"));
                 properties.AddRange(this.kev.GetProperties());
-                Resources.PropertyItem tradeTypeProperty = new Resources.PropertyItem("panel.aggressorBalancePanel.tradeType", (int)this.kfs, 185, "property.appearance");
+                PropertyItem tradeTypeProperty = new PropertyItem("panel.aggressorBalancePanel.tradeType", (int)this.kfs, 185, "property.appearance");
                 tradeTypeProperty.__nc886bc6262302a859163d5fb = 0;
                 object[] tradeTypeItems = new global::com.TalnoNor.Trading.util.Utils.ComboItem[]
                 {
@@ -819,17 +819,17 @@ namespace Positions
                     new global::com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("panel.aggressorBalancePanel.includedTrades.AuctionCrossTrade"), (int)AggressorBalancePanel.IncludedTradesType.AuctionCrossTrade)
                 };
                 tradeTypeProperty.__n7f6eac47f3bdfcfe6f3a0c8a = tradeTypeItems;
-                properties.Add(new Resources.PropertyItem("SelectedBrokers", __nc3ca25a93c7434f8a9ab41bd.SettingsSerializer.__n6a96c914c131c9342113c71d(this.kft), 3, "property.hidden"));
+                properties.Add(new PropertyItem("SelectedBrokers", __nc3ca25a93c7434f8a9ab41bd.SettingsSerializer.__n6a96c914c131c9342113c71d(this.kft), 3, "property.hidden"));
                 properties.Add(tradeTypeProperty);
-                properties.Add(new Resources.PropertyItem("TabStrip.SelectedTab", this.keq.SelectedTabIndex, 0, "property.hidden"));
-                properties.Add(new Resources.PropertyItem("LastDataCollapsedState", this.kgg, 4, "property.hidden"));
-                properties.Add(new Resources.PropertyItem("LastDiagramsCollapsedState", this.kgh, 4, "property.hidden"));
-                properties.Add(new Resources.PropertyItem("LastEvolutionIntimeCollapsedState", this.kgi, 4, "property.hidden"));
+                properties.Add(new PropertyItem("TabStrip.SelectedTab", this.keq.SelectedTabIndex, 0, "property.hidden"));
+                properties.Add(new PropertyItem("LastDataCollapsedState", this.kgg, 4, "property.hidden"));
+                properties.Add(new PropertyItem("LastDiagramsCollapsedState", this.kgh, 4, "property.hidden"));
+                properties.Add(new PropertyItem("LastEvolutionIntimeCollapsedState", this.kgi, 4, "property.hidden"));
                 // A distance of -1 is saved while the charts are hidden or the block is collapsed,
                 // because the live splitter position is not meaningful then. -1 means "use the 30%
                 // default" on restore.
-                properties.Add(new Resources.PropertyItem("LastSplitter1Distance", (this.kfz || this.kgg) ? -1 : this.kfe.SplitterDistance, 0, "property.hidden"));
-                properties.Add(new Resources.PropertyItem("LastSplitter2Distance", (this.kfz || this.kgh) ? -1 : this.kff.SplitterDistance, 0, "property.hidden"));
+                properties.Add(new PropertyItem("LastSplitter1Distance", (this.kfz || this.kgg) ? -1 : this.kfe.SplitterDistance, 0, "property.hidden"));
+                properties.Add(new PropertyItem("LastSplitter2Distance", (this.kfz || this.kgh) ? -1 : this.kff.SplitterDistance, 0, "property.hidden"));
                 return properties;
             }
         }
@@ -842,12 +842,12 @@ namespace Positions
         public override void callBack(global::System.Collections.ArrayList properties)
         {
             bool tradeTypeChanged = false;
-            Resources.PropertyItem property = Resources.PropertyItem.__n15cc978ea4aca51199574e49(properties, "Symbol");
+            PropertyItem property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "Symbol");
             if (property != null && property.__n52a838dbc41e7db394fb808d() != null && this.kew != null)
             {
                 this.kga = Instruments2.InstrumentFormatter.__n238dd3e5997a3a145657895e(property.__n52a838dbc41e7db394fb808d().ToString());
             }
-            property = Resources.PropertyItem.__n15cc978ea4aca51199574e49(properties, "panel.aggressorBalancePanel.tradeType");
+            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "panel.aggressorBalancePanel.tradeType");
             if (property != null && property.__n52a838dbc41e7db394fb808d() is int)
             {
                 AggressorBalancePanel.IncludedTradesType includedTrades = (AggressorBalancePanel.IncludedTradesType)((int)property.__n52a838dbc41e7db394fb808d());
@@ -859,7 +859,7 @@ namespace Positions
             }
             try
             {
-                property = Resources.PropertyItem.__n15cc978ea4aca51199574e49(properties, "SelectedBrokers");
+                property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "SelectedBrokers");
                 if (property != null)
                 {
                     // Selected brokers are deserialized from the saved string. A null result is
@@ -874,32 +874,32 @@ namespace Positions
             catch
             {
             }
-            property = Resources.PropertyItem.__n15cc978ea4aca51199574e49(properties, "TabStrip.SelectedTab");
+            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "TabStrip.SelectedTab");
             if (property != null && property.__n52a838dbc41e7db394fb808d() is int)
             {
                 this.keq.SelectedTabIndex = (int)property.__n52a838dbc41e7db394fb808d();
             }
-            property = Resources.PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastSplitter1Distance");
+            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastSplitter1Distance");
             if (property != null)
             {
                 this.kgd = (int)property.__n52a838dbc41e7db394fb808d();
             }
-            property = Resources.PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastSplitter2Distance");
+            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastSplitter2Distance");
             if (property != null)
             {
                 this.kge = (int)property.__n52a838dbc41e7db394fb808d();
             }
-            property = Resources.PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastDataCollapsedState");
+            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastDataCollapsedState");
             if (property != null)
             {
                 this.kgg = (bool)property.__n52a838dbc41e7db394fb808d();
             }
-            property = Resources.PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastDiagramsCollapsedState");
+            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastDiagramsCollapsedState");
             if (property != null)
             {
                 this.kgh = (bool)property.__n52a838dbc41e7db394fb808d();
             }
-            property = Resources.PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastEvolutionIntimeCollapsedState");
+            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastEvolutionIntimeCollapsedState");
             if (property != null)
             {
                 this.kgi = (bool)property.__n52a838dbc41e7db394fb808d();

@@ -29,7 +29,6 @@ namespace Positions
   using ICSharpCode.NRefactory;
   using Import;
   using Instruments2;
-  using OffsetMode;
   using OrderEntry2;
   using QuickTableControls;
   using Resources;

@@ -435,43 +435,43 @@ namespace Positions
 				if (PositionStore != null)
 				{
 					string group = "#1#" + Resources.Localizer.GetString("Eventlog.TradingEventsColors");
-					Resources.ColorPair colorPair = new Resources.ColorPair(eventColoring.RequestForeColor, eventColoring.RequestBackColor);
-					Resources.PropertyItem property = new Resources.PropertyItem("property.RequestColor", colorPair, 183, "property.colors_param");
+					ColorPair colorPair = new ColorPair(eventColoring.RequestForeColor, eventColoring.RequestBackColor);
+					PropertyItem property = new PropertyItem("property.RequestColor", colorPair, 183, "property.colors_param");
 					property.SortOrder = 1;
 					property.Group = group;
 					colorProperties.Add(property);
-					colorPair = new Resources.ColorPair(eventColoring.MarginCallForeColor, eventColoring.MarginCallBackColor);
-					property = new Resources.PropertyItem("property.MarginCallColor", colorPair, 183, "property.colors_param");
+					colorPair = new ColorPair(eventColoring.MarginCallForeColor, eventColoring.MarginCallBackColor);
+					property = new PropertyItem("property.MarginCallColor", colorPair, 183, "property.colors_param");
 					property.SortOrder = 7;
 					property.Group = group;
 					colorProperties.Add(property);
-					colorPair = new Resources.ColorPair(eventColoring.RefusedForeColor, eventColoring.RefusedBackColor);
-					property = new Resources.PropertyItem("property.RefusedColor", colorPair, 183, "property.colors_param");
+					colorPair = new ColorPair(eventColoring.RefusedForeColor, eventColoring.RefusedBackColor);
+					property = new PropertyItem("property.RefusedColor", colorPair, 183, "property.colors_param");
 					property.Group = group;
 					property.SortOrder = 5;
 					colorProperties.Add(property);
-					colorPair = new Resources.ColorPair(eventColoring.RiskWarningForeColor, eventColoring.RiskWarningBackColor);
-					property = new Resources.PropertyItem("RiskWarning", colorPair, 183, "property.colors_param");
+					colorPair = new ColorPair(eventColoring.RiskWarningForeColor, eventColoring.RiskWarningBackColor);
+					property = new PropertyItem("RiskWarning", colorPair, 183, "property.colors_param");
 					property.Group = group;
 					property.SortOrder = 4;
 					colorProperties.Add(property);
-					colorPair = new Resources.ColorPair(eventColoring.FilledForeColor, eventColoring.FilledBackColor);
-					property = new Resources.PropertyItem("FilledColor", colorPair, 183, "property.colors_param");
+					colorPair = new ColorPair(eventColoring.FilledForeColor, eventColoring.FilledBackColor);
+					property = new PropertyItem("FilledColor", colorPair, 183, "property.colors_param");
 					property.Group = group;
 					property.SortOrder = 4;
 					colorProperties.Add(property);
-					colorPair = new Resources.ColorPair(eventColoring.ModifyForeColor, eventColoring.ModifyBackColor);
-					property = new Resources.PropertyItem("property.ModifyColor", colorPair, 183, "property.colors_param");
+					colorPair = new ColorPair(eventColoring.ModifyForeColor, eventColoring.ModifyBackColor);
+					property = new PropertyItem("property.ModifyColor", colorPair, 183, "property.colors_param");
 					property.SortOrder = 3;
 					property.Group = group;
 					colorProperties.Add(property);
-					colorPair = new Resources.ColorPair(eventColoring.CreateForeColor, eventColoring.CreateBackColor);
-					property = new Resources.PropertyItem("property.CreateColor", colorPair, 183, "property.colors_param");
+					colorPair = new ColorPair(eventColoring.CreateForeColor, eventColoring.CreateBackColor);
+					property = new PropertyItem("property.CreateColor", colorPair, 183, "property.colors_param");
 					property.Group = group;
 					property.SortOrder = 2;
 					colorProperties.Add(property);
-					colorPair = new Resources.ColorPair(eventColoring.RemoveForeColor, eventColoring.RemoveBackColor);
-					property = new Resources.PropertyItem("property.RemoveColor", colorPair, 183, "property.colors_param");
+					colorPair = new ColorPair(eventColoring.RemoveForeColor, eventColoring.RemoveBackColor);
+					property = new PropertyItem("property.RemoveColor", colorPair, 183, "property.colors_param");
 					property.SortOrder = 6;
 					property.Group = group;
 					colorProperties.Add(property);
@@ -487,59 +487,59 @@ namespace Positions
 		public override void CallbackColorProperties(ArrayList properties)
 		{
 			base.CallbackColorProperties(properties);
-			Resources.PropertyItem property = Resources.PropertyItem.Find(properties, "property.MarginCallColor");
-			if (property != null && property.GetValue() is Resources.ColorPair)
+			PropertyItem property = PropertyItem.Find(properties, "property.MarginCallColor");
+			if (property != null && property.GetValue() is ColorPair)
 			{
-				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.GetValue();
 				eventColoring.MarginCallForeColor = colors.GetForeColor();
 				eventColoring.MarginCallBackColor = colors.GetBackColor();
 			}
-			property = Resources.PropertyItem.Find(properties, "property.RefusedColor");
-			if (property != null && property.GetValue() is Resources.ColorPair)
+			property = PropertyItem.Find(properties, "property.RefusedColor");
+			if (property != null && property.GetValue() is ColorPair)
 			{
-				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.GetValue();
 				eventColoring.RefusedForeColor = colors.GetForeColor();
 				eventColoring.RefusedBackColor = colors.GetBackColor();
 			}
-			property = Resources.PropertyItem.Find(properties, "FilledColor");
-			if (property != null && property.GetValue() is Resources.ColorPair)
+			property = PropertyItem.Find(properties, "FilledColor");
+			if (property != null && property.GetValue() is ColorPair)
 			{
-				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.GetValue();
 				eventColoring.FilledForeColor = colors.GetForeColor();
 				eventColoring.FilledBackColor = colors.GetBackColor();
 			}
-			property = Resources.PropertyItem.Find(properties, "RiskWarning");
-			if (property != null && property.GetValue() is Resources.ColorPair)
+			property = PropertyItem.Find(properties, "RiskWarning");
+			if (property != null && property.GetValue() is ColorPair)
 			{
-				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.GetValue();
 				eventColoring.RiskWarningForeColor = colors.GetForeColor();
 				eventColoring.RiskWarningBackColor = colors.GetBackColor();
 			}
-			property = Resources.PropertyItem.Find(properties, "property.ModifyColor");
-			if (property != null && property.GetValue() is Resources.ColorPair)
+			property = PropertyItem.Find(properties, "property.ModifyColor");
+			if (property != null && property.GetValue() is ColorPair)
 			{
-				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.GetValue();
 				eventColoring.ModifyForeColor = colors.GetForeColor();
 				eventColoring.ModifyBackColor = colors.GetBackColor();
 			}
-			property = Resources.PropertyItem.Find(properties, "property.CreateColor");
-			if (property != null && property.GetValue() is Resources.ColorPair)
+			property = PropertyItem.Find(properties, "property.CreateColor");
+			if (property != null && property.GetValue() is ColorPair)
 			{
-				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.GetValue();
 				eventColoring.CreateForeColor = colors.GetForeColor();
 				eventColoring.CreateBackColor = colors.GetBackColor();
 			}
-			property = Resources.PropertyItem.Find(properties, "property.RemoveColor");
-			if (property != null && property.GetValue() is Resources.ColorPair)
+			property = PropertyItem.Find(properties, "property.RemoveColor");
+			if (property != null && property.GetValue() is ColorPair)
 			{
-				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.GetValue();
 				eventColoring.RemoveForeColor = colors.GetForeColor();
 				eventColoring.RemoveBackColor = colors.GetBackColor();
 			}
-			property = Resources.PropertyItem.Find(properties, "property.RequestColor");
-			if (property != null && property.GetValue() is Resources.ColorPair)
+			property = PropertyItem.Find(properties, "property.RequestColor");
+			if (property != null && property.GetValue() is ColorPair)
 			{
-				Resources.ColorPair colors = (Resources.ColorPair)property.GetValue();
+				ColorPair colors = (ColorPair)property.GetValue();
 				eventColoring.RequestForeColor = colors.GetForeColor();
 				eventColoring.RequestBackColor = colors.GetBackColor();
 			}

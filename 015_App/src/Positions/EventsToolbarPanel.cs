@@ -146,7 +146,7 @@ namespace Positions {
 				if (popupInstance != null) {
 					var arr = popupInstance.propertyList.GetItems();
 					for (int i = 0; i < arr.Count; i++) {
-						n0.AppendChild(Resources.SettingsXml.XmlDocumentProvider.ImportNode((arr[i] as Resources.PropertyItem).ToXml(), true));
+						n0.AppendChild(Resources.SettingsXml.XmlDocumentProvider.ImportNode((arr[i] as PropertyItem).ToXml(), true));
 					}
 				}
 				return n0;
@@ -155,7 +155,7 @@ namespace Positions {
 				System.Collections.ArrayList arr = new System.Collections.ArrayList();
 
 				for (var i = 0; i < value.ChildNodes.Count; i++) {
-					Resources.PropertyItem prop0 = new Resources.PropertyItem(value.ChildNodes[i]);
+					PropertyItem prop0 = new PropertyItem(value.ChildNodes[i]);
 					arr.Add(prop0);
 				}
 				// Restored properties are held until the instance is built, and the constructor

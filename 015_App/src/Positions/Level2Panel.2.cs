@@ -18,7 +18,6 @@ using GridCellEditors;
 using LorbeVik.Cache.Instruments;
 using VerticalPanelProviders;
 
-using ApplicationContext = __nace610bb5dc23c8bbc321a66.ApplicationContext;
 
 namespace Positions
 {

@@ -13,7 +13,6 @@ namespace Positions
         using Core2;
         using Instruments2;
         using MarketDepth;
-        using OffsetMode;
         using OrderEntry;
         using OrderEntry2;
         using Parties;

@@ -16,7 +16,6 @@ using Core2;
 using Infrastructure;
 using Instruments2;
 using MarketDepth;
-using OffsetMode;
 using OrderEntry;
 using OrderEntry2;
 using Parties;

@@ -1085,7 +1085,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     private void OnToolBarOpening(object? sender, CancelEventArgs e)
     {
         PrepareMonitorMenu(sender, e);
-        ChartTools.ChartActionToolStrip.UpdateTooltips(toolBar.Items);
+        ChartActionToolStrip.UpdateTooltips(toolBar.Items);
     }
 
     /// <summary>

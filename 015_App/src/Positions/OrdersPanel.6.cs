@@ -14,7 +14,6 @@ using Core2;
 using DateSelector;
 using Execution;
 using Instruments2;
-using OffsetMode;
 using OrderEntry2;
 using QuickTableControls;
 using Resources;

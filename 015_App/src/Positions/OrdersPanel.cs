@@ -135,7 +135,7 @@ namespace Positions
             }
         }
 
-        protected void HandlePositionRemovedStopOrder(Core2.DataCache sender, Instruments2.IPosition position)
+        protected void HandlePositionRemovedStopOrder(DataCache sender, Instruments2.IPosition position)
         {
             if (orderGrid == null)
                 return;
@@ -145,7 +145,7 @@ namespace Positions
                 BaseDataCache_RemoveOrderEvent(null, position.GetStopOrder());
         }
 
-        protected void HandlePositionRemovedTakeOrder(Core2.DataCache sender, Instruments2.IPosition position)
+        protected void HandlePositionRemovedTakeOrder(DataCache sender, Instruments2.IPosition position)
         {
             if (orderGrid == null)
                 return;
@@ -153,7 +153,7 @@ namespace Positions
                 BaseDataCache_RemoveOrderEvent(null, position.GetTakeOrder());
         }
 
-        protected void HandlePositionAddedStopOrder(Core2.DataCache sender, Instruments2.IPosition position)
+        protected void HandlePositionAddedStopOrder(DataCache sender, Instruments2.IPosition position)
         {
             if (orderGrid == null)
                 return;
@@ -161,7 +161,7 @@ namespace Positions
                 BaseDataCache_AddOrderEvent(null, position.GetStopOrder());
         }
 
-        protected void HandleOrderUpdated(Core2.DataCache sender, Instruments2.Order order)
+        protected void HandleOrderUpdated(DataCache sender, Instruments2.Order order)
         {
             if (orderGrid == null)
                 return;
@@ -171,7 +171,7 @@ namespace Positions
             BaseDataCache_AddOrderEvent(null, order);
         }
 
-        protected void HandlePositionAddedTakeOrder(Core2.DataCache sender, Instruments2.IPosition position)
+        protected void HandlePositionAddedTakeOrder(DataCache sender, Instruments2.IPosition position)
         {
             if (orderGrid == null)
                 return;
@@ -179,14 +179,14 @@ namespace Positions
                 BaseDataCache_AddOrderEvent(null, position.GetTakeOrder());
         }
 
-        protected void HandleOrderChanged(Core2.DataCache sender, Instruments2.Order order)
+        protected void HandleOrderChanged(DataCache sender, Instruments2.Order order)
         {
             if (orderGrid == null)
                 return;
             RefreshOrderItem(order);
         }
 
-        protected virtual void BaseDataCache_RemoveOrderEvent(Core2.DataCache sender, Instruments2.Order order)
+        protected virtual void BaseDataCache_RemoveOrderEvent(DataCache sender, Instruments2.Order order)
         {
             if (orderGrid == null)
                 return;
@@ -197,7 +197,7 @@ namespace Positions
             orderGrid.RemoveRow(orderId);
         }
 
-        protected virtual void BaseDataCache_AddOrderEvent(Core2.DataCache sender, Instruments2.Order order)
+        protected virtual void BaseDataCache_AddOrderEvent(DataCache sender, Instruments2.Order order)
         {
             if (orderGrid == null)
                 return;

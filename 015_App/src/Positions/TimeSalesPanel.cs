@@ -19,7 +19,6 @@ using Core2;
 using Controls2;
 using Parties;
 using Charting;
-using OffsetMode;
 using Accounts;
 using QuickTableControls;
 using AccountLookup;

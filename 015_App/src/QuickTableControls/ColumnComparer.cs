@@ -1,6 +1,8 @@
+using ColumnDefinition = QuickTableControls.QuickTableColumn;
+
 namespace QuickTableControls
 {
-    public class ColumnComparer
+    public class ColumnComparer : System.Collections.Generic.IComparer<ColumnDefinition>
     {
         /// <summary>
         /// Rows are ordered by display index, and equal indexes fall back to header text. Example:

@@ -15,5 +15,11 @@ namespace QuickTableControls
         ApplicationPanelBase ParentApplicationPanelNew { get; }
 
         void CallColumnVisibleChanged(int index);
+
+        bool disableColoringMode_columnProperty { get; }
+
+        System.Collections.Hashtable textBoxColumn_ValuesNeeded(int columnIndex, bool skipNotVisibleRows = true);
+
+        void textBoxColumn_FilterUpdated(int columnIndex, List<OrderTypes.Condition> comparers, bool useOrRules);
     }
 }

@@ -9,5 +9,7 @@ namespace QuickTableControls
         void UpdateData(object[,] data, Dictionary<int, Type> typesOfColumns);
 
         void Stop();
+
+        void CloseSynhrExcelExporter();
     }
 }

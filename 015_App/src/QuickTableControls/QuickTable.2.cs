@@ -8,6 +8,11 @@ using Instruments2;
 using TableAlerts;
 using TableInterfaces;
 using App.Shared;
+using Alert = OrderTypes.Alert;
+using Condition2 = OrderTypes.Condition;
+using ConditionGroup = OrderTypes.ConditionGroup;
+using ConditionOperator = OrderTypes.ComparisonOperator;
+using ColumnKind = AccountSelection.ColumnAlignment2;
 
 namespace QuickTableControls
 {
@@ -18,28 +23,28 @@ namespace QuickTableControls
         {
             switch (column.Kind)
             {
-                case AccountSelection.ColumnKind.Highlighted:
+                case ColumnKind.Highlighted:
                     column.BackColor = highlightBackColor;
                     break;
-                case AccountSelection.ColumnKind.Shaded:
+                case ColumnKind.Shaded:
                     column.BackColor = shadedBackColor;
                     break;
-                case AccountSelection.ColumnKind.ColouredByChange:
+                case ColumnKind.ColouredByChange:
                     column.ColouringMode = com.TalnoNor.Trading.gui.element.ColouringModes.Previous;
                     column.ValueUpBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
                     column.ValueDownBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
                     break;
-                case AccountSelection.ColumnKind.ColouredBySign:
+                case ColumnKind.ColouredBySign:
                     column.ColouringMode = com.TalnoNor.Trading.gui.element.ColouringModes.Signed;
                     column.ValueUpBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
                     column.ValueDownBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
                     break;
-                case AccountSelection.ColumnKind.Side:
+                case ColumnKind.Side:
                     {
                         // A built-in side alert is matched by NameKey, not by Name, because Name
                         // is localized and changes with the language. Reusing it means repeated
                         // calls never add a duplicate alert.
-                        TableAlert sideAlert = (filterModel.Alerts.FirstOrDefault((Alert alert) => alert.IsBuiltIn && string.Equals(alert.NameKey, "alert.ColorBySide1")) as TableAlert);
+                        TableAlert sideAlert = (filterModel.Alerts.FirstOrDefault((Alert alert) => alert is TableAlert builtIn && builtIn.IsBuiltIn && string.Equals(builtIn.NameKey, "alert.ColorBySide1")) as TableAlert);
                         if (sideAlert == null)
                         {
                             sideAlert = new TableAlert
@@ -49,13 +54,13 @@ namespace QuickTableControls
                                 IsBuiltIn = true,
                                 IsInternal = true
                             };
-                            sideAlert.Groups.Add(new ConditionGroup());
+                            sideAlert.ConditionGroups.Add(new ConditionGroup());
                             // Two conditions cover both wordings of the buy side, the position
                             // text and the trading text. SetConditions is called with false for
                             // the AND flag, so either one matching colours the cell.
-                            sideAlert.Groups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Resources.Localizer.GetString("general.trading.position.Buy")));
-                            sideAlert.Groups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Resources.Localizer.GetString("general.trading.Buy")));
-                            sideAlert.SetConditions(sideAlert.Groups[0].Conditions, false, false);
+                            sideAlert.ConditionGroups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Resources.Localizer.GetString("general.trading.position.Buy")));
+                            sideAlert.ConditionGroups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Resources.Localizer.GetString("general.trading.Buy")));
+                            sideAlert.SetConditions(sideAlert.ConditionGroups[0].Conditions, false, false);
                             ColoringAlert buyColoring = new ColoringAlert(sideAlert);
                             buyColoring.ColorWholeRow = false;
                             buyColoring.ForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.QuickTable_Side_BuyColor;
@@ -64,7 +69,7 @@ namespace QuickTableControls
                             buyColoring.BackColor = System.Drawing.Color.Empty;
                             buyColoring.ColumnIndexes.Add(column.DisplayIndex);
                             sideAlert.AddAction(buyColoring);
-                            sideAlert.IsEnabled = true;
+                            sideAlert.Enabled2 = true;
                             filterModel.Alerts.Add(sideAlert);
                         }
                         else
@@ -78,7 +83,7 @@ namespace QuickTableControls
                             existingBuyColoring.BackColor = System.Drawing.Color.Empty;
                         }
 
-                        sideAlert = (filterModel.Alerts.FirstOrDefault((Alert alert) => alert.IsBuiltIn && string.Equals(alert.NameKey, "alert.ColorBySide2")) as TableAlert);
+                        sideAlert = (filterModel.Alerts.FirstOrDefault((Alert alert) => alert is TableAlert builtIn && builtIn.IsBuiltIn && string.Equals(builtIn.NameKey, "alert.ColorBySide2")) as TableAlert);
                         if (sideAlert == null)
                         {
                             sideAlert = new TableAlert
@@ -88,17 +93,17 @@ namespace QuickTableControls
                                 IsBuiltIn = true,
                                 IsInternal = true
                             };
-                            sideAlert.Groups.Add(new ConditionGroup());
-                            sideAlert.Groups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Resources.Localizer.GetString("general.trading.position.Sell")));
-                            sideAlert.Groups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Resources.Localizer.GetString("general.trading.Sell")));
-                            sideAlert.SetConditions(sideAlert.Groups[0].Conditions, false, false);
+                            sideAlert.ConditionGroups.Add(new ConditionGroup());
+                            sideAlert.ConditionGroups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Resources.Localizer.GetString("general.trading.position.Sell")));
+                            sideAlert.ConditionGroups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Resources.Localizer.GetString("general.trading.Sell")));
+                            sideAlert.SetConditions(sideAlert.ConditionGroups[0].Conditions, false, false);
                             ColoringAlert sellColoring = new ColoringAlert(sideAlert);
                             sellColoring.ColorWholeRow = false;
                             sellColoring.ForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.QuickTable_Side_SellColor;
                             sellColoring.BackColor = System.Drawing.Color.Empty;
                             sellColoring.ColumnIndexes.Add(column.DisplayIndex);
                             sideAlert.AddAction(sellColoring);
-                            sideAlert.IsEnabled = true;
+                            sideAlert.Enabled2 = true;
                             filterModel.Alerts.Add(sideAlert);
                         }
                         else
@@ -125,37 +130,37 @@ namespace QuickTableControls
             bool updated = false;
             for (int i = 0; i < filterModel.Alerts.Count; i++)
             {
-                Alert alert = filterModel.Alerts[i];
-                if (alert.IsBuiltIn && !string.IsNullOrEmpty(alert.NameKey))
+                TableAlert alert = filterModel.Alerts[i] as TableAlert;
+                if (alert != null && alert.IsBuiltIn && !string.IsNullOrEmpty(alert.NameKey))
                 {
                     alert.Name = Resources.Localizer.GetString(alert.NameKey);
                     // This only rewrites side alerts that have exactly three groups. The
                     // conditions are reached by fixed position, so that shape must hold. Side
                     // alerts created in SetColumnColouring have one group and only have their Name
                     // refreshed here.
-                    if (string.Equals(alert.NameKey, "alert.ColorBySide1") && alert.Groups.Count == 3)
+                    if (string.Equals(alert.NameKey, "alert.ColorBySide1") && alert.ConditionGroups.Count == 3)
                     {
                         // Each operand is re-parsed after its Text changes, so matching uses the
                         // current language's Buy and Sell words.
-                        alert.Groups[0].Conditions[0].GetOperand().Text = Resources.Localizer.GetString("general.trading.Buy");
-                        alert.Groups[0].Conditions[0].GetOperand().Parse();
-                        alert.Groups[0].Conditions[1].GetOperand().Text = Resources.Localizer.GetString("general.trading.position.Buy");
-                        alert.Groups[0].Conditions[1].GetOperand().Parse();
-                        alert.Groups[1].Conditions[0].GetOperand().Text = Resources.Localizer.GetString("general.trading.position.Buy");
-                        alert.Groups[1].Conditions[0].GetOperand().Parse();
-                        alert.Groups[2].Conditions[0].GetOperand().Text = Resources.Localizer.GetString("general.trading.Buy");
-                        alert.Groups[2].Conditions[0].GetOperand().Parse();
+                        alert.ConditionGroups[0].Conditions[0].Value.Text = Resources.Localizer.GetString("general.trading.Buy");
+                        alert.ConditionGroups[0].Conditions[0].Value.Parse();
+                        alert.ConditionGroups[0].Conditions[1].Value.Text = Resources.Localizer.GetString("general.trading.position.Buy");
+                        alert.ConditionGroups[0].Conditions[1].Value.Parse();
+                        alert.ConditionGroups[1].Conditions[0].Value.Text = Resources.Localizer.GetString("general.trading.position.Buy");
+                        alert.ConditionGroups[1].Conditions[0].Value.Parse();
+                        alert.ConditionGroups[2].Conditions[0].Value.Text = Resources.Localizer.GetString("general.trading.Buy");
+                        alert.ConditionGroups[2].Conditions[0].Value.Parse();
                     }
-                    else if (string.Equals(alert.NameKey, "alert.ColorBySide2") && alert.Groups.Count == 3)
+                    else if (string.Equals(alert.NameKey, "alert.ColorBySide2") && alert.ConditionGroups.Count == 3)
                     {
-                        alert.Groups[0].Conditions[0].GetOperand().Text = Resources.Localizer.GetString("general.trading.Sell");
-                        alert.Groups[0].Conditions[0].GetOperand().Parse();
-                        alert.Groups[0].Conditions[1].GetOperand().Text = Resources.Localizer.GetString("general.trading.position.Sell");
-                        alert.Groups[0].Conditions[1].GetOperand().Parse();
-                        alert.Groups[1].Conditions[0].GetOperand().Text = Resources.Localizer.GetString("general.trading.position.Sell");
-                        alert.Groups[1].Conditions[0].GetOperand().Parse();
-                        alert.Groups[2].Conditions[0].GetOperand().Text = Resources.Localizer.GetString("general.trading.Sell");
-                        alert.Groups[2].Conditions[0].GetOperand().Parse();
+                        alert.ConditionGroups[0].Conditions[0].Value.Text = Resources.Localizer.GetString("general.trading.Sell");
+                        alert.ConditionGroups[0].Conditions[0].Value.Parse();
+                        alert.ConditionGroups[0].Conditions[1].Value.Text = Resources.Localizer.GetString("general.trading.position.Sell");
+                        alert.ConditionGroups[0].Conditions[1].Value.Parse();
+                        alert.ConditionGroups[1].Conditions[0].Value.Text = Resources.Localizer.GetString("general.trading.position.Sell");
+                        alert.ConditionGroups[1].Conditions[0].Value.Parse();
+                        alert.ConditionGroups[2].Conditions[0].Value.Text = Resources.Localizer.GetString("general.trading.Sell");
+                        alert.ConditionGroups[2].Conditions[0].Value.Parse();
                     }
 
                     updated = true;
@@ -195,13 +200,13 @@ namespace QuickTableControls
                 // For each comparer, this collects the others on the same column with the same
                 // operator but a different operand text. Comparers that are not ColumnCondition
                 // get an empty list.
-                comparer.SetConflictingConditions(comparers.Where((Condition2 c) => (!(c is ColumnCondition condition) || condition.ColumnIndex != (comparer as ColumnCondition)?.ColumnIndex || c.Operator != comparer.Operator) ? false : (c.GetOperand().Text != comparer.GetOperand().Text)).ToList());
+                (comparer as ColumnCondition)?.SetConflictingConditions(comparers.Where((Condition2 c) => (!(c is ColumnCondition condition) || condition.ColumnIndex != (comparer as ColumnCondition)?.ColumnIndex || c.OperatorType != comparer.OperatorType) ? false : (c.Value.Text != comparer.Value.Text)).ToList());
             }
         }
 
         private void RemoveComparersForColumn(int columnIndex)
         {
-            foreach (ConditionGroup item in filterGroups.Groups)
+            foreach (ConditionGroup item in filterGroups.ConditionGroups)
             {
                 item.Conditions.RemoveAll((Condition2 c) => c is ColumnCondition condition && condition.ColumnIndex == columnIndex);
             }
@@ -219,17 +224,17 @@ namespace QuickTableControls
 
             // The filter is disabled first. It is only re-enabled when comparers are given, or
             // when conditions or groups still remain, so an empty filter stays off.
-            filterGroups.IsEnabled = false;
+            filterGroups.Enabled2 = false;
             if (comparers != null)
             {
                 // useOrRules is inverted to get the AND flag. For example, false here means the
                 // conditions are combined with AND.
                 filterGroups.SetConditions(comparers, !useOrRules, false);
-                filterGroups.IsEnabled = true;
+                filterGroups.Enabled2 = true;
             }
-            else if (filterGroups.RootConditions.Count > 0 || filterGroups.Groups.Count > 0)
+            else if (filterGroups.SystemConditionGroups.Count > 0 || filterGroups.ConditionGroups.Count > 0)
             {
-                filterGroups.IsEnabled = true;
+                filterGroups.Enabled2 = true;
             }
 
             RefreshAlerts();
@@ -283,13 +288,13 @@ namespace QuickTableControls
                     {
                         if (condition.ColumnIndex == columnIndex)
                         {
-                            if (condition.Operator == ConditionOperator.GreaterThanOrEquals)
+                            if (condition.OperatorType == ConditionOperator.GreaterOrEqual)
                             {
-                                hashtable[ConditionOperator.GreaterThanOrEquals] = condition.GetOperand().Text;
+                                hashtable[ConditionOperator.GreaterOrEqual] = condition.Value.Text;
                             }
-                            else if (condition.Operator == ConditionOperator.LessThanOrEquals)
+                            else if (condition.OperatorType == ConditionOperator.LessOrEqual)
                             {
-                                hashtable[ConditionOperator.LessThanOrEquals] = condition.GetOperand().Text;
+                                hashtable[ConditionOperator.LessOrEqual] = condition.Value.Text;
                             }
                         }
                     }
@@ -301,13 +306,13 @@ namespace QuickTableControls
                     {
                         if (condition2.ColumnIndex == columnIndex)
                         {
-                            if (condition2.Operator == ConditionOperator.GreaterThanOrEquals)
+                            if (condition2.OperatorType == ConditionOperator.GreaterOrEqual)
                             {
-                                hashtable[ConditionOperator.GreaterThanOrEquals] = condition2.GetOperand().Text;
+                                hashtable[ConditionOperator.GreaterOrEqual] = condition2.Value.Text;
                             }
-                            else if (condition2.Operator == ConditionOperator.LessThanOrEquals)
+                            else if (condition2.OperatorType == ConditionOperator.LessOrEqual)
                             {
-                                hashtable[ConditionOperator.LessThanOrEquals] = condition2.GetOperand().Text;
+                                hashtable[ConditionOperator.LessOrEqual] = condition2.Value.Text;
                             }
                         }
                     }

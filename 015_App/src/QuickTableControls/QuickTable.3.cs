@@ -18,6 +18,7 @@ using Instruments2;
 using TradeLogic;
 using TradeGraphics;
 using App.Shared;
+using Condition2 = OrderTypes.Condition;
 
 namespace QuickTableControls
 {
@@ -299,7 +300,7 @@ namespace QuickTableControls
 						// fresh. Failures here are ignored.
 						for (int i = 0; i < filterModel.GetAlertCount(); i++)
 						{
-							if (filterModel.GetAlert(i).IsTableAlert)
+							if ((filterModel.GetAlert(i) is TableAlert))
 							{
 								((TableAlert)(object)filterModel.GetAlert(i)).ClearItemState(id);
 							}
@@ -372,26 +373,26 @@ namespace QuickTableControls
 				// stays.
 				if (system)
 				{
-					filterGroups.SystemConditions.Clear();
+					filterGroups.SystemConditionGroups.Clear();
 				}
 				else
 				{
-					filterGroups.UserConditions.Clear();
+					filterGroups.ConditionGroups.Clear();
 				}
 			}
 			else
 			{
-				filterGroups.AddConditions(conditions, and, system);
+				filterGroups.SetConditions(conditions, and, system);
 			}
 			// The filter stays active while either set still has conditions.
-			if (filterGroups.UserConditions.Count > 0 || filterGroups.SystemConditions.Count > 0)
+			if (filterGroups.ConditionGroups.Count > 0 || filterGroups.SystemConditionGroups.Count > 0)
 			{
-				filterGroups.IsActive = true;
+				filterGroups.Enabled2 = true;
 				RefreshAlerts();
 			}
 			else
 			{
-				filterGroups.IsActive = false;
+				filterGroups.Enabled2 = false;
 				RefreshAlerts();
 			}
 		}
@@ -404,12 +405,12 @@ namespace QuickTableControls
 		public SearchMatchResult FindAndSelect(string key)
 		{
 			searchText = key;
-			searchFilter.UserConditions.Clear();
-			searchFilter.AddConditions(new List<Condition2>
+			searchFilter.ConditionGroups.Clear();
+			searchFilter.SetConditions(new List<Condition2>
 			{
 				new TextCondition(key)
 			}, false, false);
-			searchFilter.IsActive = true;
+			searchFilter.Enabled2 = true;
 			RefreshAlerts();
 			// Expansion reads IsMatch, so it has to follow RefreshAlerts.
 			ExpandMatchingGroups(key);
@@ -439,12 +440,12 @@ namespace QuickTableControls
 		public void ClearSearch()
 		{
 			searchText = string.Empty;
-			searchFilter.UserConditions.Clear();
+			searchFilter.ConditionGroups.Clear();
 			foreach (TableRow item in rows.ToList())
 			{
 				item.IsMatch = true;
 			}
-			searchFilter.IsActive = false;
+			searchFilter.Enabled2 = false;
 			RefreshAlerts();
 			if (SelectedTableRows != null && SelectedTableRows.Count >= 1)
 			{

@@ -204,7 +204,7 @@ namespace QuickTableControls
                                     Rectangle r = rectangle1;
                                     r.X += column.HeaderCheckBoxBounds.Width;
                                     r.Width -= column.HeaderCheckBoxBounds.Width;
-                                    Core2.GraphicsHelper.DrawText(gr, column.HeaderText, font2, _headerBrush, r,
+                                    GraphicsHelper.DrawText(gr, column.HeaderText, font2, _headerBrush, r,
                                         sf, 2);
                                 }
                             }
@@ -245,7 +245,7 @@ namespace QuickTableControls
                                         column.PaintCell(gr, column, font2, _headerBrush, rectangle1, sf);
                                     }
                                     else
-                                        Core2.GraphicsHelper.DrawText(gr, column.HeaderText, font2, _headerBrush, rectangle1,
+                                        GraphicsHelper.DrawText(gr, column.HeaderText, font2, _headerBrush, rectangle1,
                                             sf, 2);
                                 }
                             }
@@ -546,14 +546,14 @@ namespace QuickTableControls
 
                                                 // A new underlined Font is made for each hovered
                                                 // paint and is never disposed here.
-                                                Core2.AppContext2.DrawOutlinedString(cell.Text,
+                                                ThemeManager.DrawShadowedText(cell.Text,
                                                     rectangle6.Contains(mouseLocation)
                                                         ? new Font(font3, FontStyle.Underline)
                                                         : font3,
                                                     gr,
-                                                    Core2.AppContext2.Current2().ThemeColors.Brushes.LinkText(),
-                                                    Core2.AppContext2.Current2().ThemeColors.Brushes.LinkOutline(),
-                                                    rectangle1, stringFormat, Core2.TextEffect.None);
+                                                    ThemeManager.Instance.ActiveTheme.Brushes.LinkBrush,
+                                                    ThemeManager.Instance.ActiveTheme.Brushes.LinkShadowBrush,
+                                                    rectangle1, stringFormat, App.Runtime.ImageAlignment.None);
                                             }
                                             else if (cell.Style.Kind == 208 && cell.Value != null)
                                             {
@@ -582,14 +582,14 @@ namespace QuickTableControls
 
                                                 Rectangle rectangle9 = new Rectangle(rectangle1.X + num11,
                                                     rectangle1.Y, rectangle1.Width - num11, rectangle1.Height);
-                                                Core2.AppContext2.DrawOutlinedString(s,
+                                                ThemeManager.DrawShadowedText(s,
                                                     rectangle8.Contains(mouseLocation)
                                                         ? new Font(font3, FontStyle.Underline)
                                                         : font3,
                                                     gr,
-                                                    Core2.AppContext2.Current2().ThemeColors.Brushes.LinkText(),
-                                                    Core2.AppContext2.Current2().ThemeColors.Brushes.LinkOutline(),
-                                                    rectangle9, stringFormat, Core2.TextEffect.None);
+                                                    ThemeManager.Instance.ActiveTheme.Brushes.LinkBrush,
+                                                    ThemeManager.Instance.ActiveTheme.Brushes.LinkShadowBrush,
+                                                    rectangle9, stringFormat, App.Runtime.ImageAlignment.None);
                                             }
                                             else if (cell.Style.Kind == 174)
                                             {
@@ -631,7 +631,7 @@ namespace QuickTableControls
                                                     }
                                                     else
                                                         gr.DrawString(cell.Text != null ? cell.Text : string.Empty,
-                                                            Font, Core2.AppContext2.Current2().ThemeColors.Brushes.DefaultText(), r,
+                                                            Font, ThemeManager.Instance.ActiveTheme.Brushes.TextBoxForegroundBrush, r,
                                                             RenderResources.CenteredFormat);
                                                 }
                                             }
@@ -781,7 +781,7 @@ namespace QuickTableControls
                                 bitmap = sortDescending ? sortDescendingImage : sortAscendingImage;
 
                             gr.DrawImageUnscaledAndClipped(bitmap,
-                                new Rectangle(Core2.AppContext2.GetCenteredLocation(
+                                new Rectangle(ThemeManager.CenterImageOrigin(
                                         column.SortMarkerBounds,
                                         bitmap.Size),
                                     bitmap.Size));
@@ -799,7 +799,7 @@ namespace QuickTableControls
                         Image image = column.FilterButtonBounds.Contains(mouseLocation) ? filterHotImage : filterImage;
 
                         if (column.HeaderBounds.Contains(mouseLocation) || column.IsFiltered)
-                            gr.DrawImageUnscaledAndClipped(image, new Rectangle(Core2.AppContext2.GetCenteredLocation(
+                            gr.DrawImageUnscaledAndClipped(image, new Rectangle(ThemeManager.CenterImageOrigin(
                                 column.FilterButtonBounds, image.Size), image.Size));
                     }
 
@@ -863,7 +863,7 @@ namespace QuickTableControls
             // The hover outline is drawn last among the row visuals so that grid lines do not cut
             // through it.
             if (rectangle3 != Rectangle.Empty && hoverRowPen != null)
-                Core2.GraphicsHelper.DrawRectangleAdjusted(gr, hoverRowPen, rectangle3, 0, 0, -1, 0);
+                GraphicsHelper.DrawRectangle(gr, hoverRowPen, rectangle3, 0, 0, -1, 0);
 
             // groupButtonBounds is cleared and only set again if the mouse is over a group button
             // in this paint.
@@ -904,7 +904,7 @@ namespace QuickTableControls
                 }
 
                 gr.FillRectangle(solidBrush, rectangle12);
-                Core2.GraphicsHelper.DrawRectangleAdjusted(gr, pen, rectangle12, 0, 0, -1, 0);
+                GraphicsHelper.DrawRectangle(gr, pen, rectangle12, 0, 0, -1, 0);
 
                 Rectangle rectangle13 = group.Bounds;
                 rectangle13.Width = 10;
@@ -919,7 +919,7 @@ namespace QuickTableControls
                     else
                         image = (flag ? collapsedHotImage : collapsedImage);
 
-                    gr.DrawImageUnscaled(image, Core2.AppContext2.GetCenteredLocation(rectangle13, image.Size));
+                    gr.DrawImageUnscaled(image, ThemeManager.CenterImageOrigin(rectangle13, image.Size));
                 }
 
                 Rectangle rectangle4 = group.Bounds;
@@ -930,8 +930,8 @@ namespace QuickTableControls
                 rectangle4.X = showGroupExpanders ? 26 : 9;
                 rectangle4.Y += 2;
                 rectangle4.Height -= 4;
-                Core2.AppContext2.DrawOutlinedString(s, Font, gr, group.IsExpanded ? expandedGroupTextBrush : groupTextBrush, null,
-                    rectangle4, defaultFormat, Core2.TextEffect.None);
+                ThemeManager.DrawShadowedText(s, Font, gr, group.IsExpanded ? expandedGroupTextBrush : groupTextBrush, null,
+                    rectangle4, defaultFormat, App.Runtime.ImageAlignment.None);
 
                 ItemInfo itemInfo;
                 if (ColumnSettingsByName.TryGetValue(group.GroupKey, out itemInfo))
@@ -1123,12 +1123,12 @@ namespace QuickTableControls
                     int num13 = (int)((hoverRowPen != null) ? hoverRowPen.Width : 1f);
                     Rectangle rectangle11 = cell.Bounds;
                     rectangle11.Inflate(-num13, -num13);
-                    Core2.GraphicsHelper.DrawRectangleAdjusted(gr, activeCellPen, rectangle11, 0, 0, 0, 0);
+                    GraphicsHelper.DrawRectangle(gr, activeCellPen, rectangle11, 0, 0, 0, 0);
                 }
             }
 
             if (isDisabled)
-                gr.FillRectangle(Core2.AppContext2.Current2().ThemeColors.Brushes.DisabledOverlay(),
+                gr.FillRectangle(ThemeManager.Instance.ActiveTheme.Brushes.TextBoxBackgroundDisabledBrush,
                     ClientRectangle);
 
             if (verticalScrollVisible)
@@ -1167,15 +1167,15 @@ namespace QuickTableControls
                 {
                     if (!IsHoverActive && num14 > 17.0)
                     {
-                        Core2.ScrollBarPainter.DrawTrack(gr, verticalTrack, scrollBarAlpha);
+                        App.Runtime.ScrollbarPainter.DrawBackground(gr, verticalTrack, scrollBarAlpha);
 
                         if (verticalTrack.Contains(mouseLocation) || verticalThumbDragging)
-                            Core2.ScrollBarPainter.DrawVerticalThumb(gr, verticalThumb,
-                                Core2.ScrollBarPainter.ThumbState.Hot,
+                            App.Runtime.ScrollbarPainter.DrawThumbWithAlpha(gr, verticalThumb,
+                                App.Runtime.ScrollbarPainter.ThumbState.Hover,
                                 scrollBarAlpha);
                         else
-                            Core2.ScrollBarPainter.DrawVerticalThumb(gr, verticalThumb,
-                                Core2.ScrollBarPainter.ThumbState.Normal,
+                            App.Runtime.ScrollbarPainter.DrawThumbWithAlpha(gr, verticalThumb,
+                                App.Runtime.ScrollbarPainter.ThumbState.Normal,
                                 scrollBarAlpha);
                     }
                 }
@@ -1218,14 +1218,14 @@ namespace QuickTableControls
 
                 if (hideScrollBars == false)
                 {
-                    Core2.ScrollBarPainter.DrawTrack(gr, horizontalTrack, 255);
+                    App.Runtime.ScrollbarPainter.DrawBackground(gr, horizontalTrack, 255);
 
                     if (horizontalTrack.Contains(mouseLocation) || horizontalThumbDragging)
-                        Core2.ScrollBarPainter.DrawHorizontalThumb(gr, horizontalThumb,
-                            Core2.ScrollBarPainter.ThumbState.Hot, false);
+                        App.Runtime.ScrollbarPainter.DrawThumb(gr, horizontalThumb,
+                            App.Runtime.ScrollbarPainter.ThumbState.Hover, false);
                     else
-                        Core2.ScrollBarPainter.DrawHorizontalThumb(gr, horizontalThumb,
-                            Core2.ScrollBarPainter.ThumbState.Normal, false);
+                        App.Runtime.ScrollbarPainter.DrawThumb(gr, horizontalThumb,
+                            App.Runtime.ScrollbarPainter.ThumbState.Normal, false);
                 }
             }
             else

@@ -20,6 +20,9 @@ using TableAlerts;
 using TradeContracts;
 using App.Shared;
 using ItemInfo = QuickTableControls.ColumnSetting;
+using Condition2 = OrderTypes.Condition;
+using ColumnKind = AccountSelection.ColumnAlignment2;
+using ColumnDefinition = QuickTableControls.QuickTableColumn;
 
 namespace QuickTableControls {
 
@@ -928,16 +931,16 @@ namespace QuickTableControls {
 		void RemoveColumnBindings(QuickTableColumn customColumn)
 		{
 			int columnIndex = customColumn.Index;
-			for (int i = 0; i < filterModel.GetGroupCount(); i++)
+			for (int i = 0; i < filterModel.GetAlertCount(); i++)
 			{
-				for (int j = 0; j < filterModel.GetGroup(i).FilterItems.Count; j++)
+				for (int j = 0; j < filterModel.GetAlert(i).ConditionGroups.Count; j++)
 				{
 					// Walks conditions backwards so that removing one does not shift the ones
 					// still to be visited.
-					for (int k = filterModel.GetGroup(i).FilterItems[j].ChartProps.Count - 1; k >= 0; k--)
+					for (int k = filterModel.GetAlert(i).ConditionGroups[j].Conditions.Count - 1; k >= 0; k--)
 					{
 						List<Condition2> xm = new List<Condition2>();
-						ColumnCondition condition = (ColumnCondition)filterModel.GetGroup(i).FilterItems[j].ChartProps[k];
+						ColumnCondition condition = (ColumnCondition)filterModel.GetAlert(i).ConditionGroups[j].Conditions[k];
 						if (condition.ColumnIndex == columnIndex)
 						{
 							xm.Add(condition);
@@ -947,7 +950,7 @@ namespace QuickTableControls {
 						{
 							for (int x = 0; x < xm.Count; x++)
 							{
-								filterModel.GetGroup(i).FilterItems[j].ChartProps.Remove(xm[x]);
+								filterModel.GetAlert(i).ConditionGroups[j].Conditions.Remove(xm[x]);
 							}
 						}
 					}

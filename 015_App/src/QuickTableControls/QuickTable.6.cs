@@ -16,6 +16,8 @@ using Resources;
 using Screens;
 using TableAlerts;
 using App.Shared;
+using Alert = OrderTypes.Alert;
+using Condition2 = OrderTypes.Condition;
 
 #pragma warning disable CS0168, CS0169, CS0414, CS0219, CS0649
 namespace QuickTableControls
@@ -358,7 +360,7 @@ namespace QuickTableControls
             {
                 this.filterGroups.ClearCache();
                 SetAlertsVisible(!this.filterModel.HasFilters());
-                List<Condition2> allConditions = this.filterGroups.GetConditions();
+                List<Condition2> allConditions = this.filterGroups.GetAllConditions();
 
                 List<int> processedIndexes = new List<int>();
 
@@ -377,7 +379,7 @@ namespace QuickTableControls
                 {
                     // A column shows the alert mark only while the alert group as a whole is
                     // enabled.
-                    this.columns[i].HasAlert = processedIndexes.Contains(i) && this.filterGroups.IsEnabled;
+                    this.columns[i].HasAlert = processedIndexes.Contains(i) && this.filterGroups.Enabled2;
                 }
 
                 for (int i = 0; i < processedIndexes.Count; i++)
@@ -588,11 +590,11 @@ namespace QuickTableControls
             // Only enabled table alerts add columns here, and each column index is added once and
             // only when it is in range.
             for (int i = 0; i < this.filterModel.GetAlertCount(); i++)
-                if (this.filterModel.GetAlert(i).IsEnabled &&
+                if (this.filterModel.GetAlert(i).Enabled2 &&
                     this.filterModel.GetAlert(i) is TableAlert)
                 {
                     List<Condition2> columnAlerts =
-                        ((TableAlert)this.filterModel.GetAlert(i)).GetConditions();
+                        ((TableAlert)this.filterModel.GetAlert(i)).GetAllConditions();
 
                     for (int j = 0; j < columnAlerts.Count; j++)
                     {
@@ -714,7 +716,7 @@ namespace QuickTableControls
         {
             // The table font is reloaded from the font settings, so a language change also picks
             // up the current table font.
-            Font = AppContext2.Current2().GetFontSettings().GetTableFont();
+            Font = ThemeManager.Instance.GetFonts().DefaultFont;
 
             for (int i = 0; i < this.columns.Count; i++)
             {
@@ -771,7 +773,7 @@ namespace QuickTableControls
 
                         for (int j = 0; j < this.filterModel.Alerts.Count; j++)
                         {
-                            if (this.filterModel.GetAlert(j).IsTableAlert)
+                            if ((this.filterModel.GetAlert(j) is TableAlert))
                             {
                                 tableAlert = (TableAlert)this.filterModel.GetAlert(j);
                                 break;
@@ -863,7 +865,7 @@ namespace QuickTableControls
 
                     for (int j = 0; j < this.filterModel.Alerts.Count; j++)
                     {
-                        if (this.filterModel.GetAlert(j).IsTableAlert)
+                        if ((this.filterModel.GetAlert(j) is TableAlert))
                         {
                             tableAlert = (TableAlert)this.filterModel.GetAlert(j);
                             break;

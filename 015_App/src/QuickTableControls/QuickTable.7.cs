@@ -22,6 +22,8 @@ using AccountSelection;
 using RssManagement;
 using Parsing;
 using App.Shared;
+using Alert = OrderTypes.Alert;
+using ColumnKind = AccountSelection.ColumnAlignment2;
 
 namespace QuickTableControls
 {
@@ -735,7 +737,7 @@ namespace QuickTableControls
             {
                 for (int i = 0; i < filterModel.GetListenerCount(); i++)
                 {
-                    if (filterModel.GetListener(i).IsActive)
+                    if (filterModel.GetListener(i).Enabled2)
                     {
                         for (int j = 0; j < filterModel.GetListener(i).ConditionGroups.Count; j++)
                         {
@@ -754,15 +756,15 @@ namespace QuickTableControls
                     }
                 }
             }
-            if (filterGroups != null && filterGroups.Groups.Count > 0)
+            if (filterGroups != null && filterGroups.ConditionGroups.Count > 0)
             {
-                for (int l = 0; l < filterGroups.Groups.Count; l++)
+                for (int l = 0; l < filterGroups.ConditionGroups.Count; l++)
                 {
-                    for (int m = 0; m < filterGroups.Groups[l].Conditions.Count; m++)
+                    for (int m = 0; m < filterGroups.ConditionGroups[l].Conditions.Count; m++)
                     {
-                        if (filterGroups.Groups[l].Conditions[m] is ColumnCondition)
+                        if (filterGroups.ConditionGroups[l].Conditions[m] is ColumnCondition)
                         {
-                            var num = ((ColumnCondition)filterGroups.Groups[l].Conditions[m]).ColumnIndex;
+                            var num = ((ColumnCondition)filterGroups.ConditionGroups[l].Conditions[m]).ColumnIndex;
                             if (!internalColumnIds.Contains(num) && num < columns.Count)
                             {
                                 internalColumnIds.Add(num);

@@ -59,9 +59,9 @@ namespace QuickTableControls
 							if (o2 > o1)
 								o1 = o2;
 						}
-						// Width is stored as a double but summed as an int; measurements are
-						// already truncated, so nothing is lost.
-						column.Width = (double)o1;
+						// The measured width is a double; measurements are already truncated, so
+						// nothing is lost when it is stored as an int.
+						column.Width = (int)(double)o1;
 						totalWidth += (int)column.Width;
 					}
 					this.tableView.IsInvalidated = true;

@@ -9,6 +9,9 @@ using AccountSelection;
 using App.Panels;
 using com.TalnoNor.Trading.util;
 using TableAlerts;
+using Alert = OrderTypes.Alert;
+using DisplayMode = QuickTableControls.TableSelectionMode;
+using Core2;
 
 namespace QuickTableControls
 {
@@ -178,7 +181,7 @@ namespace QuickTableControls
         private int tickCount;
         private bool suppressFocus;
         private bool sortMarkersEnabled = true;
-        private bool sortDescending { get { return !CompareAscending; } set { CompareAscending = !value; } }
+        internal bool sortDescending { get { return !CompareAscending; } set { CompareAscending = !value; } }
         private int sortColumnIndex { get { return SortColumnIndex; } }
         private string shownTooltip;
         private int selectedColumnIndex = -1;

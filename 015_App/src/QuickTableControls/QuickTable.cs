@@ -19,6 +19,8 @@ using Shared2;
 using TableAlerts;
 using App.Shared;
 using TableColumn = QuickTableControls.QuickTableColumn;
+using Alert = OrderTypes.Alert;
+using DisplayMode = QuickTableControls.TableSelectionMode;
 
 namespace QuickTableControls
 {
@@ -782,7 +784,7 @@ namespace QuickTableControls
 			Guid = GuidFactory.NewGuid();
 			// The shared update timer keeps a reference to this control through this handler until
 			// Dispose removes it.
-			AppContext2.Current2().GetUpdateTimer().Tick += OnRefreshTick;
+			ThemeManager.Instance.RefreshTimer.Tick += OnRefreshTick;
 			leftFormat = new StringFormat();
 			leftFormat.LineAlignment = StringAlignment.Center;
 			leftFormat.Alignment = StringAlignment.Near;
@@ -811,8 +813,8 @@ namespace QuickTableControls
 			columnMenu.ItemClicked += OnColumnMenuItemClicked;
 			columnMenu.Opening += OnColumnMenuOpening;
 			columnMenu.Closing += OnDropDownClosing;
-			columnMenu.Font = AppContext2.Current2().GetFonts().GetMenuFont();
-			Font = AppContext2.Current2().GetFonts().GetTableFont();
+			columnMenu.Font = ThemeManager.Instance.GetFonts().MenuFont;
+			Font = ThemeManager.Instance.GetFonts().DefaultFont;
 			// ThemeChanged runs before tableView is created, so theme code reached from here can't
 			// rely on the view existing.
 			ThemeChanged();
@@ -907,7 +909,7 @@ namespace QuickTableControls
 					// While either the filter trigger or the search trigger is active, the label
 					// shows visible/total, for example " (12/40)". Otherwise it shows the count
 					// alone, for example " (12)".
-					bool flag = filterGroups != null && filterGroups.IsActive || searchTrigger != null && searchTrigger.IsActive;
+					bool flag = filterGroups != null && filterGroups.Enabled2 || searchTrigger != null && searchTrigger.Enabled2;
 					string text2 = FormatVisibleTotal(num, activeRowCount);
 					countText = (flag ? text2 : text);
 					if (countLabelChanged != null)
@@ -943,9 +945,9 @@ namespace QuickTableControls
 		private TableAlert CreateFilterTrigger()
 		{
 			TableAlert tableAlert = new TableAlert();
-			tableAlert.IsFilter = true;
-			tableAlert.IsActive = false;
-			tableAlert.Title = "Filter Trigger";
+			tableAlert.FilterAlert = true;
+			tableAlert.Enabled2 = false;
+			tableAlert.Name = "Filter Trigger";
 			HidingAlert value = new HidingAlert(tableAlert);
 			tableAlert.AddAction(value);
 			return tableAlert;
@@ -954,8 +956,8 @@ namespace QuickTableControls
 		private void InitSearchTrigger()
 		{
 			searchTrigger = new TextFilterAlert(this);
-			searchTrigger.IsActive = false;
-			searchTrigger.Title = "Search Trigger";
+			searchTrigger.Enabled2 = false;
+			searchTrigger.Name = "Search Trigger";
 			filterModel.Alerts.Add(searchTrigger);
 		}
 
@@ -1056,7 +1058,7 @@ namespace QuickTableControls
 			}
 			// Unsubscribing from the shared timer is what lets this control be collected. It runs
 			// on every Dispose call, whatever the disposing argument is.
-			AppContext2.Current2().GetUpdateTimer().Tick -= OnRefreshTick;
+			ThemeManager.Instance.RefreshTimer.Tick -= OnRefreshTick;
 			base.Dispose(disposing);
 		}
 

@@ -23,6 +23,7 @@ using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.controls;
 using Runtime.Script;
 using App.Shared;
+using Alert = OrderTypes.Alert;
 
 namespace QuickTableControls
 {

@@ -25,8 +25,8 @@ namespace QuickTableControls
         private SolidBrush fillBrush;
         private SolidBrush highlightBrush;
 
-        /// <summary>The text shown in the cell.</summary>
-        public string Text { get; set; }
+        /// <summary>The text shown in the cell (a field: the totals are computed straight into it).</summary>
+        public string Text;
 
         /// <summary>The raw value the table sorts, filters and totals by.</summary>
         public object Value { get; set; }
@@ -40,6 +40,7 @@ namespace QuickTableControls
         public string FormattedText
         {
             get { return DisplayValue ?? Text; }
+            set { DisplayValue = value; }
         }
 
         /// <summary>The text the rows of a group are grouped by, when it differs from the cell's text.</summary>

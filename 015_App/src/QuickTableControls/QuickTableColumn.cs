@@ -21,6 +21,9 @@ using OrderEntry2;
 using Resources;
 using TableAlerts;
 using App.Shared;
+using Condition2 = OrderTypes.Condition;
+using ConditionOperator = OrderTypes.ComparisonOperator;
+using ColumnKind = AccountSelection.ColumnAlignment2;
 
 namespace QuickTableControls {
     /// <summary>

@@ -22,7 +22,6 @@ namespace QuickTableControls
         private Color _foreColor;
         private SolidBrush _backBrush;
         private SolidBrush _foreBrush;
-        private Rectangle _bounds;
         private bool _filterState;
         private bool _filterFlag;
         private bool _hasRowColour;
@@ -205,10 +204,22 @@ namespace QuickTableControls
         public bool IsBlank { get; set; }
 
         /// <summary>Where the row was drawn last.</summary>
-        public Rectangle Bounds
+        public Rectangle Bounds;
+
+        public bool Selectable
         {
-            get { return _bounds; }
-            set { _bounds = value; }
+            get { return _isSelectable; }
+        }
+
+        /// <summary>The row may be removed to keep the table within its row limit (item rows are).</summary>
+        public bool IsModifiable
+        {
+            get { return _item != null; }
+        }
+
+        public bool PassesFilter
+        {
+            get { return _filterFlag; }
         }
 
         public SolidBrush BackBrush

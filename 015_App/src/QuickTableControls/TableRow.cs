@@ -165,7 +165,7 @@ namespace QuickTableControls
         {
             // The expander is an 11×11 square, 8 px from the left and centred vertically. Example:
             // a row at top 20 with height 21 gives top 25.
-            get { return new Rectangle(_bounds.Left + 8, _bounds.Top + (_bounds.Height - 11) / 2, 11, 11); }
+            get { return new Rectangle(Bounds.Left + 8, Bounds.Top + (Bounds.Height - 11) / 2, 11, 11); }
         }
 
         public TableRow(GridItem item, QuickTable table)

@@ -15,7 +15,6 @@ using Runtime.TradeServer.DataStructs.Skin;
 using Localization;
 using AppSettings;
 using Theming;
-using AppContext2;
 using Contracts;
 using AccountsPanel;
 using OrderEntry;

@@ -1,4 +1,3 @@
-using AppContext2;
 using AppSettings;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;

@@ -12,7 +12,6 @@ using com.TalnoNor.Trading.controls.element;
 using Runtime.Shared;
 using Runtime.Script;
 using Localization;
-using AppContext2;
 using Grid;
 using Calendar;
 using Alerts;

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 
-using AppContext2;
 using Calendar;
 using Grid;
 using HotKeys;

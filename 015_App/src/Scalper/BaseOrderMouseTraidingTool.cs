@@ -243,7 +243,7 @@ namespace Scalper
         {
             // The shared default format is cloned, so setting NoWrap and ellipsis trimming here
             // does not change it for other users.
-            textFormat = (StringFormat)Rendering.RenderResources.DefaultStringFormat.Clone();
+            textFormat = (StringFormat)RenderResources.DefaultStringFormat.Clone();
             textFormat.FormatFlags = textFormat.FormatFlags | StringFormatFlags.NoWrap;//убрать возможность переноса слов
             textFormat.Trimming = StringTrimming.EllipsisCharacter;
 

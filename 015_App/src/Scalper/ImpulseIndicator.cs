@@ -7,9 +7,8 @@ namespace Scalper
     using com.TalnoNor.Trading.util;
     using Instruments2;
     using Core2;
-    using OffsetMode;
 
-    public partial class ImpulseIndicator : IQuoteListener, Resources.IThemeAware
+    public partial class ImpulseIndicator : IQuoteListener, IThemeAware
     {
         /// <summary>
         /// Each colour setter makes a new brush. The old brush is not disposed.

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 namespace Scalper
 {
 #pragma warning disable
-	public partial class OrderDispatcher : System.Windows.Forms.Control, Globals.IThemeLocalizable, IOrderEntry.IQuoteListener, Globals.ICacheClearable, Globals.ILocalizableScreen
+	public partial class OrderDispatcher : System.Windows.Forms.Control, Globals.IThemeLocalizable, IQuoteListener, Globals.ICacheClearable, Globals.ILocalizableScreen
 	{
 		/// <summary>
 		/// Applies a batch of price edits to pending orders and their stop-loss/take-profit legs.

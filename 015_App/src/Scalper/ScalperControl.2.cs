@@ -1,7 +1,6 @@
 using com.TalnoNor.Trading.controls.element.Scalper;
 using com.TalnoNor.Trading.util;
 using Instruments2;
-using OffsetMode;
 using Pricing;
 using Resources;
 using System;

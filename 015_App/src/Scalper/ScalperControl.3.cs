@@ -4,7 +4,7 @@ using com.TalnoNor.Trading.util;
 
 namespace Scalper
 {
-	public partial class ScalperControl : System.Windows.Forms.Control, ILocalizable, OffsetMode.IQuoteListener, Resources.IPropertyProvider, Resources.IThemeable
+	public partial class ScalperControl : System.Windows.Forms.Control, ILocalizable, IQuoteListener, Resources.IPropertyProvider, Resources.IThemeable
 	{
 		/// <summary>
 		/// Pushes the current colours and the main renderer's font to every child painter. It does
@@ -63,7 +63,7 @@ namespace Scalper
 			titleText = string.Empty;
 			// A clone, so later changes to this control's format leave the shared default format
 			// untouched.
-			textFormat = Rendering.RenderResources.DefaultStringFormat.Clone() as System.Drawing.StringFormat;
+			textFormat = RenderResources.DefaultStringFormat.Clone() as System.Drawing.StringFormat;
 			tooltipWidth = 200;
 			autoCenter = true;
 			quoteSnapshots = new System.Collections.Generic.List<QuoteSnapshot>();
@@ -168,13 +168,13 @@ namespace Scalper
 			orderBuilder.SetAllocationCheck(new Func<System.Collections.Generic.List<Instruments2.MamAccount>, Instruments2.MamAccount, LorbeVik.Cache.Instruments.InstrumentDescription, double, double, int, int, DateTime, double, com.TalnoNor.Trading.cache.ProductType, bool>(OrderEntry.AllocationChecks.CheckAllocation));
 			// Order and position adds, changes, closes and removals all go through the same
 			// handlers. A repeated event for one item reaches the handler again.
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribeOrderAdded(new Action<Core2.DataCache, Instruments2.Order>(HandleBaseOrderChanged));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionAdded(new Action<Core2.DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionChanged(new Action<Core2.DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribeOrderAdded(new Action<DataCache, Instruments2.Order>(HandleBaseOrderChanged));
+			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionAdded(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionChanged(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
 			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribeOrderUpdated(new Core2.DataEventHandler(HandleOrderUpdated));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionClosed(new Action<Core2.DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionUpdated(new Action<Core2.DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribeOrderRemoved(new Action<Core2.DataCache, Instruments2.Order>(HandleBaseOrderChanged));
+			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionClosed(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionUpdated(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribeOrderRemoved(new Action<DataCache, Instruments2.Order>(HandleBaseOrderChanged));
 			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionRemoved(new Core2.PositionChangedHandler(HandleOrderRemoved));
 			PrimarySwitcher = PopUpType.None;
 			SecondarySwitcher = PopUpType.None;
@@ -358,8 +358,8 @@ namespace Scalper
 			groupActionCursor = Core2.CursorFactory.CreateCursor("h_chart.cursors.Group_action_cursor.png", 0, 0);
 			ocoCursor = Core2.CursorFactory.CreateCursor("h_chart.cursors.OCO_cursor.png", 0, 0);
 			smallFont = Core2.AppContext2.Current2().GetFonts().GetSmallFont();
-			buyActiveColor = Resources.BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_buyBackgroundActiveColor);
-			sellActiveColor = Resources.BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_sellBackgroundActiveColor);
+			buyActiveColor = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_buyBackgroundActiveColor);
+			sellActiveColor = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_sellBackgroundActiveColor);
 		}
 		
 		private void MarkRedrawNeeded(object sender, EventArgs e)

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace Scalper
 {
-    public partial class ScalperControl : Control, OffsetMode.IQuoteListener, Resources.IPropertyProvider
+    public partial class ScalperControl : Control, IQuoteListener, Resources.IPropertyProvider
     {
         /// <summary>
         /// Periodic refresh: advances the indicator bars, then keeps stop-loss and take-profit
@@ -121,14 +121,14 @@ namespace Scalper
             var dataCache = Core2.AppContext.AppSession().AccountData.GetDataCache();
             // Each removal passes a fresh delegate for the same method and target; delegate
             // equality matches these against the handlers that were added.
-            dataCache.RemoveOrderAddedHandler(new Action<Core2.DataCache, Instruments2.Order>(HandleBaseOrderChanged));
-            dataCache.RemovePositionAddedHandler(new Action<Core2.DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
-            dataCache.RemovePositionClosedHandler(new Action<Core2.DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+            dataCache.RemoveOrderAddedHandler(new Action<DataCache, Instruments2.Order>(HandleBaseOrderChanged));
+            dataCache.RemovePositionAddedHandler(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+            dataCache.RemovePositionClosedHandler(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
             dataCache.RemoveOrderUpdatedHandler(new Core2.DataEventHandler(HandleOrderUpdated));
             dataCache.RemovePositionRemovedHandler(new Core2.PositionChangedHandler(HandleOrderRemoved));
-            dataCache.RemovePositionUpdatedHandler(new Action<Core2.DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
-            dataCache.RemovePositionReplacedHandler(new Action<Core2.DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
-            dataCache.RemoveOrderRemovedHandler(new Action<Core2.DataCache, Instruments2.Order>(HandleBaseOrderChanged));
+            dataCache.RemovePositionUpdatedHandler(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+            dataCache.RemovePositionReplacedHandler(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+            dataCache.RemoveOrderRemovedHandler(new Action<DataCache, Instruments2.Order>(HandleBaseOrderChanged));
 
             if (orderBuilder != null)
             {
@@ -673,7 +673,7 @@ namespace Scalper
 
         private void DrawMessage(Graphics gr, string txt = "Loading data...")
         {
-            gr.DrawString(txt, Font, textBrush, ClientRectangle, Rendering.RenderResources.CenterFormat);
+            gr.DrawString(txt, Font, textBrush, ClientRectangle, RenderResources.CenterFormat);
         }
 
         private void DrawTickGrid(Graphics gr)

@@ -6,7 +6,6 @@ using Controls2;
 using Core2;
 using Instruments2;
 using MarketDepth;
-using OffsetMode;
 using Parties;
 using Positions;
 using Pricing;

@@ -9,7 +9,6 @@ using Core2;
 using Charting;
 using Controls2;
 using Execution;
-using OffsetMode;
 using OrderProcessing;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.element;

@@ -11,13 +11,12 @@ using Connection;
 using Core2;
 using Execution;
 using Instruments2;
-using OffsetMode;
 using Parties;
 using Resources;
 
 namespace Scalper
 {
-    public partial class ScalperControl : Control, Resources.IRefreshableView, OffsetMode.IQuoteListener, Resources.IPropertyProvider, Resources.ISettingsOwner
+    public partial class ScalperControl : Control, Resources.IRefreshableView, IQuoteListener, Resources.IPropertyProvider, Resources.ISettingsOwner
     {
         /// <summary>
         /// Adds the first run of digits in the message to openedOrderIds, but only when the message
@@ -41,7 +40,7 @@ namespace Scalper
         /// Drops the removed order's id from pendingPositionIds. The cast to BaseOrderPosition
         /// throws if the removed position is not one.
         /// </summary>
-        private void HandleOrderRemoved(Core2.DataCache sender, IPosition pos)
+        private void HandleOrderRemoved(DataCache sender, IPosition pos)
         {
             if (pendingPositionIds.Contains(((BaseOrderPosition)pos).GetId()))
             {

@@ -8,7 +8,6 @@ using Core2;
 using Instruments2;
 using MessageFactories;
 using Messages;
-using OffsetMode;
 using Parties;
 using Pricing;
 using Resources;

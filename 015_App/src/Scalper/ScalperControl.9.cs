@@ -4,7 +4,6 @@ using com.TalnoNor.Trading.util;
 using Controls2;
 using Execution;
 using Instruments2;
-using OffsetMode;
 using OrderEntry;
 using Resources;
 

@@ -12,7 +12,7 @@ using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 
 namespace Scalper
 {
-    public partial class ScalperControl : System.Windows.Forms.Control, IElement, global::OffsetMode.IQuoteListener, IPropertyProvider, ISetProperty
+    public partial class ScalperControl : System.Windows.Forms.Control, IElement, global::IQuoteListener, IPropertyProvider, ISetProperty
     {
         public System.Collections.ArrayList Properties
         {

@@ -6,7 +6,7 @@ using com.TalnoNor.Trading.cache;
 
 namespace Scalper
 {
-	public partial class ScalperControl : Control, Resources.IInstrumentHost, OffsetMode.IQuoteListener, Resources.IPropertyProvider, Resources.IAccountHost
+	public partial class ScalperControl : Control, Resources.IInstrumentHost, IQuoteListener, Resources.IPropertyProvider, Resources.IAccountHost
 	{
 		public int RowHeight
 		{

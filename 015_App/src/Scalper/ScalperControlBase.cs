@@ -9,7 +9,7 @@ namespace Scalper
 	/// <summary>
 	/// Базовый класс для скальпера
 	/// </summary>
-	internal abstract class ScalperControlBase : Control, Resources.IThemeAware, ILocalizable, Resources.IPropertyProvider, OffsetMode.IQuoteListener, IDisposable
+	internal abstract class ScalperControlBase : Control, IThemeAware, ILocalizable, Resources.IPropertyProvider, IQuoteListener, IDisposable
 	{
 		/// <summary>
 		/// Рабочий инструмент
@@ -572,10 +572,10 @@ namespace Scalper
 				foreach (ScalperRenderers.RendererBase renderer in Renderers)
 					r.AddRange(renderer.Properties);
 				// Добавляем цвет фона
-				Resources.PropertyItem sp;
+				PropertyItem sp;
 				// The colour is stored as an ARGB int; callBack reads it back only when the value
 				// is still an int.
-				sp = new Resources.PropertyItem("property.Scalper.Control.BackColor", ScalperBackColor.ToArgb(), 2, "property.colors_param");
+				sp = new PropertyItem("property.Scalper.Control.BackColor", ScalperBackColor.ToArgb(), 2, "property.colors_param");
 				sp.GroupOrder = 8;
 				sp.GroupName = "#1#" + Resources.Localizer.GetString("property.SeparatorGroup.TableColors");
 				r.Add(sp);
@@ -603,7 +603,7 @@ namespace Scalper
 			foreach (ScalperRenderers.RendererBase renderer in Renderers)
 				renderer.callBack(properties);
 			// Устанавливаем цвет фона
-			Resources.PropertyItem sp = Resources.PropertyItem.Find(properties, "property.Scalper.Control.BackColor");
+			PropertyItem sp = PropertyItem.Find(properties, "property.Scalper.Control.BackColor");
 			if (sp != null && (sp.GetValue() is int))
 				ScalperBackColor = Color.FromArgb((int)sp.GetValue());
 			LayoutRenderers();

@@ -6,7 +6,6 @@ using com.TalnoNor.Trading.util;
 using Connection;
 using Core2;
 using Instruments2;
-using OffsetMode;
 using PositionFields;
 using Pricing;
 using Rules;

@@ -9,7 +9,7 @@ namespace Scalper
     /// <summary>
     /// DOM overlay indicator.
     /// </summary>
-    public partial class ScalperOverlayIndicator : OffsetMode.IQuoteListener, IDisposable, Resources.IThemeListener
+    public partial class ScalperOverlayIndicator : IQuoteListener, IDisposable, Resources.IThemeListener
     {
         /// <summary>
         /// Color of сhart.
@@ -345,12 +345,12 @@ namespace Scalper
 
         private void Subscribe()
         {
-            instrument?.SubscribeListener((OffsetMode.IQuoteListener)this, ChartPane.Quotes, QuoteSubscriptionMode.Default, true);
+            instrument?.SubscribeListener((IQuoteListener)this, ChartPane.Quotes, QuoteSubscriptionMode.Default, true);
         }
 
         private void Unsubscribe()
         {
-            instrument?.UnsubscribeListener((OffsetMode.IQuoteListener)this, ChartPane.Quotes, QuoteSubscriptionMode.Default);
+            instrument?.UnsubscribeListener((IQuoteListener)this, ChartPane.Quotes, QuoteSubscriptionMode.Default);
         }
 
 

@@ -1056,15 +1056,15 @@ namespace Scalper
 
                     Rectangle tRect = HeaderRect;
                     tRect.Width = column2_X - column1_X;
-                    gr.DrawString(sizeHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, __nea952cebd9d84b68f296905b.RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                    gr.DrawString(sizeHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
 
                     tRect.X = column2_X;
                     tRect.Width = column3_X - column2_X;
-                    gr.DrawString(priceHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, __nea952cebd9d84b68f296905b.RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                    gr.DrawString(priceHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
 
                     tRect.X = column3_X;
                     tRect.Width = column4_X - column3_X;
-                    gr.DrawString(ordersHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, __nea952cebd9d84b68f296905b.RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                    gr.DrawString(ordersHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
                 }
 
                 // With nothing hovered and nothing being dragged, the method stops here, so no
@@ -1293,7 +1293,7 @@ namespace Scalper
                         buyRect.Width = buyRect.Width - 3;
                         buyRect.X = buyRect.X + 3;
 
-                        gr.DrawString(label, textFont, textBrush, buyRect, __nea952cebd9d84b68f296905b.RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                        gr.DrawString(label, textFont, textBrush, buyRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
                     }
                     else
                     {
@@ -1318,7 +1318,7 @@ namespace Scalper
                             }
                         }
 
-                        gr.DrawString(shortDescription ?? label, textFont, textBrush, buyRect, __nea952cebd9d84b68f296905b.RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                        gr.DrawString(shortDescription ?? label, textFont, textBrush, buyRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
 
                         // The OCO icon is shown only for a linked single order that is not classed
                         // as SL or TP. It is placed 9 px from the pill's right edge.
@@ -1400,7 +1400,7 @@ namespace Scalper
 
                         // Sell amounts use the underlined font, which keeps them distinguishable
                         // from buy amounts at a glance.
-                        gr.DrawString(label, underlineFont, textBrush, sellRect, __nea952cebd9d84b68f296905b.RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                        gr.DrawString(label, underlineFont, textBrush, sellRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
                     }
                     else
                     {
@@ -1425,7 +1425,7 @@ namespace Scalper
 
                         // The SL and TP short labels use the plain font. Only numeric sell amounts
                         // are underlined.
-                        gr.DrawString(shortDescription ?? label, shortDescription == null ? underlineFont : TextFont, textBrush, sellRect, __nea952cebd9d84b68f296905b.RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                        gr.DrawString(shortDescription ?? label, shortDescription == null ? underlineFont : TextFont, textBrush, sellRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
 
                         if (shortDescription == null && orderInfo.__n79e672e201334063dcb0474b.Count == 1)
                         {
@@ -1791,7 +1791,7 @@ namespace Scalper
                     }
 
                     gr.FillRectangle(backBrush, profitRect);
-                    gr.DrawString(txtxPos, textFont, textBrush, profitRect, __nea952cebd9d84b68f296905b.RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                    gr.DrawString(txtxPos, textFont, textBrush, profitRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
                 }
             }
         }

@@ -131,7 +131,7 @@ namespace ScalperRenderers
 			get
 			{
 				ArrayList properties = base.Properties;
-				Resources.PropertyItem item = new Resources.PropertyItem("property.Scalper.ScalperHighLowRenderer.Visible", this.Visible, Resources.PropertyItem.PropertyType.CheckBoxType, "property.appearance");
+				PropertyItem item = new PropertyItem("property.Scalper.ScalperHighLowRenderer.Visible", this.Visible, PropertyItem.PropertyType.CheckBoxType, "property.appearance");
 				item.autosLayoutCount = 45;
 				item.group = "#1#" + Resources.Localizer.GetString("property.SeparatorGroup.BaseSettings");
 				properties.Add(item);
@@ -142,7 +142,7 @@ namespace ScalperRenderers
 		public override void callBack(ArrayList properties)
 		{
 			base.callBack(properties);
-			Resources.PropertyItem property = Resources.PropertyItem.Find(properties, "property.Scalper.ScalperHighLowRenderer.Visible");
+			PropertyItem property = PropertyItem.Find(properties, "property.Scalper.ScalperHighLowRenderer.Visible");
 			// Only a bool value changes visibility; anything else leaves it as it was.
 			if (property != null && property.GetValue() is bool)
 			{

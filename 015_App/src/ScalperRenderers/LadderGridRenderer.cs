@@ -63,11 +63,11 @@ namespace ScalperRenderers
 
 				// The key strings here must match those looked up in callBack, or edits are
 				// silently dropped.
-				Resources.PropertyItem p = new Resources.PropertyItem ("property.Scalper.LadderViewGridRenderer.GridColor", this.GridColor.ToArgb (), Resources.PropertyItem.PropertyType.ColorType, "property.colors_param");
+				PropertyItem p = new PropertyItem ("property.Scalper.LadderViewGridRenderer.GridColor", this.GridColor.ToArgb (), PropertyItem.PropertyType.ColorType, "property.colors_param");
 				p.autosLayoutCount = 8;
 				p.group = "#1#" + Resources.Localizer.GetString ("property.SeparatorGroup.TableColors");
 				arr.Add(p);
-				p = new Resources.PropertyItem ("property.Scalper.LadderViewGridRenderer.GridType", (int)this.gridType, Resources.PropertyItem.PropertyType.ComboType, "property.appearance");
+				p = new PropertyItem ("property.Scalper.LadderViewGridRenderer.GridType", (int)this.gridType, PropertyItem.PropertyType.ComboType, "property.appearance");
 				p.callbackIndex = 0;
 				// Combo values are the enum's int values; callBack casts them straight back to
 				// GridDrawType.
@@ -84,7 +84,7 @@ namespace ScalperRenderers
 		{
 			base.callBack (properties);
 
-			Resources.PropertyItem p = Resources.PropertyItem.Find (properties, "property.Scalper.LadderViewGridRenderer.GridColor");
+			PropertyItem p = PropertyItem.Find (properties, "property.Scalper.LadderViewGridRenderer.GridColor");
 			if (p != null)
 			{
 				// Values of another type are ignored and the current colour kept.
@@ -94,7 +94,7 @@ namespace ScalperRenderers
 				}
 			}
 			
-			p = Resources.PropertyItem.Find (properties, "property.Scalper.LadderViewGridRenderer.GridType");
+			p = PropertyItem.Find (properties, "property.Scalper.LadderViewGridRenderer.GridType");
 			if (p != null)
 			{
 				if (p.GetValue () is int)

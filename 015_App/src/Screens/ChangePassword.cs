@@ -180,7 +180,7 @@ namespace Screens
 
 	public class ChangePasswordScreen : ChangePasswordForm
 	{
-		public ChangePasswordScreen(Core2.DataCache dataCache)
+		public ChangePasswordScreen(DataCache dataCache)
 			: base(dataCache)
 		{
 		}

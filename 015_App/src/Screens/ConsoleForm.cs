@@ -64,7 +64,7 @@ namespace Screens
 			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingTimeoutNumeric, Connection.PingMonitor.PingTimeout);
 			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingPeriodNumeric, Connection.PingMonitor.PingPeriod);
 			((CheckBox)this.displayAllSymbolsCheckBox).Checked = Positions.WatchlistSettings.DisplayAllSymbols;
-			Controls2.TooltipManager.Current().SetTooltip(this.displayAllSymbolsCheckBox, "Need relogin", false, false);
+			TooltipManager.Current().SetTooltip(this.displayAllSymbolsCheckBox, "Need relogin", false, false);
 			this.ThemeChanged();
 		}
 		private void OnErrorSendingDelayChanged(object sender, EventArgs e)

@@ -153,13 +153,13 @@ namespace Screens
         /// <summary>
         /// Receives status changes for every position, not just the one this window shows.
         /// </summary>
-        private static void TradeDataExerciseStatusReceived(Core2.DataCache sender, Instruments2.IPosition position)
+        private static void TradeDataExerciseStatusReceived(DataCache sender, Instruments2.IPosition position)
         {
             // Calls arrive from the data side. BeginInvoke re-enters this method on the UI thread
             // without blocking the caller.
             if (Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
             {
-                Bindings2.ComboBoxHelper.UiThreadControl.BeginInvoke(new Action<Core2.DataCache, Instruments2.IPosition>(TradeDataExerciseStatusReceived), sender, position);
+                Bindings2.ComboBoxHelper.UiThreadControl.BeginInvoke(new Action<DataCache, Instruments2.IPosition>(TradeDataExerciseStatusReceived), sender, position);
                 return;
             }
 

@@ -114,7 +114,7 @@ namespace Screens
             }
             // Clicks inside this lookup's drop-down are passed to that drop-down's hook instead of
             // the popup's, which would otherwise handle them as outside clicks.
-            Controls2.NativeMethods.MouseHookStruct mouseHookStruct = (Controls2.NativeMethods.MouseHookStruct)Marshal.PtrToStructure(lParam, typeof(Controls2.NativeMethods.MouseHookStruct));
+            NativeMethods.MouseHookStruct mouseHookStruct = (NativeMethods.MouseHookStruct)Marshal.PtrToStructure(lParam, typeof(NativeMethods.MouseHookStruct));
             if (SymbolLookup.SymbolLookupForm.Instance2.ActiveLookup == this.symbolsLookup)
             {
                 if (SymbolLookup.SymbolLookupForm.Instance2.Bounds.Contains(new Point(mouseHookStruct.pt.x, mouseHookStruct.pt.y)))

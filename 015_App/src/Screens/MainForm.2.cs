@@ -17,9 +17,10 @@ using com.TalnoNor.Trading.util;
 using Controls2;
 using WeifenLuo.WinFormsUI.Docking;
 
+using DockPanel = TalnoNor.Workspaces.Workspace;
 namespace Screens {
 	[ScreenName("NewNetTrader")]
-	public partial class MainForm : MainFormBase, Resources.IBrushableForm {
+	public partial class MainForm : MainFormBase {
 		/// <summary>
 		/// A null or empty language leaves everything unchanged. The language is set before any
 		/// control is localized, and the right-to-left flag is set before the menu renderer reads
@@ -46,15 +47,14 @@ namespace Screens {
 				Builder.BuilderManager.Instance.RelocalizeUi();
 
 			if (sidePanel != null)
-				sidePanel.UpdateCaptions();
-			headerPanel?.Localize();
+				sidePanel.Localize();
 
 			// Cached texts are cleared before the docked windows re-read them, so they pick up the
 			// new language rather than stale strings.
 			Resources.TextCache.ResetCache();
 			try
 			{
-				foreach (RssManagement.DockPanel mdiWindow in tabbedMdi.Windows)
+				foreach (DockPanel mdiWindow in tabbedMdi.Windows)
 				{
 					foreach (var element in mdiWindow.Elements)
 					{
@@ -115,8 +115,6 @@ namespace Screens {
 				workspaceTabs.UpdateTooltips();
 			}
 
-			if (versionLabel != null)
-				versionLabel.Text = Resources.Localizer.GetString("AboutScr.ProductVersion") + " " + Utils.GetProductVersion();
 
 			if (infoBar != null)
 				infoBar.Localize();
@@ -169,7 +167,6 @@ namespace Screens {
 		public override void ThemeChanged() {
 			base.ThemeChanged();
 
-			headerPanel?.ThemeChanged();
 
 			ApplyTheme();
 			if (mainToolStrip != null) mainToolStrip.ThemeChanged();
@@ -178,14 +175,9 @@ namespace Screens {
 			// Accesses bottomWindowPanel and workspaceTabs without a null check, unlike the
 			// optional controls above, so ThemeChanged expects both to exist.
 			bottomWindowPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_BottomWindowPanel_BackColor;
-			if (versionLabel != null)
-			{
-				versionLabel.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.ContentColor;
-				versionLabel.Font = Core2.AppContext2.Current2().Fonts().SmallFont();
-			}
 			workspaceTabs.ThemeChanged();
 			foreach (AdvancedTabItem advancedTabItem in workspaceTabs.TabItems)
-				RssManagement.Application2.ApplyTabTheme(advancedTabItem, (RssManagement.DockPanel)advancedTabItem.Tag);
+				Application2.ApplyTabTheme(advancedTabItem, (DockPanel)advancedTabItem.Tag);
 			toolStripContainer.TopToolStripPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_ToolStripContainer_TopToolStripPanel_BackColor;
 			toolStripContainer.ContentPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_ToolStripContainer_ContentPanel_BackColor;
 			toolStripContainer.BottomToolStripPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_ToolStripContainer_BottomToolStripPanel_BackColor;
@@ -209,7 +201,7 @@ namespace Screens {
 
 			RefreshPanelBounds();
 
-			foreach (RssManagement.DockPanel mdiWindow in tabbedMdi.Windows) {
+			foreach (DockPanel mdiWindow in tabbedMdi.Windows) {
 				// Only windows marked open are shown, but every window restores its layout.
 				if (mdiWindow.IsOpen) {
 					mdiWindow.Host.Show();
@@ -370,8 +362,6 @@ namespace Screens {
 					Resources.SettingsXml.Add(global::AppContext.UserSettings().ToXml());
 					Resources.SettingsXml.Add(AccountSelection.KeyGestureParser.Current().SettingsNode);
 
-					if (sidePanel != null)
-						Resources.SettingsXml.Add(sidePanel.SettingsNode);
 					if (centerControl != null)
 						Resources.SettingsXml.Add(centerControl.SettingsNode);
 
@@ -394,7 +384,7 @@ namespace Screens {
 				bool forceSave = false;
 				// A window holding a trade grid forces the full save, including back-test state;
 				// otherwise only the windows are saved, and only when one is active.
-				foreach (RssManagement.DockPanel mdiWindow in tabbedMdi.Windows) {
+				foreach (DockPanel mdiWindow in tabbedMdi.Windows) {
 					if (mdiWindow.ContainsTradeGrid())
 					{
 						forceSave = true;
@@ -427,7 +417,7 @@ namespace Screens {
 
 		protected override void OnActivated(EventArgs e)
 		{
-			if (RssManagement.Application2.DockManager.FullscreenPanel != null) RssManagement.Application2.DockManager.FullscreenPanel.IsFullscreen = false;
+			if (Application2.DockManager.FullscreenPanel != null) Application2.DockManager.FullscreenPanel.IsFullscreen = false;
 			AdvancedForm.IAmActiveForm(this);
 			base.OnActivated(e);
 		}
@@ -581,7 +571,7 @@ namespace Screens {
 
 			// The popup opens as a small rectangle at the cursor, inside the active docked
 			// window's container, so ActiveWindow is expected to be set here.
-			FloatingWindow.Instance.ShowAt(RssManagement.Application2.DockManager.ActiveWindow.Host.DockContainer, new Rectangle(MousePosition.X, MousePosition.Y, 10, 10));
+			FloatingWindow.Instance.ShowAt(Application2.DockManager.ActiveWindow.Host.DockContainer, new Rectangle(MousePosition.X, MousePosition.Y, 10, 10));
 			if (FloatingWindow.Instance.DockArea.ActiveContent != null && FloatingWindow.Instance.DockArea.ActiveContent.DockHandler != null)
 			{
 				FloatingWindow.Instance.DockArea.ActiveContent.DockHandler.AllowedAreas = DockAreas.Float | DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | 

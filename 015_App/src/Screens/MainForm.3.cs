@@ -20,10 +20,11 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Workers;
 
+using DockPanel = TalnoNor.Workspaces.Workspace;
 namespace Screens
 {
     [ScreenName("NewNetTrader")]
-    public partial class MainForm : MainFormBase, ItabStrip
+    public partial class MainForm : MainFormBase
     {
         /// <summary>
         /// Builds the ribbon groups in display order: Account, Terminal, Tools, More. Every id must

@@ -13,10 +13,11 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
+using DockPanel = TalnoNor.Workspaces.Workspace;
 namespace Screens
 {
 	[ScreenName("NewNetTrader")]
-	public partial class MainForm : MainFormBase, IMain
+	public partial class MainForm : MainFormBase
     {
 	    /// <summary>
 	    /// Runs on every GUI timer tick. Nothing is done until the form is initialized and a
@@ -29,7 +30,7 @@ namespace Screens
 			{
 				return;
 			}
-			DockPanel currentPanel = _panelSelector.CurrentPanel;
+			DockPanel currentPanel = dockManager.ActiveWorkspace;
 			if (currentPanel == null)
 			{
 				return;
@@ -111,7 +112,7 @@ namespace Screens
 					RssManagement.AppContext.OrdersFloatingWindow.WindowState = FormWindowState.Normal;
 					RssManagement.AppContext.OrdersFloatingWindow.WindowState = FormWindowState.Maximized;
 				}
-				foreach (DockPanel nTabStrip in _panelSelector.AllPanels)
+				foreach (DockPanel nTabStrip in dockManager.Workspaces)
 				{
 					foreach (ApplicationPanelBase extWindow in nTabStrip.ExtWindows)
 					{
@@ -125,10 +126,6 @@ namespace Screens
 				// The flag is cleared only after all windows have been toggled, so a request made
 				// during this pass is not lost.
 				shouldWindowStateUpdate = false;
-			}
-			if (pnlTabsMdiSynchronize != null)
-			{
-				pnlTabsMdiSynchronize.PTUpdateChildrenStates();
 			}
 			RaiseGuiTick1();
 			// cacheIterator counts 1 to 7, so this block runs on every 7th tick. Any exception is
@@ -150,14 +147,6 @@ namespace Screens
 					}
 					Services.HotUpdateTimer.UpdateOldMessagesStatus();
 					Tooltiper.Instance.Tick();
-					if (_miGraphics != null)
-					{
-						_miGraphics.UpdateManagers();
-					}
-					if (_fMessageList != null)
-					{
-						_fMessageList.UpdateMessages();
-					}
 					if (_miInsertOrders != null)
 					{
 						_miInsertOrders.Enabled = (Core2.AppContext.AppSession().AccountData.GetSelection().GetSelectedItems().Count > 0);
@@ -182,10 +171,6 @@ namespace Screens
 					{
 						_quickOrderingProtected.Enabled = (AccessControl.GetManagerByFeedConnectionForm() == null);
 					}
-					if (Instance._panelSelector.BalloonVisible)
-					{
-						Instance._panelSelector.HideBalloon();
-					}
 					RaiseGuiTick6();
 				}
 				catch (Exception ex)
@@ -209,11 +194,11 @@ namespace Screens
 				{
 					RssManagement.AppContext.OrdersFloatingWindow.UpdateLists();
 				}
-				for (int i = 0; i < _panelSelector.AllPanels.Count; i++)
+				for (int i = 0; i < dockManager.Workspaces.Count; i++)
 				{
-					if (_panelSelector.AllPanels[i] != currentPanel)
+					if (dockManager.Workspaces[i] != currentPanel)
 					{
-						_panelSelector.AllPanels[i].UpdateItemsIfNeccesary();
+						dockManager.Workspaces[i].UpdateItemsIfNeccesary();
 					}
 				}
 			}
@@ -222,13 +207,9 @@ namespace Screens
 			{
 				RssManagement.AppContext.OrdersFloatingWindow.UpdateGraphics();
 			}
-			if (_miGraphics != null)
-			{
-				_miGraphics.UpdateTotal();
-			}
 			if (commanderWindow != null)
 			{
-				commanderWindow.UpdateAppBarItems();
+				commanderWindow.UpdateVisibility();
 			}
 		}
 
@@ -306,7 +287,7 @@ namespace Screens
         /// </summary>
         public void RefreshPanelBounds()
 		{
-			if (skipBoundsRecalc || !_panelSelector.IsReady)
+			if (skipBoundsRecalc || !dockManager.IsInitialized)
 			{
 				return;
 			}
@@ -344,11 +325,11 @@ namespace Screens
 				{
 					return;
 				}
-				for (int i = 0; i < _panelSelector.AllPanels.Count; i++)
+				for (int i = 0; i < dockManager.Workspaces.Count; i++)
 				{
-					if (_panelSelector.AllPanels[i].MdiSynchronizer != null)
+					if (dockManager.Workspaces[i].MdiSynchronizer != null)
 					{
-						_panelSelector.AllPanels[i].MdiSynchronizer.Bounds = bounds;
+						dockManager.Workspaces[i].MdiSynchronizer.Bounds = bounds;
 					}
 				}
 			}
@@ -367,10 +348,6 @@ namespace Screens
 			set
 			{
 				base.WindowState = value;
-				if (_miGraphics != null)
-				{
-					_miGraphics.AdjustState();
-				}
 				RefreshPanelBounds();
 				Refresh();
 			}

@@ -19,10 +19,11 @@ using com.TalnoNor.Trading.commons.external;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 
+using DockPanel = TalnoNor.Workspaces.Workspace;
 namespace Screens
 {
   [ScreenName("NewNetTrader")]
-  public partial class MainForm : MainFormBase, Resources.IMainWindow
+  public partial class MainForm : MainFormBase
   {
     private void OnTrayRestoreClick(object sender, EventArgs e)
     {
@@ -189,7 +190,7 @@ namespace Screens
     protected override void OnKeyDown(KeyEventArgs e)
     {
       base.OnKeyDown(e);
-      RssManagement.DockPanel activeDockPanel = this.dockApplication.ActiveDockPanel;
+      DockPanel activeDockPanel = this.dockApplication.ActiveDockPanel;
       if (activeDockPanel == null)
         return;
       MainForm.ProcessHotkey(activeDockPanel, e);
@@ -205,7 +206,7 @@ namespace Screens
     /// Shared hotkey entry point for docked and detached panels; detachPanel, when given, takes
     /// precedence over the dock panel's active panel throughout.
     /// </summary>
-    public static void ProcessHotkey(RssManagement.DockPanel w, KeyEventArgs e, ApplicationPanelBase detachPanel = null)
+    public static void ProcessHotkey(DockPanel w, KeyEventArgs e, ApplicationPanelBase detachPanel = null)
     {
       // Cleared first so a key that no gesture handles leaves no panel flagged for
       // ResetHotkeyState on key-up.
@@ -371,7 +372,7 @@ namespace Screens
     /// When called off the UI thread, only fonts are refreshed, through a blocking Invoke. Menu
     /// update and caption resizing run only on a direct UI-thread call.
     /// </summary>
-    private void RefreshLayout()
+    internal void RefreshLayout()
     {
       if (ComboBoxHelper.UiThreadControl == null)
         return;
@@ -700,9 +701,9 @@ namespace Screens
     private static List<AdvancedChartPanel2> GetChartItems()
     {
       List<AdvancedChartPanel2> chartPanels = new List<AdvancedChartPanel2>();
-      chartPanels.AddRange((IEnumerable<AdvancedChartPanel2>) RssManagement.Application2.DockManager.GetPanels<AdvancedChartPanel2>());
-      chartPanels.AddRange(RssManagement.Application2.DockManager.GetPanels<GridPanel>().SelectMany<GridPanel, ApplicationPanelBase>((Func<GridPanel, IEnumerable<ApplicationPanelBase>>) (g => g.ChildPanels)).OfType<AdvancedChartPanel2>());
-      chartPanels.AddRange(RssManagement.Application2.DockManager.GetPanels<PanelGroup>().SelectMany<PanelGroup, ApplicationPanelBase>((Func<PanelGroup, IEnumerable<ApplicationPanelBase>>) (a => a.Panels)).OfType<AdvancedChartPanel2>());
+      chartPanels.AddRange((IEnumerable<AdvancedChartPanel2>) Application2.DockManager.GetPanels<AdvancedChartPanel2>());
+      chartPanels.AddRange(Application2.DockManager.GetPanels<GridPanel>().SelectMany<GridPanel, ApplicationPanelBase>((Func<GridPanel, IEnumerable<ApplicationPanelBase>>) (g => g.ChildPanels)).OfType<AdvancedChartPanel2>());
+      chartPanels.AddRange(Application2.DockManager.GetPanels<PanelGroup>().SelectMany<PanelGroup, ApplicationPanelBase>((Func<PanelGroup, IEnumerable<ApplicationPanelBase>>) (a => a.Panels)).OfType<AdvancedChartPanel2>());
       return chartPanels;
     }
 

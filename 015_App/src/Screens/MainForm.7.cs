@@ -13,7 +13,7 @@ namespace Screens {
     using ToolStripContainer = System.Windows.Forms.ToolStripContainer;
 
     [Controls2.ScreenName("NewNetTrader")]
-    public partial class MainForm : MainFormBase, IGotResource {
+    public partial class MainForm : MainFormBase {
         private IContainer components;
         private ToolStripContainer toolStripContainer;
         private Controls2.BottomWindowPanel bottomWindowPanel;

@@ -27,7 +27,7 @@ using LorbeVik.Cache.Instruments;
 namespace Screens
 {
 	[ScreenName("NewNetTrader")]
-	public partial class MainForm : MainFormBase, ISettingsCallback
+	public partial class MainForm : MainFormBase
 	{
 		/// <summary>
 		/// Applies a saved settings list to the main window and process-wide statics. Each group
@@ -35,7 +35,7 @@ namespace Screens
 		/// logs. Everything after that outer block (toolbar docking, algo trader, colors, time
 		/// zones, instrument defaults, ping and layout) runs even when the earlier groups threw.
 		/// </summary>
-		public async void callBack(ArrayList properties)
+		public override async void callBack(ArrayList properties)
 		{
 			// Set only while reading the stop and target trigger keys, and passed on later to
 			// InstrumentDefaults().Load, so the instrument defaults are migrated under the same
@@ -299,7 +299,7 @@ namespace Screens
 					{
 						AdminPanelVisible = (bool)i.GetValue();
 					}
-					fj.CacheBridge.LoadSettings(properties);
+					Bindings2.CacheBridge.LoadSettings(properties);
 					// The lock is toggled through the action dispatcher, not set directly, and
 					// only when the saved state differs from the current one. With the key missing
 					// the values compare equal and nothing runs.
@@ -514,7 +514,6 @@ namespace Screens
 				infoToolStrip?.callBack(properties);
 				if (isExtended)
 				{
-					extendedView.RefreshSettings();
 					if (SettingsUpdated != null)
 					{
 						SettingsUpdated();
@@ -627,7 +626,7 @@ namespace Screens
 			}
 			if (!Utils.isWebTerminal)
 			{
-				fj.LinkedSettings.Load(properties);
+				Bindings2.LinkedSettings.Load(properties);
 			}
 			obj2 = PropertyItem.Find(properties, "update_time");
 			if (obj2 != null)

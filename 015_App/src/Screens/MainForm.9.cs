@@ -17,7 +17,7 @@ using AppContext = Core2.AppContext;
 namespace Screens
 {
 	[ScreenName("NewNetTrader")]
-	public partial class MainForm : MainFormBase, IRequiresResources
+	public partial class MainForm : MainFormBase
 	{
 		private async Task LoadLanguageAsync(ArrayList properties)
 		{

@@ -25,10 +25,11 @@ using RssManagement;
 using Security;
 using Tools;
 using TradingServices;
+using DockPanel = TalnoNor.Workspaces.Workspace;
 namespace Screens
 {
 	[ScreenName("NewNetTrader")]
-	public partial class MainForm : MainFormBase, IInitialize
+	public partial class MainForm : MainFormBase
 	{
 		public bool ToolbarVisible
 		{
@@ -182,7 +183,7 @@ namespace Screens
 			loadedModuleFiles = new List<string>();
 			pendingMessages = new List<ReportMessage>();
 			InitializeComponent();
-			connectionStatusBox.ConnectionStatusChanged += connectionIndicator.UpdateConnectionState;
+			connectionStatusBox.ConnectionStatusChanged += connectionIndicator.SetConnectionStatus;
 			CloseOnEscape = false;
 			Closing += OnMainFormClosing;
 			BuildTabStrip();
@@ -515,7 +516,7 @@ namespace Screens
 			connectionIndicator?.Reset();
 			statusBar.Clear();
 			statusBar.ShowMessage("dealTicket.messages.connectedSuccessfullyMessage");
-			adminPanel?.Reload();
+			adminPanel?.RefreshData();
 			Tooltiper.Instance.ClearQueue();
 			toolbar.Rebuild();
 			toolbar.Localize();

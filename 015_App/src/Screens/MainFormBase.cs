@@ -910,8 +910,8 @@ namespace Screens
         private Controls2.PanelWithBorder leftHeaderPanel;
         private Controls2.PanelWithBorder centerHeaderPanel;
         private Controls2.PanelWithBorder rightHeaderPanel;
-        private Controls2.PanelWithBorder centerPanel;
-        private Controls2.PanelWithBorder mainPanel;
+        protected Controls2.PanelWithBorder centerPanel;
+        protected Controls2.PanelWithBorder mainPanel;
         private LogoPictureBox leftLogoBox;
         private LogoPictureBox rightLogoBox;
 

@@ -15,7 +15,6 @@ using Core2;
 using DateSelector;
 using ICSharpCode.NRefactory;
 using Instruments2;
-using OffsetMode;
 using OrderEntry2;
 using Resources;
 using Transfers;

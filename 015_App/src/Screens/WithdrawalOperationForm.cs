@@ -15,7 +15,6 @@ using Controls2;
 using Core2;
 using DateSelector;
 using Instruments2;
-using OffsetMode;
 using OrderEntry2;
 using Resources;
 using AppContext = Core2.AppContext;

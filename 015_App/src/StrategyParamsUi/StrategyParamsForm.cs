@@ -25,7 +25,7 @@ namespace StrategyParamsUi
 {
     public partial class StrategyParamsForm : AdvancedForm, IThemeListener
     {
-        internal AppContext2.DataCache DataCache
+        internal DataCache DataCache
         {
             get
             {

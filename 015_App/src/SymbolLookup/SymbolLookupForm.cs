@@ -27,7 +27,7 @@ namespace SymbolLookup
 
         private static SymbolLookupForm instance;
         private AdvancedSymbolLookup activeLookup;
-        private Controls2.NativeMethods.HookProc keyboardHook;
+        private NativeMethods.HookProc keyboardHook;
         private IntPtr hookHandle = IntPtr.Zero;
         private Point lastMousePoint;
 
@@ -52,7 +52,7 @@ namespace SymbolLookup
             SetPadding(new Padding(1));
 
             // makes the search control not to resive focus
-            Controls2.NativeMethods.SetWindowPos(
+            NativeMethods.SetWindowPos(
                 this.Handle, new IntPtr(HWND_TOPMOST), 0, 0, 0, 0,
                 SWP_NOACTIVATE
             );
@@ -435,9 +435,9 @@ namespace SymbolLookup
             {
                 // The struct is read before nCode is checked; if the read throws, the catch still
                 // passes the message on down the hook chain.
-                var mouseHookStruct = (Controls2.NativeMethods.MouseHookStruct)Marshal.PtrToStructure(lParam, typeof(Controls2.NativeMethods.MouseHookStruct));
+                var mouseHookStruct = (NativeMethods.MouseHookStruct)Marshal.PtrToStructure(lParam, typeof(NativeMethods.MouseHookStruct));
 
-                if (nCode < 0) return Controls2.NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam);
+                if (nCode < 0) return NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam);
 
                 if (wParam.ToInt32() == WM_LBUTTONDOWN)
                 {
@@ -472,15 +472,15 @@ namespace SymbolLookup
                     HideForm(null);
                 }
 
-                return Controls2.NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam);
+                return NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam);
             }
-            catch { return Controls2.NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam); }
+            catch { return NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam); }
         }
         public int HandleKeyboardHook(int nCode, IntPtr wParam, IntPtr lParam)
         {
             // This check passes mouseHookHandle to CallNextHookEx while the end of the method
             // passes hookHandle.
-            if (nCode < 0) return Controls2.NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam);
+            if (nCode < 0) return NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam);
 
             // Keys is key pressed
             var key = (Keys)Marshal.ReadInt32(lParam);
@@ -500,7 +500,7 @@ namespace SymbolLookup
                 }
             }
 
-            return Controls2.NativeMethods.CallNextHookEx(hookHandle, nCode, wParam, lParam);
+            return NativeMethods.CallNextHookEx(hookHandle, nCode, wParam, lParam);
         }
         public override void HookState(bool state)
         {
@@ -515,21 +515,21 @@ namespace SymbolLookup
                     {
                         if (hookHandle != IntPtr.Zero)
                         {
-                            Controls2.NativeMethods.UnhookWindowsHookEx(hookHandle);
+                            NativeMethods.UnhookWindowsHookEx(hookHandle);
                         }
 
                         // The delegate is kept in a field so the garbage collector cannot reclaim
                         // it while native code still calls it.
                         keyboardHook = HandleKeyboardHook;
                         IntPtr wndProcAddress = Interop.NativeMethods.GetModuleHandle("user32.dll");
-                        hookHandle = Controls2.NativeMethods.SetWindowsHookEx(WH_KEYBOARD_LL, keyboardHook, wndProcAddress, 0);
+                        hookHandle = NativeMethods.SetWindowsHookEx(WH_KEYBOARD_LL, keyboardHook, wndProcAddress, 0);
                     }
                 }
                 else
                 {
                     if (hookHandle != IntPtr.Zero)
                     {
-                        Controls2.NativeMethods.UnhookWindowsHookEx(hookHandle);
+                        NativeMethods.UnhookWindowsHookEx(hookHandle);
                         hookHandle = IntPtr.Zero;
                         keyboardHook = null;
                     }

@@ -1,8 +1,9 @@
 using System;
+using Alert = OrderTypes.Alert;
 
 namespace TableAlerts
 {
-public abstract partial class AlertAction2 : Instruments2.ActionBase
+public abstract partial class AlertAction2 : OrderTypes.AlertAction2
 {
 	public static string GetActionLabel(int code)
 	{
@@ -31,7 +32,7 @@ public abstract partial class AlertAction2 : Instruments2.ActionBase
 		return this.cya;
 	}
 
-	public static AlertAction2 CreateActionByCode2(int code, Instruments2.Alert alert)
+	public static AlertAction2 CreateActionByCode2(int code, OrderTypes.Alert alert)
 	{
 		switch (code)
 		{
@@ -57,13 +58,13 @@ public abstract partial class AlertAction2 : Instruments2.ActionBase
 	{
 		// The message is posted only when a session, account data and its message sink exist and
 		// the action has an owning alert; otherwise nothing is shown.
-		if (Core2.AppContext.AppSession() != null && Core2.AppContext.AppSession().AccountData != null && Core2.AppContext.AppSession().AccountData.__nf9946c5c3d614da1d68e2e35() != null && this.__n53507f72adaab92d57758a79 != null)
+		if (Core2.AppContext.AppSession() != null && Core2.AppContext.AppSession().AccountData != null && Core2.AppContext.AppSession().AccountData.__nf9946c5c3d614da1d68e2e35() != null && this.OwnerAlert != null)
 		{
-			Core2.AppContext.AppSession().AccountData.__nf9946c5c3d614da1d68e2e35().__n62ea3aae0d2d4fd07c266ed7(new Instruments2.AlertMessage(com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b(), "Alert: " + this.__n53507f72adaab92d57758a79.__nee47ce80ab0280bff948b5c1, text, Instruments2.EventKind.Alert, false));
+			Core2.AppContext.AppSession().AccountData.__nf9946c5c3d614da1d68e2e35().__n62ea3aae0d2d4fd07c266ed7(new OrderTypes.AlertMessage(com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b(), "Alert: " + this.OwnerAlert.Name, text, Instruments2.EventKind.Alert, false));
 		}
 	}
 
-	public AlertAction2(Instruments2.Alert alert)
+	public AlertAction2(OrderTypes.Alert alert)
 		: base(alert)
 	{
 		this.cya = "";

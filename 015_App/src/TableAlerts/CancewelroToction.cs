@@ -9,6 +9,7 @@ using Instruments2;
 using Resources;
 using __n703841a823fdae69c88b983d;
 using __n0908984526987eec96e00687;
+using Alert = OrderTypes.Alert;
 
 namespace TableAlerts {
 	/// <summary>

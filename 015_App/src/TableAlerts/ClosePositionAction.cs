@@ -10,6 +10,7 @@ using Instruments2;
 using Resources;
 using __n703841a823fdae69c88b983d;
 using __n91b1ae632f1d7cfa6b0f5729;
+using Alert = OrderTypes.Alert;
 
 namespace TableAlerts {
 	/// <summary>

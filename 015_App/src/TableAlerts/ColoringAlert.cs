@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Xml;
-using Alert = Instruments2.Alert;
-using ColorPair = Resources.ColorPair;
+using Alert = OrderTypes.Alert;
+using ColorPair = Charting.ColorPair;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 using Localizer = Resources.Localizer;
-using PropertyItem = Resources.PropertyItem;
+using PropertyItem = ChartStyles.PropertyItem;
 using TableItemBase = Accounts.TableItemBase;
 namespace TableAlerts;
 
@@ -80,14 +80,14 @@ public partial class ColoringAlert : AlertAction2
 		{
 			return;
 		}
-		if (item.aohz != null)
+		if (item.Row != null)
 		{
 			// Selecting every column is treated like "all columns": the row-level colours are set
 			// instead of each cell.
-			if (cyt || cyr.Count == item.aohz.rjl.avub)
+			if (cyt || cyr.Count == item.Row.Cells.Count)
 			{
-				item.aohz.avys = cyp;
-				item.aohz.avyt = cyq;
+				item.Row.BackColor = cyp;
+				item.Row.ForeColor = cyq;
 				return;
 			}
 			for (int i = 0; i < cyr.Count; i++)
@@ -95,10 +95,10 @@ public partial class ColoringAlert : AlertAction2
 				int num = cyr[i];
 				// Indexes at or beyond the column count are skipped, so a saved selection from a
 				// wider table cannot throw.
-				if (num < item.aohz.rjl.avub)
+				if (num < item.Row.Cells.Count)
 				{
-					item.aohz.rjl[num, true].avxg = cyp;
-					item.aohz.rjl[num, true].avxh = cyq;
+					item.Row.Cells[num, true].FillColor = cyp;
+					item.Row.Cells[num, true].HighlightColor = cyq;
 				}
 			}
 			return;
@@ -108,10 +108,10 @@ public partial class ColoringAlert : AlertAction2
 		for (int j = 0; j < cyr.Count; j++)
 		{
 			int num2 = cyr[j];
-			if (num2 < item.aohu.Count)
+			if (num2 < item.backColors.Count)
 			{
-				item.aohu[num2] = cyp;
-				item.aohv[num2] = cyq;
+				item.backColors[num2] = cyp;
+				item.foreColors[num2] = cyq;
 			}
 		}
 	}
@@ -124,9 +124,9 @@ public partial class ColoringAlert : AlertAction2
 		}
 		// Undo mirrors Run's branch choice, so the same cyt and column-count test must stay in
 		// both methods.
-		if (item.aohz != null)
+		if (item.Row != null)
 		{
-			if (cyt || cyr.Count == item.aohz.rjl.avub)
+			if (cyt || cyr.Count == item.Row.Cells.Count)
 			{
 				// Null resets the whole row; passing cyr resets only the chosen cells.
 				item.ResetColors(null);
@@ -140,12 +140,12 @@ public partial class ColoringAlert : AlertAction2
 		for (int i = 0; i < cyr.Count; i++)
 		{
 			int num = cyr[i];
-			if (num < item.aohu.Count)
+			if (num < item.backColors.Count)
 			{
 				// Removing the keys drops the per-column override rather than writing a default
 				// colour back.
-				item.aohu.Remove(num);
-				item.aohv.Remove(num);
+				item.backColors.Remove(num);
+				item.foreColors.Remove(num);
 			}
 		}
 	}
@@ -154,7 +154,7 @@ public partial class ColoringAlert : AlertAction2
 	{
 		return new ColoringAlert(newAlert)
 		{
-			__n866206a12f8f714adbf577d7 = __n866206a12f8f714adbf577d7,
+			Enabled = Enabled,
 			cyt = cyt,
 			cyp = cyp,
 			cyq = cyq,

@@ -2,26 +2,26 @@ using System.Xml;
 
 namespace TableAlerts
 {
-public partial class ColumnCondition : Instruments2.Condition2
+public partial class ColumnCondition : OrderTypes.Condition
 {
 	public ColumnCondition()
 	{
-		this.cxz = -1;
+		this.ColumnIndex = -1;
 		// The earlier -1 is overwritten at once; a new condition targets column 0.
-		this.cxz = 0;
-		this.__n0e9502370c4661bc16db4558 = Instruments2.ConditionOperator.Equal;
-		this.__nb9ad839709f772c213d06517().__na0afb02e7431c52ba8ee580c = "";
+		this.ColumnIndex = 0;
+		this.OperatorType = OrderTypes.ComparisonOperator.Equal;
+		this.Value.Text = "";
 	}
 
-	public ColumnCondition(int ColumnIndex, Instruments2.ConditionOperator Type, string Value)
+	public ColumnCondition(int ColumnIndex, OrderTypes.ComparisonOperator Type, string Value)
 	{
-		this.cxz = -1;
-		this.cxz = ColumnIndex;
-		this.__n0e9502370c4661bc16db4558 = Type;
-		this.__nb9ad839709f772c213d06517().__na0afb02e7431c52ba8ee580c = Value;
+		this.ColumnIndex = -1;
+		this.ColumnIndex = ColumnIndex;
+		this.OperatorType = Type;
+		this.Value.Text = Value;
 		// Called after the text is set, presumably so the typed fields used for number and date
 		// comparisons are filled from it.
-		this.__nb9ad839709f772c213d06517().__n69788cec1edbf1bacaa9379e();
+		this.Value.Parse();
 	}
 
 	public override XmlElement XmlSettings
@@ -29,22 +29,22 @@ public partial class ColumnCondition : Instruments2.Condition2
 		get
 		{
 			XmlElement xmlSettings = base.XmlSettings;
-			xmlSettings.SetAttribute("ColumnIndex", this.cxz.ToString());
+			xmlSettings.SetAttribute("ColumnIndex", this.ColumnIndex.ToString());
 			return xmlSettings;
 		}
 		set
 		{
 			base.XmlSettings = value;
 			// Throws if the ColumnIndex attribute is missing or not an integer.
-			this.cxz = int.Parse(value.Attributes["ColumnIndex"].Value);
+			this.ColumnIndex = int.Parse(value.Attributes["ColumnIndex"].Value);
 		}
 	}
 
 	public override object Clone()
 	{
-		return new ColumnCondition(this.cxz, this.__n0e9502370c4661bc16db4558, this.__nb9ad839709f772c213d06517().__na0afb02e7431c52ba8ee580c)
+		return new ColumnCondition(this.ColumnIndex, this.OperatorType, this.Value.Text)
 		{
-			__n7efbb101df4d7d79ced5d9d2 = this.__n7efbb101df4d7d79ced5d9d2
+			Label = this.Label
 		};
 	}
 }

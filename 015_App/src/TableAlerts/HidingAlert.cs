@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Xml;
-using Alert = Instruments2.Alert;
+using Alert = OrderTypes.Alert;
 using TableItemBase = Accounts.TableItemBase;
 namespace TableAlerts;
 
@@ -21,10 +21,10 @@ public class HidingAlert : AlertAction2
 
 	public override void Run(object obj)
 	{
-		// Run sets aohr and AntiRun clears it; other targets are ignored.
+		// Run lets the row be shown (the filter matches it) and AntiRun hides it; other targets are ignored.
 		if (obj is TableItemBase)
 		{
-			((TableItemBase)obj).aohr = true;
+			((TableItemBase)obj).AlertVisible = true;
 		}
 	}
 
@@ -32,7 +32,7 @@ public class HidingAlert : AlertAction2
 	{
 		if (obj is TableItemBase)
 		{
-			((TableItemBase)obj).aohr = false;
+			((TableItemBase)obj).AlertVisible = false;
 		}
 	}
 
@@ -40,7 +40,7 @@ public class HidingAlert : AlertAction2
 	{
 		return new HidingAlert(newAlert)
 		{
-			__n866206a12f8f714adbf577d7 = __n866206a12f8f714adbf577d7
+			Enabled = Enabled
 		};
 	}
 

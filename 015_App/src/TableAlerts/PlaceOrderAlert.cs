@@ -3,19 +3,19 @@ using System.Collections;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Xml;
-using Alert = Instruments2.Alert;
+using Alert = OrderTypes.Alert;
 using AppContext = Core2.AppContext;
 using CachedInstrument = Instruments2.CachedInstrument;
 using ChartPane = Core2.ChartPane;
 using InstrumentCache = Resources.InstrumentCache;
 using InstrumentFormatter = Instruments2.InstrumentFormatter;
-using IQuoteListener = OffsetMode.IQuoteListener;
+using IQuoteListener = App.Alerts.IQuoteListener;
 using Localizer = Resources.Localizer;
 using OrderBuilder = Instruments2.OrderBuilder;
 using OrderParameters = Instruments2.OrderParameters;
 using PlacedFrom = com.TalnoNor.Trading.util.PlacedFrom;
 using ProductType = com.TalnoNor.Trading.cache.ProductType;
-using PropertyItem = Resources.PropertyItem;
+using PropertyItem = ChartStyles.PropertyItem;
 namespace TableAlerts;
 
 public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
@@ -99,7 +99,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 	public override object Clone(Alert newAlert)
 	{
 		PlaceOrderAlert clone = new PlaceOrderAlert(newAlert);
-		clone.__n866206a12f8f714adbf577d7 = __n866206a12f8f714adbf577d7;
+		clone.Enabled = Enabled;
 		// The clone starts without order parameters; it drops any subscription, takes a copy of
 		// the parameters and subscribes for their instrument.
 		if (OrderParams != null)

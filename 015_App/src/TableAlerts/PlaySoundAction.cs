@@ -8,7 +8,7 @@ namespace TableAlerts
 {
 public partial class PlaySoundAction : AlertAction2
 {
-	public PlaySoundAction(Instruments2.Alert alert)
+	public PlaySoundAction(OrderTypes.Alert alert)
 		: base(alert)
 	{
 		this.cym = "";
@@ -51,11 +51,11 @@ public partial class PlaySoundAction : AlertAction2
 	{
 	}
 
-	public override object Clone(Instruments2.Alert newAlert)
+	public override object Clone(OrderTypes.Alert newAlert)
 	{
 		return new PlaySoundAction(newAlert)
 		{
-			__n866206a12f8f714adbf577d7 = this.__n866206a12f8f714adbf577d7,
+			Enabled = this.Enabled,
 			cym = this.cym
 		};
 	}
@@ -83,7 +83,7 @@ public partial class PlaySoundAction : AlertAction2
 		get
 		{
 			ArrayList properties = base.Properties;
-			Resources.PropertyItem pathProperty = new Resources.PropertyItem("path", (object)this.cym, 17, "property.appearance", (object)com.TalnoNor.Trading.util.FileTypesClassifier.Sound);
+			PropertyItem pathProperty = new PropertyItem("path", (object)this.cym, 17, "property.appearance", (object)com.TalnoNor.Trading.util.FileTypesClassifier.Sound);
 			pathProperty.__n65c267927cd92d4decd92b62(Resources.Localizer.GetString("property.PathToFile"));
 			properties.Add(pathProperty);
 			return properties;
@@ -93,7 +93,7 @@ public partial class PlaySoundAction : AlertAction2
 	public override void callBack(ArrayList v)
 	{
 		base.callBack(v);
-		Resources.PropertyItem pathProperty = Resources.PropertyItem.__n15cc978ea4aca51199574e49(v, "path");
+		PropertyItem pathProperty = PropertyItem.__n15cc978ea4aca51199574e49(v, "path");
 		if (pathProperty != null)
 		{
 			// Only a property named "path" in the list is applied; without one the current path is

@@ -1,25 +1,25 @@
 namespace TableAlerts
 {
-public class TextCondition : Instruments2.Condition2
+public class TextCondition : OrderTypes.Condition
 {
 	public TextCondition(string Value)
 	{
 		// The value is lowercased because the matching code lowercases cell text before comparing.
-		this.__nb9ad839709f772c213d06517().__na0afb02e7431c52ba8ee580c = Value.ToLower();
-		this.__n0e9502370c4661bc16db4558 = Instruments2.ConditionOperator.Equal;
+		this.Value.Text = Value.ToLower();
+		this.OperatorType = OrderTypes.ComparisonOperator.Equal;
 	}
 
 	public TextCondition()
 	{
-		this.__nb9ad839709f772c213d06517().__na0afb02e7431c52ba8ee580c = "";
-		this.__n0e9502370c4661bc16db4558 = Instruments2.ConditionOperator.Equal;
+		this.Value.Text = "";
+		this.OperatorType = OrderTypes.ComparisonOperator.Equal;
 	}
 
 	public override object Clone()
 	{
-		return new TextCondition(this.__nb9ad839709f772c213d06517().__na0afb02e7431c52ba8ee580c)
+		return new TextCondition(this.Value.Text)
 		{
-			__n7efbb101df4d7d79ced5d9d2 = this.__n7efbb101df4d7d79ced5d9d2
+			Label = this.Label
 		};
 	}
 }

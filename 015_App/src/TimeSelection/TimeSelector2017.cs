@@ -348,58 +348,58 @@ namespace TimeSelection
 				{
 					hoverState = HoverState.StartMarker;
 					Cursor = hoverCursor;
-					Controls2.TooltipManager.Current2().ShowTooltip(this, startToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+					TooltipManager.Current2().ShowTooltip(this, startToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
 				}
 				else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.Start))
 				{
-					Controls2.TooltipManager.Current2().ShowTooltip(this, startToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+					TooltipManager.Current2().ShowTooltip(this, startToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
 					hoverState = HoverState.StartBillet;
 				}
 				else if (endMarkerRect.Contains(e.Location) && dragState != DragState.EndMarker && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
 					hoverState = HoverState.EndMarker;
 					Cursor = hoverCursor;
-					Controls2.TooltipManager.Current2().ShowTooltip(this, endToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+					TooltipManager.Current2().ShowTooltip(this, endToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
 				}
 				else if (endBilletRect.Contains(e.Location) && dragState != DragState.EndBillet && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
-					Controls2.TooltipManager.Current2().ShowTooltip(this, endToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+					TooltipManager.Current2().ShowTooltip(this, endToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
 					hoverState = HoverState.EndBillet;
 				}
 				else
 				{
 					hoverState = HoverState.None;
-					Controls2.TooltipManager.Current2().HideTooltip(this);
-					Controls2.TooltipManager.Current2().ClearPending();
+					TooltipManager.Current2().HideTooltip(this);
+					TooltipManager.Current2().ClearPending();
 				}
 			}
 			else if (endMarkerRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && !singleMarker)
 			{
 				hoverState = HoverState.EndMarker;
 				Cursor = hoverCursor;
-				Controls2.TooltipManager.Current2().ShowTooltip(this, endToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+				TooltipManager.Current2().ShowTooltip(this, endToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
 			}
 			else if (endBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && !singleMarker)
 			{
-				Controls2.TooltipManager.Current2().ShowTooltip(this, endToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+				TooltipManager.Current2().ShowTooltip(this, endToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
 				hoverState = HoverState.EndBillet;
 			}
 			else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartBillet)
 			{
-				Controls2.TooltipManager.Current2().ShowTooltip(this, startToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+				TooltipManager.Current2().ShowTooltip(this, startToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
 				hoverState = HoverState.StartBillet;
 			}
 			else if (startMarkerRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartMarker)
 			{
 				hoverState = HoverState.StartMarker;
 				Cursor = hoverCursor;
-				Controls2.TooltipManager.Current2().ShowTooltip(this, startToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+				TooltipManager.Current2().ShowTooltip(this, startToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
 			}
 			else
 			{
 				hoverState = HoverState.None;
-				Controls2.TooltipManager.Current2().HideTooltip(this);
-				Controls2.TooltipManager.Current2().ClearPending();
+				TooltipManager.Current2().HideTooltip(this);
+				TooltipManager.Current2().ClearPending();
 			}
 		}
 

@@ -15,7 +15,6 @@ using Core2;
 using Execution;
 using Ideas;
 using Instruments2;
-using OffsetMode;
 using OrderChecks;
 using OrderEntry;
 using OrderEntry2;

@@ -221,14 +221,14 @@ namespace TradingIdeas2
         {
             if (this.UserLookup != null)
             {
-                Controls2.TooltipManager.Current2().SetToolTip(this.UserLookup, Resources.Localizer.GetString("usersLookup.Tooltip.Text"), false, false);
+                TooltipManager.Current2().SetToolTip(this.UserLookup, Resources.Localizer.GetString("usersLookup.Tooltip.Text"), false, false);
                 this.UserLookup.ToolStripItemText = Resources.Localizer.GetString("autoHideToolStripItem.accountLookUp");
             }
 
             this.chart?.Localize();
             // This overrides the tooltip and text set in the block above. It runs without a null
             // check, so UserLookup must exist here.
-            Controls2.TooltipManager.Current2().SetToolTip(this.UserLookup, Resources.Localizer.GetString("chart.ChartPanel.accountLookup.ToolTip"), false, false);
+            TooltipManager.Current2().SetToolTip(this.UserLookup, Resources.Localizer.GetString("chart.ChartPanel.accountLookup.ToolTip"), false, false);
             this.UserLookup.ToolStripItemText = Resources.Localizer.GetString("autoHideToolStripItem.accountLookUp");
             this.UserLookup?.Localize();
         }

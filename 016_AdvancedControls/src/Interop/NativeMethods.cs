@@ -287,6 +287,7 @@ namespace Interop
 		public enum MouseAction
 		{
 			None = 0,
+			Nowhere = None,
 			Caption = 2,
 			Left = 10,
 			Right = 11,
@@ -534,6 +535,14 @@ namespace Interop
 				DwmIsCompositionEnabled(out enabled);
 				return enabled;
 			}
+		}
+
+		/// <summary>
+		/// The panels' name for NoDropShadow.
+		/// </summary>
+		public static bool IsShadowDisabled
+		{
+			get { return NoDropShadow; }
 		}
 
 		/// <summary>

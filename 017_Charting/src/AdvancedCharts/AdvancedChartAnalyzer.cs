@@ -769,5 +769,11 @@ namespace AdvancedCharts
         public ChartScaleSettings ScaleSettings { get; set; }
 
         #endregion
+
+        #region Fields
+
+        protected internal MouseMode mouseOperation;
+
+        #endregion
     }
 }

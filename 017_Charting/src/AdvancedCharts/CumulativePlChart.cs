@@ -110,4 +110,11 @@ public partial class CumulativePlChart : AdvancedSeriesChart
 		base.Localize();
 		lblNoData = ChartStyles.Localizer.GetString("chart.NoData");
 	}
-}
+
+        #region Fields
+
+        protected internal string lblNoData;
+        protected internal GroupingButtons scaleButtons;
+
+        #endregion
+    }

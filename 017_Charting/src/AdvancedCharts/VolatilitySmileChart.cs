@@ -357,5 +357,13 @@ namespace AdvancedCharts
         public VolatilitySmileUnderlierPriceType UnderlierPriceType { get; set; }
 
         #endregion
+
+        #region Fields
+
+        protected internal ChartScaleSettings advSettings;
+        protected internal HorizontalScaleRenderer advTimeRenderer;
+        protected internal MouseMode mouseMode;
+
+        #endregion
     }
 }

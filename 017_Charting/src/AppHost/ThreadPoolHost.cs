@@ -1,24 +1,28 @@
 using System;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 
 namespace AppHost
 {
     /// <summary>
-    /// Background work of the chart (history loads, indicator and volume calculations) on the
-    /// thread pool; each call gives the task so the caller can wait for it or see it running.
+    /// Background work of the chart (history loads, indicator and volume calculations): each call
+    /// runs the work on a background thread of its own and gives the thread, so the caller can
+    /// name it or abort it when newer work replaces it.
     /// </summary>
     public static class ThreadPoolHost
     {
-        public static Task Run(WaitCallback work, object state = null)
+        public static Thread Run(WaitCallback work, object state = null)
         {
-            return Task.Factory.StartNew(() => work(state), CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
+            var thread = new Thread(() => work(state)) { IsBackground = true };
+            thread.Start();
+            return thread;
         }
 
-        public static Task Start(WaitCallback work, object state = null) { return Run(work, state); }
-        public static Task AddWorkItem(WaitCallback work, object state = null) { return Run(work, state); }
-        public static Task PoolTask(WaitCallback work, object state = null) { return Run(work, state); }
+        public static Thread Start(WaitCallback work, object state = null) { return Run(work, state); }
+        public static Thread StartThread(WaitCallback work, object state = null) { return Run(work, state); }
+        public static Thread AddWorkItem(WaitCallback work, object state = null) { return Run(work, state); }
+        public static Thread PoolTask(WaitCallback work, object state = null) { return Run(work, state); }
+        public static Thread CreateMustBeImplantThreadAddStart(WaitCallback work, object state = null) { return Run(work, state); }
 
         /// <summary>
         /// Waits until the condition holds, checking every interval ms for at most timeout ms;

@@ -146,5 +146,11 @@ namespace Assets
                 ReleaseBuffer();
             }
         }
+
+        #region Fields
+
+        public bool RepaintRequested { get; set; }
+
+        #endregion
     }
 }

@@ -94,5 +94,13 @@ namespace Assets
             format.Alignment = column == 4 ? StringAlignment.Far : column == 2 ? StringAlignment.Center : StringAlignment.Near;
             return format;
         }
+
+        #region Fields
+
+        public static List<string> DebugMessages { get; set; }
+        public static bool DebugMode { get; set; }
+        public static ChartEngine DebugTimer { get; set; }
+
+        #endregion
     }
 }

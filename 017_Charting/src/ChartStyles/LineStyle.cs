@@ -54,6 +54,15 @@ namespace ChartStyles
             this.Width = width;
         }
 
+        /// <summary>
+        /// The line is shown (the state of the editor's check box).
+        /// </summary>
+        public bool Visible
+        {
+            get { return Checked; }
+            set { Checked = value; }
+        }
+
         public int DashStyle
         {
             get { return Style; }
@@ -109,6 +118,12 @@ namespace ChartStyles
         public Color StyleColor { get; set; }
         public int StyleRay { get; set; }
         public float StyleWidth { get; set; }
+
+        #endregion
+
+        #region Fields
+
+        protected internal int style;
 
         #endregion
     }

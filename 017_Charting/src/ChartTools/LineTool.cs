@@ -165,5 +165,13 @@ namespace ChartTools
 				this.ForeColor = Color.FromArgb((int)property.__n52a838dbc41e7db394fb808d());
 			}
 		}
-	}
+
+        #region Fields
+
+        protected internal RayDirection gcm;
+        protected internal Font gcs;
+        protected internal DataCacheToolToolType gdp;
+
+        #endregion
+    }
 }

@@ -78,5 +78,15 @@ namespace ChartTools2 {
                 fillEnabled = ((LineStyle)backProp.GetValue()).fill;
             }
         }
+
+        #region Fields
+
+        protected internal Color fillColor;
+        protected internal bool fillEnabled;
+        public bool FillEnabled { get; set; }
+        protected internal bool gnc;
+        public bool IsFilled { get; set; }
+
+        #endregion
     }
 }

@@ -170,5 +170,12 @@ namespace ChartTools2
                 }
             }
         }
+
+        #region Fields
+
+        protected internal string[] Args;
+        protected internal FibonacciLevel[] ExtremumsLevels;
+
+        #endregion
     }
 }

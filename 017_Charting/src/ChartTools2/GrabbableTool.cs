@@ -27,5 +27,11 @@ namespace ChartTools2
             // image.
             _horizontalResizeCursor = ImageCache.CreateCursor(AppHost.AppContext2.GetInstance().AppTheme.Chart_GrabCursor_TwoWay_Path, 0, 0);
         }
+
+        #region Fields
+
+        protected internal Cursor _horizontalResizeCursor;
+
+        #endregion
     }
 }

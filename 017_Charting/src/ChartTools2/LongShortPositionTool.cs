@@ -111,15 +111,15 @@ namespace ChartTools2 {
 			base.ThemeChanged();
 			ThemeColors c = AppHost.AppContext2.GetInstance().AppTheme.Colors;
 
-			StopLossBrush = GraphicsCache.GetBrush(c.LongShortPositionToolView_SL_BackgroundColor);
+			StopLossBrush = GraphicsCache.GetBrush(c.SellColor);
 			// Same theme color with alpha forced to 255, so the opaque brush ignores the theme's
 			// transparency.
-			StopLossOpaqueBrush = GraphicsCache.GetBrush(Color.FromArgb(255, c.LongShortPositionToolView_SL_BackgroundColor));
-			TakeProfitBrush = GraphicsCache.GetBrush(c.LongShortPositionToolView_TP_BackgroundColor);
-			TakeProfitOpaqueBrush = GraphicsCache.GetBrush(Color.FromArgb(255, c.LongShortPositionToolView_TP_BackgroundColor));
-			SltpSeparatorPen = GraphicsCache.GetPen(c.LongShortPositionToolView_SLTP_SeparatorColor);
-			Color = c.LongShortPositionToolView_ExecutePosition_LineColor;
-			OpenPricePlateBrush = GraphicsCache.GetBrush(Color.FromArgb(255, c.LongShortPositionToolView_OpenPricePlate_BackgroundColor));
+			StopLossOpaqueBrush = GraphicsCache.GetBrush(Color.FromArgb(255, c.SellColor));
+			TakeProfitBrush = GraphicsCache.GetBrush(c.BuyColor);
+			TakeProfitOpaqueBrush = GraphicsCache.GetBrush(Color.FromArgb(255, c.BuyColor));
+			SltpSeparatorPen = GraphicsCache.GetPen(c.Chart_ToolsDefaultColor);
+			Color = c.Chart_ToolsDefaultColor;
+			OpenPricePlateBrush = GraphicsCache.GetBrush(Color.FromArgb(255, c.Chart_ToolsDefaultColor));
 		}
 
 		public override void InitBlock() {

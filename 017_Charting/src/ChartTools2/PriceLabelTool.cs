@@ -79,8 +79,8 @@ namespace ChartTools2
             if (property != null && property.Value != null)
             {
                 ColorPair colors = (ColorPair)property.Value;
-                ForeColor = colors.ForeColor;
-                FillColor = colors.BackColor;
+                ForeColor = colors.FirstColor;
+                FillColor = colors.SecondColor;
             }
         }
 

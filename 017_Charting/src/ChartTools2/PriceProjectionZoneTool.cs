@@ -283,5 +283,29 @@ namespace ChartTools2
         }
 
         #endregion
+
+        #region Fields
+
+        protected internal bool _changeEnterResize;
+        protected internal Color _fillColor;
+        protected internal bool autoResize;
+        public int COUNT { get; set; }
+        protected internal bool fixedHeight;
+        public bool HasIncorrectData { get; set; }
+        public bool IsCalculated { get; set; }
+        protected internal bool isReady;
+        public int MinPoints { get; set; }
+        public bool NoZones { get; set; }
+        protected internal int pActionValue;
+        protected internal int pControlPoints;
+        protected internal int pFractalDimension;
+        protected internal int pHeightZone;
+        protected internal int pResponseTime;
+        public double ResponseTime { get; set; }
+        protected internal bool showControlPointsWidgets;
+        public bool ShowPoints { get; set; }
+        public System.Collections.Generic.List<ZonePointGroup> Zones { get; set; }
+
+        #endregion
     }
 }

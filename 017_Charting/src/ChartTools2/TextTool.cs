@@ -116,5 +116,12 @@ namespace ChartTools2
 
         }
 
+        #region Fields
+
+        protected internal DataCacheToolToolType chartToolType;
+        protected internal System.Drawing.Font m_font;
+        protected internal string m_Text;
+
+        #endregion
     }
 }

@@ -485,5 +485,15 @@ namespace Charting
         protected internal bool gridVisible;
 
         #endregion
+
+        #region Fields
+
+        protected internal Pen dayPen;
+        public bool GridVisible { get; set; }
+        protected internal Pen monthPen;
+        protected internal Pen weekPen;
+        protected internal Pen yearPen;
+
+        #endregion
     }
 }

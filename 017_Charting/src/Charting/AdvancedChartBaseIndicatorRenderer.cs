@@ -276,5 +276,19 @@ namespace Charting
         public virtual void UpdateIndicatorProperties()
         {
         }
+
+        #region Fields
+
+        protected internal bool _active;
+        protected internal AdvancedChartControl _colorTradeChart;
+        protected internal int _line;
+        protected internal bool _skipDraw;
+        public object Indicator { get; set; }
+        public bool IsDirty { get; set; }
+        public bool IsForeground { get; set; }
+        public bool IsHidden { get; set; }
+        public int WindowIndex { get; set; }
+
+        #endregion
     }
 }

@@ -584,7 +584,7 @@ namespace Charting
                 // here.
                 this.SmallFont = new Font(AppHost.AppContext2.Current().GetFonts().GetSmallFont(), FontStyle.Regular);
                 this.DefaultFont = new Font(AppHost.AppContext2.Current().GetFonts().GetDefaultFont(), FontStyle.Regular);
-                this.OverlayBackBrush = theme.Brushes.GetOverlayBackBrush();
+                this.OverlayBackBrush = theme.Brushes.ChartLoadIndicatorBrush;
                 this.LoadingForeColor = colors.Chart_LoadIndicatorForeColor;
                 this.ChartBackgroundColor = colors.Chart_BackgroundColor;
                 this.DragOverImage = theme.GetBitmap("h_chart.advanced_chart.dragOver.png", false);
@@ -1064,7 +1064,7 @@ namespace Charting
                     SizeF sizeF = gr.MeasureString(this.DropMessage, AppHost.AppContext2.Current().GetFonts().GetDefaultFont());
                     Rectangle rectangle = new Rectangle(this.DropPoint.X + 15, this.DropPoint.Y, (int)sizeF.Width + 3, 21);
                     AppHost.AppContext2.DrawButtonBackground(gr, this.DragOverImage, rectangle, AdvancedButtonGroupLocation.Single, true);
-                    gr.DrawString(this.DropMessage, AppHost.AppContext2.Current().GetFonts().GetDefaultFont(), AppHost.AppContext2.Current().Theme.Brushes.GetTextBrush(), rectangle, StringFormats.Center);
+                    gr.DrawString(this.DropMessage, AppHost.AppContext2.Current().GetFonts().GetDefaultFont(), AppHost.AppContext2.Current().Theme.Brushes.ContentTextBrush, rectangle, StringFormats.Center);
                 }
             }
             catch
@@ -5325,6 +5325,17 @@ namespace Charting
 
         protected internal AdvancedChartRenderer CurrentSeriesRenderer;
         protected internal AdvancedChartRenderer Renderer => CurrentSeriesRenderer;
+
+        // The names the chart panel and the client API give the same members.
+        public AdvancedChartRenderer MainPriceRenderer => CurrentSeriesRenderer;
+        public List<AdvancedChartBaseIndicatorRenderer> GetIndicatorRenderers() { return IndicatorRenderers; }
+        public CashItem GetCashItem() { return CurrentCashItem; }
+        public static bool TradingDisabled => com.TalnoNor.Trading.util.Utils.IsTradingDisabled();
+        public static bool IsDemoMode => com.TalnoNor.Trading.util.Utils.IsDemoMode;
+        public static bool IsEmbeddedMode { get; set; }
+        public static bool ScaleLocked { get; set; }
+        public static bool IsOrderEntryRestricted { get; set; }
+
         protected internal ChartToolManager SignalRenderer;
         protected internal DrawingToolBar TrackCursorRenderer;
         protected internal BarSelectionTool BarSelection;

@@ -150,7 +150,7 @@ namespace Charting
 
             base.ThemeChanged();
 
-            if (windowsManager?.ScrollBar != null) this.windowsManager.ScrollBar.ThumbBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetScrollerBrush();
+            if (windowsManager?.ScrollBar != null) this.windowsManager.ScrollBar.ThumbBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.scrollThumbColor);
         }
 
         protected override void Dispose(bool disposing)

@@ -148,7 +148,7 @@ namespace Charting
 		//constructor
 		protected AdvancedSeriesChart(ChartSeries series)
 		{
-            this.bottomBrush = new SolidBrush(AppContext2.GetCurrent().AppTheme.Colors.Chart_SeriesChartBottomBrushColor);
+            this.bottomBrush = new SolidBrush(AppContext2.GetCurrent().AppTheme.Colors.Chart_SolidPriceColor);
 
 			// Windows must exist first, because the points converter and the renderers below are
 			// attached to mainWindow.
@@ -311,7 +311,7 @@ namespace Charting
 
 			try
 			{
-				this.bottomBrush.Color = AppContext2.GetCurrent().AppTheme.Colors.Chart_SeriesChartBottomBrushColor;
+				this.bottomBrush.Color = AppContext2.GetCurrent().AppTheme.Colors.Chart_SolidPriceColor;
 			}
 			catch
 			{ }

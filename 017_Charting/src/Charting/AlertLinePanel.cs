@@ -229,7 +229,7 @@ namespace Charting
             // the mouse is over any of the controls.
             if (this.MouseState.IsMoving)
             {
-                priceBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertMovingBrush();
+                priceBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertHoveredBrush;
             }
             else if (this.grabHandle.Contains(param.MousePosition) || this.bellRect.Contains(param.MousePosition) || this.editRect.Contains(param.MousePosition) || this.removeRect.Contains(param.MousePosition))
             {
@@ -275,14 +275,14 @@ namespace Charting
         {
             // The border pen is cloned because its style is changed below and must not affect the
             // theme's own pen.
-            AlertLinePanel.linePen = (Pen)AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetBorderPen().Clone();
-            AlertLinePanel.separatorBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetSeparatorBrush();
-            AlertLinePanel.normalPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertLowPen();
-            AlertLinePanel.highlightedPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertLowHoverPen();
-            AlertLinePanel.warningPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertHighPen();
-            AlertLinePanel.warningHighlightPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertHighHoverPen();
-            AlertLinePanel.infoPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertMediumPen();
-            AlertLinePanel.infoHighlightPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertMediumHoverPen();
+            AlertLinePanel.linePen = (Pen)AppHost.AppContext2.GetInstance().AppTheme.Brushes.WindowBorderDefaultPen.Clone();
+            AlertLinePanel.separatorBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.ChartVisualTrading_graySeparatorColor);
+            AlertLinePanel.normalPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceLowDefaultPen;
+            AlertLinePanel.highlightedPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceLowHoverPen;
+            AlertLinePanel.warningPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceHighDefaultPen;
+            AlertLinePanel.warningHighlightPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceHighHoverPen;
+            AlertLinePanel.infoPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceMediumDefaultPen;
+            AlertLinePanel.infoHighlightPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceMediumHoverPen;
             Utils.ApplyLineStyle(AlertLinePanel.normalPen, 4);
             Utils.ApplyLineStyle(AlertLinePanel.highlightedPen, 4);
             Utils.ApplyLineStyle(AlertLinePanel.warningPen, 4);
@@ -433,33 +433,33 @@ namespace Charting
         {
             if (((AlertServices.AlertSettings)this.alert.Settings).GetImportance() == AlertImportance.Low)
             {
-                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertLowBrush();
+                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceLowDefaultBrush;
             }
             if (((AlertServices.AlertSettings)this.alert.Settings).GetImportance() == AlertImportance.High)
             {
-                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertHighBrush();
+                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceHighDefaultBrush;
             }
-            return AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertMediumBrush();
+            return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceMediumDefaultBrush;
         }
         
         private Brush GetHoverBrush()
         {
             if (((AlertServices.AlertSettings)this.alert.Settings).GetImportance() == AlertImportance.Low)
             {
-                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertLowHoverBrush();
+                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceLowHoverBrush;
             }
             if (((AlertServices.AlertSettings)this.alert.Settings).GetImportance() == AlertImportance.High)
             {
-                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertHighHoverBrush();
+                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceHighHoverBrush;
             }
-            return AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertMediumHoverBrush();
+            return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceMediumHoverBrush;
         }
         
         private Brush GetButtonBrush(Rectangle rect, DrawParams param)
         {
             if (this.MouseState.IsMoving)
             {
-                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetAlertMovingBrush();
+                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertHoveredBrush;
             }
             else
             {

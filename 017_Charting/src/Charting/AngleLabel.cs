@@ -172,5 +172,12 @@ namespace Charting {
                 billetCoords.Y += clientRect.Y;
             return billetCoords;
         }
+
+        #region Fields
+
+        protected internal ChartTools.LineTool fps;
+        protected internal Point fpv;
+
+        #endregion
     }
 }

@@ -143,8 +143,8 @@ namespace Charting
         
         public override void ThemeChanged()
         {
-            this.labelBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetLabelBrush();
-            this.valueBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetValueBrush();
+            this.labelBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.LabelForeBrush;
+            this.valueBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentTextBrush;
             this.labelFont = AppHost.AppContext2.GetInstance().GetFonts().GetLabelFont();
             this.titleFont = AppHost.AppContext2.GetInstance().GetFonts().GetTitleFont();
         }

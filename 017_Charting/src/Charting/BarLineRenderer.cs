@@ -73,5 +73,11 @@ namespace Charting
             }
             gr.ResetClip();
         }
+
+        #region Fields
+
+        protected internal int _percent;
+
+        #endregion
     }
 }

@@ -147,5 +147,12 @@ namespace Charting
         #endregion [.implement override class DockableChartElement method's.]
         
         #endregion
+
+        #region Fields
+
+        protected internal int gapPercent;
+        protected internal Pen linePen;
+
+        #endregion
     }
 }

@@ -982,5 +982,12 @@ namespace Charting
         protected internal float panelWidth;
 
         #endregion
+
+        #region Fields
+
+        protected internal System.Threading.Thread calculatingTask;
+        protected internal StringFormat format;
+
+        #endregion
     }
 }

@@ -26,5 +26,16 @@ namespace Charting
         public DataMode SeriesDataType { get; set; }
 
         #endregion
+
+        #region Fields
+
+        public double CustomVolumeAmount { get; set; }
+        public DataMode ScaleType { get; set; }
+        public bool ShowColoring { get; set; }
+        public bool ShowProfile { get; set; }
+        public bool UseTicksData { get; set; }
+        public com.TalnoNor.Trading.cash.VolumeMode VolumeMode { get; set; }
+
+        #endregion
     }
 }

@@ -490,5 +490,11 @@ namespace Charting
         protected internal DockMode dockMode;
 
         #endregion
+
+        #region Fields
+
+        protected internal Font font;
+
+        #endregion
     }
 }

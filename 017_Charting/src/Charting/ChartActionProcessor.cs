@@ -26,6 +26,14 @@ public partial class ChartActionProcessor : IAdvancedChartActions, IDisposable{
 /// </summary>
 private bool rectZoomSuspended;
 /// <summary>
+/// The chart whose commands this processor runs.
+/// </summary>
+private AdvancedChartControl chart;
+/// <summary>
+/// Linked charts still waiting for their reload in a Refresh chain.
+/// </summary>
+private List<ChartControl> pendingCharts;
+/// <summary>
 /// Link key of the refresh chain this processor started. Removed from refreshingKeys once its last
 /// chart has reloaded.
 /// </summary>
@@ -43,7 +51,7 @@ private static List<string> refreshingKeys = new List<string>();
 
 public ChartActionProcessor(ChartControl chart) {
 pendingCharts = new List<ChartControl>();
-this.chart = chart;
+this.chart = (AdvancedChartControl)chart;
 }
 /// <summary>
 /// Runs one menu or toolbar command and returns whether something changed, though many cases never
@@ -2731,8 +2739,6 @@ chart = null;
 
         #region Fields
 
-        protected internal ChartControl chart;
-        protected internal List<ChartControl> pendingCharts;
         protected internal ChartControl reloadingChart;
 
         #endregion

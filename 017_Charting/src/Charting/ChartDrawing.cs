@@ -1394,6 +1394,12 @@ namespace Charting
         public MovementController Movement => movement;
         public MovementController MouseState => movement;
         public long ChartId => chartId;
+        protected int[][] fqo { get { return screenPoints; } set { screenPoints = value; } }
+        protected Rectangle[] fqp { get { return billetRects; } set { billetRects = value; } }
+        protected PointDirection fqq { get { return pointDirection; } set { pointDirection = value; } }
+        protected internal ChartTools.DrawingTool fqr { get { return drawingTool; } set { drawingTool = value; } }
+        protected ToolState fqv { get { return selection; } set { selection = value; } }
+        protected MovementController fqw { get { return movement; } set { movement = value; } }
 
         #endregion
 
@@ -1445,6 +1451,9 @@ namespace Charting
 
             public bool IsCreating => owner?.drawingTool != null && owner.drawingTool.State == ChartTools.DrawingState.Creating;
 
+            public int fsi { get { return SelectedPoint; } set { SelectedPoint = value; } }
+            public ChartMode hzn { get { return Mode; } set { Mode = value; } }
+
             public int HoverArea { get; set; }
             public int PressedArea { get; set; }
 
@@ -1454,7 +1463,14 @@ namespace Charting
                 SelectedPoint = -1;
                 DraggedPoint = -1;
             }
-        }
+
+        #region Fields
+
+        public bool IsMoving { get; set; }
+        public int SelectedPointIndex { get; set; }
+
+        #endregion
+    }
 
         #endregion
     }

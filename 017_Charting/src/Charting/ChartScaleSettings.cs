@@ -108,5 +108,12 @@ namespace Charting
         {
         }
         #endregion
+
+        #region Fields
+
+        public Font Font { get; set; }
+        public string SecondaryFormat { get; set; }
+
+        #endregion
     }
 }

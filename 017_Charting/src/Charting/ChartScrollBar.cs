@@ -109,7 +109,7 @@ namespace Charting {
 
         public override void ThemeChanged() {
             base.ThemeChanged();
-            backgroundBrush = AppHost.AppContext2.Current().AppTheme.Brushes.ScrollBarBackground();
+            backgroundBrush = new SolidBrush(AppHost.AppContext2.Current().AppTheme.Colors.scrollbackgroundColor);
         }
 
         protected virtual double calci1(int x) {
@@ -243,5 +243,21 @@ namespace Charting {
 
         public override void callBack(ArrayList properties) {
         }
+
+        #region Fields
+
+        protected internal ChartControl chart;
+        protected internal static int defaultSize;
+        protected internal bool drawEnabled;
+        public bool IsExtended { get; set; }
+        public bool IsVisible { get; set; }
+        protected internal Point lastMouseLocation;
+        protected internal Point mouseDownLocation;
+        protected internal bool mouseEnabled;
+        public bool ScrollEnabled { get; set; }
+        protected internal Rectangle thumbRect;
+        protected internal bool transparentBackground;
+
+        #endregion
     }
 }

@@ -6,11 +6,11 @@ namespace Charting
     /// A series the chart draws: Count points, each with values by level (level 0 is the time or
     /// x value, level 1 the y value; bar series add open, high, low, volume levels).
     /// </summary>
-    public abstract class ChartSeries : ILevelSeries, IDisposable
+    public abstract partial class ChartSeries : ILevelSeries, IDisposable
     {
         public abstract int Count { get; }
 
-        public int Length
+        public virtual int Length
         {
             get { return Count; }
         }

@@ -144,7 +144,7 @@ namespace Charting
                 long num4 = dateTo.Ticks;
                 Utils.CorrectChartDataPeriod(ref num3, ref num4, this.CashItem_self.GetRoute(), this.CashItem_self, null, false, this.dateCustomRange == RangeKind.Custom);
                 BarItem chartInterval = this.CashItem_self.GetInterval(0);
-                long num5 = (chartInterval != null) ? (chartInterval.EndTime - chartInterval.StartTime) : 0L;
+                long num5 = (chartInterval != null) ? (chartInterval.RightTicks - chartInterval.LeftTicks) : 0L;
                 ChartBar profileRange = null;
                 int num6 = 0;
                 Account account = CashItem_self.GetAccount();
@@ -169,18 +169,18 @@ namespace Charting
                     for (int j = 0; j < intervalsInfoList.Count; j++)
                     {
                         BarItem cachedInt = intervalsInfoList[j];
-                        if (cachedInt.StartTime >= num3)
+                        if (cachedInt.LeftTicks >= num3)
                         {
                             // Outside a Custom range only the start bound applies. With timeframe
                             // 0 a bar starting exactly at the end is still kept.
-                            if (!((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (cachedInt.StartTime > num4) : (cachedInt.StartTime >= num4)) || this.dateCustomRange != RangeKind.Custom)
+                            if (!((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (cachedInt.LeftTicks > num4) : (cachedInt.LeftTicks >= num4)) || this.dateCustomRange != RangeKind.Custom)
                             {
                                 if (num == 0L)
                                 {
-                                    num = cachedInt.StartTime;
+                                    num = cachedInt.LeftTicks;
                                 }
-                                num2 = cachedInt.EndTime;
-                                if (lastInterval != null && lastInterval.EndTime < cachedInt.StartTime)
+                                num2 = cachedInt.RightTicks;
+                                if (lastInterval != null && lastInterval.RightTicks < cachedInt.LeftTicks)
                                 {
                                     // With gaps enabled, a short gap (fewer bars than one day or
                                     // month holds) is filled with synthetic bars. A longer gap
@@ -191,13 +191,13 @@ namespace Charting
                                     {
                                         if (numNeededBarsInBetween > 0)
                                         {
-                                            profileRange = new ChartBar(num6, cachedInt.StartTime);
+                                            profileRange = new ChartBar(num6, cachedInt.LeftTicks);
                                             list3.Add(profileRange);
                                             for (int l = 0; l < numNeededBarsInBetween; l++)
                                             {
                                                 // Filled bars are spaced by the length of the first
                                                 // cached interval.
-                                                long num7 = lastInterval.EndTime + l * num5;
+                                                long num7 = lastInterval.RightTicks + l * num5;
                                                 list2.Add(num7);
                                                 list.Add((list2.Count - 1) * -1);
                                                 num6++;
@@ -206,7 +206,7 @@ namespace Charting
                                         }
                                         else if (isMonthBasedInterval)
                                         {
-                                            profileRange = new ChartBar(num6 - 1, lastInterval.EndTime);
+                                            profileRange = new ChartBar(num6 - 1, lastInterval.RightTicks);
                                             profileRange.IsGap = true;
                                             list3.Add(profileRange);
                                             profileRange = null;
@@ -214,13 +214,13 @@ namespace Charting
                                     }
                                     else
                                     {
-                                        profileRange = new ChartBar(num6, lastInterval.EndTime);
+                                        profileRange = new ChartBar(num6, lastInterval.RightTicks);
                                         profileRange.IsGap = true;
                                         list3.Add(profileRange);
                                         profileRange = null;
                                     }
                                 }
-                                else if (isMonthBasedInterval && lastInterval != null && lastInterval.EndTime > cachedInt.StartTime)
+                                else if (isMonthBasedInterval && lastInterval != null && lastInterval.RightTicks > cachedInt.LeftTicks)
                                 {
                                     profileRange = null;
                                 }
@@ -230,7 +230,7 @@ namespace Charting
                                 }
                                 if (profileRange == null)
                                 {
-                                    profileRange = new ChartBar(num6, cachedInt.StartTime);
+                                    profileRange = new ChartBar(num6, cachedInt.LeftTicks);
                                     list3.Add(profileRange);
                                 }
                                 list.Add(j);
@@ -247,25 +247,25 @@ namespace Charting
                     for (int i = 0; i < allIntervalsInfoList.Count; i++)
                     {
                         BarItem cachedInt = allIntervalsInfoList[i];
-                        if (cachedInt.StartTime >= num3)
+                        if (cachedInt.LeftTicks >= num3)
                         {
-                            if (!((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (cachedInt.StartTime > num4) : (cachedInt.StartTime >= num4)) || this.dateCustomRange != RangeKind.Custom)
+                            if (!((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (cachedInt.LeftTicks > num4) : (cachedInt.LeftTicks >= num4)) || this.dateCustomRange != RangeKind.Custom)
                             {
                                 if (num == 0L)
                                 {
-                                    num = cachedInt.StartTime;
+                                    num = cachedInt.LeftTicks;
                                 }
-                                num2 = cachedInt.EndTime;
+                                num2 = cachedInt.RightTicks;
                                 // Without filling, a gap only ends the previous range. It is
                                 // marked on the last real bar, and no bars are inserted.
-                                if (lastInterval != null && lastInterval.EndTime < cachedInt.StartTime && this.IntervalSizeInTicks != 0L)
+                                if (lastInterval != null && lastInterval.RightTicks < cachedInt.LeftTicks && this.IntervalSizeInTicks != 0L)
                                 {
-                                    profileRange = new ChartBar(num6 - 1, lastInterval.EndTime);
+                                    profileRange = new ChartBar(num6 - 1, lastInterval.RightTicks);
                                     profileRange.IsGap = true;
                                     list3.Add(profileRange);
                                     profileRange = null;
                                 }
-                                else if (isMonthBasedInterval && lastInterval != null && lastInterval.EndTime > cachedInt.StartTime)
+                                else if (isMonthBasedInterval && lastInterval != null && lastInterval.RightTicks > cachedInt.LeftTicks)
                                 {
                                     profileRange = null;
                                 }
@@ -275,7 +275,7 @@ namespace Charting
                                 }
                                 if (profileRange == null)
                                 {
-                                    profileRange = new ChartBar(num6, cachedInt.StartTime);
+                                    profileRange = new ChartBar(num6, cachedInt.LeftTicks);
                                     list3.Add(profileRange);
                                 }
                                 list.Add(i);
@@ -324,7 +324,7 @@ namespace Charting
                 long num3 = dateTo.Ticks;
                 Utils.CorrectChartDataPeriod(ref num2, ref num3, this.CashItem_self.GetRoute(), this.CashItem_self, null, false, this.dateCustomRange == RangeKind.Custom);
                 BarItem chartInterval = this.CashItem_self.GetInterval(0);
-                long num4 = (chartInterval != null) ? (chartInterval.EndTime - chartInterval.StartTime) : 0L;
+                long num4 = (chartInterval != null) ? (chartInterval.RightTicks - chartInterval.LeftTicks) : 0L;
                 ChartBar profileRange = null;
                 int num5 = 0;
                 Account account = CashItem_self.GetAccount();
@@ -342,12 +342,12 @@ namespace Charting
                 BarItem intervalInfo = IntervalInfoQuery();
                 if (Settings.UseGapsInProfileMode)
                 {
-                    if (cachedInt.StartTime < num2 || ((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (cachedInt.StartTime > num3) : (cachedInt.StartTime >= num3)) && this.dateCustomRange == RangeKind.Custom)
+                    if (cachedInt.LeftTicks < num2 || ((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (cachedInt.LeftTicks > num3) : (cachedInt.LeftTicks >= num3)) && this.dateCustomRange == RangeKind.Custom)
                     {
                         return;
                     }
-                    num = cachedInt.EndTime;
-                    if (intervalInfo != null && intervalInfo.EndTime < cachedInt.StartTime)
+                    num = cachedInt.RightTicks;
+                    if (intervalInfo != null && intervalInfo.RightTicks < cachedInt.LeftTicks)
                     {
                         int numNeededBarsInBetween = intervalInfo.GetNumNeededBarsInBetween(cachedInt.LeftTime, 0, CashItem_self.GetTimeFrame(), account, instrument, isCFD);
                         bool flag2 = true;
@@ -355,11 +355,11 @@ namespace Charting
                         {
                             if (numNeededBarsInBetween > 0)
                             {
-                                profileRange = new ChartBar(num5, cachedInt.StartTime);
+                                profileRange = new ChartBar(num5, cachedInt.LeftTicks);
                                 list3.Add(profileRange);
                                 for (int i = 0; i < numNeededBarsInBetween; i++)
                                 {
-                                    long num6 = intervalInfo.EndTime + i * num4;
+                                    long num6 = intervalInfo.RightTicks + i * num4;
                                     list2.Add(num6);
                                     list.Add((list2.Count - 1) * -1);
                                     num5++;
@@ -368,7 +368,7 @@ namespace Charting
                             }
                             else if (this.isMonthBasedInterval)
                             {
-                                profileRange = new ChartBar(num5 - 1, intervalInfo.EndTime);
+                                profileRange = new ChartBar(num5 - 1, intervalInfo.RightTicks);
                                 profileRange.IsGap = true;
                                 list3.Add(profileRange);
                                 profileRange = null;
@@ -376,13 +376,13 @@ namespace Charting
                         }
                         else
                         {
-                            profileRange = new ChartBar(num5, intervalInfo.EndTime);
+                            profileRange = new ChartBar(num5, intervalInfo.RightTicks);
                             profileRange.IsGap = true;
                             list3.Add(profileRange);
                             profileRange = null;
                         }
                     }
-                    else if (isMonthBasedInterval && intervalInfo != null && intervalInfo.EndTime > cachedInt.StartTime)
+                    else if (isMonthBasedInterval && intervalInfo != null && intervalInfo.RightTicks > cachedInt.LeftTicks)
                     {
                         profileRange = null;
                     }
@@ -394,19 +394,19 @@ namespace Charting
                 }
                 else
                 {
-                    if (cachedInt.StartTime < num2 || ((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (cachedInt.StartTime > num3) : (cachedInt.StartTime >= num3)) && this.dateCustomRange == RangeKind.Custom)
+                    if (cachedInt.LeftTicks < num2 || ((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (cachedInt.LeftTicks > num3) : (cachedInt.LeftTicks >= num3)) && this.dateCustomRange == RangeKind.Custom)
                     {
                         return;
                     }
-                    num = cachedInt.EndTime;
-                    if (intervalInfo != null && intervalInfo.EndTime < cachedInt.StartTime && IntervalSizeInTicks != 0L)
+                    num = cachedInt.RightTicks;
+                    if (intervalInfo != null && intervalInfo.RightTicks < cachedInt.LeftTicks && IntervalSizeInTicks != 0L)
                     {
-                        profileRange = new ChartBar(num5 - 1, intervalInfo.EndTime);
+                        profileRange = new ChartBar(num5 - 1, intervalInfo.RightTicks);
                         profileRange.IsGap = true;
                         list3.Add(profileRange);
                         profileRange = null;
                     }
-                    else if (isMonthBasedInterval && intervalInfo != null && intervalInfo.EndTime > cachedInt.StartTime)
+                    else if (isMonthBasedInterval && intervalInfo != null && intervalInfo.RightTicks > cachedInt.LeftTicks)
                     {
                         profileRange = null;
                     }
@@ -435,9 +435,9 @@ namespace Charting
             for (int i = count - 1; i >= 0; i--)
             {
                 BarItem intervalInfo = intervalList[i];
-                if (intervalInfo.StartTime >= ticks)
+                if (intervalInfo.LeftTicks >= ticks)
                 {
-                    if (!((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (intervalInfo.StartTime > ticks2) : (intervalInfo.StartTime >= ticks2)) || this.dateCustomRange != RangeKind.Custom)
+                    if (!((CashItem_self.CacheRoute.GetTimeFrame() == 0) ? (intervalInfo.LeftTicks > ticks2) : (intervalInfo.LeftTicks >= ticks2)) || this.dateCustomRange != RangeKind.Custom)
                     {
                         return intervalInfo;
                     }
@@ -742,8 +742,8 @@ namespace Charting
                                 {
                                     barInfo.IsMainSession = SessionPeriod.IsMainType(interval.SessionPeriodType);
                                     barInfo.IsSessionStart = interval.IsSessionStart;
-                                    barInfo.OpenTime = interval.StartTime;
-                                    barInfo.CloseTime = interval.EndTime;
+                                    barInfo.OpenTime = interval.LeftTicks;
+                                    barInfo.CloseTime = interval.RightTicks;
                                 }
                             }
                         }
@@ -1367,7 +1367,7 @@ namespace Charting
             catch
             {
             }
-            VolumeData_thread = ThreadPoolHost.PoolTask(new WaitCallback(UpdateCashItemVolumeData), new object[]
+            VolumeData_thread = AppHost.ThreadPoolHost.PoolTask(new WaitCallback(UpdateCashItemVolumeData), new object[]
                 {
                     token,
                     forceReload
@@ -2404,7 +2404,7 @@ namespace Charting
             }
             if (reload)
             {
-                ReloadIntervalInfoThread = ThreadPoolHost.PoolTask(new WaitCallback(this.ReloadProfileIntervalInfo));
+                ReloadIntervalInfoThread = AppHost.ThreadPoolHost.PoolTask(new WaitCallback(this.ReloadProfileIntervalInfo));
             }
         }
         /// <summary>
@@ -2485,5 +2485,37 @@ namespace Charting
             sessInfoOffsetInBars = count;
             RecalcIndices();
         }
+
+        #region Fields
+
+        /// <summary>
+        /// The bar store the series shows (set through CashItem) and the store of the profile
+        /// intervals of a volume-profile series.
+        /// </summary>
+        protected internal CashItem CashItem_self;
+        public override CashItem GetCashItem() { return CashItem_self; }
+        protected internal CashItem ProfileInfoList;
+        protected internal BarInfoList ProfileData;
+        protected internal List<ChartBar> Profiles;
+        protected internal List<int> barsIndices;
+        protected internal List<long> intervalsIndices;
+        protected internal long IntervalSizeInTicks;
+        protected internal long BarSizeInTicks;
+        protected internal long BarsMinTime;
+        protected internal long BarsTime;
+        protected internal bool useBarsIntervalFromServer;
+        protected internal bool isMonthBasedInterval;
+        protected internal double maxSupportedIntervalsPerBar;
+        protected internal int sessInfoOffsetInBars;
+        protected internal RangeKind dateCustomRange;
+        protected internal DateTime dateFrom;
+        protected internal DateTime dateTo;
+        protected internal bool Disposed;
+        protected internal ExtraDataSeries forecastChartDrawer;
+        protected internal System.Threading.Thread VolumeData_thread;
+        protected internal System.Threading.Thread ReloadIntervalInfoThread;
+        protected internal System.Threading.CancellationToken _tradingCancellationToken;
+
+        #endregion
     }
 }

@@ -60,7 +60,7 @@ namespace Charting
                         if (!windows[i].mgrIsFixed)
                         {
                             // Draw header rectangle
-                            gr.FillRectangle(AppHost.AppContext2.GetCurrent().AppTheme.Brushes.ChartWindowHeader(), rc);
+                            gr.FillRectangle(new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_WindowContainerHeaderBackColor), rc);
 
                             // Expand Buttons
                             Image img = null;

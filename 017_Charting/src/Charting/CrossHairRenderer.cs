@@ -556,5 +556,12 @@ namespace Charting
             cachedClientRect = Rectangle.Empty;
         }
         #endregion
+
+        #region Fields
+
+        public bool TrackHorizontal { get; set; }
+        public bool TrackVertical { get; set; }
+
+        #endregion
     }
 }

@@ -231,5 +231,11 @@ namespace Charting {
         protected internal bool highlightMarkingsEnabled;
 
         #endregion
+
+        #region Fields
+
+        public bool GridVisible { get; set; }
+
+        #endregion
     }
 }

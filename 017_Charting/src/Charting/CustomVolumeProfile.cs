@@ -228,7 +228,7 @@ namespace Charting
             // Loading-label resources are refreshed only here, so ThemeChanged must run before the
             // first draw while loading.
             _loadingFont = new Font(AppHost.AppContext2.GetCurrent().GetFonts().GetSmallFont(), FontStyle.Regular);
-            _loadingBrush = AppHost.AppContext2.GetCurrent().AppTheme.Brushes.Chart_LoadIndicatorBackColor();
+            _loadingBrush = AppHost.AppContext2.GetCurrent().AppTheme.Brushes.ChartLoadIndicatorBrush;
             _loadingTextColor = AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_LoadIndicatorForeColor;
         }
 

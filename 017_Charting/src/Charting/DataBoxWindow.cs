@@ -1022,10 +1022,10 @@ namespace Charting
         public override void ThemeChanged()
         {
             BackColor = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_InfoWindowBackColor;
-            ValueForeColor = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_InfoWindowValueForeColor;
-            KeyForeColor = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_InfoWindowKeyForeColor;
-            NegativeValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_InfoWindowNegativeForeColor);
-            PositiveValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_InfoWindowPositiveForeColor);
+            ValueForeColor = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_InfoWindowForeColor;
+            KeyForeColor = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_InfoWindowForeColor;
+            NegativeValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.TableValueDownForeColor);
+            PositiveValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.TableValueUpForeColor);
         }
 
         public static void LoadIcons()
@@ -1517,7 +1517,21 @@ namespace Charting
             {
                 return rowHeight;
             }
-        }
+
+        #region Fields
+
+        public bool Enabled { get; set; }
+        public SolidBrush KeyForeBrush { get; set; }
+        public string Label { get; set; }
+        protected internal int labelWidth;
+        public string Value { get; set; }
+        public SolidBrush ValueForeBrush { get; set; }
+        protected internal SolidBrush valueForeground;
+        protected internal int valueWidth;
+        public bool Visible { get; set; }
+
+        #endregion
+    }
 
         protected partial class MultiLineItem : InfoWindowItem
         {

@@ -71,5 +71,14 @@ namespace Charting {
             this.GradientBrush = new LinearGradientBrush(new Point(), new Point(1, 1), this.GradientStartColor, this.GradientEndColor);
         }
         #endregion
+
+        #region Fields
+
+        public LinearGradientBrush GradientBrush { get; set; }
+        public Color GradientEndColor { get; set; }
+        public Color GradientStartColor { get; set; }
+        public Pen LinePen { get; set; }
+
+        #endregion
     }
 }

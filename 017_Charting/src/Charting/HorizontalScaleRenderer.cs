@@ -177,5 +177,15 @@ namespace Charting
             }
             return base.ProcessMouseWheel(e);
         }
+
+        #region Fields
+
+        protected internal MouseMode _cursorMode;
+        protected internal bool _drawAllLabels;
+        protected internal bool _firstVertical;
+        protected internal Point _oldMouseLocation;
+        protected internal Rectangle _updatedClientRectangle;
+
+        #endregion
     }
 }

@@ -129,7 +129,7 @@ namespace Charting
 		public override void ThemeChanged()
 		{
 			this.spreadBrush = new SolidBrush(Color.FromArgb(40, AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor));
-			this.spreadAreaBrush = AppHost.AppContext2.GetCurrent().AppTheme.Brushes.CreateSpreadBrush();
+			this.spreadAreaBrush = AppHost.AppContext2.GetCurrent().AppTheme.Brushes.ChartSpreadIncorrectBackBrush;
 			this.askPen = new Pen(AppHost.AppContext2.GetCurrent().AppTheme.Colors.SellColor);
 			this.bidPen = new Pen(AppHost.AppContext2.GetCurrent().AppTheme.Colors.BuyColor);
 			this.lastPen = new Pen(AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_lastPrice_LastIndicatorColor);

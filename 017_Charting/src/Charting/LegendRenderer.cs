@@ -310,5 +310,18 @@ namespace Charting
 
             return base.GetTooltip(e);
         }
+
+        #region Fields
+
+        protected internal SolidBrush backgroundBrush;
+        protected internal SolidBrush fontBrush;
+        protected internal Size itemSize;
+        protected internal Font regularFont;
+        protected internal Font selectedFont;
+        protected internal SolidBrush selectedFontBrush;
+        protected internal int selectedIndex;
+        protected internal Point startLocation;
+
+        #endregion
     }
 }

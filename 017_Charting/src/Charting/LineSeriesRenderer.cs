@@ -114,5 +114,11 @@ namespace Charting
 
             gr.DrawLines(pen, points);
         }
+
+        #region Fields
+
+        protected internal int lineIndex;
+
+        #endregion
     }
 }

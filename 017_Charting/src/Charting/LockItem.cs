@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using com.TalnoNor.Trading.cache.Tools;
 using Runtime.Script.Charts.Drawings;
+using DrawingState = ChartTools.DrawingState;
 
 namespace Charting
 {

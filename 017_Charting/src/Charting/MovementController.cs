@@ -21,5 +21,7 @@ namespace Charting
         /// The drawing's body is being dragged.
         /// </summary>
         public bool BodyDragged => IsMovingWhole;
+        public bool fsq { get { return IsMoving; } set { IsMoving = value; } }
+        public int fss { get { return StartY; } set { StartY = value; } }
     }
 }

@@ -141,7 +141,7 @@ namespace Charting
             this.contentBrush = new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.ContentColor);
             this.contentPen = new Pen(contentBrush);
             this.collapsedBackBrush = new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.AccountPerformance_CollapsedPanelBackColor);
-            this.tooltipBackgroundBrush = AppHost.AppContext2.GetCurrent().AppTheme.Brushes.GetContentBrush();
+            this.tooltipBackgroundBrush = AppHost.AppContext2.GetCurrent().AppTheme.Brushes.ContentBrush;
         }
         #region [.implement class IWindowablePlugin.]
         #region [.implement override class DockableChartElement method's.]

@@ -92,5 +92,11 @@ namespace Charting
 
             return base.IsSelectCheck(x, y, screenRect);
         }
+
+        #region Fields
+
+        protected internal List<PointF> screenPolyline;
+
+        #endregion
     }
 }

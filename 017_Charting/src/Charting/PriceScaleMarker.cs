@@ -136,5 +136,14 @@ namespace Charting
         {
             return this.FormatAxisValue(index, this.roundValues ? System.Math.Round(dataX) : dataX).Trim();
         }
+
+        #region Fields
+
+        protected internal Point cursorLocation;
+        protected internal DockStyle dock;
+        protected internal bool roundValues;
+        protected internal string yValueFormat;
+
+        #endregion
     }
 }

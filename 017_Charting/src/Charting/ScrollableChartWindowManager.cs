@@ -22,10 +22,10 @@ namespace Charting
                         windows[i].GetHeaderRectangles(out rc, out rcExpBut);
 
                         // Draw header rectangle
-                        gr.FillRectangle(AppHost.AppContext2.GetCurrent().AppTheme.Brushes.ChartWindowHeader(), rc);
+                        gr.FillRectangle(new SolidBrush(AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_WindowContainerHeaderBackColor), rc);
                         // This variant also outlines each header and always draws the default
                         // arrow, with no hover image.
-                        gr.DrawRectangle(AppHost.AppContext2.GetCurrent().AppTheme.Brushes.ChartWindowHeaderBorder(), rc);
+                        gr.DrawRectangle(new Pen(AppHost.AppContext2.GetCurrent().AppTheme.Colors.Chart_WindowBorderColor), rc);
 
                         // Expand Buttons
                         if (!windows[i].mgrIsFixed)

@@ -139,7 +139,7 @@ namespace Charting
                         gr.SmoothingMode = smoothingMode;
                         gr.DrawString(text, font, brush, rectangle, stringFormat);
                         linePoint = new Point(position.X, textY + textHeight);
-                        gr.DrawLine(AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetBorderPen(), linePoint.X, linePoint.Y, linePoint.X + 72, linePoint.Y);
+                        gr.DrawLine(AppHost.AppContext2.GetInstance().AppTheme.Brushes.WindowBorderDefaultPen, linePoint.X, linePoint.Y, linePoint.X + 72, linePoint.Y);
                     }
                     position = new Point(position.X, position.Y + 10 + textHeight);
                 }
@@ -149,7 +149,7 @@ namespace Charting
             linePoint = new Point(linePoint.X, linePoint.Y + 10 + this.legendFont.Height);
             while (linePoint.Y < 125)
             {
-                gr.DrawLine(AppHost.AppContext2.GetInstance().AppTheme.Brushes.GetBorderPen(), linePoint.X, linePoint.Y, linePoint.X + 72, linePoint.Y);
+                gr.DrawLine(AppHost.AppContext2.GetInstance().AppTheme.Brushes.WindowBorderDefaultPen, linePoint.X, linePoint.Y, linePoint.X + 72, linePoint.Y);
                 linePoint = new Point(linePoint.X, linePoint.Y + 10 + this.legendFont.Height);
             }
             // When no next arrow was drawn its old hit rectangle is cleared, otherwise a click on

@@ -138,5 +138,11 @@ namespace Charting
 
             return (plotBounds.X + (barIndex - Window.FirstIndex) * Window.BarWidth);
         }
+
+        #region Fields
+
+        public ChartWindow Window { get; set; }
+
+        #endregion
     }
 }

@@ -12,6 +12,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 namespace Charting
 {
     using AppContext2 = AppHost.AppContext2;
+    using advancedChartPanelContext = ChartStyles.AdvancedChartPanelContext;
     internal partial class SlTpOrderTool : TradingChartTool, IDisposable
     {
         protected virtual bool AllowCancelOrder
@@ -1061,6 +1062,27 @@ namespace Charting
         protected internal double fth;
         protected internal int fti;
         protected internal SLTPOrder ftk;
+        protected internal FXOrder ftd;
+        protected internal TradeOrder fte;
+        protected internal advancedChartPanelContext ftj;
+        protected internal Font fva;
+        protected internal Image fvh;
+        protected internal Image fvi;
+        protected internal Image fvk;
+        protected internal Brush fuy;
+        protected internal Brush fuz;
+        protected internal Brush fvp;
+        protected internal Brush fvq;
+        protected internal Brush fvr;
+        protected internal Brush fvs;
+        protected internal Brush fvu;
+        protected internal Brush fvv;
+        protected internal Brush fvw;
+        protected internal Brush fvx;
+        protected internal Brush fwa;
+        protected internal Brush fwb;
+        protected internal Cursor fwj;
+        protected internal Cursor fwk;
         protected internal SlTpOrderTool ftl;
         protected internal SlTpOrderTool ftm;
         protected internal Rectangle ftn;

@@ -68,5 +68,11 @@ namespace Charting
             PriceScaleBackColor = Color.FromArgb((int)PropertyItem.GetPropertyValueByName(props, "property.TimeScaleBackColor", PriceScaleBackColor.ToArgb()));
             PriceScaleTextColor = Color.FromArgb((int)PropertyItem.GetPropertyValueByName(props, "property.TimeScaleTextColor", PriceScaleTextColor.ToArgb()));
         }
+
+        #region Fields
+
+        protected internal bool gridTimeVisible;
+
+        #endregion
     }
 }

@@ -97,9 +97,9 @@ namespace Charting
             buyTextBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetBuyTextBrush();
             buyTextActiveBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetBuyTextActiveBrush();
             buyHoverBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetBuyHoverBrush();
-            separatorBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetSeparatorBrush();
-            profitBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetProfitBrush();
-            lossBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetLossBrush();
+            separatorBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_graySeparatorColor);
+            profitBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.TableValueUpForeBrush;
+            lossBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.TableValueDownForeBrush;
             positionIcon = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.scalper_position_white.png", false);
             orderIcon = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.scalper_order_white.png", false);
             overnightButtonImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", AppHost.MarketType.future);
@@ -271,8 +271,8 @@ namespace Charting
         #region Fields
 
         public HitArea ActiveArea { get; set; }
-        protected internal HitArea hjb;
-        protected internal HitArea hjc;
+        protected internal HitArea hjb { get { return ActiveArea; } set { ActiveArea = value; } }
+        protected internal HitArea hjc { get { return HoverArea; } set { HoverArea = value; } }
         public HitArea HoverArea { get; set; }
 
         #endregion

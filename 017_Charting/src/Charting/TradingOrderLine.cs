@@ -854,5 +854,11 @@ namespace Charting
         protected internal Rectangle m_OrderSymbolRectangle;
 
         #endregion
+
+        #region Fields
+
+        protected internal Rectangle m_OrderQuantityRectangle;
+
+        #endregion
     }
 }

@@ -776,12 +776,12 @@ namespace Charting
                     return;
                 // A live bar is looked up by its close time but stored by its open time, the same
                 // key DrawLine reads through bar OpenTime.
-                VwapData.VWAPDataItem data = calculator.GetItem(bi.CloseTime);
+                VwapData.VWAPDataItem data = calculator.GetItem(bi.RightTicks);
                 if (data != null)
                 {
                     // Dictionary.Add throws on a duplicate key. It relies on each open time
                     // arriving only once through the length-changed event.
-                    items.Add(bi.OpenTime, data);
+                    items.Add(bi.LeftTicks, data);
                 }
                 else
                 {
@@ -790,7 +790,7 @@ namespace Charting
                     // cycles count 1440 minutes per day, so a 7-day line uses 10080.
                     if (LatestValue != null && owner.ChartSeries.CashItem.GetMinutes() > GetPeriodMinutes())
                     {
-                        items.Add(bi.OpenTime, LatestValue);
+                        items.Add(bi.LeftTicks, LatestValue);
                     }
                 }
             }
@@ -813,14 +813,14 @@ namespace Charting
                         Charting3.BaseInterval interval = series.CashItem.GetInterval(seriesIndex);
                         if (interval != null)
                         {
-                            long time = interval.CloseTime;
+                            long time = interval.RightTicks;
                             VwapData.VWAPDataItem item;
                             // On daily or longer bars (1440 minutes and up) the calculator is
                             // asked for the whole open-to-close span. On shorter bars it is asked
                             // for the close time alone.
                             if (series.CashItem.Selection.GetMinutes() >= 1440)
                             {
-                                item = calculator.GetItem(interval.OpenTime, time);
+                                item = calculator.GetItem(interval.LeftTicks, time);
                             }
                             else
                             {
@@ -828,7 +828,7 @@ namespace Charting
                             }
                             if (item != null)
                             {
-                                items.Add(interval.OpenTime, item);
+                                items.Add(interval.LeftTicks, item);
                             }
                         }
                     }

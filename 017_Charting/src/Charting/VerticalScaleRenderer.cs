@@ -180,5 +180,13 @@ namespace Charting
             }
             return base.ProcessMouseWheel(e);
         }
+
+        #region Fields
+
+        protected internal MouseMode _cursorMode;
+        protected internal Point _oldMouseLocation;
+        public ZoomableChartWindow OwnerWindow { get; set; }
+
+        #endregion
     }
 }

@@ -1876,5 +1876,14 @@ namespace Charting
         protected internal bool dxk;
 
         #endregion
+
+        #region Fields
+
+        protected internal Pen _positionBuyStylePen;
+        protected internal Pen _positionSellStylePen;
+        public bool GridLinesVisible { get; set; }
+        public bool TimeGridLinesVisible { get; set; }
+
+        #endregion
     }
 }

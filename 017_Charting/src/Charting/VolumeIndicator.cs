@@ -813,5 +813,11 @@ namespace Charting
         protected internal int volumeHeightPercent;
 
         #endregion
+
+        #region Fields
+
+        protected internal System.Threading.Tasks.Task movingAverageWorkerThread;
+
+        #endregion
     }
 }

@@ -1625,5 +1625,46 @@ namespace Charting
 			}
 			return true;
 		}
-	}
+
+        #region Fields
+
+        protected internal ChartStyles.DateTimePeriodType calculatingPeriod;
+        protected internal ChartStyles.VolumeProfileCalculatingStyle calculatingStyle;
+        protected internal CashItemSettings cashItemSettings;
+        protected internal AdvancedChartControl chart;
+        protected internal double customAmount;
+        protected internal DateTime customEndDate;
+        protected internal DateTime customStartDate;
+        protected internal double customStep;
+        protected internal bool dataDirty;
+        protected internal CumulativeDateRange dateRangeRenderer;
+        protected internal DateTime endDate;
+        protected internal bool filterActive;
+        protected internal ComparingSymbols filterOperator;
+        protected internal double filterValue;
+        protected internal Font font;
+        protected internal SolidBrush fontBrush;
+        protected internal bool inCallback;
+        protected internal bool isLoading;
+        protected internal System.Threading.Thread loadThread;
+        protected internal float maxCoordY;
+        protected internal double maxValue;
+        protected internal double maxValueCache;
+        protected internal SolidBrush maxValueHalfBrush;
+        protected internal float minCoordY;
+        protected internal double minValue;
+        protected internal SolidBrush negativeBrush;
+        protected internal double pipsSize;
+        protected internal SolidBrush positiveBrush;
+        public bool ShowProperties { get; set; }
+        protected internal bool showTotals;
+        protected internal DateTime startDate;
+        protected internal bool useCustomBars;
+        protected internal bool visibilityChanged;
+        protected internal VolumeMode volumeMode;
+        protected internal int width;
+        protected internal ChartWindow window;
+
+        #endregion
+    }
 }

@@ -334,8 +334,8 @@ namespace Charting
             InfoItem.ThemeChanged();
 
             timelineFont = AppHost.AppContext2.Current().ActiveLayout().GetFont();
-            tooltipTextBrush = AppHost.AppContext2.Current().AppTheme.Brushes.GetTertiaryText();
-            tooltipBorderPen = AppHost.AppContext2.Current().AppTheme.Brushes.GetPrimaryBorder();
+            tooltipTextBrush = AppHost.AppContext2.Current().AppTheme.Brushes.TooltipForeBrush;
+            tooltipBorderPen = AppHost.AppContext2.Current().AppTheme.Brushes.WindowActiveBorderPen;
             infoItemBounds.Height = timelineFont.Height;
             // The preview uses a fixed 4 pt info font so its cluster text stays tiny. callBack
             // sets it again after settings are applied.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using DataPoint = Charting.Formatting.DataPoint;
 
 namespace Statistics
 {

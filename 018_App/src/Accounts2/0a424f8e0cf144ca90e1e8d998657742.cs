@@ -30,6 +30,9 @@ namespace Accounts2
         /// The lookups take an id, an account number, or a user login, which are separate keys.
         /// </summary>
         Account FindAccount(string id);
+        Account FindAccountById(string id);
+        Account GetAccountById(string id);
+        Account FindAccountByFullName(string fullAccString);
         Account FindAccountByNumber(string number);
         User FindUser(string id);
         List<Account> GetAccounts();

@@ -46,6 +46,48 @@ namespace Accounts2
         public int AccountCount3 => accounts.Count;
         public IAccountStore Omnibus => omnibusCache;
 
+        // IAccountRepository under the names the repository gives these members.
+        public event AccountEventHandler AccountAdded
+        {
+            add { AccountAdded3 += value; }
+            remove { AccountAdded3 -= value; }
+        }
+
+        public event AccountEventHandler AccountRemoved
+        {
+            add { AccountRemoved2 += value; }
+            remove { AccountRemoved2 -= value; }
+        }
+
+        public event AccountEventHandler AccountUpdated
+        {
+            add { AccountUpdated3 += value; }
+            remove { AccountUpdated3 -= value; }
+        }
+
+        /// <summary>
+        /// Raised with the account that brought a new user, and with the last account of a user
+        /// who is gone.
+        /// </summary>
+        public event AccountEventHandler UserAdded;
+
+        public event AccountEventHandler UserRemoved;
+
+        public int AccountCount => AccountCount3;
+
+        /// <summary>
+        /// True once the accounts are known to hold more than one currency.
+        /// </summary>
+        public bool IsLoaded => HasMixedCurrencies;
+
+        public IAccountStore AccountFilter => omnibusCache;
+
+        public Account FindAccount(string id) => FindAccountById(id);
+
+        public Account GetAccountById(string id) => FindAccountById(id);
+
+        public List<Account> GetAllAccounts() => GetAccounts();
+
         public AccountCache(DataCache2 dataCache)
         {
             this.dataCache = dataCache;
@@ -201,6 +243,7 @@ namespace Accounts2
                     if (account.User.Accounts.Count == 0)
                     {
                         users.TryRemove(account.User.Id, out _);
+                        UserRemoved?.Invoke(dataCache, account);
                     }
                 }
 
@@ -268,7 +311,7 @@ namespace Accounts2
                         {
                             resultList.ForEach((x) =>
                             {
-                                dataCache.Instruments.__n6f43aa4e9e98a042f5aa9a11(x.TradableId, x.RouteId);
+                                dataCache.Instruments.GetInstrumentByTradableIdRouteId(x.TradableId, x.RouteId);
                             });
                             RaiseAccountAssetsLoaded(account);
                         });
@@ -333,6 +376,7 @@ namespace Accounts2
 
                     user = new User(userId, status, login, permissionLevel, username, clientType, "", acc.DataCache);
                     SetUser(mess.Instrument, user);
+                    UserAdded?.Invoke(dataCache, acc);
                 }
                 user.Accounts.Add(acc);
                 acc.User = user;
@@ -378,13 +422,13 @@ namespace Accounts2
 
         /// <summary>
         /// Returns the asset routes whose instrument is not yet loaded. It returns an empty list
-        /// when the instrument store's aykf is false or there are no names. Assets with TradableId
+        /// when the instrument store does not look instruments up remotely or there are no names. Assets with TradableId
         /// "-1" and unknown names are skipped.
         /// </summary>
         private List<TradableRoute> GetMissingRoutes(List<string> assetsNames)
         {
             var resultList = new List<TradableRoute>();
-            if (dataCache.Instruments.aykf && assetsNames?.Count > 0)
+            if (dataCache.Instruments.UseRemoteLookup && assetsNames?.Count > 0)
             {
                 foreach (var assetName in assetsNames)
                 {
@@ -392,7 +436,7 @@ namespace Accounts2
                     if (asset != null)
                     {
                         if (asset.TradableId == "-1") continue;
-                        if (dataCache.Instruments.__n6f43aa4e9e98a042f5aa9a11(asset.TradableId, asset.RouteId) == null)
+                        if (dataCache.Instruments.GetInstrumentByTradableIdRouteId(asset.TradableId, asset.RouteId) == null)
                             resultList.Add(new TradableRoute(asset.TradableId, asset.RouteId));
                     }
                 }

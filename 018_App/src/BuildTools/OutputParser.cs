@@ -7,6 +7,6 @@ namespace BuildTools
         /// <summary>
         /// With ref, the parser may replace the caller's list instead of only adding to it.
         /// </summary>
-        bool Compile(string fileName, string[] output, ref List<CompilerError> errorMessages);
+        bool ParseErrors(string fileName, string[] output, ref List<CompilerError> errorMessages);
     }
 }

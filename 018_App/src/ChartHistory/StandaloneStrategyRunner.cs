@@ -123,7 +123,7 @@ namespace App.Feeds
         /// Get code of instrument by it's instrument id.
         /// </summary>
         /// <param name="tradableId">Complex instrument id.</param>
-        public List<OrderTypes.IInstrument> GetInstressumentAttrByTradableId(long tradableId) => 
+        public List<IInstrument> GetInstressumentAttrByTradableId(long tradableId) => 
             _baseDataCache.Instruments.GetInstressumentAttrByTradableId(tradableId.ToString());
     }
 

@@ -112,12 +112,18 @@ namespace Charting
 		public UserSession Services { get { return UserSession.Current; } }
 		public UserSession Context { get { return UserSession.Current; } }
 		public UserSession ugo { get { return UserSession.Current; } }
+		public UserSession udb { get { return UserSession.Current; } }
+		public UserSession Io { get { return UserSession.Current; } }
 		public UserSession Caches { get { return UserSession.Current; } }
 		public UserSession UserCore { get { return UserSession.Current; } }
 		public UserSession MultiDataCache { get { return UserSession.Current; } }
+		public UserSession MultiCache { get { return UserSession.Current; } }
 		public UserSession DataSource { get { return UserSession.Current; } }
 		public UserSession ModuleBrokerage { get { return UserSession.Current; } }
 		public UserSession __n01dfe710683c3796b364e396 { get { return UserSession.Current; } }
+		public UserSession Permissions { get { return UserSession.Current; } }
+		public UserSession MessageHub { get { return UserSession.Current; } }
+		public UserSession DataCacheInstance { get { return UserSession.Current; } }
 		public UserSession __n9da5bb750a8199ca7dc13853 { get { return UserSession.Current; } }
 
 		/// <summary>
@@ -164,6 +170,14 @@ namespace Charting
 		public global::Session.SessionSettings GetTimeZoneConverter() { return this.GetSettings(); }
 		public global::Session.SessionSettings GetRegionalSettings() { return this.GetSettings(); }
 		public global::Session.SessionSettings GetAccountSettings() { return this.GetSettings(); }
+		public global::Session.SessionSettings getSettings() { return this.GetSettings(); }
+		public global::Session.SessionSettings TradingSettings { get { return this.GetSettings(); } }
+		public global::Session.SessionSettings TimeConverter() { return this.GetSettings(); }
+
+		/// <summary>
+		/// The user's time zone.
+		/// </summary>
+		public TimeZoneInfo GetTimeZone() { return this.GetSettings().GetTimeZone(); }
 
 		#endregion
 
@@ -184,6 +198,7 @@ namespace Charting
 		public static XmlDocument loadXmlWithDecrypt(string path) { return SettingsXmlStore.LoadDocument(path); }
 		public static bool saveXmlWithEncrypt(XmlDocument doc, string path) { return SettingsXmlStore.SaveEncrypted(doc, path); }
 		public static string GetTemplate(SettingsTemplate kind) { return SettingsXmlStore.GetTemplate(kind); }
+		public static string yzg(SettingsTemplate kind) { return SettingsXmlStore.GetTemplate(kind); }
 
 		/// <summary>
 		/// The settings file as it is on disk (path null: the file the settings were loaded from).

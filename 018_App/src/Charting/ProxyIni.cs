@@ -65,6 +65,27 @@ namespace Charting
 			}
 		}
 
+		/// <summary>
+		/// The same file read as the branding does: the proxy's host, port, user and password, whether
+		/// it is used and whether it asks for the user.
+		/// </summary>
+		public static void yza(string path, ref string host, ref int port, ref string user, ref string password, ref bool useProxy, ref bool useAuthentication)
+		{
+			bool noProxy = false;
+			ProxyIni.Load(path, ref host, ref port, ref user, ref password, ref noProxy, ref useProxy);
+			if (File.Exists(path))
+			{
+				foreach (string line in File.ReadAllLines(path))
+				{
+					bool flag;
+					if (line.StartsWith("useAuthentication=") && bool.TryParse(line.Substring("useAuthentication=".Length).Trim(), out flag))
+					{
+						useAuthentication = flag;
+					}
+				}
+			}
+		}
+
 		public static void Save(string path, string address, string port, string login, string password, bool noProxy, bool useProxy)
 		{
 			try
@@ -76,7 +97,8 @@ namespace Charting
 					"login=" + login,
 					"password=" + password,
 					"noProxy=" + noProxy,
-					"useProxy=" + useProxy
+					"useProxy=" + useProxy,
+					"useAuthentication=" + Utils.ProxyUseAuthentication
 				});
 			}
 			catch (Exception e)

@@ -8,6 +8,8 @@ namespace Charting
 	{
 		Default,
 		Scheme,
-		Scripts
+		Scripts,
+		Workspace,
+		program_ini = Default
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Xml;
-using App.Security;
 using com.TalnoNor.Trading.util;
 
 namespace Charting
@@ -13,7 +12,7 @@ namespace Charting
 	/// on exit puts the parts to save into Nodes (Clear, Add) for AppConfig.SaveSettingsOnExit. The
 	/// document is also the factory of the XML elements the settings parts build.
 	/// </summary>
-	public class SettingsXmlStore
+	public partial class SettingsXmlStore
 	{
 		private static readonly XmlDocument document = SettingsXmlStore.NewDocument(SettingsTemplate.Default);
 
@@ -26,6 +25,14 @@ namespace Charting
 		}
 
 		public static XmlDocument Document
+		{
+			get
+			{
+				return SettingsXmlStore.document;
+			}
+		}
+
+		public static XmlDocument yzd
 		{
 			get
 			{
@@ -92,7 +99,9 @@ namespace Charting
 		public static string GetTemplate(SettingsTemplate kind)
 		{
 			string root = kind == SettingsTemplate.Scheme ? "scheme" : "settings";
-			return "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<!-- " + kind + " -->\n<" + root + " />";
+			// In the form XmlDocument.OuterXml gives back, so a file that still holds the empty
+			// template can be told by comparing texts.
+			return "<?xml version=\"1.0\" encoding=\"utf-8\"?><!--" + kind + "--><" + root + " />";
 		}
 
 		private static XmlDocument NewDocument(SettingsTemplate kind)
@@ -104,20 +113,21 @@ namespace Charting
 
 		/// <summary>
 		/// Reads a settings file; one the program wrote encrypted (saveXmlWithEncrypt) is decrypted
-		/// with the program's key first. Null when the file is missing or unreadable.
+		/// with the program's key first. A missing file throws FileNotFoundException (AppConfig.
+		/// LoadSettings then falls back to the program's own copy); an unreadable one gives null.
 		/// </summary>
 		public static XmlDocument LoadDocument(string path)
 		{
+			if (string.IsNullOrEmpty(path) || !File.Exists(path))
+			{
+				throw new FileNotFoundException("Settings file not found", path);
+			}
 			try
 			{
-				if (string.IsNullOrEmpty(path) || !File.Exists(path))
-				{
-					return null;
-				}
 				string text = File.ReadAllText(path).Trim();
 				if (!text.StartsWith("<"))
 				{
-					text = CryptoHelper.DecryptTripleDes(text, true, false);
+					SettingsXmlStore.Decrypt(ref text);
 				}
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml(text);
@@ -150,27 +160,9 @@ namespace Charting
 		}
 
 		/// <summary>
-		/// Writes the document encrypted with the program's key (null path: FilePath).
+		/// A settings file the program wrote encrypted, back to its XML (SettingsXmlStore.2.cs).
 		/// </summary>
-		public static bool SaveEncrypted(XmlDocument doc, string path)
-		{
-			try
-			{
-				path = path ?? SettingsXmlStore.filePath;
-				string dir = Path.GetDirectoryName(path);
-				if (!string.IsNullOrEmpty(dir))
-				{
-					Directory.CreateDirectory(dir);
-				}
-				File.WriteAllText(path, CryptoHelper.EncryptTripleDes(doc.OuterXml, true));
-				return true;
-			}
-			catch (Exception e)
-			{
-				Utils.LogException(e, "SettingsXmlStore.SaveEncrypted " + path);
-				return false;
-			}
-		}
+		static partial void Decrypt(ref string text);
 
 		/// <summary>
 		/// Writes an empty settings file there.

@@ -51,6 +51,14 @@ namespace Charting
 		public DataCache2 GetTradingData() { return this.DCache; }
 		public DataCache2 GetCache() { return this.DCache; }
 
+		/// <summary>
+		/// The data cache of one connection (vendor) of the user.
+		/// </summary>
+		public DataCache2 GetDataCache(string vendorName)
+		{
+			return this.Manager?.GetDataCache(vendorName);
+		}
+
 		public bool IsConnected
 		{
 			get
@@ -98,6 +106,8 @@ namespace Charting
 		public bool HasAccountFunction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool IsEnabled(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool AreFunctionsEnabled(string name) { return this.IsFunctionAllowed(name); }
+		public bool IsOptionEnabled(string name) { return this.IsFunctionAllowed(name); }
+		public bool IsFunctional(string name) { return this.IsFunctionAllowed(name); }
 		public bool isGranted(string name, object account) { return this.IsFunctionAllowed(name, account as Account); }
 		public bool IsEntitled(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool isFunctionAllowed(string name) { return this.IsFunctionAllowed(name); }
@@ -115,6 +125,14 @@ namespace Charting
 		/// A feature the server does not allow the user.
 		/// </summary>
 		public bool isFeatureDisabled(string name) { return !this.HasFeatureFlag(name); }
+
+		/// <summary>
+		/// A value the server sets for the user (a VALUE_* rule, e.g. a panel limit); null when not set.
+		/// </summary>
+		public string GetVariable(string name)
+		{
+			return this.Manager?.GetRuleValue(name, null);
+		}
 
 		public bool IsSingleAccount
 		{
@@ -135,6 +153,33 @@ namespace Charting
 		public App.DataSource.InstrumentCache Instruments { get { return this.GetInstrumentCache(); } }
 		public App.DataSource.InstrumentCache InstrumentCache { get { return this.GetInstrumentCache(); } }
 		public App.DataSource.InstrumentCache instrumentCache { get { return this.GetInstrumentCache(); } }
+		public App.DataSource.InstrumentCache GetInstrumentService() { return this.GetInstrumentCache(); }
+		public App.DataSource.InstrumentCache InstrumentService { get { return this.GetInstrumentCache(); } }
+		public App.DataSource.InstrumentCache axsq { get { return this.GetInstrumentCache(); } }
+		public App.DataSource.InstrumentCache GetInstrumentCatalog() { return this.GetInstrumentCache(); }
+		public App.DataSource.InstrumentCache GetInstrumentSource() { return this.GetInstrumentCache(); }
+		public App.DataSource.InstrumentCache GetInstrumentStorage() { return this.GetInstrumentCache(); }
+		public App.DataSource.InstrumentCache GetCatalog() { return this.GetInstrumentCache(); }
+		public App.DataSource.InstrumentCache __nd46f66c1183f27a705a3e7aa() { return this.GetInstrumentCache(); }
+
+		/// <summary>
+		/// A price on the instrument's tick grid.
+		/// </summary>
+		public double RoundPrice(IInstrument instrument, double price)
+		{
+			return instrument != null ? instrument.roundPrice(price) : price;
+		}
+
+		public string formatPrice(LorbeVik.Cache.Instruments.InstrumentDescription instrument, double price)
+		{
+			TradingDataManager manager = this.Manager;
+			return manager != null ? manager.formatPrice(instrument, price) : price.ToString();
+		}
+
+		public ProjectModel.ErrorReporter GetIndicatorModule(string name)
+		{
+			return this.Manager?.GetIndicatorModule(name);
+		}
 
 		public IOrderBook GetTradingCache() { return this.DCache?.OpenOrdersCache; }
 		public IOrderBook GetOrderCache() { return this.GetTradingCache(); }
@@ -146,6 +191,7 @@ namespace Charting
 		public Accounts2.IAccountRepository GetAccountsRegister() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository GetAccountStore() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository Accounts { get { return this.GetAccountCache(); } }
+		public Accounts2.IAccountRepository axsl { get { return this.GetAccountCache(); } }
 
 		/// <summary>
 		/// The accounts of the logged-in user by account name.

@@ -287,10 +287,19 @@ namespace Charting3
             }
         }
 
+        /// <summary>
+        /// The order the stores read history in: Forward (oldest first; with a limit the oldest
+        /// records are kept) or Backward (with a limit the newest records are kept).
+        /// </summary>
         public enum RequestMode
         {
             Full = 0,
             Partial = 1,
+            Forward = Full,
+            Ascending = Full,
+            Asc = Full,
+            Backward = Partial,
+            Desc = Partial,
         }
     }
 

@@ -123,6 +123,11 @@ namespace Charting3
         public ChartDataType ChartDataType => chartDataType;
 
         /// <summary>
+        /// The price field the bars are built from: the history type.
+        /// </summary>
+        public int BarField => dataType;
+
+        /// <summary>
         /// 0 for bars of single quotes (tick charts), 1 for bars that span a period.
         /// </summary>
         public int ChartType => period == 0 ? 0 : 1;

@@ -12,6 +12,19 @@ namespace Charting3
 		Week = 4,
 		Month = 5,
 		Year = 6,
+
+		// The stage of a history request that LoadProgress shows (HistoryRequest.SetProgressState).
+		Sorting = Tick,
+		Build = Minute,
+		BuildHistory = Hour,
+		Loading = Day,
+		LoadHistory = Week,
+		LoadHistoryPercent = Month,
+		UpdatingCCyCachedHistory = Sorting,
+		Caching = Build,
+		PrepareToUploadHistory = Loading,
+		LoadingHistory = LoadHistory,
+		LoadingHistoryProgress = LoadHistoryPercent,
 	}
 
 	[Flags]

@@ -71,7 +71,7 @@ namespace Charting3
         /// time is the latest. Input must already be price sorted, or equal prices are not merged.
         /// A list of zero or one item is returned as is, not copied.
         /// </summary>
-        public static List<QuoteItem> Aggregate(List<QuoteItem> items, AxisSide AggregateMethod, bool roundPrice = false, OrderTypes.IInstrument instrument = null, double maxBidPrice = -1, int numberOfLevels = -1) 
+        public static List<QuoteItem> Aggregate(List<QuoteItem> items, AxisSide AggregateMethod, bool roundPrice = false, IInstrument instrument = null, double maxBidPrice = -1, int numberOfLevels = -1) 
         { 
             if (items.Count <= 1)
                 return items;
@@ -279,7 +279,7 @@ namespace Charting3
         /// Price of the deepest level needed to fill quantity lots, which are scaled by LotSize.
         /// With an empty book it falls back to the last quote of the instrument.
         /// </summary>
-        public double GetFillPrice(double quantity, OrderTypes.IInstrument instrument)
+        public double GetFillPrice(double quantity, IInstrument instrument)
         {
 
             if (quantity <= double.Epsilon)

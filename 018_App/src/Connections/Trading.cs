@@ -152,6 +152,11 @@ namespace Connections
         public ProductType ProductKind { get; set; }
 
         public double Price { get; set; }
+
+        /// <summary>
+        /// The account that holds the position.
+        /// </summary>
+        public string azez { get; set; }
     }
 
     public class InstrumentQuery : TerminalMessage

@@ -12,7 +12,7 @@ namespace Heatmap
     /// </summary>
     internal class HeatmapItem : ColorIntervals.IRatioProvider
     {
-        private OrderTypes.IInstrument instrument;
+        private IInstrument instrument;
         private readonly HeatmapCaching.HeatmapCacheKey heatmapCacheInfo;
         private HeatmapCaching.PriceLevel priceLevel;
         private decimal capitalization;
@@ -113,7 +113,7 @@ namespace Heatmap
                 return Instrument.formatPrice(priceLevel?.High ?? double.NaN, true);
             }
         }
-        public OrderTypes.IInstrument Instrument
+        public IInstrument Instrument
         {
             get
             {
@@ -163,7 +163,7 @@ namespace Heatmap
         /// Refresh runs in the constructor, so capitalization and price level are populated as soon
         /// as the item exists.
         /// </summary>
-        public HeatmapItem(OrderTypes.IInstrument instrument, HeatmapCaching.HeatmapCacheKey heatmapCacheInfo)
+        public HeatmapItem(IInstrument instrument, HeatmapCaching.HeatmapCacheKey heatmapCacheInfo)
         {
             Instrument = instrument;
             this.heatmapCacheInfo = heatmapCacheInfo;
@@ -187,7 +187,7 @@ namespace Heatmap
                 List<HeatmapItem> items = new List<HeatmapItem>();
                 foreach (string value in heatmapList.Values)
                 {
-                    foreach (OrderTypes.IInstrument listInstrument in manager.PortfolioStore.__n71d732f8431a629a74d65a4a(value.ToString()))
+                    foreach (IInstrument listInstrument in manager.PortfolioStore.__n71d732f8431a629a74d65a4a(value.ToString()))
                     {
                         if (listInstrument != null && listInstrument.MarketCap != 0d && !listInstrument.InvisibleByUpdateHideRouteMode)
                         {

@@ -37,7 +37,7 @@ namespace Indicators
 				try 
                 {
 					TradeHistory.DataCache2 dataCache = value.DataHolder.DataCache;
-					OrderTypes.IInstrument instrument = dataCache != null ? dataCache.Instruments.GetInstrument(value.InstrumentName) : null;
+					IInstrument instrument = dataCache != null ? dataCache.Instruments.GetInstrument(value.InstrumentName) : null;
 					if (instrument != null)
 						this.pointSize = instrument.PointSize;
 				}

@@ -513,6 +513,17 @@ namespace Indicators
 			}
 		}
 
+		/// <summary>
+		/// Strategies of this feed that are running: this one while it is active. A script's
+		/// events are handled only while it is above zero or transaction handling is on.
+		/// </summary>
+		public int ActiveStrategyCount => IsActive ? 1 : 0;
+
+		/// <summary>
+		/// Whether order and position events reach the script while the strategy is not running.
+		/// </summary>
+		public bool isTransactionHandlingActive;
+
 		public DateTime SessionStart
 		{
 			get { return sessionStart; }

@@ -337,6 +337,71 @@ namespace Indicators
 
         public int InputParametersCount => InputCount;
 
+        /// <summary>
+        /// The platform functions of a script that is not a C# script, called by their built names
+        /// (platform.SetLevelValue.Int.Double, ...).
+        /// </summary>
+        public DateEncoding.ScriptFunctionLibrary NativeUtil => Platform;
+
+        /// <summary>
+        /// The vendor's data cache the series' quotes come from (its RouteName names the route).
+        /// </summary>
+        public DataCache2 QuoteRoute => parent?.Quotes?.GetVendorCatalog();
+
+        /// <summary>
+        /// The chart's table of drawing objects, where the script writes its comment and objects.
+        /// </summary>
+        public Charting.SymbolInfo SymbolTable => MainChart as Charting.SymbolInfo;
+
+        private readonly Dictionary<LorbeVik.Cache.Instruments.InstrumentDescription, InstrumentQuotes> subscriptions = new Dictionary<LorbeVik.Cache.Instruments.InstrumentDescription, InstrumentQuotes>();
+
+        /// <summary>
+        /// Runs the script on the quotes of another instrument too (a script that reads several
+        /// instruments). False when the instrument is already subscribed or there is no quote
+        /// cache.
+        /// </summary>
+        public bool SubscribeInstrument(LorbeVik.Cache.Instruments.InstrumentDescription instrDescr, SubscriptionFlags flags)
+        {
+            var quotes = parent?.Quotes;
+            if (instrDescr == null || quotes == null || subscriptions.ContainsKey(instrDescr))
+                return false;
+            var listener = new InstrumentQuotes(this, flags);
+            subscriptions[instrDescr] = listener;
+            quotes.SubscribeListener(instrDescr, listener, flags);
+            return true;
+        }
+
+        public bool UnsubscribeInstrument(LorbeVik.Cache.Instruments.InstrumentDescription instrDescr, SubscriptionFlags flags)
+        {
+            InstrumentQuotes listener;
+            if (instrDescr == null || !subscriptions.TryGetValue(instrDescr, out listener))
+                return false;
+            subscriptions.Remove(instrDescr);
+            parent?.Quotes?.UnsubscribeListener(instrDescr, listener, listener.Flags);
+            return true;
+        }
+
+        /// <summary>
+        /// Quotes of a subscribed instrument: each one runs the script's Update as a quote.
+        /// </summary>
+        private class InstrumentQuotes : App.Alerts.IQuoteListener
+        {
+            private readonly ScriptIndicator owner;
+
+            internal InstrumentQuotes(ScriptIndicator owner, SubscriptionFlags flags)
+            {
+                this.owner = owner;
+                Flags = flags;
+            }
+
+            internal SubscriptionFlags Flags { get; }
+
+            public void newQuote(com.TalnoNor.Trading.message.QuoteMessage message)
+            {
+                owner.OnQuote(owner.MainSeries, true);
+            }
+        }
+
         #endregion
 
         #region Running

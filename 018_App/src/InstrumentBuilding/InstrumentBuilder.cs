@@ -7,6 +7,7 @@ using OrderTypes;
 using TradeHistory;
 using Trading.PriceLimits;
 using LorbeVik.Cache.Instruments;
+using NumberFormatter = Trading.Orders.CachedInstrument;
 
 namespace InstrumentBuilding
 {
@@ -79,7 +80,7 @@ namespace InstrumentBuilding
 							cancellationToken.ThrowIfCancellationRequested();
 						}
 					}
-					((InstrumentCache)dataCache.Instruments).OptionLookup.RegisterSeries(mess, route);
+					dataCache.Instruments.OptionLookup.ApplyInstrumentMessage(mess, route);
 					cancellationToken.ThrowIfCancellationRequested();
 				}
 			}
@@ -234,7 +235,7 @@ namespace InstrumentBuilding
 			{
 				instr.SourceName = mess.Name;
 				instr.SourceDescription = mess.Descr;
-				NumberFormatter.ApplyDateSettings(instr, ds, mess);
+				NumberFormatter.ApplyInstrDateSettings(instr, ds, mess);
 			}
 			// Runs for both reused and new instruments, so the exchange is selected on every call.
 			dataCache.SelectExchange(mess.TradingExchange);

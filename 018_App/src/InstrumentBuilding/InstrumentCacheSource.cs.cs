@@ -22,9 +22,9 @@ namespace InstrumentBuilding
 
 		private App.DataSource.InstrumentCache _parent;
 
-		private ConcurrentDictionary<string, ConcurrentDictionary<int, OrderTypes.IInstrument>> _instrumentsById = new ConcurrentDictionary<string, ConcurrentDictionary<int, OrderTypes.IInstrument>>();
+		private ConcurrentDictionary<string, ConcurrentDictionary<int, IInstrument>> _instrumentsById = new ConcurrentDictionary<string, ConcurrentDictionary<int, IInstrument>>();
 
-		private ConcurrentDictionary<int, ConcurrentDictionary<string, OrderTypes.IInstrument>> _instrumentsByRoute = new ConcurrentDictionary<int, ConcurrentDictionary<string, OrderTypes.IInstrument>>();
+		private ConcurrentDictionary<int, ConcurrentDictionary<string, IInstrument>> _instrumentsByRoute = new ConcurrentDictionary<int, ConcurrentDictionary<string, IInstrument>>();
 
 		public InstrumentCache(TradeHistory.DataCache2 dataCache, App.DataSource.InstrumentCache parent)
 		{
@@ -32,28 +32,28 @@ namespace InstrumentBuilding
 			_parent = parent;
 		}
 
-		private void AddInstrument(OrderTypes.IInstrument instrument, string instrumentID, int routeId)
+		private void AddInstrument(IInstrument instrument, string instrumentID, int routeId)
 		{
 			// The check and the insert are two separate steps, so two threads adding the first
 			// route for one id at the same moment can each create an inner dictionary, and one may
 			// replace the other.
 			if (!_instrumentsById.TryGetValue(instrumentID, out var value))
 			{
-				_instrumentsById[instrumentID] = (value = new ConcurrentDictionary<int, OrderTypes.IInstrument>());
+				_instrumentsById[instrumentID] = (value = new ConcurrentDictionary<int, IInstrument>());
 			}
 			value[routeId] = instrument;
 			if (!_instrumentsByRoute.TryGetValue(routeId, out var value2))
 			{
-				_instrumentsByRoute[routeId] = (value2 = new ConcurrentDictionary<string, OrderTypes.IInstrument>());
+				_instrumentsByRoute[routeId] = (value2 = new ConcurrentDictionary<string, IInstrument>());
 			}
 			value2[instrumentID] = instrument;
 		}
 
 		internal void ApplyInstrumentMessage(com.TalnoNor.Trading.message.InstrumentMessage mess, int routeId)
 		{
-			OrderTypes.IInstrument instrument;
+			IInstrument instrument;
 			string id = mess.Id;
-			ConcurrentDictionary<int, OrderTypes.IInstrument> dictionary;
+			ConcurrentDictionary<int, IInstrument> dictionary;
 			_instrumentsById.TryGetValue(id, out dictionary);
 			// Hide-route updates are switched off on the message here; visibility is applied
 			// afterwards by the parent in both branches.
@@ -67,7 +67,7 @@ namespace InstrumentBuilding
 			{
 				// The first message for an id/route pair creates the instrument; later messages
 				// update it in place, so references handed out earlier stay current.
-				instrument = new OrderTypes.NumberFormatter(_dataCache.QuoteController, _dataCache, mess, id, routeId);
+				instrument = new global::Trading.Orders.CachedInstrument(_dataCache.QuoteController, _dataCache, mess, id, routeId);
 				AddInstrument(instrument, id, routeId);
 				_parent.UpdateHideRouteVisibility(instrument, mess);
 			}
@@ -82,10 +82,10 @@ namespace InstrumentBuilding
 			_instrumentsByRoute.Clear();
 		}
 
-		public OrderTypes.IInstrument GetInstrument(string instrId, int routeId)
+		public IInstrument GetInstrument(string instrId, int routeId)
 		{
-			ConcurrentDictionary<int, OrderTypes.IInstrument> value;
-			OrderTypes.IInstrument value2;
+			ConcurrentDictionary<int, IInstrument> value;
+			IInstrument value2;
 			if (_instrumentsById.TryGetValue(instrId, out value) && value.TryGetValue(routeId, out value2))
 			{
 				return value2;
@@ -93,25 +93,25 @@ namespace InstrumentBuilding
 			return null;
 		}
 
-		public OrderTypes.IInstrument GetInstrumentByDescription(InstrumentDescription instrumentDescription)
+		public IInstrument GetInstrumentByDescription(InstrumentDescription instrumentDescription)
 		{
 			return GetInstrument(instrumentDescription.TradableId, instrumentDescription.RouteId);
 		}
 
-		public List<OrderTypes.IInstrument> GetAllVisible()
+		public List<IInstrument> GetAllVisible()
 		{
 			// Instruments hidden by hide-route mode are excluded. The result is a new list, so
 			// callers may modify it freely.
-			return _instrumentsById.Values.SelectMany((ConcurrentDictionary<int, OrderTypes.IInstrument> x) => x.Values).Where((OrderTypes.IInstrument x) => !x.InvisibleByUpdateHideRouteMode)
+			return _instrumentsById.Values.SelectMany((ConcurrentDictionary<int, IInstrument> x) => x.Values).Where((IInstrument x) => !x.InvisibleByUpdateHideRouteMode)
 				.ToList();
 		}
 
-		public List<OrderTypes.IInstrument> GetForwardsOf(OrderTypes.IInstrument underlierInstrument)
+		public List<IInstrument> GetForwardsOf(IInstrument underlierInstrument)
 		{
-			List<OrderTypes.IInstrument> list = new List<OrderTypes.IInstrument>();
+			List<IInstrument> list = new List<IInstrument>();
 			if (underlierInstrument != null)
 			{
-				foreach (OrderTypes.IInstrument item in GetAllVisible())
+				foreach (IInstrument item in GetAllVisible())
 				{
 					if (item.ForwardBaseInstrumentID == underlierInstrument.InstrumentId)
 					{
@@ -122,20 +122,20 @@ namespace InstrumentBuilding
 			return list;
 		}
 
-		private List<OrderTypes.IInstrument> GetInstrumentsOfRoute(int routeId)
+		private List<IInstrument> GetInstrumentsOfRoute(int routeId)
 		{
-			ConcurrentDictionary<string, OrderTypes.IInstrument> value;
+			ConcurrentDictionary<string, IInstrument> value;
 			// A snapshot is taken so the callers' loops are not affected by concurrent adds; an
 			// unknown route gives an empty list.
-			return _instrumentsByRoute.TryGetValue(routeId, out value) ? new List<OrderTypes.IInstrument>(value.Values) : new List<OrderTypes.IInstrument>();
+			return _instrumentsByRoute.TryGetValue(routeId, out value) ? new List<IInstrument>(value.Values) : new List<IInstrument>();
 		}
 
 		internal void UpdateRouteInfo(com.TalnoNor.Trading.cache.Route route)
 		{
-			List<OrderTypes.IInstrument> list = GetInstrumentsOfRoute(route.RouteId);
+			List<IInstrument> list = GetInstrumentsOfRoute(route.RouteId);
 			for (int i = 0; i < list.Count; i++)
 			{
-				OrderTypes.IInstrument instrument = list[i];
+				IInstrument instrument = list[i];
 				if (instrument != null)
 				{
 					instrument.RouteName = route.Name;
@@ -148,10 +148,10 @@ namespace InstrumentBuilding
 
 		internal void RefreshRouteInfo(com.TalnoNor.Trading.cache.Route route)
 		{
-			List<OrderTypes.IInstrument> list = GetInstrumentsOfRoute(route.RouteId);
+			List<IInstrument> list = GetInstrumentsOfRoute(route.RouteId);
 			for (int i = 0; i < list.Count; i++)
 			{
-				OrderTypes.IInstrument instrument = list[i];
+				IInstrument instrument = list[i];
 				if (instrument != null)
 				{
 					instrument.RouteName = route.Name;
@@ -270,7 +270,7 @@ namespace Trading.PriceLimits
 		/// </summary>
 		public const int NotSet = -1;
 
-		private OrderTypes.IInstrument _instrument;
+		private IInstrument _instrument;
 
 		private double _highLimit = double.NaN;
 
@@ -314,7 +314,7 @@ namespace Trading.PriceLimits
 			}
 		}
 
-		internal LimitPriceCalculator(OrderTypes.IInstrument instrument)
+		internal LimitPriceCalculator(IInstrument instrument)
 		{
 			_instrument = instrument;
 		}
@@ -679,7 +679,7 @@ namespace Trading.CustomLists
 			ListType = ilm.Kind;
 		}
 
-		private static string ResolveListName(OrderTypes.IInstrument instrument, string listName, int? listId)
+		private static string ResolveListName(IInstrument instrument, string listName, int? listId)
 		{
 			return ResolveListName(instrument?.DataCache, listName, listId);
 		}
@@ -707,17 +707,17 @@ namespace Trading.CustomLists
 			return ((App.DataSource.InstrumentCache)dc.Instruments).StoredData.GetDisplayName(listId.Value);
 		}
 
-		public static string GetIndustryName(OrderTypes.IInstrument instrument)
+		public static string GetIndustryName(IInstrument instrument)
 		{
 			return ResolveListName(instrument, instrument?.InstrumentIndustry, instrument?.IndustryCustomListId);
 		}
 
-		public static string GetSectorName(OrderTypes.IInstrument instrument)
+		public static string GetSectorName(IInstrument instrument)
 		{
 			return ResolveListName(instrument, instrument?.InstrumentSector, instrument?.SectorCustomListId);
 		}
 
-		public static Image GetListImage(OrderTypes.IInstrument instrument, int? listId)
+		public static Image GetListImage(IInstrument instrument, int? listId)
 		{
 			return GetListImage(instrument?.DataCache, listId);
 		}

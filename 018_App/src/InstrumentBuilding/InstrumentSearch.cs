@@ -28,7 +28,7 @@ namespace InstrumentBuilding
             ByInstrumentId
         }
 
-        public InstrumentLookup(DataCache2 dataCache, InstrumentCache parent)
+        public InstrumentLookup(DataCache2 dataCache, App.DataSource.InstrumentCache parent)
         {
             this.dataCache = dataCache;
             instrumentCache = parent;
@@ -821,7 +821,7 @@ namespace InstrumentBuilding
             var req = new ValueRecord();
             // Convert.ToInt32 throws for an instrument id that is not numeric.
             req.Number = System.Convert.ToInt32(instrument.InstrumentId);
-            var route = dataCache.RouteCache.__n3a3e7d6eda422efb6df80610(instrument.RouteName);
+            var route = dataCache.RouteCache.FindRouteByName(instrument.RouteName);
             if (route != null)
             {
                 req.OptionalNumber = route.QuoteRouteId;
@@ -895,7 +895,7 @@ namespace InstrumentBuilding
         readonly System.Collections.Specialized.OrderedDictionary filterResults = new System.Collections.Specialized.OrderedDictionary();
         readonly System.Collections.Specialized.OrderedDictionary assetInstruments = new System.Collections.Specialized.OrderedDictionary();
         readonly DataCache2 dataCache;
-        readonly InstrumentCache instrumentCache;
+        readonly App.DataSource.InstrumentCache instrumentCache;
         const int MaxAssetCacheSize = 500;
     }
 

@@ -53,6 +53,24 @@ namespace InstrumentLimits {
       }
     }
 
+    // The names the instrument builder sets the bands of a strike under.
+    public double LowLimit {
+      get { return LowerLimit; }
+      set { LowerLimit = value; }
+    }
+
+    public double HighLimit {
+      get { return UpperLimit; }
+      set { UpperLimit = value; }
+    }
+
+    public global::Trading.PriceLimits.ResultCode LimitMeasure {
+      get { return (global::Trading.PriceLimits.ResultCode)LimitKind; }
+      set { LimitKind = (QuoteFeedState)value; }
+    }
+
+    public global::Trading.PriceLimits.ResultCode CalcType => LimitMeasure;
+
     public bool IsExactLimit {
       get {
         // With Closed the stored limits are prices already, so they are shown as they are.

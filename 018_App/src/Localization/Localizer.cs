@@ -14,7 +14,7 @@ namespace Localization
 	/// is hidden: the item it names is not shown. The lookups go by many names in the callers; each
 	/// group below is one lookup.
 	/// </summary>
-	public class Localizer
+	public partial class Localizer
 	{
 		public const string HiddenMarker = "#hidden#";
 
@@ -89,6 +89,8 @@ namespace Localization
 		public static string getProperty(string key) { return GetString(key); }
 		public static string aaqt(string key) { return GetString(key); }
 		public static string aajr(string key) { return GetString(key); }
+		public static string GetStringForKey(string key) { return GetString(key); }
+		public static string GetTranslation(string key, string[] parameters, string language) { return GetString(key, parameters, language); }
 		public static string aari(string key) { return GetString(key); }
 		public static string aaqn(string key) { return GetString(key); }
 		public static string __n8d65d341c7c2363f50df522e(string key) { return GetString(key); }
@@ -125,6 +127,7 @@ namespace Localization
 		public static string GetByLanguage(string key, string language) { return GetString(key, language); }
 		public static string GetLanguageString(string key, string language) { return GetString(key, language); }
 		public static string GetLocalizedString(string key, string language) { return GetString(key, language); }
+		public static string LocalizeFor(string key, string language) { return GetString(key, language); }
 		public static string TranslateTo(string key, string language) { return GetString(key, language); }
 		public static string Translit(string key, string language) { return GetString(key, language); }
 		public static string GetConfigValue(string key, string language) { return GetString(key, language); }
@@ -205,6 +208,7 @@ namespace Localization
 		public static bool ContainsText(string key) { return IsHidden(key); }
 		public static bool aaqr(string key) { return IsHidden(key); }
 		public static bool aaqy(string key) { return IsHidden(key); }
+		public static bool aajv(string key) { return IsHidden(key); }
 		public static bool __nfd425c7f5da1fc3f95feb648(string key) { return IsHidden(key); }
 		public static bool __n5e80c65534a511a1be16e05f(string key) { return IsHidden(key); }
 
@@ -234,6 +238,8 @@ namespace Localization
 		public static bool TranslationExists(string key) { return HasKey(key); }
 		public static bool TranslationAvailable(string key) { return HasKey(key); }
 		public static bool HasProperty(string key) { return HasKey(key); }
+		public static bool KeyExists(string key) { return HasKey(key); }
+		public static bool IsTranslationNotFound(string key) { return !HasKey(key); }
 
 		// ---- the language ----
 
@@ -260,10 +266,17 @@ namespace Localization
 
 		public static string GetLanguage() { return GetCurrentLanguage(); }
 
+		/// <summary>
+		/// Switches the texts to the language, and reloads the texts the program keeps ready-made
+		/// (order statuses, sides, rejection reasons: Localizer.2.cs).
+		/// </summary>
 		public static void SetLanguage(string language)
 		{
 			Localization2.CurrentLocale = language;
+			Localizer.OnLanguageChanged();
 		}
+
+		static partial void OnLanguageChanged();
 
 		public static void SetLocalization(string language) { SetLanguage(language); }
 

@@ -2,7 +2,7 @@ namespace MarketData
 {
     public class VwapSettings : System.IEquatable<VwapSettings>
     {
-        private OrderTypes.IInstrument _tradable;
+        private IInstrument _tradable;
         private bool _isHistoryLoad;
         private bool _loadFromDataBase;
         private com.TalnoNor.Trading.VWAP.VWAPCalculationCycle _cycle;
@@ -11,7 +11,7 @@ namespace MarketData
         private int _spreadId;
         private DateRange _dataCorrection;
 
-        public OrderTypes.IInstrument Instrument
+        public IInstrument Instrument
         {
             get => this._tradable;
             set => this._tradable = value;

@@ -19,8 +19,6 @@ namespace OrderTypes
 
         public string SeriesGroupName { get; }
 
-        public DateTime ExpiryDate => Date;
-
         public int CompareTo(ExpiryDate other)
         {
             if (other == null)

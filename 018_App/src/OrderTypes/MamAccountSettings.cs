@@ -28,7 +28,7 @@ namespace OrderTypes
         /// </summary>
         public  void SetAccount(com.TalnoNor.Trading.cache.Account mamAccount)
         {
-            System.Collections.Generic.Dictionary<string, com.TalnoNor.Trading.cache.Account> accounts = TradeHistory.TradeApplication.Instance.TradeManager.vka();
+            System.Collections.Generic.Dictionary<string, com.TalnoNor.Trading.cache.Account> accounts = TradeHistory.TradeApplication.Instance.TradeManager.GetAccountsOfCurrentUser();
             // Keyed by AccountLogin, so an account whose login is not in the dictionary ends up
             // unlinked even if the object itself is not null.
             this.linkedAccount = ((mamAccount != null && accounts.ContainsKey(mamAccount.AccountLogin)) ? accounts[mamAccount.AccountLogin] : null);

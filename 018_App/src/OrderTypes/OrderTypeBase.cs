@@ -549,7 +549,7 @@ namespace OrderTypes
       if( Localization2.IsHiddenLocale( OrderTypeMapper.GetPropertyKey( orderTypeID ) ) )
         return false;
 
-      Route route = instrument.DataCache.axko.__n3a3e7d6eda422efb6df80610( LRouteName );
+      Route route = instrument.DataCache.RouteCache.FindRouteByName( LRouteName );
       // The route must exist and allow the type; the instrument's own check applies only when
       // checkSession is set.
       return route != null

@@ -1,3 +1,4 @@
+using NumberFormatter = Trading.Orders.CachedInstrument;
 using TradeDirection = Trading.Orders.OptionStyleKind;
 using System;
 using System.Runtime.CompilerServices;
@@ -366,12 +367,12 @@ namespace OrderTypes
                 // tradable id and route differ, without resubscribing.
                 if (TradableId != posMsg.TradableId && RouteId != posMsg.RouteId)
                 {
-                    this.instrument = this.dataCache.Instruments.__n6f43aa4e9e98a042f5aa9a11(posMsg.TradableId, posMsg.RouteId);
+                    this.instrument = this.dataCache.Instruments.GetInstrumentByTradableIdRouteId(posMsg.TradableId, posMsg.RouteId);
                 }
             }
             else
             {
-                IInstrument instrument = this.dataCache?.Instruments.__n6f43aa4e9e98a042f5aa9a11(posMsg.TradableId, posMsg.RouteId);
+                IInstrument instrument = this.dataCache?.Instruments.GetInstrumentByTradableIdRouteId(posMsg.TradableId, posMsg.RouteId);
                 // Resubscribes only when both tradable id and route change, so quote handlers
                 // follow the new instrument.
                 if (instrument != null && this.instrument != null && this.instrument.TradableId != instrument.TradableId && this.instrument.RouteId != instrument.RouteId)
@@ -443,7 +444,7 @@ namespace OrderTypes
             // price wins.
             if (ProtectiveOrder.ShouldUseSessionQuotes(this.instrument))
             {
-                com.TalnoNor.Trading.message.Quote3Message lastTrade = this.dataCache.TradeConnection.axnk.GetLastTrade(this.instrument?.InstrumentDescription);
+                com.TalnoNor.Trading.message.Quote3Message lastTrade = this.dataCache.TradeConnection.ActiveCache.GetLastTrade(this.instrument?.InstrumentDescription);
                 if (lastTrade != null)
                 {
                     newQuote(lastTrade);
@@ -540,6 +541,23 @@ namespace OrderTypes
 		public void SetAvailableForSell(double amount) => SetAmountForSellOrders(amount);
 
 		public void StartTracking() => Subscribe();
+
+		// The getters the position panels call (IPosition is this class).
+		public IInstrument GetInstrument() => Instrument;
+
+		public com.TalnoNor.Trading.cache.Account GetAccount() => Account;
+
+		public string GetPositionId() => PositionId;
+
+		public double GetOpenPrice() => Price;
+
+		public double GetAveragePrice() => AveragePrice;
+
+		public double GetRealizedProfit() => RealizedPl;
+
+		public ProtectiveOrder GetStopLossOrder() => StopLossOrder;
+
+		public ProtectiveOrder GetTakeProfitOrder() => TakeProfitOrder;
 
 		public ProtectiveOrder StopLoss2
 		{
@@ -643,7 +661,7 @@ namespace OrderTypes
 				com.TalnoNor.Trading.message.Quote1Message quote = this.instrument.GetLastQuote(com.TalnoNor.Trading.cache.QuoteValid.Last);
 				if (quote == null && this.instrument.DataCache.TradeConnection != null)
 				{
-					quote = this.instrument.DataCache.TradeConnection.vjp(this.instrument);
+					quote = this.instrument.DataCache.TradeConnection.GetInstrumentLastQuote(this.instrument);
 				}
 				// Forwards and the trade manager connection skip the initial quote.
 				if (quote != null && this.instrument.InstrType != LorbeVik.Cache.Instruments.InstrumentTypeEnum.FORWARD && this.dataCache.TradeConnection != TradeHistory.TradeApplication.TradePanel.TradeManager)
@@ -652,7 +670,7 @@ namespace OrderTypes
 				}
 				if (this.dataCache.TradeConnection != null && ProtectiveOrder.ShouldUseSessionQuotes(this.instrument))
 				{
-					com.TalnoNor.Trading.message.Quote3Message lastTrade = this.dataCache.TradeConnection.axnk.GetLastTrade(this.instrument?.InstrumentDescription);
+					com.TalnoNor.Trading.message.Quote3Message lastTrade = this.dataCache.TradeConnection.ActiveCache.GetLastTrade(this.instrument?.InstrumentDescription);
 					if (lastTrade != null)
 					{
 						newQuote(lastTrade);
@@ -1077,14 +1095,14 @@ namespace OrderTypes
             request.Price = Amount;
             request.BatchId = 0L;
             request.Comment = PositionId;
-            request.adms = Account;
+            request.Account = Account;
             request.DisplayQuantity = Operation;
             request.Quantity = 50000;
             request.StopPrice = 0.0;
             request.Origin = Placed_from;
             // Time in force is the first one the route allows, in order 10011, 10010, 10008,
             // 11003. If none is allowed it stays unset.
-            com.TalnoNor.Trading.cache.Route route = TradeHistory.TradeApplication.Instance.TradeManager.DCache.RouteCache.__n3a3e7d6eda422efb6df80610(RouteName);
+            com.TalnoNor.Trading.cache.Route route = TradeHistory.TradeApplication.Instance.TradeManager.DCache.RouteCache.FindRouteByName(RouteName);
             if (route != null)
             {
                 if (route.IsAllowableTif(10011, 10031))

@@ -10,6 +10,7 @@ using Indicators;
 using TradeHistory;
 using LorbeVik.Cache.Instruments;
 using LorbeVik.Cache.Orders;
+using AlertLevel = com.TalnoNor.Trading.cache.AlertLevel;
 
 namespace OrderTypes
 {
@@ -687,7 +688,7 @@ namespace OrderTypes
 		/// </summary>
 		public void Subscribe()
 		{
-			this.instrument = this.dataCache.Instruments.FindByTradableId(this.TradableId, this.RouteId);
+			this.instrument = this.dataCache.Instruments.GetInstrumentByTradableIdRouteId(this.TradableId, this.RouteId);
 			if (this.instrument != null && this.DataCache.IsReady)
 			{
 				this.ExpiryYear = this.instrument.ExpDate.Year;
@@ -699,7 +700,7 @@ namespace OrderTypes
 				Quote1Message quote1Message = this.instrument.GetLastQuote(QuoteValid.Last);
 				if (quote1Message == null && this.instrument.DataCache.TradeConnection != null)
 				{
-					quote1Message = this.instrument.DataCache.TradeConnection.RequestLastQuote(this.instrument);
+					quote1Message = this.instrument.DataCache.TradeConnection.GetInstrumentLastQuote(this.instrument);
 				}
 				// Quotes are pushed and listeners attached only when the cache's connection is not
 				// the trade panel's manager; forwards get no initial quote.
@@ -742,7 +743,7 @@ namespace OrderTypes
 			// newQuote can be called twice.
 			if (this.dataCache.TradeConnection != null && ProtectiveOrder.ShouldUseSessionQuotes(this.instrument))
 			{
-				Quote3Message lastTrade = this.dataCache.TradeConnection.TradesCache.GetLastTrade((this.instrument != null) ? this.instrument.InstrumentDescription : null);
+				Quote3Message lastTrade = this.dataCache.TradeConnection.GetLastTrade((this.instrument != null) ? this.instrument.InstrumentDescription : null);
 				if (lastTrade != null)
 				{
 					this.newQuote(lastTrade);

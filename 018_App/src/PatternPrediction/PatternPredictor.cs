@@ -32,7 +32,7 @@ namespace PatternPrediction
         /// Does nothing for a null instrument. Otherwise the processed bars are removed from
         /// fileData, keeping only the last window so a later call can continue from there.
         /// </summary>
-        public void ProcessBars(List<BaseInterval> fileData, OrderTypes.IInstrument instrument)
+        public void ProcessBars(List<BaseInterval> fileData, IInstrument instrument)
         {
             if (instrument == null)
             {

@@ -20,7 +20,7 @@ namespace PriceLadder
         /// <summary>
         /// Инструмент.
         /// </summary>
-        private OrderTypes.IInstrument ins;
+        private IInstrument ins;
 
         /// <summary>
         /// Размер ячейки для тика в пикселях.
@@ -35,7 +35,7 @@ namespace PriceLadder
         /// <summary>
         /// Инструмент.
         /// </summary>
-        public OrderTypes.IInstrument Instrument { get => ins; set => ins = value; }
+        public IInstrument Instrument { get => ins; set => ins = value; }
 
 
         /// <summary>

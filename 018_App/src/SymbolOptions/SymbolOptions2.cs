@@ -14,6 +14,12 @@ namespace SymbolOptions
         Deferred = 2,
         Verbose = 4,
         Partial = 3,
-        All = 7
+        All = 7,
+        // The kinds of instruments a lookup lists: other instruments, options, forwards, and the
+        // user's portfolio (synthetic) instruments.
+        Other = Fast,
+        Options = Deferred,
+        Forwards = Verbose,
+        Portfolio = 8
     }
 }

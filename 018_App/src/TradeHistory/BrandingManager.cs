@@ -18,6 +18,8 @@ using Charting;
 using Charting2;
 using Connections;
 using Utilities;
+using bll = Charting.ProxyIni;
+using bln = Charting.SettingsTemplate;
 
 namespace TradeHistory
 {

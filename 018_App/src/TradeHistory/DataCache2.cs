@@ -55,6 +55,8 @@ namespace TradeHistory
     using Rules = com.TalnoNor.Trading.cache.Rules;
     using TradeDirection = Trading.Orders.OptionStyleKind;
     using ViewMode = OrderTypes.ViewMode;
+    using ExternalLinkCache = ExternalLinking.ExternalLinkCache;
+    using ReportService = Reports.ReportCache;
 	public class DataCache2 : ConnectionBase
 	{
 		public SettingsChangedHandler SyncCallback;

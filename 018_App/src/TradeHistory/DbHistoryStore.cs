@@ -27,7 +27,7 @@ namespace TradeHistory
         /// createTickInsertCommand.
         /// </summary>
         private const int TICK_FIELDS_COUNT = 8;
-        public bool IsConnected
+        public bool IsReady
         {
             get
             {
@@ -301,7 +301,7 @@ namespace TradeHistory
                 {
                     return;
                 }
-                List<TimeRange> intervals = GetIntervals(descriptionParams.DescriptionId);
+                List<TimeRange> intervals = GetSavedIntervals(descriptionParams.DescriptionId);
                 List<TimeRange> resIntervals = new List<TimeRange>();
                 // Keeps request ranges that end before `from` and cuts a range that contains
                 // `from` so it ends at from - 1. Ranges starting at or after `from` are dropped.
@@ -387,8 +387,8 @@ namespace TradeHistory
                             prms[4] = (double)bar["low"];
                             // Columns added by later schema versions are NULL in rows written
                             // before the upgrade, so each one has a fallback. Volume becomes NaN,
-                            // open_interest 0, aggressor_flag NonRoundLot, day_bar_real_time null
-                            // and sub_id_date 0. SessionId and SubId keep the BaseInterval
+                            // open_interest 0, aggressor_flag NotSet, day_bar_real_time null
+                            // and sub_id_date 0. Session and LastQuoteId keep the BaseInterval
                             // defaults.
                             prms[5] = reader.IsDBNull(5) ? double.NaN : (double)bar["volume"];
                             if (!reader.IsDBNull(6))
@@ -400,19 +400,19 @@ namespace TradeHistory
                             // The open_interest column holds SequenceNumber in every table. The
                             // MergeAndSave methods write it there and the loaders read it back.
                             barItem.SequenceNumber = reader.IsDBNull(7) ? 0 : (int)(Int64)bar["open_interest"];
-                            barItem.AggressorFlag = reader.IsDBNull(8) ? Quote3Message.AgressorFlagType.NonRoundLot : (Quote3Message.AgressorFlagType)(int)(long)bar["aggressor_flag"];
-                            barItem.DayBarRealTime = reader.IsDBNull(9) ? (long?)null : (long)bar["day_bar_real_time"];
+                            barItem.AgressorFlag = reader.IsDBNull(8) ? Quote3Message.AgressorFlagType.NotSet : (Quote3Message.AgressorFlagType)(int)(long)bar["aggressor_flag"];
+                            barItem.ExtraTicks = reader.IsDBNull(9) ? (long?)null : (long)bar["day_bar_real_time"];
                             if (!reader.IsDBNull(10))
                             {
-                                barItem.SessionId = (MainTypes)(byte)(Int64)bar["session_id"];
+                                barItem.Session = (MainTypes)(byte)(Int64)bar["session_id"];
                             }
 
                             if (!reader.IsDBNull(11))
                             {
-                                barItem.SubId = (int)(Int64)bar["sub_id"];
+                                barItem.LastQuoteId = (int)(Int64)bar["sub_id"];
                             }
 
-                            barItem.SubIdDate = reader.IsDBNull(12) ? 0 : (Int64)bar["sub_id_date"];
+                            barItem.LastQuoteIdDate = reader.IsDBNull(12) ? 0 : (Int64)bar["sub_id_date"];
                             res.Add(barItem);
                         }
                     }
@@ -455,16 +455,16 @@ namespace TradeHistory
                             var bi = baseIntervals[i];
                             if (Isaved(bi, intervalsToSave))
                             {
-                                // Prices is read as open, close, high, low in indexes 0 to 3,
+                                // Values is read as open, close, high, low in indexes 0 to 3,
                                 // while the column list is open, high, low, close. That is why the
                                 // indexes go 0, 2, 3, 1 for parameters 0 to 3.
-                                command.Parameters[0].Value = bi.Prices[0];
+                                command.Parameters[0].Value = bi.Values[0];
 
-                                command.Parameters[1].Value = bi.Prices[2];
+                                command.Parameters[1].Value = bi.Values[2];
 
-                                command.Parameters[2].Value = bi.Prices[3];
+                                command.Parameters[2].Value = bi.Values[3];
 
-                                command.Parameters[3].Value = bi.Prices[1];
+                                command.Parameters[3].Value = bi.Values[1];
 
                                 command.Parameters[4].Value = descriptionId;
 
@@ -472,19 +472,19 @@ namespace TradeHistory
 
                                 command.Parameters[6].Value = bi.Volume;
 
-                                command.Parameters[7].Value = bi.Ticks;
+                                command.Parameters[7].Value = bi.TickCount;
 
                                 command.Parameters[8].Value = bi.SequenceNumber;
 
-                                command.Parameters[9].Value = (int)bi.AggressorFlag;
+                                command.Parameters[9].Value = (int)bi.AgressorFlag;
 
-                                command.Parameters[10].Value = bi.DayBarRealTime;
+                                command.Parameters[10].Value = bi.ExtraTicks;
 
-                                command.Parameters[11].Value = (int)(byte)bi.SessionId;
+                                command.Parameters[11].Value = (int)(byte)bi.Session;
 
-                                command.Parameters[12].Value = bi.SubId;
+                                command.Parameters[12].Value = bi.LastQuoteId;
 
-                                command.Parameters[13].Value = bi.SubIdDate;
+                                command.Parameters[13].Value = bi.LastQuoteIdDate;
                                 command.ExecuteNonQuery();
                             }
                         }
@@ -532,12 +532,12 @@ namespace TradeHistory
                             tick.SequenceNumber = reader.IsDBNull(4) ? 0 : (int)(Int64)reader_tick["open_interest"];
                             if (!reader.IsDBNull(5))
                             {
-                                tick.SessionId = (MainTypes)(byte)(Int64)reader_tick["session_id"];
+                                tick.Session = (MainTypes)(byte)(Int64)reader_tick["session_id"];
                             }
 
                             if (!reader.IsDBNull(6))
                             {
-                                tick.SubId = (int)(Int64)reader_tick["sub_id"];
+                                tick.LastQuoteId = (int)(Int64)reader_tick["sub_id"];
                             }
                             res.Add(tick);
                         }
@@ -584,9 +584,9 @@ namespace TradeHistory
                             // Parameter order must follow the column list in
                             // createTickInsertCommand: bid, ask, description_id, volume, time,
                             // open_interest, session_id, sub_id.
-                            command.Parameters[x++].Value = bi.Prices[0];
+                            command.Parameters[x++].Value = bi.Values[0];
 
-                            command.Parameters[x++].Value = bi.Prices[1];
+                            command.Parameters[x++].Value = bi.Values[1];
 
                             command.Parameters[x++].Value = descriptionId;
 
@@ -596,9 +596,9 @@ namespace TradeHistory
 
                             command.Parameters[x++].Value = bi.SequenceNumber;
 
-                            command.Parameters[x++].Value = (int)(byte)bi.SessionId;
+                            command.Parameters[x++].Value = (int)(byte)bi.Session;
 
-                            command.Parameters[x++].Value = bi.SubId;
+                            command.Parameters[x++].Value = bi.LastQuoteId;
                         }
                     }
                     // Flushes the partial batch. x counts filled parameters, so x / 8 is the row
@@ -689,19 +689,19 @@ namespace TradeHistory
                             t.LeftTicks = t.RightTicks = dateTimeTicks;
                             // open_interest and aggressor_flag are read here without a NULL check.
                             t.SequenceNumber = (int)(Int64)trade["open_interest"];
-                            t.AggressorFlag = (Quote3Message.AgressorFlagType)(int)(Int64)trade["aggressor_flag"];
+                            t.AgressorFlag = (Quote3Message.AgressorFlagType)(int)(Int64)trade["aggressor_flag"];
                             if (buyerSeller != dbnull)
                             {
-                                t.BuyerSellerStatus = new PackedFieldId((int)(Int64)buyerSeller);
+                                t.Brokers = new PackedFieldId((int)(Int64)buyerSeller);
                             }
                             if (!reader.IsDBNull(6))
                             {
-                                t.SessionId = (MainTypes)(byte)(Int64)trade["session_id"];
+                                t.Session = (MainTypes)(byte)(Int64)trade["session_id"];
                             }
 
                             if (!reader.IsDBNull(7))
                             {
-                                t.SubId = (int)(Int64)trade["sub_id"];
+                                t.LastQuoteId = (int)(Int64)trade["sub_id"];
                             }
 
                             res.Add(t);
@@ -738,7 +738,7 @@ namespace TradeHistory
                     {
                         if (Isaved(bi, intervalsToSave))
                         {
-                            command.Parameters[0].Value = bi.Prices[0];
+                            command.Parameters[0].Value = bi.Values[0];
 
                             command.Parameters[1].Value = descriptionId;
 
@@ -748,16 +748,16 @@ namespace TradeHistory
 
                             command.Parameters[4].Value = bi.SequenceNumber;
 
-                            command.Parameters[5].Value = (int)bi.AggressorFlag;
+                            command.Parameters[5].Value = (int)bi.AgressorFlag;
 
                             // The buyer/seller value is stored as its source id and rebuilt with
                             // new PackedFieldId in LoadQuotes and LoadPeriodBars. NULL means no
                             // status.
-                            command.Parameters[6].Value = bi.BuyerSellerStatus.HasValue ? (int?)bi.BuyerSellerStatus.Value.GetSourceId() : (int?)null;
+                            command.Parameters[6].Value = bi.Brokers.HasValue ? (int?)bi.Brokers.Value.GetSourceId() : (int?)null;
 
-                            command.Parameters[7].Value = (int)(byte)bi.SessionId;
+                            command.Parameters[7].Value = (int)(byte)bi.Session;
 
-                            command.Parameters[8].Value = bi.SubId;
+                            command.Parameters[8].Value = bi.LastQuoteId;
                             command.ExecuteNonQuery();
                         }
                     }
@@ -772,11 +772,11 @@ namespace TradeHistory
         }
 
         
-        public List<TimeRange> GetIntervals(int descriptionId)
+        public List<TimeRange> GetSavedIntervals(int descriptionId)
         {
             List<TimeRange> res = new List<TimeRange>();
             // Returns an empty list when the connection is closed, rather than throwing.
-            if (!IsConnected)
+            if (!IsReady)
             {
                 return res;
             }
@@ -1024,13 +1024,13 @@ namespace TradeHistory
                                         (double)trade["volume"] },
                                         period, 0);
                                     hm.SequenceNumber = reader.IsDBNull(3) ? 0 : (int)(Int64)trade["open_interest"];
-                                    // A NULL aggressor_flag becomes NonRoundLot and a NULL
+                                    // A NULL aggressor_flag becomes NotSet and a NULL
                                     // open_interest becomes 0, as in LoadBars.
-                                    hm.AggressorFlag = reader.IsDBNull(4) ? Quote3Message.AgressorFlagType.NonRoundLot : (Quote3Message.AgressorFlagType)(int)(Int64)trade["aggressor_flag"];
+                                    hm.AgressorFlag = reader.IsDBNull(4) ? Quote3Message.AgressorFlagType.NotSet : (Quote3Message.AgressorFlagType)(int)(Int64)trade["aggressor_flag"];
 
                                     if (!reader.IsDBNull(5))
                                     {
-                                        hm.BuyerSellerStatus = new PackedFieldId((int)(Int64)trade["buyer_seller"]);
+                                        hm.Brokers = new PackedFieldId((int)(Int64)trade["buyer_seller"]);
                                     }
                                     res.Add(hm);
                                 }
@@ -1070,7 +1070,7 @@ namespace TradeHistory
             return res;
         }
 
-        public byte[] GetSortedHistoryTimeInTicksArray(DbTables tableName, int descriptionId, long from, long to)
+        public byte[] GetVolumeTicks(DbTables tableName, int descriptionId, long from, long to)
         {
             // Counted before -1 is replaced, since CountRecords itself treats -1 as "no bound".
             long count = CountRecords(descriptionId, tableName, from, to);

@@ -83,6 +83,7 @@ namespace TradeHistory
 		public bool IsInLots { get { return this.IsQuantityInLots; } }
 		public bool axxc { get { return this.IsQuantityInLots; } }
 		public bool GetShowLots() { return this.IsQuantityInLots; }
+		public bool ShowVolumeInLots() { return this.IsQuantityInLots; }
 		public bool AmountInUnit() { return !this.IsQuantityInLots; }
 
 		/// <summary>
@@ -121,6 +122,13 @@ namespace TradeHistory
 			return this.Client?.ActiveTimeZone ?? TimeZoneInfo.Local;
 		}
 
+		public TimeZoneInfo getTimeZoneInfo() { return this.GetTimeZone(); }
+
+		public string GetTimeZoneName()
+		{
+			return this.GetTimeZone().DisplayName;
+		}
+
 		/// <summary>
 		/// A UTC time as the user sees it.
 		/// </summary>
@@ -147,6 +155,10 @@ namespace TradeHistory
 		public DateTime ServerTimeToTerminalTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		public DateTime ConvertLocalToUtc(DateTime time, DataCache2 dc) { return this.ToServerTime(time, dc); }
 		public DateTime wxt(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime ConvertToZone(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime ToDisplayTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime ConvertTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime ConvertFromZone(DateTime time, DataCache2 dc, bool checkTimeForDayHighLight) { return this.ToServerTime(time, dc, checkTimeForDayHighLight); }
 		public DateTime __nbadb628f5ede346e70c3451c(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 
 		/// <summary>

@@ -12,10 +12,16 @@ namespace TradeHistory
 	/// <summary>
 	/// A new field defaults to Stopped (0).
 	/// </summary>
+	/// <summary>
+	/// The context an instrument is built in: the default one (None), or for one route only.
+	/// </summary>
 	public enum ServiceState
 	{
 		Stopped = 0,
-		Started = 1
+		Started = 1,
+		None = Stopped,
+		ay_DEFAULT = Stopped,
+		ay_FOR_THIS_ROUTE = Started
 	}
 
 	public delegate void SubscribeVendorHandler(QuoteController sender, SubscriptionList subscribeVendorMessage);

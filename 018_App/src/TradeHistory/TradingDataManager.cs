@@ -19,7 +19,7 @@ namespace TradeHistory
     {
         private Accounts2.AggregatedCache accountCache;
         private Trading.Routing.RouteProvider routeProvider;
-        private Reports.ReportService reportService;
+        private Reports.MultiReportCache reportService;
         private readonly Trading.Events.PriceFeedSource priceFeedSource;
         private readonly App.Caching.AggregatedOrderCache orderCache;
         private readonly App.DataSource.InstrumentStore instrumentStore;
@@ -100,7 +100,7 @@ namespace TradeHistory
         {
             this.accountCache = new Accounts2.AggregatedCache(this);
             this.routeProvider = new Trading.Routing.RouteProvider(this);
-            this.reportService = new Reports.ReportService(this);
+            this.reportService = new Reports.MultiReportCache(this);
             this.priceFeedSource = new Trading.Events.PriceFeedSource(this);
             this.orderCache = new App.Caching.AggregatedOrderCache(this);
             this.instrumentStore = new App.DataSource.InstrumentStore(this);
@@ -150,6 +150,11 @@ namespace TradeHistory
         {
             get { return this.orderCache; }
         }
+
+        /// <summary>
+        /// The user's portfolio (synthetic) instruments, kept beside the connections' ones.
+        /// </summary>
+        public App.DataSource.IInstrumentRegistry PortfolioLookup => (this.PortfolioStore as App.DataSource.InstrumentLookupAggregator)?.LocalInstruments;
 
         public App.DataSource.InstrumentCache2 PortfolioStore
         {
@@ -1033,6 +1038,18 @@ namespace TradeHistory
             if (this.ReportReceived != null)
             {
                 this.ReportReceived(sender, reportMessage);
+            }
+        }
+
+        /// <summary>
+        /// Tells the listeners that a connection's account list changed (an account came or went).
+        /// </summary>
+        public void vkg()
+        {
+            DataCache2 cache = this.DCache;
+            if (cache != null)
+            {
+                this.OnAccountsUpdated(cache, cache.AccountCache.GetAccounts().ToArray());
             }
         }
 

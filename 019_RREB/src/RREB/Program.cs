@@ -16,7 +16,6 @@ namespace RREB
         /// </summary>
         static Starter()
         {
-            Bootstrapper.Initialize();
             IntegrityMonitor.VerifyIntegrity();
         }
 
@@ -120,8 +119,6 @@ namespace RREB
 
                 TradeServices.AppInfo.LogPaths(TradeHistory.TradeApplication.Instance);
                 TradeHistory.TradeApplication.Instance.CheckTransferSettings();
-
-                Preloading.Preloader.Initialize();
 
                 Screens.MainForm mainForm = Screens.MainForm.Instance;
 

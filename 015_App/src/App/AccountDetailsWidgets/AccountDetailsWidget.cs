@@ -646,7 +646,7 @@ namespace App.AccountDetailsWidgets {
             // control.
             if (itemsBorder != null) {
                 var borderBounds = new Rectangle(itemsBounds.Left, itemsBounds.Top, menuBounds.Right - itemsBounds.Left, menuBounds.Bottom - itemsBounds.Top);
-                Ui.GraphicsHelper.DrawRectangle(e.Graphics, itemsBorder, borderBounds, 0, 0, 0, 0);
+                GraphicsHelper.DrawRectangle(e.Graphics, itemsBorder, borderBounds, 0, 0, 0, 0);
             }
         }
 
@@ -737,7 +737,7 @@ namespace App.AccountDetailsWidgets {
 
             if (currentTooltip != information) {
                 currentTooltip = information;
-                Tooltips.TooltipManager.GetInstance().Show(this, currentTooltip, Tooltips.TooltipPlacement.Bottom, RectangleToScreen(bounds),true,false);
+                TooltipManager.GetInstance().Show(this, currentTooltip, Tooltips.TooltipPlacement.Bottom, RectangleToScreen(bounds),true,false);
             }
         }
 
@@ -864,7 +864,7 @@ namespace App.AccountDetailsWidgets {
                 gr.FillRectangle(background, buttonRect);
             }
             if (border != null) {
-                Ui.GraphicsHelper.DrawRectangle(gr, border, buttonRect, 0, 0, 0, 0);
+                GraphicsHelper.DrawRectangle(gr, border, buttonRect, 0, 0, 0, 0);
             }
             if (image != null) {
                 var location = Ui.ThemeHost.GetCenteredImageBounds(buttonRect, image.Size);

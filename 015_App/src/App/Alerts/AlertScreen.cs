@@ -19,7 +19,6 @@ using OrderEntry2;
 using Bindings2;
 using Screens;
 using Controls2;
-using OffsetMode;
 using Instruments2;
 using Core2;
 using Resources;

@@ -1,6 +1,5 @@
 using HotKeys;
 using com.TalnoNor.Trading.util;
-using AppContext2;
 using AccountsPanel;
 using Calendar;
 using Contracts;

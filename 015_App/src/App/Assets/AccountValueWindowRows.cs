@@ -4,7 +4,6 @@ using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using AccountsPanel;
 using AccountsUi;
-using AppContext2;
 using Calendar;
 using Contracts;
 using HotKeys;

@@ -137,7 +137,7 @@ namespace App.Assets
     /// A table row for one asset held by one account, refreshed on quote updates and on asset
     /// snapshot changes.
     /// </summary>
-    public class AssetTableItem : AccountsPanel.ItemBase, Contracts.IQuickTableItem, IOrderEntryView.IQuoteListener, IQuickTableModel, IDisposable
+    public class AssetTableItem : AccountsPanel.ItemBase, Contracts.IQuickTableItem, IQuoteListener, IQuickTableModel, IDisposable
     {
         private static int _idCounter = 0;
 

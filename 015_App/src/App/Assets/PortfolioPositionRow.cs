@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using com.TalnoNor.Trading.util;
 using AccountsPanel;
-using AppContext2;
 using Calendar;
 using Contracts;
 using Localization;

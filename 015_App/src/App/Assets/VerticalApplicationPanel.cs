@@ -5,7 +5,6 @@ using System.Drawing;
 using com.TalnoNor.Trading.controls.cache;
 using com.TalnoNor.Trading.util;
 using AppSettings;
-using AppContext2;
 using Localization;
 using Panels;
 using QuickTables;

@@ -865,7 +865,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 						// The DoEvents calls let the status text repaint between long synchronous
 						// steps on the UI thread, so the form does not freeze silently.
 						Application.DoEvents();
-						RssManagement.Application2.DockManager.LoadWorkspace();
+						Application2.DockManager.LoadWorkspace();
 						Application.DoEvents();
 						SetStatusText(Resources.Localizer.GetString("screen.LoginScreen.Populating"));
 						if (Screens.MainForm.Instance.AutoRun)

@@ -676,8 +676,8 @@ namespace App.MutualClosing
 				powerOfAttorneyLabel.Text = Resources.Localizer.GetString("screen.mutual.powerOfAttorney");
 				receivedByLabel.Text = Resources.Localizer.GetString("screen.mutual.ReceivedBy");
 				
-				Controls2.TooltipManager.Instance().SetTooltip(comboPowerOfAttorney, Resources.Localizer.GetString("screen.mutual.powerOfAttorney.Tooltip"), false, false);
-				Controls2.TooltipManager.Instance().SetTooltip(receivedByList, Resources.Localizer.GetString("screen.mutual.ReceivedBy.Tooltip"), false, false);
+				TooltipManager.Instance().SetTooltip(comboPowerOfAttorney, Resources.Localizer.GetString("screen.mutual.powerOfAttorney.Tooltip"), false, false);
+				TooltipManager.Instance().SetTooltip(receivedByList, Resources.Localizer.GetString("screen.mutual.ReceivedBy.Tooltip"), false, false);
 
 				this.HelpRequested += MutualClosingScr_HelpRequested;
 			}

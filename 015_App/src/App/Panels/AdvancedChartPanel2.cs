@@ -196,7 +196,7 @@ namespace App.Panels
             // Auto scaling reports as enabled only when the setting is on, restricted mode is off
             // and the global scale lock is off. The setter stores the raw setting, so reading back
             // right after setting true can still return false.
-            get { return chart.Settings.GetAutoScale() && !com.TalnoNor.Trading.util.Utils.IsRestrictedMode() && !Charting.AdvancedChart.ScaleLocked; }
+            get { return chart.Settings.GetAutoScale() && !com.TalnoNor.Trading.util.Utils.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
             set
             {
                 chart.Settings.SetAutoScale(value);
@@ -207,7 +207,7 @@ namespace App.Panels
         public bool IsLogScaleEnabled
         {
             // The same gating as auto scale applies to log scale.
-            get { return chart.Settings.GetLogScale() && !com.TalnoNor.Trading.util.Utils.IsRestrictedMode() && !Charting.AdvancedChart.ScaleLocked; }
+            get { return chart.Settings.GetLogScale() && !com.TalnoNor.Trading.util.Utils.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
             set
             {
                 chart.Settings.SetLogScale(value);

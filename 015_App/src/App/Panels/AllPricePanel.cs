@@ -9,7 +9,6 @@ using Charting;
 using Controls2;
 using Core2;
 using Instruments2;
-using OffsetMode;
 using Parties;
 using QuickTableControls;
 using Resources;

@@ -3,7 +3,6 @@ using AccountSelection;
 using Controls2;
 using ContextMenus;
 using Instruments2;
-using OffsetMode;
 using Positions;
 using Resources;
 using RssManagement;
@@ -20,6 +19,9 @@ using System.Xml;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
+using HitTestArea = Interop.NativeMethods.MouseAction;
+using Condition2 = OrderTypes.Condition;
+using ConditionOperator = OrderTypes.ComparisonOperator;
 
 
 namespace App.Panels
@@ -99,9 +101,9 @@ namespace App.Panels
                 ToolTipService.Instance().ShowToolTip(refreshControl, toolTipText, TooltipDirection2.TopLeft, refreshControl.RectangleToScreen(currentBounds), true, false);
             }
 
-            if (app.IsLinkingEnabled && app.PendingHitCode != NativeMethods.HitTestArea.Nowhere)
+            if (app.IsLinkingEnabled && app.PendingHitCode != HitTestArea.Nowhere)
             {
-                if (app.PendingHitCode == NativeMethods.HitTestArea.Caption)
+                if (app.PendingHitCode == HitTestArea.Caption)
                 {
                     Point clickPoint = app.DragStartPoint;
                     if (button == MouseButtons.Left && app.DragStartPoint != Point.Empty)
@@ -134,22 +136,22 @@ namespace App.Panels
             }
             else if (app.IsLinkingEnabled)
             {
-                NativeMethods.HitTestArea direction = app.HitTestBorder(ptt);
+                HitTestArea direction = app.HitTestBorder(ptt);
 
                 // When dragging is not locked, every border is treated as caption, so the panel
                 // shows a move cursor and is never resized.
                 if (!app.IsDragLocked)
                 {
-                    if (direction != NativeMethods.HitTestArea.Caption)
+                    if (direction != HitTestArea.Caption)
                     {
-                        direction = NativeMethods.HitTestArea.Caption;
+                        direction = HitTestArea.Caption;
                     }
                 }
                 else
                 {
-                    bool isCornerBorders = direction == NativeMethods.HitTestArea.TopLeft || direction == NativeMethods.HitTestArea.TopRight || direction == NativeMethods.HitTestArea.BottomLeft || direction == NativeMethods.HitTestArea.BottomRight;
-                    bool isVerticalBorders = direction == NativeMethods.HitTestArea.Top || direction == NativeMethods.HitTestArea.Bottom;
-                    bool isHorizontalBorders = direction == NativeMethods.HitTestArea.Left || direction == NativeMethods.HitTestArea.Right;
+                    bool isCornerBorders = direction == HitTestArea.TopLeft || direction == HitTestArea.TopRight || direction == HitTestArea.BottomLeft || direction == HitTestArea.BottomRight;
+                    bool isVerticalBorders = direction == HitTestArea.Top || direction == HitTestArea.Bottom;
+                    bool isHorizontalBorders = direction == HitTestArea.Left || direction == HitTestArea.Right;
 
                     ResizeDirections sizingFlags = app.DockContainer;
 
@@ -158,15 +160,15 @@ namespace App.Panels
                     // panel.
                     if (isCornerBorders && sizingFlags != ResizeDirections.Both)
                     {
-                        direction = NativeMethods.HitTestArea.Caption;
+                        direction = HitTestArea.Caption;
                     }
                     else if (isVerticalBorders && !sizingFlags.HasFlag(ResizeDirections.Vertical))
                     {
-                        direction = NativeMethods.HitTestArea.Caption;
+                        direction = HitTestArea.Caption;
                     }
                     else if (isHorizontalBorders && !sizingFlags.HasFlag(ResizeDirections.Horizontal))
                     {
-                        direction = NativeMethods.HitTestArea.Caption;
+                        direction = HitTestArea.Caption;
                     }
 				}
 				currentCursor = AdvancedForm.ProcessCursor(direction);
@@ -184,7 +186,7 @@ namespace App.Panels
         }
 		public static void ClearHoverState(ApplicationPanelBase app, Control refreshControl) {
             if (app == null) return;
-            app.PendingHitCode = NativeMethods.HitTestArea.Nowhere;
+            app.PendingHitCode = HitTestArea.Nowhere;
 			app.Cursor = Cursors.Default;
             if (app.CurrentHitArea != HeaderButton.HitInVoid)
             {
@@ -199,42 +201,42 @@ namespace App.Panels
 		/// band above Y 30 is Caption. For example, (2, 10) is TopLeft, (50, 2) is Top and (50, 10)
 		/// is Caption.
 		/// </summary>
-		protected NativeMethods.HitTestArea HitTestBorder(Point e) {
+		protected HitTestArea HitTestBorder(Point e) {
 			if (e.X >= 0 && e.X < 5 && e.Y < 20) {
-				return NativeMethods.HitTestArea.TopLeft;
+				return HitTestArea.TopLeft;
 			}
 			if (e.X >= Width - 5 && e.Y < 20) {
-				return NativeMethods.HitTestArea.TopRight;
+				return HitTestArea.TopRight;
 			}
 			if (e.Y < 3) {
-				return NativeMethods.HitTestArea.Top;
+				return HitTestArea.Top;
 			}
 			if (e.Y < 30) {
-				return NativeMethods.HitTestArea.Caption;
+				return HitTestArea.Caption;
 			}
             
             // Bottom corners cover the lowest 20 pixels of the 5-pixel side strips. With Height
             // 200, the point (3, 190) is BottomLeft and (3, 100) is Left.
             if (e.X >= 0 && e.X <= 5 && e.Y > Height - 20) {
-                return NativeMethods.HitTestArea.BottomLeft;
+                return HitTestArea.BottomLeft;
             }
             if (e.X >= 0 && e.X <= 5) {
-				return NativeMethods.HitTestArea.Left;
+				return HitTestArea.Left;
 			}
 			if (e.X >= Width - 5 && e.Y > Height - 20) {
-				return NativeMethods.HitTestArea.BottomRight;
+				return HitTestArea.BottomRight;
 			}
 			if (e.X >= Width - 5) {
-				return NativeMethods.HitTestArea.Right;
+				return HitTestArea.Right;
 			}
 			// The bottom edge is the lowest 5 pixels, tested after the sides so that the side
 			// strips take the bottom corners.
 			if (e.Y >= Height - 5) {
-				return NativeMethods.HitTestArea.Bottom;
+				return HitTestArea.Bottom;
 			}
-			return NativeMethods.HitTestArea.Nowhere;
+			return HitTestArea.Nowhere;
 		}
-		protected void PostNonClientHit(MouseEventArgs e, NativeMethods.HitTestArea code) {
+		protected void PostNonClientHit(MouseEventArgs e, HitTestArea code) {
 			if (e.Button == MouseButtons.Left) {
 				NativeMethods.SendMessage(Handle, 161, (IntPtr)(int)code, IntPtr.Zero);
 			}
@@ -524,7 +526,7 @@ namespace App.Panels
             {
                 for (int i = 0; i < accounts.Count; i++)
                 {
-                    filterConditions.Add(new ColumnCondition(columnIndex,ConditionOperator.Equals, accounts[i].AccountLogin) { sortingOperatorTooltip = "panel.filters.accountlinkingIn" });
+                    filterConditions.Add(new ColumnCondition(columnIndex,ConditionOperator.Equal, accounts[i].AccountLogin) { sortingOperatorTooltip = "panel.filters.accountlinkingIn" });
                 }
             }
             return filterConditions;

@@ -13,7 +13,6 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Controls2;
 using Core2;
 using Resources;
-using OffsetMode;
 using AccountSelection;
 using Docking2;
 using FormActivation;

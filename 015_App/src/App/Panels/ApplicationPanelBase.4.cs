@@ -14,7 +14,6 @@ using com.TalnoNor.Trading.util;
 using Controls2;
 using Core2;
 using Menus;
-using OffsetMode;
 using QuickTableControls;
 using Resources;
 using Screens;

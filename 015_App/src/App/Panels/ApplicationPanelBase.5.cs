@@ -17,6 +17,9 @@ namespace App.Panels
     using System.Text;
     using System.Windows.Forms;
     using System.Xml;
+using Alert = OrderTypes.Alert;
+using ConditionGroup = OrderTypes.ConditionGroup;
+using ConditionOperator = OrderTypes.ComparisonOperator;
 
     /// <summary>
     /// Definition of main data widget
@@ -25,9 +28,9 @@ namespace App.Panels
     public abstract partial class ApplicationPanelBase 
         : Docking2.FormBase
         , Resources.IPropertyProvider
-        , OffsetMode.IDockable
-        , OffsetMode.IQuoteListener
-        , AccountSelection.IPanelProvider
+        , IDockable
+        , IQuoteListener
+        , IPanelProvider
         , Resources.ISettingsSource
         , IDetailsPanelProvider
     {

@@ -24,7 +24,7 @@ using LorbeVik.Cache.Instruments;
 namespace App.Panels
 {
     [ScreenName("ApplicationPanelNew")]
-    public abstract partial class ApplicationPanelBase : FormBase, IPropertyProvider, OffsetMode.IDockable, OffsetMode.IQuoteListener, IPanelProvider, Resources.IBundleSerializationCallback, IDetailsPanelProvider
+    public abstract partial class ApplicationPanelBase : FormBase, IPropertyProvider, IDockable, IQuoteListener, IPanelProvider, Resources.IBundleSerializationCallback, IDetailsPanelProvider
     {
         public virtual void callBack(ArrayList properties)
         {
@@ -534,7 +534,7 @@ namespace App.Panels
             set => this.populated = value;
         }
 
-        private void OnAccountClosed(Core2.DataCache sender, Account acc)
+        private void OnAccountClosed(DataCache sender, Account acc)
         {
             try
             {
@@ -583,7 +583,7 @@ namespace App.Panels
             catch { }
         }
 
-        private void OnAccountOpened(Core2.DataCache sender, Account acc)
+        private void OnAccountOpened(DataCache sender, Account acc)
         {
             try
             {

@@ -14,7 +14,6 @@ using QuickTableControls;
 using Core2;
 using Instruments2;
 using Resources;
-using OffsetMode;
 using Controls2;
 using FormActivation;
 using Docking2;

@@ -8,7 +8,6 @@ using Controls2;
 using Controls2.Chrome;
 using Core2;
 using Docking2;
-using OffsetMode;
 using Resources;
 using System;
 using System.Collections.Generic;
@@ -18,6 +17,7 @@ using System.Windows.Forms;
 using Toolbars;
 using TradeLibrary.application;
 using WeifenLuo.WinFormsUI.Docking;
+using HitTestArea = Interop.NativeMethods.MouseAction;
 namespace App.Panels
 {
 	[ScreenName("ApplicationPanelNew")]

@@ -274,12 +274,12 @@ namespace App.Panels
             }
         }
 
-        private void OnTradeUpdated(Core2.DataCache sender, Instruments2.ITrade trade)
+        private void OnTradeUpdated(DataCache sender, Instruments2.ITrade trade)
         {
             PositionStore?.UpdateAllItems(true);
         }
 
-        private void OnAssetUpdated(Core2.DataCache sender, Asset asset)
+        private void OnAssetUpdated(DataCache sender, Asset asset)
         {
             if (PositionStore == null)
                 return;
@@ -295,7 +295,7 @@ namespace App.Panels
             }
         }
 
-        private void OnAccountUpdated(Core2.DataCache sender, Account acc)
+        private void OnAccountUpdated(DataCache sender, Account acc)
         {
             // Updates are queued only for accounts the panel is showing, either all accounts or
             // the selected ones. The timer picks them up later, off the event thread.
@@ -875,7 +875,7 @@ namespace App.Panels
                 // The selected account names are saved as a hidden property so that callBack can
                 // restore the selection.
                 if (accountLinkingEditor != null)
-                    arrProps.Add(new Resources.PropertyItem("accountName", Account.GetAccountsNames(accountLinkingEditor.SelectedAccounts), 3, "property.hidden"));
+                    arrProps.Add(new PropertyItem("accountName", Account.GetAccountsNames(accountLinkingEditor.SelectedAccounts), 3, "property.hidden"));
 
                 return arrProps;
             }
@@ -886,7 +886,7 @@ namespace App.Panels
             base.callBack(properties);
 
             var accountNameProperty =
-                Resources.PropertyItem.FindByName(properties, "accountName");
+                PropertyItem.FindByName(properties, "accountName");
             if (accountNameProperty?.GetValue() is string)
             {
                 _accountNames = (string)accountNameProperty.GetValue();

@@ -25,7 +25,6 @@ using Data2;
 using DateSelector;
 using FormActivation;
 using Instruments2;
-using OffsetMode;
 using OrderEntry2;
 using Pricing;
 using QuickTableControls;

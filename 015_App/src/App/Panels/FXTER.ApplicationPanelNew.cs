@@ -14,7 +14,7 @@ using RssManagement;
 using Screens;
 namespace App.Panels {
 	[Controls2.ScreenName("ApplicationPanelNew")]
-	public abstract partial class ApplicationPanelBase : FormBase, Resources.IPropertyProvider, OffsetMode.IDockable, OffsetMode.IQuoteListener, IPanelProvider, ILocalizable, IDetailsPanelProvider {
+	public abstract partial class ApplicationPanelBase : FormBase, Resources.IPropertyProvider, IDockable, IQuoteListener, IPanelProvider, ILocalizable, IDetailsPanelProvider {
 		public virtual void Localize() {
 			try {
 				notAllowedText = Resources.Localizer.GetString(CaptionKey);

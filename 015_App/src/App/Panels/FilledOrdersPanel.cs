@@ -612,7 +612,7 @@ namespace App.Panels
             base.destroy();
         }
 
-        protected void RemoveTradesByOrderId(Core2.DataCache sender, string orderId)
+        protected void RemoveTradesByOrderId(DataCache sender, string orderId)
         {
             if (this.PositionStore == null)
                 return;
@@ -634,7 +634,7 @@ namespace App.Panels
             }
         }
 
-        protected virtual void MultiDataCache_UpdateNewTradeEvent(Core2.DataCache sender, string tradeId)
+        protected virtual void MultiDataCache_UpdateNewTradeEvent(DataCache sender, string tradeId)
         {
             if (this.PositionStore == null)
                 return;
@@ -656,7 +656,7 @@ namespace App.Panels
             }
         }
 
-        protected virtual void MultiDataCache_AddNewTradeEvent(Core2.DataCache sender, ITrade trade)
+        protected virtual void MultiDataCache_AddNewTradeEvent(DataCache sender, ITrade trade)
         {
             if (this.PositionStore == null)
                 return;

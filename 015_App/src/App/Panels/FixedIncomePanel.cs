@@ -200,7 +200,7 @@ namespace App.Panels
                 ArrayList properties = base.Properties;
                 // The filters are saved as one JSON string under a fixed key. callBack reads the
                 // same key back, so renaming it in one place loses saved filters.
-                Resources.PropertyItem item = new Resources.PropertyItem("FixedIncomeSearcherParameters", JsonConvert.SerializeObject(searchParameters), 3, "property.hidden");
+                PropertyItem item = new PropertyItem("FixedIncomeSearcherParameters", JsonConvert.SerializeObject(searchParameters), 3, "property.hidden");
                 properties.Add(item);
                 return properties;
             }
@@ -218,7 +218,7 @@ namespace App.Panels
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            var property = Resources.PropertyItem.Find(properties, "FixedIncomeSearcherParameters");
+            var property = PropertyItem.Find(properties, "FixedIncomeSearcherParameters");
             if (property != null)
             {
                 string json = property.GetValue() as string;

@@ -14,7 +14,6 @@ using Bindings2;
 using Controls2;
 using Core2;
 using Instruments2;
-using OffsetMode;
 using OrderEntry2;
 using QuickTableControls;
 using Resources;
@@ -406,13 +405,13 @@ namespace App.Panels
 			currentFilterSet = this.logGrid.HeaderMenu_DefaultFo;
 			ArrayList contarr = new ArrayList();
 			if (this.useSymbolFilterCheck.Checked)
-				contarr.Add(new ColumnCondition(2, ConditionOperator.Contains, "655" + "=" + this.symbolFilterBox.SelectedInstrument.TradableId));
+				contarr.Add(new ColumnCondition(2, ConditionOperator.Present, "655" + "=" + this.symbolFilterBox.SelectedInstrument.TradableId));
 			if (this.useUserFilterCheck.Checked)
-				contarr.Add(new ColumnCondition(2, ConditionOperator.Contains, "90" + "=" + (this.accountComboBox.SelectedItem as Account).UserID));
+				contarr.Add(new ColumnCondition(2, ConditionOperator.Present, "90" + "=" + (this.accountComboBox.SelectedItem as Account).UserID));
 			if (this.useRouteFilterCheck.Checked)
 			{
 				var selectedroute = Core2.AppContext.AppSession().AccountData.GetRoutes().GetRouteById((int)(this.routeComboBox.SelectedItem as ComboItem).value);
-				contarr.Add(new ColumnCondition(2, ConditionOperator.Contains, "85" + "=" + selectedroute.RouteId));
+				contarr.Add(new ColumnCondition(2, ConditionOperator.Present, "85" + "=" + selectedroute.RouteId));
 			}
 			// The default filter set is rebuilt from scratch each time, so every checked filter
 			// goes into a single condition group. With no box checked the group is empty, and

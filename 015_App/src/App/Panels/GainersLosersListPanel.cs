@@ -14,7 +14,6 @@ namespace App.Panels
     using com.TalnoNor.Trading.util.Utils;
     using Controls2;
     using Core2;
-    using OffsetMode;
     using QuickTableControls;
     using Resources;
     using Serialization;

@@ -14,7 +14,6 @@ using Data2;
 using Exchanges;
 using HighLowEvents;
 using Instruments2;
-using OffsetMode;
 using QuickTableControls;
 using Resources;
 using SettingsStorage;

@@ -26,7 +26,7 @@ using com.TalnoNor.Trading.util;
 namespace App.Panels
 {
     [Controls2.ScreenName("InstrumentDetailsPanel")]
-    public partial class InstrumentDetailsPanel2 : MarketDepth.VerticalApplicationPanel, ILocalizable, Resources.IThemeable, OffsetMode.IQuoteListener, IDetailsPanelProvider
+    public partial class InstrumentDetailsPanel2 : MarketDepth.VerticalApplicationPanel, ILocalizable, Resources.IThemeable, IQuoteListener, IDetailsPanelProvider
     {
         /// <summary>
         /// Builds the same rows the details panel shows for this instrument and account, then
@@ -465,7 +465,7 @@ namespace App.Panels
 
                 // Saves the toggle state under "ShowOe"; callBack reads the same key back, so the
                 // two names must stay equal.
-                list.Add(new Resources.PropertyItem("ShowOe", (object)orderEntryButton.Checked, 4, "property.hidden"));
+                list.Add(new PropertyItem("ShowOe", (object)orderEntryButton.Checked, 4, "property.hidden"));
                 return list;
             }
             set => base.Properties = value;
@@ -474,7 +474,7 @@ namespace App.Panels
         {
             base.callBack(properties);
 
-            var obj = Resources.PropertyItem.Find(properties, "ShowOe");
+            var obj = PropertyItem.Find(properties, "ShowOe");
             if (obj != null)
             {
                 bool val;

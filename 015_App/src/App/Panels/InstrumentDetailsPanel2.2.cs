@@ -3,7 +3,6 @@ using com.TalnoNor.Trading.cache.Comissions;
 using com.TalnoNor.Trading.controls.cache;
 using Controls2;
 using MarketDepth;
-using OffsetMode;
 using Resources;
 using System;
 using System.Collections.Generic;

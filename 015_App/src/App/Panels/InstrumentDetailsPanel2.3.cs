@@ -1,7 +1,6 @@
 using Controls2;
 using Core2;
 using MarketDepth;
-using OffsetMode;
 using Resources;
 using com.TalnoNor.Trading.controls.cache;
 using com.TalnoNor.Trading.util;

@@ -10,7 +10,6 @@ using com.TalnoNor.Trading.controls.cache;
 using MarketDepth;
 using Instruments2;
 using Controls2;
-using OffsetMode;
 using com.TalnoNor.Trading.controls.panels;
 
 namespace App.Panels

@@ -30,7 +30,7 @@ using MarketDepth;
 namespace App.Panels
 {
     [ScreenName("InstrumentDetailsPanel")]
-    public partial class InstrumentDetailsPanel2 : VerticalApplicationPanel, ILocalizable, IThemeable, OffsetMode.IQuoteListener, IDetailsPanelProvider
+    public partial class InstrumentDetailsPanel2 : VerticalApplicationPanel, ILocalizable, IThemeable, IQuoteListener, IDetailsPanelProvider
     {
         #region VerticalPanelDataProvider
         /// <summary>

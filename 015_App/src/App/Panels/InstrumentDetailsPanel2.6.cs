@@ -9,7 +9,6 @@ using ICSharpCode.NRefactory;
 using InstrumentTypeHelpers;
 using Instruments2;
 using MarketDepth;
-using OffsetMode;
 using Resources;
 using LorbeVik.Cache.Instruments;
 using ugsB;

@@ -25,7 +25,7 @@ using com.TalnoNor.Trading.util;
 namespace App.Panels
 {
     [Controls2.ScreenName("InstrumentDetailsPanel")]
-    public partial class InstrumentDetailsPanel2 : VerticalApplicationPanel, ISymbolLinking, IAccountLinking, OffsetMode.IQuoteListener, IDetailsPanelProvider
+    public partial class InstrumentDetailsPanel2 : VerticalApplicationPanel, ISymbolLinking, IAccountLinking, IQuoteListener, IDetailsPanelProvider
     {
         /// <summary>
         /// Removes row keys that do not apply to the provider's instrument and account, and returns
@@ -384,7 +384,7 @@ namespace App.Panels
                 this.instrumentsLookup.Localize();
                 string advancedSymbolLookupTooltipMessage = Localizer.GetString("symbolsLookup.Tooltip.Text");
 
-                Controls2.TooltipManager.Current2().SetToolTip(this.instrumentsLookup, advancedSymbolLookupTooltipMessage, false, false);
+                TooltipManager.Current2().SetToolTip(this.instrumentsLookup, advancedSymbolLookupTooltipMessage, false, false);
             }
             base.Localize();
         }

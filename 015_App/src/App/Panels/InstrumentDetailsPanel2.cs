@@ -14,7 +14,6 @@ using Core2;
 using Data2;
 using Instruments2;
 using MarketDepth;
-using OffsetMode;
 using QuickTableControls;
 using Resources;
 using Account = com.TalnoNor.Trading.cache.Account;

@@ -225,7 +225,7 @@ namespace App.Panels
         /// row keyed by its operation ID, and any other operation adds or updates its statistic
         /// row.
         /// </summary>
-        private void accountChanged(Core2.DataCache sender, AccountOperationMessage accOperMessage)
+        private void accountChanged(DataCache sender, AccountOperationMessage accOperMessage)
         {
             AccountOperationType accOpType = accOperMessage.OperationType;
             

@@ -30,12 +30,12 @@ namespace App.Panels
             this._optionTrader = optionTrader;
             // Any external update to the trader's cache triggers a full repopulate.
             _optionTrader.DataCache.addExternalUpdateEventHandler(new RefreshHandler(populate));
-            _optionTrader.DataCache.addOrderCreatedEventHandler(new Action<Core2.DataCache, Order>(_optionTrader_OrderCreated));
+            _optionTrader.DataCache.addOrderCreatedEventHandler(new Action<DataCache, Order>(_optionTrader_OrderCreated));
             _optionTrader.DataCache.addOrderRemovedEventHandler(new DataEventHandler(_optionTrader_OrderRemoved));
-            _optionTrader.DataCache.addStopOrderAddedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_StopOrderAdded));
-            _optionTrader.DataCache.addTakeOrderAddedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_TakeOrderAdded));
-            _optionTrader.DataCache.addTakeOrderRemovedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
-            _optionTrader.DataCache.addStopOrderRemovedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_StopOrderRemoved));
+            _optionTrader.DataCache.addStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded));
+            _optionTrader.DataCache.addTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded));
+            _optionTrader.DataCache.addTakeOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
+            _optionTrader.DataCache.addStopOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved));
 
             IsShouldAutoSelectNextRow = false;
 
@@ -68,39 +68,39 @@ namespace App.Panels
             {
                 // Must mirror the subscriptions in the constructor one for one.
                 _optionTrader.DataCache.removeExternalUpdateEventHandler(new RefreshHandler(populate));
-                _optionTrader.DataCache.removeOrderCreatedEventHandler(new Action<Core2.DataCache, Order>(_optionTrader_OrderCreated));
+                _optionTrader.DataCache.removeOrderCreatedEventHandler(new Action<DataCache, Order>(_optionTrader_OrderCreated));
                 _optionTrader.DataCache.removeOrderRemovedEventHandler(new DataEventHandler(_optionTrader_OrderRemoved));
-                _optionTrader.DataCache.removeStopOrderAddedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_StopOrderAdded));
-                _optionTrader.DataCache.removeTakeOrderAddedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_TakeOrderAdded));
-                _optionTrader.DataCache.removeTakeOrderRemovedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
-                _optionTrader.DataCache.removeStopOrderRemovedEventHandler(new Action<Core2.DataCache, IPosition>(_optionTrader_StopOrderRemoved));
+                _optionTrader.DataCache.removeStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded));
+                _optionTrader.DataCache.removeTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded));
+                _optionTrader.DataCache.removeTakeOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
+                _optionTrader.DataCache.removeStopOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved));
                 _optionTrader = null;
             }
             base.destroy();
         }
-        private void _optionTrader_StopOrderRemoved(Core2.DataCache sender, IPosition position)
+        private void _optionTrader_StopOrderRemoved(DataCache sender, IPosition position)
         {
             HandlePositionRemovedStopOrder(sender, position);
         }
-        private void _optionTrader_TakeOrderRemoved(Core2.DataCache sender, IPosition position)
+        private void _optionTrader_TakeOrderRemoved(DataCache sender, IPosition position)
         {
             HandlePositionRemovedTakeOrder(sender, position);
         }
-        private void _optionTrader_TakeOrderAdded(Core2.DataCache sender, IPosition position)
+        private void _optionTrader_TakeOrderAdded(DataCache sender, IPosition position)
         {
             // Calls base directly because the override below is a no-op. Attached take and stop
             // orders arrive only through these handlers.
             base.BaseDataCache_AddOrderEvent(sender, position.GetTakeOrder());
         }
-        private void _optionTrader_StopOrderAdded(Core2.DataCache sender, IPosition position)
+        private void _optionTrader_StopOrderAdded(DataCache sender, IPosition position)
         {
             base.BaseDataCache_AddOrderEvent(sender, position.GetStopOrder());
         }
-        private void _optionTrader_OrderRemoved(Core2.DataCache sender, Order order)
+        private void _optionTrader_OrderRemoved(DataCache sender, Order order)
         {
             base.BaseDataCache_RemoveOrderEvent(sender, order);
         }
-        private void _optionTrader_OrderCreated(Core2.DataCache sender, Order order)
+        private void _optionTrader_OrderCreated(DataCache sender, Order order)
         {
             base.BaseDataCache_AddOrderEvent(sender, order);
         }
@@ -141,7 +141,7 @@ namespace App.Panels
         /// <summary>
         /// Kept empty so shared session order events add no rows here.
         /// </summary>
-        protected override void BaseDataCache_AddOrderEvent(Core2.DataCache sender, Order order)
+        protected override void BaseDataCache_AddOrderEvent(DataCache sender, Order order)
         {
 
         }

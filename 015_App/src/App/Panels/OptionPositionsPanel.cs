@@ -159,11 +159,11 @@ namespace App.Panels
         /// Kept empty so shared session position events add no rows. Rows come only from the paper
         /// handlers above.
         /// </summary>
-        protected override void BaseDataCache_AddPositionEvent(Core2.DataCache sender, IPosition position)
+        protected override void BaseDataCache_AddPositionEvent(DataCache sender, IPosition position)
         {
 
         }
-        protected override void BaseDataCache_RemovePositionEvent(Core2.DataCache sender, IPosition position)
+        protected override void BaseDataCache_RemovePositionEvent(DataCache sender, IPosition position)
         {
 
         }

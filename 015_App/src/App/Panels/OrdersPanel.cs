@@ -95,7 +95,7 @@ namespace App.Panels
                 if (menuItem != null)
                 {
                     menuItem.Visible = false;
-                    ChartTools.ChartActionToolStrip.HideSeparators(menuItem.DropDownItems);
+                    ChartActionToolStrip.HideSeparators(menuItem.DropDownItems);
                 }
             }
         }

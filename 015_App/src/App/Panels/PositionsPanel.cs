@@ -97,7 +97,7 @@ namespace App.Panels
                 if (menuItem != null)
                 {
                     menuItem.Visible = false;
-                    ChartTools.ChartActionToolStrip.HideSeparators(menuItem.DropDownItems);
+                    ChartActionToolStrip.HideSeparators(menuItem.DropDownItems);
                 }
             }
         }

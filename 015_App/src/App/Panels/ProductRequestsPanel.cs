@@ -8,7 +8,6 @@ using com.TalnoNor.Trading.controls.element;
 using Core2;
 using Entitlements;
 using Formatting;
-using OffsetMode;
 using OrderEntry2;
 using QuickTableControls;
 using Resources;

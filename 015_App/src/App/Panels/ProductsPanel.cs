@@ -11,7 +11,6 @@ using Controls2;
 using Core2;
 using Entitlements;
 using FormActivation;
-using OffsetMode;
 using OrderEntry2;
 using Resources;
 

@@ -172,7 +172,7 @@ namespace App.PortfolioManagement
                 ArrayList _propList = base.Properties;
                 // Saves the panel width as a hidden property. callBack restores it under the same
                 // key, so the two names must stay equal.
-                _propList.Add(new Resources.PropertyItem("PortfolioGroupsAndAccounts", this.Width, 0, "property.hidden"));
+                _propList.Add(new PropertyItem("PortfolioGroupsAndAccounts", this.Width, 0, "property.hidden"));
                 return _propList;
             }
         }
@@ -185,7 +185,7 @@ namespace App.PortfolioManagement
         {
             base.callBack(properties);
                 int row0Height;
-                var row0Obj = Resources.PropertyItem.Find(properties, "PortfolioGroupsAndAccounts")?.GetValue();
+                var row0Obj = PropertyItem.Find(properties, "PortfolioGroupsAndAccounts")?.GetValue();
 
                 if (row0Obj is int)
                 {

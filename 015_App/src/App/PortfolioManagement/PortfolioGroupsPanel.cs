@@ -17,7 +17,7 @@ using PortfolioModels;
 using QuickTableControls;
 using AppContext2 = Core2.AppContext2;
 using Localizer = Resources.Localizer;
-using PropertyItem = Resources.PropertyItem;
+using PropertyItem = ChartStyles.PropertyItem;
 using TooltipController = Controls2.TooltipController;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 

@@ -9,7 +9,6 @@ namespace App.ResultPanels
     using System.Windows.Forms;
     using System.Xml;
     using AccountsPanel;
-    using AppContext2;
     using Localization;
     using Panels;
     using QuickTables;

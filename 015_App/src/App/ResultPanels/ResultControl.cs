@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
-using AppContext2;
 using AppSettings;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Localization;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Alerts;
 using App.Assets;
-using AppContext2;
 using Calendar;
 using com.TalnoNor.Trading.controls.cache;
 using com.TalnoNor.Trading.util;

@@ -8,7 +8,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using com.TalnoNor.Trading.util;
-using AppContext2;
 using Localization;
 using Panels;
 

@@ -1,6 +1,5 @@
 using com.TalnoNor.Trading.controls.cache;
 using App.Assets;
-using AppContext2;
 using HotKeys;
 using QuickTables;
 using System.Collections.Generic;

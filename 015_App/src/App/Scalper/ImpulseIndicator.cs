@@ -1,13 +1,12 @@
 namespace App.Scalper
 {
-    using AppContext2;
     using com.TalnoNor.Trading.controls.element.Scalper;
     using System;
     using System.Drawing;
     using System.Drawing.Drawing2D;
 
     public partial class ImpulseIndicator :
-    IOrderEntryView.IQuoteListener,
+    IQuoteListener,
     Localization.IThemeChangeListener
     {
         public Color BuyBarColor

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using App.Scalper.Rendering;
-using AppContext2;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using Localization;

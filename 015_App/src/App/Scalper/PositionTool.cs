@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using App.Scalper.Rendering;
-using AppContext2;
 using com.TalnoNor.Trading.cache;
 using Localization;
 using OrderEntry2;

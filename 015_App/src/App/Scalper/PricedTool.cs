@@ -3,7 +3,6 @@ using System.Drawing;
 using App.Scalper.Rendering;
 using com.TalnoNor.Trading.cache;
 using AccountsPanel;
-using AppContext2;
 using Calendar;
 
 namespace App.Scalper

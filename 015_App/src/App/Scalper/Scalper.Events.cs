@@ -16,7 +16,7 @@ using com.TalnoNor.Trading.util;
 
 namespace App.Scalper
 {
-    public partial class ScalperControl : Control, IScalperHost, IOrderEntryView.IQuoteListener, IThemeable, ILotDisplay
+    public partial class ScalperControl : Control, IScalperHost, IQuoteListener, IThemeable, ILotDisplay
     {
         private const int OrderTypeLimit = 10030;
         private const int OrderTypeMarket = 10031;

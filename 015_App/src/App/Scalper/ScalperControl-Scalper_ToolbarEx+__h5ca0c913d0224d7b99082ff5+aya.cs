@@ -1,5 +1,4 @@
 using Localization;
-using AppContext2;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +10,7 @@ using com.TalnoNor.Trading.util;
 
 namespace App.Scalper
 {
-	public partial class ScalperControl : Control, Localization.IDrawable, IOrderEntryView.IQuoteListener, IThemeable, Localization.ICommandsRelateableObject
+	public partial class ScalperControl : Control, Localization.IDrawable, IQuoteListener, IThemeable, Localization.ICommandsRelateableObject
 	{
 		#region Methods
 

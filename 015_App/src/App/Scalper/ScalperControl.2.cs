@@ -13,7 +13,7 @@ using static com.TalnoNor.Trading.util.Utils;
 
 namespace App.Scalper
 {
-    public partial class ScalperControl : Control, ICustomDynPropertyProvider, IOrderEntryView.IQuoteListener, IThemeable, ICloned
+    public partial class ScalperControl : Control, ICustomDynPropertyProvider, IQuoteListener, IThemeable, ICloned
     {
         /// <summary>
         /// Builds a fresh list of every editable setting on each read, so callers always get a

@@ -18,7 +18,7 @@ using AccountsUi;
 
 namespace App.Scalper;
 
-public partial class ScalperControl : System.Windows.Forms.Control, Localization.IPropertyCallback, IOrderEntryView.IQuoteListener, IThemeable, Localization.ILayoutHost
+public partial class ScalperControl : System.Windows.Forms.Control, Localization.IPropertyCallback, IQuoteListener, IThemeable, Localization.ILayoutHost
 {
     /// <summary>
     /// Applies a saved settings list to this panel and its renderers. Every key is optional: a

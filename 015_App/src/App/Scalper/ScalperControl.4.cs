@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.element.Scalper;
 using com.TalnoNor.Trading.util;
 
-using AppContext2;
 using Calendar;
 using Charting;
 using Localization;
@@ -16,7 +15,7 @@ using Trading.PositionInfo;
 
 namespace App.Scalper
 {
-    public partial class ScalperControl : Control, ILocalized, IOrderEntryView.IQuoteListener, IThemeable, IMouseEventSubscriber
+    public partial class ScalperControl : Control, ILocalized, IQuoteListener, IThemeable, IMouseEventSubscriber
     {
         #region fields
 

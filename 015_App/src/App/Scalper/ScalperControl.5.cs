@@ -10,7 +10,6 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using System.Linq.Expressions;
-using AppContext2;
 using Dispatch;
 using IOrderEntryView;
 using Localization;
@@ -36,14 +35,14 @@ namespace App.Scalper
                 syncTimer = null;
             }
 
-            AppContext2.AppContext.CurrentUser().Context.GetOrderManager().RemoveOrderAddedListener(new Action<AppContext2.DataCache, Calendar.Order>(OnOrderUpdated));
-            AppContext2.AppContext.CurrentUser().Context.GetOrderManager().RemoveOrderChangedListener(new Action<AppContext2.DataCache, Calendar.Order>(OnOrderUpdated));
-            AppContext2.AppContext.CurrentUser().Context.GetOrderManager().RemoveOrderFilledListener(new Action<AppContext2.DataCache, Calendar.Order>(OnOrderUpdated));
+            AppContext2.AppContext.CurrentUser().Context.GetOrderManager().RemoveOrderAddedListener(new Action<DataCache, Calendar.Order>(OnOrderUpdated));
+            AppContext2.AppContext.CurrentUser().Context.GetOrderManager().RemoveOrderChangedListener(new Action<DataCache, Calendar.Order>(OnOrderUpdated));
+            AppContext2.AppContext.CurrentUser().Context.GetOrderManager().RemoveOrderFilledListener(new Action<DataCache, Calendar.Order>(OnOrderUpdated));
             AppContext2.AppContext.CurrentUser().Context.GetOrderManager().RemoveOrderOpenedListener(new OrderEventHandler(OnOrderOpened));
             AppContext2.AppContext.CurrentUser().Context.GetOrderManager().RemovePositionClosedListener(new PositionEventHandler(OnOrderClosed));
             AppContext2.AppContext.CurrentUser().Context.GetOrderManager().RemoveOrderCancelledListener(new OrderEventHandler(OnOrderUpdated));
             AppContext2.AppContext.CurrentUser().Context.GetOrderManager().RemoveOrderRejectedListener(new OrderEventHandler(OnOrderUpdated));
-            AppContext2.AppContext.CurrentUser().Context.GetOrderManager().RemoveOrderModifiedListener(new Action<AppContext2.DataCache, Calendar.Order>(OnOrderUpdated));
+            AppContext2.AppContext.CurrentUser().Context.GetOrderManager().RemoveOrderModifiedListener(new Action<DataCache, Calendar.Order>(OnOrderUpdated));
 
             if (messageSource != null)
                 messageSource.RemoveMessageHandler(new Action<string>(OnStatusMessage));

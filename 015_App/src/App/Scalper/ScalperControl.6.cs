@@ -10,7 +10,7 @@ using LorbeVik.Cache.Instruments;
 
 namespace App.Scalper
 {
-    public partial class ScalperControl : Control, ILocalizable, IOrderEntryView.IQuoteListener, IThemeable, Localization.ISettingsConsumer
+    public partial class ScalperControl : Control, ILocalizable, IQuoteListener, IThemeable, Localization.ISettingsConsumer
     {
         private void DrawDepthBars(Graphics gr)
         {

@@ -10,7 +10,6 @@ using CoreTypes;
 using Calendar;
 using System.Text.RegularExpressions;
 using com.TalnoNor.Trading.cache;
-using AppContext2;
 
 namespace App.Scalper
 {
@@ -521,7 +520,7 @@ namespace App.Scalper
             return new Calendar.Order(account.FDataCache, account.FDataCache.GetServerTime(), id, orderType, side, orderPrice, mainOrder.Amount, mainOrder.GetAccount(), mainOrder.Instrument, mainOrder.Id);
         }
 
-        private void OnOrderUpdated(AppContext2.DataCache sender, Calendar.Order order)
+        private void OnOrderUpdated(DataCache sender, Calendar.Order order)
         {
             if ((order != null) && NumberFormat.IsSameInstrument(order.Instrument, instrument))
             {
@@ -531,7 +530,7 @@ namespace App.Scalper
             }
         }
 
-        private void OnOrderOpened(AppContext2.DataCache sender, Calendar.Order order)
+        private void OnOrderOpened(DataCache sender, Calendar.Order order)
         {
             // An order counts as opening a tracked position only if its id was seen in a success
             // status message and it carries a real position id, not empty and not "-1". Its id is
@@ -557,7 +556,7 @@ namespace App.Scalper
             }
         }
 
-        private void OnOrderClosed(AppContext2.DataCache sender, IPosition order)
+        private void OnOrderClosed(DataCache sender, IPosition order)
         {
             if (trackedPositionIds.Contains(((Calendar.Order) order).GetPositionId()))
             {

@@ -10,7 +10,7 @@ using static System.Math;
 
 namespace App.Scalper
 {
-    public partial class ScalperControl : Control, IRefreshable, IOrderEntryView.IQuoteListener, IThemeable, ILocalizable
+    public partial class ScalperControl : Control, IRefreshable, IQuoteListener, IThemeable, ILocalizable
     {
         private const int OrderTypeLimit = 10030;
         private const int OrderTypeMarket = 10031;

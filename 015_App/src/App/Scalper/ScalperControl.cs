@@ -6,7 +6,7 @@ using com.TalnoNor.Trading.cache;
 
 namespace App.Scalper
 {
-	public partial class ScalperControl : Control, ILocalizable, IOrderEntryView.IQuoteListener, IThemeable, Localization.ILanguageAware
+	public partial class ScalperControl : Control, ILocalizable, IQuoteListener, IThemeable, Localization.ILanguageAware
 	{
 		[Category("Appearance")]
 		public int ColumnWidth

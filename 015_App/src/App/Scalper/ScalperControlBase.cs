@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using App.Scalper.Rendering;
-using AppContext2;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
@@ -16,7 +15,7 @@ using Scalper;
 
 namespace App.Scalper
 {
-	internal abstract partial class ScalperControlBase : Control, IPropertyHolder, ILocalizableItem, IThemeable, IOrderEntryView.IQuoteListener, IDisposable
+	internal abstract partial class ScalperControlBase : Control, IPropertyHolder, ILocalizableItem, IThemeable, IQuoteListener, IDisposable
 	{
 		/// <summary>
 		/// Swapping instruments drops the old quote subscription before the new one is made, so

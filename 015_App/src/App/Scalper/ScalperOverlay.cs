@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using IOrderEntryView;
-using AppContext2;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using Charting;

@@ -1,6 +1,5 @@
 namespace App.Scalper
 {
-    using AppContext2;
     using Calendar;
     using Localization;
     using App.Scalper.Rendering;

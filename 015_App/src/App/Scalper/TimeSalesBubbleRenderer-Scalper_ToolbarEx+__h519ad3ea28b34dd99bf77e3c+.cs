@@ -1,5 +1,4 @@
 using Localization;
-using AppContext2;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;

@@ -6,7 +6,6 @@ using OrderEntry2;
 using AccountsPanel;
 using System.Linq;
 using System.Text;
-using AppContext2;
 using Calendar;
 using Localization;
 using com.TalnoNor.Trading.util;

@@ -32,7 +32,7 @@ namespace App.StrategyParams
         private bool scrollButOnProps;
         private MetaClassInformation m_selectStrat;
 
-        internal Core2.DataCache DataCache { get { return Core2.AppContext.AppSession().AccountData.DCache; } }
+        internal DataCache DataCache { get { return Core2.AppContext.AppSession().AccountData.DCache; } }
 
         /// <summary>
         /// Switches the dialog to edit mode: the definition group, tab strip and remote-hosting row

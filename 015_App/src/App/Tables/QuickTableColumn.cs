@@ -52,7 +52,7 @@ namespace App.Tables {
             get {
                 var list = new System.Collections.ArrayList();
                 var group = "#2#" + Resources.Localizer.GetString("table.QuickTableColumn.generalSeparatorGroup");
-                var item = new Resources.PropertyItem("columnColors", new Resources.ColorPair(BackColor, ForeColor), 183, "property.colors_param");
+                var item = new PropertyItem("columnColors", new ColorPair(BackColor, ForeColor), 183, "property.colors_param");
                 item.Group = group;
                 list.Add(item);
                 return list;
@@ -86,13 +86,13 @@ namespace App.Tables {
             this.DisplayIndex = (int)this.columnId;
         }
         public void callBack(System.Collections.ArrayList properties) {
-            var item = Resources.PropertyItem.Find(properties, "columnColors");
+            var item = PropertyItem.Find(properties, "columnColors");
             if (item != null) {
                 var value = item.GetValue();
                 // Colours are applied only when the edited value is a ColorPair; any other value
                 // is ignored.
-                if (value is Resources.ColorPair) {
-                    var colors = value as Resources.ColorPair;
+                if (value is ColorPair) {
+                    var colors = value as ColorPair;
                     this.BackColor = colors.GetBackColor();
                     this.ForeColor = colors.GetForeColor();
                 }

@@ -10,7 +10,6 @@ using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using AccountLookup;
-using AppContext2;
 using AppSettings;
 using CoreTypes;
 using Localization;

@@ -24,7 +24,6 @@ using LorbeVik.Cache.Instruments;
 using cx;
 using ce;
 using AppSettings;
-using AppContext2;
 using Localization;
 using Theming;
 using RssManagement;

@@ -192,13 +192,13 @@ GetString("panel.OmnubusAccountManagementPanel.TopPanel.RefreshData");
                 // Only the lookup's selection is given to the property system, under
                 // "OmnibusAccount"; callBack reads the same name.
                 return new System.Collections.ArrayList {
-                    new Resources.PropertyItem("OmnibusAccount", usersLookup.SelectedItems, 3, "property.hidden")
+                    new PropertyItem("OmnibusAccount", usersLookup.SelectedItems, 3, "property.hidden")
 };
             }
         }
 
         public void callBack(System.Collections.ArrayList properties) {
-            var _comboBoxShowAllData = Resources.PropertyItem.Find(properties, "OmnibusAccount");
+            var _comboBoxShowAllData = PropertyItem.Find(properties, "OmnibusAccount");
 
             // Only a string value is applied. A login the cache does not know leaves the current
             // selection as it is.

@@ -22,6 +22,8 @@ using Trading.Plugins;
 using WeifenLuo.WinFormsUI.Docking;
 using DockState = WeifenLuo.WinFormsUI.Docking.DockState;
 using ExternalDockState = com.TalnoNor.Trading.commons.external.DockState;
+using TradePanel = App.Panels.ApplicationPanelBase;
+using ConnectionField = Charting.DynProperty;
 
 namespace TalnoNor.Workspaces
 {
@@ -126,7 +128,7 @@ namespace TalnoNor.Workspaces
 				{
 					isVisible = value;
 				}
-				if (lkc != null && App.ConnectionSetup.MainForm.arvp.sty)
+				if (lkc != null && Screens.MainForm.Instance.IsLoaded)
 				{
 					WorkspaceManager.Instance.AttachWorkspaceForm(this);
 					lkc.Visible = isVisible;
@@ -178,7 +180,7 @@ namespace TalnoNor.Workspaces
                     // from the list during the call.
                     if (i < panels.Count)
 					{
-						Utils.__n93ab36ab64f21d2f8564a0ae("Error wrk.RecalculateTotal. Panel " + panels[i].ToString() + " Error " + e.Message);
+						Utils.ErrorLog("Error wrk.RecalculateTotal. Panel " + panels[i].ToString() + " Error " + e.Message);
 					}
 				}
 			}
@@ -194,7 +196,7 @@ namespace TalnoNor.Workspaces
                 }
 				catch (Exception e)
 				{
-					Utils.__n93ab36ab64f21d2f8564a0ae("Error wrk.UpdateTotal. Panel " + panels[i].ToString() + " Error " + e.Message);
+					Utils.ErrorLog("Error wrk.UpdateTotal. Panel " + panels[i].ToString() + " Error " + e.Message);
 				}
 			}
 		}
@@ -223,7 +225,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception e)
 				{
-					Utils.__n93ab36ab64f21d2f8564a0ae("Error UpdateItems. Panel " + panels[i].ToString() + " Error " + e.Message);
+					Utils.ErrorLog("Error UpdateItems. Panel " + panels[i].ToString() + " Error " + e.Message);
 				}
 			}
 		}
@@ -238,7 +240,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception e)
 				{
-					Utils.__n93ab36ab64f21d2f8564a0ae("Error UpdateItems. Panel " + panels[i].ToString() + " Error " + e.Message);
+					Utils.ErrorLog("Error UpdateItems. Panel " + panels[i].ToString() + " Error " + e.Message);
 				}
 			}
 		}
@@ -253,7 +255,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception e)
 				{
-					Utils.__n93ab36ab64f21d2f8564a0ae("Error UpdateGraphics. Panel " + panels[i].ToString() + " Error " + e.Message);
+					Utils.ErrorLog("Error UpdateGraphics. Panel " + panels[i].ToString() + " Error " + e.Message);
 				}
 			}
 		}
@@ -268,7 +270,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception e)
 				{
-					Utils.__n93ab36ab64f21d2f8564a0ae("Error UpdateItemsAsync. Panel " + panels[i].ToString() + " Error " + e.Message);
+					Utils.ErrorLog("Error UpdateItemsAsync. Panel " + panels[i].ToString() + " Error " + e.Message);
 				}
 			}
 		}
@@ -323,7 +325,7 @@ namespace TalnoNor.Workspaces
 		{
 			if (!File.Exists(filePath) && !File.Exists(GetBackupFilePath(filePath)))
 			{
-				Utils.__n93ab36ab64f21d2f8564a0ae("Invalid workspace", "File " + filePath + " not exist.", MessageSeverity.Warning);
+				Utils.ErrorLog("Invalid workspace", "File " + filePath + " not exist.", MessageSeverity.Warning);
 				props = null;
 				return false;
 			}
@@ -360,15 +362,15 @@ namespace TalnoNor.Workspaces
 			{
 				return false;
 			}
-			themeNode = panelNode.SelectSingleNode("style[@theme=\"" + ThemeManager.__n7339d11ae3a91f3d33124685().__n78c10fc832bc72f6a96dc615().ToString() + "\"]");
+			themeNode = panelNode.SelectSingleNode("style[@theme=\"" + ThemeManager.GetInstance().ThemeCode.ToString() + "\"]");
 			return themeNode != null;
         }
 
-		private App.ConnectionSetup.MainForm MainFormInstance
+		private Screens.MainForm MainFormInstance
 		{
             get
 			{
-				return App.ConnectionSetup.MainForm.arvp;
+				return Screens.MainForm.Instance;
 			}
 		}
 
@@ -686,7 +688,7 @@ namespace TalnoNor.Workspaces
 			return DockState.DockRight;
 		}
 
-		private eg.IDockContent ResolvePersistedContent(string persistString)
+		private IDockContent ResolvePersistedContent(string persistString)
 		{
 			for (int i = 0; i < panels.Count; i++)
 			{
@@ -790,7 +792,7 @@ namespace TalnoNor.Workspaces
 		/// </summary>
 		private void ProcessPendingEvents()
 		{
-			if (Utils.__n366d4518e6c8e51ff1b9030a ? !global::MainForm.kxb.sty : !App.ConnectionSetup.MainForm.arvp.sty)
+			if (Utils.IsEvoCode ? !global::MainForm.kxb.sty : !Screens.MainForm.Instance.IsLoaded)
 			{
 				Application.DoEvents();
 			}
@@ -813,7 +815,7 @@ namespace TalnoNor.Workspaces
 				xmlElement.AppendChild(xmlDoc.ImportNode(xmlSettings, deep: true));
                 XmlElement xmlSettings2 = item.GetXmlSettings(false, true, false);
 				xmlSettings2.RemoveAttribute("name");
-				xmlSettings2.SetAttribute("theme", ThemeManager.__n7339d11ae3a91f3d33124685().__n78c10fc832bc72f6a96dc615().ToString());
+				xmlSettings2.SetAttribute("theme", ThemeManager.GetInstance().ThemeCode.ToString());
 				xmlElement.AppendChild(xmlDoc.ImportNode(xmlSettings2, deep: true));
 				XmlNode props;
 				if (TryGetSavedPanelNode(item.ToString(), item.ashv, out props))
@@ -825,7 +827,7 @@ namespace TalnoNor.Workspaces
 						// Styles for the current theme are skipped here because they were just
 						// written from the live panel. A saved style without a theme attribute
 						// would throw here.
-						if (xmlNodeList[i].Attributes["theme"].Value != ThemeManager.__n7339d11ae3a91f3d33124685().__n78c10fc832bc72f6a96dc615().ToString())
+						if (xmlNodeList[i].Attributes["theme"].Value != ThemeManager.GetInstance().ThemeCode.ToString())
 						{
 							xmlElement2 = xmlDoc.CreateElement("style");
 							xmlElement2.SetAttribute("theme", xmlNodeList[i].Attributes["theme"].Value);
@@ -877,10 +879,10 @@ namespace TalnoNor.Workspaces
 					{
 						text = "";
 					}
-					TradePanel val = PanelManager.Instance.CreatePanel(text, showPanel: false, appendToPanelsList: false, placePanelOnAdvicedLayoutConteiner: false);
+					TradePanel val = App.Panels.AccessControl.Instance.CreatePanel(text);
 					if (val != null)
 					{
-						val.SaveDeafaultSettings(applyDefaults: false);
+						val.SaveDeafaultSettings(false);
 					}
 					ProcessPendingEvents();
 					if (val != null)
@@ -889,13 +891,13 @@ namespace TalnoNor.Workspaces
 						{
 							val.SetXmlSettings(xmlElement);
 						}
-                        if (xmlNode.SelectSingleNode("style[@theme=\"" + ThemeManager.__n7339d11ae3a91f3d33124685().__n78c10fc832bc72f6a96dc615().ToString() + "\"]") is XmlElement xmlElement2)
+                        if (xmlNode.SelectSingleNode("style[@theme=\"" + ThemeManager.GetInstance().ThemeCode.ToString() + "\"]") is XmlElement xmlElement2)
                         {
                             val.SetXmlSettings(xmlElement2);
                         }
                         // Only panels with ashf set are added here; docked panels are expected to
                         // join through the dock layout restore.
-                        if (!App.ConnectionSetup.MainForm.arvp.sty && val.ashf && !panels.Contains(val))
+                        if (!Screens.MainForm.Instance.IsLoaded && val.ashf && !panels.Contains(val))
                         {
                             val.ashy += OnPanelClosed;
                             panels.Add(val);
@@ -905,7 +907,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception ex)
 				{
-					Utils.__n93ab36ab64f21d2f8564a0ae(ex.Message);
+					Utils.ErrorLog(ex.Message);
 				}
 			}
 		}
@@ -981,7 +983,7 @@ namespace TalnoNor.Workspaces
 			return null;
 		}
 
-		public void PopulateAllPanels(__nb46afea5cb0bb38d05398667 dc)
+		public void PopulateAllPanels(DataCache dc)
 		{
 			for (int i = 0; i < panels.Count; i++)
 			{
@@ -994,7 +996,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception e)
 				{
-					Utils.__n93ab36ab64f21d2f8564a0ae("TradePanel populate all panels. Error " + e.Message);
+					Utils.ErrorLog("TradePanel populate all panels. Error " + e.Message);
 				}
 			}
 			yo.jru();
@@ -1011,7 +1013,7 @@ namespace TalnoNor.Workspaces
 				}
 				catch (Exception e)
 				{
-					Utils.__n93ab36ab64f21d2f8564a0ae("Set panels view mode. Error " + e.Message);
+					Utils.ErrorLog("Set panels view mode. Error " + e.Message);
 				}
 			}
 		}
@@ -1056,26 +1058,26 @@ namespace TalnoNor.Workspaces
 
 		public void RenameWorkspace()
 		{
-			if (!ModeChecks.__n748e277b77427b11ae3857d5())
+			if (!ModeChecks.IsUnity3D())
 			{
                 if (IsLocked)
 				{
-					MessageBoxHelper.adft(__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("workspace.At first you should unlock workspace to rename it"), __n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("workspace.newWorkspaceName"));
+					MessageBoxHelper.ShowInfo(LanguageManager.GetTranslation("workspace.At first you should unlock workspace to rename it"), LanguageManager.GetTranslation("workspace.newWorkspaceName"));
 					return;
 				}
 				AdvancedTabItem val = null;
-				for (int i = 0; i < App.ConnectionSetup.MainForm.arvp.sld.TabItems.Count; i++)
+				for (int i = 0; i < Screens.MainForm.Instance.WorkspaceTabs.TabItems.Count; i++)
 				{
-					if (App.ConnectionSetup.MainForm.arvp.sld.TabItems[i].Tag == this)
+					if (Screens.MainForm.Instance.WorkspaceTabs.TabItems[i].Tag == this)
 					{
-						val = App.ConnectionSetup.MainForm.arvp.sld.TabItems[i];
+						val = Screens.MainForm.Instance.WorkspaceTabs.TabItems[i];
 						break;
 					}
 				}
 				if (val != null)
 				{
 					Rectangle displayRectangle = val.DisplayRectangle;
-					ayj.adzj(App.ConnectionSetup.MainForm.arvp.sld, displayRectangle, Name, WorkspaceManager.Instance.WorkspaceFileNames.ToArray(), OnRenameConfirmed);
+					ayj.adzj(Screens.MainForm.Instance.WorkspaceTabs, displayRectangle, Name, WorkspaceManager.Instance.WorkspaceFileNames.ToArray(), OnRenameConfirmed);
 				}
 			}
 		}
@@ -1092,21 +1094,21 @@ namespace TalnoNor.Workspaces
 					File.Move(FilePath, text);
 					FilePath = text;
 					Name = newName;
-					for (int i = 0; i < App.ConnectionSetup.MainForm.arvp.sld.TabItems.Count; i++)
+					for (int i = 0; i < Screens.MainForm.Instance.WorkspaceTabs.TabItems.Count; i++)
 					{
-						if (App.ConnectionSetup.MainForm.arvp.sld.TabItems[i].Tag == this)
+						if (Screens.MainForm.Instance.WorkspaceTabs.TabItems[i].Tag == this)
 						{
-							App.ConnectionSetup.MainForm.arvp.sld.RenameTabItem(App.ConnectionSetup.MainForm.arvp.sld.TabItems[i], Name);
+							Screens.MainForm.Instance.WorkspaceTabs.RenameTabItem(Screens.MainForm.Instance.WorkspaceTabs.TabItems[i], Name);
 							break;
 						}
 					}
-					App.ConnectionSetup.MainForm.arvp.sok();
-					App.ConnectionSetup.MainForm.arvp.sld.Refresh();
+					Screens.MainForm.Instance.Save(false);
+					Screens.MainForm.Instance.WorkspaceTabs.Refresh();
 				}
 			}
 			catch (Exception ex)
 			{
-				Utils.__n93ab36ab64f21d2f8564a0ae("WorkSpace::Rename( Name: {1}  OldFile: {2} NewFile: {3} ) -> failed. Reason {0}", ex.Message, name, filePath, newName);
+				Utils.ErrorLog("WorkSpace::Rename( Name: {1}  OldFile: {2} NewFile: {3} ) -> failed. Reason {0}", ex.Message, name, filePath, newName);
 			}
 		}
 
@@ -1177,7 +1179,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.__n93ab36ab64f21d2f8564a0ae("WorkSpace::Load( Name: {1}  File: {2} ) -> failed. Reason {0}", ex.Message, name, filePath);
+				Utils.ErrorLog("WorkSpace::Load( Name: {1}  File: {2} ) -> failed. Reason {0}", ex.Message, name, filePath);
 				return false;
 			}
 		}
@@ -1193,7 +1195,7 @@ namespace TalnoNor.Workspaces
 			{
 				if (FindXmlNode(xmlDoc, "dotnetbarlayout") != null)
 				{
-					PreviousFormatMessage = __n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("wrk.previousFormat");
+					PreviousFormatMessage = LanguageManager.GetTranslation("wrk.previousFormat");
 					return false;
 				}
 				panelsNode = FindXmlNode(xmlDoc, "panels");
@@ -1211,7 +1213,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.__n93ab36ab64f21d2f8564a0ae("WorkSpace::ApplyLoad(Name: {1}  File: {2} ) -> failed. Reason {0}", ex.Message, name, filePath);
+				Utils.ErrorLog("WorkSpace::ApplyLoad(Name: {1}  File: {2} ) -> failed. Reason {0}", ex.Message, name, filePath);
 				return false;
 			}
 		}
@@ -1227,7 +1229,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.__n93ab36ab64f21d2f8564a0ae("WorkSpace::ApplyLoad error. Reason {0}", ex.Message);
+				Utils.ErrorLog("WorkSpace::ApplyLoad error. Reason {0}", ex.Message);
 				return false;
 			}
 		}
@@ -1248,7 +1250,7 @@ namespace TalnoNor.Workspaces
 			catch (Exception ex)
 			{
 				xmlDocument = null;
-				Utils.__n93ab36ab64f21d2f8564a0ae("WorkSpace::Load(File: {1} ) -> failed. Reason {0}", ex.Message, filePath);
+				Utils.ErrorLog("WorkSpace::Load(File: {1} ) -> failed. Reason {0}", ex.Message, filePath);
 			}
 			string backupFilePath = GetBackupFilePath(this.filePath);
 			if (xmlDocument == null && filePath == backupFilePath)
@@ -1266,7 +1268,7 @@ namespace TalnoNor.Workspaces
 		private static string GetBackupFilePath(string workspaceFilePath)
 		{
 			string fileName = Path.ChangeExtension(Path.GetFileName(workspaceFilePath), ".bak");
-			return Path.Combine(AppPaths.AppPaths.__n4fc9d6ed38580159e78c16db(), fileName);
+			return Path.Combine(AppPaths.AppPaths.WorkspaceBackupsFolder, fileName);
 		}
 
 		/// <summary>
@@ -1419,7 +1421,7 @@ namespace TalnoNor.Workspaces
 			try
 			{
 				XmlDocument xmlDocument = new XmlDocument();
-				xmlDocument.LoadXml(XmlDocumentFactory.__n86ac001ce815b856fb3fb30e(__n104e09484634c70058b3dfb4.Workspace));
+				xmlDocument.LoadXml(XmlDocumentFactory.GetTemplate(Charting.SettingsTemplate.Workspace));
 				XmlNode xmlNode = xmlDocument.GetElementsByTagName("settings")[0];
 				xmlNode.Attributes.Append(xmlDocument.CreateAttribute("name"));
 				xmlNode.Attributes["name"].Value = Name;
@@ -1464,7 +1466,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.__n93ab36ab64f21d2f8564a0ae("WorkSpace::Save( Name: {1}  File: {2} ) -> failed. Reason {0}", ex.Message, name, filePath);
+				Utils.ErrorLog("WorkSpace::Save( Name: {1}  File: {2} ) -> failed. Reason {0}", ex.Message, name, filePath);
 				return null;
 			}
 		}
@@ -1485,7 +1487,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.__n93ab36ab64f21d2f8564a0ae(string.Format(__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("workspace.errorSave"), Name), ex.Message, MessageSeverity.Error);
+				Utils.ErrorLog(string.Format(LanguageManager.GetTranslation("workspace.errorSave"), Name), ex.Message, MessageSeverity.Error);
 				return false;
 			}
 		}
@@ -1499,20 +1501,20 @@ namespace TalnoNor.Workspaces
 		{
 			try
 			{
-				if (!Utils.__n366d4518e6c8e51ff1b9030a && File.Exists(filePath) && XmlDocumentFactory.__n346dce104229a444edcd6bda(filePath))
+				if (!Utils.IsEvoCode && File.Exists(filePath) && XmlDocumentFactory.LoadDocument(filePath) != null)
 				{
                     string text = GetBackupFilePath(filePath);
 					if (File.Exists(text))
 					{
 						File.Delete(text);
 					}
-					AppPaths.AppPaths.__n3cd4286d4bcd00d589f549cf(AppPaths.AppPaths.__n4fc9d6ed38580159e78c16db());
+					AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.WorkspaceBackupsFolder);
 					File.Copy(filePath, text);
 				}
 			}
 			catch (Exception ex)
 			{
-				Utils.__n93ab36ab64f21d2f8564a0ae(ex, "Workspace.SaveBackUp::");
+				Utils.ErrorLog(ex, "Workspace.SaveBackUp::");
 			}
 		}
 
@@ -1532,7 +1534,7 @@ namespace TalnoNor.Workspaces
 			{
 				if (!isLocked)
 				{
-					return ModeChecks.__n748e277b77427b11ae3857d5();
+					return ModeChecks.IsUnity3D();
 				}
 				return true;
 			}
@@ -1544,10 +1546,10 @@ namespace TalnoNor.Workspaces
 				{
 					// The tab can be closed only when the workspace is unlocked, the mode check
 					// passes and the tooltip resource check returns false.
-					val.AllowClose = !isLocked && !ModeChecks.__n748e277b77427b11ae3857d5() && !__n9fbaf970defc174384f76eb3.__ne83d84d732343abd41bcce62("workspace.CloseTab.Tooltip");
+					val.AllowClose = !isLocked && !ModeChecks.IsUnity3D() && !LanguageManager.IsTranslationNotFound("workspace.CloseTab.Tooltip");
 					WorkspaceManager.SetLockIcon(val, this);
 				}
-				App.ConnectionSetup.MainForm.arvp.sld.Refresh();
+				Screens.MainForm.Instance.WorkspaceTabs.Refresh();
 				foreach (TradePanel item in panels)
 				{
 					if (!item.ashf)

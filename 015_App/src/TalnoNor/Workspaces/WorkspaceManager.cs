@@ -17,6 +17,9 @@ using AppCore;
 using AppPaths;
 using Forms2;
 using GridCellEditors;
+using TradePanel = App.Panels.ApplicationPanelBase;
+using ConnectionField = Charting.DynProperty;
+using WorkspaceForm = RssManagement.WorkspaceForm;
 
 
 namespace TalnoNor.Workspaces
@@ -88,7 +91,7 @@ namespace TalnoNor.Workspaces
                             Workspaces[i].IsVisible = false;
                     }
 
-                    App.ConnectionSetup.MainForm par = App.ConnectionSetup.MainForm.Instance;
+                    Screens.MainForm par = Screens.MainForm.Instance;
 
                     par.RefreshLayout();
 
@@ -156,7 +159,7 @@ namespace TalnoNor.Workspaces
                 workSpaceMgrNode.AppendChild(new ConnectionField("countCUR", Workspaces.Count, 0, "property.hidden").ToXmlNode());
 
                 List<Workspace> refreshedListWorkspaces = new List<Workspace>();
-                AdvancedTabStrip workspaceTabs = App.ConnectionSetup.MainForm.Instance.WorkspaceTabs;
+                AdvancedTabStrip workspaceTabs = Screens.MainForm.Instance.WorkspaceTabs;
                 for (int i = 0; i < workspaceTabs.TabItems.Count; i++)
                 {
                     Workspace registeredWorkspace = workspaceTabs.TabItems[i].Tag as Workspace;
@@ -183,20 +186,20 @@ namespace TalnoNor.Workspaces
                 Dictionary<string, ConnectionField> listDefaultValues = new Dictionary<string, ConnectionField>();
                 foreach (XmlNode xn in value.ChildNodes)
                 {
-                    ConnectionField field = new ConnectionField(xn);
-                    listDefaultValues[field.GetName()] = field;
+                    ConnectionField @field = new ConnectionField(xn);
+                    listDefaultValues[@field.Name] = @field;
                 }
 
                 try
                 {
                     isLoadingSettings = true;
 
-                    int mgrWrkCounter = (int)listDefaultValues["countCUR"].GetValue();
+                    int mgrWrkCounter = (int)listDefaultValues["countCUR"].Value;
                     for (int iter = 0; iter < mgrWrkCounter && iter < kMaxWorkspaceCount; iter++)
                     {
                         if (listDefaultValues.ContainsKey("file" + iter.ToString()))
                         {
-                            string wrkName = (string)listDefaultValues["file" + iter.ToString()].GetValue();
+                            string wrkName = (string)listDefaultValues["file" + iter.ToString()].Value;
                             string fileName = Utils.ResolvePath(wrkName);
 
                             // Load from [%PROGRAM%] folder 
@@ -221,7 +224,7 @@ namespace TalnoNor.Workspaces
 
                 try
                 {
-                    string selectedWs = (string)listDefaultValues["selectedWS"].GetValue();
+                    string selectedWs = (string)listDefaultValues["selectedWS"].Value;
                     ActiveWorkspace = Workspaces.FirstOrDefault(wrk => wrk.Name == selectedWs) ?? Workspaces.FirstOrDefault();
                     Workspaces.Where(wrk => !wrk.Equals(ActiveWorkspace)).ToList().ForEach(wrk => wrk.IsVisible = false);
                 }
@@ -308,7 +311,7 @@ namespace TalnoNor.Workspaces
                         DictSaveCount.Add(panelName,0);
 
                     if(!IsPanelCountExceeded(panelName,DictSaveCount[panelName]))
-                        panel.SetPanelMode(PanelMode.Throttled);
+                        panel.SetPanelMode(FormActivation.PanelState.Throttled);
 
                     DictSaveCount[panelName]++;
 
@@ -527,7 +530,7 @@ namespace TalnoNor.Workspaces
 
         public AdvancedTabItem FindTabItem(Workspace ws)
         {
-            foreach (AdvancedTabItem tabItem in App.ConnectionSetup.MainForm.Instance.WorkspaceTabs.TabItems)
+            foreach (AdvancedTabItem tabItem in Screens.MainForm.Instance.WorkspaceTabs.TabItems)
             {
                 if (tabItem.Tag == ws)
                     return tabItem;
@@ -553,7 +556,7 @@ namespace TalnoNor.Workspaces
         {
             WorkspaceForm mainForm = workSpace.HostForm;
 
-            FormRegistry.SetCurrent(mainForm);
+            Bindings2.ComboBoxHelper.OwnerForm = mainForm;
             if (mainForm == null || mainForm == ownerForm)
                 return;
 
@@ -574,7 +577,7 @@ namespace TalnoNor.Workspaces
                 .Where(wrk => !wrkFiles.Contains(wrk.FilePath))
                 .Select(wrk => wrk.FilePath));
 
-            WorkspaceSelector.Open(parent, wrkFiles, (object sender, string workspaceFileName) =>
+            Screens.WorkspaceStorageForm.ShowAt(parent, wrkFiles, (object sender, string workspaceFileName) =>
             {
                 var result = MessageBoxHelper.Show(
                                 LanguageManager.GetTranslation("workspace.deleteConfirmation"),
@@ -621,7 +624,7 @@ namespace TalnoNor.Workspaces
         {
             Workspace wrk = new Workspace();
             wrk.PanelSettings = Workspace.DefaultSettings;
-            var mainForm = App.ConnectionSetup.MainForm.Instance;
+            var mainForm = Screens.MainForm.Instance;
 
             WorkspaceForm wsForm = new WorkspaceForm(wrk,this);
             wsForm.Owner = mainForm;
@@ -690,11 +693,11 @@ namespace TalnoNor.Workspaces
                 wrk.HostForm.Visible = false;
 
                 foreach (TradePanel ws in wrk.ShownPanels)
-                    ws.ClosePanel(StartupMode.None);
+                    ws.ClosePanel(CloseReason.None);
 
                 wrk.Dispose();
                 Workspaces.Remove(wrk);
-                FormRegistry.SetCurrent(null);
+                Bindings2.ComboBoxHelper.OwnerForm = null;
                 wrk.HostForm.Close();
                 wrk.HostForm = null;
                 if (activeWorkspace == wrk)
@@ -705,7 +708,7 @@ namespace TalnoNor.Workspaces
                         ActiveWorkspace = Workspaces[index];
                 }
 
-                App.ConnectionSetup.MainForm mainForm = App.ConnectionSetup.MainForm.Instance;
+                Screens.MainForm mainForm = Screens.MainForm.Instance;
                 for (int i = 0; i < mainForm.WorkspaceTabs.TabItems.Count; i++)
                 {
                     if (mainForm.WorkspaceTabs.TabItems[i].Tag == wrk)
@@ -754,7 +757,7 @@ namespace TalnoNor.Workspaces
                     if (wsTab != null)
                     {
                         wsTab.Text = currentWRK.Name;
-                        ((Control)App.ConnectionSetup.MainForm.Instance.WorkspaceTabs).Refresh();
+                        ((Control)Screens.MainForm.Instance.WorkspaceTabs).Refresh();
                     }
                 }
 
@@ -846,9 +849,6 @@ namespace TalnoNor.Workspaces
                 {
                     for (int i = 0; i < Workspaces.Count; i++)
                         Workspaces[i].UpdateItemsAsync();
-
-                    if (global::MainForm.Current != null)
-                        global::MainForm.Current.ProcessPendingUpdates();
 
                     System.Threading.Thread.Sleep(100);
                 }

@@ -16,7 +16,6 @@ using AppPaths;
 using BrokerModels;
 using ControlLayout;
 using TalnoNor.Workspaces;
-using ApplicationContext = AppCore.ApplicationContext;
 
 namespace Trading.Plugins
 {

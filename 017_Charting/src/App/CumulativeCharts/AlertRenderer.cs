@@ -140,9 +140,9 @@ namespace App.CumulativeCharts
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			crossHistoryBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.CreateSolidBrush();
-			crossOverBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.CreateSolidBrushWithHover();
-			crossROBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.CreateSolidBrushWithPressed();
+			crossHistoryBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertNormalBrush;
+			crossOverBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertHoveredBrush;
+			crossROBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertDisabledBrush;
 			addNewAlertIconBmp = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.alerts.bell.png", AppHost.ImageSize.Default);
 			// Cleared so the next mouse move lays the button out again with the new theme.
 			addNewAlertRect = Rectangle.Empty;
@@ -237,6 +237,12 @@ namespace App.CumulativeCharts
         protected internal bool isMouseOver;
         protected internal bool visibleCross;
         protected internal Account visibleForAccount;
+
+        #endregion
+
+        #region Fields
+
+        public bool HasAlerts { get; set; }
 
         #endregion
     }

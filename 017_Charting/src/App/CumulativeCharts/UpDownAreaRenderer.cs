@@ -85,7 +85,7 @@ namespace App.CumulativeCharts
                     pgain.Add(new Point(pgain[0].X, zero));
 
                     gr.FillPolygon(_pgbrush, pgain.ToArray());
-                    gr.DrawLines(AppHost.AppContext2.Instance().AppTheme.Brushes.TableValueUpForeColor(), pgain.ToArray());
+                    gr.DrawLines(new Pen(AppHost.AppContext2.Instance().AppTheme.Colors.TableValueUpForeColor), pgain.ToArray());
                 }
                 if (plost.Count > 0)
                 {
@@ -93,7 +93,7 @@ namespace App.CumulativeCharts
                     plost.Add(new Point(plost[0].X, zero));
 
                     gr.FillPolygon(_plbrush, plost.ToArray());
-                    gr.DrawLines(AppHost.AppContext2.Instance().AppTheme.Brushes.TableValueDownForeColor(), plost.ToArray());
+                    gr.DrawLines(new Pen(AppHost.AppContext2.Instance().AppTheme.Colors.TableValueDownForeColor), plost.ToArray());
                 }
 
                 Rectangle cRect = window.ClientRectangle;
@@ -102,7 +102,7 @@ namespace App.CumulativeCharts
                 int XLeft = cRect.X + xOffset;
                 int XRight = cRect.X + xOffset + cRect.Width;
 
-                gr.DrawLine(AppHost.AppContext2.Instance().AppTheme.Brushes.CrossLineColor(),
+                gr.DrawLine(new Pen(AppHost.AppContext2.Instance().AppTheme.Colors.Chart_GridPriceColor),
                     new Point(XLeft, zero),
                     new Point(XRight, zero));
 
@@ -110,11 +110,11 @@ namespace App.CumulativeCharts
 
                 // A short axis tick in the gain colour marks the upper half; the loss-coloured one
                 // marks the lower half.
-                gr.DrawLine(AppHost.AppContext2.Instance().AppTheme.Brushes.TableValueUpForeColor(), new Point(XLeft, YTop), new Point(XLeft, zero));
+                gr.DrawLine(new Pen(AppHost.AppContext2.Instance().AppTheme.Colors.TableValueUpForeColor), new Point(XLeft, YTop), new Point(XLeft, zero));
 
                 YTop = cRect.Y;
 
-                gr.DrawLine(AppHost.AppContext2.Instance().AppTheme.Brushes.TableValueDownForeColor(), new Point(XLeft, zero), new Point(XLeft, cRect.Y + cRect.Height));
+                gr.DrawLine(new Pen(AppHost.AppContext2.Instance().AppTheme.Colors.TableValueDownForeColor), new Point(XLeft, zero), new Point(XLeft, cRect.Y + cRect.Height));
             }
             catch (Exception e)
             {

@@ -162,5 +162,13 @@ namespace App.Drawing
             if(textBox != null)
                 textBox.Width = (TextRenderer.MeasureText(textBox.Text, textBox.Font).Width + 30);
         }
+
+        #region Fields
+
+        protected internal SizeF buttonSize;
+        protected internal static bool mode;
+        protected internal ChartStyles.UpdateCallback rtRefreshHandler;
+
+        #endregion
     }
 }

@@ -1,3 +1,5 @@
+using PortfolioLookup = App.DataSource.IInstrumentRegistry;
+using NumberFormatter = Trading.Orders.CachedInstrument;
 using App.Messages;
 using Charting;
 using SymbolOptions;
@@ -60,6 +62,39 @@ namespace App.DataSource
         public event InstrumentEventHandler InstrumentUpdated;
 
         public event InstrumentsEventHandler InstrumentsBatchUpdated;
+
+        // IInstrumentProvider under the names the provider gives these lookups (see
+        // InstrumentLookupAggregator, which calls them so).
+        public event InstrumentsEventHandler InstrumentChanged
+        {
+            add { InstrumentsBatchUpdated += value; }
+            remove { InstrumentsBatchUpdated -= value; }
+        }
+
+        public bool IsLoaded => dataCache.IsReady;
+
+        IInstrumentRegistry IInstrumentProvider.InstrumentCache => (dataCache.TradeConnection?.PortfolioStore as InstrumentLookupAggregator)?.LocalInstruments;
+
+        public Task<IInstrument> FindInstrumentAsync(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) => GetInstrumentAsync(instrumentDescription);
+
+        public IInstrument GetInstrument(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) => FindLoadedInstrument(instrumentDescription);
+
+        public IInstrument GetInstrumentByTradableId(long tradableID, int routeID) => GetInstrumentByIds(tradableID, routeID);
+
+        public List<IInstrument> FindInstrumentsByQuery(MarketDataSource param) => GetFutureChain(param);
+
+        public List<IInstrument> GetInstrumentsByQuery(MarketDataSource param) => GetOptionChain(param);
+
+        public bool LoadOptionChain(Action<List<IInstrument>> callback, long contractID, IInstrument baseOptInstrument) => RequestOptionContracts(callback, contractID, baseOptInstrument);
+
+        /// <summary>
+        /// True for the placeholder of an option series whose strikes are loaded on demand.
+        /// </summary>
+        public bool IsNonFixed(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription)
+        {
+            IInstrument instrument = instrumentDescription != null ? FindCachedInstrument(instrumentDescription) : null;
+            return instrument != null && instrument.Exp2 == global::Trading.Orders.CachedInstrument.FakeNonFixedInstrumentName;
+        }
 
         public InstrumentCache(DataCache2 dataCache)
         {

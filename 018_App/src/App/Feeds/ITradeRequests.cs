@@ -11,6 +11,6 @@ namespace App.Feeds
 		/// <summary>
 		/// Returns a list, so one tradable id can map to several instruments.
 		/// </summary>
-		List<OrderTypes.IInstrument> GetInstrumentsByTradableId(long tradableId);
+		List<IInstrument> GetInstrumentsByTradableId(long tradableId);
 	}
 }

@@ -12,6 +12,6 @@ namespace App.Panels
         object getValue(int column);
         com.TalnoNor.Trading.cache.Account GetCurrentAccount();
 
-        OrderTypes.IInstrument GetCurrentInstrument();
+        IInstrument GetCurrentInstrument();
     }
 }

@@ -321,9 +321,9 @@ public class VannaVolgaModel : ActionBase
 
 	private int precision;
 
-	private OrderTypes.IInstrument underlier;
+	private IInstrument underlier;
 
-	private OrderTypes.IInstrument optionSeries;
+	private IInstrument optionSeries;
 
 	private TradeHistory.QuoteCache quoteCache;
 
@@ -347,7 +347,7 @@ public class VannaVolgaModel : ActionBase
 		}
 	}
 
-	public OrderTypes.IInstrument Underlier
+	public IInstrument Underlier
 	{
 		get
 		{
@@ -368,7 +368,7 @@ public class VannaVolgaModel : ActionBase
 	/// Setting a non-null series resolves the quote cache and immediately recalculates all
 	/// defaults.
 	/// </summary>
-	public OrderTypes.IInstrument OptionSeries
+	public IInstrument OptionSeries
 	{
 		get
 		{

@@ -462,7 +462,7 @@ namespace App.Pricing
         /// <summary>
         /// Расчет кривой волатильности
         /// </summary>
-        public static List<PlotSeries> BuildVolatilitySmile(OrderTypes.IInstrument optInstrument, OrderTypes.IInstrument forvardBaseInstrument, ViewMode volatilitySmileType,
+        public static List<PlotSeries> BuildVolatilitySmile(IInstrument optInstrument, IInstrument forvardBaseInstrument, ViewMode volatilitySmileType,
             Dictionary<OrderTypes.ExpiryDate, bool> visibility, OrderTypes.TimeFrame IV_CalculateStyle, out double basePrice, com.TalnoNor.Trading.util.VolatilitySmileUnderlierPriceType underlierPriceType,
             List<decimal> atmStrikes = null)
         {
@@ -505,7 +505,7 @@ namespace App.Pricing
         /// <summary>
         /// Цена последней сделки по символу
         /// </summary>
-        public static double GetLastTradePrice(OrderTypes.IInstrument optInstrument, string tradableId, int routeId)
+        public static double GetLastTradePrice(IInstrument optInstrument, string tradableId, int routeId)
         {
             double opL = -1;
 
@@ -526,7 +526,7 @@ namespace App.Pricing
         /// <summary>
         /// Получить переданный инструмент база для расчета улыбки.
         /// </summary>
-        public static OrderTypes.NumberFormatter ResolveOptionSeries(OrderTypes.IInstrument forward, OrderTypes.IInstrument option)
+        public static OrderTypes.NumberFormatter ResolveOptionSeries(IInstrument forward, IInstrument option)
         {
             // The session mode decides whether strikes and quotes come from the forward or from
             // the option instrument.
@@ -536,7 +536,7 @@ namespace App.Pricing
         /// <summary>
         /// Кривая формирования волатильности
         /// </summary>
-        public static PlotSeries BuildExpirySmile(OrderTypes.IInstrument forward, OrderTypes.IInstrument option, OrderTypes.ExpiryDate expDate, OrderTypes.TimeFrame IV_CalculateStyle, double basePrice, ViewMode volatilitySmileType,
+        public static PlotSeries BuildExpirySmile(IInstrument forward, IInstrument option, OrderTypes.ExpiryDate expDate, OrderTypes.TimeFrame IV_CalculateStyle, double basePrice, ViewMode volatilitySmileType,
             com.TalnoNor.Trading.util.VolatilitySmileUnderlierPriceType underlierPriceType, OptionPricingModel model = null, double int_Rate = 0,
             List<decimal> atmStrikes = null)
         {
@@ -768,7 +768,7 @@ namespace App.Pricing
         /// <summary>
         /// Расчет точки маркера
         /// </summary>
-        private static double? GetStrikeVolatility(OrderTypes.NumberFormatter instr, OrderTypes.IInstrument forward, OrderTypes.ExpiryDate expDate, com.TalnoNor.Trading.cache.StrikePriceSettings strikeSettings, OrderTypes.TimeFrame IV_CalculateStyle, bool isCall, int daysToExpire, double basePrice, OptionPricingModel model, double int_Rate)
+        private static double? GetStrikeVolatility(OrderTypes.NumberFormatter instr, IInstrument forward, OrderTypes.ExpiryDate expDate, com.TalnoNor.Trading.cache.StrikePriceSettings strikeSettings, OrderTypes.TimeFrame IV_CalculateStyle, bool isCall, int daysToExpire, double basePrice, OptionPricingModel model, double int_Rate)
         {
             // A missing quote gives a price of 0 and no point.
             double iV = GetOptionQuotePrice(instr, forward, expDate.anhl, strikeSettings, IV_CalculateStyle, isCall);
@@ -787,7 +787,7 @@ namespace App.Pricing
             return result;
         }
 
-        public static double GetUnderlierPrice(OrderTypes.IInstrument underlier, com.TalnoNor.Trading.cache.Account account = null)
+        public static double GetUnderlierPrice(IInstrument underlier, com.TalnoNor.Trading.cache.Account account = null)
         {
             // Prefers the last quote. Without one, the Level1 last price is used.
             if (underlier.LastQuote != null)
@@ -805,7 +805,7 @@ namespace App.Pricing
         /// <param name="strikePriceSettings">Страйк</param>
         /// <param name="IV_CalculateStyle">Волатильность по чему считать</param>
         /// <param name="isCall">Call или Put</param>
-        public static double GetOptionQuotePrice(OrderTypes.IInstrument optInstrument, OrderTypes.IInstrument forvardBaseInstrument, DateTime expDate, com.TalnoNor.Trading.cache.StrikePriceSettings strikePriceSettings, OrderTypes.TimeFrame IV_CalculateStyle, bool isCall)
+        public static double GetOptionQuotePrice(IInstrument optInstrument, IInstrument forvardBaseInstrument, DateTime expDate, com.TalnoNor.Trading.cache.StrikePriceSettings strikePriceSettings, OrderTypes.TimeFrame IV_CalculateStyle, bool isCall)
         {
             double iV = 0;
 
@@ -919,14 +919,14 @@ namespace App.Pricing
 
         public static double CalculateQuoteVolatility(
             TradeHistory.QuoteCache qc,
-            OrderTypes.IInstrument optionInstr,
+            IInstrument optionInstr,
             DateTime expDate,
             com.TalnoNor.Trading.cache.StrikePriceSettings strikePriceSett,
             double curPrice,
             int daysToExpire,
             OrderTypes.TimeFrame calcType,
             int putCall,
-            OrderTypes.IInstrument forwardBaseInstrument)
+            IInstrument forwardBaseInstrument)
         {
             double ask = 0;
             double bid = 0;

@@ -53,7 +53,7 @@ namespace Runtime.Script
         /// <summary>
         /// Текущий инструмент
         /// </summary>
-        public OrderTypes.IInstrument Instrument
+        public IInstrument Instrument
         {
             get { return item.GetCurrentInstrument(); }
         }

@@ -431,6 +431,13 @@ namespace Trading.Orders
             }
         }
 
+        public bool InvisibleByUpdateHideRouteMode { get; set; }
+
+        /// <summary>
+        /// Display names built for this instrument leave the route out.
+        /// </summary>
+        public bool baqc { get; set; }
+
         public bool IsHideRouteMode
         {
             get

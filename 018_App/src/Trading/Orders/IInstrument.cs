@@ -285,6 +285,11 @@ namespace Trading.Orders
 
         bool IsHideRouteMode { get; }
 
+        /// <summary>
+        /// Hidden from lists because another route shows the same contract.
+        /// </summary>
+        bool InvisibleByUpdateHideRouteMode { get; set; }
+
         void SetHideRouteMode(bool mode);
 
         void UpdateHideRouteMode();

@@ -9,7 +9,7 @@ namespace Trading.Routing
     /// </summary>
     public interface IRouteProvider
     {
-        List<Route> Routes { get; }
+        Route[] Routes { get; }
 
         Route FindRouteById(int routeId);
 

@@ -37,13 +37,19 @@ namespace Trading.Routing
         private IEnumerable<IRouteProvider> Connections =>
             manager.DataCaches.Select(c => c.RouteCache).Where(r => r != null && r != this);
 
-        public List<Route> Routes
+        /// <summary>
+        /// The routes by name, as the data cache saves them between sessions and gives them back
+        /// to ReplaceRoutes.
+        /// </summary>
+        public ConcurrentDictionary<string, Route> Routes => routesByName;
+
+        Route[] IRouteProvider.Routes
         {
             get
             {
                 if (manager != null)
-                    return Connections.SelectMany(r => r.Routes).ToList();
-                return new List<Route>(routesByName.Values);
+                    return Connections.SelectMany(r => r.Routes).ToArray();
+                return routesByName.Values.ToArray();
             }
         }
 
@@ -140,6 +146,11 @@ namespace Trading.Routing
 
         public Route FindRoute(string name) => FindRouteByName(name);
 
+        /// <summary>
+        /// True when the route is known and takes orders.
+        /// </summary>
+        public bool IsRouteOpen(int routeId) => FindRouteById(routeId)?.IsTradable ?? false;
+
         public Route GetRoute(string name) => FindRouteByName(name);
 
         public Route GetRoute(int routeId) => FindRouteById(routeId);
@@ -152,7 +163,7 @@ namespace Trading.Routing
 
         public string[] GetRoutesShortNames()
         {
-            return Routes.Select(r => r.Name).ToArray();
+            return ((IRouteProvider)this).Routes.Select(r => r.Name).ToArray();
         }
 
         public List<int> GetQuoteRouteIds(int quoteRouteId)

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
-using AppContext2;
 using AppSettings;
 using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;

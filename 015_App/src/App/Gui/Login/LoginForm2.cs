@@ -1,5 +1,4 @@
 using System.Drawing;
-using AppContext2;
 using Dispatch;
 
 namespace App.Gui.Login

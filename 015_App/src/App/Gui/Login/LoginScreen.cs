@@ -10,7 +10,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using AccountsPanel;
-using AppContext2;
 using AppSettings;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.controls.AdvancedStyle;

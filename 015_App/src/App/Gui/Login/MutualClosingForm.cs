@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using AccountsPanel;
-using AppContext2;
 using AppSettings;
 using Calendar;
 using com.TalnoNor.Trading.cache;

@@ -83,7 +83,7 @@ namespace App.Omnibus.Panels
         /// <summary>
         /// Accounts added to the cache are ignored unless they are in the chosen list.
         /// </summary>
-        protected override void MultiDataCache_OnAddAccountEvent(AppContext2.DataCache sender, com.TalnoNor.Trading.cache.Account acc)
+        protected override void MultiDataCache_OnAddAccountEvent(DataCache sender, com.TalnoNor.Trading.cache.Account acc)
         {
             if (accountsList.Contains(acc))
                 base.MultiDataCache_OnAddAccountEvent(sender, acc);
@@ -210,7 +210,7 @@ namespace App.Omnibus.Panels
         /// A trade whose account is not in the chosen list is dropped before the base handler sees
         /// it.
         /// </summary>
-        protected override void MultiDataCache_AddNewTradeEvent(AppContext2.DataCache sender, Calendar.TradeRecord trade)
+        protected override void MultiDataCache_AddNewTradeEvent(DataCache sender, Calendar.TradeRecord trade)
         {
             if (accountsList.Contains(trade.Account))
                 base.MultiDataCache_AddNewTradeEvent(sender, trade);
@@ -246,7 +246,7 @@ namespace App.Omnibus.Panels
         /// <summary>
         /// Only history entries for chosen accounts reach the base handler.
         /// </summary>
-        protected override void BaseDataCache_AddOrderHistoryEvent(AppContext2.DataCache sender, com.TalnoNor.Trading.cache.OrderHistory orderHistory)
+        protected override void BaseDataCache_AddOrderHistoryEvent(DataCache sender, com.TalnoNor.Trading.cache.OrderHistory orderHistory)
         {
             if (accountsList.Contains(orderHistory.Account))
                 base.BaseDataCache_AddOrderHistoryEvent(sender, orderHistory);
@@ -329,13 +329,13 @@ namespace App.Omnibus.Panels
         /// Add and remove events are filtered by the same rule. An order's add and remove are both
         /// ignored, or both handled, as long as the list does not change in between.
         /// </summary>
-        protected override void BaseDataCache_AddOrderEvent(AppContext2.DataCache sender, Calendar.Order order)
+        protected override void BaseDataCache_AddOrderEvent(DataCache sender, Calendar.Order order)
         {
             if (accountsList.Contains(order.GetAccount()))
                 base.BaseDataCache_AddOrderEvent(sender, order);
         }
 
-        protected override void BaseDataCache_RemoveOrderEvent(AppContext2.DataCache sender, Calendar.Order order)
+        protected override void BaseDataCache_RemoveOrderEvent(DataCache sender, Calendar.Order order)
         {
             if (accountsList.Contains(order.GetAccount()))
                 base.BaseDataCache_RemoveOrderEvent(sender, order);
@@ -400,13 +400,13 @@ namespace App.Omnibus.Panels
         /// Uses the same cast and account test as GetPositionList, so live updates match the
         /// initial fill.
         /// </summary>
-        protected override void BaseDataCache_AddPositionEvent(AppContext2.DataCache sender, Calendar.IPosition position)
+        protected override void BaseDataCache_AddPositionEvent(DataCache sender, Calendar.IPosition position)
         {
             if (accountsList.Contains(((Calendar.Order)position).GetAccount()))
                 base.BaseDataCache_AddPositionEvent(sender, position);
         }
 
-        protected override void BaseDataCache_RemovePositionEvent(AppContext2.DataCache sender, Calendar.IPosition position)
+        protected override void BaseDataCache_RemovePositionEvent(DataCache sender, Calendar.IPosition position)
         {
             if (accountsList.Contains(((Calendar.Order)position).GetAccount()))
                 base.BaseDataCache_RemovePositionEvent(sender, position);

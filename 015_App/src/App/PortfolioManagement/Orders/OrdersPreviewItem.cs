@@ -6,7 +6,6 @@ using QuickTableControls;
 using System;
 using System.Collections.Generic;
 using Core2;
-using OffsetMode;
 using Resources;
 using Instruments2;
 using com.TalnoNor.Trading.cache;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using com.TalnoNor.Trading.util;
-using AppContext2;
 using Localization;
 using Scalper;
 

@@ -1,4 +1,3 @@
-using AppContext2;
 using com.TalnoNor.Trading.util;
 using System;
 using System.Collections.Generic;

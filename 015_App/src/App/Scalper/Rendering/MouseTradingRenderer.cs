@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using AppContext2;
 using Calendar;
 using Localization;
 using OrderEntry2;

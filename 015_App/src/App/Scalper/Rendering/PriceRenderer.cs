@@ -1,4 +1,3 @@
-using AppContext2;
 using System.Collections;
 using System.Drawing;
 using com.TalnoNor.Trading.util;

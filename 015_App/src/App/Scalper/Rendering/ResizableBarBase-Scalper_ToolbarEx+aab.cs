@@ -1,5 +1,4 @@
 using Localization;
-using AppContext2;
 using Scalper;
 using System;
 using System.Drawing;

@@ -10,7 +10,6 @@ using com.TalnoNor.Trading.util;
 using Controls2;
 using Execution;
 using Instruments2;
-using OffsetMode;
 using OrderEntry;
 using OrderEntry2;
 using Resources;

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using AppSettings;
-using AppContext2;
 using Localization;
 using Theming;
 

@@ -19,7 +19,6 @@ using Runtime.Shared;
 using Runtime.Script;
 using Builder;
 using AppSettings;
-using AppContext2;
 using Localization;
 using Theming;
 using Contracts;

@@ -10,7 +10,6 @@ using QuickTables;
 using Ui3;
 using HotKeys;
 using AppSettings;
-using AppContext2;
 using Localization;
 using Theming;
 

@@ -161,7 +161,7 @@ namespace VeldeVo.Emulator.Reports
         /// Output always uses '.' as decimal separator with non-breaking spaces removed, e.g. a "1
         /// 234,50" from a culture-aware formatter becomes "1234.50".
         /// </summary>
-        public static string FormatPrice(OrderTypes.IInstrument instr, double price)
+        public static string FormatPrice(IInstrument instr, double price)
         {
             string formattedValue;
             if (instr != null)

@@ -345,11 +345,11 @@ namespace com.TalnoNor.Trading.cache
             Update?.Invoke();
         }
 
-        private void FillExposures(List<AlertLevel> items)
+        private void FillExposures(List<App.Alerts.AlertLevel> items)
         {
             lock (exposures)
             {
-                foreach (AlertLevel item in items)
+                foreach (App.Alerts.AlertLevel item in items)
                 {
                     if (string.IsNullOrEmpty(item.Label))
                         continue;

@@ -51,7 +51,7 @@ namespace com.TalnoNor.Trading.cache
         /// <param name="orderSide"> Сторона </param>
         /// <param name="limitPrice"> Лимитная цена </param>
         /// <returns> Текст ошибки, которая возникает от проверки pretrade риска </returns>
-        public static string GetErrorByPretradeRisk(OrderTypes.IInstrument instrument, Account account, int orderSide, double limitPrice)
+        public static string GetErrorByPretradeRisk(IInstrument instrument, Account account, int orderSide, double limitPrice)
         {
             // An instrument with no bands, or a null instrument, is never checked and yields an
             // empty text.

@@ -11,7 +11,7 @@ namespace com.TalnoNor.Trading.cache
     public class StrikePriceSettings
     {
         public string StrikeVersion = string.Empty;
-        public decimal StrikePrice;
+        public double StrikePrice;
         public bool PutEnabled;
         public bool CallEnabled;
         public string PutTicker;
@@ -32,12 +32,12 @@ namespace com.TalnoNor.Trading.cache
         public int? TradeSessionStatusIdCall;
         public string ExchangeSessionNamePut;
         public string ExchangeSessionNameCall;
-        public global::Trading.PriceLimits.ResultCode? PriceLimitMeasurePut;
-        public global::Trading.PriceLimits.ResultCode? PriceLimitMeasureCall;
-        public double? LowLimitPut;
-        public double? LowLimitCall;
-        public double? HighLimitPut;
-        public double? HighLimitCall;
+        public global::Trading.PriceLimits.ResultCode PriceLimitMeasurePut = global::Trading.PriceLimits.ResultCode.Unknown;
+        public global::Trading.PriceLimits.ResultCode PriceLimitMeasureCall = global::Trading.PriceLimits.ResultCode.Unknown;
+        public double LowLimitPut = double.NaN;
+        public double LowLimitCall = double.NaN;
+        public double HighLimitPut = double.NaN;
+        public double HighLimitCall = double.NaN;
         public bool? IsLowLimitFrontEndValidationEnabledPut;
         public bool? IsLowLimitFrontEndValidationEnabledCall;
         public bool? IsHighLimitFrontEndValidationEnabledPut;
@@ -49,7 +49,7 @@ namespace com.TalnoNor.Trading.cache
 
         public StrikePriceSettings(decimal strikePrice, bool putEnabled, bool callEnabled, string putTicker, string callTicker)
         {
-            StrikePrice = strikePrice;
+            StrikePrice = (double)strikePrice;
             PutEnabled = putEnabled;
             CallEnabled = callEnabled;
             PutTicker = putTicker;

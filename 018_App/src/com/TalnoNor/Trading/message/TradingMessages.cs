@@ -11,6 +11,8 @@ using LorbeVik.Cache;
 using LorbeVik.Cache.Instruments;
 using Newtonsoft.Json;
 using com.TalnoNor.Trading.cache.instruments.LanguageAliases;
+using LayoutMode = Trading.Orders.CouponCycleKind;
+using TradeDirection = Trading.Orders.OptionStyleKind;
 
 namespace com.TalnoNor.Trading.message
 {

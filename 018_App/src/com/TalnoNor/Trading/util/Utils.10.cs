@@ -19,5 +19,21 @@ namespace com.TalnoNor.Trading.util
         {
             return AppConfig.ApplicationFolder;
         }
+
+        /// <summary>
+        /// A path as the settings keep it, with the folder markers ([%PROGRAM%], [%APP_DATA%],
+        /// [%PROGRAM_FILES%], [%MY_DOCUMENTS%]) replaced by the folders of this machine.
+        /// </summary>
+        public static string ResolvePath(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return path;
+            }
+            return path.Replace(ProgramPathToken, AppConfig.ApplicationFolder)
+                .Replace(AppDataPathToken, AppConfig.AppDataFolder)
+                .Replace(ProgramFilesPathToken, AppConfig.ProgramFilesFolder)
+                .Replace(DocumentsPathToken, AppConfig.MyDocumentsFolder);
+        }
     }
 }

@@ -51,6 +51,15 @@ namespace com.TalnoNor.Trading.util
 
         #endregion
 
+        /// <summary>
+        /// What the server limits for a panel kind: how many panels, or how many rows a panel holds.
+        /// </summary>
+        public enum ThrottlingControlType
+        {
+            COUNT,
+            ROWS
+        }
+
         #region panels' helpers
 
         /// <summary>

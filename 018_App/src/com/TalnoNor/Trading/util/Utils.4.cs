@@ -838,6 +838,14 @@ namespace com.TalnoNor.Trading.util
             }
         }
 
+        /// <summary>
+        /// A table job (sorting, rebuilding rows) for the quick-table worker; low-priority jobs go to
+        /// the slow-table worker.
+        /// </summary>
+        public static void QueueJob(WorkItem job) { EnqueueQuickTable(job); }
+        public static void RunInBackground(WorkItem job) { EnqueueQuickTable(job); }
+        public static void QueueLowPriorityJob(WorkItem job) { EnqueueSlowTable(job); }
+
         public static void EnqueueQuickTable(WorkItem tableProcessing)
         {
             // Producers and the processor thread both lock the queue object itself, so every

@@ -266,6 +266,26 @@ namespace com.TalnoNor.Trading.util
             Utils.LogException(e, null);
         }
 
+        public static void LogDebug(Exception e)
+        {
+            Utils.LogException(e, null);
+        }
+
+        /// <summary>
+        /// A line of the given level: errors are always written, the others while debug logging is on.
+        /// </summary>
+        public static void LogDebug(string text, cr.LogLevel level)
+        {
+            if (level == cr.LogLevel.Error)
+            {
+                Utils.WriteLogLine("ERROR", text);
+            }
+            else
+            {
+                Utils.DebugPrint(text);
+            }
+        }
+
         /// <summary>
         /// Whether debug lines and the wire trace are written.
         /// </summary>

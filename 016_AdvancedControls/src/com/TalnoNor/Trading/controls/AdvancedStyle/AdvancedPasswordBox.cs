@@ -8,6 +8,9 @@ using OriginalName = AdvancedControls.ComponentNameAttribute;
 // ReSharper disable ConditionIsAlwaysTrueOrFalse
 namespace com.TalnoNor.Trading.controls.AdvancedStyle
 {
+    // Inside the namespace, so that the class comes before the namespace Terminal.
+    using Terminal = dm.Terminal;
+
     [Obfuscation(Exclude = true, ApplyToMembers = true)]
     [OriginalName("AdvancedPasswordBox")]
     public class AdvancedPasswordBox : AdvancedTextBox

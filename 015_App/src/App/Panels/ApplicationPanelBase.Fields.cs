@@ -1,0 +1,303 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using AccountSelection;
+using QuickTableControls;
+using HitTestArea = Interop.NativeMethods.MouseAction;
+
+namespace App.Panels
+{
+    /// <summary>
+    /// The state of the panel base that its pieces (ApplicationPanelBase.cs, .2 to .7,
+    /// FXTER.ApplicationPanelNew.cs) share, and the members they call that none of them declares.
+    /// The panel's table is PositionStore (the panels' name); the pieces reach it also as
+    /// accountLinkFilter and ActiveTable.
+    /// </summary>
+    public abstract partial class ApplicationPanelBase
+    {
+        /// <summary>The panel's table, when it shows one.</summary>
+        protected QuickTable PositionStore;
+
+        public QuickTable ActiveTable
+        {
+            get { return PositionStore; }
+            set { PositionStore = value; }
+        }
+
+        /// <summary>The bar above the panel's content that holds its link control (none by default).</summary>
+        public IPanelHeaderBar HeaderBar { get; set; }
+
+        /// <summary>The part of the main window that hosts the panel (none by default).</summary>
+        public IPanelHost HostPanel { get; set; }
+
+        public event Action findClicked;
+
+        public event Action alertsManagerClicked;
+
+        /// <summary>Reads the panel's items again.</summary>
+        private void Reload()
+        {
+            UpdateItems();
+        }
+
+        private void ActivateContent()
+        {
+            Activate();
+        }
+
+        private QuickTable accountLinkFilter { get { return PositionStore; } set { PositionStore = value; } }
+        private SearchControl findTarget;
+        private ChartActionToolStrip popupMenu;
+        private static ChartActionToolStrip pendingCallback;
+        private bool IsLinkingEnabled;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel quitFullscreenLabel;
+        private ToolStripMenuItem groupByMenuItem;
+        private Panel overlayPanel;
+        private ArrayList legacyItems = new ArrayList();
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel infoLabel;
+        private Core2.AppContext application;
+        private ChartMenuItem settingsMenuItem;
+        private static ChartActionToolStrip activeMenu;
+        private FormActivation.PanelState statusKind;
+        private List<AccountLookup.AccountLookup2> instrumentList;
+        private static System.Collections.Concurrent.ConcurrentDictionary<InstrumentKey, LorbeVik.Cache.Instruments.InstrumentDescription> instrumentCache = new System.Collections.Concurrent.ConcurrentDictionary<InstrumentKey, LorbeVik.Cache.Instruments.InstrumentDescription>();
+        private ToolStripMenuItem filterManagerMenuItem;
+        private ToolStripMenuItem columnsMenuItem;
+        private ToolStripMenuItem alertsMenuItem;
+        private bool isFloating;
+        private ToolStripMenuItem symbolInfoMenuItem;
+        public ApplicationPanelBase PanelWindow { get { return this; } }
+        private static Brush pressedButtonBrush;
+        private ToolStripMenuItem lockMenuItem;
+        private ToolStripMenuItem findMenuItem;
+        private App.Panels.HeaderButton CurrentHitArea;
+        private ToolStripMenuItem exportMenuItem;
+        private int zoomLevel;
+        private string visualName;
+        private bool showHeaderFlag;
+        private Overlays.PanelLocker overlayHelper;
+        private ToolStripMenuItem exportHotkeyMenuItem;
+        private string captionText;
+        private static Image yellowLinkImage;
+        private ToolStripMenuItem unlockMenuItem;
+        private int secondIndex;
+        private static Image redLinkImage;
+        private static Image purpleLinkImage;
+        private bool populated;
+        private int pendingIndex;
+        private static Image orangeLinkImage;
+        private string notAllowedText;
+        private string loadingText;
+        private ButtonState linkColor;
+        private int limitedWidth;
+        private int limitedHeight;
+        private bool isResizable;
+        private bool isPropagatingAccounts;
+        private static bool isPopupSuppressed;
+        private bool isMenuEnabled;
+        private bool isFullscreen;
+        private bool isClosing;
+        private string helpFileLink;
+        private string guidstr;
+        private static Image greenLinkImage;
+        private int firstIndex;
+        private static ButtonState defaultState;
+        private System.ComponentModel.Container components;
+        private static Image blueLinkImage;
+        public HitTestArea PendingHitCode { get; set; }
+        private bool IsDragLocked;
+        private bool useCompactPadding;
+        private bool toolBarAvailable = true;
+        private bool suppressLayout;
+        private List<OrderTypes.ConditionGroup> rowsB;
+        private List<OrderTypes.ConditionGroup> rowsA;
+        private ToolStripMenuItem resetSchemeDefault;
+        private string primaryKind;
+        private Control parentBeforeFullscreen;
+        private string notAllowedCaptionKey;
+        private AccountLookup.AdvancedSymbolLookup lookupControl;
+        private static Bitmap linkImage;
+        private static ToolStripMenuItem linkEmptyMenuItem;
+        private bool isTitleShown;
+        private bool isSatellite;
+        private bool isEnabledFlag;
+        private bool hideAutoHide;
+        private Color headerColor;
+        private Pen headerBottomPen;
+        private bool groupByItemsBuilt;
+        private App.Panels.PanelDockMode dockMode;
+        private int detachedY;
+        private int detachedX;
+        private int detachedWidth;
+        private int detachedHeight;
+        private int detachW;
+        private int detachH;
+        private bool destroyed;
+        private static Image defaultLinkImage;
+        private ToolStripMenuItem columnsMenu;
+        private bool columnManagerAvailable;
+        private static Image accountsOnImage;
+        private static List<com.TalnoNor.Trading.cache.Account> accountList;
+        private ToolStripMenuItem LoadDealOnChartMenu;
+        private static List<string> DefaultColumnNames;
+        private Type[] types;
+        private System.Xml.XmlElement tableElement;
+        private ToolStripMenuItem syncMenuItem;
+        private ToolStripMenuItem symbolLinksMenu;
+        private bool symbolInfoAllowedFlag;
+        private ToolTip stateTooltip;
+        private bool stateLoaded;
+        private bool showLotsInAmounts;
+        private SelectionKind selectionKind;
+        private string selectedKey;
+        private string secondaryKind;
+        private FormWindowState savedWindowState;
+        private ToolStripMenuItem refreshMenuItem;
+        private System.Xml.XmlElement propertiesElement;
+        private static Image minimizeImage;
+        private Rectangle maximizeButtonRect;
+        private Rectangle lockZone;
+        private static ToolStripMenuItem linkYellowMenuItem;
+        private static ToolStripMenuItem linkRedMenuItem;
+        private static ToolStripMenuItem linkPurpleMenuItem;
+        private static Image linkPressedImage;
+        private static ToolStripMenuItem linkOrangeMenuItem;
+        private static ToolStripMenuItem linkGreenMenuItem;
+        private static ToolStripMenuItem linkBlueMenuItem;
+        private bool keyPressProcessedByHotkey;
+        private bool isVisibleFlag;
+        private bool isSortable;
+        private bool isReattaching;
+        private bool isPinned;
+        private bool isPinnable;
+        private bool isLinkingActive;
+        private bool isInitializedFlag;
+        private bool isHotkeyTarget;
+        private bool isHotkeyHost;
+        private bool isExportAvailable;
+        private bool isDisposed;
+        private bool isAutoHeight;
+        private bool isAccountLinkable;
+        private Bitmap inactiveImage;
+        private Rectangle helpButtonRect;
+        private Rectangle headerRect;
+        private HeaderButtonFlags headerButtons;
+        private Rectangle fullsizeButtonRect;
+        private bool filterDisabled;
+        private bool enableNew;
+        private static Image emptyLinkImage;
+        private Rectangle dockZone;
+        private Size defaultSize;
+        private bool collapsible;
+        private Rectangle closeZone;
+        private Rectangle closeButtonRect;
+        private string amountText;
+        private bool allowPrintMenuPoint;
+        private ToolStripMenuItem allAccountsMenu;
+        private Bitmap activeImage;
+        private Rectangle accountLinkButtonRect;
+        private static StringFormat TextFormat;
+        private bool Locked;
+        private Point DragStartPoint;
+        private WeifenLuo.WinFormsUI.Docking.DockState CurrentDockState;
+        private Image yellowLinkPressedImage;
+        private com.TalnoNor.Trading.controls.element.FormWindowStateHelper windowState;
+        private Bitmap triggerWhiteImage;
+        private Bitmap triggerImage;
+        private static Image restorePressedImage;
+        private static Image restoreImage;
+        private bool resetRegionOnResize;
+        private Image redLinkPressedImage;
+        private Image purpleLinkPressedImage;
+        private Action propertiesAction;
+        private Action popupClosed;
+        private Image orangeLinkPressedImage;
+        private Control notFoundAccountText;
+        private Control noDataAvailableLabel;
+        private Bitmap minimizeWhiteImage;
+        private static Image minimizePressedImage;
+        private static Image maximizePressedImage;
+        private static Image maximizeImage;
+        private Bitmap linkYellowImage;
+        private Bitmap linkWhiteImage;
+        private Bitmap linkTransparentImage;
+        private Bitmap linkRedImage;
+        private Bitmap linkGreenImage;
+        private Bitmap linkGrayImage;
+        private Bitmap linkBrownImage;
+        private Bitmap linkBlueImage;
+        private Bitmap linkBlackImage;
+        private bool isUseInstrumentName;
+        private bool isPropagatingSymbols;
+        private bool isGridVisible;
+        private bool isFilterable;
+        private bool isDraggable;
+        private bool isCollapsible;
+        private bool isCloseable;
+        private bool isBorderHidden;
+        private bool isAutoSized;
+        private bool isActivationLocked;
+        private static Image hotkeyPressedImage;
+        private static Image hotkeyImage;
+        private string helpTopic;
+        private static Image helpPressedImage;
+        private static Image helpImage;
+        private int headerRowCount;
+        private Brush headerBrush;
+        private Image greenLinkPressedImage;
+        private bool floatingFlag;
+        private Bitmap filterWhiteImage;
+        private Bitmap filterImage;
+        private Control emptyMessageSplashControl;
+        private bool drawHeaderBottomLine;
+        private FormWindowState detachedWindowState;
+        private Image defaultLinkPressedImage;
+        private SolidBrush customColor;
+        private static Image closePressedImage;
+        private static Brush closePressedBrush;
+        private static Image closeLinkPressedImage;
+        private static Image closeLinkImage;
+        private static Image closeImage;
+        private Image blueLinkPressedImage;
+        private Bitmap attachWhiteImage;
+        private Bitmap attachImage;
+        private Bitmap alertsIcon;
+        private static Image accountsOffImage;
+        private static Brush accountsHoverBrush;
+        public event Action<bool> ShowToolBarChanged;
+        private static Bitmap PinHover;
+        private static Bitmap Pin;
+        private WeifenLuo.WinFormsUI.Docking.DockState PanelDockState;
+        private static Bitmap MinimizeHover;
+        private static Bitmap Minimize;
+        private static Bitmap MaximizeHover;
+        private static Bitmap Maximize;
+        private static Bitmap LinkMenuHover_5;
+        private static Bitmap LinkMenuHover_4;
+        private static Bitmap LinkMenuHover_3;
+        private static Bitmap LinkMenuHover_2;
+        private static Bitmap LinkMenuHover_1;
+        private static Bitmap LinkMenuHover_0;
+        private static Bitmap LinkMenuButtonHover;
+        private Brush LN;
+        private bool IsDetachedWindow;
+        public Font HeaderFont { get; set; }
+        private Brush HH1;
+        private Brush HH;
+        private static Bitmap FullScreenHover;
+        private static Bitmap FullScreen;
+        private static Bitmap ExitFullScreenHover;
+        private static Bitmap ExitFullScreen;
+        private static Bitmap CloseInTray;
+        private static Bitmap CloseImage;
+        private static Bitmap CloseHoverInTray;
+        private static Bitmap CloseHover;
+        private static Bitmap ActionsButtonHover;
+        private static Bitmap ActionsButton;
+        private static Bitmap AccountMenu_0;
+        private static Bitmap AccountMenuDefault;
+        private SolidBrush AccountColor;
+    }
+}

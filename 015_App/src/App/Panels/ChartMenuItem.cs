@@ -1,0 +1,18 @@
+using System.Windows.Forms;
+
+namespace App.Panels
+{
+    /// <summary>An item of a panel's menu.</summary>
+    public class ChartMenuItem : ToolStripMenuItem
+    {
+        public ChartMenuItem(string text)
+            : base(text)
+        {
+        }
+
+        public void SetShowShortcutKeys(bool show)
+        {
+            ShowShortcutKeys = show;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace App.Panels
+{
+    /// <summary>Something that gives a symbol lookup the account to look up instruments for (a panel).</summary>
+    public interface ChartSymbol
+    {
+    }
+}

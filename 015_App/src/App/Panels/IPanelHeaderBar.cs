@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+
+namespace App.Panels
+{
+    /// <summary>The bar above a panel's content: it holds the control that shows the panel's link.</summary>
+    public interface IPanelHeaderBar
+    {
+        Control LinkControl { get; }
+    }
+}

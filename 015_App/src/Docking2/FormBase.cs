@@ -1,0 +1,9 @@
+using WeifenLuo.WinFormsUI.Docking;
+
+namespace Docking2
+{
+    /// <summary>A window of the main window's dock panel: the base of the program's panels.</summary>
+    public class FormBase : DockContent
+    {
+    }
+}

@@ -1,0 +1,31 @@
+namespace FormActivation
+{
+    /// <summary>
+    /// The state of a panel: loading, ready, showing data; its look (normal, dash board, frameless);
+    /// and whether its symbol lookup always takes the typed keys (AlwaysEdit).
+    /// </summary>
+    public enum PanelState
+    {
+        Normal,
+        LOADING,
+        Loaded,
+        Ready,
+        dataArrived,
+        Populated,
+        StaticData,
+        Opened,
+        Active,
+        Enabled,
+        Disabled,
+        Minimized,
+        Expanded,
+        DashBoard,
+        DashBoardMini,
+        DockablePanel,
+        FramelessDark,
+        FramelessLight,
+        AlwaysEdit,
+        ACTIVATED = Active,
+        ready = Ready
+    }
+}

@@ -1,0 +1,10 @@
+namespace QuickTableControls
+{
+    /// <summary>Gives the value of a formula column for a row, and its text.</summary>
+    public interface IColumnValueAccessor
+    {
+        object GetValue(GridItem item);
+
+        string FormatValue(object value, GridItem item);
+    }
+}

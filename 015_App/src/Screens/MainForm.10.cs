@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Forms;
+using AccountLookup;
+using App.Panels;
+using BlotterRenderers;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using OrderEntry2;
+using TalnoNor.Workspaces;
+using ReportMessage = Messaging.ReportMessage;
+
+namespace Screens
+{
+    /// <summary>
+    /// The main window's state: the controls its pieces build (tab strip, toolbar, info bar, status
+    /// bar, account widget), the session it serves, its flags and counters. A control several pieces
+    /// name differently is one field; the other names forward to it.
+    /// </summary>
+    public partial class MainForm
+    {
+        private static MainForm instance;
+        private static ApplicationPanelBase hotkeyPanel;
+
+        private global::Trading.Core.AppContext session;
+        private WorkspaceManager dockManager;
+
+        private AdvancedTabStrip workspaceTabStrip;
+        private AdvancedToolStrip mainToolStrip;
+        private InfoBarStrip infoBar;
+        private StatusBarControl statusBarControl;
+        private AccountDetailsWidget accountDetailsWidget;
+        private AdvancedLabel statusLabel;
+        private readonly CaptionStatusBar statusBarOnCaption = new CaptionStatusBar();
+        private ChartActions.ChartActionToolStrip toolbarContextMenu;
+        private ChartActionToolStrip tabItemContextMenu;
+        private List<string> toolbarButtonKeys;
+        private ToolStripItem closeAllPositionsButton;
+        private ToolStripItem closeAllOrdersButton;
+        private ToolStripItem mamManagerButton;
+        private ToolStripItem closeAllPositionsItem;
+        private ToolStripItem closeAllOrdersItem;
+        private ToolStripItem strategyManagerItem;
+        private ToolStripItem assetBalancesItem;
+        private IWin32Window toolbarEditorOwner;
+
+        private bool toolbarVisible;
+        private bool statusBarVisible;
+        private bool adminPanelVisible;
+        private bool isLocked;
+        private bool initialized;
+        private bool initializing;
+        private bool isInitialized;
+        private bool settingsLoaded;
+        private bool isLoaded;
+        private bool isStarted;
+        private bool runPending;
+        private bool showAllowed;
+        private bool formsShown;
+        private bool modulesChanged;
+        private bool displaySettingsChanged;
+        private bool maximizeOnLoad;
+        private bool startEvoCodeOnLoad;
+        private bool playStartupSound;
+        private bool trayMenuOpen;
+        private bool changingWindowState;
+        private bool warmUpQueued;
+        private bool shouldWindowStateUpdate;
+        private bool skipBoundsRecalc;
+        private bool bUpRecalcOnResize;
+        private bool m_bRefsh;
+        private bool _bInMoveOrResize;
+        private bool _timerIsInProgress;
+        private bool _atLeastOneSymbolRequestFailed;
+        private int displayMode;
+        private int guiIterator;
+        private int cacheIterator;
+        private int iCycleWaiting;
+        private int _timerCount;
+        private int _slowTimerCount;
+        private int _automaticSaveRetryCount;
+        private int _mainFormPreX;
+        private int _mainFormPreY;
+        private int _mainFormPrewidth;
+        private int _mainFormPreheight;
+        private System.Collections.ArrayList _htProperties;
+        private FormWindowState windowStateBeforeTray;
+        private FormWindowState restoreWindowState;
+        private FormWindowState _fwsLastStateNonMinimazed;
+        private System.Collections.ArrayList evoCodeArguments;
+        private Thread workerThread;
+        private readonly object saveLock = new object();
+        private readonly HashSet<string> _symbolsFailedToRequest = new HashSet<string>();
+
+        private HashSet<Form> childForms;
+        private readonly List<Form> hiddenForms = new List<Form>();
+        private List<string> loadedModuleFiles;
+        private List<ReportMessage> pendingMessages;
+        private readonly List<ReportMessage> pendingReportMessages = new List<ReportMessage>();
+        private List<Instruments2.BrokerMessageInfo> pendingMessageInfos = new List<Instruments2.BrokerMessageInfo>();
+        private StartupScreen startupScreen;
+        private Action initializeCompleted;
+        private Control captionLeftControl;
+        private Control captionRightControl;
+        private ToolStripItem _miChart;
+        private ToolStripItem _miChartProtected;
+        private ToolStripItem _miInsertOrders;
+        private ToolStripItem _miInsertProtectiveOrders;
+        private ToolStripItem _quickOrdering;
+        private ToolStripItem _quickOrderingProtected;
+        private static object cachedItem;
+        private static object cachedState;
+        private bool isWOS;
+        private bool isExtended;
+        private bool isAlgoTraderVisible;
+        private EventHandler ReinitializeEvent;
+        private EventHandler RePopulate;
+        private Action SettingsUpdated;
+
+        /// <summary>
+        /// The main window as the workspaces and other screens reach it.
+        /// </summary>
+        public static MainForm CurrentForm
+        {
+            get { return instance; }
+        }
+
+        /// <summary>
+        /// The tab strip of the workspaces (WorkspaceManager keeps one tab per workspace in it).
+        /// </summary>
+        public AdvancedTabStrip WorkspaceTabs
+        {
+            get { return workspaceTabStrip; }
+        }
+
+        /// <summary>
+        /// The workspace forms are shown while the window is not in the tray.
+        /// </summary>
+        public bool WorkspacesVisible
+        {
+            get { return !InTray; }
+        }
+
+        /// <summary>
+        /// Set once the form has loaded (OnLoad).
+        /// </summary>
+        public bool IsLoaded
+        {
+            get { return isLoaded; }
+        }
+
+        // The same controls under the names the pieces give them.
+        private AdvancedTabStrip workspaceTabs { get { return workspaceTabStrip; } }
+        private AdvancedToolStrip toolbar { get { return mainToolStrip; } }
+        private AdvancedToolStrip toolStrip { get { return mainToolStrip; } }
+        private AdvancedToolStrip actionToolStrip { get { return mainToolStrip; } }
+        private AdvancedToolStrip commanderWindow { get { return mainToolStrip; } }
+        private InfoBarStrip infoToolStrip { get { return infoBar; } }
+        private InfoBarStrip window { get { return infoBar; } }
+        private StatusBarControl statusBar { get { return statusBarControl; } }
+        private AccountDetailsWidget centerControl { get { return accountDetailsWidget; } }
+        private GroupedMenuStrip advancedTabStrip1 { get { return menuStrip; } }
+        private GroupedMenuStrip mainMenu { get { return menuStrip; } }
+        private NotifyIcon trayIcon { get { return notifyIcon; } }
+        private Controls2.BottomWindowPanel toolBar { get { return bottomWindowPanel; } }
+        private SidebarControl tsPanels { get { return sidebarControl; } }
+        private SidebarControl sidePanel { get { return sidebarControl; } }
+        private InfoBarStrip adminPanel { get { return infoBar; } }
+        private AccountDetailsWidget accountToolbar { get { return accountDetailsWidget; } }
+        private SidebarControl connectionIndicator { get { return sidebarControl; } }
+        private ConnectionStatusBox connectionStatusBox { get { return connectionPanel; } }
+        private Controls2.PanelWithBorder contentHost { get { return mainPanel; } }
+        private Controls2.PanelWithBorder sidebarHost { get { return centerPanel; } }
+        private Controls2.PanelWithBorder accountBarHost { get { return captionPanel; } }
+
+        // The restore bounds and state the settings give (callBack) and the window keeps (OnMove,
+        // OnResize), under both pieces' names.
+        private int x { get { return _mainFormPreX; } set { _mainFormPreX = value; } }
+        private int y { get { return _mainFormPreY; } set { _mainFormPreY = value; } }
+        private int lw { get { return _mainFormPrewidth; } set { _mainFormPrewidth = value; } }
+        private int lh { get { return _mainFormPreheight; } set { _mainFormPreheight = value; } }
+        private bool maximized { get { return maximizeOnLoad; } set { maximizeOnLoad = value; } }
+
+        // The workspace manager under the names the pieces give it.
+        private WorkspaceManager workspaceManager { get { return dockManager; } }
+        private WorkspaceManager dockApplication { get { return dockManager; } }
+        private WorkspaceManager tabbedMdi { get { return dockManager; } }
+    }
+}

@@ -1,0 +1,8 @@
+namespace TableAlerts
+{
+    /// <summary>The table whose rows the search looks through.</summary>
+    public partial class TextFilterAlert
+    {
+        private readonly QuickTableControls.QuickTable cxp;
+    }
+}

@@ -1,0 +1,107 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using TradePanel = App.Panels.ApplicationPanelBase;
+using WorkspaceForm = RssManagement.WorkspaceForm;
+
+namespace TalnoNor.Workspaces
+{
+    /// <summary>
+    /// A workspace's host form (the form whose dock panel holds its docked panels) and the panels it
+    /// remembers, and the workspace under the names the main window uses for its members.
+    /// </summary>
+    public partial class Workspace
+    {
+        private WorkspaceForm lkc;
+        private TradePanel lko;
+        private TradePanel lkp;
+
+        public WorkspaceForm HostForm
+        {
+            get { return lkc; }
+            set { lkc = value; }
+        }
+
+        public WorkspaceForm Host
+        {
+            get { return lkc; }
+        }
+
+        /// <summary>
+        /// The form that owns the workspace's dialogs and floating windows.
+        /// </summary>
+        public WorkspaceForm OwnerForm
+        {
+            get { return lkc; }
+        }
+
+        /// <summary>
+        /// The form that takes the main window's content area (RefreshPanelBounds sets its bounds).
+        /// </summary>
+        public WorkspaceForm MdiSynchronizer
+        {
+            get { return lkc; }
+        }
+
+        public ArrayList Panels
+        {
+            get { return panels; }
+        }
+
+        public ArrayList Elements
+        {
+            get { return panels; }
+        }
+
+        /// <summary>
+        /// The panels that float in windows of their own.
+        /// </summary>
+        public List<TradePanel> ExtWindows
+        {
+            get { return ShownPanels; }
+        }
+
+        public bool IsOpen
+        {
+            get { return IsVisible; }
+        }
+
+        public void UpdateState()
+        {
+            UpdateTotal();
+        }
+
+        /// <summary>
+        /// A panel of the workspace shows a trade grid.
+        /// </summary>
+        public bool ContainsTradeGrid()
+        {
+            return panels.OfType<App.Panels.GridPanel>().Any();
+        }
+
+        public void ActivateWindow()
+        {
+            WorkspaceManager.Instance.ActiveWorkspace = this;
+        }
+
+        public void RestoreLayout()
+        {
+            if (IsVisible)
+            {
+                ForceShow();
+            }
+        }
+
+        /// <summary>
+        /// The action button of a workspace's tab (it shows the lock state) locks or unlocks it.
+        /// </summary>
+        public static void ActionWorkspace(Workspace workspace)
+        {
+            if (workspace != null)
+            {
+                workspace.IsLocked = !workspace.IsLocked;
+            }
+        }
+    }
+}

@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Xml;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using TradePanel = App.Panels.ApplicationPanelBase;
+
+namespace TalnoNor.Workspaces
+{
+    /// <summary>
+    /// The workspace manager under the names the main window and the panels use for it
+    /// (Application2.DockManager, the main window's dockManager / workspaceManager / tabbedMdi):
+    /// each forwards to the member above that does the job.
+    /// </summary>
+    public partial class WorkspaceManager
+    {
+        private TradePanel fullscreenPanel;
+        private TradePanel currentPanel;
+        private FileWatcher workspaceWatcher;
+
+        public static WorkspaceManager DockManager
+        {
+            get { return Instance; }
+        }
+
+        /// <summary>
+        /// The saved "workspaseMgr" node of program.ini; LoadWorkspaces applies it.
+        /// </summary>
+        public XmlNode Settings
+        {
+            get { return SavedSettings; }
+            set { SavedSettings = value; }
+        }
+
+        /// <summary>
+        /// The "workspaseMgr" node to save into program.ini.
+        /// </summary>
+        public XmlNode LayoutNode
+        {
+            get { return WorkspaceSettings; }
+        }
+
+        public bool IsLoaded
+        {
+            get { return IsInitialized; }
+        }
+
+        public Workspace CurrentWorkspace
+        {
+            get { return ActiveWorkspace; }
+        }
+
+        public Workspace ActiveWindow
+        {
+            get { return ActiveWorkspace; }
+        }
+
+        public Workspace ActiveDockPanel
+        {
+            get { return ActiveWorkspace; }
+        }
+
+        public List<Workspace> Windows
+        {
+            get { return Workspaces; }
+        }
+
+        /// <summary>
+        /// The panels of every workspace.
+        /// </summary>
+        public List<TradePanel> Panels
+        {
+            get { return GetItemsOfType<TradePanel>(); }
+        }
+
+        /// <summary>
+        /// The panel shown over the whole window, if any (the panel sets it when it goes full
+        /// screen).
+        /// </summary>
+        public TradePanel FullscreenPanel
+        {
+            get { return fullscreenPanel; }
+            set { fullscreenPanel = value; }
+        }
+
+        public void LoadWorkspaces()
+        {
+            RestoreWorkspaces();
+        }
+
+        /// <summary>
+        /// After the login the workspaces are there: loaded here only when nothing loaded them yet.
+        /// </summary>
+        public void LoadWorkspace()
+        {
+            if (!IsInitialized)
+            {
+                RestoreWorkspaces();
+            }
+        }
+
+        public void Repopulate(DataCache dataCache)
+        {
+            RefreshData(dataCache);
+        }
+
+        public void SelectWorkspace(Workspace workspace, bool activate)
+        {
+            ActiveWorkspace = workspace;
+        }
+
+        public void CreateWorkspace()
+        {
+            AddNewWorkspace();
+        }
+
+        public void RemoveWorkspace(Workspace workspace, bool isExit)
+        {
+            CloseWorkspace(workspace, isExit);
+        }
+
+        /// <summary>
+        /// A workspace can go back to its default layout when one with its file name ships with the
+        /// program.
+        /// </summary>
+        public bool CanResetToDefault(Workspace workspace)
+        {
+            return workspace != null && HasSavedFile(workspace);
+        }
+
+        public void ShowContextMenu(Control parent, Action onClose)
+        {
+            ShowWorkspaceSelector(parent, onClose);
+        }
+
+        public bool CurrentWorkspaceFileSave(bool quietMode)
+        {
+            return ActiveWorkspace != null && SaveWorkspace(ActiveWorkspace, quietMode);
+        }
+
+        public void SaveAll(bool quietMode)
+        {
+            foreach (Workspace workspace in Workspaces)
+            {
+                SaveWorkspace(workspace, quietMode);
+            }
+        }
+
+        /// <summary>
+        /// Saves every workspace's layout (CloseAllWorkspaces closes only empty ones, and only on
+        /// exit).
+        /// </summary>
+        public Task SaveLayoutAsync(bool isExit)
+        {
+            return CloseAllWorkspacesAsync(isExit);
+        }
+
+        public List<T> GetPanels<T>()
+        {
+            return GetItemsOfType<T>();
+        }
+
+        public void SetTrayMode(bool state)
+        {
+            SetTrayState(state);
+        }
+
+        /// <summary>
+        /// A workspace tab takes the theme's images of its lock state.
+        /// </summary>
+        public static void ApplyTabTheme(AdvancedTabItem item, Workspace workspace)
+        {
+            SetLockIcon(item, workspace);
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System.Drawing;
+
+/// <summary>
+/// The chart reads and fills Charting.ColorPair under several names: the first colour (the fore,
+/// line, positive, bid colour), the second colour (the back, background, negative, ask colour),
+/// the title (the first caption) and the subtitle (the second caption).
+/// </summary>
+public static class ColorPairNames
+{
+    #region first colour
+
+    public static Color GetFirstColor(this Charting.ColorPair p) { return p.FirstColor; }
+    public static Color GetForeColor(this Charting.ColorPair p) { return p.FirstColor; }
+    public static Color GetLineColor(this Charting.ColorPair p) { return p.FirstColor; }
+    public static Color GetPositiveColor(this Charting.ColorPair p) { return p.FirstColor; }
+    public static Color GetColor(this Charting.ColorPair p) { return p.FirstColor; }
+    public static Color BidColor(this Charting.ColorPair p) { return p.FirstColor; }
+    public static Color __nd33fa3850ca81cb4bd5079b6(this Charting.ColorPair p) { return p.FirstColor; }
+
+    #endregion
+
+    #region second colour
+
+    public static Color GetSecondColor(this Charting.ColorPair p) { return p.SecondColor; }
+    public static Color GetBackColor(this Charting.ColorPair p) { return p.SecondColor; }
+    public static Color GetBackgroundColor(this Charting.ColorPair p) { return p.SecondColor; }
+    public static Color GetNegativeColor(this Charting.ColorPair p) { return p.SecondColor; }
+    public static Color AskColor(this Charting.ColorPair p) { return p.SecondColor; }
+    public static Color __n66c702d7d4b7c4184dae33e2(this Charting.ColorPair p) { return p.SecondColor; }
+
+    #endregion
+
+    #region captions and flags
+
+    public static void SetText(this Charting.ColorPair p, string text) { p.Title = text; }
+    public static void SetFirstText(this Charting.ColorPair p, string text) { p.Title = text; }
+    public static void SetFirstLabel(this Charting.ColorPair p, string text) { p.Title = text; }
+    public static void SetBidCaption(this Charting.ColorPair p, string text) { p.Title = text; }
+    public static void SetPositiveDescription(this Charting.ColorPair p, string text) { p.Title = text; }
+    public static void SetSecondText(this Charting.ColorPair p, string text) { p.Subtitle = text; }
+    public static void SetSecondLabel(this Charting.ColorPair p, string text) { p.Subtitle = text; }
+    public static void SetAskCaption(this Charting.ColorPair p, string text) { p.Subtitle = text; }
+    public static void SetNegativeDescription(this Charting.ColorPair p, string text) { p.Subtitle = text; }
+    public static void SetEnabled(this Charting.ColorPair p, bool enabled) { p.IsEnabled = enabled; }
+
+    #endregion
+}

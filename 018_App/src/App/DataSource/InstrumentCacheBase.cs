@@ -1,0 +1,9 @@
+namespace App.DataSource
+{
+    /// <summary>
+    /// Base of a connection's instrument store (App.DataSource.InstrumentCache).
+    /// </summary>
+    public abstract class InstrumentCacheBase
+    {
+    }
+}

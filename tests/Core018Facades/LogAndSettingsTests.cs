@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Xml;
+using Charting;
+using com.TalnoNor.Trading.util;
+using Xunit;
+
+namespace Tests.Core018Facades
+{
+    public class LogAndSettingsTests
+    {
+        /// <summary>
+        /// An exception the program logs lands in today's log file with the place it was caught.
+        /// </summary>
+        [Fact]
+        public void LoggedExceptionIsWrittenToTodaysLogWithItsComment()
+        {
+            string marker = Guid.NewGuid().ToString("N");
+            Utils.LogException(new InvalidOperationException(marker), "caught in " + marker);
+
+            string text = File.ReadAllText(Utils.TraceFilePath);
+            Assert.Contains("[ERROR] caught in " + marker + ": System.InvalidOperationException: " + marker, text);
+        }
+
+        /// <summary>
+        /// The settings parts the main window hands over on exit are written as the program's
+        /// settings file and found again by name when the file is loaded at the next start.
+        /// </summary>
+        [Fact]
+        public void SettingsPartsSavedOnExitAreFoundByNameAfterLoading()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "core018-facades-" + Guid.NewGuid().ToString("N"), "program.ini");
+            try
+            {
+                XmlElement connections = SettingsXmlStore.Document.CreateElement("connectionList");
+                connections.SetAttribute("activeConnection", "demo");
+                SettingsXmlStore.Clear();
+                SettingsXmlStore.Add(connections);
+
+                // as AppConfig.SaveSettingsOnExit builds the file
+                XmlDocument file = new XmlDocument();
+                file.LoadXml(SettingsXmlStore.GetTemplate(SettingsTemplate.Default));
+                foreach (XmlNode node in SettingsXmlStore.Nodes)
+                {
+                    file.ChildNodes[2].AppendChild(file.ImportNode(node, true));
+                }
+                Assert.True(SettingsXmlStore.SaveDocument(file, path));
+
+                // as AppConfig.LoadSettings reads it
+                SettingsXmlStore.Document.LoadXml(SettingsXmlStore.LoadDocument(path).OuterXml);
+                Assert.Equal("demo", SettingsXmlStore.GetNode("connectionList").Attributes["activeConnection"].Value);
+                Assert.Null(SettingsXmlStore.GetNode("workspaseMgr"));
+            }
+            finally
+            {
+                SettingsXmlStore.Clear();
+                try { Directory.Delete(Path.GetDirectoryName(path), true); } catch { }
+            }
+        }
+    }
+}
