@@ -4,9 +4,6 @@ namespace Valnolor {
     using System.Linq;
     using Runtime.Script;
     using TradeApi.Indicators;
-    using TradeApi.Network;
-    using TradeApi.Products;
-    using TradeApi.Services;
 
     /// <summary>
     /// Draws two exponential moving averages of the chart series, plus an optional cloud between

@@ -9,16 +9,8 @@ namespace Valnolor
     using System.Drawing;
     using System.Linq;
     using Runtime.Script;
-    using TradeApi.ChartObjects;
-    using TradeApi.Forms;
-    using TradeApi.Trade;
     using TradeApi.Indicators;
     using TradeApi.Instruments;
-    using TradeApi.Network;
-    using TradeApi.Products;
-    using TradeApi.Services;
-    using TradeApi.Service;
-    using TradeApi.UI;
     using TradeApi.History;
     using DataType = TradeApi.History.DataType;
     using PriceType = TradeApi.History.PriceType;

@@ -4,9 +4,6 @@ namespace Valnolor {
     using System.Linq;
     using Runtime.Script;
     using TradeApi.Indicators;
-    using TradeApi.Network;
-    using TradeApi.Products;
-    using TradeApi.Services;
     using PriceType = TradeApi.History.PriceType;
 
     /// <summary>

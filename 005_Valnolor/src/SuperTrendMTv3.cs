@@ -4,14 +4,9 @@ namespace Valnolor {
     using System.Drawing;
     using System.Linq;
     using Runtime.Script;
-    using TradeApi.Forms;
     using TradeApi.History;
     using TradeApi.Indicators;
     using TradeApi.Instruments;
-    using TradeApi.Network;
-    using TradeApi.Products;
-    using TradeApi.Services;
-    using TradeApi.UI;
     using DataType = TradeApi.History.DataType;
     using PriceType = TradeApi.History.PriceType;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Runtime.Script;
-using Utils;
 using TradeApi.Indicators;
 using TradeApi.History;
 

@@ -59,7 +59,6 @@ namespace Common2 { }
 namespace CommonControls { }
 namespace ComponentIds { }
 namespace Configuration { }
-namespace Console { }
 namespace ContextMenus { }
 namespace Contracts { }
 namespace ControlIdentity { }

@@ -2,15 +2,8 @@ using System;
 using System.Collections.Generic;
 using Runtime.Script;
 using TradeApi;
-using TradeApi.Account;
 using TradeApi.History;
 using TradeApi.Indicators;
-using TradeApi.Instrument;
-using TradeApi.Robotics.Connectors;
-using TradeApi.Scanner;
-using TradeApi.Trade;
-using TradeApi.Utils;
-using TradeLogic;
 using System.Drawing;
 using System.Linq;
 

@@ -258,11 +258,11 @@ namespace AccountDetails2
                 if (item != null && item.Instrument != null)
                 {
                     var instrument = item.Instrument;
-                    qSpinBoxTemplate.DecimalPlaces = Orders2.PriceFormatter.GetQuantityDecimals(instrument, Session.AppContext.GetInstance().GetUserSettings().IsQuantityInLots(), Utils.cSelectedAccount, null);
+                    qSpinBoxTemplate.DecimalPlaces = Orders2.PriceFormatter.GetQuantityDecimals(instrument, Session.AppContext.GetInstance().GetUserSettings().IsQuantityInLots, Utils.cSelectedAccount, null);
                     // When quantity is shown in units, the spin step is the quantity step times
                     // the lot size. For example, a step of 1 with a lot size of 100 gives an
                     // increment of 100; in lots it stays 1.
-                    qSpinBoxTemplate.Increment = (decimal)Orders2.PriceFormatter.GetQuantityStep(instrument, Utils.cSelectedAccount, null) * (decimal)(!Session.AppContext.GetInstance().GetUserSettings().IsQuantityInLots() ? instrument.LotSize : 1);
+                    qSpinBoxTemplate.Increment = (decimal)Orders2.PriceFormatter.GetQuantityStep(instrument, Utils.cSelectedAccount, null) * (decimal)(!Session.AppContext.GetInstance().GetUserSettings().IsQuantityInLots ? instrument.LotSize : 1);
                 }
                 else
                 {
@@ -325,7 +325,7 @@ namespace AccountDetails2
                     double amount = Convert.ToDouble(value);
                     PaperChange callEvent = PaperChange.None;
                     if (watchItem.Instrument != null)
-                        amount = Session.AppContext.GetInstance().GetUserSettings().IsQuantityInLots() ? amount : amount / watchItem.Instrument.LotSize;
+                        amount = Session.AppContext.GetInstance().GetUserSettings().IsQuantityInLots ? amount : amount / watchItem.Instrument.LotSize;
                     if (amount != 0)
                     {
                         if (watchItem.Paper == null)

@@ -51,7 +51,7 @@ namespace Accounts
     }
 
     public ClosedPositionModel(
-      Core2.SessionSettings sessionSettings,
+      SessionSettings sessionSettings,
       ClosedPosition position) : base(
       sessionSettings)
     {

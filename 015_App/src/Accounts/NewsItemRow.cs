@@ -21,7 +21,7 @@ namespace Accounts
         /// The row listens to the record's updates from here on, so Dispose must be called to
         /// unhook it.
         /// </summary>
-        public NewsItemRow(Instruments2.NewsRecord news, Core2.SessionSettings sessionSettings)
+        public NewsItemRow(Instruments2.NewsRecord news, SessionSettings sessionSettings)
             : base(sessionSettings)
         {
             isRead = false;

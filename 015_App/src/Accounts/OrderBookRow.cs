@@ -19,7 +19,7 @@ namespace Accounts
         /// cache lookup per paint. Each lookup yields null when the order, its instrument or the
         /// session cache is absent.
         /// </summary>
-        public OrderBookRow(Core2.ApplicationHost dataCache, OrderHistory ordHist, Core2.SessionSettings sessionSettings)
+        public OrderBookRow(Core2.ApplicationHost dataCache, OrderHistory ordHist, SessionSettings sessionSettings)
                 : base(sessionSettings)
         {
             itemKey = "";
@@ -39,7 +39,7 @@ namespace Accounts
         /// <summary>
         /// This overload keeps only a fallback cache and leaves both expirations null.
         /// </summary>
-        public OrderBookRow(DataCache dataCache, OrderHistory ordHist, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        public OrderBookRow(DataCache dataCache, OrderHistory ordHist, SessionSettings sessionSettings) : base(sessionSettings)
         {
             this.itemKey = "";
             this.listeners = new ArrayList();

@@ -10,6 +10,7 @@ using com.TalnoNor.Trading.commons;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
 using __n4d80dd8dc7a3ceea6b23e7e1;
+using ApplicationHost = Charting.UserSession;
 
 namespace Accounts
 {
@@ -24,7 +25,7 @@ namespace Accounts
         /// The listener list and header keys are set before CurrentOrder so that the setter's
         /// handler hookup and balance lookup run on a fully set up object.
         /// </summary>
-        public OrderTableModel(DataCache baseDataCache, Order order, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        public OrderTableModel(DataCache baseDataCache, Order order, SessionSettings sessionSettings) : base(sessionSettings)
         {
             accountData = Core2.AppContext.AppSession().AccountData;
             itemListeners = new ArrayList(10);
@@ -39,7 +40,7 @@ namespace Accounts
         /// dataCache stays null. GetColumnParams therefore uses the accountData branch for column
         /// 23.
         /// </summary>
-        public OrderTableModel(Core2.ApplicationHost multiCache, Order order, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        public OrderTableModel(ApplicationHost multiCache, Order order, SessionSettings sessionSettings) : base(sessionSettings)
         {
             accountData = Core2.AppContext.AppSession().AccountData;
             itemListeners = new ArrayList(10);
@@ -205,7 +206,7 @@ namespace Accounts
                             // gives -200. getColumnLabel formats the unsigned amount, so the sign
                             // shows only in sorting.
                             int num2 = ((currentOrder.GetSide() == OrderSide.Buy) ? 1 : (-1));
-                            num = (Calculations.IsQuantityInLots() ? currentOrder.GetQuantity() : (currentOrder.GetQuantity() * currentOrder.GetInstrument().LotSize)) * (double)num2;
+                            num = (Calculations.IsQuantityInLots ? currentOrder.GetQuantity() : (currentOrder.GetQuantity() * currentOrder.GetInstrument().LotSize)) * (double)num2;
                         }
 
                         return num;
@@ -231,7 +232,7 @@ namespace Accounts
                 case 10:
                     if (currentOrder != null)
                     {
-                        if (!Calculations.IsQuantityInLots())
+                        if (!Calculations.IsQuantityInLots)
                         {
                             return currentOrder.GetFilledQuantity() * currentOrder.GetInstrument().LotSize;
                         }
@@ -243,7 +244,7 @@ namespace Accounts
                 case 11:
                     if (currentOrder != null)
                     {
-                        if (!Calculations.IsQuantityInLots())
+                        if (!Calculations.IsQuantityInLots)
                         {
                             return currentOrder.GetRemainingQuantity() * currentOrder.GetInstrument().LotSize;
                         }
@@ -413,7 +414,7 @@ namespace Accounts
                 case 35:
                     if (currentOrder != null)
                     {
-                        if (!Calculations.IsQuantityInLots())
+                        if (!Calculations.IsQuantityInLots)
                         {
                             return currentOrder.GetDisclosedQuantity() * currentOrder.GetInstrument().LotSize;
                         }
@@ -619,8 +620,8 @@ namespace Accounts
                         {
                             // This uses the unsigned quantity, so the sign applied in getValue for
                             // sells is not displayed.
-                            num = ((Calculations.IsQuantityInLots() ? currentOrder.GetQuantity() : (currentOrder.GetQuantity() * currentOrder.GetInstrument().LotSize)));
-                            return PriceFormatter.FormatQuantity(currentOrder.BaseInstrument, num, Calculations.IsQuantityInLots(), currentOrder.ProductType);
+                            num = ((Calculations.IsQuantityInLots ? currentOrder.GetQuantity() : (currentOrder.GetQuantity() * currentOrder.GetInstrument().LotSize)));
+                            return PriceFormatter.FormatQuantity(currentOrder.BaseInstrument, num, Calculations.IsQuantityInLots, currentOrder.ProductType);
                         }
 
                         return num.ToString();
@@ -630,7 +631,7 @@ namespace Accounts
                     {
                         if (o is double && currentOrder != null)
                         {
-                            return PriceFormatter.FormatQuantity(currentOrder.BaseInstrument, (double)o, Calculations.IsQuantityInLots(), currentOrder.ProductType);
+                            return PriceFormatter.FormatQuantity(currentOrder.BaseInstrument, (double)o, Calculations.IsQuantityInLots, currentOrder.ProductType);
                         }
 
                         // getValue returns double for these columns, so the int branch applies
@@ -747,14 +748,14 @@ namespace Accounts
                 case 35:
                     // Disclosed quantity is blanked for order type, time-in-force or instrument
                     // combinations where it does not apply.
-                    if (currentOrder != null && !Core2.AccountFilterEvaluator.IsDisclosedQuantityVisible(currentOrder.GetOrderType(), currentOrder.GetTimeInForce(), currentOrder.GetInstrument()))
+                    if (currentOrder != null && !AccountFilterEvaluator.IsDisclosedQuantityVisible(currentOrder.GetOrderType(), currentOrder.GetTimeInForce(), currentOrder.GetInstrument()))
                     {
                         return "";
                     }
 
                     if (o is double && currentOrder != null)
                     {
-                        return PriceFormatter.FormatQuantity(currentOrder.BaseInstrument, (double)o, Calculations.IsQuantityInLots(), currentOrder.ProductType);
+                        return PriceFormatter.FormatQuantity(currentOrder.BaseInstrument, (double)o, Calculations.IsQuantityInLots, currentOrder.ProductType);
                     }
 
                     // getValue returns double here, so the long branch applies only to values of
@@ -986,7 +987,7 @@ namespace Accounts
             {
                 // Group id is shown to positions admins, or when the selected account's user is a
                 // managed user. A missing selected account passes a null user.
-                result.Hidden = !Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_POSITIONSADMIN") && !Core2.AccountFilterEvaluator.IsManagedUser(Core2.AppContext.AppSession().AccountData.GetAccountsCache().GetSelectedAccount()
+                result.Hidden = !Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_POSITIONSADMIN") && !AccountFilterEvaluator.IsManagedUser(Core2.AppContext.AppSession().AccountData.GetAccountsCache().GetSelectedAccount()
                     ?.User);
             }
 

@@ -11,6 +11,8 @@ using PricingLibrary;
 using Resources;
 using AccountSelection;
 using ITableItem2;
+using AppContext = Core2.AppContext;
+using CachedInstrument = Trading.Orders.CachedInstrument;
 
 namespace Accounts
 {
@@ -128,12 +130,12 @@ namespace Accounts
 			}
 			bool FValue;
 			OptionExerciseStatus? FOESt2=FPos.GetExerciseStatus();
-			OptionExerciseStatus FOESt1=OptionExerciseStatus.UNKNOWN;
+			OptionExerciseStatus FOESt1=OptionExerciseStatus.PendingExercise;
 			// True only when a status is present and equals UNKNOWN. A missing status leaves the
 			// close column enabled.
 			FValue=(FOESt2.GetValueOrDefault()==FOESt1 && FOESt2.HasValue);
 			table.Columns[45,true].Disabled=FValue;
-			table.Columns[45,true].DisabledReason=(FValue ? ValidationResult.FromReason(IsAllowedResponceReason.POSITION_IS_EXERCISING).GetMessage() : null);
+			table.Columns[45,true].DisabledReason=(FValue ? ValidationResult.Create(IsAllowedResponceReason.NotAllowedPendingForExercise).Message : null);
 			// This overwrites the table-wide flag with this row's result, so the last row
 			// evaluated decides it.
 			table.HasDisabledCells=FValue;
@@ -196,7 +198,7 @@ namespace Accounts
 		{
 			// In lot mode the amount is returned as is. Otherwise it is multiplied by the
 			// instrument's lot size.
-			if(!sessionSettings.IsQuantityInLots())
+			if(!sessionSettings.IsQuantityInLots)
 			{
 				// Passing through decimal rounds the product to about 15 significant digits, which
 				// removes binary noise. For example, 0.1 * 3 = 0.30000000000000004 becomes 0.3.
@@ -465,7 +467,7 @@ namespace Accounts
 						{
 							FModifter =-1;
 						}
-						return (double)InstrumentFormatter.CalculateTicks(position.GetInstrument(),position.GetCurrentPrice(),position.GetOpenPrice(),FModifter);
+						return (double)CachedInstrument.CalculateTicksMove(position.GetInstrument(),position.GetCurrentPrice(),position.GetOpenPrice(),FModifter);
 					}
 					return 0d;
 				}
@@ -586,7 +588,7 @@ namespace Accounts
 					{
 						return "";
 					}
-					return InstrumentFormatter.GetProductTypeName(position.GetInstrument(),position.ProductType);
+					return CachedInstrument.GetProductTypeName(position.GetInstrument(),position.ProductType);
 				}
 				case 44:
 				{
@@ -594,7 +596,7 @@ namespace Accounts
 					{
 						return "";
 					}
-					return PriceFormatter.FormatQuantity(position.InstrumentInfo,position.GetAvailableForSell()*(sessionSettings.IsQuantityInLots()==false ? position.GetInstrument().LotSize : 1),sessionSettings.IsQuantityInLots(),position.ProductType);
+					return PriceFormatter.FormatQuantity(position.InstrumentInfo,position.GetAvailableForSell()*(sessionSettings.IsQuantityInLots==false ? position.GetInstrument().LotSize : 1),sessionSettings.IsQuantityInLots,position.ProductType);
 				}
 				// These return empty values; their cells are rendered as action columns by the
 				// table.
@@ -688,7 +690,7 @@ namespace Accounts
 					{
 						if(position!=null&&position.QuantitySettings!=null)
 						{
-							return PriceFormatter.FormatQuantity(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots(),position.ProductType);
+							return PriceFormatter.FormatQuantity(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductType);
 						}
 					}
 					// Falls back to plain ToString when quantity settings are missing. The
@@ -821,7 +823,7 @@ namespace Accounts
 					}
 					if(o is double doubleO)
 					{
-					return (position.InstrumentInfo!=null ? position.InstrumentInfo.formatOffset(Convert.ToDouble(doubleO),false,false) : doubleO.ToString()) + " " + (Utils.CurrentOffsetMode==OffsetModeView.INSTRRUMENT_PRECISION ? Resources.Localizer.GetString("panel.positions.PL_ticks.points") : Resources.Localizer.GetString("panel.positions.PL_ticks.ticks"));
+					return (position.InstrumentInfo!=null ? position.InstrumentInfo.formatOffset(Convert.ToDouble(doubleO),false,false) : doubleO.ToString()) + " " + (Utils.OffsetMode==OffsetModeView.Points ? Resources.Localizer.GetString("panel.positions.PL_ticks.points") : Resources.Localizer.GetString("panel.positions.PL_ticks.ticks"));
 					}
 					return "";
 				}
@@ -945,7 +947,7 @@ namespace Accounts
 					{
 						return "---";
 					}
-					return InstrumentFormatter.FormatNumber(FValue1,Utils.GetPrecision(FValue1,2,4));
+					return TradeHistory.PriceFormatter.FormatPrice(FValue1,Utils.GetPrecision(FValue1,2,4));
 				}
 				case 38:
 				{
@@ -954,7 +956,7 @@ namespace Accounts
 					{
 						return "---";
 					}
-					return InstrumentFormatter.FormatNumber(FValue2,Utils.GetPrecision(FValue2,2,4));
+					return TradeHistory.PriceFormatter.FormatPrice(FValue2,Utils.GetPrecision(FValue2,2,4));
 				}
 				case 39:
 				{
@@ -963,7 +965,7 @@ namespace Accounts
 					{
 						return "---";
 					}
-					return InstrumentFormatter.FormatNumber(FValue3,Utils.GetPrecision(FValue3,2,4));
+					return TradeHistory.PriceFormatter.FormatPrice(FValue3,Utils.GetPrecision(FValue3,2,4));
 				}
 				case 40:
 				{
@@ -972,7 +974,7 @@ namespace Accounts
 					{
 						return "---";
 					}
-					return InstrumentFormatter.FormatNumber(FValue4,Utils.GetPrecision(FValue4,2,4));
+					return TradeHistory.PriceFormatter.FormatPrice(FValue4,Utils.GetPrecision(FValue4,2,4));
 				}
 				case 41:
 				{
@@ -992,7 +994,7 @@ namespace Accounts
 					{
 						return "---";
 					}
-					return InstrumentFormatter.FormatNumber(FValue6,Utils.GetPrecision(FValue6,2,4));
+					return TradeHistory.PriceFormatter.FormatPrice(FValue6,Utils.GetPrecision(FValue6,2,4));
 				}
 				case 46:
 				{
@@ -1015,7 +1017,7 @@ namespace Accounts
 					{
 						if(doubleValue!=0&&position!=null&&position.QuantitySettings!=null)
 						{
-							return PriceFormatter.FormatQuantity(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots(),position.ProductType);
+							return PriceFormatter.FormatQuantity(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductType);
 						}
 					}
 					return string.Empty;

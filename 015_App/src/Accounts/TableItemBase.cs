@@ -177,7 +177,7 @@ namespace Accounts
 			return null;
 		}
 
-		private readonly SessionSettings sessionSettings;
+		protected readonly SessionSettings sessionSettings;
 
 		private bool displayed;
 

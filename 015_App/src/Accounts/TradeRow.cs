@@ -110,7 +110,7 @@ namespace Accounts
             set => totalAsset = value;
         }
 
-        public TradeRow(Core2.SessionSettings sessionSettings, Instruments2.ITrade trade) : base(sessionSettings)
+        public TradeRow(SessionSettings sessionSettings, Instruments2.ITrade trade) : base(sessionSettings)
         {
             // Defaults to the stored CrossPriceToUsd rather than a live cross price from the
             // session.

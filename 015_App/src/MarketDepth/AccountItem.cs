@@ -22,7 +22,7 @@ namespace MarketDepth
 		/// <summary>
 		/// The item takes ownership of the account data and disposes it in Dispose.
 		/// </summary>
-		public AccountItem(OmnibusAccountData omnibusAccountData, Core2.SessionSettings sessionSettings)
+		public AccountItem(OmnibusAccountData omnibusAccountData, SessionSettings sessionSettings)
 			: base(sessionSettings)
 		{
 			anwn = new List<IItemListener>();

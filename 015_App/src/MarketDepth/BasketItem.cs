@@ -256,7 +256,7 @@ namespace MarketDepth
                         // The product is taken in decimal to avoid binary rounding before
                         // converting back to double: 3 lots with a lot size of 100 gives exactly
                         // 300 when quantity is not shown in lots.
-                        double amount = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots() ? Paper.Amount : (double)((decimal)Paper.Amount * (decimal)Paper.RealInstrument.LotSize);
+                        double amount = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? Paper.Amount : (double)((decimal)Paper.Amount * (decimal)Paper.RealInstrument.LotSize);
                         return (amount) * d;
                     }
                     else
@@ -524,8 +524,8 @@ namespace MarketDepth
                 var sign = Paper.BuySell == BUY ? "+" : "-";
                 if (Paper.RealInstrument != null)
                 {
-                    double s = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots() ? Paper.Amount : (double)((decimal)Paper.Amount * (decimal)Paper.RealInstrument.LotSize);
-                    return sign + PriceFormatter.FormatQuantity(Paper.RealInstrument, s, Core2.AppContext.AppSession().GetSettings().IsQuantityInLots(), Paper.ProductType);
+                    double s = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? Paper.Amount : (double)((decimal)Paper.Amount * (decimal)Paper.RealInstrument.LotSize);
+                    return sign + PriceFormatter.FormatQuantity(Paper.RealInstrument, s, Core2.AppContext.AppSession().GetSettings().IsQuantityInLots, Paper.ProductType);
                 }
                 else
                 {

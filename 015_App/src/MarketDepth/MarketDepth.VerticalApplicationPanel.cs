@@ -23,7 +23,7 @@ namespace MarketDepth
             dataItem.SortIndex = wr.SortIndex;
             dataItem.callBack(wr.Properties);
         }
-        public VerticalApplicationPanel(Core2.AppContext baseApplication, Core2.SessionSettings sett) :
+        public VerticalApplicationPanel(Core2.AppContext baseApplication, SessionSettings sett) :
             base(baseApplication)
         {
             anyk = sett;

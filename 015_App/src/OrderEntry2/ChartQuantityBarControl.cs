@@ -411,7 +411,7 @@ namespace OrderEntry2
             Invalidate();
         }
 
-        public void ApplyInstrumentSettings(Instruments2.GAIB instrument, Account account, Core2.SessionSettings sessionSettings, Dictionary<string, OrderEntry.CodeParam> controlsParams, OrderEntry.CodeParamUpdates updateToDefaultValue)
+        public void ApplyInstrumentSettings(Instruments2.GAIB instrument, Account account, SessionSettings sessionSettings, Dictionary<string, OrderEntry.CodeParam> controlsParams, OrderEntry.CodeParamUpdates updateToDefaultValue)
         {
             // With the default-value flag the quantity is taken from the "Quantity" parameter;
             // otherwise the value typed in the control is kept across the instrument update.

@@ -25,7 +25,7 @@ namespace OrderEntry2
 			get { return PlacedFrom.NewTaskPanel; }
 		}
 		
-		public CompactOrderPanel(DataCache app, AppContext2.SessionSettings sessionSettings) : base(app, sessionSettings)
+		public CompactOrderPanel(DataCache app, SessionSettings sessionSettings) : base(app, sessionSettings)
 		{
             CreatePositionButtons();
             // Minimum width 126 fits the fixed 118px column plus the 6px left margin.

@@ -791,7 +791,7 @@ namespace OrderEntry2
 					{
 						account = Core2.AppContext.AppSession().AccountData.GetAccounts().GetDefaultAccount();
 					}
-					Core2.SessionSettings settings = Core2.AppContext.AppSession().GetSessionSettings();
+					SessionSettings settings = Core2.AppContext.AppSession().GetSessionSettings();
 					bool isBank = settings.IsBank();
 					// The last-message time shows "N/A" until a message has arrived (the
 					// DateTime.MinValue case).

@@ -668,7 +668,7 @@ namespace OrderEntry2
         {
             if (this.orderEntry != null)
             {
-                if (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots())
+                if (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
                 {
                     this.quantity = (double)this.orderEntry.StopLossValue;
                 }

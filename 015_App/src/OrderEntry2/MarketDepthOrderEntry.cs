@@ -36,7 +36,7 @@ namespace OrderEntry2
         #endregion
 
         #region .ctor
-        public MarketDepthOrderEntry(DataCache app, AppContext2.SessionSettings sessionSettings): base(app, sessionSettings)
+        public MarketDepthOrderEntry(DataCache app, SessionSettings sessionSettings): base(app, sessionSettings)
         {
 	        showInnerLabels = true;
 			IsComboSelected = false;

@@ -39,7 +39,7 @@ namespace OrderEntry2
 			get
 			{
 				double num = (double)modifyQuantityNumericControl.GetValue();
-				if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots())
+				if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
 				{
 					num /= (double)((Instruments2.IRiskPosition)RiskPosition).GetInstrument().LotSize;
 				}
@@ -159,7 +159,7 @@ namespace OrderEntry2
 		{
 			if (RiskPosition != null)
 			{
-				bool flag = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots();
+				bool flag = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
 				Instruments2.Instrument instrument = ((Instruments2.IRiskPosition)RiskPosition).GetInstrument();
 				int num = global::Instruments2.PriceFormatter.GetLotSize(instrument);
 				decimal num2 = (decimal)global::Instruments2.PriceFormatter.GetQuantityStep(instrument, ((Instruments2.IRiskPosition)RiskPosition).ProductType, ((Instruments2.IRiskPosition)RiskPosition).GetAccount());
@@ -196,7 +196,7 @@ namespace OrderEntry2
 				// Unlike in UpdateQuantityLimits, this value is not floored at zero, so a zero or
 				// negative free quantity reaches the "nothing available" message.
 				decimal num3 = (decimal)((Instruments2.IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault();
-				if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots())
+				if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
 				{
 					num3 *= (decimal)num;
 					num2 *= (double)num;

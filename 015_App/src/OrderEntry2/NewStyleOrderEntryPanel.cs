@@ -53,7 +53,7 @@ namespace OrderEntry2 {
                 return PlacedFrom.OrderEntryPanel;
             }
         }
-        public NewStyleOrderEntryPanel (DataCache app, AppContext2.SessionSettings sessionSettings) : base (app, sessionSettings) {
+        public NewStyleOrderEntryPanel (DataCache app, SessionSettings sessionSettings) : base (app, sessionSettings) {
             isMarketAllowed = true;
             isLimitAllowed = true;
             isStopAllowed = true;

@@ -706,14 +706,14 @@ namespace OrderEntry2
                 // When quantity is entered in units rather than lots, the step is scaled by the
                 // lot size. For example, a step of 0.5 with a lot size of 100 gives an increment
                 // of 50.
-                if (!AppContext2.AppContext.CurrentUser().GetSettings().IsQuantityInLots())
+                if (!AppContext2.AppContext.CurrentUser().GetSettings().IsQuantityInLots)
                 {
                     lotStep *= (decimal)lotSize;
                 }
                 this.quantityControl.Increment = lotStep;
                 this.disclosedQtyControl.SetIncrement(lotStep);
 
-                AppContext2.AppContext.CurrentUser().GetSettings().IsQuantityInLots();
+                AppContext2.AppContext.CurrentUser().GetSettings().IsQuantityInLots;
                 double sum = 0d;
                 if (controlsParams.ContainsKey("Quantity"))
                 {

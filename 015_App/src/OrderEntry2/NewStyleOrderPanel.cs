@@ -52,7 +52,7 @@ namespace OrderEntry2
 
         internal override bool CounterpartyIsAllowed => counterpartyAllowed;
 
-        public NewStyleOrderPanel(DataCache app, AppContext2.SessionSettings sessionSettings)
+        public NewStyleOrderPanel(DataCache app, SessionSettings sessionSettings)
             : base(app, sessionSettings) 
         {
             IsNotifyEnabled = false;

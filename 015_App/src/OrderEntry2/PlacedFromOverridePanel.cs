@@ -11,7 +11,7 @@ namespace OrderEntry2
         /// Always reports AMinus, whatever the session.
         /// </summary>
         public override com.TalnoNor.Trading.util.PlacedFrom PlacedFrom { get { return com.TalnoNor.Trading.util.PlacedFrom.AMinus; } }
-        public PlacedFromOverridePanel(DataCache app, AppContext2.SessionSettings sessionSettings) : base(app, sessionSettings) { }
+        public PlacedFromOverridePanel(DataCache app, SessionSettings sessionSettings) : base(app, sessionSettings) { }
 
         protected override void SetPlaceFrom(Hashtable hash)
         {

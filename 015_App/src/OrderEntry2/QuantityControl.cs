@@ -198,7 +198,7 @@ namespace OrderEntry2
 		{
 			// This undoes the unit scaling done in Quantity, so the value is always in lots: a
 			// Quantity of 250000 with a lot size of 100000 shows as 2.5.
-			get { return Core2.AppContext.AppSession().GetTradingSettings().IsQuantityInLots() ? Quantity : (Quantity / (decimal)SelectedInstrument.LotSize); }
+			get { return Core2.AppContext.AppSession().GetTradingSettings().IsQuantityInLots ? Quantity : (Quantity / (decimal)SelectedInstrument.LotSize); }
 		}
 
 		/// <summary>

@@ -51,7 +51,7 @@ namespace OrderEntry2
             }
         }
 
-        public QuickTableRow(string rowLocalizationKey, string groupLocalizedStr, int sortIndex, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        public QuickTableRow(string rowLocalizationKey, string groupLocalizedStr, int sortIndex, SessionSettings sessionSettings) : base(sessionSettings)
         {
             itemListeners = new List<AccountSelection.IItemListener>();
 

@@ -17,7 +17,7 @@ namespace Positions
         public string ItemId { get { return UniqueId; } }
 		
 
-        public ConditionTableModel(Core2.SessionSettings sessionSettings, com.TalnoNor.Trading.gui.panel.Condition<T>  condition) : base(sessionSettings)
+        public ConditionTableModel(SessionSettings sessionSettings, com.TalnoNor.Trading.gui.panel.Condition<T>  condition) : base(sessionSettings)
 		{
 			condt = condition;
 			// Each closed generic type keeps its own static counter, so ids are unique only among

@@ -429,7 +429,7 @@ namespace Positions
             ShowToolBar = false;
         }
 
-        public virtual OrderTableModel CreateOrderItem(Core2.ApplicationHost multiCache, Instruments2.Order order, Core2.SessionSettings sessionSettings)
+        public virtual OrderTableModel CreateOrderItem(Core2.ApplicationHost multiCache, Instruments2.Order order, SessionSettings sessionSettings)
         {
             return new OrderTableModel(multiCache, order, sessionSettings);
         }

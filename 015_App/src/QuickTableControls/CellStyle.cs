@@ -243,5 +243,15 @@ namespace QuickTableControls
         {
             editor.Dispose();
         }
+    
+        /// <summary>Draws the cell itself when set (e.Handled then skips the default text).</summary>
+        public Action<Graphics, CellPaintEventArgs> Painter { get; set; }
+
+        /// <summary>A renderer column's own drawing; the default runs Painter, if any.</summary>
+        public virtual void DrawCell(Graphics gr, CellPaintEventArgs e)
+        {
+            if (Painter != null)
+                Painter(gr, e);
+        }
     }
 }

@@ -15,7 +15,6 @@ using Interop;
 using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.util;
 using Instruments2;
-using TradeLogic;
 using TradeGraphics;
 using App.Shared;
 using Condition2 = OrderTypes.Condition;

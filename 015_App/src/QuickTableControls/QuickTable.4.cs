@@ -647,8 +647,7 @@ namespace QuickTableControls
                                                 // whatever the column width.
                                                 Rectangle rectangle10 = new Rectangle(rectangle2.Left + 1, rectangle2.Top, 47, rectangle2.Height);
 
-                                                OrderEntry2.ColorButtonPainter.DrawRoundButton(gr, rectangle10, color, cell.Style.ButtonText,
-                                                    AdvancedStyle.AdvancedButtonState.Normal, Core2.ButtonShape.Round);
+                                                DrawColorButton(gr, rectangle10, color, cell.Style.ButtonText, font3);
                                             }
                                             else if (tableColumn.CellRenderer != null)
                                             {
@@ -736,7 +735,7 @@ namespace QuickTableControls
                                         // Search matches are highlighted over every painted cell,
                                         // using r, so the highlight lines up with the text
                                         // rectangle that was actually used.
-                                        Core2.AppContext2.HighlightMatches(gr, solidBrush4, solidBrush5, cell.Text, searchText,
+                                        HighlightMatches(gr, solidBrush4, solidBrush5, cell.Text, searchText,
                                             font3, r, stringFormat, true);
                                     }
 

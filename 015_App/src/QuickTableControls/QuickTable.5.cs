@@ -201,7 +201,7 @@ namespace QuickTableControls {
 							ItemInfo pp;
 							if (groupLinkRect.Contains(mouseDownLocation) && ColumnSettingsByName.TryGetValue(HC.GroupId, out pp))
 							{
-								NTradeWindowManager.GetInstance().OpenPopUp(this, pp.ProductId, false, false);
+								OnGroupLinkClicked(pp.ProductId);
 							}
 							else if (isGrouped)
 							{
@@ -600,7 +600,7 @@ namespace QuickTableControls {
 				// While a lookup or date-picker editor is open, the wheel belongs to that editor.
 				// Any other editor is closed before scrolling.
 				return this.IsEditing && (this.editorHost.Controls.Count > 0
-					&& (this.editorHost.Controls[0] is AdvancedLookup<Account> || this.editorHost.Controls[0] is AdvancedDateTimePicker));
+					&& (IsLookupEditor(this.editorHost.Controls[0]) || this.editorHost.Controls[0] is AdvancedDateTimePicker));
 			}
 		}
 
@@ -1044,7 +1044,7 @@ namespace QuickTableControls {
 			for (int i = 0; i < customColumns.Count; i++)
 			{
 				int j = customColumns[i].Index;
-				if (tableColumns[j].ColumnScript != null && columns[j].ColumnScript.GetColumnType() == CustomColumnType.CheckBox)
+				if (tableColumns[j].ColumnScript != null && columns[j].ColumnScript.GetColumnType() == ColumnScriptKind.CheckBox)
 				{
 
 					// Checkbox formula cells get a check style and IsEnabled false. Every other

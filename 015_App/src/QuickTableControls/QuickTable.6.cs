@@ -27,7 +27,6 @@ namespace QuickTableControls
     /// </summary>
     [ScreenName("QuickTable")]
     public partial class QuickTable : Control
-        , IWindow
         , IPropertyProvider
         , ILocalized
         , IQuickTableHost
@@ -1006,7 +1005,7 @@ namespace QuickTableControls
                         // Size 8 is used when the saved size does not parse as a number.
                         double size = 8;
 
-                        if (Formatting.NumberParser.TryParse(nodeFromElement.Attributes["Size"].Value, ref fontSize))
+                        if (Utilities.NumberParser.TryParseNumber(nodeFromElement.Attributes["Size"].Value, ref fontSize))
                         {
                             size = fontSize;
                         }

@@ -129,7 +129,7 @@ namespace QuickTableControls
                         // 8 pixels; FontFamily and Style must exist, because reading them has no
                         // fallback.
                         var size = 8.0;
-                        if (NumberParser.TryParseDouble(font.Attributes["Size"].Value, ref parsedSize))
+                        if (Utilities.NumberParser.TryParseNumber(font.Attributes["Size"].Value, ref parsedSize))
                             size = parsedSize;
                         FontStyle fontStyle = (FontStyle)int.Parse(font.Attributes["Style"].Value);
                         column.CellFont = new Font(fontFamily, (float)size, fontStyle, GraphicsUnit.Pixel);
@@ -194,7 +194,7 @@ namespace QuickTableControls
                     {
                         var fontFamily = font.Attributes["FontFamily"].Value;
                         var size = 8.0;
-                        if (NumberParser.TryParseDouble(font.Attributes["Size"].Value, ref parsedSize))
+                        if (Utilities.NumberParser.TryParseNumber(font.Attributes["Size"].Value, ref parsedSize))
                             size = parsedSize;
                         FontStyle fontStyle = (FontStyle)int.Parse(font.Attributes["Style"].Value);
                         column.HeaderFont = new Font(fontFamily, (float)size, fontStyle, GraphicsUnit.Pixel);
@@ -705,7 +705,7 @@ namespace QuickTableControls
             }
             catch (Exception ex)
             {
-                Utils.LogError("QuickTable", "ColorColumns::" + ex.Message, EventCategory.Error);
+                Utils.LogError("QuickTable", "ColorColumns::" + ex.Message);
             }
         }
 
@@ -733,7 +733,7 @@ namespace QuickTableControls
             {
                 internalColumnIds.Add(scrollDirection);
             }
-            if (FeatureToggles.IfAnyEasyListenerAreDefined())
+            if (filterModel.GetListenerCount() > 0)
             {
                 for (int i = 0; i < filterModel.GetListenerCount(); i++)
                 {
@@ -917,9 +917,9 @@ namespace QuickTableControls
             {
                 // Column widths must be recalculated on the UI thread. When marshalled, this call
                 // blocks until that work finishes and then returns.
-                if (ComboBoxHelper.UiThreadControl != null && ComboBoxHelper.UiThreadControl.InvokeRequired)
+                if (IsHandleCreated && InvokeRequired)
                 {
-                    ComboBoxHelper.UiThreadControl.Invoke(new MethodInvoker(RecalculateColumnWidths));
+                    Invoke(new MethodInvoker(RecalculateColumnWidths));
                     return;
                 }
                 RecalculateColumnWidths();

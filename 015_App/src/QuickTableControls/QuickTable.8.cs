@@ -17,7 +17,7 @@ namespace QuickTableControls
 		public void SetUpDeferredLayout()
 		{
 			this.tableView.IsInvalidated = true;
-			this.tableView.RefreshCallback = new Resources.RefreshHandler(ApplyDeferredLayout);
+			this.tableView.RefreshCallback = new RefreshHandler(ApplyDeferredLayout);
 		}
 		/// <summary>
 		/// Asks for a huge offset and lets ClampScrollPosition pull it back to the largest valid
@@ -159,13 +159,8 @@ namespace QuickTableControls
 				this.activeEditor.MinimumSize = new System.Drawing.Size(0, this.rowHeight);
 			this.editorPanel.BackColor = this.BackColor;
 			this.editorPanel.Visible = true;
-			AccountLookup.AdvancedLookup<com.TalnoNor.Trading.cache.Account> lookup = (object)this.activeEditor as AccountLookup.AdvancedLookup<com.TalnoNor.Trading.cache.Account>;
-			if (lookup != null) {
-				((System.Windows.Forms.Control) (System.Object)lookup).Focus();
-				lookup.SelectAll();
-			}
-			else if ((object)this.activeEditor is Controls2.NumericInput) {
-				((System.Windows.Forms.Control) ((Controls2.NumericInput) (System.Object)this.activeEditor).InnerTextBox).Focus();
+			if (IsLookupEditor(this.activeEditor)) {
+				this.activeEditor.Focus();
 			}
 			else {
 				this.activeEditor.Focus();
@@ -182,11 +177,11 @@ namespace QuickTableControls
 					((com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox) (System.Object)this.activeEditor).DroppedDown = true;
 			}
 			if ((object)this.activeEditor is AccountLookup.AdvancedSymbolLookup) {
-				((AccountLookup.AdvancedSymbolLookup) (System.Object)this.activeEditor).FocusTextBox(false, true);
+				((AccountLookup.AdvancedSymbolLookup) (System.Object)this.activeEditor).FocusTextBox(setFocus: false, selectAll: true);
 			}
 			OrderEntry2.ColorButton colorButton = (object)this.activeEditor as OrderEntry2.ColorButton;
 			if (colorButton != null) {
-				colorButton.ShowPicker();
+				colorButton.ShowColorPicker();
 				// A color pick ends the edit through OnEditorEnded, which also removes this
 				// handler.
 				colorButton.ColorChanged += new System.EventHandler(this.OnEditorEnded);
@@ -280,14 +275,9 @@ namespace QuickTableControls
 		public static void DrawCheckState(System.Drawing.Graphics g, System.Drawing.Rectangle checkBoxPosition, bool enabled, System.Windows.Forms.CheckState checkState, bool SellHovered, bool DrawCheckBoxAsRadioButton)
 		{
 			if (DrawCheckBoxAsRadioButton)
-				com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton.DrawBox(g, checkBoxPosition, new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton.BoxState()
-				{
-					enabled = enabled,
-					isChecked = checkState == System.Windows.Forms.CheckState.Checked,
-					SellHovered = SellHovered
-				});
+				com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton.DrawBox(g, checkBoxPosition, enabled, checkState == System.Windows.Forms.CheckState.Checked, SellHovered);
 			else
-				Controls2.AdvancedCheckBox.DrawCheckBox(g, checkBoxPosition, checkState, enabled, SellHovered, false, Core2.CheckBoxAppearance.Standard);
+				AdvancedControls.AdvancedCheckBox.DrawCheckBox(g, checkBoxPosition, checkState, enabled, SellHovered, false, default(global::App.Runtime.ScaleMode));
 		}
 		/// <summary>
 		/// Shrinks the rectangle by one pixel on each side, then by one more on width and height,

@@ -325,7 +325,7 @@ namespace QuickTableControls
         private List<string> hiddenColumnNames;
         private Pen headerTextPen;
         private Rectangle headerRect { get { return headerBounds; } }
-        private Color headerForeDrawColor;
+        private SolidBrush headerForeDrawColor;
         private HeaderAction headerAction;
         private bool hasVerticalScroll;
         private bool hasToUpdateTable;

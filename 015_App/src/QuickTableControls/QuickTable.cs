@@ -268,7 +268,7 @@ namespace QuickTableControls
 		{
 			get
 			{
-				return coloringRows && !Localizer.IsFeatureDisabled("PanelSettingsScreen.Coloring rows") && !com.TalnoNor.Trading.util.Utils.IsReducedMode;
+				return coloringRows && !Localizer.IsFeatureDisabled("PanelSettingsScreen.Coloring rows") && !com.TalnoNor.Trading.util.Utils.IsLiteMode;
 			}
 			set
 			{
@@ -809,7 +809,7 @@ namespace QuickTableControls
 			SetStyle(ControlStyles.OptimizedDoubleBuffer, value: true);
 			SetStyle(ControlStyles.AllPaintingInWmPaint, value: true);
 			columnMenu = new ChartActionToolStrip();
-			columnMenu.Renderer = MenuRenderer.Current2();
+			columnMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 			columnMenu.ItemClicked += OnColumnMenuItemClicked;
 			columnMenu.Opening += OnColumnMenuOpening;
 			columnMenu.Closing += OnDropDownClosing;
@@ -867,17 +867,17 @@ namespace QuickTableControls
 		static QuickTable()
 		{
 			LoadThemeResources();
-			AppContext2.Current2().AddThemeChangedHandler(new ThemeChangedHandler(LoadThemeResources));
+			AppContext2.Current2().AddThemeChangedHandler(new AppHost.ThemeChangedHandler(LoadThemeResources));
 		}
 
-		public void ShowTooltip(string newToolTip, Rectangle tooltipArea = default(Rectangle), TooltipDirection2 direction = TooltipDirection2.Below)
+		public void ShowTooltip(string newToolTip, Rectangle tooltipArea = default(Rectangle), AdvancedControls.TooltipPlacement direction = AdvancedControls.TooltipPlacement.Bottom)
 		{
 			// The tooltip is shown again only when the text or the area changes, so repeated mouse
 			// moves over the same cell don't restart it. It is shown with the values 40000 and
 			// 400.
 			if (newToolTip != shownTooltip || shownTooltipArea != tooltipArea)
 			{
-				TooltipManager.Current2().Show(this, new TooltipInfo(newToolTip, 40000, 400, false, direction, tooltipArea), true);
+				AdvancedControls.ToolTipForm.Instance.ShowTipDirected(this, newToolTip, direction, tooltipArea.IsEmpty ? tooltipArea : RectangleToScreen(tooltipArea), true, true);
 				shownTooltip = newToolTip;
 				shownTooltipArea = tooltipArea;
 			}

@@ -56,8 +56,8 @@ namespace QuickTableControls
             for (int customColumnIndex = 0; customColumnIndex < customColumns.Count; customColumnIndex++)
             {
                 if (customColumns[customColumnIndex].ColumnScript == null) continue;
-                if ((customColumns[customColumnIndex].ColumnScript.GetColumnType() != CustomColumnType.DoubleColumn)
-                    && (customColumns[customColumnIndex].ColumnScript.GetColumnType() != CustomColumnType.Int64Column)) continue;
+                if ((customColumns[customColumnIndex].ColumnScript.GetColumnType() != ColumnScriptKind.DoubleColumn)
+                    && (customColumns[customColumnIndex].ColumnScript.GetColumnType() != ColumnScriptKind.Int64Column)) continue;
                 int customColumnIndexInTable = customColumns[customColumnIndex].Index;
 
                 // A reset column has its values replaced with "N/A" for this pass even when it has
@@ -161,7 +161,7 @@ namespace QuickTableControls
                     // null. The empty catch then skips colouring for that cell.
                     try
                     {
-                        if (tableColumns[customColumnIndexInTable].ColouringMode != ColouringMode.None)
+                        if (tableColumns[customColumnIndexInTable].ColouringMode != com.TalnoNor.Trading.gui.element.ColouringModes.None)
                         {
                             switch (columnComparingTypes[customColumnIndexInTable])
                             {
@@ -223,7 +223,7 @@ namespace QuickTableControls
                 var row = totalFormatItem as TableItemBase;
                 if (row != null)
                 {
-                    sTotalValue = row.FormatTotal(parTotalValue, col.TotalFormat);
+                    sTotalValue = row.FormatTotal(parTotalValue, col.Index);
                 }
                 else
                 {
@@ -602,7 +602,7 @@ namespace QuickTableControls
 
                 var alignmentProperty = PropertyItem.FindProperty(tableColumns[visibleColumns[columnIndex]].Properties, "property.ContentAlignment");
                 // A column without an alignment property is exported centred.
-                columnAlignments.Add(alignmentProperty != null ? (DataGridViewContentAlignment)alignmentProperty.GetValue() : DataGridViewContentAlignment.MiddleCenter);
+                columnAlignments.Add(alignmentProperty != null ? (DataGridViewContentAlignment)alignmentProperty.Value : DataGridViewContentAlignment.MiddleCenter);
             }
 
             List<List<string>> rows = new List<List<string>>();
@@ -701,10 +701,7 @@ namespace QuickTableControls
                 background = hoverButtonBrush;
             }
 
-            AppContext2.DrawButton(
-                gr, progressBarRect, 7, curCell.FormattedText, background, borderColor
-                , null, false, RenderResources.CenterFormat, Font, false, false
-            );
+            DrawTextButton(gr, progressBarRect, 7, curCell.FormattedText, background, borderColor, RenderResources.CenterFormat, Font);
         }
 
         #endregion
@@ -716,7 +713,7 @@ namespace QuickTableControls
             // parameters[0] must be a TableRow; the cast throws for anything else, even for
             // commands that do not use it.
             TableRow curRow = (TableRow)parameters[0];
-            if (command == com.TalnoNor.Trading.controls.QuickTableCommand.ProcessElement)
+            if (command == com.TalnoNor.Trading.controls.QuickTableCommand.ClickRow)
             {
                 // The element is processed by a simulated left click at the row's centre, so it
                 // goes through the normal mouse-down handling.

@@ -37,8 +37,8 @@ namespace QuickTableControls
         private com.TalnoNor.Trading.gui.element.ColouringModes colouringMode;
         private TotalAggregation totalType;
         private Rectangle cellBounds;
-        private ScriptProject columnScript;
-        private object scriptHandle;
+        private IColumnScript columnScript;
+        private IColumnScriptInstance scriptHandle;
         private bool scriptChanged;
         private object resourceHandle;
         private bool enabled;
@@ -52,6 +52,8 @@ namespace QuickTableControls
         private bool totalAllowed;
         private bool hideColorProperties;
         private bool isSortable;
+        /// <summary>At most this many values (plus one) are listed in the by-value filter menu.</summary>
+        internal int maxFilterItems = 500;
         private int width;
         private int weight;
         private int index;

@@ -24,7 +24,7 @@ namespace QuickTableControls
         /// <summary>The action a button column runs on a row.</summary>
         public IColumnAction CompiledScript { get; set; }
 
-        public ScriptProject Script
+        public IColumnScript Script
         {
             get { return ColumnScript; }
         }
@@ -50,6 +50,32 @@ namespace QuickTableControls
         }
 
         public int SortOrder { get; set; }
+
+        /// <summary>The table is sorted by this column.</summary>
+        public bool Sorted
+        {
+            get
+            {
+                QuickTable table = parentTable as QuickTable;
+                return table != null && table.SortColumnIndex == Index;
+            }
+        }
+
+        /// <summary>The column takes part in sorting (an export marks its direction).</summary>
+        public bool HasSortSequence
+        {
+            get { return AllowSorting; }
+        }
+
+        /// <summary>ASC or DESC: the table's sort direction on this column.</summary>
+        public string SortDirectionStr
+        {
+            get
+            {
+                QuickTable table = parentTable as QuickTable;
+                return table != null && !table.SortAscending ? "DESC" : "ASC";
+            }
+        }
 
         public int SortIndex { get; set; } = -1;
 

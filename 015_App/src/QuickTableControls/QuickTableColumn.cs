@@ -659,7 +659,7 @@ namespace QuickTableControls {
                 }
 
                 // The renderer is set again on every show.
-                filterMenu.Renderer = ToolStripRenderers.GetDefault();
+                filterMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 
                 filterMenu.Show(position);
 
@@ -937,7 +937,7 @@ namespace QuickTableControls {
         /// <summary>
         /// Specifies column formula script ('Custum' display type).
         /// </summary>
-        public ScriptProject ColumnScript
+        public IColumnScript ColumnScript
         {
             get
             {
@@ -957,7 +957,7 @@ namespace QuickTableControls {
                 {
                     // The script's parameters get every column name in English, so scripts refer
                     // to columns the same way in every UI language.
-                    scriptHandle = ScriptInstanceFactory.Create(value);
+                    scriptHandle = ColumnScripts.Create(value);
                     if (scriptHandle != null)
                     {
                         List<String> columnNames = new List<string>();
@@ -994,10 +994,10 @@ namespace QuickTableControls {
                 // The old name is kept as a fallback in case the lookup by the file's base name
                 // finds nothing.
                 String col = columnScript.GetName();
-                ColumnScript = Core2.AppContext.AppSession().AccountData.GetScriptManager().FindProject(Path.GetFileNameWithoutExtension(fileName), ProjectType.ColumnScript);
+                ColumnScript = ColumnScripts.FindProject(Path.GetFileNameWithoutExtension(fileName));
                 if (ColumnScript == null)
                 {
-                    ColumnScript = Core2.AppContext.AppSession().AccountData.GetScriptManager().FindProject(col, ProjectType.ColumnScript);
+                    ColumnScript = ColumnScripts.FindProject(col);
                 }
             }
         }
@@ -1024,10 +1024,10 @@ namespace QuickTableControls {
                 name = this.name,
                 HeaderAlignment = this.HeaderAlignment,
                 CellAlignment = this.CellAlignment,
-                cellStyle = this.cellStyle,
-                cellFormat = this.cellFormat,
+                cellRenderer = this.cellRenderer,
+                Format = this.Format,
                 filterMode = this.filterMode,
-                editType = this.editType,
+                IsEditable = this.IsEditable,
                 ColouringMode = this.colouringMode,
                 showTotal = this.showTotal,
                 totalAllowed = this.totalAllowed,
@@ -1035,7 +1035,6 @@ namespace QuickTableControls {
                 TotalType = this.TotalType,
                 columnMode = this.columnMode,
                 FormulaPrecision = this.FormulaPrecision,
-                displayType = this.displayType,
                 Prefix = this.Prefix,
                 DisplayIndex = this.DisplayIndex,
                 columnScript = this.columnScript,
@@ -1062,7 +1061,7 @@ namespace QuickTableControls {
                 // Formula columns put their script and header properties first.
                 if (IsFormulaColumn) arr.AddRange(ProperiesCustom);
                 // CSV-backed script columns expose only the formula properties.
-                if (ColumnScript != null && ColumnScript.GetColumnType() == Runtime.Script.CustomColumnType.FromCSV)
+                if (ColumnScript != null && ColumnScript.GetColumnType() == ColumnScriptKind.FromCSV)
                     return arr;
 
                 // The "#n#" prefix on the group text is kept as it is.
@@ -1072,7 +1071,7 @@ namespace QuickTableControls {
                 {
                     PropertyItem propertyInfo;
                     propertyInfo = new PropertyItem("columnColors", new ColorPair(BackColor, ForeColor), 183, "property.colors_param");
-                    propertyInfo.Stream = generalSeparatorGroon;
+                    propertyInfo.SeparatorGroup = generalSeparatorGroon;
                     arr.Add(propertyInfo);
 
                     // Value-change colouring is offered only for comparison columns, and only when
@@ -1082,24 +1081,24 @@ namespace QuickTableControls {
                         propertyInfo = new PropertyItem("ColouringMode", (Int32)ColouringMode, 185, "property.appearance");
                         // The combo values 0, 1 and 2 are cast straight back to ColouringModes in
                         // callBack, so their order must match the enum.
-                        propertyInfo.PropertyAttributes = new object[3] { 
+                        propertyInfo.ComboValues = new object[3] { 
                         new Utils.ComboItem(Localizer.GetString("property.None"), 0),
                         new Utils.ComboItem(Localizer.GetString("property.byDifference"), 1),
                         new Utils.ComboItem(Localizer.GetString("property.bySign"), 2)};
-                        propertyInfo.Stream = generalSeparatorGroon;
+                        propertyInfo.SeparatorGroup = generalSeparatorGroon;
                         propertyInfo.DependentProperties.AddRange(new string[] { "property.valueUpColors","property.valueDownColors" });
-                        propertyInfo.UpdateDependents = true;
+                        propertyInfo.HasDependents = true;
                         arr.Add(propertyInfo);
 
                         propertyInfo = new PropertyItem("property.valueUpColors", new ColorPair(ValueUpBackColor, ValueUpForeColor), 183, "property.colors_param");
-                        propertyInfo.Stream = generalSeparatorGroon;
+                        propertyInfo.SeparatorGroup = generalSeparatorGroon;
                         propertyInfo.Tag = 0;
                         // The up and down colour editors are disabled while ColouringMode is 0.
                         propertyInfo.IsEnabled = ColouringMode != 0;
                         arr.Add(propertyInfo);
 
                         propertyInfo = new PropertyItem("property.valueDownColors", new ColorPair(ValueDownBackColor, ValueDownForeColor), 183, "property.colors_param");
-                        propertyInfo.Stream = generalSeparatorGroon;
+                        propertyInfo.SeparatorGroup = generalSeparatorGroon;
                         propertyInfo.Tag = 0;
                         propertyInfo.IsEnabled = ColouringMode != 0;
                         arr.Add(propertyInfo);
@@ -1116,8 +1115,8 @@ namespace QuickTableControls {
                     // The total properties are hidden unless both the table and this column allow
                     // totals.
                     propertyInfo = new PropertyItem("ShowTotal", showTotal, 4, parentTable.AllowTotal && totalAllowed ? "property.appearance" : "property.hidden");
-                    propertyInfo.Kind = EditorKind.Advanced;
-                    propertyInfo.Stream = totalSeparatorGroupName;
+                    propertyInfo.EditorKind = ChartStyles.PropertyEditorKind.EnableDependents;
+                    propertyInfo.SeparatorGroup = totalSeparatorGroupName;
                     propertyInfo.DependentProperties.AddRange(new string[] { "TotalType" });
                     arr.Add(propertyInfo);
 
@@ -1125,10 +1124,10 @@ namespace QuickTableControls {
                     var summText = columnKind == ColumnKind.Quantity ? "property.NetQty" : "property.Sum";
                     propertyInfo = new PropertyItem("TotalType", (Int32)TotalType, 185, parentTable.AllowTotal && totalAllowed ? "property.appearance" : "property.hidden");
                     propertyInfo.IsEditable = showTotal;
-                    propertyInfo.Stream = totalSeparatorGroupName;
+                    propertyInfo.SeparatorGroup = totalSeparatorGroupName;
                     // The combo values 0 to 3 are cast straight back to TotalAggregation in
                     // callBack.
-                    propertyInfo.PropertyAttributes = new object[4] {
+                    propertyInfo.ComboValues = new object[4] {
                         new Utils.ComboItem(Localizer.GetString(summText), 0),
                         new Utils.ComboItem(Localizer.GetString("property.Average"), 1),
                         new Utils.ComboItem(Localizer.GetString("property.Number"), 2),
@@ -1139,7 +1138,7 @@ namespace QuickTableControls {
                 {
                     PropertyItem propertyInfo;
                     propertyInfo = new PropertyItem("panel.FilledOrders.Price.Property.Aggregated", AggregatedPrice, 4, "property.appearance");
-                    propertyInfo.Stream = generalSeparatorGroon;
+                    propertyInfo.SeparatorGroup = generalSeparatorGroon;
                     propertyInfo.Description = Localizer.GetString("panel.FilledOrders.Price.Property.Aggregated.descr");
                     arr.Add(propertyInfo);
                 }
@@ -1162,7 +1161,7 @@ namespace QuickTableControls {
                 var state = "property.hidden";
                 // The script editor is visible only in debug mode or when the account has the
                 // script builder feature. Otherwise it is hidden but still present.
-                if (Utils.IsDebugMode || Core2.AppContext.AppSession().AccountData.IsFeatureAllowed("FUNCTION_SCRIPT_BUILDER"))
+                if (Utils.IsDebug || Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER"))
                 {
                     state = "property.appearance";
                 }
@@ -1170,10 +1169,10 @@ namespace QuickTableControls {
                 var panelEditor = parentTable.ParentApplicationPanelNew;
                 if (panelEditor != null)
                 {
-                    prop.OriginalName = panelEditor.ToString();
+                    prop.GroupKey = panelEditor.ToString();
                 }
-                prop.Stream = "#0#" + Localizer.GetString("property.columnScriptSeparatorGroup");
-                prop.Kind = EditorKind.Advanced;
+                prop.SeparatorGroup = "#0#" + Localizer.GetString("property.columnScriptSeparatorGroup");
+                prop.EditorKind = ChartStyles.PropertyEditorKind.ShowDependents;
                 // Changing the script refreshes these dependent properties in the editor.
                 prop.DependentProperties.AddRange(new string[] { "Font", "property.ContentAlignment",
                                                                 "columnColors","ColouringMode",
@@ -1183,7 +1182,7 @@ namespace QuickTableControls {
 
                 var headertGroupName = "#1#" + Localizer.GetString("table.QuickTableColumn.headerSeparatorGroup");
                 prop = new PropertyItem("HeaderText", HeaderText, 3, "property.appearance");
-                prop.Stream = headertGroupName;
+                prop.SeparatorGroup = headertGroupName;
                 arr.Add(prop);
 
                 return arr;
@@ -1287,7 +1286,7 @@ namespace QuickTableControls {
                 {
                     // This assigns the field directly, so the setter does not run and the script
                     // instance is not recreated here.
-                    columnScript = (ScriptProject)firstCol.GetValue();
+                    columnScript = firstCol.GetValue() as IColumnScript;
                 }
             }
         }
@@ -1295,7 +1294,7 @@ namespace QuickTableControls {
         {
             // ColumnScript is set through its setter so the script instance is disposed as well.
             // parentTable is cleared after that.
-            resourceHandle?.Dispose();
+            (resourceHandle as IDisposable)?.Dispose();
             resourceHandle = null;
             ColumnScript = null;
             parentTable = null;
@@ -1321,7 +1320,7 @@ namespace QuickTableControls {
             if (filePathAttribute != null)
             {
                 // The script is found by name. If no project matches, the current script is kept.
-                var valueOne = Core2.AppContext.AppSession().AccountData.GetScriptManager().FindProject(filePathAttribute.Value, Runtime.Shared.ProjectType.ColumnScript);
+                var valueOne = ColumnScripts.FindProject(filePathAttribute.Value);
                 if (valueOne != null)
                 {
                     ColumnScript = valueOne;
@@ -1351,7 +1350,7 @@ namespace QuickTableControls {
             var column = (QuickTableColumn)parameters[0];
             switch (command)
             {
-                case com.TalnoNor.Trading.controls.QuickTableColumnCommand.Filter:
+                case com.TalnoNor.Trading.controls.QuickTableColumnCommand.SetFilter:
                     column.ShowFilterMenu();
                     // If the menu failed to open, the exception was swallowed, so nothing is
                     // applied.
@@ -1364,7 +1363,7 @@ namespace QuickTableControls {
                         filterName == Localizer.GetString("panel.filterMenu.before") ||
                         filterName == Localizer.GetString("panel.filterMenu.after"))
                     {
-                        ((LabeledTextBoxItem)items.FirstOrDefault(i => i.Text == filterName)).SetValue(filterState);
+                        items.OfType<LabeledTextBoxItem>().First(i => i.Label == filterName).SetValue(filterState);
                         // A non-navigation key marks the filter as changed, so the Close below
                         // applies the bound.
                         OnFilterKeyDown(this, new KeyEventArgs(Keys.Control));

@@ -149,6 +149,20 @@ namespace Screens
             get { return isLoaded; }
         }
 
+        /// <summary>
+        /// Set when the login finished before the layout was loaded: the run (RunAsync) waits for the
+        /// layout (OnLoginCompleted), and the login screen starts it after loading the workspace.
+        /// </summary>
+        public bool AutoRun
+        {
+            get { return runPending; }
+        }
+
+        /// <summary>
+        /// The login screen loads the workspaces unless this is set.
+        /// </summary>
+        public bool SkipWorkspaceLoading { get; set; }
+
         // The same controls under the names the pieces give them.
         private AdvancedTabStrip workspaceTabs { get { return workspaceTabStrip; } }
         private AdvancedToolStrip toolbar { get { return mainToolStrip; } }

@@ -178,4 +178,21 @@ public partial class XYAxlesChart : AdvancedDiagramChart, ChartControl
 	}
 
 	public Rectangle TimeScaleRect => advTimeRenderer.Rectangle;
-}
+
+        #region Fields the code above uses
+
+        protected internal ChartTextLabel advInfoLayer;
+        protected internal ChartScaleSettings advSettings;
+        protected internal HorizontalScaleRenderer advTimeRenderer;
+        protected internal PriceScaleMarker crosshair;
+        protected internal LegendRenderer legendRenderer;
+        protected internal int numPrecision;
+        protected internal string stringFormatNumPrecision;
+        protected internal CountSpacingScaler verticalPanel;
+        protected internal int yAxisPrecision;
+        protected internal string yAxisPrecisionFormat;
+        protected internal ChartTextLabel yInfoLayer;
+        protected internal VerticalScaleRenderer yScaleRenderer;
+
+        #endregion
+    }

@@ -12,5 +12,16 @@ namespace Assets
         {
             Charting.DrawingHelper.DrawRectangle(gr, pen, rect, dx, dy, dw, dh);
         }
+
+        /// <summary>
+        /// Draws text in a rectangle kept padding pixels clear on the left and the right.
+        /// </summary>
+        public static void DrawText(Graphics gr, string text, Font font, Brush brush, Rectangle rect, StringFormat sf, int padding)
+        {
+            rect.Inflate(-padding, 0);
+            if (rect.Width <= 0)
+                return;
+            gr.DrawString(text, font, brush, rect, sf);
+        }
     }
 }

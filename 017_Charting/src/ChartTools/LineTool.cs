@@ -173,5 +173,11 @@ namespace ChartTools
         protected internal DataCacheToolToolType gdp;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal LabelLocation ghp;
+
+        #endregion
     }
 }

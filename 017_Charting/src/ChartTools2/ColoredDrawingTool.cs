@@ -88,5 +88,11 @@ namespace ChartTools2 {
         public bool IsFilled { get; set; }
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal SolidBrush fillBrush;
+
+        #endregion
     }
 }

@@ -124,5 +124,11 @@ namespace ChartTools2
         protected internal Color _backgroundColor;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal SolidBrush _backgroundBrush;
+
+        #endregion
     }
 }

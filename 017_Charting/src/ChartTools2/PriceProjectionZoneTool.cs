@@ -307,5 +307,11 @@ namespace ChartTools2
         public System.Collections.Generic.List<ZonePointGroup> Zones { get; set; }
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal SolidBrush _backgroundBrush;
+
+        #endregion
     }
 }

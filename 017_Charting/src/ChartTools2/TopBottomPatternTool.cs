@@ -142,5 +142,11 @@ namespace ChartTools2
         protected internal DataCacheToolToolType chartToolType;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal SolidBrush _fillBrushTop;
+
+        #endregion
     }
 }

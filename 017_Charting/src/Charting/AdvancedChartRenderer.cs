@@ -2899,5 +2899,72 @@ namespace Charting
                 colorScheme = ClusterColorScheme.NoSchema;
             }
         }
+
+        #region Fields the code above uses
+
+        protected internal Pen askLinePen;
+        protected internal double askPrice;
+        protected internal MainTypes? bidAskSessionFlag;
+        protected internal Pen bidLinePen;
+        protected internal double bidPrice;
+        protected internal ChartStyles.ClusterPen clusterBorderPen;
+        protected internal ChartStyles.ClusterPen clusterDojiPen;
+        protected internal ChartStyles.ClusterPen clusterDownPen;
+        protected internal Font clusterFont;
+        protected internal ChartStyles.ClusterBrush clusterFontBrush;
+        protected internal ChartStyles.ClusterPen clusterUpPen;
+        protected internal Point cursorLocation;
+        protected internal SolidBrush deltaBuyBrush;
+        protected internal SolidBrush deltaSellBrush;
+        protected internal Pen dojiPen;
+        protected internal Pen dotDownPen;
+        protected internal Pen dotUpPen;
+        protected internal Pen downBorderPen;
+        protected internal SolidBrush downBrush;
+        protected internal SolidBrush downHoverBrush;
+        protected internal bool drawingSuspended;
+        protected internal AdvancedChartDrawingType drawingType;
+        protected internal ColorBlend forestBlend;
+        protected internal LinearGradientBrush forestBrush;
+        protected internal Pen forestPen;
+        protected internal bool hasMousePoint;
+        protected internal bool highlightMax;
+        protected internal Pen histogramLinePen;
+        protected internal int hoveredDotIndex;
+        protected internal bool isCrosshairLocked;
+        protected internal bool isDragging;
+        protected internal bool isOverObject;
+        protected internal double lastPrice;
+        protected internal Pen lastPriceLinePen;
+        protected internal MainTypes? lastSessionFlag;
+        protected internal Pen linePen;
+        protected internal ChartStyles.ClusterBrush maxBackBrush;
+        protected internal Pen maxDeltaBorderPen;
+        protected internal ChartStyles.ClusterBrush maxTextBrush;
+        protected internal SolidBrush negativeBrush;
+        protected internal ChartStyles.ClusterBrush neutralBrush;
+        protected internal SolidBrush pocMarkerBrush;
+        protected internal Pen pocPen;
+        protected internal SolidBrush positiveBrush;
+        protected internal SolidBrush profileBrush;
+        protected internal Font profileFont;
+        protected internal Color profileVolumeColor;
+        protected internal ChartStyles.ClusterBrush schemeBrush;
+        protected internal Pen singlesPen;
+        protected internal LinearGradientBrush solidGradientBrush;
+        protected internal ChartStyles.ClusterBrush strongBuyBrush;
+        protected internal ChartStyles.ClusterBrush strongSellBrush;
+        protected internal SolidBrush tradesSchemeBrush;
+        protected internal Pen upBorderPen;
+        protected internal SolidBrush upBrush;
+        protected internal SolidBrush upHoverBrush;
+        protected internal Color valueAreaGradientColor;
+        protected internal Pen valueAreaHorizontalPen;
+        protected internal Pen valueAreaVerticalPen;
+        protected internal SolidBrush volumeSchemeBrush;
+        protected internal Pen wickDownPen;
+        protected internal Pen wickUpPen;
+
+        #endregion
     }
 }

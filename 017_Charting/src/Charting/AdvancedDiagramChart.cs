@@ -250,5 +250,15 @@ namespace Charting
             mouseMode = MouseMode.seNothing;
             return processUp;
         }
+
+        #region Fields the code above uses
+
+        protected internal ChartSeries currentSeries;
+        protected internal ChartWindow mainWindow;
+        protected internal Point mouseDownPoint;
+        protected internal MouseMode mouseMode;
+        protected internal DockedChartWindowManager windowsManager;
+
+        #endregion
     }
 }

@@ -37,5 +37,11 @@ namespace Charting
         public com.TalnoNor.Trading.cash.VolumeMode VolumeMode { get; set; }
 
         #endregion
+
+        #region Fields the code above uses
+
+        public DataMode DataMode { get; set; }
+
+        #endregion
     }
 }

@@ -752,6 +752,13 @@ namespace Charting {
         protected internal DragState dragState;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal Bitmap moreHoverIcon;
+        protected internal Bitmap moreIcon;
+
+        #endregion
     }
 
 	//======================================================================================

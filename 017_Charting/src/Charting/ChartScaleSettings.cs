@@ -115,5 +115,11 @@ namespace Charting
         public string SecondaryFormat { get; set; }
 
         #endregion
+
+        #region Fields the code above uses
+
+        public string YLabelFormat { get; set; }
+
+        #endregion
     }
 }

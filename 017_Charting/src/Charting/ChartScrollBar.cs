@@ -259,5 +259,12 @@ namespace Charting {
         protected internal bool transparentBackground;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal SolidBrush backgroundBrush;
+        protected internal int dragOffset;
+
+        #endregion
     }
 }

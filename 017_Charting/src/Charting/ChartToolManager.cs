@@ -1224,5 +1224,25 @@ namespace Charting
 
         private bool DoChartIdMatch(ChartDrawing tool)
             => tool.TradeLogicTool.ChartId != null && tool.TradeLogicTool.ChartId.Value == chartId;
+
+        #region Fields the code above uses
+
+        protected internal AdvancedChartControl chart;
+        protected internal long chartId;
+        protected internal int chartWindow;
+        protected internal AppHost.AppContext fApp;
+        protected internal ChartDrawing hoveredTool;
+        protected internal Trading.Orders.IInstrument instrument;
+        protected internal object locker;
+        protected internal bool newToolMode;
+        protected internal ToolPlacementHandler toolRenderer;
+        protected internal List<ChartDrawing> tools;
+        protected internal List<ChartDrawing> toolsToMove;
+        protected internal bool useInAutoscale;
+        protected internal bool useSmoothingMode;
+        protected internal bool useSnapMode;
+        protected internal ChartWindow window;
+
+        #endregion
     }
 }

@@ -1628,5 +1628,46 @@ namespace Charting
     }
         #endregion
 
+        #region Fields the code above uses
+
+        protected internal com.TalnoNor.Trading.cache.Account account;
+        protected internal SolidBrush backBrush;
+        protected internal Color backColor;
+        protected internal Rectangle bounds;
+        protected internal ChartWindow chartWindow;
+        protected internal static Bitmap closeDefaultBitmap;
+        protected internal DockMode docked;
+        protected internal bool dockedChanged;
+        protected internal int firstKeyWidth;
+        protected internal int firstValueWidth;
+        protected internal Font font;
+        protected internal static Cursor grabCursor;
+        protected internal static Cursor hoverCursor;
+        public static Dictionary<ItemGroup, List<InfoWindowItemType>> InitDrawItems { get; set; }
+        protected internal Trading.Orders.IInstrument instrument;
+        protected internal bool isCloseSettlement;
+        protected internal bool isMouseLeave;
+        protected internal SolidBrush keyForeBrush;
+        protected internal Color keyForeColor;
+        protected internal int listToDrawCount;
+        protected internal static Bitmap maximizeDefaultBitmap;
+        protected internal static Bitmap minimizeDefaultBitmap;
+        protected internal Point mouseDownLocation;
+        protected internal SolidBrush negativeForeBrush;
+        protected internal DragState nm_mousePosition;
+        protected internal bool onMouse;
+        protected internal SolidBrush positiveForeBrush;
+        protected internal int rowHeight;
+        protected internal int secondKeyWidth;
+        protected internal int secondValueWidth;
+        protected internal StringFormat sFormat;
+        protected internal HashSet<InfoWindowItemType> shortenedGlobalControls;
+        protected internal bool shortName;
+        protected internal Font titleFont;
+        protected internal int totalWidth;
+        protected internal SolidBrush valueForeBrush;
+        protected internal Color valueForeColor;
+
+        #endregion
     }
 }

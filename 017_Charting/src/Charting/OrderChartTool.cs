@@ -1644,5 +1644,26 @@ namespace Charting
             order = null;
             base.Dispose();
         }
+
+        #region Fields the code above uses
+
+        protected internal Rectangle arrowRect;
+        public Pen BuySeparatorPen { get; set; }
+        public Image CloseOrderImage { get; set; }
+        protected internal Rectangle closeOrderImageRect;
+        protected internal AdvancedButtonGroupLocation closeOrderRect;
+        protected internal Rectangle leverageRect;
+        public SolidBrush MovingPriceBrush { get; set; }
+        public Brush NeutralBackground { get; set; }
+        public static Pen NeutralSeparatorPen { get; set; }
+        public static Image OvernightImage { get; set; }
+        protected internal Rectangle overnightRect;
+        protected internal Rectangle qtyRect;
+        public Cursor QuantityCursor { get; set; }
+        public Pen SellSeparatorPen { get; set; }
+        public Pen TailPen { get; set; }
+        protected internal Rectangle typeRect;
+
+        #endregion
     }
 }

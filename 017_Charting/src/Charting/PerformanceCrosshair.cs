@@ -283,5 +283,11 @@ namespace Charting {
         public Font ValueFont { get; set; }
 
         #endregion
+
+        #region Fields the code above uses
+
+        public SolidBrush BackgroundBrush { get; set; }
+
+        #endregion
     }
 }

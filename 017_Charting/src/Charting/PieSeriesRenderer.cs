@@ -651,5 +651,11 @@ namespace Charting
         protected internal List<GraphicsPath> slicePaths;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal SolidBrush tooltipBackgroundBrush;
+
+        #endregion
     }
 }

@@ -145,5 +145,11 @@ namespace Charting
         protected internal string yValueFormat;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal string xValueFormat;
+
+        #endregion
     }
 }

@@ -551,5 +551,11 @@ namespace Charting
         protected internal SolidBrush valueBrush;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal Bitmap closeImage;
+
+        #endregion
     }
 }

@@ -285,5 +285,42 @@ namespace Charting
     }
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal static SolidBrush buyBackgroundActive;
+        protected internal static SolidBrush buyBackgroundDefault;
+        protected internal static Pen buyBorderPen;
+        protected internal static SolidBrush buyBrush;
+        protected internal static Bitmap buyLabelImage;
+        protected internal static Bitmap buyLabelImageFaded;
+        protected internal static Bitmap closeIcon;
+        protected internal static Bitmap closeLinkedIcon;
+        protected internal static SolidBrush grayBrush;
+        protected internal static Pen grayPen;
+        protected internal static Cursor hoverCursor;
+        protected internal bool isHovered;
+        protected internal static Bitmap linkedOrderIcon;
+        protected internal static Bitmap linkepriviTecltIcon;
+        protected internal static SolidBrush lossBrush;
+        protected internal static Image menuButtonImage;
+        protected internal static Bitmap moveCursorActiveImage;
+        protected internal static Bitmap moveCursorImage;
+        protected internal static Bitmap orderIcon;
+        protected internal static Bitmap overnightButtonCheckedImage;
+        protected internal static Bitmap overnightButtonImage;
+        protected internal static Bitmap positionIcon;
+        protected internal static SolidBrush profitBrush;
+        protected internal static SolidBrush sellBackgroundActive;
+        protected internal static SolidBrush sellBackgroundDefault;
+        protected internal static Pen sellBorderPen;
+        protected internal static SolidBrush sellBrush;
+        protected internal static Bitmap sellLabelImage;
+        protected internal static Bitmap sellLabelImageFaded;
+        protected internal static SolidBrush separatorBrush;
+        protected internal static com.TalnoNor.Trading.ThemeCode themeStyle;
+        protected internal static Image trailingIcon;
+
+        #endregion
     }
 }

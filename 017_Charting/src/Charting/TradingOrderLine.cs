@@ -860,5 +860,11 @@ namespace Charting
         protected internal Rectangle m_OrderQuantityRectangle;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal Rectangle m_OrderCashRectangle;
+
+        #endregion
     }
 }

@@ -1666,5 +1666,12 @@ namespace Charting
         protected internal ChartWindow window;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal Charting3.ChartHost dataSource;
+        protected internal SolidBrush maxValueBrush;
+
+        #endregion
     }
 }

@@ -280,6 +280,18 @@ namespace Charting
             return gcMinFloatX <= doubleV && doubleV <= gcMaxFloatX;
         }
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal double cMaxFloatX;
+        protected internal double cMinFloatX;
+        protected internal double cUnitPerPixelX;
+        protected internal double cUnitPerPixelY;
+        protected internal double gcMaxFloatX;
+        protected internal double gcMinFloatX;
+        protected internal bool updatingOnlyY;
+
+        #endregion
     }
 
 }

@@ -479,6 +479,14 @@ namespace Charting
         public ChartWindow Window { get; set; }
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal SolidBrush hashbrush;
+        protected internal PreviewPanel tooltipContainer;
+        protected internal SolidBrush tooltipTextBrush;
+
+        #endregion
     }
 
     public class PreviewPanel : ChartWindow

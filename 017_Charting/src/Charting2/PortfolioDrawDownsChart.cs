@@ -606,5 +606,12 @@ namespace Charting2
         protected internal DrawdownInfoWindow infoWindow;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal LevelIndicatorRenderer levelRenderer;
+        protected internal MaxDrawdownRenderer maxDrawdownRenderer;
+
+        #endregion
     }
 }

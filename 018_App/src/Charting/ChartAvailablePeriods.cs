@@ -969,6 +969,14 @@ namespace Charting
 
     public class ChartHandlers
     {
+        /// <summary>
+        /// If several handlers are attached, invoking the delegate returns only the last handler's
+        /// QuoteSnapshot.
+        /// </summary>
+        public delegate QuoteSnapshot ChartHost();
+
+        public delegate void ChartSettings(QuoteSnapshot quotesContainer);
+
         public ChartHost Owner;
         public SettingsChangedHandler Changed;
         public ChartSettings Context;

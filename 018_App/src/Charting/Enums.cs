@@ -56,6 +56,17 @@ namespace Charting
         Mode4 = 4,
         Mode5 = 5,
         Mode6 = 6,
+        /// <summary>
+        /// Kind of a chart period (ChartPeriod.GetKind): tick chart, time period, range bars, then the
+        /// chart types in the order of ChartDataType. Stored as its number in the period list.
+        /// </summary>
+        Default = Mode0,
+        Period = Mode1,
+        Range = Mode2,
+        Renko = Mode3,
+        Kagi = Mode4,
+        ThreeLinesBreak = Mode5,
+        PointAndFigure = Mode6,
     }
 
     /// <summary>

@@ -116,6 +116,12 @@ namespace Charting3
         public int DataType => dataType;
 
         /// <summary>
+        /// The history type under the name the multi-instrument charts key their component series
+        /// by (1 bid, 1000 ask).
+        /// </summary>
+        public int InstrumentStep => dataType;
+
+        /// <summary>
         /// The source of the bars (the history type), as the script API reads it.
         /// </summary>
         public int DataSource => dataType;
@@ -242,6 +248,14 @@ namespace Charting3
             return bars[index].LeftTicks;
         }
 
+        /// <summary>
+        /// Close time of bar index in ticks (the right edge of the bar).
+        /// </summary>
+        public long GetCloseTime(int index)
+        {
+            return bars[index].RightTicks;
+        }
+
         public double GetVolume(int index)
         {
             return bars[index].Volume;
@@ -281,8 +295,6 @@ namespace Charting3
             }
             return high - low;
         }
-
-        internal double aiqv(int index) => GetTrueRange(index);
 
         /// <summary>
         /// Index of the bar that holds the time, -1 when none does.
@@ -410,8 +422,6 @@ namespace Charting3
         {
             return CreateDataVector(host);
         }
-
-        internal static VectorBase aiqk(ChartHost host) => CreateDataVector(host);
 
         #endregion
 
@@ -551,6 +561,16 @@ namespace Charting3
         /// Bars were added: the old and the new count.
         /// </summary>
         public event HistoryBackupedModified backupedModified;
+
+        public void AddLengthChangedHandler(HistoryBackupedModified handler)
+        {
+            backupedModified += handler;
+        }
+
+        public void RemoveLengthChangedHandler(HistoryBackupedModified handler)
+        {
+            backupedModified -= handler;
+        }
 
         #endregion
 

@@ -10,9 +10,12 @@ using System.Threading.Tasks;
 using App.Alerts;
 using Charting;
 using LorbeVik.Cache.Routes;
+using AppContext = Charting.AppContext;
 
 namespace Connections
 {
+    using Rules = com.TalnoNor.Trading.cache.Rules;
+
     /// <summary>
     /// A list of connections
     /// </summary>
@@ -41,6 +44,8 @@ namespace Connections
         public VendorConnection this[string name] => (VendorConnection) connectionsByName[name];
 
         public VendorConnection FirstActive => activeConnections.FirstOrDefault();
+
+        public List<VendorConnection> ActiveConnections => activeConnections;
 
         /// <summary>
         /// True only when every connection is Disconnected; an empty list gives true.
@@ -337,6 +342,12 @@ namespace Connections
 
             return "no_active";
         }
+
+        /// <summary>
+        /// SwitchActiveConnection under the name the data cache calls it by: null once the next
+        /// active connection is connected.
+        /// </summary>
+        public string SelectNext(string name, bool moveToNext) => SwitchActiveConnection(name, moveToNext);
 
         public void DisconnectAll()
         {

@@ -7,7 +7,19 @@ namespace Connections {
         Status0,
         Status1,
         Status2,
-        Status3
+        Status3,
+        /// <summary>
+        /// State of a vendor connection: not connected, connecting, connected, or lost after being
+        /// connected (a failed connection, which the active one is reconnected from).
+        /// </summary>
+        DISCONNECTED = Status0,
+        CONNECTING = Status1,
+        CONNECTED = Status2,
+        LOST = Status3,
+        Disconnected = DISCONNECTED,
+        Connecting = CONNECTING,
+        Connected = CONNECTED,
+        Failed = LOST
     }
 
     public enum MessageType {

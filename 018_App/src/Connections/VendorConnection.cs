@@ -19,6 +19,8 @@ using Utils = com.TalnoNor.Trading.util.Utils;
 using AppContext = Charting.AppContext;
 
 namespace Connections {
+    using Rules = com.TalnoNor.Trading.cache.Rules;
+
     /// <summary>
     /// Holds one connection's login settings and its live session. Its persisted form is the
     /// Properties list, and callBack reads that list back. Clone goes through the same round trip.

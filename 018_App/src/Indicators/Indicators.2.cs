@@ -711,7 +711,7 @@ namespace Indicators {
 			this.handled = true;
 			try {
 				if ( this.callback != null ) {
-					this.callback( parameter.Response );
+					this.callback( parameter.Message );
 				}
 			}
 			catch {
@@ -729,9 +729,9 @@ namespace Indicators {
 		internal override void Handle( Connections.OrderResult parameter ) {
 			// Normalisation runs on every call, even after the first; only forwarding to the
 			// callback happens once. An empty extracted id is passed on as "-1".
-			parameter.Response = OrderExecutor.ExtractOrderId( parameter.Response );
-			if ( parameter.Response == "" ) {
-				parameter.Response = "-1";
+			parameter.Message = OrderExecutor.ExtractOrderId( parameter.Message );
+			if ( parameter.Message == "" ) {
+				parameter.Message = "-1";
 			}
 			base.Handle( parameter );
 		}
@@ -760,7 +760,7 @@ namespace Indicators {
 				return;
 			}
 			try {
-				bool arg = OrderExecutor.TryProcessResponse( parameter.Response, this.strategy );
+				bool arg = OrderExecutor.TryProcessResponse( parameter.Message, this.strategy );
 				this.callback( arg );
 			}
 			catch {
@@ -1009,7 +1009,7 @@ namespace Indicators {
 				if ( strat != null ) {
 					strat.PrintMessage( message, true );
 					if ( !com.TalnoNor.Trading.util.Utils.IsScaled ) {
-						com.TalnoNor.Trading.util.Utils.LogMessage( strat.Name, message, OrderTypes.QuoteField2.Alert, OrderTypes.QuoteField.None, true );
+						com.TalnoNor.Trading.util.Utils.LogMessage( strat.Name, message, OrderTypes.QuoteField2.Alert, Trading.Orders.QuoteField.None, true );
 					}
 				} else if ( app != null && app.TradeManager != null ) {
 					app.TradeManager.SendSystemMessage( null, "\"" + sender.Name + "\"", message );
@@ -1070,7 +1070,7 @@ namespace Indicators {
 				}
 				strat.PrintMessage( message, false );
 				if ( !com.TalnoNor.Trading.util.Utils.IsScaled ) {
-					com.TalnoNor.Trading.util.Utils.LogMessage( name, message, OrderTypes.QuoteField2.Print, OrderTypes.QuoteField.None, true );
+					com.TalnoNor.Trading.util.Utils.LogMessage( name, message, OrderTypes.QuoteField2.Print, Trading.Orders.QuoteField.None, true );
 					return;
 				}
 			} else if ( sender.CurrentMode == ProjectModel.WatchKind.Debug ) {

@@ -19,6 +19,10 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.commons;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
+using OrderDetailsMessage = App.Messages.OrderDetailsMessage;
+using OrderRequestMessage = App.Messages.OrderRequestMessage;
+using QuoteField = Trading.Orders.QuoteField;
+using TradingStrategy = Indicators.CustomColumnFactory;
 namespace Indicators
 {
 	public class OrderExecutor
@@ -57,7 +61,7 @@ namespace Indicators
 				message.Price = new double?(pos.Amount);
 				message.BatchId = new long? (0L);
 				message.Comment = pos.PositionId;
-				message.TradeAccount = pos.Account;
+				message.Account = pos.Account;
 				message.DisplayQuantity = new int?(pos.Operation);
 				message.Quantity = new int?(50000);
 				message.StopPrice = new double?(0d);
@@ -113,7 +117,7 @@ namespace Indicators
 		{
 			return new DefaultSideOrderMessage
 			{
-				TradeAccount = position.Account,
+				Account = position.Account,
 				Contract = position.InstrumentInfo,
 				Instrument = position.Instrument.InstrumentDescription,
 				Price = new double?(position.Amount),
@@ -137,7 +141,7 @@ namespace Indicators
 				message.Contract = order.Instrument;
 				message.Comment = order.PositionId;
 				message.Price = new double?((double)order.Amount);
-				message.TradeAccount = order.Account;
+				message.Account = order.Account;
 				message.StopPrice = new double?(Utils.ValueOrDefault(order.Price, 0d));
 				message.DisplayQuantity = new int?(order.Operation);
 				message.Priority = new int?(order.OrderType);
@@ -262,7 +266,7 @@ namespace Indicators
 			message.StopPrice = new double?(dPrice);
 			message.LimitPrice = new double?(dStopLimit);
 			message.Notes = bstrBoundTo;
-			message.TradeAccount = account;
+			message.Account = account;
 			message.DisplayQuantity = new int?(lBuySell);
 			message.Contract = instrument;
 			if ((account != null && account.LockedBySomebody) || (instrument != null && !string.IsNullOrEmpty(instrument.locked)))
@@ -425,7 +429,7 @@ namespace Indicators
 				{
 					BuildReportText(closePositionVendorMessage)
 				});
-				PositionStatusMessage statusMessage = new PositionStatusMessage(long.Parse(closePositionVendorMessage.Comment), status, closePositionVendorMessage.TradeAccount, closePositionVendorMessage.Instrument);
+				PositionStatusMessage statusMessage = new PositionStatusMessage(long.Parse(closePositionVendorMessage.Comment), status, closePositionVendorMessage.Account, closePositionVendorMessage.Instrument);
 				session.SendMessageToVendor(statusMessage);
 				result = statusMessage.Details;
 			}
@@ -516,7 +520,7 @@ namespace Indicators
 			{
 				return "< position - closed token = \"\" />";
 			}
-			message.TradeAccount = context.Position.Account;
+			message.Account = context.Position.Account;
 			message.BatchId = new long?(0L);
 			message.IsNetting = new bool?(false);
 			message.Contract = context.Position.Instrument;
@@ -720,7 +724,7 @@ namespace Indicators
 		{
 			string result = "";
 			IInstrument instrument = baseMessage.Contract;
-			Account account = baseMessage.TradeAccount;
+			Account account = baseMessage.Account;
 			string accountText = FormatAccount(account);
 			if (instrument == null && dataCache != null && baseMessage.Instrument != null)
 			{
@@ -752,7 +756,7 @@ namespace Indicators
 			string orderIdText = string.Empty;
 			if (!string.IsNullOrEmpty(baseMessage.Comment))
 			{
-				if (TradeApplication.Instance.TradeManager.OrderBook.FindOrder(baseMessage.Comment) != null)
+				if (TradeApplication.Instance.TradeManager.LayerStore.FindOrder(baseMessage.Comment) != null)
 				{
 					orderIdText = FormatOrderId(baseMessage.Comment);
 				}
@@ -772,7 +776,7 @@ namespace Indicators
 			if (!string.IsNullOrEmpty(baseMessage.Notes))
 			{
 				boundTo = baseMessage.Notes;
-				boundOrder = TradeApplication.Instance.TradeManager.OrderBook.FindOrder(boundTo);
+				boundOrder = TradeApplication.Instance.TradeManager.LayerStore.FindOrder(boundTo);
 				if (boundTo != "-1" && boundTo != "")
 				{
 					boundToText = string.Format("{0}:{1}; ", "AdditionalProperty.Bound To", baseMessage.Notes);
@@ -830,7 +834,7 @@ namespace Indicators
 			}
 			else if (baseMessage.DisplayQuantity.HasValue)
 			{
-				operationText += string.Format("{0}:{1}; ", "AdditionalProperty.operation", ActiveTradeManager.GetSideName(baseMessage.DisplayQuantity.Value));
+				operationText += string.Format("{0}:{1}; ", "AdditionalProperty.operation", ActiveTradeManager.GetOrderSideName(baseMessage.DisplayQuantity.Value));
 				side = baseMessage.DisplayQuantity.Value;
 			}
 			double price = -1d;
@@ -838,7 +842,7 @@ namespace Indicators
 			{
 				price = baseMessage.StopPrice.Value;
 			}
-			OrderTypeBase orderTypeHandler = TradeApplication.Instance.TradeManager.OrderTypeRegistry.GetOrderType(orderType);
+			OrderTypeBase orderTypeHandler = TradeApplication.Instance.TradeManager.sessionCalendar.FindOrderType(orderType);
 			string priceText = string.Empty;
 			// The price is left out for market placements (10031, kind 0) and for kinds 6 and 1.
 			if ((orderType == 10031 && requestKind == 0) || requestKind == 6 || requestKind == 1)
@@ -913,7 +917,7 @@ namespace Indicators
 			}
 			if (orderTypeHandler != null)
 			{
-				stopPriceText = orderTypeHandler.FormatStopProperty(baseMessage);
+				stopPriceText = orderTypeHandler.GetOpenNotificationText(baseMessage);
 			}
 			else if (orderType == 10060 && stopPrice != 0d && instrument != null)
 			{
@@ -932,8 +936,8 @@ namespace Indicators
 				{
 					try
 					{
-						System.DateTime dateTime = TradeApplication.Instance.Session.ToTerminalTime(baseMessage.ValidFrom.Value, TradeApplication.Instance.TradeManager.DCache);
-						bool showTime = TradeApplication.Instance.TradeManager.IsFeatureAllowed("FUNCTION_SHOW_TIME_FOR_GTD") || tif == 11005;
+						System.DateTime dateTime = TradeApplication.Instance.Session.ToLocalTime(baseMessage.ValidFrom.Value, TradeApplication.Instance.TradeManager.DCache);
+						bool showTime = TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") || tif == 11005;
 						expireText = " " + (showTime ? (" " + dateTime.ToString("dd.MM.yyyy HH:mm")) : dateTime.ToShortDateString());
 					}
 					catch
@@ -974,7 +978,7 @@ namespace Indicators
 					if (conditions.SecondSide != -1)
 					{
 						secondSide = conditions.SecondSide;
-						secondOperationText = string.Format("{0}:{1}; ", "AdditionalProperty.operation", ActiveTradeManager.GetSideName(secondSide));
+						secondOperationText = string.Format("{0}:{1}; ", "AdditionalProperty.operation", ActiveTradeManager.GetOrderSideName(secondSide));
 					}
 					else
 					{
@@ -1111,7 +1115,7 @@ namespace Indicators
 					{
 						if (orderType > 0 && instrument != null && account != null)
 						{
-							OrderTypeBase typeHandler = TradeApplication.Instance.TradeManager.OrderTypeRegistry.GetOrderType(orderType);
+							OrderTypeBase typeHandler = TradeApplication.Instance.TradeManager.sessionCalendar.FindOrderType(orderType);
 							if (typeHandler != null)
 							{
 								commentsText = typeHandler.BuildDescription(new OrderDetails
@@ -1204,7 +1208,7 @@ namespace Indicators
 		}
 		private string FormatInstrument (InstrumentDescription instrumentDescription)
 		{
-			return string.Format("{0}:{1}; ", "AdditionalProperty.Instrument", NumberFormatter.FormatInstrumentName(instrumentDescription.InstrumentName));
+			return string.Format("{0}:{1}; ", "AdditionalProperty.Instrument", Trading.Orders.CachedInstrument.RemoveRoute(instrumentDescription.InstrumentName));
 		}
 		private string FormatAmount (double quantity)
 		{
@@ -1251,7 +1255,7 @@ namespace Indicators
 						{
 							current.Venue = callBack;
 						}
-						current.Batch = list;
+						current.GroupedOrders = list;
 						current.Origin = new ActiveTradeManager.PlacedFrom?(MessageFrom);
 						index++;
 					}
@@ -1324,7 +1328,7 @@ namespace Indicators
 			message.LimitPrice = new double?(Utils.ValueOrDefault(m_dStopPrice, 0d));
 			message.TimeInForce = new int?(m_lTif);
 			message.Priority = new int?(m_lOrdType);
-			message.TradeAccount = m_sAccount;
+			message.Account = m_sAccount;
 			if (m_lOrdType == 10070)
 			{
 				message.UpdatedTicks = new long?(m_timeActivate);
@@ -1347,18 +1351,18 @@ namespace Indicators
 			message.ClientOrderId = fromName;
 			if (ExpireTime != System.DateTime.MinValue)
 			{
-				System.DateTime serverExpireTime = TradeApplication.Instance.Session.ToServerTime(ExpireTime, dataCache, false);
+				System.DateTime serverExpireTime = TradeApplication.Instance.Session.ToUtcTime(ExpireTime, dataCache, false);
 				message.ValidFrom = new System.DateTime?(serverExpireTime);
 				// For GTD (11003) without the show-time feature, ValidUntil is the server expiry
 				// shifted by the difference between the instrument session's UTC offset and the
 				// terminal's. For example, with instrument +2h and terminal +3h it moves one hour
 				// later. Any failure is logged and ValidUntil stays unset.
-				if (m_lTif == 11003 && instrument != null && !TradeApplication.Instance.TradeManager.IsFeatureEnabled("FUNCTION_SHOW_TIME_FOR_GTD", (Account)null))
+				if (m_lTif == 11003 && instrument != null && !TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD", (Account)null))
 				{
 					try
 					{
 						long instrumentOffset = instrument.Session.TimeZoneInfo.GetUtcOffset(ExpireTime).Ticks;
-						long localOffset = (TradeApplication.Instance.Session.TimeZone != null) ? TradeApplication.Instance.Session.TimeZone.GetUtcOffset(ExpireTime).Ticks : 0L;
+						long localOffset = (TradeApplication.Instance.Session.ActiveTimeZone != null) ? TradeApplication.Instance.Session.ActiveTimeZone.GetUtcOffset(ExpireTime).Ticks : 0L;
 						long difference = System.Math.Abs(instrumentOffset - localOffset);
 						int direction = (localOffset > instrumentOffset) ? 1 : -1;
 						message.ValidUntil = new System.DateTime?(serverExpireTime.AddTicks(difference * (long)direction));
@@ -1960,7 +1964,7 @@ namespace Indicators
 			if (!string.IsNullOrEmpty(errorText))
 			{
 				strat.PrintError(errorText, false);
-				strat.Notify(ScriptPriority.Error, new string[]
+				strat.LogEvent(ScriptPriority.TradeError, new string[]
 				{
 					errorText
 				});
@@ -1982,14 +1986,14 @@ namespace Indicators
 			try
 			{
 				double requested = amount;
-				double minLot = InstrumentLimits.GetMinLot(instrument, acc, productType);
+				double minLot = Trading.Orders.LotLimits.GetMinOrderLots(instrument, acc, productType);
 				if (requested < minLot && requested < (double)instrument.LotStep)
 				{
 					result = false;
 				}
 				else
 				{
-					double maxLot = InstrumentLimits.GetMaxLot(instrument, acc, productType);
+					double maxLot = Trading.Orders.LotLimits.GetMaxOrderLots(instrument, acc, productType);
 					if (maxLot > 0.0 && requested > maxLot)
 					{
 						result = false;
@@ -2101,7 +2105,7 @@ namespace Indicators
 				context.Strategy.SetLastError(ErrorCodes.TRADE_ERROR_INVALID_AMOUNT);
 				string errorText = string.Format("Amount '{0}' is invalid", context.Quantity);
 				StrategyLogger.Log(context.Strategy.LogOwner, context.Strategy, errorText, context.Strategy);
-				context.Strategy.Notify(ScriptPriority.Error, new string[]
+				context.Strategy.LogEvent(ScriptPriority.TradeError, new string[]
 				{
 					errorText
 				});
@@ -2713,7 +2717,7 @@ namespace Indicators
 				}
 				this.Strategy.SetLastError(errorCode, errorText);
 				this.Strategy.PrintError(errorText, false);
-				this.Strategy.Notify(ScriptPriority.Error, new string[]
+				this.Strategy.LogEvent(ScriptPriority.TradeError, new string[]
 				{
 					errorText
 				});

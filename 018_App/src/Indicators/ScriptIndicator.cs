@@ -544,6 +544,34 @@ namespace Indicators
 
         #endregion
 
+        #region Painting
+
+        /// <summary>
+        /// The time frames the script's own drawing shows on; empty, all of them.
+        /// </summary>
+        public Charting.TimeframeSet TimeFrameFilter { get; set; } = new Charting.TimeframeSet();
+
+        /// <summary>
+        /// The chart paints a window: the script draws on it in its OnPaintChart. A failure is
+        /// reported as the script's error, not to the chart.
+        /// </summary>
+        public void Paint(object chart, Runtime.Script.Charts.PaintChartEventArgs args)
+        {
+            var script = Script as CSharpScript;
+            if (script == null)
+                return;
+            try
+            {
+                script.OnPaintChart(chart, args);
+            }
+            catch (Exception ex)
+            {
+                ReportMessage(ex, true);
+            }
+        }
+
+        #endregion
+
         #region Clouds
 
         /// <summary>

@@ -344,7 +344,7 @@ namespace Indicators
                 // has been set.
                 directionalSeries = new VectorBase[3];
                 for (int index = 0; index < directionalSeries.Length; ++index)
-                    directionalSeries[index] = ChartHost.aiqk(value);
+                    directionalSeries[index] = ChartHost.CreateDataVector(value);
                 base.Parent = value;
             }
         }
@@ -475,9 +475,9 @@ namespace Indicators
             jaw = new MovingAverageEx(this.jawPeriod, this.maMode, 0, this.priceType);
             teeth = new MovingAverageEx(this.teethPeriod, this.maMode, 0, this.priceType);
             lips = new MovingAverageEx(this.lipsPeriod, this.maMode, 0, this.priceType);
-            ((VectorBase)ajue[0]).Offset = this.jawShift;
-            ((VectorBase)ajue[1]).Offset = this.teethShift;
-            ((VectorBase)ajue[2]).Offset = this.lipsShift;
+            ((VectorBase)lines[0]).Offset = this.jawShift;
+            ((VectorBase)lines[1]).Offset = this.teethShift;
+            ((VectorBase)lines[2]).Offset = this.lipsShift;
         }
 
         public override string Name { get { return "iAlligator"; } set { } }
@@ -658,7 +658,7 @@ namespace Indicators
             trueRange.Dispose();
             // The series is replaced by one bound to Source before the base refresh replays bars
             // into it.
-            trueRange = ChartHost.aiqk(Source);
+            trueRange = ChartHost.CreateDataVector(Source);
             base.Refresh(count, newThread);
         }
 
@@ -674,7 +674,7 @@ namespace Indicators
                 return;
             // The slot for the current bar is overwritten on every quote, so the last tick of a
             // bar wins.
-            trueRange[trueRange.Length - 1] = Source.aiqv(barCount - 1);
+            trueRange[trueRange.Length - 1] = Source.GetTrueRange(barCount - 1);
             // Averaging starts with bar period; the seed index 0 makes exponential and smoothed
             // modes run over the whole history on each quote.
             if (barCount >= period)
@@ -740,8 +740,8 @@ namespace Indicators
             movingAverage.PriceData = PriceData;
             // Exponential mode (1) draws from the first bar; others wait for a full period.
             minBars = maMode == 1 ? (int)1 : (int)maPeriod;
-            int num = ((VectorBase)ajue[1]).Offset = ((VectorBase)ajue[2]).Offset = bandsShift;
-            ((VectorBase)ajue[0]).Offset = num;
+            int num = ((VectorBase)lines[1]).Offset = ((VectorBase)lines[2]).Offset = bandsShift;
+            ((VectorBase)lines[0]).Offset = num;
         }
 
         public override string Name { get { return "iBandsEx"; } set { } }

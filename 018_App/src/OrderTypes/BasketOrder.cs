@@ -6,6 +6,7 @@ using com.TalnoNor.Trading.util;
 using ea;
 using TradeHistory;
 using LorbeVik.Cache.Instruments;
+using NumberFormatter = Trading.Orders.CachedInstrument;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -1251,7 +1252,7 @@ namespace OrderTypes
 				}
 				if (xml.Attributes["Symbol"] != null)
 				{
-					InstrumentDescription instrType = NumberFormatter.DeserializeDescription(xml.Attributes["Symbol"].Value);
+					InstrumentDescription instrType = NumberFormatter.DeserializeInstrument(xml.Attributes["Symbol"].Value);
 					// The instrument is set before Account and Type, so the first pricing in
 					// SetInstrument runs with the default account and order type.
 					basketOrder.SetInstrument(instrType);
@@ -1476,11 +1477,11 @@ namespace OrderTypes
 			case 10076:
 				StopSettings = new ConditionSet
 				{
-					Operation = Operation,
-					OrderType = 10033,
-					SelectedIndex = Utils.SelectedIndex,
-					TimeInForce = TimeInForce,
-					FallbackOrderType = 10030
+					SecondSide = Operation,
+					SecondOrderType = 10033,
+					SecondLimitOffset = Utils.SelectedIndex,
+					SecondTif = TimeInForce,
+					FirstOrderType = 10030
 				};
 				break;
 			}

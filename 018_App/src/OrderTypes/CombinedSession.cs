@@ -31,7 +31,7 @@ namespace OrderTypes
 		/// </summary>
 		public override SessionPeriod CurrentSessionPeriod {
 			get {
-                List<IInstrument> list = this.multiInstrument.anjt;
+                List<IInstrument> list = this.multiInstrument.instruments;
                 if(list == null || list.Count == 0) {
                     return null;
                 }

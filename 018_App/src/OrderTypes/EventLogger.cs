@@ -11,6 +11,10 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using TradeHistory;
 using LorbeVik.Cache.Instruments;
+using BarInterval = Trading.Orders.GroupKind;
+using QuoteField = Trading.Orders.QuoteField;
+using IdCallback = Trading.Orders.TextHandler;
+using SimpleCallback = Trading.Orders.NotifyHandler;
 
 
 namespace OrderTypes
@@ -240,7 +244,7 @@ namespace OrderTypes
             // present.
             if (!string.IsNullOrEmpty(tradableId) && routeId != -1)
             {
-                instrument = TradeApplication.Instance.TradeManager.InstrumentCache.GetInstrument(tradableId, routeId);
+                instrument = TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByTradableIdRouteId(tradableId, routeId);
             }
             return instrument;
         }
@@ -371,7 +375,7 @@ namespace OrderTypes
                         }
                         else
                         {
-                            data[i][1] = InstrumentLimits.FormatAmount(reportIns, amount, TradeApplication.Instance.Session.IsEnabled, productType);
+                            data[i][1] = Trading.Orders.LotLimits.FormatVolume(reportIns, amount, TradeApplication.Instance.Session.IsEnabled, productType);
                         }
                     }
                     else if (key == "AdditionalProperty.TIF" || key == "AdditionalProperty.tif")
@@ -409,7 +413,7 @@ namespace OrderTypes
             IInstrument instrument = null;
             if (dataCache != null)
             {
-                dataCache.Instruments.TryGetInstrument(ToPairs(), out instrument);
+                instrument = FindInstrument(ToPairs());
             }
 
             foreach (var pair in Properties)
@@ -488,7 +492,7 @@ namespace OrderTypes
 
             if (header.Contains("productType") && Enum.TryParse(val, out ProductType productTypeVal))
             {
-                val = NumberFormatter.GetProductTypeName(ins, productTypeVal);
+                val = Trading.Orders.CachedInstrument.GetProductTypeName(ins, productTypeVal);
             }
 
             if (header == "AdditionalProperty.Instrument" || header == "AdditionalProperty.Symbol")
@@ -497,7 +501,7 @@ namespace OrderTypes
                 {
                     if (ins != null)
                     {
-                        val = NumberFormatter.RemoveSlash(ins.DisplayName);
+                        val = Trading.Orders.CachedInstrument.RemoveSlash(ins.DisplayName);
                     }
                 }
                 catch { }
@@ -942,11 +946,10 @@ namespace OrderTypes
             string subject = "Test";
             StringBuilder body = new StringBuilder();
             EmailMessage sendMailParams = new EmailMessage();
-            sendMailParams.SenderEmails = new string[] { email };
             sendMailParams.Subject = subject;
             sendMailParams.Body = body.ToString();
-            sendMailParams.RecipientEmails = new string[] { logMonitorEmail };
-            SmtpMailer.Instance.SendMailAsync(sendMailParams);
+            sendMailParams.Addresses = new string[] { logMonitorEmail };
+            SmtpMailer.Instance.QueueMessage(sendMailParams);
         }
 
         public static LogEntry CreateFromMessage(DetailMessage mes)

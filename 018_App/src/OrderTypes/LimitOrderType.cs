@@ -5,7 +5,7 @@ using Charting;
 namespace OrderTypes
 {
   /// <summary>
-  /// Limit order: a single limit price field, sent as price with aoke as the stop price.
+  /// Limit order: a single limit price field, sent as price with Adjustment as the stop price.
   /// </summary>
   public class LimitOrderType : OrderTypeBase
   {
@@ -64,7 +64,7 @@ namespace OrderTypes
     {
       PriceBounds LResult = new PriceBounds();
       // A limit order has no spread: both bounds equal the limit price.
-      LResult.aolo = LResult.High = advancedParams.Fee;
+      LResult.Low = LResult.High = advancedParams.Fee;
 
       return LResult;
     }
@@ -72,7 +72,7 @@ namespace OrderTypes
     public override void GetTriggerPrices( OrderDetails advancedParams, out decimal price, out System.Nullable<decimal> stopPrice )
     {
       price = advancedParams.Fee;
-      stopPrice = advancedParams.aoke;
+      stopPrice = advancedParams.Adjustment;
     }
 
     public override string FormatAdditionalProperty( OrderMessageBase baseMessage )
@@ -91,7 +91,7 @@ namespace OrderTypes
       // Zero is printed; only a negative value is skipped.
       if( LPrice >= 0 )
       {
-        if( pTable is OrderDetailsMessage message && message.adpp != null )
+        if( pTable is App.Messages.OrderRequestMessage message && message.Rounding != null )
         {
           LResult += string.Format( ":{0}; ", string.Format( "{0:0.##########}", LPrice ) );
         }

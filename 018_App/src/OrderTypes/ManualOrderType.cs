@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TradeHistory;
 using LorbeVik.Cache.Instruments;
+using NumberFormatter = Trading.Orders.CachedInstrument;
 
 namespace OrderTypes
 {
@@ -53,18 +54,18 @@ namespace OrderTypes
 
 		public ManualOrderType()
 		{
-			this.InitializeProperties();
+			this.InitProperties();
 		}
 
-		protected override void InitializeProperties()
+		protected override void InitProperties()
 		{
-			base.InitializeProperties();
+			base.InitProperties();
 			DynProperty priceProperty = OrderTypeBase.CreatePriceProperty("Price");
 			priceProperty.ControlBinding = ControlBinder.Numeric;
 			// The minimum price is one unit of the default precision. For example, precision 5
 			// gives 0.00001.
-			priceProperty.MinValue = Math.Pow(10.0, (double)(-NumberFormatter.DefaultPrecision));
-			priceProperty.DecimalPlaces = NumberFormatter.DefaultPrecision;
+			priceProperty.MinValue = Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
+			priceProperty.DecimalPlaces = NumberFormatter.MaxDecimalPlaces;
 			base.Properties.Add(priceProperty);
 			ActionButton buttonProp = new ActionButton("AdditionalProperty.crossrate.button.text", "AdditionalProperty.crossrate.button.tooltip");
 			DynProperty crossRateProperty = new DynProperty("AdditionalProperty.crossrate", buttonProp, 223, "property.Order Entry", "");
@@ -73,12 +74,12 @@ namespace OrderTypes
 			crossRateProperty.MaxValue = 9999999999.0;
 			crossRateProperty.Increment = 0.00001;
 			crossRateProperty.ControlBinding = ControlBinder.Numeric;
-			double minStep = Math.Pow(10.0, (double)(-NumberFormatter.DefaultPrecision));
+			double minStep = Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
 			// This overrides the 0.0 minimum set a few lines above, so the effective minimum is
 			// one step of the default precision.
 			crossRateProperty.MinValue = minStep;
 			crossRateProperty.DefaultMinValue = minStep;
-			crossRateProperty.DecimalPlaces = NumberFormatter.DefaultPrecision;
+			crossRateProperty.DecimalPlaces = NumberFormatter.MaxDecimalPlaces;
 			base.Properties.Add(crossRateProperty);
 			DynProperty dateProperty = OrderTypeBase.CreateDateProperty("Date");
 			dateProperty.SortIndex = 2;
@@ -180,8 +181,8 @@ namespace OrderTypes
 						// otherwise keeps the cloned value.
 						result.Value = advancedParams.Request.LastQuote.Bid;
 					}
-					result.DecimalPlaces = NumberFormatter.DefaultPrecision;
-					result.DefaultMinValue = Math.Pow(10.0, (double)(-NumberFormatter.DefaultPrecision));
+					result.DecimalPlaces = NumberFormatter.MaxDecimalPlaces;
+					result.DefaultMinValue = Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
 					// MinValue 0 loosens the construction-time minimum. DefaultMinValue still
 					// carries one precision step.
 					result.MinValue = 0.0;
@@ -368,7 +369,7 @@ namespace OrderTypes
 			return new PriceBounds();
 		}
 
-		public override OrderTypeBase CreateInstance()
+		public override OrderTypeBase CreateNew()
 		{
 			return new ManualOrderType();
 		}
@@ -441,10 +442,10 @@ namespace OrderTypes
 			{
 				text = "CONTEXT_MENU_SPREAD_MEASURE_BASIS_POINTS";
 				text2 = "controls.SpreadControl.SpreadMeasure.BasisPoints";
-				num = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.DefaultPrecision));
-				num2 = NumberFormatter.DefaultPrecision;
-				num3 = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.DefaultPrecision));
-				x = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.DefaultPrecision));
+				num = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
+				num2 = NumberFormatter.MaxDecimalPlaces;
+				num3 = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
+				x = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
 				measureType = 2;
 				text3 = "basic_points";
 			}
@@ -452,10 +453,10 @@ namespace OrderTypes
 			{
 				text = "CONTEXT_MENU_SPREAD_MEASURE_PRICE";
 				text2 = "controls.SpreadControl.SpreadMeasure.Price";
-				num = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.DefaultPrecision));
-				num2 = NumberFormatter.DefaultPrecision;
-				num3 = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.DefaultPrecision));
-				x = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.DefaultPrecision));
+				num = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
+				num2 = NumberFormatter.MaxDecimalPlaces;
+				num3 = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
+				x = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
 				measureType = 1;
 				text3 = "price";
 			}

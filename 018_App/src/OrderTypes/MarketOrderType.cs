@@ -67,14 +67,14 @@ namespace OrderTypes
           bid = advancedParams.StopTrigger == TriggerPrice.Ask ? q.AskSpread( advancedParams.TradingAccount, advancedParams.Request ) : q.BidSpread( advancedParams.TradingAccount, advancedParams.Request );
           // ValueOrDefault swaps a missing quote side for 0.
           LResult.High = (decimal)Utils.ValueOrDefault( ask, 0 );
-          LResult.aolo = (decimal)Utils.ValueOrDefault( bid, 0 );
+          LResult.Low = (decimal)Utils.ValueOrDefault( bid, 0 );
         }
         else if( advancedParams.Quantity == 10001 )
         {
           ask = advancedParams.TakeProfitTrigger == TriggerPrice.Ask ? q.AskSpread( advancedParams.TradingAccount, advancedParams.Request ) : q.BidSpread( advancedParams.TradingAccount, advancedParams.Request );
           bid = advancedParams.StopTrigger == TriggerPrice.Bid ? q.BidSpread( advancedParams.TradingAccount, advancedParams.Request ) : q.AskSpread( advancedParams.TradingAccount, advancedParams.Request );
           LResult.High = (decimal)Utils.ValueOrDefault( ask, 0 );
-          LResult.aolo = (decimal)Utils.ValueOrDefault( bid, 0 );
+          LResult.Low = (decimal)Utils.ValueOrDefault( bid, 0 );
         }
       }
 
@@ -121,9 +121,9 @@ namespace OrderTypes
       string LResult = "AdditionalProperty.price";
       if( !double.IsNaN( LPrice ) )
       {
-        if( baseMessage is OrderDetailsMessage message && message.adpp != null )
+        if( baseMessage is App.Messages.OrderRequestMessage message && message.Rounding != null )
         {
-          // Messages with adpp set use up to ten raw decimals instead of the instrument format.
+          // Messages with a rounding set use up to ten raw decimals instead of the instrument format.
           LResult += string.Format( ":{0}; ", string.Format( "{0:0.##########}", LPrice ) );
         }
         else

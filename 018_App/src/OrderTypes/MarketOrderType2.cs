@@ -13,10 +13,10 @@ namespace OrderTypes
 
 		public MarketOrderType2()
 		{
-			this.InitializeProperties();
+			this.InitProperties();
 		}
 
-		public override OrderTypeBase CreateInstance()
+		public override OrderTypeBase CreateNew()
 		{
 			return new MarketOrderType2();
 		}

@@ -577,7 +577,7 @@ namespace OrderTypes
 			else if (OrderType == 10076)
 			{
 				stringPrice = instrument.formatPricePrecision(Price);
-				if (Modifier != null && Modifier.Kind == 10033)
+				if (Modifier != null && Modifier.FirstOrderType == 10033)
 				{
 					// For Modifier kind 10033 a second price is appended, offset by
 					// Utils.SelectedIndex ticks: upward for buys and downward for sells.

@@ -113,6 +113,13 @@ namespace OrderTypes
 		/// </summary>
 		public IInstrument Symbol => this.instrument;
 
+		/// <summary>
+		/// The instrument and the data cache under the names the order executor and the chart use.
+		/// </summary>
+		public IInstrument InstrumentInfo => this.instrument;
+
+		public DataCache2 Cache => this.dataCache;
+
 		public DataCache2 DataCache
 		{
 			get

@@ -15,13 +15,13 @@ namespace OrderTypes
 
 		public static bool IsPowerOfAttorneyEnabled()
 		{
-			return TradeHistory.TradeApplication.Instance.TradeManager.voe("FUNCTION_POWER_OF_ATTORNEY", null);
+			return TradeHistory.TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_POWER_OF_ATTORNEY", null);
 		}
 
 		public static List<PowerOfAttorneyUser> GetPoaUsers(Account account)
 		{
 			List<PowerOfAttorneyUser> list = new List<PowerOfAttorneyUser>();
-			string text = TradeHistory.TradeApplication.Instance.TradeManager.voj("VALUE_POWER_OF_ATTORNEY", account);
+			string text = TradeHistory.TradeApplication.Instance.TradeManager.GetRuleValue("VALUE_POWER_OF_ATTORNEY", account);
 			if (string.IsNullOrEmpty(text))
 			{
 				return list;
@@ -53,7 +53,7 @@ namespace OrderTypes
 				return selectedUserID;
 			}
 			Dictionary<string, string> dictionary = GetPoaUserMap(selectedAccount);
-			string key = TradeHistory.TradeApplication.Instance.Session.axvc.User.ToString();
+			string key = TradeHistory.TradeApplication.Instance.Session.SelectedAccount.User.ToString();
 			if (dictionary.ContainsKey(key))
 			{
 				return dictionary[key];

@@ -12,24 +12,26 @@ namespace OrderTypes
 		Field4,
 		Field5,
 		Field6,
-		// The names the log calls use: severity first, then the kinds of entries.
+		// The names the log calls use. The kinds of entries are distinct values, in the order of
+		// the type names an event-log file stores (EventLogger.EventTypeNames: None, Information,
+		// Exception, Trading, System, Comment, Updater); the severities share them.
 		None = Field0,
-		Info = Field0,
-		Information = Field0,
-		Print = Field0,
+		Info = Field1,
+		Information = Field1,
+		Print = Field1,
 		Warning = Field1,
 		Error = Field2,
 		Exception = Field2,
 		Mistake = Field2,
 		UNKOWN_ERROR = Field2,
-		HIGH = Field3,
-		Alert = Field3,
-		Alerts = Field3,
-		Trading = Field4,
-		Logic = Field4,
-		System = Field5,
-		Updater = Field5,
-		Journal = Field5,
-		Disconnect = Field6
+		Trading = Field3,
+		Logic = Field3,
+		System = Field4,
+		Journal = Field4,
+		Disconnect = Field4,
+		HIGH = Field5,
+		Alert = Field5,
+		Alerts = Field5,
+		Updater = Field6
 	}
 }

@@ -59,8 +59,8 @@ namespace OrderTypes
         {
             List<string> omnibusAccounts = param as List<string>;
             List<AccountSummary> list = new List<AccountSummary>();
-            Dictionary<string, AccountStatistics> dictionary = this.dataManager.PositionsStore.GetStatistics(omnibusAccounts);
-            Dictionary<string, AccountValues> dictionary2 = this.dataManager.PositionsStore.GetValues(omnibusAccounts);
+            Dictionary<string, AccountStatistics> dictionary = this.dataManager.PositionsStore.GetAccountStatistics(omnibusAccounts);
+            Dictionary<string, AccountValues> dictionary2 = this.dataManager.PositionsStore.GetAccountValues(omnibusAccounts);
             // Accounts with no statistics or values still get a row, filled from default objects;
             // the rows keep the order of the request.
             foreach (string text in omnibusAccounts)
@@ -353,7 +353,7 @@ namespace OrderTypes
                     bool flag2 = this.SlPriceType != App.Alerts.OffsetType.Price && this.SlPriceType != App.Alerts.OffsetType.Offset;
                     if (flag2)
                     {
-                        result = this.Instrument.CalculatePrice(this.Price, (decimal)this.StopLossPrice * ((this.Operation == 10000) ? -1 : 1), true);
+                        result = (double)this.Instrument.CalculatePrice(this.Price, (decimal)this.StopLossPrice * ((this.Operation == 10000) ? -1 : 1), true);
                     }
                     else
                     {
@@ -380,7 +380,7 @@ namespace OrderTypes
                     bool flag2 = this.SlPriceType != App.Alerts.OffsetType.Price;
                     if (flag2)
                     {
-                        result = this.Instrument.CalculatePrice(this.StopLossLevel, (decimal)this.StopLossLimitPrice * ((this.Operation == 10000) ? -1 : 1), true);
+                        result = (double)this.Instrument.CalculatePrice(this.StopLossLevel, (decimal)this.StopLossLimitPrice * ((this.Operation == 10000) ? -1 : 1), true);
                     }
                     else
                     {
@@ -407,7 +407,7 @@ namespace OrderTypes
                     {
                         // Take-profit moves the opposite way to stop-loss: above Price for
                         // Operation 10000 and below it otherwise.
-                        result = this.Instrument.CalculatePrice(this.Price, (decimal)this.TakeProfitPrice * ((this.Operation == 10000) ? 1 : (-1)), true);
+                        result = (double)this.Instrument.CalculatePrice(this.Price, (decimal)this.TakeProfitPrice * ((this.Operation == 10000) ? 1 : (-1)), true);
                     }
                     else
                     {
@@ -434,7 +434,7 @@ namespace OrderTypes
                     bool flag2 = this.SlPriceType == App.Alerts.OffsetType.Price;
                     if (flag2)
                     {
-                        result = this.Instrument.CaclulateTicks(this.Price, (decimal)this.StopLossPrice - (decimal)this.Price, true);
+                        result = (double)this.Instrument.CaclulateTicks(this.Price, (decimal)this.StopLossPrice - (decimal)this.Price, true);
                     }
                     else
                     {
@@ -464,7 +464,7 @@ namespace OrderTypes
                     else
                     {
                         double num = this.StopLossLevel;
-                        double num2 = this.Instrument.CaclulateTicks(num, (decimal)num - (decimal)this.StopLossLimitPrice, true);
+                        double num2 = (double)this.Instrument.CaclulateTicks(num, (decimal)num - (decimal)this.StopLossLimitPrice, true);
                         // The tick count is made negative when the limit lies on the far side of
                         // the stop: above it for Operation 10000 or below it for 10001.
                         bool flag3 = (this.Operation == 10000 && this.StopLossLimitPrice > num) || (this.Operation == 10001 && this.StopLossLimitPrice < num);
@@ -493,7 +493,7 @@ namespace OrderTypes
                     bool flag2 = this.TpPriceType == App.Alerts.OffsetType.Price;
                     if (flag2)
                     {
-                        result = this.Instrument.CaclulateTicks(this.Price, (decimal)this.TakeProfitPrice - (decimal)this.Price, true);
+                        result = (double)this.Instrument.CaclulateTicks(this.Price, (decimal)this.TakeProfitPrice - (decimal)this.Price, true);
                     }
                     else
                     {
@@ -834,11 +834,11 @@ namespace OrderTypes
         {
             get
             {
-                bool showInLots = TradeHistory.TradeApplication.Instance.Session.ShowInLots;
+                bool showInLots = TradeHistory.TradeApplication.Instance.Session.IsEnabled;
                 string result;
                 if (showInLots)
                 {
-                    result = InstrumentLimits.FormatQuantity(this.Instrument, this.Amount, true, this.ProductCategory);
+                    result = Trading.Orders.LotLimits.FormatVolume(this.Instrument, this.Amount, true, this.ProductCategory);
                 }
                 else
                 {
@@ -854,7 +854,7 @@ namespace OrderTypes
                     }
                     else
                     {
-                        result = InstrumentLimits.FormatQuantity(this.Instrument, num, false, this.ProductCategory);
+                        result = Trading.Orders.LotLimits.FormatVolume(this.Instrument, num, false, this.ProductCategory);
                     }
                 }
                 return result;
@@ -1229,7 +1229,7 @@ namespace OrderTypes
             }
             else
             {
-                result = TradeHistory.TradeApplication.Instance.TradeManager.LayerStore.GetOrders(true).Where(new Func<ProtectiveOrder, bool>(this.IsBoundToThis)).ToList<ProtectiveOrder>();
+                result = TradeHistory.TradeApplication.Instance.TradeManager.LayerStore.GetAllOrders(true).Where(new Func<ProtectiveOrder, bool>(this.IsBoundToThis)).ToList<ProtectiveOrder>();
             }
             return result;
         }

@@ -80,7 +80,7 @@ namespace OrderTypes
     {
       PriceBounds LResult = new PriceBounds();
       // Both bounds equal the limit price (Fee); the stop price is not used here.
-      LResult.aolo = LResult.High = advancedParams.Fee;
+      LResult.Low = LResult.High = advancedParams.Fee;
 
       return LResult;
     }
@@ -88,7 +88,7 @@ namespace OrderTypes
     public override void GetTriggerPrices( OrderDetails advancedParams, out decimal price, out System.Nullable<decimal> stopPrice )
     {
       price = advancedParams.Fee;
-      stopPrice = advancedParams.aoke;
+      stopPrice = advancedParams.Adjustment;
     }
 
     /// <summary>

@@ -22,12 +22,12 @@ namespace OrderTypes
 
 		public StopLimitOrderType2()
 		{
-			this.InitializeProperties();
+			this.InitProperties();
 		}
 
-		protected override void InitializeProperties()
+		protected override void InitProperties()
 		{
-			base.InitializeProperties();
+			base.InitProperties();
 			DynProperty property = OrderTypeBase.CreatePriceProperty("Price");
 			property.ControlBinding = ControlBinder.Numeric;
 			property.SortIndex = 1;
@@ -153,7 +153,7 @@ namespace OrderTypes
 			};
 		}
 
-		public override string FormatStopProperty(OrderMessageBase baseMessage)
+		public override string GetOpenNotificationText(OrderMessageBase baseMessage)
 		{
 			return StopLimitOrderType.FormatStopText(baseMessage);
 		}
@@ -187,7 +187,7 @@ namespace OrderTypes
 			}
 		}
 
-		public override OrderTypeBase CreateInstance()
+		public override OrderTypeBase CreateNew()
 		{
 			return new StopLimitOrderType2();
 		}

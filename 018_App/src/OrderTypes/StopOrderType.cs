@@ -80,16 +80,16 @@ namespace OrderTypes
     }
 
     /// <summary>
-    /// For a stop order the value sent as price is the stop price aoke.
+    /// For a stop order the value sent as price is the stop price (Adjustment).
     /// </summary>
     public override decimal GetPrice( OrderDetails advancedParams )
     {
-      return advancedParams.aoke;
+      return advancedParams.Adjustment;
     }
 
     public override void GetTriggerPrices( OrderDetails advancedParams, out decimal price, out System.Nullable<decimal> stopPrice )
     {
-      price = advancedParams.aoke;
+      price = advancedParams.Adjustment;
       stopPrice = null;
     }
 
@@ -142,7 +142,7 @@ namespace OrderTypes
     {
       PriceBounds LResult = new PriceBounds();
       // Both bounds equal the stop price, so there is no range.
-      LResult.aolo = LResult.High = advancedParams.aoke;
+      LResult.Low = LResult.High = advancedParams.Adjustment;
 
       return LResult;
     }

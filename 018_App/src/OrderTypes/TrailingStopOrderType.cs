@@ -24,12 +24,12 @@ namespace OrderTypes
 
 		public TrailingStopOrderType()
 		{
-			this.InitializeProperties();
+			this.InitProperties();
 		}
 
-		protected override void InitializeProperties()
+		protected override void InitProperties()
 		{
-			base.InitializeProperties();
+			base.InitProperties();
 			DynProperty property = OrderTypeBase.CreatePriceProperty("Tr. Stop Price");
 			property.ControlBinding = ControlBinder.TrailingOffset;
 			property.SortIndex = 0;
@@ -298,7 +298,7 @@ namespace OrderTypes
 			return AlertLevel2.Float;
 		}
 
-		public override OrderTypeBase CreateInstance()
+		public override OrderTypeBase CreateNew()
 		{
 			return new TrailingStopOrderType();
 		}

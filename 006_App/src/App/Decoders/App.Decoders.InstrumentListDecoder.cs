@@ -5,7 +5,7 @@ namespace App.Decoders
 	using FieldModel ;
 	using TalnoNor.Messages ;
 	using Gateway ;
-	using ReferenceModels ;
+	using InstrumentSpecification = App.Messages.InstrumentListResponse ;
 	
 	
 	/// <summary>
@@ -25,14 +25,14 @@ namespace App.Decoders
 		{
 			ProtocolFields fields = ProtocolFields.Instance;
 			InstrumentSpecification message = new InstrumentSpecification();
-			message.Description = fieldSet.GetString(fields.Description);
-			message.LotSize = fieldSet.GetLong(fields.LotSize);
-			message.PointSize = fieldSet.GetDouble(fields.PointSize);
-			message.TickCost = fieldSet.GetDouble(fields.TickCoast);
+			message.Symbol = fieldSet.GetString(fields.Description);
+			message.Revision = fieldSet.GetLong(fields.LotSize);
+			message.TickSize = fieldSet.GetDouble(fields.PointSize);
+			message.PointValue = fieldSet.GetDouble(fields.TickCoast);
 			// Variable ticks are built after PointSize is read because BuildVariableTicks takes it
 			// as an input.
 			List<VariableTickGroupFields> lst = fieldSet.GetGroups<VariableTickGroupFields>(40);
-			message.VariableTicks = VariableTickGroupFields.BuildVariableTicks(lst, message.PointSize);
+			message.Ticks = VariableTickGroupFields.BuildVariableTicks(lst, message.TickSize);
 			Message[] array = new Message[1];
 			array[0] = message;
 			return array;

@@ -6,7 +6,7 @@ namespace App.Decoders
 	using com.TalnoNor.Trading.message ;
 	using FieldModel ;
 	using TalnoNor.Messages;
-	using ReferenceModels;
+	using ContractDetails = App.Messages.InstrumentStrikesResponse;
 	using Gateway ;
 	
 	
@@ -30,9 +30,9 @@ namespace App.Decoders
 			long contractId = fieldSet.GetLong(fields.ContractId);
 			// The contract id is read as a long but stored as an int for the name lookup, while
 			// the date settings below use the full long.
-			message.ContractId = (int)contractId;
-			message.RouteName = clientContext.LookupName(message.ContractId);
-			message.PointSize = fieldSet.GetDouble(fields.PointSize);
+			message.StrikeCount = (int)contractId;
+			message.UnderlyingSymbol = clientContext.LookupName(message.StrikeCount);
+			message.StrikeStep = fieldSet.GetDouble(fields.PointSize);
 			List<VariableTickGroupFields> list = fieldSet.GetGroups<VariableTickGroupFields>(40);
 			if (list != null)
 			{
@@ -42,20 +42,20 @@ namespace App.Decoders
 					// A point size of zero counts as unset, so the first group's size is taken as
 					// it is. For example, a point size of 0 with groups of 0.05 and 0.01 gives
 					// 0.01.
-					if (message.PointSize == 0.0)
+					if (message.StrikeStep == 0.0)
 					{
-						message.PointSize = pointSize;
+						message.StrikeStep = pointSize;
 					}
 					else
 					{
-						message.PointSize = Math.Min(message.PointSize, pointSize);
+						message.StrikeStep = Math.Min(message.StrikeStep, pointSize);
 					}
 				}
 			}
 			// Name stays null when the field is absent.
-			message.Name = fieldSet.GetStringOrNull(fields.Name);
-			message.StrikePriceSettings = OrderDetails.ToStrikePriceSettings(fieldSet);
-			message.DateSettings = OrderDetails.ToInstrumentDates(fieldSet, clientContext, contractId);
+			message.ExpiryCode = fieldSet.GetStringOrNull(fields.Name);
+			message.Strikes = OrderDetails.ToStrikePriceSettings(fieldSet);
+			message.StrikeDetails = OrderDetails.ToInstrumentDates(fieldSet, clientContext, contractId);
 			Message[] array = new Message[1];
 			array[0] = message;
 			return array;

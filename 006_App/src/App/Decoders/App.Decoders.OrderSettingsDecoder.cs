@@ -4,6 +4,9 @@ namespace App.Decoders
 	using FieldModel ;
 	using Messages2 ;
 	using TalnoNor.Messages ;
+	using MetadataReader = App.Alerts.MetadataControlMessage ;
+	using MetadataKind = App.Alerts.MetadataScope ;
+	using MetadataFlagKind = App.Alerts.MetadataClass ;
 	
 	/// <summary>
 	/// Reads a metadata control message and copies its fields onto a MetadataReader.
@@ -16,12 +19,12 @@ namespace App.Decoders
 			MetadataReader message = new MetadataReader();
 			// Type and flag are cast to the reader's own enums, so both enums must keep the
 			// numeric values used on the wire.
-			message.SetType((MetadataKind)control.MetadataType);
-			message.SetId(control.MetadataId);
+			message.MetadataKey = (MetadataKind)control.MetadataType;
+			message.MetadataId = control.MetadataId;
 			// MetadataFlag is nullable, and reading Value throws when the flag is absent.
-			message.SetFlag((MetadataFlagKind)((int)control.MetadataFlag.Value));
-			message.SetName(control.MetadataName);
-			message.SetPayload(control.MetadataPayload);
+			message.MetadataCategory = (MetadataFlagKind)((int)control.MetadataFlag.Value);
+			message.MetadataName = control.MetadataName;
+			message.MetadataData = control.MetadataPayload;
 			Message[] array = new Message[1];
 			array[0] = message;
 			return array;

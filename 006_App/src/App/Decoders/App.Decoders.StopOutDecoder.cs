@@ -4,6 +4,7 @@ namespace App.Decoders
 	using com.TalnoNor.Trading.util ;
 	using FieldModel ;
 	using Messages2 ;
+	using StopOutMessage = App.Alerts.StopOutMessage ;
 	
 	/// <summary>
 	/// Decodes a margin event into a StopOutMessage, which is returned wrapped by Utils.Wrap.
@@ -16,21 +17,21 @@ namespace App.Decoders
 			try
 			{
 				ProtocolFields fields = ProtocolFields.Instance;
-				message.AccountId = fieldSet.GetInt(fields.AccountId).ToString();
+				message.Note = fieldSet.GetInt(fields.AccountId).ToString();
 				// The server sends a margin-call flag, so a stop-out is its negation: false on the
 				// wire means a stop-out.
-				message.IsStopOut = !fieldSet.GetBool(fields.IsMarginCall);
-				message.Balance = fieldSet.GetDouble(fields.Balance);
-				message.UsedMargin = fieldSet.GetDouble(fields.UsedMargin);
-				message.AssetId = fieldSet.GetInt(fields.AssetId);
-				message.StopOutType = ((StopOutType)fieldSet.GetInt(fields.StopoutType));
+				message.IsForced = !fieldSet.GetBool(fields.IsMarginCall);
+				message.Threshold = fieldSet.GetDouble(fields.Balance);
+				message.MarginLevel = fieldSet.GetDouble(fields.UsedMargin);
+				message.Reason = fieldSet.GetInt(fields.AssetId);
+				message.StopOutKind = ((StopOutType)fieldSet.GetInt(fields.StopoutType));
 			}
 			catch
 			{
 			}
 			return new Message[]
 			{
-				Utils.Wrap(message)
+				Utils.BuildMarginCallMessage(message)
 			};
 		}
 	}

@@ -144,7 +144,7 @@ namespace App.Decoders
             return (string)codec_name[id];
         }
 
-        public ClientContext(App.Messaging.MessageProcessor2 parser = null)
+        public ClientContext(MessageProcessor2 parser = null)
         {
             if (parser != null)
             {

@@ -19,7 +19,7 @@ namespace App.Decoders
     public Message[] ConvertFields(FieldSet fieldSet)
     {
       ProtocolFields fields = ProtocolFields.Instance;
-      byte[] data = (byte[]) fieldSet.GetField(fields.CompressedData).RawValue;
+      byte[] data = (byte[]) fieldSet.GetField(fields.CompressedData).Value;
       return this.DecodeMessages(data);
     }
 
@@ -41,9 +41,9 @@ namespace App.Decoders
         index += 4;
         // Lengths over 10000 are only logged, not rejected, and the dump shows the first 100 bytes
         // of the whole buffer rather than of this record.
-        if (length > 10000 && Utils.IsDebugEnabled)
+        if (length > 10000 && Utils.IsDebug)
         {
-          Utils.LogDebug("reading Compressed message with length= " + length.ToString(), new object[0]);
+          Utils.LogDebug("reading Compressed message with length= " + length.ToString());
           System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
           stringBuilder.Append("First data is: ");
           for (int index1 = 0; index1 < data.Length && index1 < 100; ++index1)
@@ -51,7 +51,7 @@ namespace App.Decoders
             stringBuilder.Append((object) data[index1]);
             stringBuilder.Append(' ');
           }
-          Utils.LogDebug(stringBuilder.ToString(), new object[0]);
+          Utils.LogDebug(stringBuilder.ToString());
         }
         byte[] curMessage = this.CopyBytes(data, ref index, length);
         // A null here means the declared length runs past the end of the buffer, so decoding stops
@@ -107,7 +107,7 @@ namespace App.Decoders
     internal List<FieldSet> DecodeFieldSets(FieldSet fieldSet)
     {
       ProtocolFields fields = ProtocolFields.Instance;
-      byte[] data = (byte[]) fieldSet.GetField(fields.CompressedData).RawValue;
+      byte[] data = (byte[]) fieldSet.GetField(fields.CompressedData).Value;
       List<FieldSet> fieldSetList = new List<FieldSet>();
       int curIndex = 0;
       while (curIndex < data.Length)

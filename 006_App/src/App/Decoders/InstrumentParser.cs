@@ -12,6 +12,9 @@ using InstrumentModels;
 using LorbeVik.Cache.Instruments;
 using TalnoNor.Messages;
 using static com.TalnoNor.Trading.message.InstrumentMessage;
+using CouponCycleOption = Trading.Orders.CouponCycleKind;
+using OptionTradingStyleEnum = Trading.Orders.OptionStyleKind;
+using VolumeHistoryMode = Charting3.VolumeHistoryMode;
 
 namespace App.Decoders
 {
@@ -28,6 +31,7 @@ namespace App.Decoders
 		/// </summary>
 		private Dictionary<int, List<InstrumentMessage>> WaitingDirectionsMessages = new Dictionary<int, List<InstrumentMessage>>();
 		private IRouteDirectory parentDecoder;
+		private MessageProcessor2 parentProcessor;
 		private TimeZoneInfo ServerTimeZone;
 
 		/// <summary>
@@ -232,10 +236,10 @@ namespace App.Decoders
 			((InstrumentMessage)msg).YieldRate = (fieldSet.GetFloat(fids.YieldRateValue));
 			((InstrumentMessage)msg).AccruedInterest = (fieldSet.GetDouble(fids.AccruedInterest));
 			((InstrumentMessage)msg).IssueDate = (fieldSet.GetDateTime(fids.IssueDate));
-			((InstrumentMessage)msg).QuotingType = (fieldSet.HasField(fids.QuotingType) ? ((QuotingType)(fieldSet.GetByte(fids.QuotingType))) : QuotingType.Unknown);
-			((InstrumentMessage)msg).OptionTradingStyle = (fieldSet.HasField(fids.OptionTradingStyle) ? ((OptionTradingStyleEnum)(fieldSet.GetByte(fids.OptionTradingStyle))) : OptionTradingStyleEnum.Unknown);
+			((InstrumentMessage)msg).QuotingType = (fieldSet.HasField(fids.QuotingType) ? ((QuotingType)(fieldSet.GetByte(fids.QuotingType))) : QuotingType.None);
+			((InstrumentMessage)msg).OptionTradingStyle = (fieldSet.HasField(fids.OptionTradingStyle) ? ((OptionTradingStyleEnum)(fieldSet.GetByte(fids.OptionTradingStyle))) : OptionTradingStyleEnum.OptionStyleKindUnset);
 
-			((InstrumentMessage)msg).VolumeHistoryMode = (((InstrumentMessage)msg).InstrType == InstrumentTypeEnum.Currency || ((InstrumentMessage)msg).InstrType == InstrumentTypeEnum.ETD || ((InstrumentMessage)msg).InstrType == InstrumentTypeEnum.Index || ((InstrumentMessage)msg).InstrType == InstrumentTypeEnum.Synthetic) ? VolumeHistoryMode.Real : VolumeHistoryMode.Tick;
+			((InstrumentMessage)msg).VolumeHistoryMode = (((InstrumentMessage)msg).InstrType == InstrumentTypeEnum.FOREX || ((InstrumentMessage)msg).InstrType == InstrumentTypeEnum.FUTURES || ((InstrumentMessage)msg).InstrType == InstrumentTypeEnum.INDICES || ((InstrumentMessage)msg).InstrType == InstrumentTypeEnum.PORTFOLIO) ? VolumeHistoryMode.Actual : VolumeHistoryMode.TickCount;
 			((InstrumentMessage)msg).TradeSessionStatusId = fieldSet.GetNullableInt(fids.TradeSessionStatusId);
 			((InstrumentMessage)msg).ExchangeSessionName = fieldSet.GetStringOrNull(fids.ExchangeSessionName);
 			((InstrumentMessage)msg).LanguageAliases = ParseLanguageAliases(fieldSet);
@@ -317,7 +321,7 @@ namespace App.Decoders
 				}
 				// An option whose base instrument exists but is unknown by name is parked under
 				// that id. It is still emitted now only when isOnly2Requested is set.
-				if (typeId >= 0 && String.IsNullOrEmpty(((InstrumentMessage)msg).ForwardBaseInstrument) && typeId != instrumentId && ((InstrumentMessage)msg).InstrType == InstrumentTypeEnum.Option)
+				if (typeId >= 0 && String.IsNullOrEmpty(((InstrumentMessage)msg).ForwardBaseInstrument) && typeId != instrumentId && ((InstrumentMessage)msg).InstrType == InstrumentTypeEnum.OPTIONS)
 				{
 					((InstrumentMessage)msg).ReqerenceId = fieldSet.GetNullableInt(fids.RequestId) ?? 0;
 					if (WaitingDirectionsMessages.ContainsKey(typeId))
@@ -328,7 +332,7 @@ namespace App.Decoders
 						return new Message[] { };
 				}
 				// An option with no base instrument at all is dropped.
-				if (((InstrumentMessage)msg).InstrType == InstrumentTypeEnum.Option && typeId == -1)
+				if (((InstrumentMessage)msg).InstrType == InstrumentTypeEnum.OPTIONS && typeId == -1)
 				{
 					return new Message[] { };
 				}
@@ -336,7 +340,7 @@ namespace App.Decoders
 				// An instrument type value outside the enum is logged and dropped.
 				if (!Enum.IsDefined(typeof(InstrumentTypeEnum), (int)((InstrumentMessage)msg).InstrType))
 				{
-					Utils.LogDebug("Not supported instrument: " + ((InstrumentMessage)msg).Id, LogLevel.Error);
+					Utils.LogDebug("Not supported instrument: " + ((InstrumentMessage)msg).Id, cr.LogLevel.Error);
 					return new Message[] { };
 				}
 			}

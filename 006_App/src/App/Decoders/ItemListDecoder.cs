@@ -12,7 +12,7 @@ namespace App.Decoders
     public Message[] ConvertFields(FieldSet fieldSet)
     {
       ItemListDecoder.ItemCollector collector = new ItemListDecoder.ItemCollector();
-      collector.Result = new Messages2.DocumentListMessage();
+      collector.Result = new App.Alerts.DocumentsMessage();
       fieldSet.GetGroups<TalnoNor.Messages.DocumentMessage>(92).ForEach(new System.Action<TalnoNor.Messages.DocumentMessage>(collector.AddItem));
       return new Message[1]{ collector.Result };
     }
@@ -22,7 +22,7 @@ namespace App.Decoders
     /// </summary>
     private sealed class ItemCollector
     {
-      internal Messages2.DocumentListMessage Result;
+      internal App.Alerts.DocumentsMessage Result;
 
       internal void AddItem(TalnoNor.Messages.DocumentMessage x) => this.Result.AddDocument(x.ToDocument());
     }

@@ -22,12 +22,12 @@ namespace App.Decoders
         /// <exception cref="System.Exception"/>
 		public Message[] ConvertFields(FieldSet fieldSet)
 		{
-			Messages2.NestedListData nestedList = new Messages2.NestedListData();
+			App.Alerts.InterestsOnBalanceMessage nestedList = new App.Alerts.InterestsOnBalanceMessage();
 			ProtocolFields fieldName = ProtocolFields.Instance;
-			nestedList.InterestsOnBalancePlanId = fieldSet.GetLong(fieldName.InterestsOnBalancePlanId);
-			nestedList.CounterAccountId = fieldSet.GetInt(fieldName.CounterAccountId);
+			nestedList.PlanId = fieldSet.GetLong(fieldName.InterestsOnBalancePlanId);
+			nestedList.Version = fieldSet.GetInt(fieldName.CounterAccountId);
 			nestedList.Description = fieldSet.GetString(fieldName.Description);
-			nestedList.Name = fieldSet.GetString(fieldName.Name);
+			nestedList.PlanName = fieldSet.GetString(fieldName.Name);
 			FillEntries(nestedList, fieldSet);
 			return new Message[]
 			{
@@ -38,24 +38,24 @@ namespace App.Decoders
 		/// <summary>
 		/// Appends one entry per group 48 element, giving its asset id and interest rate.
 		/// </summary>
-		private void FillEntries(Messages2.NestedListData message, FieldSet fieldSet)
+		private void FillEntries(App.Alerts.InterestsOnBalanceMessage message, FieldSet fieldSet)
 		{
 			try
 			{
 				// Entries are only added if the message already has a list; no list is created
 				// here.
-				if (message != null && message.Entries != null)
+				if (message != null && message.Tiers != null)
 				{
 					ProtocolFields fieldName = ProtocolFields.Instance;
-					List<Messages2.NestedEntryData> entries = message.Entries;
+					List<App.Alerts.InterestTier> entries = message.Tiers;
 					List<FieldSet> groups = fieldSet.GetGroups(48);
 					for (int i = 0; i < groups.Count; i++)
 					{
 						FieldSet group = groups[i];
-						Messages2.NestedEntryData entry = new Messages2.NestedEntryData();
+						App.Alerts.InterestTier entry = new App.Alerts.InterestTier();
 						entries.Add(entry);
-						entry.AssetId = group.GetInt(fieldName.AssetId);
-						entry.Interest = group.GetDouble(fieldName.Interest);
+						entry.Level = group.GetInt(fieldName.AssetId);
+						entry.Rate = group.GetDouble(fieldName.Interest);
 					}
 				}
 			}

@@ -134,7 +134,7 @@ namespace App.Decoders
 			}
 			openOrderMessage.IsActivated = fieldSet.GetNullableBool(fieldName.FieldIsActivated);
 			openOrderMessage.Comment = fieldSet.GetString(fieldName.Comment);
-			openOrderMessage.ClientPanelId = (AdditionalProperties.PlacedFrom.PlacedFrom)fieldSet.GetByte(fieldName.ClientPanelId);
+			openOrderMessage.ClientPanelId = (global::Charting.ActiveTradeManager.PlacedFrom)fieldSet.GetByte(fieldName.ClientPanelId);
 			openOrderMessage.TrStopOffset = fieldSet.GetDouble(fieldName.TrOffset);
 			openOrderMessage.Price = fieldSet.GetDouble(fieldName.Price);
 			openOrderMessage.LastPrice = fieldSet.GetNullableDouble(fieldName.LastPrice);
@@ -157,7 +157,7 @@ namespace App.Decoders
 			openOrderMessage.Replaceable = true;
 			openOrderMessage.AutoTradeOrder = fieldSet.GetBool(fieldName.IsAutotradeOrder);
 			// Computed after the fields above are set, since the check receives the whole message.
-			openOrderMessage.Roundtrip = clientContext.IsRoundtrip(openOrderMessage);
+			openOrderMessage.Roundtrip = clientContext.GetOrderNumber(openOrderMessage);
 			openOrderMessage.ExternalId = fieldSet.GetString(fieldName.ExternalOrderId);
 			openOrderMessage.ExternalStatus = fieldSet.GetNullableInt(fieldName.ExternalOrderStatus);
 			// NaN, not zero, marks an absent take-profit or stop-loss price so that a real price
@@ -165,8 +165,8 @@ namespace App.Decoders
 			openOrderMessage.TakeProfitPriceValue = (fieldSet.HasField(fieldName.TpPrice) ? fieldSet.GetDouble(fieldName.TpPrice) : double.NaN);
 			openOrderMessage.StopLossPriceValue = (fieldSet.HasField(fieldName.SlPrice) ? fieldSet.GetDouble(fieldName.SlPrice) : double.NaN);
 			openOrderMessage.StopLossLimitPriceValue = (fieldSet.HasField(fieldName.SlLimitPrice) ? fieldSet.GetDouble(fieldName.SlLimitPrice) : double.NaN);
-			openOrderMessage.TakeProfitPriceType = (Messages2.PriceType)fieldSet.GetByte(fieldName.TpPriceType);
-			openOrderMessage.StopLossPriceType = (Messages2.PriceType)fieldSet.GetByte(fieldName.SlPriceType);
+			openOrderMessage.TakeProfitPriceType = (App.Alerts.OffsetType)fieldSet.GetByte(fieldName.TpPriceType);
+			openOrderMessage.StopLossPriceType = (App.Alerts.OffsetType)fieldSet.GetByte(fieldName.SlPriceType);
 			byte? value14 = fieldSet.GetValueAs<byte?>(fieldName.FieldSlTpTriggerPrice);
 			if (value14.HasValue && value14.Value != TriggerPriceUndefined)
 			{
@@ -185,7 +185,7 @@ namespace App.Decoders
 			openOrderMessage.ProductType = (com.TalnoNor.Trading.cache.ProductType)fieldSet.GetByte(fieldName.ProductType);
 			openOrderMessage.TradingSignalId = fieldSet.GetLong(fieldName.TradingSignalId);
 			openOrderMessage.ExecutionVenue = fieldSet.GetStringOrNull(fieldName.FieldExecutionVenue);
-			Messages2.OrderStateData orderStateMessage = null;
+			App.Alerts.OrderDetailsMessage2 orderStateMessage = null;
 			// Cancelled and rejected orders return a cancel notice in place of the open order
 			// message.
 			if (status == StatusCancelled || status == StatusRejected)
@@ -223,7 +223,7 @@ namespace App.Decoders
 					{
 						list.Add(orderStateMessage);
 					}
-					list.AddRange(Utils.GetRelatedMessages(openOrderMessage));
+					list.AddRange(Utils.BuildOrderReportMessages(openOrderMessage));
 					return list.ToArray();
 				}
 				list.Add(orderDialogMessage4);
@@ -236,7 +236,7 @@ namespace App.Decoders
 				{
 					list.Add(orderStateMessage);
 				}
-				list.AddRange(Utils.GetRelatedMessages(openOrderMessage));
+				list.AddRange(Utils.BuildOrderReportMessages(openOrderMessage));
 				return list.ToArray();
 			}
 			// With an execution type present, the state message follows it alone; new, replace,
@@ -261,7 +261,7 @@ namespace App.Decoders
 					openOrderMessage,
 					orderStateMessage
 				};
-				messages.AddRange(Utils.GetRelatedMessages(openOrderMessage));
+				messages.AddRange(Utils.BuildOrderReportMessages(openOrderMessage));
 				return messages.ToArray();
 			}
 			// Without a status no related messages are looked up, and only the open order message
@@ -277,20 +277,20 @@ namespace App.Decoders
 			{
 				openOrderMessage
 			};
-			result.AddRange(Utils.GetRelatedMessages(openOrderMessage));
+			result.AddRange(Utils.BuildOrderReportMessages(openOrderMessage));
 			return result.ToArray();
 		}
 
 		/// <summary>
 		/// Builds the order-state message from a decoded open order.
 		/// </summary>
-		private Messages2.OrderStateData CreateOrderState(OpenOrderMessage message)
+		private App.Alerts.OrderDetailsMessage2 CreateOrderState(OpenOrderMessage message)
 		{
-			Messages2.OrderStateData orderState = new Messages2.OrderStateData();
-			orderState.SetAccount(message.Account);
-			orderState.TradableId = message.TradableId;
+			App.Alerts.OrderDetailsMessage2 orderState = new App.Alerts.OrderDetailsMessage2();
+			orderState.Account = message.Account;
+			orderState.Symbol = message.TradableId;
 			orderState.RouteId = message.RouteID;
-			orderState.SetExpireTime(message.ExpireTime);
+			orderState.ExpireTime = message.ExpireTime;
 			bool isExecuted = false;
 			double lastExecAmount = 0.0;
 			if (message.OrderStatus.HasValue)
@@ -303,12 +303,12 @@ namespace App.Decoders
 				{
 					// Without a last amount the whole quantity is treated as the remainder.
 					double remainingAmount = message.LastAmount.HasValue ? message.LastAmount.Value : message.Quantity;
-					InstrumentModels.OrderLookupItem order = (InstrumentModels.OrderLookupItem)CacheAccess.OrderCacheProvider().ActiveData.GetOrders().GetOrder(message.OrderNumber.ToString());
+					OrderTypes.ProtectiveOrder order = global::Trading.Core.AppContext.Current.Business.DCache.OpenOrdersCache.FindOrder(message.OrderNumber.ToString());
 					if (order != null)
 					{
 						// If the order is not in the cache, the executed amount stays zero and the
 						// status is kept as sent.
-						lastExecAmount = order.GetAmount() - remainingAmount;
+						lastExecAmount = order.Amount - remainingAmount;
 					}
 					if (lastExecAmount != 0.0)
 					{
@@ -324,49 +324,49 @@ namespace App.Decoders
 					orderState.Status = message.OrderStatus.Value;
 				}
 			}
-			orderState.SetCreatedTime(message.UTCDateTime);
-			orderState.SetSide(message.BuySell);
-			orderState.SetOrderId(message.OrderNumber);
-			orderState.SetOrderType(message.OrderType);
-			orderState.SetActive(message.Active);
-			orderState.SetBoundToOrderId(message.BoundToOrderId);
+			orderState.CreatedTime = message.UTCDateTime;
+			orderState.BuySell = message.BuySell;
+			orderState.OrderNumber = message.OrderNumber;
+			orderState.OrderType = message.OrderType;
+			orderState.IsActive = message.Active;
+			orderState.OcoGroupId = message.BoundToOrderId;
 			// Fills report the last fill price and amount when the server sent them; otherwise the
 			// order's own price and quantity are used.
 			if ((orderState.Status == StatusFilled || orderState.Status == StatusPartiallyFilled) && message.LastPrice.HasValue)
 			{
-				orderState.SetPrice(message.LastPrice.Value);
+				orderState.Price = message.LastPrice.Value;
 			}
 			else
 			{
-				orderState.SetPrice(message.Price);
+				orderState.Price = message.Price;
 			}
 			if ((orderState.Status == StatusFilled || orderState.Status == StatusPartiallyFilled) && message.LastAmount.HasValue)
 			{
-				orderState.SetAmount(message.LastAmount.Value);
+				orderState.Quantity = message.LastAmount.Value;
 			}
 			else if (isExecuted)
 			{
-				orderState.SetAmount(lastExecAmount);
+				orderState.Quantity = lastExecAmount;
 			}
 			else
 			{
-				orderState.SetAmount(message.Quantity);
+				orderState.Quantity = message.Quantity;
 			}
-			orderState.SetDisclosedQuantity(message.DisClosedQuantity);
+			orderState.SharesFilled = message.DisClosedQuantity;
 			orderState.RouteId = message.RouteID;
-			orderState.SetRemoteId(message.RemoteID);
-			orderState.SetStopPrice(message.StopLimit);
-			orderState.SetTimeInForce(message.TimeInForce);
-			orderState.SetCreatedBy(message.OrderCreatedByUser);
-			orderState.SetLastUpdateTime(message.LastUpdateTime);
-			orderState.SetDisclosedQuantity(message.DisClosedQuantity);
-			orderState.SetExecutionType(message.ExecutionType);
-			orderState.ProductType = message.ProductType;
-			orderState.SetExternalId(message.ExternalId);
-			orderState.SetPositionId(message.PositionId);
+			orderState.RemoteId = message.RemoteID;
+			orderState.StopLimit = message.StopLimit;
+			orderState.TimeInForce = message.TimeInForce;
+			orderState.Comment = message.OrderCreatedByUser;
+			orderState.LastUpdateTime = message.LastUpdateTime;
+			orderState.SharesFilled = message.DisClosedQuantity;
+			orderState.ExecutionType = message.ExecutionType;
+			orderState.Product = message.ProductType;
+			orderState.Token = message.ExternalId;
+			orderState.PositionId = message.PositionId;
 			// Group ids of 0 and 1 both count as ungrouped.
-			orderState.SetGrouped(message.OrderGroupId > 1L);
-			orderState.SetExecutionVenue(message.ExecutionVenue);
+			orderState.Replaceable = message.OrderGroupId > 1L;
+			orderState.Exchange = message.ExecutionVenue;
 			return orderState;
 		}
 
@@ -374,44 +374,44 @@ namespace App.Decoders
 		/// Builds the state for a cancelled order from the raw field set, taking id, type, bound
 		/// order, account and cancel time from the notice.
 		/// </summary>
-		private Messages2.OrderStateData CreateOrderState(OrderDialogMessage cancelMessage, FieldSet fieldSet)
+		private App.Alerts.OrderDetailsMessage2 CreateOrderState(OrderDialogMessage cancelMessage, FieldSet fieldSet)
 		{
 			ProtocolFields fieldName = ProtocolFields.Instance;
-			Messages2.OrderStateData orderState = new Messages2.OrderStateData();
-			orderState.SetAccount(cancelMessage.Account);
-			orderState.TradableId = fieldSet.GetLong(fieldName.TradableInstrumentId).ToString();
+			App.Alerts.OrderDetailsMessage2 orderState = new App.Alerts.OrderDetailsMessage2();
+			orderState.Account = cancelMessage.Account;
+			orderState.Symbol = fieldSet.GetLong(fieldName.TradableInstrumentId).ToString();
 			orderState.Status = (LorbeVik.Cache.Orders.OrderStatus)fieldSet.GetInt(fieldName.OrderStatus);
 			if (fieldSet.HasField(fieldName.ExecutionType))
 			{
-				orderState.SetExecutionType((LorbeVik.Cache.Orders.OrderExecutionType)fieldSet.GetByte(fieldName.ExecutionType));
+				orderState.ExecutionType = (LorbeVik.Cache.Orders.OrderExecutionType)fieldSet.GetByte(fieldName.ExecutionType);
 			}
-			orderState.SetCreatedTime(fieldSet.GetDateTime(fieldName.CreatedAt));
+			orderState.CreatedTime = fieldSet.GetDateTime(fieldName.CreatedAt);
 			byte value = fieldSet.GetByte(fieldName.OperationType);
-			orderState.SetSide(OrderEntryMessage.ToSideCode(value));
-			orderState.SetOrderId(cancelMessage.OrderId);
-			orderState.SetOrderType(cancelMessage.OrderType);
+			orderState.BuySell = OrderEntryMessage.ToSideCode(value);
+			orderState.OrderNumber = cancelMessage.OrderId;
+			orderState.OrderType = cancelMessage.OrderType;
 			// The is-open field, when present, takes priority over the active flag for the active
 			// state.
 			if (fieldSet.HasField(fieldName.IsOpen))
 			{
-				orderState.SetActive(fieldSet.GetBool(fieldName.IsOpen));
+				orderState.IsActive = fieldSet.GetBool(fieldName.IsOpen);
 			}
 			else
 			{
-				orderState.SetActive(fieldSet.GetByte(fieldName.ActiveFlag) == 1);
+				orderState.IsActive = fieldSet.GetByte(fieldName.ActiveFlag) == 1;
 			}
-			orderState.SetBoundToOrderId(cancelMessage.BoundToOrderId);
-			orderState.SetPrice(fieldSet.GetDouble(fieldName.Price));
-			orderState.SetAmount(fieldSet.GetDouble(fieldName.Amount));
-			orderState.SetDisclosedQuantity(fieldSet.GetDouble(fieldName.DisclosedQuantity));
+			orderState.OcoGroupId = cancelMessage.BoundToOrderId;
+			orderState.Price = fieldSet.GetDouble(fieldName.Price);
+			orderState.Quantity = fieldSet.GetDouble(fieldName.Amount);
+			orderState.SharesFilled = fieldSet.GetDouble(fieldName.DisclosedQuantity);
 			orderState.RouteId = fieldSet.GetInt(fieldName.RouteId);
-			orderState.SetRemoteId(fieldSet.GetString(fieldName.OrderRefId));
-			orderState.SetStopPrice(fieldSet.GetDouble(fieldName.StopPrice));
+			orderState.RemoteId = fieldSet.GetString(fieldName.OrderRefId);
+			orderState.StopLimit = fieldSet.GetDouble(fieldName.StopPrice);
 			byte value2 = fieldSet.GetByte(fieldName.Validity);
-			orderState.SetTimeInForce(OrderEntryMessage.ToValidityCode(value2));
-			orderState.SetCreatedBy(fieldSet.GetString(fieldName.Login));
-			orderState.SetLastUpdateTime(cancelMessage.CancelTime);
-			orderState.ProductType = cancelMessage.ProductType;
+			orderState.TimeInForce = OrderEntryMessage.ToValidityCode(value2);
+			orderState.Comment = fieldSet.GetString(fieldName.Login);
+			orderState.LastUpdateTime = cancelMessage.CancelTime;
+			orderState.Product = cancelMessage.ProductType;
 			return orderState;
 		}
 	

@@ -19,21 +19,21 @@ namespace App.Decoders
     public Message[] ConvertFields(FieldSet fieldSet)
     {
       ProtocolFields fields = ProtocolFields.Instance;
-      ReferenceModels.CustodialPlan plan = new ReferenceModels.CustodialPlan();
-      plan.SetId(fieldSet.GetLong(fields.FieldCustodialPlanId));
-      plan.SetName(fieldSet.GetStringOrNull(fields.Name));
+      App.Messages.CustodialPlanMessage plan = new App.Messages.CustodialPlanMessage();
+      plan.PlanId = fieldSet.GetLong(fields.FieldCustodialPlanId);
+      plan.PlanName = fieldSet.GetStringOrNull(fields.Name);
       foreach (FieldSet feeFields in fieldSet.GetGroups(81))
       {
-        InstrumentModels.CustodialFee fee = new InstrumentModels.CustodialFee();
+        OrderTypes.MarkupRow fee = new OrderTypes.MarkupRow();
         // Instrument id and instrument type id are both optional; each is set only when present,
         // and the instrument id is stored as a string.
         if (feeFields.HasField(fields.InstrumentId))
-          fee.SetInstrumentId(feeFields.GetInt(fields.InstrumentId).ToString());
+          fee.Code = feeFields.GetInt(fields.InstrumentId).ToString();
         if (feeFields.HasField(fields.FieldInstrumentTypeId))
-          fee.SetInstrumentTypeId(new int?(feeFields.GetInt(fields.FieldInstrumentTypeId)));
-        fee.SetFee(feeFields.GetDouble(fields.FieldCustodialFee));
-        fee.SetMeasure(feeFields.GetInt(fields.FieldCustodialMeasure));
-        plan.GetFees().Add(fee);
+          fee.Tier = new int?(feeFields.GetInt(fields.FieldInstrumentTypeId));
+        fee.Rate = feeFields.GetDouble(fields.FieldCustodialFee);
+        fee.RateType = feeFields.GetInt(fields.FieldCustodialMeasure);
+        plan.Items.Add(fee);
       }
       return new Message[1]
       {

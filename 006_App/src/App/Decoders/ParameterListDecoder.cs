@@ -15,11 +15,11 @@ namespace App.Decoders
 
     public Message[] ConvertFields(FieldSet fieldSet)
     {
-      Messages2.ParameterListMessage parameterList = new Messages2.ParameterListMessage();
+      App.Alerts.ParameterSetMessage parameterList = new App.Alerts.ParameterSetMessage();
       ProtocolFields fields = ProtocolFields.Instance;
       // The list id is read from the QuoteId field.
-      parameterList.Id = fieldSet.GetString(fields.QuoteId);
-      parameterList.Type = fieldSet.GetByte(fields.Type);
+      parameterList.tag = fieldSet.GetString(fields.QuoteId);
+      parameterList.width = fieldSet.GetByte(fields.Type);
       string str1 = "";
       // Each key/value pair in group 11 is appended as "key=value;"; for example, pairs (a,1) and
       // (b,2) give "a=1;b=2;". An empty group gives an empty string.
@@ -33,7 +33,7 @@ namespace App.Decoders
           str1 = str1 + str2 + "=" + str3 + ";";
         }
       }
-      parameterList.Parameters = str1;
+      parameterList.label = str1;
       return new Message[1]
       {
         parameterList

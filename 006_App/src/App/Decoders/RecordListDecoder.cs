@@ -12,25 +12,25 @@ namespace App.Decoders
     /// </summary>
     public Message[] ConvertFields(FieldSet fieldSet)
     {
-      Messages2.SessionListMessage sessionList = new Messages2.SessionListMessage();
+      App.Alerts.DividendResponseMessage sessionList = new App.Alerts.DividendResponseMessage();
       foreach (TalnoNor.Messages.SessionInfoMessage session in fieldSet.GetGroups<TalnoNor.Messages.SessionInfoMessage>(102))
       {
-        List<SessionModels.SessionInfo> sessions = sessionList.GetSessions();
-        SessionModels.SessionInfo sessionInfo = new SessionModels.SessionInfo();
-        sessionInfo.SetStartTime(session.StartTime);
-        sessionInfo.SetEndTime(session.EndTime);
-        sessionInfo.SetOpenTime(session.OpenTime);
-        sessionInfo.SetCloseTime(session.CloseTime);
-        sessionInfo.SetExpiryTime(session.ExpiryTime);
-        sessionInfo.SetLimitPrice(session.LimitPrice);
-        sessionInfo.SetTitle(session.Title);
-        sessionInfo.SetLabel(session.Label);
-        sessionInfo.SetSummary(session.Summary);
-        sessionInfo.SetSequence(session.Sequence);
-        sessionInfo.SetReference(session.Reference);
-        sessionInfo.SetKind(session.Kind);
-        sessionInfo.SetCount(session.Count);
-        sessionInfo.SetAmount(session.Amount);
+        List<App.Calendar.DividendCalendarEntry> sessions = sessionList.Dividends;
+        App.Calendar.DividendCalendarEntry sessionInfo = new App.Calendar.DividendCalendarEntry();
+        sessionInfo.AnnouncementDate = session.StartTime;
+        sessionInfo.DeclarationDate = session.EndTime;
+        sessionInfo.RecordDate = session.OpenTime;
+        sessionInfo.ExDate = session.CloseTime;
+        sessionInfo.PaymentDate = session.ExpiryTime;
+        sessionInfo.Amount = session.LimitPrice;
+        sessionInfo.Symbol = session.Title;
+        sessionInfo.CompanyName = session.Label;
+        sessionInfo.Currency = session.Summary;
+        sessionInfo.Identifier = session.Sequence;
+        sessionInfo.Remarks = session.Reference;
+        sessionInfo.Status = session.Kind;
+        sessionInfo.Decimals = session.Count;
+        sessionInfo.Rate = session.Amount;
         sessions.Add(sessionInfo);
       }
       return new Message[1]

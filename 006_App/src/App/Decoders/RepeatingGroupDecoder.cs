@@ -22,10 +22,10 @@ namespace App.Decoders
     {
       ProtocolFields fields = ProtocolFields.Instance;
       List<FieldSet> nestedGroup = fieldSet.GetGroups(34);
-      Messages2.CrossRateEntry[] rates = new Messages2.CrossRateEntry[nestedGroup.Count];
+      App.Alerts.CrossRate[] rates = new App.Alerts.CrossRate[nestedGroup.Count];
       for (int index = 0; index < nestedGroup.Count; ++index)
       {
-        rates[index] = new Messages2.CrossRateEntry();
+        rates[index] = new App.Alerts.CrossRate();
         int? assetId2 = nestedGroup[index].GetNullableInt(fields.AssetId2);
         // When a second asset id is present, both names come from the id-to-name lookup, and an
         // unknown id leaves that name null; otherwise the names are read directly from the
@@ -36,21 +36,21 @@ namespace App.Decoders
           string name2;
           this.routeDirectory.NameById.TryGetValue(nestedGroup[index].GetInt(fields.AssetId), out name1);
           this.routeDirectory.NameById.TryGetValue(assetId2.Value, out name2);
-          rates[index].Asset1Name = name1;
-          rates[index].Asset2Name = name2;
+          rates[index].Base = name1;
+          rates[index].Quote = name2;
         }
         else
         {
-          rates[index].Asset1Name = nestedGroup[index].GetString(fields.NameExp1);
-          rates[index].Asset2Name = nestedGroup[index].GetString(fields.NameExp2);
+          rates[index].Base = nestedGroup[index].GetString(fields.NameExp1);
+          rates[index].Quote = nestedGroup[index].GetString(fields.NameExp2);
         }
         rates[index].Price = nestedGroup[index].GetDouble(fields.Price);
       }
       return new Message[1]
       {
-        new Messages2.CrossRatesMessage()
+        new App.Alerts.CrossRatesMessage()
         {
-          Rates = rates
+          CrossRates = rates
         }
       };
     }

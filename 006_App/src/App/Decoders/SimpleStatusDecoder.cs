@@ -11,8 +11,8 @@ namespace App.Decoders
     public Message[] ConvertFields(FieldSet fieldSet)
     {
       ProtocolFields fields = ProtocolFields.Instance;
-      Messages2.SimpleStatusMessage status = new Messages2.SimpleStatusMessage();
-      status.SetId(fieldSet.GetLong(fields.Id));
+      App.Alerts.ExternalLinkRemoveMessage status = new App.Alerts.ExternalLinkRemoveMessage();
+      status.RemovedLinkId = fieldSet.GetLong(fields.Id);
       return new Message[1]
       {
         status

@@ -6,6 +6,7 @@ using com.TalnoNor.Trading.message;
 using FieldModel;
 
 using TalnoNor.Messages;
+using StatusData = SelvifenRecoveryMessages.SelvifenRecoveryChangeResponse;
 
 namespace App.Decoders
 {
@@ -23,8 +24,8 @@ namespace App.Decoders
 			ProtocolFields fieldName = ProtocolFields.Instance;
 			StatusData statusData = new StatusData();
 			// The status arrives as a byte and is widened to int for the setter.
-			statusData.SetChangePasswordStatus((int)fieldSet.GetValueAs<byte>(fieldName.ChangePwdStatus));
-			statusData.SetMinPasswordLength(fieldSet.GetValueAs<int>(fieldName.FieldMinPasswordLength));
+			statusData.FromValue = (int)fieldSet.GetValueAs<byte>(fieldName.ChangePwdStatus);
+			statusData.ToValue = fieldSet.GetValueAs<int>(fieldName.FieldMinPasswordLength);
 			StatusData statusData2 = statusData;
 			return new Message[]
 			{

@@ -13,17 +13,17 @@ namespace App.Decoders
     public Message[] ConvertFields(FieldSet fieldSet)
     {
       ProtocolFields fields = ProtocolFields.Instance;
-      ReferenceModels.TradeReport report = new ReferenceModels.TradeReport();
-      report.SetId((int) fieldSet.GetValueAs<long>(fields.Id));
-      report.SetName(fieldSet.GetValueAs<string>(fields.Name));
-      report.SetDescription(fieldSet.GetValueAs<string>(fields.Description));
-      report.SetImage(fieldSet.GetValueAs<byte[]>(fields.FieldImage));
-      report.SetLanguageAliases(InstrumentParser.ParseLanguageAliases(fieldSet));
-      report.SetKind((ReferenceTypes.ReportKind) fieldSet.GetValueAs<int>(fields.FieldKind));
+      App.Messages.CustomListMessage report = new App.Messages.CustomListMessage();
+      report.ListId = (int) fieldSet.GetValueAs<long>(fields.Id);
+      report.ListName = fieldSet.GetValueAs<string>(fields.Name);
+      report.Description = fieldSet.GetValueAs<string>(fields.Description);
+      report.Payload = fieldSet.GetValueAs<byte[]>(fields.FieldImage);
+      report.Aliases = InstrumentParser.ParseLanguageAliases(fieldSet);
+      report.Kind = (global::Trading.CustomLists.ProductKind) fieldSet.GetValueAs<int>(fields.FieldKind);
       // Tradable instrument ids arrive as longs and are stored as strings; the list is left as it
       // is when the field is missing.
       if (fieldSet.HasField(fields.FieldTradableInstrumentIds))
-        report.GetTradableInstrumentIds().AddRange((IEnumerable<string>) fieldSet.GetValueAs<long[]>(fields.FieldTradableInstrumentIds).Select<long, string>(x => x.ToString()).ToList<string>());
+        report.Entries.AddRange((IEnumerable<string>) fieldSet.GetValueAs<long[]>(fields.FieldTradableInstrumentIds).Select<long, string>(x => x.ToString()).ToList<string>());
       return new Message[1]
       {
         report

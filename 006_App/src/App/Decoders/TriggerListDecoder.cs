@@ -17,24 +17,24 @@ namespace App.Decoders
         /// <exception cref="System.Exception"/>
 		public Message[] ConvertFields(FieldSet fieldSet)
 		{
-			Messages2.GroupsReply groupsReply = new Messages2.GroupsReply();
+			App.Alerts.PortfolioGeneratedOrdersResponse groupsReply = new App.Alerts.PortfolioGeneratedOrdersResponse();
 			foreach (OrderDetails2 current in fieldSet.GetGroups<OrderDetails2>(80))
 			{
-				Messages2.GroupEntryData entry = new Messages2.GroupEntryData();
-				entry.SetAccountId(current.AccountId.ToString());
-				entry.SetTradableId(current.TradableId);
-				entry.SetAmount(current.Amount);
+				App.Alerts.GeneratedOrder entry = new App.Alerts.GeneratedOrder();
+				entry.Symbol = current.AccountId.ToString();
+				entry.Ticket = current.TradableId;
+				entry.Price = current.Amount;
 				// The order type is the side value cast to TriggerKind, and the price is taken
 				// from PointSize.
-				entry.SetOrderType((InstrumentModels.TriggerKind)current.Side);
-				entry.SetDirection(current.Direction);
-				entry.SetPrice(current.PointSize);
-				entry.SetValidity(current.TimeInForce);
-				entry.SetQuoteRouteId(current.QuoteRouteId);
-				entry.SetDate(current.Date);
-				entry.SetProductType(current.ProductType);
-				entry.SetEnabled(current.IsEnabled);
-				groupsReply.GetEntries().Add(entry);
+				entry.Side = (OrderTypes.MarketDataField)current.Side;
+				entry.OrderKind = current.Direction;
+				entry.StopPrice = current.PointSize;
+				entry.Leverage = current.TimeInForce;
+				entry.Multiplier = current.QuoteRouteId;
+				entry.CreatedAt = current.Date;
+				entry.Product = current.ProductType;
+				entry.IsActive = current.IsEnabled;
+				groupsReply.Orders.Add(entry);
 			}
 			return new Message[]
 			{

@@ -15,11 +15,11 @@ namespace App.Decoders
 
 		public  Message[] ConvertFields(FieldSet fieldSet)
 		{
-			Messages2.ValueData valueData = new Messages2.ValueData();
+			App.Alerts.CancelPortfolioModelMessage valueData = new App.Alerts.CancelPortfolioModelMessage();
 			ProtocolFields fieldName = ProtocolFields.Instance;
 			// The system id may be absent and stays null; the model id is read as a plain int.
-			valueData.SetPortfolioSystemId(fieldSet.GetNullableInt(fieldName.FieldPortfolioSystemId));
-			valueData.SetPortfolioModelId(fieldSet.GetInt(fieldName.FieldPortfolioModelId));
+			valueData.ModelId = fieldSet.GetNullableInt(fieldName.FieldPortfolioSystemId);
+			valueData.Revision = fieldSet.GetInt(fieldName.FieldPortfolioModelId);
 			return new Message[]
 			{
 				valueData

@@ -1,5 +1,5 @@
-using __n37e2ccf3a3ae5f8b25cee289;
-using __nf6425dd9defde6b6f5d3a62a;
+using Certificates;
+using __nc4c91a78b8bc2d950e0eb2c0 = Certificates.VerifierFactory;
 using System;
 using System.Security.Cryptography.X509Certificates;
 
@@ -11,6 +11,8 @@ namespace App.Messaging
     internal partial class CertificateVerifier
     {
         private byte[] _certificateData;
+
+        private IMessageVerifier _certificateIssuer;
 
         /// <summary>        
         /// Default constructor
@@ -26,7 +28,7 @@ namespace App.Messaging
 
                 X509Certificate2 certificate = new X509Certificate2(certificateBytes);
 
-                _certificateIssuer = __nc4c91a78b8bc2d950e0eb2c0.__n6af27214b4d42fee6817da98(certificate);
+                _certificateIssuer = __nc4c91a78b8bc2d950e0eb2c0.CreateVerifier(certificate);
             }
             catch
             {

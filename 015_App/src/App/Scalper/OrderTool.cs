@@ -39,7 +39,7 @@ namespace App.Scalper
 		{
 			get
 			{
-				if (!AppContext2.AppContext.CurrentUser().GetSettings().IsQuantityInLots())
+				if (!AppContext2.AppContext.CurrentUser().GetSettings().IsQuantityInLots)
 				{
 					return order.Amount * order.GetTradableInstrument().LotSize;
 				}
@@ -268,7 +268,7 @@ namespace App.Scalper
 			{
 				return string.Empty;
 			}
-			string text = order.DataCache.FormatAmount(order.Instrument, OrderQty, AppContext2.AppContext.CurrentUser().GetSettings().IsQuantityInLots(), order.QuantityMode);
+			string text = order.DataCache.FormatAmount(order.Instrument, OrderQty, AppContext2.AppContext.CurrentUser().GetSettings().IsQuantityInLots, order.QuantityMode);
 			if (isAbbreviate)
 			{
 				text = Utils.Abbreviate(OrderQty, text, true);

@@ -29,7 +29,7 @@ namespace App.Windows
 
 			this.SetStyle(ControlStyles.ResizeRedraw, true);
 
-			this.Font = AppContext2.Current2().GetFormManager().GetContainerFont();
+			this.Font = AppContext2.Current2().GetFonts().FormFont;
 
             // The restore location X depends on whether the explorer view is visible: 20 when
             // visible, 34 otherwise.

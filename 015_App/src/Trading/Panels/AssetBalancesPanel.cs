@@ -19,7 +19,6 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.element;
 using Localization;
 using com.TalnoNor.Trading.common;
-using Console;
 using App.Actions;
 using App.AutoTrading;
 using Shell;

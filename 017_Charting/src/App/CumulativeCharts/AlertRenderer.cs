@@ -245,6 +245,14 @@ namespace App.CumulativeCharts
         public bool HasAlerts { get; set; }
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal SolidBrush crossHistoryBrush;
+        protected internal SolidBrush crossOverBrush;
+        protected internal SolidBrush crossROBrush;
+
+        #endregion
     }
 	#endregion
 

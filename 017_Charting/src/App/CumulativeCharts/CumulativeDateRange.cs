@@ -249,5 +249,11 @@ namespace App.CumulativeCharts
         public string Header { get; set; }
 
         #endregion
+
+        #region Fields the code above uses
+
+        public string Title { get; set; }
+
+        #endregion
     }
 }

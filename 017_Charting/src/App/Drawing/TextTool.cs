@@ -170,5 +170,11 @@ namespace App.Drawing
         protected internal ChartStyles.UpdateCallback rtRefreshHandler;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal TextBox textBox;
+
+        #endregion
     }
 }

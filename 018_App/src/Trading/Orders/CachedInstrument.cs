@@ -3347,6 +3347,15 @@ namespace Trading.Orders
             return Utils.CountDecimals((decimal)variableTickList[0].PointSize, 20);
         }
 
+        /// <summary>
+        /// The instrument name as the event log shows it, with the slash of a pair left out
+        /// ("EUR/USD" gives "EURUSD").
+        /// </summary>
+        public static string RemoveSlash(string name)
+        {
+            return name?.Replace("/", string.Empty);
+        }
+
         public static string GetProductTypeName(IInstrument instrument, ProductType productType)
         {
             if (instrument != null && productType == ProductType.Delivery && instrument.isFutureOrOption())

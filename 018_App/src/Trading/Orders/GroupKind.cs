@@ -21,6 +21,18 @@ namespace Trading.Orders
 
         GroupKindValue7,
 
-        GroupKindValue8
+        GroupKindValue8,
+
+        // The categories of an event-log entry under the names EventLogger.GetCategory uses, in
+        // the order it checks them.
+        EXPIRY = GroupKindValue0,
+        CLOSEOUT = GroupKindValue1,
+        COMMENT = GroupKindValue2,
+        ERROR = GroupKindValue3,
+        FILL = GroupKindValue4,
+        NEW_ORDER = GroupKindValue5,
+        CHANGED_ORDER = GroupKindValue6,
+        CANCEL_ORDER = GroupKindValue7,
+        INFO = GroupKindValue8
     }
 }

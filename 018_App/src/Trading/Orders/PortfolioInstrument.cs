@@ -24,6 +24,8 @@ namespace Trading.Orders {
         private bool allowCustomSltpTriggerPrice;
         private bool allowExerciseForItmOption;
         protected GAIB firstInstrument;
+        /// <summary>The first leg (its session stands for the whole instrument's).</summary>
+        public GAIB baqr => firstInstrument;
         protected GAIB bestPrecisionInstrument;
         public System.Collections.Generic.List<GAIB> instruments;
         /// <summary>

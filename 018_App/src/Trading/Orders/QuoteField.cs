@@ -21,20 +21,23 @@ namespace Trading.Orders
 
         QuoteFieldValue7,
 
-        // The sources of event-log entries under the names the loggers use.
+        // The sources of event-log entries under the names the loggers use, in the order of the
+        // source names an event-log file stores (EventLogger.s_eventSources: None, Out,
+        // MarginCall, Refused, In, RiskRuleWarning, Out, Warning); the checks of
+        // EventLogger.GetCategory tell RiskRuleWarning, MarginCall, AutoCloseout and Refused apart.
         None = QuoteFieldValue0,
         Trading = QuoteFieldValue1,
-        In = QuoteFieldValue2,
-        MarginCall = QuoteFieldValue3,
-        AutoCloseout = QuoteFieldValue3,
-        RiskRuleWarning = QuoteFieldValue4,
-        RiskWarning = QuoteFieldValue4,
-        Warning = QuoteFieldValue4,
-        Refused = QuoteFieldValue4,
-        System = QuoteFieldValue5,
-        Error = QuoteFieldValue5,
+        AutoCloseout = QuoteFieldValue1,
+        Positions = QuoteFieldValue1,
+        MarginCall = QuoteFieldValue2,
+        System = QuoteFieldValue2,
+        Refused = QuoteFieldValue3,
+        Error = QuoteFieldValue3,
+        In = QuoteFieldValue4,
+        RiskRuleWarning = QuoteFieldValue5,
+        RiskWarning = QuoteFieldValue5,
+        Alert = QuoteFieldValue5,
         TradingMode = QuoteFieldValue6,
-        Positions = QuoteFieldValue6,
-        Alert = QuoteFieldValue7
+        Warning = QuoteFieldValue7
     }
 }

@@ -1,0 +1,53 @@
+using System.Collections;
+using System.Collections.Generic;
+using AccountSelection;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+
+namespace Accounts
+{
+    /// <summary>
+    /// The state of an orders-table row: the order it shows, the caches it reads, and the column
+    /// set shared by all rows.
+    /// </summary>
+    public partial class OrderTableModel
+    {
+        private static QuickTableComparingType[] columnDataTypes;
+
+        private static ColumnParams[] columnParams;
+
+        private static List<string> menuOrder;
+
+        private Order currentOrder;
+
+        private ArrayList itemListeners;
+
+        private string[] headerKeys;
+
+        private Charting.UserSession accountData;
+
+        private DataCache dataCache;
+
+        private string userGroupName;
+
+        private Asset balanceAsset;
+
+        private bool isHighlighted;
+
+        private Dictionary<int, object> customValues
+        {
+            get { return CustomValues; }
+        }
+
+        private Dictionary<int, string> customLabels
+        {
+            get { return CustomLabels; }
+        }
+
+        /// <summary>The row's session settings (time zone, lots).</summary>
+        private SessionSettings Calculations
+        {
+            get { return SessionSettings; }
+        }
+    }
+}

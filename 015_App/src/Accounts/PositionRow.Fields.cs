@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using AccountSelection;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+
+namespace Accounts
+{
+	/// <summary>
+	/// The state of a positions-table row: the position it shows, its column set (shared by all
+	/// rows) and the row's own settings.
+	/// </summary>
+	public partial class PositionRow
+	{
+		private static string naText;
+
+		private static QuickTableComparingType[] dataTypes;
+
+		private static ColumnParams[] columns;
+
+		private static List<string> headerKeys;
+
+		private IPosition position;
+
+		private List<IItemListener> itemListeners;
+
+		private string groupName;
+
+		private bool inBaseCurrency;
+
+		private Asset asset;
+
+		private bool disposed;
+
+		/// <summary>The table that shows this row, reached through the row it is in.</summary>
+		private QuickTableControls.QuickTable table
+		{
+			get { return Row?.Table; }
+		}
+
+		private Dictionary<int, object> customValues
+		{
+			get { return CustomValues; }
+		}
+
+		private Dictionary<int, string> customLabels
+		{
+			get { return CustomLabels; }
+		}
+	}
+}
