@@ -1,3 +1,4 @@
+using InternalInstrument = Trading.Orders.IInstrument;
 namespace TradeApi.Instruments
 {
 	/// <summary>
@@ -8,7 +9,7 @@ namespace TradeApi.Instruments
 		/// <summary>
 		/// Exposes only the members of the Instrument base plus a fixed Bond type.
 		/// </summary>
-		internal BondsInstrument(com.TalnoNor.Trading.cache.Instrument instrument) : base(instrument)
+		internal BondsInstrument(InternalInstrument instrument) : base(instrument)
 		{
 		}
 

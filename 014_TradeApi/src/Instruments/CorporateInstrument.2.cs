@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TradeLogic.Instruments;
+using InternalInstrument = Trading.Orders.IInstrument;
 namespace TradeApi.Instruments
 {
     /// <summary>

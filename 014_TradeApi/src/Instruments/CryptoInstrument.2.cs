@@ -1,4 +1,4 @@
-using TradeLogic.Instruments;
+using InternalInstrument = Trading.Orders.IInstrument;
 namespace TradeApi.Instruments
 {
     /// <summary>

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using TradeLogic.Instruments;
+using InternalInstrument = Trading.Orders.IInstrument;
 namespace TradeApi.Instruments
 {
     /// <summary>

@@ -4,6 +4,8 @@ using System.Linq;
 using TradeApi.Quotes;
 using TradeApi.Trading;
 using LorbeVik.Cache.Instruments;
+using InstrumentInfo = Trading.Orders.IInstrument;
+using ProductType = com.TalnoNor.Trading.cache.ProductType;
 
 namespace TradeApi.Instruments {
     /// <summary>
@@ -73,7 +75,7 @@ namespace TradeApi.Instruments {
             }
         }
 
-        internal LorbeVik.Cache.Instruments.InstrumentInfo InternalInstrument => _internalInstrument;
+        internal InstrumentInfo InternalInstrument => _internalInstrument;
 
         /// <summary>
         /// Each wrapper builds its own DayInfo and MarketDepth over the same cached instrument.
@@ -94,37 +96,37 @@ namespace TradeApi.Instruments {
                 return null;
 
             switch (instrument.InstrType) {
-                case InstrumentTypeEnum.Equities:
+                case InstrumentTypeEnum.EQUITIES:
                     return new EquitiesInstrument(instrument);
-                case InstrumentTypeEnum.Crypto:
+                case InstrumentTypeEnum.CRYPTO_CCY:
                     return new CryptoInstrument(instrument);
-                case InstrumentTypeEnum.Forex:
+                case InstrumentTypeEnum.FOREX:
                     return new ForexInstrument(instrument);
-                case InstrumentTypeEnum.Futures:
+                case InstrumentTypeEnum.FUTURES:
                     return new FuturesInstrument(instrument);
-                case InstrumentTypeEnum.Options:
+                case InstrumentTypeEnum.OPTIONS:
                     return new OptionsInstrument(instrument);
-                case InstrumentTypeEnum.Synthetic:
+                case InstrumentTypeEnum.PORTFOLIO:
                     return new SyntheticInstrument(instrument);
                 // Both CFD kinds share one wrapper.
-                case InstrumentTypeEnum.CFD:
-                case InstrumentTypeEnum.CFDLogical:
+                case InstrumentTypeEnum.CFD_INDEX:
+                case InstrumentTypeEnum.CFD_FUTURES:
                     return new CFDInstrument(instrument);
-                case InstrumentTypeEnum.Forward:
+                case InstrumentTypeEnum.FORWARD:
                     return new ForwardInstrument(instrument);
-                case InstrumentTypeEnum.Indices:
+                case InstrumentTypeEnum.INDICES:
                     return new IndicesInstrument(instrument);
-                case InstrumentTypeEnum.SpreadBet:
+                case InstrumentTypeEnum.SPREADBET:
                     return new SpreadBetInstrument(instrument);
-                case InstrumentTypeEnum.Bonds:
+                case InstrumentTypeEnum.BOND:
                     return new BondsInstrument(instrument);
                 case InstrumentTypeEnum.ETF:
                     return new ETFInstrument(instrument);
-                case InstrumentTypeEnum.TBills:
+                case InstrumentTypeEnum.TBILL:
                     return new TBillsIsnstrument(instrument);
-                case InstrumentTypeEnum.Spot:
+                case InstrumentTypeEnum.SPOT:
                     return new SpotInstrument(instrument);
-                case InstrumentTypeEnum.Corporate:
+                case InstrumentTypeEnum.CORPORATE:
                     return new CorporateInstrument(instrument);
                 
                 default:

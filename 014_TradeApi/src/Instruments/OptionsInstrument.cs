@@ -1,3 +1,4 @@
+using InternalInstrument = Trading.Orders.IInstrument;
 using System;
 using System.Collections.Generic;
 using TradeApi.History;
@@ -63,7 +64,7 @@ namespace TradeApi.Instruments
 			}  
 		}
 
-		internal OptionsInstrument(com.TalnoNor.Instruments.Instrument instrument):
+		internal OptionsInstrument(InternalInstrument instrument):
 			base(instrument)
 		{
 			tickSizeTickCostList = new List<TicksizeTickcost>();

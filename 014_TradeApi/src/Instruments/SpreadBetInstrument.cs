@@ -1,3 +1,4 @@
+using InternalInstrument = Trading.Orders.IInstrument;
 using System;
 using TradeApi.History;
 
@@ -8,7 +9,7 @@ namespace TradeApi.Instruments
 	/// </summary>
 	public sealed class SpreadBetInstrument : Instrument
 	{
-		internal SpreadBetInstrument(com.TalnoNor.Instruments.Instrument instrument):
+		internal SpreadBetInstrument(InternalInstrument instrument):
 			base(instrument)
 		{
 		}

@@ -1,3 +1,4 @@
+using InternalInstrument = Trading.Orders.IInstrument;
 using System;
 using System.Collections.Generic;
 using com.TalnoNor.Instruments;
@@ -35,7 +36,7 @@ namespace TradeApi.Instruments
 			}
 		}
 
-		internal SyntheticInstrument(com.TalnoNor.Instruments.Instrument instrument):
+		internal SyntheticInstrument(InternalInstrument instrument):
 			base(instrument)
 		{
 			// The "as" cast leaves synthetic null for non-Synthetic instruments instead of

@@ -1,3 +1,4 @@
+using InternalInstrument = Trading.Orders.IInstrument;
 namespace TradeApi.Instruments
 {
 	/// <summary>
@@ -5,7 +6,7 @@ namespace TradeApi.Instruments
 	/// </summary>
 	public sealed class TBillsIsnstrument : Instrument
 	{
-		internal TBillsIsnstrument(com.TalnoNor.Instruments.Instrument instrument):
+		internal TBillsIsnstrument(InternalInstrument instrument):
 			base(instrument)
 		{
 		}

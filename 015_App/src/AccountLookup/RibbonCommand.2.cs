@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Drawing;
 using System.Windows.Forms;
@@ -64,5 +65,18 @@ namespace AccountLookup
         public string TitleKey { get { return text; } }
         public string NameKey { get { return text; } }
         public string Key { get { return id; } }
+        public bool IsVisible { get { return visible; } set { visible = value; } }
+
+        /// <summary>
+        /// The menu group and the place in it, as the group comparers sort by them.
+        /// </summary>
+        public string GroupID { get { return group; } }
+        public int Rendering { get { return sortIndex; } }
+
+        /// <summary>
+        /// The commands of a group (MenuGroup), in menu order; null for a single command.
+        /// </summary>
+        public List<RibbonCommand> Items { get; set; }
+        public List<RibbonCommand> Commands { get { return Items; } }
     }
 }

@@ -1,5 +1,6 @@
 namespace AccountPerformance
 {
+    using TradePanel = App.Panels.ApplicationPanelBase;
   using System;
   using System.Collections;
   using System.Collections.Generic;

@@ -379,7 +379,7 @@ namespace Accounts
                 // size of 3 gives exactly 0.3.
                 case 10:
                     if (_basketOrder.GetInstrument() != null)
-                        return Calculations.IsQuantityInLots() ? _basketOrder.GetQuantity() :
+                        return Calculations.IsQuantityInLots ? _basketOrder.GetQuantity() :
                                                                     (double)((decimal)_basketOrder.GetQuantity() * (decimal)_basketOrder.GetInstrument().LotSize);
                     return _basketOrder.GetQuantity();
                 case 11:
@@ -485,7 +485,7 @@ namespace Accounts
                 case 29:
                     if (_basketOrder.GetInstrument() != null)
                     {
-                        return Calculations.IsQuantityInLots() ?
+                        return Calculations.IsQuantityInLots ?
                             _basketOrder.GetDisclosedQuantity() :
                             (double)((decimal)_basketOrder.GetDisclosedQuantity() * (decimal)_basketOrder.GetInstrument().LotSize);
                     }
@@ -641,7 +641,7 @@ namespace Accounts
                         return string.Empty;
                     if (value is double && _basketOrder != null && _basketOrder.GetInstrument() != null)
                         return PriceFormatter.FormatQuantity(_basketOrder.GetInstrument(),
-                                                                      (double)value, Calculations.IsQuantityInLots(), _basketOrder.ProductType);
+                                                                      (double)value, Calculations.IsQuantityInLots, _basketOrder.ProductType);
                     if (value is long)
                         return Utils.QuantityFormatter.Format((long)value);
                     break;
@@ -681,7 +681,7 @@ namespace Accounts
                         return String.Empty;
                     if (value is double && _basketOrder != null && _basketOrder.GetInstrument() != null)
                         return PriceFormatter.FormatQuantity(_basketOrder.GetInstrument(), (double)value,
-                                                                      Calculations.IsQuantityInLots(), _basketOrder.ProductType);
+                                                                      Calculations.IsQuantityInLots, _basketOrder.ProductType);
                     if (value is long)
                         return Utils.QuantityFormatter.Format((long)value);
                     break;

@@ -131,7 +131,7 @@ namespace Accounts
 
         case 2: //Quantity
           {
-            if (calculations.IsQuantityInLots())
+            if (calculations.IsQuantityInLots)
             {
               return closedPosition.Quantity;
             }
@@ -247,7 +247,7 @@ namespace Accounts
               Core2.AppContext.AppSession().AccountData.GetInstruments()
                 .GetInstrumentByTradableIdRouteId(closedPosition.TradableId, closedPosition.RouteId),
               (double) value,
-              calculations.IsQuantityInLots(),
+              calculations.IsQuantityInLots,
               ProductType.DEFAULT);
           }
           else

@@ -182,7 +182,7 @@ namespace Accounts
                 // quantity negative. With 5 lots, LotSize 100 and shares mode on a non-10000 side
                 // the value is -500.
                 int i = orderHistory.BuySell != 10000 ? -1 : 1;
-                return (Calculations.IsQuantityInLots() || GetCurrentInstrument() == null ? orderHistory.Quantity : orderHistory.Quantity * GetCurrentInstrument().LotSize) * i;
+                return (Calculations.IsQuantityInLots || GetCurrentInstrument() == null ? orderHistory.Quantity : orderHistory.Quantity * GetCurrentInstrument().LotSize) * i;
             case 9: // '\t'
                 if (!String.IsNullOrEmpty(orderHistory.Route)) {
                     return orderHistory.Route;
@@ -284,21 +284,21 @@ namespace Accounts
             case 22: // '\026'
                 // Quantities are shown in lots when that mode is on or the instrument is unknown;
                 // otherwise lots are multiplied by LotSize.
-                if (Calculations.IsQuantityInLots() || orderHistory.Instrument == null) {
+                if (Calculations.IsQuantityInLots || orderHistory.Instrument == null) {
                     return orderHistory.DisclosedQty;
                 } else {
                     return orderHistory.DisclosedQty * orderHistory.Instrument.LotSize;
                 }
 
             case 23: // '\027'
-                if (!Calculations.IsQuantityInLots() && orderHistory.Instrument != null) {
+                if (!Calculations.IsQuantityInLots && orderHistory.Instrument != null) {
                     return orderHistory.RemainingQuantity * orderHistory.Instrument.LotSize;
                 } else {
                     return orderHistory.RemainingQuantity;
                 }
 
             case 24: // '\030'
-                if (!Calculations.IsQuantityInLots() && orderHistory.Instrument != null) {
+                if (!Calculations.IsQuantityInLots && orderHistory.Instrument != null) {
                     return orderHistory.FilledQuantity * orderHistory.Instrument.LotSize;
                 } else {
                     return orderHistory.FilledQuantity;
@@ -401,9 +401,9 @@ namespace Accounts
             }
 
             if (column == 8) {
-                double d = Calculations.IsQuantityInLots() || orderHistory.Instrument == null ? orderHistory.Quantity : orderHistory.Quantity * orderHistory.Instrument.LotSize;
+                double d = Calculations.IsQuantityInLots || orderHistory.Instrument == null ? orderHistory.Quantity : orderHistory.Quantity * orderHistory.Instrument.LotSize;
                 if (((DataCacheBusinessObject) orderHistory).FDataCache != null) {
-                    return PriceFormatter.FormatQuantity(orderHistory.Instrument, d, Calculations.IsQuantityInLots(), orderHistory.ProductType);
+                    return PriceFormatter.FormatQuantity(orderHistory.Instrument, d, Calculations.IsQuantityInLots, orderHistory.ProductType);
                 } else {
                     return d.ToString();
                 }
@@ -493,7 +493,7 @@ namespace Accounts
                 }
 
                 if (o is double && orderHistory != null && ((DataCacheBusinessObject) orderHistory).FDataCache != null) {
-                    return PriceFormatter.FormatQuantity(orderHistory.Instrument, (double) o, Calculations.IsQuantityInLots(), orderHistory.ProductType);
+                    return PriceFormatter.FormatQuantity(orderHistory.Instrument, (double) o, Calculations.IsQuantityInLots, orderHistory.ProductType);
                 } else if (o is int) {
                     return Utils.IntegerFormatter.Format((int) o);
                 }

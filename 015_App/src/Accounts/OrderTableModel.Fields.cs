@@ -33,21 +33,5 @@ namespace Accounts
         private Asset balanceAsset;
 
         private bool isHighlighted;
-
-        private Dictionary<int, object> customValues
-        {
-            get { return CustomValues; }
-        }
-
-        private Dictionary<int, string> customLabels
-        {
-            get { return CustomLabels; }
-        }
-
-        /// <summary>The row's session settings (time zone, lots).</summary>
-        private SessionSettings Calculations
-        {
-            get { return SessionSettings; }
-        }
     }
 }

@@ -36,15 +36,5 @@ namespace Accounts
 		{
 			get { return Row?.Table; }
 		}
-
-		private Dictionary<int, object> customValues
-		{
-			get { return CustomValues; }
-		}
-
-		private Dictionary<int, string> customLabels
-		{
-			get { return CustomLabels; }
-		}
 	}
 }

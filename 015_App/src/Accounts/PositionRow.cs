@@ -12,7 +12,6 @@ using Resources;
 using AccountSelection;
 using ITableItem2;
 using AppContext = Core2.AppContext;
-using CachedInstrument = Trading.Orders.CachedInstrument;
 
 namespace Accounts
 {

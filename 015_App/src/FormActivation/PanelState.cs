@@ -25,6 +25,8 @@ namespace FormActivation
         FramelessDark,
         FramelessLight,
         AlwaysEdit,
+        // More panels of a type are open than the server allows: the panel shows no data.
+        Throttled,
         ACTIVATED = Active,
         ready = Ready
     }

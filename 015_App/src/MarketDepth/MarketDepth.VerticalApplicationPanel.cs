@@ -8,6 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using TableRow = QuickTableControls.TableRow;
 
 namespace MarketDepth
 {

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
+using TableRow = QuickTableControls.TableRow;
 
 namespace OrderEntry2
 {

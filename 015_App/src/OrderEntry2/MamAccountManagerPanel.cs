@@ -13,6 +13,7 @@ using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using Instruments2;
 using QuickTableControls;
+using TableRow = QuickTableControls.TableRow;
 
 namespace OrderEntry2
 {

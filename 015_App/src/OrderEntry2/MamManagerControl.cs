@@ -23,6 +23,7 @@ namespace OrderEntry2
     using System.Linq;
     using System.Windows.Forms;
     using LorbeVik.Cache.Instruments;
+    using TableRow = QuickTableControls.TableRow;
     public class MamManagerControl : UserControl, IThemeAware, IPropertyProvider
     {
         public bool HeadersVisible

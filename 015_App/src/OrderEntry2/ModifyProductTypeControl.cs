@@ -86,7 +86,7 @@ namespace OrderEntry2
 			additionalInfoPanel.Separator.SetTopColor(Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
 			additionalInfoPanel.Separator.BottomColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
 			additionalInfoLabel.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
-			additionalInfoPictureBox.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", negative: false);
+			additionalInfoPictureBox.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
 			targetProductTypeCombobox.ThemeChanged();
 			modifyQuantityNumericControl.ThemeChanged();
 		}

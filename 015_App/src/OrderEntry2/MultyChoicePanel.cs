@@ -29,7 +29,7 @@ namespace OrderEntry2
 
         public MultyChoicePanel()
         {
-            uid = GuidFactory.CreateGuid();
+            uid = GuidFactory.NewGuid();
 
             InitializeComponent();
 

@@ -5,6 +5,10 @@ namespace OrderEntry2
 	[Controls2.ScreenNameAttribute("NotificationsButton")]
 	public partial class NotificationsButton : BadgeButton
 	{
+		private bool isMouseOver;
+
+		private bool isHighlighted;
+
 		public bool IsMouseOver
 		{
 			get
@@ -45,8 +49,8 @@ namespace OrderEntry2
 			base.ThemeChanged();
 			com.TalnoNor.Trading.Theme theme = Core2.AppContext2.Current2().ThemeColors;
 			com.TalnoNor.Trading.ThemeColors colors = theme.Colors;
-			NormalImage = theme.GetBitmap("a_header.account_details_widget_notifications_default.png", negative: false);
-			CheckedImage = theme.GetBitmap("a_header.account_details_widget_notifications_hover.png", negative: false);
+			NormalImage = theme.GetBitmap("a_header.account_details_widget_notifications_default.png", false);
+			CheckedImage = theme.GetBitmap("a_header.account_details_widget_notifications_hover.png", false);
 			// The badge colours come from the theme's counter colours.
 			BadgeForeground = BrushFactory.ToColor(colors.TradingIdeas_ForeGround_CounterColor);
 			BadgeBackground = BrushFactory.ToColor(colors.TradingIdeas_BackGround_CounterColor);

@@ -14,6 +14,7 @@ using Instruments2;
 using InstrumentData;
 using Resources;
 using Screens;
+using AppContext = Core2.AppContext;
 
 namespace OrderEntry2
 {

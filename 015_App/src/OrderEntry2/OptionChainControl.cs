@@ -21,6 +21,7 @@ using AccountSelection;
 using Resources;
 using ChartControls;
 using AppContext = Core2.AppContext;
+using TableRow = QuickTableControls.TableRow;
 
 namespace OrderEntry2
 {

@@ -31,7 +31,7 @@ namespace OrderEntry2 {
         /// </summary>
         public PropertyGroupLinkItem()
         {
-            dragDropGuid = GuidFactory.__nd271244bfa04d6a51a496c79();
+            dragDropGuid = GuidFactory.NewGuid();
             InitializeComponent();
             AutoScaleMode = AutoScaleMode.None;
             linkLabel1.Font = AppContext2.Current2().__nfaa755ef422f60b294179d41().__na9f17a73ddc332be680f204c();

@@ -124,7 +124,7 @@ namespace OrderEntry2
             }
             catch (Exception ex)
             {
-                Utils.logErrorToFile(ex);
+                Utils.LogException(ex);
                 return "";
             }
         }

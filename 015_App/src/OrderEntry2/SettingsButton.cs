@@ -22,8 +22,8 @@ namespace OrderEntry2
 		{
 			base.ThemeChanged();
 			com.TalnoNor.Trading.Theme theme = Core2.AppContext2.Current2().ThemeColors;
-			NormalImage = theme.GetBitmap("b_toolbar.icons.17_24x24_icon_settings_default.png", negative: false);
-			CheckedImage = theme.GetBitmap("b_toolbar.icons.17_24x24_icon_settings_hover.png", negative: false);
+			NormalImage = theme.GetBitmap("b_toolbar.icons.17_24x24_icon_settings_default.png", false);
+			CheckedImage = theme.GetBitmap("b_toolbar.icons.17_24x24_icon_settings_hover.png", false);
 		}
 
 		public override void Localize()

@@ -8,6 +8,11 @@ namespace OrderEntry2
 	/// </summary>
 	public class SpreadControlOptions : ApplicationPanelBase
 	{
+		private bool HasHandlers;
+		private bool HasBidHandler;
+		private bool HasAskHandler;
+		private bool HasSellHandler;
+
 		public SpreadControlOptions()
 		{
 			HasHandlers = false;

@@ -23,7 +23,7 @@ namespace OrderEntry2
         /// </summary>
         public TextButtonBox()
         {
-            dragDropGuid = GuidFactory.__nd271244bfa04d6a51a496c79();
+            dragDropGuid = GuidFactory.NewGuid();
             InitializeComponent();
         }
 

@@ -36,6 +36,7 @@ namespace Positions
   using Screens;
   using __nc3ca25a93c7434f8a9ab41bd;
   using Utils = com.TalnoNor.Trading.util.Utils;
+  using TableRow = QuickTableControls.TableRow;
 
   /// <summary>
   /// Lists one row per account asset balance plus a total row. In the reporting plugin the panel is

@@ -12,6 +12,7 @@ using App.Panels;
 using OrderEntry2;
 using QuickTableControls;
 using Screens;
+using TableRow = QuickTableControls.TableRow;
 
 namespace Positions
 {

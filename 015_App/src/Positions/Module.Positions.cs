@@ -21,6 +21,7 @@ namespace Positions
     using com.TalnoNor.Trading.cache.Positions;
     using com.TalnoNor.Trading.util;
     using Keys = System.Windows.Forms.Keys;
+    using PositionRow = Accounts.PositionRow;
 
     [ScreenName("PositionsPanel")]
     public partial class PositionsPanel : ApplicationPanelBase

@@ -16,6 +16,7 @@ using OrderEntry2;
 using QuickTableControls;
 using Resources;
 using Screens;
+using TableRow = QuickTableControls.TableRow;
 
 namespace Positions
 {
@@ -38,7 +39,7 @@ namespace Positions
 				var position = marketPositions[index];
 				// Strict less-than keeps the first of equal ticks: with created ticks 5, 9, 9 the
 				// item at index 1 is chosen.
-				if (latestPosition.GetCreatedDate().Ticks < position.GetCreatedDate().Ticks)
+				if (latestPosition.GetCreationTime().Ticks < position.GetCreationTime().Ticks)
 					latestPosition = position;
 			}
 			// Cancel type 8 goes with an explicit id list; the by-instrument path below uses type

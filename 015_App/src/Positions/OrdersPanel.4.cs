@@ -148,7 +148,7 @@ namespace Positions
                                     // list can be shorter than the selection, or empty.
                                     if (b != null)
                                     {
-                                        selectedOrderIDs.Add(b.GetOrderId());
+                                        selectedOrderIDs.Add(b.GetId());
                                     }
                                 }
                                 SubmitOrderAction(8, null, null, selectedOrderIDs, GetFilterList(), ShowOrderError, PlacedFrom.OrderBook);

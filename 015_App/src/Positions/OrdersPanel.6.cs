@@ -19,6 +19,7 @@ using QuickTableControls;
 using Resources;
 using Routing;
 using Screens;
+using TableRow = QuickTableControls.TableRow;
 
 namespace Positions
 {
@@ -40,7 +41,7 @@ namespace Positions
             foreach (OrderTableModel row in arrayList)
             {
                 var order = row.CurrentOrder;
-                if (order.IsSLOrder || order.IsTPOrder || (order.GetOrdType() == 10031 && order.getStopOrderType() != "-1" && order.getStopOrderType() != ""))
+                if (order.IsSLOrder || order.IsTPOrder || (order.GetOrderType() == 10031 && order.getStopOrderType() != "-1" && order.getStopOrderType() != ""))
                 {
                     return ValidationResult.PlainMessage("Selected no SLTP order");
                 }
@@ -398,7 +399,7 @@ namespace Positions
 			// and a stored price of 1.1950, side 10001 sends 0.0050, while the other side sends
 			// -0.0050. The result is then converted through convertCurrency with the order's
 			// currency code and account.
-			if (order.GetOrdType() == 10034)
+			if (order.GetOrderType() == 10034)
 			{
 				double num2 = 0.0;
 				if (tradeOrder.GetSide() == 10000)
@@ -422,7 +423,7 @@ namespace Positions
 			OrderRouter orderRouter = tradeOrder.GetConnection().GetOrderRouter();
 			// A valid-until date is only passed for duration 11003. Every other duration sends
 			// DateTime.MinValue.
-			var request = OrderRouter.CreateModifyRequest(tradeOrder.GetOrderId(), tradeOrder.Instrument, tradeOrder.GetQty(), order.GetOrdType(), order.GetDurationInt(), num, order.GetStopPrice(), boundTo, tradeOrder.GetAccount(), tradeOrder.GetSide(), ModifyCallback, order.GetDurationInt() == 11003 ? order.GetValidUntilDate() : DateTime.MinValue, order.IsSLOrder || order.IsTPOrder, PlacedFrom.DRAG_MODIFY, -1.0, null, null, null, null, order.GetConditionOrder());
+			var request = OrderRouter.CreateModifyRequest(tradeOrder.GetOrderId(), tradeOrder.Instrument, tradeOrder.GetQty(), order.GetOrderType(), order.GetTimeInForce(), num, order.GetStopPrice(), boundTo, tradeOrder.GetAccount(), tradeOrder.GetSide(), ModifyCallback, order.GetTimeInForce() == 11003 ? order.GetExpirationDate() : DateTime.MinValue, order.IsSLOrder || order.IsTPOrder, PlacedFrom.DRAG_MODIFY, -1.0, null, null, null, null, order.GetConditionOrder());
 			orderRouter.SendModify(request);
 		}
 

@@ -10,6 +10,7 @@ using App.Panels;
 using OrderEntry2;
 using QuickTableControls;
 using RssManagement;
+using TableRow = QuickTableControls.TableRow;
 
 namespace Positions
 {

@@ -20,6 +20,7 @@ using Resources;
 using Screens;
 using LorbeVik.Cache.Orders;
 using LorbeVik.MessageBox;
+using TableRow = QuickTableControls.TableRow;
 
 namespace Positions
 {

@@ -9,6 +9,7 @@ using System.Collections;
 using System.Windows.Forms;
 using TradeControlsBase;
 using TradeGraphics;
+using TableRow = QuickTableControls.TableRow;
 
 namespace Positions
 {

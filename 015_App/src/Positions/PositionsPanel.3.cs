@@ -91,11 +91,11 @@ namespace Positions
                             {
                                 hasTSL = true;
                             }
-                            if (pos.getProfit(true) > 0)
+                            if (pos.GetProfit(true) > 0)
                             {
                                 hasPositive = true;
                             }
-                            if (pos.getProfit(true) < 0)
+                            if (pos.GetProfit(true) < 0)
                             {
                                 hasNegative = true;
                             }
@@ -182,7 +182,7 @@ namespace Positions
                         {
                             IPosition pos = (list[0] as PositionRow).Position;
                             poss.Add(pos);
-                            string instrument = pos.getInstrument().DisplayName;
+                            string instrument = pos.GetInstrument().DisplayName;
                             closeForInstrumentToolStripButton.Text = Localizer.GetString("panels.positions.buttons.closeForInstrument") + " " + instrument;
                             reverseForInstrumentToolStripButton.Text = Localizer.GetString("panels.positions.buttons.reverseForInstrument") + " " + instrument;
                             clxForInstrumentToolStripButton.Text = Localizer.GetString("panels.positions.buttons.clxForInstrument") + " " + instrument;
@@ -209,8 +209,8 @@ namespace Positions
                     // non-empty but its first row is not a PositionRow, poss is empty, and the
                     // IndexOutOfRange exception is caught by the outer catch. The remaining
                     // buttons then stay unchanged.
-                    clxForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsInstrumentAllowed(poss[0].getInstrument(), null).isActive;
-                    closeForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsInstrumentAllowed(poss[0].getInstrument(), null).isActive;
+                    clxForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsInstrumentAllowed(poss[0].GetInstrument(), null).isActive;
+                    closeForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsInstrumentAllowed(poss[0].GetInstrument(), null).isActive;
                     reverseForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsPositionAllowed(poss[0], true, false).isActive;
                     reverseSelectedToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsInstrumentForTrading(poss.ToArray(), false).isActive;
                     closeSelectedToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsPositionForTrading(poss.ToArray(), true).isActive;
@@ -300,7 +300,7 @@ namespace Positions
         public static bool IsPositionInvalid(IPosition pos)
         {
             if (pos == null ||
-                pos.getInstrument() == null ||
+                pos.GetInstrument() == null ||
                 pos.getPortfolio() == null ||
                 AccountFilterEvaluator.IsInstrumentForTrading(new IPosition[] { pos }, false).isActive)
                 return true;
@@ -590,7 +590,7 @@ namespace Positions
                     List<string> positionIds = new List<string>();
                     for (int i = 0; i < list.Count; i++)
                     {
-                        positionIds.Add((list[i] as PositionRow).Position.getPositionId());
+                        positionIds.Add((list[i] as PositionRow).Position.GetPositionId());
                     }
                     ClosePositionsByMode(TradeActionKind.CLOSE_SELECTED, null, positionIds, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, FeatureToggles);
                 }
@@ -624,7 +624,7 @@ namespace Positions
                 ArrayList list = PositionStore.sortedPos;
                 if (list.Count > 0 && list[0] is PositionRow)
                 {
-                    ClosePositionsByMode(TradeActionKind.CLOSE_ALL_BY_INSTRUMENT, (list[0] as PositionRow).Position.getInstrument(), null, needCancelOrders, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+                    ClosePositionsByMode(TradeActionKind.CLOSE_ALL_BY_INSTRUMENT, (list[0] as PositionRow).Position.GetInstrument(), null, needCancelOrders, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
                 }
             }
         }

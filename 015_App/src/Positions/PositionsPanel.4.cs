@@ -15,6 +15,7 @@ using Messages;
 using OrderEntry2;
 using QuickTableControls;
 using AppContext = Core2.AppContext;
+using TableRow = QuickTableControls.TableRow;
 
 namespace Positions
 {
@@ -122,7 +123,7 @@ namespace Positions
                                 container.Account = pItPosition.GetAccount();
                                 container.SetTradable(pItPosition.Tradable);
                                 container.SetInstrumentDescription(pItPosition.GetInstrument().InstrumentDescription);
-                                container.SetId(pItPosition.GetId());
+                                container.SetId(pItPosition.GetPositionId());
                                 container.SetProductType(Utils.GetDefaultProductType(pItPosition.GetAccount(), pItPosition.GetInstrument()));
                                 tOrders.Add(container);
                             }
@@ -306,7 +307,7 @@ namespace Positions
                 ids.Clear();
                 for (var i = 0; i < listClosePos.Count; i++)
                 {
-                    ids.Add(listClosePos[i].GetId());
+                    ids.Add(listClosePos[i].GetPositionId());
                 }
             }
             catch (Exception ex)

@@ -22,6 +22,10 @@ namespace Positions
     using System;
     using System.Collections;
     using System.Threading.Tasks;
+    using TableRow = QuickTableControls.TableRow;
+    using PositionRow = Accounts.PositionRow;
+    using AdvancedMessageBox = OrderEntry2.AdvancedMessageBox;
+    using BasePosition = OrderTypes.Position2;
 
     [Controls2.ScreenName("PositionsPanel")]
     public partial class PositionsPanel : ApplicationPanelBase

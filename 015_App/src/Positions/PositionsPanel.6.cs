@@ -16,6 +16,8 @@ using DateSelector;
 using Instruments2;
 using OrderEntry2;
 using Screens;
+using PositionRow = Accounts.PositionRow;
+using TradePosition = OrderTypes.Position2;
 
 namespace Positions
 {

@@ -12,6 +12,7 @@ using QuickTableControls;
 using Resources;
 using com.TalnoNor.Trading.util;
 using ListPos = System.Collections.Generic.List<Instruments2.IPosition>;
+using TableRow = QuickTableControls.TableRow;
 
 namespace Positions
 {

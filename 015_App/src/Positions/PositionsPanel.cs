@@ -21,6 +21,7 @@ using OrderEntry2;
 using QuickTableControls;
 using Resources;
 using RssManagement;
+using TableRow = QuickTableControls.TableRow;
 
 namespace Positions
 {

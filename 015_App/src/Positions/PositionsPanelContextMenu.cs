@@ -19,6 +19,7 @@ using Instruments2;
 using OrderEntry2;
 using Resources;
 using Screens;
+using PositionRow = Accounts.PositionRow;
 
 namespace Positions
 {

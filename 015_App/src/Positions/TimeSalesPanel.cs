@@ -25,6 +25,7 @@ using AccountLookup;
 using App.Panels;
 using FormActivation;
 using Data2;
+using TableRow = QuickTableControls.TableRow;
 #endregion
 
 namespace Positions

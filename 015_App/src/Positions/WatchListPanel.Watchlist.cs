@@ -31,6 +31,7 @@ using System.Windows.Forms;
 using System.Xml;
 using TableEnums;
 using LorbeVik.Cache.Instruments;
+using TableRow = QuickTableControls.TableRow;
 
 namespace Positions
 {

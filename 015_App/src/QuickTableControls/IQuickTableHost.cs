@@ -1,7 +1,9 @@
 namespace QuickTableControls
 {
-    /// <summary>A table another table can be assigned to (AssignedTable), e.g. the bids of the asks.</summary>
+    /// <summary>A table (the panels' GetColumns): another table can be assigned to it (AssignedTable), and it gives its rows for an export.</summary>
     public interface IQuickTableHost
     {
+        /// <summary>The shown rows as text, with the headers (for an export or a printed report).</summary>
+        DataTableResult GetExportDataTable(System.Collections.Generic.List<int> visibleColumns = null, bool reverseRows = false);
     }
 }

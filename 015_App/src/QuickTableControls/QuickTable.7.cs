@@ -917,9 +917,9 @@ namespace QuickTableControls
             {
                 // Column widths must be recalculated on the UI thread. When marshalled, this call
                 // blocks until that work finishes and then returns.
-                if (IsHandleCreated && InvokeRequired)
+                if (ComboBoxHelper.UiThreadControl != null && ComboBoxHelper.UiThreadControl.InvokeRequired)
                 {
-                    Invoke(new MethodInvoker(RecalculateColumnWidths));
+                    ComboBoxHelper.UiThreadControl.Invoke(new MethodInvoker(RecalculateColumnWidths));
                     return;
                 }
                 RecalculateColumnWidths();

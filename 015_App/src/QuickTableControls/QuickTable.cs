@@ -809,7 +809,7 @@ namespace QuickTableControls
 			SetStyle(ControlStyles.OptimizedDoubleBuffer, value: true);
 			SetStyle(ControlStyles.AllPaintingInWmPaint, value: true);
 			columnMenu = new ChartActionToolStrip();
-			columnMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
+			columnMenu.Renderer = MenuRenderer.Current2();
 			columnMenu.ItemClicked += OnColumnMenuItemClicked;
 			columnMenu.Opening += OnColumnMenuOpening;
 			columnMenu.Closing += OnDropDownClosing;
@@ -870,7 +870,7 @@ namespace QuickTableControls
 			AppContext2.Current2().AddThemeChangedHandler(new AppHost.ThemeChangedHandler(LoadThemeResources));
 		}
 
-		public void ShowTooltip(string newToolTip, Rectangle tooltipArea = default(Rectangle), AdvancedControls.TooltipPlacement direction = AdvancedControls.TooltipPlacement.Bottom)
+		public void ShowTooltip(string newToolTip, Rectangle tooltipArea = default(Rectangle), TooltipDirection2 direction = TooltipDirection2.Below)
 		{
 			// The tooltip is shown again only when the text or the area changes, so repeated mouse
 			// moves over the same cell don't restart it. It is shown with the values 40000 and

@@ -34,6 +34,12 @@ namespace QuickTableControls
 
         public string DataField { get; set; }
 
+        /// <summary>The column's name (its key in the saved layout).</summary>
+        public string ColumnName
+        {
+            get { return name; }
+        }
+
         public string Description { get; set; }
 
         public bool HeaderChanged { get; set; }

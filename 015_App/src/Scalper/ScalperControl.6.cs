@@ -13,6 +13,7 @@ using OrderProcessing;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
+using AppContext = Core2.AppContext;
 
 namespace Scalper
 {

@@ -95,7 +95,7 @@ namespace Screens
 					// The stored flag has the opposite meaning to warningIfTwoOrdersIsIdentical,
 					// so the current value is negated to form the default and the result is
 					// negated back. With the key missing the value stays as it was.
-					Utils.warningIfTwoOrdersIsIdentical = !(bool)PropertyItem.ValueOf(properties, "general.WarnIfWrongOrderParam", !Utils.warningIfTwoOrdersIsIdentical);
+					Utils.warningIfTwoOrdersIsIdentical = !(bool)PropertyItem.GetPropertyValue(properties, "general.WarnIfWrongOrderParam", !Utils.warningIfTwoOrdersIsIdentical);
 					PropertyItem i = PropertyItem.Find(properties, "general.WarnIfTodayVolumeExeed");
 					if (i != null)
 					{
@@ -137,10 +137,10 @@ namespace Screens
 						Utils.permissibleManualPriceDeviation = (double)((RoundingSetting)i.GetValue()).Value;
 					}
 					OrderTicketSettings.Load(properties);
-					Utils.overnightMargin_Notification = (bool)PropertyItem.ValueOf(properties, "general.OvernightMarginNotificationMessage", Utils.overnightMargin_Notification);
-					Utils.showInstrumentHalt = (bool)PropertyItem.ValueOf(properties, "general.ShowInstrumentHalt", Utils.showInstrumentHalt);
-					Utils.isShowConfirms = (bool)PropertyItem.ValueOf(properties, "property.general.showConfirms", Utils.isShowConfirms);
-					session.TradingSystem().SetLotsVisible((bool)PropertyItem.ValueOf(properties, "property.general.showLotsFX", session.TradingSystem().IsLotsVisible()));
+					Utils.overnightMargin_Notification = (bool)PropertyItem.GetPropertyValue(properties, "general.OvernightMarginNotificationMessage", Utils.overnightMargin_Notification);
+					Utils.showInstrumentHalt = (bool)PropertyItem.GetPropertyValue(properties, "general.ShowInstrumentHalt", Utils.showInstrumentHalt);
+					Utils.isShowConfirms = (bool)PropertyItem.GetPropertyValue(properties, "property.general.showConfirms", Utils.isShowConfirms);
+					session.TradingSystem().SetLotsVisible((bool)PropertyItem.GetPropertyValue(properties, "property.general.showLotsFX", session.TradingSystem().IsLotsVisible()));
 					i = PropertyItem.Find(properties, "property.general.defaultSymbol");
 					if (i != null && i.GetValue() is InstrumentDescription)
 					{
@@ -155,29 +155,29 @@ namespace Screens
 							PositionSizeCalculator.positionSizeInfoShown = (bool)value;
 						}
 					}
-					Utils.diskSpaceLimit = (string)PropertyItem.ValueOf(properties, "property.general.DiskSpaceLimit", Utils.diskSpaceLimit);
+					Utils.diskSpaceLimit = (string)PropertyItem.GetPropertyValue(properties, "property.general.DiskSpaceLimit", Utils.diskSpaceLimit);
 					session.SetProjectPaths(ProjectPaths.Current());
-					Utils.SetSLTPOffsetMode((bool)PropertyItem.ValueOf(properties, "property.sltpOffsetMode", Utils.GetSltpOffsetMode()));
+					Utils.SetSLTPOffsetMode((bool)PropertyItem.GetPropertyValue(properties, "property.sltpOffsetMode", Utils.GetSltpOffsetMode()));
 					// Convert.ToInt32 accepts an enum or a boxed number, so the default may be the
 					// current OffsetModeView. Percent falls back to Ticks whenever PriceCalculator
 					// reports percent offsets as unavailable.
-					OffsetModeView num = (OffsetModeView)Convert.ToInt32(PropertyItem.ValueOf(properties, "property.OffsetMode", Utils.offsetModeView));
+					OffsetModeView num = (OffsetModeView)Convert.ToInt32(PropertyItem.GetPropertyValue(properties, "property.OffsetMode", Utils.offsetModeView));
 					if (!PriceCalculator.IsPercentOffsetAvailable() && num == OffsetModeView.Percent)
 					{
 						num = OffsetModeView.Ticks;
 					}
 					Utils.offsetModeView = num;
-					Utils.percentDefaultValue = (int)PropertyItem.ValueOf(properties, "property.defaultValueSLTP", Utils.percentDefaultValue);
-					session.TradingSystem().ChangeTimeZone((string)PropertyItem.ValueOf(properties, "CurrentTimeZone", session.TradingSystem().GetTimeZoneId()));
-					ScriptConsoleVersionForm.lastPath = (string)PropertyItem.ValueOf(properties, "ScriptConsoleVersion.lastPath");
+					Utils.percentDefaultValue = (int)PropertyItem.GetPropertyValue(properties, "property.defaultValueSLTP", Utils.percentDefaultValue);
+					session.TradingSystem().ChangeTimeZone((string)PropertyItem.GetPropertyValue(properties, "CurrentTimeZone", session.TradingSystem().GetTimeZoneId()));
+					ScriptConsoleVersionForm.lastPath = (string)PropertyItem.GetPropertyValue(properties, "ScriptConsoleVersion.lastPath");
 					i = PropertyItem.Find(properties, "property.general.favoriteSymbols");
 					session.TradingSystem().SetFavoriteSymbols((i?.GetValue() != null) ? InstrumentFormatter.Deserialize(i.GetValue().ToString()) : session.TradingSystem().GetFavoriteSymbols());
-					session.TradingSystem().SetFavoriteUsers((string)PropertyItem.ValueOf(properties, "property.general.favoriteUsers", session.TradingSystem().GetFavoriteUsers()));
-					session.TradingSystem().SetFavoriteScripts((string)PropertyItem.ValueOf(properties, "property.general.favoriteScripts", session.TradingSystem().GetFavoriteScripts()));
-					Utils.OERiskDefaultValues = (string)PropertyItem.ValueOf(properties, "OERiskDefaultValues", Utils.OERiskDefaultValues);
+					session.TradingSystem().SetFavoriteUsers((string)PropertyItem.GetPropertyValue(properties, "property.general.favoriteUsers", session.TradingSystem().GetFavoriteUsers()));
+					session.TradingSystem().SetFavoriteScripts((string)PropertyItem.GetPropertyValue(properties, "property.general.favoriteScripts", session.TradingSystem().GetFavoriteScripts()));
+					Utils.OERiskDefaultValues = (string)PropertyItem.GetPropertyValue(properties, "OERiskDefaultValues", Utils.OERiskDefaultValues);
 					OrderEntry.RiskDefaults.Init(Utils.OERiskDefaultValues);
-					Utils.useStopLimitInsteadStop = (bool)PropertyItem.ValueOf(properties, "property.useStopLimitInsteadStop", Utils.useStopLimitInsteadStop);
-					Utils.stopLimitOffset = (int)PropertyItem.ValueOf(properties, "property.stopLimitOffset", Utils.stopLimitOffset);
+					Utils.useStopLimitInsteadStop = (bool)PropertyItem.GetPropertyValue(properties, "property.useStopLimitInsteadStop", Utils.useStopLimitInsteadStop);
+					Utils.stopLimitOffset = (int)PropertyItem.GetPropertyValue(properties, "property.stopLimitOffset", Utils.stopLimitOffset);
 					i = PropertyItem.Find(properties, "SLTPMappingMigrated");
 					if (i != null)
 					{
@@ -198,11 +198,11 @@ namespace Screens
 						// is forced to true at the end of this method, so settings loaded later
 						// are never migrated again.
 						migrateTriggers = !SLTPTriggerParameters.SLTPMappingMigrated;
-						SLTPTriggerParameters.TradingDefaultsTriggers.BuyTPTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.ValueOf(properties, source[0], SLTPTriggerParameters.TradingDefaultsTriggers.BuyTPTriggerNew));
-						SLTPTriggerParameters.TradingDefaultsTriggers.SellTPTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.ValueOf(properties, source[1], SLTPTriggerParameters.TradingDefaultsTriggers.SellTPTriggerNew));
-						SLTPTriggerParameters.TradingDefaultsTriggers.BuySLTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.ValueOf(properties, source[2], SLTPTriggerParameters.TradingDefaultsTriggers.BuySLTriggerNew));
-						SLTPTriggerParameters.TradingDefaultsTriggers.SellSLTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.ValueOf(properties, source[3], SLTPTriggerParameters.TradingDefaultsTriggers.SellSLTriggerNew));
-						SLTPTriggerParameters.IsVisibleInOE = (bool)PropertyItem.ValueOf(properties, "property.sltpTriggerNew", SLTPTriggerParameters.IsVisibleInOE);
+						SLTPTriggerParameters.TradingDefaultsTriggers.BuyTPTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.GetPropertyValue(properties, source[0], SLTPTriggerParameters.TradingDefaultsTriggers.BuyTPTriggerNew));
+						SLTPTriggerParameters.TradingDefaultsTriggers.SellTPTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.GetPropertyValue(properties, source[1], SLTPTriggerParameters.TradingDefaultsTriggers.SellTPTriggerNew));
+						SLTPTriggerParameters.TradingDefaultsTriggers.BuySLTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.GetPropertyValue(properties, source[2], SLTPTriggerParameters.TradingDefaultsTriggers.BuySLTriggerNew));
+						SLTPTriggerParameters.TradingDefaultsTriggers.SellSLTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.GetPropertyValue(properties, source[3], SLTPTriggerParameters.TradingDefaultsTriggers.SellSLTriggerNew));
+						SLTPTriggerParameters.IsVisibleInOE = (bool)PropertyItem.GetPropertyValue(properties, "property.sltpTriggerNew", SLTPTriggerParameters.IsVisibleInOE);
 						if (migrateTriggers)
 						{
 							SLTPTriggerParameters.TradingDefaultsTriggers.Migrate();
@@ -212,47 +212,47 @@ namespace Screens
 					// stored date two days ago becomes today at midnight, and a future date is
 					// kept as it is.
 					DateTime dateTime = Utils.currentTime().Date;
-					ExpiryValue timeInForceWrapper = PropertyItem.ValueOf(properties, "TIF") as ExpiryValue;
+					ExpiryValue timeInForceWrapper = PropertyItem.GetPropertyValue(properties, "TIF") as ExpiryValue;
 					if (timeInForceWrapper != null)
 					{
 						Utils.tif_Limit = timeInForceWrapper.TimeInForce;
 						Utils.months56_Limit = ((timeInForceWrapper.TimeStamp < dateTime) ? dateTime : timeInForceWrapper.TimeStamp);
 					}
-					timeInForceWrapper = PropertyItem.ValueOf(properties, "property.TIF_Limit_And_Stop_Limit") as ExpiryValue;
+					timeInForceWrapper = PropertyItem.GetPropertyValue(properties, "property.TIF_Limit_And_Stop_Limit") as ExpiryValue;
 					if (timeInForceWrapper != null)
 					{
 						Utils.tif_StopLimit = timeInForceWrapper.TimeInForce;
 						Utils.months56_StopLimit = ((timeInForceWrapper.TimeStamp < dateTime) ? dateTime : timeInForceWrapper.TimeStamp);
 					}
-					timeInForceWrapper = PropertyItem.ValueOf(properties, "property.TIF_Stop") as ExpiryValue;
+					timeInForceWrapper = PropertyItem.GetPropertyValue(properties, "property.TIF_Stop") as ExpiryValue;
 					if (timeInForceWrapper != null)
 					{
 						Utils.tif_Stop = timeInForceWrapper.TimeInForce;
 						Utils.months56_Stop = ((timeInForceWrapper.TimeStamp < dateTime) ? dateTime : timeInForceWrapper.TimeStamp);
 					}
-					Utils.DefaultProductType = (ProductType)PropertyItem.ValueOf(properties, "property.DefaultProductType", Utils.isMarginTrading ? ProductType.Margin : ProductType.Spot);
-					Utils.DefaultOvernightExecution = (bool)PropertyItem.ValueOf(properties, "property.DefaultOvernightExecution", Utils.DefaultOvernightExecution);
-					Utils.bindOE((bool)PropertyItem.ValueOf(properties, "property.layout.bindOE", Utils.bindOEDefaultState()));
-					Utils.useBindDetails = (bool)PropertyItem.ValueOf(properties, "property.layout.useBindDetails", Utils.useBindDetails);
-					Utils.linking = (bool)PropertyItem.ValueOf(properties, "property.layout.linking", Utils.linking);
-					Utils.specificWorkspace = (string)PropertyItem.ValueOf(properties, "property.layout.specificWorkspace", Utils.specificWorkspace);
-					Utils.setOrderCreateConfirms((bool)PropertyItem.ValueOf(properties, "property.oe.confirmOrderCreate", Utils.confirmOrderCreate()));
-					Utils.confirmOrderCancel = (bool)PropertyItem.ValueOf(properties, "property.oe.confirmOrderCancel", Utils.confirmOrderCancel);
-					Utils.confirmOrderChange = (bool)PropertyItem.ValueOf(properties, "property.oe.confirmOrderChange", Utils.confirmOrderChange);
-					Utils.confirmClosePosition = (bool)PropertyItem.ValueOf(properties, "property.oe.confirmClosePosition", Utils.confirmClosePosition);
-					Utils.confirmReversePosition = (bool)PropertyItem.ValueOf(properties, "property.oe.confirmReversePosition", Utils.confirmReversePosition);
-					Utils.confirmSendAlert = (bool)PropertyItem.ValueOf(properties, "screen.Alerts.Confirmation.Property", Utils.confirmSendAlert);
-					Utils.ConfirmOrderDelete = (bool)PropertyItem.ValueOf(properties, "oeIdeas.confirmOrderDelete", Utils.ConfirmOrderDelete);
-					Utils.ConfirmOrderPlacement = (bool)PropertyItem.ValueOf(properties, "oeIdeas.confirmOrderPlacement", Utils.ConfirmOrderPlacement);
-					DealTickets.openOnWorkspace = (bool)PropertyItem.ValueOf(properties, "property.dealTickets.openOnWorkspace", DealTickets.openOnWorkspace);
+					Utils.DefaultProductType = (ProductType)PropertyItem.GetPropertyValue(properties, "property.DefaultProductType", Utils.isMarginTrading ? ProductType.Margin : ProductType.Spot);
+					Utils.DefaultOvernightExecution = (bool)PropertyItem.GetPropertyValue(properties, "property.DefaultOvernightExecution", Utils.DefaultOvernightExecution);
+					Utils.bindOE((bool)PropertyItem.GetPropertyValue(properties, "property.layout.bindOE", Utils.bindOEDefaultState()));
+					Utils.useBindDetails = (bool)PropertyItem.GetPropertyValue(properties, "property.layout.useBindDetails", Utils.useBindDetails);
+					Utils.linking = (bool)PropertyItem.GetPropertyValue(properties, "property.layout.linking", Utils.linking);
+					Utils.specificWorkspace = (string)PropertyItem.GetPropertyValue(properties, "property.layout.specificWorkspace", Utils.specificWorkspace);
+					Utils.setOrderCreateConfirms((bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmOrderCreate", Utils.confirmOrderCreate()));
+					Utils.confirmOrderCancel = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmOrderCancel", Utils.confirmOrderCancel);
+					Utils.confirmOrderChange = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmOrderChange", Utils.confirmOrderChange);
+					Utils.confirmClosePosition = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmClosePosition", Utils.confirmClosePosition);
+					Utils.confirmReversePosition = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmReversePosition", Utils.confirmReversePosition);
+					Utils.confirmSendAlert = (bool)PropertyItem.GetPropertyValue(properties, "screen.Alerts.Confirmation.Property", Utils.confirmSendAlert);
+					Utils.ConfirmOrderDelete = (bool)PropertyItem.GetPropertyValue(properties, "oeIdeas.confirmOrderDelete", Utils.ConfirmOrderDelete);
+					Utils.ConfirmOrderPlacement = (bool)PropertyItem.GetPropertyValue(properties, "oeIdeas.confirmOrderPlacement", Utils.ConfirmOrderPlacement);
+					DealTickets.openOnWorkspace = (bool)PropertyItem.GetPropertyValue(properties, "property.dealTickets.openOnWorkspace", DealTickets.openOnWorkspace);
 					// When the localized default key exists, the margin ticket follows
 					// openOnWorkspace; otherwise it defaults to true.
 					bool flag = Localizer.HasKey("property.dealTickets.openMarginOnWorkspace.Default") ? DealTickets.openOnWorkspace : true;
-					DealTickets.openMarginOnWorkspace = (bool)PropertyItem.ValueOf(properties, "property.dealTickets.openMarginOnWorkspace", flag);
-					Utils.showInApplicationTray = (bool)PropertyItem.ValueOf(properties, "property.dealTickets.showInApplicationTray", Utils.showInApplicationTray);
-					ProductsPanel.showConfirmations = (bool)PropertyItem.ValueOf(properties, "property.dealTickets.showInformationMessageSubscribeUnsubscribe", ProductsPanel.showConfirmations);
-					CopyTradingSettings.SetShowConfirmationLabel((bool)PropertyItem.ValueOf(properties, "panel.CopyTrading.ShowConfirmationLabel", CopyTradingSettings.IsShowConfirmationLabel()));
-					object value3 = PropertyItem.ValueOf(properties, "routing.account", Utils.routingAccount);
+					DealTickets.openMarginOnWorkspace = (bool)PropertyItem.GetPropertyValue(properties, "property.dealTickets.openMarginOnWorkspace", flag);
+					Utils.showInApplicationTray = (bool)PropertyItem.GetPropertyValue(properties, "property.dealTickets.showInApplicationTray", Utils.showInApplicationTray);
+					ProductsPanel.showConfirmations = (bool)PropertyItem.GetPropertyValue(properties, "property.dealTickets.showInformationMessageSubscribeUnsubscribe", ProductsPanel.showConfirmations);
+					CopyTradingSettings.SetShowConfirmationLabel((bool)PropertyItem.GetPropertyValue(properties, "panel.CopyTrading.ShowConfirmationLabel", CopyTradingSettings.IsShowConfirmationLabel()));
+					object value3 = PropertyItem.GetPropertyValue(properties, "routing.account", Utils.routingAccount);
 					// Older settings keep the routing account as a string, newer ones as a list of
 					// accounts. From a list only the first account's login is kept, and any other
 					// type leaves the value unchanged.
@@ -264,19 +264,19 @@ namespace Screens
 					{
 						Utils.routingAccount = Account.GetFirstAccount((List<Account>)value3).AccountLogin;
 					}
-					Utils.routingOrderType = (string)PropertyItem.ValueOf(properties, "property.routing.orderType", Utils.routingOrderType);
-					Utils.routingExpiration = (string)PropertyItem.ValueOf(properties, "routing.expiration", Utils.routingExpiration);
-					Utils.routingPlacement = (string)PropertyItem.ValueOf(properties, "routing.placement", Utils.routingPlacement);
-					Utils.routingClosing = (string)PropertyItem.ValueOf(properties, "routing.closing", Utils.routingClosing);
-					Utils.warnRunningStrategy = (bool)PropertyItem.ValueOf(properties, "property.tsl.warnRunningStrategy", Utils.warnRunningStrategy);
-					Utils.warnIfQuantityToCloseMoreThanMaxLot = (bool)PropertyItem.ValueOf(properties, "general.WarnIfQuantityToCloseMoreThanMaxLot", Utils.warnIfQuantityToCloseMoreThanMaxLot);
-					LeverageSettings.SetShowWarning((bool)PropertyItem.ValueOf(properties, "general.WarnLeverageUsage", LeverageSettings.IsShowWarning()));
-					CopyTradingSettings.SetShowWarning((bool)PropertyItem.ValueOf(properties, "panel.CopyTrading.Warning.Settings.Text", CopyTradingSettings.IsShowWarning()));
-					CopyTradingSettings.SetShowAfterReloginWarning((bool)PropertyItem.ValueOf(properties, "panel.CopyTrading.Warning.AfterRelogin.Settings.Text", CopyTradingSettings.IsShowAfterReloginWarning()));
-					Core2.OffMarketWarning.SetNeedToShow((bool)PropertyItem.ValueOf(properties, "settings.warning.offmarket.text", Core2.OffMarketWarning.IsNeedToShow()));
-					Utils.showFullMarginInOE = (bool)PropertyItem.ValueOf(properties, "property.oe.showFullMarginInOE", Utils.showFullMarginInOE);
-					Utils.oneClickTrading = (bool)PropertyItem.ValueOf(properties, "property.matrixOneClickTrading", Utils.oneClickTrading);
-					Utils.scrollToCenterByTrade = (bool)PropertyItem.ValueOf(properties, "property.matrixScrollToCenterByTrade", Utils.scrollToCenterByTrade);
+					Utils.routingOrderType = (string)PropertyItem.GetPropertyValue(properties, "property.routing.orderType", Utils.routingOrderType);
+					Utils.routingExpiration = (string)PropertyItem.GetPropertyValue(properties, "routing.expiration", Utils.routingExpiration);
+					Utils.routingPlacement = (string)PropertyItem.GetPropertyValue(properties, "routing.placement", Utils.routingPlacement);
+					Utils.routingClosing = (string)PropertyItem.GetPropertyValue(properties, "routing.closing", Utils.routingClosing);
+					Utils.warnRunningStrategy = (bool)PropertyItem.GetPropertyValue(properties, "property.tsl.warnRunningStrategy", Utils.warnRunningStrategy);
+					Utils.warnIfQuantityToCloseMoreThanMaxLot = (bool)PropertyItem.GetPropertyValue(properties, "general.WarnIfQuantityToCloseMoreThanMaxLot", Utils.warnIfQuantityToCloseMoreThanMaxLot);
+					LeverageSettings.SetShowWarning((bool)PropertyItem.GetPropertyValue(properties, "general.WarnLeverageUsage", LeverageSettings.IsShowWarning()));
+					CopyTradingSettings.SetShowWarning((bool)PropertyItem.GetPropertyValue(properties, "panel.CopyTrading.Warning.Settings.Text", CopyTradingSettings.IsShowWarning()));
+					CopyTradingSettings.SetShowAfterReloginWarning((bool)PropertyItem.GetPropertyValue(properties, "panel.CopyTrading.Warning.AfterRelogin.Settings.Text", CopyTradingSettings.IsShowAfterReloginWarning()));
+					Core2.OffMarketWarning.SetNeedToShow((bool)PropertyItem.GetPropertyValue(properties, "settings.warning.offmarket.text", Core2.OffMarketWarning.IsNeedToShow()));
+					Utils.showFullMarginInOE = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.showFullMarginInOE", Utils.showFullMarginInOE);
+					Utils.oneClickTrading = (bool)PropertyItem.GetPropertyValue(properties, "property.matrixOneClickTrading", Utils.oneClickTrading);
+					Utils.scrollToCenterByTrade = (bool)PropertyItem.GetPropertyValue(properties, "property.matrixScrollToCenterByTrade", Utils.scrollToCenterByTrade);
 					cv.SoundPlayer.LoadSettings(properties);
 					// Under WOS the language may only change while WOS is offline. ApplyLanguage
 					// is called only when the saved language differs from the current one.
@@ -303,11 +303,11 @@ namespace Screens
 					// The lock is toggled through the action dispatcher, not set directly, and
 					// only when the saved state differs from the current one. With the key missing
 					// the values compare equal and nothing runs.
-					if ((bool)PropertyItem.ValueOf(properties, "general.lockTrading", Utils.isTradingLocked()) != Utils.isTradingLocked())
+					if ((bool)PropertyItem.GetPropertyValue(properties, "general.lockTrading", Utils.isTradingLocked()) != Utils.isTradingLocked())
 					{
 						await ActionRegistry.ActionDispatcher.Execute("ENVIROMENT_LOCKTRADING", "0");
 					}
-					_ = (string)PropertyItem.ValueOf(properties, "style");
+					_ = (string)PropertyItem.GetPropertyValue(properties, "style");
 					i = PropertyItem.Find(properties, "AccountLinkingEnabled");
 					if (i != null && (bool)i.GetValue())
 					{
@@ -356,7 +356,7 @@ namespace Screens
 					{
 						// The saved state is only used to mark the window as maximized; it never
 						// applies Minimized or Normal here.
-						FormWindowState formWindowState = (FormWindowState)PropertyItem.ValueOf(properties, "property.windowState", WindowState);
+						FormWindowState formWindowState = (FormWindowState)PropertyItem.GetPropertyValue(properties, "property.windowState", WindowState);
 						if (formWindowState == FormWindowState.Maximized)
 						{
 							maximized = true;
@@ -365,10 +365,10 @@ namespace Screens
 					catch
 					{
 					}
-					int num2 = (int)PropertyItem.ValueOf(properties, "x", Left);
-					int num3 = (int)PropertyItem.ValueOf(properties, "y", Top);
-					int num4 = (int)PropertyItem.ValueOf(properties, "w", Width);
-					int num5 = (int)PropertyItem.ValueOf(properties, "h", Height);
+					int num2 = (int)PropertyItem.GetPropertyValue(properties, "x", Left);
+					int num3 = (int)PropertyItem.GetPropertyValue(properties, "y", Top);
+					int num4 = (int)PropertyItem.GetPropertyValue(properties, "w", Width);
+					int num5 = (int)PropertyItem.GetPropertyValue(properties, "h", Height);
 					int num6 = 0;
 					int num7 = 0;
 					int num8 = 0;
@@ -425,15 +425,15 @@ namespace Screens
 				}
 				try
 				{
-					Utils.saveloadOffline = (bool)PropertyItem.ValueOf(properties, "property.saveloadOffline", Utils.saveloadOffline);
-					session.AccountData.AccountGroups().Load((string)PropertyItem.ValueOf(properties, "property.general.accountgroups", session.AccountData.AccountGroups().Serialize()));
+					Utils.saveloadOffline = (bool)PropertyItem.GetPropertyValue(properties, "property.saveloadOffline", Utils.saveloadOffline);
+					session.AccountData.AccountGroups().Load((string)PropertyItem.GetPropertyValue(properties, "property.general.accountgroups", session.AccountData.AccountGroups().Serialize()));
 				}
 				catch (Exception)
 				{
 				}
 				try
 				{
-					object value5 = PropertyItem.ValueOf(properties, "property.general.multiSymbols", session.AccountData.MultiSymbols().DefaultValue());
+					object value5 = PropertyItem.GetPropertyValue(properties, "property.general.multiSymbols", session.AccountData.MultiSymbols().DefaultValue());
 					List<MultiSymbolItem> list = null;
 					if (value5 is List<MultiSymbolItem>)
 					{
@@ -470,12 +470,12 @@ namespace Screens
 				}
 				try
 				{
-					Utils.isAbbreviateVolumes = (bool)PropertyItem.ValueOf(properties, "property.isAbbreviateVolumes", Utils.isAbbreviateVolumes);
-					ToolTipSettings.showToolTips = (bool)PropertyItem.ValueOf(properties, "property.isShowToolTips", ToolTipSettings.showToolTips);
-					Utils.RoundAvgPrice = (bool)PropertyItem.ValueOf(properties, "property.IsRoundedAvgPrice", Utils.RoundAvgPrice);
-					Utils.showCommissionsOE = (bool)PropertyItem.ValueOf(properties, "property.showCommissionsOE", Utils.showCommissionsOE);
-					Utils.showLevel2OE = (bool)PropertyItem.ValueOf(properties, "property.showLevel2OE", Utils.showLevel2OE);
-					ChartProperties.rangeHeight = (int)PropertyItem.ValueOf(properties, "property.chartProp.rangeHeight", ChartProperties.rangeHeight);
+					Utils.isAbbreviateVolumes = (bool)PropertyItem.GetPropertyValue(properties, "property.isAbbreviateVolumes", Utils.isAbbreviateVolumes);
+					ToolTipSettings.showToolTips = (bool)PropertyItem.GetPropertyValue(properties, "property.isShowToolTips", ToolTipSettings.showToolTips);
+					Utils.RoundAvgPrice = (bool)PropertyItem.GetPropertyValue(properties, "property.IsRoundedAvgPrice", Utils.RoundAvgPrice);
+					Utils.showCommissionsOE = (bool)PropertyItem.GetPropertyValue(properties, "property.showCommissionsOE", Utils.showCommissionsOE);
+					Utils.showLevel2OE = (bool)PropertyItem.GetPropertyValue(properties, "property.showLevel2OE", Utils.showLevel2OE);
+					ChartProperties.rangeHeight = (int)PropertyItem.GetPropertyValue(properties, "property.chartProp.rangeHeight", ChartProperties.rangeHeight);
 					PropertyItem properties2 = PropertyItem.Find(properties, "property.backgroundSymbolsOpacity");
 					if (properties2 != null)
 					{
@@ -494,21 +494,21 @@ namespace Screens
 				}
 				try
 				{
-					Utils.DefaultNumRowsInMarketDepth = (int)PropertyItem.ValueOf(properties, "property.defRowsInMarketDepth", Utils.DefaultNumRowsInMarketDepth);
-					Utils.syncCrossHair = (bool)PropertyItem.ValueOf(properties, "property.synhronizeCursor", Utils.syncCrossHair);
-					Utils.defaultPeriodControlValues = (string)PropertyItem.ValueOf(properties, "property.chartPeriodDefaultValues", Utils.defaultPeriodControlValues);
+					Utils.DefaultNumRowsInMarketDepth = (int)PropertyItem.GetPropertyValue(properties, "property.defRowsInMarketDepth", Utils.DefaultNumRowsInMarketDepth);
+					Utils.syncCrossHair = (bool)PropertyItem.GetPropertyValue(properties, "property.synhronizeCursor", Utils.syncCrossHair);
+					Utils.defaultPeriodControlValues = (string)PropertyItem.GetPropertyValue(properties, "property.chartPeriodDefaultValues", Utils.defaultPeriodControlValues);
 					PeriodDefaults.Load(Utils.defaultPeriodControlValues);
 				}
 				catch (Exception)
 				{
 				}
-				Utils.useSellBuy = (bool)PropertyItem.ValueOf(properties, "property.cellscin.useSellBuy", Utils.useSellBuy);
-				Utils.autoHideQuickOE = (bool)PropertyItem.ValueOf(properties, "HideQuickOE", Utils.autoHideQuickOE);
-				Utils.login = (string)PropertyItem.ValueOf(properties, "kbLogin", Utils.login);
-				Utils.password = (string)PropertyItem.ValueOf(properties, "kbPassword", Utils.password);
-				Utils.SSPLogin = (string)PropertyItem.ValueOf(properties, "property.ScriptServerLogin", Utils.SSPLogin);
-				Utils.SSPPassword = (string)PropertyItem.ValueOf(properties, "property.ScriptServerPassword", Utils.SSPPassword);
-				SettingsSnapshot.isSent = (bool)PropertyItem.ValueOf(properties, "IsSendedGeneralSettingsSnapshot", SettingsSnapshot.isSent);
+				Utils.useSellBuy = (bool)PropertyItem.GetPropertyValue(properties, "property.cellscin.useSellBuy", Utils.useSellBuy);
+				Utils.autoHideQuickOE = (bool)PropertyItem.GetPropertyValue(properties, "HideQuickOE", Utils.autoHideQuickOE);
+				Utils.login = (string)PropertyItem.GetPropertyValue(properties, "kbLogin", Utils.login);
+				Utils.password = (string)PropertyItem.GetPropertyValue(properties, "kbPassword", Utils.password);
+				Utils.SSPLogin = (string)PropertyItem.GetPropertyValue(properties, "property.ScriptServerLogin", Utils.SSPLogin);
+				Utils.SSPPassword = (string)PropertyItem.GetPropertyValue(properties, "property.ScriptServerPassword", Utils.SSPPassword);
+				SettingsSnapshot.isSent = (bool)PropertyItem.GetPropertyValue(properties, "IsSendedGeneralSettingsSnapshot", SettingsSnapshot.isSent);
 				// These run only when the main block did not throw, since an exception there jumps
 				// straight to the outer catch.
 				infoToolStrip?.callBack(properties);
@@ -569,7 +569,7 @@ namespace Screens
 					RefreshPanelBounds();
 				}
 			}
-			isAlgoTraderVisible = (bool)PropertyItem.ValueOf(properties, "AlgoTraderVisible", false);
+			isAlgoTraderVisible = (bool)PropertyItem.GetPropertyValue(properties, "AlgoTraderVisible", false);
 			// The algo trader properties are captured only once per process, from the first
 			// settings list; later calls leave them as they are.
 			if (RssManagement.AppContext.algoTraderProperties == null)
@@ -650,7 +650,7 @@ namespace Screens
 			{
 				Utils.showLanguageSelectorOnLogin = (bool)obj2.GetValue();
 			}
-			Utils.hideTradingIdeasPopup = (bool)PropertyItem.ValueOf(properties, "hideTradingIdeasPopup", Utils.hideTradingIdeasPopup);
+			Utils.hideTradingIdeasPopup = (bool)PropertyItem.GetPropertyValue(properties, "hideTradingIdeasPopup", Utils.hideTradingIdeasPopup);
 			obj2 = PropertyItem.Find(properties, "AppInstallId");
 			if (obj2 != null)
 			{

@@ -13,5 +13,18 @@ namespace TableAlerts
 
         /// <summary>Localization key of the alert's name, for built-in alerts.</summary>
         public string NameKey { get; set; }
+
+        /// <summary>The filter is on (the alert's Enabled2).</summary>
+        public bool IsActive
+        {
+            get { return Enabled2; }
+            set { Enabled2 = value; }
+        }
+
+        /// <summary>The filter is on: the table's rows narrow to it.</summary>
+        public bool IsSet
+        {
+            get { return Enabled2; }
+        }
     }
 }

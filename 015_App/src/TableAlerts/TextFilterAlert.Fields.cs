@@ -4,5 +4,18 @@ namespace TableAlerts
     public partial class TextFilterAlert
     {
         private readonly QuickTableControls.QuickTable cxp;
+
+        /// <summary>The filter is on (the alert's Enabled2).</summary>
+        public bool IsActive
+        {
+            get { return Enabled2; }
+            set { Enabled2 = value; }
+        }
+
+        /// <summary>The filter is on: the table's rows narrow to it.</summary>
+        public bool IsSet
+        {
+            get { return Enabled2; }
+        }
     }
 }

@@ -20,6 +20,24 @@ namespace AdvancedControls
         down = Bottom,
         left = Left,
         right = Right,
-        defaultloc = Auto
+        defaultloc = Auto,
+
+        // The names the panels of 015 use for the same sides.
+        Up = Top,
+        NORTH = Top,
+        TopLeft = Top,
+        Down = Bottom,
+        Below = Bottom,
+        BOTTOM = Bottom,
+        BOTTOM_RIGHT = Bottom,
+        BottomLeft = Bottom,
+        WEST = Left,
+        LeftCenter = Left,
+        Default = Auto,
+        NotSet = Auto,
+        None = Auto,
+        AutoPosition = Auto,
+        Near = Auto,
+        UseTheOppositeSideToSpawn = Auto
     }
 }

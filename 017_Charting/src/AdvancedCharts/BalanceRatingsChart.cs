@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using App.CumulativeCharts;
 using Charting;
-using g;
 
 namespace AdvancedCharts;
 

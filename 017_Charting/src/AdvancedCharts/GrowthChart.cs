@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using AppHost;
 using Charting;
 using ChartStyles;
-using PortfolioData;
 using TimeIntervalUtils;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.cache;

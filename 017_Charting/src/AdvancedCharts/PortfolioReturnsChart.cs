@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows.Forms;
 using AppHost;
 using App.CumulativeCharts;
-using ChartColors;
 using Charting;
 using ChartStyles;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
@@ -16,7 +15,6 @@ using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using Instruments;
 using TimeIntervalUtils;
-using ToolStripControls;
 using CashItem = Charting3.ChartHost;
 using BarItem = Charting3.BaseInterval;
 

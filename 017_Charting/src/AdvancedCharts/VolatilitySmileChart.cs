@@ -6,7 +6,6 @@ using Analysis;
 using Charting;
 using Charts;
 using com.TalnoNor.Trading.util;
-using g;
 
 namespace AdvancedCharts
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
-using App.Charts.Drawings;
 
 namespace ChartTools
 {

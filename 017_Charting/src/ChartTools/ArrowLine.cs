@@ -3,7 +3,6 @@ using System.Drawing.Drawing2D;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.util;
-using App.Charts.Drawings;
 
 namespace ChartTools
 {

@@ -3,7 +3,6 @@ using System.Drawing;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
 using ChartStyles;
-using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools
 {

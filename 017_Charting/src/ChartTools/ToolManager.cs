@@ -7,7 +7,6 @@ using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
 using ChartStyles;
 using Runtime.Script.Charts.Drawings;
-using GAIB = __n207e792794091da86ed3932c.GAIB;
 
 namespace ChartTools
 {

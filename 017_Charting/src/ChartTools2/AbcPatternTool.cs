@@ -3,7 +3,6 @@ using System.Collections;
 using ChartStyles;
 using com.TalnoNor.Trading.cache.Tools;
 using static com.TalnoNor.Trading.util.Utils;
-using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2 {
 	public partial class AbcPatternTool : ChartTools.DrawingTool {

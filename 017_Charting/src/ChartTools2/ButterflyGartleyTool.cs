@@ -8,7 +8,6 @@ using ChartStyles;
 using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
-using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2
 {

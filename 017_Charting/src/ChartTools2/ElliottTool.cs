@@ -4,7 +4,6 @@ using AppHost;
 using System.Drawing;
 using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
-using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2
 {

@@ -3,7 +3,6 @@ using System.Drawing;
 using com.TalnoNor.Trading.cache.Tools;
 using static com.TalnoNor.Trading.util.Utils;
 using ChartStyles;
-using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2
 {

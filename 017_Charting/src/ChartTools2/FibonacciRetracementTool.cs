@@ -4,7 +4,6 @@ using com.TalnoNor.Trading.cache.Tools;
 using static com.TalnoNor.Trading.util.Utils;
 using ChartStyles;
 using ChartTools;
-using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2
 {

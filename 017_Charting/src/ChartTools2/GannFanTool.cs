@@ -5,7 +5,6 @@ using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
 using static com.TalnoNor.Trading.util.Utils;
 using Color = System.Drawing.Color;
-using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2 {
     /// <summary>

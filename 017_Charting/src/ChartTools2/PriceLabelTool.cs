@@ -1,7 +1,5 @@
 using System.Collections;
 using com.TalnoNor.Trading.cache.Tools;
-using PropertyItem = ChartStyles.PropertyItem;
-using ColorPair = global::Charting.ColorPair;
 
 namespace ChartTools2
 {

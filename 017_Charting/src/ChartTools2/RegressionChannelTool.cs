@@ -3,8 +3,6 @@ using System.Drawing;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.cache.Tools;
 using ChartTools;
-using PropertyItem = ChartStyles.PropertyItem;
-using Localizer = ChartStyles.Localizer;
 using LineStyle = ChartStyles.LineStyle;
 using Utils = com.TalnoNor.Trading.util.Utils;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using com.TalnoNor.Trading.cache.Tools;
 using ChartTools;
-using PropertyItem = ChartStyles.PropertyItem;
 using IconFactory = Resources.IconFactory;
 
 namespace ChartTools2

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using com.TalnoNor.Trading.cache.Tools;
 using ChartTools;
-using PropertyItem = ChartStyles.PropertyItem;
 using AppContext2 = AppHost.AppContext2;
 
 namespace ChartTools2

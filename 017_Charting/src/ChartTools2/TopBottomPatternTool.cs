@@ -2,8 +2,6 @@ using System.Collections;
 using System.Drawing;
 using com.TalnoNor.Trading.cache.Tools;
 using ChartTools;
-using PropertyItem = ChartStyles.PropertyItem;
-using Localizer = ChartStyles.Localizer;
 
 namespace ChartTools2
 {

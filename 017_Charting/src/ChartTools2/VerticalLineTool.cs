@@ -1,7 +1,6 @@
 using System.Collections;
 using com.TalnoNor.Trading.cache.Tools;
 using ChartTools;
-using PropertyItem = ChartStyles.PropertyItem;
 
 namespace ChartTools2
 {

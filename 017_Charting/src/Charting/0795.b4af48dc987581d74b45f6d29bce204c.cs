@@ -2,7 +2,6 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.util;
-using com.TradeLogic.Messages;
 using com.TalnoNor.Trading;
 
 #nullable enable

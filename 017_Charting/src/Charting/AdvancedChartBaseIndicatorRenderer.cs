@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
-using com.TalnoNor.Trading.commons.other;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.commons.options;
-using ImageCommon;
-using Shared.Services;
 using com.TalnoNor.Trading.common;
 
 namespace Charting

@@ -14,7 +14,6 @@ namespace Charting
     using App.Drawing;
     using AppHost;
     using Assets;
-    using ChartHelpers;
     using ChartStyles;
     using ChartTools;
     using com.TalnoNor.Trading;
@@ -25,18 +24,12 @@ namespace Charting
     using com.TalnoNor.Trading.controls.AdvancedStyle;
     using com.TalnoNor.Trading.message;
     using com.TalnoNor.Trading.util;
-    using Formats;
-    using MarketInstruments;
     using Mvc;
-    using QuoteEvents;
     using Runtime.Script;
     using Runtime.Script.Charts;
     using Scripting;
-    using ScriptHost;
-    using SeriesKinds;
     using TimeIntervalUtils;
     using LorbeVik.Cache.Instruments;
-    using UiServices;
     using CashItem = Charting3.ChartHost;
     using ChartSelection = Charting3.TimeFrameInfo;
     using IQuoteListener = App.Alerts.IQuoteListener;

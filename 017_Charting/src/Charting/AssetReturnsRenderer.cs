@@ -5,14 +5,12 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using AdvancedCharts;
-using com.TalnoNor.Setup;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using ChartStyles;
 using AppHost;
-using PortfolioModel;
 using Rendering;
 
 namespace Charting

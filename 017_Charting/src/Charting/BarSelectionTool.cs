@@ -41,7 +41,7 @@ namespace Charting
         /// <summary>
         /// Gets or sets a loaded Instrument.
         /// </summary>
-        public Instruments.GAIB Instrument { get; set; }
+        public GAIB Instrument { get; set; }
 
         /// <summary>
         /// Initializes a new instance of the BarSelectionTool class.

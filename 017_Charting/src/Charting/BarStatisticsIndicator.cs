@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
-using IQuoteListener = App.Alerts.IQuoteListener;
 using MenuAction = global::Charting.ChartProperty;
 using ContextMenuFactory = global::Charting.ChartAction;
 

@@ -6,7 +6,6 @@ using System.Linq;
 using AppHost;
 using ChartStyles;
 using com.TalnoNor.Trading.util;
-using DataProviders;
 
 namespace Charting
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using ChartStyles;
 using com.TalnoNor.Trading.util;
-using OptionGreeks;
 
 namespace Charting
 {

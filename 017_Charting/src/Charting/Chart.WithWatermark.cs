@@ -6,11 +6,8 @@ using System.Drawing.Text;
 using System.Linq;
 using AppHost;
 using Assets;
-using ChartSettings;
 using ChartStyles;
 using com.TalnoNor.Trading.util;
-using Logos;
-using TradeLogic.dataprovider;
 
 namespace Charting
 {

@@ -1,10 +1,8 @@
-using com.TalnoNor.Trading.core;
 using System;
 using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.cash;
-using com.TalnoNor.Trading.localize;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 
 namespace Charting

@@ -1,5 +1,3 @@
-using ScriptObjects;
-using ThemedControls;
 using ChartStyles;
 using TooltipTypes;
 using AppHost;

@@ -8,12 +8,10 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
-using TradeLogic;
 using CashItem = Charting3.ChartHost;
 using ConversionOptions = global::Charting.RenderSettings;
 using BarItem = Charting3.BaseInterval;
 using ChartSelection = Charting3.TimeFrameInfo;
-using IQuoteListener = App.Alerts.IQuoteListener;
 
 namespace Charting
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Runtime.Script.Charts.Drawings;
-using Runtime.MarketData.Instruments;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.cache.Tools;
 using ChartTools;

@@ -11,7 +11,7 @@ namespace Charting
 {
     internal partial class DataSourceInfoWindow : ChartIndicatorBase, IAutoscaleSource
     {
-        public __n207e792794091da86ed3932c.GAIB Instrument
+        public GAIB Instrument
         {
             get
             {

@@ -9,7 +9,6 @@ using TooltipTypes;
 using ChartStyles;
 using Common;
 using AppHost;
-using Styles;
 
 namespace Charting
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using com.TalnoNor.Setup;
 using com.TalnoNor.Trading;
 using ChartStyles;
 

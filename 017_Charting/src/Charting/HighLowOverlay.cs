@@ -10,7 +10,6 @@ namespace Charting {
     using ChartStyles;
     using AppHost;
     using TimeIntervalUtils;
-    using PriceUtils;
     using ChartSelection = Charting3.TimeFrameInfo;
     using MenuAction = global::Charting.ChartProperty;
     using ContextMenuFactory = global::Charting.ChartAction;

@@ -149,7 +149,7 @@ namespace Charting
 			{
 				return;
 			}
-			Instruments.GAIB instrument = drawParams.Instrument;
+			GAIB instrument = drawParams.Instrument;
 			if (instrument == null || instrument.Level1 == null || drawParams.Chart.Series == null || !(drawParams.Chart.Series is ChartSeries2))
 			{
 				return;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using com.TalnoNor.Setup;
 using com.TalnoNor.Trading.util;
 using ChartStyles;
 using AppHost;

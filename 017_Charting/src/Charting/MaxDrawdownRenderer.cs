@@ -1,5 +1,4 @@
 using System.Drawing;
-using com.TalnoNor.Setup;
 using System.Windows.Forms;
 using ChartStyles;
 using AppHost;

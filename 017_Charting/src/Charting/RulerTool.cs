@@ -103,7 +103,7 @@ namespace Charting
 
                             double ticks = Convert.ToDouble(priceDiffText) / (double)drawParams.esq.PipsSize;
 
-                            __n207e792794091da86ed3932c.GAIB symbol = drawParams.esq;
+                            GAIB symbol = drawParams.esq;
                             Account account = drawParams.esr;
                             // With no account the cross price is 1.0; with an account but no data
                             // cache it also falls back to 1.0 through the null-conditional and

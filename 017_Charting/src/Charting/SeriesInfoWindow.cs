@@ -8,7 +8,6 @@ using Common;
 using ChartStyles;
 using Instruments;
 using AppHost;
-using Conversions;
 using AdvancedCharts;
 
 namespace Charting

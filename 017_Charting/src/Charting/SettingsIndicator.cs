@@ -1,4 +1,3 @@
-using com.TalnoNor.Trading.core;
 
 namespace Charting
 {

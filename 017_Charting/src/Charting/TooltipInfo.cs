@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Trade;
-using TradeModelView;
 using System.Drawing;
 
 namespace Charting {

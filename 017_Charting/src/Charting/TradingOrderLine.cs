@@ -3,11 +3,9 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using AppHost;
-using ChartResources;
 using ChartStyles;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
-using TradeLogic;
 
 namespace Charting
 {

@@ -10,9 +10,7 @@ using com.TalnoNor.Trading.Alerts;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
-using QuickTrading;
 using LorbeVik.Cache.Instruments;
-using TradeModel;
 using MenuAction = global::Charting.ChartProperty;
 using ContextMenuFactory = global::Charting.ChartAction;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using TradeLogic;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.util;
 using System.Drawing.Drawing2D;

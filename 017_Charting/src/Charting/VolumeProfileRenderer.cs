@@ -8,11 +8,8 @@ using App.CumulativeCharts;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
-using com.TalnoNor.Trading.instruments;
 using com.TalnoNor.Trading.message;
-using com.TalnoNor.Trading.streaming;
 using com.TalnoNor.Trading.util;
-using IQuoteListener = App.Alerts.IQuoteListener;
 
 namespace Charting
 {

@@ -811,7 +811,7 @@ namespace Charting
             profile.Init(Chart.CurrentInstrument, actr, bcol);
         }
 
-        protected override void CacheData(Instruments.GAIB instr)
+        protected override void CacheData(GAIB instr)
         {
             foreach (VolumeBin vp in VolumeProfiles)
             {

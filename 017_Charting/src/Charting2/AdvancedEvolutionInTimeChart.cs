@@ -2,7 +2,6 @@ using AdvancedCharts;
 using Charting;
 using ChartStyles;
 using com.TalnoNor.Trading.Charts;
-using g;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using Charting;
 using ChartStyles;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using static com.TalnoNor.Trading.util.Utils;
-using PortfolioData;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -10,7 +9,6 @@ using System.Linq;
 using System.Windows.Forms;
 using TimeIntervalUtils;
 using TooltipTypes;
-using UiControls;
 using CashItem = Charting3.ChartHost;
 using BarItem = Charting3.BaseInterval;
 

@@ -1,5 +1,4 @@
 using Charting;
-using InstrumentModel;
 
 namespace Charting2
 {

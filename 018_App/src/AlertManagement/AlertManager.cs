@@ -218,7 +218,7 @@ namespace AlertManagement
         /// Resets the counts together with the dictionary and drops messages still queued, so stale
         /// messages cannot re-create cleared alerts.
         /// </summary>
-        public void Clear2()
+        public void Clear()
         {
             ConcurrentDictionary<long, InstrumentAlert> concurrentDictionary = this.alerts;
             if (concurrentDictionary != null)
@@ -583,7 +583,7 @@ namespace AlertManagement
             return instrumentAlert;
         }
 
-        public void EnqueueMessage(AlertMessage msg)
+        public void HandleAlert(AlertMessage msg)
         {
             this.processor.Push(msg);
         }

@@ -20,6 +20,14 @@ namespace Charting
         Action4 = 4,
         Action5 = 5,
         Action6 = 6,
+        /// <summary>
+        /// What happened to an item of a list (a strategy of the trade manager, a trading idea).
+        /// </summary>
+        Add = Action0,
+        Remove = Action1,
+        RemoveAll = Action2,
+        Update = Action3,
+        Clear = Action4,
     }
 
     /// <summary>
@@ -45,6 +53,15 @@ namespace Charting
         Change2 = 2,
         Change3 = 3,
         Change4 = 4,
+        /// <summary>
+        /// Which part of a changed item changed (a strategy: everything, its instrument, its
+        /// parameters, its running status, its trades).
+        /// </summary>
+        All = Change0,
+        Instrument = Change1,
+        Parameters = Change2,
+        Status = Change3,
+        Trades = Change4,
     }
 
     public enum PeriodKind

@@ -49,6 +49,16 @@ namespace Connections
         }
 
         /// <summary>
+        /// The user name the connection logs in with (kept as Origin).
+        /// </summary>
+        public string Login => Origin;
+
+        /// <summary>
+        /// The back-testing connection (named after the TESTER route) logs in to the emulator.
+        /// </summary>
+        public bool IsTestMode => Name == LorbeVik.Cache.Routes.RouteNames.TESTER.ToString();
+
+        /// <summary>
         /// Copies only the fields of this class, through CopyTo.
         /// </summary>
         public ConnectionParams Clone()

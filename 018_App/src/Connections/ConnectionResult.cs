@@ -55,5 +55,15 @@ namespace Connections
             get => isFinal;
             set => isFinal = value;
         }
+
+        public bool Succeeded => IsConnected;
+
+        public bool Success => IsConnected;
+
+        public bool IsRetryable => IsTimedOut;
+
+        public string ErrorMessage => FailReason;
+
+        public bool IsRejected => !IsConnected && IsFinal;
     }
 }

@@ -28,6 +28,18 @@ namespace Connections
 
         public bool IsFinal => isFinal;
 
+        public bool IsConnected => Connected;
+
+        public bool Succeeded => Connected;
+
+        public bool Success => Connected;
+
+        public bool IsRetryable => !Connected && !isFinal;
+
+        public string ErrorMessage => FailReason;
+
+        public bool IsRejected => !Connected && isFinal;
+
         public ConnectionStatus(bool connected)
         {
             Connected = connected;

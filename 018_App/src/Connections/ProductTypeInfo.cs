@@ -214,7 +214,7 @@ namespace Connections {
     }
 
     public interface IDnsResolver {
-        string ResolveHostName(string hostName);
+        string ResolveHost(string hostName);
     }
 
     public delegate void ConnectionHandler(ConnectionEndpoint sender);
@@ -284,6 +284,18 @@ namespace Connections {
         string ErrorMessage { get; }
 
         bool IsFinal { get; }
+
+        /// <summary>
+        /// Succeeded, as the connection reads it after Connect and Reconnect.
+        /// </summary>
+        bool IsConnected { get; }
+
+        bool Success { get; }
+
+        /// <summary>
+        /// The server refused the attempt for good (a final failure): no retry from this state.
+        /// </summary>
+        bool IsRejected { get; }
     }
 
     public delegate void HistoryHandler(object history);

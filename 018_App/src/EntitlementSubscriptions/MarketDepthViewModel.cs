@@ -14,6 +14,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using TradeHistory;
 using LorbeVik.Cache.Instruments;
+using InstrumentCache2 = App.DataSource.InstrumentCache;
 
 namespace EntitlementSubscriptions
 {

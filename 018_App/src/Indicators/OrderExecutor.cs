@@ -281,9 +281,9 @@ namespace Indicators
 			if (modifyOrderData != null)
 			{
 				message.ModifyData = modifyOrderData;
-				message.ExecutionStyle = modifyOrderData.TriggerState;
+				message.ExecutionStyle = modifyOrderData.ExecutionStyle;
 				message.ProductType = new ProductType?(modifyOrderData.ProductType);
-				message.Trigger = modifyOrderData.TriggerPrice;
+				message.Trigger = modifyOrderData.Trigger;
 			}
 			message.TrailingStop = realPriceForSlTrailingStop;
 			message.Side = new ActiveTradeManager.OrderRequestKind? (ActiveTradeManager.OrderRequestKind.Modify);

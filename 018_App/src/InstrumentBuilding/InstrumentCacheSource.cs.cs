@@ -747,7 +747,7 @@ namespace Trading.CustomLists
 	{
 		private readonly ConcurrentDictionary<int, CustomList> _lists = new ConcurrentDictionary<int, CustomList>();
 
-		public void AddOrUpdate(App.Messages.CustomListMessage ilm)
+		public void ApplyCustomList(App.Messages.CustomListMessage ilm)
 		{
 			if (!_lists.TryGetValue(ilm.ListId, out var value))
 			{

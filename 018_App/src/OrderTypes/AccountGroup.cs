@@ -280,7 +280,7 @@ namespace OrderTypes
                 {
                     TotalBalance += ac.AssetBalance != null ? ac.AssetBalance.BalanceCrossPrice : dataManager.isSingleVendorMode ? ac.LinkedAccount.Balance : ac.LinkedAccount.BalanceCrossPrice;
 
-                    if (dataManager.StrategyInfo.IsSingleCurrency)
+                    if (dataManager.StrategyInfo.IsSingle)
                         TotalEquity += Utils.GetAccountValue(HotKeyAction.BalancePlusMtm, ac.LinkedAccount, ac.AssetBalance, null);
                     else
                         TotalEquity += Utils.GetAccountValue(HotKeyAction.BalancePlusMtm, ac.LinkedAccount, ac.AssetBalance, null) * ac.AssetBalance.getCrossPrice();
@@ -309,8 +309,8 @@ namespace OrderTypes
                     return;
                 }
 
-                double maxLot = InstrumentLimits.GetMaxLot(Instrument, productType);
-                decimal minLot = (decimal)InstrumentLimits.GetMinLot(Instrument, productType);
+                double maxLot = Trading.Orders.LotLimits.MaxAmount(Instrument, productType);
+                decimal minLot = (decimal)Trading.Orders.LotLimits.GetMinLots(Instrument, productType);
                 decimal minLotStep = Instrument.LotStep;
                 if (AllocationType == AllocationType.LotMultiplayer)
                 {
@@ -323,7 +323,7 @@ namespace OrderTypes
                             continue;
                         }
 
-                        maxLot = Math.Min(maxLot, InstrumentLimits.GetMaxLotForAccount(Instrument, klc.LinkedAccount, productType));
+                        maxLot = Math.Min(maxLot, Trading.Orders.LotLimits.GetMaxOrderLots(Instrument, klc.LinkedAccount, productType));
 
                         // Multiplier mode: each account gets total × ratio, rounded to the lot
                         // step and zeroed below the minimum lot. For example, 2 × 1.5 = 3. Percent
@@ -418,7 +418,7 @@ namespace OrderTypes
                         tLotAj = Math.Round(tLotAj, klc.LinkedAccount != null ? klc.LinkedAccount.point : 2);
 
                         minKoef = Math.Min(minKoef, (decimal)tLotAj);
-                        decimal cLotsMax = (decimal)InstrumentLimits.GetMaxLotForAccount(Instrument, klc.LinkedAccount, productType);
+                        decimal cLotsMax = (decimal)Trading.Orders.LotLimits.GetMaxOrderLots(Instrument, klc.LinkedAccount, productType);
                         // The group maximum is capped so the account's share of it, maxLot ×
                         // weight / total, does not exceed that account's own maximum lot.
                         maxLot = Utils.RoundDownToStep(Math.Min(maxLot, (double)cLotsMax * (double)totalKoef / tLotAj), (double)minLotStep);

@@ -173,7 +173,7 @@ namespace OrderTypes
                 {
                     if (group.FindAccount(manyAccounts[i]) == null)
                     {
-                        var ac = TradeApplication.Instance.TradeManager.AccountsStore.GetAccount(manyAccounts[i]);
+                        var ac = TradeApplication.Instance.TradeManager.AccountsStore.FindAccount(manyAccounts[i]);
                         if (ac != null && ac.LockedBySomebody)
                             ac = null;
                         if (ac != null)
@@ -242,7 +242,7 @@ namespace OrderTypes
                 // null account.
                 var ad = TradeApplication.Instance.TradeManager.GetAccountsOfCurrentUser();
                 bool dg = false;
-                var mcItems = TradeApplication.Instance.TradeManager.DCache.UserInfo.MasterAccount == null ? null : TradeApplication.Instance.TradeManager.DCache.GetFeeAllocations(TradeApplication.Instance.TradeManager.DCache.UserInfo.MasterAccount.Pin, out dg);
+                var mcItems = TradeApplication.Instance.TradeManager.DCache.LoginInfo.CurrentUser == null ? null : TradeApplication.Instance.TradeManager.DCache.GetUserPinBindings(TradeApplication.Instance.TradeManager.DCache.LoginInfo.CurrentUser.Pin, out dg);
 
                 for (int i = 0; i < groups.Count; i++)
                     for (int j = 0; j < groups[i].Accounts.Count; j++)

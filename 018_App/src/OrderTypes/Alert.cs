@@ -12,7 +12,11 @@ namespace OrderTypes
 			None = 0,
 			Once = 1,
 			Repeat = 2,
-			Always = 3
+			Always = 3,
+			// What the alert list does after the alert fired (AlertCollection.CheckAlerts): switch
+			// it off after one run, or drop it.
+			Disable = Once,
+			Remove = None
 		}
 
 		public bool Enabled2 = true;

@@ -25,9 +25,9 @@ namespace OrderTypes
             List<Alert> list2 = new List<Alert>();
             for (int i = 0; i < this.Alerts.Count; i++)
             {
-                if (this.Alerts[i].Enabled2 && this.Alerts[i].alrr)
+                if (this.Alerts[i].Enabled2 && this.Alerts[i].IsReady)
                 {
-                    if (this.Alerts[i].Check(obj, list) && !this.Alerts[i].alrs && !this.Alerts[i].FilterAlert)
+                    if (this.Alerts[i].Check(obj, list) && !this.Alerts[i].ColoringAlert && !this.Alerts[i].FilterAlert)
                     {
                         switch (this.Alerts[i].ExecuteState)
                         {
@@ -40,7 +40,7 @@ namespace OrderTypes
                                 {
                                     Alert assigned = this.Alerts.Find(delegate (Alert x)
                                     {
-                                        return x.alrn == this.Alerts[i].AssignedAlert;
+                                        return x.Name == this.Alerts[i].AssignedAlert;
                                     });
                                     if (assigned != null)
                                     {
@@ -100,9 +100,9 @@ namespace OrderTypes
             XmlElement result = Charting.AppContext.yzd.CreateElement("Alerts");
             for (int i = 0; i < this.Alerts.Count; i++)
             {
-                // A template keeps only alerts marked by alrs or FilterAlert. Flagged alerts are
+                // A template keeps only alerts marked as coloring alerts or FilterAlert. Flagged alerts are
                 // never saved.
-                if (!forTemplate || this[i].alrs || this[i].FilterAlert)
+                if (!forTemplate || this[i].ColoringAlert || this[i].FilterAlert)
                 {
                     if (!this[i].IsFlagged)
                     {
@@ -125,7 +125,7 @@ namespace OrderTypes
                 List<Alert> list = new List<Alert>();
                 for (int i = 0; i < this.Alerts.Count; i++)
                 {
-                    if (this.Alerts[i].alrs || this.Alerts[i].FilterAlert)
+                    if (this.Alerts[i].ColoringAlert || this.Alerts[i].FilterAlert)
                     {
                         list.Add(this.Alerts[i]);
                     }

@@ -7,6 +7,7 @@ using ea;
 using TradeHistory;
 using LorbeVik.Cache.Instruments;
 using NumberFormatter = Trading.Orders.CachedInstrument;
+using OrderTriggerState = HistoryRequests2.OrderTriggerState;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -109,6 +110,15 @@ namespace OrderTypes
 		public ProductType productType;
 
 		public ArrayList advancedOrdersParameters;
+
+		// The order's fields under the names the order ticket loads them by.
+		public string Comment => Message;
+
+		public OrderTriggerState TriggerState => SlTpHolder;
+
+		public ProductType ProductType => productType;
+
+		public ArrayList Properties => advancedOrdersParameters;
 
 		public double Factor = 1.0;
 
@@ -257,7 +267,7 @@ namespace OrderTypes
 
 		public void ResolveAccount()
 		{
-			_accountObject = TradeApplication.Instance.TradeManager.AccountCache.GetAccount(_account);
+			_accountObject = TradeApplication.Instance.TradeManager.AccountsStore.FindAccount(_account);
 			InitProductType();
 		}
 
@@ -653,7 +663,7 @@ namespace OrderTypes
 				// Kept so the code below can tell whether the description really changed, which
 				// decides whether to resubscribe and whether to reprice.
 				_oldInstrumentDescription = _instrumentDescription;
-				Instrument = _application.TradeManager.InstrumentCache.GetInstrument(newInstrumentDescription);
+				Instrument = _application.TradeManager.DCache.Instruments.GetInstrument(newInstrumentDescription);
 				if (newInstrumentDescription != null)
 				{
 					if (Instrument == null || !newInstrumentDescription.Equals(_instrumentDescription))
@@ -684,7 +694,7 @@ namespace OrderTypes
 					}
 					// selectedExpDate stays at its default value when the instrument returns no
 					// expiry dates.
-					List<decimal> strikePrices = Instrument.GetAllStrikePrices(selectedExpDate);
+					List<decimal> strikePrices = Instrument.GetAllStrikePricesSettings(selectedExpDate)?.ConvertAll(x => (decimal)x.StrikePrice);
 					if (strikePrices != null && strikePrices.Count > 0)
 					{
 						int strikeIndex = 0;
@@ -1074,7 +1084,7 @@ namespace OrderTypes
 					// step scaled by PriceIncKoef, it is reset to the smallest allowed offset: 0.1
 					// when fractional forex ticks are in use, otherwise 1.
 					Utils.GetPrecisionAndIncrement(_instrument, out var precision, out var orderMinPriceStep, true, -1.0, -1, -1, -1, -1.0, -1, null);
-					decimal num = orderMinPriceStep * _instrument.getInstrumentTypeSttings().PriceIncKoef;
+					decimal num = orderMinPriceStep * _instrument.getInstrumentTypeSettings().PriceIncKoef;
 					if (Utils.TicksFromAbsoluteOffset(Instrument, CurrentAccount, Operation, (decimal)Price, false) < num)
 					{
 						Price = ((Utils.OffsetMode == OffsetModeView.TicksFractionalForForex && _instrument.AllowUseFractinalTicksForForex) ? 0.1 : 1.0);
@@ -1389,7 +1399,7 @@ namespace OrderTypes
 					}
 					// Parameters start from a fresh instance of the order type's defaults. Saved
 					// entries overwrite matching names only, and unknown names are dropped.
-					OrderTypeBase defaultOrderType = TradeApplication.Instance.TradeManager.OrderTypeCache.GetOrderType(basketOrder.OrderType).CreateInstance();
+					OrderTypeBase defaultOrderType = TradeApplication.Instance.TradeManager.sessionCalendar.FindOrderType(basketOrder.OrderType).CreateNew();
 					basketOrder.advancedOrdersParameters = defaultOrderType.Properties;
 					foreach (XmlNode childNode2 in childNode.ChildNodes)
 					{

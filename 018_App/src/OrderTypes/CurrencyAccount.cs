@@ -20,7 +20,7 @@ namespace OrderTypes
             {
                 TradeHistory.DataCache2 cache = this.dataCache;
                 // With no data cache this reports false.
-                return cache != null && cache.AccountCache.bbmp.bbmw;
+                return cache != null && cache.AccountCache.IsLoaded;
             }
         }
 

@@ -22,7 +22,7 @@ namespace OrderTypes
         /// </summary>
         public double CalculateValue(double qty, IInstrument instrument, com.TalnoNor.Trading.cache.Account account)
         {
-            com.TalnoNor.Trading.cache.Asset asset = TradeApplication.Instance.TradeManager.DCache.getAssetByName(AssetName);
+            com.TalnoNor.Trading.cache.Asset asset = TradeApplication.Instance.TradeManager.DCache.FindAssetByName(AssetName);
             double price = asset?.Instrument != null ? asset.Instrument.Level1.getLastPrice(account) : Double.NaN;
             double crossPrice = asset?.Instrument != null ? asset.Instrument.DataCache.CrossPrices.GetCrossPrice(asset.Instrument.Exp2, account.BaseCurrency, AlertLevel.LAST) : Double.NaN;
             if (double.IsNaN(price) || double.IsNaN(crossPrice))

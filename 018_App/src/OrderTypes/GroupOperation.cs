@@ -24,6 +24,30 @@ namespace OrderTypes
 
         #endregion
 
+        // The fields under the names the order ticket reads them by.
+        public string AccountName => account;
+
+        public AccountGroup Group => group;
+
+        public MamAccountSettings GroupItem
+        {
+            get { return accountSettings; }
+            set { accountSettings = value; }
+        }
+
+        /// <summary>
+        /// Set for an account the group order passes over.
+        /// </summary>
+        public bool IsSkipped
+        {
+            get { return isProcessed; }
+            set { isProcessed = value; }
+        }
+
+        public Dictionary<InstrumentDescription, TimedSequence> TimeInForces => sequences;
+
+        public Dictionary<InstrumentDescription, com.TalnoNor.Trading.cache.ProductType> ProductTypes => productTypes;
+
         public GroupOperation(string account, AccountGroup group, int operation)
         {
             this.account = account;
@@ -39,7 +63,7 @@ namespace OrderTypes
         {
             if (!balances.ContainsKey(symbol))
                 balances.Add(symbol, new OrderQuantity());
-            balances[symbol].Amount = amount * koef;
+            balances[symbol].Quantity = amount * koef;
             balances[symbol].DisclosedQuantity = disclosedQty * koef;
         }
 

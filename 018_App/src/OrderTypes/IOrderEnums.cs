@@ -9,7 +9,15 @@ namespace OrderTypes
 		Mode1,
 		Mode2,
 		Mode3,
-		Mode4
+		Mode4,
+		// The measures of a spread (SpreadPlan.getSpreadCoef, SpreadItem, the manual order's
+		// basis points): price, ticks (points), percent of the last price, percent of the mid.
+		Price = Mode0,
+		Points = Mode1,
+		SPREAD_MES_TICKS = Mode1,
+		Percent = Mode2,
+		Last = Mode2,
+		PercentOfMid = Mode3
 	}
 }
 namespace LorbeVik.Cache.Orders

@@ -153,11 +153,11 @@ namespace OrderTypes
             // Rejects instruments unknown to the store and any whose FieldType differs from a
             // current member. An existing key is overwritten, so adding a duplicate only updates
             // its weight.
-            IInstrument inst1 = multiCache.PortfolioStore[instrument];
+            IInstrument inst1 = multiCache.PortfolioStore.FindInstrument(instrument.TradableId, instrument.RouteId);
             if (inst1 == null) return false;
             foreach (InstrumentDescription sym in this.Symbols)
             {
-                IInstrument inst2 = multiCache.PortfolioStore[sym];
+                IInstrument inst2 = multiCache.PortfolioStore.FindInstrument(sym.TradableId, sym.RouteId);
                 if ((inst2 == null) || (inst1.FieldType != inst2.FieldType)) 
                     return false;
             }

@@ -39,15 +39,15 @@ namespace OrderTypes
         /// </summary>
         public  void AddInterval(Charting3.BaseInterval interval, DateTime sessionStartUtc)
         {
-            this.AddTrade(interval.LeftTime, interval.ailf, interval.aile[0], interval.ailn.Value.aimx, interval.ailn.Value.aimy, sessionStartUtc, interval.LeftTime >= sessionStartUtc);
+            this.AddTrade(interval.LeftTime, interval.Volume, interval.Values[0], interval.Brokers.Value.High16, interval.Brokers.Value.Low16, sessionStartUtc, interval.LeftTime >= sessionStartUtc);
         }
 
         public  void AddQuote(Quote3Message q3msg, DateTime sessionStartUtc, out int BuyerId, out int SellerId)
         {
             if (q3msg.Brokers.HasValue)
             {
-                SellerId = q3msg.Brokers.Value.aimy;
-                BuyerId = q3msg.Brokers.Value.aimx;
+                SellerId = q3msg.Brokers.Value.Low16;
+                BuyerId = q3msg.Brokers.Value.High16;
             }
             else
             {
@@ -145,7 +145,7 @@ namespace OrderTypes
             {
                 if (keyValuePair.Key >= from)
                 {
-                    DateTime key = TradeHistory.TradeApplication.Instance.Session.wru(keyValuePair.Key, TradeHistory.TradeApplication.Instance.TradeManager.DCache);
+                    DateTime key = TradeHistory.TradeApplication.Instance.Session.ToLocalTime(keyValuePair.Key, TradeHistory.TradeApplication.Instance.TradeManager.DCache);
                     concurrentDictionary.TryAdd(key, keyValuePair.Value);
                 }
             }
@@ -179,7 +179,7 @@ namespace OrderTypes
                 return string.Empty;
             }
             // Id -1 stands for no instrument and gives an empty string.
-            return this.Instruments[Id].aiez;
+            return this.Instruments[Id].ExternalId;
         }
 
         public  int GetInstrumentId(string externalId)
@@ -226,7 +226,7 @@ namespace OrderTypes
             if (instrument.QuotingType == QuotingType.Percents)
             {
                 // Percent-quoted instruments are scaled by an extra per-instrument factor.
-                return brokerItem.Volume = brokerItem.AveragePrice * brokerItem.Quantity * PositionOrderHolder.aozq(instrument);
+                return brokerItem.Volume = brokerItem.AveragePrice * brokerItem.Quantity * Position2.GetContractFactor(instrument);
             }
             return brokerItem.Volume = brokerItem.AveragePrice * brokerItem.Quantity;
         }

@@ -49,7 +49,7 @@ namespace OrderTypes
         {
             App.Alerts.MamFeeAllocation[] array = null;
             bool flag = false;
-            if (TradeHistory.TradeApplication.Instance.TradeManager.DCache != null && TradeHistory.TradeApplication.Instance.TradeManager.DCache.LoginInfo.bbaa != null)
+            if (TradeHistory.TradeApplication.Instance.TradeManager.DCache != null && TradeHistory.TradeApplication.Instance.TradeManager.DCache.LoginInfo.CurrentUser != null)
             {
                 if (mamSubAccountParam != null)
                 {
@@ -58,7 +58,7 @@ namespace OrderTypes
                 }
                 else
                 {
-                    array = TradeHistory.TradeApplication.Instance.TradeManager.DCache.GetUserPinBindings(TradeHistory.TradeApplication.Instance.TradeManager.DCache.LoginInfo.bbaa.Pin, out flag);
+                    array = TradeHistory.TradeApplication.Instance.TradeManager.DCache.GetUserPinBindings(TradeHistory.TradeApplication.Instance.TradeManager.DCache.LoginInfo.CurrentUser.Pin, out flag);
                 }
                 // Set only after the cache check passed, so the constructor that takes an account
                 // leaves it unlinked while the cache is not ready.
@@ -81,7 +81,7 @@ namespace OrderTypes
                             {
                                 // When fees are not active, the fee type becomes None and the
                                 // rates become 0, so older fee values never survive a reload.
-                                this.ManagementFeeType = (flag ? mamSubAccount.FeeType : com.TalnoNor.Trading.message.EMamManagementFeeType.None);
+                                this.ManagementFeeType = (flag ? mamSubAccount.FeeType : com.TalnoNor.Trading.message.EMamManagementFeeType.NONE);
                                 this.ManagementFee = (flag ? mamSubAccount.FeeRate : 0.0);
                                 this.ManagementFeeMinimum = (flag ? mamSubAccount.FeeMinimum : 0.0);
                                 this.FeeAssetName = (flag ? TradeHistory.TradeApplication.Instance.TradeManager.DCache.FindAsset(mamSubAccount.Priority).Name : "");
@@ -198,7 +198,7 @@ namespace OrderTypes
             set
             {
                 this.accountLogin = value;
-                this.LinkedAccount = TradeHistory.TradeApplication.Instance.TradeManager.axmm.__na4328b384987820c1ddce749(this.accountLogin);
+                this.LinkedAccount = TradeHistory.TradeApplication.Instance.TradeManager.AccountsStore.FindAccountByFullName(this.accountLogin);
                 if (this.LinkedAccount != null && this.LinkedAccount.LockedBySomebody)
                 {
                     this.LinkedAccount = null;
@@ -326,6 +326,24 @@ namespace OrderTypes
 
         public  bool IsActive = true;
 
+        // The names the group allocation and the order ticket read these under.
+        public  com.TalnoNor.Trading.cache.AssetBalance AssetBalance => this.Balance;
+
+        public  double Percent
+        {
+            get { return this.Allocation; }
+            set { this.Allocation = value; }
+        }
+
+        public  com.TalnoNor.Trading.cache.Account Account => this.LinkedAccount;
+
+        public  bool IsEnabled => this.IsActive;
+
+        /// <summary>
+        /// The linked account is locked by another user.
+        /// </summary>
+        public  bool IsBlocked => this.LinkedAccount != null && this.LinkedAccount.LockedBySomebody;
+
         /// <summary>
         /// 10000 is the scale at which the balance lookup passes true.
         /// </summary>
@@ -359,5 +377,9 @@ namespace OrderTypes
         public  double Quantity;
 
         public  double DisclosedQuantity;
+
+        public  double Amount => this.Quantity;
+
+        public  double Weight => this.DisclosedQuantity;
     }
 }

@@ -327,7 +327,7 @@ namespace OrderTypes
 			else
 			{
 				// A route that cannot be found counts as not tradable.
-				Route route = instrument.DataCache.Routes.GetRouteByName(instrument.RouteName);
+				Route route = instrument.DataCache.RouteCache.FindRouteByName(instrument.RouteName);
 				bool notTradable = route == null || !route.IsTradable;
 				if (notTradable)
 				{
@@ -502,7 +502,7 @@ namespace OrderTypes
 			}
 			else
 			{
-				Route route = instrument.DataCache?.Routes?.GetRouteById(instrument.RouteId);
+				Route route = instrument.DataCache?.RouteCache?.FindRouteById(instrument.RouteId);
 				bool noCounterparties = route == null || route.Counterparties.Count == 0;
 				if (noCounterparties)
 				{

@@ -61,10 +61,10 @@ namespace OrderTypes
             if (advancedParams.TimeInForce != null)
             {
                 orderType = advancedParams.TimeInForce.FirstOrderType == -1 ? OrderTypeMapper.GetOrderTypeName(10073) : OrderTypeMapper.GetOrderTypeName(advancedParams.TimeInForce.FirstOrderType);
-                secondOrderOperation = advancedParams.TimeInForce.SecondSide == -1 ? advancedParams.Comment : Localization2.Translate("general.trading." + ActiveTradeManager.GetSideKey(advancedParams.TimeInForce.SecondSide));
+                secondOrderOperation = advancedParams.TimeInForce.SecondSide == -1 ? advancedParams.Comment : Localization2.Translate("general.trading." + ActiveTradeManager.GetOrderSideName(advancedParams.TimeInForce.SecondSide));
                 // A set second-leg time in force is shown in parentheses, for example "(GTC)", so
                 // it reads as a suffix after the order type.
-                secondOrderTif = advancedParams.TimeInForce.SecondTif == -1 ? advancedParams.ClientId : $"({ActiveTradeManager.GetTimeInForceText(advancedParams.TimeInForce.SecondTif)})";
+                secondOrderTif = advancedParams.TimeInForce.SecondTif == -1 ? advancedParams.ClientId : $"({ActiveTradeManager.GetTifName(advancedParams.TimeInForce.SecondTif)})";
                 secondOrderType = advancedParams.TimeInForce.SecondOrderType == -1 ? OrderTypeMapper.GetOrderTypeName(10073) : OrderTypeMapper.GetOrderTypeName(advancedParams.TimeInForce.SecondOrderType);
             }
 

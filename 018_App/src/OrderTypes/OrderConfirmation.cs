@@ -8,6 +8,7 @@ namespace OrderTypes
     using com.TalnoNor.Trading.commons;
     using com.TalnoNor.Trading.util;
     using LorbeVik.Cache.Orders;
+    using InstrumentLookup = global::Trading.Orders.CachedInstrument;
 
     #endregion
 

@@ -20,6 +20,7 @@ namespace OrderTypes
 	using com.TalnoNor.Trading.message;
 	using com.TalnoNor.Trading.util;
 	using LorbeVik.Cache.Instruments;
+	using OrderRequestMessage = App.Messages.OrderRequestMessage;
 
 	public class OrderTicket
 	{
@@ -741,7 +742,7 @@ namespace OrderTypes
 					else
 					{
 						bool silenceModeMAM = Utils.SilentConfirmation;
-						successMessage = MessageBoxes.ShowMessage(confirmationMessage, ActiveTradeManager.GetConfirmationTitle(), PromptButtons.YesNo, ref silenceModeMAM, cacheToForecast, acc1, owner, algoProErrorString, true, instrumentTifParamState) == PromptResult.Yes;
+						successMessage = MessageBoxes.ShowMessage(confirmationMessage, ActiveTradeManager.GetProductName(), PromptButtons.YesNo, ref silenceModeMAM, cacheToForecast, acc1, owner, algoProErrorString, true, instrumentTifParamState) == PromptResult.Yes;
 						Utils.SilentConfirmation = silenceModeMAM;
 					}
 				}
@@ -767,7 +768,7 @@ namespace OrderTypes
 							bool silenceMode = Utils.SilentConfirmation;
 							if (!string.IsNullOrEmpty(appedMessage))
 							{
-								successMessage = MessageBoxes.ShowMessage(appedMessage, ActiveTradeManager.GetConfirmationTitle(), PromptButtons.YesNo, ref silenceMode, cacheToForecast, acc1, owner, algoProErrorString, Utils.SilentConfirmation, instrumentTifParamState) == PromptResult.Yes;
+								successMessage = MessageBoxes.ShowMessage(appedMessage, ActiveTradeManager.GetProductName(), PromptButtons.YesNo, ref silenceMode, cacheToForecast, acc1, owner, algoProErrorString, Utils.SilentConfirmation, instrumentTifParamState) == PromptResult.Yes;
 							}
 							else
 							{
@@ -791,7 +792,7 @@ namespace OrderTypes
 					{
 						if (!string.IsNullOrEmpty(appedMessage))
 						{
-							successMessage = MessageBoxes.ShowMessage(appedMessage, ActiveTradeManager.GetConfirmationTitle(), PromptButtons.YesNo, ref silenceMode, cacheToForecast, acc1, owner, algoProErrorString, true, "") == PromptResult.Yes;
+							successMessage = MessageBoxes.ShowMessage(appedMessage, ActiveTradeManager.GetProductName(), PromptButtons.YesNo, ref silenceMode, cacheToForecast, acc1, owner, algoProErrorString, true, "") == PromptResult.Yes;
 						}
 						else
 						{
@@ -809,7 +810,7 @@ namespace OrderTypes
 			// approved order.
 			if (ShowOrderCheck && successMessage)
 			{
-				successMessage = PhoneVerifier.IsPhoneVerified(TradeApplication.Instance.TradeManager.AccountsStore.GetAccount(AccountName));
+				successMessage = PhoneVerifier.IsPhoneVerified(TradeApplication.Instance.TradeManager.AccountsStore.FindAccount(AccountName));
 			}
 
 			return (successMessage, algoProErrorString);
@@ -915,13 +916,13 @@ namespace OrderTypes
 				// an empty name, so the list is never empty here.
 				if (AccountName == null)
 				{
-					if (dataManager.AccountsStore.GetAccount(Utils.ImagesFolder) != null)
+					if (dataManager.AccountsStore.FindAccount(Utils.ImagesFolder) != null)
 					{
 						accounts.Add(new GroupOperation(Utils.ImagesFolder, null, Side));
 					}
 					else
 					{
-						List<Account> list1 = dataManager.AccountsStore.GetAccounts(true, true, false);
+						List<Account> list1 = dataManager.AccountsStore.GetFilteredAccounts(true, true, false);
 						if (list1.Count > 0)
 						{
 							accounts.Add(new GroupOperation(list1[0].AccountLogin, null, Side));
@@ -1035,7 +1036,7 @@ namespace OrderTypes
 				{
 					for (int i = 0; i < accs.Count; i++)
 					{
-						if (dataManager.AccountsStore.GetAccount(accs[i].AccountName) == null)
+						if (dataManager.AccountsStore.FindAccount(accs[i].AccountName) == null)
 						{
 							// The loop stops at the first account that is not in the store. That
 							// account and every later one keep their previous lastSequence and
@@ -1112,14 +1113,14 @@ namespace OrderTypes
 				// GroupedOrders and gets the callback. Every batch is sent through the connection
 				// of the first account in the list, so accounts must not be empty.
 				var p = x.Value[0];
-				p.GroupedOrders = x.Value;
+				p.ChildOrders = x.Value;
 				p.Venue = new ResultCallback(OrderCallBack);
 				// If the first account is not in the store, nothing is sent and no callback fires,
 				// so the busy state set by the caller stays on.
-				Account account = dataManager.AccountsStore.GetAccount(accounts[0].AccountName);
+				Account account = dataManager.AccountsStore.FindAccount(accounts[0].AccountName);
 				if (account != null)
 				{
-					account.DataCache.ConnectionManager.SendGroupOrder(p);
+					account.DataCache.ConnectionManager.PlaceOrder(p);
 				}
 			}
 		}
@@ -1156,7 +1157,7 @@ namespace OrderTypes
 			// The connection is checked here before anything else, and the first subscription
 			// state is checked again after confirmation. The user can spend time in the dialog,
 			// and the connection may drop meanwhile.
-			if (TradeApplication.Instance.Connections.IsDisconnected)
+			if (TradeApplication.Instance.Connections.AllConnected)
 			{
 				MessageBoxes.ShowMessage(Localization2.Translate("panel.watchlist.cell.disconnected"), null);
 				return false;
@@ -1230,9 +1231,9 @@ namespace OrderTypes
 				return false;
 			}
 
-			if (TradeApplication.Instance.Connections.Subscriptions.Count > 0)
+			if (TradeApplication.Instance.Connections.ActiveConnections.Count > 0)
 			{
-				if (TradeApplication.Instance.Connections.Subscriptions[0].State != DMSubscriptionStateEnum.DLM_STATE_ACTIVATED)
+				if (TradeApplication.Instance.Connections.ActiveConnections[0].State != Connections.ConnectionState.CONNECTED)
 				{
 					MessageBoxes.ShowMessage(Localization2.Translate("panel.watchlist.cell.disconnected"), null);
 					return false;
@@ -1264,7 +1265,7 @@ namespace OrderTypes
 					continue;
 				}
 
-				var acc = dataManager.AccountsStore.GetAccount(accounts[i].AccountName);
+				var acc = dataManager.AccountsStore.FindAccount(accounts[i].AccountName);
 				if (acc == null)
 				{
 					MessageBoxes.ShowMessage(Localization2.Translate("general.trading.unknownAccount"), Localization2.Translate("general.trading.tradeOperationError"), PromptButtons.OK, PromptIcon.Warning, true, null, null, true);
@@ -1347,7 +1348,7 @@ namespace OrderTypes
 						// This flag is set before CreateOrder and send. It records that an order
 						// was built, not that the send succeeded.
 						containsOrderForSendingToAppertures = true;
-						var p = acc.DataCache.ConnectionManager.CreateOrder(
+						var p = acc.DataCache.ConnectionManager.CreateOrderMessage(
 							currentInstrument,
 							orderTif,
 							lotSizeImmutable,
@@ -1391,11 +1392,11 @@ namespace OrderTypes
 							{
 								// An async send gives up any exception from SendOrder to the
 								// unobserved task.
-								Task.Run(() => acc.DataCache.ConnectionManager.SendOrder(p));
+								Task.Run(() => acc.DataCache.ConnectionManager.PlaceOrder(p));
 							}
 							else
 							{
-								acc.DataCache.ConnectionManager.SendOrder(p);
+								acc.DataCache.ConnectionManager.PlaceOrder(p);
 							}
 						}
 
@@ -1426,15 +1427,15 @@ namespace OrderTypes
 
 		public bool SubmitOrderList(object owner, IInstrument instrument, List<AccountBalance> orderDataInfoList)
 		{
-			if (TradeApplication.Instance.Connections.IsDisconnected)
+			if (TradeApplication.Instance.Connections.AllConnected)
 			{
 				MessageBoxes.ShowMessage(Localization2.Translate("panel.watchlist.cell.disconnected"), null);
 				return false;
 			}
 
-			if (TradeApplication.Instance.Connections.Subscriptions.Count > 0)
+			if (TradeApplication.Instance.Connections.ActiveConnections.Count > 0)
 			{
-				if (TradeApplication.Instance.Connections.Subscriptions[0].State != DMSubscriptionStateEnum.DLM_STATE_ACTIVATED)
+				if (TradeApplication.Instance.Connections.ActiveConnections[0].State != Connections.ConnectionState.CONNECTED)
 				{
 					MessageBoxes.ShowMessage(Localization2.Translate("panel.watchlist.cell.disconnected"), null);
 					return false;
@@ -1479,7 +1480,7 @@ namespace OrderTypes
 
 				double sentPriceSavedOrder = GetSpreadPrice(instrument, orderTif, acc, QuoteValid.ValidForMarket);
 
-				OrderRequestMessage p = acc.DataCache.ConnectionManager.CreateOrder(
+				OrderRequestMessage p = acc.DataCache.ConnectionManager.CreateOrderMessage(
 					   instrument,
 					   orderTif,
 					   lotSizeImmutable,
@@ -1609,16 +1610,16 @@ namespace OrderTypes
 			}
 			else
 			{
-				OrderTypeBase bcp = TradeApplication.Instance.TradeManager.sessionCalendar.GetOrderType(OrderType);
+				OrderTypeBase bcp = TradeApplication.Instance.TradeManager.sessionCalendar.FindOrderType(OrderType);
 				if (bcp != null)
 				{
 					OrderDetails bpParametersAcessor = new OrderDetails();
-					bpParametersAcessor.TradingAccount = TradeApplication.Instance.TradeManager.AccountsStore.GetAccount(basketOrder.Account);
+					bpParametersAcessor.TradingAccount = TradeApplication.Instance.TradeManager.AccountsStore.FindAccount(basketOrder.Account);
 					bpParametersAcessor.Request = basketOrder.Instrument;
 					// The side is passed in the Quantity slot of OrderDetails.
 					bpParametersAcessor.Quantity = basketOrder.Operation;
 					bpParametersAcessor.Fee = double.IsNaN(basketOrder.Price) ? decimal.Zero : (decimal)basketOrder.Price;
-					bpParametersAcessor.ConditionPrice = double.IsNaN(basketOrder.StopPrice) ? decimal.Zero : (decimal)basketOrder.StopPrice;
+					bpParametersAcessor.Adjustment = double.IsNaN(basketOrder.StopPrice) ? decimal.Zero : (decimal)basketOrder.StopPrice;
 					bcp.GetTriggerPrices(bpParametersAcessor, out decimal order_price, out decimal? cond_price);
 					Price = (double)order_price;
 					StopPrice = (double)cond_price.GetValueOrDefault();
@@ -1665,7 +1666,7 @@ namespace OrderTypes
 			Account m_pAccount = GetAccount();
 			// This does not guard against a missing account or instrument and throws if either is
 			// null. Run Prepare or Submit's checks first.
-			return m_pAccount.DataCache.ConnectionManager.CreateOrder(Instrument, Side, Quantity, Price, StopPrice, TimeInForce, OrderType, m_pAccount, Instrument.RouteId, ClientNumber, Description, string.Empty, string.IsNullOrEmpty(ExternalId) ? "-1" : ExternalId, -1, ExecutionMode, ExpireDate, false, false, Origin, Modifier, DisplayAmount, null, ParentOrder, Legs, BracketSettings, ProductType, Note, DisplayQuantity, Reference, null, null, null, null);
+			return m_pAccount.DataCache.ConnectionManager.CreateOrderMessage(Instrument, Side, Quantity, Price, StopPrice, TimeInForce, OrderType, m_pAccount, Instrument.RouteId, ClientNumber, Description, string.Empty, string.IsNullOrEmpty(ExternalId) ? "-1" : ExternalId, -1, ExecutionMode, ExpireDate, false, false, Origin, Modifier, DisplayAmount, null, ParentOrder, Legs, BracketSettings, ProductType, Note, DisplayQuantity, Reference, null, null, null, null);
 		}
 
 		/// <summary>
@@ -1680,7 +1681,7 @@ namespace OrderTypes
 			Account m_Account = null;
 			if (acc.Count > 0)
 			{
-				m_Account = dataManager.AccountsStore.GetAccount(acc[0].AccountName);
+				m_Account = dataManager.AccountsStore.FindAccount(acc[0].AccountName);
 			}
 			return m_Account;
 		}

@@ -14,6 +14,8 @@ using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using TradeHistory;
 using InstrumentDefaults;
+using ContactMethod = Trading.Orders.MessengerType;
+using OrderEntryRules = Trading.Orders.ReceivedByOptions;
 
 namespace OrderTypes
 {
@@ -95,7 +97,7 @@ namespace OrderTypes
     /// </summary>
     protected virtual void InitProperties()
     {
-      DynProperty LReceivedByProp = new DynProperty( "panel.newOrderEntry.ReceivedBy", ContactMethod.Empty, 185,
+      DynProperty LReceivedByProp = new DynProperty( "panel.newOrderEntry.ReceivedBy", ContactMethod.Unspecified, 185,
         "property.Order Entry" );
       LReceivedByProp.ValueType = 0;
       LReceivedByProp.IsSerializable = false;
@@ -122,11 +124,11 @@ namespace OrderTypes
           // The combo is shown only for break-even requests when the rule check allows it;
           // otherwise it moves to the hidden group, which BuildDescription and
           // CountVisibleProperties skip.
-          bool LVisible = advancedParams.IsBreakEven && OrderEntryRules.apck();
+          bool LVisible = advancedParams.IsBreakEven && OrderEntryRules.IsDealerAdmin();
           LResult.Group = LVisible ? "property.Order Entry" : "property.hidden";
           LResult.EnabledWhenTrue = LVisible;
           LResult.EnabledWhenFalse = advancedParams.IsOcoLinked;
-          LResult.Items = OrderEntryRules.apcl().ToArray();
+          LResult.Items = OrderEntryRules.GetReceivedByItems().ToArray();
           LResult.SearchText = Localization2.Translate( "panel.newOrderEntry.ReceivedBy.descr" );
         }
       }
@@ -382,8 +384,8 @@ namespace OrderTypes
         // defaults, or from the instrument settings when none are found.
         if( advancedParams.Triggers != AlertKind.Option )
         {
-          InstrumentTypeDefaults pr = TradeApplication.Instance.Session.axve.aiik( s );
-          dp.DefaultMaxValue = pr == null ? s.getInstrumentTypeSttings().PriceIncKoef : pr.PriceIncrementTicks;
+          InstrumentTypeDefaults pr = TradeApplication.Instance.Session.AlertSettings.GetInstrumentSettings( s );
+          dp.DefaultMaxValue = pr == null ? (double)s.getInstrumentTypeSettings().PriceIncKoef : pr.PriceIncrementTicks;
         }
         dp.DefaultMinValue = (double)s.MinDelta;
 
@@ -405,9 +407,9 @@ namespace OrderTypes
       // Without an account the rule is checked through the trade manager; otherwise through that
       // account's data cache.
       if( account == null )
-        return TradeApplication.Instance.TradeManager.voe( rule, null );
+        return TradeApplication.Instance.TradeManager.IsFunctionAllowed( rule, null );
       else
-        return account.DataCache.axkj.IsAllowed( rule, account );
+        return account.DataCache.Rules.IsAllowed( rule, account );
     }
 
 

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using Position = OrderTypes.Position2;
 
 namespace OrderTypes
 {
@@ -26,7 +27,7 @@ namespace OrderTypes
 	public delegate void PaperHandler(Position paper);
 
 	/// <summary>
-	/// Each Description carries the operator text. Values 0 to 7 are explicit.
+	/// Each Description carries the operator text. Values 0 to 9 are explicit.
 	/// </summary>
 	public enum ComparisonOperator
 	{
@@ -45,7 +46,12 @@ namespace OrderTypes
 		[Description("<")]
 		Less = 6,
 		[Description("<=")]
-		LessOrEqual = 7
+		LessOrEqual = 7,
+		// Text conditions (the alert screen offers them beside the others).
+		[Description("CONTAINS")]
+		Contains = 8,
+		[Description("NOT CONTAINS")]
+		NotContains = 9
 	}
 
 	public delegate void PaperQuoteHandler(Position paper, bool byQuote);
@@ -135,7 +141,12 @@ namespace OrderTypes
 		Kind5 = 5,
 		Kind6 = 6,
 		Kind7 = 7,
-		Kind8 = 8
+		Kind8 = 8,
+		// The mode the order ticket is opened in (OrderDetails.Triggers), under the names the order
+		// types read: modifying an existing order, and the SL-only mode that leaves OCO out.
+		// The obfuscated rendering names the same values OrderStateKind.Modify and XYEndpoints.
+		Option = Kind1,
+		OnlyWithSLOption4 = Kind4
 	}
 
 	public delegate Alert AlertFactory();
@@ -148,5 +159,10 @@ namespace OrderTypes
 	{
 		public int Number;
 		public DateTime Time;
+
+		// A group order's per-instrument time in force and its expiry.
+		public int TimeInForce => Number;
+
+		public DateTime ExpireDate => Time;
 	}
 }

@@ -169,7 +169,7 @@ namespace OrderTypes
                 {
                     // A stop loss bracketing a trailing stop (type 10034) is labelled as a
                     // trailing stop.
-                    if (bracketedOrder.Order.OrderType != 10034)
+                    if (bracketedOrder.StopLossOrder.OrderType != 10034)
                         return "SL for " + bracketedOrder.PositionId;
                     else
                         return "Trailing Stop for " + bracketedOrder.PositionId;

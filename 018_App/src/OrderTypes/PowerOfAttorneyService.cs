@@ -90,7 +90,7 @@ namespace OrderTypes
 			{
 				return -1L;
 			}
-			return GetPoaId(mod.bbbm, account);
+			return GetPoaId(mod.PowerOfAttorney, account);
 		}
 	}
 }

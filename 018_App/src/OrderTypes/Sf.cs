@@ -1457,6 +1457,10 @@ namespace OrderTypes
         private bool isManaged;
         private bool isRealActive;
         public com.TalnoNor.Trading.commons.TriggerPrice? slTpTriggerPrice;
+        /// <summary>
+        /// The price kind that triggers this order when it is itself a stop loss or take profit.
+        /// </summary>
+        public com.TalnoNor.Trading.commons.TriggerPrice? TriggerType => this.slTpTriggerPrice;
         public com.TalnoNor.Trading.commons.TriggerPrice? slTriggerPrice;
         public com.TalnoNor.Trading.commons.TriggerPrice? tpTriggerPrice;
         public bool priceUpdated;

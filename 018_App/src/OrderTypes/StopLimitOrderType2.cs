@@ -88,9 +88,9 @@ namespace OrderTypes
 			}
 			else
 			{
-				for (int i = 0; i < ActiveTradeManager.TimeInForceValues.Length; i++)
+				for (int i = 0; i < ActiveTradeManager.TifValues.Length; i++)
 				{
-					if (OrderTicket.IsTifAllowed(advancedParams.Request, ActiveTradeManager.TimeInForceValues[i], id))
+					if (OrderTicket.IsTifAllowed(advancedParams.Request, ActiveTradeManager.TifValues[i], id))
 					{
 						return true;
 					}
@@ -132,10 +132,10 @@ namespace OrderTypes
 		public override decimal GetPrice(OrderDetails advancedParams)
 		{
 			decimal result;
-			// Confirmed tickets are priced from SecondaryFee, and unconfirmed ones from Fee.
+			// Confirmed tickets are priced from the stop price (Adjustment), and unconfirmed ones from Fee.
 			if (advancedParams.IsConfirmed)
 			{
-				result = advancedParams.SecondaryFee;
+				result = advancedParams.Adjustment;
 			}
 			else
 			{

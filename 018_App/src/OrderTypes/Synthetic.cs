@@ -6,6 +6,7 @@ using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading.cache;
 using Charting3;
 using AppContext = Charting.AppContext;
+using InstrumentLookup = Trading.Orders.CachedInstrument;
 
 namespace OrderTypes
 {
@@ -83,7 +84,7 @@ namespace OrderTypes
                 SyntheticSymbol syntSymbol = new SyntheticSymbol();
                 // The name holds the instrument's serialized form, written by Serialize in
                 // ToXmlNode, not its display name.
-                syntSymbol.Instrument = InstrumentLookup.FromString(symbolNode.Attributes["Name"].Value);
+                syntSymbol.Instrument = InstrumentLookup.DeserializeInstrument(symbolNode.Attributes["Name"].Value);
                 syntSymbol.Weight = double.Parse(symbolNode.Attributes["Weight"].Value, CultureInfo.InvariantCulture);
 
                 synthetic.Symbols.Add(syntSymbol);

@@ -38,7 +38,7 @@ namespace OrderTypes
 		{
 			get
 			{
-				return !com.TalnoNor.Trading.util.Utils.IsLocked && TradeHistory.TradeApplication.Instance.TradeManager.IsFunctionEnabled("FUNCTION_AUTOMATIC_TICK_DATA_LOADING");
+				return !com.TalnoNor.Trading.util.Utils.IsLocked && TradeHistory.TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_AUTOMATIC_TICK_DATA_LOADING");
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace OrderTypes
 			}
 			foreach (Connections.AutoLoadItem item in list)
 			{
-				IInstrument instrument = TradeHistory.TradeApplication.Instance.TradeManager.InstrumentCache.FindInstrument(item.Instrument);
+				IInstrument instrument = TradeHistory.TradeApplication.Instance.TradeManager.DCache.Instruments.FindInstrument(item.Instrument);
 				if (instrument != null)
 				{
 					Charting3.HistoryRequest request = this.CreateRequest(instrument, item.Period, item.HistoryType);
@@ -126,7 +126,7 @@ namespace OrderTypes
 		private Charting3.HistoryRequest CreateRequest(IInstrument instrument, int period, int historyType)
 		{
 			Charting3.HistoryRequest request = new Charting3.HistoryRequest();
-			request.Comment = TradeHistory.TradeApplication.Instance.TradeManager.AccountInfo.Account.AccountId;
+			request.Comment = TradeHistory.TradeApplication.Instance.Session.CurrentAccount.AccountId;
 			request.SetInstrument(instrument);
 			request.Options = new Charting3.TimeFrameInfo(period, historyType);
 			request.IsSpread = true;

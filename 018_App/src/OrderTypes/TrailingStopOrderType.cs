@@ -152,18 +152,18 @@ namespace OrderTypes
 				if (property != null && property.Value is double)
 				{
 					double spread = 0.0;
-					Quote1Message lastQuote = baseOrderPosition.InstrumentData.LastQuote;
+					Quote1Message lastQuote = baseOrderPosition.Instrument.LastQuote;
 					if (lastQuote != null)
 					{
 						// Operation 10000 uses the ask-side spread and all other operations use
 						// the bid side. With no last quote the spread stays 0.
 						if (baseOrderPosition.Operation == 10000)
 						{
-							spread = lastQuote.AskSpread(baseOrderPosition.Account, baseOrderPosition.InstrumentData);
+							spread = lastQuote.AskSpread(baseOrderPosition.Account, baseOrderPosition.Instrument);
 						}
 						else
 						{
-							spread = lastQuote.BidSpread(baseOrderPosition.Account, baseOrderPosition.InstrumentData);
+							spread = lastQuote.BidSpread(baseOrderPosition.Account, baseOrderPosition.Instrument);
 						}
 					}
 					double ticks = (double)baseOrderPosition.Instrument.CaclulateTicks(spread, (decimal)baseOrderPosition.Price - (decimal)spread, false);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using OrderPhase = com.TalnoNor.Trading.util.QuickTableComparingType;
 
 namespace OrderTypes
 {
@@ -42,7 +43,7 @@ namespace OrderTypes
             if (Value == null)
                 return string.Empty;
 
-            if (DataType == OrderPhase.alft)
+            if (DataType == OrderPhase.Price)
             {
                 // Price formatting is applied only to double values with a known balance; any
                 // other value falls back to its plain string form.
@@ -165,22 +166,22 @@ namespace OrderTypes
                 return;
 
             this.Id = accOperMess.Isin;
-            this.Text = accOperMess.agnr;
+            this.Text = accOperMess.counterId;
             // A null account code becomes an empty string, so the account lookup below always
             // receives a non-null key.
-            if (accOperMess.agns != null)
+            if (accOperMess.operId != null)
             {
-                this.AccountCode = accOperMess.agns;
+                this.AccountCode = accOperMess.operId;
             }
             else
             {
                 this.AccountCode = "";
             }
             
-            this.Time = accOperMess.agnv;
+            this.Time = accOperMess.opertime;
             this.OperationType = accOperMess.Decimals;
             this.Status = accOperMess.LotSize;
-            this.Quantity = accOperMess.agny;
+            this.Quantity = accOperMess.amount;
             // When Limit is null the multiplier keeps its previous value, so reloading a record
             // can carry an old multiplier into the total.
             if (accOperMess.Limit != null)
@@ -188,9 +189,9 @@ namespace OrderTypes
                 this.LotMultiplier = accOperMess.Limit.Value;
             }
             this.Comment = accOperMess.Venue;
-            this.InstrumentId = accOperMess.agnt;
+            this.InstrumentId = accOperMess.opertype;
 
-            var a = TradeHistory.TradeApplication.Instance.TradeManager.axmm.__n1de15844ffb1c2bc6d693cdf(this.AccountCode);
+            var a = TradeHistory.TradeApplication.Instance.TradeManager.AccountsStore.FindAccount(this.AccountCode);
             //calculation of opVol
             var ass = a == null || a.AccountType == com.TalnoNor.Trading.cache.AccountType.MultiAsset || a.assetBalanceDefault == null ? TradeHistory.TradeApplication.Instance.TradeManager.DCache.vbs(this.InstrumentId) : a.assetBalanceDefault.Asset;
 

@@ -13,6 +13,8 @@ using Core.Enums;
 using Interop;
 using OrderTypes;
 using TradeHistory;
+using CommissionItemKind = Trading.Orders.CommissionPlanKind;
+using InstrumentDayInfo = Trading.Orders.InstrumentQuoteState3;
 namespace OrderTypes
 {
 	public class InstrumentOverrides
@@ -505,16 +507,16 @@ namespace com.TalnoNor.Trading.cache
 			Dictionary<int, MarkupValue> dictionary = new Dictionary<int, MarkupValue>();
 			foreach (CrossRatePlanEntry entry in msg.Plans)
 			{
-				MarkupFormula formula = (MarkupFormula)entry.FormulaType;
+				MarkupFormula formula = (MarkupFormula)entry.Formula;
 				MarkupValue value = new MarkupValue(ParseDatas(entry.Markups), formula);
 				// Group -1 is stored as is and is the fallback used by GetMarkup when the
 				// instrument's group has no entry of its own.
-				if (entry.GroupId == -1)
+				if (entry.TypeId == -1)
 				{
-					dictionary[entry.GroupId] = value;
+					dictionary[entry.TypeId] = value;
 					continue;
 				}
-				foreach (int groupId in dataCache.InstrumentTypeCache.GetGroupIds(entry.GroupId))
+				foreach (int groupId in dataCache.InstrumentTypeCache.GetGroupIds(entry.TypeId))
 				{
 					dictionary[groupId] = value;
 				}
@@ -613,7 +615,7 @@ namespace OrderTypes
 		public void NewDataSourceQuote(QuoteMessage message)
 		{
 			level1Calculator.NewQuote(message);
-			dayInfo.OnQuote(message);
+			dayInfo.Update(message);
 		}
 		public string LastPriceText()
 		{
@@ -621,11 +623,11 @@ namespace OrderTypes
 		}
 		public string LastSizeText()
 		{
-			return level1Calculator.strLastSize(TradeApplication.RuntimeContext.SizeFilter.Default);
+			return level1Calculator.strLastSize(TradeApplication.Instance.Session.IsEnabled);
 		}
 		public string QuoteStateText()
 		{
-			return dayInfo.GetQuoteState();
+			return dayInfo.GetLastVenue();
 		}
 		public string BidText()
 		{
@@ -634,11 +636,11 @@ namespace OrderTypes
 		}
 		public string BidSizeText()
 		{
-			return level1Calculator.strBidSize(TradeApplication.RuntimeContext.SizeFilter.Default);
+			return level1Calculator.strBidSize(TradeApplication.Instance.Session.IsEnabled);
 		}
 		public string BidStateText()
 		{
-			return dayInfo.GetBidState();
+			return dayInfo.GetBidVenue();
 		}
 		public string AskText()
 		{
@@ -647,11 +649,11 @@ namespace OrderTypes
 		}
 		public string AskSizeText()
 		{
-			return level1Calculator.strAskSize(TradeApplication.RuntimeContext.SizeFilter.Default);
+			return level1Calculator.strAskSize(TradeApplication.Instance.Session.IsEnabled);
 		}
 		public string AskStateText()
 		{
-			return dayInfo.GetAskState();
+			return dayInfo.GetAskVenue();
 		}
 		public Quote1Message LastQuote1()
 		{
@@ -659,16 +661,16 @@ namespace OrderTypes
 		}
 		public List<InstrumentDayBarMessage> DayBars()
 		{
-			return dayInfo.GetDayBars();
+			return dayInfo.BuildDayBars();
 		}
 		public bool HasDayBars()
 		{
-			return dayInfo.Subscriptions.GetCount(SubscriptionFlags.DayBars) > 0;
+			return dayInfo.DayStats.GetMaxDelay(SubscriptionFlags.DayBars) > 0;
 		}
 		public void SetDayBarUpdateMode(bool instrumentDayBarMessageUpdateMode)
 		{
 			level1Calculator.InstrumentDayBarMessageUpdateMode = instrumentDayBarMessageUpdateMode;
-			dayInfo.DayBarUpdateMode = instrumentDayBarMessageUpdateMode;
+			dayInfo.IsFrozen = instrumentDayBarMessageUpdateMode;
 		}
 	}
 }

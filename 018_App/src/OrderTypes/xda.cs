@@ -25,7 +25,7 @@ namespace OrderTypes
         /// </summary>
         public const int NotSelectedValue = -1;
         public static bool IsDealerAdmin
-            => TradeApplication.Instance.TradeManager.vof("FUNCTION_DEALER_ADMIN");
+            => TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_DEALER_ADMIN");
         /// <summary>
         /// Yields null when there is no current user or the user's Pin is not a valid int. Callers
         /// must handle the missing value.
@@ -34,7 +34,7 @@ namespace OrderTypes
         {
             get
             {
-                var user = TradeApplication.Instance.TradeManager.axnd;
+                var user = TradeApplication.Instance.TradeManager.CurrentUser;
                 if (user == null || !int.TryParse(user.Pin, out var pin))
                     return null;
                 return pin;
@@ -71,7 +71,7 @@ namespace OrderTypes
         /// empty list, so this never returns null.
         /// </summary>
         public static List<ExecutionUser> GetOnBehalfOfUsers()
-            => ExecutionUser.Parse(TradeApplication.Instance.TradeManager.voj("VALUE_ON_BEHALF_OF_USERS", null));
+            => ExecutionUser.Parse(TradeApplication.Instance.TradeManager.GetRuleValue("VALUE_ON_BEHALF_OF_USERS", null));
 
         /// <summary>
         /// A null algorithm falls back to Manual and a null user falls back to NotSelectedValue, so

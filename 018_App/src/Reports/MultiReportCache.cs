@@ -9,6 +9,10 @@ using System.Threading;
 
 namespace Reports
 {
+    using ReportCacheBase = Reports.IReportService;
+    using OmnibusStatistics = OrderTypes.AccountStatistics;
+    using OmnibusStatement = OrderTypes.AccountValues;
+
     /// <summary>
     /// Exposes the reports of several data caches as one: lookups search each cache in order, while
     /// trade and order book requests go only to the main cache.
@@ -30,7 +34,7 @@ namespace Reports
         {
             foreach (DataCache cache in this.Caches)
             {
-                AllowedReport report = cache.axqp.FindReportByKey(reportType);
+                AllowedReport report = cache.ReportCache.GetAllowedReport(reportType);
                 if (report != null)
                 {
                     return report;
@@ -43,7 +47,7 @@ namespace Reports
         {
             foreach (DataCache cache in this.Caches)
             {
-                AllowedReport report = cache.axqp.FindReportById(reportType);
+                AllowedReport report = cache.ReportCache.GetAllowedReport(reportType);
                 if (report != null)
                 {
                     return report;
@@ -55,12 +59,12 @@ namespace Reports
         public bool GetNewTrades(System.DateTime startTime, System.DateTime newTime, WaitCallback callback)
         {
             // Returns false without calling back when there is no main cache.
-            return (this.MainCache?.axqp.GetNewTrades(startTime, newTime, callback) ?? false);
+            return (this.MainCache?.ReportCache.RequestReportUpdate(startTime, newTime, callback) ?? false);
         }
 
         public bool GetOrderBook(System.DateTime startTime, System.DateTime endTime, WaitCallback callback)
         {
-            return (this.MainCache?.axqp.GetOrderBook(startTime, endTime, callback) ?? false);
+            return (this.MainCache?.ReportCache.RequestReports(startTime, endTime, callback) ?? false);
         }
 
         /// <summary>
@@ -71,7 +75,7 @@ namespace Reports
             Hashtable hashtable = new Hashtable();
             foreach (DataCache cache in this.Caches)
             {
-                hashtable.Add(cache.axqf, cache.axqp.GetReports());
+                hashtable.Add(cache.RouteName, cache.ReportCache.GetAllowedReports());
             }
             return hashtable;
         }
@@ -87,7 +91,7 @@ namespace Reports
                 foreach (DataCache dataCache in this.Caches)
                 {
                     ArrayList list2 = new ArrayList();
-                    foreach (object obj2 in dataCache.axqp.GetReports().Values)
+                    foreach (object obj2 in dataCache.ReportCache.GetAllowedReports().Values)
                     {
                         list2.Add(obj2);
                     }
@@ -107,7 +111,7 @@ namespace Reports
             Dictionary<string, OmnibusStatistics> dictionary = new Dictionary<string, OmnibusStatistics>();
             foreach (DataCache cache in this.Caches)
             {
-                foreach (KeyValuePair<string, OmnibusStatistics> pair in cache.axqp.GetOmnibusStatistics(omnibusAccounts))
+                foreach (KeyValuePair<string, OmnibusStatistics> pair in cache.ReportCache.GetAccountStatistics(omnibusAccounts))
                 {
                     dictionary[pair.Key] = pair.Value;
                 }
@@ -120,7 +124,7 @@ namespace Reports
             Dictionary<string, OmnibusStatement> dictionary = new Dictionary<string, OmnibusStatement>();
             foreach (DataCache cache in this.Caches)
             {
-                foreach (KeyValuePair<string, OmnibusStatement> pair in cache.axqp.GetOmnibusStatements(omnibusAccounts))
+                foreach (KeyValuePair<string, OmnibusStatement> pair in cache.ReportCache.GetAccountValues(omnibusAccounts))
                 {
                     dictionary[pair.Key] = pair.Value;
                 }
@@ -128,11 +132,27 @@ namespace Reports
             return dictionary;
         }
 
+        AllowedReport IReportService.GetAllowedReport(string reportType) => FindReportByKey(reportType);
+
+        AllowedReport IReportService.GetAllowedReport(int reportType) => FindReportById(reportType);
+
+        bool IReportService.RequestReportUpdate(System.DateTime startTime, System.DateTime newTime, WaitCallback callback) => GetNewTrades(startTime, newTime, callback);
+
+        bool IReportService.RequestReports(System.DateTime startTime, System.DateTime endTime, WaitCallback callback) => GetOrderBook(startTime, endTime, callback);
+
+        Hashtable IReportService.GetAllowedReports() => GetReports();
+
+        ArrayList IReportService.ReportRows => SortedReports;
+
+        Dictionary<string, OmnibusStatistics> IReportService.GetAccountStatistics(List<string> omnibusAccounts) => GetOmnibusStatistics(omnibusAccounts);
+
+        Dictionary<string, OmnibusStatement> IReportService.GetAccountValues(List<string> omnibusAccounts) => GetOmnibusStatements(omnibusAccounts);
+
         private List<DataCache> Caches
         {
             get
             {
-                return this.multiDataCache.axtf;
+                return this.multiDataCache.DataCaches;
             }
         }
 

@@ -15,6 +15,20 @@ namespace Reports
     using System.Linq;
     using System.Security;
     using System.Threading;
+    using ReportCacheBase = Reports.IReportService;
+    using ReportMessage = App.Alerts.ReportRequestMessage;
+    using ReportFlag = App.Alerts.ReportFilter;
+    using ReportParameter = App.Alerts.ReportParam;
+    using PropertyMessage = App.Messages2.PropertyMessage;
+    using TradeRecord = Trading.Orders.TradeExecution;
+    using ReportRequest = App.Messages.ReportDefinition;
+    using DateRange = App.Messages.DateRange;
+    using ReportResult = Trading.Orders.QuickTableSet;
+    using ReportTable = Trading.Orders.QuickTable;
+    using OmnibusStatistics = OrderTypes.AccountStatistics;
+    using OmnibusStatement = OrderTypes.AccountValues;
+    using OrderParser = Charting.ActiveTradeManager;
+    using ReportConverter = OrderTypes.OrderStatusMapper;
 
     /// <summary>
     /// Holds the report definitions one data cache may run, stored by key and by id, and turns
@@ -125,9 +139,9 @@ namespace Reports
         /// </summary>
         public void AddReport(PropertyMessage propMsg)
         {
-            AllowedReport report = new AllowedReport(propMsg.yzx, int.Parse(propMsg.yzy), dataCache);
-            reportsByKey[propMsg.yzx] = report;
-            keysById[int.Parse(propMsg.yzy)] = propMsg.yzx;
+            AllowedReport report = new AllowedReport(propMsg.name, int.Parse(propMsg.value), dataCache);
+            reportsByKey[propMsg.name] = report;
+            keysById[int.Parse(propMsg.value)] = propMsg.name;
         }
 
         /// <summary>
@@ -136,20 +150,20 @@ namespace Reports
         /// </summary>
         public void ApplyReportDetails(PropertyMessage propMsg)
         {
-            if (propMsg.yzx.StartsWith("_REPORTDETAILS_"))
+            if (propMsg.name.StartsWith("_REPORTDETAILS_"))
             {
-                AllowedReport instantReport = reportsByKey[propMsg.yzx.Replace("_REPORTDETAILS_", "_REPORTKEY_")] as AllowedReport;
+                AllowedReport instantReport = reportsByKey[propMsg.name.Replace("_REPORTDETAILS_", "_REPORTKEY_")] as AllowedReport;
                 if (instantReport != null)
                 {
-                    instantReport.ParseParams(propMsg.yzy);
+                    instantReport.ParseParams(propMsg.value);
                 }
             }
             else
             {
-                AllowedReport report2 = reportsByKey[propMsg.yzx.Replace("_TECHNICALREPORTDETAILS_", "_TECHNICALREPORTKEY_")] as AllowedReport;
+                AllowedReport report2 = reportsByKey[propMsg.name.Replace("_TECHNICALREPORTDETAILS_", "_TECHNICALREPORTKEY_")] as AllowedReport;
                 if (report2 != null)
                 {
-                    report2.ParseParams(propMsg.yzy);
+                    report2.ParseParams(propMsg.value);
                 }
             }
         }
@@ -173,13 +187,13 @@ namespace Reports
         /// </summary>
         public void RegisterReports(ReportMessage msg)
         {
-            if (((ReportFlag) msg.ajtt).HasFlag(ReportFlag.InstantReport))
+            if (((ReportFlag) msg.Filter).HasFlag(ReportFlag.InstantReport))
             {
-                AddReportDefinition("_REPORTKEY_" + msg.ajtr, msg.ajts, msg.ajtu);
+                AddReportDefinition("_REPORTKEY_" + msg.ReportName, msg.ReportId, msg.ReportParams);
             }
-            if (((ReportFlag)msg.ajtt).HasFlag(ReportFlag.TechnicalReport))
+            if (((ReportFlag)msg.Filter).HasFlag(ReportFlag.TechnicalReport))
             {
-                AddReportDefinition("_TECHNICALREPORTKEY_" + msg.ajtr, msg.ajts, msg.ajtu);
+                AddReportDefinition("_TECHNICALREPORTKEY_" + msg.ReportName, msg.ReportId, msg.ReportParams);
             }
         }
 
@@ -210,7 +224,7 @@ namespace Reports
             List<TradeRecord> tradesList = new List<TradeRecord>();
             try
             {
-                if ((this.dataCache != null) && (this.dataCache.axqh != null))
+                if ((this.dataCache != null) && (this.dataCache.VendorStream != null))
                 {
                     AllowedReport report = FindReportByKey("_TECHNICALREPORTKEY_Trades Report");
                     if (report == null)
@@ -221,20 +235,20 @@ namespace Reports
                     }
 
                     var request = new ReportRequest(report.Id, report.KeyForServer);
-                    request.ReportInterval = new DateRange(startTime, endTime);
+                    request.Period = new DateRange(startTime, endTime);
                     // Ten minutes is 600000 ms, which fits an int.
-                    request.TimeoutMs = (int) TimeSpan.FromMinutes(10.0).TotalMilliseconds;
-                    request.ShowFreshData = false;
-                    request.ShowAdditionalFilter = true;
+                    request.PageSize = (int) TimeSpan.FromMinutes(10.0).TotalMilliseconds;
+                    request.IsPublic = false;
+                    request.IsScheduled = true;
 
-                    request.AdditionalFilterValue  = "<param name='AccountId' type='3' value='' /><param name='InstrumentId' type='5' value='' /><param name='OrderId' type='1' value='' /><param name='IsShowLots' value='True' />";
+                    request.Filter  = "<param name='AccountId' type='3' value='' /><param name='InstrumentId' type='5' value='' /><param name='OrderId' type='1' value='' /><param name='IsShowLots' value='True' />";
 
                     // Asks only for the known accounts when any exist; with none, the account list
                     // in the request is left at its default.
-                    List<Account> allAccounts = dataCache.axqg.axts?.aohq() ?? new List<Account>();
+                    List<Account> allAccounts = dataCache.TradeConnection?.AccountsStore?.GetAccounts() ?? new List<Account>();
                     if (allAccounts.Any())
                     {
-                        request.Params.Accounts = Account.GetAccountsNames(allAccounts);
+                        request.Options.Title = Account.GetAccountsNames(allAccounts);
                     }
 
                     ReportResult reportTable = new ReportResult();
@@ -242,7 +256,7 @@ namespace Reports
                     {
                         // A failing request is logged, and parsing then runs on the empty
                         // ReportResult created above, so the callback still gets an empty list.
-                        reportTable = this.dataCache.axqh.GetReport(request);
+                        reportTable = this.dataCache.VendorStream.GetReport(request);
                     }
                     catch (Exception exception)
                     {
@@ -252,22 +266,22 @@ namespace Reports
                     {
                         return false;
                     }
-                    foreach (ReportTable table2 in reportTable.rowTables)
+                    foreach (ReportTable table2 in reportTable.Tables)
                     {
                         // An exception in any row drops that row and every later row of the same
                         // table, with no log; other tables are still read.
                         try
                         {
-                            for (int i = 0; i < table2.rows.Count; i++)
+                            for (int i = 0; i < table2.Rows.Count; i++)
                             {
-                                string tradeId = table2.GetRowByName("tradeid", i).sval;
-                                string orderID = table2.GetRowByName("orderid", i).sval;
+                                string tradeId = table2.GetCell("tradeid", i).Text;
+                                string orderID = table2.GetCell("orderid", i).Text;
                                 // Tries one account lookup, then a second one, on the same raw
                                 // value; rows whose account is found by neither are skipped.
-                                Account account = dataCache.axqk.ywYB(table2.GetRowByName("account", i).sval);
+                                Account account = dataCache.AccountCache.FindAccountById(table2.GetCell("account", i).Text);
                                 if (account == null)
                                 {
-                                    account = dataCache.axqk.__nd72d2c88ce30dca61f0abe8c(table2.GetRowByName("account", i).sval);
+                                    account = dataCache.AccountCache.FindAccountByNumber(table2.GetCell("account", i).Text);
                                 }
                                 if (account != null)
                                 {
@@ -275,39 +289,39 @@ namespace Reports
                                     // Money values below are divided by this cross price; when it
                                     // is zero, fee, profit and rebates are stored as 0 instead of
                                     // dividing.
-                                    var crossPrice = (decimal)(table2.ContainsRow("crossprice") ? table2.GetRowByName("crossprice", i).sval.ToLower().toDouble(true) : account.getCrossPrice()); // cross price
-                                    double amount = table2.GetRowByName("amount", i).sval.ToLower().toDouble(true); // amount
-                                    double price = table2.GetRowByName("price", i).sval.ToLower().toDouble(true); // price
+                                    var crossPrice = (decimal)(table2.HasColumn("crossprice") ? table2.GetCell("crossprice", i).Text.ToLower().toDouble(true) : account.getCrossPrice()); // cross price
+                                    double amount = table2.GetCell("amount", i).Text.ToLower().toDouble(true); // amount
+                                    double price = table2.GetCell("price", i).Text.ToLower().toDouble(true); // price
                                     // The fee is negated before conversion, so a reported 2.5
                                     // becomes -2.5 and, with a cross price of 2, becomes -1.25.
-                                    decimal executionFee = table2.ContainsRow("executionfee") ? (decimal)(table2.GetRowByName("executionfee", i).sval.ToLower().toDouble(true) * -1.0) : 0M; // exec fees
-                                    double rebates = table2.ContainsRow("rebates") ? table2.GetRowByName("rebates", i).sval.ToLower().toDouble(true) : 0;
-                                    decimal profit = (decimal)table2.GetRowByName("profit", i).sval.toDouble(true); // profit
-                                    string externalId = table2.ContainsRow("externalid") ? table2.GetRowByName("externalid", i).sval.ToLower() : null;
-                                    string externalOrderId = table2.ContainsRow("external_order_id") ? table2.GetRowByName("external_order_id", i).sval.ToLower() : ""; // external order ID
-                                    string open_TradeIds = table2.ContainsRow("trades_bought") ? table2.GetRowByName("trades_bought", i).sval : "";
-                                    string close_TradeIds = table2.ContainsRow("trades_sold") ? table2.GetRowByName("trades_sold", i).sval : "";
+                                    decimal executionFee = table2.HasColumn("executionfee") ? (decimal)(table2.GetCell("executionfee", i).Text.ToLower().toDouble(true) * -1.0) : 0M; // exec fees
+                                    double rebates = table2.HasColumn("rebates") ? table2.GetCell("rebates", i).Text.ToLower().toDouble(true) : 0;
+                                    decimal profit = (decimal)table2.GetCell("profit", i).Text.toDouble(true); // profit
+                                    string externalId = table2.HasColumn("externalid") ? table2.GetCell("externalid", i).Text.ToLower() : null;
+                                    string externalOrderId = table2.HasColumn("external_order_id") ? table2.GetCell("external_order_id", i).Text.ToLower() : ""; // external order ID
+                                    string open_TradeIds = table2.HasColumn("trades_bought") ? table2.GetCell("trades_bought", i).Text : "";
+                                    string close_TradeIds = table2.HasColumn("trades_sold") ? table2.GetCell("trades_sold", i).Text : "";
                                     double ExtPrice = 0.0; // ext price
-                                    if (table2.ContainsRow("extprice"))
+                                    if (table2.HasColumn("extprice"))
                                     {
-                                        ExtPrice = table2.GetRowByName("extprice", i).sval.toDouble(true);
+                                        ExtPrice = table2.GetCell("extprice", i).Text.toDouble(true);
                                     }
                                     double PurchasePrice = 0.0; // purchase price
-                                    if (table2.ContainsRow("purchaseprice"))
+                                    if (table2.HasColumn("purchaseprice"))
                                     {
-                                        PurchasePrice = table2.GetRowByName("purchaseprice", i).sval.toDouble(true);
+                                        PurchasePrice = table2.GetCell("purchaseprice", i).Text.toDouble(true);
                                     }
                                     string exchangeStr = string.Empty; // symbol exchange
-                                    if (table2.ContainsRow("exchange"))
+                                    if (table2.HasColumn("exchange"))
                                     {
-                                        exchangeStr = table2.GetRowByName("exchange", i).sval.ToUpper();
+                                        exchangeStr = table2.GetCell("exchange", i).Text.ToUpper();
                                     }
                                     int instruments = 0; // instrument type
-                                    if (table2.ContainsRow("type"))
+                                    if (table2.HasColumn("type"))
                                     {
-                                        instruments = ReportConverter.aqgj(table2.GetRowByName("type", i).sval);
+                                        instruments = ReportConverter.GetOrderTypeCode(table2.GetCell("type", i).Text);
                                     }
-                                    string dealms = ((string) table2.GetRowByName("operation", i).oval).ToLower();
+                                    string dealms = ((string) table2.GetCell("operation", i).Value).ToLower();
                                     int num6 = 0;
                                     // Only "buy" and "sell" are mapped to side codes; any other
                                     // operation leaves 0.
@@ -319,67 +333,67 @@ namespace Reports
                                     {
                                         num6 = 0x2711;
                                     }
-                                    DateTime dateTime = (DateTime) table2.GetRowByName("time", i).oval;
-                                    string routeName = table2.GetRowByName("routename", i).sval;
-                                    Route route = this.dataCache.axqg.axsm.fAQB(routeName);
+                                    DateTime dateTime = (DateTime) table2.GetCell("time", i).Value;
+                                    string routeName = table2.GetCell("routename", i).Text;
+                                    Route route = this.dataCache.TradeConnection.OrdersStore.FindRouteByName(routeName);
                                     string tradableIdStr = GetTradableId(table2, i);
-                                    int expday = table2.ContainsRow("expday") ? ((int) table2.GetRowByName("expday", i).oval) : 0;
-                                    int expmonth = table2.ContainsRow("expmonth") ? ((int) table2.GetRowByName("expmonth", i).oval) : 0;
-                                    int expyear = table2.ContainsRow("expyear") ? ((int) table2.GetRowByName("expyear", i).oval) : 0;
-                                    double strikePrice = table2.ContainsRow("strikeprice") ? table2.GetRowByName("strikeprice", i).sval.toDouble(true) : 0.0;
+                                    int expday = table2.HasColumn("expday") ? ((int) table2.GetCell("expday", i).Value) : 0;
+                                    int expmonth = table2.HasColumn("expmonth") ? ((int) table2.GetCell("expmonth", i).Value) : 0;
+                                    int expyear = table2.HasColumn("expyear") ? ((int) table2.GetCell("expyear", i).Value) : 0;
+                                    double strikePrice = table2.HasColumn("strikeprice") ? table2.GetCell("strikeprice", i).Text.toDouble(true) : 0.0;
                                     int derivativeType = -1;
                                     // A column that is there but not numeric gives -1, the same as
                                     // a missing column.
-                                    if (table2.ContainsRow("derivativetype") && ! int.TryParse(table2.GetRowByName("derivativetype", i).sval, out derivativeType))
+                                    if (table2.HasColumn("derivativetype") && ! int.TryParse(table2.GetCell("derivativetype", i).Text, out derivativeType))
                                     {
                                         derivativeType = -1;
                                     }
 
                                     ProductType productType = ProductType.General;
-                                    if (table2.ContainsRow("tradingmode"))
+                                    if (table2.HasColumn("tradingmode"))
                                     {
                                         // An unparsable trading mode leaves TryParse's default
                                         // value, not ProductType.General.
-                                        Enum.TryParse((string) table2.GetRowByName("tradingmode", i).oval, out productType);
+                                        Enum.TryParse((string) table2.GetCell("tradingmode", i).Value, out productType);
                                     }
 
                                     string description = null;
-                                    if (table2.ContainsRow("description"))
+                                    if (table2.HasColumn("description"))
                                     {
-                                        description = (string) table2.GetRowByName("description", i).oval;
+                                        description = (string) table2.GetCell("description", i).Value;
                                     }
                                     // Route id -1 stands for a route name that did not resolve;
                                     // GetInstrument then falls back to a lookup by tradable id
                                     // alone.
                                     TradeRecord item = new TradeRecord(this.dataCache, tradeId, orderID, tradableIdStr, accountId, amount, price, ((crossPrice) != 0) ? executionFee / crossPrice : 0, ((crossPrice) != 0) ? profit / crossPrice : 0, dateTime, externalId, num6, ((route != null) ? route.RouteId : -1), exchangeStr, instruments, @"0", (double) 0, description, ((crossPrice) != 0) ? rebates / (double) crossPrice : 0, GetInstrument(tradableIdStr, (route?.RouteId) ?? -1), expyear, expmonth, expday, strikePrice, derivativeType, crossPrice, externalOrderId, PurchasePrice, open_TradeIds, close_TradeIds, productType);
-                                    item.aptf = ExtPrice;
+                                    item.ExternalPrice = ExtPrice;
                                     
-                                    if (table2.ContainsRow("instrumentname"))
+                                    if (table2.HasColumn("instrumentname"))
                                     {
-                                        item.apst = table2.GetRowByName("instrumentname", i).oval.ToString();
+                                        item.InstrumentName = table2.GetCell("instrumentname", i).Value.ToString();
                                     }
 
-                                    if (table2.ContainsRow("clientorderid")) // Client Order ID
+                                    if (table2.HasColumn("clientorderid")) // Client Order ID
                                     {
-                                        item.bbhr = table2.ContainsRow("clientorderid") ? table2.GetRowByName("clientorderid", i).sval : ""; // client order ID
+                                        item.Extra = table2.HasColumn("clientorderid") ? table2.GetCell("clientorderid", i).Text : ""; // client order ID
                                     }
 
-                                    if (table2.ContainsRow("execvenue"))
+                                    if (table2.HasColumn("execvenue"))
                                     {
-                                        item.bbhk = table2.GetRowByName("execvenue", i).sval;
+                                        item.ExecutionVenue = table2.GetCell("execvenue", i).Text;
                                     }
 
-                                    if (table2.ContainsRow("symbol_type"))
+                                    if (table2.HasColumn("symbol_type"))
                                     {
-                                        string symbolTypeStr = table2.GetRowByName("symbol_type", i).sval;
-                                        item.bbhi = InstrumentTypeMapper.MapInstrumentType(symbolTypeStr);
+                                        string symbolTypeStr = table2.GetCell("symbol_type", i).Text;
+                                        item.InstrumentType = InstrumentTypeMapper.MapInstrumentType(symbolTypeStr);
                                     }
 
                                     // Leverage is set only when it parses as a short; otherwise
                                     // the record keeps its default.
-                                    if (table2.ContainsRow("leverage") && short.TryParse(table2.GetRowByName("leverage", i).sval, out var leverage))
+                                    if (table2.HasColumn("leverage") && short.TryParse(table2.GetCell("leverage", i).Text, out var leverage))
                                     {
-                                        item.bbhj = leverage;
+                                        item.Leverage = leverage;
                                     }
                                     tradesList.Add(item);
                                 }
@@ -392,7 +406,7 @@ namespace Reports
                 }
 
                 // Sorted by aptb, newest first (y compared before x).
-                tradesList.Sort((TradeRecord x, TradeRecord y) => System.DateTime.Compare(y.aptb, x.aptb));
+                tradesList.Sort((TradeRecord x, TradeRecord y) => System.DateTime.Compare(y.Time, x.Time));
 
                 callback?.Invoke(tradesList);
                 // The callback is called twice: first with the list, then with true, and handlers
@@ -420,7 +434,7 @@ namespace Reports
             List<OrderHistory> list = new List<OrderHistory>();
             try
             {
-                if (dataCache.axqh != null)
+                if (dataCache.VendorStream != null)
                 {
                     AllowedReport report = FindReportByKey("_TECHNICALREPORTKEY_Order Book Report");
                     if (report == null)
@@ -432,25 +446,25 @@ namespace Reports
                     var endTicks = localEnd.Ticks;
 
                     var request = new ReportRequest(report.Id, report.KeyForServer);
-                    request.ReportInterval = new DateRange(startTime, localEnd);
-                    request.TimeoutMs = (int)TimeSpan.FromMinutes(10.0).TotalMilliseconds;
-                    request.ShowFreshData = false;
-                    request.ShowAdditionalFilter = true;
+                    request.Period = new DateRange(startTime, localEnd);
+                    request.PageSize = (int)TimeSpan.FromMinutes(10.0).TotalMilliseconds;
+                    request.IsPublic = false;
+                    request.IsScheduled = true;
                     
-                    List<Account> allAccounts = dataCache.axqg.axts?.aohq() ?? new List<Account>();
+                    List<Account> allAccounts = dataCache.TradeConnection?.AccountsStore?.GetAccounts() ?? new List<Account>();
                     if (allAccounts.Any())
                     {
-                        request.Params.Accounts = Account.GetAccountsNames(allAccounts);
+                        request.Options.Title = Account.GetAccountsNames(allAccounts);
                     }
 
                     // The date bounds are sent twice: as the request interval and again as ticks
                     // in the extra filter.
-                    request.AdditionalFilterValue  = "<param name='login' type='3' value='' /><param name='InstrumentId' type='5' value='' /><param name='fromDate' type='2' value='" + Utils.abfk(startTime.Ticks) + "' /><param name='toDate' type='2' value='" + Utils.abfk(endTicks) + "' /><param name='OrderId' type='1' value='' />";
+                    request.Filter  = "<param name='login' type='3' value='' /><param name='InstrumentId' type='5' value='' /><param name='fromDate' type='2' value='" + Utils.toTicks(startTime.Ticks) + "' /><param name='toDate' type='2' value='" + Utils.toTicks(endTicks) + "' /><param name='OrderId' type='1' value='' />";
 
                     ReportResult reportTable = new ReportResult();
                     try
                     {
-                        reportTable = dataCache.axqh.GetReport(request);
+                        reportTable = dataCache.VendorStream.GetReport(request);
                     }
                     catch (Exception exception)
                     {
@@ -467,79 +481,79 @@ namespace Reports
                         return false;
                     }
 
-                    foreach (ReportTable table2 in reportTable.rowTables)
+                    foreach (ReportTable table2 in reportTable.Tables)
                     {
                         try
                         {
-                            for (int i = 0; i < table2.rows.Count; i++)
+                            for (int i = 0; i < table2.Rows.Count; i++)
                             {
                                 // Null rows are skipped without ending the loop.
-                                if (!table2.rows[i].isNull)
+                                if (!table2.Rows[i].IsTotalRow)
                                 {
-                                    string accountID = table2.GetRowByName("order_book_account", i).sval;
-                                    string symbol = table2.GetRowByName("order_book_symbol", i).sval;
-                                    string orderID = table2.GetRowByName("order_book_orderid", i).sval;
-                                    string route = table2.ContainsRow("order_book_route") ? table2.GetRowByName("order_book_route", i).sval : "";
-                                    string name = table2.ContainsRow("order_book_modified_by") ? table2.GetRowByName("order_book_modified_by", i).sval : "";
-                                    string str6 = table2.ContainsRow("order_book_event") ? table2.GetRowByName("order_book_event", i).sval : "";
-                                    string instrType = table2.ContainsRow("order_book_symbol_type") ? table2.GetRowByName("order_book_symbol_type", i).sval : "";
-                                    string bought = table2.ContainsRow("order_book_bought") ? table2.GetRowByName("order_book_bought", i).sval : "";
-                                    string sold = table2.ContainsRow("order_book_sold") ? table2.GetRowByName("order_book_sold", i).sval : "";
-                                    string Exchange = table2.ContainsRow("exchange") ? table2.GetRowByName("exchange", i).sval : "";
-                                    double quantity = (double)table2.GetRowByName("order_book_quantity", i).oval;
-                                    double price = (double)table2.GetRowByName("order_book_price", i).oval;
-                                    double stop_price = (double) table2.GetRowByName("order_book_stop_price", i).oval;
-                                    double disclosedQty = table2.GetRowByName("order_book_disclosed_qty", i).sval.toDouble();
-                                    DateTime time = (DateTime) table2.GetRowByName("order_book_datetime", i).oval;
+                                    string accountID = table2.GetCell("order_book_account", i).Text;
+                                    string symbol = table2.GetCell("order_book_symbol", i).Text;
+                                    string orderID = table2.GetCell("order_book_orderid", i).Text;
+                                    string route = table2.HasColumn("order_book_route") ? table2.GetCell("order_book_route", i).Text : "";
+                                    string name = table2.HasColumn("order_book_modified_by") ? table2.GetCell("order_book_modified_by", i).Text : "";
+                                    string str6 = table2.HasColumn("order_book_event") ? table2.GetCell("order_book_event", i).Text : "";
+                                    string instrType = table2.HasColumn("order_book_symbol_type") ? table2.GetCell("order_book_symbol_type", i).Text : "";
+                                    string bought = table2.HasColumn("order_book_bought") ? table2.GetCell("order_book_bought", i).Text : "";
+                                    string sold = table2.HasColumn("order_book_sold") ? table2.GetCell("order_book_sold", i).Text : "";
+                                    string Exchange = table2.HasColumn("exchange") ? table2.GetCell("exchange", i).Text : "";
+                                    double quantity = (double)table2.GetCell("order_book_quantity", i).Value;
+                                    double price = (double)table2.GetCell("order_book_price", i).Value;
+                                    double stop_price = (double) table2.GetCell("order_book_stop_price", i).Value;
+                                    double disclosedQty = table2.GetCell("order_book_disclosed_qty", i).Text.toDouble();
+                                    DateTime time = (DateTime) table2.GetCell("order_book_datetime", i).Value;
                                     // Only the first word of the side text is parsed; an empty
                                     // side throws and ends this table's rows.
-                                    int buySell = OrderParser.aagx(table2.GetRowByName("order_book_side", i).sval.Split(new char[]{' '}, StringSplitOptions.RemoveEmptyEntries)[0]);
-                                    int orderType = ReportConverter.aqgj(table2.GetRowByName("order_book_type", i).oval?.ToString());
+                                    int buySell = OrderParser.ParseOrderSide(table2.GetCell("order_book_side", i).Text.Split(new char[]{' '}, StringSplitOptions.RemoveEmptyEntries)[0]);
+                                    int orderType = ReportConverter.GetOrderTypeCode(table2.GetCell("order_book_type", i).Value?.ToString());
 
                                     // Used as the time-in-force code when the report has no tif
                                     // column; the expiry then stays DateTime.MinValue.
                                     int t = 10011;
                                     DateTime expireAt = DateTime.MinValue;
-                                    if (table2.ContainsRow("order_book_tif"))
+                                    if (table2.HasColumn("order_book_tif"))
                                     {
                                         int tif;
-                                        (tif, expireAt) = OrderParser.aahb(table2.GetRowByName("order_book_tif", i).oval.ToString());
+                                        (tif, expireAt) = OrderParser.ParseTifWithExpiry(table2.GetCell("order_book_tif", i).Value.ToString());
 
                                         t = tif;
 
                                     }
 
                                     ProductType productType = ProductType.General;
-                                    if (table2.ContainsRow("tradingmode"))
+                                    if (table2.HasColumn("tradingmode"))
                                     {
-                                        Enum.TryParse((string)table2.GetRowByName("tradingmode", i).oval, out productType);
+                                        Enum.TryParse((string)table2.GetCell("tradingmode", i).Value, out productType);
                                     }
 
                                     string externalId = "";
-                                    if (table2.ContainsRow("external_order_id"))
+                                    if (table2.HasColumn("external_order_id"))
                                     {
-                                        externalId = (string)table2.GetRowByName("external_order_id", i).oval;
+                                        externalId = (string)table2.GetCell("external_order_id", i).Value;
                                     }
 
                                     var oh = new OrderHistory(dataCache);
-                                    if (table2.ContainsRow("description"))
+                                    if (table2.HasColumn("description"))
                                     {
-                                        oh.Description = (string)table2.GetRowByName("description", i).oval;
+                                        oh.Description = (string)table2.GetCell("description", i).Value;
                                     }
 
                                     // Same two-step account lookup as for trades; an entry with no
                                     // matching account is built but never added.
-                                    Account account = dataCache.axqk.ywYB(accountID);
+                                    Account account = dataCache.AccountCache.FindAccountById(accountID);
                                     if (account == null)
                                     {
-                                        account = dataCache.axqk.__nd72d2c88ce30dca61f0abe8c(accountID);
+                                        account = dataCache.AccountCache.FindAccountByNumber(accountID);
                                     }
                                     oh.Account = account;
 
                                     oh.TradableId = GetTradableId(table2, i);
                                     // The route is resolved here through axqj, while trades use
                                     // axqg.axsm.
-                                    oh.RouteId = dataCache.axqj.fAQB(route)?.RouteId ?? -1;
+                                    oh.RouteId = dataCache.RouteCache.FindRouteByName(route)?.RouteId ?? -1;
 
                                     Instrument instrument = GetInstrument(oh.TradableId, oh.RouteId);
                                     oh.Instrument = instrument;
@@ -556,7 +570,7 @@ namespace Reports
                                         oh.OrderNumber = orderID;
                                         oh.TraderId = name;
                                         oh.Route = route;
-                                        oh.Event = ReportConverter.aqgf(str6);
+                                        oh.Event = ReportConverter.ParseExecutionType(str6);
                                         oh.Price = price;
                                         oh.Quantity = quantity;
                                         oh.StopLimit = stop_price;
@@ -579,23 +593,23 @@ namespace Reports
                                         int tmpPutCall = -1;
                                         // Each expiry part falls back to 0, and the put/call to
                                         // -1, when its column is there but not numeric.
-                                        if (table2.ContainsRow("expday") && ! int.TryParse(table2.GetRowByName("expday", i).sval, out tmpExpDay))
+                                        if (table2.HasColumn("expday") && ! int.TryParse(table2.GetCell("expday", i).Text, out tmpExpDay))
                                         {
                                             tmpExpDay = 0;
                                         }
-                                        if (table2.ContainsRow("expmonth") && ! int.TryParse(table2.GetRowByName("expmonth", i).sval, out tmpExpMonth))
+                                        if (table2.HasColumn("expmonth") && ! int.TryParse(table2.GetCell("expmonth", i).Text, out tmpExpMonth))
                                         {
                                             tmpExpMonth = 0;
                                         }
-                                        if (table2.ContainsRow("expyear") && ! int.TryParse(table2.GetRowByName("expyear", i).sval, out tmpExpYear))
+                                        if (table2.HasColumn("expyear") && ! int.TryParse(table2.GetCell("expyear", i).Text, out tmpExpYear))
                                         {
                                             tmpExpYear = 0;
                                         }
-                                        if (table2.ContainsRow("derivativetype") && ! int.TryParse(table2.GetRowByName("derivativetype", i).sval, out tmpPutCall))
+                                        if (table2.HasColumn("derivativetype") && ! int.TryParse(table2.GetCell("derivativetype", i).Text, out tmpPutCall))
                                         {
                                             tmpPutCall = -1;
                                         }
-                                        double strikePrice = table2.ContainsRow("strikeprice") ? table2.GetRowByName("strikeprice", i).sval.toDouble(true) : 0.0;
+                                        double strikePrice = table2.HasColumn("strikeprice") ? table2.GetCell("strikeprice", i).Text.toDouble(true) : 0.0;
 
                                         oh.ExpDay = tmpExpDay;
                                         oh.ExpMonth = tmpExpMonth;
@@ -603,7 +617,7 @@ namespace Reports
                                         oh.StrikePrice = strikePrice;
                                         oh.PutCall = tmpPutCall;
 
-                                        if ((table2.ContainsRow("leverage")) && short.TryParse(table2.GetRowByName("leverage", i).sval, out var leverage))
+                                        if ((table2.HasColumn("leverage")) && short.TryParse(table2.GetCell("leverage", i).Text, out var leverage))
                                         {
                                             oh.Leverage = leverage;
                                         }
@@ -659,13 +673,13 @@ namespace Reports
         private string GetTradableId(ReportTable reportTable, int i)
         {
             string tradableIdStr;
-            if (reportTable.ContainsRow("tradableinstrument"))
+            if (reportTable.HasColumn("tradableinstrument"))
             {
-                tradableIdStr = reportTable.GetRowByName("tradableinstrument", i).sval;
+                tradableIdStr = reportTable.GetCell("tradableinstrument", i).Text;
             }
             else
             {
-                tradableIdStr = reportTable.GetRowByName("tradableinstrumentid", i).sval;
+                tradableIdStr = reportTable.GetCell("tradableinstrumentid", i).Text;
             }
             return tradableIdStr;
         }
@@ -681,7 +695,7 @@ namespace Reports
 
             try
             {
-                if (this.dataCache.axqh == null)
+                if (this.dataCache.VendorStream == null)
                 {
                     return dictR;
                 }
@@ -695,28 +709,28 @@ namespace Reports
                 // The filter is built from a fixed value, not from omnibusAccounts.
                 var request = new ReportRequest(report.Id, report.KeyForServer)
                 {
-                    TimeoutMs = (int)TimeSpan.FromMinutes(10.0).TotalMilliseconds,
-                    AdditionalFilterValue = "<param name='omnibusIds' type='42' value='" + string.Join(",", new[]{404.ToString()}) + "' />",
-                    ShowFreshData = false,
-                    ShowAdditionalFilter = true
+                    PageSize = (int)TimeSpan.FromMinutes(10.0).TotalMilliseconds,
+                    Filter = "<param name='omnibusIds' type='42' value='" + string.Join(",", new[]{404.ToString()}) + "' />",
+                    IsPublic = false,
+                    IsScheduled = true
                 };
 
-                foreach (ReportTable table2 in this.dataCache.axqh.GetReport(request).rowTables)
+                foreach (ReportTable table2 in this.dataCache.VendorStream.GetReport(request).Tables)
                 {
                     try
                     {
-                        for (int i = 0; i < table2.rows.Count; i++)
+                        for (int i = 0; i < table2.Rows.Count; i++)
                         {
-                            if (!table2.rows[i].isNull)
+                            if (!table2.Rows[i].IsTotalRow)
                             {
-                                string str = (string) table2.GetRowByName("omnibusname", i).oval;
+                                string str = (string) table2.GetCell("omnibusname", i).Value;
                                 // A repeated omnibus name overwrites the earlier row.
                                 dictR[str] = new OmnibusStatistics
                                 {
-                                    apxl = str,
-                                    apxm = (string)table2.GetRowByName("omnibuscurrency", i).oval,
-                                    apxn = (int)table2.GetRowByName("orders_number", i).oval,
-                                    apxo = (int) table2.GetRowByName("positions_number", i).oval
+                                    Label = str,
+                                    Note = (string)table2.GetCell("omnibuscurrency", i).Value,
+                                    ActiveCount = (int)table2.GetCell("orders_number", i).Value,
+                                    PendingCount = (int) table2.GetCell("positions_number", i).Value
                                 };
                             }
                         }
@@ -744,7 +758,7 @@ namespace Reports
 
             try
             {
-                if (this.dataCache.axqh == null)
+                if (this.dataCache.VendorStream == null)
                 {
                     return dictR;
                 }
@@ -757,35 +771,35 @@ namespace Reports
 
                 var request = new ReportRequest(report.Id, report.KeyForServer)
                 {
-                    TimeoutMs = (int) TimeSpan.FromMinutes(10.0).TotalMilliseconds,
-                    AdditionalFilterValue = "<param name='omnibusIds' type='42' value='" + SecurityElement.Escape(string.Join(",", omnibusAccounts)) + "' />",
-                    ShowFreshData = false,
-                    ShowAdditionalFilter = true
+                    PageSize = (int) TimeSpan.FromMinutes(10.0).TotalMilliseconds,
+                    Filter = "<param name='omnibusIds' type='42' value='" + SecurityElement.Escape(string.Join(",", omnibusAccounts)) + "' />",
+                    IsPublic = false,
+                    IsScheduled = true
                 };
 
-                foreach (ReportTable table2 in this.dataCache.axqh.GetReport(request).rowTables)
+                foreach (ReportTable table2 in this.dataCache.VendorStream.GetReport(request).Tables)
                 {
                     try
                     {
-                        for (int i = 0; i < table2.rows.Count; i++)
+                        for (int i = 0; i < table2.Rows.Count; i++)
                         {
-                            if (!table2.rows[i].isNull)
+                            if (!table2.Rows[i].IsTotalRow)
                             {
-                                string str = (string)table2.GetRowByName("omnibusname", i).oval;
+                                string str = (string)table2.GetCell("omnibusname", i).Value;
 
                                 dictR[str] = new OmnibusStatement
                                 {
-                                    apxp = str,
-                                    apxq = (double)(table2.GetRowByName("gi.balance", i)?.oval ?? 0.0),
-                                    apxr = (double)(table2.GetRowByName("unsettled_cash", i)?.oval ?? 0.0),
-                                    apxs = (double)(table2.GetRowByName("unsettled_loss", i)?.oval ?? 0.0),
-                                    apxt = (double)(table2.GetRowByName("unsettled_profit", i)?.oval ?? 0.0),
-                                    apxu = (double)(table2.GetRowByName("gi.available_funds", i)?.oval ?? 0.0),
-                                    apxv = (double)(table2.GetRowByName("blockedbalance", i)?.oval ?? 0.0),
-                                    apxw = (double)(table2.GetRowByName("cash_balance", i)?.oval ?? 0.0),
-                                    apxx = (double)(table2.GetRowByName("opengrosspnl", i)?.oval ?? 0.0),
-                                    apxy = (double)(table2.GetRowByName("gi.today_released_pnl", i)?.oval ?? 0.0),
-                                    apxz = (string)(table2.GetRowByName("accountcurrency", i)?.oval ?? string.Empty)
+                                    Title = str,
+                                    Measure1 = (double)(table2.GetCell("gi.balance", i)?.Value ?? 0.0),
+                                    Measure2 = (double)(table2.GetCell("unsettled_cash", i)?.Value ?? 0.0),
+                                    Measure3 = (double)(table2.GetCell("unsettled_loss", i)?.Value ?? 0.0),
+                                    Measure4 = (double)(table2.GetCell("unsettled_profit", i)?.Value ?? 0.0),
+                                    Measure5 = (double)(table2.GetCell("gi.available_funds", i)?.Value ?? 0.0),
+                                    Measure6 = (double)(table2.GetCell("blockedbalance", i)?.Value ?? 0.0),
+                                    Measure7 = (double)(table2.GetCell("cash_balance", i)?.Value ?? 0.0),
+                                    Measure8 = (double)(table2.GetCell("opengrosspnl", i)?.Value ?? 0.0),
+                                    Measure9 = (double)(table2.GetCell("gi.today_released_pnl", i)?.Value ?? 0.0),
+                                    InstrumentId = (string)(table2.GetCell("accountcurrency", i)?.Value ?? string.Empty)
                                 };
                             }
                         }
@@ -803,5 +817,35 @@ namespace Reports
             return dictR;
         }
         #endregion Omnibus reports
+
+        #region Names the data cache and the report service use
+
+        public Hashtable GetReportDetails() => GetReports();
+
+        public void SetReportDetails(Hashtable reports) => SetReports(reports);
+
+        public void AddReportKey(PropertyMessage propMsg) => AddReport(propMsg);
+
+        public void AddReportDetails(PropertyMessage propMsg) => ApplyReportDetails(propMsg);
+
+        public void HandleReportRequest(ReportMessage msg) => RegisterReports(msg);
+
+        bool IReportService.RequestReportUpdate(DateTime startTime, DateTime newTime, WaitCallback callback) => GetNewTrades(startTime, newTime, callback);
+
+        bool IReportService.RequestReports(DateTime startTime, DateTime endTime, WaitCallback callback) => GetOrderBook(startTime, endTime, callback);
+
+        AllowedReport IReportService.GetAllowedReport(string reportType) => FindReportByKey(reportType);
+
+        AllowedReport IReportService.GetAllowedReport(int reportType) => FindReportById(reportType);
+
+        Hashtable IReportService.GetAllowedReports() => GetReports();
+
+        ArrayList IReportService.ReportRows => SortedReports;
+
+        Dictionary<string, OmnibusStatistics> IReportService.GetAccountStatistics(List<string> omnibusAccounts) => GetOmnibusStatistics(omnibusAccounts);
+
+        Dictionary<string, OmnibusStatement> IReportService.GetAccountValues(List<string> omnibusAccounts) => GetOmnibusStatements(omnibusAccounts);
+
+        #endregion
     }
 }

@@ -57,6 +57,12 @@ namespace TradeHistory
     using ViewMode = OrderTypes.ViewMode;
     using ExternalLinkCache = ExternalLinking.ExternalLinkCache;
     using ReportService = Reports.ReportCache;
+    using QuoteStore = TradingIdeas.TradingIdeaCache;
+    using AlertManager = AlertManagement.AlertManager;
+    using InstrumentDayInfo = Trading.Orders.InstrumentQuoteState3;
+    using SymbolListItem = CbRates.CbRateInfo;
+    using QuoteField = Trading.Orders.QuoteField;
+    using TextMessage = com.TalnoNor.Trading.xmlmessage.TextMessage;
 	public class DataCache2 : ConnectionBase
 	{
 		public SettingsChangedHandler SyncCallback;
@@ -1378,7 +1384,7 @@ namespace TradeHistory
 					// keeps the current one.
 					if (num3 > 0)
 					{
-						OrderTypes.NumberFormatter.MaxPrecision = num3;
+						Trading.Orders.CachedInstrument.MaxDecimalPlaces = num3;
 					}
 				}
 				else if (propMsg.name == "FUNCTION_DIRECT_OPTIONS_SELECTING")

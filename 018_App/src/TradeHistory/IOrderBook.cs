@@ -65,5 +65,9 @@ namespace TradeHistory
 		event Action<DataCache2, ProtectiveOrder> OrderStatusChanged;
 		event Action<DataCache2, ProtectiveOrder> OrderPriceChanged;
 		event Action<DataCache2, ProtectiveOrder> OrderQuantityChanged;
+		/// <summary>
+		/// Tells the book's listeners to read it anew (after a block transfer of the server's data).
+		/// </summary>
+		void Refresh();
 	}
 }

@@ -1,4 +1,6 @@
 using TradeDirection = Trading.Orders.OptionStyleKind;
+using TradeEventCache = Trading.Events.PriceFeedSource;
+using InstrumentCache2 = App.DataSource.InstrumentCache;
 using OrderDetailsMessage = App.Messages.OrderDetailsMessage;
 using AlertLevel = com.TalnoNor.Trading.cache.AlertLevel;
 using System;
@@ -209,6 +211,11 @@ namespace TradeHistory
       }
     }
 
+    public void Refresh()
+    {
+      this.cacheChanged?.Invoke(this, EventArgs.Empty);
+    }
+
     public List<string> GetLinkedOrderIds(ProtectiveOrder order, bool addAlredyBounded = false)
     {
       List<string> list = new List<string>();
@@ -323,7 +330,7 @@ namespace TradeHistory
           // priced by the position's open cross price. Both sides are counted.
           if (position.Symbol.InstrType == InstrumentTypeEnum.CORPORATE || position.Symbol.InstrType == InstrumentTypeEnum.EQUITIES || position.Symbol.InstrType == InstrumentTypeEnum.ETF)
           {
-            if (!position.Symbol.CFD)
+            if (!position.Symbol.IsCfd)
               totals.BlockedForStocksAccountCurrency += position.Price * position.Amount * position.Symbol.LotSize * position.OpenCrossPrice;
           }
           MarginTypes calculateMarginType = RiskPlan.GetCalculateMarginType(position.Account, position.Symbol, position.ProductCategory);
@@ -355,7 +362,7 @@ namespace TradeHistory
           // chosen by the position's symbol and side.
           if (position.Account.AccountType == AccountType.MultiAsset)
           {
-            string assetName = NumberFormatter.GetAssetName(position.Symbol, position.Operation == 10000);
+            string assetName = Trading.Orders.CachedInstrument.GetOrderReferenceSymbol(position.Symbol, position.Operation == 10000);
             AccountTotals.AssetTotal assetTotal = (AccountTotals.AssetTotal) null;
             if (!totals.AssetTotalsByName.TryGetValue(assetName, out assetTotal))
             {
@@ -388,7 +395,7 @@ namespace TradeHistory
             int num3 = 1;
             if (position.Operation != 10000)
               num3 = -1;
-            decimal num4 = num2 + NumberFormatter.CalculatePositionValue(position.Instrument, position.AveragePrice, position.Price, num3);
+            decimal num4 = num2 + Trading.Orders.CachedInstrument.CalculateTicksMove(position.Instrument, position.AveragePrice, position.Price, num3);
             balances.NetValues[accountId] = num4;
             decimal num5;
             balances.UnrealizedProfits.TryGetValue(accountId, out num5);
@@ -453,7 +460,7 @@ namespace TradeHistory
           ++totals.OpenOrdNumber;
           if (order.Account.AccountType == AccountType.MultiAsset && order.Instrument != null)
           {
-            string assetName = NumberFormatter.GetAssetName(order.Symbol, order.Operation == 10000);
+            string assetName = Trading.Orders.CachedInstrument.GetOrderReferenceSymbol(order.Symbol, order.Operation == 10000);
             AccountTotals.AssetTotal assetTotal = (AccountTotals.AssetTotal) null;
             if (!totals.AssetTotalsByName.TryGetValue(assetName, out assetTotal))
             {
@@ -467,7 +474,7 @@ namespace TradeHistory
           // lead to the same check as in the position loop.
           if (order.Symbol.InstrType == InstrumentTypeEnum.CORPORATE | order.Symbol.InstrType == InstrumentTypeEnum.EQUITIES || order.Symbol.InstrType == InstrumentTypeEnum.ETF)
           {
-            if (!order.Symbol.CFD)
+            if (!order.Symbol.IsCfd)
               totals.BlockedForStocksAccountCurrency += order.Price * order.Amount * order.GetCrossRate() * order.Account.getCrossPrice();
           }
         }
@@ -578,7 +585,7 @@ namespace TradeHistory
     /// </summary>
     private static void ClearPositionTotals(IInstrument instrument)
     {
-      instrument.PositionsTotalInfo.Reset();
+      instrument.PositionsTotalInfo.ClearAll();
     }
 
     /// <summary>
@@ -587,13 +594,13 @@ namespace TradeHistory
     /// </summary>
     private static void ApplyPositionTotals(IInstrument instrument, InstrumentBalances bal)
     {
-      instrument.PositionsTotalInfo.SetNetQuantities(bal.NetQuantities);
-      instrument.PositionsTotalInfo.SetNetValues(bal.NetValues);
-      instrument.PositionsTotalInfo.SetUnrealizedProfits(bal.UnrealizedProfits);
-      instrument.PositionsTotalInfo.SetBuyValues(bal.BuyValues);
-      instrument.PositionsTotalInfo.SetSellValues(bal.SellValues);
-      instrument.PositionsTotalInfo.SetBuyQuantities(bal.BuyQuantities);
-      instrument.PositionsTotalInfo.SetSellQuantities(bal.SellQuantities);
+      instrument.PositionsTotalInfo.SetTotalPositionAmounts(bal.NetQuantities);
+      instrument.PositionsTotalInfo.SetTotalPositionTicks(bal.NetValues);
+      instrument.PositionsTotalInfo.SetTotalProfitLoss(bal.UnrealizedProfits);
+      instrument.PositionsTotalInfo.SetAveragePriceBuy(bal.BuyValues);
+      instrument.PositionsTotalInfo.SetAveragePriceSell(bal.SellValues);
+      instrument.PositionsTotalInfo.SetPositionAmountBuy(bal.BuyQuantities);
+      instrument.PositionsTotalInfo.SetPositionAmountSell(bal.SellQuantities);
     }
 
     /// <summary>
@@ -892,7 +899,7 @@ namespace TradeHistory
     {
       bool isStopLoss = order.OrderType == 10073 || order.OrderType == 10072 || (order.OrderType == 10034 || order.OrderType == 10033);
       bool isTakeProfit = order.OrderType == 10030 || order.OrderType == 10071;
-      OrderTypeBase orderType = TradeApplication.Instance.TradeManager.OrderTypeRegistry.GetOrderType(order.OrderType);
+      OrderTypeBase orderType = TradeApplication.Instance.TradeManager.OrderTypeRegistry.FindOrderType(order.OrderType);
       if (orderType != null)
       {
         AlertLevel2 priceKind = orderType.GetPriceKind();
@@ -1010,7 +1017,7 @@ namespace TradeHistory
     /// </summary>
     public List<ProtectiveOrder> GetOrdersFor(IInstrument instrument, string accountNumber)
     {
-      IInstrument instrument1 = NumberFormatter.ResolveInstrument(instrument);
+      IInstrument instrument1 = Trading.Orders.CachedInstrument.ResolveContiniousContract(instrument);
       if (instrument1 == null)
         return new List<ProtectiveOrder>();
       return this.GetOrdersFor(instrument1.TradableId, instrument1.RouteId, accountNumber);
@@ -1039,7 +1046,7 @@ namespace TradeHistory
 
     public List<Position2> GetPositionsFor(IInstrument instrument, string accountNumber)
     {
-      IInstrument instrument1 = NumberFormatter.ResolveInstrument(instrument);
+      IInstrument instrument1 = Trading.Orders.CachedInstrument.ResolveContiniousContract(instrument);
       if (instrument1 == null)
         return new List<Position2>();
       return this.GetPositionsFor(instrument1.InstrumentDescription, accountNumber);
@@ -2273,7 +2280,7 @@ namespace TradeHistory
           // use the bid side and sell positions the ask side. Without any quote, the price stays
           // 0.
           if (quote == null)
-            quote = TradeApplication.Instance.TradeManager.GetLastQuote(position.Symbol);
+            quote = TradeApplication.Instance.TradeManager.GetInstrumentLastQuote(position.Symbol);
           if (quote != null)
           {
             if (position.Operation == 10000)
@@ -2535,7 +2542,7 @@ namespace TradeHistory
         return true;
       if (instr == null)
         throw new Exception("DataCache.CompareSymbols() Instrument can not be null! ");
-      return symbol == NumberFormatter.NormalizeSymbol(instr.FullName);
+      return symbol == Trading.Orders.CachedInstrument.NormalizeSymbol(instr.FullName);
     }
 
     protected bool MatchAccount(string accountId, Account acc)

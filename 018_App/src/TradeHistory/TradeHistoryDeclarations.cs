@@ -131,7 +131,11 @@ namespace TradeHistory
 	public enum PositionSearchMode
 	{
 		ByInstrument = 0,
-		ByAccount = 1
+		ByAccount = 1,
+		/// <summary>
+		/// The exact instrument: its tradable id must match too.
+		/// </summary>
+		ByTradableId = ByInstrument
 	}
 
 	/// <summary>

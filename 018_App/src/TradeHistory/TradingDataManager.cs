@@ -22,7 +22,7 @@ namespace TradeHistory
         private Reports.MultiReportCache reportService;
         private readonly Trading.Events.PriceFeedSource priceFeedSource;
         private readonly App.Caching.AggregatedOrderCache orderCache;
-        private readonly App.DataSource.InstrumentStore instrumentStore;
+        private readonly App.DataSource.InstrumentLookupAggregator instrumentStore;
         private readonly OrderBook orderBook;
         private readonly App.Portfolio.MultiCacheRelay portfolioRelay;
         public Charting4.ChartPeriods MinuteRange;
@@ -44,6 +44,11 @@ namespace TradeHistory
         private OrderTypes.NewsStorage newsStorage;
         public OrderTypes.OrderTypeCollection sessionCalendar;
 
+        /// <summary>
+        /// The order types of the session (sessionCalendar) under the name the order cache asks for.
+        /// </summary>
+        public OrderTypes.OrderTypeCollection OrderTypeRegistry => sessionCalendar;
+
         private OrderTypes.StringSelection strategyInfo = new OrderTypes.StringSelection();
         public string activeVendor = "";
         private List<Indicators.CustomColumnFactory> strategies = new List<Indicators.CustomColumnFactory>();
@@ -56,7 +61,7 @@ namespace TradeHistory
         public event Charting.BasketListHandler BasketUpdated;
         public event Charting.BasketListHandler BasketRemoved;
         public event SymbolResolver InstrumentRequested;
-        public event Charting.StrategyChangedHandler StrategyChanged;
+        public event Charting.ItemChangedHandler StrategyChanged;
         public event Action CacheRefreshed;
         public event TextMessageEventHandler TextMessageReceived;
         public event EventHandler Connected;
@@ -103,7 +108,7 @@ namespace TradeHistory
             this.reportService = new Reports.MultiReportCache(this);
             this.priceFeedSource = new Trading.Events.PriceFeedSource(this);
             this.orderCache = new App.Caching.AggregatedOrderCache(this);
-            this.instrumentStore = new App.DataSource.InstrumentStore(this);
+            this.instrumentStore = new App.DataSource.InstrumentLookupAggregator(this);
             this.orderBook = new OrderBook(this);
             this.portfolioRelay = new App.Portfolio.MultiCacheRelay(this);
             this.moduleStore = new IndicatorManager(initObserver);
@@ -691,9 +696,9 @@ namespace TradeHistory
         /// is raised before the list changes, so handlers still see the old list, and it is raised
         /// even for an Add that turns out to be a duplicate.
         /// </summary>
-        public void ChangeStrategy(Indicators.CustomColumnFactory strat, Charting.StrategyChange action, Charting.StrategyChangeType changesType)
+        public void ChangeStrategy(Indicators.CustomColumnFactory strat, Charting.ItemAction action, Charting.ChangeType changesType)
         {
-            if (action == Charting.StrategyChange.Remove && !this.skipRemoveConfirm)
+            if (action == Charting.ItemAction.Remove && !this.skipRemoveConfirm)
             {
                 string str = Charting.Localization2.Translate("screen.strategy.removeStrategy");
                 string str2 = Charting.Localization2.Translate("screen.strategy.confirmation");
@@ -711,7 +716,7 @@ namespace TradeHistory
             {
                 switch (action)
                 {
-                    case Charting.StrategyChange.Add:
+                    case Charting.ItemAction.Add:
                         if (!this.strategies.Contains(strat))
                         {
                             this.strategies.Add(strat);
@@ -720,14 +725,14 @@ namespace TradeHistory
                         break;
                     // RemoveAll disposes each strategy, whereas Clear only empties the list and
                     // leaves the strategies undisposed.
-                    case Charting.StrategyChange.RemoveAll:
+                    case Charting.ItemAction.RemoveAll:
                         while (this.strategies.Count > 0)
                         {
                             this.strategies[0].Dispose();
                             this.strategies.RemoveAt(0);
                         }
                         break;
-                    case Charting.StrategyChange.Remove:
+                    case Charting.ItemAction.Remove:
                         if (this.strategies.Contains(strat))
                         {
                             this.strategies.Remove(strat);
@@ -735,10 +740,10 @@ namespace TradeHistory
                             strat.Dispose();
                         }
                         break;
-                    case Charting.StrategyChange.Update:
+                    case Charting.ItemAction.Update:
                         strat.SetStartTime(Utils.ServerUtcTime);
                         break;
-                    case Charting.StrategyChange.Clear:
+                    case Charting.ItemAction.Clear:
                         this.strategies.Clear();
                         break;
                 }
@@ -809,7 +814,7 @@ namespace TradeHistory
             {
                 if (!this.IsFunctionAllowed("FUNCTION_BUILDER", null))
                 {
-                    this.ChangeStrategy(null, Charting.StrategyChange.RemoveAll, Charting.StrategyChangeType.All);
+                    this.ChangeStrategy(null, Charting.ItemAction.RemoveAll, Charting.ChangeType.All);
                 }
                 else
                 {
@@ -820,7 +825,7 @@ namespace TradeHistory
                     else
                     {
                         strategiesLoaded = true;
-                        this.ChangeStrategy(null, Charting.StrategyChange.RemoveAll, Charting.StrategyChangeType.All);
+                        this.ChangeStrategy(null, Charting.ItemAction.RemoveAll, Charting.ChangeType.All);
                         if (!System.IO.File.Exists(Charting.AppConfig.ScriptsFilePath))
                         {
                             return;
@@ -856,7 +861,7 @@ namespace TradeHistory
                                         // auto-start. As a result the Init branch below does not
                                         // run for freshly loaded strategies.
                                         strategy.LoadState = historyType;
-                                        this.ChangeStrategy(strategy, Charting.StrategyChange.Update, Charting.StrategyChangeType.All);
+                                        this.ChangeStrategy(strategy, Charting.ItemAction.Update, Charting.ChangeType.All);
                                         if (!strategy.IsRunning && strategy.LoadState == 2)
                                         {
                                             strategy.Init(true);
@@ -936,7 +941,7 @@ namespace TradeHistory
                 // switch moves running strategies.
                 this.AddIndicator(current, this.IsOfflineMode, false);
                 current.callBack(current.Properties);
-                this.ChangeStrategy(current, Charting.StrategyChange.Update, Charting.StrategyChangeType.All);
+                this.ChangeStrategy(current, Charting.ItemAction.Update, Charting.ChangeType.All);
                 try
                 {
                     if (flag)
@@ -1172,7 +1177,7 @@ namespace TradeHistory
                 {
                     current.Syncronizer();
                 }
-                this.instrumentStore.Synchronize();
+                this.instrumentStore.FlushPendingInstruments();
                 Level1Calculator.Tick();
             }
             catch
@@ -1522,7 +1527,7 @@ namespace TradeHistory
             this.accountCache.SubscribeToCache(dataCache);
             this.priceFeedSource.AttachTo(dataCache);
             this.orderCache.AttachTo(dataCache);
-            this.instrumentStore.AttachTo(dataCache);
+            this.instrumentStore.SubscribeDataCache(dataCache);
             this.portfolioRelay.Subscribe(dataCache);
             quoteCache.DataProvider = this;
             // Only the offline quote cache is pointed back at its data cache here. For an online
@@ -1958,7 +1963,7 @@ namespace TradeHistory
             {
                 strat.LoadState = 2;
             }
-            this.ChangeStrategy(strat, Charting.StrategyChange.Add, Charting.StrategyChangeType.All);
+            this.ChangeStrategy(strat, Charting.ItemAction.Add, Charting.ChangeType.All);
             return true;
         }
 
@@ -1980,7 +1985,7 @@ namespace TradeHistory
             strat.SetPosition(-1);
             strat.Dispose();
             TradeApplication.Instance.TradeManager.skipRemoveConfirm = true;
-            TradeApplication.Instance.TradeManager.ChangeStrategy(strat, Charting.StrategyChange.Remove, Charting.StrategyChangeType.All);
+            TradeApplication.Instance.TradeManager.ChangeStrategy(strat, Charting.ItemAction.Remove, Charting.ChangeType.All);
             TradeApplication.Instance.TradeManager.skipRemoveConfirm = false;
         }
 
@@ -1996,7 +2001,7 @@ namespace TradeHistory
             {
                 while (this.strategies.Count > 0)
                 {
-                    this.ChangeStrategy(this.strategies[0], Charting.StrategyChange.Remove, Charting.StrategyChangeType.All);
+                    this.ChangeStrategy(this.strategies[0], Charting.ItemAction.Remove, Charting.ChangeType.All);
                     num++;
                 }
             }

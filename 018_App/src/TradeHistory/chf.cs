@@ -300,13 +300,13 @@ namespace TradeHistory
 		public void PublishNews(NewsMessage nMess)
 		{
 			NewsItem news = new NewsItem(nMess, dataCache);
-			// An empty title is filled from news.barc before ansg reads the message.
+			// An empty title is filled from news.Id before ansg reads the message.
 			bool flag = nMess.title == null || nMess.title == "";
 			if (flag)
 			{
-				nMess.title = news.barc;
+				nMess.title = news.Id;
 			}
-			news.ansg(nMess);
+			news.Apply(nMess);
 			NotifyNews(news);
 		}
 
@@ -321,7 +321,7 @@ namespace TradeHistory
 			{
 				// The key is matched by route name. An unknown route gives "", which matches no
 				// subscribed key unless such a route was registered.
-				RouteKey item = new RouteKey(GetRouteName(news.barl), news.barl);
+				RouteKey item = new RouteKey(GetRouteName(news.RouteId), news.RouteId);
 				lock (listeners)
 				{
 					bool flag = !listeners.TryGetValue(item, out List<INewsListener> list);
@@ -343,17 +343,17 @@ namespace TradeHistory
 		{
 			string key = GetReadNewsKey();
 			List<string> list = readNews.GetOrAdd(key, new List<string>());
-			bool flag = !list.Contains(news.barc);
+			bool flag = !list.Contains(news.Id);
 			if (flag)
 			{
-				list.Add(news.barc);
+				list.Add(news.Id);
 			}
 		}
 
 		public static bool IsRead(NewsItem news)
 		{
 			string key = GetReadNewsKey();
-			return readNews.TryGetValue(key, out List<string> list) && list.Contains(news.barc);
+			return readNews.TryGetValue(key, out List<string> list) && list.Contains(news.Id);
 		}
 
 		private static string GetReadNewsKey()

@@ -647,7 +647,7 @@ namespace TradingIdeas
         /// <summary>
         /// Clears all three caches and the subscription flag without raising any removal events.
         /// </summary>
-        internal void Reset()
+        internal void Clear()
         {
             marketSignalsSubscribed = false;
             signals.Clear();
@@ -655,7 +655,7 @@ namespace TradingIdeas
             strategies.Clear();
         }
 
-        internal void SetOrder(long tradingSignalId, ProtectiveOrder order)
+        internal void BindTradingSignal(long tradingSignalId, ProtectiveOrder order)
         {
             orders[tradingSignalId] = order;
         }

@@ -11,6 +11,9 @@ namespace App.Decoders
 	using InstrumentModels ;
 	using LorbeVik.Cache.Instruments ;
 	using System ;
+	using InstrumentsMessage = App.Messages.InstrumentListResponse2 ;
+	using InstrumentRecord = App.Messages.InstrumentInfo ;
+	using InstrumentDateInfo = InstrumentModels.InstrumentDate ;
 	
 	/// <summary>
 	/// Decodes a batch of instrument records, links derived instruments to their base instruments
@@ -33,43 +36,43 @@ namespace App.Decoders
 			{
 				InstrumentRecord instrument = new InstrumentRecord();
 				int num = item.GetInt(fields.InstrumentId);
-				instrument.Id = num.ToString();
+				instrument.Code = num.ToString();
 				// TradableInstrumentId is set only when the field is present, and otherwise keeps
 				// its default.
 				if (item.HasField(fields.TradableInstrumentId))
 				{
-					instrument.TradableInstrumentId = item.GetLong(fields.TradableInstrumentId).ToString();
+					instrument.Symbol = item.GetLong(fields.TradableInstrumentId).ToString();
 				}
 				instrument.Name = item.GetString(fields.Name);
 				instrument.InstrumentType = ((InstrumentTypeEnum)item.GetByte(fields.Type));
-				instrument.TypeId = item.GetInt(fields.FieldInstrumentTypeId);
-				instrument.TradingExchange = item.GetString(fields.FieldTradingExchange);
-				instrument.MarketDataExchange = item.GetString(fields.FieldMarketDataExchange);
+				instrument.Precision = item.GetInt(fields.FieldInstrumentTypeId);
+				instrument.Exchange = item.GetString(fields.FieldTradingExchange);
+				instrument.Currency = item.GetString(fields.FieldMarketDataExchange);
 				int? exchangeId = item.GetNullableInt(fields.ExchangeId);
 				// The exchange id is a fallback only: an exchange name sent by the server always
 				// wins, and unknown ids leave the name empty.
-				if (string.IsNullOrEmpty(instrument.TradingExchange) && exchangeId.HasValue && InstrumentParser.ExchangeNames.TryGetValue(exchangeId.Value, out string text))
+				if (string.IsNullOrEmpty(instrument.Exchange) && exchangeId.HasValue && InstrumentParser.ExchangeNames.TryGetValue(exchangeId.Value, out string text))
 				{
-					instrument.TradingExchange = text;
+					instrument.Exchange = text;
 				}
 				// The market data exchange falls back to the trading exchange, after the
 				// exchange-id fallback above has had its chance.
-				if (string.IsNullOrEmpty(instrument.MarketDataExchange))
+				if (string.IsNullOrEmpty(instrument.Currency))
 				{
-					instrument.MarketDataExchange = instrument.TradingExchange;
+					instrument.Currency = instrument.Exchange;
 				}
-				instrument.CountryId = item.GetInt(fields.FieldCountryId);
-				instrument.Underlier = item.GetString(fields.Underlier); 
-				instrument.PointSize = item.GetDouble(fields.PointSize);
-				instrument.OptionsUseDescription = item.GetNullableBool(fields.OptionsUseDesc);
+				instrument.LotSize = item.GetInt(fields.FieldCountryId);
+				instrument.Underlying = item.GetString(fields.Underlier); 
+				instrument.TickSize = item.GetDouble(fields.PointSize);
+				instrument.IsActive = item.GetNullableBool(fields.OptionsUseDesc);
 				instrument.LanguageAliases = InstrumentParser.ParseLanguageAliases(item);
-				instrument.BaseInstrumentId = item.GetNullableInt(fields.BaseInstrumentId);
-				instrument.RouteIds = new System.Collections.Generic.List<int>();
+				instrument.GroupId = item.GetNullableInt(fields.BaseInstrumentId);
+				instrument.Periods = new System.Collections.Generic.List<int>();
 				// Every instrument gets a new route list, which stays empty when the instrument
 				// has no route groups.
 				foreach (FieldSet route in item.GetGroups(14))
 				{
-					instrument.RouteIds.Add(route.GetInt(fields.RouteId));
+					instrument.Periods.Add(route.GetInt(fields.RouteId));
 				}
 				if (item.HasField(fields.Description))
 				{
@@ -78,17 +81,17 @@ namespace App.Decoders
 				// The server time zone is looked up again for every instrument, and the date
 				// parsing below depends on it.
 				TimeZoneInfo serverTimeZone = InstrumentParser.GetServerTimeZone(clientContext);
-				instrument.DateSettings = InstrumentParser.ParseInstrumentDates(item, clientContext, serverTimeZone, instrument.PointSize);
+				instrument.DateSettings = InstrumentParser.ParseInstrumentDates(item, clientContext, serverTimeZone, instrument.TickSize);
 				message.Instruments.Add(instrument);
 			}
 			// Runs only after every record is parsed, so a base instrument can be found even when
 			// it comes later in the batch.
 			foreach (InstrumentRecord derived in message.Instruments)
 			{
-				if (derived.BaseInstrumentId.HasValue)
+				if (derived.GroupId.HasValue)
 				{
 					KeyFilter filter = new KeyFilter();
-					filter.expectedKey = derived.BaseInstrumentId.Value.ToString();
+					filter.expectedKey = derived.GroupId.Value.ToString();
 					// Bases are looked up by id string among the instruments in this message only,
 					// and the first match wins.
 					InstrumentRecord baseInstrument = System.Linq.Enumerable.FirstOrDefault<InstrumentRecord>(System.Linq.Enumerable.Where<InstrumentRecord>(message.Instruments, new Func<InstrumentRecord, bool>(filter.MatchesKey)));
@@ -98,7 +101,7 @@ namespace App.Decoders
 					{
 						// A derived instrument's underlier becomes the name of its base, replacing
 						// the value read from the wire.
-						derived.Underlier = baseInstrument.Name;
+						derived.Underlying = baseInstrument.Name;
 					}
 				}
 			}
@@ -111,7 +114,7 @@ namespace App.Decoders
 				{
 					foreach (InstrDateSettings instrDateSettings in instrument.DateSettings)
 					{
-						InstrumentDateInfo.Apply(instrDateSettings, insDateSettings);
+						InstrumentDateInfo.ApplyTo(instrDateSettings, insDateSettings);
 					}
 				}
 			}
@@ -126,7 +129,7 @@ namespace App.Decoders
 
 			internal bool MatchesKey(InstrumentRecord x)
 			{
-				return x.Id == expectedKey;
+				return x.Code == expectedKey;
 			}
 		}
 	}

@@ -19,7 +19,7 @@ namespace App.Decoders
 			UserMessage message = new UserMessage();
 			foreach (InstrumentDefinition item in fieldSet.GetGroups<InstrumentDefinition>(115))
 			{
-				TextMessage textMessage = new TextMessage();
+				com.TalnoNor.Trading.xmlmessage.TextMessage textMessage = new com.TalnoNor.Trading.xmlmessage.TextMessage();
 				textMessage.Num = item.Sequence.ToString();
 				textMessage.Time = item.Timestamp;
 				textMessage.ProductID = item.MaxQuantity;
@@ -32,21 +32,21 @@ namespace App.Decoders
 				foreach (ServerGroupMessage group in item.Entries)
 				{
 					// Every entry gets its own caption list, so the button rows never share one.
-					List<ButtonCaption> list = new List<ButtonCaption>();
+					List<global::Trading.Orders.Translation> list = new List<global::Trading.Orders.Translation>();
 					foreach (SymbolNames names in group.Nodes)
 					{
-						ButtonCaption caption = new ButtonCaption();
-						caption.SetPrefix(names.Prefix);
-						caption.SetName(names.Name);
-						caption.SetCode(names.Code);
+						global::Trading.Orders.Translation caption = new global::Trading.Orders.Translation();
+						caption.LanguageCode = names.Prefix;
+						caption.Text = names.Name;
+						caption.ShortText = names.Code;
 						list.Add(caption);
 					}
-					BrokerMessageButtonsData buttonsData = new BrokerMessageButtonsData();
-					buttonsData.SetHost(group.Host);
-					buttonsData.SetAddress(group.Address);
-					buttonsData.SetRegion(group.Region);
-					buttonsData.SetOrder(group.Order);
-					buttonsData.SetNodes(list);
+					global::Trading.Orders.LocalizedText buttonsData = new global::Trading.Orders.LocalizedText();
+					buttonsData.Name = group.Host;
+					buttonsData.LocalizedName = group.Address;
+					buttonsData.Summary = group.Region;
+					buttonsData.Priority = group.Order;
+					buttonsData.Translations = list;
 					textMessage.BrokerMessageCustomButtonsData.Add(buttonsData);
 				}
 				message.Messages.Add(new TextMessageEntry(textMessage));

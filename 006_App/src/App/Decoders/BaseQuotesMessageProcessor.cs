@@ -42,7 +42,7 @@ namespace App.Decoders
             snapshot.SetType(fieldSet.GetNullableByte(fields.Type).HasValue ? new int?((int)fieldSet.GetNullableByte(fields.Type).GetValueOrDefault()) : null);
             // The visibility flag is also read as a mandatory int and cast to AccountKind with no
             // range check.
-            snapshot.SetAccountVisibilityFlag((global::Messages2.AccountKind)fieldSet.GetInt(fields.AccountVisibilityFlag));
+            snapshot.SetAccountVisibilityFlag((App.Alerts.AccountVisibility)fieldSet.GetInt(fields.AccountVisibilityFlag));
             snapshot.SetMaxDrawdownLevel(fieldSet.GetNullableDouble(fields.MaxDrawdownLevel));
             snapshot.SetCalculatedDrawdown(fieldSet.GetNullableDouble(fields.FieldCalculatedDrawdown));
             snapshot.SetAvailableDayTrades(fieldSet.GetNullableInt(fields.FieldAvailableDayTrades));
@@ -65,15 +65,15 @@ namespace App.Decoders
                 AccountType accountType = (AccountType)fieldSet.GetByte(fields.AccountType);
                 switch (accountType)
                 {
-                    case AccountType.Cash:
-                    case AccountType.Margin:
+                    case AccountType.SingleCCY:
+                    case AccountType.MultiAsset:
                         snapshot.SetIsMaster(new bool?(false));
                         break;
-                    case AccountType.Ira:
+                    case AccountType.ClosedFund:
                         snapshot.SetIsMaster(new bool?(true));
                         snapshot.SetFundType(new int?(1));
                         break;
-                    case AccountType.Alliance:
+                    case AccountType.OpenedFund:
                         snapshot.SetIsMaster(new bool?(true));
                         snapshot.SetFundType(new int?(0));
                         break;
@@ -94,15 +94,15 @@ namespace App.Decoders
             {
                 foreach (RateMessage rate in rates)
                 {
-                    global::Messages2.PositionRecord record = new global::Messages2.PositionRecord();
-                    record.SetSide(rate.Side);
-                    record.SetTicker(rate.Ticker);
-                    record.SetMid(rate.Mid);
-                    record.SetBidRate(rate.BidRate);
-                    record.SetAskRate(rate.AskRate);
+                    App.Alerts.AlertLevel record = new App.Alerts.AlertLevel();
+                    record.Category = (OrderTypes.SwitchMode)rate.Side;
+                    record.Label = rate.Ticker;
+                    record.FirstValue = rate.Mid;
+                    record.SecondValue = rate.BidRate;
+                    record.ThirdValue = rate.AskRate;
                     // The status number is cast to RateStatus unchecked, so unknown codes pass
                     // through as unnamed enum values.
-                    record.SetStatus((global::InstrumentModels.RateStatus)rate.Status);
+                    record.Kind = (OrderTypes.ViewMode)rate.Status;
                     // Rate rows are appended to the snapshot's existing position record list in
                     // the order received.
                     snapshot.GetPositionRecords().Add(record);
@@ -387,7 +387,7 @@ namespace App.Decoders
                         // The dictionary is created only when the holding has at least one detail
                         // group. With no detail groups, AdditionalInfo is left untouched.
                         holding.SetAdditionalInfo(
-                            new Dictionary<string, global::InstrumentModels.InfoItem>()
+                            new Dictionary<string, AdditionalInfoItem>()
                         );
                         foreach (FieldSet detailGroup in detailGroups)
                         {
@@ -410,7 +410,7 @@ namespace App.Decoders
                                 // If a key repeats within a holding, the later row overwrites the
                                 // earlier one, but the earlier row's sort index is still used up.
                                 // This leaves a gap in SortIndex.
-                                holding.GetAdditionalInfo()[detailKey] = new global::InstrumentModels.InfoItem
+                                holding.GetAdditionalInfo()[detailKey] = new AdditionalInfoItem
                                 {
                                     APIKey = detailKey,
                                     GroupInfo = "panel.accountDetails.Groups." + apiKey,
@@ -448,7 +448,7 @@ namespace App.Decoders
             snapshot.SetMaxOrderCapital(fieldSet.GetNullableDouble(fields.MaxOrderCapital));
             // The stop reason byte is cast to the enum only when present. This null is what the
             // trading-stopped check below tests.
-            snapshot.SetStopTradingReason(fieldSet.GetNullableByte(fields.StopTradingReason).HasValue ? new global::InstrumentModels.StopTradingReason?((global::InstrumentModels.StopTradingReason)fieldSet.GetNullableByte(fields.StopTradingReason).GetValueOrDefault()) : null);
+            snapshot.SetStopTradingReason(fieldSet.GetNullableByte(fields.StopTradingReason).HasValue ? new OrderTypes.RiskStatusReason?((OrderTypes.RiskStatusReason)fieldSet.GetNullableByte(fields.StopTradingReason).GetValueOrDefault()) : null);
             snapshot.SetInterestsOnBalancePlanId(fieldSet.GetNullableLong(fields.InterestsOnBalancePlanId));
             snapshot.SetMaxWeeklyLossLimit(fieldSet.GetNullableDouble(fields.MaxWeeklyLossLimit));
             snapshot.SetTotalMaxPositionQty(fieldSet.GetNullableDouble(fields.TotalMaxPositionQty));
@@ -473,21 +473,21 @@ namespace App.Decoders
             PortfolioMessage portfolio = fieldSet.GetFirstGroup<PortfolioMessage>(95);
             if (portfolio != null)
             {
-                List<global::Messages2.LimitEntry> entries = new List<global::Messages2.LimitEntry>();
+                List<App.Alerts.AlertRuleStep> entries = new List<App.Alerts.AlertRuleStep>();
                 foreach (QuoteMessage quote in portfolio.Children)
                 {
-                    global::Messages2.LimitEntry entry = new global::Messages2.LimitEntry();
-                    entry.SetSmallCount(quote.SmallCount);
-                    entry.SetPrice(quote.Price);
+                    App.Alerts.AlertRuleStep entry = new App.Alerts.AlertRuleStep();
+                    entry.Step = quote.SmallCount;
+                    entry.Weight = quote.Price;
                     entries.Add(entry);
                 }
-                global::Messages2.LimitGroup limitGroup = new global::Messages2.LimitGroup();
+                App.Alerts.AlertRule limitGroup = new App.Alerts.AlertRule();
                 // The status code is cast unchecked to LimitStatus.
-                limitGroup.SetStatus((global::InstrumentModels.LimitStatus)portfolio.StatusCode);
-                limitGroup.SetQuantity(portfolio.OptionalQuantity);
+                limitGroup.Source = (OrderTypes.ExecutionFlag)portfolio.StatusCode;
+                limitGroup.Threshold = portfolio.OptionalQuantity;
                 // Entries keep the order of the portfolio's children. An empty children list still
                 // produces a limit group with no entries.
-                limitGroup.SetEntries(entries);
+                limitGroup.Steps = entries;
                 snapshot.SetLimitGroup(limitGroup);
             }
             // Extra fields are written into the snapshot's existing map, and a repeated name keeps
@@ -503,10 +503,10 @@ namespace App.Decoders
             // reason; a status of 3 with no reason yields only the snapshot.
             if ((tradeStatus.GetValueOrDefault() == 3) & (tradeStatus != null))
             {
-                global::InstrumentModels.StopTradingReason? stopReason = snapshot.GetStopTradingReason();
+                OrderTypes.RiskStatusReason? stopReason = snapshot.GetStopTradingReason();
                 if (stopReason != null)
                 {
-                    global::TradingNotifications.TradingStoppedMessage stoppedMessage = Utils.CreateTradingStoppedMessage(snapshot);
+                    App.Messages2.DetailMessage stoppedMessage = Utils.BuildRiskLimitMessage(snapshot);
                     // If no notice can be built from the snapshot, the code falls through and
                     // returns the snapshot alone.
                     if ((object)stoppedMessage != null)
@@ -535,7 +535,7 @@ namespace App.Decoders
     {
         public global::com.TalnoNor.Trading.message.Message[] ConvertFields(FieldSet fieldSet)
         {
-            global::Messages2.AlertMessage alertMessage = new TriggeredAlertMessage(fieldSet).GenerateAlertMessage();
+            App.Alerts.AlertMessage alertMessage = new TriggeredAlertMessage(fieldSet).GenerateAlertMessage();
             return new global::com.TalnoNor.Trading.message.Message[]
             {
                 alertMessage
@@ -551,17 +551,17 @@ namespace App.Decoders
         public global::com.TalnoNor.Trading.message.Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields fields = ProtocolFields.Instance;
-            global::Messages2.GainersLosersMessage message = new global::Messages2.GainersLosersMessage();
-            ((global::Messages2.IAlgorithmMessage)message).AlgorithmId = fieldSet.GetLong(fields.FieldAlgorithmId);
-            ((global::Messages2.IRangedMessage)message).Top = fieldSet.GetNullableInt(fields.FieldAlgorithmTop);
-            ((global::Messages2.IAlgorithmMessage)message).AlgorithmName = fieldSet.GetString(fields.FieldAlgorithmName);
+            App.Alerts.AlgorithmGainersLosersMessage message = new App.Alerts.AlgorithmGainersLosersMessage();
+            message.RequestId = fieldSet.GetLong(fields.FieldAlgorithmId);
+            message.SortOrder = fieldSet.GetNullableInt(fields.FieldAlgorithmTop);
+            message.Title = fieldSet.GetString(fields.FieldAlgorithmName);
             // Live entries are added before delayed ones, and each entry carries its exchange
             // group's name.
             foreach (ItemNameMessage exchangeGroup in fieldSet.GetGroups<ItemNameMessage>(67))
             {
                 foreach (DetailedRecordMessage record in exchangeGroup.GetGroups<DetailedRecordMessage>(68))
                 {
-                    ((global::Messages2.IRangedMessage)message).GetEntries().Add(this.CreateEntry(exchangeGroup.Name, record, false));
+                    message.Legs.Add(this.CreateEntry(exchangeGroup.Name, record, false));
                 }
             }
             // Only the first delayed list is read. When it is absent, the message holds live
@@ -573,7 +573,7 @@ namespace App.Decoders
                 {
                     foreach (DetailedRecordMessage delayedRecord in delayedExchangeGroup.GetGroups<DetailedRecordMessage>(68))
                     {
-                        ((global::Messages2.IRangedMessage)message).GetEntries().Add(this.CreateEntry(delayedExchangeGroup.Name, delayedRecord, true));
+                        message.Legs.Add(this.CreateEntry(delayedExchangeGroup.Name, delayedRecord, true));
                     }
                 }
             }
@@ -586,21 +586,21 @@ namespace App.Decoders
         /// Copies one record into an entry. The isDelayed flag is the only thing that distinguishes
         /// live from delayed rows.
         /// </summary>
-        private global::GainersLosersModels.GainersLosersEntry CreateEntry(string marketDataExchange, DetailedRecordMessage gainersLosersGroup, bool isDelayed)
+        private AlgorithmSettings.GainersLosersParameters CreateEntry(string marketDataExchange, DetailedRecordMessage gainersLosersGroup, bool isDelayed)
         {
-            global::GainersLosersModels.GainersLosersEntry entry = new global::GainersLosersModels.GainersLosersEntry();
-            entry.SetCode(gainersLosersGroup.Code);
-            entry.SetId(gainersLosersGroup.Id);
-            entry.SetLevel(gainersLosersGroup.Level);
-            entry.SetDepth(gainersLosersGroup.Depth);
-            entry.SetMarketDataExchange(marketDataExchange);
-            entry.SetComment(gainersLosersGroup.Comment);
-            entry.SetQuantity(gainersLosersGroup.Quantity);
-            entry.SetPrice(gainersLosersGroup.Price);
+            AlgorithmSettings.GainersLosersParameters entry = new AlgorithmSettings.GainersLosersParameters();
+            entry.Name = gainersLosersGroup.Code;
+            entry.AlgorithmId = gainersLosersGroup.Id;
+            entry.Interval = gainersLosersGroup.Level;
+            entry.Limit = gainersLosersGroup.Depth;
+            entry.Category = marketDataExchange;
+            entry.Market = gainersLosersGroup.Comment;
+            entry.Depth = gainersLosersGroup.Quantity;
+            entry.Threshold = gainersLosersGroup.Price;
             // Rank is cast straight to Behavior with no mapping or range check.
-            entry.SetBehavior((global::com.TalnoNor.Trading.commons.cache.Algorithm.GainersLosers.Behavior)gainersLosersGroup.Rank);
-            entry.SetStopPrice(gainersLosersGroup.StopPrice);
-            entry.SetIsDelayed(isDelayed);
+            entry.GainersLosersMode = (global::com.TalnoNor.Trading.commons.cache.Algorithm.GainersLosers.Behavior)gainersLosersGroup.Rank;
+            entry.MinimumChange = gainersLosersGroup.StopPrice;
+            entry.IsEnabled = isDelayed;
             return entry;
         }
     }

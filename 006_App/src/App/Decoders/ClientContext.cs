@@ -254,7 +254,6 @@ namespace App.Decoders
             decoders[483] = new AlertMessageBuilder();
             decoders[124] = new AccountLoginDecoder();
             decoders[490] = new QuoteSnapshotDecoder();
-            decoders[125] = new AccountDetailsDecoder();
             decoders[127] = new ItemListDecoder();
             decoders[129] = new RequestResponseDecoder();
             decoders[492] = new ExternalLinkDecoder();

@@ -1,6 +1,6 @@
 using com.TalnoNor.Trading.message;
 using FieldModel;
-using Messages2;
+using App.Messages2;
 
 namespace App.Decoders
 {

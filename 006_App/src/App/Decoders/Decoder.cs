@@ -8,15 +8,9 @@ namespace App.Decoders
     using com.TalnoNor.Trading.commons.cache.Algorithm.GainersLosers;
     using com.TalnoNor.Trading.commons.cache.Algorithm.HighLow;
     using com.TalnoNor.Trading.message;
-    using CommissionModels;
     using FieldModel;
-    using GainersLosersModels;
     using Gateway;
-    using HeatmapModels;
-    using HighLowModels;
-    using LevelModels;
     using Messages2;
-    using PriceLevelModels;
     using ReferenceModels;
     using TalnoNor.Messages;
 
@@ -28,35 +22,35 @@ namespace App.Decoders
         public Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields abstractFields = ProtocolFields.Instance;
-            HeatmapMessage item = new HeatmapMessage();
-            ((IAlgorithmMessage) item).AlgorithmId = fieldSet.GetLong(abstractFields.FieldAlgorithmId);
-            ((IAlgorithmMessage) item).AlgorithmName = fieldSet.GetString(abstractFields.FieldAlgorithmName);
-            item.InstrumentListId = (long) fieldSet.GetInt(abstractFields.FieldInstrumentListId);
+            App.Alerts.AlgorithmHeatmapMessage item = new App.Alerts.AlgorithmHeatmapMessage();
+            item.RequestId = fieldSet.GetLong(abstractFields.FieldAlgorithmId);
+            item.Title = fieldSet.GetString(abstractFields.FieldAlgorithmName);
+            item.Timestamp = (long) fieldSet.GetInt(abstractFields.FieldInstrumentListId);
             // Real-time groups (0x74) are read before delayed groups (0x75), and both feed the
             // same map.
             foreach (ControlResponse data in fieldSet.GetGroups<ControlResponse>(0x74))
             {
-                (HeatmapKey Key, HeatmapValue Value) tuple = this.parseHeatMapGroup(data, false);
+                (HeatmapCaching.TradableKey Key, HeatmapCaching.PriceLevel Value) tuple = this.parseHeatMapGroup(data, false);
                 // TryAdd keeps the first value for a repeated key. The key includes the delayed
                 // flag, so a real-time row and a delayed row with the same name both survive.
-                item.HeatmapData.TryAdd(tuple.Key, tuple.Value);
+                item.Heatmap.TryAdd(tuple.Key, tuple.Value);
             }
             foreach (ControlRequest bulk2 in fieldSet.GetGroups<ControlRequest>(0x75))
             {
-                (HeatmapKey Key, HeatmapValue Value) tuple2 = this.parseHeatMapGroup(bulk2, true);
-                item.HeatmapData.TryAdd(tuple2.Key, tuple2.Value);
+                (HeatmapCaching.TradableKey Key, HeatmapCaching.PriceLevel Value) tuple2 = this.parseHeatMapGroup(bulk2, true);
+                item.Heatmap.TryAdd(tuple2.Key, tuple2.Value);
             }
             return new Message[] { item };
         }
 
-        private (HeatmapKey Key, HeatmapValue Value) parseHeatMapGroup(HeatmapGroupRecord heatmapGroup, bool isDelayed)
+        private (HeatmapCaching.TradableKey Key, HeatmapCaching.PriceLevel Value) parseHeatMapGroup(HeatmapGroupRecord heatmapGroup, bool isDelayed)
         {
-            HeatmapKey key = new HeatmapKey(heatmapGroup.Name.ToString(), isDelayed);
-            return new ValueTuple<HeatmapKey, HeatmapValue>(key, new HeatmapValue { 
-                Quantity = heatmapGroup.Quantity,
-                Volume = heatmapGroup.Volume,
-                Change = heatmapGroup.Change,
-                Last = heatmapGroup.Last
+            HeatmapCaching.TradableKey key = new HeatmapCaching.TradableKey(heatmapGroup.TotalValue.ToString(), isDelayed);
+            return new ValueTuple<HeatmapCaching.TradableKey, HeatmapCaching.PriceLevel>(key, new HeatmapCaching.PriceLevel { 
+                Index = heatmapGroup.SampleCount,
+                Price = heatmapGroup.MaximumValue,
+                Low = heatmapGroup.MinimumValue,
+                High = heatmapGroup.AverageValue
             });
         }
     }
@@ -66,14 +60,14 @@ namespace App.Decoders
         public Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields abstractFields = ProtocolFields.Instance;
-            HighLowMessage item = new HighLowMessage();
-            ((IAlgorithmMessage) item).AlgorithmId = fieldSet.GetLong(abstractFields.FieldAlgorithmId);
-            ((IAlgorithmMessage) item).AlgorithmName = fieldSet.GetString(abstractFields.FieldAlgorithmName);
+            App.Alerts.AlgorithmHighLowMessage item = new App.Alerts.AlgorithmHighLowMessage();
+            item.RequestId = fieldSet.GetLong(abstractFields.FieldAlgorithmId);
+            item.Title = fieldSet.GetString(abstractFields.FieldAlgorithmName);
             // Real-time rows come first in Items, followed by delayed rows, each kept in arrival
             // order.
             foreach (GroupItemMessage data in fieldSet.GetGroups<GroupItemMessage>(0x45))
             {
-                item.Items.Add(parseHighLowRealTimeData(data, false));
+                item.Entries.Add(parseHighLowRealTimeData(data, false));
             }
             // The delayed list is optional. When it is absent, only real-time entries are
             // produced.
@@ -82,31 +76,31 @@ namespace App.Decoders
             {
                 foreach (GroupItemMessage data2 in delayedBulkField.Entries)
                 {
-                    item.Items.Add(parseHighLowRealTimeData(data2, true));
+                    item.Entries.Add(parseHighLowRealTimeData(data2, true));
                 }
             }
             return new Message[] { item };
         }
 
-        private HighLowEntry parseHighLowRealTimeData(GroupItemMessage highLowGroup, bool isDelayed) => 
-            new HighLowEntry { 
+        private HighLowEvents.HighLowEvent parseHighLowRealTimeData(GroupItemMessage highLowGroup, bool isDelayed) => 
+            new HighLowEvents.HighLowEvent { 
                 Id = highLowGroup.Id,
-                Sequence = highLowGroup.Sequence,
-                SubSequence = highLowGroup.SubSequence,
+                Period = highLowGroup.Sequence,
+                Shift = highLowGroup.SubSequence,
                 Symbol = highLowGroup.Symbol,
-                Quantity = highLowGroup.Qty,
-                Bid = highLowGroup.Bid,
-                Ask = highLowGroup.Ask,
-                Last = highLowGroup.Last,
-                High = highLowGroup.High,
+                Offset = highLowGroup.Qty,
+                Price = highLowGroup.Bid,
+                Top = highLowGroup.Ask,
+                Bottom = highLowGroup.Last,
+                Range = highLowGroup.High,
                 Time = highLowGroup.Time,
-                Low = highLowGroup.Low,
-                Open = highLowGroup.Open,
-                HighLowEvent = (HighLowEventType) highLowGroup.Flags,
-                Currency = highLowGroup.Currency,
-                Exchange = highLowGroup.Exchange,
-                Spread = highLowGroup.Spread,
-                IsDelayed = isDelayed
+                Previous = highLowGroup.Low,
+                Next = highLowGroup.Open,
+                EventType = (HighLowEventType) highLowGroup.Flags,
+                Label = highLowGroup.Currency,
+                Description = highLowGroup.Exchange,
+                Score = highLowGroup.Spread,
+                IsConfirmed = isDelayed
             };
     }
 
@@ -115,17 +109,17 @@ namespace App.Decoders
         public Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields abstractFields = ProtocolFields.Instance;
-            GainersLosersMessage2 response = new GainersLosersMessage2();
-            ((IAlgorithmMessage) response).AlgorithmId = fieldSet.GetLong(abstractFields.FieldAlgorithmId);
-            ((IRangedMessage) response).Top = fieldSet.GetNullableInt(abstractFields.FieldAlgorithmTop);
-            ((IAlgorithmMessage) response).AlgorithmName = fieldSet.GetString(abstractFields.FieldAlgorithmName);
+            App.Alerts.AlgorithmGainerLoserTopsMessage response = new App.Alerts.AlgorithmGainerLoserTopsMessage();
+            response.RequestId = fieldSet.GetLong(abstractFields.FieldAlgorithmId);
+            response.SortOrder = fieldSet.GetNullableInt(abstractFields.FieldAlgorithmTop);
+            response.Title = fieldSet.GetString(abstractFields.FieldAlgorithmName);
             foreach (ItemListMessage group in fieldSet.GetGroups<ItemListMessage>(0x6b))
             {
                 // Every entry in this group gets the range of the group's first range subgroup.
                 AlgorithmRangeMessage range = group.GetFirstGroup<AlgorithmRangeMessage>(0x6d);
                 foreach (DetailedRecordMessage data in group.GetGroups<DetailedRecordMessage>(0x44))
                 {
-                    ((IRangedMessage) response).Entries.Add(parseGainersLosersData(data, false, range.RangeType, range.RangeValue));
+                    response.Legs.Add(parseGainersLosersData(data, false, range.RangeType, range.RangeValue));
                 }
             }
             // Delayed groups come after the real-time ones in Entries and are flagged IsDelayed.
@@ -134,7 +128,7 @@ namespace App.Decoders
                 AlgorithmRangeMessage delayedRange = delayedGroup.GetFirstGroup<AlgorithmRangeMessage>(0x6d);
                 foreach (DetailedRecordMessage data2 in delayedGroup.GetGroups<DetailedRecordMessage>(0x44))
                 {
-                    ((IRangedMessage) response).Entries.Add(parseGainersLosersData(data2, true, delayedRange.RangeType, delayedRange.RangeValue));
+                    response.Legs.Add(parseGainersLosersData(data2, true, delayedRange.RangeType, delayedRange.RangeValue));
                 }
             }
             return new Message[] { response };
@@ -145,20 +139,20 @@ namespace App.Decoders
         /// to Symbol, Comment to Exchange, StopPrice to Last and Description to Currency. Keep this
         /// mapping as it is when editing.
         /// </summary>
-        private GainersLosersEntry parseGainersLosersData(DetailedRecordMessage gainersLosersData, bool isDelayed, AlgorithmRangeType rangeType, int rangeValue) => 
-            new GainersLosersEntry { 
-                Symbol = gainersLosersData.Code,
-                Id = gainersLosersData.Id,
-                Sequence = gainersLosersData.Level,
-                SubSequence = gainersLosersData.Depth,
-                Exchange = gainersLosersData.Comment,
-                Quantity = gainersLosersData.Quantity,
-                Low = gainersLosersData.Price,
-                Behavior = (Behavior) gainersLosersData.Rank,
-                Last = gainersLosersData.StopPrice,
-                IsDelayed = isDelayed,
-                Range = new AlgorithmDataRange?(new AlgorithmDataRange(rangeType, rangeValue)),
-                Currency = gainersLosersData.Description
+        private AlgorithmSettings.GainersLosersParameters parseGainersLosersData(DetailedRecordMessage gainersLosersData, bool isDelayed, AlgorithmRangeType rangeType, int rangeValue) => 
+            new AlgorithmSettings.GainersLosersParameters { 
+                Name = gainersLosersData.Code,
+                AlgorithmId = gainersLosersData.Id,
+                Interval = gainersLosersData.Level,
+                Limit = gainersLosersData.Depth,
+                Market = gainersLosersData.Comment,
+                Depth = gainersLosersData.Quantity,
+                Threshold = gainersLosersData.Price,
+                GainersLosersMode = (Behavior) gainersLosersData.Rank,
+                MinimumChange = gainersLosersData.StopPrice,
+                IsEnabled = isDelayed,
+                DataRange = new AlgorithmDataRange?(new AlgorithmDataRange(rangeType, rangeValue)),
+                Category = gainersLosersData.Description
             };
     }
 
@@ -167,20 +161,20 @@ namespace App.Decoders
         public Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields abstractFields = ProtocolFields.Instance;
-            LevelListMessage response = new LevelListMessage();
-            ((IAlgorithmMessage) response).AlgorithmId = fieldSet.GetValueAs<long>(abstractFields.FieldAlgorithmId);
-            ((IAlgorithmMessage) response).AlgorithmName = fieldSet.GetValueAs<string>(abstractFields.FieldAlgorithmName);
+            App.Alerts.AlgorithmMarketConsensusMessage response = new App.Alerts.AlgorithmMarketConsensusMessage();
+            response.RequestId = fieldSet.GetValueAs<long>(abstractFields.FieldAlgorithmId);
+            response.Title = fieldSet.GetValueAs<string>(abstractFields.FieldAlgorithmName);
             foreach (SummaryMessage data in fieldSet.GetGroups<SummaryMessage>(0x67))
             {
-                LevelEntry data2 = new LevelEntry(data.Timestamp.ToString(), data.Priority, data.Label, data.Rate, data.IsActive, data.Index);
+                Algorithms.InstrumentRoute data2 = new Algorithms.InstrumentRoute(data.Timestamp.ToString(), data.Priority, data.Label, data.Rate, data.IsActive, data.Index);
                 // A Weight of 0 puts the level in the primary list. Any other weight, negative
                 // ones included, puts it in the secondary list.
                 if (data.Weight == 0)
                 {
-                    response.PrimaryLevels.Add(data2);
+                    response.Buyers.Add(data2);
                     continue;
                 }
-                response.SecondaryLevels.Add(data2);
+                response.Sellers.Add(data2);
             }
             return new Message[] { response };
         }
@@ -191,18 +185,18 @@ namespace App.Decoders
         public Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields abstractFields = ProtocolFields.Instance;
-            AlgorithmRangesMessage item = new AlgorithmRangesMessage {
-                AlgorithmKey = fieldSet.GetLong(abstractFields.FieldAlgorithmId),
-                AlgorithmKind = fieldSet.GetInt(abstractFields.FieldAlgorithmType),
-                AlgorithmCaption = fieldSet.GetString(abstractFields.FieldAlgorithmName),
-                AlgorithmState = fieldSet.GetInt(abstractFields.FieldAlgorithmStatus),
-                RouteIdList = new List<int>(fieldSet.GetInts(abstractFields.RouteIds)),
-                InstrumentGroupIdList = new List<int>(fieldSet.GetInts(abstractFields.FieldInstrumentGroupIds))
+            App.Alerts.AlgorithmsAvailableMessage item = new App.Alerts.AlgorithmsAvailableMessage {
+                ReportId = fieldSet.GetLong(abstractFields.FieldAlgorithmId),
+                TotalCount = fieldSet.GetInt(abstractFields.FieldAlgorithmType),
+                Header = fieldSet.GetString(abstractFields.FieldAlgorithmName),
+                Status = fieldSet.GetInt(abstractFields.FieldAlgorithmStatus),
+                AlgorithmIds = new List<int>(fieldSet.GetInts(abstractFields.RouteIds)),
+                AlgorithmPeriods = new List<int>(fieldSet.GetInts(abstractFields.FieldInstrumentGroupIds))
             };
             // Ranges are kept in arrival order, and duplicates are kept.
             foreach (AlgorithmRangeMessage data in fieldSet.GetGroups<AlgorithmRangeMessage>(0x6d))
             {
-                item.RangeList.Add(new AlgorithmDataRange(data.RangeType, data.RangeValue));
+                item.DataRanges.Add(new AlgorithmDataRange(data.RangeType, data.RangeValue));
             }
             return new Message[] { item };
         }
@@ -228,19 +222,19 @@ namespace App.Decoders
     {
         public Message[] ConvertFields(FieldSet fieldSet)
         {
-            AlgorithmDataMessage message = new AlgorithmDataMessage();
+            App.Alerts.AssetTypeMessage message = new App.Alerts.AssetTypeMessage();
             ProtocolFields fields = ProtocolFields.Instance;
             // The id arrives as a long and is cast to int, so values above int.MaxValue keep only
             // their low 32 bits.
-            message.Id = (int) fieldSet.GetLong(fields.Id);
-            message.Type = fieldSet.GetByte(fields.Type);
-            message.RouteId = fieldSet.GetNullableInt(fields.RouteId);
-            message.TradableId = InstrumentParser.ParseTradableId(fieldSet);
-            message.CreditForSell = fieldSet.GetNullableDouble(fields.CreditForSell);
-            message.LiquidityRate = fieldSet.GetNullableDouble(fields.LiquidityRate);
+            message.MinValue = (int) fieldSet.GetLong(fields.Id);
+            message.MaxValue = fieldSet.GetByte(fields.Type);
+            message.Level = fieldSet.GetNullableInt(fields.RouteId);
+            message.Marker = InstrumentParser.ParseTradableId(fieldSet);
+            message.LowerBound = fieldSet.GetNullableDouble(fields.CreditForSell);
+            message.UpperBound = fieldSet.GetNullableDouble(fields.LiquidityRate);
             message.Name = fieldSet.GetString(fields.Name);
             message.Description = fieldSet.GetString(fields.Description);
-            message.MinChange = fieldSet.GetDouble(fields.MinChange);
+            message.Rate = fieldSet.GetDouble(fields.MinChange);
             return new Message[] { message };
         }
     }
@@ -249,18 +243,18 @@ namespace App.Decoders
     {
         public Message[] ConvertFields(FieldSet fieldSet)
         {
-            StringMapMessage message = new StringMapMessage();
+            App.Alerts.KeyValueRequestMessage message = new App.Alerts.KeyValueRequestMessage();
             ProtocolFields fields = ProtocolFields.Instance;
-            message.Title = fieldSet.GetString(fields.Name);
-            message.Details = fieldSet.GetString(fields.Description);
-            message.BrandingId = fieldSet.GetInt(fields.FieldBrandingId);
+            message.SessionId = fieldSet.GetString(fields.Name);
+            message.UserName = fieldSet.GetString(fields.Description);
+            message.Mode = fieldSet.GetInt(fields.FieldBrandingId);
             // Group 11 holds key/value pairs.
             foreach (FieldSet set in fieldSet.GetGroups(11))
             {
                 string key = set.GetString(fields.Key);
                 string value = set.GetString(fields.Value);
                 // The indexer overwrites on a repeated key, so the last value received wins.
-                message.Values[key] = value;
+                message.Parameters[key] = value;
             }
             return new Message[] { message };
         }
@@ -269,7 +263,7 @@ namespace App.Decoders
     internal class EmptyMessageDecoder : IMessageConverter
     {
         public Message[] ConvertFields(FieldSet fieldSet) => 
-            new Message[] { new EmptyMessage() };
+            new Message[] { new App.Alerts.BrokerMessageResponseCaseMessage() };
     }
 
     internal class StatusDecoder : IMessageConverter
@@ -288,17 +282,17 @@ namespace App.Decoders
     {
         public Message[] ConvertFields(FieldSet fieldSet)
         {
-            PriceLevelsMessage message = new PriceLevelsMessage();
+            App.Alerts.CbRateInformationResponseMessage message = new App.Alerts.CbRateInformationResponseMessage();
             // Each timestamp group becomes one price level, in arrival order, and its key/value
             // subgroups (11) become that level's values.
             foreach (TimestampFields group in fieldSet.GetGroups<TimestampFields>(0x42))
             {
-                PriceLevel level = new PriceLevel(group.CreatedAt);
+                CbRates.CbRateInfo level = new CbRates.CbRateInfo(group.CreatedAt);
                 foreach (KeyValueEntry entry in group.GetGroups<KeyValueEntry>(11))
                 {
                     level.AddValue(entry.GetKey(), entry.GetValue());
                 }
-                message.Levels.Add(level);
+                message.Rates.Add(level);
             }
             return new Message[] { message };
         }
@@ -321,11 +315,11 @@ namespace App.Decoders
         public Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields fields = ProtocolFields.Instance;
-            ReferenceMessage message = new ReferenceMessage();
-            message.Id = fieldSet.GetLong(fields.Id);
+            App.Messages.ChargingPlanMessage message = new App.Messages.ChargingPlanMessage();
+            message.PlanId = fieldSet.GetLong(fields.Id);
             // The description is optional here, while the name is read as a required string.
-            message.Description = fieldSet.GetStringOrNull(fields.Description);
-            message.Name = fieldSet.GetString(fields.Name);
+            message.PlanDescription = fieldSet.GetStringOrNull(fields.Description);
+            message.PlanName = fieldSet.GetString(fields.Name);
             return new Message[] { message };
         }
     }
@@ -381,46 +375,46 @@ namespace App.Decoders
         public Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields instance = ProtocolFields.Instance;
-            CommissionMessage message = new CommissionMessage();
+            App.Alerts.CommissionPlanMessage message = new App.Alerts.CommissionPlanMessage();
             // The plan id field is used when it is present. Otherwise the generic Id is read as a
             // long and cast to int, which keeps only the low 32 bits in an unchecked context.
-            message.Id = fieldSet.HasField(instance.CommisionPlanId) ? fieldSet.GetInt(instance.CommisionPlanId) : ((int) fieldSet.GetLong(instance.Id));
-            message.Name = fieldSet.GetString(instance.Name);
-            message.Description = fieldSet.GetString(instance.Description);
-            message.TransferValue = fieldSet.GetDouble(instance.CommissionForTransferValue);
-            message.CounterAccountId = fieldSet.GetInt(instance.CounterAccountId);
-            message.TransferCommissionType = (CommissionMode) fieldSet.GetByte(instance.CommissionTypeForTransfer);
-            message.WithdrawalCommissionType = (CommissionMode) fieldSet.GetByte(instance.CommissionTypeForWithdrawal);
-            message.TransferPercentage = fieldSet.GetDouble(instance.TransferCommissionPercentage);
-            message.WithdrawalPercentage = fieldSet.GetDouble(instance.WithdrawalCommissionPercentage);
-            message.TransferFixedFee = fieldSet.GetDouble(instance.TransferCommissionFixedFee);
-            message.WithdrawalFixedFee = fieldSet.GetDouble(instance.WithdrawalCommissionFixedFee);
-            message.TransferMinFee = fieldSet.GetDouble(instance.TransferCommissionMinFee);
-            message.WithdrawalMinFee = fieldSet.GetDouble(instance.WithdrawalCommissionMinFee);
-            message.TransferMaxFee = fieldSet.GetDouble(instance.TransferCommissionMaxFee);
-            message.WithdrawalMaxFee = fieldSet.GetDouble(instance.WithdrawalCommissionMaxFee);
-            message.TransferCurrencyId = fieldSet.GetInt(instance.TransferCommissionCurrencyId);
-            message.WithdrawalCurrencyId = fieldSet.GetInt(instance.WithdrawalCommissionCurrencyId);
-            message.TransferCounterAccountId = fieldSet.GetInt(instance.TransferCommCounterAccountId);
-            message.WithdrawalCounterAccountId = fieldSet.GetInt(instance.WithdrawalCommCounterAccountId);
+            message.planId = fieldSet.HasField(instance.CommisionPlanId) ? fieldSet.GetInt(instance.CommisionPlanId) : ((int) fieldSet.GetLong(instance.Id));
+            message.planName = fieldSet.GetString(instance.Name);
+            message.currency = fieldSet.GetString(instance.Description);
+            message.baseFee = fieldSet.GetDouble(instance.CommissionForTransferValue);
+            message.tier = fieldSet.GetInt(instance.CounterAccountId);
+            message.minimum = (App.Alerts.CommissionLevel) fieldSet.GetByte(instance.CommissionTypeForTransfer);
+            message.maximum = (App.Alerts.CommissionLevel) fieldSet.GetByte(instance.CommissionTypeForWithdrawal);
+            message.rate = fieldSet.GetDouble(instance.TransferCommissionPercentage);
+            message.fixedFee = fieldSet.GetDouble(instance.WithdrawalCommissionPercentage);
+            message.minAmount = fieldSet.GetDouble(instance.TransferCommissionFixedFee);
+            message.maxAmount = fieldSet.GetDouble(instance.WithdrawalCommissionFixedFee);
+            message.discount = fieldSet.GetDouble(instance.TransferCommissionMinFee);
+            message.surcharge = fieldSet.GetDouble(instance.WithdrawalCommissionMinFee);
+            message.tax = fieldSet.GetDouble(instance.TransferCommissionMaxFee);
+            message.threshold = fieldSet.GetDouble(instance.WithdrawalCommissionMaxFee);
+            message.priority = fieldSet.GetInt(instance.TransferCommissionCurrencyId);
+            message.period = fieldSet.GetInt(instance.WithdrawalCommissionCurrencyId);
+            message.version = fieldSet.GetInt(instance.TransferCommCounterAccountId);
+            message.status = fieldSet.GetInt(instance.WithdrawalCommCounterAccountId);
             // Limit groups (27) are copied one for one in arrival order.
             foreach (LimitFields limitFields in fieldSet.GetGroups<LimitFields>(27))
             {
-                CommissionLimit limit = new CommissionLimit();
-                limit.Id = limitFields.GetOrderNumber();
-                limit.LotSize = limitFields.GetLotSize();
-                limit.LowerLimit = limitFields.GetLowerLimit();
-                limit.UpperLimit = limitFields.GetUpperLimit();
-                limit.TheoreticalPrice = limitFields.GetTheoreticalPrice();
-                limit.Flags = limitFields.GetFlags();
-                limit.State = limitFields.GetState();
+                global::Trading.CommissionSettings.CommissionRow limit = new global::Trading.CommissionSettings.CommissionRow();
+                limit.PlanId = limitFields.GetOrderNumber();
+                limit.Level = limitFields.GetLotSize();
+                limit.Limit = limitFields.GetLowerLimit();
+                limit.PointThreshold = limitFields.GetUpperLimit();
+                limit.PercentThreshold = limitFields.GetTheoreticalPrice();
+                limit.LimitUnit = limitFields.GetFlags();
+                limit.BonusMode = (OrderTypes.DataMode)limitFields.GetState();
                 int decimalPlaces = limitFields.GetDecimalPlaces();
                 // -1 means no value was sent, so InstrumentCode is left unset.
                 if (decimalPlaces != -1)
                 {
-                    limit.InstrumentCode = decimalPlaces.ToString();
+                    limit.Code = decimalPlaces.ToString();
                 }
-                message.Limits.Add(limit);
+                message.Steps.Add(limit);
             }
             foreach (FieldSet entrySet in fieldSet.GetGroups(28))
             {
@@ -461,7 +455,7 @@ namespace App.Decoders
                             // are set only when present, so absent ones keep their defaults.
                             switch (PopData.Type)
                             {
-                                case CommissionTypes.capped:
+                                case CommissionTypes.VolumeWithMinPd:
                                 {
                                     RevenueCommissionValueItemForFillVolumeWithMinPD item2 = new RevenueCommissionValueItemForFillVolumeWithMinPD();
                                     if (set2.HasField(instance.CommissionFinalValue))
@@ -475,7 +469,7 @@ namespace App.Decoders
                                     item = item2;
                                     break;
                                 }
-                                case CommissionTypes.pershare:
+                                case CommissionTypes.PerFill:
                                 {
                                     RevenueCommissionValueItemForPerFill item3 = new RevenueCommissionValueItemForPerFill();
                                     if (set2.HasField(instance.CommissionMinTradedValue))
@@ -485,8 +479,8 @@ namespace App.Decoders
                                     item = item3;
                                     break;
                                 }
-                                case CommissionTypes.bps:
-                                case CommissionTypes.percentage:
+                                case CommissionTypes.Volume:
+                                case CommissionTypes.OrderVolume:
                                     item = new RevenueCommissionVolumeValueItem();
                                     break;
 
@@ -512,11 +506,11 @@ namespace App.Decoders
                 // arrival.
                 if (!string.IsNullOrEmpty(entry.InstrumentId))
                 {
-                    message.CommissionEntries.Insert(0, entry);
+                    message.RevenueEntries.Insert(0, entry);
                 }
                 else
                 {
-                    message.CommissionEntries.Add(entry);
+                    message.RevenueEntries.Add(entry);
                 }
             }
             // When the plan has more than one entry and the last one is tied to an instrument or
@@ -524,17 +518,17 @@ namespace App.Decoders
             // instrument type id of -1) is moved to the end. Example: [A(instrument 5), B(type 3),
             // C(generic), D(type 7)] becomes [A, B, D, C]. Only the first generic match moves, and
             // nothing changes if there is none.
-            if (message.CommissionEntries.Count > 1)
+            if (message.RevenueEntries.Count > 1)
             {
-                RevenueCommissionEntryItem item4 = message.CommissionEntries[message.CommissionEntries.Count - 1];
+                RevenueCommissionEntryItem item4 = message.RevenueEntries[message.RevenueEntries.Count - 1];
                 if ((item4.InstrumentId != null) || (item4.InstrumentTypeId != -1))
                 {
                     Predicate<RevenueCommissionEntryItem> predicate = new Predicate<RevenueCommissionEntryItem>(x => x.InstrumentId == null && x.InstrumentTypeId == -1);
-                    RevenueCommissionEntryItem item5 = message.CommissionEntries.Find(predicate);
+                    RevenueCommissionEntryItem item5 = message.RevenueEntries.Find(predicate);
                     if (item5 != null)
                     {
-                        message.CommissionEntries.Remove(item5);
-                        message.CommissionEntries.Add(item5);
+                        message.RevenueEntries.Remove(item5);
+                        message.RevenueEntries.Add(item5);
                     }
                 }
             }
@@ -544,11 +538,11 @@ namespace App.Decoders
             int num2 = fieldSet.GetShort(instance.MsgType);
             if (num2 == 0x199)
             {
-                message.Status = CommissionStatus.Company;
+                message.planType = App.Alerts.CommissionPlanType.Kind0;
             }
             else if (num2 == 0x19d)
             {
-                message.Status = CommissionStatus.Investor;
+                message.planType = App.Alerts.CommissionPlanType.Kind1;
             }
             return new Message[] { message };
         }

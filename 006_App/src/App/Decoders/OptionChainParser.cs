@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using com.TalnoNor.Trading.message;
 using FieldModel;
-using Messages2;
+using App.Messages2;
 using TalnoNor.Messages;
 
 namespace App.Decoders
@@ -17,31 +17,31 @@ namespace App.Decoders
 			// No snapshots still produce an empty chain message.
 			List<MarketDataSnapshot> snapshots = fieldSet.GetGroups<MarketDataSnapshot>(97);
 
-			OptionChainMessage chain = new OptionChainMessage();
+			App.Alerts.IpoResponseMessage chain = new App.Alerts.IpoResponseMessage();
 			foreach (MarketDataSnapshot snapshot in snapshots)
 			{
-				OptionChainMessage.Entry entry = new OptionChainMessage.Entry();
-				entry.SetCode(snapshot.Code);
-				entry.SetDescription(snapshot.Description);
-				entry.SetTradableId(snapshot.TradableId);
-				entry.SetExchange(snapshot.Exchange);
-				entry.SetBidPrice(snapshot.BidPrice);
-				entry.SetAskPrice(snapshot.AskPrice);
-				entry.SetSource(snapshot.Source);
-				entry.SetTime(snapshot.Time);
+				App.Alerts.IpoResponseMessage.IpoOffer entry = new App.Alerts.IpoResponseMessage.IpoOffer();
+				entry.Name = snapshot.Code;
+				entry.Description = snapshot.Description;
+				entry.Quantity = snapshot.TradableId;
+				entry.Currency = snapshot.Exchange;
+				entry.Price = snapshot.BidPrice;
+				entry.Amount = snapshot.AskPrice;
+				entry.Status = snapshot.Source;
+				entry.Date = snapshot.Time;
 				foreach (PriceLevel level in snapshot.Levels)
 				{
-					List<OptionChainMessage.Level> levels = entry.GetLevels();
-					OptionChainMessage.Level depth = new OptionChainMessage.Level();
-					depth.SetBidSize(level.BidSize);
-					depth.SetLevel(level.Level);
-					depth.SetAskSize(level.AskSize);
-					depth.SetBidDepth(level.BidDepth);
-					depth.SetAskDepth(level.AskDepth);
+					List<App.Alerts.IpoResponseMessage.IpoOfferTier> levels = entry.Tiers;
+					App.Alerts.IpoResponseMessage.IpoOfferTier depth = new App.Alerts.IpoResponseMessage.IpoOfferTier();
+					depth.BidPrice = level.BidSize;
+					depth.Level = level.Level;
+					depth.AskPrice = level.AskSize;
+					depth.BidSize = level.BidDepth;
+					depth.AskSize = level.AskDepth;
 					levels.Add(depth);
 				}
 
-				chain.GetEntries().Add(entry);
+				chain.IpoOffers.Add(entry);
 			}
 
 			return new Message[] { chain };

@@ -9,16 +9,16 @@ namespace App.Decoders
     public Message[] ConvertFields(FieldSet fieldSet)
     {
       ProtocolFields fields = ProtocolFields.Instance;
-      Messages2.ProductRequestResponseMessage response = new Messages2.ProductRequestResponseMessage();
-      response.SetId(fieldSet.GetInt(fields.FieldProductId));
+      App.Alerts.EntitlementResponseMessage response = new App.Alerts.EntitlementResponseMessage();
+      response.ProductId = fieldSet.GetInt(fields.FieldProductId);
       // Raw byte and short values are cast straight to enums, so codes the enum does not define
       // are passed through unchanged.
-      response.SetRequestStatus((EntitlementModels.ProductRequestStatus) fieldSet.GetByte(fields.FieldProductRequestStatus));
-      response.SetErrorCode((EntitlementModels.ProductErrorCode) fieldSet.GetShort(fields.ErrorCode));
-      response.SetComment(fieldSet.GetString(fields.Comment));
-      response.SetRequestType((com.TalnoNor.Trading.commons.cache.EntitlementSystem.EntitlementProductRequestType) fieldSet.GetByte(fields.FieldProductRequestType));
+      response.Entitlement = (EntitlementSubscriptions.ProductRequestStatus) fieldSet.GetByte(fields.FieldProductRequestStatus);
+      response.RejectCode = (EntitlementSubscriptions.RejectionCode) fieldSet.GetShort(fields.ErrorCode);
+      response.ProductCode = fieldSet.GetString(fields.Comment);
+      response.RequestType = (com.TalnoNor.Trading.commons.cache.EntitlementSystem.EntitlementProductRequestType) fieldSet.GetByte(fields.FieldProductRequestType);
       // The request time arrives as a long and is converted with Utils.ConvertToDateTime.
-      response.SetRequestTime(Utils.ConvertToDateTime(fieldSet.GetLong(fields.FieldProductRequestTime)));
+      response.EffectiveDate = Utils.ConvertToDateTime(fieldSet.GetLong(fields.FieldProductRequestTime));
       response.ResponseEnd = fieldSet.GetBool(fields.ResponceEnd);
       return new Message[1]
       {

@@ -68,10 +68,10 @@ namespace App.Decoders
         public com.TalnoNor.Trading.message.Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields c = ProtocolFields.Instance;
-            Messages2.SessionMessage o = new Messages2.SessionMessage();
-            o.Id = fieldSet.GetLong(c.Id);
-            o.Name = fieldSet.GetString(c.Name);
-            o.IsDecreaseOnlyPositionCount = fieldSet.GetBool(c.IsDecreaseOnlyPositionCount);
+            App.Alerts.SessionOperationsMessage o = new App.Alerts.SessionOperationsMessage();
+            o.RequestId = fieldSet.GetLong(c.Id);
+            o.SessionName = fieldSet.GetString(c.Name);
+            o.IsConfirmed = fieldSet.GetBool(c.IsDecreaseOnlyPositionCount);
             // Flags are read by position: first entry update snapshot, second cancel open orders,
             // third liquidate open positions. Any entry other than "0" sets its flag, and missing
             // trailing entries leave their flags clear.
@@ -80,18 +80,18 @@ namespace App.Decoders
             {
                 // An empty list leaves AllowedOperations at its default, so no operation is added.
                 if (p[0] != "0")
-                    o.AllowedOperations |= com.TalnoNor.Trading.cache.SessionOpeartions.UpdateSnapshot;
+                    o.Operations |= com.TalnoNor.Trading.cache.SessionOpeartions.Open;
                 if (p.Length > 1 && p[1] != "0")
-                    o.AllowedOperations |= com.TalnoNor.Trading.cache.SessionOpeartions.CancelOpenOrders;
+                    o.Operations |= com.TalnoNor.Trading.cache.SessionOpeartions.Modify;
                 if (p.Length > 2 && p[2] != "0")
-                    o.AllowedOperations |= com.TalnoNor.Trading.cache.SessionOpeartions.LiquidateOpenPositions;
+                    o.Operations |= com.TalnoNor.Trading.cache.SessionOpeartions.Cancel;
             }
             string[] x = fieldSet.GetString(c.SessionAllowedOrderTypes).Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             // Index 0 is skipped; position y in the list is passed as the raw order type byte, so
             // "0;1;0;1" allows only the types for bytes 1 and 3.
             for (byte y = 1; y < x.Length; y++)
                 if (x[y] != "0")
-                    o.AllowedOrderTypes.Add(OrderEntryMessage.ToOrderTypeCode(y));
+                    o.SessionIds.Add(OrderEntryMessage.ToOrderTypeCode(y));
             return new com.TalnoNor.Trading.message.Message[] { o };
         }
     }
@@ -100,11 +100,11 @@ namespace App.Decoders
     {
         public com.TalnoNor.Trading.message.Message[] ConvertFields(FieldSet fieldSet)
         {
-            Messages2.LoginMessage c = new Messages2.LoginMessage();
+            App.Alerts.ScopeMessage c = new App.Alerts.ScopeMessage();
             ProtocolFields o = ProtocolFields.Instance;
-            c.SetTradeSessionId(fieldSet.GetInt(o.TradeSessionId));
-            c.SetTradeSessionStatusId(fieldSet.GetInt(o.TradeSessionStatusId));
-            c.SetExchangeSessionName(fieldSet.GetStringOrNull(o.ExchangeSessionName));
+            c.ScopeId = fieldSet.GetInt(o.TradeSessionId);
+            c.ScopeLevel = fieldSet.GetInt(o.TradeSessionStatusId);
+            c.ScopeName = fieldSet.GetStringOrNull(o.ExchangeSessionName);
             return new com.TalnoNor.Trading.message.Message[] { c };
         }
     }
@@ -114,9 +114,9 @@ namespace App.Decoders
         public com.TalnoNor.Trading.message.Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields c = ProtocolFields.Instance;
-            Messages2.SubscriptionStatusMessage o = new Messages2.SubscriptionStatusMessage();
-            o.TradingSystemId = fieldSet.GetLong(c.TradingSystemId);
-            o.SubscriptionStatus = fieldSet.GetByte(c.TradingStrategySubscriptionStatus);
+            App.Alerts.AccountStatusMessage o = new App.Alerts.AccountStatusMessage();
+            o.AccountId = fieldSet.GetLong(c.TradingSystemId);
+            o.Status = fieldSet.GetByte(c.TradingStrategySubscriptionStatus);
             return new com.TalnoNor.Trading.message.Message[] { o };
         }
     }
@@ -126,8 +126,8 @@ namespace App.Decoders
         public com.TalnoNor.Trading.message.Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields c = ProtocolFields.Instance;
-            Messages2.SingleIdMessage o = new Messages2.SingleIdMessage();
-            o.TradingSignalId = fieldSet.GetLong(c.TradingSignalId);
+            App.Alerts.PingMessage o = new App.Alerts.PingMessage();
+            o.session = fieldSet.GetLong(c.TradingSignalId);
             return new com.TalnoNor.Trading.message.Message[] { o };
         }
     }
@@ -148,43 +148,43 @@ namespace App.Decoders
         public com.TalnoNor.Trading.message.Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields c = ProtocolFields.Instance;
-            Messages2.ExecutionReportMessage o = new Messages2.ExecutionReportMessage();
-            o.TradingSignalId = fieldSet.GetLong(c.TradingSignalId);
-            o.TradingSystemId = fieldSet.GetLong(c.TradingSystemId);
-            o.TradableId = fieldSet.GetLong(c.TradableInstrumentId).ToString();
-            o.RouteId = fieldSet.GetInt(c.RouteId);
-            o.OpenPrice = fieldSet.GetDouble(c.OpenPrice);
+            App.Alerts.OrderDetailsMessage o = new App.Alerts.OrderDetailsMessage();
+            o.accountId = fieldSet.GetLong(c.TradingSignalId);
+            o.session = fieldSet.GetLong(c.TradingSystemId);
+            o.number = fieldSet.GetLong(c.TradableInstrumentId).ToString();
+            o.type = fieldSet.GetInt(c.RouteId);
+            o.Price = fieldSet.GetDouble(c.OpenPrice);
             // Absent stop loss and take profit prices become NaN, so a real price of zero stays
             // distinct from "not sent".
-            o.SlPrice = fieldSet.HasField(c.SlPrice) ? fieldSet.GetDouble(c.SlPrice) : double.NaN;
-            o.SlLimitPrice = fieldSet.HasField(c.SlLimitPrice) ? fieldSet.GetDouble(c.SlLimitPrice) : double.NaN;
-            o.SlPriceType = fieldSet.GetByte(c.SlPriceType);
-            o.TpPrice = fieldSet.HasField(c.TpPrice) ? fieldSet.GetDouble(c.TpPrice) : double.NaN;
-            o.TpPriceType = fieldSet.GetByte(c.TpPriceType);
-            o.SignalExpirationTime = fieldSet.GetDateTime(c.TradingSignalExpTime);
-            o.ExpireAt = fieldSet.GetDateTime(c.ExpireAt);
-            o.SignalTime = fieldSet.GetDateTime(c.TradingSignalTime);
+            o.StopPrice = fieldSet.HasField(c.SlPrice) ? fieldSet.GetDouble(c.SlPrice) : double.NaN;
+            o.Filled = fieldSet.HasField(c.SlLimitPrice) ? fieldSet.GetDouble(c.SlLimitPrice) : double.NaN;
+            o.accountantMode = fieldSet.GetByte(c.SlPriceType);
+            o.AveragePrice = fieldSet.HasField(c.TpPrice) ? fieldSet.GetDouble(c.TpPrice) : double.NaN;
+            o.OrderState = fieldSet.GetByte(c.TpPriceType);
+            o.CreatedAt = fieldSet.GetDateTime(c.TradingSignalExpTime);
+            o.UpdatedAt = fieldSet.GetDateTime(c.ExpireAt);
+            o.Closed = fieldSet.GetDateTime(c.TradingSignalTime);
 
             // Order type, side and validity are converted only when present; otherwise the message
             // keeps its own defaults.
             byte? u = fieldSet.GetNullableByte(c.OrderType);
             if (u != null)
-                o.OrderType = OrderEntryMessage.ToOrderTypeCode((byte)u);
+                o.internalAccountRank = OrderEntryMessage.ToOrderTypeCode((byte)u);
 
             byte? ad = fieldSet.GetNullableByte(c.OperationType);
             if (ad != null)
-                o.Side = OrderEntryMessage.ToSideCode((byte)ad);
+                o.maxTicketRank = OrderEntryMessage.ToSideCode((byte)ad);
 
             byte? vf = fieldSet.GetNullableByte(c.Validity);
             if (vf != null)
-                o.Validity = OrderEntryMessage.ToValidityCode((byte)vf);
+                o.FormatVersion = OrderEntryMessage.ToValidityCode((byte)vf);
 
-            o.ScreenAddress = fieldSet.GetStringOrNull(c.TradingSignalScreenAddress);
-            o.AttachmentAddress = fieldSet.GetStringOrNull(c.FieldTradingSignalAttachmentAddress);
-            o.IsNotSeen = fieldSet.GetNullableBool(c.FieldIsTradingSignalNotSeen);
-            o.Title = fieldSet.GetStringOrNull(c.TradingSignalTitle);
-            o.Comment = fieldSet.GetStringOrNull(c.Comment);
-            o.ProductType = fieldSet.GetNullableByte(c.ProductType);
+            o.currency = fieldSet.GetStringOrNull(c.TradingSignalScreenAddress);
+            o.custom_currency = fieldSet.GetStringOrNull(c.FieldTradingSignalAttachmentAddress);
+            o.startMargin = fieldSet.GetNullableBool(c.FieldIsTradingSignalNotSeen);
+            o.disclaimer_text = fieldSet.GetStringOrNull(c.TradingSignalTitle);
+            o.time_zone = fieldSet.GetStringOrNull(c.Comment);
+            o.ValidityType = fieldSet.GetNullableByte(c.ProductType);
             return new com.TalnoNor.Trading.message.Message[] { o };
         }
     }
@@ -194,13 +194,13 @@ namespace App.Decoders
         public com.TalnoNor.Trading.message.Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields c = ProtocolFields.Instance;
-            Messages2.AccountUpdateMessage o = new Messages2.AccountUpdateMessage();
-            o.TradingSystemId = fieldSet.GetLong(c.TradingSystemId);
-            o.Login = fieldSet.GetStringOrNull(c.Login);
-            o.Name = fieldSet.GetStringOrNull(c.Name);
-            o.CompanyName = fieldSet.GetStringOrNull(c.TradingSystemCompanyName);
-            o.TradingSystemLogo = fieldSet.GetBytes(c.TradingSystemLogo);
-            o.RiskDisclosure = fieldSet.GetStringOrNull(c.TradingSystemRiskDisclosure);
+            App.Alerts.ReportMessage o = new App.Alerts.ReportMessage();
+            o.session = fieldSet.GetLong(c.TradingSystemId);
+            o.Title = fieldSet.GetStringOrNull(c.Login);
+            o.domain = fieldSet.GetStringOrNull(c.Name);
+            o.name = fieldSet.GetStringOrNull(c.TradingSystemCompanyName);
+            o.last_cert_md5 = fieldSet.GetBytes(c.TradingSystemLogo);
+            o.alt_name = fieldSet.GetStringOrNull(c.TradingSystemRiskDisclosure);
             return new com.TalnoNor.Trading.message.Message[] { o };
         }
     }
@@ -210,9 +210,9 @@ namespace App.Decoders
         public com.TalnoNor.Trading.message.Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields c = ProtocolFields.Instance;
-            Messages2.TradableIdMessage o = new Messages2.TradableIdMessage()
+            App.Alerts.SessionCloseMessage o = new App.Alerts.SessionCloseMessage()
             {
-                TradingSystemId = fieldSet.GetLong(c.TradingSystemId)
+                session = fieldSet.GetLong(c.TradingSystemId)
             };
             return new com.TalnoNor.Trading.message.Message[] { o };
         }
@@ -248,10 +248,10 @@ namespace App.Decoders
         public com.TalnoNor.Trading.message.Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields c = ProtocolFields.Instance;
-            Messages2.UserInfoMessage o = new Messages2.UserInfoMessage();
-            o.SetName(fieldSet.GetString(c.Name));
-            o.SetGroupId(fieldSet.GetInt(c.GroupId));
-            o.SetMasterId(fieldSet.GetLong(c.MasterId));
+            App.Alerts.GroupMessage o = new App.Alerts.GroupMessage();
+            o.GroupName = fieldSet.GetString(c.Name);
+            o.GroupId = fieldSet.GetInt(c.GroupId);
+            o.SuperGroupId = fieldSet.GetLong(c.MasterId);
             return new com.TalnoNor.Trading.message.Message[] { o };
         }
     }
@@ -264,17 +264,17 @@ namespace App.Decoders
         public com.TalnoNor.Trading.message.Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields c = ProtocolFields.Instance;
-            Messages2.CompletableMessage o = new Messages2.CompletableMessage();
+            App.Alerts.TextFlagMessage o = new App.Alerts.TextFlagMessage();
             // A single body field takes priority; otherwise the body is joined from the set's text
             // chunks.
             if (fieldSet.HasField(c.XmlBody))
-                o.SetBody(fieldSet.GetString(c.XmlBody));
+                o.Text = fieldSet.GetString(c.XmlBody);
             else
-                o.SetBody(TextChunk.JoinContent(fieldSet));
+                o.Text = TextChunk.JoinContent(fieldSet);
             // The completion flag is set only when the end marker is present, so a document sent
             // in several parts stays open until then.
             if (fieldSet.HasField(c.ResponceEnd))
-                o.SetCompleted(fieldSet.GetBool(c.ResponceEnd));
+                o.IsEnabled = fieldSet.GetBool(c.ResponceEnd);
             return new com.TalnoNor.Trading.message.Message[] { o };
         }
     }
@@ -287,11 +287,11 @@ namespace App.Decoders
         public com.TalnoNor.Trading.message.Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields c = ProtocolFields.Instance;
-            Messages2.PriceLevelMessage o = new Messages2.PriceLevelMessage()
+            App.Alerts.YtmMessage o = new App.Alerts.YtmMessage()
             {
-                InstrumentId = fieldSet.GetInt(c.InstrumentId),
-                RouteId = fieldSet.GetInt(c.RouteId),
-                YieldRate = fieldSet.GetFloat(c.YieldRateValue)
+                SettlementDays = fieldSet.GetInt(c.InstrumentId),
+                Frequency = fieldSet.GetInt(c.RouteId),
+                YieldToMaturity = fieldSet.GetFloat(c.YieldRateValue)
             };
             return new com.TalnoNor.Trading.message.Message[] { o };
         }

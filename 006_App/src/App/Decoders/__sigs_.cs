@@ -6,7 +6,7 @@ using com.TalnoNor.Trading.util;
 using FieldModel;
 using Gateway;
 using HistoryData;
-using Messages2;
+using App.Messages2;
 using TalnoNor.Messages;
 
 namespace App.Decoders {
@@ -15,11 +15,11 @@ namespace App.Decoders {
         }
         public Message[] ConvertFields ( FieldSet fieldSet ) {
             ProtocolFields fields = ProtocolFields.Instance;
-            PortfolioSubscriptionReply reply = new PortfolioSubscriptionReply();
-            reply.SetPortfolioSystemId(fieldSet.GetInt(fields.FieldPortfolioSystemId));
-            reply.SetSubscribeMode((SubscribeMode)fieldSet.GetInt(fields.FieldStatus));
-            reply.SetAccountId(fieldSet.GetInt(fields.AccountId).ToString());
-            reply.SetPortfolioModelId(fieldSet.GetInt(fields.FieldPortfolioModelId));
+            App.Alerts.PortfolioInvestorMessage reply = new App.Alerts.PortfolioInvestorMessage();
+            reply.InvestorId = fieldSet.GetInt(fields.FieldPortfolioSystemId);
+            reply.Investor = (App.Alerts.AccountStatus)fieldSet.GetInt(fields.FieldStatus);
+            reply.Name = fieldSet.GetInt(fields.AccountId).ToString();
+            reply.Status = fieldSet.GetInt(fields.FieldPortfolioModelId);
             return new Message[] { reply };
         }
     }
@@ -28,27 +28,27 @@ namespace App.Decoders {
         }
         public Message[] ConvertFields ( FieldSet fieldSet ) {
             ProtocolFields fields = ProtocolFields.Instance;
-            CreateModelReply reply = new CreateModelReply();
-            reply.SetPortfolioModelId(fieldSet.GetInt(fields.FieldPortfolioModelId));
-            reply.SetPortfolioSystemId(fieldSet.GetInt(fields.FieldPortfolioSystemId));
-            reply.SetName(fieldSet.GetString(fields.Name));
-            reply.SetDescription(fieldSet.GetString(fields.Description));
-            reply.SetLiquidationLevel(fieldSet.GetDouble(fields.LiquidationLevel));
-            reply.SetCreatedAt(fieldSet.GetDateTime(fields.CreatedAt));
+            App.Alerts.PortfolioModelMessage reply = new App.Alerts.PortfolioModelMessage();
+            reply.PortfolioId = fieldSet.GetInt(fields.FieldPortfolioModelId);
+            reply.ModelVersion = fieldSet.GetInt(fields.FieldPortfolioSystemId);
+            reply.ModelName = fieldSet.GetString(fields.Name);
+            reply.Description = fieldSet.GetString(fields.Description);
+            reply.Weight = fieldSet.GetDouble(fields.LiquidationLevel);
+            reply.ValidFrom = fieldSet.GetDateTime(fields.CreatedAt);
             // Each priced entry in group 74 becomes a model instrument. Its tradable id and route
             // are set only when present.
             foreach (OrderPriceFields item in fieldSet.GetGroups<OrderPriceFields>(74)) {
                 long? tradableId = item.TradableId;
                 int? routeId = item.QuoteRouteId;
-                ModelInstrument instrument = new ModelInstrument();
-                instrument.SetPrice(item.Price);
+                App.Alerts.PortfolioModelItem instrument = new App.Alerts.PortfolioModelItem();
+                instrument.Ratio = item.Price;
                 if (tradableId.HasValue) {
-                    instrument.SetTradableId(tradableId.Value.ToString());
+                    instrument.Symbol = tradableId.Value.ToString();
                 }
                 if (routeId.HasValue) {
-                    instrument.SetRouteId(routeId.Value);
+                    instrument.Quantity = routeId.Value;
                 }
-                reply.GetInstruments().Add(instrument);
+                reply.Items.Add(instrument);
             }
             return new Message[] { reply };
         }
@@ -58,11 +58,11 @@ namespace App.Decoders {
         }
         public Message[] ConvertFields ( FieldSet fieldSet ) {
             ProtocolFields fields = ProtocolFields.Instance;
-            PortfolioModelReply reply = new PortfolioModelReply();
-            reply.SetPortfolioModelId(fieldSet.GetInt(fields.FieldPortfolioModelId));
-            reply.SetPortfolioSystemId(fieldSet.GetInt(fields.FieldPortfolioSystemId));
-            reply.SetStatus((SubscribeMode)fieldSet.GetInt(fields.FieldStatus));
-            reply.SetAccountId(fieldSet.GetInt(fields.AccountId));
+            App.Alerts.PortfolioSubscribeMessage reply = new App.Alerts.PortfolioSubscribeMessage();
+            reply.SubscriptionId = fieldSet.GetInt(fields.FieldPortfolioModelId);
+            reply.SubscriptionType = fieldSet.GetInt(fields.FieldPortfolioSystemId);
+            reply.Filter = (App.Alerts.AccountStatus)fieldSet.GetInt(fields.FieldStatus);
+            reply.MaxRows = fieldSet.GetInt(fields.AccountId);
             return new Message[] { reply };
         }
     }
@@ -70,20 +70,20 @@ namespace App.Decoders {
         public PortfolioStatisticsDecoder ( ) {
         }
         public Message[] ConvertFields ( FieldSet fieldSet ) {
-            PortfolioStatisticsReply reply = new PortfolioStatisticsReply();
+            App.Alerts.PortfolioStatisticsMessage reply = new App.Alerts.PortfolioStatisticsMessage();
             ProtocolFields fields = ProtocolFields.Instance;
-            reply.SetAccountId(fieldSet.GetInt(fields.AccountId).ToString());
-            reply.SetType((PortfolioStatisticsType)fieldSet.GetByte(fields.Type));
-            reply.SetTotalReturn(fieldSet.GetNullableDouble(fields.FieldTotalReturn));
+            reply.StatisticsKey = fieldSet.GetInt(fields.AccountId).ToString();
+            reply.StatisticsType = (PortfolioStatisticsType)fieldSet.GetByte(fields.Type);
+            reply.Threshold = fieldSet.GetNullableDouble(fields.FieldTotalReturn);
             foreach (QuoteDetails details in fieldSet.GetGroups<QuoteDetails>(88)) {
-                List<PortfolioStatisticsEntry> entries = reply.GetEntries();
-                PortfolioStatisticsEntry entry = new PortfolioStatisticsEntry();
-                entry.SetPrice(details.Price);
+                List<App.Alerts.PortfolioStatisticsItem> entries = reply.StatisticItems;
+                App.Alerts.PortfolioStatisticsItem entry = new App.Alerts.PortfolioStatisticsItem();
+                entry.Amount = details.Price;
                 // The tradable id is filled from Volume when the TradableInstrumentId field is
                 // present, and is otherwise the empty string.
-                entry.SetTradableId(details.HasField(fields.TradableInstrumentId) ? details.Volume.ToString() : string.Empty);
+                entry.Label = details.HasField(fields.TradableInstrumentId) ? details.Volume.ToString() : string.Empty;
                 // The route id is null when the group carries no RouteId field.
-                entry.SetRouteId(details.HasField(fields.RouteId) ? details.QuoteRouteId : (int?)null);
+                entry.Count = details.HasField(fields.RouteId) ? details.QuoteRouteId : (int?)null;
                 entries.Add(entry);
             }
             return new Message[] { reply };
@@ -94,15 +94,15 @@ namespace App.Decoders {
         }
         public Message[] ConvertFields ( FieldSet fieldSet ) {
             ProtocolFields fields = ProtocolFields.Instance;
-            AccountStateReply reply = new AccountStateReply();
-            reply.SetPortfolioSystemId(fieldSet.GetInt(fields.FieldPortfolioSystemId));
-            reply.SetStatus((AccountState)fieldSet.GetInt(fields.FieldStatus));
-            reply.SetLogin(fieldSet.GetString(fields.Login));
-            reply.SetName(fieldSet.GetString(fields.Name));
-            reply.SetOrderLinkType((TradingTypes.OrderLinkType)fieldSet.GetInt(fields.OrderLinkType));
+            App.Alerts.PortfolioSystemMessage reply = new App.Alerts.PortfolioSystemMessage();
+            reply.SystemCode = fieldSet.GetInt(fields.FieldPortfolioSystemId);
+            reply.Level = (App.Alerts.ModelKind)fieldSet.GetInt(fields.FieldStatus);
+            reply.Text = fieldSet.GetString(fields.Login);
+            reply.Details = fieldSet.GetString(fields.Name);
+            reply.Kind = (App.Portfolio.NotificationKind)fieldSet.GetInt(fields.OrderLinkType);
             // Only the values of the key/value group 11 are kept. The keys are dropped.
             foreach (KeyValueEntry entry in fieldSet.GetGroups<KeyValueEntry>(11)) {
-                reply.GetProperties().Add(entry.GetValue());
+                reply.Arguments.Add(entry.GetValue());
             }
             return new Message[] { reply };
         }
@@ -173,7 +173,7 @@ namespace App.Decoders {
             messages.Add(position);
             // A linked message is added after the position only when the helper returns one.
             // Otherwise the result holds only the position.
-            TradingModel.LinkedPositionMessage linked = Utils.CreateLinkedMessage(position);
+            App.Messages2.DetailMessage linked = Utils.BuildPositionReportMessage(position);
             if (linked != null) {
                 messages.Add(linked);
             }
@@ -184,18 +184,18 @@ namespace App.Decoders {
         public SymbolDecoder ( ) {
         }
         public Message[] ConvertFields ( FieldSet fieldSet ) {
-            TradingModel.SymbolInfoMessage symbol = new TradingModel.SymbolInfoMessage();
+            App.Messages2.PropertyMessage symbol = new App.Messages2.PropertyMessage();
             ProtocolFields fields = ProtocolFields.Instance;
-            symbol.Name = fieldSet.GetString(fields.Name);
-            symbol.Value = fieldSet.GetString(fields.Value);
+            symbol.name = fieldSet.GetString(fields.Name);
+            symbol.value = fieldSet.GetString(fields.Value);
             // When an owner type is present, Id is read as the owner id, narrowed from long to
             // int. When only Id is present, it is prefixed to the value and separated by a space
             // instead.
             if (fieldSet.HasField(fields.OwnerType)) {
-                symbol.OwnerType = (TradingModel.SymbolOwnerType)fieldSet.GetInt(fields.OwnerType);
-                symbol.OwnerId = (int)fieldSet.GetLong(fields.Id);
+                symbol.propertyKind = (App.Messages2.ErrorCodeB)fieldSet.GetInt(fields.OwnerType);
+                symbol.index = (int)fieldSet.GetLong(fields.Id);
             } else if (fieldSet.HasField(fields.Id)) {
-                symbol.Value = fieldSet.GetLong(fields.Id).ToString() + " " + symbol.Value;
+                symbol.value = fieldSet.GetLong(fields.Id).ToString() + " " + symbol.value;
             }
             return new Message[] { symbol };
         }
@@ -412,10 +412,10 @@ namespace App.Decoders {
             // exchange name. When none of these is present, Exchange is null.
             int? buyerSellerId = fieldSet.GetNullableInt(fields.SourceBuyerSellerId);
             if (buyerSellerId.HasValue) {
-                PositionKind brokers = new PositionKind(buyerSellerId.Value);
+                Charting3.PackedFieldId brokers = new Charting3.PackedFieldId(buyerSellerId.Value);
                 trade.Brokers = brokers;
-                trade.BuyerSource = routeDirectory.GetRouteName(routeId, brokers.BuyerId);
-                trade.SellerSource = routeDirectory.GetRouteName(routeId, brokers.SellerId);
+                trade.BuyerSource = routeDirectory.GetRouteName(routeId, brokers.High16);
+                trade.SellerSource = routeDirectory.GetRouteName(routeId, brokers.Low16);
             } else if (fieldSet.HasField(fields.FieldVenue)) {
                 trade.Exchange = routeDirectory.GetRouteName(routeId, fieldSet.GetShort(fields.FieldVenue));
             } else {
@@ -453,21 +453,21 @@ namespace App.Decoders {
         public NestedListDecoder2 ( ) {
         }
         public Message[] ConvertFields ( FieldSet fieldSet ) {
-            FinalizableMessage message = new FinalizableMessage();
+            App.Alerts.ReportGroupResponseMessage message = new App.Alerts.ReportGroupResponseMessage();
             ProtocolFields fields = ProtocolFields.Instance;
             // The end-of-response flag is set only when the field is present. Otherwise the
             // message keeps its default.
             if (fieldSet.HasField(fields.ResponceEnd)) {
-                message.SetResponseEnd(fieldSet.GetBool(fields.ResponceEnd));
+                message.IsComplete = fieldSet.GetBool(fields.ResponceEnd);
             }
             foreach (NodeFields item in fieldSet.GetGroups<NodeFields>(75)) {
-                ReportNode node = new ReportNode();
-                node.SetLabel(item.Label);
+                App.Alerts.ReportGroup node = new App.Alerts.ReportGroup();
+                node.Name = item.Label;
                 // A missing child or entry list leaves the statuses or rows null instead of an
                 // empty list.
-                node.SetStatuses(item.Child?.Entries?.Select(x => new NamedStatus(x.StatusCode, x.Name)).ToList());
-                node.SetRows(item.Items?.Select(x => new ValueRow(x.GetValues())).ToList());
-                message.GetNodes().Add(node);
+                node.Lines = item.Child?.Entries?.Select(x => new App.Alerts.ColumnDefinition(x.StatusCode, x.Name)).ToList();
+                node.Notes = item.Items?.Select(x => new App.Alerts.ColumnNamesMessage(x.GetValues())).ToList();
+                message.Groups.Add(node);
             }
             return new Message[] { message };
         }

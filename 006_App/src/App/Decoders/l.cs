@@ -17,18 +17,18 @@ namespace App.Decoders
 
 		public Message[] ConvertFields(FieldModel.FieldSet fieldSet)
 		{
-			Messages2.ReportParamsMessage message = new Messages2.ReportParamsMessage();
-			message.Name = fieldSet.GetString(fields.Name);
+			App.Alerts.ReportRequestMessage message = new App.Alerts.ReportRequestMessage();
+			message.ReportName = fieldSet.GetString(fields.Name);
 			// The narrowing cast wraps ids outside the int range in the default unchecked context.
-			message.Id = (int)fieldSet.GetLong(fields.Id);
-			message.Type = (Messages2.ReportParamsType)fieldSet.GetByte(fields.Type);
+			message.ReportId = (int)fieldSet.GetLong(fields.Id);
+			message.Filter = (App.Alerts.ReportFilter)fieldSet.GetByte(fields.Type);
 			foreach (FieldModel.FieldSet group in fieldSet.GetGroups(56))
 			{
-				Messages2.ReportParam param = new Messages2.ReportParam();
-				param.Name = group.GetString(fields.Name);
+				App.Alerts.ReportParam param = new App.Alerts.ReportParam();
+				param.ParamName = group.GetString(fields.Name);
 				param.ParamType = (com.TalnoNor.Trading.AllowedReportParamType)group.GetByte(fields.Type);
-				param.Value = group.GetString(fields.Params);
-				message.Params.Add(param);
+				param.ParamValue = group.GetString(fields.Params);
+				message.ReportParams.Add(param);
 			}
 			return new Message[]
 			{
@@ -42,9 +42,9 @@ namespace App.Decoders
 		public Message[] ConvertFields(FieldModel.FieldSet fieldSet)
 		{
 			FieldModel.ProtocolFields fields = FieldModel.ProtocolFields.Instance;
-			Messages2.RiskPlanMessage message = new Messages2.RiskPlanMessage();
-			message.Id = fieldSet.GetLong(fields.RiskPlanId);
-			message.Name = fieldSet.GetStringOrNull(fields.Name);
+			App.Alerts.RiskPlanMessage message = new App.Alerts.RiskPlanMessage();
+			message.PlanId = fieldSet.GetLong(fields.RiskPlanId);
+			message.PlanName = fieldSet.GetStringOrNull(fields.Name);
 			foreach (FieldModel.FieldSet group in fieldSet.GetGroups(44))
 			{
 				com.TalnoNor.Trading.message.RiskPlanData data = new com.TalnoNor.Trading.message.RiskPlanData();
@@ -76,8 +76,8 @@ namespace App.Decoders
 					tradableInstrumentId = value.ToString();
 				}
 
-				data.RiskPlanDataKey = new InstrumentModels.RiskPlanDataKey(routeId, instrumentTypeId, instrumentId, contractId, tradableInstrumentId);
-				message.Data.Add(data);
+				data.RiskPlanDataKey = new OrderTypes.RouteKey(routeId, instrumentTypeId, instrumentId, contractId, tradableInstrumentId);
+				message.PlanItems.Add(data);
 				// The item is filled after data has been added to the message, so both refer to
 				// the same item instance.
 				FillRiskPlanItem(group, data.Item);
@@ -196,11 +196,11 @@ namespace App.Decoders
 		public Message[] ConvertFields(FieldModel.FieldSet fieldSet)
 		{
 			FieldModel.ProtocolFields fields = FieldModel.ProtocolFields.Instance;
-			Messages2.TradingParamMessage message = new Messages2.TradingParamMessage();
-			message.AccountId = fieldSet.GetInt(fields.AccountId);
+			App.Alerts.RiskWarningMessage message = new App.Alerts.RiskWarningMessage();
+			message.WarningCount = fieldSet.GetInt(fields.AccountId);
 			message.Text = fieldSet.GetString(fields.Text);
-			message.Type = fieldSet.GetByte(fields.Type);
-			message.RiskWarnLevel = fieldSet.GetByte(fields.RiskWarnLevel);
+			message.Kind = fieldSet.GetByte(fields.Type);
+			message.Level = fieldSet.GetByte(fields.RiskWarnLevel);
 			return new Message[]
 			{
 				message
@@ -455,16 +455,16 @@ namespace App.Decoders
 		public Message[] ConvertFields(FieldModel.FieldSet fieldSet)
 		{
 			FieldModel.ProtocolFields fields = FieldModel.ProtocolFields.Instance;
-			Messages2.TradingCalendarMessage message = new Messages2.TradingCalendarMessage();
-			message.Id = (int)fieldSet.GetLong(fields.Id);
-			message.Name = fieldSet.GetString(fields.Name);
-			message.CurrentPeriodId = fieldSet.GetInt(fields.TradeSessionCurrentPeriodId);
-			message.BlockTrading = fieldSet.GetBool(fields.BlockTrading);
-			message.TimeZoneId = fieldSet.GetString(fields.TimeZoneId);
-			message.SetTimeOffset(fieldSet.GetValueAs<int?>(fields.FieldTimeOffset));
-			message.BeginDayDate = fieldSet.GetDateTime(fields.BeginDayDate);
+			App.Alerts.SessionCalendarMessage message = new App.Alerts.SessionCalendarMessage();
+			message.CalendarId = (int)fieldSet.GetLong(fields.Id);
+			message.CalendarName = fieldSet.GetString(fields.Name);
+			message.Priority = fieldSet.GetInt(fields.TradeSessionCurrentPeriodId);
+			message.IsClosed = fieldSet.GetBool(fields.BlockTrading);
+			message.Comment = fieldSet.GetString(fields.TimeZoneId);
+			message.Offset = fieldSet.GetValueAs<int?>(fields.FieldTimeOffset) ?? 0;
+			message.Date = fieldSet.GetDateTime(fields.BeginDayDate);
 			message.Holidays = ParseHolidays(fieldSet);
-			message.SessionPeriods = ParseSessionPeriods(fieldSet, false);
+			message.Periods = ParseSessionPeriods(fieldSet, false);
 			return new Message[]
 			{
 				message
@@ -575,15 +575,15 @@ namespace App.Decoders
 				{
 					if (array5[0] != "0")
 					{
-						sessionPeriod.AllowedOperations |= com.TalnoNor.Trading.cache.SessionOpeartions.Buy;
+						sessionPeriod.AllowedOperations |= com.TalnoNor.Trading.cache.SessionOpeartions.Open;
 					}
 					if (array5[1] != "0")
 					{
-						sessionPeriod.AllowedOperations |= com.TalnoNor.Trading.cache.SessionOpeartions.Sell;
+						sessionPeriod.AllowedOperations |= com.TalnoNor.Trading.cache.SessionOpeartions.Modify;
 					}
 					if (array5[2] != "0")
 					{
-						sessionPeriod.AllowedOperations |= com.TalnoNor.Trading.cache.SessionOpeartions.ChangeOrder;
+						sessionPeriod.AllowedOperations |= com.TalnoNor.Trading.cache.SessionOpeartions.Cancel;
 					}
 				}
 				sessionPeriod.DecreaseOnlyPositionCount = current.GetBool(fields.IsDecreaseOnlyPositionCount);
@@ -630,8 +630,8 @@ namespace App.Decoders
 		public Message[] ConvertFields(FieldModel.FieldSet fieldSet)
 		{
 			FieldModel.ProtocolFields fields = FieldModel.ProtocolFields.Instance;
-			Messages2.ItemDictionaryMessage message = new Messages2.ItemDictionaryMessage();
-			message.RouteId = fieldSet.GetInt(fields.RouteId);
+			App.Alerts.InstrumentsMessage message = new App.Alerts.InstrumentsMessage();
+			message.RequestId = fieldSet.GetInt(fields.RouteId);
 			Dictionary<int, string> dictionary;
 			// Creates the per-route code table on first use. Codes are stored by short code, and a
 			// repeated code overwrites the earlier reference in the table.
@@ -647,7 +647,7 @@ namespace App.Decoders
 				string desc = current.GetDescription();
 				dictionary[num] = text;
 				// Items are added to the message even when a code repeats.
-				message.Items.Add(num, text, desc);
+				message.Instruments.Add(num, text, desc);
 			}
 			return new Message[]
 			{
@@ -725,10 +725,10 @@ namespace App.Decoders
 		public Message[] ConvertFields(FieldModel.FieldSet fieldSet)
 		{
 			FieldModel.ProtocolFields fields = FieldModel.ProtocolFields.Instance;
-			ReferenceModels.SimpleStatusMessage message = new ReferenceModels.SimpleStatusMessage();
-			message.Id = fieldSet.GetLong(fields.Id);
-			message.Description = fieldSet.GetStringOrNull(fields.Description);
-			message.Name = fieldSet.GetString(fields.Name);
+			App.Messages.SwapPlanMessage message = new App.Messages.SwapPlanMessage();
+			message.PlanId = fieldSet.GetLong(fields.Id);
+			message.PlanDescription = fieldSet.GetStringOrNull(fields.Description);
+			message.PlanName = fieldSet.GetString(fields.Name);
 			return new Message[]
 			{
 				message
@@ -747,7 +747,7 @@ namespace App.Decoders
 			textMessage.Pin = source.Severity.ToString();
 			textMessage.TargetPin = source.Channel.ToString();
 			textMessage.Text = source.Title;
-			textMessage.MessageType = (MessageEnums.TextMessageType)source.Level;
+			textMessage.MessageType = (com.TalnoNor.Trading.xmlmessage.boh)source.Level;
 			textMessage.IsCommunityMessage = false;
 			textMessage.Time = source.Moment;
 			textMessage.TitleText = source.Comment;
@@ -759,21 +759,21 @@ namespace App.Decoders
 			textMessage.IsUnread = (source.IsEnabled ?? false);
 			foreach (TalnoNor.Messages.ServerGroupMessage current in source.Items)
 			{
-				List<InstrumentModels.SymbolButton> list = new List<InstrumentModels.SymbolButton>();
+				List<global::Trading.Orders.Translation> list = new List<global::Trading.Orders.Translation>();
 				foreach (TalnoNor.Messages.SymbolNames current2 in current.Nodes)
 				{
-					InstrumentModels.SymbolButton button = new InstrumentModels.SymbolButton();
-					button.SetPrefix(current2.Prefix);
-					button.SetName(current2.Name);
-					button.SetCode(current2.Code);
+					global::Trading.Orders.Translation button = new global::Trading.Orders.Translation();
+					button.LanguageCode = current2.Prefix;
+					button.Text = current2.Name;
+					button.ShortText = current2.Code;
 					list.Add(button);
 				}
-				InstrumentModels.BrokerMessageButtonsData buttonsData = new InstrumentModels.BrokerMessageButtonsData();
-				buttonsData.SetHost(current.Host);
-				buttonsData.SetAddress(current.Address);
-				buttonsData.SetRegion(current.Region);
-				buttonsData.SetOrder(current.Order);
-				buttonsData.SetButtons(list);
+				global::Trading.Orders.LocalizedText buttonsData = new global::Trading.Orders.LocalizedText();
+				buttonsData.Name = current.Host;
+				buttonsData.LocalizedName = current.Address;
+				buttonsData.Summary = current.Region;
+				buttonsData.Priority = current.Order;
+				buttonsData.Translations = list;
 				textMessage.BrokerMessageCustomButtonsData.Add(buttonsData);
 			}
 			return new Message[]

@@ -27,7 +27,7 @@ namespace TalnoNor.Messages
         /// With no PriceLimitMesure field the result is -1 cast to OptionType, a value outside the
         /// byte range, so callers can tell it was absent.
         /// </summary>
-        public InstrumentEnums.OptionType GetOptionType() { return HasField(Schema.PriceLimitMesure) ? (InstrumentEnums.OptionType)GetByte(Schema.PriceLimitMesure) : unchecked((InstrumentEnums.OptionType)(-1)); }
+        public global::Trading.PriceLimits.ResultCode GetOptionType() { return HasField(Schema.PriceLimitMesure) ? (global::Trading.PriceLimits.ResultCode)GetByte(Schema.PriceLimitMesure) : unchecked((global::Trading.PriceLimits.ResultCode)(-1)); }
         public string GetCode() { return GetString(Schema.Description); }
         public int? GetExpiryDays() { return GetNullableInt(Schema.TradeSessionStatusId); }
         public string GetExchangeCode() { return GetStringOrNull(Schema.ExchangeSessionName); }

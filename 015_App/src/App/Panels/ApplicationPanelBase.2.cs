@@ -291,7 +291,7 @@ namespace App.Panels
 								string value3 = xmlNode.Attributes["link"].Value;
 								int num = 0;
 								if (int.TryParse(value3, out num)) {
-									instrumentCache[(ButtonState)num] = InstrumentFormatter.Deserialize(value2);
+									instrumentCache[(ButtonState)num] = InstrumentDescription.Deserialize(value2);
 								}
 							}
 						}

@@ -146,7 +146,7 @@ namespace App.Panels
                     // entry into auto-hide clears the active tab and redocks the window.
                     panel.PanelWindow.DockState = DockStateHelper.GetAutoHidden(panel.PanelWindow.DockState);
                     if (!DockStateHelper.IsAutoHidden(panel.PanelWindow.DockState)) { return; }
-                    panel.PanelWindow.DockPane.ActiveTab = null;
+                    panel.PanelWindow.Pane.ActiveContent = null;
                     panel.PanelWindow.Manager.Layout.Redock(panel.PanelWindow);
 					break;
 				case PanelCommand.TopMost:
@@ -485,9 +485,9 @@ namespace App.Panels
 
 		public virtual void ThemeChanged()
 		{
-            Font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            HeaderFont = AppContext2.Current2().GetFonts().GetHeaderFont();
-            popupMenu.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
+            Font = AppContext2.Current2().GetFonts().DefaultFont;
+            HeaderFont = AppContext2.Current2().GetFonts().CaptionFont;
+            popupMenu.Font = AppContext2.Current2().GetFonts().DefaultFont;
             BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
             SetCustomColor(AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor);
 
@@ -506,9 +506,9 @@ namespace App.Panels
 		/// </summary>
 		public static void LoadThemeResources()
 		{
-			HH = AppContext2.Current2().ThemeColors.Brushes.GetHeaderBrush();
-			HH1 = AppContext2.Current2().ThemeColors.Brushes.GetInactiveHeaderBrush();
-			LN = AppContext2.Current2().ThemeColors.Brushes.GetLineBrush();
+			HH = AppContext2.Current2().ThemeColors.Brushes.DockedActiveTabBrush;
+			HH1 = AppContext2.Current2().ThemeColors.Brushes.WindowBackgroundBrush;
+			LN = AppContext2.Current2().ThemeColors.Brushes.WindowSeparatorTopPen.Brush;
 			CloseImage = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_close_default.png", false);
 			CloseHover = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_close_hover.png", false);
 			CloseInTray = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.16_16_close_default.png", false);
@@ -587,7 +587,7 @@ namespace App.Panels
 
 			if (isUseInstrumentName)
 			{			
-				Instruments2.GAIB instrument = getInstrument();
+				IInstrument instrument = getInstrument();
                 
                 if (instrument != null)
 				{

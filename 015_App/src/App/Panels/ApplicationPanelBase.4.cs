@@ -18,6 +18,7 @@ using QuickTableControls;
 using Resources;
 using Screens;
 using LorbeVik.Cache.Instruments;
+using InstrumentKey = App.Panels.ApplicationPanelBase.ButtonState;
 
 namespace App.Panels
 {
@@ -39,7 +40,7 @@ namespace App.Panels
             DragStartPoint = Point.Empty;
             isVisibleFlag = true;
             isEnabledFlag = true;
-            statusKind = FormActivation.LoadState.Ready;
+            statusKind = FormActivation.PanelState.Ready;
             notAllowedText = "Not allowed";
             notAllowedCaptionKey = "panel.caption.NotAllowedMode";
             loadingText = "Loading Data..";
@@ -76,8 +77,8 @@ namespace App.Panels
             headerRowCount = 11;
             columnManagerAvailable = true;
             enableNew = true;
-            rowsA = new List<Instruments2.ConditionGroup>();
-            rowsB = new List<Instruments2.ConditionGroup>();
+            rowsA = new List<OrderTypes.ConditionGroup>();
+            rowsB = new List<OrderTypes.ConditionGroup>();
             legacyItems = new ArrayList();
             firstIndex = -1;
             secondIndex = -1;
@@ -96,7 +97,7 @@ namespace App.Panels
 
 			InitializeStyle();
 			StartPosition = FormStartPosition.Manual;
-			AllowedDockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.DockLeft | WeifenLuo.WinFormsUI.Docking.DockAreas.DockRight | WeifenLuo.WinFormsUI.Docking.DockAreas.DockTop | WeifenLuo.WinFormsUI.Docking.DockAreas.DockBottom | WeifenLuo.WinFormsUI.Docking.DockAreas.Document;
+			DockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.DockLeft | WeifenLuo.WinFormsUI.Docking.DockAreas.DockRight | WeifenLuo.WinFormsUI.Docking.DockAreas.DockTop | WeifenLuo.WinFormsUI.Docking.DockAreas.DockBottom | WeifenLuo.WinFormsUI.Docking.DockAreas.Document;
 			AllowDrop = true;
 			KeyPreview = true;
 			SubscribeKeyPanel();
@@ -198,7 +199,7 @@ namespace App.Panels
             isPopupSuppressed = false;
 
             LoadThemeResources();
-            AppContext2.Current2().AddThemeListener(new ThemeChangedHandler(LoadThemeResources), true);
+            AppContext2.Current2().AddThemeListener(new AppHost.ThemeChangedHandler(LoadThemeResources));
         }
         
 
@@ -339,7 +340,7 @@ namespace App.Panels
 
 		private void OnContextMenuOpening(object sender, CancelEventArgs e)
 		{
-			if (statusKind == FormActivation.LoadState.Ready)
+			if (statusKind == FormActivation.PanelState.Ready)
 				show_Popup(null, e);
 		}
 
@@ -503,7 +504,7 @@ namespace App.Panels
 		{
 			if (accountLinkFilter?.SelectedRows == null || accountLinkFilter.SelectedRows.Count == 0)
 			{
-				MenuHelper.SetAvailability(symbolInfoMenuItem, ValidationResult.Denied(GetNoSelectionReason()), null);
+				MenuHelper.SetAvailability(symbolInfoMenuItem, ValidationResult.Create(GetNoSelectionReason()), null);
 				return;
 			}
 
@@ -517,7 +518,7 @@ namespace App.Panels
 				// after a non-null one also counts as a mismatch.
 				if (prevDescription != null && row != null && currDescription != prevDescription)
 				{
-					MenuHelper.SetAvailability(symbolInfoMenuItem, ValidationResult.Denied(GetMultipleSelectionReason()), null);
+					MenuHelper.SetAvailability(symbolInfoMenuItem, ValidationResult.Create(GetMultipleSelectionReason()), null);
 					return;
 				}
 
@@ -527,13 +528,13 @@ namespace App.Panels
 			// When the selection resolves to one of the cache's multi-instruments, the item is
 			// denied with the synthetic-instrument reason. prevDescription is the last description
 			// seen in the loop, which at this point equals every other non-null row's description.
-			if (((InstrumentCache)Core.AccountData.GetInstrumentCache()).MultiInstruments.Contains(prevDescription))
+			if (Core.AccountData.GetInstrumentCache().MultiInstruments.Contains(prevDescription))
 			{
-				MenuHelper.SetAvailability(symbolInfoMenuItem, ValidationResult.Denied(Localizer.GetString("IsAllowedResponceReason.NotAllowedForSynthetic")), null);
+				MenuHelper.SetAvailability(symbolInfoMenuItem, ValidationResult.Create(Localizer.GetString("IsAllowedResponceReason.NotAllowedForSynthetic")), null);
 				return;
 			}
 
-			MenuHelper.SetAvailability(symbolInfoMenuItem, ValidationResult.Allowed(), null);
+			MenuHelper.SetAvailability(symbolInfoMenuItem, ValidationResult.CreateAllowed(), null);
 		}
         
 		private string GetNoSelectionReason()
@@ -572,7 +573,7 @@ namespace App.Panels
 			// nothing is selected.
 			GridItem row = accountLinkFilter.SelectedRows[0] as GridItem;
 			if (row == null) return;
-			Instruments2.GAIB instrument = row.GetCurrentInstrument();
+			IInstrument instrument = row.GetCurrentInstrument();
 			if (instrument != null)
 				InstrumentDetailsPanel.OpenInstrumentDetailsPanel(instrument.InstrumentDescription, this, GetAccount());
 		}

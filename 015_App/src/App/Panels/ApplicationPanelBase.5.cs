@@ -20,6 +20,8 @@ namespace App.Panels
 using Alert = OrderTypes.Alert;
 using ConditionGroup = OrderTypes.ConditionGroup;
 using ConditionOperator = OrderTypes.ComparisonOperator;
+using GridItem = ITableItem2.ITableItem;
+using ColumnDefinition = QuickTableControls.QuickTableColumn;
 
     /// <summary>
     /// Definition of main data widget
@@ -465,7 +467,7 @@ using ConditionOperator = OrderTypes.ComparisonOperator;
 
             // This descends through nested containers to the innermost focused control. It stops
             // at an account lookup so that the lookup itself is returned and not its inner editor.
-            while (control is ContainerControl && !(control is AdvancedLookup<com.TalnoNor.Trading.cache.Account>))
+            while (control is ContainerControl && !QuickTable.IsLookupEditor(control))
             {
                 control = (control as ContainerControl).ActiveControl;
             }
@@ -665,10 +667,10 @@ using ConditionOperator = OrderTypes.ComparisonOperator;
                         // Editor types 2, 183, 187 and 226 split the items: those types go into
                         // style settings and every other type goes into common settings, so each
                         // property lands in exactly one of the two.
-                        if ((property.GetEditorType() != 2) &&
-                            (property.GetEditorType() != 183) &&
-                            (property.GetEditorType() != 187) && 
-                            (property.GetEditorType() != 226))
+                        if ((property.TypeCode != 2) &&
+                            (property.TypeCode != 183) &&
+                            (property.TypeCode != 187) && 
+                            (property.TypeCode != 226))
                         {
                             tlist.Add(
                                 SettingsXml.XmlDocumentProvider.ImportNode(
@@ -678,10 +680,10 @@ using ConditionOperator = OrderTypes.ComparisonOperator;
                     }
                     else
                     {
-                        if ((property.GetEditorType() == 2) ||
-                            (property.GetEditorType() == 183) ||
-                            (property.GetEditorType() == 187) ||
-                            (property.GetEditorType() == 226))
+                        if ((property.TypeCode == 2) ||
+                            (property.TypeCode == 183) ||
+                            (property.TypeCode == 187) ||
+                            (property.TypeCode == 226))
                         {
                             tlist.Add(
                                 SettingsXml.XmlDocumentProvider.ImportNode(
@@ -929,7 +931,7 @@ using ConditionOperator = OrderTypes.ComparisonOperator;
                         };
                     // This tag lets an empty fore colour be written back on apply. Without it, an
                     // empty value leaves the current colour unchanged.
-                    prop.SetTag("allowEmptyForeC");
+                    prop.Tag = "allowEmptyForeC";
                     list.Add(prop);
 
                     color00 = accountLinkFilter.SelectionBackColor;
@@ -1062,8 +1064,8 @@ using ConditionOperator = OrderTypes.ComparisonOperator;
                         // carries the allowEmptyForeC tag. Otherwise the existing colour is kept.
                         if (foreColor.IsEmpty)
                         {
-                            if (!string.IsNullOrEmpty(property.GetTag())
-                                && property.GetTag() == "allowEmptyForeC")
+                            if (!string.IsNullOrEmpty(property.Tag as string)
+                                && (property.Tag as string) == "allowEmptyForeC")
                             {
                                 accountLinkFilter.TotalRowBackColor = foreColor;
                             }

@@ -38,15 +38,15 @@ namespace App.Panels
                 // Account linking runs before the link color is read, and its errors are swallowed
                 // together with a bad SymbolLinkColor value, so one bad setting does not stop the
                 // rest from loading.
-                if (this.isAccountLinkable && AccountDetailsPanel.IsAccountLinking && this.LinkedAccounts != null && this.LinkedAccounts.Count > 0)
+                if (this.isAccountLinkable && AccountDetailsPanel.IsAccountLinking && LinkedAccounts != null && LinkedAccounts.Count > 0)
                 {
-                    this.AccountLinking_In(this.LinkedAccounts, null);
+                    this.AccountLinking_In(LinkedAccounts, null);
                 }
 
                 var prp = PropertyItem.Find(properties, "SymbolLinkColor");
                 if (prp != null)
                 {
-                    this.linkColor = (ButtonState)(int)prp.Value();
+                    this.linkColor = (ButtonState)(int)prp.Value;
                 }
             }
             catch
@@ -73,16 +73,16 @@ namespace App.Panels
             this.detachW = (int)PropertyItem.GetValue(properties, "detachW", this.detachW);
             this.detachH = (int)PropertyItem.GetValue(properties, "detachH", this.detachH);
             var itm = PropertyItem.Find(properties, "topMostApplicationLevel");
-            if (itm != null) { this.IsFloating = (bool)itm.Value(); }
+            if (itm != null) { this.IsFloating = (bool)itm.Value; }
             itm = PropertyItem.Find(properties, "property.windowState");
-            if (itm != null) { this.windowState = (com.TalnoNor.Trading.controls.element.FormWindowStateHelper)itm.Value(); }
+            if (itm != null) { this.windowState = (com.TalnoNor.Trading.controls.element.FormWindowStateHelper)itm.Value; }
 
             itm = PropertyItem.Find(properties, "isDetached");
-            if (itm != null) { this.IsDetached = (bool)itm.Value(); }
+            if (itm != null) { this.IsDetached = (bool)itm.Value; }
 
             itm = PropertyItem.Find(properties, "panel.caption.showHideToolbar");
             if (itm != null)
-                this.ShowToolBar = (bool)itm.Value();
+                this.ShowToolBar = (bool)itm.Value;
 
             // One Refresh after all properties are applied, so the panel redraws once instead of
             // once per setting.
@@ -115,9 +115,9 @@ namespace App.Panels
                     // The copy is populated before linking so that it is connected to account
                     // events before linked accounts are applied.
                     newPanel.populate();
-                    if (newPanel.isAccountLinkable && AccountDetailsPanel.IsAccountLinking && this.LinkedAccounts != null && this.LinkedAccounts.Count > 0)
+                    if (newPanel.isAccountLinkable && AccountDetailsPanel.IsAccountLinking && LinkedAccounts != null && LinkedAccounts.Count > 0)
                     {
-                        newPanel.AccountLinking_In(this.LinkedAccounts, null);
+                        newPanel.AccountLinking_In(LinkedAccounts, null);
                     }
 
                     if (newPanel.linkColor != ButtonState.None)
@@ -125,17 +125,17 @@ namespace App.Panels
                         InstrumentDescription description = null;
                         // The instrument cached under the link color is used first; only if none
                         // is cached is the copy's own instrument used.
-                        if (this.instrumentCache.ContainsKey(newPanel.linkColor))
+                        if (instrumentCache.ContainsKey(newPanel.linkColor))
                         {
                             // Assign cached instrument description
-                            description = this.instrumentCache[newPanel.linkColor];
+                            description = instrumentCache[newPanel.linkColor];
                         }
                         else
                         {
                             description = newPanel.getInstrument()?.InstrumentDescription;
                         }
 
-                        var ins = ((InstrumentCache)Core2.AppContext.AppSession().Services.GetInstruments()).GetByDescription(description);
+                        var ins = Core2.AppContext.AppSession().Services.GetInstruments().FindInstrument(description);
                         // The symbol link is applied only when the description resolves to an
                         // instrument in the cache.
                         if (ins != null)
@@ -830,7 +830,7 @@ namespace App.Panels
                 this.legacyItems = this.Properties;
                 for (int i = 0; i < this.legacyItems.Count; i++)
                 {
-                    xmlElement.AppendChild(SettingsXml.XmlDocumentProvider.ImportNode((this.legacyItems[i] as PropertyItem).getProperties(), true));
+                    xmlElement.AppendChild(SettingsXml.XmlDocumentProvider.ImportNode((this.legacyItems[i] as PropertyItem).ToXmlNode(), true));
                 }
                 return xmlElement;
             }
@@ -845,7 +845,7 @@ namespace App.Panels
                     if (value.ChildNodes[i].Name == "property")
                     {
                         PropertyItem propertyItem = new PropertyItem(value.ChildNodes[i]);
-                        PropertyItem.RemoveByHash(legacyItems, propertyItem.GetHash());
+                        legacyItems.Remove(PropertyItem.Find(legacyItems, propertyItem.GetName()));
                         this.legacyItems.Add(propertyItem);
                     }
                 }

@@ -18,6 +18,7 @@ using Controls2;
 using FormActivation;
 using Docking2;
 using LorbeVik.Cache.Instruments;
+using Position = OrderTypes.Position2;
 
 namespace App.Panels {
   [ScreenName("ApplicationPanelNew")]
@@ -34,28 +35,28 @@ namespace App.Panels {
         if (p.GetValue() == "property.hidden" && !allowHidden)
           continue;
 
-        if (isTemplate && DefaultColumnNames.Contains(p.getParentPropertyDescription()))
+        if (isTemplate && DefaultColumnNames.Contains(p.ParentGroup))
           continue;
         if (isCommon)
         {
           // Properties 2, 183, 187 and 226 are split off: the common export has every other
           // property, and the non-common export has only these four.
-          if (p.getPropertyId() != 2 &&
-              p.getPropertyId() != 183 &&
-              p.getPropertyId() != 187 &&
-              p.getPropertyId() != 226)
+          if (p.TypeCode != 2 &&
+              p.TypeCode != 183 &&
+              p.TypeCode != 187 &&
+              p.TypeCode != 226)
           {
-            res.Add(SettingsXml.XmlDocumentProvider.ImportNode(p.getExportParameter(), true));
+            res.Add(SettingsXml.XmlDocumentProvider.ImportNode(p.ToXmlNode(), true));
           }
         }
         else
         {
-          if ((p.getPropertyId() == 2 ||
-              p.getPropertyId() == 183 ||
-              p.getPropertyId() == 187 ||
-              p.getPropertyId() == 226))
+          if ((p.TypeCode == 2 ||
+              p.TypeCode == 183 ||
+              p.TypeCode == 187 ||
+              p.TypeCode == 226))
           {
-            res.Add(SettingsXml.XmlDocumentProvider.ImportNode(p.getExportParameter(), true));
+            res.Add(SettingsXml.XmlDocumentProvider.ImportNode(p.ToXmlNode(), true));
           }
         }
       }
@@ -100,7 +101,7 @@ namespace App.Panels {
       this.BuildPopupMenu(true);
       this.isAccountLinkable = true;
       exposureGrid = new QuickTable();
-      exposureGrid.BindTable(new CurrencyExposure(application.CurrentSessionSettings()), this);
+      exposureGrid.BindTable(new CurrencyExposure(application.CurrentSessionSettings), this);
       exposureGrid.ColumnsFilterPostProcess = true;
       exposureGrid.Dock = DockStyle.Fill;
       exposureGrid.DisableQualityIndicator = true;
@@ -165,7 +166,7 @@ namespace App.Panels {
           {
             PropertyItem commissionGroupping = new PropertyItem(
                 "property.aggregateByCurrency", aggregateByCurrency, 4, "property.appearance");
-            commissionGroupping.ParentDisplayOrder = 20;
+            commissionGroupping.GroupIndex = 20;
             Properies.Add(commissionGroupping);
           }
           return Properies;
@@ -187,7 +188,7 @@ namespace App.Panels {
 
       populate();
 
-      string name = PropertyItem.GetPropertyFromParent(properties, "account")?.GetValueProperty() as string;
+      string name = PropertyItem.Find(properties, "account")?.Value as string;
       // Saved account names are ignored in developer mode. An existing login list is kept, and
       // only a null list is started from the saved name.
       if (name != null && !string.IsNullOrEmpty(name) && !FeatureToggles.IsDeveloper()) 
@@ -203,9 +204,9 @@ namespace App.Panels {
       }
       try {
         bool isTerminalHTML = Core2.AppContext.AppSession().AccountData.GetCacheableParameterValue("TERMINAL_HTML", null);
-        PropertyItem serviceProperty = PropertyItem.GetPropertyFromParent(properties, "property.aggregateByCurrency");
-        if (serviceProperty != null && serviceProperty.GetValueProperty() is bool && isTerminalHTML) {
-          aggregateByCurrency = (bool)serviceProperty.GetValueProperty();
+        PropertyItem serviceProperty = PropertyItem.Find(properties, "property.aggregateByCurrency");
+        if (serviceProperty != null && serviceProperty.Value is bool && isTerminalHTML) {
+          aggregateByCurrency = (bool)serviceProperty.Value;
           // Only ask for a rebuild when none is running; a running rebuild already uses the new
           // aggregateByCurrency value for positions not yet processed.
           if (isIdle) {
@@ -352,7 +353,7 @@ namespace App.Panels {
           } 
           else {
             CurrencyExposure item = new CurrencyExposure(exp1, 
-                                             application?.CurrentSessionSettings(),
+                                             application?.CurrentSessionSettings,
                                              ((Position)position).GetAccountCurrencyId(),
                                              aggregateByCurrency);
             item.addPosition(position);
@@ -373,7 +374,7 @@ namespace App.Panels {
         } 
         else {
           CurrencyExposure fxItem = new CurrencyExposure(exp2,
-                                             application?.CurrentSessionSettings(),
+                                             application?.CurrentSessionSettings,
                                              ((Position)position).GetAccountCurrencyId(),
                                              aggregateByCurrency);
           fxItem.addPosition(position);

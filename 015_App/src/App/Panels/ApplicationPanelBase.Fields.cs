@@ -17,6 +17,27 @@ namespace App.Panels
     /// </summary>
     public abstract partial class ApplicationPanelBase
     {
+        /// <summary>
+        /// The colour of a panel's symbol link: panels of one colour show the same symbol (the
+        /// base keeps the last symbol of each colour, keyed by it, also named InstrumentKey).
+        /// None (NO, Default) is a panel linked to no colour; AUTO, a grid's child panel that
+        /// follows the grid's colour.
+        /// </summary>
+        public enum ButtonState
+        {
+            None,
+            Yellow,
+            Red,
+            Green,
+            Orange,
+            Blue,
+            Purple,
+            AUTO,
+            All,
+            Default = None,
+            NO = None
+        }
+
         /// <summary>The panel's table, when it shows one.</summary>
         protected QuickTable PositionStore;
 
@@ -48,8 +69,8 @@ namespace App.Panels
         }
 
         private QuickTable accountLinkFilter { get { return PositionStore; } set { PositionStore = value; } }
-        private SearchControl findTarget;
-        private ChartActionToolStrip popupMenu;
+        protected SearchControl findTarget;
+        protected ChartActionToolStrip popupMenu;
         private static ChartActionToolStrip pendingCallback;
         private bool IsLinkingEnabled;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel quitFullscreenLabel;
@@ -57,12 +78,12 @@ namespace App.Panels
         private Panel overlayPanel;
         private ArrayList legacyItems = new ArrayList();
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel infoLabel;
-        private Core2.AppContext application;
+        protected Core2.AppContext application;
         private ChartMenuItem settingsMenuItem;
         private static ChartActionToolStrip activeMenu;
-        private FormActivation.PanelState statusKind;
+        protected FormActivation.PanelState statusKind;
         private List<AccountLookup.AccountLookup2> instrumentList;
-        private static System.Collections.Concurrent.ConcurrentDictionary<InstrumentKey, LorbeVik.Cache.Instruments.InstrumentDescription> instrumentCache = new System.Collections.Concurrent.ConcurrentDictionary<InstrumentKey, LorbeVik.Cache.Instruments.InstrumentDescription>();
+        private static System.Collections.Concurrent.ConcurrentDictionary<ButtonState, LorbeVik.Cache.Instruments.InstrumentDescription> instrumentCache = new System.Collections.Concurrent.ConcurrentDictionary<ButtonState, LorbeVik.Cache.Instruments.InstrumentDescription>();
         private ToolStripMenuItem filterManagerMenuItem;
         private ToolStripMenuItem columnsMenuItem;
         private ToolStripMenuItem alertsMenuItem;
@@ -94,7 +115,7 @@ namespace App.Panels
         private int limitedWidth;
         private int limitedHeight;
         private bool isResizable;
-        private bool isPropagatingAccounts;
+        protected bool isPropagatingAccounts;
         private static bool isPopupSuppressed;
         private bool isMenuEnabled;
         private bool isFullscreen;
@@ -127,7 +148,7 @@ namespace App.Panels
         private Color headerColor;
         private Pen headerBottomPen;
         private bool groupByItemsBuilt;
-        private App.Panels.PanelDockMode dockMode;
+        private ResizeDirections dockMode;
         private int detachedY;
         private int detachedX;
         private int detachedWidth;
@@ -179,11 +200,109 @@ namespace App.Panels
         private bool isExportAvailable;
         private bool isDisposed;
         private bool isAutoHeight;
-        private bool isAccountLinkable;
+        protected bool isAccountLinkable;
         private Bitmap inactiveImage;
         private Rectangle helpButtonRect;
         private Rectangle headerRect;
-        private HeaderButtonFlags headerButtons;
+        /// <summary>The buttons the panel's header shows (the panels set it under the names below).</summary>
+        protected HeaderButtonFlags headerButtons = HeaderButtonFlags.Default;
+
+        public HeaderButtonFlags HeaderButtons
+        {
+            get { return headerButtons; }
+            set { headerButtons = value; }
+        }
+
+        protected HeaderButtonFlags headerButtonFlags
+        {
+            get { return headerButtons; }
+            set { headerButtons = value; }
+        }
+
+        protected HeaderButtonFlags _headerButtons
+        {
+            get { return headerButtons; }
+            set { headerButtons = value; }
+        }
+
+        protected HeaderButtonFlags zfk
+        {
+            get { return headerButtons; }
+            set { headerButtons = value; }
+        }
+
+        /// <summary>The panel's place in its workspace's saved dock layout (-1: none); the workspace sets it.</summary>
+        public int asgy = -1;
+
+        /// <summary>The panel opens docked by default rather than floating (the workspace reads it).</summary>
+        public bool yvx = true;
+
+        /// <summary>The panel is not shown in the dock panel when it opens (the workspace reads it).</summary>
+        public bool yvj;
+
+        /// <summary>The panel's default settings are saved already (the workspace sets it).</summary>
+        public bool zaf;
+
+        /// <summary>
+        /// The left edge and the width of the panel's own tab in its pane's tab strip (0, 0 when
+        /// the strip has no tab for it). The strip keeps its tabs to itself, so they are read
+        /// through reflection.
+        /// </summary>
+        private void GetTabBounds(out int tabLeft, out int tabWidth)
+        {
+            tabLeft = 0;
+            tabWidth = 0;
+            var strip = Pane?.TabStripControl;
+            if (strip == null)
+                return;
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance
+                | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
+            var tabs = typeof(WeifenLuo.WinFormsUI.Docking.DockPaneStripBase).GetProperty("Tabs", flags)?.GetValue(strip) as IEnumerable;
+            if (tabs == null)
+                return;
+            foreach (object tab in tabs)
+            {
+                object content = tab.GetType().GetProperty("Content", flags)?.GetValue(tab);
+                Rectangle? bounds = tab.GetType().GetProperty("Rectangle", flags)?.GetValue(tab) as Rectangle?;
+                if (content == this && bounds.HasValue)
+                {
+                    tabLeft = bounds.Value.Left;
+                    tabWidth = bounds.Value.Width;
+                    return;
+                }
+            }
+        }
+
+        /// <summary>Where an image of this size sits centred in the rectangle.</summary>
+        private static Point CenterLocation(Rectangle bounds, Size size)
+        {
+            return new Point(bounds.X + (bounds.Width - size.Width) / 2, bounds.Y + (bounds.Height - size.Height) / 2);
+        }
+
+        /// <summary>The header shows the panel menu button.</summary>
+        private bool isMenuButtonVisible = true;
+
+        /// <summary>The header shows the account link button (a panel of an account, while accounts are linked).</summary>
+        private bool isAccountsButtonVisible;
+
+        /// <summary>The account link button is pressed (the panel keeps its accounts).</summary>
+        private bool isAccountsButtonLocked;
+
+        /// <summary>The width left for the caption between the header's left edge and its buttons.</summary>
+        private int captionMaxWidth;
+
+        /// <summary>The width the header's buttons take.</summary>
+        private int headerReservedWidth;
+
+        /// <summary>The panel sits docked in a dock panel (not floating, not auto-hidden, not detached).</summary>
+        public bool IsDocked
+        {
+            get
+            {
+                return DockPanel != null && !IsFloat && DockState != WeifenLuo.WinFormsUI.Docking.DockState.Hidden
+                    && DockState != WeifenLuo.WinFormsUI.Docking.DockState.Unknown;
+            }
+        }
         private Rectangle fullsizeButtonRect;
         private bool filterDisabled;
         private bool enableNew;
@@ -199,7 +318,6 @@ namespace App.Panels
         private Bitmap activeImage;
         private Rectangle accountLinkButtonRect;
         private static StringFormat TextFormat;
-        private bool Locked;
         private Point DragStartPoint;
         private WeifenLuo.WinFormsUI.Docking.DockState CurrentDockState;
         private Image yellowLinkPressedImage;
@@ -281,11 +399,11 @@ namespace App.Panels
         private static Bitmap LinkMenuHover_1;
         private static Bitmap LinkMenuHover_0;
         private static Bitmap LinkMenuButtonHover;
-        private Brush LN;
+        private static Brush LN;
         private bool IsDetachedWindow;
         public Font HeaderFont { get; set; }
-        private Brush HH1;
-        private Brush HH;
+        private static Brush HH1;
+        private static Brush HH;
         private static Bitmap FullScreenHover;
         private static Bitmap FullScreen;
         private static Bitmap ExitFullScreenHover;
@@ -298,6 +416,6 @@ namespace App.Panels
         private static Bitmap ActionsButton;
         private static Bitmap AccountMenu_0;
         private static Bitmap AccountMenuDefault;
-        private SolidBrush AccountColor;
+        private static SolidBrush AccountColor;
     }
 }

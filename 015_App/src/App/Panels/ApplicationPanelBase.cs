@@ -105,7 +105,7 @@ namespace App.Panels
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			Graphics graphics = e.Graphics;
-			bool isTabbed = Pane != null && Pane.Appearance.Style == 1;
+			bool isTabbed = Pane != null && Pane.Appearance == DockPane.AppearanceStyle.Document;
 			if (IsLinkingEnabled || isFloating)
 			{
 				// The region is reset to the whole client rectangle before painting the custom
@@ -125,20 +125,20 @@ namespace App.Panels
 					// the right and bottom edges inside the client area.
 					border.Width--;
 					border.Height--;
-					graphics.DrawRectangle(AppContext2.Current2().ThemeColors.Brushes.GetBorderPen(), border);
+					graphics.DrawRectangle(AppContext2.Current2().ThemeColors.Brushes.WindowBorderDefaultPen, border);
 				}
 			}
 			if (!IsLinkingEnabled && !isFloating && !isBorderHidden && HostPanel != null && HostPanel.DrawsBorderFor(this))
 			{
-				Pen pen = AppContext2.Current2().ThemeColors.Brushes.GetBorderPen();
+				Pen pen = AppContext2.Current2().ThemeColors.Brushes.WindowBorderDefaultPen;
 				var frame = new Rectangle(0, 0, Width - 1, Height - 1);
-				if (DockHandler.DockPanel.Skin.TabPosition == default)
+				if (DockHandler.DockPanel.DocumentTabStripLocation == default)
 				{
 					graphics.DrawLine(pen, frame.X, frame.Y, frame.Right, frame.Y);
 				}
-				else if (!isTabbed && !DockHandler.DockPanel.HideTabs)
+				else if (!isTabbed && Pane.TabStripControl != null && Pane.TabStripControl.Visible)
 				{
-					((DocumentTabStrip)Pane.TabStrip).GetTabBounds(this, out int tabLeft, out int tabWidth);
+					GetTabBounds(out int tabLeft, out int tabWidth);
 					graphics.DrawLine(pen, frame.X, frame.Y, tabLeft, frame.Y);
 					// The top line is skipped under the active tab, so the tab joins the panel
 					// body without a line. The 3 px offset trims the line at the right edge of the
@@ -245,7 +245,7 @@ namespace App.Panels
 			bool active,
 			bool hover)
 		{
-			bool isInLink = app.IsLinkingEnabled || app.isFloating || app.Pane?.Appearance.Style == 1;
+			bool isInLink = app.IsLinkingEnabled || app.isFloating || app.Pane?.Appearance == DockPane.AppearanceStyle.Document;
 			int bY = 0;
 			int x = 0;
 			int btnWidth = 25;
@@ -279,7 +279,7 @@ namespace App.Panels
 								buttonImage = isInLink ? closeLinkImage : closeImage;
 							}
 							gr.DrawImage(buttonImage,
-								AppContext2.CenterLocation(app.closeButtonRect,
+								CenterLocation(app.closeButtonRect,
 									buttonImage.Size
 								));
 							btnxCoord -= btnWidth;
@@ -316,7 +316,7 @@ namespace App.Panels
 								}
 							}
 							gr.DrawImage(buttonImage,
-								AppContext2.CenterLocation(app.maximizeButtonRect,
+								CenterLocation(app.maximizeButtonRect,
 									buttonImage.Size
 								));
 							// The minimize button sits directly left of maximize, and both are
@@ -339,7 +339,7 @@ namespace App.Panels
 								minimizeButtonImage = minimizeImage;
 							}
 							gr.DrawImage(minimizeButtonImage,
-										AppContext2.CenterLocation(app.closeZone, minimizeButtonImage.Size));
+										CenterLocation(app.closeZone, minimizeButtonImage.Size));
 							btnxCoord -= btnWidth;
 						}
 						else
@@ -377,7 +377,7 @@ namespace App.Panels
 					gr.FillRectangle(pressedButtonBrush, app.helpButtonRect);
 				}
 				gr.DrawImageUnscaledAndClipped(buttonImage,
-					AppContext2.CenterBounds(app.helpButtonRect, buttonImage.Size));
+					new Rectangle(CenterLocation(app.helpButtonRect, buttonImage.Size), buttonImage.Size));
 			}
 			else
 			{
@@ -428,7 +428,7 @@ namespace App.Panels
 						gr.FillRectangle(brush, bRect);
 					}
 					gr.DrawImage(buttonImage,
-						AppContext2.CenterLocation(bRect, buttonImage.Size));
+						CenterLocation(bRect, buttonImage.Size));
 					btnxCoord -= btnWidth;
 				}
 			}
@@ -458,7 +458,7 @@ namespace App.Panels
 							gr.FillRectangle(pressedButtonBrush, app.lockZone);
 						}
 					}
-					var point = AppContext2.CenterLocation(app.lockZone, stateImage.Size);
+					var point = CenterLocation(app.lockZone, stateImage.Size);
 					gr.DrawImage(stateImage, new Rectangle(point, stateImage.Size));
 				}
 			}
@@ -480,7 +480,7 @@ namespace App.Panels
 					gr.FillRectangle(accountsHoverBrush, app.accountLinkButtonRect);
 				}
 				Image linkImage = AccountDetailsPanel.IsAccountLinking ? accountsOnImage : accountsOffImage;
-				gr.DrawImage(linkImage, new Rectangle(AppContext2.CenterLocation(app.accountLinkButtonRect, accountsOnImage.Size), accountsOnImage.Size));
+				gr.DrawImage(linkImage, new Rectangle(CenterLocation(app.accountLinkButtonRect, accountsOnImage.Size), accountsOnImage.Size));
 			}
 			else
 			{

@@ -5,6 +5,10 @@ namespace App.Panels
     /// <summary>An item of a panel's menu.</summary>
     public class ChartMenuItem : ToolStripMenuItem
     {
+        public ChartMenuItem()
+        {
+        }
+
         public ChartMenuItem(string text)
             : base(text)
         {

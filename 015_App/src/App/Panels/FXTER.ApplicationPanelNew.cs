@@ -33,9 +33,9 @@ namespace App.Panels {
 				}
 				// The tab strip exists only while the panel is in a pane, so the tooltip for the
 				// window list is set only in that case.
-				DockPaneStrip a = Pane == null ? null : (DockPaneStrip)(object)Pane.TabStripControl;
+				Control a = Pane == null ? null : Pane.TabStripControl;
 				if (a != null) {
-					Controls2.ToolTipManager.Current().SetToolTip((Control)a.WindowListButton, Resources.Localizer.GetString("general.VS2005DockPaneStrip.m_buttonWindowList.Tooltip"), false, false);
+					Controls2.ToolTipManager.Current().SetToolTip(a, Resources.Localizer.GetString("general.VS2005DockPaneStrip.m_buttonWindowList.Tooltip"), false, false);
 				}
 				LocalizeMenuStrip();
 				UpdatePanelName();
@@ -425,7 +425,7 @@ namespace App.Panels {
 							Width = b.Width;
 							Height = b.Height;
 							if (DockHandler != null) {
-								DockHandler.FullscreenMode = true;
+								DockHandler.AllowEndUserDocking = false;
 							}
 							BringToFront();
 							ActivateContent();
@@ -435,7 +435,7 @@ namespace App.Panels {
 								Application2.DockManager.FullscreenPanel = null;
 							}
 							if (DockHandler != null) {
-								DockHandler.FullscreenMode = false;
+								DockHandler.AllowEndUserDocking = true;
 							}
 							RemoveQuitFullscreenControl();
 							// The panel is hidden while it changes from a top-level window back
@@ -475,7 +475,7 @@ namespace App.Panels {
 				quitFullscreenLabel.Dock = DockStyle.Top;
 				quitFullscreenLabel.Height = 17;
 				quitFullscreenLabel.TextAlign = ContentAlignment.TopCenter;
-				quitFullscreenLabel.Font = Core2.AppContext2.Current2().GetFontProvider().GetSmallFont();
+				quitFullscreenLabel.Font = Core2.AppContext2.Current2().GetFonts().Font9;
 				quitFullscreenLabel.Text = Resources.Localizer.GetString("panels.ApplicationPanelNew.ExitFullscreen");
 				quitFullscreenLabel.CustomBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ExitFullScreen_BackgroundDefaultColor;
 				quitFullscreenLabel.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.ExitFullScreen_ForegroundColor;
@@ -626,7 +626,7 @@ namespace App.Panels {
 		protected virtual Rectangle CorrectDefaultDetachSize(Rectangle r) {
 			return r;
 		}
-		public Controls2.PanelDockState DockContainer {
+		public PanelDockMode DockContainer {
 			get {
 				return dockMode;
 			}

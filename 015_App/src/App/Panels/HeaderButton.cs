@@ -1,6 +1,6 @@
 namespace App.Panels
 {
-    /// <summary>The part of a panel's header under the mouse (a button, the caption, the account link ...).</summary>
+    /// <summary>The part of a panel's header under the mouse (a button, the caption, the account link ...); also named HitZone.</summary>
     public enum HeaderButton
     {
         None,
@@ -22,6 +22,15 @@ namespace App.Panels
         Help,
         Linking,
         HotKeyGroup,
-        MultiWndAccounts
+        MultiWndAccounts,
+        // The zones HitTestBorder2 reports (also named HitZone).
+        Header,
+        Actions,
+        LinkMenu,
+        AccountLink,
+        Lock,
+        Dock,
+        FullSize,
+        CloseZone
     }
 }

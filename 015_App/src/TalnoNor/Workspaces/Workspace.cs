@@ -24,6 +24,7 @@ using DockState = WeifenLuo.WinFormsUI.Docking.DockState;
 using ExternalDockState = com.TalnoNor.Trading.commons.external.DockState;
 using TradePanel = App.Panels.ApplicationPanelBase;
 using ConnectionField = Charting.DynProperty;
+using MessageSeverity = OrderTypes.QuoteField2;
 
 namespace TalnoNor.Workspaces
 {
@@ -325,7 +326,7 @@ namespace TalnoNor.Workspaces
 		{
 			if (!File.Exists(filePath) && !File.Exists(GetBackupFilePath(filePath)))
 			{
-				Utils.ErrorLog("Invalid workspace", "File " + filePath + " not exist.", MessageSeverity.Warning);
+				Utils.Log("Invalid workspace", "File " + filePath + " not exist.", MessageSeverity.Warning);
 				props = null;
 				return false;
 			}
@@ -1487,7 +1488,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.ErrorLog(string.Format(LanguageManager.GetTranslation("workspace.errorSave"), Name), ex.Message, MessageSeverity.Error);
+				Utils.Log(string.Format(LanguageManager.GetTranslation("workspace.errorSave"), Name), ex.Message, MessageSeverity.Error);
 				return false;
 			}
 		}

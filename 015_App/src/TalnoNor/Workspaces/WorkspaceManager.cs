@@ -951,7 +951,8 @@ namespace TalnoNor.Workspaces
                         return -1;
                 }
             }
-            return (int)AppCore.ApplicationContext.TerminalContext().Io.GetVariable(variableName);
+            // The server sends its VALUE_* rules as text; a rule it does not set means no limit.
+            return int.TryParse(AppCore.ApplicationContext.TerminalContext().Io.GetVariable(variableName), out int limit) ? limit : -1;
         }
 
         public static void SetLockIcon(AdvancedTabItem item, Workspace wrk)

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using Charting;
 using ChartTools;
 using ChartTools2;
-using PatternSearch;
 using Backtesting;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.cash;

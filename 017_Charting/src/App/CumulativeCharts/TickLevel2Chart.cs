@@ -6,10 +6,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using com.TalnoNor.Trading.lang;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading;
-using IQuoteListener = App.Alerts.IQuoteListener;
 
 namespace App.CumulativeCharts
 {

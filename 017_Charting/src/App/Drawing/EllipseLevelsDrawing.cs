@@ -7,7 +7,6 @@ using ChartTools;
 using Charting;
 using ChartTools2;
 
-using TradeLogic;
 using LorbeVik.Cache.Instruments;
 
 

@@ -6,7 +6,6 @@ using ChartTools;
 using Charting;
 using ChartTools2;
 
-using TradeLogic;
 using LorbeVik.Cache.Instruments;
 using System.Drawing.Imaging;
 

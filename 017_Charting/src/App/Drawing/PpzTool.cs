@@ -17,7 +17,7 @@ namespace App.Drawing
 			BilletCount = 1;
 		}
 		
-		private void CalculateZones(Graphics gr, ChartWindow ww, DrawParams param, PriceProjectionZoneTool tool, Instruments.GAIB inst)
+		private void CalculateZones(Graphics gr, ChartWindow ww, DrawParams param, PriceProjectionZoneTool tool, GAIB inst)
 		{
 			tool.IsReady = false;
 			tool.HasIncorrectData = false;
@@ -336,7 +336,7 @@ namespace App.Drawing
 			}
 		}
 		
-		private void FilterBrokenZones(ChartWindow ww, PriceProjectionZoneTool tool, ChartSeries2 mainCashItemSeries, ZonePriceType priceType, Instruments.GAIB inst)
+		private void FilterBrokenZones(ChartWindow ww, PriceProjectionZoneTool tool, ChartSeries2 mainCashItemSeries, ZonePriceType priceType, GAIB inst)
 		{
 			List<ZonePointGroup> list = new List<ZonePointGroup>();
 			
@@ -385,7 +385,7 @@ namespace App.Drawing
 		{
 			try{
 			PriceProjectionZoneTool tool = Tool as PriceProjectionZoneTool;
-			Instruments.GAIB byDescription = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(Tool.Instrument);
+			GAIB byDescription = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(Tool.Instrument);
 			
 			if (tool == null || byDescription == null)
 			{

@@ -4,6 +4,8 @@ using com.TalnoNor.Trading.message;
 using Charting;
 using Core.Enums;
 using EntitlementSubscriptions;
+using EntitlementInfo = EntitlementSubscriptions.ProductRequestStatus;
+using EntitlementRejectCode = EntitlementSubscriptions.RejectionCode;
 
 
 namespace App.Alerts

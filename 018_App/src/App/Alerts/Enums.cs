@@ -97,6 +97,8 @@ namespace App.Alerts
         Flag1 = 1,
         Flag2 = 2,
         Flag3 = 3,
+        InstantReport = Flag1,
+        TechnicalReport = Flag2,
     }
 
     public enum MetadataClass

@@ -55,6 +55,10 @@ namespace App.DataSource
         IInstrument FindInstrument(string tradableID, int routeID);
         List<IInstrument> FindInstruments(string tradableID, int routeID);
         IInstrument FindInstrumentById(string instrumentID, int routeID);
+        /// <summary>
+        /// An instrument already loaded in a cache, or null; nothing is asked from the server.
+        /// </summary>
+        IInstrument FindLoadedInstrument(InstrumentDescription instrumentDescription);
         InstrumentDescription GetDescription(IInstrument underlier);
         List<IInstrument> GetAllInstruments();
         IInstrument FindUnderlyingInstrument(string instrumentID, int routeID, string underlierTradableID);

@@ -197,7 +197,7 @@ namespace App.DataSource
 			// indexes.
 			if (instrumentDescription.InstrumentType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.PORTFOLIO)
 			{
-				return PortfolioCache.FindPortfolio(instrumentDescription);
+				return PortfolioCache.FindByDescription(instrumentDescription);
 			}
 
 			if (instrumentDescription.TradableId == null)
@@ -472,6 +472,20 @@ namespace App.DataSource
 		}
 
 	public IInstrument GetInstrumentByTradableIdRouteId(string tradableID, int routeID) => GetInstrumentByTradableRoute(tradableID, routeID);
+
+	public IInstrument GetNonFixedInstrumentByTradableIdRouteId(long tradableID, int routeID) => GetInstrumentByIds(tradableID, routeID);
+
+	public IInstrument FindInstrument(string tradableID, int routeID) => GetInstrumentByTradableRoute(tradableID, routeID);
+
+	/// <summary>
+	/// The key of the continuous contract that stands for the instrument's series (on its route).
+	/// </summary>
+	public InstrumentDescription GetContinuousContractDescription(IInstrument instrument)
+	{
+		return GetInstrumentByTradableRoute(instrument.InstrumentDescription.GetContiniousTradableId(), instrument.RouteId)?.InstrumentDescription;
+	}
+
+	public List<IInstrument> GetNonFixedInstrumentsByTradableID(string tradableID) => GetInstrumentsByTradableId(tradableID);
 
 	public IInstrument FindInstrumentForUnderlier(string instrumentID, int routeID, string underlierTradableID)
 		{

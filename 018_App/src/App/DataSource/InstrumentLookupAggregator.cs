@@ -93,6 +93,8 @@ namespace App.DataSource
             return _dataManager.DCache?.Instruments.FindLoadedInstrument(instrumentDescription);
         }
 
+        public IInstrument FindLoadedInstrument(InstrumentDescription instrumentDescription) => GetInstrument(instrumentDescription);
+
         public IInstrument FindInstrument(string tradableId, int routeId)
         {
             // Portfolio ids are matched by tradable id as a name in the local store.

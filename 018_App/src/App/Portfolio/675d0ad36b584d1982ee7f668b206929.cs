@@ -12,19 +12,19 @@ namespace App.Portfolio
     }
 
     /// <summary>
-    /// Connect and disconnect events carry a PortfolioSnapshot. Message and status events carry an
-    /// int code with a text.
+    /// The model events carry a PortfolioSnapshot; the error and reject events carry an int code
+    /// with a text. PortfolioCache and MultiCacheRelay raise them under these names.
     /// </summary>
     public interface INotificationSource
     {
-        event Action<PortfolioSnapshot> ConnectedEvent;
+        event Action<PortfolioSnapshot> ModelUpdated;
 
-        event Action<PortfolioSnapshot> DisconnectedEvent;
+        event Action<PortfolioSnapshot> ModelSnapshot;
 
-        event Action<int, string> MessageEvent;
+        event Action<int, string> ErrorReceived;
 
-        event Action<int, string> StatusEvent;
+        event Action<int, string> RejectReceived;
 
-        event Action RefreshEvent;
+        event Action AccountsChanged;
     }
 }

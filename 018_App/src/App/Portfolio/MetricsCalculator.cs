@@ -73,7 +73,7 @@ namespace App.Portfolio
             }
             else if (metric == com.TalnoNor.Trading.commons.cache.PortfolioManagement.PortfolioMetrics.HoldingPeriodRateOfReturn)
             {
-                return dataCache.DepthCache.AccountMetrics.GetHoldingPeriodRateOfReturn(account);
+                return dataCache.DepthCache.Metrics.GetTotalReturn(account);
             }
             else
             {
@@ -93,7 +93,7 @@ namespace App.Portfolio
                     List<AmountResult> pfStatistics = reqPFStats.Payload as List<AmountResult>;
                     if (pfStatistics != null && pfStatistics.Count > 0)
                     {
-                        return pfStatistics[0].Value;
+                        return pfStatistics[0].Amount;
                     }
 
                     List<PercentResult> pfStatisticsDD = reqPFStats.Payload as List<PercentResult>;
@@ -110,11 +110,11 @@ namespace App.Portfolio
                         // monthly only
                         if (metric == com.TalnoNor.Trading.commons.cache.PortfolioManagement.PortfolioMetrics.WorstMonth)
                         {
-                            return monthlyData.WorstMonth.Performance;
+                            return monthlyData.WorstResult.Percent;
                         }
                         else if (metric == com.TalnoNor.Trading.commons.cache.PortfolioManagement.PortfolioMetrics.BestMonth)
                         {
-                            return monthlyData.BestMonth.Performance;
+                            return monthlyData.BestResult.Percent;
                         }
                     }
                 }

@@ -74,7 +74,7 @@ namespace App.Portfolio
         {
             // The request is sent only when the logged-in user holds the portfolio manager
             // function right.
-            if (dataCache.Rules.isAllowedForUser("FUNCTION_PORTFOLIO_MANAGER", dataCache.LoginInfo.UserName))
+            if (dataCache.Rules.isAllowedForUser("FUNCTION_PORTFOLIO_MANAGER", dataCache.LoginInfo.User))
             {
                 dataCache.SendToVendor(new EmptyMessage());
             }
@@ -99,7 +99,7 @@ namespace App.Portfolio
                 return;
             }
 
-            portfolio.EventSource.ApplyGroups(message.MetadataData);
+            portfolio.EventSource.Load(message.MetadataData);
         }
 
         /// <summary>
@@ -121,11 +121,11 @@ namespace App.Portfolio
                 MetadataId = pf.ModelId,
                 MetadataCategory = MetadataClass.User,
                 MetadataName = AccountGroupsKey,
-                MetadataData = pf.EventSource.SerializeGroups()
+                MetadataData = pf.EventSource.Serialize()
             };
 
             var message2 = new OutputEnvelope(message);
-            message2.AccountId = TradeApplication.Instance?.Session?.CurrentUser?.AccountId;
+            message2.AccountId = TradeApplication.Instance?.Session?.CurrentAccount?.AccountId;
             // The send runs on the thread pool so the caller is not blocked. Any exception it
             // throws stays inside the task and is not observed here.
             Task.Run(() => dataCache.SendToVendor(message2));
@@ -201,7 +201,7 @@ namespace App.Portfolio
                     // The record's group changes are forwarded as AccountsChanged. The handler is
                     // detached again on removal and in ClearGroups so no removed record can still
                     // raise it.
-                    portfolio.EventSource.GroupsChanged += AccountsChanged;
+                    portfolio.EventSource.Changed += AccountsChanged;
                     // Plain assignment, so a repeated Created for the same code replaces the
                     // earlier record without detaching its handler.
                     records[message.SystemCode] = portfolio;
@@ -221,7 +221,7 @@ namespace App.Portfolio
                 {
                     if (records.TryRemove(message.SystemCode, out var removed))
                     {
-                        removed.EventSource.GroupsChanged -= AccountsChanged;
+                        removed.EventSource.Changed -= AccountsChanged;
                     }
 
                     break;
@@ -282,7 +282,7 @@ namespace App.Portfolio
 
             var accountsT = portfolio.AccountIds.Select(x => TradeApplication.Instance.TradeManager.AccountsStore.FindAccount(x)).Where(x => x != null).ToList();
 
-            var diff = portfolio.EventSource.GetExcludedAccounts();
+            var diff = portfolio.EventSource.GetAllAccounts();
 
             // Except also removes duplicates and depends on how Account defines equality.
             var accounts = accountsT.Except(diff).ToList();
@@ -296,7 +296,7 @@ namespace App.Portfolio
             //если не подключены к торговому серверу или еше не произебили биндинги счетов с портфелями, возвращаем недействительное значение 
             get 
             {
-                var userName = TradeApplication.Instance?.Session?.CurrentUser?.UserLogin;
+                var userName = TradeApplication.Instance?.Session?.CurrentAccount?.UserLogin;
 
                 if (string.IsNullOrEmpty(userName))
                 {
@@ -320,7 +320,7 @@ namespace App.Portfolio
         {
             foreach (var portfolio in records.Values)
             {
-                portfolio.EventSource.GroupsChanged -= AccountsChanged;
+                portfolio.EventSource.Changed -= AccountsChanged;
             }
 
             records.Clear();
@@ -358,7 +358,7 @@ namespace App.Portfolio
                 return null;
             }
 
-            var accountId = portfolio.EventSource.GetModelId(account.AccountId);
+            var accountId = portfolio.EventSource.GetModelIdForAccount(account.AccountId);
 
             var model = GetModel(accountId);
 

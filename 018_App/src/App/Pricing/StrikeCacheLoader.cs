@@ -142,7 +142,7 @@ namespace App.Pricing
         {
             if (this.instruments == null)
             {
-                this.instruments = TradeApplication.Instance.TradeManager.InstrumentProvider.GetInstruments(new MarketDataSource(BaseInstrument, null));
+                this.instruments = ((global::Charting.IInstrumentProvider)TradeApplication.Instance.TradeManager.PortfolioStore).GetInstrumentsByQuery(new MarketDataSource(BaseInstrument, null));
             }
             List<IInstrument> list = new List<IInstrument>();
             if (this.instruments == null || this.instruments.Count == 0)
@@ -171,10 +171,10 @@ namespace App.Pricing
                 }
                 if (flag)
                 {
-                    TradeApplication.Instance.TradeManager.InstrumentProvider.RequestStrikes(delegate (List<IInstrument> strikesList)
+                    ((global::Charting.IInstrumentProvider)TradeApplication.Instance.TradeManager.PortfolioStore).LoadOptionChain(delegate (List<IInstrument> strikesList)
                     {
                         // The callback writes into list; strikes appear in the result only if
-                        // RequestStrikes runs the callback before this method returns. The
+                        // LoadOptionChain runs the callback before this method returns. The
                         // callback also reads the shared loop variable i.
                         if (strikesList == null)
                         {

@@ -64,7 +64,7 @@ namespace Trading.Orders
         }
 
         /// <summary>
-        /// Returns a value derived by Utils.abju from the lot step; FormatVolume uses it as the
+        /// Returns the number of decimals of the lot step; FormatVolume uses it as the
         /// number of decimals.
         /// </summary>
         public static int GetRoundedLotAmount(GAIB ins, bool showLots, ProductType productType, Account account = null)
@@ -77,7 +77,7 @@ namespace Trading.Orders
             if (account is null)
             {
                 // With no account given, the account returned by this context call is used.
-                account = hv.AppContext.axjs.ugo.axnk.__n6a110ac209ad7f9df8358640();
+                account = TradeHistory.TradeApplication.Instance.Session.CurrentAccount;
             }
 
             var type = ins.InstrType;
@@ -86,15 +86,15 @@ namespace Trading.Orders
 
             if (type == LorbeVik.Cache.Instruments.InstrumentTypeEnum.PORTFOLIO)
             {
-                return Utils.abju(minChange);
+                return Utils.GetDecimalPlaces(minChange);
             }
             else if (!showLots && type != LorbeVik.Cache.Instruments.InstrumentTypeEnum.CRYPTO_CCY)
             {
-                return Utils.abju((decimal)ins.LotSize * minChange);
+                return Utils.GetDecimalPlaces((decimal)ins.LotSize * minChange);
             }
             else
             {
-                return Utils.abju(minChange);
+                return Utils.GetDecimalPlaces(minChange);
             }
         }
 
@@ -189,7 +189,7 @@ namespace Trading.Orders
 
             if (account is null)
             {
-                account = hv.AppContext.axjs.ugo.axnk.__n6a110ac209ad7f9df8358640();
+                account = TradeHistory.TradeApplication.Instance.Session.CurrentAccount;
             }
 
             int? effectiveMaxLot = GetEffectiveMaxLot(account, symbol, productType);
@@ -225,7 +225,7 @@ namespace Trading.Orders
 
             if (account is null)
             {
-                account = hv.AppContext.axjs.ugo.axnk.__n6a110ac209ad7f9df8358640();
+                account = TradeHistory.TradeApplication.Instance.Session.CurrentAccount;
             }
 
             decimal? effectiveMinLot = GetEffectiveMinLot(account, symbol, productType);
@@ -241,12 +241,12 @@ namespace Trading.Orders
 
         public static double MaxAmount(GAIB symbol, ProductType productType = ProductType.General)
         {
-            return GetMaxOrderLots(symbol, hv.AppContext.axjs.ugo.axnk.__n6a110ac209ad7f9df8358640(), productType);
+            return GetMaxOrderLots(symbol, TradeHistory.TradeApplication.Instance.Session.CurrentAccount, productType);
         }
 
         public static double GetMinLots(GAIB symbol, ProductType productType = ProductType.General)
         {
-            return GetMinOrderLots(symbol, hv.AppContext.axjs.ugo.axnk.__n6a110ac209ad7f9df8358640(), productType);
+            return GetMinOrderLots(symbol, TradeHistory.TradeApplication.Instance.Session.CurrentAccount, productType);
         }
 
         internal static decimal GetLotStep(Account account, GAIB instrument, ProductType productType)

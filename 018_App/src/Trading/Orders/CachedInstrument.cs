@@ -18,6 +18,7 @@ using Charting;
 using OrderTypes;
 using TradeHistory;
 using AppContext = Trading.Core.AppContext;
+using NonFixedInstrument = Trading.Orders.PortfolioInstrument;
 using NumberFormatter = TradeHistory.NumberFormatter;
 using PriceFormatting = TradeHistory.PriceFormatter;
 using QuoteCache = App.Alerts.QuoteController;
@@ -3155,8 +3156,8 @@ namespace Trading.Orders
                 return ticks.ToString();
             if (Utils.OffsetMode == OffsetModeView.Points)
                 return formatPrice((double)ticks * PointSize, true);
-            if (applyToFractionaTicks && OffsetModeCalculator.GetOffsetMode(this) == 
-                OffsetModeView.TicksFractionalForForex)
+            if (applyToFractionaTicks && Utils.OffsetMode == OffsetModeView.TicksFractionalForForex &&
+                AllowUseFractinalTicksForForex)
             {
                 return FormatPriceText((double)(ticks / 10), 1);
             }

@@ -12,6 +12,14 @@ namespace Trading.Orders
         UserCommissionPlan = 0,
 
         [Description("contorls.Manual.Commission.Item.WithoutCommission")]
-        WithoutCommission
+        WithoutCommission,
+
+        // The names the manual order type's commission combo gives them (same texts, since a
+        // value's name may come back as either).
+        [Description("contorls.Manual.Commission.Item.UserUsersCommissionPlan")]
+        Default = UserCommissionPlan,
+
+        [Description("contorls.Manual.Commission.Item.WithoutCommission")]
+        Manual = WithoutCommission
     }
 }

@@ -4,7 +4,6 @@ using bq;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
-using hv.LG;
 namespace Trading.Orders;
 /// <summary>
 /// Holds one instrument's day statistics for bid, ask and trade. All prices start as NaN until a
@@ -616,7 +615,7 @@ public class InstrumentQuoteState3
 	}
 	public static double PrevClosePriceOfCurrentAccount(GAIB instr)
 	{
-		return PrevClosePriceOf(hv.AppContext.axjs.ugo.axnk.__n6a110ac209ad7f9df8358640(), instr);
+		return PrevClosePriceOf(TradeHistory.TradeApplication.Instance.Session.CurrentAccount, instr);
 	}
 	public static double TodayClosePriceOf(Account acc, GAIB instr)
 	{
@@ -667,7 +666,7 @@ public class InstrumentQuoteState3
 	/// </summary>
 	private static SpreadItem FindSpreadItem(Account acc, GAIB instr)
 	{
-		ISpreadPlan spreadPlan = acc?.SpreadPlan;
+		SpreadPlan spreadPlan = acc?.SpreadPlan;
 		if (spreadPlan == null)
 		{
 			return null;
@@ -709,7 +708,7 @@ public class InstrumentQuoteState3
 		{
 			text = OpenInterest.ToString();
 		}
-		return Utils.abih(value, text);
+		return Utils.FormatVolume(value, text);
 	}
 	/// <summary>
 	/// Same rule as the high: NaN prices are ignored and a NaN low takes the first real price.
@@ -791,14 +790,14 @@ public class InstrumentQuoteState3
 			instrumentDayBarMessage2.Volume = tradeVolume;
 		}
 		instrumentDayBarMessage2.LastTime = instrument.Level1.getLastMessageTime;
-		double lastPrice = instrument.Level1.getLastPrice();
+		double lastPrice = instrument.Level1.getLastPrice(null);
 		// Last price is sent only once a day bar has supplied a last trade price and the level-one
 		// feed also has one.
 		if (!double.IsNaN(lastTradePrice) && !double.IsNaN(lastPrice))
 		{
 			instrumentDayBarMessage2.LastPrice = lastPrice;
 		}
-		double lastSize = instrument.Level1.getLastSize();
+		double lastSize = instrument.Level1.getLastSize(TradeHistory.TradeApplication.Instance.Session.IsEnabled);
 		if (!double.IsNaN(lastSize))
 		{
 			instrumentDayBarMessage2.LastSize = lastSize;
@@ -905,6 +904,6 @@ public class InstrumentQuoteState3
 		{
 			return notAvailableText;
 		}
-		return instrument.formatPrice(price, withFractionDigits: true);
+		return instrument.formatPrice(price, true);
 	}
 }

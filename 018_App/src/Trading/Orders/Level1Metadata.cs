@@ -25,7 +25,7 @@ namespace Trading.Orders
 
             if (_dataCache != null)
             {
-                var lXCrsInstrIds = _dataCache.axly.SwsB(xIns);
+                var lXCrsInstrIds = _dataCache.InstrumentTypeCache.GetLinkedRanks(xIns);
 
                 if (lXCrsInstrIds.Contains(yIns))
                     return -1;
@@ -33,7 +33,7 @@ namespace Trading.Orders
                 // Clear runs on the returned list before the second lookup, so the list returned
                 // for x is emptied.
                 lXCrsInstrIds.Clear();
-                lXCrsInstrIds = _dataCache.axly.SwsB(yIns);
+                lXCrsInstrIds = _dataCache.InstrumentTypeCache.GetLinkedRanks(yIns);
                 if (lXCrsInstrIds.Contains(xIns))
                     return 1;
             }
@@ -50,7 +50,7 @@ namespace Trading.Orders
             _dataCache = null;
         }
     }
-    public class InstrumentQuoteState2 : ap.IQuoteSource
+    public class InstrumentQuoteState2 : App.Alerts.IListenerBase
     {
         readonly com.TalnoNor.Trading.cache.Level1Calculator _level1Calculator;
         readonly InstrumentQuoteState3 _dayBarTracker;
@@ -82,7 +82,7 @@ namespace Trading.Orders
         }
         public string GetLastSize()
         {
-            return _level1Calculator.strLastSize(AppContext.axjs.ListService.axxc);
+            return _level1Calculator.strLastSize(TradeHistory.TradeApplication.Instance.Session.IsEnabled);
         }
 
 
@@ -98,7 +98,7 @@ namespace Trading.Orders
         }
         public string GetBidSizeText()
         {
-            return _level1Calculator.strBidSize(AppContext.axjs.ListService.axxc);
+            return _level1Calculator.strBidSize(TradeHistory.TradeApplication.Instance.Session.IsEnabled);
         }
         public string GetDayLowText()
         {
@@ -112,7 +112,7 @@ namespace Trading.Orders
         }
         public string GetAskSizeText()
         {
-            return _level1Calculator.strAskSize(AppContext.axjs.ListService.axxc);
+            return _level1Calculator.strAskSize(TradeHistory.TradeApplication.Instance.Session.IsEnabled);
         }
         public string GetDayCloseText()
         {
@@ -132,7 +132,7 @@ namespace Trading.Orders
 
         public bool HasDayBarUpdates()
         {
-            return _dayBarTracker.DayStats.aqkp(InstrumentEvent.DayBar) > 0;
+            return _dayBarTracker.DayStats.GetMaxDelay(InstrumentEvent.DayBars) > 0;
         }
 
         public void SetDayBarUpdateMode(bool instrumentDayBarMessageUpdateMode)

@@ -22,6 +22,11 @@ namespace Trading.Orders
 
         OrderStateKindValue7,
 
-        OrderStateKindValue8
+        OrderStateKindValue8,
+
+        // The mode an order ticket is opened in, as OrderTypes.AlertKind names the same values.
+        Open = OrderStateKindValue0,
+        Modify = OrderStateKindValue1,
+        XYEndpoints = OrderStateKindValue4
     }
 }

@@ -79,13 +79,13 @@ namespace Trading.Orders
 			int side = inputParams.Side;
 			// Multi-asset accounts and a missing account always use a cross price of 1; a missing
 			// data cache also falls back to 1.
-			double crossPriceValue = (account == null || account.AccountType == AccountType.MultiAsset) ? 1.0 : (account.DataCache?.CrossPrices.GetCrossPriceForPositionType(instrument, account, side) ?? 1.0);
+			double crossPriceValue = (account == null || account.AccountType == AccountType.MultiAsset) ? 1.0 : (account.DataCache?.CrossPrices.GetCrossPrice(instrument.Exp2, account.BaseCurrency) ?? 1.0);
 			decimal crossPrice = (decimal)crossPriceValue;
 			decimal openCrossPrice = inputParams.OpenCrossPrice;
 			// This call reads account.DataCache and instrument without null checks, so a non-null
 			// account needs both present.
-			decimal accountCrossPrice = ((account != null) ? ((decimal)account.DataCache.CrossPrices.GetCrossPrice(account.BaseCurrency, side, instrument.CrossRateForPositionsType, instrument.CrossRateKey)) : decimal.One);
-			decimal closeCrossPrice = ((instrument != null) ? ((decimal)(instrument.DataCache?.CrossPrices.GetCrossPrice(instrument, side) ?? 1.0)) : decimal.One);
+			decimal accountCrossPrice = ((account != null) ? ((decimal)account.DataCache.CrossPrices.GetCrossPrice(instrument.CrossRateKey.Exp2, account.BaseCurrency)) : decimal.One);
+			decimal closeCrossPrice = ((instrument != null) ? ((decimal)(instrument.DataCache?.CrossPrices.GetCrossPrice(instrument) ?? 1.0)) : decimal.One);
 			decimal contractValue = (decimal)OrderTypes.Position2.GetContractFactor(instrument);
 			decimal amount = inputParams.Amount;
 			int lotSize = instrument?.LotSize ?? 1;

@@ -16,40 +16,40 @@ namespace Trading.Orders
 			// Levels other than these three are ignored, and their delays stay as they were.
 			switch (quoteLevel)
 			{
-				case (int) hv.InstrumentEvent.VtspHtspFull:
+				case (int) InstrumentEvent.VtspHtspFull:
 					level1Delay = delay;
 					break;
 
-				case (int) hv.InstrumentEvent.Level2:
+				case (int) InstrumentEvent.Level2:
 					level2Delay = delay;
 					break;
 
-				case (int) hv.InstrumentEvent.VtspHtspLevel2DepthQuote:
+				case (int) InstrumentEvent.VtspHtspLevel2DepthQuote:
 					depthQuoteDelay = delay;
 					break;
 			}
 		}
 
-		public int GetMaxDelay(hv.InstrumentEvent subscriptions = hv.InstrumentEvent.BshServiceAggregated)
+		public int GetMaxDelay(InstrumentEvent subscriptions = InstrumentEvent.BshServiceAggregated)
 		{
 			int maxDelay = 0;
 
 			// Takes the largest delay among the aggregated kinds that wfk expands from the mask.
 			// Example: level 1 at 500 and level 2 at 1500 with both kinds present gives 1500. If
 			// no kind matches, the result is 0.
-			foreach (hv.InstrumentEvent s in hv.HistoryTypeConverter.wfk(subscriptions))
+			foreach (InstrumentEvent s in HistoryTypeConverter.wfk(subscriptions))
 			{
 				switch (s)
 				{
-					case hv.InstrumentEvent.BshServiceAggregated:
+					case InstrumentEvent.BshServiceAggregated:
 						maxDelay = Math.Max(level1Delay, maxDelay);
 						break;
 
-					case hv.InstrumentEvent.Level2Aggregated:
+					case InstrumentEvent.Level2Aggregated:
 						maxDelay = Math.Max(level2Delay, maxDelay);
 						break;
 
-					case hv.InstrumentEvent.DepthQuoteAggregated:
+					case InstrumentEvent.DepthQuoteAggregated:
 						maxDelay = Math.Max(depthQuoteDelay, maxDelay);
 						break;
 				}
@@ -64,9 +64,9 @@ namespace Trading.Orders
 			// delay.
 			switch(quoteLevel)
 			{
-				case (int)hv.InstrumentEvent.Level2:
+				case (int)InstrumentEvent.Level2:
 					return level2Delay;
-				case (int)hv.InstrumentEvent.VtspHtspLevel2DepthQuote:
+				case (int)InstrumentEvent.VtspHtspLevel2DepthQuote:
 					return depthQuoteDelay;
 				default:
 					return level1Delay;

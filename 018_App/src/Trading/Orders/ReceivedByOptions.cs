@@ -10,7 +10,7 @@ namespace Trading.Orders
 		public static bool IsDealerAdmin()
 		{
 			// The dealer-admin check is made on every call and is not cached.
-			return hv.AppContext.axjs.ugo.vnx("FUNCTION_DEALER_ADMIN");
+			return TradeHistory.TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_DEALER_ADMIN");
 		}
 
 		public static List<Utils.ComboItem> GetReceivedByItems()
@@ -40,16 +40,16 @@ namespace Trading.Orders
 			return EnumLocalizer.ufo<MessengerType>(choice);
 		}
 
-		public static int? ResolveReceivedBy(OrderMessage pTable)
+		public static int? ResolveReceivedBy(App.Messages.OrderMessageBase pTable)
 		{
-			return ApplyDefaultReceivedBy(pTable.aywh);
+			return ApplyDefaultReceivedBy(pTable.Sequence);
 		}
 
-		public static int? ResolveReceivedBy(OrderModifier mod)
+		public static int? ResolveReceivedBy(OrderTypes.ModifyOrderData mod)
 		{
 			// A null modifier gives null without the dealer-admin default. The value comes from
-			// the modifier's Duration.
-			return mod == null ? null : ApplyDefaultReceivedBy(mod.Duration);
+			// the change's ReceivedBy.
+			return mod == null ? null : ApplyDefaultReceivedBy(mod.ReceivedBy);
 		}
 
 		private static int? ApplyDefaultReceivedBy(int? inputReceivedBy)

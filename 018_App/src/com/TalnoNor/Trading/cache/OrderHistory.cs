@@ -105,12 +105,12 @@ namespace com.TalnoNor.Trading.cache
             {
                 OH.id = (OrderHistoryID++).ToString();
 
-                OH.Account = dataCache.AccountCache.GetAccount(message.Account);
-                OH.Instrument = dataCache.Instruments.SafeGetInstrument(message.TradableId, message.RouteId);
+                OH.Account = dataCache.AccountCache.FindAccount(message.Account);
+                OH.Instrument = dataCache.Instruments.GetInstrumentByTradableIdRouteId(message.Symbol, message.RouteId);
                 // Falls back to the first instrument with the same tradable id when no instrument
                 // matches this route.
                 if (OH.Instrument == null)
-                    OH.Instrument = dataCache.Instruments.GetInstrumentsByTradableId(message.TradableId).FirstOrDefault();
+                    OH.Instrument = dataCache.Instruments.GetInstrumentsByTradableId(message.Symbol).FirstOrDefault();
                 OH.FBuySell = message.BuySell;
                 OH.FDate = message.ExpireTime;
                 OH.FEvent = message.ExecutionType;
@@ -122,7 +122,7 @@ namespace com.TalnoNor.Trading.cache
                 // and 10030 becomes 10071.
                 if (!message.IsActive)//: To properly show real Trailing Stop order type
                 {
-                    Position2 bracketedOrder = dataCache.OpenOrdersCache.GetOrderByNo(message.Comment);
+                    Position2 bracketedOrder = dataCache.OpenOrdersCache.FindPositionById(message.Comment);
 
                     if ((message.Replaceable || bracketedOrder != null && bracketedOrder.IsMultiContract))
                     {
@@ -156,7 +156,7 @@ namespace com.TalnoNor.Trading.cache
                 }
 
                 OH.ExpireAt = message.UtcDateTime;
-                OH.StrikePrice = message.StrikePrice;
+                OH.StrikePrice = message.Value;
                 OH.ExpYear = message.LastUpdateTime.Year;
                 OH.ExpMonth = message.LastUpdateTime.Month;
                 OH.ExpDay = message.LastUpdateTime.Day;
@@ -391,6 +391,11 @@ namespace com.TalnoNor.Trading.cache
             get => FExternalId;
             set => FExternalId = value;
         }
+
+        /// <summary>
+        /// The order's leverage as the order book report gives it; null when the report has none.
+        /// </summary>
+        public short? Leverage { get; set; }
 
         public double FilledQuantity
         {

@@ -70,7 +70,7 @@ namespace com.TalnoNor.Trading.cache
         /// Order of precedence: localized resources, then account, user, the group chain from the
         /// user's group upward, and finally global rules.
         /// </summary>
-        public string GetRuleValue(string ruleName, Account account)
+        public string GetRuleValue(string ruleName, Account account = null)
         {
             // A match in the resources overrides anything the server sent.
             var valueByLocalRes = CheckRuleByResources(ruleName);

@@ -20,7 +20,7 @@ namespace com.TalnoNor.Trading.util
         /// Uses the DOUBLE_FORMAT rule when it is non-empty. Otherwise the default is written into
         /// format.
         /// </summary>
-        public static void ResolveDoubleFormat(Rules rulesSet, ref string format, string defaultFormat)
+        public static void ResolveDoubleFormat(Rules rulesSet, ref string format, string defaultFormat = "N")
         {
             string ruleValue = rulesSet.GetRuleValue("DOUBLE_FORMAT", null);
             if (string.IsNullOrEmpty(ruleValue))

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+
+namespace Accounts
+{
+	/// <summary>
+	/// The names under which the table items reach the state their base keeps: the values and
+	/// texts of the formula columns, the row that shows the item and the session settings.
+	/// </summary>
+	public partial class TableItemBase
+	{
+		protected Dictionary<int, object> customValues { get { return ExtraValues; } }
+		protected Dictionary<int, object> dynamicValues { get { return ExtraValues; } }
+		protected Dictionary<int, object> fColumnsObjects { get { return ExtraValues; } }
+		protected Dictionary<int, object> extraColumnValues { get { return ExtraValues; } }
+
+		protected Dictionary<int, string> customLabels { get { return ExtraLabels; } }
+		protected Dictionary<int, string> columnLabelOrange { get { return ExtraLabels; } }
+		protected Dictionary<int, string> fFieldsToShow { get { return ExtraLabels; } }
+
+		protected QuickTableControls.TableRow RowView { get { return Row; } }
+		protected QuickTableControls.TableRow fTable { get { return Row; } }
+
+		protected SessionSettings Calculations { get { return sessionSettings; } }
+		protected SessionSettings calculations { get { return sessionSettings; } }
+	}
+}

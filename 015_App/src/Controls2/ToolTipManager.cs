@@ -1,0 +1,15 @@
+namespace Controls2
+{
+    /// <summary>The program's tooltip window (TooltipTypes.ToolTipR) under the name the panels use.</summary>
+    public class ToolTipManager : TooltipTypes.TooltipManager
+    {
+        protected ToolTipManager()
+        {
+        }
+
+        public static TooltipTypes.ToolTipR Current2()
+        {
+            return Current();
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System.Windows.Forms;
+using TradeHistory;
+
+namespace Core2
+{
+    /// <summary>
+    /// Enables a menu item or button by the result of a permission check (ValidationResult =
+    /// TradeHistory.TradeAccessResult): an allowed result enables it with the given tooltip, a
+    /// denied one disables it and shows the reason as its tooltip.
+    /// </summary>
+    public static class MenuHelper
+    {
+        public static void ApplyValidation(ToolStripItem item, TradeAccessResult result, string tooltip)
+        {
+            if (item == null)
+                return;
+            bool allowed = result == null || result.IsAllowed;
+            item.Enabled = allowed;
+            item.ToolTipText = allowed ? tooltip : result.Message;
+        }
+
+        public static void ApplyValidation(Control control, TradeAccessResult result, string tooltip)
+        {
+            if (control == null)
+                return;
+            control.Enabled = result == null || result.IsAllowed;
+        }
+
+        public static void SetAvailability(ToolStripItem item, TradeAccessResult result, string tooltip)
+        {
+            ApplyValidation(item, result, tooltip);
+        }
+
+        public static void setEnableButton(ToolStripItem item, TradeAccessResult result, string tooltip = null)
+        {
+            ApplyValidation(item, result, tooltip);
+        }
+
+        public static void checkMenuPermissionsPopUp(ToolStripItem item, TradeAccessResult result, string tooltip)
+        {
+            ApplyValidation(item, result, tooltip);
+        }
+
+        public static void ApplyCheck(ToolStripItem item, TradeAccessResult result)
+        {
+            ApplyValidation(item, result, null);
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Threading;
+
+namespace Core2
+{
+    /// <summary>
+    /// Runs the panels' background work on the thread pool (every name here queues the callback
+    /// with its state). StartThread/CreateBackgroundThread give the work a thread of its own
+    /// (a background thread), for long jobs. WaitUntil waits,
+    /// checking a condition at an interval, at most a number of tries.
+    /// </summary>
+    public static class ThreadPool2
+    {
+        public static bool QueueUserWorkItem(WaitCallback callback, object state = null)
+        {
+            return ThreadPool.QueueUserWorkItem(callback, state);
+        }
+
+        public static bool QueueWorkItem(WaitCallback callback, object state = null)
+        {
+            return QueueUserWorkItem(callback, state);
+        }
+
+        public static bool QueueWork(WaitCallback callback, object state = null)
+        {
+            return QueueUserWorkItem(callback, state);
+        }
+
+        public static bool QueueTask(WaitCallback callback, object state = null)
+        {
+            return QueueUserWorkItem(callback, state);
+        }
+
+        public static bool Enqueue(WaitCallback callback, object state = null)
+        {
+            return QueueUserWorkItem(callback, state);
+        }
+
+        public static bool EnqueueItem(WaitCallback callback, object state = null)
+        {
+            return QueueUserWorkItem(callback, state);
+        }
+
+        public static bool Start(WaitCallback callback, object state = null)
+        {
+            return QueueUserWorkItem(callback, state);
+        }
+
+        public static bool CallMethodInBackground(WaitCallback callback, object state = null)
+        {
+            return QueueUserWorkItem(callback, state);
+        }
+
+        public static bool PerforExecuteWorkItem(WaitCallback callback, object state = null)
+        {
+            return QueueUserWorkItem(callback, state);
+        }
+
+        public static bool __n4743aa14774120655797f80f(WaitCallback callback, object state = null)
+        {
+            return QueueUserWorkItem(callback, state);
+        }
+
+        /// <summary>Runs the work on a background thread of its own.</summary>
+        public static Thread StartThread(WaitCallback callback, object state = null)
+        {
+            Thread thread = new Thread(() => callback(state));
+            thread.IsBackground = true;
+            thread.Start();
+            return thread;
+        }
+
+        public static Thread CreateBackgroundThread(WaitCallback callback, object state = null)
+        {
+            return StartThread(callback, state);
+        }
+
+        /// <summary>Checks the condition every interval milliseconds, at most tries times; true once it holds.</summary>
+        public static bool WaitUntil(int tries, int interval, Func<bool> condition)
+        {
+            for (int i = 0; i < tries; i++)
+            {
+                if (condition())
+                    return true;
+                Thread.Sleep(interval);
+            }
+            return condition();
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Forms;
+using App.Panels;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using QuickTableControls;
+
+namespace Positions
+{
+    /// <summary>
+    /// The orders panel's controls and state, which its pieces share. The controls that no piece
+    /// creates are created here, as the designer did.
+    /// </summary>
+    public partial class OrdersPanel
+    {
+        private ToolStripMenuItem AddOcoBracketToolStripMenuItem = new ToolStripMenuItem();
+        private ToolStripMenuItem AddOcoToolStripMenuItem = new ToolStripMenuItem();
+        private ToolStripMenuItem CancelMenuItemTagToolStripMenuItem = new ToolStripMenuItem();
+        private ToolStripMenuItem ExecuteMenuItemMamTagToolStripMenuItem = new ToolStripMenuItem();
+        private ToolStripMenuItem ExecuteMenuItemTagToolStripMenuItem = new ToolStripMenuItem();
+        private ToolStripMenuItem OrderModifyTagToolStripMenuItem = new ToolStripMenuItem();
+        private ToolStripMenuItem RemoveOcoBracketToolStripMenuItem = new ToolStripMenuItem();
+        private ToolStripMenuItem RemoveOcoToolStripMenuItem = new ToolStripMenuItem();
+        private ToolStripMenuItem ShowToolbarToolStripMenuItem = new ToolStripMenuItem();
+        private ToolStripMenuItem UseModifyTagToolStripMenuItem = new ToolStripMenuItem();
+        private CancellationTokenSource _cancellationTokenSource;
+        private bool _disableClosing;
+        private List<ActionInfo> actionList;
+        private ChartActionToolStrip contextMenu;
+        private ToolStripMenuItem dropDownMenu;
+        private bool hideToolBarSetting;
+        private bool isGridReady;
+        private bool isLayoutReady;
+        private bool isMenuMouseDown;
+        private bool isTradingPanel;
+        private ToolStripMenuItem menuItem1;
+        private ToolStripMenuItem menuItem10;
+        private ToolStripMenuItem menuItem11;
+        private ToolStripMenuItem menuItem2;
+        private ToolStripMenuItem menuItem3;
+        private ToolStripMenuItem menuItem4;
+        private ToolStripMenuItem menuItem5;
+        private ToolStripMenuItem menuItem6;
+        private ToolStripMenuItem menuItem7;
+        private ToolStripMenuItem menuItem8;
+        private ToolStripMenuItem menuItem9;
+        private ToolStripMenuItem miCancelAllInstGroup;
+        private ToolStripMenuItem miChart;
+        private ToolStripMenuItem miExecuteAsMarket;
+        private ToolStripMenuItem miExecuteAsMarketGroup;
+        private ToolStripMenuItem miLevel2;
+        private ToolStripMenuItem miModifyGroup;
+        private ToolStripMenuItem miOrderEntry;
+        private ToolStripMenuItem miTrades;
+        private ToolStripMenuItem miView;
+        private ToolStripMenuItem miViewToolbar;
+        private ToolStripMenuItem miViewTotals;
+        private QuickTable orderGrid;
+        private ButtonPanel orderSource;
+        private ApplicationPanelBase.PanelViewMode panelMode;
+        private PlacedFrom placedFrom;
+        private bool restrictCloseAll;
+        private ToolStripMenuItem secondSubDropDownMenu = new ToolStripMenuItem();
+        private bool skipAfterLinkage;
+        private ToolStripMenuItem sltpmTooltip = new ToolStripMenuItem();
+        private ToolStripMenuItem subDropDownMenu;
+        private PanelState syncObject;
+        private ToolStrip toolBar = new ToolStrip();
+        private AdvancedButton toolBarButton1;
+        private AdvancedButton toolBarButton10;
+        private AdvancedButton toolBarButton11;
+        private AdvancedButton toolBarButton2;
+        private AdvancedButton toolBarButton3;
+        private AdvancedButton toolBarButton4;
+        private AdvancedButton toolBarButton5;
+        private AdvancedButton toolBarButton6;
+        private AdvancedButton toolBarButton7;
+        private AdvancedButton toolBarButton8;
+        private AdvancedButton toolBarButton9;
+        private Panel toolBarPanel;
+    }
+}

@@ -1,0 +1,233 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Xml;
+using TableAlerts;
+using Condition2 = OrderTypes.Condition;
+
+namespace QuickTableControls
+{
+    /// <summary>
+    /// The table as the panels and the panel base (App.Panels.ApplicationPanelBase) reach it:
+    /// its row filter and text filter, the group column, the count label handler, the layout,
+    /// and the switches of the panel settings screen, under the names those files use.
+    /// </summary>
+    public partial class QuickTable
+    {
+        /// <summary>The alert that filters the rows (the panel's show-selected/show-others filter).</summary>
+        public TableAlert RowFilter
+        {
+            get { return filterGroups; }
+            set { filterGroups = value; }
+        }
+
+        /// <summary>The text filter of the search box.</summary>
+        public TextFilterAlert TextFilter
+        {
+            get { return textFilter; }
+            set { textFilter = value; }
+        }
+
+        /// <summary>The row filter, when it is on the table's rows narrow to it.</summary>
+        public TableAlert Primary
+        {
+            get { return filterGroups; }
+        }
+
+        /// <summary>The text filter, when it is on the table's rows narrow to it.</summary>
+        public TextFilterAlert Secondary
+        {
+            get { return searchTrigger; }
+        }
+
+        /// <summary>The table's alerts (its filters and colourings).</summary>
+        public AlertModel AlertSettings
+        {
+            get { return filterModel; }
+        }
+
+        /// <summary>The table filters its rows.</summary>
+        public bool IsEnabled
+        {
+            get { return filterEnabled; }
+            set { filterEnabled = value; }
+        }
+
+        /// <summary>Some filter of the table is on.</summary>
+        public bool HasFilter
+        {
+            get
+            {
+                return filterGroups != null && filterGroups.Enabled2 || searchTrigger != null && searchTrigger.Enabled2
+                    || filterModel != null && filterModel.HasFilters();
+            }
+        }
+
+        public void SetFilter(List<Condition2> conditions, bool and, bool system)
+        {
+            ApplyFilter(conditions, and, system);
+        }
+
+        /// <summary>Drops the filter of one column.</summary>
+        public void ClearColumnFilter(int columnIndex, bool refresh)
+        {
+            textBoxColumn_FilterUpdated(columnIndex, null, false);
+        }
+
+        /// <summary>The column the rows are grouped by (-1: none).</summary>
+        public int GroupedColumn
+        {
+            get { return SortColumnIndex2; }
+            set { SortColumnIndex2 = value; }
+        }
+
+        /// <summary>Groups the rows anew by the group column (a background job).</summary>
+        public void UpdateTable(object state)
+        {
+            RebuildGroups(state);
+        }
+
+        /// <summary>The panel menu offers grouping by a column.</summary>
+        public bool GroupingEnabled { get; set; } = true;
+
+        /// <summary>The columns can be filtered from their headers.</summary>
+        public bool FilteringAllowed
+        {
+            get { return allowFilter; }
+            set { allowFilter = value; }
+        }
+
+        /// <summary>The panel menu offers the table's alerts.</summary>
+        public bool CanShowExceptions { get; set; } = true;
+
+        /// <summary>The rows changed since the panel last wrote its count label.</summary>
+        public bool busy
+        {
+            get { return isDirty; }
+            set { isDirty = value; }
+        }
+
+        /// <summary>The settings screen offers auto-sizing the columns.</summary>
+        public bool AutoSizeAvailable
+        {
+            get { return autoSizeColumns; }
+            set { autoSizeColumns = value; }
+        }
+
+        /// <summary>The settings screen offers auto-sorting.</summary>
+        public bool AutoSortAvailable { get; set; } = true;
+
+        /// <summary>The table has a sort of its own when none is chosen.</summary>
+        public bool HasDefaultSort { get; set; }
+
+        public GridLineStyle GridLines
+        {
+            get { return gridLineStyle; }
+            set { gridLineStyle = value; }
+        }
+
+        /// <summary>A click on a header does not sort.</summary>
+        public bool SortLocked
+        {
+            get { return sortLocked; }
+            set { sortLocked = value; }
+        }
+
+        /// <summary>The rows are a tree (parent rows get their own colour).</summary>
+        public bool HasParentRows
+        {
+            get { return isHierarchical || treeMode; }
+        }
+
+        public bool AlternateRowsEnabled
+        {
+            get { return alternateRows; }
+            set { alternateRows = value; }
+        }
+
+        /// <summary>The panel's count label handler: (count text, a filter is on, visible/total text).</summary>
+        public AmountTextHandler AmountText
+        {
+            get { return countLabelChanged; }
+            set { countLabelChanged = value; }
+        }
+
+        /// <summary>The menu the table shows on a right click.</summary>
+        public ContextMenuStrip PopupMenu
+        {
+            get { return ContextMenuStrip; }
+            set { ContextMenuStrip = value; }
+        }
+
+        /// <summary>The item the table is bound to (BindTable).</summary>
+        public GridItem Data
+        {
+            get { return tableItem; }
+        }
+
+        /// <summary>Column filters are applied after the rows are filtered by the alerts.</summary>
+        public bool ColumnsFilterPostProcess { get; set; }
+
+        /// <summary>No data-quality mark is drawn on the cells.</summary>
+        public bool DisableQualityIndicator { get; set; }
+
+        /// <summary>The columns' filter menus are offered without the filter manager.</summary>
+        public bool ImplicitFilterAvailable { get; set; }
+
+        /// <summary>The table follows the panel's symbol and account links.</summary>
+        public bool IsLinked { get; set; } = true;
+
+        /// <summary>Shows the rows anew after the link changed.</summary>
+        public void ApplyLink()
+        {
+            UpdateAllItems(true);
+        }
+
+        public void UpdateItems()
+        {
+            UpdateAllItems(false);
+        }
+
+        public void RecalculateTotal()
+        {
+            UpdateAggregates();
+        }
+
+        /// <summary>Sets the texts of the headers and menus in the current language.</summary>
+        public void UpdateTexts(bool refresh)
+        {
+            Localize();
+            if (refresh)
+                Invalidate();
+        }
+
+        /// <summary>Applies a saved layout (a template's or the panel's own).</summary>
+        public void LoadLayoutFromXMLNode(XmlElement element, bool isDefault)
+        {
+            LoadXml(element);
+        }
+
+        /// <summary>After a default layout: the alerts of the layout take effect.</summary>
+        public void LoadDefaultOperations()
+        {
+            RefreshAlerts();
+        }
+
+        /// <summary>After a default layout: the colours and fonts of the layout take effect.</summary>
+        public void LoadDefaultPresentation()
+        {
+            Invalidate();
+        }
+
+        /// <summary>After a default layout: the rows are sorted by the layout's column.</summary>
+        public void LoadDefaultSorting()
+        {
+            SortRows();
+        }
+
+        /// <summary>After a default layout: the layout's columns are shown.</summary>
+        public void LoadDefaultVisibility()
+        {
+            RefreshColumns();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Resources
+{
+    /// <summary>
+    /// Names of the program's kinds of things: Primary and Secondary are the two kinds of a
+    /// panel's saved default settings (the panel's own and its second table's), the last part of
+    /// the file name "default.&lt;panel&gt;.&lt;kind&gt;".
+    /// </summary>
+    public static class AppTitles
+    {
+        public const string Primary = "primary";
+
+        public const string Secondary = "secondary";
+    }
+}

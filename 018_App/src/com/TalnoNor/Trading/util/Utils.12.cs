@@ -1,0 +1,31 @@
+using System;
+
+namespace com.TalnoNor.Trading.util
+{
+    /// <summary>
+    /// Values the data cache takes from the server's properties.
+    /// </summary>
+    public partial class Utils
+    {
+        /// <summary>
+        /// The user's login at the introducing broker (server property IB_LOGIN), trimmed; empty
+        /// when the server sends none.
+        /// </summary>
+        public static string IbLogin = "";
+
+        public static void showError(Exception e) { Utils.ShowError(e); }
+
+        /// <summary>
+        /// Whether the other order is bound to the order (placed for it, e.g. its stop loss or take
+        /// profit); with addAlreadyBounded also the order the first one is itself bound to.
+        /// </summary>
+        public static bool AreOrdersBound(OrderTypes.ProtectiveOrder order, OrderTypes.ProtectiveOrder other, bool addAlreadyBounded)
+        {
+            if (order == null || other == null || order == other)
+            {
+                return false;
+            }
+            return other.BoundOrderId == order.PositionId || (addAlreadyBounded && order.BoundOrderId == other.PositionId);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace com.TalnoNor.Trading.xmlmessage
+{
+    /// <summary>
+    /// How a broker text message is shown.
+    /// </summary>
+    public enum boi
+    {
+    }
+}
