@@ -43,5 +43,11 @@ public static class ColorPairNames
     public static void SetNegativeDescription(this Charting.ColorPair p, string text) { p.Subtitle = text; }
     public static void SetEnabled(this Charting.ColorPair p, bool enabled) { p.IsEnabled = enabled; }
 
+    /// <summary>
+    /// The second colour is shown as a check box (on or off) rather than as a colour: the
+    /// editor shows it when IsVisible.
+    /// </summary>
+    public static void SetSecondAsCheckbox(this Charting.ColorPair p, bool checkbox) { p.IsVisible = checkbox; }
+
     #endregion
 }

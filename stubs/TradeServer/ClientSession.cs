@@ -183,6 +183,9 @@ namespace TradeServer
             route.SetByte(f.ActiveFlag, 1);
             route.SetByte(f.TradeMode, 1);
             route.SetInt(f.QuoteRouteId, Market.RouteId);
+            // The order types the route takes and their validities, in wire bytes (order type:
+            // validity,...): market and limit for day, GTC, IOC and FOK; stop and stop-limit for day and GTC.
+            route.SetString(f.TifsForOrderTypes, "1:1,2,3,4;3:1,2,3,4;2:1,2;4:1,2");
             Send(route);
 
             FieldSet type = TradingAccount.Message(31, -1);

@@ -34,6 +34,7 @@ using Instruments2;
 using Rendering;
 using Resources;
 using SymbolLookup;
+using ApplicationHost = Charting.UserSession;
 
 namespace AccountLookup
 {

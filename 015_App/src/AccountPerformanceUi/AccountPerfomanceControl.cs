@@ -12,6 +12,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using TableRow = QuickTableControls.TableRow;
 using static com.TalnoNor.Trading.controls.element.AccountPerfomanceControl;
 
 namespace AccountPerformanceUi

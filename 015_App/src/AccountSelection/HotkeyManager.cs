@@ -25,6 +25,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
+using TableRow = QuickTableControls.TableRow;
 
 namespace AccountSelection
 {

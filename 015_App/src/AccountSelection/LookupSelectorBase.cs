@@ -7,6 +7,7 @@ using System.Drawing;
 using System.Xml.Serialization;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
+using ApplicationHost = Charting.UserSession;
 
 namespace AccountSelection
 
@@ -20,7 +21,7 @@ namespace AccountSelection
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox comboBox;
         private Controls2.AdvancedCheckBox summary;
         protected AllowedReportParamType paramType;
-        protected Core2.ApplicationHost cache;
+        protected ApplicationHost cache;
         private bool hasGroups;
         private bool groupByIsEnabled;
 

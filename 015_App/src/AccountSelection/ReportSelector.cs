@@ -18,6 +18,7 @@ using OrderEntry2;
 using QuickTableControls;
 using ReportRequests;
 using Resources;
+using ApplicationHost = Charting.UserSession;
 using Utility = com.TalnoNor.Trading.util.Utils;
 
 namespace AccountSelection
@@ -87,7 +88,7 @@ namespace AccountSelection
 
 		private ReportExportFormat exportFormatValue = ReportExportFormat.Csv;
 
-		private Core2.ApplicationHost multiDataCache;
+		private ApplicationHost multiDataCache;
 
 		private string accountNames;
 
@@ -376,7 +377,7 @@ namespace AccountSelection
 			Refresh();
 		}
 
-		public ReportSelector(Core2.ApplicationHost multiDataCache)
+		public ReportSelector(ApplicationHost multiDataCache)
 			: this()
 		{
 			this.multiDataCache = multiDataCache;

@@ -9,6 +9,7 @@ using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using AccountLookup;
+using ApplicationHost = Charting.UserSession;
 
 namespace AccountSelection
 {
@@ -19,7 +20,7 @@ namespace AccountSelection
     [Controls2.ScreenName("UserSelector")]
     public class UserSelector : Controls2.UserControlWithCustomLayout, Resources.IUserSelector
     {
-        private Core2.ApplicationHost dataCache;
+        private ApplicationHost dataCache;
         private bool blockInternalAccountChangeEvent;
         private bool showUserType;
         private AccountLookup2 usersLookup;
@@ -113,7 +114,7 @@ namespace AccountSelection
         /// Chains to the parameterless constructor so the lookup exists before tooltip and theme
         /// are refreshed.
         /// </summary>
-        public UserSelector(Core2.ApplicationHost multiCache) : this()
+        public UserSelector(ApplicationHost multiCache) : this()
         {
             dataCache = multiCache;
 
@@ -163,7 +164,7 @@ namespace AccountSelection
             }
         }
 
-        public void SetDataCache(Core2.ApplicationHost dataCache)
+        public void SetDataCache(ApplicationHost dataCache)
         {
             this.dataCache = dataCache;
         }

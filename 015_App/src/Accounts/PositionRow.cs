@@ -241,14 +241,14 @@ namespace Accounts
 				// The value stored as the theoretical price comes from the implied-volatility
 				// routine and is passed to the greek functions as their volatility input. When it
 				// is NaN, the greeks keep their defaults (delta 1, others 0).
-				FTheoreticalPrice=BlackScholes.CalculateImpliedVolatility(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,FDays,position.GetCurrentPrice(),pricingModel.GetInterestRate());
+				FTheoreticalPrice=BlackScholes.ImpliedVolatility(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,FDays,position.GetCurrentPrice(),pricingModel.GetInterestRate());
 				if((double.IsNaN(FTheoreticalPrice)==false))
 				{
-					FDelta=BlackScholes.CalculateDelta(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
-					FGamma=BlackScholes.CalculateGamma(0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
-					FVega=BlackScholes.CalculateVega(0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
-					FTheta=BlackScholes.CalculateTheta(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
-					FRho=BlackScholes.CalculateRho(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,(double)FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
+					FDelta=BlackScholes.Delta(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
+					FGamma=BlackScholes.Gamma(0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
+					FVega=BlackScholes.Vega(0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
+					FTheta=BlackScholes.Theta(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
+					FRho=BlackScholes.Rho(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,(double)FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
 					// Gamma, vega and theta are scaled by the signed quantity only when pricing
 					// succeeded; delta is scaled below in every case.
 					FGamma*=FMargin;

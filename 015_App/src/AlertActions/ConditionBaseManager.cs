@@ -13,6 +13,7 @@ using Instruments2;
 using QuickTableControls;
 using Resources;
 using TableAlerts;
+using TableRow = QuickTableControls.TableRow;
 
 namespace AlertActions
 {

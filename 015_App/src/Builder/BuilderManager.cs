@@ -36,6 +36,7 @@ using ScriptApi;
 using TableItems;
 using Runtime.Script;
 using Runtime.Shared;
+using TableRow = QuickTableControls.TableRow;
 
 namespace Builder
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
+using ApplicationHost = Charting.UserSession;
 using TcTr = com.TalnoNor.Trading;
 using TrCCI = LorbeVik.Cache.Instruments;
 
@@ -1029,7 +1030,7 @@ namespace BuilderPanels
             {
             }
         }
-        public static Indicators.PropertyHelper FindIndicatorModule(string nam, Core2.ApplicationHost quoteListenerController)
+        public static Indicators.PropertyHelper FindIndicatorModule(string nam, ApplicationHost quoteListenerController)
         {
             if (string.IsNullOrEmpty(nam))
             {

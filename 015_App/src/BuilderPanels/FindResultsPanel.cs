@@ -5,6 +5,7 @@ using Charting;
 using Controls2;
 using QuickTableControls;
 using Resources;
+using TableRow = QuickTableControls.TableRow;
 
 namespace BuilderPanels
 {

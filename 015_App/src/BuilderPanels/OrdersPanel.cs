@@ -15,6 +15,7 @@ using RssManagement;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
+using ApplicationHost = Charting.UserSession;
 using AppContext = Core2.AppContext;
 using DataCache = TradeHistory.DataCache2;
 using Order = Instruments2.Order;

@@ -13,6 +13,7 @@ using Runtime.Script;
 using ScriptContainers;
 using ScriptParams;
 using com.TalnoNor.Trading.util;
+using TableRow = QuickTableControls.TableRow;
 
 namespace BuilderPanels
 {

@@ -12,6 +12,7 @@ using Core2;
 using Resources;
 using Widgets;
 using App.Shared;
+using ApplicationHost = Charting.UserSession;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 using static OrderEntry.AdvancedOrderEntry;
 using static Bindings2.ComboBoxHelper;

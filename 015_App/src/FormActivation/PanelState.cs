@@ -15,18 +15,20 @@ namespace FormActivation
         StaticData,
         Opened,
         Active,
-        Enabled,
         Disabled,
         Minimized,
         Expanded,
-        DashBoard,
-        DashBoardMini,
         DockablePanel,
         FramelessDark,
         FramelessLight,
         AlwaysEdit,
         // More panels of a type are open than the server allows: the panel shows no data.
         Throttled,
+        // A panel the user may open shows its content (Ready); one he may not, the not-allowed
+        // text (Disabled).
+        Enabled = Ready,
+        DashBoard = Ready,
+        DashBoardMini = Disabled,
         ACTIVATED = Active,
         ready = Ready
     }

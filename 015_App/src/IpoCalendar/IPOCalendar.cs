@@ -26,9 +26,9 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
         set {
             // Unsubscribe before replacing so the row never stays subscribed to two instruments
             // and never misses a release of the old one.
-            instrument?.UnsubscribeListener(this, Core2.ChartPane.IPOCalendar, Core2.QuoteSubscriptionMode.Default);
+            instrument?.UnsubscribeListener(this, ChartPane.IPOCalendar, QuoteSubscriptionMode.Default);
             instrument = value;
-            instrument?.SubscribeListener(this, Core2.ChartPane.IPOCalendar, Core2.QuoteSubscriptionMode.Default, true);
+            instrument?.SubscribeListener(this, ChartPane.IPOCalendar, QuoteSubscriptionMode.Default, true);
         }
     }
     public double LastPrice => Instrument?.Level1.getLastPrice(Core2.AppContext.AppSession().AccountData.GetAccountManager().GetSelectedAccount(), true) ?? double.NaN;

@@ -18,6 +18,7 @@ using EnumHelper;
 using Exchange2;
 using QuickTableControls;
 using Resources;
+using TableRow = QuickTableControls.TableRow;
 
 namespace IpoCalendar
 {

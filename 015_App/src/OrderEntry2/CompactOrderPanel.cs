@@ -18,7 +18,7 @@ namespace OrderEntry2
     /// Compact single-column panel with position buttons, quick market and quote buttons and
     /// position actions stacked as full-width rows, separated by thin lines.
     /// </summary>
-    public class CompactOrderPanel : NewStyleOrderEntryPanel
+    public partial class CompactOrderPanel : NewStyleOrderEntryPanel
 	{
 		public override PlacedFrom PlacedFrom
 		{

@@ -9,7 +9,7 @@ namespace OrderEntry2
     using Calendar;
     using Localization;
 
-    public class ModifyOrderForm2 : ModifyOrderForm
+    public partial class ModifyOrderForm2 : ModifyOrderForm
     {
         public ModifyOrderForm2(Order order, CacheFilter cancelRequestObject) : 
                 base(order, cancelRequestObject, false)

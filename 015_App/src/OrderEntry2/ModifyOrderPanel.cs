@@ -16,7 +16,7 @@ using AppContext = AppContext2.AppContext;
 
 namespace OrderEntry2
 {
-	public class ModifyOrderPanel : ModifyOrderForm
+	public partial class ModifyOrderPanel : ModifyOrderForm
 	{
 		#region Constructors
 		public ModifyOrderPanel(Order order, CacheFilter cancelRequestObject, bool isByGroup)

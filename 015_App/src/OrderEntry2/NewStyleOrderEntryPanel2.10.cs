@@ -8,7 +8,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 namespace OrderEntry2
 {
     [ControlName("AdvancedOE")]
-    public partial class NewStyleOrderEntryPanel2 : Panels.OrderEntryBase, IQuoteListener, Localization.IPriceEditable, Localization.IInstrumentSelector, Localization.IMultiAccountControl
+    public partial class NewStyleOrderEntryPanel2 : Panels.OrderEntryBase, IQuoteListener
     {
         protected void InitializeComponent2()
         {

@@ -21,7 +21,7 @@ using Ui2;
 namespace OrderEntry2
 {
 	[ControlName("AdvancedOE")]
-	public partial class NewStyleOrderEntryPanel2 : OrderEntryBase, IQuoteListener, IPriceEditable, IOrderSubmitter, ILocalizable
+	public partial class NewStyleOrderEntryPanel2 : OrderEntryBase, IQuoteListener, ILocalizable
 	{
 		private bool showMenu = true;
 		private bool showAccount = true;

@@ -35,7 +35,7 @@ namespace OrderEntry2
     /// </summary>
     [ControlName("AdvancedOE")]
     public partial class NewStyleOrderEntryPanel2 : OrderEntryBase,
-        IQuoteListener, ILocalizable, IPriceEditable, ISettingsProvider
+        IQuoteListener, ILocalizable, QuickTableControls.ISettingsProvider
     {
         #region Overriden Methods
         /// <summary>

@@ -14,7 +14,7 @@ namespace OrderEntry2
     #region Advanced Order Entry - AdvancedOE
 
     [ControlName("AdvancedOE")]
-    public partial class NewStyleOrderEntryPanel2 : Panels.OrderEntryBase, IQuoteListener, Localization.IPriceEditable, Localization.INotifyTabCreated, Localization.IHotKeyable
+    public partial class NewStyleOrderEntryPanel2 : Panels.OrderEntryBase, IQuoteListener
     {
         #region Order State
         public void RefreshOrderState()

@@ -22,7 +22,7 @@ namespace OrderEntry2
     /// Simplified Order Entry Panel.
     /// </summary>
     [ControlName("AdvancedOE")]
-    public partial class NewStyleOrderEntryPanel2 : OrderEntryBase, IQuoteListener, IPriceEditable, ISLTP, IChartPanel
+    public partial class NewStyleOrderEntryPanel2 : OrderEntryBase, IQuoteListener
     {
         #region Logic
 

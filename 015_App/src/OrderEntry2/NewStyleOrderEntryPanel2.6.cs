@@ -19,7 +19,7 @@ using LorbeVik.Cache.Instruments;
 namespace OrderEntry2
 {
     [ControlName("AdvancedOE")]
-    public partial class NewStyleOrderEntryPanel2 : OrderEntryBase, IQuoteListener, IPriceEditable, IThemeChanged, ISelectableAccount
+    public partial class NewStyleOrderEntryPanel2 : OrderEntryBase, IQuoteListener, IThemeChanged
     {
         /// <summary>
         /// The order type is read from the order before the combo, so currentOrderType holds the

@@ -17,7 +17,7 @@ using Ui3;
 namespace OrderEntry2
 {
     [ControlName("AdvancedOE")]
-    public partial class NewStyleOrderEntryPanel2 : Panels.OrderEntryBase, IQuoteListener, IPriceEditable, Localization.IAdvancedTradePanel, Localization.IOrderEntryPanel
+    public partial class NewStyleOrderEntryPanel2 : Panels.OrderEntryBase, IQuoteListener
     {
         /// <summary>
         /// Puts the position amount into the amount field and focuses it.

@@ -13,14 +13,9 @@ namespace OrderEntry2
 	/// Данный входной ордер имеет дополнительные поля, упрощающие работу со стоповыми ордерами.
 	/// </summary>
 	[ControlName("AdvancedOE")]
-	public class NewStyleOrderEntryPanel2 :
+	public partial class NewStyleOrderEntryPanel2 :
 		Panels.OrderEntryBase,
-		IQuoteListener,
-		#region Дополнительный интерфейс:
-		Localization.IPriceEditable,
-		Localization.ICommandWording, // Используемая при пересылке формулировка команды
-		Localization.IAfterSendHandler // 	Дополнительная обработка после отправки ордера
-		#endregion
+		IQuoteListener
 	{
 
 		#region Вспомогательные методы:

@@ -6,7 +6,7 @@ using System.ComponentModel;
 namespace OrderEntry2
 {
 	[global::AppSettings.ControlNameAttribute("AdvancedOE")]
-	public partial class NewStyleOrderEntryPanel2 : global::Panels.OrderEntryBase, global::IQuoteListener, global::Localization.IPriceEditable, global::Localization.IOrderSideEditable, global::Localization.IAccountEditable
+	public partial class NewStyleOrderEntryPanel2 : global::Panels.OrderEntryBase, global::IQuoteListener
 	{
 		/// <summary>
 		/// Builds the panel's controls; InitializeComponent2 must run before layout is suspended,
@@ -20,31 +20,31 @@ namespace OrderEntry2
 			orderTypeList = new global::com.TalnoNor.Trading.controls.AdvancedStyle.InfoCombobox();
 			sellSideCheckBox = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton();
 			buySideCheckBox = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton();
-			amountPanel = new global::AppSettings.AdvancedPanel();
+			amountPanel = new AdvancedPanel();
 			labAmount = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			butSizeSettings = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
-			risksPanel = new global::AppSettings.AdvancedPanel();
-			panelRiskTP = new global::AppSettings.AdvancedPanel();
+			risksPanel = new AdvancedPanel();
+			panelRiskTP = new AdvancedPanel();
 			labTPRisk = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			labTPApprox = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			labTPRiskValue = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			labTPApproxValue = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-			panelRiskSL = new global::AppSettings.AdvancedPanel();
+			panelRiskSL = new AdvancedPanel();
 			labSLRisk = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			labSLApprox = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			labSLApproxValue = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			labSLRiskValue = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-			riskDetailsPanel = new global::AppSettings.AdvancedPanel();
+			riskDetailsPanel = new AdvancedPanel();
 			imageRiskDetailsPanel = new global::AppSettings.ClickableImageBox();
 			placeOrderButton = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton() { IsTradingButton = true };
 			usersLookup = new global::AccountLookup.AdvancedAccountLookup();
 			accountLabel = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			cancelButton = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton() { IsTradingButton = true };
-			separatorPanelSymbol = new global::AppSettings.AdvancedPanel();
-			toAccountPanel = new global::AppSettings.AdvancedPanel();
+			separatorPanelSymbol = new AdvancedPanel();
+			toAccountPanel = new AdvancedPanel();
 			toUsersLookup = new global::AccountLookup.AdvancedAccountLookup();
 			toAccountLabel = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-			cancelPanel = new global::AppSettings.AdvancedPanel();
+			cancelPanel = new AdvancedPanel();
 			labCancelInfo = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			buttonsPanel = new System.Windows.Forms.Panel();
 			panel1 = new System.Windows.Forms.Panel();

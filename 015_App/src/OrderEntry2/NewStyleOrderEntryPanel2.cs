@@ -21,7 +21,7 @@ using Ui3;
 namespace OrderEntry2
 {
 	[ControlName("AdvancedOE")]
-	public partial class NewStyleOrderEntryPanel2 : OrderEntryBase, IQuoteListener, IPriceEditable, IOrderEntryPanelExtension, IUsesQuotationPriceOrLastPrice
+	public partial class NewStyleOrderEntryPanel2 : OrderEntryBase, IQuoteListener
 	{
 		#region Variables
 

@@ -21,7 +21,7 @@ namespace OrderEntry2
     /// price, exchange and title, and narrows product types to those every account in the assigned
     /// group may trade.
     /// </summary>
-    public class NewStyleOrderPanel : NewStyleOrderEntryPanel2
+    public partial class NewStyleOrderPanel : NewStyleOrderEntryPanel2
     {
         public override bool IsMamDisableTrading
         {

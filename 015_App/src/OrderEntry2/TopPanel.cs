@@ -24,7 +24,7 @@ namespace OrderEntry2
     /// order-entry toggles, and option buttons in options mode. Quote events only set a dirty flag;
     /// the grid is redrawn when FlushPendingUpdates is called.
     /// </summary>
-    public class TopPanel :
+    public partial class TopPanel :
                                 UserControl,
                                 IQuoteListener,
                                 Resources.IThemeChangeListener,

@@ -343,7 +343,7 @@ namespace OrderEntry2
 				}
 				// When snapshot panes are configured but none of them is Level 1, the snapshot
 				// strip is hidden.
-				if (instrument.InstrumentDayInfo.HasSnapshotPanes() && instrument.InstrumentDayInfo.GetSnapshotPanes().CountOf(Core2.ChartPane.Level1) == 0)
+				if (instrument.InstrumentDayInfo.HasSnapshotPanes() && instrument.InstrumentDayInfo.GetSnapshotPanes().CountOf(ChartPane.Level1) == 0)
 				{
 					return false;
 				}
@@ -498,20 +498,20 @@ namespace OrderEntry2
 			}
 			// The last known quote is pushed through newQuote right after subscribing, so the
 			// labels fill in without waiting for the next tick from the feed.
-			_orderAccessor?.SubscribeListener(this, Core2.ChartPane.Level1, Core2.QuoteSubscriptionMode.Default, true);
+			_orderAccessor?.SubscribeListener(this, ChartPane.Level1, QuoteSubscriptionMode.Default, true);
 			newQuote(_orderAccessor.GetLastQuote(QuoteValid.Current));
 			// Level 2 book data is only subscribed while the VWAP section is expanded.
 			if (_vwapVisible)
 			{
-				_orderAccessor?.SubscribeListener(this, Core2.ChartPane.Level2, Core2.QuoteSubscriptionMode.Default, true);
+				_orderAccessor?.SubscribeListener(this, ChartPane.Level2, QuoteSubscriptionMode.Default, true);
 			}
 		}
 		private void UnsubscribeOrderUpdate()
 		{
-			_orderAccessor?.UnsubscribeListener(this, Core2.ChartPane.Level1, Core2.QuoteSubscriptionMode.Default);
+			_orderAccessor?.UnsubscribeListener(this, ChartPane.Level1, QuoteSubscriptionMode.Default);
 			if (_vwapVisible)
 			{
-				_orderAccessor?.UnsubscribeListener(this, Core2.ChartPane.Level2, Core2.QuoteSubscriptionMode.Default);
+				_orderAccessor?.UnsubscribeListener(this, ChartPane.Level2, QuoteSubscriptionMode.Default);
 			}
 		}
 		protected override void Dispose(bool disposing)

@@ -106,7 +106,7 @@ namespace Positions
             this.kfa.Height = 34;
             this.kfa.Padding = new global::System.Windows.Forms.Padding(0, 8, 0, 0);
             base.Controls.Add(this.kfa);
-            this.kew = new AccountLookup.AdvancedSymbolLookup(AccountLookup.aza.afab(Data2.InstrumentSortType.BySymbol, null), FeatureToggles.FeatureFlags, Core2.ChartPane.AggressorBalance, null);
+            this.kew = new AccountLookup.AdvancedSymbolLookup(AccountLookup.aza.afab(Data2.InstrumentSortType.BySymbol, null), FeatureToggles.FeatureFlags, ChartPane.AggressorBalance, null);
             this.kew.SymbolChanged += this.OnSymbolChanged;
             this.kew.SetBounds(8, 8, 150, 21);
             this.kfa.Controls.Add(this.kew);
@@ -1705,7 +1705,7 @@ namespace Positions
             {
                 return;
             }
-            instrument.SubscribeListener(this, Core2.ChartPane.NoteMessage, Core2.QuoteSubscriptionMode.Low, true);
+            instrument.SubscribeListener(this, ChartPane.NoteMessage, QuoteSubscriptionMode.Low, true);
         }
 
         private void UnsubscribeNotes()
@@ -1715,7 +1715,7 @@ namespace Positions
             {
                 return;
             }
-            instrument.UnsubscribeListener(this, Core2.ChartPane.NoteMessage, Core2.QuoteSubscriptionMode.Low);
+            instrument.UnsubscribeListener(this, ChartPane.NoteMessage, QuoteSubscriptionMode.Low);
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace Positions
   /// embedded, cannot be closed or detached, and shows its toolbar with multi-row selection.
   /// </summary>
   [ScreenName("AssetBalancesPanel")]
-  public class AssetBalancesPanel : ApplicationPanelBase
+  public partial class AssetBalancesPanel : ApplicationPanelBase
   {
     private ToolStripSeparator usersAdminSeparator;
     private AccountPhoneDealCheckControl phoneDealCheckControl;

@@ -1,9 +1,16 @@
 namespace Positions
 {
+	/// <summary>
+	/// The side of the order book (bids or offers); the depth panels name it DepthSide.
+	/// </summary>
 	internal enum DepthSource
 	{
 		Option0,
-		Option1
+		Option1,
+		Bids = Option0,
+		Offers = Option1,
+		Bid = Bids,
+		Ask = Offers
 	}
 
 	/// <summary>
@@ -12,11 +19,28 @@ namespace Positions
 	public delegate void DepthChangedHandler(object sender, int bidsCount, int asksCount);
 
 	/// <summary>
-	/// Only one member, so every in-range value is Option0.
+	/// How the depth table colours its rows (the market depth panel's colouring method). The
+	/// first five values are in the order of the panel's colouring combo, which stores the value
+	/// as an int; the two whole-row values are older saved settings that load as
+	/// BySourceAndVolumeConditions. The depth table names some of them by what they colour by.
 	/// </summary>
 	public enum DepthMode
 	{
-		Option0
+		Option0,
+		ByPriceLevel = Option0,
+		RelativeToVolume = 1,
+		StepToMaxVolume = 2,
+		ByUpdateTime = 3,
+		SizeHistogram = 4,
+		BySourceAndVolumeConditions = 5,
+		BySourceConditionsWholeRow = 6,
+		ByVolumeConditionsWholeRow = 7,
+		Volume = RelativeToVolume,
+		FixedVolume = StepToMaxVolume,
+		Time = ByUpdateTime,
+		Histogram = SizeHistogram,
+		Source = BySourceAndVolumeConditions,
+		Conditions = BySourceAndVolumeConditions
 	}
 
 	public enum DepthLevel

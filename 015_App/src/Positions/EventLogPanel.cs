@@ -17,7 +17,7 @@ using TableRow = QuickTableControls.TableRow;
 namespace Positions
 {
 	[Controls2.ScreenNameAttribute("EventsPanel")]
-	public class EventLogPanel : ApplicationPanelBase
+	public partial class EventLogPanel : ApplicationPanelBase
 	{
 		public static readonly bool IsWorkspaceRestricted;
 

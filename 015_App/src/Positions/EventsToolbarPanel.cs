@@ -3,7 +3,7 @@ namespace Positions {
 	/// Popup variant of the event log panel shown from a toolbar.
 	/// </summary>
 	[Controls2.ScreenName("EventsToolbarPanel")]
-	public class EventsToolbarPanel:EventLogPanel {
+	public partial class EventsToolbarPanel:EventLogPanel {
 		/// <summary>
 		/// True if it is visible.
 		/// </summary>

@@ -1,3 +1,6 @@
+using DepthSide = Positions.DepthSource;
+using QuickTable = QuickTableControls.QuickTable;
+
 namespace Positions
 {
         using System;

@@ -18,6 +18,8 @@ using LorbeVik.Cache;
 using LorbeVik.Cache.Instruments;
 using Resources;
 
+using DepthSide = Positions.DepthSource;
+
 namespace Positions;
 
 [Controls2.ScreenName("MarketDepthPanel")]

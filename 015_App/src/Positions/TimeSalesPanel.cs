@@ -34,7 +34,7 @@ namespace Positions
     /// Панель ленты сделок (Time &amp; Sales) по выбранному инструменту
     /// </summary>
     [ScreenName("TimeSalesPanel")]
-    public class TimeSalesPanel : ApplicationPanelBase
+    public partial class TimeSalesPanel : ApplicationPanelBase
     {
         #region Локальные переменные
 

@@ -14,6 +14,7 @@ using com.TalnoNor.Trading.util;
 using AccountPerformance;
 using OrderEntry2;
 using Runtime.Shared;
+using ApplicationHost = Charting.UserSession;
 
 namespace ProjectWizard
 {
@@ -221,7 +222,7 @@ namespace ProjectWizard
 
                 File.Copy(projectPath, folder + System.IO.Path.GetFileName(projectPath), true);
 
-                Core2.ApplicationHost.WriteConnectionSettings(folder + "connection.set");
+                ApplicationHost.WriteConnectionSettings(folder + "connection.set");
 
                 // The batch file uses bare file names, so it has to be run from inside the export
                 // folder, where every referenced file is copied.

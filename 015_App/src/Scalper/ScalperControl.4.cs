@@ -304,9 +304,9 @@ namespace Scalper
             chartHost.NeedsRedraw = true;
         }
 
-        private void SubscribeQuotes() => instrument?.SubscribeListener(this, Core2.ChartPane.Quote1, 0, true);
+        private void SubscribeQuotes() => instrument?.SubscribeListener(this, ChartPane.Quote1, 0, true);
 
-        private void UnsubscribeQuotes() => instrument?.UnsubscribeListener(this, Core2.ChartPane.Quote1, 0);
+        private void UnsubscribeQuotes() => instrument?.UnsubscribeListener(this, ChartPane.Quote1, 0);
 
         #region IListener Members
 

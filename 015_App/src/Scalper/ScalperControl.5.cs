@@ -429,7 +429,7 @@ namespace Scalper
                     cumulativeSize = askItem.CumulativeSize;
                     askItem.CumulativeRatio = askItem.CumulativeSize / maxSumInRange;
                     askItem.IsMaxSize = (askItem.Size >= maxSizeAsk);
-                    askItem.BackColor = Level2Panel2.BlendColor(this.ladderSettings.MinVolumeColor, this.ladderSettings.MaxVolumeColor, false, minSizeAsk, ((this.ladderSettings.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue) ? maxSize : maxSizeAsk) - minSizeAsk, askItem.Size);
+                    askItem.BackColor = Level2Panel.GetVolumeColor(this.ladderSettings.MinVolumeColor, this.ladderSettings.MaxVolumeColor, false, minSizeAsk, ((this.ladderSettings.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue) ? maxSize : maxSizeAsk) - minSizeAsk, askItem.Size);
                     askItem.ForeColor = this.ladderSettings.AskForeColor;
                 }
                 else
@@ -504,7 +504,7 @@ namespace Scalper
                     bidCumulativeSize = bidItem.CumulativeSize;
                     bidItem.CumulativeRatio = bidItem.CumulativeSize / maxSumInRange;
                     bidItem.IsMaxSize = (bidItem.Size >= maxSizeBid);
-                    bidItem.BackColor = Level2Panel2.BlendColor(this.ladderSettings.MinVolumeColor, this.ladderSettings.MaxVolumeColor, true, minSizeBid, ((this.ladderSettings.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue) ? maxSize : maxSizeBid) - minSizeBid, bidItem.Size);
+                    bidItem.BackColor = Level2Panel.GetVolumeColor(this.ladderSettings.MinVolumeColor, this.ladderSettings.MaxVolumeColor, true, minSizeBid, ((this.ladderSettings.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue) ? maxSize : maxSizeBid) - minSizeBid, bidItem.Size);
                     bidItem.ForeColor = this.ladderSettings.BidForeColor;
                 }
                 else

@@ -522,7 +522,7 @@ namespace Scalper
 		{
 			if (instrument != null)
 			{
-				instrument.UnsubscribeListener(this, Core2.ChartPane.Scalper, Core2.QuoteSubscriptionMode.Default);
+				instrument.UnsubscribeListener(this, ChartPane.Scalper, QuoteSubscriptionMode.Default);
 			}
 		}
 
@@ -530,7 +530,7 @@ namespace Scalper
 		{
 			if (instrument != null)
 			{
-				instrument.SubscribeListener(this, Core2.ChartPane.Scalper, Core2.QuoteSubscriptionMode.Default, true);
+				instrument.SubscribeListener(this, ChartPane.Scalper, QuoteSubscriptionMode.Default, true);
 			}
 		}
 		public void newQuote(com.TalnoNor.Trading.message.QuoteMessage message)

@@ -14,6 +14,7 @@ using Resources;
 using Accounts;
 using Charting;
 using Core2;
+using TableRow = QuickTableControls.TableRow;
 
 namespace Screens {
 	/// <summary>

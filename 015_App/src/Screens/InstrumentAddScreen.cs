@@ -207,7 +207,7 @@ namespace Screens
         private void InitializeComponent()
         {
             this.instrumentsLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            this.symbolsLookup = new AccountLookup.AdvancedSymbolLookup(null, Core2.ChartPane.InstrumentLookup, null);
+            this.symbolsLookup = new AccountLookup.AdvancedSymbolLookup(null, ChartPane.InstrumentLookup, null);
             this.SuspendLayout();
             // 
             // instrumentsLabel

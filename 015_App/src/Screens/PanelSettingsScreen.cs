@@ -27,6 +27,8 @@ using Resources;
 using RssManagement;
 using TableAlerts;
 using TableItems;
+using TableRow = QuickTableControls.TableRow;
+using ApplicationHost = Charting.UserSession;
 
 namespace Screens
 {

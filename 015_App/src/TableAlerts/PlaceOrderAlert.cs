@@ -6,7 +6,6 @@ using System.Xml;
 using Alert = OrderTypes.Alert;
 using AppContext = Core2.AppContext;
 using CachedInstrument = Instruments2.CachedInstrument;
-using ChartPane = Core2.ChartPane;
 using InstrumentCache = Resources.InstrumentCache;
 using InstrumentFormatter = Instruments2.InstrumentFormatter;
 using IQuoteListener = App.Alerts.IQuoteListener;

@@ -210,7 +210,6 @@ namespace ChartStyles
         public int[] DisabledItems { get; set; }
         public int[] showForSeries { get; set; }
         public bool ConditionalProp { get; set; }
-        public bool ConditionalPropObject { get; set; }
         public bool condition { get; set; }
         public bool HasDependents { get; set; }
         public bool EditorDesigner { get; set; }
@@ -252,6 +251,7 @@ namespace ChartStyles
         public object VisibleWhen { get { return CompareValue; } set { CompareValue = value; } }
         public object VisibleForValues { get { return CompareValue; } set { CompareValue = value; } }
         public object __nd608bf9d82fc7a01f64ebe2d { get { return CompareValue; } set { CompareValue = value; } }
+        public object ConditionalPropObject { get { return CompareValue; } set { CompareValue = value; } }
 
         #endregion
 
@@ -279,6 +279,7 @@ namespace ChartStyles
         public void SetDoubleMaxValue(double value) { MaxValue = value; }
         public void __n31f7d6dbb5b94618597bff55(double value) { MaxValue = value; }
         public void SetDoubleLimits(double min, double max) { MinValue = min; MaxValue = max; }
+        public void SetDoubleLimits(double min) { MinValue = min; }
         public void SetIncrement(double value) { Increment = value; }
         public void SetStep(double value) { Increment = value; }
         public void SetDoubleStep(double value) { Increment = value; }

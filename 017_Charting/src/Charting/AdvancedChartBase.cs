@@ -855,6 +855,12 @@ namespace Charting
         protected Point mouseLocation;
         protected double mouseValueX;
         protected double mouseValueY;
+
+        /// <summary>
+        /// The time and the value under the mouse in the window it is over (HitTestMouse).
+        /// </summary>
+        public double HoverValueX => mouseValueX;
+        public double HoverValueY => mouseValueY;
         protected bool isMouseInside;
         protected bool m_bCalculateProcessing;
         protected ChartTooltip tooltip;

@@ -8,7 +8,9 @@ using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.util;
-using ChartDataType = com.TalnoNor.Trading.cash.ChartDataType;
+using ChartDataType = Charting.SeriesDataKind;
+using BarData = Charting.BarInfo;
+using CashSettings = Charting.CashItemSettings;
 
 namespace Charting
 {
@@ -765,8 +767,8 @@ namespace Charting
             gr.SmoothingMode = SmoothingMode.HighQuality;
             // Smoothed curve and dot drawing is used here. Otherwise the plain bid/ask (or last
             // price) polylines are drawn.
-            if (advancedChart.CurrentTimeFrame.Options.ChartDataType == ChartDataType.Intraday ||
-                ((advancedChart.CurrentTimeFrame.Options.ChartDataType == ChartDataType.UnfixedInterval && (int)drawingType != 0) || period != 0))
+            if (advancedChart.CurrentTimeFrame.GetSeriesDataKind() == ChartDataType.Intraday ||
+                ((advancedChart.CurrentTimeFrame.GetSeriesDataKind() == ChartDataType.UnfixedInterval && (int)drawingType != 0) || period != 0))
             {
                 // A curve needs at least two points, while dots can be drawn from a single point.
                 var drawingDotWidth = drawingType == AdvancedChartDrawingType.Dot || drawingType == AdvancedChartDrawingType.DotLine ? 1 : 2;
@@ -1366,7 +1368,7 @@ namespace Charting
                     }
 
                     Pen pen = GetBorderPen(cluster, price);
-                    if (pen != null && settings.VolumeOptions.GetMode() == VolumeMode.OnlyDelta)
+                    if (pen != null && settings.VolumeOptions.GetMode() == VolumeMode.Delta)
                     {
                         gr.DrawRectangle(pen, left + 1, boxTop, barW - (int)pen.Width - 1, boxHeight - (int)pen.Width);
                     }
@@ -1410,7 +1412,7 @@ namespace Charting
 
         private ChartStyles.ClusterBrush GetTextBrush(BarData.PriceCluster cluster, double price)
         {
-            if (this.settings.VolumeOptions.GetMode() == VolumeMode.OnlyDelta)
+            if (this.settings.VolumeOptions.GetMode() == VolumeMode.Delta)
             {
                 return this.clusterFontBrush;
             }
@@ -1431,7 +1433,7 @@ namespace Charting
         /// </summary>
         private ChartStyles.ClusterBrush GetBackBrush(BarData.PriceCluster cluster, double price, ClusterColorScheme colorScheme)
         {
-            if (this.settings.VolumeOptions.GetMode() == VolumeMode.OnlyDelta)
+            if (this.settings.VolumeOptions.GetMode() == VolumeMode.Delta)
             {
                 if (cluster.StrongBuyPrices != null && cluster.StrongBuyPrices.Contains(price))
                 {
@@ -1525,7 +1527,7 @@ namespace Charting
 
         private Pen GetBorderPen(BarData.PriceCluster cluster, double price)
         {
-            if (this.highlightMax && (this.settings.VolumeOptions.GetMode() == VolumeMode.OnlyDelta && cluster.MaxDeltaPrices != null && cluster.MaxDeltaPrices.Contains(price)))
+            if (this.highlightMax && (this.settings.VolumeOptions.GetMode() == VolumeMode.Delta && cluster.MaxDeltaPrices != null && cluster.MaxDeltaPrices.Contains(price)))
             {
                 return maxDeltaBorderPen;
             }
@@ -2045,14 +2047,14 @@ namespace Charting
 
             if (prop == ChartPropertyKind.chart_barsColor)
             {
-                switch (historyItem.GetChartDataType())
+                switch (historyItem.GetSeriesDataKind())
                 {
                     case ChartDataType.Interval:
                         result.AddRange(new int[] { 2, 3, 4 });
                         break;
                     case ChartDataType.Intraday:
                     case ChartDataType.UnfixedInterval:
-                        result.AddRange(new int[] { 3, 4, historyItem.GetChartDataType() == ChartDataType.Intraday ? 12 : 11 });
+                        result.AddRange(new int[] { 3, 4, historyItem.GetSeriesDataKind() == ChartDataType.Intraday ? 12 : 11 });
                         break;
                     case ChartDataType.Tick:
                     case ChartDataType.TicFromTime:
@@ -2063,14 +2065,14 @@ namespace Charting
             }
             else if (prop == ChartPropertyKind.chart_wickColor)
             {
-                switch (historyItem.GetChartDataType())
+                switch (historyItem.GetSeriesDataKind())
                 {
                     case ChartDataType.Interval:
                         result.AddRange(new int[] { 1, 2 });
                         break;
                     case ChartDataType.Intraday:
                     case ChartDataType.UnfixedInterval:
-                        result.AddRange(new int[] { historyItem.GetChartDataType() == ChartDataType.Intraday ? 12 : 11 });
+                        result.AddRange(new int[] { historyItem.GetSeriesDataKind() == ChartDataType.Intraday ? 12 : 11 });
                         break;
                     case ChartDataType.Range:
                         result.AddRange(new int[] { 10 });
@@ -2086,7 +2088,7 @@ namespace Charting
             }
             else if (prop == ChartPropertyKind.chart_bodyColor)
             {
-                switch (historyItem.GetChartDataType())
+                switch (historyItem.GetSeriesDataKind())
                 {
                     case ChartDataType.Interval:
                         result.AddRange(new int[] { 2 });
@@ -2104,11 +2106,11 @@ namespace Charting
             }
             else if (prop == ChartPropertyKind.chart_dojiColor)
             {
-                switch (historyItem.GetChartDataType())
+                switch (historyItem.GetSeriesDataKind())
                 {
                     case ChartDataType.Interval:
                         {
-                            if (historyItem.GetSelectionKind() == TimeIntervalUtils.SelectionKind.TimeTick)
+                            if (historyItem.GetSelectionKind() == SelectionKind.TimeTick)
                             {
                                 result.AddRange(new int[] { 13 });
                             }
@@ -2126,10 +2128,10 @@ namespace Charting
             }
             else if (prop == ChartPropertyKind.chart_solidPriceColor)
             {
-                var chartOption = historyItem.GetChartDataType();
+                var chartOption = historyItem.GetSeriesDataKind();
                 if (chartOption == ChartDataType.Interval || chartOption == ChartDataType.Intraday || chartOption == ChartDataType.UnfixedInterval)
                 {
-                    if (historyItem.GetChartDataType() != ChartDataType.Interval ||
+                    if (historyItem.GetSeriesDataKind() != ChartDataType.Interval ||
                         historyItem.GetPeriod() != 0)
                     {
                         result.AddRange(new int[] { 0, 6 });
@@ -2138,7 +2140,7 @@ namespace Charting
             }
             else if (prop == ChartPropertyKind.chart_lastPriceLineColor)
             {
-                var chartOption = historyItem.GetChartDataType();
+                var chartOption = historyItem.GetSeriesDataKind();
                 if (chartOption == ChartDataType.Interval || chartOption == ChartDataType.Intraday || chartOption == ChartDataType.UnfixedInterval)
                 {
                     result.AddRange(new int[] { 6 });
@@ -2147,7 +2149,7 @@ namespace Charting
             else if (prop == ChartPropertyKind.chart_BidLineColor || prop == ChartPropertyKind.chart_AskLineColor)
             {
                 if (historyItem.GetPeriod() == 0 &&
-                    historyItem.GetChartDataType() == ChartDataType.Interval)
+                    historyItem.GetSeriesDataKind() == ChartDataType.Interval)
                 {
                     result.AddRange(new int[] { 2 });
                     var instrument = advancedChart.CurrentInstrument;
@@ -2162,7 +2164,7 @@ namespace Charting
             else if (prop == ChartPropertyKind.chart_forestLatestPeriodLineColor)
             {
                 if (historyItem.GetPeriod() == 0 &&
-                    historyItem.GetChartDataType() == ChartDataType.Interval)
+                    historyItem.GetSeriesDataKind() == ChartDataType.Interval)
                 {
                     result.AddRange(new int[] { 3 });
                     if (advancedChart.CurrentInstrument != null && advancedChart.CurrentInstrument.DefaultChartHistoryType == 4)
@@ -2233,7 +2235,7 @@ namespace Charting
 
                         if (collection != null && collection.Count > 0)
                         {
-                            if (collection.Contains(VolumeMode.Source) || collection.Contains(VolumeMode.Similar) || collection.Contains(VolumeMode.Joint))
+                            if (collection.Contains(VolumeMode.DeltaPercent) || collection.Contains(VolumeMode.LevelDeltaPercent) || collection.Contains(VolumeMode.BuySell))
                             {
                                 obj = new ChartStyles.PropertyItem("property.Cluster.ShowOnlySimilarDelta", this.settings.ShowOnlySimilarDelta, 4, type);
                                 obj.CategoryType = 4;
@@ -2248,7 +2250,7 @@ namespace Charting
 
                     if (this.settings.VolumeOptions != null)
                     {
-                        obj.PropertySubPropNames = new List<string> { this.settings.VolumeOptions.GetMode() == VolumeMode.OnlyDelta ? "property.Cluster.BorderBuySellMaxValue.Colors" : "property.Cluster.HighlightMax.Colors" };
+                        obj.PropertySubPropNames = new List<string> { this.settings.VolumeOptions.GetMode() == VolumeMode.Delta ? "property.Cluster.BorderBuySellMaxValue.Colors" : "property.Cluster.HighlightMax.Colors" };
                     }
 
                     properities.Add(obj);
@@ -2256,7 +2258,7 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.Cluster.HighlightMax.Colors", new global::Charting.ColorPair(this.maxTextBrush.GetColor(), this.maxBackBrush.GetColor()), 183, type);
                     obj.CategoryType = 8;
                     obj.ConditionalPropObject = true;
-                    obj.ConditionalProp = this.highlightMax && this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() != VolumeMode.OnlyDelta;
+                    obj.ConditionalProp = this.highlightMax && this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() != VolumeMode.Delta;
                     properities.Add(obj);
 
                     var rodName = "property.Cluster.BorderBuySellMaxValue.Colors";
@@ -2266,7 +2268,7 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem(rodName, rodPair, 183, type);
                     obj.CategoryType = 9;
                     obj.ConditionalPropObject = true;
-                    obj.ConditionalProp = this.highlightMax && this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.OnlyDelta;
+                    obj.ConditionalProp = this.highlightMax && this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
                     properities.Add(obj);
 
                     string clusterName = "property.Cluster.ClusterUpDownColors";
@@ -2296,7 +2298,7 @@ namespace Charting
                     };
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                     obj.PropertySubPropNames = new List<string> { "property.Cluster.ColorScheme.Color", "property.Cluster.ColorScheme.ByDelta.Colors" };
-                    obj.Enabled = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() != VolumeMode.OnlyDelta;
+                    obj.Enabled = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() != VolumeMode.Delta;
                     properities.Add(obj);
 
                     string colorComboName = "property.Cluster.ColorScheme.ByDelta.Colors";
@@ -2339,7 +2341,7 @@ namespace Charting
                     fromNow.SetFirstText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(PairColorSelectName, fromNow, 183, type);
                     obj.CategoryType = 25;
-                    obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.OnlyDelta;
+                    obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
                     properities.Add(obj);
 
                     string strongSellNanme = "property.Cluster.StrongSell.Colors";
@@ -2348,7 +2350,7 @@ namespace Charting
                     fromNow2.SetFirstText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(strongSellNanme, fromNow2, 183, type);
                     obj.CategoryType = 26;
-                    obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.OnlyDelta;
+                    obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
                     properities.Add(obj);
 
                     string neutralNanme = "property.Cluster.Neutral.Colors";
@@ -2357,7 +2359,7 @@ namespace Charting
                     fromNow3.SetFirstText(useBodyColorText);
                     obj = new ChartStyles.PropertyItem(neutralNanme, fromNow3, 183, type);
                     obj.CategoryType = 27;
-                    obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.OnlyDelta;
+                    obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() == VolumeMode.Delta;
                     properities.Add(obj);
 
                     type = drawingType == AdvancedChartDrawingType.Profile ? "property.Data Style" : "property.hidden";
@@ -2894,12 +2896,16 @@ namespace Charting
         /// </summary>
         public void ResetColorScheme()
         {
-            if (this.settings.VolumeOptions.GetMode() == VolumeMode.OnlyDelta)
+            if (this.settings.VolumeOptions.GetMode() == VolumeMode.Delta)
             {
                 colorScheme = ClusterColorScheme.NoSchema;
             }
         }
 
+        public CashItemSettings Settings { get => settings; set => settings = value; }
+        protected internal AdvancedChartControl advancedChart;
+        protected internal ClusterColorScheme colorScheme;
+        protected internal CashItemSettings settings;
         #region Fields the code above uses
 
         protected internal Pen askLinePen;

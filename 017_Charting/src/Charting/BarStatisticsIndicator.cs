@@ -125,7 +125,7 @@ namespace Charting
                     CancelCalculation();
                 }
                 catch { }
-                if (TimeIntervalUtils.BarStatisticsData.IsEmpty(cashItem, false))
+                if (BarStatisticsData.IsEmpty(cashItem, false))
                     calculatingTask = AppHost.ThreadPoolHost.Run(new WaitCallback(Calculate));
             }
 
@@ -155,11 +155,11 @@ namespace Charting
                 {
                     if (data.GetCollection() != null)
                     {
-                        tableSettings = ((ChartStyles.CalculatorCatalog)data.GetCollection().GetCatalog()).GetByDescription(cashItem.GetDescription());
+                        tableSettings = ((CalculatorCatalog)data.GetCollection().GetCatalog()).GetByDescription(cashItem.GetDescription());
                     }
                     else
                     {
-                        tableSettings = ((ChartStyles.CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(cashItem.GetDescription());
+                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(cashItem.GetDescription());
                     }
                 }
             }
@@ -352,7 +352,7 @@ namespace Charting
                 {
                     int index = serie.GetIndex(window.LastVisibleBar - i, CompareMode.Exact);
                     Charting3.BaseInterval interval = cashItem.GetInterval(index);
-                    TimeIntervalUtils.BarStatisticsData info;
+                    BarStatisticsData info;
                     if (interval == null || skipCalculations)
                         info = null;
                     else
@@ -420,7 +420,7 @@ namespace Charting
         /// Draws one bar's column of visible rows, top to bottom in modeList order, and returns how
         /// many rows it drew. When info is null only the grid cell is drawn.
         /// </summary>
-        int DrawRow(Graphics gr, ChartWindow window, TimeIntervalUtils.BarStatisticsData info, Rectangle clientRect, float x, float width, float height, ChartSeries2 tableIndicator)
+        int DrawRow(Graphics gr, ChartWindow window, BarStatisticsData info, Rectangle clientRect, float x, float width, float height, ChartSeries2 tableIndicator)
         {
             int rowDrawed = 0;
             RectangleF cellRect = new RectangleF(x, 0, width, height);
@@ -484,7 +484,7 @@ namespace Charting
             return "...";
         }
 
-        CellDrawInfo GetCalculatedVolumeValue(TimeIntervalUtils.BarStatisticsData info, VolumeMode mode, Graphics gr, float cellWidth, ChartSeries2 tableIndicator)
+        CellDrawInfo GetCalculatedVolumeValue(BarStatisticsData info, VolumeMode mode, Graphics gr, float cellWidth, ChartSeries2 tableIndicator)
         {
             CellDrawInfo arb = new CellDrawInfo();
             double value = 0;
@@ -633,7 +633,7 @@ namespace Charting
                 return;
 
             double value = 0;
-            TimeIntervalUtils.BarStatisticsData info = bi.Info;
+            BarStatisticsData info = bi.Info;
             if (info != null)
             {
                 // Every enum value is visited, not just the visible rows, so the ranges are

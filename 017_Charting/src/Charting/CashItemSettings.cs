@@ -1,46 +1,222 @@
+using System.Collections.Generic;
+using Charting3;
+using com.TalnoNor.Trading.cash;
+using com.TalnoNor.Trading.util;
+using Trading.Orders;
+
 namespace Charting
 {
+    /// <summary>
+    /// The settings of the chart's main series (AdvancedChartControl.ScaleSettings, handed to the
+    /// series, the main renderer and the volume studies): the price scale and its converters, the
+    /// volume shown, the cluster and market profile options. The cluster study options come from
+    /// the study of the chart's current time frame (a ClusterAnalysis).
+    /// </summary>
     public class CashItemSettings
     {
+        /// <summary>
+        /// How a profile marks its point of control.
+        /// </summary>
+        public enum PointOfControlType
+        {
+            None = 0,
+            Marker = 1,
+            Line = 2,
+        }
 
-        #region Fields
+        /// <summary>
+        /// How a profile shows its value area.
+        /// </summary>
+        public enum ValueAreaType
+        {
+            None = 0,
+            Vertical = 1,
+            Horizontal = 2,
+            ToNextProfile = 3,
+        }
 
-        public bool AllLargeVolumePriceLevel { get; set; }
-        public bool GetCellData { get; set; }
-        protected internal static bool isOptionEnabled;
-        public bool IsProfileLoadMode { get; set; }
-        public double ProfilePipSizeInCurrency { get; set; }
-        public bool ShowWeekSeparators { get; set; }
-        public static bool VolumeDotsWhenVolumeLoadingLimited { get; set; }
+        /// <summary>
+        /// How the letters of a profile are coloured: one colour, by the sign of the bar's delta or
+        /// direction (for the profile, each level or each letter), or by volume. The volume, delta
+        /// and bid/ask colouring of plain bars follows.
+        /// </summary>
+        public enum ProfileColoringType
+        {
+            Single = 0,
+            DeltaProfile = 1,
+            DeltaPrice = 2,
+            DeltaBars = 3,
+            UpdownProfile = 4,
+            UpdownBars = 5,
+            VolumePrice = 6,
+            VolumeBars = 7,
+            Volume = 8,
+            Delta = 9,
+            BidAsk = 10,
+
+            BarDelta = DeltaProfile,
+            LevelDelta = DeltaPrice,
+            CellDelta = DeltaBars,
+            BarDirection = UpdownProfile,
+            CellDirection = UpdownBars,
+            LevelVolume = VolumePrice,
+            CellVolume = VolumeBars,
+        }
+
+        public CashItemSettings()
+        {
+            LogScale = new LogConverter();
+            InverseLogScale = new InverseLogConverter();
+            RelativeScale = new PercentConverter();
+            ValuePercent = 70;
+            ShowLetters = true;
+            PriceStep = 1;
+        }
+
+        public CashItemSettings(ChartSettings model)
+            : this()
+        {
+            Model = model;
+        }
+
+        /// <summary>
+        /// The chart model the settings belong to; its current time frame carries the cluster
+        /// study.
+        /// </summary>
+        public ChartSettings Model { get; set; }
+
+        /// <summary>
+        /// A copy for another series (the preview, a cloned series): the converters are copied,
+        /// so a new reference price does not move this series' scale.
+        /// </summary>
+        public CashItemSettings Clone()
+        {
+            CashItemSettings copy = (CashItemSettings)MemberwiseClone();
+            copy.LogScale = new LogConverter { Reference = LogScale.Reference, LogBase = LogScale.LogBase };
+            copy.InverseLogScale = new InverseLogConverter { Reference = InverseLogScale.Reference, LogBase = InverseLogScale.LogBase };
+            copy.RelativeScale = new PercentConverter { Reference = RelativeScale.Reference };
+            return copy;
+        }
+
+        #region price scale
+
+        public DataMode ScaleType { get; set; }
+        public DataMode SeriesDataType { get; set; }
+        public DataMode Mode { get => ScaleType; set => ScaleType = value; }
+        public DataMode PriceScaleMode { get => ScaleType; set => ScaleType = value; }
+        public DataMode PriceMode { get => ScaleType; set => ScaleType = value; }
+        public DataMode mode { get => ScaleType; set => ScaleType = value; }
+        public DataMode SourceMode { get => SeriesDataType; set => SeriesDataType = value; }
+        public RelativeCalcType RelativeCalculation { get; set; }
+
+        /// <summary>
+        /// The logarithmic, inverse logarithmic and percent scales, relative to the reference
+        /// price (RelativeCalculation).
+        /// </summary>
+        public LogConverter LogScale { get; set; }
+        public PercentConverter RelativeScale { get; set; }
+        public InverseLogConverter InverseLogScale { get; set; }
+        /// <summary>
+        /// The converter of the current scale type (null for the plain price scale).
+        /// </summary>
+        public ValueConverter ActiveConverter
+        {
+            get
+            {
+                switch (ScaleType)
+                {
+                    case DataMode.Logarithmic: return LogScale;
+                    case DataMode.InverseLogarithmic: return InverseLogScale;
+                    case DataMode.Relative: return RelativeScale;
+                    default: return null;
+                }
+            }
+        }
+
+        public LogConverter LogConverter => LogScale;
+        public PercentConverter PercentConverter => RelativeScale;
+        public PercentConverter RelativeConverter => RelativeScale;
+        public PercentConverter PercentCalculator => RelativeScale;
+
+        public PercentConverter BidPriceToComplexProfile => RelativeScale;
+        public LogConverter AskBidMiddlePriceInProfile => LogScale;
+
+        /// <summary>
+        /// Which price the relative and logarithmic scales are measured from.
+        /// </summary>
+        public RelativeCalcType BidAskSelectModeInProfile { get => RelativeCalculation; set => RelativeCalculation = value; }
 
         #endregion
 
-        #region Fields
+        #region volume
 
+        public VolumeMode VolumeMode { get; set; }
+        public VolumeMode RawVolumeColoringMode { get; set; }
+        public bool UseTicksData { get; set; }
+        public bool DrawTicks { get; set; }
+        public bool EnableVolHistDrawer { get; set; }
+        public double CustomVolumeAmount { get; set; }
         public double CustomBuyAmount { get; set; }
         public double CustomSellAmount { get; set; }
         public double CustomTotalAmount { get; set; }
-        public bool DrawTicks { get; set; }
-        public bool EnableVolHistDrawer { get; set; }
-        public com.TalnoNor.Trading.cash.VolumeMode RawVolumeColoringMode { get; set; }
-        public DataMode SeriesDataType { get; set; }
-
-        #endregion
-
-        #region Fields
-
-        public double CustomVolumeAmount { get; set; }
-        public DataMode ScaleType { get; set; }
+        public PriceType VolumePriceType { get; set; }
+        public bool ItemBarVolumeLoadingLimited { get; set; }
+        public static bool VolumeDotsWhenVolumeLoadingLimited { get; set; }
+        public int ArchiveInterval { get; set; }
+        public bool IsProfileLoadMode { get; set; }
+        public IInstrument Instrument { get; set; }
         public bool ShowColoring { get; set; }
         public bool ShowProfile { get; set; }
-        public bool UseTicksData { get; set; }
-        public com.TalnoNor.Trading.cash.VolumeMode VolumeMode { get; set; }
+        public bool ShowWeekSeparators { get; set; }
+        public bool AllLargeVolumePriceLevel { get; set; }
+        public bool GetCellData { get; set; }
+        protected internal static bool isOptionEnabled;
 
         #endregion
 
-        #region Fields the code above uses
+        #region clusters
 
-        public DataMode DataMode { get; set; }
+        /// <summary>
+        /// The cluster study of the current time frame: its main volume mode, the extra modes and
+        /// the imbalance filters. Null when the chart shows no clusters.
+        /// </summary>
+        public ClusterAnalysis VolumeOptions => Model?.CurrentSelection?.Mode as ClusterAnalysis;
+        public ClusterAnalysis CurrentProfileSettings => VolumeOptions;
+
+        public double PriceStep { get; set; }
+        public PriceStepMode StepMode { get; set; }
+        public double CustomStep { get; set; }
+        public bool ShowValueFilter { get; set; }
+        public ComparingSymbols FilterOperator { get; set; }
+        public double FilterValue { get; set; }
+        public bool ShowOnlySimilarDelta { get; set; }
+        public double ClusterRowPriceHeight { get; set; }
+
+        #endregion
+
+        #region market profile
+
+        public PointOfControlType PointOfControl { get; set; }
+        public PointOfControlType HighlightModeInLevel { get => PointOfControl; set => PointOfControl = value; }
+        public ValueAreaType ValueArea { get; set; }
+        public ValueAreaType DOTModeInLevel { get => ValueArea; set => ValueArea = value; }
+        public int ValuePercent { get; set; }
+        public double DOTProfilePeriodsPercentageInLevel => ValuePercent;
+        public ProfileColoringType ColoringType { get; set; }
+        public ProfileColoringType ProfileColoring { get => ColoringType; set => ColoringType = value; }
+        public bool ShowLetters { get; set; }
+        public bool ShowSingles { get; set; }
+        public double ProfileRowPriceHeight { get; set; }
+        public bool UseGapsInProfileMode { get; set; }
+        public bool ShowSummaryVolumeInProfile { get; set; }
+        public ComparingSymbols SumProfileCaptionComparingSymbol { get; set; }
+        public double SumProfileCaptionValue { get; set; }
+        public bool GradientVerticalVolumesWithoutZeroCross { get; set; }
+        public ProfilePipSizeModes ProfilePipSizeMode { get; set; }
+        public double CustomPipSize { get; set; }
+        public double ProfilePipSizeInCurrency { get; set; }
+        public double CustomProfilePipSizeInCurrency { get => ProfilePipSizeInCurrency; set => ProfilePipSizeInCurrency = value; }
+        public double LastCalculatedProfilePipSize { get; set; }
 
         #endregion
     }

@@ -12,6 +12,10 @@ using CashItem = Charting3.ChartHost;
 using ConversionOptions = global::Charting.RenderSettings;
 using BarItem = Charting3.BaseInterval;
 using ChartSelection = Charting3.TimeFrameInfo;
+using DepthLevelListChangedHandler = Charting3.HistoryBackupedModified;
+using ProfileSettings = Charting3.ClusterAnalysis;
+using BidAskSelectModeInProfile = Charting.RelativeCalcType;
+using CustomTimeFrame = Charting3.ProfileAnalysis;
 
 namespace Charting
 {
@@ -45,22 +49,22 @@ namespace Charting
                 }
                 if (this.CashItem_self != null)
                 {
-                    this.IntervalSizeInTicks = BarItem.GetIntervalInTicks(this.CashItem_self.GetTimeFrame());
+                    this.IntervalSizeInTicks = BarItem.GetIntervalInTicks(this.CashItem_self.GetPeriod());
                     this.BarSizeInTicks = GetBarSizeInTicks(this.CashItem_self);
                     // Server-provided bar intervals are used for tick data, non-time charts and
                     // periods that are multiples of 2011.
-                    this.useBarsIntervalFromServer = this.IntervalSizeInTicks == 0L || this.CashItem_self.ChartDataType != ChartDataType.CHART_TIME_BARS || this.CashItem_self.GetTimeFrame() % 2011 == 0;
-                    this.isMonthBasedInterval = !this.useBarsIntervalFromServer && this.CashItem_self.GetTimeFrame() >= 1440 && this.CashItem_self.GetTimeFrame() % 10093 != 0;
+                    this.useBarsIntervalFromServer = this.IntervalSizeInTicks == 0L || this.CashItem_self.ChartDataType != ChartDataType.Default || this.CashItem_self.GetPeriod() % 2011 == 0;
+                    this.isMonthBasedInterval = !this.useBarsIntervalFromServer && this.CashItem_self.GetPeriod() >= 1440 && this.CashItem_self.GetPeriod() % 10093 != 0;
                     this.RecalcIndices();
                 }
-                if (this.CashItem_self == null || this.CashItem_self.GetTimeFrame() == 0)
+                if (this.CashItem_self == null || this.CashItem_self.GetPeriod() == 0)
                 {
                     this.maxSupportedIntervalsPerBar = 1.0;
                     return;
                 }
                 // maxSupportedIntervalsPerBar is the timeframe in ticks. For example, 5 * 60 *
                 // ticksPerSecond.
-                this.maxSupportedIntervalsPerBar = value.GetTimeFrame() * 60 * Utils.ticksPerSecond;
+                this.maxSupportedIntervalsPerBar = value.GetPeriod() * 60 * Utils.ticksPerSecond;
             }
         }
         public override int Count
@@ -147,7 +151,7 @@ namespace Charting
                 int num6 = 0;
                 Account account = CashItem_self.GetAccount();
                 Instrument instrument = CashItem_self.GetInstrument();
-                bool isCFD = !CashItem_self.CacheRoute.IsFutureSymbolType();
+                bool isCFD = instrument != null && instrument.IsCfd;
                 PrefixBar prefixBar = null;
                 // Prefix bars are placed before the first real bar. Their times come from
                 // FirstBarTime and BarSizeInTicks.
@@ -183,7 +187,7 @@ namespace Charting
                                     // With gaps enabled, a short gap (fewer bars than one day or
                                     // month holds) is filled with synthetic bars. A longer gap
                                     // becomes a zero-width gap range instead.
-                                    int numNeededBarsInBetween = lastInterval.GetNumNeededBarsInBetween(cachedInt.LeftTime, 0, CashItem_self.GetTimeFrame(), account, instrument, isCFD);
+                                    int numNeededBarsInBetween = lastInterval.GetNumNeededBarsInBetween(cachedInt.LeftTime, 0, CashItem_self.GetPeriod(), account, instrument, isCFD);
                                     bool flag2 = true;
                                     if ((numNeededBarsInBetween < intervalsPerBarCount) || !flag2)
                                     {
@@ -327,7 +331,7 @@ namespace Charting
                 int num5 = 0;
                 Account account = CashItem_self.GetAccount();
                 Instrument instrument = CashItem_self.GetInstrument();
-                bool isCFD = !CashItem_self.CacheRoute.IsFutureSymbolType();
+                bool isCFD = instrument != null && instrument.IsCfd;
                 if (Profiles.Count > 0)
                 {
                     // Continues bar numbering after the last existing range.
@@ -347,7 +351,7 @@ namespace Charting
                     num = cachedInt.RightTicks;
                     if (intervalInfo != null && intervalInfo.RightTicks < cachedInt.LeftTicks)
                     {
-                        int numNeededBarsInBetween = intervalInfo.GetNumNeededBarsInBetween(cachedInt.LeftTime, 0, CashItem_self.GetTimeFrame(), account, instrument, isCFD);
+                        int numNeededBarsInBetween = intervalInfo.GetNumNeededBarsInBetween(cachedInt.LeftTime, 0, CashItem_self.GetPeriod(), account, instrument, isCFD);
                         bool flag2 = true;
                         if ((numNeededBarsInBetween < intervalsPerBarCount) || !flag2)
                         {
@@ -665,7 +669,7 @@ namespace Charting
             {
                 return 0;
             }
-            int timeFrame = cashItem.GetTimeFrame();
+            int timeFrame = cashItem.GetPeriod();
             if (timeFrame > 0)
             {
                 if (timeFrame < 1440)
@@ -690,7 +694,7 @@ namespace Charting
             try
             {
                 int period = CashItem_self != null ? CashItem_self.Period : 1;
-                ChartDataType dataType = CashItem_self != null ? CashItem_self.ChartDataType : ChartDataType.CHART_TIME_BARS;
+                ChartDataType dataType = CashItem_self != null ? CashItem_self.ChartDataType : ChartDataType.Default;
                 BarStatisticsData volumeInfo = period == 0 ? new BarStatisticsData() : null;
                 BarInfoList barInfos = new BarInfoList();
                 bool weekChanged = false;
@@ -757,15 +761,15 @@ namespace Charting
                         {
                             barInfo.Time = BarsTime + (barIndex - barsIndices.Count) * BarSizeInTicks;
                         }
-                        if (period == 0 && dataType == ChartDataType.CHART_TIME_BARS)
+                        if (period == 0 && dataType == ChartDataType.Default)
                         {
                             barInfo.Open = GetValue(barIndex, 1);
                             barInfo.Close = GetValue(barIndex, 2);
                             barInfo.Volume = GetVolumeValue(barIndex);
-                            if (settings != null && settings.VolumeMode == VolumeMode.AskBidVolume)
+                            if (settings != null && settings.VolumeMode == VolumeMode.BuySell)
                             {
-                                barInfo.AskVolume = GetVolumeOfMode(barIndex, VolumeMode.AskVolume);
-                                barInfo.BidVolume = GetVolumeOfMode(barIndex, VolumeMode.BidVolume);
+                                barInfo.AskVolume = GetVolumeOfMode(barIndex, VolumeMode.BuyVolume);
+                                barInfo.BidVolume = GetVolumeOfMode(barIndex, VolumeMode.SellVolume);
                             }
                             if (settings != null && settings.IsProfileLoadMode)
                             {
@@ -780,11 +784,11 @@ namespace Charting
                             barInfo.Low = GetValue(barIndex, 4);
                             barInfo.Close = GetValue(barIndex, 2);
                             barInfo.Volume = GetVolumeValue(barIndex);
-                            if (settings != null && settings.VolumeMode == VolumeMode.AskBidVolume)
+                            if (settings != null && settings.VolumeMode == VolumeMode.BuySell)
                             {
                                 int volumeIndex = GetIndex(barIndex);
-                                barInfo.AskVolume = GetVolumeOfMode(volumeIndex, VolumeMode.AskVolume);
-                                barInfo.BidVolume = GetVolumeOfMode(volumeIndex, VolumeMode.BidVolume);
+                                barInfo.AskVolume = GetVolumeOfMode(volumeIndex, VolumeMode.BuyVolume);
+                                barInfo.BidVolume = GetVolumeOfMode(volumeIndex, VolumeMode.SellVolume);
                             }
                             if (settings != null && settings.IsProfileLoadMode)
                             {
@@ -1083,7 +1087,7 @@ namespace Charting
                 {
                     return low;
                 }
-                if (CashItem_self != null && CashItem_self.GetTimeFrame() < 0 && high == CashItem_self.Count - 1)
+                if (CashItem_self != null && CashItem_self.GetPeriod() < 0 && high == CashItem_self.Count - 1)
                 {
                     return high;
                 }
@@ -1163,7 +1167,7 @@ namespace Charting
         /// </summary>
         private static long GetBarSizeInTicks(CashItem cashItem)
         {
-            int timeFrame = cashItem.GetTimeFrame();
+            int timeFrame = cashItem.GetPeriod();
             if (timeFrame <= 0)
             {
                 return 10000000L;
@@ -1172,7 +1176,7 @@ namespace Charting
             {
                 return 10000000L;
             }
-            return BarItem.GetIntervalInTicks(cashItem.GetTimeFrame());
+            return BarItem.GetIntervalInTicks(cashItem.GetPeriod());
         }
         /// <summary>
         /// Times before the first bar or after the last are extrapolated in BarSizeInTicks steps.
@@ -1191,7 +1195,7 @@ namespace Charting
                     return (double)((CashItem_self.Period == 0 ? Count - 1 : Count) + (time - BarsTime) / BarSizeInTicks);
                 }
             }
-            if (CashItem_self != null && CashItem_self.Period == 0 && CashItem_self.ChartDataType == ChartDataType.CHART_TIME_BARS)
+            if (CashItem_self != null && CashItem_self.Period == 0 && CashItem_self.ChartDataType == ChartDataType.Default)
             {
                 int index = FindIndexAt(time);
                 long from = GetTimeExact(index, 0);
@@ -1327,11 +1331,11 @@ namespace Charting
                 return null;
             }
             DataCache dataCache = CashItem_self.ProfileStorage.GetDataCache();
-            if (dataCache == null || dataCache.GetOwner() == null)
+            if (dataCache == null)
             {
                 return null;
             }
-            return dataCache.GetOwner().GetCashManager();
+            return CashManager.Of(dataCache);
         }
         public event Action VolumeReloadFinished;
 
@@ -1469,7 +1473,7 @@ namespace Charting
             {
                 return Utils.FormatVolume(volume, string.Empty, null);
             }
-            if (!AppContext.CurrentContext().GetSettings().ShowVolumeInLots() || instrument.VolumeHistoryMode == VolumeMode2.InLots)
+            if (!AppContext.CurrentContext().GetSettings().ShowVolumeInLots() || instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.TickCount)
             {
                 return Utils.FormatVolume(volume, AccountMetrics.GetVolumeUnit(instrument, volume, false, productType), null);
             }
@@ -1487,14 +1491,14 @@ namespace Charting
             switch (mode)
             {
                 case VolumeMode.Delta:
-                case VolumeMode.Volume:
-                case VolumeMode.AskVolume:
-                case VolumeMode.BidVolume:
-                case VolumeMode.MaxVolume:
+                case VolumeMode.TotalVolume:
+                case VolumeMode.BuyVolume:
+                case VolumeMode.SellVolume:
+                case VolumeMode.MaxTickVolume:
                 case VolumeMode.MaxAskVolume:
                 case VolumeMode.MaxBidVolume:
                 case VolumeMode.TradeValue:
-                case VolumeMode.AskBidVolume:
+                case VolumeMode.BuySell:
                     return FormatInstrumentVolume(instrument, value, out formattedVolume, Utils.DefaultProductType);
                 case VolumeMode.DeltaPercent:
                 case VolumeMode.VolumeAtPrice:
@@ -1502,10 +1506,10 @@ namespace Charting
                 case VolumeMode.BidVolumeAtPrice:
                 case VolumeMode.VolumeRatio:
                 case VolumeMode.DeltaRatio:
-                case VolumeMode.VolumePercent:
-                case VolumeMode.DeltaPercentOfTotal:
+                case VolumeMode.LevelVolumePercent:
+                case VolumeMode.LevelDeltaPercent:
                     return Math.Round(value, 2).ToString();
-                case VolumeMode.TradesCount:
+                case VolumeMode.Trades:
                     return value.ToString();
                 default:
                     return "";
@@ -1515,23 +1519,23 @@ namespace Charting
         {
             switch (mode)
             {
-                case VolumeMode.Volume:
+                case VolumeMode.TotalVolume:
                     return level.Volume;
-                case VolumeMode.AskVolume:
+                case VolumeMode.BuyVolume:
                     return level.AskVolume;
-                case VolumeMode.BidVolume:
+                case VolumeMode.SellVolume:
                     return level.BidVolume;
                 case VolumeMode.Delta:
                     return level.GetDelta();
-                case VolumeMode.VolumePercent:
+                case VolumeMode.LevelVolumePercent:
                     return info.GetVolumePercent(level);
-                case VolumeMode.DeltaPercentOfTotal:
+                case VolumeMode.LevelDeltaPercent:
                     return info.GetDeltaPercentOfTotal(level);
                 case VolumeMode.TradeValue:
                     return level.TradeValue;
                 case VolumeMode.DeltaPercent:
                     return level.GetDeltaPercent();
-                case VolumeMode.TradesCount:
+                case VolumeMode.Trades:
                     return level.TradesCount;
             }
             return 0.0d;
@@ -1573,7 +1577,7 @@ namespace Charting
             // fill it.
             lock (profile.Levels)
             {
-                dictionary3 = BarStatisticsData.GroupLevels(profile, profilePipSize, BarStatisticsData.BidOrAskSelectModes.Both, null);
+                dictionary3 = BarStatisticsData.GroupLevels(profile, profilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
             }
             if (dictionary3.Count == 0)
             {
@@ -1613,7 +1617,7 @@ namespace Charting
             }
             // A delta profile whose minimum and maximum differ in sign gives no cluster when
             // GradientVerticalVolumesWithoutZeroCross is set.
-            if (mode == VolumeMode.Delta || mode == VolumeMode.DeltaPercent || mode == VolumeMode.DeltaPercentOfTotal)
+            if (mode == VolumeMode.Delta || mode == VolumeMode.DeltaPercent || mode == VolumeMode.LevelDeltaPercent)
             {
                 if (Settings.GradientVerticalVolumesWithoutZeroCross && Math.Sign(num) != Math.Sign(num2))
                 {
@@ -1626,9 +1630,9 @@ namespace Charting
                                                                                  where Math.Abs(x.Value) == maxAbs
                                                                                  select x.Key) : new HashSet<double>();
             ProfileSettings ps = Settings.CurrentProfileSettings;
-            if (ps.GetVolumeMode() == VolumeMode.AskBidImbalance)
+            if (ps.GetVolumeMode() == VolumeMode.VolumeImbalance)
             {
-                if (mode == VolumeMode.AskVolume || mode == VolumeMode.BidVolume)
+                if (mode == VolumeMode.BuyVolume || mode == VolumeMode.SellVolume)
                 {
                     double num4 = 0d;
                     HashSet<double> maxBothPriceLevels = new HashSet<double>();
@@ -1639,7 +1643,7 @@ namespace Charting
                     // Ask imbalance walks prices upward and bid imbalance walks them downward.
                     // This way prevKeyPriceLevel is always the neighbour the diagonal comparison
                     // needs.
-                    if (mode != VolumeMode.BidVolume)
+                    if (mode != VolumeMode.SellVolume)
                     {
                         orderAscending = from kvp in dictionary2
                                          orderby kvp.Key ascending
@@ -1655,8 +1659,8 @@ namespace Charting
                     foreach (KeyValuePair<double, double> kvp in orderAscending)
                     {
                         double keyPriceLevel = kvp.Key;
-                        double askVolume = (mode == VolumeMode.AskVolume) ? kvp.Value : ProfileHasVolumeModeValueAtCurrentLevel(profile, dictionary3[kvp.Key], VolumeMode.AskVolume);
-                        double bidVolume = (mode == VolumeMode.BidVolume) ? kvp.Value : ProfileHasVolumeModeValueAtCurrentLevel(profile, dictionary3[kvp.Key], VolumeMode.BidVolume);
+                        double askVolume = (mode == VolumeMode.BuyVolume) ? kvp.Value : ProfileHasVolumeModeValueAtCurrentLevel(profile, dictionary3[kvp.Key], VolumeMode.BuyVolume);
+                        double bidVolume = (mode == VolumeMode.SellVolume) ? kvp.Value : ProfileHasVolumeModeValueAtCurrentLevel(profile, dictionary3[kvp.Key], VolumeMode.SellVolume);
                         double sum = askVolume + bidVolume;
 
                         if (sum > num4)
@@ -1674,9 +1678,9 @@ namespace Charting
                         {
                             switch (mode)
                             {
-                                case VolumeMode.AskVolume:
+                                case VolumeMode.BuyVolume:
                                     {
-                                        double prevBidVolume = ProfileHasVolumeModeValueAtCurrentLevel(profile, dictionary3[prevKeyPriceLevel.Value], VolumeMode.BidVolume);
+                                        double prevBidVolume = ProfileHasVolumeModeValueAtCurrentLevel(profile, dictionary3[prevKeyPriceLevel.Value], VolumeMode.SellVolume);
                                         double touchesRatio = Math.Min(askVolume, prevBidVolume);
                                         if (touchesRatio > 0.0)
                                         {
@@ -1700,9 +1704,9 @@ namespace Charting
                                         }
                                         break;
                                     }
-                                case VolumeMode.BidVolume:
+                                case VolumeMode.SellVolume:
                                     {
-                                        double prevAskVolume = ProfileHasVolumeModeValueAtCurrentLevel(profile, dictionary3[prevKeyPriceLevel.Value], VolumeMode.AskVolume);
+                                        double prevAskVolume = ProfileHasVolumeModeValueAtCurrentLevel(profile, dictionary3[prevKeyPriceLevel.Value], VolumeMode.BuyVolume);
                                         double touchesRatio = Math.Min(prevAskVolume, bidVolume);
                                         if (touchesRatio > 0.0)
                                         {
@@ -1745,8 +1749,8 @@ namespace Charting
                 return;
             }
             cs.Clusters = new List<BarInfo.PriceCluster>();
-            BarInfo.PriceCluster tradesCountData = this.ProfileHasMinMaxValues(info, VolumeMode.TradesCount, ins);
-            BarInfo.PriceCluster volumeData = this.ProfileHasMinMaxValues(info, VolumeMode.Volume, ins);
+            BarInfo.PriceCluster tradesCountData = this.ProfileHasMinMaxValues(info, VolumeMode.Trades, ins);
+            BarInfo.PriceCluster volumeData = this.ProfileHasMinMaxValues(info, VolumeMode.TotalVolume, ins);
             BarInfo.PriceCluster deltaData = this.ProfileHasMinMaxValues(info, VolumeMode.Delta, ins);
             IList<VolumeMode> list = Settings.CurrentProfileSettings.GetVolumeModes();
             if (list == null)
@@ -1759,14 +1763,14 @@ namespace Charting
                 BarInfo.PriceCluster profileData = null;
                 switch (volumeMode)
                 {
-                    case VolumeMode.Volume:
+                    case VolumeMode.TotalVolume:
                         profileData = volumeData;
                         break;
                     case VolumeMode.Delta:
                         profileData = deltaData;
                         break;
                     default:
-                        if (volumeMode == VolumeMode.TradesCount)
+                        if (volumeMode == VolumeMode.Trades)
                         {
                             profileData = tradesCountData;
                         }
@@ -1811,25 +1815,25 @@ namespace Charting
             {
                 case VolumeMode.Delta:
                     return info.GetDelta();
-                case VolumeMode.Volume:
+                case VolumeMode.TotalVolume:
                     return info.Volume;
-                case VolumeMode.AskVolume:
+                case VolumeMode.BuyVolume:
                     return info.AskVolume;
-                case VolumeMode.BidVolume:
+                case VolumeMode.SellVolume:
                     return info.BidVolume;
-                case VolumeMode.MaxVolume:
+                case VolumeMode.MaxTickVolume:
                     return info.GetMaxVolume();
                 case VolumeMode.MaxAskVolume:
                     return info.GetMaxAskVolume();
                 case VolumeMode.MaxBidVolume:
                     return info.GetMaxBidVolume();
                 case VolumeMode.VolumeAtPrice:
-                    return info.GetVolumeAtPrice(this.Settings.VolumePriceType);
+                    return info.GetVolumeAtPrice(this.CashItem_self[index, this.Settings.VolumePriceType]);
                 case VolumeMode.AskVolumeAtPrice:
-                    return info.GetAskVolumeAtPrice(this.Settings.VolumePriceType);
+                    return info.GetAskVolumeAtPrice(this.CashItem_self[index, this.Settings.VolumePriceType]);
                 case VolumeMode.BidVolumeAtPrice:
-                    return info.GetBidVolumeAtPrice(this.Settings.VolumePriceType);
-                case VolumeMode.AskBidVolume:
+                    return info.GetBidVolumeAtPrice(this.CashItem_self[index, this.Settings.VolumePriceType]);
+                case VolumeMode.BuySell:
                     return info.AskVolume + info.BidVolume;
             }
             return 0.0;
@@ -1873,8 +1877,8 @@ namespace Charting
                 }
                 interval = ProfileInfoList.GetOpenTime(++subProfileIndex);
             }
-            double lowPrice = BarStatisticsData.RoundToStep(Utils.trimDouble(cs.Low, 0d), num2, BarStatisticsData.BidOrAskSelectModes.Both, null);
-            double highPrice = BarStatisticsData.RoundToStep(Utils.trimDouble(cs.High, 0d), num2, BarStatisticsData.BidOrAskSelectModes.Both, null);
+            double lowPrice = BarStatisticsData.RoundToStep(Utils.trimDouble(cs.Low, 0d), num2, BarStatisticsData.RoundingMode.Nearest, null);
+            double highPrice = BarStatisticsData.RoundToStep(Utils.trimDouble(cs.High, 0d), num2, BarStatisticsData.RoundingMode.Nearest, null);
 
             Dictionary<double, List<int>> cellDeltas = null;
             CashItemSettings.ProfileColoringType mode = settings.ProfileColoring;
@@ -1891,16 +1895,16 @@ namespace Charting
             // sub-profile opening before the bar's close is included.
             while (isIntradayArhive ? (interval <= barClose && currentPeriod < -CashItem_self.Period) : (interval < barClose))
             {
-                double subProfileHighPrice = BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex, PriceType.MaxPrice], num2, BarStatisticsData.BidOrAskSelectModes.Both, null);
+                double subProfileHighPrice = BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex, PriceType.High], num2, BarStatisticsData.RoundingMode.Nearest, null);
                 // A zero high marks a sub-profile with no data, so the scan stops there.
                 if (subProfileHighPrice == 0d)
                 {
                     break;
                 }
                 char periodChar = GetProfileChar(currentPeriod);
-                double subProfileLowPrice = BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex, PriceType.MinPrice], num2, BarStatisticsData.BidOrAskSelectModes.Both, null);
-                double subProfileOpenPrice = needReadDelta ? BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex, PriceType.OpenPrice], num2, BarStatisticsData.BidOrAskSelectModes.Both, null) : 0d;
-                double subProfileClosePrice = needReadDelta ? BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex, PriceType.ClosePrice], num2, BarStatisticsData.BidOrAskSelectModes.Both, null) : 0d;
+                double subProfileLowPrice = BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex, PriceType.Low], num2, BarStatisticsData.RoundingMode.Nearest, null);
+                double subProfileOpenPrice = needReadDelta ? BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex, PriceType.Open], num2, BarStatisticsData.RoundingMode.Nearest, null) : 0d;
+                double subProfileClosePrice = needReadDelta ? BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex, PriceType.Close], num2, BarStatisticsData.RoundingMode.Nearest, null) : 0d;
                 BarStatisticsData subProfileInfo = needReadDelta ? GetVolumeInfoAt(ProfileInfoList, subProfileIndex) : null;
 
                 double price = subProfileLowPrice;
@@ -1953,16 +1957,16 @@ namespace Charting
             profileLevel.CellDeltas = cellDeltas;
             // subProfileIndex has moved one past the last sub-profile used, so subtracting
             // currentPeriod gives the first one and subtracting 1 gives the last one.
-            double closestOpenPrice = BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex - currentPeriod, PriceType.OpenPrice], num2, BarStatisticsData.BidOrAskSelectModes.Both, null);
-            double closestClosePrice = BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex - 1, PriceType.ClosePrice], num2, BarStatisticsData.BidOrAskSelectModes.Both, null);
+            double closestOpenPrice = BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex - currentPeriod, PriceType.Open], num2, BarStatisticsData.RoundingMode.Nearest, null);
+            double closestClosePrice = BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex - 1, PriceType.Close], num2, BarStatisticsData.RoundingMode.Nearest, null);
             UpdateProfileHighlighting(closestOpenPrice, closestClosePrice, profile);
             double middlePriceValue = 0.0;
-            if (settings.HighlightModeInLevel != CashItemSettings.PointOfControlType.None || settings.DOTModeInLevel != Enums.DOTHighlightModes.None)
+            if (settings.HighlightModeInLevel != CashItemSettings.PointOfControlType.None || settings.DOTModeInLevel != CashItemSettings.ValueAreaType.None)
             {
-                middlePriceValue = ProfileMiddlePrice(BarStatisticsData.RoundToStep((cs.High + cs.Low) / 2d, num2, BarStatisticsData.BidOrAskSelectModes.Both, null), profile);
+                middlePriceValue = ProfileMiddlePrice(BarStatisticsData.RoundToStep((cs.High + cs.Low) / 2d, num2, BarStatisticsData.RoundingMode.Nearest, null), profile);
                 profileLevel.middleLevelVolume = middlePriceValue;
             }
-            if (settings.DOTModeInLevel != Enums.DOTHighlightModes.None)
+            if (settings.DOTModeInLevel != CashItemSettings.ValueAreaType.None)
             {
                 double upper = middlePriceValue;
                 double lower = middlePriceValue;
@@ -2159,7 +2163,7 @@ namespace Charting
             Dictionary<double, BarStatisticsData> dictionary = null;
             if (advancedViewProfileList != null && advancedViewProfileList.Levels != null)
             {
-                dictionary = BarStatisticsData.GroupLevels(advancedViewProfileList, num2, BarStatisticsData.BidOrAskSelectModes.Both, null);
+                dictionary = BarStatisticsData.GroupLevels(advancedViewProfileList, num2, BarStatisticsData.RoundingMode.Nearest, null);
             }
             switch (mode)
             {
@@ -2374,7 +2378,7 @@ namespace Charting
             ChartSelection selection;
             if (cashItem != null && cashItem.CacheRoute != null)
             {
-                CustomTimeFrame customTimeFrame = cashItem.CacheRoute.TimeFrameInfo as CustomTimeFrame;
+                CustomTimeFrame customTimeFrame = cashItem.CacheRoute.Mode as CustomTimeFrame;
                 if (customTimeFrame != null)
                 {
                     periodInMinutes = ChartSelection.ToMinutes(customTimeFrame.Unit, customTimeFrame.Count);
@@ -2493,7 +2497,9 @@ namespace Charting
         protected internal CashItem CashItem_self;
         public override CashItem GetCashItem() { return CashItem_self; }
         protected internal CashItem ProfileInfoList;
+        public CashItemSettings Settings { get; set; }
         protected internal BarInfoList ProfileData;
+        public BarInfoList Bars => ProfileData;
         protected internal List<ChartBar> Profiles;
         protected internal List<int> barsIndices;
         protected internal List<long> intervalsIndices;

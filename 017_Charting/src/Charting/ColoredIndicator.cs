@@ -49,7 +49,7 @@ namespace Charting
                     // throws.
                     int color = coc[lineIndex];
                     DrawCurve(gr, line, cnf, window, cnd != 0, priceSeries, 0, coe, cod, color, 
-                        0, true, true, null, cnd == 0 ? advancedParams.esx.eki.hvr : null);
+                        0, true, true, null, cnd == 0 ? advancedParams.Settings?.ActiveConverter : null);
 
                     AddValuePlate(window, advancedParams, line, color);
                 }

@@ -206,7 +206,7 @@ namespace Charting
         {
             // Data is cleared only when the period no longer matches; a load is requested either
             // way.
-            if (!TimeIntervalUtils.BarStatisticsData.IsEqualPeriods(DataSource, true))
+            if (!BarStatisticsData.IsEqualPeriods(DataSource, true))
             {
                 ClearData();
             }

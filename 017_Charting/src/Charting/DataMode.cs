@@ -3,7 +3,9 @@ namespace Charting
     /// <summary>
     /// How the chart maps and shows values: which price of a bar a drawing follows
     /// (strgBarPriceType*), the kind of price scale (linear, logarithmic, percent, ...), the value
-    /// shown (price, points, yield, ...). Regular is the plain price scale.
+    /// shown (price, points, yield, ...). Regular is the plain price scale. The price scale
+    /// types have several names here (linear, logarithmic, inverse logarithmic, relative), one
+    /// value each.
     /// </summary>
     public enum DataMode
     {
@@ -14,11 +16,12 @@ namespace Charting
         Currency = 4,
         Percent = 5,
         Dollars = 6,
-        Linear = 7,
+        Linear = Regular,
         Logarithmic = 8,
         InverseLogarithmic = 9,
-        RelativeToSelectedPrice = 10,
-        RelativeToMiddlePrice = 11,
+        Log2 = InverseLogarithmic,
+        RelativeToSelectedPrice = Relative,
+        RelativeToMiddlePrice = Logarithmic,
         StockPrice = 12,
         StockPriceChange = 13,
         StockPriceIncrement = 14,
@@ -45,12 +48,12 @@ namespace Charting
         Yield = 35,
         CandleChart = 36,
         BarChart = 37,
-        Log = 38,
-        Value = 39,
-        Para = 40,
-        month = 41,
-        log = 42,
-        percent = 43,
+        Log = Logarithmic,
+        Value = Regular,
+        Para = Relative,
+        month = Regular,
+        log = Logarithmic,
+        percent = Relative,
         Multiply = 44,
         Divide = 45,
         candle = 46,

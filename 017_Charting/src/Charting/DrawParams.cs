@@ -42,6 +42,49 @@ namespace Charting
         public Point MousePoint => MouseLocation;
         public AdvancedChartRenderer Renderer => SeriesRenderer;
 
+        /// <summary>
+        /// The main series' renderer under the names the renderers and tools use for it (its
+        /// Series is the chart's main ChartSeries2, its Settings the series settings).
+        /// </summary>
+        public AdvancedChartRenderer ess => SeriesRenderer;
+        public AdvancedChartRenderer MainSeries => SeriesRenderer;
+        public AdvancedChartRenderer mainItem => SeriesRenderer;
+        public AdvancedChartRenderer mainSeries => SeriesRenderer;
+        public AdvancedChartRenderer seriesItem => SeriesRenderer;
+        public AdvancedChartRenderer SeriesItem => SeriesRenderer;
+        public AdvancedChartRenderer minuteSeriesData => SeriesRenderer;
+        public AdvancedChartRenderer SeriesData => SeriesRenderer;
+        public AdvancedChartRenderer DataSource => SeriesRenderer;
+        public AdvancedChartRenderer Source => SeriesRenderer;
+        public AdvancedChartRenderer TimeScaleEngine => SeriesRenderer;
+        public AdvancedChartRenderer DrawingAreaContext => SeriesRenderer;
+        public AdvancedChartRenderer ChartArea => SeriesRenderer;
+        public AdvancedChartRenderer ChartControl => SeriesRenderer;
+        public AdvancedChartRenderer indicatorSerie => SeriesRenderer;
+        public AdvancedChartRenderer MainData => SeriesRenderer;
+        public AdvancedChartRenderer Info => SeriesRenderer;
+        public CashItemSettings Settings => SeriesRenderer?.Settings;
+
+        /// <summary>
+        /// The chart's instrument and account under other names.
+        /// </summary>
+        public Trading.Orders.IInstrument esq => Instrument;
+        public Trading.Orders.IInstrument instrument => Instrument;
+        public Trading.Orders.IInstrument YAxisInstrument => Instrument;
+        public Trading.Orders.IInstrument PanelCalculator => Instrument;
+        public Trading.Orders.IInstrument Formatter => Instrument;
+        public com.TalnoNor.Trading.cache.Account esr => Account;
+        public AdvancedChartControl chartControl => Chart;
+
+        /// <summary>
+        /// The mouse: its position on the control and the time (x) and value (y) under it in the
+        /// window it is over (0 outside the windows).
+        /// </summary>
+        public Point MousePosition => MouseLocation;
+        public Point MouseCoordinate => MouseLocation;
+        public double HoverXValue => Chart != null ? Chart.HoverValueX : 0d;
+        public double HoverYValue => Chart != null ? Chart.HoverValueY : 0d;
+
         public DrawParams Clone()
         {
             DrawParams copy = (DrawParams)MemberwiseClone();

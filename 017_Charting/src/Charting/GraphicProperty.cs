@@ -44,7 +44,7 @@ namespace Charting
                 UnsubscribeFromHistory(); //проверяем наличие подписки
 
                 //подписываемся на новый инструмент
-                instrumentCache = ( (ChartStyles.CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.__nd46f66c1183f27a705a3e7aa() ).GetByDescription( value );
+                instrumentCache = ( (CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.__nd46f66c1183f27a705a3e7aa() ).GetByDescription( value );
 
                 // If no cache entry is found, value itself is kept, so the description may still
                 // be non-null while instrumentCache is null and nothing is subscribed.

@@ -67,7 +67,7 @@ namespace Charting {
             ChartSeries2 cashItemSeries = (ChartSeries2)mqWindowParams.ess.Series;
             // The value converter applies only in the main window, where cnd is 0. Sub-windows
             // plot raw indicator values.
-            ValueConverter converter = cnd == 0 ? mqWindowParams.esx.eki.hvr : null;
+            ValueConverter converter = cnd == 0 ? mqWindowParams.Settings?.ActiveConverter : null;
             if (indicatorModule.__n1699433869c15bf2b11ee40e.__n61255ee82a64515442a5b8f9()) {
                 DrawCustomMarks(gr, window, cashItemSeries, converter, mqWindowParams);
             }

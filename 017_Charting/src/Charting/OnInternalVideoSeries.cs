@@ -15,12 +15,12 @@ namespace Charting
 			try
 			{
 				BarItem previousBar = null;
-				List<BarItem> bars = ebn.__n4f5d3598856347cabddc51eb();
-				List<SeriesPoint> points = new List<SeriesPoint>();
+				List<BarItem> bars = CashItem_self.GetItems();
+				List<ChartBar> points = new List<ChartBar>();
 				List<int> indices = new List<int>();
-				int count = ebn.Count;
+				int count = CashItem_self.Count;
 				int processed = 0;
-				SeriesPoint point = null;
+				ChartBar point = null;
 				int position = 0;
 				double lastTime = 0.0;
 				double firstValue = 0.0;
@@ -29,34 +29,34 @@ namespace Charting
 				for (int index = count - 1; index >= 0; index--)
 				{
 					var bar = bars[index];
-					var time = ebn[index, 0];
+					var time = CashItem_self[index, 0];
 					// Keeps the level-7 value of the newest bar whose value is non-zero; a zero
 					// value does not count as found.
 					if (firstValue == 0.0)
 					{
-						firstValue = ebn[index, 7];
+						firstValue = CashItem_self[index, 7];
 					}
 					lastTime = time;
 					// A gap point is inserted when the previous, newer bar's field is greater than
-					// this bar's, and only when ebv is non-zero; setting point to null then makes
+					// this bar's, and only when IntervalSizeInTicks is non-zero; setting point to null then makes
 					// the next bar open a new point.
-					if (previousBar != null && ((previousBar.__n84c7c2cddb5073fd3b82c64d > bar.__n3e6a514d26ee1af133a1f235)
-						&& ebv != 0L))
+					if (previousBar != null && ((previousBar.LeftTicks > bar.RightTicks)
+						&& IntervalSizeInTicks != 0L))
 					{
-						point = new SeriesPoint(position, bar.__n3e6a514d26ee1af133a1f235);
-						point.eek = true;
+						point = new ChartBar(position, bar.RightTicks);
+						point.IsGap = true;
 						points.Add(point);
 						point = null;
 					}
 					if (point == null)
 					{
-						point = new SeriesPoint(position, (long)time);
+						point = new ChartBar(position, (long)time);
 						points.Add(point);
 					}
 					else
 					{
-						point.eej = position;
-						point.eei = (long)time;
+						point.ToIndex = position;
+						point.FromInterval = (long)time;
 					}
 					indices.Add(index);
 					position++;
@@ -71,14 +71,14 @@ namespace Charting
 				{
 					// Points were numbered from the newest bar backwards; this flips each position
 					// so it counts from the oldest kept bar, matching the reversed index list.
-					points[i].eej = indices.Count - points[i].eej - 1;
+					points[i].ToIndex = indices.Count - points[i].ToIndex - 1;
 				}
 				indices.Reverse();
-				ebp = indices;
-				ebx = (long)lastTime;
-				eby = (long)firstValue;
+				barsIndices = indices;
+				BarsMinTime = (long)lastTime;
+				BarsTime = (long)firstValue;
 				points.Reverse();
-				eca = points;
+				Profiles = points;
 			}
 			catch
 			{
@@ -90,23 +90,13 @@ namespace Charting
 		{
 			RecalcIndices();
 		}
-
-        #region Fields
-
-        protected internal List<int> ebp;
-        protected internal long ebv;
-        protected internal long ebx;
-        protected internal long eby;
-        protected internal List<SeriesPoint> eca;
-
-        #endregion
     }
 
 	public class ExtraDataSeries : ChartSeries2
 	{
 		public ExtraDataSeries(CashItem newCashItem, DateTime from, DateTime to, CashItemSettings settings, RangeKind customRange) : base(newCashItem, from, to, settings, customRange, true, null, false)
 		{
-			eeg = new Dictionary<int, BarItem>();
+			ForecastBars = new Dictionary<int, BarItem>();
 		}
 
 		public override double GetValue(int index, int level)
@@ -118,9 +108,9 @@ namespace Charting
 			// Level 0 always comes from the base data; other levels use the cached bar if one
 			// exists for this period index.
 			int barIndex = GetIndex(index, CompareMode.Period);
-			if (eeg.ContainsKey(barIndex) == true)
+			if (ForecastBars.ContainsKey(barIndex) == true)
 			{
-				if (eeg[barIndex].IsEmpty == true)
+				if (ForecastBars[barIndex].IsEmpty == true)
 				{
 					return 0;
 				}
@@ -130,25 +120,25 @@ namespace Charting
 				switch (level)
 				{
 					case 1:
-						value = eeg[barIndex].GetData(0);
+						value = ForecastBars[barIndex].GetData(0);
 						break;
 					case 3:
-						value = eeg[barIndex].GetData(1);
+						value = ForecastBars[barIndex].GetData(1);
 						break;
 					case 4:
-						value = eeg[barIndex].GetData(2);
+						value = ForecastBars[barIndex].GetData(2);
 						break;
 					case 2:
-						value = eeg[barIndex].GetData(3);
+						value = ForecastBars[barIndex].GetData(3);
 						break;
 				}
-				switch (ecc.egw)
+				switch (Settings.ScaleType)
 				{
 					case DataMode.Log:
-						value = ecc.egy.__n4cd32d07bbc7153f194c1531(value);
+						value = Settings.LogScale.ToScale(value);
 						break;
 					case DataMode.Log2:
-						value = ecc.egz.__n4cd32d07bbc7153f194c1531(value);
+						value = Settings.InverseLogScale.ToScale(value);
 						break;
 				}
 				return value;
@@ -160,9 +150,9 @@ namespace Charting
 		{
 			try
 			{
-				if (eeg.Count > 0)
+				if (ForecastBars.Count > 0)
 				{
-					foreach (var key in eeg.Keys)
+					foreach (var key in ForecastBars.Keys)
 					{
 						// Key 0 is never written back.
 						if (key > 0)
@@ -170,17 +160,17 @@ namespace Charting
 							// If that count is zero, only two values are copied; otherwise four
 							// values are copied, swapping slots so they match GetValue's level
 							// order.
-							if (ebn.__nee2f52935c00479a74907091() == 0)
+							if (CashItem_self.GetPeriod() == 0)
 							{
-								ebn.__n4f5d3598856347cabddc51eb()[key].SetData(0, eeg[key].GetData(0));
-								ebn.__n4f5d3598856347cabddc51eb()[key].SetData(1, eeg[key].GetData(1));
+								CashItem_self.GetItems()[key].SetData(0, ForecastBars[key].GetData(0));
+								CashItem_self.GetItems()[key].SetData(1, ForecastBars[key].GetData(1));
 							}
 							else
 							{
-								ebn.__n4f5d3598856347cabddc51eb()[key].SetData(0, eeg[key].GetData(0));
-								ebn.__n4f5d3598856347cabddc51eb()[key].SetData(2, eeg[key].GetData(1));
-								ebn.__n4f5d3598856347cabddc51eb()[key].SetData(3, eeg[key].GetData(2));
-								ebn.__n4f5d3598856347cabddc51eb()[key].SetData(1, eeg[key].GetData(3));
+								CashItem_self.GetItems()[key].SetData(0, ForecastBars[key].GetData(0));
+								CashItem_self.GetItems()[key].SetData(2, ForecastBars[key].GetData(1));
+								CashItem_self.GetItems()[key].SetData(3, ForecastBars[key].GetData(2));
+								CashItem_self.GetItems()[key].SetData(1, ForecastBars[key].GetData(3));
 							}
 						}
 					}
@@ -194,7 +184,7 @@ namespace Charting
 
         #region Fields
 
-        protected internal Dictionary<int, BarItem> eeg;
+        protected internal Dictionary<int, BarItem> ForecastBars;
 
         #endregion
     }
@@ -218,12 +208,12 @@ namespace Charting
 			List<int> indices = new List<int>();
 			List<long> missingTimes = new List<long>();
 			missingTimes.Add(0);
-			if (parentSeries.ebu == true && ebn.__ned2e5bf826dc9c5bc8f9f9c4 != com.TalnoNor.Trading.cash.ChartDataType.Tick)
+			if (parentSeries.useBarsIntervalFromServer == true && CashItem_self.GetPeriod() != 0)
 			{
 				// This branch ignores times and lines up the newest bars of this series with the
 				// parent's last positions; positions older than this series' first bar get -1.
-				indices = new List<int>(parentSeries.ebp.ToArray());
-				int barIndex = ebn.Count - 1;
+				indices = new List<int>(parentSeries.barsIndices.ToArray());
+				int barIndex = CashItem_self.Count - 1;
 				for (int i = indices.Count - 1; i >= 0; i--)
 				{
 					indices[i] = barIndex;
@@ -236,8 +226,8 @@ namespace Charting
 			}
 			else
 			{
-				indices = new List<int>(parentSeries.ebp.ToArray());
-				int cnt = ebn.__nb9d20916d3e7b03098534937(parentSeries.ebx);
+				indices = new List<int>(parentSeries.barsIndices.ToArray());
+				int cnt = CashItem_self.FindIndex(parentSeries.BarsMinTime);
 				if (cnt < 0)
 				{
 					cnt = 0;
@@ -248,26 +238,26 @@ namespace Charting
 				{
 					parentSeries.GetIndex(i, CompareMode.Period);
 					long parentTime = (long)parentSeries.GetValue(i, 0);
-					long barTime = (long)ebn[cnt, 0];
-					// When ebt is set, both times are shifted by half of ebv and cut down to the
-					// start of their day before comparing. For example, with ebv equal to 12
+					long barTime = (long)CashItem_self[cnt, 0];
+					// When ebt is set, both times are shifted by half of IntervalSizeInTicks and cut down to the
+					// start of their day before comparing. For example, with IntervalSizeInTicks equal to 12
 					// hours, a bar at 18:00 moves to 24:00 and is compared as the next day.
 					if (ebt == true)
 					{
-						long av = (parentTime + parentTime + ebv) / 2;
+						long av = (parentTime + parentTime + IntervalSizeInTicks) / 2;
 						parentTime = av - (av % fixTimeSpan);
-						long barAv = (barTime + barTime + ebv) / 2;
+						long barAv = (barTime + barTime + IntervalSizeInTicks) / 2;
 						barTime = barAv - (barAv % fixTimeSpan);
 					}
 					if (barTime < parentTime)
 					{
-						while (cnt < ebn.Count)
+						while (cnt < CashItem_self.Count)
 						{
 							cnt++;
-							barTime = (long)ebn[cnt, 0];
+							barTime = (long)CashItem_self[cnt, 0];
 							if (ebt == true)
 							{
-								long nextAv = (barTime + barTime + ebv) / 2;
+								long nextAv = (barTime + barTime + IntervalSizeInTicks) / 2;
 								barTime = nextAv - (nextAv % fixTimeSpan);
 							}
 							if (barTime >= parentTime)
@@ -291,8 +281,8 @@ namespace Charting
 					}
 				}
 			}
-			ebp = indices;
-			ebq = missingTimes;
+			barsIndices = indices;
+			intervalsIndices = missingTimes;
 		}
 
 		public override void RecalcIndicesSmart()
@@ -302,8 +292,6 @@ namespace Charting
 
         #region Fields
 
-        protected internal List<int> ebp;
-        protected internal List<long> ebq;
         protected internal bool ebt;
 
         #endregion

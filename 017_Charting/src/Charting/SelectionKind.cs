@@ -8,9 +8,13 @@ namespace Charting
         Standard = 0,
         Cluster = 1,
         Profile = 2,
-        VolumeProfile = 3,
+        VolumeProfile = Profile,
         Base = 4,
         Range = 5,
         Volume = 6,
+        Renko = 7,
+        TimeTick = 8,
+        Bar = 9,
+        MarketProfile = 10,
     }
 }

@@ -31,7 +31,7 @@ namespace Charting
                 }
                 // The instrument is resolved before the checks, because Subscribe and the line
                 // refreshes depend on the flags those checks set.
-                instrument = ((ChartStyles.CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(ChartSeries.CashItem.GetDescription());
+                instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(ChartSeries.CashItem.GetDescription());
                 CheckAggregationSupport();
                 CheckInstrument();
                 Subscribe();

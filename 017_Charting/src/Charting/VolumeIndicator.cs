@@ -63,7 +63,7 @@ namespace Charting
                 {
                     value.CashItem.IntervalModified += IntervalChanged;
                     value.CashItem.QuoteReceived += QuoteReceived;
-                    instrument = ((ChartStyles.CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentService()).GetByDescription(value.CashItem.GetInstrumentName());
+                    instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentService()).GetByDescription(value.CashItem.GetInstrumentName());
                 }
             }
         }
@@ -336,7 +336,7 @@ namespace Charting
                 return;
 
             Charting3.BaseInterval item = cashItemSeries.CashItem.GetInterval(index);
-            TimeIntervalUtils.BarStatisticsData info = item != null &&
+            BarStatisticsData info = item != null &&
                 (cashItemSeries.CashItem.UID.GetIntervalType() != 0
                 || cashItemSeries.CashItem.UID.Level3Type == 4) ?
                 item.Info : null;
@@ -370,7 +370,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((ChartStyles.CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentService()).GetByDescription(cashItemSeries.CashItem.GetInstrumentName());
+            IInstrument instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentService()).GetByDescription(cashItemSeries.CashItem.GetInstrumentName());
 
             if (instrument == null || movingAverageCache.ContainsKey(newLength - 1))
                 return;
@@ -398,7 +398,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((ChartStyles.CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentService()).GetByDescription(cashItemSeries.CashItem.GetInstrumentName());
+            IInstrument instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentService()).GetByDescription(cashItemSeries.CashItem.GetInstrumentName());
             int curIndex = cashItemSeries.Count - 1;
 
             // Returns until IntervalChanged has seeded the entry for the last index. Without that
@@ -448,7 +448,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((ChartStyles.CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentService()).GetByDescription(cashItemSeries.CashItem.GetInstrumentName());
+            IInstrument instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentService()).GetByDescription(cashItemSeries.CashItem.GetInstrumentName());
 
             // A period equal to or larger than the bar count cannot fill a single window, so the
             // old cache is kept unchanged.

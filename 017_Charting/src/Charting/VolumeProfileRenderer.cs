@@ -27,7 +27,7 @@ namespace Charting
 			}
 			set
 			{
-				if (!TimeIntervalUtils.BarStatisticsData.IsValid(value, true))
+				if (!BarStatisticsData.IsValid(value, true))
 				{
 					ClearData();
 					return;
@@ -47,7 +47,7 @@ namespace Charting
 		/// </summary>
 		public void RequestLoad()
 		{
-			if (!TimeIntervalUtils.BarStatisticsData.IsValid(dataSource, true) || !Visible || inCallback || !IsProfileAllowed)
+			if (!BarStatisticsData.IsValid(dataSource, true) || !Visible || inCallback || !IsProfileAllowed)
 			{
 				ClearData();
 				return;
@@ -436,7 +436,7 @@ namespace Charting
 			dataProcessor = processor;
 			Visible = false;
 			startDate = (endDate = Utils.GetExchangeTime());
-			volumeData = new Dictionary<double, TimeIntervalUtils.BarStatisticsData>();
+			volumeData = new Dictionary<double, BarStatisticsData>();
 			volumeMode = VolumeMode.volume;
 			customAmount = 0.0;
 			calculatingPeriod = ChartStyles.DateTimePeriodType.CustomRange;
@@ -889,7 +889,7 @@ namespace Charting
 				}
 			}
 			int index = 0;
-			foreach (KeyValuePair<double, TimeIntervalUtils.BarStatisticsData> item in volumeData)
+			foreach (KeyValuePair<double, BarStatisticsData> item in volumeData)
 			{
 				prices[index] = item.Key;
 				double value = 0.0;
@@ -919,7 +919,7 @@ namespace Charting
 		/// Maps a display mode to one statistic. Custom modes convert customAmount with the
 		/// instrument before comparing trade sizes. Unknown modes yield 0.
 		/// </summary>
-		public static double GetVolumeValue(TimeIntervalUtils.BarStatisticsData info, GAIB instr, VolumeMode volumeMode, double customAmount)
+		public static double GetVolumeValue(BarStatisticsData info, GAIB instr, VolumeMode volumeMode, double customAmount)
 		{
 			switch (volumeMode)
 			{
@@ -995,7 +995,7 @@ namespace Charting
 					ClearData();
 					// maxValue and minValue are filled here as the price extremes of the built
 					// profile.
-					volumeData = TimeIntervalUtils.BarStatisticsData.BuildProfile((TimeIntervalUtils.BarSource)DataSource, StartDate, EndDate, pipsSize, ref maxValue, ref minValue);
+					volumeData = BarStatisticsData.BuildProfile((Charting3.IBarCollection)DataSource, StartDate, EndDate, pipsSize, ref maxValue, ref minValue);
 					dataDirty = true;
 				}
 				// Clear the thread reference before IsLoading, so a later CancelLoad does not
@@ -1059,13 +1059,13 @@ namespace Charting
 			}
 			// Uses the same nearest-step rounding as the built profile, so live trades land in
 			// existing levels.
-			double key = TimeIntervalUtils.BarStatisticsData.RoundPrice(quote3Message.Price, pipsSize, TimeIntervalUtils.BarStatisticsData.RoundingMode.Nearest, null);
+			double key = BarStatisticsData.RoundPrice(quote3Message.Price, pipsSize, BarStatisticsData.RoundingMode.Nearest, null);
 			lock (volumeData)
 			{
 				if (!volumeData.TryGetValue(key, out var statistics))
 				{
 					// A trade at a new price creates its level here.
-					volumeData[key] = (statistics = new TimeIntervalUtils.BarStatisticsData());
+					volumeData[key] = (statistics = new BarStatisticsData());
 				}
 				statistics.AddQuote(quote3Message);
 				// The next Draw rebuilds the arrays from this change.
@@ -1080,7 +1080,7 @@ namespace Charting
 				AppHost.QuoteSubscriptionService subscription = DataSource.Subscription;
 				if (((subscription != null) ? subscription.GetDataCache() : null) != null)
 				{
-					result = ((ChartStyles.CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(DataSource.GetDescription());
+					result = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(DataSource.GetDescription());
 				}
 			}
 			return result;

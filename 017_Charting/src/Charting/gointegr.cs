@@ -781,7 +781,7 @@ namespace Charting
             // The cluster key is the price rounded to the nearest grid step, while min and max
             // below keep the raw trade price.
             double displayedPrice = BarStatisticsData.GetPriceStep(q.Price, priceStepVal, 
-                BarStatisticsData.PriceRoundingMode.ByNearestPriceTick, null);
+                BarStatisticsData.RoundingMode.Nearest, null);
 
             double price = q.Price;
             // Обновляем min/max цены

@@ -194,7 +194,7 @@ namespace Bytecode
 			// a literal.
 			if (array.Length == 3 && (array[2] == dataType.ToString() || (dataType == ScriptDataTypes.Int && array[2] == "Color")))
 			{
-				return ProjectModel.ErrorReporter.axca.sgx(proc, array[0], value);
+				return ProjectModel.ErrorReporter.Loader.GetData(proc, array[0], value);
 			}
             return ParseValue(value, dataType);
 		}

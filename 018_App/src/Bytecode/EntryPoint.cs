@@ -7,7 +7,7 @@ namespace Bytecode
 	/// <summary>
 	/// Names a function by segment and offset, plus the data type it returns.
 	/// </summary>
-	public class EntryPoint : an.CompiledUnit
+	public class EntryPoint : Scripting2.CompiledUnit
 	{
 		public string FuncName;
 		public string Segment;

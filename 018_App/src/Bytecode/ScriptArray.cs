@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Runtime.InteropServices;
 using System.Text;
+using ArrayVariable = cr.ArrayVariable;
 namespace Bytecode
 {
     internal class ScriptArray : MarshalByRefObject, Runtime.Script.IArray, Runtime.Shared.Interfaces.IArrayReferenced, ICloneable

@@ -44,16 +44,17 @@ namespace Bytecode
 					return obj;
 				}
 				string text = (string)key;
-				an.IScriptPropertyAccess propertyAccess;
-				// Keys starting with 's' go to sju, all others to sjk. The key must be a non-empty
+				Scripting2.IScriptPropertyAccess propertyAccess;
+				// Keys starting with 's' go to the platform executor, all others to the platform data
+				// source. The key must be a non-empty
 				// string.
 				if (text[0] == 's')
 				{
-					propertyAccess = this.processor.sju;
+					propertyAccess = this.processor.Platform;
 				}
 				else
 				{
-					propertyAccess = this.processor.sjk;
+					propertyAccess = this.processor.PlatformDataSource;
 				}
 				if (propertyAccess != null)
 				{
@@ -71,14 +72,14 @@ namespace Bytecode
 					return;
 				}
 				string text = (string)key;
-				an.IScriptPropertyAccess propertyAccess;
+				Scripting2.IScriptPropertyAccess propertyAccess;
 				if (text[0] == 's')
 				{
-					propertyAccess = this.processor.sju;
+					propertyAccess = this.processor.Platform;
 				}
 				else
 				{
-					propertyAccess = this.processor.sjk;
+					propertyAccess = this.processor.PlatformDataSource;
 				}
 				propertyAccess.SetProperty(this.processor, text, value);
 			}

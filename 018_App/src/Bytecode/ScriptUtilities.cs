@@ -6,7 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Xml;
-using an;
+using Scripting2;
 using App.Security;
 using ProjectModel;
 using Runtime.Script;
@@ -501,7 +501,7 @@ namespace Bytecode
 			}
 			else if (runtimeValue is double)
 			{
-				result = Runtime.ScriptSystem.Convert.FormatValue(runtimeValue, Runtime.ScriptSystem.Convert.DoubleDigits.Default);
+				result = Runtime.ScriptSystem.Convert.FormatValue(runtimeValue, Runtime.ScriptSystem.Convert.DoubleDigits.FullPrecision);
 			}
 			else if (runtimeValue is ArrayList)
 			{
@@ -527,7 +527,7 @@ namespace Bytecode
 					for (num = 0; num < arrayReferenced.Length && num < 50; num++)
 					{
 						number[0] = num;
-						value = arrayReferenced.GetValue(number, errorCheck: false);
+						value = arrayReferenced.GetValue(number, throwExceptions: false);
 						stringBuilder.Append((value == null) ? "" : (value.ToString() + ", "));
 					}
 					return "Array[" + arrayReferenced.Length + "]: [" + stringBuilder.ToString().TrimEnd(',', ' ') + ((num == 50) ? ", ... " : "") + "]";

@@ -21,6 +21,14 @@ namespace Bytecode
 			}
 		}
 
+		public int Capacity
+		{
+			get
+			{
+				return capacity;
+			}
+		}
+
 		public int Count
 		{
 			get

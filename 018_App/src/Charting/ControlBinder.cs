@@ -12,6 +12,14 @@ namespace Charting
 		None = 0,
 		Visible,
 		Enabled = 2,
-		ReadOnly = 4
+		ReadOnly = 4,
+		/// <summary>
+		/// The kind of editor a property is shown with (beside the state flags above).
+		/// </summary>
+		Standard = 8,
+		Numeric = 16,
+		DigitItem = 32,
+		EnumItems = 64,
+		TrailingOffset = 128
 	}
 }

@@ -98,6 +98,14 @@ namespace Charting
         Flag8 = 8,
         Flag16 = 16,
         Flag31 = 31,
+        /// <summary>
+        /// The kind of script module a change of the script folders concerns (in the order of
+        /// ProjectType).
+        /// </summary>
+        Strategy = Flag1,
+        Indicator = Flag2,
+        Macros = Flag4,
+        CustomColumn = Flag8,
     }
 
     public enum PanelMode
@@ -117,6 +125,10 @@ namespace Charting
         Marker1 = 1,
         Marker2 = 2,
         Marker3 = 3,
+        /// <summary>
+        /// The time-in-force a date property stands for: good till a time.
+        /// </summary>
+        GoodTillTime = Marker0,
     }
 
     public enum PropertyKindB
@@ -125,6 +137,14 @@ namespace Charting
         Shape1 = 1,
         Shape2 = 2,
         Shape3 = 3,
+        /// <summary>
+        /// How a date property shows its value: date only, date and short time, date and long
+        /// time; Coming picks the date from the days to come.
+        /// </summary>
+        ONLY_DATE = Shape0,
+        DATE_TIME_SHORT = Shape1,
+        DATE_TIME_LONG = Shape2,
+        Coming = Shape3,
     }
 
     /// <summary>

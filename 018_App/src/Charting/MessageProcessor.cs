@@ -15,7 +15,7 @@ namespace Charting {
 			// Null entries in the queue are skipped without error.
 			if (processable == null)
 				return;
-			processable.__ne49ac7bbf00e27f96791468f();
+			processable.Execute();
 		}
 	}
 }

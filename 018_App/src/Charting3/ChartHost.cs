@@ -167,6 +167,23 @@ namespace Charting3
         /// </summary>
         public bool Loading { get; protected set; }
 
+        /// <summary>
+        /// The trading account of the chart that shows these bars (the first attached indicator's
+        /// chart that has one), or null.
+        /// </summary>
+        public Account getAccount()
+        {
+            foreach (IScriptItem item in listeners)
+            {
+                Account account = item.MainChart != null ? item.MainChart.getAccount() : null;
+                if (account != null)
+                {
+                    return account;
+                }
+            }
+            return null;
+        }
+
         #endregion
 
         #region Bars

@@ -364,6 +364,8 @@ namespace Connections {
 
     public enum SubscriptionAction {
         Channel0 = 0,
-        Channel1 = 1
+        Channel1 = 1,
+        Subscribe = Channel0,
+        Unsubscribe = Channel1
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using Bytecode;
+using ArrayVariable = cr.ArrayVariable;
 using Runtime.ScriptSystem;
 using System.Text.RegularExpressions;
 using System.IO;
@@ -9,7 +10,7 @@ using System.Diagnostics;
 using System.Collections.Generic;
 
 namespace DateEncoding {
-    public class ScriptFunctionLibrary : MarshalByRefObject, an.IScriptHost, an.IScriptPropertyAccess, IDisposable {
+    public class ScriptFunctionLibrary : MarshalByRefObject, Scripting2.IScriptHost, Scripting2.IScriptPropertyAccess, IDisposable {
         
         private ProjectModel.ErrorReporter parent;
         
@@ -124,10 +125,10 @@ namespace DateEncoding {
             ScriptFunction invokeFuncInfo;
             if (this.functions.TryGetValue(methodName.GetHashCode(), out invokeFuncInfo)) {
                 if (((this.parent != null) 
-                            && (this.parent.sil == ProjectModel.WatchKind.sip))) {
-                    this.parent.sml(methodName);
+                            && (this.parent.CurrentMode == ProjectModel.WatchKind.Debug))) {
+                    this.parent.BeginFunctionProfile(methodName);
                     object obj = invokeFuncInfo.Invoke(args);
-                    this.parent.smm(methodName);
+                    this.parent.EndFunctionProfile(methodName);
                     return obj;
                 }
                 return invokeFuncInfo.Invoke(args);
@@ -592,12 +593,12 @@ namespace DateEncoding {
         
         [PlatformFunction(@"  <function name=""DateTimeToInt"" type=""Int"" comment=""Group: Convert; Type: All; Converts the datetime value to the integer;"">    <arg name=""time"" type=""DateTime"" size=""0"" mode=""ParamByVal"" comment=""system.TimeToInt.DateTime.A1"" />  </function>")]
         private static object DateTimeToInt(object[] args) {
-            return JulianDateConverter.sqf(((long)(args[0])));
+            return JulianDateConverter.TicksToUnixSeconds(((long)(args[0])));
         }
         
         [PlatformFunction(@"  <function name=""IntToDateTime"" type=""DateTime"" comment=""Group: Convert; Type: All; Converts the integer value to the datatime type;"">    <arg name=""time"" type=""Int"" size=""0"" mode=""ParamByVal"" comment=""system.IntToTime.Int.A1"" />  </function>")]
         private static object IntToDateTime(object[] args) {
-            return JulianDateConverter.sqg(((int)(args[0])));
+            return JulianDateConverter.UnixSecondsToTicks(((int)(args[0])));
         }
         
         [PlatformFunction(@"  <function name=""CharToInt"" type=""Int"" comment=""Group: Convert; Type: All; Converts the character value to the integer;"">    <arg name=""symbol"" type=""Char"" size=""0"" mode=""ParamByVal"" comment=""system.CharToInt.Char.A1"" />  </function>")]
@@ -632,12 +633,12 @@ namespace DateEncoding {
         
         [PlatformFunction(@"  <function name=""DateToJulianDate"" type=""Int"" comment=""Group: Convert; Type: All; Returns the number of days for specified .Net datetime in Julian calendar;"">    <arg name=""time"" type=""DateTime"" size=""0"" mode=""ParamByVal"" comment=""system.DateToJulianDate.DateTime.A1"" />  </function>")]
         private static object DateToJulianDate(object[] args) {
-            return JulianDateConverter.sqh(((long)(args[0])));
+            return JulianDateConverter.TicksToDayCount(((long)(args[0])));
         }
         
         [PlatformFunction(@"  <function name=""DateFromJulianDate"" type=""DateTime"" comment=""Group: Convert; Type: All; Return the .Net time for specified number of days in Jilian calendar;"">    <arg name=""time"" type=""Int"" size=""0"" mode=""ParamByVal"" comment=""system.DateToJulianDate.DateTime.A1"" />  </function>")]
         private static object DateFromJulianDate(object[] args) {
-            return JulianDateConverter.sqi(((int)(args[0])));
+            return JulianDateConverter.DayCountToTicks(((int)(args[0])));
         }
         
         [PlatformFunction(@"  <function name=""DateTimeFromTicks"" type=""DateTime"" comment=""Group: Convert; Type: All; Return the .Net time for specified number of ticks;"">    <arg name=""ticks"" type=""Double"" size=""0"" mode=""ParamByVal"" comment="""" />  </function>")]
@@ -672,7 +673,7 @@ namespace DateEncoding {
                 return ((res.Substring(0, pos) 
                             + (newChar.ToString() + res.Substring((pos + 1)))));
             }
-            this.parent.sjm.slt(4051);
+            this.parent.GetRootProject().SetError(4051);
             return res;
         }
         
@@ -949,7 +950,7 @@ namespace DateEncoding {
                 }
             }
             catch (System.Exception) {
-                this.parent.sjm.slt(4051);
+                this.parent.GetRootProject().SetError(4051);
             }
             array.SetArray(lst, false);
             return lst.Count;
@@ -964,69 +965,69 @@ namespace DateEncoding {
                     return true;
                 }
                 catch (System.Exception) {
-                    this.parent.sjm.slt(1458);
+                    this.parent.GetRootProject().SetError(1458);
                     return false;
                 }
             }
             else {
-                this.parent.sjm.slt(1459);
+                this.parent.GetRootProject().SetError(1459);
                 return false;
             }
         }
         
         [PlatformFunction(@"<variable name=""Name"" type=""String"" value="""" struct=""Scalar"" size=""0"" comment=""Group: Parameters; Type: All; Gets the name of the top-level owner of this script;"" />")]
         private object GetName(object[] args) {
-            return this.parent.smx().axbh;
+            return this.parent.GetRootProject().Title;
         }
         
         [PlatformFunction(@"<variable name=""ProjectName"" type=""String"" value="""" struct=""Scalar"" size=""0"" comment=""Group: Parameters; Type: All; Gets the name of this script;"" />")]
         private object GetProjectName(object[] args) {
-            return this.parent.axbh;
+            return this.parent.Title;
         }
         
         [PlatformFunction(@"<variable name=""Author"" type=""String"" value="""" struct=""Scalar"" size=""0"" comment=""Group: Parameters; Type: All; Gets the author of this script;"" />")]
         private object GetAuthor(object[] args) {
-            return this.parent.axbj;
+            return this.parent.Author;
         }
         
         [PlatformFunction(@"<variable name=""Comments"" type=""String"" value="""" struct=""Scalar"" size=""0"" comment=""Group: Parameters; Type: All; Gets the comments of this script;"" />")]
         private object GetComments(object[] args) {
-            return this.parent.axbg;
+            return this.parent.DisplayComments;
         }
         
         [PlatformFunction(@"<variable name=""Company"" type=""String"" value="""" struct=""Scalar"" size=""0"" comment=""Group: Parameters; Type: All; Gets the company of this script;"" />")]
         private object GetCompany(object[] args) {
-            return this.parent.axbk;
+            return this.parent.Company;
         }
         
         [PlatformFunction(@"<variable name=""Copyrights"" type=""String"" value="""" struct=""Scalar"" size=""0"" comment=""Group: Parameters; Type: All; Gets the copyrights of this script;"" />")]
         private object GetCopyrights(object[] args) {
-            return this.parent.axbl;
+            return this.parent.Copyrights;
         }
         
         [PlatformFunction(@"<variable name=""DateOfCreation"" type=""String"" value="""" struct=""Scalar"" size=""0"" comment=""Group: Parameters; Type: All; Gets the date of creation of this script;"" />")]
         private object GetDateOfCreation(object[] args) {
-            return this.parent.axbm;
+            return this.parent.CreationDateText;
         }
         
         [PlatformFunction(@"<variable name=""ExpDate"" type=""DateTime"" value=""0"" struct=""Scalar"" size=""0"" comment=""Group: Parameters; Type: All; [Obsolete] Use system.ExpirationDate;"" />")]
         private object GetExpDate(object[] args) {
-            return this.parent.axbn;
+            return this.parent.ExpirationTicks;
         }
         
         [PlatformFunction(@"<variable name=""ExpirationDate"" type=""DateTime"" value=""0"" struct=""Scalar"" size=""0"" comment=""Group: Parameters; Type: All; Gets the expiration date of this script;"" />")]
         private object GetExpirationDate(object[] args) {
-            return this.parent.axbn;
+            return this.parent.ExpirationTicks;
         }
         
         [PlatformFunction(@"<variable name=""Password"" type=""String"" value="""" struct=""Scalar"" size=""0"" comment=""Group: Parameters; Type: All; Gets the password of this script;"" />")]
         private object GetPassword(object[] args) {
-            return this.parent.axbo;
+            return this.parent.Password;
         }
         
         [PlatformFunction(@"<variable name=""Version"" type=""String"" value="""" struct=""Scalar"" size=""0"" comment=""Group: Parameters; Type: All; Gets the password of this script;"" />")]
         private object GetVersion(object[] args) {
-            return this.parent.axbp;
+            return this.parent.Version;
         }
         
         [PlatformFunction(@"<function name=""ArrayRange"" type=""Int"" comment=""Group: Arrays; Type: All; Returns the count of elements in the given dimension of the array;"" >	<arg name=""array"" type=""String"" size=""3"" mode=""ParamByVal"" />	<arg name=""range_index"" type=""Int"" size=""0"" mode=""ParamByVal"" /></function>")]
@@ -1052,7 +1053,7 @@ namespace DateEncoding {
                         && (dimension >= 0))) {
                 return range[dimension];
             }
-            this.parent.sjm.slt(4051);
+            this.parent.GetRootProject().SetError(4051);
             return 0;
         }
         
@@ -1075,7 +1076,7 @@ namespace DateEncoding {
         private object ArrayResize(object[] args) {
             bool ret = (((ScriptArray)(((ArrayVariable)(args[0])).GetValue()))).Resize(((int)(args[1])), ((int)(args[2])));
             if ((!ret)) {
-                this.parent.sjm.slt(4051);
+                this.parent.GetRootProject().SetError(4051);
             }
             return ret;
         }
@@ -1210,7 +1211,7 @@ namespace DateEncoding {
                 return ret;
             }
             catch {
-                this.parent.sjm.slt(4051);
+                this.parent.GetRootProject().SetError(4051);
                 return 0;
             }
         }
@@ -1256,7 +1257,7 @@ namespace DateEncoding {
                 return ret;
             }
             catch {
-                this.parent.sjm.slt(4051);
+                this.parent.GetRootProject().SetError(4051);
                 return 0;
             }
         }
@@ -1296,7 +1297,7 @@ namespace DateEncoding {
                 return ret;
             }
             catch {
-                this.parent.sjm.slt(4051);
+                this.parent.GetRootProject().SetError(4051);
                 return 0;
             }
         }
@@ -1326,7 +1327,7 @@ namespace DateEncoding {
                 return ret;
             }
             catch {
-                this.parent.sjm.slt(4051);
+                this.parent.GetRootProject().SetError(4051);
                 return 0;
             }
         }
@@ -1338,13 +1339,13 @@ namespace DateEncoding {
         
         [PlatformFunction(@"  <function name=""Sleep"" type=""Void"" comment=""Group: General; Type: All; Suspends execution of the current expert within the specified interval;"" >    <arg name=""milliseconds"" type=""Int"" size=""0"" mode=""ParamByVal"" />  </function>")]
         private object Sleep(object[] args) {
-            if (((this.parent.sil != ProjectModel.WatchKind.sip) 
-                        && (this.parent.smx().axbi
+            if (((this.parent.CurrentMode != ProjectModel.WatchKind.Debug) 
+                        && (this.parent.GetRootProject().Type
                         != Runtime.Shared.ProjectType.Indicator))) {
                 System.Threading.Thread.Sleep(((int)(args[0])));
             }
             else {
-                this.parent.sjm.slt(4051);
+                this.parent.GetRootProject().SetError(4051);
             }
             return null;
         }
@@ -1355,7 +1356,7 @@ namespace DateEncoding {
             if ((maxBars == 0)) {
                 maxBars = int.MaxValue;
             }
-            this.parent.smx().axbt = maxBars;
+            this.parent.GetRootProject().InstructionLimit = maxBars;
             return null;
         }
         
@@ -1420,10 +1421,10 @@ namespace DateEncoding {
                                         + ScriptUtilities.GetScriptDataType(dt).ToString())));
                     }
                 }
-                return System.Convert.ToDouble(ProjectModel.ErrorReporter.axca.sgw(this.parent, id, offset, dataStream, module, funcName, funcArgs));
+                return System.Convert.ToDouble(ProjectModel.ErrorReporter.Loader.Call(this.parent, id, offset, dataStream, module, funcName, funcArgs));
             }
             catch {
-                this.parent.sjm.slt(4051);
+                this.parent.GetRootProject().SetError(4051);
                 return null;
             }
         }
@@ -1432,28 +1433,28 @@ namespace DateEncoding {
         private object InvokesCountInModule(object[] args) {
             string scriptName = ((string)(args[0]));
             string funcName = ((string)(args[1]));
-            if (this.parent.axcb.ContainsKey(scriptName)) {
-                ProjectModel.ErrorReporter inst = this.parent.axcb[scriptName];
-                if (inst.axbv.ContainsKey(funcName)) {
-                    return inst.axbv[funcName].axch;
+            if (this.parent.ChildProjects.ContainsKey(scriptName)) {
+                ProjectModel.ErrorReporter inst = this.parent.ChildProjects[scriptName];
+                if (inst.ProfileMap.ContainsKey(funcName)) {
+                    return inst.ProfileMap[funcName].CallCount;
                 }
-                foreach (string name in inst.axbv.Keys) {
+                foreach (string name in inst.ProfileMap.Keys) {
                     if (name.StartsWith((funcName + "."))) {
-                        return inst.axbv[name].axch;
+                        return inst.ProfileMap[name].CallCount;
                     }
                 }
             }
-            this.parent.sjm.slt(4051);
+            this.parent.GetRootProject().SetError(4051);
             return 0;
         }
         
         [PlatformFunction(@"  <function name=""InvokesCount"" type=""Int"" openParams=""False"" comment=""Group: Hidden;;;"" >    <arg name=""funcName"" type=""String"" size=""0"" mode=""ParamByVal"" />  </function>")]
         private object InvokesCount(object[] args) {
             string funcName = ((string)(args[0]));
-            if (this.parent.axbv.ContainsKey(funcName)) {
-                return this.parent.axbv[funcName].axch;
+            if (this.parent.ProfileMap.ContainsKey(funcName)) {
+                return this.parent.ProfileMap[funcName].CallCount;
             }
-            this.parent.sjm.slt(4051);
+            this.parent.GetRootProject().SetError(4051);
             return 0;
         }
         
@@ -1464,15 +1465,15 @@ namespace DateEncoding {
         
         [PlatformFunction(@"  <function name=""GetLastError"" type=""Int"" openParams=""False"" comment=""Group: General; Type: All; Returns the last error code; then this value will be zeroized;"" />")]
         private object GetLastError(object[] args) {
-            int err = this.parent.axbq;
-            this.parent.axbq = 0;
+            int err = this.parent.ErrorCode;
+            this.parent.ErrorCode = 0;
             return err;
         }
         
         [PlatformFunction(@"  <function name=""GetLastErrorDescription"" type=""String"" openParams=""False"" comment=""Group: General; Type: All; Returns the last error code; then this value will be zeroized;"" />")]
         private object GetLastErrorDescription(object[] args) {
-            string err = this.parent.axbr;
-            this.parent.axbr = "";
+            string err = this.parent.ErrorDescription;
+            this.parent.ErrorDescription = "";
             return err;
         }
         

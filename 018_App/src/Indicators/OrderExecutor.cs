@@ -294,9 +294,9 @@ namespace Indicators
 		{
 			try
 			{
-				if (parameter != null && !string.IsNullOrEmpty(parameter.Response))
+				if (parameter != null && !string.IsNullOrEmpty(parameter.Message))
 				{
-					Utils.ShowError(parameter.Response);
+					Utils.ShowError(parameter.Message);
 				}
 			}
 			catch (System.Exception exception)
@@ -453,7 +453,7 @@ namespace Indicators
 				{
 					BuildReportText(rollbackPositionVendorMessage)
 				});
-				return TryProcessResponse(session.RollbackPosition(rollbackPositionVendorMessage).Response, null);
+				return TryProcessResponse(session.RollbackPosition(rollbackPositionVendorMessage).Message, null);
 			}
 			SendReport(quoteController.VendorName, ProtocolCode.NotConnected, new string[0]);
 			return TryProcessResponse("Not connected", null);
@@ -559,12 +559,12 @@ namespace Indicators
 			context.RemainingQuantity = (double)((decimal)positionAmount - (decimal)lots);
 			message.Price = new double?(lots);
 			message.ExecutedQuantity = new double?(context.RemainingQuantity);
-			context.Strategy.AddOrderId(context.Position.PositionId);
+			context.Strategy.RegisterOrder(context.Position.PositionId);
 			ResultCallback callBack = new ResultCallback(context.HandleCloseResult);
 			if (context.Callback != null)
 			{
 				message.Venue = callBack;
-				if (!ClosePositionOnVendor(message).IsSuccess)
+				if (!ClosePositionOnVendor(message).Success)
 				{
 					return string.Empty;
 				}
@@ -574,7 +574,7 @@ namespace Indicators
 			{
 				// Without a caller callback, the handler is invoked directly with the response so
 				// the strategy still records the id and waits for the update.
-				string response = ClosePositionOnVendor(message).Response;
+				string response = ClosePositionOnVendor(message).Message;
 				callBack(new OrderResult(response, (OrderMessageBase)message, true));
 				return response;
 			}
@@ -620,11 +620,11 @@ namespace Indicators
 			foreach (OrderDetailsMessage current in list)
 			{
 				current.IsAcknowledged = new bool?(true);
-				response = ClosePositionOnVendor(current).Response;
+				response = ClosePositionOnVendor(current).Message;
 				string closedId = ExtractOrderId(response);
 				if (closedId != "" && closedId != "-1")
 				{
-					strat.AddOrderId(closedId);
+					strat.RegisterOrder(closedId);
 				}
 			}
 			return response;
@@ -1937,7 +1937,7 @@ namespace Indicators
 		}
 		private static void LogStrategyOrder (int m_lOrdType, int lBuySell, double m_lQty, int tif, double price, double stopPrice, System.DateTime ordTime, IInstrument instrument, string ordId, string typemessage, TradingStrategy m_strat, ProductType productType)
 		{
-			string description = Utils.CreateOrderDescription(m_lOrdType, lBuySell, m_lQty, tif, price.ToString(Utils.UiCulture), stopPrice.ToString(Utils.UiCulture), string.Empty, instrument, productType, null, false, null, false, null).GetText();
+			string description = Utils.CreateConfirmation(m_lOrdType, lBuySell, m_lQty, tif, price.ToString(Utils.UiCulture), stopPrice.ToString(Utils.UiCulture), string.Empty, instrument, productType, null, false, null, false, null).GetConfirmationText();
 			StrategyLogger.Log(m_strat.LogOwner, m_strat, string.Format("{0} ; {1} ; {2} ; {3} ; {4} {5} ; {6}", new object[]
 			{
 				ordTime,
@@ -2138,9 +2138,9 @@ namespace Indicators
 			if (lastQuote != null)
 			{
 				SpreadItem spreadItem = null;
-				if (context.Strategy.Account != null && context.Strategy.Account.SpreadPlan != null)
+				if (context.Strategy.account != null && context.Strategy.account.SpreadPlan != null)
 				{
-					spreadItem = context.Strategy.Account.SpreadPlan.GetItem(instrumentDescription);
+					spreadItem = context.Strategy.account.SpreadPlan.GetItem(instrumentDescription);
 				}
 				// A buy (10000) prices off the ask and a sell off the bid, both adjusted by the
 				// strategy account's spread plan when it has one.
@@ -2224,7 +2224,7 @@ namespace Indicators
 					timeExpired = 0L;
 				}
 			}
-			Account strategyAccount = context.Strategy.Account;
+			Account strategyAccount = context.Strategy.account;
 			// SL/TP is refused in two cases. In runtime mode 0 it is refused when the account
 			// lacks the FUNCTION_SLTP rule. In any other runtime mode it is refused for
 			// multi-asset accounts.
@@ -2300,7 +2300,7 @@ namespace Indicators
 			// the reply never arrived synchronously.
 			if (context.Callback != null)
 			{
-				if (!result.IsSuccess)
+				if (!result.Success)
 				{
 					return "-1";
 				}
@@ -2459,9 +2459,9 @@ namespace Indicators
 			// IsSuccess.
 			if (context.Callback == null)
 			{
-				return !string.IsNullOrEmpty(result.Response);
+				return !string.IsNullOrEmpty(result.Message);
 			}
-			return result.IsSuccess;
+			return result.Success;
 		}
 		internal bool CancelStrategyOrder (TradingStrategy strat, ProtectiveOrder order, ResultCallback callback = null, ActiveTradeManager.PlacedFrom PlacedFrom = ActiveTradeManager.PlacedFrom.OTHER)
 		{
@@ -2494,9 +2494,9 @@ namespace Indicators
 			GroupedOrderMessage cancelOrderVendorMessage = CreateCancelOrderMessage(context.Order, callBack, null, PlacedFrom);
 			if (context.Callback != null)
 			{
-				return CancelOrder(cancelOrderVendorMessage).IsSuccess;
+				return CancelOrder(cancelOrderVendorMessage).Success;
 			}
-			string response = CancelOrder(cancelOrderVendorMessage).Response;
+			string response = CancelOrder(cancelOrderVendorMessage).Message;
 			callBack(new OrderResult(response, (OrderMessageBase)null, true));
 			return OrderExecutor.TryProcessResponse(response, context.Strategy);
 		}
@@ -2629,22 +2629,22 @@ namespace Indicators
 			/// </summary>
 			internal void HandleCloseResult (OrderResult parameter)
 			{
-				string closedId = OrderExecutor.ExtractOrderId(parameter.Response);
+				string closedId = OrderExecutor.ExtractOrderId(parameter.Message);
 				if (closedId != "" && closedId != "-1")
 				{
-					Strategy.AddOrderId(closedId);
+					Strategy.RegisterOrder(closedId);
 					if (Strategy.RuntimeMode == 0)
 					{
 						Executor.WaitForPositionUpdate(Position.OpenOrderId, Position, RemainingQuantity);
 					}
 					if (TradingStrategy.IsLogEnabled && Position != null)
 					{
-						OrderExecutor.LogStrategyOrder(10031, Position.Operation, Position.Amount, 10011, Position.AveragePrice, 0d, Position.UpdatedAt.ToLocalTime(), Position.InstrumentInfo, parameter.Response, Localization2.Translate("builder.Logs.Close PositionID"), Strategy, Position.ProductCategory);
+						OrderExecutor.LogStrategyOrder(10031, Position.Operation, Position.Amount, 10011, Position.AveragePrice, 0d, Position.UpdatedAt.ToLocalTime(), Position.InstrumentInfo, parameter.Message, Localization2.Translate("builder.Logs.Close PositionID"), Strategy, Position.ProductCategory);
 					}
 				}
 				else
 				{
-					OrderExecutor.ReportStrategyError(Strategy, parameter.Response);
+					OrderExecutor.ReportStrategyError(Strategy, parameter.Message);
 				}
 				if (Callback != null)
 				{
@@ -2677,18 +2677,18 @@ namespace Indicators
 			/// </summary>
 			internal void HandleOrderResponse (OrderResult parameter)
 			{
-				if (parameter != null && !string.IsNullOrEmpty(parameter.Response))
+				if (parameter != null && !string.IsNullOrEmpty(parameter.Message))
 				{
-					this.OrderId = OrderExecutor.ExtractOrderId(parameter.Response);
+					this.OrderId = OrderExecutor.ExtractOrderId(parameter.Message);
 					if (this.OrderId != "" && this.OrderId != "-1")
 					{
 						if (!string.IsNullOrEmpty(this.MagicNumber))
 						{
-							this.Strategy.AddOrderId(this.OrderId, this.MagicNumber);
+							this.Strategy.RegisterOrder(this.OrderId, this.MagicNumber);
 						}
 						else
 						{
-							this.Strategy.AddOrderId(this.OrderId);
+							this.Strategy.RegisterOrder(this.OrderId);
 						}
 						this.Strategy.OrdersPlaced++;
 						PositionBase placedOrder = null;
@@ -2711,9 +2711,9 @@ namespace Indicators
 				this.Strategy.OrdersFailed++;
 				int errorCode = -1;
 				string errorText = "Cannot place an order";
-				if (parameter != null && parameter.Response != null)
+				if (parameter != null && parameter.Message != null)
 				{
-					errorText = OrderExecutor.ParseError(parameter.Response, out errorCode);
+					errorText = OrderExecutor.ParseError(parameter.Message, out errorCode);
 				}
 				this.Strategy.SetLastError(errorCode, errorText);
 				this.Strategy.PrintError(errorText, false);
@@ -2721,9 +2721,9 @@ namespace Indicators
 				{
 					errorText
 				});
-				if (this.Strategy.RuntimeMode == 0 && parameter != null && parameter.Response != null)
+				if (this.Strategy.RuntimeMode == 0 && parameter != null && parameter.Message != null)
 				{
-					Utils.ShowError(parameter.Response);
+					Utils.ShowError(parameter.Message);
 				}
 				this.OrderId = "-1";
 				if (this.Callback != null)
@@ -2761,12 +2761,12 @@ namespace Indicators
 					int attempt = 0;
 					if (this.Phase == OrderExecutor.StopOrderPhase.Place)
 					{
-						string orderId = OrderExecutor.ExtractOrderId(parameter.Response);
+						string orderId = OrderExecutor.ExtractOrderId(parameter.Message);
 						if (orderId != "" && orderId != "-1")
 						{
 							if (this.Strategy != null)
 							{
-								this.Strategy.AddOrderId(orderId);
+								this.Strategy.RegisterOrder(orderId);
 							}
 							while (this.DataCache != null && attempt++ < maxAttempts)
 							{
@@ -2780,12 +2780,12 @@ namespace Indicators
 						}
 						else
 						{
-							OrderExecutor.ReportStrategyError(this.Strategy, parameter.Response);
+							OrderExecutor.ReportStrategyError(this.Strategy, parameter.Message);
 						}
 					}
 					else if (this.Phase == OrderExecutor.StopOrderPhase.Modify)
 					{
-						if (parameter == null || parameter.Response == null || OrderExecutor.TryProcessResponse(parameter.Response, this.Strategy))
+						if (parameter == null || parameter.Message == null || OrderExecutor.TryProcessResponse(parameter.Message, this.Strategy))
 						{
 							while (this.Order.LastUpdateTime == this.LastUpdateTime && attempt++ < maxAttempts)
 							{
@@ -2794,7 +2794,7 @@ namespace Indicators
 						}
 						else
 						{
-							OrderExecutor.ReportStrategyError(this.Strategy, parameter.Response);
+							OrderExecutor.ReportStrategyError(this.Strategy, parameter.Message);
 						}
 					}
 					else if (this.Phase == OrderExecutor.StopOrderPhase.Cancel)
@@ -2840,16 +2840,16 @@ namespace Indicators
 			/// </summary>
 			internal void HandleCancelResponse (OrderResult parameter)
 			{
-				if (parameter != null && parameter.Response != null && !OrderExecutor.TryProcessResponse(parameter.Response, this.Strategy))
+				if (parameter != null && parameter.Message != null && !OrderExecutor.TryProcessResponse(parameter.Message, this.Strategy))
 				{
-					OrderExecutor.ReportStrategyError(this.Strategy, parameter.Response);
+					OrderExecutor.ReportStrategyError(this.Strategy, parameter.Message);
 				}
 				else
 				{
 					this.Executor.WaitUntilOrderRemoved(this.Order.PositionId);
 					if (TradingStrategy.IsLogEnabled)
 					{
-						OrderExecutor.LogStrategyOrder(this.Order.OrderType, this.Order.Operation, this.Order.Amount, this.Order.TimeInForce, this.Order.Price, this.Order.StopLimit, this.Order.UpdatedAt.ToLocalTime(), this.Order.InstrumentInfo, (parameter == null) ? null : parameter.Response, Localization2.Translate("builder.Logs.Cancel OrderID"), this.Strategy, this.Order.ProductCategory);
+						OrderExecutor.LogStrategyOrder(this.Order.OrderType, this.Order.Operation, this.Order.Amount, this.Order.TimeInForce, this.Order.Price, this.Order.StopLimit, this.Order.UpdatedAt.ToLocalTime(), this.Order.InstrumentInfo, (parameter == null) ? null : parameter.Message, Localization2.Translate("builder.Logs.Cancel OrderID"), this.Strategy, this.Order.ProductCategory);
 					}
 				}
 				if (this.Callback != null)

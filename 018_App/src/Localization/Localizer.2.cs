@@ -10,7 +10,6 @@ namespace Localization
 			OrderTypes.PositionBase.InitializeLabels();
 			OrderTypes.OrderStatusMapper.LoadAdditionalPropertyLabels();
 			TradeHistory.TradeAccessResult.LoadReasonMessages();
-			Trading.Orders.OrderStatusMapper.InitializeStatusTexts();
 			Trading.Orders.InstrumentQuoteState3.LoadNotAvailableText();
 		}
 	}

@@ -826,7 +826,7 @@ namespace OrderTypes
 				string orderPlacedRes = "";
 				try
 				{
-					if (parameter != null && !string.IsNullOrEmpty(parameter.Response))
+					if (parameter != null && !string.IsNullOrEmpty(parameter.Message))
 					{
 						// Both tags are searched before the start index is moved past
 						// "<order-id>". So if the opening tag is missing, i1 becomes -1 plus the
@@ -834,13 +834,13 @@ namespace OrderTypes
 						// swallows any Substring failure, and the id suffix is then left empty.
 						// Example: "<order-id>42</order-id>" gives i1 = 10, i2 = 12, so the suffix
 						// is " #42".
-						int i1 = parameter.Response.IndexOf("<order-id>");
-						int i2 = parameter.Response.IndexOf("</order-id>");
+						int i1 = parameter.Message.IndexOf("<order-id>");
+						int i2 = parameter.Message.IndexOf("</order-id>");
 						i1 += "<order-id>".Length;
 
 						if (i1 > -1 && i2 > -1)
 						{
-							orderPlacedRes = parameter.Response.Substring(i1, i2 - i1);
+							orderPlacedRes = parameter.Message.Substring(i1, i2 - i1);
 							orderPlacedRes = " #" + orderPlacedRes;
 						}
 					}
@@ -851,7 +851,7 @@ namespace OrderTypes
 
 				// A null error from Utils.GetOrderError means success here. This also applies when
 				// parameter is null, because the null response is passed straight through.
-				string error = Utils.GetOrderError(parameter?.Response);
+				string error = Utils.GetOrderError(parameter?.Message);
 				if (error == null)
 				{
 					string typeInstrument = string.Empty;

@@ -542,14 +542,9 @@ namespace OrderTypes
 
 		public void StartTracking() => Subscribe();
 
-		// The getters the position panels call (IPosition is this class).
-		public IInstrument GetInstrument() => Instrument;
-
-		public com.TalnoNor.Trading.cache.Account GetAccount() => Account;
-
+		// The getters the position panels call (IPosition is this class; the ones both kinds share
+		// are on PositionBase).
 		public string GetPositionId() => PositionId;
-
-		public double GetOpenPrice() => Price;
 
 		public double GetAveragePrice() => AveragePrice;
 
@@ -558,6 +553,14 @@ namespace OrderTypes
 		public ProtectiveOrder GetStopLossOrder() => StopLossOrder;
 
 		public ProtectiveOrder GetTakeProfitOrder() => TakeProfitOrder;
+
+		public ProtectiveOrder GetStopLoss() => StopLossOrder;
+
+		public ProtectiveOrder GetTakeProfit() => TakeProfitOrder;
+
+		public ProtectiveOrder GetStopOrder() => StopLossOrder;
+
+		public ProtectiveOrder GetLimitOrder() => TakeProfitOrder;
 
 		public ProtectiveOrder StopLoss2
 		{

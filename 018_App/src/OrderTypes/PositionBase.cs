@@ -120,6 +120,50 @@ namespace OrderTypes
 
 		public DataCache2 Cache => this.dataCache;
 
+		// The getters the positions and orders panels and the order entry call on both kinds.
+		public IInstrument GetInstrument() => this.instrument;
+
+		public Account GetAccount() => this.Account;
+
+		public double GetQuantity() => this.Amount;
+
+		public int GetSide() => this.Operation;
+
+		public double GetOpenPrice() => this.Price;
+
+		public double GetPrice() => this.Price;
+
+		public string GetComment() => this.Comment;
+
+		public string GetComments() => this.Comment;
+
+		public string GetRouteName() => this.RouteName;
+
+		public double GetStrikePrice() => this.StrikePrice;
+
+		public DateTime GetCreationTime() => this.CreatedAt;
+
+		public DateTime GetOpenTime() => this.CreatedAt;
+
+		public DataCache2 GetDataCache() => this.dataCache;
+
+		public DataCache2 GetConnection() => this.dataCache;
+
+		public ProductType ProductType => this.ProductCategory;
+
+		public void AddChangedHandler(EventHandler handler) => this.Changed += handler;
+
+		public void RemoveChangedHandler(EventHandler handler) => this.Changed -= handler;
+
+		/// <summary>The id of the group the order was placed in (ContractCount holds it).</summary>
+		public long GetGroupId() => this.ContractCount;
+
+		public bool HasGroupId() => this.IsMultiContract;
+
+		public bool IsFutures() => this.instrument != null && this.instrument.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.FUTURES;
+
+		public bool IsForward() => this.instrument != null && this.instrument.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.FORWARD;
+
 		public DataCache2 DataCache
 		{
 			get
@@ -596,9 +640,13 @@ namespace OrderTypes
 				// The new order goes into the local cache before it is sent, so reads see it at
 				// once.
 				this.dataCache.newMessage(this, openMessage);
-				if (this.dataCache.TradeConnection != null)
+				// The protection order goes to the server as a new order bound to this one
+				// (through the order gateway, as the other order requests).
+				OrderExecutor executor = this.dataCache.ConnectionManager;
+				if (this.dataCache.TradeConnection != null && executor != null && this.Instrument != null)
 				{
-					this.dataCache.TradeConnection.SendOpenOrder(openMessage);
+					var request = executor.CreateOrderMessage(this.Instrument, openMessage.BuySell, openMessage.Quantity, value, double.NaN, openMessage.TimeInForce, openMessage.OrderType, this.Account, this.RouteId, 0L, string.Empty, string.Empty, this.PositionId, -1, null, DateTime.MinValue, false, true);
+					executor.PlaceOrder(request);
 				}
 			}
 			if (order != null && value > 0.0)
@@ -783,7 +831,7 @@ namespace OrderTypes
 			return this.Profit / this.Account.getCrossPrice();
 		}
 
-		protected bool IsOption()
+		public bool IsOption()
 		{
 			return this.StrikePrice > 0.0;
 		}

@@ -1461,6 +1461,69 @@ namespace OrderTypes
         /// The price kind that triggers this order when it is itself a stop loss or take profit.
         /// </summary>
         public com.TalnoNor.Trading.commons.TriggerPrice? TriggerType => this.slTpTriggerPrice;
+
+        // The getters the orders panels and the order entry call.
+        public string GetId() => this.PositionId;
+
+        public int GetOrderType() => this.OrderType;
+
+        public LorbeVik.Cache.Orders.OrderStatus GetOrderStatus() => this.Status;
+
+        public int GetTimeInForce() => this.TimeInForce;
+
+        public DateTime GetExpirationDate() => this.ExpireTime;
+
+        public double GetStopPrice() => this.StopLimit;
+
+        public double GetFilledQuantity() => this.FilledQuantity;
+
+        public double GetRemainingQuantity() => this.RemainingQuantity;
+
+        public double GetDisclosedQuantity() => this.DisclosedQuantity;
+
+        public double GetAverageFillPrice() => this.AverageFilledPrice;
+
+        public string GetRemoteId() => this.RemoteId;
+
+        public string GetOcoGroupId() => this.OcoGroupId;
+
+        /// <summary>The id of the order this one is bound to; "-1" when none.</summary>
+        public string GetBindToId() => string.IsNullOrEmpty(this.BoundOrderId) ? "-1" : this.BoundOrderId;
+
+        public string GetLinkedOrderId() => this.GetBindToId();
+
+        public string GetExternalOrderId() => this.ExternalId;
+
+        public int? GetExternalStatus() => this.ExternalStatus;
+
+        /// <summary>The position the order belongs to.</summary>
+        public string GetPositionId() => this.PositionId2;
+
+        public IInstrument BaseInstrument => this.Instrument;
+
+        public string GetRoute() => this.RouteName;
+
+        public string GetTraderId() => this.OrderCreatedByUser;
+
+        public double GetStopLossPrice() => this.StopLossPrice;
+
+        public double GetTakeProfitPrice() => this.TakeProfitPrice;
+
+        public double GetStopLossLimitPrice() => this.StopLossLimitPrice;
+
+        public double GetStopLossOffset() => this.StopLossTicks;
+
+        public double GetTakeProfitOffset() => this.TakeProfitTicks;
+
+        public double GetStopLossLimitOffset() => this.StopLossLimitTicks;
+
+        public com.TalnoNor.Trading.commons.TriggerPrice? StopLossTrigger => this.slTriggerPrice;
+
+        public com.TalnoNor.Trading.commons.TriggerPrice? TakeProfitTrigger => this.tpTriggerPrice;
+
+        public com.TalnoNor.Trading.commons.TriggerPrice? PriceTrigger => this.slTpTriggerPrice;
+
+        public double GetTrailingOffset() => this.TrailingOffset;
         public com.TalnoNor.Trading.commons.TriggerPrice? slTriggerPrice;
         public com.TalnoNor.Trading.commons.TriggerPrice? tpTriggerPrice;
         public bool priceUpdated;

@@ -193,7 +193,7 @@ namespace OrderTypes
 
             var a = TradeHistory.TradeApplication.Instance.TradeManager.AccountsStore.FindAccount(this.AccountCode);
             //calculation of opVol
-            var ass = a == null || a.AccountType == com.TalnoNor.Trading.cache.AccountType.MultiAsset || a.assetBalanceDefault == null ? TradeHistory.TradeApplication.Instance.TradeManager.DCache.vbs(this.InstrumentId) : a.assetBalanceDefault.Asset;
+            var ass = a == null || a.AccountType == com.TalnoNor.Trading.cache.AccountType.MultiAsset || a.assetBalanceDefault == null ? TradeHistory.TradeApplication.Instance.TradeManager.DCache.FindAsset(this.InstrumentId) : a.assetBalanceDefault.Asset;
 
             // A zero multiplier counts as unset and the raw quantity is used; the sign is dropped
             // either way, so -3 lots with multiplier 10 gives a total of 30.

@@ -15,6 +15,7 @@ using Runtime.Shared;
 using Runtime.Shared.Interfaces;
 using Scripting2;
 using ScriptHosting;
+using ArrayVariable = cr.ArrayVariable;
 
 namespace ProjectModel
 {
@@ -264,6 +265,7 @@ namespace ProjectModel
 
         protected internal virtual bool UsePlatformExecution
         {
+            get => platformExecutionEnabled;
             set
             {
                 // A new executor is created when the flag changes or none exists yet, so any state

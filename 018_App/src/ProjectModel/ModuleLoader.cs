@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using Bytecode;
 using Runtime.Shared;
+using ScriptModule = ProjectModel.ErrorReporter;
 
 namespace ProjectModel
 {
@@ -80,7 +81,7 @@ namespace ProjectModel
         private Dictionary<string, ScriptModule> threadsCache = new Dictionary<string, ScriptModule>();
 
         /// <summary>
-        /// Per caller, a module loads once and is reused from caller.threads. The shared cache
+        /// Per caller, a module loads once and is reused from caller.ChildProjects. The shared cache
         /// holds only .pcm modules and hands out clones, so callers do not share mutable state;
         /// .dll modules are built anew for each caller.
         /// </summary>
@@ -88,7 +89,7 @@ namespace ProjectModel
         {
             string fullThreadFileName = name;
             ScriptModule result;
-            if (!caller.threads.TryGetValue(fullThreadFileName, out result))
+            if (!caller.ChildProjects.TryGetValue(fullThreadFileName, out result))
             {
                 ScriptModule cachedValue;
                 if (threadsCache.TryGetValue(fullThreadFileName, out cachedValue))
@@ -105,8 +106,8 @@ namespace ProjectModel
                         ProjectRegistry fl = new ProjectRegistry();
                         fl.LoadFile(fileName, false);
 
-                        ProjectEntry res = fl.InitByDll(fileName, ProjectType.Strategy) as ProjectEntry;
-                        if (res == null || ScriptModule.CreateInstance(fileName, res.Document, ref result) != EmulationCode.Ok)
+                        ProjectEntry res = fl.GetItem(fileName, ProjectType.Strategy) as ProjectEntry;
+                        if (res == null || ScriptModule.LoadProject(fileName, res.Document, ref result) != ConnectionMode.Success)
                         {
                             throw new IOException("Module \"" + name + "\" not found!");
                         }
@@ -120,7 +121,7 @@ namespace ProjectModel
                             ScriptUtilities.LoadXmlDocument(fileName, ref stm);
                         }
                         result = new ScriptModule();
-                        if (stm == null || ScriptModule.CreateInstance(fileName, stm, ref result) != EmulationCode.Ok)
+                        if (stm == null || ScriptModule.LoadProject(fileName, stm, ref result) != ConnectionMode.Success)
                         {
                             throw new IOException("Module \"" + name + "\" not found!");
                         }
@@ -132,16 +133,16 @@ namespace ProjectModel
 
                 // The loaded module inherits the caller's execution settings and symbol indexes so
                 // it runs in the same context.
-                result.Parent = caller;
+                result.ParentProject = caller;
                 result.UsePlatformExecution = caller.UsePlatformExecution;
-                result.ExecutionType = caller.ExecutionType;
+                result.ProjectType = caller.ProjectType;
                 result.RuntimeMode = caller.RuntimeMode;
-                result.GlobalSymbolIndex = caller.GlobalSymbolIndex;
-                result.SymbolIndex = caller.SymbolIndex;
+                result.CurrentBar = caller.CurrentBar;
+                result.CurrentTick = caller.CurrentTick;
 
                 // Registered before Init runs, so a call back into this module during Init finds
                 // it rather than loading it again.
-                caller.threads[fullThreadFileName] = result;
+                caller.ChildProjects[fullThreadFileName] = result;
                 if (result.IsInvokatible("Init"))
                 {
                     try
@@ -183,7 +184,7 @@ namespace ProjectModel
             {
                 DynamicDllProxy dll = new DynamicDllProxy(dllPath);
 
-                foreach (string signature in sender.DllImportSignatures)
+                foreach (string signature in sender.DllImports)
                 {
                     // Each entry is "Ret.Lib.Method...|argtype;argtype"; the type hints after '|'
                     // are optional and match parameters by position.
@@ -228,7 +229,7 @@ namespace ProjectModel
                 dll.CreateProxy();
                 // Registered under the undecoded name, which is the key that Call and InvokeDll
                 // look up.
-                sender.dlls[dllName] = dll;
+                sender.ModuleInfos[dllName] = dll;
                 return dll;
             }
             catch (Exception e)
@@ -240,13 +241,13 @@ namespace ProjectModel
         }
 
         /// <summary>
-        /// The library must already be in sender.dlls; otherwise a FileNotFoundException naming the
+        /// The library must already be in sender.ModuleInfos; otherwise a FileNotFoundException naming the
         /// file is thrown.
         /// </summary>
         internal object InvokeDll(ScriptModule sender, string libraryName, string funcName, object[] args)
         {
             DynamicDllProxy dll;
-            if (sender == null || !sender.dlls.TryGetValue(libraryName, out dll))
+            if (sender == null || !sender.ModuleInfos.TryGetValue(libraryName, out dll))
             {
                 throw new FileNotFoundException(Path.ChangeExtension(libraryName.Replace("_point_", "."), ".dll"));
             }
@@ -332,7 +333,7 @@ namespace ProjectModel
         {
             if (isDllFunction)
             {
-                if (!sender.dlls.ContainsKey(libraryName))
+                if (!sender.ModuleInfos.ContainsKey(libraryName))
                 {
                     LoadDll(sender, libraryName);
                 }
@@ -350,10 +351,10 @@ namespace ProjectModel
         internal object Call(ScriptModule sender, string id, int offset, int datastream, string libraryName, string funcName, object[] args)
         {
             ScriptModule target = LoadModule(sender, libraryName);
-            ScriptModule mask = target.GetGlobalMask();
-            mask.GlobalSymbolIndex += offset;
-            int originalStreamIndex = mask.RuntimeSymbolIndex;
-            mask.RuntimeSymbolIndex = datastream;
+            ScriptModule mask = target;
+            mask.CurrentBar += offset;
+            int originalStreamIndex = mask.CurrentTick;
+            mask.CurrentTick = datastream;
 
             object result = null;
             try
@@ -362,8 +363,8 @@ namespace ProjectModel
             }
             finally
             {
-                mask.GlobalSymbolIndex -= offset;
-                mask.RuntimeSymbolIndex = originalStreamIndex;
+                mask.CurrentBar -= offset;
+                mask.CurrentTick = originalStreamIndex;
             }
             return result;
         }
@@ -413,13 +414,13 @@ namespace ProjectModel
         internal object GetData(ScriptModule sender, string libraryName, string dataKey)
         {
             ScriptModule target;
-            sender.threads.TryGetValue(libraryName, out target);
+            sender.ChildProjects.TryGetValue(libraryName, out target);
             if (target == null)
             {
                 target = LoadModule(sender, libraryName);
             }
 
-            return target.GetExternalVariable(dataKey);
+            return target.GetDataValue(dataKey);
         }
         private Dictionary<string, ExternalFunctionInfo> functionsCache;
         private List<string> headerDirs;

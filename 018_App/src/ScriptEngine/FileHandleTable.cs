@@ -144,7 +144,7 @@ namespace ScriptEngine
                             str += datas[i].ToString();
                             if (i < datas.Length - 1)
                             {
-                                str += holder.Separator.ToString();      // 写入清空分隔符
+                                str += holder.delimiter.ToString();      // 写入清空分隔符
                             }
                         }
                         str += "\r\n";     // 回车符
@@ -291,7 +291,7 @@ namespace ScriptEngine
                             }
                             // Reading stops at the separator, which is consumed, or before a CR,
                             // which is left for the next read or for AtLineBreak.
-                            while (ch != holder.Separator)
+                            while (ch != holder.delimiter)
                             {   // 终止符号
                                 if (ch == Convert.ToChar(13))
                                 {

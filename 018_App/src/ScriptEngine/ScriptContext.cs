@@ -18,6 +18,7 @@ namespace ScriptEngine
     using Runtime.Shared;
     using TradeHistory;
     using LorbeVik.Cache.Instruments;
+    using ScriptNotifier = Runtime.Script.ScriptNotifications;
 
     public class ScriptContext : IDisposable
     {
@@ -188,7 +189,7 @@ namespace ScriptEngine
             Period = scriptInd.Period;
             Series = scriptInd.MainSeries;
             // Scripts without a parent chart read quotes from the application-wide cache.
-            Session = scriptInd.Parent != null ? scriptInd.Parent.Quotes : Context.TradeManager.QuoteCache;
+            Session = scriptInd.Parent != null ? scriptInd.Parent.Quotes : Context.TradeManager.ActiveCache;
             DataCache = Session != null ? Session.vendorCatalog : null;
             m_theLastMonth = TradeApplication.Instance.Session;
             PriceField = Series == null ? default(FieldType) : (FieldType)Series.BarField;
@@ -233,10 +234,10 @@ namespace ScriptEngine
                 if (DataCache != null)
                 {
                     IInstrument instr;
-                    instr = DataCache.Instruments.QueryInstrumentByDescr(instrDescr);
+                    instr = DataCache.Instruments.FindInstrument(instrDescr);
 
                     if (instr == null)
-                        instr = DataCache.TradeConnection.Instruments.QueryInstrumentByDescr(instrDescr);
+                        instr = DataCache.TradeConnection.DCache.Instruments.FindInstrument(instrDescr);
                     // Live scripts are subscribed to quotes and instrument updates the first time
                     // they resolve the instrument.
                     if (instr != null && Indicator.WatchKind == WatchKind.Live)
@@ -421,16 +422,16 @@ namespace ScriptEngine
             string msg = "";
             for (int i = 0; i < args.Length; i++)
             {
-                msg = msg + Runtime.ScriptSystem.Convert.FormatValue(args[i], Runtime.ScriptSystem.Convert.DoubleDigits.Auto) + " ";
+                msg = msg + Runtime.ScriptSystem.Convert.FormatValue(args[i], Runtime.ScriptSystem.Convert.DoubleDigits.FullPrecision) + " ";
             }
 
             SymbolInfo cursGraphs = Indicator.SymbolTable;
             // The comment object is created once, and later calls only replace its text.
-            if (cursGraphs.IndexOfObject(Indicator, "comment_tool") == -1)
+            if (cursGraphs.FindObject(Indicator, "comment_tool") == -1)
             {
                 cursGraphs.CreateObject(Indicator, "comment_tool", 23, 0, 0L, 0d, 0L, 0d, 0L, 0d);
-                cursGraphs.SetObjectProperty(Indicator, "comment_tool", 102, 0d);
-                cursGraphs.SetObjectProperty(Indicator, "comment_tool", 103, 0d);
+                cursGraphs.SetObjectDouble(Indicator, "comment_tool", 102, 0d);
+                cursGraphs.SetObjectDouble(Indicator, "comment_tool", 103, 0d);
             }
             cursGraphs.SetObjectText(Indicator, "comment_tool", msg, 0, "", int.MinValue);
         }
@@ -440,7 +441,7 @@ namespace ScriptEngine
             string msg = "";
             for (int i = 0; i < args.Length; i++)
             {
-                msg += Runtime.ScriptSystem.Convert.FormatValue(args[i], Runtime.ScriptSystem.Convert.DoubleDigits.Auto);
+                msg += Runtime.ScriptSystem.Convert.FormatValue(args[i], Runtime.ScriptSystem.Convert.DoubleDigits.FullPrecision);
             }
             try
             {
@@ -481,7 +482,7 @@ namespace ScriptEngine
             string msg = "";
             for (int i = 0; i < args.Length; i++)
             {
-                msg += Runtime.ScriptSystem.Convert.FormatValue(args[i], Runtime.ScriptSystem.Convert.DoubleDigits.Auto);
+                msg += Runtime.ScriptSystem.Convert.FormatValue(args[i], Runtime.ScriptSystem.Convert.DoubleDigits.FullPrecision);
             }
             try
             {

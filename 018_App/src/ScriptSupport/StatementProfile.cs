@@ -17,6 +17,11 @@ public class StatementProfile
     public string Signature;
     public long   StartTicks;
     public long   EndTicks;
+    /// <summary>
+    /// How often the statement ran, and the ticks all its runs took (ICSharpScript.OnBeginStatement/OnEndStatement).
+    /// </summary>
+    public int    timesCalled;
+    public long   ticks;
 
     public Dictionary<long, Stopwatch> Stopwatches = new Dictionary<long, Stopwatch>();
 

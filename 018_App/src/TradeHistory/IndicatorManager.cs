@@ -124,7 +124,7 @@ namespace TradeHistory
             }
             // A null key returns null here, before the virtual lookup runs. An empty key returns
             // null inside that lookup.
-            return (ProjectEntry)base.__n030998e3c117211368e7feca(key, projectType);
+            return (ProjectEntry)base.GetItem(key, projectType);
         }
 
         public ProjectEntry FindByKey(string key)
@@ -208,7 +208,7 @@ namespace TradeHistory
             return null;
         }
 
-        public override object __n030998e3c117211368e7feca(string key, ProjectType projectType)
+        public override object GetItem(string key, ProjectType projectType)
         {
             if (string.IsNullOrEmpty(key))
             {
@@ -226,7 +226,7 @@ namespace TradeHistory
             }
             // Table indicators are stored under the Indicator type, so the registry is searched
             // there. The requested type is still passed on, so a TableIndicator2 gets built.
-            ProjectEntry entry = (ProjectEntry)base.__n030998e3c117211368e7feca(key, (projectType == ProjectType.TableIndicator) ? ProjectType.Indicator : projectType);
+            ProjectEntry entry = (ProjectEntry)base.GetItem(key, (projectType == ProjectType.TableIndicator) ? ProjectType.Indicator : projectType);
             if (entry == null)
             {
                 return null;
@@ -234,9 +234,9 @@ namespace TradeHistory
             return this.LoadIndicator(entry, projectType);
         }
 
-        public override object __n030998e3c117211368e7feca(string key)
+        public override object GetItem(string key)
         {
-            return this.__n030998e3c117211368e7feca(key, ProjectType.Indicator);
+            return this.GetItem(key, ProjectType.Indicator);
         }
 
         /// <summary>
@@ -278,7 +278,7 @@ namespace TradeHistory
                 }
                 // Only a Success result yields an indicator. Any other compile or load result
                 // falls through and returns null.
-                if (ErrorReporter.sni(handler.FileName, document, ref indicator) == Charting.bkl.Success)
+                if (ErrorReporter.LoadProject(handler.FileName, document, ref indicator) == ConnectionMode.Success)
                 {
                     ScriptIndicator scriptIndicator = (ScriptIndicator)indicator;
                     return LoadIndicatorSettings(handler.Description, scriptIndicator);
@@ -305,7 +305,7 @@ namespace TradeHistory
             if (projectType == ProjectType.Indicator)
             {
                 ErrorReporter indicator = new ScriptIndicator();
-                ErrorReporter.snk(instance, ref indicator);
+                ErrorReporter.LoadScript(instance, ref indicator);
                 LoadIndicatorSettings(ScriptHost.ParseGenInfo(instance), (ScriptIndicator)indicator);
                 return (ScriptIndicator)indicator;
             }
@@ -436,7 +436,7 @@ namespace TradeHistory
             {
                 this.InitObserver();
             }
-            ErrorReporter.snb(AppConfig.PackagesFolder);
+            ErrorReporter.SetLibraryDirectory(AppConfig.PackagesFolder);
             // Failures while creating or registering the strategy and indicator load folders are
             // ignored, so the constructor always finishes.
             try
@@ -449,13 +449,13 @@ namespace TradeHistory
                 {
                     Directory.CreateDirectory(ScriptUtilities.GetLoadFolderPath(AppConfig.AppDataAppFolder, StepMode.Indicator));
                 }
-                ErrorReporter.snb(ScriptUtilities.GetLoadFolderPath(AppConfig.AppDataAppFolder, StepMode.Strategy));
-                ErrorReporter.snb(ScriptUtilities.GetLoadFolderPath(AppConfig.AppDataAppFolder, StepMode.Indicator));
+                ErrorReporter.SetLibraryDirectory(ScriptUtilities.GetLoadFolderPath(AppConfig.AppDataAppFolder, StepMode.Strategy));
+                ErrorReporter.SetLibraryDirectory(ScriptUtilities.GetLoadFolderPath(AppConfig.AppDataAppFolder, StepMode.Indicator));
             }
             catch
             {
             }
-            ErrorReporter.snc(AppConfig.MyScriptsBinFolder);
+            ErrorReporter.SetScriptDirectory(AppConfig.MyScriptsBinFolder);
         }
 
         private void InitObserver()

@@ -6,7 +6,7 @@ namespace TradeHistory
     /// Defers a resubscribe to a later Execute call, keeping the instrument, listener flags,
     /// listener and source captured at construction.
     /// </summary>
-    internal class InstrumentCommandInvoker : Charting.bqi
+    internal class InstrumentCommandInvoker : Charting.ProcessableMessage
     {
         private readonly InstrumentDescription instrDescr;
         private readonly ListenerFlags2 service;

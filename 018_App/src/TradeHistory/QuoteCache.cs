@@ -238,6 +238,8 @@ namespace TradeHistory
             return container;
         }
 
+        internal QuoteCacheEntry FindEntryOf(string tradableId, int routeId) => FindEntry(tradableId, routeId);
+
         private QuoteCacheEntry FindEntry(string tradableId, int routeId)
         {
             if (containers.TryGetValue(tradableId, out var entries))
@@ -373,7 +375,7 @@ namespace TradeHistory
             if (instance == null)
             {
                 ScriptIndicator baseIndicator = IndicatorModules.LoadByFileName(name);
-                baseIndicator = baseIndicator ?? (ScriptIndicator)IndicatorModules.GetModule(name);
+                baseIndicator = baseIndicator ?? (ScriptIndicator)IndicatorModules.GetItem(name);
                 baseIndicator = baseIndicator ?? IndicatorModules.LoadByName(name);
                 baseIndicator = baseIndicator ?? IndicatorModules.LoadByComment(name);
 
@@ -823,7 +825,7 @@ namespace TradeHistory
                 // the "-" id.
                 if (instrDescr.IsContiniouse)
                 {
-                    var instr = DataProvider.PortfolioStore.GetRealInstrument(instrDescr.GetCorrectTradableId(), instrDescr.RouteId);
+                    var instr = DataProvider.PortfolioStore.FindInstrument(instrDescr.GetCorrectTradableId(), instrDescr.RouteId);
                     if (instr != null)
                     {
                         SubscribeInternal(instr.InstrumentDescription, service, null);
@@ -916,7 +918,7 @@ namespace TradeHistory
             {
                 if (instrDescr.IsContiniouse)
                 {
-                    var instr = DataProvider.PortfolioStore.GetRealInstrument(instrDescr.GetCorrectTradableId(), instrDescr.RouteId);
+                    var instr = DataProvider.PortfolioStore.FindInstrument(instrDescr.GetCorrectTradableId(), instrDescr.RouteId);
                     if (instr != null)
                     {
                         UnsubscribeInternal(instr.InstrumentDescription, service, null);
@@ -942,7 +944,7 @@ namespace TradeHistory
 
             // Returns true only when none of the flags in service has a listener. A null
             // instrument returns false.
-            Enum[] subscribeTypes = TypeMappings.IterateFlags(service);
+            Enum[] subscribeTypes = TypeMappings.IterateFlags(service).ToArray();
             QuoteCacheEntry info = GetOrCreateEntry(instrDescr);
             foreach (Enum iType in subscribeTypes)
             {
@@ -1034,8 +1036,8 @@ namespace TradeHistory
             // Every related route is looked up, and missing real instruments add null entries.
             // These are skipped below, and FirstOrDefault picks the first non-null one as the main
             // instrument.
-            DataProvider.OrdersStore.GetRelatedRoutes(msg.QuoteRouteId)
-                .ForEach(r => instruments.Add(DataProvider.PortfolioStore.GetRealInstrument(msg.TradableId, r)));
+            DataProvider.OrdersStore.GetQuoteRouteIds(msg.QuoteRouteId)
+                .ForEach(r => instruments.Add(DataProvider.PortfolioStore.FindInstrument(msg.TradableId, r)));
 
             foreach (var instr in instruments)
             {
@@ -1156,12 +1158,12 @@ namespace TradeHistory
 
         public ErrorReporter GetIndicatorModule(string name)
         {
-            return (ErrorReporter)IndicatorModules.GetModule(name);
+            return (ErrorReporter)IndicatorModules.GetItem(name);
         }
 
         public ErrorReporter GetIndicatorModule(string name, ProjectType projType)
         {
-            return (ErrorReporter)IndicatorModules.GetModule(name, projType);
+            return (ErrorReporter)IndicatorModules.GetItem(name, projType);
         }
 
         /// <summary>

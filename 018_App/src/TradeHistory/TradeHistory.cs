@@ -32,7 +32,23 @@ namespace TradeHistory
         Quote3 = Flag36,
         Trades = Flag36,
         Instrument = Flag16,
-        DayBars = Flag64
+        DayBars = Flag64,
+        /// <summary>
+        /// The quote levels as the quote delays and the entitlements name them (level 1, level 2,
+        /// depth) and their aggregated kinds.
+        /// </summary>
+        VtspHtspFull = Flag33,
+        VtspHtspLevel2DepthQuote = Flag36,
+        BshServiceAggregated = Flag33,
+        Level2Aggregated = Flag34,
+        DepthQuoteAggregated = Flag36,
+        DayBar = Flag64,
+        /// <summary>
+        /// What a history type subscribes to: bars of quotes (history type 1 and the bid/ask
+        /// kinds) take the level-1 quotes, bars of trades (4) the trades.
+        /// </summary>
+        TradesHistory = Flag33,
+        OrdersHistory = Flag36
     }
 
     /// <summary>
@@ -92,7 +108,7 @@ namespace TradeHistory
     /// </summary>
     public delegate void OrderUpdateHandler(DataCache2 sender, OrderTypes.Position2 order);
 
-    public delegate void TradeEventHandler(DataCache2 sender, OrderTypes.TimestampedItem trade);
+    public delegate void TradeEventHandler(DataCache2 sender, OrderTypes.LogEntry trade);
 
     public delegate void OrderIdEventHandler(DataCache2 sender, string orderId);
 

@@ -378,7 +378,7 @@ namespace TradeHistory
                 List<App.Alerts.GroupMessage> list = new List<App.Alerts.GroupMessage>();
                 foreach (DataCache2 current in this.dataCaches.Values)
                 {
-                    list.AddRange(current.OrderCache.Groups);
+                    list.AddRange(current.OrderCache.SortedGroups);
                 }
                 return list;
             }
@@ -627,7 +627,7 @@ namespace TradeHistory
         {
             try
             {
-                this.isSingleVendorMode = this.strategyInfo.HasSingleItem;
+                this.isSingleVendorMode = this.strategyInfo.IsSingle;
                 if (this.isSingleVendorMode)
                 {
                     this.activeVendor = this.strategyInfo.Items[0];
@@ -655,7 +655,7 @@ namespace TradeHistory
 
         public List<OrderTypes.AccountOperationRecord> CollectAccountOperationInfos()
         {
-            return this.dataCaches.Values.SelectMany((DataCache2 x) => x.TradeLogCache.Operations.Values).ToList();
+            return this.dataCaches.Values.SelectMany((DataCache2 x) => x.TradeLogCache.Items.Values).ToList();
         }
 
         /// <summary>
@@ -1556,15 +1556,15 @@ namespace TradeHistory
             dataCache.StaticDataChanged += new EventHandler(this.OnDataReset);
             dataCache.CustomMessageReceived += new HighLowMessageEventHandler(this.RaiseHighLow);
             dataCache.ServiceMessageReceived += new TopListMessageEventHandler(this.RaiseTopList);
-            dataCache.TradeLogCache.OperationInfoReceived += new OrderTypes.AccountOperationHandler(this.RaiseAccountOperationInfo);
+            dataCache.TradeLogCache.ItemChanged += new OrderTypes.AccountOperationHandler(this.RaiseAccountOperationInfo);
             dataCache.AccountOperation += new AccountOperationEventHandler(this.RaiseAccountOperation);
-            dataCache.PositionCache.CommissionPlanReceived += new Action<CommissionPlan>(this.RaiseCommissionPlanChanged);
+            dataCache.PositionCache.PlanUpdated += new Action<CommissionPlan>(this.RaiseCommissionPlanChanged);
             dataCache.SyncCallback += new Charting.SettingsChangedHandler(this.OnSyncCallback);
-            dataCache.CommonCache.Loaded += new Action(this.OnCommonCacheLoaded);
-            dataCache.quoteCache.CountChanged += new EventHandler<int>(this.OnCountChanged);
-            dataCache.EventCache.CountNotified += new Action<int>(this.OnCountNotified);
+            dataCache.CommonCache.Changed += new Action(this.OnCommonCacheLoaded);
+            dataCache.quoteCache.SignalCountChanged += new EventHandler<int>(this.OnCountChanged);
+            dataCache.EventCache.UnreadCountChanged += new Action<int>(this.OnCountNotified);
             dataCache.EventCache.MessageInfoReceived += new Action<OrderTypes.IpoEntry>(this.OnMessageInfo);
-            dataCache.EventCache.MessageIdReceived += new Action<string>(this.OnMessageId);
+            dataCache.EventCache.MessageMarkedRead += new Action<string>(this.OnMessageId);
         }
 
         private void OnPinChanged()
@@ -2090,12 +2090,12 @@ namespace TradeHistory
 
         public ProjectModel.ErrorReporter GetIndicatorModule(string name)
         {
-            return (ProjectModel.ErrorReporter)this.ModuleStore.FindModule(name);
+            return (ProjectModel.ErrorReporter)this.ModuleStore.GetItem(name);
         }
 
         public ProjectModel.ErrorReporter GetIndicatorModule(string name, Runtime.Shared.ProjectType projType)
         {
-            return (ProjectModel.ErrorReporter)this.ModuleStore.FindModule(name, projType);
+            return (ProjectModel.ErrorReporter)this.ModuleStore.GetItem(name, projType);
         }
 
         public Indicators.IScriptItem ReplaceIndicator(Indicators.IScriptItem indicator, InstrumentDescription instrDescr, Charting3.TimeFrameInfo tfInfo, bool offline, bool refreshInNewThread)
@@ -2371,8 +2371,8 @@ namespace TradeHistory
         {
             foreach (DataCache2 current in this.DataCaches)
             {
-                Dictionary<InstrumentTypeSettings, List<OrderTypes.NumberFormatter>> dictionary = new Dictionary<InstrumentTypeSettings, List<OrderTypes.NumberFormatter>>();
-                List<IInstrument> list = current.Instruments.GetInstruments(SymbolOptions.SymbolOptions2.All);
+                Dictionary<InstrumentTypeSettings, List<Trading.Orders.CachedInstrument>> dictionary = new Dictionary<InstrumentTypeSettings, List<Trading.Orders.CachedInstrument>>();
+                List<IInstrument> list = current.Instruments.GetInstrumentsByType(SymbolOptions.SymbolOptions2.All);
                 for (int j = 0; j < list.Count; j++)
                 {
                     InstrumentTypeSettings instrumentTypeSttings = list[j].getInstrumentTypeSttings();
@@ -2380,11 +2380,11 @@ namespace TradeHistory
                     {
                         if (!dictionary.ContainsKey(instrumentTypeSttings))
                         {
-                            dictionary[instrumentTypeSttings] = new List<OrderTypes.NumberFormatter>();
+                            dictionary[instrumentTypeSttings] = new List<Trading.Orders.CachedInstrument>();
                         }
                         // Assumes every instrument returned also implements NumberFormatter;
                         // otherwise the cast throws and ends the whole update.
-                        dictionary[instrumentTypeSttings].Add((OrderTypes.NumberFormatter)list[j]);
+                        dictionary[instrumentTypeSttings].Add((Trading.Orders.CachedInstrument)list[j]);
                     }
                 }
                 foreach (InstrumentTypeSettings instrumentTypeSettings2 in current.InstrumentTypeCache.InstrumentTypeSettings)
@@ -2393,19 +2393,19 @@ namespace TradeHistory
                     {
                         decimal minimalAmount = 1m;
                         decimal lotStep = 1m;
-                        List<OrderTypes.NumberFormatter> list2;
+                        List<Trading.Orders.CachedInstrument> list2;
                         if (dictionary.TryGetValue(instrumentTypeSettings2, out list2))
                         {
                             for (int k = 0; k < list2.Count; k++)
                             {
-                                double num = OrderTypes.InstrumentLimits.GetMinimalAmount(list2[k], Utils.ActiveProductType);
+                                double num = Trading.Orders.LotLimits.GetMinLots(list2[k], Utils.ActiveProductType);
                                 if (num < (double)minimalAmount && num > 0.0)
                                 {
                                     minimalAmount = (decimal)num;
                                 }
-                                if (list2[k].AmountStep < lotStep && list2[k].AmountStep > 0m)
+                                if (list2[k].LotStep < lotStep && list2[k].LotStep > 0m)
                                 {
-                                    lotStep = list2[k].AmountStep;
+                                    lotStep = list2[k].LotStep;
                                 }
                             }
                         }
@@ -2446,16 +2446,16 @@ namespace TradeHistory
                     }
                     try
                     {
-                        instrumentTypeSettings.QtyInc = (decimal)(double)Charting.DynProperty.GetPropertyValue(properties, "instrType" + instrumentTypeSettings.Name + "QtyInc" + text, (double)instrumentTypeSettings.QtyInc);
-                        instrumentTypeSettings.PriceIncKoef = (decimal)(int)Charting.DynProperty.GetPropertyValue(properties, "instrType" + instrumentTypeSettings.Name + "PriceInc" + text, (int)instrumentTypeSettings.PriceIncKoef);
-                        instrumentTypeSettings.PriceIncCtrl = (decimal)(int)Charting.DynProperty.GetPropertyValue(properties, "instrType" + instrumentTypeSettings.Name + "PriceIncCtrl" + text, (int)instrumentTypeSettings.PriceIncCtrl);
-                        instrumentTypeSettings.PriceIncAlt = (decimal)(int)Charting.DynProperty.GetPropertyValue(properties, "instrType" + instrumentTypeSettings.Name + "PriceIncAlt" + text, (int)instrumentTypeSettings.PriceIncAlt);
-                        instrumentTypeSettings.DefaultValueSL = (int)Charting.DynProperty.GetPropertyValue(properties, "instrType" + instrumentTypeSettings.Name + "DefaultValueSL" + text, instrumentTypeSettings.DefaultValueSL);
-                        instrumentTypeSettings.DefaultValueTP = (int)Charting.DynProperty.GetPropertyValue(properties, "instrType" + instrumentTypeSettings.Name + "DefaultValueTP" + text, instrumentTypeSettings.DefaultValueTP);
-                        instrumentTypeSettings.SLTPTriggerParameters.BuyTPTriggerNew = (TriggerPrice)Convert.ToInt32(Charting.DynProperty.GetPropertyValue(properties, "instrType" + instrumentTypeSettings.Name + "BuyTPTriggerPriceNew" + text, (int)instrumentTypeSettings.SLTPTriggerParameters.BuyTPTriggerNew));
-                        instrumentTypeSettings.SLTPTriggerParameters.SellTPTriggerNew = (TriggerPrice)Convert.ToInt32(Charting.DynProperty.GetPropertyValue(properties, "instrType" + instrumentTypeSettings.Name + "SellTPTriggerPriceNew" + text, (int)instrumentTypeSettings.SLTPTriggerParameters.SellTPTriggerNew));
-                        instrumentTypeSettings.SLTPTriggerParameters.BuySLTriggerNew = (TriggerPrice)Convert.ToInt32(Charting.DynProperty.GetPropertyValue(properties, "instrType" + instrumentTypeSettings.Name + "BuySLTriggerPriceNew" + text, (int)instrumentTypeSettings.SLTPTriggerParameters.BuySLTriggerNew));
-                        instrumentTypeSettings.SLTPTriggerParameters.SellSLTriggerNew = (TriggerPrice)Convert.ToInt32(Charting.DynProperty.GetPropertyValue(properties, "instrType" + instrumentTypeSettings.Name + "SellSLTriggerPriceNew" + text, (int)instrumentTypeSettings.SLTPTriggerParameters.SellSLTriggerNew));
+                        instrumentTypeSettings.QtyInc = (decimal)(double)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "QtyInc" + text, (double)instrumentTypeSettings.QtyInc);
+                        instrumentTypeSettings.PriceIncKoef = (decimal)(int)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "PriceInc" + text, (int)instrumentTypeSettings.PriceIncKoef);
+                        instrumentTypeSettings.PriceIncCtrl = (decimal)(int)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "PriceIncCtrl" + text, (int)instrumentTypeSettings.PriceIncCtrl);
+                        instrumentTypeSettings.PriceIncAlt = (decimal)(int)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "PriceIncAlt" + text, (int)instrumentTypeSettings.PriceIncAlt);
+                        instrumentTypeSettings.DefaultValueSL = (int)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "DefaultValueSL" + text, instrumentTypeSettings.DefaultValueSL);
+                        instrumentTypeSettings.DefaultValueTP = (int)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "DefaultValueTP" + text, instrumentTypeSettings.DefaultValueTP);
+                        instrumentTypeSettings.SLTPTriggerParameters.BuyTPTriggerNew = (TriggerPrice)Convert.ToInt32(Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "BuyTPTriggerPriceNew" + text, (int)instrumentTypeSettings.SLTPTriggerParameters.BuyTPTriggerNew));
+                        instrumentTypeSettings.SLTPTriggerParameters.SellTPTriggerNew = (TriggerPrice)Convert.ToInt32(Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "SellTPTriggerPriceNew" + text, (int)instrumentTypeSettings.SLTPTriggerParameters.SellTPTriggerNew));
+                        instrumentTypeSettings.SLTPTriggerParameters.BuySLTriggerNew = (TriggerPrice)Convert.ToInt32(Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "BuySLTriggerPriceNew" + text, (int)instrumentTypeSettings.SLTPTriggerParameters.BuySLTriggerNew));
+                        instrumentTypeSettings.SLTPTriggerParameters.SellSLTriggerNew = (TriggerPrice)Convert.ToInt32(Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "SellSLTriggerPriceNew" + text, (int)instrumentTypeSettings.SLTPTriggerParameters.SellSLTriggerNew));
                     }
                     catch (Exception ex)
                     {
@@ -2479,7 +2479,7 @@ namespace TradeHistory
             List<ExternalLinkBase> list = new List<ExternalLinkBase>();
             foreach (DataCache2 current in this.dataCaches.Values)
             {
-                list.AddRange(current.CommonCache.GetExternalLinks());
+                list.AddRange(current.CommonCache.GetSortedLinks());
             }
             return list;
         }

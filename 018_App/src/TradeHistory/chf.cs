@@ -15,6 +15,8 @@ using TradeHistory;
 
 namespace TradeHistory
 {
+	using TimestampedItem = OrderTypes.LogEntry;
+
 	/// <summary>
 	/// Sorts newest first: the arguments are swapped, so a later anss comes earlier in the list.
 	/// </summary>
@@ -22,7 +24,7 @@ namespace TradeHistory
 	{
 		public int Compare(object x, object y)
 		{
-			return DateTime.Compare(((TimestampedItem)y).anss, ((TimestampedItem)x).anss);
+			return DateTime.Compare(((TimestampedItem)y).dateTime, ((TimestampedItem)x).dateTime);
 		}
 	}
 
@@ -30,7 +32,7 @@ namespace TradeHistory
 	{
 		public int Compare(object x, object y)
 		{
-			return ((PositionSnapshot)x).aluc.Ticks.CompareTo(((PositionSnapshot)y).aluc.Ticks);
+			return ((PositionSnapshot)x).Date.Ticks.CompareTo(((PositionSnapshot)y).Date.Ticks);
 		}
 
 		/// <summary>
@@ -39,11 +41,11 @@ namespace TradeHistory
 		/// </summary>
 		public int Compare(PositionSnapshot x, PositionSnapshot y)
 		{
-			int num = x.aluc.Ticks.CompareTo(y.aluc.Ticks);
+			int num = x.Date.Ticks.CompareTo(y.Date.Ticks);
 			bool flag = num == 0;
 			if (flag)
 			{
-				num = y.alun.CompareTo(x.alun);
+				num = y.Profit.CompareTo(x.Profit);
 			}
 			return num;
 		}
@@ -132,7 +134,7 @@ namespace TradeHistory
 			return !flag && routeName != null && routeName.Equals(other.routeName);
 		}
 
-		public bool MatchesRoute(NumberFormatter obj)
+		public bool MatchesRoute(IInstrument obj)
 		{
 			return routeName != null && obj != null && routeName.Equals(obj.RouteName);
 		}
@@ -286,7 +288,7 @@ namespace TradeHistory
 		{
 			// Only routes marked enabled are stored, and the first name seen for a route id is
 			// kept.
-			bool? enabled = route.aidf;
+			bool? enabled = route.IsActive;
 			if (enabled.GetValueOrDefault())
 			{
 				bool flag = !routes.ContainsKey(route.RouteId);
@@ -358,7 +360,7 @@ namespace TradeHistory
 
 		private static string GetReadNewsKey()
 		{
-			return TradeApplication.Instance.FirstConnection.ayxv + "-" + TradeApplication.Instance.FirstConnection.ayxy;
+			return TradeApplication.Instance.FirstConnection.HostName + "-" + TradeApplication.Instance.FirstConnection.UserName;
 		}
 
 		/// <summary>
@@ -405,8 +407,8 @@ namespace TradeHistory
 							return new List<NewsItem>();
 						}
 						ScheduleRequest request = new ScheduleRequest();
-						request.StartDate = TradeApplication.Instance.Session.wrv(startTime, dataCache, false);
-						request.EndDate = TradeApplication.Instance.Session.wrv(endTime, dataCache, false);
+						request.StartDate = TradeApplication.Instance.Session.ToUtcTime(startTime, dataCache, false);
+						request.EndDate = TradeApplication.Instance.Session.ToUtcTime(endTime, dataCache, false);
 						// Priority carries the per-route maximum and Count carries the route id.
 						request.Priority = maxCountPerRoute;
 						request.Count = new int?(num);
@@ -436,7 +438,7 @@ namespace TradeHistory
 
 		private int? GetRouteId(string routename)
 		{
-			Route route = dataCache?.RouteCache.__na9b9ba95d5ec781d6bc23dea(routename);
+			Route route = dataCache?.RouteCache.FindRouteByName(routename);
 			bool flag = route == null;
 			int? result;
 			if (flag)
@@ -460,7 +462,7 @@ namespace TradeHistory
 			}
 			else
 			{
-				Route route = dataCache?.RouteCache.__n46f702c2ef91d8048594c683(routeId.Value);
+				Route route = dataCache?.RouteCache.FindRouteById(routeId.Value);
 				result = ((route != null) ? route.Name : null);
 				bool flag2 = result == null;
 				if (flag2)
@@ -604,10 +606,10 @@ namespace com.TalnoNor.Trading
 				// The value list reads as "value:text" pairs separated by commas, e.g.
 				// "1:Buy,2:Sell". Pairs with a missing side are skipped, but a value part that is
 				// not a number makes int.Parse throw.
-				bool flag = !string.IsNullOrEmpty(reportParam.aiby);
+				bool flag = !string.IsNullOrEmpty(reportParam.ParamValue);
 				if (flag)
 				{
-					string[] array = reportParam.aiby.Split(new char[]
+					string[] array = reportParam.ParamValue.Split(new char[]
 					{
 						','
 					});

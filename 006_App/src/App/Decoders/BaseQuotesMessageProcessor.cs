@@ -139,9 +139,9 @@ namespace App.Decoders
                     {
                         holding.SetTodayRebates(new double?(assetFields.GetDouble(fields.TodayRebates)));
                     }
-                    if (assetFields.HasField(fields.StocksValue))
+                    if (assetFields.HasField(fields.PaperStockReq))
                     {
-                        holding.SetStocksValue(new double?(assetFields.GetDouble(fields.StocksValue)));
+                        holding.SetStocksValue(new double?(assetFields.GetDouble(fields.PaperStockReq)));
                         holding.SetIsEmpty(false);
                     }
                     if (assetFields.HasField(fields.ReservedBalance))
@@ -264,9 +264,9 @@ namespace App.Decoders
                         holding.SetUnsettledNegativePremium(new double?(assetFields.GetDouble(fields.UnsettledNegativePremium)));
                         holding.SetIsEmpty(false);
                     }
-                    if (assetFields.HasField(fields.UnusedSettledPremium))
+                    if (assetFields.HasField(fields.UnusedUnsettledNegativePremium))
                     {
-                        holding.SetUnusedSettledPremium(new double?(assetFields.GetDouble(fields.UnusedSettledPremium)));
+                        holding.SetUnusedSettledPremium(new double?(assetFields.GetDouble(fields.UnusedUnsettledNegativePremium)));
                         holding.SetIsEmpty(false);
                     }
                     if (assetFields.HasField(fields.UnsettledPositivePremium))
@@ -334,9 +334,9 @@ namespace App.Decoders
                         holding.SetUnsettledCollateral(new double?(assetFields.GetDouble(fields.UnsettledCollateral)));
                         holding.SetIsEmpty(false);
                     }
-                    if (assetFields.HasField(fields.SettledCollateral))
+                    if (assetFields.HasField(fields.WithdrawableUnsettledCollateral))
                     {
-                        holding.SetSettledCollateral(new double?(assetFields.GetDouble(fields.SettledCollateral)));
+                        holding.SetSettledCollateral(new double?(assetFields.GetDouble(fields.WithdrawableUnsettledCollateral)));
                         holding.SetIsEmpty(false);
                     }
                     if (assetFields.HasField(fields.Collateral))

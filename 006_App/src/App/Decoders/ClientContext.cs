@@ -15,6 +15,7 @@ namespace App.Decoders
         private readonly System.Collections.Generic.Dictionary<int, System.Collections.Generic.Dictionary<int, string>> groups = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.Dictionary<int, string>>();
         private App.Messaging.CertificateVerifier validator;
         private int instrum_limit;
+        internal MessageProcessor2 Parser { get; private set; }
         private string instrum_curr;
 
         private FieldModel.FieldSet ReadFieldSet(byte[] msg)
@@ -79,10 +80,10 @@ namespace App.Decoders
                     com.TalnoNor.Trading.util.Utils.Log(" in: " + fieldSet.ToString());
             }
 
-            if (__n6cd6b45813f26736c09c6dae.__n915790033354c6f22f8ff477.__ne8b309f737159718afeb0bd3 != null)
+            if (App.Content2.ContentRegistry.ContentCreated != null)
             {
                 if (Parser != null)
-                    Parser.aim(fieldSet, msgtype, false, msg.Length);
+                    Parser.LogMessage(fieldSet, msgtype, false, msg.Length);
             }
 
             var decoder = (IMessageConverter)decoders[(int)msgtype];
@@ -94,9 +95,9 @@ namespace App.Decoders
 
             com.TalnoNor.Trading.message.Message[] messages = decoder.ConvertFields(fieldSet);
 
-            if (msgtype == 432 && Parser != null && __n6cd6b45813f26736c09c6dae.__n915790033354c6f22f8ff477.__ne8b309f737159718afeb0bd3 != null)
+            if (msgtype == 432 && Parser != null && App.Content2.ContentRegistry.ContentCreated != null)
             {
-                Parser.aim(fieldSet, -1, false, 0);
+                Parser.LogMessage(fieldSet, -1, false, 0);
             }
 
             // add client order id and request id
@@ -311,7 +312,7 @@ namespace App.Decoders
         {
             if (Parser != null)
             {
-                return Parser.ahs(msg);
+                return Parser.MatchPendingOrder(msg);
             }
             return 0;
         }

@@ -7,7 +7,6 @@ using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using FieldModel;
 using Gateway;
-using HistoryData;
 using InstrumentModels;
 using LorbeVik.Cache.Instruments;
 using TalnoNor.Messages;

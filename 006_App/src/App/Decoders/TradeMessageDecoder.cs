@@ -199,7 +199,7 @@ namespace App.Decoders
             o.Title = fieldSet.GetStringOrNull(c.Login);
             o.domain = fieldSet.GetStringOrNull(c.Name);
             o.name = fieldSet.GetStringOrNull(c.TradingSystemCompanyName);
-            o.last_cert_md5 = fieldSet.GetBytes(c.TradingSystemLogo);
+            o.last_cert_md5 = fieldSet.GetBytes(c.RawBytes);
             o.alt_name = fieldSet.GetStringOrNull(c.TradingSystemRiskDisclosure);
             return new com.TalnoNor.Trading.message.Message[] { o };
         }

@@ -17,9 +17,9 @@ namespace App.Decoders
       report.ListId = (int) fieldSet.GetValueAs<long>(fields.Id);
       report.ListName = fieldSet.GetValueAs<string>(fields.Name);
       report.Description = fieldSet.GetValueAs<string>(fields.Description);
-      report.Payload = fieldSet.GetValueAs<byte[]>(fields.FieldImage);
+      report.Payload = fieldSet.GetValueAs<byte[]>(fields.RawBytes);
       report.Aliases = InstrumentParser.ParseLanguageAliases(fieldSet);
-      report.Kind = (global::Trading.CustomLists.ProductKind) fieldSet.GetValueAs<int>(fields.FieldKind);
+      report.Kind = (global::Trading.CustomLists.ProductKind) fieldSet.GetValueAs<int>(fields.FieldListType);
       // Tradable instrument ids arrive as longs and are stored as strings; the list is left as it
       // is when the field is missing.
       if (fieldSet.HasField(fields.FieldTradableInstrumentIds))

@@ -5,7 +5,6 @@ using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using FieldModel;
 using Gateway;
-using HistoryData;
 using App.Messages2;
 using TalnoNor.Messages;
 

@@ -788,23 +788,23 @@ internal partial class MessageProcessor : IDisposable
 	/// <param name="msgLength">Length of the message</param>
 	internal void RaiseFullLog(FieldSet message, short code, bool output, int msgLength)
     {
-        Action<__n6cd6b45813f26736c09c6dae.__n9848b00d43d3b906958081d9> sendFullLogMessage = __n6cd6b45813f26736c09c6dae.__n915790033354c6f22f8ff477.__ne8b309f737159718afeb0bd3;
+        Action<App.Content2.MessageRecord> sendFullLogMessage = App.Content2.ContentRegistry.ContentCreated;
         if (sendFullLogMessage != null)
         {
-            __n6cd6b45813f26736c09c6dae.__n9848b00d43d3b906958081d9 foFullLogMessageEventArgs = new __n6cd6b45813f26736c09c6dae.__n9848b00d43d3b906958081d9();
-            foFullLogMessageEventArgs.__n6a96c914c131c9342113c71d = code;
-            foFullLogMessageEventArgs.__n863cfbe5c12a183ada92b1af = ReportBase.CreateFromCode(code, message, foFullLogMessageEventArgs.__n13220318b42ec0fe82c278b3());
-            foFullLogMessageEventArgs.__nec0e21346b898125d1563a03 = output ? FulLogMessageDirection.Input : FulLogMessageDirection.Output;
-            foFullLogMessageEventArgs.__n45d940946533e2bfb962b723 = msgLength;
-            foFullLogMessageEventArgs.__n43f7b6415ebc212b6314760c = aaz.Mode;
+            App.Content2.MessageRecord foFullLogMessageEventArgs = new App.Content2.MessageRecord();
+            foFullLogMessageEventArgs.Code = code;
+            foFullLogMessageEventArgs.Payload = ReportBase.CreateFromCode(code, message, foFullLogMessageEventArgs.Id);
+            foFullLogMessageEventArgs.Side = output ? FulLogMessageDirection.Input : FulLogMessageDirection.Output;
+            foFullLogMessageEventArgs.Length = msgLength;
+            foFullLogMessageEventArgs.Mode = aaz.Mode;
             if (SessionHolder != null)
             {
-                foFullLogMessageEventArgs.__n36ab40e85d352094e135d041 = SessionHolder.SessionId;
-                foFullLogMessageEventArgs.__nd764f84be93c8b7a75fc7d42 = SessionHolder.ConnectedTo;
+                foFullLogMessageEventArgs.Session = SessionHolder.SessionId;
+                foFullLogMessageEventArgs.Address = SessionHolder.ConnectedTo;
             }
             else
             {
-                foFullLogMessageEventArgs.__nd764f84be93c8b7a75fc7d42 = socketConnector.ConnectedTo;
+                foFullLogMessageEventArgs.Address = socketConnector.ConnectedTo;
             }
 
             sendFullLogMessage(foFullLogMessageEventArgs);

@@ -24,6 +24,7 @@ using Core2;
 using Resources;
 using AlertStorage;
 using AccountsModel;
+using ApplicationHost = Charting.UserSession;
 using AppContext = Core2.AppContext;
 using static com.TalnoNor.Trading.util.Utils;
 

@@ -29,6 +29,7 @@ using OrderEntry2;
 using QuickTableControls;
 using Resources;
 using LorbeVik.Cache.Instruments;
+using TableRow = QuickTableControls.TableRow;
 
 namespace App.DividendsCalendar
 {

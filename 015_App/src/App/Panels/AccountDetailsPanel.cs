@@ -26,6 +26,7 @@ using QuickTableControls;
 using Resources;
 using RssManagement;
 using Screens;
+using ApplicationHost = Charting.UserSession;
 using AppContext = Core2.AppContext;
 
 namespace App.Panels {

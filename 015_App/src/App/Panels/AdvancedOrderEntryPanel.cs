@@ -1,3 +1,4 @@
+using ApplicationHost = Charting.UserSession;
 namespace App.Panels
 {
     /// <summary>
@@ -125,6 +126,11 @@ namespace App.Panels
 
         private Core2.AppContext appContext;
         private OrderEntry.AdvancedOrderEntry advancedOE;
+
+        public override System.Windows.Forms.Control EntryControl
+        {
+            get { return advancedOE; }
+        }
         private ApplicationPanelBase parentCompositePanel;
         private bool isDragging;
         private Instruments2.GAIB selectedInstrument;
@@ -196,7 +202,7 @@ namespace App.Panels
         /// <param name="sessionSettings"></param>
         /// <param name="useDefaultSymbolLookupSelection"></param>
         /// <returns></returns>
-        public virtual OrderEntry.AdvancedOrderEntry CreateAdvancedOE(Core2.ApplicationHost app, Core2.SessionSettings sessionSettings,
+        public virtual OrderEntry.AdvancedOrderEntry CreateAdvancedOE(ApplicationHost app, Core2.SessionSettings sessionSettings,
             bool useDefaultSymbolLookupSelection)
         {
             return new OrderEntry.AdvancedOrderEntry(app, sessionSettings, useDefaultSymbolLookupSelection)

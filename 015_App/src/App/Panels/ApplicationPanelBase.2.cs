@@ -22,6 +22,7 @@ using com.TalnoNor.Trading.util;
 using HitTestArea = Interop.NativeMethods.MouseAction;
 using Condition2 = OrderTypes.Condition;
 using ConditionOperator = OrderTypes.ComparisonOperator;
+using SymbolInfo = Trading.Orders.IInstrument;
 
 
 namespace App.Panels

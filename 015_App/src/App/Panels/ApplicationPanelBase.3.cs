@@ -19,6 +19,8 @@ using FormActivation;
 using RssManagement;
 using Bindings2;
 using Toolbars;
+using PanelTab = App.Panels.ApplicationPanelBase;
+using TabbedPanelROTabs = AdvancedTabControls.TabbedPanelHost;
 
 namespace App.Panels
 {	

@@ -512,7 +512,7 @@ namespace App.Panels
 			foreach (object item in accountLinkFilter.SelectedRows)
 			{
 				GridItem row = item as GridItem;
-				InstrumentDescription currDescription = row?.GetCurrentInstrument()?.InstrumentDescription;
+				InstrumentDescription currDescription = (row as Accounts.TableItemBase)?.GetCurrentInstrument()?.InstrumentDescription;
 				// A mixed selection is found by reference comparison against the previous row's
 				// description. Rows that are not GridItem are skipped, and a null description
 				// after a non-null one also counts as a mismatch.
@@ -573,7 +573,7 @@ namespace App.Panels
 			// nothing is selected.
 			GridItem row = accountLinkFilter.SelectedRows[0] as GridItem;
 			if (row == null) return;
-			IInstrument instrument = row.GetCurrentInstrument();
+			IInstrument instrument = (row as Accounts.TableItemBase)?.GetCurrentInstrument();
 			if (instrument != null)
 				InstrumentDetailsPanel.OpenInstrumentDetailsPanel(instrument.InstrumentDescription, this, GetAccount());
 		}

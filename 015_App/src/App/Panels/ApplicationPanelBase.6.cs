@@ -1074,7 +1074,7 @@ namespace App.Panels
         public virtual bool IsOnActiveWorkspace()
         {
             // Returns false when there is no dock manager or no workspace is selected.
-            return RssManagement.Application2.DockManager?.SelectedWorkspace?.Items.Contains(this) ?? false;
+            return Application2.DockManager?.SelectedWorkspace?.Items.Contains(this) ?? false;
         }
 
         private void ShowPendingPanel()

@@ -279,6 +279,24 @@ namespace App.Panels
             return new Point(bounds.X + (bounds.Width - size.Width) / 2, bounds.Y + (bounds.Height - size.Height) / 2);
         }
 
+        /// <summary>The panels shown as tabs (documents) of one tabbed container.</summary>
+        internal sealed class TabbedDocuments
+        {
+            public readonly List<ApplicationPanelBase> documents = new List<ApplicationPanelBase>();
+        }
+
+        /// <summary>The tabbed container the panel is a document of (none while it is docked on its own).</summary>
+        internal TabbedDocuments workspacePanel;
+
+        /// <summary>The tab strip that shows the panel's tab in such a container.</summary>
+        internal Control panelTabsHolder;
+
+        /// <summary>The order entry control the panel hosts (the order entry panel's), whose form takes the caption.</summary>
+        public virtual Control EntryControl
+        {
+            get { return null; }
+        }
+
         /// <summary>The header shows the panel menu button.</summary>
         private bool isMenuButtonVisible = true;
 

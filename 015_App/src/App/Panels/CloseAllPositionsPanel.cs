@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using AccountSelection;
 using com.TalnoNor.Trading.util;
+using ApplicationHost = Charting.UserSession;
 
 namespace App.Panels
 {
@@ -303,7 +304,7 @@ namespace App.Panels
                 string resultString = base.FormatTotal(result, column);
                 if (column == 8)
                 {
-                    Core2.ApplicationHost settings =
+                    ApplicationHost settings =
                         Core2.AppContext.AppSession().AccountData;
                     // In account-currency mode the suffix is the base currency of the first
                     // account in the list, so an empty account list would throw.

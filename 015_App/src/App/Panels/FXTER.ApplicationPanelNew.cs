@@ -279,9 +279,9 @@ namespace App.Panels {
 					captionText = value;
 					this.Text = value;
 					Control a;
-					if (this is AdvancedOrderEntryPanel && ((AdvancedOrderEntryPanel)this).EntryControl != null) {
+					if (EntryControl != null) {
 						try {
-							AdvancedOrderEntry b = ((AdvancedOrderEntryPanel)this).EntryControl;
+							Control b = EntryControl;
 							// The entry control is nested four levels inside its host form, and
 							// that form's title is kept in step with the caption.
 							if (b.Parent != null && b.Parent.Parent != null && b.Parent.Parent.Parent != null && b.Parent.Parent.Parent.Parent is Form) {

@@ -778,7 +778,7 @@ namespace App.Panels
         {
             if (VerticalPanelDataProvider != null && VerticalPanelDataProvider.Instrument is Instrument)
             {
-                (VerticalPanelDataProvider.Instrument as Instrument).UnsubscribeListener(this, Core2.ChartPane.IndexValue, Core2.QuoteSubscriptionMode.Default);
+                (VerticalPanelDataProvider.Instrument as Instrument).UnsubscribeListener(this, ChartPane.IndexValue, QuoteSubscriptionMode.Default);
             }
         }
 
@@ -790,7 +790,7 @@ namespace App.Panels
         {
             if (VerticalPanelDataProvider != null && VerticalPanelDataProvider.Instrument is Instrument)
             {
-                (VerticalPanelDataProvider.Instrument as Instrument).SubscribeListener(this, Core2.ChartPane.IndexValue, Core2.QuoteSubscriptionMode.Default, true);
+                (VerticalPanelDataProvider.Instrument as Instrument).SubscribeListener(this, ChartPane.IndexValue, QuoteSubscriptionMode.Default, true);
             }
         }
 

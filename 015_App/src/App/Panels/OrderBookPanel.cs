@@ -18,6 +18,7 @@ using Instruments2;
 using OrderEntry2;
 using QuickTableControls;
 using Resources;
+using ApplicationHost = Charting.UserSession;
 
 namespace App.Panels
 {

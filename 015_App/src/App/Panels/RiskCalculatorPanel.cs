@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using App.Trading.Protective;
 using Core2;
 using Resources;
+using ApplicationHost = Charting.UserSession;
 
 namespace App.Panels;
 

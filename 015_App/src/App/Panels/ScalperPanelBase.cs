@@ -23,6 +23,7 @@ using Instruments2;
 using Controls2;
 
 using OrderEntry2;
+using ApplicationHost = Charting.UserSession;
 
 namespace App.Panels
 {

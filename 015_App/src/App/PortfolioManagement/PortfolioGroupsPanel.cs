@@ -15,6 +15,7 @@ using OrderEntry2;
 using PortfolioGroups;
 using PortfolioModels;
 using QuickTableControls;
+using TableRow = QuickTableControls.TableRow;
 using AppContext2 = Core2.AppContext2;
 using Localizer = Resources.Localizer;
 using PropertyItem = ChartStyles.PropertyItem;

@@ -184,7 +184,7 @@ namespace App.CumulativeCharts
                     double whole = 100 - samePerCent;
                     double wholeMove = moves[0].Count == 0 ? 0 : moves[0].Average();
 
-                    var instrument = ((ChartStyles.CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentStorage()).GetByDescription(barData.GetInstrumentDescription());
+                    var instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentStorage()).GetByDescription(barData.GetInstrumentDescription());
                     if (instrument == null)
                         return;
 

@@ -70,7 +70,7 @@ namespace App.CumulativeCharts
                 if (this.sharedCashItem != null)
                 {
                     this.sharedCashItem.AddCacheableItemListener(this.mainItemChanged_DEBUGHandler);
-                    this.baseInstrument = ((ChartStyles.CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(this.sharedCashItem.GetInstrumentDescription());
+                    this.baseInstrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(this.sharedCashItem.GetInstrumentDescription());
                 }
                 // When this function is allowed, every quote rebuilds the depth. Otherwise quotes
                 // are throttled by updateInterval.

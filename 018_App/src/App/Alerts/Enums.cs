@@ -47,12 +47,21 @@ namespace App.Alerts
         State0 = 0,
         State1 = 1,
         State2 = 2,
+        Created = State0,
+        Updated = State1,
+        Removed = State2,
     }
 
     public enum AccountStatus
     {
         State0 = 0,
         State1 = 1,
+        State2 = 2,
+        State3 = 3,
+        Include = State0,
+        Exclude = State1,
+        Rejected = State2,
+        Error = State3,
     }
 
     /// <summary>
@@ -107,6 +116,8 @@ namespace App.Alerts
         State1 = 1,
         State2 = 2,
         State3 = 3,
+        Common = State0,
+        User = State1,
     }
 
     /// <summary>

@@ -333,13 +333,13 @@ namespace App.Alerts
             // Type, Condition, Importance, AfterExecuteAction and Notification come from the
             // alert's Settings, while Value, Action, MessageText and Expiration come from the
             // alert itself.
-            Type = instrumentAlert.Settings.bbnk;
-            Condition = instrumentAlert.Settings.bbnl;
+            Type = instrumentAlert.Settings.AlertTypeValue;
+            Condition = instrumentAlert.Settings.AlertConditionValue;
             Value = instrumentAlert.Value;
-            Importance = instrumentAlert.Settings.bbno;
-            AfterExecuteAction = instrumentAlert.Settings.bbnp;
+            Importance = instrumentAlert.Settings.Importance;
+            AfterExecuteAction = instrumentAlert.Settings.AfterExecuteAction;
             Action = instrumentAlert.Action;
-            Notification = instrumentAlert.Settings.bbnq;
+            Notification = instrumentAlert.Settings.Notifications;
             MessageText = instrumentAlert.MessageText;
             Expiration = instrumentAlert.Expiration;
             // BasketOrder is assigned as the same reference held by the alert, so later changes to

@@ -101,11 +101,11 @@ namespace App.Alerts
                 String result = "";
                 if (dataCache != null)
                 {
-                    GroupMessage subAccount = dataCache.OrderCache.apjd(superGroupId);
+                    GroupMessage subAccount = dataCache.OrderCache.FindGroup(superGroupId);
                     while (subAccount != null && subAccount.superGroupId != subAccount.groupId)
                     {
                         result += "  ";
-                        subAccount = dataCache.OrderCache.apjd(subAccount.superGroupId);
+                        subAccount = dataCache.OrderCache.FindGroup(subAccount.superGroupId);
                     }
                 }
                 return result;
@@ -122,11 +122,11 @@ namespace App.Alerts
                 int result = 0;
                 if (dataCache != null)
                 {
-                    GroupMessage subAccount = dataCache.OrderCache.apjd(superGroupId);
+                    GroupMessage subAccount = dataCache.OrderCache.FindGroup(superGroupId);
                     while (subAccount != null && subAccount.superGroupId != subAccount.groupId)
                     {
                         result++;
-                        subAccount = dataCache.OrderCache.apjd(subAccount.superGroupId);
+                        subAccount = dataCache.OrderCache.FindGroup(subAccount.superGroupId);
                     }
                 }
                 return result;
@@ -140,7 +140,7 @@ namespace App.Alerts
         public override string ToString()
         {
             String joint = "";
-            if (dataCache != null && dataCache.TradeConnection != null && !dataCache.TradeConnection.axnf) { joint = "(" + dataCache.RouteName + ")"; };
+            if (dataCache != null && dataCache.TradeConnection != null && !dataCache.TradeConnection.HasSingleVendor) { joint = "(" + dataCache.RouteName + ")"; };
             return Indent + groupName + joint;
         }
     }

@@ -59,6 +59,11 @@ namespace App.DataSource
         /// An instrument already loaded in a cache, or null; nothing is asked from the server.
         /// </summary>
         IInstrument FindLoadedInstrument(InstrumentDescription instrumentDescription);
+        /// <summary>
+        /// The continuous contracts of the tradable on the trading routes fed by the quote route;
+        /// they take the tradable's quotes as their data source.
+        /// </summary>
+        List<IInstrument> GetRelatedContiniousInstruments(string tradableID, int quoteRouteID);
         InstrumentDescription GetDescription(IInstrument underlier);
         List<IInstrument> GetAllInstruments();
         IInstrument FindUnderlyingInstrument(string instrumentID, int routeID, string underlierTradableID);

@@ -32,6 +32,8 @@ namespace App.DataSource
 
         public IInstrumentRegistry LocalInstruments => _localStore;
 
+        public InstrumentPreferences Preferences { get; }
+
 
         private List<DataCache2> DataCaches => _dataManager.DataCaches;
 
@@ -46,6 +48,7 @@ namespace App.DataSource
             _dataManager = multiDataCache;
             // The store is given this aggregator as well as the manager.
             _localStore = new InstrumentLocalStore(_dataManager, this);
+            Preferences = new InstrumentPreferences(this);
         }
         public Task<IInstrument> GetInstrumentAsync(InstrumentDescription instrumentDescription)
         {
@@ -94,6 +97,21 @@ namespace App.DataSource
         }
 
         public IInstrument FindLoadedInstrument(InstrumentDescription instrumentDescription) => GetInstrument(instrumentDescription);
+
+        public List<IInstrument> GetRelatedContiniousInstruments(string tradableId, int quoteRouteId)
+        {
+            List<IInstrument> result = new List<IInstrument>();
+            DataCache2 cache = ActiveCache;
+            if (cache?.RouteCache == null || string.IsNullOrEmpty(tradableId))
+                return result;
+            foreach (int routeId in cache.RouteCache.GetQuoteRouteIds(quoteRouteId))
+            {
+                IInstrument continuous = cache.Instruments.GetInstrumentByTradableRoute(InstrumentDescription.ContiniousPrefix + tradableId, routeId);
+                if (continuous != null)
+                    result.Add(continuous);
+            }
+            return result;
+        }
 
         public IInstrument FindInstrument(string tradableId, int routeId)
         {
@@ -180,7 +198,7 @@ namespace App.DataSource
         }
         public List<IInstrument> FindInstrumentsByAsset(string assetName)
         {
-            return _dataManager.DCache?.Instruments.FindInstrumentsByAsset(assetName);
+            return _dataManager.DCache?.Instruments.GetInstrumentsByAsset(assetName);
         }
 
         public IInstrument GetInstrumentByName(string instrumentName, bool useDisplayName = false)
@@ -228,7 +246,7 @@ namespace App.DataSource
         
         public List<IInstrument> GetCachedInstruments()
         {
-            return _dataManager?.DCache?.Instruments.GetCachedInstruments();
+            return _dataManager?.DCache?.Instruments.GetAllInstruments();
         }
 
         /// <summary>
@@ -291,7 +309,7 @@ namespace App.DataSource
             // Batch changes feed InstrumentAdded and single changes feed InstrumentUpdated.
             // Subscribing the same cache twice doubles every notice.
             dataCache.Instruments.InstrumentChanged += OnInstrumentsLoaded;
-            dataCache.Instruments.InstrumentsChanged += OnInstrumentUpdated;
+            dataCache.Instruments.InstrumentUpdated += OnInstrumentUpdated;
         }
 
         event InstrumentsEventHandler _instrumentAdded;
@@ -422,7 +440,7 @@ namespace App.DataSource
 
         public List<IInstrument> FindOptionChains(string instrumentId)
         {
-            return ActiveCache?.Instruments.FindOptionChains(instrumentId);
+            return ActiveCache?.Instruments.GetNonFixedInstrumentsByInstrumentId(instrumentId);
         }
 
         public List<IInstrument> FindInstrumentsByRoute(string instrumentId, int routeId)
@@ -432,7 +450,7 @@ namespace App.DataSource
 
         public List<IInstrument> FindRelatedInstruments(string tradableId)
         {
-            return ActiveCache?.Instruments.FindRelatedInstruments(tradableId);
+            return ActiveCache?.Instruments.GetInstrumentsByTradableId(tradableId);
         }
 
         public List<IInstrument> FindInstrumentsByTradableId(string tradableID)
@@ -449,5 +467,53 @@ namespace App.DataSource
         {
             return ActiveCache?.Instruments.GetOptionsForUnderlier(underlierInstrument);
         }
+
+        // The lookups of the instrument interfaces under their names, on the active cache.
+
+        public event InstrumentEventHandler InstrumentsChanged
+        {
+            add { InstrumentUpdated += value; }
+            remove { InstrumentUpdated -= value; }
+        }
+
+        public event InstrumentsEventHandler InstrumentChanged
+        {
+            add { InstrumentAdded += value; }
+            remove { InstrumentAdded -= value; }
+        }
+
+        public IInstrument FindInstrument(InstrumentDescription instrumentDescription) => GetInstrument(instrumentDescription);
+
+        public bool IsLoaded => InstrumentsReady;
+
+        public IInstrumentRegistry InstrumentCache => LocalInstruments;
+
+        public List<string> GetExchanges() => ActiveCache?.Instruments.GetExchanges() ?? new List<string>();
+
+        public void TryParseInstrument(string[][] data, out IInstrument instrument)
+        {
+            instrument = null;
+            ActiveCache?.Instruments.ParseInstrumentFromRows(data, out instrument);
+        }
+
+        public List<IInstrument> FindInstrumentsById(string instrumentID) => ActiveCache?.Instruments.GetInstrumentsById(instrumentID) ?? new List<IInstrument>();
+
+        public List<IInstrument> GetInstrumentsForTradable(string tradableID) => FindInstrumentsByTradableId(tradableID) ?? new List<IInstrument>();
+
+        /// <summary>
+        /// A portfolio instrument leaves the local store; the connections' instruments are the
+        /// server's and stay.
+        /// </summary>
+        public void RemoveInstrument(IInstrument instr)
+        {
+            if (instr is MultiInstrument portfolio)
+                _localStore.Unregister(portfolio);
+        }
+
+        public App.Messages.InstrumentListResponse GetInstrumentInfo(IInstrument instrument) => ActiveCache?.Instruments.GetInstrumentTradingRules(instrument);
+
+        public bool IsInstrumentAvailable(IInstrument instrument) => ActiveCache?.Instruments.IsInstrumentAvailable(instrument) ?? false;
+
+        public bool IsInstrumentSubscribed(IInstrument instrument) => instrument != null && instrument.IsSubscribed();
     }
 }

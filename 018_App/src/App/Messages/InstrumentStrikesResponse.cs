@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using com.TalnoNor.Trading.cache;
 using OrderTypes;
+using StrikeInfo = InstrumentModels.InstrumentDate;
 
 namespace App.Messages
 {

@@ -10,6 +10,10 @@ namespace App.Messages
     {
         public double? NewPrice;
         public ModifyOrderData ModifyData;
+        /// <summary>
+        /// The quantity shown to the market (the whole quantity when the order shows all of it).
+        /// </summary>
+        public double? DisclosedQuantity;
 
         public ModifyOrderMessage()
         {

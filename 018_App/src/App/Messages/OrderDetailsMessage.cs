@@ -31,5 +31,9 @@ namespace App.Messages
         public double? AveragePrice;
         public double? FilledQuantity;
         public bool? IsRejected;
+        /// <summary>
+        /// Whether a close request closes by netting (false for the close of one position).
+        /// </summary>
+        public bool? IsNetting;
     }
 }

@@ -33,6 +33,10 @@ namespace App.Messages
         public long? ExpiresTicks;
         public double? MinQuantity;
         public int? Revision;
+        /// <summary>
+        /// The side of the order that reverses a position (set with the Reverse request kind).
+        /// </summary>
+        public int? ReverseSide;
         private double? rounding;
 
         /// <summary>
@@ -74,6 +78,7 @@ namespace App.Messages
             a.IsStaged = this.IsStaged;
             a.Conditions = this.Conditions;
             a.MinQuantity = this.MinQuantity;
+            a.ReverseSide = this.ReverseSide;
             a.Revision = this.Revision;
             return a;
         }

@@ -16,7 +16,7 @@ namespace App.Messages
         public int ServiceId => serviceId;
         public SubscriptionSource Source => source;
 
-        public SubscribeItem(InstrumentDescription instrumentDescription, int service, SubscriptionSource source)
+        public SubscribeItem(InstrumentDescription instrumentDescription, int service, SubscriptionSource source = SubscriptionSource.Default)
         {
             instrument = instrumentDescription;
             serviceId = service;

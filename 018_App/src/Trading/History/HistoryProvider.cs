@@ -227,7 +227,7 @@ namespace Trading.History
                     }
                     if (TradeApplication.Instance != null && TradeApplication.Instance.TradeManager != null)
                     {
-                        TradeApplication.Instance.TradeManager.AllowedOrderTypes = a;
+                        TradeApplication.Instance.TradeManager.sessionCalendar = a;
                     }
                 }
             }

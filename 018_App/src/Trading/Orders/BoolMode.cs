@@ -9,6 +9,11 @@ namespace Trading.Orders
 
         BoolModeValue1,
 
-        BoolModeValue255 = 255
+        BoolModeValue255 = 255,
+
+        // The side of the position a trade was made against, as the trade message gives it.
+        False = BoolModeValue0,
+        True = BoolModeValue1,
+        Undefined = BoolModeValue255
     }
 }

@@ -1015,7 +1015,7 @@ namespace Trading.Orders
                 }
                 else
                 {
-                    num = Utils.ToTicks(instrument, diff * signOper, decimal.MinusOne);
+                    num = Utils.AbsoluteToTicks(instrument, diff * signOper, decimal.MinusOne);
                 }
 
                 if (instrument != null && instrument.AllowUseFractinalTicksForForex)
@@ -2227,7 +2227,7 @@ namespace Trading.Orders
         public bool IsSubscribed()
         {
             var cache = quoteCache as MarketDataSource;
-            return cache != null && cache.IsSubscribed(this != null ? InstrumentDescription : null, HistoryTypeConverter.FromHistoryType(HistoryType));
+            return cache != null && cache.IsSubscribed(this != null ? InstrumentDescription : null, TypeMappings.ToHistoryType(HistoryType));
         }
 
         public void SubscribeListener(IQuoteListener listener, QuoteFlag flag, SubscriptionSource source = default(SubscriptionSource), bool removeOnWorkspaceChange = true)

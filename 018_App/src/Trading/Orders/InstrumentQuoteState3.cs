@@ -187,6 +187,14 @@ public class InstrumentQuoteState3
 			isDelayed = value;
 		}
 	}
+	/// <summary>
+	/// The instrument's quotes come as snapshots rather than a stream (set from the entitlements).
+	/// </summary>
+	public bool? IsSnapshot { get; set; }
+	/// <summary>
+	/// Level-one quotes may be subscribed to for the instrument (set from the entitlements).
+	/// </summary>
+	public bool AllowSubscribeL1 { get; set; }
 	private bool isFrozen;
 	public bool IsFrozen
 	{

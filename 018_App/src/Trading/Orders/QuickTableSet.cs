@@ -28,15 +28,15 @@ namespace Trading.Orders
             get { return !string.IsNullOrEmpty(Caption); }
         }
 
-        private static QuickTableComparingType GetComparingType(ap.cla columnType)
+        private static QuickTableComparingType GetComparingType(com.TalnoNor.Trading.ColumnKind columnType)
         {
             switch (columnType)
             {
-                case ap.cla.BahrNumber:
+                case com.TalnoNor.Trading.ColumnKind.Number:
                     return QuickTableComparingType.Double;
-                case ap.cla.BahrInteger:
+                case com.TalnoNor.Trading.ColumnKind.Integer:
                     return QuickTableComparingType.Int;
-                case ap.cla.BahrDate:
+                case com.TalnoNor.Trading.ColumnKind.Date:
                     return QuickTableComparingType.DateTime;
                 default:
                     return QuickTableComparingType.String;
@@ -66,7 +66,7 @@ namespace Trading.Orders
                     // from a real zero.
                     try
                     {
-                        value = Utils.abmt(strValue);
+                        value = Utils.ParseNumber(strValue);
                     }
                     catch
                     {
@@ -77,7 +77,7 @@ namespace Trading.Orders
                 case QuickTableComparingType.Int:
                     try
                     {
-                        value = (int)Utils.abmt(strValue);
+                        value = (int)Utils.ParseNumber(strValue);
                     }
                     catch
                     {
@@ -89,10 +89,10 @@ namespace Trading.Orders
                     {
                         DateTime dt;
                         // Text that parses as a long is taken as a timestamp and converted through
-                        // Utils.ablx, whichever date format flag is set.
+                        // Utils.tomilliseconds, whichever date format flag is set.
                         if (long.TryParse(strValue, out var lntimeStamp))
                         {
-                            dt = new DateTime(Utils.ablx(lntimeStamp), DateTimeKind.Utc);
+                            dt = new DateTime(Utils.tomilliseconds(lntimeStamp), DateTimeKind.Utc);
                         }
                         else if (isNewDateTimeFormat && TryParseBackOfficeDate(strValue, out var newDT))
                         {
@@ -169,7 +169,7 @@ namespace Trading.Orders
 
             if (parsed)
             {
-                var backOfficeTimeZone = hv.AppContext.axjs.ListService.axxe;
+                var backOfficeTimeZone = TradeHistory.TradeApplication.Instance?.Session?.ServerTimeZone;
                 if (backOfficeTimeZone != null)
                 {
                     // Parsed values are read as back-office local time and converted to UTC. When
@@ -181,7 +181,7 @@ namespace Trading.Orders
             return parsed;
         }
 
-        public static QuickTableSet FromMessages(List<ap.ckw> messages)
+        public static QuickTableSet FromMessages(List<App.Alerts.ReportGroupResponseMessage> messages)
         {
             var pt = new QuickTableSet();
 
@@ -189,9 +189,9 @@ namespace Trading.Orders
 
             foreach (var l in messages)
             {
-                foreach (var report in l.baig)
+                foreach (var report in l.Groups)
                 {
-                    var hasNewTable = report.baih;
+                    var hasNewTable = report.Name;
                     // Reports keep adding to the current table until one names a different table.
                     // An existing table with that name is reused, and the columns of a reused
                     // table are not added again.
@@ -203,21 +203,21 @@ namespace Trading.Orders
                             table = new QuickTable();
                             table.Name = hasNewTable;
                             pt.Tables.Add(table);
-                            foreach (var header in report.baii)
+                            foreach (var header in report.Lines)
                             {
-                                table.Columns.Add(new QuickTableColumn(header.bail, GetComparingType(header.baik)));
+                                table.Columns.Add(new QuickTableColumn(header.ColumnName, GetComparingType(header.ColumnType)));
                             }
                         }
                     }
 
-                    foreach (var row in report.baij)
+                    foreach (var row in report.Notes)
                     {
                         var r = new QuickTableRow();
                         // Cell j takes the type of column j. A row with more cells than the table
                         // has columns throws.
-                        for (int j = 0; j < row.baim.Count; j++)
+                        for (int j = 0; j < row.Items.Count; j++)
                         {
-                            string value = row.baim[j];
+                            string value = row.Items[j];
                             // Message values use the back-office date formats.
                             var hasValue = ParseValue(true, table.Columns[j].ComparingType, ref value);
                             r.AddCell(value, hasValue);

@@ -34,10 +34,10 @@ namespace Trading.Orders
 		{
 			int maxDelay = 0;
 
-			// Takes the largest delay among the aggregated kinds that wfk expands from the mask.
+			// Takes the largest delay among the aggregated kinds in the mask (TypeMappings.IterateFlags).
 			// Example: level 1 at 500 and level 2 at 1500 with both kinds present gives 1500. If
 			// no kind matches, the result is 0.
-			foreach (InstrumentEvent s in HistoryTypeConverter.wfk(subscriptions))
+			foreach (InstrumentEvent s in TradeHistory.TypeMappings.IterateFlags(subscriptions))
 			{
 				switch (s)
 				{

@@ -148,6 +148,9 @@ namespace Trading.Orders
         public bool IsNew;
         private bool expirationOverridden = false;
         private string extraData;
+        /// <summary>The instrument name the trades report gives.</summary>
+        public string InstrumentName;
+
         public string Extra
         {
             get { return extraData; }
@@ -185,7 +188,7 @@ namespace Trading.Orders
         {
             get { return soldValue; }
         }
-        public ap.clq AdvancedParams;
+        public App.Alerts.AdvancedParams AdvancedParams;
         public ProductType ProductType = ProductType.General;
         public BoolMode PositionSide = BoolMode.Undefined;
 
@@ -234,16 +237,16 @@ namespace Trading.Orders
                 boughtText = bought;
                 // Only the first space-separated token is parsed, e.g. "1.5 BTC" gives 1.5; parse
                 // failures leave the amount null.
-                try { boughtValue = Utils.abmt(bought.Split(' ')[0]); } catch { }
+                try { boughtValue = Utils.ParseNumber(bought.Split(' ')[0]); } catch { }
             }
             if (!string.IsNullOrEmpty(sold))
             {
                 soldText = sold;
-                try { soldValue = Utils.abmt(sold.Split(' ')[0]); } catch { }
+                try { soldValue = Utils.ParseNumber(sold.Split(' ')[0]); } catch { }
             }
 
             // Throws if AccountId is null, unlike ApplyTradeMessage which checks it.
-            Account = cache.axlq.mgwB(AccountId.ToString());
+            Account = cache.AccountCache.FindAccountById(AccountId.ToString());
         }
 
         public void ApplyTradeMessage(com.TalnoNor.Trading.message.TradeMessage message)
@@ -291,7 +294,7 @@ namespace Trading.Orders
             if (Instrument == null) Instrument = DataCache?.Instruments.GetInstrumentsByTradableId(TradableId).FirstOrDefault();
             if (AccountId != null)
             {
-                Account = DataCache?.axlq.mgwB(AccountId.ToString());
+                Account = DataCache?.AccountCache.FindAccountById(AccountId.ToString());
             }
 
             AdvancedParams = message.AdvancedTradeParams;

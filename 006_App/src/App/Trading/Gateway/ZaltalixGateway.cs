@@ -15,11 +15,23 @@ using LorbeVik.Cache.Instruments;
 using LorbeVik.Cache.Orders;
 using LorbeVik.Connection;
 using TradingGateway;
+using MessageFieldSet = FieldModel.FieldSet;
+using OrderTracker = App.Messaging.MessageCaches;
+using GatewaySession = App.Messaging.MessageProcessor;
+using MessageDecoder = App.Decoders.ClientContext;
+using RequestWrapper = App.Messaging.OrderMatcher;
+using GatewayRequest = TalnoNor.Messages.TradeMessageBase;
 
 namespace App.Trading.Gateway
 {
-    public partial class ZaltalixGateway : VendorProcessorBase, IMessageListener, Messages.IMessageSource, IVendorObject, IQuoteStream, IVendorStream, IDisposable, IVendorBase, IHistoryProvider, IHistoryCacheHost
+    public partial class ZaltalixGateway : VendorProcessorBase, IMessageListener, Messages.IMessageSource, IVendorObject, IQuoteStream, IVendorStream, IDisposable, IVendorBase, IHistoryProvider, IHistoryCacheHost, App.Decoders.IAdvancedTableProvider
     {
+        /// <summary>
+        /// Whether only instrument messages (code 2) were asked for; the instrument decoder then holds
+        /// back options until their base instrument is known.
+        /// </summary>
+        internal bool isOnly2Requested;
+
         internal OrderTracker OrderCache
         {
             get

@@ -5,6 +5,7 @@ using App.Panels;
 using App.PortfolioManagement.AccountItems;
 using com.TalnoNor.Trading.cache;
 using QuickTableControls;
+using TableRow = QuickTableControls.TableRow;
 
 namespace App.PortfolioManagement.Accounts
 {

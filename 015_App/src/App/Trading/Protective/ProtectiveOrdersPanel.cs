@@ -6,6 +6,7 @@ using Bindings2;
 using Core2;
 using OrderEntry;
 using OrderEntry2;
+using ApplicationHost = Charting.UserSession;
 
 namespace App.Trading.Protective
 {

@@ -16,6 +16,13 @@ namespace com.TalnoNor.Trading.cache
         /// bets, forwards) quote by tick cost and size, the others by lot.
         /// </summary>
         Both = TickCost_TickSize,
-        Bid = LotSize
+        Bid = LotSize,
+        /// <summary>
+        /// Quantities of a regular (tick-quoted) instrument are units; price-based ones are lots.
+        /// Percent-quoted instruments (bonds) have a kind of their own.
+        /// </summary>
+        REGULAR = TickCost_TickSize,
+        PriceBased = LotSize,
+        Percents = 2
     }
 }

@@ -36,6 +36,12 @@ namespace com.TalnoNor.Trading.message
         [NonSerialized]
         public App.Alerts.AdvancedParams AdvancedTradeParams = null;
 
+        /// <summary>
+        /// The trade's leverage, null when the server sends none (the trade message of the protocol
+        /// has no leverage field of its own).
+        /// </summary>
+        public short? Leverage;
+
         public TradeMessage()
         {
             Code = 50;

@@ -16,6 +16,14 @@ namespace com.TalnoNor.Trading.util
         public static void showError(Exception e) { Utils.ShowError(e); }
 
         /// <summary>
+        /// The UTC time of a wire time (milliseconds since 1970-01-01 UTC).
+        /// </summary>
+        public static DateTime ConvertToDateTime(long wireMilliseconds)
+        {
+            return new DateTime(Utils.tomilliseconds(wireMilliseconds), DateTimeKind.Utc);
+        }
+
+        /// <summary>
         /// Whether the other order is bound to the order (placed for it, e.g. its stop loss or take
         /// profit); with addAlreadyBounded also the order the first one is itself bound to.
         /// </summary>

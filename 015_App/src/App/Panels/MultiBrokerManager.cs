@@ -1,0 +1,12 @@
+namespace App.Panels
+{
+    /// <summary>The terminal is connected to more than one broker (a data cache for each).</summary>
+    public static class MultiBrokerManager
+    {
+        public static bool IsMultiBrokerModeOn()
+        {
+            var manager = Core2.AppContext.AppSession()?.AccountData?.Manager;
+            return manager != null && manager.DataCaches != null && manager.DataCaches.Count > 1;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using AccountSelection;
+using Accounts;
+using Resources;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+
+namespace MarketDepth
+{
+	/// <summary>
+	/// The fields of BasketItem that its designer part declared: its controls (those that no code creates
+	/// are created here, as the designer did) and its state.
+	/// </summary>
+	partial class BasketItem
+	{
+		private List<IItemListener> listeners;
+		private string stringHeaders;
+		private bool isSortable;
+	}
+}

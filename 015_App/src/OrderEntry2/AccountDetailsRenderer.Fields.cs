@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using System;
+using com.TalnoNor.Trading;
+
+namespace OrderEntry2
+{
+	/// <summary>
+	/// The fields of AccountDetailsRenderer that its designer part declared: its controls (those that no code creates
+	/// are created here, as the designer did) and its state.
+	/// </summary>
+	partial class AccountDetailsRenderer
+	{
+		private Dictionary<AccountValueId, AccountValueId> secondValueFields;
+		private List<string> coloredValueKeys;
+		private SolidBrush widgetUpBrush;
+		private SolidBrush widgetDownBrush;
+	}
+}

@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using System.Collections;
+using System.Drawing.Drawing2D;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using System;
+using com.TalnoNor.Trading.gui.element;
+using com.TalnoNor.Trading.util;
+
+namespace OrderEntry2
+{
+	/// <summary>
+	/// The fields of DetailQuoteDesign that its designer part declared: its controls (those that no code creates
+	/// are created here, as the designer did) and its state.
+	/// </summary>
+	partial class DetailQuoteDesign
+	{
+		private string guid;
+		private Font itemFont;
+		private int columnSpacing;
+		private List<com.TalnoNor.Trading.cache.Account> accounts;
+		private TradingInstrument instrument;
+		private Core2.ChartPanelHost renderer;
+		private List<DetailQuoteCell> items;
+		private StringFormat leftAlignFormat;
+		private StringFormat rightAlignFormat;
+		private int leftPadding;
+		private int topPadding;
+		private int columnGap;
+		private int textPadding;
+		private int maxColumns;
+		private int maxRows;
+		private int cellPadding;
+		private int checkBoxOffset;
+		private int maxWidth;
+		private SolidBrush nameBrush;
+		private SolidBrush valueBrush;
+		private object syncLock;
+		private Hashtable labelWidths;
+		private Hashtable valueWidths;
+		private Hashtable columnWidths;
+		private Dictionary<int, bool> columnVisibility;
+		private Dictionary<int, bool> rowVisibility;
+		private StringFormat noWrapFormat;
+		private ToolStripMenuItem customizeMenuItem;
+		private bool instrumentChanged;
+		private bool previousValueChanged;
+		private bool editModeEnabled;
+		private System.ComponentModel.IContainer components;
+	}
+}

@@ -1,0 +1,24 @@
+using System.Drawing;
+using System.Windows.Forms;
+using System;
+
+namespace OrderEntry2
+{
+	/// <summary>
+	/// The fields of ModifyProductTypeControl that its designer part declared: its controls (those that no code creates
+	/// are created here, as the designer did) and its state.
+	/// </summary>
+	partial class ModifyProductTypeControl
+	{
+		private AccountLookup.EnabilityControl modifyQuantityEnabilityControl;
+		private Controls2.NumericInput modifyQuantityNumericControl;
+		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox targetProductTypeCombobox;
+		private IPosition riskPosition;
+		private Controls2.SeparatorPanel additionalInfoPanel;
+		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel additionalInfoLabel;
+		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedPictureBox additionalInfoPictureBox;
+		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel targetProductTypeLabel;
+		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel modifyQuantityLabel;
+		private System.ComponentModel.IContainer components;
+	}
+}

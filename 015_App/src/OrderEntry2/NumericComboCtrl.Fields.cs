@@ -1,0 +1,35 @@
+using Controls2;
+using Core2;
+using Resources;
+using System.Collections.Generic;
+using System.Collections;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using System;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using com.TalnoNor.Trading;
+
+namespace OrderEntry2
+{
+	/// <summary>
+	/// The fields of NumericComboCtrl that its designer part declared: its controls (those that no code creates
+	/// are created here, as the designer did) and its state.
+	/// </summary>
+	partial class NumericComboCtrl
+	{
+		private bool airz;
+		private AdvancedNumeric aiso;
+		private Color aisa;
+		private int aisg;
+		private bool aish;
+		private Pen aisi;
+		private Pen aisj;
+		private Pen aisk;
+		private Pen aisl;
+		private Pen aism;
+		private AdvancedButton aisq;
+		private NumericInput aisp;
+	}
+}

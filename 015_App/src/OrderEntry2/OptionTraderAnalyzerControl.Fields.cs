@@ -1,0 +1,54 @@
+using AccountSelection;
+using Controls2;
+using QuickTableControls;
+using Resources;
+using System.Collections.Generic;
+using System.Collections;
+using System.ComponentModel;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+using System;
+using com.TalnoNor.Trading.commons.options;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.util;
+
+namespace OrderEntry2
+{
+	/// <summary>
+	/// The fields of OptionTraderAnalyzerControl that its designer part declared: its controls (those that no code creates
+	/// are created here, as the designer did) and its state.
+	/// </summary>
+	partial class OptionTraderAnalyzerControl
+	{
+		private bool panelVisible;
+		private AdvancedLabel topLabel;
+		private AdvancedComboBox linesCombo;
+		private AdvancedLabel linesLabel;
+		private AdvancedLabel volatilityChangeLabel;
+		private NumericInput volatilityChangeNumeric;
+		private QuickTable quickTableLineProps;
+		private AdvancedLabel changeLabel;
+		private AdvancedComboBox chartTypeCombo;
+		private AdvancedLabel chartTypeLabel;
+		private AdvancedComboBox cbox_ProbabilityCalculationType;
+		private AdvancedLabel lb_ProbabilityCalculationType;
+		private AdvancedLabel daysLabel;
+		private NumericInput daysNumeric;
+		private AdvancedLabel modeLabel;
+		private AdvancedButton calculatorButton;
+		private ThemedLabel probabilitySpacerLabel;
+		private ThemedLabel topSpacerLabel;
+		private ThemedLabel calculatorSpacerLabel;
+		private BorderedPanel rightPanel;
+		private AdvancedButton shevronButton;
+		private TradeSettings tradeSettings;
+		private ProbabilityAnalyzer probabilityAnalyzer;
+		private AdvancedButton refreshButton;
+		private OptionChart optionChart;
+		private bool needUpdate;
+		private bool needUpdateProbability;
+		private System.ComponentModel.IContainer components;
+	}
+}

@@ -1,0 +1,21 @@
+using System.Collections;
+using System;
+using com.TalnoNor.Trading.controls.element;
+
+namespace OrderEntry2
+{
+	/// <summary>
+	/// The fields of ProbabilityAnalyzer that its designer part declared: its controls (those that no code creates
+	/// are created here, as the designer did) and its state.
+	/// </summary>
+	partial class ProbabilityAnalyzer
+	{
+		private InstrumentInfo instrument;
+		private int historyYears;
+		private int lastHistoryYears;
+		private int days;
+		private int simulationExamples;
+		private System.Random random;
+		private string settingsPrefix;
+	}
+}

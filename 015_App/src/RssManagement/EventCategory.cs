@@ -1,0 +1,10 @@
+namespace RssManagement
+{
+    /// <summary>The kind of a logged event.</summary>
+    public enum EventCategory
+    {
+        Information,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using Charting3;
+using com.TalnoNor.Trading.message;
+using LorbeVik.Cache.Instruments;
+using com.TalnoNor.Trading.cache;
+
+namespace Charting
+{
+    /// <summary>
+    /// The chart's files reach the bar store (Charting3.ChartHost) under other names: its time
+    /// frame (the cache route, selection, info), its symbol (the route, description), its bar list,
+    /// its price type, and its resize, history-loaded and quote events.
+    /// </summary>
+    public static class ChartHostNames
+    {
+        extension(ChartHost c)
+        {
+            #region time frame
+
+            public TimeFrameInfo CacheRoute => c.TimeFrame;
+            public TimeFrameInfo Selection => c.TimeFrame;
+            public TimeFrameInfo Info => c.TimeFrame;
+            public TimeFrameInfo UID => c.TimeFrame;
+            public TimeFrameInfo Interval => c.TimeFrame;
+            public TimeFrameInfo PeriodValue => c.TimeFrame;
+
+            public int GetPeriodMinutes() { return c.GetPeriod(); }
+
+            #endregion
+
+            #region symbol
+
+            public InstrumentDescription GetRoute() { return c.InstrumentDescription; }
+            public InstrumentDescription GetInstrumentDescription() { return c.InstrumentDescription; }
+            public InstrumentDescription GetDescription() { return c.InstrumentDescription; }
+            public InstrumentDescription GetInstrumentName() { return c.InstrumentDescription; }
+            public string GetSymbol() { return c.Symbol; }
+
+            #endregion
+
+            #region bars
+
+            public List<BaseInterval> GetIntervalsInfoList() { return c.GetItems(); }
+            public List<BaseInterval> GetIntervals() { return c.GetItems(); }
+            public List<BaseInterval> GetBars() { return c.GetItems(); }
+            public List<BaseInterval> GetTimes() { return c.GetItems(); }
+            public int GetLength() { return c.Count; }
+            public int FindIndexByTicks(long ticks) { return c.FindIndex(ticks); }
+
+            /// <summary>
+            /// Level 0 is the bar's open time; any other level its close time.
+            /// </summary>
+            public long GetTime(int index, int level) { return level == 0 ? c.GetOpenTime(index) : c.GetCloseTime(index); }
+
+            #endregion
+
+            #region price and data type
+
+            public int BarType => c.HistoryType;
+            public int PriceType => c.HistoryType;
+            public int QuoteType => c.HistoryType;
+            public int DataKind => c.DataType;
+            public int SourceKind => c.HistoryType;
+
+            #endregion
+
+            #region other stores
+
+            /// <summary>
+            /// The quote cache that holds the stores of all time frames of the instrument.
+            /// </summary>
+            public TradeHistory.QuoteCache ProfileStorage => c.Quotes;
+            public bool ReloadMe(long fromTicks) { return c.BeginReloadMe(fromTicks); }
+
+            /// <summary>
+            /// The account whose sessions the bars follow: a store is not bound to one, so none.
+            /// </summary>
+            public Account GetAccount() { return null; }
+
+            #endregion
+
+            #region events
+
+            public void AddNewItemCreated(HistoryBackupedModified handler) { c.AddLengthChangedHandler(handler); }
+            public void RemoveNewItemCreated(HistoryBackupedModified handler) { c.RemoveLengthChangedHandler(handler); }
+            public void AddNewDataLoaded(EventHandler handler) { c.HistoryLoaded += handler; }
+            public void RemoveNewDataLoaded(EventHandler handler) { c.HistoryLoaded -= handler; }
+            public void AddNewQuoteInLastBarCallback(Action<ChartHost, QuoteMessage> handler) { c.QuoteReceived += handler; }
+            public void RemoveNewQuoteInLastBarCallback(Action<ChartHost, QuoteMessage> handler) { c.QuoteReceived -= handler; }
+
+            #endregion
+        }
+
+        extension(TradeHistory.QuoteCache q)
+        {
+            public TradeHistory.DataCache2 GetDataCache() { return q.GetVendorCatalog(); }
+
+            /// <summary>
+            /// The store of the instrument in another time frame (the periods of a volume profile).
+            /// </summary>
+            public ChartHost GetProfileInfoChunk(InstrumentDescription description, TimeFrameInfo timeFrame) { return ChartHost.GetOrCreate(description, timeFrame, q, true, true, false); }
+        }
+    }
+}

@@ -1,0 +1,99 @@
+using Charting3;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.cash;
+
+namespace Charting
+{
+    /// <summary>
+    /// The chart's files read the time frame of a series (Charting3.TimeFrameInfo) under other
+    /// names: its period in minutes, its price (history) type, the kind of study it builds
+    /// (clusters, market profile, Renko, ticks), the level 2 and volume dot flags and its copies.
+    /// </summary>
+    public static class TimeFrameInfoNames
+    {
+        extension(TimeFrameInfo t)
+        {
+            #region period
+
+            public int GetPeriod() { return t.Period; }
+            public int GetTimeFrame() { return t.Period; }
+            public int GetMinutes() { return t.Period; }
+            public int GetPeriodSeconds() { return t.Period * 60; }
+            public TimePeriods GetIntervalType() { return t.GetTimePeriod(); }
+            public TimeFrameInfo WithTimeFrame(int period) { return t.CopyWith(period); }
+
+            #region price type and data
+
+            public int PriceType => t.HistoryType;
+            public int BarType => t.HistoryType;
+            public int SourceKind => t.HistoryType;
+            public SpreadPlan SpreadPlan => t.Plan;
+            public ChartDataType GetChartDataType() { return t.ChartDataType; }
+            public ChartDataType GetDataType() { return t.ChartDataType; }
+            public bool GetSessionType() { return t.OnlyMainSession; }
+
+            /// <summary>
+            /// What the series shows: clusters or a market profile (the study the time frame's
+            /// mode carries), Renko bricks, ticks (period 0) or plain time bars.
+            /// </summary>
+            public SelectionKind GetKind()
+            {
+                if (t.Mode is ClusterAnalysis)
+                    return SelectionKind.Cluster;
+                if (t.Mode is ProfileAnalysis)
+                    return SelectionKind.Profile;
+                if (t.ChartDataType == ChartDataType.Renco)
+                    return SelectionKind.Renko;
+                if (t.Period == 0)
+                    return SelectionKind.TimeTick;
+                return SelectionKind.Standard;
+            }
+
+            public SelectionKind GetSelectionKind() { return t.GetKind(); }
+
+            /// <summary>
+            /// What the bars are made of: ticks (period 0), range bars (the range study or the
+            /// period 2011 that stands for it), bars of a custom period (a multiple of 2011),
+            /// intraday bars (under a day) or bars of a day or more.
+            /// </summary>
+            public SeriesDataKind GetSeriesDataKind()
+            {
+                if (t.Period == 0)
+                    return SeriesDataKind.Tick;
+                if (t.Mode is RangeSettings || t.Period == 2011)
+                    return SeriesDataKind.Range;
+                if (t.Period % 2011 == 0)
+                    return SeriesDataKind.UnfixedInterval;
+                return t.Period < 1440 ? SeriesDataKind.Intraday : SeriesDataKind.Interval;
+            }
+
+            #endregion
+
+            #endregion
+
+            #region flags and copies
+
+            public bool ShowLevel2 { get => t.IsLevel2Visible; set => t.IsLevel2Visible = value; }
+            public bool ShowVolumeDots { get => t.IsVolumeDotsVisible; set => t.IsVolumeDotsVisible = value; }
+            public TimeFrameInfo Copy() { return t.Duplicate(); }
+            public TimeFrameInfo Copy(int period) { return t.CopyWith(period); }
+            public TimeFrameInfo CloneWith(int historyType, SpreadPlan plan, bool onlyMainSession) { return t.CopyWith(historyType, plan, onlyMainSession); }
+
+            #endregion
+        }
+
+        extension(TimeFrameInfo)
+        {
+            public static int ToMinutes(TimePeriods unit, int count) { return TimeFrameInfo.GetPeriodMinutes(unit, count); }
+        }
+
+        extension(ProfileAnalysis p)
+        {
+            /// <summary>
+            /// The period each profile of a market profile chart covers.
+            /// </summary>
+            public TimePeriods Unit => p.BuildFromPeriod;
+            public int Count => p.BuildFromPeriodValue;
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using System.Linq;
+using Charting3;
+using com.TalnoNor.Trading.message;
+
+namespace Charting
+{
+    /// <summary>
+    /// The chart's cluster, profile and bar statistics files read the volume statistics of a bar
+    /// or a price level (Charting3.VolumeStatistics, BarStatisticsData to them) under other names:
+    /// volumes and counts (ask is buy, bid is sell), deltas, averages, the share of trades above a
+    /// custom size, the volume at a price, and the rounding of prices to the profile's step.
+    /// </summary>
+    public static class VolumeStatisticsNames
+    {
+        extension(VolumeStatistics s)
+        {
+            #region volumes and counts
+
+            public double Volume => s.TotalVolume;
+            public double AskVolume => s.BuyVolume;
+            public double BidVolume => s.SellVolume;
+            public int NumTrades => s.TradeCount;
+            public int Trades => s.TradeCount;
+            public int TradesCount => s.TradeCount;
+            public double AverageTotalSize => s.AverageSize;
+
+            public double GetDelta() { return s.Delta; }
+            public double DeltaVolume() { return s.Delta; }
+            public double GetDeltaPercent() { return s.DeltaPercent; }
+            public double PercentBuyVolume() { return s.BuyPercent; }
+            public double PercentSellVolume() { return s.SellPercent; }
+            public double GetAverageSize() { return s.AverageSize; }
+            public double GetAverageBuySize() { return s.AverageBuySize; }
+            public double GetAverageSellSize() { return s.AverageSellSize; }
+            public double GetTicks() { return s.TradeCount; }
+
+            /// <summary>
+            /// The largest trade, and the largest buy and sell trade (the sizes are the keys of the
+            /// size tallies).
+            /// </summary>
+            public double GetMaxVolume() { return s.MaxSize; }
+            public double GetMaxAskVolume() { return MaxKey(s.BuyVolumesByPrice); }
+            public double GetMaxBidVolume() { return MaxKey(s.SellVolumesByPrice); }
+
+            /// <summary>
+            /// The traded value (price times volume) summed over the price levels.
+            /// </summary>
+            public double TradeValue
+            {
+                get
+                {
+                    if (s.Levels == null)
+                        return 0;
+                    lock (s.Levels)
+                        return s.Levels.Sum(l => l.Key * l.Value.TotalVolume);
+                }
+            }
+
+            #endregion
+
+            #region shares of trades above a custom size, shares of the bar
+
+            public double GetCustomTotalVolumePercent(double amount) { return s.PercentAbove(amount); }
+            public double GetCustomBuyVolumePercent(double amount) { return s.BuyPercentAbove(amount); }
+            public double GetCustomSellVolumePercent(double amount) { return s.SellPercentAbove(amount); }
+            public double GetVolumePercent(VolumeStatistics level) { return s.PercentOfVolume(level); }
+            public double GetDeltaPercentOfTotal(VolumeStatistics level) { return s.DeltaPercentOfSameSign(level); }
+
+            #endregion
+
+            #region volume at a price
+
+            public double GetVolumeAtPrice(double price) { return LevelAt(s, price)?.TotalVolume ?? 0; }
+            public double GetAskVolumeAtPrice(double price) { return LevelAt(s, price)?.BuyVolume ?? 0; }
+            public double GetBidVolumeAtPrice(double price) { return LevelAt(s, price)?.SellVolume ?? 0; }
+
+            #endregion
+
+            #region filling
+
+            /// <summary>
+            /// Adds the statistics of a bar (its trades by price) to these.
+            /// </summary>
+            public void UpdateLevels(BaseInterval interval)
+            {
+                if (interval != null)
+                    s.Merge(interval.Info);
+            }
+
+            public void AddOrSubstractMessage(QuoteMessage quote) { s.newQuote(quote); }
+
+            #endregion
+        }
+
+        extension(VolumeStatistics)
+        {
+            public static double RoundToStep(double price, double step, VolumeStatistics.RoundingMode mode, double? max) { return VolumeStatistics.RoundPrice(price, step, mode, max); }
+            public static double GetPriceStep(double price, double step, VolumeStatistics.RoundingMode mode, double? max) { return VolumeStatistics.RoundPrice(price, step, mode, max); }
+            public static Dictionary<double, VolumeStatistics> GroupLevels(VolumeStatistics total, double step, VolumeStatistics.RoundingMode mode, double? max) { return VolumeStatistics.BuildProfile(total, step, mode, max); }
+
+            /// <summary>
+            /// Whether a bar store can carry volume statistics (what IsValidForAggregation tells).
+            /// </summary>
+            public static bool CanLoadVolumeData(ChartHost cashItem, bool allowOnOneTick) { return VolumeStatistics.IsValidForAggregation(cashItem, allowOnOneTick); }
+            public static bool IsValid(ChartHost cashItem, bool allowOnOneTick) { return VolumeStatistics.IsValidForAggregation(cashItem, allowOnOneTick); }
+            public static bool IsEmpty(ChartHost cashItem, bool allowOnOneTick) { return VolumeStatistics.IsValidForAggregation(cashItem, allowOnOneTick); }
+            public static bool IsEqualPeriods(ChartHost cashItem, bool allowOnOneTick) { return VolumeStatistics.IsValidForAggregation(cashItem, allowOnOneTick); }
+        }
+
+        private static double MaxKey(Dictionary<double, int> sizes)
+        {
+            lock (sizes)
+                return sizes.Count == 0 ? 0 : sizes.Keys.Max();
+        }
+
+        private static VolumeStatistics LevelAt(VolumeStatistics s, double price)
+        {
+            if (s.Levels == null)
+                return null;
+            lock (s.Levels)
+                return s.Levels.TryGetValue(price, out VolumeStatistics level) ? level : null;
+        }
+    }
+}

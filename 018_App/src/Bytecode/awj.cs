@@ -1,0 +1,10 @@
+namespace Bytecode
+{
+	/// <summary>
+	/// The kind of a switch case (CaseDescriptor): a constant case compares with its value.
+	/// </summary>
+	public enum awj
+	{
+		Constant = 0
+	}
+}
