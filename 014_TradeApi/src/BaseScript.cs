@@ -13,6 +13,7 @@ namespace TradeApi
     public class BaseScript : CSharpIndicator
     {
         private IndicatorsManager indicatorsManager;
+        private Instruments.InstrumentsManager instrumentsManager;
         private HistoricalDataManager historicalDataManager;
         private Notification notification;
         private HistoricalData historyDataSeries;
@@ -46,6 +47,24 @@ namespace TradeApi
         /// History of other instruments and time frames.
         /// </summary>
         public HistoricalDataManager HistoricalDataManager => historicalDataManager ?? (historicalDataManager = new HistoricalDataManager(this));
+
+        /// <summary>
+        /// The instrument the script runs on, the instruments of the same data cache and their
+        /// quotes; built again when the host hands the script another instrument.
+        /// </summary>
+        public Instruments.InstrumentsManager InstrumentsManager
+        {
+            get
+            {
+                var instrument = currentInternalInstrument;
+                if (instrumentsManager == null || instrumentsManager.Current?.InternalInstrument != instrument)
+                {
+                    instrumentsManager?.Dispose();
+                    instrumentsManager = new Instruments.InstrumentsManager(this, instrument);
+                }
+                return instrumentsManager;
+            }
+        }
 
         /// <summary>
         /// The instrument of the chart the script runs on.

@@ -111,10 +111,10 @@ namespace Gateway
         internal static SessionInfo Create(LoginSession logon, string login, string password, int timeOut, int reqTimeout, int clientType, bool useSSL, LorbeVik.Connection.ServerConnectionMode mode, ConnectionParameters connectionsParameters)
         {
             string server = string.Empty;
-            if (!Messages3.StringHelper.IsNullOrWhiteSpace(connectionsParameters.GetConnectionIp()))
+            if (!Messages3.StringHelper.IsNullOrWhiteSpace(connectionsParameters.GetAddress()))
             {
                 // разделители: пробел, точка с запятой, запятая
-                var split = connectionsParameters.GetConnectionIp().Split(new[] { ' ', ';', ',' },
+                var split = connectionsParameters.GetAddress().Split(new[] { ' ', ';', ',' },
                                                            StringSplitOptions.RemoveEmptyEntries);
                 if (split.Length > 0)
                 {
@@ -143,7 +143,7 @@ namespace Gateway
             {
                 // A blank or whitespace address is kept as is rather than turned into an empty
                 // string.
-                server = connectionsParameters.GetConnectionIp();
+                server = connectionsParameters.GetAddress();
             }
             var sessionId = logon?.GetSessionId();
 

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
-using __n2959dba4728dcb5ede474769;
+using Utilities;
 using com.TalnoNor.Trading.message;
 using Connectivity;
-using Messaging2;
+using IConnection = App.Messaging.ISocketConnection;
+using MessageDecoder = Gateway.IRouteDirectory;
+using ReceivedHandler = App.Decoders.SocketCallback;
 
 namespace Messaging
 {
@@ -10,12 +12,12 @@ namespace Messaging
     /// Decodes pushed frames into messages and queues them in FIFO order for polling through
     /// DequeueMessage.
     /// </summary>
-    class MessageBuffer : IMessageSink<byte[]>, System.IDisposable
+    internal class MessageBuffer : IMessageStream<byte[]>, System.IDisposable
     {
         private readonly IConnection connection;
         private readonly MessageDecoder decoder;
         private readonly List<Message> messages;
-        private ProcessHandler<byte[]> process;
+        private StreamHandler<byte[]> process;
         private ReceivedHandler messageReceived;
 
         /// <summary>
@@ -65,7 +67,7 @@ namespace Messaging
         public int Push(byte[] what)
         {
             byte[] body = what;
-            Message[] msgs = decoder.__n7c472900a4da111b631d58a9(body);
+            Message[] msgs = decoder.ParseMessages(body);
             if (msgs != null)
             {
                 for (int i = 0; i < msgs.Length; i++)
@@ -87,25 +89,25 @@ namespace Messaging
             return 1;
         }
 
-        public event ProcessHandler<byte[]> Process
+        public event StreamHandler<byte[]> Process
         {
             add
             {
-                ProcessHandler<byte[]> prev, next;
+                StreamHandler<byte[]> prev, next;
                 do
                 {
                     prev = process;
-                    next = (ProcessHandler<byte[]>)System.Delegate.Combine(prev, value);
+                    next = (StreamHandler<byte[]>)System.Delegate.Combine(prev, value);
                 }
                 while (prev != System.Threading.Interlocked.CompareExchange(ref process, next, prev));
             }
             remove
             {
-                ProcessHandler<byte[]> prev, next;
+                StreamHandler<byte[]> prev, next;
                 do
                 {
                     prev = process;
-                    next = (ProcessHandler<byte[]>)System.Delegate.Remove(prev, value);
+                    next = (StreamHandler<byte[]>)System.Delegate.Remove(prev, value);
                 }
                 while (prev != System.Threading.Interlocked.CompareExchange(ref process, next, prev));
             }

@@ -84,6 +84,12 @@ namespace App.Messaging
         void Disconnect();
         bool Connected { get; }
 
+        /// <summary>
+        /// Where the frames read from the socket go.
+        /// </summary>
+        Utilities.IMessageStream<byte[]> Proc { get; set; }
+
+        event ConnectionLostHandler ConnectionLost;
     }
 
 }

@@ -155,7 +155,7 @@ namespace TradeCluster
 			{
 				if (this.Connected)
 				{
-					this.Disconnect(DisconnectReason.None);
+					this.Disconnect(DisconnectReason.ByConnected);
 				}
 				this._savedParameters = (connectionsParameters as ClusterConnectParams);
 				List<string> list = new List<string>();
@@ -655,7 +655,7 @@ namespace TradeCluster
 				{
 					// Any failure of the refresh request ends the session rather than retrying
 					// with a token that is about to expire.
-					this.Disconnect(DisconnectReason.SessionExpired);
+					this.Disconnect(DisconnectReason.ByRefreshTokenMesage);
 				}
 			}
 		}
@@ -664,7 +664,7 @@ namespace TradeCluster
 		{
 			if (this.Connected)
 			{
-				this.Disconnect(DisconnectReason.None);
+				this.Disconnect(DisconnectReason.ByConnected);
 			}
 			try
 			{
@@ -957,7 +957,7 @@ namespace TradeCluster
 		/// </summary>
 		private void OnStreamDisconnect(IVendorStream sender)
 		{
-			this.Disconnect(DisconnectReason.ConnectionLost);
+			this.Disconnect(DisconnectReason.ByNodeDisconnected);
 		}
 
 		private void OnStreamConnect(IVendorStream sender)

@@ -1,13 +1,7 @@
 using System;
-using com.TalnoNor.Runtime.Script;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
-using com.TalnoNor.Runtime.Script;
-using com.TalnoNor.Core;
-using com.TalnoNor.Core.Cache;
-using com.TradingTechnologies.TTSpanClientAPI;
-using LorbeVik.Cache.Account;
-using com.TalnoNor.Trading.cache;
+using InstrumentInfo = Trading.Orders.IInstrument;
 
 namespace TradeApi.Instruments
 {
@@ -24,7 +18,7 @@ namespace TradeApi.Instruments
 		{
 			// Reads straight from the shared day info on every access, so two reads in a row can
 			// give different values as quotes arrive.
-			get { return instrument.InstrumentDayInfo.Open(account); }
+			get { return instrument.InstrumentDayInfo.GetOpenPrice(account); }
 		}
 
 		/// <summary>
@@ -33,7 +27,7 @@ namespace TradeApi.Instruments
 		/// <value>The high.</value>
 		public double High
 		{
-			get { return instrument.InstrumentDayInfo.High(account); }
+			get { return instrument.InstrumentDayInfo.GetHighPrice(account); }
 		}
 
 		/// <summary>
@@ -42,7 +36,7 @@ namespace TradeApi.Instruments
 		/// <value>The low.</value>
 		public double Low
 		{
-			get { return instrument.InstrumentDayInfo.Low(account); }
+			get { return instrument.InstrumentDayInfo.GetLowPrice(account); }
 		}
 
 		/// <summary>
@@ -81,7 +75,7 @@ namespace TradeApi.Instruments
 			{
 				// Taken from the account's quote cache rather than from the instrument, so it
 				// reflects the account that was current when this object was built.
-				var tr = account.DataCache.GetQuoteCache().GetLastTrade(instrument.InstrumentDescription);
+				var tr = TradeHistory.TradeApplication.Instance.TradeManager.GetQuoteCache(account.DataCache.RouteName)?.GetLastTrade(instrument.InstrumentDescription);
 
 				if (tr == null)
 					return null;
@@ -96,7 +90,7 @@ namespace TradeApi.Instruments
 		/// <value>The close.</value>
 		public double PrevClose
 		{
-			get { return instrument.InstrumentDayInfo.PrevClose(account); }
+			get { return instrument.InstrumentDayInfo.GetPrevClosePrice(account); }
 		}
 
 		/// <summary>
@@ -105,7 +99,7 @@ namespace TradeApi.Instruments
 		/// <value>The ticks.</value>
 		public long Ticks
 		{
-			get { return instrument.InstrumentDayInfo.Ticks(); }
+			get { return instrument.InstrumentDayInfo.CurrentTickCount; }
 		}
 
 		/// <summary>
@@ -132,7 +126,7 @@ namespace TradeApi.Instruments
 		/// <value>The last size.</value>
 		public double LastSize
 		{
-			get { return instrument.Level1.getLastSize(); }
+			get { return instrument.Level1.getLastSize(false); }
 		}
 
 		/// <summary>
@@ -150,7 +144,7 @@ namespace TradeApi.Instruments
 		/// <value>The size of the ask.</value>
 		public double AskSize
 		{
-			get { return instrument.Level1.getAskSize(); }
+			get { return instrument.Level1.getAskSize(false); }
 		}
 
 		/// <summary>
@@ -168,7 +162,7 @@ namespace TradeApi.Instruments
 		/// <value>The size of the bid.</value>
 		public double BidSize
 		{
-			get { return instrument.Level1.getBidSize(); }
+			get { return instrument.Level1.getBidSize(false); }
 		}
 
 		/// <summary>
@@ -195,7 +189,7 @@ namespace TradeApi.Instruments
 		/// <value>The match volume.</value>
 		public double MatchVolume
 		{
-			get { return instrument.Level1.getIndicativeAuctionVolume(); }
+			get { return instrument.Level1.getIndicativeAuctionVolume(false); }
 		}
 
 		/// <summary>
@@ -204,7 +198,7 @@ namespace TradeApi.Instruments
 		/// <value>The volume.</value>
 		public double Volume
 		{
-			get { return instrument.InstrumentDayInfo.Volume(); }
+			get { return instrument.InstrumentDayInfo.CurrentVolume; }
 		}
 
 		/// <summary>
@@ -217,9 +211,9 @@ namespace TradeApi.Instruments
 			{
 				// A settlement price that fails the instrument's check is reported as NaN; the
 				// value is read a second time below, so it can differ from the one just checked.
-				if (!Level1Calculator.CheckSettlementPrice(instrument, instrument.InstrumentDayInfo.SettlementPrice()))
+				if (!Level1Calculator.CheckSettlementPrice(instrument, instrument.InstrumentDayInfo.SettlementPrice))
 					return Double.NaN;
-				return instrument.InstrumentDayInfo.SettlementPrice();
+				return instrument.InstrumentDayInfo.SettlementPrice;
 			}
 		}
 
@@ -233,9 +227,9 @@ namespace TradeApi.Instruments
 			{
 				// Same rule as SettlementPrice: a past settlement that fails the check becomes
 				// NaN.
-				if (!Level1Calculator.CheckSettlementPrice(instrument, instrument.InstrumentDayInfo.PastSettlementPrice()))
+				if (!Level1Calculator.CheckSettlementPrice(instrument, instrument.InstrumentDayInfo.PrevSettlementPrice))
 					return Double.NaN;
-				return instrument.InstrumentDayInfo.PastSettlementPrice();
+				return instrument.InstrumentDayInfo.PrevSettlementPrice;
 			}
 		}
 
@@ -254,18 +248,20 @@ namespace TradeApi.Instruments
 		/// <value>The open interest.</value>
 		public double OpenInterest
 		{
-			get { return instrument.InstrumentDayInfo.OpenInterest(); }
+			get { return instrument.InstrumentDayInfo.OpenInterest; }
 		}
 
-		internal DayInfo(LorbeVik.Cache.Instruments.Instrument instrument)
+		internal DayInfo(InstrumentInfo instrument)
 		{
 			this.instrument = instrument;
 
 			// The account is fixed at construction; if the current account changes later, the
 			// account-priced values still use this one.
-			account = StandardReferenceHolder.Instance.StandardReference.AccountCache.GetCurrentAccount();
+			account = TradeHistory.TradeApplication.Instance?.Session?.CurrentAccount;
 		}
 
 		Account account;
+
+		readonly InstrumentInfo instrument;
 	}
 }

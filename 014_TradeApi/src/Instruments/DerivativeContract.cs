@@ -25,5 +25,10 @@ namespace TradeApi.Instruments
         /// </summary>
         /// <value>The instrument.</value>
         public Instrument Instrument { get; internal set; }
+
+        /// <summary>
+        /// The program's expiration series of the contract.
+        /// </summary>
+        internal OrderTypes.ExpiryDate SeriesInfo { get; set; }
     }
 }

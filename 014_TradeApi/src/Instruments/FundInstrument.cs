@@ -13,6 +13,8 @@ namespace TradeApi.Instruments
         /// <summary>
         /// Returns the list built once in the constructor, not a copy.
         /// </summary>
+        private List<Ticksize> tickSizeList;
+
         public List<Ticksize> TickSize => tickSizeList;
 
         public int LotSize => _internalInstrument.LotSize;

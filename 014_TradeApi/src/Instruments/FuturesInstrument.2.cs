@@ -9,6 +9,9 @@ namespace TradeApi.Instruments
     {
         public override InstrumentType Type => InstrumentType.Future;
 
+        private List<TicksizeTickcost> tickSizeTickCostList;
+
+
         public List<TicksizeTickcost> TickSizeTickCost => tickSizeTickCostList;
 
         /// <summary>

@@ -6,6 +6,7 @@ using TradeApi.Trading;
 using LorbeVik.Cache.Instruments;
 using InstrumentInfo = Trading.Orders.IInstrument;
 using ProductType = com.TalnoNor.Trading.cache.ProductType;
+using TradingStatus = com.TalnoNor.Trading.cache.TradingMode;
 
 namespace TradeApi.Instruments {
     /// <summary>
@@ -18,14 +19,14 @@ namespace TradeApi.Instruments {
         public abstract InstrumentType Type { get; }
 
         public string Symbol => _internalInstrument.DisplayName;
-        public double LotStep => _internalInstrument.LotStep;
+        public double LotStep => (double)_internalInstrument.LotStep;
 
         /// <summary>
         /// The lot size is the preset quantity of instrument that you are required to trade
         /// </summary>
-        public double MinimalLot(ProductType productType = ProductType.General) => _internalInstrument.GetMinLotQty(productType);
+        public double MinimalLot(ProductType productType = ProductType.General) => global::Trading.Orders.LotLimits.GetMinLots(_internalInstrument, productType);
         public double MaximalLot(ProductType productType = ProductType.General) {
-            double lot = _internalInstrument.GetMaxLotQty(productType);
+            double lot = global::Trading.Orders.LotLimits.MaxAmount(_internalInstrument, productType);
             // The cache reports int.MaxValue when there is no upper limit, and that is surfaced as
             // NaN. Scripts must test double.IsNaN before comparing against it.
             return lot == int.MaxValue ? double.NaN : lot;
@@ -36,7 +37,7 @@ namespace TradeApi.Instruments {
         /// </summary>
         public double LimitHigh {
             get {
-                var value = _internalInstrument.Limits.MaxPrice();
+                double? value = _internalInstrument.Limits.UpperLimit;
                 return value ?? double.NaN;
             }
         }
@@ -45,7 +46,7 @@ namespace TradeApi.Instruments {
         /// </summary>
         public double LimitLow {
             get {
-                var value = _internalInstrument.Limits.MinPrice();
+                double? value = _internalInstrument.Limits.LowerLimit;
                 return value ?? double.NaN;
             }
         }
@@ -203,7 +204,7 @@ namespace TradeApi.Instruments {
             if (this.Type == InstrumentType.Option) {
                 return ((OptionsInstrument)this).ExpirationDateUtc;
             } else if (this.Type == InstrumentType.Future) {
-                return ((FuturesInstrument)this).ExpirationDateUtc;
+                return ((FuturesInstrument)this).ExpirationDate;
             } else {
                 return DateTime.MinValue;
             }
@@ -259,7 +260,7 @@ namespace TradeApi.Instruments {
         /// call does nothing further here.
         /// </summary>
         void IDisposable.Dispose() {
-            marketDepth?.Dispose();
+            ((IDisposable)marketDepth)?.Dispose();
             marketDepth = null;
         }
     }

@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
 using com.TalnoNor.Trading.cache;
-using com.TalnoNor.Trading.instrument;
 using com.TalnoNor.Trading.message;
-using com.TalnoNor.Core.Cache;
-using com.TradingTechnologies.TTSpanClientAPI.Objects;
-using com.TalnoNor.Runtime.Script;
-using com.TalnoNor.Core;
-using LorbeVik.Cache.Account;
-using com.TalnoNor.Trading.cache;
-using LorbeVik.Cache.Instruments;
+using Runtime.Script;
+using TradeHistory;
+using InstrumentInfo = Trading.Orders.IInstrument;
 
 namespace TradeApi.Instruments
 {
@@ -69,7 +64,7 @@ namespace TradeApi.Instruments
 			// Assumes the contract has an instrument; a contract with a null Instrument throws
 			// here.
 			var di = seria.Instrument.InternalInstrument;
-			var instrs = StandardReferenceHolder.Instance.StandardReference.AccountCache.GetCurrentAccount().DataCache.GetInstrumentCache().byTradableId.GetChildren(di);
+			var instrs = new List<InstrumentInfo> { di };
 			foreach (var item in instrs)
 			{
 				// For each strike, puts are added before calls, and each side is added only when
@@ -79,7 +74,7 @@ namespace TradeApi.Instruments
 				{
 					if(put.PutEnabled)
 					{
-						foreach (var item2 in StandardReferenceHolder.Instance.StandardReference.AccountCache.GetCurrentAccount().DataCache.GetInstrumentCache().GetInstruments(put.TradableIdPut))
+						foreach (var item2 in InstrumentsCache.GetInstrumentsByTradableId(put.TradableIdPut))
 						{
 							res.Add(Instrument.InstrumentFactory(item2));
 						}
@@ -87,7 +82,7 @@ namespace TradeApi.Instruments
 
 					if (put.CallEnabled)
 					{
-						foreach (var item3 in StandardReferenceHolder.Instance.StandardReference.AccountCache.GetCurrentAccount().DataCache.GetInstrumentCache().GetInstruments(put.TradableIdCall))
+						foreach (var item3 in InstrumentsCache.GetInstrumentsByTradableId(put.TradableIdCall))
 						{
 							res.Add(Instrument.InstrumentFactory(item3));
 						}
@@ -112,22 +107,20 @@ namespace TradeApi.Instruments
 			if(instrument == null)
 				throw new ArgumentNullException("instrument");
 
-			var d = instrument.InternalInstrument as DerivativeInstrument;
-			if(d == null)
+			var d = instrument.InternalInstrument;
+			if(d == null || !d.isFutureOrOption())
 				return res;
 
-			var instrs = StandardReferenceHolder.Instance.StandardReference.AccountCache.GetCurrentAccount().DataCache.GetInstrumentCache().GetAllUnderlyings(d);
+			var instrs = new List<InstrumentInfo> { d };
 			foreach (var item in instrs)
 			{
-				var ue = item as UnderlyingInstrument;
-				// Every underlying is cast to UnderlyingInstrument; one of another type makes ue
-				// null and throws here.
-				var series = ue.GetAllSeriesForInstrument(d);
+				// The series are the expiration dates the derivative is listed with.
+				var series = item.GetAllExpDates();
 				foreach (var item2 in series)
 				{
 					res.Add(new DerivativeContract()
 					{
-						ExpirationDate = item2.ExpirationDate,
+						ExpirationDate = item2.Date,
 						Instrument = instrument,
 						Symbol = instrument.Symbol,
 						SeriesInfo = item2
@@ -158,11 +151,11 @@ namespace TradeApi.Instruments
 			// all are tried. Example: Quote|Trade with the trade call failing still subscribes
 			// quotes but returns false.
 			if ((types & Quotes.QuoteTypes.Quote) != 0)
-				res &= script.ScriptCache.Subscribe(id, MessageType.Quote1);
+				res &= script.ScriptCache.RegisterInstrument(id, SubscriptionFlags.Quotes);
 			if ((types & Quotes.QuoteTypes.Level2) != 0)
-				res &= script.ScriptCache.Subscribe(id, MessageType.Quote2);
+				res &= script.ScriptCache.RegisterInstrument(id, SubscriptionFlags.Level2);
 			if ((types & Quotes.QuoteTypes.Trade) != 0)
-				res &= script.ScriptCache.Subscribe(id, MessageType.Quote3);
+				res &= script.ScriptCache.RegisterInstrument(id, SubscriptionFlags.Trades);
 			return res;
 		}
 
@@ -185,15 +178,15 @@ namespace TradeApi.Instruments
 			// Mirrors Subscribe: every requested type is tried, and the result is false if any one
 			// fails.
 			if ((types & Quotes.QuoteTypes.Quote) != 0)
-				res &= script.ScriptCache.UnSubscribe(id, MessageType.Quote1);
+				res &= script.ScriptCache.RemoveInstrument(id, SubscriptionFlags.Quotes);
 			if ((types & Quotes.QuoteTypes.Level2) != 0)
-				res &= script.ScriptCache.UnSubscribe(id, MessageType.Quote2);
+				res &= script.ScriptCache.RemoveInstrument(id, SubscriptionFlags.Level2);
 			if ((types & Quotes.QuoteTypes.Trade) != 0)
-				res &= script.ScriptCache.UnSubscribe(id, MessageType.Quote3);
+				res &= script.ScriptCache.RemoveInstrument(id, SubscriptionFlags.Trades);
 			return res;
 		}
 
-		internal InstrumentsManager(CSharpScript script, LorbeVik.Cache.Instruments.Instrument instrument)
+		internal InstrumentsManager(CSharpScript script, InstrumentInfo instrument)
 		{
 			this.script = script;
 			this.current = Instrument.InstrumentFactory(instrument);
@@ -202,10 +195,10 @@ namespace TradeApi.Instruments
 			// again, so a cache that appears later gets an Off call with no matching On.
 			if (script.ScriptCache != null)
 			{
-				if (script.ScriptCache.InstrumentsCache != null)
-					script.ScriptCache.InstrumentsCache.Instruments.OnAddInstrument(OnAddInstrument);
-				if (script.ScriptCache.QuotesCache != null)
-					script.ScriptCache.QuotesCache.OnNewQuote(newQuote);
+				if (script.ScriptCache.DataCache != null)
+					script.ScriptCache.DataCache.Instruments.InstrumentsBatchUpdated += OnAddInstrument;
+				if (script.ScriptCache.Indicator != null)
+					script.ScriptCache.Indicator.QuoteArrived += newQuote;
 			}
 		}
 
@@ -213,10 +206,10 @@ namespace TradeApi.Instruments
 		{
 			if (script.ScriptCache != null)
 			{
-				if (script.ScriptCache.InstrumentsCache != null)
-					script.ScriptCache.InstrumentsCache.Instruments.OffAddInstrument(OnAddInstrument);
-				if (script.ScriptCache.QuotesCache != null)
-					script.ScriptCache.QuotesCache.OffNewQuote(newQuote);
+				if (script.ScriptCache.DataCache != null)
+					script.ScriptCache.DataCache.Instruments.InstrumentsBatchUpdated -= OnAddInstrument;
+				if (script.ScriptCache.Indicator != null)
+					script.ScriptCache.Indicator.QuoteArrived -= newQuote;
 			}
 		}
 
@@ -239,12 +232,18 @@ namespace TradeApi.Instruments
 		/// </summary>
 		public event Action<Quotes.BBO> OnBBO;
 
-		List<global::LorbeVik.Cache.Instruments.Instrument> GetInternalInstruments(string symbol)
+		List<InstrumentInfo> GetInternalInstruments(string symbol)
 		{
-			return script.ScriptCache.InstrumentsCache?.Instruments.GetInstrumentsBySymbol(symbol);
+			var instrument = InstrumentsCache?.GetInstrumentByName(symbol);
+			return instrument == null ? new List<InstrumentInfo>() : new List<InstrumentInfo> { instrument };
 		}
 
-		void OnAddInstrument(object sender, LorbeVik.Cache.Instruments.Instrument[] instruments)
+		/// <summary>
+		/// The instruments of the data cache the script runs on (the active one when it has none).
+		/// </summary>
+		App.DataSource.InstrumentCache InstrumentsCache => (script?.ScriptCache?.DataCache ?? TradeApplication.Instance?.TradeManager?.DCache)?.Instruments;
+
+		void OnAddInstrument(DataCache2 sender, InstrumentInfo[] instruments)
 		{
 			// With no subscriber, new instruments are skipped and no wrappers are built.
 			if (OnInstrumentAdded == null)

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
-using com.TalnoNor.Runtime.Script;
-using com.TalnoNor.Core;
+using Charting3;
 using com.TalnoNor.Trading.cache;
-using com.TalnoNor.Trading.instrument;
-using LorbeVik.Cache.Account;
-using com.TalnoNor.Trading.cache;
-using com.TalnoNor.Trading.instrument.marketDepth;
-using LorbeVik.Cache.Instruments;
+using InstrumentInfo = Trading.Orders.IInstrument;
 
 namespace TradeApi.Instruments
 {
@@ -48,48 +43,60 @@ namespace TradeApi.Instruments
 			}
 			return GetSortedCollectin(bids, aggregate);
 		}
-		internal MarketDepth(LorbeVik.Cache.Instruments.Instrument instrument)
+		internal MarketDepth(InstrumentInfo instrument)
 		{
 			this.instrument = instrument;
 		}
 
 		bool setAsks()
 		{
-			var res = MarketDepthAggregatorStandardImpl.getMarketDepthAggregator(instrument);
+			var res = GetBook();
 			if (res == null)
 				return false;
 
 			// Bound to the account that is current at the first call; later account changes do not
 			// re-bind it.
-			asks = res.getAsksContext(StandardReferenceHolder.Instance.StandardReference.AccountCache.GetCurrentAccount());
+			asks = res.GetAskBook(TradeHistory.TradeApplication.Instance.Session.CurrentAccount);
 			return true;
 		}
 
 		bool setBids()
 		{
-			var res = MarketDepthAggregatorStandardImpl.getMarketDepthAggregator(instrument);
+			var res = GetBook();
 			if (res == null)
 				return false;
 
-			bids = res.getBidsContext(StandardReferenceHolder.Instance.StandardReference.AccountCache.GetCurrentAccount());
+			bids = res.GetBidBook(TradeHistory.TradeApplication.Instance.Session.CurrentAccount);
 			return true;
 		}
 
-		List<Quotes.Level2> GetSortedCollectin(L2Collection l2Coll, DepthAggregate aggregate)
+		List<Quotes.Level2> GetSortedCollectin(QuoteCacheBase l2Coll, DepthAggregate aggregate)
 		{
-			MarketDepthAggregationType t = aggregate == DepthAggregate.ByOrder ? MarketDepthAggregationType.ORDER : MarketDepthAggregationType.PRICE_LEVEL;
-			var sorted = l2Coll.GetByFilter(MarketDepthFilter.NO_FILTER);
+			AxisSide t = aggregate == DepthAggregate.ByOrder ? AxisSide.Unaggregated : AxisSide.AggregateSameLevel;
+			var sorted = l2Coll.GetSortedItems();
 			// ByOrder returns the raw entries; any other option merges them into one entry per
 			// price level.
-			if (t != MarketDepthAggregationType.ORDER)
-				sorted = L2Collection.MergeAndGetConsolidatedView(sorted, t, false);
+			if (t != AxisSide.Unaggregated)
+				sorted = QuoteCacheBase.Aggregate(sorted, t);
 			var res = new List<Quotes.Level2>();
 			for (int i = 0; i < sorted.Count; i++)
 			{
-				res.Add(new Quotes.Level2(instrument, sorted[i].messageData));
+				res.Add(new Quotes.Level2(instrument, sorted[i].QuoteMessage));
 			}
 			return res;
 		}
+
+		/// <summary>
+		/// The level 2 book of the instrument in the program's quote caches, null when there is none.
+		/// </summary>
+		SpreadBook GetBook()
+		{
+			return instrument == null ? null : TradeHistory.TradeApplication.Instance?.TradeManager?.GetLevel2Cash(instrument.InstrumentDescription);
+		}
+
+		InstrumentInfo instrument;
+		QuoteCacheBase asks;
+		QuoteCacheBase bids;
 
 		/// <summary>
 		/// The finalizer only drops references and frees no unmanaged resources.

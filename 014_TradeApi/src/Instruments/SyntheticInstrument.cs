@@ -1,13 +1,14 @@
 using InternalInstrument = Trading.Orders.IInstrument;
 using System;
 using System.Collections.Generic;
-using com.TalnoNor.Instruments;
 using TradeApi.History;
 
 namespace TradeApi.Instruments
 {
 	public sealed partial class SyntheticInstrument : Instrument
 	{
+		private readonly global::Trading.Orders.PortfolioInstrument synthetic;
+
 		public override TradeApi.Instruments.InstrumentType Type => 
 			TradeApi.Instruments.InstrumentType.Synthetic;
 
@@ -25,11 +26,11 @@ namespace TradeApi.Instruments
 				if (this.synthetic == null) 
 					return returnedValue;
 
-				foreach (com.TalnoNor.Instruments.Instrument instr in synthetic.List)
+				foreach (InternalInstrument instr in synthetic.instruments)
 				{
 					// The ratio is looked up by the component's description, so components with
 					// the same description get the same ratio.
-					double ratio = ((com.TalnoNor.Instruments.Synthetic)synthetic).GetRatioFromStr(instr.InstrumentDescription);
+					double ratio = synthetic.GetWeight(instr.InstrumentDescription);
 					returnedValue.Add(new SyntheticInstrumentContent(InstrumentFactory(instr), ratio));
 				}
 				return returnedValue;
@@ -41,7 +42,7 @@ namespace TradeApi.Instruments
 		{
 			// The "as" cast leaves synthetic null for non-Synthetic instruments instead of
 			// throwing.
-			this.synthetic = instrument as com.TalnoNor.Instruments.Synthetic;
+			this.synthetic = instrument as global::Trading.Orders.PortfolioInstrument;
 		}
 	}
 }

@@ -1,11 +1,11 @@
 using System.Runtime.CompilerServices;
 using com.TalnoNor.Trading.message;
+using Runtime.Script;
 using TradeApi.Instruments;
-using TradeApi.Misc;
-using TradeApi.Runtime;
-using TradeApi.Runtime.Script;
 using TradeApi.Trading;
 using LorbeVik.Cache.Instruments;
+using InstrumentInfo = Trading.Orders.IInstrument;
+using AggressorFlag = com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType;
 
 namespace TradeApi.Quotes {
     public sealed class Trade : BaseQuote {

@@ -1,15 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using com.TalnoNor.Trading.cache;
-using com.TalnoNor.TradingOriginal.cache;
+using Charting3;
+using Indicators;
 using Runtime.Script;
 using TradeApi.History;
 using TradeApi.Indicators;
-using TradeApi.InstrumenterDescriptions;
 using TradeApi.Instruments;
 using TradeApi.UnitTest.TestHistoryData;
 using LorbeVik.Cache.Instruments;
+using MktDataBaseInterval = Charting3.BaseInterval;
+using MktDataTimeFrameInfo = Charting3.TimeFrameInfo;
+using MktDataDataWatcher = Charting3.ChartHost;
+using ZallenixInstrumentDescription = Trading.Orders.IInstrument;
 
 namespace TradeApi.UnitTest
 {
@@ -40,8 +43,7 @@ namespace TradeApi.UnitTest
             HistoricalRequest r = request.GetRequest(instrument);
 
             MktDataTimeFrameInfo timeFrameInfo = GetTFInfo(r);
-            var horizon = ScriptCacheHost.GetInstance().ScriptCache.CreateDefaultHorizon();
-            MktDataDataWatcher mktDataDataWatcher = MktDataDataWatcher.Create(instrumentDescription, timeFrameInfo, horizon, false, true, false);
+            MktDataDataWatcher mktDataDataWatcher = CreateWatcher(testInstrument, timeFrameInfo);
             List<MktDataBaseInterval> mktDataBaseIntervalCol = GetBaseIntervals(r, testHistoryData);
             // History is loaded into the watcher before the indicator is created on it.
             mktDataDataWatcher.Reload(mktDataBaseIntervalCol, 0);
@@ -60,36 +62,19 @@ namespace TradeApi.UnitTest
                 throw new ArgumentException("invalid constructor");
             }
 
-            XmlDocument scriptOptions = TwoTypeScriptOptionsStaticWrapper.GetTwoTypeScriptOptions((ICSharpScript)tmp);
-
-            TimeManagerAndScriptInterface staticTimeManager = new TimeManagerAndScriptInterface(
-                    (string)scriptOptions.GetNodeValue("projectName", false),
-                    string.Empty,
-                    constructorInfo,
-                    scriptOptions,
-                    string.Empty,
-                    string.Empty
-                );
-
-            TwoTypeScriptOptions c5p2 = ScriptCacheHost.GetInstance().ScriptCache.CreateTwoTypeScriptOptionsManager()
-                .AddTwoTypeScriptOptions(staticTimeManager);
-
-            c5p2.IScript = inputIndicator;
-            c5p2.InstrumentDescription = instrumentDescription;
-            c5p2.TimeFrameInfo = timeFrameInfo;
-            c5p2.SetXml();
-
-            // The options must have the script, instrument, time frame and XML set before the
-            // watcher can create the indicator.
-            IIndicator staticChart = mktDataDataWatcher.CreateIndicator(c5p2);
+            // The indicator is built as the program builds one from a script (its settings from
+            // the script's own description), then set on the instrument, time frame and series.
+            ScriptIndicator staticChart = ScriptIndicator.FromScript((ICSharpScript)tmp);
 
             if (staticChart == null)
                 throw new InvalidOperationException("Can't create indicator");
 
-            ScriptCacheImpl sc = new ScriptCacheImpl();
-            sc.LinkedAccountScriptCache = c5p2;
+            staticChart.InstrumentDescription = instrumentDescription;
+            staticChart.TimeFrameInfo = timeFrameInfo;
+            staticChart.Parent = mktDataDataWatcher;
+            mktDataDataWatcher.AddIndicator(staticChart);
 
-            ((CSharpScript)inputIndicator).ScriptCache = sc;
+            var sc = ((CSharpScript)inputIndicator).ScriptCache;
 
             // The script gets its cache before the first refresh, so the indicator code can reach
             // it during the refresh.
@@ -118,8 +103,7 @@ namespace TradeApi.UnitTest
                 // The time frame comes from the indicator just built, so the new watcher matches
                 // it.
                 MktDataTimeFrameInfo timeFrameInfo = builtInIndicator.indicator.TimeFrameInfo;
-                var horizon = ScriptCacheHost.GetInstance().ScriptCache.CreateDefaultHorizon();
-                MktDataDataWatcher mktDataDataWatcher = MktDataDataWatcher.Create(instrumentDescription, timeFrameInfo, horizon, false, true, false);
+                MktDataDataWatcher mktDataDataWatcher = CreateWatcher(testInstrument, timeFrameInfo);
 
                 List<MktDataBaseInterval> mktDataBaseIntervalCol = GetBaseIntervals(r, onLoadedTestHistoryData);
                 mktDataDataWatcher.Reload(mktDataBaseIntervalCol, 0);
@@ -138,19 +122,23 @@ namespace TradeApi.UnitTest
             // value.
             var className = request.GetPeriod();
             var mainConnection = (int)request.DataType;
-            return new MktDataTimeFrameInfo(className, mainConnection, request.GetChartDataType(), request.GetAdditionalData(), null, false);
+            return new MktDataTimeFrameInfo(className, mainConnection, request.GetChartDataType(), request.GetAdditionalData());
+        }
+
+        /// <summary>
+        /// A series of the test instrument that holds the bars it is given, with no quote cache
+        /// behind it.
+        /// </summary>
+        private static MktDataDataWatcher CreateWatcher(ZallenixInstrumentDescription instrument, MktDataTimeFrameInfo timeFrameInfo)
+        {
+            return new DirectChartSource(instrument.InstrumentDescription, instrument, null, timeFrameInfo);
         }
 
         private static List<MktDataBaseInterval> GetBaseIntervals(HistoricalRequest request, List<ITestHistoryData> testHistoryData)
         {
-            var current = GetTFInfo(request);
-            MktDataTimeFrameSettings valueOrDefault = new MktDataTimeFrameSettings();
-            valueOrDefault.ReplaceTimeFrameInfo(current);
-
-            int step;
-            // The base interval step comes from the request's time frame, and every test item is
-            // converted with that same step.
-            MktDataDataWatcher.GetBaseIntervalPeriod(valueOrDefault, out step);
+            // The base interval step is the request's period, and every test item is converted
+            // with that same step.
+            int step = request.GetPeriod();
             var res = new List<MktDataBaseInterval>();
             // Output keeps input order, and an empty list gives an empty result.
             testHistoryData.ForEach(x => res.Add(x.GetBaseInterval(step)));

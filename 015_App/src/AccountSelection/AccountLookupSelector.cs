@@ -60,7 +60,7 @@ namespace AccountSelection
             accountSelector.ForceShow = true;
             // Unlike the user selector, cache is dereferenced without a null check, so an unknown
             // vendor name throws here.
-            accountSelector.AddItems(cache.GetCacheManager().GetAccounts(true, true, false), false, Account.GetDefaultAccout(), true);
+            accountSelector.AddItems(cache.GetAccountStore().GetFilteredAccounts(true, true, false), false, Account.GetDefaultAccout(), true);
             // Subscribed after AddItems, so the default selection applied while filling does not
             // raise AccountsChanged.
             accountSelector.SelectedItemsChanged += AccountSelector_AccountChanged;
@@ -68,7 +68,7 @@ namespace AccountSelection
             accountSelector.Location = new Point(0, 0);
             accountSelector.Size = accountSelector.MinimumSize = new Size(200, 25);
             Controls.Add(accountSelector);
-            Controls2.ToolTipProvider.GetInstance().SetToolTip(accountSelector, Resources.Localizer.GetString("screen.reportSelector.UserAndGroupLookup.usersLookup.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.GetInstance().SetToolTip(accountSelector, Resources.Localizer.GetString("screen.reportSelector.UserAndGroupLookup.usersLookup.ToolTip"), false, false);
 
             InitializeGroupControls();
         }
@@ -87,7 +87,7 @@ namespace AccountSelection
         {
             // Resolves the name through the session cache rather than the vendor cache used to
             // fill the list; an unknown name leaves the selection unchanged.
-            var account = Core2.AppContext.AppSession().AccountData.GetCacheManager().GetAccountByName(value);
+            var account = Core2.AppContext.AppSession().AccountData.GetAccountStore().FindAccountByFullName(value);
             if(account != null)
             {
                 accountSelector.SelectedItems = account.ToList();

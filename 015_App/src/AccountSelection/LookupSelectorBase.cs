@@ -16,7 +16,7 @@ namespace AccountSelection
     /// Base for report-parameter pickers: a lookup at the top plus a group combo and summary
     /// checkbox that become active only while UseGroupFilter is on.
     /// </summary>
-    public abstract class LookupSelectorBase : UserControl, Resources.IUserSelector
+    public abstract class LookupSelectorBase : UserControl
     {
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox comboBox;
         private Controls2.AdvancedCheckBox summary;
@@ -84,7 +84,7 @@ namespace AccountSelection
             // Group controls start disabled; only the UseGroupFilter setter enables them.
             comboBox.Enabled = false;
             this.Controls.Add(comboBox);
-            Controls2.ToolTipProvider.GetInstance().SetToolTip(comboBox, Resources.Localizer.GetString("screen.reportSelector.UserAndGroupLookup.byGroupCombobox.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.GetInstance().SetToolTip(comboBox, Resources.Localizer.GetString("screen.reportSelector.UserAndGroupLookup.byGroupCombobox.ToolTip"), false, false);
 
 
             summary = new Controls2.AdvancedCheckBox();

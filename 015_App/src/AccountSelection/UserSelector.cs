@@ -18,7 +18,7 @@ namespace AccountSelection
     /// selection.
     /// </summary>
     [Controls2.ScreenName("UserSelector")]
-    public class UserSelector : Controls2.UserControlWithCustomLayout, Resources.IUserSelector
+    public class UserSelector : UserControl
     {
         private ApplicationHost dataCache;
         private bool blockInternalAccountChangeEvent;
@@ -126,7 +126,7 @@ namespace AccountSelection
         {
             if (usersLookup != null)
             {
-                Controls2.ToolTipProvider.GetInstance().SetToolTip(usersLookup, Resources.Localizer.GetString("usersLookup.Tooltip.Text"), false, false);
+                TooltipTypes.ToolTipR.GetInstance().SetToolTip(usersLookup, Resources.Localizer.GetString("usersLookup.Tooltip.Text"), false, false);
                 usersLookup.Localize();
             }
         }
@@ -150,9 +150,9 @@ namespace AccountSelection
             // SetDataCache first.
             if (dataCache != null)
             {
-                var accs = dataCache.GetCacheManager().GetAccounts(addMAM, true, false);
+                var accs = dataCache.GetAccountStore().GetFilteredAccounts(addMAM, true, false);
                 // A null or unknown def lets the lookup pick its own default.
-                usersLookup.AddItems(accs, true, dataCache.GetCacheManager().GetAccountByName(def), true);
+                usersLookup.AddItems(accs, true, dataCache.GetAccountStore().FindAccountByFullName(def), true);
             }
         }
 
@@ -160,7 +160,7 @@ namespace AccountSelection
         {
             if (dataCache != null)
             {
-                usersLookup.AddItems(accountsToPopulate, true, dataCache.GetCacheManager().GetAccountByName(def), true);
+                usersLookup.AddItems(accountsToPopulate, true, dataCache.GetAccountStore().FindAccountByFullName(def), true);
             }
         }
 

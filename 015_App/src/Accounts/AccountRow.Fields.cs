@@ -1,34 +1,59 @@
-using AccountSelection;
-using Core2;
-using Resources;
-using System.Collections.Generic;
 using System.Collections;
-using System.ComponentModel;
-using System.Linq;
-using System.Text;
-using System;
+using System.Collections.Generic;
+using AccountColumns;
+using AccountSelection;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
-using com.TalnoNor.Trading;
 
 namespace Accounts
 {
 	/// <summary>
-	/// The fields of AccountRow that its designer part declared: its controls (those that no code creates
-	/// are created here, as the designer did) and its state.
+	/// The state of an accounts-table row: the account and asset balance it shows, the session it
+	/// reads settings from, and the column set shared by all rows.
 	/// </summary>
-	partial class AccountRow
+	public partial class AccountRow
 	{
-		private bool useAccountCurrency;
-		private System.Collections.ArrayList listeners;
-		private string headerValues;
+		private static HashSet<AccountValueId> summaryColumns;
+
+		private static QuickTableComparingType[] columnTypes;
+
+		private static ColumnParams[] columns;
+
+		private static HashSet<AccountValueId> currentStateColumns;
+
+		private static Dictionary<string, int> menuIndexes;
+
+		/// <summary>The asset whose precision money totals are truncated to; null formats them plainly.</summary>
+		private Asset totalFormatter;
+
+		private Account account;
+
+		private AssetBalance assetBalance;
+
+		private Asset estimatedCurrency;
+
+		private Core2.AppContext settings;
+
+		private ArrayList listeners;
+
+		private string[] headerValues;
+
 		private string currencyName;
-		private ColumnParams columns;
-		private bool disposed;
-		private QuickTableComparingType columnTypes;
+
+		private bool useAccountCurrency;
+
 		private bool showAllColumns;
-		private System.Collections.Generic.HashSet<AccountValueId> currentStateColumns;
-		private System.Collections.Generic.Dictionary<string, int> menuIndexes;
-		private System.Collections.Generic.HashSet<AccountValueId> summaryColumns;
+
+		private bool disposed;
+
+		private Dictionary<int, object> extraValues
+		{
+			get { return ExtraValues; }
+		}
+
+		private Dictionary<int, string> extraLabels
+		{
+			get { return ExtraLabels; }
+		}
 	}
 }

@@ -255,7 +255,7 @@ namespace Accounts
                             return "";
                         }
 
-                        return GetClientTypeName(account.User.ClientType);
+                        return GetClientTypeName((AppTitles.ClientKind)account.User.ClientType);
                     }
 
                 case AccountValueId.Orders:
@@ -1514,7 +1514,7 @@ namespace Accounts
         {
             // Values are hidden only for users who are not privileged and whose rules enable the
             // display-results function. Summary columns and Balance always show.
-            return !Utils.IsPrivilegedUser(Core2.AppContext.AppSession().AccountData.DCache.GetUsers().GetCurrentUser()) && Core2.AppContext.AppSession().AccountData.DCache.GetRules().IsAllowed("FUNCTION_DISPLAY_RESULTS", account) && !(AccountRow.IsSummaryColumn(column) || column == AccountValueId.Balance);
+            return !Utils.IsPrivilegedUser(Core2.AppContext.AppSession().AccountData.DCache.GetUsers().GetCurrentUser()) && Core2.AppContext.AppSession().AccountData.DCache.Rules.IsAllowed("FUNCTION_DISPLAY_RESULTS", account) && !(AccountRow.IsSummaryColumn(column) || column == AccountValueId.Balance);
         }
         /// <summary>
         /// The empty value has the type the column sorts by, so that sorting and totals do not see

@@ -231,7 +231,7 @@ namespace Accounts
         }
 
         /// <summary>
-        /// Returns the TIFs from AppTitles.AllTifs accepted by IsTifSupported, in the AllTifs
+        /// Returns the TIFs from Charting.ActiveTradeManager.TifCodes accepted by IsTifSupported, in the AllTifs
         /// order. A null order or any exception yields the list built so far, possibly empty, and
         /// the exception is logged.
         /// </summary>
@@ -242,9 +242,9 @@ namespace Accounts
             {
                 if (BasketOrder == null)
                     return args;
-                for (int i = 0; i < AppTitles.AllTifs.Length; i++)
+                for (int i = 0; i < Charting.ActiveTradeManager.TifCodes.Length; i++)
                 {
-                    var tif = AppTitles.AllTifs[i];
+                    var tif = Charting.ActiveTradeManager.TifCodes[i];
                     if (IsTifSupported(BasketOrder, tif))
                         args.Add(tif);
                 }
@@ -341,7 +341,7 @@ namespace Accounts
                         return InstrumentInfo;
                     }
                 case 3:
-                    return AppTitles.GetOperationName(_basketOrder.GetOperation());
+                    return Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetOperation());
                 case 4:
                     return _basketOrder.GetRatio();
                 case 5:
@@ -395,7 +395,7 @@ namespace Accounts
                         else if (tif == 11005)
                             date = string.Format(" {0}", _basketOrder.GetExpirationDate());
 
-                        return Localizer.GetString("property." + AppTitles.GetTifName(_basketOrder.GetTif())) + date;
+                        return Localizer.GetString("property." + Charting.ActiveTradeManager.GetTifName(_basketOrder.GetTif())) + date;
                     }
                     return string.Empty;
                 case 12:
@@ -435,7 +435,7 @@ namespace Accounts
                 case 19:
                     if ( _basketOrder.GetInstrument() != null &&
                          _basketOrder.GetInstrument().InstrType == InstrumentTypeEnum.OPTION)
-                        return AppTitles.GetOptionTypeName(_basketOrder.GetOptionType());
+                        return Charting.ActiveTradeManager.GetOptionTypeName(_basketOrder.GetOptionType());
                     return string.Empty;
                 case 20:
                     if ( _basketOrder.GetInstrument() != null &&
@@ -594,11 +594,11 @@ namespace Accounts
                 case 25:
                     return string.Empty;
                 case 3:
-                    var operText = Localizer.GetString("general.trading." + AppTitles.GetOperationName(_basketOrder.GetOperation()));
+                    var operText = Localizer.GetString("general.trading." + Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetOperation()));
                     // For the operation column the sort value is replaced with the localized text,
                     // so sorting follows what is displayed.
                     value = operText;
-                    return Localizer.GetString("general.trading." + AppTitles.GetOperationName(_basketOrder.GetOperation()));
+                    return Localizer.GetString("general.trading." + Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetOperation()));
 
                 case 22:
                     {

@@ -161,7 +161,7 @@ namespace Accounts
           return id;
 
         case 4: //Operation
-          return Resources.AppTitles.GetOperationTypeKey(closedPosition.OperationType);
+          return Charting.ActiveTradeManager.GetOrderSideName(closedPosition.OperationType);
 
         case 5:
           // Without calculations or a data cache, the raw stored time is shown with no time-zone
@@ -260,7 +260,7 @@ namespace Accounts
           // display string rather than the key from getValue.
           value = 
             Resources.Localizer.GetString(
-              "general.trading." + Resources.AppTitles.GetOperationTypeKey(closedPosition.OperationType));
+              "general.trading." + Charting.ActiveTradeManager.GetOrderSideName(closedPosition.OperationType));
           return value.ToString();
         case 5:
         case 7:

@@ -7,6 +7,7 @@ using Core2;
 using Instruments2;
 using ITableItem2;
 using Resources;
+using AlertMessage = OrderTypes.LogEntry;
 
 namespace Accounts
 {
@@ -27,6 +28,7 @@ namespace Accounts
         private Color fForeColor = Color.Empty;
         private Color fBackColor = Color.Empty;
         private bool isSelected;
+        private bool fCustomColors;
 
         static EventLogItem()
         {
@@ -53,7 +55,7 @@ namespace Accounts
             fDatacache = dataCache;
             fEvent = ev;
             // ev must be non-null; the id is fixed at construction.
-            itemId = ev.ItemId();
+            itemId = ev.Id;
             fForeColor = foreColor;
             fBackColor = backColor;
             // Marks the row as custom-coloured so ResetColors applies the colours given here.
@@ -105,20 +107,20 @@ namespace Accounts
             switch (column)
             {
                 case 0:
-                    return fEvent.type();
+                    return fEvent.GetEventTypeName();
                 case 1:
-                    return Calculations.getDataTime(fEvent.DateTime, fDatacache);
+                    return Calculations.ToLocalTime(fEvent.dateTime, fDatacache);
                 case 2:
                     // When the action has a translation it is used; otherwise the raw text is
                     // trimmed and newlines become spaces before a resource lookup.
-                    string action = Localizer.Translate(fEvent.Action);
-                    if (action != fEvent.Action)
+                    string action = Localizer.Translate(fEvent.action);
+                    if (action != fEvent.action)
                         return action;
                     else
-                        return Localizer.GetString(fEvent.Action.Trim().Replace('\n',' '));
+                        return Localizer.GetString(fEvent.action.Trim().Replace('\n',' '));
                 case 3:
                     // Newlines become spaces so the message fits on one table line.
-                    return fEvent.getMessage(Calculations, fDatacache).Replace('\n',' ');
+                    return fEvent.ToDisplayString(Calculations.Client, fDatacache).Replace('\n',' ');
             }
 
             return "";
@@ -174,18 +176,18 @@ namespace Accounts
             }
             if (columnIndex is null)
             {
-                fTable.RowBackColor = fBackColor;
-                fTable.RowForeColor = fForeColor;
+                fTable.BackColor = fBackColor;
+                fTable.ForeColor = fForeColor;
             }
             else
             {
                 for (int i = 0; i < columnIndex.Count; i++)
                 {
                     int j = columnIndex[i];
-                    if (j < fTable.Model.ColumnCount)
+                    if (j < fTable.Cells.Count)
                     {
-                        fTable.Model[j, true].CellBackColor = fBackColor;
-                        fTable.Model[j, true].CellForeColor = fForeColor;
+                        fTable.Cells[j, true].BackColor = fBackColor;
+                        fTable.Cells[j, true].ForeColor = fForeColor;
                     }
                 }
             }

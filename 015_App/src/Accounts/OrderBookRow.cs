@@ -151,7 +151,7 @@ namespace Accounts
                 if (orderHistory.BuySell == 0) {
                     return "";
                 } else {
-                    return Localizer.GetString("general.trading." + AppTitles.GetSideKey(orderHistory.BuySell));
+                    return Localizer.GetString("general.trading." + Charting.ActiveTradeManager.GetOrderSideName(orderHistory.BuySell));
                 }
 
             case 3: // '\003'
@@ -214,7 +214,7 @@ namespace Accounts
                 }
                 else
                 {
-                    return AppTitles.GetTimeInForceText(orderHistory.TimeInForce, orderHistory.ExpireAt, ((DataCacheBusinessObject) orderHistory).DataCache);
+                    return Charting.ActiveTradeManager.FormatTif(orderHistory.TimeInForce, orderHistory.ExpireAt, ((DataCacheBusinessObject) orderHistory).DataCache);
                 }
 
 

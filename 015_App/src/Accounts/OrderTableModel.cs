@@ -116,7 +116,7 @@ namespace Accounts
                     // The balance asset is picked by side, where true means buy. A missing cache
                     // or asset leaves balanceAsset null, and column 32 then formats through the
                     // account.
-                    AssetBalance assetBalance = currentOrder.GetInstrument().DataCache?.GetAssetBalance(currentOrder.GetAccount(), currentOrder.GetInstrument(), currentOrder.GetSide() == OrderSide.Buy);
+                    AssetBalance assetBalance = currentOrder.GetInstrument().DataCache?.GetAssetBalance(currentOrder.GetAccount(), currentOrder.GetInstrument(), currentOrder.GetSide() == 10000);
                     balanceAsset = assetBalance != null && assetBalance.Asset != null ? assetBalance.Asset : null;
                 }
                 else
@@ -194,7 +194,7 @@ namespace Accounts
                             return Localizer.GetString("general.trading.marketCloseFor") + " " + currentOrder.GetBindToId();
                         }
 
-                        return OrderTypeText.GetTypeName(currentOrder.GetOrderType(), null);
+                        return OrderTypes.OrderTypeMapper.GetOrderTypeName(currentOrder.GetOrderType(), null);
                     }
                 case 5:
                     {
@@ -205,7 +205,7 @@ namespace Accounts
                             // size. For example, a sell of 2 lots with LotSize 100 in units mode
                             // gives -200. getColumnLabel formats the unsigned amount, so the sign
                             // shows only in sorting.
-                            int num2 = ((currentOrder.GetSide() == OrderSide.Buy) ? 1 : (-1));
+                            int num2 = ((currentOrder.GetSide() == 10000) ? 1 : (-1));
                             num = (Calculations.IsQuantityInLots ? currentOrder.GetQuantity() : (currentOrder.GetQuantity() * currentOrder.GetInstrument().LotSize)) * (double)num2;
                         }
 
@@ -227,7 +227,7 @@ namespace Accounts
                             return string.Empty;
                         }
 
-                        return AppTitles.GetTimeInForceText(currentOrder.GetTimeInForce(), currentOrder.GetExpirationDate(), currentOrder.GetDataCache());
+                        return Charting.ActiveTradeManager.FormatTif(currentOrder.GetTimeInForce(), currentOrder.GetExpirationDate(), currentOrder.GetDataCache());
                     }
                 case 10:
                     if (currentOrder != null)
@@ -381,7 +381,7 @@ namespace Accounts
                         return "";
                     }
 
-                    return OrderExecutionHelper.GetStatusText(currentOrder.GetStatus());
+                    return OrderTypes.OrderStatusMapper.GetOrderStatusText(currentOrder.GetOrderStatus());
                 case 32:
                     return (currentOrder != null) ? currentOrder.GetInitialRequirement(PositionRow.HasAdminAccess) : 0.0;
                 case 33:
@@ -466,7 +466,7 @@ namespace Accounts
                 case 45:
                     if (currentOrder?.GetInstrument() != null)
                     {
-                        return InstrumentFormatter.GetProductTypeName(currentOrder.GetInstrument(), currentOrder.ProductType);
+                        return CachedInstrument.GetProductTypeName(currentOrder.GetInstrument(), currentOrder.ProductType);
                     }
                     return "";
                 case 46:
@@ -572,7 +572,7 @@ namespace Accounts
 
                         if (o is double)
                         {
-                            return currentOrder.GetInstrument().formatPrice((double)o, firstLevel: true);
+                            return currentOrder.GetInstrument().formatPrice((double)o, true);
                         }
 
                         if (o is DateTime)
@@ -603,7 +603,7 @@ namespace Accounts
                     return ((DateTime)o).ToLongTimeString();
                 case 4:
                     {
-                        string text = OrderTypeText.GetTypeLabel(currentOrder);
+                        string text = OrderTypes.OrderTypeMapper.GetStopDescription(currentOrder);
                         if (!string.IsNullOrEmpty(text))
                         {
                             return text;
@@ -654,7 +654,7 @@ namespace Accounts
                             double a2 = Utils.GetOrderPrice(currentOrder.GetOrderType(), currentOrder.GetPrice(), currentOrder.GetStopPrice());
                             if (!double.IsNaN(a2))
                             {
-                                return SLTPTriggerParameters.FormatPrice(currentOrder.GetInstrument().formatPrice(a2, firstLevel: true), currentOrder.PriceTrigger);
+                                return SLTPTriggerParameters.FormatPrice(currentOrder.GetInstrument().formatPrice(a2, true), currentOrder.PriceTrigger);
                             }
 
                             return string.Empty;
@@ -669,7 +669,7 @@ namespace Accounts
                             double a = Utils.GetOrderStopPrice(currentOrder.GetOrderType(), currentOrder.GetPrice(), currentOrder.GetStopPrice());
                             if (!double.IsNaN(a))
                             {
-                                return SLTPTriggerParameters.FormatPrice(currentOrder.GetInstrument().formatPrice(a, firstLevel: true), currentOrder.PriceTrigger);
+                                return SLTPTriggerParameters.FormatPrice(currentOrder.GetInstrument().formatPrice(a, true), currentOrder.PriceTrigger);
                             }
 
                             return string.Empty;
@@ -684,13 +684,13 @@ namespace Accounts
                         return Localizer.GetString("general.N_A");
                     }
 
-                    return currentOrder.GetInstrument().formatPrice((double)o, firstLevel: true);
+                    return currentOrder.GetInstrument().formatPrice((double)o, true);
                 case 23:
                     {
                         // Column 23 looks the id up first among live orders, then in history. It
                         // looks up the bind id only, so when getValue fell back to the linked
                         // order id the lookup most likely misses and the raw value is shown.
-                        OrderBase linkedOrder = null;
+                        Order linkedOrder = null;
                         if (currentOrder != null && currentOrder.GetDataCache() != null)
                         {
                             linkedOrder = currentOrder.GetDataCache().GetOrders().FindOrder(currentOrder.GetBindToId());
@@ -731,7 +731,7 @@ namespace Accounts
                     {
                         if (currentOrder != null && currentOrder.GetInstrument() != null)
                         {
-                            return currentOrder.GetInstrument().formatPrice((double)o, firstLevel: true);
+                            return currentOrder.GetInstrument().formatPrice((double)o, true);
                         }
 
                         return o.ToString();
@@ -773,7 +773,7 @@ namespace Accounts
                         return string.Empty;
                     }
 
-                    return currentOrder.GetInstrument().formatPrice(currentOrder.GetAverageFillPrice(), firstLevel: true);
+                    return currentOrder.GetInstrument().formatPrice(currentOrder.GetAverageFillPrice(), true);
                 case 41:
                 case 42:
                 case 49:
@@ -788,7 +788,7 @@ namespace Accounts
 
                         if (currentOrder != null && currentOrder.GetInstrument() != null)
                         {
-                            string text3 = currentOrder.GetInstrument().formatPrice(num, firstLevel: true);
+                            string text3 = currentOrder.GetInstrument().formatPrice(num, true);
                             // The stop-loss and take-profit prices carry their trigger suffix;
                             // column 49 is shown without one.
                             if (column == 41)
@@ -926,7 +926,7 @@ namespace Accounts
                 // otherwise the account data's function rights do.
                 if (dataCache != null)
                 {
-                    if (!dataCache.GetRules().IsAllowed("FUNCTION_BINDEDORDERS"))
+                    if (!dataCache.Rules.IsAllowed("FUNCTION_BINDEDORDERS"))
                     {
                         result.Hidden = true;
                     }
@@ -998,7 +998,7 @@ namespace Accounts
 
             if (i == 38)
             {
-                result.Hidden = !Core2.AppContext.AppSession().AccountData.DCache.GetRules().isAllowedForMyUser("FUNCTION_ADVANCED_OCO_MODE");
+                result.Hidden = !Core2.AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_ADVANCED_OCO_MODE");
             }
             if (i == 45)
             {
@@ -1031,13 +1031,13 @@ namespace Accounts
             if (i == 52)
             {
                 // Care comment is shown with either the care-orders rule or the builder function.
-                result.Hidden = !Core2.AppContext.AppSession().AccountData.DCache.GetRules().isAllowedForMyUser("FUNCTION_CARE_ORDERS") &&
+                result.Hidden = !Core2.AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_CARE_ORDERS") &&
                 !Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_BUILDER");
             }
 
             if (i == 53)
             {
-                result.Hidden = !Core2.AppContext.AppSession().AccountData.DCache.GetRules().isAllowedForMyUser("FUNCTION_BUILDER");
+                result.Hidden = !Core2.AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_BUILDER");
             }
 
             return result;

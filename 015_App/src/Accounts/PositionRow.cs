@@ -299,7 +299,7 @@ namespace Accounts
 						// is kept.
 						if(position.IsFutures()||position.IsOption()||position.IsForward())
 						{
-							return Utils.FormatDate(new DateTime(FTransDate.Year,FTransDate.Month,AppTitles.GetExpirationDay(FTransDate.Year,FTransDate.Month,FTransDate.Day)));
+							return Utils.FormatDate(new DateTime(FTransDate.Year,FTransDate.Month,Charting.ActiveTradeManager.GetExpirationDay(FTransDate.Year,FTransDate.Month,FTransDate.Day)));
 						}
 						if(position.HasExpiration())
 						{
@@ -1214,7 +1214,7 @@ namespace Accounts
 			}
 			if(i==34)
 			{
-				item.Hidden=!AppContext.AppSession().AccountData.DCache.GetRules().isAllowedForMyUser("FUNCTION_SLTP");
+				item.Hidden=!AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_SLTP");
 			}
 			if(i==43)
 			{
@@ -1250,7 +1250,7 @@ namespace Accounts
 			}
 			if(i==59)
 			{
-				item.Hidden=!AppContext.AppSession().AccountData.DCache.GetRules().isAllowedForMyUser("FUNCTION_BUILDER");
+				item.Hidden=!AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_BUILDER");
 			}
 			return item;
 		}

@@ -229,7 +229,7 @@ namespace Accounts
                         {
                             return Resources.Localizer.GetString("panel.watchlist.Sell");
                         }
-                        return Resources.AppTitles.GetOperationName(trade.Side);
+                        return Charting.ActiveTradeManager.GetOperationName(trade.Side);
                     }
                 case COL_AMOUNT:
                     // Sells are negative. For example, a sell of 2 lots with lot size 100 gives

@@ -15,6 +15,8 @@ using Resources;
 using WatchlistColumns;
 using QuickTableControls;
 
+using ColumnKind = WatchlistColumns.ColumnKind;
+
 namespace Accounts
 {
 	public class WatchlistItem : TableItemBase, ITableItem2.ITableItem, IQuoteListener, IDisposable, IItemFormatter

@@ -30,7 +30,6 @@ using Instruments2;
 using Data2;
 using InstrumentRules;
 using AppContext = Core2.AppContext;
-using GridItem = ITableItem2.ITableItem;
 
 namespace AssetAllocation
 {

@@ -25,7 +25,6 @@ using RssManagement;
 using Runtime.Shared;
 using ScriptParameters;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
-using GridItem = ITableItem2.ITableItem;
 
 namespace BuilderPanels
 {

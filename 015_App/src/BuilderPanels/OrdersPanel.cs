@@ -17,8 +17,6 @@ using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using ApplicationHost = Charting.UserSession;
 using AppContext = Core2.AppContext;
-using DataCache = TradeHistory.DataCache2;
-using Order = Instruments2.Order;
 
 namespace BuilderPanels
 {

@@ -33,17 +33,17 @@ namespace ControlLayout
                     }
                     else
                     {
-                        MessageBoxHelper.Show("Can't open notepad", null);
+                        MessageBoxHelper.ShowWithFocus("Can't open notepad", null);
                     }
                 }
                 else
                 {
-                    MessageBoxHelper.Show("Can't open text", null);
+                    MessageBoxHelper.ShowWithFocus("Can't open text", null);
                 }
             }
             catch
             {
-                MessageBoxHelper.Show("Can't view text", null);
+                MessageBoxHelper.ShowWithFocus("Can't view text", null);
             }
         }
     }

@@ -31,10 +31,14 @@ namespace ControlLayout
     using RenderingTools;
     using TerminalCore;
     using LorbeVik.Cache.Instruments;
+    using ThreadTimerHelper = Dialogs.UiInvoker;
+    using AdvancedNumericInterval = AdvancedControls.NumericInterval;
+    using VariableTickSizeInstrument = Trading.Orders.IInstrument;
+    using AssemblyLoader = TradeHistory.AssemblyLoader;
 
     public static class UiHelper
     {
-        private static System.Drawing.Font labelFont = ThemeManager.GetInstance().GetFontSet().GetMainFont();
+        private static System.Drawing.Font labelFont = ThemeManager.GetInstance().GetFonts().DefaultFont;
         private static Pen labelBorderPen = new Pen(Color.FromArgb(0xff, 170, 0x27));
         public static Action<string> HelpLinkHandler;
         public static Control LastInvokeControl = null;
@@ -53,7 +57,7 @@ namespace ControlLayout
             Utils.FormatterFunc = (id, description, localize, minimum, maximum, decimalPlaces, increment, roundToValue, btnImage, getResource) => new MenuTag(id, description, localize, minimum, maximum, decimalPlaces, increment, roundToValue, btnImage, getResource);
             Utils.BoolCallback = (isHieroglyphStyle) => ThemeManager.GetInstance().UpdateStyleProperties(isHieroglyphStyle);
             Utils.ColorProvider = () => ThemeManager.GetInstance().ThemeBrushes.Colors.Chart_ToolsDefaultColor;
-            Utils.FontProvider = () => ThemeManager.GetInstance().GetFontSet().GetMainFont();
+            Utils.FontProvider = () => ThemeManager.GetInstance().GetFonts().DefaultFont;
             Utils.BackColorProvider = () => ThemeManager.GetInstance().ThemeBrushes.Colors.Chart_ToolsDefaultColor;
             Utils.BitmapTransformer = delegate (Bitmap bmp) {
                 return AddDeleteLabel(bmp);
@@ -65,7 +69,7 @@ namespace ControlLayout
             };
             VendorServices.CheckAssemblies = (assemlyStorage, vendorBaseType, filesInfo) => CheckVendorAssemblies(assemlyStorage, vendorBaseType, filesInfo);
             Utils.StringCallback = (fileName) => SoundManager.PlayFile(fileName, false);
-            LocalizationService.RegisterImageLoaders(new Func<string, Size, Image>(LoadImageFile), new Func<string, Bitmap>(LoadSvgFromPath), new Func<string, Size, Bitmap>(LoadSvgBitmap));
+            Charting.Localization2.SetImageLoaders(new Func<string, Size, Image>(LoadImageFile), new Func<string, Bitmap>(LoadSvgFromPath), new Func<string, Size, Bitmap>(LoadSvgBitmap));
             Utils.InstrumentsUpdatedHandler = instrumentDescriptions => RefreshChartsSpotAgentPriceSource(instrumentDescriptions);
         }
 
@@ -75,7 +79,7 @@ namespace ControlLayout
 
         public static bool IsMenuItemVisible(this System.Windows.Forms.ToolStripMenuItem item)
         {
-            return !LocalizationService.IsHiddenText(item.Text);
+            return item.Text != Localizer.HiddenMarker;
         }
 
         /// <summary>
@@ -95,8 +99,8 @@ namespace ControlLayout
                 rect.Width = num2 + 10;
                 rect.Y = 1;
                 rect.Height = 13;
-                ThemeManager.PaintLabelDoubleClick(g, rect, 4, "", Color.FromArgb(0xff, 250, 0xd4), Color.FromArgb(0xff, 0xd4, 80), Color.Black, labelBorderPen, false, null, null, false, false);
-                g.DrawString(Utils._TemplateElementChartTradeLabelText_DeleteObject, labelFont, Brushes.Black, (RectangleF)rect, TextFormats.GenericTypographic);
+                ThemeManager.DrawGradientRoundedPanel(g, rect, 4, "", Color.FromArgb(0xff, 250, 0xd4), Color.FromArgb(0xff, 0xd4, 80), Color.Black, labelBorderPen, false, null, null, false, false);
+                g.DrawString(Utils._TemplateElementChartTradeLabelText_DeleteObject, labelFont, Brushes.Black, (RectangleF)rect, StringFormat.GenericTypographic);
                 g.Dispose();
                 return bmp;
             }
@@ -252,7 +256,7 @@ namespace ControlLayout
                     {
                         // The minimum follows the first interval's left border, so values below
                         // the lowest tick range cannot be entered.
-                        numeric.Minimum = numeric.Intervals[0].VarLeftBorder;
+                        numeric.Minimum = numeric.Intervals[0].LowerBound;
                     }
                 }
             }
@@ -281,7 +285,7 @@ namespace ControlLayout
                 // instead, so the final interval reaches the numeric's upper limit.
                 decimal num3 = ((i + 1) == instrument2.VariableTickList.Count) ? maximum : ((decimal)tick.RightBorder);
                 decimal increment = (decimal)tick.PointSize;
-                AdvancedNumericIntervalType type = AdvancedNumericIntervalType.FixedStep;
+                AdvancedNumericIntervalType type = AdvancedNumericIntervalType.RightOpen;
                 // Decimal places come from the step itself, checked to at most 0x14 places. For
                 // example, a step of 0.25 gives two places.
                 int decimalPlaces = Utils.calculateDecimalPlacesCount(increment, 0x14);
@@ -323,13 +327,13 @@ namespace ControlLayout
 
         /// <summary>
         /// The configured help URL is preferred, and the local help file is opened only when no URL
-        /// is set. Failures are reported through SendEmail rather than thrown.
+        /// is set. Failures are logged rather than thrown.
         /// </summary>
         public static void OpenHelpTopic(Control parent, string topic)
         {
             try
             {
-                string lang = (LocalizationService.GetLanguageCode() != "en") ? ("_" + LocalizationService.GetLanguageCode()) : "";
+                string lang = (Localizer.GetLanguage() != "en") ? ("_" + Localizer.GetLanguage()) : "";
                 if (!string.IsNullOrEmpty(Utils.HELP_URL))
                 {
                     if (HelpLinkHandler != null)
@@ -350,7 +354,7 @@ namespace ControlLayout
             }
             catch (Exception exception)
             {
-                Utils.SendEmail("error in utils.help()", new object[] { exception.Message });
+                Utils.Log("error in utils.help()", new object[] { exception.Message });
             }
         }
 
@@ -388,7 +392,7 @@ namespace ControlLayout
                 }
                 else
                 {
-                    Utils.SendEmail("help wrong link: " + code, new object[0]);
+                    Utils.Log("help wrong link: " + code, new object[0]);
                 }
             }
         }
@@ -410,7 +414,7 @@ namespace ControlLayout
                     LastInvokeControl = null;
                     ThreadTimerHelper.BeginInvokeHandler beginInvoke = new ThreadTimerHelper.BeginInvokeHandler(value.BeginInvoke);
                     ThreadTimerHelper.InvokeHandler invoke = new ThreadTimerHelper.InvokeHandler(value.Invoke);
-                    ThreadTimerHelper.Init(new ThreadTimerHelper(() => value.InvokeRequired, beginInvoke, invoke, delegate {
+                    ThreadTimerHelper.SetInstance(new ThreadTimerHelper(() => value.InvokeRequired, beginInvoke, invoke, delegate {
                         return value.CreateGraphics();
                     }));
                 }
@@ -428,7 +432,7 @@ namespace ControlLayout
             {
                 if (!lastValidation)
                 {
-                    ErrorProviderHelper.SetError(control2, LocalizationService.GetString("Validator.Value not correct"), lastValidationError, ErrorPlacement.Default, true, null, null, null, null, null, false);
+                    ErrorProviderHelper.SetError(control2, Localizer.GetString("Validator.Value not correct"), lastValidationError, ErrorPlacement.Default, true, null, null, null, null, null, false);
                     if (control2 is AdvancedTextBox)
                     {
                         ((AdvancedTextBox)control2).SetTextBoxState(AdvancedTextBoxState.Error, null, false);
@@ -493,7 +497,7 @@ namespace ControlLayout
                 {
                     try
                     {
-                        Assembly testingAssembly = assemblyLoader.ReflectionOnlyLoadFrom(fileInfo.FullName);
+                        Assembly testingAssembly = assemblyLoader.LoadAssembly(fileInfo.FullName);
                         bool assemblyContainsVendor = false;
                         foreach (Type prop in testingAssembly.ExportedTypes)
                         {
@@ -616,7 +620,7 @@ namespace ControlLayout
             }
             catch (Exception exception)
             {
-                Utils.SendEmail(exception);
+                Utils.Log(exception);
             }
         }
 
@@ -865,7 +869,7 @@ namespace ControlLayout
             }
             catch (Exception)
             {
-                Utils.SendEmail("Failed to load image", MessageSeverity.MT_SPECIAL);
+                Utils.Log("Failed to load image");
             }
             return null;
         }
@@ -927,36 +931,36 @@ namespace ControlLayout
             property.Labels = new string[capacity];
             property.DashStyles = new DashStyle[capacity];
             property.Indices = new int[capacity];
-            property.Names[0] = (string)LookupTable.StandardDataLocalization[(0).ToString()];
+            property.Names[0] = (string)Charting.ChartToolLabels.ToolStyles[(0).ToString()];
             property.DashStyles[0] = DashStyle.Solid;
             property.Indices[0] = 0;
-            property.Names[1] = (string)LookupTable.StandardDataLocalization[(2).ToString()];
+            property.Names[1] = (string)Charting.ChartToolLabels.ToolStyles[(2).ToString()];
             property.DashStyles[1] = DashStyle.Custom;
             property.Indices[1] = 2;
-            property.Names[2] = (string)LookupTable.StandardDataLocalization[(3).ToString()];
+            property.Names[2] = (string)Charting.ChartToolLabels.ToolStyles[(3).ToString()];
             property.DashStyles[2] = DashStyle.Dot;
             property.Indices[2] = 3;
-            property.Names[3] = (string)LookupTable.StandardDataLocalization[(4).ToString()];
+            property.Names[3] = (string)Charting.ChartToolLabels.ToolStyles[(4).ToString()];
             property.DashStyles[3] = DashStyle.Dash;
             property.Indices[3] = 4;
-            property.Names[4] = (string)LookupTable.StandardDataLocalization[(5).ToString()];
+            property.Names[4] = (string)Charting.ChartToolLabels.ToolStyles[(5).ToString()];
             property.DashStyles[4] = DashStyle.DashDot;
             property.Indices[4] = 5;
-            property.Names[5] = (string)LookupTable.StandardDataLocalization[(6).ToString()];
+            property.Names[5] = (string)Charting.ChartToolLabels.ToolStyles[(6).ToString()];
             property.DashStyles[5] = DashStyle.DashDotDot;
             property.Indices[5] = 6;
             if (all)
             {
-                property.Names[6] = (string)LookupTable.StandardDataLocalization[(7).ToString()];
+                property.Names[6] = (string)Charting.ChartToolLabels.ToolStyles[(7).ToString()];
                 property.DashStyles[6] = DashStyle.DashDotDot;
                 property.Indices[6] = 7;
-                property.Names[7] = (string)LookupTable.StandardDataLocalization[(8).ToString()];
+                property.Names[7] = (string)Charting.ChartToolLabels.ToolStyles[(8).ToString()];
                 property.DashStyles[7] = DashStyle.DashDotDot;
                 property.Indices[7] = 8;
-                property.Names[8] = (string)LookupTable.StandardDataLocalization[(9).ToString()];
+                property.Names[8] = (string)Charting.ChartToolLabels.ToolStyles[(9).ToString()];
                 property.DashStyles[8] = DashStyle.Solid;
                 property.Indices[8] = 9;
-                property.Names[9] = (string)LookupTable.StandardDataLocalization[(10).ToString()];
+                property.Names[9] = (string)Charting.ChartToolLabels.ToolStyles[(10).ToString()];
                 property.DashStyles[9] = DashStyle.Solid;
                 property.Indices[9] = 10;
             }
@@ -964,7 +968,7 @@ namespace ControlLayout
             // has been set.
             for (int i = 0; i < property.Names.Length; i++)
             {
-                property.Labels[i] = LocalizationService.GetString(property.Names[i]);
+                property.Labels[i] = Localizer.GetString(property.Names[i]);
             }
             return property;
         }

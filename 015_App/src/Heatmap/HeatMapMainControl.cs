@@ -12,7 +12,6 @@ using __nb699248a35e2b45ab7307ca1;
 using __ncf88a5bc985c1d716010ee63;
 using __nf55bda20514b6f42deb5d35f;
 
-using ApplicationContext = __nace610bb5dc23c8bbc321a66.ApplicationContext;
 
 namespace HeatMap
 {

@@ -456,7 +456,7 @@ namespace LiveStreams
 
         private void InitializeComponent()
         {
-            scrollPanel = new Controls2.AdvancedControlPanel();
+            scrollPanel = new AdvancedControlPanel();
             noDataPanel = new Controls2.AdvancedPanel();
             loadingDataPanel = new Controls2.AdvancedPanel();
             noDataPictureBox = new Controls2.AdvancedPictureBoxWithText();
@@ -525,7 +525,7 @@ namespace LiveStreams
 
         #region Windows control designer variables
 
-        internal Controls2.AdvancedControlPanel scrollPanel;
+        internal AdvancedControlPanel scrollPanel;
         internal Controls2.AdvancedPanel noDataPanel;
         internal Controls2.AdvancedPictureBoxWithText noDataPictureBox;
         internal com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel loadingDataLabel;

@@ -180,7 +180,7 @@ namespace LoginForms
             }
             else
             {
-                MessageBoxHelper.ShowError(Localization.GetString("Administration of positions is not allowed for your account"), "Authentication error");
+                MessageBoxHelper.ShowErrorDialog(Localization.GetString("Administration of positions is not allowed for your account"), "Authentication error");
             }
         }
 

@@ -2939,7 +2939,7 @@ namespace Optimization
         {
             if (!Utils.IsSilentMode)
             {
-                MessageBoxHelper.Show(message, caption);
+                MessageBoxHelper.ShowWithFocus(message, caption);
             }
             else
             {

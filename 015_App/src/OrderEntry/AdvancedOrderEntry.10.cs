@@ -26,7 +26,7 @@ namespace OrderEntry
             this.disclosedQtyNumeric = new Controls2.NumericInput();
             this.disclosedLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.instrumentLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            this.advancedControlsPanel = new Controls2.AdvancedControlPanel();
+            this.advancedControlsPanel = new AdvancedControlPanel();
             this.primaryPositionSizingRiskLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.secondaryPositionSizingRiskLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.positionSizingRiskNumeric = new Controls2.AdvancedNumericGroup();

@@ -18,6 +18,9 @@ namespace OrderEntry2
 	/// </summary>
 	public partial class NewStyleOrderEntryPanel2
 	{
+		// The order being entered is the base's order processor; the pieces name it orderModel and editedOrder.
+		protected IOrderProcessor orderModel { get { return orderProcessor; } }
+		protected IOrderProcessor editedOrder { get { return orderProcessor; } }
 		protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel CounterpartyLabel;
 		protected Account account;
 		protected ComboBox accountAdvancedComboBox = new ComboBox();

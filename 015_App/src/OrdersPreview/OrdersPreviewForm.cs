@@ -323,7 +323,7 @@ namespace OrdersPreview
             // just stays empty.
             if (command.GetRequests().Count == 0)
             {
-                MessageBoxHelper.ShowInfo("No selected accounts", null);
+                MessageBoxHelper.ShowWithFocus("No selected accounts", null);
                 return new List<PMOrder>();
             }
 
@@ -349,7 +349,7 @@ namespace OrdersPreview
                     ((IInstrumentCache)_app._Cache.GetInstrumentManager()).GetInstrument(o.GetInstrumentId(), o.GetInstrumentRoute());
                 if (instrument == null)
                 {
-                    MessageBoxHelper.ShowInfo(
+                    MessageBoxHelper.ShowWithFocus(
                         $"Can't find instrument with TradableInstrumentId: {o.GetInstrumentId()} and Route: {o.GetInstrumentRoute()}", null);
                     this.Close();
                     break;
@@ -358,7 +358,7 @@ namespace OrdersPreview
                 Account account = _app._Cache.GetAccountManager().GetAccount(o.GetAccountId());
                 if (account == null)
                 {
-                    MessageBoxHelper.ShowInfo("Can't find account with AccountId: " + o.GetAccountId(), null);
+                    MessageBoxHelper.ShowWithFocus("Can't find account with AccountId: " + o.GetAccountId(), null);
                     this.Close();
                     break;
                 }

@@ -152,7 +152,7 @@ namespace PasswordRecovery
                 {
                     message = AppPaths.Localizer.Translate("screen.RecoveryPassForm.Your request for password recovering has sent successfully. Please check your email!");
                 }
-                MessageBoxHelper.Show(message, currentForm.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information, true, null, null, true, "", DialogFlags.None);
+                MessageBoxHelper.ShowWithFocus(message, currentForm.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information, true, null, null, true, "", DialogFlags.None);
                 // The message box blocks, and the dialog may have been closed while it was open,
                 // so currentForm is checked again before it is used.
                 if (currentForm == null)
@@ -182,7 +182,7 @@ namespace PasswordRecovery
                     {
                         message = string.Format(message, systemError.GetErrorCode());
                     }
-                    MessageBoxHelper.Show(message, currentForm.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                    MessageBoxHelper.ShowWithFocus(message, currentForm.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
                     // After a failure the passwords are always cleared, so the user must type both
                     // again.
                     currentForm.textNewPass.Text = currentForm.textConfirm.Text = "";
@@ -194,7 +194,7 @@ namespace PasswordRecovery
                 }
                 else
                 {
-                    MessageBoxHelper.Show(message, currentForm.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                    MessageBoxHelper.ShowWithFocus(message, currentForm.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
                     return;
                 }
             }
@@ -270,7 +270,7 @@ namespace PasswordRecovery
             // The login is sent in both modes, so it is checked before the mode is looked at.
             if (string.IsNullOrEmpty(loginTextBox.Text))
             {
-                MessageBoxHelper.Show(AppPaths.Localizer.Translate("screen.RecoveryPassForm.Login field is obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.Translate("screen.RecoveryPassForm.Login field is obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
                 return;
             }
             
@@ -303,7 +303,7 @@ namespace PasswordRecovery
                 }
                 else
                 {
-                    MessageBoxHelper.Show(AppPaths.Localizer.Translate("screen.RecoveryPassForm.Login field and Email field are obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                    MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.Translate("screen.RecoveryPassForm.Login field and Email field are obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
                 }
             }
             else
@@ -314,7 +314,7 @@ namespace PasswordRecovery
                     // On a mismatch both fields are cleared and nothing is sent.
                     if (textNewPass.Text != textConfirm.Text)
                     {
-                        MessageBoxHelper.Show(AppPaths.Localizer.Translate("screen.RecoveryPassForm.New password and Confirm are not concured!"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                        MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.Translate("screen.RecoveryPassForm.New password and Confirm are not concured!"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
                         textNewPass.Text = textConfirm.Text = "";
                         return;
                     }
@@ -343,7 +343,7 @@ namespace PasswordRecovery
                 }
                 else
                 {
-                    MessageBoxHelper.Show(AppPaths.Localizer.Translate("screen.RecoveryPassForm.Key field, New password field and Confirm field are obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                    MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.Translate("screen.RecoveryPassForm.Key field, New password field and Confirm field are obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
                 }
             }
         }

@@ -155,7 +155,7 @@ namespace PortfolioManagement
                 var account = ApplicationContext.TerminalContext().ModuleBrokerage.GetAccountCache().GetAccountByAccountId(accountId);
                 if (account == null)
                 {
-                    MessageBoxHelper.ShowMessage($"Account ID {accountId} assigned to system {group.GetGroupName()} ({group.GetGroupId()}) " +
+                    MessageBoxHelper.ShowWithFocus($"Account ID {accountId} assigned to system {group.GetGroupName()} ({group.GetGroupId()}) " +
                                     $" but not found in cache", null);
                     continue;
                 }

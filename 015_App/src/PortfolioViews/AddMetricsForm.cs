@@ -237,7 +237,7 @@ namespace PortfolioViews
             base.AutoScaleMode = AutoScaleMode.Font;
             base.ClientSize = new Size(800, 450);
             Text = "AddMetricsScreen";
-            scrollablePanel = new Controls2.AdvancedControlPanel();
+            scrollablePanel = new AdvancedControlPanel();
             cardsPanel = new FlowLayoutPanel();
             bottomPanel = new Panel();
             addButton = new AdvancedButton();

@@ -154,7 +154,7 @@ namespace PortfolioViews
         }
         private void InitializeComponent()
         {
-            backgroundPanel = new Controls2.BorderedPanel();
+            backgroundPanel = new BorderedPanel();
             headerPanel = new Panel();
             nameLabel = new AdvancedLabel();
             removeButton = new AdvancedButton();

@@ -1187,7 +1187,7 @@ namespace Positions
                 {
                     // The first matching condition wins, so the order of the conditions sets
                     // priority.
-                    if (Utils.MatchesCondition(volume, cond.Value, cond.ComparingSymbol, -1))
+                    if (Utils.CompareFloats(volume, cond.Value, cond.ComparingSymbol, -1))
                     {
                         if (parentPanel.ColorRowByVolume)
                         {
@@ -1213,7 +1213,7 @@ namespace Positions
 
                 foreach (var cond in parentPanel.SourceConditions)
                 {
-                    if (Utils.MatchesCondition(source, cond.Value, cond.ComparingSymbol))
+                    if (Utils.CompareStrings(source, cond.Value, cond.ComparingSymbol))
                     {
                         if (parentPanel.ColorRowBySource)
                         {

@@ -839,7 +839,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         {
             lstAccs.Add(selectedAccount);
         }
-        accountFilterResult = Core2.AccountFilterEvaluator.Evaluate(
+        accountFilterResult = AccountFilterEvaluator.Evaluate(
             new Core2.AccountFilter(
                 lstAccs,
                 instrument,

@@ -22,6 +22,7 @@ namespace Positions
     using com.TalnoNor.Trading.util;
     using Keys = System.Windows.Forms.Keys;
     using PositionRow = Accounts.PositionRow;
+    using TradeItem = OrderTypes.PositionBase;
 
     [ScreenName("PositionsPanel")]
     public partial class PositionsPanel : ApplicationPanelBase
@@ -68,7 +69,7 @@ namespace Positions
             // carrying the no-result reason instead of Ok, whatever the pending-close count is.
             if (Utils.isTradingDisabled())
             {
-                fIsAllowed = ValidationResult.noResult(IsAllowedResponceReason.NoResult);
+                fIsAllowed = ValidationResult.Create(IsAllowedResponceReason.NoResult);
             }
             else
             {
@@ -76,7 +77,7 @@ namespace Positions
                 // selection. A panel with open positions but nothing selected can still enable
                 // Close and Reverse here.
                 fIsAllowed = GetPendingClosePositions().Count == 0 ? 
-				ValidationResult.noResult(Localizer.GetString("IsAllowedResponceReason.NoPositionsSelected")) : ValidationResult.Ok();
+				ValidationResult.Create(Localizer.GetString("IsAllowedResponceReason.NoPositionsSelected")) : ValidationResult.CreateAllowed();
             }
 
             MenuHelper.setEnableButton(menuItemReverse, fIsAllowed, null);
@@ -84,7 +85,7 @@ namespace Positions
 
             // The selection items only need a non-empty row selection; they do not depend on
             // trading being enabled.
-            var isAllowedSelectRowsResult = PositionStore.SelectedRows.Count > 0 ? ValidationResult.Ok() : ValidationResult.noResult(Localizer.GetString("IsAllowedResponceReason.NoPositionsSelected"));
+            var isAllowedSelectRowsResult = PositionStore.SelectedRows.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create(Localizer.GetString("IsAllowedResponceReason.NoPositionsSelected"));
 
             if (menuItemSelection1 != null)
             {
@@ -112,7 +113,7 @@ namespace Positions
                 // Breakeven needs exactly one selected position. The helper supplies the localized
                 // reason used as the disabled text when that check fails.
                 var isSingleSelection = TryValidateSingleSelection(out breakevenReason, true);
-                MenuHelper.setEnableButton(menuItemBreakeven, isSingleSelection ? ValidationResult.Ok() : ValidationResult.noResult(breakevenReason), null);
+                MenuHelper.setEnableButton(menuItemBreakeven, isSingleSelection ? ValidationResult.CreateAllowed() : ValidationResult.Create(breakevenReason), null);
             }
 
             // Everything in this branch assumes at least one selected row, so the first row is
@@ -145,12 +146,12 @@ namespace Positions
 
                 if (menuItemCloseAllBySymbol != null)
                 {
-                    var closeAllBySymbolResponce = AccountFilterEvaluator.CheckSymbolAllowed(((TradeItem)point.Position).Instrument, (Account)null);
+                    var closeAllBySymbolResponce = AccountFilterEvaluator.CheckInstrumentAccess(((TradeItem)point.Position).Instrument, null);
                     // The account-wide close-all check runs only after the symbol check passes, so
                     // a disallowed symbol's reason is the one shown.
-                    if (closeAllBySymbolResponce.EnableChange)
+                    if (closeAllBySymbolResponce.IsAllowed)
                     {
-                        closeAllBySymbolResponce = AccountFilterEvaluator.CanCloseAll(true, true);
+                        closeAllBySymbolResponce = AccountFilterEvaluator.CheckGeneralTrading(true, true);
                     }
                     menuItemCloseAllBySymbol.Text = Localizer.GetString("panel.positions.menu.Close.CloseAllBySymbol");
                     MenuHelper.setEnableButton(menuItemCloseAllBySymbol, closeAllBySymbolResponce, null);
@@ -160,7 +161,7 @@ namespace Positions
                 if (menuItemCloseAllForAccount != null)
                 {
                     menuItemCloseAllForAccount.Text = Localizer.GetString("panel.positions.menu.Close.CloseAllForAccount");
-                    MenuHelper.setEnableButton(menuItemCloseAllForAccount, AccountFilterEvaluator.CanCloseAll(true, true), null);
+                    MenuHelper.setEnableButton(menuItemCloseAllForAccount, AccountFilterEvaluator.CheckGeneralTrading(true, true), null);
                     menuItemCloseAllForAccount.Visible = !fifoMode && !Localizer.IsFlagSet("panel.positions.menu.Close.CloseAllForAccount");
                 }
 
@@ -182,12 +183,12 @@ namespace Positions
                     // zero-amount orders never enable the close options.
                     if (x != null && x.GetExerciseStatus() != OptionExerciseStatus.Canceled)
                     {
-                        if (x.GetStopLossOrder() != null && ((TradeItem)x.GetStopLossOrder()).GetAmount() > 0.0 && AccountFilterEvaluator.CanModifyOrder(x.GetStopLossOrder(), false, false, false).EnableChange)
+                        if (x.GetStopLossOrder() != null && ((TradeItem)x.GetStopLossOrder()).GetQuantity() > 0.0 && AccountFilterEvaluator.CheckOrderModify(x.GetStopLossOrder()).IsAllowed)
                         {
                             isAllowedSLOrders = true;
                         }
 
-                        if (x.GetTakeProfitOrder() != null && ((TradeItem)x.GetTakeProfitOrder()).GetAmount() > 0.0 && AccountFilterEvaluator.CanModifyOrder(x.GetTakeProfitOrder(), false, false, false).EnableChange)
+                        if (x.GetTakeProfitOrder() != null && ((TradeItem)x.GetTakeProfitOrder()).GetQuantity() > 0.0 && AccountFilterEvaluator.CheckOrderModify(x.GetTakeProfitOrder()).IsAllowed)
                         {
                             isAllowedTPOrders = true;
                         }
@@ -198,7 +199,7 @@ namespace Positions
                 {
                     // This stores the edit permission alone, even when protective orders are what
                     // enable the submenu.
-                    closeMenuAllowed = isAllowedEdit.EnableChange;
+                    closeMenuAllowed = isAllowedEdit.IsAllowed;
                     // Any modifiable stop-loss or take-profit order is enough to enable the close
                     // options, even when the position itself fails the modify check.
                     if (isAllowedSLOrders || isAllowedTPOrders)
@@ -213,7 +214,7 @@ namespace Positions
                     // disabled with the single-position reason.
                     if (menuItemCloseOptions.Enabled && menuList.Count > 1)
                     {
-                        MenuHelper.setEnableButton(menuItemCloseOptions, ValidationResult.noResult(IsAllowedResponceReason.NotOnlyOnePositionSelected), null);
+                        MenuHelper.setEnableButton(menuItemCloseOptions, ValidationResult.Create(IsAllowedResponceReason.NotOnlyOnePositionSelected), null);
                     }
                     if (menuItemCloseOptions.DropDownItems != null)
                     {
@@ -232,11 +233,11 @@ namespace Positions
                 }
 
                 var isAllowedSelectedReverse = fIsAllowed;
-                if (fIsAllowed.EnableChange)
+                if (fIsAllowed.IsAllowed)
                 {
                     // Reverse stays enabled if at least one selected position can be reversed.
                     // Only when none can is the first position's refusal shown as the reason.
-                    if (!menuList.Any(p => AccountFilterEvaluator.CanReverse(p, false, false).EnableChange))
+                    if (!menuList.Any(p => AccountFilterEvaluator.CanReverse(p, false, false).IsAllowed))
                     {
                         isAllowedSelectedReverse = AccountFilterEvaluator.CanReverse(menuList.First(), false, false);
                     }
@@ -246,7 +247,7 @@ namespace Positions
 
                 // When reverse is not allowed, the reverse sub-items below keep whatever state
                 // they had from the previous opening.
-                if (isAllowedSelectedReverse.EnableChange)
+                if (isAllowedSelectedReverse.IsAllowed)
                 {
                     if (reverseSelectedItem != null)
                     {
@@ -268,9 +269,9 @@ namespace Positions
                     if (menuItemReverseAllBySymbol != null)
                     {
                         menuItemReverseAllBySymbol.Text = Localizer.GetString("panel.positions.menu.reverse.reverseAllBySymbol");
-                        if (isAllowedSelectedReverse.EnableChange)
+                        if (isAllowedSelectedReverse.IsAllowed)
                         {
-                            responseReason = AccountFilterEvaluator.CheckSymbolAllowed(((TradeItem)point.Position).Instrument, (Account)null);
+                            responseReason = AccountFilterEvaluator.CheckInstrumentAccess(((TradeItem)point.Position).Instrument, null);
                             MenuHelper.setEnableButton(menuItemReverseAllBySymbol, responseReason, null);
                         }
                         else
@@ -302,7 +303,7 @@ namespace Positions
                 {
                     // Mutual close requires three things: the selection must qualify, the feature
                     // must be allowed, and the close check for the selection must pass.
-                    menuCommandMutual.Enabled = MutualClosingForm.CanMutuallyClose(selectedRows) && FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_MUTUAL_CLOSE", (Account)null) && closeCheck.EnableChange;
+                    menuCommandMutual.Enabled = MutualClosingForm.CanMutuallyClose(selectedRows) && FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_MUTUAL_CLOSE", (Account)null) && closeCheck.IsAllowed;
                 }
                 var listGroupBy = new List<long>();
                 var hasMamPositions = false;
@@ -348,7 +349,7 @@ namespace Positions
                             menuItemCloseAllForGroup.Tag = listGroupBy[0].ToString();
                             if (hasMamPositions)
                             {
-                                MenuHelper.setEnableButton(menuItemCloseAllForGroup, ValidationResult.noResult("Include MAM positions"), null);
+                                MenuHelper.setEnableButton(menuItemCloseAllForGroup, ValidationResult.Create("Include MAM positions"), null);
                             }
                             else
                             {
@@ -396,13 +397,13 @@ namespace Positions
                     menuItemSendReverseOrders.Enabled = listGroupBy.Count == 1 && !hasMamPositions;
                     if (hasMamPositions)
                     {
-                        MenuHelper.setEnableButton(menuItemSendReverseOrders, ValidationResult.noResult("Include MAM positions"), null);
+                        MenuHelper.setEnableButton(menuItemSendReverseOrders, ValidationResult.Create("Include MAM positions"), null);
                     }
                     else if (listGroupBy.Count != 1)
                     {
-                        MenuHelper.setEnableButton(menuItemSendReverseOrders, ValidationResult.noResult("Not only one group selected"), null);
+                        MenuHelper.setEnableButton(menuItemSendReverseOrders, ValidationResult.Create("Not only one group selected"), null);
                     }
-                    else if (!isAllowedEdit.EnableChange)
+                    else if (!isAllowedEdit.IsAllowed)
                     {
                         MenuHelper.setEnableButton(menuItemSendReverseOrders, isAllowedEdit);
                     }
@@ -416,12 +417,12 @@ namespace Positions
                 // menu is closed. Trailing stop needs exactly one selected position.
                 if (menuItemRunTrailingStop.Available)
                 {
-                    var trailingStopCreateResponce = menuList.Count == 1 ? AccountFilterEvaluator.CanRunTrailingStop(menuList[0], false) : ValidationResult.noResult(IsAllowedResponceReason.NotOnlyOnePositionSelected);
+                    var trailingStopCreateResponce = menuList.Count == 1 ? AccountFilterEvaluator.CanRunTrailingStop(menuList[0], false) : ValidationResult.Create(IsAllowedResponceReason.NotOnlyOnePositionSelected);
                     MenuHelper.setEnableButton(menuItemRunTrailingStop, trailingStopCreateResponce, null);
                 }
                 if (menuItemRunTrailingStopCustomSl.Available)
                 {
-                    var trailingStopCreateResponceCustomSl = menuList.Count == 1 ? AccountFilterEvaluator.CanRunTrailingStop(menuList[0], true) : ValidationResult.noResult(IsAllowedResponceReason.NotOnlyOnePositionSelected);
+                    var trailingStopCreateResponceCustomSl = menuList.Count == 1 ? AccountFilterEvaluator.CanRunTrailingStop(menuList[0], true) : ValidationResult.Create(IsAllowedResponceReason.NotOnlyOnePositionSelected);
                     MenuHelper.setEnableButton(menuItemRunTrailingStopCustomSl, trailingStopCreateResponceCustomSl, null);
                 }
             }
@@ -430,8 +431,8 @@ namespace Positions
                 // With nothing selected, the top-level Close and Reverse menus are only disabled
                 // when close-all is also refused. Otherwise they stay open for the account-wide
                 // actions.
-                responseReason = ValidationResult.noResult("No positions selected");
-                if (menuItemClose != null && !AccountFilterEvaluator.CanCloseAll(true, true).EnableChange)
+                responseReason = ValidationResult.Create("No positions selected");
+                if (menuItemClose != null && !AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed)
                 {
                     MenuHelper.setEnableButton(menuItemClose, responseReason, null);
                 }
@@ -450,7 +451,7 @@ namespace Positions
                     menuItemCloseAllForAccount.Visible = !Localizer.IsFlagSet("panel.positions.menu.Close.CloseAllForAccount");
                 }
 
-                if (menuItemReverse != null && !AccountFilterEvaluator.CanCloseAll(true, true).EnableChange)
+                if (menuItemReverse != null && !AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed)
                 {
                     MenuHelper.setEnableButton(menuItemReverse, responseReason, null);
                 }
@@ -529,7 +530,7 @@ namespace Positions
             // branches. Their results override anything the branches set.
             if (menuItemCloseAll != null)
             {
-                MenuHelper.setEnableButton(menuItemCloseAll, AccountFilterEvaluator.CanCloseAll(true, true), null);
+                MenuHelper.setEnableButton(menuItemCloseAll, AccountFilterEvaluator.CheckGeneralTrading(true, true), null);
                 menuItemCloseAll.Visible = !fifoMode && !Localizer.IsFlagSet("panel.positions.menu.Close.CloseAll");
             }
 

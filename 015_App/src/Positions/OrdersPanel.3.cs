@@ -215,7 +215,7 @@ namespace Positions
 				// Cancel all is hidden and its menu item unchecked only when the account filter
 				// rejects it and restrictCloseAll is set. It is never shown again here; only the
 				// menu handler can do that.
-				if (!AccountFilterEvaluator.GetDisplayCloseAllButtonResult(false, false).Value && restrictCloseAll)
+				if (!AccountFilterEvaluator.CheckGeneralTrading(false, false).IsAllowed && restrictCloseAll)
 				{
 					this.toolBarButton1.Visible = false;
 					if (this.menuItem1 != null)
@@ -236,7 +236,7 @@ namespace Positions
 						account2.Add(path2_2.GetAccount());
 						this.toolBarButton9.Enabled = AccountFilterEvaluator.DisplayCancelByInstrumentButton(pathr2_1.ToArray()).Value;
 						this.toolBarButton8.Enabled = AccountFilterEvaluator.DisplayCancelByInstrumentButton(pathr2_1.ToArray()).Value;
-						this.toolBarButton10.Enabled = AccountFilterEvaluator.CanModifyOrder(path2_2).Value;
+						this.toolBarButton10.Enabled = AccountFilterEvaluator.CheckOrderModify(path2_2).IsAllowed;
 						string itemModifyMessage = null;
 						int num = this.CountSingleOrders(pathr2_1, out itemModifyMessage);
 						// When CountSingleOrders returns zero or less, the button takes the Value
@@ -368,7 +368,7 @@ namespace Positions
 					case "panels.orders.buttons.CancelAllButton":
 						// Cancel all is shown only if the account filter allows it, besides being
 						// checked and available.
-						this.toolBarButton1.Visible = toolStripMenuItem.Checked && AccountFilterEvaluator.GetDisplayCloseAllButtonResult(false, true).Value && toolStripMenuItem.Available;
+						this.toolBarButton1.Visible = toolStripMenuItem.Checked && AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && toolStripMenuItem.Available;
 						break;
 					case "panels.orders.buttons.CancelBuyButton":
 						this.toolBarButton2.Visible = toolStripMenuItem.Checked && toolStripMenuItem.Available;

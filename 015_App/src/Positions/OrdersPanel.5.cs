@@ -96,11 +96,11 @@ namespace Positions
 
             if (CancelAllByInstrumentMenuItem != null)
             {
-                CancelAllByInstrumentMenuItem.Visible = Core2.AccountFilterEvaluator.CanCancelAll(false, true).IsAllowed;
+                CancelAllByInstrumentMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed;
             }
             if (CancelAllFromAccountMenuItem != null)
             {
-                CancelAllFromAccountMenuItem.Visible = Core2.AccountFilterEvaluator.CanCancelAll(false, true).IsAllowed;
+                CancelAllFromAccountMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed;
             }
 
             // Collects the order behind every selected row, not only the first, so the OCO link
@@ -127,7 +127,7 @@ namespace Positions
             // is disabled with a reason rather than hidden.
             if (RemoveMenuItem != null)
             {
-                RemoveMenuItem.Visible = Core2.AccountFilterEvaluator.CanCancelAll(false, true).IsAllowed && !Resources.Localizer.IsHidden("panel.orders.menu.CancelAllOrders");
+                RemoveMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Resources.Localizer.IsHidden("panel.orders.menu.CancelAllOrders");
                 if (GetAllOrders().Count > 0)
                 {
                     RemoveMenuItem.Enabled = true;
@@ -142,20 +142,20 @@ namespace Positions
             // a state even with no selection; inside the clicked-order branch it is checked again
             // against the visible orders only.
             List<Instruments2.Order> allOrders = new List<Instruments2.Order>(from s in Core2.AppContext.AppSession().AccountData.GetOrderCache().GetOrders(false).Cast<Instruments2.Order>() select s);
-            Core2.AccountCheckResult executeAsMarketResult = Core2.AccountFilterEvaluator.CheckExecuteAsMarket(allOrders.ToArray());
+            Core2.AccountCheckResult executeAsMarketResult = AccountFilterEvaluator.CheckExecuteAsMarket(allOrders.ToArray());
             Core2.MenuHelper.ApplyCheck(ExecuteMenuItem, executeAsMarketResult);
             // Per-order actions are evaluated only when a row is selected and the panel is not the
             // MAM panel; otherwise the else branch disables them with a reason chosen in this
             // order: pro-only, then MAM panel, then no selection.
             if (orderClicked != null && !Utils.IsMAMPanel())
             {
-                Core2.AccountCheckResult cmdModifyOrder = Core2.AccountFilterEvaluator.CheckModify(visibleOrders.ToArray());
+                Core2.AccountCheckResult cmdModifyOrder = AccountFilterEvaluator.CheckModify(visibleOrders.ToArray());
                 if (ModifyMenuItem != null)
                 {
                     Core2.MenuHelper.ApplyCheck(ModifyMenuItem, cmdModifyOrder);
                 }
                 Core2.AccountCheckResult cmdCancelOrder =
-                    Core2.AccountFilterEvaluator.CheckCancel(visibleOrders.ToArray());
+                    AccountFilterEvaluator.CheckCancel(visibleOrders.ToArray());
                 
                 // Captions are reset here because the disabled branch below writes plain captions,
                 // and a count or id from a previous opening must not remain.
@@ -165,11 +165,11 @@ namespace Positions
                 {
                     subDropDownMenu.Enabled = cmdCancelOrder.IsAllowed;
                 }
-                CancelAllByInstrumentMenuItem.Visible = Core2.AccountFilterEvaluator.CanCancelAll(false, true).IsAllowed && !Resources.Localizer.IsHidden("panel.orders.menu.CancelAllByInstrument");
-                CancelAllFromAccountMenuItem.Visible = Core2.AccountFilterEvaluator.CanCancelAll(false, true).IsAllowed && !Resources.Localizer.IsHidden("panel.orders.menu.CancelAllForAccount");
+                CancelAllByInstrumentMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Resources.Localizer.IsHidden("panel.orders.menu.CancelAllByInstrument");
+                CancelAllFromAccountMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Resources.Localizer.IsHidden("panel.orders.menu.CancelAllForAccount");
                 Core2.MenuHelper.ApplyCheck(CancelOrderMenuItem, cmdCancelOrder);
-                Core2.MenuHelper.ApplyValidation(CancelAllByInstrumentMenuItem, Core2.AccountFilterEvaluator.CheckCancelAllFor(orderClicked, false, true, false), null);
-                Core2.MenuHelper.ApplyValidation(CancelAllFromAccountMenuItem, Core2.AccountFilterEvaluator.CheckCancelAllFor(orderClicked, false, false, true), null);
+                Core2.MenuHelper.ApplyValidation(CancelAllByInstrumentMenuItem, AccountFilterEvaluator.CheckOrderCancel(orderClicked, false, true, false), null);
+                Core2.MenuHelper.ApplyValidation(CancelAllFromAccountMenuItem, AccountFilterEvaluator.CheckOrderCancel(orderClicked, false, false, true), null);
                 // With several rows the caption shows the selection count, for example "[3]"; with
                 // one row it shows the order id of the clicked order instead.
                 if (allSelectedOrders.Count > 1)
@@ -218,8 +218,8 @@ namespace Positions
                     Core2.ValidationResult isAllowedResult = ValidateSlTpModify();
                     if (isAllowedResult.IsAllowed)
                     {
-                        Core2.AccountCheckResult cmdAddOCOOrder = Core2.AccountFilterEvaluator.CheckAddOco(visibleOrders.ToArray());
-                        Core2.AccountCheckResult cmdRemoveOCOOrder = Core2.AccountFilterEvaluator.CheckRemoveOco(visibleOrders.ToArray());
+                        Core2.AccountCheckResult cmdAddOCOOrder = AccountFilterEvaluator.CheckAddOco(visibleOrders.ToArray());
+                        Core2.AccountCheckResult cmdRemoveOCOOrder = AccountFilterEvaluator.CheckRemoveOco(visibleOrders.ToArray());
                         if (!cmdAddOCOOrder.IsAllowed)
                         {
                             Core2.MenuHelper.ApplyCheck(dropDownMenu, cmdAddOCOOrder);
@@ -260,7 +260,7 @@ namespace Positions
                     // brackets, 0 shows no suffix and disables the item, and a larger number, such
                     // as 4, appends the selected-orders label with "[4]".
                     int groupCount = CountSingleOrders(visibleOrders, out groupStr);
-                    executeAsMarketResult = Core2.AccountFilterEvaluator.CheckExecuteAsMarket(visibleOrders.ToArray());
+                    executeAsMarketResult = AccountFilterEvaluator.CheckExecuteAsMarket(visibleOrders.ToArray());
                     if (groupCount <= 0)
                     {
                         Core2.MenuHelper.ApplyValidation(ExecuteMenuItemSelected, Core2.ValidationResult.NotAllowed("Unable to modify order opened through MAM panel"), null);
@@ -321,7 +321,7 @@ namespace Positions
                     // The filter is built from the clicked order's account, instrument, side and
                     // route, so group cancel permission follows the first selected row, not each
                     // selected order.
-                    Core2.ValidationResult group0res = Core2.AccountFilterEvaluator.CheckFilter(
+                    Core2.ValidationResult group0res = AccountFilterEvaluator.CheckFilter(
                         new Core2.AccountFilter(new List<Account>() { (orderClicked as Instruments2.TradeOrder).GetAccount() }, (orderClicked as Instruments2.TradeOrder).GetInstrument(), 
                             orderClicked.GetSide(), (orderClicked as Instruments2.TradeOrder).Route));
                     if (orderClicked != null && FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_MAM", null) && group0res.IsAllowed)
@@ -450,7 +450,7 @@ namespace Positions
                 // Returns early so the cancel-all menus stay disabled when cancel-all is not
                 // permitted and no orders are visible; when either is available they are
                 // re-enabled below.
-                if (!Core2.AccountFilterEvaluator.CanCancelAll(false, true).IsAllowed && visibleOrders.Count == 0)
+                if (!AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && visibleOrders.Count == 0)
                 {
                     notAllowedResult = Core2.ValidationResult.NotAllowed("No orders selected");
                     Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);

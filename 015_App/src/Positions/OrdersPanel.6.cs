@@ -606,7 +606,7 @@ namespace Positions
 				}
 				else if (!validationResult.IsAllowed)
 				{
-					AdvancedMessageBox.ShowWithFocus(validationResult.GetMessage(), Localizer.GetString("panel.orders.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(validationResult.Message, Localizer.GetString("panel.orders.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 				}
 				else
 				{

@@ -351,7 +351,7 @@ namespace Positions
 
         private bool CanEditOrder(OrderTableModel item, bool checkSl)
         {
-            if (Core2.AccountFilterEvaluator.HasSetPriceFlag(((Instruments2.IOrderData)item.CurrentOrder).GetActionFlags(), ((Instruments2.IOrderData)item.CurrentOrder).GetStateFlags()))
+            if (AccountFilterEvaluator.HasSetPriceFlag(((Instruments2.IOrderData)item.CurrentOrder).GetActionFlags(), ((Instruments2.IOrderData)item.CurrentOrder).GetStateFlags()))
             {
                 if (item.CurrentOrder.NewLimitPrice() != null)
                     return false;
@@ -370,12 +370,12 @@ namespace Positions
         private bool IsOrderActive(OrderTableModel item)
         {
             // An order counts as active only if it is present and the refresh check allows it.
-            return item.CurrentOrder != null && Core2.AccountFilterEvaluator.CheckRefresh(item.CurrentOrder, false, false, false).Enabled;
+            return item.CurrentOrder != null && AccountFilterEvaluator.CheckOrderCancel(item.CurrentOrder, false, false, false).IsAllowed;
         }
         private static bool IsOrderEnabled(OrderTableModel item)
         {
             // An order counts as enabled only if it is present and the update check allows it.
-            return item.CurrentOrder != null && Core2.AccountFilterEvaluator.CheckUpdate(item.CurrentOrder).Enabled;
+            return item.CurrentOrder != null && AccountFilterEvaluator.CheckOrderModify(item.CurrentOrder).IsAllowed;
         }
         public override string ToString()
         {

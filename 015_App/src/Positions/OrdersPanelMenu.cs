@@ -22,6 +22,7 @@ using LorbeVik.Cache.Orders;
 using LorbeVik.MessageBox;
 using TableRow = QuickTableControls.TableRow;
 
+using AccountFilter = Trading.Orders2.OrderFilter;
 namespace Positions
 {
     [ScreenName("OrdersPanel")]
@@ -78,7 +79,7 @@ namespace Positions
                 List<IOrder> nList;
                 for (int j = 0; j < selectedRows.Count; j++)
                 {
-                    if (!AccountFilter.IsAccountAllowed(((OrderTableModel)selectedRows[j]).GetCurrentAccount(), null))
+                    if (!AccountFilter.ConfirmForeignAccount(((OrderTableModel)selectedRows[j]).GetCurrentAccount()))
                     {
                         arrayList.Add(selectedRows[j]);
                     }
@@ -127,7 +128,7 @@ namespace Positions
 
                 foreach (OrderTableModel row in selectedRows)
                 {
-                    if (AccountFilterEvaluator.CanModify(row.CurrentOrder).IsValid)
+                    if (AccountFilterEvaluator.CheckOrderModify(row.CurrentOrder).IsAllowed)
                     {
                         // A status of "-1" means the lookup falls back to GetOrderStatus(). The
                         // same "-1" test decides the type 10031 skip below.
@@ -294,7 +295,7 @@ namespace Positions
                     {
                         // Grouped orders are left out, and so are orders on accounts the filter
                         // rejects.
-                        if (!row.CurrentOrder.HasGroupId() && AccountFilter.IsAccountAllowed(row.GetCurrentAccount(), null))
+                        if (!row.CurrentOrder.HasGroupId() && AccountFilter.ConfirmForeignAccount(row.GetCurrentAccount()))
                         {
                             Sls.Add(row.CurrentOrder);
                         }

@@ -58,72 +58,72 @@ namespace Positions
             // there. Keys after it keep their current state, and the base call still runs.
             try
             {
-                PropertyItem property = PropertyItem.find(properties, "panel.positions.properties.DisplayTrades");
+                PropertyItem property = PropertyItem.Find(properties, "panel.positions.properties.DisplayTrades");
                 if (property != null)
                 {
                     ShowZeroPositions = (bool)property.GetValue();
                 }
-                property = PropertyItem.find(properties, "CloseAllButtonMI");
+                property = PropertyItem.Find(properties, "CloseAllButtonMI");
                 if (property != null)
                 {
                     closeAllButtonMI.Checked = (bool)property.GetValue();
                 }
-                property = PropertyItem.find(properties, "CLXAllButtonMI");
+                property = PropertyItem.Find(properties, "CLXAllButtonMI");
                 if (property != null)
                 {
                     closeCLXAllButtonMI.Checked = (bool)property.GetValue();
                 }
-                property = PropertyItem.find(properties, "ReverseAllButtonMI");
+                property = PropertyItem.Find(properties, "ReverseAllButtonMI");
                 if (property != null)
                 {
                     reverseAllButtonMI.Checked = (bool)property.GetValue();
                 }
-                property = PropertyItem.find(properties, "CloseNegativeButtonMI");
+                property = PropertyItem.Find(properties, "CloseNegativeButtonMI");
                 if (property != null)
                 {
                     closeNegativeButtonMI.Checked = (bool)property.GetValue();
                 }
-                property = PropertyItem.find(properties, "ClosePositiveButtonMI");
+                property = PropertyItem.Find(properties, "ClosePositiveButtonMI");
                 if (property != null)
                 {
                     closePositiveButtonMI.Checked = (bool)property.GetValue();
                 }
-                property = PropertyItem.find(properties, "CloseLongButtonMI");
+                property = PropertyItem.Find(properties, "CloseLongButtonMI");
                 if (property != null)
                 {
                     closeLongButtonMI.Checked = (bool)property.GetValue();
                 }
-                property = PropertyItem.find(properties, "CloseShortButtonMI");
+                property = PropertyItem.Find(properties, "CloseShortButtonMI");
                 if (property != null)
                 {
                     closeShortButtonMI.Checked = (bool)property.GetValue();
                 }
-                property = PropertyItem.find(properties, "CloseForInstrumentButtonMI");
+                property = PropertyItem.Find(properties, "CloseForInstrumentButtonMI");
                 if (property != null)
                 {
                     closeForInstrumentButtonMI.Checked = (bool)property.GetValue();
                 }
-                property = PropertyItem.find(properties, "CloseSelectedButtonMI");
+                property = PropertyItem.Find(properties, "CloseSelectedButtonMI");
                 if (property != null)
                 {
                     closeSelectedButtonMI.Checked = (bool)property.GetValue();
                 }
-                property = PropertyItem.find(properties, "ReverseForInstrumentButtonMI");
+                property = PropertyItem.Find(properties, "ReverseForInstrumentButtonMI");
                 if (property != null)
                 {
                     reverseForInstrumentButtonMI.Checked = (bool)property.GetValue();
                 }
-                property = PropertyItem.find(properties, "ReverseSelectedButtonMI");
+                property = PropertyItem.Find(properties, "ReverseSelectedButtonMI");
                 if (property != null)
                 {
                     reverseSelectedButtonMI.Checked = (bool)property.GetValue();
                 }
-                property = PropertyItem.find(properties, "CLXForInstrumentButtonMI");
+                property = PropertyItem.Find(properties, "CLXForInstrumentButtonMI");
                 if (property != null)
                 {
                     closeCLXForInstrumentButtonMI.Checked = (bool)property.GetValue();
                 }
-                property = PropertyItem.find(properties, "BreakevenButtonMI");
+                property = PropertyItem.Find(properties, "BreakevenButtonMI");
                 if (property != null)
                 {
                     breakevenButtonMI.Checked = (bool)property.GetValue();
@@ -143,7 +143,7 @@ namespace Positions
             get
             {
                 var list = base.ColorProperties;
-                PropertyItem property = PropertyItem.find(list, "parentRowColors");
+                PropertyItem property = PropertyItem.Find(list, "parentRowColors");
                 if (property != null)
                 {
                     property.SetDisplayName(Localizer.GetString("panel.positions.properties.highlightSuperposition"));

@@ -130,25 +130,25 @@ namespace Positions
 
             reverseSelectedMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.reverse"));
 
-            reverseSelectedMenuItem.Click += new System.EventHandler(OnReverseClick);
+            reverseSelectedMenuItem.Click += new System.EventHandler(ReversePositionItemClick);
             reverseSelectedMenuItem.Tag = "panel.positions.menu.reverse";
             reverseMenuItem.DropDownItems.Add(reverseSelectedMenuItem);
 
             reverseAllBySymbolMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.reverse.reverseAllBySymbol"));
 
-            reverseAllBySymbolMenuItem.Click += new System.EventHandler(OnReverseAllBySymbolClick);
+            reverseAllBySymbolMenuItem.Click += new System.EventHandler(ReverseBySymbolItemClick);
             reverseAllBySymbolMenuItem.Tag = "panel.positions.menu.reverse.reverseAllBySymbol";
             reverseMenuItem.DropDownItems.Add(reverseAllBySymbolMenuItem);
 
             reverseAllForAccountMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.reverse.reverseAllForAccount"));
 
-            reverseAllForAccountMenuItem.Click += new System.EventHandler(OnReverseAllForAccountClick);
+            reverseAllForAccountMenuItem.Click += new System.EventHandler(ReverseByAccountItemClick);
             reverseAllForAccountMenuItem.Tag = "panel.positions.menu.reverse.reverseAllForAccount";
             reverseMenuItem.DropDownItems.Add(reverseAllForAccountMenuItem);
 
             reverseAllMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.reverse.reverseAll"));
 
-            reverseAllMenuItem.Click += new System.EventHandler(OnReverseAllClick);
+            reverseAllMenuItem.Click += new System.EventHandler(ReverseAllPositionsClick);
             reverseAllMenuItem.Tag = "panel.positions.menu.reverse.reverseAll";
             reverseMenuItem.DropDownItems.Add(reverseAllMenuItem);
 

@@ -121,7 +121,7 @@ namespace Positions
                     // items are unchecked, which fires OnMenuItemCheckedChanged and hides their
                     // buttons. That handler calls back into this method, so this path runs again
                     // from inside itself.
-                    if (!AccountFilterEvaluator.IsEqualityTypesGroup(true, false).isActive && hideWhenGroupInactive)
+                    if (!AccountFilterEvaluator.CheckGeneralTrading(true, false).IsAllowed && hideWhenGroupInactive)
                     {
                         // These assignments override the profit flags computed above, so the later
                         // Enabled assignments see false even if matching positions exist.
@@ -147,7 +147,7 @@ namespace Positions
                     // disables it outright. Otherwise it is enabled by a selected position in the
                     // store, or, failing that, by any selected position or pending order held in
                     // the account's local storage.
-                    if (!AccountFilterEvaluator.IsEqualityTypesGroup(true, true).isActive)
+                    if (!AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed)
                     {
                         canClxAll = false;
                     }
@@ -209,8 +209,8 @@ namespace Positions
                     // non-empty but its first row is not a PositionRow, poss is empty, and the
                     // IndexOutOfRange exception is caught by the outer catch. The remaining
                     // buttons then stay unchanged.
-                    clxForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsInstrumentAllowed(poss[0].GetInstrument(), null).isActive;
-                    closeForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsInstrumentAllowed(poss[0].GetInstrument(), null).isActive;
+                    clxForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
+                    closeForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
                     reverseForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsPositionAllowed(poss[0], true, false).isActive;
                     reverseSelectedToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsInstrumentForTrading(poss.ToArray(), false).isActive;
                     closeSelectedToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsPositionForTrading(poss.ToArray(), true).isActive;
@@ -488,7 +488,7 @@ namespace Positions
                 ConfigureButton(reverseAllToolStripButton);
                 reverseAllToolStripButton.Text = Localizer.GetString("panels.positions.buttons.reverseAll");
                 reverseAllToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.reverseAll.tooltip");
-                reverseAllToolStripButton.Click += new EventHandler(OnReverseAllClick);
+                reverseAllToolStripButton.Click += new EventHandler(ReverseAllPositionsClick);
                 reverseAllToolStripButton.AutoSize = true;
 
                 ConfigureButton(closeNegativeToolStripButton);
@@ -530,13 +530,13 @@ namespace Positions
                 ConfigureButton(reverseForInstrumentToolStripButton);
                 reverseForInstrumentToolStripButton.Text = Localizer.GetString("panels.positions.buttons.reverseForInstrument");
                 reverseForInstrumentToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.reverseForInstrument.tooltip");
-                reverseForInstrumentToolStripButton.Click += new EventHandler(OnReverseForInstrumentClick);
+                reverseForInstrumentToolStripButton.Click += new EventHandler(ReverseBySymbolItemClick);
                 reverseForInstrumentToolStripButton.AutoSize = true;
 
                 ConfigureButton(reverseSelectedToolStripButton);
                 reverseSelectedToolStripButton.Text = Localizer.GetString("panels.positions.buttons.reverseSelected");
                 reverseSelectedToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.reverseSelected.tooltip");
-                reverseSelectedToolStripButton.Click += new EventHandler(OnReverseSelectedClick);
+                reverseSelectedToolStripButton.Click += new EventHandler(ReversePositionItemClick);
                 reverseSelectedToolStripButton.AutoSize = true;
 
                 ConfigureButton(clxForInstrumentToolStripButton);
@@ -566,11 +566,11 @@ namespace Positions
         {
             // Close-all and clx-all differ only in the fourth argument, which clx-all passes as
             // true.
-            ClosePositionsByMode(TradeActionKind.CLOSE_ALL, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+            ClosePositionsByMode(PositionCloseAction.CLOSE_ALL, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
         }
         private void OnClxAllClick(object sender, EventArgs e)
         {
-            ClosePositionsByMode(TradeActionKind.CLOSE_ALL, null, null, true, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+            ClosePositionsByMode(PositionCloseAction.CLOSE_ALL, null, null, true, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
 
         }
         private void OnCloseForInstrumentClick(object sender, EventArgs e)
@@ -592,26 +592,26 @@ namespace Positions
                     {
                         positionIds.Add((list[i] as PositionRow).Position.GetPositionId());
                     }
-                    ClosePositionsByMode(TradeActionKind.CLOSE_SELECTED, null, positionIds, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, FeatureToggles);
+                    ClosePositionsByMode(PositionCloseAction.CLOSE_BY_IDS, null, positionIds, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, FeatureToggles);
                 }
             }
         }
         private void OnCloseNegativeClick(object sender, EventArgs e)
         {
-            ClosePositionsByMode(TradeActionKind.CLOSE_NEGATIVE, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+            ClosePositionsByMode(PositionCloseAction.CLOSE_LOSS, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
         }
         private void OnClosePositiveClick(object sender, EventArgs e)
         {
-            ClosePositionsByMode(TradeActionKind.CLOSE_POSITIVE, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+            ClosePositionsByMode(PositionCloseAction.CLOSE_PROFIT, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
         }
        
         private void OnCloseLongClick(object sender, EventArgs e)
         {
-            ClosePositionsByMode(TradeActionKind.CLOSE_LONG, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+            ClosePositionsByMode(PositionCloseAction.CLOSE_LONG, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
         }
         private void OnCloseShortClick(object sender, EventArgs e)
         {
-            ClosePositionsByMode(TradeActionKind.CLOSE_SHORT, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+            ClosePositionsByMode(PositionCloseAction.CLOSE_SHORT, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
         }
         /// <summary>
         /// Acts on the instrument of the first row only. needCancelOrders is forwarded as the same
@@ -624,7 +624,7 @@ namespace Positions
                 ArrayList list = PositionStore.sortedPos;
                 if (list.Count > 0 && list[0] is PositionRow)
                 {
-                    ClosePositionsByMode(TradeActionKind.CLOSE_ALL_BY_INSTRUMENT, (list[0] as PositionRow).Position.GetInstrument(), null, needCancelOrders, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+                    ClosePositionsByMode(PositionCloseAction.CLOSE_SELECTED, (list[0] as PositionRow).Position.GetInstrument(), null, needCancelOrders, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
                 }
             }
         }

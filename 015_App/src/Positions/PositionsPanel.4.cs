@@ -17,6 +17,7 @@ using QuickTableControls;
 using AppContext = Core2.AppContext;
 using TableRow = QuickTableControls.TableRow;
 
+using AccountFilter = Trading.Orders2.OrderFilter;
 namespace Positions
 {
     [Controls2.ScreenName("PositionsPanel")]
@@ -182,7 +183,7 @@ namespace Positions
                 // before anything is closed.
                 if (AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") &&
                     AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN"))
-                    positionIds = AccountFilter.FilterPositionIds(positionIds);
+                    positionIds = AccountFilter.FilterAccessibleItems(positionIds);
 
                 // The shared list is passed on purpose: ClosePositionsByIds rewrites it in place
                 // to the ids left after whole groups are closed, so the trading-service call below
@@ -410,8 +411,8 @@ namespace Positions
                     var row = column.CellMap;
                     // Buttons in cells 45 and 58 get the same remove icons, so both follow the
                     // theme.
-                    row[45, true].Button.Image = row[58, true].Button.Image = theme.GetBitmap("common_icons.16x16_icon_remove_default.png", PanelSize.SIZE_16x16);
-                    row[45, true].Button.HoverImage = row[58, true].Button.HoverImage = theme.GetBitmap("common_icons.16x16_icon_remove_hover.png", PanelSize.SIZE_16x16);
+                    row[45, true].Button.Image = row[58, true].Button.Image = theme.GetBitmap("common_icons.16x16_icon_remove_default.png");
+                    row[45, true].Button.HoverImage = row[58, true].Button.HoverImage = theme.GetBitmap("common_icons.16x16_icon_remove_hover.png");
                 }
 
                 PositionStore.ThemeChanged();
@@ -458,8 +459,8 @@ namespace Positions
             if (closeGroupMenuItem != null) closeGroupMenuItem.Click -= OnCloseGroupMenuClicked;
             if (closeAllMenuItem != null) closeAllMenuItem.Click -= OnCloseAllClick;
 
-            if (closeProfitMenuItem != null) closeProfitMenuItem.Click -= OnCloseProfitClick;
-            if (closeLossMenuItem != null) closeLossMenuItem.Click -= OnCloseLossClick;
+            if (closeProfitMenuItem != null) closeProfitMenuItem.Click -= OnClosePositiveClick;
+            if (closeLossMenuItem != null) closeLossMenuItem.Click -= OnCloseNegativeClick;
             if (closeAllMenuItem != null) closeAllMenuItem.Click -= OnCloseAllClick;
 
             if (importPositionsMenuItem != null) importPositionsMenuItem.Click -= ImportPositionsClick;
@@ -530,7 +531,7 @@ namespace Positions
             // account filter allows it.
             if (PositionStore != null && PositionStore.SelectedRows != null && PositionStore.SelectedRows.Count > 0)
             {
-                var q = AccountFilterEvaluator.CanClosePosition((PositionStore.SelectedRows[0] as PositionRow).Position, default(CheckContext), true);
+                var q = AccountFilterEvaluator.CheckPositionClose((PositionStore.SelectedRows[0] as PositionRow).Position, false, true);
                 if (q.IsAllowed)
                 {
                     // Set before closing so the request is marked as coming from this panel.
@@ -542,7 +543,7 @@ namespace Positions
                 {
                     case IsAllowedResponceReason.IAExternal:
                     case IsAllowedResponceReason.IANoBaseSharesFound:
-                        AdvancedMessageBox.ShowErrorDialog(q.GetMessage(), null);
+                        AdvancedMessageBox.ShowErrorDialog(q.Message, null);
                         break;
                     case IsAllowedResponceReason.IATradingHaltedInTheTradingSessionwide:
                         AdvancedMessageBox.ShowErrorDialog(Resources.Localizer.

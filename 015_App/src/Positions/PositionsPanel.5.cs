@@ -1,3 +1,5 @@
+using AccountFilter = Trading.Orders2.OrderFilter;
+using AccountCheckResult = TradeHistory.TradeAccessResultSet;
 namespace Positions
 {
     using System.Collections.Generic;
@@ -518,7 +520,7 @@ namespace Positions
             // only the generic one.
             bool isSinglePos = positions.Count == 1;
 
-            AccountCheckResult isPositionCloseAllowed = AccountFilterEvaluator.IsPositionCloseAllowed(positions.ToArray(), isMarket);
+            AccountCheckResult isPositionCloseAllowed = (isMarket ? AccountFilterEvaluator.CheckPositionsClose(positions.ToArray()) : AccountFilterEvaluator.CheckPositionsCloseAdvanced(positions.ToArray()));
 
             if (!isPositionCloseAllowed.IsAllowed)
             {
@@ -599,7 +601,7 @@ namespace Positions
 
                         if (!accountsForAccess.ContainsKey(accountLogin))
                         {
-                            checkAccess = AccountFilter.IsAccountAllowed(account, null);
+                            checkAccess = AccountFilter.ConfirmForeignAccount(account);
                             accountsForAccess[accountLogin] = checkAccess;
                         }
                         else
@@ -620,7 +622,7 @@ namespace Positions
 
         private void ClosePosition(IPosition position)
         {
-            if (!AccountFilter.IsAccountAllowed(((BasePosition)position).GetAccount(), null))
+            if (!AccountFilter.ConfirmForeignAccount(((BasePosition)position).GetAccount()))
             {
                 return;
             }
@@ -666,8 +668,8 @@ namespace Positions
             {
                 // Assumes the check result holds at least one response when a single position is
                 // refused.
-                ValidationResult isAllowedResp = closeAllowedResponce.IsAllowedResponceList.FirstOrDefault();
-                IsAllowedResponceReason reasonCode = isAllowedResp.IsAllowedResponceReason;
+                ValidationResult isAllowedResp = closeAllowedResponce.Reasons.FirstOrDefault();
+                IsAllowedResponceReason reasonCode = isAllowedResp.Reason;
 
                 switch (reasonCode)
                 {
@@ -682,7 +684,7 @@ namespace Positions
                         {
                             // These reasons carry their own message text, so it is shown as a
                             // warning rather than the generic refusal.
-                            AdvancedMessageBox.ShowWithFocus(isAllowedResp.GetMessage(), Localizer.GetString("property.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                            AdvancedMessageBox.ShowWithFocus(isAllowedResp.Message, Localizer.GetString("property.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                             return;
                         }
                     default:

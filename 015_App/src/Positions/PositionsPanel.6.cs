@@ -18,7 +18,12 @@ using OrderEntry2;
 using Screens;
 using PositionRow = Accounts.PositionRow;
 using TradePosition = OrderTypes.Position2;
+using ActiveTradeManager = Charting.ActiveTradeManager;
+using OrderDetailsMessage = App.Messages.OrderDetailsMessage;
+using OrderExecutor = Indicators.OrderExecutor;
 
+using AccountFilter = Trading.Orders2.OrderFilter;
+using AccountCheckResult = TradeHistory.TradeAccessResultSet;
 namespace Positions
 {
 	[ScreenName("PositionsPanel")]
@@ -61,7 +66,7 @@ namespace Positions
 
 		public AccountCheckResult ValidateSelection()
 		{
-			AccountCheckResult result = AccountFilterEvaluator.CheckPositions(this.GetSelectedPositions().ToArray());
+			AccountCheckResult result = AccountFilterEvaluator.CheckPositionsSlTp(this.GetSelectedPositions().ToArray());
 			bool flag = false;
 			ArrayList selectedRows = PositionStore.SelectedRows;
 			if (selectedRows != null)
@@ -210,12 +215,12 @@ namespace Positions
 			// only one reason is reported.
 			if (PositionStore.SelectedRows == null || PositionStore.SelectedRows.Count == 0)
 			{
-				message = ValidationResult.Create("No positions selected").GetMessage();
+				message = ValidationResult.Create("No positions selected").Message;
 				return false;
 			}
 			if (PositionStore.SelectedRows.Count > 1)
 			{
-				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_SelectedFew).GetMessage();
+				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_SelectedFew).Message;
 				return false;
 			}
 			PositionRow row = (PositionRow)PositionStore.SelectedRows[0];
@@ -235,10 +240,10 @@ namespace Positions
 				message = Localizer.GetString("panel.positions.breakeven.slOrderIsNotExists");
 				return false;
 			}
-			ValidationResult showMessage = AccountFilterEvaluator.CheckOrderModification(row.Position.GetStopLossOrder());
+			ValidationResult showMessage = AccountFilterEvaluator.CheckOrderModify(row.Position.GetStopLossOrder());
 			if (!showMessage.IsAllowed)
 			{
-				message = showMessage.GetMessage();
+				message = showMessage.Message;
 				return false;
 			}
 			// The price check runs only when the caller asks for it.
@@ -253,12 +258,12 @@ namespace Positions
 			// both the value and HasValue must match.
 			if (num.GetValueOrDefault() == optionExerciseStatus && num != null)
 			{
-				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_OPT_EXPIRE).GetMessage();
+				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_OPT_EXPIRE).Message;
 				return false;
 			}
 			if (((TradePosition)row.Position).ProductType == ProductType.WARRANTS)
 			{
-				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_WARR_OR_CFD).GetMessage();
+				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_WARR_OR_CFD).Message;
 				return false;
 			}
 			return true;
@@ -274,9 +279,22 @@ namespace Positions
 			this.ModifyPositions(false, false, isProductTypeQty, isByGroup, false, 0.0, placed_from, null);
 		}
 
+		// Breakeven: the stop loss of the one selected position moves to its open price (a quick
+		// stop-loss change with no offset).
+		public void OnBreakevenClick(object sender, EventArgs e)
+		{
+			string message;
+			if (!TryValidateSingleSelection(out message, true))
+			{
+				AdvancedMessageBox.ShowWithFocus(message, Localizer.GetString("panel.positions.menu.Breakeven"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.WARNING);
+				return;
+			}
+			this.ModifyPositions(true, false, false, false, true, 0.0, PlacedFrom.Position_panel_cm, null);
+		}
+
 		public static bool CanClosePosition(IPosition p)
 		{
-			return !AppContext.AppSession().FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsScreenDisabled("screen.closePosition.title") && !Utils.IsReadOnlyMode() && AccountFilterEvaluator.CheckCanClose(p, default(CheckContext), true).IsAllowed;
+			return !AppContext.AppSession().FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsScreenDisabled("screen.closePosition.title") && !Utils.IsReadOnlyMode() && AccountFilterEvaluator.CheckPositionClose(p, false, true).IsAllowed;
 		}
 
 		private void ModifyPositions(bool isSLselected, bool isTPselected, bool isProductTypeQtySelected, bool isByGroup, bool isQuickSLTP, double offset, PlacedFrom inModifyFromScreen, string focusControl = null)
@@ -298,7 +316,7 @@ namespace Positions
 			ArrayList excludedRows = new ArrayList();
 			for (int i = 0; i < selectedRows.Count; i++)
 			{
-				if (!AccountFilter.Matches(((PositionRow)selectedRows[i]).GetCurrentAccount(), null))
+				if (!AccountFilter.ConfirmForeignAccount(((PositionRow)selectedRows[i]).GetCurrentAccount()))
 				{
 					excludedRows.Add(selectedRows[i]);
 				}
@@ -340,7 +358,7 @@ namespace Positions
 				// A row is dispatched if modification is allowed or if it already has a stop-loss
 				// or take-profit order, so a position with attached orders is passed on even when
 				// the modify check fails.
-				if (AccountFilterEvaluator.CheckModify(row2.Position).IsAllowed || (row2.Position != null && (row2.Position.GetStopLossOrder() != null || row2.Position.GetTakeProfitOrder() != null)))
+				if (AccountFilterEvaluator.CheckPositionModify(row2.Position).IsAllowed || (row2.Position != null && (row2.Position.GetStopLossOrder() != null || row2.Position.GetTakeProfitOrder() != null)))
 				{
 					ActionDispatcher.Dispatch(new PositionActionArgs
 					{
@@ -421,69 +439,25 @@ namespace Positions
 			PositionsPanel.ClosePosition(position, (double)((TradePosition)position).GetQuantity(), Placed_from);
 		}
 
-		public static ClosePositionMessage BuildClosePositionMessage(IPosition position, double amount)
+		/// <summary>
+		/// The close request of the position as the order executor builds it (position id, side,
+		/// the spread of the side that closes, the route's time in force), for the given amount; an
+		/// amount of zero means the full position quantity.
+		/// </summary>
+		public static OrderDetailsMessage BuildClosePositionMessage(IPosition position, double amount)
 		{
-			ClosePositionMessage message = new ClosePositionMessage();
-			// Any failure is logged and the partly filled message is still returned, so callers
-			// cannot tell a complete message from an incomplete one.
-			try
-			{
-				TradePosition tradePosition = (TradePosition)position;
-				IClosePositionFields fields = message;
-				fields.SetInstrument(tradePosition.GetInstrument());
-				fields.SetInstrumentName(tradePosition.Instrument.InstrumentDescription);
-				// An amount of zero means close the full position quantity.
-				fields.SetAmount((amount == 0.0) ? ((double)tradePosition.GetQuantity()) : amount);
-				message.Coid = 0L;
-				fields.SetOrderType(tradePosition.GetOrderType());
-				fields.Account = tradePosition.GetAccount();
-				fields.SetDealSide(tradePosition.GetSide());
-				fields.SetPriceMultiplier(50000);
-				message.DealId = tradePosition.GetPositionId().ToString();
-				fields.TradeSide = AppTitles.TradeSide.Close;
-				fields.SetProductType(tradePosition.ProductType);
-				TradeInstrument instrument = tradePosition.GetInstrument();
-				Quote1Message quote = instrument.LastQuote;
-				// The instrument's own last quote is preferred; the session lookup is the
-				// fallback.
-				if (quote == null)
-				{
-					quote = AppContext.AppSession().FeatureFlags.GetLastQuote(instrument);
-				}
-				// Without any quote the spread is left unset rather than sent as zero.
-				if (quote != null)
-				{
-					// Side 10000 takes the bid spread; every other side takes the ask spread.
-					if (tradePosition.GetSide() == 10000)
-					{
-						fields.SetSpread(Utils.NormalizeValue(quote.BidSpread(tradePosition.GetAccount(), instrument, true), 0.0));
-					}
-					else
-					{
-						fields.SetSpread(Utils.NormalizeValue(quote.AskSpread(tradePosition.GetAccount(), instrument, true), 0.0));
-					}
-				}
-				(int? sessionId, DateTime? sessionDate) = OrderTimingHelper.GetSessionTiming(instrument);
-				fields.SetSessionId(sessionId);
-				fields.SetSessionDate(sessionDate);
-				fields.SetInstrumentType(Utils.GetInstrumentType(tradePosition.GetAccount(), tradePosition.GetInstrument()));
-			}
-			catch (Exception ex)
-			{
-				Utils.LogException(ex);
-			}
+			OrderDetailsMessage message = OrderExecutor.CreateClosePositionMessage(position, default(ActiveTradeManager.PlacedFrom));
+			message.Price = (amount == 0.0) ? position.Amount : amount;
 			return message;
 		}
 
 		public static void ClosePosition(IPosition position, double amount, PlacedFrom Placed_from)
 		{
-			ClosePositionMessage closePositionVendorMessage = PositionsPanel.BuildClosePositionMessage(position, amount);
-			IClosePositionFields fields = closePositionVendorMessage;
-			fields.SetPlacedFrom(Placed_from);
-			fields.Callback = OrderEligibility.HandleCloseResponse;
+			OrderDetailsMessage closePositionVendorMessage = PositionsPanel.BuildClosePositionMessage(position, amount);
+			closePositionVendorMessage.Origin = (ActiveTradeManager.PlacedFrom)(int)Placed_from;
 			// The request is sent on a worker thread so the UI does not wait; the caller is not
 			// told when it finishes or whether it fails.
-			Task.Run(() => ((TradePosition)position).GetConnection().GetOrderService().ClosePosition(closePositionVendorMessage));
+			Task.Run(() => ((TradePosition)position).DataCache.ConnectionManager.ClosePositionOnVendor(closePositionVendorMessage));
 		}
 
 		public static void ShowClosePositionDialog(IPosition position, PlacedFrom Placed_from = default(PlacedFrom), Form owner = null, bool showNextTimeCheckbox = true, bool ignoreLockTrading = false, double? qtyToClose = null)
@@ -498,7 +472,7 @@ namespace Positions
 			ActionDispatcher.Dispatch(new PositionActionArgs
 			{
 				CanClose = true,
-				CanModify = AccountFilterEvaluator.CanModify(position) && !Localizer.IsScreenDisabled("screen.modifyOrder.modifyPosition"),
+				CanModify = AccountFilterEvaluator.CheckPositionModify(position).IsAllowed && !Localizer.IsScreenDisabled("screen.modifyOrder.modifyPosition"),
 				CloseMode = true,
 				PlacedFrom = Placed_from,
 				Position = position,
@@ -523,7 +497,7 @@ namespace Positions
 				for (int index = 0; index < positions.Count; index++)
 				{
 					IPosition position = positions[index];
-					if (AccountFilterEvaluator.CheckClosePosition(position, false, false).IsAllowed)
+					if (AccountFilterEvaluator.CheckPositionClose(position, false, false).IsAllowed)
 					{
 						ClosePositionOrder closePositionOrder = OrderFactories.ClosePositionOrderFactory.Create(position, placedFrom);
 						((TradePosition)position).GetConnection().GetOrderService().PlaceCloseOrder(closePositionOrder);

@@ -11,9 +11,11 @@ using OrderEntry2;
 using QuickTableControls;
 using Resources;
 using com.TalnoNor.Trading.util;
-using ListPos = System.Collections.Generic.List<Instruments2.IPosition>;
+using ListPos = System.Collections.Generic.List<OrderTypes.Position2>;
+using Position = OrderTypes.Position2;
 using TableRow = QuickTableControls.TableRow;
 
+using AccountFilter = Trading.Orders2.OrderFilter;
 namespace Positions
 {
     //=================================================================
@@ -77,7 +79,7 @@ namespace Positions
                 // and wording still reflect the unfiltered list. The filter applies only to users
                 // who have both the phone-dealer and users-admin functions.
                 if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.HasAccountFunction("FUNCTION_USERSADMIN", null))
-                    myPos = AccountFilter.ExcludeSelectedRows<IPosition>(myPos);
+                    myPos = AccountFilter.FilterAccessibleItems(myPos);
                 if (dr == DialogResult.Yes)
                 {
                     // Sending depends on the first context-clicked row holding a position, not on
@@ -158,7 +160,7 @@ namespace Positions
                     dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Localizer.GetString("panel.positions.confirmation.ReverseByInstrument"), Localizer.GetString("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
                 }
                 if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.HasAccountFunction("FUNCTION_USERSADMIN", null))
-                    myPos = AccountFilter.ExcludeSelectedRows<IPosition>(myPos);
+                    myPos = AccountFilter.FilterAccessibleItems(myPos);
                 if (dr == DialogResult.Yes)
                 {
                     if (myPos.Count > 0)
@@ -201,7 +203,7 @@ namespace Positions
                           MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
                 }
                 if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.HasAccountFunction("FUNCTION_USERSADMIN", null))
-                    myPositions = AccountFilter.ExcludeSelectedRows<IPosition>(myPositions);
+                    myPositions = AccountFilter.FilterAccessibleItems(myPositions);
                 if (dr == DialogResult.Yes)
                 {
                     // Here the warning is logged only when no position was sent, unlike in the
@@ -308,7 +310,7 @@ namespace Positions
                     dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Localizer.GetString("panel.positions.confirmation.ReverseAllPositions"), Localizer.GetString("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
                 }
                 if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.HasAccountFunction("FUNCTION_USERSADMIN", null))
-                    positions = AccountFilter.ExcludeSelectedRows<IPosition>(positions);
+                    positions = AccountFilter.FilterAccessibleItems(positions);
                 if (dr == DialogResult.Yes)
                 {
                     if (positions.Count > 0)

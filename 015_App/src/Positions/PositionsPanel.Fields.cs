@@ -43,7 +43,7 @@ namespace Positions
 		private ToolStripMenuItem allocateSharesMenuItem = new ToolStripMenuItem();
 		private ToolStripMenuItem breakevenButtonMI = new ToolStripMenuItem();
 		private ToolStripMenuItem breakevenMenuItem;
-		private ToolStripButton breakevenSelectedToolStripButton = new ToolStripButton();
+		private AdvancedButton breakevenSelectedToolStripButton = new AdvancedButton();
 		private ToolStripMenuItem breakevenStripMenuItem = new ToolStripMenuItem();
 		private Panel buttonsPanel;
 		private ToolStripMenuItem byGroupMenuItem = new ToolStripMenuItem();
@@ -69,7 +69,7 @@ namespace Positions
 		private ToolStripMenuItem closeAllForGroupMenuItem;
 		private ToolStripMenuItem closeAllMenuItem;
 		private ToolStripMenuItem closeAllStripMenuItem = new ToolStripMenuItem();
-		private ToolStripButton closeAllToolStripButton = new ToolStripButton();
+		private AdvancedButton closeAllToolStripButton = new AdvancedButton();
 		private AdvancedButton closeByButton = new AdvancedButton();
 		private ToolStripDropDownButton closeByDropDown;
 		private ToolStripMenuItem closeByMenuItem = new ToolStripMenuItem();
@@ -79,7 +79,7 @@ namespace Positions
 		private ToolStripDropDownButton closeDropDown;
 		private ToolStripMenuItem closeForInstrumentButtonMI = new ToolStripMenuItem();
 		private ToolStripMenuItem closeForInstrumentStripMenuItem = new ToolStripMenuItem();
-		private ToolStripButton closeForInstrumentToolStripButton = new ToolStripButton();
+		private AdvancedButton closeForInstrumentToolStripButton = new AdvancedButton();
 		private ToolStripMenuItem closeGroupMenuItem = new ToolStripMenuItem();
 		private ToolStripMenuItem closeInstrumentsMenuItem = new ToolStripMenuItem();
 		private ToolStripMenuItem closeLimitMenuItem = new ToolStripMenuItem();
@@ -87,7 +87,7 @@ namespace Positions
 		private ToolStripMenuItem closeLongButtonMI = new ToolStripMenuItem();
 		private ToolStripMenuItem closeLongMenuItem = new ToolStripMenuItem();
 		private ToolStripMenuItem closeLongStripMenuItem = new ToolStripMenuItem();
-		private ToolStripButton closeLongToolStripButton = new ToolStripButton();
+		private AdvancedButton closeLongToolStripButton = new AdvancedButton();
 		private ToolStripMenuItem closeLossMenuItem = new ToolStripMenuItem();
 		private ToolStripMenuItem closeMamMenuItem = new ToolStripMenuItem();
 		private ToolStripMenuItem closeMarketMenuItem = new ToolStripMenuItem();
@@ -98,27 +98,27 @@ namespace Positions
 		private ToolStripMenuItem closeNegativeButtonMI = new ToolStripMenuItem();
 		private ToolStripMenuItem closeNegativeMenuItem = new ToolStripMenuItem();
 		private ToolStripMenuItem closeNegativeStripMenuItem = new ToolStripMenuItem();
-		private ToolStripButton closeNegativeToolStripButton = new ToolStripButton();
+		private AdvancedButton closeNegativeToolStripButton = new AdvancedButton();
 		private PlacedFrom closePlacedFrom;
 		private AdvancedButton closePositiveButton = new AdvancedButton();
 		private ToolStripMenuItem closePositiveButtonMI = new ToolStripMenuItem();
 		private ToolStripMenuItem closePositiveStripMenuItem = new ToolStripMenuItem();
-		private ToolStripButton closePositiveToolStripButton = new ToolStripButton();
+		private AdvancedButton closePositiveToolStripButton = new AdvancedButton();
 		private ToolStripMenuItem closeProfitMenuItem = new ToolStripMenuItem();
 		private AdvancedButton closeSelectedButton = new AdvancedButton();
 		private ToolStripMenuItem closeSelectedButtonMI = new ToolStripMenuItem();
 		private ToolStripMenuItem closeSelectedMenuItem;
 		private ToolStripMenuItem closeSelectedStripMenuItem = new ToolStripMenuItem();
-		private ToolStripButton closeSelectedToolStripButton = new ToolStripButton();
+		private AdvancedButton closeSelectedToolStripButton = new AdvancedButton();
 		private AdvancedButton closeShortButton = new AdvancedButton();
 		private ToolStripMenuItem closeShortButtonMI = new ToolStripMenuItem();
 		private ToolStripMenuItem closeShortMenuItem = new ToolStripMenuItem();
 		private ToolStripMenuItem closeShortStripMenuItem = new ToolStripMenuItem();
-		private ToolStripButton closeShortToolStripButton = new ToolStripButton();
+		private AdvancedButton closeShortToolStripButton = new AdvancedButton();
 		private ToolStripMenuItem clxAllStripMenuItem = new ToolStripMenuItem();
-		private ToolStripButton clxAllToolStripButton = new ToolStripButton();
+		private AdvancedButton clxAllToolStripButton = new AdvancedButton();
 		private ToolStripMenuItem clxForInstrumentStripMenuItem = new ToolStripMenuItem();
-		private ToolStripButton clxForInstrumentToolStripButton = new ToolStripButton();
+		private AdvancedButton clxForInstrumentToolStripButton = new AdvancedButton();
 		private TradingInstrument currentInstrument;
 		private ToolStripMenuItem displayTradesMenuItem;
 		private ToolStripMenuItem doubleMenuItem = new ToolStripMenuItem();
@@ -199,16 +199,16 @@ namespace Positions
 		private ToolStripMenuItem reverseAllForAccountMenuItem;
 		private ToolStripMenuItem reverseAllMenuItem;
 		private ToolStripMenuItem reverseAllStripMenuItem = new ToolStripMenuItem();
-		private ToolStripButton reverseAllToolStripButton = new ToolStripButton();
+		private AdvancedButton reverseAllToolStripButton = new AdvancedButton();
 		private ToolStripMenuItem reverseForInstrumentButtonMI = new ToolStripMenuItem();
 		private ToolStripMenuItem reverseForInstrumentStripMenuItem = new ToolStripMenuItem();
-		private ToolStripButton reverseForInstrumentToolStripButton = new ToolStripButton();
+		private AdvancedButton reverseForInstrumentToolStripButton = new AdvancedButton();
 		private ToolStripMenuItem reverseMenuItem;
 		private AdvancedButton reverseSelectedButton = new AdvancedButton();
 		private ToolStripMenuItem reverseSelectedButtonMI = new ToolStripMenuItem();
 		private ToolStripMenuItem reverseSelectedMenuItem;
 		private ToolStripMenuItem reverseSelectedStripMenuItem = new ToolStripMenuItem();
-		private ToolStripButton reverseSelectedToolStripButton = new ToolStripButton();
+		private AdvancedButton reverseSelectedToolStripButton = new AdvancedButton();
 		private ToolStripMenuItem rollbackMenuItem;
 		private bool savedInstrument;
 		private Panel searchPanel;
@@ -245,6 +245,12 @@ namespace Positions
 		private Panel vertScrollbar = new Panel();
 		private ToolStripMenuItem viewMenuItem;
 		private bool IsInitialLoad;
+
+		/// <summary>Where the panel's close requests say they come from (the quote panel or a group close).</summary>
+		private PlacedFrom ClosedFromPlace;
+
+		/// <summary>The instrument linked out again once the panel has restored its primary instrument.</summary>
+		private TradingInstrument Trash;
 
 		/// <summary>Whether the toolbar may be shown at all (the toolbar item is not hidden by the localization).</summary>
 		private bool ToolbarAllowed;

@@ -246,7 +246,7 @@ namespace Positions
 						// Command buttons are refreshed only when the second action button is
 						// disabled and the account filter now matches, which lets a change in
 						// order state enable the buttons again.
-						bool flag2 = this.Session != null && !this.actionButton2.Enabled && AccountFilterEvaluator.Evaluate(true, true).HasMatch;
+						bool flag2 = this.Session != null && !this.actionButton2.Enabled && AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed;
 						if (flag2)
 						{
 							this.RefreshCommandButtons();

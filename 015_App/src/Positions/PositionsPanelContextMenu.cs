@@ -33,14 +33,14 @@ namespace Positions
             List<long> shareSecurityIds = new List<long>();
             foreach (IPosition item in selectedPositions)
             {
-                if (item.Account() != null)
+                if (item.Account != null)
                 {
                     // The account filter is checked against this position's own account, security
                     // and amount. A share only counts toward the share-based items when that check
                     // passes.
                     ValidationResult validationResult = AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account>
                     {
-                        item.Account()
+                        item.Account
                     }, item.Security(), 10031, item.Amount));
                     // Security ids are kept distinct, so the count reflects distinct shares rather
                     // than rows. Rows without an account are skipped.
@@ -60,11 +60,11 @@ namespace Positions
             sltpMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null) && !Localizer.IsHidden(sltpMenuItem.Tag.ToString()) & marketClosed;
             closeMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeMenuItem.Tag.ToString());
             closeAllMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeAllMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
-            reverseMenuItem.Available = AccountFilterEvaluator.EvaluateTrading(true, true).Result && !Localizer.IsHidden(reverseMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
-            reverseAllMenuItem.Available = AccountFilterEvaluator.EvaluateTrading(true, true).Result && !Localizer.IsHidden(reverseAllMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            reverseMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            reverseAllMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseAllMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
             closeMamMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && shareSecurityIds.Count > 0 && FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_MAM", null)
                 && !Utils.IsViewOnly();
-            doubleMenuItem.Available = AccountFilterEvaluator.EvaluateTrading(true, true).Result && !Localizer.IsHidden(doubleMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            doubleMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(doubleMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
             transferMenuItem.Available = isTransferAllowed && !Localizer.IsHidden(transferMenuItem.Tag.ToString());
             mutualCloseMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_MUTUAL_CLOSE", null) && !Localizer.IsHidden(mutualCloseMenuItem.Tag.ToString()) && FeatureToggles.FeatureFlags.HasFunction("FUNCTION_MUTUAL_CLOSE");
             // Partial close is hidden when FIFO positions apply. The toolbar block below reads
@@ -72,9 +72,9 @@ namespace Positions
             bool fifoPositions = FeatureToggles.FeatureFlags.HasFunction("FUNCTION_FIFO_POSITIONS");
             closeByMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeByMenuItem.Tag.ToString());
             partialCloseMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(partialCloseMenuItem.Tag.ToString()) && !Utils.IsViewOnly() && !fifoPositions;
-            closeLongMenuItem.Available = AccountFilterEvaluator.EvaluateTrading(true, true).Result && !Localizer.IsHidden(closeLongMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
-            closeShortMenuItem.Available = AccountFilterEvaluator.EvaluateTrading(true, true).Result && !Localizer.IsHidden(closeShortMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
-            closeNegativeMenuItem.Available = AccountFilterEvaluator.EvaluateTrading(true, true).Result && !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null)
+            closeLongMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeLongMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            closeShortMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeShortMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            closeNegativeMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null)
                 && !Localizer.IsHidden(closeNegativeMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
             adminMenuItem.Visible = FeatureToggles.FeatureFlags.HasFunction("FUNCTION_POSITIONSADMIN") && !Localizer.IsHidden(adminMenuItem.Tag.ToString());
             exportMenuItem.Available = !Localizer.IsHidden(exportMenuItem.Tag.ToString());
@@ -94,7 +94,7 @@ namespace Positions
                 return;
             }
 
-            bool tradingAllowed = AccountFilterEvaluator.EvaluateTrading(true, false).Result;
+            bool tradingAllowed = AccountFilterEvaluator.CheckGeneralTrading(true, false).IsAllowed;
             try
             {
                 // This pass first sets each toolbar entry from its localizer hidden flag. The
@@ -162,7 +162,7 @@ namespace Positions
             // CheckAmount is false. The whole selection must pass, so one failing row falls
             // through to the European test below.
             if (selectedPositions.All((IPosition pos) => pos.Security().ExerciseStyle == ExerciseStyleOption.American &&
-                                                   pos.OptionExerciseStatus() == OptionExerciseStatus.None &&
+                                                   pos.OptionExerciseStatus == OptionExerciseStatus.Empty &&
                                                    !pos.CheckAmount()))
             {
                 return true;
@@ -178,7 +178,7 @@ namespace Positions
                     SessionPeriod currentSessionPeriod = pos.Security().Session.CurrentSessionPeriod;
                     if (currentSessionPeriod != null && currentSessionPeriod.IsAllowedExerciseOnLastTradeDate)
                     {
-                        return pos.OptionExerciseStatus() == OptionExerciseStatus.None;
+                        return pos.OptionExerciseStatus == OptionExerciseStatus.Empty;
                     }
                 }
                 return false;
@@ -196,7 +196,7 @@ namespace Positions
             // only for rows that already carry an exercise status, so the two items never both
             // apply to the same single row.
             if (selectedPositions.All((IPosition pos) => pos.Security().ExerciseStyle == ExerciseStyleOption.American &&
-                                                   pos.OptionExerciseStatus() != OptionExerciseStatus.None &&
+                                                   pos.OptionExerciseStatus != OptionExerciseStatus.Empty &&
                                                    !pos.CheckAmount()))
             {
                 return true;
@@ -211,7 +211,7 @@ namespace Positions
                     SessionPeriod currentSessionPeriod = pos.Security().Session.CurrentSessionPeriod;
                     if (currentSessionPeriod != null && currentSessionPeriod.IsAllowedExerciseOnLastTradeDate)
                     {
-                        return pos.OptionExerciseStatus() != OptionExerciseStatus.None;
+                        return pos.OptionExerciseStatus != OptionExerciseStatus.Empty;
                     }
                 }
                 return false;
@@ -235,7 +235,7 @@ namespace Positions
                         // Only the first row with a non-null position decides the result. Later
                         // rows are never checked, so a mixed selection takes the market state of
                         // that first row.
-                        result = !AccountFilterEvaluator.IsMarketOpen(position.Security(), position.Account());
+                        result = !AccountFilterEvaluator.IsMarketOpen(position.Security(), position.Account);
                         break;
                     }
                 }

@@ -5,6 +5,8 @@ namespace Positions {
 
         private string[][] rows;
 
+        private Instrument jrk;
+
         public string Name
         {
             get
@@ -32,7 +34,7 @@ namespace Positions {
         /// <summary>
         /// Category is stored in the jrk field.
         /// </summary>
-        public BrokerModels.Instrument Category
+        public Instrument Category
         {
             get
             {

@@ -33,6 +33,8 @@ using TableEnums;
 using LorbeVik.Cache.Instruments;
 using TableRow = QuickTableControls.TableRow;
 
+using ColumnKind = WatchlistColumns.ColumnKind;
+
 namespace Positions
 {
     [ScreenName("WatchListPanel")]

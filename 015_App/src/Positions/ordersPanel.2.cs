@@ -15,6 +15,7 @@ using QuickTableControls;
 using Resources;
 
 
+using AccountFilter = Trading.Orders2.OrderFilter;
 namespace Positions
 {
 	[Controls2.ScreenName("OrdersPanel")]
@@ -303,7 +304,7 @@ namespace Positions
             if (this.contextMenu == null)
                 return;
 
-            bool emEnabled = Core2.AccountFilterEvaluator.CheckFiltering(true, false).Allowed;
+            bool emEnabled = AccountFilterEvaluator.CheckGeneralTrading(true, false).IsAllowed;
             try
             {
                 // Each item's visibility follows its Tag key in the localizer. An item without a
@@ -419,10 +420,10 @@ namespace Positions
                     List<Instruments2.Order> orders = GetVisibleOrders();
                     // The modify permission is checked against the whole selection, not just the
                     // edited row. An empty selection does nothing.
-                    if (orders.Count >= 1 && Core2.AccountFilterEvaluator.CheckModify(orders.ToArray()).Allowed)
+                    if (orders.Count >= 1 && AccountFilterEvaluator.CheckModify(orders.ToArray()).Allowed)
                     {
-                        bool slAllowed = Core2.AccountFilterEvaluator.CheckStopLoss(portfItem.CurrentOrder.GetTradeContext()).Allowed;
-                        bool tpAllowed = Core2.AccountFilterEvaluator.CheckTakeProfit(portfItem.CurrentOrder.GetTradeContext()).Allowed;
+                        bool slAllowed = AccountFilterEvaluator.CheckOrderSl(portfItem.CurrentOrder.GetTradeContext()).IsAllowed;
+                        bool tpAllowed = AccountFilterEvaluator.CheckOrderTp(portfItem.CurrentOrder.GetTradeContext()).IsAllowed;
                         // A child order takes its stop-loss/take-profit from its parent's holder.
                         // Otherwise the order's own holder is used.
                         var sltpholder = portfItem.CurrentOrder.HasParent() ?
@@ -581,7 +582,7 @@ namespace Positions
                 // When the phone dealer function is enabled and users admin is allowed, the IDs
                 // are narrowed through the account filter before cancelling.
                 if (Core2.AppContext.AppSession().AccountData.IsEnabled(@"FUNCTION_PHONEDEALER") == true && Core2.AppContext.AppSession().AccountData.IsAllowed(@"FUNCTION_USERSADMIN", null) == true)
-                    IDs = AccountFilter.FilterOrderIds(IDs);
+                    IDs = AccountFilter.FilterAccessibleItems(IDs);
 
                 // Cancellation runs on the thread pool, so the UI thread does not wait on the
                 // order service. Exceptions thrown inside the task are not caught by the

@@ -89,7 +89,7 @@ namespace QuickTableControls {
 							columnsMenu.Show(Cursor.Position);
 						}
 					}
-					else if (contextMenu != null)
+					else if (contextMenu != null && allowContextMenu)
 					{
 						CancelEventArgs args = new CancelEventArgs();
 						if (beforeContextMenuShow != null)

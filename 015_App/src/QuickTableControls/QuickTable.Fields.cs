@@ -414,7 +414,7 @@ namespace QuickTableControls
         private bool allowColumnResizing;
         private bool allowColumnReordering;
         private bool allowColumnMove;
-        private bool allowColumnMenu;
+        private bool allowColumnMenu { get { return showColumnMenu; } set { showColumnMenu = value; } }
         private bool alertsEnabled = true;
         private bool alertPanelLocked;
         private Pen activeCellPen;

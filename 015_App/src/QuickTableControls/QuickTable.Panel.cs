@@ -87,7 +87,11 @@ namespace QuickTableControls
         }
 
         /// <summary>The panel menu offers grouping by a column.</summary>
-        public bool GroupingEnabled { get; set; } = true;
+        public bool GroupingEnabled
+        {
+            get { return groupingEnabled; }
+            set { groupingEnabled = value; }
+        }
 
         /// <summary>The columns can be filtered from their headers.</summary>
         public bool FilteringAllowed

@@ -220,6 +220,32 @@ namespace QuickTableControls
 
         public bool HasHeaderCheckBox { get; set; }
 
+        public bool ShowHeaderCheckBox
+        {
+            get { return HasHeaderCheckBox; }
+            set { HasHeaderCheckBox = value; }
+        }
+
+        /// <summary>The column's cells are check boxes (the settings screens' on/off columns).</summary>
+        public bool IsCheckBox { get; set; }
+
+        /// <summary>A column the program keeps for itself, not listed for the user to edit.</summary>
+        public bool IsSystem { get; set; }
+
+        /// <summary>A width the column keeps (0: none); setting it fixes the column at that width.</summary>
+        public int FixedWidth
+        {
+            get { return IsFixedWidth ? Width : 0; }
+            set
+            {
+                IsFixedWidth = value > 0;
+                if (value > 0)
+                {
+                    Width = value;
+                }
+            }
+        }
+
         public int DataIndex
         {
             get { return Index; }

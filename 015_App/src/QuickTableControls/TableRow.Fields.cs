@@ -149,6 +149,7 @@ namespace QuickTableControls
         public bool Visible
         {
             get { return _filterState; }
+            set { _filterState = value; }
         }
 
         /// <summary>The row matches the table's filters.</summary>
@@ -209,6 +210,7 @@ namespace QuickTableControls
         public bool Selectable
         {
             get { return _isSelectable; }
+            set { _isSelectable = value; }
         }
 
         /// <summary>The row may be removed to keep the table within its row limit (item rows are).</summary>

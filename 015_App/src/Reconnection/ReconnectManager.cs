@@ -320,7 +320,7 @@ namespace Reconnection
 			string title = AppPaths.Localizer.Translate("Error");
 			// This runs on whichever thread called it, and that is the worker thread when
 			// ReconnectWorker calls it.
-			MessageBoxHelper.Show(text, title, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", DialogFlags.None);
+			MessageBoxHelper.ShowWithFocus(text, title, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", DialogFlags.None);
 		}
 
 		public void CheckConnection()

@@ -75,7 +75,7 @@ namespace Scalper
         {
             get
             {
-                return Core2.AccountFilterEvaluator
+                return AccountFilterEvaluator
                     .CanClosePosition(this.position, default(Core2.CheckContext), true).Allowed;
             }
         }
@@ -600,14 +600,14 @@ namespace Scalper
         {
             get
             {
-                return Core2.AccountFilterEvaluator.CanSetStopLoss(this.ParentBaseOrderPosition).Allowed;
+                return AccountFilterEvaluator.CanSetStopLoss(this.ParentBaseOrderPosition).Allowed;
             }
         }
         public virtual bool AllowTP
         {
             get
             {
-                return Core2.AccountFilterEvaluator.CanSetTakeProfit(this.ParentBaseOrderPosition).Allowed;
+                return AccountFilterEvaluator.CanSetTakeProfit(this.ParentBaseOrderPosition).Allowed;
             }
         }
         public OrderLevelTool(ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)
@@ -938,7 +938,7 @@ namespace Scalper
         {
             get
             {
-                return Core2.AccountFilterEvaluator.CanClosePositions(this.tools.Select((x) => x.position).ToArray(), true).Allowed;
+                return AccountFilterEvaluator.CanClosePositions(this.tools.Select((x) => x.position).ToArray(), true).Allowed;
             }
         }
 

@@ -76,14 +76,14 @@ namespace Scalper
 			{
 				com.TalnoNor.Trading.cache.Route route = ((Instruments2.OrderInfo)Order).GetAccount().GetRoutes().FindRoute(((Instruments2.OrderInfo)Order).GetRouteId());
 				bool allowed = ((Instruments2.OrderInfo)Order).GetAccount().GetPermissions().IsAllowed("FUNCTION_MODIFY_PRICE") && (route == null || route.AllowPriceModify);
-				return Core2.AccountFilterEvaluator.CanModify(Order).Allowed && allowed;
+				return AccountFilterEvaluator.CanModify(Order).Allowed && allowed;
 			}
 		}
 		public override bool AllowClose
 		{
 			get
 			{
-				return Core2.AccountFilterEvaluator.CanCancel(Order, false, false, false).Allowed;
+				return AccountFilterEvaluator.CanCancel(Order, false, false, false).Allowed;
 			}
 		}
 		public override bool AllowSL

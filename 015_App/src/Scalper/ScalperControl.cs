@@ -389,11 +389,11 @@ namespace Scalper
 			if (isSL)
 			{
 				return
-				Core2.AccountFilterEvaluator.GetStopLossRule(task)
+				AccountFilterEvaluator.GetStopLossRule(task)
 				.IsEnabled;
 			}
 			return
-			Core2.AccountFilterEvaluator.GetTakeProfitRule(task)
+			AccountFilterEvaluator.GetTakeProfitRule(task)
 			.IsEnabled;
 		}
 	}

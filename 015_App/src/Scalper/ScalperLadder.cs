@@ -3,7 +3,6 @@ namespace Scalper {
     using System.Collections;
     using System.Collections.Concurrent;
     using System.Collections.Generic;
-    using App.Scalper;
     using Calendar;
     using CoreTypes;
     using Localization;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using App.Scalper;
 using com.TalnoNor.Trading.util;
 
 namespace Scalper

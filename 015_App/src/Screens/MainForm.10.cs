@@ -8,7 +8,8 @@ using BlotterRenderers;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using OrderEntry2;
 using TalnoNor.Workspaces;
-using ReportMessage = Messaging.ReportMessage;
+using ReportMessage = App.Messages2.DetailMessage;
+using BrokerMessageInfo = OrderTypes.IpoEntry;
 
 namespace Screens
 {
@@ -32,7 +33,7 @@ namespace Screens
         private AccountDetailsWidget accountDetailsWidget;
         private AdvancedLabel statusLabel;
         private readonly CaptionStatusBar statusBarOnCaption = new CaptionStatusBar();
-        private ChartActions.ChartActionToolStrip toolbarContextMenu;
+        private ChartActionToolStrip toolbarContextMenu;
         private ChartActionToolStrip tabItemContextMenu;
         private List<string> toolbarButtonKeys;
         private ToolStripItem closeAllPositionsButton;
@@ -97,7 +98,7 @@ namespace Screens
         private List<string> loadedModuleFiles;
         private List<ReportMessage> pendingMessages;
         private readonly List<ReportMessage> pendingReportMessages = new List<ReportMessage>();
-        private List<Instruments2.BrokerMessageInfo> pendingMessageInfos = new List<Instruments2.BrokerMessageInfo>();
+        private List<BrokerMessageInfo> pendingMessageInfos = new List<BrokerMessageInfo>();
         private StartupScreen startupScreen;
         private Action initializeCompleted;
         private Control captionLeftControl;
@@ -150,12 +151,42 @@ namespace Screens
         }
 
         /// <summary>
-        /// Set when the login finished before the layout was loaded: the run (RunAsync) waits for the
+        /// Set when the login finished before the layout was loaded: the session start (StartSession) waits for the
         /// layout (OnLoginCompleted), and the login screen starts it after loading the workspace.
         /// </summary>
         public bool AutoRun
         {
             get { return runPending; }
+        }
+
+        /// <summary>
+        /// Set when the window saves and shuts the program down (ConfirmCloseAndSave): no panel is
+        /// docked into it any more.
+        /// </summary>
+        public bool ClosingInProgress { get; private set; }
+
+        /// <summary>
+        /// The window is on the screen (not hidden in the tray): a panel that floats out of it shows.
+        /// </summary>
+        public bool IsShown
+        {
+            get { return Visible && !InTray; }
+        }
+
+        /// <summary>
+        /// The panels detached from the workspaces into windows of their own (MainFormBase.registeredItems).
+        /// </summary>
+        public List<ApplicationPanelBase> apps
+        {
+            get { return registeredItems; }
+        }
+
+        /// <summary>
+        /// The workspaces and their docking (the panels reach the active workspace as Docking.MainDock).
+        /// </summary>
+        public WorkspaceManager Docking
+        {
+            get { return dockManager; }
         }
 
         /// <summary>
@@ -176,16 +207,16 @@ namespace Screens
         private GroupedMenuStrip advancedTabStrip1 { get { return menuStrip; } }
         private GroupedMenuStrip mainMenu { get { return menuStrip; } }
         private NotifyIcon trayIcon { get { return notifyIcon; } }
-        private Controls2.BottomWindowPanel toolBar { get { return bottomWindowPanel; } }
+        private AdvancedPanel toolBar { get { return bottomWindowPanel; } }
         private SidebarControl tsPanels { get { return sidebarControl; } }
         private SidebarControl sidePanel { get { return sidebarControl; } }
         private InfoBarStrip adminPanel { get { return infoBar; } }
         private AccountDetailsWidget accountToolbar { get { return accountDetailsWidget; } }
         private SidebarControl connectionIndicator { get { return sidebarControl; } }
         private ConnectionStatusBox connectionStatusBox { get { return connectionPanel; } }
-        private Controls2.PanelWithBorder contentHost { get { return mainPanel; } }
-        private Controls2.PanelWithBorder sidebarHost { get { return centerPanel; } }
-        private Controls2.PanelWithBorder accountBarHost { get { return captionPanel; } }
+        private AdvancedPanel contentHost { get { return mainPanel; } }
+        private AdvancedPanel sidebarHost { get { return centerPanel; } }
+        private AdvancedPanel accountBarHost { get { return captionPanel; } }
 
         // The restore bounds and state the settings give (callBack) and the window keeps (OnMove,
         // OnResize), under both pieces' names.
@@ -194,6 +225,15 @@ namespace Screens
         private int lw { get { return _mainFormPrewidth; } set { _mainFormPrewidth = value; } }
         private int lh { get { return _mainFormPreheight; } set { _mainFormPreheight = value; } }
         private bool maximized { get { return maximizeOnLoad; } set { maximizeOnLoad = value; } }
+
+        // The status bar's deal-ticket queue takes the notices that are not shown as pop-ups.
+        private StatusBarControl notificationHost { get { return statusBarControl; } }
+
+        // The window a toolbar button is being dragged as, while it is open.
+        private FloatingWindow floatingWindow { get { return FloatingWindow.Current; } }
+
+        // The session start's progress goes to the startup screen.
+        private StartupScreen startupListener { get { return startupScreen; } }
 
         // The workspace manager under the names the pieces give it.
         private WorkspaceManager workspaceManager { get { return dockManager; } }

@@ -218,7 +218,7 @@ namespace Screens {
 
 			if (pendingReportMessages.Count > 0) {
 				for (int i = 0; i < pendingReportMessages.Count; i++) {
-					OnReportMessage(global::AppContext.AccountData.DCache, pendingReportMessages[i]);
+					OnReportMessage(Core2.AppContext.AppSession().AccountData.DCache, pendingReportMessages[i]);
 				}
 
 				pendingReportMessages.Clear();
@@ -255,12 +255,12 @@ namespace Screens {
 			var watch = Stopwatch.StartNew();
 			// Both waits are started before any await, so their handlers are attached before the
 			// custom-group request runs and an early echo for either list is not missed.
-			var initPositionRequestCache = LoadUserListAsync(global::AppContext.AccountData.DCache, 0, UserLists.UserListType.PositionRequest);
-			var initOrderRequestCache = LoadUserListAsync(global::AppContext.AccountData.DCache, 0, UserLists.UserListType.OrderRequest);
+			var initPositionRequestCache = WaitForUserListAsync(Core2.AppContext.AppSession().AccountData.DCache, 0, UserLists.UserListType.PositionRequest);
+			var initOrderRequestCache = WaitForUserListAsync(Core2.AppContext.AppSession().AccountData.DCache, 0, UserLists.UserListType.OrderRequest);
 			try
 			{
 				if (HasCustomGroupCache())
-					await LoadUserListAsync(global::AppContext.AccountData.DCache, 1, UserLists.UserListType.CustomGroupRequest);
+					await WaitForUserListAsync(Core2.AppContext.AppSession().AccountData.DCache, 1, UserLists.UserListType.CustomGroupRequest);
 
 				await initPositionRequestCache;
 				await initOrderRequestCache;
@@ -283,7 +283,7 @@ namespace Screens {
 		/// completes on one echo; if no matching line ever arrives, the returned task never
 		/// completes.
 		/// </summary>
-		private async Task LoadUserListAsync(Core2.DataCache dCache, int userID, UserLists.UserListType listType)
+		private async Task WaitForUserListAsync(DataCache dCache, int userID, UserLists.UserListType listType)
 		{
 			TaskCompletionSource<object> tcs = new TaskCompletionSource<object>();
 			string commandLine = JsonFormatter.Format("{\"iu\":{0},\"ia\":0,\"pi\":{1}}", userID, (int)listType);
@@ -359,11 +359,11 @@ namespace Screens {
 					if (ofd != null)
 						Resources.SettingsXml.Add(ofd);
 
-					Resources.SettingsXml.Add(global::AppContext.UserSettings().ToXml());
+					Resources.SettingsXml.Add(Core2.AppContext.AppSession().UserSettings().ToXml());
 					Resources.SettingsXml.Add(AccountSelection.KeyGestureParser.Current().SettingsNode);
 
 					if (centerControl != null)
-						Resources.SettingsXml.Add(centerControl.SettingsNode);
+						Resources.SettingsXml.Add(centerControl.SerializedState);
 
 					Resources.SettingsXml.Add(ApplicationPanelBase.SavedLinkedSymbols);
 
@@ -380,6 +380,7 @@ namespace Screens {
 		}
 
 		internal void ConfirmCloseAndSave(CancelEventArgs e, bool forceSaveWorkspace) {
+			ClosingInProgress = true;
 			try {
 				bool forceSave = false;
 				// A window holding a trade grid forces the full save, including back-test state;
@@ -410,7 +411,7 @@ namespace Screens {
 				AccountPerformance.IAccountPerformItems.Flush();
 
 				Save(false);
-				global::AppContext.Shutdown();
+				Core2.AppContext.AppSession().Shutdown();
 			}
 			catch { }
 		}
@@ -574,10 +575,10 @@ namespace Screens {
 			FloatingWindow.Instance.ShowAt(Application2.DockManager.ActiveWindow.Host.DockContainer, new Rectangle(MousePosition.X, MousePosition.Y, 10, 10));
 			if (FloatingWindow.Instance.DockArea.ActiveContent != null && FloatingWindow.Instance.DockArea.ActiveContent.DockHandler != null)
 			{
-				FloatingWindow.Instance.DockArea.ActiveContent.DockHandler.AllowedAreas = DockAreas.Float | DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | 
+				FloatingWindow.Instance.DockArea.ActiveContent.DockHandler.DockAreas = DockAreas.Float | DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | 
 																DockAreas.DockBottom | DockAreas.Document;
 			}
-			FloatingWindow.Instance.DockArea.FloatPane.AddContent(FloatingWindow.Instance.DockArea.ActiveContent.DockHandler);
+			FloatingWindow.Instance.DockArea.ActiveContent.DockHandler.DockState = DockState.Float;
 			FloatingWindow.Instance.ShowPopup();
 		}
 

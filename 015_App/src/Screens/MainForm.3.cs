@@ -155,20 +155,20 @@ namespace Screens
             ribbonTabStripItems.Add(moreMenu);
             #endregion
 
-            // The ribbon items must be assigned before FindMenuItem runs below, because the
+            // The ribbon items must be assigned before FindItemById runs below, because the
             // lookups search these items.
-            advancedTabStrip1.RibbonItems = ribbonTabStripItems;
-            advancedTabStrip1.MenuDropdownItemClicked += new ActionEventHandler(ActionRegistry.ActionDispatcher.Execute);
+            advancedTabStrip1.Groups = ribbonTabStripItems;
+            advancedTabStrip1.ButtonClicked += new ActionEventHandler(ActionRegistry.ActionDispatcher.Execute);
 
 
-            // FindMenuItem looks for these ids in the ribbon. "ACCOUNT_CLOSEALLPOS",
+            // FindItemById looks for these ids in the ribbon. "ACCOUNT_CLOSEALLPOS",
             // "ACCOUNT_CLOSEALLORDERS" and "PANELS_ASSET_BALANCES_PANEL" are not added by this
             // method, so they can only be found if they arrive from somewhere else, such as the
             // account widget items.
-            closeAllPositionsItem = advancedTabStrip1.FindMenuItem("ACCOUNT_CLOSEALLPOS");
-            closeAllOrdersItem = advancedTabStrip1.FindMenuItem("ACCOUNT_CLOSEALLORDERS");
-            strategyManagerItem = advancedTabStrip1.FindMenuItem("PANELS_NAMEMAMMANAGERPANEL");
-            assetBalancesItem = advancedTabStrip1.FindMenuItem("PANELS_ASSET_BALANCES_PANEL");
+            closeAllPositionsItem = advancedTabStrip1.FindItemById("ACCOUNT_CLOSEALLPOS");
+            closeAllOrdersItem = advancedTabStrip1.FindItemById("ACCOUNT_CLOSEALLORDERS");
+            strategyManagerItem = advancedTabStrip1.FindItemById("PANELS_NAMEMAMMANAGERPANEL");
+            assetBalancesItem = advancedTabStrip1.FindItemById("PANELS_ASSET_BALANCES_PANEL");
 
 
             ScriptMenu.ShowScripts();
@@ -275,8 +275,8 @@ namespace Screens
         /// </summary>
         private void UpdateBrandingLink()
         {
-            string name = BrandingSettings.GetValue("BRANDING_POWERED_BY_NAME");
-            string url = BrandingSettings.GetValue("BRANDING_POWERED_BY_URL");
+            string name = TradeHistory.BrandingManager.FindRuleText("BRANDING_POWERED_BY_NAME");
+            string url = TradeHistory.BrandingManager.FindRuleText("BRANDING_POWERED_BY_URL");
             if (!string.IsNullOrEmpty(name))
             {
                 workspaceTabStrip.brandingLink.Visible = true;
@@ -299,7 +299,7 @@ namespace Screens
 
         private void OnBrandingLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            var labelSender = (ThemedLinkLabel)sender;
+            var labelSender = (AdvancedLink)sender;
             // If no URL was set, the label has no links and a click does nothing.
             if (labelSender.Links.Count > 0)
             {
@@ -368,18 +368,18 @@ namespace Screens
             }
         }
 
-        private void OnSelectedTabChanged(TabChangedEventArgs e)
+        private void OnSelectedTabChanged(AdvancedControls.TabItemPair e)
         {
             // When the new tab has no workspace, or is already the current one, only the current
             // action gate is opened. Otherwise the workspace is switched.
-            var lastWorkspace = e.NewTab?.Tag as DockPanel;
+            var lastWorkspace = e.RightTab?.Tag as DockPanel;
 
 
 
             if (lastWorkspace == null ||
                 workspaceManager.CurrentWorkspace == lastWorkspace)
             {
-                ActionGate gate = global::AppContext.ActionGates.GetCurrent();
+                ActionGate gate = Core2.AppContext.AppSession().ActionGates.GetCurrent();
                 if (gate != null)
                 {
                     gate.Open(string.Empty);
@@ -662,7 +662,7 @@ namespace Screens
         /// </summary>
         protected override void AutoSaveWorkspaces()
         {
-            Utils.Log(Localizer.GetString("workspace.autosave.start"), EventCategory.Workspace);
+            Utils.Log(Localizer.GetString("workspace.autosave.start"));
             try
             {
                 workspaceManager.CurrentWorkspaceFileSave(false);
@@ -671,7 +671,7 @@ namespace Screens
             {
                 Utils.Log(ex);
             }
-            Utils.Log(Localizer.GetString("workspace.autosave.finished"), EventCategory.Workspace);
+            Utils.Log(Localizer.GetString("workspace.autosave.finished"));
         }
 
     }

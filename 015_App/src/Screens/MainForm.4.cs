@@ -4,7 +4,6 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using Controls2;
 using Core2;
-using OffsetMode;
 using Resources;
 using RssManagement;
 using System;
@@ -43,20 +42,20 @@ namespace Screens
 				workspace = null;
 			}
 			List<MarginNotification> list = null;
-			if (global::AppContext.AccountData.DCache != null && global::AppContext.AccountData.DCache.MessageCache.Count > 0)
+			if (Core2.AppContext.AppSession().AccountData.DCache != null && Core2.AppContext.AppSession().AccountData.DCache.MessageCache.Count > 0)
 			{
 				// The queue is copied and cleared under its own lock, so notifications added by
 				// other threads are neither lost nor shown twice. Pop-ups are shown only after the
 				// lock is released.
-				lock (global::AppContext.AccountData.DCache.MessageCache)
+				lock (Core2.AppContext.AppSession().AccountData.DCache.MessageCache)
 				{
 					// Admin users have the queue cleared without seeing it, so their notifications
 					// are dropped rather than kept for later.
 					if (!Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_USERSADMIN"))
 					{
-						list = new List<MarginNotification>(global::AppContext.AccountData.DCache.MessageCache);
+						list = new List<MarginNotification>(Core2.AppContext.AppSession().AccountData.DCache.MessageCache);
 					}
-					global::AppContext.AccountData.DCache.MessageCache.Clear();
+					Core2.AppContext.AppSession().AccountData.DCache.MessageCache.Clear();
 				}
 				// When the handler flag is off, the copied notifications are discarded, because
 				// the queue has already been cleared.

@@ -20,6 +20,10 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 
 using DockPanel = TalnoNor.Workspaces.Workspace;
+using ReportMessage = App.Messages2.DetailMessage;
+using BrokerMessageInfo = OrderTypes.IpoEntry;
+using ExternalComponentManager = Trading.Plugins.ExternalComponentLoader;
+using PanelGroup = App.Panels.GridPanel;
 namespace Screens
 {
   [ScreenName("NewNetTrader")]
@@ -96,7 +100,7 @@ namespace Screens
     {
       // EvoCode starts only outside safe mode and only for accounts holding the script-builder
       // permission. Otherwise the call does nothing.
-      if (Utils.IsSafeMode || !global::AppContext.AccountData.HasPermission("FUNCTION_SCRIPT_BUILDER"))
+      if (Utils.IsSafeMode || !Core2.AppContext.AppSession().AccountData.HasPermission("FUNCTION_SCRIPT_BUILDER"))
         return;
       try
       {
@@ -279,7 +283,7 @@ namespace Screens
       MainForm.hotkeyPanel = (ApplicationPanelBase) null;
     }
 
-    private void OnReportMessage(Core2.DataCache sender, ReportMessage reportMessage)
+    private void OnReportMessage(DataCache sender, ReportMessage reportMessage)
     {
       if (reportMessage.GetAccount() == null)
         return;
@@ -303,11 +307,11 @@ namespace Screens
           SoundPlayer.Play("sound.modify");
         if (!reportMessage.IsTooltipRequired())
           return;
-        this.ShowTooltip((Resources.TooltipItem) new ReportMessageTooltip(reportMessage));
+        this.ShowTooltip((Resources.ITooltip) new ReportMessageTooltip(reportMessage));
       }
     }
 
-    public void ShowTooltip(Resources.TooltipItem tooltip)
+    public void ShowTooltip(Resources.ITooltip tooltip)
     {
       ReportMessageTooltip reportTooltip = tooltip as ReportMessageTooltip;
       bool flag1 = Core2.AppContext.AppSession().AccountData.HasPermission("TERMINAL_HTML");
@@ -316,7 +320,7 @@ namespace Screens
       bool flag2 = reportTooltip != null && reportTooltip.ReportMessage.GetStatus() == Instruments2.EventStatus.Triggered ? NotificationSettings.ShowEventDialogs : NotificationSettings.ShowReportDialogs;
       // The dialog branch reads reportTooltip.ReportMessage, so it expects a ToastrControl tooltip
       // to be a ReportMessageTooltip.
-      if (tooltip.TooltipType == Resources.ToastrKind.ToastrControl && flag2)
+      if (tooltip.TooltipType == Resources.TooltipType.ToastrControl && flag2)
       {
         AccessControl.Instance.ShowEventDialog(reportTooltip.ReportMessage, Core2.AppContext.AppSession().GetCurrentAccount(), Core2.AppContext.AppSession().AccountData.DCache);
       }
@@ -329,13 +333,13 @@ namespace Screens
         {
           if (reportTooltip.ReportMessage.GetOrigin() == MessageOrigin.Default && this.notificationHost != null)
           {
-            this.notificationHost.AddTooltip(tooltip);
+            this.notificationHost.EnqueueTooltip(tooltip);
             return;
           }
           Tooltiper.Instance.Enqueue(tooltip);
           return;
         }
-        this.notificationHost.AddTooltip(tooltip);
+        this.notificationHost.EnqueueTooltip(tooltip);
       }
     }
 
@@ -343,19 +347,19 @@ namespace Screens
     /// Before start-up the info is buffered in a list created on first use. After start-up, null
     /// info or a missing notification host drops it.
     /// </summary>
-    public void QueueMessageInfo(Instruments2.BrokerMessageInfo messageInfo)
+    public void QueueMessageInfo(BrokerMessageInfo messageInfo)
     {
       if (!this.isStarted)
       {
         if (this.pendingMessageInfos == null)
-          this.pendingMessageInfos = new List<Instruments2.BrokerMessageInfo>();
+          this.pendingMessageInfos = new List<BrokerMessageInfo>();
         this.pendingMessageInfos.Add(messageInfo);
       }
       else
       {
         if (this.notificationHost == null || messageInfo == null)
           return;
-        if (messageInfo.ShowPopup)
+        if (messageInfo.IsPopup)
         {
           // The popup is shown on the notification host's thread. The store is updated on the
           // calling thread whether or not a popup is shown.
@@ -410,15 +414,15 @@ namespace Screens
 
     private void ShowEventNotice(OrderNotice.NoticeParameters parameters)
     {
-      Resources.OrderTooltip orderTooltip = new Resources.OrderTooltip(parameters.Title, parameters.Text, !parameters.IsHighlighted ? Resources.ToastrKind.ToastrOrderSelected : Resources.ToastrKind.ToastrOrderSelectedOrange);
+      Resources.OrderTooltip orderTooltip = new Resources.OrderTooltip(parameters.Title, parameters.Text, !parameters.IsHighlighted ? Resources.TooltipType.ToastrOrderSelected : Resources.TooltipType.ToastrOrderSelectedOrange);
       orderTooltip.Parameters = parameters;
-      this.ShowTooltip((Resources.TooltipItem) orderTooltip);
+      this.ShowTooltip((Resources.ITooltip) orderTooltip);
     }
 
     private void ShowProductsError(string errorText)
     {
-      SimpleTooltip tooltip = new SimpleTooltip("Products", errorText, Resources.ToastrKind.ToastrErrors, (Action) null);
-      this.ShowTooltip((Resources.TooltipItem) tooltip);
+      SimpleTooltip tooltip = new SimpleTooltip("Products", errorText, Resources.TooltipType.ToastrErrors, (Action) null);
+      this.ShowTooltip((Resources.ITooltip) tooltip);
     }
 
     private void ShowDealMessage(ReportMessage message)
@@ -426,7 +430,7 @@ namespace Screens
       MainForm.DealMessageContext context = new MainForm.DealMessageContext();
       context.form = this;
       context.dealTicket = new ReportMessageTooltip(message);
-      this.ShowTooltip((Resources.TooltipItem) context.dealTicket);
+      this.ShowTooltip((Resources.ITooltip) context.dealTicket);
       // Code 10 also opens the deal ticket. It is posted, so it runs after the notice has been
       // queued.
       if (message.Code != 10)
@@ -497,7 +501,7 @@ namespace Screens
         if (menuContext.group != null)
         {
           List<IExternalComponentInMainMenu> list2 = list.Where<IExternalComponentInMainMenu>(new Func<IExternalComponentInMainMenu, bool>(menuContext.IsMatchingMenuItem)).ToList<IExternalComponentInMainMenu>();
-          foreach (KeyValuePair<ToolStripMenuItem, bool> keyValuePair in ExternalComponentManager.Instance.CreateMenuItems(list2))
+          foreach (KeyValuePair<ToolStripMenuItem, bool> keyValuePair in ExternalComponentManager.Instance.BuildMenuItemsFor(list2))
           {
             ToolStripMenuItem key = keyValuePair.Key;
             string keyString = key.ToString();
@@ -510,36 +514,37 @@ namespace Screens
             else
             {
               IExternalComponentInMainMenu component = (IExternalComponentInMainMenu) key.Tag;
-              string name = ExternalComponentManager.Instance.GetDisplayName(component);
-              string toolTipText = ExternalComponentManager.Instance.GetToolTip(component);
-              RibbonCommand command = new RibbonCommand(keyString, ExternalComponentManager.Instance.GetImageKey((ToolStripItem) key), "", menuContext.group.Id, (string) null, (string) null, (string) null, name, toolTipText, 0, keyString);
+              string name = ExternalComponentManager.Instance.GetMenuPicture(component);
+              string toolTipText = ExternalComponentManager.Instance.GetHoverPicture(component);
+              RibbonCommand command = new RibbonCommand(keyString, ExternalComponentManager.Instance.GetMenuItemKey(key), "", menuContext.group.Id, (string) null, (string) null, (string) null, name, toolTipText, 0, keyString);
               command.Enabled = !keyValuePair.Value;
               command.IsVisible = Core2.FeatureToggles.IsExternalComponentsEnabled();
               menuContext.group.Commands.Add(command);
               key.Tag = (object) command;
               GroupedMenuStrip.LocalizeItem((ToolStripItem) key);
-              // The insertion index comes from the first command that reports a placement. Before
-              // or BeforeAndAfter inserts at that command, After inserts just past it, and Unknown
-              // stops the search. With no match, or an index past the end, the item is appended.
-              // For example, After on the last of 5 items gives 5, which appends.
+              // The insertion index comes from the first command that reports a slot. Start or
+              // BeforeTransfer inserts at that command, AfterTransfer inserts just past it, Default
+              // stops the search and Other goes on. With no match, or an index past the end, the
+              // item is appended. For example, AfterTransfer on the last of 5 items gives 5, which
+              // appends.
               int num = -1;
               for (int index1 = 0; index1 < toolStripMenuItem.DropDownItems.Count; ++index1)
               {
                 RibbonCommand tag2 = toolStripMenuItem.DropDownItems[index1].Tag as RibbonCommand;
                 if (tag2 != null)
                 {
-                  ExternalComponentManager.MenuPlacement placement = ExternalComponentManager.Instance.GetPlacement(component, tag2);
-                  if (placement == ExternalComponentManager.MenuPlacement.Before || placement == ExternalComponentManager.MenuPlacement.BeforeAndAfter)
+                  ExternalComponentManager.MainMenuSlot placement = ExternalComponentManager.Instance.GetMenuSlot(component, tag2);
+                  if (placement == ExternalComponentManager.MainMenuSlot.BeforeTransfer || placement == ExternalComponentManager.MainMenuSlot.Start)
                   {
                     num = index1;
                     break;
                   }
-                  if (placement == ExternalComponentManager.MenuPlacement.After)
+                  if (placement == ExternalComponentManager.MainMenuSlot.AfterTransfer)
                   {
                     num = index1 + 1;
                     break;
                   }
-                  if (placement == ExternalComponentManager.MenuPlacement.Unknown)
+                  if (placement == ExternalComponentManager.MainMenuSlot.Default)
                     break;
                 }
               }
@@ -566,13 +571,13 @@ namespace Screens
           }
           MenuGroup pluginsGroup = new MenuGroup(pluginsMenuItemTagName);
           bool flag = false;
-          foreach (KeyValuePair<ToolStripMenuItem, bool> keyValuePair in ExternalComponentManager.Instance.GetPanelMenuItems())
+          foreach (KeyValuePair<ToolStripMenuItem, bool> keyValuePair in ExternalComponentManager.Instance.BuildMainMenuItems())
           {
             // If any panel item is flagged, the whole group is disabled, matching how each
             // command's Enabled is the inverse of its flag.
             if (keyValuePair.Value)
               flag = true;
-            RibbonCommand command = new RibbonCommand("ENVIROMENT_PROPANELS", ExternalComponentManager.Instance.GetImageKey((ToolStripItem) keyValuePair.Key), "", "", (string) null, (string) null, (string) null, 0, keyValuePair.Key.ToString());
+            RibbonCommand command = new RibbonCommand("ENVIROMENT_PROPANELS", ExternalComponentManager.Instance.GetMenuItemKey(keyValuePair.Key), "", "", (string) null, (string) null, (string) null, 0, keyValuePair.Key.ToString());
             command.Enabled = !keyValuePair.Value;
             pluginsGroup.Commands.Add(command);
             command.IsVisible = Core2.FeatureToggles.IsExternalComponentsEnabled();
@@ -609,7 +614,7 @@ namespace Screens
         }
         foreach (ToolStripItem toStrip in toolStripItemList)
           actionStrip.Items.Remove(toStrip);
-        foreach (KeyValuePair<ToolStripMenuItem, bool> keyValuePair in ExternalComponentManager.Instance.CreateMenuItems(list.Where<IExternalComponentInMainMenu>((Func<IExternalComponentInMainMenu, bool>) (x => x.MainMenuItem == MainMenuItem.Account)).ToList<IExternalComponentInMainMenu>()))
+        foreach (KeyValuePair<ToolStripMenuItem, bool> keyValuePair in ExternalComponentManager.Instance.BuildMenuItemsFor(list.Where<IExternalComponentInMainMenu>((Func<IExternalComponentInMainMenu, bool>) (x => x.MainMenuItem == MainMenuItem.Account)).ToList<IExternalComponentInMainMenu>()))
         {
           ToolStripMenuItem key = keyValuePair.Key;
           string keyString = key.ToString();
@@ -620,9 +625,9 @@ namespace Screens
           else
           {
             IExternalComponentInMainMenu tag = (IExternalComponentInMainMenu) key.Tag;
-            string name = ExternalComponentManager.Instance.GetDisplayName(tag);
-            string toolTipText = ExternalComponentManager.Instance.GetToolTip(tag);
-            RibbonCommand command = new RibbonCommand(keyString, ExternalComponentManager.Instance.GetImageKey((ToolStripItem) key), "", "Account", (string) null, (string) null, (string) null, name, toolTipText, 0, keyString);
+            string name = ExternalComponentManager.Instance.GetMenuPicture(tag);
+            string toolTipText = ExternalComponentManager.Instance.GetHoverPicture(tag);
+            RibbonCommand command = new RibbonCommand(keyString, ExternalComponentManager.Instance.GetMenuItemKey(key), "", "Account", (string) null, (string) null, (string) null, name, toolTipText, 0, keyString);
             command.Enabled = !keyValuePair.Value;
             command.IsVisible = Core2.FeatureToggles.IsExternalComponentsEnabled();
             key.Tag = (object) command;
@@ -633,18 +638,18 @@ namespace Screens
               RibbonCommand tag1 = actionStrip.Items[index].Tag as RibbonCommand;
               if (tag1 != null)
               {
-                ExternalComponentManager.MenuPlacement placement = ExternalComponentManager.Instance.GetPlacement(tag, tag1);
-                if (placement == ExternalComponentManager.MenuPlacement.Before || placement == ExternalComponentManager.MenuPlacement.BeforeAndAfter)
+                ExternalComponentManager.MainMenuSlot placement = ExternalComponentManager.Instance.GetMenuSlot(tag, tag1);
+                if (placement == ExternalComponentManager.MainMenuSlot.BeforeTransfer || placement == ExternalComponentManager.MainMenuSlot.Start)
                 {
                   num = index;
                   break;
                 }
-                if (placement == ExternalComponentManager.MenuPlacement.After)
+                if (placement == ExternalComponentManager.MainMenuSlot.AfterTransfer)
                 {
                   num = index + 1;
                   break;
                 }
-                if (placement == ExternalComponentManager.MenuPlacement.Unknown)
+                if (placement == ExternalComponentManager.MainMenuSlot.Default)
                   break;
               }
             }
@@ -703,7 +708,7 @@ namespace Screens
       List<AdvancedChartPanel2> chartPanels = new List<AdvancedChartPanel2>();
       chartPanels.AddRange((IEnumerable<AdvancedChartPanel2>) Application2.DockManager.GetPanels<AdvancedChartPanel2>());
       chartPanels.AddRange(Application2.DockManager.GetPanels<GridPanel>().SelectMany<GridPanel, ApplicationPanelBase>((Func<GridPanel, IEnumerable<ApplicationPanelBase>>) (g => g.ChildPanels)).OfType<AdvancedChartPanel2>());
-      chartPanels.AddRange(Application2.DockManager.GetPanels<PanelGroup>().SelectMany<PanelGroup, ApplicationPanelBase>((Func<PanelGroup, IEnumerable<ApplicationPanelBase>>) (a => a.Panels)).OfType<AdvancedChartPanel2>());
+      chartPanels.AddRange(Application2.DockManager.GetPanels<PanelGroup>().SelectMany<PanelGroup, ApplicationPanelBase>((Func<PanelGroup, IEnumerable<ApplicationPanelBase>>) (a => a.ChildPanels)).OfType<AdvancedChartPanel2>());
       return chartPanels;
     }
 

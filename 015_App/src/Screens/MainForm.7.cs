@@ -16,7 +16,7 @@ namespace Screens {
     public partial class MainForm : MainFormBase {
         private IContainer components;
         private ToolStripContainer toolStripContainer;
-        private Controls2.BottomWindowPanel bottomWindowPanel;
+        private AdvancedPanel bottomWindowPanel;
         private NotifyIcon notifyIcon;
         private OrderEntry2.SidebarControl sidebarControl;
 
@@ -34,7 +34,7 @@ namespace Screens {
         private void InitializeComponent() {
             this.components = new System.ComponentModel.Container();
             this.toolStripContainer = new System.Windows.Forms.ToolStripContainer();
-            this.bottomWindowPanel = new Controls2.BottomWindowPanel();
+            this.bottomWindowPanel = new AdvancedPanel();
             this.notifyIcon = new System.Windows.Forms.NotifyIcon(this.components);
             this.sidebarControl = new OrderEntry2.SidebarControl();
             this.toolStripContainer.ContentPanel.SuspendLayout();
@@ -244,7 +244,7 @@ namespace Screens {
             }
         }
 
-        private async Task ApplyStaticPropertiesAsync(List<PropertyItem> properties) {
+        private async Task LoadStaticPropertiesAsync(System.Collections.ArrayList properties) {
             PropertyItem colorScheme = PropertyItem.Find(properties, "property.colorScheme");
             if (colorScheme == null || colorScheme.GetValue() == null) {
                 return;

@@ -15,7 +15,6 @@ using Connection;
 using Controls2;
 using GeneralSettings;
 using Instruments2;
-using OffsetMode;
 using OrderEntry2;
 using Parties;
 using Pricing;
@@ -23,6 +22,8 @@ using ProjectWizard;
 using Resources;
 using Telemetry;
 using LorbeVik.Cache.Instruments;
+using RoundingSetting = Charting.CheckedValue;
+using ExpiryValue = Charting.OrderExpiry;
 
 namespace Screens
 {
@@ -101,40 +102,40 @@ namespace Screens
 					{
 						// Each threshold setting carries both an on/off flag and a limit, and a
 						// present key always sets both together.
-						Utils.warnIfTodayVolumeExeed = ((RoundingSetting)i.GetValue()).Enabled;
-						Utils.todayVolumeExceed = ((RoundingSetting)i.GetValue()).Value;
+						Utils.warnIfTodayVolumeExeed = ((RoundingSetting)i.GetValue()).IsChecked;
+						Utils.todayVolumeExceed = ((RoundingSetting)i.GetValue()).Amount;
 					}
 					i = PropertyItem.Find(properties, "general.WarnIfOrderQtyExceed");
 					if (i != null)
 					{
-						Utils.warnIfOrderQtyExceed = ((RoundingSetting)i.GetValue()).Enabled;
-						Utils.orderQtyExceed = ((RoundingSetting)i.GetValue()).Value;
+						Utils.warnIfOrderQtyExceed = ((RoundingSetting)i.GetValue()).IsChecked;
+						Utils.orderQtyExceed = ((RoundingSetting)i.GetValue()).Amount;
 					}
 					i = PropertyItem.Find(properties, "general.WarnIfOrderCapitalExceed");
 					if (i != null)
 					{
-						Utils.warnIfOrderCapitalExceed = ((RoundingSetting)i.GetValue()).Enabled;
-						Utils.orderCapitalExceed = ((RoundingSetting)i.GetValue()).Value;
+						Utils.warnIfOrderCapitalExceed = ((RoundingSetting)i.GetValue()).IsChecked;
+						Utils.orderCapitalExceed = ((RoundingSetting)i.GetValue()).Amount;
 					}
 					i = PropertyItem.Find(properties, "general.WarnIfTodayGrossLess");
 					if (i != null)
 					{
-						Utils.warnIfTodayGrossLess = ((RoundingSetting)i.GetValue()).Enabled;
-						Utils.todayGrossLess = ((RoundingSetting)i.GetValue()).Value;
+						Utils.warnIfTodayGrossLess = ((RoundingSetting)i.GetValue()).IsChecked;
+						Utils.todayGrossLess = ((RoundingSetting)i.GetValue()).Amount;
 					}
 					i = PropertyItem.Find(properties, "general.WarnIfAvailibleFundsLess");
 					if (i != null)
 					{
-						Utils.warnIfAvailibleFundsLess = ((RoundingSetting)i.GetValue()).Enabled;
-						Utils.availibleFundsLess = ((RoundingSetting)i.GetValue()).Value;
+						Utils.warnIfAvailibleFundsLess = ((RoundingSetting)i.GetValue()).IsChecked;
+						Utils.availibleFundsLess = ((RoundingSetting)i.GetValue()).Amount;
 					}
 					i = PropertyItem.Find(properties, "property.general.WarnIfManualPriceDifferFromMarketPrice");
 					if (i != null)
 					{
-						Utils.warnIfManualPriceDifferFromMarketPrice = ((RoundingSetting)i.GetValue()).Enabled;
+						Utils.warnIfManualPriceDifferFromMarketPrice = ((RoundingSetting)i.GetValue()).IsChecked;
 						// The limit is widened to double because permissibleManualPriceDeviation
 						// is a double.
-						Utils.permissibleManualPriceDeviation = (double)((RoundingSetting)i.GetValue()).Value;
+						Utils.permissibleManualPriceDeviation = (double)((RoundingSetting)i.GetValue()).Amount;
 					}
 					OrderTicketSettings.Load(properties);
 					Utils.overnightMargin_Notification = (bool)PropertyItem.GetPropertyValue(properties, "general.OvernightMarginNotificationMessage", Utils.overnightMargin_Notification);
@@ -215,20 +216,20 @@ namespace Screens
 					ExpiryValue timeInForceWrapper = PropertyItem.GetPropertyValue(properties, "TIF") as ExpiryValue;
 					if (timeInForceWrapper != null)
 					{
-						Utils.tif_Limit = timeInForceWrapper.TimeInForce;
-						Utils.months56_Limit = ((timeInForceWrapper.TimeStamp < dateTime) ? dateTime : timeInForceWrapper.TimeStamp);
+						Utils.tif_Limit = timeInForceWrapper.timeInForce;
+						Utils.months56_Limit = ((timeInForceWrapper.expiresAt < dateTime) ? dateTime : timeInForceWrapper.expiresAt);
 					}
 					timeInForceWrapper = PropertyItem.GetPropertyValue(properties, "property.TIF_Limit_And_Stop_Limit") as ExpiryValue;
 					if (timeInForceWrapper != null)
 					{
-						Utils.tif_StopLimit = timeInForceWrapper.TimeInForce;
-						Utils.months56_StopLimit = ((timeInForceWrapper.TimeStamp < dateTime) ? dateTime : timeInForceWrapper.TimeStamp);
+						Utils.tif_StopLimit = timeInForceWrapper.timeInForce;
+						Utils.months56_StopLimit = ((timeInForceWrapper.expiresAt < dateTime) ? dateTime : timeInForceWrapper.expiresAt);
 					}
 					timeInForceWrapper = PropertyItem.GetPropertyValue(properties, "property.TIF_Stop") as ExpiryValue;
 					if (timeInForceWrapper != null)
 					{
-						Utils.tif_Stop = timeInForceWrapper.TimeInForce;
-						Utils.months56_Stop = ((timeInForceWrapper.TimeStamp < dateTime) ? dateTime : timeInForceWrapper.TimeStamp);
+						Utils.tif_Stop = timeInForceWrapper.timeInForce;
+						Utils.months56_Stop = ((timeInForceWrapper.expiresAt < dateTime) ? dateTime : timeInForceWrapper.expiresAt);
 					}
 					Utils.DefaultProductType = (ProductType)PropertyItem.GetPropertyValue(properties, "property.DefaultProductType", Utils.isMarginTrading ? ProductType.Margin : ProductType.Spot);
 					Utils.DefaultOvernightExecution = (bool)PropertyItem.GetPropertyValue(properties, "property.DefaultOvernightExecution", Utils.DefaultOvernightExecution);
@@ -282,7 +283,7 @@ namespace Screens
 					// is called only when the saved language differs from the current one.
 					bool canChangeLanguage = !isWOS || (isWOS && !Utils.isWOSOnline());
 					i = PropertyItem.Find(properties, "Language");
-					if (canChangeLanguage && i != null && i.GetValue() != null && Localizer.CurrentLanguage() != i.GetValue().ToString())
+					if (canChangeLanguage && i != null && i.GetValue() != null && Localizer.CurrentLanguage != i.GetValue().ToString())
 					{
 						ApplyLanguage(i.GetValue().ToString());
 					}
@@ -299,7 +300,7 @@ namespace Screens
 					{
 						AdminPanelVisible = (bool)i.GetValue();
 					}
-					Bindings2.CacheBridge.LoadSettings(properties);
+					ControlLayout.SessionInactivityMonitor.ApplyInactivityProperties(properties);
 					// The lock is toggled through the action dispatcher, not set directly, and
 					// only when the saved state differs from the current one. With the key missing
 					// the values compare equal and nothing runs.
@@ -426,7 +427,7 @@ namespace Screens
 				try
 				{
 					Utils.saveloadOffline = (bool)PropertyItem.GetPropertyValue(properties, "property.saveloadOffline", Utils.saveloadOffline);
-					session.AccountData.AccountGroups().Load((string)PropertyItem.GetPropertyValue(properties, "property.general.accountgroups", session.AccountData.AccountGroups().Serialize()));
+					session.AccountData.AccountGroups.LoadSettings((string)PropertyItem.GetPropertyValue(properties, "property.general.accountgroups", session.AccountData.AccountGroups.SaveSettings()));
 				}
 				catch (Exception)
 				{

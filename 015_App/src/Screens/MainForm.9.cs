@@ -30,7 +30,7 @@ namespace Screens
 		/// Async void: callers cannot await it, so progress is reported only through
 		/// startupListener.
 		/// </summary>
-		private async void StartSession()
+		internal async void StartSession()
 		{
 			// Captured before the finally block sets isInitialized, so listeners can tell a first
 			// start from a restart.

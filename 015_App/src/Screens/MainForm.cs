@@ -17,15 +17,14 @@ using com.TalnoNor.Trading.util;
 using Controls2;
 using Instruments2;
 using Integration;
-using Messaging;
 using Microsoft.Win32;
 using OrderEntry2;
 using Resources;
 using RssManagement;
 using Security;
-using Tools;
 using TradingServices;
 using DockPanel = TalnoNor.Workspaces.Workspace;
+using ReportMessage = App.Messages2.DetailMessage;
 namespace Screens
 {
 	[ScreenName("NewNetTrader")]
@@ -75,7 +74,7 @@ namespace Screens
 			// The stored flag is ANDed with the account permission, so once the user-admin
 			// function is disabled the flag stays false even after the permission returns, until
 			// the property is set again.
-			adminPanelVisible = !Core2.AppContext.AppSession().AccountData.IsFunctionDisabled("FUNCTION_USERSADMIN") && adminPanelVisible;
+			adminPanelVisible = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN") && adminPanelVisible;
 			if (adminPanel != null)
 			{
 				adminPanel.Visible = adminPanelVisible;
@@ -187,14 +186,14 @@ namespace Screens
 			CloseOnEscape = false;
 			Closing += OnMainFormClosing;
 			BuildTabStrip();
-			session.AccountData.GetMessageQueue().Subscribe(QueueMessageInfo);
-			session.AccountData.SetReportMessageHandler(OnReportMessage);
+			session.AccountData.Manager.MessageInfoReceived += QueueMessageInfo;
+			session.AccountData.Manager.ReportReceived += OnReportMessage;
 			base.AllowDrop = true;
 			SystemEvents.DisplaySettingsChanged += OnDisplaySettingsChanged;
 			CreateStartupScreen();
 			session.AccountData.SetEventNoticeHandler(ShowEventNotice);
 			session.AccountData.SetProductsErrorHandler(ShowProductsError);
-			session.AccountData.SetDealMessageHandler(ShowDealMessage);
+			session.AccountData.Manager.MessageReceived += ShowDealMessage;
 			session.AccountData.SetLayoutRefreshHandler(RefreshLayoutAsync);
 			session.AccountData.SetMessageBoxHandler(ShowMessageBox);
 			session.GetLoginManager().SetLogoutHandler(OnLogout);
@@ -225,7 +224,7 @@ namespace Screens
 			{
 				initializing = true;
 				new AccessControl(session);
-				Core2.AppContext.AppSession().AccountData.AddLoginCompletedHandler(OnLoginCompleted);
+				Core2.AppContext.AppSession().AccountData.Manager.Connected += OnLoginCompleted;
 				// Set before the remaining steps, so an exception later still leaves the form
 				// marked as initialized.
 				initialized = true;
@@ -241,7 +240,7 @@ namespace Screens
 				}
 				// Caption layout depends on the menu strip and toolbar built just above, so these
 				// calls must follow them.
-				ArrangeCaptionControls(mainMenu, captionPanel, null, toolbar);
+				RegisterCaptionHandlers(mainMenu, captionPanel, null, toolbar);
 				ResizeCaptionControls();
 				ThemeChanged();
 				StartTimers();
@@ -265,7 +264,7 @@ namespace Screens
 				XmlNode xmlNode3 = SettingsXml.GetNode("NewStatusBar");
 				if (statusBar != null)
 				{
-					statusBar.Settings = xmlNode3 as XmlElement;
+					statusBar.XmlState = xmlNode3 as XmlElement;
 				}
 				XmlNode xmlNode4 = SettingsXml.GetNode("AccoutDetailsWidget");
 				if (accountDetailsWidget != null)
@@ -293,8 +292,8 @@ namespace Screens
 				Icon = Localizer.GetIcon("resources.Icon.ico");
 				trayIcon.Icon = Localizer.GetIcon("resources.Icon.ico");
 				trayIcon.BalloonTipIcon = ToolTipIcon.Info;
-				trayIcon.BalloonTipText = AppTitles.GetProductName();
-				trayIcon.Text = Localizer.GetString("general.statusbar.clickToRestore") + " " + AppTitles.GetProductName();
+				trayIcon.BalloonTipText = Charting.ActiveTradeManager.GetProductName();
+				trayIcon.Text = Localizer.GetString("general.statusbar.clickToRestore") + " " + Charting.ActiveTradeManager.GetProductName();
 				UpdateTitle();
 				Core2.AppContext.AppSession().AccountData.GetModuleLoader().AddModuleLoadedHandler(OnModuleLoaded);
 				Core2.AppContext.AppSession().AccountData.GetModuleLoader().AddModuleReloadedHandler(OnModuleLoaded);
@@ -314,8 +313,8 @@ namespace Screens
 			}
 			catch (Exception exc)
 			{
-				Utils.Report("NewNetTrader", "Initialize", EventCategory.Error);
-				Utils.Report(exc);
+				Utils.LogError("NewNetTrader", "Initialize");
+				Utils.LogException(exc);
 				AdvancedMessageBox.ShowErrorDialog("NewNetTrader::Initilize::" + exc.Message, null);
 			}
 			finally
@@ -396,7 +395,7 @@ namespace Screens
 			catch
 			{
 			}
-			LoadPropertiesAsync(arrayList);
+			LoadLanguageAsync(arrayList);
 		}
 
 		public void SetLocale(string name)
@@ -421,7 +420,7 @@ namespace Screens
 			// of running it now.
 			if (dockManager.IsLoaded)
 			{
-				RunAsync();
+				StartSession();
 			}
 			else
 			{
@@ -432,7 +431,7 @@ namespace Screens
 			{
 				// The login check runs on a worker thread; the hidden-start branch showing all
 				// forms is reached only when no check is needed.
-				Task.Run(CheckLoginAsync);
+				Task.Run(SetupCertificatesAsync);
 			}
 			else if (StartupMode.IsHiddenStart())
 			{
@@ -515,13 +514,13 @@ namespace Screens
 			base.Reinitialize();
 			connectionIndicator?.Reset();
 			statusBar.Clear();
-			statusBar.ShowMessage("dealTicket.messages.connectedSuccessfullyMessage");
+			statusBar.ShowSystemTooltip("dealTicket.messages.connectedSuccessfullyMessage");
 			adminPanel?.RefreshData();
 			Tooltiper.Instance.ClearQueue();
 			toolbar.Rebuild();
 			toolbar.Localize();
 			accountDetailsWidget?.RefreshAll();
-			Charting.ChartSettings.VolumeBarsDisabled = Core2.AppContext.AppSession().AccountData.IsFunctionDisabled("FUNCTION_CHART_VOLUME_BARS");
+			Charting.ChartSettings.VolumeBarsDisabled = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
 			ResizeCaptionControls();
 			ReinitializeModules();
 			// The basket is fetched a second time for the reload; when it is null no reload
@@ -566,7 +565,7 @@ namespace Screens
 		/// Subscribers are notified first, then the dock panels and the RSS panel repopulate from
 		/// the new cache.
 		/// </summary>
-		private void OnDataCacheUpdated(Core2.DataCache dataCache)
+		private void OnDataCacheUpdated(DataCache dataCache)
 		{
 			if (RePopulate != null)
 			{

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using CacheBridge = ControlLayout.SessionInactivityMonitor;
+using LogoPictureBox = App.ConnectionSetup.ClickThroughPictureBox;
+using PanelWithBorder = AdvancedControls.AdvancedPanel;
 
 namespace Screens
 {
@@ -14,7 +17,7 @@ namespace Screens
     /// <summary>
     /// Summary for MainForm.
     /// </summary>
-    public class MainFormBase : App.Windows.AdvancedMainForm, Resources.IPropertyProvider, Resources.ITradeCustomizationProvider
+    public class MainFormBase : App.Windows.AdvancedMainForm, Resources.IPropertyProvider
     {
         #region Constructor & Destructor
 
@@ -27,26 +30,26 @@ namespace Screens
 
             buttonMaximizeRestore = maximizeButton;
 
-            cacheBridge = new Bindings2.CacheBridge(this);
-            Core2.AppContext.AppSession().ClientSizeChanged += new System.EventHandler(cacheBridge.ClientSizeSync);
-            Core2.AppContext.AppSession().AccountData.OnLoaded += new System.EventHandler(multiDataCache_OnLoaded);
-            Core2.AppContext.AppSession().AccountData.OnIsAllowedChanged += new Resources.RefreshHandler(multiDataCache_OnIsAllowedChanged);
+            cacheBridge = new CacheBridge(this);
+            Core2.AppContext.AppSession().ClientSizeChanged += new System.EventHandler(cacheBridge.OnActivity);
+            Core2.AppContext.AppSession().AccountData.Manager.Connected += new System.EventHandler(multiDataCache_OnLoaded);
+            Core2.AppContext.AppSession().AccountData.OnIsAllowedChanged += new RefreshHandler(multiDataCache_OnIsAllowedChanged);
         }
 
         protected virtual void multiDataCache_OnLoaded(object sender, EventArgs e)
         {
-            cacheBridge?.StartAlertProcessing();
-            cacheBridge?.StartCertCheckProcessing(null);
+            CacheBridge.LastCheckTime = DateTime.UtcNow;
+            cacheBridge?.LoadTimeoutFromBranding(null);
         }
 
         protected virtual void multiDataCache_OnIsAllowedChanged()
         {
-            cacheBridge?.StartCertCheckProcessing(null);
+            cacheBridge?.LoadTimeoutFromBranding(null);
         }
 
         private void InitializeCaptionPanel()
         {
-            Connection.TradingAccount account = Core2.AppContext.AppSession().CachedInfo().accountsCollection.Count > 0 ? Core2.AppContext.AppSession().CachedInfo().accountsCollection[0] : null;
+            Connection.TradingAccount account = Core2.AppContext.AppSession().GetConnectionManager().Accounts.Count > 0 ? Core2.AppContext.AppSession().GetConnectionManager().Accounts[0] : null;
             
             this.connectionPanel = new OrderEntry2.ConnectionStatusBox(account);
             this.connectionPanel.ConnectionStatusChanged += new Action<OrderEntry2.ConnectionStatusBox.ConnectionState>(OnConnectionStatusChanged);
@@ -113,9 +116,9 @@ namespace Screens
 
         protected virtual void AsyncTimer(object sender)
         {
-            if (cacheBridge.timespan != new TimeSpan())
+            if (CacheBridge.SessionTimeout != new TimeSpan())
             {
-                cacheBridge.Processing();
+                cacheBridge.CheckInactivity();
             }
         }
 
@@ -143,7 +146,7 @@ namespace Screens
             }
             catch (Exception error)
             {
-                com.TalnoNor.Trading.util.Utils.ProcessError(error);
+                com.TalnoNor.Trading.util.Utils.LogException(error);
             }
             finally
             {
@@ -164,7 +167,7 @@ namespace Screens
         /// </summary>
         protected virtual void AutoSaveProgramIni()
         {
-            com.TalnoNor.Trading.util.Utils.ProcessError(Resources.Localizer.GetString("programini.autosave.start"), RssManagement.EventCategory.Information);
+            com.TalnoNor.Trading.util.Utils.Log(Resources.Localizer.GetString("programini.autosave.start"));
             
             bool lockTaken = false;
             try
@@ -174,14 +177,14 @@ namespace Screens
             }
             catch(System.Exception ex)
             {
-                com.TalnoNor.Trading.util.Utils.ProcessError(ex);
+                com.TalnoNor.Trading.util.Utils.LogException(ex);
             }
             finally
             {
                 if (lockTaken)
                     System.Threading.Monitor.Exit(syncRoot);
             }
-            com.TalnoNor.Trading.util.Utils.ProcessError(Resources.Localizer.GetString("programini.autosave.finished"), RssManagement.EventCategory.Information);
+            com.TalnoNor.Trading.util.Utils.Log(Resources.Localizer.GetString("programini.autosave.finished"));
         }
 
         public virtual bool Save(bool show)
@@ -219,10 +222,10 @@ namespace Screens
                 GuiTick1();
         }
 
-        public event Resources.RefreshHandler Backgr6Tick;
-        public event Resources.RefreshHandler BackgrTick;
-        public event Resources.RefreshHandler GuiTick1;
-        public event Resources.RefreshHandler GuiTick6;
+        public event RefreshHandler Backgr6Tick;
+        public event RefreshHandler BackgrTick;
+        public event RefreshHandler GuiTick1;
+        public event RefreshHandler GuiTick6;
 
         #endregion
 
@@ -236,10 +239,10 @@ namespace Screens
                 propertyList = Properties;
                 for (int i = 0; i < propertyList.Count; i++)
                 {
-                    Resources.PropertyItem property = propertyList[i] as Resources.PropertyItem;
+                    PropertyItem property = propertyList[i] as PropertyItem;
                     if (property != null)
                     {
-                        propsNode.AppendChild(Resources.SettingsXml.XmlDocumentProvider.ImportNode(property.GetXmlNode(), true));
+                        propsNode.AppendChild(Resources.SettingsXml.XmlDocumentProvider.ImportNode(property.ToXmlNode(), true));
                     }
                 }
                 return propsNode;
@@ -289,7 +292,7 @@ namespace Screens
                         if (node.Name != "property")
                             continue;
 
-                        Resources.PropertyItem property = new Resources.PropertyItem(node);
+                        PropertyItem property = new PropertyItem(node);
                         propertiesCollection.Add(property);
                     }
                     catch
@@ -340,7 +343,7 @@ namespace Screens
             if (menuStrip != null)
             {
                 menuStrip.UpdateItemsVisibility();
-                ToolStrips.ChartActionToolStrip.Initialize(menuStrip.Items);
+                ChartActionToolStrip.Initialize(menuStrip.Items);
                 menuStrip.Localize();
             }
         }
@@ -357,7 +360,7 @@ namespace Screens
             }
             else
             {
-                Core2.AppContext.AppSession().TTPackageDispose();
+                Core2.AppContext.AppSession().Shutdown();
                 base.Dispose();
             }
         }
@@ -516,9 +519,9 @@ namespace Screens
             Bitmap minimizeButtonImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.win_ctrls_min_default.png", false);
             minimizeButton.ApplyImages(minimizeButtonImage, Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.win_ctrls_min_hover.png", false), minimizeButtonImage, minimizeButtonImage, null, null, false); ;
 
-            var transparentBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.GetTransparentBrush();
-            var closeHoverBrush = Resources.BrushFactory.ToColor(colors.Window_HeaderCloseButtonHoverStateBackgroundColor);
-            var hoverBrush = Resources.BrushFactory.ToColor(colors.Window_HeaderButtonHoverStateBackgroundColor);
+            var transparentBrush = System.Drawing.Brushes.Transparent;
+            var closeHoverBrush = BrushFactory.ToColor(colors.Window_HeaderCloseButtonHoverStateBackgroundColor);
+            var hoverBrush = BrushFactory.ToColor(colors.Window_HeaderButtonHoverStateBackgroundColor);
             minimizeButton.ApplyCustomBackgroundStyle(transparentBrush, hoverBrush, transparentBrush, hoverBrush, null);
             maximizeButton.ApplyCustomBackgroundStyle(transparentBrush, hoverBrush, transparentBrush, hoverBrush, null);
             if (WindowState == FormWindowState.Maximized)
@@ -536,7 +539,7 @@ namespace Screens
             closeButton.ApplyImages(closeButtonImage, Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.win_ctrls_close_hover.png", false), closeButtonImage, closeButtonImage, null, null, false);
             closeButton.ApplyCustomBackgroundStyle(transparentBrush, closeHoverBrush, transparentBrush, closeHoverBrush, null);
             
-            this.captionPanel.AdavncedBorderStyle.LeftBorderColor = Core2.AppContext2.Current2().ThemeColors.Colors.MainFormBase_BorderSecription_OuterColor;
+            this.captionPanel.LeftBorder.OuterColor = Core2.AppContext2.Current2().ThemeColors.Colors.MainFormBase_BorderSecription_OuterColor;
             connectionPanel?.ThemeChanged();
             menuStrip?.ThemeChanged();
         }
@@ -669,16 +672,16 @@ namespace Screens
         /// </summary>
         private void InitializeComponent()
         {
-            this.centerHeaderPanel = new Controls2.PanelWithBorder();
-            this.rightHeaderPanel = new Controls2.PanelWithBorder();
-            this.actionsPanel = new Controls2.PanelWithBorder();
+            this.centerHeaderPanel = new PanelWithBorder();
+            this.rightHeaderPanel = new PanelWithBorder();
+            this.actionsPanel = new PanelWithBorder();
             this.minimizeButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.maximizeButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.closeButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
-            this.leftHeaderPanel = new Controls2.PanelWithBorder();
-            this.mainPanel = new Controls2.PanelWithBorder();
-            this.centerPanel = new Controls2.PanelWithBorder();
-            this.captionPanel = new Controls2.PanelWithBorder();
+            this.leftHeaderPanel = new PanelWithBorder();
+            this.mainPanel = new PanelWithBorder();
+            this.centerPanel = new PanelWithBorder();
+            this.captionPanel = new PanelWithBorder();
             this.leftLogoBox = new LogoPictureBox();
             this.rightLogoBox = new LogoPictureBox();
             this.rightHeaderPanel.SuspendLayout();
@@ -739,7 +742,7 @@ namespace Screens
             this.minimizeButton.ToolStripItemGroupIndex = -1;
             this.minimizeButton.ToolStripItemText = null;
             this.minimizeButton.Tooltip = null;
-            this.minimizeButton.TooltipDirection = Controls2.TooltipDirection2.Top;
+            this.minimizeButton.TooltipDirection = TooltipDirection2.Top;
             this.minimizeButton.MouseClick += new System.Windows.Forms.MouseEventHandler(this.OnMouseMinimizeButton);
             // 
             // maximizeButton
@@ -765,7 +768,7 @@ namespace Screens
             this.maximizeButton.ToolStripItemGroupIndex = -1;
             this.maximizeButton.ToolStripItemText = null;
             this.maximizeButton.Tooltip = null;
-            this.maximizeButton.TooltipDirection = Controls2.TooltipDirection2.Top;
+            this.maximizeButton.TooltipDirection = TooltipDirection2.Top;
             this.maximizeButton.MouseClick += new System.Windows.Forms.MouseEventHandler(this.OnMouseMaximizeButton);
             // 
             // closeButton
@@ -791,7 +794,7 @@ namespace Screens
             this.closeButton.ToolStripItemGroupIndex = -1;
             this.closeButton.ToolStripItemText = null;
             this.closeButton.Tooltip = null;
-            this.closeButton.TooltipDirection = Controls2.TooltipDirection2.Top;
+            this.closeButton.TooltipDirection = TooltipDirection2.Top;
             this.closeButton.MouseClick += new System.Windows.Forms.MouseEventHandler(this.OnMouseCloseButton);
             // 
             // headerLeftPanel
@@ -906,22 +909,22 @@ namespace Screens
         protected AccountLookup.GroupedMenuStrip menuStrip;
 
         // Panels area
-        protected Controls2.PanelWithBorder captionPanel;
-        private Controls2.PanelWithBorder leftHeaderPanel;
-        private Controls2.PanelWithBorder centerHeaderPanel;
-        private Controls2.PanelWithBorder rightHeaderPanel;
-        protected Controls2.PanelWithBorder centerPanel;
-        protected Controls2.PanelWithBorder mainPanel;
+        protected PanelWithBorder captionPanel;
+        private PanelWithBorder leftHeaderPanel;
+        private PanelWithBorder centerHeaderPanel;
+        private PanelWithBorder rightHeaderPanel;
+        protected PanelWithBorder centerPanel;
+        protected PanelWithBorder mainPanel;
         private LogoPictureBox leftLogoBox;
         private LogoPictureBox rightLogoBox;
 
         // Action Buttons Panel & Buttons
-        private Controls2.PanelWithBorder actionsPanel;
+        private PanelWithBorder actionsPanel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton minimizeButton;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton maximizeButton;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton closeButton;
 
-        private Bindings2.CacheBridge cacheBridge;
+        private CacheBridge cacheBridge;
         private Queue<char> keyBuffer;
         #endregion
         #endregion

@@ -21,7 +21,6 @@ using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.cache;
 using LorbeVik.Cache.Orders;
 using LorbeVik.Cache.Prices;
-using Order = Instruments2.Order;
 
 namespace Screens
 {

@@ -28,6 +28,8 @@ using RssManagement;
 using TableAlerts;
 using TableItems;
 using TableRow = QuickTableControls.TableRow;
+using ColumnDefinition = QuickTableControls.QuickTableColumn;
+using Alert = OrderTypes.Alert;
 using ApplicationHost = Charting.UserSession;
 
 namespace Screens
@@ -474,23 +476,23 @@ namespace Screens
 				// Each alert is sorted into exactly one bucket. If several alerts are flagged
 				// IsFilter or IsSecondaryFilter, the later one in the collection replaces the
 				// earlier one.
-				for (int i = 0; i < dataGrid.AlertsCollection.GetCount(); i++)
+				for (int i = 0; i < dataGrid.AlertSettings.GetAlertCount(); i++)
 				{
-					if (dataGrid.AlertsCollection.GetAt(i).IsFilter)
+					if (dataGrid.AlertSettings.GetAlert(i).IsFilter)
 					{
-						primaryAlert = (Alert)dataGrid.AlertsCollection.GetAt(i).Clone();
+						primaryAlert = (Alert)dataGrid.AlertSettings.GetAlert(i).Clone();
 					}
-					else if (dataGrid.AlertsCollection.GetAt(i).IsSecondaryFilter)
+					else if (dataGrid.AlertSettings.GetAlert(i).IsSecondaryFilter)
 					{
-						secondaryAlert = (Alert)dataGrid.AlertsCollection.GetAt(i).Clone();
+						secondaryAlert = (Alert)dataGrid.AlertSettings.GetAlert(i).Clone();
 					}
-					else if (dataGrid.AlertsCollection.GetAt(i).IsColoring)
+					else if (dataGrid.AlertSettings.GetAlert(i).IsColoring)
 					{
-						coloringRules.Add((Alert)dataGrid.AlertsCollection.GetAt(i).Clone());
+						coloringRules.Add((Alert)dataGrid.AlertSettings.GetAlert(i).Clone());
 					}
 					else
 					{
-						regularAlerts.Add((Alert)dataGrid.AlertsCollection.GetAt(i).Clone());
+						regularAlerts.Add((Alert)dataGrid.AlertSettings.GetAlert(i).Clone());
 					}
 				}
 				List<string> headers = new List<string>(dataGrid.tableColumns.Count);
@@ -1800,37 +1802,37 @@ namespace Screens
 		void InitializeComponent()
 		{
 			this.tabStrip = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStrip();
-			this.mainPanel = new Controls2.BorderedPanel();
-			this.bottomPanel = new Controls2.BorderedPanel();
+			this.mainPanel = new BorderedPanel();
+			this.bottomPanel = new BorderedPanel();
 			this.applyButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
 			this.saveLayoutButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
 			this.mainPanel.SuspendLayout();
 			this.bottomPanel.SuspendLayout();
 			this.generalPanel = new System.Windows.Forms.Panel();
-			this.generalLeftPanel = new Controls2.BorderedPanel();
+			this.generalLeftPanel = new BorderedPanel();
 			this.generalFillPanel = new System.Windows.Forms.Panel();
-			this.categoryScrollablePanel = new Controls2.AdvancedControlPanel();
+			this.categoryScrollablePanel = new AdvancedControlPanel();
 			this.generalPanel.SuspendLayout();
 			this.generalLeftPanel.SuspendLayout();
 			this.generalFillPanel.SuspendLayout();
 			this.categoryScrollablePanel.SuspendLayout();
 			this.columnsPanel = new System.Windows.Forms.Panel();
-			this.columnsLeftPanel = new Controls2.BorderedPanel();
+			this.columnsLeftPanel = new BorderedPanel();
 			this.columnsLeftAddButtonPanel = new System.Windows.Forms.Panel();
 			this.columnsFillPanel = new System.Windows.Forms.Panel();
 			this.addCustomColumnButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
-			this.columnsScrollablePanel = new Controls2.AdvancedControlPanel();
+			this.columnsScrollablePanel = new AdvancedControlPanel();
 			this.columnsPanel.SuspendLayout();
 			this.columnsLeftPanel.SuspendLayout();
 			this.columnsLeftAddButtonPanel.SuspendLayout();
 			this.columnsFillPanel.SuspendLayout();
 			this.columnsScrollablePanel.SuspendLayout();
 			this.coloringPanel = new System.Windows.Forms.Panel();
-			this.coloringLeftPanel = new Controls2.BorderedPanel();
+			this.coloringLeftPanel = new BorderedPanel();
 			this.coloringFillPanel = new System.Windows.Forms.Panel();
 			this.coloringFillTopPanel = new System.Windows.Forms.Panel();
-			this.coloringFillBottomPanel = new Controls2.BorderedPanel();
-			this.coloringScrollablePanel = new Controls2.AdvancedControlPanel();
+			this.coloringFillBottomPanel = new BorderedPanel();
+			this.coloringScrollablePanel = new AdvancedControlPanel();
 			this.coloringPanel.SuspendLayout();
 			this.coloringLeftPanel.SuspendLayout();
 			this.coloringFillPanel.SuspendLayout();

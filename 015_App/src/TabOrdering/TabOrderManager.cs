@@ -47,15 +47,15 @@ namespace TabOrdering
         /// <param name="props">Properties containing new tab order</param>
         public void LoadTabProperties(System.Collections.ArrayList props)
         {
-            var prop = PropertyItem.GetSubProperty(props, "Tab Order");
+            var prop = PropertyItem.Find(props, "Tab Order");
 
             // A missing or empty "Tab Order" property keeps the current order, not an empty one.
-            if (prop == null || prop.multiValue == null || ((object[])prop.multiValue).Length == 0)
+            if (prop == null || prop.Items == null || ((object[])prop.Items).Length == 0)
             {
                 return;
             }
 
-            var tabOrderElements = ((object[])prop.multiValue)[0] as List<PropertyTag>;
+            var tabOrderElements = ((object[])prop.Items)[0] as List<PropertyTag>;
 
             if (tabOrderElements == null || tabOrderElements.Count <= 0)
             {

@@ -4,10 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Xml;
 using Alert = OrderTypes.Alert;
-using ColorPair = Charting.ColorPair;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
-using Localizer = Resources.Localizer;
-using PropertyItem = ChartStyles.PropertyItem;
 using TableItemBase = Accounts.TableItemBase;
 namespace TableAlerts;
 

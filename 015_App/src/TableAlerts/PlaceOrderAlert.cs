@@ -5,16 +5,12 @@ using System.Threading.Tasks;
 using System.Xml;
 using Alert = OrderTypes.Alert;
 using AppContext = Core2.AppContext;
-using CachedInstrument = Instruments2.CachedInstrument;
 using InstrumentCache = Resources.InstrumentCache;
 using InstrumentFormatter = Instruments2.InstrumentFormatter;
-using IQuoteListener = App.Alerts.IQuoteListener;
-using Localizer = Resources.Localizer;
 using OrderBuilder = Instruments2.OrderBuilder;
 using OrderParameters = Instruments2.OrderParameters;
 using PlacedFrom = com.TalnoNor.Trading.util.PlacedFrom;
 using ProductType = com.TalnoNor.Trading.cache.ProductType;
-using PropertyItem = ChartStyles.PropertyItem;
 namespace TableAlerts;
 
 public partial class PlaceOrderAlert : AlertAction2, IQuoteListener

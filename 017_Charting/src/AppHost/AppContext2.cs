@@ -189,6 +189,17 @@ namespace AppHost
         }
 
         /// <summary>
+        /// The same label drawn with a text rendering hint (restored afterwards).
+        /// </summary>
+        public static void GradientRectWithText(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, TextAnchor anchor, Point textCoords, System.Drawing.Text.TextRenderingHint hint, int xDelta)
+        {
+            System.Drawing.Text.TextRenderingHint previous = gr.TextRenderingHint;
+            gr.TextRenderingHint = hint;
+            GradientRectWithText(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, anchor, textCoords, 0, xDelta);
+            gr.TextRenderingHint = previous;
+        }
+
+        /// <summary>
         /// A rounded box, all corners round unless one side is skipped.
         /// </summary>
         public static void DrawRoundedRectangle(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool isHote, StringFormat sf, Font font, bool isHovered, bool isActive)

@@ -188,6 +188,7 @@ namespace ChartStyles
         public PropertyEditorKind parentState { get; set; }
         public PropertyEditorKind __n3ffad11215161126a96a8f63 { get; set; }
         public int Indent { get; set; }
+        public int Level { get => Indent; set => Indent = value; }
         public int CategoryType { get; set; }
         public int ComboMode { get; set; }
         public int Flags { get; set; }
@@ -240,6 +241,7 @@ namespace ChartStyles
         public List<string> dependent { get { return DependentNames; } set { DependentNames = value; } }
         public List<string> DependantProperties { get { return DependentNames; } set { DependentNames = value; } }
         public List<string> PropertySubPropNames { get { return DependentNames; } set { DependentNames = value; } }
+        public List<string> RelatedKeys { get { return DependentNames; } set { DependentNames = value; } }
         public List<string> __n6b4a744a55c73627b47ace93 { get { return DependentNames; } set { DependentNames = value; } }
 
         /// <summary>
@@ -258,6 +260,7 @@ namespace ChartStyles
         #region Choices and limits
 
         public object[] ComboValues { get { return Items; } set { Items = value; } }
+        public object Values { get { return Items; } set { Items = (object[])value; } }
         public object[] ComboItems { get { return Items; } set { Items = value; } }
         public object[] DropBoxItems { get { return Items; } set { Items = value; } }
         public object[] values { get { return Items; } set { Items = value; } }

@@ -1545,6 +1545,15 @@ namespace ChartTools
 
         public static Pen SelectedPointPen = new Pen(Color.FromArgb(255, 119, 161, 246), 2f);
 
+        /// <summary>
+        /// The cursors shown while a new drawing is being placed and while a point is moved (the
+        /// theme's cross and four-way grab cursors).
+        /// </summary>
+        public static Cursor CreatingCursor => creatingCursor ?? (creatingCursor = AppHost.AppContext2.Instance().AppTheme.GetCursor(AppHost.AppContext2.Instance().AppTheme.Chart_CrossCursor));
+        public static Cursor MovingCursor => movingCursor ?? (movingCursor = Assets.ImageCache.LoadCursor(AppHost.AppContext2.Instance().AppTheme.Chart_GrabCursor_FourWay_Path, 0, 0));
+        private static Cursor creatingCursor;
+        private static Cursor movingCursor;
+
         #endregion
     }
 }

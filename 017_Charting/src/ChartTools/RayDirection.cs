@@ -2,7 +2,9 @@ namespace ChartTools
 {
     /// <summary>
     /// Which ends of a line drawing run on as rays to the edge of the chart. The chart's parts use
-    /// several names for each of the four modes.
+    /// several names for each of the four modes. ToRight is the screen direction (a ray to the right
+    /// edge whichever way the line runs), which ChartDrawing.ClipLineToRectangle tells apart from a
+    /// ray onward through the second point (Forward).
     /// </summary>
     public enum RayDirection
     {
@@ -10,6 +12,7 @@ namespace ChartTools
         LeftRay = 1,
         RightRay = 2,
         LeftRightRay = 3,
+        ToRight = 4,
         NotShown = None,
         Left = LeftRay,
         RayLeft = LeftRay,
@@ -19,7 +22,6 @@ namespace ChartTools
         Right = RightRay,
         RayRight = RightRay,
         Forward = RightRay,
-        ToRight = RightRay,
         right = RightRay,
         Ray = RightRay,
         Both = LeftRightRay,

@@ -312,5 +312,12 @@ namespace ChartTools2
         protected internal Hashtable schemeOverrides;
 
         #endregion
+
+        #region Fields the code above uses
+
+        public ArrayList ProfileProperties { get; set; }
+        public ArrayList SharedProperties { get; set; }
+
+        #endregion
     }
 }

@@ -15,7 +15,7 @@ namespace ChartTools2
     /// </summary>
     public abstract class FibonacciToolBase : DrawingTool
     {
-        protected FibonacciLevel[] Levels;
+        protected internal FibonacciLevel[] Levels;
 
         protected FibonacciToolBase()
         {

@@ -532,7 +532,7 @@ namespace Charting
             this.TerminalScreens = context;
             this.ActionProcessorField = new DataProcessor(this);
             this.ToolCreator = new ToolFactory(new Func<DataCacheToolToolType, DrawingTool>(this.CreateTool), this);
-            ToolManager.Instance.ToolChanged += new ToolEventHandler(this.OnToolChanged);
+            ChartTools.ToolManager.Instance.ToolChanged += new ToolEventHandler(this.OnToolChanged);
             DateTime dateTime = Utils.GetServerTime();
             // The history end is the start of the next UTC day after the server date. For example,
             // a server time of 14:05 on day D gives 23:59:59 on D plus one second, which is
@@ -1283,7 +1283,7 @@ namespace Charting
             }
             if (this.AppContext != null)
             {
-                ToolManager.Instance.ToolChanged -= new ToolEventHandler(this.OnToolChanged);
+                ChartTools.ToolManager.Instance.ToolChanged -= new ToolEventHandler(this.OnToolChanged);
                 this.AppContext.Cache.RemoveHistoryReloadHandler(new Action<HistoryReloadResponse>(this.OnHistoryReloaded));
                 this.AppContext = null;
             }

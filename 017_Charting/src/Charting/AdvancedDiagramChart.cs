@@ -260,5 +260,11 @@ namespace Charting
         protected internal DockedChartWindowManager windowsManager;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal SolidBrush backgroundBrush;
+
+        #endregion
     }
 }

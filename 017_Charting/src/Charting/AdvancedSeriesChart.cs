@@ -508,5 +508,24 @@ namespace Charting
 
 			return res;
 		}
-	}
+
+        #region Fields the code above uses
+
+        protected internal CountSpacingScaler autoscaleRenderer;
+        protected internal SolidBrush bottomBrush;
+        protected internal ChartTextLabel bottomScale;
+        protected internal ChartActionProcessor chartHandler;
+        protected internal ChartSeries chartSeries;
+        protected internal PriceScaleMarker crosshair;
+        protected internal Point dragStartPoint;
+        protected internal ChartHitMouseEventArgs lastMouseEvent;
+        protected internal ChartTextLabel leftScale;
+        protected internal ChartWindow mainWindow;
+        protected internal VerticalScaleRenderer priceRenderer;
+        protected internal ChartScaleSettings rendererSettings;
+        protected internal HorizontalScaleRenderer timeRenderer;
+        protected internal SidebarChartWindowManager windowsContainer;
+
+        #endregion
+    }
 }

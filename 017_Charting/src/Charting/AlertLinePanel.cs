@@ -3,13 +3,14 @@ using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.Alerts;
 using com.TalnoNor.Trading.util;
+using TextFormats = Localization.TextFormats;
 
 namespace Charting
 {
     internal class AlertLinePanel : TradingChartTool
     {
         /// <summary>
-        /// Values are cast to and from TradingChartTool.HitArea, so their order and numbering must
+        /// Values are cast to and from HitArea, so their order and numbering must
         /// match how that type is compared in State.PressedArea and HoverArea.
         /// </summary>
         internal enum AlertPart
@@ -133,7 +134,7 @@ namespace Charting
             this.lastPrice = double.NaN;
         }
 
-        protected override TradingChartTool.HitArea GetCurrentSelection(int x, int y)
+        protected override HitArea GetCurrentSelection(int x, int y)
         {
             AlertPart result = AlertPart.None;
 
@@ -151,7 +152,7 @@ namespace Charting
             {
                 result = AlertPart.Remove;
             }
-            return (TradingChartTool.HitArea)result;
+            return (HitArea)result;
         }
         
         protected override void ResetMouse()

@@ -53,6 +53,29 @@ namespace Charting
 
         #endregion
 
+        #region other names
+
+        /// <summary>
+        /// The names other parts read the same values under.
+        /// </summary>
+        public int Index => SourceIndex;
+        public int Id => SourceIndex;
+        public int efh => SourceIndex;
+        public long eel => Time;
+        public long Position => Time;
+        public DateTime eev => new DateTime(OpenTime);
+        public DateTime eew => new DateTime(CloseTime);
+        public PeriodType efg => Separator;
+        public double HighPrice => High;
+        public double LowPrice => Low;
+        public bool HasHighMark => IsDayHigh;
+        public bool HasLowMark => IsDayLow;
+        public double BuyVolume => AskVolume;
+        public double SellVolume => BidVolume;
+        public bool AfterSession => !IsMainSession;
+
+        #endregion
+
         #region clusters and profile
 
         public List<PriceCluster> Clusters { get; set; }
@@ -92,6 +115,8 @@ namespace Charting
             public HashSet<double> MaxLevels { get; }
             public double Min { get; }
             public double Max { get; }
+            public double MinValue => Min;
+            public double MaxValue => Max;
             public bool ShowCaption { get; }
             public HashSet<double> MaxBothLevels { get; }
             public HashSet<double> RedLevels { get; }

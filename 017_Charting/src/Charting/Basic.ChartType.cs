@@ -56,5 +56,11 @@ namespace Charting
             }
             return 0;
         }
+
+        #region Fields the code above uses
+
+        public object Kind { get; set; }
+
+        #endregion
     }
 }

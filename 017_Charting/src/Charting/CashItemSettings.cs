@@ -106,6 +106,10 @@ namespace Charting
         public DataMode PriceScaleMode { get => ScaleType; set => ScaleType = value; }
         public DataMode PriceMode { get => ScaleType; set => ScaleType = value; }
         public DataMode mode { get => ScaleType; set => ScaleType = value; }
+        public DataMode DataMode { get => ScaleType; set => ScaleType = value; }
+        public DataMode DrawMode { get => ScaleType; set => ScaleType = value; }
+        public DataMode YAxisMode { get => ScaleType; set => ScaleType = value; }
+        public DataMode egw { get => ScaleType; set => ScaleType = value; }
         public DataMode SourceMode { get => SeriesDataType; set => SeriesDataType = value; }
         public RelativeCalcType RelativeCalculation { get; set; }
 
@@ -133,7 +137,45 @@ namespace Charting
             }
         }
 
+        public ValueConverter Converter => ActiveConverter;
+
+        /// <summary>
+        /// The converters of the scale types under the names the drawings use (the second and
+        /// third scale, the frontend and parser calculators: logarithmic and relative).
+        /// </summary>
+        public LogConverter SecondScale => LogScale;
+        public PercentConverter ThirdScale => RelativeScale;
+        public LogConverter FrontendCalculator => LogScale;
+        public CashItemSettings Converters => this;
+        public PercentConverter PercentScale => RelativeScale;
+        public LogConverter logarithmic => LogScale;
+        public PercentConverter percent => RelativeScale;
+        public DataMode verticalAlign { get => ScaleType; set => ScaleType = value; }
+        public LogConverter YieldConverter => LogScale;
+        public PercentConverter SpreadConverter => RelativeScale;
+        public LogConverter lineScaler => LogScale;
+        public PercentConverter barScaler => RelativeScale;
+        public PercentConverter ParserCalculator => RelativeScale;
         public LogConverter LogConverter => LogScale;
+        public LogConverter Log => LogScale;
+        public InverseLogConverter InverseLog => InverseLogScale;
+        public PercentConverter ParaScale => RelativeScale;
+        public CashItemSettings Scaling => this;
+
+        /// <summary>
+        /// The chart's performance mode (fewer buttons and labels on the trading lines): off unless
+        /// the chart switches it on.
+        /// </summary>
+        public PerformanceMode Performance { get; } = new PerformanceMode();
+
+        public sealed class PerformanceMode
+        {
+            public bool Enabled { get; set; }
+        }
+        public LogConverter LogLinearScaling => LogScale;
+        public InverseLogConverter LogLogScaling => InverseLogScale;
+        public LogConverter egy => LogScale;
+        public InverseLogConverter egz => InverseLogScale;
         public PercentConverter PercentConverter => RelativeScale;
         public PercentConverter RelativeConverter => RelativeScale;
         public PercentConverter PercentCalculator => RelativeScale;
@@ -156,6 +198,7 @@ namespace Charting
         public bool DrawTicks { get; set; }
         public bool EnableVolHistDrawer { get; set; }
         public double CustomVolumeAmount { get; set; }
+        public double CurTick { get => CustomVolumeAmount; set => CustomVolumeAmount = value; }
         public double CustomBuyAmount { get; set; }
         public double CustomSellAmount { get; set; }
         public double CustomTotalAmount { get; set; }
@@ -168,6 +211,11 @@ namespace Charting
         public bool ShowColoring { get; set; }
         public bool ShowProfile { get; set; }
         public bool ShowWeekSeparators { get; set; }
+
+        /// <summary>
+        /// Bars without data are shown (the chart model's setting).
+        /// </summary>
+        public bool ShouldRecalc => Model != null && Model.ShowEmptyBars;
         public bool AllLargeVolumePriceLevel { get; set; }
         public bool GetCellData { get; set; }
         protected internal static bool isOptionEnabled;

@@ -55,6 +55,13 @@ namespace Charting
         public bool Enabled { get; set; }
         public bool IsActive { get; set; }
 
+        /// <summary>
+        /// The state under the names the settings model reads: whether the action is offered, and
+        /// its menu text key.
+        /// </summary>
+        public bool IsAvailable => IsVisible && IsEnabled;
+        public string TitleKey => MenuKey;
+
         #endregion
     }
 }

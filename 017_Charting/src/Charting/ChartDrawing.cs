@@ -182,7 +182,7 @@ namespace Charting
             switch (pointDirection)
             {
                 case PointDirection.Horizontal:
-                    newPoint[0] = x;
+                    newPoint[0] = (double)x;
                     break;
 
                 case PointDirection.Vertical:
@@ -191,7 +191,7 @@ namespace Charting
 
                 default:
                     // Both directions
-                    newPoint[0] = x;
+                    newPoint[0] = (double)x;
                     newPoint[1] = y;
                     break;
             }
@@ -658,7 +658,27 @@ namespace Charting
 
         internal virtual void SelectionChanged(ChartMode state)
         {
-            toolManager.NotifySelectionStateChanged(drawingTool, chartId, state);
+            toolManager.NotifySelectionStateChanged(drawingTool, chartId, ToSelectionState(state));
+        }
+
+        /// <summary>
+        /// The tool store knows three selection states: none, hovered and selected (a tool being
+        /// created, edited or moved counts as selected).
+        /// </summary>
+        private static Runtime.Script.Charts.Drawings.DrawingSelectionState ToSelectionState(ChartMode state)
+        {
+            switch (state)
+            {
+                case ChartMode.Hover:
+                    return Runtime.Script.Charts.Drawings.DrawingSelectionState.Hovered;
+                case ChartMode.Selected:
+                case ChartMode.CreatedAndActivated:
+                case ChartMode.Editing:
+                case ChartMode.MovingDrawing:
+                    return Runtime.Script.Charts.Drawings.DrawingSelectionState.Selected;
+                default:
+                    return Runtime.Script.Charts.Drawings.DrawingSelectionState.None;
+            }
         }
 
         protected virtual int MinDistanceForStartMoving
@@ -1389,6 +1409,9 @@ namespace Charting
         public ChartTools.DrawingTool Tool => drawingTool;
         public ChartTools.DrawingTool TradeLogicTool => drawingTool;
         public int[][] ScreenPoints => screenPoints;
+        protected int[][] drawScreenPoints { get { return screenPoints; } set { screenPoints = value; } }
+        protected Rectangle[] BilletRects { get { return billetRects; } set { billetRects = value; } }
+        public ChartTools.DrawingTool DCTool => drawingTool;
         public ToolState State => selection;
         public ToolState Selection => selection;
         public MovementController Movement => movement;

@@ -49,6 +49,15 @@ namespace Charting
             set => m_Visible = value;
         }
 
+        /// <summary>
+        /// Whether the overlay takes part (an interactive tool acts on the mouse only while on).
+        /// </summary>
+        public virtual bool Enabled
+        {
+            get => m_Enabled;
+            set => m_Enabled = value;
+        }
+
         #region IWindowChartRenderer
 
         public virtual void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)

@@ -858,6 +858,11 @@ namespace Charting {
 
         protected internal ChartControl chartHost;
         protected internal bool isZoomEnabled;
+
+        /// <summary>
+        /// Rectangle zoom is armed (the chart's RectZoom command); one zoom switches it off.
+        /// </summary>
+        public override bool Enabled { get => isZoomEnabled; set => isZoomEnabled = value; }
         protected internal Point zoomEnd;
         protected internal Point zoomStart;
 

@@ -121,5 +121,11 @@ namespace Charting
         public string YLabelFormat { get; set; }
 
         #endregion
+
+        #region Fields the code above uses
+
+        public string XLabelFormat { get; set; }
+
+        #endregion
     }
 }

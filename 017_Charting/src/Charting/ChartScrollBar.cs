@@ -266,5 +266,12 @@ namespace Charting {
         protected internal int dragOffset;
 
         #endregion
+
+        #region Fields the code above uses
+
+        public bool IsDragging { get; set; }
+        public bool IsZooming { get; set; }
+
+        #endregion
     }
 }

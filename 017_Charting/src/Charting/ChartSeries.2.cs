@@ -9,5 +9,10 @@ namespace Charting
         {
             return null;
         }
+
+        /// <summary>
+        /// The scale settings (price scale converters) of a series that has them (ChartSeries2).
+        /// </summary>
+        public CashItemSettings Scales => (this as ChartSeries2)?.Settings;
     }
 }

@@ -1345,6 +1345,14 @@ namespace Charting
         }
 
         /// <summary>
+        /// ReloadVolumeData under the name the chart's action processor calls (TradesLoader).
+        /// </summary>
+        public void Request(bool forceReload)
+        {
+            ReloadVolumeData(forceReload);
+        }
+
+        /// <summary>
         /// Any previous load thread is aborted before a new one starts, so only one volume load
         /// runs at a time.
         /// </summary>
@@ -2498,6 +2506,13 @@ namespace Charting
         public override CashItem GetCashItem() { return CashItem_self; }
         protected internal CashItem ProfileInfoList;
         public CashItemSettings Settings { get; set; }
+        public CashItemSettings Scaling => Settings;
+        public CashItemSettings ScaleInfo => Settings;
+        public CashItemSettings Transformation => Settings;
+        public CashItemSettings ecc => Settings;
+        public CashItemSettings Converters => Settings;
+        public CashItemSettings drawData => Settings;
+        public CashItemSettings settings => Settings;
         protected internal BarInfoList ProfileData;
         public BarInfoList Bars => ProfileData;
         protected internal List<ChartBar> Profiles;

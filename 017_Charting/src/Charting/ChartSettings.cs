@@ -10,6 +10,12 @@ using ChartSelection = Charting3.TimeFrameInfo;
 using ChildTool = ChartStyles.ChildTool;
 using MenuAction = global::Charting.ChartProperty;
 using ChartItems;
+using Cache = Trading.Orders.IInstrument;
+using CacheInstrument = Trading.Orders.CachedInstrument;
+using ChartScale = ChartStyles.ChartScale;
+using PropertyEditorKind = ChartStyles.PropertyEditorKind;
+using ActionState = Charting.ChartActionState;
+using DataProcessor = Charting.ChartActionProcessor;
 
 namespace Charting
 {
@@ -87,7 +93,7 @@ namespace Charting
             // For options, a cluster or profile request is replaced by a fixed selection built
             // with code 15 and an empty string. Other requests are cloned with the history type
             // derived from the current mode.
-            if ((value.GetKind() == SelectionKind.Cluster || value.GetKind() == SelectionKind.Profile) && this.instrument.InstrType == InstrumentTypeEnum.Options)
+            if ((value.GetKind() == SelectionKind.Cluster || value.GetKind() == SelectionKind.Profile) && this.instrument.InstrType == InstrumentTypeEnum.OPTIONS)
               this.selection = new ChartSelection(15, HistoryMapper.GetHistoryType(this.historyMode, this.instrument), value.GetDataType(), string.Empty, spreadPlan, !this.showAllSessions);
             else
               this.selection = value.CloneWith(HistoryMapper.GetHistoryType(this.historyMode, this.instrument), spreadPlan, !this.showAllSessions);
@@ -104,10 +110,10 @@ namespace Charting
           if (this.selection.GetKind() == SelectionKind.Cluster)
           {
             Cache instrument = this.instrument;
-            // A cluster needs volume history. When the instrument has none, the mode is forced to
-            // Close, unless it is already Close, to avoid needless recursion through the
-            // HistoryMode setter.
-            if (instrument != null && instrument.VolumeHistoryMode == VolumeMode2.None && this.HistoryMode != ChartSeriesKind.Close)
+            // A cluster needs volume history. When the instrument has none (its volume is only a
+            // count of quotes), the mode is forced to Close, unless it is already Close, to avoid
+            // needless recursion through the HistoryMode setter.
+            if (instrument != null && instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.TickCount && this.HistoryMode != ChartSeriesKind.Close)
               this.HistoryMode = ChartSeriesKind.Close;
           }
           else if (flag)
@@ -126,7 +132,7 @@ namespace Charting
       // Assigning the selection to itself is deliberate. It reruns the setter's consistency checks
       // against the current instrument, account and session flag.
       if (this.CurrentSelection == null)
-        this.CurrentSelection = new ChartSelection(1, this.instrument.DefaultChartHistoryType, ChartSelectionFactory.Create(ChartDataType.Time, 1, ""), (SpreadPlan) null, false);
+        this.CurrentSelection = new ChartSelection(1, this.instrument.DefaultChartHistoryType, Charting3.ChartMode.CreateMode(ChartDataType.Default, 1, ""), (SpreadPlan) null, false);
       else
         this.CurrentSelection = this.CurrentSelection;
     }
@@ -135,7 +141,7 @@ namespace Charting
     {
       // The placeholder selection uses -1 for the history type and the data count. It is replaced
       // once an instrument is assigned through EnsureSelection.
-      this.selection = new ChartSelection(ChartSelection.GetPeriodCode(TimePeriods.tpMinute, 1), -1, ChartSelectionFactory.Create(ChartDataType.Time, -1, ""), (SpreadPlan) null, false);
+      this.selection = new ChartSelection(ChartSelection.GetPeriodCode(TimePeriods.Minute, 1), -1, Charting3.ChartMode.CreateMode(ChartDataType.Default, -1, ""), (SpreadPlan) null, false);
       this.drawingType = AdvancedChartDrawingType.Candle;
       this.allowedDrawingTypes = new List<AdvancedChartDrawingType>();
       this.drawingTypeBySelection = new Dictionary<string, AdvancedChartDrawingType>();
@@ -169,7 +175,7 @@ namespace Charting
       {
         switch (currentSelection.GetDataType())
         {
-          case ChartDataType.Time:
+          case ChartDataType.Default:
             if (currentSelection.GetKind() == SelectionKind.Cluster)
             {
               list.Add(AdvancedChartDrawingType.Cluster);
@@ -207,7 +213,7 @@ namespace Charting
             list.Add(AdvancedChartDrawingType.Forest);
             list.Add(AdvancedChartDrawingType.Solid);
             break;
-          case ChartDataType.Renko:
+          case ChartDataType.Renco:
             list.Add(AdvancedChartDrawingType.Line);
             list.Add(AdvancedChartDrawingType.Renko);
             list.Add(AdvancedChartDrawingType.Dot);
@@ -218,7 +224,7 @@ namespace Charting
           case ChartDataType.Kagi:
             list.Add(AdvancedChartDrawingType.Kagi);
             break;
-          case ChartDataType.LineBreak:
+          case ChartDataType.ThreeLinesBreak:
             list.Add(AdvancedChartDrawingType.Line);
             list.Add(AdvancedChartDrawingType.LinesBreak);
             list.Add(AdvancedChartDrawingType.Dot);
@@ -226,7 +232,7 @@ namespace Charting
             list.Add(AdvancedChartDrawingType.Forest);
             list.Add(AdvancedChartDrawingType.Solid);
             break;
-          case ChartDataType.PointAndFigure:
+          case ChartDataType.TicTac:
             list.Add(AdvancedChartDrawingType.TicTac);
             list.Add(AdvancedChartDrawingType.Candle);
             break;
@@ -252,7 +258,7 @@ namespace Charting
       // then the first allowed style.
       if (selKey != null && this.drawingTypeBySelection.ContainsKey(selKey) && this.allowedDrawingTypes.Contains(this.drawingTypeBySelection[selKey]))
         this.drawingType = this.drawingTypeBySelection[selKey];
-      else if (this.allowedDrawingTypes.Contains(AdvancedChartDrawingType.Candle) && currentSelection.GetDataType() != ChartDataType.PointAndFigure)
+      else if (this.allowedDrawingTypes.Contains(AdvancedChartDrawingType.Candle) && currentSelection.GetDataType() != ChartDataType.TicTac)
         this.drawingType = AdvancedChartDrawingType.Candle;
       else if (this.allowedDrawingTypes.Contains(AdvancedChartDrawingType.Renko))
         this.drawingType = AdvancedChartDrawingType.Renko;
@@ -289,7 +295,7 @@ namespace Charting
       if (currentSelection != null)
       {
         ChartDataType dataType = currentSelection.GetDataType();
-        if (dataType == ChartDataType.Time)
+        if (dataType == ChartDataType.Default)
         {
           if (currentSelection.GetPeriod() == 0)
             return "1Tick";
@@ -625,5 +631,41 @@ namespace Charting
       // is assigned again.
       this.refreshPending = true;
     }
-  }
+
+        #region Fields the code above uses
+
+        protected internal Account account;
+        protected internal List<AdvancedChartDrawingType> allowedDrawingTypes;
+        protected internal AdvancedChartDrawingType drawingType;
+        protected internal Dictionary<string, AdvancedChartDrawingType> drawingTypeBySelection;
+        protected internal DateTime historyBaseDate;
+        protected internal DateTime historyFromDate;
+        protected internal ChartSeriesKind historyMode;
+        protected internal Cache instrument;
+        protected internal Cache previousInstrument;
+        protected internal ChartScale currentInterval;
+        protected internal List<ChartScale> intervals;
+
+        // TemplateService writes the model through these names.
+        protected internal Cache hxs { get => instrument; set => instrument = value; }
+        protected internal Account hxt { get => account; set => account = value; }
+        protected internal ChartSelection hxu { get => selection; set => selection = value; }
+        protected internal AdvancedChartDrawingType hxv { get => drawingType; set => drawingType = value; }
+        protected internal ChartScale hxw { get => currentInterval; set => currentInterval = value; }
+        protected internal DateTime hxx { get => historyBaseDate; set => historyBaseDate = value; }
+        protected internal ChartSeriesKind hxy { get => historyMode; set => historyMode = value; }
+        protected internal bool hxz { get => showAllSessions; set => showAllSessions = value; }
+        protected internal bool hya { get => showEmptyBars; set => showEmptyBars = value; }
+        protected internal Func<MenuAction, bool> isChartAllowed;
+        public Trading.Orders.IInstrument PreviousInstrument { get; set; }
+        protected internal RangeKind rangeKind;
+        public DateTime RangeStart { get; set; }
+        public RangeKind RangeType { get; set; }
+        protected internal bool refreshPending;
+        protected internal ChartSelection selection;
+        protected internal bool showAllSessions;
+        protected internal bool showEmptyBars;
+
+        #endregion
+    }
 }

@@ -1243,5 +1243,12 @@ namespace Charting
         protected internal ChartWindow window;
 
         #endregion
+
+        #region Fields the code above uses
+
+        public long ChartId { get; set; }
+        public ChartWindow Window { get; set; }
+
+        #endregion
     }
 }

@@ -507,6 +507,12 @@ namespace Charting
         protected internal bool visible;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal PriceStepMode priceStep;
+
+        #endregion
     }
 
     public partial class TimeAndSalesGroup : ChildTool

@@ -563,5 +563,18 @@ namespace Charting
         public bool TrackVertical { get; set; }
 
         #endregion
+
+        #region Fields the code above uses
+
+        public bool IsLocked { get; set; }
+        public bool ShowHorizontal { get; set; }
+
+        #endregion
+
+        #region Fields the code above uses
+
+        public bool ShowVertical { get; set; }
+
+        #endregion
     }
 }

@@ -1669,5 +1669,12 @@ namespace Charting
         protected internal Color valueForeColor;
 
         #endregion
+
+        #region Fields the code above uses
+
+        public bool ButtonVisible { get; set; }
+        protected internal Rectangle csb;
+
+        #endregion
     }
 }

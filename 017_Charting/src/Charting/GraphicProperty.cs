@@ -199,6 +199,12 @@ namespace Charting
         public ChartWindow Window { get; set; }
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal Trading.Orders.IInstrument instrumentCache;
+
+        #endregion
     }
 
     public partial class DateRangeSettings : ChartStyles.ChildTool

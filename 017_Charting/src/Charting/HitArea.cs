@@ -3,7 +3,7 @@ namespace Charting
     /// <summary>
     /// The part of a trading line, label or tool the mouse is over; None is no part.
     /// </summary>
-    internal enum HitArea
+    public enum HitArea
     {
         None = 0,
         Body = 1,

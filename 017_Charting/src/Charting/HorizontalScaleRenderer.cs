@@ -187,5 +187,11 @@ namespace Charting
         protected internal Rectangle _updatedClientRectangle;
 
         #endregion
+
+        #region Fields the code above uses
+
+        public bool CompactMode { get; set; }
+
+        #endregion
     }
 }

@@ -23,5 +23,11 @@ namespace Charting
         public bool BodyDragged => IsMovingWhole;
         public bool fsq { get { return IsMoving; } set { IsMoving = value; } }
         public int fss { get { return StartY; } set { StartY = value; } }
+
+        #region Fields the code above uses
+
+        protected internal int fsp;
+
+        #endregion
     }
 }

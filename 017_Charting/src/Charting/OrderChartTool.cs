@@ -4,6 +4,13 @@ using com.TalnoNor.Trading.util;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using TradeOrder = OrderTypes.ProtectiveOrder;
+using OrderBase = OrderTypes.PositionBase;
+using FXOrder = OrderTypes.PositionBase;
+using PositionItem = OrderTypes.Position2;
+using TradeItem = OrderTypes.PositionBase;
+using Trade = Charting.OrderSlTp;
+using TextFormats = Localization.TextFormats;
 
 namespace Charting
 {
@@ -18,7 +25,7 @@ namespace Charting
         private const int OrderTypeStopLimit = 10073;
         private const int OrderTypeLimitOther = 10077;
 
-        protected Order order;
+        protected OrderBase order;
         protected bool visible;
         private bool isToolCollapsed = true;
         protected SlTpOrderTool tpTool;
@@ -38,7 +45,7 @@ namespace Charting
         protected double pendingPrice = -1d;
         protected double startPos = -1d;
         protected int auxiliaryIndex = -1;
-        protected ChartStyles.AdvancedChartPanelContext context;
+        protected ChartStyles.ChartPanelContext context;
         protected Rectangle offscreenRect = Rectangle.Empty;
         protected Rectangle overnightRejectionTxtRect = Rectangle.Empty;
         private HitArea moveFinishArea;
@@ -63,7 +70,7 @@ namespace Charting
         {
             get
             {
-                return AppHost.OrderValidator.CheckCancel(ParentOrder, false, false, false).allow;
+                return OrderValidator.CheckCancel(ParentOrder, false, false, false).allow;
             }
         }
 
@@ -75,15 +82,16 @@ namespace Charting
                 {
                     return false;
                 }
-                if (AppHost.AppContext.CurrentContext().RestrictedFeatures.Contains("PROTECTIVE_ORDERS"))
+                // The user's function rights decide whether protective orders may be changed
+                // and whether prices may be changed from the chart.
+                var rights = AppHost.AppContext.CurrentContext().Cache;
+                if (order is TradeOrder protectiveOrder && protectiveOrder.IsProtective && !rights.IsFunctionAllowed("PROTECTIVE_ORDERS"))
                 {
                     return false;
                 }
-                Route route = order.getPair().getLockedPair().getTradedRouteRow(order.getSymbolOrPairId());
-                bool priceModifyPermission = order.getPair().getAccessFeatureManager().IsAllowed("FUNCTION_MODIFY_PRICE")
-                    && (route == null || route.AllowPriceModify);
+                bool priceModifyPermission = rights.IsFunctionAllowed("FUNCTION_MODIFY_PRICE");
 
-                return AppHost.OrderValidator.CheckModifyPrice(ParentOrder).allow && priceModifyPermission;
+                return OrderValidator.CheckModifyPrice(ParentOrder).allow && priceModifyPermission;
             }
         }
 
@@ -91,7 +99,7 @@ namespace Charting
         {
             get
             {
-                return renderer != null && AppHost.OrderValidator.CheckStopLoss(order).allow && renderer.OrdersVisible;
+                return renderer != null && OrderValidator.CheckStopLoss(order).allow && renderer.OrdersVisible;
             }
         }
 
@@ -99,7 +107,7 @@ namespace Charting
         {
             get
             {
-                return renderer != null && AppHost.OrderValidator.CheckTakeProfit(order).allow && renderer.OrdersVisible;
+                return renderer != null && OrderValidator.CheckTakeProfit(order).allow && renderer.OrdersVisible;
             }
         }
 
@@ -115,8 +123,7 @@ namespace Charting
         {
             get
             {
-                return AppHost.OrderValidator.CheckChangeToMarket(ParentOrder).allow && !AppHost.AppContext.CurrentContext()
-                    .GetAccountMode().IsTrialMode();
+                return OrderValidator.CheckChangeToMarket(ParentOrder).allow && !Utils.IsDemoMode;
             }
         }
 
@@ -141,10 +148,9 @@ namespace Charting
                 isToolCollapsed = value;
                 if (PositionHolder != null)
                 {
-                    foreach (TradeOrder slTpOrder in PositionHolder.getPair().getOrderCache()
-                        .getOrdersByParent(PositionHolder.getId()))
+                    foreach (TradeOrder slTpOrder in new[] { PositionHolder.GetStopLossOrder(), PositionHolder.GetTakeProfitOrder() })
                     {
-                        if (slTpOrder.IsSLOrder || slTpOrder.IsTPOrder)
+                        if (slTpOrder != null && (slTpOrder.IsSLOrder || slTpOrder.IsTPOrder))
                         {
                             TradingChartTool tool = renderer.FindTool(slTpOrder.getId(),
                                 typeof(SlTpOrderTool));
@@ -265,7 +271,7 @@ namespace Charting
             }
         }
 
-        public OrderChartTool(Order order, ChartStyles.AdvancedChartPanelContext advancedChartPanelContext, VisualTradingChartTool renderer)
+        public OrderChartTool(OrderBase order, ChartStyles.ChartPanelContext advancedChartPanelContext, VisualTradingChartTool renderer)
         {
             this.order = order;
             this.context = advancedChartPanelContext;
@@ -318,7 +324,7 @@ namespace Charting
         /// </summary>
         public override string DescriptionText()
         {
-            bool quantityInLots = AppHost.AppContext.CurrentContext().GetOrderSettings().ShowQuantityInLots();
+            bool quantityInLots = AppHost.AppContext.CurrentContext().GetSettings().ShowVolumeInLots();
             double orderQuantity = quantityInLots ? order.getQuantity() : order.getQuantity() * order
                 .getSymbol().LotSize;
 
@@ -868,7 +874,7 @@ namespace Charting
 
         public override void ProcessNewPosition(ChartWindow window, int x, int y, ChartSeries2 cashItemSeries = null)
         {
-            Order orderLc = order;
+            Order orderLc = order as Order;
             if (orderLc == null)
             {
                 return;
@@ -1095,7 +1101,7 @@ namespace Charting
                             ((ChartStyles.IVisualTradingHost)context).VisualTrading(order, ChartStyles.VisualTradingAction.ORDER_SL, new ChartStyles.TradingContext()
                             {
                                 NewPrice = priceSl,
-                                AllowOvernightTrading = IsAllowOTHTradingSL,
+                                AllowOvernightTrading = IsAllowOTHTradingSL.GetValueOrDefault(),
                                 OnComplete = new ChartStyles.UpdateCallback(CancelMoveAndRefresh),
                                 OnCancel = cancel
                             });
@@ -1111,7 +1117,7 @@ namespace Charting
                             ((ChartStyles.IVisualTradingHost)context).VisualTrading(order, ChartStyles.VisualTradingAction.ORDER_TP, new ChartStyles.TradingContext()
                             {
                                 NewPrice = priceTp,
-                                AllowOvernightTrading = IsAllowOTHTradingTP,
+                                AllowOvernightTrading = IsAllowOTHTradingTP.GetValueOrDefault(),
                                 OnComplete = new ChartStyles.UpdateCallback(CancelMoveAndRefresh),
                                 OnCancel = cancel
                             });
@@ -1663,6 +1669,12 @@ namespace Charting
         public Pen SellSeparatorPen { get; set; }
         public Pen TailPen { get; set; }
         protected internal Rectangle typeRect;
+
+        #endregion
+
+        #region Fields the code above uses
+
+        protected internal VisualTradingChartTool renderer;
 
         #endregion
     }

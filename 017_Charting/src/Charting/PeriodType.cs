@@ -1,14 +1,16 @@
 namespace Charting
 {
     /// <summary>
-    /// The period of a statistics or session renderer.
+    /// The period of a statistics or session renderer, and the boundary a bar opens (BarInfo
+    /// .Separator: none within the day, or the first bar of a day, week, month, year), ordered
+    /// from the finest to the coarsest so that a coarser boundary compares greater.
     /// </summary>
     public enum PeriodType
     {
-        Day = 0,
-        Week = 1,
-        Month = 2,
-        Year = 3,
-        Intraday = 4,
+        Intraday = 0,
+        Day = 1,
+        Week = 2,
+        Month = 3,
+        Year = 4,
     }
 }

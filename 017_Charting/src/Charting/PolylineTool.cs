@@ -7,6 +7,7 @@ using System.Xml.Serialization;
 
 using TooltipTypes;
 using System.Windows.Forms;
+using ScaleMode = Charting.DataMode;
 
 namespace Charting
 {
@@ -23,9 +24,9 @@ namespace Charting
         /// </summary>
         public override void UpdateScreenPoints(ChartWindow ww, ChartSeries2 cashItemSeries = null)
         {
-            if (Tool.PointsChanged)
+            if (Tool.NeedsRecalculation)
             {
-                Tool.PointsChanged = false;
+                Tool.NeedsRecalculation = false;
 
                 this.UpdateAdditionalPoints(ww, -1, cashItemSeries);
             }

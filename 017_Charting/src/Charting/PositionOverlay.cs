@@ -5,6 +5,7 @@ using com.TalnoNor.Trading.util;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.cache;
+using TextFormats = Localization.TextFormats;
 
 namespace Charting
 {
@@ -21,7 +22,7 @@ namespace Charting
         /// The close permission is re-evaluated by the validator on every read, using a default
         /// request.
         /// </summary>
-        protected override bool AllowClosePosition { get { return AppHost.OrderValidator.ValidateClosePosition((PositionItem)Value, default(AppHost.OrderRequest), true).AllowClosePosition; } }
+        protected override bool AllowClosePosition { get { return OrderValidator.ValidateClosePosition((PositionItem)Value, null, true).AllowClosePosition; } }
 
         public override double Price
         {
@@ -89,7 +90,7 @@ namespace Charting
             }
         }
 
-        public PositionOverlay(PositionItem pos, ChartStyles.AdvancedChartPanelContext advancedChartPanelContext, VisualTradingChartTool renderer)
+        public PositionOverlay(PositionItem pos, ChartStyles.ChartPanelContext advancedChartPanelContext, VisualTradingChartTool renderer)
             : base(pos, advancedChartPanelContext, renderer)
         {
             // Add subscription for description change

@@ -151,5 +151,15 @@ namespace Charting
         protected internal string xValueFormat;
 
         #endregion
+
+        #region Fields the code above uses
+
+        protected internal bool ignoreMouseX;
+        protected internal bool ignoreMouseY;
+        public DockStyle LabelDocking { get; set; }
+        public string XFormat { get; set; }
+        public string YFormat { get; set; }
+
+        #endregion
     }
 }

@@ -699,5 +699,11 @@ namespace Charting
 
         }
         #endregion
+
+        #region Fields the code above uses
+
+        public SesonalityErrorEnum Error { get; set; }
+
+        #endregion
     }
 }

@@ -12,7 +12,13 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 namespace Charting
 {
     using AppContext2 = AppHost.AppContext2;
-    using advancedChartPanelContext = ChartStyles.AdvancedChartPanelContext;
+    using advancedChartPanelContext = ChartStyles.ChartPanelContext;
+    using TradeOrder = OrderTypes.ProtectiveOrder;
+    using OrderBase = OrderTypes.PositionBase;
+    using FXOrder = OrderTypes.PositionBase;
+    using PositionItem = OrderTypes.Position2;
+    using TradeItem = OrderTypes.PositionBase;
+    using TextFormats = Localization.TextFormats;
     internal partial class SlTpOrderTool : TradingChartTool, IDisposable
     {
         protected virtual bool AllowCancelOrder
@@ -83,7 +89,7 @@ namespace Charting
                    && Utils.IsFlowSource(trade)
                    && !AppContext.CurrentContext().BrokerConfiguration().DisableMovingSlToBreakeven()
                    && OrderValidator.isOCO(fte).Allowed
-                   && Utils.IsOneOf(fte.FXInstrumentAssetClass(), 10073, 10030);
+                   && Utils.IsOneOf(fte.OrderType, 10073, 10030);
             }
         }
 

@@ -31,6 +31,8 @@ namespace Charting
             public ChartDataType GetChartDataType() { return t.ChartDataType; }
             public ChartDataType GetDataType() { return t.ChartDataType; }
             public bool GetSessionType() { return t.OnlyMainSession; }
+            public bool IsMainSessionOnly() { return t.OnlyMainSession; }
+            public string ToInfoString() { return t.ToXmlString(); }
 
             /// <summary>
             /// What the series shows: clusters or a market profile (the study the time frame's
@@ -78,6 +80,7 @@ namespace Charting
             public TimeFrameInfo Copy() { return t.Duplicate(); }
             public TimeFrameInfo Copy(int period) { return t.CopyWith(period); }
             public TimeFrameInfo CloneWith(int historyType, SpreadPlan plan, bool onlyMainSession) { return t.CopyWith(historyType, plan, onlyMainSession); }
+            public TimeFrameInfo CloneWith(int period, int historyType) { return t.CopyWith(period, historyType); }
 
             #endregion
         }
@@ -85,6 +88,8 @@ namespace Charting
         extension(TimeFrameInfo)
         {
             public static int ToMinutes(TimePeriods unit, int count) { return TimeFrameInfo.GetPeriodMinutes(unit, count); }
+            public static int GetPeriodCode(TimePeriods unit, int count) { return TimeFrameInfo.GetPeriodMinutes(unit, count); }
+            public static TimeFrameInfo Parse(string xml) { return TimeFrameInfo.FromXmlString(xml); }
         }
 
         extension(ProfileAnalysis p)

@@ -215,5 +215,11 @@ namespace Charting
         private Point m_FirstPoint;
         private ChartWindow m_ToolWindow;
         #endregion
+
+        #region Fields the code above uses
+
+        public bool KeepToolMode { get; set; }
+
+        #endregion
     }
 }

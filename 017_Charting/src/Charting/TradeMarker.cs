@@ -13,6 +13,8 @@ using AppHost;
 namespace Charting
 {
     using AppContext2 = AppHost.AppContext2;
+    using ITrade = Trading.Orders.TradeExecution;
+    using TextFormats = Localization.TextFormats;
     internal partial class TradeMarker : TradingChartTool
     {
         #region current drawing logic
@@ -82,7 +84,7 @@ namespace Charting
 
             this.isDrawn = true;
 
-            bool isBuyTrade = this.trade.Action == com.TalnoNor.Trading.depthofmarket.order.OrderAction.Buy;
+            bool isBuyTrade = this.trade.Side == OrderSide.Buy;
 
             Dictionary<int, List<TradeMarker>> dict = isBuyTrade ? this.buyTradesByBar : this.sellTradesByBar;
 
@@ -184,7 +186,7 @@ namespace Charting
 
             double bufRes2;
 
-            bool isBuy = this.trade.Action == com.TalnoNor.Trading.depthofmarket.order.OrderAction.Buy;
+            bool isBuy = this.trade.Side == OrderSide.Buy;
 
             if (isBuy)
             {
@@ -281,9 +283,9 @@ namespace Charting
             return false;
         }
 
-        protected override TradingChartTool.HitArea GetCurrentSelection(int x, int y)
+        protected override HitArea GetCurrentSelection(int x, int y)
         {
-            return TradingChartTool.HitArea.Point1;
+            return HitArea.Point1;
         }
 
         public override bool CheckMinDistanceForStartMoving(int x, int y)
@@ -305,7 +307,7 @@ namespace Charting
 
             try
             {
-                Dictionary<int, List<TradeMarker>> cur = this.trade.Action == com.TalnoNor.Trading.depthofmarket.order.OrderAction.Buy ? this.buyTradesByBar : this.sellTradesByBar;
+                Dictionary<int, List<TradeMarker>> cur = this.trade.Side == OrderSide.Buy ? this.buyTradesByBar : this.sellTradesByBar;
 
                 if (cur.Count == 0 || this.barIndex == -1)
                 {

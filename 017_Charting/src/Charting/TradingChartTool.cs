@@ -3,6 +3,11 @@ using System.Drawing;
 
 using com.TalnoNor.Trading.cache;
 using System.Windows.Forms;
+using TradeOrder = OrderTypes.ProtectiveOrder;
+using OrderBase = OrderTypes.PositionBase;
+using FXOrder = OrderTypes.PositionBase;
+using PositionItem = OrderTypes.Position2;
+using TradeItem = OrderTypes.PositionBase;
 
 namespace Charting
 {
@@ -42,7 +47,7 @@ namespace Charting
         {
             themeStyle = AppHost.AppContext2.GetUiContext().GetThemeManager().GetCurrentStyle();
             InitializeResources();
-            AppHost.AppContext2.GetUiContext().AddThemeChangedHandler(InitializeResources);
+            AppHost.AppContext2.GetUiContext().AddThemeChangeListener(InitializeResources);
         }
 
         protected override ToolState CreateSetection() => new SelectionState(this);
@@ -83,26 +88,26 @@ namespace Charting
             hoverCursor = AppHost.AppContext2.GetUiContext().AppTheme.GetCursor(AppHost.AppContext2.GetUiContext().AppTheme.Chart_BilletHoverCursor);
             sellBackgroundActive = ChartStyles.ColorUtils.Convert(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_sellBackgroundActiveColor);
             sellBackgroundDefault = ChartStyles.ColorUtils.Convert(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_sellBackgroundDefaultColor);
-            sellTextBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetSellTextBrush();
-            sellTextActiveBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetSellTextActiveBrush();
-            sellHoverBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetSellHoverBrush();
-            labelTextBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetLabelTextBrush();
-            labelTextActiveBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetLabelTextActiveBrush();
+            sellTextBrush = new SolidBrush(Color.White);
+            sellTextActiveBrush = new SolidBrush(Color.White);
+            sellHoverBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_sellBackgroundActiveColor);
+            labelTextBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.LabelForeBrush;
+            labelTextActiveBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.ContentTextBrush;
             buyBackgroundActive = ChartStyles.ColorUtils.Convert(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_buyBackgroundActiveColor);
             buyBackgroundDefault = ChartStyles.ColorUtils.Convert(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_buyBackgroundDefaultColor);
-            buyBorderBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetBuyBorderBrush();
-            sellBorderBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetSellBorderBrush();
+            buyBorderBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_buySeparatorColor);
+            sellBorderBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_sellSeparatorColor);
             buyBorderPen = new Pen(buyBorderBrush);
             sellBorderPen = new Pen(sellBorderBrush);
-            buyTextBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetBuyTextBrush();
-            buyTextActiveBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetBuyTextActiveBrush();
-            buyHoverBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.GetBuyHoverBrush();
+            buyTextBrush = new SolidBrush(Color.White);
+            buyTextActiveBrush = new SolidBrush(Color.White);
+            buyHoverBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_buyBackgroundActiveColor);
             separatorBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_graySeparatorColor);
             profitBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.TableValueUpForeBrush;
             lossBrush = AppHost.AppContext2.GetUiContext().AppTheme.Brushes.TableValueDownForeBrush;
             positionIcon = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.scalper_position_white.png", false);
             orderIcon = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.scalper_order_white.png", false);
-            overnightButtonImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", AppHost.MarketType.future);
+            overnightButtonImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", false);
             // These two bitmaps are cloned, so the tool holds its own copies rather than the
             // instances returned by the theme.
             trailingIcon = (Image)AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("components.sl_tp.10x14_tr_default.png", false).Clone();
@@ -111,9 +116,10 @@ namespace Charting
             closeLinkedIcon = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.icon_close_linked.png", false);
             linkedOrderIcon = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.icon_linked_order.png", false);
             linkepriviTecltIcon = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("p_visual_trading.icon_linked_order_alt.png", false);
-            overnightButtonCheckedImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_checked.png", AppHost.MarketType.future);
+            overnightButtonCheckedImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_checked.png", false);
             moveCursorImage = Assets.ImageCache.Load("p_visual_trading.cursor-move.png", 0, 0);
             moveCursorActiveImage = Assets.ImageCache.Load("p_visual_trading.cursor-move-active.png", 0, 0);
+            InitializeLineResources();
         }
 
         internal override void SelectionChanged(ChartMode state)
@@ -126,7 +132,7 @@ namespace Charting
         /// </summary>
         protected override int FindSelectedPoint(int x, int y)
         {
-            if(VisualTradingSelector?.ChartPanel != null && IsSelectCheck(x, y, VisualTradingSelector.ChartPanel.ClientRectangle))
+            if(VisualTradingSelector?.Chart != null && IsSelectCheck(x, y, VisualTradingSelector.Chart.ClientRectangle))
                 return (int)HitArea.Chart;
             return (int)HitArea.No;
         }
@@ -142,32 +148,31 @@ namespace Charting
             bool loadProfitInQuoteCurrency =
                 AppHost.AppContext.CurrentContext().DateCache.IsFunctionAllowed("FUNCTION_PL_IN_QUOTE_CURRENCY");
 
-            var assetBalance = loadProfitInQuoteCurrency
-                                   ? ordOrPos.GetAccount().GetAssetBalanceByName(ordOrPos.GetInstrument().Exp2)
+            var account = ordOrPos.GetAccount();
+            var instrument = ordOrPos.GetInstrument();
+            var assetBalance = loadProfitInQuoteCurrency && instrument != null && account != null
+                                   ? account.GetAssetBalanceByName(instrument.Exp2)
                                    : null;
             // A position's own nonzero cross-price coefficient wins; otherwise the coefficient is
-            // 1 in quote-currency mode, since no conversion is needed, or the connection's cross
-            // rate for this side, account and symbol.
+            // 1 in quote-currency mode, since no conversion is needed, or the order's cross rate
+            // to the account currency.
             double amountCalcCoef;
             if (ordOrPos is PositionItem java && java.CrossPriceCoef != 0d)
                 amountCalcCoef = java.CrossPriceCoef;
             else
-                amountCalcCoef = loadProfitInQuoteCurrency
-                                     ? 1d
-                                     : ordOrPos.GetConnection().CrossRates.GetCrossPriceForPositionType(ordOrPos.Side, ordOrPos.GetAccount(),
-                                         ordOrPos.GetSymbol());
+                amountCalcCoef = loadProfitInQuoteCurrency ? 1d : ordOrPos.GetCrossRate();
+            if (amountCalcCoef == 0d || double.IsNaN(amountCalcCoef))
+                amountCalcCoef = 1d;
 
             // Values go through decimal for the calculation and back to double only for
-            // formatting; only Item2 of the calculator result is used.
-            decimal retVal = ProfitCalculator.Calculate(new ProfitCalculationRequest(ordOrPos.Side, ordOrPos.GetAccount(), ordOrPos.GetSymbol(),
-                (decimal)amount, (decimal)openPrice,
-                (decimal)amountCalcCoef,
-                (decimal)closePrice,
-                null, null, ordOrPos.CalcType)).Item2;
+            // formatting: (close - open) x side x amount x contract factor x cross rate.
+            decimal side = ordOrPos.GetSide() == OrderNames.SideSell ? -1m : 1m;
+            decimal retVal = ((decimal)closePrice - (decimal)openPrice) * side * (decimal)amount
+                             * (decimal)OrderTypes.Position2.GetContractFactor(instrument) * (decimal)amountCalcCoef;
 
-            return null != assetBalance
-                       ? assetBalance.formatTruncatePrice((double)retVal)
-                       : ordOrPos.GetAccount().assetBalanceDefault.formatTruncatePrice((double)retVal);
+            if (null != assetBalance)
+                return assetBalance.formatTruncatePrice((double)retVal);
+            return account != null ? account.formatTruncatePrice((double)retVal) : ((double)retVal).ToString("0.00");
         }
 
         #region Функции для работы функционала перетаскивания и щелчка по меткам. Общие для разных инструментов.
@@ -186,7 +191,7 @@ namespace Charting
         {
             if(base.ProcessActivate(x, y, screenRect))
             {
-                ((SelectionState)Selection).ActivePoint = GetCurrentSelection(x, y);
+                ((SelectionState)Selection).ActiveArea = GetCurrentSelection(x, y);
                 MoveState.StartY = y;
                 return true;
             }
@@ -322,5 +327,6 @@ namespace Charting
         protected internal static Image trailingIcon;
 
         #endregion
+
     }
 }

@@ -10,6 +10,12 @@ using com.TalnoNor.Trading.util;
 namespace Charting
 {
     using AppContext2 = AppHost.AppContext2;
+    using TradeOrder = OrderTypes.ProtectiveOrder;
+    using OrderBase = OrderTypes.PositionBase;
+    using FXOrder = OrderTypes.PositionBase;
+    using PositionItem = OrderTypes.Position2;
+    using TradeItem = OrderTypes.PositionBase;
+    using TextFormats = Localization.TextFormats;
     internal partial class TradingOrderLine : OrderChartTool
     {
         /// <summary>
@@ -862,6 +868,18 @@ namespace Charting
         #region Fields the code above uses
 
         protected internal Rectangle m_OrderCashRectangle;
+
+        #endregion
+
+        #region Fields the code above uses
+
+        protected internal Rectangle m_OrderRectangle;
+
+        #endregion
+
+        #region Fields the code above uses
+
+        protected internal OrderTypes.PositionBase m_Order;
 
         #endregion
     }

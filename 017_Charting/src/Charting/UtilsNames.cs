@@ -60,6 +60,30 @@ namespace Charting
                 toTicks = DateTime.MaxValue.Ticks;
             }
 
+            /// <summary>
+            /// Moves date back by count trading days (Saturdays and Sundays are skipped).
+            /// </summary>
+            public static void SubtractTradingDays(ref DateTime date, DateTime from, int count)
+            {
+                int left = count;
+                while (left > 0)
+                {
+                    date = date.AddDays(-1);
+                    if (date.DayOfWeek != DayOfWeek.Saturday && date.DayOfWeek != DayOfWeek.Sunday)
+                        left--;
+                }
+            }
+
+            #endregion
+
+            #region switches nothing sets
+
+            /// <summary>
+            /// Switches of the chart that no setting of the program turns on.
+            /// </summary>
+            public static bool ForceAllSessions => false;
+            public static bool IgnoreTimeFrameInfo => false;
+
             #endregion
 
             #region values
@@ -118,6 +142,23 @@ namespace Charting
             public static void ShowDebug(Exception e) { Utils.ExceptionLog(e); }
             public static void WriteErrLog(Exception e) { Utils.ExceptionLog(e); }
             public static void GenerateException(Exception e) { Utils.ExceptionLog(e); }
+            public static void ShowDebug(string format, params object[] args) { Utils.LogDebug(args == null || args.Length == 0 ? format : string.Format(format, args)); }
+
+            #endregion
+
+            #region trading modes (the flags the chart's trading lines test)
+
+            /// <summary>The terminal is in read-only mode: no trading from the chart.</summary>
+            public static bool IsReadOnly() => Utils.IsReadOnlyMode;
+            /// <summary>The simplified retail mode (fewer buttons on the SL/TP lines): 018 has no such mode, so false.</summary>
+            public static bool IsRetail() => false;
+            /// <summary>A click on the chart picks a price for the order entry (no such mode in 018): false.</summary>
+            public static bool isPriceSelectionMode() => false;
+            /// <summary>Stop orders are placed as stop-limit orders (no such setting in 018): false.</summary>
+            public static bool IsMwstActive() => false;
+            /// <summary>Whether the position's prices come from the trading flow (all of 018's positions do).</summary>
+            public static bool IsFlowSource(OrderTypes.Position2 position) => position != null;
+            public static bool IsOneOf(int value, params int[] values) => values != null && Array.IndexOf(values, value) >= 0;
 
             #endregion
         }

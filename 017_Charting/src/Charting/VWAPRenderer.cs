@@ -496,7 +496,7 @@ namespace Charting
             }
         }
 
-        private partial class VwapLineRenderer : VwapSubscriptions.Renderer, IDisposable
+        private partial class VwapLineRenderer : IDisposable
         {
             #region Args
 
@@ -1158,7 +1158,26 @@ namespace Charting
             }
 
             #endregion
-        }
+
+        #region Fields the code above uses
+
+        protected internal SolidBrush brush;
+        protected internal VWAPCalculationCycle calculationCycle;
+        protected internal int customCycleLength;
+        protected internal int intradayCycle;
+        protected internal bool isLoading;
+        protected internal bool isVisible;
+        protected internal Dictionary<long, VwapData.VWAPDataItem> items;
+        protected internal long latestTime;
+        protected internal ChartStyles.LineStyle lineStyle;
+        protected internal int number;
+        protected internal VwapRenderer owner;
+        protected internal Pen pen;
+        protected internal bool reloadRequested;
+        protected internal ChartStyles.ValueRange<TimeSpan> timeInterval;
+
+        #endregion
+    }
 
         #region Fields
 
@@ -1173,6 +1192,13 @@ namespace Charting
         protected internal string statusText;
         protected internal TimeZoneInfo timeZone;
         protected internal Action toggleVwapPlate;
+
+        #endregion
+
+        #region Fields the code above uses
+
+        public string ErrorMessage { get; set; }
+        protected internal Trading.Orders.IInstrument instrument;
 
         #endregion
     }

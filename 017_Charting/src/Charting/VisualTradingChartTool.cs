@@ -13,6 +13,13 @@ using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
 using MenuAction = global::Charting.ChartProperty;
 using ContextMenuFactory = global::Charting.ChartAction;
+using TradeOrder = OrderTypes.ProtectiveOrder;
+using OrderBase = OrderTypes.PositionBase;
+using FXOrder = OrderTypes.PositionBase;
+using PositionItem = OrderTypes.Position2;
+using TradeItem = OrderTypes.PositionBase;
+using ITrade = Trading.Orders.TradeExecution;
+using OrderTicket = Charting.QuickOrderTicket;
 
 namespace Charting
 {
@@ -207,8 +214,8 @@ namespace Charting
                 if (order != null && order.Order != null)
                     prodType = order.Order.ProductType;
                 bool allowQuickTrade = !isMouseOverItem && !_isReadOnly && (ShowQuickTradingButtons || AllowQuickOrders) &&
-                    (AppHost.OrderValidator.CheckAvailableTypes(new AppHost.OrderTypeRequest(new List<Account>() { _account }, Instrument, OrderTypeLimit, prodType)).IsSuccess ||
-                    AppHost.OrderValidator.CheckAvailableTypes(new AppHost.OrderTypeRequest(new List<Account>() { _account }, Instrument, OrderTypeStop, prodType)).IsSuccess) &&
+                    (OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { _account }, Instrument, OrderTypeLimit, prodType)).IsSuccess ||
+                    OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { _account }, Instrument, OrderTypeStop, prodType)).IsSuccess) &&
                     Chart?.MainWindow?.ToolManager != null &&
                     Chart.MainWindow.ToolManager.HoveredTool == null &&
                     !Utils.IsReadOnly() && !AdvancedChartControl.TradingLimitingEnabled &&
@@ -547,7 +554,7 @@ namespace Charting
                 {
                     // Executed trades are grouped by their order ID. Each group is joined by lines
                     // in time order, showing how one order was filled in parts.
-                    Dictionary<string, List<TradeMarker>> groups = new Dictionary<string, List<TradeMarker>>();
+                    Dictionary<string, List<TradeLink>> groups = new Dictionary<string, List<TradeLink>>();
                     //collect valid trades for drawing
                     foreach (ChartDrawing item in _tools)
                     {
@@ -555,12 +562,12 @@ namespace Charting
                         if (trObj != null && trObj.IsExecuted)
                         {
                             ITrade trade = trObj.CurrentTrade;
-                            List<TradeMarker> group = null;
+                            List<TradeLink> group = null;
                             if (!groups.TryGetValue(trade.OrderId.ToString(), out group))
                             {
-                                groups[trade.OrderId.ToString()] = group = new List<TradeMarker>();
+                                groups[trade.OrderId.ToString()] = group = new List<TradeLink>();
                             }
-                            TradeMarker conn = new TradeMarker();
+                            TradeLink conn = new TradeLink();
                             conn.X = trObj.ItemX;
                             conn.Y = trObj.ItemY;
                             conn.Id = trade.OrderId.ToString();
@@ -575,9 +582,9 @@ namespace Charting
                     }
 
                     //sort by time for each group
-                    foreach (KeyValuePair<string, List<TradeMarker>> pair in groups)
+                    foreach (KeyValuePair<string, List<TradeLink>> pair in groups)
                     {
-                        List<TradeMarker> trades = pair.Value;
+                        List<TradeLink> trades = pair.Value;
                         if (trades.Count > 1)
                         {
                             // Sorted by trade time, so the lines run in execution order whatever
@@ -656,9 +663,9 @@ namespace Charting
                         // otherwise Stop. Example: with bid 99.5 and ask 100.5, a price of 100 is
                         // Between and 101 is Limit. Without a quote it is always Stop.
                         var typ = OrderTradeType.Stop;
-                        if (Instrument.LastQuote != null && price >= Instrument.LastQuote.AskSpread(_account, Instrument, true))
+                        if (Instrument.LastQuote != null && price >= Instrument.LastQuote.AskSpread(_account, Instrument))
                             typ = OrderTradeType.Limit;
-                        else if (Instrument.LastQuote != null && price < Instrument.LastQuote.AskSpread(_account, Instrument, true) && price > Instrument.LastQuote.BidSpread(_account, Instrument, true))
+                        else if (Instrument.LastQuote != null && price < Instrument.LastQuote.AskSpread(_account, Instrument) && price > Instrument.LastQuote.BidSpread(_account, Instrument))
                             typ = OrderTradeType.Between;
                         else
                             typ = OrderTradeType.Stop;
@@ -1065,9 +1072,9 @@ namespace Charting
                                 price = Instrument.roundPrice(price);
                                 //find style for new order
                                 OrderTradeType type = OrderTradeType.Stop;
-                                if (Instrument.LastQuote != null && price >= Instrument.LastQuote.AskSpread(_account, Instrument, true))
+                                if (Instrument.LastQuote != null && price >= Instrument.LastQuote.AskSpread(_account, Instrument))
                                     type = OrderTradeType.Limit;
-                                else if (Instrument.LastQuote != null && price < Instrument.LastQuote.AskSpread(_account, Instrument, true) && price > Instrument.LastQuote.BidSpread(_account, Instrument, true))
+                                else if (Instrument.LastQuote != null && price < Instrument.LastQuote.AskSpread(_account, Instrument) && price > Instrument.LastQuote.BidSpread(_account, Instrument))
                                     type = OrderTradeType.Between;
                                 else
                                     type = OrderTradeType.Stop;
@@ -1089,7 +1096,7 @@ namespace Charting
                                     // A stop entry becomes stop-limit only when
                                     // Utils.IsMwstActive() is true and the account and instrument
                                     // allow stop-limit orders.
-                                    if (_quickTradeInfo.OrderType == OrderTypeStop && Utils.IsMwstActive() && AppHost.OrderValidator.CheckAvailableTypes(new AppHost.OrderTypeRequest(new List<Account>() { Account }, Instrument, OrderTypeStopLimit, Utils.DefaultProductType)).IsSuccess)
+                                    if (_quickTradeInfo.OrderType == OrderTypeStop && Utils.IsMwstActive() && OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { Account }, Instrument, OrderTypeStopLimit, Utils.DefaultProductType)).IsSuccess)
                                         firstOrder = OrderTypeStopLimit;
                                     else
                                         firstOrder = _quickTradeInfo.OrderType;
@@ -1113,7 +1120,7 @@ namespace Charting
                                     else
                                     {
                                         secondMultiledgItem.Side = newTrade.Side;
-                                        int m_orderType = newTrade.OrderType == OrderTypeStop && Utils.IsMwstActive() && AppHost.OrderValidator.CheckAvailableTypes(new AppHost.OrderTypeRequest(new List<Account>() { Account }, Instrument, OrderTypeStopLimit, Utils.DefaultProductType)).IsSuccess ? OrderTypeStopLimit : newTrade.OrderType;
+                                        int m_orderType = newTrade.OrderType == OrderTypeStop && Utils.IsMwstActive() && OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { Account }, Instrument, OrderTypeStopLimit, Utils.DefaultProductType)).IsSuccess ? OrderTypeStopLimit : newTrade.OrderType;
                                         secondMultiledgItem.OrderType = m_orderType;
 
                                     }
@@ -1800,7 +1807,7 @@ namespace Charting
         /// A drawing snapshot of one executed trade, built each frame for grouping and connecting
         /// lines.
         /// </summary>
-        private class TradeMarker
+        private class TradeLink
         {
             public int X;
             public int Y;
@@ -1812,7 +1819,7 @@ namespace Charting
             public Charting.TradeMarker Marker;
         }
 
-        private class MarkerTimeComparer : IComparer<TradeMarker>
+        private class MarkerTimeComparer : IComparer<TradeLink>
         {
             public static readonly MarkerTimeComparer Instance;
 
@@ -1820,7 +1827,7 @@ namespace Charting
             /// <summary>
             /// Orders by trade time only; trades with equal times keep no fixed relative order.
             /// </summary>
-            public int Compare(TradeMarker x, TradeMarker y)
+            public int Compare(TradeLink x, TradeLink y)
             {
                 return DateTime.Compare(x.Date, y.Date);
             }
@@ -1857,8 +1864,8 @@ namespace Charting
         protected internal bool _showQuickTradingButtons;
         protected internal Point _startPosition;
         protected internal Hashtable _toolsGroups;
-        protected internal Dictionary<int, List<TradeMarker>> _validTrades;
-        protected internal Dictionary<int, List<TradeMarker>> _validTradesInverted;
+        protected internal Dictionary<int, List<Charting.TradeMarker>> _validTrades;
+        protected internal Dictionary<int, List<Charting.TradeMarker>> _validTradesInverted;
         protected internal bool _visible;
         protected internal double _visualTradingDelta;
         protected internal int _yClick;
@@ -1877,10 +1884,31 @@ namespace Charting
 
         #region Fields
 
+        protected internal List<ChartDrawing> _tools { get => tools; set => tools = value; }
+        /// <summary>Order lines are shown (the "show orders" option).</summary>
+        public bool OrdersVisible { get => _showOrders; set => _showOrders = value; }
+        /// <summary>Position lines are shown (the "show positions" option).</summary>
+        public bool PositionsVisible { get => _showPositions; set => _showPositions = value; }
+        /// <summary>The labels of the lines are pinned to the chart's left edge (15 px in) rather than drawn at their anchors.</summary>
+        public bool IsHorizontalLayout { get; set; }
+        public Pen PositionBuyPen => _positionBuyStylePen;
+        public Pen PositionSellPen => _positionSellStylePen;
+        public Pen OrderBuyPen => _orderBuyStylePen;
+        public Pen OrderSellPen => _orderSellStylePen;
+        protected internal ChartStyles.ChartPanelContext _advancedChartPanelContext;
+        protected internal OrderEntryControl _orderEntry;
         protected internal Pen _positionBuyStylePen;
         protected internal Pen _positionSellStylePen;
         public bool GridLinesVisible { get; set; }
         public bool TimeGridLinesVisible { get; set; }
+
+        #endregion
+
+        #region Fields the code above uses
+
+        public bool FitAlerts { get; set; }
+        public bool FitOrdersPositions { get; set; }
+        public bool IsToolActive { get; set; }
 
         #endregion
     }

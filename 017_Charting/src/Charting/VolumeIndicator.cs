@@ -818,5 +818,12 @@ namespace Charting
         protected internal System.Threading.Tasks.Task movingAverageWorkerThread;
 
         #endregion
+
+        #region Fields the code above uses
+
+        public bool HasNoTrades { get; set; }
+        protected internal Trading.Orders.IInstrument instrument;
+
+        #endregion
     }
 }

@@ -1670,5 +1670,13 @@ namespace Charting
         protected internal SolidBrush maxValueBrush;
 
         #endregion
+
+        #region Fields the code above uses
+
+        public bool IsLeftOutOfRange { get; set; }
+        public bool IsRightOutOfRange { get; set; }
+        protected internal PriceStepMode priceStep;
+
+        #endregion
     }
 }

@@ -59,12 +59,12 @@ namespace Charting
                         {
                             // Bid is the default; PriceType 4 switches to last and 1000 switches
                             // to ask.
-                            double price = newParams.Instrument.LastQuote.BidSpread(newParams.Account, newParams.Instrument, true);
+                            double price = newParams.Instrument.LastQuote.BidSpread(newParams.Account, newParams.Instrument);
                             int priceType = AdvChartItems[i].MainItem.PriceType;
                             if (priceType == 4)
                                 price = newParams.Instrument.LastQuote.LastSpread(newParams.Account, newParams.Instrument);
                             else if (priceType == 1000)
-                                price = newParams.Instrument.LastQuote.AskSpread(newParams.Account, newParams.Instrument, true);
+                                price = newParams.Instrument.LastQuote.AskSpread(newParams.Account, newParams.Instrument);
 
                             string priceText = newParams.Instrument.formatPrice(price, true);
                             ChartSeries2 series = AdvChartItems[i].MainItem.Series.Series as ChartSeries2;
@@ -531,6 +531,12 @@ namespace Charting
         public int MaxFontSize { get; set; }
 
         #endregion
+
+        #region Fields the code above uses
+
+        public ChartWindowManager PlotInfo { get; set; }
+
+        #endregion
     }
 
 
@@ -968,6 +974,12 @@ namespace Charting
         protected internal int stepVal;
         protected internal bool useTickPriceMode;
         public List<VolumeBin> VolumeProfiles { get; set; }
+
+        #endregion
+
+        #region Fields the code above uses
+
+        public bool IsIncorrectPeriod { get; set; }
 
         #endregion
     }

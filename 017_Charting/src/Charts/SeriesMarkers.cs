@@ -200,5 +200,11 @@ namespace Charts
         public Point MouseLocation { get; set; }
 
         #endregion
+
+        #region Fields the code above uses
+
+        public string ValueFormat { get; set; }
+
+        #endregion
     }
 }

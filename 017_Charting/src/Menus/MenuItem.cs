@@ -5,7 +5,7 @@ using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Menus;
 
-public partial class MenuItem : ChartStyles.MenuItemBase
+public partial class MenuItem
 {
 	public Image Image
 	{
@@ -112,4 +112,21 @@ public partial class MenuItem : ChartStyles.MenuItemBase
 	{
 		return _menuItemLocalizeKey;
 	}
-}
+
+        #region Fields the code above uses
+
+        protected internal string _description;
+        protected internal Image _disabledImage;
+        protected internal string _hint;
+        protected internal Image _hoverImage;
+        protected internal Image _image;
+        protected internal bool _isChecked;
+        protected internal int _menuItemCode;
+        protected internal string _menuItemLocalizeKey;
+        protected internal string _name;
+        protected internal ContextMenuFactory action_;
+        public List<MenuItem> ChildrenItems { get; set; }
+        protected internal int pos_;
+
+        #endregion
+    }

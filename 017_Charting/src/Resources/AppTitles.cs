@@ -10,5 +10,28 @@ namespace Resources
         public const string Primary = "primary";
 
         public const string Secondary = "secondary";
+
+        /// <summary>
+        /// The kinds of client program a user logs in with (the int code of User.ClientType).
+        /// </summary>
+        public enum ClientKind
+        {
+            Html,
+            Java,
+            Api,
+            SoapRest,
+            Csv,
+            InstrumentManager,
+            Ext,
+            Web,
+            DotNet,
+            Mac,
+            EvoCode,
+            Ios,
+            Mobile,
+            TvWeb,
+            ServerAlerts,
+            ClientApi
+        }
     }
 }

@@ -18,6 +18,13 @@ using fm;
 using gi;
 using hv;
 using Trading.Orders;
+using AlertSettings;
+using Utilities;
+using OrderTypes;
+using AlertMessage = App.Alerts.AlertMessage;
+using CreateAlertRequest = Connections.AlertRaisedMessage;
+using ModifyAlertRequest = Connections.AlertChangedMessage;
+using AlertCommandRequest = Connections.AlertCancelCommand;
 
 namespace AlertManagement
 {
@@ -183,7 +190,7 @@ namespace AlertManagement
         {
             get
             {
-                return !bq.Localizer.IsKeyHidden("screen.Alerts") && Rules.isAllowedRule("FUNCTION_ALERTS", null);
+                return !bq.Localizer.IsKeyHidden("screen.Alerts") && global::com.TalnoNor.Trading.cache.Rules.isAllowedRule("FUNCTION_ALERTS", null);
             }
         }
 
@@ -197,7 +204,7 @@ namespace AlertManagement
         /// </summary>
         private readonly ConcurrentDictionary<long, InstrumentAlert> alerts = new ConcurrentDictionary<long, InstrumentAlert>();
 
-        private cr.AsyncBufferedProcessor<AlertMessage> processor;
+        private EventQueue<AlertMessage> processor;
         public readonly InstrumentAlertSettings DefaultSettings = InstrumentAlertSettings.Default;
 
         /// <summary>
@@ -205,7 +212,7 @@ namespace AlertManagement
         /// </summary>
         private AlertManager()
         {
-            this.processor = new AsyncBufferedProcessor<AlertMessage>("AlertMessageBufferedProcessor", true);
+            this.processor = new EventQueue<AlertMessage>("AlertMessageBufferedProcessor", true);
             this.processor.Process += this.ProcessMessage;
         }
 
@@ -238,7 +245,7 @@ namespace AlertManagement
         {
             string text;
             bool flag = false;
-            InstrumentDescription instrumentDescriptionByID = hv.AppContext.Core.Services.InstrumentService.GetNonFixedInstrumentByTradableIdRouteId(alertMessage.TradableId, alertMessage.RouteId)?.InstrumentDescription;
+            InstrumentDescription instrumentDescriptionByID = hv.AppContext.Core.Services.InstrumentService.GetNonFixedInstrumentByTradableIdRouteId(alertMessage.InstrumentId.ToString(), alertMessage.RouteId)?.InstrumentDescription;
             if (instrumentDescriptionByID != null)
             {
                 InstrumentAlert instrumentAlert = new InstrumentAlert(alertMessage.AlertId, instrumentDescriptionByID);
@@ -414,16 +421,16 @@ namespace AlertManagement
             {
                 try
                 {
-                    if (!File.Exists(bq.AppPaths.OldAlertsFile))
+                    if (!File.Exists(bq.AppPaths.AlertsFilePath))
                     {
                         return;
                     }
-                    string input = File.ReadAllText(bq.AppPaths.OldAlertsFile);
+                    string input = File.ReadAllText(bq.AppPaths.AlertsFilePath);
                     if (string.IsNullOrEmpty(input))
                     {
                         return;
                     }
-                    List<InstrumentAlertOld> list = MessageSerializer.Deserialize<List<InstrumentAlertOld>>(input, new JsonSerializerSettings
+                    List<InstrumentAlertOld> list = JsonConvert.DeserializeObject<List<InstrumentAlertOld>>(input, new JsonSerializerSettings
                     {
                         ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor
                     });
@@ -437,18 +444,19 @@ namespace AlertManagement
                         if (instrumentAlertOld != null)
                         {
                             string text = (instrumentAlertOld.MessageText == null) ? null : instrumentAlertOld.MessageText.Trim();
-                            // Skips entries with no instrument, a condition past NotEquals,
+                            // Skips entries with no instrument, a condition the server does not
+                            // take (past LessOrEqual),
                             // message text outside 1 to 100 characters after trimming, or the
                             // ChangePR and Volume types. For example, "  Buy  " passes as "Buy",
                             // while whitespace-only text is dropped.
-                            if (!(instrumentAlertOld.InstrumentDescription == null) && instrumentAlertOld.Condition <= AlertCondition.NotEquals && !string.IsNullOrEmpty(text) && text.Length >= 1 && text.Length <= 100 && instrumentAlertOld.Type != AlertType.ChangePR && instrumentAlertOld.Type != AlertType.Volume)
+                            if (!(instrumentAlertOld.InstrumentDescription == null) && instrumentAlertOld.Condition <= AlertCondition.LessOrEqual && !string.IsNullOrEmpty(text) && text.Length >= 1 && text.Length <= 100 && instrumentAlertOld.Type != AlertType.ChangePR && instrumentAlertOld.Type != AlertType.Volume)
                             {
                                 AlertAction action = AlertAction.Notify;
                                 InstrumentAlertSettings settings = new InstrumentAlertSettings
                                 {
-                                    AlertType = instrumentAlertOld.Type,
+                                    AlertTypeValue = instrumentAlertOld.Type,
                                     AfterExecuteAction = instrumentAlertOld.AfterExecuteAction,
-                                    Condition = instrumentAlertOld.Condition
+                                    AlertConditionValue = instrumentAlertOld.Condition
                                 };
 
                                 // Old VeryHigh maps to High. Any old value not listed keeps the
@@ -472,22 +480,22 @@ namespace AlertManagement
                                 switch (instrumentAlertOld.Action)
                                 {
                                     case AlertActionOld.Popup:
-                                        settings.Notification = AlertNotification.Popup;
+                                        settings.Notifications = AlertNotification.Popup;
                                         break;
 
                                     case AlertActionOld.Sound:
-                                        settings.Notification = AlertNotification.Sound;
+                                        settings.Notifications = AlertNotification.Sound;
                                         break;
 
                                     case AlertActionOld.PopupSound:
-                                        settings.Notification = (AlertNotification.Popup | AlertNotification.Sound);
+                                        settings.Notifications = (AlertNotification.Popup | AlertNotification.Sound);
                                         break;
 
                                     // Only this old action becomes PlaceOrderAndNotify. Every
                                     // other old action stays Notify.
                                     case AlertActionOld.PlaceOrderAndPopupSound:
                                         action = AlertAction.PlaceOrderAndNotify;
-                                        settings.Notification = (AlertNotification.Popup | AlertNotification.Sound);
+                                        settings.Notifications = (AlertNotification.Popup | AlertNotification.Sound);
                                         break;
 
                                 }
@@ -513,36 +521,36 @@ namespace AlertManagement
                 }
                 finally
                 {
-                    File.Delete(bq.AppPaths.OldAlertsFile);
+                    File.Delete(bq.AppPaths.AlertsFilePath);
                 }
             });
         }
 
         public void SendCreateRequest(InstrumentAlert instrumentAlert)
         {
-            CreateAlertRequest request = new CreateAlertRequest(new AlertMessage(instrumentAlert));
-            hv.AppContext.Core.Services.DCache.SendRequest(request);
+            CreateAlertRequest request = new CreateAlertRequest(instrumentAlert.AccountId, new AlertMessage(instrumentAlert));
+            hv.AppContext.Core.Services.DCache.SendToVendor(request);
         }
 
         /// <summary>
         /// The account must not be null, because its id is read directly. Type and condition are
         /// set after the page properties so they override the page values.
         /// </summary>
-        public void SendCreateRequest(InstrumentDescription instrumentDescription, Account account, AlertSettingsPage settings, double value, AlertType type, AlertCondition condition)
+        public void SendCreateRequest(InstrumentDescription instrumentDescription, Account account, AlertSettingsBase settings, double value, AlertType type, AlertCondition condition)
         {
             InstrumentAlert instrumentAlert = new InstrumentAlert(-1L, instrumentDescription);
             instrumentAlert.Settings.callBack(settings.Properties);
-            instrumentAlert.Settings.AlertType = type;
-            instrumentAlert.Settings.Condition = condition;
+            instrumentAlert.Settings.AlertTypeValue = type;
+            instrumentAlert.Settings.AlertConditionValue = condition;
             instrumentAlert.Value = value;
             instrumentAlert.AccountId = account.AccountId;
-            CreateAlertRequest request = new CreateAlertRequest(new AlertMessage(instrumentAlert));
-            hv.AppContext.Core.Services.DCache.SendRequest(request);
+            CreateAlertRequest request = new CreateAlertRequest(instrumentAlert.AccountId, new AlertMessage(instrumentAlert));
+            hv.AppContext.Core.Services.DCache.SendToVendor(request);
         }
         public void SendModifyRequest(InstrumentAlert instrumentAlert)
         {
-            ModifyAlertRequest request = new ModifyAlertRequest(new AlertMessage(instrumentAlert));
-            hv.AppContext.Core.Services.DCache.SendRequest(request);
+            ModifyAlertRequest request = new ModifyAlertRequest(instrumentAlert.AccountId, new AlertMessage(instrumentAlert));
+            hv.AppContext.Core.Services.DCache.SendToVendor(request);
         }
 
         /// <summary>
@@ -552,17 +560,18 @@ namespace AlertManagement
         public bool SendModifyRequest(InstrumentAlert instrumentAlert, double value, AlertCondition condition)
         {
             InstrumentAlert instrumentAlert2 = (InstrumentAlert)instrumentAlert.Clone();
-            instrumentAlert2.Settings.Condition = condition;
+            instrumentAlert2.Settings.AlertConditionValue = condition;
             instrumentAlert2.Value = value;
             instrumentAlert2.MessageText = null;
-            ModifyAlertRequest request = new ModifyAlertRequest(new AlertMessage(instrumentAlert2));
-            hv.AppContext.Core.Services.DCache.SendRequest(request);
-            return request.Succeeded;
+            ModifyAlertRequest request = new ModifyAlertRequest(instrumentAlert2.AccountId, new AlertMessage(instrumentAlert2));
+            hv.AppContext.Core.Services.DCache.SendToVendor(request);
+            // True once the server's reply sequence to the request is complete.
+            return request.IsLast;
         }
         public void SendCommand(long alertId, string accountId, AlertCommand command)
         {
             AlertCommandRequest request = new AlertCommandRequest(accountId, alertId, command);
-            hv.AppContext.Core.Services.DCache.SendRequest(request);
+            hv.AppContext.Core.Services.DCache.SendToVendor(request);
         }
         /// <summary>
         /// Falls back to the first watchlist instrument when the default description gives no
@@ -574,10 +583,11 @@ namespace AlertManagement
             instrumentAlert.Settings.callBack(DefaultSettings.Properties);
             if (instrumentAlert.Instrument == null)
             {
-                List<InstrumentAux> sortedInstruments = hv.AppContext.Core.Services.InstrumentService.getSortedInstruments(InstrumentTypeFlags.MyWatchlistInstruments);
-                if (sortedInstruments.Count > 0)
+                // The user's watchlists are the favourite lists of the session.
+                List<InstrumentDescription> watchlist = TradeHistory.TradeApplication.Instance?.Session?.Favorites?.GetInstrumentDescriptions() ?? new List<InstrumentDescription>();
+                if (watchlist.Count > 0)
                 {
-                    instrumentAlert.InstrumentDescription = sortedInstruments[0].InstrumentDescription;
+                    instrumentAlert.InstrumentDescription = watchlist[0];
                 }
             }
             return instrumentAlert;
@@ -642,7 +652,7 @@ namespace AlertManagement
         {
             if (!string.IsNullOrEmpty(message))
             {
-                Utils.Log(message, isException ? LogEntryType.Error : LogEntryType.Info);
+                Utils.Log("Alerts", message, isException ? QuoteField2.Error : QuoteField2.Info);
             }
         }
 

@@ -166,7 +166,7 @@ namespace AlertSettings
                     }
 
 
-                    DynProperty property = new DynProperty("screen.Alerts.Notification", new BoolValueOptions(notifications, allNames: Localization2.Translate("screen.Alerts.NotificationsAll")),
+                    DynProperty property = new DynProperty("screen.Alerts.Notification", new BoolValueOptions(notifications, true, false, Localization2.Translate("screen.Alerts.NotificationsAll")),
                         220, "property.Alerts")
                     {
                         SortIndex = 1,

@@ -36,6 +36,10 @@ namespace Bytecode
 			xmlElement.Attributes.Append(ScriptUtilities.CreateAttribute("retValue", this.RetValDataType));
 			return xmlElement;
 		}
+		XmlNode Scripting2.CompiledUnit.GetXmlNode()
+		{
+			return this.ToXml();
+		}
 		/// <summary>
 		/// Returns null instead of throwing when an attribute is missing or offset or retValue does
 		/// not parse; callers must check for null.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using ScriptFunction = cr.ScriptFunction;
 
 namespace Bytecode
 {

@@ -252,7 +252,7 @@ namespace Bytecode
 			{
 				xmlDocument = new XmlDocument();
 				xmlDocument.LoadXml("<?xml version=\"1.0\" encoding=\"utf-8\" ?><!-- Automation Implementation System --><!-- Intermediate code --> <compilation version=\"1.0\" />");
-				xmlDocument.GetElementsByTagName("compilation")[0].AppendChild(xmlDocument.ImportNode(compiledUnit.ToXml(), deep: true));
+				xmlDocument.GetElementsByTagName("compilation")[0].AppendChild(xmlDocument.ImportNode(compiledUnit.GetXmlNode(), deep: true));
 				string directoryName = Path.GetDirectoryName(xmlFileName);
 				if (!Directory.Exists(directoryName))
 				{

@@ -16,6 +16,8 @@ namespace Charting
 			}
 		}
 
+		public string GetString(string name) => Localize(name);
+
 		public string Localize(string name)
 		{
 			return Localization2.Translate(name);

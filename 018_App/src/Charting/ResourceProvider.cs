@@ -6,5 +6,10 @@ namespace Charting
 	public interface ResourceProvider
 	{
 		string Localize(string name);
+
+		/// <summary>
+		/// The same text under the name the margin texts ask for it.
+		/// </summary>
+		string GetString(string name);
 	}
 }

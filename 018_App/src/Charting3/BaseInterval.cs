@@ -42,6 +42,27 @@ namespace Charting3
 
         public Quote3Message.AgressorFlagType AgressorFlag = Quote3Message.AgressorFlagType.NotSet;
 
+        /// <summary>
+        /// A bar cut off from the one before (a gap in the session, little liquidity): the series
+        /// do not join it to the previous bar.
+        /// </summary>
+        public bool Separated;
+
+        public int IntervalCoef = 1;
+
+        // The names the bar series (renko, line break, point and figure, portfolio) read the
+        // same values by.
+        public double[] Data { get => Values; set => Values = value; }
+        public double[] Prices { get => Values; set => Values = value; }
+        public double[] candle { get => Values; set => Values = value; }
+        public MainTypes SessionFlag { get => Session; set => Session = value; }
+        public bool LowLiquidity { get => Separated; set => Separated = value; }
+        public long TicksCount { get => TickCount; set => TickCount = value; }
+        public double TickVol { get => TickCount; set => TickCount = (long)value; }
+        public int TradeCount { get => QuoteCount; set => QuoteCount = value; }
+        public double Vol { get => Volume; set => Volume = value; }
+        public double RealVolume { get => Volume; set => Volume = value; }
+
         public virtual double AskVolume
         {
             get { return Volume; }
@@ -1004,12 +1025,12 @@ namespace Charting3
                             // of this chart.
                             if (instrumentBarType == HistoryType)
                             {
-                                var _open = idi.GetOpen(spreadItem, HistoryType);
-                                var newPrice = idi.GetLast(spreadItem, HistoryType);
-                                var val = idi.GetHigh(spreadItem, HistoryType);
-                                var val2 = idi.GetLow(spreadItem, HistoryType);
-                                var volume = idi.GetVolume(HistoryType);
-                                var ticks = idi.GetTicks(HistoryType);
+                                var _open = idi.OpenPriceFor(spreadItem, HistoryType);
+                                var newPrice = idi.TodayClosePriceFor(spreadItem, HistoryType);
+                                var val = idi.HighPriceFor(spreadItem, HistoryType);
+                                var val2 = idi.LowPriceFor(spreadItem, HistoryType);
+                                var volume = idi.VolumeOf(HistoryType);
+                                var ticks = idi.TickCountOf(HistoryType);
 
                                 if (!double.IsNaN(_open))
                                     Values[0] = timeOnly && !double.IsNaN(Values[0]) ? Values[0] : _open;

@@ -21,6 +21,8 @@ namespace Charting3
     {
         public int Priority;
         public EventHandler UserInDataHandler;
+        /// <summary>Called when the reload the request started has finished (set once by the chart source).</summary>
+        public EventHandler Callback;
         public string Comment;
         public string InstrumentsAccount;
         string m_RouteId;
@@ -221,6 +223,7 @@ namespace Charting3
             m_Instrument = hp.Instrument;
             Priority = hp.Priority;
             UserInDataHandler = hp.UserInDataHandler;
+            Callback = hp.Callback;
             Comment = hp.Comment;
             IsEnabled = hp.IsEnabled;
             StartTicks = hp.StartTicks;
@@ -761,7 +764,7 @@ namespace Charting3
         /// </summary>
         private LabelVisibility MarketType()
         {
-            var _cachines = m_instrument?.DataCache?.Routes?[m_InstrumentDescription.RouteId];
+            var _cachines = m_instrument?.DataCache?.RouteCache?.GetRoute(m_InstrumentDescription.RouteId);
             if (_cachines == null || !_cachines.SortedMD.HasValue || !_cachines.SortedMD.Value)
             {
                 return LabelVisibility.OTC;
@@ -906,13 +909,13 @@ namespace Charting3
             {
                 rawBid = _cacheClean.GetSortedItems(GridFlags.None);
                 // Index 0 of the sorted list is used as the best price on each side.
-                baseBid = rawBid[0].Quote.Price;
+                baseBid = rawBid[0].QuoteMessage.Price;
             }
 
             if (_cacheAsks.Count > 0)
             {
                 rawAsk = _cacheAsks.GetSortedItems(GridFlags.None);
-                baseAsk = rawAsk[0].Quote.Price;
+                baseAsk = rawAsk[0].QuoteMessage.Price;
             }
 
             if (rawBid != null)
@@ -923,7 +926,7 @@ namespace Charting3
 
                     for (int i = 0; i < rawBid.Count; i++)
                     {
-                        inner.ApplyQuote(CurrentQuote(rawBid[i].Quote, inner.SpreadItem, baseBid, baseAsk));
+                        inner.ApplyQuote(CurrentQuote(rawBid[i].QuoteMessage, inner.SpreadItem, baseBid, baseAsk));
                     }
                 }
             }
@@ -936,7 +939,7 @@ namespace Charting3
 
                     for (int i = 0; i < rawAsk.Count; i++)
                     {
-                        inner.ApplyQuote(CurrentQuote(rawAsk[i].Quote, inner.SpreadItem, baseBid, baseAsk));
+                        inner.ApplyQuote(CurrentQuote(rawAsk[i].QuoteMessage, inner.SpreadItem, baseBid, baseAsk));
                     }
                 }
             }
@@ -968,13 +971,13 @@ namespace Charting3
 
                     if (_cacheClean.Count > 0)
                     {
-                        bestBidQuote = _cacheClean.GetSortedItems(GridFlags.None)[0].Quote;
+                        bestBidQuote = _cacheClean.GetSortedItems(GridFlags.None)[0].QuoteMessage;
                         best_bid = bestBidQuote.Price;
                     }
 
                     if (_cacheAsks.Count > 0)
                     {
-                        bestAskQuote = _cacheAsks.GetSortedItems(GridFlags.None)[0].Quote;
+                        bestAskQuote = _cacheAsks.GetSortedItems(GridFlags.None)[0].QuoteMessage;
                         best_ask = bestAskQuote.Price;
                     }
 
@@ -1032,7 +1035,7 @@ namespace Charting3
             {
                 foreach (QuoteCacheBase inner in _spreadP.Values)
                 {
-                    inner.ApplyQuote(CurrentQuote(l.Quote, inner.SpreadItem, bid, ask));
+                    inner.ApplyQuote(CurrentQuote(l.QuoteMessage, inner.SpreadItem, bid, ask));
                 }
             }
 
@@ -1040,7 +1043,7 @@ namespace Charting3
             {
                 foreach (QuoteCacheBase inner in _spreadO.Values)
                 {
-                    inner.ApplyQuote(CurrentQuote(l.Quote, inner.SpreadItem, bid, ask));
+                    inner.ApplyQuote(CurrentQuote(l.QuoteMessage, inner.SpreadItem, bid, ask));
                 }
             }
         }
@@ -1074,7 +1077,7 @@ namespace Charting3
                     // tick-size band. There the distance in price does not map to a fixed number
                     // of ticks, so the shift at the best price is converted to a tick count and
                     // re-applied at this level's price.
-                    var useTickCompare = si.SpreadMeasure == SpreadMeasurement.Ticks && m_instrument != null && ((NumberFormatter)m_instrument).TicksFromPointSizes.Count > 1;
+                    var useTickCompare = si.SpreadMeasure == DataMode.SPREAD_MES_TICKS && m_instrument is Trading.Orders.CachedInstrument && ((Trading.Orders.CachedInstrument)m_instrument).variableTicks.Count > 1;
 
                     if (basis.Side == 1)
                     {
@@ -1085,7 +1088,7 @@ namespace Charting3
                             // CaclulateTicks is given the difference and the sign is applied
                             // separately.
                             var tickCount = m_instrument.CaclulateTicks(best_bid, (decimal)newBestBid - (decimal)best_bid, false) * Math.Sign((decimal)newBestBid - (decimal)best_bid);
-                            result.Price = m_instrument.CalculatePrice(result.Price, tickCount, false);
+                            result.Price = (double)m_instrument.CalculatePrice(result.Price, tickCount, false);
                         }
                         else
                         {
@@ -1098,7 +1101,7 @@ namespace Charting3
                         {
                             var newBestAsk = si.CalcAsk(best_bid, best_ask, m_instrument);
                             var tickCount = m_instrument.CaclulateTicks(best_ask, (decimal)newBestAsk - (decimal)best_ask, false) * Math.Sign((decimal)newBestAsk - (decimal)best_ask);
-                            result.Price = m_instrument.CalculatePrice(result.Price, tickCount, false);
+                            result.Price = (double)m_instrument.CalculatePrice(result.Price, tickCount, false);
                         }
                         else
                         {
@@ -1122,7 +1125,7 @@ namespace Charting3
                 // instrument is known, for both shifting modes.
                 if (m_instrument != null)
                 {
-                    result.Price = m_instrument.RoundPriceToNearestPointSize(result.Price);
+                    result.Price = (double)m_instrument.RoundPriceToNearestPointSize(result.Price);
                 }
 
                 return result;

@@ -78,11 +78,11 @@ namespace Charting3
 			if (cashItem == null)
 				return;
 
-			var prov = cashItem.aiod;
+			var prov = cashItem.Quotes;
 			if (prov == null)
 				return;
 
-			prov.SubscribeListener(cashItem.azxk, this, SubscribeService, SubscriptionSource.Default);
+			prov.SubscribeListener(cashItem.InstrumentDescription, this, SubscribeService, SubscriptionSource.Default);
 		}
 
 		void Disconnect()
@@ -90,11 +90,11 @@ namespace Charting3
 			if (cashItem == null)
 				return;
 
-			var prov = cashItem.aiod;
+			var prov = cashItem.Quotes;
 			if (prov == null)
 				return;
 
-			prov.UnsubscribeListener(cashItem.azxk, this, SubscribeService, SubscriptionSource.Default);
+			prov.UnsubscribeListener(cashItem.InstrumentDescription, this, SubscribeService, SubscriptionSource.Default);
 		}
 
 		void IQuoteListener.newQuote(QuoteMessage message)

@@ -33,7 +33,7 @@ namespace Charting3
 
 		public void Subscribe(IQuoteListener listener, ChartHost cashItem)
 		{
-			if (cashItem == null || cashItem.aiod == null)
+			if (cashItem == null || cashItem.Quotes == null)
 				return;
 
 			if (!VolumeStatistics.IsValidItem(cashItem))
@@ -58,7 +58,7 @@ namespace Charting3
 
 		public void Unsubscribe(IQuoteListener listener, ChartHost cashItem)
 		{
-			if (cashItem == null || cashItem.aiod == null)
+			if (cashItem == null || cashItem.Quotes == null)
 				return;
 
 			lock (memoryHistory)
@@ -96,9 +96,9 @@ namespace Charting3
             };
         }
 
-        HistoryRequest GetParamsForCluster(NumberFormatter instrument, QuoteCache qc, long from, long to, bool forceReload = false)
+        HistoryRequest GetParamsForCluster(Trading.Orders.IInstrument instrument, QuoteCache qc, long from, long to, bool forceReload = false)
         {
-            HistoryRequest parameters = new HistoryRequest { Options = new TimeFrameInfo(0, 4), AutoUpdate = false, aisg = from, aish = to };
+            HistoryRequest parameters = new HistoryRequest { Options = new TimeFrameInfo(0, 4), AutoUpdate = false, StartTicks = from, EndTicks = to };
             parameters.SetInstrument(instrument);
             // forceReload is carried in IsReady.
             parameters.IsReady = forceReload;
@@ -138,7 +138,7 @@ namespace Charting3
             if (from <= 0 || to <= 0)
                 return null;
 
-            var parameters = GetParamsForCluster(item.GetInstrument() as NumberFormatter, item.aiod, from, to, forcereload);
+            var parameters = GetParamsForCluster(item.GetInstrument(), item.Quotes, from, to, forcereload);
 
             SendLoadRequestBarAnalysis(item, parameters, token);
             // aipj runs even when SendLoadRequestBarAnalysis returned early, for example while

@@ -16,7 +16,7 @@ namespace Charting3
     /// MultiInstrumentChart, DirectChartSource) and tell the indicators of each new bar and quote:
     /// a new bar is NextBar(…) on every indicator, a quote OnQuote(this, …).
     /// </summary>
-    public abstract class ChartHost
+    public abstract class ChartHost : IBarCollection
     {
         /// <summary>
         /// Most bars one history request asks the server for.
@@ -75,6 +75,13 @@ namespace Charting3
 
         public InstrumentDescription InstrumentDescription => instrumentDescription;
 
+        public InstrumentDescription Instrument => instrumentDescription;
+
+        /// <summary>
+        /// The quote cache that holds the series.
+        /// </summary>
+        public object Owner => parentCache;
+
         /// <summary>
         /// Key of the instrument in the catalogs.
         /// </summary>
@@ -114,6 +121,19 @@ namespace Charting3
         public int HistoryType => dataType;
 
         public int DataType => dataType;
+
+        /// <summary>
+        /// The history type under the names the quote cache (1 the bid series, 1000 the ask series
+        /// of the same time frame) and the strategies (the chart's series index) read it by.
+        /// </summary>
+        public int DataKind => dataType;
+
+        public int Index => dataType;
+
+        /// <summary>
+        /// The period code under the name the strategies compare it by.
+        /// </summary>
+        public int PeriodValue => period;
 
         /// <summary>
         /// The history type under the name the multi-instrument charts key their component series
@@ -191,6 +211,31 @@ namespace Charting3
         public virtual int Count => barsCount;
 
         /// <summary>
+        /// Index of the first bar that holds data (the bars before it were compacted away).
+        /// </summary>
+        public int FirstIndex => compactedIndex;
+
+        /// <summary>
+        /// Index of the first bar that came from the history load (the bars before it were built
+        /// from quotes); the subclasses set it as they load.
+        /// </summary>
+        public int LoadedIndex { get; protected set; }
+
+        /// <summary>
+        /// Empties the bars; the indicators stay attached.
+        /// </summary>
+        public virtual void Clear()
+        {
+            lock (syncRoot)
+            {
+                bars.Clear();
+                barsCount = 0;
+                compactedIndex = 0;
+                LoadedIndex = 0;
+            }
+        }
+
+        /// <summary>
         /// The price of bar index (0 the oldest): open, close, high and low are the bar's values;
         /// median, typical and weighted are computed from them.
         /// </summary>
@@ -235,6 +280,21 @@ namespace Charting3
                 return bar.Volume;
             }
         }
+
+        IBarInfo IBarCollection.this[int index] => bars[index];
+
+        /// <summary>
+        /// The volume of bars of trades is the traded volume; the bars of quotes count quotes.
+        /// </summary>
+        public VolumeHistoryMode GetVolumeHistoryMode()
+        {
+            return dataType == 4 ? VolumeHistoryMode.Actual : VolumeHistoryMode.FromQuotes;
+        }
+
+        /// <summary>
+        /// A time bar's right border is the next bar's left one.
+        /// </summary>
+        public bool IsIncludeRightBorder => period > 0;
 
         public BaseInterval GetInterval(int index)
         {
@@ -452,6 +512,14 @@ namespace Charting3
         /// <summary>
         /// Attaches the indicator; the caller refreshes it (Refresh) to compute its history.
         /// </summary>
+        public bool ContainsIndicator(IScriptItem indicator)
+        {
+            lock (listeners)
+            {
+                return listeners.Contains(indicator);
+            }
+        }
+
         public IScriptItem AddIndicator(IScriptItem indicator)
         {
             if (indicator == null)
@@ -610,6 +678,11 @@ namespace Charting3
         /// <summary>
         /// Loads the history from the time on, in the background.
         /// </summary>
+        public bool ReloadMe(long fromTicks)
+        {
+            return BeginReloadMe(fromTicks);
+        }
+
         public bool BeginReloadMe(long fromTicks)
         {
             var request = new HistoryRequest();

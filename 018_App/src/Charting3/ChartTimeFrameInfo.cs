@@ -32,6 +32,14 @@ namespace Charting3
         public readonly SpreadPlan Plan;
         private bool onlyMainSession;
 
+        /// <summary>
+        /// The spread plan and the price type (the history type: quotes, trades ...) under the
+        /// names the history store reads them by.
+        /// </summary>
+        public SpreadPlan SpreadPlan => Plan;
+
+        public int PriceType => HistoryType;
+
 
         public int Period {
             get {

@@ -419,7 +419,7 @@ namespace Charting3
                 // Period 0 and 2011 make one bar per quote. Non-tick data uses QuoteBar.
                 if (this.period == 0 || this.period == 2011)
                 {
-                    if (this.dataType != ChartDataType.Tick)
+                    if (this.dataType != com.TalnoNor.Trading.message.QuoteMessage.QUOTE_TRADES)
                     {
                         this.CurrentBar = new QuoteBar(message, this.period, this.parentCache.serverTimeZoneOffset, this.dataType, this.spread);
                     }
@@ -593,6 +593,32 @@ namespace Charting3
             return true;
         }
 
+        /// <summary>
+        /// A quote feeds these bars when it is of the series' kind: trades for a trade series
+        /// (history type 4), level-1 quotes for every other one.
+        /// </summary>
+        private bool AcceptQuote(QuoteMessage message)
+        {
+            if (message == null)
+            {
+                return false;
+            }
+
+            return this.dataType == 4 ? message.Type == 4 : message.Type == 1;
+        }
+
+        /// <summary>
+        /// The bars of the request, as the vendor's history provider gives them (the quote cache
+        /// raises its reload event, which the application answers from the vendor connection; the
+        /// provider itself reads the local store first). Never null.
+        /// </summary>
+        private List<BaseInterval> LoadHistorySmart(HistoryRequest historyParams)
+        {
+            List<BaseInterval> data = null;
+            this.parentCache?.CallOnReload(ref data, historyParams);
+            return data ?? new List<BaseInterval>();
+        }
+
         private void ApplyHistory(List<BaseInterval> list)
         {
             if (list == null)
@@ -606,7 +632,7 @@ namespace Charting3
             // The window is the log-book minutes converted to ticks (minutes × 60 × 10,000,000).
             // Example: 5 minutes gives 3,000,000,000 ticks. A last bar ending inside this window
             // counts as still forming.
-            if (lastBar != null && lastBar.RightTicks > dateTime.Ticks - this.instrument.InstrumentDayInfo.Timing.GetMinutes(SubscriptionFlags.LogBook) * 60L * 1000L * 1000L * 10L)
+            if (lastBar != null && lastBar.RightTicks > dateTime.Ticks - this.instrument.InstrumentDayInfo.DayStats.GetDelayForLevel((int)SubscriptionFlags.LogBook) * 60L * 1000L * 1000L * 10L)
             {
                 correctLastIP = false;
             }

@@ -9,6 +9,7 @@ using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Extensions;
 using LorbeVik.Cache.Instruments;
+using com.TalnoNor.Trading.cache;
 
 namespace Charting3
 {
@@ -23,12 +24,28 @@ namespace Charting3
             History = 0,
             Bid = 1,
             Ask = 2,
+            // The names the bar series use: bars built from history, and from the live quotes
+            // (spread-adjusted, as Ask is).
+            OnHistory = History,
+            История = History,
+            NextBar = Bid,
+            NewBar = Bid,
+            AfterLastQuote = Bid,
+            Последний = Ask,
+            Quote = Ask,
+            Тик = Ask,
+            Update = Ask,
+            SuperQuoteChange = Ask,
         }
 
         protected enum BarState
         {
             Open = 0,
             Closed = 1,
+            Uncompleted = Open,
+            Формация = Open,
+            Completed = Closed,
+            Закрытый = Closed,
         }
 
         private IHistoryChartSource historySource;
@@ -48,6 +65,111 @@ namespace Charting3
         private BaseInterval beforePreviousBar;
 
         protected IInstrument instrument;
+
+        // The state of the series under the names the bar series (renko, kagi, line break, point
+        // and figure, volume bars) use.
+
+        protected List<BaseInterval> Bars => bars;
+
+        protected int BarsCount
+        {
+            get { return barsCount; }
+            set { barsCount = value; }
+        }
+
+        protected int BarCount
+        {
+            get { return barsCount; }
+            set { barsCount = value; }
+        }
+
+        /// <summary>
+        /// The period of the bars the series is built from; 0 (ticks) builds on the close, other
+        /// periods on the open of the base bar.
+        /// </summary>
+        protected int BasePeriod => period;
+
+        protected int PriceMode => period;
+
+        protected int QuoteType => dataType;
+
+        protected SpreadItem Spread => spread;
+
+        protected IInstrument InstrumentInfo => instrument;
+
+        /// <summary>
+        /// A value (open 0, close 1, high 2, low 3) of the last bar; NaN without bars.
+        /// </summary>
+        protected double GetLastValue(int column)
+        {
+            return barsCount > 0 ? bars[barsCount - 1].Values[column] : double.NaN;
+        }
+
+        /// <summary>
+        /// The last bar changed in place (its right border moved with the quote).
+        /// </summary>
+        protected void UpdateRightBorder()
+        {
+            if (barsCount > 0)
+            {
+                aipm(bars[barsCount - 1]);
+            }
+        }
+
+        protected void RaiseQuoteChanged(QuoteMessage message)
+        {
+            RaiseQuote(message);
+        }
+
+        protected void NotifyBarsChanged()
+        {
+            RefreshBars(true);
+        }
+
+        /// <summary>
+        /// Whether the quote feeds this series: trades (type 4) feed a trades series (history type
+        /// 4), level-1 quotes (type 1) the others.
+        /// </summary>
+        protected bool IsQuoteAccepted(QuoteMessage message)
+        {
+            if (message == null)
+                return false;
+            return dataType == 4 ? message.Type == 4 : message.Type == 1;
+        }
+
+        protected bool isMessageOK(QuoteMessage message) => IsQuoteAccepted(message);
+
+        /// <summary>
+        /// The instrument the series is built for (its pip size scales the line-break and
+        /// point-and-figure boxes).
+        /// </summary>
+        protected new IInstrument Instrument => instrument;
+
+        protected new object SyncRoot => syncRoot;
+
+        protected void ProcessQuote(QuoteMessage message)
+        {
+            RaiseQuote(message);
+        }
+
+        protected void RefreshHistory(bool all)
+        {
+            RefreshBars(all);
+        }
+
+        /// <summary>
+        /// The time left until the last bar of a time period closes, as the chart shows it
+        /// ("mm:ss"); empty for the other kinds of bars.
+        /// </summary>
+        public virtual string GetTimeToNext()
+        {
+            if (period <= 0 || barsCount == 0)
+                return string.Empty;
+            TimeSpan left = new DateTime(bars[barsCount - 1].RightTicks) - DateTime.UtcNow;
+            if (left < TimeSpan.Zero)
+                return string.Empty;
+            return left.TotalHours >= 1 ? left.ToString(@"h\:mm\:ss") : left.ToString(@"mm\:ss");
+        }
 
         /// <summary>
         /// Every state change re-arms the bar-limit warning, so it is shown at most once per load

@@ -682,7 +682,7 @@ namespace Charting3 {
             }
         }
         public override void callBack(ArrayList v) {
-            this._reversalAmount = (int)DynProperty.GetPropertyValueFromArrayList(v, "Kagi", this.ReversalAmount);
+            this._reversalAmount = (int)DynProperty.GetValue(v, "Kagi", this.ReversalAmount);
 
         }
 
@@ -1048,7 +1048,7 @@ namespace Charting3 {
             }
         }
         public override void callBack(ArrayList v) {
-            this.RangeSize = (int)DynProperty.GetPropertyValueFromArrayList(v, "Range", this.RangeSize);
+            this.RangeSize = (int)DynProperty.GetValue(v, "Range", this.RangeSize);
         }
 
 

@@ -40,10 +40,10 @@ namespace Charting3
             // The first candle has no previous candle to average, so it takes bi's own prices.
             if (BarCount == 0)
             {
-                var sourceBi = bi;
-                BaseInterval newBi = new BaseInterval(sourceBi); // update values
-                newBi.SetOhlc(sourceBi.Prices[0], sourceBi.Prices[2], sourceBi.Prices[3], sourceBi.Prices[1], sourceBi.Volume);
-                ApplyBuiltBar(newBi, buildBarsFrom, barstate, null, false);
+                var firstBi = bi;
+                BaseInterval firstNewBi = new BaseInterval(firstBi); // update values
+                firstNewBi.SetOhlc(firstBi.Prices[0], firstBi.Prices[2], firstBi.Prices[3], firstBi.Prices[1], firstBi.Volume);
+                ApplyBuiltBar(firstNewBi, buildBarsFrom, barstate, null, false);
                 return;
             }
 

@@ -76,6 +76,12 @@ namespace Charting3
 		Line = 0,
 		Bar = 1,
 		Candle = 2,
+		/// <summary>
+		/// The trade analysis of a chart mode: plain bid/ask bars, clusters, market profile.
+		/// </summary>
+		BidAsk = Line,
+		Cluster = Bar,
+		MarketProfile = Candle,
 	}
 
 	public delegate void QuoteHandler(App.Alerts.QuoteController quoteController, ChartHost sender);
@@ -90,6 +96,9 @@ namespace Charting3
 		Absolute = 0,
 		Relative = 1,
 		Hidden = 2,
+		// The direction of a line-break or point-and-figure column.
+		Up = Relative,
+		Down = Hidden,
 	}
 
 	/// <summary>
@@ -101,6 +110,12 @@ namespace Charting3
 	{
 		Idle = 0,
 		Loading = 1,
+		// The names the bar series give it: quotes are merged into the bars (real time) until a
+		// history load starts, which disables them (the past).
+		MERGE = Idle,
+		Реальное = Idle,
+		DISABLE_QUOTES = Loading,
+		Прошлое = Loading,
 	}
 
 	internal interface IHistoryChartSource : App.Alerts.IQuoteListener
@@ -134,6 +149,11 @@ namespace Charting3
 		Grid = 1,
 		Series = 2,
 		Overlay = 3,
+		// The names the bar series give the stages of a bar's border (normal, left, right, ready).
+		Normal = Background,
+		Left = Grid,
+		Right = Series,
+		Ready = Overlay,
 	}
 
 	internal enum PaintLayer
@@ -141,18 +161,30 @@ namespace Charting3
 		Back = 0,
 		Middle = 1,
 		Front = 2,
+		// The names the point-and-figure and line-break series give the change a quote makes.
+		NoChange = Back,
+		JustBar = Middle,
+		TurnOverAndNewBar = Front,
 	}
 
 	public enum ScaleMode
 	{
 		Linear = 0,
 		Logarithmic = 1,
+		// The side of a book (level 2) the quote cache keeps.
+		BID = Linear,
+		Bid = Linear,
+		ASK = Logarithmic,
+		Offer = Logarithmic,
 	}
 
 	public enum AxisSide
 	{
 		Left = 0,
 		Right = 1,
+		// Whether the book aggregates the entries of one price level.
+		AggregateSameLevel = Left,
+		Unaggregated = Right,
 	}
 
 	[Flags]
@@ -165,12 +197,20 @@ namespace Charting3
 		Horizontal = 2,
 		Vertical = 4,
 		Both = 8,
+		// The checks a book merge may skip.
+		IgnoreSizeDiff = Horizontal,
+		IgnoreTimeDiff = Vertical,
+		NeedExploreRecoveryOrder = Both,
 	}
 
 	public enum LabelVisibility
 	{
 		Hidden = 0,
 		Shown = 1,
+		// The market type of a route's book: OTC (by market maker) or exchange (a sorted list).
+		OTC = Hidden,
+		Exchange = Shown,
+		ListCollection = Shown,
 	}
 
 	public enum DrawTool

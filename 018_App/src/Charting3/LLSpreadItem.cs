@@ -141,7 +141,7 @@ namespace Charting3
                 if (itmPrceX.Info.Bids.Count > 0)
                 {
                     timeTickCacheX = itmPrceX.Info.Bids[0].CreationTime.Ticks;
-                    sizeX = itmPrceX.Info.Bids[0].Amount * itmPrceX.Info.Bids[0].alwg.LotSize;
+                    sizeX = itmPrceX.Info.Bids[0].Amount * itmPrceX.Info.Bids[0].Instrument.LotSize;
                 }
             }
 
@@ -169,7 +169,7 @@ namespace Charting3
                 if (itmPrceY.Info.Bids.Count > 0)
                 {
                     timeTickCacheY = itmPrceY.Info.Bids[0].CreationTime.Ticks;
-                    sizeY = itmPrceY.Info.Bids[0].Amount * itmPrceY.Info.Bids[0].alwg.LotSize;
+                    sizeY = itmPrceY.Info.Bids[0].Amount * itmPrceY.Info.Bids[0].Instrument.LotSize;
                 }
             }
 

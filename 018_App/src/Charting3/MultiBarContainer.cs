@@ -10,10 +10,10 @@ namespace Charting3
     /// </summary>
     internal class MultiBarContainer
     {
-        private InstrumentBasket multiPrice;
+        private Trading.Orders.SyntheticBasket multiPrice;
         private Dictionary<InstrumentDescription, Dictionary<int, BaseInterval>> cashItemContainer = new Dictionary<InstrumentDescription, Dictionary<int, BaseInterval>>();
 
-        public MultiBarContainer(InstrumentBasket group)
+        public MultiBarContainer(Trading.Orders.SyntheticBasket group)
         {
             this.multiPrice = group;
         }
@@ -51,7 +51,7 @@ namespace Charting3
             {
                 foreach (var keyValuePair2 in keyValuePair1.Values)
                 {
-                    result += keyValuePair2.TickVol;
+                    result += (int)keyValuePair2.TickVol;
                 }
             }
 

@@ -38,6 +38,10 @@ namespace Charting3
         /// When false, formula and symbol changes do not rebuild this chart by themselves.
         /// </summary>
         private bool allowRefreshMultiCashItemHimself;
+        /// <summary>
+        /// Reloads asked for while a load was running, started one at a time after each merge.
+        /// </summary>
+        private readonly List<HistoryRequest> reloadHistoryParamsQueue = new List<HistoryRequest>();
 
         #region For Use
         public MultiInstrumentChart(MultiInstrument muliInstr, QuoteCache parent, TimeFrameInfo info, bool allowRefreshMultiCashItemHimself = true)
@@ -125,7 +129,7 @@ namespace Charting3
                 List<ChartHost> list = new List<ChartHost>();
                 foreach (Dictionary<int, ChartHost> dictionary in this.cashItemsSource.Values)
                 {
-                    if ((this.InstrumentTimeInterval > 0 && this.InstrumentStep == 1) || (this.InstrumentStep == 1000))
+                    if ((this.period > 0 && this.InstrumentStep == 1) || (this.InstrumentStep == 1000))
                     {
                         if (dictionary.TryGetValue(1, out cashItem))
                         {
@@ -137,7 +141,7 @@ namespace Charting3
                         }
                         continue;
                     }
-                    if (this.InstrumentTimeInterval >= 0 && this.InstrumentStep != 4)
+                    if (this.period >= 0 && this.InstrumentStep != 4)
                     {
                         if (dictionary.TryGetValue(this.InstrumentStep, out cashItem))
                         {
@@ -161,8 +165,8 @@ namespace Charting3
         /// </summary>
         private bool AddCashItemToCashItemSource(InstrumentDescription symbol, TimeFrameInfo tfInfo)
         {
-            var cashItem = ChartHost.CreateCashItem(symbol, tfInfo, this.parent, this.InstrumentTimeInterval >= 0, true, false);
-            if (cashItem == null || cashItem.InstrumentDescription == null || (cashItem.InstrumentTimeInterval != this.InstrumentTimeInterval && !(cashItem is MultiInstrumentChart))) return false;
+            var cashItem = ChartHost.CreateCashItem(symbol, tfInfo, this.parent, this.period >= 0, true, false);
+            if (cashItem == null || cashItem.InstrumentDescription == null || (cashItem.Period != this.period && !(cashItem is MultiInstrumentChart))) return false;
             if (cashItem == this) return false;
 
             lock (cashItemsSource)
@@ -208,9 +212,9 @@ namespace Charting3
         /// </summary>
         private void InitCashItemSource()
         {
-            if (InstrumentTimeInterval < 0)
+            if (this.period < 0)
             {
-                TimeFrameInfo v2 = new TimeFrameInfo(0, InstrumentStep, ChartDataType.Default, "", this.instrumentTemplate, this.chartType);
+                TimeFrameInfo v2 = new TimeFrameInfo(0, InstrumentStep, ChartDataType.Default, "", this.timeFrameInfo.Plan, this.timeFrameInfo.OnlyMainSession);
                 AddCashItemToCashItemSource(this.MultiPerCach?.InstrumentDescription, v2);
             }
             else
@@ -219,30 +223,30 @@ namespace Charting3
                 {
                     // Steps 1 and 1000 both load both charts, because GetCandle reads the other
                     // one for instruments with a negative weight.
-                    if (InstrumentTimeInterval > 0 && (InstrumentStep == 1 || InstrumentStep == 1000))
+                    if (this.period > 0 && (InstrumentStep == 1 || InstrumentStep == 1000))
                     {
                         {
-                            TimeFrameInfo v2 = new TimeFrameInfo(InstrumentTimeInterval, 1, ChartDataType.Default, "", this.instrumentTemplate, this.chartType);
-                            AddCashItemToCashItemSource(MultiPerCach.Symbols[i], v2);
+                            TimeFrameInfo v2 = new TimeFrameInfo(this.period, 1, ChartDataType.Default, "", this.timeFrameInfo.Plan, this.timeFrameInfo.OnlyMainSession);
+                            AddCashItemToCashItemSource(MultiPerCach.Instruments[i], v2);
                         }
                         {
-                            TimeFrameInfo v2 = new TimeFrameInfo(InstrumentTimeInterval, 1000, ChartDataType.Default, "", this.instrumentTemplate, this.chartType);
-                            AddCashItemToCashItemSource(MultiPerCach.Symbols[i], v2);
+                            TimeFrameInfo v2 = new TimeFrameInfo(this.period, 1000, ChartDataType.Default, "", this.timeFrameInfo.Plan, this.timeFrameInfo.OnlyMainSession);
+                            AddCashItemToCashItemSource(MultiPerCach.Instruments[i], v2);
                         }
                         continue;
                     }
 
-                    if (InstrumentTimeInterval == 0 || InstrumentStep == 4)
+                    if (this.period == 0 || InstrumentStep == 4)
                     {
                         {
-                            TimeFrameInfo v2 = new TimeFrameInfo(InstrumentTimeInterval, InstrumentStep, ChartDataType.Default, "", this.instrumentTemplate, this.chartType);
-                            AddCashItemToCashItemSource(MultiPerCach.Symbols[i], v2);
+                            TimeFrameInfo v2 = new TimeFrameInfo(this.period, InstrumentStep, ChartDataType.Default, "", this.timeFrameInfo.Plan, this.timeFrameInfo.OnlyMainSession);
+                            AddCashItemToCashItemSource(MultiPerCach.Instruments[i], v2);
                         }
                     }
                     else
                     {
-                        TimeFrameInfo v2 = new TimeFrameInfo(InstrumentTimeInterval, InstrumentStep, ChartDataType.Default, "", this.instrumentTemplate, this.chartType);
-                        AddCashItemToCashItemSource(MultiPerCach.Symbols[i], v2);
+                        TimeFrameInfo v2 = new TimeFrameInfo(this.period, InstrumentStep, ChartDataType.Default, "", this.timeFrameInfo.Plan, this.timeFrameInfo.OnlyMainSession);
+                        AddCashItemToCashItemSource(MultiPerCach.Instruments[i], v2);
                     }
                 }
             }
@@ -258,7 +262,7 @@ namespace Charting3
                 count = Math.Max(count, MinReloadCount);
             }
 
-            lock (locker)
+            lock (syncRoot)
             {
                 // A load already in progress queues the request, without duplicates, and reports
                 // false; HandleOnCashItemAdded starts the queued request after the merge.
@@ -292,7 +296,7 @@ namespace Charting3
                     HistoryRequest v2 = null;
                     v2 = new HistoryRequest(historyParams);
 
-                    if (InstrumentTimeInterval < 0)
+                    if (this.period < 0)
                     {
                         // Negative-interval charts fetch their components with period 0.
                         v2.Options.Period = 0;
@@ -342,19 +346,39 @@ namespace Charting3
 
         #region CalculationData
 
+        /// <summary>
+        /// Runs a queued reload (on a background thread): the request's priority is the bar count
+        /// it asked for.
+        /// </summary>
+        private void ReloadHistoryCallback(object state)
+        {
+            HistoryRequest historyParams = state as HistoryRequest;
+            if (historyParams == null)
+            {
+                return;
+            }
+
+            try
+            {
+                reload(Math.Max(historyParams.Priority, 1), null, false, historyParams, false);
+            }
+            catch (Exception exc)
+            {
+                com.TalnoNor.Trading.util.Utils.Log(exc);
+            }
+        }
+
 
         private void HandleOnCashItemAdded(object sender, EventArgs e)
         {
             // Merging is deferred until every component has finished loading.
             if (LoadingCashItemSource) return; //wait loading cash items
 
-            lock (locker)
+            lock (syncRoot)
             {
                 CalculationData();
 
                 ReLoadIndicators();
-
-                CheckAlarmRules();
 
                 if (reloadHistoryParamsQueue.Count > 0)
                 {
@@ -373,7 +397,7 @@ namespace Charting3
             if (mutiCashItemContainer.InstrumentCount == 0) return new BaseInterval();
 
             // The synthetic bar takes its left time from the first component bar in the container.
-            BaseInterval result = new BaseInterval(mutiCashItemContainer.GetFirstBar().LeftTime, cashStep, this.parent.ServerTimeZone, false);
+            BaseInterval result = new BaseInterval(mutiCashItemContainer.GetFirstBar().LeftTime, this.period, this.parent.ServerTimeZone, false);
             return CalcBar(result, mutiCashItemContainer);
         }
 
@@ -388,7 +412,7 @@ namespace Charting3
 
 
             data = GetCandle(mutiCashItemContainer);
-            if (cashStep < 0)
+            if (this.period < 0)
             {
                 // For negative steps tick volume is the mean of the components' tick volumes, e.g.
                 // 30 and 50 give 40.
@@ -403,7 +427,7 @@ namespace Charting3
 
         private double[] GetCandle(MultiBarContainer mutiCashItemContainer)
         {
-            if (this.InstrumentTimeInterval != 0)
+            if (this.period != 0)
             {
                 if (this.InstrumentStep == 1 || this.InstrumentStep == 1000)
                 {
@@ -556,11 +580,11 @@ namespace Charting3
                 prevBarCount = cashCount;
 
                 cashItems = GetCashItems();
-                if (cashStep < 0)
+                if (this.period < 0)
                 {
                     // Negative steps resample the first component's bars only; each new bar
                     // refreshes the chart and indicators.
-                    foreach (var bar in HistoryProcessor.ResampleHistory(cashItems[0].b, GetInstrument(), cashStep, InstrumentStep, true))
+                    foreach (var bar in HistoryProcessor.ResampleHistory(cashItems[0].b, GetInstrument(), this.period, InstrumentStep, true))
                     {
                         b.Add(bar);
                         cashCount = b.Count;
@@ -578,7 +602,7 @@ namespace Charting3
                 indxs = new int[cashItems.Length];
                 // Positive steps with default data align components by exact bar time; a component
                 // with no bars or no matching bar aborts with -1.
-                if (this.cashStep > 0 && this.chartDataType == ChartDataType.Default)
+                if (this.period > 0 && this.chartDataType == ChartDataType.Default)
                 {
                     for (int i = 0; i < cashItems.Length; i++)
                     {
@@ -669,8 +693,8 @@ namespace Charting3
 
                     // A bar whose time falls in an existing bar updates that bar in place;
                     // negative steps also keep filling the last bar until its tick volume reaches
-                    // -cashStep.
-                    if (bar2 != null && (bar2.Contains(bar.LeftTime) || (this.cashStep < 0 && b[b.Count - 1].TickVol < -this.cashStep)))
+                    // -this.period.
+                    if (bar2 != null && (bar2.Contains(bar.LeftTime) || (this.period < 0 && b[b.Count - 1].TickVol < -this.period)))
                     {
 
                         CalcBar(b[barIndex], mutiCashItemContainer);
@@ -689,7 +713,7 @@ namespace Charting3
                             Indicators[i].OnQuote(this, true, false);
                     }
 
-                    if (this.cashStep > 0 && this.chartDataType == ChartDataType.Default)
+                    if (this.period > 0 && this.chartDataType == ChartDataType.Default)
                     {
                         bool v = false;
                         while (!v)
@@ -787,7 +811,7 @@ namespace Charting3
             int preLastBarIndx = this.cashCount;
             try
             {
-                lock (locker)
+                lock (syncRoot)
                 {
                     Dictionary<int, ChartHost> cashItemsKeyValuePair = null;
                     if (!cashItemsSource.TryGetValue(ci.InstrumentDescription, out cashItemsKeyValuePair)) return;
@@ -795,11 +819,11 @@ namespace Charting3
                     ChartHost value = null;
                     if (!cashItemsKeyValuePair.TryGetValue(this.InstrumentStep, out value)) return;
 
-                    if (InstrumentTimeInterval < 0) return;
+                    if (this.period < 0) return;
 
                     // Interval 0 does not merge: step 1 takes the basket's last quote, other steps
                     // its last trade.
-                    if (cashStep == 0)
+                    if (this.period == 0)
                     {
                         if (InstrumentStep == 1)
                         {
@@ -823,7 +847,8 @@ namespace Charting3
                         OnHistoryExpanded(cashCount - barCount, cashCount);
 
 
-                    HandleOnQuote(quote);
+                    // The merged quote goes to the chart's quote listeners.
+                    RaiseQuote(quote);
                 }
                 return;
             }
@@ -882,7 +907,7 @@ namespace Charting3
                 return;
 
             // Components are cut back to two bars before this chart's open time.
-            long point = GetOpenTime();
+            long point = GetOpenTime(0);
 
             var cashItems = GetCashItems();
             for (int i = 0; i < cashItems.Length; i++)

@@ -6,6 +6,7 @@ using Charting3;
 using Charting;
 using Charting4;
 using TradeHistory;
+using ChartPeriods = Charting4.ChartPeriods;
 namespace Charting3
 {
     /// <summary>

@@ -1122,8 +1122,8 @@ namespace Charting3
                 {
                     new Charting.DynProperty("Height", this.Height, 0, "property.appearance"),
                     new Charting.DynProperty("Style", this.Style, 27, "property.appearance",
-                        com.TalnoNor.Trading.cash.PNFStyle.Classic,
-                        com.TalnoNor.Trading.cash.PNFStyle.HighLow),
+                        new object[] { com.TalnoNor.Trading.cash.PNFStyle.Classic,
+                        com.TalnoNor.Trading.cash.PNFStyle.HighLow }),
                     new Charting.DynProperty("Reverse", this.ReverseBoxes, 0, "property.appearance")
                 };
                 return arrayLists;

@@ -7,12 +7,12 @@ namespace Charting3 {
            ///</param>
         public QuoteBar(double[] valueRec, int period, int serverOffset)
                : base(valueRec, period, serverOffset) {
-            ailr = 1;
+            TickCount = 1;
         }
 
         public QuoteBar(long time, double[] valueRec, int period, int serverOffset)
                : base(time, valueRec, period, serverOffset) {
-            ailr = 1;
+            TickCount = 1;
         }
 
         public QuoteBar(com.TalnoNor.Trading.message.QuoteMessage quoteRec,
@@ -25,31 +25,31 @@ namespace Charting3 {
             LeftTicks = quoteRec.quoteAdditionalInfo != null
                        ? quoteRec.quoteAdditionalInfo.Ticks
                        : quoteRec.cTime.Ticks;
-            aili = LeftTicks;
+            RightTicks = LeftTicks;
             // Two slots are needed here: index 0 holds the bid and index 1 the ask.
-            aile = new double[2];
+            Values = new double[2];
             // The cast throws if the quote is not a Quote1Message, since the spread-adjusted
             // prices and sizes exist only there.
             var quote = ((com.TalnoNor.Trading.message.Quote1Message)quoteRec);
-            aile[0] = quote.BidSpread(spreadItem);
-            aile[1] = quote.AskSpread(spreadItem);
-            ailf = quote.BidSize;
+            Values[0] = quote.BidSpread(spreadItem);
+            Values[1] = quote.AskSpread(spreadItem);
+            Volume = quote.BidSize;
             AskVolumeValue = quote.AskSize;
-            // The session flag is copied only when present, so a missing flag leaves ailk at its
+            // The session flag is copied only when present, so a missing flag leaves Session at its
             // default.
             if (quoteRec.SessionFlag != null) {
-                ailk = (int)quoteRec.SessionFlag;
+                Session = (com.TalnoNor.Trading.cache.MainTypes)(int)quoteRec.SessionFlag;
             }
-            ailr = 1;
+            TickCount = 1;
         }
 
         public override void Init(double bid,
                                   double ask,
                                   double volume,
                                   double askVolume) {
-            aile[0] = bid;
-            aile[1] = ask;
-            ailf = volume;
+            Values[0] = bid;
+            Values[1] = ask;
+            Volume = volume;
             AskVolumeValue = askVolume;
         }
 

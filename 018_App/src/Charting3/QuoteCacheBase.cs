@@ -19,6 +19,9 @@ namespace Charting3
 
         internal readonly SpreadItem spreadItem;
 
+        /// <summary>The spread this side of the book is built with.</summary>
+        public SpreadItem SpreadItem => spreadItem;
+
         protected List<QuoteItem> sortedCache;
         protected bool legBookCacheIsDirty;
 

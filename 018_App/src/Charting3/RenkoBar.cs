@@ -17,11 +17,11 @@ namespace Charting3
     public RenkoBar(BaseInterval bi)
       : base(bi)
     {
-      this.ailk = bi.ailk;
+      this.Session = bi.Session;
       // The same price array is shared with the source bar, not copied.
-      this.aile = bi.aile;
-      this.ailf = bi.ailf;
-      this.ailr = bi.ailr;
+      this.Values = bi.Values;
+      this.Volume = bi.Volume;
+      this.TickCount = bi.TickCount;
     }
 
     public RenkoBar()

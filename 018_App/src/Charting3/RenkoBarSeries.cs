@@ -99,10 +99,10 @@ namespace Charting3
     private void ExtendLastBar(DateTime rightBorderTime)
     {
       // Nothing is stretched without bars, a valid time, or in the mode where aini is nonzero.
-      if (this.aini == 0 || rightBorderTime == DateTime.MinValue || this.aiou == 0)
+      if (this.Period == 0 || rightBorderTime == DateTime.MinValue || this.BarsCount == 0)
         return;
-      RenkoBar lastBar = this.aiot[this.aiou - 1] as RenkoBar;
-      long rightTicks = lastBar.aili;
+      RenkoBar lastBar = this.Bars[this.BarsCount - 1] as RenkoBar;
+      long rightTicks = lastBar.RightTicks;
       // The 100-tick pad matches the width CreateBar gives each brick, and the border only ever
       // moves right.
       long Ticks = rightBorderTime.Ticks + 100L;
@@ -116,24 +116,24 @@ namespace Charting3
       if (this.LastBar == null)
         return string.Empty;
       // Both branches read the same index, so the base price is always the last bar's close.
-      double BasePrice = this.azxl == 0 ? this.LastBar.aile[1] : this.LastBar.aile[1];
+      double BasePrice = this.PriceMode == 0 ? this.LastBar.Values[1] : this.LastBar.Values[1];
       double num1;
       double num2;
-      if (this.aiou > 0)
+      if (this.BarsCount > 0)
       {
-        RenkoBar lastBar = this.aiot[this.aiou - 1] as RenkoBar;
+        RenkoBar lastBar = this.Bars[this.BarsCount - 1] as RenkoBar;
         if (lastBar == null)
           return string.Empty;
         // An open brick is skipped so the distances are measured from the last finished brick; a
         // lone open brick gives no answer.
         if (!lastBar.IsClosed)
         {
-          if (this.aiou == 1)
+          if (this.BarsCount == 1)
             return string.Empty;
-          lastBar = this.aiot[this.aiou - 2] as RenkoBar;
+          lastBar = this.Bars[this.BarsCount - 2] as RenkoBar;
         }
-        num1 = lastBar.aile[1];
-        num2 = lastBar.aile[0];
+        num1 = lastBar.Values[1];
+        num2 = lastBar.Values[0];
       }
       else
         return string.Empty;
@@ -172,34 +172,34 @@ namespace Charting3
     private void BuildUncompletedBar(BaseInterval bi, ForwardingChart.BuildStage buildBarsFrom)
     {
       // With aini nonzero the open brick is only drawn when BuildCurrentBar is on.
-      if (bi == null || this.aini != 0 && !this._buildCurrentBar)
+      if (bi == null || this.Period != 0 && !this._buildCurrentBar)
         return;
-      double close = bi.aile[1];
-      if (this.aiou == 0)
+      double close = bi.Values[1];
+      if (this.BarsCount == 0)
       {
         this.BuildBars(bi, buildBarsFrom, ForwardingChart.BarState.Uncompleted);
       }
       else
       {
-        RenkoBar lastBar = this.aiot[this.aiou - 1] as RenkoBar;
+        RenkoBar lastBar = this.Bars[this.BarsCount - 1] as RenkoBar;
         // A single open brick has no finished brick to measure from, so it is dropped and rebuilt
         // as the first brick.
-        if (this.aiou == 1 && !lastBar.IsClosed)
+        if (this.BarsCount == 1 && !lastBar.IsClosed)
         {
-          this.aiot.Clear();
-          this.aiou = 0;
+          this.Bars.Clear();
+          this.BarsCount = 0;
           this.BuildUncompletedBar(bi, buildBarsFrom);
         }
         else
         {
           // Volume and tick count carry over while the same brick stays open and restart after a
           // brick closes.
-          double volume = (lastBar.IsClosed ? 0.0 : lastBar.ailf) + bi.ailf;
-          long Ticks = (lastBar.IsClosed ? 0L : lastBar.ailr) + 1L;
+          double volume = (lastBar.IsClosed ? 0.0 : lastBar.Volume) + bi.Volume;
+          long Ticks = (lastBar.IsClosed ? 0L : lastBar.TickCount) + 1L;
           long Time = bi.LeftTicks + 100L;
           // Reads the last finished brick, stepping back one index past an open brick.
-          Decimal num1 = (Decimal) this[this.aiot.Count - (lastBar.IsClosed ? 1 : 2), PriceType.Close];
-          Decimal num2 = (Decimal) this[this.aiot.Count - (lastBar.IsClosed ? 1 : 2), PriceType.Open];
+          Decimal num1 = (Decimal) this[this.Bars.Count - (lastBar.IsClosed ? 1 : 2), PriceType.Close];
+          Decimal num2 = (Decimal) this[this.Bars.Count - (lastBar.IsClosed ? 1 : 2), PriceType.Open];
           Decimal num3 = Math.Max(num1, num2);
           Decimal num4 = Math.Min(num1, num2);
           RenkoBarSeries.Trend2 trend1 = num1 > num2 ? RenkoBarSeries.Trend2.Up : RenkoBarSeries.Trend2.Down;
@@ -285,7 +285,7 @@ namespace Charting3
               0.0
             };
           }
-          BaseInterval level = this.CreateBar(Time, valueRec, bi.ailk);
+          BaseInterval level = this.CreateBar(Time, valueRec, bi.Session);
           // The open brick is always applied at the Quote stage whatever the caller's stage was.
           this.ApplyBuiltBar(level, ForwardingChart.BuildStage.Quote, ForwardingChart.BarState.Uncompleted, bi, true);
           this.SetUncompletedVolume(volume, Ticks);
@@ -302,30 +302,30 @@ namespace Charting3
       {
         // In the mode where azxl is nonzero the previous base bar is used on a new bar, since it
         // is the one just completed.
-        if (buildBarsFrom == ForwardingChart.BuildStage.NextBar && this.azxl != 0 && this.PreviousBar != null)
+        if (buildBarsFrom == ForwardingChart.BuildStage.NextBar && this.PriceMode != 0 && this.PreviousBar != null)
           bi = this.PreviousBar;
         long Time = bi.LeftTicks;
-        double ailf = bi.ailf;
+        double ailf = bi.Volume;
         double open;
         double close;
         // With azxl zero only the close is used and volume is summed here until a brick closes.
-        if (this.azxl == 0)
+        if (this.PriceMode == 0)
         {
-          open = close = bi.aile[1];
+          open = close = bi.Values[1];
         }
         else
         {
-          open = bi.aile[0];
-          close = bi.aile[1];
+          open = bi.Values[0];
+          close = bi.Values[1];
         }
-        if (this.azxl == 0)
+        if (this.PriceMode == 0)
         {
           this._tvr += ailf;
           ++this._tcount;
         }
         // The first brick, or a replacement for a lone open brick, spans one brick size from the
         // close, pointing down when the base bar rose and up when it fell.
-        if (this.azxr.Count == 0 || this.azxr.Count == 1 && !((RenkoBar) this.aiot[0]).IsClosed)
+        if (this.Bars.Count == 0 || this.Bars.Count == 1 && !((RenkoBar) this.Bars[0]).IsClosed)
         {
           int direction = open < close ? -1 : 1;
           Decimal num2 = this.instrument.CalculatePrice(close, this._brickSize * (Decimal) direction, true);
@@ -341,7 +341,7 @@ namespace Charting3
             (double) num5,
             0.0
           };
-          this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi.ailk), buildBarsFrom, barState, bi, true);
+          this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi.Session), buildBarsFrom, barState, bi, true);
           this.AssignAccumulatedVolume(closedCount);
         }
         else
@@ -350,11 +350,11 @@ namespace Charting3
           // returns.
           while (true)
           {
-            RenkoBar lastBar = this.aiot[this.aiou - 1] as RenkoBar;
+            RenkoBar lastBar = this.Bars[this.BarsCount - 1] as RenkoBar;
             if (!lastBar.IsClosed)
-              lastBar = this.aiot[this.aiou - 2] as RenkoBar;
-            Decimal num2 = (Decimal) lastBar.aile[1];
-            Decimal num3 = (Decimal) lastBar.aile[0];
+              lastBar = this.Bars[this.BarsCount - 2] as RenkoBar;
+            Decimal num2 = (Decimal) lastBar.Values[1];
+            Decimal num3 = (Decimal) lastBar.Values[0];
             Decimal num4 = Math.Max(num2, num3);
             Decimal num5 = Math.Min(num2, num3);
             RenkoBarSeries.Trend2 trend = this.GetClassicTrend((Decimal) close, num4, num5);
@@ -377,7 +377,7 @@ namespace Charting3
                 (double) num7,
                 0.0
               };
-              this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi.ailk), buildBarsFrom, barState, bi, true);
+              this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi.Session), buildBarsFrom, barState, bi, true);
             }
             else if (trend == RenkoBarSeries.Trend2.Down)
             {
@@ -393,12 +393,12 @@ namespace Charting3
                 (double) num5,
                 0.0
               };
-              this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi.ailk), buildBarsFrom, barState, bi, true);
+              this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi.Session), buildBarsFrom, barState, bi, true);
             }
             else
             {
               this.AssignAccumulatedVolume(closedCount);
-              if (this.aini == 0 && buildBarsFrom == ForwardingChart.BuildStage.NextBar)
+              if (this.Period == 0 && buildBarsFrom == ForwardingChart.BuildStage.NextBar)
                 this.UpdateCurrentBar(bi, buildBarsFrom);
               return;
             }
@@ -421,26 +421,26 @@ namespace Charting3
     {
       // Summed volume is moved only when new bricks were closed since oldCount, and only when aini
       // is zero.
-      if (this.aini != 0 || this.aiou == 0 || oldCount == this.aiou)
+      if (this.Period != 0 || this.BarsCount == 0 || oldCount == this.BarsCount)
         return;
-      RenkoBar lastBar = this.aiot[this.aiou - 1] as RenkoBar;
+      RenkoBar lastBar = this.Bars[this.BarsCount - 1] as RenkoBar;
       if (lastBar == null || !lastBar.IsClosed)
         return;
-      lastBar.ailf = this._tvr;
-      lastBar.ailr = this._tcount;
+      lastBar.Volume = this._tvr;
+      lastBar.TickCount = this._tcount;
       // Sets both the volume and the tick count to zero.
       this._tvr = this._tcount = 0L;
     }
 
     private void SetUncompletedVolume(double volume, long ticks)
     {
-      if (this.aini != 0 || this.aiou == 0)
+      if (this.Period != 0 || this.BarsCount == 0)
         return;
-      RenkoBar lastBar = this.aiot[this.aiou - 1] as RenkoBar;
+      RenkoBar lastBar = this.Bars[this.BarsCount - 1] as RenkoBar;
       if (lastBar == null || lastBar.IsClosed)
         return;
-      lastBar.ailf = volume;
-      lastBar.ailr = ticks;
+      lastBar.Volume = volume;
+      lastBar.TickCount = ticks;
     }
 
     private Decimal GetOffset(RenkoBarSeries.Trend2 trend)
@@ -488,21 +488,21 @@ namespace Charting3
       if (bi == null)
         return;
       BaseInterval bi1;
-      if (buildBarsFrom == ForwardingChart.BuildStage.NextBar && this.azxl != 0 && this.PreviousBar != null)
+      if (buildBarsFrom == ForwardingChart.BuildStage.NextBar && this.PriceMode != 0 && this.PreviousBar != null)
         bi1 = this.PreviousBar;
       else
         bi1 = bi;
       long Time = bi1.LeftTicks;
-      double ailf = bi1.ailf;
+      double ailf = bi1.Volume;
       int closedCount = this.GetClosedBarCount();
       Decimal close;
       Decimal open;
       Decimal high;
       Decimal low;
       // With aini zero only the close is used, so open, high and low equal it.
-      if (this.aini == 0)
+      if (this.Period == 0)
       {
-        Decimal price = (Decimal) bi1.aile[1];
+        Decimal price = (Decimal) bi1.Values[1];
         low = price;
         high = price;
         open = price;
@@ -510,12 +510,12 @@ namespace Charting3
       }
       else
       {
-        close = (Decimal) bi1.aile[1];
-        open = (Decimal) bi1.aile[0];
-        high = (Decimal) bi1.aile[2];
-        low = (Decimal) bi1.aile[3];
+        close = (Decimal) bi1.Values[1];
+        open = (Decimal) bi1.Values[0];
+        high = (Decimal) bi1.Values[2];
+        low = (Decimal) bi1.Values[3];
       }
-      if (this.azxl == 0)
+      if (this.PriceMode == 0)
       {
         this._tvr += ailf;
         ++this._tcount;
@@ -523,7 +523,7 @@ namespace Charting3
       // Zero prices are taken as missing data and build nothing.
       if (!(open != Decimal.Zero) || !(close != Decimal.Zero))
         return;
-      if (this.azxr.Count == 0 || this.azxr.Count == 1 && !((RenkoBar) this.aiot[0]).IsClosed)
+      if (this.Bars.Count == 0 || this.Bars.Count == 1 && !((RenkoBar) this.Bars[0]).IsClosed)
       {
         int direction = open < close ? -1 : 1;
         Decimal num7 = this.instrument.CalculatePrice((double) close, this._brickSize * (Decimal) direction, true);
@@ -539,7 +539,7 @@ namespace Charting3
           (double) num10,
           0.0
         };
-        this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi1.ailk), buildBarsFrom, barState, bi, true);
+        this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi1.Session), buildBarsFrom, barState, bi, true);
         this.AssignAccumulatedVolume(closedCount);
       }
       else
@@ -547,11 +547,11 @@ namespace Charting3
         RenkoBarSeries.Trend2 trend = this.GetHighLowTrend(open, high, low, buildBarsFrom);
         this._barHigh = Math.Max(this._barHigh, high);
         this._barLow = Math.Min(this._barLow, low);
-        RenkoBar lastBar = this.aiot[this.aiou - 1] as RenkoBar;
+        RenkoBar lastBar = this.Bars[this.BarsCount - 1] as RenkoBar;
         if (!lastBar.IsClosed)
-          lastBar = this.aiot[this.aiou - 2] as RenkoBar;
-        Decimal num7 = (Decimal) lastBar.aile[1];
-        Decimal num8 = (Decimal) lastBar.aile[0];
+          lastBar = this.Bars[this.BarsCount - 2] as RenkoBar;
+        Decimal num7 = (Decimal) lastBar.Values[1];
+        Decimal num8 = (Decimal) lastBar.Values[0];
         Decimal num9 = Math.Max(num7, num8);
         Decimal num10 = Math.Min(num7, num8);
         // When the trend is up, falling bricks are built first, then rising ones, then falling
@@ -572,7 +572,7 @@ namespace Charting3
             (double) num10,
             0.0
           };
-          this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi1.ailk), buildBarsFrom, barState, bi, true);
+          this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi1.Session), buildBarsFrom, barState, bi, true);
           Time += 100L;
           this._currentBarHigh = this._barHigh = Decimal.Zero;
           this._currentBarLow = this._barLow = Decimal.MaxValue;
@@ -593,7 +593,7 @@ namespace Charting3
             (double) num13,
             0.0
           };
-          this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi1.ailk), buildBarsFrom, barState, bi, true);
+          this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi1.Session), buildBarsFrom, barState, bi, true);
           Time += 100L;
           this._currentBarHigh = this._barHigh = Decimal.Zero;
           this._currentBarLow = this._barLow = Decimal.MaxValue;
@@ -614,13 +614,13 @@ namespace Charting3
             (double) num10,
             0.0
           };
-          this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi1.ailk), buildBarsFrom, barState, bi, true);
+          this.ApplyBuiltBar(this.CreateBar(Time, valueRec, bi1.Session), buildBarsFrom, barState, bi, true);
           Time += 100L;
           this._currentBarHigh = this._barHigh = Decimal.Zero;
           this._currentBarLow = this._barLow = Decimal.MaxValue;
         }
         this.AssignAccumulatedVolume(closedCount);
-        if (this.aini == 0 && buildBarsFrom == ForwardingChart.BuildStage.NextBar)
+        if (this.Period == 0 && buildBarsFrom == ForwardingChart.BuildStage.NextBar)
           this.BuildUncompletedBar(bi1, buildBarsFrom);
       }
     }
@@ -633,15 +633,15 @@ namespace Charting3
       BaseInterval lastRenkoBar = buildBarsFrom == ForwardingChart.BuildStage.History ? this.PreviousBar : this.BeforePreviousBar;
       if (lastRenkoBar != null)
       {
-        if (this.aini == 0)
+        if (this.Period == 0)
         {
-          if (baseOpen > (Decimal) lastRenkoBar.aile[1])
+          if (baseOpen > (Decimal) lastRenkoBar.Values[1])
             trend = RenkoBarSeries.Trend2.Up;
         }
         else
         {
-          Decimal num1 = (Decimal) lastRenkoBar.aile[2];
-          Decimal num2 = (Decimal) lastRenkoBar.aile[3];
+          Decimal num1 = (Decimal) lastRenkoBar.Values[2];
+          Decimal num2 = (Decimal) lastRenkoBar.Values[3];
           // Up when the bar's midpoint, as high plus low, is above that of the reference brick.
           if (baseHigh + baseLow > num1 + num2)
             trend = RenkoBarSeries.Trend2.Up;
@@ -656,12 +656,12 @@ namespace Charting3
     /// </summary>
     private Decimal GetOffsetFromLastClosed(RenkoBarSeries.Trend2 trend)
     {
-      if (this.aiou == 0)
+      if (this.BarsCount == 0)
         return Decimal.Zero;
       RenkoBar lastClosed = (RenkoBar) null;
-      for (int index = this.aiou - 1; index >= 0; --index)
+      for (int index = this.BarsCount - 1; index >= 0; --index)
       {
-        RenkoBar bar = this.aiot[index] as RenkoBar;
+        RenkoBar bar = this.Bars[index] as RenkoBar;
         if (bar != null && bar.IsClosed)
         {
           lastClosed = bar;
@@ -670,8 +670,8 @@ namespace Charting3
       }
       if (lastClosed == null)
         return Decimal.Zero;
-      double close = lastClosed.aile[1];
-      RenkoBarSeries.Trend2 lastTrend = lastClosed.aile[0] < close ? RenkoBarSeries.Trend2.Up : RenkoBarSeries.Trend2.Down;
+      double close = lastClosed.Values[1];
+      RenkoBarSeries.Trend2 lastTrend = lastClosed.Values[0] < close ? RenkoBarSeries.Trend2.Up : RenkoBarSeries.Trend2.Down;
       Decimal num = this._continuationOffset;
       if (lastTrend == RenkoBarSeries.Trend2.Down && trend == RenkoBarSeries.Trend2.Up || lastTrend == RenkoBarSeries.Trend2.Up && trend == RenkoBarSeries.Trend2.Down)
         num = this._reversalOffset;
@@ -680,10 +680,10 @@ namespace Charting3
 
     private BaseInterval CreateBar(long dt, double[] data, MainTypes session)
     {
-      BaseInterval bar = new BaseInterval(data, this.aini == 0 ? -1 : this.aini, 0);
+      BaseInterval bar = new BaseInterval(data, this.Period == 0 ? -1 : this.Period, 0);
       // Every brick is 100 ticks wide starting at its left time.
       bar.SetBorders(dt, dt + 100L);
-      bar.ailk = session;
+      bar.Session = session;
       return bar;
     }
 
@@ -712,8 +712,8 @@ namespace Charting3
 
     private int GetClosedBarCount()
     {
-      int count = this.aiou;
-      if (this.aiou != 0 && !((RenkoBar) this.aiot[this.aiou - 1]).IsClosed)
+      int count = this.BarsCount;
+      if (this.BarsCount != 0 && !((RenkoBar) this.Bars[this.BarsCount - 1]).IsClosed)
         --count;
       return count;
     }

@@ -110,13 +110,13 @@ namespace Charting3
     /// </summary>
     public override void callBack(ArrayList v)
     {
-      this._brickSize = (int) DynProperty.zjy(v, "Size", (object) this.BrickSize);
-      this._style = (RenkoStyle) DynProperty.zjy(v, "Style", (object) this.Style);
-      this._extension = (int) DynProperty.zjy(v, "Extension", (object) this.Extension);
-      this._inversion = (int) DynProperty.zjy(v, "Inversion", (object) this.Inversion);
-      this._showWicks = (bool) DynProperty.zjy(v, "ShowWicks", (object) this.ShowWicks);
-      this._buildCurrentBar = (bool) DynProperty.zjy(v, "BuildCurrentBar", (object) this.BuildCurrentBar);
-      this._newBoxOnBreak = (bool) DynProperty.zjy(v, "NewBoxOnBreak", (object) this.NewBoxOnBreak);
+      this._brickSize = (int) DynProperty.GetValue(v, "Size", (object) this.BrickSize);
+      this._style = (RenkoStyle) DynProperty.GetValue(v, "Style", (object) this.Style);
+      this._extension = (int) DynProperty.GetValue(v, "Extension", (object) this.Extension);
+      this._inversion = (int) DynProperty.GetValue(v, "Inversion", (object) this.Inversion);
+      this._showWicks = (bool) DynProperty.GetValue(v, "ShowWicks", (object) this.ShowWicks);
+      this._buildCurrentBar = (bool) DynProperty.GetValue(v, "BuildCurrentBar", (object) this.BuildCurrentBar);
+      this._newBoxOnBreak = (bool) DynProperty.GetValue(v, "NewBoxOnBreak", (object) this.NewBoxOnBreak);
     }
 
     public override object Clone() => (object) new RenkoSettings(this._style, this._brickSize, this._extension, this._inversion, this._showWicks, this._buildCurrentBar, this._newBoxOnBreak);

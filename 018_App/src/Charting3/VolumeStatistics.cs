@@ -267,7 +267,7 @@ namespace Charting3
             if (tick == null)
                 return;
 
-            AddTradeAtPrice(0, tick.aile[0], tick.ailf, (int)tick.ailm, tick.LeftTicks, tick.ailo);
+            AddTradeAtPrice(0, tick.Values[0], tick.Volume, (int)tick.AgressorFlag, tick.LeftTicks, tick.LastQuoteId);
         }
 
 		/// <summary>
@@ -338,7 +338,7 @@ namespace Charting3
 
         public static bool IsValidForAggregation(ChartHost cashItem, bool allowOnOneTick)
         {
-            if (!allowOnOneTick && cashItem.aini == 0 && cashItem.ainl == 0)
+            if (!allowOnOneTick && cashItem.Period == 0 && cashItem.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Default)
                 return false;
             return IsValidItem(cashItem);
         }
@@ -346,9 +346,9 @@ namespace Charting3
         public static bool IsValidItem(ChartHost cashItem)
         {
             if (cashItem == null) return false;
-            if(cashItem.aiod!=null)
+            if(cashItem.Quotes!=null)
             {
-                if (cashItem.aiod.VendorName == RouteNames.TESTER.ToString()&& Utils.IsLocked)
+                if (cashItem.Quotes.VendorName == RouteNames.TESTER.ToString()&& Utils.IsLocked)
                     return false;
             }
             if (cashItem is ExportedHistorySeries)

@@ -312,7 +312,7 @@ namespace Connections {
     public delegate void MessageTypeHandler(VendorConnection sender, Connections.MessageType messageType);
 
     public interface TradeSession : ConnectionEndpoint, System.IDisposable {
-        OrderTypes.ReportTable GetReport(App.Messages.ReportDefinition paramsTable);
+        Trading.Orders.QuickTableSet GetReport(App.Messages.ReportDefinition paramsTable);
 
         OrderResult PlaceOrder(App.Messages.OrderRequestMessage placeOrderMessage);
 
@@ -328,7 +328,7 @@ namespace Connections {
         /// Unlike the order calls above, this returns nothing, so no margin result comes back from
         /// the call itself.
         /// </summary>
-        void GetMargin(OrderParameters.OrderParameterSet request);
+        void GetMargin(global::OrderParameters.OrderParameterSet request);
     }
 
     public interface IQuoteSession : ConnectionEndpoint, System.IDisposable {

@@ -10,6 +10,7 @@ using App.Portfolio;
 using OrderTypes;
 using App.Messages;
 using LorbeVik.Cache.Instruments;
+using IOrderTicket = Trading.Orders.IOrderTicket;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.cache.TradingIdeas;
 

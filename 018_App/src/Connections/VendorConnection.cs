@@ -17,7 +17,6 @@ using Dialogs;
 using TradeHistory;
 using Utils = com.TalnoNor.Trading.util.Utils;
 using AppContext = Charting.AppContext;
-using IConnection = Connections.ConnectionEndpoint;
 
 namespace Connections {
     using Rules = com.TalnoNor.Trading.cache.Rules;

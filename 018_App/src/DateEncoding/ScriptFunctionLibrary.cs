@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using Bytecode;
 using ArrayVariable = cr.ArrayVariable;
+using ScriptFunction = cr.ScriptFunction;
 using Runtime.ScriptSystem;
 using System.Text.RegularExpressions;
 using System.IO;

@@ -4,6 +4,7 @@ using System.Linq;
 using com.TalnoNor.Trading.commons.cache.EntitlementSystem;
 using App.Alerts;
 using DateCacheExtensions;
+using EntitlementStatus = EntitlementSubscriptions.ProductRequestStatus;
 
 namespace EntitlementSubscriptions
 {
@@ -254,16 +255,16 @@ namespace EntitlementSubscriptions
         {
             get
             {
-                // m_request starts as None, not default, so which terms can match at start depends
-                // on how the enum defines its zero value.
-                return (m_request == default(EntitlementProductRequestType) &&
-                        m_response == EntitlementStatus.NotSubscribed) ||
+                // Subscribed once a subscribe request is approved, and still subscribed while an
+                // unsubscribe request is being processed, or was rejected or cancelled.
+                return (m_request == EntitlementProductRequestType.Subscribe &&
+                        m_response == EntitlementStatus.Approved) ||
                        (m_request == EntitlementProductRequestType.Unsubscribe &&
-                        m_response == EntitlementStatus.InGracePeriod) ||
+                        m_response == EntitlementStatus.Processing) ||
                        (m_request == EntitlementProductRequestType.Unsubscribe &&
-                        m_response == EntitlementStatus.BeingGracePeriod) ||
+                        m_response == EntitlementStatus.Rejected) ||
                        (m_request == EntitlementProductRequestType.Unsubscribe &&
-                        m_response == EntitlementStatus.Confirmed);
+                        m_response == EntitlementStatus.Canceled);
 
             }
         }
@@ -277,16 +278,13 @@ namespace EntitlementSubscriptions
             {
                 // A new product with None request and None status counts as pending until a
                 // response arrives.
-                return (m_request == EntitlementProductRequestType.Unsubscribe &&
-                        m_response == EntitlementStatus.NotSubscribed) ||
-                       (m_request == EntitlementProductRequestType.None &&
+                // Otherwise pending while a subscribe or unsubscribe request is being processed.
+                return (m_request == EntitlementProductRequestType.None &&
                         m_response == EntitlementStatus.None) ||
-                       (m_request == default(EntitlementProductRequestType) &&
-                        m_response == EntitlementStatus.InGracePeriod) ||
-                       (m_request == default(EntitlementProductRequestType) &&
-                        m_response == EntitlementStatus.BeingGracePeriod) ||
-                       (m_request == default(EntitlementProductRequestType) &&
-                        m_response == EntitlementStatus.Confirmed);
+                       (m_request == EntitlementProductRequestType.Subscribe &&
+                        m_response == EntitlementStatus.Processing) ||
+                       (m_request == EntitlementProductRequestType.Unsubscribe &&
+                        m_response == EntitlementStatus.Processing);
             }
         }
 
@@ -299,7 +297,7 @@ namespace EntitlementSubscriptions
             {
                 // Confirmed is read from the status alone, whatever the request type, so a product
                 // can be both confirmed and subscribed or pending.
-                return m_response == EntitlementStatus.Confirmed;
+                return m_response == EntitlementStatus.Approved;
             }
         }
 

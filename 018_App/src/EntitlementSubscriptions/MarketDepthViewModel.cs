@@ -15,6 +15,8 @@ using System.Threading.Tasks;
 using TradeHistory;
 using LorbeVik.Cache.Instruments;
 using InstrumentCache2 = App.DataSource.InstrumentCache;
+using QuoteField = Trading.Orders.QuoteField;
+using EntitlementStatus = EntitlementSubscriptions.ProductRequestStatus;
 
 namespace EntitlementSubscriptions
 {
@@ -22,7 +24,7 @@ namespace EntitlementSubscriptions
     /// Resolves entitlement filters against the instrument cache and sends product, document and
     /// entitlement requests to the vendor connection.
     /// </summary>
-    internal class ProductDataProvider : IProductDataProvider
+    internal class ProductDataProvider : IProductRequestService
     {
 		public ProductDataProvider(InstrumentCache2 instruments, IResubscribable quoteResubscriber)
 		{
@@ -35,9 +37,9 @@ namespace EntitlementSubscriptions
 		/// resubscribes on a pool thread, so the caller is not held up by the instrument cache
 		/// lookups.
 		/// </summary>
-		public void ResubscribeEntitlements(List<InstrumentFilter> entitlmentProductDefinitions)
+		public void SyncEntitlementDefinitions(List<InstrumentFilter> entitlmentProductDefinitions)
 		{
-			if (!TradeApplication.Instance.TradeManager.IsConnected)
+			if (!TradeApplication.Instance.TradeManager.IsReady)
 			{
 				return;
 			}
@@ -54,10 +56,11 @@ namespace EntitlementSubscriptions
 				list = list.Distinct<InstrumentDescription>().ToList<InstrumentDescription>();
 				if (this.quoteResubscriber != null)
 				{
-					// Book and trade subscriptions are both renewed for the same list. Listeners
-					// are told only when a resubscriber exists.
-					this.quoteResubscriber.Resubscribe(QuoteCache.SubscribeKind.Book, list);
-					this.quoteResubscriber.Resubscribe(QuoteCache.SubscribeKind.Trades, list);
+					// The subscriptions of the listed instruments are renewed (dropped, then asked
+					// again), so the server applies the new entitlements. Listeners are told only
+					// when a resubscriber exists.
+					this.quoteResubscriber.Resubscribe(QuoteCache.SubscribeKind.Unsubscribe, list);
+					this.quoteResubscriber.Resubscribe(QuoteCache.SubscribeKind.Subscribe, list);
 					// The static handler is copied to a local first, so a concurrent unsubscribe
 					// between the null check and the call cannot cause a null reference.
 					Action<List<InstrumentDescription>> handler = Utils.InstrumentsUpdatedHandler;
@@ -70,7 +73,7 @@ namespace EntitlementSubscriptions
 			});
 		}
 
-		public void NotifySubscriptionRejected(ProductEntitlement product, RejectionCode rejectionCode)
+		public void NotifyRejection(ProductEntitlement product, RejectionCode rejectionCode)
 		{
 			// The same formatted reject text goes both to the trade log and to the user
 			// notification.
@@ -89,7 +92,7 @@ namespace EntitlementSubscriptions
 			List<InstrumentDescription> list = new List<InstrumentDescription>();
 			switch (entitlmentProductDefinition.Kind)
 			{
-			case InstrumentFilter.FilterKind.InstrumentId:
+			case InstrumentFilter.FilterKind.Instrument:
 				foreach (int instrumentId in entitlmentProductDefinition.InstrumentIds)
 				{
 					// Ids are looked up by their string form, so id 42 is looked up as "42". One
@@ -102,7 +105,7 @@ namespace EntitlementSubscriptions
 					}
 				}
 				break;
-			case InstrumentFilter.FilterKind.GroupId:
+			case InstrumentFilter.FilterKind.Group:
 				if (entitlmentProductDefinition.GroupIds.Any<int>())
 				{
 					// Group and exchange filters scan only instruments of type
@@ -116,7 +119,7 @@ namespace EntitlementSubscriptions
 					}
 				}
 				break;
-			case InstrumentFilter.FilterKind.TradingExchange:
+			case InstrumentFilter.FilterKind.Exchange:
 				if (entitlmentProductDefinition.Exchanges.Any<string>())
 				{
 					IEnumerable<InstrumentDescription> exchangeDescriptions = from instrument in this.instruments.GetInstrumentsByType(SymbolOptions2.Other)
@@ -132,28 +135,28 @@ namespace EntitlementSubscriptions
 			return list;
 		}
 
-		public DateRangeMessage RequestDocumentsByTime(DateTime fromTimeUtc, DateTime toTimeUtc)
+		public DateRangeMessage GetRequestsInRange(DateTime fromTimeUtc, DateTime toTimeUtc)
 		{
 			DateRangeMessage message = new DateRangeMessage(fromTimeUtc, toTimeUtc);
 			// When DCache or its connection is null, nothing is sent, and the message comes back
 			// with no reply on it.
-			TradeApplication.Instance.TradeManager.DCache?.Connection?.SendMessageToVendor(message);
+			TradeApplication.Instance.TradeManager.DCache?.VendorStream?.SendMessageToVendor(message);
 			return message;
 		}
 
-		public List<ContentItem> RequestDocuments(int productId)
+		public List<ContentItem> GetDocuments(int productId)
 		{
 			ProductSubscribeMessage message = new ProductSubscribeMessage(productId);
-			TradeApplication.Instance.TradeManager.DCache?.Connection?.SendMessageToVendor(message);
+			TradeApplication.Instance.TradeManager.DCache?.VendorStream?.SendMessageToVendor(message);
 			// Falls back to an empty list when no DocumentsMessage is attached to the request.
 			// Callers therefore never receive null.
 			return (message.SourceMessage as DocumentsMessage)?.GetDocuments() ?? new List<ContentItem>();
 		}
 
-		public EntitlementRequestMessage RequestEntitlementProduct(int productId, EntitlementProductRequestType reqType, List<ContentItem> documents)
+		public EntitlementRequestMessage RequestEntitlement(int productId, EntitlementProductRequestType reqType, List<ContentItem> documents)
 		{
 			EntitlementRequestMessage message = new EntitlementRequestMessage(productId, reqType, documents);
-			TradeApplication.Instance.TradeManager.DCache?.Connection?.SendMessageToVendor(message);
+			TradeApplication.Instance.TradeManager.DCache?.VendorStream?.SendMessageToVendor(message);
 			return message;
 		}
 
@@ -203,7 +206,7 @@ namespace EntitlementSubscriptions
 			return this.Products.Where((ProductEntitlement p) => p.Kind == ProductKind.Package && p.IsReadOnly).ToList<ProductEntitlement>();
 		}
 
-		public ProductManager(IProductDataProvider productDataProvider)
+		public ProductManager(IProductRequestService productDataProvider)
 		{
 			this.productDataProvider = productDataProvider;
 		}
@@ -340,9 +343,9 @@ namespace EntitlementSubscriptions
 			}
 			// The user is notified of a rejection only when it carries a reject code. This happens
 			// before the response is applied, so listeners still see the product's earlier state.
-			if (message.Entitlement == EntitlementStatus.Rejection && message.RejectCode != RejectionCode.None)
+			if (message.Entitlement == EntitlementStatus.Rejected && message.RejectCode != RejectionCode.None)
 			{
-				this.productDataProvider.NotifySubscriptionRejected(product, message.RejectCode);
+				this.productDataProvider.NotifyRejection(product, message.RejectCode);
 			}
 			product.ApplyResponse(message);
 			Action<ProductEntitlement, EntitlementResponseMessage> action = this.ProductMessageReceived;
@@ -354,11 +357,11 @@ namespace EntitlementSubscriptions
 			// unconfirmed replies leave the subscriptions unchanged.
 			if (message.RequestType == EntitlementProductRequestType.Subscribe || message.RequestType == EntitlementProductRequestType.Unsubscribe)
 			{
-				if (message.Entitlement == EntitlementStatus.Confirmation)
+				if (message.Entitlement == EntitlementStatus.Approved)
 				{
 					if (product.PriceLevels != null && product.PriceLevels.Count > 0)
 					{
-						this.productDataProvider.ResubscribeEntitlements(product.PriceLevels);
+						this.productDataProvider.SyncEntitlementDefinitions(product.PriceLevels);
 					}
 					this.RaiseSubscriptionEvent(product, message.RequestType == EntitlementProductRequestType.Subscribe);
 				}
@@ -435,7 +438,7 @@ namespace EntitlementSubscriptions
 			{
 				return Task.FromResult<List<ContentItem>>(new List<ContentItem>());
 			}
-			return Task<List<ContentItem>>.Factory.StartNew(() => this.productDataProvider.RequestDocuments(productId));
+			return Task<List<ContentItem>>.Factory.StartNew(() => this.productDataProvider.GetDocuments(productId));
 		}
 
 		public async Task<bool> SubscribeAsync(int productId, List<ContentItem> documents)
@@ -462,7 +465,7 @@ namespace EntitlementSubscriptions
 			}
 			return Task<bool>.Factory.StartNew(delegate()
 			{
-				EntitlementRequestMessage request = this.productDataProvider.RequestEntitlementProduct(productId, reqType, documents);
+				EntitlementRequestMessage request = this.productDataProvider.RequestEntitlement(productId, reqType, documents);
 				// A reply attached to the request is routed through the same handler as dispatched
 				// replies, so events and resubscription behave identically.
 				EntitlementResponseMessage response = request.SourceMessage as EntitlementResponseMessage;
@@ -480,7 +483,7 @@ namespace EntitlementSubscriptions
 		{
 			return Task<List<EntitlementRequest>>.Factory.StartNew(delegate()
 			{
-				DateRangeMessage request = this.productDataProvider.RequestDocumentsByTime(fromTimeUtc, toTimeUtc);
+				DateRangeMessage request = this.productDataProvider.GetRequestsInRange(fromTimeUtc, toTimeUtc);
 				List<EntitlementRequest> list = new List<EntitlementRequest>();
 				// Child replies are read only once the sequence is complete. Otherwise the result
 				// is empty. Replies for unknown products are skipped.
@@ -513,7 +516,7 @@ namespace EntitlementSubscriptions
 			action();
 		}
 
-		private readonly IProductDataProvider productDataProvider;
+		private readonly IProductRequestService productDataProvider;
 
 		private readonly ConcurrentDictionary<int, ProductEntitlement> products = new ConcurrentDictionary<int, ProductEntitlement>();
 	}

@@ -24,6 +24,8 @@ namespace EntitlementSubscriptions {
     /// others are 436 and 437. Do not treat them as a range.
     /// </summary>
     public enum RejectionCode {
+        /// <summary>No rejection (the reply carries no reject code).</summary>
+        None = 0,
         [System.ComponentModel.Description("panel.Products.Request.RejectionCode.NoActiveAccounts.Message")]
         NoActiveAccounts = 436,
         [System.ComponentModel.Description("panel.Products.Request.RejectionCode.NotEnoughBalance.Message")]

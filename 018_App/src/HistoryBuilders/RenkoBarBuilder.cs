@@ -94,8 +94,8 @@ namespace HistoryBuilders
 					if (listBI.Count > (1)) bi = (Charting3.RenkoBar)(listBI[listBI.Count - (2)]);
 				}
 				if (bi != null) {
-					double p1 = bi.aile[1];
-					double p0 = bi.aile[0];
+					double p1 = bi.Values[1];
+					double p0 = bi.Values[0];
 					upLine = (p1 > p0 ? p1 : p0);
 					downLine = (p1 < p0 ? p1 : p0);
 					prevType = p0 < p1 ? TrendDirection.Up : TrendDirection.Down;
@@ -103,8 +103,8 @@ namespace HistoryBuilders
 				// When the only brick is open, its range seeds the lines but no direction is
 				// assumed.
 				if (lastBi != null && bi == null) {
-					double p1 = lastBi.aile[1];
-					double p0 = lastBi.aile[0];
+					double p1 = lastBi.Values[1];
+					double p0 = lastBi.Values[0];
 					upLine = (p1 > p0 ? p1 : p0);
 					downLine = (p1 < p0 ? p1 : p0);
 					prevType = TrendDirection.None;
@@ -212,7 +212,7 @@ namespace HistoryBuilders
 							// logic.
 							if (prevBI != null) {
 								if (prevBI.LeftTicks == (0)) {
-									prevBI.LeftTicks = prevBI.aili = ticks;
+									prevBI.LeftTicks = prevBI.RightTicks = ticks;
 								}
 
 								if (divider != (4)) {
@@ -229,9 +229,9 @@ namespace HistoryBuilders
 									continue;
 								}
 
-								price = prevBI.aile[1];
-								size = prevBI.ailf;
-								ticks = prevBI.aili;
+								price = prevBI.Values[1];
+								size = prevBI.Volume;
+								ticks = prevBI.RightTicks;
 								prevBI = new Charting3.BaseInterval();
 
 								// The tick that completed the interval is replayed into the fresh
@@ -307,10 +307,10 @@ namespace HistoryBuilders
 										// new one added, so at most one brick stays open.
 										if (lastBi != null) {
 											bi = lastBi;
-											bi.aile[0] = downLine;
-											bi.aile[1] = upLine;
-											bi.aile[2] = upLine;
-											bi.aile[3] = resultMinPrice;
+											bi.Values[0] = downLine;
+											bi.Values[1] = upLine;
+											bi.Values[2] = upLine;
+											bi.Values[3] = resultMinPrice;
 											bi.IsClosed = true;
 											lastBi = null;
 										} else {
@@ -324,11 +324,11 @@ namespace HistoryBuilders
 											(0));
 											listBI.Add(bi);
 											bi.LeftTicks = ticks;
-											bi.aili = (ticks + delta);
+											bi.RightTicks = (ticks + delta);
 										}
 
-										if (ticks > bi.aili) {
-											bi.aili = ticks;
+										if (ticks > bi.RightTicks) {
+											bi.RightTicks = ticks;
 										}
 
 										lineChanged = (true);
@@ -342,10 +342,10 @@ namespace HistoryBuilders
 
 										if (lastBi != null) {
 											bi = lastBi;
-											bi.aile[0] = upLine;
-											bi.aile[1] = downLine;
-											bi.aile[2] = resultMaxPrice;
-											bi.aile[3] = downLine;
+											bi.Values[0] = upLine;
+											bi.Values[1] = downLine;
+											bi.Values[2] = resultMaxPrice;
+											bi.Values[3] = downLine;
 											bi.IsClosed = true;
 											lastBi = null;
 										} else {
@@ -360,11 +360,11 @@ namespace HistoryBuilders
 
 											listBI.Add(bi);
 											bi.LeftTicks = ticks;
-											bi.aili = (ticks + delta);
+											bi.RightTicks = (ticks + delta);
 										}
 
-										if (ticks > bi.aili) {
-											bi.aili = ticks;
+										if (ticks > bi.RightTicks) {
+											bi.RightTicks = ticks;
 										}
 
 										lineChanged = (true);
@@ -400,14 +400,14 @@ namespace HistoryBuilders
 											lastBi.IsClosed = (false);
 											listBI.Add(lastBi);
 										} else {
-											lastBi.aile[0] = buffRow[1];
-											lastBi.aile[1] = buffRow[2];
-											lastBi.aile[2] = buffRow[3];
-											lastBi.aile[3] = buffRow[4];
+											lastBi.Values[0] = buffRow[1];
+											lastBi.Values[1] = buffRow[2];
+											lastBi.Values[2] = buffRow[3];
+											lastBi.Values[3] = buffRow[4];
 										}
 
-										if (ticks > lastBi.aili) {
-											lastBi.aili = ticks;
+										if (ticks > lastBi.RightTicks) {
+											lastBi.RightTicks = ticks;
 										}
 										break;
 									}
@@ -427,8 +427,8 @@ namespace HistoryBuilders
 								completeTresholds++;
 								realValue = realValue + size;
 								if (lineChanged) {
-									bi.ailr = completeTresholds;
-									bi.ailf = bi.ailf + realValue;
+									bi.TickCount = completeTresholds;
+									bi.Volume = bi.Volume + realValue;
 									completeTresholds = 0;
 									realValue = 0;
 								}

@@ -36,7 +36,10 @@ namespace Indicators
         Phase3 = 3,
         Phase4 = 4,
         Phase5 = 5,
-        Phase6 = 6
+        Phase6 = 6,
+        // A strategy is active from its Init and completed by Complete (the last phase).
+        Active = Phase1,
+        Completed = Phase6
     }
 
     public enum ScriptContextKind : int

@@ -24,6 +24,10 @@ namespace Indicators
         Side0 = 0,
         Side1 = 1,
         Side2 = 2,
-        Side3 = 3
+        Side3 = 3,
+        // A strategy's state (CustomColumnFactory.UpdateState); Side0 is not worked out yet.
+        Running = Side1,
+        Stopped = Side2,
+        Expired = Side3
     }
 }

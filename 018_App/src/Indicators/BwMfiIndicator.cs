@@ -36,8 +36,8 @@ namespace Indicators
 				this.pointSize = 10E-6;
 				try 
                 {
-					TradeHistory.DataCache2 dataCache = value.DataHolder.DataCache;
-					IInstrument instrument = dataCache != null ? dataCache.Instruments.GetInstrument(value.InstrumentName) : null;
+					TradeHistory.DataCache2 dataCache = value.Quotes.GetVendorCatalog();
+					IInstrument instrument = dataCache != null ? dataCache.Instruments.GetInstrument(value.InstrumentDescription) : null;
 					if (instrument != null)
 						this.pointSize = instrument.PointSize;
 				}

@@ -23,6 +23,7 @@ using TradeHistory;
 using LorbeVik.Cache.Instruments;
 using LorbeVik.Cache.Orders;
 using LorbeVik.Cache.Routes;
+using LogEntry = Indicators.ScriptMessage;
 using Utilities;
 
 namespace Indicators
@@ -452,6 +453,55 @@ namespace Indicators
 		public Account AccountValueProperty
 		{
 			get { return account; }
+		}
+
+		/// <summary>
+		/// The account the strategy trades on.
+		/// </summary>
+		public Account Account
+		{
+			get { return account; }
+		}
+
+		/// <summary>
+		/// The module the strategy runs was changed on disk (the trade manager reloads it).
+		/// </summary>
+		public bool NeedsReload { get; set; }
+
+		/// <summary>
+		/// How the strategy comes back when the trade manager loads or reloads it: 2 starts it once
+		/// it is attached to its chart, 0 leaves it as it is.
+		/// </summary>
+		public int LoadState { get; set; }
+
+		/// <summary>
+		/// Starts when it is added to the trade manager.
+		/// </summary>
+		public bool AutoStart { get; set; }
+
+		/// <summary>
+		/// Parameters all strategies share (saved with the strategies by the trade manager).
+		/// </summary>
+		public static Dictionary<string, string> GlobalParameters { get; } = new Dictionary<string, string>();
+
+		/// <summary>
+		/// Orders the strategy sent, the ones the server placed, and the ones that failed.
+		/// </summary>
+		public int OrdersSent;
+		public int OrdersPlaced;
+		public int OrdersFailed;
+
+		/// <summary>
+		/// Whether the strategies write their trade actions to their journals.
+		/// </summary>
+		public static bool IsLogEnabled;
+
+		/// <summary>
+		/// An error of the strategy's trading, in its journal.
+		/// </summary>
+		public void PrintError(string message, bool isAlert)
+		{
+			PrintMessage(message, isAlert);
 		}
 
 		public double VolumeMultiplier

@@ -85,6 +85,18 @@ namespace Indicators
 		private bool isMarked;
 		public int selectedLine;
 		public object[] parameters;
+
+		/// <summary>
+		/// The arguments and the bar shift the quote cache built the indicator with
+		/// (QuoteCache.InitializeIndicator).
+		/// </summary>
+		public object[] InputArguments
+		{
+			get { return parameters; }
+			set { parameters = value; }
+		}
+
+		public int InputOffset { get; set; }
 		private Charting.IChartHost mainChart;
 		private int chartOffset;
 		private bool isDisposed;

@@ -780,7 +780,7 @@ namespace Indicators {
 		private ScriptIndicator currentSender;
 		private CustomColumnFactory currentStrategy;
 		private TradeHistory.ClientSettings settings;
-		private System.Collections.Generic.Dictionary<int, Bytecode.ScriptFunction> functions;
+		private System.Collections.Generic.Dictionary<int, cr.ScriptFunction> functions;
 		private static object[] emptyArgs;
 		private static System.Xml.XmlDocument functionsXml;
 		private static System.Xml.XmlDocument dataareaXml;
@@ -892,7 +892,7 @@ namespace Indicators {
 		/// profile calls bracket the invocation only when a sender is set.
 		/// </summary>
 		private object InvokeFunction( string methodName, object[] args ) {
-			Bytecode.ScriptFunction function;
+			cr.ScriptFunction function;
 			if ( this.functions.TryGetValue( methodName.GetHashCode(), out function ) ) {
 				if ( this.currentSender != null ) {
 					this.currentSender.BeginFunctionProfile( methodName );

@@ -311,7 +311,7 @@ namespace Indicators
         /// <summary>
         /// The script this indicator runs.
         /// </summary>
-        public ICSharpScript Script => IScript;
+        public new CSharpScript Script => IScript as CSharpScript;
 
         public ProjectType ScriptType => ProjectType;
 
@@ -371,6 +371,11 @@ namespace Indicators
             return true;
         }
 
+        /// <summary>
+        /// Each quote of a subscribed instrument, before the script runs on it.
+        /// </summary>
+        public event Action<com.TalnoNor.Trading.message.QuoteMessage> QuoteArrived;
+
         public bool UnsubscribeInstrument(LorbeVik.Cache.Instruments.InstrumentDescription instrDescr, SubscriptionFlags flags)
         {
             InstrumentQuotes listener;
@@ -398,6 +403,7 @@ namespace Indicators
 
             public void newQuote(com.TalnoNor.Trading.message.QuoteMessage message)
             {
+                owner.QuoteArrived?.Invoke(message);
                 owner.OnQuote(owner.MainSeries, true);
             }
         }
@@ -415,6 +421,7 @@ namespace Indicators
             // ScriptHost.InitModules resets the script and attaches it to this indicator again.
             InitModules();
             Invoke("Init");
+            IsInitialized = true;
             return true;
         }
 
@@ -626,6 +633,225 @@ namespace Indicators
                 cloud[0][index] = value1;
                 cloud[1][index] = value2;
             }
+        }
+
+        #endregion
+
+        #region Strategy run
+
+        private static int lastScriptId;
+
+        /// <summary>
+        /// The series the indicator is attached to.
+        /// </summary>
+        protected Charting3.ChartHost RealParent => parent;
+
+        /// <summary>
+        /// The instrument the indicator runs on.
+        /// </summary>
+        protected LorbeVik.Cache.Instruments.InstrumentDescription CurrentInstrument => InstrumentDescription;
+
+        /// <summary>
+        /// Number of the running script, unique in the program until it is set from saved settings.
+        /// </summary>
+        public int ScriptId { get; set; } = System.Threading.Interlocked.Increment(ref lastScriptId);
+
+        public ScriptPhase Phase { get; set; }
+
+        /// <summary>
+        /// Init has run since the last reset.
+        /// </summary>
+        public bool IsInitialized { get; private set; }
+
+        /// <summary>
+        /// The script's own Init has finished (set by a strategy after its initialisation).
+        /// </summary>
+        protected bool InitDone { get; set; }
+
+        /// <summary>
+        /// A script is loaded, so Init has something to run.
+        /// </summary>
+        protected bool IsLoaded => Script != null;
+
+        /// <summary>
+        /// Scripts that run along with this one; the disposed ones are dropped as the strategy runs.
+        /// </summary>
+        public List<ICSharpScript> Attachments { get; } = new List<ICSharpScript>();
+
+        /// <summary>
+        /// Indicators this one moves on with its own bars (CalcSubIndicators) and quotes
+        /// (RecalcSubIndicators).
+        /// </summary>
+        public List<SubIndicator> SubIndicators { get; } = new List<SubIndicator>();
+
+        /// <summary>
+        /// An indicator run along with its owner: Source follows the owner's series when its link
+        /// kind is 0.
+        /// </summary>
+        public class SubIndicator
+        {
+            public SubIndicator(IScriptItem source)
+            {
+                Source = source;
+            }
+
+            public IScriptItem Source { get; }
+        }
+
+        /// <summary>
+        /// The platform functions the running script calls (account, orders, quotes of the vendor),
+        /// created with the indicator's first use of them.
+        /// </summary>
+        protected VendorScriptProxy ScriptProxy
+        {
+            get
+            {
+                var proxy = PlatformDataArea as VendorScriptProxy;
+                if (proxy == null)
+                {
+                    var app = TradeApplication.Instance;
+                    proxy = app != null && app.TradeManager != null ? new VendorScriptProxy(app) : new VendorScriptProxy();
+                    proxy.SetSender(this);
+                    PlatformDataArea = proxy;
+                }
+                return proxy;
+            }
+        }
+
+        /// <summary>
+        /// The lines' vectors, settable by number.
+        /// </summary>
+        protected IVectorCollection Series => this;
+
+        /// <summary>
+        /// Per line time shifts and value multipliers a line series is built with.
+        /// </summary>
+        protected List<int> DefaultStyle => FirstBar;
+
+        protected List<double> DefaultWidth => LastBar;
+
+        protected bool[] LineVisible => ShowLines;
+
+        /// <summary>
+        /// Sizes the line settings to the number of lines, keeping those set.
+        /// </summary>
+        protected void InitLines()
+        {
+            LinesCount = linesCount;
+        }
+
+        /// <summary>
+        /// Bars computed so far.
+        /// </summary>
+        protected int ProcessedCount => BarCount;
+
+        /// <summary>
+        /// Empties the lines, the clouds and the bar stamps.
+        /// </summary>
+        protected void ClearValues()
+        {
+            for (int i = 0; i < lines.Length; i++)
+            {
+                var line = lines[i] as VectorBase;
+                if (line != null)
+                    line.Length = 0;
+                var row = lines[i] as RowSeries;
+                if (row != null)
+                    row.Vector.Length = 0;
+            }
+            foreach (var cloud in Clouds.Values)
+            {
+                ((VectorBase)cloud[0]).Length = 0;
+                ((VectorBase)cloud[1]).Length = 0;
+            }
+            BarStamps.Clear();
+        }
+
+        /// <summary>
+        /// Keeps the values of the first count bars (none for a negative count) and starts again
+        /// from there.
+        /// </summary>
+        public void Reset(int count)
+        {
+            if (count < 0)
+            {
+                ClearValues();
+            }
+            else
+            {
+                for (int i = 0; i < lines.Length; i++)
+                {
+                    var line = lines[i] as VectorBase;
+                    if (line != null && line.Length > count)
+                        line.Length = count;
+                }
+            }
+            ResetState();
+        }
+
+        /// <summary>
+        /// Forgets that Init ran.
+        /// </summary>
+        protected void ResetState()
+        {
+            IsInitialized = false;
+            InitDone = false;
+        }
+
+        /// <summary>
+        /// Computes the bars of the series not computed yet.
+        /// </summary>
+        protected void UpdateFrom(Charting3.ChartHost ci)
+        {
+            while (ci != null && ProcessedCount < ci.Count)
+                CalcBar(true, true);
+        }
+
+        /// <summary>
+        /// Computes one new bar.
+        /// </summary>
+        protected void CalcBar(bool callBound, bool isHistory)
+        {
+            NextBar(callBound, isHistory);
+        }
+
+        /// <summary>
+        /// Moves the sub indicators on to the new bar.
+        /// </summary>
+        protected void CalcSubIndicators(Charting3.ChartHost ci, bool isHistory)
+        {
+            foreach (var sub in SubIndicators)
+                sub.Source.NextBar(true, isHistory);
+        }
+
+        /// <summary>
+        /// Runs the script on the current state, as a quote does.
+        /// </summary>
+        protected void RunScript()
+        {
+            Invoke(UpdateFunctionName, new object[] { TickStatus.IsQuote });
+        }
+
+        /// <summary>
+        /// Runs the script's Execute.
+        /// </summary>
+        protected void RunExecute()
+        {
+            Invoke("Execute");
+        }
+
+        /// <summary>
+        /// Logins of the accounts the script can trade on.
+        /// </summary>
+        protected string[] GetAccountNames()
+        {
+            var store = TradeApplication.Instance?.TradeManager?.AccountsStore;
+            if (store == null)
+                return new string[0];
+            var names = new List<string>();
+            foreach (var account in store.GetAccounts())
+                names.Add(account.AccountId);
+            return names.ToArray();
         }
 
         #endregion

@@ -50,7 +50,7 @@ namespace Indicators
 			stdDev.Parent = Parent;
 			stdDev.PriceData = PriceData;
 			this.maShift = maShift;
-			((VectorBase)timeValues[0]).Offset = this.maShift;
+			((VectorBase)lines[0]).Offset = this.maShift;
 		}
 
 		#endregion

@@ -71,6 +71,11 @@ namespace InstrumentLimits {
 
     public global::Trading.PriceLimits.ResultCode CalcType => LimitMeasure;
 
+    // The two bands under the names the price-limit margin adds them by.
+    public double BaseValue => UpperLimit;
+
+    public double AddValue => LowerLimit;
+
     public bool IsExactLimit {
       get {
         // With Closed the stored limits are prices already, so they are shown as they are.
@@ -156,16 +161,16 @@ namespace InstrumentLimits {
           if (limitPrice <= 0 || double.IsNaN(limitPrice)) {
             return null;
           }
-          return CalculateLimitPrice(type, instrument.InstrumentDayInfo.bbao, limitPrice);
+          return CalculateLimitPrice(type, instrument.InstrumentDayInfo.PrevSettlementPrice, limitPrice);
 
         case QuoteFeedState.Authenticated:
           return limitPrice;
 
         case QuoteFeedState.Ready:
         case QuoteFeedState.Degraded:
-          com.TalnoNor.Trading.cache.Account account = hv.AppContext.axjs.ugo.axnk.__n6a110ac209ad7f9df8358640();
-          double dayClose = instrument.InstrumentDayInfo.aplg(account);
-          double accountClose = instrument.InstrumentDayInfo.BAIB(account);
+          com.TalnoNor.Trading.cache.Account account = TradeHistory.TradeApplication.Instance.Session.CurrentAccount;
+          double dayClose = instrument.InstrumentDayInfo.GetPrevClosePrice(account);
+          double accountClose = global::Trading.Orders.InstrumentQuoteState3.TodayClosePriceOf(account, instrument);
           if (double.IsNaN(accountClose) && double.IsNaN(dayClose)) {
             return null;
           }
@@ -175,10 +180,10 @@ namespace InstrumentLimits {
           return CalculateLimitPrice(type, clos, limitPrice);
 
         case QuoteFeedState.Recovering:
-          if (double.IsNaN(instrument == null ? double.NaN : instrument.InstrumentDayInfo.bbax)) {
+          if (double.IsNaN(instrument == null ? double.NaN : instrument.InstrumentDayInfo.ReferencePrice)) {
             return null;
           }
-          decimal limRef = (decimal)CalculateLimitPrice(type, instrument.InstrumentDayInfo.bbax, limitPrice);
+          decimal limRef = (decimal)CalculateLimitPrice(type, instrument.InstrumentDayInfo.ReferencePrice, limitPrice);
           // The reference price is snapped to the price grid, moving toward the inside of the
           // band.
           return RoundLimitPrice(type, limRef);

@@ -61,7 +61,13 @@ namespace OrderTypes
 		Frame0 = 0,
 		Frame1 = 1,
 		Frame2 = 2,
-		Frame3 = 3
+		Frame3 = 3,
+		// The names the option volatility uses for the quote it prices (VolatilitySmileCalculator,
+		// VannaVolgaModel.curveSource): the ask, the middle of ask and bid, the bid, the last trade.
+		placeBid = Frame0,
+		middle = Frame1,
+		take = Frame2,
+		by = Frame3
 	}
 
 	public enum ChartKind

@@ -528,6 +528,9 @@ namespace OrderTypes
 
 		public double GetPositionValue(bool useAccountCurr) => GetTotalValue(useAccountCurr);
 
+		/// <summary>The profit after swaps and commissions (ApplyFees of GetProfit).</summary>
+		public double GetNetProfit(bool useAccountCurr) => ApplyFees(GetProfit(useAccountCurr));
+
 		public double GetCrossPriceAdjustment() => GetMarkupAmount();
 
 		public void ResetCalculation() => RecalculateValues();

@@ -21,6 +21,12 @@ namespace OrderTypes
         [Description("panel.accounts.accountDetails.RiskManagement.TradingStatus.FinraDayTraderStatus")]
         FinraDayTraderStatus = 5,
         [Description("panel.accounts.accountDetails.RiskManagement.TradingStatus.LiquidationOnlyStatus")]
-        LiquidationOnlyStatus = 6
+        LiquidationOnlyStatus = 6,
+        /// <summary>
+        /// Read-only with trading blocked (TradeAllowance's list check lets it through like
+        /// ReadOnly, the single-account check does not); shown with ReadOnly's text.
+        /// </summary>
+        [Description("panel.accounts.accountDetails.RiskManagement.TradingStatus.Suspend")]
+        ReadonlyBlocked = 7
     }
 }

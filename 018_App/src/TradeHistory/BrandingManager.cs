@@ -223,7 +223,7 @@ namespace TradeHistory
 			{
 				return false;
 			}
-			if (string.IsNullOrEmpty(TradeApplication.ProfileStore.axub))
+			if (string.IsNullOrEmpty(TradeApplication.ProfileStore.BrandingServer))
 			{
 				return false;
 			}
@@ -435,7 +435,7 @@ namespace TradeHistory
 				}
 				if (copyNeeded)
 				{
-					fileProvider.__n8f03d841357bcebe05a74500(sourcePath, targetPath, true);
+					fileProvider.CopyFile(sourcePath, targetPath, true);
 				}
 			}
 			catch (Exception ex)
@@ -714,9 +714,9 @@ namespace TradeHistory
 							XmlNode xmlNode = (elementsByTagName != null && elementsByTagName.Count > 0) ? elementsByTagName[0] : null;
 							if (xmlNode != null)
 							{
-								TradeApplication.Instance.Connections.afld();
-								TradeApplication.Instance.Connections.afla();
-								TradeApplication.Instance.Connections.ayzo = xmlNode;
+								TradeApplication.Instance.Connections.DisconnectAll();
+								TradeApplication.Instance.Connections.Clear();
+								TradeApplication.Instance.Connections.ConnectionsNode = xmlNode;
 								this.connectionsChanged?.Invoke(this, EventArgs.Empty);
 							}
 						}
@@ -819,7 +819,7 @@ namespace TradeHistory
 				}
 				try
 				{
-					this.LoadFromServer(TradeApplication.ProfileStore.axub, TradeApplication.ProfileStore.axuc);
+					this.LoadFromServer(TradeApplication.ProfileStore.BrandingServer, TradeApplication.ProfileStore.BrandingKey);
 				}
 				catch
 				{

@@ -19,13 +19,13 @@ namespace TradeHistory
 		
 		private BinaryHistoryService binaryService = new BinaryHistoryService();
 		
-		public static ConnectionManager Current => TradeApplication.Instance.TradeManager.HistoryConnections;
+		public static ConnectionManager Current => TradeApplication.Instance.TradeManager.UserSettings;
 		
-		public static HistoryDatabase CacheStore => TradeApplication.Instance.TradeManager.HistoryConnections.database;
+		public static HistoryDatabase CacheStore => TradeApplication.Instance.TradeManager.UserSettings.database;
 		
-		internal static HistoryProvider SecondaryStore => TradeApplication.Instance.TradeManager.HistoryConnections.provider;
+		internal static HistoryProvider SecondaryStore => TradeApplication.Instance.TradeManager.UserSettings.provider;
 		
-		internal static BinaryHistoryService TertiaryStore => TradeApplication.Instance.TradeManager.HistoryConnections.binaryService;
+		internal static BinaryHistoryService TertiaryStore => TradeApplication.Instance.TradeManager.UserSettings.binaryService;
 
 		/// <summary>
 		/// Each of the three stores must initialise in turn; the first non-empty error message is

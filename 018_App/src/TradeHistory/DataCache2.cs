@@ -702,7 +702,7 @@ namespace TradeHistory
 		{
 			if (ins != null)
 			{
-				return (double)((decimal)ins.MinDelta * ins.getInstrumentTypeSttings().PriceIncKoef);
+				return (double)((decimal)ins.MinDelta * ins.getInstrumentTypeSettings().PriceIncKoef);
 			}
 			return 0.0001;
 		}
@@ -941,6 +941,52 @@ namespace TradeHistory
 
 		public IRouteProvider RouteCache => routeProvider;
 
+		/// <summary>
+		/// The broker lists of the routes, by route id; a list is indexed by broker id.
+		/// </summary>
+		private readonly ConcurrentDictionary<int, List<BrokerEntry>> brokersByRoute = new ConcurrentDictionary<int, List<BrokerEntry>>();
+
+		/// <summary>
+		/// Stores the brokers of a route (index = broker id; gaps hold null).
+		/// </summary>
+		public void SetBrokers(int routeId, IEnumerable<BrokerEntry> brokers)
+		{
+			List<BrokerEntry> list = new List<BrokerEntry>();
+			if (brokers != null)
+			{
+				foreach (BrokerEntry broker in brokers)
+				{
+					if (broker == null || broker.Id < 0)
+					{
+						continue;
+					}
+
+					while (list.Count <= broker.Id)
+					{
+						list.Add(null);
+					}
+
+					list[broker.Id] = broker;
+				}
+			}
+
+			brokersByRoute[routeId] = list;
+		}
+
+		/// <summary>
+		/// The broker list of the instrument's route (indexed by the broker ids its trades carry),
+		/// or null when the route has none.
+		/// </summary>
+		public List<BrokerEntry> GetBrokers(IInstrument instrument)
+		{
+			if (instrument == null || instrument.InstrumentDescription == null)
+			{
+				return null;
+			}
+
+			return brokersByRoute.TryGetValue(instrument.InstrumentDescription.RouteId, out List<BrokerEntry> brokers) ? brokers : null;
+		}
+
 		private readonly AccountCache accountCache;
 
 		public IAccountRepository AccountCache => accountCache;
@@ -1169,12 +1215,12 @@ namespace TradeHistory
 			}
 			try
 			{
-				InstrumentDayInfo dayInfo = ((!updateDataSource) ? instr.InstrumentDayInfo : instr.DataSourceCalculator.DayInfo);
+				InstrumentDayInfo dayInfo = ((!updateDataSource) ? instr.InstrumentDayInfo : instr.DataSourceCalculator.DayBarTracker);
 				// The instrument-updated event fires only when the delay, the snapshot flag or a
 				// given L1 flag actually changed; the values are written either way. A null L1
 				// flag leaves the stored value as it is.
-				bool flag = dayInfo.Delays.GetDelay(service) != delay || dayInfo.IsSnapshot != isSnapshot || (isAllowSubscribeL1.HasValue && dayInfo.AllowSubscribeL1 != isAllowSubscribeL1.Value);
-				dayInfo.Delays.SetDelay(delay, service);
+				bool flag = dayInfo.DayStats.GetDelayForLevel(service) != delay || dayInfo.IsSnapshot != isSnapshot || (isAllowSubscribeL1.HasValue && dayInfo.AllowSubscribeL1 != isAllowSubscribeL1.Value);
+				dayInfo.DayStats.SetDelay(delay, service);
 				dayInfo.IsSnapshot = isSnapshot;
 				if (isAllowSubscribeL1.HasValue)
 				{
@@ -3372,7 +3418,7 @@ namespace TradeHistory
 			{
 				return 0.0;
 			}
-			double num = ((buySell == 10000) ? 1 : (-1)) * quantity * instr.LotSize * Position2.GetContractMultiplier(instr);
+			double num = ((buySell == 10000) ? 1 : (-1)) * quantity * instr.LotSize * Position2.GetContractFactor(instr);
 			return currentPrice * num * crossRatesCache.GetCrossPrice(instr.Exp2, assetName);
 		}
 

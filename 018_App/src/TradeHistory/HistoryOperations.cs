@@ -10,7 +10,7 @@ namespace TradeHistory
 		public static void SaveDescription(HistoryLoading.IHistoryLoader historyCache, IHistoryStorage dbProvider, Charting3.HistoryRequest historyParams, int descriptionId, string adress = null)
 		{
 			HistoryDescription dbInterval = historyCache.GetDescriptionParams(historyParams);
-			dbProvider.StoreHistory(descriptionId, historyParams.From, historyParams.To, dbInterval, GetDbTable(dbInterval.Period, dbInterval.PriceType));
+			dbProvider.StoreHistory(descriptionId, historyParams.StartTicks, historyParams.EndTicks, dbInterval, GetDbTable(dbInterval.Period, dbInterval.PriceType));
 		}
 
 		public static List<TimeRange> GetSavedIntervals(HistoryLoading.IHistoryLoader historyCache, IHistoryStorage dbProvider, Charting3.HistoryRequest historyParams)
@@ -30,7 +30,7 @@ namespace TradeHistory
 				{
 					return new List<TimeRange>();
 				}
-				var intervals = dbProvider.GetSavedRanges(descriptionID);
+				var intervals = dbProvider.GetSavedIntervals(descriptionID);
 				intervals.Sort();
 
 				return intervals;
@@ -73,11 +73,11 @@ namespace TradeHistory
 		{
 			// When ticks are already loaded, the whole request span is added to the gaps, so the
 			// save covers all of [from, to].
-			MergeIntervals(provider.GetSavedRanges(insertHistoryMessage.DescriptionId), insertHistoryMessage.HistoryParams.From, insertHistoryMessage.HistoryParams.To, out insertHistoryMessage.Ranges, out insertHistoryMessage.Gaps);
+			MergeIntervals(provider.GetSavedIntervals(insertHistoryMessage.DescriptionId), insertHistoryMessage.HistoryParams.StartTicks, insertHistoryMessage.HistoryParams.EndTicks, out insertHistoryMessage.Ranges, out insertHistoryMessage.Gaps);
 
 			if (insertHistoryMessage.HistoryParams.IsTicksLoaded)
 			{
-				insertHistoryMessage.Gaps.Add(new TimeRange(insertHistoryMessage.HistoryParams.From, insertHistoryMessage.HistoryParams.To));
+				insertHistoryMessage.Gaps.Add(new TimeRange(insertHistoryMessage.HistoryParams.StartTicks, insertHistoryMessage.HistoryParams.EndTicks));
 			}
 
 			DispatchInsert(insertHistoryMessage, provider);
@@ -131,17 +131,17 @@ namespace TradeHistory
 					SaveDescription(historyCache, dbDataProvider, historyParams, descriptionID);
 				}
 
-				List<TimeRange> savedIntervals = dbInfoProvider.GetSavedRanges(descriptionID);
+				List<TimeRange> savedIntervals = dbInfoProvider.GetSavedIntervals(descriptionID);
 
-				MergeIntervals(savedIntervals, historyParams.From, historyParams.To, out result.Ranges, out List<TimeRange> intervalsToLoad);
+				MergeIntervals(savedIntervals, historyParams.StartTicks, historyParams.EndTicks, out result.Ranges, out List<TimeRange> intervalsToLoad);
 
 				// Each missing piece becomes its own copy of the request, narrowed to that piece's
 				// span.
 				for (int i = 0; i < intervalsToLoad.Count; i++)
 				{
 					Charting3.HistoryRequest newHistoryParams = new Charting3.HistoryRequest(historyParams);
-					newHistoryParams.From = intervalsToLoad[i].FromTicks;
-					newHistoryParams.To = intervalsToLoad[i].ToTicks;
+					newHistoryParams.StartTicks = intervalsToLoad[i].FromTicks;
+					newHistoryParams.EndTicks = intervalsToLoad[i].ToTicks;
 
 					result.HistoryParams.Add(newHistoryParams);
 				}

@@ -69,5 +69,6 @@ namespace TradeHistory
 		/// Tells the book's listeners to read it anew (after a block transfer of the server's data).
 		/// </summary>
 		void Refresh();
+		bool IsSlOrTpOrder(ProtectiveOrder order);
 	}
 }

@@ -288,7 +288,7 @@ namespace TradeHistory
             {
                 // Strategy entries are built through the custom column factory rather than as a
                 // ScriptIndicator. Other project types, including CustomColumn, return null here.
-                return CustomColumnFactory.akvp(handler.FileName, document);
+                return CustomColumnFactory.Load(handler.FileName, document);
             }
             return null;
         }

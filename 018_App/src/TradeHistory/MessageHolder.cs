@@ -1,4 +1,5 @@
 using TradeDirection = Trading.Orders.OptionStyleKind;
+using IOrderTicket = Trading.Orders.IOrderTicket;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -627,7 +628,7 @@ namespace TradeHistory
 
             if (currentInstrument.Limits.CalcType == ResultCode.Percent)
             {
-                var price = tickCost * currentInstrument.InstrumentDayInfo.ClosePrice * 0.01;
+                var price = tickCost * currentInstrument.InstrumentDayInfo.GetPrevClosePrice(null) * 0.01;
 
                 // In Percent mode the rate is applied to the previous close; 0.01 turns the limit
                 // figure into a fraction. Example: tickCost 10, close 50 gives price 5, so

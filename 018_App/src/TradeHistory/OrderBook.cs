@@ -154,6 +154,11 @@ namespace TradeHistory
 			book.OrderQuantityChanged += (dc, o) => OrderQuantityChanged?.Invoke(dc, o);
 		}
 
+		public bool IsSlOrTpOrder(ProtectiveOrder order)
+		{
+			return (order?.DataCache?.OpenOrdersCache ?? manager.DCache?.OpenOrdersCache)?.IsSlOrTpOrder(order) ?? false;
+		}
+
 		public void Refresh()
 		{
 			foreach (IOrderBook book in Books)

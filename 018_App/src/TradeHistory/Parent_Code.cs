@@ -103,7 +103,7 @@ namespace TradeHistory
             // the live terminal's data manager.
             if (!(this is TradeLogic.TesterConfigurator))
             {
-                Charting.ActiveTradeManager.ayhl = TradeManager;
+                Charting.ActiveTradeManager.CurrentSession = TradeManager;
             }
 
             // Script folders load on a background thread, so modules may still be arriving after
@@ -118,7 +118,7 @@ namespace TradeHistory
             DataPath = Charting.AppConfig.HistoryFolder;
 
             // Log system events
-            TradeManager.ReportLog.amlw(dataPath + "Events.log");
+            TradeManager.ReportLog.Import(dataPath + "Events.log");
         }
 
         public void LoadConnections(XmlNode nodeConnections)
@@ -169,7 +169,7 @@ namespace TradeHistory
             }
 
             // Modules are picked up from both .pcm and .dll files in the chosen folders.
-            TradeManager.ModuleStore.spf(patterns, new String[] { "*.pcm", "*.dll" }, true, null, null);
+            TradeManager.ModuleStore.LoadDirectories(patterns, new String[] { "*.pcm", "*.dll" }, true, null, null);
 
             // Failure to create the macros folder is ignored so it cannot abort script loading.
             try

@@ -211,6 +211,14 @@ namespace TradeHistory
       }
     }
 
+    /// <summary>
+    /// A stop loss, take profit or trailing stop loss placed for a position.
+    /// </summary>
+    public bool IsSlOrTpOrder(ProtectiveOrder order)
+    {
+      return order != null && (order.OrderType == 10072 || order.OrderType == 10071 || order.OrderType == 10075);
+    }
+
     public void Refresh()
     {
       this.cacheChanged?.Invoke(this, EventArgs.Empty);

@@ -871,8 +871,8 @@ namespace TradeHistory
                         // quote and InstrumentDayInfo.
                         if (source == SubscriptionSource.DataSource)
                         {
-                            listener.newQuote(instrumnetInfo.DataSourceCalculator.GetLastQuote());
-                            foreach (InstrumentDayBarMessage mssgDy in instrumnetInfo.DataSourceCalculator.GetDayBars())
+                            listener.newQuote(instrumnetInfo.DataSourceCalculator.GetLastQuote1Message());
+                            foreach (InstrumentDayBarMessage mssgDy in instrumnetInfo.DataSourceCalculator.GetDayBarMessages())
                             {
                                 listener.newQuote(mssgDy);
                             }
@@ -885,7 +885,7 @@ namespace TradeHistory
                             {
                                 listener.newQuote(msg);
                             }
-                            foreach (InstrumentDayBarMessage mssgDy in instrumnetInfo.InstrumentDayInfo.GetDayBars())
+                            foreach (InstrumentDayBarMessage mssgDy in instrumnetInfo.InstrumentDayInfo.BuildDayBars())
                             {
                                 listener.newQuote(mssgDy);
                             }

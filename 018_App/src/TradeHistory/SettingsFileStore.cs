@@ -9,7 +9,7 @@ namespace TradeHistory
     /// </summary>
     public class SettingsFileStore : IFileStore<XmlDocument>
     {
-        public void FileCopy(string fileSource, string fileDest, bool overwrite)
+        public void CopyFile(string fileSource, string fileDest, bool overwrite)
         {
             System.IO.File.Copy(fileSource, fileDest, overwrite);
         }

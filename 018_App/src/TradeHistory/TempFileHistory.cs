@@ -75,22 +75,22 @@ namespace TradeHistory
 		
 		public double GetOpenPrice(int index)
 		{
-			return GetInterval(index).Prices[0];
+			return GetInterval(index).Values[0];
 		}
 		
 		public double GetHighPrice(int index)
 		{
-			return GetInterval(index).Prices[2];
+			return GetInterval(index).Values[2];
 		}
 		
 		public double GetLowPrice(int index)
 		{
-			return GetInterval(index).Prices[3];
+			return GetInterval(index).Values[3];
 		}
 		
 		public double GetClosePrice(int index)
 		{
-			return GetInterval(index).Prices[1];
+			return GetInterval(index).Values[1];
 		}
 		
 		public double GetVolume(int index)
@@ -150,7 +150,7 @@ namespace TradeHistory
 		
 		public Quote3Message.AgressorFlagType GetAggressorFlag(int index)
 		{
-			return GetInterval(index).AggressorFlag;
+			return GetInterval(index).AgressorFlag;
 		}
 		
 		public int GetOpenInterest(int index)

@@ -29,7 +29,7 @@ namespace TradeHistory
         {
             // While axnp is set, subscribe requests are dropped rather than queued, so they are
             // not replayed when the flag clears.
-            if (!TradeManager.axnp)
+            if (!TradeManager.IsOfflineMode)
             {
                 base.OnSubscribeQuote(sender, subscribeVendorMessage);
             }
@@ -37,17 +37,18 @@ namespace TradeHistory
 
         protected override void OnUnsubscribeQuote(QuoteController sender, SubscriptionList subscribeVendorMessage)
         {
-            if (!TradeManager.axnp)
+            if (!TradeManager.IsOfflineMode)
             {
                 base.OnUnsubscribeQuote(sender, subscribeVendorMessage);
             }
         }
-        public override void __nc2f040afa2d33dbac7c5fdb0()
+        public override void Dispose()
         {
-            // vgo is set before vqa runs and before the base call, so both see the new value.
-            TradeManager.vgo = true;
-            TradeManager.vqa();
-            base.__nc2f040afa2d33dbac7c5fdb0();
+            // skipRemoveConfirm is set before the vendors go and before the base call, so both see
+            // the new value.
+            TradeManager.skipRemoveConfirm = true;
+            TradeManager.DisposeVendors();
+            base.Dispose();
         }
 
         /// <summary>
@@ -62,20 +63,20 @@ namespace TradeHistory
                 {
                     string connectionName = args[1].Replace("<SPC>", " ");
 
-                    for (int i = 0; i < Connections.ayzj.Count; i++)
+                    for (int i = 0; i < Connections.Connections.Count; i++)
                     {
                         // Each entry is assumed to be a VendorConnection; any other type gives
                         // null and the Name access throws.
-                        VendorConnection entryPoint = Connections.ayzj[i] as VendorConnection;
+                        VendorConnection entryPoint = Connections.Connections[i] as VendorConnection;
 
                         if (entryPoint.Name == connectionName)
                         {
                             // The Contains check keeps a connection from being added twice when
                             // the same name is requested again.
-                            if (!Connections.afjo.Contains(entryPoint))
-                                Connections.afjo.Add(entryPoint);
+                            if (!Connections.activeConnections.Contains(entryPoint))
+                                Connections.activeConnections.Add(entryPoint);
 
-                            Connections.aflb();
+                            Connections.StartConnectedTasks();
 
                             return true;
                         }
@@ -94,12 +95,12 @@ namespace TradeHistory
 
         public void DisconnectAll()
         {
-            if (Connections == null || Connections.afjo == null)
+            if (Connections == null || Connections.activeConnections == null)
                 return;
 
             // This is the live list rather than a copy, so clearing it also empties
-            // Connections.afjo.
-            List<VendorConnection> tmp = Connections.afjo;
+            // Connections.activeConnections.
+            List<VendorConnection> tmp = Connections.activeConnections;
             for (int i = 0; i < tmp.Count; i++)
                 tmp[i].Disconnect(null);
             tmp.Clear();

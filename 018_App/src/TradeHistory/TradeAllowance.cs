@@ -13,6 +13,9 @@ using LorbeVik.Cache.Routes;
 
 namespace TradeHistory
 {
+    using Rules = com.TalnoNor.Trading.cache.Rules;
+    using ContactMethod = Trading.Orders.MessengerType;
+
     /// <summary>
     /// Контроллер, управляющий доступом пользователя к основным действиям в терминале.
     /// </summary>
@@ -132,7 +135,7 @@ namespace TradeHistory
                 {
                     // The order type used for the route lookup depends on the heartbeat state.
                     int odrType = Utils.IsHeartbeatOk ? -99999 : OrderTypeBind;
-                    var route = ins.DataCache.RoutesCache.GetRoute(ins.RouteName);
+                    var route = ins.DataCache.RouteCache.GetRoute(ins.RouteName);
                     // A route that lists no TIFs for the order type refuses it. When the route is
                     // not found, this check is skipped.
                     if (route != null && (!route.DictOrderTypeTifs.ContainsKey(odrType) || route.DictOrderTypeTifs[odrType].Count == 0))
@@ -311,7 +314,7 @@ namespace TradeHistory
 
             // For a trade, the exercise status is read from its parent position, found by key in
             // the position cache.
-            var optionExerciseS = (pos.IsTrade ? pos.DataCache.PositionsCache.GetPosition(pos.PositionKey) : pos).ExerciseStatus;
+            var optionExerciseS = (pos.IsTrade ? pos.DataCache.OpenOrdersCache.FindPositionByKey(pos.PositionKey) : pos).ExerciseStatus;
             if (optionExerciseS == com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus.PendingExercise)
                 return TradeAccessResult.Create(IsAllowedResponceReason.NotAllowedPendingForExercise);
 
@@ -530,7 +533,7 @@ namespace TradeHistory
             // Switching requires at least two available product types, the modification right and
             // a one-position instrument.
             if(RiskPlan.GetAvailableProductTypes(position.Account, position.Instrument).Count >= 2 &&
-                position.DataCache.DataManager.IsAllowedForCurrentUser("FUNCTION_TRADING_MODE_MODIFICATION") && position.Instrument.TradingPositionType == TradingPositionType.OnePosition)
+                position.DataCache.TradeConnection.IsAllowedForCurrentUser("FUNCTION_TRADING_MODE_MODIFICATION") && position.Instrument.TradingPositionType == TradingPositionType.OnePosition)
                 return TradeAccessResult.CreateAllowed();
 
            return TradeAccessResult.Create(IsAllowedResponceReason.Unknown);
@@ -642,7 +645,7 @@ namespace TradeHistory
 
             // This rule is read from the instrument's own data cache, and a denial returns a
             // plain-text reason instead of an enum value.
-            if (order.Symbol.DataCache.RulesCache.IsAllowed("FUNCTION_MODIFY_ORDER_FORBIDDEN", null))
+            if (order.Symbol.DataCache.Rules.IsAllowed("FUNCTION_MODIFY_ORDER_FORBIDDEN", null))
                 return TradeAccessResult.Create("Modifying orders not supported");
 
             if (!IsSelfTradingAllowed(order.Account))
@@ -685,7 +688,7 @@ namespace TradeHistory
 
             // An order must either be an SL/TP in the position cache or carry the IsModified flag.
             // Otherwise there is nothing to change.
-            if (!order.Cache.PositionsCache.IsSlOrTpOrder(order) && !order.IsModified)
+            if (!order.DataCache.OpenOrdersCache.IsSlOrTpOrder(order) && !order.IsModified)
                 return TradeAccessResult.Create(IsAllowedResponceReason.Unknown);
 
             if (!IsStatusModifiable(order))
@@ -828,7 +831,7 @@ namespace TradeHistory
 
             // SL/TP orders and bound orders cannot be turned into market orders, because they
             // depend on a position or a linked order.
-            if(pos.Cache.PositionsCache.IsSlOrTpOrder(pos))
+            if(pos.DataCache.OpenOrdersCache.IsSlOrTpOrder(pos))
                 return TradeAccessResult.Create(IsAllowedResponceReason.ExecuteAtMarketNotAllowedForSlTp);
 
             if (!string.IsNullOrEmpty(pos.BoundOrderId) && pos.BoundOrderId != "-1")
@@ -945,7 +948,7 @@ namespace TradeHistory
         public static TradeAccessResult CheckReceivedBy(ContactMethod receivedBy)
         {
             // ContactMethod.None is the only refused value.
-            if (receivedBy == ContactMethod.None)
+            if (receivedBy == ContactMethod.Unspecified)
                 return TradeAccessResult.Create(IsAllowedResponceReason.NotAllowedReceivedBy);
 
             return TradeAccessResult.CreateAllowed();
@@ -1217,7 +1220,7 @@ namespace TradeHistory
             if (ins == null)
                 return true;
             // The trading rule is read from the instrument's own data cache, with no account.
-            return ins.DataCache.RulesCache.IsAllowed("FUNCTION_TRADING", null);
+            return ins.DataCache.Rules.IsAllowed("FUNCTION_TRADING", null);
         }
 
         /// <summary>
@@ -1279,8 +1282,8 @@ namespace TradeHistory
             User selectedUser = TradeApplication.Instance.TradeManager.CurrentUser;
             // With no current user, the first login's user name is used to look up the user. An
             // empty name leaves it null, and then every account passes.
-            if (selectedUser == null && TradeApplication.Instance.Connections != null && TradeApplication.Instance.Connections.Logins != null && TradeApplication.Instance.Connections.Logins.Count > 0 && !string.IsNullOrEmpty(TradeApplication.Instance.Connections.Logins[0].UserName))
-                selectedUser = TradeApplication.Instance.TradeManager.AccountsStore.GetUser(TradeApplication.Instance.Connections.Logins[0].UserName);
+            if (selectedUser == null && TradeApplication.Instance.Connections != null && TradeApplication.Instance.Connections.ActiveConnections != null && TradeApplication.Instance.Connections.ActiveConnections.Count > 0 && !string.IsNullOrEmpty(TradeApplication.Instance.Connections.ActiveConnections[0].UserName))
+                selectedUser = TradeApplication.Instance.TradeManager.AccountsStore.FindUserByLogin(TradeApplication.Instance.Connections.ActiveConnections[0].UserName);
 
             foreach (var acc in accs)
             {
@@ -1416,7 +1419,7 @@ namespace TradeHistory
             if (ins == null || orderType == OrderTypePosition)
                 return true;
 
-            Route route = ins.DataCache.RoutesCache.GetRoute(ins.RouteName);
+            Route route = ins.DataCache.RouteCache.GetRoute(ins.RouteName);
             if (route != null && route.DictOrderTypeTifs != null)
             {
                 // An order type of 0 always passes. An order type of -1 passes only when the route
@@ -1451,7 +1454,7 @@ namespace TradeHistory
             if (accounts != null && IsTradableOutOfSession(accounts))
                 return true;
 
-            SessionOpeartions allowedOperationsBySessions = NumberFormatter.GetSessionOperations(ins);
+            SessionOpeartions allowedOperationsBySessions = Trading.Orders.CachedInstrument.GetSessionOperations(ins);
             // The session yields a flag set, and the requested operation must be one of those
             // flags.
             return allowedOperationsBySessions.HasFlag(operation);
@@ -1462,7 +1465,7 @@ namespace TradeHistory
             if (ins == null || ins is MultiInstrument || TradeApplication.Instance.TradeManager.GetRuleDoubleForAccount("FUNCTION_IGNORE_TRADE_SESSION_TIME", null) == 1d)
                 return true;
 
-            List<int> list = NumberFormatter.GetSessionOrderTypes(ins);
+            List<int> list = Trading.Orders.CachedInstrument.GetAllowedOrderTypes(ins);
             if (!(list.Contains(OrderType)))
             {
                 // An order type missing from the session list is still accepted in two cases. A
@@ -1619,7 +1622,7 @@ namespace TradeHistory
                 bool allowAmountModify = true;
                 bool allowPriceModify = true;
                 bool allowTifModify = true;
-                Route route = order.DataCache.RoutesCache.GetRoute(order.RouteName);
+                Route route = order.DataCache.RouteCache.GetRoute(order.RouteName);
                 // When no route is found, route limits default to allowed, and only the rules
                 // restrict changes.
                 if (route != null)
@@ -1630,12 +1633,12 @@ namespace TradeHistory
                     allowTifModify = route.AllowTifModify;
                 }
 
-                allowModifyOrderType = order.DataCache.RulesCache.IsAllowed("FUNCTION_MODIFY_ORDERTYPE", null) & allowTypeModify;
+                allowModifyOrderType = order.DataCache.Rules.IsAllowed("FUNCTION_MODIFY_ORDERTYPE", null) & allowTypeModify;
                 // Multi-contract orders cannot change amount or TIF. They can change price only
                 // when modified as a group.
-                allowModifyAmount = order.DataCache.RulesCache.IsAllowed("FUNCTION_MODIFY_AMOUNT", null) & allowAmountModify && !order.IsMultiContract;
-                allowModifyPrice = order.DataCache.RulesCache.IsAllowed("FUNCTION_MODIFY_PRICE", null) & allowPriceModify && (!order.IsMultiContract || order.IsMultiContract & isByGroup);
-                allowModifyTif = order.DataCache.RulesCache.IsAllowed("FUNCTION_MODIFY_TIF", null) & allowTifModify && !order.IsMultiContract;
+                allowModifyAmount = order.DataCache.Rules.IsAllowed("FUNCTION_MODIFY_AMOUNT", null) & allowAmountModify && !order.IsMultiContract;
+                allowModifyPrice = order.DataCache.Rules.IsAllowed("FUNCTION_MODIFY_PRICE", null) & allowPriceModify && (!order.IsMultiContract || order.IsMultiContract & isByGroup);
+                allowModifyTif = order.DataCache.Rules.IsAllowed("FUNCTION_MODIFY_TIF", null) & allowTifModify && !order.IsMultiContract;
 
                 // Once a stop-limit has been activated, its stop price is fixed. Otherwise it
                 // follows the price permission.
@@ -1680,10 +1683,10 @@ namespace TradeHistory
 	    }
         public static bool IsAboveMaxLot(Position2 position, double? amountToClose = null)
         {
-            if (!position.DataCache.RulesCache.IsAllowedFeautreFlag("VALIDATE_MAX_LOT_CLOSE_ORDER"))
+            if (!position.DataCache.Rules.IsAllowedFeautreFlag("VALIDATE_MAX_LOT_CLOSE_ORDER"))
                 return false;
 
-            var maxQuantity = InstrumentLimits.GetMaxQuantity(position.Instrument, position.Account, position.ProductCategory);
+            var maxQuantity = Trading.Orders.LotLimits.GetMaxOrderLots(position.Instrument, position.Account, position.ProductCategory);
             // If an explicit amount is given, it replaces the position size. For example, an
             // amount of 150 against a maximum of 100 is blocked, while 100 against 100 passes. The
             // check runs only when the feature flag is on.
@@ -1709,7 +1712,7 @@ namespace TradeHistory
                     // they trade on the MCX exchange. Other instrument types accept both GTC
                     // variants.
                     if ((instrument.InstrType == InstrumentTypeEnum.OPTIONS ||
-                        instrument.InstrType == InstrumentTypeEnum.FUTURES || instrument.CFD)
+                        instrument.InstrType == InstrumentTypeEnum.FUTURES || instrument.IsCfd)
                         && instrument.TradingExchange != "MCX")
                         return false;
 
@@ -1732,7 +1735,7 @@ namespace TradeHistory
             if (!TradeApplication.Instance.TradeManager.HasFeatureFlag("PROTECTIVE_ORDERS"))
                 return false;
 
-            if (!account.DataCache.RulesCache.IsAllowed("FUNCTION_RISK_CALCULATOR", account))
+            if (!account.DataCache.Rules.IsAllowed("FUNCTION_RISK_CALCULATOR", account))
                 return false;
 
             if (Utils.IsStopLossAllowed(symbol, account))

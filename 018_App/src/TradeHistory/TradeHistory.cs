@@ -48,7 +48,44 @@ namespace TradeHistory
         /// kinds) take the level-1 quotes, bars of trades (4) the trades.
         /// </summary>
         TradesHistory = Flag33,
-        OrdersHistory = Flag36
+        OrdersHistory = Flag36,
+        /// <summary>
+        /// The names the panels (015) give the same flags: level-1 quotes, depth, trades (the
+        /// time-and-sales log book). The panels' own subscription names are level-1 subscriptions.
+        /// </summary>
+        Level1 = Flag33,
+        Quote = Flag33,
+        QUOTE = Flag33,
+        newQuote = Flag33,
+        UpdateQuote = Flag33,
+        Bid = Flag33,
+        Ask = Flag33,
+        IndexValue = Flag33,
+        MarketDepth = Flag34,
+        Tick2 = Flag36,
+        Tick3 = Flag36,
+        Trade = Flag36,
+        LogBook = Flag36,
+        Default = Flag33,
+        OnlyFixed = Flag33,
+        SymbolAll = Flag33,
+        InstrumentLookup = Flag33,
+        NoDescriptionField = Flag33,
+        ScrollableComboBox = Flag33,
+        HighLowList = Flag33,
+        TradingCentral = Flag33,
+        OptionChain = Flag33,
+        OrderEntry = Flag33,
+        OrdersPreview = Flag33,
+        AlertsLookup = Flag33,
+        Alerts = Flag33,
+        AggressorBalance = Flag33,
+        AdvancedToolStrip = Flag33,
+        DelayedData = Flag33,
+        NoteMessage = Flag33,
+        IPOCalendar = Flag33,
+        Scalper = Flag33,
+        AFPSUB = Flag33
     }
 
     /// <summary>
@@ -61,7 +98,11 @@ namespace TradeHistory
         Default = Source0,
         Void = Source0,
         DataSource = Source1,
-        NEW = Source1
+        NEW = Source1,
+        /// <summary>015's names (QuoteSubscriptionMode): the instrument's own quotes, or (SET) those of the set data source.</summary>
+        Low = Source0,
+        NoDelay = Source0,
+        SET = Source1
     }
 
     /// <summary>

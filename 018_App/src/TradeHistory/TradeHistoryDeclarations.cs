@@ -55,7 +55,21 @@ namespace TradeHistory
 		Value6 = 6,
 		Value7 = 7,
 		Value8 = 8,
-		Value9 = 9
+		Value9 = 9,
+		/// <summary>
+		/// The trading action a permission check was made for (TradeAllowance.LastCheckKind), in
+		/// the order TradeAllowance checks them.
+		/// </summary>
+		NewOrder = Value0,
+		InstrumentAccess = Value1,
+		ClosePosition = Value2,
+		PositionModify = Value3,
+		SlTpPosition = Value4,
+		ModifyOrder = Value5,
+		OrderSlTp = Value6,
+		ExecuteAtMarket = Value7,
+		Session = Value8,
+		CancelOrder = Value9
 	}
 
 	/// <summary>

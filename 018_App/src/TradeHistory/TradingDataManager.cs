@@ -161,6 +161,11 @@ namespace TradeHistory
         /// </summary>
         public App.DataSource.IInstrumentRegistry PortfolioLookup => (this.PortfolioStore as App.DataSource.InstrumentLookupAggregator)?.LocalInstruments;
 
+        /// <summary>
+        /// The instruments of all connections (indexed by description) as the chart data reads them.
+        /// </summary>
+        public App.DataSource.InstrumentLookupAggregator Instruments => this.instrumentStore;
+
         public App.DataSource.InstrumentCache2 PortfolioStore
         {
             get { return this.instrumentStore; }
@@ -720,7 +725,7 @@ namespace TradeHistory
                         if (!this.strategies.Contains(strat))
                         {
                             this.strategies.Add(strat);
-                            strat.SetPriority(Indicators.ScriptPriority.Started);
+                            strat.LogEvent(Indicators.ScriptPriority.Started);
                         }
                         break;
                     // RemoveAll disposes each strategy, whereas Clear only empties the list and
@@ -736,12 +741,12 @@ namespace TradeHistory
                         if (this.strategies.Contains(strat))
                         {
                             this.strategies.Remove(strat);
-                            strat.SetPriority(Indicators.ScriptPriority.Stopped);
+                            strat.LogEvent(Indicators.ScriptPriority.Stopped);
                             strat.Dispose();
                         }
                         break;
                     case Charting.ItemAction.Update:
-                        strat.SetStartTime(Utils.ServerUtcTime);
+                        strat.StatusStart = Utils.ServerUtcTime;
                         break;
                     case Charting.ItemAction.Clear:
                         this.strategies.Clear();
@@ -844,13 +849,13 @@ namespace TradeHistory
                                     // Each Strategy element is expected to hold its saved state as
                                     // its first child and its name in the Name attribute. A
                                     // failure here skips only this strategy.
-                                    Indicators.CustomColumnFactory strategy = Indicators.CustomColumnFactory.Load(TradeApplication.Instance, xmlNode2.ChildNodes[0], xmlNode2.Attributes["Name"].Value);
+                                    Indicators.CustomColumnFactory strategy = Indicators.CustomColumnFactory.RestoreStrategy(TradeApplication.Instance, xmlNode2.ChildNodes[0], xmlNode2.Attributes["Name"].Value);
                                     if (strategy != null)
                                     {
                                         int historyType = 0;
-                                        if (strategy.HistorySettings != null)
+                                        if (strategy.TimeFrameInfo != null)
                                         {
-                                            this.AttachStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.HistorySettings.HistoryType);
+                                            this.AttachStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType);
                                         }
                                         else
                                         {
@@ -862,7 +867,7 @@ namespace TradeHistory
                                         // run for freshly loaded strategies.
                                         strategy.LoadState = historyType;
                                         this.ChangeStrategy(strategy, Charting.ItemAction.Update, Charting.ChangeType.All);
-                                        if (!strategy.IsRunning && strategy.LoadState == 2)
+                                        if (strategy.State != Indicators.ChartSide.Running && strategy.LoadState == 2)
                                         {
                                             strategy.Init(true);
                                         }
@@ -931,11 +936,11 @@ namespace TradeHistory
                 if (current.LoadState == 2)
                 {
                     current.LoadState = 0;
-                    flag = !current.IsSuspended;
+                    flag = !current.IsPaused;
                 }
-                current.Reset();
+                current.Reinitialize();
                 // Reads BarIndex only for the getter's side effect; the value is discarded.
-                _ = current.BarIndex;
+                _ = current.CurrentBar;
                 this.RemoveIndicator(current, false);
                 // Re-added to the offline or active cache according to the current mode, so a mode
                 // switch moves running strategies.
@@ -1035,6 +1040,19 @@ namespace TradeHistory
             {
                 this.FundamentalsReceived(sender, fundamentInfo);
             }
+        }
+
+        /// <summary>
+        /// Adds a line to the trade event log (the Event Log panel), stamped with the server time.
+        /// </summary>
+        public void LogMessage(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return;
+            }
+
+            this.reportLog.AddEntry(new OrderTypes.LogEntry(Utils.ServerUtcTime, string.Empty, text, OrderTypes.QuoteField2.Information));
         }
 
         public void OnReportReceived(DataCache2 sender, App.Messages2.DetailMessage reportMessage)
@@ -1917,7 +1935,7 @@ namespace TradeHistory
             {
                 return null;
             }
-            return Indicators.CustomColumnFactory.Create(module.FileName, module.Document);
+            return Indicators.CustomColumnFactory.Load(module.FileName, module.Document);
         }
 
         public Indicators.CustomColumnFactory StartStrategy(string name, InstrumentDescription symbol, int period, int historyType)
@@ -1977,12 +1995,12 @@ namespace TradeHistory
             {
                 return;
             }
-            if (strat.IsRunning)
+            if (strat.State == Indicators.ChartSide.Running)
             {
-                strat.Stop(true);
+                strat.Mode = Indicators.CustomColumnFactory.ModeOff;
             }
             strat.LoadState = 0;
-            strat.SetPosition(-1);
+            strat.Reset(-1);
             strat.Dispose();
             TradeApplication.Instance.TradeManager.skipRemoveConfirm = true;
             TradeApplication.Instance.TradeManager.ChangeStrategy(strat, Charting.ItemAction.Remove, Charting.ChangeType.All);
@@ -2375,7 +2393,7 @@ namespace TradeHistory
                 List<IInstrument> list = current.Instruments.GetInstrumentsByType(SymbolOptions.SymbolOptions2.All);
                 for (int j = 0; j < list.Count; j++)
                 {
-                    InstrumentTypeSettings instrumentTypeSttings = list[j].getInstrumentTypeSttings();
+                    InstrumentTypeSettings instrumentTypeSttings = list[j].getInstrumentTypeSettings();
                     if (instrumentTypeSttings != null)
                     {
                         if (!dictionary.ContainsKey(instrumentTypeSttings))

@@ -17,7 +17,7 @@ namespace TradeHistory {
 	public class HistoryDatabase : HistoryLoading.IHistoryLoader {
 		private IHistoryStorage storage;
 
-		public bool IsConnected2 {
+		public bool IsConnected {
 			get {
 				return HistoryOperations.IsProviderReady(this.storage);
 			}
@@ -37,7 +37,7 @@ namespace TradeHistory {
 			this.storage = new DbHistoryStore();
 		}
 
-		public static void AdjustBaseIntervals(Charting3.HistoryRequest historyParams, System.Collections.Generic.List<Charting3.BaseInterval> bidBaseIntervals, System.Collections.Generic.List<Charting3.BaseInterval> askBaseIntervals, OrderTypes.NumberFormatter instr) {
+		public static void AdjustBaseIntervals(Charting3.HistoryRequest historyParams, System.Collections.Generic.List<Charting3.BaseInterval> bidBaseIntervals, System.Collections.Generic.List<Charting3.BaseInterval> askBaseIntervals, IInstrument instr) {
 			if (instr == null) {
 				return;
 			}
@@ -75,7 +75,7 @@ namespace TradeHistory {
 
 		public string InitializeDatabase(string vendorName, string connectiontype, string connection, string connectionId = "") {
 			try {
-				if (this.IsConnected2) {
+				if (this.IsConnected) {
 					this.CloseDatabases();
 				}
 
@@ -333,7 +333,7 @@ namespace TradeHistory {
 			DbTables table = HistoryOperations.GetDbTable(hp.Options.Period, hp.Options.PriceType);
 			HistoryDescription description = this.GetDescriptionParams(hp);
 			int idDescription = this.storage.GetCount(description);
-			return this.storage.GetBarsAsFixLength(table, idDescription, hp.DateFrom, hp.DateTo);
+			return this.storage.GetVolumeTicks(table, idDescription, hp.StartTicks, hp.EndTicks);
 		}
 
 		public long GetLatestTimestamp(Charting3.HistoryRequest historyParams) {

@@ -45,7 +45,7 @@ namespace App.Messaging
         /// </summary>
         public string Ping(int pingPeriod, out string endPoint, out bool connected)
         {
-            endPoint = _parent.ezc?.eyp?.exa ?? string.Empty;
+            endPoint = _parent.Session?.StreamManager?.exa ?? string.Empty;
             connected = _parent.Connected;
 
             // Active pinging happens only when the parent's ezf is set or the static check is
@@ -67,7 +67,7 @@ namespace App.Messaging
                 PingMessage pingRequest = new PingMessage();
                 OrderMatcher wrapper = new OrderMatcher();
                 wrapper.ReferenceId = pingRequest.ReadRequestId();
-                _parent.aht(pingRequest, wrapper);
+                _parent.HandlePendingResponse(pingRequest, wrapper);
                 _wrapperManager.WaitForResponse(wrapper, pingPeriod);
                 Stopwatch stopwatch = wrapper.Timer;
                 stopwatch.Stop();
@@ -102,7 +102,7 @@ namespace App.Messaging
 
         public void OnDisconnect(DisconnectReason reason)
         {
-            _parent.aij(reason);
+            _parent.DisconnectWithReason(reason);
         }
 
         public void MarkResponded()

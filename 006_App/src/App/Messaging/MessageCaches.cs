@@ -210,7 +210,7 @@ namespace App.Messaging
             where T : Message
         {
             long stampId = messageToSend.AssignRequestId();
-            this._parent.ail(messageToSend);
+            this._parent.SendRequest(messageToSend);
             OrderMatcher messageFromServer = new OrderMatcher();
             messageFromServer.ReferenceId = stampId;
 
@@ -254,7 +254,7 @@ namespace App.Messaging
             where T : Message, Messages2.IMessageContract
         {
             long stampId = messageToSend.AssignRequestId();
-            this._parent.ail(messageToSend);
+            this._parent.SendRequest(messageToSend);
             // The generic collector's eww list holds the entries gathered for this request; an
             // empty list falls back to the reject or timeout result.
             au<T> messageFromServer = new au<T>();

@@ -16,6 +16,9 @@ using Reports;
 using LorbeVik.Cache.Instruments;
 using LorbeVik.Connection;
 using TalnoNor.Messages;
+using ConnectionHandler = App.Trading.Gateway.LoginResponse;
+using ConnectResultCode = App.Trading.Gateway.ConnectResultCode;
+using SessionInfo = Gateway.SessionInfo;
 namespace App.Messaging
 {
 /// <summary>
@@ -62,7 +65,7 @@ internal partial class MessageProcessor : IDisposable
 	{
 		get
 		{
-			return aaz.ezh;
+			return aaz.MessageDecoder;
 		}
 	}
 
@@ -191,12 +194,12 @@ internal partial class MessageProcessor : IDisposable
 	/// <param name="connectionsParameters">Connection settings (login, password, etc)</param>
 	internal void ApplyLogonAnswer(LoginSession logonAnswer, ConnectionParameters connectionsParameters)
     {
-        string userID = connectionsParameters.__ndc31493fb27fb2e0c7fc7d47();
-        string password = connectionsParameters.__nc7ad6d0b0a1dfa824997cdb1();
+        string userID = connectionsParameters.Login;
+        string password = connectionsParameters.Protocol;
         int delayToPing = connectionsParameters.wh;
-        int waitConfirmTime = connectionsParameters.wg;
+        int waitConfirmTime = connectionsParameters.Timeout;
         int typeOfUser = (int)(this.GetClientType());
-        bool isMobileDevice = connectionsParameters.__n8682ee4284e145e5b9f29ef6();
+        bool isMobileDevice = connectionsParameters.IsUseSsl();
 
         this.SetSessionHolder(SessionInfo.Create(logonAnswer, userID, password, delayToPing, waitConfirmTime, typeOfUser, isMobileDevice, this.ParentConnection.Mode, connectionsParameters));
 
@@ -229,7 +232,7 @@ internal partial class MessageProcessor : IDisposable
 	/// </summary>
 	private void ClearPendingMessages()
     {
-        aaz.ezh.Reset();
+        aaz.MessageDecoder.Reset();
     }
 
     /// <summary>
@@ -273,16 +276,16 @@ internal partial class MessageProcessor : IDisposable
         {
             ClearSession();
             LogConnectionError("Can't response HELLO ANSWER", connectionsParameters, null, null);
-            connectionResult.__nb4516e304e1ad7f8e3bc253c("connect.connection.datastream.error");
-            connectionResult.__nd1e7f472087e600ee5c2e678(false);
+            connectionResult.FailReason = "connect.connection.datastream.error";
+            connectionResult.IsConnected = false;
             return false;
         }
 
         ProtocolVersion = helloAnswer.GetBuildNumber();
         if (string.IsNullOrEmpty(helloAnswer.GetVersion()))
         {
-            connectionResult.__nb4516e304e1ad7f8e3bc253c("Server must support protocol v. 1.9 or higher");
-            connectionResult.__nd1e7f472087e600ee5c2e678(false);
+            connectionResult.FailReason = "Server must support protocol v. 1.9 or higher";
+            connectionResult.IsConnected = false;
             return false;
         }
 
@@ -297,9 +300,9 @@ internal partial class MessageProcessor : IDisposable
 	private LoginSession BuildLogonMessage(ConnectionParameters connectionsParameters)
     {
         LoginSession logon = new LoginSession();
-        if (string.IsNullOrEmpty(connectionsParameters.wi))
+        if (string.IsNullOrEmpty(connectionsParameters.Token))
         {
-            string pwd = connectionsParameters.__nc7ad6d0b0a1dfa824997cdb1();
+            string pwd = connectionsParameters.Protocol;
             if (!string.IsNullOrEmpty(pwd))
             {
                 string encryptedPwd = helloAnswer == null ? pwd : EncryptPassword(pwd, helloAnswer.GetPassword(), helloAnswer.MessageId);
@@ -308,16 +311,16 @@ internal partial class MessageProcessor : IDisposable
         }
         else
         {
-            logon.SetToken(connectionsParameters.wi); // Token
+            logon.SetToken(connectionsParameters.Token); // Token
         }
         logon.SetConnectionMode(this.aaz.Mode);
-        logon.SetLogin(connectionsParameters.__ndc31493fb27fb2e0c7fc7d47());
+        logon.SetLogin(connectionsParameters.Login);
         logon.SetClientType((int)GetClientType());
         logon.SetRememberMe(ConnectionMode == ServerConnectionMode.WebFixMessages);
 
         logon.SetBuildDate(SessionInfo.GetBuildDateString());
 
-        string accPwd = (__nace610bb5dc23c8bbc321a66.CacheAccess.__n682fda44f4666f3e9721c8b2() == null) ? string.Empty : __nace610bb5dc23c8bbc321a66.CacheAccess.__n682fda44f4666f3e9721c8b2().__n6cd118397e72b7a506fdfb2b();
+        string accPwd = (TradeHistory.TradeApplication.ProfileStore == null) ? string.Empty : TradeHistory.TradeApplication.ProfileStore.BrandingKey;
 
         string encPwd = (helloAnswer == null)
                    ? accPwd : EncryptPassword(accPwd, helloAnswer.GetPassword(), helloAnswer.MessageId);
@@ -326,51 +329,51 @@ internal partial class MessageProcessor : IDisposable
             logon.SetBrandingKey(encPwd);
         }
 
-        if (__n6c0bbce2f4dd6ffc5908f6f9.__naee6a85cd2d909afe7504f87.__n13220318b42ec0fe82c278b3().HasValue)
+        if (externalResourceId.HasValue)
         {
-            logon.SetExternalResourceId(__n6c0bbce2f4dd6ffc5908f6f9.__naee6a85cd2d909afe7504f87.__n13220318b42ec0fe82c278b3().Value); // SelviFenMessageID
+            logon.SetExternalResourceId(externalResourceId.Value); // SelviFenMessageID
         }
 
-        if (!string.IsNullOrEmpty(connectionsParameters.wj))
+        if (!string.IsNullOrEmpty(connectionsParameters.AdditionalVerificationPassword))
         {
-            logon.SetVerificationPassword(connectionsParameters.wj);
+            logon.SetVerificationPassword(connectionsParameters.AdditionalVerificationPassword);
         }
 
-        if (string.IsNullOrEmpty(connectionsParameters.wi))
+        if (string.IsNullOrEmpty(connectionsParameters.Token))
         {
-            if (!string.IsNullOrEmpty(connectionsParameters.exc.exo))
+            if (!string.IsNullOrEmpty(connectionsParameters.Options.Reference))
             {
-                logon.SetTokenId(connectionsParameters.exc.exo);
+                logon.SetTokenId(connectionsParameters.Options.Reference);
             }
-            if (!string.IsNullOrEmpty(connectionsParameters.exc.exm))
+            if (!string.IsNullOrEmpty(connectionsParameters.Options.Name))
             {
 
-                logon.SetNote(connectionsParameters.exc.exm);
+                logon.SetNote(connectionsParameters.Options.Name);
             }
-            if (!string.IsNullOrEmpty(connectionsParameters.exc.exn))
+            if (!string.IsNullOrEmpty(connectionsParameters.Options.Description))
             {
-                logon.SetKind(connectionsParameters.exc.exn);
+                logon.SetKind(connectionsParameters.Options.Description);
             }
         }
 
         //adding clientIp to logon message
-        if (!string.IsNullOrEmpty(Utils.__nbdf4abb51c1319165d33ff3d) && !string.IsNullOrEmpty(Utils.__n52782fce98815cad9e8864ae))
+        if (!string.IsNullOrEmpty(Utils.__nbdf4abb51c1319165d33ff3d) && !string.IsNullOrEmpty(Utils.ApplicationVersion))
         {
-            logon.SetIpAddress(Utils.__n52782fce98815cad9e8864ae);//clientIp
+            logon.SetIpAddress(Utils.ApplicationVersion);//clientIp
         }
         else if (!string.IsNullOrEmpty(Utils.__nbdf4abb51c1319165d33ff3d))
         {
             logon.SetIpAddress("0.0.0.0");
         }
-        if (!string.IsNullOrEmpty(connectionsParameters.__na8de390412fbbff03c0b87c3()))
+        if (!string.IsNullOrEmpty(connectionsParameters.Extensions))
         {
-            logon.SetCustomerNumber(connectionsParameters.__na8de390412fbbff03c0b87c3());
+            logon.SetCustomerNumber(connectionsParameters.Extensions);
             logon.SetExternalResourceId(6);
         }
 
-        if (Utils.__n3f1056edbb0bd67b4510d16e)
+        if (Utils.IsDebug)
         {
-            Utils.__n93ab36ab64f21d2f8564a0ae("logon message sended...");
+            Utils.Log("logon message sended...");
         }
         return logon;
     }
@@ -389,7 +392,7 @@ internal partial class MessageProcessor : IDisposable
         LoginSession logon = BuildLogonMessage(connectionsParameters);
         SendToStream(logon);
 
-        answerSignal.WaitOne(connectionsParameters.wg, true);
+        answerSignal.WaitOne(connectionsParameters.Timeout, true);
 
         lastLogon = logon;
         lastLogonAnswer = (lastAnswer as LoginSession);
@@ -407,28 +410,28 @@ internal partial class MessageProcessor : IDisposable
 
             if (has_temp_pass == "false")
             {
-                connectionResult.exg.exl = true;
+                connectionResult.Account.IsRequired = true;
             }
 
-            connectionResult.exg.exk = lastLogonAnswer.IsBlocked();
-            connectionResult.exg.exo = lastLogonAnswer.GetTokenId();
+            connectionResult.Account.IsEnabled = lastLogonAnswer.IsBlocked();
+            connectionResult.Account.Reference = lastLogonAnswer.GetTokenId();
 
             // Check for additional verification: mode >0
             VerificationMode mode = lastLogonAnswer.GetVerificationMode();
             if (mode != VerificationMode.None)
             {
 
-                connectionResult.exg.xj = true;
-                connectionResult.exg.exm = lastLogonAnswer.GetNote();
-                connectionResult.exg.exn = lastLogonAnswer.GetKind();
-                connectionResult.exg.exj = mode;
+                connectionResult.Account.IsActive = true;
+                connectionResult.Account.Name = lastLogonAnswer.GetNote();
+                connectionResult.Account.Description = lastLogonAnswer.GetKind();
+                connectionResult.Account.Mode = mode;
 
                 return false;
             }
 
-            connectionResult.exe = lastLogonAnswer.Fields.GetBool(fieldIds.UseNonSslConnectionsForQuotesAndHistory);
+            connectionResult.IsAuthenticated = lastLogonAnswer.Fields.GetBool(fieldIds.UseNonSslConnectionsForQuotesAndHistory);
 
-            connectionResult.exi = lastLogonAnswer.GetUserId();
+            connectionResult.SessionId = lastLogonAnswer.GetUserId();
             BlobField actionSettings;
             if (ConnectionMode == ServerConnectionMode.Default)
             {
@@ -436,26 +439,26 @@ internal partial class MessageProcessor : IDisposable
 
                 if (messageAccessTokenAnswer.HasValidTokens)
                 {
-                    connectionResult.wq = messageAccessTokenAnswer;
-                    connectionResult.exf = lastLogonAnswer.Fields.GetGroups<ClusterNodeGroup>(30);
+                    connectionResult.TokenInfo = messageAccessTokenAnswer;
+                    connectionResult.Instruments = lastLogonAnswer.Fields.GetGroups<ClusterNodeGroup>(30);
                     return false;
                 }
                 else
                 {
-                    connectionResult.__nb4516e304e1ad7f8e3bc253c("Can't get access token.");
-                    connectionResult.__nd1e7f472087e600ee5c2e678(false);
+                    connectionResult.FailReason = "Can't get access token.";
+                    connectionResult.IsConnected = false;
                     return false;
                 }
             }
             else
             {
                 actionSettings = (BlobField)lastLogonAnswer.Fields.GetField(fieldIds.PublicKey);
-                if (actionSettings != null && this.aaz.ezh != null)
+                if (actionSettings != null && this.aaz.MessageDecoder != null)
                 {
-                    ((ClientContext)(object)this.aaz.ezh).fki = actionSettings.BlobValue;
+                    ((ClientContext)(object)this.aaz.MessageDecoder).fki = actionSettings.BlobValue;
                 }
 
-                connectionResult.exd = lastLogonAnswer.Fields.GetInt(fieldIds.ConnectionTypeMain) == 1;
+                connectionResult.IsConnected = lastLogonAnswer.Fields.GetInt(fieldIds.ConnectionTypeMain) == 1;
                 this.ApplyLogonAnswer(lastLogonAnswer, connectionsParameters);
 
                 if (LogonCompleted != null)
@@ -468,8 +471,8 @@ internal partial class MessageProcessor : IDisposable
                 {
                     ClearSession();
                     LogConnectionError("SessionId not found", connectionsParameters, logon, lastLogonAnswer);
-                    connectionResult.__nd1e7f472087e600ee5c2e678(false);
-                    connectionResult.__nb4516e304e1ad7f8e3bc253c("connect.connection.datastream.error");
+                    connectionResult.IsConnected = false;
+                    connectionResult.FailReason = "connect.connection.datastream.error";
                     return false;
                 }
             }
@@ -477,25 +480,25 @@ internal partial class MessageProcessor : IDisposable
         }
         else
         {
-            connectionResult.__nd1e7f472087e600ee5c2e678(false);
+            connectionResult.IsConnected = false;
             SessionNotice notice = lastAnswer as SessionNotice;
             if (notice != null)
             {
                 string dataText = notice.GetText();
-                connectionResult.__nd002defbe5c828445c2678ef(notice.Fields.GetByte(fieldIds.Type) == 0);
-                var loginReject = (Messages2.__nbc399867f5ab2c486c134008?)notice.GetCode();
-                connectionResult.__nad3284c25642c3e3c88aa954(loginReject);
+                connectionResult.CanAccept(notice.Fields.GetByte(fieldIds.Type) == 0);
+                var loginReject = (ConnectResultCode?)notice.GetCode();
+                connectionResult.SetResultCode(loginReject);
 
-                if (loginReject == Messages2.__nbc399867f5ab2c486c134008.__n9fa8714460aa8faa8daddf8e
-                    || loginReject == Messages2.__nbc399867f5ab2c486c134008.__necf9d58c35ebf2db033592d8
-                    ) dataText = AdditionalProperties.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("general.connection.Login/password combination is not valid.");
-                else if (loginReject == Messages2.__nbc399867f5ab2c486c134008.__n50ce30e0aa1a8b65719ac822)
-                    dataText = AdditionalProperties.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("AdditionalProperty.ApplicationNotAllowedForUser");
-                connectionResult.__nb4516e304e1ad7f8e3bc253c(AdditionalProperties.__n9fbaf970defc174384f76eb3.__n1c29d30f8aee028dfa29f9a1("AdditionalProperty." + dataText) ? AdditionalProperties.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("AdditionalProperty." + dataText) : dataText);
+                if (loginReject == ConnectResultCode.WrongLogin
+                    || loginReject == ConnectResultCode.WrongPassword
+                    ) dataText = Localization.Localizer.GetString("general.connection.Login/password combination is not valid.");
+                else if (loginReject == ConnectResultCode.ApplicationNotAllowed)
+                    dataText = Localization.Localizer.GetString("AdditionalProperty.ApplicationNotAllowedForUser");
+                connectionResult.FailReason = Charting.Localization2.HasKey("AdditionalProperty." + dataText) ? Localization.Localizer.GetString("AdditionalProperty." + dataText) : dataText;
             }
             else
             {
-                connectionResult.__nb4516e304e1ad7f8e3bc253c("connect.connection.datastream.error");
+                connectionResult.FailReason = "connect.connection.datastream.error";
                 ClearSession();
             }
             return false;
@@ -508,7 +511,7 @@ internal partial class MessageProcessor : IDisposable
 	/// </summary>
 	/// <param name="inputConnectionsParameters">Connection settings (login, password, etc)</param>
 	/// <returns>The instance of the information holder about the connection state</returns>
-	internal ConnectionHandler Connect(Messages3.__n9f30dec5d91839d473644fe5 inputConnectionsParameters)
+	internal ConnectionHandler Connect(ConnectParams inputConnectionsParameters)
     {
         if (!CanStartConnection())
         {
@@ -537,7 +540,7 @@ internal partial class MessageProcessor : IDisposable
             }
             waitingForAnswer = false;
 
-            string connRes = connectionResult.__n5d7fde46e97f6ba86bb58177();
+            string connRes = connectionResult.FailReason;
             if (connRes == "additional.verification")
             {
                 ClearSession();
@@ -549,7 +552,7 @@ internal partial class MessageProcessor : IDisposable
                 connectionState = StateOffline;
                 this.LogConnectionError(connRes, connectionsParameters, lastLogon, lastLogonAnswer);
                 ConnectionHandler connRd = new ConnectionHandler(false);
-                connRd.__nb4516e304e1ad7f8e3bc253c(connRes);
+                connRd.FailReason = connRes;
                 return connRd;
             }
             else
@@ -561,14 +564,14 @@ internal partial class MessageProcessor : IDisposable
             {
                 this.LogConnectionError("password expired", connectionsParameters, lastLogon, lastLogonAnswer);
                 ConnectionHandler passILR = new ConnectionHandler(false);
-                passILR.__nb4516e304e1ad7f8e3bc253c(connRes);
+                passILR.FailReason = connRes;
                 return passILR;
             }
 
-            __nff6b5afcd91a2b5397fa6ca0.__nf4e54942691f64d5fa294790 fmsg = new __nff6b5afcd91a2b5397fa6ca0.__nf4e54942691f64d5fa294790
+            App.Messages2.PropertyMessage fmsg = new App.Messages2.PropertyMessage
                                     {
-                                        __n8b2e53a26fd6b0e1df21d692 = "startblocktransfer",
-                                        __n94b2ba1017db750750e2cd7e = "true"
+                                        name = "startblocktransfer",
+                                        value = "true"
                                     };
             aaz.NotifyListeners(fmsg);
 
@@ -596,45 +599,45 @@ internal partial class MessageProcessor : IDisposable
                 tzQuoteTimeZoneMessage.TimeZone = SessionHolder.ClientType;
                 aaz.NotifyListeners(tzQuoteTimeZoneMessage);
 
-                fmsg.__n8b2e53a26fd6b0e1df21d692 = "serverTimeZone";
-                fmsg.__n94b2ba1017db750750e2cd7e = tzQuoteTimeZoneMessage.TimeZone.ToString();
+                fmsg.name = "serverTimeZone";
+                fmsg.value = tzQuoteTimeZoneMessage.TimeZone.ToString();
                 aaz.NotifyListeners(fmsg);
 
-                __nff6b5afcd91a2b5397fa6ca0.__nf4e54942691f64d5fa294790 tzIDFmsg = new __nff6b5afcd91a2b5397fa6ca0.__nf4e54942691f64d5fa294790();
-                tzIDFmsg.__n8b2e53a26fd6b0e1df21d692 = "serverTimeZoneId";
-                tzIDFmsg.__n94b2ba1017db750750e2cd7e = SessionHolder.ExtraInfo;
+                App.Messages2.PropertyMessage tzIDFmsg = new App.Messages2.PropertyMessage();
+                tzIDFmsg.name = "serverTimeZoneId";
+                tzIDFmsg.value = SessionHolder.ExtraInfo;
                 aaz.NotifyListeners(tzIDFmsg);
             }
             byte hourlind = lastLogonAnswer.GetAccessLevel();
-            Utils.__n24386a80834fe1e12e7aa3fb = (hourlind > 0) && (hourlind < 255);
+            Utils.IsEnabled = (hourlind > 0) && (hourlind < 255);
             if ((hourlind == 2) || (hourlind == 3))
             {
-                __nff6b5afcd91a2b5397fa6ca0.__nf4e54942691f64d5fa294790 fmsgPWExpireWarn = new __nff6b5afcd91a2b5397fa6ca0.__nf4e54942691f64d5fa294790();
-                fmsgPWExpireWarn.__n8b2e53a26fd6b0e1df21d692 = "USE_ONE-TIME_PASSWORD";
+                App.Messages2.PropertyMessage fmsgPWExpireWarn = new App.Messages2.PropertyMessage();
+                fmsgPWExpireWarn.name = "USE_ONE-TIME_PASSWORD";
                 aaz.NotifyListeners(fmsgPWExpireWarn);
             }
 
-            aaz.ahk();
+            aaz.RaiseConnect();
             heartbeatChecker.KeepAlive = true;
 
-            connectionResult.__nd1e7f472087e600ee5c2e678(true);
+            connectionResult.IsConnected = true;
             return connectionResult;
         }
         catch (Exception ex)
         {
-            Disconnect(DisconnectReason.NoReason);
-            Utils.__n93ab36ab64f21d2f8564a0ae(ex.Message);
+            Disconnect(DisconnectReason.ByConnected);
+            Utils.Log(ex.Message);
 
             this.LogConnectionError("Unexpected error during connect" + ex.Message, connectionsParameters, null, null);
-            connectionResult.__nd1e7f472087e600ee5c2e678(false);
-            connectionResult.__nb4516e304e1ad7f8e3bc253c("Unexpected error during connect");
+            connectionResult.IsConnected = false;
+            connectionResult.FailReason = "Unexpected error during connect";
             return connectionResult;
         }
     }
 
     private void ResolveClientAddress()
     {
-        Utils.__n52782fce98815cad9e8864ae = null;
+        Utils.ApplicationVersion = null;
         try
         {
             //reading server address
@@ -664,7 +667,7 @@ internal partial class MessageProcessor : IDisposable
     {
         messageCaches.ScheduleCleanup();
 
-        Utils.__n93ab36ab64f21d2f8564a0ae("dealTicket.messages.connction lost");
+        Utils.Log("dealTicket.messages.connction lost");
 
         bool unExpected = false;
         lock (stateLock)
@@ -676,13 +679,13 @@ internal partial class MessageProcessor : IDisposable
                 heartbeatChecker.KeepAlive = false;
                 connectionState = StateLostConnection;
 
-                __nace610bb5dc23c8bbc321a66.ThreadPoolHost.__n23c5743e4865825a5b89fff5(new WaitCallback(aaz.ahl));
+                ThreadPool.QueueUserWorkItem(new WaitCallback(aaz.RaiseDisconnect));
             }
             else
             {
                 if (unExpected)
                 {
-                    aaz.ahl(null);
+                    aaz.RaiseDisconnect(null);
                 }
             }
         }
@@ -734,20 +737,20 @@ internal partial class MessageProcessor : IDisposable
             connectionState = StateOffline;
             socketConnector.ResetConnection();
 
-            if (aaz.ezh != null)
+            if (aaz.MessageDecoder != null)
             {
-                aaz.ezh.Reset(); // remove all old messages
+                aaz.MessageDecoder.Reset(); // remove all old messages
             }
             ClearSession();
 
-            if (reason != DisconnectReason.Logout && reason != DisconnectReason.NoReason && !Utils.__n840294c86fc31c6c7500781d)
+            if (reason != DisconnectReason.ByUser && reason != DisconnectReason.ByConnected && !Utils.__n840294c86fc31c6c7500781d)
             {
-                Utils.__n93ab36ab64f21d2f8564a0ae(String.Format("SingleMessageProccessor. Disconnect reason: {0}", reason));
+                Utils.Log(String.Format("SingleMessageProccessor. Disconnect reason: {0}", reason));
             }
         }
         catch (Exception ex)
         {
-            Utils.__n93ab36ab64f21d2f8564a0ae(ex);
+            Utils.Log(ex);
         }
     }
 
@@ -764,15 +767,15 @@ internal partial class MessageProcessor : IDisposable
         {
             var tuple = SocketConnector.ParseEndpoint(connectionsParameters);
             string output = string.Format("{0}:{1}", tuple.Item1, tuple.Item2);
-            Utils.__n93ab36ab64f21d2f8564a0ae("SingleMessageProcessor::Fail connect to server::" + output + "::Reason::" + message);
+            Utils.Log("SingleMessageProcessor::Fail connect to server::" + output + "::Reason::" + message);
             if (logon != null)
             {
-                Utils.__n93ab36ab64f21d2f8564a0ae(String.Format("SigleMessageProcessor::Ouput logon message::{0}", logon.ToString()));
+                Utils.Log(String.Format("SigleMessageProcessor::Ouput logon message::{0}", logon.ToString()));
             }
 
             if (logonAnswer != null)
             {
-                Utils.__n93ab36ab64f21d2f8564a0ae(String.Format("SigleMessageProcessor::Input logon message::{0}", logonAnswer.ToString()));
+                Utils.Log(String.Format("SigleMessageProcessor::Input logon message::{0}", logonAnswer.ToString()));
             }
         }
         catch
@@ -835,11 +838,11 @@ internal partial class MessageProcessor : IDisposable
         }
         if (encrypionType == 1)
         {
-            return __n8b9c73c95aec473c02f0d414.__n5d112cfdb3b6ad827c580200.__n370e35234258ff1e46de4292(password, encryptionPassword);
+            return Utilities.RijndaelCrypto.Encrypt(password, encryptionPassword);
         }
         else if (encrypionType == 0)
         {
-            return __n8b9c73c95aec473c02f0d414.__n05f2352a5a8fb5a9d5231c2b.__n370e35234258ff1e46de4292(password, encryptionPassword);
+            return Utilities.XorCipher.Xor(password, encryptionPassword);
         }
         return password;
     }
@@ -852,20 +855,20 @@ internal partial class MessageProcessor : IDisposable
     {
         try
         {
-            string externalRecourceID = AdditionalProperties.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("general.ExternalResourceID"); // Getting ExternalResourceID from resource file
+            string externalRecourceID = Localization.Localizer.GetString("general.ExternalResourceID"); // Getting ExternalResourceID from resource file
             byte res_id = 0;
             if (!string.IsNullOrEmpty(externalRecourceID) && Byte.TryParse(externalRecourceID, out res_id))
             {
-                __n6c0bbce2f4dd6ffc5908f6f9.__naee6a85cd2d909afe7504f87.__n6b078d5bb64ebff79c66a05b(res_id);
+                externalResourceId = res_id;
             }
             else
             {
-                __n6c0bbce2f4dd6ffc5908f6f9.__naee6a85cd2d909afe7504f87.__n6b078d5bb64ebff79c66a05b(null);
+                externalResourceId = null;
             }
         }
         catch (Exception ex)
         {
-            Utils.__n93ab36ab64f21d2f8564a0ae("Error", "SelviFenMsgProcessor::LoadExternalRecourceID::" + ex.Message);
+            Utils.Log("Error", "SelviFenMsgProcessor::LoadExternalRecourceID::" + ex.Message);
         }
     }
 
@@ -899,124 +902,20 @@ internal partial class MessageProcessor : IDisposable
     /// <summary>
 	/// Gets type of the user equip or application(mobile app, androind, desktopTT)
 	/// </summary>
-	private AdditionalProperties.PlacedFrom.__nd31fa5bd63620f34d3618690 GetClientType()
+	private ClientType GetClientType()
     {
         if (!Utils.__n366d4518e6c8e51ff1b9030a)
         {
-            return AdditionalProperties.PlacedFrom.__nd31fa5bd63620f34d3618690.DesktopTT;
+            return ClientType.DesktopTT;
         }
-        return AdditionalProperties.PlacedFrom.__nd31fa5bd63620f34d3618690.RadarPro;
+        return ClientType.RadarPro;
     }
 
 
     /// <summary>
-	/// Gets additional messages from server depending on the functional list
+	/// Gets additional messages from server depending on the functional list (MessageProcessor.SessionLess.cs)
 	/// </summary>
-	/// <param name="logonAnswer">Request message</param>
-	private void RequestInstrumentList(LoginSession logonAnswer)
-    {
-        if (logonAnswer == null)
-        {
-            return;
-        }
-
-        if (ConnectionMode != ServerConnectionMode.WebFixMessages)
-        {
-            return;
-        }
-
-        bool fixedListFunctionality = logonAnswer.GetKeepAlive().GetValueOrDefault();
-        aaz.NotifyListeners(new __nff6b5afcd91a2b5397fa6ca0.__nf4e54942691f64d5fa294790
-        {
-            __n8b2e53a26fd6b0e1df21d692 = "FUNCTION_NON_FIXED_LIST",
-            __n94b2ba1017db750750e2cd7e = fixedListFunctionality ? "true" : "false"
-        });
-
-        CodeListRequest request = new CodeListRequest();
-        request.SetNumber(FieldIds.LastFieldIndex);
-
-        if (fixedListFunctionality)
-        {
-            string[] ids = GetInstrumentIds();
-            if (ids.Length != 0)
-            {
-                HeartbeatMessage repeatedGroup18 = new HeartbeatMessage();
-                request.Fields.AddSecondaryGroup(repeatedGroup18);
-
-                foreach (string str in ids)
-                {
-                    int instrumnetID;
-                    if (Int32.TryParse(str, out instrumnetID))
-                    {
-                        repeatedGroup18.AddGroup(new InstrumentSubscription(instrumnetID));
-                    }
-                }
-
-            }
-        }
-
-        SendToStream(request);
-    }
-
-    /// <summary>
-	/// Gets all instaruements IDs from DB
-	/// </summary>
-	/// <returns>Array of string instruments IDs</returns>
-	private static string[] GetInstrumentIds()
-    {
-        string[] ids = new string[0];
-        try
-        {
-            if (__nace610bb5dc23c8bbc321a66.CacheAccess.OrderCacheProvider() == null || __nace610bb5dc23c8bbc321a66.CacheAccess.OrderCacheProvider().__n01dfe710683c3796b364e396.__n79ab6092f3a87a1b6768cb56() == null)
-            {
-                return ids;
-            }
-            ids =
-                __nace610bb5dc23c8bbc321a66.CacheAccess.OrderCacheProvider().__n01dfe710683c3796b364e396.__n79ab6092f3a87a1b6768cb56().__n9d375bed2e3adf8b207ad73b().Union(
-                    Utils.__nbea1b0398785b46ca60b8362()).Select(
-                        x => x.InstrumentId).Distinct().ToArray();
-        }
-        catch (Exception ex)
-        {
-            Utils.__n93ab36ab64f21d2f8564a0ae(ex);
-        }
-        return ids;
-    }
-
-    /// <summary>
-	/// Sends file upload request to the server
-	/// </summary>
-	/// <param name="message">File upload request message</param>
-	/// <param name="connectTo">Connection server destination</param>
-	/// <param name="fileName">File path</param>
-	/// <param name="loadingPercent">Loading status</param>
-	/// <param name="cea">Stop downloading</param>
-	/// <param name="cDescr"></param>
-	/// <param name="startByte">Start upload</param>
-	/// <param name="loadingHandler"></param>
-	/// <returns></returns>
-	internal bool StartFileLoad(HeartbeatRequest message, string connectTo, string fileName, AdditionalProperties.__n5e515a16922748cd42947bcc loadingPercent, CancelEventArgs cea, __n166d6e72bb382bae99681b27.__n53420dc3e9d08dc1f673fa92 cDescr, long startByte, Utils.__n51c074ebff16be8a13e047ca loadingHandler)
-    {
-        return socketConnector.DownloadFile(message, connectTo, fileName, loadingPercent, cea, cDescr, startByte, loadingHandler);
-    }
-
-    /// <summary>
-	/// Sends 'SessionLess' message to the server
-	/// </summary>
-	/// <param name="message">Session less message</param>
-	internal void ProcessSessionLessMessage(Messages3.__nc0020e8fef8a00faaa91baea message)
-    {
-        string sessionLessURl = message.__n50c0b9b8b113be2a88d970d7();
-        __n166d6e72bb382bae99681b27.__n53420dc3e9d08dc1f673fa92 currentConnectionDescription = message.__n9083920b2e68eb374ea02cdf() ?? VendorServices.connDescr;
-
-        HeartbeatRequest request_msg = new HeartbeatRequest();
-        request_msg.SetField(aaz.eze.RequestId, (int)request_msg.ReadRequestId());
-        request_msg.SetField(aaz.eze.Name, message.__n3da5ef3373418effbe790af6() ?? "");
-        request_msg.SetField(aaz.eze.MaxSelvifenFieldIndex, aaz.eze.LastFieldIndex);
-
-        ((Messages3.BrokerResponseWriter)message).__n4c777afcf0a86ac4fdea8d31(
-            aaz.ezc.StartFileLoad(request_msg, sessionLessURl, message.__nabbbfa3c50bfc972be6b4d63() ?? "", message.__ncade2299ddc1309248c242f8(), message.__n4bda388739ee6a993839bde2(), currentConnectionDescription, 0, null));
-    }
+	partial void RequestInstrumentList(LoginSession logonAnswer);
 
     /// <summary>
 	/// Sends quote message to the server
@@ -1037,44 +936,5 @@ internal partial class MessageProcessor : IDisposable
         socketConnector.SendMessage(msg);
     }
 
-    /// <summary>
-	/// Sends session lees messages to the face server
-	/// </summary>
-	/// <param name="message">Session less message</param>
-	public static void ProcessSessionLess(Messages3.__nc0020e8fef8a00faaa91baea message)
-    {
-        using (var transceiver = new MessageProcessor2("SessionLessProcessor", ServerConnectionMode.Default, null))
-        {
-            transceiver.ezc.ProcessSessionLessMessage(message);
-        }
-    }
-
-    /// <summary>
-	/// Gets the response from the SessionLess service and stores it in the message
-	/// </summary>
-	/// <param name="message">Quote request message</param>
-	public static void ApplyServerCredentials(Messages3.__n027e3fffa6d4457c0190a863 message)
-    {
-        var message1 = message;
-
-        // Getting from session less stream
-        var _request = ((Messages3.BrokerResponseWriter)message1).__ne97527b5847e079cea12ad32();
-        if (_request != null)
-        {
-            BrandingRequest quoteRequest = new BrandingRequest();
-            quoteRequest.SetBrandingKey(message1.__n183603aca08cc1811c625e41());
-            quoteRequest.SetMode((byte)message1.__n962f0ee808bb005eecf9565e());
-
-            // Sending to our service and waiting response
-            var responce = SocketConnector.SendSessionLess(quoteRequest, _request.__nec3ccbf9ef91bf82544b8211(), _request.__n76cd24d620cc2b270b1c4b47()) as Messages2.StringMapMessage;
-
-            // Saving responce
-            if (responce != null)
-            {
-                message1.__nd00221e804cc111637e9eee2(responce.__ne29a5995298c64ad38f331a4());
-                message1.__n24400a941401552536c22b3c(responce.__ncbc3c37551c09dc8541a922b());
-            }
-        }
-    }
 }
 }

@@ -38,7 +38,7 @@ namespace App.Messaging
 
             // The parent's ezb is compared with the report id field to choose between the report
             // request and the stop order based request.
-            if (_parent.ezb >= FieldModel.ProtocolFields.Instance.FieldReportId)
+            if (_parent.Session.ProtocolVersion >= FieldModel.ProtocolFields.Instance.FieldReportId)
             {
                 return SendReportRequest(reportParams);
             }
@@ -79,7 +79,7 @@ namespace App.Messaging
 
             // The request is sent before the collector is registered, so a very fast reply may
             // arrive before anything is waiting for it.
-            _parent.ail(reportPackage);
+            _parent.SendRequest(reportPackage);
 
             ResultCollector messageFromServer = new ResultCollector();
             messageFromServer.ReferenceId = reportPackage.RequestId;
@@ -149,7 +149,7 @@ namespace App.Messaging
                 reportPackage.AddField(pair.Key, pair.Value);
             }
 
-            _parent.ail(reportPackage);
+            _parent.SendRequest(reportPackage);
 
             EntryCollector messageFromServer = new EntryCollector();
             // The collector takes its wait-for-completion setting from the request's IsEnabled

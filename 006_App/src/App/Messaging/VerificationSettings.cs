@@ -14,7 +14,7 @@ namespace App.Messaging
 	/// Plain holder of verification settings; every accessor stores and returns its value
 	/// unchanged, with no validation or defaults.
 	/// </summary>
-	internal class VerificationSettings
+	public class VerificationSettings
 	{
 		private com.TalnoNor.Trading.util.VerificationMode mode;
 

@@ -30,7 +30,7 @@ namespace TalnoNor.Messages
             // SetResetMarker below.
             ehcMsg.CopyFrom(message.__nb0e1e990371c66d2f05dc3a6);
             ehcMsg.SetResetMarker();
-            selviFenMsgProcessor.ail(ehcMsg);
+            selviFenMsgProcessor.SendRequest(ehcMsg);
         }
     }
 
@@ -58,7 +58,7 @@ namespace TalnoNor.Messages
         {
             AlertAcknowledgement ehaMsg = new AlertAcknowledgement();
             ehaMsg.CopyFrom(message.__nb0e1e990371c66d2f05dc3a6);
-            selviFenMsgProcessor.ail(ehaMsg);
+            selviFenMsgProcessor.SendRequest(ehaMsg);
         }
     }
 
@@ -105,7 +105,7 @@ namespace TalnoNor.Messages
 				SubscribeType = pEhtolAlgoLootRespondMessage.__n0094cee945b62daff9a134c1()
 			};
 
-			processor.ail(reAmsr);
+			processor.SendRequest(reAmsr);
         }
 	}
 
@@ -374,7 +374,7 @@ namespace TalnoNor.Messages
 
         public static void Send(MessageProcessor2 processor)
         {
-            processor.ail(new StatusRequest());
+            processor.SendRequest(new StatusRequest());
         }
     }
 
@@ -504,14 +504,14 @@ namespace TalnoNor.Messages
             // matcher, so the reply can be matched to this request. The order of these steps
             // matters: the id must be set before ail sends the message.
             var pRequestId = aent.ReadRequestId();
-            aent.SetField(processor.eze.cix, (int)pRequestId);
+            aent.SetField(processor.Session.FieldIds.cix, (int)pRequestId);
             rhe.ReferenceId = pRequestId;
 
-            processor.ail(aent);
+            processor.SendRequest(aent);
             // The wait is 10 * 1000 (10,000) with 25 as the last argument. Once it returns,
             // ResultMessage is checked, and only a BusinessReject result is copied back onto the
             // incoming message.
-            processor.eyz.afg(rhe, 10 * 1000, 25);
+            processor.OrderCache.WaitForResponse(rhe, 10 * 1000, 25);
             if (rhe.ResultMessage is BusinessReject rejectMsg)
             {
                 var resp = rejectMsg.GetRejectReason();
@@ -906,7 +906,7 @@ namespace TalnoNor.Messages
                 EndTime = message.__n008ea4b1ede5000564c94c4b()
             };
 
-            selviFenMsgProcessor.eyz.afm<Messages2.__n58cf7f1001e7e367f5659b22>(cenMsg, message);
+            selviFenMsgProcessor.OrderCache.SendAndGetSingle<Messages2.__n58cf7f1001e7e367f5659b22>(cenMsg, message);
         }
     }
 
@@ -938,7 +938,7 @@ namespace TalnoNor.Messages
                 SequenceNumber = message.__n9d63928fcc97268d68604e76()
             };
 
-            selviFenMsgProcessor.eyz.afm<Messages2.__n91be3f9cb3a78e7165c6ec14>(emersMsg, message);
+            selviFenMsgProcessor.OrderCache.SendAndGetSingle<Messages2.__n91be3f9cb3a78e7165c6ec14>(emersMsg, message);
         }
     }
 
@@ -978,7 +978,7 @@ namespace TalnoNor.Messages
             };
 
             // Unlike afm, this send uses afn and passes a 10 * 1000 timeout.
-            selviFenMsgProcessor.eyz.afn<Messages2.__nad40f0fde7374364868ec635>(ensrMsg, message, 10 * 1000);
+            selviFenMsgProcessor.OrderCache.afn<Messages2.__nad40f0fde7374364868ec635>(ensrMsg, message, 10 * 1000);
         }
     }
 
@@ -1038,7 +1038,7 @@ namespace TalnoNor.Messages
                 enrrsMsg.AddDocumentGroup(document);
             }
 
-            selviFenMsgProcessor.eyz.afm<Messages2.__nad40f0fde7374364868ec635>(enrrsMsg, message);
+            selviFenMsgProcessor.OrderCache.SendAndGetSingle<Messages2.__nad40f0fde7374364868ec635>(enrrsMsg, message);
         }
     }
 
@@ -1186,7 +1186,7 @@ namespace TalnoNor.Messages
                 EndTime = message.__n008ea4b1ede5000564c94c4b()
             };
 
-            selviFenMsgProcessor.eyz.afm<Messages2.__n169379fc095573e9904d9036>(eghcMsg, message);
+            selviFenMsgProcessor.OrderCache.SendAndGetSingle<Messages2.__n169379fc095573e9904d9036>(eghcMsg, message);
         }
     }
 
@@ -1522,6 +1522,14 @@ namespace TalnoNor.Messages
                 return default;
 
             return (short?)test;
+        }
+
+        /// <summary>
+        /// Who ended the session: empty or absent when it is this session itself.
+        /// </summary>
+        public string GetSource()
+        {
+            return (string)GetField(fieldIds.Source);
         }
 
         public byte? GetStatusCode()

@@ -716,6 +716,14 @@ namespace TalnoNor.Messages
     {
         public int Counter;
 
+        /// <summary>
+        /// The instrument and the subscription flags the request was made for, which its answer
+        /// is matched back to.
+        /// </summary>
+        internal LorbeVik.Cache.Instruments.InstrumentDescription Instrument;
+
+        internal int Flags;
+
         public TradableRequestFields() : base(2)
         {
         }
@@ -1082,11 +1090,11 @@ namespace TalnoNor.Messages
             msg.SetCounterId(counterId);
             msg.SetAmount(amount);
             msg.SetComment(comment);
-            msg.SetOperationType(objectType, processor.ezb);
+            msg.SetOperationType(objectType, processor.Session.ProtocolVersion);
 
             // The request id is also written into a processor-defined field, so the reply can be
             // matched back to this request through ReferenceId.
-            msg.SetField(processor.eze.cix, (int) msg.ReadRequestId());
+            msg.SetField(processor.Session.FieldIds.cix, (int) msg.ReadRequestId());
             if (hash.AssetId() != null)
             {
                 msg.SetAssetId((int) hash.AssetId());
@@ -1102,9 +1110,9 @@ namespace TalnoNor.Messages
 
             // The message is sent before the wait starts; the wait is bounded at 10 seconds, with
             // 25 passed as the third argument.
-            processor.ail(msg);
+            processor.SendRequest(msg);
             const int timeout = 10 * 1000;
-            processor.eyz.afg(request, timeout, 25);
+            processor.OrderCache.WaitForResponse(request, timeout, 25);
             string netMessage;
 
             // A reply with no result text counts as acceptance. The order id in the XML is always
@@ -1173,7 +1181,7 @@ namespace TalnoNor.Messages
             msg.SetMode(objectType);
             msg.SetCrossAmount(amount);
 
-            msg.SetField(processor.eze.cix, (int) msg.ReadRequestId());
+            msg.SetField(processor.Session.FieldIds.cix, (int) msg.ReadRequestId());
             // The cross price is only sent when it is positive; zero or a negative value leaves
             // the field out.
             if (crossPrice > 0)
@@ -1182,7 +1190,7 @@ namespace TalnoNor.Messages
             }
 
             // Here the message goes out before the matcher is created; the wait allows one minute.
-            processor.ail(msg);
+            processor.SendRequest(msg);
 
             var request = new OrderMatcher
             {
@@ -1191,7 +1199,7 @@ namespace TalnoNor.Messages
             };
 
             const int timeout = 1 * 60 * 1000;
-            processor.eyz.afg(request, timeout, 25);
+            processor.OrderCache.WaitForResponse(request, timeout, 25);
 
             var reply = request.ResultMessage;
             // The reply text is built the same way as for order placement: acceptance with order
@@ -1432,7 +1440,7 @@ namespace TalnoNor.Messages
                 Command = message.AlertCommand
             };
 
-            selviFenMsgProcessor.ail(msg);
+            selviFenMsgProcessor.SendRequest(msg);
         }
     }
 }

@@ -20,9 +20,9 @@ namespace TalnoNor.Messages {
             var req = new CancelAllRequest();
 
             var seq = req.ReadRequestId();
-            req.SetField(processor.eze.cix, (int)seq);
+            req.SetField(processor.Session.FieldIds.cix, (int)seq);
 
-            processor.ail(req);
+            processor.SendRequest(req);
         }
     }
 }

@@ -51,7 +51,7 @@ namespace TalnoNor.Messages
       request.PortfolioId = message.__ncc419fc31c693eb7fb507f29();
       // Sets RequestId so a reply can be correlated, although this call does not wait for one.
       request.AssignRequestId();
-      processor.ail(request);
+      processor.SendRequest(request);
     }
   }
 }

@@ -73,7 +73,7 @@ namespace TalnoNor.Messages
       request.Name = message.__nc05c2d9f9a6b95a7fd07a704();
       request.Description = message.__nd6e24b6e4414bfe23c1e7fa1();
       request.SetDefaultWeight();
-      processor.eyz.afm<Messages2.CreateModelReply>(request, message);
+      processor.OrderCache.SendAndGetSingle<Messages2.CreateModelReply>(request, message);
     }
   }
 }

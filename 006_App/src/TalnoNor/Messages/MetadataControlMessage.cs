@@ -97,8 +97,8 @@ namespace TalnoNor.Messages
       control.MetadataFlag = (byte) reader.__n593b1f2c636fb7f506cdc408();
       control.MetadataName = reader.__n3380de1e14647482ebcbfe6f();
       control.MetadataPayload = reader.__ndb4eecd5905f2b67808b66b8();
-      processor.eyz.afk(new OrderMatcher() { ReferenceId = reader.__n13220318b42ec0fe82c278b3() });
-      processor.ail(control);
+      processor.OrderCache.Register(new OrderMatcher() { ReferenceId = reader.__n13220318b42ec0fe82c278b3() });
+      processor.SendRequest(control);
     }
   }
 }

@@ -123,7 +123,7 @@ namespace TalnoNor.Messages
       context.Model.AddCashAllocation(modelData.__nc4930c325d5c11c7da3a65a6());
       System.Action<__nce42c24654897b368fa7de9c.AllocationItem> action = new System.Action<__nce42c24654897b368fa7de9c.AllocationItem>(context.ApplyAllocation);
       modelData.__n2ad60beada28c0e77b661826().ForEach(action);
-      processor.eyz.afm<Messages2.CreateModelReply>(context.Model, message);
+      processor.OrderCache.SendAndGetSingle<Messages2.CreateModelReply>(context.Model, message);
     }
 
     /// <summary>

@@ -30,14 +30,14 @@ namespace TalnoNor.Messages {
             req.SetStrategyId(message.__n719a50eb4c241c362b54429a());
 
             var seq = req.ReadRequestId();
-            req.SetField(processor.eze.cix, (int)seq);
+            req.SetField(processor.Session.FieldIds.cix, (int)seq);
 
             // This matcher is not passed anywhere below.
             var attr = new OrderMatcher();
             attr.ReferenceId = seq;
 
-            processor.ail(req);
-            processor.eyz.afm<Messages2.__n9726bca449b9abfd5e19ba0e>(req, message);
+            processor.SendRequest(req);
+            processor.OrderCache.SendAndGetSingle<Messages2.__n9726bca449b9abfd5e19ba0e>(req, message);
         }
     }
 }

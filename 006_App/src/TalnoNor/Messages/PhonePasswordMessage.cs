@@ -25,21 +25,21 @@ namespace TalnoNor.Messages
       // Null inputs are sent as empty strings instead of missing fields.
       string phonePassword = message.__nc7ad6d0b0a1dfa824997cdb1() ?? "";
       string login = message.__necff30cbeb89fa662fa27b8f() ?? "";
-      request.SetField(processor.eze.Login, (object) login);
-      request.SetField(processor.eze.PhonePwd, (object) phonePassword);
+      request.SetField(processor.Session.FieldIds.Login, (object) login);
+      request.SetField(processor.Session.FieldIds.PhonePwd, (object) phonePassword);
       long requestId = request.ReadRequestId();
-      request.SetField(processor.eze.RequestId, (object) (int) requestId);
+      request.SetField(processor.Session.FieldIds.RequestId, (object) (int) requestId);
       OrderMatcher matcher = new OrderMatcher();
       matcher.ReferenceId = requestId;
       // Waits up to 5000 ms when no settings object is present; 25 is passed through to afg
       // unchanged. If no ResultMessage arrives, the caller's message is left unchanged.
       int timeout = processor.ezd == null ? 5000 : processor.ezd.fme;
-      processor.ail(request);
-      processor.eyz.afg(matcher, timeout, 25);
+      processor.SendRequest(request);
+      processor.OrderCache.WaitForResponse(matcher, timeout, 25);
       ResultMessage result = matcher.ResultMessage as ResultMessage;
       if (result == null)
         return;
-      ((Messages3.BrokerResponseWriter) message).__n4c777afcf0a86ac4fdea8d31(result.Fields.GetBool(processor.eze.IsOk));
+      ((Messages3.BrokerResponseWriter) message).__n4c777afcf0a86ac4fdea8d31(result.Fields.GetBool(processor.Session.FieldIds.IsOk));
     }
   }
 }

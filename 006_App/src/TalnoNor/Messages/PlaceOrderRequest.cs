@@ -173,9 +173,9 @@ namespace TalnoNor.Messages {
 
             // The request id is cast to int before being written with the processor's field id.
             var seq = req.ReadRequestId();
-            req.SetField(processor.eze.cix, (int)seq);
+            req.SetField(processor.Session.FieldIds.cix, (int)seq);
 
-            processor.eyz.afm<Messages2.ExecutionReportMessage>(req, message);
+            processor.OrderCache.SendAndGetSingle<Messages2.ExecutionReportMessage>(req, message);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace TalnoNor.Messages
           orderFields.AccountId = result;
         request.AddGroup(orderFields);
       }
-      processor.eyz.afm<Messages2.GroupsReply>(request, message);
+      processor.OrderCache.SendAndGetSingle<Messages2.GroupsReply>(request, message);
     }
   }
 }

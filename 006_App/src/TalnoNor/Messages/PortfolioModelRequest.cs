@@ -24,7 +24,7 @@ namespace TalnoNor.Messages
 
     public static void ProcessPortfolioModelRequest(MessageProcessor2 processor)
     {
-      processor.ail(new PortfolioModelRequest());
+      processor.SendRequest(new PortfolioModelRequest());
     }
   }
 }

@@ -78,7 +78,7 @@ namespace TalnoNor.Messages
       // Count is sent only when the string parses as an int; otherwise the field is left out.
       if (int.TryParse(((Messages3.BrokerResponseWriter) message).__n18ec958686c56c2d1903d28a(), out result))
         request.Count = result;
-      processor.eyz.afm<Messages2.PortfolioModelReply>(request, message);
+      processor.OrderCache.SendAndGetSingle<Messages2.PortfolioModelReply>(request, message);
     }
   }
 }

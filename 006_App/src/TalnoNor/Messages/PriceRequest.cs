@@ -47,14 +47,14 @@ namespace TalnoNor.Messages {
                 // full long value.
                 var seq = req.ReadRequestId();
                 req.SetId((int)seq);
-                processor.ail(req);
+                processor.SendRequest(req);
 
                 var attr = new OrderMatcher();
                 attr.ReferenceId = seq;
 
                 // Waits up to 10000 with a step of 25 (units set by the callee). When no reply
                 // arrives, the result stays null and message is left unchanged.
-                processor.eyz.afg(attr, 10000, 25);
+                processor.OrderCache.WaitForResponse(attr, 10000, 25);
 
                 // Any reply that is not a PriceLevelMessage is ignored.
                 var resp = attr.ResultMessage as Messages2.PriceLevelMessage;

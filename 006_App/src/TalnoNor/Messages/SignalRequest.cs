@@ -27,8 +27,8 @@ namespace TalnoNor.Messages {
 
             // The long request id is narrowed to int, so values above int.MaxValue wrap.
             var seq = req.ReadRequestId();
-            req.SetField(processor.eze.cix, (int)seq);
-            processor.ail(req);
+            req.SetField(processor.Session.FieldIds.cix, (int)seq);
+            processor.SendRequest(req);
         }
     }
 }

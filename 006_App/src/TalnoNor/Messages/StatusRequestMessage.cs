@@ -34,7 +34,7 @@ namespace TalnoNor.Messages
 
     public static void SendRequest(MessageProcessor2 processor)
     {
-      processor.ail(new StatusRequestMessage());
+      processor.SendRequest(new StatusRequestMessage());
     }
   }
 }

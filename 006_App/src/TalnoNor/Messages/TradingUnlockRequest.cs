@@ -37,14 +37,14 @@ namespace TalnoNor.Messages {
 
             // The sent password depends on the last token and sequence. A stale pair produces a
             // different value.
-            userReq.SetPassword(processor.ezc.act(encryptedPassword, lastToken, lastSeq));
+            userReq.SetPassword(processor.Session.act(encryptedPassword, lastToken, lastSeq));
 
             // The external id is sent only when present. The getter is called twice.
             if(__n6c0bbce2f4dd6ffc5908f6f9.__naee6a85cd2d909afe7504f87.__n13220318b42ec0fe82c278b3() != null) {
                 userReq.SetExternalId(__n6c0bbce2f4dd6ffc5908f6f9.__naee6a85cd2d909afe7504f87.__n13220318b42ec0fe82c278b3().Value);
             }
             
-            processor.ail(userReq);
+            processor.SendRequest(userReq);
         }
     }
 }

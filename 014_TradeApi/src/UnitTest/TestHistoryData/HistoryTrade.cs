@@ -1,6 +1,6 @@
 using System;
-using com.TalnoNor.TradingOriginal.cache;
-using TradeApi.Quotes;
+using MktDataBaseInterval = Charting3.BaseInterval;
+using AggressorFlag = com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType;
 
 namespace TradeApi.UnitTest.TestHistoryData
 {
@@ -17,7 +17,7 @@ namespace TradeApi.UnitTest.TestHistoryData
             // two zeros and the size.
             var interval = new MktDataBaseInterval(new[] { ticks, Price, Price, 0.0, 0.0, Size }, period, 0);
             // The tick range starts and ends at the trade's own time.
-            interval.SetTicksRange(ticks, ticks);
+            interval.LeftTicks = interval.RightTicks = ticks;
             return interval;
         }
     }

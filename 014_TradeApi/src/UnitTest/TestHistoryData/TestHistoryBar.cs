@@ -1,5 +1,5 @@
 using System;
-using com.TalnoNor.TradingOriginal.cache;
+using MktDataBaseInterval = Charting3.BaseInterval;
 
 namespace TradeApi.UnitTest.TestHistoryData
 {

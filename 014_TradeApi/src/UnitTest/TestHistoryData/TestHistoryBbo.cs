@@ -1,5 +1,5 @@
 using System;
-using com.TalnoNor.TradingOriginal.cache;
+using MktDataBaseInterval = Charting3.BaseInterval;
 
 namespace TradeApi.UnitTest.TestHistoryData
 {
@@ -16,7 +16,7 @@ namespace TradeApi.UnitTest.TestHistoryData
             // The array is time ticks, bid, ask, two zeros, then volume.
             var interval = new MktDataBaseInterval(new[] { ticks, Bid, Ask, 0.0, 0.0, Volume }, period, 0);
             // The tick range starts and ends at the quote's own time.
-            interval.SetTicksRange(ticks, ticks);
+            interval.LeftTicks = interval.RightTicks = ticks;
             return interval;
         }
     }

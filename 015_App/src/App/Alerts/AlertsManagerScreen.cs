@@ -261,7 +261,7 @@ namespace App.Alerts
                         // flag keeps this window from closing under the dialog, and it is set back
                         // once the answer is in.
                         closeOnDeactivate = false;
-                        if (!Utils.AskConfirmations || MessageBoxHelper.ShowDialog(removeAlertMessage, Localizer.Translate("screen.Alerts.Alert"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question) == DialogResult.OK)
+                        if (!Utils.AskConfirmations || MessageBoxHelper.ShowWithFocus(removeAlertMessage, Localizer.Translate("screen.Alerts.Alert"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question) == DialogResult.OK)
                         {
                             AlertsManager.GetInstance().SendCommand(alert.AlertId, AlertCommand.Remove);
                         }
@@ -411,7 +411,7 @@ namespace App.Alerts
                 {
                     if (alert.Action == AlertAction.Informative)
                     {
-                        MessageBoxHelper.Show(text, caption, MessageBoxButtons.OK, icon);
+                        MessageBoxHelper.ShowWithFocus(text, caption, MessageBoxButtons.OK, icon);
                     }
                 }
             }

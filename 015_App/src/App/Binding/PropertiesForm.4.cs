@@ -21,8 +21,6 @@ using Forms2;
 using GridCellEditors;
 using Timing;
 using TimeFrames;
-using ApplicationContext = AppCore.ApplicationContext;
-using GridItem = ITableItem2.ITableItem;
 
 namespace App.Binding
 {

@@ -629,11 +629,11 @@ namespace App.Binding {
             if (hasChanges) {
                 if (!applied) {
                     if (promptOnClose) {
-                        DialogResult dr = App.Trading.Ui.MessageBoxHelper.Show(AppPaths.LocalizedStrings.Localize("screen.properties.unsavedChanges"),
+                        DialogResult dr = MessageBoxHelper.ShowWithFocus(AppPaths.LocalizedStrings.Localize("screen.properties.unsavedChanges"),
                             Text,
                             MessageBoxButtons.YesNo,
                             com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question, true, this,
-                            null, true, "", App.Trading.Ui.DialogFlags.None);
+                            null, true, "", DialogFlags.None);
                         if (dr == DialogResult.No || dr == DialogResult.Cancel) {
                             e.Cancel = true;
                         }
@@ -647,11 +647,11 @@ namespace App.Binding {
         private void OnCancelClicked(object sender, EventArgs e) {
             if (formMode == ControlLayout.FormMode.Normal || formMode == ControlLayout.FormMode.Preview) {
                 if (hasChanges && promptOnClose) {
-                    DialogResult dr = App.Trading.Ui.MessageBoxHelper.Show(AppPaths.LocalizedStrings.Localize("screen.properties.unsavedChanges"),
+                    DialogResult dr = MessageBoxHelper.ShowWithFocus(AppPaths.LocalizedStrings.Localize("screen.properties.unsavedChanges"),
                         Text,
                         MessageBoxButtons.YesNo,
                         com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question, true, this,
-                        null, true, "", App.Trading.Ui.DialogFlags.None);
+                        null, true, "", DialogFlags.None);
                     // A No answer keeps the form open with its edits; otherwise applied is set so
                     // OnClosing does not ask a second time.
                     if (dr == DialogResult.No || dr == DialogResult.Cancel) {

@@ -593,7 +593,7 @@ namespace App.Binding
                         num = (int)toolStripMenuItem.Tag;
                     }
                 }
-                DialogResult dialogResult = MessageBoxHelper.AdvancedMessageBox((num == 0) ? TextResources.Translate("screen.properties.resetAll_Confirm") : TextResources.Translate("screen.properties.resetCurrent_Confirm"), form.Text, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, form, null, true, "", DialogFlags.None);
+                DialogResult dialogResult = MessageBoxHelper.ShowWithFocus((num == 0) ? TextResources.Translate("screen.properties.resetAll_Confirm") : TextResources.Translate("screen.properties.resetCurrent_Confirm"), form.Text, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, form, null, true, "", DialogFlags.None);
                 // Both Cancel and No abort before the defaults file is read.
                 if (dialogResult == DialogResult.Cancel || dialogResult == DialogResult.No)
                 {

@@ -21,7 +21,6 @@ using System.Windows.Forms;
 using ToolbarControls;
 using LorbeVik.Cache.Instruments;
 using TalnoNor.Workspaces;
-using ApplicationContext = AppCore.ApplicationContext;
 
 
 namespace App.ConnectionSetup
@@ -223,14 +222,14 @@ namespace App.ConnectionSetup
 						}
 						else
 						{
-							MessageBoxHelper.Show("Can't open table", null);
+							MessageBoxHelper.ShowWithFocus("Can't open table", null);
 						}
 					}
 					catch
 					{
 						// A report split over several messages may fail to assemble when only some
 						// of them are selected.
-						MessageBoxHelper.Show("Can't open report. It possible part of big report. Select all messages to display report.", null);
+						MessageBoxHelper.ShowWithFocus("Can't open report. It possible part of big report. Select all messages to display report.", null);
 					}
 
 				}
@@ -246,7 +245,7 @@ namespace App.ConnectionSetup
 					}
 					catch
 					{
-						MessageBoxHelper.Show("Can't view QuickTree", null);
+						MessageBoxHelper.ShowWithFocus("Can't view QuickTree", null);
 					}
 
 
@@ -294,7 +293,7 @@ namespace App.ConnectionSetup
 					}
 					catch
 					{
-						MessageBoxHelper.Show("Can't view MarketDepthPanel", null);
+						MessageBoxHelper.ShowWithFocus("Can't view MarketDepthPanel", null);
 					}
 
 				}

@@ -84,16 +84,16 @@ namespace App.ConnectionSetup {
         private void OkButton_Click(object sender, System.EventArgs e) {
             // Only leading spaces are stripped, so a name of tabs alone passes as non-empty.
             if (string.IsNullOrEmpty(nameTextBox.Text.TrimStart(new char[] { ' ' })) && !allowEmptyName) {
-                App.Trading.Ui.MessageBoxHelper.Show(AppPaths.Localization.GetString("screen.renameScreen.illegalName"), null);
+                MessageBoxHelper.ShowWithFocus(AppPaths.Localization.GetString("screen.renameScreen.illegalName"), null);
                 return;
             }
 
             // The first forbidden character found is named in the warning; a null array skips this
             // check.
             if (forbiddenSymbols != null && nameTextBox.Text.IndexOfAny(forbiddenSymbols) != -1) {
-                App.Trading.Ui.MessageBoxHelper.Show(AppPaths.Localization.GetString("screen.renameScreen.illegalSymbol", new string[] {
+                MessageBoxHelper.ShowWithFocus(AppPaths.Localization.GetString("screen.renameScreen.illegalSymbol", new string[] {
                     nameTextBox.Text[nameTextBox.Text.IndexOfAny(forbiddenSymbols)].ToString()
-                }, null), AppPaths.Localization.GetString("screen.renameScreen.illegalName"), System.Windows.Forms.MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning, true, null, null, true, "", App.Trading.Ui.DialogFlags.None);
+                }, null), AppPaths.Localization.GetString("screen.renameScreen.illegalName"), System.Windows.Forms.MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
                 return;
             }
 

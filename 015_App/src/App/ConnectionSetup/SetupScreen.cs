@@ -426,7 +426,7 @@ namespace App.ConnectionSetup
             //check if there is at least 1 connection
             if (!isChecked)
             {
-                MessageBoxHelper.adft(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.SetupScreen.NoConnections"),
+                MessageBoxHelper.ShowWithFocus(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.SetupScreen.NoConnections"),
                         __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.SetupScreen.NoConnections.Caption"), MessageBoxButtons.OK,
                         AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None);
                 return;
@@ -764,7 +764,7 @@ namespace App.ConnectionSetup
             if (!removable)
                 return;
 
-            if (MessageBoxHelper.adft(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.removeconnection"), __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
+            if (MessageBoxHelper.ShowWithFocus(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.removeconnection"), __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
                 return;
 
             if (_conntable.aqed.Count > 0)
@@ -790,7 +790,7 @@ namespace App.ConnectionSetup
 			if (args == null || args.fsq == null || args.fsq.fqr == null || !_conntable.aqfg.Contains(args.fsq) && _conntable.foc(args.fsq, null) == null)
 				return;
 
-            if (args.fsr && MessageBoxHelper.adft(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.removeconnection"), __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
+            if (args.fsr && MessageBoxHelper.ShowWithFocus(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.removeconnection"), __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
                 return;
 
             ClientConnection uc = (ClientConnection)args.fsq.fqr;
@@ -927,7 +927,7 @@ namespace App.ConnectionSetup
                 msg += "\n" + __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.connectError") +
                             " " + __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e(_err_Msg);
 
-                MessageBoxHelper.adft(msg, (string)null);
+                MessageBoxHelper.ShowWithFocus(msg, (string)null);
             }
             // The thread reference is cleared once the result is shown.
             __cancelConnect();
@@ -988,7 +988,7 @@ namespace App.ConnectionSetup
                 }
                 else
                 {
-                    MessageBoxHelper.adft(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.exist_connection"), (string)null);
+                    MessageBoxHelper.ShowWithFocus(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.exist_connection"), (string)null);
                     return false;
                 }
             }
@@ -999,7 +999,7 @@ namespace App.ConnectionSetup
 
             if (emptyConName)
             {
-                MessageBoxHelper.adft(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.empty_connection_name"), (string)null);
+                MessageBoxHelper.ShowWithFocus(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.empty_connection_name"), (string)null);
                 return false;
             }
 
@@ -1015,7 +1015,7 @@ namespace App.ConnectionSetup
 
             if (emptyConName)
             {
-                MessageBoxHelper.adft(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.empty_host_name"), (string)null);
+                MessageBoxHelper.ShowWithFocus(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.empty_host_name"), (string)null);
                 return false;
             }
             return true;

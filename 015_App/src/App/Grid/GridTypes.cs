@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Xml;
+using KeyBinding = AccountSelection.ActionInfo;
 
 namespace App.Grid
 {

@@ -396,7 +396,7 @@ namespace App.ModelCards {
         #region Windos designer part
         private void InitializeComponent()
         {
-            this.scrollablePanel = new Controls2.AdvancedControlPanel();
+            this.scrollablePanel = new AdvancedControlPanel();
             this.addCardButton = new Controls2.__n6837ac807bbada3d996f00c6();
             this.cardsPanel = new System.Windows.Forms.FlowLayoutPanel();
             this.scrollablePanel.SuspendLayout();
@@ -452,7 +452,7 @@ namespace App.ModelCards {
 
         }
 
-        private Controls2.AdvancedControlPanel scrollablePanel;
+        private AdvancedControlPanel scrollablePanel;
         private System.Windows.Forms.FlowLayoutPanel cardsPanel;
         private Controls2.__n6837ac807bbada3d996f00c6 addCardButton;
 

@@ -870,7 +870,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 						SetStatusText(Resources.Localizer.GetString("screen.LoginScreen.Populating"));
 						if (Screens.MainForm.Instance.AutoRun)
 						{
-							Screens.MainForm.Instance.RunAsync();
+							Screens.MainForm.Instance.StartSession();
 						}
 						Application.DoEvents();
 					}

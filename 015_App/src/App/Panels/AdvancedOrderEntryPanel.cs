@@ -55,7 +55,7 @@ namespace App.Panels
         public AdvancedOrderEntryPanel(Core2.AppContext app, ApplicationPanelBase baseCompositPanel, bool satelite,
             bool useDefaultSymbolLookupSelection = true) : base(app, satelite)
         {
-            controlPanel = new Controls2.AdvancedControlPanel();
+            controlPanel = new AdvancedControlPanel();
             parentCompositePanel = baseCompositPanel;
             appContext = app;
             zhr = false;
@@ -135,7 +135,7 @@ namespace App.Panels
         private bool isDragging;
         private Instruments2.GAIB selectedInstrument;
         private System.Collections.Generic.List<AccountSelection.ActionInfo> actions;
-        private Controls2.AdvancedControlPanel controlPanel;
+        private AdvancedControlPanel controlPanel;
 
         private void InitializeOrderEntry(bool useDefaultSymbolLookupSelection)
         {
@@ -176,7 +176,7 @@ namespace App.Panels
             {
                 for (int i = 0; i < Controls.Count; i++)
                 {
-                    if (Controls[i] is Controls2.AdvancedControlPanel contextMenu)
+                    if (Controls[i] is AdvancedControlPanel contextMenu)
                     {
                         contextMenu.__ncace8050053b9673b3a7369b().Remove(oldHistLookup);
                         break;

@@ -23,6 +23,7 @@ using HitTestArea = Interop.NativeMethods.MouseAction;
 using Condition2 = OrderTypes.Condition;
 using ConditionOperator = OrderTypes.ComparisonOperator;
 using SymbolInfo = Trading.Orders.IInstrument;
+using TradeManagerPanel = App.Panels.AdvancedOrderEntryPanel;
 
 
 namespace App.Panels
@@ -560,7 +561,7 @@ namespace App.Panels
             // The all-accounts lookup maps to the configured primary account, and any other list
             // maps to its first entry. In multi-account mode, more than one account means there is
             // no single primary account.
-            var primaryAccount = Account.IsAllLookupAccount(accounts) ? Core2.AppContext.AppSession().AccountData.DCache.GetAccountStore().GetAccountSettings().PrimaryAccount : accounts.FirstOrDefault();
+            var primaryAccount = Account.IsAllLookupAccount(accounts) ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.PrimaryAccount : accounts.FirstOrDefault();
             
             if (ActionGate.IsMultiAccountMode() && accounts.Count > 1){
                 primaryAccount = null;

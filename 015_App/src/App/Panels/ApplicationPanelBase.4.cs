@@ -123,9 +123,9 @@ namespace App.Panels
 
 			ContextMenuStrip = menu;
 
-			if (AccessControl.PanelFactory != null)
+			if (AccessControl.Instance != null)
 			{
-				AccessControl.PanelFactory.Register(this);
+				AccessControl.Instance.Register(this);
 			}
 
 			Localize();
@@ -416,7 +416,7 @@ namespace App.Panels
                 toolStripItems.Add(filterManagerMenuItem);
             }
 
-            if (!(this is Positions.FilterPanel))
+            if (!(this is Positions.WatchlistPanel))
             {
                 AddSymbolInfoMenu(toolStripItems);
             }
@@ -482,10 +482,10 @@ namespace App.Panels
 
 		protected void AddSymbolInfoMenu(IList popupItems)
 		{
-			// The symbol info item is added only when the account function value is exactly 1,
+			// The symbol info item is added only when the FUNCTION_SYMBOL_INFO rule allows it,
 			// outside arrangement load mode, and when it is enabled and not hidden. One instance
 			// is created lazily and reused on later builds.
-			if (Core2.AppContext.AppSession().AccountData.GetFunctionValue("FUNCTION_SYMBOL_INFO") == 1d)
+			if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SYMBOL_INFO"))
 			{
 				if (!Utils.ArrangmentLoadMode && IsSymbolInfoEnabled && !Localizer.IsHidden("panel.menu.SymbolInfo"))
 				{

@@ -109,7 +109,7 @@ namespace App.Panels
             {
                 // Returns null when there is no panel factory or when any step fails; callers must
                 // handle a null copy.
-                if (PanelManager.PanelFactory != null)
+                if (AccessControl.Instance != null)
                 {
                     var newPanel = this.CreateCopyPanel();
                     // The copy is populated before linking so that it is connected to account
@@ -162,7 +162,7 @@ namespace App.Panels
 
         protected virtual ApplicationPanelBase CreateCopyPanel()
         {
-            var newPanel = PanelManager.PanelFactory.addTool(this.ToString(), false, true, true);
+            var newPanel = AccessControl.Instance.OpenPanel(this.ToString());
             // The copy shares this panel's XmlSettings value, so it starts with the same layout.
             newPanel.XmlSettings = this.XmlSettings;
             return newPanel;
@@ -183,9 +183,9 @@ namespace App.Panels
 
         protected virtual void list1_DropOperation(object[] droppedItems)
         {
-            if (PanelManager.PanelFactory != null)
+            if (AccessControl.Instance != null)
             {
-                PanelManager.PanelFactory.attach(this, droppedItems);
+                AccessControl.Instance.attach(this, droppedItems);
             }
         }
 
@@ -510,9 +510,9 @@ namespace App.Panels
             // nor disposed.
             if (this.application != null && !this.destroyed && !this.isDisposed)
             {
-                this.application.Services.GetAccountLookup().AddOpenedHandler(new AccountLookupEvents.AccountHandler(this.OnAccountOpened));
-                this.application.Services.GetAccountLookup().AddClosedHandler(new AccountLookupEvents.AccountHandler(this.OnAccountClosed));
-                this.application.Services.AddRenamedHandler(new NameChangedHandler(this.OnItemRenamed));
+                this.application.Services.GetAccountStore().AccountAdded += this.OnAccountOpened;
+                this.application.Services.GetAccountStore().AccountRemoved += this.OnAccountClosed;
+                this.application.Services.GetGroupManager().GroupRenamed += this.OnItemRenamed;
             }
         }
 
@@ -522,9 +522,9 @@ namespace App.Panels
             {
                 // Removal uses new delegates for the same instance methods, which matches the
                 // delegates added in OnConnectToCore by target and method.
-                this.application.Services.GetAccountLookup().RemoveOpenedHandler(new AccountLookupEvents.AccountHandler(this.OnAccountOpened));
-                this.application.Services.GetAccountLookup().RemoveClosedHandler(new AccountLookupEvents.AccountHandler(this.OnAccountClosed));
-                this.application.Services.RemoveRenamedHandler(new NameChangedHandler(this.OnItemRenamed));
+                this.application.Services.GetAccountStore().AccountAdded -= this.OnAccountOpened;
+                this.application.Services.GetAccountStore().AccountRemoved -= this.OnAccountClosed;
+                this.application.Services.GetGroupManager().GroupRenamed -= this.OnItemRenamed;
             }
         }
 
@@ -541,14 +541,14 @@ namespace App.Panels
                 // Master accounts and null accounts never leave the pickers.
                 if (acc == null || acc.IsMasterAccount) return;
 
-                if (this.IsHandleCreated && Core2.AppContext.AppSession().Services.IsAlive() && AccountListBoxes != null && AccountListBoxes.Count > 0)
+                if (this.IsHandleCreated && Core2.AppContext.AppSession().Services.IsConnected && AccountListBoxes != null && AccountListBoxes.Count > 0)
                 {
                     // Account events can come from a worker thread. The first account picker is
                     // used to move the call onto the UI thread, and the method then runs again
                     // there with the same arguments.
                     if (this.instrumentList[0].InvokeRequired)
                     {
-                        this.instrumentList[0].BeginInvoke(new AccountLookupEvents.AccountHandler(this.OnAccountClosed), new System.Object[] { sender, acc });
+                        this.instrumentList[0].BeginInvoke(new Accounts2.AccountEventHandler(this.OnAccountClosed), new System.Object[] { sender, acc });
                         return;
                     }
                     RemoveAccountFromLists(acc);
@@ -595,7 +595,7 @@ namespace App.Panels
                 {
                     if (this.instrumentList[0].InvokeRequired)
                     {
-                        this.instrumentList[0].BeginInvoke(new AccountLookupEvents.AccountHandler(this.OnAccountOpened), new System.Object[] { sender, acc });
+                        this.instrumentList[0].BeginInvoke(new Accounts2.AccountEventHandler(this.OnAccountOpened), new System.Object[] { sender, acc });
                         return;
                     }
                     AddAccountToLists(acc);
@@ -626,17 +626,17 @@ namespace App.Panels
                 // A rename with an empty old or new name is ignored.
                 if (string.IsNullOrEmpty(oldName) || string.IsNullOrEmpty(newName)) return;
 
-                if (Core2.AppContext.AppSession().Services.IsAlive() && AccountListBoxes != null && AccountListBoxes.Count > 0)
+                if (Core2.AppContext.AppSession().Services.IsConnected && AccountListBoxes != null && AccountListBoxes.Count > 0)
                 {
                     if (this.instrumentList[0].InvokeRequired)
                     {
-                        this.instrumentList[0].BeginInvoke(new NameChangedHandler(this.OnItemRenamed), new System.Object[] { oldName, newName });
+                        this.instrumentList[0].BeginInvoke(new Charting.RenameEventHandler(this.OnItemRenamed), new System.Object[] { oldName, newName });
                         return;
                     }
                     // Both groups are looked up after the rename. If GetByName returns null for
                     // the new name, null is what gets added to the picker.
-                    AccountGroup accOld = this.application.Services.GetAccountGroups().GetByName(oldName);
-                    AccountGroup accNew = this.application.Services.GetAccountGroups().GetByName(newName);
+                    OrderTypes.AccountGroup accOld = this.application.Services.GetGroupManager().FindGroup(oldName);
+                    OrderTypes.AccountGroup accNew = this.application.Services.GetGroupManager().FindGroup(newName);
                     for (int s = 0; s < AccountListBoxes.Count; s++)
                     {
                         AccountLookup2 comboBox = this.AccountListBoxes[s];

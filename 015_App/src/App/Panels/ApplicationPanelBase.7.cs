@@ -119,9 +119,9 @@ namespace App.Panels {
       ProcessHotkeysMenu();
       // Added and updated positions share one handler; removals use their own handler so they can
       // drop empty buckets.
-      Core2.AppContext.AppSession().AccountData.GetPositionCache().AddPositionAdded(new AccountChangedHandler(UpdateForeignExchangePositions));
-      Core2.AppContext.AppSession().AccountData.GetPositionCache().AddPositionUpdated(new AccountChangedHandler(UpdateForeignExchangePositions));
-      Core2.AppContext.AppSession().AccountData.GetPositionCache().AddPositionRemoved(new PositionChangedHandler(NormolizePositionMessage));
+      Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionOpened += UpdateForeignExchangePositions;
+      Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionUpdated += UpdateForeignExchangePositions;
+      Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionClosed += NormolizePositionMessage;
       HelpTopic = "exposurePanel.helpIndex";
       
       UpdatePanelName();
@@ -141,8 +141,8 @@ namespace App.Panels {
     /// </summary>
     public override Account GetAccount() 
     {
-      if (accountSelector != null && accountSelector.AccountListBox != null)
-        return accountSelector.AccountListBox.SelectedItem as Account;
+      if (accountSelector != null && accountSelector.AccountLookup != null)
+        return accountSelector.AccountLookup.SelectedItem as Account;
       return null;
     }
 
@@ -151,11 +151,11 @@ namespace App.Panels {
       get 
       {
         try {
-          bool isTerminalHTML = Core2.AppContext.AppSession().AccountData.GetCacheableParameterValue("TERMINAL_HTML", null);
+          bool isTerminalHTML = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("TERMINAL_HTML");
           ArrayList Properies = base.Properties;
           // Selected account names are stored as a hidden property so callBack can restore the
           // selection.
-          string accName = accountSelector != null && accountSelector.AccountListBox != null ? Account.GetAccountsNames(accountSelector.AccountListBox.SelectedItems) : string.Empty;
+          string accName = accountSelector != null && accountSelector.AccountLookup != null ? Account.GetAccountsNames(accountSelector.AccountLookup.SelectedItems) : string.Empty;
           // Hidden properties are left out of exports unless allowHidden is set in
           // GetFilteredNodes.
           PropertyItem accountProperty = new PropertyItem("account", accName, 3, "property.hidden");
@@ -195,7 +195,7 @@ namespace App.Panels {
       {
         if (selectedAccountLogins == null)
           selectedAccountLogins = new List<string>() { name };
-        Account acc = application.FeatureFlags.GetAccountList().GetAccountByName(name);
+        Account acc = application.FeatureFlags.GetAccountStore().FindAccountByFullName(name);
         if (acc != null) 
         {
           // Uses the field directly, so this throws if jbInit has not created the selector yet.
@@ -203,7 +203,7 @@ namespace App.Panels {
         }
       }
       try {
-        bool isTerminalHTML = Core2.AppContext.AppSession().AccountData.GetCacheableParameterValue("TERMINAL_HTML", null);
+        bool isTerminalHTML = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("TERMINAL_HTML");
         PropertyItem serviceProperty = PropertyItem.Find(properties, "property.aggregateByCurrency");
         if (serviceProperty != null && serviceProperty.Value is bool && isTerminalHTML) {
           aggregateByCurrency = (bool)serviceProperty.Value;
@@ -298,7 +298,7 @@ namespace App.Panels {
           string GroupIndex = GroupIter.Key;
           CurrencyExposure GroupInstance = GroupIter.Value;
           // The position is cast to Position, so any other IPosition implementation throws here.
-          if (GroupInstance.consistencyTable.ContainsKey(((Position)position).GetId())) {
+          if (GroupInstance.ContainsPosition(((Position)position).GetPositionId())) {
             // A bucket whose removePosition returns true loses its grid row now, but its
             // dictionary key is only collected here and removed in the second locked pass.
             if (GroupInstance.removePosition(position)) {
@@ -338,11 +338,11 @@ namespace App.Panels {
         // all accounts while "EUR$840" keeps one row per billing currency.
         string bommitingKey = mappingExp1
                           + spliter
-                          + (aggregateByCurrency ? "" : ((Position)position).GetBillingCurrencyCode().ToString()); 
+                          + (aggregateByCurrency ? "" : ((Position)position).GetAccount().BaseCurrency); 
         string mappingExp2 = ((Position)position).GetInstrument().Exp2;
         string commmittingVal = mappingExp2
                                 + spliter
-                                + (aggregateByCurrency ? "" : ((Position)position).GetBillingCurrencyCode().ToString());
+                                + (aggregateByCurrency ? "" : ((Position)position).GetAccount().BaseCurrency);
         if (((Position)position).GetInstrument().isForexSymbol()) {
           // ContainsKey and the indexer run outside the lock, so a bucket removed in between makes
           // the indexer throw; only the insert below is locked.
@@ -354,7 +354,7 @@ namespace App.Panels {
           else {
             CurrencyExposure item = new CurrencyExposure(exp1, 
                                              application?.CurrentSessionSettings,
-                                             ((Position)position).GetAccountCurrencyId(),
+                                             ((Position)position).GetAccount().BaseCurrency,
                                              aggregateByCurrency);
             item.addPosition(position);
             lock (lockObject) 
@@ -375,7 +375,7 @@ namespace App.Panels {
         else {
           CurrencyExposure fxItem = new CurrencyExposure(exp2,
                                              application?.CurrentSessionSettings,
-                                             ((Position)position).GetAccountCurrencyId(),
+                                             ((Position)position).GetAccount().BaseCurrency,
                                              aggregateByCurrency);
           fxItem.addPosition(position);
           lock (lockObject) {
@@ -388,12 +388,12 @@ namespace App.Panels {
   public bool IsPositionRelevant(IPosition p) {
       // Instruments of type forex are excluded here, while isForexSymbol is tested separately in
       // UpdateForeignExchangePosition.
-      if (((Position)p).instrument.InstrType == InstrumentTypeEnum.forex) return false;
+      if (((Position)p).instrument.InstrType == InstrumentTypeEnum.FOREX) return false;
       if (p.isVirtual()) return false;
       // A null login list means no account filter, so every non-virtual position counts; an empty
       // list lets none through.
       if (selectedAccountLogins == null) return true;
-      return selectedAccountLogins.Contains(((Position)p).getAccount().AccountLogin);
+      return selectedAccountLogins.Contains(((Position)p).GetAccount().AccountLogin);
     }
 
     public override void destroy() 
@@ -407,9 +407,9 @@ namespace App.Panels {
       }
       // Each removal passes a new delegate; removal by delegate equality matches on target and
       // method, so this depends on the cache comparing handlers that way.
-      Core2.AppContext.AppSession().AccountData.GetPositionCache().RemovePositionAdded(new AccountChangedHandler(UpdateForeignExchangePositions));
-      Core2.AppContext.AppSession().AccountData.GetPositionCache().RemovePositionUpdated(new AccountChangedHandler(UpdateForeignExchangePositions));
-      Core2.AppContext.AppSession().AccountData.GetPositionCache().RemovePositionRemoved(new PositionChangedHandler(NormolizePositionMessage));
+      Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionOpened -= UpdateForeignExchangePositions;
+      Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionUpdated -= UpdateForeignExchangePositions;
+      Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionClosed -= NormolizePositionMessage;
       foreach (CurrencyExposure item in exposureBuckets.Values) 
       {
         item.ClearPositions();
@@ -483,7 +483,7 @@ namespace App.Panels {
       // set either.
       if (statusKind != PanelState.Ready)
         return;
-      if (!Core2.AppContext.AppSession().AccountData.IsReady())
+      if (!Core2.AppContext.AppSession().AccountData.IsReady)
         return;
 
       if (accountSelector != null && canLoadAccounts) 
@@ -498,9 +498,9 @@ namespace App.Panels {
           accountSelector.PopulateUsers(selectedAccountLogins == null || selectedAccountLogins.Count == 0
                                         ? null : selectedAccountLogins[0],
                                         true);
-          if (accountSelector.AccountListBox.AllowMultySelect) 
+          if (accountSelector.AccountLookup.AllowMultySelect) 
           {
-            accountSelector.SetSelectedAccounts(Account.GetAccountsFromNames(selectedAccountLogins));
+            accountSelector.SetSelectedAccounts(Account.GetAccountsFromNames(selectedAccountLogins == null ? null : string.Join(Account.AccountsSeparator.ToString(), selectedAccountLogins)));
             accountSelector.ApplyDefaultSelection(false);
           }
         }
@@ -546,7 +546,7 @@ namespace App.Panels {
       InitializeSearchControl(null, null);
       SetUpSearchControl(null, toolBarPanel, false);
       AccountListBoxes.Clear();
-      AccountListBoxes.Add(accountSelector.AccountListBox);
+      AccountListBoxes.Add(accountSelector.AccountLookup);
     }
 
     /// <summary>
@@ -559,7 +559,7 @@ namespace App.Panels {
       var visibility = toolBarPanel.Visible = 
         accountSelector.Visible = canLoadAccounts;
 
-      this.ShowFilterPanel = visibility;
+      this.ShowToolBar = visibility;
 
       SetUpSearchControl(null, toolBarPanel, false);
     }
@@ -568,7 +568,7 @@ namespace App.Panels {
     {
       get 
       {
-        return application != null && application.FeatureFlags.GetAccountList().HasData()
+        return application != null && application.FeatureFlags.GetAccountStore().AccountCount > 0
                && !FeatureToggles.IsDeveloper();
       }
     }
@@ -599,7 +599,7 @@ namespace App.Panels {
       exposureGrid.IsLiveUpdating = true;
 
     
-      List<IPosition> orderedPQS = application.FeatureFlags.GetPositionCache().getAllPositions();
+      List<IPosition> orderedPQS = application.FeatureFlags.GetPositionCache().Positions;
 
       foreach (IPosition position in orderedPQS) 
       {
@@ -641,7 +641,7 @@ namespace App.Panels {
       SetAccountFilter(accountCollection);
       // While a link is being applied from outside, the selection is not sent back out, which
       // avoids an echo between linked panels.
-      if (!ActionGate.IsLinking()) 
+      if (!isPropagatingAccounts) 
       {
         AccountLinking_Out(accountCollection);
       }

@@ -90,6 +90,9 @@ namespace App.Panels
         private bool isFloating;
         private ToolStripMenuItem symbolInfoMenuItem;
         public ApplicationPanelBase PanelWindow { get { return this; } }
+
+        /// <summary>The workspace manager that docks the panel (its Layout is the active workspace).</summary>
+        public Application2 Manager { get { return Application2.DockManager; } }
         private static Brush pressedButtonBrush;
         private ToolStripMenuItem lockMenuItem;
         private ToolStripMenuItem findMenuItem;
@@ -156,6 +159,12 @@ namespace App.Panels
         private int detachW;
         private int detachH;
         private bool destroyed;
+
+        /// <summary>The panel is being destroyed (destroy() ran): background work of a panel stops.</summary>
+        protected bool isDestroing
+        {
+            get { return destroyed; }
+        }
         private static Image defaultLinkImage;
         private ToolStripMenuItem columnsMenu;
         private bool columnManagerAvailable;
@@ -231,8 +240,13 @@ namespace App.Panels
             set { headerButtons = value; }
         }
 
-        /// <summary>The panel's place in its workspace's saved dock layout (-1: none); the workspace sets it.</summary>
-        public int asgy = -1;
+        /// <summary>The panel's place in its workspace's saved dock layout (-1: none): PersistId, which the workspace
+        /// sets before it writes the layout and finds the docked panels by on load.</summary>
+        public int asgy
+        {
+            get { return PersistId; }
+            set { PersistId = value; }
+        }
 
         /// <summary>The panel opens docked by default rather than floating (the workspace reads it).</summary>
         public bool yvx = true;

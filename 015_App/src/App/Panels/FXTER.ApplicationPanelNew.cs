@@ -167,8 +167,8 @@ namespace App.Panels {
 		public void ResetState() {
 		}
 		public virtual void showOrder(object sender, EventArgs e) {
-			if (PanelManager.PanelFactory != null) {
-				PanelManager.PanelFactory.ShowOrder(this);
+			if (AccessControl.Instance != null) {
+				AccessControl.Instance.ShowOrder(this);
 			}
 		}
 		public void RefreshPanel() {

@@ -33,7 +33,7 @@ namespace App.Panels
         /// </summary>
         private Dictionary<CatalougeOperationType, Dictionary<string, bool>> categoryCollapseStates;
         private IContainer components;
-        private Controls2.AdvancedControlPanel scrollablePanel;
+        private AdvancedControlPanel scrollablePanel;
         private Panel placeHolderPanel;
         private Controls2.__n6837ac807bbada3d996f00c6 topPanel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox filterComboBox;
@@ -404,7 +404,7 @@ namespace App.Panels
         #region Ui Init
         private void InitializeUi()
         {
-            scrollablePanel = new Controls2.AdvancedControlPanel();
+            scrollablePanel = new AdvancedControlPanel();
             placeHolderPanel = new System.Windows.Forms.Panel();
             topPanel = new Controls2.__n6837ac807bbada3d996f00c6();
             filterComboBox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox();

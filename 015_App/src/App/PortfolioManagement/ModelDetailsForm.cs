@@ -126,7 +126,7 @@ namespace App.PortfolioManagement
                 if (!req.IsSuccessful())
                 {
                     // The error box is raised from the worker thread, not the UI thread.
-                    MessageBoxHelper.ShowError(req.GetErrorMessage(), null);
+                    MessageBoxHelper.ShowErrorDialog(req.GetErrorMessage(), null);
                 }
             });
 

@@ -13,8 +13,8 @@ namespace App.PortfolioManagement
     {
         private PortfolioGroupsPanel groupsPanel;
         private PortfolioAccountsPanel accountsPanel;
-        private Controls2.BorderedPanel groupsContainer;
-        private Controls2.BorderedPanel accountsContainer;
+        private BorderedPanel groupsContainer;
+        private BorderedPanel accountsContainer;
         private Controls2.AdvancedSplitter groupsSplitter;
 
         public PortfolioGroupsAndAccountsPanel(Core2.AppContext app)
@@ -49,13 +49,13 @@ namespace App.PortfolioManagement
             // The groups panel asks this panel for the current account through this callback, so
             // it can read the accounts panel's selection without holding a reference to it.
             groupsPanel.SelectedAccountProvider += ProvideSelectedAccount;
-            groupsContainer = new Controls2.BorderedPanel
+            groupsContainer = new BorderedPanel
             {
                 Dock = DockStyle.Left,
                 Padding = new Padding(1)
             };
             groupsContainer.Controls.Add(groupsPanel);
-            accountsContainer = new Controls2.BorderedPanel
+            accountsContainer = new BorderedPanel
             {
                 Dock = DockStyle.Fill,
                 Padding = new Padding(1)

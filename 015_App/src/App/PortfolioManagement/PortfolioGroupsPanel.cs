@@ -16,9 +16,6 @@ using PortfolioGroups;
 using PortfolioModels;
 using QuickTableControls;
 using TableRow = QuickTableControls.TableRow;
-using AppContext2 = Core2.AppContext2;
-using Localizer = Resources.Localizer;
-using PropertyItem = ChartStyles.PropertyItem;
 using TooltipController = Controls2.TooltipController;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 

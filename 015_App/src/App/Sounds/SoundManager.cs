@@ -232,7 +232,7 @@ public class SoundManager
 		catch (InvalidOperationException e)
 		{
 			com.TalnoNor.Trading.util.Utils.LogException(e);
-			Dialogs.MessageBoxHelper.Show(AppPaths.Localizer.GetString("Properties.soundManager.SoundFileError.Message"), AppPaths.Localizer.GetString("Properties.soundManager.SoundFileError.Caption"));
+			MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("Properties.soundManager.SoundFileError.Message"), AppPaths.Localizer.GetString("Properties.soundManager.SoundFileError.Caption"));
 		}
 		catch (Exception e2)
 		{

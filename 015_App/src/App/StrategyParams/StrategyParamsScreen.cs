@@ -87,7 +87,7 @@ namespace App.StrategyParams
         private AdvancedSymbolLookup instrumentsLookup;
         private Controls2.AdvancedCheckBox chIsRemotingHosting;
         private AdvancedLabel labIsRemoteHost;
-        private Controls2.AdvancedControlPanel scrollablePanelNew2;
+        private AdvancedControlPanel scrollablePanelNew2;
         private AccountLookup2 strategyLookup;
         /// <summary>
         /// One setter keeps the account label, lookup and button visible or hidden together.
@@ -479,7 +479,7 @@ namespace App.StrategyParams
             this.cancelButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.strategyParamsPanel = new System.Windows.Forms.Panel();
             this.groupPanel2 = new Controls2.GenericGroupPanel();
-            this.scrollablePanelNew2 = new Controls2.AdvancedControlPanel();
+            this.scrollablePanelNew2 = new AdvancedControlPanel();
             this.strategyParams = new System.Windows.Forms.TableLayoutPanel();
             this.panel1 = new System.Windows.Forms.Panel();
             this.StratAmountButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();

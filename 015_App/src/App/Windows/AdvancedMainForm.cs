@@ -60,8 +60,8 @@ namespace App.Windows
 			int p = 1;
 			
 			// Draws the 1-pixel left and right borders, matching Padding(1, 0, 1, 0).
-			g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetBorder(), 0, 0, p, Height);
-			g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetBorder(), Width - p, 0, p, Height);
+			g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.WindowBorderDefaultPen.Brush, 0, 0, p, Height);
+			g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.WindowBorderDefaultPen.Brush, Width - p, 0, p, Height);
 		}
 
         protected void StartNonClientDrag(System.Windows.Forms.MouseEventArgs e, HitTestArea code)

@@ -16,6 +16,7 @@ namespace TalnoNor.Workspaces
         private WorkspaceForm lkc;
         private TradePanel lko;
         private TradePanel lkp;
+        private bool isLoading;
 
         public WorkspaceForm HostForm
         {
@@ -44,9 +45,63 @@ namespace TalnoNor.Workspaces
             get { return lkc; }
         }
 
-        public ArrayList Panels
+        public List<TradePanel> Panels
+        {
+            get { return panels.Cast<TradePanel>().ToList(); }
+        }
+
+        /// <summary>
+        /// The panels of the workspace (a panel asks whether it lies in the selected one).
+        /// </summary>
+        public ArrayList Items
         {
             get { return panels; }
+        }
+
+        /// <summary>
+        /// The panel that takes the keys when no panel of the workspace is active.
+        /// </summary>
+        public TradePanel DefaultPanel
+        {
+            get { return lkp ?? (panels.Count > 0 ? (TradePanel)panels[0] : null); }
+        }
+
+        /// <summary>
+        /// Set while ApplyXmlSettings rebuilds the panels and the dock layout from the file.
+        /// </summary>
+        public bool IsLoading
+        {
+            get { return isLoading; }
+        }
+
+        /// <summary>
+        /// A panel made outside the workspace (a plug-in panel reloaded) joins it.
+        /// </summary>
+        public void RegisterForm(TradePanel panel, bool show, bool blotterPartPanel)
+        {
+            AddPanel(panel, show, blotterPartPanel);
+        }
+
+        /// <summary>
+        /// Where the next panel opens: the drop of a toolbar button dragged into the workspace.
+        /// </summary>
+        public Docking2.DockingPlacementInfo mOldPlacement
+        {
+            get { return FloatingPlacement; }
+            set { FloatingPlacement = value; }
+        }
+
+        /// <summary>
+        /// A detached panel goes back into the workspace's dock panel.
+        /// </summary>
+        public void AttachPanel(TradePanel panel, bool show, bool activate)
+        {
+            AddPanel(panel, show);
+            if (activate)
+            {
+                ActivePanel = panel;
+                panel.Activate();
+            }
         }
 
         public ArrayList Elements

@@ -23,6 +23,7 @@ using WeifenLuo.WinFormsUI.Docking;
 using DockState = WeifenLuo.WinFormsUI.Docking.DockState;
 using ExternalDockState = com.TalnoNor.Trading.commons.external.DockState;
 using TradePanel = App.Panels.ApplicationPanelBase;
+using FloatingDockInfo = Docking2.DockingPlacementInfo;
 using ConnectionField = Charting.DynProperty;
 using MessageSeverity = OrderTypes.QuoteField2;
 
@@ -298,10 +299,10 @@ namespace TalnoNor.Workspaces
 			foreach (TradePanel item in panels)
 			{
 				item.ThemeChanged();
-				item.zgi();
+				item.ThemeChanged();
                 // Reapplies saved settings for the new theme, common settings first. If no style
                 // is stored for that theme, zgj is called instead.
-                if (TryGetSavedPanelNode(item.ToString(), item.ashv, out var panelNode) && TryGetThemeNode(panelNode, out var result))
+                if (TryGetSavedPanelNode(item.ToString(), item.InternalName, out var panelNode) && TryGetThemeNode(panelNode, out var result))
 				{
 					XmlElement commonSettings = panelNode.SelectSingleNode("common") as XmlElement;
 					item.SetXmlSettings(commonSettings);
@@ -309,7 +310,7 @@ namespace TalnoNor.Workspaces
 				}
 				else
 				{
-					item.zgj();
+					item.ResetToDefaults();
 				}
 			}
 			if (lkc != null)
@@ -503,21 +504,21 @@ namespace TalnoNor.Workspaces
                 if (panel is DocumentPanelKind documentPanelKind)
                 {
                     global::MainForm.kxb.lcp(documentPanelKind);
-                    panel.apnl = DockAreas.Document;
+                    panel.DockAreas = DockAreas.Document;
                 } else if (panel is DockableLeftRightPanel) {
                     val = GetDefaultDockState(panel);
-                    panel.apnl = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom;
+                    panel.DockAreas = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom;
                 } else if (panel is DocumentOnlyPanel) {
                     val = GetDefaultDockState(panel);
-                    panel.apnl = DockAreas.Document;
+                    panel.DockAreas = DockAreas.Document;
                 } else if (panel is HiddenPanel) {
                     val = DockState.Unknown;
                 } else if (panel is ToolPanel || panel is ToolPanelVariant || panel is ToolPanelVariantTwo || panel is ToolPanelVariantThree || panel is ToolPanelVariantFour || panel is DocumentVariant || panel is ToolPanelVariantFive || panel is DocumentVariantTwo) {
                     val = GetDefaultDockState(panel);
-                    panel.apnl = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom | DockAreas.Document;
+                    panel.DockAreas = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom | DockAreas.Document;
                 } else {
                     val = GetDefaultDockState(panel);
-                    panel.apnl = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom;
+                    panel.DockAreas = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom;
                 }
             }
             if (show)
@@ -535,7 +536,7 @@ namespace TalnoNor.Workspaces
                 // A locked workspace forces new panels to float and discards the placement.
                 if ((val == DockState.Unknown && FloatingPlacement == null) || IsLocked)
                 {
-                    panel.ashf = true;
+                    panel.IsFloating = true;
                     FloatingPlacement = null;
                 }
                 if (FloatingPlacement != null)
@@ -566,7 +567,7 @@ namespace TalnoNor.Workspaces
                     // CorrectPopupLocation.
                     if (!FloatingPlacement.div.IsEmpty)
                     {
-                        panel.ashf = true;
+                        panel.IsFloating = true;
                         panel.Location = FloatingPlacement.div.Location;
                         panel.Location = AdvancedComboBox.CorrectPopupLocation(null, panel.Bounds);
                     }
@@ -574,7 +575,7 @@ namespace TalnoNor.Workspaces
                     {
                         if (FloatingPlacement.dis == DockStyle.Fill)
                         {
-                            panel.crz(FloatingPlacement.dit);
+                            panel.Show(FloatingPlacement.dit, null);
                         }
                         else
                         {
@@ -591,13 +592,13 @@ namespace TalnoNor.Workspaces
                             {
                                 alignment = DockAlignment.Right;
                             }
-                            panel.crz(FloatingPlacement.dit, alignment);
+                            panel.Show(FloatingPlacement.dit, alignment, 0.5);
                         }
                     }
                     else
                     {
                         lkc.lmz.dfw(FloatingPlacement.dis, FloatingPlacement.diw);
-                        panel.crz(lkc.lmz, val4);
+                        panel.Show(lkc.lmz, val4);
                     }
                     // When blotterPartPanel is true the placement is kept, so the following parts
                     // of a blotter land in the same place.
@@ -610,11 +611,11 @@ namespace TalnoNor.Workspaces
                 {
                     if (FallbackDockPanel != null)
                     {
-                        panel.crz(FallbackDockPanel, val);
+                        panel.Show(FallbackDockPanel, val);
                     }
                     else
                     {
-                        panel.crz(lkc.lmz, val);
+                        panel.Show(lkc.lmz, val);
                     }
                 }
             }
@@ -622,9 +623,9 @@ namespace TalnoNor.Workspaces
             // locked.
             if (!panels.Contains(panel))
             {
-                panel.ashy += OnPanelClosed;
+                panel.OnDestroy += OnPanelClosed;
                 panels.Add(panel);
-                if (isLocked && !panel.ashf)
+                if (isLocked && !panel.IsFloating)
                 {
                     panel.Locked = true;
                 }
@@ -712,7 +713,7 @@ namespace TalnoNor.Workspaces
 			for (int i = 0; i < panels.Count; i++)
 			{
 				TradePanel val = (TradePanel)panels[i];
-				if (val.ToString() == "BUILDEREDITORSPANEL" || val.ashf || attachedPanelsGUIDs.Contains(val.asgy.ToString()))
+				if (val.ToString() == "BUILDEREDITORSPANEL" || val.IsFloating || attachedPanelsGUIDs.Contains(val.asgy.ToString()))
 				{
 					continue;
 				}
@@ -731,6 +732,7 @@ namespace TalnoNor.Workspaces
 		/// </summary>
 		public virtual void ApplyXmlSettings()
 		{
+			isLoading = true;
 			if (lkc != null)
 			{
 				lkc.aram = true;
@@ -786,6 +788,7 @@ namespace TalnoNor.Workspaces
 			{
                 lkc.aram = false;
 			}
+			isLoading = false;
 		}
 
 		/// <summary>
@@ -811,7 +814,7 @@ namespace TalnoNor.Workspaces
 			{
 				item.BeforeSavePanelToWorkspace();
 				XmlElement xmlElement = xmlDoc.CreateElement("panel");
-				XmlElement xmlSettings = item.GetXmlSettings();
+				XmlElement xmlSettings = item.GetXmlSettings(true, true, false);
 				xmlSettings.RemoveAttribute("name");
 				xmlElement.AppendChild(xmlDoc.ImportNode(xmlSettings, deep: true));
                 XmlElement xmlSettings2 = item.GetXmlSettings(false, true, false);
@@ -819,7 +822,7 @@ namespace TalnoNor.Workspaces
 				xmlSettings2.SetAttribute("theme", ThemeManager.GetInstance().ThemeCode.ToString());
 				xmlElement.AppendChild(xmlDoc.ImportNode(xmlSettings2, deep: true));
 				XmlNode props;
-				if (TryGetSavedPanelNode(item.ToString(), item.ashv, out props))
+				if (TryGetSavedPanelNode(item.ToString(), item.InternalName, out props))
 				{
 					XmlNodeList xmlNodeList = props.SelectNodes("style");
                    XmlElement xmlElement2;
@@ -838,7 +841,7 @@ namespace TalnoNor.Workspaces
 					}
 				}
 				xmlElement.SetAttribute("name", item.ToString());
-				xmlElement.SetAttribute("id", item.ashv);
+				xmlElement.SetAttribute("id", item.InternalName);
 				result.AppendChild(xmlElement);
 			}
 			return result;
@@ -896,11 +899,12 @@ namespace TalnoNor.Workspaces
                         {
                             val.SetXmlSettings(xmlElement2);
                         }
-                        // Only panels with ashf set are added here; docked panels are expected to
-                        // join through the dock layout restore.
-                        if (!Screens.MainForm.Instance.IsLoaded && val.ashf && !panels.Contains(val))
+                        // Every panel of the file joins the list: the dock layout restore finds the
+                        // docked ones in it by their saved index (asgy), and RemoveDetachedPanels then
+                        // drops those neither floating nor placed by the layout.
+                        if (!panels.Contains(val))
                         {
-                            val.ashy += OnPanelClosed;
+                            val.OnDestroy += OnPanelClosed;
                             panels.Add(val);
                         }
                     }
@@ -917,7 +921,7 @@ namespace TalnoNor.Workspaces
 		{
 			if (panels.Contains(panel))
 			{
-				panel.ashy -= OnPanelClosed;
+				panel.OnDestroy -= OnPanelClosed;
 				panels.Remove(panel);
 			}
 			IsEmpty = panels.Count == 0;
@@ -946,7 +950,7 @@ namespace TalnoNor.Workspaces
 				List<TradePanel> list = new List<TradePanel>();
 				foreach (TradePanel item in PanelList)
 				{
-					if (item.ashf)
+					if (item.IsFloating)
 					{
 						list.Add(item);
 					}
@@ -972,9 +976,9 @@ namespace TalnoNor.Workspaces
 			for (int i = 0; i < panels.Count; i++)
 			{
 				TradePanel val = (TradePanel)panels[i];
-				if (val.apnr != null)
+				if (val.Pane != null)
 				{
-					DockState aprc = val.apnr.aprc;
+					DockState aprc = val.Pane.DockState;
 					if (panels[i].GetType() == panelType && (aprc == DockState.DockLeftAutoHide || aprc == DockState.DockBottomAutoHide || aprc == DockState.DockRightAutoHide || aprc == DockState.DockTopAutoHide))
 					{
 						return val;
@@ -1553,7 +1557,7 @@ namespace TalnoNor.Workspaces
 				Screens.MainForm.Instance.WorkspaceTabs.Refresh();
 				foreach (TradePanel item in panels)
 				{
-					if (!item.ashf)
+					if (!item.IsFloating)
 					{
 						item.Locked = value;
 					}

@@ -84,6 +84,99 @@ namespace TalnoNor.Workspaces
             set { fullscreenPanel = value; }
         }
 
+        /// <summary>
+        /// The workspaces, each with its panels (the panel base walks them all to link accounts and
+        /// symbols).
+        /// </summary>
+        public List<Workspace> DockPanels
+        {
+            get { return Workspaces; }
+        }
+
+        /// <summary>
+        /// The workspace the panels dock into and take the keys of: the active one.
+        /// </summary>
+        public Workspace MainDock
+        {
+            get { return ActiveWorkspace; }
+        }
+
+        public Workspace SelectedWorkspace
+        {
+            get { return ActiveWorkspace; }
+        }
+
+        public Workspace Layout
+        {
+            get { return ActiveWorkspace; }
+        }
+
+        /// <summary>
+        /// The workspace that takes the placement of a dragged toolbar button.
+        /// </summary>
+        public Workspace General
+        {
+            get { return ActiveWorkspace; }
+        }
+
+        /// <summary>
+        /// The workspaces of program.ini or a workspace's layout are being loaded: panels that restore
+        /// their own symbols meanwhile don't pass them on.
+        /// </summary>
+        public bool IsLayoutLoading
+        {
+            get { return isLoadingSettings || (ActiveWorkspace != null && ActiveWorkspace.IsLoading); }
+        }
+
+        /// <summary>
+        /// The panels are hidden with the main window in the tray.
+        /// </summary>
+        public bool IsHidingPanels
+        {
+            get { return IsTrayMode; }
+        }
+
+        public Screens.MainForm MainUIForm
+        {
+            get { return Screens.MainForm.HasInstance ? Screens.MainForm.Instance : null; }
+        }
+
+        /// <summary>
+        /// The main window saves the workspaces and shuts the program down: no login is offered any
+        /// more.
+        /// </summary>
+        public static bool IsShuttingDown
+        {
+            get { return Screens.MainForm.HasInstance && Screens.MainForm.Instance.ClosingInProgress; }
+        }
+
+        /// <summary>
+        /// Set while ActivateMainForm hands the activation back to the main window.
+        /// </summary>
+        public bool IsActivating { get; private set; }
+
+        /// <summary>
+        /// A panel that stops floating above the others belongs to the main window again: the
+        /// workspace's form owns it and the main window takes the activation.
+        /// </summary>
+        public void ActivateMainForm(TradePanel panel)
+        {
+            IsActivating = true;
+            try
+            {
+                AssignOwnerForm(panel);
+                Screens.MainForm mainForm = MainUIForm;
+                if (mainForm != null && mainForm.Visible)
+                {
+                    mainForm.Activate();
+                }
+            }
+            finally
+            {
+                IsActivating = false;
+            }
+        }
+
         public void LoadWorkspaces()
         {
             RestoreWorkspaces();

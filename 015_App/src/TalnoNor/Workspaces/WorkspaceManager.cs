@@ -20,6 +20,8 @@ using GridCellEditors;
 using TradePanel = App.Panels.ApplicationPanelBase;
 using ConnectionField = Charting.DynProperty;
 using WorkspaceForm = RssManagement.WorkspaceForm;
+using PanelGroup = App.Panels.GridPanel;
+using QuickTable = QuickTableControls.QuickTable;
 
 
 namespace TalnoNor.Workspaces
@@ -286,9 +288,9 @@ namespace TalnoNor.Workspaces
                     {
                         PanelGroup iPanel = panelTag as PanelGroup;
 
-                        if (iPanel.Panels != null)
+                        if (iPanel.ChildPanels != null)
                         {
-                            foreach (TradePanel panel in iPanel.Panels)
+                            foreach (TradePanel panel in iPanel.ChildPanels)
                             {
                                 listPanels.Add(panel);
                             }
@@ -327,7 +329,7 @@ namespace TalnoNor.Workspaces
 
         public void AssignOwnerForm(TradePanel panel)
         {
-            if (ownerForm != null && !panel.IsOwned && panel.IsInWorkspace)
+            if (ownerForm != null && panel.Owner == null && !panel.IsDetached)
                 panel.Owner = ownerForm;
         }
 
@@ -562,7 +564,7 @@ namespace TalnoNor.Workspaces
 
             foreach (TradePanel form in workSpace.ShownPanels)
             {
-                if (form.Owner == null && form.IsInWorkspace)
+                if (form.Owner == null && !form.IsDetached)
                     form.Owner = mainForm;
             }
 
@@ -1049,7 +1051,7 @@ namespace TalnoNor.Workspaces
                         if (obj.ToString() == nameOfPanel)
                             panelCount++;
 
-                        foreach (TradePanel innerPanel in group.Panels)
+                        foreach (TradePanel innerPanel in group.ChildPanels)
                         {
                             if (innerPanel.ToString() == nameOfPanel)
                                 panelCount++;

@@ -37,7 +37,7 @@ namespace TradeControls.Trading
                 return true;
 
             // Any answer other than Yes, including closing the dialog, rejects the order.
-            if (MessageBoxHelper.Show(error, AppPaths.Lang.Translate("screen.PriceLimits.Title"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.Confirmation) != DialogResult.Yes)
+            if (MessageBoxHelper.ShowWithFocus(error, AppPaths.Lang.Translate("screen.PriceLimits.Title"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.ConfimeationRegularSizeOne) != DialogResult.Yes)
                 return false;
 
             Strategy.Logger.Info(error);

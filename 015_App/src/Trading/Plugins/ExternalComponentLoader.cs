@@ -167,7 +167,7 @@ namespace Trading.Plugins
                     Utils.Log(e.Message);
                     if (!suppressNotification)
                     {
-                        MessageBoxHelper.Show(Translator.GetString("ExternalComponents.plugin.install.fail") + " " + Path.GetFileName(fileNames[i]), Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
+                        MessageBoxHelper.ShowWithFocus(Translator.GetString("ExternalComponents.plugin.install.fail") + " " + Path.GetFileName(fileNames[i]), Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
                     }
                     continue;
                 }
@@ -226,7 +226,7 @@ namespace Trading.Plugins
                                 {
                                     if (!suppressNotification)
                                     {
-                                        MessageBoxHelper.Show(Translator.GetString("ExternalComponents.plugin.install.fail") + " " + t.Name + e.Message, Translator.GetString("ExternalComponents.infomessagebox.error.caption"));                                      
+                                        MessageBoxHelper.ShowWithFocus(Translator.GetString("ExternalComponents.plugin.install.fail") + " " + t.Name + e.Message, Translator.GetString("ExternalComponents.infomessagebox.error.caption"));                                      
                                     }
                                     Utils.Log(e.Message);
                                 }
@@ -245,7 +245,7 @@ namespace Trading.Plugins
             if (!suppressNotification)
             {
                 if (!success)
-                    MessageBoxHelper.Show(Translator.GetString("ExternalComponents.infomessagebox.error.interfacenotimplemented"), Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
+                    MessageBoxHelper.ShowWithFocus(Translator.GetString("ExternalComponents.infomessagebox.error.interfacenotimplemented"), Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
             }
 
             return result.ToArray();
@@ -253,7 +253,7 @@ namespace Trading.Plugins
 
         private static void ShowExtensionLoadingError(string fileName, string mess)
         {
-            MessageBoxHelper.Show(Translator.GetString("ExternalComponents.plugin.install.fail") + " " + Path.GetFileName(fileName) + " , " + mess, Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
+            MessageBoxHelper.ShowWithFocus(Translator.GetString("ExternalComponents.plugin.install.fail") + " " + Path.GetFileName(fileName) + " , " + mess, Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
         }
 
         private void SubscribeOnFileChangedEvents(string folder)
@@ -476,12 +476,12 @@ namespace Trading.Plugins
                             }
                             catch
                             {
-                                MessageBoxHelper.Show(Translator.GetString("ExternalComponents.archiveextraction.fail") + " " + sourceFiles[i], Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
+                                MessageBoxHelper.ShowWithFocus(Translator.GetString("ExternalComponents.archiveextraction.fail") + " " + sourceFiles[i], Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
                             }
                             var deepFolder = Path.Combine(tempFolder, "bin", UiHelper.Is64Bit ? "x64" : "x86");
                             if (!Directory.Exists(deepFolder) || Directory.GetFiles(deepFolder).Count() == 0)
                             {        
-                                MessageBoxHelper.Show(Translator.GetString("ExternalComponents.archiveextraction.fail.structure") + " " + sourceFiles[i], Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
+                                MessageBoxHelper.ShowWithFocus(Translator.GetString("ExternalComponents.archiveextraction.fail.structure") + " " + sourceFiles[i], Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
                                 continue;
                             }
                             sourceFiles.RemoveAt(i);

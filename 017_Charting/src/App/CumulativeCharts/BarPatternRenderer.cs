@@ -588,5 +588,13 @@ namespace App.CumulativeCharts
             {
             }
         }
+
+        #region Fields the code above uses
+
+        public bool HasEnoughExperiments { get; set; }
+        public bool IsCalculated { get; set; }
+        public bool IsWrongTimeFrame { get; set; }
+
+        #endregion
     }
 }

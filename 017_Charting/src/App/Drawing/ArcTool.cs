@@ -119,5 +119,12 @@ namespace App.Drawing
 		protected override void DrawGeneratixLines(Graphics gr, ChartWindow ww)
 		{
 		}
-	}
+
+        #region Fields the code above uses
+
+        protected internal Point parallelEnd;
+        protected internal Point parallelStart;
+
+        #endregion
+    }
 }

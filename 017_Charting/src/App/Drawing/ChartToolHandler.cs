@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using ChartTools;
 using Charting;
+using RectangleTool = global::Charting.RectangleTool;
 
 namespace App.Drawing
 {
@@ -242,5 +243,17 @@ namespace App.Drawing
 			}
 			return false;
 		}
-	}
+
+        #region Fields the code above uses
+
+        protected internal AdvancedChartControl chart;
+        protected internal bool isMoving;
+        protected internal double[][] lastScreenPoints;
+        protected internal bool needRefresh;
+        protected internal ChartTools2.CustomVolumeProfile profileTool;
+        protected internal int refreshWaitTicks;
+        protected internal CustomVolumeProfile volumeProfile;
+
+        #endregion
+    }
 }

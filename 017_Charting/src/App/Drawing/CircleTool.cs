@@ -5,10 +5,12 @@ using System.Drawing;
 using System.Collections;
 using com.TalnoNor.Trading.util;
 using ChartTools;
+using Charting;
 using ConversionOptions = global::Charting.RenderSettings;
 
 namespace App.Drawing
 {
+    using Charting = global::Charting;
 
     public partial class CircleTool : Charting.PolylineTool
     {
@@ -44,8 +46,8 @@ namespace App.Drawing
                     double[] point2;
                     double[] point3;
                     var ellipsePoints = this.CalculateEllipsePoints(ww, out point2, out point3, fqv.fsi, false, false, null);
-                    Point p2Screen = new Point((int)ww.fie.__n84cfae9b5d274466348d3427((decimal)(point2[0]), (Charting.ConversionOptions)null), (int)ww.fie.__n79042287831d5148e29f7352(point2[1]));
-                    Point p3Screen = new Point((int)ww.fie.__n84cfae9b5d274466348d3427((decimal)(point3[0]), (Charting.ConversionOptions)null), (int)ww.fie.__n79042287831d5148e29f7352(point3[1]));
+                    Point p2Screen = new Point((int)ww.fie.__n84cfae9b5d274466348d3427((decimal)(point2[0]), (ConversionOptions)null), (int)ww.fie.__n79042287831d5148e29f7352(point2[1]));
+                    Point p3Screen = new Point((int)ww.fie.__n84cfae9b5d274466348d3427((decimal)(point3[0]), (ConversionOptions)null), (int)ww.fie.__n79042287831d5148e29f7352(point3[1]));
                     // The preview outline appears only when a recomputed minor-axis point sits
                     // more than 2 pixels from the third anchor, so a shape that already matches
                     // its anchor is not drawn twice.
@@ -57,7 +59,7 @@ namespace App.Drawing
                         var screenPoints = new List<Point>();
                         for (int i = 0; i < ellipsePoints.Count; i++)
                         {
-                            screenPoints.Add(new Point((int)ww.fie.__n84cfae9b5d274466348d3427((decimal)(ellipsePoints[i][0]), (Charting.ConversionOptions)null), (int)ww.fie.__n79042287831d5148e29f7352(ellipsePoints[i][1])));
+                            screenPoints.Add(new Point((int)ww.fie.__n84cfae9b5d274466348d3427((decimal)(ellipsePoints[i][0]), (ConversionOptions)null), (int)ww.fie.__n79042287831d5148e29f7352(ellipsePoints[i][1])));
                         }
 
                         this.DrawPoint(gr, ww, p2Screen.X, p2Screen.Y);
@@ -68,13 +70,13 @@ namespace App.Drawing
                         {
                             // Coordinates at or beyond ±1e9 mark a point that could not be placed
                             // on screen; the curve is skipped instead of drawing to that position.
-                            if (!(flw[0].X >= 9.999999999999999E+08))
+                            if (!(screenPolyline[0].X >= 9.999999999999999E+08))
                             {
-                                if (!(flw[0].Y >= 9.999999999999999E+08))
+                                if (!(screenPolyline[0].Y >= 9.999999999999999E+08))
                                 {
-                                    if (!(flw[0].X <= -9.999999999999999E+08))
+                                    if (!(screenPolyline[0].X <= -9.999999999999999E+08))
                                     {
-                                        if (!(flw[0].Y <= -9.999999999999999E+08))
+                                        if (!(screenPolyline[0].Y <= -9.999999999999999E+08))
                                         {
                                             gr.DrawClosedCurve(pen, screenPoints.ToArray());
                                             ChartTools2.ColoredDrawingTool adPlot = fqr as ChartTools2.ColoredDrawingTool;
@@ -93,17 +95,17 @@ namespace App.Drawing
                     }
                 }
 
-                var pointsArray = flw.ToArray();
+                var pointsArray = screenPolyline.ToArray();
                 // DrawClosedCurve needs at least three points, so fewer are not drawn.
                 if (pointsArray.Length > 2)
                 {
-                    if (!(flw[0].X >= 9.999999999999999E+08))
+                    if (!(screenPolyline[0].X >= 9.999999999999999E+08))
                     {
-                        if (!(flw[0].Y >= 9.999999999999999E+08))
+                        if (!(screenPolyline[0].Y >= 9.999999999999999E+08))
                         {
-                            if (!(flw[0].X <= -9.999999999999999E+08))
+                            if (!(screenPolyline[0].X <= -9.999999999999999E+08))
                             {
-                                if (!(flw[0].Y <= -9.999999999999999E+08))
+                                if (!(screenPolyline[0].Y <= -9.999999999999999E+08))
                                 {
                                     gr.DrawClosedCurve(fqr.BorderPen, pointsArray);
                                     ChartTools2.ColoredDrawingTool adPlot = fqr as ChartTools2.ColoredDrawingTool;
@@ -349,7 +351,7 @@ namespace App.Drawing
             // The selection outline is drawn only while the pointer is over the shape.
             if (IsPointerOnDrawing())
             {
-                var points = this.flw.ToArray();
+                var points = this.screenPolyline.ToArray();
                 gr.DrawClosedCurve(fqr.HandlePen, points);
             }
 
@@ -361,5 +363,12 @@ namespace App.Drawing
             // Shows the major axis as the construction line.
             this.DrawLineWithRay(gr, ww, fqo[0][0], fqo[0][1], fqo[1][0], fqo[1][1], RayDirection.None);
         }
+
+        #region Fields the code above uses
+
+        protected internal bool ast;
+        protected internal double asu;
+
+        #endregion
     }
 }

@@ -5,9 +5,11 @@ using System.Windows.Forms;
 using System.Drawing;
 using com.TalnoNor.Trading.util;
 using ChartTools;
+using Charting;
 
 namespace App.Drawing
 {
+    using Charting = global::Charting;
     public partial class FibonacciArcTool : Charting.PolylineTool
     {
         /// <summary>
@@ -95,7 +97,7 @@ namespace App.Drawing
         {
             try
             {
-                if (this.flw == null)
+                if (this.screenPolyline == null)
                     return;
                 var length = (double)Charting.GeometryHelper.fzy(new Point(fqo[1][0], fqo[1][1]),
                             new Point(fqo[0][0], fqo[0][1]));
@@ -124,12 +126,12 @@ namespace App.Drawing
 
                 // Skips drawing while the first screen point holds an off-screen marker of ±1e9 or
                 // beyond.
-                if (!(this.flw[0].X >= 9.999999999999999E+08))
+                if (!(this.screenPolyline[0].X >= 9.999999999999999E+08))
                 {
-                    if (!(this.flw[0].Y >= 9.999999999999999E+08))
-                        if (!(this.flw[0].X <= -9.999999999999999E+08))
+                    if (!(this.screenPolyline[0].Y >= 9.999999999999999E+08))
+                        if (!(this.screenPolyline[0].X <= -9.999999999999999E+08))
                         {
-                            if (!(this.flw[0].Y <= -9.999999999999999E+08))
+                            if (!(this.screenPolyline[0].Y <= -9.999999999999999E+08))
                                 for (var i = 0; i < arcs.Length; i++)
                                 {
                                     if (arcs[i].__n8a427a611cabe469ace413c4() < 1.00)
@@ -139,7 +141,7 @@ namespace App.Drawing
                                     // angle 3.14, so the first 21 samples make the half arc. This
                                     // relies on CalculateArcPoints skipping no level that this
                                     // loop keeps.
-                                    var pointsRangeArray = flw
+                                    var pointsRangeArray = screenPolyline
                                         .GetRange(i * 40, fullArc ? 40 : 21).ToArray();
 
 
@@ -174,7 +176,7 @@ namespace App.Drawing
                                             {
                                                 // The caption position comes from the bounds of the
                                                 // full 40-point ring, even when only half is drawn.
-                                                path.AddCurve(flw
+                                                path.AddCurve(screenPolyline
                                                     .GetRange(i * 40, 40).ToArray());
                                                 rect = Rectangle.Round(path.GetBounds());
                                             }
@@ -518,5 +520,12 @@ namespace App.Drawing
             // difference, so the preview is redrawn.
             asy = 0;
         }
+
+        #region Fields the code above uses
+
+        protected internal Point[] asx;
+        protected internal double asy;
+
+        #endregion
     }
     }

@@ -477,6 +477,11 @@ namespace App.DataSource
 
 	public IInstrument FindInstrument(string tradableID, int routeID) => GetInstrumentByTradableRoute(tradableID, routeID);
 
+	public IInstrument this[InstrumentDescription instrumentDescription] => FindLoadedInstrument(instrumentDescription);
+
+	/// <summary>The instrument of this name (null when none is loaded).</summary>
+	public IInstrument this[string instrumentName] => GetInstrumentByName(instrumentName);
+
 	/// <summary>
 	/// The key of the continuous contract that stands for the instrument's series (on its route).
 	/// </summary>

@@ -98,6 +98,11 @@ namespace App.DataSource
 
         public IInstrument FindLoadedInstrument(InstrumentDescription instrumentDescription) => GetInstrument(instrumentDescription);
 
+        public IInstrument this[InstrumentDescription instrumentDescription] => GetInstrument(instrumentDescription);
+
+        /// <summary>The instrument of this name (null when none is loaded).</summary>
+        public IInstrument this[string instrumentName] => GetInstrumentByName(instrumentName);
+
         public List<IInstrument> GetRelatedContiniousInstruments(string tradableId, int quoteRouteId)
         {
             List<IInstrument> result = new List<IInstrument>();

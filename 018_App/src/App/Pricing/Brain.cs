@@ -23,8 +23,8 @@ internal class StrikeDistanceComparer : IComparer<StrikePriceSettings>
 
 	public int Compare(StrikePriceSettings x, StrikePriceSettings y)
 	{
-		decimal distance = Math.Abs(x.StrikePrice - (x.CallEnabled ? CallReference : PutReference));
-		return distance.CompareTo(Math.Abs(y.StrikePrice - (y.CallEnabled ? CallReference : PutReference)));
+		decimal distance = Math.Abs((decimal)x.StrikePrice - (x.CallEnabled ? CallReference : PutReference));
+		return distance.CompareTo(Math.Abs((decimal)y.StrikePrice - (y.CallEnabled ? CallReference : PutReference)));
 	}
 }
 public class DoubleRange
@@ -379,7 +379,7 @@ public class VannaVolgaModel : ActionBase
 			optionSeries = value;
 			if (optionSeries != null)
 			{
-				quoteCache = optionSeries.DataCache.Cache as TradeHistory.QuoteCache;
+				quoteCache = optionSeries.DataCache.QuoteController as TradeHistory.QuoteCache;
 				CalculateDefaults();
 			}
 		}
@@ -795,11 +795,11 @@ public class VannaVolgaModel : ActionBase
 		{
 			if (item.PutEnabled)
 			{
-				putSettCache.Add(item.StrikePrice, item);
+				putSettCache.Add((decimal)item.StrikePrice, item);
 			}
 			if (item.CallEnabled)
 			{
-				callSettCache.Add(item.StrikePrice, item);
+				callSettCache.Add((decimal)item.StrikePrice, item);
 			}
 		}
 	}

@@ -7,6 +7,10 @@ namespace App.Pricing
 		Normal = 0,
 		Compact = 1,
 		Detailed = 2,
+		// The names the volatility smile uses for the side it draws (VolatilitySmileCalculator).
+		Call = Normal,
+		Put = Compact,
+		Combined = Detailed,
 	}
 
 	public enum SortOrder
@@ -57,5 +61,12 @@ namespace App.Pricing
 		Write = 2,
 		Execute = 3,
 		Administer = 4,
+		// The names the option series visibility uses for its two sources (SeriesSelector,
+		// RiskAnalysisSettingsModel): the option table and the chart, each a bit, ALL both.
+		OPTION_TABLE = Read,
+		CHART_TERMINAL = Write,
+		ALL = Execute,
+		Execution = OPTION_TABLE,
+		Internal = CHART_TERMINAL,
 	}
 }

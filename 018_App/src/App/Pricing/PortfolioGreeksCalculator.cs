@@ -4,6 +4,7 @@ using com.TalnoNor.Trading.commons;
 using com.TalnoNor.Trading.commons.options;
 using com.TalnoNor.Trading.util;
 using OrderTypes;
+using Position = global::Trading.Orders.PaperOrder;
 
 namespace App.Pricing
 {
@@ -38,7 +39,7 @@ namespace App.Pricing
                 // amount is multiplied by lot size except for OTM_FUTURE quoting, or when there is
                 // no real instrument.
                 var amount = Math.Abs(position.Amount);
-                if (position.RealInstrument != null && position.RealInstrument.QuotingType != FutureSymbolQuotingType.OTM_FUTURE)
+                if (position.RealInstrument != null && position.RealInstrument.QuotingType != com.TalnoNor.Trading.cache.QuotingType.REGULAR)
                 {
                     amount = amount * position.RealInstrument.LotSize;
                 }
@@ -48,8 +49,8 @@ namespace App.Pricing
                 // and do not reset it, so each enabled scenario starts from the rate left by the
                 // previous one.
                 var interestRate = 0.0;               
-                var valueVolatility = position.aope;
-                var haveFlagBuySell = position.bawg == 0;
+                var valueVolatility = position.ImpliedVolatility;
+                var haveFlagBuySell = position.PutCall == 0;
                 // The delta from the P&L call is summed unscaled and unsigned into TotalDelta.
                 // Separate signed, amount-scaled values go into TotalDeltai.
                 VolatilitySmileCalculator.CalculatePositionPnl(ref plresult, ref resultValueDelta, position, valueX, interestRate, null);                
@@ -62,39 +63,39 @@ namespace App.Pricing
                 // The sell code 10001 gives -1; every other value counts as a buy.
                 int flagBuySell = position.BuySell == 10001 ? -1 : 1;
 
-                if (position.bawd.isOptionSymbol())
+                if (position.Instrument.isOptionSymbol())
                 {
-                    resultValueDelta = VolatilitySmileCalculator.CalculateDelta(haveFlagBuySell, interestRate, valueX, position.bawh, position.DaysToExpire, valueVolatility, position.bawo) * amount;
+                    resultValueDelta = VolatilitySmileCalculator.CalculateDelta(haveFlagBuySell, interestRate, valueX, position.StrikePrice, position.DaysToExpire, valueVolatility, position.RiskFreeRate) * amount;
                     if (!double.IsNaN(resultValueDelta))
                     {
                         resultData.TotalDeltai += flagBuySell * resultValueDelta;
                     }
 
-                    resultValueDelta = VolatilitySmileCalculator.CalculateGamma(interestRate, valueX, position.bawh, position.DaysToExpire, valueVolatility, position.bawo) * amount;
+                    resultValueDelta = VolatilitySmileCalculator.CalculateGamma(interestRate, valueX, position.StrikePrice, position.DaysToExpire, valueVolatility, position.RiskFreeRate) * amount;
                     if (!double.IsNaN(resultValueDelta))
                     {
                         resultData.Gamma += flagBuySell * resultValueDelta;
                     }
 
-                    resultValueDelta = VolatilitySmileCalculator.CalculateVega(interestRate, valueX, position.bawh, position.DaysToExpire, valueVolatility, position.bawo) * amount;
+                    resultValueDelta = VolatilitySmileCalculator.CalculateVega(interestRate, valueX, position.StrikePrice, position.DaysToExpire, valueVolatility, position.RiskFreeRate) * amount;
                     if (!double.IsNaN(resultValueDelta))
                     {
                         resultData.Vega += flagBuySell * resultValueDelta;
                     }
 
-                    resultValueDelta = VolatilitySmileCalculator.CalculateTheta(haveFlagBuySell, interestRate, valueX, position.bawh, position.DaysToExpire, valueVolatility, position.bawo) * amount;
+                    resultValueDelta = VolatilitySmileCalculator.CalculateTheta(haveFlagBuySell, interestRate, valueX, position.StrikePrice, position.DaysToExpire, valueVolatility, position.RiskFreeRate) * amount;
                     if (!double.IsNaN(resultValueDelta))
                     {
                         resultData.TotalTheta += flagBuySell * resultValueDelta;
                     }
 
-                    resultValueDelta = VolatilitySmileCalculator.CalculateRho(haveFlagBuySell, interestRate, valueX, position.bawh, position.DaysToExpire, valueVolatility, position.bawo) * amount;
+                    resultValueDelta = VolatilitySmileCalculator.CalculateRho(haveFlagBuySell, interestRate, valueX, position.StrikePrice, position.DaysToExpire, valueVolatility, position.RiskFreeRate) * amount;
                     if (!double.IsNaN(resultValueDelta))
                     {
                         resultData.TotalRho += flagBuySell * resultValueDelta;
                     }
                 }
-                else if (position.bawd.isFutureSymbol())
+                else if (position.Instrument.isFutureSymbol())
                 {
                     // A future contributes its signed size as delta, for example 3 lots of 10 sold
                     // gives -30.
@@ -107,17 +108,17 @@ namespace App.Pricing
 
                 if (calculationController != null)
                 {
-                    // adbl marks which scenarios are enabled; the key in ResultPL is the scenario
+                    // Flags marks which scenarios are enabled; the key in ResultPL is the scenario
                     // index.
-                    for (int i = 0; i < calculationController.adbl.Length; i++)
+                    for (int i = 0; i < calculationController.Flags.Length; i++)
                     {
-                        if (calculationController.adbl[i])
+                        if (calculationController.Flags[i])
                         {
                             plresult = 0.0;
                             resultValueDelta = 0.0;
                             // Volatility is reset for each scenario so that shifts do not add up
                             // across scenarios.
-                            valueVolatility = position.aope;
+                            valueVolatility = position.ImpliedVolatility;
 
                             VolatilitySmileCalculator.ApplyScenarioShift(
                                 ref interestRate,
@@ -127,7 +128,7 @@ namespace App.Pricing
                                 position.DaysToExpire,
                                 i);
 
-                            if (position.bawd.isOptionSymbol())
+                            if (position.Instrument.isOptionSymbol())
                             {
                                 switch (chartType)
                                 {
@@ -139,26 +140,26 @@ namespace App.Pricing
                                         resultValueDelta *= flagBuySell;
                                         break;
                                     case ChartTypeModel.Delta:
-                                        resultValueDelta = VolatilitySmileCalculator.CalculateDelta(haveFlagBuySell, interestRate, valueX, position.bawh, position.DaysToExpire, valueVolatility, position.bawo);
+                                        resultValueDelta = VolatilitySmileCalculator.CalculateDelta(haveFlagBuySell, interestRate, valueX, position.StrikePrice, position.DaysToExpire, valueVolatility, position.RiskFreeRate);
                                         break;
                                     case ChartTypeModel.Gamma:
-                                        resultValueDelta = VolatilitySmileCalculator.CalculateGamma(interestRate, valueX, position.bawh, position.DaysToExpire, valueVolatility, position.bawo);
+                                        resultValueDelta = VolatilitySmileCalculator.CalculateGamma(interestRate, valueX, position.StrikePrice, position.DaysToExpire, valueVolatility, position.RiskFreeRate);
                                         break;
                                     case ChartTypeModel.Vega:
-                                        resultValueDelta = VolatilitySmileCalculator.CalculateVega(interestRate, valueX, position.bawh, position.DaysToExpire, valueVolatility, position.bawo);
+                                        resultValueDelta = VolatilitySmileCalculator.CalculateVega(interestRate, valueX, position.StrikePrice, position.DaysToExpire, valueVolatility, position.RiskFreeRate);
                                         break;
                                     case ChartTypeModel.Theta:
-                                        resultValueDelta = VolatilitySmileCalculator.CalculateTheta(haveFlagBuySell, interestRate, valueX, position.bawh, position.DaysToExpire, valueVolatility, position.bawo);
+                                        resultValueDelta = VolatilitySmileCalculator.CalculateTheta(haveFlagBuySell, interestRate, valueX, position.StrikePrice, position.DaysToExpire, valueVolatility, position.RiskFreeRate);
                                         break;
                                     case ChartTypeModel.Rho:
-                                        resultValueDelta = VolatilitySmileCalculator.CalculateRho(haveFlagBuySell, interestRate, valueX, position.bawh, position.DaysToExpire, valueVolatility, position.bawo);
+                                        resultValueDelta = VolatilitySmileCalculator.CalculateRho(haveFlagBuySell, interestRate, valueX, position.StrikePrice, position.DaysToExpire, valueVolatility, position.RiskFreeRate);
                                         break;
                                     default:
                                         break;
                                 }
                                 resultValueDelta *= flagBuySell;
                             }
-                            else if (position.bawd.isFutureSymbol() && this.chartType == ChartTypeModel.Delta)
+                            else if (position.Instrument.isFutureSymbol() && this.chartType == ChartTypeModel.Delta)
                             {
                                 resultValueDelta = amount * flagBuySell;
                             }

@@ -15,7 +15,7 @@ namespace App.Pricing
         private Action<SerieSourceChange> changed;
         public SerieVisibility this[OrderTypes.ExpiryDate info]
         {
-            get => items.Where(i => OrderTypes.ExpiryDate.AreEqual(i.Info, info)).FirstOrDefault();
+            get => items.Where(i => Equals(i.serieInfo, info)).FirstOrDefault();
         }
 
         public SeriesSelector(List<OrderTypes.ExpiryDate> expDateList)
@@ -36,18 +36,18 @@ namespace App.Pricing
             // ALL returns every series, whatever its visibility.
             if (flag == PermissionFlags.ALL)
             {
-                return items.Select(i => i.Info).ToList();
+                return items.Select(i => i.serieInfo).ToList();
             }
 
             List<OrderTypes.ExpiryDate> result = new List<OrderTypes.ExpiryDate>();
             if (flag.HasFlag(PermissionFlags.OPTION_TABLE))
             {
-                result.AddRange(items.Where(i => i.visibilityBySource[PermissionFlags.OPTION_TABLE].Visible).Select(s => s.Info));
+                result.AddRange(items.Where(i => i.visibilityBySource[PermissionFlags.OPTION_TABLE].Visible).Select(s => s.serieInfo));
             }
 
             if (flag.HasFlag(PermissionFlags.CHART_TERMINAL))
             {
-                result.AddRange(items.Where(i => i.visibilityBySource[PermissionFlags.CHART_TERMINAL].Visible).Select(s => s.Info));
+                result.AddRange(items.Where(i => i.visibilityBySource[PermissionFlags.CHART_TERMINAL].Visible).Select(s => s.serieInfo));
             }
 
             // A series visible in both sources is listed once.
@@ -120,7 +120,7 @@ namespace App.Pricing
                 // are visible: with a limit of 3 and 3 visible, every hidden series is disabled.
                 foreach (SerieVisibility i in items.Where(i => !i.visibilityBySource[flag].Visible))
                 {
-                    i.visibilityBySource[flag].Enabled = Utils.RetryCount > activeItem.Count();
+                    i.visibilityBySource[flag].Locked = !(Utils.RetryCount > activeItem.Count());
                 }
             }
         }

@@ -78,7 +78,7 @@ namespace App.Pricing
         /// </summary>
         /// <param name="a">Изменение Punts в текущем состоянии</param>
         /// <param name="nl">Изменение Punts в будущем состоянии</param>
-        public static void CalculatePositionPnl(ref double a, ref double nl, OrderTypes.Position position, double d, double srok = 0, double? _IV = null)
+        public static void CalculatePositionPnl(ref double a, ref double nl, global::Trading.Orders.PaperOrder position, double d, double srok = 0, double? _IV = null)
         {
             // Computes two P&L figures for one position at underlying price d. "a" is the payoff
             // at expiry (intrinsic value minus premium). "nl" is the value from the active pricing
@@ -87,27 +87,27 @@ namespace App.Pricing
             double b = position.Price;
             // An explicit _IV overrides the position's own volatility. Scenario lines use this to
             // pass a shifted volatility.
-            double c = _IV.HasValue ? _IV.Value : position.aope;
+            double c = _IV.HasValue ? _IV.Value : position.ImpliedVolatility;
             int e = position.DaysToExpire;
-            double f = position.bawj;
+            double f = position.ScaledAmount;
 
             double g = 0;
 
             // For options, bawg 0 is the call branch and 1 is the put branch. BuySell 10000 is the
             // long sign and 10001 the short sign. Any other BuySell gives zero P&L.
-            if (position.bawd.isOptionSymbol())
+            if (position.Instrument.isOptionSymbol())
             {
-                if (position.bawg == 0)
+                if (position.PutCall == 0)
                 {
                     if (position.BuySell == 10000)
                     {
                         // Long call at expiry. Example: strike 100, d = 110, amount 2, premium 3
                         // gives a = 10*2 - 2*3 = 14. With d at or below the strike, the whole
                         // premium is lost: -6.
-                        if (d - position.bawh > 0) a = (d - position.bawh) * Math.Abs(f) - Math.Abs(f) * b;
+                        if (d - position.StrikePrice > 0) a = (d - position.StrikePrice) * Math.Abs(f) - Math.Abs(f) * b;
                         else a = -Math.Abs(f) * b;
 
-                        double h = CalculateOptionPrice(true, srok, d, position.bawh, e, c, position.bawo);
+                        double h = CalculateOptionPrice(true, srok, d, position.StrikePrice, e, c, position.RiskFreeRate);
 
                         nl = h * Math.Abs(f) - Math.Abs(f) * b;
                     }
@@ -115,10 +115,10 @@ namespace App.Pricing
                     {
                         // Short call mirrors the long call: the premium is received, and intrinsic
                         // value is paid above the strike.
-                        if (d - position.bawh > 0) a = -1 * (d - position.bawh) * Math.Abs(f) + Math.Abs(f) * b;
-                        if (d - position.bawh <= 0) a = 0 + Math.Abs(f) * b;
+                        if (d - position.StrikePrice > 0) a = -1 * (d - position.StrikePrice) * Math.Abs(f) + Math.Abs(f) * b;
+                        if (d - position.StrikePrice <= 0) a = 0 + Math.Abs(f) * b;
 
-                        nl = -1 * CalculateOptionPrice(true, srok, d, position.bawh, e, c, position.bawo) * Math.Abs(f) + Math.Abs(f) * b;
+                        nl = -1 * CalculateOptionPrice(true, srok, d, position.StrikePrice, e, c, position.RiskFreeRate) * Math.Abs(f) + Math.Abs(f) * b;
                     }
                     else
                     {
@@ -127,23 +127,23 @@ namespace App.Pricing
                     }
                 }
 
-                if (position.bawg == 1)
+                if (position.PutCall == 1)
                 {
                     if (position.BuySell == 10000)
                     {
                         // Long put pays out only below the strike. Example: strike 100, d = 90,
                         // amount 1, premium 4 gives a = 10 - 4 = 6.
-                        if (d - position.bawh < 0) a = -1 * (d - position.bawh) * Math.Abs(f) - Math.Abs(f) * b;
-                        if (d - position.bawh >= 0) a = -Math.Abs(f) * b;
+                        if (d - position.StrikePrice < 0) a = -1 * (d - position.StrikePrice) * Math.Abs(f) - Math.Abs(f) * b;
+                        if (d - position.StrikePrice >= 0) a = -Math.Abs(f) * b;
 
-                        nl = CalculateOptionPrice(false, srok, d, position.bawh, e, c, position.bawo) * Math.Abs(f) - Math.Abs(f) * b;
+                        nl = CalculateOptionPrice(false, srok, d, position.StrikePrice, e, c, position.RiskFreeRate) * Math.Abs(f) - Math.Abs(f) * b;
                     }
                     else if (position.BuySell == 10001)
                     {
-                        if (d - position.bawh < 0) a = (d - position.bawh) * Math.Abs(f) + Math.Abs(f) * b;
-                        if (d - position.bawh >= 0) a = 0 + Math.Abs(f) * b;
+                        if (d - position.StrikePrice < 0) a = (d - position.StrikePrice) * Math.Abs(f) + Math.Abs(f) * b;
+                        if (d - position.StrikePrice >= 0) a = 0 + Math.Abs(f) * b;
 
-                        nl = -1 * CalculateOptionPrice(false, srok, d, position.bawh, e, c, position.bawo) * Math.Abs(f) + Math.Abs(f) * b;
+                        nl = -1 * CalculateOptionPrice(false, srok, d, position.StrikePrice, e, c, position.RiskFreeRate) * Math.Abs(f) + Math.Abs(f) * b;
                     }
                     else
                     {
@@ -167,7 +167,7 @@ namespace App.Pricing
 
             // The factor is applied after both branches, so options and linear instruments are
             // scaled the same way.
-            g = OrderTypes.Position2.aozq(position.bawd);
+            g = OrderTypes.Position2.GetContractFactor(position.Instrument);
             a = a * g;
             nl = nl * g;
         }
@@ -175,11 +175,11 @@ namespace App.Pricing
         public static double CalculateImpliedVolatility(bool isCall, double srok, double S_base, double X_strike, int Srok_calend, double Price, double Int_Rate)
         { return pricingModel.ImpliedVolatility(isCall, srok, S_base, X_strike, Srok_calend, Price, Int_Rate); }
         public static double CalculateOptionPrice(bool isCall, double srok, double S_base, double X_strike, int Srok_calend, double IV, double Int_Rate)
-        { return pricingModel.__nabb254c66ae3c4f367b137dc(isCall, srok, S_base, X_strike, Srok_calend, IV, Int_Rate); }
+        { return pricingModel.TheoreticalPrice(isCall, srok, S_base, X_strike, Srok_calend, IV, Int_Rate); }
         public static double CalculateDelta(bool isCall, double srok, double S_base, double X_strike, int Srok_calend, double IV, double Int_Rate)
         { return pricingModel.Delta(isCall, srok, S_base, X_strike, Srok_calend, IV, Int_Rate); }
         public static double CalculateVega(double srok, double S_base, double X_strike, int Srok_calend, double IV, double Int_Rate)
-        { return pricingModel.__nc28bedc127ba8eabdfc01879(srok, S_base, X_strike, Srok_calend, IV, Int_Rate); }
+        { return pricingModel.Vega(srok, S_base, X_strike, Srok_calend, IV, Int_Rate); }
         public static double CalculateGamma(double srok, double S_base, double X_strike, int Srok_calend, double IV, double Int_Rate)
         { return pricingModel.Gamma(srok, S_base, X_strike, Srok_calend, IV, Int_Rate); }
         public static double CalculateTheta(bool isCall, double srok, double S_base, double X_strike, int Srok_calend, double IV, double Int_Rate)
@@ -194,7 +194,7 @@ namespace App.Pricing
         {
             // Scenario lines that are switched off leave srok and IV exactly as the caller passed
             // them.
-            if (!optionsinfofields.adbl[lineIndex])
+            if (!optionsinfofields.Flags[lineIndex])
             {
                 return;
             }
@@ -202,12 +202,12 @@ namespace App.Pricing
             // adbi selects which of the two inputs is shared by every line. In Date mode the days
             // come from Price and the volatility shift from Values[lineIndex]. In Volatility mode
             // it is the other way round.
-            srok = optionsinfofields.adbi == PricingMode.Date ?
+            srok = optionsinfofields.Mode == PricingMode.Date ?
                 optionsinfofields.Price :
                 optionsinfofields.Values[lineIndex];
 
             // The shift is in percentage points. Example: IV 0.25 with delta 5 becomes 0.30.
-            double delta = optionsinfofields.adbi == PricingMode.Volatility ?
+            double delta = optionsinfofields.Mode == PricingMode.Volatility ?
                 optionsinfofields.Price :
                 optionsinfofields.Values[lineIndex];
 
@@ -234,13 +234,13 @@ namespace App.Pricing
         /// lines. The result is null when there are no positions, the first position lacks its
         /// symbols, or the underlying price is negative.
         /// </summary>
-        public static List<PlotSeries> BuildPositionSeries(com.TalnoNor.Trading.commons.options.ChartTypeModel ChartTypeModel, List<OrderTypes.Position> poses, QuoteSnapshot optionsinfofields, out double basePrice)
+        public static List<PlotSeries> BuildPositionSeries(com.TalnoNor.Trading.commons.options.ChartTypeModel ChartTypeModel, List<global::Trading.Orders.PaperOrder> poses, QuoteSnapshot optionsinfofields, out double basePrice)
         {
             basePrice = 0;
-            if (poses == null || poses.Count == 0 || poses[0].bawd == null || poses[0].bawe == null)
+            if (poses == null || poses.Count == 0 || poses[0].Instrument == null || poses[0].ForwardBaseInstrument == null)
                 return null;
 
-            double d = GetUnderlierPrice(poses[0].bawe, poses[0].Account);
+            double d = GetUnderlierPrice(poses[0].ForwardBaseInstrument, poses[0].Account);
 
             if (d < 0)
                 return null;
@@ -258,7 +258,7 @@ namespace App.Pricing
             {
                 // A strike of 0 (for example on a future) is replaced by the base price, so it
                 // still shapes the range.
-                double _s = poses[i].bawh == 0 ? basePrice : poses[i].bawh;
+                double _s = poses[i].StrikePrice == 0 ? basePrice : poses[i].StrikePrice;
 
                 if (_s < minStrikePrice || minStrikePrice == -1)
                 {
@@ -329,15 +329,15 @@ namespace App.Pricing
 
                         double tres = 0.0;
 
-                        double[] IV = new double[optionsinfofields.adbl.Length + 1];
+                        double[] IV = new double[optionsinfofields.Flags.Length + 1];
 
-                        for (int j = 0; j < optionsinfofields.adbl.Length + 1; j++)
+                        for (int j = 0; j < optionsinfofields.Flags.Length + 1; j++)
                         {
                             double srok = 0.0;
 
                             int days_to_expire = poses[i].DaysToExpire;
 
-                            double BaseIV = poses[i].aope;
+                            double BaseIV = poses[i].ImpliedVolatility;
 
                             // Pass j = 0 uses the position's own days and volatility. Each j > 0
                             // applies scenario line j - 1.
@@ -362,15 +362,15 @@ namespace App.Pricing
 
                     // Points are added only for enabled lines, so disabled series come back empty
                     // but keep their place in the list.
-                    if (optionsinfofields.adbl[0])
+                    if (optionsinfofields.Flags[0])
                         itemDelta.AddPoint(new PlotPoint(x, _srok[1]));
-                    if (optionsinfofields.adbl[1])
+                    if (optionsinfofields.Flags[1])
                         itemGamma.AddPoint(new PlotPoint(x, _srok[2]));
-                    if (optionsinfofields.adbl[2])
+                    if (optionsinfofields.Flags[2])
                         itemVega.AddPoint(new PlotPoint(x, _srok[3]));
-                    if (optionsinfofields.adbl[3])
+                    if (optionsinfofields.Flags[3])
                         itemTheta.AddPoint(new PlotPoint(x, _srok[4]));
-                    if (optionsinfofields.adbl[4])
+                    if (optionsinfofields.Flags[4])
                         itemRho.AddPoint(new PlotPoint(x, _srok[5]));
 
                     x += deltaX;
@@ -386,47 +386,47 @@ namespace App.Pricing
                     {
                         // Greek chart: each Greek is scaled by |amount| and flipped for short
                         // positions.
-                        double[] seriesData = new double[optionsinfofields.adbl.Length + 1];
+                        double[] seriesData = new double[optionsinfofields.Flags.Length + 1];
 
-                        for (int n = 0; n < optionsinfofields.adbl.Length + 1; n++)
+                        for (int n = 0; n < optionsinfofields.Flags.Length + 1; n++)
                         {
                             double srok = 0.0;
 
                             int days_to_expire = poses[i].DaysToExpire;
 
-                            double baseIV = poses[i].aope;
+                            double baseIV = poses[i].ImpliedVolatility;
 
                             if (n > 0) ApplyScenarioShift(ref srok, ref baseIV, ChartTypeModel, optionsinfofields, days_to_expire, n - 1);
 
-                            if (poses[i].bawd.isOptionSymbol())
+                            if (poses[i].Instrument.isOptionSymbol())
                             {
-                                bool isCall = poses[i].bawg == 0;
-                                double pos_Amount = poses[i].bawj;
+                                bool isCall = poses[i].PutCall == 0;
+                                double pos_Amount = poses[i].ScaledAmount;
 
                                 if (ChartTypeModel == com.TalnoNor.Trading.commons.options.ChartTypeModel.Delta)
                                 {
-                                    seriesData[n] = CalculateDelta(isCall, srok, x, poses[i].bawh, poses[i].DaysToExpire, baseIV, poses[i].bawo) * Math.Abs(pos_Amount);
+                                    seriesData[n] = CalculateDelta(isCall, srok, x, poses[i].StrikePrice, poses[i].DaysToExpire, baseIV, poses[i].RiskFreeRate) * Math.Abs(pos_Amount);
                                 }
                                 else if (ChartTypeModel == com.TalnoNor.Trading.commons.options.ChartTypeModel.Gamma)
                                 {
-                                    seriesData[n] = CalculateGamma(srok, x, poses[i].bawh, poses[i].DaysToExpire, baseIV, poses[i].bawo) * Math.Abs(pos_Amount);
+                                    seriesData[n] = CalculateGamma(srok, x, poses[i].StrikePrice, poses[i].DaysToExpire, baseIV, poses[i].RiskFreeRate) * Math.Abs(pos_Amount);
                                 }
                                 else if (ChartTypeModel == com.TalnoNor.Trading.commons.options.ChartTypeModel.Vega)
                                 {
-                                    seriesData[n] = CalculateVega(srok, x, poses[i].bawh, poses[i].DaysToExpire, baseIV, poses[i].bawo) * Math.Abs(pos_Amount);
+                                    seriesData[n] = CalculateVega(srok, x, poses[i].StrikePrice, poses[i].DaysToExpire, baseIV, poses[i].RiskFreeRate) * Math.Abs(pos_Amount);
                                 }
                                 else if (ChartTypeModel == com.TalnoNor.Trading.commons.options.ChartTypeModel.Theta)
                                 {
-                                    seriesData[n] = CalculateTheta(isCall, srok, x, poses[i].bawh, poses[i].DaysToExpire, baseIV, poses[i].bawo) * Math.Abs(pos_Amount);
+                                    seriesData[n] = CalculateTheta(isCall, srok, x, poses[i].StrikePrice, poses[i].DaysToExpire, baseIV, poses[i].RiskFreeRate) * Math.Abs(pos_Amount);
                                 }
                                 else if (ChartTypeModel == com.TalnoNor.Trading.commons.options.ChartTypeModel.Rho)
                                 {
-                                    seriesData[n] = CalculateRho(isCall, srok, x, poses[i].bawh, poses[i].DaysToExpire, baseIV, poses[i].bawo) * Math.Abs(pos_Amount);
+                                    seriesData[n] = CalculateRho(isCall, srok, x, poses[i].StrikePrice, poses[i].DaysToExpire, baseIV, poses[i].RiskFreeRate) * Math.Abs(pos_Amount);
                                 }
                                 if (poses[i].BuySell == 10001)
                                     seriesData[n] = seriesData[n] * -1;
                             }
-                            else if (poses[i].bawd.isFutureSymbol() && ChartTypeModel == com.TalnoNor.Trading.commons.options.ChartTypeModel.Delta)
+                            else if (poses[i].Instrument.isFutureSymbol() && ChartTypeModel == com.TalnoNor.Trading.commons.options.ChartTypeModel.Delta)
                             {
                                 // A future's delta is its amount, so futures contribute only to
                                 // the Delta chart.
@@ -440,15 +440,15 @@ namespace App.Pricing
 
                     item_Profit_Loss.AddPoint(new PlotPoint(x, 0));
                     itemCalc.AddPoint(new PlotPoint(x, _srok[0]));
-                    if (optionsinfofields.adbl[0])
+                    if (optionsinfofields.Flags[0])
                         itemDelta.AddPoint(new PlotPoint(x, _srok[1]));
-                    if (optionsinfofields.adbl[1])
+                    if (optionsinfofields.Flags[1])
                         itemGamma.AddPoint(new PlotPoint(x, _srok[2]));
-                    if (optionsinfofields.adbl[2])
+                    if (optionsinfofields.Flags[2])
                         itemVega.AddPoint(new PlotPoint(x, _srok[3]));
-                    if (optionsinfofields.adbl[3])
+                    if (optionsinfofields.Flags[3])
                         itemTheta.AddPoint(new PlotPoint(x, _srok[4]));
-                    if (optionsinfofields.adbl[4])
+                    if (optionsinfofields.Flags[4])
                         itemRho.AddPoint(new PlotPoint(x, _srok[5]));
 
 
@@ -476,12 +476,12 @@ namespace App.Pricing
             {
 
 
-                OrderTypes.NumberFormatter opt = ResolveOptionSeries(forvardBaseInstrument, optInstrument);
+                global::Trading.Orders.CachedInstrument opt = ResolveOptionSeries(forvardBaseInstrument, optInstrument);
 
                 if (opt == null || forvardBaseInstrument == null)
                     return null;
 
-                var dates = opt.anel(forvardBaseInstrument);
+                var dates = opt.GetExpDates(forvardBaseInstrument);
                 double basePrice1 = GetUnderlierPrice(forvardBaseInstrument);
 
                 basePrice = basePrice1;
@@ -509,7 +509,7 @@ namespace App.Pricing
         {
             double opL = -1;
 
-            var data = optInstrument.DataCache.axki as TradeHistory.QuoteCache;
+            var data = optInstrument.DataCache.QuoteController as TradeHistory.QuoteCache;
 
             com.TalnoNor.Trading.message.Quote3Message msg = data.GetLastTrade(tradableId, routeId);
 
@@ -526,11 +526,11 @@ namespace App.Pricing
         /// <summary>
         /// Получить переданный инструмент база для расчета улыбки.
         /// </summary>
-        public static OrderTypes.NumberFormatter ResolveOptionSeries(IInstrument forward, IInstrument option)
+        public static global::Trading.Orders.CachedInstrument ResolveOptionSeries(IInstrument forward, IInstrument option)
         {
             // The session mode decides whether strikes and quotes come from the forward or from
             // the option instrument.
-            return (com.TalnoNor.Trading.util.Utils.CurrentSession == Charting.InstrumentMode.Forward ? forward : option) as OrderTypes.NumberFormatter;
+            return (com.TalnoNor.Trading.util.Utils.CurrentSession == global::Charting.InstrumentMode.Forward ? forward : option) as global::Trading.Orders.CachedInstrument;
         }
 
         /// <summary>
@@ -545,9 +545,9 @@ namespace App.Pricing
 
 
             // TotalDays is truncated and then 1 is added. Example: 2.4 days left gives 3.
-            int daysToExpire = (int)(expDate.anhl - com.TalnoNor.Trading.util.Utils.ServerTime).TotalDays + 1;
+            int daysToExpire = (int)(expDate.Date - com.TalnoNor.Trading.util.Utils.ServerTime).TotalDays + 1;
 
-            OrderTypes.NumberFormatter opt = ResolveOptionSeries(forward, option);
+            global::Trading.Orders.CachedInstrument opt = ResolveOptionSeries(forward, option);
 
             var strikes = opt.GetAllStrikePricesSettings(expDate).OrderBy(s => s.StrikePrice);
 
@@ -605,7 +605,7 @@ namespace App.Pricing
                         // In Combined mode, strikes above the ATM band use calls and strikes below
                         // it use puts. Strikes inside the band average the call and put volatility
                         // when both exist.
-                        if (s.StrikePrice > maxAtmStrike)
+                        if ((decimal)s.StrikePrice > maxAtmStrike)
                         {
                             _calcResult = GetStrikeVolatility(opt, forward, expDate, s, IV_CalculateStyle, true, daysToExpire, basePrice, model, int_Rate);
 
@@ -614,7 +614,7 @@ namespace App.Pricing
                                 _data = 100 * CalculateDelta(true, 0, basePrice, (double)s.StrikePrice, daysToExpire, _calcResult.Value, int_Rate);
                             }
                         }
-                        else if (s.StrikePrice < minAtmStrike)
+                        else if ((decimal)s.StrikePrice < minAtmStrike)
                         {
                             _calcResult = GetStrikeVolatility(opt, forward, expDate, s, IV_CalculateStyle, false, daysToExpire, basePrice, model, int_Rate);
 
@@ -768,10 +768,10 @@ namespace App.Pricing
         /// <summary>
         /// Расчет точки маркера
         /// </summary>
-        private static double? GetStrikeVolatility(OrderTypes.NumberFormatter instr, IInstrument forward, OrderTypes.ExpiryDate expDate, com.TalnoNor.Trading.cache.StrikePriceSettings strikeSettings, OrderTypes.TimeFrame IV_CalculateStyle, bool isCall, int daysToExpire, double basePrice, OptionPricingModel model, double int_Rate)
+        private static double? GetStrikeVolatility(global::Trading.Orders.CachedInstrument instr, IInstrument forward, OrderTypes.ExpiryDate expDate, com.TalnoNor.Trading.cache.StrikePriceSettings strikeSettings, OrderTypes.TimeFrame IV_CalculateStyle, bool isCall, int daysToExpire, double basePrice, OptionPricingModel model, double int_Rate)
         {
             // A missing quote gives a price of 0 and no point.
-            double iV = GetOptionQuotePrice(instr, forward, expDate.anhl, strikeSettings, IV_CalculateStyle, isCall);
+            double iV = GetOptionQuotePrice(instr, forward, expDate.Date, strikeSettings, IV_CalculateStyle, isCall);
 
             if (iV == 0)
                 return null;
@@ -809,7 +809,7 @@ namespace App.Pricing
         {
             double iV = 0;
 
-            var data = optInstrument.DataCache.axki as TradeHistory.QuoteCache;
+            var data = optInstrument.DataCache.QuoteController as TradeHistory.QuoteCache;
 
             com.TalnoNor.Trading.message.QuoteMessage quote = null;
             // The quote is looked up on the trading route first and then on the quote route. The
@@ -885,21 +885,21 @@ namespace App.Pricing
             modelSettings.UpdateUnderlierPrice();
 
             // Strikes are de-duplicated and sorted ascending, so the curve is drawn left to right.
-            var arr = (com.TalnoNor.Trading.util.Utils.CurrentSession == Charting.InstrumentMode.Forward ? modelSettings.Underlier : modelSettings.OptionSeries).GetAllStrikePrices(modelSettings.Expiry).Distinct().ToList();
+            var arr = (com.TalnoNor.Trading.util.Utils.CurrentSession == global::Charting.InstrumentMode.Forward ? modelSettings.Underlier : modelSettings.OptionSeries).GetAllStrikePrices(modelSettings.Expiry).Distinct().ToList();
             arr.Sort();
 
             double s = (double)modelSettings.underlierPrice;
 
-            double bid = modelSettings.adip;
-            double mid = modelSettings.adiv;
+            double bid = modelSettings.AtmVolatility;
+            double mid = modelSettings.TimeToExpiry;
 
-            double x1 = (double)modelSettings.adis;
-            double high = modelSettings.adio;
+            double x1 = (double)modelSettings.DeltaPutStrike;
+            double high = modelSettings.AtmStrike;
 
-            double x2 = (double)modelSettings.adiq;
-            double low = modelSettings.adit;
+            double x2 = (double)modelSettings.DeltaCallStrike;
+            double low = modelSettings.DeltaPutVolatility;
 
-            double ask = modelSettings.adir;
+            double ask = modelSettings.DeltaCallVolatility;
 
             foreach (decimal p in arr)
             {

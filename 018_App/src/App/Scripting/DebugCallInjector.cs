@@ -7,6 +7,7 @@ using Visuals;
 
 namespace App.Scripting
 {
+    using Runtime = global::Runtime;
     /// <summary>
     /// Collects statements and declarations while visiting a script's syntax tree, then rewrites
     /// them in ApplyDebugInstrumentation. Visiting must finish first, because that method only

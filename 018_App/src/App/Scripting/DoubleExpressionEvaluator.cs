@@ -10,6 +10,7 @@ using ScriptHosting;
 
 namespace App.Scripting
 {
+    using Runtime = global::Runtime;
     /// <summary>
     /// Evaluates a debugger expression: it wraps the text in a generated function, compiles the
     /// attached module, loads the result and invokes Evaluate. The lock serialises calls because

@@ -11,6 +11,7 @@ using ScriptHosting;
 
 namespace App.Scripting
 {
+    using Runtime = global::Runtime;
     #region Evaluator
     /// <summary>
     /// The Evaluator class creates a dynamically compiled expression within the

@@ -10,6 +10,7 @@ using Runtime.Shared;
 
 namespace App.Scripting
 {
+    using Runtime = global::Runtime;
     public class ExpressionEvaluator : ExpressionEvaluatorBase
     {
         #region Implementation

@@ -7,6 +7,7 @@ using ScriptHosting;
 
 namespace App.Scripting
 {
+    using Runtime = global::Runtime;
     /// <summary>
     /// Base class for expression evaluators. It acts as the editor document and the module
     /// description for a hidden generated module, and keeps the last compile and runtime errors.

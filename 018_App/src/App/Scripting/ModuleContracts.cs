@@ -2,6 +2,7 @@ using System;
 
 namespace App.Scripting
 {
+	using Runtime = global::Runtime;
 	public delegate void ProgressEventHandler(object sender, SolutionEventArgs pea);
 	public delegate void MessageEventHandler(object sender, SolutionResultEventArgs pea);
 	public delegate void NotifyEventHandler(object sender, ModuleEventArgs pea);

@@ -8,6 +8,7 @@ using System.Linq;
 
 namespace App.Scripting
 {
+    using Runtime = global::Runtime;
     /// <summary>
     /// Collects statement nodes during a visit, then InstrumentStatements rewrites the tree with
     /// timing calls. Visit the tree first; calling InstrumentStatements on a fresh instance changes

@@ -18,7 +18,8 @@ using Visuals;
 
 namespace App.Scripting
 {
-    using ICSharpScript = Runtime.Script.ICSharpScript;
+    using Runtime = global::Runtime;
+    using ICSharpScript = global::Runtime.Script.ICSharpScript;
 
     /// <summary>
     /// Script module for a single C# source file. It compiles the file into a library under the

@@ -4,7 +4,7 @@ namespace App.Scripting
 	using Bytecode;
 	using Descriptors;
 	using LanguageConfig;
-	using Runtime.Shared;
+	using global::Runtime.Shared;
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;

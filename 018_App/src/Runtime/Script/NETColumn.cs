@@ -52,11 +52,11 @@ namespace Runtime.Script
     public double? MinDate { get; set; } = null;
 
     /// <summary>
-    /// For future selectors the range runs from construction time to DateTime.MaxValue, both held
+    /// For a portable (future) date the range runs from construction time to DateTime.MaxValue, both held
     /// as tick counts in a double.
     /// </summary>
-    public DateTimeItemAttribute(bool isFutureDateSelector) {
-      if (isFutureDateSelector) {
+    public DateTimeItemAttribute(bool isPortable) {
+      if (isPortable) {
         double t_maxDate = DateTime.MaxValue.Ticks;
         MaxDate = t_maxDate;
 

@@ -15,32 +15,32 @@ namespace Runtime.Script
 
         public double? Increment { get; set; }
 
-        public SimpleNumericAttribute(double minimum, double maximum)
+        public SimpleNumericAttribute(double min, double max)
         {
-            Minimum = minimum;
-            Maximum = maximum;
+            Minimum = min;
+            Maximum = max;
         }
 
         /// <summary>
-        /// The increment follows from precision: a precision of 2 gives a step of 0.01.
+        /// The increment follows from the decimals: 2 decimals give gives a step of 0.01.
         /// </summary>
-        public SimpleNumericAttribute(int precision)
+        public SimpleNumericAttribute(int decimals)
         {
-            DecimalPlaces = precision;
-            Increment = Math.Pow(10.0, -precision);
+            DecimalPlaces = decimals;
+            Increment = Math.Pow(10.0, -decimals);
         }
 
-        public SimpleNumericAttribute(int precision, double increment)
+        public SimpleNumericAttribute(int decimals, double increment)
         {
-            DecimalPlaces = precision;
+            DecimalPlaces = decimals;
             Increment = increment;
         }
 
-        public SimpleNumericAttribute(double minimum, double maximum, int precision, double increment)
+        public SimpleNumericAttribute(double min, double max, int decimals, double increment)
         {
-            Minimum = minimum;
-            Maximum = maximum;
-            DecimalPlaces = precision;
+            Minimum = min;
+            Maximum = max;
+            DecimalPlaces = decimals;
             Increment = increment;
         }
     }

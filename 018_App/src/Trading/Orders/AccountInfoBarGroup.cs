@@ -58,10 +58,10 @@ namespace Trading.Orders
 				var properties = base.Properties;
 
 				// Null Accounts serialise as the JSON text null, which deserialises back to null.
-				var propertyCurrencies = new OrderProperty("InfoBarSettings.AccountSettings.Accounts", JsonConvert.SerializeObject(Accounts), 3, "property.hidden");
+				var propertyCurrencies = new DynProperty("InfoBarSettings.AccountSettings.Accounts", JsonConvert.SerializeObject(Accounts), 3, "property.hidden");
 				properties.Add(propertyCurrencies);
 
-				var propertyAssets = new OrderProperty("InfoBarSettings.AccountSettings.Asset", Asset, 3, "property.hidden");
+				var propertyAssets = new DynProperty("InfoBarSettings.AccountSettings.Asset", Asset, 3, "property.hidden");
 				properties.Add(propertyAssets);
 
 				var accountsInCurrentOrder = new List<string>();
@@ -69,12 +69,12 @@ namespace Trading.Orders
 				foreach (var item in Items.OfType<AccountInfoBarItem>())
 				{
 					accountsInCurrentOrder.Add(item.HeaderKey);
-					var infoBarSettingsProperty = new OrderProperty($"InfoBarSettings.AccountItem.{item.HeaderKey}.SortIndex", item.SortIndex, 0, "property.hidden");
+					var infoBarSettingsProperty = new DynProperty($"InfoBarSettings.AccountItem.{item.HeaderKey}.SortIndex", item.SortIndex, 0, "property.hidden");
 					properties.Add(infoBarSettingsProperty);
 				}
 
 				// Header keys are saved in list order; restore rebuilds items in this same order.
-				var propertyAccountItems = new OrderProperty("InfoBarSettings.AccountSettings.SelectedIndexes", MessageSerializer.ufd(accountsInCurrentOrder), 3, "property.hidden");
+				var propertyAccountItems = new DynProperty("InfoBarSettings.AccountSettings.SelectedIndexes", Newtonsoft.Json.JsonConvert.SerializeObject(accountsInCurrentOrder), 3, "property.hidden");
 				properties.Add(propertyAccountItems);
 
 				return properties;
@@ -85,24 +85,24 @@ namespace Trading.Orders
 		{
 			base.callBack(properties);
 
-			var propertyAssets = OrderProperty.aahe(properties, "InfoBarSettings.AccountSettings.Asset");
+			var propertyAssets = DynProperty.FindProperty(properties, "InfoBarSettings.AccountSettings.Asset");
 			if (propertyAssets != null)
 			{
-				Asset = propertyAssets.ayng?.ToString();
+				Asset = propertyAssets.Value?.ToString();
 			}
 
-			var propertyAccounts = OrderProperty.aahe(properties, "InfoBarSettings.AccountSettings.Accounts");
-			var accountsString = propertyAccounts?.ayng?.ToString();
+			var propertyAccounts = DynProperty.FindProperty(properties, "InfoBarSettings.AccountSettings.Accounts");
+			var accountsString = propertyAccounts?.Value?.ToString();
 			if (accountsString != null)
 			{
 				Accounts = JsonConvert.DeserializeObject<List<string>>(accountsString);
 			}
 
-			var propertyAccountItems = OrderProperty.aahe(properties, "InfoBarSettings.AccountSettings.SelectedIndexes");
+			var propertyAccountItems = DynProperty.FindProperty(properties, "InfoBarSettings.AccountSettings.SelectedIndexes");
 			if (propertyAccountItems != null)
 			{
 				// Throws if the saved value is null.
-				var headerKeys = MessageSerializer.ufe<List<string>>(propertyAccountItems.ayng.ToString());
+				var headerKeys = Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(propertyAccountItems.Value.ToString());
 				if (headerKeys != null)
 				{
 					// Existing items are dropped only once a saved key list is read.
@@ -111,10 +111,10 @@ namespace Trading.Orders
 					
 					foreach (var headerKey in headerKeys)
 					{
-						var savedInfoBarSettingsProperty = OrderProperty.aahe(properties, "InfoBarSettings.AccountItem." + headerKey.ToString() + ".SortIndex");
+						var savedInfoBarSettingsProperty = DynProperty.FindProperty(properties, "InfoBarSettings.AccountItem." + headerKey.ToString() + ".SortIndex");
 						// The counter advances only for items with no saved SortIndex, so fallback
 						// values start at 0 and may duplicate saved ones.
-						Items.Add(new AccountInfoBarItem(savedInfoBarSettingsProperty != null ? (int)savedInfoBarSettingsProperty.ayng : index++, headerKey));
+						Items.Add(new AccountInfoBarItem(savedInfoBarSettingsProperty != null ? (int)savedInfoBarSettingsProperty.Value : index++, headerKey));
 					}
 				}
 			}

@@ -67,7 +67,7 @@ namespace Trading.Orders
 				// entirely for a null or empty id.
 				if (this.tradableAsset == null && !string.IsNullOrEmpty(this.tradableId))
 				{
-					this.tradableAsset = this.multiDataCache?.DCache?.vcb(this.tradableId);
+					this.tradableAsset = this.multiDataCache?.DCache?.FindAssetByName(this.tradableId);
 				}
 				return this.tradableAsset;
 			}
@@ -140,7 +140,7 @@ namespace Trading.Orders
 				{
 				}
 			}
-			this.refreshThread = TaskRunner.wpv(this.RefreshWorker);
+			this.refreshThread = TradeHistory.ThreadRunner.StartBackground(this.RefreshWorker);
 		}
 
 		private void RefreshWorker(object param)

@@ -249,7 +249,7 @@ namespace Trading.Orders
             return GetMinOrderLots(symbol, TradeHistory.TradeApplication.Instance.Session.CurrentAccount, productType);
         }
 
-        internal static decimal GetLotStep(Account account, GAIB instrument, ProductType productType)
+        public static decimal GetLotStep(Account account, GAIB instrument, ProductType productType)
         {
             decimal? lotStep = RiskPlan.GetLotStep(account, instrument, productType);
             // A risk plan step of -1 means no value, and the instrument's own LotStep is used.

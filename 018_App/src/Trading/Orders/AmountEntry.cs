@@ -42,7 +42,7 @@ namespace Trading.Orders
         {
             // UnitKind is cast to PlanCaching.ProviderType before formatting, so its values must
             // match that enum's members.
-            get => string.Format("{0} {1}", Amount, Core.Enums.EnumDescriptionExtensions.GetDescription((PlanCaching.ProviderType)UnitKind));
+            get => string.Format("{0} {1}", Amount, global::Core.Enums.EnumDescriptionExtensions.GetDescription((PlanCaching.ProviderType)UnitKind));
         }
 
         public override bool Equals(object obj)

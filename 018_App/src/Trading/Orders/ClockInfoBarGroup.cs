@@ -42,11 +42,11 @@ namespace Trading.Orders
 				ClockZones = new List<TimeZoneInfo>(TimeZoneInfo.GetSystemTimeZones());
 				// Sorted once here, so item SortIndex values in the selecting constructor follow
 				// this comparer's order.
-				ClockZones.Sort(new TimeZoneComparer());
+				ClockZones.Sort(new Charting.TimeZoneComparer());
 			}
 			catch (Exception e)
 			{
-				Utils.abmf("ClockInfoBarGroupSettings", "static", LogEntryType.Error);
+				Utils.Log("ClockInfoBarGroupSettings", "static", OrderTypes.QuoteField2.Error);
 				Utils.abmf(e);
 			}
 		}
@@ -71,7 +71,7 @@ namespace Trading.Orders
 			}
 			catch (Exception e)
 			{
-				Utils.abmf("ClockInfoBarGroupSettings", "ctor", LogEntryType.Error);
+				Utils.Log("ClockInfoBarGroupSettings", "ctor", OrderTypes.QuoteField2.Error);
 				Utils.abmf(e);
 			}
 		}
@@ -105,8 +105,8 @@ namespace Trading.Orders
 				foreach (var offerTimeZone in Items.OfType<ClockInfoBarItem>())
 				{
 					// Keys include the zone Id, so restoring matches items by Id, not by position.
-					properties.Add(new OrderProperty($"InfoBarSettings.ClockItem.{offerTimeZone.TimeZone.Id}.SortIndex", offerTimeZone.SortIndex, 0, "property.hidden"));
-					properties.Add(new OrderProperty($"InfoBarSettings.ClockItem.{offerTimeZone.TimeZone.Id}.Selected", offerTimeZone.Selected, 4, "property.hidden"));
+					properties.Add(new DynProperty($"InfoBarSettings.ClockItem.{offerTimeZone.TimeZone.Id}.SortIndex", offerTimeZone.SortIndex, 0, "property.hidden"));
+					properties.Add(new DynProperty($"InfoBarSettings.ClockItem.{offerTimeZone.TimeZone.Id}.Selected", offerTimeZone.Selected, 4, "property.hidden"));
 				}
 				
 				return properties;
@@ -121,15 +121,15 @@ namespace Trading.Orders
 			// are ignored.
 			foreach (var offerTimeZone in Items.OfType<ClockInfoBarItem>())
 			{
-				var infoBarSettingsPropertySortIndex = OrderProperty.aahe(properties, $"InfoBarSettings.ClockItem.{offerTimeZone.TimeZone.Id}.SortIndex");
+				var infoBarSettingsPropertySortIndex = DynProperty.FindProperty(properties, $"InfoBarSettings.ClockItem.{offerTimeZone.TimeZone.Id}.SortIndex");
 				if(infoBarSettingsPropertySortIndex != null)
 				{
-					offerTimeZone.SortIndex = (int)infoBarSettingsPropertySortIndex.ayng;
+					offerTimeZone.SortIndex = (int)infoBarSettingsPropertySortIndex.Value;
 				}
-				var infoBarSettingsPropertySelected = OrderProperty.aahe(properties, $"InfoBarSettings.ClockItem.{offerTimeZone.TimeZone.Id}.Selected");
+				var infoBarSettingsPropertySelected = DynProperty.FindProperty(properties, $"InfoBarSettings.ClockItem.{offerTimeZone.TimeZone.Id}.Selected");
 				if (infoBarSettingsPropertySelected != null)
 				{
-					offerTimeZone.Selected = (bool)infoBarSettingsPropertySelected.ayng;
+					offerTimeZone.Selected = (bool)infoBarSettingsPropertySelected.Value;
 				}
 			}
 		}

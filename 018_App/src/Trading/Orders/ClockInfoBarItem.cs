@@ -85,8 +85,8 @@ namespace Trading.Orders
 			{
 				if(TimeZone != null)
 				{
-					TimeZoneName = Utils.abny(timeZone, null);
-					LocalTime = TimeZoneInfo.ConvertTime(Utils.ayqh, TimeZone);
+					TimeZoneName = timeZone.StandardName;
+					LocalTime = TimeZoneInfo.ConvertTime(Utils.ServerTime, TimeZone);
 					// Uses the base offset, so daylight-saving shifts are not shown.
 					var offset = TimeZone.BaseUtcOffset;
 					// Sign comes from Hours; for -3:30 the Minutes part is -30, so it prints
@@ -97,7 +97,7 @@ namespace Trading.Orders
 			catch(Exception e)
 			{
 				// Errors are logged and the previous display values stay.
-				Utils.abmf(string.Format("ClockInfoBarItemData::Update::DateTimeNow {0}::TimeZone {1}::{2}", Utils.ayqh, TimeZone, e.Message));
+				Utils.abmf(string.Format("ClockInfoBarItemData::Update::DateTimeNow {0}::TimeZone {1}::{2}", Utils.ServerTime, TimeZone, e.Message));
 			}
 		}
 	}

@@ -2,15 +2,15 @@ using System.Collections.Generic;
 
 namespace Trading.Orders
 {
-    internal class GroupIdComparer : IComparer<ap.CacheGroup>
+    internal class GroupIdComparer : IComparer<App.Alerts.GroupMessage>
     {
         /// <summary>
-        /// Orders groups by the id in bajw. The long difference is cast to int, so ids more than
+        /// Orders groups by GroupId. The long difference is cast to int, so ids more than
         /// int.MaxValue apart can wrap and sort the wrong way.
         /// </summary>
-        public int Compare(ap.CacheGroup x, ap.CacheGroup y)
+        public int Compare(App.Alerts.GroupMessage x, App.Alerts.GroupMessage y)
         {
-            return (int)((long)x.bajw - (long)y.bajw);
+            return (int)(x.GroupId - y.GroupId);
         }
     }
 }

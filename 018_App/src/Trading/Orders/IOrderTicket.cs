@@ -1,4 +1,4 @@
-using ap;
+
 using com.TalnoNor.Trading.cache;
 
 namespace Trading.Orders
@@ -9,7 +9,7 @@ namespace Trading.Orders
     /// </summary>
     public interface IOrderTicket
     {
-        OpenPosition Position { get; }
+        OrderTypes.Position2 Position { get; }
 
         IInstrument RealInstrument { get; }
 

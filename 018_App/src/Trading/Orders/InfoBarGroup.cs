@@ -1,3 +1,4 @@
+using IInfoBarSource = Charting.ActionBase;
 using System;
 using System.Collections.Generic;
 using System.Collections;
@@ -108,10 +109,10 @@ namespace Trading.Orders
 				var properties = new ArrayList();
 
 				// Keys use the group type name, so each group type keeps one saved slot.
-				var propertyIndex = new OrderProperty($"InfoBarSettings.{Type.ToString()}.SortIndex", SortIndex, 0, "property.hidden");
+				var propertyIndex = new DynProperty($"InfoBarSettings.{Type.ToString()}.SortIndex", SortIndex, 0, "property.hidden");
 				properties.Add(propertyIndex);
 				
-				var propertyCollapsed = new OrderProperty($"InfoBarSettings.{Type.ToString()}.NodeCollapsed", NodeCollapsed, 4, "property.hidden");
+				var propertyCollapsed = new DynProperty($"InfoBarSettings.{Type.ToString()}.NodeCollapsed", NodeCollapsed, 4, "property.hidden");
 				properties.Add(propertyCollapsed);
 
 				return properties;
@@ -120,17 +121,17 @@ namespace Trading.Orders
 
 		public virtual void callBack(ArrayList properties)
 		{
-			var propertySortIndex = OrderProperty.aahe(properties, $"InfoBarSettings.{Type.ToString()}.SortIndex");
+			var propertySortIndex = DynProperty.FindProperty(properties, $"InfoBarSettings.{Type.ToString()}.SortIndex");
 			// Values of another type are ignored and the current state is kept.
-			if (propertySortIndex != null && propertySortIndex.ayng is int)
+			if (propertySortIndex != null && propertySortIndex.Value is int)
 			{
-				SortIndex = (int) propertySortIndex.ayng;
+				SortIndex = (int) propertySortIndex.Value;
 			}
 
-			var propertyCollapsed = OrderProperty.aahe(properties, $"InfoBarSettings.{Type.ToString()}.NodeCollapsed");
-			if (propertyCollapsed != null && propertyCollapsed.ayng is bool)
+			var propertyCollapsed = DynProperty.FindProperty(properties, $"InfoBarSettings.{Type.ToString()}.NodeCollapsed");
+			if (propertyCollapsed != null && propertyCollapsed.Value is bool)
 			{
-				NodeCollapsed = (bool) propertyCollapsed.ayng;
+				NodeCollapsed = (bool) propertyCollapsed.Value;
 			}
 		}
 	}

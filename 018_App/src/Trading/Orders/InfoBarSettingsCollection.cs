@@ -1,3 +1,4 @@
+using IInfoBarSource = Charting.ActionBase;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
@@ -107,7 +108,7 @@ namespace Trading.Orders
 
                 // TapeRolling goes first under the hidden category and is followed by each group's
                 // properties. callBack reads them back by name, so their order is not significant.
-                var p = new OrderProperty("InfoBarSettings.TapeRolling", this.TapeRolling, 4, "property.hidden");
+                var p = new DynProperty("InfoBarSettings.TapeRolling", this.TapeRolling, 4, "property.hidden");
                 props.Add(p);
 
                 foreach (var s in this.Items)
@@ -122,12 +123,12 @@ namespace Trading.Orders
 
         public void callBack(ArrayList properties)
         {
-            var p = OrderProperty.aahe(properties, "InfoBarSettings.TapeRolling");
+            var p = DynProperty.FindProperty(properties, "InfoBarSettings.TapeRolling");
             if (p != null)
             {
                 // The cast assumes a boxed bool, which is what Properties writes. Any other type
                 // throws.
-                this.TapeRolling = (bool)p.ayng;
+                this.TapeRolling = (bool)p.Value;
             }
 
             foreach (var s in this.Items)

@@ -1,7 +1,7 @@
 namespace Trading.Orders {
-    public class PortfolioInstrument : SyntheticBasket, GAIB, ap.IQuoteListener, ap.IQuoteSubscriber, IDataCacheOwner, System.IDisposable, ap.IInstrumentSource {
+    public class PortfolioInstrument : SyntheticBasket, GAIB, App.Alerts.IQuoteListener, IQuoteSubscriber, IDataCacheOwner, System.IDisposable {
         public bool SkipSymbolRegistration;
-        private readonly MultiInstrumentSession session;
+        private readonly OrderTypes.CombinedSession session;
         /// <summary>
         /// This matches the fixed route id the portfolio stamps on everything it publishes.
         /// </summary>
@@ -32,7 +32,7 @@ namespace Trading.Orders {
         /// These are the leg events mirrored into the portfolio; the subscribe and unsubscribe
         /// loops run over exactly this list.
         /// </summary>
-        private System.Collections.Generic.List<hv.InstrumentEvent> subscriptionFlags = new System.Collections.Generic.List<hv.InstrumentEvent>(){hv.InstrumentEvent.Level1, hv.InstrumentEvent.Level2, hv.InstrumentEvent.Trades, hv.InstrumentEvent.DayBar};
+        private System.Collections.Generic.List<InstrumentEvent> subscriptionFlags = new System.Collections.Generic.List<InstrumentEvent>(){InstrumentEvent.Quote1, InstrumentEvent.Level2, InstrumentEvent.Trades, InstrumentEvent.DayBar};
         /// <summary>
         /// These are the bar types the portfolio builds, and the only chart defaults it accepts.
         /// </summary>
@@ -96,15 +96,15 @@ namespace Trading.Orders {
         private string issuer;
         private string bondType;
         private string bondSubType;
-        private System.Nullable<fn.FractionalSetting> fractionalTypes;
-        private ef.OptionStrikesData optionExpDateStrikesData;
+        private System.Nullable<global::Trading.Fractions.FractionalSetting> fractionalTypes;
+        private OptionStrikesData optionExpDateStrikesData;
         private com.TalnoNor.Trading.cache.QuotingType quotingType;
         private System.Collections.Generic.List<com.TalnoNor.Trading.cache.VariableTick> variableTickList;
         private System.Nullable<com.TalnoNor.Trading.cache.ExerciseStyleOption> exerciseStyle;
         private OptionStyleKind optionTradingStyle;
         private string description;
         private string exchangeSessionName;
-        private av.VolumeHistoryKind volumeHistoryMode;
+        private VolumeHistoryKind volumeHistoryMode;
         private int tradeSessionStatusId;
         private FlagMessageBuilder smFlags = new FlagMessageBuilder();
         private string seriesDescription;
@@ -119,11 +119,11 @@ namespace Trading.Orders {
         private CrossRateMode crossRateForPositionsType;
         private System.DateTime couponDatePrevUtc;
         private System.DateTime couponDateNextUtc;
-        public PortfolioInstrument(hv.MultiDataCache multiCache, string name) : base(multiCache, name) {
-            level1Calculator = new com.TalnoNor.Trading.cache.PortfolioLevel1Calculator(this);
+        public PortfolioInstrument(MultiDataCache multiCache, string name) : base(multiCache, name) {
+            level1Calculator = new com.TalnoNor.Trading.cache.Level1Calculator(this);
             limits = new InstrumentLimits.OrderPriceLimits(this);
             instrumentDayInfoHolder = new InstrumentQuoteState3(this);
-            session = new MultiInstrumentSession(this);
+            session = new OrderTypes.CombinedSession(this);
             instruments = new System.Collections.Generic.List<GAIB>();
             shortName = name;
         }
@@ -135,6 +135,14 @@ namespace Trading.Orders {
             lastQuoteValue = null;
             Clear();
             Create();
+        }
+        /// <summary>Set when an update of the route-hiding mode made the instrument invisible.</summary>
+        public bool InvisibleByUpdateHideRouteMode { get; set; }
+        /// <summary>
+        /// A portfolio has no data source of its own: its quotes are combined from the legs'
+        /// quotes (newQuote), so a data-source quote is not used.
+        /// </summary>
+        public void NewDataSourceQuote(com.TalnoNor.Trading.message.QuoteMessage message) {
         }
         public string InstrumentId {
             get {
@@ -170,7 +178,7 @@ namespace Trading.Orders {
                 tradableId = value;
             }
         }
-        public hv.DataCache2 DataCache {
+        public TradeHistory.DataCache2 DataCache {
             get {
                 return MultiCache.DCache;
             }
@@ -331,7 +339,7 @@ namespace Trading.Orders {
         /// again.
         /// </summary>
         private void AddInstrument(LorbeVik.Cache.Instruments.InstrumentDescription instrDescr) {
-            GAIB a = multiCache.axnp.GetByDescription(instrDescr);
+            GAIB a = multiCache.PortfolioStore?.FindLoadedInstrument(instrDescr);
             if (a != null) {
                 instruments.Add(a);
                 a.Update += new System.EventHandler(OnInstrumentUpdated);
@@ -406,7 +414,7 @@ namespace Trading.Orders {
                             // When no leg resolved, the first instrument of the whole cache stands
                             // in. It only supplies currencies, group and data cache, so the empty
                             // portfolio still has defaults to report.
-                            System.Collections.Generic.List<GAIB> h = multiCache.axnp.getSortedInstruments(gi.InstrumentTypeFlags.All);
+                            System.Collections.Generic.List<GAIB> h = multiCache.PortfolioStore?.GetAllInstruments() ?? new System.Collections.Generic.List<GAIB>();
                             if (h.Count > 0) {
                                 firstInstrument = h[0];
                             }
@@ -422,7 +430,7 @@ namespace Trading.Orders {
                         // If nothing else exists, an empty placeholder instrument is created so
                         // that firstInstrument is not null when a data cache is present.
                         if (firstInstrument == null && FDataCache != null) {
-                            firstInstrument = new CachedInstrument(FDataCache.axlj, FDataCache, new com.TalnoNor.Trading.message.InstrumentMessage());
+                            firstInstrument = new CachedInstrument(FDataCache.QuoteController, FDataCache, new com.TalnoNor.Trading.message.InstrumentMessage());
                         }
                         bestPrecisionInstrument = firstInstrument;
                     }
@@ -431,7 +439,7 @@ namespace Trading.Orders {
                 // Registering with the symbol registry can be suppressed by callers that build the
                 // portfolio without listing it.
                 if (!SkipSymbolRegistration) {
-                    multiCache.axnr.NAsB(this);
+                    multiCache.PortfolioLookup?.Register(this);
                 }
                 OnSymbolsChanged();
                 // Publishing with a null message also rebuilds the day bars for the new
@@ -441,7 +449,7 @@ namespace Trading.Orders {
             }
             // This runs outside the try, so the instrument list is notified even when the rebuild
             // failed.
-            DataCache.Instruments.OnUpdateInstrument(this);
+            DataCache.Instruments.RaiseInstrumentUpdated(this);
         }
         /// <summary>
         /// Drops leg subscriptions for events the portfolio no longer needs, then adds those it now
@@ -457,19 +465,19 @@ namespace Trading.Orders {
         /// wants.
         /// </summary>
         private void UnsubscribeInstruments(bool unsubscribeAll) {
-            hv.MarketDataSource a = DataCache != null ? DataCache.axlj as hv.MarketDataSource : null;
+            TradeHistory.QuoteCache a = DataCache != null ? DataCache.QuoteController as TradeHistory.QuoteCache : null;
             if (a == null) {
                 return;
             }
-            foreach (hv.InstrumentEvent c in subscriptionFlags) {
+            foreach (InstrumentEvent c in subscriptionFlags) {
                 if (!unsubscribeAll) {
-                    if (a.wgz(InstrumentDescription, c)) {
+                    if (a.IsSubscribed(InstrumentDescription, c)) {
                         continue;
                     }
                 }
                 for (int d = 0; d < instruments.Count; d++) {
                     // A null leg passes a null description through the null-conditional.
-                    a.UnsubscribeListener(instruments[d]?.InstrumentDescription, this, c, 0);
+                    a.UnsubscribeListener(instruments[d]?.InstrumentDescription, this, c, SubscriptionMode.Default);
                 }
             }
         }
@@ -478,14 +486,14 @@ namespace Trading.Orders {
         /// portfolio nobody watches therefore pulls no leg data.
         /// </summary>
         private void SubscribeInstruments() {
-            hv.MarketDataSource a = DataCache != null ? DataCache.axlj as hv.MarketDataSource : null;
+            TradeHistory.QuoteCache a = DataCache != null ? DataCache.QuoteController as TradeHistory.QuoteCache : null;
             if (a == null) {
                 return;
             }
-            foreach (hv.InstrumentEvent c in subscriptionFlags) {
-                if (a.wgz(InstrumentDescription, c)) {
+            foreach (InstrumentEvent c in subscriptionFlags) {
+                if (a.IsSubscribed(InstrumentDescription, c)) {
                     for (int d = 0; d < instruments.Count; d++) {
-                        a.SubscribeListener(instruments[d]?.InstrumentDescription, this, c, 0, true);
+                        a.SubscribeListener(instruments[d]?.InstrumentDescription, this, c, SubscriptionMode.Default);
                     }
                 }
             }
@@ -729,20 +737,20 @@ namespace Trading.Orders {
         /// Listeners subscribe under the portfolio's own description, not the legs', so they
         /// receive the combined messages.
         /// </summary>
-        public void SubscribeListener(ap.IQuoteListener listener, hv.InstrumentEvent flag, hv.SubscriptionMode source = 0, bool removeOnWorkspaceChange = true) {
-            DataCache?.axlj?.SubscribeListener(InstrumentDescription, listener, flag, source, removeOnWorkspaceChange);
+        public void SubscribeListener(App.Alerts.IQuoteListener listener, InstrumentEvent flag, SubscriptionMode source = default(SubscriptionMode), bool removeOnWorkspaceChange = true) {
+            DataCache?.QuoteController?.SubscribeListener(InstrumentDescription, listener, flag, source);
         }
         /// <summary>
         /// The subscription mode passed in is not forwarded; 0 is always used.
         /// </summary>
-        public void UnsubscribeListener(ap.IQuoteListener listener, hv.InstrumentEvent flag, hv.SubscriptionMode source = 0) {
-            DataCache?.axlj?.UnsubscribeListener(InstrumentDescription, listener, flag, 0);
+        public void UnsubscribeListener(App.Alerts.IQuoteListener listener, InstrumentEvent flag, SubscriptionMode source = default(SubscriptionMode)) {
+            DataCache?.QuoteController?.UnsubscribeListener(InstrumentDescription, listener, flag, SubscriptionMode.Default);
         }
-        public void SubscribeQuoteRequestListener(ap.IQuoteListener listener) {
-            DataCache?.axlj?.SubscribeQuoteRequestListener(InstrumentDescription, listener);
+        public void SubscribeQuoteRequestListener(App.Alerts.IQuoteListener listener) {
+            DataCache?.QuoteController?.SubscribeListener(InstrumentDescription, listener, InstrumentEvent.Quote1);
         }
-        public void UnsubscribeQuoteRequestListener(ap.IQuoteListener listener) {
-            DataCache?.axlj?.UnsubscribeQuoteRequestListener(InstrumentDescription, listener);
+        public void UnsubscribeQuoteRequestListener(App.Alerts.IQuoteListener listener) {
+            DataCache?.QuoteController?.UnsubscribeListener(InstrumentDescription, listener, InstrumentEvent.Quote1);
         }
         /// <summary>
         /// The state comes from the legs. Empty gives FullyClosed. From the second leg on, a mode
@@ -919,7 +927,7 @@ namespace Trading.Orders {
         /// The price is snapped to the combined point size worked out in Create.
         /// </summary>
         public decimal RoundPriceToNearestPointSize(double price) {
-            return (decimal)com.TalnoNor.Trading.util.Utils.abmr(price, PointSize);
+            return com.TalnoNor.Trading.util.Utils.RoundToTick((decimal)price, (decimal)PointSize);
         }
         /// <summary>
         /// Example: basis 100.004 with point size 0.01 rounds to 100.00, and 3 ticks then add 0.03
@@ -933,10 +941,10 @@ namespace Trading.Orders {
         /// affect the result.
         /// </summary>
         public decimal CalculateOffset(double basisPrice, decimal numberOfTicks, bool ignoreFractionalTicks = false) {
-            return com.TalnoNor.Trading.util.Utils.abhg(this, System.Math.Abs(numberOfTicks), decimal.MinusOne);
+            return com.TalnoNor.Trading.util.Utils.TicksToAbsolute(this, System.Math.Abs(numberOfTicks), decimal.MinusOne);
         }
         public decimal CaclulateTicks(double basisPrice, decimal absoluteOffset, bool ignoreFractionalTicks = false) {
-            return com.TalnoNor.Trading.util.Utils.abhh(this, System.Math.Abs(absoluteOffset), decimal.MinusOne);
+            return com.TalnoNor.Trading.util.Utils.AbsoluteToTicks(this, System.Math.Abs(absoluteOffset), decimal.MinusOne);
         }
         /// <summary>
         /// The smallest leg pip size is used. With no legs the starting value of int.MaxValue is
@@ -1264,7 +1272,7 @@ namespace Trading.Orders {
         }
         public com.TalnoNor.Trading.cache.Session Session {
             get {
-                return session.SourceSession;
+                return session;
             }
         }
         public System.Collections.Generic.List<com.TalnoNor.Trading.cache.InstrDateSettings> InstrDateSettingsList {
@@ -1321,13 +1329,13 @@ namespace Trading.Orders {
                 swapType = value;
             }
         }
-        public System.Collections.Generic.List<BAMB> GetAllExpDates() {
+        public System.Collections.Generic.List<ExpirationSeriesInfo> GetAllExpDates() {
             if (firstInstrument == null) {
-                return new System.Collections.Generic.List<BAMB>();
+                return new System.Collections.Generic.List<ExpirationSeriesInfo>();
             }
             return firstInstrument.GetAllExpDates();
         }
-        public System.Collections.Generic.List<com.TalnoNor.Trading.cache.StrikePriceSettings> GetAllStrikePricesSettings(BAMB expDateSerieInfo) {
+        public System.Collections.Generic.List<com.TalnoNor.Trading.cache.StrikePriceSettings> GetAllStrikePricesSettings(ExpirationSeriesInfo expDateSerieInfo) {
             if (firstInstrument == null) {
                 return new System.Collections.Generic.List<com.TalnoNor.Trading.cache.StrikePriceSettings>();
             }
@@ -1473,7 +1481,7 @@ namespace Trading.Orders {
             }
             // FDataCache may be null when no leg resolved; the null-conditional then passes null
             // through to vpi.
-            multiCache.vpi(FDataCache?.axll, a);
+            multiCache.RouteMessage(FDataCache?.QuoteController?.VendorName, a);
         }
         private void PublishLevel2Quote(com.TalnoNor.Trading.message.QuoteMessage qm) {
             com.TalnoNor.Trading.message.Quote2Message a = qm as com.TalnoNor.Trading.message.Quote2Message;
@@ -1486,7 +1494,7 @@ namespace Trading.Orders {
             a.CopyMessageTo(b);
             b.TradableId = basketName;
             b.QuoteRouteId = -10;
-            multiCache.vpi(FDataCache?.axll, b);
+            multiCache.RouteMessage(FDataCache?.QuoteController?.VendorName, b);
         }
         /// <summary>
         /// Nullable arithmetic is lifted, so a null total or value makes the result null. That is
@@ -1555,7 +1563,7 @@ namespace Trading.Orders {
             }
             // Every bar type is published, including ones no leg contributed to.
             foreach (com.TalnoNor.Trading.message.InstrumentDayBarMessage u in a.Values) {
-                multiCache.vpi(FDataCache?.axll, u);
+                multiCache.RouteMessage(FDataCache?.QuoteController?.VendorName, u);
             }
         }
         private void PublishLastTrade(com.TalnoNor.Trading.message.QuoteMessage qm) {
@@ -1573,7 +1581,7 @@ namespace Trading.Orders {
             // When the Level 1 calculator has no last price it returns NaN, and then no trade
             // message is sent.
             if (!double.IsNaN(a.Price)) {
-                multiCache.vpi(FDataCache?.axll, a);
+                multiCache.RouteMessage(FDataCache?.QuoteController?.VendorName, a);
             }
         }
         /// <summary>
@@ -1739,7 +1747,7 @@ namespace Trading.Orders {
                 bondSubType = value;
             }
         }
-        public System.Nullable<fn.FractionalSetting> FractionalTypes {
+        public System.Nullable<global::Trading.Fractions.FractionalSetting> FractionalTypes {
             get {
                 return fractionalTypes;
             }
@@ -1811,7 +1819,7 @@ namespace Trading.Orders {
                 return allContractsLoaded;
             }
         }
-        public ef.OptionStrikesData OptionExpDateStrikesData {
+        public OptionStrikesData OptionExpDateStrikesData {
             get {
                 return optionExpDateStrikesData;
             }
@@ -1867,7 +1875,7 @@ namespace Trading.Orders {
                 seriesDescription = value;
             }
         }
-        public av.VolumeHistoryKind VolumeHistoryMode {
+        public VolumeHistoryKind VolumeHistoryMode {
             get {
                 return volumeHistoryMode;
             }

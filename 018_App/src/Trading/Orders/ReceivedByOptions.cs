@@ -30,7 +30,7 @@ namespace Trading.Orders
 				new Utils.ComboItem(GetChoiceText(MessengerType.CorporateAction), (int)MessengerType.CorporateAction),
 				new Utils.ComboItem(GetChoiceText(MessengerType.TT), (int)MessengerType.TT),
 				new Utils.ComboItem(GetChoiceText(MessengerType.CQG), (int)MessengerType.CQG),
-				new Utils.ComboItem(GetChoiceText(MessengerType.Fix), (int)MessengerType.Fix),
+				new Utils.ComboItem(GetChoiceText(MessengerType.Other), (int)MessengerType.Other),
 				new Utils.ComboItem(GetChoiceText(MessengerType.Realtick), (int)MessengerType.Realtick)
 			};
 		}

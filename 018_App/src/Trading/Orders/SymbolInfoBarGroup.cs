@@ -71,15 +71,15 @@ namespace Trading.Orders
 				// items exist.
 				if (symbols != null && symbols.Count > 0)
 				{
-					properties.Add(new OrderProperty(@"InfoBarSettings.SymbolSettings.AllSymbols", CachedInstrument.SerializeInstrumentList(symbols),
+					properties.Add(new DynProperty(@"InfoBarSettings.SymbolSettings.AllSymbols", CachedInstrument.SerializeInstrumentList(symbols),
 						3, "property.hidden"));
 				}
                 
 				var additionalParams = AdditionalParams;
 				if (additionalParams != null && additionalParams.Count > 0)
 				{
-					properties.Add(new OrderProperty(@"InfoBarSettings.SymbolSettings.AllAdditionalParams",
-						MessageSerializer.ufd(additionalParams), 3, "property.hidden"));
+					properties.Add(new DynProperty(@"InfoBarSettings.SymbolSettings.AllAdditionalParams",
+						Newtonsoft.Json.JsonConvert.SerializeObject(additionalParams), 3, "property.hidden"));
 				}
 
 				return properties;
@@ -90,21 +90,21 @@ namespace Trading.Orders
 		{
 			base.callBack(properties);
 
-			var derivativeInstrSettings = OrderProperty.aahe(properties, @"InfoBarSettings.SymbolSettings.AllSymbols");
+			var derivativeInstrSettings = DynProperty.FindProperty(properties, @"InfoBarSettings.SymbolSettings.AllSymbols");
 			if (derivativeInstrSettings != null)
 			{
-				var instrDescriptions = derivativeInstrSettings.ayng as string;
+				var instrDescriptions = derivativeInstrSettings.Value as string;
 				// Replaces all items, renumbering SortIndex from zero in saved order.
 				if (instrDescriptions != null)
 					SetInstruments(CachedInstrument.DeserializeInstrumentList(instrDescriptions));
 			}
 
-			var additionalParamsSettings = OrderProperty.aahe(properties, @"InfoBarSettings.SymbolSettings.AllAdditionalParams");
+			var additionalParamsSettings = DynProperty.FindProperty(properties, @"InfoBarSettings.SymbolSettings.AllAdditionalParams");
 			if (additionalParamsSettings != null)
 			{
-				var additionalParams = additionalParamsSettings.ayng as string;
+				var additionalParams = additionalParamsSettings.Value as string;
 				if (additionalParams != null)
-					SetAdditionalParams(MessageSerializer.ufc<List<int>>(additionalParams));
+					SetAdditionalParams(Newtonsoft.Json.JsonConvert.DeserializeObject<List<int>>(additionalParams));
 			}
 		}
 

@@ -24,7 +24,7 @@ namespace Trading.Orders
 		public override void Update()
 		{
 			// DisplayText becomes null if the instrument service finds no match.
-			DisplayText = hv.AppContext.axjs.ugo.InstrumentService.GetByDescription(Instrument)?.DisplayName; 
+			DisplayText = TradeHistory.TradeApplication.Instance?.TradeManager?.PortfolioStore?.FindLoadedInstrument(Instrument)?.DisplayName; 
 		}
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using com.TalnoNor.Trading.cache;
 using hv;
 using av;
+using FormulaMode = Charting3.DrawTool;
 
 namespace Trading.Orders
 {
@@ -29,7 +30,7 @@ namespace Trading.Orders
             {
                 // Falls back to the application-wide cache when none was supplied.
                 if (multiCache == null)
-                    multiCache = AppContext.Instance.MultiCache;
+                    multiCache = AppContext.Instance.MultiCache?.Manager;
                 return multiCache;
             }
         }
@@ -117,7 +118,7 @@ namespace Trading.Orders
         public bool TryAddInstrument(InstrumentDescription instrument, double weight)
         {
             
-            Instrument instr =  multiCache.Instruments.GetByDescription(instrument);
+            IInstrument instr = multiCache.DCache?.Instruments.GetInstrument(instrument);
             
             if (null == instr)
             {
@@ -128,7 +129,7 @@ namespace Trading.Orders
             // existing member cannot be resolved.
             foreach (InstrumentDescription symbol in Instruments)
             {
-                Instrument refInstr = multiCache.Instruments.GetByDescription(symbol);
+                IInstrument refInstr = multiCache.DCache?.Instruments.GetInstrument(symbol);
                 if (null == refInstr || instr.FieldType != refInstr.FieldType) {
                     return false;
                 }

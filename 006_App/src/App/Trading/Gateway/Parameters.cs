@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 using LorbeVik;
 using LorbeVik.Connection;
-using g;
-using __n375f72610720b910f56bcdd9;
+using ConnectionOptions = App.Messaging.VerificationSettings;
+using ConnectionResult = Connections.ConnectionResult;
+using SubscriptionEntry = TalnoNor.Messages.ClusterNodeGroup;
 
 namespace App.Trading.Gateway
 {
@@ -36,7 +37,7 @@ namespace App.Trading.Gateway
     /// account object, so Instruments and Account start non-null whether the login succeeded or
     /// failed.
     /// </summary>
-    class LoginResponse : ConnectionResult
+    partial class LoginResponse : ConnectionResult
     {
         public LoginResponse(bool connected)
             : base(connected)
@@ -56,11 +57,11 @@ namespace App.Trading.Gateway
         {
             get
             {
-                return isConnected;
+                return base.IsConnected;
             }
             set
             {
-                isConnected = value;
+                base.IsConnected = value;
             }
         }
 

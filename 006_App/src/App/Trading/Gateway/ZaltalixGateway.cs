@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
-using App.Trading.Handlers;
-using App.Trading.Protocol;
-using App.Trading.Transfers;
 using com.TalnoNor.Trading.commons.connection;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
@@ -21,6 +18,35 @@ using GatewaySession = App.Messaging.MessageProcessor;
 using MessageDecoder = App.Decoders.ClientContext;
 using RequestWrapper = App.Messaging.OrderMatcher;
 using GatewayRequest = TalnoNor.Messages.TradeMessageBase;
+using GatewayDatabaseResponse = TalnoNor.Messages.LoginSession;
+using GatewayPasswordChanged = TalnoNor.Messages.ClientVersion;
+using GatewayLogoutMessage = TalnoNor.Messages.SessionNotice;
+using VendorProcessorBase = Trading.History.HistoryProvider;
+using BinaryMessage = App.Messages2.PropertyMessage;
+using OrderType = OrderTypes.OrderTypeBase;
+using VendorMessageEnvelope = Connections.TradeMessage2;
+using PlaceOrderRequest = App.Messages.OrderRequestMessage;
+using OrderReport = Trading.Orders.QuickTableSet;
+using ReportParams = App.Messages.ReportDefinition;
+using HistoryParams = Charting3.HistoryRequest;
+using QuoteSubscription = App.Messages.SubscriptionList;
+using SubscriptionEntry = App.Messages.SubscribeItem;
+using SubscriptionItem = TalnoNor.Messages.TradableRequestFields;
+using SubscriptionRequest = TalnoNor.Messages.ContractTypeOrder;
+using QuoteReloadRequest = TalnoNor.Messages.ContractTypeRequest;
+using SubscribeResponseMessage = App.Messages2.MultiItemMessage;
+using SubscriptionAction = Connections.SubscriptionAction;
+using Switch = TalnoNor.Messages.Switch;
+using ServerInformation = Gateway.SessionInfo;
+using ConnectionStatusMessage = App.Alerts.OrderRequestMessage;
+using ConnectionErrorCode = App.Alerts.ConnectionErrorCode;
+using GatewayRejectMessage = TalnoNor.Messages.BusinessReject;
+using AssetDecodeMessage = App.Alerts.AssetTypeMessage;
+using QuoteField2 = OrderTypes.QuoteField2;
+using QuoteField = Trading.Orders.QuoteField;
+using Localizer = Localization.Localizer;
+using ConnectionDetails = Gateway.SessionInfo;
+using ConnectionHandler = Connections.ConnectionHandler;
 
 namespace App.Trading.Gateway
 {
@@ -68,7 +94,7 @@ namespace App.Trading.Gateway
         {
             get
             {
-                return this.session.ServerInfo;
+                return this.session.SessionHolder;
             }
         }
 
@@ -76,7 +102,7 @@ namespace App.Trading.Gateway
         {
             get
             {
-                return this.session.ConnectionInfo;
+                return this.session.SessionHolder;
             }
         }
 
@@ -106,7 +132,7 @@ namespace App.Trading.Gateway
 
         public List<HistoryItem> GetHistory(HistoryParams historyParams)
         {
-            return this.historyManager.GetHistory(historyParams);
+            return this.historyManager.LoadHistory(historyParams);
         }
 
         /// <summary>
@@ -116,7 +142,7 @@ namespace App.Trading.Gateway
         /// </summary>
         public void InitRules(com.TalnoNor.Trading.cache.Rules ruleSet)
         {
-            Hashtable ht = session.GetProperties();
+            Hashtable ht = session.GetSessionParameters();
 
             if (ht != null)
             {
@@ -156,105 +182,17 @@ namespace App.Trading.Gateway
         /// </summary>
         public void SendMessageToVendor(VendorMessageBase message)
         {
-            switch (message.GetMessageType())
-            {
-                case MessageType.AccountInfo:
-                    AccountInfoHandler.Send(this, (AccountInfoRequest) message);
-                    break;
-                case MessageType.OrdersRequest:
-                    ListRequestHandler.RequestOrders(this, (OrdersRequest) message);
-                    break;
-                case MessageType.PositionsRequest:
-                    ListRequestHandler.RequestPositions(this, (PositionsRequest) message);
-                    break;
-                case MessageType.TradesRequest:
-                    TradesHandler.Send(this, (TradesRequest) message);
-                    break;
-                case MessageType.AccountReport:
-                    AccountReportHandler.Send(this, (AccountReportRequest) message);
-                    break;
-                case MessageType.OrderAction:
-                    orderManager.ProcessOrderAction((OrderActionRequest) message);
-                    break;
-                case MessageType.Subscription:
-                    SubscriptionHandler.Send(this, ((SubscriptionEnvelope) message).GetSubscription());
-                    break;
-
-                case MessageType.HistoryRequest:
-                case MessageType.TickHistoryRequest:
-                    historyManager.Send(message);
-                    break;
-
-                case MessageType.NewsRequest:
-                    NewsHandler.Send(this, (NewsRequest) message);
-                    break;
-                case MessageType.ChangePassword:
-                    PasswordHandler.Send(this, (ChangePasswordRequest) message);
-                    break;
-                case MessageType.Heartbeat:
-                    heartbeat.Process((HeartbeatRequest) message);
-                    break;
-                case MessageType.InstrumentRequest:
-                    InstrumentRequestHandler.Send(this, (InstrumentRequest) message);
-                    break;
-                case MessageType.InstrumentListRequest:
-                    InstrumentListHandler.Send(this, (InstrumentListRequest) message);
-                    break;
-                case MessageType.AssetsRequest:
-                    AssetsHandler.Send(this, (AssetsRequest) message);
-                    break;
-                case MessageType.CashTransferRequest:
-                    CashTransferHandler.Send(this, (CashTransferRequest) message);
-                    break;
-                case MessageType.ServerTimeRequest:
-                    ServerTimeHandler.Send(this);
-                    break;
-                case MessageType.RiskSettingsRequest:
-                    RiskSettingsHandler.Send(this, (RiskSettingsRequest) message);
-                    break;
-                case MessageType.DeliveryListRequest:
-                    DeliveryListHandler.Send(this, (DeliveryListRequest) message);
-                    break;
-                case MessageType.LogoutRequest:
-                    LogoutHandler.Send(this);
-                    break;
-                case MessageType.DataRequest:
-                    DataRequestHandler.Send(this, (DataRequest) message, true);
-                    break;
-                case MessageType.PositionTransferRequest:
-                    PositionTransferHandler.Send(this, (PositionTransferRequest) message);
-                    break;
-                case MessageType.EarlyCloseRequest:
-                    EarlyCloseHandler.Send(this, (EarlyCloseRequest) message);
-                    break;
-                case MessageType.MarginCalculation:
-                    MarginHandler.Send(this, (MarginCalculationRequest) message);
-                    break;
-                case MessageType.PriceRequest:
-                    PriceHandler.Send(this, (PriceRequest) message);
-                    break;
-                case MessageType.UserCountRequest:
-                    UserCountHandler.Send(this);
-                    break;
-                case MessageType.SettlementRequest:
-                    SettlementHandler.Send(this, (SettlementRequest) message);
-                    break;
-                case MessageType.StatementRequest:
-                    StatementHandler.Send(this, (StatementRequest) message);
-                    break;
-                case MessageType.ReloadHistory:
-                    historyManager.ReloadHistory((VendorMessageEnvelope) message);
-                    break;
-                case MessageType.PropertiesRequest:
-                    ((PropertiesRequest) message).SetProperties(session.GetProperties());
-                    break;
-                default:
-                    break;
-            }
+            DispatchRequest(message);
         }
+
+        /// <summary>
+        /// The request handlers stand in ZaltalixGateway.Requests.cs.
+        /// </summary>
+        partial void DispatchRequest(VendorMessageBase message);
 
         public ConnectResult Connect(ConnectParams connectionsParameters)
         {
+            this.lastParameters = connectionsParameters;
             return this.session.Connect(connectionsParameters);
         }
 
@@ -276,8 +214,8 @@ namespace App.Trading.Gateway
         public override void Dispose()
         {
             if (this.session != null)
-                this.session.SessionChanged -= this.OnSessionChanged;
-            Disconnect(DisconnectReason.DisconnectReason_Intentional);
+                this.session.LogonCompleted -= this.OnSessionChanged;
+            Disconnect(DisconnectReason.ByUser);
             base.Dispose();
         }
 
@@ -351,9 +289,9 @@ namespace App.Trading.Gateway
         public bool SubscribeQuote(QuoteSubscription subscribeVendorMessage)
         {
             bool res = true;
-            for (int i = 0; i < subscribeVendorMessage.GetCount(); i++)
+            for (int i = 0; i < subscribeVendorMessage.Count; i++)
             {
-                var si = subscribeVendorMessage.GetItem(i);
+                var si = subscribeVendorMessage[i];
                 res = res | SubscribeQuoteSymbol(si, false);
             }
 
@@ -371,12 +309,12 @@ namespace App.Trading.Gateway
             {
                 var ioFsComposite = new SubscriptionRequest();
 
-                ioFsComposite.SetAction(SubscriptionAction.Subscribe);
+                ioFsComposite.SetContractType((Switch)(byte)SubscriptionAction.Subscribe);
                 var items = new Dictionary<int, SubscriptionItem>();
                 var lastInstrumentIsUnique = false;
 
-                var instr = si.GetInstrument();
-                var groupId = si.GetFlags();
+                var instr = si.Instrument;
+                var groupId = si.ServiceId;
 
                 var vendorInstrument = new SubscriptionItem();
 
@@ -388,8 +326,8 @@ namespace App.Trading.Gateway
                     // the item by the response's RequestID, so only a response whose RequestID is
                     // 0 reaches it.
                     int i_Key = 0;
-                    vendorInstrument.SetKey(i_Key);
-                    ioFsComposite.Items.Add(vendorInstrument);
+                    vendorInstrument.SetGroupId(i_Key);
+                    ioFsComposite.Fields.AddGroup(vendorInstrument);
                     items.Add(i_Key, vendorInstrument);
                     lastInstrumentIsUnique = true;
                 }
@@ -399,7 +337,7 @@ namespace App.Trading.Gateway
                     CallOnMsgSndRcv(MessageKind.Sent);
                     // The id is produced as a long and narrowed to int on the request. The wrapper
                     // keeps the full long value.
-                    long long_Request_Id = ioFsComposite.NextRequestId();
+                    long long_Request_Id = ioFsComposite.ReadRequestId();
                     ioFsComposite.SetRequestId((int) long_Request_Id);
 
                     RequestWrapper wrapper = new RequestWrapper();
@@ -411,26 +349,26 @@ namespace App.Trading.Gateway
                         orderCache.Unregister(wrapper);
                         SubscribeResponseMessage oom = msgX as SubscribeResponseMessage;
 
-                        if (oom != null && oom.RequestID >= 0 && items.ContainsKey(oom.RequestID))
+                        if (oom != null && oom.Level >= 0 && items.ContainsKey(oom.Level))
                         {
-                            SubscriptionItem m_WholeInstrument = items[oom.RequestID];
-                            if (!oom.ErrorCode.HasValue)
+                            SubscriptionItem m_WholeInstrument = items[oom.Level];
+                            if (!oom.Precision.HasValue)
                             {
                                 InstrumentCacheWrapperProxy.GetInstance().TheObject.ProcessSubscribeResponce(m_WholeInstrument.Instrument,
-                                    oom.Result);
+                                    oom.IsEnabled);
                             }
 
                             // An error code produces an error quote, and a successful result never
                             // does. Only a success can lead to a quote refresh.
-                            if (oom.ErrorCode.HasValue)
+                            if (oom.Precision.HasValue)
                             {
-                                Quote2Message qx = quoteManager.CreateErrorQuote(messageDecoder, m_WholeInstrument, oom.ErrorCode.Value);
+                                Quote2Message qx = quoteManager.CreateErrorQuote(messageDecoder, m_WholeInstrument, oom.Precision.Value);
                                 if (qx != null)
                                 {
                                     ProcessMessage(qx);
                                 }
                             }
-                            else if ((m_WholeInstrument.Flags & 2) == 2 && (oom.Flags & 2) == 2)
+                            else if ((m_WholeInstrument.Flags & 2) == 2 && (oom.MinQuantity & 2) == 2)
                             {
                                 quoteManager.RefreshQuote(m_WholeInstrument);
                             }
@@ -439,14 +377,14 @@ namespace App.Trading.Gateway
                         return "";
                     };
 
-                    wrapper.RequestId = long_Request_Id;
-                    wrapper.Handler = fn2;
+                    wrapper.ReferenceId = long_Request_Id;
+                    wrapper.TextSelector = fn2;
                     orderCache.Register(wrapper);
                     SendRequest(ioFsComposite);
                     // A synchronous call blocks in Wait with arguments 2000 and 25 after sending.
                     // An asynchronous call returns at once and relies on the handler.
                     if (sync)
-                        orderCache.Wait(wrapper, 2000, 25);
+                        orderCache.WaitForResponse(wrapper, 2000, 25);
                 }
 
                 return true;
@@ -463,12 +401,12 @@ namespace App.Trading.Gateway
             // The reload request goes through the gateway supplied by the history host, which need
             // not be this instance. Without a host, or when it returns no gateway, nothing is
             // sent.
-            ZaltalixGateway provider = this.historyHost?.GetHistoryGateway(this);
+            ZaltalixGateway provider = this.historyHost?.SelectProcessor(this);
             if (provider == null) return;
             provider.IsHistoryReload = true;
 
             QuoteReloadRequest reloadRequest = new QuoteReloadRequest();
-            reloadRequest.SetAction(SubscriptionAction.Subscribe);
+            reloadRequest.SetContractType((Switch)(byte)SubscriptionAction.Subscribe);
             provider.CallOnMsgSndRcv(MessageKind.Sent);
             provider.SendRequest(reloadRequest);
         }
@@ -481,9 +419,9 @@ namespace App.Trading.Gateway
         public bool UnSubscribeQuote(QuoteSubscription subscribeVendorMessage)
         {
             bool res = true;
-            for (int i = 0; i < subscribeVendorMessage.GetCount(); i++)
+            for (int i = 0; i < subscribeVendorMessage.Count; i++)
             {
-                var si = subscribeVendorMessage.GetItem(i);
+                var si = subscribeVendorMessage[i];
                 res = res | this.UnSubscribeQuoteSymbol(si);
 
             }
@@ -499,13 +437,13 @@ namespace App.Trading.Gateway
             try
             {
                 var ioFsComposite = new SubscriptionRequest();
-                ioFsComposite.SetAction(SubscriptionAction.Unsubscribe);
+                ioFsComposite.SetContractType((Switch)(byte)SubscriptionAction.Unsubscribe);
                 bool last_Instrument_Is_Unique = false;
 
                 var vendorInstrument = new SubscriptionItem();
                 if (FormVendorInstrument(vendorInstrument, si))
                 {
-                    ioFsComposite.Items.Add(vendorInstrument);
+                    ioFsComposite.Fields.AddGroup(vendorInstrument);
                     last_Instrument_Is_Unique = true;
                 }
 
@@ -529,8 +467,8 @@ namespace App.Trading.Gateway
         /// </summary>
         private bool FormVendorInstrument(SubscriptionItem group, SubscriptionEntry si)
         {
-            string tradableId = si.GetInstrument().TradableId;
-            int trMode = si.GetFlags();
+            string tradableId = si.Instrument.TradableId;
+            int trMode = si.ServiceId;
 
             if (tradableId == "-1")
             {
@@ -541,9 +479,9 @@ namespace App.Trading.Gateway
             // non-numeric id throws here, and the callers' catch turns that into a logged false
             // result.
             group.SetTradableId(Math.Abs(Convert.ToInt64(tradableId)).ToString());
-            group.SetSubscriptionFlags(trMode);
-            group.SetSnapshot(false);
-            group.SetQuoteRouteId(si.GetInstrument().QuoteRouteId);
+            group.SetRequestType(trMode);
+            group.SetLightMode(false);
+            group.SetQuoteRouteId(si.Instrument.QuoteRouteId);
 
             return true;
         }
@@ -604,20 +542,20 @@ namespace App.Trading.Gateway
                         // the order-number match. A message carrying both is therefore handled by
                         // this branch.
                         if (((Message) msg).ClientOrderId == wrapper.ClientOrderId ||
-                            (wrapper.ClientOrderIds != null && wrapper.ClientOrderIds.Contains(((Message) msg).ClientOrderId)))
+                            (wrapper.Tags != null && wrapper.Tags.Contains(((Message) msg).ClientOrderId)))
                         {
                             switch (msg.OrderStatus)
                             {
                                 // A fill ends the wait and returns 0, except for order type 10031,
                                 // which still reports the elapsed ticks.
-                                case OrderStatus.OrderStatus_Fill:
+                                case OrderStatus.STATUS_FILLED:
                                     RemovePendingRequest(wrapper);
                                     if (msg.OrderType == 10031)
                                         return tick;
 
                                     return 0;
-                                case OrderStatus.OrderStatus_PendingNew:
-                                case OrderStatus.OrderStatus_PendingReplace:
+                                case OrderStatus.STATUS_PENDING_NEW:
+                                case OrderStatus.STATUS_PENDING_REPLACE:
                                     RemovePendingRequest(wrapper);
                                     return tick;
                             }
@@ -634,11 +572,11 @@ namespace App.Trading.Gateway
                         {
                             switch (msg.OrderStatus)
                             {
-                                case OrderStatus.OrderStatus_Fill:
+                                case OrderStatus.STATUS_FILLED:
                                     RemovePendingRequest(wrapper);
                                     return 0;
-                                case OrderStatus.OrderStatus_PendingNew:
-                                case OrderStatus.OrderStatus_PendingReplace:
+                                case OrderStatus.STATUS_PENDING_NEW:
+                                case OrderStatus.STATUS_PENDING_REPLACE:
                                     RemovePendingRequest(wrapper);
                                     return tick;
                             }
@@ -686,6 +624,11 @@ namespace App.Trading.Gateway
             return orderManager.ClosePosition(closePositionMessage);
         }
 
+        public OrderResult RollbackPosition(App.Messages.DefaultSideOrderMessage rollbackPositionMessage)
+        {
+            return orderManager.RollbackPosition(rollbackPositionMessage);
+        }
+
         void IMessageListener.newMessage(object sender, Message message)
         {
             Push(message);
@@ -701,13 +644,18 @@ namespace App.Trading.Gateway
             if (message == null)
                 return;
 
-            this.messageDecoder.AssetDecodeMap[message.Id] = message.Value;
+            this.messageDecoder.NameById[message.MinValue] = message.Name;
         }
 
-        public void GetMargin(List<MarginRequest> requests)
+        public void GetMargin(OrderParameters.OrderParameterSet requests)
         {
-            MarginHandler.RequestMargins(this, requests);
+            RequestMargins(requests);
         }
+
+        /// <summary>
+        /// The margin handler stands with the other request handlers (ZaltalixGateway.Requests.cs).
+        /// </summary>
+        partial void RequestMargins(OrderParameters.OrderParameterSet requests);
 
         /// <summary>
         /// Dispatches one decoded message by its code. Any non-null message first counts as
@@ -718,7 +666,7 @@ namespace App.Trading.Gateway
             if (message == null)
                 return;
 
-            heartbeat?.MessageReceived();
+            heartbeat?.MarkResponded();
 
             switch (message.Code)
             {
@@ -733,20 +681,20 @@ namespace App.Trading.Gateway
                     var dbResponse = (GatewayDatabaseResponse) message;
                     // The session database is reset before the response is applied, so the
                     // response replaces the stored data rather than merging into it.
-                    this.session.ResetDatabase();
-                    this.session.Handle(dbResponse);
+                    this.session.ResetFieldIds();
+                    this.session.TryAcceptAnswer(dbResponse);
                     return;
                 }
                 case 75:
                 {
                     var passwordChanged = (GatewayPasswordChanged) message;
-                    this.session.Handle(passwordChanged);
+                    this.session.TryAcceptAnswer(passwordChanged);
                     return;
                 }
                 case 56:
                 {
                     var logout = (GatewayLogoutMessage) message;
-                    bool handled = this.session.Handle(logout);
+                    bool handled = this.session.TryAcceptAnswer(logout);
                     // A logout the session handled itself is not shown, unless a block transfer
                     // has finished. After that point every logout is published as a connection
                     // status.
@@ -754,23 +702,23 @@ namespace App.Trading.Gateway
                         return;
 
                     string source = logout.GetSource();
-                    short? reasonCode = logout.GetReasonCode();
+                    short? reasonCode = logout.GetCode();
                     var state = new ConnectionStatusMessage();
-                    state.Text = logout.GetText();
-                    state.Source = source;
+                    state.Symbol = logout.GetText();
+                    state.Account = source;
                     // Falls back to the literal "UNKNOWN" when server information is absent.
-                    state.ServerName = ServerInfo != null ? ServerInfo.ServerName : "UNKNOWN";
+                    state.OrderId = ServerInfo != null ? ServerInfo.ConnectedTo : "UNKNOWN";
                     state.ErrorCode = reasonCode.HasValue
                         ? (ConnectionErrorCode?) (ConnectionErrorCode) reasonCode.Value
                         : null;
-                    Utils.Log("panel.EventLog.eventType.disconnect", state.Text, AuditEventLogItemType.EventType_Connection_Status);
+                    Utils.Log("panel.EventLog.eventType.disconnect", state.Symbol, QuoteField2.Disconnect);
                     if (state.ErrorCode == ConnectionErrorCode.MultiPolicyLastIsValid)
-                        state.Text = LocalizedStrings.Get("logoutMessage.MultiPolicy.LastIsValid");
+                        state.Symbol = Localizer.GetString("logoutMessage.MultiPolicy.LastIsValid");
 
-                    byte? reconnectFlag = logout.GetReconnectFlag();
+                    byte? reconnectFlag = logout.GetStatusCode();
                     // Reconnecting is allowed only when the flag is exactly 1. A missing flag
                     // forbids it.
-                    state.AllowReconnect = reconnectFlag == 1;
+                    state.IsPartial = reconnectFlag == 1;
                     NotifyListeners(state);
                     return;
                 }
@@ -791,8 +739,8 @@ namespace App.Trading.Gateway
                     im.SetMessage(str_);
                     NotifyListeners(im);
                     ConnectionStatusMessage csm = new ConnectionStatusMessage();
-                    csm.Text = str_;
-                    csm.Source = csm.ServerName = ServerInfo.ServerName;
+                    csm.Symbol = str_;
+                    csm.Account = csm.OrderId = ServerInfo.ConnectedTo;
                     NotifyListeners(csm);
                     return;
                 }
@@ -800,54 +748,50 @@ namespace App.Trading.Gateway
                 {
                     // The order cache gets the reject first. Only rejects it does not claim are
                     // logged, and inner code 191 is dropped without logging.
-                    if (orderCache.Process(message))
+                    if (orderCache.TryDispatch(message))
                         return;
                     GatewayRejectMessage rm = message as GatewayRejectMessage;
-                    if (rm.getInnerCode() == 191) return;
-                    string msgIdCaption = LocalizedStrings.Get("AdditionalProperty.messageid");
-                    string msgTxtCaption = LocalizedStrings.Get("AdditionalProperty.message");
-                    string discription = string.Format("{0}: {1}; {2}: {3}", msgIdCaption, rm.getInnerRefID(), msgTxtCaption, rm.getInnerText());
+                    if ((short)rm.GetRejectReason() == 191) return;
+                    string msgIdCaption = Localizer.GetString("AdditionalProperty.messageid");
+                    string msgTxtCaption = Localizer.GetString("AdditionalProperty.message");
+                    string discription = string.Format("{0}: {1}; {2}: {3}", msgIdCaption, rm.GetMessageId(), msgTxtCaption, rm.GetComment());
                     Utils.Log(
-                        LocalizedStrings.Get(@"AdditionalProperty.Rejected"),
+                        Localizer.GetString(@"AdditionalProperty.Rejected"),
                         discription,
-                        AuditEventLogItemType.EventType_MANDATORY,
-                        EventLogItemLevel.Level_Warning, false);
+                        QuoteField2.Journal,
+                        QuoteField.Refused, false);
                     return;
                 }
                 case 57:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 68:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 64:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 440:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 67:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 80:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 52:
                 {
                     // A list that the order cache does not claim is expanded, and each item is
                     // sent to listeners separately.
-                    if (orderCache.Process(message))
+                    if (orderCache.TryDispatch(message))
                         return;
 
-                    List<ListItemMessage> mesListForSend =
-                        ListRequestHandler.ExpandMessageList(this, (GatewayMessageList) message);
-
-                    for (int i = 0; i < mesListForSend.Count; i++)
-                        NotifyListeners(mesListForSend[i]);
+                    ForwardMessageList(message);
                     return;
                 }
                 case 3:
-                    if (orderCache.Process(message))
+                    if (orderCache.TryDispatch(message))
                         return;
                     NotifyListeners(message);
                     return;
@@ -861,27 +805,27 @@ namespace App.Trading.Gateway
                 case 18:
                 case 26:
                 case 27:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     if ((this.Mode & ServerConnectionMode.CROSS) > 0)
                         NotifyListeners(message);
                     return;
                 case 435:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     NotifyListeners(message);
                     return;
                 case 471:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 55:
                 case 81:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 314:
                 {
                     // When the block transfer finishes, the flag and the throttling rule are set
                     // before listeners see the message. The history reload starts only after they
                     // have been notified.
-                    bool f = (message as BinaryMessage)?.propName == "finishblocktransfer";
+                    bool f = (message as BinaryMessage)?.name == "finishblocktransfer";
                     if (f)
                     {
                         this.IsBlockTransferActive = true;
@@ -894,17 +838,17 @@ namespace App.Trading.Gateway
                     return;
                 }
                 case 404:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 78:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     NotifyListeners(message);
                     return;
                 case 408:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 84:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 85:
                     NotifyListeners(message);
@@ -930,7 +874,7 @@ namespace App.Trading.Gateway
                     return;
                 case 410:
                 case 411:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 414:
                     StoreAssetDecodeEntry(message as AssetDecodeMessage);
@@ -946,7 +890,7 @@ namespace App.Trading.Gateway
                 case 419:
                 case 421:
                 case 425:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 423:
                     NotifyListeners(message);
@@ -957,53 +901,26 @@ namespace App.Trading.Gateway
                     // the decoder's instrument map. When the map lacks the id, the underlier is
                     // requested on a background task.
                     var im = (InstrumentMessage) message;
-                    if (im.InstrType == InstrumentTypeEnum.InstrumentType_OPTION ||
-                        im.InstrType == InstrumentTypeEnum.InstrumentType_COMBO)
+                    if (im.InstrType == InstrumentTypeEnum.OPTIONS ||
+                        im.InstrType == InstrumentTypeEnum.PORTFOLIO)
                     {
                         if (im.ForwardBaseInstrumentID.HasValue &&
                             im.ForwardBaseInstrumentID.Value != -1 &&
                             string.IsNullOrEmpty(im.ForwardBaseInstrument))
                         {
                             var imForwardBaseInstrumentID = im.ForwardBaseInstrumentID.Value;
-                            Hashtable h = messageDecoder.InstrumentDecodeMap;
+                            Hashtable h = messageDecoder.LegacyTable;
                             if (h.ContainsKey(imForwardBaseInstrumentID))
                             {
                                 im.ForwardBaseInstrument = (string) h[imForwardBaseInstrumentID];
                             }
                             else
                             {
-                                // The task blocks on the instrument request and then fills in the
-                                // name, processes the underlier and, if the cache does not claim
-                                // it, the option itself. A missing reply is only logged.
-                                Task.Factory.StartNew(
-                                    delegate()
-                                    {
-                                        InstrumentRequest instrumentRequestMessage = new InstrumentRequest();
-                                        instrumentRequestMessage.SetInstrumentId(imForwardBaseInstrumentID.ToString());
-                                        InstrumentRequestHandler.Send(this, instrumentRequestMessage);
-                                        InstrumentMessage instrumentMessage =
-                                            instrumentRequestMessage.GetResponse() as InstrumentMessage;
-                                        if (instrumentMessage != null)
-                                        {
-                                            im.ForwardBaseInstrument = instrumentMessage.Name;
-                                            this.ProcessMessage(instrumentMessage);
-                                            if (!this.orderCache.Process(im))
-                                            {
-                                                this.ProcessMessage(im);
-                                                return;
-                                            }
-                                        }
-                                        else
-                                        {
-                                            Utils.Log(
-                                                "InstrumentMessage",
-                                                new object[] {"Not found underlier id: " + imForwardBaseInstrumentID});
-                                        }
-                                    });
+                                RequestUnderlier(im, imForwardBaseInstrumentID);
 
                                 // A combo is processed at once without waiting for the underlier
                                 // name. An option is processed only by the background task.
-                                if (im.InstrType == InstrumentTypeEnum.InstrumentType_COMBO && !orderCache.Process(im))
+                                if (im.InstrType == InstrumentTypeEnum.PORTFOLIO && !orderCache.TryDispatch(im))
                                 {
                                     this.ProcessMessage(im);
                                 }
@@ -1013,7 +930,7 @@ namespace App.Trading.Gateway
                         }
                     }
 
-                    if (!orderCache.Process(im))
+                    if (!orderCache.TryDispatch(im))
                     {
                         this.ProcessMessage(im);
                     }
@@ -1025,7 +942,7 @@ namespace App.Trading.Gateway
                         NotifyListeners(message);
                     return;
                 case 427:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 91:
                 case 119:
@@ -1035,15 +952,15 @@ namespace App.Trading.Gateway
                     return;
                 case 96:
                 case 97:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     NotifyListeners(message);
                     return;
                 case 437:
                 case 448:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 39:
-                    ((ConnectionStatusMessage) message).ServerName = ServerInfo != null ? ServerInfo.ServerName : "";
+                    ((ConnectionStatusMessage) message).OrderId = ServerInfo != null ? ServerInfo.ConnectedTo : "";
                     NotifyListeners(message);
                     return;
                 case 8:
@@ -1084,7 +1001,7 @@ namespace App.Trading.Gateway
                     NotifyListeners(message);
                     return;
                 case 473:
-                    orderCache.Process(message);
+                    orderCache.TryDispatch(message);
                     return;
                 case 483:
                     NotifyListeners(message);
@@ -1100,6 +1017,18 @@ namespace App.Trading.Gateway
                     break;
             }
         }
+
+        /// <summary>
+        /// Asks the server for an option's underlier by its id, then passes on both (the instrument
+        /// request handler: ZaltalixGateway.Requests.cs).
+        /// </summary>
+        partial void RequestUnderlier(InstrumentMessage im, int underlierId);
+
+        /// <summary>
+        /// Passes on each item of a list answer (message 52) as a message of its own
+        /// (ZaltalixGateway.Requests.cs).
+        /// </summary>
+        partial void ForwardMessageList(Message message);
 
         /// <summary>
         /// The instrument overload forwards to listeners only in CROSS mode.
@@ -1118,7 +1047,7 @@ namespace App.Trading.Gateway
         /// </summary>
         public int DecodeBinary(byte[] binMsg)
         {
-            Message[] msgs = messageDecoder.Decode(binMsg);
+            Message[] msgs = messageDecoder.ParseMessages(binMsg);
             if (msgs != null)
             {
                 for (int i = 0; i < msgs.Length; i++)
@@ -1180,9 +1109,9 @@ namespace App.Trading.Gateway
         {
             var m = new BinaryMessage
             {
-                typ = TypeListFixComposite.GETSET_RULE,
-                propName = "RULE",
-                propValue = string.Format("{0}={1}", name, value)
+                propertyKind = App.Messages2.ErrorCodeB.Undefined,
+                name = "RULE",
+                value = string.Format("{0}={1}", name, value)
             };
 
             return m;
@@ -1195,8 +1124,8 @@ namespace App.Trading.Gateway
         protected override List<OrderType> GetAllowedOrderTypes()
         {
             var l = base.GetAllowedOrderTypes();
-            l.Add(OrderType.get(10076));
-            l.Add(OrderType.get(10070));
+            l.Add(OrderType.CreateOrderType(10076));
+            l.Add(OrderType.CreateOrderType(10070));
             return l;
         }
 
@@ -1213,7 +1142,7 @@ namespace App.Trading.Gateway
             if (Mode == ServerConnectionMode.CROSS)
             {
                 var binaryMessage = msg as BinaryMessage;
-                if (binaryMessage != null && binaryMessage.propName == "finishblocktransfer")
+                if (binaryMessage != null && binaryMessage.name == "finishblocktransfer")
                 {
                     this.PublishRiskSettings();
                     this.RaiseVendorMessage(StreamProcessorBase.GetServerResponse());
@@ -1221,8 +1150,8 @@ namespace App.Trading.Gateway
                     if (ServerInfo != null)
                     {
                         var serverTimeMessage = new BinaryMessage();
-                        serverTimeMessage.propName = "serverTimeZoneId";
-                        serverTimeMessage.propValue = ServerInfo.TimeZoneId;
+                        serverTimeMessage.name = "serverTimeZoneId";
+                        serverTimeMessage.value = ServerInfo.ExtraInfo;
 
                         parentListener?.newMessage(this, serverTimeMessage);
 
@@ -1382,7 +1311,7 @@ namespace App.Trading.Gateway
 
         public void DisconnectWithReason(DisconnectReason reason)
         {
-            this.session.ForceDisconnect(reason);
+            this.session.HandleDisconnect(reason);
         }
 
         /// <summary>
@@ -1392,7 +1321,7 @@ namespace App.Trading.Gateway
         protected override void GetReloadHistoryRequestID(VendorMessageEnvelope msg)
         {
             if (this.historyHost != null)
-                this.historyHost.ProcessReloadHistory(msg);
+                this.historyHost.SendToVendor(msg);
             else
                 historyManager.ReloadHistory(msg);
         }
@@ -1402,23 +1331,23 @@ namespace App.Trading.Gateway
             get
             {
                 // Returns 0 when no server information is known.
-                return ServerInfo == null ? 0 : ServerInfo.ServerNumber;
+                return ServerInfo == null ? 0 : this.session.ProtocolVersion;
             }
         }
 
         internal void SendRequest(GatewayRequest msg)
         {
-            this.session.Send(msg);
+            this.session.SendToStream(msg);
         }
 
         internal void LogMessage(MessageFieldSet fs, short code, bool output, int msgLength)
         {
-            this.session.LogMessage(fs, code, output, msgLength);
+            this.session.RaiseFullLog(fs, code, output, msgLength);
         }
 
         private void OnSessionChanged()
         {
-            this.sessionChanged?.Invoke(this);
+            this.OnLoggedOn?.Invoke(this);
         }
 
         public ReloadHistoryIdCache GetReloadHistoryIdCache()

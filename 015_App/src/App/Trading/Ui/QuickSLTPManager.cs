@@ -145,7 +145,7 @@ namespace App.Trading.Ui {
 
         private void OnResetToDefaultHandler(object sender, EventArgs e)
         {
-            if (MessageBoxHelper.Show(AppPaths.Localization.GetString("OrdersPanel.CreateQuickSLTPmenu.ResetDefault"), AppPaths.Localization.GetString("OrdersPanel.CreateQuickSLTPmenu.Title"), MessageBoxButtons.OKCancel) == DialogResult.OK)
+            if (MessageBoxHelper.ShowWithFocus(AppPaths.Localization.GetString("OrdersPanel.CreateQuickSLTPmenu.ResetDefault"), AppPaths.Localization.GetString("OrdersPanel.CreateQuickSLTPmenu.Title"), MessageBoxButtons.OKCancel) == DialogResult.OK)
             {
                 // Clearing HotItems alone changes nothing; passing an empty list makes
                 // LoadSettings find no saved property and parse DefaultHotItems.
@@ -236,7 +236,7 @@ namespace App.Trading.Ui {
                     // value is allowed.
                     if (aoToCheck != ActiveList[searchFrom] && aoToCheck.SLTPType == ActiveList[searchFrom].SLTPType && ActiveList[searchFrom].Value == posToCheck)
                     {
-                        MessageBoxHelper.Show("Same value already exist", (string)null);
+                        MessageBoxHelper.ShowWithFocus("Same value already exist", (string)null);
                         return;
                     }
                 }

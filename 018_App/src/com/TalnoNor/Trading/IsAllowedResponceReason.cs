@@ -97,6 +97,11 @@ namespace com.TalnoNor.Trading
         [LocalizedDescription("NotAllowedMaxLotHasBeenReached")]
         NotAllowedMaxLotHasBeenReached = 41,
         [LocalizedDescription("NotAllowedProtectedStopLimit")]
-        NotAllowedProtectedStopLimit = 42
+        NotAllowedProtectedStopLimit = 42,
+        /// <summary>
+        /// No last quote on the side the order needs (the ask for a buy, the bid for a sell).
+        /// </summary>
+        NoLastAskQuote = NoAskPrice,
+        NoLastBidQuote = NoBidPrice
     }
 }

@@ -36,7 +36,7 @@ namespace com.TalnoNor.Trading.Alerts
 				// Setting the description re-resolves Instrument from the instrument service; a
 				// null description leaves the previous Instrument in place.
 				if (_instrumentDescription != null)
-					Instrument = TradeApplication.Instance.TradeManager.InstrumentService.get(_instrumentDescription.TradableId, _instrumentDescription.RouteId);
+					Instrument = TradeApplication.Instance.TradeManager.Instruments.FindInstrument(_instrumentDescription.TradableId, _instrumentDescription.RouteId);
 			}
 		}
 
@@ -96,7 +96,7 @@ namespace com.TalnoNor.Trading.Alerts
 						{
 						    // Implied mode stores volume in units and shows it in lots, e.g. Value
 						    // 500 with LotSize 100 is formatted as 5.
-						    bool impliedMode = TradeApplication.Instance?.Session?.ImpliedModeEnabled ?? false;
+						    bool impliedMode = TradeApplication.Instance?.Session?.IsEnabled ?? false;
                             ret = Instrument.Level1.getFormatVolume(impliedMode ? Value / Instrument.LotSize : Value, impliedMode, ProductType.General);
                         }
                         else
@@ -119,6 +119,22 @@ namespace com.TalnoNor.Trading.Alerts
         public AlertState State { get; set; }
 
 		public BasketOrder BasketOrder { get; set; }
+
+		/// <summary>
+		/// The account the alert belongs to (its id); the alert requests carry it.
+		/// </summary>
+		public string AccountId { get; set; }
+
+		/// <summary>
+		/// A new alert has the default settings and only notifies (placing an order is chosen
+		/// explicitly).
+		/// </summary>
+		private InstrumentAlert()
+		{
+			Settings = new InstrumentAlertSettings();
+			Action = AlertAction.Notify;
+			State = AlertState.Active;
+		}
 
 		public InstrumentAlert(long alertID, InstrumentDescription instrumentDescription) : this()
 		{
@@ -143,13 +159,13 @@ namespace com.TalnoNor.Trading.Alerts
 		    State = alertMessage.State;
             // The instrument is looked up by id and route; an unknown instrument leaves the
             // description null.
-            InstrumentDescription = TradeApplication.Instance.TradeManager.InstrumentService.get(alertMessage.InstrumentId.ToString(), alertMessage.RouteId)?.InstrumentDescription;
+            InstrumentDescription = TradeApplication.Instance.TradeManager.Instruments.FindInstrument(alertMessage.InstrumentId.ToString(), alertMessage.RouteId)?.InstrumentDescription;
 			BasketOrder = alertMessage.BasketOrder;
 			// The basket instrument and account are only overridden when the message carries them.
 			if (alertMessage.BasketOrder != null)
 			{
 				if (!string.IsNullOrEmpty(alertMessage.BasketTradableId) && alertMessage.BasketRouteId.HasValue)
-					BasketOrder.Instrument = TradeApplication.Instance.TradeManager.InstrumentService.get(alertMessage.BasketTradableId, alertMessage.BasketRouteId.Value);
+					BasketOrder.Instrument = TradeApplication.Instance.TradeManager.Instruments.FindInstrument(alertMessage.BasketTradableId, alertMessage.BasketRouteId.Value);
 
 				if (!string.IsNullOrEmpty(alertMessage.BasketNote))
 					BasketOrder.Account = alertMessage.BasketNote;
@@ -161,6 +177,7 @@ namespace com.TalnoNor.Trading.Alerts
 			// The clone shares the same BasketOrder instance.
 			var clone = new InstrumentAlert(AlertID, InstrumentDescription)
 			{
+				AccountId = AccountId,
 				Action = Action,
 				Value = Value,
 				State = State,
@@ -187,15 +204,15 @@ namespace com.TalnoNor.Trading.Alerts
                 switch (type)
                 {
                     case AlertType.Ask:
-                        return instrument.Level1.getAsk(TradeApplication.Instance.Session.EffectiveAccount);
+                        return instrument.Level1.getAsk(TradeApplication.Instance.Session.CurrentAccount);
                     case AlertType.Bid:
-                        return instrument.Level1.getBid(TradeApplication.Instance.Session.EffectiveAccount);
+                        return instrument.Level1.getBid(TradeApplication.Instance.Session.CurrentAccount);
                     case AlertType.Last:
-                        return instrument.Level1.getLastPrice(TradeApplication.Instance.Session.EffectiveAccount);
+                        return instrument.Level1.getLastPrice(TradeApplication.Instance.Session.CurrentAccount);
                     case AlertType.Volume:
-                        return Utils.ValueOrDefault(instrument.InstrumentDayInfo.Volume, 0);
+                        return Utils.ValueOrDefault(instrument.InstrumentDayInfo.CurrentVolume, 0);
                     case AlertType.ChangePR:
-                        var val = instrument.Level1.getChangePercent(TradeApplication.Instance.Session.EffectiveAccount);
+                        var val = instrument.Level1.getChangePercent(TradeApplication.Instance.Session.CurrentAccount);
                         // Returns NaN when no value is available, so callers must test with
                         // double.IsNaN.
                         return val.HasValue ? val.Value : double.NaN;
@@ -268,10 +285,10 @@ namespace com.TalnoNor.Trading.Alerts
         {
             switch (action)
             {
-                case AlertAction.PlaceOrder:
+                case AlertAction.PlaceOrderAndNotify:
                     // "#hidden#" marks an action the user's rules do not allow, and callers filter
                     // it out of lists.
-                    return Rules.isAllowedRule("FUNCTION_ALERTS_PLACE_ORDER", null) ? Localization2.Translate("screen.Alerts.Action.PlaceOrderAndNotify") : "#hidden#";
+                    return global::com.TalnoNor.Trading.cache.Rules.isAllowedRule("FUNCTION_ALERTS_PLACE_ORDER", null) ? Localization2.Translate("screen.Alerts.Action.PlaceOrderAndNotify") : "#hidden#";
                 case AlertAction.Notify:
                     return Localization2.Translate("screen.Alerts.Action.Notify");
             }
@@ -323,9 +340,9 @@ namespace com.TalnoNor.Trading.Alerts
                 case AlertNotification.None:
                     return false;
                 case AlertNotification.Email:
-                    return Rules.isAllowedRule("FUNCTION_ALERTS_EMAIL", null);
+                    return global::com.TalnoNor.Trading.cache.Rules.isAllowedRule("FUNCTION_ALERTS_EMAIL", null);
                 case AlertNotification.Push:
-                    return Rules.isAllowedRule("FUNCTION_ALERTS_PUSH", null);
+                    return global::com.TalnoNor.Trading.cache.Rules.isAllowedRule("FUNCTION_ALERTS_PUSH", null);
 	        }
 
 	        // Popup, Sound and any other flag are always visible; only Email and Push depend on

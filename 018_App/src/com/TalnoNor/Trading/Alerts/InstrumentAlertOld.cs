@@ -35,7 +35,7 @@ namespace com.TalnoNor.Trading.Alerts
 				// loads.
 				_instrumentDescription = value;
 				if (_instrumentDescription != null)
-					Instrument = TradeApplication.Instance.TradeManager.InstrumentService.get(_instrumentDescription.TradableId, _instrumentDescription.RouteId);
+					Instrument = TradeApplication.Instance.TradeManager.Instruments.FindInstrument(_instrumentDescription.TradableId, _instrumentDescription.RouteId);
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace com.TalnoNor.Trading.Alerts
                     case AlertType.Volume:
                         if (Instrument != null)
                         {
-                            bool impliedMode = TradeApplication.Instance?.Session?.ImpliedModeEnabled ?? false;
+                            bool impliedMode = TradeApplication.Instance?.Session?.IsEnabled ?? false;
                             ret = Instrument.Level1.getFormatVolume(impliedMode ? Value / Instrument.LotSize : Value, impliedMode, ProductType.General);
                         }
                         else
@@ -115,13 +115,13 @@ namespace com.TalnoNor.Trading.Alerts
         }
 
         [JsonProperty]
-        public AlertImportance Importance { get; set; }
+        public AlertImportanceOld Importance { get; set; }
 
         [JsonProperty]
         public AlertAfterExecuteAction AfterExecuteAction { get; set; }
 
         [JsonProperty]
-        public AlertAction Action { get; set; }
+        public AlertActionOld Action { get; set; }
 
         [JsonProperty]
         public AlertState State { get; set; }

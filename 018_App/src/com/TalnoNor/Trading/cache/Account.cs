@@ -44,6 +44,12 @@ namespace com.TalnoNor.Trading.cache
         public RiskStatusReason StopTradingReason;
         public List<string> AssetSharesNames;
         public Dictionary<string, string> ExtendedFields = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The account's volume limits per instrument type (null when it has none); set from the
+        /// risk rules after the data has loaded (InstrumentTypeVolumeLimit.ApplyPropertiesToAccounts).
+        /// </summary>
+        public InstrumentTypeVolumeLimit InstrumentTypeVolumeLimit { get; set; }
         public Dictionary<string, ValueInfoItem> AccountAdditionalInfo = new Dictionary<string, ValueInfoItem>();
         public InstrumentTypeEnum PrefferedInstrumentType = InstrumentTypeEnum.UNKNOWN;
         public string LockedBy = string.Empty;

@@ -70,11 +70,11 @@ namespace com.TalnoNor.Trading.cache
                 if (bid == 0 && ask == 0)
                     return 0.0;
                 double result;
-                NumberFormatter futInst = instrument as NumberFormatter;
+                global::Trading.Orders.CachedInstrument futInst = instrument as global::Trading.Orders.CachedInstrument;
                 // Tick arithmetic is used only when the instrument has more than one point-size
                 // range, because the tick size then depends on the price level. Otherwise plain
                 // multiplication is used.
-                bool bInstr = SpreadMeasure == DataMode.SPREAD_MES_TICKS && futInst != null && futInst.PointSizeRanges.Count > 1;
+                bool bInstr = SpreadMeasure == DataMode.SPREAD_MES_TICKS && futInst != null && futInst.variableTicks.Count > 1;
                 switch (SpreadMode)
                 {
                     case SPREAD_TYPE__ASK:
@@ -134,14 +134,14 @@ namespace com.TalnoNor.Trading.cache
                         if (bInstr)
                         {
                             Double bidWithShift = (Double)futInst.CalculatePrice(bid, (Decimal)(bid * this.BidShift), false);
-                            result = Double.IsNaN(bid) == false ? Utils.RoundToNearestStep(bidWithShift, futInst.GetPointSizeRange(bidWithShift).PointSize) : 0.0;
+                            result = Double.IsNaN(bid) == false ? Utils.RoundToNearestStep(bidWithShift, futInst.PointSizeOption(bidWithShift)) : 0.0;
                         }
                         else
                         {
                             // Bid is reduced by a share of itself. For example, 100 with shift
                             // 0.01 and coef 1 gives 99, which is then rounded to the point size.
                             Double bidWithShift = bid - bid * this.BidShift * SpreadCoef;
-                            result = Double.IsNaN(bid) == false ? Utils.RoundToNearestStep(bidWithShift, futInst != null ? futInst.GetPointSizeRange(bidWithShift).PointSize : this.TickSize) : 0.0;
+                            result = Double.IsNaN(bid) == false ? Utils.RoundToNearestStep(bidWithShift, futInst != null ? futInst.PointSizeOption(bidWithShift) : this.TickSize) : 0.0;
                         }
                         break;
                     default:
@@ -179,8 +179,8 @@ namespace com.TalnoNor.Trading.cache
                 if (bid == 0 && ask == 0)
                     return 0.0;
                 double result;
-                NumberFormatter futInst = instrument as NumberFormatter;
-                bool bInstr = SpreadMeasure == DataMode.SPREAD_MES_TICKS && futInst != null && futInst.PointSizeRanges.Count > 1;
+                global::Trading.Orders.CachedInstrument futInst = instrument as global::Trading.Orders.CachedInstrument;
+                bool bInstr = SpreadMeasure == DataMode.SPREAD_MES_TICKS && futInst != null && futInst.variableTicks.Count > 1;
                 switch (SpreadMode)
                 {
                     case SPREAD_TYPE__BETS:
@@ -238,12 +238,12 @@ namespace com.TalnoNor.Trading.cache
                         if (bInstr)
                         {
                             Double askWithShift = (Double)futInst.CalculatePrice(ask, (Decimal)(ask * this.AskShift), false);
-                            result = Double.IsNaN(ask) == false ? Utils.RoundToNearestStep(askWithShift, futInst.GetPointSizeRange(askWithShift).PointSize) : 0.0;
+                            result = Double.IsNaN(ask) == false ? Utils.RoundToNearestStep(askWithShift, futInst.PointSizeOption(askWithShift)) : 0.0;
                         }
                         else
                         {
                             Double askWithShift = ask + ask * this.AskShift * SpreadCoef;
-                            result = Double.IsNaN(ask) == false ? Utils.RoundToNearestStep(askWithShift, futInst != null ? futInst.GetPointSizeRange(askWithShift).PointSize : this.TickSize) : 0.0;
+                            result = Double.IsNaN(ask) == false ? Utils.RoundToNearestStep(askWithShift, futInst != null ? futInst.PointSizeOption(askWithShift) : this.TickSize) : 0.0;
                         }
                         break;
                     default:

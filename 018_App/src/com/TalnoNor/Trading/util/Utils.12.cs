@@ -16,6 +16,14 @@ namespace com.TalnoNor.Trading.util
         public static void showError(Exception e) { Utils.ShowError(e); }
 
         /// <summary>
+        /// A user who trades for other clients (broker role), as a multi-account manager does.
+        /// </summary>
+        public static bool IsTradingUser(com.TalnoNor.Trading.cache.User user)
+        {
+            return user != null && user.IsRoleBroker();
+        }
+
+        /// <summary>
         /// The UTC time of a wire time (milliseconds since 1970-01-01 UTC).
         /// </summary>
         public static DateTime ConvertToDateTime(long wireMilliseconds)

@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using StatusBar = App.Trading.Ui.StatusBar;
-using Localizer = AppPaths.Localizer;
 
 namespace com.TalnoNor.Trading.controls.element
 {

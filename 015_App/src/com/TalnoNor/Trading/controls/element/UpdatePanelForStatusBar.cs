@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using TalnoNor.Workspaces;
 using StatusBar = App.Trading.Ui.StatusBar;
-using Localizer = AppPaths.Localizer;
 using FormatStorage = AppPaths.FormatStorage;
 
 namespace com.TalnoNor.Trading.controls.element

@@ -67,6 +67,8 @@ namespace com.TalnoNor.Trading.cache.Tools
         ElliottCorrection,
         ElliottTriangle,
         ElliottTripleCombo,
-        ElliottDoubleCombo
+        ElliottDoubleCombo,
+        LongPosition,
+        ShortPosition
     }
 }

@@ -1,0 +1,16 @@
+namespace AccountLookup
+{
+    /// <summary>
+    /// The commands of the tools menu: the script IDE, the futures fair value, installing plug-in
+    /// panels.
+    /// </summary>
+    public partial class ActionRegistry
+    {
+        partial void RegisterToolsActions()
+        {
+            Register("TOOLS_EVOCODE", (object parameter) => (mainForm as Screens.MainForm)?.StartEvoCode(null, null));
+            Register("TOOLS_FUTURES_FAIR_VALUE", (object parameter) => Screens.FuturesFairValueScreen.ShowScreen());
+            Register("TOOLS_INSTALL_PRO_PANELS", (object parameter) => Trading.Plugins.ExternalComponentLoader.Instance.ImportFromDialog());
+        }
+    }
+}

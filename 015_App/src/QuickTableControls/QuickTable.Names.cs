@@ -1,0 +1,567 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace QuickTableControls
+{
+    /// <summary>
+    /// The table's settings, rows and events under the names the panels, screens and controls use
+    /// (several files name one setting differently: AllowColumnResize, AllowUserToResizeColumns and
+    /// IsColumnResizable are the one column-resize switch). Each reads and writes the table's own
+    /// state (the fields the constructor sets up).
+    /// </summary>
+    public partial class QuickTable
+    {
+        #region Switches
+
+        /// <summary>A right click on the rows opens the table's context menu.</summary>
+        public bool ShowContextMenu
+        {
+            get { return allowContextMenu; }
+            set { allowContextMenu = value; }
+        }
+
+        public bool AllowContextMenu
+        {
+            get { return allowContextMenu; }
+            set { allowContextMenu = value; }
+        }
+
+        public bool showPopupMenu
+        {
+            get { return allowContextMenu; }
+            set { allowContextMenu = value; }
+        }
+
+        /// <summary>A right click on the header opens the column menu (columns manager, hiding ...).</summary>
+        public bool ShowColumnMenu
+        {
+            get { return showColumnMenu; }
+            set { showColumnMenu = value; }
+        }
+
+        public bool AllowColumnsManager
+        {
+            get { return showColumnMenu; }
+            set { showColumnMenu = value; }
+        }
+
+        public bool AllowColumnChooser
+        {
+            get { return showColumnMenu; }
+            set { showColumnMenu = value; }
+        }
+
+        public bool columnMenuShow
+        {
+            get { return showColumnMenu; }
+            set { showColumnMenu = value; }
+        }
+
+        public bool AllowColumnHiding
+        {
+            get { return showColumnMenu; }
+            set { showColumnMenu = value; }
+        }
+
+        public bool AllowColumnHide
+        {
+            get { return showColumnMenu; }
+            set { showColumnMenu = value; }
+        }
+
+        /// <summary>The columns can be resized by dragging their header borders.</summary>
+        public bool AllowColumnResize
+        {
+            get { return allowColumnResize; }
+            set { allowColumnResize = value; }
+        }
+
+        public bool AllowUserToResizeColumns
+        {
+            get { return allowColumnResize; }
+            set { allowColumnResize = value; }
+        }
+
+        public bool IsColumnResizable
+        {
+            get { return allowColumnResize; }
+            set { allowColumnResize = value; }
+        }
+
+        /// <summary>The columns can be moved by dragging their headers.</summary>
+        public bool AllowColumnMove
+        {
+            get { return allowColumnMove; }
+            set { allowColumnMove = value; }
+        }
+
+        public bool AllowColumnReorder
+        {
+            get { return allowColumnMove; }
+            set { allowColumnMove = value; }
+        }
+
+        public bool IsColumnMovable
+        {
+            get { return allowColumnMove; }
+            set { allowColumnMove = value; }
+        }
+
+        /// <summary>The columns can be filtered from their headers.</summary>
+        public bool AllowFiltering
+        {
+            get { return allowFilter; }
+            set { allowFilter = value; }
+        }
+
+        public bool ShowFilter
+        {
+            get { return allowFilter; }
+            set { allowFilter = value; }
+        }
+
+        public bool ShowFilterRow
+        {
+            get { return allowFilter; }
+            set { allowFilter = value; }
+        }
+
+        /// <summary>The rows can be exported (the panel menu offers it).</summary>
+        public bool AllowExport
+        {
+            get { return allowExport; }
+            set { allowExport = value; }
+        }
+
+        /// <summary>The rows can be printed (the panel menu offers it).</summary>
+        public bool showPrintButton
+        {
+            get { return allowPrint; }
+            set { allowPrint = value; }
+        }
+
+        /// <summary>The rows are grouped by the group column, with group rows.</summary>
+        public bool ShowGroupRows
+        {
+            get { return groupingEnabled; }
+            set { groupingEnabled = value; }
+        }
+
+        public bool ShowGroupHeaders
+        {
+            get { return groupingEnabled; }
+            set { groupingEnabled = value; }
+        }
+
+        public bool ShowGroups
+        {
+            get { return groupingEnabled; }
+            set { groupingEnabled = value; }
+        }
+
+        public bool ShowGroupPanel
+        {
+            get { return groupingEnabled; }
+            set { groupingEnabled = value; }
+        }
+
+        public bool AllowGrouping
+        {
+            get { return groupingEnabled; }
+            set { groupingEnabled = value; }
+        }
+
+        /// <summary>The rows can be dragged to another place of the table.</summary>
+        public bool AllowRowReorder
+        {
+            get { return rowDragEnabled; }
+            set { rowDragEnabled = value; }
+        }
+
+        public bool EnableReorder
+        {
+            get { return rowDragEnabled; }
+            set { rowDragEnabled = value; }
+        }
+
+        public bool AllowRowDrag
+        {
+            get { return rowDragEnabled; }
+            set { rowDragEnabled = value; }
+        }
+
+        public bool allowdrag
+        {
+            get { return rowDragEnabled; }
+            set { rowDragEnabled = value; }
+        }
+
+        /// <summary>The new rows go to the top of the table (else the bottom).</summary>
+        public bool AddRowsOnTop
+        {
+            get { return !addToBottom; }
+            set { addToBottom = !value; }
+        }
+
+        /// <summary>The columns share the table's width.</summary>
+        public bool FitColumnsToWidth
+        {
+            get { return autoSizeColumns; }
+            set { autoSizeColumns = value; }
+        }
+
+        public bool AutoFitColumns
+        {
+            get { return autoSizeColumns; }
+            set { autoSizeColumns = value; }
+        }
+
+        public bool AutoSizeColumns
+        {
+            get { return autoSizeColumns; }
+            set { autoSizeColumns = value; }
+        }
+
+        /// <summary>The table draws no border round itself.</summary>
+        public bool NoBorder
+        {
+            get { return !drawBorder; }
+            set { drawBorder = !value; }
+        }
+
+        public bool Borderless
+        {
+            get { return !drawBorder; }
+            set { drawBorder = !value; }
+        }
+
+        /// <summary>The lines drawn between the cells.</summary>
+        public CellBorderStyle2 CellBorderStyle
+        {
+            get { return borderStyle; }
+            set { borderStyle = value; }
+        }
+
+        public CellBorderStyle2 CellBorder
+        {
+            get { return borderStyle; }
+            set { borderStyle = value; }
+        }
+
+        /// <summary>The scroll bars the table shows.</summary>
+        public TableScrollMode ScrollMode
+        {
+            get
+            {
+                if (showVerticalScroll)
+                {
+                    return showHorizontalScroll ? TableScrollMode.Both : TableScrollMode.Vertical;
+                }
+                return showHorizontalScroll ? TableScrollMode.Horizontal : TableScrollMode.None;
+            }
+            set
+            {
+                showVerticalScroll = value == TableScrollMode.Both || value == TableScrollMode.Vertical;
+                showHorizontalScroll = value == TableScrollMode.Both || value == TableScrollMode.Horizontal;
+            }
+        }
+
+        public bool ShowHorizontalScroll
+        {
+            get { return showHorizontalScroll; }
+            set { showHorizontalScroll = value; }
+        }
+
+        public bool HorizontalScrollBar
+        {
+            get { return showHorizontalScroll; }
+            set { showHorizontalScroll = value; }
+        }
+
+        public bool VerticalScrollBar
+        {
+            get { return showVerticalScroll; }
+            set { showVerticalScroll = value; }
+        }
+
+        public bool ShowScrollBar
+        {
+            get { return !hideScrollBars; }
+            set { hideScrollBars = !value; }
+        }
+
+        /// <summary>The totals row under the rows.</summary>
+        public bool ShowFooter
+        {
+            get { return ShowTotals; }
+            set { ShowTotals = value; }
+        }
+
+        /// <summary>A click selects the whole row.</summary>
+        public bool FullRowSelect
+        {
+            get { return selectionMode.HasFlag(TableSelectionMode.Row); }
+            set { selectionMode = value ? selectionMode | TableSelectionMode.Row : selectionMode & ~TableSelectionMode.Row; }
+        }
+
+        /// <summary>Several rows can be selected (Ctrl/Shift clicks).</summary>
+        public bool AllowMultiSelect
+        {
+            get { return selectionMode.HasFlag(TableSelectionMode.MultiRow); }
+            set { selectionMode = value ? selectionMode | TableSelectionMode.MultiRow : selectionMode & ~TableSelectionMode.MultiRow; }
+        }
+
+        public bool MultiSelect
+        {
+            get { return AllowMultiSelect; }
+            set { AllowMultiSelect = value; }
+        }
+
+        /// <summary>The text shown in an empty table (e.g. "Loading...", "No data").</summary>
+        public string EmptyText
+        {
+            get { return emptyText; }
+            set { emptyText = value; RequestRepaint(); }
+        }
+
+        public string EmptyMessage
+        {
+            get { return EmptyText; }
+            set { EmptyText = value; }
+        }
+
+        public string emptyMessage
+        {
+            get { return EmptyText; }
+            set { EmptyText = value; }
+        }
+
+        public string qbt
+        {
+            get { return EmptyText; }
+            set { EmptyText = value; }
+        }
+
+        /// <summary>The text of the table's search/filter box.</summary>
+        public string FilterText
+        {
+            get { return filterText; }
+            set { filterText = value; }
+        }
+
+        /// <summary>How the table limits its rows (QuickTableMode.Limited: at most MaxRowCount).</summary>
+        public QuickTableMode Mode
+        {
+            get { return mode; }
+            set { mode = value; }
+        }
+
+        /// <summary>The column the rows are sorted by.</summary>
+        public int SortColumn
+        {
+            get { return SortColumnIndex; }
+            set { SortColumnIndex = value; }
+        }
+
+        #endregion
+
+        #region Menus and callbacks
+
+        /// <summary>The menu a right click on the rows opens (the panel's menu).</summary>
+        public ContextMenuStrip ToolBar
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        public ContextMenuStrip TableContextMenu
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        public ContextMenuStrip ContextMenuStripControl
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        public ContextMenuStrip contextMenuStrip
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        public ContextMenuStrip ToolBarMenu
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        public ContextMenuStrip TableMenu
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        public ContextMenuStrip RowContextMenuStrip
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        public ContextMenuStrip ContextMenuItem
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        public ContextMenuStrip qer
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        /// <summary>Writes the panel's count label (rows shown / all rows, the filter text).</summary>
+        public AmountTextHandler AmountTextCallback
+        {
+            get { return AmountText; }
+            set { AmountText = value; }
+        }
+
+        public AmountTextHandler SetAmountSumText
+        {
+            get { return AmountText; }
+            set { AmountText = value; }
+        }
+
+        /// <summary>Raised after a row is painted (the caller draws over it).</summary>
+        public event Action<System.Drawing.Graphics, TableRow> RowPainted
+        {
+            add { PaintRow += value; }
+            remove { PaintRow -= value; }
+        }
+
+        /// <summary>Raised when a row is double clicked.</summary>
+        public event GridRowEventHandler RowDoubleClicked;
+
+        protected override void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            HitTestInfo2 hit = HitTest(e.Location);
+            if (hit != null && hit.Area == HitArea.Body && hit.RowIndex >= 0 && hit.RowIndex < rows.Count)
+            {
+                RowDoubleClicked?.Invoke(this, rows[hit.RowIndex]);
+                TableDoubleClick?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        #endregion
+
+        #region Rows
+
+        /// <summary>The items of the selected rows.</summary>
+        public ArrayList SelectedItems
+        {
+            get { return SelectedRows; }
+        }
+
+        /// <summary>The item of the first selected row, or null.</summary>
+        public GridItem CurrentItem
+        {
+            get
+            {
+                ArrayList selected = SelectedRows;
+                return selected.Count > 0 ? selected[0] as GridItem : null;
+            }
+        }
+
+        /// <summary>The item the table is bound to, which formats the totals row.</summary>
+        public GridItem TotalItem
+        {
+            get { return Data; }
+        }
+
+        /// <summary>The rows in the table's order.</summary>
+        public List<TableRow> Items
+        {
+            get { return Rows; }
+        }
+
+        public List<TableRow> sortedPos
+        {
+            get { return Rows; }
+        }
+
+        /// <summary>The rows in the order they were added (by item id).</summary>
+        public IEnumerable<TableRow> UnorderedRows
+        {
+            get { return rowsByItemId.Values; }
+        }
+
+        /// <summary>The rows of the table's items (not the group rows).</summary>
+        public IEnumerable<TableRow> ChildRows
+        {
+            get { return Rows.Where(row => !(row is GroupRow)); }
+        }
+
+        /// <summary>The row of the item with that id, or null.</summary>
+        public TableRow RetrieveRow(string itemId)
+        {
+            return FindRow(itemId);
+        }
+
+        /// <summary>The row of the item, added when the table has none for it yet.</summary>
+        public TableRow AddRow(GridItem item)
+        {
+            return GetOrCreateRow(item);
+        }
+
+        public TableRow AddRowData(GridItem item)
+        {
+            return GetOrCreateRow(item);
+        }
+
+        /// <summary>Removes all rows.</summary>
+        public void Clear()
+        {
+            ResetRows();
+        }
+
+        public void ClearItems()
+        {
+            ResetRows();
+        }
+
+        /// <summary>Rows are being added in a batch: the table sorts and repaints once at the end.</summary>
+        public bool IsUpdating
+        {
+            get { return isBatchUpdating; }
+            set { isBatchUpdating = value; }
+        }
+
+        public bool IsAddingRows
+        {
+            get { return isBatchUpdating; }
+            set { isBatchUpdating = value; }
+        }
+
+        public void BeginUpdate()
+        {
+            isBatchUpdating = true;
+        }
+
+        /// <summary>Ends a batch of row changes: the rows are sorted and the table repainted.</summary>
+        public void EndUpdate(object state)
+        {
+            isBatchUpdating = false;
+            SortRows();
+            RequestRepaint();
+        }
+
+        #endregion
+    }
+}

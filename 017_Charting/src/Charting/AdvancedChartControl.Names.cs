@@ -1,0 +1,129 @@
+using System.Collections.Generic;
+using Charting3;
+using Trading.Orders;
+
+namespace Charting
+{
+    /// <summary>
+    /// The chart's parts (the action processor, the renderers, the tools) reach the chart's
+    /// members under other names; each one here is one of the members of AdvancedChartControl.
+    /// </summary>
+    public partial class AdvancedChartControl
+    {
+        #region model, time frame, instrument, settings
+
+        public ChartSettings DataSource => this.ChartModel;
+        public TimeFrameInfo TimeFrame => this.CurrentTimeFrame;
+        public IInstrument Instrument => this.CurrentInstrument;
+        public ChartHost CashItem => this.CurrentCashItem;
+
+        /// <summary>
+        /// The settings of the main series: its price scale and converters, its volume, cluster
+        /// and profile options.
+        /// </summary>
+        public CashItemSettings Settings => this.ScaleSettings;
+        public CashItemSettings ScaleInfo => this.ScaleSettings;
+        public CashItemSettings Scaling => this.ScaleSettings;
+        public CashItemSettings Transformation => this.ScaleSettings;
+        public CashItemSettings Params => this.ScaleSettings;
+        public CashItemSettings CashItemSeriesSettings => this.ScaleSettings;
+        public CashItemSettings eki => this.ScaleSettings;
+
+        #endregion
+
+        #region panel, actions, commands
+
+        public ChartStyles.ChartPanelContext Screens => this.TerminalScreens;
+        public ChartActionProcessor ActionManager => this.ActionProcessor;
+        public ChartActionProcessor ActionHandler => this.ActionProcessor;
+        public ChartActionProcessor ActionStates => this.ActionProcessor;
+        public ChartCommandExecutor Commands => this.CommandExecutor;
+
+        /// <summary>
+        /// The chart itself, where a part asks for "the chart" or "its view" of a control.
+        /// </summary>
+        public AdvancedChartControl Chart => this;
+        public AdvancedChartControl ChartView => this;
+        public AdvancedChartControl Panel => this;
+        public AdvancedChartControl Panels => this;
+        public DataBoxWindow DataBox => this.ChartSession;
+
+        public void Redraw() { this.RequestRedraw(); }
+        public void RedrawChart() { this.RequestRedraw(); }
+        public void RefreshChart() { this.RequestRedraw(); }
+        public void UpdateLayout() { this.LayoutWindowsContainers(); }
+        public void RecalculateScales() { this.CalculateMinMax(); }
+        public void ApplyTheme() { this.ThemeChanged(); }
+        public void Reload(bool reload, bool quiteLoad, bool continueLoadingRequest) { this.ReloadChart(reload, quiteLoad, continueLoadingRequest); }
+
+        #endregion
+
+        #region tools
+
+        internal ChartToolController ToolManager => this.ToolCreator;
+        public List<ChartDrawing> SelectedTools => this.SelectedDrawingTools;
+        public bool SnapToCandle { get => this.SnapModeEnabled; set => this.SnapModeEnabled = value; }
+        public DrawingBehavior ToolBehavior => this.SyncDrawingsMode;
+        public DrawingBehavior Behavior => this.SyncDrawingsMode;
+        public ZoomSelectionTool RectZoom => this.ZoomSelection;
+        public App.CumulativeCharts.RectangleSelectTool Selection => this.ClickOverlay;
+        public App.CumulativeCharts.EraserTool Eraser => this.InfoOverlay;
+        public InstrumentChartController ActiveOverlay { get => this.SelectedOverlay; set => this.SelectedOverlay = value; }
+
+        #endregion
+
+        #region renderers
+
+        public AdvancedChartRenderer TimeScaleEngine => this.CurrentSeriesRenderer;
+        public AdvancedChartRenderer Drawer => this.CurrentSeriesRenderer;
+        public CrossHairRenderer Crosshair => this.GridRenderer;
+        public VwapRenderer Vwap => this.CrosshairRenderer;
+        public SeasonalityRenderer Seasonality => this.ChangeSymbolRenderer;
+        public App.CumulativeCharts.BarPatternRenderer BarPattern => this.DragRenderer;
+        public VisualTradingChartTool TradingRenderer => this.OrdersRenderer;
+        public VolumeIndicator VolumeBars => this.VolumeRenderer;
+        public BarStatisticsIndicator BarStatistics => this.JumpRenderer;
+        internal DividendsInfoWindow Dividends => this.TimeLabelRenderer;
+        public HighLowOverlay DayRange => this.HighLowRenderer;
+        public ChartWindowManager MainChart => this.WindowsContainer;
+        public ChartScrollBar Navigator => this.WindowsContainer?.Navigator;
+        public ChartScrollBar ScrollBar => this.WindowsContainer?.Navigator;
+
+        /// <summary>
+        /// The volume profiles: of the session and of the visible range (docked left and right),
+        /// and of each period (filling the chart).
+        /// </summary>
+        public VolumeProfileRenderer SessionVolumeProfile => this.LeftVolumeProfile;
+        public VolumeProfileRenderer VisibleVolumeProfile => this.RightVolumeProfile;
+        public VolumeProfileIndicator PeriodVolumeProfile => this.FillVolumeProfile;
+        public bool VolumeProfileVisible { get => this.VolumeProfileActive; set => this.VolumeProfileActive = value; }
+
+        #endregion
+
+        #region trades behind the analysis studies
+
+        /// <summary>
+        /// The studies that need the trades behind the bars: volume bars, bar statistics and the
+        /// volume profiles.
+        /// </summary>
+        public bool HasAnalysisRenderers =>
+            (this.VolumeRenderer != null && this.VolumeRenderer.Visible)
+            || (this.JumpRenderer != null && this.JumpRenderer.Visible)
+            || this.VolumeProfileActive;
+
+        /// <summary>
+        /// The main series loads the trades of its bars (ChartSeries2.ReloadVolumeData).
+        /// </summary>
+        public ChartSeries2 TradesLoader => this.CurrentSeries;
+
+        /// <summary>
+        /// No study needs the trades any more: the series stops loading them.
+        /// </summary>
+        public void OnAnalysisHidden()
+        {
+            this.CurrentSeries?.StopWorkers();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,104 @@
+using System;
+using System.Collections;
+using System.Linq;
+using com.TalnoNor.Trading.cache;
+using OrderTypes;
+using TradeHistory;
+using Trading.Orders;
+
+namespace Charting
+{
+    /// <summary>
+    /// The source of the trading lines of one chart (VisualTradingChartTool.OrderEntry): the open
+    /// orders, open positions and fills of the chart's instrument in the chart's account, read from
+    /// the account's data cache (TradeHistory.DataCache2: OpenOrdersCache, TradeCache). Ready once
+    /// both an instrument and an account are set.
+    /// </summary>
+    public class OrderEntryControl : IDisposable
+    {
+        private readonly VisualTradingChartTool owner;
+
+        public OrderEntryControl(AppHost.AppContext app, VisualTradingChartTool owner)
+        {
+            this.owner = owner;
+        }
+
+        public IInstrument Instrument { get; set; }
+        public Account Account { get; set; }
+
+        public bool IsReady => Instrument != null && Account != null && Account.DataCache != null;
+
+        /// <summary>Nothing to set up: the lists are read from the cache on each call.</summary>
+        public void ApplyDefaultSettings(AppHost.AppContext app)
+        {
+        }
+
+        private DataCache2 Cache => Account?.DataCache;
+
+        /// <summary>The working orders of the instrument in the account (SL/TP orders of positions left out: the position lines draw them).</summary>
+        public ArrayList GetOrders()
+        {
+            var book = Cache?.OpenOrdersCache;
+            if (!IsReady || book == null) return new ArrayList();
+            var orders = book.GetOrdersFor(Instrument, Account, null, false);
+            return orders == null ? new ArrayList() : new ArrayList(orders.Where(o => o != null && !book.IsSlOrTpOrder(o)).ToList());
+        }
+
+        /// <summary>The open positions of the instrument in the account.</summary>
+        public ArrayList GetPositions()
+        {
+            var book = Cache?.OpenOrdersCache;
+            if (!IsReady || book == null) return new ArrayList();
+            var positions = book.GetPositions(Instrument, Account);
+            return positions == null ? new ArrayList() : new ArrayList(positions);
+        }
+
+        /// <summary>The fills (Trading.Orders.TradeExecution) of the instrument in the account, oldest first.</summary>
+        public ArrayList GetTrades()
+        {
+            if (!IsReady) return new ArrayList();
+            var feed = Cache?.TradeCache as Trading.Events.PriceFeedSource;
+            if (feed == null) return new ArrayList();
+            var key = Instrument.InstrumentDescription;
+            return new ArrayList(feed.Trades.Where(t => t != null
+                && t.AccountId == Account.AccountId
+                && (ReferenceEquals(t.Instrument, Instrument) || (t.Instrument != null && Equals(t.Instrument.InstrumentDescription, key)))).ToList());
+        }
+
+        public void Dispose()
+        {
+            Instrument = null;
+            Account = null;
+        }
+    }
+
+    /// <summary>Whether a fill completed its order (Full) or left part of it working (Partial).</summary>
+    public enum TradeStatus
+    {
+        Partial = 0,
+        Full = 1,
+    }
+
+    /// <summary>The names the chart's trade markers read on a fill (Trading.Orders.TradeExecution).</summary>
+    public static class TradeExecutionNames
+    {
+        extension(TradeExecution t)
+        {
+            public string TradeId => t.Id;
+            public double Quantity => t.Amount;
+            public OrderSide Side => t.Operation == OrderNames.SideSell ? OrderSide.Sell : OrderSide.Buy;
+            /// <summary>
+            /// Full when the fill's order is no longer working (its last fill), else Partial.
+            /// </summary>
+            public TradeStatus Status
+            {
+                get
+                {
+                    var book = t.DataCache?.OpenOrdersCache;
+                    return book != null && !string.IsNullOrEmpty(t.OrderId) && book.FindOrder(t.OrderId) != null ? TradeStatus.Partial : TradeStatus.Full;
+                }
+            }
+            public bool IsValid => t.Price > 0 && t.Amount > 0;
+        }
+    }
+}

@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using OrderTypes;
+using TradeHistory;
+using Trading.Orders;
+
+namespace Charting
+{
+    /// <summary>
+    /// The names the chart's trading tools (order, SL/TP and position lines) call on 018's order model
+    /// (OrderTypes.PositionBase, ProtectiveOrder, Position2), pointed at the members those classes have.
+    /// Sides are 10000 buy / 10001 sell, order types the 100xx codes (10030 limit, 10031 market,
+    /// 10033 stop-limit, 10034 trailing stop, 10073 stop).
+    /// </summary>
+    public static class OrderNames
+    {
+        public const int SideBuy = 10000;
+        public const int SideSell = 10001;
+
+        extension(PositionBase p)
+        {
+            /// <summary>The order number or position id (the key the chart's tools are found by).</summary>
+            public string getId() => p.PositionId;
+            public string getID() => p.PositionId;
+            public string GetId() => p.PositionId;
+            public double getPrice() => p.GetPrice();
+            public int getSide() => p.GetSide();
+            public double getQuantity() => p.GetQuantity();
+            public double GetAmount() => p.GetQuantity();
+            public IInstrument getSymbol() => p.GetInstrument();
+            public IInstrument GetSymbol() => p.GetInstrument();
+            public IInstrument GetInstrumentData() => p.GetInstrument();
+            public IInstrument FXInstrument => p.GetInstrument();
+            public IInstrument FXInstrumentAssetClass() => p.GetInstrument();
+            public com.TalnoNor.Trading.cache.Account GetAccountAccountType() => p.GetAccount();
+            public string AccountId => p.GetAccount()?.AccountId;
+            public DateTime getTime() => p.GetCreationTime();
+            public DateTime getOrderTime() => p.GetCreationTime();
+            /// <summary>The price the order or position stands at (a position's open price, an order's price).</summary>
+            public double GetOrderPoint() => p.GetOpenPrice();
+            /// <summary>The side of the order or position as an OrderSide (the chart's tools name it so).</summary>
+            public OrderSide GetOppositeSide() => p.GetSide() == SideSell ? OrderSide.Sell : OrderSide.Buy;
+            public OrderSide Side => p.GetSide() == SideSell ? OrderSide.Sell : OrderSide.Buy;
+            /// <summary>The stop price of a market order with a stop (0 for others).</summary>
+            public double GetMarketStopPrice() => p is ProtectiveOrder o ? o.GetStopPrice() : 0d;
+            public bool HasBracketOrders() => p.HasSL || p.HasTP;
+            /// <summary>018's orders and positions carry no leverage: null.</summary>
+            public double? getLeverage() => null;
+            public string TradingCurrency => p.GetInstrument()?.Exp2;
+            /// <summary>The SL/TP settings of the order or position.</summary>
+            public OrderSlTp SlTpHolder => new OrderSlTp(p);
+            /// <summary>
+            /// The price a closing trade would get now: the bid for a buy, the ask for a sell (the last
+            /// quote; the open price when there is none).
+            /// </summary>
+            public double GetSpreadValueForOpen()
+            {
+                var q = p.GetInstrument()?.LastQuote;
+                if (q == null) return p.GetOpenPrice();
+                return p.GetSide() == SideSell ? q.Ask : q.Bid;
+            }
+        }
+
+        extension(ProtectiveOrder o)
+        {
+            public int getTypeId() => o.OrderType;
+            public double getStopPrice() => o.GetStopPrice();
+            /// <summary>The stop price of a stop order (its trigger).</summary>
+            public double GetTriggerPoint() => o.GetStopPrice();
+            /// <summary>The order this one is linked to (stop-limit / OCO partner), or null.</summary>
+            public PositionBase getLinkedOrder() => !string.IsNullOrEmpty(o.BoundOrderId) ? o.BoundOrder : o.GetLinkedOrders()?.FirstOrDefault();
+            public bool isPending() => o.IsProtective ? false : !o.IsActive;
+            /// <summary>018's orders carry no leverage: null.</summary>
+            
+            /// <summary>018's orders carry no out-of-hours flag: null (the tools read null as "not set").</summary>
+            public bool? getAllowOvernightTrading() => null;
+            public bool? AllowOTHTrading() => null;
+            public com.TalnoNor.Trading.commons.TriggerPrice? TriggerPriceSide => o.TriggerType;
+        }
+
+        extension(Position2 pos)
+        {
+            public string GetParentOrderId() => pos.OpenOrderId;
+            public ProtectiveOrder getSlOrder() => pos.GetStopLossOrder();
+            public ProtectiveOrder getTpOrder() => pos.GetTakeProfitOrder();
+            public double CrossPriceCoef => pos.OpenCrossPrice;
+        }
+
+        extension(TradeAccessResult r)
+        {
+            public bool allow => r != null && r.IsAllowed;
+            public bool Allowed => r != null && r.IsAllowed;
+            public bool IsSuccess => r != null && r.IsAllowed;
+            public bool AllowClosePosition => r != null && r.IsAllowed;
+        }
+
+        extension(IInstrument instr)
+        {
+            public decimal RoundPriceToNearestPointSize(double price)
+            {
+                if (instr is CachedInstrument c) return c.RoundPriceToNearestPointSize(price);
+                decimal step = instr == null ? 0m : instr.MinimumPointSize;
+                if (step <= 0m) return (decimal)price;
+                return Math.Round((decimal)price / step, MidpointRounding.AwayFromZero) * step;
+            }
+            public double roundPrice(double price) => (double)instr.RoundPriceToNearestPointSize(price);
+        }
+    }
+
+    /// <summary>The kind of an SL/TP offset: a price, a number of price increments (ticks), a percent.</summary>
+    public enum SlTpValueType
+    {
+        Price = 0,
+        PriceIncrement = 1,
+        Percent = 2,
+    }
+
+    /// <summary>
+    /// The stop-loss / take-profit settings of an order or position as the chart's trading tools read
+    /// them (PositionBase.SlTpHolder): which legs are set, their prices and their distances from the
+    /// order's price. Made from the order model on each read, so it is never stale.
+    /// </summary>
+    public sealed class OrderSlTp
+    {
+        private readonly PositionBase owner;
+
+        public OrderSlTp(PositionBase owner)
+        {
+            this.owner = owner;
+        }
+
+        private double BasePrice => owner.GetOpenPrice();
+        private ProtectiveOrder Order => owner as ProtectiveOrder;
+
+        public bool IsNoStopLoss() => owner == null || !owner.HasSL;
+        public bool IsNoTakeProfit() => owner == null || !owner.HasTP;
+        public bool IsNoStopLossLimit() => owner == null || !owner.HasStopLossLimit;
+        public bool isSlTradeEmpty() => IsNoStopLoss();
+        public bool isTpTradeEmpty() => IsNoTakeProfit();
+        public bool IsNoTrailingStop() => owner == null || !owner.HasSlTrailingStop;
+
+        /// <summary>The stop-loss sits at the open price.</summary>
+        public bool IsSlBreakeven() => owner != null && owner.HasSL && owner.StopLoss == BasePrice;
+
+        /// <summary>The stop-loss price (NaN when none).</summary>
+        public double SlPrice => owner != null && owner.HasSL ? owner.StopLoss : double.NaN;
+        /// <summary>The take-profit price (NaN when none).</summary>
+        public double TpPrice => owner != null && owner.HasTP ? owner.TakeProfit : double.NaN;
+        /// <summary>The stop-limit price of the stop-loss (NaN when none).</summary>
+        public double SllPrice => Order != null && owner.HasStopLossLimit ? Order.GetStopLossLimitPrice() : double.NaN;
+
+        /// <summary>The stop-loss as a price distance from the order's price.</summary>
+        public double SlDistance => double.IsNaN(SlPrice) ? 0d : Math.Abs(SlPrice - BasePrice);
+        public double TpDistance => double.IsNaN(TpPrice) ? 0d : Math.Abs(TpPrice - BasePrice);
+        public double SllDistance => double.IsNaN(SllPrice) ? 0d : Math.Abs(SllPrice - BasePrice);
+        /// <summary>The kind of the offsets below: the model keeps prices, so always a price distance.</summary>
+        public SlTpValueType SlValue => SlTpValueType.Price;
+        public SlTpValueType TpValue => SlTpValueType.Price;
+        public bool isSlCalcByPriceDistance() => true;
+        public bool isTpCalcByPriceDistance() => true;
+
+        public SlTpValueType slValueType => SlTpValueType.Price;
+        public SlTpValueType tsValueType => SlTpValueType.Price;
+        public double slPips => SlDistance;
+        public double tpPips => TpDistance;
+        /// <summary>The trailing offset (a price distance).</summary>
+        public double tsPips => Order != null ? Order.GetTrailingOffset() : 0d;
+
+        /// <summary>Whether a leg's offset is unchanged since the tool was placed (never: a tool re-reads its leg).</summary>
+        public bool IsStopEqual() => false;
+        public bool IsTSEqual() => false;
+        public bool IsTPEqual() => false;
+    }
+}
