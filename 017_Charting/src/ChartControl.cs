@@ -1,6 +1,21 @@
+using System.Drawing;
+using Charting;
+
 /// <summary>
-/// What the chart's renderers, tools and handlers ask of the chart they belong to.
+/// What the chart's renderers, tools and handlers ask of the chart they belong to
+/// (Charting.AdvancedChartControl implements it).
 /// </summary>
 public interface ChartControl
 {
+    /// <summary>The chart's windows (main and indicator windows) and their layout.</summary>
+    ChartWindowManager WindowsContainer { get; }
+    /// <summary>The main (price) window.</summary>
+    ChartWindow MainWindow { get; }
+    /// <summary>The empty bars kept to the right of the last bar.</summary>
+    int BarsToRight { get; }
+    /// <summary>The settings of the price scale and of the time scale.</summary>
+    ChartScaleSettings priceScaleRendererSettings { get; }
+    GridSettings timeScaleRendererSettings { get; }
+    /// <summary>The area of the time scale.</summary>
+    Rectangle TimeScaleRect { get; }
 }

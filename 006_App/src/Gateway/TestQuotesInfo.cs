@@ -111,7 +111,7 @@ namespace Gateway
         internal static SessionInfo Create(LoginSession logon, string login, string password, int timeOut, int reqTimeout, int clientType, bool useSSL, LorbeVik.Connection.ServerConnectionMode mode, ConnectionParameters connectionsParameters)
         {
             string server = string.Empty;
-            if (!Messages3.StringHelper.IsNullOrWhiteSpace(connectionsParameters.GetAddress()))
+            if (!string.IsNullOrWhiteSpace(connectionsParameters.GetAddress()))
             {
                 // разделители: пробел, точка с запятой, запятая
                 var split = connectionsParameters.GetAddress().Split(new[] { ' ', ';', ',' },

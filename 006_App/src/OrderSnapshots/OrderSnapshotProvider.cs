@@ -6,14 +6,14 @@ namespace OrderSnapshots
     internal class OrderSnapshotProvider : IMessageConverter
     {
         /// <summary>
-        /// Always yields exactly one message, carrying only the order number read from the
-        /// TradingSignalId field.
+        /// Always yields exactly one message, carrying only the id of the signal seen, read from
+        /// the TradingSignalId field.
         /// </summary>
         public com.TalnoNor.Trading.message.Message[] ConvertFields(FieldSet fieldSet)
         {
             ProtocolFields fields = ProtocolFields.Instance;
-            FXPSE.Commands.OrderSummaryDetailsMessage message = new FXPSE.Commands.OrderSummaryDetailsMessage();
-            message.orderNumber = fieldSet.GetLong(fields.TradingSignalId);
+            global::Messages.SubscriptionMessage message = new global::Messages.SubscriptionMessage();
+            message.StrategyId = fieldSet.GetLong(fields.TradingSignalId);
             return new com.TalnoNor.Trading.message.Message[] { message };
         }
     }

@@ -1,23 +1,8 @@
-using __n08f964d4881c734378b1f0ad;
-using __n0d7d3d3a4318ad913e02f64e;
-using __n141dfa595001ff3b13c66fd1;
-using __n35a652fb269e3783e6721ab1;
-using __n375f72610720b910f56bcdd9;
-using __n45169ae96c55e1e8ae3c26cd;
-using __n8587be8cf80b7d95c763c774;
-using __na02c6f348395fcb456d4af1f;
-using __nb2e292b9376c03323b21304c;
-using __nc4d8bd4e06fb686084fc937c;
-using __nd8aa1a29706ec8940577419e;
-using __ne87e609552d703bec882e285;
-using __nea5a227e20ab3de162e5ff6c;
 using App.Trading.Gateway;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.commons.connection;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
-using g;
-using h;
 using LorbeVik.Connection;
 using TradingGateway;
 using System;
@@ -25,6 +10,20 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using ConnectionHandler = Connections.ConnectionHandler;
+using ConnectionOptions = App.Messaging.VerificationSettings;
+using QuoteSubscription = App.Messages.SubscriptionList;
+using QuoteSubscriptionItem = App.Messages.SubscribeItem;
+using HistoryParams = Charting3.HistoryRequest;
+using PlaceOrderRequest = App.Messages.OrderRequestMessage;
+using ReportParams = App.Messages.ReportDefinition;
+using OrderReport = Trading.Orders.QuickTableSet;
+using SubscriptionEntry = TalnoNor.Messages.ClusterNodeGroup;
+using ClusterConnectParams = Connections.ConnectionParams;
+using ClusterConnectResult = App.Trading.Gateway.LoginResponse;
+using ClusterTokenInfo = App.Messaging.AccessTokens;
+using IClusterPositionReport = App.Messages2.OrderTypeTifMessage;
+using Strings = Localization.Localizer;
 
 namespace TradeCluster
 {
@@ -47,7 +46,7 @@ namespace TradeCluster
 		private ZaltalixGateway CreateProcessor(string name, ServerConnectionMode mode)
 		{
 			ZaltalixGateway processor = new ZaltalixGateway(name, mode, this._parent);
-			processor.MessageReceived += this.OnStreamMessage;
+			processor.MessageNotified += this.OnStreamMessage;
 			processor.OnMessageSndRcv += this.OnStreamMessageSndRcv;
 			processor.VendorMessage += this.OnStreamVendorMessage;
 			processor.OnConnect += this.OnStreamConnect;
@@ -58,13 +57,13 @@ namespace TradeCluster
 
 		private void ReleaseProcessor(ZaltalixGateway proc)
 		{
-			proc.MessageReceived -= this.OnStreamMessage;
+			proc.MessageNotified -= this.OnStreamMessage;
 			proc.OnMessageSndRcv -= this.OnStreamMessageSndRcv;
 			proc.VendorMessage -= this.OnStreamVendorMessage;
 			proc.OnConnect -= this.OnStreamConnect;
 			proc.OnDisconnect -= this.OnStreamDisconnect;
 			proc.OnLoggedOn = (Action<ZaltalixGateway>)Delegate.Remove(proc.OnLoggedOn, new Action<ZaltalixGateway>(this.OnProcessorLoggedOn));
-			((BufferedProcessor<Message>)proc).Dispose();
+			((Utilities.EventQueue<Message>)proc).Dispose();
 		}
 
 		private LoginResponse FirstConnect(string address, string addiditionalVerificationPassword, ConnectionOptions additionlVerificationInfo)
@@ -80,7 +79,7 @@ namespace TradeCluster
 			connectionSettings.AdditionalVerificationPassword = addiditionalVerificationPassword;
 			connectionSettings.Options = additionlVerificationInfo;
 			// A token from an earlier session is passed along, so a re-login can reuse it.
-			connectionSettings.Token = this.m_addressAndAuthorizationData?.m_authAndAddresses?.Token;
+			connectionSettings.Token = this.m_addressAndAuthorizationData?.m_authAndAddresses?.AccessToken;
 			ZaltalixGateway processor = this.CreateProcessor("FirstConnectProccessor", ServerConnectionMode.None);
 			LoginResponse loginResponse = (LoginResponse)processor.Connect(connectionSettings);
 			this.m_connectReconnectInfo = new ClusterLoginInfo
@@ -89,7 +88,7 @@ namespace TradeCluster
 				UseSsl = connectionSettings.IsUseSsl(),
 				SessionId = loginResponse.SessionId
 			};
-			if (loginResponse.Account.MustChangePassword)
+			if (loginResponse.Account.IsRequired)
 			{
 				Func<bool> onMustChangePassword = ClusterCallbacks.m_onMustChangePasswordProcedure;
 				// Without a handler, or when the handler returns false, the login is marked as not
@@ -97,7 +96,7 @@ namespace TradeCluster
 				if (onMustChangePassword == null || !onMustChangePassword())
 				{
 					loginResponse.CanAccept(false);
-					loginResponse.SetMessage("Can't change password");
+					loginResponse.FailReason = "Can't change password";
 				}
 			}
 			// The login-only processor is released after one exchange; streams for real work are
@@ -136,14 +135,14 @@ namespace TradeCluster
 			// The saved ClusterConnectParams are used; if the last Connect was given a different
 			// ConnectParams type, this value is null.
 			ClusterConnectResult connectResult = (ClusterConnectResult)this.Connect(this._savedParameters);
-			if (!connectResult.Status() && connectResult.GetResultCode().HasValue)
+			if (!connectResult.IsConnected && connectResult.GetResultCode().HasValue)
 			{
 				// An expired token cannot be recovered by reconnecting, so listeners get a
 				// SessionExpiredMessage and the caller is told a new login is needed.
 				if (connectResult.GetResultCode().Value == ConnectResultCode.TokenExpired)
 				{
 					this.SendSessionExpired();
-					connectResult.SetReloginRequired(true);
+					connectResult.IsFinal = true;
 				}
 			}
 			return connectResult;
@@ -167,7 +166,7 @@ namespace TradeCluster
 				};
 				// Addresses may be separated by spaces, semicolons or commas. Duplicates are
 				// dropped and the first occurrence keeps its place, so "a;b,a" is tried as a, b.
-				foreach (string text in connectionsParameters.GetAddress().Split(array, StringSplitOptions.RemoveEmptyEntries))
+				foreach (string text in this._savedParameters.Url.Split(array, StringSplitOptions.RemoveEmptyEntries))
 				{
 					if (!list.Contains(text))
 					{
@@ -190,7 +189,7 @@ namespace TradeCluster
 						// The loop goes on only if the login was accepted or the server flagged an
 						// extra check. Any other outcome leaves the loop with the current
 						// response.
-						flag = (loginResponse.CanAccept() || loginResponse.Account.OnCheckAddition);
+						flag = (loginResponse.CanAccept() || loginResponse.Account.IsActive);
 						if (!flag)
 						{
 							break;
@@ -214,9 +213,9 @@ namespace TradeCluster
 						}
 						InputVerificationInfo inputVerificationInfo = new InputVerificationInfo
 						{
-							Token = loginResponse.Account.TokenValue,
-							TokenId = loginResponse.Account.TokenId,
-							OnCheckAddition = !loginResponse.Account.OnCheckAddition
+							Token = loginResponse.Account.Name,
+							TokenId = loginResponse.Account.Reference,
+							OnCheckAddition = !loginResponse.Account.IsActive
 						};
 						additionalVerificationPassword = onAdditionalVerification(inputVerificationInfo)?.Password;
 						additionalVerificationInfo = loginResponse.Account;
@@ -228,9 +227,9 @@ namespace TradeCluster
 						}
 					} while (flag);
 					// A login error ends Connect at once without trying the remaining addresses.
-					if (!string.IsNullOrEmpty(loginResponse.GetError()))
+					if (!string.IsNullOrEmpty(loginResponse.FailReason))
 					{
-						this.LogConnectError(loginResponse.GetError(), list, null);
+						this.LogConnectError(loginResponse.FailReason, list, null);
 						return loginResponse;
 					}
 					if (loginResponse.TokenInfo != null)
@@ -240,7 +239,7 @@ namespace TradeCluster
 							m_authAndAddresses = loginResponse.TokenInfo,
 							m_list = loginResponse.Instruments,
 							m_address = address,
-							m_useSsl = connectionsParameters.IsUseSsl(),
+							m_useSsl = this._savedParameters.IsSsl,
 							m_connectAddressList = list,
 							m_isRoutedAddress = ClusterAddress.IsRoutedAddress(address)
 						};
@@ -271,7 +270,7 @@ namespace TradeCluster
 		private ConnectResult ConnectToServers()
 		{
 			List<SubscriptionEntry> list = this.m_addressAndAuthorizationData?.m_list;
-			string text = this.m_addressAndAuthorizationData?.m_authAndAddresses?.Token;
+			string text = this.m_addressAndAuthorizationData?.m_authAndAddresses?.AccessToken;
 			bool useSSL = this.m_addressAndAuthorizationData != null && this.m_addressAndAuthorizationData.m_useSsl;
 			List<string> list2;
 			if (this.m_addressAndAuthorizationData == null)
@@ -289,24 +288,24 @@ namespace TradeCluster
 			{
 				string text2 = "Not found working servers";
 				this.LogConnectError(text2, array, null);
-				string text3 = Strings.IsExistString("AdditionalProperty." + text2) ? Strings.GetString("AdditionalProperty." + text2) : text2;
+				string text3 = Charting.Localization2.HasKey("AdditionalProperty." + text2) ? Strings.GetString("AdditionalProperty." + text2) : text2;
 				ClusterConnectResult connectResult = new ClusterConnectResult(false);
-				connectResult.SetMessage(text3);
+				connectResult.FailReason = text3;
 				return connectResult;
 			}
 			if (string.IsNullOrEmpty(text))
 			{
 				this.LogConnectError("Token not exist", array, null);
 				ClusterConnectResult connectResult2 = new ClusterConnectResult(false);
-				connectResult2.SetMessage("Token not exist");
+				connectResult2.FailReason = "Token not exist";
 				return connectResult2;
 			}
-			if (list.Count((SubscriptionEntry x) => x.Mode() == ServerConnectionMode.Trade) == 0)
+			if (list.Count((SubscriptionEntry x) => x.GetConnectionMode() == ServerConnectionMode.Trade) == 0)
 			{
 				this.LogConnectError("No trade connections available", array, null);
 				return new ClusterConnectResult(false, "No trade connections available");
 			}
-			if (list.Count((SubscriptionEntry x) => x.Mode() == ServerConnectionMode.Quote) == 0)
+			if (list.Count((SubscriptionEntry x) => x.GetConnectionMode() == ServerConnectionMode.Quote) == 0)
 			{
 				this.LogConnectError("No quote connections available", array, null);
 				return new ClusterConnectResult(false, "No quote connections available");
@@ -315,7 +314,7 @@ namespace TradeCluster
 			// History entries are taken out of the list here; history streams are opened on demand
 			// by CreateHistoryStream instead.
 			list = (from x in list
-					where x.Mode() != ServerConnectionMode.History
+					where x.GetConnectionMode() != ServerConnectionMode.History
 					select x).ToList<SubscriptionEntry>();
 			list.Sort();
 			bool success = false;
@@ -324,8 +323,8 @@ namespace TradeCluster
 			{
 				// When m_noConvertConnection is set, only Trade nodes keep the caller's SSL choice
 				// and every other node is forced to plain. Otherwise every node follows useSSL.
-				bool isUseSSLCorrect = (!this.m_noConvertConnection || list[i].Mode() == ServerConnectionMode.Trade) ? useSSL : false;
-				string text5 = list[i].GetConnectAddress(isUseSSLCorrect);
+				bool isUseSSLCorrect = (!this.m_noConvertConnection || list[i].GetConnectionMode() == ServerConnectionMode.Trade) ? useSSL : false;
+				string text5 = list[i].GetUrl(isUseSSLCorrect);
 				if (flag)
 				{
 					text5 = ClusterAddress.BuildAddress(text5, useSSL);
@@ -352,7 +351,7 @@ namespace TradeCluster
 			{
 				NodeConnectTask task2 = list3[k];
 				LoginResponse result = task2.Result;
-				if (task2.Result.Status())
+				if (task2.Result.IsConnected)
 				{
 					success |= result.IsConnected;
 				}
@@ -374,15 +373,15 @@ namespace TradeCluster
 				}
 				this.LogConnectError(item_error, array, null);
 				ClusterConnectResult connectResult4 = new ClusterConnectResult(false);
-				connectResult4.SetMessage(item_error);
+				connectResult4.FailReason = item_error;
 				return connectResult4;
 			}
 			if (!success)
 			{
 				this.LogConnectError("Some error was occured, check SingleMessageProcessor errors", array, null);
 				ClusterConnectResult connectResult3 = new ClusterConnectResult(false);
-				connectResult3.SetMessage("connect.connection.datastream.error");
-				connectResult3.SetCanRetry(false);
+				connectResult3.FailReason = "connect.connection.datastream.error";
+				connectResult3.IsTimedOut = false;
 				return connectResult3;
 			}
 			return new ClusterConnectResult(true);
@@ -460,7 +459,7 @@ namespace TradeCluster
 			}
 		}
 
-		public void InitRules(Rules ruleSet)
+		public void InitRules(com.TalnoNor.Trading.cache.Rules ruleSet)
 		{
 			if (this._firstConnectionProcessor != null)
 			{
@@ -524,141 +523,19 @@ namespace TradeCluster
 
 		public void SendMessageToVendor(VendorMessageBase message)
 		{
-			string accountId = message.GetAccountId();
-			if (!string.IsNullOrEmpty(accountId))
-			{
-				Account account = MainCache.Instance().Cache.GetAccounts().GetAccount(accountId);
-				IVendorObject sendingStream;
-				// An account unknown to the cache goes to the default trade stream. A known
-				// account whose node key matches no current stream falls through to the type
-				// switch below.
-				if (account == null)
-				{
-					sendingStream = this._firstConnectionProcessor;
-				}
-				else
-				{
-					sendingStream = this.FindStreamByKey(account.ClusterNode);
-				}
-				if (sendingStream != null)
-				{
-					((IVendorStream)sendingStream).SendMessageToVendor(message);
-					return;
-				}
-			}
-			else if (!string.IsNullOrEmpty(message.GetClusterNode()))
-			{
-				IVendorObject nodeStream = this.FindStreamByKey(message.GetClusterNode()) ?? this._firstConnectionProcessor;
-				if (nodeStream != null)
-				{
-					((IVendorStream)nodeStream).SendMessageToVendor(message);
-					return;
-				}
-			}
-			switch (message.GetMessageType())
-			{
-				// Logon messages are not sent anywhere: the cluster token is written onto them and
-				// they are handed back to the caller.
-				case MessageType.Logon:
-					ClusterLogonMessage logonMessage = message as ClusterLogonMessage;
-					if (logonMessage != null)
-					{
-						logonMessage.SetToken(this.m_addressAndAuthorizationData?.m_authAndAddresses?.Token);
-						return;
-					}
-					break;
-				case MessageType.HistoryRequest:
-				case MessageType.ReportRequest:
-					HistoryRequestMessage historyRequestMessage = message as HistoryRequestMessage;
-					if (historyRequestMessage != null)
-					{
-						historyRequestMessage.GetOptions().SetClusterToken(this.m_addressAndAuthorizationData?.m_authAndAddresses?.Token);
-					}
-					else
-					{
-						ReportRequestMessage reportRequestMessage = message as ReportRequestMessage;
-						if (reportRequestMessage != null)
-						{
-							reportRequestMessage.GetOptions().SetClusterToken(this.m_addressAndAuthorizationData?.m_authAndAddresses?.Token);
-						}
-					}
-					// A throwaway history stream is opened per request and disposed after the
-					// send; when no history node is known, the message is dropped silently.
-					using (ZaltalixGateway historyStream = this.CreateHistoryStream())
-					{
-						if (historyStream != null)
-						{
-							historyStream.SendMessageToVendor(message);
-						}
-					}
-					break;
-				case MessageType.ChangePassword:
-					this.ChangePassword((ChangePasswordRequest)message);
-					return;
-				case MessageType.InstrumentRequest:
-					// Instrument requests go to the stream serving the instrument's quote route;
-					// they are dropped when there is no route id or no stream for it.
-					int? quoteRouteId = ((VendorMessageEnvelope)message).GetOptions()?.GetInstrument()?.QuoteRouteId;
-					if (quoteRouteId.HasValue)
-					{
-						((IVendorStream)this.GetStreamSubscribedForQuoteRouteId(quoteRouteId.Value))?.SendMessageToVendor(message);
-						return;
-					}
-					break;
-				default:
-					this._firstConnectionProcessor?.SendMessageToVendor(message);
-					return;
-			}
+			this.RouteRequest(message);
 		}
 
-		private void RefreshToken()
-		{
-			if (!this.m_bInited)
-			{
-				return;
-			}
-			ClusterAuthData addressAndAuthorizationData = this.m_addressAndAuthorizationData;
-			if (this.m_addressAndAuthorizationData == null)
-			{
-				return;
-			}
-			ClusterTokenInfo authAndAddresses = addressAndAuthorizationData.m_authAndAddresses;
-			if (authAndAddresses == null)
-			{
-				return;
-			}
-			// Locks the auth data object captured above. A Connect that swaps
-			// m_addressAndAuthorizationData in the meantime is not serialized with this refresh.
-			lock (addressAndAuthorizationData)
-			{
-				try
-				{
-					// The timer fires every 10 s, so refreshing when 15 s or less remain leaves at
-					// least one more tick before expiry; for example, 14 s left triggers a refresh
-					// now.
-					long refreshThreshold = 15L;
-					if (authAndAddresses.SecondsToExpire > refreshThreshold)
-					{
-						return;
-					}
-					ClusterTokenRefreshMessage cbReq = new ClusterTokenRefreshMessage();
-					cbReq.SetToken(authAndAddresses.RefreshToken);
-					ClusterTokenRefreshMessage refreshReply = FixProcessor.Connect(cbReq, addressAndAuthorizationData.m_address, addressAndAuthorizationData.m_useSsl) as ClusterTokenRefreshMessage;
-					if (refreshReply != null)
-					{
-						// Writes through the field rather than the captured local, so if Connect
-						// replaced the auth data, the new token lands on the new object.
-						this.m_addressAndAuthorizationData.m_authAndAddresses = refreshReply.GetTokenInfo();
-					}
-				}
-				catch
-				{
-					// Any failure of the refresh request ends the session rather than retrying
-					// with a token that is about to expire.
-					this.Disconnect(DisconnectReason.ByRefreshTokenMesage);
-				}
-			}
-		}
+		/// <summary>
+		/// Sends a request to the stream of its account or node, or by its type
+		/// (ClusterMsgProcessor.Requests.cs).
+		/// </summary>
+		partial void RouteRequest(VendorMessageBase message);
+
+		/// <summary>
+		/// Renews the cluster's access token shortly before it expires (ClusterMsgProcessor.Requests.cs).
+		/// </summary>
+		partial void RefreshToken();
 
 		public void Dispose()
 		{
@@ -706,13 +583,13 @@ namespace TradeCluster
 			// Items are grouped by serving stream so each stream gets a single subscription. Items
 			// with no known stream are only logged, and the method still returns true.
 			Dictionary<IQuoteStream, SubscriptionBatch> dictionary = new Dictionary<IQuoteStream, SubscriptionBatch>();
-			for (int i = 0; i < subscribeVendorMessage.Count(); i++)
+			for (int i = 0; i < subscribeVendorMessage.Count; i++)
 			{
-				int quoteRouteId = subscribeVendorMessage.GetItem(i).GetInstrument().QuoteRouteId;
+				int quoteRouteId = subscribeVendorMessage[i].Instrument.QuoteRouteId;
 				IQuoteStream streamSubscribedForQuoteRouteId = this.GetStreamSubscribedForQuoteRouteId(quoteRouteId);
 				if (streamSubscribedForQuoteRouteId == null)
 				{
-					Utils.Log(string.Format("Not found quote stream for quote route: {0} Instrument description: {1}", quoteRouteId, subscribeVendorMessage.GetItem(i).GetInstrument()), new object[0]);
+					Utils.Log(string.Format("Not found quote stream for quote route: {0} Instrument description: {1}", quoteRouteId, subscribeVendorMessage[i].Instrument), new object[0]);
 				}
 				else
 				{
@@ -722,7 +599,7 @@ namespace TradeCluster
 					{
 						dictionary[streamSubscribedForQuoteRouteId] = (batch = new SubscriptionBatch());
 					}
-					batch.Items.Add(subscribeVendorMessage.GetItem(i));
+					batch.Items.Add(subscribeVendorMessage[i]);
 				}
 			}
 			foreach (IQuoteStream quoteStream in dictionary.Keys)
@@ -745,7 +622,7 @@ namespace TradeCluster
 
 		public List<HistoryItem> GetHistory(HistoryParams historyParams)
 		{
-			historyParams.SetClusterToken(this.m_addressAndAuthorizationData?.m_authAndAddresses?.Token);
+			historyParams.SetClusterToken(this.m_addressAndAuthorizationData?.m_authAndAddresses?.AccessToken);
 			using (ZaltalixGateway historyStream = this.CreateHistoryStream())
 			{
 				return historyStream?.GetHistory(historyParams) ?? new List<HistoryItem>();
@@ -762,19 +639,19 @@ namespace TradeCluster
 				}
 				return null;
 			}
-			List<SubscriptionEntry> list = this.m_addressAndAuthorizationData.m_list.Where((SubscriptionEntry x) => x.Mode() == ServerConnectionMode.History).ToList<SubscriptionEntry>();
+			List<SubscriptionEntry> list = this.m_addressAndAuthorizationData.m_list.Where((SubscriptionEntry x) => x.GetConnectionMode() == ServerConnectionMode.History).ToList<SubscriptionEntry>();
 			if (list.Count == 0)
 			{
 				return null;
 			}
 			// Only the first History entry is used; any others are ignored.
 			SubscriptionEntry connect = list[0];
-			bool flag = this._firstConnectionProcessor != null && this._firstConnectionProcessor.ServerInfo != null && this._firstConnectionProcessor.ServerInfo.IsSecure;
+			bool flag = this._firstConnectionProcessor != null && this._firstConnectionProcessor.ServerInfo != null && this._firstConnectionProcessor.ServerInfo.UseSsl;
 			if (this.m_noConvertConnection)
 			{
 				flag = false;
 			}
-			string trueAddress = connect.GetConnectAddress(flag);
+			string trueAddress = connect.GetUrl(flag);
 			if (this.m_addressAndAuthorizationData.m_isRoutedAddress)
 			{
 				trueAddress = ClusterAddress.BuildAddress(trueAddress, flag);
@@ -820,51 +697,20 @@ namespace TradeCluster
 			return nDestStream.PlaceOrder(placeOrderMessage);
 		}
 
+		/// <summary>
+		/// The account of the order to cancel, looked up in the terminal's order stores when the
+		/// request names none (ClusterMsgProcessor.Requests.cs).
+		/// </summary>
+		partial void FindOrderAccount(CancelOrderRequest cancelOrderMessage, ref Account account);
+
 		public OrderResult CancelOrder(CancelOrderRequest cancelOrderMessage)
 		{
 			Account account = cancelOrderMessage.Account;
 			// Looks the account up in the live, history and archived stores and then by numeric
 			// id, so that the cancel reaches the node that owns the order.
-			if (account == null && cancelOrderMessage.GetOrderId() != null)
+			if (account == null)
 			{
-				DataCacheStore dataCache = MainCache.Instance().Cache;
-				string orderId = cancelOrderMessage.GetOrderId();
-				Order order = dataCache.GetOrderStore().GetOrder(orderId);
-				if (order != null)
-				{
-					account = order.GetAccount();
-				}
-				if (account == null)
-				{
-					OrderHistoryEntry historyOrder = dataCache.GetOrderStore().GetHistoryOrder(orderId);
-					if (historyOrder != null)
-					{
-						account = ((Order)historyOrder).GetAccount();
-					}
-				}
-				if (account == null && dataCache.DCache != null)
-				{
-					OrderHistoryEntry archivedOrder = dataCache.DCache.GetOrderStore().GetArchivedOrder(orderId);
-					if (archivedOrder != null)
-					{
-						account = ((Order)archivedOrder).GetAccount();
-					}
-				}
-				if (account == null && dataCache.DCache != null)
-				{
-					// Assumes the order id is numeric; long.Parse throws on any other id, and that
-					// exception reaches the caller.
-					long order_intId = long.Parse(orderId);
-					List<Order> list = MainCache.Instance().Cache.GetOrderStore().GetOrders(order_intId, false);
-					if (list != null && list.Count > 0 && list[0] != null)
-					{
-						order = list[0];
-					}
-					if (order != null)
-					{
-						account = order.GetAccount();
-					}
-				}
+				this.FindOrderAccount(cancelOrderMessage, ref account);
 			}
 			IVendorBase nDestStream;
 			if (account == null)
@@ -901,6 +747,25 @@ namespace TradeCluster
 			return nDestStream.ClosePosition(closePositionMessage);
 		}
 
+		public OrderResult RollbackPosition(App.Messages.DefaultSideOrderMessage rollbackPositionMessage)
+		{
+			Account account = rollbackPositionMessage.Account;
+			IVendorBase nDestStream;
+			if (account == null)
+			{
+				nDestStream = this._firstConnectionProcessor;
+			}
+			else
+			{
+				nDestStream = this.FindStreamByKey(account.ClusterNode);
+			}
+			if (nDestStream == null)
+			{
+				return null;
+			}
+			return nDestStream.RollbackPosition(rollbackPositionMessage);
+		}
+
 		public OrderResult ReplaceOrder(ReplaceOrderRequest replaceOrderMessage)
 		{
 			Account account = replaceOrderMessage.Account;
@@ -929,7 +794,7 @@ namespace TradeCluster
 			return this._firstConnectionProcessor.GetReport(paramsTable);
 		}
 
-		public void GetMargin(List<MarginRequest> requests)
+		public void GetMargin(OrderParameters.OrderParameterSet requests)
 		{
 			this._firstConnectionProcessor?.GetMargin(requests);
 		}
@@ -971,7 +836,7 @@ namespace TradeCluster
 				case 314:
 					// The block-transfer end marker is forwarded only once every stream has
 					// reported it, so the listener sees one marker for the whole cluster.
-					if (((TradeMessage)message).m_strMessage == "finishblocktransfer")
+					if (((App.Messages2.PropertyMessage)message).name == "finishblocktransfer")
 					{
 						this.m_pMessagesProcessorSelector.MarkTransferFinished(sender);
 						if (!this.m_pMessagesProcessorSelector.IsTransferFinished())
@@ -1095,8 +960,8 @@ namespace TradeCluster
 
 		private LoginResponse ConnectToNode(string address, SubscriptionEntry clusterNodeGroup, string token, out string error)
 		{
-			ServerConnectionMode result = clusterNodeGroup.Mode();
-			int id = clusterNodeGroup.VendorId();
+			ServerConnectionMode result = clusterNodeGroup.GetConnectionMode();
+			int id = clusterNodeGroup.GetNodeId();
 			error = "";
 			ZaltalixGateway processor = this.CreateProcessor(address, result);
 			this.m_pMessagesProcessorSelector.AddStream(processor, id);
@@ -1119,9 +984,9 @@ namespace TradeCluster
 				connectionSettings.SetAddress(ClusterAddress.BuildAddress(ClusterAddress.SingleAddress(address), false));
 			}
 			LoginResponse loginResponse = (LoginResponse)processor.Connect(connectionSettings);
-			if (!loginResponse.Status())
+			if (!loginResponse.IsConnected)
 			{
-				error = loginResponse.GetError();
+				error = loginResponse.FailReason;
 			}
 			loginResponse.ConnectionMode = result;
 			return loginResponse;
@@ -1144,7 +1009,7 @@ namespace TradeCluster
 			}
 			foreach (SubscriptionEntry connect in this.m_addressAndAuthorizationData.m_list)
 			{
-				string text2 = connect.GetTrueAddress(useSSL);
+				string text2 = connect.FindUrl(useSSL);
 				if (text2 == text)
 				{
 					break;
@@ -1153,7 +1018,7 @@ namespace TradeCluster
 				// node is reached without SSL.
 				if (string.IsNullOrEmpty(text2))
 				{
-					text2 = connect.GetTrueSSLAddress(useSSL);
+					text2 = connect.FindFallbackUrl(useSSL);
 					if (!string.IsNullOrEmpty(text2) && text2 == text)
 					{
 						return false;
@@ -1176,25 +1041,25 @@ namespace TradeCluster
 		/// </summary>
 		private void RegisterQuoteRoute(IClusterPositionReport rm)
 		{
-			if (!rm.HasSymbols())
+			if (!rm.IsRouteEnabled)
 			{
 				return;
 			}
-			List<SubscriptionEntry> list = rm.Connects as List<SubscriptionEntry>;
+			List<SubscriptionEntry> list = rm.NodeGroups;
 			if (list == null || list.Count == 0)
 			{
 				lock (this.m_pMessagesProcessorSelector.m_messagesProcessorAndVendorStreamsList)
 				{
 					foreach (IVendorObject stream in this.m_pMessagesProcessorSelector.m_messagesProcessorAndVendorStreamsList.Keys)
 					{
-						if (this.m_pMessagesProcessorSelector.m_messagesProcessorAndVendorStreamsList[stream].m_afterFirstQuoteRouteIDs.Contains(rm.SymbolId))
+						if (this.m_pMessagesProcessorSelector.m_messagesProcessorAndVendorStreamsList[stream].m_afterFirstQuoteRouteIDs.Contains(rm.RouteId))
 						{
 							return;
 						}
 					}
 					foreach (IVendorObject stream2 in this.m_pMessagesProcessorSelector.m_messagesProcessorAndVendorStreamsList.Keys)
 					{
-						this.m_pMessagesProcessorSelector.m_messagesProcessorAndVendorStreamsList[stream2].m_afterFirstQuoteRouteIDs.Add(rm.SymbolId);
+						this.m_pMessagesProcessorSelector.m_messagesProcessorAndVendorStreamsList[stream2].m_afterFirstQuoteRouteIDs.Add(rm.RouteId);
 					}
 					return;
 				}
@@ -1206,9 +1071,9 @@ namespace TradeCluster
 					StreamMapping mapping = this.m_pMessagesProcessorSelector.m_messagesProcessorAndVendorStreamsList[keyDest];
 					for (int i = 0; i < list.Count; i++)
 					{
-						if (list[i].VendorId() == mapping.m_nMapping && !mapping.m_afterFirstQuoteRouteIDs.Contains(rm.SymbolId))
+						if (list[i].GetNodeId() == mapping.m_nMapping && !mapping.m_afterFirstQuoteRouteIDs.Contains(rm.RouteId))
 						{
-							mapping.m_afterFirstQuoteRouteIDs.Add(rm.SymbolId);
+							mapping.m_afterFirstQuoteRouteIDs.Add(rm.RouteId);
 						}
 					}
 				}
@@ -1248,83 +1113,10 @@ namespace TradeCluster
 			this.RefreshToken();
 		}
 
-		private void ChangePassword(ChangePasswordRequest changePasswordMsg)
-		{
-			// Password changes go straight to the login address with the login session id, so they
-			// need a completed FirstConnect.
-			if (this.m_connectReconnectInfo == null || !this.m_connectReconnectInfo.SessionId.HasValue)
-			{
-				changePasswordMsg.SetMessage("Error. Password was not changed.");
-				return;
-			}
-			ChangePasswordMessage changePasswordMessage = new ChangePasswordMessage();
-			changePasswordMessage.SetOldPassword(changePasswordMsg.GetOldPassword());
-			changePasswordMessage.SetNewPassword(changePasswordMsg.GetNewPassword());
-			// The login session id is sent in the verification-type field, and the format field
-			// repeats the same number.
-			changePasswordMessage.SetAdditionalVerificationType(this.m_connectReconnectInfo.SessionId.Value);
-			changePasswordMessage.SetAdditionalVerificationFormat((int)changePasswordMessage.GetAdditionalVerificationType());
-			string token = this.m_addressAndAuthorizationData?.m_authAndAddresses?.Token;
-			if (!string.IsNullOrEmpty(token))
-			{
-				changePasswordMessage.ClusterToken = token;
-			}
-			if (!string.IsNullOrEmpty(changePasswordMsg.GetAdditionalVerificationPassword()))
-			{
-				changePasswordMessage.SetField(FixDictionary.Fields.AdditionalPassword, changePasswordMsg.GetAdditionalVerificationPassword());
-			}
-			Message message = FixProcessor.Connect(changePasswordMessage, this.m_connectReconnectInfo.Address, this.m_connectReconnectInfo.UseSsl);
-			ChangePasswordMessage changePasswordReply = message as ChangePasswordMessage;
-			if (changePasswordReply != null)
-			{
-				int reason = changePasswordReply.GetReason();
-				// Reply reason 0 means accepted, 1 means more verification is needed and 2 means
-				// the verification was wrong; any other value is reported as a failure.
-				if (reason == 0)
-				{
-					changePasswordMsg.SetMessage("accepted");
-					return;
-				}
-				if (reason == 1)
-				{
-					changePasswordMsg.SetMessage("needVerification");
-					return;
-				}
-				if (reason == 2)
-				{
-					changePasswordMsg.SetMessage("wrongVerification");
-					return;
-				}
-				changePasswordMsg.SetMessage("Error. Password was not changed.");
-				return;
-			}
-			BusinessRejectMessage reasonMessage = message as BusinessRejectMessage;
-			if (reasonMessage != null)
-			{
-				int businessRejectCode = reasonMessage.GetBusinessRejectCode();
-				if (businessRejectCode == 28 || businessRejectCode == 31 || businessRejectCode == 201 || businessRejectCode == 202 || businessRejectCode == 203 || businessRejectCode == 221 || businessRejectCode == 222 || businessRejectCode == 223)
-				{
-					changePasswordMsg.SetMessage("BusinessRejectMessage." + businessRejectCode.ToString());
-					// The reason text is taken from the localized strings when a key exists, and
-					// from the server text otherwise.
-					changePasswordMsg.SetReasonText(Strings.IsExistString(changePasswordMsg.GetReasonCode()) ? Strings.GetString(changePasswordMsg.GetReasonCode()) : reasonMessage.GetText());
-					return;
-				}
-				string businessRejectReason = reasonMessage.GetText();
-				if (!string.IsNullOrEmpty(businessRejectReason))
-				{
-					changePasswordMsg.SetMessage(businessRejectReason);
-					return;
-				}
-			}
-			changePasswordMsg.SetMessage("Error. Password was not changed.");
-		}
-
-		private void SendSessionExpired()
-		{
-			SessionExpiredMessage message = new SessionExpiredMessage();
-			this.ForwardToListener(message);
-		}
+		/// <summary>
+		/// Tells the listener the session has expired (ClusterMsgProcessor.Requests.cs).
+		/// </summary>
+		partial void SendSessionExpired();
 
 		private static void LoadFirstConnectionTimeOut()
 		{
@@ -1350,13 +1142,15 @@ namespace TradeCluster
 
 		private sealed partial class QuoteSubscriptionHelper
 		{
+			internal QuoteSubscription Subscription;
+
 			public QuoteSubscriptionHelper()
 			{
 			}
 
 			internal void AddInstrument(QuoteSubscriptionItem x)
 			{
-				this.Subscription.Add(x.GetInstrument(), x.GetQuoteType());
+				this.Subscription.Add(x);
 			}
 		}
 	}

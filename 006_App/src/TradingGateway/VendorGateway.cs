@@ -8,6 +8,14 @@ using System.Collections;
 using System.Collections.Generic;
 using TradeCluster;
 using LorbeVik.Connection;
+using ConnectionHandler = Connections.ConnectionHandler;
+using QuoteSubscription = App.Messages.SubscriptionList;
+using HistoryParams = Charting3.HistoryRequest;
+using PlaceOrderRequest = App.Messages.OrderRequestMessage;
+using ReportParams = App.Messages.ReportDefinition;
+using OrderReport = Trading.Orders.QuickTableSet;
+using VendorMessageEnvelope = Connections.TradeMessage2;
+using Struct = App.Alerts.AssetTypeMessage;
 
 namespace TradingGateway
 {
@@ -17,7 +25,7 @@ namespace TradingGateway
     /// every Connect. Events and messages from the back end are re-raised to this object's own
     /// subscribers and listeners.
     /// </summary>
-    public class VendorGateway : IVendorObject, IQuoteStream, IVendorStream, IDisposable, IVendorBase, IHistoryProvider, IMessageListener, IEmulatorAware, IHistoryCacheHost
+    public partial class VendorGateway : IVendorObject, IQuoteStream, IVendorStream, IDisposable, IVendorBase, IHistoryProvider, IMessageListener, IHistoryCacheHost
     {
         public enum WorkingMode
         {
@@ -51,7 +59,7 @@ namespace TradingGateway
             (_stream as IDisposable)?.Dispose();
             _unInit();
         }
-        public void InitRules(Rules ruleSet) { (_stream as IVendorStream)?.InitRules(ruleSet); }
+        public void InitRules(com.TalnoNor.Trading.cache.Rules ruleSet) { (_stream as IVendorStream)?.InitRules(ruleSet); }
         public ServerConnectionMode Mode { get; set; }
         public void AddListener(IMessageListener listener)
         {
@@ -101,25 +109,13 @@ namespace TradingGateway
             switch (_workingMode)
             {
             case WorkingMode.Live:
-                // In live mode these four message types go to static order queues and never reach
-                // the back end. The casts throw if the message type and its class do not match.
-                switch (message.GetMsgType())
+                // In live mode the order requests go to static order queues and never reach the
+                // back end (VendorGateway.Requests.cs); everything else goes to the back end.
+                bool queued = false;
+                QueueOrderRequest(message, ref queued);
+                if (!queued)
                 {
-                case MessageType.OrderPlace:
-                    QOrder.OrderPlaceQueue((SubscriptionMessage)message);
-                    break;
-                case MessageType.AccountLock:
-                    POrder.ProcLock((RequestMessage)message);
-                    break;
-                case MessageType.OrderCancel:
-                    QOrder.OrderCancelQueue((ReplyMessage)message);
-                    break;
-                case MessageType.PositionClosure:
-                    POrder.ProcClosePosition((NotifyMessage)message);
-                    break;
-                default:
                     (_stream as IVendorStream)?.SendMessageToVendor(message);
-                    break;
                 }
 
                 break;
@@ -163,7 +159,11 @@ namespace TradingGateway
         {
             return _stream?.ClosePosition(closePositionMessage);
         }
-        public void GetMargin(List<MarginRequest> requests)
+        public OrderResult RollbackPosition(App.Messages.DefaultSideOrderMessage rollbackPositionMessage)
+        {
+            return _stream?.RollbackPosition(rollbackPositionMessage);
+        }
+        public void GetMargin(OrderParameters.OrderParameterSet requests)
         {
             _stream?.GetMargin(requests);
         }
@@ -193,16 +193,22 @@ namespace TradingGateway
 
             if (_workingMode == WorkingMode.Tester)
             {
-                // The shared server is used for streaming, quotes and history alike.
-                IVendorObject stream = SimulatedTradeServer.Instance;
-
-                _stream = stream;
-                _streamProvider = stream;
-                _historyProvider = stream;
-                _RegisterIVendorStream();
+                // The shared server is used for streaming, quotes and history alike
+                // (VendorGateway.Tester.cs).
+                CreateTesterBackEnd();
             }
 
         }
+        /// <summary>
+        /// The simulated trade server as the back end of tester mode (VendorGateway.Tester.cs).
+        /// </summary>
+        partial void CreateTesterBackEnd();
+
+        /// <summary>
+        /// Sends a live order request to its order queue, and says so (VendorGateway.Requests.cs).
+        /// </summary>
+        partial void QueueOrderRequest(VendorMessageBase message, ref bool queued);
+
         private void _ProxyCreate()
         {
             if (_workingMode == WorkingMode.Live)
@@ -290,7 +296,7 @@ namespace TradingGateway
             ZaltalixGateway proc = null;
 
             // A processor whose decode map is empty is never selected, whatever its mode.
-            if (processor.MessageDecoder.AssetDecodeMap.Count < 1) return null;
+            if (processor.MessageDecoder.NameById.Count < 1) return null;
 
             // Exactly one of the two flags must be set to reach the selection logic; otherwise the
             // incoming processor is returned as is.
@@ -345,11 +351,11 @@ namespace TradingGateway
                 // processors in the list.
                 if (lazy && proclist.Count > 0)
                 {
-                    foreach (KeyValuePair<int, string> item in processor.MessageDecoder.AssetDecodeMap)
+                    foreach (KeyValuePair<int, string> item in processor.MessageDecoder.NameById)
                     {
                         Struct structure = new Struct();
-                        structure.SymbolID = item.Key;
-                        structure.SymbolStr = item.Value;
+                        structure.MinValue = item.Key;
+                        structure.Name = item.Value;
 
                         for (var i = 0; i < proclist.Count; i++)
                         {
@@ -365,7 +371,7 @@ namespace TradingGateway
                     cStreamingDataProcessor = stream2 as ZaltalixGateway;
                     if (cStreamingDataProcessor != null)
                     {
-                        if (cStreamingDataProcessor.IsBlockTransferActive && cStreamingDataProcessor.MessageDecoder.AssetDecodeMap.Count > 0)
+                        if (cStreamingDataProcessor.IsBlockTransferActive && cStreamingDataProcessor.MessageDecoder.NameById.Count > 0)
                         {
                             proc = processor;
                         }
@@ -377,7 +383,7 @@ namespace TradingGateway
                         {
                             foreach (ZaltalixGateway item in proxy.GetStreamsSnapshot())
                             {
-                                if (item.IsBlockTransferActive && item.MessageDecoder != null && item.MessageDecoder.AssetDecodeMap.Count > 0)
+                                if (item.IsBlockTransferActive && item.MessageDecoder != null && item.MessageDecoder.NameById.Count > 0)
                                 {
                                     proc = processor;
                                     break;
@@ -395,12 +401,6 @@ namespace TradingGateway
             return proc;
         }
 
-        public EmulatorHandle GetTradeServerEmulator()
-        {
-            // Returns null when the back end is not the simulated server, as in live mode.
-            return _stream as SimulatedTradeServer;
-        }
-
         internal void SendToVendor(VendorMessageEnvelope msg)
         {
             (_stream as IVendorStream)?.SendMessageToVendor((VendorMessageBase)msg);
@@ -410,7 +410,7 @@ namespace TradingGateway
         public ReloadHistoryIdCache GetReloadHistoryIdCache()
         {
             // Available only when the back end is a cluster processor; otherwise null.
-            return (_stream as ClusterMsgProcessor)?._msgCache;
+            return (_stream as ClusterMsgProcessor)?.m_historyIdCache;
         }
         #endregion
 

@@ -145,6 +145,25 @@ namespace AccountColumns
 		FixedIncomeValue,
 		BlockedForFixedIncome,
 		FixedIncomeOrdersReq,
-		NegativeInterestRate
+		NegativeInterestRate,
+
+		// The names the account details panel (App.Panels.AccountDetailsPanel) gives the same columns.
+		AccountSpreads = Spreads,
+		AccountSwap = Swap,
+		AccountCurrency = Asset,
+		Currency = Asset,
+		CurrentBalance = CurBalance,
+		CurrentMargin = CurMargin,
+		NetProfit = ProfitNet,
+		Estimate = EstimateValue,
+		BalancePlusAllRisksTotal = BalancePlusAllRisks,
+		MaxDrawDownLevel = MaxDrawdownLevel,
+		MaxWeeklyLossLimit = MaxWeekLostLimit,
+		MaxUnrealizedLossLimit = UnrealizedLossLimit,
+		MarginWarningLevel = MarginWarning,
+		StopOutLevel = MarginStopOut,
+		TodayCommissions = Commissions,
+		TodayFeesTotal = TodayFees,
+		FreeCommissionLimit = FreeCommission
 	}
 }

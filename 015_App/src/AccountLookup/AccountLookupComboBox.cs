@@ -21,7 +21,7 @@ using com.TalnoNor.Trading.util;
 namespace AccountLookup
 {
     [ScreenName("AdvancedAccountLookup")]
-    internal class AccountLookupComboBox<T> : AdvancedLookup<T>, IToolStripItemProvider where T : class, ILookupEntity
+    internal partial class AccountLookupComboBox<T> : AdvancedLookup<T>, IToolStripItemProvider where T : class, ILookupEntity
     {
         private static Image DefaultImage;
         private static Image SelectImage;

@@ -17,7 +17,7 @@ using System.Windows.Forms;
 namespace AccountLookup
 {
 	[ControlNameAttribute("AdvancedAccountLookup")]
-	public class AdvancedAccountLookup :
+	public partial class AdvancedAccountLookup :
 	  AdvancedLookup,
 	  AppSettings.IToolStripItemProvider
 	{

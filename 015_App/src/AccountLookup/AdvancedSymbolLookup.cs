@@ -35,11 +35,14 @@ using Rendering;
 using Resources;
 using SymbolLookup;
 using ApplicationHost = Charting.UserSession;
+using DropDownButtonClickHandler = AccountLookup.LookupChangedHandler;
+using InstrumentSortType = SymbolOptions.SymbolOptions2;
+using SyntheticInstrument = Trading.Orders.SyntheticBasket;
 
 namespace AccountLookup
 {
     [ScreenName("AdvancedSymbolLookupNew")]
-    public partial class AdvancedSymbolLookup : Button, IContainsFocusSource, ILocalizable, IAdvancedToolStripItem, IToolTipHost, CellBase, ChartSymbol
+    public partial class AdvancedSymbolLookup : Button, IContainsFocusSource, ILocalizable, Controls2.IToolTipHost, CellBase, ChartSymbol
     {
         public String Guid => instanceGuid;
 
@@ -116,11 +119,11 @@ namespace AccountLookup
                 isValid = value;
                 if (isValid)
                 {
-                    ValidationTooltip.Hide(textBox);
+                    TooltipManager.GetInstance().SetToolTip(textBox, null, false, false);
                 }
                 else
                 {
-                    ValidationTooltip.Show(textBox, Localizer.GetString(IncorrectSymbolKey), Localizer.GetString(SymbolNotExistKey), TooltipPlacement.Bottom, true);
+                    TooltipManager.GetInstance().Show(textBox, Localizer.GetString(IncorrectSymbolKey), Localizer.GetString(SymbolNotExistKey), textBox.RectangleToScreen(textBox.ClientRectangle), true, true);
                 }
 
                 ApplyColors();
@@ -336,7 +339,7 @@ namespace AccountLookup
             isValid = true;               // symbol is in lookup list.
             toolStripGroupIndex = -1;
 
-            instanceGuid = GuidFactory.NewGuidString();
+            instanceGuid = GuidFactory.NewGuid();
             trimmingStringFormat = RenderResources.TypographicFormat.Clone() as StringFormat;
             trimmingStringFormat.Trimming = StringTrimming.EllipsisCharacter;
             wrapStringFormat = RenderResources.DefaultFormat.Clone() as StringFormat;
@@ -397,11 +400,11 @@ namespace AccountLookup
 
             // This shared timer handler drives both the search debounce and the periodic delay
             // refresh. Dispose unsubscribes it.
-            AppContext2.Current2().GetTimer().Tick += OnTimerTick;
+            ThemeManager.Instance.RefreshTimer.Tick += OnTimerTick;
 
             LoadThemeResources();
 
-            TooltipManager.GetInstance().SetTooltipInfo(textBox, string.Empty, TooltipDirection, default(Rectangle), false, false);
+            TooltipManager.GetInstance().SetToolTip(textBox, string.Empty, null, default(Rectangle), false, false);
 
             Localize();
         }
@@ -553,16 +556,16 @@ namespace AccountLookup
             var theme = AppContext2.Current2().ThemeColors;
             var colors = theme.Colors;
 
-            delayIcon = theme.GetBitmap("common_icons.IndicatorDelays.png", SvgColorType.Normal);
+            delayIcon = theme.GetBitmap("common_icons.IndicatorDelays.png", false);
             dropDownIcon = theme.GetBitmap("components.lookup.combobox_split_button_default.png", false);
-            borderPen = AppContext2.Current2().ThemeColors.Brushes.GetBorderPen();
-            hoverPen = AppContext2.Current2().ThemeColors.Brushes.GetHoverBorderPen();
-            activePen = AppContext2.Current2().ThemeColors.Brushes.GetActiveBorderPen();
-            disabledPen = AppContext2.Current2().ThemeColors.Brushes.GetDisabledBorderPen();
-            backgroundBrush = AppContext2.Current2().ThemeColors.Brushes.GetBackgroundBrush();
-            hoverBrush = AppContext2.Current2().ThemeColors.Brushes.GetHoverBackgroundBrush();
-            activeBrush = AppContext2.Current2().ThemeColors.Brushes.GetActiveBackgroundBrush();
-            disabledBrush = AppContext2.Current2().ThemeColors.Brushes.GetDisabledBackgroundBrush();
+            borderPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderPen;
+            hoverPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderHoverPen;
+            activePen = AppContext2.Current2().ThemeColors.Brushes.InputBorderActivePen;
+            disabledPen = AppContext2.Current2().ThemeColors.Brushes.InputBorderDisabledPen;
+            backgroundBrush = AppContext2.Current2().ThemeColors.Brushes.InputAlternativeBackgroundBrush;
+            hoverBrush = AppContext2.Current2().ThemeColors.Brushes.InputAlternativeBackgroundHoverBrush;
+            activeBrush = AppContext2.Current2().ThemeColors.Brushes.InputAlternativeBackgroundActiveBrush;
+            disabledBrush = AppContext2.Current2().ThemeColors.Brushes.InputAlternativeBackgroundDisabledBrush;
             countTextBrush = BrushFactory.ToColor(colors.AdvancedCombobox_ForegroundDisabledColor);
             nonFixedDelayIcon = theme.GetBitmap("components.lookup.12x14_icon _non_fixed_ list_delay.png", false);
             menuIconNormal = theme.GetBitmap("b_toolbar.toolStripMenuIcons.select_symbol_regular.png", false);
@@ -574,7 +577,7 @@ namespace AccountLookup
 
         public void Localize()
         {
-            textBox.Font = AppContext2.Current2().GetFontManager().GetTabDataFont();
+            textBox.Font = AppContext2.Current2().GetFonts().DefaultFont;
             descriptionText = Localizer.GetString("AdvancedSymbolLookUpNew.SymbolInfo.descr");
             syntheticText = Localizer.GetString("IsAllowedResponceReason.NotAllowedForSynthetic");
             tooltipText = Localizer.GetString("panel.newOrderEntry.symbolsLookup.ToolTip");
@@ -598,18 +601,18 @@ namespace AccountLookup
         {
             if (isDropDownHovered)
             {
-                TooltipManager.GetInstance().SetTooltipInfo(this, InfoTooltipText, true, true);
+                TooltipManager.GetInstance().SetToolTip(this, InfoTooltipText, true, true);
 
                 return;
             }
 
             if (CurrentDelay > 0)
             {
-                TooltipManager.GetInstance().SetTooltipInfo(this, Localizer.GetString("general.DelayedforXXminutes", new[] { CurrentDelay.ToString() }, null), false, false);
+                TooltipManager.GetInstance().SetToolTip(this, Localizer.GetString("general.DelayedforXXminutes", new[] { CurrentDelay.ToString() }, null), false, false);
             }
             else
             {
-                TooltipManager.GetInstance().SetTooltipInfo(this, tooltipText, false, false);
+                TooltipManager.GetInstance().SetToolTip(this, tooltipText, false, false);
             }
         }
 
@@ -619,11 +622,11 @@ namespace AccountLookup
             if (measuredText.Width > Width - DropDownWidth)
             {
 
-                TooltipManager.GetInstance().SetTooltipInfo(textBox, textBox.Text, TooltipDirection, default(Rectangle), false, false);
+                TooltipManager.GetInstance().SetToolTip(textBox, textBox.Text, null, default(Rectangle), false, false);
             }
             else
             {
-                TooltipManager.GetInstance().HideTooltip(textBox);
+                TooltipManager.GetInstance().SetToolTip(textBox, null, false, false);
             }
         }
 
@@ -697,7 +700,7 @@ namespace AccountLookup
             {
                 // Portfolio instruments are removed from the mask when the account may not use
                 // them.
-                lookupInstrumentType &= ~InstrumentSortType.PersonalPortfolio;
+                lookupInstrumentType &= ~InstrumentSortType.Portfolio;
             }
 
             if (Utils.AnalyticsIsRunning)
@@ -856,7 +859,7 @@ namespace AccountLookup
 
             // Unsubscribes from the app-wide timer. Without this the timer would keep this
             // disposed control alive and keep calling it.
-            AppContext2.Current2().GetTimer().Tick -= OnTimerTick;
+            ThemeManager.Instance.RefreshTimer.Tick -= OnTimerTick;
 
             if (DataProvider != null)
             {
@@ -924,7 +927,7 @@ namespace AccountLookup
                     var dropdownLocation = new Point(contentArea.Right - DropDownWidth, 0);
                     var dropdownArea = new Rectangle(dropdownLocation, new Size(DropDownWidth - (int)framePen.Width, contentArea.Height - (int)framePen.Width));
                     // center the dropdown image on dropdownArea
-                    Point imageDropdownLocation = AppContext2.GetCenteredImageLocation(dropdownArea, dropDownIcon.Size);
+                    Point imageDropdownLocation = ThemeManager.CenterImageOrigin(dropdownArea, dropDownIcon.Size);
 
                     // fill dropdown background with focus color 
                     if (isFocused && framePen != null)
@@ -955,7 +958,7 @@ namespace AccountLookup
                     contentArea.Width -= 5;
                     contentArea.Y += 1;
                     contentArea.Width -= DropDownWidth;
-                    g.DrawString(text, textBox.Font, countTextBrush, contentArea, AdvancedComboBox.StringFormats.GetInstance().AlignLeft);
+                    g.DrawString(text, textBox.Font, countTextBrush, contentArea, RenderResources.DefaultFormat);
                     contentArea.Width += DropDownWidth;
                 }
             }
@@ -977,7 +980,7 @@ namespace AccountLookup
 
                     if (instrumentTypeIco != null)
                     {
-                        pevent.Graphics.DrawImageUnscaledAndClipped(instrumentTypeIco, AppContext2.GetCenteredImageRectangle(IconArea, instrumentTypeIco.Size));
+                        pevent.Graphics.DrawImageUnscaledAndClipped(instrumentTypeIco, ThemeManager.CenterImageRect(IconArea, instrumentTypeIco.Size));
                     }
 
                     // The text box is laid out again on every single-selection paint, because the
@@ -1018,7 +1021,7 @@ namespace AccountLookup
 
             if (isDropDownHovered != flag)
             {
-                TooltipManager.GetInstance().HideCurrentTooltip();
+                AdvancedControls.ToolTipForm.Instance.HideTip();
 
                 UpdateTooltip();
                 Invalidate();
@@ -1691,7 +1694,7 @@ namespace AccountLookup
                     using (var graphics = CreateGraphics())
                     {
                         var instrumentTypeIco = IconArea;
-                        var size = graphics.MeasureString(InfoTooltipText, AppContext2.Current2().GetFontManager().GridFont);
+                        var size = graphics.MeasureString(InfoTooltipText, AppContext2.Current2().GetFonts().DefaultFont);
 
                         // The tooltip area begins 44 pixels left of the icon and 2 above it, sized
                         // to the measured info text.

@@ -18,6 +18,8 @@ using Resources;
 using Screens;
 using LorbeVik.Cache.Instruments;
 
+using SmartInputMode = AccountLookup.LookupInstrumentType;
+
 namespace AccountLookup
 {
 	[ScreenName("AdvancedSymbolLookupDropDownForm")]

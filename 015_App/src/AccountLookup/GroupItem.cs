@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace AccountLookup
 {
-	public class GroupItem : RibbonItem
+	public partial class GroupItem : RibbonItem
 	{
 		public GroupItem(string key)
 			: base("GROUP", key, "", "", null, null, null, -1)

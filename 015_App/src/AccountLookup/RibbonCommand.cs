@@ -16,9 +16,8 @@ namespace AccountLookup
             InitControls();
 
             // The subscription comes after the first InitControls, so icons exist before any
-            // language change fires. Each later change reloads every icon from the current
-            // ThemeColors.
-            Core2.AppContext2.Current2().Subscribe(new Core2.LanguageChanged(InitControls));
+            // change fires. Each theme change reloads every icon from the current ThemeColors.
+            Core2.AppContext2.Current2().AddThemeChangedHandler((System.Delegate)new System.Action(InitControls));
         }
 
         /// <summary>

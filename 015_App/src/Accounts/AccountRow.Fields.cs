@@ -29,6 +29,9 @@ namespace Accounts
 		private Account account;
 
 		private AssetBalance assetBalance;
+		// The row's account and asset balance as the account details panel reads them.
+		public Account currentAccount { get { return account; } }
+		public AssetBalance currentAssetBalance { get { return assetBalance; } }
 
 		private Asset estimatedCurrency;
 

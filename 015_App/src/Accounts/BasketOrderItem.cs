@@ -640,7 +640,7 @@ namespace Accounts
                     if (_basketOrder.GetCash() != null)
                         return string.Empty;
                     if (value is double && _basketOrder != null && _basketOrder.GetInstrument() != null)
-                        return PriceFormatter.FormatQuantity(_basketOrder.GetInstrument(),
+                        return PriceFormatter.FormatVolume(_basketOrder.GetInstrument(),
                                                                       (double)value, Calculations.IsQuantityInLots, _basketOrder.ProductType);
                     if (value is long)
                         return Utils.QuantityFormatter.Format((long)value);
@@ -680,7 +680,7 @@ namespace Accounts
                             _basketOrder.GetTif(), _basketOrder.GetInstrument())))
                         return String.Empty;
                     if (value is double && _basketOrder != null && _basketOrder.GetInstrument() != null)
-                        return PriceFormatter.FormatQuantity(_basketOrder.GetInstrument(), (double)value,
+                        return PriceFormatter.FormatVolume(_basketOrder.GetInstrument(), (double)value,
                                                                       Calculations.IsQuantityInLots, _basketOrder.ProductType);
                     if (value is long)
                         return Utils.QuantityFormatter.Format((long)value);

@@ -243,7 +243,7 @@ namespace Accounts
           // otherwise the number is printed as is.
           if (((DataCacheBusinessObject)closedPosition).FDataCache != null)
           {
-            return Instruments2.PriceFormatter.FormatQuantity(
+            return PriceFormatter.FormatVolume(
               Core2.AppContext.AppSession().AccountData.GetInstruments()
                 .GetInstrumentByTradableIdRouteId(closedPosition.TradableId, closedPosition.RouteId),
               (double) value,

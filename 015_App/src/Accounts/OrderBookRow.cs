@@ -403,7 +403,7 @@ namespace Accounts
             if (column == 8) {
                 double d = Calculations.IsQuantityInLots || orderHistory.Instrument == null ? orderHistory.Quantity : orderHistory.Quantity * orderHistory.Instrument.LotSize;
                 if (((DataCacheBusinessObject) orderHistory).FDataCache != null) {
-                    return PriceFormatter.FormatQuantity(orderHistory.Instrument, d, Calculations.IsQuantityInLots, orderHistory.ProductType);
+                    return PriceFormatter.FormatVolume(orderHistory.Instrument, d, Calculations.IsQuantityInLots, orderHistory.ProductType);
                 } else {
                     return d.ToString();
                 }
@@ -487,13 +487,13 @@ namespace Accounts
                     // CFD. This dereferences Instrument, so it needs a non-null instrument
                     // whenever orderHistory is set.
                     if ((orderHistory.OrderType != 10031 && !OrderExecutionHelper.IsLimitOrderType(orderHistory.OrderType)) || !(orderHistory.TimeInForce == 10011 &&
-                            orderHistory.Instrument.InstrType != InstrumentTypeEnum.FUTURES  && orderHistory.Instrument.InstrType!= InstrumentTypeEnum.STOCK  && !orderHistory.Instrument.CFD)) {
+                            orderHistory.Instrument.InstrType != InstrumentTypeEnum.FUTURES  && orderHistory.Instrument.InstrType!= InstrumentTypeEnum.STOCK  && !orderHistory.Instrument.IsCfd)) {
                         return "";
                     }
                 }
 
                 if (o is double && orderHistory != null && ((DataCacheBusinessObject) orderHistory).FDataCache != null) {
-                    return PriceFormatter.FormatQuantity(orderHistory.Instrument, (double) o, Calculations.IsQuantityInLots, orderHistory.ProductType);
+                    return PriceFormatter.FormatVolume(orderHistory.Instrument, (double) o, Calculations.IsQuantityInLots, orderHistory.ProductType);
                 } else if (o is int) {
                     return Utils.IntegerFormatter.Format((int) o);
                 }

@@ -12,6 +12,7 @@ using LorbeVik.Cache.Instruments;
 using __n4d80dd8dc7a3ceea6b23e7e1;
 using ApplicationHost = Charting.UserSession;
 
+using PriceCalculator = Charting.PriceUtils;
 namespace Accounts
 {
     public partial class OrderTableModel : TableItemBase, ITableItem2.ITableItem, MarketDepth.IQuickTableRow, IDisposable, IItemFormatter
@@ -219,7 +220,7 @@ namespace Accounts
                 case 7:
                     return Utils.ReplaceNaN((currentOrder != null) ? Utils.GetOrderStopPrice(currentOrder.GetOrderType(), currentOrder.GetPrice(), currentOrder.GetStopPrice()) : double.NaN, 0.0);
                 case 8:
-                    return ((currentOrder != null) ? currentOrder.CurrentPrice : 0.0);
+                    return ((currentOrder != null) ? currentOrder.AveragePrice : 0.0);
                 case 9:
                     {
                         if (currentOrder == null)
@@ -621,7 +622,7 @@ namespace Accounts
                             // This uses the unsigned quantity, so the sign applied in getValue for
                             // sells is not displayed.
                             num = ((Calculations.IsQuantityInLots ? currentOrder.GetQuantity() : (currentOrder.GetQuantity() * currentOrder.GetInstrument().LotSize)));
-                            return PriceFormatter.FormatQuantity(currentOrder.BaseInstrument, num, Calculations.IsQuantityInLots, currentOrder.ProductType);
+                            return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, num, Calculations.IsQuantityInLots, currentOrder.ProductType);
                         }
 
                         return num.ToString();
@@ -631,7 +632,7 @@ namespace Accounts
                     {
                         if (o is double && currentOrder != null)
                         {
-                            return PriceFormatter.FormatQuantity(currentOrder.BaseInstrument, (double)o, Calculations.IsQuantityInLots, currentOrder.ProductType);
+                            return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, (double)o, Calculations.IsQuantityInLots, currentOrder.ProductType);
                         }
 
                         // getValue returns double for these columns, so the int branch applies
@@ -755,7 +756,7 @@ namespace Accounts
 
                     if (o is double && currentOrder != null)
                     {
-                        return PriceFormatter.FormatQuantity(currentOrder.BaseInstrument, (double)o, Calculations.IsQuantityInLots, currentOrder.ProductType);
+                        return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, (double)o, Calculations.IsQuantityInLots, currentOrder.ProductType);
                     }
 
                     // getValue returns double here, so the long branch applies only to values of
@@ -821,8 +822,8 @@ namespace Accounts
                             // When the holder has no stop-loss offset mode, the instrument's
                             // default mode is used. Column 50 is formatted in the stop-loss mode
                             // with the stop-loss trigger.
-                            OffsetModeView offsetModeView = PriceCalculator.GetStopLossOffsetMode(ownedInstrument, CurrentOrder.SlTpHolder) ?? PriceCalculator.GetDefaultOffsetMode(ownedInstrument);
-                            return SLTPTriggerParameters.FormatPrice(PriceCalculator.FormatOffset(PriceCalculator.ToOffsetValue(num2, ownedInstrument, offsetModeView), ownedInstrument, offsetModeView) + " " + PriceCalculator.GetOffsetUnit(offsetModeView), CurrentOrder.StopLossTrigger);
+                            OffsetModeView offsetModeView = PriceCalculator.GetStopLossOffsetMode(ownedInstrument, CurrentOrder.SlTpHolder) ?? PriceCalculator.GetOffsetMode(ownedInstrument);
+                            return SLTPTriggerParameters.FormatPrice(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(num2, ownedInstrument, offsetModeView), ownedInstrument, offsetModeView) + " " + PriceCalculator.GetOffsetSuffix(offsetModeView), CurrentOrder.StopLossTrigger);
                         }
 
                         return num2.ToString();
@@ -840,8 +841,8 @@ namespace Accounts
                             TradingInstrument instrument = CurrentOrder.GetInstrument();
                             // When the holder has no take-profit offset mode, the instrument's
                             // default mode is used.
-                            OffsetModeView offsetModeView = PriceCalculator.GetTakeProfitOffsetMode(instrument, CurrentOrder.SlTpHolder) ?? PriceCalculator.GetDefaultOffsetMode(instrument);
-                            return SLTPTriggerParameters.FormatPrice(PriceCalculator.FormatOffset(PriceCalculator.ToOffsetValue(num3, instrument, offsetModeView), instrument, offsetModeView) + " " + PriceCalculator.GetOffsetUnit(offsetModeView), CurrentOrder.TakeProfitTrigger);
+                            OffsetModeView offsetModeView = PriceCalculator.GetTakeProfitOffsetMode(instrument, CurrentOrder.SlTpHolder) ?? PriceCalculator.GetOffsetMode(instrument);
+                            return SLTPTriggerParameters.FormatPrice(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(num3, instrument, offsetModeView), instrument, offsetModeView) + " " + PriceCalculator.GetOffsetSuffix(offsetModeView), CurrentOrder.TakeProfitTrigger);
                         }
 
                         return num3.ToString();

@@ -7,7 +7,6 @@ using com.TalnoNor.Trading.commons;
 using com.TalnoNor.Trading.util;
 using System;
 using System.Collections.Generic;
-using PricingLibrary;
 using Resources;
 using AccountSelection;
 using ITableItem2;
@@ -128,7 +127,7 @@ namespace Accounts
 				FPos=(position.GetConnection().GetPositionCache().FindPosition(position.GetNetPositionId()) ??position);
 			}
 			bool FValue;
-			OptionExerciseStatus? FOESt2=FPos.GetExerciseStatus();
+			OptionExerciseStatus? FOESt2=FPos.OptionExerciseStatus;
 			OptionExerciseStatus FOESt1=OptionExerciseStatus.PendingExercise;
 			// True only when a status is present and equals UNKNOWN. A missing status leaves the
 			// close column enabled.
@@ -185,9 +184,9 @@ namespace Accounts
 			if(FPosition!=null)
 			{
 				// A position without a start-of-day quantity shows 0, not a blank.
-				if(FPosition.GetStartOfDayQuantity().HasValue)
+				if(FPosition.StartOfDayAmount.HasValue)
 				{
-					return ConvertAmount(FPosition.GetStartOfDayQuantity().Value,FPosition.GetInstrument(),sessionSettings);
+					return ConvertAmount(FPosition.StartOfDayAmount.Value,FPosition.GetInstrument(),sessionSettings);
 				}
 			}
 			return 0;
@@ -241,14 +240,14 @@ namespace Accounts
 				// The value stored as the theoretical price comes from the implied-volatility
 				// routine and is passed to the greek functions as their volatility input. When it
 				// is NaN, the greeks keep their defaults (delta 1, others 0).
-				FTheoreticalPrice=BlackScholes.ImpliedVolatility(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,FDays,position.GetCurrentPrice(),pricingModel.GetInterestRate());
+				FTheoreticalPrice=optionPricing.ImpliedVolatility(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,FDays,position.AveragePrice,pricingModel.RiskFreeRate);
 				if((double.IsNaN(FTheoreticalPrice)==false))
 				{
-					FDelta=BlackScholes.Delta(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
-					FGamma=BlackScholes.Gamma(0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
-					FVega=BlackScholes.Vega(0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
-					FTheta=BlackScholes.Theta(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
-					FRho=BlackScholes.Rho(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,(double)FDays,FTheoreticalPrice,pricingModel.GetInterestRate());
+					FDelta=optionPricing.Delta(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.RiskFreeRate);
+					FGamma=optionPricing.Gamma(0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.RiskFreeRate);
+					FVega=optionPricing.Vega(0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.RiskFreeRate);
+					FTheta=optionPricing.Theta(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,FDays,FTheoreticalPrice,pricingModel.RiskFreeRate);
+					FRho=optionPricing.Rho(FIsCall,0,FForwardPrice,FTempInstr.StrikePrice,(double)FDays,FTheoreticalPrice,pricingModel.RiskFreeRate);
 					// Gamma, vega and theta are scaled by the signed quantity only when pricing
 					// succeeded; delta is scaled below in every case.
 					FGamma*=FMargin;
@@ -338,7 +337,7 @@ namespace Accounts
 				}
 				case 9:
 				{
-					return (position != null && position.HasQuote ? Utils.NaNToValue(position.GetCurrentPrice(),0) : 0);
+					return (position != null && position.HasQuote ? Utils.NaNToValue(position.AveragePrice,0) : 0);
 				}
 				case 10:
 				{
@@ -348,7 +347,7 @@ namespace Accounts
 						// order price goes to column 50. Other types show the order price.
 						if(position.GetStopLoss().GetOrderType()==10033)
 						{
-							return position.GetStopLoss().GetTriggerPrice();
+							return position.GetStopLoss().GetStopPrice();
 						}
 						return position.GetStopLoss().GetOpenPrice();
 					}
@@ -368,21 +367,21 @@ namespace Accounts
 				}
 				case 12:
 				{
-					return (position != null && position.HasQuote ? position.RoundToAsset(position.GetProfit(InBaseCurrency)) : 0);
+					return (position != null && position.HasQuote ? position.TruncateToAssetPrecision(position.GetProfit(InBaseCurrency)) : 0);
 				}
 				case 13:
 				{
-					return (position != null ? position.RoundToAsset(position.GetSwaps(InBaseCurrency)) : 0);
+					return (position != null ? position.TruncateToAssetPrecision(position.GetSwaps(InBaseCurrency)) : 0);
 				}
 				case 14:
 				{
-					return (position != null ? position.RoundToAsset(Utils.NaNToValue(position.GetExposure(InBaseCurrency),0)) : 0);
+					return (position != null ? position.TruncateToAssetPrecision(Utils.NaNToValue(position.GetPositionValue(InBaseCurrency),0)) : 0);
 				}
 				case 15:
 				{
 					// Commission is negated so that a charge reads as a negative amount next to
 					// profit.
-					return (position != null ? -position.RoundToAsset(position.GetCommission(InBaseCurrency)) : 0);
+					return (position != null ? -position.TruncateToAssetPrecision(position.GetCommission(InBaseCurrency)) : 0);
 				}
 				case 16:
 				{
@@ -451,9 +450,9 @@ namespace Accounts
 					// price. This conversion is skipped when there is no account.
 					if(InBaseCurrency==false && Position.GetAccount()!=null)
 					{
-						return (Position.GetUsedMargin() / Position.GetAccount().getCrossPrice());
+						return (Position.GetMaintenanceMargin(true) / Position.GetAccount().getCrossPrice());
 					}
-					return Position.GetUsedMargin();
+					return Position.GetMaintenanceMargin(true);
 				}
 				case 23:
 				{
@@ -466,13 +465,13 @@ namespace Accounts
 						{
 							FModifter =-1;
 						}
-						return (double)CachedInstrument.CalculateTicksMove(position.GetInstrument(),position.GetCurrentPrice(),position.GetOpenPrice(),FModifter);
+						return (double)CachedInstrument.CalculateTicksMove(position.GetInstrument(),position.AveragePrice,position.GetOpenPrice(),FModifter);
 					}
 					return 0d;
 				}
 				case 24:
 				{
-					return (position != null && position.HasQuote ? position.RoundToAsset(position.GetNetProfit(InBaseCurrency)) : 0);
+					return (position != null && position.HasQuote ? position.TruncateToAssetPrecision(position.GetNetProfit(InBaseCurrency)) : 0);
 				}
 				case 25:
 				{
@@ -501,13 +500,13 @@ namespace Accounts
 				}
 				case 28:
 				{
-					return (position != null ? position.GetMaintenanceRequirement(InBaseCurrency) : 0);
+					return (position != null ? position.GetMaintenanceMargin(InBaseCurrency) : 0);
 				}
 				case 29:
 				{
 					if(position!=null)
 					{
-						double FRes=position.GetInitialRequirement(InBaseCurrency)-position.GetMaintenanceRequirement(InBaseCurrency);
+						double FRes=position.GetInitialRequirement(InBaseCurrency)-position.GetMaintenanceMargin(InBaseCurrency);
 						double? FcCN=position.GetNetProfit(InBaseCurrency);
 						// Nullable arithmetic: an unknown net profit makes the whole result null.
 						return (double?)(FRes+FcCN);
@@ -516,7 +515,7 @@ namespace Accounts
 				}
 				case 30:
 				{
-					return (Position != null ? position.RoundToAsset(Utils.NaNToValue(position.GetPositionValue(InBaseCurrency),0)) : 0);
+					return (Position != null ? position.TruncateToAssetPrecision(Utils.NaNToValue(position.GetPositionValue(InBaseCurrency),0)) : 0);
 				}
 				case 31:
 				{
@@ -526,7 +525,7 @@ namespace Accounts
 					}
 					// Profit is divided by the cross rate that applies to this position's
 					// instrument currency and side.
-					double FCrossRate=position.GetConnection().CrossRateProvider.GetCrossPrice(position.GetInstrumentCurrency(),position.GetSide(),position.GetInstrument().CrossRateForPositionsType,position.GetInstrument().CrossRateKey);
+					double FCrossRate=position.GetConnection().CrossRateProvider.GetCrossPrice(position.GetInstrument().Exp2,position.GetSide(),position.GetInstrument().CrossRateForPositionsType,position.GetInstrument().CrossRateKey);
 					return (position.GetProfit(false)/FCrossRate);
 				}
 				case 32:
@@ -539,7 +538,7 @@ namespace Accounts
 					{
 						return 0d;
 					}
-					double FCrossRate=position.GetConnection().CrossRateProvider.GetCrossPrice(position.GetInstrumentCurrency(),position.GetSide(),position.GetInstrument().CrossRateForPositionsType,position.GetInstrument().CrossRateKey);
+					double FCrossRate=position.GetConnection().CrossRateProvider.GetCrossPrice(position.GetInstrument().Exp2,position.GetSide(),position.GetInstrument().CrossRateForPositionsType,position.GetInstrument().CrossRateKey);
 					double FPL=position.GetProfit(false)/FCrossRate;
 					double? FcCN=position.GetCommission(false);
 					// Subtracting a null commission gives null for the whole net figure.
@@ -547,7 +546,7 @@ namespace Accounts
 				}
 				case 34:
 				{
-					return position.RoundToAsset(InBaseCurrency==false && Position.GetAccount()!=null ? (CalculateStopLossValue()/Position.GetAccount().getCrossPrice()) : CalculateStopLossValue());
+					return position.TruncateToAssetPrecision(InBaseCurrency==false && Position.GetAccount()!=null ? (CalculateStopLossValue()/Position.GetAccount().getCrossPrice()) : CalculateStopLossValue());
 				}
 				case 35:
 				{
@@ -595,7 +594,7 @@ namespace Accounts
 					{
 						return "";
 					}
-					return PriceFormatter.FormatQuantity(position.InstrumentInfo,position.GetAvailableForSell()*(sessionSettings.IsQuantityInLots==false ? position.GetInstrument().LotSize : 1),sessionSettings.IsQuantityInLots,position.ProductType);
+					return PriceFormatter.FormatVolume(position.InstrumentInfo,position.AmountAfterSellOrders*(sessionSettings.IsQuantityInLots==false ? position.GetInstrument().LotSize : 1),sessionSettings.IsQuantityInLots,position.ProductType);
 				}
 				// These return empty values; their cells are rendered as action columns by the
 				// table.
@@ -641,7 +640,7 @@ namespace Accounts
 				case 57:
 				{
 					double? FPL=position.GetNetProfit(true);
-					double FQuantity=position.GetExposure(true);
+					double FQuantity=position.GetPositionValue(true);
 					// Zero exposure is rejected to avoid division by zero. NaN is shown as the N/A
 					// text by FormatPercent.
 					if((position==null) || FPL==null || FQuantity==0)
@@ -689,7 +688,7 @@ namespace Accounts
 					{
 						if(position!=null&&position.QuantitySettings!=null)
 						{
-							return PriceFormatter.FormatQuantity(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductType);
+							return PriceFormatter.FormatVolume(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductType);
 						}
 					}
 					// Falls back to plain ToString when quantity settings are missing. The
@@ -720,11 +719,11 @@ namespace Accounts
 				}
 				case 9:
 				{
-					if(double.IsNaN((position != null && position.HasQuote ? position.GetCurrentPrice() : double.NaN)))
+					if(double.IsNaN((position != null && position.HasQuote ? position.AveragePrice : double.NaN)))
 					{
 						return naText;
 					}
-					return position.GetInstrument().formatPrice(position.GetCurrentPrice(),true);
+					return position.GetInstrument().formatPrice(position.AveragePrice,true);
 				}
 				case 10:
 				{
@@ -733,7 +732,7 @@ namespace Accounts
 						string cPrice=string.Empty;
 						if(position.GetStopLoss().GetOrderType()==10033)
 						{
-							cPrice=position.GetStopLoss().GetTriggerPrice()>0 ?  position.GetInstrument().formatPrice(position.GetStopLoss().GetTriggerPrice(),true) : string.Empty;
+							cPrice=position.GetStopLoss().GetStopPrice()>0 ?  position.GetInstrument().formatPrice(position.GetStopLoss().GetStopPrice(),true) : string.Empty;
 						}
 						else
 						{
@@ -778,7 +777,7 @@ namespace Accounts
 					{
 						return string.Empty;
 					}
-					double FRes=position.GetExposure(true);
+					double FRes=position.GetPositionValue(true);
 					if(double.IsNaN(FRes))
 					{
 						return naText;
@@ -810,7 +809,7 @@ namespace Accounts
 				{
 					if(position!=null&&position.GetAccount()!=null)
 					{
-						return position.GetAccount().formatTruncatePrice(position.GetUsedMargin());
+						return position.GetAccount().formatTruncatePrice(position.GetMaintenanceMargin(true));
 					}
 					return "";
 				}
@@ -851,7 +850,7 @@ namespace Accounts
 				{
 					if(position!=null&&position.GetAccount()!=null)
 					{
-						return position.GetAccount().formatTruncatePrice(position.GetMaintenanceRequirement(true));
+						return position.GetAccount().formatTruncatePrice(position.GetMaintenanceMargin(true));
 					}
 					return "";
 				}
@@ -862,7 +861,7 @@ namespace Accounts
 						double? FCnn=position.GetNetProfit(true);
 						if(FCnn!=null)
 						{
-							return position.GetAccount().formatTruncatePrice(position.GetInitialRequirement(true)-position.GetMaintenanceRequirement(true)+FCnn.Value);
+							return position.GetAccount().formatTruncatePrice(position.GetInitialRequirement(true)-position.GetMaintenanceMargin(true)+FCnn.Value);
 						}
 						return Localizer.GetString("general.Calculating");
 					}
@@ -885,12 +884,12 @@ namespace Accounts
 				{
 					if(position!=null)
 					{
-						Asset lAsset=AppContext.AppSession().AccountData.DCache.GetAssetByName(position.GetInstrumentCurrency());
+						Asset lAsset=AppContext.AppSession().AccountData.DCache.GetAssetByName(position.GetInstrument().Exp2);
 						if(lAsset!=null)
 						{
 							return lAsset.formatPrice(Convert.ToDouble(o));
 						}
-						return string.Format("{0:N2}",o)+" "+position.GetInstrumentCurrency();
+						return string.Format("{0:N2}",o)+" "+position.GetInstrument().Exp2;
 					}
 					return "";
 				}
@@ -901,12 +900,12 @@ namespace Accounts
 					{
 						return naText;
 					}
-					Asset lAsset=AppContext.AppSession().AccountData.DCache.GetAssetByName(position.GetInstrumentCurrency());
+					Asset lAsset=AppContext.AppSession().AccountData.DCache.GetAssetByName(position.GetInstrument().Exp2);
 					if(lAsset!=null)
 					{
 						return lAsset.formatPrice(Convert.ToDouble(o));
 					}
-					return string.Format("{0:N2}",o)+" "+position.GetInstrumentCurrency();
+					return string.Format("{0:N2}",o)+" "+position.GetInstrument().Exp2;
 				}
 				case 34:
 				{
@@ -930,12 +929,12 @@ namespace Accounts
 					{
 						return naText;
 					}
-					Asset lAsset=AppContext.AppSession().AccountData.DCache.GetAssetByName(position.GetInstrumentCurrency());
+					Asset lAsset=AppContext.AppSession().AccountData.DCache.GetAssetByName(position.GetInstrument().Exp2);
 					if(lAsset!=null)
 					{
 						return lAsset.formatPrice(Convert.ToDouble(o));
 					}
-					return string.Format("{0:N2}",o)+" "+position.GetInstrumentCurrency();
+					return string.Format("{0:N2}",o)+" "+position.GetInstrument().Exp2;
 				}
 				case 37:
 				{
@@ -1016,7 +1015,7 @@ namespace Accounts
 					{
 						if(doubleValue!=0&&position!=null&&position.QuantitySettings!=null)
 						{
-							return PriceFormatter.FormatQuantity(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductType);
+							return PriceFormatter.FormatVolume(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductType);
 						}
 					}
 					return string.Empty;
@@ -1112,7 +1111,7 @@ namespace Accounts
 			{
 				return null;
 			}
-			Asset lAsset = position.GetProfitAsset();
+			Asset lAsset = position.PositionAsset;
 			if(position.GetAccount().AccountType==AccountType.FORTS)
 			{
 				if(lAsset==null)

@@ -189,8 +189,8 @@ namespace Accounts
             // With UseRawPrice off and a data cache present, the live cross price for the trade's
             // side is used. Otherwise the trade's stored CrossPriceToUsd is used. The display text
             // in getColumnLabel always uses the stored rate.
-            double crossPrice = instrument != null && ((Instruments2.CachedInstrument)instrument).DataCache != null && !useRawPrice ?
-                ((Instruments2.CachedInstrument)instrument).DataCache.Session.GetCrossPrice(instrument, trade.Side) :
+            double crossPrice = instrument != null && ((CachedInstrument)instrument).DataCache != null && !useRawPrice ?
+                ((CachedInstrument)instrument).DataCache.Session.GetCrossPrice(instrument, trade.Side) :
                 (double)trade.CrossPriceToUsd;
             switch (column)
             {
@@ -235,7 +235,7 @@ namespace Accounts
                     // Sells are negative. For example, a sell of 2 lots with lot size 100 gives
                     // -200 when amounts are shown in units, and -2 when they are shown in lots.
                     int signFactor = trade.Side == SIDE_BUY ? 1 : -1;
-                    return (Calculations.IsAmountInLots() || trade.TradeInstrument == null ?
+                    return (Calculations.IsAmountInLots || trade.TradeInstrument == null ?
                               trade.TradeAmount :
                               trade.TradeAmount * trade.TradeInstrument.LotSize) * signFactor;
 
@@ -399,7 +399,7 @@ namespace Accounts
             var instrument = trade.TradeInstrument;
             if (instrument != null)
             {
-                return (double)(decimal)(trade.TradePrice * trade.TradeAmount * instrument.LotSize * Instruments2.IPosition.GetContractMultiplier(instrument))
+                return (double)(decimal)(trade.TradePrice * trade.TradeAmount * instrument.LotSize * IPosition.GetContractMultiplier(instrument))
                     * instrument.FaceValueMultiplier * crossPrice;
             }
             if (trade.PurchaseValue > 0d)
@@ -447,12 +447,12 @@ namespace Accounts
                     return trade.TradeId;
 
                 case COL_AMOUNT:
-                    double amountOfCont = Calculations.IsAmountInLots() || trade.TradeInstrument == null ? trade.TradeAmount : trade.TradeAmount * trade.TradeInstrument.LotSize;
+                    double amountOfCont = Calculations.IsAmountInLots || trade.TradeInstrument == null ? trade.TradeAmount : trade.TradeAmount * trade.TradeInstrument.LotSize;
                     // Without an FDataCache, the amount is shown as a plain number with no
                     // instrument formatting.
                     if (((DataCacheBusinessObject)trade).FDataCache != null)
                     {
-                        return Instruments2.PriceFormatter.FormatAmount(trade.TradeInstrument, amountOfCont, Calculations.IsAmountInLots(), trade.ProductTypeId);
+                        return PriceFormatter.FormatAmount(trade.TradeInstrument, amountOfCont, Calculations.IsAmountInLots, trade.ProductTypeId);
                     }
                     return amountOfCont.ToString();
 
@@ -515,7 +515,7 @@ namespace Accounts
                         // If the term asset is unknown, its name is appended to the raw value.
                         if (trade.TradeAccount.AccountType == AccountType.FOR_URS && trade.TradeInstrument != null)
                         {
-                            if (Core2.AppContext.Current() == null || ((DataCacheBusinessObject)trade.TradeAccount).DataCache?.GetAccountData() != ((Core2.AppContext)Core2.AppContext.Current()).AccountData)
+                            if (Core2.AppContext.Current == null || ((DataCacheBusinessObject)trade.TradeAccount).DataCache?.GetAccountData() != ((Core2.AppContext)Core2.AppContext.Current).AccountData)
                             {
                                 if (assetTerm == null)
                                 {
@@ -628,7 +628,7 @@ namespace Accounts
                 {
                     if (account.AccountType == AccountType.FOR_URS)
                     {
-                        if (Core2.AppContext.Current() == null || ((DataCacheBusinessObject)account).DataCache?.GetAccountData() != ((Core2.AppContext)Core2.AppContext.Current()).AccountData)
+                        if (Core2.AppContext.Current == null || ((DataCacheBusinessObject)account).DataCache?.GetAccountData() != ((Core2.AppContext)Core2.AppContext.Current).AccountData)
                         {
                             if (trade.TradeInstrument != null)
                             {

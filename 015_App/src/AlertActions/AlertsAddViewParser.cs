@@ -15,7 +15,7 @@ namespace AlertActions
 	/// <summary>
 	/// Table row for an alert condition
 	/// </summary>
-	public class ConditionRow : TableItemBase, ITableItem
+	public partial class ConditionRow : TableItemBase, ITableItem
 	{
 		private static QuickTableComparingType[] dataTypes;
 

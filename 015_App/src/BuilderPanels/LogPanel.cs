@@ -16,7 +16,7 @@ namespace BuilderPanels
 	/// and adding them to the table only when the panel recalculates totals.
 	/// </summary>
 	[ScreenName("LogPanel")]
-	public class LogPanel
+	public partial class LogPanel
 		: ApplicationPanelBase, RssManagement.IPanel
 	{
 		#region ctor

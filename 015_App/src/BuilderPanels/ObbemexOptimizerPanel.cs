@@ -16,7 +16,7 @@ namespace BuilderPanels
 	/// the active table decides which items show.
 	/// </summary>
 	[ScreenName("ObbemexOptimizerPanel")]
-	public class ObbemexOptimizerPanel : ApplicationPanelBase
+	public partial class ObbemexOptimizerPanel : ApplicationPanelBase
 	{
 		#region ctor
 

@@ -22,7 +22,7 @@ namespace BuilderPanels
 	/// double-clicking a row moves the editor caret to the statement.
 	/// </summary>
 	[ScreenName("ProfilerPanel")]
-	public class ProfilerPanel : ApplicationPanelBase, ILocalizable
+	public partial class ProfilerPanel : ApplicationPanelBase, ILocalizable
 	{
         /// <summary>
         /// Every assignment repopulates the table, even with the same value.

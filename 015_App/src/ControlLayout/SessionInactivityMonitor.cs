@@ -10,6 +10,7 @@ using com.TalnoNor.Trading.controls.screen.LoginScreens;
 using com.TalnoNor.Trading.util;
 using LoginForms;
 using TalnoNor.Workspaces;
+using TerminalWindow = Screens.MainFormBase;
 
 namespace ControlLayout
 {
@@ -100,14 +101,14 @@ namespace ControlLayout
         {
             get
             {
-                var properties = new List<AppPaths.ConnectionField>();
+                var properties = new List<PropertyItem>();
 
                 if (isOptionAvailable)
                 {
                     // The fields are rebuilt each time the settings window asks for them, so the
                     // first-change skip is armed again.
                     isFirstChange = true;
-                    var enabledProperty = new AppPaths.ConnectionField("property.general.DisableInactivityPeriod", isDisabled, 4, "property.Options");
+                    var enabledProperty = new PropertyItem("property.general.DisableInactivityPeriod", isDisabled, 4, "property.Options");
                     enabledProperty.Order = 53;
                     enabledProperty.SetDefaultValue(new AppPaths.PropertyValue(isDisabled));
                     // The hidden value field depends on the visible checkbox, so changes to the
@@ -115,7 +116,7 @@ namespace ControlLayout
                     enabledProperty.DependentProperties.Add("property.general.DisableInactivityPeriodValue");
                     properties.Add(enabledProperty);
 
-                    var valueProperty = new AppPaths.ConnectionField("property.general.DisableInactivityPeriodValue", isDisabled, 4, "property.hidden");
+                    var valueProperty = new PropertyItem("property.general.DisableInactivityPeriodValue", isDisabled, 4, "property.hidden");
                     valueProperty.ValueChanging += OnDisablePropertyChanging;
                     properties.Add(valueProperty);
                 }
@@ -155,7 +156,7 @@ namespace ControlLayout
             // No check while a dialog is open, while there is no Connected connection, or while
             // the login screen is up. The idle time still runs on, because LastCheckTime is only
             // reset after a dialog closes.
-            if (isDialogShown || (TradingSession.ApplicationContext.TerminalContext().GetConnection() == null) || TradingSession.ApplicationContext.TerminalContext().GetConnection().GetState() != BrokerResponses.ConnectionState.Connected || LoginScreenWPF.TryFindLoginScreen(out LoginScreenWPF _))
+            if (isDialogShown || (TerminalCore.ApplicationContext.TerminalContext().GetConnection() == null) || TerminalCore.ApplicationContext.TerminalContext().GetConnection().GetState() != BrokerResponses.ConnectionState.Connected || LoginScreenWPF.TryFindLoginScreen(out LoginScreenWPF _))
             {
                 return;
             }
@@ -168,22 +169,22 @@ namespace ControlLayout
             ShowTimeoutDialog();
         }
         
-        public void LoadTimeoutFromBranding(TradingSession.ClientSession br = null)
+        public void LoadTimeoutFromBranding(TradeHistory.BrandingManager br = null)
         {
             // Uses the current session when none is passed in. Without a session, or when the mode
             // has no session timeout, SessionTimeout keeps its old value.
-            br = br ?? TradingSession.ClientSession.GetCurrent();
+            br = br ?? TradeHistory.BrandingManager.Instance;
             if (br == null)
             {
                 return;
             }
 
-            if (!TradingSession.ModeChecks.IsSessionTimeoutSupported())
+            if (!ModeChecks.IsSessionTimeoutSupported())
             {
                 return;
             }
 
-            var timeout = br.GetBrandingValue("BRANDING_CLIENT_SESSION_TIMEOUT_IN_MINUTES");
+            var timeout = TradeHistory.BrandingManager.FindRuleText("BRANDING_CLIENT_SESSION_TIMEOUT_IN_MINUTES");
             if (string.IsNullOrEmpty(timeout))
             {
                 return;
@@ -225,7 +226,7 @@ namespace ControlLayout
         {
             if (isOptionAvailable)
             {
-                var inactivityProperty = AppPaths.ConnectionField.Find(properties, "property.general.DisableInactivityPeriod");
+                var inactivityProperty = PropertyItem.Find(properties, "property.general.DisableInactivityPeriod");
                 // Only a bool value is applied; a missing or differently typed value leaves the
                 // current state.
                 if (inactivityProperty != null && inactivityProperty.GetValue() is bool)
@@ -251,19 +252,19 @@ namespace ControlLayout
             // The timer starts even when there is no session, so checks run from the start.
             // Dispose stops it.
             InactivityTimer.SetEnabled(true);
-            var br = TradingSession.ClientSession.GetCurrent();
+            var br = TradeHistory.BrandingManager.Instance;
             if (br == null)
             {
                 return;
             }
             
-            if (br.HasBranding())
+            if (br.IsLoaded)
             {
                 LoadTimeoutFromBranding(br);
             }
         }
         
-        private static bool OnDisablePropertyChanging(AppPaths.ConnectionField mainProperty, AppPaths.ConnectionField assignedProperty)
+        private static bool OnDisablePropertyChanging(PropertyItem mainProperty, PropertyItem assignedProperty)
         {
             var isChecked = (bool)mainProperty.GetValue();
 
@@ -345,7 +346,7 @@ namespace ControlLayout
                 // When the owner window is minimized, centering on it would place the dialog off
                 // screen, so it is centered on the screen.
                 if ((Utils.IsMobile && MobileShell.Instance.WindowState == FormWindowState.Minimized)
-                    || MainForm.Instance.WindowState == FormWindowState.Minimized)
+                    || Screens.MainForm.Instance.WindowState == FormWindowState.Minimized)
                 {
                     position = FormStartPosition.CenterScreen;
                 }
@@ -396,7 +397,7 @@ namespace ControlLayout
                 using (var logoutForm = LogoutForm.Create())
                 {
                     logoutForm.EnableForceHttpLogin();
-                    Utils.Log("disconnectDueToInactivityLogMessage", BrokerModels.MessageSeverity.Info);
+                    Utils.Log("disconnectDueToInactivityLogMessage");
                     logoutForm.ShowDialog(mainForm);
                     Utils.skipForceFrontViewLogin = false;
                 }
@@ -423,7 +424,7 @@ namespace ControlLayout
             handler.AddMessage(information);
 
             // Sending is skipped without an error when there is no cache or vendor connection.
-            TradingSession.ApplicationContext.TerminalContext().DataSource.DCache?.GetVendorConnection()?.SendMessageToVendor(handler);
+            TerminalCore.ApplicationContext.TerminalContext().DataSource.DCache?.GetVendorConnection()?.SendMessageToVendor(handler);
         }
     }
 }

@@ -54,8 +54,8 @@ namespace ControlLayout
         static UiHelper()
         {
             Utils.OnCompleted = () => Application.DoEvents();
-            Utils.FormatterFunc = (id, description, localize, minimum, maximum, decimalPlaces, increment, roundToValue, btnImage, getResource) => new MenuTag(id, description, localize, minimum, maximum, decimalPlaces, increment, roundToValue, btnImage, getResource);
-            Utils.BoolCallback = (isHieroglyphStyle) => ThemeManager.GetInstance().UpdateStyleProperties(isHieroglyphStyle);
+            Utils.FormatterFunc = (id, description, localize, minimum, maximum, decimalPlaces, increment, roundToValue, btnImage, getResource) => new AdvancedControls.NumericPreset(id, description, localize, minimum, maximum, decimalPlaces, increment, roundToValue, btnImage, getResource);
+            Utils.BoolCallback = (isHieroglyphStyle) => ThemeManager.GetInstance().SetHieroglyphStyle(isHieroglyphStyle);
             Utils.ColorProvider = () => ThemeManager.GetInstance().ThemeBrushes.Colors.Chart_ToolsDefaultColor;
             Utils.FontProvider = () => ThemeManager.GetInstance().GetFonts().DefaultFont;
             Utils.BackColorProvider = () => ThemeManager.GetInstance().ThemeBrushes.Colors.Chart_ToolsDefaultColor;
@@ -88,19 +88,27 @@ namespace ControlLayout
         /// bitmap gives a label from x = 146 with width 50. The bitmap is changed in place and
         /// returned, or null is returned if drawing fails.
         /// </summary>
+        /// <summary>
+        /// The text of the label (the chart trade label's "delete" mark), in the current language.
+        /// </summary>
+        private static string DeleteLabelText
+        {
+            get { return Localizer.GetString("TemplateElement.ChartTradeLabel.Text.DeleteObject"); }
+        }
+
         private static Bitmap AddDeleteLabel(Bitmap bmp)
         {
             try
             {
                 Graphics g = Graphics.FromImage(bmp);
-                int num2 = (int)g.MeasureString(Utils._TemplateElementChartTradeLabelText_DeleteObject, labelFont).Width;
+                int num2 = (int)g.MeasureString(DeleteLabelText, labelFont).Width;
                 Rectangle rect = new Rectangle();
                 rect.X = bmp.Width - num2 - 4 - 10;
                 rect.Width = num2 + 10;
                 rect.Y = 1;
                 rect.Height = 13;
                 ThemeManager.DrawGradientRoundedPanel(g, rect, 4, "", Color.FromArgb(0xff, 250, 0xd4), Color.FromArgb(0xff, 0xd4, 80), Color.Black, labelBorderPen, false, null, null, false, false);
-                g.DrawString(Utils._TemplateElementChartTradeLabelText_DeleteObject, labelFont, Brushes.Black, (RectangleF)rect, StringFormat.GenericTypographic);
+                g.DrawString(DeleteLabelText, labelFont, Brushes.Black, (RectangleF)rect, StringFormat.GenericTypographic);
                 g.Dispose();
                 return bmp;
             }
@@ -288,7 +296,7 @@ namespace ControlLayout
                 AdvancedNumericIntervalType type = AdvancedNumericIntervalType.RightOpen;
                 // Decimal places come from the step itself, checked to at most 0x14 places. For
                 // example, a step of 0.25 gives two places.
-                int decimalPlaces = Utils.calculateDecimalPlacesCount(increment, 0x14);
+                int decimalPlaces = Utils.CountDecimals(increment, 0x14);
                 list.Add(new AdvancedNumericInterval(minimum, num3, increment, decimalPlaces, type));
             }
             return list;
@@ -326,36 +334,39 @@ namespace ControlLayout
         }
 
         /// <summary>
-        /// The configured help URL is preferred, and the local help file is opened only when no URL
-        /// is set. Failures are logged rather than thrown.
+        /// The help of the brand (its BRANDING_NET_HELP rule, a web address) opens in the browser,
+        /// or through HelpLinkHandler when one is set; no local help file ships with the program.
+        /// Failures are logged rather than thrown.
         /// </summary>
         public static void OpenHelpTopic(Control parent, string topic)
         {
             try
             {
-                string lang = (Localizer.GetLanguage() != "en") ? ("_" + Localizer.GetLanguage()) : "";
-                if (!string.IsNullOrEmpty(Utils.HELP_URL))
+                string helpUrl = HelpUrl;
+                if (!string.IsNullOrEmpty(helpUrl))
                 {
                     if (HelpLinkHandler != null)
                     {
-                        HelpLinkHandler(Utils.HELP_URL);
+                        HelpLinkHandler(helpUrl);
                     }
                     else
                     {
-                        Process.Start(Utils.HELP_URL);
+                        Process.Start(new ProcessStartInfo(helpUrl) { UseShellExecute = true });
                     }
-                }
-                else if (!string.IsNullOrEmpty(PlacementInfo.GetHelpFilePath()))
-                {
-                    new Process { 
-                        StartInfo = { FileName = PlacementInfo.GetHelpFilePath() }
-                    }.Start();
                 }
             }
             catch (Exception exception)
             {
                 Utils.Log("error in utils.help()", new object[] { exception.Message });
             }
+        }
+
+        /// <summary>
+        /// The brand's help address (empty when the brand has none).
+        /// </summary>
+        private static string HelpUrl
+        {
+            get { return Charting.ActiveTradeManager.GetNetHelpUrl() ?? ""; }
         }
 
         public static void OpenHelpLink(string code)
@@ -369,11 +380,11 @@ namespace ControlLayout
                         string str = code.Trim();
                         if (str.StartsWith("kb://"))
                         {
-                            if (string.IsNullOrEmpty(Utils.HELP_URL))
+                            if (string.IsNullOrEmpty(HelpUrl))
                             {
                                 return;
                             }
-                            str = str.Replace("kb://", Utils.HELP_URL.TrimEnd(new char[] { '/' }) + "/");
+                            str = str.Replace("kb://", HelpUrl.TrimEnd(new char[] { '/' }) + "/");
                         }
                         // A registered HelpLinkHandler takes precedence over opening the link
                         // through the shell.
@@ -383,7 +394,7 @@ namespace ControlLayout
                         }
                         else
                         {
-                            Process.Start(str);
+                            Process.Start(new ProcessStartInfo(str) { UseShellExecute = true });
                         }
                     }
                     catch
@@ -422,6 +433,11 @@ namespace ControlLayout
         }
 
         /// <summary>
+        /// The error mark shown beside a control whose value failed validation.
+        /// </summary>
+        private static readonly ErrorProvider ValidationErrors = new ErrorProvider { BlinkStyle = ErrorBlinkStyle.NeverBlink };
+
+        /// <summary>
         /// A failed validation shows the error and marks an AdvancedTextBox as Error. A passed
         /// validation clears both. Objects that are not controls are ignored.
         /// </summary>
@@ -432,7 +448,8 @@ namespace ControlLayout
             {
                 if (!lastValidation)
                 {
-                    ErrorProviderHelper.SetError(control2, Localizer.GetString("Validator.Value not correct"), lastValidationError, ErrorPlacement.Default, true, null, null, null, null, null, false);
+                    string message = Localizer.GetString("Validator.Value not correct");
+                    ValidationErrors.SetError(control2, string.IsNullOrEmpty(lastValidationError) ? message : message + ": " + lastValidationError);
                     if (control2 is AdvancedTextBox)
                     {
                         ((AdvancedTextBox)control2).SetTextBoxState(AdvancedTextBoxState.Error, null, false);
@@ -440,10 +457,10 @@ namespace ControlLayout
                 }
                 else
                 {
-                    ErrorProviderHelper.Clear(control2);
+                    ValidationErrors.SetError(control2, "");
                     if (control2 is AdvancedTextBox)
                     {
-                        ((AdvancedTextBox)control2).SetTextBoxState(AdvancedTextBoxState.Valid, null, false);
+                        ((AdvancedTextBox)control2).SetTextBoxState(AdvancedTextBoxState.OK, null, false);
                     }
                 }
             }

@@ -228,7 +228,7 @@ namespace GradationScale
             this.SelectedTabIndex = this.menuButton.DropDownItems.IndexOf(menuItem);
         }
         
-        private void OnTabStripSelectedTabChanged(Controls2.TabChangedEventArgs ev)
+        private void OnTabStripSelectedTabChanged(TabChangedEventArgs ev)
         {
             this.UpdateVisibleTabs(this.tabStrip.SelectedTabIndex);
             this.TabSelectionChanged?.Invoke(ev);

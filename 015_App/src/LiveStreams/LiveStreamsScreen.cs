@@ -20,7 +20,7 @@ using Regex = System.Text.RegularExpressions.Regex;
 
 namespace LiveStreams
 {
-    public class LiveStreamsScreen : PopupFormBase
+    public partial class LiveStreamsScreen : PopupFormBase
     {
         #region Private member variables
 

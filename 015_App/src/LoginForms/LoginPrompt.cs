@@ -8,6 +8,12 @@ namespace LoginForms
 	public class LoginPrompt
 	{
 		/// <summary>
+		/// Log in as soon as the login screen shows when the command line does not say (its
+		/// "autoconnect" argument); off: the user presses the login button.
+		/// </summary>
+		public static bool AutoConnect;
+
+		/// <summary>
 		/// Returns true only when the dialog closes with OK; a null argument uses the AutoConnect
 		/// setting.
 		/// </summary>
@@ -19,7 +25,7 @@ namespace LoginForms
 				return false;
 			}
 			LoginFormBase loginForm = LoginFormBase.CreateLoginScreen();
-			loginForm.NeedConnect = (needConnect ?? Utils.AutoConnect);
+			loginForm.NeedConnect = (needConnect ?? AutoConnect);
 			if (loginForm.ShowDialog() == DialogResult.OK)
 			{
 				loginForm.Dispose();

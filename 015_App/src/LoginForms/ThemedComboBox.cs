@@ -14,14 +14,14 @@ namespace LoginForms
 		public override void ThemeChanged()
 		{
 			UpdateColor();
-			normalStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundBrush();
-			hoverStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundHoverBrush();
-			editingStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundActiveBrush();
-			disabledStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundDisabledBrush();
-			BorderPen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderPen();
-			BorderHoverPen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderHoverPen();
-			BorderActivePen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderActivePen();
-			BorderDisabledPen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderDisabledPen();
+			normalStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundBrush;
+			hoverStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundHoverBrush;
+			editingStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundActiveBrush;
+			disabledStateBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundDisabledBrush;
+			BorderPen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderPen;
+			BorderHoverPen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderHoverPen;
+			BorderActivePen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderActivePen;
+			BorderDisabledPen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderDisabledPen;
 			Refresh();
 		}
 

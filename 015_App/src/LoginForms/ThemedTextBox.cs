@@ -15,15 +15,15 @@ namespace LoginForms
 		public override void ThemeChanged()
 		{
 			UpdateColor();
-			textBox.WaterMarkColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_WaterMark_Font_Color;
-			BorderPen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderPen();
-			BorderHoverPen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderHoverPen();
-			BorderActivePen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderActivePen();
-			BorderDisabledPen = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBorderDisabledPen();
-			defaultBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundBrush();
-			hoverBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundHoverBrush();
-			activeBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundActiveBrush();
-			disabledBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.GetInputBackgroundDisabledBrush();
+			textBox.PlaceholderColor = ThemeManager.Current().ThemeBrushes.Colors.Input_Alternative_WaterMark_Font_Color;
+			BorderPen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderPen;
+			BorderHoverPen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderHoverPen;
+			BorderActivePen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderActivePen;
+			BorderDisabledPen = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBorderDisabledPen;
+			defaultBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundBrush;
+			hoverBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundHoverBrush;
+			activeBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundActiveBrush;
+			disabledBackgroundBrush = ThemeManager.Current().ThemeBrushes.Brushes.InputAlternativeBackgroundDisabledBrush;
 			// The scroll bar may not exist, so it is refreshed only when created.
 			if (verticalScrollBar != null)
 			{

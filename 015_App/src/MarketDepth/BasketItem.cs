@@ -525,7 +525,7 @@ namespace MarketDepth
                 if (Paper.RealInstrument != null)
                 {
                     double s = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? Paper.Amount : (double)((decimal)Paper.Amount * (decimal)Paper.RealInstrument.LotSize);
-                    return sign + PriceFormatter.FormatQuantity(Paper.RealInstrument, s, Core2.AppContext.AppSession().GetSettings().IsQuantityInLots, Paper.ProductType);
+                    return sign + PriceFormatter.FormatVolume(Paper.RealInstrument, s, Core2.AppContext.AppSession().GetSettings().IsQuantityInLots, Paper.ProductType);
                 }
                 else
                 {

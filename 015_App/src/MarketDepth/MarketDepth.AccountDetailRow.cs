@@ -14,6 +14,15 @@ namespace MarketDepth
         /// </summary>
         public string ItemId => anzm;
 
+        /// <summary>The localization key of the row's name (the account details widget titles its tiles by it).</summary>
+        public string NameKey => anzn;
+
+        /// <summary>The id of the row's value (the account details renderer formats the value by it).</summary>
+        public string ValueId => anzm;
+
+        /// <summary>The localization key of the row's tooltip, when the row has one.</summary>
+        public string TooltipKey { get; set; }
+
         public string DisplayName { get => anzu; set => anzu = value; }
         public string SortOrder { get => anzv; set => anzv = value; }
         /// <summary>

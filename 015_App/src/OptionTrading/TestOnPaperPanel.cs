@@ -6,7 +6,7 @@ using Resources;
 
 namespace OptionTrading
 {
-	public class TestOnPaperPanel : ApplicationPanelBase
+	public partial class TestOnPaperPanel : ApplicationPanelBase
 	{
 		private TestOnPaperMainControl panel;
 

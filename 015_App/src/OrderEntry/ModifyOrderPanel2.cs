@@ -16,7 +16,7 @@ using Utils = com.TalnoNor.Trading.util.Utils;
 
 namespace OrderEntry
 {
-    public class ModifyOrderPanel2 : ModifyOrderPanel
+    public partial class ModifyOrderPanel2 : ModifyOrderPanel
     {
         /// <summary>
         /// These are numeric order type and time in force codes, compared with GetOrderType() and

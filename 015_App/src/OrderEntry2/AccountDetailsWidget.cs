@@ -95,7 +95,7 @@ namespace OrderEntry2 {
         #region Inits
 
         public AccountDetailsWidget() {
-            dragPreview = new DragPreviewWindow();
+            dragPreview = new AccountDetailsDragWindow();
             headerText = String.Empty;
             tooltipText = String.Empty;
             Guid = GuidFactory.NewGuid();
@@ -158,7 +158,7 @@ namespace OrderEntry2 {
         /// stay set while the panel populates and writes default settings, then both are cleared.
         /// </summary>
         private void CreatePanel() {
-            RssManagement.Application2.DockManager.IsLoading = true;
+            Application2.DockManager.IsLoading = true;
             panel = new App.Panels.AccountDetailsPanel(Core2.AppContext.AppSession(), Core2.AppContext.AppSession().GetSettings());
             Screens.MainFormBase.registeredItems.Add(panel);
             panel.ShowInTaskbar = false;
@@ -172,27 +172,27 @@ namespace OrderEntry2 {
             // Column widths restored by SerializedState are held until the panel exists, applied
             // once here, and then cleared so a later rebuild keeps the user's live widths.
             if (nameColumnWidth != null) {
-                panel.Table.tableColumns[0].Width = nameColumnWidth.Value;
+                panel.ActiveTable.tableColumns[0].Width = nameColumnWidth.Value;
                 nameColumnWidth = null;
             }
             if (valueColumnWidth != null) {
-                panel.Table.tableColumns[1].Width = valueColumnWidth.Value;
+                panel.ActiveTable.tableColumns[1].Width = valueColumnWidth.Value;
                 valueColumnWidth = null;
             }
             UpdateWidgetItems();
-            RssManagement.Application2.DockManager.IsLoading = false;
-            panel.Table.IsDragSource = true;
+            Application2.DockManager.IsLoading = false;
+            panel.ActiveTable.IsDragSource = true;
             panel.Deactivate += OnPanelDeactivate;
             panel.MouseLeave += OnPopupMouseLeave;
             panel.PopulateTableCompleted += UpdateWidgetItems;
-            panel.Table.DragDropStarted += OnDragDropStarted;
-            panel.Table.DragDropEnded += OnDragDropEnded;
-            panel.Table.DrawCell += OnDrawCell;
-            panel.Table.SpacingWidth += 4;
-            panel.Table.GiveFeedback += OnGiveFeedback;
+            panel.ActiveTable.DragDropStarted += OnDragDropStarted;
+            panel.ActiveTable.DragDropEnded += OnDragDropEnded;
+            panel.ActiveTable.DrawCell += OnDrawCell;
+            panel.ActiveTable.SpacingWidth += 4;
+            panel.ActiveTable.GiveFeedback += OnGiveFeedback;
             // The same renderer instance serves as both the table's layout state provider and the
             // widget's text measurer, so both display values the same way.
-            renderer = panel.Table.LayoutStateProvider = new AccountDetailsRenderer(panel);
+            renderer = panel.ActiveTable.LayoutStateProvider = new AccountDetailsRenderer(panel);
         }
 
         private void CreateMenu() {
@@ -324,7 +324,7 @@ namespace OrderEntry2 {
         }
 
         public void RefreshIfVisible() {
-            if (!Visible || !Core2.AppContext.AppSession().AccountData.DCache.IsReady()) {
+            if (!Visible || !Core2.AppContext.AppSession().AccountData.DCache.IsReady) {
                 return;
             }
             Refresh();
@@ -359,7 +359,7 @@ namespace OrderEntry2 {
                 var arrowWidth = arrowIcon.Width;
                 // The instrument badge icon, when there is one, replaces the arrow width in the
                 // badge column so the same space is reserved that DrawAccountType uses.
-                var prefIcon = Core2.InstrumentImageProvider.GetIcon(SelectedAccount.PrefferedInstrumentType, false, Core2.InstrumentType.Default);
+                var prefIcon = Core2.InstrumentImageProvider.GetIcon(SelectedAccount.PrefferedInstrumentType, false, com.TalnoNor.Trading.cache.InstrumentType.Default);
                 if (prefIcon != null) { arrowWidth = prefIcon.Width; }
 
                 accountTypeBounds = new Rectangle(Padding.Left, itemsTop, itemLeft + AccountMenu.AccountTypeMenuItem.MeasureAccountTypeWidth(AccountMenu.AccountTypeMenuItem.GetAccountTypeText(SelectedAccount), badgeFont) + 2 + arrowWidth + itemLeft, itemsHeight);
@@ -398,7 +398,7 @@ namespace OrderEntry2 {
             Int32 headerMaxWidth = (Int32)gr.MeasureString(title.ToUpperInvariant(), Font).Width + 2;
 
             string nameWithPrefixes = widgetItem.ValueId ?? String.Empty;
-            var widgetFont = dragPreview?.ItemFont ?? Font;
+            var widgetFont = dragPreview?.CurrentFont ?? Font;
             SizeF sizeOfText = renderer != null ? renderer.MeasureFormattedTextSize(gr, nameWithPrefixes, widgetFont, true) : SizeF.Empty;
             Int32 itemMaxWidth = (Int32)sizeOfText.Width;
 
@@ -712,7 +712,7 @@ namespace OrderEntry2 {
                 tooltipText = toolTipMessage;
                 TooltipManager.Current2().ShowTooltip(
                     this, tooltipText,
-                    Controls2.TooltipDirection2.Below,
+                    TooltipDirection2.Below,
                     RectangleToScreen(toolTipBounds),
                     true, false
                 );
@@ -728,7 +728,7 @@ namespace OrderEntry2 {
 
             if (CurrentHover == HoverArea.AccountType) {
                 AccountsMenu.Show(this, new Point(accountTypeBounds.X, Bottom - 2));
-                RssManagement.Application2.DockManager?.Host?.MainWindow?.Activate();
+                Application2.DockManager?.Host?.MainWindow?.Activate();
             }
         }
 
@@ -787,7 +787,7 @@ namespace OrderEntry2 {
             gr.DrawImageUnscaledAndClipped(accIcon, linkIconBounds);
 
             Image prefIcon = arrowIcon;
-            if (SelectedAccount.PrefferedInstrumentType != Core2.InstrumentType.None) {
+            if (SelectedAccount.PrefferedInstrumentType != com.TalnoNor.Trading.cache.InstrumentType.None) {
                 var instrumentBadgeBackRect = new Rectangle(accTypeRect.Right + 2, accTypeRect.Y + 1, 28, 13);
                 Rectangle instrumentRect = new Rectangle(instrumentBadgeBackRect.X + instrumentBadgeBackRect.Width / 2 - prefIcon.Width / 2, linkIconBounds.Y + linkIconBounds.Height / 2 - prefIcon.Height / 2, prefIcon.Width, prefIcon.Height);
                 Core2.InstrumentImageProvider.DrawBadge(gr, instrumentBadgeBackRect, SelectedAccount.PrefferedInstrumentType, null, null);
@@ -981,7 +981,7 @@ namespace OrderEntry2 {
         }
 
         private MarketDepth.AccountDetailRow GetSelectedRow() {
-            return panel.Table.SelectedRows.OfType<MarketDepth.AccountDetailRow>().FirstOrDefault();
+            return panel.ActiveTable.SelectedRows.OfType<MarketDepth.AccountDetailRow>().FirstOrDefault();
         }
 
         /// <summary>
@@ -993,14 +993,14 @@ namespace OrderEntry2 {
             dragPreview.Left = mousePos.X + 5;
             dragPreview.Top = mousePos.Y + 5;
 
-            var size = renderer.MeasureFormattedTextSize(CreateGraphics(), item.ItemId, dragPreview.ItemFont, true);
+            var size = renderer.MeasureFormattedTextSize(CreateGraphics(), item.ItemId, dragPreview.CurrentFont, true);
             int width = (Int32)Math.Ceiling(size.Width), height = (Int32)Math.Ceiling(size.Height);
             using (Bitmap image = new Bitmap(width, height)) {
                 using (Graphics gr = Graphics.FromImage(image)) {
                     gr.Clear(Color.Transparent);
                     Rectangle rect = new Rectangle(0, 0, width, height);
-                    renderer.TryDrawFormattedText(gr, item.ItemId, dragPreview.ItemFont, rect, previewFormat, true);
-                    dragPreview.SetContent(Resources.Localizer.GetString(item.NameKey), WpfInterop.ThemeResources.ToImageSource(image));
+                    renderer.TryDrawFormattedText(gr, item.ItemId, dragPreview.CurrentFont, rect, previewFormat, true);
+                    dragPreview.SetDescription(Resources.Localizer.GetString(item.NameKey), WpfInterop.ThemeResources.ToImageSource(image));
                     dragPreview.Show();
                 }
             }

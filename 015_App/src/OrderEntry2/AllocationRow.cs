@@ -20,6 +20,7 @@ using Resources;
 using Screens;
 using App.Shared;
 
+using EventKind = OrderTypes.QuoteField2;
 namespace OrderEntry2
 {
 	/// <summary>
@@ -532,6 +533,26 @@ namespace OrderEntry2
 				panels[i].RefreshValue();
 			}
 		}
+		/// <summary>
+		/// Drops the notices waiting to be shown and the one on screen (after a reconnect the old
+		/// connection's notices are stale).
+		/// </summary>
+		public void Clear()
+		{
+			dealTooltips.Clear();
+			tradingIdeaTooltips.Clear();
+			ReleaseTooltip();
+		}
+
+		/// <summary>
+		/// The general settings changed: the panels show their values again under them.
+		/// </summary>
+		public void OnPropertiesChanged()
+		{
+			RefreshPanelValues();
+			InvalidatePanels();
+		}
+
 		public void ReleaseTooltip()
 		{
 			TooltipManager.Current2().HideTooltip(this);

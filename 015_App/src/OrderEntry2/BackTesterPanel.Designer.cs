@@ -9,23 +9,23 @@ namespace OrderEntry2
 	{
 		private void InitializeComponent()
 		{
-			this.strategyParamsPanel = new Controls2.BorderedPanel();
-			this.addStrategyButtonPanel = new Controls2.BorderedPanel();
-			this.strategyListLabelPanel = new Controls2.BorderedPanel();
+			this.strategyParamsPanel = new BorderedPanel();
+			this.addStrategyButtonPanel = new BorderedPanel();
+			this.strategyListLabelPanel = new BorderedPanel();
 			this.addStrategyButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
 			this.strategyListLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			this.strategyListChartVerticalSplitter = new Controls2.AdvancedSplitter();
 			this.mainFillPanel = new System.Windows.Forms.Panel();
 			this.topPanel = new System.Windows.Forms.Panel();
-			this.chartPerfomanceMainPanel = new Controls2.BorderedPanel();
-			this.chartPerfomancePanel = new Controls2.BorderedPanel();
-			this.perfomanceNewPanel = new Controls2.BorderedPanel();
-			this.chartNewPanel = new Controls2.BorderedPanel();
+			this.chartPerfomanceMainPanel = new BorderedPanel();
+			this.chartPerfomancePanel = new BorderedPanel();
+			this.perfomanceNewPanel = new BorderedPanel();
+			this.chartNewPanel = new BorderedPanel();
 			this.chartPerfomanceTabStrip = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStrip();
 			this.chartPerfomanceTabStripPanel = new System.Windows.Forms.Panel();
 			this.topbottompanelsHorizontalSplitter = new Controls2.AdvancedSplitter();
 			this.bottomPanel = new System.Windows.Forms.Panel();
-			this.blotterMainPanel = new Controls2.BorderedPanel();
+			this.blotterMainPanel = new BorderedPanel();
 			this.logNewPanel = new System.Windows.Forms.Panel();
 			this.orderBookNewPanel = new System.Windows.Forms.Panel();
 			this.ordersNewPanel = new System.Windows.Forms.Panel();
@@ -100,7 +100,7 @@ namespace OrderEntry2
 			this.addStrategyButton.ToolStripItemGroupIndex = -1;
 			this.addStrategyButton.ToolStripItemText = "";
 			this.addStrategyButton.Tooltip = null;
-			this.addStrategyButton.TooltipDirection = Controls2.TooltipDirection2.Auto;
+			this.addStrategyButton.TooltipDirection = TooltipDirection2.Auto;
 			// 
 			// strategyListChartVerticalSplitter
 			// 
@@ -190,7 +190,7 @@ namespace OrderEntry2
 			this.chartPerfomanceTabStrip.ShowTooltips = false;
 			this.chartPerfomanceTabStrip.TabIndex = 1;
 			this.chartPerfomanceTabStrip.AdvancedTabStripStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStripStyle.Simple;
-			this.chartPerfomanceTabStrip.TooltipDirection = Controls2.TooltipDirection2.Auto;
+			this.chartPerfomanceTabStrip.TooltipDirection = TooltipDirection2.Auto;
 			// 
 			// topbottompanelsHorizontalSplitter
 			// 
@@ -281,7 +281,7 @@ namespace OrderEntry2
 			this.blotterTabStrip.TabIndex = 4;
 			this.blotterTabStrip.AdvancedTabStripStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStripStyle.Simple;
 			this.blotterTabStrip.Text = "advancedTabStrip1";
-			this.blotterTabStrip.TooltipDirection = Controls2.TooltipDirection2.Auto;
+			this.blotterTabStrip.TooltipDirection = TooltipDirection2.Auto;
 			// 
 			// BackTesterPanel
 			// 

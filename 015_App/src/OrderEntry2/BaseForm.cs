@@ -38,6 +38,19 @@ namespace OrderEntry2
         private Rectangle workingBounds;
         private Rectangle startBounds;
         private bool canResize;
+
+        /// <summary>Escape closes the form (the main window turns this off).</summary>
+        public bool CloseOnEscape { get; set; } = true;
+
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            if (CloseOnEscape && keyData == Keys.Escape)
+            {
+                Close();
+                return true;
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
+        }
         private bool canDragByCaption;
         private bool includeScreens;
         private bool includeWindows;

@@ -62,11 +62,11 @@ namespace OrderEntry2
 				placeAllActiveOrdersButton.Visible = value;
 			}
 		}
-		public event Resources.RefreshHandler SelectedNameListChanged;
+		public event RefreshHandler SelectedNameListChanged;
 
-		public event Resources.RefreshHandler AddButtonClick;
+		public event RefreshHandler AddButtonClick;
 
-		public event Resources.RefreshHandler PlaceAllActiveOrders;
+		public event RefreshHandler PlaceAllActiveOrders;
 
 		public List<ToolStripItem> DropDownItems
 		{

@@ -12,11 +12,11 @@ using com.TalnoNor.Trading.util;
 
 namespace OrderEntry2
 {
-    public class ChartQuantityBarControl : UserControl, Resources.IThemedControl, ICommandTarget, App.Shared.ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost
+    public class ChartQuantityBarControl : UserControl, IThemedControl, ICommandTarget, App.Shared.ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost
     {
         public event EventHandler SingleOcoCheckedChanged;
 
-        private readonly Charting.AdvancedChart chart;
+        private readonly AdvancedChart chart;
         private AdvancedComboBox tifComboBox;
         private LeverageListControl leverageListControl;
         private NumericComboCtrl quantityNumeric;
@@ -162,7 +162,7 @@ namespace OrderEntry2
             }
         }
 
-        public ChartQuantityBarControl(Charting.AdvancedChart advancedChart)
+        public ChartQuantityBarControl(AdvancedChart advancedChart)
         {
             DoubleBuffered = true;
             this.Padding = new Padding(10, 3, 0, 2);
@@ -411,7 +411,7 @@ namespace OrderEntry2
             Invalidate();
         }
 
-        public void ApplyInstrumentSettings(Instruments2.GAIB instrument, Account account, SessionSettings sessionSettings, Dictionary<string, OrderEntry.CodeParam> controlsParams, OrderEntry.CodeParamUpdates updateToDefaultValue)
+        public void ApplyInstrumentSettings(GAIB instrument, Account account, SessionSettings sessionSettings, Dictionary<string, OrderEntry.CodeParam> controlsParams, OrderEntry.CodeParamUpdates updateToDefaultValue)
         {
             // With the default-value flag the quantity is taken from the "Quantity" parameter;
             // otherwise the value typed in the control is kept across the instrument update.
@@ -637,12 +637,12 @@ namespace OrderEntry2
                     // and disposed straight away.
                     using (Graphics tempGraphics = this.CreateGraphics())
                     {
-                        priceScaleLayoutInfo = ((Charting.ChartHost)this.chart).GetAdvancedChartPriceScaleLayoutInfo(tempGraphics);
+                        priceScaleLayoutInfo = ((Charting3.ChartHost)this.chart).GetAdvancedChartPriceScaleLayoutInfo(tempGraphics);
                     }
                 }
                 else
                 {
-                    priceScaleLayoutInfo = ((Charting.ChartHost)this.chart).GetAdvancedChartPriceScaleLayoutInfo(gr);
+                    priceScaleLayoutInfo = ((Charting3.ChartHost)this.chart).GetAdvancedChartPriceScaleLayoutInfo(gr);
                 }
 
                 ChartDisplayRectangle.X = priceScaleLayoutInfo.Left;

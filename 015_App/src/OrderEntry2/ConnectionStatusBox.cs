@@ -13,7 +13,8 @@ namespace OrderEntry2
 		{
 			Connected,
 			Disconnected,
-			Reconnecting
+			Reconnecting,
+			CONNECTED = Connected
 		}
 
 		AdvancedPictureBox statusPictureBox;
@@ -24,7 +25,7 @@ namespace OrderEntry2
 
 		static Bitmap disconnectedImage;
 
-		Connection.TradingAccount connection;
+		Connections.VendorConnection connection;
 
 		Brush connectedBrush;
 
@@ -77,7 +78,7 @@ namespace OrderEntry2
 			Controls.Add(statusPictureBox);
 		}
 
-		public ConnectionStatusBox(Connection.TradingAccount activeConnection)
+		public ConnectionStatusBox(Connections.VendorConnection activeConnection)
 		{
 			DoubleBuffered = true;
 			CreatePictureBox();
@@ -90,9 +91,9 @@ namespace OrderEntry2
 			if (activeConnection != null)
 			{
 				connection = activeConnection;
-				activeConnection.AddAccountEventHandler(OnAccountEvent);
-				activeConnection.AddConnectedHandler(UpdateState);
-				activeConnection.AddDisconnectedHandler(UpdateState);
+				activeConnection.StateChanged += OnAccountEvent;
+				activeConnection.Connected += UpdateState;
+				activeConnection.Disconnected += UpdateState;
 			}
 		}
 
@@ -127,15 +128,15 @@ namespace OrderEntry2
 		{
 			if (connection != null)
 			{
-				connection.RemoveAccountEventHandler(OnAccountEvent);
-				connection.RemoveConnectedHandler(UpdateState);
-				connection.RemoveDisconnectedHandler(UpdateState);
+				connection.StateChanged -= OnAccountEvent;
+				connection.Connected -= UpdateState;
+				connection.Disconnected -= UpdateState;
 			}
-			// Always takes the first account; this throws if the account list is empty.
-			connection = Core2.AppContext.AppSession().GetConnectionManager().Accounts[0];
-			connection.AddAccountEventHandler(OnAccountEvent);
-			connection.AddConnectedHandler(UpdateState);
-			connection.AddDisconnectedHandler(UpdateState);
+			// Always takes the first connection; this throws if the connection list is empty.
+			connection = (Connections.VendorConnection)TradeHistory.TradeApplication.Instance.Connections.Connections[0];
+			connection.StateChanged += OnAccountEvent;
+			connection.Connected += UpdateState;
+			connection.Disconnected += UpdateState;
 			// The sender is not used by UpdateState; the state is always read from the current
 			// connection.
 			UpdateState(null, EventArgs.Empty);
@@ -216,26 +217,25 @@ namespace OrderEntry2
 			}
 		}
 
-		private void OnAccountEvent(Connection.TradingAccount conn, Connection.AccountEventType eventType)
+		private void OnAccountEvent(object conn, EventArgs e)
 		{
-			if (eventType == Connection.AccountEventType.StatusChanged)
-			{
-				UpdateState(conn, EventArgs.Empty);
-			}
+			// The connection raises this when its state changes.
+			UpdateState(conn, EventArgs.Empty);
 		}
 
 		private void UpdateState(object sender, EventArgs e)
 		{
 			// Statuses other than these three leave the state unchanged.
-			switch (connection.GetConnectionStatus())
+			switch (connection.State)
 			{
-			case Connection.ConnectionStatus.Connected:
+			case Connections.ConnectionState.CONNECTED:
 				State = ConnectionState.Connected;
 				break;
-			case Connection.ConnectionStatus.Disconnected:
+			case Connections.ConnectionState.DISCONNECTED:
 				State = ConnectionState.Disconnected;
 				break;
-			case Connection.ConnectionStatus.Reconnecting:
+			case Connections.ConnectionState.CONNECTING:
+			case Connections.ConnectionState.LOST:
 				State = ConnectionState.Reconnecting;
 				break;
 			}
@@ -272,9 +272,9 @@ namespace OrderEntry2
 		{
 			if (connection != null)
 			{
-				connection.RemoveAccountEventHandler(OnAccountEvent);
-				connection.RemoveConnectedHandler(UpdateState);
-				connection.RemoveDisconnectedHandler(UpdateState);
+				connection.StateChanged -= OnAccountEvent;
+				connection.Connected -= UpdateState;
+				connection.Disconnected -= UpdateState;
 			}
 			Core2.AppContext2 obj = Core2.AppContext2.Current2();
 			// This removes the static LoadImages handler that the static constructor registered
@@ -385,9 +385,9 @@ namespace OrderEntry2
 			Controls2.ToolTipController.Current2().ShowTooltip(this, text, defaultBackgroundStyle: true, copyToClipboard: false);
 		}
 
-		Controls2.TooltipDirection2 tooltipDirection = Controls2.TooltipDirection2.Top;
+		TooltipDirection2 tooltipDirection = TooltipDirection2.Top;
 
-		public Controls2.TooltipDirection2 TooltipDirection
+		public TooltipDirection2 TooltipDirection
 		{
 			get
 			{

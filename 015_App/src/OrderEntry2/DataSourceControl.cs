@@ -16,7 +16,7 @@ namespace OrderEntry2 {
     /// ApplyInstrument returns false, the state toggles, which also changes the quote subscription
     /// and raises StateChanged.
     /// </summary>
-    public Instruments2.Instrument Instrument {
+    public Instrument Instrument {
       get {
         return instrumentView.Instrument;
       }
@@ -96,7 +96,7 @@ namespace OrderEntry2 {
     public void Localize() {
       instrumentView.Localize();
 
-      font = Core2.AppContext2.Current2().Fonts().GetDefaultFont();
+      font = Core2.AppContext2.Current2().Fonts.GetDefaultFont();
 
       text = Core2.AppContext2.Current2().GetString("controls.DataSource.Text");
     }
@@ -256,7 +256,7 @@ namespace OrderEntry2 {
       var tooltipText = instrumentView.GetTooltipText(isCollapsed);
       var tooltip =
         isHeaderHovered ?
-          new Charting.TooltipInfo(tooltipText, Controls2.TooltipDirection2.Bottom, headerBounds)
+          new Charting.TooltipInfo(tooltipText, TooltipDirection2.Bottom, headerBounds)
           :
           null;
 

@@ -74,7 +74,7 @@ namespace OrderEntry2
 			}
 		}
 
-		public Instruments2.TradingInstrument Instrument
+		public TradingInstrument Instrument
 		{
 			get
 			{
@@ -795,7 +795,7 @@ namespace OrderEntry2
 					bool isBank = settings.IsBank();
 					// The last-message time shows "N/A" until a message has arrived (the
 					// DateTime.MinValue case).
-					string result = (instrument.Level1.getLastMessageTime != DateTime.MinValue) ? settings.ConvertToLocalTime(instrument.Level1.getLastMessageTime, ((Instruments2.CachedInstrument)instrument).DataCache).ToLongTimeString() : "N/A";
+					string result = (instrument.Level1.getLastMessageTime != DateTime.MinValue) ? settings.ConvertToLocalTime(instrument.Level1.getLastMessageTime, ((CachedInstrument)instrument).DataCache).ToLongTimeString() : "N/A";
 					Dictionary<string, string> dictionary = new Dictionary<string, string>
 					{
 						{
@@ -1201,7 +1201,7 @@ namespace OrderEntry2
 		/// Only sets a flag. The high/low limit text is recomputed later, on the next
 		/// RequestLimitRefresh.
 		/// </summary>
-		private void OnInstrumentUpdated(DataCache sender, Instruments2.TradingInstrument instr)
+		private void OnInstrumentUpdated(DataCache sender, TradingInstrument instr)
 		{
 			if (instr != instrument)
 			{
@@ -1244,7 +1244,7 @@ namespace OrderEntry2
 			}
 		}
 
-		private string GetHighLowLimit(Instruments2.TradingInstrument instrument)
+		private string GetHighLowLimit(TradingInstrument instrument)
 		{
 			if (instrument == null)
 			{
@@ -1291,7 +1291,7 @@ namespace OrderEntry2
 		{
 			if (InvokeRequired)
 			{
-				BeginInvoke(new Resources.RefreshHandler(RedrawThreadSafe));
+				BeginInvoke(new RefreshHandler(RedrawThreadSafe));
 			}
 			else
 			{

@@ -9,6 +9,7 @@ using RssManagement;
 
 #endregion
 
+using EventKind = OrderTypes.QuoteField2;
 namespace OrderEntry2
 {
     /// <summary>
@@ -204,10 +205,10 @@ namespace OrderEntry2
         /// </summary>
         private void InitializeComponent()
         {
-            updaterCB = new Controls2.AdvancedCheckBox();
-            systemCB = new Controls2.AdvancedCheckBox();
-            exceptionCB = new Controls2.AdvancedCheckBox();
-            tradingCB = new Controls2.AdvancedCheckBox();
+            updaterCB = new AdvancedCheckBox();
+            systemCB = new AdvancedCheckBox();
+            exceptionCB = new AdvancedCheckBox();
+            tradingCB = new AdvancedCheckBox();
             SuspendLayout();
             // 
             // updaterCB

@@ -10,7 +10,7 @@ namespace OrderEntry2
     /// Draws an info icon right after the "funds after trade" title and shows TooltipText while the
     /// mouse is over that icon.
     /// </summary>
-    public class InfoBlockCellRenderer : ColumnHandler, IDisposable, Resources.IThemeListener
+    public class InfoBlockCellRenderer : ColumnHandler, IDisposable, IThemeListener
     {
         StringFormat textFormat;
         Image infoIcon;
@@ -78,7 +78,7 @@ namespace OrderEntry2
             Charting.TooltipParams resultTT = null;
             if (isIconHovered && !string.IsNullOrEmpty(TooltipText))
             {
-                resultTT = new Charting.TooltipParams(TooltipText, Controls2.TooltipDirection2.BOTTOM_RIGHT, GetIconBounds(row));
+                resultTT = new Charting.TooltipParams(TooltipText, TooltipDirection2.BOTTOM_RIGHT, GetIconBounds(row));
             }
             return resultTT;
         }

@@ -183,7 +183,7 @@ namespace OrderEntry2
                             // In lots mode the raw quantity is shown; otherwise it is lots times
                             // LotSize, done in decimal so products like 3 × 0.1 do not pick up
                             // binary rounding noise before going back to double.
-                            return (Calculations.IsLotsMode() == true) ? accountItem.GetQuantity() : (double)((decimal)accountItem.GetQuantity() * (decimal)accountItem.GetInstrument().LotSize);
+                            return (Calculations.IsLotsMode == true) ? accountItem.GetQuantity() : (double)((decimal)accountItem.GetQuantity() * (decimal)accountItem.GetInstrument().LotSize);
                         }
                         return accountItem.GetQuantity();
                     }
@@ -196,7 +196,7 @@ namespace OrderEntry2
                         if (accountItem.GetInstrument() != null)
                         {
                             // Same lots-versus-units rule as the Qty column, applied to the cap.
-                            return (Calculations.IsLotsMode() == true) ? accountItem.MaxQuantity : (double)((decimal)accountItem.MaxQuantity * (decimal)accountItem.GetInstrument().LotSize);
+                            return (Calculations.IsLotsMode == true) ? accountItem.MaxQuantity : (double)((decimal)accountItem.MaxQuantity * (decimal)accountItem.GetInstrument().LotSize);
                         }
                         return accountItem.MaxQuantity;
                     }
@@ -303,7 +303,7 @@ namespace OrderEntry2
                     // Qty reuses the already converted value from getValue and formats it by the
                     // instrument, so lots mode decides both the number and its format.
                     if (accountItem.GetInstrument() != null)
-                        return PriceFormatter.FormatQuantity(accountItem.GetInstrument(), (double)o, Calculations.IsLotsMode(), Utils.QuantityFormat);
+                        return PriceFormatter.FormatVolume(accountItem.GetInstrument(), (double)o, Calculations.IsLotsMode, Utils.QuantityFormat);
 
                     return o.ToString();
 

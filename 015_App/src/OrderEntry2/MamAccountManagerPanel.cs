@@ -17,7 +17,7 @@ using TableRow = QuickTableControls.TableRow;
 
 namespace OrderEntry2
 {
-	public class MamAccountManagerPanel : UserControl, Resources.IThemeChanged
+	public class MamAccountManagerPanel : UserControl, IThemeChanged
 	{
 		#region Variables, Events и т.д.
 		private QuickTable	tableView;

@@ -271,7 +271,7 @@ namespace OrderEntry2
 			}
 			// Side code 10000 is the buy side throughout this class. It picks the buy or sell
 			// field of each server pair.
-			bool flag = orderProcessor.DefaultSide == 10000;
+			bool flag = orderProcessor.Side == 10000;
 			CommissionTypes commissionType = default(CommissionTypes);
 			InstantDeliveryToolType deliveryToolType = default(InstantDeliveryToolType);
 			switch (key)
@@ -427,7 +427,7 @@ namespace OrderEntry2
 					return serverMargin.SwapInfo;
 				case "OrderEntry.InfoBlock.AfterTradeCash":
 				{
-					double? afterTradeCash = serverMargin.GetAfterTradeCash(orderProcessor.DefaultSide);
+					double? afterTradeCash = serverMargin.GetAfterTradeCash(orderProcessor.Side);
 					if (afterTradeCash == null)
 					{
 						return "---";
@@ -436,7 +436,7 @@ namespace OrderEntry2
 				}
 				case "OrderEntry.InfoBlock.FreeCommission":
 				{
-					double? freeCommission = serverMargin.GetFreeCommission(orderProcessor.DefaultSide);
+					double? freeCommission = serverMargin.GetFreeCommission(orderProcessor.Side);
 					if (freeCommission == null)
 					{
 						return "---";
@@ -459,7 +459,7 @@ namespace OrderEntry2
 				{
 					if (CommissionItem.TryGetComissionTypeByKey(key, ref commissionType))
 					{
-						double? comission = CommissionPlan.GetComission(commissionType, serverMargin, orderProcessor.DefaultSide == 10000);
+						double? comission = CommissionPlan.GetComission(commissionType, serverMargin, orderProcessor.Side == 10000);
 						if (comission == null)
 						{
 							return "---";

@@ -93,7 +93,7 @@ namespace OrderEntry2
             ThemeChanged();
             UpdateControls();
 
-            UpdateMaxAmount(AppContext2.AppContext.CurrentUser().GetSettings().IsLotsMode());
+            UpdateMaxAmount(AppContext2.AppContext.CurrentUser().GetSettings().IsLotsMode);
         }
         #endregion
 
@@ -110,7 +110,7 @@ namespace OrderEntry2
         private void OnCancelAllButtonClick(object sender, EventArgs e)
         {
             // Cancels for the current instrument and the selected account only.
-            NewStyleOrderEntryPanel2.CancelAllOrders(orderModel.GetInstrument(), GetSelectedAccount());
+            NewStyleOrderEntryPanel2.CancelAllOrders(orderModel.Instrument, GetSelectedAccount());
         }
 
         private void OnSellButtonClick(object sender, EventArgs e)
@@ -153,7 +153,7 @@ namespace OrderEntry2
         /// Buy and sell share one result, so they are always enabled or disabled together. The base
         /// check runs first, and the order-service check runs only if the base allows trading.
         /// </summary>
-        protected override AppContext2.MenuState ProcessIsTrading(Calendar.Instrument2 symb, List<Account> accs)
+        protected override AppContext2.MenuState ProcessIsTrading(Instrument2 symb, List<Account> accs)
         {
             var placeOrderButtonResult = base.ProcessIsTrading(symb, accs);
 
@@ -163,7 +163,7 @@ namespace OrderEntry2
             if (placeOrderButtonResult.IsAllowed)
             {
                 int orderTypeId = -1;
-                Calendar.OrderType2 orderType = selectedOrderType;
+                OrderType2 orderType = selectedOrderType;
                 if (orderType != null)
                     orderTypeId = orderType.GetTypeId();
                 placeOrderButtonResult = AppContext2.OrderService.CheckPlaceOrder(SelectedAccounts, symb, orderTypeId, orderModel.Side, -1, -1, -1, false, false, false, true, null, true, false);
@@ -307,7 +307,7 @@ namespace OrderEntry2
 			// Rows of advanced editors, three per row, with one extra slot counted. Example: 4
 			// editors give ceil(5 / 3) = 2 rows, so the panel is 51 * 2 + 1 = 103 px high with
 			// inner labels. With no order type selected there is one row.
-			int productParamsNumber = selectedOrderType != null ? (int)Math.Ceiling((Calendar.OrderType2.GetEditorCount(advancedProperties) + 1) / 3.0) : 1;
+			int productParamsNumber = selectedOrderType != null ? (int)Math.Ceiling((OrderType2.GetEditorCount(advancedProperties) + 1) / 3.0) : 1;
 
 			advancedParamsPanel.Bounds = new Rectangle(0, showInnerLabels ? row5 : row6, this.Width, (showInnerLabels ? 51 : 28) * productParamsNumber + 1);
 
@@ -376,7 +376,7 @@ namespace OrderEntry2
             // high.
             Height = top;
             
-            UpdateMaxAmount(AppContext2.AppContext.CurrentUser().GetSettings().IsLotsMode());
+            UpdateMaxAmount(AppContext2.AppContext.CurrentUser().GetSettings().IsLotsMode);
             Refresh();
 		}
 
@@ -394,18 +394,18 @@ namespace OrderEntry2
         /// </summary>
         private void UpdateMaxAmount(bool showLots)
         {
-            Calendar.Instrument2 e = GetInstrument();
+            Instrument2 e = GetInstrument();
             if (e != null)
             {
                 decimal f = (decimal) Utils.RoundDouble(AppContext2.AppContext.CurrentUser().Session.getMaxAmount(e, GetAccount(), orderModel.Side), 0);
                 if (f > decimal.Zero)
                     amountEditor.MaxValue =
-                        AppContext2.AppContext.CurrentUser().GetSettings().IsLotsMode()
+                        AppContext2.AppContext.CurrentUser().GetSettings().IsLotsMode
                             ? f
                             : f*(decimal) e.LotSize;
 
                 amountEditor.SuffixText =
-                    AppContext2.AppContext.CurrentUser().GetSettings().IsLotsMode()
+                    AppContext2.AppContext.CurrentUser().GetSettings().IsLotsMode
                         ? Localization.Localizer.GetString("general.trading.lots")
                         : string.Empty;
             }
@@ -417,7 +417,7 @@ namespace OrderEntry2
         /// </summary>
         protected override void PopulateAdvancedControls()
         {
-            Calendar.OrderType2 symb = selectedOrderType;
+            OrderType2 symb = selectedOrderType;
 
 	        if (symb == null)
 		        return;
@@ -479,7 +479,7 @@ namespace OrderEntry2
         /// </summary>
         private void AddPriceProperty(ArrayList actualProps, Calendar.AdvancedOrderParams orderTypeAdvancedParams)
         {
-            var symb = AppContext2.AppContext.CurrentUser().Session.OrderTypes.GetOrderType(10030);
+            var symb = AppContext2.AppContext.CurrentUser().Session.OrderTypes.FindOrderType(10030);
             if (symb != null)
             {
                 var property = symb.GetProperty("Price", orderTypeAdvancedParams);
@@ -494,7 +494,7 @@ namespace OrderEntry2
         /// </summary>
         private void AddStopPriceProperty(ArrayList actualProps, Calendar.AdvancedOrderParams orderTypeAdvancedParams)
         {
-            var symb = AppContext2.AppContext.CurrentUser().Session.OrderTypes.GetOrderType(10073);
+            var symb = AppContext2.AppContext.CurrentUser().Session.OrderTypes.FindOrderType(10073);
             if (symb != null)
             {
                 var property = symb.GetProperty("StopPrice", orderTypeAdvancedParams);
@@ -566,7 +566,7 @@ namespace OrderEntry2
 		public override void SubmitOrder()
 		{
 			// Marks the order's origin before the base class submits it.
-			orderModel.SetPlacedFrom(PlacedFrom.MarketDepth);
+			orderModel.Origin = (Charting.ActiveTradeManager.PlacedFrom)(int)(PlacedFrom.MarketDepth);
 			base.SubmitOrder();
 		}
 		#endregion

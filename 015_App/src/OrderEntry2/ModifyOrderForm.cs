@@ -86,7 +86,7 @@ namespace OrderEntry2
 
         public event ActionCallback CloseFormHandler;
 
-        public ModifyOrderForm(Calendar.Order order, CacheFilter CancelRequestObject, bool isByGroup = false)
+        public ModifyOrderForm(Order order, CacheFilter CancelRequestObject, bool isByGroup = false)
         {
             this.fieldPositions = new Dictionary<FieldId, int>();
             this.expireTime = DateTime.MinValue;
@@ -279,7 +279,7 @@ namespace OrderEntry2
             else if (this.currentOrder.GetSide() == 10001)
                 this.operationValue.CustomForeColor = ThemeManager.Current2().ThemePalette.SellColor;
 
-            List<Calendar.Order> groupOrders = new List<Calendar.Order>();
+            List<Order> groupOrders = new List<Order>();
 
             if (this.currentOrder.IsGrouped())
                 groupOrders = AppContext2.AppContext.CurrentUser().Cache.GetOrders().GetGroupOrders(this.currentOrder.GetGroupId(), this.isPosition);
@@ -310,8 +310,8 @@ namespace OrderEntry2
             // The second assignment overwrites the first, so amountInUnits ends up from the
             // remaining amount. In units mode it is multiplied by the lot multiplier: 3 remaining
             // with multiplier 100 gives 300.
-            this.amountInUnits = (decimal)(AppContext2.AppContext.CurrentUser().GetSettings().IsAmountInLots() ? orderAmount : orderAmount * pipDecimalPlace);
-            this.amountInUnits = (decimal)(AppContext2.AppContext.CurrentUser().GetSettings().IsAmountInLots() ? remainingAmount : remainingAmount * pipDecimalPlace);
+            this.amountInUnits = (decimal)(AppContext2.AppContext.CurrentUser().GetSettings().IsAmountInLots ? orderAmount : orderAmount * pipDecimalPlace);
+            this.amountInUnits = (decimal)(AppContext2.AppContext.CurrentUser().GetSettings().IsAmountInLots ? remainingAmount : remainingAmount * pipDecimalPlace);
 
             PopulateAdvancedControls();
 
@@ -383,11 +383,11 @@ namespace OrderEntry2
 
             // The base price update is marshalled to the main form only off the UI thread; on the
             // UI thread it is skipped here.
-            if (ComboHelper.MainForm.InvokeRequired)
+            if (ComboHelper.UiThreadControl.InvokeRequired)
             {
-                ComboHelper.MainForm.Invoke(new Action(() =>
+                ComboHelper.UiThreadControl.Invoke(new Action(() =>
                 {
-                    UpdateBasePrice(currentOrder.GetCurrentPrice());
+                    UpdateBasePrice(currentOrder.AveragePrice);
                 }));
             }
 
@@ -413,9 +413,9 @@ namespace OrderEntry2
             {
                 // Rules are applied on the main form's thread; any failure is only logged, so the
                 // controls keep their previous state.
-                if (ComboHelper.MainForm.InvokeRequired)
+                if (ComboHelper.UiThreadControl.InvokeRequired)
                 {
-                    ComboHelper.MainForm.Invoke(new Action(() =>
+                    ComboHelper.UiThreadControl.Invoke(new Action(() =>
                     {
                         this.ApplyControlsParamsTable(this.GetControlsParamsTable(this.currentOrder.GetAccount().ToString(), this.currentOrder.GetInstrument(), this.currentOrder.GetOrderType(), this.Duration, this.currentOrder.ProductType, rulesTable),
                         updateToDefaultValue);
@@ -1005,9 +1005,9 @@ namespace OrderEntry2
             // quote or the price is NaN.
             if (currentOrder is IPosition)
             {
-                if (currentOrder.HasQuote && !double.IsNaN(currentOrder.GetCurrentPrice()))
+                if (currentOrder.HasQuote && !double.IsNaN(currentOrder.AveragePrice))
                 {
-                    this.marketPriceValue.Text = currentOrder.GetInstrument().formatPrice(currentOrder.GetCurrentPrice(), true);
+                    this.marketPriceValue.Text = currentOrder.GetInstrument().formatPrice(currentOrder.AveragePrice, true);
                 }
                 else
                 {
@@ -1238,7 +1238,7 @@ namespace OrderEntry2
         {
             double final_amount = 0;
             // conversion based on user preferences
-            if (!settings.IsAmountInLots())
+            if (!settings.IsAmountInLots)
             {
                 final_amount = (double)(decimal)(this.orderAmount * this.currentOrder.GetInstrument().LotSize);
             }
@@ -1249,7 +1249,7 @@ namespace OrderEntry2
 
             if (currentOrder != null && currentOrder.DataCache != null)
             {
-                return currentOrder.DataCache.FormatAmount(currentOrder.Symbol, final_amount, settings.IsAmountInLots(), currentOrder.ProductType);
+                return currentOrder.DataCache.FormatAmount(currentOrder.Symbol, final_amount, settings.IsAmountInLots, currentOrder.ProductType);
             }
 
             return final_amount.ToString();
@@ -1344,7 +1344,7 @@ namespace OrderEntry2
         /// </summary>
         /// <param name="sender">data cache</param>
         /// <param name="order">Order</param>
-        protected void OnOrderChanged(DataCache sender, Calendar.Order order)
+        protected void OnOrderChanged(DataCache sender, Order order)
         {
             // Wait-then-release acts as a barrier: this handler does not inspect the order while a
             // modify request is in flight, so the form is not closed under a running send.
@@ -1422,7 +1422,7 @@ namespace OrderEntry2
             }
 
             // LoadParams runs even when no SL/TP key is present.
-            sltpPanel.LoadParams(hash, (decimal)currentOrder.GetCurrentPrice());
+            sltpPanel.LoadParams(hash, (decimal)currentOrder.AveragePrice);
         }
     }
 }

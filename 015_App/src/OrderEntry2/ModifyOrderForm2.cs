@@ -122,7 +122,7 @@ namespace OrderEntry2
             IPosition position = currentOrder as IPosition;
             // A position shows its own current price, and any other order shows the order's
             // current price; the result goes into the row labelled as price.
-            double num = ((position != null) ? position.CurrentPrice : currentOrder.CurrentPrice);
+            double num = ((position != null) ? position.AveragePrice : currentOrder.AveragePrice);
             openPriceValue.Text = currentOrder.getInstrument().formatPricePrecision(num);
             // The profit or loss figure, built from the pips value and the order's data cache, is
             // shown in the row labelled "created".

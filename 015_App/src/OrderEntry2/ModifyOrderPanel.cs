@@ -204,7 +204,7 @@ namespace OrderEntry2
 				Instrument2 inst = Order.getOrderInstrument();
 				LevelSource st = AppContext.CurrentUser().getSessionSettings().getInstrumentSettingsCache().getInstrumentSettings(inst);
 				int lot = inst.LotSize;
-				double qty = ((inst.getInstrumentTypeSttings() != null) ? (double)inst.getInstrumentTypeSttings().Qty : 1d);
+				double qty = ((inst.getInstrumentTypeSettings() != null) ? (double)inst.getInstrumentTypeSettings().Qty : 1d);
 				if (st != null)
 				{
 					double? max = null;
@@ -268,7 +268,7 @@ namespace OrderEntry2
 			// tiffButtonList_SelectedIndexChanged applies the same rule. Keep both in step.
 			stopControl.Enabled = amountControllersEnabled && Order != null && (Order.getOrderType() == 10031 || Order.getOrderType() == 10030) &&
 			                      Duration == 10011 && Order.getOrderInstrument().InstrType != InstrumentTypeEnum.MTN &&
-			                      Order.getOrderInstrument().InstrType != InstrumentTypeEnum.BOND && !Order.getOrderInstrument().CFD;
+			                      Order.getOrderInstrument().InstrType != InstrumentTypeEnum.BOND && !Order.getOrderInstrument().IsCfd;
 		}
 
 		protected override void jbInit()
@@ -570,7 +570,7 @@ namespace OrderEntry2
 					: Order.getTif();
 			stopControl.Enabled = amountControllersEnabled && Order != null && (Order.getOrderType() == 10031 || Order.getOrderType() == 10030) &&
 				 tif == 10011 && Order.getOrderInstrument().InstrType != InstrumentTypeEnum.MTN &&
-				Order.getOrderInstrument().InstrType != InstrumentTypeEnum.BOND && !Order.getOrderInstrument().CFD;
+				Order.getOrderInstrument().InstrType != InstrumentTypeEnum.BOND && !Order.getOrderInstrument().IsCfd;
 			// UpdateControls shows or hides the displayed-quantity row from stopControl.Enabled,
 			// so it must run after that flag is set.
 			UpdateControls();

@@ -47,7 +47,7 @@ namespace OrderEntry2
 			}
 		}
 
-		public Instruments2.IPosition RiskPosition
+		public IPosition RiskPosition
 		{
 			get
 			{
@@ -160,14 +160,14 @@ namespace OrderEntry2
 			if (RiskPosition != null)
 			{
 				bool flag = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
-				Instruments2.Instrument instrument = ((Instruments2.IRiskPosition)RiskPosition).GetInstrument();
-				int num = global::Instruments2.PriceFormatter.GetLotSize(instrument);
-				decimal num2 = (decimal)global::Instruments2.PriceFormatter.GetQuantityStep(instrument, ((Instruments2.IRiskPosition)RiskPosition).ProductType, ((Instruments2.IRiskPosition)RiskPosition).GetAccount());
-				decimal num3 = global::Instruments2.PriceFormatter.GetLargeQuantityStep(instrument, ((Instruments2.IRiskPosition)RiskPosition).ProductType, ((Instruments2.IRiskPosition)RiskPosition).GetAccount());
+				Instrument instrument = ((Instruments2.IRiskPosition)RiskPosition).GetInstrument();
+				int num = PriceFormatter.GetLotSize(instrument);
+				decimal num2 = (decimal)PriceFormatter.GetQuantityStep(instrument, ((Instruments2.IRiskPosition)RiskPosition).ProductType, ((Instruments2.IRiskPosition)RiskPosition).GetAccount());
+				decimal num3 = PriceFormatter.GetLargeQuantityStep(instrument, ((Instruments2.IRiskPosition)RiskPosition).ProductType, ((Instruments2.IRiskPosition)RiskPosition).GetAccount());
 				// Free quantity is the position quantity minus the locked part, floored at zero. A
 				// missing locked value counts as zero. For example, 10 minus 4 locked gives 6.
 				decimal num4 = global::System.Math.Max((decimal)((Instruments2.IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault(), decimal.Zero);
-				int num5 = global::Instruments2.PriceFormatter.GetQuantityPrecision(instrument, flag, ((Instruments2.IRiskPosition)RiskPosition).ProductType, ((Instruments2.IRiskPosition)RiskPosition).GetAccount());
+				int num5 = PriceFormatter.GetQuantityPrecision(instrument, flag, ((Instruments2.IRiskPosition)RiskPosition).ProductType, ((Instruments2.IRiskPosition)RiskPosition).GetAccount());
 				// Settings in units: step, large step and free quantity are multiplied by the lot
 				// size. For example, a step of 1 lot with a lot size of 50 becomes 50.
 				if (!flag)
@@ -191,8 +191,8 @@ namespace OrderEntry2
 		{
 			if (RiskPosition != null)
 			{
-				int num = global::Instruments2.PriceFormatter.GetLotSize(((Instruments2.IRiskPosition)RiskPosition).GetInstrument());
-				double num2 = global::Instruments2.PriceFormatter.GetMinQuantity(((Instruments2.IRiskPosition)RiskPosition).GetInstrument(), ((Instruments2.IRiskPosition)RiskPosition).GetAccount(), ((Instruments2.IRiskPosition)RiskPosition).ProductType);
+				int num = PriceFormatter.GetLotSize(((Instruments2.IRiskPosition)RiskPosition).GetInstrument());
+				double num2 = PriceFormatter.GetMinQuantity(((Instruments2.IRiskPosition)RiskPosition).GetInstrument(), ((Instruments2.IRiskPosition)RiskPosition).GetAccount(), ((Instruments2.IRiskPosition)RiskPosition).ProductType);
 				// Unlike in UpdateQuantityLimits, this value is not floored at zero, so a zero or
 				// negative free quantity reaches the "nothing available" message.
 				decimal num3 = (decimal)((Instruments2.IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault();
@@ -353,7 +353,7 @@ namespace OrderEntry2
 			targetProductTypeCombobox.TabIndex = 3;
 			targetProductTypeCombobox.ToolStripItemGroupIndex = -1;
 			targetProductTypeCombobox.ToolStripItemText = "";
-			targetProductTypeCombobox.TooltipDirection = Controls2.TooltipDirection2.Default;
+			targetProductTypeCombobox.TooltipDirection = TooltipDirection2.Default;
 			targetProductTypeCombobox.UseVisualStyleBackColor = true;
 			modifyQuantityNumericControl.SetStep((decimal)1m);
 			modifyQuantityNumericControl.SetPageStep((decimal)1m);

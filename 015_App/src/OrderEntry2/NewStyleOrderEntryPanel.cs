@@ -97,7 +97,7 @@ namespace OrderEntry2 {
             try {
                 List<string> positionIds = new List<string> ();
                 // Positions without an id are skipped, because closing works by id.
-                foreach (Calendar.IPosition position in AppContext2.AppContext.CurrentUser ().DataCache.GetOrderCache ().GetPositions (SelectedSymbol, SelectedAccount)) {
+                foreach (IPosition position in AppContext2.AppContext.CurrentUser ().DataCache.GetOrderCache ().GetPositions (SelectedSymbol, SelectedAccount)) {
                     if (!string.IsNullOrEmpty (position.GetPositionId ())) {
                         positionIds.Add (position.GetPositionId ());
                     }
@@ -113,9 +113,9 @@ namespace OrderEntry2 {
         }
         private void ReversePositionsButton_Click (object sender, EventArgs e) {
             try {
-                List<Calendar.IPosition> positionList = AppContext2.AppContext.CurrentUser ().DataCache.GetOrderCache ().GetPositions (SelectedSymbol, SelectedAccount);
+                List<IPosition> positionList = AppContext2.AppContext.CurrentUser ().DataCache.GetOrderCache ().GetPositions (SelectedSymbol, SelectedAccount);
                 int num = 0;
-                foreach (Calendar.IPosition position in positionList) {
+                foreach (IPosition position in positionList) {
                     if (!PositionsPanel.IsInvalidPosition (position)) {
                         ++num;
                     }
@@ -128,10 +128,10 @@ namespace OrderEntry2 {
                     okCancel = AdvancedMessageBox.ShowInstrumentDialog (Localization.Localizer.Get ("panel.positions.confirmation.ReverseAllPositions"), Localization.Defaults.GetAppTitle (), MessageBoxButtons.YesNo, ref Utils.DoNotShowAgain, null, null, null, text, true, "");
                 }
                 if (okCancel == DialogResult.Yes && positionList.Count > 0) {
-                    List<Calendar.Order> collection = new List<Calendar.Order> ();
+                    List<Order> collection = new List<Order> ();
                     // Every position in the list is cast to Order, invalid ones included. A
                     // position that is not an Order throws, and the exception is logged below.
-                    foreach (Calendar.Order order2 in positionList) {
+                    foreach (Order order2 in positionList) {
                         collection.Add (order2);
                     }
                     Orders2.AccountQueries.ReversePositions (collection, PlacedFrom);
@@ -153,9 +153,9 @@ namespace OrderEntry2 {
                     nullable = 10000;
                 }
                 List<string> orderIds = new List<string> ();
-                List<Calendar.Order> orderList = AppContext2.AppContext.CurrentUser ().DataCache.GetOrderCache ().GetOrders (SelectedSymbol, SelectedAccount, nullable, true);
+                List<Order> orderList = AppContext2.AppContext.CurrentUser ().DataCache.GetOrderCache ().GetOrders (SelectedSymbol, SelectedAccount, nullable, true);
                 for (int a = 0; a < orderList.Count; a++) {
-                    Calendar.Order order = orderList [a];
+                    Order order = orderList [a];
                     if (order != null) {
                         orderIds.Add (((DataCacheBusinessObject) order).Id);
                     }
@@ -169,20 +169,20 @@ namespace OrderEntry2 {
             }
         }
         public override void RecalculateTotal () {
-            Calendar.Instrument2 instrument = SelectedSymbol;
+            Instrument2 instrument = SelectedSymbol;
             Account account = SelectedAccount;
-            List<Calendar.IPosition> positionList = AppContext2.AppContext.CurrentUser ().DataCache.GetOrderCache ().GetPositions (instrument, account);
-            Calendar.IPosition[] positions = new Calendar.IPosition[positionList.Count];
+            List<IPosition> positionList = AppContext2.AppContext.CurrentUser ().DataCache.GetOrderCache ().GetPositions (instrument, account);
+            IPosition[] positions = new IPosition[positionList.Count];
             for (int i = 0; i < positionList.Count; i++) {
                 positions [i] = positionList [i];
             }
-            List<Calendar.Order> list2 = AppContext2.AppContext.CurrentUser ().DataCache.GetOrderCache ().GetOrders (instrument, account, 10001, true);
-            Calendar.Order[] sellOrdersArray = new Calendar.Order[list2.Count];
+            List<Order> list2 = AppContext2.AppContext.CurrentUser ().DataCache.GetOrderCache ().GetOrders (instrument, account, 10001, true);
+            Order[] sellOrdersArray = new Order[list2.Count];
             for (int j = 0; j < list2.Count; j++) {
                 sellOrdersArray [j] = list2 [j];
             }
             list2 = AppContext2.AppContext.CurrentUser ().DataCache.GetOrderCache ().GetOrders (instrument, account, 10000, true);
-            Calendar.Order[] buyOrdersArray = new Calendar.Order[list2.Count];
+            Order[] buyOrdersArray = new Order[list2.Count];
             for (int k = 0; k < list2.Count; k++) {
                 buyOrdersArray [k] = list2 [k];
             }
@@ -628,7 +628,7 @@ namespace OrderEntry2 {
                 }
             }
         }
-        protected override void PopulateTifs (int orderType, Calendar.Instrument2 instrument, string Account, int? currentTif = null, bool setExpireTime = true) {
+        protected override void PopulateTifs (int orderType, Instrument2 instrument, string Account, int? currentTif = null, bool setExpireTime = true) {
             populatingTifs = true;
             ArrayListCustom tiffList = new ArrayListCustom ();
             int tif = Localization.Defaults.ParseTif (Utils.DefaultTifName).Item1;
@@ -667,8 +667,8 @@ namespace OrderEntry2 {
             }
             tifCombo.Refresh ();
         }
-        public static void PopulateTifList (ArrayListCustom tiffList, Calendar.Instrument2 instrument, Account account, int orderType) {
-            Calendar.OrderType2 instrumentRules = AppContext2.AppContext.CurrentUser ().DataCache.OrderTypes.Find (orderType);
+        public static void PopulateTifList (ArrayListCustom tiffList, Instrument2 instrument, Account account, int orderType) {
+            OrderType2 instrumentRules = AppContext2.AppContext.CurrentUser ().DataCache.OrderTypes.Find (orderType);
             // If the order type is unknown or not allowed, the list stays empty.
             if (instrumentRules == null || !instrumentRules.IsAllowed (new Calendar.AdvancedOrderParams {Instrument = instrument, Account = account})) {
                 return;
@@ -677,7 +677,7 @@ namespace OrderEntry2 {
                 int type = Localization.Defaults.TifValues [a];
                 // A TIF is offered if it suits this order type or any of the one-click types, so
                 // that the shared combo covers every button.
-                if (Calendar.IOrderProcessor.IsTifAllowed (instrument, type, orderType) || Calendar.IOrderProcessor.IsTifAllowed (instrument, type, 10031) || Calendar.IOrderProcessor.IsTifAllowed (instrument, type, 10030) || Calendar.IOrderProcessor.IsTifAllowed (instrument, type, 10073) || Calendar.IOrderProcessor.IsTifAllowed (instrument, type, 10033) || Calendar.IOrderProcessor.IsTifAllowed (instrument, type, 10076)) {
+                if (IOrderProcessor.IsTifAllowed (instrument, type, orderType) || IOrderProcessor.IsTifAllowed (instrument, type, 10031) || IOrderProcessor.IsTifAllowed (instrument, type, 10030) || IOrderProcessor.IsTifAllowed (instrument, type, 10073) || IOrderProcessor.IsTifAllowed (instrument, type, 10033) || IOrderProcessor.IsTifAllowed (instrument, type, 10076)) {
                     tiffList.Add (new Utils.ComboItem (Localization.Localizer.Get (Localization.Defaults.TifKeys [a]), type));
                 }
             }
@@ -791,7 +791,7 @@ namespace OrderEntry2 {
                 orderData.SetPlacedFrom (PlacedFrom.OrderEntryPanel);
             }
         }
-        protected override AppContext2.MenuState ProcessIsTrading (Calendar.Instrument2 symb, List<Account> accs) {
+        protected override AppContext2.MenuState ProcessIsTrading (Instrument2 symb, List<Account> accs) {
             isOcoAllowed = !ocoDisabled && IsOrderTypeAllowed (10076, true);
             isMarketAllowed = IsOrderTypeAllowed (10031, true);
             isLimitAllowed = IsOrderTypeAllowed (10030, true);
@@ -906,8 +906,8 @@ namespace OrderEntry2 {
             placeOrderButton_Click (placeOrderButton, EventArgs.Empty);
         }
         private void CreateOrderButtons () {
-            tifCombo.TooltipDirection = AppSettings.TooltipDirection2.Right;
-            topSeparator = new AppSettings.AdvancedPanel ();
+            tifCombo.TooltipDirection = TooltipDirection2.Right;
+            topSeparator = new AdvancedPanel ();
             topSeparator.Height = 1;
             this.Controls.Add (topSeparator);
             orderModePanel = new Panel ();
@@ -915,63 +915,63 @@ namespace OrderEntry2 {
             orderModePanel.TabStop = false;
             sellMarketButton = new AdvancedButton () {IsTradingButton = true};
             sellMarketButton.AdvancedButtonStyle = AdvancedButtonStyle.SellButtonCenter;
-            sellMarketButton.TooltipDirection = AppSettings.TooltipDirection2.Right;
+            sellMarketButton.TooltipDirection = TooltipDirection2.Right;
             sellMarketButton.Click += new EventHandler (SellMarketButton_Click);
             sellMarketButton.Text = Localization.Localizer.Get ("panel.newOrderEntry.SellMarketButton");
             sellMarketButton.TabStop = false;
             this.Controls.Add (sellMarketButton);
             buyMarketButton = new AdvancedButton () {IsTradingButton = true};
             buyMarketButton.AdvancedButtonStyle = AdvancedButtonStyle.BuyButtonCenter;
-            buyMarketButton.TooltipDirection = AppSettings.TooltipDirection2.Right;
+            buyMarketButton.TooltipDirection = TooltipDirection2.Right;
             buyMarketButton.Click += new EventHandler (BuyMarketButton_Click);
             buyMarketButton.Text = Localization.Localizer.Get ("panel.newOrderEntry.BuyMarketButton");
             buyMarketButton.TabStop = false;
             this.Controls.Add (buyMarketButton);
             sellBidButton = new AdvancedButton () {IsTradingButton = true};
             sellBidButton.AdvancedButtonStyle = AdvancedButtonStyle.SellButtonCenter;
-            sellBidButton.TooltipDirection = AppSettings.TooltipDirection2.Right;
+            sellBidButton.TooltipDirection = TooltipDirection2.Right;
             sellBidButton.Click += new EventHandler (SellBidButton_Click);
             sellBidButton.Text = Localization.Localizer.Get ("panel.newOrderEntry.SellBidButton");
             sellBidButton.TabStop = false;
             this.Controls.Add (sellBidButton);
             buyAskButton = new AdvancedButton () {IsTradingButton = true};
             buyAskButton.AdvancedButtonStyle = AdvancedButtonStyle.BuyButtonCenter;
-            buyAskButton.TooltipDirection = AppSettings.TooltipDirection2.Right;
+            buyAskButton.TooltipDirection = TooltipDirection2.Right;
             buyAskButton.Click += new EventHandler (BuyAskButton_Click);
             buyAskButton.Text = Localization.Localizer.Get ("panel.newOrderEntry.BuyAskButton");
             buyAskButton.TabStop = false;
             this.Controls.Add (buyAskButton);
             addAskButton = new AdvancedButton () {IsTradingButton = true};
             addAskButton.AdvancedButtonStyle = AdvancedButtonStyle.SellButtonCenter;
-            addAskButton.TooltipDirection = AppSettings.TooltipDirection2.Right;
+            addAskButton.TooltipDirection = TooltipDirection2.Right;
             addAskButton.Click += new EventHandler (AddAskButton_Click);
             addAskButton.Text = Localization.Localizer.Get ("panel.newOrderEntry.AddAskButton");
             addAskButton.TabStop = false;
             this.Controls.Add (addAskButton);
             addBidButton = new AdvancedButton () {IsTradingButton = true};
             addBidButton.AdvancedButtonStyle = AdvancedButtonStyle.BuyButtonCenter;
-            addBidButton.TooltipDirection = AppSettings.TooltipDirection2.Right;
+            addBidButton.TooltipDirection = TooltipDirection2.Right;
             addBidButton.Click += new EventHandler (AddBidButton_Click);
             addBidButton.Text = Localization.Localizer.Get ("panel.newOrderEntry.AddBitButton");
             addBidButton.TabStop = false;
             this.Controls.Add (addBidButton);
-            orderModeSeparator = new AppSettings.AdvancedPanel ();
+            orderModeSeparator = new AdvancedPanel ();
             orderModeSeparator.Size = new Size (273, 2);
             orderModeSeparator.TabStop = false;
             this.Controls.Add (orderModeSeparator);
-            sltpSeparator = new AppSettings.AdvancedPanel ();
+            sltpSeparator = new AdvancedPanel ();
             sltpSeparator.Size = new Size (273, 2);
             sltpSeparator.TabStop = false;
             this.Controls.Add (sltpSeparator);
-            spareSeparator = new AppSettings.AdvancedPanel ();
+            spareSeparator = new AdvancedPanel ();
             spareSeparator.Size = new Size (273, 2);
             spareSeparator.TabStop = false;
             this.Controls.Add (spareSeparator);
-            buttonsSeparator = new AppSettings.AdvancedPanel ();
+            buttonsSeparator = new AdvancedPanel ();
             buttonsSeparator.Size = new Size (273, 2);
             buttonsSeparator.TabStop = false;
             this.Controls.Add (buttonsSeparator);
-            positionButtonsSeparator = new AppSettings.AdvancedPanel ();
+            positionButtonsSeparator = new AdvancedPanel ();
             positionButtonsSeparator.Size = new Size (273, 2);
             positionButtonsSeparator.TabStop = false;
             this.Controls.Add (positionButtonsSeparator);
@@ -1050,7 +1050,7 @@ namespace OrderEntry2 {
             CreatePositionButtons ();
         }
         protected bool IsOrderTypeAllowed (int orderType, bool checkSession = true) {
-            Calendar.OrderType2 instrumentRules = AppContext2.AppContext.CurrentUser ().DataCache.OrderTypes?.Find (orderType);
+            OrderType2 instrumentRules = AppContext2.AppContext.CurrentUser ().DataCache.OrderTypes?.Find (orderType);
             if (instrumentRules == null) {
                 return false;
             }
@@ -1059,7 +1059,7 @@ namespace OrderEntry2 {
             return instrumentRules.IsAllowed (new Calendar.AdvancedOrderParams {Instrument = SelectedSymbol, Account = currentAccount, CheckSession = checkSession});
         }
         private bool IsOcoTypeAllowed () {
-            Calendar.OrderType2 instrumentRules = AppContext2.AppContext.CurrentUser ().DataCache.OrderTypes.Find (10076);
+            OrderType2 instrumentRules = AppContext2.AppContext.CurrentUser ().DataCache.OrderTypes.Find (10076);
             if (instrumentRules == null) {
                 return false;
             }
@@ -1098,7 +1098,7 @@ namespace OrderEntry2 {
         /// Dispatches one chart action. Because the method is async void, an exception thrown after
         /// an await cannot be caught by the caller.
         /// </summary>
-        public async void VisualTrading (Calendar.Order parentOrder, Localization.ChartOperation AdvancedChartTradingOperation, Localization.ChartOperationValues AdvancedChartTradingOperationValues) {
+        public async void VisualTrading (Order parentOrder, Localization.ChartOperation AdvancedChartTradingOperation, Localization.ChartOperationValues AdvancedChartTradingOperationValues) {
             switch (AdvancedChartTradingOperation) {
             case Localization.ChartOperation.TradeOrderEntry:
                 // A chart request without any order parameters is dropped without doing anything.
@@ -1159,22 +1159,22 @@ namespace OrderEntry2 {
                 ModifyOrderFromChart (parentOrder, AdvancedChartTradingOperation, AdvancedChartTradingOperationValues);
                 break;
             case Localization.ChartOperation.OCOorder:
-                if (Utils.ConfirmClosePosition || OrderTypeChecker.RequiresConfirmation ((Calendar.IPosition) parentOrder)) {
-                    Calendar.IPosition eOrder = (Calendar.IPosition) parentOrder;
+                if (Utils.ConfirmClosePosition || OrderTypeChecker.RequiresConfirmation ((IPosition) parentOrder)) {
+                    IPosition eOrder = (IPosition) parentOrder;
                     PlacedFrom from = chartPlacedFrom;
                     bool checkRestrictions = true;
                     bool showAlert = false;
                     double? orderPrice = null;
                     PositionsPanel.ShowClosePositionDialog (eOrder, from, null, checkRestrictions, showAlert, orderPrice);
                 } else {
-                    PositionsPanel.ClosePosition ((Calendar.IPosition) parentOrder, orderPlacedFrom);
+                    PositionsPanel.ClosePosition ((IPosition) parentOrder, orderPlacedFrom);
                 }
                 break;
             case Localization.ChartOperation.CompletedOrders:
                 ClosePositionsForm.ShowCloseDialog (false, null, null, null);
                 break;
             case Localization.ChartOperation.CloseParent:
-                new OrderLinkRequest (true, (Calendar.IPosition) parentOrder, true, ((DataCacheBusinessObject) parentOrder).FDataCache, chartPlacedFrom, true);
+                new OrderLinkRequest (true, (IPosition) parentOrder, true, ((DataCacheBusinessObject) parentOrder).FDataCache, chartPlacedFrom, true);
                 break;
             case Localization.ChartOperation.ModifyButLeavePs:
             case Localization.ChartOperation.ModifyButPlaceNew:
@@ -1184,7 +1184,7 @@ namespace OrderEntry2 {
                 Calendar.ModifyRequestData lOrderRequest = new Calendar.ModifyRequestData (parentOrder, orderPlacedFrom);
                 // Positions, and servers without price-target support, use the older per-field
                 // modify request. Orders on other servers send a full PriceTargets block instead.
-                if (parentOrder is Calendar.IPosition || !serverSettings.SupportsPriceTargets ()) {
+                if (parentOrder is IPosition || !serverSettings.SupportsPriceTargets ()) {
                     if (AdvancedChartTradingOperation == Localization.ChartOperation.ModifyButLeavePs || AdvancedChartTradingOperation == Localization.ChartOperation.ModifyButPlaceNew) {
                         if (AdvancedChartTradingOperationValues.IsOffset && Utils.SupportsPriceTargets ()) {
                             // Here the offset is converted into ticks relative to the open price.
@@ -1321,7 +1321,7 @@ namespace OrderEntry2 {
                 }
                 break;
             case Localization.ChartOperation.TransactLog:
-                Calendar.IPosition closingPosition = parentOrder as Calendar.IPosition;
+                IPosition closingPosition = parentOrder as IPosition;
                 // This close only proceeds for a position that has a stop-loss order attached.
                 // Anything else is ignored.
                 if (closingPosition == null || closingPosition.GetStopLossOrder () == null) {
@@ -1330,7 +1330,7 @@ namespace OrderEntry2 {
                 await PositionsPanel.ClosePositionAsync (closingPosition, orderPlacedFrom);
                 break;
             case Localization.ChartOperation.CancelOrderReq:
-                if (parentOrder is Calendar.IPosition || !serverSettings.SupportsPriceTargets ()) {
+                if (parentOrder is IPosition || !serverSettings.SupportsPriceTargets ()) {
                     ModifyOrderScreen.ConfirmAndCancelPosition (parentOrder, 2, orderPlacedFrom);
                 } else {
                     // Cancelling the stop-loss through price targets means sending NaN for both
@@ -1340,7 +1340,7 @@ namespace OrderEntry2 {
                 }
                 break;
             case Localization.ChartOperation.CncSltpReq:
-                if (parentOrder is Calendar.IPosition || !serverSettings.SupportsPriceTargets ()) {
+                if (parentOrder is IPosition || !serverSettings.SupportsPriceTargets ()) {
                     ModifyOrderScreen.ConfirmAndCancelPosition (parentOrder, 3, orderPlacedFrom);
                 } else {
                     // Cancelling the take-profit works the same way: its price is set to NaN while
@@ -1349,7 +1349,7 @@ namespace OrderEntry2 {
                 }
                 break;
             case Localization.ChartOperation.TransactClear:
-                List<Calendar.Order> orders = AdvancedChartTradingOperationValues?.Orders;
+                List<Order> orders = AdvancedChartTradingOperationValues?.Orders;
                 if (orders != null) {
                     OrdersPanel.CancelOrdersByMode (0, null, null, null, orders, null, orderPlacedFrom);
                 }
@@ -1357,7 +1357,7 @@ namespace OrderEntry2 {
             case Localization.ChartOperation.HisTradeDeal:
                 // This line assumes that whenever the values object is present, its Orders list is
                 // not null and every item can be cast to IPosition.
-                List<Calendar.IPosition> orderList = AdvancedChartTradingOperationValues == null ? null : AdvancedChartTradingOperationValues.Orders.Cast<Calendar.IPosition> ().ToList ();
+                List<IPosition> orderList = AdvancedChartTradingOperationValues == null ? null : AdvancedChartTradingOperationValues.Orders.Cast<IPosition> ().ToList ();
                 if (orderList != null) {
                     PositionsPanel.ClosePositions (PositionCloseMode.NewOrder, null, null, false, null, orderList, orderPlacedFrom, null);
                 }
@@ -1379,7 +1379,7 @@ namespace OrderEntry2 {
         /// <summary>
         /// The modify request drops LinkedOrder so that only this order is changed.
         /// </summary>
-        private async void ModifyOrderFromChart (Calendar.Order parentOrder, Localization.ChartOperation AdvancedChartTradingOperation, Localization.ChartOperationValues AdvancedChartTradingOperationValues) {
+        private async void ModifyOrderFromChart (Order parentOrder, Localization.ChartOperation AdvancedChartTradingOperation, Localization.ChartOperationValues AdvancedChartTradingOperationValues) {
             Calendar.ModifyRequestData request = new Calendar.ModifyRequestData (parentOrder, orderPlacedFrom);
             request.LinkedOrder = null;
             // For type 10034 the dragged value is turned into a trailing price. For 10033 the

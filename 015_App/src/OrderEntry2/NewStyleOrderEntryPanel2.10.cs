@@ -344,7 +344,7 @@ namespace OrderEntry2
         /// </summary>
         private async void ApplyPendingInstrument()
         {
-            Calendar.Instrument2 newInstrument = null;
+            Instrument2 newInstrument = null;
             // If no name is pending, newInstrument stays null and SetInstrument is still called
             // with null.
             if (instrument != null)
@@ -424,7 +424,7 @@ namespace OrderEntry2
             // If FindForm returns null or a form that is not an ApplicationPanel, the "as" cast
             // gives null and that null is passed on. The sender and event arguments received here
             // are not forwarded; EventArgs.Empty is sent instead.
-            Panels.PanelFactory.WindowManager.HandleFormChanged(this.FindForm() as Panels.ApplicationPanel, EventArgs.Empty);
+            App.Panels.AccessControl.Instance.HandleFormChanged(this.FindForm() as ApplicationPanel, EventArgs.Empty);
         }
 
         private void SubscribeAdvancedControls()

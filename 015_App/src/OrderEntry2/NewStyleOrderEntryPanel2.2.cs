@@ -170,7 +170,7 @@ namespace OrderEntry2
 		public override void Populate()
 		{
 			// Populate does nothing while the session is disconnected.
-			if (!AppContext2.AppContext.CurrentUser().Session.IsConnected())
+			if (!AppContext2.AppContext.CurrentUser().Session.IsConnected)
 				return;
 			if (hintProvider != null) hintProvider.UpdateTooltip();
 			RefreshAccountsList();
@@ -179,7 +179,7 @@ namespace OrderEntry2
 			// Counterparties are loaded only when they are allowed, using the model's current
 			// instrument.
 			if(CounterpartyIsAllowed)
-				PopulateCounterparties(counterpartyCombo, orderModel.GetInstrument());
+				PopulateCounterparties(counterpartyCombo, orderModel.Instrument);
 			vwapControl?.ReverseConvertClick();
 		}
 
@@ -246,9 +246,9 @@ namespace OrderEntry2
 			}
 			// Quotes can arrive on a feed thread, so the call is re-posted to the main form's UI
 			// thread before any control is touched.
-			if(ComboHelper.MainForm.InvokeRequired)
+			if(ComboHelper.UiThreadControl.InvokeRequired)
 			{
-				ComboHelper.MainForm.BeginInvoke(new NewQuoteCallback(newQuoteAction), new object[] { message });
+				ComboHelper.UiThreadControl.BeginInvoke(new NewQuoteCallback(newQuoteAction), new object[] { message });
 				return;
 			}
 			try
@@ -333,15 +333,15 @@ namespace OrderEntry2
 			}
 			// Order type 10070 skips input validation entirely; for 10031 the third check is
 			// turned off and all other checks still run.
-			if (orderModel.GetOrderType() != 10070)
-				if (!ValidateOrderInput(true, true, !(orderModel.GetOrderType() == 10031), true))
+			if (orderModel.OrderType != 10070)
+				if (!ValidateOrderInput(true, true, !(orderModel.OrderType == 10031), true))
 					return;
 
 			// The form is read into the model only after validation, so a rejected input leaves
 			// the model unchanged.
 			GetDataFromForm();
 
-			OnBeforeSubmitOrder?.Invoke(orderModel.GetOrderType());
+			OnBeforeSubmitOrder?.Invoke(orderModel.OrderType);
 
 			try
 			{
@@ -391,7 +391,7 @@ namespace OrderEntry2
 						hash["CancelRequestObject"] = CancelRequestObject;
 						SetPlaceFrom(hash);
 						base.SubmitOrder();
-						orderModel.SetPlacedFrom(PlacedFrom.DEFAULT);
+						orderModel.Origin = (Charting.ActiveTradeManager.PlacedFrom)(int)(PlacedFrom.DEFAULT);
 					}
 				}
 			}
@@ -418,7 +418,7 @@ namespace OrderEntry2
 		{
 			// Ladder panels report LADDER as their source; all other panels report the new order
 			// entry panel.
-			orderModel.SetPlacedFrom(this is MarketDepthOrderEntry ? PlacedFrom.LADDER : PlacedFrom.NEW_ORDER_ENTRY_PANEL);
+			orderModel.Origin = (Charting.ActiveTradeManager.PlacedFrom)(int)(this is MarketDepthOrderEntry ? PlacedFrom.LADDER : PlacedFrom.NEW_ORDER_ENTRY_PANEL);
 		}
 
 		protected override void Dispose(bool disposing)

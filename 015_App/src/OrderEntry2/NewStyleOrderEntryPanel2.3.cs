@@ -117,7 +117,7 @@ namespace OrderEntry2
         {
             get
             {
-                var ret = Localization.XmlDocumentFactory.Document.CreateElement("NewStyleOrderEntryPanel");
+                var ret = AppPaths.XmlDocumentFactory.Document.CreateElement("NewStyleOrderEntryPanel");
 
                 try
                 {
@@ -129,7 +129,7 @@ namespace OrderEntry2
                         // or instrument.
                         if (prop.Group == "property.hidden" && prop.Name != "Account" && prop.Name != "ToAccount" && prop.Name != "Symbol")
                         {
-                            ret.AppendChild(Localization.XmlDocumentFactory.Document.ImportNode(prop.ToXml(), true));
+                            ret.AppendChild(AppPaths.XmlDocumentFactory.Document.ImportNode(prop.ToXml(), true));
                         }
                     }
                 }
@@ -193,11 +193,11 @@ namespace OrderEntry2
             UpdateControls();
 
             // Force to show Quantity when in Lots mode
-            orderParamsPanel.QuantityField.ValueDescription = AppContext2.AppContext.CurrentUser().GetSettings().ShowLots()
+            orderParamsPanel.QuantityField.ValueDescription = AppContext2.AppContext.CurrentUser().GetSettings().ShowLots
                 ? Localization.Localizer.GetString("general.trading.lots")
                 : null;
 
-            lotsIndicator.SetUnits(AppContext2.AppContext.CurrentUser().GetSettings().ShowLots()
+            lotsIndicator.SetUnits(AppContext2.AppContext.CurrentUser().GetSettings().ShowLots
                 ? Localization.Localizer.GetString("general.trading.lots")
                 : null);
 
@@ -419,9 +419,9 @@ namespace OrderEntry2
                 UpdateAssetBalances(SelectedAccount, currentInstrument);
 
                 // AU-13294 - Send Order with GTT TIF causes the TIF selection to change to DAY
-                if (ComboHelper.OwnerControl.InvokeRequired)
+                if (ComboHelper.UiThreadControl.InvokeRequired)
                 {
-                    ComboHelper.OwnerControl.Invoke(new Action(()=> PopulateTifs(orderValidator.GetOrderType(), orderValidator.GetInstrument(), orderValidator.GetAccountName())));
+                    ComboHelper.UiThreadControl.Invoke(new Action(()=> PopulateTifs(orderValidator.GetOrderType(), orderValidator.GetInstrument(), orderValidator.GetAccountName())));
                 }
                 else
                 {
@@ -433,9 +433,9 @@ namespace OrderEntry2
                     PopulateCounterparties(counterpartyList, orderValidator.GetInstrument());
                 }
 
-                if (ComboHelper.OwnerControl.InvokeRequired)
+                if (ComboHelper.UiThreadControl.InvokeRequired)
                 {
-                    ComboHelper.OwnerControl.Invoke(new Action(UpdateControls));
+                    ComboHelper.UiThreadControl.Invoke(new Action(UpdateControls));
                 }
                 else
                 {
@@ -709,9 +709,9 @@ namespace OrderEntry2
 
                 IsAllowableTS_ForSL();
 
-                if (ComboHelper.OwnerControl.InvokeRequired)
+                if (ComboHelper.UiThreadControl.InvokeRequired)
                 {
-                    ComboHelper.OwnerControl.Invoke(new Action(UpdateControls));
+                    ComboHelper.UiThreadControl.Invoke(new Action(UpdateControls));
                 }
                 else
                 {
@@ -734,9 +734,9 @@ namespace OrderEntry2
 
                 // TIFs are refilled last among the lists, since allowed TIFs depend on the account
                 // already set in the validator.
-                if (ComboHelper.OwnerControl.InvokeRequired)
+                if (ComboHelper.UiThreadControl.InvokeRequired)
                 {
-                    ComboHelper.OwnerControl.Invoke(new Action(() => PopulateTifs(orderValidator.GetOrderType(), orderValidator.GetInstrument(), orderValidator.GetAccountName())));
+                    ComboHelper.UiThreadControl.Invoke(new Action(() => PopulateTifs(orderValidator.GetOrderType(), orderValidator.GetInstrument(), orderValidator.GetAccountName())));
                 }
                 else
                 {
@@ -841,9 +841,9 @@ namespace OrderEntry2
                 // With product types not allowed, the processor still gets the default type and
                 // the combo stays empty, so an order never carries a type the trader could not
                 // choose.
-                if (ComboHelper.OwnerControl.InvokeRequired)
+                if (ComboHelper.UiThreadControl.InvokeRequired)
                 {
-                    ComboHelper.OwnerControl.Invoke(new Action(UpdateControls));
+                    ComboHelper.UiThreadControl.Invoke(new Action(UpdateControls));
                 }
                 else
                 {
@@ -874,9 +874,9 @@ namespace OrderEntry2
 
             RefreshPanelValues();
 
-            if (ComboHelper.OwnerControl.InvokeRequired)
+            if (ComboHelper.UiThreadControl.InvokeRequired)
             {
-                ComboHelper.OwnerControl.Invoke(new Action(UpdateControls));
+                ComboHelper.UiThreadControl.Invoke(new Action(UpdateControls));
             }
             else
             {
@@ -994,9 +994,9 @@ namespace OrderEntry2
         private void RefreshProductTypesView()
         {
             PopulateProductTypes();
-            if (ComboHelper.OwnerControl.InvokeRequired)
+            if (ComboHelper.UiThreadControl.InvokeRequired)
             {
-                ComboHelper.OwnerControl.Invoke(new Action(() => UpdateControls()));
+                ComboHelper.UiThreadControl.Invoke(new Action(() => UpdateControls()));
             }
             else
             {

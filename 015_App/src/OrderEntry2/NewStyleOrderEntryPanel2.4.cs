@@ -22,7 +22,7 @@ namespace OrderEntry2
             // The order type combo is preferred for marshalling to the UI thread. Before its
             // handle exists, the shared main control is used instead. With neither, the refresh is
             // dropped.
-            Control invoker = orderTypeCombo.Created ? orderTypeCombo : Ui2.ComboHelper.MainControl;
+            Control invoker = orderTypeCombo.Created ? orderTypeCombo : ComboHelper.MainControl;
             if (invoker == null)
                 return;
 
@@ -198,7 +198,7 @@ namespace OrderEntry2
             }
 
             // Counterparty selection
-            if (orderTypeCombo.Items.Count > 0 && orderModel.GetOrderType() == 10070)
+            if (orderTypeCombo.Items.Count > 0 && orderModel.OrderType == 10070)
             {
                 this.counterpartyLabel.Bounds = new Rectangle(leftOffset, curY, SLLabelWidth, 21);
                 this.counterpartyCombo.Bounds = new Rectangle(SLRightX, curY, rightBorder, 21);
@@ -341,9 +341,9 @@ namespace OrderEntry2
         {
             this.orderTypeParamsPanel.Location = hiddenLocation;
             this.orderTypeParamsPanel.Bounds = new Rectangle(0, 0, leftControlWidth + rightControlWidth, 0);
-            if (this.orderTypeParamControls != null && this.orderTypeParamControls.Count > 0 && Calendar.OrderType2.CountVisible(this.orderTypeParamControls) > 0)
+            if (this.orderTypeParamControls != null && this.orderTypeParamControls.Count > 0 && OrderType2.CountVisibleProperties(this.orderTypeParamControls) > 0)
             {
-                int films_visible = Calendar.OrderType2.CountVisible(this.orderTypeParamControls);
+                int films_visible = OrderType2.CountVisibleProperties(this.orderTypeParamControls);
                 // For example, 3 visible parameters with a height of 25 and a separator of 8 give
                 // a panel height of 99.
                 int panel_height = films_visible * (controlHeight + HSeparator);
@@ -367,7 +367,7 @@ namespace OrderEntry2
 
         private void OnVolumeChanged(object sender, System.EventArgs e)
         {
-            orderModel.SetQuantity(this.quantityControl.Value);
+            orderModel.Quantity = this.quantityControl.Value;
             quantity = quantityControl.Value;
             if (sltpPanel != null)
             {
@@ -410,7 +410,7 @@ namespace OrderEntry2
         {
             // The model and the local field are both updated from the control, so the two stay in
             // step.
-            orderModel.SetDisclosedQuantity(this.disclosedQtyControl.GetValue());
+            orderModel.DisplayQuantity = (int?)(this.disclosedQtyControl.GetValue());
             disclosedQuantity = disclosedQtyControl.GetValue();
         }
         #endregion
@@ -479,7 +479,7 @@ namespace OrderEntry2
 
                         if (table["comment"] is string)
                         {
-                            orderModel.SetComment((string)table["comment"]);
+                            orderModel.Note = (string)table["comment"];
                         }
                     }
 
@@ -489,7 +489,7 @@ namespace OrderEntry2
                         {
                             int ordType = (int)table["lOrdType"];
                             string symbolFilterOrder = Calendar.OrderFormatter.GetOrderTypeName(ordType, null);
-                            Calendar.OrderType2 selected = null;
+                            OrderType2 selected = null;
                             // Order types are looked up first by the name the formatter gives for
                             // the number. If that misses, every entry is scanned by number. With
                             // duplicates the last match wins, and with no match null is passed to
@@ -505,13 +505,13 @@ namespace OrderEntry2
                                     }
                                 }
                             }
-                            Ui2.ComboHelper.SelectValue(orderTypeCombo, (object)selected);
+                            ComboHelper.SelectValue(orderTypeCombo, (object)selected);
                         }
                         // Runs even when "lOrdType" is absent, so the model always follows
                         // whatever order type is currently selected.
                         if (selectedOrderType != null)
                         {
-                            orderModel.SetOrderType(selectedOrderType.GetNumber());
+                            orderModel.OrderType = selectedOrderType.GetNumber();
                         }
                     }
                     catch
@@ -566,11 +566,11 @@ namespace OrderEntry2
                     // price from merged depth for depthQuantity, falling back to 0. Type 10073
                     // uses the stop price. All others use the limit price, which stays 0 when
                     // "dPrice" was absent.
-                    if (orderModel.GetOrderType() == 10031)
+                    if (orderModel.OrderType == 10031)
                     {
-                        price = (decimal)Utils.ValueOrDefault(Calendar.IOrderProcessor.PriceByMergedDepth(orderModel.GetInstrument(), this.Operation, depthQuantity, QuoteValid.ForMarketOrders), 0d);
+                        price = (decimal)Utils.ValueOrDefault(IOrderProcessor.PriceByMergedDepth(orderModel.Instrument, this.Operation, depthQuantity, QuoteValid.ForMarketOrders), 0d);
                     }
-                    else if (orderModel.GetOrderType() == 10073)
+                    else if (orderModel.OrderType == 10073)
                     {
                         price = (decimal)StopPrice;
                     }
@@ -585,7 +585,7 @@ namespace OrderEntry2
                         // updatingTif is held true only around the combo selection, so TIF change
                         // handlers can tell a programmatic change from a user one.
                         updatingTif = true;
-                        Ui2.ComboHelper.SelectValue(tifCombo, (object)(int)value["lTif"]);
+                        ComboHelper.SelectValue(tifCombo, (object)(int)value["lTif"]);
                         updatingTif = false;
 
                         if (value.ContainsKey("expireTime"))
@@ -604,17 +604,17 @@ namespace OrderEntry2
 
                     if (table.ContainsKey("productType"))
                     {
-                        Ui2.ComboHelper.SelectValue(productTypeCombo, table["productType"]);
+                        ComboHelper.SelectValue(productTypeCombo, table["productType"]);
                     }
 
                     if (table.ContainsKey("lVolume") && table["lVolume"] is double)
                     {
-                        quantityControl.Value = Calendar.IOrderProcessor.ToQuantity((double)table["lVolume"], SelectedSymbol);
+                        quantityControl.Value = IOrderProcessor.ToQuantity((double)table["lVolume"], SelectedSymbol);
                     }
 
                     if (table.ContainsKey("disClosedQty") && table["disClosedQty"] is double)
                     {
-                        disclosedQtyControl.SetValue(Calendar.IOrderProcessor.ToQuantity((double)table["disClosedQty"], SelectedSymbol));
+                        disclosedQtyControl.SetValue(IOrderProcessor.ToQuantity((double)table["disClosedQty"], SelectedSymbol));
                     }
 
                     if (table.ContainsKey("trailingStop"))
@@ -653,7 +653,7 @@ namespace OrderEntry2
                     {
                         if ((bool)value["place"] == true)
                         {
-                            if (Utils.IsReadOnlyMode() == false)
+                            if (Utils.IsReadOnlyMode == false)
                             {
 
                                 orderModel.SetSource(orderSource);
@@ -684,7 +684,7 @@ namespace OrderEntry2
         {
             // Every lookup here except the Quantity default uses a fixed key without checking it
             // exists, so the table must contain TiffCombo, DisclosedQty, Quantity and Price.
-            Calendar.Instrument2 selectedInstrument = this.SelectedSymbol;
+            Instrument2 selectedInstrument = this.SelectedSymbol;
 
             this.tifCombo.Enabled = controlsParams["TiffCombo"].Enabled;
             this.disclosedQtyControl.Enabled = controlsParams["DisclosedQty"].Enabled;
@@ -699,8 +699,8 @@ namespace OrderEntry2
             if (dataSource != null && dataSource.DCache != null && this.orderModel != null)
             {
                 // Without an instrument, lot size 1 and step 1 are used.
-                int lotSize = this.orderModel.GetInstrument() != null ? this.orderModel.GetInstrument().LotSize : 1;
-                decimal lotStep = this.orderModel.GetInstrument() != null ? this.orderModel.GetInstrument().LotStep : decimal.One;
+                int lotSize = this.orderModel.Instrument != null ? this.orderModel.Instrument.LotSize : 1;
+                decimal lotStep = this.orderModel.Instrument != null ? this.orderModel.Instrument.LotStep : decimal.One;
 
 
                 // When quantity is entered in units rather than lots, the step is scaled by the
@@ -740,7 +740,7 @@ namespace OrderEntry2
                 AdvancedNumeric.SetNumericValue(this.disclosedQtyControl.Numeric, (double)controlsParams["Quantity"].DefaultValue);
             }
 
-            if (orderModel != null && orderModel.GetOrderType() == 10034 && selectedInstrument != null)
+            if (orderModel != null && orderModel.OrderType == 10034 && selectedInstrument != null)
             {
                 selectedInstrument.CaclulateTicks(0, (decimal)selectedInstrument.MinDelta, false);
             }
@@ -762,7 +762,7 @@ namespace OrderEntry2
         /// <param name="selectedInstrument">The selected instrument.</param>
         /// <param name="updateToDefaultValue">The method behavior: for what controls to apply the default values.</param>
         /// <param name="holder">The SL/TP values holder.</param>
-        protected void ApplySltpDefaults(Dictionary<string, Panels.ControlParam> controlsParams, Calendar.Instrument2 selectedInstrument, Panels.InterfaceUpdateKind updateToDefaultValue, PriceTargetValues holder)
+        protected void ApplySltpDefaults(Dictionary<string, Panels.ControlParam> controlsParams, Instrument2 selectedInstrument, Panels.InterfaceUpdateKind updateToDefaultValue, PriceTargetValues holder)
         {
             // With no instrument, -1 offsets are passed on. With an instrument the default is 1,
             // replaced by the configured tick offsets or the instrument type settings when default
@@ -792,7 +792,7 @@ namespace OrderEntry2
                     }
                     else
                     {
-                        InstrumentTypeSettings instType = selectedInstrument.getInstrumentTypeSttings();
+                        InstrumentTypeSettings instType = selectedInstrument.getInstrumentTypeSettings();
                         if (instType != null)
                         {
                             offsetSL = (decimal)instType.DefaultValueSL;
@@ -833,7 +833,7 @@ namespace OrderEntry2
         /// <param name="productType">The product type.</param>
         /// <param name="rulesSet">The rules set.</param>
         /// <returns></returns>
-        public override Dictionary<string, Panels.ControlParam> GetControlsParamsTable(string Account, Calendar.Instrument2 Instrument, int OrderType, int TIF, ProductType productType, Hashtable rulesSet)
+        public override Dictionary<string, Panels.ControlParam> GetControlsParamsTable(string Account, Instrument2 Instrument, int OrderType, int TIF, ProductType productType, Hashtable rulesSet)
         {
             // The base defaults are overridden with the SL/TP panel's current values, so the
             // user's entries survive a rebuild of the table. NaN means no value and leaves the

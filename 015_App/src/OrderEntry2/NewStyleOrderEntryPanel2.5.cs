@@ -133,7 +133,7 @@ namespace OrderEntry2
 
             marginInfoMenuItem = CreateMenuItem("panel.MarginInfo", new EventHandler((sender, args) =>
             {
-                PanelFactory.WindowManager.ShowMarginInfo(this.FindForm() as ApplicationPanel, EventArgs.Empty);
+                App.Panels.AccessControl.Instance.ShowMarginInfo(this.FindForm() as ApplicationPanel, EventArgs.Empty);
             }), items);
             marginInfoMenuItem.Visible = IsFunctionAllowed("FUNCTION_MARGIN_INFO");
 
@@ -176,7 +176,7 @@ namespace OrderEntry2
                 currentForm.IsFullscreen = false;
             }
 
-            ApplicationPanel form = PanelFactory.WindowManager.CreatePanel("NAME_ADVANCED_ORDER_ENTRY_PANEL", true, true, true);
+            ApplicationPanel form = App.Panels.AccessControl.Instance.CreatePanel("NAME_ADVANCED_ORDER_ENTRY_PANEL", true, true, true);
             form.callBack(Properties);
 
             if (form is AdvancedOrderEntryPanel)
@@ -201,33 +201,33 @@ namespace OrderEntry2
 
         private void OnChartClick(object sender, EventArgs e)
         {
-            if (PanelFactory.WindowManager != null)
+            if (App.Panels.AccessControl.Instance != null)
             {
-                PanelFactory.WindowManager.ShowChart(this.FindForm() as ApplicationPanel, e);
+                App.Panels.AccessControl.Instance.ShowChart(this.FindForm() as ApplicationPanel, e);
             }
         }
 
         private void OnTradesClick(object sender, EventArgs e)
         {
-            if (PanelFactory.WindowManager != null)
+            if (App.Panels.AccessControl.Instance != null)
             {
-                PanelFactory.WindowManager.ShowTrades(this.FindForm() as ApplicationPanel, e);
+                App.Panels.AccessControl.Instance.ShowTrades(this.FindForm() as ApplicationPanel, e);
             }
         }
 
         private void OnLevel2Click(object sender, EventArgs e)
         {
-            if (PanelFactory.WindowManager != null)
+            if (App.Panels.AccessControl.Instance != null)
             {
-                PanelFactory.WindowManager.ShowLevel2(this.FindForm() as ApplicationPanel, EventArgs.Empty);
+                App.Panels.AccessControl.Instance.ShowLevel2(this.FindForm() as ApplicationPanel, EventArgs.Empty);
             }
         }
 
         private void OnOptionsClick(object sender, EventArgs e)
         {
-            if (PanelFactory.WindowManager != null)
+            if (App.Panels.AccessControl.Instance != null)
             {
-                PanelFactory.WindowManager.ShowOptions(this.FindForm() as ApplicationPanel, EventArgs.Empty);
+                App.Panels.AccessControl.Instance.ShowOptions(this.FindForm() as ApplicationPanel, EventArgs.Empty);
             }
         }
 
@@ -561,7 +561,7 @@ namespace OrderEntry2
         /// <returns>Trading state</returns>
         protected virtual MenuState ProcessIsTrading(Instrument2 symb, List<Account> accs)
         {
-            int orderType = orderModel.GetOrderType();
+            int orderType = orderModel.OrderType;
 
             MenuState res = MenuState.IsAllowed();
 

@@ -27,7 +27,7 @@ namespace OrderEntry2
         /// </summary>
         private void HandleOrderTypeChanged(object sender, EventArgs e)
         {
-            currentOrderType = editedOrder.GetOrderType();
+            currentOrderType = editedOrder.OrderType;
             if (((AdvancedComboBox) orderTypeCombo).SelectedItem != null)
             {
                 selectedOrderType = (OrderType2) ((Utils.ComboItem) ((AdvancedComboBox) orderTypeCombo).SelectedItem).value;
@@ -44,7 +44,7 @@ namespace OrderEntry2
             editedOrder.SetOrderTypeAdvancedParams(orderTypeParams.GetNewOrderTypeAdvancedParams());
             PopulateAdvancedControls();
             RefreshDependentProperties(null);
-            PopulateTifs(editedOrder.GetOrderType(), editedOrder.GetInstrument(), editedOrder.GetAccount(), null, true);
+            PopulateTifs(editedOrder.OrderType, editedOrder.Instrument, editedOrder.GetAccount(), null, true);
             if (sltpPanel != null)
             {
                 sltpPanel.OrderTypeParams = orderTypeParams.GetNewOrderTypeAdvancedParams();
@@ -206,15 +206,15 @@ namespace OrderEntry2
                 Instrument2 transaction = SelectedSymbol;
                 if (transaction != null)
                 {
-                    editedOrder.SetInstrument(transaction);
+                    editedOrder.Instrument = transaction;
                 }
                 // Ticks and SL/TP offset are reset first so values left from an earlier order type
                 // never leak into this one.
                 editedOrder.SetNumberOfTicks(-1);
                 editedOrder.SetSlTpOffset(0.0);
-                editedOrder.SetOrderType(orderParamsPanel.OrderTypeId);
+                editedOrder.OrderType = orderParamsPanel.OrderTypeId;
                 orderParamsPanel.SelectOrderType(orderParamsPanel.OrderTypeId);
-                editedOrder.SetOperation(quantityControl.getTransactionType());
+                editedOrder.Side = quantityControl.getTransactionType();
                 editedOrder.SetAdditionalOrderOptions(OrderType2.db2us(orderTypeParams, OrderTypeAdvancedParams));
                 editedOrder.SetPrice1(OrderType2.db2us(dynProperties, "StopPrice"));
                 DynProperty spreadReference = DynProperty.getPropertyByName(dynProperties, "controls.SpreadControl.Spread");
@@ -242,9 +242,9 @@ namespace OrderEntry2
                 }
                 // For order type 10031 the additional options are replaced by the quote-based
                 // options, overwriting those set above.
-                if (editedOrder.GetOrderType() == 10031)
+                if (editedOrder.OrderType == 10031)
                 {
-                    editedOrder.SetAdditionalOrderOptions(IOrderProcessor.db2us(editedOrder.GetInstrument(), Operation, quoteSource, QuoteValid.Any));
+                    editedOrder.SetAdditionalOrderOptions(IOrderProcessor.db2us(editedOrder.Instrument, Operation, quoteSource, QuoteValid.Any));
                 }
                 editedOrder.SetGTTStatusTrailing(SlTpOffsetMode);
                 if (sltpPanel != null)
@@ -454,19 +454,19 @@ namespace OrderEntry2
         public virtual Hashtable GetPrices()
         {
             Hashtable hashtable = new Hashtable();
-            if (editedOrder.GetOrderType() == 10031)
+            if (editedOrder.OrderType == 10031)
             {
-                hashtable["dPrice"] = (decimal) Utils.GetExecutionPrice(IOrderProcessor.db2us(editedOrder.GetInstrument(), Operation, quoteSource, QuoteValid.Current), 0.0);
+                hashtable["dPrice"] = (decimal) Utils.GetExecutionPrice(IOrderProcessor.db2us(editedOrder.Instrument, Operation, quoteSource, QuoteValid.Current), 0.0);
                 hashtable["isMarket"] = true;
                 hashtable["lBuySell"] = Operation;
             }
-            else if (editedOrder.GetOrderType() == 10073)
+            else if (editedOrder.OrderType == 10073)
             {
                 // Nullable prices default to 0 for stop-based types; the fallback branch passes
                 // limitPrice as is, possibly null.
                 hashtable["dStopPrice"] = stopPrice ?? 0.0M;
             }
-            else if (editedOrder.GetOrderType() == 10033 || editedOrder.GetOrderType() == 10076 || editedOrder.GetOrderType() == 10060)
+            else if (editedOrder.OrderType == 10033 || editedOrder.OrderType == 10076 || editedOrder.OrderType == 10060)
             {
                 hashtable["dPrice"] = limitPrice ?? 0.0M;
                 hashtable["dStopPrice"] = stopPrice ?? 0.0M;
@@ -476,11 +476,11 @@ namespace OrderEntry2
                 hashtable["dPrice"] = limitPrice;
             }
 
-            if (editedOrder.GetOrderType() == 10030 || editedOrder.GetOrderType() == 10033 || editedOrder.GetOrderType() == 10076)
+            if (editedOrder.OrderType == 10030 || editedOrder.OrderType == 10033 || editedOrder.OrderType == 10076)
             {
                 hashtable["isLimit"] = true;
             }
-            else if (editedOrder.GetOrderType() == 10034)
+            else if (editedOrder.OrderType == 10034)
             {
                 hashtable["isTrStop"] = true;
             }
@@ -496,7 +496,7 @@ namespace OrderEntry2
 
             // When amounts are not kept in lots, the quantity is divided by lot size, e.g. 500
             // units with lot size 100 gives 5.
-            hashtable["amount"] = !AppContext2.AppContext.CurrentUser().GetSettings().IsAmountInLots() && (SelectedSymbol != null) ? (quantity / (decimal) SelectedSymbol.LotSize) : quantity;
+            hashtable["amount"] = !AppContext2.AppContext.CurrentUser().GetSettings().IsAmountInLots && (SelectedSymbol != null) ? (quantity / (decimal) SelectedSymbol.LotSize) : quantity;
             hashtable["tif"] = Duration;
 
             hashtable["productType"] = OrderProcessor.ProductType;
@@ -689,18 +689,18 @@ namespace OrderEntry2
                         // With only long positions the first match is used, with no ordering
                         // applied.
                         position = positions.First();
-                        result = AppContext2.AppContext.CurrentUser().GetSettings().IsAmountInLots() ? ((Order) position).Amount : ((Order) position).Amount * instrument.LotSize;
+                        result = AppContext2.AppContext.CurrentUser().GetSettings().IsAmountInLots ? ((Order) position).Amount : ((Order) position).Amount * instrument.LotSize;
                         break;
                     case TradingPositionType.ONLY_SHORT:
                         // With only short positions the one with the latest first execution is
                         // used.
-                        position = positions.OrderBy(pos => pos.GetFirstExecDate()).Last();
-                        result = AppContext2.AppContext.CurrentUser().GetSettings().IsAmountInLots() ? ((Order) position).Amount : ((Order) position).Amount * instrument.LotSize;
+                        position = positions.OrderBy(pos => pos.OpenTime).Last();
+                        result = AppContext2.AppContext.CurrentUser().GetSettings().IsAmountInLots ? ((Order) position).Amount : ((Order) position).Amount * instrument.LotSize;
                         break;
                     case TradingPositionType.LONG_AND_SHORT:
                         // With both sides allowed, all matching amounts are summed, then scaled by
                         // lot size when amounts are not in lots.
-                        result = AppContext2.AppContext.CurrentUser().GetSettings().IsAmountInLots() ? positions.Sum(pos => ((Order) pos).Amount) : positions.Sum(pos => ((Order) pos).Amount) * instrument.LotSize;
+                        result = AppContext2.AppContext.CurrentUser().GetSettings().IsAmountInLots ? positions.Sum(pos => ((Order) pos).Amount) : positions.Sum(pos => ((Order) pos).Amount) * instrument.LotSize;
                         break;
                     // Any other position type yields 0.
                     default: break;

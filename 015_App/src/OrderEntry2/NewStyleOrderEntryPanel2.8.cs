@@ -40,10 +40,10 @@ namespace OrderEntry2
 						if (prop.Value is double stopPrice) currentStopPrice = (decimal)stopPrice;
 						break;
 					case "Tr. Stop Price":
-						Calendar.OrderType2 trailingType;
+						OrderType2 trailingType;
 						// The advanced params are built from the current price, so the trailing
 						// type sees the price before this edit.
-						if ((trailingType = AppContext2.AppContext.CurrentUser().Session.OrderTypes.GetOrderType(10034)) != null && OrderTypeAdvancedParams.Properties != null && DynProperty.getPropertyByName(OrderTypeAdvancedParams.Properties, "Tr. Stop Price") != null)
+						if ((trailingType = AppContext2.AppContext.CurrentUser().Session.OrderTypes.FindOrderType(10034)) != null && OrderTypeAdvancedParams.Properties != null && DynProperty.getPropertyByName(OrderTypeAdvancedParams.Properties, "Tr. Stop Price") != null)
 						{ // если установлен нестандартный расчет отступов, то из поля пересчитаем в отступ.
 							currentPrice = (decimal)trailingType.CalculatePrice(OrderTypeAdvancedParams);
 						}
@@ -59,7 +59,7 @@ namespace OrderEntry2
 							manualCommission.IsSetInTemplate = true;
 						break;
 					default:
-						Calendar.OrderType2 orderType;
+						OrderType2 orderType;
 						if ((orderType = selectedOrderType) != null)
 						{
 							// The selected order type derives both prices from the full parameter

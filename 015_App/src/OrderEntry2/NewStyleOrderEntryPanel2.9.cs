@@ -5,7 +5,7 @@ using System.ComponentModel;
 
 namespace OrderEntry2
 {
-	[global::AppSettings.ControlNameAttribute("AdvancedOE")]
+	[ControlNameAttribute("AdvancedOE")]
 	public partial class NewStyleOrderEntryPanel2 : global::Panels.OrderEntryBase, global::IQuoteListener
 	{
 		/// <summary>
@@ -17,7 +17,7 @@ namespace OrderEntry2
 			components = new System.ComponentModel.Container();
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(NewStyleOrderEntryPanel2));
 			contextMenuStrip = new global::Grid.AccountToolStrip(components);
-			orderTypeList = new global::com.TalnoNor.Trading.controls.AdvancedStyle.InfoCombobox();
+			orderTypeList = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox();
 			sellSideCheckBox = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton();
 			buySideCheckBox = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton();
 			amountPanel = new AdvancedPanel();

@@ -51,7 +51,6 @@ namespace OrderEntry2
 		protected bool controlsBlocked;
 		protected int controlsWidth;
 		protected ToolStripMenuItem copyPanelMenuItem;
-		protected ComboBox counterpartyAdvancedComboBox = new ComboBox();
 		protected Label counterpartyLabel = new Label();
 		protected string currAccountText;
 		protected bool currAllowTrailingStopForSL;
@@ -156,7 +155,7 @@ namespace OrderEntry2
 		protected Panel orderParamsPanel = new Panel();
 		protected int orderType;
 		protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel orderTypeLabel;
-		protected com.TalnoNor.Trading.controls.AdvancedStyle.InfoCombobox orderTypeList;
+		protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox orderTypeList;
 		protected Panel orderTypeParamsPanel = new Panel();
 		protected Panel overlayPanel = new Panel();
 		protected Panel panel1;
@@ -178,7 +177,6 @@ namespace OrderEntry2
 		protected double priceFactor;
 		protected string priceFormat;
 		protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox productType;
-		protected ComboBox productTypeAdvancedComboBox = new ComboBox();
 		protected Label productTypeLabel = new Label();
 		protected List<ProductType> productTypes;
 		protected Panel propertiesPanel = new Panel();
@@ -214,13 +212,12 @@ namespace OrderEntry2
 		protected Label slRiskLabel = new Label();
 		protected Label slRiskValueLabel = new Label();
 		protected bool slTpEditAvailable;
-		protected Panel sltpPanel = new Panel();
+		protected OrderEntry.SltpPanel sltpPanel = new OrderEntry.SltpPanel();
 		protected decimal stopPrice;
 		protected Label strategyLabel = new Label();
 		protected Instrument2 subscribedSymbol;
 		protected Label symbolLabel = new Label();
 		protected AccountLookup.AdvancedSymbolLookup symbolsLookup;
-		protected ComboBox tifAdvancedComboBox = new ComboBox();
 		protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel tifLabel;
 		protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox tiffButtonList;
 		protected Label titleLabel = new Label();
@@ -236,19 +233,13 @@ namespace OrderEntry2
 		protected bool tradeViaOe;
 		protected ToolStripMenuItem tradesMenuItem;
 		protected bool trailingStopEnabled;
-		protected ComboBox trandingIdeaReceivedByAdvancedComboBox = new ComboBox();
 		protected Label typeLabel = new Label();
 		protected bool updatingTif;
 		protected bool useSlTp;
 		protected AccountLookup.AdvancedAccountLookup usersLookup;
 		protected decimal volume;
 		protected AdvancedComboBox accountCombo = new AdvancedComboBox();
-		protected AdvancedComboBox tifCombo = new AdvancedComboBox();
-		protected AdvancedComboBox orderTypeCombo = new AdvancedComboBox();
-		protected AdvancedComboBox productTypeCombo = new AdvancedComboBox();
 		protected AdvancedComboBox channelCombo = new AdvancedComboBox();
-		protected AdvancedComboBox counterpartyCombo = new AdvancedComboBox();
-		protected AdvancedComboBox receivedByCombo = new AdvancedComboBox();
 		protected AdvancedButton buyButton = new AdvancedButton();
 		protected AdvancedButton sellButton = new AdvancedButton();
 		protected AdvancedButton sendButton = new AdvancedButton();
@@ -263,5 +254,51 @@ namespace OrderEntry2
 		protected Panel separatorPanel2 = new Panel();
 		protected Panel pnlAdditionalInHeader = new Panel();
 		protected Label amountHint = new Label();
+
+		/// <summary>A place-order hook: gets the order's parameters instead of the panel sending it.</summary>
+		public delegate void OrderEventHandler(object sender, Hashtable orderParams);
+		/// <summary>Told the order type of an order about to be sent.</summary>
+		public delegate void BeforeSubmitOrderHandler(int orderType);
+
+		// The handlers behind the panel's events (PlaceOrderRequested, QuoteReceived, OrderTypeChanged, DefaultSet).
+		private OrderEventHandler OnPlaceOrder;
+		private Action<object, QuoteMessage> OnQuote;
+		private EventHandler OrderTypeCanged;
+		private EventHandler SetDefaultEvent;
+
+		// The order type picked in the order-type list, and the properties it edits.
+		protected OrderType2 selectedOrderType;
+		protected ArrayList dynProperties;
+		protected ArrayList advancedProperties;
+		protected ArrayList orderProperties;
+		protected Dictionary<int, ArrayList> recoverableProperties = new Dictionary<int, ArrayList>();
+		protected List<ProductType> availableProductTypes = new List<ProductType>();
+		protected Hashtable dialogParams;
+		// Where the order-type parameter panel is parked while no order type shows parameters.
+		protected Point hiddenLocation = new Point(-10000, -10000);
+		protected Point advancedPanelLocation;
+		protected AdvancedComboBox CounterpartyList;
+		protected SlTpControl sltpControl;
+		protected AdvancedComboBox tifButtonList { get { return tiffButtonList; } }
+		protected OrderEntry.NumericComboControl quantityControl { get { return quantityNumeric; } }
+
+		// The designer pieces create one control for each of these lists (InitializeComponent2 the tif,
+		// product type and counterparty lists, InitializeComponent the order types); the other pieces
+		// reach the same control under other names.
+		protected AdvancedComboBox receivedByList = new AdvancedComboBox();
+		protected AdvancedComboBox powerOfAttorneyList = new AdvancedComboBox();
+		protected AdvancedComboBox tifList { get { return tiffButtonList; } }
+		protected AdvancedComboBox tifCombo { get { return tiffButtonList; } }
+		protected AdvancedComboBox tifAdvancedComboBox { get { return tiffButtonList; } }
+		protected AdvancedComboBox productTypeCombo { get { return productType; } }
+		protected AdvancedComboBox productTypeList { get { return productType; } }
+		protected AdvancedComboBox productTypeAdvancedComboBox { get { return productType; } }
+		protected AdvancedComboBox counterpartyCombo { get { return CounterpartyList; } }
+		protected AdvancedComboBox counterpartyList { get { return CounterpartyList; } }
+		protected AdvancedComboBox counterpartyAdvancedComboBox { get { return CounterpartyList; } }
+		protected AdvancedComboBox orderTypeCombo { get { return orderTypeList; } }
+		protected AdvancedComboBox advancedComboOrderType { get { return orderTypeList; } }
+		protected AdvancedComboBox receivedByCombo { get { return receivedByList; } }
+		protected AdvancedComboBox trandingIdeaReceivedByAdvancedComboBox { get { return receivedByList; } }
 	}
 }

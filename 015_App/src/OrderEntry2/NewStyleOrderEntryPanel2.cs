@@ -773,11 +773,11 @@ namespace OrderEntry2
 		{
 			try
 			{
-				if (ComboHelper.MainForm.InvokeRequired)
+				if (ComboHelper.UiThreadControl.InvokeRequired)
 				{
 					// Results can arrive on a worker thread, so the call is re-posted to the main
 					// form's thread before any message box is shown.
-					ComboHelper.MainForm.BeginInvoke(new ResultCallback(ShowMessageOnUiThread), new object[] { parameter });
+					ComboHelper.UiThreadControl.BeginInvoke(new ResultCallback(ShowMessageOnUiThread), new object[] { parameter });
 				}
 				else
 				{

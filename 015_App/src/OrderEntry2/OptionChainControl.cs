@@ -246,11 +246,11 @@ namespace OrderEntry2
                 if (model != null && model.Instrument != null)
                 {
                     TradeInstrument inst = model.Instrument;
-                    style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(inst, AppContext.AppSession().GetSettings().ShowLots(), Utils.DefaultRoute, null);
+                    style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(inst, AppContext.AppSession().GetSettings().ShowLots, Utils.DefaultRoute, null);
                     // When quantities are shown in units, the spin step is the instrument's
                     // quantity step times LotSize. Example: step 1 and LotSize 100 give an
                     // increment of 100.
-                    style.Increment = (decimal)PriceFormatter.GetQuantityStep(inst, Utils.DefaultRoute, null) * (decimal)(!AppContext.AppSession().GetSettings().ShowLots() ? inst.LotSize : 1);
+                    style.Increment = (decimal)PriceFormatter.GetQuantityStep(inst, Utils.DefaultRoute, null) * (decimal)(!AppContext.AppSession().GetSettings().ShowLots ? inst.LotSize : 1);
                 }
                 else
                 {
@@ -315,7 +315,7 @@ namespace OrderEntry2
                         // Typed quantities are shown in units unless ShowLots is on, so they are
                         // divided by LotSize to get lots before building the paper. Example: 300
                         // typed with LotSize 100 gives 3 lots.
-                        doubleAmount = !AppContext.AppSession().GetSettings().ShowLots() ? (doubleAmount / gridItem.Instrument.LotSize) : doubleAmount;
+                        doubleAmount = !AppContext.AppSession().GetSettings().ShowLots ? (doubleAmount / gridItem.Instrument.LotSize) : doubleAmount;
                     }
 
                     // The sign of the typed amount picks buy (10000) or sell (10001); the paper

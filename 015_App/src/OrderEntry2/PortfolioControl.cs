@@ -21,7 +21,7 @@ namespace OrderEntry2
 		/// <summary>
 		/// Задает/получает Basket, список которого отображается.
 		/// </summary>
-		public Instruments2.PortfolioInstrument SelectedPortfolio
+		public Trading.Orders.PortfolioInstrument SelectedPortfolio
 		{
 			get
 			{
@@ -42,12 +42,12 @@ namespace OrderEntry2
 					// A limit of -1 means no row limit. When the portfolio has more instruments
 					// than the limit, none of its rows are shown and an error is raised instead;
 					// the list is never cut short.
-					int count = RssManagement.Application2.GetRowLimit("PORTFOLIOINSTRUMENTPANEL", com.TalnoNor.Trading.util.Utils.ThrottleTarget.Rows);
+					int count = Application2.GetRowLimit("PORTFOLIOINSTRUMENTPANEL", com.TalnoNor.Trading.util.Utils.ThrottleTarget.Rows);
 					if ((count == -1) || (value.Instruments.Count <= count))
 					{
 						for (int i = 0; i < value.Instruments.Count; i++)
 						{
-							Instruments2.MarketInstrument ins = value.Instruments[i];
+							MarketInstrument ins = value.Instruments[i];
 							if (ins != null)
 							{
 								// The backing field is already set, so SelectedPortfolio here
@@ -104,7 +104,7 @@ namespace OrderEntry2
 
 			InitializeComponent();
 
-			instrumentsMenu.Renderer = portfoliosMenu.Renderer = Core2.ThemedMenuRenderer.Current2();
+			instrumentsMenu.Renderer = portfoliosMenu.Renderer = App.Runtime.ThemedMenuRenderer.Current2();
 
 			portfoliosTable = new QuickTable();
 			portfoliosTable.Name = "lqt";
@@ -207,7 +207,7 @@ namespace OrderEntry2
 			// OnPortfolioSelectionChanged.
 			listButton.Enabled = false;
 			listButton.ImageAlign = System.Drawing.ContentAlignment.MiddleCenter;
-			listButton.TooltipDirection = Controls2.TooltipDirection2.down;
+			listButton.TooltipDirection = TooltipDirection2.down;
 
 			rightBottomPanel.Controls.Add(listButton);
 
@@ -220,7 +220,7 @@ namespace OrderEntry2
 			ThemeChanged();
 			ApplyLocalizedText();
 		}
-		protected virtual InstrumentTableItem CreatePortfolioInstrumentItem(Instruments2.PortfolioInstrument mlt)
+		protected virtual InstrumentTableItem CreatePortfolioInstrumentItem(Trading.Orders.PortfolioInstrument mlt)
 		{
 			return new InstrumentTableItem(mlt);
 		}
@@ -311,9 +311,9 @@ namespace OrderEntry2
 			if (portfoliosTable.SelectedTableRows.Count > 0)
 			{
 				int notAdded = 0, hasInvalidDescription = 0;
-				Instruments2.PortfolioInstrument mlt = (portfoliosTable.SelectedTableRows[0].Item as PortfolioTableItem).Portfolio;
+				Trading.Orders.PortfolioInstrument mlt = (portfoliosTable.SelectedTableRows[0].Item as PortfolioTableItem).Portfolio;
 
-				int count = RssManagement.Application2.GetRowLimit("PORTFOLIOINSTRUMENTPANEL", com.TalnoNor.Trading.util.Utils.ThrottleTarget.Rows);
+				int count = Application2.GetRowLimit("PORTFOLIOINSTRUMENTPANEL", com.TalnoNor.Trading.util.Utils.ThrottleTarget.Rows);
 				// The limit is checked against the full incoming list plus the rows already shown,
 				// before duplicates are filtered out. For example, with a limit of 10, 6 rows
 				// shown and 5 incoming, the whole batch is refused even if some are duplicates.
@@ -327,7 +327,7 @@ namespace OrderEntry2
 				{
 					// Descriptions the instrument cache cannot resolve are counted as invalid and
 					// skipped.
-					Instruments2.MarketInstrument instrument = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.InstrumentsCache()).GetByDescription(list[count1]);
+					MarketInstrument instrument = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.InstrumentsCache()).GetByDescription(list[count1]);
 					if (instrument == null)
 					{
 						hasInvalidDescription++;
@@ -335,7 +335,7 @@ namespace OrderEntry2
 					}
 					// Instruments already in the portfolio, and portfolios themselves, are never
 					// added, so a portfolio cannot contain another portfolio.
-					if (((Instruments2.IPortfolioEditor)mlt).GetInstrumentDescriptions().Contains(instrument.InstrumentDescription) || instrument is Instruments2.PortfolioInstrument)
+					if (((Instruments2.IPortfolioEditor)mlt).GetInstrumentDescriptions().Contains(instrument.InstrumentDescription) || instrument is Trading.Orders.PortfolioInstrument)
 						notAdded++;
 					else
 					{
@@ -611,7 +611,7 @@ namespace OrderEntry2
 				// are rejected, and so is the portfolio itself, matched by display name.
 				case 0:
 					{
-						Instruments2.MarketInstrument ins = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.InstrumentsCache()).GetByDescription(value as InstrumentDescription);
+						MarketInstrument ins = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.InstrumentsCache()).GetByDescription(value as InstrumentDescription);
 						if (ins != null && infoRow.Instrument != ins)
 						{
 							if (((Instruments2.IPortfolioEditor)currentPortfolio).GetInstrumentDescriptions().Contains(ins.InstrumentDescription))
@@ -672,7 +672,7 @@ namespace OrderEntry2
 			{
 				// The new portfolio is created and given its destination panel before its row is
 				// added, so it passes the filter in Populate later.
-				Instruments2.PortfolioInstrument toAdd = Core2.AppContext.AppSession().CacheManager.Portfolios().CreatePortfolio(false);
+				Trading.Orders.PortfolioInstrument toAdd = Core2.AppContext.AppSession().CacheManager.Portfolios().CreatePortfolio(false);
 				SetMultiInstrumentDestinationPanel(toAdd);
 				PortfolioTableItem newGroup = new PortfolioTableItem(toAdd);
 				portfoliosTable.GetOrCreateRow(newGroup);
@@ -687,7 +687,7 @@ namespace OrderEntry2
 				isUpdating = false;
 			}
 		}
-		protected virtual bool SkipMultiInstrumentCondition(Instruments2.PortfolioInstrument mlt)
+		protected virtual bool SkipMultiInstrumentCondition(Trading.Orders.PortfolioInstrument mlt)
 		{
 			// Only Trading portfolios are listed by default. Subclasses can widen or change this
 			// together with SetMultiInstrumentDestinationPanel.
@@ -697,7 +697,7 @@ namespace OrderEntry2
 		/// 	by default, if we create new portfolio via manager panel, route is Trading, but can be set here, if some other is needed 
 		/// </summary>
 		/// <param name="mlt"></param>
-		protected virtual void SetMultiInstrumentDestinationPanel(Instruments2.PortfolioInstrument mlt)
+		protected virtual void SetMultiInstrumentDestinationPanel(Trading.Orders.PortfolioInstrument mlt)
 		{
 			mlt.SetDestinationPanel(com.TalnoNor.Trading.cache.DestinationPanel.Trading);
 		}
@@ -705,7 +705,7 @@ namespace OrderEntry2
 		{
 			RemovePortfolio(SelectedPortfolio);
 		}
-		protected void RemovePortfolio(Instruments2.PortfolioInstrument portfolio, bool needConfirm = true)
+		protected void RemovePortfolio(Trading.Orders.PortfolioInstrument portfolio, bool needConfirm = true)
 		{
 			// Confirmation is asked only for portfolios that hold instruments. Empty portfolios
 			// are removed without asking, and Cancel keeps the portfolio.
@@ -734,11 +734,11 @@ namespace OrderEntry2
 
 		public virtual void Populate()
 		{
-			Instruments2.PortfolioInstrument prtf = SelectedPortfolio; //сейвим выделенный, чтобы его найти потом после очистки
+			Trading.Orders.PortfolioInstrument prtf = SelectedPortfolio; //сейвим выделенный, чтобы его найти потом после очистки
 
 			portfoliosTable.ResetRows();
 
-			Instruments2.PortfolioInstrument group = null;
+			Trading.Orders.PortfolioInstrument group = null;
 			// Hidden portfolios and portfolios that fail the destination filter are left out.
 			for (int i = 0; i < Core2.AppContext.AppSession().CacheManager.Portfolios().GetPortfolios().Count; i++)
 			{
@@ -975,16 +975,16 @@ namespace OrderEntry2
 		{
 			createButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
 
-			leftTopPanel = new Controls2.BorderedPanel();
-			leftBottomPanel = new Controls2.BorderedPanel();
-			rightTopPanel = new Controls2.BorderedPanel();
+			leftTopPanel = new BorderedPanel();
+			leftBottomPanel = new BorderedPanel();
+			rightTopPanel = new BorderedPanel();
 			rightPanel = new System.Windows.Forms.Panel();
 			verticalSplitter = new Controls2.AdvancedSplitter();
 			leftPanel = new System.Windows.Forms.Panel();
 			leftTablePanel = new System.Windows.Forms.Panel();
 			leftLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			rightLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-			rightBottomPanel = new Controls2.BorderedPanel();
+			rightBottomPanel = new BorderedPanel();
 			leftTopPanel.SuspendLayout();
 			leftBottomPanel.SuspendLayout();
 			rightTopPanel.SuspendLayout();
@@ -1003,7 +1003,7 @@ namespace OrderEntry2
 			createButton.TabStop = true;
 			createButton.MainButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.onRight;
 			createButton.Click += newGroupBI_Click;
-			createButton.TooltipDirection = Controls2.TooltipDirection2.down;
+			createButton.TooltipDirection = TooltipDirection2.down;
 			// 
 			// leftTopPanel
 			// 
@@ -1103,18 +1103,18 @@ namespace OrderEntry2
 
 		}
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton createButton;
-		private Controls2.BorderedPanel leftTopPanel;
-		private Controls2.BorderedPanel leftBottomPanel;
-		private Controls2.BorderedPanel rightTopPanel;
+		private BorderedPanel leftTopPanel;
+		private BorderedPanel leftBottomPanel;
+		private BorderedPanel rightTopPanel;
 		private System.Windows.Forms.Panel rightPanel;
 		private Controls2.AdvancedSplitter verticalSplitter;
 		private System.Windows.Forms.Panel leftPanel;
 		private System.Windows.Forms.Panel leftTablePanel;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel leftLabel;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel rightLabel;
-		private Controls2.BorderedPanel rightBottomPanel;
+		private BorderedPanel rightBottomPanel;
 
-		private Instruments2.PortfolioInstrument currentPortfolio;
+		private Trading.Orders.PortfolioInstrument currentPortfolio;
 		private QuickTableControls.QuickTable instrumentsTable;
 		private QuickTableControls.QuickTable portfoliosTable;
 		private ChartActionToolStrip instrumentsMenu;

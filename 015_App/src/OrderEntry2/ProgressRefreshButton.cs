@@ -36,7 +36,7 @@ namespace OrderEntry2
         private float BB_MaxValue;
         private float CC_Interval;
         private bool isMousein;
-        private Controls2.TooltipDirection2 EE_TooltipDirection;
+        private TooltipDirection2 EE_TooltipDirection;
 
         #endregion
 
@@ -71,7 +71,7 @@ namespace OrderEntry2
         /// <summary>
         /// the direction in which the popup opens.
         /// </summary>
-        public Controls2.TooltipDirection2 TooltipDirection
+        public TooltipDirection2 TooltipDirection
         {
             get { return EE_TooltipDirection; }
             set { EE_TooltipDirection = value; }

@@ -316,7 +316,7 @@ namespace OrderEntry2
 			}
 		}
 
-		public Instruments2.Instrument SelectedInstrument
+		public Instrument SelectedInstrument
 		{
 			get { return selectedInstrument; }
 			internal set
@@ -399,7 +399,7 @@ namespace OrderEntry2
 				return;
 			}
 
-			var accBaseCurrPrice = Instruments2.PriceFormatter.GetConversionPrice(SelectedAccount, SelectedInstrument, ProductKind);
+			var accBaseCurrPrice = PriceFormatter.GetConversionPrice(SelectedAccount, SelectedInstrument, ProductKind);
 			// This converts the money amount into the instrument's quantity using the conversion
 			// price. For example, 1000 with a price of 1.25 gives 800. SafeDivide is used so that
 			// a zero price does not throw.
@@ -414,7 +414,7 @@ namespace OrderEntry2
 				// below.
 				accLotSize = accLotSize * SelectedInstrument.LotSize;
 			}
-			string estQuantityMax = Instruments2.PriceFormatter.FormatQuantity(selectedInstrument, accLotSize,
+			string estQuantityMax = PriceFormatter.FormatVolume(selectedInstrument, accLotSize,
 				Core2.AppContext
 					.AppSession()
 					.GetTradingSettings()
@@ -472,20 +472,20 @@ namespace OrderEntry2
 		/// </summary>
 		/// <param name="calculatedQuantity">Calculated quantity</param>
 		/// <returns>true - allowed</returns>
-		internal Core2.ValidationResult ValidateQuantity(double calculatedQuantity)
+		internal ValidationResult ValidateQuantity(double calculatedQuantity)
 		{
 			// The bounds in error messages are formatted with as many significant digits as the
 			// control has decimal places.
 			var pattern = string.Format("G{0}", amountNumeric.DecimalPlaces);
 			if (double.IsInfinity(calculatedQuantity))
-				return Core2.ValidationResult.Fail(Resources.Localizer.GetString("IsAllowedResponceReason.NotAllowedQuantityCalculationError"));
+				return ValidationResult.Fail(Resources.Localizer.GetString("IsAllowedResponceReason.NotAllowedQuantityCalculationError"));
 			// The minimum is checked before the maximum, so if both fail only the minimum message
 			// is returned.
 			if (calculatedQuantity < (double)amountNumeric.Minimum)
-				return Core2.ValidationResult.Fail(Resources.Localizer.GetString("IsAllowedResponceReason.NotAllowedQuantityLessThanMinAllowed") + " (" + MinAllowed.ToString(pattern) + ")");
+				return ValidationResult.Fail(Resources.Localizer.GetString("IsAllowedResponceReason.NotAllowedQuantityLessThanMinAllowed") + " (" + MinAllowed.ToString(pattern) + ")");
 			if (calculatedQuantity > (double)amountNumeric.Maximum)
-				return Core2.ValidationResult.Fail(Resources.Localizer.GetString("IsAllowedResponceReason.NotAllowedQuantityMoreThanMaxAllowed") + " (" + MaxAllowed.ToString(pattern) + ")");
-			return Core2.ValidationResult.Success();
+				return ValidationResult.Fail(Resources.Localizer.GetString("IsAllowedResponceReason.NotAllowedQuantityMoreThanMaxAllowed") + " (" + MaxAllowed.ToString(pattern) + ")");
+			return ValidationResult.Success();
 		}
 
 		/// <summary>
@@ -501,7 +501,7 @@ namespace OrderEntry2
 		/// </summary>
 		/// <param name="selectedInstrument">Selected instrument</param>
 		/// <param name="startValue"><see cref="NumericComboCtrl.NumericValue"/></param>
-		internal void InitializeAmount(Instruments2.Instrument selectedInstrument, decimal startValue)
+		internal void InitializeAmount(Instrument selectedInstrument, decimal startValue)
 		{
 			amountNumeric.SetInstrument(selectedInstrument, startValue, amountNumeric.Increment);
 		}

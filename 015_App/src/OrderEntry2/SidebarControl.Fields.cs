@@ -10,7 +10,7 @@ namespace OrderEntry2
 	/// </summary>
 	partial class SidebarControl
 	{
-		private Controls2.BorderedPanel mainPanel;
+		private BorderedPanel mainPanel;
 		private TradingIdeasButton tradingIdeasButton;
 		private AlertsButton alertsButton;
 		private LiveStreamsButton liveStreamsButton;

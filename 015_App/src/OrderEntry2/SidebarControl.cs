@@ -155,7 +155,7 @@ namespace OrderEntry2 {
     /// there is no main workspace form.
     /// </summary>
     private void HandleButton(StyledButtonBase button) {
-      var w = RssManagement.Application2.DockManager.MainWorkspace?.Form;
+      var w = Application2.DockManager.MainWorkspace?.Form;
       if (w == null) {
         return;
       }
@@ -287,12 +287,25 @@ namespace OrderEntry2 {
       var isDisconnected = connectionStatus != ConnectionStatusBox.ConnectionState.CONNECTED;
 
       // Drawing is suspended so that both buttons change in a single repaint.
-      Controls2.DrawingHelper.SuspendDrawing(this);
+      Charting.DrawingHelper.SuspendDrawing(this);
 
       loginButton.Visible = !isDisconnected;
       logoutButton.Visible = isDisconnected;
 
-      Controls2.DrawingHelper.ResumeDrawing(this);
+      Charting.DrawingHelper.ResumeDrawing(this);
+    }
+
+    /// <summary>
+    /// Shows the login or logout button for the session's current connection state (the main
+    /// window calls it on its timer and after a reconnect).
+    /// </summary>
+    public void UpdateConnectionStatus() {
+      var session = Core2.AppContext.AppSession()?.AccountData;
+      SetConnectionStatus(session != null && session.IsConnected ? ConnectionStatusBox.ConnectionState.Connected : ConnectionStatusBox.ConnectionState.Disconnected);
+    }
+
+    public void Reset() {
+      UpdateConnectionStatus();
     }
 
     /// <summary>
@@ -318,7 +331,7 @@ namespace OrderEntry2 {
     }
 
     private void InitializeComponent() {
-      mainPanel = new Controls2.BorderedPanel();
+      mainPanel = new BorderedPanel();
 
       topPanel = new SidebarPanel();
       bottomPanel = new SidebarPanel();

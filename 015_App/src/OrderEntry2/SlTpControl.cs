@@ -989,7 +989,7 @@ namespace OrderEntry2
             double cross_price;
             IPosition position = tradeItem as IPosition;
             if (position != null)
-                cross_price = position.CrossPrice;
+                cross_price = position.OpenCrossPrice;
             else if (pl_in_quote)
                 cross_price = Core2.AppContext.AppSession().AccountData.DCache.CrossPriceCache.GetCrossPriceForPositionType(CurrentOrder, assetBalance.Asset.Name, Operation, Account);
             else

@@ -50,7 +50,7 @@ namespace OrderEntry2
             Dock = DockStyle.Top;
             // Subscribes to store refreshes and renames; Dispose removes both handlers, so a
             // disposed control is not kept alive or called by the store.
-            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nb2b7d9a110d28d44ff1b8f2c(new Resources.RefreshHandler(Repopulate));
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nb2b7d9a110d28d44ff1b8f2c(new RefreshHandler(Repopulate));
             Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n8f5da595bfdf832b12453182(OnListRenamed);
         }
 
@@ -112,7 +112,7 @@ namespace OrderEntry2
         {
             // Unsubscribes with a new delegate to the same method; delegate equality matches on
             // target and method, so the original subscription is removed.
-            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__na0dccb3e32c543e0ac3e22ba(new Resources.RefreshHandler(Repopulate));
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__na0dccb3e32c543e0ac3e22ba(new RefreshHandler(Repopulate));
             Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__ne561e0c936fe9c86dea2de02(OnListRenamed);
             base.Dispose(disposing);
         }

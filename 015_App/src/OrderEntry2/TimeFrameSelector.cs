@@ -10,7 +10,7 @@ namespace OrderEntry2
     /// <summary>
     /// Control for selecting a timeframe.
     /// </summary>
-    public partial class TimeFrameSelector : System.Windows.Forms.UserControl, Controls2.IThemeable, Controls2.IToolTipHost, ILocalizable
+    public partial class TimeFrameSelector : System.Windows.Forms.UserControl, IThemeable, Controls2.IToolTipHost, ILocalizable
     {
         /// <summary>
         /// Action for changed value
@@ -434,7 +434,7 @@ namespace OrderEntry2
         /// /// </summary>
         /// /// <doctype>field</doctype>
         /// /// <docdatatype>TooltipPosition</docdatatype>
-        private Controls2.TooltipDirection2 tooltipDirection;
+        private TooltipDirection2 tooltipDirection;
 
         /// <summary>
         /// Gets or sets the tooltip position.
@@ -445,7 +445,7 @@ namespace OrderEntry2
         /// <doctype>property</doctype>
         /// <docdatatype>TooltipPosition</docdatatype>
         /// <docformulas>[[None]]</docformulas>
-        public Controls2.TooltipDirection2 TooltipDirection { get => tooltipDirection; set { tooltipDirection = value; timeFrameButton.TooltipDirection = value; } }
+        public TooltipDirection2 TooltipDirection { get => tooltipDirection; set { tooltipDirection = value; timeFrameButton.TooltipDirection = value; } }
 
         /// <summary>
         /// Gets the tooltip area.

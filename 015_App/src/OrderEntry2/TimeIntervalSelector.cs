@@ -13,7 +13,7 @@ namespace OrderEntry2
 {
     public class TimeIntervalSelector : UserControl, IThemeSupport
     {
-        private Controls2.BufferedPanel scrollingPanel;
+        private App.Trading.Ui.BufferedPanel scrollingPanel;
         private AdvancedLabel fromLabel;
         private AdvancedLabel toLabel;
         private AdvancedDateTimePicker fromDatePicker;
@@ -796,7 +796,7 @@ namespace OrderEntry2
 
         private void InitializeComponent()
         {
-            this.scrollingPanel = new Controls2.BufferedPanel();
+            this.scrollingPanel = new App.Trading.Ui.BufferedPanel();
             this.fromLabel = new AdvancedLabel();
             this.toLabel = new AdvancedLabel();
             this.SuspendLayout();

@@ -320,7 +320,7 @@ namespace OrderEntry2
         /// </summary>
         public async Task SetInstrumentAsync(LorbeVik.Cache.Instruments.InstrumentDescription symbol)
         {
-            if (Core2.AppContext.AppSession().AccountData.IsConnected())
+            if (Core2.AppContext.AppSession().AccountData.IsConnected)
             {
                 try
                 {

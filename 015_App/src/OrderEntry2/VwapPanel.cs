@@ -10,20 +10,20 @@ namespace OrderEntry2
 	public class VwapPanel : System.Windows.Forms.UserControl, IQuoteListener, Resources.IThemeable, ILocalizable
 	{
 		private System.ComponentModel.IContainer components;
-		private Controls2.BorderedPanel _borderShadowControl;
-		private Controls2.BorderedPanel mainInfoPanel;
+		private BorderedPanel _borderShadowControl;
+		private BorderedPanel mainInfoPanel;
 		private OrderEntry3.SnapshotControl snapshotControl;
-		private Controls2.BorderedPanel showVWPPanel;
+		private BorderedPanel showVWPPanel;
 		private AdvancedLabel spreadLabel;
 		private AdvancedLabel sellPanel;
 		private AdvancedLabel buyPanel;
-		private Controls2.BorderedPanel additionalInfoPanel;
+		private BorderedPanel additionalInfoPanel;
 		private AdvancedLabel wvapSpread;
 		private AdvancedLabel vwapSellValue;
 		private AdvancedLabel vwapBuyValue;
 
-		private Instruments2.TradableInstrument _orderAccessor;
-		private readonly Instruments2.OrderBuilder _orderProcessor;
+		private TradableInstrument _orderAccessor;
+		private readonly Trading.Orders.OrderBuilder _orderProcessor;
 		private Account _account;
 		private bool _isPanelVisible;
 		private bool _isCompact;
@@ -50,7 +50,7 @@ namespace OrderEntry2
 
 		public event System.Action IsVwapExpandedChanged;
 
-		public Instruments2.TradableInstrument Instrument
+		public TradableInstrument Instrument
 		{
 			get => _orderAccessor;
 			set
@@ -98,7 +98,7 @@ namespace OrderEntry2
 				UpdateVwapPrices();
 			}
 		}
-		public VwapPanel(Instruments2.OrderBuilder orderProcessor)
+		public VwapPanel(Trading.Orders.OrderBuilder orderProcessor)
 		{
 			_isPanelVisible = true;
 			InitializeComponent();
@@ -212,7 +212,7 @@ namespace OrderEntry2
 			string spread;
 			// VWAP figures are only shown for market and limit kinds; any other kind, or a
 			// disabled entry mode, puts "-" in all three VWAP labels and reads no book.
-			if (_orderProcessor.GetOrderKind() != OrderKind.Market && !Instruments2.OrderExecutionHelper.IsLimitKind(_orderProcessor.GetOrderKind()) || _lastDisplayData.Mode == OrderEntryMode.Disabled)
+			if (_orderProcessor.GetOrderKind() != OrderKind.Market && !OrderTypes.OrderExecutionHelper.IsLimitKind(_orderProcessor.GetOrderKind()) || _lastDisplayData.Mode == OrderEntryMode.Disabled)
 			{
 				vwapSellValue.Text = (vwapBuyValue.Text = (wvapSpread.Text = "-"));
 				return;
@@ -225,7 +225,7 @@ namespace OrderEntry2
 				var rawBid = ((currentOrder != null) ? currentOrder.Level1.getBid(_account) : System.Double.NaN);
 				var askValue = Utils.NaNToValue(rawAsk, 0d);
 				var bidValue = Utils.NaNToValue(rawBid, 0d);
-				var dataCache = ((currentOrder != null) ? ((Instruments2.CachedInstrument)currentOrder).DataCache : null);
+				var dataCache = ((currentOrder != null) ? ((CachedInstrument)currentOrder).DataCache : null);
 				if (dataCache != null && dataCache.GetBookSource() != null)
 				{
 					var volumeLevel = dataCache.GetBookSource().GetBook(dataCache.GetSelectedBookId()) ?? dataCache.GetBookSource().GetDefaultBook();
@@ -250,12 +250,12 @@ namespace OrderEntry2
 							// For limit kinds each side is priced from the opposite book side,
 							// capped at the limit price, with a flag per side; market kinds walk
 							// their own side with no cap.
-							var calculatedAsk = (Instruments2.OrderExecutionHelper.IsLimitKind(_orderProcessor.GetOrderKind())) ? sellCostResult.GetVwapPrice(totalQuantity, _lastDisplayData.LimitPrice, true) : buyCostResult.GetVwapPrice(totalQuantity, null, null);
-							var calculatedBid = (Instruments2.OrderExecutionHelper.IsLimitKind(_orderProcessor.GetOrderKind())) ? buyCostResult.GetVwapPrice(totalQuantity, _lastDisplayData.LimitPrice, false) : sellCostResult.GetVwapPrice(totalQuantity, null, null);
+							var calculatedAsk = (OrderTypes.OrderExecutionHelper.IsLimitKind(_orderProcessor.GetOrderKind())) ? sellCostResult.GetVwapPrice(totalQuantity, _lastDisplayData.LimitPrice, true) : buyCostResult.GetVwapPrice(totalQuantity, null, null);
+							var calculatedBid = (OrderTypes.OrderExecutionHelper.IsLimitKind(_orderProcessor.GetOrderKind())) ? buyCostResult.GetVwapPrice(totalQuantity, _lastDisplayData.LimitPrice, false) : sellCostResult.GetVwapPrice(totalQuantity, null, null);
 							// The limit branch above computed each value from the opposite side,
 							// so the two are swapped back here to line them up with the ask and
 							// bid labels.
-							if (Instruments2.OrderExecutionHelper.IsLimitKind(_orderProcessor.GetOrderKind()))
+							if (OrderTypes.OrderExecutionHelper.IsLimitKind(_orderProcessor.GetOrderKind()))
 							{
 								var temp = calculatedAsk;
 								calculatedAsk = calculatedBid;
@@ -581,14 +581,14 @@ namespace OrderEntry2
 		}
 		private void InitializeComponent()
 		{
-			_borderShadowControl = new Controls2.BorderedPanel();
-			mainInfoPanel = new Controls2.BorderedPanel();
+			_borderShadowControl = new BorderedPanel();
+			mainInfoPanel = new BorderedPanel();
 			snapshotControl = new OrderEntry3.SnapshotControl();
-			showVWPPanel = new Controls2.BorderedPanel();
+			showVWPPanel = new BorderedPanel();
 			spreadLabel = new AdvancedLabel();
 			sellPanel = new AdvancedLabel();
 			buyPanel = new AdvancedLabel();
-			additionalInfoPanel = new Controls2.BorderedPanel();
+			additionalInfoPanel = new BorderedPanel();
 			wvapSpread = new AdvancedLabel();
 			vwapSellValue = new AdvancedLabel();
 			vwapBuyValue = new AdvancedLabel();

@@ -260,7 +260,7 @@ namespace Panels
         };
     }
 
-    public class PositionsPanel : AccountsUi.PositionsPanel
+    public partial class PositionsPanel : AccountsUi.PositionsPanel
     {
         private IAutoTradingScript _activeScript;
 

@@ -553,7 +553,7 @@ namespace Positions
             if (symbol != null && this.kew != null)
             {
                 // Linking ignores symbols that cannot be resolved in the instrument cache.
-                Instruments2.GAIB instrument = ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetByDescription(symbol);
+                GAIB instrument = ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetByDescription(symbol);
                 if (instrument == null)
                 {
                     return;
@@ -639,7 +639,7 @@ namespace Positions
             {
                 this.kep.Text = Resources.Localizer.GetString("panel.aggressorBalancePanel.Total");
             }
-            Charting.ChartHost chartHost = (Charting.ChartHost)this.kex;
+            Charting3.ChartHost chartHost = (Charting3.ChartHost)this.kex;
             if (chartHost != null)
             {
                 chartHost.Localize();
@@ -717,7 +717,7 @@ namespace Positions
                 colorPool.kjs(Core2.AppContext2.Current2().__nc0c339170ebaa2456c605a1a());
             }
             this.RefreshBarColors();
-            Charting.ChartHost chartHost = (Charting.ChartHost)this.kex;
+            Charting3.ChartHost chartHost = (Charting3.ChartHost)this.kex;
             if (chartHost != null)
             {
                 chartHost.ThemeChanged();
@@ -753,7 +753,7 @@ namespace Positions
             }
         }
 
-        public override Instruments2.GAIB GetLinkingSymbol()
+        public override GAIB GetLinkingSymbol()
         {
             if (this.kew == null)
             {
@@ -778,7 +778,7 @@ namespace Positions
             this.RefreshCollapsiblePanels();
         }
 
-        public override Instruments2.GAIB getInstrument()
+        public override GAIB getInstrument()
         {
             return this.kfr;
         }
@@ -1099,7 +1099,7 @@ namespace Positions
         /// <summary>
         /// The search control follows the selected tab's table.
         /// </summary>
-        private void OnSelectedTabChanged(Controls2.TabChangedEventArgs ev)
+        private void OnSelectedTabChanged(TabChangedEventArgs ev)
         {
             this.PositionStore = (ev.__nc8d1243a55dd167cd8b08d55.AttachedControl as QuickTableControls.QuickTable);
             if (this.zep != null)
@@ -1141,7 +1141,7 @@ namespace Positions
             }
             // The statistics source is pointed at the new instrument's data cache before the
             // period reload is triggered.
-            this.kfq.__n6bed48ff7238cac8470b4e82 = ((Instruments2.CachedInstrument)this.kew.SelectedInstrument).DataCache.__n9282b522de93359fd9027804(this.kew.SelectedInstrument);
+            this.kfq.__n6bed48ff7238cac8470b4e82 = ((CachedInstrument)this.kew.SelectedInstrument).DataCache.__n9282b522de93359fd9027804(this.kew.SelectedInstrument);
             this.OnPeriodChanged(null, null);
         }
 
@@ -1680,7 +1680,7 @@ namespace Positions
         /// Each query covers the primary account, or an empty id if there is none, for the
         /// instrument over the given tick range.
         /// </summary>
-        private Parties.__na3352957f0d2c28d331a7c23 CreateHistoryQuery(Instruments2.GAIB instrument, long from, long to, bool forceReoload)
+        private Parties.__na3352957f0d2c28d331a7c23 CreateHistoryQuery(GAIB instrument, long from, long to, bool forceReoload)
         {
             Parties.__na3352957f0d2c28d331a7c23 query = new Parties.__na3352957f0d2c28d331a7c23
             {
@@ -1700,7 +1700,7 @@ namespace Positions
         /// </summary>
         private void SubscribeNotes()
         {
-            Instruments2.GAIB instrument = this.kfr;
+            GAIB instrument = this.kfr;
             if (instrument == null)
             {
                 return;
@@ -1710,7 +1710,7 @@ namespace Positions
 
         private void UnsubscribeNotes()
         {
-            Instruments2.GAIB instrument = this.kfr;
+            GAIB instrument = this.kfr;
             if (instrument == null)
             {
                 return;
@@ -2004,7 +2004,7 @@ namespace Positions
         /// </summary>
         private async global::System.Threading.Tasks.Task LoadLinkedInstrumentAsync()
         {
-            Instruments2.GAIB instrument = null;
+            GAIB instrument = null;
             if (this.kga != null)
             {
                 instrument = await ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetForLookupByDescriptionAsync(this.kga);

@@ -246,7 +246,7 @@ namespace Positions
 			Color backColor = colors.backColor;
 			// Colours are resolved before the row is built, so a new row starts with the current
 			// custom or theme colours instead of waiting for the next ApplyEventColors pass.
-			TableRow row = PositionStore.GetOrCreateRow(new EventLogItem(ev, FeatureToggles.CurrentSessionSettings(), Core2.AppContext.AppSession().AccountData.DCache, foreColor, backColor));
+			TableRow row = PositionStore.GetOrCreateRow(new EventLogItem(ev, FeatureToggles.CurrentSessionSettings, Core2.AppContext.AppSession().AccountData.DCache, foreColor, backColor));
 			ApplyInfoIcon(row);
 		}
 
@@ -594,7 +594,7 @@ namespace Positions
 				}
 				else
 				{
-					EventSender.SendMultiple(message.Title, ev.Id, message.Lines, Core2.AppContext.AppSession().CurrentSessionSettings(), Core2.AppContext.AppSession().AccountData.DCache, message.Instrument, flag);
+					EventSender.SendMultiple(message.Title, ev.Id, message.Lines, Core2.AppContext.AppSession().CurrentSessionSettings, Core2.AppContext.AppSession().AccountData.DCache, message.Instrument, flag);
 				}
 			}
 			catch (Exception ex)
@@ -619,7 +619,7 @@ namespace Positions
 			{
 				Title = Resources.Localizer.TranslateMessage(ev.Message)
 			};
-			Instruments2.Instrument instrument = null;
+			Instrument instrument = null;
 			// Without an account cache the instrument stays null, and the message is still built
 			// from the event text alone.
 			if (Core2.AppContext.AppSession().AccountData.DCache != null)

@@ -45,9 +45,9 @@ namespace Positions {
 			if (popupInstance == null) {
 				// The flag is set only around construction so the dock manager can tell this
 				// creation apart from user docking.
-				RssManagement.Application2.DockManager.isInternalEvent = true;
+				Application2.DockManager.isInternalEvent = true;
 				popupInstance = new EventsToolbarPanel(Core2.AppContext.AppSession());
-				RssManagement.Application2.DockManager.isInternalEvent = false;
+				Application2.DockManager.isInternalEvent = false;
 			}
 			// A repeat call while the popup is visible hides it, so one button toggles the window.
 			if (popupInstance.Visible) {

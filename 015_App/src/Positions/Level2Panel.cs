@@ -1180,7 +1180,7 @@ namespace Positions
             {
                 // In lots mode, volume is divided by the lot size so the thresholds compare in
                 // lots. With no instrument it divides by 1.
-                if (Core2.AppContext.AppSession().GetSettings().ShowInLots())
+                if (Core2.AppContext.AppSession().GetSettings().ShowInLots)
                     volume /= Instrument2 != null ? Instrument2.LotSize : 1;
 
                 foreach (var cond in parentPanel.VolumeConditions)
@@ -1323,7 +1323,7 @@ namespace Positions
                     // Quantity is converted to lots when the settings show units, since the shown
                     // value is then in units.
                     double qty = (double)orderEntryPanel.StopLossValue;
-                    if (!Core2.AppContext.AppSession().GetSettings().ShowInLots())
+                    if (!Core2.AppContext.AppSession().GetSettings().ShowInLots)
                     {
                         qty = qty / Instrument2.LotSize;
                     }
@@ -1458,7 +1458,7 @@ namespace Positions
 
                         // In read-only mode the selection stays empty, and the modify request is
                         // still sent with an empty list.
-                        if (l2du.Orders.Count > 0 && !Utils.IsReadOnlyMode())
+                        if (l2du.Orders.Count > 0 && !Utils.IsReadOnlyMode)
                         {
                             selectedOrders.Add(l2du.Orders[0]);
                         }
@@ -2258,7 +2258,7 @@ namespace Positions
 
             private void OnTableMouseClick(object sender, MouseEventArgs e)
             {
-                if (Utils.IsReadOnlyMode())
+                if (Utils.IsReadOnlyMode)
                 {
                     return;
                 }

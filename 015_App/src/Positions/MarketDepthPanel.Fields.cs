@@ -25,7 +25,8 @@ public partial class MarketDepthPanel
 
     private List<AccountSelection.ActionInfo> hotkeyActions;
 
-    private ToolStrip toolBar = new ToolStrip();
+    // The panel's context menu is the base's popup menu; the pieces name it toolBar.
+    private ChartActionToolStrip toolBar { get { return popupMenu; } }
 
     private ToolStripMenuItem addMmidMenuItem;
     private ToolStripMenuItem addPriceMenuItem;

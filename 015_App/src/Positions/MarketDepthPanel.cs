@@ -20,6 +20,9 @@ using Resources;
 
 using DepthSide = Positions.DepthSource;
 
+using CloseCallback = Connections.ResultCallback;
+using CloseRequest = Connections.OrderResult;
+using EventKind = OrderTypes.QuoteField2;
 namespace Positions;
 
 [Controls2.ScreenName("MarketDepthPanel")]
@@ -345,7 +348,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         {
             switch (o)
             {
-                case Instruments2.Instrument:
+                case Instrument:
                     e.Effect = DragDropEffects.Copy;
                     return;
                 case Accounts.WatchlistItem:
@@ -411,7 +414,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         double amount,
         Account account,
         int orderType,
-        Connection.CloseCallback callback)
+        CloseCallback callback)
     {
         // The side is passed as code 10000 for buy and 10001 for sell, both as the order side and
         // on the extension.
@@ -441,7 +444,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 null, null, null, null, null, null,
                 orderParameters.GetLeverage(), null, null, null, null);
         // The hold request runs on a thread-pool thread, not the UI thread.
-        Task<Connection.CloseRequest> findTask = Task.Run(() =>
+        Task<CloseRequest> findTask = Task.Run(() =>
         {
             return account.DataCache?.GetOrderMaker().HoldOrderParametersData(submitOrderParams);
         });
@@ -458,7 +461,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         {
             Account account = level2Panel.OrderEntryPanel.SelectedAccount;
             double amount = level2Panel.OrderEntryPanel.GetOpenPositionQuantity();
-            if (!Core2.AppContext.AppSession().GetSettings().UseLots())
+            if (!Core2.AppContext.AppSession().GetSettings().UseLots)
             {
                 amount /= instrument.LotSize;
             }
@@ -500,7 +503,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             }
 
             amount = (double)level2Panel.OrderEntryPanel.StopLossValue;
-            if (!Core2.AppContext.AppSession().GetSettings().UseLots())
+            if (!Core2.AppContext.AppSession().GetSettings().UseLots)
             {
                 amount /= instrument.LotSize;
             }
@@ -552,7 +555,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         }
     }
 
-    private void OnOrderSubmitted(Connection.CloseRequest parameters)
+    private void OnOrderSubmitted(CloseRequest parameters)
     {
         if (parameters != null)
         {
@@ -586,7 +589,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         return level2Panel.OrderEntryPanel?.SelectedAccount?.ToList();
     }
 
-    public override Instruments2.Instrument? GetLinkingSymbol()
+    public override Instrument? GetLinkingSymbol()
     {
         return level2Panel.HeaderBar?.Instrument;
     }
@@ -616,7 +619,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     /// <summary>
     /// A null instrument is stored and linked out as null without touching the view.
     /// </summary>
-    private void OnSymbolChanged(Instruments2.Instrument instr)
+    private void OnSymbolChanged(Instrument instr)
     {
         instrument = instr;
         if (instr != null)
@@ -1079,7 +1082,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         return selectedAccount;
     }
 
-    public override Instruments2.Instrument getInstrument()
+    public override Instrument getInstrument()
     {
         return instrument;
     }
@@ -1281,20 +1284,20 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             // it is absent.
             if (oldBackColorProps != null && oldBackColorProps.GetValue() is ColorPair cc2)
             {
-                level2Panel.BidTierForeBrush1.SetColor(cc2.GetForeColor());
-                level2Panel.BidTierBackBrush1.SetColor(cc2.GetBackColor());
-                level2Panel.OfferTierForeBrush1.SetColor(cc2.GetForeColor());
-                level2Panel.OfferTierBackBrush1.SetColor(cc2.GetBackColor());
+                level2Panel.BidLayer0ForeBrush.SetColor(cc2.GetForeColor());
+                level2Panel.BidLayer0BackBrush.SetColor(cc2.GetBackColor());
+                level2Panel.AskLayer0ForeBrush.SetColor(cc2.GetForeColor());
+                level2Panel.AskLayer0BackBrush.SetColor(cc2.GetBackColor());
 
                 var oldAltBackColorProps = PropertyItem.Find(
                     properties,
                     "property.quotes.tair_color2");
                 if (oldAltBackColorProps != null && oldAltBackColorProps.GetValue() is ColorPair cc3)
                 {
-                    level2Panel.BidTierForeBrush2.SetColor(cc3.GetForeColor());
-                    level2Panel.BidTierBackBrush2.SetColor(cc3.GetBackColor());
-                    level2Panel.OfferTierForeBrush2.SetColor(cc3.GetForeColor());
-                    level2Panel.OfferTierBackBrush2.SetColor(cc3.GetBackColor());
+                    level2Panel.BidLayer1ForeBrush.SetColor(cc3.GetForeColor());
+                    level2Panel.BidLayer1BackBrush.SetColor(cc3.GetBackColor());
+                    level2Panel.AskLayer1ForeBrush.SetColor(cc3.GetForeColor());
+                    level2Panel.AskLayer1BackBrush.SetColor(cc3.GetBackColor());
                 }
 
                 var oldAlt2BackColorProps = PropertyItem.Find(
@@ -1302,10 +1305,10 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "property.quotes.tair_color3");
                 if (oldAlt2BackColorProps != null && oldAlt2BackColorProps.GetValue() is ColorPair cc4)
                 {
-                    level2Panel.BidTierForeBrush3.SetColor(cc4.GetForeColor());
-                    level2Panel.BidTierBackBrush3.SetColor(cc4.GetBackColor());
-                    level2Panel.OfferTierForeBrush3.SetColor(cc4.GetForeColor());
-                    level2Panel.OfferTierBackBrush3.SetColor(cc4.GetBackColor());
+                    level2Panel.BidLayer2ForeBrush.SetColor(cc4.GetForeColor());
+                    level2Panel.BidLayer2BackBrush.SetColor(cc4.GetBackColor());
+                    level2Panel.AskLayer2ForeBrush.SetColor(cc4.GetForeColor());
+                    level2Panel.AskLayer2BackBrush.SetColor(cc4.GetBackColor());
                 }
 
                 var oldAlt3BackColorProps = PropertyItem.Find(
@@ -1313,10 +1316,10 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "property.quotes.tair_color4");
                 if (oldAlt3BackColorProps != null && oldAlt3BackColorProps.GetValue() is ColorPair cc5)
                 {
-                    level2Panel.BidTierForeBrush4.SetColor(cc5.GetForeColor());
-                    level2Panel.BidTierBackBrush4.SetColor(cc5.GetBackColor());
-                    level2Panel.OfferTierForeBrush4.SetColor(cc5.GetForeColor());
-                    level2Panel.OfferTierBackBrush4.SetColor(cc5.GetBackColor());
+                    level2Panel.BidLayer3ForeBrush.SetColor(cc5.GetForeColor());
+                    level2Panel.BidLayer3BackBrush.SetColor(cc5.GetBackColor());
+                    level2Panel.AskLayer3ForeBrush.SetColor(cc5.GetForeColor());
+                    level2Panel.AskLayer3BackBrush.SetColor(cc5.GetBackColor());
                 }
 
                 var oldAlt4BackColorProps = PropertyItem.Find(
@@ -1324,10 +1327,10 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "property.quotes.tair_color5");
                 if (oldAlt4BackColorProps != null && oldAlt4BackColorProps.GetValue() is ColorPair cc6)
                 {
-                    level2Panel.BidTierForeBrush5.SetColor(cc6.GetForeColor());
-                    level2Panel.BidTierBackBrush5.SetColor(cc6.GetBackColor());
-                    level2Panel.OfferTierForeBrush5.SetColor(cc6.GetForeColor());
-                    level2Panel.OfferTierBackBrush5.SetColor(cc6.GetBackColor());
+                    level2Panel.BidLayer4ForeBrush.SetColor(cc6.GetForeColor());
+                    level2Panel.BidLayer4BackBrush.SetColor(cc6.GetBackColor());
+                    level2Panel.AskLayer4ForeBrush.SetColor(cc6.GetForeColor());
+                    level2Panel.AskLayer4BackBrush.SetColor(cc6.GetBackColor());
                 }
 
             }
@@ -1338,8 +1341,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color1_bids");
                 if (oldBackColorPropsBids != null && oldBackColorPropsBids.GetValue() is ColorPair cc2bids)
                 {
-                    level2Panel.BidTierForeBrush1.SetColor(cc2bids.GetForeColor());
-                    level2Panel.BidTierBackBrush1.SetColor(cc2bids.GetBackColor());
+                    level2Panel.BidLayer0ForeBrush.SetColor(cc2bids.GetForeColor());
+                    level2Panel.BidLayer0BackBrush.SetColor(cc2bids.GetBackColor());
                 }
                 else
                 {
@@ -1348,10 +1351,10 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                         "property.quotes.tair_color1");
                     if (backColorProps != null && backColorProps.GetValue() is ColorPair cc2bidsFallback)
                     {
-                        level2Panel.BidTierForeBrush1.SetColor(cc2bidsFallback.GetForeColor());
-                        level2Panel.BidTierBackBrush1.SetColor(cc2bidsFallback.GetBackColor());
-                        level2Panel.OfferTierForeBrush1.SetColor(cc2bidsFallback.GetForeColor());
-                        level2Panel.OfferTierBackBrush1.SetColor(cc2bidsFallback.GetBackColor());
+                        level2Panel.BidLayer0ForeBrush.SetColor(cc2bidsFallback.GetForeColor());
+                        level2Panel.BidLayer0BackBrush.SetColor(cc2bidsFallback.GetBackColor());
+                        level2Panel.AskLayer0ForeBrush.SetColor(cc2bidsFallback.GetForeColor());
+                        level2Panel.AskLayer0BackBrush.SetColor(cc2bidsFallback.GetBackColor());
                     }
                 }
 
@@ -1360,8 +1363,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color2_bids");
                 if (oldAltBackColorPropsBids != null && oldAltBackColorPropsBids.GetValue() is ColorPair cc3bids)
                 {
-                    level2Panel.BidTierForeBrush2.SetColor(cc3bids.GetForeColor());
-                    level2Panel.BidTierBackBrush2.SetColor(cc3bids.GetBackColor());
+                    level2Panel.BidLayer1ForeBrush.SetColor(cc3bids.GetForeColor());
+                    level2Panel.BidLayer1BackBrush.SetColor(cc3bids.GetBackColor());
                 }
 
                 var oldAlt2BackColorPropsBids = PropertyItem.Find(
@@ -1369,8 +1372,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color3_bids");
                 if (oldAlt2BackColorPropsBids != null && oldAlt2BackColorPropsBids.GetValue() is ColorPair cc4bids)
                 {
-                    level2Panel.BidTierForeBrush3.SetColor(cc4bids.GetForeColor());
-                    level2Panel.BidTierBackBrush3.SetColor(cc4bids.GetBackColor());
+                    level2Panel.BidLayer2ForeBrush.SetColor(cc4bids.GetForeColor());
+                    level2Panel.BidLayer2BackBrush.SetColor(cc4bids.GetBackColor());
                 }
 
                 var oldAlt3BackColorPropsBids = PropertyItem.Find(
@@ -1378,8 +1381,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color4_bids");
                 if (oldAlt3BackColorPropsBids != null && oldAlt3BackColorPropsBids.GetValue() is ColorPair cc5bids)
                 {
-                    level2Panel.BidTierForeBrush4.SetColor(cc5bids.GetForeColor());
-                    level2Panel.BidTierBackBrush4.SetColor(cc5bids.GetBackColor());
+                    level2Panel.BidLayer3ForeBrush.SetColor(cc5bids.GetForeColor());
+                    level2Panel.BidLayer3BackBrush.SetColor(cc5bids.GetBackColor());
                 }
 
                 var oldAlt4BackColorPropsBids = PropertyItem.Find(
@@ -1387,8 +1390,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color5_bids");
                 if (oldAlt4BackColorPropsBids != null && oldAlt4BackColorPropsBids.GetValue() is ColorPair cc6bids)
                 {
-                    level2Panel.BidTierForeBrush5.SetColor(cc6bids.GetForeColor());
-                    level2Panel.BidTierBackBrush5.SetColor(cc6bids.GetBackColor());
+                    level2Panel.BidLayer4ForeBrush.SetColor(cc6bids.GetForeColor());
+                    level2Panel.BidLayer4BackBrush.SetColor(cc6bids.GetBackColor());
                 }
 
                 var oldBackColorPropsOffers = PropertyItem.Find(
@@ -1396,8 +1399,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color1_offers");
                 if (oldBackColorPropsOffers != null && oldBackColorPropsOffers.GetValue() is ColorPair cc2offers)
                 {
-                    level2Panel.OfferTierForeBrush1.SetColor(cc2offers.GetForeColor());
-                    level2Panel.OfferTierBackBrush1.SetColor(cc2offers.GetBackColor());
+                    level2Panel.AskLayer0ForeBrush.SetColor(cc2offers.GetForeColor());
+                    level2Panel.AskLayer0BackBrush.SetColor(cc2offers.GetBackColor());
                 }
 
                 var oldAltBackColorPropsOffers = PropertyItem.Find(
@@ -1405,8 +1408,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color2_offers");
                 if (oldAltBackColorPropsOffers != null && oldAltBackColorPropsOffers.GetValue() is ColorPair cc3offers)
                 {
-                    level2Panel.OfferTierForeBrush2.SetColor(cc3offers.GetForeColor());
-                    level2Panel.OfferTierBackBrush2.SetColor(cc3offers.GetBackColor());
+                    level2Panel.AskLayer1ForeBrush.SetColor(cc3offers.GetForeColor());
+                    level2Panel.AskLayer1BackBrush.SetColor(cc3offers.GetBackColor());
                 }
 
                 var oldAlt2BackColorPropsOffers = PropertyItem.Find(
@@ -1414,8 +1417,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color3_offers");
                 if (oldAlt2BackColorPropsOffers != null && oldAlt2BackColorPropsOffers.GetValue() is ColorPair cc4offers)
                 {
-                    level2Panel.OfferTierForeBrush3.SetColor(cc4offers.GetForeColor());
-                    level2Panel.OfferTierBackBrush3.SetColor(cc4offers.GetBackColor());
+                    level2Panel.AskLayer2ForeBrush.SetColor(cc4offers.GetForeColor());
+                    level2Panel.AskLayer2BackBrush.SetColor(cc4offers.GetBackColor());
                 }
 
                 var oldAlt3BackColorPropsOffers = PropertyItem.Find(
@@ -1423,8 +1426,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color4_offers");
                 if (oldAlt3BackColorPropsOffers != null && oldAlt3BackColorPropsOffers.GetValue() is ColorPair cc5offers)
                 {
-                    level2Panel.OfferTierForeBrush4.SetColor(cc5offers.GetForeColor());
-                    level2Panel.OfferTierBackBrush4.SetColor(cc5offers.GetBackColor());
+                    level2Panel.AskLayer3ForeBrush.SetColor(cc5offers.GetForeColor());
+                    level2Panel.AskLayer3BackBrush.SetColor(cc5offers.GetBackColor());
                 }
 
                 var oldAlt4BackColorPropsOffers = PropertyItem.Find(
@@ -1432,8 +1435,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     "quotes.tair_color5_offers");
                 if (oldAlt4BackColorPropsOffers != null && oldAlt4BackColorPropsOffers.GetValue() is ColorPair cc6offers)
                 {
-                    level2Panel.OfferTierForeBrush5.SetColor(cc6offers.GetForeColor());
-                    level2Panel.OfferTierBackBrush5.SetColor(cc6offers.GetBackColor());
+                    level2Panel.AskLayer4ForeBrush.SetColor(cc6offers.GetForeColor());
+                    level2Panel.AskLayer4BackBrush.SetColor(cc6offers.GetBackColor());
                 }
             }
 
@@ -1576,7 +1579,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             p.DependentProperties = new List<string> { "quotes.tair_color1_bids", "quotes.tair_color2_bids", "quotes.tair_color3_bids", "quotes.tair_color4_bids", "quotes.tair_color5_bids", "quotes.tair_color1_offers", "quotes.tair_color2_offers", "quotes.tair_color3_offers", "quotes.tair_color4_offers", "quotes.tair_color5_offers" };
             tmpColorProperties.Add(p);
 
-            cc = new ColorPair(level2Panel.BidTierForeBrush1.GetColor(), level2Panel.BidTierBackBrush1.GetColor());
+            cc = new ColorPair(level2Panel.BidLayer0ForeBrush.GetColor(), level2Panel.BidLayer0BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color1_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color1".GetString());
             p.DependsOnValue = 0;
@@ -1585,7 +1588,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             p.SortIndex = 2;
             tmpColorProperties.Add(p);
 
-            cc = new ColorPair(level2Panel.BidTierForeBrush2.GetColor(), level2Panel.BidTierBackBrush2.GetColor());
+            cc = new ColorPair(level2Panel.BidLayer1ForeBrush.GetColor(), level2Panel.BidLayer1BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color2_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color2".GetString());
             p.DependsOnValue = 0;
@@ -1594,7 +1597,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             p.SortIndex = 3;
             tmpColorProperties.Add(p);
 
-            cc = new ColorPair(level2Panel.BidTierForeBrush3.GetColor(), level2Panel.BidTierBackBrush3.GetColor());
+            cc = new ColorPair(level2Panel.BidLayer2ForeBrush.GetColor(), level2Panel.BidLayer2BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color3_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color3".GetString());
             p.DependsOnValue = 0;
@@ -1603,7 +1606,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             p.SortIndex = 4;
             tmpColorProperties.Add(p);
 
-            cc = new ColorPair(level2Panel.BidTierForeBrush4.GetColor(), level2Panel.BidTierBackBrush4.GetColor());
+            cc = new ColorPair(level2Panel.BidLayer3ForeBrush.GetColor(), level2Panel.BidLayer3BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color4_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color4".GetString());
             p.DependsOnValue = 0;
@@ -1612,7 +1615,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             p.SortIndex = 5;
             tmpColorProperties.Add(p);
 
-            cc = new ColorPair(level2Panel.BidTierForeBrush5.GetColor(), level2Panel.BidTierBackBrush5.GetColor());
+            cc = new ColorPair(level2Panel.BidLayer4ForeBrush.GetColor(), level2Panel.BidLayer4BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color5_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color5".GetString());
             p.DependsOnValue = 0;
@@ -1621,7 +1624,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             p.SortIndex = 6;
             tmpColorProperties.Add(p);
 
-            cc = new ColorPair(level2Panel.OfferTierForeBrush1.GetColor(), level2Panel.OfferTierBackBrush1.GetColor());
+            cc = new ColorPair(level2Panel.AskLayer0ForeBrush.GetColor(), level2Panel.AskLayer0BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color1_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color1".GetString());
             p.DependsOnValue = 1;
@@ -1630,7 +1633,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             p.SortIndex = 2;
             tmpColorProperties.Add(p);
 
-            cc = new ColorPair(level2Panel.OfferTierForeBrush2.GetColor(), level2Panel.OfferTierBackBrush2.GetColor());
+            cc = new ColorPair(level2Panel.AskLayer1ForeBrush.GetColor(), level2Panel.AskLayer1BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color2_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color2".GetString());
             p.DependsOnValue = 1;
@@ -1639,7 +1642,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             p.SortIndex = 3;
             tmpColorProperties.Add(p);
 
-            cc = new ColorPair(level2Panel.OfferTierForeBrush3.GetColor(), level2Panel.OfferTierBackBrush3.GetColor());
+            cc = new ColorPair(level2Panel.AskLayer2ForeBrush.GetColor(), level2Panel.AskLayer2BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color3_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color3".GetString());
             p.DependsOnValue = 1;
@@ -1648,7 +1651,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             p.SortIndex = 4;
             tmpColorProperties.Add(p);
 
-            cc = new ColorPair(level2Panel.OfferTierForeBrush4.GetColor(), level2Panel.OfferTierBackBrush4.GetColor());
+            cc = new ColorPair(level2Panel.AskLayer3ForeBrush.GetColor(), level2Panel.AskLayer3BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color4_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color4".GetString());
             p.DependsOnValue = 1;
@@ -1657,7 +1660,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             p.SortIndex = 5;
             tmpColorProperties.Add(p);
 
-            cc = new ColorPair(level2Panel.OfferTierForeBrush5.GetColor(), level2Panel.OfferTierBackBrush5.GetColor());
+            cc = new ColorPair(level2Panel.AskLayer4ForeBrush.GetColor(), level2Panel.AskLayer4BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color5_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color5".GetString());
             p.DependsOnValue = 1;
@@ -1843,7 +1846,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             lots = new PropertyItem("LotsMode", (int)LotsMode, 185, "property.appearance");
             lots.SortIndex = -3;
             lots.Items = new object[] {
-                new Utils.ComboItem("MDLotsMode.General".GetString(new[] { Core.GetSettings().UseLots() ? "MDLotsMode.General.lots".GetString() : "MDLotsMode.General.real size".GetString() }, null),
+                new Utils.ComboItem("MDLotsMode.General".GetString(new[] { Core.GetSettings().UseLots ? "MDLotsMode.General.lots".GetString() : "MDLotsMode.General.real size".GetString() }, null),
                                               (int)LotsMode.General),
                 new Utils.ComboItem("MDLotsMode.Lots".GetString(), (int)LotsMode.Lots),
                 new Utils.ComboItem("MDLotsMode.RealSize".GetString(), (int)LotsMode.RealSize)};
@@ -2966,7 +2969,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     /// Source coloring is offered when the instrument's route shows sources, or whenever the
     /// forcibly-visible key is not hidden. A null instrument relies on that key alone.
     /// </summary>
-    private static bool IsSourceColoringAvailable(Instruments2.Instrument? instrument)
+    private static bool IsSourceColoringAvailable(Instrument? instrument)
 	{
 
         bool forciblyVisible = !"MarketDepthPanel.ColoringMethod.BySorceAndVolumeConditionsForciblyVisible".IsHidden();

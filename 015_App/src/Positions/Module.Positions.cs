@@ -181,7 +181,7 @@ namespace Positions
                     // Positions whose exercise status is Canceled are skipped. A protective order
                     // only counts when it has a positive amount and can be modified, so
                     // zero-amount orders never enable the close options.
-                    if (x != null && x.GetExerciseStatus() != OptionExerciseStatus.Canceled)
+                    if (x != null && x.OptionExerciseStatus != OptionExerciseStatus.Canceled)
                     {
                         if (x.GetStopLossOrder() != null && ((TradeItem)x.GetStopLossOrder()).GetQuantity() > 0.0 && AccountFilterEvaluator.CheckOrderModify(x.GetStopLossOrder()).IsAllowed)
                         {

@@ -18,6 +18,8 @@ using Resources;
 using Screens;
 using TableRow = QuickTableControls.TableRow;
 
+using CloseCallback = Connections.ResultCallback;
+using CloseRequest = Connections.OrderResult;
 namespace Positions
 {
 	[ScreenName("OrdersPanel")]
@@ -49,7 +51,7 @@ namespace Positions
 			Account account1 = account;
 			List<string> stringList = new List<string>();
 			stringList.Add(latestPosition.GetId());
-			SubmitOrderAction(cancelType, instrument1, account1, stringList, null, OrderActions.OnOrderClosed, placeFrom);
+			SubmitOrderAction(cancelType, instrument1, account1, stringList, null, OrderActions.DispatchClosedPositionNotice, placeFrom);
 		}
 
 		/// <summary>
@@ -63,7 +65,7 @@ namespace Positions
 			Instrument instrument1 = instrument;
 			Account account1 = account;
 			List<Order> positions = marketPositions;
-			SubmitOrderAction(num, instrument1, account1, null, positions, OrderActions.OnOrderClosed, placeFrom);
+			SubmitOrderAction(num, instrument1, account1, null, positions, OrderActions.DispatchClosedPositionNotice, placeFrom);
 		}
 
 		private void ShowOrderError(CloseRequest parameter)
@@ -80,9 +82,9 @@ namespace Positions
 						parameter
 					});
 				}
-				else if (parameter != null && !string.IsNullOrEmpty(parameter.ErrorMessage) && parameter.ErrorMessage.IndexOf("error") != -1)
+				else if (parameter != null && !string.IsNullOrEmpty(parameter.Message) && parameter.Message.IndexOf("error") != -1)
 				{
-					Utils.ShowMessageBox(parameter.ErrorMessage);
+					Utils.ShowMessageBox(parameter.Message);
 				}
 			}
 			catch

@@ -177,12 +177,12 @@ namespace Positions
                             {
                                 // The modify and market actions reuse the existing handlers with a
                                 // null sender, so those handlers must not rely on the sender.
-                                OnModifyOrderClick(null, EventArgs.Empty);
+                                OnModifyClick(null, EventArgs.Empty);
                             }
                             break;
                         case "panels.orders.buttons.AsMarket":
                             {
-                                OnAsMarketClick(null, EventArgs.Empty);
+                                ExecuteAllOrders(null, EventArgs.Empty);
                             }
                             break;
                     }

@@ -8,6 +8,8 @@ using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 
+using TradeOrder = OrderTypes.ProtectiveOrder;
+using AccountCheckResult = TradeHistory.TradeAccessResultSet;
 namespace Positions
 {
     [Controls2.ScreenName("OrdersPanel")]
@@ -24,12 +26,12 @@ namespace Positions
             base.preparePopup();
 
             ArrayList allSelectedOrders = PositionStore.SelectedRows;
-            List<Instruments2.Order> visibleOrders = GetVisibleOrders();
+            List<Order> visibleOrders = GetVisibleOrders();
 
             // The first selected row supplies the order used for per-order captions and filters;
             // it stays null when nothing is selected, which sends the method to the disabled
             // branch below.
-            Instruments2.Order orderClicked = allSelectedOrders.Count > 0 ? (allSelectedOrders[0] as Accounts.OrderTableModel).CurrentOrder : null;
+            Order orderClicked = allSelectedOrders.Count > 0 ? (allSelectedOrders[0] as Accounts.OrderTableModel).CurrentOrder : null;
 
             ToolStripMenuItem ModifyMenuItem = GetMenuCommandById("panel.orders.menu.ModifyOrder");
             ToolStripMenuItem ExecuteMenuItem = GetMenuCommandById("panel.orders.menu.ExecuteAsMarket");
@@ -105,7 +107,7 @@ namespace Positions
 
             // Collects the order behind every selected row, not only the first, so the OCO link
             // and unlink items reflect the whole selection.
-            List<Instruments2.Order> selected = new List<Instruments2.Order>();
+            List<Order> selected = new List<Order>();
             foreach (object item in allSelectedOrders)
             {
                 selected.Add((item as Accounts.OrderTableModel).CurrentOrder);
@@ -116,13 +118,13 @@ namespace Positions
 
             // Any selection, even of orders that cannot be linked, enables the OCO add and remove
             // items; only an empty selection disables them, with a localized reason.
-            Core2.ValidationResult result = allSelectedOrders.Count > 0 ? Core2.ValidationResult.Allowed() : Core2.ValidationResult.NotAllowed(Resources.Localizer.GetString("IsAllowedResponceReason.NoOrdersSelected"));
+            ValidationResult result = allSelectedOrders.Count > 0 ? ValidationResult.Allowed() : ValidationResult.NotAllowed(Resources.Localizer.GetString("IsAllowedResponceReason.NoOrdersSelected"));
             if (AddOcoToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(AddOcoToolStripMenuItem, result, null);
             if (RemoveOcoToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(RemoveOcoToolStripMenuItem, result, null);
             if (AddOcoBracketToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(AddOcoBracketToolStripMenuItem, result, null);
             if (RemoveOcoBracketToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(RemoveOcoBracketToolStripMenuItem, result, null);
 
-            Core2.ValidationResult notAllowedResult = null;
+            ValidationResult notAllowedResult = null;
             // Cancel-all depends on the total order count, not the selection; with zero orders it
             // is disabled with a reason rather than hidden.
             if (RemoveMenuItem != null)
@@ -134,28 +136,28 @@ namespace Positions
                 }
                 else
                 {
-                    Core2.MenuHelper.ApplyValidation(RemoveMenuItem, Core2.ValidationResult.NotAllowed("No orders"), null);
+                    Core2.MenuHelper.ApplyValidation(RemoveMenuItem, ValidationResult.NotAllowed("No orders"), null);
                 }
             }
 
             // Execute-as-market is first checked against every order in the cache so the item has
             // a state even with no selection; inside the clicked-order branch it is checked again
             // against the visible orders only.
-            List<Instruments2.Order> allOrders = new List<Instruments2.Order>(from s in Core2.AppContext.AppSession().AccountData.GetOrderCache().GetOrders(false).Cast<Instruments2.Order>() select s);
-            Core2.AccountCheckResult executeAsMarketResult = AccountFilterEvaluator.CheckExecuteAsMarket(allOrders.ToArray());
+            List<Order> allOrders = new List<Order>(from s in Core2.AppContext.AppSession().AccountData.GetOrderCache().GetOrders(false).Cast<Order>() select s);
+            AccountCheckResult executeAsMarketResult = AccountFilterEvaluator.CheckOrdersExecuteAtMarket(allOrders.ToArray());
             Core2.MenuHelper.ApplyCheck(ExecuteMenuItem, executeAsMarketResult);
             // Per-order actions are evaluated only when a row is selected and the panel is not the
             // MAM panel; otherwise the else branch disables them with a reason chosen in this
             // order: pro-only, then MAM panel, then no selection.
             if (orderClicked != null && !Utils.IsMAMPanel())
             {
-                Core2.AccountCheckResult cmdModifyOrder = AccountFilterEvaluator.CheckModify(visibleOrders.ToArray());
+                AccountCheckResult cmdModifyOrder = AccountFilterEvaluator.CheckOrdersModify(visibleOrders.ToArray());
                 if (ModifyMenuItem != null)
                 {
                     Core2.MenuHelper.ApplyCheck(ModifyMenuItem, cmdModifyOrder);
                 }
-                Core2.AccountCheckResult cmdCancelOrder =
-                    AccountFilterEvaluator.CheckCancel(visibleOrders.ToArray());
+                AccountCheckResult cmdCancelOrder =
+                    AccountFilterEvaluator.CheckOrdersCancel(visibleOrders.ToArray());
                 
                 // Captions are reset here because the disabled branch below writes plain captions,
                 // and a count or id from a previous opening must not remain.
@@ -179,7 +181,7 @@ namespace Positions
                 }
                 else
                 {
-                    CancelOrderMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.CancelOrder") + " [" + (orderClicked as Instruments2.TradeOrder).GetOrderId() + "]";
+                    CancelOrderMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.CancelOrder") + " [" + (orderClicked as TradeOrder).GetOrderId() + "]";
                 }
 
                 // Collects the distinct group ids in the selection, each only once. Any selected
@@ -190,12 +192,12 @@ namespace Positions
                 for (int i = 0; i < allSelectedOrders.Count; i++)
                 {
                     Accounts.OrderTableModel selectedOrder = allSelectedOrders[i] as Accounts.OrderTableModel;
-                    if (selectedOrder.CurrentOrder != null && (selectedOrder.CurrentOrder as Instruments2.TradeOrder).IsGroupOrder()
-                        && !orderGroups.Contains((selectedOrder.CurrentOrder as Instruments2.TradeOrder).GetGroupId()))
+                    if (selectedOrder.CurrentOrder != null && (selectedOrder.CurrentOrder as TradeOrder).IsGroupOrder()
+                        && !orderGroups.Contains((selectedOrder.CurrentOrder as TradeOrder).GetGroupId()))
                     {
-                        orderGroups.Add((selectedOrder.CurrentOrder as Instruments2.TradeOrder).GetGroupId());
+                        orderGroups.Add((selectedOrder.CurrentOrder as TradeOrder).GetGroupId());
                     }
-                    else if (selectedOrder.CurrentOrder != null && !(selectedOrder.CurrentOrder as Instruments2.TradeOrder).IsGroupOrder())
+                    else if (selectedOrder.CurrentOrder != null && !(selectedOrder.CurrentOrder as TradeOrder).IsGroupOrder())
                     {
                         isBracketsSelected = true;
                     }
@@ -215,11 +217,11 @@ namespace Positions
                     // the add-OCO or remove-OCO check decide. A failing add-OCO check is applied
                     // first, then a failing remove-OCO check; when both pass, the add-OCO result
                     // enables the menu.
-                    Core2.ValidationResult isAllowedResult = ValidateSlTpModify();
+                    ValidationResult isAllowedResult = ValidateSlTpModify();
                     if (isAllowedResult.IsAllowed)
                     {
-                        Core2.AccountCheckResult cmdAddOCOOrder = AccountFilterEvaluator.CheckAddOco(visibleOrders.ToArray());
-                        Core2.AccountCheckResult cmdRemoveOCOOrder = AccountFilterEvaluator.CheckRemoveOco(visibleOrders.ToArray());
+                        AccountCheckResult cmdAddOCOOrder = AccountFilterEvaluator.CheckAddOco(visibleOrders.ToArray());
+                        AccountCheckResult cmdRemoveOCOOrder = AccountFilterEvaluator.CheckRemoveOco(visibleOrders.ToArray());
                         if (!cmdAddOCOOrder.IsAllowed)
                         {
                             Core2.MenuHelper.ApplyCheck(dropDownMenu, cmdAddOCOOrder);
@@ -260,10 +262,10 @@ namespace Positions
                     // brackets, 0 shows no suffix and disables the item, and a larger number, such
                     // as 4, appends the selected-orders label with "[4]".
                     int groupCount = CountSingleOrders(visibleOrders, out groupStr);
-                    executeAsMarketResult = AccountFilterEvaluator.CheckExecuteAsMarket(visibleOrders.ToArray());
+                    executeAsMarketResult = AccountFilterEvaluator.CheckOrdersExecuteAtMarket(visibleOrders.ToArray());
                     if (groupCount <= 0)
                     {
-                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemSelected, Core2.ValidationResult.NotAllowed("Unable to modify order opened through MAM panel"), null);
+                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemSelected, ValidationResult.NotAllowed("Unable to modify order opened through MAM panel"), null);
                     }
                     else
                     {
@@ -275,11 +277,11 @@ namespace Positions
                     ExecuteMenuItemMamTagToolStripMenuItem.Visible = orderGroups.Count > 0 && !Resources.Localizer.IsHidden("panel.orders.menu.ExecuteAsMarket");
                     if (orderGroups.Count <= 0)
                     {
-                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, Core2.ValidationResult.NotAllowed("listGroups.Count <= 0"), null);
+                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, ValidationResult.NotAllowed("listGroups.Count <= 0"), null);
                     }
                     else
                     {
-                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, Core2.ValidationResult.Allowed(), null);
+                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, ValidationResult.Allowed(), null);
                     }
 
                     // Submenu entries are rebuilt on every opening; clearing first keeps entries
@@ -305,13 +307,13 @@ namespace Positions
                         for (int i = 0; i < orderGroups.Count; i++)
                         {
                             menuItem = new ToolStripMenuItem("[" + orderGroups[i] + "]");
-                            menuItem.Click += ExecuteAllByGroupTag;
+                            menuItem.Click += ExecuteSelectedOrders;
                             menuItem.Tag = orderGroups[i].ToString();
                             ExecuteMenuItemMamTagToolStripMenuItem.DropDownItems.Add(menuItem);                            
                             groups += orderGroups[i] + ",";
                         }
                         menuItem = new ToolStripMenuItem("All");
-                        menuItem.Click += ExecuteAllByGroupTag;
+                        menuItem.Click += ExecuteSelectedOrders;
                         menuItem.Tag = groups;
                         ExecuteMenuItemMamTagToolStripMenuItem.DropDownItems.Add(menuItem);
                     }
@@ -321,14 +323,14 @@ namespace Positions
                     // The filter is built from the clicked order's account, instrument, side and
                     // route, so group cancel permission follows the first selected row, not each
                     // selected order.
-                    Core2.ValidationResult group0res = AccountFilterEvaluator.CheckFilter(
-                        new Core2.AccountFilter(new List<Account>() { (orderClicked as Instruments2.TradeOrder).GetAccount() }, (orderClicked as Instruments2.TradeOrder).GetInstrument(), 
-                            orderClicked.GetSide(), (orderClicked as Instruments2.TradeOrder).Route));
+                    ValidationResult group0res = AccountFilterEvaluator.CheckFilter(
+                        new Core2.AccountFilter(new List<Account>() { (orderClicked as TradeOrder).GetAccount() }, (orderClicked as TradeOrder).GetInstrument(), 
+                            orderClicked.GetSide(), (orderClicked as TradeOrder).Route));
                     if (orderClicked != null && FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_MAM", null) && group0res.IsAllowed)
                     {
                         // Group cancel items are shown when positions are tracked by instrument,
                         // or when closing positions is not disabled by the feature flag.
-                        bool onlyChanged = (orderClicked as Instruments2.TradeOrder).AccountSettings.TradingPositionType == TradingPositionType.ByInstrument ||
+                        bool onlyChanged = (orderClicked as TradeOrder).AccountSettings.TradingPositionType == TradingPositionType.ByInstrument ||
                             !FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null);
 
                         CancelMenuItemTagToolStripMenuItem.DropDownItems.Clear();
@@ -358,14 +360,14 @@ namespace Positions
                             for (int i = 0; i < orderGroups.Count; i++)
                             {
                                 menuItem = new ToolStripMenuItem("[" + orderGroups[i] + "]");
-                                menuItem.Click += CancelAllByGroupTag;
+                                menuItem.Click += CloseGroup;
                                 menuItem.Tag = orderGroups[i].ToString();
                                 CancelMenuItemTagToolStripMenuItem.DropDownItems.Add(menuItem);
                                 menuItem.Visible = onlyChanged;
                                 groups += orderGroups[i] + ",";
                             }
                             menuItem = new ToolStripMenuItem("All");
-                            menuItem.Click += CancelAllByGroupTag;
+                            menuItem.Click += CloseGroup;
                             menuItem.Tag = groups;
                             CancelMenuItemTagToolStripMenuItem.DropDownItems.Add(menuItem);
                             menuItem.Visible = onlyChanged;
@@ -381,15 +383,15 @@ namespace Positions
             {
                 if (Utils.IsPro())
                 {
-                    notAllowedResult = Core2.ValidationResult.NotAllowed(IsAllowedResponceReason.ProOnly.ToString());
+                    notAllowedResult = ValidationResult.NotAllowed(IsAllowedResponceReason.ProOnly.ToString());
                 }
                 else if (Utils.IsMAMPanel())
                 {
-                    notAllowedResult = Core2.ValidationResult.NotAllowed(IsAllowedResponceReason.MAMOpenedOrderCanNotBeChanged.ToString());
+                    notAllowedResult = ValidationResult.NotAllowed(IsAllowedResponceReason.MAMOpenedOrderCanNotBeChanged.ToString());
                 }
                 else
                 {
-                    notAllowedResult = Core2.ValidationResult.NotAllowed("No orders selected");
+                    notAllowedResult = ValidationResult.NotAllowed("No orders selected");
                 }
                 
                 Core2.MenuHelper.ApplyValidation(ModifyMenuItem, notAllowedResult, null);
@@ -427,21 +429,21 @@ namespace Positions
             // same pro-only, then MAM-panel precedence, then an empty order list.
             if (Utils.IsPro())
             {
-                notAllowedResult = Core2.ValidationResult.NotAllowed(IsAllowedResponceReason.ProOnly.ToString());
+                notAllowedResult = ValidationResult.NotAllowed(IsAllowedResponceReason.ProOnly.ToString());
                 Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(subDropDownMenu, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(secondSubDropDownMenu, notAllowedResult, null);
             }
             else if (Utils.IsMAMPanel())
             {
-                notAllowedResult = Core2.ValidationResult.NotAllowed(IsAllowedResponceReason.MAMOpenedOrderCanNotBeChanged.ToString());
+                notAllowedResult = ValidationResult.NotAllowed(IsAllowedResponceReason.MAMOpenedOrderCanNotBeChanged.ToString());
                 Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(subDropDownMenu, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(secondSubDropDownMenu, notAllowedResult, null);
             }
             else if (GetAllOrders().Count <= 0)
             {
-                notAllowedResult = Core2.ValidationResult.NotAllowed("No orders");
+                notAllowedResult = ValidationResult.NotAllowed("No orders");
                 Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(subDropDownMenu, notAllowedResult, null);
             }
@@ -452,7 +454,7 @@ namespace Positions
                 // re-enabled below.
                 if (!AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && visibleOrders.Count == 0)
                 {
-                    notAllowedResult = Core2.ValidationResult.NotAllowed("No orders selected");
+                    notAllowedResult = ValidationResult.NotAllowed("No orders selected");
                     Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);
                     Core2.MenuHelper.ApplyValidation(subDropDownMenu, notAllowedResult, null);
                     Core2.MenuHelper.ApplyValidation(secondSubDropDownMenu, notAllowedResult, null);

@@ -21,6 +21,11 @@ using Routing;
 using Screens;
 using TableRow = QuickTableControls.TableRow;
 
+using TradeOrder = OrderTypes.ProtectiveOrder;
+using CloseCallback = Connections.ResultCallback;
+using CloseRequest = Connections.OrderResult;
+using OrderExecutor = Indicators.OrderExecutor;
+using ActiveTradeManager = Charting.ActiveTradeManager;
 namespace Positions
 {
 	[ScreenName("OrdersPanel")]
@@ -264,7 +269,7 @@ namespace Positions
 				{
 					list.Add(((OrderTableModel)arrayList[i]).CurrentOrder);
 				}
-				ModifyOrders(list, new Connection.CloseCallback(OnModifyCompleted));
+				ModifyOrders(list, new CloseCallback(OnModifyCompleted));
 			}
 			catch
 			{
@@ -277,7 +282,7 @@ namespace Positions
 		/// are gathered in selection order, and the loop returns at the first order whose account
 		/// differs from the first order's account by !=.
 		/// </summary>
-		public static void ModifyOrders(List<Order> orders, Connection.CloseCallback ModifyCallback)
+		public static void ModifyOrders(List<Order> orders, CloseCallback ModifyCallback)
 		{
 			if (orders.Count == 0)
 			{
@@ -328,7 +333,7 @@ namespace Positions
 				{
 					list.Add(((OrderTableModel)arrayList[i]).CurrentOrder);
 				}
-				CancelBoundOrders(list, new Connection.CloseCallback(OnModifyCompleted));
+				CancelBoundOrders(list, new CloseCallback(OnModifyCompleted));
 			}
 			catch
 			{
@@ -339,7 +344,7 @@ namespace Positions
 		/// Sends "-1" as the bound id for each order. Without advanced OCO mode, this only happens
 		/// when exactly two orders are selected.
 		/// </summary>
-		public static void CancelBoundOrders(List<Order> orders, Connection.CloseCallback ModifyCallback)
+		public static void CancelBoundOrders(List<Order> orders, CloseCallback ModifyCallback)
 		{
 			if (orders.Count == 0)
 			{
@@ -374,11 +379,11 @@ namespace Positions
 		/// Router callbacks can arrive off the UI thread, so the call is re-posted through
 		/// BeginInvoke before the warning is shown.
 		/// </summary>
-		public void OnModifyCompleted(Connection.CloseRequest parameter)
+		public void OnModifyCompleted(CloseRequest parameter)
 		{
 			if (InvokeRequired)
 			{
-				BeginInvoke(new Connection.CloseCallback(OnModifyCompleted), new object[]
+				BeginInvoke(new CloseCallback(OnModifyCompleted), new object[]
 				{
 					parameter
 				});
@@ -390,7 +395,7 @@ namespace Positions
 		/// <summary>
 		/// Resends the order with its current fields and a new bound id.
 		/// </summary>
-		private static void ModifyOrder(Order order, string boundTo, Connection.CloseCallback ModifyCallback)
+		private static void ModifyOrder(Order order, string boundTo, CloseCallback ModifyCallback)
 		{
 			TradeOrder tradeOrder = (TradeOrder)order;
 			double num = tradeOrder.GetPrice();
@@ -420,11 +425,10 @@ namespace Positions
 				}
 				num = (double)Utils.convertCurrency(tradeOrder.GetInstrumentCurrencyCode(), tradeOrder.GetAccount(), tradeOrder.GetSide(), (decimal)num, true);
 			}
-			OrderRouter orderRouter = tradeOrder.GetConnection().GetOrderRouter();
 			// A valid-until date is only passed for duration 11003. Every other duration sends
 			// DateTime.MinValue.
-			var request = OrderRouter.CreateModifyRequest(tradeOrder.GetOrderId(), tradeOrder.Instrument, tradeOrder.GetQty(), order.GetOrderType(), order.GetTimeInForce(), num, order.GetStopPrice(), boundTo, tradeOrder.GetAccount(), tradeOrder.GetSide(), ModifyCallback, order.GetTimeInForce() == 11003 ? order.GetExpirationDate() : DateTime.MinValue, order.IsSLOrder || order.IsTPOrder, PlacedFrom.DRAG_MODIFY, -1.0, null, null, null, null, order.GetConditionOrder());
-			orderRouter.SendModify(request);
+			var request = OrderExecutor.CreateModifyOrderMessage(tradeOrder.GetOrderId(), tradeOrder.Instrument, tradeOrder.GetQty(), order.GetOrderType(), order.GetTimeInForce(), num, order.GetStopPrice(), boundTo, tradeOrder.GetAccount(), tradeOrder.GetSide(), ModifyCallback, order.GetTimeInForce() == 11003 ? order.GetExpirationDate() : DateTime.MinValue, order.IsSLOrder || order.IsTPOrder, (ActiveTradeManager.PlacedFrom)(int)PlacedFrom.DRAG_MODIFY, -1.0, null, null, null);
+			tradeOrder.GetDataCache().ConnectionManager.ReplaceOrder(request);
 		}
 
 		public override Orderbook GetLinkingSymbol()
@@ -462,7 +466,7 @@ namespace Positions
             var token = _cancellationTokenSource.Token;
             Action<Order> addOrder = delegate (Order order)
             {
-                TableRow row = orderGrid.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings()));
+                TableRow row = orderGrid.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
                 PopulateRow(row);
             };
 

@@ -66,7 +66,8 @@ namespace Positions
         private ToolStripMenuItem sltpmTooltip = new ToolStripMenuItem();
         private ToolStripMenuItem subDropDownMenu;
         private PanelState syncObject;
-        private ToolStrip toolBar = new ToolStrip();
+        // The panel's context menu is the base's popup menu; the pieces name it toolBar.
+        private ChartActionToolStrip toolBar { get { return popupMenu; } }
         private AdvancedButton toolBarButton1;
         private AdvancedButton toolBarButton10;
         private AdvancedButton toolBarButton11;

@@ -77,7 +77,7 @@ namespace Positions
                 orderGrid.ContextMenuItem = null;
                 orderGrid.RowDoubleClicked -= OnOrderDoubleClick;
                 orderGrid.AfterButtonItem -= HandleColumnEdit;
-                orderGrid.MouseDown -= OnGridMouseDown;
+                orderGrid.MouseDown -= OnMouseMoveOrders;
             }
 
             if (subDropDownMenu != null)
@@ -125,7 +125,7 @@ namespace Positions
             toolBarPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
         }
 
-        private void RefreshOrderItem(Instruments2.Order order)
+        private void RefreshOrderItem(Order order)
         {
             TableRow rw = orderGrid.FindRow(OrderTableModel.GetOrderId(order));
             if (rw != null)
@@ -136,7 +136,7 @@ namespace Positions
             }
         }
 
-        protected void HandlePositionRemovedStopOrder(DataCache sender, Instruments2.IPosition position)
+        protected void HandlePositionRemovedStopOrder(DataCache sender, IPosition position)
         {
             if (orderGrid == null)
                 return;
@@ -146,7 +146,7 @@ namespace Positions
                 BaseDataCache_RemoveOrderEvent(null, position.GetStopOrder());
         }
 
-        protected void HandlePositionRemovedTakeOrder(DataCache sender, Instruments2.IPosition position)
+        protected void HandlePositionRemovedTakeOrder(DataCache sender, IPosition position)
         {
             if (orderGrid == null)
                 return;
@@ -154,7 +154,7 @@ namespace Positions
                 BaseDataCache_RemoveOrderEvent(null, position.GetTakeOrder());
         }
 
-        protected void HandlePositionAddedStopOrder(DataCache sender, Instruments2.IPosition position)
+        protected void HandlePositionAddedStopOrder(DataCache sender, IPosition position)
         {
             if (orderGrid == null)
                 return;
@@ -162,7 +162,7 @@ namespace Positions
                 BaseDataCache_AddOrderEvent(null, position.GetStopOrder());
         }
 
-        protected void HandleOrderUpdated(DataCache sender, Instruments2.Order order)
+        protected void HandleOrderUpdated(DataCache sender, Order order)
         {
             if (orderGrid == null)
                 return;
@@ -172,7 +172,7 @@ namespace Positions
             BaseDataCache_AddOrderEvent(null, order);
         }
 
-        protected void HandlePositionAddedTakeOrder(DataCache sender, Instruments2.IPosition position)
+        protected void HandlePositionAddedTakeOrder(DataCache sender, IPosition position)
         {
             if (orderGrid == null)
                 return;
@@ -180,14 +180,14 @@ namespace Positions
                 BaseDataCache_AddOrderEvent(null, position.GetTakeOrder());
         }
 
-        protected void HandleOrderChanged(DataCache sender, Instruments2.Order order)
+        protected void HandleOrderChanged(DataCache sender, Order order)
         {
             if (orderGrid == null)
                 return;
             RefreshOrderItem(order);
         }
 
-        protected virtual void BaseDataCache_RemoveOrderEvent(DataCache sender, Instruments2.Order order)
+        protected virtual void BaseDataCache_RemoveOrderEvent(DataCache sender, Order order)
         {
             if (orderGrid == null)
                 return;
@@ -198,7 +198,7 @@ namespace Positions
             orderGrid.RemoveRow(orderId);
         }
 
-        protected virtual void BaseDataCache_AddOrderEvent(DataCache sender, Instruments2.Order order)
+        protected virtual void BaseDataCache_AddOrderEvent(DataCache sender, Order order)
         {
             if (orderGrid == null)
                 return;
@@ -214,7 +214,7 @@ namespace Positions
             // PopulateRow call at the end; no row is populated twice.
             if (rw == null)
             {
-                rw = orderGrid.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings()));
+                rw = orderGrid.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
                 PopulateRow(rw);
                 return;
             }
@@ -281,7 +281,7 @@ namespace Positions
                             break;
                         case 6:
                             cp = new CellStyle { Justify = 174, Wrap = false };
-                            if (item.CurrentOrder.OrderType() == 10031 || item.CurrentOrder.OrderType() == 10034 || item.CurrentOrder.OrderType() == 10073)
+                            if (item.CurrentOrder.OrderType == 10031 || item.CurrentOrder.OrderType == 10034 || item.CurrentOrder.OrderType == 10073)
                                 row.Cells[i, true].ReadOnlyCondition = () => true;
                             else
                                 row.Cells[i, true].ReadOnlyCondition = () => !CanEditOrder(item, false);
@@ -291,7 +291,7 @@ namespace Positions
                             // This test runs once per PopulateRow, so an order that becomes an
                             // activated limit later only turns read-only after the next add or
                             // update event repopulates the row.
-                            if (Instruments2.OrderExecutionHelper.IsReadOnlyStopOrder(item.CurrentOrder.OrderType()) || item.CurrentOrder.OrderType() == 10031 || ((Instruments2.IOrderData)item.CurrentOrder).IsActivatedLimit)
+                            if (OrderTypes.OrderExecutionHelper.IsReadOnlyStopOrder(item.CurrentOrder.OrderType) || item.CurrentOrder.OrderType == 10031 || ((Instruments2.IOrderData)item.CurrentOrder).IsActivatedLimit)
                                 row.Cells[i, true].ReadOnlyCondition = () => true;
                             else
                                 row.Cells[i, true].ReadOnlyCondition = () => !CanEditOrder(item, true);
@@ -335,8 +335,8 @@ namespace Positions
                         // Columns 6 for order types 10034 and 10073, and column 7 for read-only
                         // stop types, stay enabled even though their ReadOnlyCondition returns
                         // true, so they render as normal cells rather than greyed ones.
-                        if ((i == 6 && (item.CurrentOrder.OrderType() == 10034 || item.CurrentOrder.OrderType() == 10073)) ||
-                            (i == 7 && Instruments2.OrderExecutionHelper.IsReadOnlyStopOrder(item.CurrentOrder.OrderType())))
+                        if ((i == 6 && (item.CurrentOrder.OrderType == 10034 || item.CurrentOrder.OrderType == 10073)) ||
+                            (i == 7 && OrderTypes.OrderExecutionHelper.IsReadOnlyStopOrder(item.CurrentOrder.OrderType)))
                             row.Cells[i, true].IsEnabled = true;
                         else
                             row.Cells[i, true].IsEnabled = !IsOrderEnabled(item) || cp == null;
@@ -407,7 +407,7 @@ namespace Positions
             menuItem10 = new ToolStripMenuItem();
             menuItem11 = new ToolStripMenuItem();
             toolBarPanel = new Panel();
-            contextMenu = new Charting.ChartActionToolStrip();
+            contextMenu = new ChartActionToolStrip();
             orderSource = new ButtonPanel();
             placedFrom = PlacedFrom.OrdersPanel;
             isTradingPanel = true;
@@ -415,7 +415,7 @@ namespace Positions
             orderGrid = new QuickTable();
             // The grid is bound using a model with no order, which only sets up the columns; rows
             // are created later per order.
-            orderGrid.BindTable(CreateOrderItem(panel.AccountData, null, FeatureToggles.CurrentSessionSettings()), this);
+            orderGrid.BindTable(CreateOrderItem(panel.AccountData, null, FeatureToggles.CurrentSessionSettings), this);
             orderGrid.tableColumns[4].Renderer = new ColumnRenderer();
             isGridReady = true;
             isLayoutReady = true;
@@ -430,7 +430,7 @@ namespace Positions
             ShowToolBar = false;
         }
 
-        public virtual OrderTableModel CreateOrderItem(Core2.ApplicationHost multiCache, Instruments2.Order order, SessionSettings sessionSettings)
+        public virtual OrderTableModel CreateOrderItem(Core2.ApplicationHost multiCache, Order order, SessionSettings sessionSettings)
         {
             return new OrderTableModel(multiCache, order, sessionSettings);
         }

@@ -23,6 +23,8 @@ using LorbeVik.MessageBox;
 using TableRow = QuickTableControls.TableRow;
 
 using AccountFilter = Trading.Orders2.OrderFilter;
+using CloseCallback = Connections.ResultCallback;
+using CloseRequest = Connections.OrderResult;
 namespace Positions
 {
     [ScreenName("OrdersPanel")]
@@ -263,7 +265,7 @@ namespace Positions
             }
         }
 
-        private static void ShowToolTipMessage(Connection.CloseRequest parameter)
+        private static void ShowToolTipMessage(CloseRequest parameter)
         {
             System.Windows.Forms.Control c = Core2.AppContext.AppSession() != null ? ComboBoxHelper.UiThreadControl : null;
             if (c != null)
@@ -272,7 +274,7 @@ namespace Positions
                 {
                     // Calls from worker threads re-enter this method on the UI thread. With no
                     // session or UI control the message is dropped.
-                    c.BeginInvoke(new Connection.CloseCallback(ShowToolTipMessage), new Object[] { parameter });
+                    c.BeginInvoke(new CloseCallback(ShowToolTipMessage), new Object[] { parameter });
                 }
                 else
                 {
@@ -305,7 +307,7 @@ namespace Positions
             }
             // The whole selection is validated as one set, so a single failing order stops all of
             // them.
-            if (!AccountFilterEvaluator.ModifyOrders(Sls.ToArray()).IsValid)
+            if (!AccountFilterEvaluator.CheckOrdersModify(Sls.ToArray()).IsAllowed)
             {
                 return;
             }
@@ -350,7 +352,7 @@ namespace Positions
                 }
                 if (execs.Count > 0)
                 {
-                    if (!AccountFilterEvaluator.ModifyOrders(execs.ToArray()).IsValid)
+                    if (!AccountFilterEvaluator.CheckOrdersModify(execs.ToArray()).IsAllowed)
                     {
                         return;
                     }
@@ -540,7 +542,7 @@ namespace Positions
                     }
                     if (Utils.NotifySuccessfulCancellation && istrue)
                     {
-                        ShowToolTipMessage(new Connection.CloseRequest(Localizer.GetString("Orders was canceled successfully"), null, true));
+                        ShowToolTipMessage(new CloseRequest(Localizer.GetString("Orders was canceled successfully"), null, true));
                     }
                 }
             }
@@ -578,6 +580,11 @@ namespace Positions
         private void OnShowToolBarClick(object sender, EventArgs e)
         {
             ShowToolBar = !ShowToolBar;
+        }
+
+        private void miOrdersViewTotals_Click(object sender, EventArgs e)
+        {
+            orderGrid.ShowTotals = !orderGrid.ShowTotals;
         }
 
         private void OnShowAccountClick(object sender, EventArgs e)
@@ -620,6 +627,30 @@ namespace Positions
             base.UpdateSettings(showLots);
         }
 
+        /// <summary>
+        /// The orders the table lists after its filters (the rows shown), in row order; the
+        /// cancel buttons act on them.
+        /// </summary>
+        private List<Order> GetFilterList()
+        {
+            List<Order> orders = new List<Order>();
+            foreach (TableRow row in orderGrid.Rows)
+            {
+                OrderTableModel model = row.Item as OrderTableModel;
+                if (row.IsVisible && model != null && model.CurrentOrder != null)
+                {
+                    orders.Add(model.CurrentOrder);
+                }
+            }
+            return orders;
+        }
+
+        /// <summary>The active orders of the cache, whether the table shows them or not.</summary>
+        private List<Order> GetAllOrders()
+        {
+            return GetOrdersList(true);
+        }
+
         private List<Order> GetExpandedOrders()
         {
             List<Order> expandedOrders = new List<Order>();
@@ -643,7 +674,7 @@ namespace Positions
 
         private void OnRefreshConnectedOrders(Order order)
         {
-            TableRow row = orderGrid.AddRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings()));
+            TableRow row = orderGrid.AddRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
             PopulateRow(row);
         }
 

@@ -18,6 +18,9 @@ using AppContext = Core2.AppContext;
 using TableRow = QuickTableControls.TableRow;
 
 using AccountFilter = Trading.Orders2.OrderFilter;
+using CloseCallback = Connections.ResultCallback;
+using CloseRequest = Connections.OrderResult;
+using ActiveTradeManager = Charting.ActiveTradeManager;
 namespace Positions
 {
     [Controls2.ScreenName("PositionsPanel")]
@@ -192,8 +195,8 @@ namespace Positions
 
                 // The close request runs on a worker thread, so the handler returns before the
                 // server answers; results come back through ShowOrderResult.
-                Task.Run(() => app.AccountData.DCache.GetTradingService().ClosePositions(positionIds, ShowOrderResult,
-                    placedFrom:placedFrom));
+                Task.Run(() => app.AccountData.DCache.ConnectionManager.CancelOrdersForStrategy(positionIds, ShowOrderResult, null,
+                    (ActiveTradeManager.PlacedFrom)(int)placedFrom, null, null));
 
                 if (needCancelOrders)
                 {
@@ -242,8 +245,8 @@ namespace Positions
                                 orderIds.Add(order.GetId());
                         }
 
-                        Task.Run(() => app.AccountData.DCache.GetTradingService().CancelOrders(orderIds, ShowOrderResult,
-                        placedFrom: placedFrom));
+                        Task.Run(() => app.AccountData.DCache.ConnectionManager.CancelOrderList(orderIds, ShowOrderResult, null,
+                        (ActiveTradeManager.PlacedFrom)(int)placedFrom));
                     }
                 }
             }
@@ -263,7 +266,7 @@ namespace Positions
             // When confirmations are turned off, No is returned without showing a dialog.
             if (!Utils.ShowConfirmation) return DialogResult.No;
             return AdvancedMessageBox.ShowMessage(message, caption, MessageBoxButtons.YesNo,
-                ref Utils.ShowConfirmation, AdvancedMessageBoxIcon.WARNING, null, true);
+                ref Utils.ShowConfirmation, AdvancedMessageBoxIcon.Warning, null, true);
         }
 
         public static double? GetPositionProfit(IPosition position)
@@ -275,9 +278,9 @@ namespace Positions
             return position.GetProfit(useLegalEntityName);
         }
 
-        public static void ShowOrderResult(Connection.CloseRequest parameter)
+        public static void ShowOrderResult(CloseRequest parameter)
         {
-            Utils.ShowResponse(parameter.Response);
+            Utils.ShowResponse(parameter.Message);
         }
 
         public static void ClosePositionsByIds(List<string> ids, PlacedFrom placedFrom = PlacedFrom.DEFAULT, AppContext app = null)

@@ -28,6 +28,8 @@ namespace Positions
     using PositionRow = Accounts.PositionRow;
     using AdvancedMessageBox = OrderEntry2.AdvancedMessageBox;
     using BasePosition = OrderTypes.Position2;
+    using OrderDetailsMessage = App.Messages.OrderDetailsMessage;
+    using ActiveTradeManager = Charting.ActiveTradeManager;
 
     [Controls2.ScreenName("PositionsPanel")]
     public partial class PositionsPanel : ApplicationPanelBase
@@ -83,7 +85,7 @@ namespace Positions
                 // transactional position through the visibility check.
                 if (((BasePosition)position).GetPosAmount() != 0)
                 {
-                    TableRow row = PositionStore.AddRow(CreatePositionItem(position, FeatureToggles.CurrentSessionSettings()));
+                    TableRow row = PositionStore.AddRow(CreatePositionItem(position, FeatureToggles.CurrentSessionSettings));
                     ApplyPositionTags(row, position);
                     BuildPositionRow(row);
                 }
@@ -458,8 +460,8 @@ namespace Positions
 
                 bool showDialogForAccepted = true;
 
-                ClosePositionMessage parentExecInstruction = null;
-                List<ClosePositionMessage> toSubmitList = new List<ClosePositionMessage>();
+                OrderDetailsMessage parentExecInstruction = null;
+                List<OrderDetailsMessage> toSubmitList = new List<OrderDetailsMessage>();
 
                 for (int i = 0; i < positions.Count; i++)
                 {
@@ -471,7 +473,7 @@ namespace Positions
                     if (amount != 0)
                     {
                         var execInst = BuildClosePositionMessage(position, amount);
-                        ((IClosePositionFields)execInst).SetClosedFromPlace(placedFrom);
+                        execInst.Origin = (ActiveTradeManager.PlacedFrom)(int)placedFrom;
                         
                         // The first non-zero close becomes the parent message. Its child list
                         // holds every close, including the parent itself.
@@ -486,14 +488,14 @@ namespace Positions
 
                 if (parentExecInstruction != null)
                 {
-                    parentExecInstruction.ChildMessages = toSubmitList;
-                    parentExecInstruction.SetMessageType(CloseMessageType.CloseAllPositions);
-                    ((IClosePositionFields)parentExecInstruction).Callback = OrderEligibility.OnClosePositionsResult;
+                    // The sub-orders make the request a close of several positions at once.
+                    parentExecInstruction.SubOrders = toSubmitList;
+                    parentExecInstruction.Venue = OrderActions.DispatchClosedPositionNotice;
                 }
 
                 // The first position's host connection sends the whole batch. If every amount was
                 // zero, the parent is null and a null message is sent.
-                var success = ((BasePosition)positions[0]).GetHost().GetConnection().SendMessage(parentExecInstruction).Status;
+                var success = ((BasePosition)positions[0]).DataCache.ConnectionManager.ClosePositionOnVendor(parentExecInstruction).Message;
                 // Success is judged only by the substring "accepted" in the status text; a null
                 // status counts as not accepted.
                 if (success == null || success.IndexOf("accepted") == -1)

@@ -286,7 +286,7 @@ namespace Positions
 			string message;
 			if (!TryValidateSingleSelection(out message, true))
 			{
-				AdvancedMessageBox.ShowWithFocus(message, Localizer.GetString("panel.positions.menu.Breakeven"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.WARNING);
+				AdvancedMessageBox.ShowWithFocus(message, Localizer.GetString("panel.positions.menu.Breakeven"), MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning);
 				return;
 			}
 			this.ModifyPositions(true, false, false, false, true, 0.0, PlacedFrom.Position_panel_cm, null);
@@ -294,7 +294,7 @@ namespace Positions
 
 		public static bool CanClosePosition(IPosition p)
 		{
-			return !AppContext.AppSession().FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsScreenDisabled("screen.closePosition.title") && !Utils.IsReadOnlyMode() && AccountFilterEvaluator.CheckPositionClose(p, false, true).IsAllowed;
+			return !AppContext.AppSession().FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsScreenDisabled("screen.closePosition.title") && !Utils.IsReadOnlyMode && AccountFilterEvaluator.CheckPositionClose(p, false, true).IsAllowed;
 		}
 
 		private void ModifyPositions(bool isSLselected, bool isTPselected, bool isProductTypeQtySelected, bool isByGroup, bool isQuickSLTP, double offset, PlacedFrom inModifyFromScreen, string focusControl = null)

@@ -16,6 +16,7 @@ using Position = OrderTypes.Position2;
 using TableRow = QuickTableControls.TableRow;
 
 using AccountFilter = Trading.Orders2.OrderFilter;
+using EventKind = OrderTypes.QuoteField2;
 namespace Positions
 {
     //=================================================================
@@ -348,7 +349,7 @@ namespace Positions
         private void AddPositionRow(IPosition position)
         {
             TableRow graphicRow =
-             visibleGrid.AddValue(CreatePositionItem(position, FeatureToggles.CurrentSessionSettings()));
+             visibleGrid.AddValue(CreatePositionItem(position, FeatureToggles.CurrentSessionSettings));
 
             ApplyPositionTags(graphicRow, position);
             BuildPositionRow(graphicRow);

@@ -15,6 +15,12 @@ namespace Positions
 	/// </summary>
 	public partial class PositionsPanel
 	{
+		// The panel's table is the base's PositionStore; the pieces also name it Table and visibleGrid.
+		private QuickTable visibleGrid { get { return PositionStore; } }
+		// The user's session (the application context) the panel reads its settings and rights from.
+		private global::Trading.Core.AppContext Session { get { return Core2.AppContext.AppSession(); } }
+		// The close-all dialogs kept per owner (one dialog an owner).
+		private static Hashtable mutualClosingForms = new Hashtable();
 		private Dictionary<string, IPosition> _addedEventWaitingGroups = new Dictionary<string, IPosition>();
 		private CancellationTokenSource _populateCancellationTokenSource;
 		private bool _populatedByGroupEvents;
@@ -237,7 +243,8 @@ namespace Positions
 		private AdvancedButton sltpButton = new AdvancedButton();
 		private ToolStripMenuItem sltpMenuItem = new ToolStripMenuItem();
 		private TableLayoutPanel tableLayoutPanel = new TableLayoutPanel();
-		private ToolStrip toolBar = new ToolStrip();
+		// The panel's context menu is the base's popup menu; the pieces name it toolBar.
+		private ChartActionToolStrip toolBar { get { return popupMenu; } }
 		private ToolStrip toolbarButtonsMenu = new ToolStrip();
 		private ToolStripDropDownButton toolsDropDown;
 		private AdvancedLabel totalLabel;

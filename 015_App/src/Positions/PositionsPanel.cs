@@ -89,8 +89,8 @@ namespace Positions
 			this.ViewMode = PanelViewMode.Grid;
 			this.jbInit();
 			this.UpdatePanelName();
-			this.AllowGrouping = true;
-			this.AllowSorting = true;
+			this.PositionStore.AllowGrouping = true;
+			this.PositionStore.AllowSorting = true;
 			// ToolbarAllowed must be set before ShowToolBar, because the setter reads it to decide
 			// whether the toolbar and search panel may be shown.
 			this.ToolbarAllowed = !Localizer.IsHidden("panel.positions.menu.ShowToolbar");
@@ -349,7 +349,7 @@ namespace Positions
 					// Before the first load is done, a removal cancels a still-buffered add for
 					// the same item id. Only if no add was buffered is it recorded as a pending
 					// removal, so an add and remove pair leaves nothing behind.
-					bool flag2 = !this.IsLoaded;
+					bool flag2 = !this.IsPopulated;
 					if (flag2)
 					{
 						IPosition removedPosition;
@@ -402,7 +402,7 @@ namespace Positions
 					{
 						try
 						{
-							bool flag4 = !this.IsLoaded;
+							bool flag4 = !this.IsPopulated;
 							if (flag4)
 							{
 								// Buffered by item id; TryAdd keeps the first position for an id

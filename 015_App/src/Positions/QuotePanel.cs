@@ -6,7 +6,7 @@ namespace Positions
 {
     internal partial class QuotePanel : Control, ILocalizable, Resources.IThemeable
     {
-        public Instruments2.Instrument Instrument
+        public Instrument Instrument
         {
             get => (((Charting.IInstrumentView)presenter).Instrument);
             set

@@ -40,7 +40,7 @@ namespace Positions
         {
             TopLevel = false;
             PositionStore = new QuickTable();
-            PositionStore.BindTable(new StatementItem(FeatureToggles.CurrentSessionSettings()),this);
+            PositionStore.BindTable(new StatementItem(FeatureToggles.CurrentSessionSettings),this);
             PositionStore.BulkInsertMode= true;
             PositionStore.ColoringRowsEnabled = false;
             PositionStore.AutoSizeColumns = true;
@@ -347,7 +347,7 @@ namespace Positions
         {
             // Each report gets its own row item. GetOrCreateRow must run before ApplyValueToCell
             // so the item has a row to write to.
-            StatementItem panel = new StatementItem(statement, Core.CurrentSessionSettings());
+            StatementItem panel = new StatementItem(statement, Core.CurrentSessionSettings);
             PositionStore.GetOrCreateRow(panel);
             panel.ApplyValueToCell();
         }

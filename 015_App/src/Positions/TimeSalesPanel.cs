@@ -306,7 +306,7 @@ namespace Positions
             TimeSalesHeaderPanel.Controls.Add(SymbolsLookupPanel);
 
             // Перетаскивание инструментов в таблицу
-            PositionStore.qkm = true;
+            PositionStore.AllowDrop = true;
             PositionStore.DragEnter += TradesPanel_DragEnter;
             PositionStore.DragDrop += TradesPanel_DragDrop;
 
@@ -478,8 +478,8 @@ namespace Positions
             }
 
             var session = Core2.AppContext.AppSession();
-            DateTime from = session.CurrentSessionSettings().__nbadb628f5ede346e70c3451c(dt1, session.AccountData.DCache);
-            DateTime to = session.CurrentSessionSettings().__nbadb628f5ede346e70c3451c(dt2, session.AccountData.DCache);
+            DateTime from = session.CurrentSessionSettings.__nbadb628f5ede346e70c3451c(dt1, session.AccountData.DCache);
+            DateTime to = session.CurrentSessionSettings.__nbadb628f5ede346e70c3451c(dt2, session.AccountData.DCache);
 
             GetTicksDataInternal(from, to, brokerFilter, onlyMainSession);
             // Live messages in history mode are shown only when they fall inside the original
@@ -561,8 +561,8 @@ namespace Positions
                 com.TalnoNor.Trading.cache.Account account = session.AccountData?.__n5de8853def396fb0010a140a()?.PrimaryAccount;
                 // The bounds are converted back through session settings into tick counts. Later
                 // these ticks are compared directly with each tick's time field.
-                long dt12 = session.CurrentSessionSettings().__n7cad954dcbc1751a5356b189(dt1_, session.AccountData.DCache, false).Ticks;
-                long dt22 = session.CurrentSessionSettings().__n7cad954dcbc1751a5356b189(dt2_, session.AccountData.DCache, false).Ticks;
+                long dt12 = session.CurrentSessionSettings.__n7cad954dcbc1751a5356b189(dt1_, session.AccountData.DCache, false).Ticks;
+                long dt22 = session.CurrentSessionSettings.__n7cad954dcbc1751a5356b189(dt2_, session.AccountData.DCache, false).Ticks;
 
                 var data = new __na3352957f0d2c28d331a7c23();
                 data.__nd360cee2f8b0007b8f2174e1 = account != null ? account.AccountId : "";
@@ -1065,7 +1065,7 @@ namespace Positions
                 {
                     // The session setting is the default. LotsMode.Lots and LotsMode.RealSize
                     // override it in either direction, and only General follows the session.
-                    bool useLots = Core2.AppContext.AppSession().CurrentSessionSettings().__n2e956e9cfed586ad4f1a10a1();
+                    bool useLots = Core2.AppContext.AppSession().CurrentSessionSettings.__n2e956e9cfed586ad4f1a10a1();
                     if (this.LotsMode == LotsMode.Lots) useLots = true;
                     else if (this.LotsMode == LotsMode.RealSize) useLots = false;
                     // Lots are applied only in RealVolumeWSingleTick mode. In other modes history
@@ -1113,7 +1113,7 @@ namespace Positions
                             if (mess.Exchange != null)
                             {
                                 tsQuote = new TimeSalesItem(itemCounter.ToString(), instrument, mess.cTime, bid, mess.Price, Qty,
-                                    mess.Exchange, ask, 0, 0, "", FeatureToggles.CurrentSessionSettings(), correctAgressorFlag,
+                                    mess.Exchange, ask, 0, 0, "", FeatureToggles.CurrentSessionSettings, correctAgressorFlag,
                                     itemColors.__nd33fa3850ca81cb4bd5079b6(), itemColors.__n66c702d7d4b7c4184dae33e2());
                             }
                             else if (!_showOnlyDifferentCounterparties || mess.BuyerSource != mess.SellerSource)
@@ -1121,7 +1121,7 @@ namespace Positions
                                 tsQuote = new TimeSalesItem(itemCounter.ToString(), instrument, mess.cTime,
                                     bid, mess.Price, Qty, isQuoteLevel2 && mess.LType == Quote3Message.AgressorFlagType.Sell ? "-" : mess.BuyerSource, 
                                     isQuoteLevel2 && mess.LType == Quote3Message.AgressorFlagType.Buy ? "-" : mess.SellerSource, ask, 0, 0, "", 
-                                    FeatureToggles.CurrentSessionSettings(), correctAgressorFlag,
+                                    FeatureToggles.CurrentSessionSettings, correctAgressorFlag,
                                     itemColors.__nd33fa3850ca81cb4bd5079b6(), itemColors.__n66c702d7d4b7c4184dae33e2());
                             }
 
@@ -1817,7 +1817,7 @@ namespace Positions
                 double askQty = Utils.__n36e2799ffcc205e2cf9af2ae(mess.AskSize, 0.0);
                 double bidQty = Utils.__n36e2799ffcc205e2cf9af2ae(mess.BidSize, 0.0);
 
-                bool account = Core2.AppContext.AppSession().CurrentSessionSettings().__n2e956e9cfed586ad4f1a10a1();
+                bool account = Core2.AppContext.AppSession().CurrentSessionSettings.__n2e956e9cfed586ad4f1a10a1();
                 if (LotsMode == LotsMode.Lots)
                 {
                     account = true; // перевести в лоты
@@ -1887,7 +1887,7 @@ namespace Positions
 
                     // Quote rows use flag -2 and are marked aoyd, so RemoveQuoteRows can later
                     // find and remove only these rows.
-                    item = new TimeSalesItem(itemCounter.ToString(), subscribedInstrument, mess.cTime, "action", 0, 0, "", "", newAsk, newBid, venue, buyExch, sellExch, FeatureToggles.CurrentSessionSettings(), -2);
+                    item = new TimeSalesItem(itemCounter.ToString(), subscribedInstrument, mess.cTime, "action", 0, 0, "", "", newAsk, newBid, venue, buyExch, sellExch, FeatureToggles.CurrentSessionSettings, -2);
                     Interlocked.Increment(ref itemCounter);
                     item.aoyd = true;
                     item.aoxr = RoundedLotsRoundToDigits;
@@ -1982,7 +1982,7 @@ namespace Positions
 
                 property = new PropertyItem("LotsMode", (int)LotsMode, 185, "property.appearance");
                 property.__nc75f4c28d7117cb51695ecb2 = -1;
-                property.__n7f6eac47f3bdfcfe6f3a0c8a = new object[] { new Utils.ComboItem(Localizer.GetString("MDLotsMode.General", new string[] { Core.CurrentSessionSettings().__n2e956e9cfed586ad4f1a10a1() ? Localizer.GetString("MDLotsMode.General.lots") : Localizer.GetString("MDLotsMode.General.real size") }, null), 0),
+                property.__n7f6eac47f3bdfcfe6f3a0c8a = new object[] { new Utils.ComboItem(Localizer.GetString("MDLotsMode.General", new string[] { Core.CurrentSessionSettings.__n2e956e9cfed586ad4f1a10a1() ? Localizer.GetString("MDLotsMode.General.lots") : Localizer.GetString("MDLotsMode.General.real size") }, null), 0),
                     new Utils.ComboItem(Localizer.GetString("MDLotsMode.Lots"), 2),
                     new Utils.ComboItem(Localizer.GetString("MDLotsMode.RealSize"), 1) };
                 properties.Add(property);

@@ -26,6 +26,13 @@ namespace Positions
 	/// </summary>
 	partial class WatchlistPanel
 	{
+		// The panel's context menu is the base's popup menu; the pieces name it toolBar.
+		private ChartActionToolStrip toolBar { get { return popupMenu; } }
+		private event Action externalLinkChanged;
+		private List<InstrumentItem> _savedSymbolsBeforeSettingUp;
+		private string requestingInstr;
+		private ToolStripMenuItem removeInstrumentMenuButton;
+		private ToolStripMenuItem viewInstrumentReportMI;
 		private ITChartAdvancedExternalLink externalLink;
 		private int lastwlclick;
 		private ProgressOverlay progressLitener;

@@ -666,7 +666,7 @@ namespace Positions
                 return;
             }
 
-            if (!Core2.AppContext.AppSession().FeatureFlags.IsConnected())
+            if (!Core2.AppContext.AppSession().FeatureFlags.IsConnected)
                 return;
 
             try
@@ -1157,7 +1157,7 @@ namespace Positions
             SearchInstrumentType searchInstrumentType)
         {
             // Nothing happens while disconnected. No rows are touched and nothing is saved.
-            if (!FeatureToggles.FeatureFlags.IsConnected())
+            if (!FeatureToggles.FeatureFlags.IsConnected)
             {
                 return;
             }

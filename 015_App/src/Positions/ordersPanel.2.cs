@@ -16,6 +16,10 @@ using Resources;
 
 
 using AccountFilter = Trading.Orders2.OrderFilter;
+using TradeOrder = OrderTypes.ProtectiveOrder;
+using CloseCallback = Connections.ResultCallback;
+using CloseRequest = Connections.OrderResult;
+using ActiveTradeManager = Charting.ActiveTradeManager;
 namespace Positions
 {
 	[Controls2.ScreenName("OrdersPanel")]
@@ -34,7 +38,7 @@ namespace Positions
 			this.orderGrid.RowDoubleClicked += this.OnOrderDoubleClick;
 			
             orderGrid.AfterButtonItem += HandleColumnEdit;
-            this.orderGrid.MouseDown           += this.orderGrid_MouseDown;
+            this.orderGrid.MouseDown           += this.OnMouseMoveOrders;
 
             this.orderGrid.SelectionChanged           += this.OnPanelLoaded;
            
@@ -95,14 +99,14 @@ namespace Positions
                 this.toolBar.Items.Add(new ToolStripSeparator());
 
             ToolStripMenuItem miModifyOrder = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.ModifyOrder"));
-            miModifyOrder.Click += new System.EventHandler(this.Edit_Click);
+            miModifyOrder.Click += new System.EventHandler(this.OnModifyClick);
             miModifyOrder.Tag = @"panel.orders.menu.ModifyOrder";
             this.toolBar.Items.Add(miModifyOrder);
             // MergeIndex values 29, 30 and 31 set where these items go when menus are merged. The
             // execute item and its selected child share 31.
             miModifyOrder.MergeIndex = 29;
             ToolStripMenuItem miModifyGroup = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.ModifyGroup"));
-            miModifyGroup.Click += new System.EventHandler(this.Edit_Click);
+            miModifyGroup.Click += new System.EventHandler(this.OnModifyClick);
             miModifyGroup.Tag = @"panel.orders.menu.ModifyGroup";
             this.toolBar.Items.Add(miModifyGroup);
             this.miModifyGroup = miModifyGroup;
@@ -126,14 +130,14 @@ namespace Positions
 
             ToolStripMenuItem miExecuteAsMarketSelected = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.ExecuteAsMarket"));
             miExecuteAsMarketSelected.Tag = @"panel.orders.menu.ExecuteAsMarket_selected";
-            miExecuteAsMarketSelected.Click += new System.EventHandler(this.menu_Click_ExecuteAsMarket);
+            miExecuteAsMarketSelected.Click += new System.EventHandler(this.ExecuteAllOrders);
             this.miExecuteAsMarket.DropDownItems.Add(miExecuteAsMarketSelected);
             miExecuteAsMarketSelected.MergeIndex = 31;
             this.miExecuteAsMarket.DropDownItems.Add(new ToolStripSeparator());
 
             ToolStripMenuItem miExecuteAsMarketByInstr = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.ExecuteAsMarketAllByGroup"));
             this.miExecuteAsMarketGroup = miExecuteAsMarketByInstr;
-            miExecuteAsMarketByInstr.Click += new System.EventHandler(this.menu_Click_ExecuteAsMarketByGroup);
+            miExecuteAsMarketByInstr.Click += new System.EventHandler(this.ExecuteSelectedOrders);
             this.miExecuteAsMarket.DropDownItems.Add(miExecuteAsMarketByInstr);
 
             this.subDropDownMenu = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.Remove"));
@@ -160,7 +164,7 @@ namespace Positions
 
             ToolStripMenuItem miCancelAllByInstrGroup = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.CancelAllByGroup"));
             miCancelAllByInstrGroup.Tag = @"panel.orders.menu.CancelAllByGroup";
-            miCancelAllByInstrGroup.Click += new System.EventHandler(this.menu_Click_CancelAllByInstrGroup);
+            miCancelAllByInstrGroup.Click += new System.EventHandler(this.CloseGroup);
             this.miCancelAllInstGroup = miCancelAllByInstrGroup;
             this.subDropDownMenu.DropDownItems.Add(miCancelAllByInstrGroup);
 
@@ -182,7 +186,7 @@ namespace Positions
 
             this.miViewToolbar      = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.ShowToolbar"));
             this.miViewToolbar.Tag  = @"panel.orders.menu.ShowToolbar";
-            this.miViewToolbar.Click += new System.EventHandler(this.miOrdersViewToolbar_Click);
+            this.miViewToolbar.Click += new System.EventHandler(this.OnShowToolBarClick);
             this.miView.DropDownItems.Add(this.miViewToolbar);
 
             // This separator is added only if at least one of the four panel items after it will
@@ -350,12 +354,12 @@ namespace Positions
             // Only selected rows with an order are used. An empty selection still builds the menu,
             // with an empty list.
             ArrayList visibleOrders = this.orderGrid.SelectedRows;
-            List<Instruments2.TradeOrder> visibleInTableOrders = new List<Instruments2.TradeOrder>();
+            List<TradeOrder> visibleInTableOrders = new List<TradeOrder>();
             for (int i = 0; i < visibleOrders.Count; i++)
             {
                 OrderTableModel porder = visibleOrders[i] as OrderTableModel;
                 if (porder != null && porder.CurrentOrder != null)
-                    visibleInTableOrders.Add((Instruments2.TradeOrder)porder.CurrentOrder);
+                    visibleInTableOrders.Add((TradeOrder)porder.CurrentOrder);
             }
 			// A disabled menu has its items cleared, so stale quick SL/TP entries are never shown.
 			if (dropDownMenu.Enabled)
@@ -417,17 +421,17 @@ namespace Positions
                 // a parent.
                 if (!portfItem.CurrentOrder.HasParent() && (index == 5 || index == 21 || index == 22 || index == 41 || index == 49 || index == 42 || index == 43 || index == 50 || index == 44) || index == 6 || index == 7)
                 {                    
-                    List<Instruments2.Order> orders = GetVisibleOrders();
+                    List<Order> orders = GetVisibleOrders();
                     // The modify permission is checked against the whole selection, not just the
                     // edited row. An empty selection does nothing.
-                    if (orders.Count >= 1 && AccountFilterEvaluator.CheckModify(orders.ToArray()).Allowed)
+                    if (orders.Count >= 1 && AccountFilterEvaluator.CheckOrdersModify(orders.ToArray()).IsAllowed)
                     {
                         bool slAllowed = AccountFilterEvaluator.CheckOrderSl(portfItem.CurrentOrder.GetTradeContext()).IsAllowed;
                         bool tpAllowed = AccountFilterEvaluator.CheckOrderTp(portfItem.CurrentOrder.GetTradeContext()).IsAllowed;
                         // A child order takes its stop-loss/take-profit from its parent's holder.
                         // Otherwise the order's own holder is used.
                         var sltpholder = portfItem.CurrentOrder.HasParent() ?
-                            ((Instruments2.TradeOrder)portfItem.CurrentOrder.GetParent()).SlTpHolder : ((Instruments2.TradeOrder)portfItem.CurrentOrder).SlTpHolder;
+                            ((TradeOrder)portfItem.CurrentOrder.GetParent()).SlTpHolder : ((TradeOrder)portfItem.CurrentOrder).SlTpHolder;
                         // This is true only when stop-loss is permitted and either an SL column
                         // (41 or 43) was edited or no stop-loss exists yet. The same rule applies
                         // to take-profit on the next line.
@@ -481,12 +485,12 @@ namespace Positions
                 Utils.LogException(excp);
             }
         }
-        private List<Instruments2.Order> GetVisibleOrders()
+        private List<Order> GetVisibleOrders()
         {
             // Only rows of OrderTableModel are kept. A row whose order is null still adds a null
             // entry.
             ArrayList orders = this.orderGrid.SelectedRows;
-            List<Instruments2.Order> ordersList = new List<Instruments2.Order>();
+            List<Order> ordersList = new List<Order>();
             for (int i = 0; i < orders.Count; i++)
             {
                 if (orders[i] is OrderTableModel)
@@ -498,7 +502,7 @@ namespace Positions
 
         #endregion
 
-        public static void SubmitOrderAction(int mode, Instruments2.Instrument instrument, Account account, List<string> posIDs, List<Instruments2.Order> visibleInTableOrders, Connection.CloseCallback callBack, PlacedFrom PlacedFrom = PlacedFrom.TableContextMenu)
+        public static void SubmitOrderAction(int mode, Instrument instrument, Account account, List<string> posIDs, List<Order> visibleInTableOrders, CloseCallback callBack, PlacedFrom PlacedFrom = PlacedFrom.TableContextMenu)
         {
             try
             {
@@ -518,61 +522,61 @@ namespace Positions
 					allOrders.AddRange(visibleInTableOrders);
 
                     
-                    foreach (Instruments2.Order order in allOrders)
+                    foreach (Order order in allOrders)
                     {
                         switch (mode)
                         {
                             case 0:
                                 // Every branch casts to TradeOrder. An order of any other type
                                 // throws, and the whole request is dropped by the catch below.
-                                IDs.Add(((Instruments2.TradeOrder)order).GetOrderId());
+                                IDs.Add(((TradeOrder)order).GetOrderId());
                                 break;
                             case 1:
                                 // Both an instrument and an account are required. If either is
                                 // null, no order matches in this mode.
-                                Instruments2.Instrument _instr = Instruments2.InstrumentFormatter.Normalize(instrument);
-                                if (instrument != null && ((Instruments2.TradeOrder)order).GetInstrument() == _instr &&
-                                    account != null && ((Instruments2.TradeOrder)order).GetAccount() == account)
+                                Instrument _instr = Instruments2.InstrumentFormatter.Normalize(instrument);
+                                if (instrument != null && ((TradeOrder)order).GetInstrument() == _instr &&
+                                    account != null && ((TradeOrder)order).GetAccount() == account)
                                 {
-                                    IDs.Add(((Instruments2.TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetOrderId());
                                 }
                                 break;
                             case 2:
                                 // Modes 2 and 3 select by instrument type, mode 4 by order type,
                                 // mode 5 by trailing types, and modes 6 and 7 by placed-by value.
-                                if (((Instruments2.TradeOrder)order).GetInstrumentType() == 10000)
+                                if (((TradeOrder)order).GetInstrumentType() == 10000)
                                 {
-                                    IDs.Add(((Instruments2.TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetOrderId());
                                 }
                                 break;
                             case 3:
-                                if (((Instruments2.TradeOrder)order).GetInstrumentType() == 10001)
+                                if (((TradeOrder)order).GetInstrumentType() == 10001)
                                 {
-                                    IDs.Add(((Instruments2.TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetOrderId());
                                 }
                                 break;
                             case 4:
                                 if (order.GetOrderType() == 10073)
                                 {
-                                    IDs.Add(((Instruments2.TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetOrderId());
                                 }
                                 break;
                             case 5:
-                                if (Instruments2.OrderExecutionHelper.IsTrailingType(order.GetOrderType()))
+                                if (OrderTypes.OrderExecutionHelper.IsTrailingType(order.GetOrderType()))
                                 {
-                                    IDs.Add(((Instruments2.TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetOrderId());
                                 }
                                 break;
                             case 6:
                                 if (order.GetPlacedBy() == 10011)
                                 {
-                                    IDs.Add(((Instruments2.TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetOrderId());
                                 }
                                 break;
                             case 7:
                                 if (order.GetPlacedBy() == 10008)
                                 {
-                                    IDs.Add(((Instruments2.TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetOrderId());
                                 }
                                 break;
                         }
@@ -587,7 +591,7 @@ namespace Positions
                 // Cancellation runs on the thread pool, so the UI thread does not wait on the
                 // order service. Exceptions thrown inside the task are not caught by the
                 // surrounding try.
-                System.Threading.Tasks.Task.Run(() => Core2.AppContext.AppSession().AccountData.DCache.GetOrderService().CancelOrders(IDs, callBack, null, PlacedFrom));
+                System.Threading.Tasks.Task.Run(() => Core2.AppContext.AppSession().AccountData.DCache.ConnectionManager.CancelOrderList(IDs, callBack, null, (ActiveTradeManager.PlacedFrom)(int)PlacedFrom));
             }
             catch { }
         }        

@@ -209,7 +209,7 @@ namespace QuickTableControls
 
 		public List<QuickTableColumn> tableColumns => columns;
 
-		public List<TableColumn> Columns => columns.OfType<TableColumn>().ToList();
+		public List<TableColumn> Columns => columns.ToList();
 
 		public void SortColumns()
 		{

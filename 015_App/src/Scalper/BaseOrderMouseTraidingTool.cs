@@ -79,7 +79,7 @@ namespace Scalper
                     .CanClosePosition(this.position, default(Core2.CheckContext), true).Allowed;
             }
         }
-        public PositionTool(Instruments2.IPosition position, ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)
+        public PositionTool(IPosition position, ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)
         {
             this.position = position;
 
@@ -135,7 +135,7 @@ namespace Scalper
             {
                 if (this.AllowClose && visualTradingController != null)
                 {
-                    visualTradingController.VisualTrading(position, Resources.VisualTradingAction.ClosePosition, null);
+                    visualTradingController.VisualTrading(position, ChartStyles.VisualTradingAction.ClosePosition, null);
                 }                
                 return true;
             }
@@ -277,13 +277,13 @@ namespace Scalper
         {
             BaseTradingTool visualTradingTool = null;
 
-            if (baseOrderPosition is Instruments2.IPosition)
+            if (baseOrderPosition is IPosition)
             {
-                visualTradingTool = new PositionTool((Instruments2.IPosition)baseOrderPosition, traidingRenderer);
+                visualTradingTool = new PositionTool((IPosition)baseOrderPosition, traidingRenderer);
             }
             else
             {
-                var order = (Instruments2.Order)baseOrderPosition;
+                var order = (Order)baseOrderPosition;
                 var orderType = order.GetOrderType();
                 // Orders of type 10076 get no tool, so null is returned for them.
                 if (orderType != 10076)
@@ -964,7 +964,7 @@ namespace Scalper
                     positions.Sort(renderer.GetPositionComparer());
                     if (visualTradingController != null)
                     {
-                        visualTradingController.VisualTrading(null, Resources.VisualTradingAction.CloseAllPositions,
+                        visualTradingController.VisualTrading(null, ChartStyles.VisualTradingAction.CloseAllPositions,
                                 new Resources.VisualTradingArgs { Positions = positions });
                     }
                 }                

@@ -56,7 +56,7 @@ namespace Scalper
             if (orNil != null)
                 return Session.OrderValidator.CanModifyOrder(orNil).IsAllowed;
             else
-                return Session.OrderValidator.CanModifyPosition((Orders2.Position2)parentPosition).IsAllowed;
+                return Session.OrderValidator.CanModifyPosition((OrderTypes.Position2)parentPosition).IsAllowed;
         }
 
         public override bool AllowDrag
@@ -90,7 +90,7 @@ namespace Scalper
                 var qty = current.GetQuantity();
                 // Quantity is reported in units unless the lots setting is on, e.g. 2 lots with
                 // LotSize 100 shows 200.
-                return !Session.AppContext.Instance().GetSettings().UseLots() ? qty * current.GetInstrument().LotSize : qty;
+                return !Session.AppContext.Instance.GetSettings().UseLots() ? qty * current.GetInstrument().LotSize : qty;
             }
         }
 

@@ -90,7 +90,7 @@ namespace Scalper
 						double basePrice = ix.PossibleOpenPrice;
 						if (ix.IsSLOrder)
 						{
-							basePrice = parent is Orders2.Position2 ? parent.GetAveragePrice() : parent.GetOpenPrice();
+							basePrice = parent is OrderTypes.Position2 ? parent.GetAveragePrice() : parent.GetOpenPrice();
 						}
 
 						triggerOffset = updatedEntryPrice;
@@ -133,7 +133,7 @@ namespace Scalper
 								stopp = double.NaN;
 								limit = double.NaN;
 							}
-							else if (owner.GetStopLossLabel() == IOrderEntry.AccountState.Fixed)
+							else if (owner.GetStopLossLabel() == OrderTypes.AccountState.Fixed)
 							{
 								if (owner.HasStopLossLimit)
 								{
@@ -152,10 +152,10 @@ namespace Scalper
 
 							clone.SetSlTp(new OrderEdits.ISlTpHolder
 							{
-								StopLossLabel = owner != null ? owner.GetStopLossLabel() : IOrderEntry.AccountState.Fixed,
+								StopLossLabel = owner != null ? owner.GetStopLossLabel() : OrderTypes.AccountState.Fixed,
 								StopLossPrice = stopp,
 								StopLimitPrice = limit,
-								TakeProfitLabel = owner != null ? owner.GetTakeProfitLabel() : IOrderEntry.AccountState.Fixed,
+								TakeProfitLabel = owner != null ? owner.GetTakeProfitLabel() : OrderTypes.AccountState.Fixed,
 								TakeProfitPrice = owner.GetTakeProfitPrice()
 							});
 						}
@@ -168,7 +168,7 @@ namespace Scalper
 							}
 							else if (owner != null)
 							{
-								takeProfit = owner.GetTakeProfitLabel() == IOrderEntry.AccountState.Fixed
+								takeProfit = owner.GetTakeProfitLabel() == OrderTypes.AccountState.Fixed
 									? updatedEntryPrice
 									: (double)owner.Instrument.CaclulateTicks(owner.GetOpenPrice(), (decimal)updatedEntryPrice - (decimal)owner.GetOpenPrice(), true);
 							}
@@ -179,10 +179,10 @@ namespace Scalper
 
 							clone.SetSlTp(new OrderEdits.ISlTpHolder
 							{
-								StopLossLabel = owner != null ? owner.GetStopLossLabel() : IOrderEntry.AccountState.Fixed,
+								StopLossLabel = owner != null ? owner.GetStopLossLabel() : OrderTypes.AccountState.Fixed,
 								StopLossPrice = owner.GetStopLossPrice(),
 								StopLimitPrice = owner.GetStopLimitPrice(),
-								TakeProfitLabel = owner != null ? owner.GetTakeProfitLabel() : IOrderEntry.AccountState.Fixed,
+								TakeProfitLabel = owner != null ? owner.GetTakeProfitLabel() : OrderTypes.AccountState.Fixed,
 								TakeProfitPrice = takeProfit
 							});
 						}
@@ -210,7 +210,7 @@ namespace Scalper
 									? parent.Instrument.LastQuote.BidSpread(parent.GetAccount(), parent.Instrument, true)
 									: parent.Instrument.LastQuote.AskSpread(parent.GetAccount(), parent.Instrument, true);
 							}
-							else if (parent is Orders2.Position2)
+							else if (parent is OrderTypes.Position2)
 							{
 								currentPrice = parent.GetSide() == OrderSide.Buy
 									? parent.Instrument.LastQuote.BidSpread(parent.GetAccount(), parent.Instrument, true)

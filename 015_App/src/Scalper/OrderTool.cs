@@ -13,7 +13,7 @@ namespace Scalper
 		private const int TimeInForceGtd = 11003;
 		private const int TimeInForceGtt = 11005;
 
-		protected Instruments2.Order Order;
+		protected Order Order;
 		private bool isAbbreviate;
 
 		/// <summary>
@@ -45,7 +45,7 @@ namespace Scalper
 		{
 			get
 			{
-				if (!Core2.AppContext.AppSession().GetSettings().ShowQuantityInLots())
+				if (!Core2.AppContext.AppSession().GetSettings().ShowQuantityInLots)
 					return ((Instruments2.OrderInfo)this.Order).GetQuantity() * ((Instruments2.OrderInfo)this.Order).GetInstrument().LotSize;
 				else
 					return ((Instruments2.OrderInfo)this.Order)?.GetQuantity() ?? 0;
@@ -58,7 +58,7 @@ namespace Scalper
 				return 42;
 			}
 		}
-		public OrderTool(Instruments2.Order order, ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)
+		public OrderTool(Order order, ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)
 		{
             this.Order = order;
 			ThemeChanged();
@@ -184,7 +184,7 @@ namespace Scalper
 		}
 		public override void ProcessMoveFinish(Resources.VisualTradingController visualTradingController, double newPrice)
 		{
-			Resources.RefreshHandler acceptMoveHandler = () =>
+			RefreshHandler acceptMoveHandler = () =>
 			{
                 // The marker moves back to the order's confirmed price only after the modification
                 // is accepted. For a stop-limit that is the activation price, rounded to the
@@ -200,14 +200,14 @@ namespace Scalper
 
                 ResetAssignedTools(this.assignedTools);
 			};
-			Resources.RefreshHandler declineMoveHandler = () =>
+			RefreshHandler declineMoveHandler = () =>
 			{
 				// When the modification is declined, the drag flag is cleared and the marker is
 				// not moved.
 				IsDragging = false;
 			};
 			IsDragging = true;
-			visualTradingController.VisualTrading(Order, Resources.VisualTradingAction.ModifyPrice,
+			visualTradingController.VisualTrading(Order, ChartStyles.VisualTradingAction.ModifyPrice,
 				new Resources.VisualTradingArgs {Price = newPrice, OnAccept = acceptMoveHandler, OnDecline = declineMoveHandler});
 		}
 		/// <summary>
@@ -246,7 +246,7 @@ namespace Scalper
 			{
 				if (AllowClose && visualTradingController != null)
 				{
-					visualTradingController.VisualTrading(Order, Resources.VisualTradingAction.Cancel, null);
+					visualTradingController.VisualTrading(Order, ChartStyles.VisualTradingAction.Cancel, null);
 				}
 				return true;
 			}
@@ -264,8 +264,8 @@ namespace Scalper
 			// информация об объеме и сроке действия заявки
 			if (Order == null)
 				return string.Empty;
-			string quantityInfo = Instruments2.PriceFormatter.FormatQuantity(((Instruments2.OrderInfo)this.Order).Instrument, OrderQty,
-				Core2.AppContext.AppSession().GetSettings().ShowQuantityInLots(),
+			string quantityInfo = PriceFormatter.FormatVolume(((Instruments2.OrderInfo)this.Order).Instrument, OrderQty,
+				Core2.AppContext.AppSession().GetSettings().ShowQuantityInLots,
 				((Instruments2.OrderInfo)Order).QuantityFormat);
 			if (isAbbreviate)
 			{

@@ -132,7 +132,7 @@ namespace Scalper
 			// draw are built.
 			panelHost = new Core2.ChartPanelHost(this);
 			panelHost.PaintCallback = new Resources.PaintHandler(PaintContent);
-			panelHost.RefreshCallback = new Resources.RefreshHandler(RefreshOnUiThread);
+			panelHost.RefreshCallback = new RefreshHandler(RefreshOnUiThread);
 			Core2.ChartHostRegistry.Register(panelHost);
 			scalperRenderer = new ScalperRenderer(scaleSettings);
 			volumeBarPainter = new VolumeBarPainter(scaleSettings);
@@ -161,20 +161,20 @@ namespace Scalper
 			refreshTimer = new System.Threading.Timer(OnRefreshTimerTick);
 			refreshTimer.Change(100, 200);
 			stopOnShow = true;
-			orderBuilder = new Instruments2.OrderBuilder(Core2.AppContext.AppSession().AccountData);
+			orderBuilder = new Trading.Orders.OrderBuilder(Core2.AppContext.AppSession().AccountData);
 			orderBuilder.SetSource(10030);
 			orderBuilder.SetOrderOpenedCallback(new Action<string>(ParseOpenedOrderId));
 			orderBuilder.SetGroupCheck(new Func<System.Collections.Generic.List<Instruments2.MamAccount>, Instruments2.AccountGroup, string, bool>(OrderEntry.AllocationChecks.CheckGroup));
 			orderBuilder.SetAllocationCheck(new Func<System.Collections.Generic.List<Instruments2.MamAccount>, Instruments2.MamAccount, LorbeVik.Cache.Instruments.InstrumentDescription, double, double, int, int, DateTime, double, com.TalnoNor.Trading.cache.ProductType, bool>(OrderEntry.AllocationChecks.CheckAllocation));
 			// Order and position adds, changes, closes and removals all go through the same
 			// handlers. A repeated event for one item reaches the handler again.
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribeOrderAdded(new Action<DataCache, Instruments2.Order>(HandleBaseOrderChanged));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionAdded(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionChanged(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribeOrderAdded(new Action<DataCache, Order>(HandleBaseOrderChanged));
+			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionAdded(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
+			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionChanged(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
 			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribeOrderUpdated(new Core2.DataEventHandler(HandleOrderUpdated));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionClosed(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionUpdated(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribeOrderRemoved(new Action<DataCache, Instruments2.Order>(HandleBaseOrderChanged));
+			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionClosed(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
+			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionUpdated(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
+			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribeOrderRemoved(new Action<DataCache, Order>(HandleBaseOrderChanged));
 			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionRemoved(new Core2.PositionChangedHandler(HandleOrderRemoved));
 			PrimarySwitcher = PopUpType.None;
 			SecondarySwitcher = PopUpType.None;
@@ -410,7 +410,7 @@ namespace Scalper
 			// Refresh.
 			if (InvokeRequired)
 			{
-				BeginInvoke(new Resources.RefreshHandler(RefreshOnUiThread));
+				BeginInvoke(new RefreshHandler(RefreshOnUiThread));
 				return;
 			}
 			Refresh();

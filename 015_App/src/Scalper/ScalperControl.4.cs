@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
+using CloseCallback = Connections.ResultCallback;
+using CloseRequest = Connections.OrderResult;
 namespace Scalper
 {
     public partial class ScalperControl : Control, IQuoteListener, Resources.IPropertyProvider
@@ -121,14 +123,14 @@ namespace Scalper
             var dataCache = Core2.AppContext.AppSession().AccountData.GetDataCache();
             // Each removal passes a fresh delegate for the same method and target; delegate
             // equality matches these against the handlers that were added.
-            dataCache.RemoveOrderAddedHandler(new Action<DataCache, Instruments2.Order>(HandleBaseOrderChanged));
-            dataCache.RemovePositionAddedHandler(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
-            dataCache.RemovePositionClosedHandler(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
+            dataCache.RemoveOrderAddedHandler(new Action<DataCache, Order>(HandleBaseOrderChanged));
+            dataCache.RemovePositionAddedHandler(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
+            dataCache.RemovePositionClosedHandler(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
             dataCache.RemoveOrderUpdatedHandler(new Core2.DataEventHandler(HandleOrderUpdated));
             dataCache.RemovePositionRemovedHandler(new Core2.PositionChangedHandler(HandleOrderRemoved));
-            dataCache.RemovePositionUpdatedHandler(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
-            dataCache.RemovePositionReplacedHandler(new Action<DataCache, Instruments2.IPosition>(HandleBaseOrderChanged));
-            dataCache.RemoveOrderRemovedHandler(new Action<DataCache, Instruments2.Order>(HandleBaseOrderChanged));
+            dataCache.RemovePositionUpdatedHandler(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
+            dataCache.RemovePositionReplacedHandler(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
+            dataCache.RemoveOrderRemovedHandler(new Action<DataCache, Order>(HandleBaseOrderChanged));
 
             if (orderBuilder != null)
             {
@@ -428,7 +430,7 @@ namespace Scalper
                 // and the pointer is still inside the control.
                 if (mouseDownHit.Price != modifyToPrice && rcHover)
                 {
-                    var orderToModify = new List<Instruments2.Order>();
+                    var orderToModify = new List<Order>();
                     for (int i = 0; i < draggedOrders.Count; ++i)
                         if (!draggedOrders[i].Order.IsSLOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToLeft(((Instruments2.OrderBase)draggedOrders[i].Order).TriggerPrice, ((Instruments2.OrderBase)draggedOrders[i].Order).GetCurrentPrice()))
                             if (!draggedOrders[i].Order.IsTPOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToRight(((Instruments2.OrderBase)draggedOrders[i].Order).TriggerPrice, ((Instruments2.OrderBase)draggedOrders[i].Order).GetCurrentPrice()))
@@ -440,7 +442,7 @@ namespace Scalper
                     var sendFrom = isBookerMode  ? com.TalnoNor.Trading.util.PlacedFrom.Booker : com.TalnoNor.Trading.util.PlacedFrom.MobileScalper;
                     // The modify runs off the UI thread; the pending entries are removed later
                     // through the callback.
-                    System.Threading.Tasks.Task.Run(() => RunModifyOrdersAsync(new object[] { orderToModify, modifyToPrice, new PendingOrderCallback(RemovePendingOrder), new Connection.CloseCallback(OnOrderResponse), sendFrom }));
+                    System.Threading.Tasks.Task.Run(() => RunModifyOrdersAsync(new object[] { orderToModify, modifyToPrice, new PendingOrderCallback(RemovePendingOrder), new CloseCallback(OnOrderResponse), sendFrom }));
                 }
             }
             // The drag list is cleared on every mouse-up, whether or not a modify was sent.
@@ -641,9 +643,9 @@ namespace Scalper
             if (showSidePanel)
                 tradesStrip.Draw(gr, sidePanelRect, recentTrades.ToArray(), ladderRect.Height);
 
-            List<Instruments2.IPosition> positions = null;
+            List<IPosition> positions = null;
             if (isBookerMode && account != null)
-                positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.GetAccountData().GetDataCache().GetPositions(instrument, account) ?? new List<Instruments2.IPosition>();
+                positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.GetAccountData().GetDataCache().GetPositions(instrument, account) ?? new List<IPosition>();
             ladderRenderer.Draw(gr, ladderRect, instrument, account, topPrice, bottomPrice, dataCopy.ToArray(), showPosition ? currentPosition : null, hoverInfo, ordersByPrice, isMouseOver, IsOrderingEnabled, ShowLots ? highlightedPrice : -1, draggedOrders, headerRect, positions);
 
             historyRenderer.Draw(gr, sidePanelRect, historyItems.ToArray(), topPrice, bottomPrice, instrument, ladderRenderer.MainFont, ladderRenderer.BuyBrush, ladderRenderer.SellBrush, ladderRect.Height);

@@ -16,6 +16,8 @@ using Screens;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 
+using CloseCallback = Connections.ResultCallback;
+using CloseRequest = Connections.OrderResult;
 namespace Scalper
 {
     public partial class ScalperControl : Control, ILocalizable, IQuoteListener, IPropertyProvider, ISettingsProvider
@@ -565,7 +567,7 @@ namespace Scalper
             }
         }
 
-        private void OnCancelOrdersCompleted(Connection.CloseRequest parameter)
+        private void OnCancelOrdersCompleted(CloseRequest parameter)
         {
             try
             {
@@ -573,7 +575,7 @@ namespace Scalper
                 // BeginInvoke before touching any UI.
                 if (InvokeRequired)
                 {
-                    BeginInvoke(new Connection.CloseCallback(OnCancelOrdersCompleted), parameter);
+                    BeginInvoke(new CloseCallback(OnCancelOrdersCompleted), parameter);
                 }
                 else
                     if (parameter != null && !String.IsNullOrEmpty(parameter.Message) && parameter.Message.IndexOf("error") != -1)

@@ -297,9 +297,9 @@ namespace Scalper
 				return string.Format("{0} = {1}", PriceFormatter.MaxLotLabel(), maxLot);
 			}
 
-			if (!PriceFormatter.IsLotStepValid((decimal)scalperWorkingSet.Quantity, lotStep)
-				|| !PriceFormatter.IsLotStepValid((decimal)scalperWorkingSet.SlQuantity, lotStep)
-				|| !PriceFormatter.IsLotStepValid((decimal)scalperWorkingSet.TpQuantity, lotStep))
+			if (!PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.Quantity, lotStep)
+				|| !PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.SlQuantity, lotStep)
+				|| !PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.TpQuantity, lotStep))
 			{
 				return string.Format("{0} = {1}", PriceFormatter.LotStepLabel(), lotStep);
 			}
@@ -323,7 +323,7 @@ namespace Scalper
 				return string.Format("{0} = {1}", PriceFormatter.MaxLotLabel(), maxLot);
 			}
 
-			if (!PriceFormatter.IsLotStepValid((decimal)quantity, lotStep))
+			if (!PriceFormatter.IsMultipleOf((decimal)quantity, lotStep))
 			{
 				return string.Format("{0} = {1}", PriceFormatter.LotStepLabel(), lotStep);
 			}

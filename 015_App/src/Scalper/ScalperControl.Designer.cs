@@ -447,7 +447,7 @@ namespace Scalper
                     DefValue = 0,
                     Combo = new object[] {
                         new ComboItem(Localizer.GetString(
-                            "MDLotsMode.General", new string[] { Core2.AppContext.AppSession().GetSettings().UseLots()?
+                            "MDLotsMode.General", new string[] { Core2.AppContext.AppSession().GetSettings().UseLots?
                             Localizer.GetString("MDLotsMode.General.lots"):
                             Localizer.GetString("MDLotsMode.General.real size") }, null), 0),
                         new ComboItem(Localizer.GetString("MDLotsMode.RealSize"), 1),

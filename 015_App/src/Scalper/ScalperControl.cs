@@ -231,7 +231,7 @@ namespace Scalper
 			}
 		}
 
-		public Instruments2.TradeInstrument Instrument
+		public TradeInstrument Instrument
 		{
 			get
 			{
@@ -277,7 +277,7 @@ namespace Scalper
 		/// Any missing input (no instrument, no last quote, or a NaN bid or ask) resets the
 		/// reference price and sets bid and ask to zero instead of keeping stale prices.
 		/// </summary>
-		private void UpdatePrices(Instruments2.TradeInstrument ins)
+		private void UpdatePrices(TradeInstrument ins)
 		{
 			if (ins == null)
 			{
@@ -346,16 +346,16 @@ namespace Scalper
 		/// Returns the first position in the account's store that matches the instrument, the
 		/// account and SelectedProductType, or null if none does or the account has no data cache.
 		/// </summary>
-		private Instruments2.IPosition FindOrder
+		private IPosition FindOrder
 		{
 			get
 			{
-				Instruments2.IPosition fallbackTask = null;
+				IPosition fallbackTask = null;
 
 				if (account != null && instrument != null)
 				{
-					foreach (Instruments2.IPosition task in account.FDataCache?.GetPositionStore().GetAll()
-						?? new List<Instruments2.IPosition>()
+					foreach (IPosition task in account.FDataCache?.GetPositionStore().GetAll()
+						?? new List<IPosition>()
 					)
 					{
 						if (Instruments2.InstrumentFormatter.Matches(task.InstrumentKey, instrument) &&
@@ -377,7 +377,7 @@ namespace Scalper
 		/// </summary>
 		private bool CanModifyProtection(bool isSL)
 		{
-			Instruments2.IPosition task = FindOrder;
+			IPosition task = FindOrder;
 			if (task == null)
 			{
 				return false;

@@ -14,7 +14,7 @@ namespace Scalper
 		/// <summary>
 		/// Рабочий инструмент
 		/// </summary>
-		public virtual Instruments2.Instrument Instrument
+		public virtual Instrument Instrument
 		{
 			set
 			{
@@ -139,7 +139,7 @@ namespace Scalper
 			// Получаем буфер для рисования
 			this.GraphicsBuffer = new Core2.ChartPanelHost(this);
 			GraphicsBuffer.Painter = new Resources.PaintHandler(DrawingInternalDelegate);
-			GraphicsBuffer.Refresher = new Resources.RefreshHandler(RefreshSafe);
+			GraphicsBuffer.Refresher = new RefreshHandler(RefreshSafe);
 			// The buffer is registered so that it can be repainted through Painter when it is
 			// marked dirty; Dispose unregisters it.
 			Core2.ChartHostRegistry.Register(GraphicsBuffer);
@@ -148,7 +148,7 @@ namespace Scalper
 			InitRenderers();
 			// The control subscribes to the main form's background tick here, and the public
 			// Dispose unsubscribes, so that Dispose must run to release the control.
-			Screens.MainForm.Instance.BackgrTick += new Resources.RefreshHandler(InstanceOnTimer1BackgrEvent);
+			Screens.MainForm.Instance.BackgrTick += new RefreshHandler(InstanceOnTimer1BackgrEvent);
 		}
 		/// <summary>
 		/// Инициализирует рендереры, используемые элементом управления скальпером
@@ -214,7 +214,7 @@ namespace Scalper
 			if (InvokeRequired)
 			{
 				// BeginInvoke, чтобы минимизировать блокировки основного потока
-				BeginInvoke(new Resources.RefreshHandler(RefreshSafe));
+				BeginInvoke(new RefreshHandler(RefreshSafe));
 				return;
 			}
 			Refresh();
@@ -518,7 +518,7 @@ namespace Scalper
 				FlagPendingUpdate();
 		}
 
-		private void UnsubscribeQuotesFrom(Instruments2.Instrument instrument)
+		private void UnsubscribeQuotesFrom(Instrument instrument)
 		{
 			if (instrument != null)
 			{
@@ -526,7 +526,7 @@ namespace Scalper
 			}
 		}
 
-		private void SubscribeQuotesTo(Instruments2.Instrument instrument)
+		private void SubscribeQuotesTo(Instrument instrument)
 		{
 			if (instrument != null)
 			{
@@ -675,7 +675,7 @@ namespace Scalper
 		public void Dispose()
 		{
 			UnsubscribeQuotesFrom(ScalperParam.Instrument);
-			Screens.MainForm.Instance.BackgrTick -= new Resources.RefreshHandler(InstanceOnTimer1BackgrEvent);
+			Screens.MainForm.Instance.BackgrTick -= new RefreshHandler(InstanceOnTimer1BackgrEvent);
 			base.Dispose();
 
 		}

@@ -231,7 +231,7 @@ namespace Scalper
         /// 100 means trades under 100 are not drawn.
         /// </summary>
         public void DrawVolumeBubbles(Graphics gr, Rectangle rect, TimeSalesItem[] items, double bid, double ask
-            , Orders2.Instrument2 ins, Positions.SizeDisplayMode ShowSizeInLots, bool RoundSizeWithPrecision, int RoundSizeWithPrecision_Value
+            , Instrument2 ins, Positions.SizeDisplayMode ShowSizeInLots, bool RoundSizeWithPrecision, int RoundSizeWithPrecision_Value
             , int height)
         {
 

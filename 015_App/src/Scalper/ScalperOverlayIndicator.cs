@@ -9,7 +9,7 @@ namespace Scalper
     /// <summary>
     /// DOM overlay indicator.
     /// </summary>
-    public partial class ScalperOverlayIndicator : IQuoteListener, IDisposable, Resources.IThemeListener
+    public partial class ScalperOverlayIndicator : IQuoteListener, IDisposable, IThemeListener
     {
         /// <summary>
         /// Color of сhart.

@@ -34,7 +34,7 @@ namespace Scalper
 
         public override bool AllowDrag => base.AllowDrag && Utils.UseOSO(parentPosition.Instrument, parentPosition.GetAccount());
 
-        public override bool AllowSL => !(parentPosition is Orders2.Position2) && Utils.UseOSO(parentPosition.Instrument, parentPosition.GetAccount());
+        public override bool AllowSL => !(parentPosition is OrderTypes.Position2) && Utils.UseOSO(parentPosition.Instrument, parentPosition.GetAccount());
 
         /// <summary>
         /// A stop-limit can only be cancelled after its limit has been activated; order must be
@@ -99,7 +99,7 @@ namespace Scalper
                         {
                             if (parentPosition.HasStopLossLimit)
                             {
-                                var osoSLL = parentPosition as Orders2.Position2;
+                                var osoSLL = parentPosition as OrderTypes.Position2;
                                 if (osoSLL != null && osoSLL.GetStopLimitOrder() != null)
                                 {
                                     offcetTicks = (double)parentPosition.Instrument.CaclulateTicks((double)origPrice, (decimal)osoSLL.GetStopLimitOrder().GetPrice() - origPrice, true);
@@ -141,7 +141,7 @@ namespace Scalper
                 var osoSLL = parentPosition as Orders2.Order2;
                 // Without an order, stop-limit mode is read from the parent's stop-loss mode
                 // setting.
-                return osoSLL != null && osoSLL.GetStopLossMode() == IOrderEntry.AccountState.OrdType_SSL_Sell;
+                return osoSLL != null && osoSLL.GetStopLossMode() == OrderTypes.AccountState.OrdType_SSL_Sell;
             }
         }
 
@@ -218,7 +218,7 @@ namespace Scalper
                         dragPrice = double.NaN;
                     };
                     
-                    visualTradingController.VisualTrading(parentPosition, Globals.VisualTradingAction.DragSL_Creating, new Globals.VisualParam { newPrice = newPrice, onChanged = onChanged, afterComplete = afterComplete });
+                    visualTradingController.VisualTrading(parentPosition, ChartStyles.VisualTradingAction.DragSL_Creating, new Globals.VisualParam { newPrice = newPrice, onChanged = onChanged, afterComplete = afterComplete });
                     return;
                 }
             }
@@ -237,7 +237,7 @@ namespace Scalper
             // dragged to 98 gives 2, sell entry 100 dragged to 102 gives 2.
             if (isLimitSL)
             {
-                double origPx = parentPosition is Orders2.Position2
+                double origPx = parentPosition is OrderTypes.Position2
                                 ? parentPosition.GetOpenPrice()
                                 : parentPosition.GetPrice();
 
@@ -249,7 +249,7 @@ namespace Scalper
                 newPriceForMsg = parentPosition.Instrument?.roundPrice(newPriceForMsg) ?? newPriceForMsg;
             }
                       
-            visualTradingController.VisualTrading(parentPosition, isStopLimit ? Globals.VisualTradingAction.DragSLL_Adjusting : Globals.VisualTradingAction.DragSL_Adjusting, new Globals.VisualParam { newPrice = newPriceForMsg, isLimitSL = isLimitSL, onChanged = onChanged2, afterComplete = afterComplete });
+            visualTradingController.VisualTrading(parentPosition, isStopLimit ? ChartStyles.VisualTradingAction.DragSLL_Adjusting : ChartStyles.VisualTradingAction.DragSL_Adjusting, new Globals.VisualParam { newPrice = newPriceForMsg, isLimitSL = isLimitSL, onChanged = onChanged2, afterComplete = afterComplete });
         }
 
         public override bool ProcessButtonXClick(Point location, int cellRectWidth, VisualTradingController visualTradingController)
@@ -258,7 +258,7 @@ namespace Scalper
             {
                 if (AllowClose && visualTradingController != null)
                 {
-                    visualTradingController.VisualTrading(parentPosition, Globals.VisualTradingAction.CancelingSL, null);
+                    visualTradingController.VisualTrading(parentPosition, ChartStyles.VisualTradingAction.CancelingSL, null);
                 }
 
                 return true;
@@ -295,7 +295,7 @@ namespace Scalper
                 // The request toggles the mode: a plain stop asks for a limit stop-loss and vice
                 // versa.
                 bool isLimitSL = IsLimitStopLoss == false;
-                double origPx = parentPosition is Orders2.Position2
+                double origPx = parentPosition is OrderTypes.Position2
                                 ? parentPosition.GetOpenPrice()
                                 : parentPosition.GetPrice();
 
@@ -311,7 +311,7 @@ namespace Scalper
                          tmpPx - origPx;
 
                 newPriceForMsg = parentPosition.Instrument?.roundPrice(newPriceForMsg) ?? newPriceForMsg;
-                visualTradingController.VisualTrading(parentPosition, Globals.VisualTradingAction.DragSL_Adjusting, new Globals.VisualParam { newPrice = newPriceForMsg, isLimitSL = isLimitSL, onChanged = onChanged, afterComplete = afterComplete });
+                visualTradingController.VisualTrading(parentPosition, ChartStyles.VisualTradingAction.DragSL_Adjusting, new Globals.VisualParam { newPrice = newPriceForMsg, isLimitSL = isLimitSL, onChanged = onChanged, afterComplete = afterComplete });
                 isMoving = true;
                 return this;
             }
@@ -328,7 +328,7 @@ namespace Scalper
             }
 
             bool isInvalid = false;
-            if (parentPosition is Orders2.Position2)
+            if (parentPosition is OrderTypes.Position2)
             {               
                 // The stop mirrors the take-profit rule: it must be at or below a long position's
                 // open price, or strictly below a buy order price after rounding.

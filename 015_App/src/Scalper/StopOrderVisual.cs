@@ -399,7 +399,7 @@ namespace Scalper
                 {
                     return String.Empty;
                 }
-                String str = PriceFormatter.FormatQuantity(this.ParentOrder.Symbol, this.OrderQty, Core2.AppContext.AppSession().GetSettings().GetQuantityFormat(), this.ParentOrder.Exchange);
+                String str = PriceFormatter.FormatVolume(this.ParentOrder.Symbol, this.OrderQty, Core2.AppContext.AppSession().GetSettings().GetQuantityFormat(), this.ParentOrder.Exchange);
                 string key = "property." + AppTitles.GetTimeInForceKey(this.ParentOrder.GetTimeInForce());
                 string str2 = Localizer.GetString(key);
                 // For TIF codes 11003 and 11005 the expiry is appended. Code 11005 always shows

@@ -14,7 +14,7 @@ namespace Scalper
         /// </summary>
         public override bool AllowDrag => base.AllowDrag && Utils.UseOCO(parentPosition.Instrument, parentPosition.GetAccount());
 
-        public override bool AllowTP => !(parentPosition is Orders2.Position2) && Utils.UseOCO(parentPosition.Instrument, parentPosition.GetAccount());
+        public override bool AllowTP => !(parentPosition is OrderTypes.Position2) && Utils.UseOCO(parentPosition.Instrument, parentPosition.GetAccount());
 
         protected override string OrderTypeString => TakeProfitTypeString;
 
@@ -103,7 +103,7 @@ namespace Scalper
                         dragPrice = double.NaN;
                     };
                     
-                    visualTradingController.VisualTrading(parentPosition, Globals.VisualTradingAction.DragTP_Creating, new Globals.VisualParam { newPrice = newPrice, onChanged = onChanged, afterComplete = afterComplete });
+                    visualTradingController.VisualTrading(parentPosition, ChartStyles.VisualTradingAction.DragTP_Creating, new Globals.VisualParam { newPrice = newPrice, onChanged = onChanged, afterComplete = afterComplete });
                     return;
                 }
             }
@@ -121,7 +121,7 @@ namespace Scalper
             // isMoving is set only for adjustment; afterComplete clears it and both drag prices on
             // either path.
             isMoving = true;
-            visualTradingController.VisualTrading(parentPosition, Globals.VisualTradingAction.DragTP_Adjusting, new Globals.VisualParam { newPrice = newPrice, onChanged = onChanged2, afterComplete = afterComplete });
+            visualTradingController.VisualTrading(parentPosition, ChartStyles.VisualTradingAction.DragTP_Adjusting, new Globals.VisualParam { newPrice = newPrice, onChanged = onChanged2, afterComplete = afterComplete });
         }
 
         public override bool ProcessButtonXClick(Point location, int cellRectWidth, VisualTradingController visualTradingController)
@@ -132,7 +132,7 @@ namespace Scalper
             {
                 if (AllowClose && visualTradingController != null)
                 {
-                    visualTradingController.VisualTrading(parentPosition, Globals.VisualTradingAction.CancelingTP, null);
+                    visualTradingController.VisualTrading(parentPosition, ChartStyles.VisualTradingAction.CancelingTP, null);
                 }
 
                 return true;
@@ -146,7 +146,7 @@ namespace Scalper
             bool isInvalid;
             // For a position, a take-profit equal to the open price is allowed; for an order
             // parent, the rounded price must lie strictly beyond the order price.
-            if (parentPosition is Orders2.Position2)
+            if (parentPosition is OrderTypes.Position2)
             {
                 isInvalid = parentPosition.GetSide() == BuySide
                             ? newPrice < parentPosition.GetOpenPrice()

@@ -105,7 +105,7 @@ namespace Scalper
         {
             // On reset, both this marker's and its linked marker's pending prices are cleared, so
             // the drag previews disappear.
-            Resources.RefreshHandler lst = delegate
+            RefreshHandler lst = delegate
             {
                 isPending = false;
                 pendingPrice = double.NaN;
@@ -119,7 +119,7 @@ namespace Scalper
             // price is removed.
             if (position.SlTpHolder.HasTakeProfit())
             {
-                Resources.RefreshHandler item = delegate
+                RefreshHandler item = delegate
                 {
                     if (linkedTools != null && linkedTools.Count > 0)
                     {
@@ -127,7 +127,7 @@ namespace Scalper
                     }
                     pendingPrice = double.NaN;
                 };
-                visualTradingController.VisualTrading(position, Resources.VisualTradingAction.MoveTakeProfit, new Resources.VisualTradingArgs
+                visualTradingController.VisualTrading(position, ChartStyles.VisualTradingAction.MoveTakeProfit, new Resources.VisualTradingArgs
                 {
                     Price = newPrice,
                     OnSuccess = item,
@@ -137,7 +137,7 @@ namespace Scalper
             }
             // A new take profit is placed. On success, this marker is moved from the drop price
             // back to its ValidPrice, so it is drawn where the real order is.
-            Resources.RefreshHandler lst2 = delegate
+            RefreshHandler lst2 = delegate
             {
                 if (renderer.TryRemoveToolAt(newPrice, this))
                 {
@@ -147,7 +147,7 @@ namespace Scalper
             };
             // The marker is flagged pending until the placement succeeds or is reset.
             isPending = true;
-            visualTradingController.VisualTrading(position, Resources.VisualTradingAction.PlaceTakeProfit, new Resources.VisualTradingArgs
+            visualTradingController.VisualTrading(position, ChartStyles.VisualTradingAction.PlaceTakeProfit, new Resources.VisualTradingArgs
             {
                 Price = newPrice,
                 OnSuccess = lst2,
@@ -163,7 +163,7 @@ namespace Scalper
             {
                 if (AllowClose)
                 {
-                    visualTradingController?.VisualTrading(parentOrder, Resources.VisualTradingAction.RemoveTakeProfit, null);
+                    visualTradingController?.VisualTrading(parentOrder, ChartStyles.VisualTradingAction.RemoveTakeProfit, null);
                 }
                 return true;
             }

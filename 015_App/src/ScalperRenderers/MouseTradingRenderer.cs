@@ -255,10 +255,10 @@ namespace ScalperRenderers
                     {
                         // A cell is moved only when its price changed. Otherwise the existing cell
                         // is kept so its state is preserved.
-                        if( price != order.TakeProfitPrice() )
+                        if( price != order.TakeProfitPrice )
                         {
                             TryRemoveToolAt( price, takeBaseTool );
-                            PlaceTool( order.TakeProfitPrice(), takeBaseTool );
+                            PlaceTool( order.TakeProfitPrice, takeBaseTool );
                         }
 
                         // renderedOrders links the cells that move together when the parent is
@@ -273,7 +273,7 @@ namespace ScalperRenderers
                     else
                     {
                         TakeProfitTool baseToolValue = new TakeProfitTool( null, order, this );
-                        PlaceTool( order.TakeProfitPrice(), baseToolValue );
+                        PlaceTool( order.TakeProfitPrice, baseToolValue );
 
                         if( baseTool.renderedOrders == null )
                             baseTool.renderedOrders = new List<BaseTradingTool>();
@@ -300,10 +300,10 @@ namespace ScalperRenderers
                     if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetExchangeOrderNo(), "-SL" ), out stopBaseTool ) &&
                         !String.IsNullOrEmpty( stopBaseTool.Id ) && toolIdToPriceCollection.TryGetValue( stopBaseTool.Id, out price ) )
                     {
-                        if( price != order.StopLossPrice() )
+                        if( price != order.StopLossPrice )
                         {
                             TryRemoveToolAt( price, stopBaseTool );
-                            PlaceTool( order.StopLossPrice(), stopBaseTool );
+                            PlaceTool( order.StopLossPrice, stopBaseTool );
                         }
 
                         if( baseTool.renderedOrders == null || !baseTool.renderedOrders.Contains( stopBaseTool ) )
@@ -316,7 +316,7 @@ namespace ScalperRenderers
                     else
                     {
                         stopBaseTool = new StopLossOrderCell( null, order, this );
-                        PlaceTool( order.StopLossPrice(), stopBaseTool );
+                        PlaceTool( order.StopLossPrice, stopBaseTool );
 
                         if( baseTool.renderedOrders == null )
                             baseTool.renderedOrders = new List<BaseTradingTool>();
@@ -703,7 +703,7 @@ namespace ScalperRenderers
                         if( !holder.IsStopLossEmpty() )
                         {
                             TakeProfitTool takeBaseTool = new TakeProfitTool( null, order, this );
-                            PlaceTool( order.TakeProfitPrice(), takeBaseTool );
+                            PlaceTool( order.TakeProfitPrice, takeBaseTool );
                             if( orderBaseTool.renderedOrders == null )
                                 orderBaseTool.renderedOrders = new List<BaseTradingTool>();
                             orderBaseTool.renderedOrders.Add( takeBaseTool );
@@ -712,7 +712,7 @@ namespace ScalperRenderers
                         if( !holder.IsTakeProfitEmpty() )
                         {
                             StopLossOrderCell stopBaseTool = new StopLossOrderCell( null, order, this );
-                            PlaceTool( order.StopLossPrice(), stopBaseTool );
+                            PlaceTool( order.StopLossPrice, stopBaseTool );
                             if( orderBaseTool.renderedOrders == null )
                                 orderBaseTool.renderedOrders = new List<BaseTradingTool>();
                             orderBaseTool.renderedOrders.Add( stopBaseTool );

@@ -9,7 +9,7 @@ using Resources;
 
 namespace Screens
 {
-	public class ChangePasswordDialog : ChangePasswordForm
+	public partial class ChangePasswordDialog : ChangePasswordForm
 	{
 		public ChangePasswordDialog(TradingAccount conn)
 		{

@@ -143,6 +143,14 @@ namespace Screens
         }
 
         /// <summary>
+        /// Set once Initialize has run (the first login): a later login is a relogin.
+        /// </summary>
+        public bool IsInitialized
+        {
+            get { return initialized; }
+        }
+
+        /// <summary>
         /// Set once the form has loaded (OnLoad).
         /// </summary>
         public bool IsLoaded
@@ -179,6 +187,22 @@ namespace Screens
         public List<ApplicationPanelBase> apps
         {
             get { return registeredItems; }
+        }
+
+        /// <summary>
+        /// The script IDE's editor panel comes to the front: its workspace becomes the active one.
+        /// </summary>
+        public void ActivateEditor(BuilderPanels.EditorsPanel editor)
+        {
+            foreach (TalnoNor.Workspaces.Workspace workspace in dockManager.Workspaces)
+            {
+                if (workspace.Items.Contains(editor))
+                {
+                    dockManager.ActiveWorkspace = workspace;
+                    break;
+                }
+            }
+            editor.Activate();
         }
 
         /// <summary>

@@ -110,7 +110,7 @@ namespace Screens {
 				workspaceTabs.ActionTabTooltip = Resources.Localizer.GetString("workspace.ActionTab.Tooltip");
 				workspaceTabs.CloseTabTooltip = Resources.Localizer.GetString("workspace.CloseTab.Tooltip");
 				workspaceTabs.MoreTabTooltip = Resources.Localizer.GetString("workspace.MoreTab.Tooltip");
-				workspaceTabs.Font = Core2.AppContext2.Current2().Fonts().WorkspaceTabFont();
+				workspaceTabs.Font = Core2.AppContext2.Current2().Fonts.DefaultFont;
 				workspaceTabs.OffsetBetweenTabs = 4;
 				workspaceTabs.UpdateTooltips();
 			}
@@ -465,7 +465,7 @@ namespace Screens {
 				Utils.Log(ex);
 			}
 
-			Sounds.SoundPlayer.Play("sound.intro");
+			App.Sounds.SoundManager.QueueSound("sound.intro");
 
 			try {
 				warmUpQueued = Core2.ThreadPool2.QueueUserWorkItem((o) => {

@@ -370,22 +370,10 @@ namespace Screens
 
         private void OnSelectedTabChanged(AdvancedControls.TabItemPair e)
         {
-            // When the new tab has no workspace, or is already the current one, only the current
-            // action gate is opened. Otherwise the workspace is switched.
+            // A tab of another workspace switches to it; a tab without a workspace, or of the
+            // current one, changes nothing.
             var lastWorkspace = e.RightTab?.Tag as DockPanel;
-
-
-
-            if (lastWorkspace == null ||
-                workspaceManager.CurrentWorkspace == lastWorkspace)
-            {
-                ActionGate gate = Core2.AppContext.AppSession().ActionGates.GetCurrent();
-                if (gate != null)
-                {
-                    gate.Open(string.Empty);
-                }
-            }
-            else
+            if (lastWorkspace != null && workspaceManager.CurrentWorkspace != lastWorkspace)
             {
                 workspaceManager.SelectWorkspace(lastWorkspace, true);
             }

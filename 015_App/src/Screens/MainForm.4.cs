@@ -41,27 +41,27 @@ namespace Screens
 			{
 				workspace = null;
 			}
-			List<MarginNotification> list = null;
-			if (Core2.AppContext.AppSession().AccountData.DCache != null && Core2.AppContext.AppSession().AccountData.DCache.MessageCache.Count > 0)
+			List<App.Alerts.OvernightMarginMessage> list = null;
+			if (Core2.AppContext.AppSession().AccountData.DCache != null && Core2.AppContext.AppSession().AccountData.DCache.pendingChatMessages.Count > 0)
 			{
 				// The queue is copied and cleared under its own lock, so notifications added by
 				// other threads are neither lost nor shown twice. Pop-ups are shown only after the
 				// lock is released.
-				lock (Core2.AppContext.AppSession().AccountData.DCache.MessageCache)
+				lock (Core2.AppContext.AppSession().AccountData.DCache.pendingChatMessages)
 				{
 					// Admin users have the queue cleared without seeing it, so their notifications
 					// are dropped rather than kept for later.
 					if (!Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_USERSADMIN"))
 					{
-						list = new List<MarginNotification>(Core2.AppContext.AppSession().AccountData.DCache.MessageCache);
+						list = new List<App.Alerts.OvernightMarginMessage>(Core2.AppContext.AppSession().AccountData.DCache.pendingChatMessages);
 					}
-					Core2.AppContext.AppSession().AccountData.DCache.MessageCache.Clear();
+					Core2.AppContext.AppSession().AccountData.DCache.pendingChatMessages.Clear();
 				}
 				// When the handler flag is off, the copied notifications are discarded, because
 				// the queue has already been cleared.
 				if (list != null && list.Count > 0 && Utils.RunOverNightMarginNotificationMessageHandler)
 				{
-					foreach (MarginNotification body in list)
+					foreach (App.Alerts.OvernightMarginMessage body in list)
 					{
 						string text = string.Empty;
 						string message = string.Empty;
@@ -240,7 +240,7 @@ namespace Screens
         /// Builds the label/value rows for an overnight margin pop-up and fills the warning, body
         /// text and caption. An unknown account shows an empty login.
         /// </summary>
-        public static List<string[]> BuildMarginMessageRows(MarginNotification msg, out string redText, out string message, out string caption)
+        public static List<string[]> BuildMarginMessageRows(App.Alerts.OvernightMarginMessage msg, out string redText, out string message, out string caption)
         {
             List<string[]> strings = new List<string[]>();
 
@@ -251,17 +251,17 @@ namespace Screens
             Account account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetByAccountLogin(msg.AccountId.ToString());
 
             strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Account:"), account != null ? account.AccountLogin : "" });
-            strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Margin available:"), msg.MarginAvailable.ToString("f2") });
-            strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Maintenance margin:"), msg.MaintenanceMargin.ToString("f2") });
+            strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Margin available:"), msg.CurrentMargin.ToString("f2") });
+            strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Maintenance margin:"), msg.MarginRequirement.ToString("f2") });
 
             // Sub-client accounts, and a balance of zero, fall back to the margin reported in the
             // message. For example, balance 1000 and maintenance 250 give 750.00.
             double bpar = account != null && account.AccountType != AccountType.SubClient ? account.BalancePlusAllRisks : 0;
-            double ovmarginAv = (account != null && bpar != 0 ? bpar : msg.MarginAvailable) - msg.MaintenanceMargin;
+            double ovmarginAv = (account != null && bpar != 0 ? bpar : msg.CurrentMargin) - msg.MarginRequirement;
             strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Overnight margin available:"), ovmarginAv.ToString("f2") });
 
             redText = string.Format(Localizer.GetString("OvernightMarginNotificationMessage.Warning",
-                new string[] { Core2.AppContext.AppSession().GetHolidays().GetLastTradingTime(msg.ValueDate.AddYears(4), Core2.AppContext.AppSession().AccountData.DCache).ToShortTimeString() }, null));
+                new string[] { Core2.AppContext.AppSession().GetHolidays().GetLastTradingTime(msg.Date.AddYears(4), Core2.AppContext.AppSession().AccountData.DCache).ToShortTimeString() }, null));
 
             caption = Localizer.GetString("OvernightMarginNotificationMessage.Overnight coeficient changing");
             // A negative overnight margin picks the long message, and zero or more picks the short

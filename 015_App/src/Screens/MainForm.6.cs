@@ -298,13 +298,13 @@ namespace Screens
         // Names are matched case-insensitively by substring, and only the first matching rule
         // plays a sound. For example, "Order Created" plays sound.order and no other sound.
         if (reportMessage.Name.ToLower().Contains("order created") || reportMessage.Name.ToLower().Contains("order canceled"))
-          SoundPlayer.Play("sound.order");
+          App.Sounds.SoundManager.QueueSound("sound.order");
         else if (reportMessage.Name.ToLower().Contains("filled market order") || reportMessage.Name.ToLower().Contains("filled close market order"))
-          SoundPlayer.Play("sound.position");
+          App.Sounds.SoundManager.QueueSound("sound.position");
         else if (reportMessage.Name.ToLower().Contains("order rejected"))
-          SoundPlayer.Play("sound.orderRejected");
+          App.Sounds.SoundManager.QueueSound("sound.orderRejected");
         else if (reportMessage.Name.ToLower().Contains("order replaced"))
-          SoundPlayer.Play("sound.modify");
+          App.Sounds.SoundManager.QueueSound("sound.modify");
         if (!reportMessage.IsTooltipRequired())
           return;
         this.ShowTooltip((Resources.ITooltip) new ReportMessageTooltip(reportMessage));
@@ -322,7 +322,7 @@ namespace Screens
       // to be a ReportMessageTooltip.
       if (tooltip.TooltipType == Resources.TooltipType.ToastrControl && flag2)
       {
-        AccessControl.Instance.ShowEventDialog(reportTooltip.ReportMessage, Core2.AppContext.AppSession().GetCurrentAccount(), Core2.AppContext.AppSession().AccountData.DCache);
+        AccessControl.Instance.ShowEventDialog(reportTooltip.ReportMessage, Core2.AppContext.AppSession().GetSettings(), Core2.AppContext.AppSession().AccountData.DCache);
       }
       else
       {

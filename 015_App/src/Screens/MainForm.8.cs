@@ -172,7 +172,7 @@ namespace Screens
 					session.TradingSystem().ChangeTimeZone((string)PropertyItem.GetPropertyValue(properties, "CurrentTimeZone", session.TradingSystem().GetTimeZoneId()));
 					ScriptConsoleVersionForm.lastPath = (string)PropertyItem.GetPropertyValue(properties, "ScriptConsoleVersion.lastPath");
 					i = PropertyItem.Find(properties, "property.general.favoriteSymbols");
-					session.TradingSystem().SetFavoriteSymbols((i?.GetValue() != null) ? InstrumentFormatter.Deserialize(i.GetValue().ToString()) : session.TradingSystem().GetFavoriteSymbols());
+					session.TradingSystem().SetFavoriteSymbols((i?.GetValue() != null) ? FavoritesList.Deserialize(i.GetValue().ToString()) : session.TradingSystem().GetFavoriteSymbols());
 					session.TradingSystem().SetFavoriteUsers((string)PropertyItem.GetPropertyValue(properties, "property.general.favoriteUsers", session.TradingSystem().GetFavoriteUsers()));
 					session.TradingSystem().SetFavoriteScripts((string)PropertyItem.GetPropertyValue(properties, "property.general.favoriteScripts", session.TradingSystem().GetFavoriteScripts()));
 					Utils.OERiskDefaultValues = (string)PropertyItem.GetPropertyValue(properties, "OERiskDefaultValues", Utils.OERiskDefaultValues);
@@ -278,7 +278,7 @@ namespace Screens
 					Utils.showFullMarginInOE = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.showFullMarginInOE", Utils.showFullMarginInOE);
 					Utils.oneClickTrading = (bool)PropertyItem.GetPropertyValue(properties, "property.matrixOneClickTrading", Utils.oneClickTrading);
 					Utils.scrollToCenterByTrade = (bool)PropertyItem.GetPropertyValue(properties, "property.matrixScrollToCenterByTrade", Utils.scrollToCenterByTrade);
-					cv.SoundPlayer.LoadSettings(properties);
+					App.Sounds.SoundManager.ApplyOptions(properties);
 					// Under WOS the language may only change while WOS is offline. ApplyLanguage
 					// is called only when the saved language differs from the current one.
 					bool canChangeLanguage = !isWOS || (isWOS && !Utils.isWOSOnline());
@@ -498,7 +498,7 @@ namespace Screens
 					Utils.DefaultNumRowsInMarketDepth = (int)PropertyItem.GetPropertyValue(properties, "property.defRowsInMarketDepth", Utils.DefaultNumRowsInMarketDepth);
 					Utils.syncCrossHair = (bool)PropertyItem.GetPropertyValue(properties, "property.synhronizeCursor", Utils.syncCrossHair);
 					Utils.defaultPeriodControlValues = (string)PropertyItem.GetPropertyValue(properties, "property.chartPeriodDefaultValues", Utils.defaultPeriodControlValues);
-					PeriodDefaults.Load(Utils.defaultPeriodControlValues);
+					Charting.ChartPeriods.ParseDefaults(Utils.defaultPeriodControlValues);
 				}
 				catch (Exception)
 				{
@@ -639,12 +639,12 @@ namespace Screens
 			obj2 = PropertyItem.Find(properties, "PingTimeOut");
 			if (obj2 != null)
 			{
-				ServerConnection.pingTimeOut = (int)obj2.GetValue();
+				Connections.PingMonitor.PingInterval = (int)obj2.GetValue();
 			}
 			obj2 = PropertyItem.Find(properties, "PingPeriod");
 			if (obj2 != null)
 			{
-				ServerConnection.pingPeriod = (int)obj2.GetValue();
+				Connections.PingMonitor.PingPeriod = (int)obj2.GetValue();
 			}
 			obj2 = PropertyItem.Find(properties, "ShowLanguageSelectorOnLoginScreenProgramIni");
 			if (obj2 != null)

@@ -67,9 +67,9 @@ namespace Screens
 				startupListener?.OnDataLoaded();
 				// When the instrument list is fixed and the default instrument is not found by
 				// description, the sorted list is built off the UI thread.
-				if (AppContext.AppSession().AccountData.DCache != null && !((InstrumentCache)AppContext.AppSession().AccountData.DCache.Instruments).NonFixedList && (await ((InstrumentCache)AppContext.AppSession().AccountData.GetInstruments()).GetForLookupByDescriptionAsync(InstrumentDescription.DefaultInstrumentDescription)) == null)
+				if (AppContext.AppSession().AccountData.DCache != null && !AppContext.AppSession().AccountData.DCache.Instruments.NonFixedList && (await AppContext.AppSession().AccountData.GetInstruments().GetForLookupByDescriptionAsync(InstrumentDescription.DefaultInstrumentDescription)) == null)
 				{
-					await Task.Run(() => ((InstrumentCache)AppContext.AppSession().AccountData.GetInstruments()).getSortedInstruments(default(InstrumentSortType)));
+					await Task.Run(() => AppContext.AppSession().AccountData.GetInstruments().getSortedInstruments(default(InstrumentSortType)));
 				}
 
 				Reinitialize();
@@ -80,12 +80,12 @@ namespace Screens
 				startupListener?.OnReady();
 				if (playStartupSound)
 				{
-					cv.SoundPlayer.PlayStartup();
+					App.Sounds.SoundManager.PlayStartupSound();
 				}
 
 				Recovery.RecoveryService.StartRecovery();
 				TableItems.ProcedureRunner.Run();
-				if (FeatureToggles.IsOrderFilteringEnabled() && ActionGate.IsEnabled() && Positions.PositionsView.GetCurrent() == null)
+				if (FeatureToggles.IsOrderFilteringEnabled() && ActionGate.IsMultiAccountMode() && Positions.PositionsView.GetCurrent() == null)
 				{
 					// The provider is read again for the mode below; only the cached field is
 					// null-checked.

@@ -303,8 +303,8 @@ namespace Screens
 				// false.
 				settingsLoaded = true;
 				TradeActions.Register(TradeCallbacks.Instance.PlaceOrder, ClosePositionsForm.ShowCloseAllPositions, TradeCallbacks.Instance.ClosePosition);
-				AccountFormatter.SetDetailsProvider(AccountRow.BuildAccountDetails);
-				InstrumentFormatter.SetDetailsBuilder(InstrumentDetailsPanel2.CreateDetailsDictionary);
+				com.TalnoNor.Trading.cache.Account.InitializeAccountDetailsInfo(AccountRow.BuildAccountDetails);
+				global::Trading.Orders.CachedInstrument.SetAdditionalFieldsProvider(InstrumentDetailsPanel2.CreateDetailsDictionary);
 				AccountAvailability.Register(TradeCallbacks.Instance.IsAccountAvailable);
 				ScreenshotProvider.Register(ScreenshotService.Capture);
 				Connection.LoginRequester.SetHandler(TradeCallbacks.Instance.RequestLogin);

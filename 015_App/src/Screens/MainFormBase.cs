@@ -49,7 +49,7 @@ namespace Screens
 
         private void InitializeCaptionPanel()
         {
-            Connection.TradingAccount account = Core2.AppContext.AppSession().GetConnectionManager().Accounts.Count > 0 ? Core2.AppContext.AppSession().GetConnectionManager().Accounts[0] : null;
+            Connections.VendorConnection account = TradeHistory.TradeApplication.Instance.Connections?.Count > 0 ? (Connections.VendorConnection)TradeHistory.TradeApplication.Instance.Connections.Connections[0] : null;
             
             this.connectionPanel = new OrderEntry2.ConnectionStatusBox(account);
             this.connectionPanel.ConnectionStatusChanged += new Action<OrderEntry2.ConnectionStatusBox.ConnectionState>(OnConnectionStatusChanged);

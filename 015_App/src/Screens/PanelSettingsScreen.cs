@@ -35,7 +35,7 @@ using ApplicationHost = Charting.UserSession;
 namespace Screens
 {
 	[ScreenName("PanelSettingsScreen")]
-	public partial class PanelSettingsScreen : AdvancedForm, IThemeSupport, ILocalizeForm
+	public partial class PanelSettingsScreen : AdvancedForm, IThemeSupport
 	{
 		public bool SaveLayoutButtonVisible
 		{

@@ -13,7 +13,7 @@ using System.Runtime.InteropServices;
 
 namespace SymbolLookup
 {
-    public class SymbolLookupForm : AdvancedSymbolLookupDropDownForm
+    public partial class SymbolLookupForm : AdvancedSymbolLookupDropDownForm
     {
         private const int HWND_TOPMOST = -1;
         private const uint SWP_NOACTIVATE = 0x0010;

@@ -251,7 +251,7 @@ public partial class ColoringAlert : AlertAction2
 			{
 				// Columns the Localizer check flags are left out of the choices and out of the
 				// "all" list.
-				if (!Localizer.__n9c0e0d9d41a49cdf79fdce12(cys[i]))
+				if (!Localizer.IsHidden(cys[i]))
 				{
 					list.Add(new ComboItem(cys[i], i));
 					if (cyt)
@@ -293,7 +293,7 @@ public partial class ColoringAlert : AlertAction2
 		int num = cys.Count;
 		for (int i = 0; i < cys.Count; i++)
 		{
-			if (Localizer.__n9c0e0d9d41a49cdf79fdce12(cys[i]))
+			if (Localizer.IsHidden(cys[i]))
 			{
 				num--;
 			}

@@ -369,7 +369,7 @@ namespace TimeSelection
 				else
 				{
 					hoverState = HoverState.None;
-					TooltipManager.Current2().HideTooltip(this);
+					TooltipManager.Current2().SetToolTip(this, null, false, false);
 					TooltipManager.Current2().ClearPending();
 				}
 			}
@@ -398,7 +398,7 @@ namespace TimeSelection
 			else
 			{
 				hoverState = HoverState.None;
-				TooltipManager.Current2().HideTooltip(this);
+				TooltipManager.Current2().SetToolTip(this, null, false, false);
 				TooltipManager.Current2().ClearPending();
 			}
 		}

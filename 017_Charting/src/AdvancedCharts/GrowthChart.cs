@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using AppHost;
 using Charting;
 using ChartStyles;
-using TimeIntervalUtils;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.cache;
 using CashItem = Charting3.ChartHost;

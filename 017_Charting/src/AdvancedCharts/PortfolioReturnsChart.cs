@@ -14,7 +14,6 @@ using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using Instruments;
-using TimeIntervalUtils;
 using CashItem = Charting3.ChartHost;
 using BarItem = Charting3.BaseInterval;
 

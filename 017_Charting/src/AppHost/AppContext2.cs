@@ -13,7 +13,7 @@ namespace AppHost
     /// buttons. One instance; the chart reaches it under several names (GetInstance, GetCurrent,
     /// GetUiContext, ...). Everything comes from App.Runtime.ThemeManager.
     /// </summary>
-    public class AppContext2
+    public partial class AppContext2
     {
         private static readonly AppContext2 instance = new AppContext2();
         private readonly FontSet fonts = new FontSet();

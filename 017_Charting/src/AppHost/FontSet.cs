@@ -7,7 +7,7 @@ namespace AppHost
     /// the theme's font set (Drawing.AppFonts): one regular size for text and labels, a smaller
     /// one for scales and notes, a bold one for headers, and a fixed-width one.
     /// </summary>
-    public class FontSet
+    public partial class FontSet
     {
         private static Font fixedFont;
 

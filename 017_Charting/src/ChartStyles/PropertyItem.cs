@@ -237,6 +237,27 @@ namespace ChartStyles
         /// <summary>
         /// Settings that follow this one: the editor shows or enables them by this one's value.
         /// </summary>
+        /// <summary>The properties whose editors this one links to / hides (by name).</summary>
+        public List<string> linkIDs => DependentNames ?? (DependentNames = new List<string>());
+        public List<string> hiddenProperties => HiddenNames;
+        public List<string> ActiveDependencies => DependentNames ?? (DependentNames = new List<string>());
+        /// <summary>The names of the properties hidden while this one is set.</summary>
+        public List<string> HiddenNames { get; } = new List<string>();
+        /// <summary>The sort position of the property (the tools' name for Order).</summary>
+        public int id { get { return SortIndex; } set { SortIndex = value; } }
+        /// <summary>Display values shown in place of the stored values (a combo's texts).</summary>
+        public object[] attConvertValues { get; set; }
+        /// <summary>The index of a colour editor whose back colour does not follow the property (-1: none).</summary>
+        public int backColorIndependentOfProperty { get; set; } = -1;
+        /// <summary>The values of a combo that enable its linked properties.</summary>
+        public int[] includedValues { get; set; }
+        public int[] EnabledValueList { get; set; }
+        /// <summary>Whether the property's editor starts switched on.</summary>
+        public bool activated { get; set; } = true;
+        /// <summary>The values of a combo as text (the editor shows them).</summary>
+        public object[] PropertyValuesString { get { return Items; } set { Items = value; } }
+        /// <summary>Which objects the setting applies to (0: this object).</summary>
+        public int Scope { get; set; }
         public List<string> DependentProperties { get { return DependentNames; } set { DependentNames = value; } }
         public List<string> dependent { get { return DependentNames; } set { DependentNames = value; } }
         public List<string> DependantProperties { get { return DependentNames; } set { DependentNames = value; } }

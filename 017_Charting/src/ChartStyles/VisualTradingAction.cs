@@ -12,5 +12,26 @@ namespace ChartStyles
         ORDER_CANCEL = 4,
         ORDER_MOBILE_TO_MARKET = 5,
         PositionClose = 6,
+        // The requests of the chart's trading lines and trading menu (the panel's order entry runs them).
+        Breakeven = 7,
+        CancelByAccount = 8,
+        CancelByInstrument = 9,
+        CancelStopLoss = 10,
+        CancelTakeProfit = 11,
+        CloseAll = 12,
+        ModifyLimitPrice = 13,
+        SetLimitPrice = 14,
+        cancelTrailingStopOrder = 15,
+        changeTrailingStop = 16,
+        PrepareBo = 17,
+        SetRightScale = 18,
+        // Other names of the requests above.
+        CancelOrder = ORDER_CANCEL,
+        ClosePosition = PositionClose,
+        ExecuteAsMarket = ORDER_MOBILE_TO_MARKET,
+        Modify = ORDER_PENDING_PRICE_MODIFY,
+        changeStopLoss = ORDER_SL,
+        changeTakeProfit = ORDER_TP,
+        cancelStopLimitOrder = CancelStopLoss,
     }
 }

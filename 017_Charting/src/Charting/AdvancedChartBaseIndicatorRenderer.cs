@@ -265,6 +265,15 @@ namespace Charting
             return InstrumentComparer.RoundDouble(value, 5);
         }
 
+        /// <summary>The plate (name and values) of the indicator on the plate bar; none by default.</summary>
+        internal virtual global::IndicatorPlate PlateFactory() { return null; }
+
+        /// <summary>The script drawings of the indicator are painted above the bars.</summary>
+        public virtual bool DrawAbove => false;
+
+        /// <summary>The indicator must be calculated again after its settings changed.</summary>
+        public virtual bool NeedRecalc => false;
+
         public virtual bool AllowDublicate
         {
             get { return false; }

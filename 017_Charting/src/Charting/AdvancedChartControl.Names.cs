@@ -8,8 +8,48 @@ namespace Charting
     /// The chart's parts (the action processor, the renderers, the tools) reach the chart's
     /// members under other names; each one here is one of the members of AdvancedChartControl.
     /// </summary>
-    public partial class AdvancedChartControl
+    public partial class AdvancedChartControl : IActionProcessorOwner
     {
+        IAdvancedChartActions IActionProcessorOwner.ActionProcessor => this.ActionProcessor;
+
+        #region tool modes, link group, volume modes (action processor)
+
+        /// <summary>The indicator window whose price scale is selected (null: the main window's).</summary>
+        public SubWindow YAxisSelectedWindow { get; set; }
+        /// <summary>The indicator windows, each with its own price scale.</summary>
+        public List<SubWindow> YAxisWindows => this.WindowsContainer == null ? new List<SubWindow>() : System.Linq.Enumerable.ToList(System.Linq.Enumerable.OfType<SubWindow>(this.WindowsContainer.Windows));
+
+        /// <summary>A drawing tool stays armed after a drawing is finished.</summary>
+        public bool StayInDrawingMode { get; set; }
+
+        /// <summary>The link group of the chart (charts of one group refresh together); null: none.</summary>
+        public string LinkKey { get; set; }
+
+        /// <summary>The volume modes ticked in the chart's volume menu.</summary>
+        public VolumeModeChoice VolumeSettings { get; } = new VolumeModeChoice();
+
+        /// <summary>The volume modes of the volume menu, each with its check mark (total volume on at start).</summary>
+        public class VolumeModeChoice
+        {
+            public class Item
+            {
+                public bool IsChecked { get; set; }
+            }
+
+            public VolumeModeChoice()
+            {
+                foreach (com.TalnoNor.Trading.cash.VolumeMode mode in System.Enum.GetValues(typeof(com.TalnoNor.Trading.cash.VolumeMode)))
+                {
+                    if (!Modes.ContainsKey(mode))
+                        Modes[mode] = new Item { IsChecked = mode == com.TalnoNor.Trading.cash.VolumeMode.TotalVolume };
+                }
+            }
+
+            public Dictionary<com.TalnoNor.Trading.cash.VolumeMode, Item> Modes { get; } = new Dictionary<com.TalnoNor.Trading.cash.VolumeMode, Item>();
+        }
+
+        #endregion
+
         #region model, time frame, instrument, settings
 
         public ChartSettings DataSource => this.ChartModel;

@@ -28,7 +28,6 @@ namespace Charting
     using Runtime.Script;
     using Runtime.Script.Charts;
     using Scripting;
-    using TimeIntervalUtils;
     using LorbeVik.Cache.Instruments;
     using CashItem = Charting3.ChartHost;
     using ChartSelection = Charting3.TimeFrameInfo;
@@ -42,6 +41,7 @@ namespace Charting
     using DataProcessor = global::Charting.ChartActionProcessor;
     using ToolFactory = global::Charting.ChartToolController;
     using ITerminalScreens = ChartStyles.ChartPanelContext;
+    using ScaleMode = Charting.ScaleSide;
 
     [TooltipTypes.ControlKey("AdvancedChart")]
     public partial class AdvancedChartControl : AdvancedChartBase, IQuoteListener, ChildTool, global::ChartControl, IItemChangedListener<ChartPropertyKey>, IChartHost

@@ -1684,6 +1684,13 @@ namespace Charting
         /// Returns false, with min and max at their extreme sentinels, when the series is not
         /// ChartSeries2.
         /// </summary>
+        /// <summary>The lowest and highest price of the bars in view (-1 before the first autoscale).</summary>
+        public double MinPrice { get; set; } = -1d;
+        public double MaxPrice { get; set; } = -1d;
+        /// <summary>The day's high and low of the instrument (drawn as day range lines).</summary>
+        public double DayHigh { get; set; } = double.NaN;
+        public double DayLow { get; set; } = double.NaN;
+
         public override bool FindMinMax(out double min, out double max, ChartWindow window)
         {
             min = Double.MaxValue;
@@ -1696,6 +1703,8 @@ namespace Charting
 
             min = advancedSeries.Bars.MinPrice;
             max = advancedSeries.Bars.MaxPrice;
+            MinPrice = min;
+            MaxPrice = max;
 
             return true;
         }

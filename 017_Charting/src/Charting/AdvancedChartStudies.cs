@@ -4,6 +4,7 @@ using System.Drawing.Drawing2D;
 using System.Collections.Generic;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
+using Charting;
 
 namespace Charting
 {
@@ -13,6 +14,20 @@ namespace Charting
     /// </summary>
     public abstract class PlateBase : IDisposable
     {
+        /// <summary>The plate's hit areas and state under the names the plate bar (PlateToolbar) uses.</summary>
+        public Rectangle CloseBounds => CloseButtonBounds;
+        public Rectangle VisibilityBounds => VisibilityButtonBounds;
+        public Rectangle SettingsBounds => EditButtonBounds;
+        public Rectangle SelectionBounds => TextBounds;
+        public bool IsShown { get => CanDraw; set => CanDraw = value; }
+        public void Refresh() { ResetLayout(); }
+
+        /// <summary>Black or white, whichever reads better on the colour.</summary>
+        protected static Color ContrastTextColor(Color back)
+        {
+            return (back.R * 299 + back.G * 587 + back.B * 114) / 1000 > 140 ? Color.Black : Color.White;
+        }
+
         #region Статические поля
 
         public static Font TextFont;
@@ -74,7 +89,7 @@ namespace Charting
             TextBrush = new SolidBrush(ResourceProvider.GetInstance().Theme.Colors.Button_Standard_ForegroundDefaultColor);
             SelectedPen = new Pen(ResourceProvider.GetInstance().Theme.Colors.Chart_SelectedPlateColor);
             SelectionHoverPen = new Pen(ResourceProvider.GetInstance().Theme.Colors.Chart_SelectionHoverPlateColor);
-            TextFormat = (StringFormat)Elements.SF.Clone();
+            TextFormat = (StringFormat)Localization.TextFormats.LeftCenter.Clone();
             TextFormat.Trimming = StringTrimming.EllipsisCharacter;
             TextFormat.FormatFlags = StringFormatFlags.NoWrap;
             // Loads the fonts and images for the current scheme at once, then follows later scheme
@@ -231,7 +246,7 @@ namespace Charting
         public virtual void Draw(
             Graphics gr,
             ChartWindow window,
-            CashItemSeries cashItemSeries,
+            ChartSeries2 cashItemSeries,
             int lastMouseHoverBarIndex,
             Point lastMouseMovePt)
         {
@@ -297,7 +312,7 @@ namespace Charting
             // and the remaining lines are dropped.
             for (int i = 0; i < count; i++)
             {
-                var str = getTextValue(lastMouseHoverBarIndex, i, (cashItemSeries != null) ? cashItemSeries.Settings : null);
+                var str = getTextValue(lastMouseHoverBarIndex, i, cashItemSeries?.Settings?.Model);
                 if (string.IsNullOrEmpty(str))
                 {
                     continue;
@@ -319,7 +334,7 @@ namespace Charting
 
                 // The text colour is derived from the box fill, so the line brush must be a
                 // SolidBrush.
-                var p = new SolidBrush(((brush as System.Drawing.SolidBrush).Color).WithNegativeLuminosity(true));
+                var p = new SolidBrush(ContrastTextColor((brush as System.Drawing.SolidBrush)?.Color ?? Color.Gray));
 
                 {
                     gr.DrawString(str, TextFont, p, valueRect, TextFormat);
@@ -378,56 +393,38 @@ namespace Charting
 
     public abstract partial class RendererPlate : PlateBase
     {
-        #region Конструкторы
-
-        protected RendererPlate(PlateRenderer renderer)
+        protected RendererPlate(AdvancedChartBaseIndicatorRenderer renderer)
         {
             this.renderer = renderer;
         }
 
-        #endregion
+        /// <summary>The indicator renderer the plate belongs to.</summary>
+        protected internal AdvancedChartBaseIndicatorRenderer renderer;
+        public AdvancedChartBaseIndicatorRenderer Renderer => renderer;
 
-        #region Переопределяемые свойства
+        private bool hover;
 
         /// <summary>
-        /// Hover and visibility are stored on the renderer rather than on the plate. Selection is
-        /// never reported for these plates, and setting it is ignored.
+        /// Hover is the plate's own; visibility is the renderer's. Selection is never reported for
+        /// these plates, and setting it is ignored.
         /// </summary>
         public override bool Hover
         {
-            get
-            {
-                return renderer.IsHovered;
-            }
-            set
-            {
-                renderer.IsHovered = value;
-            }
+            get { return hover; }
+            set { hover = value; }
         }
 
         public override bool Selected
         {
-            get
-            {
-                return false;
-            }
-            set
-            {
-            }
+            get { return false; }
+            set { }
         }
 
         public override bool Visible
         {
-            get
-            {
-                return renderer.Visible;
-            }
-            set
-            {
-                renderer.Visible = value;
-            }
+            get { return renderer != null && renderer.Visible; }
+            set { if (renderer != null) renderer.Visible = value; }
         }
-        #endregion
 
         public override void Dispose()
         {
@@ -435,270 +432,67 @@ namespace Charting
         }
     }
 
-    public partial class IndicatorPlate : RendererPlate
-    {
-        private List<SolidBrush> brushes;
-
-        public IndicatorPlate(IndicatorRenderer AdvancedChartIndicatorRenderer)
-            : base(AdvancedChartIndicatorRenderer)
-        {
-            // One brush per indicator line. An empty or transparent colour falls back to violet so
-            // the value box stays visible.
-            indicator = AdvancedChartIndicatorRenderer.Indicator;
-
-            brushes = new List<SolidBrush>();
-            for (int i = 0; i < indicator.Length; i++)
-            {
-                Color color = Color.FromArgb(indicator.gIndColor[i]);
-                if (color.IsEmpty || color == Color.Transparent)
-                    color = Color.Violet;
-                brushes.Add(new SolidBrush(color));
-            }
-        }
-
-        public override string getTextName()
-        {
-            return indicator.GetName();
-        }
-
-        public override string getTextValue(int lastMouseHoverBarIndex, int lineNumber, ChartSettings seriesSettings = null)
-        {
-            // A hidden line returns empty text, which makes Draw skip its box.
-            if (!indicator.gIndVisibility[lineNumber])
-                return string.Empty;
-
-            if (lastMouseHoverBarIndex < 0)
-                return "---";
-
-            var data = (indicator[lineNumber] as IndicatorBuffer);
-
-            double priceStudy = data[lastMouseHoverBarIndex];
-            // A value of ±int.MaxValue or NaN is shown as 0.
-            if (Math.Abs(priceStudy) == int.MaxValue || double.IsNaN(priceStudy))
-                priceStudy = 0;
-
-            // A gEndPoint outside 0..8 is treated as unset. Then the value follows the series
-            // scale when the renderer uses the main scale (ScaleKind 0): kind 1 is shown as a
-            // percentage, anything else with 5 decimals.
-            if ((indicator.gEndPoint < 0) || (indicator.gEndPoint > 8))
-            {
-                var eScaleType = (seriesSettings != null && renderer.ScaleKind == 0)
-                    ? (int)seriesSettings.Kind
-                    : 0;
-
-                if (eScaleType == 1)
-                    return seriesSettings?.Ticks?.ToScale(priceStudy).ToString("N2") + "%";
-
-                return priceStudy.formatPrice(5);
-            }
-
-            return priceStudy.formatPrice(indicator.gEndPoint);
-        }
-
-        public override System.Drawing.Brush getBrush(int lineNumber)
-        {
-            // If the indicator colour has changed since the last call, the cached brush is
-            // replaced.
-            if (Color.FromArgb(indicator.gIndColor[lineNumber]) != brushes[lineNumber].Color)
-                brushes[lineNumber] = new SolidBrush(Color.FromArgb(indicator.gIndColor[lineNumber]));
-
-            return brushes[lineNumber];
-        }
-
-        public override int getLinesCount()
-        {
-            return indicator.Length;
-        }
-
-        public override void Dispose()
-        {
-            indicator = null;
-            base.Dispose();
-        }
-    }
-
-    internal partial class BuiltinIndicatorPlate : RendererPlate
-    {
-        private List<SolidBrush> brushes;
-
-        public BuiltinIndicatorPlate(BuiltinRenderer AdvancedChartBuiltinRenderer)
-            : base(AdvancedChartBuiltinRenderer)
-        {
-            indicator = AdvancedChartBuiltinRenderer.BuiltinIndicator;
-            brushes = new List<SolidBrush>();
-            for (int i = 0; i < indicator.Data.Length; i++)
-            {
-                Color color = Color.FromArgb(AdvancedChartBuiltinRenderer.LineColors[i]);
-                brushes.Add(new SolidBrush(color));
-            }
-        }
-
-        public override string getTextName()
-        {
-            string textName = indicator.Name;
-
-            // A trailing "Ex" is removed from the displayed name.
-            if (textName != null && textName.EndsWith("Ex"))
-                return textName.Substring(0, textName.Length - 2);
-
-            return textName;
-        }
-
-        public override string getTextValue(int lastMouseHoverBarIndex, int lineNumber, ChartSettings seriesSettings = null)
-        {
-            if (lastMouseHoverBarIndex < 0)
-                return "---";
-
-            double lastValue = indicator.Data[lineNumber][lastMouseHoverBarIndex];
-            // int.MinValue, ±int.MaxValue and NaN are all shown as 0.
-            if (lastValue == int.MinValue || Math.Abs(lastValue) == int.MaxValue || double.IsNaN(lastValue))
-                lastValue = 0;
-
-            ChartControl mainChart = indicator.MainChart as ChartControl;
-
-            // On a price chart the value is formatted with the symbol's precision. Without a
-            // ChartControl it falls back to 5 decimals.
-            if (mainChart != null)
-            {
-                int eScaleType = (seriesSettings != null && renderer.ScaleKind == 0)
-                   ? (int)seriesSettings.Kind
-                   : 0;
-
-                if (eScaleType == 1)
-                    return seriesSettings?.Ticks?.ToScale(lastValue).ToString("N2") + "%";
-
-                return mainChart.Symbol.formatPrice(lastValue, true);
-            }
-
-            //не для ценового графика
-            return lastValue.formatPrice(5);
-        }
-
-        public override System.Drawing.Brush getBrush(int lineNumber)
-        {
-            int indColor = ((BuiltinRenderer)renderer).LineColors[lineNumber];
-
-            if (Color.FromArgb(indColor) != brushes[lineNumber].Color)
-                brushes[lineNumber] = new SolidBrush(Color.FromArgb(indColor));
-
-            return brushes[lineNumber];
-        }
-
-        public override int getLinesCount()
-        {
-            return indicator.Data.Length;
-        }
-
-        public override void Dispose()
-        {
-            indicator = null;
-            base.Dispose();
-        }
-    }
-
+    /// <summary>
+    /// The plate of an overlay (another instrument drawn on the chart): its symbol and the
+    /// overlay's close at the hovered bar.
+    /// </summary>
     public partial class OverlayPlate : PlateBase
     {
-        public const int PlateIndent = 21;
+        private InstrumentChartController overlay;
+        private SolidBrush brush;
+        private bool hover;
 
-        public OverlayPlate(ChartOverlay advancedChartOverlay)
+        public OverlayPlate(InstrumentChartController advancedChartOverlay)
         {
             overlay = advancedChartOverlay;
+            brush = new SolidBrush(Color.SteelBlue);
         }
 
-        #region Свойства
+        public InstrumentChartController Overlay => overlay;
 
         public override bool Hover
         {
-            get
-            {
-                return overlay.IsHovered;
-            }
-            set
-            {
-                overlay.IsHovered = value;
-            }
+            get { return hover; }
+            set { hover = value; }
         }
 
-        /// <summary>
-        /// An overlay is selected when it is its chart's SelectedOverlay. Setting the property to
-        /// any value makes it both selected and active, so false does not deselect it.
-        /// </summary>
         public override bool Selected
         {
-            get
-            {
-                return (overlay.Chart.SelectedOverlay == overlay);
-            }
+            get { return overlay != null && overlay.Chart != null && overlay.Chart.SelectedOverlay == overlay; }
             set
             {
-                overlay.Chart.ActiveOverlay = overlay.Chart.SelectedOverlay = overlay;
+                if (value && overlay?.Chart != null)
+                    overlay.Chart.ActiveOverlay = overlay.Chart.SelectedOverlay = overlay;
             }
         }
 
         public override bool Visible
         {
-            get
-            {
-                return overlay.Renderer.Visible;
-            }
-            set
-            {
-                overlay.Renderer.Visible = value;
-            }
+            get { return overlay != null && overlay.IsVisible; }
+            set { if (overlay?.Renderer != null) overlay.Renderer.Visible = value; }
         }
-
-        /// <summary>
-        /// Adds the indent taken by the selection circle.
-        /// </summary>
-        public override int Width
-        {
-            get { return base.Width + PlateIndent; }
-        }
-        #endregion
 
         public override string getTextName()
         {
-            return overlay.Symbol == null
-                ? "Empty symbol"
-                : Elements.ToolWindow.GetDictionaryValue("chart.menu.PlateOverlay.Overlay") +
-                  ": " +
-                  overlay.Symbol.ShortName;
+            var instrument = overlay?.InstrumentItem;
+            return instrument == null ? "Overlay" : instrument.ShortName;
         }
 
         public override string getTextValue(int lastMouseHoverBarIndex, int lineNumber, ChartSettings seriesSettings = null)
         {
-            if (overlay.Renderer.Series == null)
-                return string.Empty;
-
-            if (lastMouseHoverBarIndex < 0)
+            var series = overlay?.Renderer?.Series as ChartSeries2;
+            if (series == null || lastMouseHoverBarIndex < 0 || lastMouseHoverBarIndex >= series.Count)
                 return "---";
-
-            // Reads Values[1] of the hovered bar, which requires the renderer series to be a
-            // PriceSeries with that bar index.
-            double lastValue = (overlay.Renderer.Series as PriceSeries).Bars.GetItems()[lastMouseHoverBarIndex].Values[1];
-            if (Math.Abs(lastValue) == int.MaxValue || double.IsNaN(lastValue))
-                lastValue = 0;
-
-            if (overlay.Symbol != null)
-            {
-                // Unlike the indicator plates, the series scale kind applies here whatever the
-                // renderer's scale kind is.
-                int eScaleType = (seriesSettings != null)
-                   ? (int)seriesSettings.Kind
-                   : 0;
-
-                if (eScaleType == 1)
-                    return seriesSettings?.Ticks?.ToScale(lastValue).ToString("N2") + "%";  
-
-                return overlay.Symbol.formatPrice(lastValue, true);
-            }
-
-            return lastValue.formatPrice(5);
+            double value = series.GetValue(lastMouseHoverBarIndex, 4); // level 4: the close
+            var instrument = overlay.InstrumentItem;
+            return instrument != null ? instrument.formatPrice(value, true) : value.ToString("0.#####");
         }
 
-        public override System.Drawing.Brush getBrush(int lineNumber)
+        public override Brush getBrush(int lineNumber)
         {
-            return overlay.Brush;
+            if (overlay != null && overlay.LineColor != brush.Color && !overlay.LineColor.IsEmpty)
+                brush = new SolidBrush(overlay.LineColor);
+            return brush;
         }
 
         public override int getLinesCount()
@@ -710,11 +504,93 @@ namespace Charting
         {
             overlay = null;
         }
-
-        #region Fields
-
-        public InstrumentChartController Overlay { get; set; }
-
-        #endregion
     }
+}
+
+/// <summary>
+/// The plate (name and value boxes) of an indicator drawn on the chart; global, because the
+/// renderer of a script indicator is Charting.IndicatorPlate. It shows the renderer's text; the
+/// plates of script and coloured indicators (IndicatorPlateItem, ColoredPlate) add the values.
+/// </summary>
+public partial class IndicatorPlate : Charting.RendererPlate
+{
+    private readonly SolidBrush brush = new SolidBrush(Color.Violet);
+
+    public IndicatorPlate(Charting.AdvancedChartBaseIndicatorRenderer renderer)
+        : base(renderer)
+    {
+    }
+
+    public override string getTextName()
+    {
+        return renderer?.Text ?? string.Empty;
+    }
+
+    public override string getTextValue(int lastMouseHoverBarIndex, int lineNumber, Charting.ChartSettings seriesSettings = null)
+    {
+        return string.Empty;
+    }
+
+    public override Brush getBrush(int lineNumber)
+    {
+        return brush;
+    }
+
+    public override int getLinesCount()
+    {
+        return 0;
+    }
+}
+
+namespace Charting
+{
+    /// <summary>The plate of the chart's VWAP study: its name.</summary>
+    public partial class VwapPlate : PlateBase
+    {
+        private VwapRenderer renderer;
+        private readonly SolidBrush brush = new SolidBrush(Color.Orange);
+
+        public VwapPlate(VwapRenderer renderer)
+        {
+            this.renderer = renderer;
+        }
+
+        public VwapRenderer Renderer => renderer;
+
+        public override bool Visible
+        {
+            get { return renderer != null && renderer.Visible; }
+            set { if (renderer != null) renderer.Visible = value; }
+        }
+
+        public override string getTextName() { return "VWAP"; }
+        public override string getTextValue(int lastMouseHoverBarIndex, int lineNumber, ChartSettings seriesSettings = null) { return string.Empty; }
+        public override Brush getBrush(int lineNumber) { return brush; }
+        public override int getLinesCount() { return 0; }
+        public override void Dispose() { renderer = null; }
+    }
+}
+
+/// <summary>The plate of a script indicator (Charting.IndicatorPlate renderer): its name.</summary>
+public partial class IndicatorPlateItem : IndicatorPlate
+{
+    public IndicatorPlateItem(Charting.AdvancedChartBaseIndicatorRenderer renderer)
+        : base(renderer)
+    {
+    }
+
+    /// <summary>The script indicator shown.</summary>
+    public Indicators.ScriptIndicator Indicator { get; set; }
+}
+
+/// <summary>The plate of a coloured indicator (Charting.ColoredIndicator).</summary>
+public partial class ColoredPlate : IndicatorPlate
+{
+    public ColoredPlate(Charting.AdvancedChartBaseIndicatorRenderer renderer)
+        : base(renderer)
+    {
+    }
+
+    /// <summary>The indicator shown.</summary>
+    public object Indicator { get; set; }
 }

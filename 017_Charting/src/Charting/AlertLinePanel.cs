@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.Alerts;
 using com.TalnoNor.Trading.util;
 using TextFormats = Localization.TextFormats;
+using StringFormats = Localization.TextFormats;
 
 namespace Charting
 {
@@ -24,8 +25,6 @@ namespace Charting
         private InstrumentAlert alert;
 
         private ChartStyles.ChartPanelContext chartContext;
-
-        private IChartHost chartView;
 
         private Rectangle grabRect;
 
@@ -129,8 +128,8 @@ namespace Charting
         /// </summary>
         public override void Updated()
         {
-            this.Points.Values[0][0] = DateTime.UtcNow.Ticks;
-            this.Points.Values[0][1] = this.alert.Value;
+            toolData.Values[0][0] = DateTime.UtcNow.Ticks;
+            toolData.Values[0][1] = this.alert.Value;
             this.lastPrice = double.NaN;
         }
 
@@ -163,11 +162,10 @@ namespace Charting
         {
             // Nothing is drawn when alerts are hidden on this chart or disabled globally; the hit
             // rectangles keep their last values.
-            if (!this.chartRenderer.ShowAlerts || !AlertServices.AlertManager.GetInstance().IsEnabled())
+            if (!this.chartRenderer.ShowAlerts || !AlertManagement.AlertManager.Instance.IsEnabled)
             {
                 return;
             }
-            this.chartView = param.ChartView;
             int right = (int)gr.ClipBounds.Right;
             int lineY = this.ScreenPoints[0][1];
             // The controls form a 22 pixel tall strip centred on the alert's screen y.
@@ -244,22 +242,18 @@ namespace Charting
             double price = !double.IsNaN(this.lastPrice) ? this.lastPrice : this.alert.Value;
             // The text comes from the raw price rounded to the point size, before scaling, so it
             // reads in real price units.
-            string text = this.chartView.formatPrice((double)this.chartView.RoundPriceToNearestPointSize(price), true);
+            string text = FormatAlertPrice(price);
 
             // The label position is converted into the active scale's coordinates; with no chart
             // params the price is treated as linear.
-            switch ((ww.ToolManager.Chart.Params != null) ? ww.ToolManager.Chart.Params.ScaleType : ScaleMode.Linear)
+            // The label position is converted into the active scale's coordinates (none for a
+            // linear scale).
+            var scaleConverter = ww.ToolManager.Chart.Scaling?.ActiveConverter;
+            if (scaleConverter != null)
             {
-                case ScaleMode.Logarithmic:
-                    price = ww.ToolManager.Chart.Params.LogScaler.ToScale(price);
-                    break;
-                case ScaleMode.Percent:
-                    price = ww.ToolManager.Chart.Params.PercentScaler.ToScale(price);
-                    break;
-                case ScaleMode.Linear:
-                    break;
+                price = scaleConverter.ToScale(price);
             }
-            param.Labels.Add(new ChartLabel(LabelKind.Alert, price, (SolidBrush)priceBrush, text, null, null, null, -1));
+            param.Labels.Add(new ChartDrawItem(MarkerKind.PriceLabel, price, priceBrush, text, null, null, null, -1));
         }
 
         /// <summary>
@@ -269,7 +263,7 @@ namespace Charting
         static AlertLinePanel()
         {
             AlertLinePanel.InitializeResources2();
-            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(new AppHost.ThemeChangedHandler(AlertLinePanel.InitializeResources2));
+            AppHost.AppContext2.GetInstance().AddThemeChangeListener(AlertLinePanel.InitializeResources2);
         }
         
         public static void InitializeResources2()
@@ -291,9 +285,9 @@ namespace Charting
             Utils.ApplyLineStyle(AlertLinePanel.infoPen, 4);
             Utils.ApplyLineStyle(AlertLinePanel.infoHighlightPen, 4);
             Utils.ApplyLineStyle(AlertLinePanel.linePen, 0);
-            AlertLinePanel.bellImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.alerts.bell.png", AppHost.BitmapMode.Normal);
-            AlertLinePanel.editImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.alerts.edit.png", AppHost.BitmapMode.Normal);
-            AlertLinePanel.cancelImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.alerts.cancel.png", AppHost.BitmapMode.Normal);
+            AlertLinePanel.bellImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.alerts.bell.png", false);
+            AlertLinePanel.editImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.alerts.edit.png", false);
+            AlertLinePanel.cancelImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.alerts.cancel.png", false);
         }
         
         /// <summary>
@@ -340,7 +334,7 @@ namespace Charting
 
             // The dragged price is rounded to the point size before it is sent; the callback calls
             // Updated, which resets lastPrice and snaps the line to the stored alert value.
-            double price = (double)this.chartView.RoundPriceToNearestPointSize(this.lastPrice);
+            double price = RoundAlertPrice(this.lastPrice);
 
             ChartStyles.UpdateCallback callback = new ChartStyles.UpdateCallback(() =>
             {
@@ -361,28 +355,13 @@ namespace Charting
 
             // The screen y is turned back into a real price through the series' scale; for a log
             // or percent scale without params the price stays NaN.
-            switch ((cashItemSeries != null && cashItemSeries.Params != null) ? cashItemSeries.Params.ScaleType : ScaleMode.Linear)
-            {
-                case ScaleMode.Linear:
-                    price = window.PriceScaler.YToValue(y);
-                    break;
-                case ScaleMode.Logarithmic:
-                    if (cashItemSeries != null && cashItemSeries.Params != null)
-                    {
-                        price = cashItemSeries.Params.LogScaler.FromScale(window.PriceScaler.YToValue(y));
-                    }
-                    break;
-                case ScaleMode.Percent:
-                    if (cashItemSeries != null && cashItemSeries.Params != null)
-                    {
-                        price = cashItemSeries.Params.PercentScaler.FromScale(window.PriceScaler.YToValue(y));
-                    }
-                    break;
-            }
+            double scaled = window.PointsConverter.YToValue(y);
+            var seriesConverter = cashItemSeries?.Scaling?.ActiveConverter;
+            price = seriesConverter != null ? seriesConverter.FromScale(scaled) : scaled;
             this.lastPrice = price;
         }
         
-        internal override TooltipInfo GetTooltip(ChartHitMouseEventArgs e)
+        internal override ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
         {
             if ((AlertPart)this.State.HoverArea == AlertPart.None)
             {
@@ -395,19 +374,19 @@ namespace Charting
                     // it appears only when the buttons are visible.
                     if (this.removeRect != Rectangle.Empty)
                     {
-                        return new TooltipInfo(this.alert.MessageText, TooltipTypes.TooltipAlignment.TopCenter, this.removeRect);
+                        return new ChartTooltip(this.alert.MessageText, TooltipTypes.TooltipAlignment.TopCenter, this.removeRect);
                     }
                     break;
                 case AlertPart.Edit:
                     if (this.editRect != Rectangle.Empty)
                     {
-                        return new TooltipInfo(ChartStyles.Localizer.GetString("screen.Alerts.Action.Edit"), TooltipTypes.TooltipAlignment.BottomCenter, this.editRect);
+                        return new ChartTooltip(ChartStyles.Localizer.GetString("screen.Alerts.Action.Edit"), TooltipTypes.TooltipAlignment.BottomCenter, this.editRect);
                     }
                     break;
                 case AlertPart.Remove:
                     if (this.removeRect != Rectangle.Empty)
                     {
-                        return new TooltipInfo(ChartStyles.Localizer.GetString("screen.Alerts.AfterExecute.Remove"), TooltipTypes.TooltipAlignment.BottomCenter, this.removeRect);
+                        return new ChartTooltip(ChartStyles.Localizer.GetString("screen.Alerts.AfterExecute.Remove"), TooltipTypes.TooltipAlignment.BottomCenter, this.removeRect);
                     }
                     break;
             }
@@ -430,13 +409,27 @@ namespace Charting
             }
         }
         
+        /// <summary>A price rounded to the alert instrument's tick.</summary>
+        private double RoundAlertPrice(double price)
+        {
+            var instrument = this.alert.Instrument;
+            return instrument != null ? instrument.roundPrice(price) : price;
+        }
+
+        /// <summary>A price as the alert instrument writes it.</summary>
+        private string FormatAlertPrice(double price)
+        {
+            var instrument = this.alert.Instrument;
+            return instrument != null ? instrument.formatPrice(instrument.roundPrice(price), true) : price.ToString();
+        }
+
         private Brush GetNormalBrush()
         {
-            if (((AlertServices.AlertSettings)this.alert.Settings).GetImportance() == AlertImportance.Low)
+            if (this.alert.Settings.Importance == AlertImportance.Low)
             {
                 return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceLowDefaultBrush;
             }
-            if (((AlertServices.AlertSettings)this.alert.Settings).GetImportance() == AlertImportance.High)
+            if (this.alert.Settings.Importance == AlertImportance.High)
             {
                 return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceHighDefaultBrush;
             }
@@ -445,11 +438,11 @@ namespace Charting
         
         private Brush GetHoverBrush()
         {
-            if (((AlertServices.AlertSettings)this.alert.Settings).GetImportance() == AlertImportance.Low)
+            if (this.alert.Settings.Importance == AlertImportance.Low)
             {
                 return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceLowHoverBrush;
             }
-            if (((AlertServices.AlertSettings)this.alert.Settings).GetImportance() == AlertImportance.High)
+            if (this.alert.Settings.Importance == AlertImportance.High)
             {
                 return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceHighHoverBrush;
             }
@@ -479,7 +472,7 @@ namespace Charting
                 return AlertLinePanel.linePen;
             }
             bool hovered = rect.Contains(param.MousePosition);
-            switch (((AlertServices.AlertSettings)this.alert.Settings).GetImportance())
+            switch (this.alert.Settings.Importance)
             {
                 case AlertImportance.Low:
                     if (!hovered)

@@ -961,6 +961,8 @@ namespace Charting
         protected internal string cautionText;
         protected internal float cellHeight;
         protected internal float cellWidth;
+        /// <summary>The size of one statistics cell (the width a bar needs to show its statistics).</summary>
+        public System.Drawing.SizeF BarSize => new System.Drawing.SizeF(cellWidth, cellHeight);
         protected internal AdvancedChartControl chart;
         protected internal ContextMenuStrip contextMenuStrip;
         protected internal Font font;

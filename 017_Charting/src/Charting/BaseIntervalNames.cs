@@ -14,6 +14,11 @@ namespace Charting
         extension(BaseInterval b)
         {
             public MainTypes SessionPeriodType => b.Session;
+            /// <summary>The bar's start and end (ticks), as the date ranges read them.</summary>
+            public double From => b.LeftTicks;
+            public double To => b.RightTicks;
+            public DateTime StartTime => b.LeftTime;
+            public DateTime EndTime => b.RightTime;
             public MainTypes SessionType => b.Session;
 
             /// <summary>

@@ -2,6 +2,7 @@ using System;
 using com.TalnoNor.Trading.commons.options;
 using Reporting;
 using ChartScreenType = __ne232d7667f2d64a2a71181af.__n39dbb0a459f3e8c50f0a17ec;
+using ChartMouseEvent = Charting.ZoomRequest;
 
 namespace Charting
 {

@@ -158,6 +158,9 @@ namespace Charting
         public PercentConverter ParserCalculator => RelativeScale;
         public LogConverter LogConverter => LogScale;
         public LogConverter Log => LogScale;
+        public PercentConverter PercentScaler => RelativeScale;
+        public LogConverter BasisScaler => LogScale;
+        public LogConverter LogScaler => LogScale;
         public InverseLogConverter InverseLog => InverseLogScale;
         public PercentConverter ParaScale => RelativeScale;
         public CashItemSettings Scaling => this;

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using Trading.Orders;
 
 namespace Charting
@@ -20,5 +22,15 @@ namespace Charting
             state.IsVisible = types.Contains(HistoryMapper.GetHistoryType(query.Kind, instrument));
             return state;
         }
+
+        /// <summary>
+        /// The chart's parts build their context menus under these names: each fills the strip
+        /// from the items, the owner (the chart) answering the items' states and running them.
+        /// </summary>
+        public static void FillContextMenu(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
+        public static void CreateMenu(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
+        public static void LoadContextMenu(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
+        public static void etw(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
+        public static void BuildContextMenu(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
     }
 }

@@ -17,6 +17,24 @@ using Runtime.Script.Charts.Drawings;
 using Charting.Caching;
 using App.Charting;
 using ChartObject = Indicators.ScriptIndicator;
+using ChartMenuItem = Menus.MenuItem;
+using DrawingTool = Charting.ChartDrawing;
+using InfoWindow = Charting.DataBoxWindow;
+using ChartOverlay = Charting.InstrumentChartController;
+using IndicatorPlate2 = Charting.AdvancedChartBaseIndicatorRenderer;
+using PreviousCloseLine = Charting.HighLowOverlay;
+using TimeToNextBarLine = Charting.TimeToNextBarIndicator;
+using VwapIndicator = Charting.VwapRenderer;
+using EraserTool = App.CumulativeCharts.EraserTool;
+using SelectionTool = App.CumulativeCharts.RectangleSelectTool;
+using Position = OrderTypes.Position2;
+using Indicator = Indicators.ScriptIndicator;
+using ProtectedIndicator = Indicators.ScriptIndicator;
+using HistoryType = Charting.ChartSeriesKind;
+using ChartMouseEvent = Charting.ZoomRequest;
+using PlateIndicatorHost = Charting.IndicatorPlate;
+using DrawingAutoscale = Charting.ChartToolManager;
+using VisualTradingAction = ChartStyles.VisualTradingAction;
 
 public partial class ChartActionProcessor : IAdvancedChartActions, IDisposable{
 /// <summary>
@@ -32,7 +50,7 @@ private AdvancedChartControl chart;
 /// <summary>
 /// Linked charts still waiting for their reload in a Refresh chain.
 /// </summary>
-private List<ChartControl> pendingCharts;
+private List<AdvancedChartControl> pendingCharts;
 /// <summary>
 /// Link key of the refresh chain this processor started. Removed from refreshingKeys once its last
 /// chart has reloaded.
@@ -50,7 +68,7 @@ private static bool disableRefreshAllCharts = Localizer.GetString("ChartPanel.Di
 private static List<string> refreshingKeys = new List<string>();
 
 public ChartActionProcessor(ChartControl chart) {
-pendingCharts = new List<ChartControl>();
+pendingCharts = new List<AdvancedChartControl>();
 this.chart = (AdvancedChartControl)chart;
 }
 /// <summary>
@@ -123,7 +141,7 @@ anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Selecti
 if (mode == SnapMode.All)
 anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.TradingTool, false, true), true);
 anyAction |= chart.ToolManager.Cancel();
-anyAction |= chart.MainWindow.ToolsRenderer.CancelDrawing();
+anyAction |= chart.MainWindow.ToolManager.CancelMoving();
 anyAction |= chart.TradingRenderer.Deactivate();
 }
 break;
@@ -147,9 +165,7 @@ if (chart != null)
 {
 // Works only if the main window holds a StayInDrawingModeTool. Without one the command does
 // nothing.
-StayInDrawingModeTool stayTool = chart.MainWindow.Objects.Where(x => x is StayInDrawingModeTool).FirstOrDefault() as StayInDrawingModeTool;
-if (stayTool != null)
-stayTool.StayInDrawingMode = !stayTool.StayInDrawingMode;
+chart.StayInDrawingMode = !chart.StayInDrawingMode;
 }
 break;
 case ChartProperty.Selection:
@@ -174,7 +190,7 @@ if (chart != null)
 {
 // An ObjectManagerType in Details is passed on to the screen. Any other Details opens the manager
 // without a preset.
-if (action.Details is ObjectManagerType) {
+if (action.Details is Enum) {
 chart.Screens.ShowScreen(ScreenType.ObjectManager, new Hashtable() { { "objectManagerType", action.Details } });
 }
 else {
@@ -191,20 +207,20 @@ if (tool != null)
 // Every window's renderer gets the removal call, since the tool may sit in any window of the
 // layout.
 for (int i = 0; i < chart.Layout.Windows.Count; i++) {
-chart.Layout.Windows[i].ToolsRenderer.RemoveTool(tool);
+chart.Layout.Windows[i].ToolManager.RemoveTool(tool);
 }
 }
 break;
 case ChartProperty.DeleteAllTools:
 if (chart != null) {
 for (int i = 0; i < chart.Layout.Windows.Count; i++) {
-chart.Layout.Windows[i].ToolsRenderer.RemoveAllTools();
+chart.Layout.Windows[i].ToolManager.RemoveAllTools();
 }
 }
 break;
 case ChartProperty.DeleteSelectedTools:
 for (int i = 0; i < chart.Layout.Windows.Count; i++) {
-chart.Layout.Windows[i].ToolsRenderer.RemoveSelectedTools();
+chart.Layout.Windows[i].ToolManager.RemoveSelectedTools();
 }
 break;
 case ChartProperty.LockSelectedTools:
@@ -213,28 +229,17 @@ case ChartProperty.LockSelectedTools:
 // get state 1. Only when all are already locked do they all get state 0. Example: with three such
 // tools and two locked, all three get 1; a second click then sets all to 0. This matches the
 // checked state, which is shown only when every selected tool is locked.
-List<DrawingTool> tools = new List<DrawingTool>();
-bool lockTools = false;
-for (int i = 0; i < chart.Layout.Windows.Count; i++) {
-for (int j = 0; j < chart.Layout.Windows[i].ToolsRenderer.Tools.Count; j++) {
-DrawingTool drawingTool = chart.Layout.Windows[i].ToolsRenderer.Tools[j];
-if (drawingTool.SelectionInfo.Area == HitArea.Body || drawingTool.SelectionInfo.Area == HitArea.Point) {
-tools.Add(drawingTool);
-if (!drawingTool.IsLocked) {
-lockTools = true;
-}
-}
-}
-}
+List<DrawingTool> tools = new List<DrawingTool>(chart.SelectedTools);
+bool lockTools = tools.Any(t => !t.IsLocked);
 for (int i = 0; i < tools.Count; i++) {
-tools[i].Model.State = lockTools ? (DrawingState)1 : (DrawingState)0;
+tools[i].Model.DrawingState = lockTools ? ChartTools.DrawingState.LockedLocation : ChartTools.DrawingState.UnlockedLocation;
 }
 }
 break;
 case ChartProperty.DeleteToolsByType:
 if (chart != null && action.Details is DataCacheToolToolType) {
 for (int i = 0; i < chart.Layout.Windows.Count; i++) {
-chart.Layout.Windows[i].ToolsRenderer.RemoveToolsByType((DataCacheToolToolType)action.Details);
+chart.Layout.Windows[i].ToolManager.RemoveToolsOfType((DataCacheToolToolType)action.Details);
 }
 }
 break;
@@ -242,8 +247,8 @@ case ChartProperty.CloneTool:
 if (tool != null)
 {
 for (int i = 0; i < chart.Layout.Windows.Count; i++) {
-if (chart.Layout.Windows[i].ToolsRenderer.ContainsTool(tool)) {
-chart.Layout.Windows[i].ToolsRenderer.IsFrozen = !chart.Layout.Windows[i].ToolsRenderer.IsFrozen;
+if (chart.Layout.Windows[i].ToolManager.ContainsTool(tool)) {
+chart.Layout.Windows[i].ToolManager.IsFrozen = !chart.Layout.Windows[i].ToolManager.IsFrozen;
 }
 }
 }
@@ -267,7 +272,7 @@ int width = (int)action.Details;
 foreach (DrawingTool selectedTool in chart.SelectedTools)
 {
 if (PropertyItem.Find(selectedTool.Properties, "Width") != null)
-selectedTool.Model.Width = width;
+selectedTool.Model.LineWidth = width;
 }
 }
 break;
@@ -326,7 +331,7 @@ try
 // Duplicating means fetching a new module by the same indicator name, copying the source's
 // properties into it through callBack and adding it with the source's visibility. A failure is
 // only logged; the chart keeps its current indicators.
-Indicator im = MarketContext.GetInstance().Config.GetIndicatorModule(((PlateIndicatorHost)action.Details).Indicator.Name) as Indicator;
+Indicator im = AppHost.AppContext.CurrentContext().Cache.GetIndicatorModule(((PlateIndicatorHost)action.Details).Indicator.Name) as Indicator;
 if (im != null)
 {
 PlateIndicatorHost i = (PlateIndicatorHost)action.Details;
@@ -369,35 +374,35 @@ chart.UpdateLayout();
 if (g.NeedRecalc)
 {
 ((PlateIndicatorHost)action.Details).Indicator.SetCalculated(false);
-ThreadHost.QueueWork(new WaitCallback(ExportService.CompleteAndRefresh), ((PlateIndicatorHost)action.Details).Indicator);
+ThreadPool.QueueUserWorkItem(new WaitCallback(ExportService.CompleteAndRefresh), ((PlateIndicatorHost)action.Details).Indicator);
 }
 }
 break;
 case ChartProperty.CancelOrderItem:
-chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.CancelOrder, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CancelOrder, null);
 break;
 case ChartProperty.CancelByAccount:
-chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.CancelByAccount, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CancelByAccount, null);
 break;
 case ChartProperty.Breakeven:
-chart.Screens.ChartVisualTrading((Position)action.Details, VisualTradingAction.Breakeven, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Position)action.Details, VisualTradingAction.Breakeven, null);
 break;
 case ChartProperty.CancelByInstrument:
-chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.CancelByInstrument, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CancelByInstrument, null);
 break;
 case ChartProperty.ClosePosition:
-chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.ClosePosition, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.ClosePosition, null);
 break;
 case ChartProperty.CloseAll:
-chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.CloseAll, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CloseAll, null);
 break;
 // Both modify commands send the same Modify request with Details read as an Order.
 case ChartProperty.ModifyOrder:
 case ChartProperty.ModifyPosition:
-chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.Modify, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.Modify, null);
 break;
 case ChartProperty.ExecuteAsMarket:
-chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.ExecuteAsMarket, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.ExecuteAsMarket, null);
 break;
 case ChartProperty.ZoomByRect:
 // Same force-or-flip rule as the eraser. Setting the value it already has reports no change.
@@ -416,7 +421,7 @@ chart.ToolManager.Reset(toolType);
 break;
 case ChartProperty.DrawingType:
 if (action.Details is AdvancedChartDrawingType) {
-chart.Commands.ExecuteCommand(new ChartCommand(ChartRegion.DrawingType), (AdvancedChartDrawingType)action.Details);
+chart.Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), (AdvancedChartDrawingType)action.Details);
 }
 else {
 return false;
@@ -424,32 +429,36 @@ return false;
 break;
 case ChartProperty.EditBars:
 if (action.Details is AdvancedChartEditBarsEnum) {
-chart.EditBars.Apply((AdvancedChartEditBarsEnum)action.Details);
+chart.BarSelection.ApplyEditAction((AdvancedChartEditBarsEnum)action.Details);
 }
 else {
 return false;
 }
 break;
 case ChartProperty.TimeFrame:
-if (action.Details is ChartData.TimeFrameInfo) {
-ChartData.TimeFrameInfo timeFrame = (ChartData.TimeFrameInfo)action.Details;
+if (action.Details is Charting3.TimeFrameInfo) {
+Charting3.TimeFrameInfo timeFrame = (Charting3.TimeFrameInfo)action.Details;
 if (chart != null) {
-ChartData.TimeFrameInfo newTimeFrame = timeFrame;
+Charting3.TimeFrameInfo newTimeFrame = timeFrame;
 // The chosen time frame is not used as given. It is rebuilt through Derive on the chart's current
 // time frame: from period and range for data type 1, otherwise from period, data type and
 // parameter.
-if (timeFrame.GetDataType() == (ChartDataType)1) {
-newTimeFrame = chart.TimeFrame.Derive(timeFrame.GetPeriod(), timeFrame.Range);
-}
-else {
-newTimeFrame = chart.TimeFrame.Derive(timeFrame.GetPeriod(), timeFrame.GetDataType(), timeFrame.GetParameter());
-}
-chart.Commands.ExecuteCommand(new ChartCommand(ChartRegion.TimeFrame), newTimeFrame);
+newTimeFrame = chart.TimeFrame.CopyWith(timeFrame.GetPeriod(), timeFrame.GetDataType(), timeFrame.AdditionalKey);
+chart.Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.Selection), newTimeFrame);
 }
 }
 else if (chart != null) {
 // Without a TimeFrameInfo the command opens the time frame editor instead.
 chart.Screens.ShowScreen(ScreenType.TimeFrameEditor, null);
+}
+break;
+case ChartProperty.ScrollChart:
+if (chart != null && chart.MainWindow != null && action.Details is ChartActionArgs scroll) {
+// Dragging the time scale to the right shows older bars: the last bar shown moves left by a
+// thirtieth of the visible bars (at least one bar) per step.
+double step = Math.Max(1d, Math.Round(chart.MainWindow.VisibleBarCount / 30d));
+chart.CheckAndSeti1(chart.MainWindow.Position + (scroll.Direction == ChartDragDirection.Right ? -step : step), false, null, null, false, true);
+anyAction = true;
 }
 break;
 case ChartProperty.ScrollToNextBar:
@@ -493,7 +502,7 @@ ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Zoom, new ChartMouse
 rectZoomSuspended = true;
 }
 if (chart.ScrollBar != null) {
-chart.ScrollBar.UpdateState();
+chart.Invalidate();
 }
 anyAction = true;
 }
@@ -513,7 +522,7 @@ chart.MainWindow.ZoomOut();
 chart.CheckAndSeti1(chart.MainWindow.Position, false, null, null, false, false);
 }
 if (chart.ScrollBar != null) {
-chart.ScrollBar.UpdateState();
+chart.Invalidate();
 }
 // Restores rect zoom that was switched off at the zoom-in limit. The zoom-out has just made
 // zooming in possible again, so the ZoomByRect branch below turns it on.
@@ -536,7 +545,7 @@ else {
 // Null Details makes ZoomByRect flip, which here turns rect zoom on.
 anyAction = ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.ZoomByRect, null, true), false);
 if (chart.ScrollBar != null) {
-chart.ScrollBar.UpdateState();
+chart.Invalidate();
 }
 }
 }
@@ -615,30 +624,30 @@ case ChartProperty.ScaleType:
 {
 // Details is an object[] of { new ExportFormat, ChartSettings, ChartWindow } in that order. All
 // three are cast directly.
-ExportFormat scaleType = (ExportFormat)((object[])action.Details)[0];
-ChartSettings settings = (ChartSettings)((object[])action.Details)[1];
+DataMode scaleType = (DataMode)((object[])action.Details)[0];
+CashItemSettings settings = (CashItemSettings)((object[])action.Details)[1];
 ChartWindow window = (ChartWindow)((object[])action.Details)[2];
 // The old kind must be read before Kind is overwritten, because the conversion below needs both
 // kinds.
-ExportFormat previousType = settings.Kind;
-settings.Kind = scaleType;
+DataMode previousType = settings.ScaleType;
+settings.ScaleType = scaleType;
 // Only a window on manual scale with a kind that really changed gets its bounds converted.
 // Relative uses settings.Ticks and Logarithmic uses settings.Bars; any other kind passes a null
 // converter for that side.
 if (!window.AutoScale && previousType != scaleType) {
 ValueConverter from = null;
-if (previousType == ExportFormat.Relative) {
-from = settings.Ticks;
+if (previousType == DataMode.Relative) {
+from = settings.RelativeScale;
 }
-else if (previousType == ExportFormat.Logarithmic) {
-from = settings.Bars;
+else if (previousType == DataMode.Logarithmic) {
+from = settings.LogScale;
 }
 ValueConverter to = null;
-if (settings.Kind == ExportFormat.Relative) {
-to = settings.Ticks;
+if (settings.ScaleType == DataMode.Relative) {
+to = settings.RelativeScale;
 }
-else if (settings.Kind == ExportFormat.Logarithmic) {
-to = settings.Bars;
+else if (settings.ScaleType == DataMode.Logarithmic) {
+to = settings.LogScale;
 }
 window.Maximum = ValueConverter.ChainConvert(window.Maximum, from, to);
 window.Minimum = ValueConverter.ChainConvert(window.Minimum, from, to);
@@ -667,17 +676,17 @@ chart.ActiveOverlay = overlay;
 }
 break;
 case ChartProperty.HistorySource:
-if (action.Details is ChartDataTypeResolver) {
-chart.Commands.ExecuteCommand(new ChartCommand(ChartRegion.HistoryType), ((ChartDataTypeResolver)action.Details).Kind);
+if (action.Details is AvailabilityQuery) {
+chart.Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.SeriesKind), ((AvailabilityQuery)action.Details).Kind);
 }
 break;
 case ChartProperty.Indicators:
 if (chart != null && action.Details is ScreenType) {
 // The picker returns the indicator name. Null or empty means it was cancelled. Details true
 // instead means "remove all".
-string indicatorName = chart.Screens.ShowScreen((ScreenType)action.Details, new Hashtable() { { "ScriptLookupMode", ScriptLookupMode.Indicators } }) as string;
+string indicatorName = chart.Screens.ShowScreen((ScreenType)action.Details, new Hashtable() { { "ScriptLookupMode", "Indicators" } }) as string;
 if (!string.IsNullOrEmpty(indicatorName)) {
-Indicator indicator = MarketContext.GetInstance().Config.GetIndicatorModule(indicatorName) as Indicator;
+Indicator indicator = AppHost.AppContext.CurrentContext().Cache.GetIndicatorModule(indicatorName) as Indicator;
 if (indicator != null) {
 chart.AddIndicator(indicator, false, true, true, false);
 }
@@ -689,7 +698,7 @@ chart.RemoveAllIndicators(true, false);
 break;
 case ChartProperty.View:
 if (action.Details is CursorMode && chart != null) {
-ChartObject chartObject;
+ChartIndicatorBase chartObject;
 switch ((CursorMode)action.Details) {
 case CursorMode.DrawingToolbar:
 case CursorMode.Toolbar:
@@ -701,19 +710,19 @@ break;
 case CursorMode.PreviousCloseLine:
 // First needs a PreviousCloseLine in the price window. Without one it throws, and the empty catch
 // swallows the error.
-chartObject = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine);
+chartObject = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine);
 (chartObject as PreviousCloseLine).ShowPreviousClose = !(chartObject as PreviousCloseLine).ShowPreviousClose;
 break;
 case CursorMode.TimeToNextBar:
-chartObject = chart.Layout.PriceWindow.Objects.First(x => x is TimeToNextBarLine);
+chartObject = chart.Layout.MainWindow.Objects.First(x => x is TimeToNextBarLine);
 chartObject.Visible = !chartObject.Visible;
 break;
 case CursorMode.DayHighLow:
-chartObject = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine);
+chartObject = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine);
 chartObject.Visible = !chartObject.Visible;
 break;
 case CursorMode.InfoWindow:
-chartObject = chart?.InfoWindow;
+chartObject = chart?.DataBox;
 if (chartObject != null) {
 chartObject.Visible = !chartObject.Visible;
 }
@@ -722,10 +731,10 @@ case CursorMode.VolumeBars:
 chart.VolumeBars.Visible = !chart.VolumeBars.Visible;
 break;
 case CursorMode.TimeGrid:
-chart.Layout.TimeScale.Options.ShowGrid = !chart.Layout.TimeScale.Options.ShowGrid;
+chart.TimeScaleSettings.GridVisible = !chart.TimeScaleSettings.GridVisible;
 break;
 case CursorMode.PriceGrid:
-chart.PriceGrid.ShowGrid = !chart.PriceGrid.ShowGrid;
+chart.PriceScaleSettings.GridVisible = !chart.PriceScaleSettings.GridVisible;
 break;
 case CursorMode.Crosshair:
 // Both crosshair lines take the inverse of the horizontal flag, so they end up in step even if
@@ -733,11 +742,11 @@ case CursorMode.Crosshair:
 chart.Crosshair.ShowHorizontal = chart.Crosshair.ShowVertical = !chart.Crosshair.ShowHorizontal;
 break;
 case CursorMode.SettlementPrice:
-chartObject = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine);
+chartObject = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine);
 (chartObject as PreviousCloseLine).ShowSettlementPrice = !(chartObject as PreviousCloseLine).ShowSettlementPrice;
 break;
 case CursorMode.PrevSettlementPrice:
-chartObject = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine);
+chartObject = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine);
 (chartObject as PreviousCloseLine).ShowPrevSettlementPrice = !(chartObject as PreviousCloseLine).ShowPrevSettlementPrice;
 break;
 case CursorMode.Dividends:
@@ -756,20 +765,20 @@ chart.RemoveAllOverlays();
 break;
 case ChartProperty.TimeSeparators:
 if (action.Details is IndicatorKind) {
-TimeScale timeScale = chart.Layout.TimeScale;
+var timeScale = chart.TimeScaler;
 if (timeScale != null) {
 switch ((IndicatorKind)action.Details) {
 case IndicatorKind.Day:
-timeScale.Options.ShowDaySeparator = !timeScale.Options.ShowDaySeparator;
+timeScale.ShowDaySeparator = !timeScale.ShowDaySeparator;
 break;
 case IndicatorKind.Week:
-timeScale.Options.ShowWeekSeparator = !timeScale.Options.ShowWeekSeparator;
+timeScale.ShowWeekSeparator = !timeScale.ShowWeekSeparator;
 break;
 case IndicatorKind.Month:
-timeScale.Options.ShowMonthSeparator = !timeScale.Options.ShowMonthSeparator;
+timeScale.ShowMonthSeparator = !timeScale.ShowMonthSeparator;
 break;
 case IndicatorKind.Year:
-timeScale.Options.ShowYearSeparator = !timeScale.Options.ShowYearSeparator;
+timeScale.ShowYearSeparator = !timeScale.ShowYearSeparator;
 break;
 }
 }
@@ -778,19 +787,19 @@ break;
 case ChartProperty.ShowEmptyBars:
 if (chart != null) {
 // Sends the inverse of Settings.ShouldRecalc, which is also the value the state shows as checked.
-chart.Commands.ExecuteCommand(new ChartCommand(ChartRegion.EmptyBars), !chart.Settings.ShouldRecalc);
+chart.Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.ExtendedMode), !chart.Settings.ShouldRecalc);
 }
 break;
 case ChartProperty.ShowAllSessions:
 if (chart != null) {
-chart.Commands.ExecuteCommand(new ChartCommand(ChartRegion.AllSessions), !chart.ShowAllSessions);
+chart.Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.SkipGaps), !chart.ShowAllSessions);
 }
 break;
 case ChartProperty.Refresh:
 if (chart != null) {
 // The command reports a change whether or not a reload starts. A click while this link group's
 // chain is still running is dropped.
-if (disableRefreshAllCharts) {
+if (disableRefreshAllCharts || string.IsNullOrEmpty(chart.LinkKey)) {
 chart.Reload(true, false, false);
 }
 else if (!refreshingKeys.Contains(chart.LinkKey)) {
@@ -824,7 +833,7 @@ chart.Screens.ShowScreen(ScreenType.TradingTool, null);
 }
 break;
 case ChartProperty.RecalculateBarPattern:
-chart.RecalculateBarPattern();
+chart.BarPattern.CalculateData();
 break;
 case ChartProperty.TimeAndSalesAnalysis:
 if (chart != null) {
@@ -872,12 +881,12 @@ VwapIndicator vwap = chart.Vwap;
 if (action.ActionType == ChartProperty.Vwap) {
 vwap.Visible = !vwap.Visible;
 // Showing VWAP with no bands adds one band through AddBand(0, true).
-if (vwap.Visible && vwap.BandsCount == 0) {
-vwap.AddBand(0, true);
+if (vwap.Visible && vwap.VisibleLineCount == 0) {
+vwap.SetLineEnabled(0, true);
 }
 }
 else {
-vwap.ShowBands = !vwap.ShowBands;
+vwap.ShowLines = !vwap.ShowLines;
 }
 }
 break;
@@ -924,7 +933,7 @@ chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message",
 // The time frame switch goes through the normal TimeFrame command with recursive = false, so the
 // default-tool reset and StateChanged both happen.
 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.TimeFrame,
-new ChartData.TimeFrameInfo(1440, -1, (ChartDataType)0, string.Empty), true), false);
+new Charting3.TimeFrameInfo(1440, -1, (ChartDataType)0, string.Empty), true), false);
 }) } });
 }
 }
@@ -935,8 +944,8 @@ if (chart != null)
 chart.BarPattern.Visible = !chart.BarPattern.Visible;
 // The pattern is recalculated right after every toggle. If it is visible but not calculated, a
 // confirmation offers RecalculateBarPattern.
-chart.BarPattern.Recalculate();
-if (chart.BarPattern.Visible && !chart.BarPatternCalculated)
+chart.BarPattern.CalculateData();
+if (chart.BarPattern.Visible && !chart.BarPattern.IsCalculated)
 {
 chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localizer.GetString("chart.barPattern.ErrorScreen.message") },
 { "caption", Localizer.GetString("chart.barPattern.ErrorScreen.caption") },
@@ -990,14 +999,14 @@ chart.Screens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSet
 }
 break;
 case ChartProperty.CancelStopLoss:
-chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.CancelStopLoss, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CancelStopLoss, null);
 break;
 case ChartProperty.CancelTakeProfit:
-chart.Screens.ChartVisualTrading((Order)action.Details, VisualTradingAction.CancelTakeProfit, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CancelTakeProfit, null);
 break;
 case ChartProperty.InfoWindowDisplayMode:
 {
-InfoWindow infoWindow = chart?.InfoWindow;
+InfoWindow infoWindow = chart?.DataBox;
 // A DisplayMode in Details is applied as given. Null toggles between Floated and Default, so a
 // Hidden window becomes Floated.
 if (action.Details != null) {
@@ -1016,8 +1025,8 @@ infoWindow.DisplayMode = InfoWindow.InfoWindowDisplayMode.Floated;
 }
 break;
 case ChartProperty.InfoWindowDefaultLocation:
-if (chart?.InfoWindow != null) {
-chart?.InfoWindow.ResetLocation(chart.MainWindow);
+if (chart?.DataBox != null) {
+chart?.DataBox.ResetLocation(chart.MainWindow);
 }
 break;
 case ChartProperty.AnalysisSettings:
@@ -1057,38 +1066,33 @@ refreshingKeys.Add(activeLinkKey);
 else {
 return;
 }
-// Searches only open forms whose ToString is one of the two panel names, then takes the
-// ChartControls inside them that share the link key.
-foreach (Form form in Application.OpenForms.OfType<Form>().Where(f => f.ToString() == "NAME_TERCERACHART_PANEL" || f.ToString() == "AUTOTRADINGPANEL").ToList())
-{
-pendingCharts.AddRange(ControlHelper.FindAll<ChartControl>(form.Controls.OfType<Control>().ToList()).Where(ch => ch.LinkKey == chart.LinkKey).ToList());
+try {
+// This processor's own chart first, then every chart of the same link group in the open forms.
+chart.Reload(true, false, false);
+foreach (Form form in Application.OpenForms.OfType<Form>().ToList()) {
+foreach (AdvancedChartControl other in FindCharts(form)) {
+if (other != chart && other.LinkKey == activeLinkKey) {
+other.Reload(true, false, false);
 }
-ReloadNextChart();
 }
-
-private void ReloadNextChart()
-{
-// Each reload's Reloaded event calls back here. The handler is detached first, so a chart advances
-// the queue only once.
-if (reloadingChart != null) {
-reloadingChart.Reloaded -= new RefreshHandler(ReloadNextChart);
-reloadingChart = null;
 }
-// This processor's own chart goes first, then the others in the order found.
-ChartControl next = pendingCharts.Where(c => c == chart).FirstOrDefault() ?? pendingCharts.FirstOrDefault();
-if (next != null) {
-reloadingChart = next;
-reloadingChart.Reloaded += new RefreshHandler(ReloadNextChart);
-// The chart leaves the queue before Reload starts, so a Reloaded raised during Reload moves on to
-// the next chart.
-pendingCharts.Remove(reloadingChart);
-reloadingChart.Reload(true, false, false);
-return;
 }
-// The queue is empty, so the key is released and a later Refresh on this link group can start a
-// new chain.
+finally {
 refreshingKeys.Remove(activeLinkKey);
 activeLinkKey = null;
+}
+}
+
+private static IEnumerable<AdvancedChartControl> FindCharts(Control parent)
+{
+foreach (Control c in parent.Controls) {
+if (c is AdvancedChartControl found) {
+yield return found;
+}
+foreach (AdvancedChartControl inner in FindCharts(c)) {
+yield return inner;
+}
+}
 }
 
 /// <summary>
@@ -1160,8 +1164,7 @@ advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_stay_in_drawind_mod
 advancedChartActionState.Payload = "stay_in_drawing_mode";
 if (chart != null)
 {
-StayInDrawingModeTool stayTool = chart.MainWindow.Objects.Where(x => x is StayInDrawingModeTool).FirstOrDefault() as StayInDrawingModeTool;
-advancedChartActionState.IsChecked = stayTool != null ? stayTool.StayInDrawingMode : false;
+advancedChartActionState.IsChecked = chart.StayInDrawingMode;
 }
 else
 advancedChartActionState.IsChecked = false;
@@ -1216,7 +1219,7 @@ if (chart != null)
 // Enabled only if some window holds at least one tool.
 advancedChartActionState.IsEnabled = false;
 for (int i = 0; i < chart.Layout.Windows.Count; i++) {
-if (chart.Layout.Windows[i].ToolsRenderer.Tools.Count > 0)
+if (chart.Layout.Windows[i].ToolManager.Tools.Count > 0)
 {
 advancedChartActionState.IsEnabled = true;
 break;
@@ -1233,7 +1236,7 @@ advancedChartActionState.MenuKey = GetToolTypeKey(toolType) + ".deleteByType";
 if (chart != null) {
 advancedChartActionState.IsVisible = false;
 for (int i = 0; i < chart.Layout.Windows.Count; i++) {
-if (chart.Layout.Windows[i].ToolsRenderer.Tools.Where(x => x.Model.ToolType == toolType).Count() > 0) {
+if (chart.Layout.Windows[i].ToolManager.Tools.Where(x => x.Model.ToolType == toolType).Count() > 0) {
 advancedChartActionState.IsVisible = true;
 break;
 }
@@ -1342,14 +1345,14 @@ advancedChartActionState.MenuKey = "chart.menu.PlateIndicatorSettings";
 break;
 case ChartProperty.CancelOrder:
 advancedChartActionState.MenuKey = "chart.menu.cancelOrder";
-advancedChartActionState.IsEnabled = TradingRules.CanCancelOrder((Order)action.Details, false, false, false).Allowed;
+advancedChartActionState.IsEnabled = TradingRules.CanCancelOrder(action.Details as Order, false, false, false).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
 case ChartProperty.CancelOrderItem:
 // MenuKey here holds finished display text, not a resource key.
 advancedChartActionState.MenuKey = Localizer.GetString("chart.menu.cancelOrder") + " " +
-(action.Details is Position ? ((Order)action.Details).GetShortName() : ((Order)action.Details).GetDisplayText());
-advancedChartActionState.IsEnabled = TradingRules.CanCancelOrder((Order)action.Details, false, false, false).Allowed;
+(action.Details is OrderTypes.PositionBase orderOrPosition ? orderOrPosition.GetDescription(false) : string.Empty);
+advancedChartActionState.IsEnabled = TradingRules.CanCancelOrder(action.Details as Order, false, false, false).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
 case ChartProperty.CancelByAccount:
@@ -1362,14 +1365,14 @@ case ChartProperty.Breakeven:
 Position position = action.Details as Position;
 if (position != null)
 {
-bool allowed = Utils.IsBreakevenAllowed(position);
+bool allowed = position.HasSL && TradingRules.CanModifyPosition(position).Allowed;
 advancedChartActionState.MenuKey = "chart.menu.breakevenPoint";
 // The warning tooltip appears only when breakeven is not allowed. The item is visible only with
 // FUNCTION_SLTP and a modifiable order.
 advancedChartActionState.ButtonKey = allowed ? null : "breakeven.slModificationPriceWarning";
 advancedChartActionState.IsEnabled = allowed;
-advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_SLTP") &&
-TradingRules.CanModifyOrder(position.GetOrder()).Allowed;
+advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_SLTP") &&
+TradingRules.CanModifyOrder(position.GetStopLossOrder()).Allowed;
 }
 else
 {
@@ -1390,10 +1393,10 @@ break;
 case ChartProperty.CloseAll:
 advancedChartActionState.MenuKey = "chart.menu.closeall";
 advancedChartActionState.IsEnabled = !Utils.IsViewOnly() &&
-!MarketContext.GetInstance().Config.CheckRule("TERMINAL_HTML", null) &&
+!AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("TERMINAL_HTML") &&
 TradingRules.CanCancelAll(true, false).Allowed;
 // Hidden when FIFO positions are in use.
-advancedChartActionState.IsVisible = !MarketContext.GetInstance().Config.HasFunction("FUNCTION_FIFO_POSITIONS");
+advancedChartActionState.IsVisible = !AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
 break;
 case ChartProperty.ModifyOrder:
 {
@@ -1626,7 +1629,7 @@ advancedChartActionState.Caption = "h_chart.tools.16x16_icon_custom_volume_profi
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_custom_volume_profile_checked.png";
 // Shown only when the volume profile function is present.
 advancedChartActionState.IsChecked = chart.ToolManager?.CurrentTool != null && chart.ToolManager.CurrentTool.ToolType == DataCacheToolToolType.CustomVolumeProfile;
-advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_PROFILE");
+advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE");
 advancedChartActionState.ButtonKey = "chart.tools.VolumeProfile.ToolTip";
 break;
 case DataCacheToolToolType.PriceLabel:
@@ -1698,21 +1701,21 @@ object details = action.Details;
 if (details is AdvancedChartDrawingType)
 {
 AdvancedChartDrawingType drawingType = (AdvancedChartDrawingType)details;
-advancedChartActionState.MenuKey = EnumHelper.GetKey<AdvancedChartDrawingType>(drawingType);
+advancedChartActionState.MenuKey = "chart.head.charttype." + drawingType;
 if (chart != null && chart.TimeFrame != null)
 {
 // A drawing type is offered only if the data source supports it for the current time frame. The
 // head item is enabled only when there is more than one type to choose from.
-advancedChartActionState.IsVisible = chart.DataSource.GetDrawingTypes(chart.TimeFrame).Contains(drawingType);
+advancedChartActionState.IsVisible = chart.DataSource.GetAllowedDrawingTypes(chart.TimeFrame).Contains(drawingType);
 }
-advancedChartActionState.IsChecked = chart.Drawer.DrawingType == drawingType;
+advancedChartActionState.IsChecked = chart.ChartStyle == drawingType;
 }
 else
 {
 advancedChartActionState.MenuKey = "chart.head.charttype";
 if (chart != null && chart.TimeFrame != null)
 {
-advancedChartActionState.IsEnabled = chart.DataSource.GetDrawingTypes(chart.TimeFrame).Count > 1;
+advancedChartActionState.IsEnabled = chart.DataSource.GetAllowedDrawingTypes(chart.TimeFrame).Count > 1;
 }
 }
 }
@@ -1726,13 +1729,13 @@ advancedChartActionState.MenuKey = Localizer.GetString("chart.head." + editBars.
 else
 {
 advancedChartActionState.MenuKey = "chart.head.editBars";
-advancedChartActionState.IsVisible = chart.EditBars != null && chart.EditBars.IsAvailable;
+advancedChartActionState.IsVisible = chart.BarSelection != null && chart.BarSelection.IsActive;
 }
 break;
 case ChartProperty.TimeFrame:
-if (action.Details is ChartData.TimeFrameInfo)
+if (action.Details is Charting3.TimeFrameInfo)
 {
-ChartData.TimeFrameInfo timeFrame = (ChartData.TimeFrameInfo)action.Details;
+Charting3.TimeFrameInfo timeFrame = (Charting3.TimeFrameInfo)action.Details;
 // The key is the text before the first '-' of the time frame's string, trimmed. For example "A -
 // B" gives "A".
 advancedChartActionState.MenuKey = timeFrame.ToString().Split(new char[] { '-' })[0].Trim();
@@ -1763,9 +1766,9 @@ break;
 }
 break;
 case ChartProperty.HistorySource:
-if (action.Details is ChartDataTypeResolver && chart.Instrument != null && chart.TimeFrame != null) {
-advancedChartActionState = GetHistoryTelroNexte(
-(ChartDataTypeResolver)action.Details,
+if (action.Details is AvailabilityQuery && chart.Instrument != null && chart.TimeFrame != null) {
+advancedChartActionState = GetActionState(
+(AvailabilityQuery)action.Details,
 chart.TimeFrame.GetPeriod(),
 chart.Instrument, chart.HistoryType);
 }
@@ -1776,9 +1779,9 @@ advancedChartActionState.MenuKey = "chart.view.source";
 // Overwrites any IsEnabled set by GetHistoryTelroNexte. Source choice is then disabled only for
 // tick time frames.
 advancedChartActionState.IsEnabled = true;
-if (chart != null && chart.DataSource != null && chart.DataSource.CurrentTimeFrame != null)
+if (chart != null && chart.DataSource != null && chart.DataSource.CurrentSelection != null)
 {
-advancedChartActionState.IsEnabled = !(chart.DataSource.CurrentTimeFrame.GetKind() == ChartData.TimeFrameKind.Tick);
+advancedChartActionState.IsEnabled = !(chart.DataSource.CurrentSelection.GetKind() == SelectionKind.TimeTick);
 }
 break;
 case ChartProperty.Indicators:
@@ -1790,7 +1793,7 @@ else if (action.Details is bool && (bool)action.Details)
 {
 if (chart != null)
 {
-advancedChartActionState.IsEnabled = chart.Indicators.Count > 0;
+advancedChartActionState.IsEnabled = chart.MainWindow2 != null && chart.WindowsContainer.Windows2.Any(w => w.SeriesGroup != null && w.SeriesGroup.Indicators.Count > 0);
 }
 advancedChartActionState.MenuKey = "chart.indicatorRemoveAll";
 }
@@ -1816,12 +1819,12 @@ break;
 case CursorMode.OrderEntry:
 advancedChartActionState.MenuKey = "chart.view.orderEntry";
 advancedChartActionState.IsChecked = (bool)chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.OrderEntry } });
-advancedChartActionState.IsVisible = !ChartControl.HideOrderEntry && !MarketContext.GetInstance().Config.IsDisabled("PROTECTIVE_ORDERS");
+advancedChartActionState.IsVisible = !!AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("PROTECTIVE_ORDERS");
 break;
 case CursorMode.PreviousCloseLine:
 {
 advancedChartActionState.MenuKey = "chart.view.previousCloseLine";
-PreviousCloseLine previousClose = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
+PreviousCloseLine previousClose = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
 advancedChartActionState.IsEnabled = previousClose.IsAvailable;
@@ -1830,12 +1833,12 @@ advancedChartActionState.IsChecked = previousClose.ShowPreviousClose;
 break;
 case CursorMode.TimeToNextBar:
 advancedChartActionState.MenuKey = "chart.view.TimeToNextBar";
-advancedChartActionState.IsChecked = chart.Layout.PriceWindow.Objects.First(x => x is TimeToNextBarLine).Visible;
+advancedChartActionState.IsChecked = chart.Layout.MainWindow.Objects.First(x => x is TimeToNextBarLine).Visible;
 break;
 case CursorMode.DayHighLow:
 {
 advancedChartActionState.MenuKey = "chart.view.Day_HighLow";
-PreviousCloseLine previousClose = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
+PreviousCloseLine previousClose = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
 advancedChartActionState.IsEnabled = previousClose.IsAvailable;
@@ -1847,15 +1850,15 @@ advancedChartActionState.MenuKey = "chart.mainlayer.volume";
 advancedChartActionState.IsChecked = chart.VolumeBars.Visible;
 // Visible only when FUNCTION_CHART_VOLUME_BARS is absent. The VolumeBars analysis item needs that
 // function, so exactly one of the two is shown.
-advancedChartActionState.IsVisible = !MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_BARS");
+advancedChartActionState.IsVisible = !AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
 break;
 case CursorMode.TimeGrid:
 advancedChartActionState.MenuKey = "chart.mainlayer.gridTime";
-advancedChartActionState.IsChecked = chart.TimeGrid.ShowGrid;
+advancedChartActionState.IsChecked = chart.TimeScaleSettings.GridVisible;
 break;
 case CursorMode.PriceGrid:
 advancedChartActionState.MenuKey = "chart.mainlayer.gridPrice";
-advancedChartActionState.IsChecked = chart.PriceGrid.ShowGrid;
+advancedChartActionState.IsChecked = chart.PriceScaleSettings.GridVisible;
 break;
 case CursorMode.Crosshair:
 advancedChartActionState.MenuKey = "chart.mainlayer.crosshair";
@@ -1864,7 +1867,7 @@ break;
 case CursorMode.SettlementPrice:
 {
 advancedChartActionState.MenuKey = "chart.view.SettlementPriceLine";
-PreviousCloseLine previousClose = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
+PreviousCloseLine previousClose = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
 advancedChartActionState.IsEnabled = previousClose.IsAvailable;
@@ -1874,7 +1877,7 @@ break;
 case CursorMode.PrevSettlementPrice:
 {
 advancedChartActionState.MenuKey = "chart.view.PrevSettlementPriceLine";
-PreviousCloseLine previousClose = chart.Layout.PriceWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
+PreviousCloseLine previousClose = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
 advancedChartActionState.IsEnabled = previousClose.IsAvailable;
@@ -1884,7 +1887,7 @@ break;
 case CursorMode.Dividends:
 advancedChartActionState.MenuKey = "panel.DividendsCalendar.AdvancedChartDividendsRenderer.DividendPaymentHistory";
 advancedChartActionState.IsChecked = chart.Dividends.Visible;
-advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_DIVIDENDS");
+advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_DIVIDENDS");
 break;
 }
 }
@@ -1908,24 +1911,24 @@ advancedChartActionState.MenuKey = "chart.head.overlays";
 break;
 case ChartProperty.TimeSeparators:
 if (action.Details is IndicatorKind) {
-TimeScale dateTimePane = chart.Layout.TimeScale;
+var dateTimePane = chart.TimeScaler;
 if (dateTimePane != null) {
 switch ((IndicatorKind)action.Details) {
 case IndicatorKind.Day:
 advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowDaySeparator";
-advancedChartActionState.IsChecked = dateTimePane.Options.ShowDaySeparator;
+advancedChartActionState.IsChecked = dateTimePane.ShowDaySeparator;
 break;
 case IndicatorKind.Week:
 advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowWeeksSeparator";
-advancedChartActionState.IsChecked = dateTimePane.Options.ShowWeekSeparator;
+advancedChartActionState.IsChecked = dateTimePane.ShowWeekSeparator;
 break;
 case IndicatorKind.Month:
 advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowMonthSeparator";
-advancedChartActionState.IsChecked = dateTimePane.Options.ShowMonthSeparator;
+advancedChartActionState.IsChecked = dateTimePane.ShowMonthSeparator;
 break;
 case IndicatorKind.Year:
 advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowYearSeparator";
-advancedChartActionState.IsChecked = dateTimePane.Options.ShowYearSeparator;
+advancedChartActionState.IsChecked = dateTimePane.ShowYearSeparator;
 break;
 }
 }
@@ -2017,7 +2020,7 @@ break;
 case ChartProperty.FitAlerts:
 if (chart != null) {
 advancedChartActionState.IsChecked = chart.TradingRenderer.FitAlerts;
-advancedChartActionState.IsVisible = AlertManager.GetInstance().IsAvailable();
+advancedChartActionState.IsVisible = AlertManagement.AlertManager.Instance.IsEnabled;
 }
 advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitAlerts";
 break;
@@ -2025,28 +2028,28 @@ case ChartProperty.ScaleType:
 {
 object[] args = action.Details as object[];
 if (args != null) {
-ChartSettings settings = args[1] as ChartSettings;
-if (args[0] is ExportFormat) {
-switch ((ExportFormat)args[0]) {
-case ExportFormat.Absolute:
+CashItemSettings settings = args[1] as CashItemSettings;
+if (args[0] is DataMode) {
+switch ((DataMode)args[0]) {
+case DataMode.Linear:
 advancedChartActionState.MenuKey = "property.GraphicType.Absolute";
 break;
-case ExportFormat.Relative:
+case DataMode.Relative:
 // Relative and logarithmic scales are disabled for tick and range time frames.
-advancedChartActionState.IsEnabled = chart.TimeFrame.GetKind() != ChartData.TimeFrameKind.Tick &&
-!(chart.TimeFrame.GetKind() == ChartData.TimeFrameKind.Range);
+advancedChartActionState.IsEnabled = chart.TimeFrame.GetKind() != SelectionKind.TimeTick &&
+!(chart.TimeFrame.GetKind() == SelectionKind.Range);
 advancedChartActionState.MenuKey = "property.GraphicType.Relative";
 break;
-case ExportFormat.Logarithmic:
-advancedChartActionState.IsEnabled = chart.TimeFrame.GetKind() != ChartData.TimeFrameKind.Tick &&
-!(chart.TimeFrame.GetKind() == ChartData.TimeFrameKind.Range);
+case DataMode.Logarithmic:
+advancedChartActionState.IsEnabled = chart.TimeFrame.GetKind() != SelectionKind.TimeTick &&
+!(chart.TimeFrame.GetKind() == SelectionKind.Range);
 advancedChartActionState.MenuKey = "property.GraphicType.Log";
 break;
 }
 }
 // Details is laid out as in ProcessAdvancedChartAction. The item is checked when the settings
 // already use this kind.
-advancedChartActionState.IsChecked = settings != null && settings.Kind == (ExportFormat)args[0];
+advancedChartActionState.IsChecked = settings != null && settings.ScaleType == (DataMode)args[0];
 }
 }
 break;
@@ -2064,7 +2067,7 @@ case ChartProperty.SelectOverlay:
 ChartOverlay overlay = action.Details as ChartOverlay;
 if (overlay != null && chart != null) {
 advancedChartActionState.IsChecked = chart.ActiveOverlay == overlay;
-advancedChartActionState.MenuKey = overlay.Info.DisplayName;
+advancedChartActionState.MenuKey = overlay.Symbol != null ? overlay.Symbol.ShortName : string.Empty;
 }
 }
 break;
@@ -2132,26 +2135,26 @@ advancedChartActionState.IsEnabled = false;
 break;
 case ChartProperty.NewOrder:
 advancedChartActionState.MenuKey = "panel.neworder";
-advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.CheckRule("FUNCTION_TRADING", null);
+advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_TRADING");
 break;
 case ChartProperty.TradingTool:
 advancedChartActionState.IsEnabled = chart.HasCorrectData;
 advancedChartActionState.IsChecked = chart.TradingRenderer.IsToolActive;
 break;
 case ChartProperty.RecalculateBarPattern:
-advancedChartActionState.IsEnabled = !chart.BarPatternCalculated;
+advancedChartActionState.IsEnabled = !chart.BarPattern.IsCalculated;
 break;
 case ChartProperty.AnalyseGroup:
 advancedChartActionState.MenuKey = "chart.view.analyseGroupMenu";
-if (!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_PRICE_STATISTIC") &&
-!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_BAR_PATTERN") &&
-!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_BAR_STATISTIC") &&
-!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_SEASONALITY") &&
-!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_TIME_AND_SALES") &&
-!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_BARS") &&
-!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_PROFILE") &&
-!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VWAP") &&
-!MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_DOTS"))
+if (!AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC") &&
+!AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") &&
+!AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") &&
+!AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") &&
+!AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES") &&
+!AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") &&
+!AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE") &&
+!AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VWAP") &&
+!AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS"))
 {
 advancedChartActionState.IsVisible = false;
 }
@@ -2178,7 +2181,7 @@ else if ((bool)toolbarState[2]) {
 advancedChartActionState.Payload = "chart.VolumeProfile.OutOfChartRange";
 }
 }
-advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_PRICE_STATISTIC");
+advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC");
 }
 break;
 case ChartProperty.VolumeProfile:
@@ -2208,7 +2211,7 @@ chart.VisibleVolumeProfile.Visible && chart.VisibleVolumeProfile.IsLeftOutOfRang
 advancedChartActionState.Payload = "chart.VolumeProfile.OutOfChartRange";
 }
 }
-advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_PROFILE");
+advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE");
 break;
 case ChartProperty.VolumeBars:
 advancedChartActionState.MenuKey = "chart.mainlayer.volume";
@@ -2219,7 +2222,7 @@ advancedChartActionState.IsChecked = chart.VolumeBars.Visible;
 // The payload is set only while the bars are shown and report no trades.
 if (advancedChartActionState.IsChecked && chart.VolumeBars.HasNoTrades)
 advancedChartActionState.Payload = "chart.VolumeBars.NoTradeHostory";
-advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_BARS");
+advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
 }
 break;
 case ChartProperty.Vwap:
@@ -2230,7 +2233,7 @@ if (chart != null)
 advancedChartActionState.IsChecked = chart.Vwap.Visible;
 if (advancedChartActionState.IsChecked && !string.IsNullOrEmpty(chart.Vwap.ErrorMessage))
 advancedChartActionState.Payload = chart.Vwap.ErrorMessage;
-advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VWAP");
+advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VWAP");
 }
 break;
 case ChartProperty.BarStatistics:
@@ -2244,7 +2247,7 @@ if (chart.BarStatistics.BarSize.Width > chart.MainWindow.BarWidth)
 advancedChartActionState.Payload = "chart.BarStatistics.IncorrectZoom";
 }
 advancedChartActionState.ButtonKey = "chart.barStatitics.Tooltip";
-advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_BAR_STATISTIC");
+advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC");
 }
 break;
 case ChartProperty.Seasonality:
@@ -2281,7 +2284,7 @@ else if ((bool)toolbarState[2])
 advancedChartActionState.Payload = "chart.VolumeProfile.OutOfChartRange";
 }
 }
-advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_TIME_AND_SALES");
+advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES");
 }
 break;
 case ChartProperty.BarPattern:
@@ -2319,7 +2322,7 @@ advancedChartActionState.ButtonKey = "panel.AllPrice.Settings.Tooltip";
 break;
 case ChartProperty.VolumeProfileSettings:
 advancedChartActionState.ButtonKey = "chart.volumeProfile.Settings.Tooltip";
-advancedChartActionState.IsVisible = MarketContext.GetInstance().Config.HasFunction("FUNCTION_CHART_VOLUME_PROFILE");
+advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE");
 break;
 case ChartProperty.VwapSettings:
 advancedChartActionState.ButtonKey = "chart.VWAPRenderer.Settings.Tooltip";
@@ -2350,7 +2353,7 @@ advancedChartActionState.MenuKey = "chart.infowindow.infoWindow";
 break;
 case ChartProperty.InfoWindowDisplayMode:
 {
-InfoWindow infologic = chart?.InfoWindow;
+InfoWindow infologic = chart?.DataBox;
 if (action.Details is InfoWindow.InfoWindowDisplayMode)
 {
 switch ((InfoWindow.InfoWindowDisplayMode)action.Details)
@@ -2394,67 +2397,31 @@ return advancedChartActionState;
 
 
 /// <summary>
-/// Builds the entry for one history source. With a null instrument it returns a blank state. Period
-/// 0 counts as tick data.
+/// Drops separators at the start and end of the list and separators that follow another one, so
+/// hidden items leave no empty groups.
 /// </summary>
-public static ChartActionState GetHistoryTelroNexte(ChartDataTypeResolver historyType, int period, Instrument ins, HistoryType currentHisotryType)
+private static void NormalizeSeparators(ToolStripItemCollection items)
 {
-ChartActionState advancedChartActionState = new ChartActionState();
+bool lastWasSeparator = true;
+ToolStripItem lastVisibleSeparator = null;
+foreach (ToolStripItem item in items) {
+if (item is ToolStripSeparator) {
+item.Visible = !lastWasSeparator;
+if (item.Visible) {
+lastVisibleSeparator = item;
+}
+lastWasSeparator = true;
+}
+else if (item.Available || item.Visible) {
+lastWasSeparator = false;
+lastVisibleSeparator = null;
+}
+}
+if (lastVisibleSeparator != null) {
+lastVisibleSeparator.Visible = false;
+}
+}
 
-if (ins == null) return advancedChartActionState;
-List<int> availableTypes = new List<int>(((CachedInstrument)ins).DataCache.GetAvailableHistoryTypes(period));
-bool isTick = period == 0;
-
-switch (historyType.Kind)
-{
-case HistoryType.Default:
-// The Default caption is display text: the localized default label followed by the localized name
-// of the instrument's default type in parentheses. Type 1 on tick data uses the "BID/ASK" name, so
-// a default type of 4 looks up "chart.view.source4".
-int defaultType = ins.DefaultChartHistoryType;
-advancedChartActionState.MenuKey = Localizer.GetString("chart.view.source0") + " (" + Localizer.GetString("chart.view.source"
-+ ((defaultType == 1 & isTick) ? "BID/ASK" : defaultType.ToString())) + ")";
-break;
-case HistoryType.Bid:
-advancedChartActionState.MenuKey = "chart.view.source" + 1;
-break;
-case HistoryType.BidAsk:
-advancedChartActionState.MenuKey = "chart.view.sourceBID/ASK";
-break;
-case HistoryType.Trades:
-advancedChartActionState.MenuKey = "chart.view.source" + 4;
-break;
-case HistoryType.Custom:
-advancedChartActionState.MenuKey = "chart.view.source" + 1000;
-break;
-}
-// Checked when the chart's current history type equals this resolver's kind.
-advancedChartActionState.IsChecked = currentHisotryType == historyType.Kind;
-if (historyType.Kind == HistoryType.Default)
-{
-// Default is always offered unless its key is hidden.
-advancedChartActionState.IsVisible = !Localizer.IsKeyHidden("chart.view.source0");
-}
-else if (historyType.Kind == HistoryType.Bid)
-{
-// Bid is never offered on tick data, and BID/ASK is offered only on tick data. Both also need the
-// resolver's type among the available history types.
-advancedChartActionState.IsVisible = availableTypes.Contains(historyType.DefaultHistoryType) && !isTick
-&& !Localizer.IsKeyHidden(advancedChartActionState.MenuKey);
-}
-else if (historyType.Kind == HistoryType.BidAsk)
-{
-advancedChartActionState.IsVisible = availableTypes.Contains(historyType.DefaultHistoryType) & isTick &&
-!Localizer.IsKeyHidden(advancedChartActionState.MenuKey);
-}
-else
-{
-// Every other kind is offered only when its type is among the available history types.
-advancedChartActionState.IsVisible = availableTypes.Contains(historyType.DefaultHistoryType)
-&& !Localizer.IsKeyHidden(advancedChartActionState.MenuKey);
-}
-return advancedChartActionState;
-}
 /// <summary>
 /// Maps a tool type to its resource key. Types not listed get null.
 /// </summary>
@@ -2593,12 +2560,8 @@ public static void BuildContextMenu(ContextMenuStrip menuStrip, List<ChartMenuIt
 try
 {
 menuStrip.Renderer = MenuRenderer.GetInstance();
-if (menuStrip is ChartContextMenu) {
-((ChartContextMenu)menuStrip).SetItemClickedHandler(new ToolStripItemClickedEventHandler(OnContextMenuItemClicked));
-}
-else {
+menuStrip.ItemClicked -= new ToolStripItemClickedEventHandler(OnContextMenuItemClicked);
 menuStrip.ItemClicked += new ToolStripItemClickedEventHandler(OnContextMenuItemClicked);
-}
 menuStrip.Tag = owner;
 BuildContextMenu(menuStrip.Items, items, owner);
 }
@@ -2667,7 +2630,7 @@ menuItem.DropDownItemClicked += new ToolStripItemClickedEventHandler(OnContextMe
 }
 toolStripItems.AddRange(menuItems.ToArray());
 // Runs after all items are added, so it works on the final list.
-MenuHelper.Normalize(toolStripItems);
+NormalizeSeparators(toolStripItems);
 }
 catch (Exception ex)
 {
@@ -2719,7 +2682,7 @@ menuItem.Checked = !menuItem.Checked;
 }
 // After a command takes effect on a strip that is not a ChartContextMenu, Tag is cleared. Later
 // clicks on that strip then return at the null check above.
-if (processorOwner.ActionProcessor.ProcessAdvancedChartAction(action, false) && !(sender is ChartContextMenu))
+if (processorOwner.ActionProcessor.ProcessAdvancedChartAction(action, false) && !(sender is ContextMenuStrip))
 {
 menuStrip.Tag = null;
 }
@@ -2739,7 +2702,6 @@ chart = null;
 
         #region Fields
 
-        protected internal ChartControl reloadingChart;
 
         #endregion
     }

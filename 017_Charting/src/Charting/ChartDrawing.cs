@@ -1426,6 +1426,11 @@ namespace Charting
 
         #endregion
 
+        /// <summary>The drawing's data (the action processor's name).</summary>
+        public ChartTools.DrawingTool Model => drawingTool;
+        /// <summary>The drawing cannot be moved (its state is LockedLocation).</summary>
+        public bool IsLocked => drawingTool != null && drawingTool.DrawingState == ChartTools.DrawingState.LockedLocation;
+
         #region Selection and movement state
 
         /// <summary>

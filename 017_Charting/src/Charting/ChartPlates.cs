@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Runtime.Script.Charts;
 using MenuAction = global::Charting.ChartProperty;
 using ContextMenuFactory = global::Charting.ChartAction;
+using BasePlate = global::Charting.PlateBase;
 namespace Charting {
 
 
@@ -19,82 +20,38 @@ namespace Charting {
 			this.chart = chart;
 		}
 
-		// Проверим: индикатор строится на кэше текущего окна.
-		private bool IsIndicatorOnWindow(ScriptStrategy strat, ChartWindow window) {
-			if (strat == null)
-				return false;
-			if (window == null)
-				return false;
-
-			System.Collections.Generic.List<Charting3.ChartHost> list = ((Indicators.ScriptIndicator)strat).GetHosts();
-			if (list == null || list.Count == 0) {
-				return false;
-			}
-
-			foreach (var to in list) {
-				var ck = to as AdvancedChartControl;
-				if (ck != null && ck.WindowManager.Windows.Contains(window))
-					return true;
-			}
-
-			return false;
-		}
-
+		/// <summary>
+		/// Paints the script drawings (OnPaintChart) of the script indicators in the window: in the
+		/// main window each in its own pass (DrawAbove in the pass above the bars, the others
+		/// below), in other windows in the one pass. An indicator paints only when its time-frame
+		/// filter matches the chart's current frame.
+		/// </summary>
 		public override void Draw(System.Drawing.Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null) {
-			IndicatorLayer.IndicatorWindowFilter c = new IndicatorLayer.IndicatorWindowFilter();
-			c.owner = this;
-			c.window = window;
-			var kg = c.window.IndicatorContainer.Renderers;
-			// Objects from the current and the shared date cache are painted only if one of their
-			// hosts is a chart that holds this window.
-			var closedInd = AppHost.AppContext.CurrentContext().DateCache.GetObjects();
-			if (closedInd.Count > 0)
-				closedInd = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(closedInd, new Func<ScriptObjects.ScriptStrategy, bool>(c.IsVisibleIndicator)));
-			var closedInd2 = ((AppHost.AppContext)AppHost.AppContext.GetSharedContext()).DateCache.GetObjects();
-			if (closedInd2.Count > 0)
-				closedInd2 = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(closedInd2, new Func<ScriptObjects.ScriptStrategy, bool>(c.IsVisibleForWindow)));
-
-			if (kg.Count == 0 && closedInd.Count == 0 && closedInd2.Count == 0)
+			if (window == null || chart == null)
+				return;
+			var renderers = window.Renderers.OfType<IndicatorPlate>().ToList();
+			if (renderers.Count == 0)
 				return;
 
 			DrawMode ba = DrawMode.BelowChart;
-			if (c.window.IsMainWindow) {
-				// advParams must be a DrawParams for the main window. If no DrawMode key is
-				// present, the pass counts as BelowChart.
-				ba = ((DrawParams)advParams).RenderOptions.ContainsKey(RenderKey.DrawMode) ? (DrawMode)((DrawParams)advParams).RenderOptions[RenderKey.DrawMode] : DrawMode.BelowChart;
+			if (window.IsMainWindow) {
+				var dp = advParams as DrawParams;
+				ba = dp != null && dp.RenderOptions.ContainsKey(RenderKey.DrawMode) ? (DrawMode)dp.RenderOptions[RenderKey.DrawMode] : DrawMode.BelowChart;
 			} else {
 				ba = DrawMode.AboveChart;
 			}
 
 			try {
-				// The last argument is true only for the below-chart pass of the main window.
-				var clipp = new PaintChartEventArgs(gr, c.window.ClientRectangle, ba == DrawMode.BelowChart && c.window.IsMainWindow);
-				// Visible is checked only after the caches are filtered, so a hidden layer still
-				// does that work but paints nothing.
+				var clipp = new PaintChartEventArgs(gr, window.ClientRectangle, ba == DrawMode.BelowChart && window.IsMainWindow);
 				if (!Visible)
 					return;
 
-				for (int i = 0; i < kg.Count; i++) {
-					var rk = kg[i];
-					// In the main window each renderer is painted in only one pass. DrawAbove
-					// renderers are painted when the mode is AboveChart, the others when it is
-					// BelowChart. In other windows the mode is always AboveChart, so this test is
-					// skipped and every renderer is painted.
-					if (c.window.IsMainWindow && !((rk.DrawAbove || ba != DrawMode.AboveChart) && (!rk.DrawAbove || ba != DrawMode.BelowChart)))
+				foreach (var rk in renderers) {
+					if (window.IsMainWindow && !((rk.DrawAbove || ba != DrawMode.AboveChart) && (!rk.DrawAbove || ba != DrawMode.BelowChart)))
 						continue;
 					var gg = rk.Indicator as Indicators.ScriptIndicator;
-					// A renderer is painted only when its object has a time-frame filter that
-					// matches the chart's current frame. A null filter means it is not painted at
-					// all.
 					if (gg != null && gg.TimeFrameFilter != null && gg.TimeFrameFilter.Matches(chart.CurrentTimeFrame))
 						gg.Paint(chart, clipp);
-				}
-				foreach (ScriptObjects.ScriptStrategy closedInd_ in closedInd) {
-					((Indicators.ScriptIndicator)closedInd_).Paint(chart, clipp);
-				}
-
-				foreach (ScriptObjects.ScriptStrategy closedInd_2 in closedInd2) {
-					((Indicators.ScriptIndicator)closedInd_2).Paint(chart, clipp);
 				}
 			} catch { }
 		}
@@ -102,25 +59,6 @@ namespace Charting {
 		public override void Dispose() {
 			chart = null;
 		}
-
-		private sealed partial class IndicatorWindowFilter {
-			public IndicatorWindowFilter() { }
-
-			internal bool IsVisibleIndicator(ScriptObjects.ScriptStrategy x) {
-				return owner.IsIndicatorOnWindow(x, window);
-			}
-
-			internal bool IsVisibleForWindow(ScriptObjects.ScriptStrategy x) {
-				return owner.IsIndicatorOnWindow(x, window);
-			}
-
-        #region Fields
-
-        protected internal IndicatorLayer owner;
-        protected internal ChartWindow window;
-
-        #endregion
-    }
 
         #region Fields
 
@@ -171,10 +109,10 @@ namespace Charting {
 		/// Returns null when there is no match and the renderer has no Indicator. A new plate from
 		/// PlateFactory is not added to the list.
 		/// </summary>
-		public IndicatorPlate GetIndicatorPlate(AdvancedChartBaseIndicatorRenderer renderer, bool createIfNotExist = true) {
+		public global::IndicatorPlate GetIndicatorPlate(AdvancedChartBaseIndicatorRenderer renderer, bool createIfNotExist = true) {
 			PlateToolbar.IndicatorPlateMatcher c = new PlateToolbar.IndicatorPlateMatcher();
 			c.renderer = renderer;
-			int i = indicatorPlates.FindIndex(new Predicate<IndicatorPlate>(c.MatchesRenderer));
+			int i = indicatorPlates.FindIndex(new Predicate<global::IndicatorPlate>(c.MatchesRenderer));
 			if (i == -1) {
 				if (createIfNotExist && c.renderer.Indicator != null) {
 					return c.renderer.PlateFactory();
@@ -200,7 +138,7 @@ namespace Charting {
 		/// RebuildPlateList.
 		/// </summary>
 		public void ClearPlates() {
-			foreach (IndicatorPlate ccj in indicatorPlates) {
+			foreach (global::IndicatorPlate ccj in indicatorPlates) {
 				ccj.Dispose();
 			}
 			indicatorPlates.Clear();
@@ -215,7 +153,7 @@ namespace Charting {
 		/// The list is kept by reference, so later changes by the caller reach the toolbar only
 		/// after another rebuild.
 		/// </summary>
-		public void SetIndicatorPlates(List<IndicatorPlate> plates) {
+		public void SetIndicatorPlates(List<global::IndicatorPlate> plates) {
 			indicatorPlates = plates;
 			RebuildPlateList();
 		}
@@ -252,7 +190,7 @@ namespace Charting {
 		public PlateToolbar(AdvancedChartControl chart) {
 			moreButtonBounds = new Rectangle(0, 0, 22, 22);
 			chartWindowIndex = -1;
-			indicatorPlates = new List<IndicatorPlate>();
+			indicatorPlates = new List<global::IndicatorPlate>();
 			overlayPlates = new List<OverlayPlate>();
 			allPlates = new List<BasePlate>();
 			activeHitArea = Rectangle.Empty;
@@ -266,8 +204,8 @@ namespace Charting {
 		/// opens.
 		/// </summary>
 		static PlateToolbar() {
-			moreMenu = new ThemedControls.ThemedDropDownMenu();
-			moreMenu.Renderer = AppHost.MenuRendererProvider.GetInstance();
+			moreMenu = new ContextMenuStrip();
+			moreMenu.Renderer = MenuRenderer.GetInstance();
 		}
 
 		public override void Draw(System.Drawing.Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null) {
@@ -352,7 +290,7 @@ namespace Charting {
 			var actualVisualWindow = 0;
 			// Plates start one pixel left of the plot area of the window at chartWindowIndex. If
 			// that index is past the end of the window list, they start at 0.
-			actualVisualWindow = chartWindowIndex < ownerChart.WindowManager.Windows.Count ? ownerChart.WindowManager.Windows[chartWindowIndex].PlotLeft : 0;
+			actualVisualWindow = chartWindowIndex < ownerChart.WindowManager.Windows.Count ? ownerChart.WindowManager.Windows[chartWindowIndex].PlotRectangle.Left : 0;
 			if (actualVisualWindow > 0)
 				actualVisualWindow--;
 			int leftMargin = actualVisualWindow;
@@ -475,24 +413,24 @@ namespace Charting {
 				for (int i = 0; i < allPlates.Count; i++) {
 					if (allPlates[i].Hover) {
 						if (allPlates[i].CloseBounds.Contains(e.Location)) {
-							if (allPlates[i] is IndicatorPlate) {
-								ownerChart.RemoveIndicator((allPlates[i] as IndicatorPlate).Renderer, true, true, false);
+							if (allPlates[i] is global::IndicatorPlate) {
+								ownerChart.RemoveIndicator((allPlates[i] as global::IndicatorPlate).Renderer, true, true, false);
 							} else if (allPlates[i] is OverlayPlate) {
 								ownerChart.RemoveOverlay((allPlates[i] as OverlayPlate).Overlay);
 							} else if (allPlates[i] is VwapPlate) {
 								ownerChart.ActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.VwapRemove, null, true), false);
 							}
 						} else if (allPlates[i].VisibilityBounds.Contains(e.Location)) {
-							if (allPlates[i] is IndicatorPlate) {
-								ownerChart.ActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.IndicatorVisibility, ((IndicatorPlate)allPlates[i]).Renderer, true), false);
+							if (allPlates[i] is global::IndicatorPlate) {
+								ownerChart.ActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.IndicatorVisibility, ((global::IndicatorPlate)allPlates[i]).Renderer, true), false);
 							} else if (allPlates[i] is OverlayPlate) {
 								ownerChart.ActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.OverlayVisibility, ((OverlayPlate)allPlates[i]).Overlay, true), false);
 							} else if (allPlates[i] is VwapPlate) {
 								ownerChart.ActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.VwapVisibility, null, true), false);
 							}
 						} else if (allPlates[i].SettingsBounds.Contains(e.Location)) {
-							if (allPlates[i] is IndicatorPlate) {
-								ownerChart.ActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.IndicatorSettings, ((IndicatorPlate)allPlates[i]).Renderer, true), false);
+							if (allPlates[i] is global::IndicatorPlate) {
+								ownerChart.ActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.IndicatorSettings, ((global::IndicatorPlate)allPlates[i]).Renderer, true), false);
 							} else if (allPlates[i] is OverlayPlate) {
 								ownerChart.ActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.OverlaySettings, ((OverlayPlate)allPlates[i]).Overlay, true), false);
 							} else if (allPlates[i] is VwapPlate) {
@@ -593,7 +531,7 @@ namespace Charting {
 						return new ChartTooltip(ChartStyles.Localizer.GetString("chart.menu.PlateIndicatorOverlay.Selection"), TooltipTypes.TooltipAlignment.Default, allPlates[i].SelectionBounds);
 					} else {
 						// Only indicator plates get the localized "Indicator" prefix.
-						return new ChartTooltip((((allPlates[i] as IndicatorPlate) != null) ? ChartStyles.Localizer.GetString("chart.menu.PlateIndicator.Indicator") + ": " : "") + allPlates[i].getTextName(), TooltipTypes.TooltipAlignment.Default, allPlates[i].Bounds);
+						return new ChartTooltip((((allPlates[i] as global::IndicatorPlate) != null) ? ChartStyles.Localizer.GetString("chart.menu.PlateIndicator.Indicator") + ": " : "") + allPlates[i].getTextName(), TooltipTypes.TooltipAlignment.Default, allPlates[i].Bounds);
 					}
 				}
 			}
@@ -608,13 +546,13 @@ namespace Charting {
 			for (int i = 0; i < allPlates.Count; i++) {
 				if (allPlates[i].Hover) {
 					var list = new List<Menus.MenuItem>();
-					if (allPlates[i] is IndicatorPlate) {
-						list.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.IndicatorVisibility, ((IndicatorPlate)allPlates[i]).Renderer, true)) { IsChecked = ((IndicatorPlate)allPlates[i]).Renderer.Visible });
-						list.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.IndicatorMoveToWindow, ((IndicatorPlate)allPlates[i]).Renderer, true)));
-						list.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.IndicatorRemove, ((IndicatorPlate)allPlates[i]).Renderer, true)));
-						list.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.IndicatorCopy, ((IndicatorPlate)allPlates[i]).Renderer, true)));
+					if (allPlates[i] is global::IndicatorPlate) {
+						list.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.IndicatorVisibility, ((global::IndicatorPlate)allPlates[i]).Renderer, true)) { IsChecked = ((global::IndicatorPlate)allPlates[i]).Renderer.Visible });
+						list.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.IndicatorMoveToWindow, ((global::IndicatorPlate)allPlates[i]).Renderer, true)));
+						list.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.IndicatorRemove, ((global::IndicatorPlate)allPlates[i]).Renderer, true)));
+						list.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.IndicatorCopy, ((global::IndicatorPlate)allPlates[i]).Renderer, true)));
 						list.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.Separator, null, true)));
-						list.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.IndicatorSettings, ((IndicatorPlate)allPlates[i]).Renderer, true)));
+						list.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.IndicatorSettings, ((global::IndicatorPlate)allPlates[i]).Renderer, true)));
 					} else if (allPlates[i] is OverlayPlate) {
 						list.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.OverlayVisibility, ((OverlayPlate)allPlates[i]).Overlay, true)) { IsChecked = ((OverlayPlate)allPlates[i]).Overlay.Chart.Visible });
 						list.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.OverlayRemove, ((OverlayPlate)allPlates[i]).Overlay, true)));
@@ -623,7 +561,7 @@ namespace Charting {
 					}
 
 					ContextMenuStrip menu = new ContextMenuStrip();
-					DataProcessor.BuildContextMenu(menu, list, (AdvancedChartControl)chart);
+					ChartActionProcessor.BuildContextMenu(menu, list, (object)chart);
 					return menu;
 				}
 			}
@@ -648,12 +586,12 @@ namespace Charting {
 			l.plate = plate;
 			var r = new List<ToolStripMenuItem>();
 
-			if (l.plate is IndicatorPlate) {
-				var a = ContextMenuFactory.Create(MenuAction.IndicatorVisibility, ((IndicatorPlate)l.plate).Renderer, true);
+			if (l.plate is global::IndicatorPlate) {
+				var a = ContextMenuFactory.Create(MenuAction.IndicatorVisibility, ((global::IndicatorPlate)l.plate).Renderer, true);
 				r.Add(new ToolStripMenuItem(ChartStyles.Localizer.GetString("chart.menu.PlateIndicatorVisible")) { Tag = a });
-				a = ContextMenuFactory.Create(MenuAction.IndicatorSettings, ((IndicatorPlate)l.plate).Renderer, true);
+				a = ContextMenuFactory.Create(MenuAction.IndicatorSettings, ((global::IndicatorPlate)l.plate).Renderer, true);
 				r.Add(new ToolStripMenuItem(ChartStyles.Localizer.GetString("chart.menu.PlateIndicatorSettings")) { Tag = a });
-				a = ContextMenuFactory.Create(MenuAction.IndicatorRemove, ((IndicatorPlate)l.plate).Renderer, true);
+				a = ContextMenuFactory.Create(MenuAction.IndicatorRemove, ((global::IndicatorPlate)l.plate).Renderer, true);
 				r.Add(new ToolStripMenuItem(ChartStyles.Localizer.GetString("chart.menu.PlateIndicatorRemove")) { Tag = a });
 			} else if (l.plate is OverlayPlate) {
 				var a = ContextMenuFactory.Create(MenuAction.OverlayVisibility, ((OverlayPlate)l.plate).Overlay, true);
@@ -708,7 +646,7 @@ namespace Charting {
 		private sealed partial class IndicatorPlateMatcher {
 			public IndicatorPlateMatcher() { }
 
-			internal bool MatchesRenderer(IndicatorPlate m) {
+			internal bool MatchesRenderer(global::IndicatorPlate m) {
 				return m.Renderer == renderer;
 			}
 
@@ -725,6 +663,8 @@ namespace Charting {
 			internal void ToggleSelection() {
 				plate.Selected = !plate.Selected;
 			}
+
+			internal BasePlate plate;
 		}
 
         #region Fields
@@ -734,7 +674,11 @@ namespace Charting {
         protected internal SolidBrush backgroundBrush;
         protected internal int chartWindowIndex;
         protected internal SolidBrush hoverBrush;
-        protected internal List<IndicatorPlate> indicatorPlates;
+        protected internal List<global::IndicatorPlate> indicatorPlates;
+        /// <summary>The plate of the VWAP study (null when none).</summary>
+        protected internal VwapPlate vwapPlate;
+        /// <summary>The drop-down of the plates that do not fit the bar.</summary>
+        protected internal static ContextMenuStrip moreMenu;
         protected internal bool isMoreHovered;
         protected internal Rectangle layoutBounds;
         protected internal Rectangle moreButtonBounds;
@@ -762,7 +706,7 @@ namespace Charting {
 	//======================================================================================
 	public partial class ZoomSelectionTool : ChartIndicatorBase {
 		public ZoomSelectionTool(global::ChartControl chart) {
-			chartHost = chart;
+			chartHost = chart as AdvancedChartControl;
 		}
 
 		private Rectangle SelectionRectangle {
@@ -856,7 +800,7 @@ namespace Charting {
 
         #region Fields
 
-        protected internal ChartControl chartHost;
+        protected internal AdvancedChartControl chartHost;
         protected internal bool isZoomEnabled;
 
         /// <summary>

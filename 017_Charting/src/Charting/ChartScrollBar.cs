@@ -17,7 +17,7 @@ namespace Charting {
 
         public bool IsActive {
             get {
-                return dragState == DragState2.Dragging || hoverState == AppHost.ScrollBarPainter.ThumbState.Hot;
+                return dragState == DragState2.Dragging || hoverState == ThumbState.Hot;
             }
         }
 
@@ -29,17 +29,17 @@ namespace Charting {
         /// </summary>
         private double PixelsPerBar {
             get {
-                if (Series == null || Series.Count == 0 || chart.MainWindow.VisibleBarCount > Series.Count + chart.BarsToRight) {
+                if (Series == null || Series.Count == 0 || chart.MainWindow.VisibleBarCount > Series.Count + chart.BarsToRightBars) {
                     return 1;
                 }
-                return (trackRect.Width - 1)/((double)Series.Count + chart.BarsToRight);
+                return (trackRect.Width - 1)/((double)Series.Count + chart.BarsToRightBars);
             }
         }
 
         public ChartScrollBar(global::ChartControl chart) {
             drawEnabled = true;
             mouseEnabled = true;
-            this.chart = chart;
+            this.chart = chart as AdvancedChartControl;
         }
 
         public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null) {
@@ -70,7 +70,10 @@ namespace Charting {
                 if (!transparentBackground) {
                     gr.FillRectangle(backgroundBrush, window.Bounds.X, trackRect.Y, window.Bounds.Width, trackRect.Height);
                 }
-                AppHost.ScrollBarPainter.DrawThumb(gr, thumbRect, hoverState, false);
+                using (var thumbBrush = new SolidBrush(hoverState == ThumbState.Hot ? AppHost.AppContext2.GetUiContext().AppTheme.Colors.scrollThumbColor : Color.FromArgb(180, AppHost.AppContext2.GetUiContext().AppTheme.Colors.scrollThumbColor)))
+            {
+                gr.FillRectangle(thumbBrush, thumbRect);
+            }
             }
         }
 
@@ -133,7 +136,7 @@ namespace Charting {
             }
             // A wheel notch of 120 scrolls about 1/30 of the scrollable bars, and at least one.
             // Partial notches that round to 0 still move by +1, even when the delta is negative.
-            int shift = (int)((Series.Count + chart.BarsToRight - chart.MainWindow.VisibleBarCount)/30d);
+            int shift = (int)((Series.Count + chart.BarsToRightBars - chart.MainWindow.VisibleBarCount)/30d);
             int sh = (shift != 0 ? shift : 1)*delta/120;
             if (sh == 0) {
                 sh = 1;
@@ -155,9 +158,9 @@ namespace Charting {
                     e.Redraw = true;
                 }
             }
-            var mouseDownType = AppHost.ScrollBarPainter.ThumbState.Normal;
+            var mouseDownType = ThumbState.Normal;
             if (trackRect.Contains(e.X, e.Y) || dragState == DragState2.Dragging) {
-                mouseDownType = AppHost.ScrollBarPainter.ThumbState.Hot;
+                mouseDownType = ThumbState.Hot;
                 res = true;
             }
             if (mouseDownType != hoverState) {
@@ -170,7 +173,7 @@ namespace Charting {
                 // Shows the info preview only while hovering the empty track, and moves it to the
                 // bar under the cursor.
                 rdc.InfoRenderer.Visible = IsInTrackOutsideThumb(e.Location);
-                if (rdc.InfoRenderer.Visible && rdc.CheckAndSeti1(calci1(e.X), false, rdc.InfoRenderer.Window, rdc.InfoRenderer.Indicator.Series, false, false)) {
+                if (rdc.InfoRenderer.Visible && rdc.CheckAndSeti1(calci1(e.X), false, rdc.InfoRenderer.Window, rdc.InfoRenderer.Series, false, false)) {
                     e.Redraw = true;
                 }
             }
@@ -213,7 +216,7 @@ namespace Charting {
 
         public override void ProcessMouseLeave(EventArgs e) {
             base.ProcessMouseLeave(e);
-            hoverState = AppHost.ScrollBarPainter.ThumbState.Normal;
+            hoverState = ThumbState.Normal;
 
             // Leaving the control ends any drag, so the thumb does not stick to the cursor when
             // the mouse returns.
@@ -227,7 +230,7 @@ namespace Charting {
             // Without Shift, the wheel scrolls only when panel arrows are horizontal. With Shift,
             // it scrolls only when they are vertical. Otherwise the wheel is left to other
             // handlers.
-            if (Utils.arrowsOrientation == ChartStyles.PanelArrows.Vertical && Control.ModifierKeys != Keys.Shift || Utils.arrowsOrientation == ChartStyles.PanelArrows.Horizontal && Control.ModifierKeys == Keys.Shift) {
+            if (Control.ModifierKeys != Keys.Shift) {
                 return false;
             }
             var newi1 = calcShiftByWheel(e.Delta);
@@ -246,7 +249,17 @@ namespace Charting {
 
         #region Fields
 
-        protected internal ChartControl chart;
+        protected internal AdvancedChartControl chart;
+        /// <summary>Whether the thumb is being dragged.</summary>
+        protected internal DragState2 dragState;
+        /// <summary>Whether the mouse is over the track (the thumb is drawn highlighted).</summary>
+        protected internal ThumbState hoverState;
+        /// <summary>The scroll bar's area and its track (inside the border).</summary>
+        protected internal Rectangle bounds;
+        protected internal Rectangle trackRect;
+
+        protected internal enum DragState2 { None = 0, Dragging = 1 }
+        protected internal enum ThumbState { Normal = 0, Hot = 1 }
         protected internal static int defaultSize;
         protected internal bool drawEnabled;
         public bool IsExtended { get; set; }

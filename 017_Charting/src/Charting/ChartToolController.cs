@@ -3,6 +3,7 @@ using Presentation;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using ChartMouseEvent = Charting.ChartHitMouseEventArgs;
 
 namespace Charting
 {

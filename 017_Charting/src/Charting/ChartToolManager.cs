@@ -1236,6 +1236,8 @@ namespace Charting
         protected internal bool newToolMode;
         protected internal ToolPlacementHandler toolRenderer;
         protected internal List<ChartDrawing> tools;
+        /// <summary>The tools cannot be edited (clone mode of the action processor toggles it).</summary>
+        public bool IsFrozen { get; set; }
         protected internal List<ChartDrawing> toolsToMove;
         protected internal bool useInAutoscale;
         protected internal bool useSmoothingMode;

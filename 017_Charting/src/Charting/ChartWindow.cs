@@ -267,10 +267,8 @@ namespace Charting
             var tradingWindow = this.seriesGroup;
             // Extra 22 pixels are reserved when trade items or orders are shown, or always for a
             // sub-window, so their labels do not cover the data.
-            if (tradingWindow != null
-                && tradingWindow.Items?.Count > 0
-                || this.layout is ChartWindowLayout
-                && this.layout?.Chart?.TradePanel?.Orders?.Count > 0
+            if (tradingWindow != null && this.IsMainWindow
+                && this.layout?.Chart?.TradingRenderer?.Tools?.Count > 0
                 || this is SubWindow)
             {
                 tradeZoneHeightInPixels = 22;
@@ -553,11 +551,11 @@ namespace Charting
         public void ApplyZoomMode(Charting3.TimeFrameInfo tfi, Font font)
         {
             ZoomMode zoomMode = ZoomMode.scsUseCommon;
-            if (tfi != null && tfi.GetKind() == TimeIntervalUtils.SelectionKind.scmTick)
+            if (tfi != null && tfi.GetKind() == SelectionKind.TimeTick)
             {
                 zoomMode = ZoomMode.scsUseTickChart;
             }
-            else if (tfi != null && tfi.GetKind() == TimeIntervalUtils.SelectionKind.scmInterval)
+            else if (tfi != null && tfi.GetKind() == SelectionKind.MarketProfile)
             {
                 zoomMode = ZoomMode.scsUseIntervalMsChart;
             }
@@ -574,16 +572,9 @@ namespace Charting
                 {
                     if (tfi != null)
                     {
-                        Graphics gr = UiServices.ScreenContext.GetInstance().CreateGraphics();
-                        TimeIntervalUtils.IntervalSettings intervalSupplier = (TimeIntervalUtils.IntervalSettings)tfi.Source;
-                        var barsInInterval = tfi.GetBarsCount();
-                        var barsInTimeFrame = Charting3.TimeFrameInfo.GetBarsInTimeFrame(intervalSupplier.Interval,
-                            intervalSupplier.Unit);
-                        // For a non-positive bar count with no bars per time frame the negated
-                        // count is used; otherwise bars are rounded up per time frame, e.g. 10
-                        // over 3 gives 4.
-                        var countOfUnitsInOneTickBar = barsInInterval < 0 && barsInTimeFrame == 0 ? -barsInInterval : (int)Math.Ceiling((double)barsInInterval / barsInTimeFrame);
-
+                        // One market-profile row: a letter for each period of the profile's
+                        // session (up to 26) and the marker.
+                        int countOfUnitsInOneTickBar = 26;
                         StringBuilder sb = new System.Text.StringBuilder();
                         for (int i = 0; i < countOfUnitsInOneTickBar; i++)
                         {
@@ -593,7 +584,11 @@ namespace Charting
 
                         // The step base is the pixel width of the widest profile row of characters
                         // plus the marker, so a bar column fits its text; it stays 100 on failure.
-                        margin = (int)Math.Ceiling((double)gr.MeasureString(sb.ToString(), font).Width);
+                        using (var bmp = new Bitmap(1, 1))
+                        using (Graphics gr = Graphics.FromImage(bmp))
+                        {
+                            margin = (int)Math.Ceiling((double)gr.MeasureString(sb.ToString(), font).Width);
+                        }
                     }
                 }
                 catch { }

@@ -122,7 +122,7 @@ namespace Charting
             return WindowFind(null, name, ref winNum);
         }
 
-        internal override IndicatorPlate PlateFactory()
+        internal override global::IndicatorPlate PlateFactory()
         {
             return new ColoredPlate(this);
         }

@@ -220,6 +220,27 @@ namespace Charting {
         public bool IsMinAxisStepDeltaUsed { get; set; }
         protected internal bool markingsEnabled;
         protected internal List<MenuAction> menuActions;
+
+        #region drawing resources of the price scale (from the theme)
+
+        private static com.TalnoNor.Trading.ThemeColors ThemeColors => AppHost.AppContext2.GetUiContext().AppTheme.Colors;
+
+        /// <summary>The scale's background.</summary>
+        public SolidBrush BgBrush => new SolidBrush(ThemeColors.Chart_PriceScaleBackColor);
+        /// <summary>The scale's border and tick marks.</summary>
+        public Pen BorderLine => new Pen(ThemeColors.Chart_PriceScaleAxisColor);
+        /// <summary>The scale's labels.</summary>
+        public SolidBrush TextBrush => new SolidBrush(ThemeColors.Chart_PriceScaleTextColor);
+        /// <summary>The horizontal grid lines drawn across the window.</summary>
+        public Pen GridLine => gridPen ?? new Pen(ThemeColors.Chart_GridPriceColor);
+        /// <summary>The step of custom grid lines, in minimum price steps.</summary>
+        public int CustomLineStep { get; set; } = 1;
+        /// <summary>The smallest step between labels, in pips.</summary>
+        public double MinAxisStepDelta { get; set; } = 1d;
+        /// <summary>The scale menu's items switched off for this scale.</summary>
+        public List<MenuAction> DisabledActions => menuActions;
+
+        #endregion
         protected internal bool showPriceScale;
         protected internal bool useCustomXMarkings;
         protected internal bool useCustomYMarkings;

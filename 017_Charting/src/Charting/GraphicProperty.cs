@@ -10,6 +10,13 @@ namespace Charting
 {
     public partial class InstrumentChartController : IDisposable, __n7af3a0905d874f57980a2ecd.IQuoteListener
     {
+        /// <summary>The chart the overlay is drawn on.</summary>
+        public AdvancedChartControl Chart => chart;
+        /// <summary>The renderer that draws the overlay's series.</summary>
+        public AdvancedChartRenderer Renderer => drawing;
+        public IInstrument Symbol => instrumentCache;
+        public bool IsHovered { get; set; }
+
         /// <summary>
         /// Turning the controller on requests an autoscale; setting the same value, or turning it
         /// off, does nothing.
@@ -321,6 +328,10 @@ namespace Charting
         protected internal Color color;
         protected internal System.Collections.Generic.List<DateRangeStick> dateRangeSticks;
         protected internal bool fff;
+        /// <summary>The range's sticks (start and end).</summary>
+        public System.Collections.Generic.List<DateRangeStick> Sticks { get => dateRangeSticks; set => dateRangeSticks = value; }
+        /// <summary>The range was never set by the user (its sticks stand at their start places).</summary>
+        public bool IsDefault => dateRangeSticks.Count < 2 || dateRangeSticks[0].Data == 0 || dateRangeSticks[1].Data == 0;
         protected internal bool keepRange;
         protected internal string namePrefix;
         protected internal Pen pen;

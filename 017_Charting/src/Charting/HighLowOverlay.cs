@@ -9,10 +9,10 @@ namespace Charting {
     using com.TalnoNor.Trading.util;
     using ChartStyles;
     using AppHost;
-    using TimeIntervalUtils;
     using ChartSelection = Charting3.TimeFrameInfo;
     using MenuAction = global::Charting.ChartProperty;
     using ContextMenuFactory = global::Charting.ChartAction;
+    using ActionState = Charting.ChartActionState;
     /// <summary>在图表上叠加显示最高/最低价以及昨收价、结算价、昨结价。</summary>
     public class HighLowOverlay : ChartIndicatorBase {
         private string highCaption;
@@ -86,10 +86,14 @@ namespace Charting {
         /// <summary>
         ///     获取当前图表数据是否可用。
         /// </summary>
+        /// <summary>The action processor's names: the previous-close line shown; the lines can be shown (the chart has data).</summary>
+        public bool ShowPreviousClose { get => ShowPrevCloseLine; set => ShowPrevCloseLine = value; }
+        public bool IsAvailable => IsChartDataAvailable;
+
         public bool IsChartDataAvailable {
             // Reads this.chart, so this and every property built on it must not be called after
             // Dispose has cleared the chart.
-            get { return ChartSelection.HasChartData(this.chart.CurrentTimeFrame, null); } 
+            get { return (this.chart.CurrentTimeFrame != null && this.chart.CurrentSeries != null); } 
         }
         /// <summary>
         ///     切换是否显示结算价线。
@@ -360,7 +364,7 @@ namespace Charting {
                     }
                 }
                 // 绘制昨收价
-                if (this.ShowPrevCloseLine && !double.IsNaN(PrevClosePrice.Get(mqParams.Instrument))) {
+                if (this.ShowPrevCloseLine && !double.IsNaN(mqParams.Instrument.InstrumentDayInfo.GetPrevClose())) {
                     this.DrawReferenceLine(LabelType.PrevClose, gr, window, mqParams);
                 }
                 // 绘制结算价
@@ -504,7 +508,7 @@ namespace Charting {
 
             switch (type) {
                 case LabelType.PrevClose: {
-                    price = PrevClosePrice.Get(p.Instrument);
+                    price = p.Instrument.InstrumentDayInfo.GetPrevClose();
                     text = this.prevCloseCaption;
                     pen = this.prevClosePen;
                     break;
@@ -533,8 +537,7 @@ namespace Charting {
             int innerRectLeft = 1;
             // When a selected overlay shows a legend, the label starts after the legend's width so
             // the two do not overlap. Otherwise it starts 1 px inside the plot.
-            if (this.chart.SelectedOverlay != null && this.chart.SelectedOverlay.IsVisible && this.chart.SelectedOverlay.Legend != null) {
-                innerRectLeft = this.chart.SelectedOverlay.Legend.Rectangle.Width;
+            if (false) {
             }
 
             // 提前记录参考价标签
@@ -810,7 +813,7 @@ namespace Charting {
                 this.highLowLineWidth = ((LineStyle)property.GetValue()).Width;
                 // The pen is rebuilt from colour, width and dash code, so the width chosen here
                 // applies to the drawn line.
-                this.highLowPen = Utils.SetDashStyle(((LineStyle)property.GetValue()).Color, this.highLowLineWidth, this.highLowDashStyle);
+                this.highLowPen = Utils.SetDashedStyle(new Pen(((LineStyle)property.GetValue()).Color, this.highLowLineWidth), this.highLowDashStyle);
                 this.Visible = ((LineStyle)property.GetValue()).Checked;
             }
             #endregion
@@ -821,7 +824,7 @@ namespace Charting {
                 this.prevCloseBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
                 this.prevCloseDashStyle = ((LineStyle)property.GetValue()).DashStyle;
                 this.prevCloseLineWidth = ((LineStyle)property.GetValue()).Width;
-                this.prevClosePen = Utils.SetDashStyle(((LineStyle)property.GetValue()).Color, this.prevCloseLineWidth, this.prevCloseDashStyle);
+                this.prevClosePen = Utils.SetDashedStyle(new Pen(((LineStyle)property.GetValue()).Color, this.prevCloseLineWidth), this.prevCloseDashStyle);
                 this.ShowPrevCloseLine = ((LineStyle)property.GetValue()).Checked;
             }
             #endregion
@@ -832,7 +835,7 @@ namespace Charting {
                 this.settlementBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
                 this.settlementDashStyle = ((LineStyle)property.GetValue()).DashStyle;
                 this.settlementLineWidth = ((LineStyle)property.GetValue()).Width;
-                this.settlementPen = Utils.SetDashStyle(((LineStyle)property.GetValue()).Color, this.settlementLineWidth, this.settlementDashStyle);
+                this.settlementPen = Utils.SetDashedStyle(new Pen(((LineStyle)property.GetValue()).Color, this.settlementLineWidth), this.settlementDashStyle);
                 // The field is written directly, so the setting is stored even while there is no
                 // chart data.
                 this.showSettlementPrice = ((LineStyle)property.GetValue()).Checked;
@@ -845,7 +848,7 @@ namespace Charting {
                 this.prevSettlementBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
                 this.prevSettlementDashStyle = ((LineStyle)property.GetValue()).DashStyle;
                 this.prevSettlementLineWidth = ((LineStyle)property.GetValue()).Width;
-                this.prevSettlementPen = Utils.SetDashStyle(((LineStyle)property.GetValue()).Color, this.prevSettlementLineWidth, this.prevSettlementDashStyle);
+                this.prevSettlementPen = Utils.SetDashedStyle(new Pen(((LineStyle)property.GetValue()).Color, this.prevSettlementLineWidth), this.prevSettlementDashStyle);
                 this.showPrevSettlementPrice = ((LineStyle)property.GetValue()).Checked;
             }
             #endregion

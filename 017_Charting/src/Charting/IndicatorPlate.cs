@@ -632,7 +632,7 @@ namespace Charting {
         }
 
         internal override global::IndicatorPlate PlateFactory() {
-            return new ok(this);
+            return new IndicatorPlateItem(this);
         }
 
         public override bool NeedRecalc {

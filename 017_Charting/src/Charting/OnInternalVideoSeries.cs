@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TimeIntervalUtils;
 using CashItem = Charting3.ChartHost;
 using BarItem = Charting3.BaseInterval;
 

@@ -11,6 +11,7 @@ using PositionItem = OrderTypes.Position2;
 using TradeItem = OrderTypes.PositionBase;
 using Trade = Charting.OrderSlTp;
 using TextFormats = Localization.TextFormats;
+using StringFormats = Localization.TextFormats;
 
 namespace Charting
 {
@@ -660,7 +661,7 @@ namespace Charting
                         bool higher = ParentOrder.getPrice() > linkedOrder.getPrice();
 
                         int lineY = linkedTool != null && linkedTool.visible
-                            ? (int)window.PriceScale.PriceToY(linkedOrder.getPrice())
+                            ? (int)window.PointsConverter.PriceToY(linkedOrder.getPrice())
                             : (int)(higher ? gr.ClipBounds.Bottom - arrowRect.Height + 5f
                             : gr.ClipBounds.Top + arrowRect.Height - 5f);
 
@@ -874,7 +875,7 @@ namespace Charting
 
         public override void ProcessNewPosition(ChartWindow window, int x, int y, ChartSeries2 cashItemSeries = null)
         {
-            Order orderLc = order as Order;
+            TradeOrder orderLc = order as TradeOrder;
             if (orderLc == null)
             {
                 return;
@@ -891,18 +892,18 @@ namespace Charting
             switch (dataType)
             {
                 case DataMode.Linear:
-                    newP = window.PriceScale.YToPrice(y);
+                    newP = window.PointsConverter.YToPrice(y);
                     break;
                 case DataMode.Logarithmic:
                     if (cashItemSeries?.Scaling != null)
                     {
-                        newP = cashItemSeries.Scaling.Log.FromScale(window.PriceScale.YToPrice(y));
+                        newP = cashItemSeries.Scaling.Log.FromScale(window.PointsConverter.YToPrice(y));
                     }
                     break;
                 case DataMode.InverseLogarithmic:
                     if (cashItemSeries?.Scaling != null)
                     {
-                        newP = cashItemSeries.Scaling.InverseLog.FromScale(window.PriceScale.YToPrice(y));
+                        newP = cashItemSeries.Scaling.InverseLog.FromScale(window.PointsConverter.YToPrice(y));
                     }
                     break;
             }
@@ -1045,17 +1046,17 @@ namespace Charting
             {
                 case DataMode.Linear:
                     {
-                        trade.stopYTarget = (int)Math.Round(window.PriceScale.PriceToY(trade.stopPrice), 0);
+                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToY(trade.stopPrice), 0);
                         break;
                     }
                 case DataMode.Logarithmic:
                     {
-                        trade.stopYTarget = (int)Math.Round(window.PriceScale.PriceToY(cashItemSeries.Scaling.Log.ToScale(trade.stopPrice)), 0);
+                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToY(cashItemSeries.Scaling.Log.ToScale(trade.stopPrice)), 0);
                         break;
                     }
                 case DataMode.InverseLogarithmic:
                     {
-                        trade.stopYTarget = (int)Math.Round(window.PriceScale.PriceToY(cashItemSeries.Scaling.InverseLog.ToScale(trade.stopPrice)), 0);
+                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToY(cashItemSeries.Scaling.InverseLog.ToScale(trade.stopPrice)), 0);
                         break;
                     }
             }
@@ -1287,7 +1288,7 @@ namespace Charting
                         System.Collections.Hashtable ht = new System.Collections.Hashtable();
                         ht["rectArea"] = QantityRect;
                         ht["order"] = order;
-                        context.ShowScreen(ChartStyles.GUIScreenType.SL_TP_CHANGE, ht);
+                        context.ShowScreen(ScreenType.SL_TP_CHANGE, ht);
                         break;
                     case HitArea.ChangeToMarket:
                         // The synthetic left click at (-1,-1) opens the chart's context menu
@@ -1516,8 +1517,8 @@ namespace Charting
                 OffsetModeView offsetMode = PriceUtils.GetOffsetMode(smbt);
                 string priceW = PriceUtils.FormatOffset(PriceUtils.ConvertOffset((double)PriceUtils.GetTickDistance(basePrice, priceValue, smbt), smbt, offsetMode), smbt, offsetMode)
                     + PriceUtils.GetOffsetSuffix(offsetMode);
-                string pipW = PriceUtils.FormatOffset(PriceUtils.GetPriceDistance(basePrice, priceValue), smbt, OffsetModeView.POINTS)
-                    + PriceUtils.GetOffsetSuffix(OffsetModeView.POINTS);
+                string pipW = PriceUtils.FormatOffset(PriceUtils.GetPriceDistance(basePrice, priceValue), smbt, OffsetModeView.Points)
+                    + PriceUtils.GetOffsetSuffix(OffsetModeView.Points);
 
                 string priceValueStr = priceStr + " " + priceW + " " + pipW;
                 // An invalid level replaces the profit text with a localized "Invalid price"
@@ -1654,23 +1655,47 @@ namespace Charting
         #region Fields the code above uses
 
         protected internal Rectangle arrowRect;
-        public Pen BuySeparatorPen { get; set; }
-        public Image CloseOrderImage { get; set; }
+        public Pen BuySeparatorPen => AppHost.AppContext2.GetUiContext().AppTheme.Brushes.ChartVisualTradingBuySeparatorPen;
+        public Image CloseOrderImage => closeIcon;
         protected internal Rectangle closeOrderImageRect;
         protected internal AdvancedButtonGroupLocation closeOrderRect;
         protected internal Rectangle leverageRect;
-        public SolidBrush MovingPriceBrush { get; set; }
-        public Brush NeutralBackground { get; set; }
-        public static Pen NeutralSeparatorPen { get; set; }
-        public static Image OvernightImage { get; set; }
+        public SolidBrush MovingPriceBrush => MovingLabelBrush;
+        public static Pen NeutralSeparatorPen => AppHost.AppContext2.GetUiContext().AppTheme.Brushes.ChartVisualTradingGraySeparatorPen;
+        public static Image OvernightImage => overnightButtonImage;
         protected internal Rectangle overnightRect;
         protected internal Rectangle qtyRect;
-        public Cursor QuantityCursor { get; set; }
-        public Pen SellSeparatorPen { get; set; }
-        public Pen TailPen { get; set; }
+        public Cursor QuantityCursor => Cursors.Hand;
+        public Pen SellSeparatorPen => AppHost.AppContext2.GetUiContext().AppTheme.Brushes.ChartVisualTradingSellSeparatorPen;
+        public Pen TailPen => LightGrayPen;
         protected internal Rectangle typeRect;
 
         #endregion
+
+        /// <summary>
+        /// The drawing options of the trading layer the line belongs to: advanced (two-price)
+        /// order lines on, compact labels when the layer pins them to the left edge, and the
+        /// layer's buy/sell order pens.
+        /// </summary>
+        /// <summary>The order or position the line shows.</summary>
+        public OrderBase Order => order;
+
+        protected internal TradingLineGraphics LastGraphicsSet => new TradingLineGraphics(renderer);
+
+        protected internal sealed class TradingLineGraphics
+        {
+            private readonly VisualTradingChartTool layer;
+
+            public TradingLineGraphics(VisualTradingChartTool layer)
+            {
+                this.layer = layer;
+            }
+
+            public bool AreAdvancedTradingOrdersEnabled => layer != null;
+            public bool IsCompact => layer != null && layer.IsHorizontalLayout;
+            public Pen LongOrderLinePen => layer?.OrderBuyPen ?? TradingChartTool.LightGrayPen;
+            public Pen ShortOrderLinePen => layer?.OrderSellPen ?? TradingChartTool.LightGrayPen;
+        }
 
         #region Fields the code above uses
 

@@ -150,20 +150,27 @@ namespace Charting
         /// <summary>The stop-limit price of the stop-loss (NaN when none).</summary>
         public double SllPrice => Order != null && owner.HasStopLossLimit ? Order.GetStopLossLimitPrice() : double.NaN;
 
-        /// <summary>The stop-loss as a price distance from the order's price.</summary>
-        public double SlDistance => double.IsNaN(SlPrice) ? 0d : Math.Abs(SlPrice - BasePrice);
-        public double TpDistance => double.IsNaN(TpPrice) ? 0d : Math.Abs(TpPrice - BasePrice);
-        public double SllDistance => double.IsNaN(SllPrice) ? 0d : Math.Abs(SllPrice - BasePrice);
-        /// <summary>The kind of the offsets below: the model keeps prices, so always a price distance.</summary>
+        /// <summary>
+        /// The legs as the order line's drag reads them: with isSlCalcByPriceDistance() true the
+        /// "distances" are the legs' prices, moved by as much as the order's price is dragged.
+        /// </summary>
+        public double SlDistance => double.IsNaN(SlPrice) ? 0d : SlPrice;
+        public double TpDistance => double.IsNaN(TpPrice) ? 0d : TpPrice;
+        public double SllDistance => double.IsNaN(SllPrice) ? 0d : SllPrice;
+        /// <summary>The kind of the offsets: the model keeps prices, so a price distance.</summary>
         public SlTpValueType SlValue => SlTpValueType.Price;
         public SlTpValueType TpValue => SlTpValueType.Price;
         public bool isSlCalcByPriceDistance() => true;
         public bool isTpCalcByPriceDistance() => true;
 
+        /// <summary>The legs as price distances from the order's price (the SL/TP line reads these).</summary>
+        public double SlOffset => double.IsNaN(SlPrice) ? 0d : Math.Abs(SlPrice - BasePrice);
+        public double TpOffset => double.IsNaN(TpPrice) ? 0d : Math.Abs(TpPrice - BasePrice);
+
         public SlTpValueType slValueType => SlTpValueType.Price;
         public SlTpValueType tsValueType => SlTpValueType.Price;
-        public double slPips => SlDistance;
-        public double tpPips => TpDistance;
+        public double slPips => SlOffset;
+        public double tpPips => TpOffset;
         /// <summary>The trailing offset (a price distance).</summary>
         public double tsPips => Order != null ? Order.GetTrailingOffset() : 0d;
 

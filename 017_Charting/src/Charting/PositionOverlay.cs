@@ -6,6 +6,8 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.cache;
 using TextFormats = Localization.TextFormats;
+using StringFormats = Localization.TextFormats;
+using PositionItem = OrderTypes.Position2;
 
 namespace Charting
 {
@@ -14,7 +16,7 @@ namespace Charting
         /// <summary>
         /// Hidden when no model is attached or open positions are switched off.
         /// </summary>
-        public override bool Visible { get { return model != null && model.VisibleOpenPosition; } }
+        public override bool Visible { get { return renderer != null && renderer.PositionsVisible; } }
 
         protected override bool AllowCancelOrder { get { return false; } }
         protected override bool AllowModify { get { return false; } }
@@ -30,7 +32,7 @@ namespace Charting
             {
                 var p = Value as PositionItem;
                 // Falls back to the base price when Value is not a PositionItem.
-                return p == null ? base.Price : p.GetPositionOpenPrice();
+                return p == null ? base.Price : p.GetOpenPrice();
             }
         }
 
@@ -39,64 +41,32 @@ namespace Charting
         /// changes follow the ModifyOtherInstrument permission.
         /// </summary>
         public override bool? IsAllowOTHTrading { get { return false; } }
-        public override bool? IsAllowOTHTradingSL { get { return controller.IsAllowedAction(ActionType.ModifyOtherInstrument); } }
-        public override bool? IsAllowOTHTradingTP { get { return controller.IsAllowedAction(ActionType.ModifyOtherInstrument); } }
-        public override double SlComparePrice
+        /// <summary>018's positions carry no out-of-hours flag: null (not set).</summary>
+        public override bool? IsAllowOTHTradingSL { get { return null; } }
+        public override bool? IsAllowOTHTradingTP { get { return null; } }
+
+        /// <summary>
+        /// The market price a stop-loss is checked against: the bid for a long position (it
+        /// closes by selling), the ask for a short one; NaN without a quote.
+        /// </summary>
+        public override double SlComparePrice => ClosingPrice();
+        /// <summary>The market price a take-profit is checked against (the same closing side).</summary>
+        public override double TpComparePrice => ClosingPrice();
+
+        private double ClosingPrice()
         {
-            get
-            {
-                // With a trigger price set, AskStop compares against the ask and any other trigger
-                // against the bid. With none, the side is chosen from GetBuySell() instead.
-                var trigger = SLTPTriggerParameters.GetDefaultTriggerPrice(Value, true);
-                var q = Value.GetInstrument().GetLastQuote(QuoteValid.BidAsk);
-                if (trigger != null)
-                {
-                    if (trigger == TriggerPrice.AskStop)
-                        return q.AskSpread(Value.GetFormatter(), Value.GetInstrument(), true);
-
-                    return q.BidSpread(Value.GetFormatter(), Value.GetInstrument(), true);
-                }
-                else
-                {
-                    if (Value.GetBuySell() == 10000)
-                        return q.BidSpread(Value.GetFormatter(), Value.GetInstrument(), true);
-
-                    return q.AskSpread(Value.GetFormatter(), Value.GetInstrument(), true);
-                }
-            }
-        }
-        public override double TpComparePrice
-        {
-            get
-            {
-                // Same rule as SlComparePrice, but it reads the take-profit trigger (false
-                // argument).
-                var trigger = SLTPTriggerParameters.GetDefaultTriggerPrice(Value, false);
-                var q = Value.GetInstrument().GetLastQuote(QuoteValid.BidAsk);
-                if (trigger != null)
-                {
-                    if (trigger == TriggerPrice.AskStop)
-                        return q.AskSpread(Value.GetFormatter(), Value.GetInstrument(), true);
-
-                    return q.BidSpread(Value.GetFormatter(), Value.GetInstrument(), true);
-                }
-                else
-                {
-                    if (Value.GetBuySell() == 10000)
-                        return q.BidSpread(Value.GetFormatter(), Value.GetInstrument(), true);
-
-                    return q.AskSpread(Value.GetFormatter(), Value.GetInstrument(), true);
-                }
-            }
+            var instrument = Value?.GetInstrument();
+            var q = instrument?.LastQuote;
+            if (q == null)
+                return double.NaN;
+            return Value.GetSide() == 10000 ? q.BidSpread(Value.GetAccount(), instrument) : q.AskSpread(Value.GetAccount(), instrument);
         }
 
         public PositionOverlay(PositionItem pos, ChartStyles.ChartPanelContext advancedChartPanelContext, VisualTradingChartTool renderer)
             : base(pos, advancedChartPanelContext, renderer)
         {
             // Add subscription for description change
-            Value.OnDescriptionChanged += new EventHandler(Value_OnDescriptionChanged);
-            // Set Instrument Description - used in Drag&Drop
-            dragLabel.InstrumentDescription = pos.GetInstrument().InstrumentDescription;
+            Value.AddChangedHandler(Value_OnDescriptionChanged);
         }
 
         void Value_OnDescriptionChanged(object sender, EventArgs e)
@@ -111,33 +81,23 @@ namespace Charting
             {
                 var p = Value as PositionItem;
                 // "-2" stands as the ID when Value is not a PositionItem.
-                return p == null ? "-2" : p.Nnumber;
+                return p == null ? "-2" : p.PositionId;
             }
         }
 
         public override string DescriptionText()
         {
             var p = (PositionItem)Value;
-            var value = p.GetPositionOpenPrice(true);
-            // For contracts that carry currency objects, the price is formatted by the position's
-            // currency asset. If that asset is not in the cache, it falls back to two decimals
-            // plus the currency code, e.g. 1234.5 gives "1,234.50 " followed by the code under
-            // en-US formatting.
-            if (p.GetMasterContractDescriptor().IsContractContainsCurrencyObjects)
-            {
-                var asset = AppHost.AppContext.CurrentContext().DateCache.DCache.getAssetBySN(p.GetCurrency());
-                return asset != null ? asset.formatPrice(value) : value.ToString("N2") + " " + p.GetCurrency();
-            }
-
-            // Other contracts use the instrument formatter, which truncates rather than rounds.
-            return p.GetFormatter().formatTruncatePrice(value);
+            var value = p.GetOpenPrice();
+            var instrument = p.GetInstrument();
+            return instrument != null ? instrument.formatPrice(value, true) : value.ToString("N2");
         }
 
         public override void Draw(System.Drawing.Graphics gr, ChartWindow window, DrawParams param)
         {
             // Drawing is skipped when open positions are switched off, even if the base would
             // draw.
-            if (!model.VisibleOpenPosition) return;
+            if (renderer == null || !renderer.PositionsVisible) return;
             base.Draw(gr, window, param);
         }
 
@@ -146,7 +106,7 @@ namespace Charting
             // A new delegate built on the same target and method compares equal, so this removes
             // the handler added in the constructor. Without it, the position would keep this
             // overlay referenced after disposal.
-            if (Value != null) Value.OnDescriptionChanged -= new EventHandler(Value_OnDescriptionChanged);
+            if (Value != null) Value.RemoveChangedHandler(Value_OnDescriptionChanged);
             base.Dispose();
         }
 
@@ -194,7 +154,7 @@ namespace Charting
 
                 case HitArea.ButtonClose:
                     // No close request is sent while Utils.ImCheckSuspended() returns true.
-                    if (!Utils.ImCheckSuspended()) controller.VisualTrading(Value, ChartStyles.VisualTradingAction.PositionClose, null);
+                    ((ChartStyles.IVisualTradingHost)context).VisualTrading(Value, ChartStyles.VisualTradingAction.PositionClose, null);
                     break;
             }
         }

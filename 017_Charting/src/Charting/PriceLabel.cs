@@ -30,6 +30,28 @@ namespace Charting
 
         public LabelType Type { get; set; }
 
+        /// <summary>The y of the price the label points at, and how far the box stands off it.</summary>
+        public int Y { get; set; }
+        public int Offset { get; set; }
+
+        public PriceLabel()
+        {
+        }
+
+        public PriceLabel(LabelType type, int left, int right, string text, int y)
+        {
+            Type = type;
+            Left = left;
+            Right = right;
+            Text = text;
+            Y = y;
+            IsVisible = true;
+        }
+
+        /// <summary>The top and bottom of the label's box around Y (for moving overlapping labels apart).</summary>
+        public int GetTop() { return Y - Height / 2; }
+        public int GetBottom() { return Y + Height / 2; }
+
         #endregion
     }
 }

@@ -9,6 +9,8 @@ using TooltipTypes;
 using MenuItem = Menus.MenuItem;
 using MenuAction = global::Charting.ChartProperty;
 using ContextMenuFactory = global::Charting.ChartAction;
+using ActionState = Charting.ChartActionState;
+using ScaleMode = Charting.ScaleSide;
 
 namespace Charting
 {
@@ -86,9 +88,7 @@ namespace Charting
                 {
                     if (advancedChart == null)
                         return assignedSettings;
-                    return windowType == WindowType.IndicatorWindow
-                               ? ((SubWindow) parentWindow).ChartWindowSettings.CashItemSeriesSettings
-                               : advancedChart.CashItemSeriesSettings;
+                    return advancedChart.CashItemSeriesSettings;
                 }
             }
 
@@ -136,17 +136,7 @@ namespace Charting
                 int bottom = Rectangle.Height;
 		        // The bottom of the axis line leaves room for the time scale, and in auto-prices
 		        // mode also for half of the indicator axis plus 2 pixels.
-		        if (window.isWindowHandler!=null && window.isWindowHandler.XAxisRendererInd!=null && window.isWindowHandler.XAxisRendererTime!=null)
-		        {
-		            if (window.isWindowHandler.XAxisRendererInd.AutoPricesAxe)
-						bottom = windowsContainer.ClientArea.Height - window.isWindowHandler.XAxisRendererInd.Rectangle.Height / 2 - window.isWindowHandler.XAxisRendererTime.GetXScaleHeight() - 2;
-					else
-		            bottom = windowsContainer.ClientArea.Height - window.isWindowHandler.XAxisRendererTime.GetXScaleHeight();
-                }
-		        else
-		        {
-		            bottom = windowsContainer.ClientArea.Height - windowsContainer.GetXScaleHeight();
-		        }
+		        bottom = windowsContainer.ClientArea.Height - windowsContainer.GetXScaleHeight();
 
                 Int32 lblBounds = settings.labelFont.Height;
 
@@ -165,7 +155,7 @@ namespace Charting
                 // A locked window shows only the caption and no ticks.
                 if (window.IsLocked)
                 {
-                    gr.DrawString(currentText, settings.labelFont, settings.TextBrush, scaleRect, Resources.PictureCollections.center_string_format);
+                    gr.DrawString(currentText, settings.labelFont, settings.TextBrush, scaleRect, Localization.TextFormats.CenterCenter);
                     return;
                 }
                 //Chart wasn't define yet when signal has come...
@@ -208,7 +198,7 @@ namespace Charting
                         case WindowType.ChartWindow:
                         case WindowType.IndicatorWindow:
                             _seriesDataType = param.indicatorSerie != null && param.indicatorSerie.Series != null
-                                                  ? ((ChartSeries2) param.indicatorSerie.Series).indSettings.SeriesDataType
+                                                  ? ((ChartSeries2) param.indicatorSerie.Series).Settings.SeriesDataType
                                                   : DataMode.PRICES;
                             break;
                         case WindowType.NetMonitorWindow:
@@ -235,7 +225,7 @@ namespace Charting
                         markCount++;
                         // py is relative to the scale's bottom edge; adding scaleTop turns it back
                         // into a screen y.
-                        double py = Math.Round(window.CoordinateConverter.GetY(y)) - Rectangle.Bottom;
+                        double py = Math.Round(window.CoordinateConverter.PriceToPixel(y)) - Rectangle.Bottom;
                         double sc = scaleTop + py;
                         // Ticks are skipped if they fall inside the caption band (2 pixels of
                         // margin) or below the scale.
@@ -256,7 +246,7 @@ namespace Charting
 
                                 // Grid lines are drawn only in normal mode and only below
                                 // AphPrice.
-                                if ((scaleMode == ScaleMode.normal) && settings.gridTimeVisible && window.AphPrice < sc)
+                                if ((scaleMode == ScaleMode.normal) && settings.gridTimeVisible && window.ClientRectangle.Top < sc)
                                 {
                                     if (IsSpecialLine)
                                         gr.DrawLine(settings.gridPen, clipRect.X + 1, (int)sc, Rectangle.X, (int)sc);
@@ -298,11 +288,11 @@ namespace Charting
                     // After an overflow, MeasureLabelWidth returns the last cached width instead
                     // of measuring again.
                     hasError = true;
-                    ovf.WriteInWindowsErrorLog(Console.Error);
+                    Utils.LogException(ovf);
                 }
                 catch (Exception exp)
                 {
-                    exp.WriteInWindowsErrorLog(Console.Error);
+                    Utils.LogException(exp);
                 }
                 // Clip is reset to the scale itself before the caption band is painted over any
                 // tick that strayed into it.
@@ -315,7 +305,7 @@ namespace Charting
 
                 currentText = window.Auto ? autoText : manualText;
 
-                gr.DrawString(currentText, settings.labelFont, settings.TextBrush, scaleRect, Resources.PictureCollections.center_string_format);
+                gr.DrawString(currentText, settings.labelFont, settings.TextBrush, scaleRect, Localization.TextFormats.CenterCenter);
 
                 gr.ResetClip();
                 if (advancedChart != null)
@@ -374,7 +364,7 @@ namespace Charting
 				// In net-monitor mode with no override and no instrument, the label stays empty.
 				if (scaleRenderer.digitsOverride != -1)
 				{
-					labelMarkString = InstrumentComparer.Round(vi, scaleRenderer.digitsOverride);
+					labelMarkString = Math.Round(vi, scaleRenderer.digitsOverride).ToString("F" + scaleRenderer.digitsOverride);
 				}
 				else if (instrument != null)
 				{
@@ -389,7 +379,7 @@ namespace Charting
 			{
 				// Points mode assumes indicatorSerie is set; the value is converted to points
 				// precision before formatting.
-				double value = ((ChartSeries2) advParamsObj.indicatorSerie.Series).indSettings.recPointModel.getValueWithPointsPrecision(vi);
+				double value = vi;
 				if (instrument != null)
 					labelMarkString = instrument.formatPrice(value, false);
 			}
@@ -472,7 +462,7 @@ namespace Charting
 				else if (_seriesDataType == DataMode.POINTS)
 				{
 					if (instrument != null && settings != null)
-						labelMarkString = instrument.formatPrice((settings.recPointModel.getValueWithPointsPrecision(values[i])), false);
+						labelMarkString = instrument.formatPrice(values[i], false);
 				}
 				else if (instrument != null)
 					labelMarkString = instrument.formatPrice((values[i]), false);
@@ -488,14 +478,14 @@ namespace Charting
 
                 // In percent mode the width only grows, so the scale does not jitter; it resets
                 // when the instrument changes.
-                if (_seriesDataType == DataMode.PERCENTS && settings != null && settings.scaleMode == ScaleMode.normal)
+                if (_seriesDataType == DataMode.PERCENTS && settings != null && scaleMode == ScaleMode.normal)
                 {
-                    if (instrument != null && lastInstrument != instrument.InstrumentDescription)
+                    if (instrument != null && lastInstrument != instrument.InstrumentDescription?.ToString())
                         labelWidth = 0;
                     rWidth = (Math.Max(labelWidth, rWidth));
 
                     labelWidth = rWidth;
-                    lastInstrument = instrument != null ? instrument.InstrumentDescription : null;
+                    lastInstrument = instrument != null ? instrument.InstrumentDescription?.ToString() : null;
                 }
 			return rWidth;
 		}
@@ -530,7 +520,7 @@ namespace Charting
             
             if ((this.windowType == WindowType.ChartWindow)
                 && (!this.settings.DisabledActions.Contains(MenuAction.ScalingScenario))
-                && (!Utils.IsTradeExplorer))
+                )
                 menu.Add(new MenuItem(ContextMenuFactory.CreateAction(MenuAction.ScalingScenario, null, true)));
 
 			if (this.windowType == WindowType.ChartWindow)
@@ -567,9 +557,9 @@ namespace Charting
 
 			var contextMenu = new ContextMenuStrip();
 			
-			DataProcessor.LoadContextMenu(contextMenu, menu, (IChartHost)chart);
+			ChartActionProcessor.LoadContextMenu(contextMenu, menu, chart);
 
-            ChartActions.ChartActionStateExtensionsHandler.ApplyExtensionsToControls(contextMenu.Items);
+            
 
 			return contextMenu;
 		}
@@ -603,7 +593,7 @@ namespace Charting
 
             if (switchRect.Contains(e.Location) || buttonRect.Contains(e.Location))
 			{
-                if (e.MouceEventData != null && !e.MouceEventData.IsLocked)
+                if (!parentWindow.IsLocked)
 				{
                     if (windowType == WindowType.IndicatorWindow && advancedChart != null)
 					{
@@ -673,7 +663,7 @@ namespace Charting
                     // Manual zoom switches the window out of auto mode.
                     parentWindow.Auto = false;
                     parentWindow.SetMinMaxScale(dragStartMin + dragDelta, dragStartMax - dragDelta,
-                        NMonSettings.SeriesDataType == DataMode.POINTS ? NMonSettings.recPointModel : null, false);
+                        NMonSettings.SeriesDataType == DataMode.POINTS ? NMonSettings.LogScale : null, false);
 				    e.needRepaint = true;
 				}
 			}
@@ -683,7 +673,7 @@ namespace Charting
 				dragPending = true;
 			}
 
-			if (e.MouceEventData != null && !e.MouceEventData.IsLocked)
+			if (!parentWindow.IsLocked)
 			{
 				bool old = switchHovered;
 				switchHovered = switchRect.Contains(e.Location) || buttonRect.Contains(e.Location);
@@ -733,9 +723,9 @@ namespace Charting
 
 			// Switch bitmaps are reloaded for the new theme; RedrawMove needs them, so the
 			// constructor calls ThemeChanged through the base class.
-			pathBitmap = AppHost.AppContext2.GetDefault().AppTheme.GetBitmap("h_chart.switcher.path.png", AppHost.IconTheme.Default);
-			circleBitmap = AppHost.AppContext2.GetDefault().AppTheme.GetBitmap("h_chart.switcher.circle_default.png", AppHost.IconTheme.Default);
-			circleHoverBitmap = AppHost.AppContext2.GetDefault().AppTheme.GetBitmap("h_chart.switcher.circle_hover.png", AppHost.IconTheme.Default);
+			pathBitmap = AppHost.AppContext2.GetDefault().AppTheme.GetBitmap("h_chart.switcher.path.png", false);
+			circleBitmap = AppHost.AppContext2.GetDefault().AppTheme.GetBitmap("h_chart.switcher.circle_default.png", false);
+			circleHoverBitmap = AppHost.AppContext2.GetDefault().AppTheme.GetBitmap("h_chart.switcher.circle_hover.png", false);
 		}
 
 		public override void Dispose()
@@ -781,7 +771,7 @@ namespace Charting
 			if (switchRect.Contains(e.Location) || buttonRect.Contains(e.Location))
 			{
 				bool isConcurrent = scaleMode == ScaleMode.Concurrent;
-				return new ChartTooltip(Localizer.GetString(state.LabelKey), isConcurrent ? TooltipAlignment.Right : TooltipAlignment.Left, buttonRect);
+				return new ChartTooltip(Localizer.GetString(state.MenuKey), isConcurrent ? TooltipAlignment.Right : TooltipAlignment.Default, buttonRect);
 			}
 			return null;
 		}

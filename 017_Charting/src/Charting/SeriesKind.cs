@@ -1,12 +1,14 @@
 namespace Charting
 {
     /// <summary>
-    /// Three series kinds, numbered 0 to 2.
+    /// Which end of a date range a stick (vertical marker) is: its start (Stop: the stick's label
+    /// points left) or its end (Take: points right).
     /// </summary>
     public enum SeriesKind
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
+        Stop = 0,
+        Take = 1,
+        None = 2,
+        rigth = Take,
     }
 }

@@ -57,6 +57,8 @@ namespace Charting
             this.Plot = series;
         }
 
+        public decimal PixelToTime(double x) { return ScreenXToTimePoint(x); }
+
         public virtual decimal ScreenXToTimePoint(double x)
         {
             Rectangle plotBounds = Window.PlotBounds;
@@ -142,6 +144,23 @@ namespace Charting
         #region Fields
 
         public ChartWindow Window { get; set; }
+
+        #endregion
+    }
+
+    /// <summary>The window's price mapping under the names the series mapper uses.</summary>
+    public partial class ChartWindow
+    {
+        /// <summary>Pixels per price unit and the price at the window's bottom edge.</summary>
+        public double Scale2D => yScale;
+        public double Min2D => minValue;
+        /// <summary>Prices grow downward (the scale is inverted).</summary>
+        public bool IsVerticalUp => inverted;
+    }
+
+    internal static class SeriesPointsConverterEnd
+    {
+        #region unused
 
         #endregion
     }

@@ -19,15 +19,20 @@ namespace Charting
     using PositionItem = OrderTypes.Position2;
     using TradeItem = OrderTypes.PositionBase;
     using TextFormats = Localization.TextFormats;
+    using ChartStyles;
+    using StringFormats = Localization.TextFormats;
     internal partial class SlTpOrderTool : TradingChartTool, IDisposable
     {
+        /// <summary>The stop-limit order code (a stop with a limit price), drawn at its stop price.</summary>
+        private const int OrderTypeStopLimit = 10033;
+
         protected virtual bool AllowCancelOrder
         {
             get
             {
                 // The take-profit marker of a pending order has no buttons until that order is
                 // active.
-                if (ftk == SLTPOrder.Limit)
+                if (ftk == SLTPOrder.TP)
                     if (fte == null || !fte.IsActivatedLimit) // hide if parent order is inactive
                         return false;
 
@@ -36,7 +41,7 @@ namespace Charting
 
                 // For a stop marker built from offsets alone, instruments of the listed asset
                 // classes cannot be cancelled from here.
-                if (ftk == SLTPOrder.Stop && dummyOrder && OrderValidator.IsAssetClass(stop.FXInstrumentAssetClass(), stop.GetAccountAccountType()))
+                if (ftk == SLTPOrder.SL && dummyOrder && OrderValidator.IsAssetClass(stop.FXInstrumentAssetClass(), stop.GetAccountAccountType()))
                     return false;
 
                 return OrderValidator.CheckCancel(fte, false, false, false).Allowed || dummyOrder && OrderValidator.isOCO(stop).Allowed;
@@ -47,7 +52,7 @@ namespace Charting
         {
             get
             {
-                if (ftk == SLTPOrder.Limit)
+                if (ftk == SLTPOrder.TP)
                     if (fte == null || !fte.IsActivatedLimit) // hide if parent order is inactive
                         return false;
 
@@ -71,7 +76,7 @@ namespace Charting
                 if (!OrderValidator.isOCO(fte).Allowed && !(dummyOrder && OrderValidator.isOCO(stop).Allowed))
                     return false;
 
-                return (ftk != SLTPOrder.Stop && ftk != SLTPOrder.Limit) ? OrderValidator.CheckModify(ftd).Allowed
+                return (ftk != SLTPOrder.SL && ftk != SLTPOrder.TP) ? OrderValidator.CheckModify(ftd).Allowed
                                                                       : OrderValidator.CheckSlTpModify(ftd).Allowed;
             }
         }
@@ -87,7 +92,6 @@ namespace Charting
                    && fte.IsSLOrder
                    && AppContext.CurrentContext().DateCache.IsFunctional("FUNCTION_SLTP")
                    && Utils.IsFlowSource(trade)
-                   && !AppContext.CurrentContext().BrokerConfiguration().DisableMovingSlToBreakeven()
                    && OrderValidator.isOCO(fte).Allowed
                    && Utils.IsOneOf(fte.OrderType, 10073, 10030);
             }
@@ -104,7 +108,7 @@ namespace Charting
                 else
                     switch (ftk)
                     {
-                        case SLTPOrder.Limit:
+                        case SLTPOrder.TP:
                             return string.Concat(((FXOrder)fte).getID(), "-", ftk.ToString());
                     }
 
@@ -130,7 +134,7 @@ namespace Charting
                         if (pos != null)
                             fuv.FindTool(pos.getID(), typeof(PositionOverlay)).Collapsed = fsy;
                         else
-                            if (((TradeOrder)ftd).GetOrderType() == OrderType.Stop)
+                            if (((TradeOrder)ftd).GetOrderType() == OrderTypeStopLimit)
                             fuv.FindTool(ftd.getID(), typeof(TradingOrderLine)).Collapsed = fsy;
                         else
                             fuv.FindTool(ftd.getID(), typeof(OrderChartTool)).Collapsed = fsy;
@@ -179,21 +183,21 @@ namespace Charting
                 double orderPoint = ftd.GetOrderPoint();
                 switch (ftk)
                 {
-                    case SLTPOrder.Stop:
+                    case SLTPOrder.SL:
                              if (fte != null)
-                                return fte.GetOrderType() == OrderType.Stop ? fte.GetTriggerPoint() : ((FXOrder)fte).GetOrderPoint();
+                                return fte.GetOrderType() == OrderTypeStopLimit ? fte.GetTriggerPoint() : ((FXOrder)fte).GetOrderPoint();
 
                         // With no attached order, the price comes from the parent's price and
                         // stored offsets.
-                        return OffsetModeUtils.CalculatePrice(fxInstrument, buyTrade, ftk == SLTPOrder.Stop, orderPoint, slTpHolder.slPips, slTpHolder.slValueType);
+                        return OffsetModeUtils.CalculatePrice(fxInstrument, buyTrade, ftk == SLTPOrder.SL, orderPoint, slTpHolder.slPips, slTpHolder.slValueType);
 
-                    case SLTPOrder.TrailingStop:
+                    case SLTPOrder.SLL:
                               if (fte != null)
                                 return ((FXOrder)fte).GetOrderPoint();
 
-                        return OffsetModeUtils.CalculatePrice(fxInstrument, buyTrade, ftk == SLTPOrder.Stop, orderPoint, slTpHolder.tsPips, slTpHolder.tsValueType);
+                        return OffsetModeUtils.CalculatePrice(fxInstrument, buyTrade, ftk == SLTPOrder.SL, orderPoint, slTpHolder.tsPips, slTpHolder.tsValueType);
 
-                    case SLTPOrder.Limit:
+                    case SLTPOrder.TP:
                              if (fte != null)
                                 return ((FXOrder)fte).GetOrderPoint();
 
@@ -210,13 +214,13 @@ namespace Charting
                 var slTpHolder = ftd.SlTpHolder;
                 switch (ftk)
                 {
-                    case SLTPOrder.Stop:
+                    case SLTPOrder.SL:
                         return slTpHolder.slValueType != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOrderPoint(), Price) : slTpHolder.slPips;
                        
-                    case SLTPOrder.Limit:
+                    case SLTPOrder.TP:
                         return slTpHolder.slValueType != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOrderPoint(), Price) : slTpHolder.tpPips;
 
-                    case SLTPOrder.TrailingStop:
+                    case SLTPOrder.SLL:
                         return slTpHolder.tsValueType != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOrderPoint(), Price) : slTpHolder.tsPips;
                 }
 
@@ -224,7 +228,7 @@ namespace Charting
             }
         }
 
-        private int SLTPOrderSide
+        private OrderSide SLTPOrderSide
         {
             get
             {
@@ -238,7 +242,7 @@ namespace Charting
         {
             get
             {
-                if (this.ftk != SLTPOrder.Stop)
+                if (this.ftk != SLTPOrder.SL)
                     return false;
 
                 return ftd.SlTpHolder.IsSlBreakeven();
@@ -252,7 +256,7 @@ namespace Charting
                 bool isPosition = ftd is PositionItem;
                 // A position's stop marker is hidden when the position is marked as an activated
                 // limit.
-                if (isPosition && ftk == SLTPOrder.Stop && ftd.IsActivatedLimit)
+                if (isPosition && ftk == SLTPOrder.SL && ftd.IsActivatedLimit)
                     return false;
 
                 return fuv != null && fuv.dxi && (!isPosition || fuv.dxj);
@@ -299,14 +303,20 @@ namespace Charting
 					fsy = item.Collapsed;
 			}
 
-            fqq = PointDirection.Price;
+            fqq = PointDirection.Vertical;
 			Updated();
 
             // Only a real attached order raises update events; a marker built from the parent's
             // offsets alone is refreshed when Updated is called directly.
             if(fte != null)
-                fte.AddUpdatedListener(new UpdateCallback(Updated));
+                fte.AddChangedHandler(OnOrderChanged);
         }
+
+		/// <summary>The attached SL/TP order changed: re-read it.</summary>
+		private void OnOrderChanged(object sender, EventArgs e)
+		{
+			Updated();
+		}
 
 		public override void Updated()
 		{
@@ -316,19 +326,19 @@ namespace Charting
             var slTpHolder = ftd.SlTpHolder;
             // A leg the offsets mark as equal is left where it is, so its anchor point and screen
             // state are not rewritten.
-            if (ftk == SLTPOrder.Stop && slTpHolder.IsStopEqual())
+            if (ftk == SLTPOrder.SL && slTpHolder.IsStopEqual())
                 return;
 
-            if (ftk == SLTPOrder.TrailingStop && slTpHolder.IsTSEqual())
+            if (ftk == SLTPOrder.SLL && slTpHolder.IsTSEqual())
                 return;
 
-            if (ftk == SLTPOrder.Limit && slTpHolder.IsTPEqual())
+            if (ftk == SLTPOrder.TP && slTpHolder.IsTPEqual())
                 return;
 
 			// Slot zero holds the anchor: time from the parent's order time and price from Price,
 			// so moving the parent or its offsets moves the marker.
-			fqr.gcq[0][0] = ftd.getOrderTime().Ticks;
-			fqr.gcq[0][1] = Price;
+			toolData.Values[0][0] = ftd.getOrderTime().Ticks;
+			toolData.Values[0][1] = Price;
 
             // Drag state is cleared only when no drag is in progress and no dropped price is
             // waiting for confirmation; otherwise an update arriving mid-drag would snap the
@@ -392,13 +402,13 @@ namespace Charting
                 var stopOrder = ftd as TradeOrder;
 				// Labels of stop parent orders move 41 pixels further right, clear of the parent
 				// order line's own label.
-				fwq.X = moveX - 8 + 25 + (stopOrder != null && stopOrder.GetOrderType() == OrderType.Stop ? 41 : 0);
+				fwq.X = moveX - 8 + 25 + (stopOrder != null && stopOrder.GetOrderType() == OrderTypeStopLimit ? 41 : 0);
 				fwq.Y = moveY - fwq.Height / 2;
 				fwq.Width = fwq.Height + 1;
                 			
 				// Take-profit labels move right by one label width, so stop and take-profit labels
 				// at the same level sit side by side.
-				if(ftk == SLTPOrder.Limit)				
+				if(ftk == SLTPOrder.TP)				
 					fwq.X += fwq.Width;
 
 				if (gr.ClipBounds.Contains(moveX, moveY))
@@ -430,7 +440,7 @@ namespace Charting
                     }
 
                     int size = 0;
-                    AppContext2.DrawRoundedRectangle(gr, b, null, new Rectangle(fwq.X, fwq.Y - 1, fwq.Width, fwq.Height + 1), null, AdvancedButtonGroupLocation.Single, true, 7);
+                    AppContext2.DrawRoundedRectangle(gr, b, null, new Rectangle(fwq.X, fwq.Y - 1, fwq.Width, fwq.Height + 1), null, AdvancedButtonGroupLocation.None, true, 7);
                     gr.DrawLine(lp, fwq.Right - 1, fwq.Top, fwq.Right - 1, fwq.Bottom - 1);
                     gr.DrawString(ftk.ToString(), fva, Brushes.White, fwq, StringFormats.Center);
                     
@@ -462,7 +472,7 @@ namespace Charting
                         if (!ftf)
                         {
 
-                            if (ftk == SLTPOrder.Stop || ftk == SLTPOrder.Limit)
+                            if (ftk == SLTPOrder.SL || ftk == SLTPOrder.TP)
                             {
                                 if (AllowTS && !Utils.IsRetail())
                                 {
@@ -478,7 +488,7 @@ namespace Charting
                                     ftn = new Rectangle(startX, fwr.Y, fwq.Width, fwq.Height);
                                     gr.FillRectangle(tralingBrush, ftn);
                                     gr.DrawLine(lp, ftn.Left - 1, ftn.Top, ftn.Left - 1, ftn.Bottom - 1);
-                                    gr.DrawImageUnscaledAndClipped(fvj, ftn.AdjustPositionToSize(fvj.Size));
+                                    gr.DrawImageUnscaledAndClipped(fvj, new Rectangle(ftn.AdjustPositionToSize(fvj.Size), fvj.Size));
 
                                     startX = ftn.Right;
                                 }
@@ -499,7 +509,7 @@ namespace Charting
                                 fto.Y -= 1;
                                 fto.X = startX;
 
-                                AppContext2.DrawRoundedRectangle(gr, breakevenBrush, null, fto, null, AdvancedButtonGroupLocation.Right, true, 7);
+                                AppContext2.DrawRoundedRectangle(gr, breakevenBrush, null, fto, null, AdvancedButtonGroupLocation.Last, true, 7);
                                 gr.DrawLine(lp, fto.Left - 1, fto.Top + 1, fto.Left - 1, fto.Bottom - 1);
                                 gr.DrawImageUnscaled(fvk, fto.AlignPositionToSize(fvk.Size));
                                 // After the breakeven button, the cancel button is drawn without
@@ -508,7 +518,7 @@ namespace Charting
                                 startX = fto.Right + 3;
                             }
 
-                            if (AllowCancelOrder && !Utils.IsRetail() && !param.esx.eja.dwo)
+                            if (AllowCancelOrder && !Utils.IsRetail() && !param.Settings.Performance.Enabled)
                             {
                                 fwu = fwr;
                                 fwu.Width = fwu.Height;
@@ -730,14 +740,14 @@ namespace Charting
 
 					if (fte.TriggerPriceSide.HasValue)
 					{
-						Quote1Message quote = ftd.FXInstrumentAssetClass().GetLastQuote(QuoteValid.ValidTime);
+						Quote1Message quote = ftd.FXInstrumentAssetClass().GetLastQuote(QuoteValid.Valid);
 						if (quote != null)
-							spreadPrice = fte.TriggerPriceSide.Value == TriggerPrice.Bid ? quote.BidSpread(ftd.GetAccountAccountType(), ftd.FXInstrumentAssetClass(), true) : quote.AskSpread(ftd.GetAccountAccountType(), ftd.FXInstrumentAssetClass(), true);
+							spreadPrice = fte.TriggerPriceSide.Value == TriggerPrice.Bid ? quote.BidSpread(ftd.GetAccountAccountType(), ftd.FXInstrumentAssetClass()) : quote.AskSpread(ftd.GetAccountAccountType(), ftd.FXInstrumentAssetClass());
 					}
 
 					if (fte.IsSLOrder)
 					{
-						if (ftk == SLTPOrder.Stop){
+						if (ftk == SLTPOrder.SL){
                             ftf = ( ftd.GetOppositeSide() == OrderSide.Buy ) ? fth > spreadPrice : fth < spreadPrice;
                         }
 					}
@@ -753,16 +763,16 @@ namespace Charting
 					
 					switch (ftk)
 					{
-						case SLTPOrder.Stop:
+						case SLTPOrder.SL:
 							ftf = ( ftd.GetOppositeSide() == OrderSide.Buy ) ?
-								   ftd.FXInstrumentAssetClass().RoundPriceToNearestPointSize(fth) >= orderPoint :
-								   ftd.FXInstrumentAssetClass().RoundPriceToNearestPointSize(fth) <= orderPoint;
+								   ftd.FXInstrumentAssetClass().roundPrice(fth) >= orderPoint :
+								   ftd.FXInstrumentAssetClass().roundPrice(fth) <= orderPoint;
 							break;
 
-						case SLTPOrder.TrailingStop:
+						case SLTPOrder.SLL:
 							ftf = ( ftd.GetOppositeSide() == OrderSide.Buy ) ?
-								   ftd.FXInstrumentAssetClass().RoundPriceToNearestPointSize(fth) <= orderPoint :
-								   ftd.FXInstrumentAssetClass().RoundPriceToNearestPointSize(fth) >= orderPoint;
+								   ftd.FXInstrumentAssetClass().roundPrice(fth) <= orderPoint :
+								   ftd.FXInstrumentAssetClass().roundPrice(fth) >= orderPoint;
 							break;
 					}
 				}
@@ -783,7 +793,7 @@ namespace Charting
                     decimal pipStep = ftd.FXInstrument.CaclulateTicks(basePrice, (decimal)ftl.Price - (decimal)basePrice, false);
                     double newPrice = fth;
 
-                    ftl.fth = ftd.FXInstrument.CalculatePrice(ftd.FXInstrument.RoundPriceToNearestPointSize(newPrice), pipStep * Math.Sign(ftl.Price - basePrice), false);
+                    ftl.fth = (double)ftd.FXInstrument.CalculatePrice(ftd.FXInstrument.roundPrice(newPrice), pipStep * Math.Sign(ftl.Price - basePrice), false);
 
                     switch (scaleType)
                     {
@@ -821,9 +831,9 @@ namespace Charting
                     // drag state is cleared so the marker returns to the server's price.
                     double price = ftd.FXInstrument != null ? ftd.FXInstrument.roundPrice(fth) : fth;
                     VisualTradingAction action;
-                    if (ftk == SLTPOrder.Stop)
+                    if (ftk == SLTPOrder.SL)
                         action = VisualTradingAction.changeStopLoss;
-                    else if (ftk == SLTPOrder.TrailingStop)
+                    else if (ftk == SLTPOrder.SLL)
                         action = VisualTradingAction.changeTrailingStop;
                     else
                         action = VisualTradingAction.changeTakeProfit;
@@ -856,7 +866,7 @@ namespace Charting
                         if (Utils.IsRetail())
                             break;
 
-                        ((IVisualTradingHost)ftj).VisualTrading(ftd, (this.ftk == SLTPOrder.Stop || this.ftk == SLTPOrder.Limit) ? VisualTradingAction.cancelStopLimitOrder : VisualTradingAction.cancelTrailingStopOrder, null);
+                        ((IVisualTradingHost)ftj).VisualTrading(ftd, (this.ftk == SLTPOrder.SL || this.ftk == SLTPOrder.TP) ? VisualTradingAction.cancelStopLimitOrder : VisualTradingAction.cancelTrailingStopOrder, null);
 						break;
 
                     case HitArea.TrailingStop:
@@ -936,7 +946,7 @@ namespace Charting
                     break;
             }
 
-            return (!string.IsNullOrEmpty(msg)) ? new ChartTooltip(msg, TooltipAlignment.Center, default(Rectangle)) : base.GetTooltip(e);
+            return (!string.IsNullOrEmpty(msg)) ? new ChartTooltip(msg, TooltipTypes.TooltipAlignment.Center, default(Rectangle)) : base.GetTooltip(e);
         }
 
         private bool IsTrailingStopIsToBeChanged
@@ -968,7 +978,7 @@ namespace Charting
         {
             if(fte != null)
             {
-                fte.RemoveUpdatedListener(new UpdateCallback(Updated));
+                fte.RemoveChangedHandler(OnOrderChanged);
                 fte = null;
             }
 
@@ -1005,7 +1015,7 @@ namespace Charting
                 else
                     basePrice = ftb;
 
-                basePrice = assetClass.RoundPriceToNearestPointSize(basePrice);
+                basePrice = assetClass.roundPrice(basePrice);
             }
 
 
@@ -1016,7 +1026,7 @@ namespace Charting
                 else
                     newPrice = ftc;
 
-                newPrice = assetClass.RoundPriceToNearestPointSize(newPrice);
+                newPrice = assetClass.roundPrice(newPrice);
             }
 
             var offsetMode = OffsetModeUtils.GetOffsetMode(assetClass);
@@ -1068,6 +1078,10 @@ namespace Charting
         protected internal double fth;
         protected internal int fti;
         protected internal SLTPOrder ftk;
+        /// <summary>The order or position the SL/TP belongs to.</summary>
+        public OrderBase Order { get => ftd; set => ftd = value; }
+        /// <summary>The SL/TP order itself (null when the leg is an order's own SL/TP setting).</summary>
+        public TradeOrder SlTpOrder => fte;
         protected internal FXOrder ftd;
         protected internal TradeOrder fte;
         protected internal advancedChartPanelContext ftj;
@@ -1117,10 +1131,5 @@ namespace Charting
 
         #endregion
 
-        #region Fields
-
-        public object Order { get; set; }
-
-        #endregion
     }
 }

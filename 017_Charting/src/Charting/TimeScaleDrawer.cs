@@ -25,40 +25,41 @@ namespace Charting {
             if (!base.Visible) {
                 return;
             }
-            this.drz.Width = window.fhs.Width - window.fhg;
-            if (this.drz.Width <= 0) {
+            this.ScaleRegion.Width = window.ClientRectangle.Width;
+            if (this.ScaleRegion.Width <= 0) {
                 return;
             }
 
-            gr.FillRectangle(this.drx.dch, new Rectangle(this.drz.X, this.drz.Y, this.drz.Width, this.drz.Height));
-            gr.DrawLine(this.drx.dcf, this.drz.X, this.drz.Y, this.drz.Right, this.drz.Y);
+            gr.FillRectangle(this.drx.dch, new Rectangle(this.ScaleRegion.X, this.ScaleRegion.Y, this.ScaleRegion.Width, this.ScaleRegion.Height));
+            gr.DrawLine(this.drx.dcf, this.ScaleRegion.X, this.ScaleRegion.Y, this.ScaleRegion.Right, this.ScaleRegion.Y);
 
             ChartSeries2 series = this.Series as ChartSeries2;
             if (series == null) {
                 return;
             }
-            gr.SetClip(new Rectangle(window.fih.gar.Location, new Size(window.ClientRectangle.Width, window.fih.gar.Height)));
+            gr.SetClip(new Rectangle(this.ScaleRegion.Location, new Size(window.ClientRectangle.Width, this.ScaleRegion.Height)));
             StringFormat format = new StringFormat {
                 Alignment = StringAlignment.Center,
                 LineAlignment = StringAlignment.Near
             };
-            List<BarInfo> bars = series.ecb;
+            List<BarInfo> bars = series.Bars;
             List<LabelItem>[] lists = new List<LabelItem>[5];
             for (int index = 0; index < lists.Length; index++) {
                 lists[index] = new List<LabelItem>();
             }
-            bool[] pixelMap = new bool[this.drz.Width];
+            bool[] pixelMap = new bool[this.ScaleRegion.Width];
             int labelPadding = 6;
             int markerWidth = 14;
             int minLabelSpacing = 80;
             int tickInterval = -1;
-            int interval = series.CashItem.__n303117f3990bb41b3fc4809e;
-            bool notTimeBased = (series.CashItem.__n5a98ce1dbc059e0ab7febd8b.__n4e8842c51cc3352c80657ba1.ChartDataType != com.TalnoNor.Trading.cash.ChartDataType.Time_Price) || !TimeIntervalUtils.__nc48bcd194409934623249fed.__nb592ccee2df0144e83cd19e7(interval);
+            int interval = series.CashItem != null ? series.CashItem.Period : 1;
+            // Range, tick, volume and other non-time bars are labelled by spacing, not by clock time.
+            bool notTimeBased = interval <= 0 || series.CashItem?.TimeFrame == null || (series.CashItem.TimeFrame.ChartDataType != com.TalnoNor.Trading.cash.ChartDataType.Default && series.CashItem.TimeFrame.ChartDataType != com.TalnoNor.Trading.cash.ChartDataType.HeikinAshi);
             for (int i = 0; i < this.dsb.Length; i++) {
                 // A spacing of dsb[i] minutes covers dsb[i]/interval bars, times the bar width in
                 // pixels. E.g. interval 5 and bar width 8: 15 gives 24px, 60 gives 96px, so 60 is
                 // chosen against the 80px minimum.
-                if (((this.dsb[i] / ((double) interval)) * window.fhk) >= minLabelSpacing) {
+                if (((this.dsb[i] / ((double) interval)) * window.BarSpacing) >= minLabelSpacing) {
                     tickInterval = this.dsb[i];
                     break;
                 }
@@ -71,7 +72,7 @@ namespace Charting {
             if (tickInterval < interval) {
                 tickInterval = interval;
             }
-            int barWidth = (int) window.fhk;
+            int barWidth = (int) window.BarSpacing;
             double right = window.ClientRectangle.Right;
             int lastX = 0;
             BarInfo lastBar = null;
@@ -83,7 +84,7 @@ namespace Charting {
                 DateTime startTime = bars[j].eev;
                 DateTime endTime = bars[j].eew;
                 bool isBoundary = bar.efg != PeriodType.Intraday;
-                int x = (int) Math.Floor(right - (window.fhk / 2.0));
+                int x = (int) Math.Floor(window.PointsConverter.BarIndexToPixel(j)) - this.ScaleRegion.X;
                 // Too close to the previous label: normally skipped, but a higher boundary (e.g. a
                 // month after a day) replaces the label just placed at lastX, so coarser periods
                 // win crowding.
@@ -199,19 +200,19 @@ namespace Charting {
                 for (int n = 0; n < items.Count; n++) {
                     // The short tick and optional grid line are drawn for every item, even if its
                     // text is later dropped for overlap.
-                    gr.DrawLine(this.drx.dcf, items[n].dsl, this.drz.Y, items[n].dsl, this.drz.Y + 3);
+                    gr.DrawLine(this.drx.dcf, items[n].dsl, this.ScaleRegion.Y, items[n].dsl, this.ScaleRegion.Y + 3);
                     if (this.drx.dcd) {
-                        for (int w = 0; w < windowsContainer.gat.Count; w++) {
-                            gr.DrawLine(this.drx.dcb, items[n].dsl, windowsContainer.gat[w].ClientRectangle.Y, items[n].dsl, windowsContainer.gat[w].ClientRectangle.Bottom);
+                        for (int w = 0; w < windowsContainer.Windows.Count; w++) {
+                            gr.DrawLine(this.drx.dcb, items[n].dsl, windowsContainer.Windows[w].ClientRectangle.Y, items[n].dsl, windowsContainer.Windows[w].ClientRectangle.Bottom);
                         }
                     }
                     if (TryReservePixels(items[n], pixelMap)) {
                         if (items[n].dsh == PeriodType.Intraday) {
-                            gr.DrawString(items[n].dsk, (level == boldLevel) ? this.drx.dti : this.drx.dck, this.drx.dcj, (float) items[n].dsl, (float) (this.drz.Y + 4), format);
+                            gr.DrawString(items[n].dsk, (level == boldLevel) ? this.drx.dti : this.drx.dck, this.drx.dcj, (float) items[n].dsl, (float) (this.ScaleRegion.Y + 4), format);
                         } else {
                             // Offsets text to the right of the badge: half the bold text width,
                             // plus 9px to clear the 14px badge.
-                            gr.DrawString(items[n].dsk, (level == boldLevel) ? this.drx.dti : this.drx.dck, this.drx.dcj, (items[n].dsl + (gr.MeasureString(items[n].dsk, this.drx.dti).Width / 2f)) + 9f, (float) (this.drz.Y + 4), format);
+                            gr.DrawString(items[n].dsk, (level == boldLevel) ? this.drx.dti : this.drx.dck, this.drx.dcj, (items[n].dsl + (gr.MeasureString(items[n].dsk, this.drx.dti).Width / 2f)) + 9f, (float) (this.ScaleRegion.Y + 4), format);
                         }
                         Pen separatePen = null;
                         Pen tickPen = null;
@@ -265,12 +266,12 @@ namespace Charting {
                         // Separator lines span every chart window, then a rounded badge with the
                         // period letter is drawn centred on the tick.
                         if (separatePen != null) {
-                            for (int w = 0; w < windowsContainer.gat.Count; w++) {
-                                gr.DrawLine(separatePen, items[n].dsl, windowsContainer.gat[w].ClientRectangle.Y, items[n].dsl, windowsContainer.gat[w].ClientRectangle.Bottom);
+                            for (int w = 0; w < windowsContainer.Windows.Count; w++) {
+                                gr.DrawLine(separatePen, items[n].dsl, windowsContainer.Windows[w].ClientRectangle.Y, items[n].dsl, windowsContainer.Windows[w].ClientRectangle.Bottom);
                             }
-                            Rectangle rect = new Rectangle(items[n].dsl - (markerWidth / 2), this.drz.Y + 1, markerWidth, this.drz.Height - 2);
+                            Rectangle rect = new Rectangle(items[n].dsl - (markerWidth / 2), this.ScaleRegion.Y + 1, markerWidth, this.ScaleRegion.Height - 2);
                             AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, rect, 4, "", color, color, this.drx.dth, tickPen, false, (StringFormat) null, (Font) null, false, false);
-                            gr.DrawString(labelText, this.drx.dck, new SolidBrush(this.drx.dth), rect, __nea952cebd9d84b68f296905b.__ne2ee6395ca9542a2d0ddc712.__n13eb390ebb577cfc2eaa6c36);
+                            gr.DrawString(labelText, this.drx.dck, new SolidBrush(this.drx.dth), rect, Localization.TextFormats.CenterCenter);
                         }
                     }
                 }
@@ -320,7 +321,7 @@ namespace Charting {
                 }
                 return (height + 4);
             } catch (Exception) {
-                return this.drz.Height;
+                return this.ScaleRegion.Height;
             }
         }
 
@@ -369,7 +370,7 @@ namespace Charting {
             // Any left press resets the drag; dragging starts only if the press lands inside the
             // axis strip.
             this.dsd = DragState.None;
-            if (!this.drz.Contains(e.Location)) {
+            if (!this.ScaleRegion.Contains(e.Location)) {
                 return false;
             }
             this.dsd = DragState.Dragging;
@@ -396,7 +397,7 @@ namespace Charting {
                 }
                 // Marks the move as handled so other chart elements do not also react while
                 // dragging.
-                e.fat = true;
+                e.Handled = true;
                 return true;
             }
             return base.ProcessMouseMove(e);
@@ -411,14 +412,14 @@ namespace Charting {
         }
 
         internal override Cursor GetCursor(ChartHitMouseEventArgs e) {
-            if ((this.dsd == DragState.Dragging) && (((e.Location.X > this.drz.Left) && (e.Location.X < this.drz.Right)) && ((e.Location.Y > this.drz.Top) && (e.Location.Y < this.drz.Bottom)))) {
+            if ((this.dsd == DragState.Dragging) && (((e.Location.X > this.ScaleRegion.Left) && (e.Location.X < this.ScaleRegion.Right)) && ((e.Location.Y > this.ScaleRegion.Top) && (e.Location.Y < this.ScaleRegion.Bottom)))) {
                 return Cursors.SizeWE;
             }
             return null;
         }
 
         public override ContextMenuStrip GetContextMenu(MouseEventArgs e, AdvancedChartBase chart) {
-            if (!base.Visible || !this.drz.Contains(e.Location)) {
+            if (!base.Visible || !this.ScaleRegion.Contains(e.Location)) {
                 return base.GetContextMenu(e, chart);
             }
             // The axis menu appears only when enabled in settings; otherwise the base menu is
@@ -428,21 +429,43 @@ namespace Charting {
             }
             List<Menus.MenuItem> tabButtons = new List<Menus.MenuItem>();
             Menus.MenuItem dictionary = new Menus.MenuItem(ContextMenuFactory.ezc(MenuAction.TimeSeparators, null, true));
-            dictionary.apq.Add(new Menus.MenuItem(ContextMenuFactory.ezc(MenuAction.TimeSeparators, PeriodType.Day, true)));
-            dictionary.apq.Add(new Menus.MenuItem(ContextMenuFactory.ezc(MenuAction.TimeSeparators, PeriodType.Week, true)));
-            dictionary.apq.Add(new Menus.MenuItem(ContextMenuFactory.ezc(MenuAction.TimeSeparators, PeriodType.Month, true)));
-            dictionary.apq.Add(new Menus.MenuItem(ContextMenuFactory.ezc(MenuAction.TimeSeparators, PeriodType.Year, true)));
+            dictionary.ChildrenItems.Add(new Menus.MenuItem(ContextMenuFactory.ezc(MenuAction.TimeSeparators, PeriodType.Day, true)));
+            dictionary.ChildrenItems.Add(new Menus.MenuItem(ContextMenuFactory.ezc(MenuAction.TimeSeparators, PeriodType.Week, true)));
+            dictionary.ChildrenItems.Add(new Menus.MenuItem(ContextMenuFactory.ezc(MenuAction.TimeSeparators, PeriodType.Month, true)));
+            dictionary.ChildrenItems.Add(new Menus.MenuItem(ContextMenuFactory.ezc(MenuAction.TimeSeparators, PeriodType.Year, true)));
             tabButtons.Add(dictionary);
             tabButtons.Add(new Menus.MenuItem(ContextMenuFactory.ezc(MenuAction.TimeScaleFormat, null, true)));
-            if (!com.TalnoNor.Trading.util.Utils.__n98cd9f76c41457392e9f4938) {
+            if (!com.TalnoNor.Trading.util.Utils.IsReadOnlyMode) {
                 tabButtons.Add(new Menus.MenuItem(ContextMenuFactory.ezc(MenuAction.TimeScaleSettings, null, true)));
             }
             ContextMenuStrip strip2 = new ContextMenuStrip();
-            DataProcessor.etw(strip2, tabButtons, (IChartHost)(AdvancedChartControl)(object)chart);
+            ChartActionProcessor.etw(strip2, tabButtons, chart);
             return strip2;
         }
 
         #region Fields
+
+        /// <summary>The time scale's area (set by the window layout).</summary>
+        public Rectangle ScaleRegion;
+
+        /// <summary>One label of the time scale: its period level, its span and text, and the x of its bar.</summary>
+        protected internal class LabelItem
+        {
+            public LabelItem(PeriodType period, int left, int right, string text, int x)
+            {
+                dsh = period;
+                dsi = left;
+                dsj = right;
+                dsk = text;
+                dsl = x;
+            }
+
+            public PeriodType dsh;
+            public int dsi;
+            public int dsj;
+            public string dsk;
+            public int dsl;
+        }
 
         protected internal TimeScaleSeparators drx;
         protected internal Point dry;

@@ -106,7 +106,8 @@ namespace Charting
             // Written back so that a newly created list is stored in the dictionary.
             dict[this.barIndex] = cur;
 
-            bool wholeTrade = this.ToolSettings.TradingOperation != 0;
+            // A fill that completed its order gets the whole-trade arrow, a part fill the part arrow.
+            bool wholeTrade = this.trade.Status == TradeStatus.Full;
 
             Image tradeArrow = isBuyTrade ? (wholeTrade ? TradingChartTool.BuyWholeArrow : TradingChartTool.BuyPartArrow) : (wholeTrade ? TradingChartTool.SellWholeArrow : TradingChartTool.SellPartArrow);
 
@@ -134,13 +135,13 @@ namespace Charting
                 // Centres the label on the 14 px icon: with a 60 px label, X shifts left by 23.
                 descriptionPoint.X -= (descriptionPoint.Width - 14) / 2;
 
-				AppContext2.FillRoundRect(gr, isBuyTrade ? TradingChartTool.BuyLabelBrush : TradingChartTool.SellLabelBrush, null,  descriptionPoint, null, com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.HBeg_VMid, true, 7);
+				AppContext2.FillRoundRect(gr, isBuyTrade ? TradingChartTool.BuyLabelBrush : TradingChartTool.SellLabelBrush, null,  descriptionPoint, null, com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None, true, 7);
 				
-				gr.DrawString(this.DescriptionText(), TradingChartTool.LabelFont, System.Drawing.Brushes.White, descriptionPoint, UiFormats.StringFormats.TranslateImageStringFormat);
+				gr.DrawString(this.DescriptionText(), TradingChartTool.LabelFont, System.Drawing.Brushes.White, descriptionPoint, Localization.TextFormats.CenterCenter);
             }
 
 
-            if (!string.IsNullOrEmpty(param.Context.TradingTool.Label) && this.trade.Id == param.Context.TradingTool.Label)
+            if (!string.IsNullOrEmpty(this.Renderer?.Label) && this.trade.Id == this.Renderer.Label)
             {
                 Rectangle r = new Rectangle(this.labelX - 13, this.labelY - 13, 38, 38);
 
@@ -228,23 +229,9 @@ namespace Charting
 
             this.arrowTipX = (int)window.PointsConverter.TimeToX((decimal)time, null) + addPixels;
 
-            ScaleMode phantomFrontend = window.ToolManager.Chart.Transformation != null ? window.ToolManager.Chart.Transformation.Mode : ScaleMode.WITHOUT_TRANSFORMATION;
-
-            switch (phantomFrontend)
-            {
-                case ScaleMode.WITHOUT_TRANSFORMATION:
-                    this.arrowTipY = (int)window.PointsConverter.ValueToY(this.trade.Price);
-                    break;
-
-                case ScaleMode.FRONTEND_WITH_SUPPRESSION_CALCULATION:
-
-                    this.arrowTipY = (int)window.PointsConverter.ValueToY(window.ToolManager.Chart.Transformation.FrontendCalculator.CalculatePhantomFrontedValue(this.trade.Price));
-                    break;
-
-                case ScaleMode.PARSER_WITH_SUPPRESSION_CALCULATION:
-                    this.arrowTipY = (int)window.PointsConverter.ValueToY(window.ToolManager.Chart.Transformation.ParserCalculator.CalculatePhantomFrontedValue(this.trade.Price));
-                    break;
-            }
+            // The price is placed on the chart's active scale (none for a linear scale).
+            var scaleConverter = window.ToolManager.Chart.Scaling?.ActiveConverter;
+            this.arrowTipY = (int)window.PointsConverter.ValueToY(scaleConverter != null ? scaleConverter.ToScale(this.trade.Price) : this.trade.Price);
 
             int w1, w2;
 
@@ -285,7 +272,7 @@ namespace Charting
 
         protected override HitArea GetCurrentSelection(int x, int y)
         {
-            return HitArea.Point1;
+            return HitArea.Point;
         }
 
         public override bool CheckMinDistanceForStartMoving(int x, int y)
@@ -327,6 +314,9 @@ namespace Charting
 
         #region Fields
 
+        /// <summary>The fill the marker shows.</summary>
+        protected internal ITrade trade;
+        public ITrade CurrentTrade => trade;
         protected internal int arrowTipX;
         protected internal int arrowTipY;
         protected internal int barIndex;

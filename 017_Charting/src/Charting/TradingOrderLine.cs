@@ -16,12 +16,13 @@ namespace Charting
     using PositionItem = OrderTypes.Position2;
     using TradeItem = OrderTypes.PositionBase;
     using TextFormats = Localization.TextFormats;
+    using StringFormats = Localization.TextFormats;
     internal partial class TradingOrderLine : OrderChartTool
     {
         /// <summary>
         /// get limit price of the parent order.
         /// </summary>
-        public double CurrentPrice => ((IStopLimitOrder)ParentOrder).GetLimitPrice();
+        public double CurrentPrice => ParentOrder.GetPrice();
 
         /// <summary>
         /// Create class instance.
@@ -66,13 +67,13 @@ namespace Charting
             {
                 // Keeps the tag at least 9 px inside the left clip edge; compact mode pins it 15
                 // px in, whatever the stored position.
-                var left = Position[0][0];
+                var left = ScreenPoints[0][0];
                 if (left < graphRight + 9)
                     left = graphRight + 9;
                 if (LastGraphicsSet.IsCompact)
                     left = graphRight + 15;
 
-                var top = Position[0][1];
+                var top = ScreenPoints[0][1];
                 // Coordinates of 1e9 or more in either direction mean the position did not map to
                 // a drawable point, so nothing is drawn.
                 if ((left < 0 && graphLeft < 0) ||
@@ -244,7 +245,7 @@ namespace Charting
                 {
                     // FX accounts already count quantity in units; other accounts count lots, so
                     // it is multiplied by the lot size.
-                    var isFXOrder = AppHost.AppContext.CurrentContext().GetAccount().IsFxAccount();
+                    var isFXOrder = AppHost.AppContext.CurrentContext().GetSettings().ShowVolumeInLots();
                     var quantity = isFXOrder
                         ? m_Order.GetQuantity()
                         : m_Order.GetQuantity() * m_Order.GetInstrumentData().LotSize;
@@ -272,7 +273,7 @@ namespace Charting
 
                     // The close button appears only on an activated limit, outside watermark mode,
                     // when cancel or close is allowed and trading is enabled.
-                    if (!param.Settings.Layout.IsWatermarkMode && (AllowCancelOrder || AllowClosePosition) && !Utils.IsTradingDisabled() && isLimitActivated)
+                    if (!param.Settings.Performance.Enabled && (AllowCancelOrder || AllowClosePosition) && !Utils.IsTradingDisabled() && isLimitActivated)
                     {
                         // draw close button.
                         m_CloseRectangle = m_InfoRectangle;
@@ -293,7 +294,7 @@ namespace Charting
 
                     // Handles to add a stop-loss or take-profit appear only when the order has
                     // none yet; otherwise the handle price is reset to -1 (none).
-                    if (!m_Order.HasSL && CanModifyStopLoss && (!param.Settings.Layout.IsWatermarkMode))
+                    if (!m_Order.HasSL && CanModifyStopLoss && (!param.Settings.Performance.Enabled))
                     {
                         DrawSltpLevel(gr, true, window.IsPlotEnabled, ref m_SlHandlePrice, ref m_SlRectangle, m_entryCashItemRectangle);
                     }
@@ -302,7 +303,7 @@ namespace Charting
                         m_SlRectangle = Rectangle.Empty;
                         m_SlHandlePrice = -1;
                     }
-                    if (!m_Order.HasTP && CanModifyTakeProfit && (!param.Settings.Layout.IsWatermarkMode))
+                    if (!m_Order.HasTP && CanModifyTakeProfit && (!param.Settings.Performance.Enabled))
                     {
                         DrawSltpLevel(gr, false, window.IsPlotEnabled, ref m_TpHandlePrice, ref m_TpRectangle, m_entryCashItemRectangle);
                     }
@@ -545,7 +546,7 @@ namespace Charting
                         // Stored before the request so the requested price is known while the host
                         // handles it.
                         m_requestedLimitPrice = num;
-                        ((IVisualTradingHost)Host).VisualTrading(m_Order, VisualTradingAction.ModifyLimitPrice,
+                        ((IVisualTradingHost)context).VisualTrading(m_Order, VisualTradingAction.ModifyLimitPrice,
                             new TradingContext { Price = num, CancelCallback = cancelCallback, CompleteCallback = callback });
                     }
                 }
@@ -591,7 +592,7 @@ namespace Charting
                     if (!AllowModify)
                         return null;
 
-                    return TradingChartTool.QuantityCursor;
+                    return QuantityCursor;
 
                 case HitArea.LimitSLOrderInfoLabelLinkRectangle:
                     if (!CanModifyStopLoss)
@@ -644,7 +645,7 @@ namespace Charting
                                     ? CurrentPrice
                                     : ParentOrder.GetPrice()
                             };
-                            ((IVisualTradingHost)Host).VisualTrading(m_Order, VisualTradingAction.SetLimitPrice, context);
+                            ((IVisualTradingHost)context).VisualTrading(m_Order, VisualTradingAction.SetLimitPrice, context);
                             ResetMouse();
                             break;
                         }
@@ -833,7 +834,7 @@ namespace Charting
         protected internal double m_LimitPriceAtMove;
         protected internal Rectangle m_OvernightRectangle;
         protected internal Rectangle m_QuantityRectangle;
-        protected internal int m_requestedLimitPrice;
+        protected internal double m_requestedLimitPrice;
         protected internal bool m_showOnlyPrice;
         protected internal double m_SlHandlePrice;
         protected internal Rectangle m_SlRectangle;

@@ -63,7 +63,7 @@ namespace Charting
             set
             {
                 statusText = value;
-                chart?.VwapPlate?.UpdatePlate();
+                chart?.Invalidate();
             }
         }
 
@@ -220,45 +220,13 @@ namespace Charting
         /// </summary>
         private void CheckAggregationSupport()
         {
-            bool isSupport = false;
-            Charting3.TimeFrameInfo seriesInterval = ChartSeries.CashItem.Selection;
-            int days = 0;
-            int weeks = 0;
-            TimeIntervalUtils.IntervalConverter.SplitMinutes(seriesInterval.GetMinutes(), ref days, ref weeks, null);
-
-            if (seriesInterval.GetMinutes() == 0 && seriesInterval.GetDataType() == ChartDataType.Ticks)
-            {
-                isSupport = true;
-            }
-            else if (days == 0 || days == 10093)
-            {
-                isSupport = false;
-            }
-            else
-            {
-                switch (seriesInterval.GetDataType())
-                {
-                    case ChartDataType.Minutes:
-                        switch (seriesInterval.GetKind())
-                        {
-                            case TimeIntervalUtils.SelectionKind.Minute_1:
-                            case TimeIntervalUtils.SelectionKind.Minute_2:
-                                isSupport = true;
-                                break;
-                        }
-                        break;
-                    case ChartDataType.Hours:
-                    case ChartDataType.Days:
-                    case ChartDataType.Months:
-                        isSupport = true;
-                        break;
-                    case ChartDataType.Ticks:
-                        isSupport = false;
-                        break;
-                }
-            }
-            // The flag is only ever set here, from the current series. The status text is set but
-            // never cleared at this point.
+            // VWAP is drawn on time bars (and Heikin-Ashi bars, which keep the bar times) of any
+            // period, ticks included; range, Renko, Kagi, line-break and volume bars have no
+            // fixed time and are not supported.
+            Charting3.TimeFrameInfo seriesInterval = ChartSeries?.CashItem?.TimeFrame;
+            bool isSupport = seriesInterval != null
+                && (seriesInterval.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Default
+                    || seriesInterval.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.HeikinAshi);
             aggregationNotSupported = !isSupport;
             if (aggregationNotSupported)
             {
@@ -432,15 +400,10 @@ namespace Charting
         /// </summary>
         public double ConvertValue(double value)
         {
-            switch (chart.Settings.DrawMode)
-            {
-                case DataMode.CandleChart:
-                    value = chart.CurrentSeries.Transforms.CandleTransform.Transform(value);
-                    break;
-                case DataMode.BarChart:
-                    value = chart.CurrentSeries.Transforms.BarTransform.Transform(value);
-                    break;
-            }
+            // Values are drawn in the scale's space (log or relative scales convert them).
+            var converter = chart.CurrentSeries?.Settings?.ActiveConverter;
+            if (converter != null)
+                value = converter.ToScale(value);
             return value;
         }
 
@@ -496,7 +459,7 @@ namespace Charting
             }
         }
 
-        private partial class VwapLineRenderer : IDisposable
+        private partial class VwapLineRenderer : IDisposable, VwapService.IVwapConsumer
         {
             #region Args
 
@@ -556,6 +519,14 @@ namespace Charting
             }
 
             #endregion
+
+            /// <summary>The bars the line is calculated on (the chart's series).</summary>
+            public Charting3.ChartHost VwapBars => owner.ChartSeries?.CashItem;
+
+            /// <summary>The line's calculator and the live point waiting to be stored.</summary>
+            private VwapService.VwapCalculator calculator;
+            private VwapData.VWAPDataItem pendingItem;
+            private VwapData.VWAPDataItem latestValue;
 
             #region Init
 
@@ -788,7 +759,7 @@ namespace Charting
                     // When the bar's own period is longer than the line's cycle, the bar has no
                     // calculator item. The last known value is carried onto it instead. Custom
                     // cycles count 1440 minutes per day, so a 7-day line uses 10080.
-                    if (LatestValue != null && owner.ChartSeries.CashItem.GetMinutes() > GetPeriodMinutes())
+                    if (LatestValue != null && owner.ChartSeries.CashItem.Period > GetPeriodMinutes())
                     {
                         items.Add(bi.LeftTicks, LatestValue);
                     }
@@ -879,7 +850,7 @@ namespace Charting
                 {
                     if (series.CashItem != null)
                     {
-                        vwapSettings.SetRange(new VwapData.IntervalByTime(new DateTime(series.StartTicks), new DateTime(series.EndTicks)));
+                        vwapSettings.SetRange(new VwapData.IntervalByTime(new DateTime(series.FirstBarTime), new DateTime(series.BarsTime)));
                         vwapSettings.GetRequestInfo().SetDataSource(series.CashItem.DataSource);
                         // The flag is cleared right after it is read, so only the first settings
                         // built after Refresh(true) ask for a reload.
@@ -975,7 +946,7 @@ namespace Charting
                     cycle.variableValuesList = lineCycles.ToArray();
                     // These names point to the dependent fields that the cycle combo shows or
                     // hides.
-                    cycle.possibleValues = new List<string> { $"{prefix}IntradayCycle", $"{prefix}CustomCycle" };
+                    cycle.possibleValues = new object[] { $"{prefix}IntradayCycle", $"{prefix}CustomCycle" };
                     plot.Add(cycle);
                     ChartStyles.PropertyItem customCycle = new ChartStyles.PropertyItem($"{prefix}CustomCycle", CustomCycleLength, 0, "property.VWAP")
                     {
@@ -1187,7 +1158,7 @@ namespace Charting
         protected internal bool instrumentMissing;
         protected internal bool isHistoricalMode;
         protected internal string layerTitle;
-        protected internal List<VwapRenderer.VwapLineRenderer> lines;
+        private List<VwapRenderer.VwapLineRenderer> lines;
         protected internal bool showLines;
         protected internal string statusText;
         protected internal TimeZoneInfo timeZone;

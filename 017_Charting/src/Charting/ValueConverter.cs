@@ -53,6 +53,8 @@ namespace Charting
         public double CalculateOrig(double value) { return FromScale(value); }
         public double __n028eb6a04815935da14a7fbf(double value) { return FromScale(value); }
         public double ConvertBack(double value) { return FromScale(value); }
+        public double Transform(double originalValue) { return ToScale(originalValue); }
+        public double Revert(double value) { return FromScale(value); }
 
         /// <summary>
         /// The value as the scale shows it (ToScale).

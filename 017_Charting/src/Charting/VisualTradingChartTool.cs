@@ -20,6 +20,7 @@ using PositionItem = OrderTypes.Position2;
 using TradeItem = OrderTypes.PositionBase;
 using ITrade = Trading.Orders.TradeExecution;
 using OrderTicket = Charting.QuickOrderTicket;
+using StringFormats = Localization.TextFormats;
 
 namespace Charting
 {
@@ -211,17 +212,16 @@ namespace Charting
                 // default, so the order-type check uses the product the click would affect.
                 ProductType prodType = Utils.DefaultProductType;
                 OrderChartTool order = HoveredTool as OrderChartTool;
-                if (order != null && order.Order != null)
-                    prodType = order.Order.ProductType;
+                if (order != null && order.Order is OrderBase hoveredOrder)
+                    prodType = hoveredOrder.ProductType;
                 bool allowQuickTrade = !isMouseOverItem && !_isReadOnly && (ShowQuickTradingButtons || AllowQuickOrders) &&
                     (OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { _account }, Instrument, OrderTypeLimit, prodType)).IsSuccess ||
                     OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { _account }, Instrument, OrderTypeStop, prodType)).IsSuccess) &&
                     Chart?.MainWindow?.ToolManager != null &&
                     Chart.MainWindow.ToolManager.HoveredTool == null &&
-                    !Utils.IsReadOnly() && !AdvancedChartControl.TradingLimitingEnabled &&
-                    !AppHost.AppContext.CurrentContext().DateCache.GetRestrictions().IsRestricted(id);
+                    !Utils.IsReadOnly() && !AdvancedChartControl.TradingLimitingEnabled;
 
-                return allowQuickTrade && isQuickTradeEnabled && !Chart.IsLocked && !Chart.ScrollState.IsScrolling;
+                return allowQuickTrade && isQuickTradeEnabled && !Chart.IsLocked;
             }
         }
         #endregion
@@ -407,7 +407,7 @@ namespace Charting
             ArrayList orders = _orderEntry.GetOrders();
             ArrayList positions = _orderEntry.GetPositions();
             ArrayList trades = _orderEntry.GetTrades();
-            List<InstrumentAlert> alerts = AlertServices.AlertManager.GetInstance().GetInstrumentAlerts();
+            List<InstrumentAlert> alerts = AlertManagement.AlertManager.Instance.Alerts;
 
             // New tools are collected in a separate list and swapped in at the end, so _tools is
             // only ever empty or fully built.
@@ -441,20 +441,20 @@ namespace Charting
                         // moved and removed as a pair.
                         if (!holder.IsNoStopLoss())
                         {
-                            SlTpOrderTool sl = new SlTpOrderTool(order, null, _advancedChartPanelContext, this, SLTPOrder.SLOrder);
+                            SlTpOrderTool sl = new SlTpOrderTool(order, null, _advancedChartPanelContext, this, SLTPOrder.SL);
                             processed.Add(sl);
 
 
                             if (!holder.IsNoStopLossLimit())
                             {
-                                SlTpOrderTool slLimit = new SlTpOrderTool(order, null, _advancedChartPanelContext, this, SLTPOrder.SLLimitOrder);
+                                SlTpOrderTool slLimit = new SlTpOrderTool(order, null, _advancedChartPanelContext, this, SLTPOrder.SLL);
                                 SlTpOrderTool.LinkTools(sl, slLimit);
                                 processed.Add(slLimit);
                             }
                         }
 
                         if (!holder.IsNoTakeProfit())
-                            processed.Add(new SlTpOrderTool(order, null, _advancedChartPanelContext, this, SLTPOrder.TPOrder));
+                            processed.Add(new SlTpOrderTool(order, null, _advancedChartPanelContext, this, SLTPOrder.TP));
                     }
                 }
             }
@@ -468,21 +468,21 @@ namespace Charting
 
                     // For a position, SL and TP lines come from the separate orders linked to its
                     // ID. A stop-limit SL order also gets a linked limit line.
-                    foreach (TradeOrder order in ((OrderBase)position).GetAccount().GetOrders().GetByPositionId(((OrderBase)position).GetId()))
+                    foreach (TradeOrder order in position.DataCache.OpenOrdersCache.GetOrdersByPosition(position.PositionId))
                     {
                         if (order.IsSLOrder)
                         {
-                            SlTpOrderTool sl = new SlTpOrderTool(position, order, _advancedChartPanelContext, this, SLTPOrder.SLOrder);
+                            SlTpOrderTool sl = new SlTpOrderTool(position, order, _advancedChartPanelContext, this, SLTPOrder.SL);
                             processed.Add(sl);
                             if (order.GetOrderType() == OrderTypeStopLimit)
                             {
-                                SlTpOrderTool slLimit = new SlTpOrderTool(position, order, _advancedChartPanelContext, this, SLTPOrder.SLLimitOrder);
+                                SlTpOrderTool slLimit = new SlTpOrderTool(position, order, _advancedChartPanelContext, this, SLTPOrder.SLL);
                                 SlTpOrderTool.LinkTools(sl, slLimit);
                                 processed.Add(slLimit);
                             }
                         }
                         if (order.IsTPOrder)
-                            processed.Add(new SlTpOrderTool(position, order, _advancedChartPanelContext, this, SLTPOrder.TPOrder));
+                            processed.Add(new SlTpOrderTool(position, order, _advancedChartPanelContext, this, SLTPOrder.TP));
                     }
                 }
             }
@@ -574,7 +574,7 @@ namespace Charting
                             conn.Side = trade.Side;
                             conn.Status = trade.Status;
                             conn.Date = trade.Time;
-                            conn.Buy = trObj.EventInfo.OriginalSide == ChartMode.Buy;
+                            conn.Buy = trade.Side == OrderSide.Buy;
                             conn.Marker = trObj;
 
                             group.Add(conn);
@@ -632,7 +632,7 @@ namespace Charting
             {
                 // Quick-trade hints are drawn only while the mouse is inside this window and over
                 // the chart.
-                if (window.ClientRectangle.Contains(_mouseLocation) && dp.ChartContext.IsMouseOnChart)
+                if (window.ClientRectangle.Contains(_mouseLocation))
                 {
                     try
                     {
@@ -678,15 +678,15 @@ namespace Charting
                             Pen line = _orderBuyStylePen;
                             if (_quickTradeInfo.Side != SideBuy)
                                 line = _orderSellStylePen;
-                            gr.DrawLine(line, window.XAxis.X, lineY, window.XAxis.Right, lineY);
+                            gr.DrawLine(line, window.ClientRectangle.X, lineY, window.ClientRectangle.Right, lineY);
 
                             // Label width is the measured text plus 10 px, at least 50 px.
                             // Example: text measuring 70 px gives an 80 px label, and text
                             // measuring 20 px gives 50 px.
                             int hwidth = (int)Math.Max(gr.MeasureString(buytxt, TradingChartTool.LabelFont).Width + 10, 50);
-                            labelrect = new Rectangle(window.XAxis.Right - hwidth - 3, lineY - 18, hwidth, 16);
+                            labelrect = new Rectangle(window.ClientRectangle.Right - hwidth - 3, lineY - 18, hwidth, 16);
                             AppHost.AppContext2.BlendingRectangle(gr, _quickTradeInfo.Side == SideBuy ? TradingChartTool.BuyLineBrush : TradingChartTool.SellLineBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
-                            gr.DrawString(Instrument.formatPrice(_quickTransactionValue, true), TradingChartTool.LabelFont, Brushes.White, labelrect, UiUtils.StringFormats.Centered);
+                            gr.DrawString(Instrument.formatPrice(_quickTransactionValue, true), TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
                         }
                         // The left button maps to the buy hint and the right button to the sell
                         // hint. Passing _quickTradeInfo makes the hints describe the second click
@@ -720,14 +720,14 @@ namespace Charting
                             int hwidth = (int)Math.Max(gr.MeasureString(buytxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(_mouseLocation.X - hwidth - 10, _mouseLocation.Y - 24, hwidth, 16);
                             AppHost.AppContext2.BlendingRectangle(gr, buybrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
-                            gr.DrawString(buytxt, TradingChartTool.LabelFont, Brushes.White, labelrect, UiUtils.StringFormats.Centered);
+                            gr.DrawString(buytxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
                         }
                         if (sellbrush != null)
                         {
                             int hwidth = (int)Math.Max(gr.MeasureString(selltxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(_mouseLocation.X + 10, _mouseLocation.Y - 24, hwidth, 16);
                             AppHost.AppContext2.BlendingRectangle(gr, sellbrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
-                            gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, UiUtils.StringFormats.Centered);
+                            gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
                         }
                         // In drag-trade mode a step counter is shown below the cursor: 1/2 before
                         // the first click, 2/2 once the first price is stored.
@@ -742,7 +742,7 @@ namespace Charting
                             {
                                 labelrect = new Rectangle(_mouseLocation.X + 10, _mouseLocation.Y + 12, 50, 16);
                                 AppHost.AppContext2.BlendingRectangle(gr, TradingChartTool.MultiplierBackgroundBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
-                                gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, UiUtils.StringFormats.Centered);
+                                gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
                             }
                         }
                     }
@@ -802,7 +802,7 @@ namespace Charting
                     }
 
                     var menu = new ContextMenuStrip();
-                    DataProcessor.FillContextMenu(menu, items, (IChartHost)(chart as AdvancedChartControl));
+                    ChartActionProcessor.FillContextMenu(menu, items, chart);
                     return menu;
                 }
             }
@@ -863,7 +863,7 @@ namespace Charting
 
             if (e.Window != null)
             {
-                if (e.Window.ClientRectangle.Contains(_mouseLocation) && e.Window.IsMouseInside)
+                if (e.Window.ClientRectangle.Contains(_mouseLocation))
                 {
                     if (IsQuickTradingAvailable)
                     {
@@ -884,7 +884,7 @@ namespace Charting
         {
             if (e.Window != null)
             {
-                if (e.Window.ClientRectangle.Contains(_mouseLocation) && e.Window.IsMouseInside)
+                if (e.Window.ClientRectangle.Contains(_mouseLocation))
                 {
                     if (HoveredTool != null && HoveredTool is TradingChartTool)
                     {
@@ -955,7 +955,7 @@ namespace Charting
                 {
                     if (e.Window != null)
                     {
-                        if (e.Window.ClientRectangle.Contains(_mouseLocation) && e.Window.IsMouseInside)
+                        if (e.Window.ClientRectangle.Contains(_mouseLocation))
                         {
                             if (e.Button == MouseButtons.Left || e.Button == MouseButtons.Right)
                             {
@@ -1003,7 +1003,7 @@ namespace Charting
                 {
                     if (e.Window != null)
                     {
-                        if (e.Window.ClientRectangle.Contains(_mouseLocation) && e.Window.IsMouseInside)
+                        if (e.Window.ClientRectangle.Contains(_mouseLocation))
                         {
                             e.Handled = true;
                             return true;
@@ -1050,7 +1050,7 @@ namespace Charting
                     //check rectangles
                     if (e.Window != null)
                     {
-                        if (e.Window.ClientRectangle.Contains(_mouseLocation) && e.Window.IsMouseInside)
+                        if (e.Window.ClientRectangle.Contains(_mouseLocation))
                         {
                             if (!isMovedByXDelta(_startPosition, e.Location, _visualTradingDelta))
                             {
@@ -1194,6 +1194,15 @@ namespace Charting
             _mouseLocation = new Point(-1, -1);
             ResetQuickTrading();
         }
+        /// <summary>Switches quick (drag) trading off; true when it was on or a first click was pending.</summary>
+        public bool Deactivate()
+        {
+            bool wasActive = _isDragTradeEnabled || _quickTradeInfo != null;
+            _isDragTradeEnabled = false;
+            ResetQuickTrading();
+            return wasActive;
+        }
+
         private void ResetQuickTrading()
         {
             _quickTransactionValue = _yClick = -1;
@@ -1245,7 +1254,7 @@ namespace Charting
                     tooltip = $"#0#{ChartStyles.Localizer.Get("property.SeparatorGroup.OpenPositions")}";
                     prProp = new ChartStyles.PropertyItem("property.showPositions", _showPositions, 4, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
-                    prProp.ActiveDependencies.AddRange(new string[] { "PositionBuyStyleWidth", "property.PositionSellStyleWidth" });
+                    prProp.RelatedKeys.AddRange(new string[] { "PositionBuyStyleWidth", "property.PositionSellStyleWidth" });
                     prProp.SortOrder = 0;
                     arrayList.Add(prProp);
 
@@ -1266,7 +1275,7 @@ namespace Charting
                     tooltip = $"#1#{ChartStyles.Localizer.Get("property.SeparatorGroup.ActiveOrders")}";
                     prProp = new ChartStyles.PropertyItem("property.showOrders", _showOrders, 4, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
-                    prProp.ActiveDependencies.AddRange(new string[] {
+                    prProp.RelatedKeys.AddRange(new string[] {
                         "property.OrderBuyStyleWidth",
                         "property.OrderSellStyleWidth",
                     });
@@ -1333,17 +1342,17 @@ namespace Charting
                 _showOrders = (bool)ChartStyles.PropertyItem.GetObjectValue(properties, "property.showOrders", _showOrders);
                 _showOnLeftSide = (bool)ChartStyles.PropertyItem.GetObjectValue(properties, "ShowVisualTradingOnLeftSide", _showOnLeftSide);
                 //alerts
-                ShowAlerts = (bool)ChartStyles.PropertyItem.GetObjectValue(properties, "property.ShowAlerts", ShowAlerts) && !Utils.IsWebClient && AlertServices.AlertManager.GetInstance().HasAlertEntitlement();
+                ShowAlerts = (bool)ChartStyles.PropertyItem.GetObjectValue(properties, "property.ShowAlerts", ShowAlerts) && AlertManagement.AlertManager.Instance.IsEnabled;
                 //positions
                 _showPositions = (bool)ChartStyles.PropertyItem.GetObjectValue(properties, "property.showPositions", _showPositions);
 
                 //Show or hide VT OEP
-                bool? isTradePanelEnabled = (bool?)ChartStyles.PropertyItem.GetObjectValue(properties, "property.ShowVisualTradingOePanel");
+                bool? isTradePanelEnabled = (bool?)ChartStyles.PropertyItem.GetObjectValue(properties, "property.ShowVisualTradingOePanel", null);
                 if (isTradePanelEnabled.HasValue)
                     _isTradePanelEnabled = isTradePanelEnabled.Value;
 
                 ChartStyles.LineStyle styleProperty;
-                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetObjectValue(properties, "property.PositionSellStyleWidth");
+                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetObjectValue(properties, "property.PositionSellStyleWidth", null);
                 if (styleProperty != null)
                 {
                     // The style index goes through the property setter, so the dash pattern is
@@ -1352,21 +1361,21 @@ namespace Charting
                     _positionSellStylePen.Width = styleProperty.StyleWidth;
                     _positionSellStylePen.Color = styleProperty.StyleColor;
                 }
-                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetObjectValue(properties, "PositionBuyStyleWidth");
+                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetObjectValue(properties, "PositionBuyStyleWidth", null);
                 if (styleProperty != null)
                 {
                     PositionBuyStyleWidth = styleProperty.StyleIndex;
                     _positionBuyStylePen.Width = styleProperty.StyleWidth;
                     _positionBuyStylePen.Color = styleProperty.StyleColor;
                 }
-                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetObjectValue(properties, "property.OrderSellStyleWidth");
+                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetObjectValue(properties, "property.OrderSellStyleWidth", null);
                 if (styleProperty != null)
                 {
                     OrderSellStyleWidth = styleProperty.StyleIndex;
                     _orderSellStylePen.Width = styleProperty.StyleWidth;
                     _orderSellStylePen.Color = styleProperty.StyleColor;
                 }
-                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetObjectValue(properties, "property.OrderBuyStyleWidth");
+                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetObjectValue(properties, "property.OrderBuyStyleWidth", null);
                 if (styleProperty != null)
                 {
                     OrderBuyStyleWidth = styleProperty.StyleIndex;
@@ -1421,12 +1430,12 @@ namespace Charting
             TradingChartTool slTool = FindTool(((OrderBase)position.GetStopLossOrder()).GetId(), typeof(SlTpOrderTool));
             if (slTool == null)
             {
-                SlTpOrderTool item = new SlTpOrderTool(position, position.GetStopLossOrder(), _advancedChartPanelContext, this, SLTPOrder.SLOrder);
+                SlTpOrderTool item = new SlTpOrderTool(position, position.GetStopLossOrder(), _advancedChartPanelContext, this, SLTPOrder.SL);
                 _tools.Add(item);
 
                 if (((OrderBase)position).HasStopLossLimit)
                 {
-                    SlTpOrderTool slLimitItem = new SlTpOrderTool(position, position.GetStopLossOrder(), _advancedChartPanelContext, this, SLTPOrder.SLLimitOrder);
+                    SlTpOrderTool slLimitItem = new SlTpOrderTool(position, position.GetStopLossOrder(), _advancedChartPanelContext, this, SLTPOrder.SLL);
 
                     SlTpOrderTool.LinkTools(item, slLimitItem);
 
@@ -1443,7 +1452,7 @@ namespace Charting
                 {
                     if (slLimitTool == null)
                     {
-                        slLimitTool = new SlTpOrderTool(position, position.GetStopLossOrder(), _advancedChartPanelContext, this, SLTPOrder.SLLimitOrder);
+                        slLimitTool = new SlTpOrderTool(position, position.GetStopLossOrder(), _advancedChartPanelContext, this, SLTPOrder.SLL);
                         SlTpOrderTool.LinkTools((SlTpOrderTool)slTool, slLimitTool);
                         _tools.Add(slLimitTool);
                     }
@@ -1475,7 +1484,7 @@ namespace Charting
             TradingChartTool tpTool = FindTool(((OrderBase)position.GetTakeProfitOrder()).GetId(), typeof(SlTpOrderTool));
             if (tpTool == null)
             {
-                _tools.Add(new SlTpOrderTool(position, position.GetTakeProfitOrder(), _advancedChartPanelContext, this, SLTPOrder.TPOrder));
+                _tools.Add(new SlTpOrderTool(position, position.GetTakeProfitOrder(), _advancedChartPanelContext, this, SLTPOrder.TP));
             }
             else
             {
@@ -1647,12 +1656,12 @@ namespace Charting
 
                         if (!holder.IsNoStopLoss())
                         {
-                            SlTpOrderTool sl = new SlTpOrderTool(visualOrder, null, _advancedChartPanelContext, this, SLTPOrder.SLOrder);
+                            SlTpOrderTool sl = new SlTpOrderTool(visualOrder, null, _advancedChartPanelContext, this, SLTPOrder.SL);
                             _tools.Add(sl);
 
                             if (!holder.IsNoStopLossLimit())
                             {
-                                SlTpOrderTool slLimit = new SlTpOrderTool(visualOrder, null, _advancedChartPanelContext, this, SLTPOrder.SLLimitOrder);
+                                SlTpOrderTool slLimit = new SlTpOrderTool(visualOrder, null, _advancedChartPanelContext, this, SLTPOrder.SLL);
                                 SlTpOrderTool.LinkTools(sl, slLimit);
 
                                 _tools.Add(slLimit);
@@ -1660,7 +1669,7 @@ namespace Charting
                         }
 
                         if (!holder.IsNoTakeProfit())
-                            _tools.Add(new SlTpOrderTool(visualOrder, null, _advancedChartPanelContext, this, SLTPOrder.TPOrder));
+                            _tools.Add(new SlTpOrderTool(visualOrder, null, _advancedChartPanelContext, this, SLTPOrder.TP));
                     }
 
 
@@ -1679,12 +1688,12 @@ namespace Charting
 
                 if (sl == null && visualOrder != null && !holder.IsNoStopLoss())
                 {
-                    sl = new SlTpOrderTool(ordOrPos, null, _advancedChartPanelContext, this, SLTPOrder.SLOrder);
+                    sl = new SlTpOrderTool(ordOrPos, null, _advancedChartPanelContext, this, SLTPOrder.SL);
                     _tools.Add(sl);
 
                     if (!holder.IsNoStopLossLimit())
                     {
-                        SlTpOrderTool slLimit = new SlTpOrderTool(ordOrPos, null, _advancedChartPanelContext, this, SLTPOrder.SLLimitOrder);
+                        SlTpOrderTool slLimit = new SlTpOrderTool(ordOrPos, null, _advancedChartPanelContext, this, SLTPOrder.SLL);
                         SlTpOrderTool.LinkTools(sl, slLimit);
 
                         _tools.Add(slLimit);
@@ -1725,7 +1734,7 @@ namespace Charting
                     {
                         if (!holder.IsNoStopLossLimit())
                         {
-                            slLimit = new SlTpOrderTool(ordOrPos, null, _advancedChartPanelContext, this, SLTPOrder.SLLimitOrder);
+                            slLimit = new SlTpOrderTool(ordOrPos, null, _advancedChartPanelContext, this, SLTPOrder.SLL);
                             SlTpOrderTool.LinkTools(sl, slLimit);
                             _tools.Add(slLimit);
 
@@ -1738,7 +1747,7 @@ namespace Charting
                 //Tp
                 TradingChartTool tp = FindTool(ordOrPos.GetId() + "-TP", typeof(SlTpOrderTool));
                 if (tp == null && visualOrder != null && !holder.IsNoTakeProfit())
-                    _tools.Add(new SlTpOrderTool(ordOrPos, null, _advancedChartPanelContext, this, SLTPOrder.TPOrder));
+                    _tools.Add(new SlTpOrderTool(ordOrPos, null, _advancedChartPanelContext, this, SLTPOrder.TP));
                 else if (tp != null && visualOrder != null && holder.IsNoTakeProfit())
                 {
                     _tools.Remove(tp);
@@ -1795,7 +1804,7 @@ namespace Charting
         /// </summary>
         public bool IsValidAlert(InstrumentAlert alert)
         {
-            return alert != null && alert.IsAllowedForChart() && InstrumentComparer.AreSame(alert.Instrument, Instrument) && Account != null && alert.AccountId == Account.AccountId;
+            return alert != null && alert.IsAllowedForChart() && (ReferenceEquals(alert.Instrument, Instrument) || (alert.Instrument != null && Instrument != null && Equals(alert.Instrument.InstrumentDescription, Instrument.InstrumentDescription))) && Account != null && alert.AccountId == Account.AccountId;
         }
 
         #endregion
@@ -1864,8 +1873,8 @@ namespace Charting
         protected internal bool _showQuickTradingButtons;
         protected internal Point _startPosition;
         protected internal Hashtable _toolsGroups;
-        protected internal Dictionary<int, List<Charting.TradeMarker>> _validTrades;
-        protected internal Dictionary<int, List<Charting.TradeMarker>> _validTradesInverted;
+        internal Dictionary<int, List<Charting.TradeMarker>> _validTrades;
+        internal Dictionary<int, List<Charting.TradeMarker>> _validTradesInverted;
         protected internal bool _visible;
         protected internal double _visualTradingDelta;
         protected internal int _yClick;
@@ -1897,6 +1906,8 @@ namespace Charting
         public Pen OrderSellPen => _orderSellStylePen;
         protected internal ChartStyles.ChartPanelContext _advancedChartPanelContext;
         protected internal OrderEntryControl _orderEntry;
+        /// <summary>The first click of a two-click drag trade (its order), null when none is pending.</summary>
+        protected internal ProcessingResult _quickTradeInfo;
         protected internal Pen _positionBuyStylePen;
         protected internal Pen _positionSellStylePen;
         public bool GridLinesVisible { get; set; }

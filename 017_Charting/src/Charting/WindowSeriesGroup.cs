@@ -12,6 +12,8 @@ namespace Charting
         /// Renderers of the group.
         /// </summary>
         internal List<AdvancedChartBaseIndicatorRenderer> renderers;
+        /// <summary>The indicator renderers drawn in the window.</summary>
+        public List<AdvancedChartBaseIndicatorRenderer> Indicators => renderers;
 
         /// <summary>
         /// Chart that uses this group.

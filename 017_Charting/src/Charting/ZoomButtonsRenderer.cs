@@ -6,6 +6,7 @@ using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.util;
 using MenuAction = global::Charting.ChartProperty;
 using ContextMenuFactory = global::Charting.ChartAction;
+using ActionState = Charting.ChartActionState;
 
 namespace Charting
 {

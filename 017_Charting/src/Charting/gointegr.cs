@@ -10,7 +10,6 @@ using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using ChartStyles;
-using TimeIntervalUtils;
 using ConversionOptions = global::Charting.RenderSettings;
 using ChartSelection = Charting3.TimeFrameInfo;
 

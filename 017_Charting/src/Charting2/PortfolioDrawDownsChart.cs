@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using TimeIntervalUtils;
 using TooltipTypes;
 using CashItem = Charting3.ChartHost;
 using BarItem = Charting3.BaseInterval;

@@ -18,5 +18,7 @@ namespace TooltipTypes
         FollowCursor = 10,
         DateRange = 11,
         Sign = 12,
+        /// <summary>Centred over the anchor.</summary>
+        Center = 13,
     }
 }

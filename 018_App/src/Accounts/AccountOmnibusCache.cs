@@ -66,7 +66,7 @@ namespace Accounts
 
         public void ApplyOmnibus(OmnibusAccountMessage accountOmnibusMessage)
         {
-            foreach (var acc in accountOmnibusMessage.agnp)
+            foreach (var acc in accountOmnibusMessage.data)
             {
                 // Only an explicit true removes an entry. A null IsRemoved is treated as an add or
                 // update.
@@ -129,6 +129,21 @@ namespace Accounts
         public List<AccountInfo> GetAccountInfos()
         {
             return new List<AccountInfo>(accounts.Values);
+        }
+
+        // IAccountStore: the names the account caches read the omnibus list by.
+        public int AccountCount => Count;
+
+        public bool HasOmnibusAccounts => Count > 0;
+
+        public AccountInfo GetOmnibusAccount(string omnibusAccountName) => FindByName(omnibusAccountName);
+
+        public List<AccountInfo> GetOmnibusAccounts() => GetAccountInfos();
+
+        public event System.Action AccountsChanged
+        {
+            add { DataChanged += value; }
+            remove { DataChanged -= value; }
         }
     }
 }

@@ -48,26 +48,25 @@ namespace ChartHistory
         {
             var first = baseHistory[from];
             var newBar = new BaseInterval(first);
-            newBar.Time = first.Time;
+            int merged = 0;
             for (int i = 0; i < count && from < baseHistory.Count; i++)
             {
                 var bar = baseHistory[from++];
-                // The closing bar has already been consumed by from++ but is not merged. With
-                // count 3 and bars A, B(close), C, the result holds only A, and the next bar
-                // starts at C.
-                if (bar.isClose && newBar.period > 0)
+                // A bar cut off from the one before (Separated) starts a new group; it has already
+                // been consumed by from++ but is not merged. With count 3 and bars A,
+                // B(separated), C, the result holds only A, and the next bar starts at C.
+                if (bar.Separated && merged > 0)
                 {
                     break;
                 }
                 newBar.MergeFrom(bar, itemType);
-                newBar.period++;
-                // For itemType 4, equivalentPeriod keeps the value copied from the first bar
+                merged++;
+                // For itemType 4 (trades) the bar keeps the coefficient copied from the first bar
                 // instead of following the merged bar count.
                 if (itemType != 4)
                 {
-                    newBar.equivalentPeriod = newBar.period;
+                    newBar.IntervalCoef = merged;
                 }
-                newBar.effectiveTime = newBar.period;
                 newBar.SetBorders(newBar.LeftTicks, bar.LeftTicks);
             }
             // A bar with equal left and right borders would have zero width, so the right border
@@ -123,8 +122,8 @@ namespace App.Feeds
         /// Get code of instrument by it's instrument id.
         /// </summary>
         /// <param name="tradableId">Complex instrument id.</param>
-        public List<IInstrument> GetInstressumentAttrByTradableId(long tradableId) => 
-            _baseDataCache.Instruments.GetInstressumentAttrByTradableId(tradableId.ToString());
+        public List<IInstrument> GetInstrumentsByTradableId(long tradableId) =>
+            _baseDataCache.Instruments.GetInstrumentsByTradableId(tradableId.ToString());
     }
 
     /// <summary>
@@ -176,7 +175,7 @@ namespace App.Feeds
                     // look up the instrument attributes.
                     if (baseIpo.Quantity != null)
                     {
-                        var attributes = _ipoDataProvider.GetInstressumentAttrByTradableId(baseIpo.Quantity.Value);
+                        var attributes = _ipoDataProvider.GetInstrumentsByTradableId(baseIpo.Quantity.Value);
                         // One row is emitted per matching instrument, so a single offer can
                         // produce several rows, or none if no attributes come back.
                         foreach (var instrumentAttribute in attributes)

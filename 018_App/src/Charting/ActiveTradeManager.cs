@@ -258,7 +258,7 @@ namespace Charting
             {
                 return name;
             }
-            DateTime displayTime = TradeApplication.Instance.Session.ToDisplayTime(expireTime, dCache);
+            DateTime displayTime = TradeApplication.Instance.Session.ToLocalTime(expireTime, dCache);
             string dateText = TradeApplication.Instance.TradeManager.IsAllowedForCurrentUser("FUNCTION_SHOW_TIME_FOR_GTD") || tif == GttTifCode
                 ? displayTime.ToString("dd.MM.yyyy HH:mm")
                 : displayTime.ToShortDateString();

@@ -457,7 +457,7 @@ namespace Charting
                             // The path is expanded on read, and ToXmlNode collapses it again with
                             // CollapsePath. Changing one side without the other breaks the round
                             // trip.
-                            this.value = com.TalnoNor.Trading.util.Utils.ExpandPath(s);
+                            this.value = com.TalnoNor.Trading.util.Utils.ResolvePath(s);
                             // The "filetype" attribute is required for these types. Without it an
                             // exception is thrown and caught below, and the selector settings
                             // after this line are not read.
@@ -546,7 +546,7 @@ namespace Charting
                             }
                             break;
                         case 170:
-                            this.value = com.TalnoNor.Trading.util.Utils.ExpandPath(s);
+                            this.value = com.TalnoNor.Trading.util.Utils.ResolvePath(s);
                             if (what.Attributes["selectorType"] != null)
                             {
                                 this.SelectorType = (com.TalnoNor.Trading.util.FileFolderSelectorType)Enum.Parse(typeof(com.TalnoNor.Trading.util.FileFolderSelectorType), what.Attributes["selectorType"].Value, true);
@@ -575,7 +575,7 @@ namespace Charting
                                         com.TalnoNor.Trading.util.ScripItemBackTestingData item2 = default(com.TalnoNor.Trading.util.ScripItemBackTestingData);
                                         if (item.Attributes["instrument"] != null)
                                         {
-                                            item2.instrument = TradeHistory.TradeApplication.Instance.TradeManager.Instruments.FindInstrument(OrderTypes.NumberFormatter.ParseInstrumentKey(item.Attributes["instrument"].Value));
+                                            item2.instrument = TradeHistory.TradeApplication.Instance.TradeManager.Instruments.FindInstrument(LorbeVik.Cache.Instruments.InstrumentDescription.Deserialize(item.Attributes["instrument"].Value));
                                         }
                                         if (item.Attributes["HistoryType"] != null)
                                         {
@@ -1231,7 +1231,7 @@ namespace Charting
                                 xmlElement3.Attributes.Append(AppContext.Document.CreateAttribute("HistoryType"));
                                 // A missing instrument is written as "", and the reader then looks
                                 // up an empty key.
-                                xmlElement3.Attributes["instrument"].Value = ((list3[i].instrument != null) ? OrderTypes.NumberFormatter.FormatInstrumentKey(list3[i].instrument) : "");
+                                xmlElement3.Attributes["instrument"].Value = ((list3[i].instrument != null) ? list3[i].instrument.InstrumentDescription.Serialize() : "");
                                 xmlElement3.Attributes["HistoryType"].Value = list3[i].HistoryType.ToString();
                             }
                         }

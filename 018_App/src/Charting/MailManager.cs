@@ -466,7 +466,7 @@ namespace Charting
                 if (server.State == 0)
                 {
                     servers_info +=  "User: " + server.UserName + " on \"" + server.HostName + "\";\n";
-                    User user = TradeApplication.Instance.TradeManager.CustomerCache.GetUser(server.UserName);
+                    User user = TradeApplication.Instance.TradeManager.AccountsStore.FindUserByLogin(server.UserName);
                     if (user != null && !string.IsNullOrEmpty(user.comm_Email))
                     {
                         servers_info += "Contact email: " + user.comm_Email + ";\n";
@@ -601,6 +601,12 @@ namespace Charting
 
         #endregion ICustomPropertyProvider Members
     }
+    /// <summary>
+    /// Told the outcome of a mail: a table with "address", "subject", "message" and "result" ("OK"
+    /// when the mail went out, else the error text, with "errorDescr" explaining it).
+    /// </summary>
+    public delegate void MailSenderCallback(System.Collections.Hashtable result);
+
     /// <summary>
     /// Params for the mail sender
     /// </summary>

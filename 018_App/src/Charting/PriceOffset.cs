@@ -38,7 +38,7 @@ namespace Charting {
 						return 1;
 					case OffsetModeView.Points:
 						// In point mode the number of decimals comes from the point size.
-						return Utils.aanl((decimal)this.pointSize);
+						return Utils.GetDecimalPlaces((decimal)this.pointSize);
 					default:
 						return 0;
 				}

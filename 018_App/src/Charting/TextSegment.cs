@@ -56,7 +56,7 @@ namespace Charting {
             else if (this.sourceKind == TextSourceKind.GetTextFromGlobalJson)
                 txt = Localization2.ExpandDollarKeys(this.text);
             else if (this.sourceKind == TextSourceKind.GetTextFromGlobalCommonStr)
-                txt = Utils.aaon(this.text);
+                txt = Localization2.TranslateKey(this.text);
             else
                 txt = "";
 
@@ -75,5 +75,31 @@ namespace Charting {
 			// trailing comma or new line.
 			return txt + separator;
 		}
+	}
+
+	/// <summary>
+	/// How a TextSegment's text is turned into what is shown.
+	/// </summary>
+	public enum TextSourceKind {
+		/// <summary>Shown as it is.</summary>
+		Nothing = 0,
+		/// <summary>A localisation key (Localization2.Translate).</summary>
+		GetTextToShow,
+		/// <summary>A key whose translation takes the segment's parameters.</summary>
+		GetTextFromJSONWithParameters,
+		/// <summary>A text whose "$key" words are translated.</summary>
+		GetTextFromGlobalJson,
+		/// <summary>A common (property) key (Localization2.TranslateKey).</summary>
+		GetTextFromGlobalCommonStr
+	}
+
+	/// <summary>
+	/// What follows a TextSegment's text.
+	/// </summary>
+	public enum TextSeparator {
+		NoSeparator = 0,
+		Comma,
+		NewLine,
+		Space
 	}
 }

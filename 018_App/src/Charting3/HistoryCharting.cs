@@ -35,6 +35,13 @@ namespace Charting3
 		High = 2,
 		Low = 4,
 		All = 7,
+		/// <summary>
+		/// How much of a history folder a catalog reads: only the files' headers, only how many
+		/// files there are, or the whole content when a header gives no length (All includes it).
+		/// </summary>
+		Headers = Open,
+		CountOnly = High,
+		FullContent = Low,
 	}
 
 	public interface IBarInfo

@@ -65,7 +65,7 @@ namespace Connections {
         /// </summary>
         public static AutoLoadItem FromXmlNode(XmlNode xmlNode) {
             AutoLoadItem historyItem = new AutoLoadItem();
-            historyItem.Instrument = NumberFormatter.ParseInstrumentDescription(xmlNode.Attributes["Symbol"].Value);
+            historyItem.Instrument = InstrumentDescription.Deserialize(xmlNode.Attributes["Symbol"].Value);
             historyItem.Period = Convert.ToInt32(xmlNode.Attributes["Period"].Value);
             historyItem.HistoryType = Convert.ToInt32(xmlNode.Attributes["HistoryType"].Value);
             return historyItem;

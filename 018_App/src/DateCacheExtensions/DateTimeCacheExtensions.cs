@@ -17,7 +17,7 @@ namespace DateCacheExtensions
         {
             // The result depends on the global application session, which must exist before this
             // is called.
-            return TradeApplication.Instance.Session.ProjectionTime(dateTimeUtc, dataCache);
+            return TradeApplication.Instance.Session.ToLocalTime(dateTimeUtc, dataCache);
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace Dialogs
         /// <summary>
         /// Показать общий диалог.
         /// </summary>
-        public static PromptResult ShowMessage(string message, string caption, PromptButtons buttons = PromptButtons.Ok, PromptIcon icon = PromptIcon.None, bool playSound = true, object parentForm = null, string additionalErrorStrings = null, bool allowClosebutton = true)
+        public static PromptResult ShowMessage(string message, string caption, PromptButtons buttons = PromptButtons.OK, PromptIcon icon = PromptIcon.None, bool playSound = true, object parentForm = null, string additionalErrorStrings = null, bool allowClosebutton = true)
         {
             // Without a handler this returns OK whatever buttons were requested, including Yes/No
             // prompts.

@@ -9,6 +9,8 @@ using com.TalnoNor.Trading.commons.messages;
 using com.TalnoNor.Trading.util;
 using TradeHistory;
 using Connections;
+using ErrorEntry = Trading.Versioning.MessageBody;
+using ClientInformationType = App.Messages.ContentRequestKind;
 
 namespace ErrorLogging
 {

@@ -12,6 +12,11 @@ namespace HistoryBuilders
 		/// Builds Renko bricks from tick bytes between from and to, extending the bricks already in
 		/// Intervals; any nonzero base period returns the list unchanged.
 		/// </summary>
+		List<Charting3.BaseInterval> BarParser.Search(HistoryRequestParams parameters)
+		{
+			return BuildRenkoBars(parameters);
+		}
+
 		public List<Charting3.BaseInterval> BuildRenkoBars(HistoryRequestParams parameters)
 		{
 			byte[] bytes = parameters.Bytes;
@@ -22,11 +27,11 @@ namespace HistoryBuilders
 			List<Charting3.BaseInterval> listBI = parameters.Intervals;
 			Charting3.HistoryRequest historyParams = parameters.HistoryParams;
 
-			int divider = historyParams.Options.ajej;
+			int divider = historyParams.Options.HistoryType;
 			var point = historyParams.Instrument;
 			long delta = (100);
 			double pointSize = 0.00001;
-			var renkoParams = new Charting3.RenkoSettings(historyParams.Options.baag);
+			var renkoParams = new Charting3.RenkoSettings(historyParams.Options.AdditionalKey);
 
 			if (point == null) {
 				// Without an instrument, the point size is derived from the precision byte in the
@@ -200,10 +205,10 @@ namespace HistoryBuilders
 
 						if (price >= (0)) {
 							if (historyParams.Progress != null) {
-								historyParams.Progress.aiuv = historyParams.Progress.aiuv + (1);
+								historyParams.Progress.ProcessedTicks = historyParams.Progress.ProcessedTicks + (1);
 								// Progress is the share of the requested span already covered,
-								// counting from aisg up to aish.
-								historyParams.Progress.aiuw = (100 - (int)(100L * (historyParams.aish - ticks) / (historyParams.aish - historyParams.aisg)));
+								// counting from StartTicks up to EndTicks.
+								historyParams.Progress.ProcessedHistoryPercent = (100 - (int)(100L * (historyParams.EndTicks - ticks) / (historyParams.EndTicks - historyParams.StartTicks)));
 							}
 
 							// When the requested period differs from the stored one, ticks are

@@ -62,6 +62,8 @@ namespace HistoryCache
 			return null;
 		}
 
+		public bool IsConnected => IsReady;
+
 		public bool IsReady
 		{
 			get {

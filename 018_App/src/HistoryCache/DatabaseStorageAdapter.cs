@@ -23,6 +23,8 @@ namespace HistoryCache
 			_quoteStorage = storageManager;
 		}
 
+		public bool IsReady => IsOpen;
+
 		public bool IsOpen
 		{
 			get {
@@ -118,7 +120,7 @@ namespace HistoryCache
 			throw new NotSupportedException();
 		}
 
-		public List<TimeRange> __n90c11a7f15bea88deee3de02(int descriptionId)
+		public List<TimeRange> GetSavedIntervals(int descriptionId)
 		{
 			throw new NotSupportedException();
 		}
@@ -138,7 +140,7 @@ namespace HistoryCache
 			throw new NotSupportedException();
 		}
 
-		public byte[] __n4c88c98671668af19528edda(DbTables tableName, int descriptionId, long from, long to)
+		public byte[] GetVolumeTicks(DbTables tableName, int descriptionId, long from, long to)
 		{
 			throw new NotSupportedException();
 		}

@@ -57,7 +57,7 @@ namespace HistoryCache
                 bool isDownloadingWholeInterval = false;
                 // An interval ending at or after server "now" is still open, so it is flagged for
                 // the last-bar reload below.
-                if (historyParams.LoadIntervalTo >= now)
+                if (historyParams.ToTicks >= now)
                 {
                     isDownloadingWholeInterval = true;
                 }
@@ -140,10 +140,10 @@ namespace HistoryCache
         private string GetLockKey(HistoryRequest rhp)
         {
             int insId;
-            ChartHost.TryGetInstrumentId(rhp, out insId);
+            int.TryParse(rhp.Description?.InstrumentId ?? rhp.Instrument?.InstrumentDescription?.InstrumentId, NumberStyles.Integer, CultureInfo.InvariantCulture, out insId);
             // When the instrument lookup fails, insId keeps its default of 0, so those requests
             // still share one key per tradable, route and type.
-            return rhp.TradableId + "$" + rhp.RouteId.ToString(CultureInfo.InvariantCulture) + "$" + insId.ToString() + "$" + rhp.Options.Type.ToString(CultureInfo.InvariantCulture);
+            return rhp.TradableId + "$" + rhp.RouteId.ToString(CultureInfo.InvariantCulture) + "$" + insId.ToString() + "$" + rhp.Options.HistoryType.ToString(CultureInfo.InvariantCulture);
         }
 
         private void MergeIntervals(HistoryRequest historyParams, HistoryLoadResult result, int originalPeriod, int step)

@@ -65,6 +65,8 @@ namespace HistoryStorage
         }
 
 
+        public bool IsConnected => IsReady;
+
         public bool IsReady
         {
             // Both stores must be open; a failure in either one means the provider reports not
@@ -267,6 +269,18 @@ namespace HistoryStorage
             throw new NotSupportedException();
         }
 
+        public bool IsReady => this.isOpen;
+
+        public List<TimeRange> GetSavedIntervals(int descriptionId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public byte[] GetVolumeTicks(com.TalnoNor.Trading.DbTables tableName, int descriptionId, long from, long to)
+        {
+            throw new NotSupportedException();
+        }
+
         public long GetMinTimestamp(int descriptionId, DbTables table)
         {
             throw new NotSupportedException();
@@ -305,11 +319,13 @@ namespace HistoryStorage
             long from = historyParams.FromTicks;
             long to = historyParams.ToTicks;
 
-            if (historyParams.Options.ChartDataType == ChartDataType.Last)
+            // Renko bars (the only local-history kind, HistoryLoader.ShouldUseLocalHistory) are
+            // built back from the last bar.
+            if (historyParams.Options.ChartDataType == ChartDataType.Renco)
             {
                 var boList = new List<HistoryRecord>();
 
-                // For Last data, the files are read from newest to oldest and each batch is put in
+                // For them the files are read from newest to oldest and each batch is put in
                 // front, so the list stays in chronological order.
                 for (int i = descriptionFiles.Count - 1; i >= 0; i--)
                 {

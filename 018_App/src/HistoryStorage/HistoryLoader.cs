@@ -115,7 +115,7 @@ namespace HistoryStorage
                             // loaded.
                             if (item.IsRecalculated)
                                 touchedRangeHistoryParams.ToTicks =
-                                    (long)bars[bars.Count - 1].time;
+                                    bars[bars.Count - 1].LeftTicks;
 
                             SaveToCache(touchedRangeHistoryParams, bars);
 
@@ -123,7 +123,7 @@ namespace HistoryStorage
                             if (last == null)
                                 break;
 
-                            item.FromTicks = (long)last.time;
+                            item.FromTicks = last.LeftTicks;
 
                             // Example: request 0–1000 with a resume point of 250 gives progress
                             // 75. A zero-length request would divide by zero.

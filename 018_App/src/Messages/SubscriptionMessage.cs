@@ -12,7 +12,7 @@ namespace Messages
         public SubscriptionMessage()
         {
             // Fixed message code that identifies this message type.
-            Code = (ap.cjr)101;
+            Code = 101;
         }
     }
 }

@@ -14,10 +14,10 @@ namespace OrderTypes
 		public Session InstrumentSession
 		{
 			get {
-                if (this.multiInstrument.baqr == null)
+                if (this.multiInstrument.BaseInstrument == null)
                     return Session.Empty;
                 else
-                    return this.multiInstrument.baqr.Session;
+                    return this.multiInstrument.BaseInstrument.Session;
             }
         }
 

@@ -21,7 +21,10 @@ namespace OrderTypes
 		Role5 = 4,
 		Role6 = 5,
 		Role7 = 6,
-		Role8 = 7
+		Role8 = 7,
+		// The session schedule keys its periods by day of week (0-6, DayOfWeek's values) and
+		// uses the next key for a shortened holiday (Session.FindSessionPeriodsForDate).
+		Holiday = Role8
 	}
 
 	public delegate void PaperHandler(Position paper);
@@ -73,7 +76,11 @@ namespace OrderTypes
 	public enum ChartKind
 	{
 		Kind0 = 0,
-		Kind1 = 1
+		Kind1 = 1,
+		// Which end of the main session Session.GetTradeDateCorrectedTimeUTC takes: its start
+		// (the opening time); any other value takes its end.
+		SessionStart = Kind0,
+		TIME_opening = Kind0
 	}
 
 	public delegate void AccountGroupHandler(AccountGroup accGroup);

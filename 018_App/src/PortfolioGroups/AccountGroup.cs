@@ -11,6 +11,8 @@ using Connections;
 using Dialogs;
 using Newtonsoft.Json;
 using TradeHistory;
+using AccountStatus = App.Alerts.AccountStatus;
+using AccountStatusMessage = Connections.AccountStatusMessage;
 
 namespace PortfolioGroups
 {
@@ -118,8 +120,8 @@ namespace PortfolioGroups
         {
             if (Accounts.ContainsKey(accId))
             {
-                Account tryAccount = TradeApplication.Instance.TradeManager.Accounts.GetAccount(accId);
-                if (tryAccount != null && CheckAssignment(ModelId, tryAccount, AccountStatus.Removed))
+                Account tryAccount = TradeApplication.Instance.TradeManager.AccountsStore.GetAccountById(accId);
+                if (tryAccount != null && CheckAssignment(ModelId, tryAccount, AccountStatus.Exclude))
                 {
                     PmAccount acc;
                     return Accounts.TryRemove(accId, out acc);
@@ -155,12 +157,12 @@ namespace PortfolioGroups
         /// </summary>
         private PmAccount CreateAddAccountInternal(string accountId, bool fromServer)
         {
-            Account account = TradeApplication.Instance.TradeManager.Accounts.GetAccount(accountId);
+            Account account = TradeApplication.Instance.TradeManager.AccountsStore.GetAccountById(accountId);
             if (account == null)
                 return null;
             if (Accounts.ContainsKey(accountId))
                 return null;
-            if (fromServer || CheckAssignment(this.ModelId, account, AccountStatus.Added))
+            if (fromServer || CheckAssignment(this.ModelId, account, AccountStatus.Include))
             {
                 PmAccount pmAcc = PmAccount.Create(account);
                 Accounts.TryAdd(pmAcc.AccountId, pmAcc);
@@ -188,7 +190,7 @@ namespace PortfolioGroups
 
         public static List<PortfolioSnapshot> GetAllModels()
         {
-            return TradeApplication.Instance.TradeManager.DCache?.DepthCache.Models ?? new List<PortfolioSnapshot>();
+            return TradeApplication.Instance.TradeManager.DCache?.DepthCache.CurrentModels ?? new List<PortfolioSnapshot>();
         }
 
         /// <summary>
@@ -205,7 +207,7 @@ namespace PortfolioGroups
             this.ModelId = modelId;
             // NoId clears the system binding; otherwise the group is tied to the system current at
             // this moment.
-            this.SystemId = modelId == NoId ? -1 : TradeApplication.Instance.TradeManager.DCache.DepthCache.CurrentSystemId.Value;
+            this.SystemId = modelId == NoId ? -1 : TradeApplication.Instance.TradeManager.DCache.DepthCache.CurrentGroupId.Value;
             foreach (PmAccount acc in accList)
                 CreateAddAccountInternal(acc.AccountId, false);
             NotifyChanged();
@@ -223,16 +225,16 @@ namespace PortfolioGroups
             DataCache2 dc = TradeApplication.Instance.TradeManager.DCache;
             if (dc == null)
                 return false;
-            ModelRecord sys = dc.DepthCache.CurrentModel;
+            ModelRecord sys = dc.DepthCache.CurrentGroup;
             if (sys == null)
                 return false;
             // Removing from a model the cache no longer knows is allowed without asking the
             // server.
-            if (dc.DepthCache.GetModel(modelId) == null && accountStatus == AccountStatus.Removed)
+            if (dc.DepthCache.GetModel(modelId) == null && accountStatus == AccountStatus.Exclude)
                 return true;
-            if (accountStatus == AccountStatus.Added && sys.ContainsAccount(modelId, account.AccountId))
+            if (accountStatus == AccountStatus.Include && sys.ContainsAccount(modelId, account.AccountId))
                 return true;
-            if (accountStatus == AccountStatus.Removed && !sys.ContainsAccount(modelId, account.AccountId))
+            if (accountStatus == AccountStatus.Exclude && !sys.ContainsAccount(modelId, account.AccountId))
                 return true;
             var txFilterAllowedArgs = new AccountStatusMessage(sys.ModelId, modelId, account.AccountId, accountStatus);
             dc.SendToVendor(txFilterAllowedArgs);
@@ -258,7 +260,7 @@ namespace PortfolioGroups
         /// </summary>
         public List<PmAccount> GetSystemAccounts()
         {
-            ModelRecord sys = TradeApplication.Instance.TradeManager.DCache?.DepthCache.CurrentModel;
+            ModelRecord sys = TradeApplication.Instance.TradeManager.DCache?.DepthCache.CurrentGroup;
 
             if (sys == null || (SystemId != -1 && sys.ModelId != SystemId))
                 return new List<PmAccount>();

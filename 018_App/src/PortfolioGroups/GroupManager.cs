@@ -113,7 +113,7 @@ namespace PortfolioGroups
         /// </summary>
         public List<AccountGroup> GetGroups()
         {
-            ModelRecord sys = TradeApplication.Instance.TradeManager.DCache?.DepthCache.CurrentModel;
+            ModelRecord sys = TradeApplication.Instance.TradeManager.DCache?.DepthCache.CurrentGroup;
             if (sys == null)
                 return new List<AccountGroup>();
             List<AccountGroup> allGroups = groups.Values.ToList();

@@ -92,6 +92,13 @@ namespace ProjectModel
             }
         }
 
+        // IGridColumn: the script as a table column (file name, compiled document, the column's fields).
+        string IGridColumn.Caption => this.fileName;
+
+        object IGridColumn.Tag => this.document;
+
+        object IGridColumn.Value => this.tag;
+
         public object Tag2
         {
             get

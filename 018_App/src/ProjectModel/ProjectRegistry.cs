@@ -228,7 +228,7 @@ namespace ProjectModel
                     object[] customAttributes = new object[0];
                     try
                     {
-                        customAttributes = icsharpScript.GetType().GetCustomAttributes(typeof(DisplayNameAttribute), false);
+                        customAttributes = icsharpScript.GetType().GetCustomAttributes(typeof(System.ComponentModel.DisplayNameAttribute), false);
                     }
                     catch
                     {
@@ -238,7 +238,7 @@ namespace ProjectModel
                     string text2 = constructorInfo.DeclaringType.Name;
                     if (customAttributes.Length != 0)
                     {
-                        text2 = ((DisplayNameAttribute)customAttributes[0]).Name;
+                        text2 = ((System.ComponentModel.DisplayNameAttribute)customAttributes[0]).DisplayName;
                     }
                     try
                     {
@@ -300,9 +300,27 @@ namespace ProjectModel
             this.AddItem(xmlDoc, descr, projName, fileName, update, fileName, null);
         }
 
+        /// <summary>
+        /// Where a script's files (modules, includes, referenced assemblies) are looked for, in
+        /// order: the user's scripts, the program's scripts, the program's folder, the system folder.
+        /// </summary>
+        public static string[] SearchFolders
+        {
+            get
+            {
+                return new string[]
+                {
+                    Charting.AppConfig.MyScriptsFolder,
+                    Charting.AppConfig.ScriptsFolder,
+                    Charting.AppConfig.ApplicationFolder,
+                    Environment.GetFolderPath(Environment.SpecialFolder.System)
+                };
+            }
+        }
+
         public static bool FindFile(ref string fileName)
         {
-            return ProjectRegistry.FindFile(ErrorReporter.axca.sgo(), ref fileName);
+            return ProjectRegistry.FindFile(ProjectRegistry.SearchFolders, ref fileName);
         }
 
         public static bool FindFile(string[] folders, ref string fileName)

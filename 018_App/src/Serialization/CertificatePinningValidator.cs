@@ -36,7 +36,7 @@ namespace Serialization
 		static void OnCertificateError(string reason)
         {
             Utils.LogError("Certificate Pinning", reason, QuoteField2.Error);
-            MessageBoxes.ShowMessageThreadSafe(Localization2.Translate("CertificatePinning.Error.Text"), Localization2.Translate("CertificatePinning.Error.Header"), PromptButtons.Ok, PromptIcon.Warning);
+            MessageBoxes.ShowMessageThreadSafe(Localization2.Translate("CertificatePinning.Error.Text"), Localization2.Translate("CertificatePinning.Error.Header"), PromptButtons.OK, PromptIcon.Warning);
         }
     }
 }

@@ -110,9 +110,12 @@ namespace RREB
                 }
                 catch { }
 
+                // The application (its data manager and connection list) is set up before the main
+                // window is made: the window's constructor subscribes to the manager's events.
+                TradeHistory.TradeApplication.Instance.Initialize();
+
                 ControlLayout.UiHelper.MainInvokeControl = (Control)Screens.MainForm.Instance;
 
-                TradeHistory.TradeApplication.Instance.Initialize();
                 Utils.Initialize();
 
                 TradeServices.AppInfo.NetFramework46Logging();

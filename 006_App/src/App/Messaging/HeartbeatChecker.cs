@@ -8,7 +8,7 @@ namespace App.Messaging
 {
     internal partial class HeartbeatChecker : IDisposable
     {       
-        private Connections.PingMonitor _pingDispatcher;
+        private global::Connections.PingMonitor _pingDispatcher;
         private MessageProcessor2 _parent;
         private MessageCaches _wrapperManager;
         private bool _isCreatorWorking;
@@ -22,7 +22,7 @@ namespace App.Messaging
 
         public HeartbeatChecker(MessageProcessor2 parent, MessageCaches wrapperManager)
         {
-            _pingDispatcher = new Connections.PingMonitor();
+            _pingDispatcher = new global::Connections.PingMonitor();
             _pingDispatcher.PingRequested += Ping;
             _pingDispatcher.Disconnected += OnDisconnect;
             _parent = parent;
@@ -45,7 +45,7 @@ namespace App.Messaging
         /// </summary>
         public string Ping(int pingPeriod, out string endPoint, out bool connected)
         {
-            endPoint = _parent.Session?.StreamManager?.exa ?? string.Empty;
+            endPoint = _parent.Session?.StreamManager?.ConnectedTo ?? string.Empty;
             connected = _parent.Connected;
 
             // Active pinging happens only when the parent's ezf is set or the static check is
@@ -87,9 +87,9 @@ namespace App.Messaging
             return "ok";
         }
 
-        internal void ApplyLatency(Messages3.__n3858e0ba8abdf69c4d9bcbdb message)
+        internal void ApplyLatency(global::Connections.PingRequest message)
         {
-            message.__n0ecbd96d2ec11280b7356d80(_roundTripDelay);
+            message.SetPing(_roundTripDelay);
         }
 
         protected void RecordLatency(Stopwatch stopwatch)

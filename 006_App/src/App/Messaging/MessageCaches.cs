@@ -1,6 +1,5 @@
 using InstrumentModels;
 using __nace610bb5dc23c8bbc321a66;
-using AdditionalProperties;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using System;
@@ -21,6 +20,11 @@ namespace App.Messaging
         /// List of wrappers.
         /// </summary>
         private List<OrderMatcher> pendingRequests;
+
+        /// <summary>
+        /// The processor the requests are sent through.
+        /// </summary>
+        private readonly MessageProcessor2 _parent;
 
         #endregion
 
@@ -56,7 +60,7 @@ namespace App.Messaging
                 }
             }
 
-            __n1df441a8c9e1a2721c9ad1b8 connection = wrapper.ss;
+            __n1df441a8c9e1a2721c9ad1b8 connection = wrapper.Tracker;
 
             if (connection != null)
             {
@@ -97,7 +101,7 @@ namespace App.Messaging
 
         internal void ScheduleCleanup()
         {            
-            ThreadPoolHost.__n23c5743e4865825a5b89fff5(CompleteExpired, null);
+            ThreadPool.QueueUserWorkItem(CompleteExpired, null);
         }
 
         /// <summary>
@@ -128,10 +132,10 @@ namespace App.Messaging
         private bool IsResponseReady(object obj)
         {
             OrderMatcher wrapper = (OrderMatcher)obj;
-            __n1df441a8c9e1a2721c9ad1b8 connection = wrapper.ss;
+            __n1df441a8c9e1a2721c9ad1b8 connection = wrapper.Tracker;
 
             if (connection != null &&
-                connection.__n0dec69f9d161238a38fb01b7)
+                connection.IsCompleted)
             {
                 return true;
             }
@@ -197,90 +201,6 @@ namespace App.Messaging
             lock (pendingRequests)
             {
                 pendingRequests.Remove(wrapper);
-            }
-        }
-
-        /// <summary>
-        /// Waits until message will be received
-        /// </summary>
-        /// <typeparam name="T">Type of message which should be received</typeparam>
-        /// <param name="messageToSend">Message to wait for</param>
-        /// <param name="outputVendorMessage">Wrapped response</param>
-        public void SendAndGetSingle<T>(TradeMessageBase messageToSend, Messages3.BrokerResponseWriter outputVendorMessage)
-            where T : Message
-        {
-            long stampId = messageToSend.AssignRequestId();
-            this._parent.SendRequest(messageToSend);
-            OrderMatcher messageFromServer = new OrderMatcher();
-            messageFromServer.ReferenceId = stampId;
-
-            // Fixed 10 second wait. A reply of another type that is not a reject is reported as
-            // "Timout".
-            WaitForResponse(messageFromServer, 10000);
-
-            T message = messageFromServer.ResultMessage as T;
-            if (message != null)
-            {
-                outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(true);
-                outputVendorMessage.__n02b088a3495eae475d67b107(message);
-            }
-            else
-            {
-                // Get error
-                BusinessReject error = messageFromServer.ResultMessage as BusinessReject;                
-                if (error != null)
-                {
-                    outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(false);
-                    // The reject reason is narrowed to short before being widened back to int.
-                    outputVendorMessage.__n43af3246315d074850d02735((int)(short)error.GetRejectReason());
-                    outputVendorMessage.__n146a0da73d7621d7d2d5cfa0(error.GetComment());
-                }
-                else
-                {
-                    outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(false);
-                    outputVendorMessage.__n146a0da73d7621d7d2d5cfa0("Timout");
-                }                
-            }            
-        }
-
-        /// <summary>
-        /// Waits until messages will be received
-        /// </summary>
-        /// <typeparam name="T">Type of messages which should be received</typeparam>
-        /// <param name="messageToSend">Message to wait for</param>
-        /// <param name="outputVendorMessage">Wrapped response</param>
-        /// <param name="timeout">Maximum wait timeout</param>
-        public void SendAndGetList<T>(TradeMessageBase messageToSend, Messages3.BrokerResponseWriter outputVendorMessage, int timeout = 10000)
-            where T : Message, Messages2.IMessageContract
-        {
-            long stampId = messageToSend.AssignRequestId();
-            this._parent.SendRequest(messageToSend);
-            // The generic collector's eww list holds the entries gathered for this request; an
-            // empty list falls back to the reject or timeout result.
-            au<T> messageFromServer = new au<T>();
-            messageFromServer.ReferenceId = stampId;
-
-            WaitForResponse(messageFromServer, timeout);
-
-            if (messageFromServer.eww.Count > 0)
-            {
-                outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(true);
-                outputVendorMessage.__ne5fdcf56870d3b243652fe88(messageFromServer.eww.ConvertAll(x => (Message)x));
-            }
-            else
-            {
-                // Get error
-                BusinessReject error = messageFromServer.ResultMessage as BusinessReject; 
-                if (error != null)
-                {
-                    outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(false);                    
-                    outputVendorMessage.__n146a0da73d7621d7d2d5cfa0(error.GetComment());
-                }
-                else
-                {
-                    outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(false);
-                    outputVendorMessage.__n146a0da73d7621d7d2d5cfa0("Timout");
-                }                
             }
         }
 

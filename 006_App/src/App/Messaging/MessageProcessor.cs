@@ -455,7 +455,7 @@ internal partial class MessageProcessor : IDisposable
                 actionSettings = (BlobField)lastLogonAnswer.Fields.GetField(fieldIds.PublicKey);
                 if (actionSettings != null && this.aaz.MessageDecoder != null)
                 {
-                    ((ClientContext)(object)this.aaz.MessageDecoder).fki = actionSettings.BlobValue;
+                    ((ClientContext)(object)this.aaz.MessageDecoder).Validator = actionSettings.BlobValue;
                 }
 
                 connectionResult.IsConnected = lastLogonAnswer.Fields.GetInt(fieldIds.ConnectionTypeMain) == 1;
@@ -587,7 +587,7 @@ internal partial class MessageProcessor : IDisposable
                 }
             }
 
-            var compIDsMessage = new Messages2.__n5fe0bd8ada5bac17ac7c90ca(competedPartyIDs);
+            var compIDsMessage = new global::Messages2.__n5fe0bd8ada5bac17ac7c90ca(competedPartyIDs);
             aaz.NotifyListeners(compIDsMessage);
 
             RequestInstrumentList(lastLogonAnswer);
@@ -791,28 +791,13 @@ internal partial class MessageProcessor : IDisposable
 	/// <param name="msgLength">Length of the message</param>
 	internal void RaiseFullLog(FieldSet message, short code, bool output, int msgLength)
     {
-        Action<App.Content2.MessageRecord> sendFullLogMessage = App.Content2.ContentRegistry.ContentCreated;
-        if (sendFullLogMessage != null)
-        {
-            App.Content2.MessageRecord foFullLogMessageEventArgs = new App.Content2.MessageRecord();
-            foFullLogMessageEventArgs.Code = code;
-            foFullLogMessageEventArgs.Payload = ReportBase.CreateFromCode(code, message, foFullLogMessageEventArgs.Id);
-            foFullLogMessageEventArgs.Side = output ? FulLogMessageDirection.Input : FulLogMessageDirection.Output;
-            foFullLogMessageEventArgs.Length = msgLength;
-            foFullLogMessageEventArgs.Mode = aaz.Mode;
-            if (SessionHolder != null)
-            {
-                foFullLogMessageEventArgs.Session = SessionHolder.SessionId;
-                foFullLogMessageEventArgs.Address = SessionHolder.ConnectedTo;
-            }
-            else
-            {
-                foFullLogMessageEventArgs.Address = socketConnector.ConnectedTo;
-            }
-
-            sendFullLogMessage(foFullLogMessageEventArgs);
-        }
+        RaiseFullLogRecord(message, code, output, msgLength);
     }
+
+    /// <summary>
+	/// The full log's record of the message (MessageProcessor.FullLog.cs).
+	/// </summary>
+	partial void RaiseFullLogRecord(FieldSet message, short code, bool output, int msgLength);
 
     /// <summary>
 	/// Prints the normal (befor the disconnect) values for all the cache holders
@@ -916,16 +901,6 @@ internal partial class MessageProcessor : IDisposable
 	/// Gets additional messages from server depending on the functional list (MessageProcessor.SessionLess.cs)
 	/// </summary>
 	partial void RequestInstrumentList(LoginSession logonAnswer);
-
-    /// <summary>
-	/// Sends quote message to the server
-	/// </summary>
-	/// <param name="message">Quote request message</param>
-	/// <returns>Quote response message</returns>
-	internal PositionFilter SendMessage(TradeRecord message)
-    {
-        return socketConnector.LoadHistory(message);
-    }
 
     /// <summary>
 	/// Sends any non-fixed message to the server

@@ -31,6 +31,10 @@ namespace App.Messaging
         internal string StopLossOrderNumber;
         internal string TakeProfitOrderNumber;
         internal bool SkipFilled;
+        /// <summary>
+        /// The wait state a blocking caller polls, when it gave one.
+        /// </summary>
+        internal __nace610bb5dc23c8bbc321a66.__n1df441a8c9e1a2721c9ad1b8 Tracker;
 
         /// <summary>
         /// Decides whether an incoming message belongs to this pending request. Tests run in order:
@@ -79,7 +83,7 @@ namespace App.Messaging
                     }
                 }
                 // With SkipFilled, OPEN order reports are ignored even when the client id matches.
-                if (((order != null) && this.SkipFilled) && (order.OrderStatus == OrderStatus.OPEN))
+                if (((order != null) && this.SkipFilled) && (order.OrderStatus == OrderStatus.STATUS_NEW))
                 {
                     return false;
                 }
@@ -132,13 +136,13 @@ namespace App.Messaging
             }
             // Order reports match on order number or group id, except while waiting for a position
             // or when SkipFilled hides an OPEN order.
-            if (((order != null) && !this.AwaitingPosition) && !(this.SkipFilled && (order.OrderStatus == OrderStatus.OPEN)))
+            if (((order != null) && !this.AwaitingPosition) && !(this.SkipFilled && (order.OrderStatus == OrderStatus.STATUS_NEW)))
             {
                 if ((order.OrderNumber == str) || (order.OrderGroupId.ToString() == str))
                 {
                     // Completed orders, and inactive ones when ActiveOnly is set, never complete
                     // the request.
-                    if ((this.ActiveOnly && !order.Active) || (order.OrderStatus == OrderStatus.COMPLETED))
+                    if ((this.ActiveOnly && !order.Active) || (order.OrderStatus == OrderStatus.STATUS_FILLED))
                     {
                         return false;
                     }

@@ -1,13 +1,3 @@
-using Newtonsoft.Json;
-using com.TalnoNor.Trading.wpBuilder.security.shared;
-using LorbeVik;
-using LorbeVik.Cache.User;
-using LorbeVik.Cache.Instruments;
-using LorbeVik.Common.Constants;
-using LorbeVik.Core_API.Services;
-using LorbeVik.Core_API.WebSocket;
-
-
 namespace App.Messaging
 {
 	/// <summary>

@@ -13,7 +13,7 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return this.GetLong(FieldIds.TradableInstrumentId);
+                return this.GetLong(Schema.TradableInstrumentId);
             }
         }
 
@@ -22,7 +22,7 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return this.GetInt(FieldIds.RouteId);
+                return this.GetInt(Schema.RouteId);
             }
         }
 
@@ -35,7 +35,7 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return this.GetDouble(FieldIds.LastPrice);
+                return this.GetDouble(Schema.LastPrice);
             }
         }
 
@@ -44,7 +44,7 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return this.GetDouble(FieldIds.FieldInterestChange);
+                return this.GetDouble(Schema.FieldInterestChange);
             }
         }
 
@@ -53,7 +53,7 @@ namespace TalnoNor.Messages
         {
             get
             {
-                return this.GetDouble(FieldIds.FieldAbsoluteChange);
+                return this.GetDouble(Schema.FieldAbsoluteChange);
             }
         }
 

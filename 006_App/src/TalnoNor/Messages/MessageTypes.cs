@@ -369,10 +369,10 @@ namespace TalnoNor.Messages
             get { return GetDouble(Schema.TotalQuantityForMarginAvailable); }
         }
 
-        public InstrumentModels.__ncfe3308162cb45e6dd4980d7 Side
+        public OrderTypes.SwitchMode Side
         {
             // The raw byte is cast to the enum without a range check.
-            get { return (InstrumentModels.__ncfe3308162cb45e6dd4980d7)GetByte(Schema.CalculationMethod); }
+            get { return (OrderTypes.SwitchMode)GetByte(Schema.CalculationMethod); }
         }
 
         public double Mid
@@ -778,9 +778,9 @@ namespace TalnoNor.Messages
             set { SetString(Schema.FieldDocumentContent, value); }
         }
 
-        public __n35af4638c94d7c73d98b1b3c.__nb130b18241e401e77f3242be ToDocument()
+        public EntitlementSubscriptions.ContentItem ToDocument()
         {
-            return new __n35af4638c94d7c73d98b1b3c.__nb130b18241e401e77f3242be(DocumentId,
+            return new EntitlementSubscriptions.ContentItem(DocumentId,
                 Name, Content);
         }
 

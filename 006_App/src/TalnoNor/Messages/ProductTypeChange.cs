@@ -5,7 +5,7 @@ namespace TalnoNor.Messages
 {
 	// Request message for instrument modification
 	// message id = 121
-	internal class ProductTypeChange : TradeMessageBase
+	internal partial class ProductTypeChange : TradeMessageBase
 	{
 		/// <summary>
 		/// Product id as a 64-bit value.
@@ -14,11 +14,11 @@ namespace TalnoNor.Messages
 		{
 			get
 			{
-				return (long)GetField(fieldIds.ProductId);
+				return (long)GetField(fieldIds.TradableInstrumentId);
 			}
 			set
 			{
-				SetField(fieldIds.ProductId, value);
+				SetField(fieldIds.TradableInstrumentId, value);
 			}
 		}
 
@@ -46,19 +46,5 @@ namespace TalnoNor.Messages
 		/// </summary>
 		public ProductTypeChange() { Code = 121; }
 
-		public static void ProcessProductTypeChange(MessageProcessor2 processor, Messages3.ChangeProductTypeMessage message)
-		{
-			var receive = message;
-			// The instrument id arrives as text and is parsed here, so a non-numeric id throws
-			// before anything is sent.
-			processor.Dispatcher.SendTracked<BusinessReject>(new ProductTypeChange { ProductId = long.Parse(receive.GetInstrumentId()), ProductKind = receive.GetProductType(), Amount = receive.GetAmount()
-															    }, message);
-			// Any reply other than a BusinessReject yields null here, so a notification is raised
-			// only on rejection.
-			var relatedMessage = ((Messages3.BrokerResponseWriter)message).GetRelatedMessage() as BusinessReject;
-
-			if (relatedMessage != null)
-				BusinessReject.NotifyRejection("general.ProductTypeModificationRejected", relatedMessage);
-		}
 	}
 }

@@ -25,24 +25,24 @@ public partial class LoginScreen
 
 	private IContainer components;
 
-	private Accounts.TooltipButton loginButton;
-	private Accounts.TooltipButton cancelButton;
-	private Accounts.TooltipButton disconnectButton;
+	private AdvancedButton loginButton;
+	private AdvancedButton cancelButton;
+	private AdvancedButton disconnectButton;
 	private AdvancedButton helpButton;
 	private AdvancedButton closeButton;
 	protected AdvancedPictureBox logoPictureBox;
 	private AdvancedPictureBox guidePictureBox;
-	private Controls2.AdvancedLinkLabel registrationLinkLabel;
-	private Controls2.AdvancedLinkLabel forgotLinkLabel;
-	private WatermarkTextBox loginIdTextBox;
-	private WatermarkTextBox passwordTextBox;
-	private WatermarkTextBox customerNoTextBox;
-	private WatermarkTextBox tokenTextBox;
-	private Controls2.AdvancedCheckBox savePasswordCheckBox;
+	private AdvancedControls.BrandingLinkLabel registrationLinkLabel;
+	private AdvancedControls.BrandingLinkLabel forgotLinkLabel;
+	private AdvancedTextBox loginIdTextBox;
+	private AdvancedTextBox passwordTextBox;
+	private AdvancedTextBox customerNoTextBox;
+	private AdvancedTextBox tokenTextBox;
+	private AdvancedControls.AdvancedCheckBox savePasswordCheckBox;
 	private AdvancedLabel connectingLabel;
 	private AdvancedLabel errorLabel;
-	private ItemComboBox connectionsComboBox;
-	private ItemComboBox languageComboBox;
+	private AdvancedComboBox connectionsComboBox;
+	private AdvancedComboBox languageComboBox;
 	private Panel statusPanel;
 
 	private Core2.AppContext appContext;
@@ -64,6 +64,15 @@ public partial class LoginScreen
 	private bool isShown;
 	private bool closedByUser;
 	private CancellationTokenSource connectCancellation;
+
+	/// <summary>
+	/// A login after the main window was initialized (a reconnect): the main window is reused
+	/// and reinitialized instead of being initialized and loading the workspace again.
+	/// </summary>
+	private static bool IsRelogin
+	{
+		get { return Screens.MainForm.HasInstance && Screens.MainForm.Instance.IsInitialized; }
+	}
 
 	/// <summary>
 	/// Log in as soon as the screen is shown (OnFormShown).

@@ -18,11 +18,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Message = com.TalnoNor.Trading.message.Message;
+using TradingAccount = Connections.VendorConnection;
+using ConnectList = Connections.ConnectionList;
 
 namespace App.MutualClosing;
 
 [Controls2.ScreenName("LoginScreen")]
-public partial class LoginScreen : LoginForm, Resources.IThemeAware
+public partial class LoginScreen : LoginForm, Resources.IThemeable
 {
 	/// <summary>
 	/// The save-password option counts as allowed unless its localisation key is hidden.
@@ -47,12 +49,12 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 	{
 		get
 		{
-			if (connections != null && connections.Count() > 0)
+			if (connections != null && connections.Count > 0)
 			{
-				Connection.TradingAccount activeConnection = connections.GetActive();
+				TradingAccount activeConnection = connections.FirstActive;
 				if (activeConnection != null)
 				{
-					if (activeConnection.GetState() != Connection.ConnectionState.Connected)
+					if (activeConnection.State != global::Connections.ConnectionState.Connected)
 					{
 						return LoginStatus.Disconnected;
 					}
@@ -82,7 +84,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		isShown = false;
 	}
 
-	public LoginScreen(Core2.AppContext ba, Connection.ConnectList connList)
+	public LoginScreen(Core2.AppContext ba, ConnectList connList)
 		: base(connList)
 	{
 		keyBuffer = new Queue<char>();
@@ -105,18 +107,18 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 			appContext = ba;
 			logoPictureBox.Image = null;
 			Icon = Resources.Localizer.GetIcon("resources.Icon.ico");
-			base.Text = Resources.AppTitles.GetTitle();
+			base.Text = Charting.ActiveTradeManager.GetProductName();
 			TopMost = true;
 			loginButton.Focus();
 			RefreshWatermarks();
 			LoadConnections();
 			SetStatus(CurrentStatus);
-			loginIdTextBox.Font = (passwordTextBox.Font = (customerNoTextBox.Font = (errorLabel.Font = (base.Font = (loginButton.Font = (cancelButton.Font = (disconnectButton.Font = (savePasswordCheckBox.Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont()))))))));
+			loginIdTextBox.Font = (passwordTextBox.Font = (customerNoTextBox.Font = (errorLabel.Font = (base.Font = (loginButton.Font = (cancelButton.Font = (disconnectButton.Font = (savePasswordCheckBox.Font = Core2.AppContext2.Current2().GetFonts().DefaultFont))))))));
 			errorLabel.ShowToolTip = true;
 			loginButton.Style = (cancelButton.Style = (disconnectButton.Style = AdvancedButtonStyle.Primary));
 			registrationLinkLabel.LinkColor = Core2.AppContext2.Current2().ThemeColors.Colors.LinkColor;
 			forgotLinkLabel.LinkColor = Core2.AppContext2.Current2().ThemeColors.Colors.LinkColor;
-			forgotLinkLabel.SetTextRenderingHint(TextRenderingHint.AntiAliasGridFit);
+			forgotLinkLabel.RenderingHint = TextRenderingHint.AntiAliasGridFit;
 			errorLabel.ForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
 			Core2.ServerSettings serverSettings = Core2.ServerSettings.Instance();
 			if (serverSettings != null)
@@ -157,11 +159,11 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 	public static LoginScreen CreateLoginScreen()
 	{
 		// On relogin the LoginForm2 variant is used with the same session and connections.
-		if (Utils.IsRelogin)
+		if (IsRelogin)
 		{
-			return new LoginForm2(Core2.AppContext.AppSession(), Core2.AppContext.AppSession().GetConnections());
+			return new LoginForm2(Core2.AppContext.AppSession(), TradeHistory.TradeApplication.Instance.Connections);
 		}
-		return new LoginScreen(Core2.AppContext.AppSession(), Core2.AppContext.AppSession().GetConnections());
+		return new LoginScreen(Core2.AppContext.AppSession(), TradeHistory.TradeApplication.Instance.Connections);
 	}
 
 	private void OnGuideClicked(object sender, EventArgs e)
@@ -241,10 +243,10 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 	private void OnCloseClicked(object sender, EventArgs e)
 	{
 		closedByUser = true;
-		Connection.TradingAccount activeConnection = connections.GetActive();
+		TradingAccount activeConnection = connections.FirstActive;
 		// Only a connection that is still connecting is stopped. An established connection stays
 		// open when the window is closed.
-		if (activeConnection != null && activeConnection.GetState() == Connection.ConnectionState.Connecting)
+		if (activeConnection != null && activeConnection.State == global::Connections.ConnectionState.Connecting)
 		{
 			connections.DisconnectAll();
 		}
@@ -259,7 +261,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		// are visible.
 		clientRectangle.Width--;
 		clientRectangle.Height--;
-		e.Graphics.DrawRectangle(Core2.AppContext2.Current2().ThemeColors.Brushes.BorderPen(), clientRectangle);
+		e.Graphics.DrawRectangle(Core2.AppContext2.Current2().ThemeColors.Brushes.LoginScreenBorderPen, clientRectangle);
 	}
 
 	public virtual void ThemeChanged()
@@ -274,7 +276,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 			(Image)Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.buttons.9x9_close_blue.png", false),
 			null,
 			null,
-			liveImage: false
+			drawBackground: false
 		);
 		if (Core2.FeatureToggles.IsDealerTerminal())
 		{
@@ -286,8 +288,8 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		}
 		logoPictureBox.Image = (Image)Core2.AppContext2.Current2().ThemeColors.GetBitmap(Core2.FeatureToggles.IsDealerTerminal() ? "g_login.login_branding_dealerTerminal.png" : "g_login.login_branding.png", false);
 		guidePictureBox.Image = (Image)Core2.AppContext2.Current2().ThemeColors.GetBitmap("g_login.guide.png", false);
-		savePasswordCheckBox.Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
-		savePasswordCheckBox.SetTextRenderingHint(TextRenderingHint.SingleBitPerPixelGridFit);
+		savePasswordCheckBox.Font = Core2.AppContext2.Current2().GetFonts().DefaultFont;
+		savePasswordCheckBox.RenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
 		loadingInstrumentsText = Resources.Localizer.GetString("screen.LoginScreen.LoadingInstruments");
 		loadingAccountsText = Resources.Localizer.GetString("screen.LoginScreen.LoadingAccounts");
 		loadingRulesText = Resources.Localizer.GetString("screen.LoginScreen.LoadingRules");
@@ -311,7 +313,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 			// 161 is WM_NCLBUTTONDOWN and 2 is HTCAPTION, so a left-button drag anywhere on the
 			// form moves the borderless window as if its title bar were dragged. OnMouseDown
 			// releases capture first so Windows can take over the drag.
-			Controls2.NativeMethods.SendMessage(base.Handle, 161, (IntPtr)2, IntPtr.Zero);
+			Interop.NativeMethods.SendMessage(base.Handle, 161, 2u, 0u);
 		}
 	}
 
@@ -566,14 +568,14 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 
 	private void LoadConnections()
 	{
-		List<Connection.TradingAccount> list = connections.GetAll().Cast<Connection.TradingAccount>().ToList();
+		List<TradingAccount> list = connections.Connections.Cast<TradingAccount>().ToList();
 		// Items are sorted before they are added, so the combo order follows ConnectionComparer.
-		// Hidden accounts are skipped.
-		list.Sort(new Connection.ConnectionComparer());
+		// Connections unchecked in the connection list (isChecked, saved as "Checked") are skipped.
+		list.Sort(new global::Connections.ConnectionComparer());
 		connectionsComboBox.Items.Clear();
 		for (int i = 0; i < list.Count; i++)
 		{
-			if (list[i].IsVisible)
+			if (list[i].isChecked)
 			{
 				connectionsComboBox.Items.Add(list[i]);
 			}
@@ -674,7 +676,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		// The active connection is dropped before the list is replaced, so no live connection is
 		// left outside the new list.
 		DisconnectActive();
-		connections = Core2.AppContext.AppSession().GetConnections();
+		connections = TradeHistory.TradeApplication.Instance.Connections;
 		LoadConnections();
 	}
 
@@ -683,7 +685,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		loginIdTextBox.Text = string.Empty;
 		passwordTextBox.Text = string.Empty;
 		customerNoTextBox.Text = string.Empty;
-		Connection.TradingAccount activeConnection = connections.GetActive();
+		TradingAccount activeConnection = connections.FirstActive;
 		if (activeConnection != null)
 		{
 			// IndexOf gives -1 when the active account is hidden, which clears the combo
@@ -692,33 +694,35 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 			connectionsComboBox.SelectedIndex = selectedIndex;
 			// Modes that do not mention the token box leave its visibility unchanged from the
 			// previous connection.
-			switch (activeConnection.GetVendorMetaData().screenMode)
+			switch (activeConnection.VendorMetaData.screenMode)
 			{
-			case LoginScreenMode.Default:
+			case LoginScreenMode.LoginPassword:
 				loginIdTextBox.Visible = (passwordTextBox.Visible = true);
 				break;
-			case LoginScreenMode.LoginOnly:
+			case LoginScreenMode.Login:
 				loginIdTextBox.Visible = true;
 				passwordTextBox.Visible = false;
 				tokenTextBox.Visible = false;
 				break;
-			case LoginScreenMode.Hidden:
+			case LoginScreenMode.Token:
 				loginIdTextBox.Visible = (passwordTextBox.Visible = false);
 				break;
-			case LoginScreenMode.LoginPasswordDisabled:
+			case LoginScreenMode.None:
 				loginIdTextBox.Visible = (passwordTextBox.Visible = (tokenTextBox.Visible = false));
 				break;
 			}
-			customerNoTextBox.Visible = activeConnection.IsCustomerNoRequired();
+			customerNoTextBox.Visible = activeConnection.AllowCustomerNo;
 			// The checkbox is only checked when the account wants a saved password and the
 			// localisation does not hide that option.
-			savePasswordCheckBox.Checked = activeConnection.IsSavePassword() && IsSavePasswordAllowed;
+			savePasswordCheckBox.Checked = activeConnection.SavePassword && IsSavePasswordAllowed;
 			savePasswordCheckBox.Refresh();
-			loginIdTextBox.Text = activeConnection.GetLogin();
-			// Both fields get the same decrypted saved password, and only when saving is both
-			// chosen and allowed. Otherwise they are left empty.
-			passwordTextBox.Text = (tokenTextBox.Text = (savePasswordCheckBox.Checked ? Utilities.PasswordCipher.Decrypt(activeConnection.GetPassword()) : ""));
-			customerNoTextBox.Text = activeConnection.GetCustomerNo();
+			loginIdTextBox.Text = activeConnection.UserName;
+			// Both fields get the same saved password, and only when saving is both chosen and
+			// allowed. Otherwise they are left empty. The connection keeps the password as the
+			// server takes it (VendorConnection sends Password as it is and program.ini holds it
+			// so); no cipher for it exists in the program.
+			passwordTextBox.Text = (tokenTextBox.Text = (savePasswordCheckBox.Checked ? activeConnection.Password : ""));
+			customerNoTextBox.Text = activeConnection.CustomerNo;
 		}
 		RefreshWatermarks();
 	}
@@ -727,7 +731,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 	{
 		try
 		{
-			if (connections != null && connections.GetActive() != null && ValidateInput())
+			if (connections != null && connections.FirstActive != null && ValidateInput())
 			{
 				await ConnectAsync();
 			}
@@ -739,8 +743,8 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 
 	public void DisconnectActive()
 	{
-		Connection.TradingAccount activeConnection = connections.GetActive();
-		if (activeConnection != null && activeConnection.GetState() != Connection.ConnectionState.Disconnected)
+		TradingAccount activeConnection = connections.FirstActive;
+		if (activeConnection != null && activeConnection.State != global::Connections.ConnectionState.Disconnected)
 		{
 			activeConnection.Disconnect(null);
 		}
@@ -776,8 +780,8 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 
 	private void DisconnectIfConnected(object obj)
 	{
-		Connection.TradingAccount activeConnection = connections.GetActive();
-		if (activeConnection != null && activeConnection.GetState() == Connection.ConnectionState.Connected)
+		TradingAccount activeConnection = connections.FirstActive;
+		if (activeConnection != null && activeConnection.State == global::Connections.ConnectionState.Connected)
 		{
 			connections.DisconnectAll();
 		}
@@ -803,7 +807,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		await Task.Run(delegate
 		{
 			connections.DisconnectAll();
-			connections.ConnectAll();
+			connections.ReconnectActive();
 		}, token);
 		// This exit path leaves connectCancellation set, so a later Cancel click or close can
 		// still cancel it. The status is only reset to Disconnected when the user asked for the
@@ -833,16 +837,16 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 			{
 				ResetAfterCancel();
 			}
-			Connection.TradingAccount activeConnection = connections.GetActive();
+			TradingAccount activeConnection = connections.FirstActive;
 			if (activeConnection == null)
 			{
 				SetStatus(CurrentStatus);
 				return;
 			}
-			if (activeConnection.GetState() == Connection.ConnectionState.Connected)
+			if (activeConnection.State == global::Connections.ConnectionState.Connected)
 			{
-				cv.SoundPlayer.Enabled = true;
-				if (!Utils.IsRelogin)
+				App.Sounds.SoundManager.SoundsEnabled = true;
+				if (!IsRelogin)
 				{
 					// MainForm is initialised before waiting, so that incoming account data has
 					// somewhere to go. On relogin the existing main form is reused and
@@ -857,7 +861,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 				});
 				SetStatusText(Resources.Localizer.GetString("screen.LoginScreen.ReceivingDataFinished"));
 				cancelButton.Enabled = false;
-				if (!Utils.IsRelogin)
+				if (!IsRelogin)
 				{
 					if (!Screens.MainForm.Instance.SkipWorkspaceLoading)
 					{
@@ -877,7 +881,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 				}
 				else
 				{
-					RssManagement.AppContext.Instance.Reinitialize();
+					Screens.MainForm.Instance.Reinitialize();
 				}
 				// DialogResult OK is what tells the caller that login succeeded. Closing the form
 				// any other way leaves it at its default.
@@ -888,7 +892,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 			}
 			// Failure path: the last error may be a JSON body with a numeric Code. If it is not,
 			// ParseLoginError returns null and the raw text is used as it is.
-			string reason = activeConnection.GetLastError();
+			string reason = activeConnection.StatusMessage;
 			LoginErrorResponce loginError = ParseLoginError(reason);
 			if (loginError != null)
 			{
@@ -923,10 +927,9 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 			if (reason == "password.expired")
 			{
 				ShowError(Resources.Localizer.GetString("screen.login.change_pass"));
-				// The dialog uses the trading connection if it is up, and otherwise the quote
-				// connection.
-				Connection.VendorConnection vendorConnection = (activeConnection.GetTradingConnection() == null || !activeConnection.GetTradingConnection().Connected) ? activeConnection.GetQuoteConnection() : activeConnection.GetTradingConnection();
-				using (Screens.ChangePasswordDialog dialog = new Screens.ChangePasswordDialog(activeConnection.Properties, vendorConnection))
+				// The dialog changes the password of the active connection (one connection carries
+				// both the trading and the quote stream here).
+				using (Screens.ChangePasswordDialog dialog = new Screens.ChangePasswordDialog(activeConnection))
 				{
 					if (dialog.ShowDialog() == DialogResult.OK)
 					{
@@ -957,14 +960,14 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		}
 	}
 
-	private void WaitForDataLoaded(Connection.TradingAccount activeConnection)
+	private void WaitForDataLoaded(TradingAccount activeConnection)
 	{
 		Message message = null;
 		string lastText = string.Empty;
 		string text = string.Empty;
 		// This polls every 500 ms until account data is loaded. It only ends early on cancel, so
 		// without data or a cancel it never returns.
-		while (!Core2.AppContext.AppSession().AccountData.IsDataLoaded())
+		while (!Core2.AppContext.AppSession().AccountData.IsReady)
 		{
 			if (cancelRequested)
 			{
@@ -1003,22 +1006,22 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 	private void OnLoginIdChanged(object sender, EventArgs e)
 	{
 		ClearError();
-		Connection.TradingAccount activeConnection = connections.GetActive();
+		TradingAccount activeConnection = connections.FirstActive;
 		// isUpdating is set while ShowActiveConnection fills the fields from the account, so the
 		// account is not written back with its own values.
 		if (!isUpdating && activeConnection != null)
 		{
-			activeConnection.SetLogin(loginIdTextBox.Text);
+			activeConnection.UserName = loginIdTextBox.Text;
 		}
 	}
 
 	private void OnCustomerNoChanged(object sender, EventArgs e)
 	{
 		ClearError();
-		Connection.TradingAccount activeConnection = connections.GetActive();
+		TradingAccount activeConnection = connections.FirstActive;
 		if (!isUpdating && activeConnection != null)
 		{
-			activeConnection.SetCustomerNo(customerNoTextBox.Text);
+			activeConnection.CustomerNo = customerNoTextBox.Text;
 		}
 	}
 
@@ -1037,12 +1040,12 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		ClearError();
 		if (!isUpdating)
 		{
-			Connection.TradingAccount activeConnection = connections.GetActive();
+			TradingAccount activeConnection = connections.FirstActive;
 			if (activeConnection != null)
 			{
-				// Password and token edits both store the encrypted text on the active account, so
-				// whichever was typed last is the one saved.
-				activeConnection.SetPassword(Utilities.PasswordCipher.Encrypt(advancedTextBox.Text));
+				// Password and token edits both store the text on the active account, so whichever
+				// was typed last is the one saved.
+				activeConnection.Password = advancedTextBox.Text;
 			}
 		}
 	}
@@ -1067,18 +1070,18 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 	{
 		try
 		{
-			Connection.TradingAccount activeConnection = connections.GetActive();
+			TradingAccount activeConnection = connections.FirstActive;
 			if (activeConnection == null)
 			{
 				return;
 			}
-			if (activeConnection.GetVendorName() != "BRALALOR I" && !string.IsNullOrEmpty(activeConnection.GetVendorMetaData().ForgotPasswordLink))
+			if (activeConnection.VendorName != "BRALALOR I" && !string.IsNullOrEmpty(activeConnection.VendorMetaData.ForgotPasswordLink))
 			{
 				new Process
 				{
 					StartInfo =
 					{
-						FileName = activeConnection.GetVendorMetaData().ForgotPasswordLink
+						FileName = activeConnection.VendorMetaData.ForgotPasswordLink
 					}
 				}.Start();
 			}
@@ -1107,16 +1110,16 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 
 	private VendorMetaData GetVendorMetaData()
 	{
-		Connection.TradingAccount activeConnection = connections?.GetActive();
+		TradingAccount activeConnection = connections?.GetActive();
 		if (activeConnection != null)
 		{
 			// The vendor named here gets no metadata, so neither the guide icon nor the guide link
 			// is offered for it.
-			if (!(activeConnection.GetVendorName() != "BRALALOR I"))
+			if (!(activeConnection.VendorName != "BRALALOR I"))
 			{
 				return null;
 			}
-			return activeConnection.GetVendorMetaData();
+			return activeConnection.VendorMetaData;
 		}
 		return null;
 	}
@@ -1136,7 +1139,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		// Exactly one active connection is kept: the selected item. A null selection adds null,
 		// and GetActive then decides what that means.
 		connections.ActiveConnections.Clear();
-		connections.ActiveConnections.Add((Connection.TradingAccount)connectionsComboBox.SelectedItem);
+		connections.ActiveConnections.Add((TradingAccount)connectionsComboBox.SelectedItem);
 		isUpdating = true;
 		ShowActiveConnection();
 		isUpdating = false;
@@ -1171,7 +1174,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 			connectCancellation?.Cancel();
 			// Connections are saved on every close, including after a successful login, so edited
 			// login details and the save-password choice persist.
-			appContext.GetConnections().Save(connections.GetAll());
+			Connections.VendorConnection.SaveConnectionSettings();
 			Screens.MainForm.RunStartupTasks();
 			try
 			{
@@ -1207,12 +1210,12 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 
 	private void ToggleSavePassword(object sender)
 	{
-		Connection.TradingAccount activeConnection = connections.GetActive();
+		TradingAccount activeConnection = connections.FirstActive;
 		if (activeConnection != null)
 		{
 			// This flips the stored flag instead of reading Checked, so it relies on isUpdating
 			// suppressing programmatic changes.
-			activeConnection.SetSavePassword(!activeConnection.IsSavePassword());
+			activeConnection.SavePassword = !activeConnection.SavePassword;
 		}
 	}
 
@@ -1233,10 +1236,10 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 			// The connections list is rebuilt in comparer order from the dialog. Only the first
 			// selected connection becomes active.
 			connections.Clear();
-			connectionsForm.Connections.Sort(new Connection.ConnectionComparer());
-			foreach (Connection.TradingAccount item in connectionsForm.Connections)
+			connectionsForm.Connections.Sort(new global::Connections.ConnectionComparer());
+			foreach (TradingAccount item in connectionsForm.Connections)
 			{
-				connections.Add(item);
+				connections.AddConnection(item);
 			}
 			connections.ActiveConnections.Clear();
 			if (connectionsForm.SelectedConnections.Count > 0 && connectionsForm.SelectedConnections[0] != null)
@@ -1271,7 +1274,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		base.OnShown(e);
 		// On first show with no saved connections, the connections dialog opens by itself. This is
 		// skipped once the user has pressed the close button.
-		if (connections != null && connections.Count() == 0 && !closedByUser)
+		if (connections != null && connections.Count == 0 && !closedByUser)
 		{
 			ShowConnectionsDialog(null, null);
 		}
@@ -1294,13 +1297,13 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		disconnectButton.Tooltip = Resources.Localizer.GetString("screen.LoginScreen.DisconnectButtonTooltip");
 		helpButton.Tooltip = Resources.Localizer.GetString("screen.LoginScreen.helpButtonTooltip");
 		closeButton.Tooltip = Resources.Localizer.GetString("screen.LoginScreen.closeButton.Tooltip");
-		Controls2.ToolTipManager.Current2().SetToolTip(customerNoTextBox, Resources.Localizer.GetString("screen.LoginScreen.CustomerNo"), enable: false, usePasswordChar: false);
-		Controls2.ToolTipManager.Current2().SetToolTip(loginIdTextBox, Resources.Localizer.GetString("screen.LoginScreen.LoginIDTextBox.ToolTip"), enable: false, usePasswordChar: false);
-		Controls2.ToolTipManager.Current2().SetToolTip(passwordTextBox, Resources.Localizer.GetString("screen.LoginScreen.PasswordTextBox.ToolTip"), enable: false, usePasswordChar: false);
-		Controls2.ToolTipManager.Current2().SetToolTip(forgotLinkLabel, Resources.Localizer.GetString("screen.LoginScreen.ForgotLinkLabel.ToolTip"), enable: false, usePasswordChar: false);
-		Controls2.ToolTipManager.Current2().SetToolTip(tokenTextBox, Resources.Localizer.GetString("screen.LoginScreen.TokenLabel.ToolTip"), enable: false, usePasswordChar: false);
-		Controls2.ToolTipManager.Current2().SetToolTip(guidePictureBox, Resources.Localizer.GetString("screen.LoginScreen.errolConnectionText"), enable: false, usePasswordChar: false);
-		Controls2.ToolTipManager.Current2().SetToolTip(languageComboBox, Resources.Localizer.GetString("property.general.ChoosingLanguage.ToolTip"), enable: false, usePasswordChar: false);
+		Controls2.ToolTipManager.Current2().SetToolTip(customerNoTextBox, Resources.Localizer.GetString("screen.LoginScreen.CustomerNo"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Current2().SetToolTip(loginIdTextBox, Resources.Localizer.GetString("screen.LoginScreen.LoginIDTextBox.ToolTip"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Current2().SetToolTip(passwordTextBox, Resources.Localizer.GetString("screen.LoginScreen.PasswordTextBox.ToolTip"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Current2().SetToolTip(forgotLinkLabel, Resources.Localizer.GetString("screen.LoginScreen.ForgotLinkLabel.ToolTip"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Current2().SetToolTip(tokenTextBox, Resources.Localizer.GetString("screen.LoginScreen.TokenLabel.ToolTip"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Current2().SetToolTip(guidePictureBox, Resources.Localizer.GetString("screen.LoginScreen.errolConnectionText"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Current2().SetToolTip(languageComboBox, Resources.Localizer.GetString("property.general.ChoosingLanguage.ToolTip"), showImmediate: false, forceShow: false);
 		savePasswordCheckBox.Text = Resources.Localizer.GetString("screen.LoginScreen.SavePassCheckBox");
 	}
 
@@ -1335,7 +1338,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		AdvancedLabel label = errorLabel;
 		label.Text = string.Empty;
 		label.ForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.LabelForeColor;
-		Controls2.ToolTipManager.Current2().HideToolTip(label);
+		Controls2.ToolTipManager.Current2().SetToolTip(label, null, false, false);
 		guidePictureBox.Visible = false;
 	}
 
@@ -1343,7 +1346,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 	{
 		if (errorLabel.InvokeRequired)
 		{
-			errorLabel.BeginInvoke(new Resources.StringCallback(ShowError), errorMessage);
+			errorLabel.BeginInvoke(new Action<string>(ShowError), errorMessage);
 			return;
 		}
 		AdvancedLabel label = errorLabel;
@@ -1362,17 +1365,17 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 	{
 		if (errorLabel.InvokeRequired)
 		{
-			errorLabel.BeginInvoke(new Resources.StringCallback(ShowLoginIdError), errorMessage);
+			errorLabel.BeginInvoke(new Action<string>(ShowLoginIdError), errorMessage);
 		}
 		else
 		{
-			loginIdTextBox.SetTextBoxState(AdvancedTextBoxState.Error, errorMessage, shake: true);
+			loginIdTextBox.SetTextBoxState(AdvancedTextBoxState.Error, errorMessage);
 		}
 	}
 
 	private void ShowPasswordError(string errorMessage)
 	{
-		passwordTextBox.SetTextBoxState(AdvancedTextBoxState.Error, errorMessage, shake: true);
+		passwordTextBox.SetTextBoxState(AdvancedTextBoxState.Error, errorMessage);
 	}
 
 	private string GetLoadingText(OffsetMode.MessageCode messageCode)
@@ -1404,22 +1407,22 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 	{
 		components = new Container();
 		ComponentResourceManager resources = new ComponentResourceManager(typeof(LoginScreen));
-		loginButton = new Accounts.TooltipButton();
+		loginButton = new AdvancedButton();
 		logoPictureBox = new AdvancedPictureBox();
-		registrationLinkLabel = new Controls2.AdvancedLinkLabel();
-		passwordTextBox = new WatermarkTextBox();
-		savePasswordCheckBox = new Controls2.AdvancedCheckBox();
-		loginIdTextBox = new WatermarkTextBox();
-		customerNoTextBox = new WatermarkTextBox();
-		forgotLinkLabel = new Controls2.AdvancedLinkLabel();
-		cancelButton = new Accounts.TooltipButton();
-		disconnectButton = new Accounts.TooltipButton();
+		registrationLinkLabel = new AdvancedControls.BrandingLinkLabel();
+		passwordTextBox = new AdvancedTextBox();
+		savePasswordCheckBox = new AdvancedControls.AdvancedCheckBox();
+		loginIdTextBox = new AdvancedTextBox();
+		customerNoTextBox = new AdvancedTextBox();
+		forgotLinkLabel = new AdvancedControls.BrandingLinkLabel();
+		cancelButton = new AdvancedButton();
+		disconnectButton = new AdvancedButton();
 		helpButton = new AdvancedButton();
 		connectingLabel = new AdvancedLabel();
 		errorLabel = new AdvancedLabel();
-		connectionsComboBox = new ItemComboBox();
-		languageComboBox = new ItemComboBox();
-		tokenTextBox = new WatermarkTextBox();
+		connectionsComboBox = new AdvancedComboBox();
+		languageComboBox = new AdvancedComboBox();
+		tokenTextBox = new AdvancedTextBox();
 		statusPanel = new Panel();
 		closeButton = new AdvancedButton();
 		((ISupportInitialize)logoPictureBox).BeginInit();
@@ -1467,7 +1470,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		savePasswordCheckBox.Name = "SavePasswordCheckBox";
 		savePasswordCheckBox.Size = new Size(104, 24);
 		savePasswordCheckBox.TabIndex = 108;
-		savePasswordCheckBox.DrawTransparent = true;
+		savePasswordCheckBox.BackColor = Color.Transparent;
 		savePasswordCheckBox.CheckedChanged += OnSavePasswordChanged;
 		loginIdTextBox.Location = new Point(40, 174);
 		loginIdTextBox.Name = "LoginIDTextBox";
@@ -1657,12 +1660,12 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 		{
 			if (string.IsNullOrEmpty(tokenTextBox.Text))
 			{
-				tokenTextBox.SetTextBoxState(AdvancedTextBoxState.Error, Resources.Localizer.GetString("screen.LoginScreen.Error.TokenIsEmpty"), shake: true);
+				tokenTextBox.SetTextBoxState(AdvancedTextBoxState.Error, Resources.Localizer.GetString("screen.LoginScreen.Error.TokenIsEmpty"));
 				return false;
 			}
 			if (tokenTextBox.Text.Length > 255)
 			{
-				tokenTextBox.SetTextBoxState(AdvancedTextBoxState.Error, Resources.Localizer.GetString("screen.LoginScreen.Error.TokenTooLong"), shake: true);
+				tokenTextBox.SetTextBoxState(AdvancedTextBoxState.Error, Resources.Localizer.GetString("screen.LoginScreen.Error.TokenTooLong"));
 				return false;
 			}
 		}
@@ -1677,6 +1680,6 @@ public partial class LoginScreen : LoginForm, Resources.IThemeAware
 	private void Reconnect()
 	{
 		connections.DisconnectAll();
-		connections.ConnectAll();
+		connections.ReconnectActive();
 	}
 }

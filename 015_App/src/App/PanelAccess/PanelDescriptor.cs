@@ -4,6 +4,9 @@ using com.TalnoNor.Trading.cache;
 
 namespace App.PanelAccess
 {
+	// Inside the namespace, so it wins over the namespace Rules (018 Rules/Contracts.cs).
+	using Rules = com.TalnoNor.Trading.cache.Rules;
+
 	/// <summary>
 	/// Holds one panel type name; lists of these are searched by ContainsPanelType to see whether a
 	/// panel type is already present.

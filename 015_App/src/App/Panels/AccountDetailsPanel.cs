@@ -12,6 +12,7 @@ using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
 using Accounts;
 using AccountLookup;
+using AccountColumns;
 using AccountSelection;
 using AccountServices;
 using AccountValues;
@@ -32,7 +33,7 @@ using AppContext = Core2.AppContext;
 namespace App.Panels {
 
     [ScreenName("AccountDetailsPanel")]
-    public class AccountDetailsPanel : VerticalApplicationPanel, IValueProvider {
+    public partial class AccountDetailsPanel : VerticalApplicationPanel, IValueProvider {
         /// <summary>
         /// Value-type codes used when the panel properties are saved and restored. 221 marks a
         /// field's complex settings and 3 marks the selected account.

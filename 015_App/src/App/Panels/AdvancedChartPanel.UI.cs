@@ -183,7 +183,7 @@ namespace App.Panels
 
         protected override ApplicationPanelBase CreateCopyPanel()
         {
-            ApplicationPanelBase copyPanel = PanelManager.PanelFactory.CreatePanel(ToString(), false, true, true);
+            ApplicationPanelBase copyPanel = AccessControl.Instance.OpenPanel(ToString());
             XmlElement xmlElement = XmlSettings;
             // The ID entry is removed from the copied settings so the new panel does not take the
             // same identity as this one.

@@ -39,7 +39,30 @@ namespace App.Panels
         }
 
         /// <summary>The panel's table, when it shows one.</summary>
-        protected QuickTable PositionStore;
+        protected internal QuickTable PositionStore;
+
+        /// <summary>The panel's table (the script IDE's panels name it so).</summary>
+        public QuickTable QuickTable
+        {
+            get { return PositionStore; }
+        }
+
+        /// <summary>How a panel shows its items: as its table, as a grid of cards, as a blotter ...</summary>
+        public enum PanelViewMode
+        {
+            Default,
+            Table,
+            Grid,
+            Blotter
+        }
+
+        protected PanelViewMode viewMode;
+
+        public PanelViewMode ViewMode
+        {
+            get { return viewMode; }
+            set { viewMode = value; }
+        }
 
         public QuickTable ActiveTable
         {
@@ -71,6 +94,41 @@ namespace App.Panels
         private QuickTable accountLinkFilter { get { return PositionStore; } set { PositionStore = value; } }
         protected SearchControl findTarget;
         protected ChartActionToolStrip popupMenu;
+
+        /// <summary>The panel's popup menu (the panels fill it as their "toolBar").</summary>
+        protected ChartActionToolStrip toolBar
+        {
+            get { return popupMenu; }
+            set { popupMenu = value; }
+        }
+
+        /// <summary>The panel's symbol link colour (a grid sets its children's).</summary>
+        public ButtonState m_linking
+        {
+            get { return linkColor; }
+            set { linkColor = value; }
+        }
+
+        /// <summary>An account link from another panel is being applied (the panel sends it on to no one).</summary>
+        public bool m_noAccountChanged
+        {
+            get { return isPropagatingAccounts; }
+            set { isPropagatingAccounts = value; }
+        }
+
+        /// <summary>A symbol link from another panel is being applied.</summary>
+        public bool m_noSymbolChanged
+        {
+            get { return isPropagatingSymbols; }
+            set { isPropagatingSymbols = value; }
+        }
+
+        /// <summary>The header offers the maximize button.</summary>
+        public bool m_canMaximize
+        {
+            get { return (headerButtons & HeaderButtonFlags.Maximize) != 0; }
+            set { headerButtons = value ? headerButtons | HeaderButtonFlags.Maximize : headerButtons & ~HeaderButtonFlags.Maximize; }
+        }
         private static ChartActionToolStrip pendingCallback;
         private bool IsLinkingEnabled;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel quitFullscreenLabel;
@@ -97,7 +155,7 @@ namespace App.Panels
         private ToolStripMenuItem lockMenuItem;
         private ToolStripMenuItem findMenuItem;
         private App.Panels.HeaderButton CurrentHitArea;
-        private ToolStripMenuItem exportMenuItem;
+        protected internal ToolStripMenuItem exportMenuItem;
         private int zoomLevel;
         private string visualName;
         private bool showHeaderFlag;

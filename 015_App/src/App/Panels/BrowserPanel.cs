@@ -21,7 +21,7 @@ using UiHelpers;
 namespace App.Panels
 {
     [ScreenName("BrowserPanel")]
-    public class BrowserPanel : ApplicationPanelBase
+    public partial class BrowserPanel : ApplicationPanelBase
     {
         private WebView2 webBrowser;
         private PageContent _content;

@@ -586,7 +586,7 @@ namespace App.Panels
             // Kept so getInstrument hands this exact row to the order entry panel that opens next,
             // even if the selection changes before it asks.
             pendingOrderRow = r;
-            PanelManager.OpenPanel("NAME_ADVANCED_ORDER_ENTRY_PANEL", this);
+            AccessControl.Instance?.OpenPanel("NAME_ADVANCED_ORDER_ENTRY_PANEL");
         }
         #endregion
 
@@ -603,7 +603,7 @@ namespace App.Panels
             if (mi != null)
             {
                 // The Tag holds the panel name that is opened, set in InitializePopupMenu.
-                PanelManager.OpenPanel(mi.Tag.ToString(), this);
+                AccessControl.Instance?.OpenPanel(mi.Tag.ToString());
             }
         }
 

@@ -681,7 +681,7 @@ namespace App.Panels
             {
                 if (gridShow.Value is string savedJsonData)
                 {
-                    this.loadedExchanges = SettingsSerializer.FromJson<List<BoolValue>>(savedJsonData);
+                    this.loadedExchanges = SettingsSerializer.Deserialize<List<BoolValue>>(savedJsonData);
                 }
             }
 
@@ -692,7 +692,7 @@ namespace App.Panels
                 {
                     // This replaces the whole per-algorithm map, including entries made in this
                     // session.
-                    this.selectedExchangesPerAlgo = SettingsSerializer.FromJson<ConcurrentDictionary<long, ExchangeState>>(savedJsonData);
+                    this.selectedExchangesPerAlgo = SettingsSerializer.Deserialize<ConcurrentDictionary<long, ExchangeState>>(savedJsonData);
                 }
             }
 
@@ -713,7 +713,7 @@ namespace App.Panels
             {
                 if (gridShow.Value is string savedJsonData)
                 {
-                    this.selectedRange = SettingsSerializer.FromJson<AlgorithmDataRange?>(savedJsonData);
+                    this.selectedRange = SettingsSerializer.Deserialize<AlgorithmDataRange?>(savedJsonData);
                 }
             }
 
@@ -780,13 +780,13 @@ namespace App.Panels
             {
                 ArrayList arrayList = base.Properties;
 
-                PropertyItem property = new PropertyItem("SelectedExchangesState", SettingsSerializer.ToJson(selectedExchangesPerAlgo), 3, "property.hidden");
+                PropertyItem property = new PropertyItem("SelectedExchangesState", SettingsSerializer.Serialize(selectedExchangesPerAlgo), 3, "property.hidden");
                 arrayList.Add(property);
 
                 property = new PropertyItem("SelectedAlgorithm", this.selectedAlgorithmId, 3, "property.hidden");
                 arrayList.Add(property);
 
-                property = new PropertyItem("SelectedRange", SettingsSerializer.ToJson(this.selectedRange), 3, "property.hidden");
+                property = new PropertyItem("SelectedRange", SettingsSerializer.Serialize(this.selectedRange), 3, "property.hidden");
                 arrayList.Add(property);
 
                 return arrayList;

@@ -729,50 +729,50 @@ namespace App.Panels
 			base.callBack(properties);
 			try
 			{
-                PropertyItem property = PropertyItem.Get(properties, "rowCount");
+                PropertyItem property = PropertyItem.Find(properties, "rowCount");
                 if (property != null)
-					m_row = mi_Epanel.GetSelectedSize().Rows = int.Parse(property.GetObject().ToString());
-				property = PropertyItem.Get(properties, "colCount");
+					m_row = mi_Epanel.GetSelectedSize().Rows = int.Parse(property.Value.ToString());
+				property = PropertyItem.Find(properties, "colCount");
 				if(property != null)
-					m_column = mi_Epanel.GetSelectedSize().Columns = int.Parse(property.GetObject().ToString());
+					m_column = mi_Epanel.GetSelectedSize().Columns = int.Parse(property.Value.ToString());
                 // Rebuild must run before panelsSettings is read, otherwise panels would still
                 // hold the old count and later entries would be dropped.
                 RebuildGrid();
-                property = PropertyItem.Get(properties, "panelsSettings");
+                property = PropertyItem.Find(properties, "panelsSettings");
 				if(property != null)
 				{
 					// Type 221 marks the nested PropertyItem list written by the Properties
 					// getter; anything else is handled as a JSON list of XML strings.
-					if(property.GetJsonType() == 221)
+					if(property.TypeCode == 221)
                         callBack1(property);
 					else
                         callBack2(property);
 				}
-				property = PropertyItem.Get(properties, "gridControlSettings");
+				property = PropertyItem.Find(properties, "gridControlSettings");
 				// Grid control settings are applied last, after the children are in place; a
 				// missing or null value keeps the current layout.
-				if (property != null && property.GetObject() != null)
-					m_panel.SetSettings(SettingsSerializer.Deserialize<List<double>>(property.GetObject().ToString()));
+				if (property != null && property.Value != null)
+					m_panel.SetSettings(SettingsSerializer.Deserialize<List<double>>(property.Value.ToString()));
 			}
 			catch { }
 		}
 
 		private void callBack1(PropertyItem dp)
 		{
-			var list = ((ArrayList) dp.GetObject()).OfType<PropertyItem>().ToList();
+			var list = ((ArrayList) dp.Value).OfType<PropertyItem>().ToList();
 			for(int i = 0; i < panels.Count; i++)
 			{
 				// Stops at the shorter of the two lists, so a saved grid larger or smaller than
 				// the current one is matched by position only.
 				if (i > list.Count - 1)
 					break;
-				panels[i].callBack((ArrayList)list[i].GetObject());
+				panels[i].callBack((ArrayList)list[i].Value);
 			}
 		}
 
 		private void callBack2(PropertyItem dp)
 		{
-			if(SettingsJson.Deserialize(dp.GetObject().ToString()) is List<string> list)
+			if(SettingsJson.Deserialize(dp.Value.ToString()) is List<string> list)
 			{
 				for(int i = 0; i < list.Count; i++)
 				{

@@ -295,7 +295,7 @@ namespace App.Panels
 					if (instruments != null && instruments.Count > 0)
 					{
 						Instrument instrument = instruments.First();
-						ApplicationPanelBase userControl = PanelManager.PanelFactory.GetLinkedPanel(true, true);
+						ApplicationPanelBase userControl = AccessControl.Instance.GetLinkedPanel(true, true);
 
 						if (userControl != null)
 						{

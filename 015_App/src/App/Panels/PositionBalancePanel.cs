@@ -142,7 +142,7 @@ namespace App.Panels
       ToolStripMenuItem menuItem = sender as ToolStripMenuItem;
       if (menuItem != null)
       {
-        PanelManager.OpenPanel(menuItem.Tag.ToString(), this);
+        AccessControl.Instance?.OpenPanel(menuItem.Tag.ToString());
       }
     }
 

@@ -523,7 +523,7 @@ namespace App.Panels
 		{
 			// The copy takes both the XML settings and the property list, so it follows the same
 			// feeds as this panel.
-			RssPanel rp = PanelManager.PanelFactory.aacx(true);
+			RssPanel rp = (RssPanel)AccessControl.Instance.OpenPanel(ToString());
 
 			rp.XmlSettings = this.XmlSettings;
 			rp.callBack(this.Properties);

@@ -100,8 +100,8 @@ namespace App.Panels
 
         private void Panel_DragEnter( object sender, DragEventArgs e )
         {
-            if ( PanelManager.PanelFactory != null )
-                PanelManager.PanelFactory.HandleDragEnter( this, e );
+            if ( AccessControl.Instance != null )
+                AccessControl.Instance.HandleDragEnter( this, e );
         }
         public override void Localize()
         {

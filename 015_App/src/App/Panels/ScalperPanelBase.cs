@@ -471,9 +471,9 @@ namespace App.Panels
 
 		private void OnPanelDragEnter(object sender, DragEventArgs e)
 		{
-			if (PanelManager.PanelFactory != null)
+			if (AccessControl.Instance != null)
 			{
-				PanelManager.PanelFactory.aacp(this, e);
+				AccessControl.Instance.HandleDragEnter(this, e);
 			}
 		}
 

@@ -1370,7 +1370,7 @@ namespace App.Panels
 
         private void treeView_SelectionChanged(object sender, EventArgs e)
         {
-            TooltipManager.Current2().HideTooltip();
+            AdvancedControls.ToolTipForm.Instance.HideTip();
             SelectedNode = treeView.SelectedNode;
             if (SelectedNode != null)
             {

@@ -28,7 +28,7 @@ namespace App.Portfolio
     /// Портфельный график
     /// </summary>
     [ScreenName("PortfolioReturnsChartPanel")]
-    internal class PortfolioReturnsChartPanel : ApplicationPanelBase, IPanelWithChart, VisualTradingController
+    internal partial class PortfolioReturnsChartPanel : ApplicationPanelBase, IPanelWithChart, VisualTradingController
     {
         private PortfolioReturnsChart portfolioReturnsChart;
 

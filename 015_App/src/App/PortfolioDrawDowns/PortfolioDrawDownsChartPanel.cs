@@ -19,7 +19,7 @@ namespace App.PortfolioDrawDowns
 	/// borderless and without its own header, toolbar or saved layout.
 	/// </summary>
 	[ScreenName("PortfolioDrawDownsChartPanel")]
-	internal class PortfolioDrawDownsChartPanel : ApplicationPanelBase
+	internal partial class PortfolioDrawDownsChartPanel : ApplicationPanelBase
 	{
 		#region Private Fields
 

@@ -9,7 +9,7 @@ using App.Shared;
 namespace App.Trees
 {
     [ScreenName("InstrumentQuickTree")]
-    public class InstrumentQuickTree : QuickTree<InstrumentTreeNode>, ICommandHandler<QuickTreeExecutorCommand>, IChartQuantityHost
+    public partial class InstrumentQuickTree : QuickTree<InstrumentTreeNode>, ICommandHandler<QuickTreeExecutorCommand>, IChartQuantityHost
     {
         /// <summary>
         /// Builds a new list on every read, walking each root depth-first, so a parent comes before

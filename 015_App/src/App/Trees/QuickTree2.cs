@@ -7,6 +7,8 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Controls2;
 using App.Shared;
 
+using TreeNode = App.Trees.FunctionNode;
+
 namespace App.Trees
 {
     [ScreenName("QuickTree")]

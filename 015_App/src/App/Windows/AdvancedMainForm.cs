@@ -32,8 +32,9 @@ namespace App.Windows
 			this.Font = AppContext2.Current2().GetFonts().FormFont;
 
             // The restore location X depends on whether the explorer view is visible: 20 when
-            // visible, 34 otherwise.
-            restoreLocationX = Utils.ExplorerViewVisibility ? 20 : 34;
+            // visible, 34 otherwise. The program has no explorer view (nothing declares its
+            // visibility flag), so it is the value for a hidden one.
+            restoreLocationX = 34;
 		}
 
         public Padding BorderPadding

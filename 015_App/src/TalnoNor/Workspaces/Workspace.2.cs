@@ -92,6 +92,15 @@ namespace TalnoNor.Workspaces
         }
 
         /// <summary>
+        /// A panel whose dock state changed (e.g. it went into auto-hide) is laid out again in the
+        /// workspace's dock panel.
+        /// </summary>
+        public void Redock(TradePanel panel)
+        {
+            panel.DockPanel?.PerformLayout();
+        }
+
+        /// <summary>
         /// A detached panel goes back into the workspace's dock panel.
         /// </summary>
         public void AttachPanel(TradePanel panel, bool show, bool activate)
@@ -156,6 +165,56 @@ namespace TalnoNor.Workspaces
             if (workspace != null)
             {
                 workspace.IsLocked = !workspace.IsLocked;
+            }
+        }
+        /// <summary>
+        /// How the script IDE's panels dock (by type id): the code editors fill the document
+        /// area; the explorer, the function lookup and the watch dock at the sides; the optimizer
+        /// is a document only; the back tester, strategy results and performance are documents
+        /// that may dock anywhere; output, find, log, profiler and the simulated trading lists are
+        /// tool panels at the bottom. None: not an IDE panel.
+        /// </summary>
+        internal enum BuilderPanelKind
+        {
+            None,
+            Editor,
+            LeftRight,
+            DocumentOnly,
+            DocumentAnywhere,
+            Tool,
+        }
+
+        internal static BuilderPanelKind GetBuilderPanelKind(string typeId)
+        {
+            switch (typeId)
+            {
+                case "BUILDEREDITORSPANEL":
+                    return BuilderPanelKind.Editor;
+                case "BUILDEREXPLORERPANEL":
+                case "BUILDERFUNCTIONLOOKUPPANEL":
+                case "BUILDERFUNCTIONLOOKUPNEWPANEL":
+                case "BUILDERWATCHPANEL":
+                    return BuilderPanelKind.LeftRight;
+                case "BUILDEROPTIMIZERPANEL":
+                    return BuilderPanelKind.DocumentOnly;
+                case "BUILDERBACKTESTERPANEL":
+                case "BUILDERSTRATEGYRESULTSPANEL":
+                case "BUILDERALCOTESTERPANEL":
+                case "BUILDERPERFORMANCEPANEL":
+                    return BuilderPanelKind.DocumentAnywhere;
+                case "BUILDEROUTPUTPANEL":
+                case "BUILDERFINDPANEL":
+                case "BUILDERFINDRESULTSPANEL":
+                case "BUILDERLOGPANEL":
+                case "BUILDERPROFILERPANEL":
+                case "BUILDERTRADESPANEL":
+                case "BUILDERORDERBOOKPANEL":
+                case "BUILDERPOSITIONHISTORYPANEL":
+                case "BUILDERPOSITIONPANEL":
+                case "BUILDERORDERSPANEL":
+                    return BuilderPanelKind.Tool;
+                default:
+                    return BuilderPanelKind.None;
             }
         }
     }

@@ -13,6 +13,7 @@ using AppPaths;
 using BrokerModels;
 using com.TalnoNor.Trading.commons.external;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
 using eg;
 using Positions;
@@ -20,6 +21,7 @@ using ScriptHistory;
 using Statistics;
 using Trading.Plugins;
 using WeifenLuo.WinFormsUI.Docking;
+using ExternalComponentPanels;
 using DockState = WeifenLuo.WinFormsUI.Docking.DockState;
 using ExternalDockState = com.TalnoNor.Trading.commons.external.DockState;
 using TradePanel = App.Panels.ApplicationPanelBase;
@@ -382,8 +384,8 @@ namespace TalnoNor.Workspaces
 		}
 
 		/// <summary>
-		/// Chooses a dock state from the panel's name, then overrides it by panel kind when
-		/// zx.arbj.lwz accepts the name. Returns without doing anything in tray mode.
+		/// Chooses a dock state from the panel's name, then overrides it for the script IDE's panel
+		/// kinds (GetBuilderPanelKind). Returns without doing anything in tray mode.
 		/// </summary>
 		public void AddPanel(TradePanel panel, bool show, bool blotterPartPanel = false)
 		{
@@ -490,7 +492,10 @@ namespace TalnoNor.Workspaces
                     val = DockState.Document;
                     break;
                 case "EVENTSPANEL":
-                    val = (ym.jqk ? DockState.DockBottom : DockState.Unknown);
+                    // The original docks the event log at the bottom when a (hashed, declared
+                    // nowhere) setting is on, else floats it; docked, as the status bar's event
+                    // count opens it.
+                    val = DockState.DockBottom;
                     break;
                 default:
                     {
@@ -499,26 +504,33 @@ namespace TalnoNor.Workspaces
                         break;
                     }
             }
-            if (zx.arbj.lwz(panel.ToString()) && global::MainForm.kxb != null)
+            // The script IDE's panels (the builder window is the main window here): each kind docks
+            // in its own areas.
+            BuilderPanelKind builderKind = GetBuilderPanelKind(panel.ToString());
+            if (builderKind != BuilderPanelKind.None && Screens.MainForm.Instance != null)
             {
-                if (panel is DocumentPanelKind documentPanelKind)
+                switch (builderKind)
                 {
-                    global::MainForm.kxb.lcp(documentPanelKind);
-                    panel.DockAreas = DockAreas.Document;
-                } else if (panel is DockableLeftRightPanel) {
-                    val = GetDefaultDockState(panel);
-                    panel.DockAreas = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom;
-                } else if (panel is DocumentOnlyPanel) {
-                    val = GetDefaultDockState(panel);
-                    panel.DockAreas = DockAreas.Document;
-                } else if (panel is HiddenPanel) {
-                    val = DockState.Unknown;
-                } else if (panel is ToolPanel || panel is ToolPanelVariant || panel is ToolPanelVariantTwo || panel is ToolPanelVariantThree || panel is ToolPanelVariantFour || panel is DocumentVariant || panel is ToolPanelVariantFive || panel is DocumentVariantTwo) {
-                    val = GetDefaultDockState(panel);
-                    panel.DockAreas = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom | DockAreas.Document;
-                } else {
-                    val = GetDefaultDockState(panel);
-                    panel.DockAreas = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom;
+                    case BuilderPanelKind.Editor:
+                        panel.DockAreas = DockAreas.Document;
+                        break;
+                    case BuilderPanelKind.LeftRight:
+                        val = GetDefaultDockState(panel);
+                        panel.DockAreas = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom;
+                        break;
+                    case BuilderPanelKind.DocumentOnly:
+                        val = GetDefaultDockState(panel);
+                        panel.DockAreas = DockAreas.Document;
+                        break;
+                    case BuilderPanelKind.Tool:
+                    case BuilderPanelKind.DocumentAnywhere:
+                        val = GetDefaultDockState(panel);
+                        panel.DockAreas = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom | DockAreas.Document;
+                        break;
+                    default:
+                        val = GetDefaultDockState(panel);
+                        panel.DockAreas = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | DockAreas.DockBottom;
+                        break;
                 }
             }
             if (show)
@@ -642,7 +654,7 @@ namespace TalnoNor.Workspaces
 		/// </summary>
 		private static DockState GetExternalComponentDockState(ExternalComponentPanel externalComponentPanel)
 		{
-			IExternalComponentDefaultLocation val = externalComponentPanel?.asjb;
+			IExternalComponentDefaultLocation val = externalComponentPanel?.DefaultLocationComponent;
 			if (val == null)
 			{
 				return DockState.Document;
@@ -679,15 +691,18 @@ namespace TalnoNor.Workspaces
 		/// </summary>
 		public static DockState GetDefaultDockState(TradePanel panel)
 		{
-			if (panel is BottomPanelKind || panel is BottomPanelVariant || panel is DockableLeftRightPanel || panel is BottomPanelVariantTwo || panel is BottomPanelVariantThree || panel is ToolPanelVariantTwo || panel is ToolPanelVariantThree || panel is ToolPanelVariantFive || panel is ToolPanelVariantFour || panel is ToolPanel || panel is ToolPanelVariant)
+			switch (GetBuilderPanelKind(panel.ToString()))
 			{
-				return DockState.DockBottom;
+				case BuilderPanelKind.Tool:
+				case BuilderPanelKind.LeftRight:
+					return DockState.DockBottom;
+				case BuilderPanelKind.Editor:
+				case BuilderPanelKind.DocumentOnly:
+				case BuilderPanelKind.DocumentAnywhere:
+					return DockState.Document;
+				default:
+					return DockState.DockRight;
 			}
-			if (panel is DocumentPanelKind || panel is DocumentVariantTwo || panel is DocumentOnlyPanel || panel is DocumentVariant)
-			{
-				return DockState.Document;
-			}
-			return DockState.DockRight;
 		}
 
 		private IDockContent ResolvePersistedContent(string persistString)
@@ -796,7 +811,8 @@ namespace TalnoNor.Workspaces
 		/// </summary>
 		private void ProcessPendingEvents()
 		{
-			if (Utils.IsEvoCode ? !global::MainForm.kxb.sty : !Screens.MainForm.Instance.IsLoaded)
+			// The script IDE's window is the main window in this program.
+			if (!Screens.MainForm.Instance.IsLoaded)
 			{
 				Application.DoEvents();
 			}
@@ -1004,7 +1020,8 @@ namespace TalnoNor.Workspaces
 					Utils.ErrorLog("TradePanel populate all panels. Error " + e.Message);
 				}
 			}
-			yo.jru();
+			// (The original made one more hashed call here, declared nowhere, after all panels were
+			// populated.)
 		}
 
 		public void SetAllPanelsViewMode()
@@ -1063,11 +1080,11 @@ namespace TalnoNor.Workspaces
 
 		public void RenameWorkspace()
 		{
-			if (!ModeChecks.IsUnity3D())
+			if (!WorkspaceManager.IsEmbeddedMode)
 			{
                 if (IsLocked)
 				{
-					MessageBoxHelper.ShowInfo(LanguageManager.GetTranslation("workspace.At first you should unlock workspace to rename it"), LanguageManager.GetTranslation("workspace.newWorkspaceName"));
+					MessageBoxHelper.ShowWithFocus(LanguageManager.GetTranslation("workspace.At first you should unlock workspace to rename it"), LanguageManager.GetTranslation("workspace.newWorkspaceName"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
 					return;
 				}
 				AdvancedTabItem val = null;
@@ -1081,8 +1098,22 @@ namespace TalnoNor.Workspaces
 				}
 				if (val != null)
 				{
-					Rectangle displayRectangle = val.DisplayRectangle;
-					ayj.adzj(Screens.MainForm.Instance.WorkspaceTabs, displayRectangle, Name, WorkspaceManager.Instance.WorkspaceFileNames.ToArray(), OnRenameConfirmed);
+					// The new name in the rename dialog; a name another workspace file has already
+					// is refused (the file would be overwritten).
+					string newName = App.ConnectionSetup.RenameDialog.ShowRenameDialog(Name, false, LanguageManager.GetTranslation("workspace.Rename"), LanguageManager.GetTranslation("workspace.newWorkspaceName"), Path.GetInvalidFileNameChars(), Screens.MainForm.Instance);
+					if (string.IsNullOrEmpty(newName) || newName == Name)
+					{
+						return;
+					}
+					foreach (string used in WorkspaceManager.Instance.WorkspaceFileNames)
+					{
+						if (string.Equals(Path.GetFileNameWithoutExtension(used), newName, StringComparison.OrdinalIgnoreCase))
+						{
+							MessageBoxHelper.ShowWithFocus(LanguageManager.GetTranslation("workspace.newWorkspaceName"), LanguageManager.GetTranslation("workspace.Rename"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning);
+							return;
+						}
+					}
+					OnRenameConfirmed(newName);
 				}
 			}
 		}
@@ -1539,7 +1570,7 @@ namespace TalnoNor.Workspaces
 			{
 				if (!isLocked)
 				{
-					return ModeChecks.IsUnity3D();
+					return WorkspaceManager.IsEmbeddedMode;
 				}
 				return true;
 			}
@@ -1551,7 +1582,7 @@ namespace TalnoNor.Workspaces
 				{
 					// The tab can be closed only when the workspace is unlocked, the mode check
 					// passes and the tooltip resource check returns false.
-					val.AllowClose = !isLocked && !ModeChecks.IsUnity3D() && !LanguageManager.IsTranslationNotFound("workspace.CloseTab.Tooltip");
+					val.AllowClose = !isLocked && !WorkspaceManager.IsEmbeddedMode && !LanguageManager.IsTranslationNotFound("workspace.CloseTab.Tooltip");
 					WorkspaceManager.SetLockIcon(val, this);
 				}
 				Screens.MainForm.Instance.WorkspaceTabs.Refresh();

@@ -266,5 +266,33 @@ namespace TalnoNor.Workspaces
         {
             SetLockIcon(item, workspace);
         }
+        /// <summary>
+        /// The program runs as a window of its own: never embedded in another host (the Unity3D
+        /// mode of the original, where workspace tabs can't be renamed or closed). Nothing in this
+        /// program declares such a mode.
+        /// </summary>
+        internal static bool IsEmbeddedMode
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// A panel type's display name (its header, e.g. in the throttling messages): the header
+        /// of an open panel of that type, else the type id itself.
+        /// </summary>
+        internal static string PanelDisplayName(string panelName)
+        {
+            if (Instance != null)
+            {
+                foreach (TradePanel panel in Instance.Panels)
+                {
+                    if (panel != null && panel.ToString() == panelName && !string.IsNullOrEmpty(panel.PanelHeader))
+                    {
+                        return panel.PanelHeader;
+                    }
+                }
+            }
+            return panelName;
+        }
     }
 }

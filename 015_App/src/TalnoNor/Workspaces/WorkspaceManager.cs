@@ -370,7 +370,7 @@ namespace TalnoNor.Workspaces
             {
                 if (string.IsNullOrEmpty(ws.FilePath))
                 {
-                    var result = MessageBoxHelper.Show(
+                    var result = MessageBoxHelper.ShowWithFocus(
                         LanguageManager.GetTranslation("workspace.save_ask", new string[] { ws.Name }, null),
                         LanguageManager.GetTranslation("workspace.close_wsp"), MessageBoxButtons.YesNoCancel, AdvancedMessageBoxIcon.Question);
 
@@ -445,7 +445,7 @@ namespace TalnoNor.Workspaces
             {
                 var message = LanguageManager.GetTranslation("workspace.ResetToDefault");
 
-                if (MessageBoxHelper.Show(LanguageManager.GetTranslation("workspace.ResetToDefault.Confirmation"), message, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question) != DialogResult.Yes)
+                if (MessageBoxHelper.ShowWithFocus(LanguageManager.GetTranslation("workspace.ResetToDefault.Confirmation"), message, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question) != DialogResult.Yes)
                     return;
 
                 // if ok then reset and reload
@@ -581,9 +581,9 @@ namespace TalnoNor.Workspaces
 
             Screens.WorkspaceStorageForm.ShowAt(parent, wrkFiles, (object sender, string workspaceFileName) =>
             {
-                var result = MessageBoxHelper.Show(
+                var result = MessageBoxHelper.ShowWithFocus(
                                 LanguageManager.GetTranslation("workspace.deleteConfirmation"),
-                                PlacementInfo.GetCaption(), MessageBoxButtons.OKCancel);
+                                LanguageManager.GetTranslation("workspace.information"), MessageBoxButtons.OKCancel);
 
                 if (result != DialogResult.OK)
                     return;
@@ -655,9 +655,9 @@ namespace TalnoNor.Workspaces
 
             AdvancedTabItem wsp = new AdvancedTabItem(wrk.Name);
             wsp.Tag = wrk;
-            wsp.AllowActionButton = !ModeChecks.IsUnity3D() && !LanguageManager.IsTranslationNotFound("workspace.ActionTab.Tooltip");
-            wsp.AllowMoreActionsButton = !ModeChecks.IsUnity3D() && !LanguageManager.IsTranslationNotFound("workspace.MoreTab.Tooltip");
-            wsp.AllowClose = !ModeChecks.IsUnity3D() && !LanguageManager.IsTranslationNotFound("workspace.CloseTab.Tooltip");
+            wsp.AllowActionButton = !WorkspaceManager.IsEmbeddedMode && !LanguageManager.IsTranslationNotFound("workspace.ActionTab.Tooltip");
+            wsp.AllowMoreActionsButton = !WorkspaceManager.IsEmbeddedMode && !LanguageManager.IsTranslationNotFound("workspace.MoreTab.Tooltip");
+            wsp.AllowClose = !WorkspaceManager.IsEmbeddedMode && !LanguageManager.IsTranslationNotFound("workspace.CloseTab.Tooltip");
 
             SetLockIcon(wsp, wrk);
 
@@ -752,7 +752,7 @@ namespace TalnoNor.Workspaces
                         string message = currentWRK.PreviousFormatMessage;
                         if (message == null) message = string.Format(LanguageManager.GetTranslation("workspace.errorLoad"), currentWRK.Name);
                         DeleteWorkspace(currentWRK);
-                        MessageBoxHelper.Show(message, LanguageManager.GetTranslation("general.MessageBox.error"), MessageBoxButtons.OK);
+                        MessageBoxHelper.ShowWithFocus(message, LanguageManager.GetTranslation("general.MessageBox.error"), MessageBoxButtons.OK);
                     }
                     AdvancedTabItem wsTab = FindTabItem(currentWRK);
 
@@ -818,7 +818,7 @@ namespace TalnoNor.Workspaces
             {
                 if (!quietMode)
                 {
-                    MessageBoxHelper.Show(LanguageManager.GetTranslation("workspace.errorSavingFile"), LanguageManager.GetTranslation("Error"), MessageBoxButtons.OK);
+                    MessageBoxHelper.ShowWithFocus(LanguageManager.GetTranslation("workspace.errorSavingFile"), LanguageManager.GetTranslation("Error"), MessageBoxButtons.OK);
                 }
                 return false;
             }
@@ -839,7 +839,7 @@ namespace TalnoNor.Workspaces
 
         private void ShowWorkspaceLimitMessage()
         {
-            MessageBoxHelper.Show(LanguageManager.GetTranslation("workspace.numberOfWorkspace")
+            MessageBoxHelper.ShowWithFocus(LanguageManager.GetTranslation("workspace.numberOfWorkspace")
                                 , LanguageManager.GetTranslation("workspace.information"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
         }
 
@@ -866,7 +866,7 @@ namespace TalnoNor.Workspaces
             int curPanelSaveCount = GetThrottleLimit(panelName, Utils.ThrottlingControlType.ROWS);
             if (curPanelSaveCount != -1 && curPanelSaveCount <= quickTable.RowCount)
             {
-                MessageBoxHelper.ShowInfo(LanguageManager.GetTranslation("error.Throtling.Rows", new string[] { Utils.ChangeThrtNameForDisplay(panelName) }, null), "Info");
+                MessageBoxHelper.ShowWithFocus(LanguageManager.GetTranslation("error.Throtling.Rows", new string[] { PanelDisplayName(panelName) }, null), "Info", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
                 return false;
             }
             return true;

@@ -526,7 +526,7 @@ namespace Trading.Plugins
                 return;
             }
             var localExtComponent = GetComponent(panelName);
-            PanelManager.Instance.CreateExternalPanel(localExtComponent, true, true);
+            App.Panels.AccessControl.Instance?.CreateExternalPanel(localExtComponent, true, true);
         }
 
         public void RefreshChangedPanels()

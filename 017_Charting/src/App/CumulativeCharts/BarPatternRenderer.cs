@@ -258,7 +258,7 @@ namespace App.CumulativeCharts
         /// last bar. The search then starts on a background thread. Clearing calculated and
         /// redrawing first hides stale results.
         /// </summary>
-        void CalculateData()
+        internal void CalculateData()
         {
             if (!Visible || IsChartTypeUnsupported)
                 return;

@@ -53,8 +53,8 @@ namespace App.CumulativeCharts
                     return false;
                 }
 
-                DateTime dtf = AppHost.AppContext.CurrentContext().TimeManager().GetBarTime(Series.FirstOrDefault().Time, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
-                DateTime dtt = AppHost.AppContext.CurrentContext().TimeManager().GetBarTime(Series.LastOrDefault().Time, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
+                DateTime dtf = Series.FirstOrDefault().eev;
+                DateTime dtt = Series.LastOrDefault().eev;
 
                 if (RangeStart > dtt)
                     return true;
@@ -185,7 +185,7 @@ namespace App.CumulativeCharts
             {
                 // The full date is shown only while hovered; otherwise the placeholder is
                 // returned.
-                return AppHost.AppContext.CurrentContext().TimeManager().FormatDate(DateTime.FromBinary((long) data), AppHost.AppContext.CurrentContext().DateCache.DCache).ToString();
+                return DateTime.FromBinary((long) data).ToString("g");
             }
 
             return "...";
@@ -193,7 +193,7 @@ namespace App.CumulativeCharts
 
         protected override Font ScaleFont()
         {
-            return prChart.Theme.LabelsFont;
+            return AppHost.AppContext2.GetUiContext().Fonts().GetDefaultFont();
         }
         #endregion
 
@@ -206,8 +206,7 @@ namespace App.CumulativeCharts
                 int toBar = (int) pc.Number((decimal) RangeData.Sticks[1].Data);
                 // plen is the series period measured in unit periods; it is 0 for a series with no
                 // period, and the bar count is compared instead.
-                long plen = Charting3.BaseInterval.valueOf(prChart.CurrentSeries.CashItem.GetPeriod()) /
-                            Charting3.BaseInterval.valueOf(1);
+                long plen = prChart.CurrentSeries.CashItem.GetPeriod();
 
                 int cnt = Math.Abs(fromBar - toBar);
                 // Example: 5 bars with plen 60 gives 300, which is compared against

@@ -4,6 +4,7 @@ using AdvancedCharts;
 using Charting;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.util;
+using StickSide = Charting.SeriesKind;
 
 namespace App.CumulativeCharts
 {
@@ -17,16 +18,16 @@ namespace App.CumulativeCharts
 		public override void SetRange(double from, double to, IPeriodLimited pc = null)
 		{
 
-			double oldFrom = stickDate.startDate[0].Data;
-			double oldTo = stickDate.startDate[1].Data;
+			double oldFrom = RangeData.Sticks[0].Data;
+			double oldTo = RangeData.Sticks[1].Data;
 			// The new range is applied first so the period check sees it; if the check fails, the
 			// old ends are restored.
-			stickDate.startDate[0].Data = from;
-			stickDate.startDate[1].Data = to;
+			RangeData.Sticks[0].Data = from;
+			RangeData.Sticks[1].Data = to;
 			if (CheckPeriodLenth(pc))
 			{
-				stickDate.startDate[0].Data = oldFrom;
-				stickDate.startDate[1].Data = oldTo;
+				RangeData.Sticks[0].Data = oldFrom;
+				RangeData.Sticks[1].Data = oldTo;
 			}
 			// The change event fires even when the range was rejected, reporting the restored
 			// ends.
@@ -35,12 +36,12 @@ namespace App.CumulativeCharts
 
 		protected override void FireOnRangeChanged()
 		{
-			RaiseRangeChanged(stickDate.startDate[0].Data, stickDate.startDate[1].Data);
+			RaiseRangeChanged(RangeData.Sticks[0].Data, RangeData.Sticks[1].Data);
 		}
 
 		protected override void InitializeDateRange()
 		{
-			stickDate.startDate = new List<DateRangeStick>
+			RangeData.Sticks = new List<DateRangeStick>
 			{
 				new DateRangeStick {Data = 0},
 				new DateRangeStick {Data = 0}
@@ -49,7 +50,7 @@ namespace App.CumulativeCharts
 
 		protected override void SetData(int index, double data)
 		{
-			stickDate.startDate[index].Data = data;
+			RangeData.Sticks[index].Data = data;
 		}
 
 		protected override string GetFormatedData(double data)
@@ -64,16 +65,16 @@ namespace App.CumulativeCharts
 
 		protected override bool CheckPeriodLenth(IPeriodLimited pc)
 		{
-			if (type == ProbabilityCalculationType.period)
+			if (dateTime > 0)
 			{
 				// The stick on the right side is taken as the limit; the range is rejected when
 				// the limit lies after dateTime or the other end lies before it.
-				DateRangeStick limitDate = stickDate.startDate[0].Side == StickSide.rigth
-					? stickDate.startDate[0]
-					: stickDate.startDate[1];
-				DateRangeStick currentDate = stickDate.startDate[0].Side == StickSide.rigth
-					? stickDate.startDate[1]
-					: stickDate.startDate[0];
+				DateRangeStick limitDate = RangeData.Sticks[0].Side == StickSide.rigth
+					? RangeData.Sticks[0]
+					: RangeData.Sticks[1];
+				DateRangeStick currentDate = RangeData.Sticks[0].Side == StickSide.rigth
+					? RangeData.Sticks[1]
+					: RangeData.Sticks[0];
 				if (limitDate.Data > dateTime || currentDate.Data < dateTime)
 					return true;
 				return false;

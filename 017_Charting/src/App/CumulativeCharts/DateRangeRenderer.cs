@@ -5,10 +5,11 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using Charting;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
+using StickSide = Charting.SeriesKind;
 
 namespace App.CumulativeCharts {
 	/// <summary>
-	/// Base for a pair of vertical date markers held in rangeSettings.ffa; Draw and the mouse
+	/// Base for a pair of vertical date markers held in rangeSettings.dateRangeSticks; Draw and the mouse
 	/// handlers index ffa[0] and ffa[1] directly, so the list must hold two entries once
 	/// initialization has run.
 	/// </summary>
@@ -43,7 +44,7 @@ namespace App.CumulativeCharts {
             selectionPen.SetLineCap(LineCap.Round, LineCap.Round, DashCap.Round);
             selectionPen.Width = 13;
 
-            if (settings.ffa.Count == 0)
+            if (settings.dateRangeSticks.Count == 0)
                 InitializeDateRange();
             draggedIndex = -1;
             ThemeChanged();
@@ -52,7 +53,65 @@ namespace App.CumulativeCharts {
        
         public event Action<double, double> RangeChanged;
        
+        /// <summary>The range's settings (its two sticks).</summary>
+        protected DateRangeSettings RangeData => rangeSettings;
+
+        /// <summary>The inset of a new range from each side of the window, in percent of its width.</summary>
+        protected const int SPACE_PART = 10;
+
+        /// <summary>Sets the range between two times (ticks), checked against the window's bars when pc is given.</summary>
+        public virtual void SetRange(double from, double to, IPeriodLimited pc = null)
+        {
+            InitializeDateRange();
+            SetData(0, Math.Min(from, to));
+            SetData(1, Math.Max(from, to));
+            FireOnRangeChanged();
+        }
+
         protected virtual bool DrawName(DateRangeStick stick) { return true; }
+
+        /// <summary>Puts the two sticks of a new range in place (the range subclasses set their own defaults).</summary>
+        protected virtual void InitializeDateRange()
+        {
+            while (rangeSettings.dateRangeSticks.Count < 2)
+                rangeSettings.dateRangeSticks.Add(new DateRangeStick());
+        }
+
+        /// <summary>Stores a stick's time (bar time as a number).</summary>
+        protected virtual void SetData(int index, double data)
+        {
+            rangeSettings.dateRangeSticks[index].Data = data;
+        }
+
+        /// <summary>A stick's time as label text.</summary>
+        protected virtual string GetFormatedData(double data)
+        {
+            return data <= 0 ? string.Empty : new DateTime((long)data).ToString("g");
+        }
+
+        /// <summary>The font of the sticks' labels.</summary>
+        protected virtual Font ScaleFont()
+        {
+            return labelFont ?? AppHost.AppContext2.GetUiContext().Fonts().GetDefaultFont();
+        }
+
+        /// <summary>Whether the range between the sticks is long enough to keep (any length by default).</summary>
+        protected virtual bool CheckPeriodLenth(IPeriodLimited pc)
+        {
+            return false;
+        }
+
+        /// <summary>Keeps the sticks off the window's last bars (nothing by default).</summary>
+        protected virtual void CheckZeroBar(ChartWindow window)
+        {
+        }
+
+        /// <summary>Reports a moved range (RangeChanged with the two stick times).</summary>
+        protected virtual void FireOnRangeChanged()
+        {
+            if (rangeSettings.dateRangeSticks.Count >= 2)
+                RaiseRangeChanged(rangeSettings.dateRangeSticks[0].Data, rangeSettings.dateRangeSticks[1].Data);
+        }
 
         protected void RaiseRangeChanged(double value1, double value2)
         {
@@ -85,12 +144,12 @@ namespace App.CumulativeCharts {
                 
                 // The thin settings pen is drawn first and the 7 px translucent band over it; the
                 // band is more opaque while any marker is hovered.
-                gr.DrawLine(rangeSettings.fez, sx, stick.CollapserRect.Bottom, sx, areaRect.Bottom);
+                gr.DrawLine(rangeSettings.pen, sx, stick.CollapserRect.Bottom, sx, areaRect.Bottom);
                 gr.DrawLine(new Pen(fillColor, 7), sx, stick.CollapserRect.Bottom, sx, areaRect.Bottom);
 
-                AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, collapserRect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.fez);
+                AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, collapserRect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen);
 
-                AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, stick.CollapserRect, 2, "...", rangeSettings.Color, rangeSettings.Color, AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.fez);
+                AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, stick.CollapserRect, 2, "...", rangeSettings.Color, rangeSettings.Color, AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen);
 
                 if (stick.Side == StickSide.Stop)
                 {
@@ -105,7 +164,7 @@ namespace App.CumulativeCharts {
                 Rectangle labelRect = stick.CollapserRect;
                 labelRect.Y += 2;
                 labelRect.Height /= 2;
-                gr.DrawString("...", ScaleFont(), new SolidBrush(Color.White), labelRect, __nea952cebd9d84b68f296905b.__ne2ee6395ca9542a2d0ddc712.__n13eb390ebb577cfc2eaa6c36);
+                gr.DrawString("...", ScaleFont(), new SolidBrush(Color.White), labelRect, global::Localization.TextFormats.CenterCenter);
 
                 if (!collapsed)
                 {
@@ -137,10 +196,10 @@ namespace App.CumulativeCharts {
                 if (rect.Left > areaRect.Left && rect.Right < areaRect.Right)
                 {
 
-                    AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, rect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.fez);
+                    AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, rect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen);
 
                     rect.Y++;
-                    gr.DrawString(str, labelFont, new SolidBrush(Color.White), rect, __nea952cebd9d84b68f296905b.__ne2ee6395ca9542a2d0ddc712.__n13eb390ebb577cfc2eaa6c36);
+                    gr.DrawString(str, labelFont, new SolidBrush(Color.White), rect, global::Localization.TextFormats.CenterCenter);
                 }
                 gr.ResetClip();
             }
@@ -149,11 +208,11 @@ namespace App.CumulativeCharts {
 
         public override bool ProcessMouseDown(ChartHitMouseEventArgs e)
         {      
-            if (Visible && e.fas!=null && e.fas.fhb)
+            if (Visible && e.Window!=null && e.Window.IsMainWindow)
             {
                 if (e.Button == System.Windows.Forms.MouseButtons.Left)
                 {
-                    foreach (var stick in rangeSettings.ffa)
+                    foreach (var stick in rangeSettings.dateRangeSticks)
                     {
                         if (stick.CollapserRect.Contains(e.Location))
                         {                            
@@ -175,32 +234,32 @@ namespace App.CumulativeCharts {
        
         public override bool ProcessMouseMove(ChartHitMouseEventArgs e)
         {
-            if (Visible && e.fas != null && e.fas.fhb)
+            if (Visible && e.Window != null && e.Window.IsMainWindow)
             {
                 // While dragging, the dragged marker stays highlighted even if the cursor moves
                 // off it, so hover cannot jump to the other marker mid-drag.
                 hoveredIndex = draggedIndex != -1 ? draggedIndex : HitTestStick(e);
 
-                if (draggedIndex != -1 && e.fas != null)
+                if (draggedIndex != -1 && e.Window != null)
                 {
-                    double input = rangeSettings.ffa[draggedIndex].Data;
+                    double input = rangeSettings.dateRangeSticks[draggedIndex].Data;
                     // dragOffset was set by the last HitTestStick call as marker x minus mouse x,
                     // so adding it keeps the grab point fixed: grabbing 4 px right of the line and
                     // moving the mouse to x=200 places the marker at x=204.
-                    SetData(draggedIndex, (double)e.fas.fie.__nfeeee86dc05033041960e662(e.X + dragOffset));
+                    SetData(draggedIndex, (double)e.Window.PointsConverter.PixelToTime(e.X + dragOffset));
 
 
                     // If the new date breaks the period limit, the previous value is put back, so
                     // the marker stays where it was instead of moving.
-                    if (CheckPeriodLenth(e.fas.fie as IPeriodLimited))
+                    if (CheckPeriodLenth(e.Window.PointsConverter as IPeriodLimited))
                         SetData(draggedIndex, input);
 
                     // Single-marker mode keeps both entries at the same date so either index can
                     // be read as the range.
                     if (rangeSettings.fff)
                     {
-                        CheckZeroBar(e.fas);
-                        rangeSettings.ffa[1].Data = rangeSettings.ffa[0].Data = rangeSettings.ffa[draggedIndex].Data;                        
+                        CheckZeroBar(e.Window);
+                        rangeSettings.dateRangeSticks[1].Data = rangeSettings.dateRangeSticks[0].Data = rangeSettings.dateRangeSticks[draggedIndex].Data;                        
                     }        
                     e.fat = true;
                 }
@@ -235,41 +294,41 @@ namespace App.CumulativeCharts {
             if (!Visible) return;
             // A date of zero is treated as an unset marker; nothing is drawn until both markers
             // have a value.
-            if (rangeSettings.ffa[0].Data == 0 || rangeSettings.ffa[1].Data == 0) return;
+            if (rangeSettings.dateRangeSticks[0].Data == 0 || rangeSettings.dateRangeSticks[1].Data == 0) return;
 
             if (rangeSettings.fff)
             {
                 // In single-marker mode only the first marker is drawn, and both are given the
                 // same side so the arrow does not flip.
-                rangeSettings.ffa[0].Side = StickSide.Stop;
-                rangeSettings.ffa[1].Side = StickSide.Stop;
-                DrawStick(rangeSettings.ffa[0], gr, window);
+                rangeSettings.dateRangeSticks[0].Side = StickSide.Stop;
+                rangeSettings.dateRangeSticks[1].Side = StickSide.Stop;
+                DrawStick(rangeSettings.dateRangeSticks[0], gr, window);
                 return;
             }
 
             // The marker with the later date gets the Take side and the earlier one the Stop side,
             // so arrows reflect order, not index.
-            if (rangeSettings.ffa[0].Data > rangeSettings.ffa[1].Data)
+            if (rangeSettings.dateRangeSticks[0].Data > rangeSettings.dateRangeSticks[1].Data)
             {
-                rangeSettings.ffa[0].Side = StickSide.Take;
-                rangeSettings.ffa[1].Side = StickSide.Stop;
+                rangeSettings.dateRangeSticks[0].Side = StickSide.Take;
+                rangeSettings.dateRangeSticks[1].Side = StickSide.Stop;
             }
             else
             {
-                rangeSettings.ffa[0].Side = StickSide.Stop;
-                rangeSettings.ffa[1].Side = StickSide.Take;
+                rangeSettings.dateRangeSticks[0].Side = StickSide.Stop;
+                rangeSettings.dateRangeSticks[1].Side = StickSide.Take;
             }
 
             // The hovered marker is drawn last so it paints on top when the two overlap.
             if (hoveredIndex == 0)
             {
-                DrawStick(rangeSettings.ffa[1], gr, window);
-                DrawStick(rangeSettings.ffa[0], gr, window);
+                DrawStick(rangeSettings.dateRangeSticks[1], gr, window);
+                DrawStick(rangeSettings.dateRangeSticks[0], gr, window);
             }
             else
             {
-                DrawStick(rangeSettings.ffa[0], gr, window);
-                DrawStick(rangeSettings.ffa[1], gr, window);
+                DrawStick(rangeSettings.dateRangeSticks[0], gr, window);
+                DrawStick(rangeSettings.dateRangeSticks[1], gr, window);
             }           
         }
         
@@ -277,9 +336,9 @@ namespace App.CumulativeCharts {
         {
             // Hand cursor over a collapser, split cursor over a marker line; the collapser test is
             // reached only when a marker is hit or dragged.
-            if (e.fas != null && e.fas.fhb && Visible && (draggedIndex != -1 || HitTestStick(e) != -1))
+            if (e.Window != null && e.Window.IsMainWindow && Visible && (draggedIndex != -1 || HitTestStick(e) != -1))
             {
-                foreach (var stick in rangeSettings.ffa)
+                foreach (var stick in rangeSettings.dateRangeSticks)
                 {
                     if (stick.CollapserRect.Contains(e.Location))
                     {
@@ -294,13 +353,13 @@ namespace App.CumulativeCharts {
 
         internal override ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
         {
-            if (e.fas != null && e.fas.fhb && Visible && (draggedIndex != -1 || HitTestStick(e) != -1))
+            if (e.Window != null && e.Window.IsMainWindow && Visible && (draggedIndex != -1 || HitTestStick(e) != -1))
             {
-                foreach (var stick in rangeSettings.ffa)
+                foreach (var stick in rangeSettings.dateRangeSticks)
                 {
                     if (stick.CollapserRect.Contains(e.Location))
                     {
-                        return new ChartTooltip(collapsed ? ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.DateRangeRenderer.UnCollapse") : ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.DateRangeRenderer.Collapse"), TooltipTypes.TooltipAlignment.DateRange);
+                        return new ChartTooltip(collapsed ? ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.DateRangeRenderer.UnCollapse") : ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.DateRangeRenderer.Collapse"), TooltipTypes.TooltipAlignment.DateRange, stick.CollapserRect);
                     }
                 }
             }
@@ -311,12 +370,12 @@ namespace App.CumulativeCharts {
         {
             // Hits outside the window's client area are ignored, so markers cannot be grabbed from
             // the axis plates.
-            if (e.fas==null || e.fas!=null && !e.fas.ClientRectangle.Contains(e.Location))
+            if (e.Window==null || e.Window!=null && !e.Window.ClientRectangle.Contains(e.Location))
                 return -1;
 
-            for(int i=0;i<rangeSettings.ffa.Count;i++)
+            for(int i=0;i<rangeSettings.dateRangeSticks.Count;i++)
             {
-                long sx2 = (long)e.fas.fie.__n84cfae9b5d274466348d3427((decimal)rangeSettings.ffa[i].Data, null);
+                long sx2 = (long)e.Window.PointsConverter.TimeToPixel((decimal)rangeSettings.dateRangeSticks[i].Data, null);
                 // Written on every iteration, so after a miss it holds the offset of the last
                 // marker; only a hit's value is meant to be used by dragging.
                 dragOffset = sx2 - e.X;
@@ -334,7 +393,7 @@ namespace App.CumulativeCharts {
         {
             base.ThemeChanged();
             // labelFont is assigned twice; the second assignment is the one that stays.
-            labelFont = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__nc04909cf73664adf20624aa4();
+            labelFont = AppHost.AppContext2.GetUiContext().Fonts().GetDefaultFont();
             selectionPen.Color = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_ToolsSelectionColor;
             labelFont = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__na32a24f50efae18f22a83863();
         }

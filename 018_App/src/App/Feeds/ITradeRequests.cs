@@ -7,7 +7,7 @@ namespace App.Feeds
 {
 	public interface ITradeRequests
 	{
-		Connections.DateRangeRequest GetQuotesRange(System.DateTime from, System.DateTime to);
+		global::Connections.DateRangeRequest GetQuotesRange(System.DateTime from, System.DateTime to);
 		/// <summary>
 		/// Returns a list, so one tradable id can map to several instruments.
 		/// </summary>

@@ -2,23 +2,36 @@ using System;
 using System.Collections.Generic;
 
 namespace App.MarketHistory {
+    /// <summary>
+    /// Which value of a tick record is read: the (bid or trade) price or size, or the ask's.
+    /// </summary>
     internal enum PriceOffset {
         Field0 = 0,
         Field1 = 1,
         Field2 = 2,
-        Field3 = 3
+        Field3 = 3,
+        Price = Field0,
+        Size = Field1,
+        AskPrice = Field2,
+        AskSize = Field3
     }
 
     public interface IBarCodec {
-        List<HistoryRecord> ParseRecords(byte[] bytes, int period, int serveroffset);
+        /// <summary>
+        /// The records of a history file's bytes (header included).
+        /// </summary>
+        List<HistoryRecord> Decode(byte[] bytes, int period, int serveroffset);
 
         /// <summary>
-        /// offset is passed by ref, so the caller sees where the call leaves it and can read the
-        /// next record from there.
+        /// Writes one record at offset; offset is passed by ref, so the caller sees where the call
+        /// leaves it and writes the next record from there.
         /// </summary>
-        void ReadRecord(HistoryRecord record, byte[] bytes, ref int offset, Charting3.HistoryCatalog info);
+        void WriteRecord(HistoryRecord record, byte[] bytes, ref int offset, Charting3.HistoryCatalog info);
 
-        int ComputeOffset(int period, int isTrade);
+        /// <summary>
+        /// The size in bytes of one record of the layout.
+        /// </summary>
+        int GetRecordSize(int period, int isTrade);
     }
 
     public interface IBarHistory : IDisposable {

@@ -458,19 +458,19 @@ public static class HistoryFiles
             if (type == "pfq")
             {
                 byte[] array = File.ReadAllBytes(fullName);
-                BarParser parser = HistoryFormatFactory.GetChartSeries(array, historyParams.Options.DataType);
+                BarParser parser = HistoryFormatFactory.GetChartSeries(array, historyParams.Options.ChartDataType);
                 if (parser != null)
                 {
-                    parser.Parse(new HistoryRequestParams(array, basePeriod, originalPeriod, liveQuotesRequestCode, from, to, list, historyParams));
+                    parser.Search(new HistoryRequestParams(array, basePeriod, originalPeriod, liveQuotesRequestCode, from, to, list, historyParams));
                 }
             }
             else if (type == "zip")
             {
                 var array2 = ScriptUtilities.ReadFileBytes(fullName);
-                BarParser parser2 = HistoryFormatFactory.GetChartSeries(array2, historyParams.Options.DataType);
+                BarParser parser2 = HistoryFormatFactory.GetChartSeries(array2, historyParams.Options.ChartDataType);
                 if (parser2 != null)
                 {
-                    parser2.Parse(new HistoryRequestParams(array2, basePeriod, originalPeriod, liveQuotesRequestCode, from, to, list, historyParams));
+                    parser2.Search(new HistoryRequestParams(array2, basePeriod, originalPeriod, liveQuotesRequestCode, from, to, list, historyParams));
                 }
             }
         }
@@ -503,7 +503,7 @@ public static class HistoryFiles
     /// </summary>
     internal static bool SaveHistoryFiles(string dir, List<BaseInterval> data, HistoryRequest historyParams, DeletedRange rangeToDelete)
     {
-        int adjustingPeriod = historyParams.Options.AdjustingPeriod;
+        int adjustingPeriod = historyParams.Options.Period;
         int historyType = historyParams.Options.HistoryType;
         List<string> brokenFiles;
         List<string> list = GetFilesInRange(dir, new DateTime(historyParams.FromTicks), new DateTime(historyParams.ToTicks), out brokenFiles);
@@ -551,13 +551,13 @@ public static class HistoryFiles
             HistoryCatalog header = existing.Header;
             // Finds the bars from this chunk's start (LastWrite) to its end (FirstTime). If an
             // edge is not found, it falls back to the first or last bar.
-            int num = ChartHost.FindIndex(data, header.LastWrite.Ticks, 0, data.Count - 1, false);
+            int num = ChartHost.IndexOf(data, header.LastWrite.Ticks, 0, data.Count - 1, false);
             if (num == -1)
             {
                 num = 0;
             }
 
-            int num2 = ChartHost.FindIndex(data, header.FirstTime.Ticks, 0, data.Count - 1, false);
+            int num2 = ChartHost.IndexOf(data, header.FirstTime.Ticks, 0, data.Count - 1, false);
             if (num2 == -1)
             {
                 num2 = data.Count - 1;
@@ -648,7 +648,7 @@ public static class HistoryFiles
                 }
 
                 current.Header = newHeader;
-                current.Label = Path.Combine(dir, Utils.ToStoredTime(current.Header.LastWrite.Ticks) + ".pfq");
+                current.Label = Path.Combine(dir, Utils.ToStoredTicks(current.Header.LastWrite.Ticks) + ".pfq");
                 current.Comment = "";
             }
             else
@@ -909,10 +909,10 @@ public static class HistoryFiles
     /// </summary>
     public static void TrimBars(List<HistoryRecord> data, HistoryRequest historyParams)
     {
-        if (data.Count > ChartHost.MaxBarsToRead && !historyParams.IsSpread)
+        if (data.Count > ChartHost.MaxBarsCount && !historyParams.IsSpread)
         {
             Utils.Log("MAX_BARS_TO_READ limit reached, removing extra bars");
-            data.RemoveRange(0, data.Count - ChartHost.MaxBarsToRead);
+            data.RemoveRange(0, data.Count - ChartHost.MaxBarsCount);
         }
 
         if (historyParams.HasRange)
@@ -1119,16 +1119,18 @@ public static class HistoryFiles
             {
                 bar = new BaseInterval(record.Time.Ticks, values, period, index);
             }
-            bar.MainType = record.GetMainType();
-            bar.IsSeparated = record.IsSeparated();
+            bar.Session = record.GetMainType();
+            bar.Separated = record.IsSeparated();
             if (record.TradeTick != null)
             {
-                bar.AggressorFlag = (Quote3Message.AgressorFlagType)record.TradeTick.AggressorFlag;
-                bar.ExtraInfo = record.TradeTick.ExtraInfo;
+                // A trade tick keeps its aggressor side in its status byte and its buyer and
+                // seller brokers with it.
+                bar.AgressorFlag = (Quote3Message.AgressorFlagType)record.TradeTick.Status;
+                bar.Brokers = record.TradeTick.Broker;
             }
             else
             {
-                bar.AggressorFlag = Quote3Message.AgressorFlagType.None;
+                bar.AgressorFlag = Quote3Message.AgressorFlagType.None;
             }
             if (bar.IsValidBar)
             {

@@ -121,7 +121,7 @@ namespace App.Messages
             {
                 // The value is stored only while the trailing-stop rule is allowed; otherwise the
                 // assignment is silently dropped and the previous value stays.
-                if (Rules.isAllowedRule("FUNCTION_TRAILING_STOP_BY_PRICE", null))
+                if (global::com.TalnoNor.Trading.cache.Rules.isAllowedRule("FUNCTION_TRAILING_STOP_BY_PRICE", null))
                 {
                     trailingStop = value;
                 }

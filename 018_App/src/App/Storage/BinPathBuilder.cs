@@ -137,7 +137,7 @@ namespace App.Storage
         private string GetRelativeFolder(HistoryRequest rhp)
         {
             return Path.Combine(rhp.RouteId.ToString(CultureInfo.InvariantCulture), rhp.TradableId,
-                rhp.Options.Type.ToString(CultureInfo.InvariantCulture), rhp.Options.Period.ToString(CultureInfo.InvariantCulture));
+                rhp.Options.HistoryType.ToString(CultureInfo.InvariantCulture), rhp.Options.Period.ToString(CultureInfo.InvariantCulture));
         }
     }
 }

@@ -32,6 +32,12 @@ namespace App.Storage
             this.pathGenerator = pathGenerator;
         }
 
+        string IQuoteStorage.StoragePath
+        {
+            get { return BasePath; }
+            set { BasePath = value; }
+        }
+
         public string BasePath
         {
             get { return pathGenerator.FolderName; }
@@ -70,11 +76,11 @@ namespace App.Storage
                 {
                     if (orderBy.HasValue && orderBy.Value != HistoryRequest.RequestMode.Forward)
                     {
-                        result.InsertRange(0, GetFileData(file, rhp, rhp.LoadIntervalFrom, rhp.LoadIntervalTo));
+                        result.InsertRange(0, GetFileData(file, rhp, rhp.FromTicks, rhp.ToTicks));
                     }
                     else
                     {
-                        result.AddRange(GetFileData(file, rhp, rhp.LoadIntervalFrom, rhp.LoadIntervalTo));
+                        result.AddRange(GetFileData(file, rhp, rhp.FromTicks, rhp.ToTicks));
                     }
                     if (result.Count > limit.Value)
                     {
@@ -104,7 +110,7 @@ namespace App.Storage
                     pathList
                     .AsParallel()
                     .AsOrdered()
-                    .SelectMany(x => GetFileData(x, rhp, rhp.LoadIntervalFrom, rhp.LoadIntervalTo))
+                    .SelectMany(x => GetFileData(x, rhp, rhp.FromTicks, rhp.ToTicks))
                     .ToList();
             }
         }
@@ -119,7 +125,7 @@ namespace App.Storage
 
             List<List<BaseInterval>> historyParts = new List<List<BaseInterval>>();
 
-            var serializer = HistorySerializer.GetSerializer(DefaultReaderVersion, period, rhp.Options.Type);
+            var serializer = HistorySerializer.GetSerializer(DefaultReaderVersion, period, rhp.Options.HistoryType);
 
             var historyFolder = pathGenerator.GetPath(rhp);
 
@@ -181,8 +187,8 @@ namespace App.Storage
         private void ClearFileByHistoryParam(string file, HistoryRequest rhp)
         {
             var quotes = GetFileData(file, rhp, long.MinValue, long.MaxValue);
-            var left = rhp.LoadIntervalFrom;
-            var right = rhp.LoadIntervalTo;
+            var left = rhp.FromTicks;
+            var right = rhp.ToTicks;
 
             if (quotes.Count == 0)
                 return;
@@ -205,7 +211,7 @@ namespace App.Storage
 
             // What is left is written back with the current format version, whatever version the
             // file had before.
-            var serializer = HistorySerializer.GetSerializer(DefaultReaderVersion, rhp.Options.Period, rhp.Options.Type);
+            var serializer = HistorySerializer.GetSerializer(DefaultReaderVersion, rhp.Options.Period, rhp.Options.HistoryType);
             fileStorage.WriteBytes(file, serializer.Serialize(quotes));
         }
 
@@ -283,7 +289,7 @@ namespace App.Storage
 
             // The first byte of every file is the format version, and it picks the reader; an
             // empty file makes bytes[0] throw.
-            var reader = HistorySerializer.GetSerializer(bytes[0], rhp.Options.Period, rhp.Options.Type);
+            var reader = HistorySerializer.GetSerializer(bytes[0], rhp.Options.Period, rhp.Options.HistoryType);
 
             return reader.Deserialize(bytes, rhp.Options.Period, from, to);
         }

@@ -67,7 +67,7 @@ namespace Core.Json
 			{
 			}
 
-			return val ?? (T)Charting.JsonFallbackParser.ylc(value);
+			return val ?? (T)Charting.JsonFallbackParser.Deserialize(value);
 		}
 	}
 }

@@ -143,12 +143,14 @@ namespace Trading.History
                 for (int i = l; i <= r; i++)
                 {
                     BaseInterval bi = chartHost.GetInterval(i);
-                    if (bi != null && bi.QuoteTicks != 0L && bi.QuoteId.HasValue)
+                    if (bi != null && bi.LastQuoteIdDate != 0L && bi.LastQuoteId.HasValue)
                         chartHost.ResetCache();
                 }
 
                 List<BaseInterval> loadedChunk = new List<BaseInterval>();
-                ChartHost.RequestHistory(stream.GetHistory, rg, listBI => loadedChunk.AddRange(listBI));
+                List<BaseInterval> received = stream.GetHistory(rg);
+                if (received != null)
+                    loadedChunk.AddRange(received);
 
                 if (rg.IsRealtime)
                 {
@@ -278,7 +280,7 @@ namespace Trading.History
                 long currentSourceBarTicks = currentSourceBar.LeftTime.Ticks;
 
                 BaseInterval sourceInterval = (BaseInterval)currentSourceBar;
-                bool hasQuote = sourceInterval.QuoteTicks != 0L && sourceInterval.QuoteId.HasValue;
+                bool hasQuote = sourceInterval.LastQuoteIdDate != 0L && sourceInterval.LastQuoteId.HasValue;
 
                 VolumeStatistics destBarCopy = null;
                 
@@ -296,14 +298,14 @@ namespace Trading.History
                 if (hasQuote && destBarCopy.LastQuoteTime == 0)
                 {
                     destBarCopy.LastQuoteTime = tickToCopy.LeftTicks;
-                    destBarCopy.LastQuoteId = tickToCopy.QuoteId;
+                    destBarCopy.LastQuoteId = tickToCopy.LastQuoteId;
                 }
 
                 if (volumeType == VolumeHistoryMode.Actual)
                 {
-                    double actualVol = brokerFilter.IsAllowed(tickToCopy.Source) ? tickToCopy.Volume : 0;
+                    double actualVol = brokerFilter.IsAllowed(tickToCopy.Brokers) ? tickToCopy.Volume : 0;
 
-                    destBarCopy.AddTradeAtPrice(tickToCopy.SequenceNumber, tickToCopy.Prices[1], actualVol, (int)tickToCopy.AggressorFlag, 0, null);
+                    destBarCopy.AddTradeAtPrice(tickToCopy.SequenceNumber, tickToCopy.Prices[1], actualVol, (int)tickToCopy.AgressorFlag, 0, null);
                 }
                 else
                 {

@@ -23,7 +23,6 @@ namespace Trading.History
 	{
 		protected const int NoBasePeriod = 0;
 
-		protected EventDeliveryType currentMode = EventDeliveryType.NOT_USED;
         protected ConnectionBase messageListener;
         private HistoryStorage.HistoryLoader localHistoryLoader;
         private HistoryCache.HistoryLoader databaseHistoryLoader;
@@ -97,7 +96,7 @@ namespace Trading.History
 			List<int> delete = new List<int>();
 			for (int i = 0; i < result.Bars.Count; i++)
 			{
-				if (!SessionPeriod.IsMainType(result.Bars[i].SessionType))
+				if (!SessionPeriod.IsMainType(result.Bars[i].Session))
 					delete.Add(i);
 			}
 
@@ -192,12 +191,48 @@ namespace Trading.History
 			result.Bars = HistoryProcessor.ProcessHistory(result.Bars, step, originalPeriod, historyParams);
 		}
 
+		/// <summary>
+		/// Turns the request to the period the server keeps its history in (the base period of the
+		/// request's period) and returns how many base bars make one bar of the request; the caller
+		/// restores Options.Period afterwards.
+		/// </summary>
 		public virtual int ConvertToBasePeriod(HistoryRequest hp)
 		{
-			int step = 1;
-			ChartHost.GetBaseStep(hp, out step);
+			int basePeriod;
+			int step = GetBaseStep(hp, out basePeriod);
+			if (hp != null && hp.Options != null)
+			{
+				hp.Options.Period = basePeriod;
+			}
 
 			return step;
+		}
+
+		/// <summary>
+		/// The base period the request's bars are built from (ticks for tick, range and second
+		/// bars, a day for day, week, month and year bars, a minute otherwise; a period the
+		/// instrument's connection does not give falls back to a supported one) and how many base
+		/// bars make one bar (at least 1). The request is not changed.
+		/// </summary>
+		public static int GetBaseStep(HistoryRequest hp, out int basePeriod)
+		{
+			basePeriod = 0;
+			if (hp == null || hp.Options == null)
+			{
+				return 1;
+			}
+
+			int period = hp.Options.Period;
+			basePeriod = period;
+			int barsCount = 1;
+			Charting4.ChartPeriods allowed = hp.Instrument?.DataCache?.AllowedPeriods;
+			if (!PeriodHelper.ResolvePeriod(period, ref basePeriod, ref barsCount, allowed))
+			{
+				basePeriod = period;
+				return 1;
+			}
+
+			return Math.Max(1, barsCount);
 		}
 
 		internal void AlignToPeriod(HistoryRequest historyParams)
@@ -254,14 +289,14 @@ namespace Trading.History
 			{
 				return;
 			}
-			this.CallOnMsgSndRcv(MessageType.Incoming);
+			this.CallOnMsgSndRcv(MessageFlow.MessagePrimaryReceived);
 			if (messageListener != null)
 			{
 				messageListener.newMessage(this, msg);
 			}
 		}
 
-		protected virtual void CallOnMsgSndRcv(MessageType msgType)
+		protected virtual void CallOnMsgSndRcv(MessageFlow msgType)
 		{
 		}
 
@@ -276,7 +311,7 @@ namespace Trading.History
 
 		internal void ApplyReloadHistoryId(HistoryRequest historyParams, IHistoryLoader dbHistoryCache)
 		{
-            IReloadHistoryIdCacheOwner reloadHistoryCacheOwner = this as IReloadHistoryIdCacheOwner;
+            IReloadHistoryProvider reloadHistoryCacheOwner = this as IReloadHistoryProvider;
 			if (reloadHistoryCacheOwner == null)
 				return;
 

@@ -25,8 +25,7 @@ namespace Trading.History
             {
 				return true;
             }
-			int step = 1;
-			ChartHost.GetBaseStep(hp, out step);
+			int step = HistoryProvider.GetBaseStep(hp, out _);
 
 			string key = string.Join(":", hp.GetKey(), step, hp.Options.HistoryType);
 

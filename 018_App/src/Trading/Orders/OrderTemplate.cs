@@ -29,10 +29,13 @@ namespace Trading.Orders { public class OrderTemplate : ICloneable {
  // The legs of an OCO order under the names the order ticket, the order types and the order
  // messages read: the first leg's type, then the second leg's side, time in force, type and
  // stop-limit offset in ticks. -1 means "not given", and the leg then takes the order's value.
- public int FirstOrderType { get { return FirstIndex; } set { FirstIndex = value; } }
+ // Which index holds which follows the obfuscated order entry and basket order that fill them
+ // (first leg type in FourthIndex, default limit; second leg type in ThirdIndex, default stop;
+ // second leg side in SecondIndex; its time in force in FirstIndex).
+ public int FirstOrderType { get { return FourthIndex; } set { FourthIndex = value; } }
  public int SecondSide { get { return SecondIndex; } set { SecondIndex = value; } }
- public int SecondTif { get { return ThirdIndex; } set { ThirdIndex = value; } }
- public int SecondOrderType { get { return FourthIndex; } set { FourthIndex = value; } }
+ public int SecondTif { get { return FirstIndex; } set { FirstIndex = value; } }
+ public int SecondOrderType { get { return ThirdIndex; } set { ThirdIndex = value; } }
  public double SecondLimitOffset { get { return Tolerance; } set { Tolerance = value; } }
 }
 }

@@ -25,7 +25,7 @@ namespace Trading.Orders {
         private bool allowExerciseForItmOption;
         protected GAIB firstInstrument;
         /// <summary>The first leg (its session stands for the whole instrument's).</summary>
-        public GAIB baqr => firstInstrument;
+        public GAIB BaseInstrument => firstInstrument;
         protected GAIB bestPrecisionInstrument;
         public System.Collections.Generic.List<GAIB> instruments;
         /// <summary>

@@ -4,7 +4,7 @@ namespace App.Trading.Gateway
     /// Where a frame transport is in its life: established once reading has started, closing once
     /// Disconnect has let the socket go.
     /// </summary>
-    internal enum ConnectionState
+    public enum ConnectionState
     {
         Closed,
         Established,

@@ -1,16 +1,34 @@
 using System;
 using App.Messages;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.message;
 using TalnoNor.Messages;
 using OrderTracker = App.Messaging.MessageCaches;
+using RequestWrapper = App.Messaging.OrderMatcher;
 
 namespace App.Trading.Gateway
 {
     /// <summary>
-    /// Sends the terminal's order requests (new order, modify, cancel, close and roll back a
-    /// position) to the server and returns its answer.
+    /// Sends the terminal's order requests to the server and returns its first answer: the new
+    /// order (73), the modification (47) and the cancel (46) of an order, the close of a position
+    /// (an opposite market order bound to it) and its rollback (65). The terminal's order messages
+    /// carry the order as its order executor fills them: the side in DisplayQuantity, the amount
+    /// in Price, the order type in Priority, the price in StopPrice, the stop price in LimitPrice,
+    /// the order or position id in Comment and the expiry in ValidFrom.
     /// </summary>
     internal class OrderManager
     {
+        /// <summary>
+        /// How long a request waits for the server's answer, in milliseconds.
+        /// </summary>
+        private const int AnswerTimeout = 10000;
+
+        private const int BuySide = 10000;
+
+        private const int SellSide = 10001;
+
+        private const int MarketOrderType = 10031;
+
         private readonly ZaltalixGateway gateway;
 
         private readonly OrderTracker orderCache;
@@ -23,27 +41,191 @@ namespace App.Trading.Gateway
 
         public OrderResult PlaceOrder(OrderRequestMessage message)
         {
-            throw new NotImplementedException();
+            OnBehalfRequest request = new OnBehalfRequest();
+            FillOrder(request, message);
+            request.SetSide(message.DisplayQuantity.GetValueOrDefault());
+            request.SetOrderType(message.Priority.GetValueOrDefault());
+            request.SetAmount(message.Price.GetValueOrDefault());
+            request.SetPrice(message.StopPrice.GetValueOrDefault());
+            request.SetStopPrice(message.LimitPrice.GetValueOrDefault());
+            request.SetValidity(message.TimeInForce.GetValueOrDefault());
+            if (message.ValidFrom.HasValue)
+            {
+                request.SetExpireTime(message.ValidFrom.Value);
+            }
+            if (!string.IsNullOrEmpty(message.ExchangeOrderId))
+            {
+                request.SetComment(message.ExchangeOrderId);
+            }
+            long boundTo;
+            if (!string.IsNullOrEmpty(message.Notes) && long.TryParse(message.Notes, out boundTo) && boundTo > 0)
+            {
+                request.SetBoundToOrderId(boundTo);
+            }
+            request.SetByStrategy(message.IsConfirmed.GetValueOrDefault());
+            return Send(request, message, message.ClientOrderId);
         }
 
         public OrderResult ReplaceOrder(ModifyOrderMessage message)
         {
-            throw new NotImplementedException();
+            OrderRequest2 request = new OrderRequest2();
+            long orderId;
+            if (!long.TryParse(message.Comment, out orderId))
+            {
+                return new OrderResult("Order " + message.Comment + " is not known", message, false);
+            }
+            request.SetOrderId(orderId);
+            request.SetAccountId(AccountId(message.Account));
+            request.SetSide(message.DisplayQuantity.GetValueOrDefault());
+            request.SetOrderType(message.Priority.GetValueOrDefault());
+            request.SetAmount(message.Price.GetValueOrDefault());
+            request.SetLimitPrice(message.StopPrice.GetValueOrDefault());
+            request.SetStopPrice(message.LimitPrice.GetValueOrDefault());
+            request.SetValidity(message.TimeInForce.GetValueOrDefault());
+            if (message.ValidFrom.HasValue && message.ValidFrom.Value != DateTime.MinValue)
+            {
+                request.SetExpireTime(message.ValidFrom.Value);
+            }
+            return Send(request, message, null);
         }
 
         public OrderResult CancelOrder(GroupedOrderMessage message)
         {
-            throw new NotImplementedException();
+            OrderReference request = new OrderReference();
+            long orderId;
+            if (!long.TryParse(message.Comment, out orderId))
+            {
+                return new OrderResult("Order " + message.Comment + " is not known", message, false);
+            }
+            request.SetOrderId(orderId);
+            request.SetAccountId(AccountId(message.Account));
+            return Send(request, message, null);
         }
 
+        /// <summary>
+        /// A market order of the opposite side for the position's amount, bound to the position.
+        /// </summary>
         public OrderResult ClosePosition(OrderDetailsMessage message)
         {
-            throw new NotImplementedException();
+            OnBehalfRequest request = new OnBehalfRequest();
+            FillOrder(request, message);
+            request.SetSide(message.DisplayQuantity.GetValueOrDefault() == BuySide ? SellSide : BuySide);
+            request.SetOrderType(MarketOrderType);
+            request.SetAmount(message.Price.GetValueOrDefault());
+            request.SetPrice(message.StopPrice.GetValueOrDefault());
+            request.SetValidity(message.TimeInForce.GetValueOrDefault());
+            long positionId;
+            if (long.TryParse(message.Comment, out positionId))
+            {
+                request.SetBoundToOrderId(positionId);
+            }
+            return Send(request, message, null);
         }
 
+        /// <summary>
+        /// The rollback of a position (65): the position, its account and its instrument.
+        /// </summary>
         public OrderResult RollbackPosition(DefaultSideOrderMessage message)
         {
-            throw new NotImplementedException();
+            UserInfoRequest request = new UserInfoRequest();
+            int positionId;
+            if (!int.TryParse(message.Comment, out positionId))
+            {
+                return new OrderResult("Position " + message.Comment + " is not known", message, false);
+            }
+            request.SetUserId(positionId);
+            request.SetId(AccountId(message.Account));
+            int instrumentId;
+            if (message.Instrument != null && int.TryParse(message.Instrument.InstrumentId, out instrumentId))
+            {
+                request.SetInstrumentId(instrumentId);
+            }
+            return Send(request, message, null);
+        }
+
+        /// <summary>
+        /// The account and the instrument of a new order: its client order id, account, tradable
+        /// instrument, route and product type.
+        /// </summary>
+        private static void FillOrder(OnBehalfRequest request, OrderMessageBase message)
+        {
+            if (!string.IsNullOrEmpty(message.ClientOrderId))
+            {
+                request.SetClientOrderId(message.ClientOrderId);
+            }
+            request.SetAccountId(AccountId(message.Account));
+            if (message.Instrument != null)
+            {
+                request.SetTradableId(message.Instrument.TradableId);
+                request.SetRouteId(message.Instrument.RouteId);
+                int instrumentId;
+                if (int.TryParse(message.Instrument.InstrumentId, out instrumentId))
+                {
+                    request.SetInstrumentId(instrumentId);
+                }
+            }
+            if (message.ProductType.HasValue)
+            {
+                request.SetProductType((byte)message.ProductType.Value);
+            }
+        }
+
+        private static int AccountId(Account account)
+        {
+            int id;
+            return account != null && int.TryParse(account.AccountId, out id) ? id : 0;
+        }
+
+        /// <summary>
+        /// Sends the request and waits for the first answer to it (the server echoes the request's
+        /// sequence id): an order report is a success, with the order's number; a reject, an order
+        /// the server refused, or no answer in time is a failure with the server's text.
+        /// </summary>
+        private OrderResult Send(TradeMessageBase request, OrderMessageBase message, string clientOrderId)
+        {
+            OrderResult result = new OrderResult(message);
+            if (!this.gateway.Connected)
+            {
+                result.SetFailure("Not connected");
+                return result;
+            }
+
+            RequestWrapper wrapper = new RequestWrapper();
+            wrapper.ReferenceId = request.ReadRequestId();
+            if (!string.IsNullOrEmpty(clientOrderId))
+            {
+                wrapper.ClientOrderId = clientOrderId;
+                result.SetClientOrderId(clientOrderId);
+            }
+            // Registered before the send, so an answer that comes at once still finds it.
+            this.orderCache.Register(wrapper);
+            this.gateway.HandlePendingResponse(request, wrapper);
+            this.orderCache.WaitForResponse(wrapper, AnswerTimeout);
+
+            Message answer = wrapper.ResultMessage;
+            BusinessReject reject = answer as BusinessReject;
+            OpenOrderMessage order = answer as OpenOrderMessage;
+            if (reject != null)
+            {
+                result.SetFailure(reject.GetComment());
+            }
+            else if (order != null && order.OrderStatus == LorbeVik.Cache.Orders.OrderStatus.STATUS_REFUSED)
+            {
+                result.SetFailure(string.IsNullOrEmpty(wrapper.ResultText) ? "Order refused" : wrapper.ResultText);
+            }
+            else if (order != null)
+            {
+                result.SetSuccess(order.OrderNumber);
+            }
+            else if (answer != null)
+            {
+                result.SetSuccess(string.Empty);
+            }
+            else
+            {
+                result.SetFailure("Timeout");
+            }
+            return result;
         }
     }
 }

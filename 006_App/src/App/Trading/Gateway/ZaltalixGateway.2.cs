@@ -28,10 +28,6 @@ namespace App.Trading.Gateway
 
         private readonly HeartbeatChecker heartbeat;
 
-        private readonly HistoryLoader historyManager;
-
-        private readonly ReportService reportManager;
-
         private readonly OrderManager orderManager;
 
         private readonly QuoteManager quoteManager;
@@ -94,6 +90,11 @@ namespace App.Trading.Gateway
         /// </summary>
         internal bool ezf;
 
+        /// <summary>
+        /// The history and report managers (ZaltalixGateway.History.cs).
+        /// </summary>
+        partial void CreateHistoryManagers();
+
         public ZaltalixGateway(string name, ServerConnectionMode mode, VendorGateway parent)
             : base(name, true)
         {
@@ -107,8 +108,7 @@ namespace App.Trading.Gateway
             this.session.LogonCompleted += this.OnSessionChanged;
             this.messageDecoder = new MessageDecoder(this);
             this.quoteCache = new ParentPushAdapter(this);
-            this.historyManager = new HistoryLoader(this, this.orderCache);
-            this.reportManager = new ReportService(this, this.orderCache);
+            this.CreateHistoryManagers();
             this.orderManager = new OrderManager(this, this.orderCache);
             this.quoteManager = new QuoteManager(this);
             this.riskSettings = new StreamProcessorSettings(this);

@@ -44,7 +44,6 @@ using GatewayRejectMessage = TalnoNor.Messages.BusinessReject;
 using AssetDecodeMessage = App.Alerts.AssetTypeMessage;
 using QuoteField2 = OrderTypes.QuoteField2;
 using QuoteField = Trading.Orders.QuoteField;
-using Localizer = Localization.Localizer;
 using ConnectionDetails = Gateway.SessionInfo;
 using ConnectionHandler = Connections.ConnectionHandler;
 
@@ -132,8 +131,15 @@ namespace App.Trading.Gateway
 
         public List<HistoryItem> GetHistory(HistoryParams historyParams)
         {
-            return this.historyManager.LoadHistory(historyParams);
+            List<HistoryItem> history = null;
+            LoadHistory(historyParams, ref history);
+            return history;
         }
+
+        /// <summary>
+        /// The history manager stands in ZaltalixGateway.History.cs.
+        /// </summary>
+        partial void LoadHistory(HistoryParams historyParams, ref List<HistoryItem> history);
 
         /// <summary>
         /// Admin and level-2 functions depend on the session property "AdditionalProperty.role". A
@@ -334,7 +340,7 @@ namespace App.Trading.Gateway
 
                 if (lastInstrumentIsUnique)
                 {
-                    CallOnMsgSndRcv(MessageKind.Sent);
+                    CallOnMsgSndRcv(MessageKind.MessageSent);
                     // The id is produced as a long and narrowed to int on the request. The wrapper
                     // keeps the full long value.
                     long long_Request_Id = ioFsComposite.ReadRequestId();
@@ -407,7 +413,7 @@ namespace App.Trading.Gateway
 
             QuoteReloadRequest reloadRequest = new QuoteReloadRequest();
             reloadRequest.SetContractType((Switch)(byte)SubscriptionAction.Subscribe);
-            provider.CallOnMsgSndRcv(MessageKind.Sent);
+            provider.CallOnMsgSndRcv(MessageKind.MessageSent);
             provider.SendRequest(reloadRequest);
         }
 
@@ -449,7 +455,7 @@ namespace App.Trading.Gateway
 
                 if (last_Instrument_Is_Unique)
                 {
-                    CallOnMsgSndRcv(MessageKind.Sent);
+                    CallOnMsgSndRcv(MessageKind.MessageSent);
                     SendRequest(ioFsComposite);
                 }
                 return true;
@@ -636,8 +642,15 @@ namespace App.Trading.Gateway
 
         public OrderReport GetReport(ReportParams paramsTable)
         {
-            return reportManager.GetReport(paramsTable);
+            OrderReport report = null;
+            LoadReport(paramsTable, ref report);
+            return report;
         }
+
+        /// <summary>
+        /// The report manager stands in ZaltalixGateway.History.cs.
+        /// </summary>
+        partial void LoadReport(ReportParams paramsTable, ref OrderReport report);
 
         public void StoreAssetDecodeEntry(AssetDecodeMessage message)
         {
@@ -713,7 +726,7 @@ namespace App.Trading.Gateway
                         : null;
                     Utils.Log("panel.EventLog.eventType.disconnect", state.Symbol, QuoteField2.Disconnect);
                     if (state.ErrorCode == ConnectionErrorCode.MultiPolicyLastIsValid)
-                        state.Symbol = Localizer.GetString("logoutMessage.MultiPolicy.LastIsValid");
+                        state.Symbol = Localization.Localizer.GetString("logoutMessage.MultiPolicy.LastIsValid");
 
                     byte? reconnectFlag = logout.GetStatusCode();
                     // Reconnecting is allowed only when the flag is exactly 1. A missing flag
@@ -752,11 +765,11 @@ namespace App.Trading.Gateway
                         return;
                     GatewayRejectMessage rm = message as GatewayRejectMessage;
                     if ((short)rm.GetRejectReason() == 191) return;
-                    string msgIdCaption = Localizer.GetString("AdditionalProperty.messageid");
-                    string msgTxtCaption = Localizer.GetString("AdditionalProperty.message");
+                    string msgIdCaption = Localization.Localizer.GetString("AdditionalProperty.messageid");
+                    string msgTxtCaption = Localization.Localizer.GetString("AdditionalProperty.message");
                     string discription = string.Format("{0}: {1}; {2}: {3}", msgIdCaption, rm.GetMessageId(), msgTxtCaption, rm.GetComment());
                     Utils.Log(
-                        Localizer.GetString(@"AdditionalProperty.Rejected"),
+                        Localization.Localizer.GetString(@"AdditionalProperty.Rejected"),
                         discription,
                         QuoteField2.Journal,
                         QuoteField.Refused, false);
@@ -1137,7 +1150,7 @@ namespace App.Trading.Gateway
         /// </summary>
         public override void NotifyListeners(Message msg)
         {
-            CallOnMsgSndRcv(MessageKind.Received);
+            CallOnMsgSndRcv(MessageKind.MessagePrimaryReceived);
 
             if (Mode == ServerConnectionMode.CROSS)
             {
@@ -1315,6 +1328,11 @@ namespace App.Trading.Gateway
         }
 
         /// <summary>
+        /// Reloads the history the message names (ZaltalixGateway.History.cs).
+        /// </summary>
+        partial void ReloadHistory(VendorMessageEnvelope msg);
+
+        /// <summary>
         /// A history host, when present, takes over reload handling. Otherwise the local history
         /// manager handles it.
         /// </summary>
@@ -1323,7 +1341,7 @@ namespace App.Trading.Gateway
             if (this.historyHost != null)
                 this.historyHost.SendToVendor(msg);
             else
-                historyManager.ReloadHistory(msg);
+                ReloadHistory(msg);
         }
 
         public int ServerNumber

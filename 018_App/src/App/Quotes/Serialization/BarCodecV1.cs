@@ -16,7 +16,7 @@ namespace App.Quotes.Serialization {
         /// writer field for field. Trade tick: 8 + 20 + 4 + 1 = 33. Bid/ask tick: 8 + 20 + 20 + 1 =
         /// 49. Trade intraday bar: 8 + 16 + 8 + 8 + 4 + 1 = 45.
         /// </summary>
-        int IBarCodec.__nfd492948f501eb832dd7723d(int period, int isTrade) {
+        int IBarCodec.GetRecordSize(int period, int isTrade) {
             if (period == 0)
                 return isTrade != 0 ? 33 : 49;
             // Daily trade is 8 + 16 + 24 + 24 + 16 + 4 = 92. Daily bid/ask is 8 + 64 + 24 + 4 =
@@ -38,9 +38,9 @@ namespace App.Quotes.Serialization {
             offset = offset + 8;
             // The offset advances by the full field width even when the field is empty, which
             // keeps every later field aligned.
-            string mpid = bytes[offset] == 0 ? "" : Charting.ByteCodec.ReadString(bytes, offset, MpidLength);
+            string mpid = bytes[offset] == 0 ? "" : global::Charting.ByteCodec.ReadString(bytes, offset, MpidLength);
             offset = offset + MpidLength;
-            string exchange = bytes[offset] == 0 ? "" : Charting.ByteCodec.ReadString(bytes, offset, ExchangeLength);
+            string exchange = bytes[offset] == 0 ? "" : global::Charting.ByteCodec.ReadString(bytes, offset, ExchangeLength);
             offset = offset + ExchangeLength;
             return new TickQuote(price, size, mpid, exchange);
         }
@@ -102,7 +102,7 @@ namespace App.Quotes.Serialization {
         /// layout: 0 means ticks, 1440 means daily bars, and any other value means intraday bars. A
         /// truncated last record makes BitConverter throw, and the exception is rethrown unchanged.
         /// </summary>
-        System.Collections.Generic.List<HistoryRecord> IBarCodec.__nbb7b6f77230d15f1c4909c02(byte[] bytes, int period, int serverOffset) {
+        System.Collections.Generic.List<HistoryRecord> IBarCodec.Decode(byte[] bytes, int period, int serverOffset) {
             System.Collections.Generic.List<HistoryRecord> barsList = new System.Collections.Generic.List<HistoryRecord>();
             try {
                 // The header byte at 21 is the full-bar flag and byte 22 is the price precision.
@@ -120,9 +120,9 @@ namespace App.Quotes.Serialization {
                 byte contractType;
                 int index1 = position;
                 while (index1 < bytes.Length) {
-                    long date = Charting.ByteCodec.ReadInt64(bytes, index1);
+                    long date = global::Charting.ByteCodec.ReadInt64(bytes, index1);
                     index1 = index1 + 8;
-                    date = com.TalnoNor.Trading.util.Utils.aaqf(date);
+                    date = com.TalnoNor.Trading.util.Utils.FromStoredTime(date);
                     // A record with a time outside this range is not parsed. The offset has
                     // already moved past only the 8-byte time, so the next read starts inside that
                     // record's body.
@@ -269,14 +269,14 @@ namespace App.Quotes.Serialization {
             // header, or prices are scaled wrongly on read. Values beyond Int32 after scaling
             // overflow, for example anything above about 2.147 at precision 9.
             double num = priceScales[info.Offset];
-            Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Price * num));
-            Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)row.xor);
+            global::Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Price * num));
+            global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)row.Size);
             if (!string.IsNullOrEmpty(row.Mpid))
-                Charting.ByteCodec.WriteFixedString(bytes, ref offset, row.Mpid, MpidLength);
+                global::Charting.ByteCodec.WriteFixedString(bytes, ref offset, row.Mpid, MpidLength);
             else
                 offset = offset + MpidLength;
             if (!string.IsNullOrEmpty(row.Exchange))
-                Charting.ByteCodec.WriteFixedString(bytes, ref offset, row.Exchange, ExchangeLength);
+                global::Charting.ByteCodec.WriteFixedString(bytes, ref offset, row.Exchange, ExchangeLength);
             else
                 offset = offset + ExchangeLength;
         }
@@ -286,10 +286,10 @@ namespace App.Quotes.Serialization {
         /// </summary>
         private void WriteRow(OhlcRow row, byte[] bytes, ref int offset, Charting3.HistoryCatalog info) {
             double num = priceScales[info.Offset];
-            Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Open * num));
-            Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.High * num));
-            Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Low * num));
-            Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Close * num));
+            global::Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Open * num));
+            global::Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.High * num));
+            global::Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Low * num));
+            global::Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Close * num));
         }
 
         /// <summary>
@@ -297,14 +297,14 @@ namespace App.Quotes.Serialization {
         /// must supply a buffer with at least that many bytes left. info.Version 1 selects the
         /// trade layout, which pairs with the header flag value 1 on read.
         /// </summary>
-        void IBarCodec.__n841720a1e634c86b6ea865f6(HistoryRecord @record, byte[] bytes, ref int offset, Charting3.HistoryCatalog info) {
-            // The time is passed through Utils.aaqe before storing. The reader applies Utils.aaqf
+        void IBarCodec.WriteRecord(HistoryRecord @record, byte[] bytes, ref int offset, Charting3.HistoryCatalog info) {
+            // The time is passed through Utils.ToStoredTicks (ticks to Unix milliseconds) before storing. The reader applies Utils.FromStoredTime
             // on load.
-            Charting.ByteCodec.WriteInt64(bytes, ref offset, com.TalnoNor.Trading.util.Utils.aaqe(@record.Time.Ticks));
+            global::Charting.ByteCodec.WriteInt64(bytes, ref offset, com.TalnoNor.Trading.util.Utils.ToStoredTicks(@record.Time.Ticks));
             if (info.Width == 0) {
                 if (info.Version == 1) {
                     WriteRow(@record.TradeTick, bytes, ref offset, info);
-                    Charting.ByteCodec.WriteInt32(bytes, ref offset, @record.OpenInterest);
+                    global::Charting.ByteCodec.WriteInt32(bytes, ref offset, @record.OpenInterest);
                 } else {
                     WriteRow(@record.BidTick, bytes, ref offset, info);
                     WriteRow(@record.AskTick, bytes, ref offset, info);
@@ -314,34 +314,34 @@ namespace App.Quotes.Serialization {
             } else if (info.Width == 1440) {
                 if (info.Version == 1) {
                     WriteRow(@record.TradeRow, bytes, ref offset, info);
-                    Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
-                    Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.AskTicks);
-                    Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.TradeTicks);
-                    Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.Volume);
-                    Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.AskVolume);
-                    Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.TradeVolume);
+                    global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
+                    global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.AskTicks);
+                    global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.TradeTicks);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.Volume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.AskVolume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.TradeVolume);
                     WriteRow(@record.TradeRowTotal, bytes, ref offset, info);
                 } else {
                     WriteRow(@record.BidRow, bytes, ref offset, info);
                     WriteRow(@record.BidRowTotal, bytes, ref offset, info);
                     WriteRow(@record.AskRow, bytes, ref offset, info);
                     WriteRow(@record.AskRowTotal, bytes, ref offset, info);
-                    Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
-                    Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.AskTicks);
-                    Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.TradeTicks);
+                    global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
+                    global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.AskTicks);
+                    global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.TradeTicks);
                 }
                 // The daily open interest comes last in both daily layouts.
-                Charting.ByteCodec.WriteInt32(bytes, ref offset, @record.OpenInterest);
+                global::Charting.ByteCodec.WriteInt32(bytes, ref offset, @record.OpenInterest);
             } else {
                 if (info.Version == 1) {
                     WriteRow(@record.TradeRow, bytes, ref offset, info);
-                    Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.Volume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.Volume);
                 } else {
                     WriteRow(@record.BidRow, bytes, ref offset, info);
                     WriteRow(@record.AskRow, bytes, ref offset, info);
                 }
-                Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
-                Charting.ByteCodec.WriteInt32(bytes, ref offset, @record.OpenInterest);
+                global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
+                global::Charting.ByteCodec.WriteInt32(bytes, ref offset, @record.OpenInterest);
                 bytes[offset++] = @record.ContractType.GetValueOrDefault((byte)1);
             }
         }

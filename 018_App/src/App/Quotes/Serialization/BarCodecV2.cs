@@ -14,7 +14,7 @@ namespace App.Quotes.Serialization {
         /// Tick trade records are one byte longer than in V1 (34) because of the status byte. Daily
         /// records gain 4 bytes (96 and 104) because of the reserved value.
         /// </summary>
-        int IBarCodec.__nfd492948f501eb832dd7723d(int period, int isTrade) {
+        int IBarCodec.GetRecordSize(int period, int isTrade) {
             if (period == 0)
                 return isTrade != 0 ? 34 : 49;
             return period == 1440 ? (isTrade != 0 ? 96 : 104) : (isTrade != 0 ? 45 : 53);
@@ -31,9 +31,9 @@ namespace App.Quotes.Serialization {
             offset = offset + 4;
             double size = System.BitConverter.ToDouble(bytes, offset);
             offset = offset + 8;
-            string mpid = bytes[offset] == 0 ? "" : Charting.ByteCodec.ReadString(bytes, offset, MpidLength);
+            string mpid = bytes[offset] == 0 ? "" : global::Charting.ByteCodec.ReadString(bytes, offset, MpidLength);
             offset = offset + MpidLength;
-            string exchange = bytes[offset] == 0 ? "" : Charting.ByteCodec.ReadString(bytes, offset, ExchangeLength);
+            string exchange = bytes[offset] == 0 ? "" : global::Charting.ByteCodec.ReadString(bytes, offset, ExchangeLength);
             offset = offset + ExchangeLength;
             return new TickQuote(price, size, mpid, exchange);
         }
@@ -91,7 +91,7 @@ namespace App.Quotes.Serialization {
         /// Decodes records from byte 23 until the end of the buffer, choosing the layout by period
         /// and the header flag. Truncated data throws from BitConverter and is rethrown.
         /// </summary>
-        System.Collections.Generic.List<HistoryRecord> IBarCodec.__nbb7b6f77230d15f1c4909c02(byte[] bytes, int period, int serverOffset) {
+        System.Collections.Generic.List<HistoryRecord> IBarCodec.Decode(byte[] bytes, int period, int serverOffset) {
             System.Collections.Generic.List<HistoryRecord> barsList = new System.Collections.Generic.List<HistoryRecord>();
             try {
                 // Byte 21 is the full-bar flag and byte 22 is the precision. Records start at 23.
@@ -105,9 +105,9 @@ namespace App.Quotes.Serialization {
                 byte contractType;
                 int index1 = position;
                 while (index1 < bytes.Length) {
-                    long date = Charting.ByteCodec.ReadInt64(bytes, index1);
+                    long date = global::Charting.ByteCodec.ReadInt64(bytes, index1);
                     index1 = index1 + 8;
-                    date = com.TalnoNor.Trading.util.Utils.aaqf(date);
+                    date = com.TalnoNor.Trading.util.Utils.FromStoredTime(date);
                     // A time outside this range skips only the 8 time bytes, not the record body.
                     if (date >= 624511296000000000L && date <= 662380416000000000L) {
                         switch (period) {
@@ -251,7 +251,7 @@ namespace App.Quotes.Serialization {
         /// stored as 50.
         /// </summary>
         private static void WriteScaledValue(double value, byte[] bytes, ref int offset, Charting3.HistoryCatalog info) {
-            Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(value * priceScales[info.Offset]));
+            global::Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(value * priceScales[info.Offset]));
         }
 
         /// <summary>
@@ -262,14 +262,14 @@ namespace App.Quotes.Serialization {
             // info.Offset must equal the precision in the file header. Scaled values outside the
             // Int32 range overflow.
             double num = priceScales[info.Offset];
-            Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Price * num));
-            Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)row.xor);
+            global::Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Price * num));
+            global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)row.Size);
             if (!string.IsNullOrEmpty(row.Mpid))
-                Charting.ByteCodec.WriteFixedString(bytes, ref offset, row.Mpid, MpidLength);
+                global::Charting.ByteCodec.WriteFixedString(bytes, ref offset, row.Mpid, MpidLength);
             else
                 offset = offset + MpidLength;
             if (!string.IsNullOrEmpty(row.Exchange))
-                Charting.ByteCodec.WriteFixedString(bytes, ref offset, row.Exchange, ExchangeLength);
+                global::Charting.ByteCodec.WriteFixedString(bytes, ref offset, row.Exchange, ExchangeLength);
             else
                 offset = offset + ExchangeLength;
         }
@@ -279,23 +279,23 @@ namespace App.Quotes.Serialization {
         /// </summary>
         private void WriteRow(OhlcRow row, byte[] bytes, ref int offset, Charting3.HistoryCatalog info) {
             double num = priceScales[info.Offset];
-            Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Open * num));
-            Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.High * num));
-            Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Low * num));
-            Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Close * num));
+            global::Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Open * num));
+            global::Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.High * num));
+            global::Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Low * num));
+            global::Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Close * num));
         }
 
         /// <summary>
         /// Writes one record at offset and advances offset by the size that the size method gives
         /// for this layout. The caller sizes the buffer.
         /// </summary>
-        void IBarCodec.__n841720a1e634c86b6ea865f6(HistoryRecord @record, byte[] bytes, ref int offset, Charting3.HistoryCatalog info) {
-            // The time goes through Utils.aaqe on write. The reader applies Utils.aaqf.
-            Charting.ByteCodec.WriteInt64(bytes, ref offset, com.TalnoNor.Trading.util.Utils.aaqe(@record.Time.Ticks));
+        void IBarCodec.WriteRecord(HistoryRecord @record, byte[] bytes, ref int offset, Charting3.HistoryCatalog info) {
+            // The time goes through Utils.aaqe on write. The reader applies Utils.FromStoredTime.
+            global::Charting.ByteCodec.WriteInt64(bytes, ref offset, com.TalnoNor.Trading.util.Utils.ToStoredTicks(@record.Time.Ticks));
             if (info.Width == 0) {
                 if (info.Version == 1) {
                     WriteRow(@record.TradeTick, bytes, ref offset, info);
-                    Charting.ByteCodec.WriteInt32(bytes, ref offset, @record.OpenInterest);
+                    global::Charting.ByteCodec.WriteInt32(bytes, ref offset, @record.OpenInterest);
                     // Contract type comes first, then status. The reader relies on this order. A
                     // missing contract type is stored as 1.
                     bytes[offset++] = @record.ContractType.GetValueOrDefault((byte)1);
@@ -308,36 +308,36 @@ namespace App.Quotes.Serialization {
             } else if (info.Width == 1440) {
                 if (info.Version == 1) {
                     WriteRow(@record.TradeRow, bytes, ref offset, info);
-                    Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
-                    Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.AskTicks);
-                    Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.TradeTicks);
-                    Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.Volume);
-                    Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.AskVolume);
-                    Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.TradeVolume);
+                    global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
+                    global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.AskTicks);
+                    global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.TradeTicks);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.Volume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.AskVolume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.TradeVolume);
                     WriteRow(@record.TradeRowTotal, bytes, ref offset, info);
                 } else {
                     WriteRow(@record.BidRow, bytes, ref offset, info);
                     WriteRow(@record.BidRowTotal, bytes, ref offset, info);
                     WriteRow(@record.AskRow, bytes, ref offset, info);
                     WriteRow(@record.AskRowTotal, bytes, ref offset, info);
-                    Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
-                    Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.AskTicks);
-                    Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.TradeTicks);
+                    global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
+                    global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.AskTicks);
+                    global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.TradeTicks);
                 }
-                Charting.ByteCodec.WriteInt32(bytes, ref offset, @record.OpenInterest);
+                global::Charting.ByteCodec.WriteInt32(bytes, ref offset, @record.OpenInterest);
                 // Reserved follows open interest in both daily layouts, which is where the reader
                 // expects it.
                 WriteScaledValue(@record.Reserved, bytes, ref offset, info);
             } else {
                 if (info.Version == 1) {
                     WriteRow(@record.TradeRow, bytes, ref offset, info);
-                    Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.Volume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.Volume);
                 } else {
                     WriteRow(@record.BidRow, bytes, ref offset, info);
                     WriteRow(@record.AskRow, bytes, ref offset, info);
                 }
-                Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
-                Charting.ByteCodec.WriteInt32(bytes, ref offset, @record.OpenInterest);
+                global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
+                global::Charting.ByteCodec.WriteInt32(bytes, ref offset, @record.OpenInterest);
                 bytes[offset++] = @record.ContractType.GetValueOrDefault((byte)1);
             }
         }

@@ -17,7 +17,7 @@ namespace App.Quotes.Serialization
 		protected const int FlagSize = (1);
 		protected const int OffsetSize = (4);
 
-		int IBarCodec.__nfd492948f501eb832dd7723d(int period, int isTrade)
+		int IBarCodec.GetRecordSize(int period, int isTrade)
 		{
 			if (period == (0)) {
 				if (isTrade != (0)) {
@@ -58,7 +58,7 @@ namespace App.Quotes.Serialization
 			return (new OhlcRow(open, high, low, close));
 		}
 
-		List<HistoryRecord> IBarCodec.__nbb7b6f77230d15f1c4909c02(byte[] bytes, int period, int serveroffset)
+		List<HistoryRecord> IBarCodec.Decode(byte[] bytes, int period, int serveroffset)
 		{
 			var list = new List<HistoryRecord>();
 			try {
@@ -186,7 +186,7 @@ namespace App.Quotes.Serialization
 			// Rounding before the int cast keeps values like 1.23456 * 100000 from truncating to
 			// 123455.
 			ByteCodec.WriteInt32(bytes, ref offset, (int)(Math.Round(row.Price * arb)));
-			ByteCodec.WriteInt64(bytes, ref offset, (long)row.xor);
+			ByteCodec.WriteInt64(bytes, ref offset, (long)row.Size);
 		}
 		private void WriteRow(OhlcRow row, byte[] bytes, ref int offset, HistoryCatalog info)
 		{
@@ -201,14 +201,14 @@ namespace App.Quotes.Serialization
 		/// Field order here must match the reader exactly; Width 0 selects the tick layout and
 		/// Version 1 selects the trade layout.
 		/// </summary>
-		void IBarCodec.__n841720a1e634c86b6ea865f6(HistoryRecord record, byte[] bytes, ref int offset, HistoryCatalog info)
+		void IBarCodec.WriteRecord(HistoryRecord record, byte[] bytes, ref int offset, HistoryCatalog info)
 		{
 			double arb = PriceScales[info.Offset];
 			ByteCodec.WriteInt64(bytes, ref offset, record.Time.Ticks);
 			if (info.Width == (0)) {
 				if (info.Version == (1)) {
 					ByteCodec.WriteInt32(bytes, ref offset, (int)(Math.Round(record.TradeTick.Price * arb)));
-					ByteCodec.WriteInt64(bytes, ref offset, (long)record.TradeTick.xor);
+					ByteCodec.WriteInt64(bytes, ref offset, (long)record.TradeTick.Size);
 					bytes[offset++] = record.TradeTick.Status;
 					// Writes -1 when there is no broker so the reader can tell the absence by
 					// sign.
@@ -222,7 +222,7 @@ namespace App.Quotes.Serialization
 					ByteCodec.WriteInt32(bytes, ref offset, (int)(Math.Round(record.BidTick.Price * arb)));
 					ByteCodec.WriteInt32(bytes, ref offset, (int)(Math.Round(record.AskTick.Price * arb)));
 					// Bid and ask share one size field, taken from the bid tick.
-					ByteCodec.WriteInt64(bytes, ref offset, (long)record.BidTick.xor);
+					ByteCodec.WriteInt64(bytes, ref offset, (long)record.BidTick.Size);
 					ByteCodec.WriteInt32(bytes, ref offset, record.OpenInterest);
 				}
 			} else {

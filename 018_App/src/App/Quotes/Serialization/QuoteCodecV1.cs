@@ -21,7 +21,7 @@ namespace App.Quotes.Serialization
         /// side (four Int32 prices plus double); isTrade 1 gives one side, 0 gives two, e.g. a
         /// bid/ask bar is 8 + 48 = 56.
         /// </summary>
-        int IBarCodec.GetStructSize(int period,int isTrade)
+        int IBarCodec.GetRecordSize(int period,int isTrade)
         {
             if (0 == period)
             {                
@@ -69,7 +69,7 @@ namespace App.Quotes.Serialization
         /// Walks records from byte 23 to the end of the buffer; serveroffset is not read here. Any
         /// read past the end throws and is rethrown unchanged.
         /// </summary>
-        List<HistoryRecord> IBarCodec.ParseData(Byte[] bytes, int period, int serveroffset)
+        List<HistoryRecord> IBarCodec.Decode(Byte[] bytes, int period, int serveroffset)
         {
             List<HistoryRecord> l_ret = new List<HistoryRecord>();
             try
@@ -205,7 +205,7 @@ namespace App.Quotes.Serialization
         /// Version 1 writes the trade side, any other version writes bid then ask; a tick record is
         /// told apart by TradeTick or BidTick being non-null.
         /// </summary>
-        void IBarCodec.Encode(HistoryRecord record, byte[] bytes, ref int offset, HistoryCatalog info)
+        void IBarCodec.WriteRecord(HistoryRecord record, byte[] bytes, ref int offset, HistoryCatalog info)
         {
             ByteCodec.WriteInt64(bytes, ref offset, Utils.ToStorageTime(record.Time.Ticks));
             if (info.Version == 1)

@@ -24,7 +24,7 @@ namespace App.Quotes.Serialization
         /// counters; other periods hold one or two rows plus tick count, open interest and contract
         /// byte.
         /// </summary>
-        int IBarCodec.GetStructSize(int period, int isTrade)
+        int IBarCodec.GetRecordSize(int period, int isTrade)
         {
             if (0 == period)
             {
@@ -115,7 +115,7 @@ namespace App.Quotes.Serialization
         /// Same header and time rules as the first layout: flag at byte 21, precision at 22,
         /// records from 23, and out-of-range timestamps skip only their 8 time bytes.
         /// </summary>
-        System.Collections.Generic.List<HistoryRecord> IBarCodec.ParseData(byte[] bytes, int period, int serveroffset)
+        System.Collections.Generic.List<HistoryRecord> IBarCodec.Decode(byte[] bytes, int period, int serveroffset)
         {
             List<HistoryRecord> l_ret = new List<HistoryRecord>();
             try
@@ -331,7 +331,7 @@ namespace App.Quotes.Serialization
         /// info.Width chooses the record shape and must be the period later passed to ParseData,
         /// since nothing in the data marks it.
         /// </summary>
-        void IBarCodec.Encode(HistoryRecord record, byte[] bytes, ref int offset, HistoryCatalog info)
+        void IBarCodec.WriteRecord(HistoryRecord record, byte[] bytes, ref int offset, HistoryCatalog info)
         {
             ByteCodec.WriteInt64(bytes, ref offset, Utils.ToStorageTime(record.Time.Ticks));
 

@@ -22,7 +22,7 @@ namespace App.Quotes.Serialization
         /// Sizes match format 110 because doubles and Int64 are both 8 bytes; only the meaning of
         /// those bytes changes.
         /// </summary>
-        int IBarCodec.GetStructSize(int period, int isTrade)
+        int IBarCodec.GetRecordSize(int period, int isTrade)
         {
             if (0 == period)
             {
@@ -107,7 +107,7 @@ namespace App.Quotes.Serialization
         /// Same walk as format 110: header flag at 21, precision at 22, records from 23; reads past
         /// the end throw.
         /// </summary>
-        List<HistoryRecord> IBarCodec.ParseData(byte[] bytes, int period, int serveroffset)
+        List<HistoryRecord> IBarCodec.Decode(byte[] bytes, int period, int serveroffset)
         {
             List<HistoryRecord> l_ret = new List<HistoryRecord>();
             try
@@ -320,7 +320,7 @@ namespace App.Quotes.Serialization
         /// Layout must match ParseData: info.Width is the period and info.Version 1 selects the
         /// trade side.
         /// </summary>
-        void IBarCodec.Encode(HistoryRecord record, byte[] bytes, ref int offset, HistoryCatalog info)
+        void IBarCodec.WriteRecord(HistoryRecord record, byte[] bytes, ref int offset, HistoryCatalog info)
         {
             ByteCodec.WriteInt64(bytes, ref offset, Utils.ToStorageTime(record.Time.Ticks));
 

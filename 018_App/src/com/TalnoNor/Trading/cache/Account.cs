@@ -54,6 +54,13 @@ namespace com.TalnoNor.Trading.cache
         public InstrumentTypeEnum PrefferedInstrumentType = InstrumentTypeEnum.UNKNOWN;
         public string LockedBy = string.Empty;
         public bool IsMasterAccount;
+
+        /// <summary>
+        /// The fund kind of a master account (0 an opened fund, 1 a closed fund, as the account
+        /// snapshot's FUND_TYPE gives it); -1 marks an account built from an omnibus entry; null
+        /// for an ordinary account.
+        /// </summary>
+        public int? FundType;
         public bool IsAccountForSpreadPanel;
         public Account LinkedAccount;
         public List<string> allowedRoutes = new List<string>();

@@ -59,7 +59,7 @@ namespace com.TalnoNor.Trading.cache
                 return string.Empty;
 
             var lastPrice = instrument.Level1.getLastPrice(account);
-            var prevClosePrice = instrument.InstrumentDayInfo.BasePrice;
+            var prevClosePrice = instrument.InstrumentDayInfo.GetPrevClosePrice(account);
             // The last price wins when known; otherwise the base price is the reference, and the
             // error text names whichever one was used.
             var currentPrice = !double.IsNaN(lastPrice) ? lastPrice : prevClosePrice;

@@ -35,5 +35,36 @@ namespace com.TalnoNor.Trading.util
                 .Replace(ProgramFilesPathToken, AppConfig.ProgramFilesFolder)
                 .Replace(DocumentsPathToken, AppConfig.MyDocumentsFolder);
         }
+
+        /// <summary>
+        /// The reverse of ResolvePath: a path under one of the program's folders gets that folder's
+        /// marker, so the settings stay valid on another machine (the longest matching folder wins;
+        /// other paths are kept as they are).
+        /// </summary>
+        public static string CollapsePath(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return path;
+            }
+
+            var folders = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>
+            {
+                new System.Collections.Generic.KeyValuePair<string, string>(AppConfig.ApplicationFolder, ProgramPathToken),
+                new System.Collections.Generic.KeyValuePair<string, string>(AppConfig.AppDataFolder, AppDataPathToken),
+                new System.Collections.Generic.KeyValuePair<string, string>(AppConfig.ProgramFilesFolder, ProgramFilesPathToken),
+                new System.Collections.Generic.KeyValuePair<string, string>(AppConfig.MyDocumentsFolder, DocumentsPathToken),
+            };
+            folders.Sort((a, b) => (b.Key ?? string.Empty).Length.CompareTo((a.Key ?? string.Empty).Length));
+            foreach (var folder in folders)
+            {
+                if (!string.IsNullOrEmpty(folder.Key) && path.StartsWith(folder.Key, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    return folder.Value + path.Substring(folder.Key.Length);
+                }
+            }
+
+            return path;
+        }
     }
 }

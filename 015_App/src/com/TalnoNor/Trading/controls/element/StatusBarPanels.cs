@@ -16,7 +16,7 @@ using TalnoNor.Workspaces;
 namespace com.TalnoNor.Trading.controls.element
 {
 	[System.Reflection.Obfuscation(ApplyToMembers = false, Exclude = true)]
-	public class DateTimePanelForStatusBar : NewStatusBarPanelBase
+	public partial class DateTimePanelForStatusBar : NewStatusBarPanelBase
 	{
 		public AdvancedComboBox ZoneComboBox;
 		private string _toolTipPattern;

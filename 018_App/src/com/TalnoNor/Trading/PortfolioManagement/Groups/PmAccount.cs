@@ -15,7 +15,7 @@ namespace com.TalnoNor.Trading.PortfolioManagement.Groups
         public Account Account
         {
             // Looked up on every read and kept out of JSON, so only the id is stored.
-            get { return TradeApplication.Instance.TradeManager.Accounts.GetAccount(AccountId); }
+            get { return TradeApplication.Instance.TradeManager.AccountsStore.GetAccountById(AccountId); }
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using ErrorLogging;
 using Core.Json;
+using Trading.Versioning;
 
 namespace com.TalnoNor.Trading.commons.messages
 {

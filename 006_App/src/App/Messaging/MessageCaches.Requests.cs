@@ -1,0 +1,102 @@
+using InstrumentModels;
+using __nace610bb5dc23c8bbc321a66;
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.util;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using TalnoNor.Messages;
+
+namespace App.Messaging
+{
+    /// <summary>
+    /// Request and answer for the request handlers: send a message, wait for its answer and write
+    /// it into the terminal's request.
+    /// </summary>
+    internal partial class MessageCaches
+    {
+        /// <summary>
+        /// Waits until message will be received
+        /// </summary>
+        /// <typeparam name="T">Type of message which should be received</typeparam>
+        /// <param name="messageToSend">Message to wait for</param>
+        /// <param name="outputVendorMessage">Wrapped response</param>
+        public void SendAndGetSingle<T>(TradeMessageBase messageToSend, Messages3.BrokerResponseWriter outputVendorMessage)
+            where T : Message
+        {
+            long stampId = messageToSend.AssignRequestId();
+            this._parent.SendRequest(messageToSend);
+            OrderMatcher messageFromServer = new OrderMatcher();
+            messageFromServer.ReferenceId = stampId;
+
+            // Fixed 10 second wait. A reply of another type that is not a reject is reported as
+            // "Timout".
+            WaitForResponse(messageFromServer, 10000);
+
+            T message = messageFromServer.ResultMessage as T;
+            if (message != null)
+            {
+                outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(true);
+                outputVendorMessage.__n02b088a3495eae475d67b107(message);
+            }
+            else
+            {
+                // Get error
+                BusinessReject error = messageFromServer.ResultMessage as BusinessReject;                
+                if (error != null)
+                {
+                    outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(false);
+                    // The reject reason is narrowed to short before being widened back to int.
+                    outputVendorMessage.__n43af3246315d074850d02735((int)(short)error.GetRejectReason());
+                    outputVendorMessage.__n146a0da73d7621d7d2d5cfa0(error.GetComment());
+                }
+                else
+                {
+                    outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(false);
+                    outputVendorMessage.__n146a0da73d7621d7d2d5cfa0("Timout");
+                }                
+            }            
+        }
+
+        /// <summary>
+        /// Waits until messages will be received
+        /// </summary>
+        /// <typeparam name="T">Type of messages which should be received</typeparam>
+        /// <param name="messageToSend">Message to wait for</param>
+        /// <param name="outputVendorMessage">Wrapped response</param>
+        /// <param name="timeout">Maximum wait timeout</param>
+        public void SendAndGetList<T>(TradeMessageBase messageToSend, Messages3.BrokerResponseWriter outputVendorMessage, int timeout = 10000)
+            where T : Message, Messages2.IMessageContract
+        {
+            long stampId = messageToSend.AssignRequestId();
+            this._parent.SendRequest(messageToSend);
+            // The generic collector's eww list holds the entries gathered for this request; an
+            // empty list falls back to the reject or timeout result.
+            au<T> messageFromServer = new au<T>();
+            messageFromServer.ReferenceId = stampId;
+
+            WaitForResponse(messageFromServer, timeout);
+
+            if (messageFromServer.eww.Count > 0)
+            {
+                outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(true);
+                outputVendorMessage.__ne5fdcf56870d3b243652fe88(messageFromServer.eww.ConvertAll(x => (Message)x));
+            }
+            else
+            {
+                // Get error
+                BusinessReject error = messageFromServer.ResultMessage as BusinessReject; 
+                if (error != null)
+                {
+                    outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(false);                    
+                    outputVendorMessage.__n146a0da73d7621d7d2d5cfa0(error.GetComment());
+                }
+                else
+                {
+                    outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(false);
+                    outputVendorMessage.__n146a0da73d7621d7d2d5cfa0("Timout");
+                }                
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace AccountLookup
+{
+    partial class GroupItem
+    {
+        private List<RibbonItem> Items;
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Linq;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using com.TalnoNor.Trading.util.Utils;
+using OrderEntry2;
+
+namespace AccountLookup
+{
+    partial class MultiCheckBoxSelector
+    {
+        private List<BoolValue> valueList;
+    }
+}

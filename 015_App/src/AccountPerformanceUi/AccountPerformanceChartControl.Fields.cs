@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using App.Panels;
+using BuilderPanels;
+using Bindings2;
+using Charting;
+using ChartData;
+using ChartViews;
+using Controls2;
+using Core2;
+using Infrastructure;
+using Instruments2;
+using Performance;
+using Resources;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+
+namespace AccountPerformanceUi
+{
+    partial class AccountPerformanceChartControl
+    {
+        private string controlGuid;
+        private AdvancedRadioButton totalRadioButton;
+        private AdvancedRadioButton longRadioButton;
+        private AdvancedRadioButton shortRadioButton;
+        private Panel chartPanel;
+        private AdvancedComboBox chartSelector;
+        private Panel radioButtonsPanel;
+        private Panel topPanel;
+        private Panel chartSelectorPanel;
+        private SeriesSource totalChartSource;
+        private CumulativeChartView totalChart;
+        private SeriesSource periodChartSource;
+        private PeriodBarChartView periodChart;
+        private SeriesSource valueChartSource;
+        private DrawdownChartView valueChart;
+        private InstrumentSeriesSource instrumentChartSource;
+        private InstrumentCountSource instrumentChartData;
+        private InstrumentChartView instrumentChart;
+    }
+}

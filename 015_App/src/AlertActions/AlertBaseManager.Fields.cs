@@ -1,0 +1,32 @@
+using System;
+using System.Windows.Forms;
+using System.Collections.Generic;
+using System.Drawing;
+using AccountSelection;
+using Accounts;
+using OrderEntry2;
+using Resources;
+using Core2;
+using Instruments2;
+using ITableItem2;
+using QuickTableControls;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+
+namespace AlertActions
+{
+    partial class AlertBaseManager
+    {
+        private QuickTable alertsTable;
+        private AdvancedLabel alertsLabel;
+        private AdvancedButton butAddAlert;
+        private System.ComponentModel.IContainer components;
+    }
+    partial class for
+    {
+        private string labelText;
+        private string buttonTooltip;
+        private string itemId;
+        private string headerTitle;
+    }
+}

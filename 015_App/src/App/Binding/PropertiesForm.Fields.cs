@@ -1,0 +1,30 @@
+using System;
+using System.Threading;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using App.ConnectionSetup;
+using TalnoNor.Workspaces;
+using ControlLayout;
+using App.Grid;
+using App.Trading.Ui;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.util;
+using GridCellEditors;
+using Color = System.Drawing.Color;
+using Control = System.Windows.Forms.Control;
+using FormStartPosition = System.Windows.Forms.FormStartPosition;
+using Point = System.Drawing.Point;
+using Timer = System.Windows.Forms.Timer;
+
+namespace App.Binding
+{
+    partial class PropertiesForm
+    {
+        private ISettingsGroup settingsSource;
+        private QuickTable groupTable;
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Charting;
+using Controls2;
+using Core2;
+using Instruments2;
+using Parties;
+using QuickTableControls;
+using Resources;
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.util;
+
+namespace App.Panels
+{
+    partial class AllPricePanel
+    {
+        private bool statusBarVisible;
+        private bool linkEnabled;
+        private bool toolBarVisible;
+        private List<double> selectedPrices;
+        private ToolStripMenuItem addLineMenuItem;
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using __n0908984526987eec96e00687;
+using Instruments2;
+using __n9cbba522fc65a24d3e329c43;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.util;
+using LorbeVik.Cache.Instruments;
+
+namespace App.Panels
+{
+    partial class BacktestContext
+    {
+        private double wwe;
+        private double wvy;
+        private double wwa;
+        private double wvz;
+        private ExecutionMode wvv;
+        private double wwd;
+        private double wwc;
+        private double wwf;
+        private double wwg;
+        private double wwb;
+        private StatisticReport wvu;
+        private List<TradeMessage> wvw;
+        private List<__nb216cf689166269d6e37cb81> wvx;
+    }
+}

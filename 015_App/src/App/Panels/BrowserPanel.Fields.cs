@@ -1,0 +1,27 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Windows.Forms;
+using System.Drawing;
+using dh;
+using Microsoft.Web.WebView2.Core;
+using Microsoft.Web.WebView2.WinForms;
+using System.Text;
+using CommonLib.ExternalLinks;
+using Newtonsoft.Json;
+using System.IO;
+using System.Threading.Tasks;
+using com.TalnoNor.Trading.util;
+using Controls2;
+using Instruments2;
+using Resources;
+using UiHelpers;
+
+namespace App.Panels
+{
+    partial class BrowserPanel
+    {
+        private bool isDetachedChanged;
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.controls;
+using Controls2;
+using App.Shared;
+
+namespace App.Trees
+{
+    partial class InstrumentQuickTree
+    {
+        private NodeList<InstrumentTreeNode> roots;
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Drawing;
+
+namespace App.Trees
+{
+    /// <summary>
+    /// A small button drawn at the right of a tree node (the tree sets its Bounds as it lays the node out and raises
+    /// Click when it is pressed).
+    /// </summary>
+    public class NodeButton
+    {
+        /// <summary>Where the tree drew the button last.</summary>
+        public Rectangle Bounds;
+
+        public NodeButton(Image image)
+        {
+            Image = image;
+        }
+
+        public Image Image { get; set; }
+
+        public event EventHandler<NodeButtonEventArgs> Click;
+
+        public void Draw(Graphics gr)
+        {
+            if (Image != null && Bounds != Rectangle.Empty)
+            {
+                gr.DrawImage(Image, Bounds);
+            }
+        }
+
+        public void PerformClick(NodeButtonEventArgs args)
+        {
+            Click?.Invoke(this, args);
+        }
+
+        public void Raise(NodeButtonEventArgs args)
+        {
+            PerformClick(args);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Windows.Forms;
+
+namespace BuilderPanels
+{
+    partial class BuilderPositionPanel
+    {
+        private BackTestingResult.IPerformItems performItems;
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace BuilderPanels
+{
+    partial class BuilderPositionsHistoryPanel
+    {
+        private BackTestingResult.IPerformItems performItems;
+        private bool showEmptyText;
+        private ToolStripMenuItem clearMenuItem;
+    }
+}

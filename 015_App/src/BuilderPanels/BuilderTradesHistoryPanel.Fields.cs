@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace BuilderPanels
+{
+    partial class BuilderTradesHistoryPanel
+    {
+        private BackTestingResult.IPerformItems performItems;
+        private ToolStripMenuItem clearMenuItem;
+        private ToolStripMenuItem viewOnChartMenuItem;
+    }
+}

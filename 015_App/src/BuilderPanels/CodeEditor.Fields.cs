@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using System.Windows.Documents;
+using ICSharpCode.AvalonEdit.Document;
+using BuilderCore;
+using CodeEditing;
+
+namespace BuilderPanels
+{
+    partial class CodeEditor
+    {
+        private bool isEnabled;
+        private IBuildModule activeDocument;
+        private CompletionProvider completionProvider;
+    }
+}

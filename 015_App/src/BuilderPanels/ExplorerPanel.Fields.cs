@@ -1,0 +1,45 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using App.Panels;
+using App.Trees;
+using Builder;
+using Controls2;
+using Core2;
+using OrderEntry2;
+using Resources;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.util;
+
+namespace BuilderPanels
+{
+    partial class ExplorerPanel
+    {
+        private bool isPopulating;
+        private int refreshCounter;
+        private string workingDirectory;
+        private bool autoRefresh;
+        private QuickTree2 treeView;
+        private Dictionary<string, bool> extensions;
+        private ToolStripMenuItem cutMenuItem;
+        private ToolStripMenuItem copyMenuItem;
+        private ToolStripMenuItem pasteMenuItem;
+        private ToolStripSeparator separator2;
+        private ToolStripMenuItem deleteMenuItem;
+        private ToolStripMenuItem renameMenuItem;
+        private ToolStripSeparator separator3;
+        private ToolStripMenuItem openInExplorerMenuItem;
+        private ClipboardState clipboard;
+        private Dictionary<string, bool> addedBackupNames;
+        private ToolStripMenuItem changeWorkingDirMenuItem;
+        private ToolStripMenuItem openMenuItem;
+        private ToolStripSeparator separator1;
+        private ToolStripMenuItem extraMenuItem;
+    }
+}

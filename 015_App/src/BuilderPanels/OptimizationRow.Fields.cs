@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using AccountSelection;
+using Accounts;
+using com.TalnoNor.Trading.util;
+using Core2;
+using ITableItem2;
+
+namespace BuilderPanels
+{
+    partial class OptimizationRow
+    {
+        private int nextMenuIndex;
+        private String itemId;
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using AccountSelection;
+using Bindings2;
+using Builder;
+using ChartActions;
+using com.TalnoNor.Trading.controls;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.controls.builder.cache;
+using com.TalnoNor.Trading.util;
+using Common;
+using Controls2;
+using Optimization;
+using OptimizerChartData;
+using OptimizerCharts;
+using Performance;
+using ProjectWizard;
+using QuickTableControls;
+using Resources;
+using RssManagement;
+using Runtime.Shared;
+using ScriptParameters;
+using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
+
+namespace BuilderPanels
+{
+    partial class OptimizerPanel
+    {
+        private bool optimizationIndexesDirty;
+        private bool alternateRow;
+        private bool suppressCheckAll;
+        private bool chartDirty;
+        private FilePerformanceType viewMode;
+        private BackTestSettings scriptItem;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStrip tabStrip;
+        private Controls2.AdvancedCheckBox targetsCheckAllCheckBox;
+        private Controls2.AdvancedCheckBox variablesCheckAllCheckBox;
+        private System.Windows.Forms.Panel tablePanel;
+        private System.Windows.Forms.Panel chartPanel;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton addButton;
+        private Controls2.AdvancedPanel variablesPanel;
+        private Controls2.AdvancedPanel limitsPanel;
+        private Controls2.AdvancedPanel targetsPanel;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox yFieldComboBox;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox xFieldComboBox;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox optimIndexComboBox;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox typeGraphComboBox;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel optimizerIndexLabel;
+        private Controls2.AdvancedPanel chartTopPanel;
+        private Controls2.AdvancedSplitter mainSplitter;
+        private Controls2.AdvancedSplitter targetsSplitter;
+        private Controls2.AdvancedSplitter limitsSplitter;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel variablesLabel;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel limitsLabel;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel targetsLabel;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel typeGraphLabel;
+        private System.Windows.Forms.Panel resultsPanel;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel xLabel;
+        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel yLabel;
+        private System.Windows.Forms.Panel tabPanel;
+        private System.Windows.Forms.Panel variablesContainer;
+        private System.Windows.Forms.Panel targetsContainer;
+        private System.Windows.Forms.Panel limitsContainer;
+        private System.Windows.Forms.Panel splitterPanelTop;
+        private System.Windows.Forms.Panel splitterPanelBottom;
+        private QuickTable targetsTable;
+        private QuickTable resultsTable;
+        private QuickTable walkForwardTable;
+        private List<GridItem> changedLimits;
+        private QuickTable limitsTable;
+        private QuickTable variablesTable;
+        private List<int> optimizationIndexes;
+        private AdvancedTabItem chartTab;
+        private AdvancedTabItem tableTab;
+        private List<string> targetNames;
+        private List<string> variableNames;
+        private OptimizationRow resultTemplate;
+        private OptimizationChart chart;
+        private System.ComponentModel.IContainer components;
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using AccountPerformanceUi;
+using App.Panels;
+using Builder;
+using Controls2;
+using Core2;
+using OrderEntry2;
+using PerformanceModel;
+using RssManagement;
+using com.TalnoNor.Trading.controls.element;
+using com.TalnoNor.Trading.util;
+using AppContext = Core2.AppContext;
+
+namespace BuilderPanels
+{
+    partial class PerformancePanel
+    {
+        private PerformanceDataProvider dataProvider;
+        private PerformanceContainer performanceControl;
+    }
+}

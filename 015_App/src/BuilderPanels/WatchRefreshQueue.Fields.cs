@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace BuilderPanels
+{
+    partial class WatchRefreshQueue
+    {
+        private object lockObject;
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections;
+using Resources;
+
+namespace Optimization
+{
+    partial class PropertyBag
+    {
+        private ArrayList properties;
+    }
+}

@@ -1,0 +1,13 @@
+using System.Windows.Forms;
+using App.Panels;
+using FormActivation;
+using PricingLibrary;
+using Resources;
+
+namespace OptionTrading
+{
+    partial class TestOnPaperPanel
+    {
+        private bool needToRecalculateAAWidth;
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using App.Panels;
+using Bindings2;
+using Controls2;
+using Core2;
+using Instruments2;
+using Interaction;
+using OrderEntry2;
+using Resources;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using App.Shared;
+
+namespace OrderEntry
+{
+    partial class AdvancedOrderEntry
+    {
+        private bool forceRecalculation;
+        private bool recalculationRequested;
+        private bool stopLimitReplacedByStop;
+        private CancellationTokenSource marginRequestCancellation;
+        private VwapPanel vwapPanel;
+    }
+}

@@ -1,0 +1,27 @@
+using Bindings2;
+using AccountLookup;
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.common;
+using System.Drawing;
+using System.Collections.Generic;
+using com.TalnoNor.Trading.messages;
+using com.TalnoNor.Trading.util;
+using com.TalnoNor.Trading.dictionary;
+using TradeControls.Channel;
+using TradeControls.Controls.OrderEntry;
+using Instruments2;
+using Core2;
+using Resources;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace OrderEntry
+{
+    partial class MamOrderEntryPanel
+    {
+        private AccountGroup selectedMamGroup;
+        private MamGroupLookup mamGroupLookup;
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Drawing;
+using System.Collections;
+using System.Windows.Forms;
+using System.Collections.Generic;
+using System.ComponentModel;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.util;
+using AccountLookup;
+using AppSettings;
+using Calendar;
+using Localization;
+using NewOrderAdapter;
+using OrderEntry2;
+using OrderTracking;
+using Panels;
+
+namespace OrderEntry
+{
+    partial class SltpPanel
+    {
+        private bool showRisk;
+        private bool trailingStopVisible;
+        private bool quoteChanged;
+        private decimal offsetPrice;
+        private double breakevenPrice;
+        private int side;
+        private bool viewRelativeSlTp;
+        private bool allowBreakeven;
+        private int orderType;
+        private decimal basePrice;
+        private ProductType productType;
+        private ArrayList extraLevels;
+        private Instrument2 instrument;
+        private Account account;
+        private SpreadNumericBox slNumeric;
+        private ActivatingPanel slEnabilityControl;
+        private AdvancedNumeric tpNumeric;
+        private ActivatingPanel tpEnabilityControl;
+        private AdvancedLabel breakevenCurrentPrice;
+        private AdvancedButton breakevenButton;
+        private NumericInput slLimitNumeric;
+        private NumericInput tpNumericInput;
+        private AdvancedLabel breakevenLabel;
+        private AdvancedLabel slPriceRiskPriceLabel;
+        private AdvancedLabel slPriceRiskRiskLabel;
+        private AdvancedLabel tpPriceRiskPriceLabel;
+        private AdvancedLabel tpPriceRiskRiskLabel;
+        private AdvancedLabel slPriceRiskLabel;
+        private AdvancedLabel tpPriceRiskLabel;
+        private AdvancedLabel slLabel;
+        private AdvancedLabel slLimitLabel;
+        private AdvancedLabel tpLabel;
+        private System.ComponentModel.IContainer components;
+    }
+}

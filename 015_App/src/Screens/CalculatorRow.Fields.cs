@@ -1,0 +1,17 @@
+using AccountSelection;
+using Accounts;
+using com.TalnoNor.Trading.util;
+using Resources;
+using System;
+using System.Linq;
+using TradeLogic;
+
+namespace Screens
+{
+    partial class CalculatorRow
+    {
+        private double putValue;
+        private string localizationKey;
+        private double callValue;
+    }
+}

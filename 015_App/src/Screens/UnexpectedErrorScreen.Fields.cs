@@ -1,0 +1,12 @@
+using System.Drawing;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace Screens
+{
+    partial class UnexpectedErrorScreen
+    {
+        private AdvancedLabel messageLabel;
+        private AdvancedPictureBox captionPictureBox;
+    }
+}

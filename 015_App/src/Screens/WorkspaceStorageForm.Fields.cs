@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Core2;
+using ITableItem2;
+using QuickTableControls;
+
+namespace Screens
+{
+    partial class WorkspaceStorageForm
+    {
+        private bool removeInProgress;
+        private QuickTable table;
+        private InteractiveColumn removeColumn;
+    }
+}

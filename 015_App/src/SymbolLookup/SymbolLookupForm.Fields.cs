@@ -1,0 +1,21 @@
+using AccountLookup;
+using App.Trees;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using Core2;
+using Instruments2;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using System.Drawing;
+using System.Runtime.InteropServices;
+
+namespace SymbolLookup
+{
+    partial class SymbolLookupForm
+    {
+        private bool focusOnShow;
+        private System.Drawing.Size MinimumSize;
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Windows.Forms;
+
+namespace TradingIdeas2
+{
+    partial class TradingIdeaCommentControl
+    {
+        private bool isUpdating;
+        private String guid;
+        private Signals.TradingIdea signal;
+        private CommentPanel commentPanel;
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Interop;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.ComponentModel;
+using System.Linq;
+using System.IO;
+using Core2;
+using OnBoardingModel;
+using Resources;
+using Screens;
+
+namespace com.TalnoNor.Trading.controls.element.OnBoarding
+{
+    partial class OnBoardingWindow
+    {
+        private Brush _onBoardingBackDefaultBrush;
+        private string _startButtonText;
+        private FontFamily _textFontFamily;
+        private List<OnBoardingItem> _items;
+        private Brush _onBoardingButtonTextDefaultBrush;
+        private Brush _onBoardingStartButtonHovertBrush;
+        private Brush _onBoardingCloseButtonBackHoverBrush;
+        private Brush _onBoardingButtonBackHoverBrush;
+        private double _controlsFontSize;
+        private double _startButtonfontSize;
+        private OnBoardingWindow _window;
+        private GifAnimateControl _gifAnimateControl;
+    }
+}

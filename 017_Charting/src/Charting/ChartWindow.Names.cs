@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+
+namespace Charting
+{
+    /// <summary>The window's members under the names the action processor uses.</summary>
+    public partial class ChartWindow
+    {
+        /// <summary>The window's drawing tools.</summary>
+        public ChartToolManager ToolsRenderer => toolsRenderer;
+        /// <summary>The renderers drawn in the window.</summary>
+        public List<ChartIndicatorBase> Objects => Renderers;
+        /// <summary>The index of the window's last (rightmost) bar.</summary>
+        public double Position => LastBar;
+        public List<int> ZoomLevels => ZoomSteps;
+        public void SetZoomLevel(int zoom) { SetZoomScale(zoom); }
+
+        /// <summary>What the window's autoscale takes in besides the bars (the price scale's "fit" options).</summary>
+        public AutoscaleChoice AutoscaleOptions { get; } = new AutoscaleChoice();
+
+        public class AutoscaleChoice
+        {
+            /// <summary>The indicators drawn in the window are fitted too.</summary>
+            public bool FitIndicators { get; set; } = true;
+        }
+    }
+}
