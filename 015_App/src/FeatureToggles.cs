@@ -1,8 +1,11 @@
 using Charting;
+using TradeHistory;
 
 /// <summary>
 /// The same answers as FeatureFlags under the other name the panels use; FeatureToggles.FeatureFlags
-/// is the current UserSession.
+/// is the current UserSession. The switches below say which parts of the terminal this build and
+/// terminal mode show: the dealer (back-office) terminal, read-only mode, the trading functions the
+/// server allows. A plain trading terminal shows every part; nothing is hidden or restricted.
 /// </summary>
 public class FeatureToggles : global::FeatureFlags
 {
@@ -10,5 +13,80 @@ public class FeatureToggles : global::FeatureFlags
 	{
 	}
 
+	/// <summary>
+	/// The one instance, for the panels that keep the switches as a member (ApplicationPanelBase.FeatureToggles).
+	/// </summary>
+	public static readonly FeatureToggles Current = new FeatureToggles();
+
 	public static UserSession FeatureFlags { get { return UserSession.Current; } }
+	public static UserSession AccountData { get { return UserSession.Current; } }
+
+	#region terminal mode
+
+	public static bool IsDealerTerminal() { return TerminalModeState.IsDealer; }
+	public static bool IsBackOffice() { return TerminalModeState.IsDealer; }
+	public static bool IsBackOfficeMode() { return TerminalModeState.IsDealer; }
+	public static bool IsUserTrader() { return TerminalModeState.IsTrade; }
+	public static bool IsReadOnly() { return com.TalnoNor.Trading.util.Utils.IsReadOnlyMode; }
+	public static bool IsViewerMode() { return com.TalnoNor.Trading.util.Utils.IsReadOnlyMode; }
+	public static bool IsDebugMode() { return System.Diagnostics.Debugger.IsAttached; }
+
+	/// <summary>
+	/// Builds for the script developers (extra diagnostics in the panels); not this terminal.
+	/// </summary>
+	public static bool IsDeveloper() { return false; }
+
+	/// <summary>
+	/// The reporting plug-in (the terminal hosted as a reports viewer) and the store (appx) package: not this terminal.
+	/// </summary>
+	public static bool IsReportingPlugin() { return false; }
+	public static bool IsAppx() { return false; }
+	public static bool IsMobile() { return false; }
+
+	/// <summary>
+	/// A terminal restricted to one account and one workspace (no account pickers, no adding to the workspace): off.
+	/// </summary>
+	public static bool IsRestrictedMode() { return false; }
+	public static bool IsTerminalHidden() { return false; }
+	public static bool IsToolbarHidden() { return false; }
+	public static bool IsTabMenuDisabled() { return false; }
+	public static bool IsOnBoardingDisabled() { return false; }
+	public static bool IsCompactMode() { return false; }
+	public static bool ShowOnlyOneChart() { return false; }
+	public static bool MultiToolsGUI() { return false; }
+
+	#endregion
+
+	#region parts of the terminal that are on
+
+	public static bool IsAdvancedGridEnabled() { return true; }
+	public static bool IsTableAlertsEnabled() { return true; }
+	public static bool IsAccountMenuEnabled() { return true; }
+	public static bool IsAccountBarEnabled() { return true; }
+	public static bool IsExternalComponentsEnabled() { return true; }
+	public static bool IsWebNotificationsEnabled() { return true; }
+	public static bool IsScheduleEnabled() { return true; }
+
+	#endregion
+
+	#region accounts: linking panels to accounts, filtering by account
+
+	/// <summary>
+	/// Panels share one linked account list instead of each its own: off (each panel links its own).
+	/// </summary>
+	public static bool IsAccountSharingEnabled() { return false; }
+	public static bool IsSingleAccountLinking() { return !Instruments2.ActionGate.IsMultiAccountMode(); }
+	public static bool IsAccountLinkRestricted() { return !Instruments2.ActionGate.IsMultiAccountMode(); }
+	public static bool IsAccountSelectorMode() { return Instruments2.ActionGate.IsMultiAccountMode(); }
+	public static bool IsOrderFilteringEnabled() { return Instruments2.ActionGate.IsMultiAccountMode(); }
+	public static bool IsServerFilteringEnabled() { return false; }
+	public static bool IsLinkingActive() { return Instruments2.ActionGate.IsMultiAccountMode(); }
+
+	/// <summary>
+	/// The route column and route choice are shown to users the server gives the routes administration.
+	/// </summary>
+	public static bool IsRoutingEnabled() { return UserSession.Current.IsFunctionAllowed("FUNCTION_ROUTESADMIN"); }
+	public static bool IsRouteColumnEnabled() { return UserSession.Current.IsFunctionAllowed("FUNCTION_ROUTESADMIN"); }
+
+	#endregion
 }

@@ -11,6 +11,7 @@ namespace Accounting { }
 namespace AccountsModel { }
 namespace AlertStorage { }
 namespace AlgorithmResults { }
+namespace App.Login { }
 namespace App.Theming { }
 namespace AppServices { }
 namespace AppSettings { }
@@ -59,6 +60,7 @@ namespace Common2 { }
 namespace CommonControls { }
 namespace ComponentIds { }
 namespace Configuration { }
+namespace Connection { }
 namespace ContextMenus { }
 namespace Contracts { }
 namespace ControlIdentity { }
@@ -150,6 +152,7 @@ namespace LargeData { }
 namespace LayoutConfig { }
 namespace ListViews { }
 namespace LoadingIndicators { }
+namespace Login { }
 namespace LoginVerification { }
 namespace LorbeVik.Abstractions.Instruments { }
 namespace LorbeVik.Cache.Accounts { }
@@ -259,6 +262,7 @@ namespace PropertyEditing { }
 namespace PropertyTools { }
 namespace QuantityEnums { }
 namespace QuantityLevels { }
+namespace QuickTables { }
 namespace RenderingTools { }
 namespace ReportData { }
 namespace ReportRequests { }

@@ -15,10 +15,10 @@ namespace Actions
         {
             // A missing or unparsable body, or an empty panel list, falls back to checking every
             // registered panel.
-            var requestParameters = JsonHelper.tf<Core.PanelRequest>(request);
-            if (requestParameters == null || string.IsNullOrEmpty(requestParameters.bej))
+            var requestParameters = JsonHelper.Deserialize<Core.PanelRequest>(request);
+            if (requestParameters == null || string.IsNullOrEmpty(requestParameters.PanelNames))
             {
-                var avaliablePanels = PanelRegistry.xy();
+                var avaliablePanels = PanelRegistry.GetPanelsList();
                 if (avaliablePanels.Count > 0)
                 {
                     return ApiResponse.CreateSuccessResponce(PanelRegistry.xx(avaliablePanels), null);
@@ -34,8 +34,8 @@ namespace Actions
             {
                 // Names are split on commas with no trimming, so "a, b" looks up " b" with its
                 // leading space.
-                var inputPanels = requestParameters.bej.Split(',');
-                var avaliablePanels = PanelRegistry.xy();
+                var inputPanels = requestParameters.PanelNames.Split(',');
+                var avaliablePanels = PanelRegistry.GetPanelsList();
                 var panelChecklist = new List<string>();
                 var unCorrectPanels = string.Empty;
                 foreach (var panel in inputPanels)

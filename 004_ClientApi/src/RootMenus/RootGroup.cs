@@ -5,7 +5,7 @@ namespace RootMenus
 {
     class RootGroup : Command
     {
-        private List<Command> yb = new List<Command>() { new ag.FirstCommand(), new ag.SecondCommand() };
+        private List<Command> yb = new List<Command>() { new App.Routing.Get.GetRoute(), new App.Routing.Action.ActionRoute() };
         public override List<Command> SubCommands { get { return yb; } }
         /// <summary>
         /// The empty alias looks meant to match a request that carries no command word at this

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using OrderResult = Connections.OrderResult;
 using Quote = Charting.QuoteSnapshot;
 
 namespace CashPricing

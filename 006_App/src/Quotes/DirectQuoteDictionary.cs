@@ -36,7 +36,7 @@ namespace Quotes
                 value[quoteRouteId] = 2;
                 // A secondary quote is built only if the first decoder already has a cached quote
                 // for this route and tradable.
-                if (FMsgDecoder is ClientContext context && ((Quote1Decoder)(object)context.GetDecoder(1)).quoteCache.TryGetValue(quoteRouteId, out var value2) && value2.ContainsKey(tradableId))
+                if (FMsgDecoder is ClientContext context && ((Quote1Decoder)(object)context.GetFallbackDecoder(1)).quoteCache.TryGetValue(quoteRouteId, out var value2) && value2.ContainsKey(tradableId))
                 {
                     // The cached quote itself is modified, not a copy.
                     Quote1Message quote1Message = value2[tradableId];

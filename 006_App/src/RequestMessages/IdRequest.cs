@@ -31,7 +31,7 @@ namespace RequestMessages
             long num = message.GetId();
             IdRequest request = new IdRequest();
             request.SetId(num);
-            processor.Send(request);
+            processor.SendRequest(request);
         }
     }
 }

@@ -1,4 +1,3 @@
-using App.IxmevoHistory;
 using App.Trading.Gateway;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.commons.connection;

@@ -1,4 +1,5 @@
 using System;
+using CellActionType = Runtime.Script.CustomColumnCellActionType;
 
 namespace TradeApi.CustomColumns
 {

@@ -13,6 +13,7 @@ using MktDataBaseInterval = Charting3.BaseInterval;
 using MktDataTimeFrameInfo = Charting3.TimeFrameInfo;
 using MktDataDataWatcher = Charting3.ChartHost;
 using ZallenixInstrumentDescription = Trading.Orders.IInstrument;
+using Instrument = TradeApi.Instruments.Instrument;
 
 namespace TradeApi.UnitTest
 {

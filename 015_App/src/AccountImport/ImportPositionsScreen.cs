@@ -14,6 +14,7 @@ using AppContext = Core2.AppContext;
 using SpreadType = Instruments2.ManualSpread.SpreadType;
 using SpreadMeasure = Instruments2.ManualSpread.SpreadMeasure;
 
+using AccountGroup = OrderTypes.AccountGroup;
 namespace AccountImport
 {
     /// <summary>

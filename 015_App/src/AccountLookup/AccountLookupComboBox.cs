@@ -20,6 +20,7 @@ using com.TalnoNor.Trading.util;
 
 namespace AccountLookup
 {
+    using AccountGroup = OrderTypes.AccountGroup;
     [ScreenName("AdvancedAccountLookup")]
     internal partial class AccountLookupComboBox<T> : AdvancedLookup<T>, IToolStripItemProvider where T : class, ILookupEntity
     {

@@ -246,8 +246,8 @@ namespace AccountLookup
 			private static Bitmap linkedCheckedImage;
 			private AdvancedButton selectButton;
 			private AdvancedButton cancelButton;
-			private AppSettings.AdvancedCheckBox selectAllCheckBox;
-			private AppSettings.AdvancedCheckBox multiSelectCheckBox;
+			private AdvancedCheckBox selectAllCheckBox;
+			private AdvancedCheckBox multiSelectCheckBox;
 			private AdvancedTextBox filterTextBox;
 			private EditableTree accountTree;
 			private Hashtable groupNodes;
@@ -363,13 +363,13 @@ namespace AccountLookup
 				cancelButton.Click += new EventHandler(OnCancelClick);
 				cancelButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 				Controls.Add((Control) cancelButton);
-				selectAllCheckBox = new AppSettings.AdvancedCheckBox();
+				selectAllCheckBox = new AdvancedCheckBox();
 				selectAllCheckBox.CheckedChanged += new EventHandler(OnSelectAllChanged);
 				selectAllCheckBox.Bounds = new Rectangle(20, Height - 30, 98, 21);
 				selectAllCheckBox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
 				Controls.Add((Control) selectAllCheckBox);
 				selectAllCheckBox.SendToBack();
-				multiSelectCheckBox = new AppSettings.AdvancedCheckBox();
+				multiSelectCheckBox = new AdvancedCheckBox();
 				multiSelectCheckBox.CheckedChanged += new EventHandler(OnMultiSelectChanged);
 				multiSelectCheckBox.LostFocus += new EventHandler(OnChildLostFocus);
 				multiSelectCheckBox.Bounds = new Rectangle(215, 10, 98, 21);

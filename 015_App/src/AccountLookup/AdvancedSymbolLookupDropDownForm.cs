@@ -22,6 +22,7 @@ using SmartInputMode = AccountLookup.LookupInstrumentType;
 
 namespace AccountLookup
 {
+	using InstrumentCache = App.DataSource.InstrumentCache;
 	[ScreenName("AdvancedSymbolLookupDropDownForm")]
 	public partial class AdvancedSymbolLookupDropDownForm : PopupFormBase, ISmartThemeFormable, ISmartDropDownForm
 	{
@@ -981,7 +982,7 @@ namespace AccountLookup
 							{
 								// An instrument flagged CFD is grouped and counted as CFDs,
 								// whatever its own type.
-								InstrumentTypeEnum currentType = (tempInstrument.CFD ? InstrumentTypeEnum.CFDs : tempInstrument.InstrType);
+								InstrumentTypeEnum currentType = (tempInstrument.IsCfd ? InstrumentTypeEnum.CFDs : tempInstrument.InstrType);
 								if (!this.IsInstrumentTypeAllowed(currentType))
 								{
 									if (!dicCounts.ContainsKey(currentType))

@@ -464,13 +464,13 @@ namespace AccountLookup
         }
         #endregion
 
-        public Controls2.TooltipDirection2 TooltipDirection
+        public TooltipDirection2 TooltipDirection
         {
             // Tooltips open above a horizontal strip and to the left otherwise. The setter ignores
             // assigned values.
             get => LayoutStyle == ToolStripLayoutStyle.HorizontalStackWithOverflow
-                ? Controls2.TooltipDirection2.NORTH
-                : Controls2.TooltipDirection2.WEST;
+                ? TooltipDirection2.NORTH
+                : TooltipDirection2.WEST;
             set { }
         }
 

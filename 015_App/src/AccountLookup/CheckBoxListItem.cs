@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using AccountSelection;
 using Accounts;
 using com.TalnoNor.Trading.util;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using ITableItem2;
 using Resources;
 

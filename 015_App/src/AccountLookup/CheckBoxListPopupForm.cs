@@ -1,6 +1,6 @@
 using Controls2;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

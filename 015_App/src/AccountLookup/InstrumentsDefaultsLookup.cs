@@ -20,6 +20,7 @@ using __nd2716bc18dd2c4f79f2704ca;
 
 namespace AccountLookup
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     [ScreenName("InstrumentsDefaultsLookup")]
     public partial class InstrumentsDefaultsLookup : UserControl, IThemeChangedListener, CellBase
     {

@@ -3,6 +3,7 @@ using Instruments2;
 
 namespace AccountLookup
 {
+    using AccountGroup = OrderTypes.AccountGroup;
     [ScreenName("MamGroupLookup")]
     class MamGroupLookup : AccountLookupComboBox<AccountGroup>
     {

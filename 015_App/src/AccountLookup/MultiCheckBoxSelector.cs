@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using OrderEntry2;
 
 namespace AccountLookup

@@ -639,7 +639,7 @@ namespace AccountPerformanceUi
             {
                 // The tooltip key is built from the row's type name plus ".Tooltip", so every enum
                 // value needs a matching resource.
-                return new Charting.ToolTipParams(Localizer.GetString("panel.AccountPerformance.DataItem." + data.DataType.ToString() + ".Tooltip"), Controls2.TooltipDirection2.Near, Rectangle.Empty);
+                return new Charting.ToolTipParams(Localizer.GetString("panel.AccountPerformance.DataItem." + data.DataType.ToString() + ".Tooltip"), TooltipDirection2.Near, Rectangle.Empty);
             }
             return null;
         }

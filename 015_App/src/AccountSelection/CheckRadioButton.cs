@@ -102,8 +102,8 @@ namespace AccountSelection
 
 		private void InitializeComponent()
 		{
-			this.trueRadioButton = new Controls2.AdvancedCheckBox();
-			this.falseRadioButton = new Controls2.AdvancedCheckBox();
+			this.trueRadioButton = new AdvancedCheckBox();
+			this.falseRadioButton = new AdvancedCheckBox();
 			this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
 			this.tableLayoutPanel1.SuspendLayout();
 			this.SuspendLayout();

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 namespace AccountSelection
 {
 	[Controls2.ScreenName("FileSelector")]
@@ -183,7 +183,7 @@ namespace AccountSelection
 		private void InitializeComponent()
 		{
 			this.openDialogButton = new AdvancedButton();
-			this.filePathCheckBox = new Controls2.AdvancedCheckBox();
+			this.filePathCheckBox = new AdvancedCheckBox();
 			this.fileNameTextBox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTextBox();
 			this.SuspendLayout();
 

@@ -6,7 +6,7 @@ using System.Resources;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 
 namespace AccountSelection
 {
@@ -203,7 +203,7 @@ namespace AccountSelection
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
 			this.AutoSize = true;
 			this.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
-			fontSizeInput = new Controls2.NumericInput(this.fontSizeNumeric);
+			fontSizeInput = new NumericInput(this.fontSizeNumeric);
 			this.Name = "FontSelector";
 			this.Controls.Add(this.boldButton);
 			this.Controls.Add(this.fontSizeInput);

@@ -89,7 +89,7 @@ namespace AccountSelection
         private StringFormat printCellFormat;
         private StringFormat printTextFormat;
         private AdvancedButton printButton;
-        private Controls2.AdvancedCheckBox printCheckBox;
+        private AdvancedCheckBox printCheckBox;
         private AdvancedComboBox printComboBox;
         private ScrollBarAdapter verticalScrollBar;
     }

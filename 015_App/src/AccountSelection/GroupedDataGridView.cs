@@ -1057,7 +1057,7 @@ namespace AccountSelection
                 this.printRowHeight = 0;
                 this.printRowsPerPage = 0;
                 this.printButton = new AdvancedButton();
-                this.printCheckBox = new Controls2.AdvancedCheckBox();
+                this.printCheckBox = new AdvancedCheckBox();
                 this.printComboBox = new AdvancedComboBox();
                 this.printPageNumber = 1;
                 this.printNewPage = true;

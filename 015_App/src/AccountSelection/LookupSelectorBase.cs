@@ -19,7 +19,7 @@ namespace AccountSelection
     public abstract class LookupSelectorBase : UserControl
     {
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox comboBox;
-        private Controls2.AdvancedCheckBox summary;
+        private AdvancedCheckBox summary;
         protected AllowedReportParamType paramType;
         protected ApplicationHost cache;
         private bool hasGroups;
@@ -87,7 +87,7 @@ namespace AccountSelection
             TooltipTypes.ToolTipR.GetInstance().SetToolTip(comboBox, Resources.Localizer.GetString("screen.reportSelector.UserAndGroupLookup.byGroupCombobox.ToolTip"), false, false);
 
 
-            summary = new Controls2.AdvancedCheckBox();
+            summary = new AdvancedCheckBox();
             summary.Checked = false;
             summary.Enabled = false;
             summary.Text = Resources.Localizer.GetString("screen.reportSelector.summary");

@@ -19,6 +19,7 @@ using ColumnKind = WatchlistColumns.ColumnKind;
 
 namespace Accounts
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
 	public class WatchlistItem : TableItemBase, ITableItem2.ITableItem, IQuoteListener, IDisposable, IItemFormatter
 	{
 		private string comment;

@@ -21,12 +21,12 @@ namespace AlertActions
         private AdvancedLabel alertsLabel;
         private AdvancedButton butAddAlert;
         private System.ComponentModel.IContainer components;
-    }
-    partial class for
-    {
         private string labelText;
         private string buttonTooltip;
-        private string itemId;
         private string headerTitle;
+    }
+    partial class AlertRow
+    {
+        private string itemId;
     }
 }

@@ -33,6 +33,7 @@ using AppContext = Core2.AppContext;
 
 namespace AssetAllocation
 {
+	using InstrumentCache = App.DataSource.InstrumentCache;
 	internal partial class AllocationView : Control, ILocalizable, IThemeable
 	{
 		/// <summary>

@@ -27,6 +27,7 @@ using LorbeVik.Cache.Instruments;
 
 namespace Builder
 {
+	using InstrumentCache = App.DataSource.InstrumentCache;
 	public partial class BackTestSettings : IPropertyProvider
 	{
 		#region Fields and props

@@ -94,7 +94,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
                 // position in the shared cache.
                 if (performItems.FlatIDs(((Instruments2.IIdentifiable)pos).GetId()))
                 {
-                    PositionStore.GetOrCreateRow(new Accounts.PositionRow(pos, FeatureToggles.CurrentSessionSettings()));
+                    PositionStore.GetOrCreateRow(new Accounts.PositionRow(pos, FeatureToggles.CurrentSessionSettings));
                 }
             }
             PositionStore.IsLiveUpdating = false;
@@ -203,7 +203,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         Instruments2.IPosition npmi = performItems.HoldingsBox.DataCache.TradeCache().PositionByID(message.PositionId);
         if (npmi != null)
         {
-            PositionStore.GetOrCreateRow(new Accounts.PositionRow(npmi, FeatureToggles.CurrentSessionSettings()));
+            PositionStore.GetOrCreateRow(new Accounts.PositionRow(npmi, FeatureToggles.CurrentSessionSettings));
         }
     }
     private void OnRunnerStateChanged(object sender, System.EventArgs e)

@@ -97,7 +97,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
                 PositionStore.IsLiveUpdating = true;
                 for (int i = 0; i < mlis.Count; i++)
                 {
-                    PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings(), new Instruments2.ITrade(account.DataCache, mlis[i])));
+                    PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings, new Instruments2.ITrade(account.DataCache, mlis[i])));
                 }
                 PositionStore.IsLiveUpdating = false;
                 PositionStore.RequestRepaint();
@@ -128,7 +128,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
     public override void jbInit()
     {
         PositionStore = new QuickTableControls.QuickTable();
-        PositionStore.BindTable(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings(), null), this);
+        PositionStore.BindTable(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings, null), this);
         PositionStore.AmountTextCallback = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
         PositionStore.ToolBar = toolBar;
         PositionStore.RowDoubleClicked += new QuickTableControls.GridRowEventHandler(OnRowDoubleClicked);
@@ -338,7 +338,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         }
         lock (rowsLock)
         {
-            PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings(), new Instruments2.ITrade(sender.AccountValueProperty.DataCache, (com.TalnoNor.Trading.message.TradeMessage)msg)));
+            PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings, new Instruments2.ITrade(sender.AccountValueProperty.DataCache, (com.TalnoNor.Trading.message.TradeMessage)msg)));
         }
     }
 

@@ -29,9 +29,9 @@ namespace BuilderPanels
         private AdvancedComboBox findComboBox;
         private AdvancedComboBox replaceComboBox;
         private AdvancedButton findNextButton;
-        private Controls2.AdvancedCheckBox matchCaseCheckBox;
-        private Controls2.AdvancedCheckBox wholeWordCheckBox;
-        private Controls2.AdvancedCheckBox searchUpCheckBox;
+        private AdvancedCheckBox matchCaseCheckBox;
+        private AdvancedCheckBox wholeWordCheckBox;
+        private AdvancedCheckBox searchUpCheckBox;
         private ColoredPanel buttonPanel;
         private AdvancedLabel findLabel;
         private ColoredPanel topSeparatorPanel;

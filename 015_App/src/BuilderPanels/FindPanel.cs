@@ -286,9 +286,9 @@ namespace BuilderPanels
 			this.lookInComboBox = new AdvancedComboBox();
 			this.lookInLabel = new AdvancedLabel();
 			this.optionsGroupBox = new Panel();
-			this.searchUpCheckBox = new Controls2.AdvancedCheckBox();
-			this.wholeWordCheckBox = new Controls2.AdvancedCheckBox();
-			this.matchCaseCheckBox = new Controls2.AdvancedCheckBox();
+			this.searchUpCheckBox = new AdvancedCheckBox();
+			this.wholeWordCheckBox = new AdvancedCheckBox();
+			this.matchCaseCheckBox = new AdvancedCheckBox();
 			this.replaceAllButton = new AdvancedButton();
 			this.findAllButton = new AdvancedButton();
 			this.replaceButton = new AdvancedButton();

@@ -2139,7 +2139,7 @@ namespace BuilderPanels
         {
             this.resultsPanel = new System.Windows.Forms.Panel();
             this.chartPanel = new System.Windows.Forms.Panel();
-            this.chartTopPanel = new Controls2.AdvancedPanel();
+            this.chartTopPanel = new AdvancedPanel();
             this.typeGraphLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.typeGraphComboBox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox();
             this.xLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
@@ -2152,17 +2152,17 @@ namespace BuilderPanels
             this.tabPanel = new System.Windows.Forms.Panel();
             this.tabStrip = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStrip();
             this.variablesContainer = new System.Windows.Forms.Panel();
-            this.variablesCheckAllCheckBox = new Controls2.AdvancedCheckBox();
+            this.variablesCheckAllCheckBox = new AdvancedCheckBox();
             this.variablesLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            this.variablesPanel = new Controls2.AdvancedPanel();
-            this.targetsCheckAllCheckBox = new Controls2.AdvancedCheckBox();
+            this.variablesPanel = new AdvancedPanel();
+            this.targetsCheckAllCheckBox = new AdvancedCheckBox();
             this.targetsContainer = new System.Windows.Forms.Panel();
             this.targetsLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            this.targetsPanel = new Controls2.AdvancedPanel();
+            this.targetsPanel = new AdvancedPanel();
             this.limitsContainer = new System.Windows.Forms.Panel();
             this.addButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.limitsLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            this.limitsPanel = new Controls2.AdvancedPanel();
+            this.limitsPanel = new AdvancedPanel();
             this.splitterPanelTop = new System.Windows.Forms.Panel();
             this.limitsSplitter = new Controls2.AdvancedSplitter();
             this.targetsSplitter = new Controls2.AdvancedSplitter();

@@ -98,7 +98,7 @@ namespace BuilderPanels
 					{
 						if (currentPerformItems.FilterByCurrency(((IKeyedItem)order).GetKey()))
 						{
-							PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, order, FeatureToggles.CurrentSessionSettings()));
+							PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, order, FeatureToggles.CurrentSessionSettings));
 						}
 					}
 					else
@@ -108,7 +108,7 @@ namespace BuilderPanels
 						if (currentPerformItems.FilterByCurrency(((IKeyedItem)order).GetKey()) && !order.IsSLOrder &&
 							!order.IsTPOrder)
 						{
-							PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, order, FeatureToggles.CurrentSessionSettings()));
+							PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, order, FeatureToggles.CurrentSessionSettings));
 						}
 					}
 				}
@@ -231,7 +231,7 @@ namespace BuilderPanels
 				return;
 			if (ShowSlTpOrders || (!rec.IsSLOrder && !rec.IsTPOrder))
 			{
-				PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, rec, FeatureToggles.CurrentSessionSettings()));
+				PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, rec, FeatureToggles.CurrentSessionSettings));
 			}
         }
 

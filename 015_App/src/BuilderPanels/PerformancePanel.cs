@@ -57,7 +57,7 @@ namespace BuilderPanels
         #region Common Properties
         protected override void InitializeAccountPerfomanceControl()
         {
-            performanceControl = new PerformanceContainer(FeatureToggles, FeatureToggles?.CurrentSessionSettings());
+            performanceControl = new PerformanceContainer(FeatureToggles, FeatureToggles?.CurrentSessionSettings);
             performanceControl.Dock = DockStyle.Fill;
             contentPanel.GetControls().Add(performanceControl);
         }

@@ -41,7 +41,7 @@ namespace ChartControls
         /// </summary>
         public AdvancedComboBox WidthComboBox;
 
-        private Controls2.AdvancedCheckBox checkBox;
+        private AdvancedCheckBox checkBox;
 
         private AdvancedLabel label;
 
@@ -112,7 +112,7 @@ namespace ChartControls
 
             WidthComboBox = new AdvancedComboBox();
 
-            checkBox = new Controls2.AdvancedCheckBox();
+            checkBox = new AdvancedCheckBox();
             label = new AdvancedLabel();
             guid = GuidFactory.NewGuid();
             InitializeComponent();

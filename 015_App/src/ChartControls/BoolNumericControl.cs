@@ -12,10 +12,10 @@ namespace ChartControls
     public class BoolNumericControl : UserControl, CellBase
     {
         private string _Guid;
-        private Controls2.NumericInput ControlBase;
+        private NumericInput ControlBase;
         private System.ComponentModel.IContainer components = null;
         private AdvancedNumeric advancedNumeric1;
-        private Controls2.AdvancedCheckBox advancedCheckBox1;
+        private AdvancedCheckBox advancedCheckBox1;
 
         public event EventHandler ValueEdited;
 
@@ -41,7 +41,7 @@ namespace ChartControls
         private void handlerValueChanged(object sender, EventArgs e)
         {
             // The number box is enabled only while the checkbox is ticked.
-            if (sender is Controls2.AdvancedCheckBox)
+            if (sender is AdvancedCheckBox)
             {
                 advancedNumeric1.Enabled = advancedCheckBox1.Checked;
             }
@@ -69,7 +69,7 @@ namespace ChartControls
         {
             _Guid = GuidFactory.NewGuid();
             InitializeComponent();
-            ControlBase = new Controls2.NumericInput(advancedNumeric1);
+            ControlBase = new NumericInput(advancedNumeric1);
             // The numeric wrapper is added after InitializeComponent, and the control height is
             // taken from it.
             this.Controls.Add(ControlBase);
@@ -136,7 +136,7 @@ namespace ChartControls
         private void InitializeComponent()
         {
             this.advancedNumeric1 = new AdvancedNumeric();
-            this.advancedCheckBox1 = new Controls2.AdvancedCheckBox();
+            this.advancedCheckBox1 = new AdvancedCheckBox();
             ((System.ComponentModel.ISupportInitialize)(this.advancedNumeric1)).BeginInit();
             this.SuspendLayout();
             this.advancedNumeric1.AltInc = new decimal(new int[] { 1, 0, 0, 0 });

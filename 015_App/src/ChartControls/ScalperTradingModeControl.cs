@@ -328,15 +328,15 @@ namespace ChartControls {
 
 		private void InitializeComponent() {
 			this.modeTabs = new AdvancedTabStrip();
-			this.spanelControls = new Controls2.AdvancedPanel();
+			this.spanelControls = new AdvancedPanel();
 			this.modeComboBox = new AdvancedComboBox();
 			this.cbVolumeBuySell = new AdvancedComboBox();
 			this.cbLevelOffsetLimit = new AdvancedComboBox();
 			this.cbVolumeOffsetLimit = new AdvancedComboBox();
 			this.orderTypeLabel = new AdvancedLabel();
 			this.offsetLabel = new AdvancedLabel();
-			this.volumeNumeric = new Controls2.NumericInput();
-			this.offsetNumeric = new Controls2.NumericInput();
+			this.volumeNumeric = new NumericInput();
+			this.offsetNumeric = new NumericInput();
 			this.labelMode = new AdvancedLabel();
 			this.levelOffsetLimitLabel = new AdvancedLabel();
 			this.spanelControls.SuspendLayout();
@@ -542,15 +542,15 @@ namespace ChartControls {
 		}
 
 		private AdvancedTabStrip modeTabs;
-		private Controls2.AdvancedPanel spanelControls;
+		private AdvancedPanel spanelControls;
 		private AdvancedComboBox modeComboBox;
 		private AdvancedComboBox cbVolumeBuySell;
 		private AdvancedComboBox cbLevelOffsetLimit;
 		private AdvancedComboBox cbVolumeOffsetLimit;
 		private AdvancedLabel orderTypeLabel;
 		private AdvancedLabel offsetLabel;
-		private Controls2.NumericInput volumeNumeric;
-		private Controls2.NumericInput offsetNumeric;
+		private NumericInput volumeNumeric;
+		private NumericInput offsetNumeric;
 		private AdvancedLabel labelMode;
 		private AdvancedLabel levelOffsetLimitLabel;
 

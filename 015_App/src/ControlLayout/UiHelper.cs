@@ -671,7 +671,7 @@ namespace ControlLayout
                     decimal num2 = (decimal)Accesser.getDealAmountMaximum(instrument, account, Utils._CONST_DEALING_MODULE_BASE);
                     // The deal step is multiplied by the instrument type's QtyInc when type
                     // settings exist, otherwise by 1.
-                    decimal num3 = (decimal)Accesser.getDealStepAmount(instrument) * ((instrument.getInstrumentTypeSttings() != null) ? instrument.getInstrumentTypeSttings().QtyInc : 1M);
+                    decimal num3 = (decimal)Accesser.getDealStepAmount(instrument) * ((instrument.getInstrumentTypeSettings() != null) ? instrument.getInstrumentTypeSettings().QtyInc : 1M);
                     int num4 = Accesser.getMaxPartialDealAmount(instrument, SessionSettings.isShowVolumeInMillions(), Utils._CONST_DEALING_MODULE_BASE);
                     decimal amt = minAmount;
                     FastTradingAmountSet clientSettingsInstrumentFastTradingAmount = TerminalCore.ApplicationContext.TerminalContext().GetSessionSettings().getClientSettingsInstrumentFastTradingAmount().getClientSettingsInstrumentFastTradingAmountByLiquidity(instrument);

@@ -5,7 +5,7 @@ namespace Core2
 {
     /// <summary>
     /// Runs the panels' background work on the thread pool (every name here queues the callback
-    /// with its state). StartThread/CreateBackgroundThread give the work a thread of its own
+    /// with its state). StartThread/CreateBackgroundThread/Start give the work a thread of its own
     /// (a background thread), for long jobs. WaitUntil waits,
     /// checking a condition at an interval, at most a number of tries.
     /// </summary>
@@ -41,9 +41,10 @@ namespace Core2
             return QueueUserWorkItem(callback, state);
         }
 
-        public static bool Start(WaitCallback callback, object state = null)
+        /// <summary>Runs the work on a thread of its own and returns it (the callers name and keep the thread).</summary>
+        public static Thread Start(WaitCallback callback, object state = null)
         {
-            return QueueUserWorkItem(callback, state);
+            return StartThread(callback, state);
         }
 
         public static bool CallMethodInBackground(WaitCallback callback, object state = null)

@@ -9,6 +9,7 @@ using GridCellEditors;
 
 namespace DebugVisualization
 {
+    using QuickTable = QuickTableControls.QuickTable;
     public partial class DebugVisualizerForm : AdvancedForm
     {
         private object m_visObject;

@@ -11,6 +11,7 @@ using LorbeVik.Cache.Instruments;
 
 namespace DebugVisualization
 {
+    using QuickTable = QuickTableControls.QuickTable;
     partial class ScriptDataEditForm
     {
         private QuickTable GridData;

@@ -11,6 +11,7 @@ using LorbeVik.Cache.Instruments;
 
 namespace DebugVisualization
 {
+	using QuickTable = QuickTableControls.QuickTable;
 	public partial class ScriptDataEditForm : AdvancedForm
 	{
 		/// <summary>

@@ -11,6 +11,7 @@ using Resources;
 
 namespace FixedIncome
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     internal partial class FixedIncomeRow : TableItemBase, ITableItem
     {
         /// <summary>

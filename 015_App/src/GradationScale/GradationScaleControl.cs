@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using System.Drawing.Drawing2D;
 using Core2;
 using Controls2;

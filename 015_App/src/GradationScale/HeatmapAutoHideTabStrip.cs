@@ -33,7 +33,7 @@ namespace GradationScale
             set => this.tabStrip.TabItemsBackgroundColor = value;
         }
         
-        public Controls2.TooltipDirection2 TooltipDirection
+        public TooltipDirection2 TooltipDirection
         {
             get => this.tabStrip.TooltipDirection;
             set => this.tabStrip.TooltipDirection = value;
@@ -88,7 +88,7 @@ namespace GradationScale
             this.tabStrip.TabIndex = 0;
             this.tabStrip.TabItemsBackgroundColor = Color.Empty;
             this.tabStrip.Text = "_toolbarTabStrip";
-            this.tabStrip.TooltipDirection = default(Controls2.TooltipDirection2);
+            this.tabStrip.TooltipDirection = default(TooltipDirection2);
             this.tabStrip.addButton.Visible = false;
             this.tabStrip.WidthStyle = AdvancedTabWidthStyle.AutoSizedEvenlyDistributed;
             // The tab strip's own selection event also recomputes the window, so clicks on tabs
@@ -157,7 +157,7 @@ namespace GradationScale
             this.menuButton.BackColor = this.tabStrip.BackColor;
             Bitmap bitmap1 = Core2.AppContext2.Current2().ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.more_actions_regular.png", false);
             Bitmap bitmap2 = Core2.AppContext2.Current2().ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.more_actions_hover.png", false);
-            Controls2.ButtonStyle2 buttonStyle = Controls2.ButtonStyle2.Create(default(AdvancedButtonStyle));
+            ButtonStyle2 buttonStyle = ButtonStyle2.Create(default(AdvancedButtonStyle));
             buttonStyle.SetImages(bitmap1, bitmap2, bitmap1, bitmap1);
             buttonStyle.SetSelectedImages(bitmap1, bitmap1, bitmap1, bitmap1);
             this.menuButton.ApplyStyles(buttonStyle);

@@ -4,6 +4,7 @@ using System.Drawing;
 
 namespace GridCellEditors
 {
+	using QuickTable = QuickTableControls.QuickTable;
 	public partial class CellPaintEventArgs : EventArgs
 	{
 		public bool IsHandled;

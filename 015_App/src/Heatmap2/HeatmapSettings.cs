@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using Charting;
 using Core2;
 using Heatmap2;

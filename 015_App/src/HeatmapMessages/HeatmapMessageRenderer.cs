@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using Core2;
 using Heatmap2;
 using HeatmapMessages;

@@ -12,8 +12,8 @@ namespace HotKeys
     public class CheckRadioButton : UserControl, Theming.IContentControl
     {
         private string guid;
-        private AppSettings.AdvancedCheckBox trueCheckBox;
-        private AppSettings.AdvancedCheckBox falseCheckBox;
+        private AdvancedCheckBox trueCheckBox;
+        private AdvancedCheckBox falseCheckBox;
         private TableLayoutPanel layoutPanel;
         private IContainer components;
 
@@ -113,8 +113,8 @@ namespace HotKeys
         /// </summary>
         private void InitializeComponent()
         {
-            trueCheckBox = new AppSettings.AdvancedCheckBox();
-            falseCheckBox = new AppSettings.AdvancedCheckBox();
+            trueCheckBox = new AdvancedCheckBox();
+            falseCheckBox = new AdvancedCheckBox();
             layoutPanel = new TableLayoutPanel();
             layoutPanel.SuspendLayout();
             SuspendLayout();

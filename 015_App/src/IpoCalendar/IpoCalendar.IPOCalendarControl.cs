@@ -1030,7 +1030,7 @@ namespace IpoCalendar
             this._calendarTypeTabStrip.TabIndex = 0;
             this._calendarTypeTabStrip.TabItemsBackgroundColor = System.Drawing.Color.Empty;
             this._calendarTypeTabStrip.Text = "calendarTypeTabStrip";
-            this._calendarTypeTabStrip.TooltipDirection = Controls2.TooltipDirection2.Top;
+            this._calendarTypeTabStrip.TooltipDirection = TooltipDirection2.Top;
             // 
             // _weekLabelPanel
             // 

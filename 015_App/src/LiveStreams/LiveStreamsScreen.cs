@@ -457,11 +457,11 @@ namespace LiveStreams
         private void InitializeComponent()
         {
             scrollPanel = new AdvancedControlPanel();
-            noDataPanel = new Controls2.AdvancedPanel();
-            loadingDataPanel = new Controls2.AdvancedPanel();
+            noDataPanel = new AdvancedPanel();
+            loadingDataPanel = new AdvancedPanel();
             noDataPictureBox = new Controls2.AdvancedPictureBoxWithText();
             loadingDataLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            mainPanel = new Controls2.AdvancedPanel();
+            mainPanel = new AdvancedPanel();
             SuspendLayout();
             // 
             // scrollPanel
@@ -526,11 +526,11 @@ namespace LiveStreams
         #region Windows control designer variables
 
         internal AdvancedControlPanel scrollPanel;
-        internal Controls2.AdvancedPanel noDataPanel;
+        internal AdvancedPanel noDataPanel;
         internal Controls2.AdvancedPictureBoxWithText noDataPictureBox;
         internal com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel loadingDataLabel;
-        internal Controls2.AdvancedPanel loadingDataPanel;
-        internal Controls2.AdvancedPanel mainPanel;
+        internal AdvancedPanel loadingDataPanel;
+        internal AdvancedPanel mainPanel;
 
         #endregion
     }

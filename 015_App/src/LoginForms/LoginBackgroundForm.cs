@@ -1,6 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
-using TradeLogic;
+using LoginFormBase = App.MutualClosing.LoginScreen;
 
 namespace LoginForms
 {
@@ -9,7 +9,7 @@ namespace LoginForms
 
         #region Constructor
 
-        public LoginBackgroundForm(ApplicationContext ba, BrokerResponses.ConnectionList connList)
+        public LoginBackgroundForm(Core2.AppContext ba, Connections.ConnectionList connList)
                 : base(ba, connList)
         {
         }
@@ -27,11 +27,11 @@ namespace LoginForms
             backgroundImageName = "g_login.login_background_velnoNix.png";
             // The picture box can be absent when a theme change arrives, so the logo is set only
             // once it exists.
-            if (brandingPictureBox != null)
+            if (logoPictureBox != null)
             {
-                brandingPictureBox.Image = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("g_login.login_branding_velnonix.png", false);
+                logoPictureBox.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("g_login.login_branding_velnonix.png", false);
             }
-            Icon = ThemeManager.GetInstance().ThemeBrushes.GetIcon("j_velnonix.velnonix_icon.ico");
+            Icon = Core2.AppContext2.Current2().ThemeColors.GetIcon("j_velnonix.velnonix_icon.ico");
         }
 
 
@@ -55,13 +55,13 @@ namespace LoginForms
 
             // The logo box is fixed at 109 by 42 pixels, placed 101 from the left and 45 from the
             // top, after the base layout.
-            if (brandingPictureBox != null)
+            if (logoPictureBox != null)
             {
                 int topOffset = 45;
                 int leftOffset = 101;
 
-                brandingPictureBox.Size = new Size(109, 42);
-                brandingPictureBox.Location = new Point(leftOffset, topOffset);
+                logoPictureBox.Size = new Size(109, 42);
+                logoPictureBox.Location = new Point(leftOffset, topOffset);
             }
         }
 

@@ -32,14 +32,14 @@ namespace LoginForms
             OriginSource = placedFrom;
             Position2 = position;
 
-            Text = Localization.GetString("screen.rollback.title") + " " + position.GetDescription();
+            Text = Localization.Localizer.GetString("screen.rollback.title") + " " + position.GetDescription();
 
             // The price box only displays the position's open price and cannot be edited.
             hea.Enabled = false;
 
-            hdy.Text = Localization.GetString("screen.rollback.close");
-            hdz.Text = Localization.GetString("screen.rollback.ok");
-            heb.Text = Localization.GetString("screen.rollback.orderPrice");
+            hdy.Text = Localization.Localizer.GetString("screen.rollback.close");
+            hdz.Text = Localization.Localizer.GetString("screen.rollback.ok");
+            heb.Text = Localization.Localizer.GetString("screen.rollback.orderPrice");
             hea.Text = position.GetInstrument().formatPrice(position.GetOpenPrice(), true);
 
             hdz.Style = AdvancedButtonStyle.Primary;
@@ -180,7 +180,7 @@ namespace LoginForms
             }
             else
             {
-                MessageBoxHelper.ShowErrorDialog(Localization.GetString("Administration of positions is not allowed for your account"), "Authentication error");
+                MessageBoxHelper.ShowErrorDialog(Localization.Localizer.GetString("Administration of positions is not allowed for your account"), "Authentication error");
             }
         }
 

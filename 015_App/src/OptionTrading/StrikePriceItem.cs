@@ -37,7 +37,7 @@ namespace OptionTrading
 		private readonly Instrument underlier;
 		private readonly StrikePriceSettings strikePriceSettings;
 
-		public decimal StrikePrice => (strikePriceSettings is null) ? 0m : strikePriceSettings.StrikePrice;
+		public decimal StrikePrice => (strikePriceSettings is null) ? 0m : (decimal)strikePriceSettings.StrikePrice;
 
 		public string StrikeTooltip
 		{

@@ -15,7 +15,7 @@ namespace OrderEntry
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel tifLabel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel labelProductType;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel amountLabel;
-        private Controls2.NumericInput disclosedQtyNumeric;
+        private NumericInput disclosedQtyNumeric;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel disclosedLabel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel instrumentLabel;
         private AdvancedControlPanel advancedControlsPanel;

@@ -23,7 +23,7 @@ namespace OrderEntry
             this.tifLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.labelProductType = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.amountLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            this.disclosedQtyNumeric = new Controls2.NumericInput();
+            this.disclosedQtyNumeric = new NumericInput();
             this.disclosedLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.instrumentLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.advancedControlsPanel = new AdvancedControlPanel();

@@ -27,5 +27,6 @@ namespace OrderEntry
         private bool stopLimitReplacedByStop;
         private CancellationTokenSource marginRequestCancellation;
         private VwapPanel vwapPanel;
+        private MarginInfoControl marginInfoControl;
     }
 }

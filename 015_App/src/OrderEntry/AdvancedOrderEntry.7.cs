@@ -24,6 +24,7 @@ using App.Shared;
 
 namespace OrderEntry
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
 	[ScreenName("AdvancedOE")]
 	public partial class AdvancedOrderEntry : UserControl, IQuoteListener, ISettingsPanel, IXmlSettingsProvider, IAccountPanel, ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost, IPropertyProvider, CellBase, ChartSymbol
 	{

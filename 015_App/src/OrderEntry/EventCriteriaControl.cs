@@ -13,10 +13,10 @@ namespace OrderEntry
     {
         private System.ComponentModel.IContainer components = null;
 
-        private AppSettings.AdvancedCheckBox tradingCheckBox;
-        private AppSettings.AdvancedCheckBox exceptionCheckBox;
-        private AppSettings.AdvancedCheckBox systemCheckBox;
-        private AppSettings.AdvancedCheckBox updaterCheckBox;
+        private AdvancedCheckBox tradingCheckBox;
+        private AdvancedCheckBox exceptionCheckBox;
+        private AdvancedCheckBox systemCheckBox;
+        private AdvancedCheckBox updaterCheckBox;
 
         /// <summary>
         /// Raised with null event args on every checkbox change, so it carries no detail of which
@@ -170,10 +170,10 @@ namespace OrderEntry
 
         private void InitializeComponent()
         {
-            this.updaterCheckBox = new AppSettings.AdvancedCheckBox();
-            this.systemCheckBox = new AppSettings.AdvancedCheckBox();
-            this.exceptionCheckBox = new AppSettings.AdvancedCheckBox();
-            this.tradingCheckBox = new AppSettings.AdvancedCheckBox();
+            this.updaterCheckBox = new AdvancedCheckBox();
+            this.systemCheckBox = new AdvancedCheckBox();
+            this.exceptionCheckBox = new AdvancedCheckBox();
+            this.tradingCheckBox = new AdvancedCheckBox();
             this.SuspendLayout();
             // 
             // updaterCB

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using System.Runtime.CompilerServices;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using AppSettings;
 using Calendar;
 using Localization;

@@ -711,7 +711,7 @@ namespace OrderEntry {
             panelCommon = new System.Windows.Forms.Panel();
             panelMain = new System.Windows.Forms.Panel();
             panelAccountTable = new System.Windows.Forms.Panel();
-            panelInfo = new AppSettings.AdvancedPanel();
+            panelInfo = new AdvancedPanel();
             panelCommon.SuspendLayout();
             panelMain.SuspendLayout();
             this.SuspendLayout();

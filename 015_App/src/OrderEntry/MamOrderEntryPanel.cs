@@ -17,6 +17,8 @@ using Core2;
 using Resources;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 
+using AccountGroup = OrderTypes.AccountGroup;
+
 namespace OrderEntry
 {
     public partial class MamOrderEntryPanel : AdvancedOrderEntry

@@ -22,7 +22,7 @@ namespace OrderEntry
       this.accountLookup = new AccountLookup.AdvancedAccountLookup();
       this.mouseTradingButton = new AdvancedButton();
       this.orderEntryButton = new AdvancedButton();
-      this.mainPanel = new AppSettings.AdvancedPanel();
+      this.mainPanel = new AdvancedPanel();
       this.headerPanel.SuspendLayout();
       this.optionSettingsButton.BeginInit();
       this.optionInfoButton.BeginInit();
@@ -158,7 +158,7 @@ namespace OrderEntry
     private AdvancedButton orderEntryButton;
     private Panel headerPanel;
     private AutoHideToolstrip toolStripHost;
-    private AppSettings.AdvancedPanel mainPanel;
+    private AdvancedPanel mainPanel;
     private AdvancedButton optionSettingsButton;
     private AdvancedButton optionInfoButton;
   }

@@ -4,16 +4,16 @@ namespace OrderEntry
 {
     partial class OrderMarketDataControl
     {
-        private AppSettings.AdvancedPanel mainInfoPanel;
-        private AppSettings.AdvancedPanel showVwapPanelButton;
+        private AdvancedPanel mainInfoPanel;
+        private AdvancedPanel showVwapPanelButton;
         private AdvancedLabel spreadLabel;
         private System.Windows.Forms.Label sellPanel;
         private System.Windows.Forms.Label buyPanel;
-        private AppSettings.AdvancedPanel rightPriceSeparator;
-        private AppSettings.AdvancedPanel leftPriceSeparator;
-        private AppSettings.AdvancedPanel additionalInfoPanel;
-        private AppSettings.AdvancedPanel rightVwapSeparatorPanel;
-        private AppSettings.AdvancedPanel leftVwapSeparatorPanel;
+        private AdvancedPanel rightPriceSeparator;
+        private AdvancedPanel leftPriceSeparator;
+        private AdvancedPanel additionalInfoPanel;
+        private AdvancedPanel rightVwapSeparatorPanel;
+        private AdvancedPanel leftVwapSeparatorPanel;
         private AdvancedLabel vwapSpread;
         private AdvancedLabel vwapSpreadLabel;
         private AdvancedLabel vwapSellValue;

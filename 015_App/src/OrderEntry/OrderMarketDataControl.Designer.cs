@@ -12,17 +12,17 @@ namespace OrderEntry
         /// </summary>
         private void InitializeComponent()
         {
-            mainInfoPanel = new AppSettings.AdvancedPanel();
-            showVwapPanelButton = new AppSettings.AdvancedPanel();
+            mainInfoPanel = new AdvancedPanel();
+            showVwapPanelButton = new AdvancedPanel();
             spreadLabel = new AdvancedLabel();
             sellPanel = new System.Windows.Forms.Label();
             buyPanel = new System.Windows.Forms.Label();
-            rightPriceSeparator = new AppSettings.AdvancedPanel();
-            leftPriceSeparator = new AppSettings.AdvancedPanel();
+            rightPriceSeparator = new AdvancedPanel();
+            leftPriceSeparator = new AdvancedPanel();
 
-            additionalInfoPanel = new AppSettings.AdvancedPanel();
-            rightVwapSeparatorPanel = new AppSettings.AdvancedPanel();
-            leftVwapSeparatorPanel = new AppSettings.AdvancedPanel();
+            additionalInfoPanel = new AdvancedPanel();
+            rightVwapSeparatorPanel = new AdvancedPanel();
+            leftVwapSeparatorPanel = new AdvancedPanel();
 
             vwapSpread = new AdvancedLabel();
             vwapSpreadLabel = new AdvancedLabel();

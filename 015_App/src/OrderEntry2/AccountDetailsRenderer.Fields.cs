@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System;
 using com.TalnoNor.Trading;
+using AccountColumns;
 
 namespace OrderEntry2
 {

@@ -21,6 +21,7 @@ using Screens;
 using App.Shared;
 
 using EventKind = OrderTypes.QuoteField2;
+using AccountGroup = OrderTypes.AccountGroup;
 namespace OrderEntry2
 {
 	/// <summary>

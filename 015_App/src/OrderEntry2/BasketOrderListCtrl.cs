@@ -141,19 +141,19 @@ namespace OrderEntry2
 		public void ThemeChanged()
 		{
 			var theme = Core2.AppContext2.Current2().ThemeColors;
-			var imgSet1 = Controls2.ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.NumericButton);
+			var imgSet1 = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.NumericButton);
 			var img1 = theme.GetBitmap("components.select.numericbutton_standard_default.png", Core2.__na784ca3e867c226eb2dcad0c.Default);
 			var img2 = theme.GetBitmap("components.select.numericbutton_standard_disabled.png", Core2.__na784ca3e867c226eb2dcad0c.Default);
 			var img3 = theme.GetBitmap("components.select.splitbutton_standard_checked.png", Core2.__na784ca3e867c226eb2dcad0c.Default);
 			imgSet1.__na393976fe7593935516d9d55(img1, img3, img3, img2);
 			comboList.ApplyStyles(imgSet1);
-			var imgSet2 = Controls2.ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.ListButton);
+			var imgSet2 = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.ListButton);
 			var img4 = theme.GetBitmap("common_icons.16x16_icon_add.png", Core2.__na784ca3e867c226eb2dcad0c.Default);
 			var img5 = theme.GetBitmap("common_icons.16x16_icon_add_disabled.png", Core2.__na784ca3e867c226eb2dcad0c.Default);
 			var img6 = theme.GetBitmap("common_icons.16x16_icon_add_hovered.png", Core2.__na784ca3e867c226eb2dcad0c.Default);
 			imgSet2.__n90961f441115d6ac4baa37a0(img4, img6, img6, img5);
 			butAddOrder.ApplyStyles(imgSet2);
-			var imgSet3 = Controls2.ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.TradingButton);
+			var imgSet3 = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.TradingButton);
 			placeAllActiveOrdersButton.ApplyStyles(imgSet3);
 
 			// Main Panel

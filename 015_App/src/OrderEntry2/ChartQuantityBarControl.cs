@@ -715,7 +715,7 @@ namespace OrderEntry2
             var newButtonUnchechedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", false);
             var newButtonChechedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_checked.png", false);
 
-            var newButtonStyle = Controls2.ButtonStyle2.Create(AdvancedButtonStyle.NoneBlue);
+            var newButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.NoneBlue);
             newButtonStyle.SetUncheckedImages(newButtonUnchechedImage, newButtonUnchechedImage, newButtonUnchechedImage, newButtonUnchechedImage);
             newButtonStyle.SetCheckedImages(newButtonChechedImage, newButtonChechedImage, newButtonChechedImage, newButtonChechedImage);
             this.overnightButton.ApplyStyles(newButtonStyle);

@@ -5,7 +5,7 @@ using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.orderConfirmation;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using Controls2;
 using Core2;
 using EnumHelper;

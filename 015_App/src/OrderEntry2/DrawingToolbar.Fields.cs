@@ -1,3 +1,4 @@
+using Charting;
 using Controls2;
 using Core2;
 using Resources;

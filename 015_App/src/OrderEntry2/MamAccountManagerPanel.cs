@@ -15,6 +15,7 @@ using Instruments2;
 using QuickTableControls;
 using TableRow = QuickTableControls.TableRow;
 
+using AccountGroup = OrderTypes.AccountGroup;
 namespace OrderEntry2
 {
 	public class MamAccountManagerPanel : UserControl, IThemeChanged

@@ -1,5 +1,7 @@
+using AccountGroup = OrderTypes.AccountGroup;
 namespace OrderEntry2
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     using __nd2716bc18dd2c4f79f2704ca;
     using com.TalnoNor.Trading;
     using com.TalnoNor.Trading.cache;

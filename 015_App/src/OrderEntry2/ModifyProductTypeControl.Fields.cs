@@ -11,7 +11,7 @@ namespace OrderEntry2
 	partial class ModifyProductTypeControl
 	{
 		private AccountLookup.EnabilityControl modifyQuantityEnabilityControl;
-		private Controls2.NumericInput modifyQuantityNumericControl;
+		private NumericInput modifyQuantityNumericControl;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox targetProductTypeCombobox;
 		private IPosition riskPosition;
 		private Controls2.SeparatorPanel additionalInfoPanel;

@@ -303,7 +303,7 @@ namespace OrderEntry2
 			targetProductTypeLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			modifyQuantityLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			targetProductTypeCombobox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox();
-			modifyQuantityNumericControl = new Controls2.NumericInput();
+			modifyQuantityNumericControl = new NumericInput();
 			additionalInfoPanel = new Controls2.SeparatorPanel();
 			additionalInfoPictureBox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedPictureBox();
 			additionalInfoLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();

@@ -27,7 +27,7 @@ namespace OrderEntry2
             this.tifLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.labelProductType = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.amountLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            this.disclosedQtyNumeric = new AppSettings.NumericInput();
+            this.disclosedQtyNumeric = new NumericInput();
             this.disclosedLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.instrumentLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.advancedControlPanel = new AppSettings.ScrollablePanel();

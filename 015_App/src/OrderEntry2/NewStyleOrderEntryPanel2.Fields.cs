@@ -74,7 +74,7 @@ namespace OrderEntry2
 		protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel disclosedLabel;
 		protected Panel disclosedPanel = new Panel();
 		protected Label disclosedQtyLabel = new Label();
-		protected AppSettings.NumericInput disclosedQtyNumeric;
+		protected NumericInput disclosedQtyNumeric;
 		protected double disclosedQuantity;
 		protected bool disposed;
 		protected string entrySource;

@@ -18,6 +18,7 @@ using LorbeVik.Cache.Instruments;
 using Ui2;
 using Ui3;
 
+using AccountGroup = OrderTypes.AccountGroup;
 namespace OrderEntry2
 {
 	[ControlName("AdvancedOE")]
@@ -436,7 +437,7 @@ namespace OrderEntry2
             }
             catch (Exception e)
             {
-                Utils.DoProcessExceptionOnThisCatch(e);
+                Utils.LogException(e);
             }
             return resultList;
         }
@@ -667,7 +668,7 @@ namespace OrderEntry2
             }
 			catch (Exception ex2)
 			{
-				Utils.DoProcessExceptionOnThisCatch(ex2, "StandartOrderEntryPanelForMD::CancelAllOrders");
+				Utils.LogException(ex2, "StandartOrderEntryPanelForMD::CancelAllOrders");
 			}
 		}
 
@@ -765,7 +766,7 @@ namespace OrderEntry2
 			}
 			catch (Exception ex)
 			{
-				Utils.DoProcessExceptionOnThisCatch(ex, "StandartOrderEntryPanelForMD::CancelOrderCallback");
+				Utils.LogException(ex, "StandartOrderEntryPanelForMD::CancelOrderCallback");
 			}
 		}
 

@@ -236,7 +236,7 @@ namespace OrderEntry2
 				}
 				catch (Exception ex)
 				{
-					Utils.SingleErrorLog(ex);
+					Utils.LogError(ex);
 					return arrayList;
 				}
 			}
@@ -466,7 +466,7 @@ namespace OrderEntry2
 			}
 			catch (Exception arg)
 			{
-				Utils.SingleErrorLog(arg);
+				Utils.LogError(arg);
 			}
 		}
 

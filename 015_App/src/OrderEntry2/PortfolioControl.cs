@@ -9,6 +9,7 @@ using LorbeVik.Cache.Instruments;
 
 namespace OrderEntry2
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
 	public class PortfolioControl : System.Windows.Forms.UserControl, Resources.IItemDragManager
 	{
 		public bool PanelsVisible
@@ -904,7 +905,7 @@ namespace OrderEntry2
 			var addImg = theme.GetBitmap("common_icons.16x16_icon_add.png", false);
 			var addOverImg = theme.GetBitmap("common_icons.16x16_icon_add_hovered.png", false);
 			var addDisabledImg = theme.GetBitmap("common_icons.16x16_icon_add_disabled.png", false);
-			Controls2.ButtonStyle2 buttonStyle = Controls2.ButtonStyle2.Get(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Default);
+			ButtonStyle2 buttonStyle = ButtonStyle2.Get(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Default);
 			// The hover image is also used for the pressed state.
 			buttonStyle.SetImages(addImg, addOverImg, addOverImg, addDisabledImg);
 			createButton.ApplyStyles(buttonStyle);

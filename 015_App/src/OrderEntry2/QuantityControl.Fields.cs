@@ -31,5 +31,11 @@ namespace OrderEntry2
 		private AdvancedLabel estQuantityLabel;
 		private com.TalnoNor.Trading.cache.AssetBalance assetBalance;
 		private System.ComponentModel.IContainer components;
+		private bool isLotsMode;
+		private com.TalnoNor.Trading.cache.ProductType? productKind;
+		private string estQtyTextFormat;
+		private string calculatingText;
+		// Shared by every quantity control: the unit the quantity is entered in (see ResetDefaultQuantityType).
+		private static QuantityEnums.DefaultQuantityType defaultQuantityType;
 	}
 }

@@ -143,6 +143,24 @@ namespace OrderEntry2
                 }
             }
         }
+        // The names the market-depth panel gives these members when it drives this panel as the
+        // depth table's header bar.
+        public LorbeVik.Cache.Instruments.InstrumentDescription InstrumentDescription
+        {
+            get { return SelectedInstrument; }
+            set { SelectedInstrument = value; }
+        }
+
+        public void SetSymbol(LorbeVik.Cache.Instruments.InstrumentDescription symbol)
+        {
+            _ = SetInstrumentAsync(symbol);
+        }
+
+        public void UpdateLayout()
+        {
+            UpdateHeight();
+        }
+
         public event Action<Account> AccountChanged;
         public event Action<Instrument> SymbolChanged;
         /// <summary>
@@ -448,7 +466,7 @@ namespace OrderEntry2
             {
                 Bitmap normal = theme.GetBitmap("common_icons.icon_info_default.png", false);
                 Bitmap over = theme.GetBitmap("common_icons.icon_info_hover.png", false);
-                Controls2.ButtonStyle2 colorStates = Controls2.ButtonStyle2.Create(AdvancedButtonStyle.Default);
+                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Default);
                 colorStates.SetImages(normal, over, normal, normal);
                 colorStates.SetCheckedImages(normal, normal, normal, normal);
                 optionInfoButton.ApplyStyles(colorStates);
@@ -458,7 +476,7 @@ namespace OrderEntry2
             {
                 Bitmap normal = theme.GetBitmap("common_icons.icon_settings_default.png", false);
                 Bitmap over = theme.GetBitmap("common_icons.icon_settings_hover.png", false);
-                Controls2.ButtonStyle2 colorStates = Controls2.ButtonStyle2.Create(AdvancedButtonStyle.Default);
+                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Default);
                 colorStates.SetImages(normal, over, normal, normal);
                 colorStates.SetCheckedImages(normal, normal, normal, normal);
                 optionSettingsButton.ApplyStyles(colorStates);
@@ -472,7 +490,7 @@ namespace OrderEntry2
                 Bitmap checkednormal = theme.GetBitmap("p_visual_trading.mouse_trading_button_checked.png", false);
                 Bitmap disablednormal = theme.GetBitmap("p_visual_trading.mouse_trading_button_disabled.png", false);
                 Bitmap checkeddisablednormal = theme.GetBitmap("p_visual_trading.mouse_trading_button_checked_disabled.png", false);
-                Controls2.ButtonStyle2 colorStates = Controls2.ButtonStyle2.Create(AdvancedButtonStyle.Default);
+                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Default);
                 colorStates.SetImages(normal, over, normal, disablednormal);
                 colorStates.SetCheckedImages(checkednormal, checkednormal, checkednormal, checkeddisablednormal);
                 mouseTradingButton.ApplyStyles(colorStates);
@@ -484,7 +502,7 @@ namespace OrderEntry2
                 Bitmap normal = theme.GetBitmap("p_visual_trading.chart_trading_button_default.png", false);
                 Bitmap over = theme.GetBitmap("p_visual_trading.chart_trading_button_hover.png", false);
                 Bitmap checkednormal = theme.GetBitmap("p_visual_trading.chart_trading_button_checked.png", false);
-                Controls2.ButtonStyle2 colorStates = Controls2.ButtonStyle2.Create(AdvancedButtonStyle.Default);
+                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Default);
 
                 colorStates.SetImages(normal, over, normal, normal);
                 colorStates.SetCheckedImages(checkednormal, checkednormal, checkednormal, checkednormal);

@@ -14,6 +14,7 @@ using App.ConnectionSetup;
 using BrokerModels;
 using ControlLayout;
 
+using AccountGroup = OrderTypes.AccountGroup;
 namespace OrderSupport
 {
     /// <summary>

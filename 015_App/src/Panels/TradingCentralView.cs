@@ -12,7 +12,7 @@ using System.Xml;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.TradingCentral;
 using com.TalnoNor.Trading.util;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 
 using AccountLookup;
 using AdvancedTabControls;

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.element;
 using App.Trading.Ui;
+using UiServices = App.Runtime;
 
 namespace PasswordRecovery
 {
@@ -64,7 +65,7 @@ namespace PasswordRecovery
             sendButton.Enabled = false;
         }
 
-        public RecoveryPassForm(BrokerResponses.ClientConnection connection) : this()
+        public RecoveryPassForm(ClientConnection connection) : this()
         {
             conn = connection;
             // Setting Text raises TextChanged, which recomputes the send button state for the

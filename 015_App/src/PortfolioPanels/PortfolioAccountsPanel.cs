@@ -44,7 +44,7 @@ namespace PortfolioPanels
 			groupsSplitter.Name = "groupsSplitter";
 
 			// Fixed starting width; the user can change it through groupsSplitter.
-			leftPanel = new Controls2.AdvancedPanel()
+			leftPanel = new AdvancedPanel()
 			{
 				Dock = DockStyle.Left,
 				Padding = new Padding(1),
@@ -53,7 +53,7 @@ namespace PortfolioPanels
 			leftPanel.Controls.Add(groupsAndAccountsPanel);
 
 
-			rightPanel = new Controls2.AdvancedPanel()
+			rightPanel = new AdvancedPanel()
 			{
 				Dock = DockStyle.Fill,
 				Padding = new Padding(1)

@@ -120,7 +120,7 @@ namespace PortfolioViews
 
 		private void InitializeComponent()
 		{
-			this.backgroundPanel = new Controls2.AdvancedPanel();
+			this.backgroundPanel = new AdvancedPanel();
 			this.valueLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			this.SuspendLayout();
 			// 

@@ -128,7 +128,7 @@ namespace PortfolioViews
             if (Model != null)
             {
                 nameLabel.Text = PortfolioMetricsText.GetName(Model.PortfolioMetrics);
-                TooltipManager.Current2().SetTooltip(this, PortfolioMetricsText.GetDescription(Model.PortfolioMetrics), Controls2.TooltipDirection2.Top, Rectangle.Empty, false, false);
+                TooltipManager.Current2().SetTooltip(this, PortfolioMetricsText.GetDescription(Model.PortfolioMetrics), TooltipDirection2.Top, Rectangle.Empty, false, false);
             }
         }
         private void OnRemoveButtonClick(object sender, EventArgs e)
@@ -210,7 +210,7 @@ namespace PortfolioViews
             removeButton.TabIndex = 0;
             removeButton.ToolStripItemGroupIndex = -1;
             removeButton.Tooltip = null;
-            removeButton.TooltipDirection = Controls2.TooltipDirection2.Top;
+            removeButton.TooltipDirection = TooltipDirection2.Top;
             removeButton.Click += OnRemoveButtonClick;
             valueLabel.CustomBackColor = Color.Empty;
             valueLabel.CustomForeColor = Color.Empty;

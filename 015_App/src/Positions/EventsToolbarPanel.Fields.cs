@@ -8,7 +8,10 @@ namespace Positions
 	/// </summary>
 	partial class EventsToolbarPanel
 	{
-		private EventsToolbarPanel popupInstance;
+		// The one popup (created by ShowAt) and the settings restored before it existed (applied by its constructor).
+		private static EventsToolbarPanel popupInstance;
+		private static System.Collections.ArrayList templatePropsTemp;
+		private bool isPropertyInitialized;
 		private bool initializing;
 		private bool percentsOnContract;
 		private bool priceCorrection;

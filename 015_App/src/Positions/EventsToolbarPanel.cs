@@ -76,7 +76,7 @@ namespace Positions {
 		protected override void OnDeactivate(System.EventArgs e) {
 			base.OnDeactivate(e);
 			// The popup stays open when focus moves away while the mouse is over a chart.
-			if (!((Controls2.PopupFormBase)Controls2.ShellServices.Current2()).mouseOverChart())
+			if (!((PopupFormBase)Controls2.ShellServices.Current2()).mouseOverChart())
 				this.Visible = false;
 			if (popupInstance != null && popupInstance.toolbarButton != null)
 				popupInstance.toolbarButton.isPressed = false;

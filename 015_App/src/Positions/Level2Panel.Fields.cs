@@ -83,5 +83,14 @@ namespace Positions
             private bool timerBusy;
             private int timerTicks;
             private TopPanel topPanel;
+
+            /// <summary>The depth table's order entry (the market-depth panel reads and drives it).</summary>
+            public StandardMarketDepthOrderEntryPanel OrderEntryPanel { get { return orderEntryPanel; } }
+
+            /// <summary>The header over the tables (account and symbol selectors).</summary>
+            public TopPanel HeaderBar { get { return topPanel; } }
+
+            /// <summary>The totals bar under the tables.</summary>
+            public FooterPanel TotalPanel { get { return footerPanel; } }
         }
 }

@@ -1334,7 +1334,7 @@ namespace Positions
 
                     if (AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { orderEntryPanel.SelectedAccount }, instrument, ot, orderEntryPanel.OrderEntryState.GetProductType())).IsAllowed)
                     {
-                        orderEntryPanel.OrderEntryState.SetPlacedFrom(PlacedFrom.MarketDepth);
+                        orderEntryPanel.OrderEntryState.SetPlacedFrom(PlacedFrom.MARKETDEPTH);
 
                         // The confirmation is skipped in one-click mode or when confirmations are
                         // turned off globally.
@@ -1412,7 +1412,7 @@ namespace Positions
             {
                 if (obj is List<string> && instrument != null)
                 {
-                    ((CachedInstrument)instrument).DataCache?.GetOrders().CancelOrders((List<string>)obj, null, null, PlacedFrom.MarketDepth);
+                    ((CachedInstrument)instrument).DataCache?.GetOrders().CancelOrders((List<string>)obj, null, null, PlacedFrom.MARKETDEPTH);
                 }
             }
 

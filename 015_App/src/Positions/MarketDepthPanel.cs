@@ -24,6 +24,7 @@ using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using EventKind = OrderTypes.QuoteField2;
 namespace Positions;
+using InstrumentCache = App.DataSource.InstrumentCache;
 
 [Controls2.ScreenName("MarketDepthPanel")]
 public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapContracts.IVwapConsumer, IDisposable
@@ -148,7 +149,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     .OrderBy(c => c.Value);
                 lst.AddRange(tmp2);
 
-                var tmp3 = value.Where(c => c.ComparingSymbol == ComparingSymbols.Greater || c.ComparingSymbol == ComparingSymbols.GreaterOrEqual)
+                var tmp3 = value.Where(c => c.ComparingSymbol == ComparingSymbols.More || c.ComparingSymbol == ComparingSymbols.MoreOrEqual)
                     .OrderByDescending(c => c.Value);
                 lst.AddRange(tmp3);
 
@@ -395,12 +396,12 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
     public void QuickBuy()
     {
-        OrdersPanel.CancelMostRecent(instrument, level2Panel.OrderEntryPanel.SelectedAccount, PlacedFrom.LevelII);
+        OrdersPanel.CancelMostRecent(instrument, level2Panel.OrderEntryPanel.SelectedAccount, PlacedFrom.MARKETDEPTH);
     }
 
     public void QuickSell()
     {
-        OrdersPanel.CancelAllForInstrument(instrument, level2Panel.OrderEntryPanel.SelectedAccount, PlacedFrom.LevelII);
+        OrdersPanel.CancelAllForInstrument(instrument, level2Panel.OrderEntryPanel.SelectedAccount, PlacedFrom.MARKETDEPTH);
     }
 
     #region Подготовка параметров заявки
@@ -438,7 +439,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 orderParameters.GetValidity().Value,
                 orderType, account, instrument.RouteId, orderParameters.GetExpiration().Value,
                 string.Empty, string.Empty, orderParameters.GetComment(), -1, null, instrument.ExpDate, false, false,
-                PlacedFrom.LevelII, orderExtraParameters, -1.0,
+                PlacedFrom.MARKETDEPTH, orderExtraParameters, -1.0,
                 callback, null, level2Panel.OrderEntryPanel.GetAttachedOrders(), null,
                 orderParameters.GetProductType().Value, "-1",
                 null, null, null, null, null, null,

@@ -16,6 +16,7 @@ using Controls2;
 using Resources;
 using Instruments2;
 using Core2;
+using OrderComparer = TradeHistory.OrderComparer;
 #endregion
 
 namespace Positions
@@ -105,25 +106,25 @@ namespace Positions
                     switch (bid)
                     {
                         case "panels.orders.buttons.CancelAllButton":
-                            SubmitOrderAction(0, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.OrderBook);
+                            SubmitOrderAction(0, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.ORDERS_PANEL_HOT_BTN);
                             break;
                         case "panels.orders.buttons.CancelBuyButton":
-                            SubmitOrderAction(2, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.OrderBook);
+                            SubmitOrderAction(2, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.ORDERS_PANEL_HOT_BTN);
                             break;
                         case "panels.orders.buttons.CancelSellButton":
-                            SubmitOrderAction(3, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.OrderBook);
+                            SubmitOrderAction(3, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.ORDERS_PANEL_HOT_BTN);
                             break;
                         case "panels.orders.buttons.CancelStopsButton":
-                            SubmitOrderAction(4, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.OrderBook);
+                            SubmitOrderAction(4, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.ORDERS_PANEL_HOT_BTN);
                             break;
                         case "panels.orders.buttons.CancelLimitsButton":
-                            SubmitOrderAction(5, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.OrderBook);
+                            SubmitOrderAction(5, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.ORDERS_PANEL_HOT_BTN);
                             break;
                         case "panels.orders.buttons.CancelDayButton":
-                            SubmitOrderAction(6, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.OrderBook);
+                            SubmitOrderAction(6, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.ORDERS_PANEL_HOT_BTN);
                             break;
                         case "panels.orders.buttons.CancelGTCButton":
-                            SubmitOrderAction(7, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.OrderBook);
+                            SubmitOrderAction(7, null, null, null, GetFilterList(), ShowOrderError, PlacedFrom.ORDERS_PANEL_HOT_BTN);
                             break;
                         case "panels.orders.buttons.CancelSelectedButton":
                             {
@@ -151,7 +152,7 @@ namespace Positions
                                         selectedOrderIDs.Add(b.GetId());
                                     }
                                 }
-                                SubmitOrderAction(8, null, null, selectedOrderIDs, GetFilterList(), ShowOrderError, PlacedFrom.OrderBook);
+                                SubmitOrderAction(8, null, null, selectedOrderIDs, GetFilterList(), ShowOrderError, PlacedFrom.ORDERS_PANEL_HOT_BTN);
                             }
                             break;
                         case "panels.orders.buttons.CancelByInstrumentButton":
@@ -169,7 +170,7 @@ namespace Positions
                                     Accounts.OrderTableModel bmddata = (Accounts.OrderTableModel)list[0];
                                     // The cancel is scoped by both the instrument and the account
                                     // of that row's order.
-                                    SubmitOrderAction(1, bmddata.CurrentOrder.GetInstrument(), bmddata.CurrentOrder.GetAccount(), null, GetFilterList(), ShowOrderError, PlacedFrom.OrderBook);
+                                    SubmitOrderAction(1, bmddata.CurrentOrder.GetInstrument(), bmddata.CurrentOrder.GetAccount(), null, GetFilterList(), ShowOrderError, PlacedFrom.ORDERS_PANEL_HOT_BTN);
                                 }
                             }
                             break;

@@ -181,7 +181,7 @@ namespace Positions
                 }
                 else
                 {
-                    CancelOrderMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.CancelOrder") + " [" + (orderClicked as TradeOrder).GetOrderId() + "]";
+                    CancelOrderMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.CancelOrder") + " [" + (orderClicked as TradeOrder).GetId() + "]";
                 }
 
                 // Collects the distinct group ids in the selection, each only once. Any selected

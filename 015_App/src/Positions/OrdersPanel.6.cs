@@ -122,7 +122,7 @@ namespace Positions
 				if (order != null && !((TradeOrder)order).IsActiveOrder())
 				{
 					num++;
-					singleOrderID = ((TradeOrder)order).GetOrderId();
+					singleOrderID = ((TradeOrder)order).GetId();
 				}
 			}
 			return num;
@@ -294,12 +294,12 @@ namespace Positions
 			{
 				string[] array = new string[orders.Count];
 				string[] array2 = new string[orders.Count];
-				array[0] = ((TradeOrder)order).GetOrderId();
+				array[0] = ((TradeOrder)order).GetId();
 				array2[0] = ((TradeOrder)order).GetMirroredOrderId();
 				for (int j = 1; j < array.Length; j++)
 				{
 					order = orders[j];
-					array[j] = ((TradeOrder)order).GetOrderId();
+					array[j] = ((TradeOrder)order).GetId();
 					array2[j] = ((TradeOrder)order).GetMirroredOrderId();
 					if (((TradeOrder)order).GetAccount() != account)
 					{
@@ -313,8 +313,8 @@ namespace Positions
 				Order order3 = orders[1];
 				if (order2 != null && order3 != null)
 				{
-					ModifyOrder(order2, ((TradeOrder)order3).GetOrderId(), ModifyCallback);
-					ModifyOrder(order3, ((TradeOrder)order2).GetOrderId(), ModifyCallback);
+					ModifyOrder(order2, ((TradeOrder)order3).GetId(), ModifyCallback);
+					ModifyOrder(order3, ((TradeOrder)order2).GetId(), ModifyCallback);
 				}
 			}
 		}
@@ -427,7 +427,7 @@ namespace Positions
 			}
 			// A valid-until date is only passed for duration 11003. Every other duration sends
 			// DateTime.MinValue.
-			var request = OrderExecutor.CreateModifyOrderMessage(tradeOrder.GetOrderId(), tradeOrder.Instrument, tradeOrder.GetQty(), order.GetOrderType(), order.GetTimeInForce(), num, order.GetStopPrice(), boundTo, tradeOrder.GetAccount(), tradeOrder.GetSide(), ModifyCallback, order.GetTimeInForce() == 11003 ? order.GetExpirationDate() : DateTime.MinValue, order.IsSLOrder || order.IsTPOrder, (ActiveTradeManager.PlacedFrom)(int)PlacedFrom.DRAG_MODIFY, -1.0, null, null, null);
+			var request = OrderExecutor.CreateModifyOrderMessage(tradeOrder.GetId(), tradeOrder.Instrument, tradeOrder.GetQty(), order.GetOrderType(), order.GetTimeInForce(), num, order.GetStopPrice(), boundTo, tradeOrder.GetAccount(), tradeOrder.GetSide(), ModifyCallback, order.GetTimeInForce() == 11003 ? order.GetExpirationDate() : DateTime.MinValue, order.IsSLOrder || order.IsTPOrder, (ActiveTradeManager.PlacedFrom)(int)PlacedFrom.DRAG_MODIFY, -1.0, null, null, null);
 			tradeOrder.GetDataCache().ConnectionManager.ReplaceOrder(request);
 		}
 
@@ -595,7 +595,7 @@ namespace Positions
 			{
 				return;
 			}
-			placedFrom = PlacedFrom.DOUBLE_BUTTON;
+			placedFrom = PlacedFrom.ORDERS_PANEL_DB_CLICK;
 			ArrayList arrayList = orderGrid.SelectedRows;
 			if (arrayList.Count > 0)
 			{
@@ -643,11 +643,11 @@ namespace Positions
 				// args count as a menu action.
 				if (event_sender == null)
 				{
-					placedFrom = ((e == EventArgs.Empty) ? PlacedFrom.DOUBLE_BUTTON : PlacedFrom.MENU);
+					placedFrom = ((e == EventArgs.Empty) ? PlacedFrom.ORDERS_PANEL_DB_CLICK : PlacedFrom.ORDERS_PANEL_CONTEXT_MENU);
 				}
 				else
 				{
-					placedFrom = PlacedFrom.ORDER_HISTORY_MODIFY;
+					placedFrom = PlacedFrom.ORDERS_PANEL_CONTEXT_MENU;
 				}
 				if (arrayList.Count > 1)
 				{
@@ -670,9 +670,9 @@ namespace Positions
 				else if (arrayList.Count == 1 && arrayList[0] is OrderTableModel && AccountFilterEvaluator.ValidateOrderBook(((OrderTableModel)arrayList[0]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.IsAccountNull(((OrderTableModel)arrayList[0]).GetCurrentAccount(), null))
 				{
 					OrderActions.ModifyOrder(((OrderTableModel)arrayList[0]).CurrentOrder, placedFrom, this);
-					// placedFrom is set to ORDER_HISTORY_CANCEL after a single modify, so a later
+					// placedFrom is set to OTHER after a single modify, so a later
 					// action does not reuse this source.
-					placedFrom = PlacedFrom.ORDER_HISTORY_CANCEL;
+					placedFrom = PlacedFrom.OTHER;
 				}
 			}
 		}

@@ -1,3 +1,4 @@
+using AccountSelection;
 using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Forms;

@@ -194,7 +194,7 @@ namespace Positions
             string orderId = OrderTableModel.GetOrderId(order);
             // A missing row is only logged; RemoveRow still runs with the same id.
             if (orderGrid.FindRow(orderId) == null)
-                Utils.TraceError("Can't remove order " + orderId + " becouse item isn't exist");
+                Utils.LogError("Can't remove order " + orderId + " becouse item isn't exist");
             orderGrid.RemoveRow(orderId);
         }
 
@@ -345,7 +345,7 @@ namespace Positions
             }
             catch (Exception e)
             {
-                Utils.TraceError(e);
+                Utils.LogError(e);
             }
         }
 
@@ -409,7 +409,7 @@ namespace Positions
             toolBarPanel = new Panel();
             contextMenu = new ChartActionToolStrip();
             orderSource = new ButtonPanel();
-            placedFrom = PlacedFrom.OrdersPanel;
+            placedFrom = PlacedFrom.ORDERS_PANEL_HOT_BTN;
             isTradingPanel = true;
             panelMode = ApplicationPanelBase.PanelViewMode.Table;
             orderGrid = new QuickTable();

@@ -37,19 +37,19 @@ namespace Positions
             // tooltip opens the screens by group.
             if (sender == null && e == null)
             {
-                populate(false, false, false, false, PlacedFrom.OrderPanelTotalPriceSet);
+                populate(false, false, false, false, PlacedFrom.ORDERS_PANEL_HOT_BTN);
             }
             else if (sender == null && e == EventArgs.Empty)
             {
-                populate(false, false, false, false, PlacedFrom.OrderPanelRefusedOrder);
+                populate(false, false, false, false, PlacedFrom.ORDERS_PANEL_HOT_BTN);
             }
             else if (sender == sltpmTooltip)
             {
-                populate(false, false, false, true, PlacedFrom.OrdersPanel);
+                populate(false, false, false, true, PlacedFrom.ORDERS_PANEL_HOT_BTN);
             }
             else
             {
-                populate(false, false, false, false, PlacedFrom.OrdersPanel);
+                populate(false, false, false, false, PlacedFrom.ORDERS_PANEL_HOT_BTN);
             }
         }
         private void populate(bool isSLselected, bool isTPselected, bool isProductTypeQtySelected, bool isByGroup, PlacedFrom ModifyFromScreen, string focusedControl = null)
@@ -61,7 +61,7 @@ namespace Positions
         {
             // None is treated as the orders panel, so a request never goes out without a source
             // screen.
-            PlacedFrom ModifyFromScreen = inModifyFromScreen == PlacedFrom.None ? PlacedFrom.OrdersPanel : inModifyFromScreen;
+            PlacedFrom ModifyFromScreen = inModifyFromScreen == PlacedFrom.OTHER ? PlacedFrom.ORDERS_PANEL_HOT_BTN : inModifyFromScreen;
             ArrayList selectedRows = new ArrayList();
             foreach (OrderTableModel r in orderGrid.SelectedItems)
             {
@@ -313,17 +313,17 @@ namespace Positions
             }
             if (sender != null && (sender as String) == "ex")
             {
-                ExecuteAsMarket(sender, new ArrayList(Sls), PlacedFrom.OrderPanelTotalPriceSet, true);
+                ExecuteAsMarket(sender, new ArrayList(Sls), PlacedFrom.ORDERS_PANEL_HOT_BTN, true);
             }
             else if (sender != null)
             {
-                ExecuteAsMarket(sender, new ArrayList(Sls), PlacedFrom.OrdersPanel, true);
+                ExecuteAsMarket(sender, new ArrayList(Sls), PlacedFrom.ORDERS_PANEL_HOT_BTN, true);
             }
             else
             {
                 // A null sender marks a refused-order caller, and a null sender also skips the
                 // confirmation in ExecuteAsMarket.
-                ExecuteAsMarket(sender, new ArrayList(Sls), PlacedFrom.OrderPanelRefusedOrder, true);
+                ExecuteAsMarket(sender, new ArrayList(Sls), PlacedFrom.ORDERS_PANEL_HOT_BTN, true);
             }
 
         }
@@ -358,16 +358,16 @@ namespace Positions
                     }
                     if (sender != null && (sender as String) == "ex")
                     {
-                        ExecuteAsMarket(sender, new ArrayList(execs), PlacedFrom.OrderPanelTotalPriceSet, true);
+                        ExecuteAsMarket(sender, new ArrayList(execs), PlacedFrom.ORDERS_PANEL_HOT_BTN, true);
 
                     }
                     else if (sender != null)
                     {
-                        ExecuteAsMarket(sender, new ArrayList(execs), PlacedFrom.OrdersPanel, true);
+                        ExecuteAsMarket(sender, new ArrayList(execs), PlacedFrom.ORDERS_PANEL_HOT_BTN, true);
                     }
                     else
                     {
-                        ExecuteAsMarket(sender, new ArrayList(execs), PlacedFrom.OrderPanelRefusedOrder, true);
+                        ExecuteAsMarket(sender, new ArrayList(execs), PlacedFrom.ORDERS_PANEL_HOT_BTN, true);
                     }
                 }
             }
@@ -377,7 +377,7 @@ namespace Positions
             }
         }
 
-        public static void ExecuteAsMarket(object sender, ArrayList list, PlacedFrom placed_from = PlacedFrom.None, bool showConfirm = true)
+        public static void ExecuteAsMarket(object sender, ArrayList list, PlacedFrom placed_from = PlacedFrom.OTHER, bool showConfirm = true)
         {
             try
             {
@@ -415,14 +415,14 @@ namespace Positions
 
         private static void Closeit(object parameters)
         {
-            PlacedFrom placed_from = PlacedFrom.None;
+            PlacedFrom placed_from = PlacedFrom.OTHER;
 
             Object[] args = parameters as Object[];
 
             if (args != null && args.Length != 0)
             {
                 // The source screen is read only from a two-element array. Any other length sends
-                // the requests as PlacedFrom.None.
+                // the requests as PlacedFrom.OTHER.
                 if (args.Length == 2)
                 {
                     placed_from = (PlacedFrom)args[1];
@@ -528,7 +528,7 @@ namespace Positions
                         // One cancel request covers the whole group. The first order supplies the
                         // group id, instrument and request cache.
                         Order order = orders[0];
-                        var rsp = CancelRequestFactory.Create(null, null, null, PlacedFrom.OrdersPanel);
+                        var rsp = CancelRequestFactory.Create(null, null, null, PlacedFrom.ORDERS_PANEL_HOT_BTN);
                         rsp.SetBusinessEntity(order.GetGroupId().ToString());
                         rsp.SetInstrument(order.FindQuote());
                         rsp.SetInstrumentDescription(order.FindQuote().InstrumentDescription);

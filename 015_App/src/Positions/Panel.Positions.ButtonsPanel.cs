@@ -208,18 +208,18 @@ namespace Positions
             if (quickTable != null)
             {
                 // Selection is cleared before the row text is rewritten.
-                quickTable.deselectAll();
+                quickTable.ClearSelectedItems();
                 // Column 0 holds the label for the total row, which also comes from the resources.
-                quickTable.tableColumns[0].LastPriceText = Localizer.GetString("panels.positions.quickTable.totalText");
+                quickTable.tableColumns[0].TotalText = Localizer.GetString("panels.positions.quickTable.totalText");
                 // A failure while walking the rows stops the refresh for the rows after it. The
                 // base Localize still runs afterward.
                 try
                 {
-                    foreach (TableRow liveTableItem in quickTable.allItems)
+                    foreach (TableRow liveTableItem in quickTable.Rows)
                     {
-                        // Rows whose UserData is not a PositionRow are skipped, so only position
+                        // Rows whose item is not a PositionRow are skipped, so only position
                         // rows get their profit text rebuilt.
-                        if (liveTableItem.UserData is PositionRow pti)
+                        if (liveTableItem.Item is PositionRow pti)
                         {
                             ApplyItemText(pti);
                         }

@@ -48,9 +48,9 @@ namespace Positions
                         // Every AdvancedButton on it is disabled and the scroller is hidden, and
                         // none of the permission checks below run.
                         ButtonPanel page = tableLayoutPanel.Controls[0] as ButtonPanel;
-                        for (int i = 0; i < page.controls.Count; i++)
+                        for (int i = 0; i < page.Buttons.Count; i++)
                         {
-                            AdvancedButton liAdvancedButton = page.controls[i] as AdvancedButton;
+                            AdvancedButton liAdvancedButton = page.Buttons[i] as AdvancedButton;
                             if (liAdvancedButton != null)
                                 liAdvancedButton.Enabled = false;
 
@@ -566,11 +566,11 @@ namespace Positions
         {
             // Close-all and clx-all differ only in the fourth argument, which clx-all passes as
             // true.
-            ClosePositionsByMode(PositionCloseAction.CLOSE_ALL, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+            ClosePositionsByMode(PositionCloseAction.CLOSE_ALL, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.POSITIONS_PANEL_HOT_BTN, null);
         }
         private void OnClxAllClick(object sender, EventArgs e)
         {
-            ClosePositionsByMode(PositionCloseAction.CLOSE_ALL, null, null, true, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+            ClosePositionsByMode(PositionCloseAction.CLOSE_ALL, null, null, true, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.POSITIONS_PANEL_HOT_BTN, null);
 
         }
         private void OnCloseForInstrumentClick(object sender, EventArgs e)
@@ -592,26 +592,26 @@ namespace Positions
                     {
                         positionIds.Add((list[i] as PositionRow).Position.GetPositionId());
                     }
-                    ClosePositionsByMode(PositionCloseAction.CLOSE_BY_IDS, null, positionIds, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, FeatureToggles);
+                    ClosePositionsByMode(PositionCloseAction.CLOSE_BY_IDS, null, positionIds, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.POSITIONS_PANEL_HOT_BTN, FeatureToggles);
                 }
             }
         }
         private void OnCloseNegativeClick(object sender, EventArgs e)
         {
-            ClosePositionsByMode(PositionCloseAction.CLOSE_LOSS, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+            ClosePositionsByMode(PositionCloseAction.CLOSE_LOSS, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.POSITIONS_PANEL_HOT_BTN, null);
         }
         private void OnClosePositiveClick(object sender, EventArgs e)
         {
-            ClosePositionsByMode(PositionCloseAction.CLOSE_PROFIT, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+            ClosePositionsByMode(PositionCloseAction.CLOSE_PROFIT, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.POSITIONS_PANEL_HOT_BTN, null);
         }
        
         private void OnCloseLongClick(object sender, EventArgs e)
         {
-            ClosePositionsByMode(PositionCloseAction.CLOSE_LONG, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+            ClosePositionsByMode(PositionCloseAction.CLOSE_LONG, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.POSITIONS_PANEL_HOT_BTN, null);
         }
         private void OnCloseShortClick(object sender, EventArgs e)
         {
-            ClosePositionsByMode(PositionCloseAction.CLOSE_SHORT, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+            ClosePositionsByMode(PositionCloseAction.CLOSE_SHORT, null, null, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.POSITIONS_PANEL_HOT_BTN, null);
         }
         /// <summary>
         /// Acts on the instrument of the first row only. needCancelOrders is forwarded as the same
@@ -624,7 +624,7 @@ namespace Positions
                 ArrayList list = PositionStore.sortedPos;
                 if (list.Count > 0 && list[0] is PositionRow)
                 {
-                    ClosePositionsByMode(PositionCloseAction.CLOSE_SELECTED, (list[0] as PositionRow).Position.GetInstrument(), null, needCancelOrders, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.PANEL_POSITIONS, null);
+                    ClosePositionsByMode(PositionCloseAction.CLOSE_SELECTED, (list[0] as PositionRow).Position.GetInstrument(), null, needCancelOrders, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.POSITIONS_PANEL_HOT_BTN, null);
                 }
             }
         }

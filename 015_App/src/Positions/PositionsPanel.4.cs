@@ -40,7 +40,7 @@ namespace Positions
         /// <param name="placedFrom">Place from</param>
         /// <param name="app">App instance</param>
         public static void ClosePositionsByMode(PositionCloseAction mode, TradingInstrument instrument, List<string> posIDs, bool needCancelOrders,
-            List<IPosition> selectedPositions, List<IPosition> visibleInTablePositions, PlacedFrom placedFrom = PlacedFrom.TREE, AppContext app = null)
+            List<IPosition> selectedPositions, List<IPosition> visibleInTablePositions, PlacedFrom placedFrom = PlacedFrom.OTHER, AppContext app = null)
         {
             try
             {
@@ -283,7 +283,7 @@ namespace Positions
             Utils.ShowResponse(parameter.Message);
         }
 
-        public static void ClosePositionsByIds(List<string> ids, PlacedFrom placedFrom = PlacedFrom.DEFAULT, AppContext app = null)
+        public static void ClosePositionsByIds(List<string> ids, PlacedFrom placedFrom = PlacedFrom.OTHER, AppContext app = null)
         {
             try
             {
@@ -320,7 +320,7 @@ namespace Positions
             }
         }
 
-        public static void CloseGroupedPositions(List<IPosition> listClosePos, PlacedFrom placedFrom = PlacedFrom.DEFAULT)
+        public static void CloseGroupedPositions(List<IPosition> listClosePos, PlacedFrom placedFrom = PlacedFrom.OTHER)
         {
             var app = AppContext.AppSession();
             var dc = app.AccountData;
@@ -538,7 +538,7 @@ namespace Positions
                 if (q.IsAllowed)
                 {
                     // Set before closing so the request is marked as coming from this panel.
-                    closePlacedFrom = PlacedFrom.POSITIONS;
+                    closePlacedFrom = PlacedFrom.POSITIONS_PANEL_DB_CLICK;
                     ClosePositions(true);
                     return;
                 }
@@ -584,12 +584,12 @@ namespace Positions
                         else if (index == 50) { isSL = true; hookname = "SLL"; }
                         else if (index == 11) { isTP = true; hookname = "TP"; }
                         else if (index == 43) { isPTQty = true; hookname = "ProductTypeQty"; }
-                        ModifyPositions(isSL, isTP, isPTQty, false, false, 0, PlacedFrom.POSITIONS, hookname);
+                        ModifyPositions(isSL, isTP, isPTQty, false, false, 0, PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU, hookname);
                     }
                 }
                 else if (index == 45)
                 {
-                    closePlacedFrom = PlacedFrom.POSITIONS;
+                    closePlacedFrom = PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU;
 
                     // When the clicked row is not the only selected one, selection is moved to it,
                     // so only that row's position is closed.

@@ -288,11 +288,11 @@ namespace Positions
             // A null sender marks a call from the quote panel rather than from a menu or button.
             if (event_sender == null)
             {
-                ClosedFromPlace = PlacedFrom.ClosedFromQuotePanel;
+                ClosedFromPlace = PlacedFrom.OTHER;
             }
             else
             {
-                ClosedFromPlace = PlacedFrom.ClosedFromGroup;
+                ClosedFromPlace = PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU;
             }
             ClosePositions(true);
         }
@@ -376,7 +376,7 @@ namespace Positions
                             }
                             else
                             {
-                                SendClosePositions(positions, null, PlacedFrom.ClosedFromGroup);
+                                SendClosePositions(positions, null, PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU);
                             }
                         }
                     }
@@ -384,7 +384,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.LogExceptionCrossPlatform(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -408,10 +408,10 @@ namespace Positions
                 }
             }
 
-            SendClosePositions(positions, amounts, PlacedFrom.ClosedFromGroup);
+            SendClosePositions(positions, amounts, PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU);
         }
 
-        public static void CloseGroupPositions(ApplicationHost host, long groupId, PlacedFrom placedFrom = PlacedFrom.Undefined)
+        public static void CloseGroupPositions(ApplicationHost host, long groupId, PlacedFrom placedFrom = PlacedFrom.OTHER)
         {
             try
             {
@@ -426,7 +426,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.LogExceptionCrossPlatform(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -440,7 +440,7 @@ namespace Positions
             }
 
             // The placed-from value is optional in the argument array and defaults to Undefined.
-            PlacedFrom placedFrom = arguments.Length == 2 && arguments[1] is PlacedFrom ? (PlacedFrom)arguments[1] : PlacedFrom.Undefined;
+            PlacedFrom placedFrom = arguments.Length == 2 && arguments[1] is PlacedFrom ? (PlacedFrom)arguments[1] : PlacedFrom.OTHER;
             List<IPosition> positions = arguments[0] as List<IPosition>;
 
             if (positions != null)
@@ -449,7 +449,7 @@ namespace Positions
             }
         }
 
-        private static void SendClosePositions(List<IPosition> positions, List<double> amounts, PlacedFrom placedFrom = PlacedFrom.Undefined)
+        private static void SendClosePositions(List<IPosition> positions, List<double> amounts, PlacedFrom placedFrom = PlacedFrom.OTHER)
         {
             try
             {
@@ -511,7 +511,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.LogExceptionCrossPlatform(ex);
+                Utils.LogException(ex);
             }
         }
 

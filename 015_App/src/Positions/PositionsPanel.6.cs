@@ -124,7 +124,7 @@ namespace Positions
 			}
 			// A null sender marks a call from the stop-loss/take-profit popup rather than the
 			// context menu.
-			PlacedFrom placedFrom = (sender == null) ? PlacedFrom.SlTp_Popup_Positions_panel : PlacedFrom.Position_panel_cm;
+			PlacedFrom placedFrom = (sender == null) ? PlacedFrom.POSITIONS_PANEL_HOT_BTN : PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU;
 			foreach (object item in arrayList)
 			{
 				PositionsAdminForm.Open(((PositionRow)item).Position, placedFrom);
@@ -273,7 +273,7 @@ namespace Positions
 		{
 			// Both arguments null marks a call from the stop-loss/take-profit popup; any other
 			// call counts as the context menu.
-			PlacedFrom placed_from = (sender == null && e == null) ? PlacedFrom.SlTp_Popup_Positions_panel : PlacedFrom.Position_panel_cm;
+			PlacedFrom placed_from = (sender == null && e == null) ? PlacedFrom.POSITIONS_PANEL_HOT_BTN : PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU;
 			bool isByGroup = sender == this.byGroupMenuItem;
 			bool isProductTypeQty = sender == this.productTypeQtyMenuItem;
 			this.ModifyPositions(false, false, isProductTypeQty, isByGroup, false, 0.0, placed_from, null);
@@ -289,7 +289,7 @@ namespace Positions
 				AdvancedMessageBox.ShowWithFocus(message, Localizer.GetString("panel.positions.menu.Breakeven"), MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning);
 				return;
 			}
-			this.ModifyPositions(true, false, false, false, true, 0.0, PlacedFrom.Position_panel_cm, null);
+			this.ModifyPositions(true, false, false, false, true, 0.0, PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU, null);
 		}
 
 		public static bool CanClosePosition(IPosition p)
@@ -304,7 +304,7 @@ namespace Positions
 			// a concrete source.
 			if (inModifyFromScreen2 == default(PlacedFrom))
 			{
-				inModifyFromScreen2 = PlacedFrom.Position_panel_cm;
+				inModifyFromScreen2 = PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU;
 			}
 			ArrayList selectedRows = PositionStore.SelectedRows;
 			if (selectedRows == null)

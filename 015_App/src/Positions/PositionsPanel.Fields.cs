@@ -1,3 +1,4 @@
+using AccountSelection;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -15,8 +16,9 @@ namespace Positions
 	/// </summary>
 	public partial class PositionsPanel
 	{
-		// The panel's table is the base's PositionStore; the pieces also name it Table and visibleGrid.
+		// The panel's table is the base's PositionStore; the pieces also name it Table, visibleGrid and quickTable.
 		private QuickTable visibleGrid { get { return PositionStore; } }
+		private QuickTable quickTable { get { return PositionStore; } }
 		// The user's session (the application context) the panel reads its settings and rights from.
 		private global::Trading.Core.AppContext Session { get { return Core2.AppContext.AppSession(); } }
 		// The close-all dialogs kept per owner (one dialog an owner).

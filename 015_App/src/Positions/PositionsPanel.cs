@@ -22,6 +22,9 @@ using QuickTableControls;
 using Resources;
 using RssManagement;
 using TableRow = QuickTableControls.TableRow;
+using AccountChangedHandler = TradeHistory.PositionEventHandler;
+using PositionChangedHandler = TradeHistory.OrderUpdateHandler;
+using DataEventHandler = TradeHistory.OrderEventHandler;
 
 namespace Positions
 {
@@ -84,7 +87,7 @@ namespace Positions
 			this.menuSeparator2 = new ToolStripSeparator();
 			this.menuSeparator3 = new ToolStripSeparator();
 			this.menuSeparator4 = new ToolStripSeparator();
-			this.placedFrom = PlacedFrom.PositionsPanel;
+			this.placedFrom = PlacedFrom.POSITIONS_PANEL_HOT_BTN;
 			this.IsSymbolInfoEnabled = true;
 			this.ViewMode = PanelViewMode.Grid;
 			this.jbInit();

@@ -262,7 +262,7 @@ namespace Positions
             // enabled. Otherwise its old entries are cleared, so stale actions do not stay listed.
             if (modifyMenuItem.Enabled)
             {
-                OrderActionService.PopulateMenu(modifyMenuItem, new OrderActionCallback(ModifyPositions), PlacedFrom.INSTRUMENTS_PANEL_CONTEXT_MENU, list);
+                OrderActionService.PopulateMenu(modifyMenuItem, new OrderActionCallback(ModifyPositions), PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU, list);
             }
             else
             {

@@ -30,6 +30,7 @@ using TableRow = QuickTableControls.TableRow;
 
 namespace Positions
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     /// <summary>
     /// Панель ленты сделок (Time &amp; Sales) по выбранному инструменту
     /// </summary>
@@ -52,6 +53,8 @@ namespace Positions
         /// формат времени с точностью до секунд
         /// </summary>
         protected static string m_LongTimeFormat = "HH:mm:ss";
+        /// <summary>The time format a new row starts with (the panel's default, seconds).</summary>
+        public static string DefaultTimeFormat => m_LongTimeFormat;
 
         /// <summary>
         /// формат времени с точностью до миллисекунд
@@ -1103,7 +1106,7 @@ namespace Positions
                                     tsqi.aoyg = "-";
                             }
                             tsqi.Size = Utils.__n5b42e1e8670a5e73e543a42c(tsqi.Size, Qty);
-                            PositionStore.UpdateRowAllColumns(tsqi.aohz);
+                            PositionStore.UpdateRowAllColumns(tsqi.ItemId);
                         }
                         else
                         {
@@ -1513,7 +1516,7 @@ namespace Positions
                 List<string> ids = new List<string>();
                 for (int i = 0; i < PositionStore.Rows.Count; i++)
                 {
-                    if (((TimeSalesItem)PositionStore.Rows[i].rjr).aoyd)
+                    if (((TimeSalesItem)PositionStore.Rows[i].rjr).Highlighted)
                         ids.Add(((TimeSalesItem)PositionStore.Rows[i].rjr).ItemId);
                 }
                 for (int i = 0; i < ids.Count; i++)
@@ -1889,7 +1892,7 @@ namespace Positions
                     // find and remove only these rows.
                     item = new TimeSalesItem(itemCounter.ToString(), subscribedInstrument, mess.cTime, "action", 0, 0, "", "", newAsk, newBid, venue, buyExch, sellExch, FeatureToggles.CurrentSessionSettings, -2);
                     Interlocked.Increment(ref itemCounter);
-                    item.aoyd = true;
+                    item.Highlighted = true;
                     item.aoxr = RoundedLotsRoundToDigits;
                     item.aoxs = showAsLots;
                     item.aoxq = LotsMode;

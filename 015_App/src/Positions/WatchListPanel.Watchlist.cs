@@ -754,7 +754,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.Trace(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -916,7 +916,7 @@ namespace Positions
                 }
                 catch (Exception ex)
                 {
-                    Utils.Trace(ex.Message);
+                    Utils.LogError(ex.Message);
                 }
                 return list;
             }
@@ -1007,7 +1007,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.Trace(ex);
+                Utils.LogException(ex);
             }
 
         }

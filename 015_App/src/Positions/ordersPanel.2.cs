@@ -363,7 +363,7 @@ namespace Positions
             }
 			// A disabled menu has its items cleared, so stale quick SL/TP entries are never shown.
 			if (dropDownMenu.Enabled)
-            	OrderActionService.BuildQuickSlTpMenu(dropDownMenu, new OrderActionCallback(changeValue), PlacedFrom.QuickSltpMenu, visibleInTableOrders);
+            	OrderActionService.BuildQuickSlTpMenu(dropDownMenu, new OrderActionCallback(changeValue), PlacedFrom.ORDERS_PANEL_CONTEXT_MENU, visibleInTableOrders);
             else dropDownMenu.DropDownItems.Clear();
         }
         public override void ReInitialize()
@@ -456,14 +456,14 @@ namespace Positions
 
                         // An index missing from the map, such as 21 or 22, passes an empty field
                         // name.
-                        changeValue(disableOpenSl, disableOpenTp, false, false, PlacedFrom.Terminal, cc.ContainsKey(index) ? cc[index] : string.Empty);
+                        changeValue(disableOpenSl, disableOpenTp, false, false, PlacedFrom.OTHER, cc.ContainsKey(index) ? cc[index] : string.Empty);
                     }
                 }
                 else if (index == 46)
                 {
                     // The placement origin is set before the double-click action runs, so that
                     // action sees Terminal as its source.
-                    this.placedFrom = PlacedFrom.Terminal;
+                    this.placedFrom = PlacedFrom.OTHER;
                     if (portfItem != null)
                     {
                         // The button in column 46 must act on the clicked row. If that row is not
@@ -529,7 +529,7 @@ namespace Positions
                             case 0:
                                 // Every branch casts to TradeOrder. An order of any other type
                                 // throws, and the whole request is dropped by the catch below.
-                                IDs.Add(((TradeOrder)order).GetOrderId());
+                                IDs.Add(((TradeOrder)order).GetId());
                                 break;
                             case 1:
                                 // Both an instrument and an account are required. If either is
@@ -538,7 +538,7 @@ namespace Positions
                                 if (instrument != null && ((TradeOrder)order).GetInstrument() == _instr &&
                                     account != null && ((TradeOrder)order).GetAccount() == account)
                                 {
-                                    IDs.Add(((TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetId());
                                 }
                                 break;
                             case 2:
@@ -546,37 +546,37 @@ namespace Positions
                                 // mode 5 by trailing types, and modes 6 and 7 by placed-by value.
                                 if (((TradeOrder)order).GetInstrumentType() == 10000)
                                 {
-                                    IDs.Add(((TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetId());
                                 }
                                 break;
                             case 3:
                                 if (((TradeOrder)order).GetInstrumentType() == 10001)
                                 {
-                                    IDs.Add(((TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetId());
                                 }
                                 break;
                             case 4:
                                 if (order.GetOrderType() == 10073)
                                 {
-                                    IDs.Add(((TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetId());
                                 }
                                 break;
                             case 5:
                                 if (OrderTypes.OrderExecutionHelper.IsTrailingType(order.GetOrderType()))
                                 {
-                                    IDs.Add(((TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetId());
                                 }
                                 break;
                             case 6:
                                 if (order.GetPlacedBy() == 10011)
                                 {
-                                    IDs.Add(((TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetId());
                                 }
                                 break;
                             case 7:
                                 if (order.GetPlacedBy() == 10008)
                                 {
-                                    IDs.Add(((TradeOrder)order).GetOrderId());
+                                    IDs.Add(((TradeOrder)order).GetId());
                                 }
                                 break;
                         }

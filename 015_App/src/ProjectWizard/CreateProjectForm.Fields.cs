@@ -29,11 +29,11 @@ namespace ProjectWizard
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton rbTradingSystem;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedPictureBox indicatorPictureBox;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedPictureBox tradingSystemPictureBox;
-        private Controls2.AdvancedPanel propertiesPanel;
+        private AdvancedPanel propertiesPanel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton butCreate;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton cancelButton;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel labFundName;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel labSaveTo;
-        private Controls2.AdvancedPanel buttonsPanel;
+        private AdvancedPanel buttonsPanel;
     }
 }

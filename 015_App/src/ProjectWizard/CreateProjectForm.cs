@@ -454,7 +454,7 @@ namespace ProjectWizard
 
         private void InitializeComponent()
         {
-            this.propertiesPanel = new Controls2.AdvancedPanel();
+            this.propertiesPanel = new AdvancedPanel();
             this.butSaveTo = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.tradingSystemPictureBox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedPictureBox();
             this.textSaveTo = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTextBox();
@@ -464,7 +464,7 @@ namespace ProjectWizard
             this.textName = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTextBox();
             this.labFundName = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.rbIndicator = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton();
-            this.buttonsPanel = new Controls2.AdvancedPanel();
+            this.buttonsPanel = new AdvancedPanel();
             this.butCreate = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.cancelButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.rbCustomColumn = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton();

@@ -236,8 +236,8 @@ namespace ProjectWizard
         private System.Windows.Forms.Panel tablePanel;
         private Controls2.AdvancedLink advancedLink1;
         private AdvancedButton clearButton;
-        private Controls2.AdvancedPanel panel1;
-        private Controls2.AdvancedPanel panel2;
+        private AdvancedPanel panel1;
+        private AdvancedPanel panel2;
 
         /// <summary>
         /// Required method for Designer support - do not modify
@@ -252,8 +252,8 @@ namespace ProjectWizard
             this.tablePanel = new System.Windows.Forms.Panel();
             this.advancedLink1 = new Controls2.AdvancedLink();
             this.clearButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
-            this.panel1 = new Controls2.AdvancedPanel();
-            this.panel2 = new Controls2.AdvancedPanel();
+            this.panel1 = new AdvancedPanel();
+            this.panel2 = new AdvancedPanel();
             this.headerPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.captionImageNegative)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.okButton)).BeginInit();

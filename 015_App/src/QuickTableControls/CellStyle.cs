@@ -56,6 +56,16 @@ namespace QuickTableControls
             set { Kind = value; }
         }
 
+        /// <summary>The kind under the name the QuickTable2 rendering's rows give it (174 a button ...).</summary>
+        public int Style
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        /// <summary>A hotkey cell also takes keys such as Enter, Escape and the arrows.</summary>
+        public bool AllowSpecialKeys { get; set; }
+
         public int ImageOffset
         {
             get { return Kind; }

@@ -64,6 +64,13 @@ namespace QuickTableControls
         /// <summary>How the cell is edited and drawn (button, check box, combo ...); null for plain text.</summary>
         public CellStyle Style { get; set; }
 
+        /// <summary>The style under the name the QuickTable2 rendering's rows give it.</summary>
+        public CellStyle Format
+        {
+            get { return Style; }
+            set { Style = value; }
+        }
+
         /// <summary>Why the cell's action may not be used (e.g. an order the user may not place).</summary>
         public object Restriction { get; set; }
 

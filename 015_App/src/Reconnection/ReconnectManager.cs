@@ -11,6 +11,10 @@ using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
 using ControlLayout;
 using __nace610bb5dc23c8bbc321a66;
+using ConnectionList = Connections.ConnectionList;
+using ConnectionStatus = Connections.ConnectionState;
+using ChangePasswordForm = Screens.ChangePasswordDialog;
+using ServerConnection = Connections.TradeSession;
 
 namespace Reconnection
 {

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading;
 using Core2;
 using Resources;
+using ThemeFonts = Drawing.AppFonts;
 
 namespace RecoveryWizard
 {

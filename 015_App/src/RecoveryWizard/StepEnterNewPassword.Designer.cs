@@ -4,7 +4,9 @@ using System.Windows.Forms;
 
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Controls2;
+using BufferedPanel = App.Trading.Ui.BufferedPanel;
 using Core2;
+using ClientSettings = TradeHistory.ClientSettings;
 
 namespace RecoveryWizard
 {

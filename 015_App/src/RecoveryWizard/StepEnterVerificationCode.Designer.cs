@@ -3,6 +3,7 @@ using System.Windows.Forms;
 
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Controls2;
+using BufferedPanel = App.Trading.Ui.BufferedPanel;
 
 namespace RecoveryWizard
 {

@@ -3,31 +3,10 @@ namespace RssManagement
 	/// <summary>
 	/// The application context (Charting.AppContext) under the name these files use.
 	/// </summary>
-	public class AppContext : AppCore.ApplicationContext
+	public partial class AppContext : AppCore.ApplicationContext
 	{
 		protected AppContext()
 		{
-		}
-
-		/// <summary>
-		/// The main window (null until it is made): the panels' and the settings screens' way to it.
-		/// </summary>
-		public static Screens.MainForm MainWindow
-		{
-			get { return Screens.MainForm.HasInstance ? Screens.MainForm.Instance : null; }
-		}
-
-		public static Screens.MainForm mainForm
-		{
-			get { return MainWindow; }
-		}
-
-		/// <summary>
-		/// The window the script IDE's panels are docked in: the main window's workspaces hold them.
-		/// </summary>
-		public static Screens.MainForm BuilderWindow
-		{
-			get { return MainWindow; }
 		}
 	}
 }

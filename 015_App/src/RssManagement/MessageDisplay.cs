@@ -45,7 +45,7 @@ namespace RssManagement {
 
         private AdvancedTextBox subjectBox;
 
-        private Controls2.AdvancedCheckBox asFileCheckBox;
+        private AdvancedCheckBox asFileCheckBox;
 
         public static ArrayList recentAddresses = new ArrayList();
 
@@ -253,7 +253,7 @@ namespace RssManagement {
             subjectLabel = new AdvancedLabel();
             copyToLabel = new AdvancedLabel();
             addressLabel = new AdvancedLabel();
-            asFileCheckBox = new Controls2.AdvancedCheckBox();
+            asFileCheckBox = new AdvancedCheckBox();
             sendButton = new AdvancedButton();
             cancelButton = new AdvancedButton();
             pictureBox = new AdvancedPictureBox();

@@ -42,7 +42,7 @@ namespace RssManagement
 
                 var CaptionNormalStateColorScheme = new Docking2.DockGroupTheme();
                 {
-                    var CaptionNormalFocusedState = new ColorPair();
+                    var CaptionNormalFocusedState = new dock.ColorPair();
                     {
                         var Start = SystemColors.ControlLight;
                         var End = SystemColors.ControlLight;
@@ -91,7 +91,7 @@ namespace RssManagement
                     CaptionMouseOverStateColorScheme.Selected = CaptionMouseOverFocusedState;
 
 
-                    var CaptionMouseOverUnFocusedState = new ColorPair();
+                    var CaptionMouseOverUnFocusedState = new dock.ColorPair();
                     {
                         var Start = SystemColors.Control;
                         var End = SystemColors.Control;
@@ -152,7 +152,7 @@ namespace RssManagement
                     DockIndicatorColorScheme.Selected = DockIndicatorInactive;
 
 
-                    var DockIndicatorHover = new ColorPair();
+                    var DockIndicatorHover = new dock.ColorPair();
                     {
                         var Start = SystemColors.ControlLight;
                         var End = SystemColors.ControlLight;

@@ -9,6 +9,7 @@ using Core2;
 using Resources;
 using Screens;
 using dock = Docking2;
+using DockPanel = TalnoNor.Workspaces.Workspace;
 
 namespace RssManagement
 {
@@ -19,6 +20,24 @@ namespace RssManagement
         private bool autoRefresh;
 
         public string Guid { get; private set; }
+
+        /// <summary>
+        /// The form's dock panel: the workspace places its panels on it and saves and restores its
+        /// layout through it.
+        /// </summary>
+        public TalnoNor.Workspaces.DockPanelHost lmz
+        {
+            get { return dockManager; }
+        }
+
+        /// <summary>The dock panel as a control (the floating windows are shown over it).</summary>
+        public Control DockContainer
+        {
+            get { return dockManager; }
+        }
+
+        /// <summary>Set by the workspace while it restores its layout into the form.</summary>
+        public bool aram { get; set; }
 
         public bool AutoRefresh
         {
@@ -83,7 +102,7 @@ namespace RssManagement
         /// </summary>
         protected override void OnHelpRequested(HelpEventArgs hevent)
         {
-            if (string.IsNullOrEmpty(Utils.OnlineHelpDirectory))
+            if (string.IsNullOrEmpty(Charting.ActiveTradeManager.GetNetHelpUrl()))
             {
                 base.OnHelpRequested(hevent);
             }
@@ -112,7 +131,7 @@ namespace RssManagement
                 Application2.DockManager.FullscreenPanel.IsFullscreen = false;
             }
 
-            Application2.DockManager.Activate(dockPanel);
+            Application2.DockManager.SelectWorkspace(dockPanel, true);
             AdvancedForm.IAmActiveForm(this);
         }
 
@@ -159,7 +178,7 @@ namespace RssManagement
         }
 
         /// <summary>
-        /// Refreshes the previously active panel's order pad and panel before the switch, then the
+        /// Refreshes the previously active panel (with its child controls) before the switch, then the
         /// newly active one after it, so both repaint their active state.
         /// </summary>
         void OnActiveContentChanged(object sender, EventArgs e)
@@ -170,10 +189,8 @@ namespace RssManagement
                 return;
             }
 
-            if (dockPanel.ActivePanel != null && dockPanel.ActivePanel.QuoteView != null)
+            if (dockPanel.ActivePanel != null)
             {
-                dockPanel.ActivePanel.QuoteView.OrderPad.Refresh();
-
                 dockPanel.ActivePanel.Refresh();
             }
 
@@ -181,10 +198,8 @@ namespace RssManagement
             // below is skipped.
             dockPanel.ActivePanel = dockManager.ActiveContent as ApplicationPanelBase;
 
-            if (dockPanel.ActivePanel != null && dockPanel.ActivePanel.QuoteView != null)
+            if (dockPanel.ActivePanel != null)
             {
-                dockPanel.ActivePanel.QuoteView.OrderPad.Refresh();
-
                 dockPanel.ActivePanel.Refresh();
             }
         }

@@ -590,7 +590,7 @@ namespace Scalper
 
         public void SubmitFromPanel(int buySell, PlacedFrom panel)
         {
-            AdvancedOrderEntry.CancelNearestOrders(PanelInstrument, PanelAccount, buySell, panel);
+            AdvancedOrderEntry.CancelNearestPricedOrders(PanelInstrument, PanelAccount, buySell, panel);
         }
 
         public Control BuildRightColumn()

@@ -12,6 +12,7 @@ using LorbeVik.Cache.Instruments;
 
 namespace Scalper
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     public partial class ScalperControl : Control, IPreferencesTarget, IQuoteListener, IPropertyProvider, ISettingsHolder
     {
         /// <summary>

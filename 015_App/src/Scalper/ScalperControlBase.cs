@@ -124,7 +124,7 @@ namespace Scalper
 		/// Положение курсора мыши
 		/// </summary>
 		private Point CursorLocation = Point.Empty;
-		private Resources.VisualTradingController VisualTradingController;
+		protected Resources.VisualTradingController VisualTradingController;
 		private bool IsMouseOn = true;
 		private bool IsNeedCalculateInterestLevel;
 		private bool IsRedrawNeeded = false;

@@ -8,7 +8,7 @@ namespace Scalper
     using System;
     using System.Drawing;
 
-    public class VolumeBarPainter : PainterBase
+    public partial class VolumeBarPainter : PainterBase
     {
 
         public Color AskBackgroundColor

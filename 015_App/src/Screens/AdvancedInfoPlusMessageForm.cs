@@ -18,7 +18,7 @@ namespace Screens
         private int _textWidth;
         private IContainer components;
         private AdvancedButton okButton;
-        private Controls2.AdvancedCheckBox showNextTimeCheckBox;
+        private AdvancedCheckBox showNextTimeCheckBox;
 
         public AdvancedInfoPlusMessageForm(List<string[]> fields, string redText, string message, string caption) : base(false)
         {
@@ -128,7 +128,7 @@ namespace Screens
         private void InitializeComponent()
         {
             okButton = new AdvancedButton();
-            showNextTimeCheckBox = new Controls2.AdvancedCheckBox();
+            showNextTimeCheckBox = new AdvancedCheckBox();
 
             ((ISupportInitialize)okButton).BeginInit();
             SuspendLayout();

@@ -4,6 +4,7 @@ namespace Screens
 {
     partial class BugReportForm
     {
+        private System.ComponentModel.IContainer components;
         private int screenshotNumber;
         private string itemId;
         private string title;

@@ -4,7 +4,6 @@ using com.TalnoNor.Trading.util;
 using Resources;
 using System;
 using System.Linq;
-using TradeLogic;
 
 namespace Screens
 {
@@ -13,5 +12,8 @@ namespace Screens
         private double putValue;
         private string localizationKey;
         private double callValue;
+        private int sortOrder;
+        private int decimals;
+        private static ColumnParams[] columnParams;
     }
 }

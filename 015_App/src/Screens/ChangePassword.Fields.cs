@@ -3,7 +3,6 @@ using System.Collections;
 using System.Threading;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.element;
-using Connection;
 using OrderEntry2;
 using Resources;
 
@@ -12,5 +11,6 @@ namespace Screens
     partial class ChangePasswordDialog
     {
         private bool isAccount;
+        private ArrayList pTable;
     }
 }

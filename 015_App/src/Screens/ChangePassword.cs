@@ -3,7 +3,8 @@ using System.Collections;
 using System.Threading;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.element;
-using Connection;
+using TradingAccount = Connections.VendorConnection;
+using VendorConnection = Connections.TradeSession;
 using OrderEntry2;
 using Resources;
 

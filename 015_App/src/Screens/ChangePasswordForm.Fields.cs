@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.element;
-using Connection;
 using Controls2;
 using Core2;
 using OrderEntry2;
@@ -16,6 +15,9 @@ namespace Screens
 {
     partial class ChangePasswordForm
     {
+        private Thread changePasswordThread;
+        private System.ComponentModel.IContainer components;
+        private DataCache cache;
         private AdvancedLabel oldPasswordLabel;
         private AdvancedPasswordBox oldPasswordTextBox;
         private AdvancedLabel newPasswordLabel;
@@ -24,5 +26,17 @@ namespace Screens
         private AdvancedPasswordBox confirmPasswordTextBox;
         private AdvancedButton okButton;
         private AdvancedButton cancelButton;
+
+        // The derived change-password screens (ChangePassword.cs) name the same controls and thread
+        // otherwise; these forward to them.
+        protected AdvancedPasswordBox tbxOldpw { get { return oldPasswordTextBox; } }
+        protected AdvancedPasswordBox tbxNewPw1 { get { return newPasswordTextBox; } }
+        protected AdvancedPasswordBox tbxNewPw2 { get { return confirmPasswordTextBox; } }
+        protected AdvancedButton btnSave { get { return okButton; } }
+        protected Thread threadChangePassword
+        {
+            get { return changePasswordThread; }
+            set { changePasswordThread = value; }
+        }
     }
 }

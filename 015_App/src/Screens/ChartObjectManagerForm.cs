@@ -29,10 +29,10 @@ namespace Screens {
 		private static Dictionary<AdvancedChartPanel2,ChartObjectManagerForm> openInstances = new Dictionary<AdvancedChartPanel2,ChartObjectManagerForm>();
 		private System.ComponentModel.IContainer components;
 		private AdvancedTabStrip tabStrip;
-		private Controls2.AdvancedPanel mainPanel;
-		private Controls2.AdvancedPanel centerPanel;
+		private AdvancedPanel mainPanel;
+		private AdvancedPanel centerPanel;
 		private QuickTable objectTable;
-		private Controls2.AdvancedPanel bottomPanel;
+		private AdvancedPanel bottomPanel;
 		private AdvancedButton closeButton;
 		private System.Drawing.Bitmap viewDefaultIcon;
 		private System.Drawing.Bitmap settingsDefaultIcon;
@@ -654,10 +654,10 @@ namespace Screens {
 		{
 			components = new System.ComponentModel.Container();
 			this.tabStrip = new AdvancedTabStrip();
-			this.mainPanel = new Controls2.AdvancedPanel();
-			this.centerPanel = new Controls2.AdvancedPanel();
+			this.mainPanel = new AdvancedPanel();
+			this.centerPanel = new AdvancedPanel();
 			this.objectTable = new QuickTable();
-			this.bottomPanel = new Controls2.AdvancedPanel();
+			this.bottomPanel = new AdvancedPanel();
 			this.closeButton = new AdvancedButton();
 			this.mainPanel.SuspendLayout();
 			this.centerPanel.SuspendLayout();

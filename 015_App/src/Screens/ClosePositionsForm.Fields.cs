@@ -16,6 +16,7 @@ namespace Screens
 {
     partial class ClosePositionsForm
     {
+        private IContainer components;
         private CloseAllPositionsPanel closePanel;
     }
 }

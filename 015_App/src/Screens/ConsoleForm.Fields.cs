@@ -17,23 +17,43 @@ namespace Screens
 {
     partial class ConsoleForm
     {
-        private int errorSendingDelay;
+        private static ConsoleForm instance;
+        private static Regex PathRegex;
+        /// <summary>
+        /// Minutes between two sendings of the collected error reports: set in the console and
+        /// from the settings (MainForm's errorSendingMaxDelay), read by the main window's periodic
+        /// tick (CycleLength).
+        /// </summary>
+        private static int errorSendingDelay;
+        private System.ComponentModel.IContainer components;
+
+        public static int errorSendingMaxDelay
+        {
+            get { return errorSendingDelay; }
+            set { errorSendingDelay = value; }
+        }
+
+        public static int CycleLength
+        {
+            get { return errorSendingDelay; }
+        }
+
         private AdvancedNumeric errorSendingDelayNumeric;
         private Controls2.DoubleBufferedPanel notAllowedPanel;
         private AdvancedNumeric instrumentTimeoutNumeric;
         private AdvancedNumeric updateIntervalNumeric;
-        private Controls2.AdvancedCheckBox delayNonFixedSymbolCheckBox;
-        private Controls2.AdvancedCheckBox chartHistoryLogsCheckBox;
-        private Controls2.AdvancedCheckBox allMessageLoggingCheckBox;
-        private Controls2.AdvancedCheckBox showAllLocalizationCheckBox;
-        private Controls2.AdvancedCheckBox saveKeysCheckBox;
+        private AdvancedCheckBox delayNonFixedSymbolCheckBox;
+        private AdvancedCheckBox chartHistoryLogsCheckBox;
+        private AdvancedCheckBox allMessageLoggingCheckBox;
+        private AdvancedCheckBox showAllLocalizationCheckBox;
+        private AdvancedCheckBox saveKeysCheckBox;
         private AdvancedComboBox saveKeysComboBox;
-        private Controls2.AdvancedCheckBox layoutManagerCheckBox;
+        private AdvancedCheckBox layoutManagerCheckBox;
         private AdvancedButton saveIniButton;
         private AdvancedNumeric maxBarsNumeric;
         private AdvancedNumeric pingTimeoutNumeric;
         private AdvancedNumeric pingPeriodNumeric;
-        private Controls2.AdvancedCheckBox displayAllSymbolsCheckBox;
+        private AdvancedCheckBox displayAllSymbolsCheckBox;
         private LinkLabel freeMemoryLabel;
         private AdvancedButton cancelButton;
         private AdvancedButton okButton;

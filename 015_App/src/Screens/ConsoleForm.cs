@@ -494,15 +494,15 @@ namespace Screens
 		}
 		private void InitializeComponent()
 		{
-			this.chartHistoryLogsCheckBox = new Controls2.AdvancedCheckBox();
-			this.allMessageLoggingCheckBox = new Controls2.AdvancedCheckBox();
-			this.showAllLocalizationCheckBox = new Controls2.AdvancedCheckBox();
+			this.chartHistoryLogsCheckBox = new AdvancedCheckBox();
+			this.allMessageLoggingCheckBox = new AdvancedCheckBox();
+			this.showAllLocalizationCheckBox = new AdvancedCheckBox();
 			this.freeMemoryLabel = new LinkLabel();
-			this.saveKeysCheckBox = new Controls2.AdvancedCheckBox();
+			this.saveKeysCheckBox = new AdvancedCheckBox();
 			this.saveKeysComboBox = new AdvancedComboBox();
 			this.cancelButton = new AdvancedButton();
 			this.okButton = new AdvancedButton();
-			this.layoutManagerCheckBox = new Controls2.AdvancedCheckBox();
+			this.layoutManagerCheckBox = new AdvancedCheckBox();
 			this.serverManagerButton = new AdvancedButton();
 			this.viewBinaryDbButton = new AdvancedButton();
 			this.fullLogsButton = new AdvancedButton();
@@ -512,7 +512,7 @@ namespace Screens
 			this.lastStatusLabel = new AdvancedLabel();
 			this.notAllowedPanel = new Controls2.DoubleBufferedPanel();
 			this.notAllowedClearButton = new AdvancedButton();
-			this.delayNonFixedSymbolCheckBox = new Controls2.AdvancedCheckBox();
+			this.delayNonFixedSymbolCheckBox = new AdvancedCheckBox();
 			this.instrumentTimeoutNumeric = new AdvancedNumeric();
 			this.errorSendingDelayNumeric = new AdvancedNumeric();
 			this.updateIntervalNumeric = new AdvancedNumeric();
@@ -526,7 +526,7 @@ namespace Screens
 			this.pingTimeoutLabel = new AdvancedLabel();
 			this.pingPeriodNumeric = new AdvancedNumeric();
 			this.pingPeriodLabel = new AdvancedLabel();
-			this.displayAllSymbolsCheckBox = new Controls2.AdvancedCheckBox();
+			this.displayAllSymbolsCheckBox = new AdvancedCheckBox();
 			((ISupportInitialize)this.cancelButton).BeginInit();
 			((ISupportInitialize)this.okButton).BeginInit();
 			((ISupportInitialize)this.serverManagerButton).BeginInit();

@@ -1,3 +1,5 @@
+using Position = OrderTypes.Position2;
+
 namespace Screens
 {
     using System;
@@ -16,7 +18,7 @@ namespace Screens
     [Controls2.ScreenNameAttribute("ExerciseOptionScreen")]
     public class ExerciseOptionForm : AdvancedForm, Resources.IThemeable
     {
-        private Instruments2.IPosition m_position;
+        private IPosition m_position;
         private ExerciseStatusMonitor m_accountChanger;
         private System.ComponentModel.IContainer components;
         private Controls2.AlignPanel m_topPanel;
@@ -28,7 +30,7 @@ namespace Screens
         /// InitializeComponentThis must run first: ThemeChanged and ApplyLocalizedTexts both touch
         /// controls that it creates.
         /// </summary>
-        private ExerciseOptionForm(Instruments2.IPosition position) :
+        private ExerciseOptionForm(IPosition position) :
             base(false)
         {
             this.InitializeComponentThis();
@@ -52,7 +54,7 @@ namespace Screens
         /// Shows the window modelessly and returns at once. Each call opens a new window, even for
         /// the same position.
         /// </summary>
-        public static void OpenFor(IWin32Window parent, Instruments2.IPosition position)
+        public static void OpenFor(IWin32Window parent, IPosition position)
         {
             ExerciseOptionForm dialog = new ExerciseOptionForm(position);
             dialog.Show(parent);
@@ -142,7 +144,7 @@ namespace Screens
         /// Static and public, and also called off the UI thread, so it must not touch any form
         /// state.
         /// </summary>
-        public static void SubmitExercise(Instruments2.IPosition position, Connection.ExerciseRequestStatus requestStatus)
+        public static void SubmitExercise(IPosition position, Connection.ExerciseRequestStatus requestStatus)
         {
             ClosePositionMessage message = PositionMessages.ClosePositionFactory.Create(position, PlacedFrom.ExerciseScreen);
             IClosePositionFields fields = message;
@@ -153,13 +155,13 @@ namespace Screens
         /// <summary>
         /// Receives status changes for every position, not just the one this window shows.
         /// </summary>
-        private static void TradeDataExerciseStatusReceived(DataCache sender, Instruments2.IPosition position)
+        private static void TradeDataExerciseStatusReceived(DataCache sender, IPosition position)
         {
             // Calls arrive from the data side. BeginInvoke re-enters this method on the UI thread
             // without blocking the caller.
             if (Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
             {
-                Bindings2.ComboBoxHelper.UiThreadControl.BeginInvoke(new Action<DataCache, Instruments2.IPosition>(TradeDataExerciseStatusReceived), sender, position);
+                Bindings2.ComboBoxHelper.UiThreadControl.BeginInvoke(new Action<DataCache, IPosition>(TradeDataExerciseStatusReceived), sender, position);
                 return;
             }
 
@@ -237,7 +239,7 @@ namespace Screens
             this.m_cancelButton.ToolStripItemGroupIndex = -1;
             this.m_cancelButton.ToolStripItemText = "advancedButton1";
             this.m_cancelButton.Tooltip = null;
-            this.m_cancelButton.TooltipDirection = Controls2.TooltipDirection2.None;
+            this.m_cancelButton.TooltipDirection = TooltipDirection2.None;
             this.m_cancelButton.Click += this.CancelButton_Click;
             // 
             // m_exerciseButton
@@ -260,7 +262,7 @@ namespace Screens
             this.m_exerciseButton.ToolStripItemGroupIndex = -1;
             this.m_exerciseButton.ToolStripItemText = "advancedButton1";
             this.m_exerciseButton.Tooltip = null;
-            this.m_exerciseButton.TooltipDirection = Controls2.TooltipDirection2.None;
+            this.m_exerciseButton.TooltipDirection = TooltipDirection2.None;
             this.m_exerciseButton.Click += this.ExerciseButton_Click;
             // 
             // m_positionInfoPanel

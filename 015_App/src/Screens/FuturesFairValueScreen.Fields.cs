@@ -14,6 +14,9 @@ namespace Screens
 {
     partial class FuturesFairValueScreen
     {
+        private decimal calculatedDividend;
+        private AdvancedNumeric activeDividendInput;
+        private System.ComponentModel.IContainer components;
         private bool suppressUpdates;
         private NumericInput indexNumeric;
         private NumericInput expirationNumeric;

@@ -13,6 +13,13 @@ namespace Screens
 {
     partial class GetSnapshotScreen
     {
+        private int? availableRequests;
+        private string notAvailableText;
+        private string getSnapshotText;
+        private DateTime snapshotTime;
+        private Color upColor;
+        private Color downColor;
+        private Color neutralColor;
         private AdvancedLabel lblLastPrice;
         private AdvancedLabel lblBidPrice;
         private AdvancedLabel lblAskPrice;

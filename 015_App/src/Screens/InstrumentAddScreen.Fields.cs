@@ -12,6 +12,8 @@ namespace Screens
 {
     partial class InstrumentAddScreen
     {
+        private RefreshHandler onSelectCallback;
+        private RefreshHandler onHideCallback;
         private AccountLookup.AdvancedSymbolLookup symbolsLookup;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel instrumentsLabel;
         private System.Drawing.SizeF AutoScaleDimensions;

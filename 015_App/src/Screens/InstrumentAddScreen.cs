@@ -11,7 +11,7 @@ using LorbeVik.Cache.Instruments;
 namespace Screens
 {
     [Controls2.ScreenNameAttribute("InstrumentAddScreen")]
-    public partial class InstrumentAddScreen : Controls2.PopupFormBase
+    public partial class InstrumentAddScreen : PopupFormBase
     {
         public InstrumentAddScreen() 
         {

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Screens
 {
     [Controls2.ScreenNameAttribute("InstrumentDetailsPopupForm")]
-    public partial class InstrumentDetailsPopupForm : Controls2.PopupFormBase
+    public partial class InstrumentDetailsPopupForm : PopupFormBase
     {
         /// <summary>
         /// Private; ShowPopup reuses a single instance.

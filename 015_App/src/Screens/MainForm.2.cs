@@ -122,10 +122,10 @@ namespace Screens {
 			// Localized captions can change the centre control's width, so the caption controls
 			// are laid out again after the texts change.
 			ResizeCaptionControls();
-			((Controls2.PopupFormBase)Controls2.NotificationPopup.Current()).Localize();
+			((PopupFormBase)Controls2.NotificationPopup.Current()).Localize();
 			OrderEntry2.OrderActionService.Instance.Localize();
 			AccountLookupComboBox<com.TalnoNor.Trading.cache.Account>.AccountLookupForm.Instance.Localize();
-			((Controls2.PopupFormBase)Controls2.ShellServices.Current()).Localize();
+			((PopupFormBase)Controls2.ShellServices.Current()).Localize();
 			com.TalnoNor.Trading.util.Utils.ResetCache();
 			Core2.ValidationResult.ResetCache();
 			ActionDispatcher.RelocalizeActions();
@@ -315,7 +315,7 @@ namespace Screens {
 			// BackTesting
 			try {
 				if (RssManagement.AppContext.BackTesting != null && RssManagement.AppContext.BackTesting.IsRunning) {
-					var dlgResult = OrderEntry2.AdvancedMessageBox.ShowWithFocus(Resources.Localizer.GetString(Resources.Localizer.GetString("general.youHaveActiveBackTesting") + "\n" + Resources.Localizer.GetString("general.areYouShureExit")), Resources.AppTitles.MainTitle(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					var dlgResult = OrderEntry2.AdvancedMessageBox.ShowWithFocus(Resources.Localizer.GetString(Resources.Localizer.GetString("general.youHaveActiveBackTesting") + "\n" + Resources.Localizer.GetString("general.areYouShureExit")), Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					// No or Cancel keeps the application open and skips all saving; only Yes stops
 					// the running back-test.
 					if (dlgResult == DialogResult.No || dlgResult == DialogResult.Cancel) {
@@ -446,7 +446,7 @@ namespace Screens {
 				BeginInvoke((MethodInvoker)UpdateTitle);
 				return;
 			}
-			Text = Resources.AppTitles.MainTitle();
+			Text = Charting.ActiveTradeManager.GetProductName();
 		}
 
 		protected override void OnShown(EventArgs e) {
@@ -544,7 +544,7 @@ namespace Screens {
 
 			mainToolStrip.Move += HandleBarMoved;
 
-			toolbarContextMenu = new ChartActions.ChartActionToolStrip();
+			toolbarContextMenu = new ChartActionToolStrip();
 			((ToolStrip)toolbarContextMenu).Renderer = Core2.MenuRenderer.Current();
 
 			mainToolStrip.ContextMenuStrip = toolbarContextMenu;

@@ -696,7 +696,7 @@ namespace Screens
 
     private void RefreshChartIds()
     {
-      ChartRegistry.Current2().SetOpenChartIds(MainForm.GetChartItems().Select<AdvancedChartPanel2, Charting.AdvancedChart>((Func<AdvancedChartPanel2, Charting.AdvancedChart>) (p => p.Chart)).Select<Charting.AdvancedChart, long>((Func<Charting.AdvancedChart, long>) (c => c.ChartID)).ToList<long>());
+      ChartRegistry.Current2().SetOpenChartIds(MainForm.GetChartItems().Select<AdvancedChartPanel2, AdvancedChart>((Func<AdvancedChartPanel2, AdvancedChart>) (p => p.Chart)).Select<AdvancedChart, long>((Func<AdvancedChart, long>) (c => c.ChartID)).ToList<long>());
     }
 
     /// <summary>

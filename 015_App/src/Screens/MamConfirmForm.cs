@@ -17,6 +17,7 @@ using System.Threading;
 using LorbeVik.Cache.Instruments;
 using Controls2;
 using OrderEntry2;
+using AccountGroup = OrderTypes.AccountGroup;
 
 namespace Screens
 {

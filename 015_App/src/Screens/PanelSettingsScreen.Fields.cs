@@ -12,6 +12,7 @@ namespace Screens
 {
 	public partial class PanelSettingsScreen
 	{
+        private System.ComponentModel.IContainer components;
 		/// <summary>The pages of the General tab's category list (one row of the left table each).</summary>
 		enum PropertyCategory
 		{

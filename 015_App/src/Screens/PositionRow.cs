@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using Position = OrderTypes.Position2;
 
 namespace Screens
 {
@@ -8,7 +9,7 @@ namespace Screens
     /// quantity, login, balance and current balance. Column indexes used in getValue,
     /// getColumnLabel, FormatTotal and the static arrays must stay in step.
     /// </summary>
-    public class PositionRow : Accounts.TableItemBase, ITableItem2.ITableItem
+    public partial class PositionRow : Accounts.TableItemBase, ITableItem2.ITableItem
     {
         private static int instanceCounter;
 
@@ -57,7 +58,7 @@ namespace Screens
             itemId = instanceCounter.ToString();
         }
 
-        public PositionRow(Instruments2.IPosition position, bool UseAccCurr, Core2.SessionSettings sessionSettings)
+        public PositionRow(IPosition position, bool UseAccCurr, Core2.SessionSettings sessionSettings)
             : base(sessionSettings)
         {
             isActive = true;
@@ -69,10 +70,10 @@ namespace Screens
                 tradePosition = position;
                 // The asset balance is looked up only when both the instrument and the account are
                 // known; otherwise it stays unset and the balance columns show zero.
-                if (((Instruments2.Position)position).GetInstrument() != null && ((Instruments2.Position)position).GetAccount() != null)
+                if (((Position)position).GetInstrument() != null && ((Position)position).GetAccount() != null)
                 {
                     // Product type 10000 is passed as the flag to GetAssetBalanceCorrect.
-                    assetBalance = ((Instruments2.Position)position).GetAccount().GetAssetBalanceCorrect(((Instruments2.Position)position).GetInstrument(), ((Instruments2.Position)position).GetProductType() == 10000);
+                    assetBalance = ((Position)position).GetAccount().GetAssetBalanceCorrect(((Position)position).GetInstrument(), ((Position)position).GetProductType() == 10000);
                 }
             }
         }
@@ -105,13 +106,13 @@ namespace Screens
                         // When quantity is shown in lots the raw amount is used, otherwise it is
                         // multiplied by the instrument lot size, e.g. amount 2 with lot size
                         // 100000 gives 200000.
-                        return (Calculations.IsQuantityInLots() ? 1 : ((Instruments2.Position)tradePosition).GetInstrument().LotSize) * ((Instruments2.Position)tradePosition).GetAmount();
+                        return (Calculations.IsQuantityInLots() ? 1 : ((Position)tradePosition).GetInstrument().LotSize) * ((Position)tradePosition).GetAmount();
                     case 2:
                         return closeQuantity;
                     case 3:
-                        return ((Instruments2.Position)tradePosition).GetAccount().AccountLogin;
+                        return ((Position)tradePosition).GetAccount().AccountLogin;
                     case 4:
-                        if (assetBalance != null && ((Instruments2.Position)tradePosition).GetAccount() != null)
+                        if (assetBalance != null && ((Position)tradePosition).GetAccount() != null)
                         {
                             if (useAccountCurrency)
                             {
@@ -123,16 +124,16 @@ namespace Screens
                         // so totals still add up.
                         return 0.0;
                     case 5:
-                        if (assetBalance != null && ((Instruments2.Position)tradePosition).GetAccount() != null)
+                        if (assetBalance != null && ((Position)tradePosition).GetAccount() != null)
                         {
                             if (useAccountCurrency)
                             {
-                                return com.TalnoNor.Trading.util.Utils.GetAssetFieldValue(Instruments2.AssetField.CurrentBalance, ((Instruments2.Position)tradePosition).GetAccount(), assetBalance, null);
+                                return com.TalnoNor.Trading.util.Utils.GetAssetFieldValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null);
                             }
                             // Without account currency the current balance is converted by
                             // multiplying with the cross price, matching column 4, which switches
                             // to BalanceCrossPrice.
-                            return com.TalnoNor.Trading.util.Utils.GetAssetFieldValue(Instruments2.AssetField.CurrentBalance, ((Instruments2.Position)tradePosition).GetAccount(), assetBalance, null) * assetBalance.getCrossPrice();
+                            return com.TalnoNor.Trading.util.Utils.GetAssetFieldValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null) * assetBalance.getCrossPrice();
                         }
                         return 0.0;
                     default:
@@ -155,7 +156,7 @@ namespace Screens
             // value is the cross-price figure.
             if (column == 4)
             {
-                if (assetBalance != null && ((Instruments2.Position)tradePosition).GetAccount() != null)
+                if (assetBalance != null && ((Position)tradePosition).GetAccount() != null)
                 {
                     return assetBalance.formatTruncatePrice(assetBalance.Balance);
                 }
@@ -163,9 +164,9 @@ namespace Screens
             }
             if (column == 5)
             {
-                if (assetBalance != null && ((Instruments2.Position)tradePosition).GetAccount() != null)
+                if (assetBalance != null && ((Position)tradePosition).GetAccount() != null)
                 {
-                    return com.TalnoNor.Trading.util.Utils.FormatAssetFieldValue(Instruments2.AssetField.CurrentBalance, ((Instruments2.Position)tradePosition).GetAccount(), assetBalance, null);
+                    return com.TalnoNor.Trading.util.Utils.FormatAssetFieldValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null);
                 }
                 return "0.0";
             }

@@ -1,6 +1,7 @@
 using System;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
+using ReportMessage = App.Messages2.DetailMessage;
 
 namespace Screens
 {
@@ -11,7 +12,7 @@ namespace Screens
     public class ReportMessageTooltip : Resources.ITooltipData, Resources.IResourceItem
     {
         private string[][] _data;
-        private Messages.ReportMessage reportMessage;
+        private ReportMessage reportMessage;
         private bool isError;
         private string _header;
         private string _text;
@@ -20,7 +21,10 @@ namespace Screens
 
         public string[][] Data { get { return _data; } }
 
-        public ReportMessageTooltip(Messages.ReportMessage reportMessage)
+        /// <summary>The message the notice was built from (the main window opens its details).</summary>
+        public ReportMessage ReportMessage { get { return reportMessage; } }
+
+        public ReportMessageTooltip(ReportMessage reportMessage)
         {
             _header = string.Empty;
             _text = string.Empty;

@@ -3,11 +3,12 @@ using System.Linq;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using Controls2;
 using Core2;
 using Parties;
 using Resources;
+using AdvancedStyledPanel = AdvancedControls.AdvancedPanel;
 
 namespace Screens
 {

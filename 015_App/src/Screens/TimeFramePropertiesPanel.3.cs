@@ -4,9 +4,10 @@ using System.Linq;
 using System.Windows.Forms;
 using Bindings2;
 using com.TalnoNor.Trading.cash;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using Controls2;
 using Parties;
+using PropertiesPanelBase = AdvancedControls.AdvancedPanel;
 
 namespace Screens
 {

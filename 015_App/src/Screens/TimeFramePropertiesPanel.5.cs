@@ -5,7 +5,7 @@ using com.TalnoNor.Trading.util;
 namespace Screens
 {
     [Controls2.ScreenNameAttribute("TimeFramePropertiesPanel")]
-    public partial class TimeFramePropertiesPanel : Controls2.DockableComponentTranslatable
+    public partial class TimeFramePropertiesPanel
     {
         [Serializable]
         private sealed partial class LambdaCache

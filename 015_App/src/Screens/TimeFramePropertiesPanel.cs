@@ -7,7 +7,7 @@ namespace Screens
 {
 
     [Controls2.ScreenNameAttribute("TimeFramePropertiesPanel")]
-    public partial class TimeFramePropertiesPanel : Controls2.ContentPanel
+    public partial class TimeFramePropertiesPanel
     {
         public event EventHandler AggregationTypeChanged;
 
@@ -240,12 +240,12 @@ namespace Screens
             }
             if (marketProfileBarCountInput != null)
             {
-                Controls2.NumericInput numericInput = marketProfileBarCountInput;
+                NumericInput numericInput = marketProfileBarCountInput;
                 numericInput.ValueChanged -= RaiseValidStateChanged;
             }
             if (marketProfileCountInput != null)
             {
-                Controls2.NumericInput numericInput2 = marketProfileCountInput;
+                NumericInput numericInput2 = marketProfileCountInput;
                 numericInput2.ValueChanged -= RaiseValidStateChanged;
             }
             base.Dispose(disposing);
@@ -461,8 +461,8 @@ namespace Screens
             bool flag2 = pairFirstModeLabel.Visible = pairSecondModeLabel.Visible = (com.TalnoNor.Trading.cash.VolumeMode)comboItem.value == com.TalnoNor.Trading.cash.VolumeMode.CustomPair;
             advancedComboBox2.Visible = flag2;
             advancedComboBox.Visible = flag2;
-            Controls2.NumericInput numericInput = imbalanceRatioInput;
-            Controls2.NumericInput numericInput2 = imbalanceVolumeInput;
+            NumericInput numericInput = imbalanceRatioInput;
+            NumericInput numericInput2 = imbalanceVolumeInput;
             flag2 = imbalanceRatioLabel.Visible = imbalanceVolumeLabel.Visible = (com.TalnoNor.Trading.cash.VolumeMode)comboItem.value == com.TalnoNor.Trading.cash.VolumeMode.VolumeImbalance;
             numericInput2.Visible = flag2;
             numericInput.Visible = flag2;

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Screens
 {
     [Controls2.ScreenNameAttribute("Tooltiper")]
-    public partial class Tooltiper : Form, Resources.IThemeListener, CellBase
+    public partial class Tooltiper : Form, IThemeListener, CellBase
     {
         public string Guid
         {
@@ -48,7 +48,7 @@ namespace Screens
             // queued entry may replace it.
             maxTicks = (int)Math.Ceiling(700 / 245.0);
             // The handler is kept in a field so OnClosed can remove the same instance.
-            Core2.AppContext2.Current2().AddThemeChangedHandler(themeChangedHandler = new Core2.ThemeChangedHandler(ThemeChanged));
+            Core2.AppContext2.Current2().AddThemeChangedHandler(themeChangedHandler = new AppHost.ThemeChangedHandler(ThemeChanged));
             ThemeChanged();
         }
 
@@ -511,7 +511,7 @@ namespace Screens
 
         private bool needsRedraw = false;
 
-        private Core2.ThemeChangedHandler themeChangedHandler;
+        private AppHost.ThemeChangedHandler themeChangedHandler;
 
         private System.ComponentModel.IContainer components = null;
 

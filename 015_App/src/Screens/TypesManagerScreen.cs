@@ -1,4 +1,5 @@
 namespace Screens {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;

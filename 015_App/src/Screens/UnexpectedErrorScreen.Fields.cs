@@ -6,6 +6,7 @@ namespace Screens
 {
     partial class UnexpectedErrorScreen
     {
+        private System.ComponentModel.IContainer components;
         private AdvancedLabel messageLabel;
         private AdvancedPictureBox captionPictureBox;
     }

@@ -12,6 +12,10 @@ namespace Screens
 {
     partial class WorkspaceStorageForm
     {
+        private System.EventHandler<string> removeCallback;
+        private System.EventHandler<string> loadCallback;
+        private System.Action onCloseHandler;
+        private static WorkspaceStorageForm instance;
         private bool removeInProgress;
         private QuickTable table;
         private InteractiveColumn removeColumn;

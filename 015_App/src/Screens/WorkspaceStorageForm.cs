@@ -11,7 +11,7 @@ using QuickTableControls;
 namespace Screens
 {
     [Controls2.ScreenNameAttribute("WorkspaceStorageScreen")]
-    public partial class WorkspaceStorageForm : Controls2.PopupFormBase
+    public partial class WorkspaceStorageForm : PopupFormBase
     {
         private WorkspaceStorageForm(EventHandler<string> RemoveCallBack, EventHandler<string> LoadCallBack, Action OnCloseHandler)
         {

@@ -9,5 +9,6 @@ namespace Screens
     partial class WorkspaceStorageItem
     {
         private string itemId;
+        private string workspaceName;
     }
 }

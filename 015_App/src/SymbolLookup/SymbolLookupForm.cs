@@ -152,7 +152,7 @@ namespace SymbolLookup
                         // CFD instruments are classified as CFD_with_LMT regardless of their own
                         // InstrType, and every later type check uses this value.
                         LorbeVik.Cache.Instruments.InstrumentTypeEnum typeEnum =
-                            populateList[i].CFD ?
+                            populateList[i].IsCfd ?
                             LorbeVik.Cache.Instruments.InstrumentTypeEnum.CFD_with_LMT :
                             populateList[i].InstrType;
                         // The loop skips the instrument when IsInstrumentTypeAllowed returns true,

@@ -10,7 +10,12 @@ namespace TableItems
 {
     partial class DataItem
     {
+        private static int s_nextId;
+        private static readonly QuickTableComparingType[] ColumnTypes;
+        private static readonly ColumnParams[] Columns;
         private string _id;
-        private QuickTableComparingType[] ColumnTypes;
+        private string _name;
+        private string _group;
+        private object _tag;
     }
 }

@@ -348,22 +348,22 @@ namespace TimeSelection
 				{
 					hoverState = HoverState.StartMarker;
 					Cursor = hoverCursor;
-					TooltipManager.Current2().ShowTooltip(this, startToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+					TooltipManager.Current2().ShowTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
 				}
 				else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.Start))
 				{
-					TooltipManager.Current2().ShowTooltip(this, startToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+					TooltipManager.Current2().ShowTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
 					hoverState = HoverState.StartBillet;
 				}
 				else if (endMarkerRect.Contains(e.Location) && dragState != DragState.EndMarker && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
 					hoverState = HoverState.EndMarker;
 					Cursor = hoverCursor;
-					TooltipManager.Current2().ShowTooltip(this, endToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+					TooltipManager.Current2().ShowTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
 				}
 				else if (endBilletRect.Contains(e.Location) && dragState != DragState.EndBillet && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
-					TooltipManager.Current2().ShowTooltip(this, endToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+					TooltipManager.Current2().ShowTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
 					hoverState = HoverState.EndBillet;
 				}
 				else
@@ -377,23 +377,23 @@ namespace TimeSelection
 			{
 				hoverState = HoverState.EndMarker;
 				Cursor = hoverCursor;
-				TooltipManager.Current2().ShowTooltip(this, endToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+				TooltipManager.Current2().ShowTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
 			}
 			else if (endBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && !singleMarker)
 			{
-				TooltipManager.Current2().ShowTooltip(this, endToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+				TooltipManager.Current2().ShowTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
 				hoverState = HoverState.EndBillet;
 			}
 			else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartBillet)
 			{
-				TooltipManager.Current2().ShowTooltip(this, startToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+				TooltipManager.Current2().ShowTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
 				hoverState = HoverState.StartBillet;
 			}
 			else if (startMarkerRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartMarker)
 			{
 				hoverState = HoverState.StartMarker;
 				Cursor = hoverCursor;
-				TooltipManager.Current2().ShowTooltip(this, startToolTip, Controls2.TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+				TooltipManager.Current2().ShowTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
 			}
 			else
 			{

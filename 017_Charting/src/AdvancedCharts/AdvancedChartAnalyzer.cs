@@ -14,6 +14,9 @@ using TooltipTypes;
 
 namespace AdvancedCharts
 {
+    // The chart's UI context, not the global one of the panels.
+    using AppContext2 = AppHost.AppContext2;
+
     /// <summary>
     /// Options analyzer chart. It shows profit/loss curves on the main window, an optional P/L
     /// sub-panel, a probability panel and a greeks box, and zoom and pan are mirrored onto the P/L

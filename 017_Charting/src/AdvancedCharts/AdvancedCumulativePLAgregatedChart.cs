@@ -9,6 +9,9 @@ using TooltipTypes;
 
 namespace AdvancedCharts
 {
+    // The chart's UI context, not the global one of the panels.
+    using AppContext2 = AppHost.AppContext2;
+
     [Wrapper("AdvancedCumulativePLAgregatedChart")]
     public class AdvancedCumulativePLAgregatedChart : XYAxlesChart
     {

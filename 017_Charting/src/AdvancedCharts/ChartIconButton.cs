@@ -3,9 +3,13 @@ using AppHost;
 using Charting;
 using MenuAction = global::Charting.ChartProperty;
 using ContextMenuFactory = global::Charting.ChartAction;
+using IChartActionProcessor = global::Charting.ChartActionProcessor;
 
 namespace AdvancedCharts
 {
+    // The chart's UI context, not the global one of the panels.
+    using AppContext2 = AppHost.AppContext2;
+
     /// <summary>
     /// Draws a scroll-to-begin icon at the window's lower right corner and performs that action
     /// when clicked.
@@ -49,7 +53,7 @@ namespace AdvancedCharts
             var dataBox = window.Control.Chart.DataBox;
             // Moves the button up above a data box docked at the bottom when the two would overlap
             // horizontally.
-            if (dataBox.Docked == DataBoxWindow.DockMode.Bottom && dataBox.Bounds.Right >= m_buttonArea.X)
+            if (dataBox.Docked == DockMode.Bottom && dataBox.Bounds.Right >= m_buttonArea.X)
             {
                 m_buttonArea.Y -= dataBox.Bounds.Height;
             }

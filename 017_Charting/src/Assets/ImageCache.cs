@@ -64,5 +64,7 @@ namespace Assets
         {
             return App.Runtime.ThemeManager.Instance.ActiveTheme.GetCursor(path) ?? Cursors.Default;
         }
+
+        public static Cursor CreateCursor(string path, int hotX, int hotY) { return yh(path, hotX, hotY); }
     }
 }

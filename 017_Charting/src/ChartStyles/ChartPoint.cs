@@ -38,5 +38,40 @@ namespace ChartStyles
         {
             return new ChartPoint(position, value);
         }
+
+        #region A swing point (pattern and zone drawings)
+
+        private double time;
+        private bool isTop;
+        private bool hasPriceAction;
+
+        /// <summary>
+        /// A swing point: its bar, its price, the bar's time, and whether it is a top (a high
+        /// among its neighbours) or a bottom.
+        /// </summary>
+        public ChartPoint(int position, double value, double time, bool isTop) : this(position, value)
+        {
+            this.time = time;
+            this.isTop = isTop;
+        }
+
+        public int GetBarIndex() { return position; }
+        public int GetBarPosition() { return position; }
+        public double GetPrice() { return value; }
+        public double GetTime() { return time; }
+        public bool IsTop() { return isTop; }
+        public bool isMax() { return isTop; }
+        public void SetIsTop(bool top) { isTop = top; }
+
+        /// <summary>Price moved far enough away from the point (the zone's price-action test).</summary>
+        public bool HasPriceAction() { return hasPriceAction; }
+        public void SetHasPriceAction(bool value) { hasPriceAction = value; }
+
+        public ChartPoint Clone()
+        {
+            return new ChartPoint(position, value, time, isTop) { hasPriceAction = hasPriceAction };
+        }
+
+        #endregion
     }
 }

@@ -95,35 +95,45 @@ namespace ChartStyles
             return Clone();
         }
 
-        #region Fields
+        #region The same colour, dash style and width under the names the callers use
 
-        protected internal Color __n23678201ae93645cc0a9d6ca;
-        protected internal Color color;
-        public Color LColor { get; set; }
-        public int LineType { get; set; }
-        public int LStyle { get; set; }
-        public int LWidth { get; set; }
-        public int StyleIndex { get; set; }
-
-        #endregion
-
-        #region Fields
-
-        protected internal int __ne61631db7c874126156ed601;
-        protected internal int dashStyle;
-        public bool IsVisible { get; set; }
-        protected internal Color lineColor;
+        protected internal Color __n23678201ae93645cc0a9d6ca { get { return Color; } set { Color = value; } }
+        protected internal Color color { get { return Color; } set { Color = value; } }
+        protected internal Color lineColor { get { return Color; } set { Color = value; } }
+        public Color LColor { get { return Color; } set { Color = value; } }
+        public Color StyleColor { get { return Color; } set { Color = value; } }
+        protected internal int __ne61631db7c874126156ed601 { get { return Style; } set { Style = value; } }
+        protected internal int dashStyle { get { return Style; } set { Style = value; } }
+        protected internal int style { get { return Style; } set { Style = value; } }
+        public int LineType { get { return Style; } set { Style = value; } }
+        public int LStyle { get { return Style; } set { Style = value; } }
+        public int StyleIndex { get { return Style; } set { Style = value; } }
+        public int StyleRay { get { return Style; } set { Style = value; } }
+        public int Dash { get { return Style; } set { Style = value; } }
+        public int __n739f906d556e1f467ee202f8 { get { return Width; } set { Width = value; } }
+        public int LWidth { get { return Width; } set { Width = value; } }
+        protected internal float size { get { return Width; } set { Width = (int)value; } }
+        public float StyleWidth { get { return Width; } set { Width = (int)value; } }
+        public bool IsVisible { get { return Checked; } set { Checked = value; } }
         public bool ShowOuterLines { get; set; }
-        protected internal float size;
-        public Color StyleColor { get; set; }
-        public int StyleRay { get; set; }
-        public float StyleWidth { get; set; }
 
-        #endregion
-
-        #region Fields
-
-        protected internal int style;
+        /// <summary>The editor hides the colour or the width (a ray's style sets only the dash).</summary>
+        public bool HideColor { get { return !UseColor; } set { UseColor = !value; } }
+        public bool HideWidth { get { return !width; } set { width = !value; } }
+        public bool __nc6b5c90404a17ff635bfdb32 { get { return HideColor; } set { HideColor = value; } }
+        public bool __n7719f9c3011a351bef916d1e { get { return HideWidth; } set { HideWidth = value; } }
+        public bool datacolor { get { return HideColor; } set { HideColor = value; } }
+        public bool widthptr { get { return HideWidth; } set { HideWidth = value; } }
+        /// <summary>The editor lets the dash style and the thickness be changed (the Fibonacci rays' names).</summary>
+        public bool dash { get { return changeLineDash; } set { changeLineDash = value; } }
+        public bool Numered { get { return changeLineDash; } set { changeLineDash = value; } }
+        public bool VisibleThicknessSelector { get { return width; } set { width = value; } }
+        /// <summary>The editor shows the on/off check box of the line.</summary>
+        public bool HasVisibility { get { return ShowCheckBox; } set { ShowCheckBox = value; } }
+        /// <summary>The editor shows an Apply button, offers "no colour", and shows the outer-lines switch.</summary>
+        public bool ShowApply { get; set; }
+        public bool AllowNoneColor { get; set; }
+        public bool EnableOuterLines { get; set; }
 
         #endregion
     }

@@ -26,6 +26,11 @@ namespace ChartStyles
         {
         }
 
+        /// <summary>A combo setting with its items.</summary>
+        public PropertyItem(string name, object value, int type, string group, params com.TalnoNor.Trading.util.Utils.ComboItem[] items) : base(name, value, type, group, items)
+        {
+        }
+
         public PropertyItem(string name, object value, int type, string group, string parentGroup, object[] what) : base(name, value, type, group, parentGroup, what)
         {
         }
@@ -45,8 +50,10 @@ namespace ChartStyles
         /// </summary>
         public static PropertyItem Find(ArrayList properties, string name)
         {
-            return FindProperty(properties, name) as PropertyItem;
+            return Charting.DynProperty.FindProperty(properties, name) as PropertyItem;
         }
+
+        public static new PropertyItem FindProperty(ArrayList properties, string name) { return Find(properties, name); }
 
         public static PropertyItem getProperty(ArrayList properties, string name) { return Find(properties, name); }
         public static PropertyItem GetProperty(ArrayList properties, string name) { return Find(properties, name); }
@@ -73,7 +80,8 @@ namespace ChartStyles
         public static object FindValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
         public static object FindValue(ArrayList properties, string name) { return GetValue(properties, name); }
         public static object GetPropValue(ArrayList properties, string name) { return GetValue(properties, name); }
-        public static object __nc7521206daa5857b3335b446(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
+        public static object PropValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
+        public static object __nc7521206daa5857b3335b446(ArrayList properties, string name, object defaultValue = null) { return GetValue(properties, name, defaultValue); }
 
         /// <summary>
         /// Overrides the values of the settings whose names the table holds.
@@ -100,16 +108,17 @@ namespace ChartStyles
         public object GetCurrentValue() { return Value; }
         public object getValueByType() { return Value; }
         public object __n52a838dbc41e7db394fb808d() { return Value; }
-        public object PropValue { get { return Value; } set { Value = value; } }
         public void SetValue(object value) { Value = value; }
 
         public string GetName() { return Name; }
         public string GetKey() { return Name; }
         public string __n8c77df1b0434302e427dc16f() { return Name; }
-        public string GroupName => Name;
+        /// <summary>Read: the setting's name; set: the separator (sub-group title) it is shown under.</summary>
+        public string GroupName { get { return Name; } set { ParentGroup = value; } }
         public string GetGroup() { return Group; }
         public string GetCategory() { return Group; }
         public void SetGroup(string group) { Group = group; }
+        public void SetCategory(string group) { Group = group; }
 
         public void SetDisplayName(string text) { Caption = text; }
         public void SetCaption(string text) { Caption = text; }

@@ -15,6 +15,7 @@ using Dialogs;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
+using InstrumentComparer = Charting.InstrumentComparer;
 
 namespace ChartTools
 {
@@ -198,9 +199,9 @@ namespace ChartTools
         private Color colorHighligth;
         private int fatLine;
         private int styleId;
-        private int rayStyle;
+        protected int rayStyle;
         private int hitRadius;
-        private Pen dottedPen;
+        protected Pen dottedPen;
         private Pen linePen;
         private Pen rayPen;
         private Pen highlightPen;
@@ -272,7 +273,7 @@ namespace ChartTools
             selectFatPen.Color = colors.Chart_ToolsSelectionColor;
             ForeColor = colors.Chart_BilletForeColor;
             BackColor = colors.Chart_BilletBackColor;
-            textFont = new Font(AppHost.AppContext2.Instance().GetSettings().GetChartFont(), FontStyle.Regular);
+            textFont = new Font(AppHost.AppContext2.Instance().GetFontResource().GetChartFont(), FontStyle.Regular);
             // 128 is about half opacity out of 255.
             fillAlpha = 128;
             grabCursor = Assets.ImageCache.LoadCursor(AppHost.AppContext2.Instance().AppTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
@@ -1424,6 +1425,29 @@ namespace ChartTools
             set { points = value; }
         }
 
+        protected internal double[][] gcq { get { return points; } set { points = value; } }
+        protected internal DataCacheToolToolType gdp { get { return toolType; } set { toolType = value; } }
+        protected internal DataCacheToolToolType chartToolType { get { return toolType; } set { toolType = value; } }
+        protected internal RayDirection gcm { get { return rayDirection; } set { rayDirection = value; } }
+        protected internal Font gcs { get { return textFont; } set { textFont = value; } }
+        protected internal Font font { get { return textFont; } set { textFont = value; } }
+        protected internal Font lFont { get { return textFont; } set { textFont = value; } }
+        protected internal Font defaultDrawFont { get { return textFont; } set { textFont = value; } }
+        protected internal DataCacheToolToolType cDataCacheTool { get { return toolType; } set { toolType = value; } }
+        protected internal double[][] fields { get { return points; } set { points = value; } }
+        public double[][] GeneratrixPoints { get { return points; } set { points = value; } }
+
+        /// <summary>The cursor while a drawing is being placed (the theme's cross) and while one is moved.</summary>
+        public static Cursor DrawingCursor => Assets.ImageCache.yh(AppHost.AppContext2.Instance().AppTheme.Chart_CrossCursor, 0, 0);
+        public static Cursor DrawCursor => DrawingCursor;
+        public static Cursor MoveCursor => Assets.ImageCache.LoadCursor(AppHost.AppContext2.Instance().AppTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
+        /// <summary>The dash style of the drawing's rays.</summary>
+        protected internal int gdg => rayStyle;
+        protected int styleRay => rayStyle;
+        protected int RayStyle => rayStyle;
+        protected int lineStyle => rayStyle;
+        protected internal RayDirection RayMode => rayDirection;
+        protected internal bool NeedsUpdate { get { return NeedsRecalculation; } set { NeedsRecalculation = value; } }
         public double[][] DataPoints => points;
         public double[][] ValuePoints => points;
         public int PointsCount => points == null ? 0 : points.Length;
@@ -1514,6 +1538,9 @@ namespace ChartTools
         /// The points changed and screen points and derived points must be computed again.
         /// </summary>
         public bool NeedsRecalculation { get; set; } = true;
+        /// <summary>Left out of the chart's drawings under the DrawingBehavior.iad mode (nothing sets it).</summary>
+        public bool gdv;
+        protected internal bool gdt { get { return NeedsRecalculation; } set { NeedsRecalculation = value; } }
 
         /// <summary>
         /// Drawn under the bars.

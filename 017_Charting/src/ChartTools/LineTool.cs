@@ -15,7 +15,9 @@ namespace ChartTools
 		public enum LineDataFormat
 		{
 			None = 0,
-			Degree = 1
+			Degree = 1,
+			// The angle label's name of the same format.
+			Angle = Degree
 		}
 
 		private LabelLocation labelLocation;
@@ -165,17 +167,10 @@ namespace ChartTools
 			}
 		}
 
-        #region Fields
-
-        protected internal RayDirection gcm;
-        protected internal Font gcs;
-        protected internal DataCacheToolToolType gdp;
-
-        #endregion
-
         #region Fields the code above uses
 
-        protected internal LabelLocation ghp;
+        protected internal LabelLocation ghp { get { return labelLocation; } set { labelLocation = value; } }
+        protected internal LineDataFormat ghq => dataFormat;
 
         #endregion
     }

@@ -28,11 +28,5 @@ namespace ChartTools
 				return 3;
 			}
 		}
-
-        #region Fields
-
-        protected internal DataCacheToolToolType gdp;
-
-        #endregion
     }
 }

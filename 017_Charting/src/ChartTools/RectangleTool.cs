@@ -106,12 +106,5 @@ namespace ChartTools
             }
             return false;
         }
-
-        #region Fields
-
-        protected internal double[][] gcq;
-        protected internal DataCacheToolToolType gdp;
-
-        #endregion
     }
 }

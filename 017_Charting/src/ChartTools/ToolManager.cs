@@ -7,6 +7,7 @@ using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
 using ChartStyles;
 using Runtime.Script.Charts.Drawings;
+using DrawingBehavior = Charting.DrawingBehavior;
 
 namespace ChartTools
 {

@@ -115,7 +115,6 @@ namespace ChartTools2 {
 
         #region Fields
 
-        protected internal Font font;
         public Font Font { get; set; }
         protected internal double waveB;
         protected internal double waveC;
@@ -128,5 +127,14 @@ namespace ChartTools2 {
         public ChartTools.LabelLocation PriceLocation { get; set; }
 
         #endregion
+
+        /// <summary>What the drawing's labels show (None: no labels).</summary>
+        protected internal DataFormat dataFormat;
+
+        public enum DataFormat
+        {
+            None = 0,
+            Price = 1
+        }
     }
 }

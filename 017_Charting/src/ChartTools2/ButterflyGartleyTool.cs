@@ -8,9 +8,14 @@ using ChartStyles;
 using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
+using IChartTool = Charting.IChartTool;
+using static Charting.UtilsNames;
 
 namespace ChartTools2
 {
+    // The chart's UI context, not the global one of the panels.
+    using AppContext2 = AppHost.AppContext2;
+
     /// <summary>
     /// Harmonic pattern tool with exactly two anchor points, a four-by-six ratio table and
     /// translucent top and bottom fills.
@@ -323,6 +328,10 @@ namespace ChartTools2
         public bool ChangePointsArtLaw { get; set; }
         protected internal bool isNumbersVisible;
         public bool NeedRecalculate { get; set; }
+        /// <summary>The bar price the pattern is searched in (the PriceType setting).</summary>
+        public PatternType HarmonicType => priceType;
+        /// <summary>The pattern's points, whose price rows the editor hides.</summary>
+        protected double[][] captions => points;
 
         #endregion
     }

@@ -185,11 +185,5 @@ namespace ChartTools2
                 }
             }
         }
-
-        #region Fields
-
-        protected internal DataCacheToolToolType gdp;
-
-        #endregion
     }
 }

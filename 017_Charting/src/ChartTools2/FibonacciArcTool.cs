@@ -1,4 +1,5 @@
 using ChartTools;
+using LabelAlignment = Charting.LabelAlignment;
 using com.TalnoNor.Trading.util;
 using System;
 using System.Collections;
@@ -175,9 +176,16 @@ namespace ChartTools2
         #region Fields
 
         public bool DrawEllipse { get; set; }
-        protected internal Font font;
-        protected internal bool gmh;
         protected internal bool showFullArc;
+        /// <summary>Where the level labels sit, and what they show (None: no labels).</summary>
+        protected internal LabelAlignment labelAlignment;
+        protected internal FibArcDataFormat labelDataFormat;
+
+        // The renderer's names of the same members.
+        protected internal bool gmh => showFullArc;
+        protected internal global::Charting.FibonacciLevel[] gjy => Levels;
+        protected internal LabelAlignment gmi => labelAlignment;
+        protected internal FibArcDataFormat gmj => labelDataFormat;
 
         #endregion
     }

@@ -1,6 +1,7 @@
 using com.TalnoNor.Trading.util;
 using System.Collections;
 using System.Drawing;
+using LabelAlignment = Charting.LabelAlignment;
 
 namespace ChartTools2
 {
@@ -143,7 +144,18 @@ namespace ChartTools2
         #region Fields
 
         public double[][] AnchorPoints { get; set; }
-        protected internal Font font;
+        /// <summary>Where the level labels sit, and what they show (None: no labels).</summary>
+        protected internal LabelAlignment labelAlignment;
+        protected internal FibEllipseDataFormat labelDataFormat;
+        public FibEllipseDataFormat DataFormat => labelDataFormat;
+
+        public enum FibEllipseDataFormat
+        {
+            None = 0,
+            Percent = 1,
+            // The renderer's name of the level (percent) format.
+            frtFibLine = Percent
+        }
 
         #endregion
 

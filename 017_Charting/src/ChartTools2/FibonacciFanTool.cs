@@ -128,8 +128,14 @@ namespace ChartTools2
         #region Fields
 
         public double[][] AnchorPoints { get; set; }
-        protected internal DataCacheToolToolType cDataCacheTool;
-        protected internal Font lFont;
+        /// <summary>What the fan's level labels show.</summary>
+        protected internal FanDataFormat FibanacciDataFormat;
+
+        public enum FanDataFormat
+        {
+            None = 0,
+            Percent = 1
+        }
 
         #endregion
     }

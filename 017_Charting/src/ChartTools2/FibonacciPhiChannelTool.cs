@@ -198,12 +198,6 @@ namespace ChartTools2
                 ToolLabelLocation = (LabelLocation)(int)property.GetPropertyValue();
         }
 
-        #region Fields
-
-        protected internal DataCacheToolToolType cDataCacheTool;
-        protected internal Font lFont;
-
-        #endregion
 
         #region Fields
 
@@ -211,5 +205,9 @@ namespace ChartTools2
         public LabelLocation ToolLabelLocation { get; set; }
 
         #endregion
+
+        /// <summary>What the level captions show.</summary>
+        protected internal LabelMode LevelsDisplayVariant;
+        public LabelMode LevelLabelMode => LevelsDisplayVariant;
     }
 }

@@ -245,8 +245,6 @@ namespace ChartTools2
         #region Fields
 
         public double[][] AnchorPoints { get; set; }
-        protected internal DataCacheToolToolType cDataCacheTool;
-        protected internal Font lFont;
 
         #endregion
 
@@ -257,5 +255,9 @@ namespace ChartTools2
         public RayDirection RayMode { get; set; }
 
         #endregion
+
+        /// <summary>What the level captions show.</summary>
+        protected internal LabelMode FibonacciLvlsDisplayVariant;
+        public LabelMode CaptionMode => FibonacciLvlsDisplayVariant;
     }
 }

@@ -167,11 +167,6 @@ namespace ChartTools2 {
                 ForeColor = Color.FromArgb((int)propertyBase.GetValue());
         }
 
-        #region Fields
-
-        protected internal Font font;
-
-        #endregion
 
         #region Fields
 
@@ -180,5 +175,9 @@ namespace ChartTools2 {
         protected internal RayDirection rayType;
 
         #endregion
+
+        /// <summary>What the level captions show.</summary>
+        protected internal LabelMode fiboDisplayVariants;
+        public LabelMode PriceLabelMode => fiboDisplayVariants;
     }
 }

@@ -130,14 +130,18 @@ namespace ChartTools2 {
 
         #region Fields
 
-        public int CaptionMode { get; set; }
-        protected internal Font font;
+        public int CaptionMode => (int)dataTgaFormat;
 
         #endregion
 
         #region Fields
 
         protected internal LabelLocation labelLocations;
+        /// <summary>What the time-goal labels show.</summary>
+        protected internal FibArcDataFormat dataTgaFormat;
+
+        /// <summary>Where the level captions are drawn.</summary>
+        public LabelLocation CaptionLocation => labelLocations;
 
         #endregion
     }

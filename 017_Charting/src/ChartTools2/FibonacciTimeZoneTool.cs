@@ -50,7 +50,7 @@ namespace ChartTools2 {
                         showVar0 = PropertyItem.FindByKey(props, "Y" + i);
                         if (showVar0 != null) {
                             // Both flags are set to false by this one assignment.
-                            showVar0.includedValues = showVar0.linkedEnabled = false;
+                            showVar0.Visible = showVar0.linkedEnabled = false;
                         }
                     }
                 }

@@ -6,6 +6,7 @@ using ChartStyles;
 using ChartTools;
 using com.TalnoNor.Trading.util;
 using FibonacciLevel = global::Charting.FibonacciLevel;
+using static Charting.FibonacciLevelNames;
 
 namespace ChartTools2
 {

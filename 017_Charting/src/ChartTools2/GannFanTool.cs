@@ -96,11 +96,14 @@ namespace ChartTools2 {
                 BackColor = Color.FromArgb((int)propertyBase.GetValue());
         }
 
-        #region Fields
 
-        protected internal Font defaultDrawFont;
-        protected internal Font font;
+        /// <summary>What the fan's line labels show.</summary>
+        protected internal GannFanDataFormat dataMode;
 
-        #endregion
+        public enum GannFanDataFormat
+        {
+            Hide = 0,
+            Percents = 1
+        }
     }
 }

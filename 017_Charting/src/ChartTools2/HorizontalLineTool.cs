@@ -187,5 +187,8 @@ namespace ChartTools2
         protected internal LabelLocation rulesTextAlignment;
 
         #endregion
+
+        /// <summary>What the drawing's labels show (None: no labels).</summary>
+        protected internal HorizontalLineDataFormat dataFormat;
     }
 }

@@ -305,7 +305,6 @@ namespace ChartTools2 {
 
         #region Fields
 
-        protected internal Font font;
         protected internal bool isEditable;
         protected internal SolidBrush openPricePlateBrush;
         protected internal bool showPlaceOrderButton;

@@ -84,7 +84,6 @@ namespace ChartTools2
 
         #region Fields
 
-        protected internal DataCacheToolToolType chartToolType;
         protected internal System.Drawing.Font m_font;
 
         #endregion

@@ -8,6 +8,7 @@ using ChartTools;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.util;
+using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
 
 #endregion
 
@@ -122,7 +123,8 @@ namespace ChartTools2
                 prop.SetMin(3d);
                 prop.ComboValues = new object[]
                 {
-                    AdvancedStyle.EvenOddMode.Even_and_Odd_Number
+                    // Even and odd numbers alike: the drawing lowers an even window by one.
+                    AdvancedStyle.EvenOddMode.None
                 };
                 prop.SetTooltip(Localizer.GetString("property.chart.ppz.FractalDimension"));
                 res.Add(prop);
@@ -293,16 +295,28 @@ namespace ChartTools2
         public bool HasIncorrectData { get; set; }
         public bool IsCalculated { get; set; }
         protected internal bool isReady;
-        public int MinPoints { get; set; }
+        /// <summary>The fewest swing points a zone needs (the ControlPoints setting).</summary>
+        public int MinPoints { get { return pControlPoints; } set { pControlPoints = value; } }
         public bool NoZones { get; set; }
         protected internal int pActionValue;
         protected internal int pControlPoints;
         protected internal int pFractalDimension;
         protected internal int pHeightZone;
         protected internal int pResponseTime;
-        public double ResponseTime { get; set; }
+        protected internal ZonePriceType pType;
+        /// <summary>The zone's height and the price move that counts as price action, in points.</summary>
+        public int ZoneHeight => pHeightZone;
+        public int PriceAction => pActionValue;
+        /// <summary>Bars a swing point must lead on each side of it (the FractalDimension setting).</summary>
+        public int SwingWindow => pFractalDimension;
+        public ZonePriceType PriceType => pType;
+        /// <summary>The alpha of the zone's fill.</summary>
+        protected int Alpha => COUNT;
+        /// <summary>The points whose price rows the editor hides.</summary>
+        protected double[][] _propArr => points;
+        public double ResponseTime => pResponseTime;
         protected internal bool showControlPointsWidgets;
-        public bool ShowPoints { get; set; }
+        public bool ShowPoints => showControlPointsWidgets;
         public System.Collections.Generic.List<ZonePointGroup> Zones { get; set; }
 
         #endregion

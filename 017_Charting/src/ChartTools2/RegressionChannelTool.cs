@@ -6,6 +6,7 @@ using ChartTools;
 using LineStyle = ChartStyles.LineStyle;
 using Utils = com.TalnoNor.Trading.util.Utils;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
+using IChartTool = Charting.IChartTool;
 
 namespace ChartTools2
 {
@@ -66,7 +67,7 @@ namespace ChartTools2
                         return 8;
                     case PriceType.Typical:
                         return 9;
-                    case PriceType.Weighted:
+                    case PriceType.Weihgted:
                         return 10;
                     default:
                         return -1;
@@ -181,7 +182,7 @@ namespace ChartTools2
                     , new ComboItem(Localizer.GetString("property.Low"), (int)PriceType.Low)
                     , new ComboItem(Localizer.GetString("property.Typical"), (int)PriceType.Typical)
                     , new ComboItem(Localizer.GetString("property.Medium"), (int)PriceType.Medium)
-                    , new ComboItem(Localizer.GetString("property.Weighted"), (int)PriceType.Weighted)
+                    , new ComboItem(Localizer.GetString("property.Weighted"), (int)PriceType.Weihgted)
                     );
 
                 property.Position = 4;
@@ -285,8 +286,20 @@ namespace ChartTools2
         protected internal Color _TopColor;
         public bool AllowTextLabel { get; set; }
         public int Alpha { get; set; }
-        protected internal DataCacheToolToolType chartToolType;
         protected internal bool drawLine;
+
+        // The renderer's names: the two anchor points (their prices become the fitted line's),
+        // the fit over the bars between them, the deviation multipliers of the upper and lower
+        // borders, and the pens and brushes of the borders and bands ("UpLine" styles the upper
+        // border).
+        protected internal double[][] dataValues => points;
+        protected internal Charting.LinearRegression slope;
+        protected internal double dif1 => _lineWidth;
+        protected internal double dif2 => _lineType;
+        protected internal Pen penDifference_top => _penFirstPositiveDownDeviation;
+        protected internal Pen penDifference_bottom => _penFirstPositiveUpDeviation;
+        protected internal SolidBrush channelFillBrush => _FillBrush;
+        protected internal SolidBrush channelFillBrushB => _FillBrush2;
 
         #endregion
     }

@@ -112,7 +112,6 @@ namespace ChartTools2
 
         protected internal System.Drawing.Bitmap _Bitmap;
         protected internal int _Bitmapidx;
-        protected internal DataCacheToolToolType chartToolType;
 
         #endregion
     }

@@ -2,10 +2,12 @@ using System;
 using System.Collections;
 using com.TalnoNor.Trading.cache.Tools;
 using ChartTools;
-using AppContext2 = AppHost.AppContext2;
 
 namespace ChartTools2
 {
+    // The chart's UI context, not the global one of the panels.
+    using AppContext2 = AppHost.AppContext2;
+
     public partial class TextTool : DrawingTool
     {
         /// <summary>
@@ -117,8 +119,11 @@ namespace ChartTools2
 
         #region Fields
 
-        protected internal DataCacheToolToolType chartToolType;
-        protected internal System.Drawing.Font m_font;
+        protected internal System.Drawing.Font m_font { get { return textFont; } set { textFont = value; } }
+        /// <summary>The colour behind the text (the theme's, or the edit box's back colour).</summary>
+        protected internal System.Drawing.Color m_TextbackColor;
+        public System.Drawing.Color BackgroundColor => m_TextbackColor;
+        public string Text { get { return m_Text; } set { m_Text = value; } }
         protected internal string m_Text;
 
         #endregion

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Drawing;
 using com.TalnoNor.Trading.cache.Tools;
 using ChartTools;
+using IChartTool = Charting.IChartTool;
 
 namespace ChartTools2
 {
@@ -108,7 +109,7 @@ namespace ChartTools2
                 {
                     // Moved to the hidden group so the response-time setting is not offered for
                     // this tool.
-                    property.GroupName = "property.hidden";
+                    property.Group = "property.hidden";
                 }
                 property = new PropertyItem("FillTopColor", FillTopColor.ToArgb(), 2, "property.appearance");
                 property.Description = Localizer.GetString("property.chart.ppz.BottomArea");
@@ -137,7 +138,6 @@ namespace ChartTools2
 
         protected internal bool _drawpreliminaryData;
         protected internal Color _FillcolorTop;
-        protected internal DataCacheToolToolType chartToolType;
 
         #endregion
 

@@ -23,10 +23,5 @@ namespace ChartTools2
             }
         }
 
-        #region Fields
-
-        protected internal DataCacheToolToolType chartToolType;
-
-        #endregion
     }
 }

@@ -42,11 +42,11 @@ namespace ChartTools2
             {
                 PropertyItem property = null;
                 ArrayList properties = base.Properties;
-                // For each alert manager, the matching "Y" row (Y0, Y1, ...) is disabled and
-                // hidden, since a vertical line has no price level to edit. With no alert managers
+                // For each point, the matching "Y" row (Y0, Y1, ...) is disabled and
+                // hidden, since a vertical line has no price level to edit. With no points
                 // nothing changes.
-                if (_AlertManagers != null)
-                    for (int i = 0; i < _AlertManagers.Length; i++)
+                if (points != null)
+                    for (int i = 0; i < points.Length; i++)
                     {
                         property = PropertyItem.GetPropertyByName(properties, "Y" + i.ToString());
                         if (property != null)
@@ -59,11 +59,6 @@ namespace ChartTools2
             }
         }
 
-        #region Fields
-
-        protected internal DataCacheToolToolType chartToolType;
-
-        #endregion
 
         #region Fields
 

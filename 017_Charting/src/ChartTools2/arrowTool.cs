@@ -114,7 +114,6 @@ namespace ChartTools2 {
         #region Fields
 
         protected internal int arrowCode;
-        protected internal Font font;
         protected internal string text;
 
         #endregion

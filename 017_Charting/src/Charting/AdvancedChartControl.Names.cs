@@ -68,6 +68,7 @@ namespace Charting
         public CashItemSettings Params => this.ScaleSettings;
         public CashItemSettings CashItemSeriesSettings => this.ScaleSettings;
         public CashItemSettings eki => this.ScaleSettings;
+        public CashItemSettings drawData => this.ScaleSettings;
 
         #endregion
 
@@ -109,6 +110,8 @@ namespace Charting
         public App.CumulativeCharts.RectangleSelectTool Selection => this.ClickOverlay;
         public App.CumulativeCharts.EraserTool Eraser => this.InfoOverlay;
         public InstrumentChartController ActiveOverlay { get => this.SelectedOverlay; set => this.SelectedOverlay = value; }
+        /// <summary>The other instruments drawn over the chart.</summary>
+        protected internal List<InstrumentChartController> eld => this.Overlays;
 
         #endregion
 

@@ -36,6 +36,9 @@ namespace Charting
     using ContextMenuFactory = global::Charting.ChartAction;
     using ChartObject = Indicators.ScriptIndicator;
     using ChartIndicator = Indicators.IndicatorBase;
+    using IndicatorBase = Indicators.IndicatorBase;
+    using XmlHelper = global::Charting.SettingsXmlStore;
+    using LineStyle = ChartStyles.LineStyle;
     using ChartHost = global::Charting.IChartHost;
     using ChartItems;
     using DataProcessor = global::Charting.ChartActionProcessor;
@@ -637,7 +640,6 @@ namespace Charting
             // The preview gets a copy of the settings, so scale changes in the main chart do not
             // reach the mini chart.
             this.MiniChartRenderer.PreviewRenderer.Settings = this.ScaleSettings.Clone();
-            this.BidAskRenderer = new TickLevel2Chart(this);
             this.ChartSession = new DataBoxWindow(this.MainWindow2);
             this.ProfileScaleRenderer = new BrokerInfoWindow(this.MainWindow2);
             this.CrosshairRenderer = new VwapRenderer(this, new Action(this.UpdatePlates));
@@ -659,7 +661,6 @@ namespace Charting
             this.MainWindow2.Renderers.Add(this.FillVolumeProfile);
             this.MainWindow2.Renderers.Add(this.LeftVolumeProfile);
             this.MainWindow2.Renderers.Add(this.RightVolumeProfile);
-            this.MainWindow2.Renderers.Add(this.BidAskRenderer);
             this.MainWindow2.Renderers.Add(this.ChangeSymbolRenderer);
             this.MainWindow2.Renderers.Add(this.CurrentSeriesRenderer);
             this.MainWindow2.Renderers.Add(this.CrosshairRenderer);
@@ -1647,7 +1648,6 @@ namespace Charting
             this.VolumeRenderer.CashSeries = newSeries;
             this.MiniChartRenderer.PreviewRenderer.Series = previewSeries;
             this.MiniChartRenderer.PreviewWindow.Converter = new IPeriodLimited(this.MiniChartRenderer.PreviewWindow, previewSeries);
-            this.BidAskRenderer.DepthSource = newSeries.CashItem;
             this.TimeLabelRenderer.Series = newSeries;
             // newCashItem is dereferenced here without a null check, even though the load path can
             // pass null.
@@ -2270,10 +2270,6 @@ namespace Charting
             if (this.ChartActions != null)
             {
                 this.ChartActions.Tick();
-            }
-            if (this.BidAskRenderer != null)
-            {
-                this.BidAskRenderer.TryRefreshDepth();
             }
             // Recentring runs on the timer rather than per quote, so bursts of quotes recentre at
             // most once per tick.
@@ -5290,7 +5286,7 @@ namespace Charting
         /// <summary>
         /// The indicator windows under the main one.
         /// </summary>
-        public IEnumerable<ChartWindow> IndicatorWindows => windowsContainer == null ? Enumerable.Empty<ChartWindow>() : windowsContainer.Windows.Where(w => w != mainWindow);
+        public List<ChartWindow> IndicatorWindows => windowsContainer == null ? new List<ChartWindow>() : windowsContainer.Windows.Where(w => w != mainWindow).ToList();
 
         public ChartSeries2 MainSeries => CurrentSeries;
         public ChartSeries2 Series => CurrentSeries;
@@ -5302,7 +5298,7 @@ namespace Charting
         protected internal ChartActionProcessor ActionProcessorField;
         protected internal ChartActionProcessor Host => ActionProcessorField;
         protected internal ChartCommandExecutor CommandExecutor;
-        protected internal ChartToolController ToolCreator;
+        internal ChartToolController ToolCreator;
         protected internal CashItemSettings ScaleSettings;
         protected internal CustomMarkingsIndicator PriceScaleSettings;
         protected internal TimeScaleSeparators TimeScaleSettings;
@@ -5338,22 +5334,21 @@ namespace Charting
         protected internal VolumeProfileIndicator FillVolumeProfile;
         protected internal App.CumulativeCharts.BarPatternRenderer DragRenderer;
         protected internal TimelinePreview MiniChartRenderer;
-        protected internal App.CumulativeCharts.TickLevel2Chart BidAskRenderer;
         protected internal DataBoxWindow ChartSession;
         protected internal BrokerInfoWindow ProfileScaleRenderer;
         protected internal VwapRenderer CrosshairRenderer;
         protected internal VolumeDotsRenderer MarkerRenderer;
-        protected internal DividendsInfoWindow TimeLabelRenderer;
+        internal DividendsInfoWindow TimeLabelRenderer;
         protected internal IndicatorsRenderer IndicatorsRenderer;
         protected internal VolumeIndicator VolumeRenderer;
         protected internal ZoomSelectionTool ZoomSelection;
         protected internal HighLowOverlay HighLowRenderer;
         protected internal VisualTradingChartTool OrdersRenderer;
         protected internal AdvancedCharts.ChartIconButton AlertRenderer;
-        protected internal DataSourceInfoWindow DataSourceInfo;
-        protected internal RulerTool Ruler;
+        internal DataSourceInfoWindow DataSourceInfo;
+        internal RulerTool Ruler;
         protected internal CrossHairRenderer GridRenderer;
-        protected internal App.CumulativeCharts.NewAlertRenderer AlertsRenderer;
+        internal App.CumulativeCharts.NewAlertRenderer AlertsRenderer;
         protected internal App.CumulativeCharts.RectangleSelectTool ClickOverlay;
         protected internal App.CumulativeCharts.EraserTool InfoOverlay;
         protected internal BarStatisticsIndicator JumpRenderer;
@@ -5406,8 +5401,7 @@ namespace Charting
         protected internal Font SmallFont;
         protected internal new Font DefaultFont;
         protected internal Color LoadingForeColor;
-        protected internal Color ChartBackgroundColor;
-        protected internal Color BackgroundColor { get { return ChartBackgroundColor; } set { ChartBackgroundColor = value; } }
+        protected internal Color BackgroundColor;
         protected internal Brush OverlayBackBrush;
         protected internal Brush BackgroundBrush;
         protected internal TextureBrush BackgroundTexture;
@@ -5419,9 +5413,9 @@ namespace Charting
         protected internal string NoDataMessage { get { return noDataMessage; } set { noDataMessage = value; } }
         protected internal string ErrorText;
         protected internal DateTime LoadStartTime;
-        protected internal System.Threading.Tasks.Task LoadThread;
-        protected internal System.Threading.Tasks.Task IndicatorThread;
-        protected internal System.Threading.Tasks.Task OverlayThread;
+        protected internal System.Threading.Thread LoadThread;
+        protected internal System.Threading.Thread IndicatorThread;
+        protected internal System.Threading.Thread OverlayThread;
         protected internal System.Threading.CancellationTokenSource CancellationSource;
 
         #endregion

@@ -177,6 +177,9 @@ namespace Charting {
 
         protected internal ChartTools.LineTool fps;
         protected internal Point fpv;
+        /// <summary>The line's ends with Y relative to the chart area (set by Draw for ComputeBilletPosition).</summary>
+        protected internal Point fpt;
+        protected internal Point fpu;
 
         #endregion
     }

@@ -15,6 +15,9 @@ using Rendering;
 
 namespace Charting
 {
+    // The chart's UI context, not the global one of the panels.
+    using AppContext2 = AppHost.AppContext2;
+
 	/// <summary>
 	/// Draws each bar's per-asset returns side by side, one column or dot per asset, with an
 	/// optional footer row of percentages below the plot.

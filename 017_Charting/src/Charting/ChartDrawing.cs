@@ -1421,6 +1421,12 @@ namespace Charting
         protected Rectangle[] fqp { get { return billetRects; } set { billetRects = value; } }
         protected PointDirection fqq { get { return pointDirection; } set { pointDirection = value; } }
         protected internal ChartTools.DrawingTool fqr { get { return drawingTool; } set { drawingTool = value; } }
+        protected internal ChartTools.DrawingTool dc => drawingTool;
+        protected Rectangle[] TextBounds => billetRects;
+        protected Rectangle[] stepPoints => billetRects;
+        protected MovementController moveState => movement;
+        /// <summary>The drawing's points on screen.</summary>
+        public int[][] Points => screenPoints;
         protected ToolState fqv { get { return selection; } set { selection = value; } }
         protected MovementController fqw { get { return movement; } set { movement = value; } }
 

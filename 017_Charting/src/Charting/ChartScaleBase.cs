@@ -31,6 +31,8 @@ namespace Charting
 		public virtual DockStyle Docking { get; set; }
 		public virtual Size Size { get; set; }
 		public virtual Rectangle Rectangle { get; set; }
+		/// <summary>The scale's settings (colours, font, formats).</summary>
+		public ChartScaleSettings Settings => settings;
 
 		public ChartScaleBase(ChartScaleSettings settings)
 			: base(settings)

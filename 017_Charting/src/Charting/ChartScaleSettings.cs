@@ -111,7 +111,12 @@ namespace Charting
 
         #region Fields
 
-        public Font Font { get; set; }
+        /// <summary>The font of the scale's labels.</summary>
+        public Font Font { get { return labelFont; } set { labelFont = value; } }
+        public Pen GridPen => gridPen;
+        public Pen AxisPen => axisPen;
+        public SolidBrush BackgroundBrush => backBrush;
+        public SolidBrush TextBrush => textBrush;
         public string SecondaryFormat { get; set; }
 
         #endregion

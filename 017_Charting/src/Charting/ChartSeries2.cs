@@ -2513,8 +2513,10 @@ namespace Charting
         public CashItemSettings Converters => Settings;
         public CashItemSettings drawData => Settings;
         public CashItemSettings settings => Settings;
+        public CashItemSettings Scale => Settings;
         protected internal BarInfoList ProfileData;
         public BarInfoList Bars => ProfileData;
+        public BarInfoList BarInfos => ProfileData;
         protected internal List<ChartBar> Profiles;
         protected internal List<int> barsIndices;
         protected internal List<long> intervalsIndices;

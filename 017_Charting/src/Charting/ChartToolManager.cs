@@ -52,6 +52,7 @@ namespace Charting
         #endregion
 
         public List<ChartDrawing> Tools => tools;
+        protected List<ChartDrawing> m_Tools => tools;
 
         public virtual GAIB Instrument
         {

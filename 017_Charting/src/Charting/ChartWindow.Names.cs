@@ -9,10 +9,17 @@ namespace Charting
         public ChartToolManager ToolsRenderer => toolsRenderer;
         /// <summary>The renderers drawn in the window.</summary>
         public List<ChartIndicatorBase> Objects => Renderers;
+        public List<ChartIndicatorBase> ItemList => Renderers;
         /// <summary>The index of the window's last (rightmost) bar.</summary>
         public double Position => LastBar;
         public List<int> ZoomLevels => ZoomSteps;
         public void SetZoomLevel(int zoom) { SetZoomScale(zoom); }
+        /// <summary>The width of one bar on the time axis, in pixels.</summary>
+        public double fhk => BarSpacing;
+        /// <summary>The window's screen-to-data conversion (the angle drawings' name).</summary>
+        public ICoordinateMapper chartBlockSelected => Converter;
+        /// <summary>A data box is shown over the window.</summary>
+        public bool showCanvas => System.Linq.Enumerable.Any(System.Linq.Enumerable.OfType<DataBoxWindow>(AllRenderers), b => b.Visible);
 
         /// <summary>What the window's autoscale takes in besides the bars (the price scale's "fit" options).</summary>
         public AutoscaleChoice AutoscaleOptions { get; } = new AutoscaleChoice();

@@ -993,7 +993,7 @@ namespace Charting
         /// <summary>
         /// Pixels per bar.
         /// </summary>
-        public double BarWidth => xScale;
+        public double BarWidth { get { return xScale; } set { xScale = value; } }
         public double BarSpacing => xScale;
         public double FastBarSpace => xScale;
         public double barWidthPixel => xScale;
@@ -1056,7 +1056,7 @@ namespace Charting
             ExpandRangeByPadding(ref min, ref max);
         }
 
-        public Rectangle Bounds => windowRect;
+        public Rectangle Bounds { get { return windowRect; } set { mgrRectangle = value; } }
         public Rectangle ChartArea => ClientRectangle;
         public Rectangle PlotBounds => ClientRectangle;
         public Rectangle PlotRectangle => ClientRectangle;
@@ -1144,7 +1144,7 @@ namespace Charting
             set { useSeriesScale = value; }
         }
 
-        public bool Collapsed => mgrCollapsed;
+        public bool Collapsed { get { return mgrCollapsed; } set { mgrCollapsed = value; } }
         public bool IsCollapsed => mgrCollapsed;
 
         public PriceScaleRenderer2 PriceScale => priceScale;

@@ -52,6 +52,7 @@ namespace Charting
         public static double GetDataY(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double pixelToPrice(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double CalcValueY(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
+        public static double getScreenY(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double UnConvert(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double __n0e31020071a17ae5a6ab2d78(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double __ne89285f0cfcbfa7dee87081b(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
@@ -80,6 +81,7 @@ namespace Charting
         public static decimal XToTime(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal XToValue(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal ScreenXToTimePoint(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
+        public static decimal getScreenX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal ScreenToDataX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal ScreenToWorldX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal GetDataX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
@@ -95,6 +97,7 @@ namespace Charting
         #region bar index
 
         public static double TimeToBarIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
+        public static double DataFromPixel(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
         public static double ValueToIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
         public static double GetBarIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
         public static double WorldToBarIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }

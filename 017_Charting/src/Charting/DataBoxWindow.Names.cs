@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 
 namespace Charting
@@ -51,6 +52,54 @@ namespace Charting
                     default: displayVariants = DisplayVariant.SeparateWindow; break;
                 }
             }
+        }
+
+        /// <summary>
+        /// Which rows the box shows: all the bar's values, the quote rows of a tick chart, the
+        /// option Greeks, or the rows of the drawdown and balance charts.
+        /// </summary>
+        public enum ItemGroup
+        {
+            All,
+            Cash,
+            Options,
+            Drawdown,
+            Balance,
+            None,
+            /// <summary>The Greeks box's name of its group.</summary>
+            HorizontalMiddle = Options,
+        }
+
+        /// <summary>The box's rows by kind, and the group of rows shown now.</summary>
+        protected Dictionary<InfoWindowItemType, InfoWindowItem> drawItems;
+        protected internal ItemGroup lastDataType;
+
+        // The names the derived boxes use for the same members.
+        protected Dictionary<InfoWindowItemType, InfoWindowItem> items => drawItems;
+        protected ItemGroup group { get { return lastDataType; } set { lastDataType = value; } }
+        protected ItemGroup itemGroup { get { return lastDataType; } set { lastDataType = value; } }
+        protected ItemGroup _infoResultNumber { get { return lastDataType; } set { lastDataType = value; } }
+        /// <summary>Where the box is drawn in the window.</summary>
+        public Rectangle Bounds => bounds;
+        /// <summary>Where the cursor was last seen over the window.</summary>
+        protected Point cursorLocation => mouseDownLocation;
+
+        protected partial class InfoWindowItem
+        {
+            /// <summary>The font of the row (the box sets it on a theme change).</summary>
+            public Font Font { get; set; }
+            public Font titleFont { get { return Font; } set { Font = value; } }
+            /// <summary>The row's value text, and its caption.</summary>
+            public string Text { get { return Value; } set { Value = value; } }
+            public string value { get { return Value; } set { Value = value; } }
+            public string itemText { get { return Label; } set { Label = value; } }
+        }
+
+        protected partial class MultiLineItem
+        {
+            /// <summary>The values shown side by side (or one per line), and their brushes.</summary>
+            public List<string> Values => lines;
+            public List<SolidBrush> ValueBrushes => valueBrushes;
         }
 
         /// <summary>Puts the box back at its start place in the window (docked at the top left).</summary>

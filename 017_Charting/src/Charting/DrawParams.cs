@@ -51,6 +51,7 @@ namespace Charting
         public AdvancedChartRenderer mainItem => SeriesRenderer;
         public AdvancedChartRenderer mainSeries => SeriesRenderer;
         public AdvancedChartRenderer seriesItem => SeriesRenderer;
+        public AdvancedChartControl chart => Chart;
         public AdvancedChartRenderer SeriesItem => SeriesRenderer;
         public AdvancedChartRenderer minuteSeriesData => SeriesRenderer;
         public AdvancedChartRenderer SeriesData => SeriesRenderer;

@@ -10,6 +10,7 @@ namespace Charting
     {
         public static double DistanceToSegment(int[] p0, int[] p1, int x, int y) { return DistanceMath.DistanceToSegment(p0, p1, x, y); }
         public static double DistanceToSegment(Point p0, Point p1, int x, int y) { return DistanceMath.DistanceToSegment(p0, p1, x, y); }
+        public static double DistanceToSegment(PointF p0, PointF p1, int x, int y) { return DistanceMath.DistanceToSegment(Point.Round(p0), Point.Round(p1), x, y); }
         public static double DistanceToLine(int[] p1, int[] p2, int x, int y) { return DistanceMath.DistanceToLine(p1, p2, x, y); }
         public static double DistanceToLine(Point p1, Point p2, int x, int y) { return DistanceMath.DistanceToLine(p1, p2, x, y); }
         public static double PointLineDistance(Point p1, Point p2, int x, int y) { return DistanceMath.DistanceToLine(p1, p2, x, y); }

@@ -13,5 +13,10 @@ namespace Charting
         tlOutTop = 5,
         tlInBottom = 6,
         tlOutBottom = 7,
+        // The names the arc drawing uses: fixed at the top or bottom, or fitted along the arc.
+        Bottom = FixedBottom,
+        Top = FixedTop,
+        TopFit = FloatingTop,
+        BottomFit = FloatingBottom,
     }
 }

@@ -7,6 +7,9 @@ using AppHost;
 
 namespace Charting
 {
+    // The chart's UI context, not the global one of the panels.
+    using AppContext2 = AppHost.AppContext2;
+
 	/// <summary>
 	/// Draws one horizontal level line and hands a label to the price scale; nothing draws while
 	/// Level is null.

@@ -23,6 +23,11 @@ namespace Charting
         public bool BodyDragged => IsMovingWhole;
         public bool fsq { get { return IsMoving; } set { IsMoving = value; } }
         public int fss { get { return StartY; } set { StartY = value; } }
+        /// <summary>The handle being moved (-1: none), the point it started from, and whether the move is over.</summary>
+        public int PointIndex { get { return MovingPointIndex; } set { MovingPointIndex = value; } }
+        public int pointIndex { get { return MovingPointIndex; } set { MovingPointIndex = value; } }
+        public double[] CurrentPoint;
+        public bool IsCompleted { get { return !IsMoving; } set { IsMoving = !value; } }
 
         #region Fields the code above uses
 

@@ -90,5 +90,8 @@ namespace Charting
 
             return false;
         }
+
+        /// <summary>The polygon's corners on screen, reused between frames.</summary>
+        private new Point[] screenPoints;
     }
 }

@@ -97,6 +97,7 @@ namespace Charting
         #region Fields
 
         protected internal List<PointF> screenPolyline;
+        protected List<PointF> curvePoints => screenPolyline;
 
         #endregion
     }

@@ -86,7 +86,7 @@ namespace Charting
                     }
                 case ChartPropertyKey.SeriesKind:
                     {
-                        chart.eil.hxy = (__n96041a226a964465808f2859.ChartSeriesKind)value;
+                        chart.eil.hxy = (ChartSeriesKind)value;
                         break;
                     }
                 case ChartPropertyKey.StartDate:

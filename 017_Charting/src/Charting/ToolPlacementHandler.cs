@@ -17,7 +17,7 @@ namespace Charting
     public class ToolPlacementHandler : ChartIndicatorBase, IToolsOwner
     {
         #region Constructor
-        public ToolPlacementHandler(ToolsRenderer strategy)
+        internal ToolPlacementHandler(ToolsRenderer strategy)
         {
             Strategy = strategy;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using Charting3;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
@@ -83,10 +84,18 @@ namespace Charting
             /// </summary>
             public static bool ForceAllSessions => false;
             public static bool IgnoreTimeFrameInfo => false;
+            /// <summary>Session highlights take the theme's colour instead of their own (off: the colour is a setting).</summary>
+            public static bool UseUiColor => false;
 
             #endregion
 
             #region values
+
+            /// <summary>Gives the pen the dash style of the given index (Utils.ApplyDashStyle).</summary>
+            public static Pen AppendDashStyle(Pen pen, int style) { return Utils.ApplyDashStyle(pen, style); }
+
+            /// <summary>The least-squares line through the points {x, y, ...}; null for fewer than two.</summary>
+            public static LinearRegression linearRegressionLine(double[][] points) { return LinearRegression.Fit(points); }
 
             /// <summary>
             /// A value that is not a number or infinite gives the fallback.

@@ -55,6 +55,7 @@ namespace Charting
         public double ConvertBack(double value) { return FromScale(value); }
         public double Transform(double originalValue) { return ToScale(originalValue); }
         public double Revert(double value) { return FromScale(value); }
+        public double fromScale(double value) { return FromScale(value); }
 
         /// <summary>
         /// The value as the scale shows it (ToScale).

@@ -128,28 +128,26 @@ namespace Charting
             {
                 DrawParams curAdvParams = advParams as DrawParams;
 
-                if (curAdvParams != null && curAdvParams.curAdvItem != null)
+                if (curAdvParams != null && curAdvParams.Chart != null)
                 {
-                    AdvancedChartDrawingType advType = curAdvParams.curAdvItem.chartSettings.myAdvanceChartType;
-                    // Interval type 0 is drawn only when Level3Type is 4, matching the same
-                    // condition in ModifyDataBySettingsFilter.
-                    if ((curAdvParams.curAdvItem.IntervalUid.GetIntervalType() == 0)
-                        && (curAdvParams.curAdvItem.IntervalUid.Level3Type != 4))
-                        return;
+                    AdvancedChartDrawingType advType = curAdvParams.Chart.ChartStyle;
 
                     // this drawer isn't compatible with LinesBreak
                     if (advType == AdvancedChartDrawingType.LinesBreak || advType == AdvancedChartDrawingType.Kagi)
                         return;
 
-                    ChartSeries2 cashSeries = curAdvParams.curAdvItem.CashSeries;
+                    ChartSeries2 cashSeries = CashSeries ?? curAdvParams.MainSeries?.Series as ChartSeries2;
+                    if (cashSeries == null)
+                        return;
 
                     Rectangle wnd = window.ClientRectangle;
-                    List<BarInfo> items = cashSeries.ItemList;
+                    // The bars in view (oldest first); each knows its index in the series.
+                    List<BarInfo> items = cashSeries.Bars;
 
                     gr.SetClip(wnd);
 
-                    int itemWidth = (int)window.interval; // width of the volume histogram item
-                    int barWidth = (int)window.interval;
+                    int itemWidth = Math.Max(1, (int)window.BarSpacing); // width of the volume histogram item
+                    int barWidth = itemWidth;
 
                     // Final right position of the volume histogram item
                     double x = wnd.Right - itemWidth;
@@ -205,7 +203,8 @@ namespace Charting
                     // instead of shifting their neighbours.
                     for (int i = items.Count - 1; i >= 0; x -= itemWidth, i--)
                     {
-                        // Get the current X shift
+                        // Get the current X shift: the left edge of the bar's slot.
+                        x = window.PointsConverter.BarIndexToPixel(items[i].Index) - itemWidth / 2.0;
                         int curX = (int)x + deltaPixels;
 
                         // Calculate heights
@@ -214,7 +213,7 @@ namespace Charting
                         if (i > 0)
                             currentGraphVolume = items[i - 1].Volume;
                         else
-                            currentGraphVolume = cashSeries.GetVolumeByMode(window.fromInterval - (int)window.VisibleBarCount - 1);
+                            currentGraphVolume = items[0].Index > 0 ? cashSeries.GetVolumeValue(items[0].Index - 1) : 0;
 
                         int currentGraphVolumeHeight = (int)((wnd.Bottom - Math.Abs(nextGraphVolume) * heightScale));
                         // Filtered after the height has been computed, so only the colouring
@@ -232,12 +231,12 @@ namespace Charting
                             // In plain volume mode the filter compares magnitudes. In delta-style
                             // modes the signed value is compared, so negative deltas can pass or
                             // fail differently.
-                            if (!Utils.IsCorrectValue(cashSettings.RawVolumeColoringMode == VolumeMode.Volume ? tick : nextGraphVolume,
+                            if (!Utils.IsCorrectValue(cashSettings.RawVolumeColoringMode == VolumeMode.TotalVolume ? tick : nextGraphVolume,
                                 this.filterValue, filterOperator, instrument != null ? instrument.LotSize : -1))
                                 continue;
                         }
 
-                        if (cashSettings.RawVolumeColoringMode == VolumeMode.VolumeDelta && CashItemSettings.isOptionEnabled && cashSettings.DrawTicks)
+                        if (cashSettings.RawVolumeColoringMode == VolumeMode.TotalVolumeDelta && CashItemSettings.isOptionEnabled && cashSettings.DrawTicks)
                         {
                             // Delta mode stacks the buy volume from the bottom and then the sell
                             // volume on top of it, each with its own brush and label.
@@ -311,6 +310,8 @@ namespace Charting
             catch { }
         }
 
+        private static readonly StringFormat BottomCenterFormat = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Far };
+
         void DrawVolumeText(Graphics gr, Rectangle barRect, double currentVolume, DrawParams param)
         {
             if (barRect.Width > 10)
@@ -321,7 +322,7 @@ namespace Charting
                 // The label is drawn only when it fits with a 4 px margin on each side. Bars 10 px
                 // wide or narrower are never labelled.
                 if (barRect.Width - 8 > measuredText.Width && barRect.Height - 8 > measuredText.Height)
-                    gr.DrawString(volumeText, textFont, textBrushVal, barRect, StringFormatCache.BottomCenter);
+                    gr.DrawString(volumeText, textFont, textBrushVal, barRect, BottomCenterFormat);
             }
         }
 
@@ -336,31 +337,12 @@ namespace Charting
                 return;
 
             Charting3.BaseInterval item = cashItemSeries.CashItem.GetInterval(index);
-            BarStatisticsData info = item != null &&
-                (cashItemSeries.CashItem.UID.GetIntervalType() != 0
-                || cashItemSeries.CashItem.UID.Level3Type == 4) ?
-                item.Info : null;
+            BarStatisticsData info = item?.Info;
 
-            if (info != null && cashSettings.DrawTicks)
+            // With tick data drawn, delta mode shows the bar's buy minus sell volume.
+            if (info != null && cashSettings.DrawTicks && cashSettings.RawVolumeColoringMode == VolumeMode.Delta)
             {
-                switch (cashSettings.RawVolumeColoringMode)
-                {
-                    case VolumeMode.Delta:
-                        {
-                            currentVolume = info.GetVolumeDelta(PointerDrawer.FindRealInstrument(instrument, cashItemSeries.Settings.CurTick, false));
-                            break;
-                        }
-                    case VolumeMode.Append:
-                        {
-                            currentVolume = info.GetVolumeAppend(PointerDrawer.FindRealInstrument(instrument, cashItemSeries.Settings.CurTick, false));
-                            break;
-                        }
-                    case VolumeMode.Remove:
-                        {
-                            currentVolume = info.GetVolumeRemove(PointerDrawer.FindRealInstrument(instrument, cashItemSeries.Settings.CurTick, false));
-                            break;
-                        }
-                }
+                currentVolume = info.Delta;
             }
         }
 
@@ -519,12 +501,12 @@ namespace Charting
             SolidBrush u_volume_LightTurquoise = fixedColorBrush;
             // Delta bars are coloured by the stacked buy and sell brushes, so they take no mode
             // colouring here.
-            if (cashSettings.RawVolumeColoringMode == VolumeMode.VolumeDelta)
+            if (cashSettings.RawVolumeColoringMode == VolumeMode.TotalVolumeDelta)
                 return u_volume_LightTurquoise;
 
             if (volumeColoringMode == VolumeColoringMode.Fixed)
             {
-                if (cashSettings.RawVolumeColoringMode == VolumeMode.Volume)
+                if (cashSettings.RawVolumeColoringMode == VolumeMode.TotalVolume)
                 {
                     if (currentVolume > 0)
                         u_volume_LightTurquoise = upBrush;
@@ -663,7 +645,7 @@ namespace Charting
                 prop.sortKey = 8;
                 // Colouring mode is disabled in VolumeDelta, where GetCurrentBrush always returns
                 // the fixed brush.
-                prop.enabled = Visible && cashSettings != null && cashSettings.RawVolumeColoringMode != VolumeMode.VolumeDelta;
+                prop.enabled = Visible && cashSettings != null && cashSettings.RawVolumeColoringMode != VolumeMode.Delta;
                 prop.showForSeries = new int[] { 0, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
                 properties.Add(prop);
 
@@ -815,7 +797,7 @@ namespace Charting
 
         #region Fields
 
-        protected internal System.Threading.Tasks.Task movingAverageWorkerThread;
+        protected internal System.Threading.Thread movingAverageWorkerThread;
 
         #endregion
 

@@ -56,14 +56,14 @@ namespace Charting
                     return false;
                 }
 
-                return this.currentWindow.ScaleSettings.AutoScale;
+                return this.currentWindow.AutoScale;
             }
 
             set
             {
                 if (this.currentWindow != null)
                 {
-                    this.currentWindow.ScaleSettings.AutoScale = value;
+                    this.currentWindow.AutoScale = value;
                 }
             }
         }

@@ -29,6 +29,8 @@ namespace Charting
             if (scaler != null)
             {
                 scaler.FindMinMax(out cMinFloatY, out cMaxFloatY, this);
+                totalMinFloatY = cMinFloatY;
+                totalMaxFloatY = cMaxFloatY;
             }
             Autoscale();
             CalcScales();
@@ -290,6 +292,9 @@ namespace Charting
         protected internal double gcMaxFloatX;
         protected internal double gcMinFloatX;
         protected internal bool updatingOnlyY;
+        /// <summary>The Y range of all the data (ResetScales), which bounds how far Y can be zoomed in.</summary>
+        protected internal double totalMaxFloatY;
+        protected internal double totalMinFloatY;
 
         #endregion
     }

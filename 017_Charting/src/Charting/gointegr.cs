@@ -469,6 +469,10 @@ namespace Charting
         protected internal Rectangle containerBounds;
         protected internal StringFormat formatStr;
         public ClusterPreview InfoItem { get; set; }
+        /// <summary>The series drawn in the preview, and the small window it is drawn in.</summary>
+        public ClusterPreview PreviewRenderer => InfoItem;
+        public ClusterPreview bxb => InfoItem;
+        public PreviewPanel PreviewWindow => tooltipContainer;
         protected internal Rectangle infoItemBounds;
         protected internal int mouseCoordinate;
         protected internal Font timelineFont;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using OnBoardingModel;
 
 namespace AccessLevels
 {
@@ -28,133 +29,133 @@ namespace AccessLevels
                 0,
                 new List<SlideItem>()
                 {
-                    new SlideItem("onBoarding.slide0.header1", false, 549, 328, 0, 93, TitleFontSize, AccessLevel.Center, AccessLevel.Right),
-                    new SlideItem("onBoarding.slide0.text1", false, 565, 430, 309, 63, SmallTextFontSize, AccessLevel.Right, AccessLevel.Left)
+                    new SlideItem("onBoarding.slide0.header1", false, 549, 328, 0, 93, TitleFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Right),
+                    new SlideItem("onBoarding.slide0.text1", false, 565, 430, 309, 63, SmallTextFontSize, OnBoardingAlignment.Right, OnBoardingAlignment.Left)
                 }
             },
             {
                 1,
                 new List<SlideItem>()
                 {
-                    new SlideItem("onBoarding.slide1.header1", true, 500, 640, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide1.text1", false, 500, 712, 700, 84, TextFontSize, AccessLevel.Center, AccessLevel.Left),
+                    new SlideItem("onBoarding.slide1.header1", true, 500, 640, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide1.text1", false, 500, 712, 700, 84, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                 }
             },
             {
                 2,
                 new List<SlideItem>()
                 {
-                    new SlideItem("onBoarding.slide2.header1", true, 466, 482, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide2.text1", false, 550, 564, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide2.text2", false, 550, 681, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
+                    new SlideItem("onBoarding.slide2.header1", true, 466, 482, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide2.text1", false, 550, 564, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide2.text2", false, 550, 681, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                 }
             },
             {
                 3,
                 new List<SlideItem>()
                 {
-                    new SlideItem("onBoarding.slide3.header1", true, 828, 142, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide3.text1", false, 904, 228, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide3.header2", true, 828, 373, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide3.text2", false, 900, 457, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide3.header3", true, 828, 616, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide3.text3", false, 904, 705, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
+                    new SlideItem("onBoarding.slide3.header1", true, 828, 142, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide3.text1", false, 904, 228, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide3.header2", true, 828, 373, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide3.text2", false, 900, 457, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide3.header3", true, 828, 616, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide3.text3", false, 904, 705, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                 }
             },
             {
                 4,
                 new List<SlideItem>()
                 {
-                    new SlideItem("onBoarding.slide4.header1", true, 914, 337, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide4.text1", false, 985, 423, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide4.header2", true, 914, 553, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide4.text2", false, 985, 638, 600, 28, TextFontSize, AccessLevel.Center, AccessLevel.Left),
+                    new SlideItem("onBoarding.slide4.header1", true, 914, 337, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide4.text1", false, 985, 423, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide4.header2", true, 914, 553, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide4.text2", false, 985, 638, 600, 28, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                 }
             },
             {
                 5,
                     new List<SlideItem>()
                     {
-                        new SlideItem("onBoarding.slide5.header1", true, 505, 385, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                        new SlideItem("onBoarding.slide5.text1", false, 558, 465, 600, 84, TextFontSize, AccessLevel.Center, AccessLevel.Left),
+                        new SlideItem("onBoarding.slide5.header1", true, 505, 385, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                        new SlideItem("onBoarding.slide5.text1", false, 558, 465, 600, 84, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                     }
             },
             {
                 6,
                     new List<SlideItem>()
                     {
-                        new SlideItem("onBoarding.slide6.header1", true, 834, 238, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                        new SlideItem("onBoarding.slide6.text1", false, 895, 299, 600, 84, TextFontSize, AccessLevel.Center, AccessLevel.Left),
-                        new SlideItem("onBoarding.slide6.text2", false, 820, 470, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
-                        new SlideItem("onBoarding.slide6.text3", false, 895, 583, 600, 112, TextFontSize, AccessLevel.Center, AccessLevel.Left),
+                        new SlideItem("onBoarding.slide6.header1", true, 834, 238, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                        new SlideItem("onBoarding.slide6.text1", false, 895, 299, 600, 84, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                        new SlideItem("onBoarding.slide6.text2", false, 820, 470, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                        new SlideItem("onBoarding.slide6.text3", false, 895, 583, 600, 112, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                     }
             },
             {
                 7,
                     new List<SlideItem>()
                     {
-                        new SlideItem("onBoarding.slide7.header1", true, 808, 519, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                        new SlideItem("onBoarding.slide7.text1", false, 891, 593, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
-                        new SlideItem("onBoarding.slide7.text2", false, 891, 736, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
+                        new SlideItem("onBoarding.slide7.header1", true, 808, 519, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                        new SlideItem("onBoarding.slide7.text1", false, 891, 593, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                        new SlideItem("onBoarding.slide7.text2", false, 891, 736, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                     }
             },
             {
                 8,
                     new List<SlideItem>()
                     {
-                        new SlideItem("onBoarding.slide8.header1", true, 596, 25, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                        new SlideItem("onBoarding.slide8.text1", false, 691, 107, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
-                        new SlideItem("onBoarding.slide8.text2", false, 691, 210, 600, 28, TextFontSize, AccessLevel.Center, AccessLevel.Left),
+                        new SlideItem("onBoarding.slide8.header1", true, 596, 25, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                        new SlideItem("onBoarding.slide8.text1", false, 691, 107, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                        new SlideItem("onBoarding.slide8.text2", false, 691, 210, 600, 28, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                     }
             },
             {
                 9,
                     new List<SlideItem>()
                     {
-                        new SlideItem("onBoarding.slide9.header1", true, 902, 79, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                        new SlideItem("onBoarding.slide9.text1", false, 980, 156, 600, 84, TextFontSize, AccessLevel.Center, AccessLevel.Left),
+                        new SlideItem("onBoarding.slide9.header1", true, 902, 79, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                        new SlideItem("onBoarding.slide9.text1", false, 980, 156, 600, 84, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                     }
             },
             {
                 10,
                 new List<SlideItem>()
                 {
-                    new SlideItem("onBoarding.slide10.header1", true, 751, 282, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide10.text1", false, 835, 348, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
+                    new SlideItem("onBoarding.slide10.header1", true, 751, 282, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide10.text1", false, 835, 348, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                 }
             },
             {
                 11,
                 new List<SlideItem>()
                 {
-                    new SlideItem("onBoarding.slide11.header1", true, 915, 100, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide11.text1", false, 957, 178, 600, 28, TextFontSize, AccessLevel.Center, AccessLevel.Left),
+                    new SlideItem("onBoarding.slide11.header1", true, 915, 100, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide11.text1", false, 957, 178, 600, 28, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                 }
             },
             {
                 12,
                 new List<SlideItem>()
                 {
-                    new SlideItem("onBoarding.slide12.header1", true, 859, 565, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide12.text1", false, 927, 644, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
-                    new SlideItem("onBoarding.slide12.text2", false, 859, 732, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
+                    new SlideItem("onBoarding.slide12.header1", true, 859, 565, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide12.text1", false, 927, 644, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                    new SlideItem("onBoarding.slide12.text2", false, 859, 732, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                 }
             },
             {
                 13,
                     new List<SlideItem>()
                     {
-                        new SlideItem("onBoarding.slide13.header1", true, 174, 290, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                        new SlideItem("onBoarding.slide13.text1", false, 175, 364, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
-                        new SlideItem("onBoarding.slide13.header2", true, 462, 676, 0, 55, HeaderFontSize, AccessLevel.Center, AccessLevel.Left),
-                        new SlideItem("onBoarding.slide13.text2", false, 465, 750, 600, 56, TextFontSize, AccessLevel.Center, AccessLevel.Left),
+                        new SlideItem("onBoarding.slide13.header1", true, 174, 290, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                        new SlideItem("onBoarding.slide13.text1", false, 175, 364, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                        new SlideItem("onBoarding.slide13.header2", true, 462, 676, 0, 55, HeaderFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
+                        new SlideItem("onBoarding.slide13.text2", false, 465, 750, 600, 56, TextFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                     }
             },
             {
                 14,
                 new List<SlideItem>()
                 {
-                    new SlideItem("onBoarding.slide14.header1", true, 475, 310, 0, 200, DoneFontSize, AccessLevel.Center, AccessLevel.Left),
+                    new SlideItem("onBoarding.slide14.header1", true, 475, 310, 0, 200, DoneFontSize, OnBoardingAlignment.Center, OnBoardingAlignment.Left),
                 }
             }
         };
@@ -224,13 +225,13 @@ namespace AccessLevels
         private double fontSize;
         private readonly string text;
         private readonly double left, top, width, height;
-        private AccessLevel textAlignment, itemHorizontalAlignment;
+        private OnBoardingAlignment textAlignment, itemHorizontalAlignment;
         /// <summary>
         /// Coordinates arrive as integers and are stored as doubles; a width of 0 is used by every
         /// header entry in the table.
         /// </summary>
         public SlideItem(string text, bool underlied, int x, int y, int width, int height,
-            double fontSize = 0, AccessLevel textAlighnment = AccessLevel.Center, AccessLevel itemHorizontalAlignment = AccessLevel.Left)
+            double fontSize = 0, OnBoardingAlignment textAlighnment = OnBoardingAlignment.Center, OnBoardingAlignment itemHorizontalAlignment = OnBoardingAlignment.Left)
         {
             underlined = underlied;
             this.text = text;
@@ -249,7 +250,7 @@ namespace AccessLevels
         public double Top { get { return top; } }
         public double Width { get { return width; } }
         public double Height { get { return height; } }
-        public AccessLevel TextAlignment { get { return textAlignment; } set { textAlignment = value; } }
-        public AccessLevel ItemHorizontalAlignment { get { return itemHorizontalAlignment; } set { itemHorizontalAlignment = value; } }
+        public OnBoardingAlignment TextAlignment { get { return textAlignment; } set { textAlignment = value; } }
+        public OnBoardingAlignment ItemHorizontalAlignment { get { return itemHorizontalAlignment; } set { itemHorizontalAlignment = value; } }
     }
 }

@@ -46,5 +46,7 @@ namespace Accounts2
         /// By default the result includes MAM and linked accounts but not spread accounts.
         /// </summary>
         List<Account> GetFilteredAccounts(bool addMAM = true,bool addLinked = true, bool addSpread=false);
+        List<Account> GetAccounts(bool addMAM, bool addLinked, bool addSpread);
+        Account GetByAccountLogin(string login);
     }
 }

@@ -502,6 +502,16 @@ namespace Accounts2
         /// spread accounts are dropped only in read-only mode. Any exception returns the accounts
         /// gathered so far.
         /// </summary>
+        /// <summary>
+        /// GetFilteredAccounts under the name the scripts and panels call it by.
+        /// </summary>
+        public List<Account> GetAccounts(bool addMAM, bool addLinked, bool addSpread) => GetFilteredAccounts(addMAM, addLinked, addSpread);
+
+        /// <summary>
+        /// The account shown under this login (an account without its own login goes by its id).
+        /// </summary>
+        public Account GetByAccountLogin(string login) => GetAccounts().Find(a => a.AccountLogin == login);
+
         public List<Account> GetFilteredAccounts(bool addMAM = true, bool addLinked = true, bool addSpread = false)
         {
             List<Account> sortedList = new List<Account>();

@@ -30,6 +30,68 @@ namespace Accounts2
             dataManager = multiDataCache;
         }
 
+        // IAccountRepository under the names this class gives its members (the events as
+        // SubscribeToCache forwards them).
+        event AccountEventHandler IAccountRepository.AccountAdded
+        {
+            add { AccountAdded2 += value; }
+            remove { AccountAdded2 -= value; }
+        }
+
+        event AccountEventHandler IAccountRepository.AccountRemoved
+        {
+            add { AccountDeleted += value; }
+            remove { AccountDeleted -= value; }
+        }
+
+        event AccountEventHandler IAccountRepository.AccountUpdated
+        {
+            add { AccountBlocked += value; }
+            remove { AccountBlocked -= value; }
+        }
+
+        event AccountEventHandler IAccountRepository.UserAdded
+        {
+            add { AccountUnblocked += value; }
+            remove { AccountUnblocked -= value; }
+        }
+
+        event AccountEventHandler IAccountRepository.UserRemoved
+        {
+            add { AccountUpdated2 += value; }
+            remove { AccountUpdated2 -= value; }
+        }
+
+        public int AccountCount => AccountCount2;
+
+        public bool IsLoaded => HasAnyFlag;
+
+        public Accounts.IAccountStore AccountFilter => ActiveCache;
+
+        public Account FindAccountByFullName(string fullAccString) => AccountByFullAccString(fullAccString);
+
+        public List<Account> GetAllAccounts() => GetAccounts();
+
+        /// <summary>
+        /// The account of that id in the first cache that holds it.
+        /// </summary>
+        public Account FindAccount(string id)
+        {
+            foreach (DataCache2 item in DataCacheList)
+            {
+                Account account = item.AccountCache.FindAccount(id);
+                if (account != null)
+                {
+                    return account;
+                }
+            }
+            return null;
+        }
+
+        public Account FindAccountById(string id) => FindAccount(id);
+
+        public Account GetAccountById(string id) => FindAccount(id);
+
         /// <summary>
         /// Only the manager's current cache is exposed here, not the aggregate; it is null until
         /// that cache exists.
@@ -98,7 +160,7 @@ namespace Accounts2
             List<Account> list = new List<Account>();
             foreach (DataCache2 item in DataCacheList)
             {
-                list.AddRange(item.AccountCache.SpcreadAccountList());
+                list.AddRange(item.AccountCache.GetAccounts().FindAll(a => a.IsAccountForSpreadPanel));
             }
 
             return list;
@@ -150,7 +212,7 @@ namespace Accounts2
 
             foreach (DataCache2 item in DataCacheList)
             {
-                Account account = item.AccountCache.AccountByFullAccString(fullAccString);
+                Account account = item.AccountCache.FindAccountByFullName(fullAccString);
                 if (account != null)
                 {
                     return account;
@@ -254,6 +316,16 @@ namespace Accounts2
                 AccountDeleted(sender, acc);
             }
         }
+
+        /// <summary>
+        /// GetFilteredAccounts under the name the scripts and panels call it by.
+        /// </summary>
+        public List<Account> GetAccounts(bool addMAM, bool addLinked, bool addSpread) => GetFilteredAccounts(addMAM, addLinked, addSpread);
+
+        /// <summary>
+        /// The account shown under this login (an account without its own login goes by its id).
+        /// </summary>
+        public Account GetByAccountLogin(string login) => GetAccounts().Find(a => a.AccountLogin == login);
 
         public List<Account> GetFilteredAccounts(bool addMAM = true, bool addLinked = true, bool addSpread = false)
         {

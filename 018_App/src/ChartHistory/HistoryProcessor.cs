@@ -17,9 +17,27 @@ namespace ChartHistory {
                 return history;
             }
 
-            int resultLastRecord = 0;
-            history = ChartHost.Normalize(history, ref resultLastRecord);
+            history = Normalize(history);
             return ResampleHistory(history, instrument, originalPeriod, timeFrame.HistoryType, timeFrame.OnlyMainSession == false);
+        }
+
+        /// <summary>
+        /// The bars in time order, one per start time (a later bar with the same start replaces
+        /// the earlier one).
+        /// </summary>
+        private static List<BaseInterval> Normalize(List<BaseInterval> history) {
+            if (history == null) {
+                return new List<BaseInterval>();
+            }
+
+            var byTime = new SortedDictionary<long, BaseInterval>();
+            foreach (BaseInterval bar in history) {
+                if (bar != null) {
+                    byTime[bar.LeftTicks] = bar;
+                }
+            }
+
+            return new List<BaseInterval>(byTime.Values);
         }
 
         public static List<BaseInterval> ResampleHistory(List<BaseInterval> baseHistory, IInstrument instr, int newPeriod, int historyType, bool showExtendedSession = true) {
@@ -49,10 +67,9 @@ namespace ChartHistory {
                 if (current == null || currentDateTime >= current.RightTime) {
                     currentDateTime = AlignToStep(new System.DateTime(currentDateTime.Year, currentDateTime.Month, currentDateTime.Day,
                         currentDateTime.Hour, currentDateTime.Minute, currentDateTime.Second), step);
-                    BaseInterval newBar = new BaseInterval(currentDateTime, 10093 * step);
+                    BaseInterval newBar = new BaseInterval(currentDateTime, 10093 * step, 0, false);
                     newBar.SetBordersFromTimes(currentDateTime, currentDateTime.AddSeconds(step));
                     newBar.MergeFrom(bar, HistoryType);
-                    newBar.InstrumentKey = bar.InstrumentKey;
                     list.Add(newBar);
                     current = newBar;
                 } else {

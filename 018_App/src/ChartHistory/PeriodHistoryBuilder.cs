@@ -52,7 +52,7 @@ namespace ChartHistory {
             BaseInterval bar = null;
             int num = 0;
             while (num < baseHistory.Count) {
-                bar = new BaseInterval(baseHistory[num].LeftTime, newPeriod, serverOffset, roundTimeDown: true);
+                bar = new BaseInterval(baseHistory[num].LeftTime, newPeriod, serverOffset, true);
                 BaseInterval sourceBar = baseHistory[num];
                 DateTime dateTime = TimeZoneInfo.ConvertTimeFromUtc(sourceBar.LeftTime, instrumentTimeZone);
                 DateTime dateTime2 = TimeZoneInfo.ConvertTimeFromUtc(sourceBar.RightTime, instrumentTimeZone);
@@ -205,7 +205,7 @@ namespace ChartHistory {
         public static List<BaseInterval> BuildHistory(List<BaseInterval> baseHistory, IInstrument instr, int newPeriod, int historyType, bool showExtendedSession) {
             BarHistory history = new BarHistory(baseHistory, baseHistory.Count);
             history.Period = newPeriod;
-            string dataStreamTableId = TradeApplication.Instance.Connections.Items[0].DataStreamTableId;
+            string dataStreamTableId = TradeApplication.Instance.FirstConnection?.VendorName;
             DataCache2 dataCache = TradeApplication.Instance.TradeManager.GetDataCache(dataStreamTableId);
             QuoteCache quoteCache = dataCache?.TradeConnection.GetQuoteCache(dataStreamTableId);
             int serverOffset = ((quoteCache != null) ? quoteCache.ServerTimeZone : 0);
@@ -235,11 +235,11 @@ namespace ChartHistory {
                 case 360:
                 case 480:
                 case 720:
-                    newBar = new BaseInterval(bar.LeftTime, newPeriod, serverOffset, roundTimeDown: true);
+                    newBar = new BaseInterval(bar.LeftTime, newPeriod, serverOffset, true);
                     break;
                 default:
                     if (newPeriod > 1440) {
-                        newBar = new BaseInterval(GetBarReferenceTime(bar, newPeriod), newPeriod, serverOffset, roundTimeDown: true);
+                        newBar = new BaseInterval(GetBarReferenceTime(bar, newPeriod), newPeriod, serverOffset, true);
                         if (bar.Settlement.HasValue) {
                             newBar.Settlement = bar.Settlement;
                         }
@@ -249,7 +249,6 @@ namespace ChartHistory {
                     break;
                 }
 
-                newBar.InstrumentKey = bar.InstrumentKey;
                 if (newBar.RightTime < bar.LeftTime) {
                     num++;
                     continue;
@@ -267,7 +266,7 @@ namespace ChartHistory {
                     BaseInterval resultBar = history[i];
                     DateTime dateTime;
                     if (instr != null) {
-                        dateTime = instr.Session.GetSessionPeriodRange(resultBar.LeftTime).Item1;
+                        dateTime = instr.Session.GetSessionPeriodRange(resultBar.LeftTime, showExtendedSession).Item1;
                     } else {
                         BaseInterval lastBar = baseHistory[baseHistory.Count - 1];
                         int hour = lastBar.LeftTime.Hour;
@@ -341,7 +340,6 @@ namespace ChartHistory {
 
                 if (bar.LeftTime >= dateTime && bar.LeftTime < dateTime2) {
                     BaseInterval newBar = new BaseInterval(dateTime, newPeriod, serverOffset);
-                    newBar.InstrumentKey = bar.InstrumentKey;
                     if (newBar.RightTime > dateTime2) {
                         newBar.RightTicks = dateTime2.Ticks;
                     }

@@ -406,6 +406,15 @@ namespace Charting
             }
         }
 
+        /// <summary>
+        /// The folder scripts keep their data in: the program's data folder (the history folder
+        /// before the application has set it).
+        /// </summary>
+        public static string GetDataPath()
+        {
+            return TradeHistory.TradeApplication.Instance?.DataPath ?? AppConfig.HistoryFolder;
+        }
+
         public static string GetOptionTypeName(int code)
         {
             if (code == 0)
@@ -540,6 +549,8 @@ namespace Charting
             HOT_BUTTON = 18,
             CHART_VISUAL_DB_CLICK_OR_CONTEXT_MENU = 19,
             TRADINGSYSTEMLIST = 20,
+            /// <summary>An order a strategy places without a script of its own (the trading systems).</summary>
+            Strategy = TRADINGSYSTEMLIST,
             MATRIX_OE = 21,
             MAM_OE = 22,
             CONSOLE = 23,

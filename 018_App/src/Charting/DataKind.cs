@@ -6,6 +6,10 @@ namespace Charting
 	public enum DataKind
 	{
 		Historical,
-		RealTime
+		RealTime,
+		/// <summary>
+		/// The marker a script puts last in an input parameter's Items: the parameter is not shown.
+		/// </summary>
+		Hidden
 	}
 }

@@ -6,6 +6,13 @@ namespace Charting
 	public enum InstrumentMode
 	{
 		Single,
-		Multiple
+		Multiple,
+		// The names the options code gives the same two values (server rule
+		// FUNCTION_DIRECT_OPTIONS_SELECTING): 0, options are reached through their underlier (the
+		// forward), and 1, option series are selected directly.
+		Default = Single,
+		Underlier = Single,
+		Forward = Single,
+		ag_EXPERT = Multiple
 	}
 }

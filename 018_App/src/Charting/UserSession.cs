@@ -134,6 +134,35 @@ namespace Charting
 			return this.Manager?.GetRuleValue(name, null);
 		}
 
+		/// <summary>
+		/// A rule's numeric value for the account (a FUNCTION_ rule that is on is 1); 0 when no
+		/// connection sets it.
+		/// </summary>
+		public double GetRuleValue(string name, Account account)
+		{
+			TradingDataManager manager = this.Manager;
+			return manager != null ? manager.GetRuleDoubleForAccount(name, account) : 0d;
+		}
+
+		/// <summary>
+		/// A right of the user for the account (State("FUNCTION_TRADING", account)).
+		/// </summary>
+		public bool State(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+
+		/// <summary>
+		/// Totals are shown in the accounts' (assets') own currency rather than the server's.
+		/// </summary>
+		public bool ShowInAccountCurrency
+		{
+			get
+			{
+				TradingDataManager manager = this.Manager;
+				return manager != null && manager.ShowInAccountCurrency;
+			}
+		}
+
+		public bool ShowInAssetCurrency { get { return this.ShowInAccountCurrency; } }
+
 		public bool IsSingleAccount
 		{
 			get
@@ -192,6 +221,12 @@ namespace Charting
 		public Accounts2.IAccountRepository GetAccountStore() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository Accounts { get { return this.GetAccountCache(); } }
 		public Accounts2.IAccountRepository axsl { get { return this.GetAccountCache(); } }
+		public Accounts2.IAccountRepository GetAccountManager() { return this.GetAccountCache(); }
+		public Accounts2.IAccountRepository AccountManager { get { return this.GetAccountCache(); } }
+
+		public User GetUserByLogin(string login) { return this.DCache?.AccountCache?.FindUserByLogin(login); }
+
+		public IOrderBook GetOrders() { return this.GetTradingCache(); }
 
 		/// <summary>
 		/// The accounts of the logged-in user by account name.
@@ -229,6 +264,32 @@ namespace Charting
 		public TradingDataManager GetEventHub() { return this.Manager; }
 		public TradingDataManager GetEvents() { return this.Manager; }
 		public TradingDataManager GetOrderEvents() { return this.Manager; }
+
+		#endregion
+
+		#region deal tickets
+
+		/// <summary>
+		/// A deal ticket (a trading idea's notice or refusal) for the deal-tickets pane, which
+		/// subscribes here.
+		/// </summary>
+		public event System.Action<TradingIdeas.SignalTicket> DealTicketShown;
+
+		public void vmq(TradingIdeas.SignalTicket ticket)
+		{
+			this.DealTicketShown?.Invoke(ticket);
+		}
+
+		#endregion
+
+		#region the account linking of the panels
+
+		private readonly AccountLinking accountLinking = new AccountLinking();
+
+		public AccountLinking GetActionGate() { return this.accountLinking; }
+		public AccountLinking GetAccountSelection() { return this.accountLinking; }
+		public AccountLinking GetAccountLookup() { return this.accountLinking; }
+		public Dictionary<string, Account> GetExcludedAccounts() { return this.accountLinking.GetExcludedAccounts(); }
 
 		#endregion
 	}

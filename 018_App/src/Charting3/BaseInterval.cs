@@ -50,6 +50,12 @@ namespace Charting3
 
         public int IntervalCoef = 1;
 
+        /// <summary>
+        /// The settlement price of a day bar when the server gives one (kept when day bars are
+        /// aggregated into week or month bars).
+        /// </summary>
+        public double? Settlement;
+
         // The names the bar series (renko, line break, point and figure, portfolio) read the
         // same values by.
         public double[] Data { get => Values; set => Values = value; }
@@ -145,7 +151,7 @@ namespace Charting3
             }
         }
 
-        public BaseInterval(DateTime startTime, int period, int serverOffset, bool correctStartTime)
+        public BaseInterval(DateTime startTime, int period, int serverOffset, bool correctStartTime = true)
         {
             if (period == 0)
             {

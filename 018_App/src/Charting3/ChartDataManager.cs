@@ -141,9 +141,9 @@ namespace Charting3
             var parameters = GetParamsForCluster(item.GetInstrument(), item.Quotes, from, to, forcereload);
 
             SendLoadRequestBarAnalysis(item, parameters, token);
-            // aipj runs even when SendLoadRequestBarAnalysis returned early, for example while
+            // Refresh runs even when SendLoadRequestBarAnalysis returned early, for example while
             // disconnected.
-            item.aipj();
+            item.Refresh();
             return parameters;
         }
 	}

@@ -690,6 +690,23 @@ namespace Charting3
         }
 
         /// <summary>
+        /// The chart is told to redraw the bars (a chunk of history was filled in).
+        /// </summary>
+        public void Refresh()
+        {
+            RefreshBars(true);
+        }
+
+        /// <summary>
+        /// Bars were changed in place: what the indicators computed on them is dropped and
+        /// computed anew.
+        /// </summary>
+        public void ResetCache()
+        {
+            RefreshIndicators();
+        }
+
+        /// <summary>
         /// Replaces the bars with the given history (oldest first) and computes the indicators on
         /// them.
         /// </summary>

@@ -48,6 +48,11 @@ namespace Connections
         public List<VendorConnection> ActiveConnections => activeConnections;
 
         /// <summary>
+        /// The active connections under the name the strategies read them by.
+        /// </summary>
+        public List<VendorConnection> Active => activeConnections;
+
+        /// <summary>
         /// True only when every connection is Disconnected; an empty list gives true.
         /// </summary>
         public bool AllConnected

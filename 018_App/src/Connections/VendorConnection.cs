@@ -157,6 +157,15 @@ namespace Connections {
             }
         }
 
+        /// <summary>
+        /// The user name, the state and the session under the method names the connection screens call.
+        /// </summary>
+        public string GetLogin() => UserName;
+
+        public ConnectionState GetState() => State;
+
+        public TradeSession GetVendor() => VendorConnectionObject;
+
         private ConnectionList _myProcessor;
 
         public ConnectionList Listener {

@@ -12,6 +12,6 @@ namespace History
 		/// <summary>
 		/// Takes an int service and an onlyMainSession switch and returns a List.
 		/// </summary>
-		List<hk.PriceBar> GetSessions(int service, bool onlyMainSession);
+		List<Charting3.BaseInterval> GetSessions(int service, bool onlyMainSession);
 	}
 }

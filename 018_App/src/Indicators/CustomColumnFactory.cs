@@ -24,6 +24,7 @@ using LorbeVik.Cache.Instruments;
 using LorbeVik.Cache.Orders;
 using LorbeVik.Cache.Routes;
 using LogEntry = Indicators.ScriptMessage;
+using ItemKind = com.TalnoNor.Trading.util.AccountPerformanceRowsType;
 using Utilities;
 
 namespace Indicators
@@ -631,7 +632,7 @@ namespace Indicators
 			// lies in year 1.
 			if (StatusStart.Year > 1)
 			{
-				result = Utils.FormatTimeSpan(GetWorkingTime(), PanelMode.HoursMinutes);
+				result = Utils.FormatTimeSpan(GetWorkingTime(), TimePeriodsStringFormat.SMALL_TWO_PERIODS);
 			}
 			return result;
 		}
@@ -1729,7 +1730,7 @@ namespace Indicators
 			{
 				// Order matters: load the project, restore its content, check the server key
 				// (which may switch the strategy off), then attach it to a chart.
-				ProjectEntry entry = app.TradeManager.ModuleStore.FindProject(name, Runtime.Shared.ProjectType.Strategy);
+				ProjectEntry entry = app.TradeManager.ModuleStore.FindByKey(name, Runtime.Shared.ProjectType.Strategy);
 				if (entry == null)
 					return null;
 
@@ -2700,6 +2701,29 @@ namespace Indicators
 		/// Enabled strategies get a new entry each time. Otherwise entries come from a pool of 2000
 		/// and are reused, so older entries in the list may be overwritten by later messages.
 		/// </summary>
+		/// <summary>
+		/// The error a script reads with GetLastError: the code and its default description.
+		/// </summary>
+		public void SetLastError(Runtime.Script.ErrorCodes code)
+		{
+			string text;
+			SetLastError((int)code, DateEncoding.ScriptFunctionLibrary.ErrorMessages.TryGetValue((int)code, out text) ? text : code.ToString());
+		}
+
+		public void SetLastError(int code, string text)
+		{
+			ErrorCode = code;
+			ErrorDescription = text ?? string.Empty;
+		}
+
+		/// <summary>
+		/// The name of the strategy's trading log (StrategyLogger): its title and id.
+		/// </summary>
+		public string LogOwner
+		{
+			get { return string.Format("{0}_{1}", Title, ScriptId); }
+		}
+
 		public void PrintMessage(string message, bool isAlert)
 		{
 			LogEntry entry = null;

@@ -2175,7 +2175,7 @@ namespace Indicators
 			}
 			else if (context.Strategy != null)
 			{
-				timeExpired = context.Strategy.Host.ScriptCache.ConvertTime(timeExpired);
+				timeExpired = context.Strategy.Host.Session.ConvertTime(timeExpired);
 			}
 			// The past-expiry check runs only when a quote exists, so an instrument with no quote
 			// skips it.

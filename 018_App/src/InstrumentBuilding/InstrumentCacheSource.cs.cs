@@ -361,7 +361,7 @@ namespace Trading.PriceLimits
 			default:
 				// Non-percentage modes delegate to the instrument's own price stepping; without an
 				// instrument the price is 0.
-				num = ((_instrument != null) ? ((double)_instrument.CalculatePrice(prevClose, (decimal)limit, allowBoundary: false)) : 0.0);
+				num = ((_instrument != null) ? ((double)_instrument.CalculatePrice(prevClose, (decimal)limit, ignoreFractionalTicks: false)) : 0.0);
 				break;
 			}
 			// A result of zero or below is reported as 0, so a low limit larger than the price
@@ -382,7 +382,7 @@ namespace Trading.PriceLimits
 				{
 					return null;
 				}
-				return CalculateLimitPrice(type, _instrument.InstrumentDayInfo.PreviousClose, limitPrice);
+				return CalculateLimitPrice(type, _instrument.InstrumentDayInfo.PrevSettlementPrice, limitPrice);
 			}
 			case ResultCode.Value:
 				return limitPrice;
@@ -392,8 +392,8 @@ namespace Trading.PriceLimits
 				// Close and settlement prices may depend on the selected account; a missing
 				// application, session or account passes null through.
 				com.TalnoNor.Trading.cache.Account account = TradeHistory.TradeApplication.Instance?.Session?.SelectedAccount;
-				double closePrice = _instrument.InstrumentDayInfo.GetClosePrice(account);
-				double settlementPrice = _instrument.InstrumentDayInfo.GetSettlementPrice(account);
+				double closePrice = _instrument.InstrumentDayInfo.GetPrevClosePrice(account);
+				double settlementPrice = global::Trading.Orders.InstrumentQuoteState3.TodayClosePriceOf(account, _instrument);
 				if (double.IsNaN(settlementPrice) && double.IsNaN(closePrice))
 				{
 					return null;
@@ -405,11 +405,11 @@ namespace Trading.PriceLimits
 			}
 			case ResultCode.PercentageFromThePreviousCloseWithoutExtended:
 			{
-				if (double.IsNaN((_instrument != null) ? _instrument.InstrumentDayInfo.PreviousCloseWithoutExtended : double.NaN))
+				if (double.IsNaN((_instrument != null) ? _instrument.InstrumentDayInfo.ReferencePrice : double.NaN))
 				{
 					return null;
 				}
-				decimal limRef = (decimal)CalculateLimitPrice(type, _instrument.InstrumentDayInfo.PreviousCloseWithoutExtended, limitPrice);
+				decimal limRef = (decimal)CalculateLimitPrice(type, _instrument.InstrumentDayInfo.ReferencePrice, limitPrice);
 				// The raw limit is snapped to the tick grid inward so it never lies outside the
 				// allowed band: a low limit rounds up, a high limit rounds down.
 				return RoundLimitToTick(type, limRef);
@@ -437,13 +437,13 @@ namespace Trading.PriceLimits
 		public string FormatHighPrice(TradeHistory.ClientSettings sett)
 		{
 			double? num = CalculateHighPrice();
-			return (!num.HasValue) ? GetNoneText(sett) : _instrument.formatPrice(num.Value, withSymbol: true);
+			return (!num.HasValue) ? GetNoneText(sett) : _instrument.formatPrice(num.Value);
 		}
 
 		public string FormatLowPrice(TradeHistory.ClientSettings sett)
 		{
 			double? num = CalculateLowPrice();
-			return (!num.HasValue) ? GetNoneText(sett) : _instrument.formatPrice(num.Value, withSymbol: true);
+			return (!num.HasValue) ? GetNoneText(sett) : _instrument.formatPrice(num.Value);
 		}
 
 		public string FormatRange()
@@ -453,8 +453,8 @@ namespace Trading.PriceLimits
 			{
 				object[] obj = new object[2]
 				{
-					(!(_lowLimit > 0.0)) ? "N/A" : _instrument.formatPrice(_lowLimit, withSymbol: true),
-					(!(_highLimit > 0.0)) ? "N/A" : _instrument.formatPrice(_highLimit, withSymbol: true)
+					(!(_lowLimit > 0.0)) ? "N/A" : _instrument.formatPrice(_lowLimit),
+					(!(_highLimit > 0.0)) ? "N/A" : _instrument.formatPrice(_highLimit)
 				};
 				result = string.Format("{0} - {1}", obj);
 			}
@@ -474,7 +474,7 @@ namespace Trading.PriceLimits
 				// raw 10.02 rounds to 10.00, which is below 10.02, so the result becomes 10.05.
 				if (limRef > num)
 				{
-					num = _instrument.CalculatePrice((double)num, decimal.One, allowBoundary: false);
+					num = _instrument.CalculatePrice((double)num, decimal.One, ignoreFractionalTicks: false);
 				}
 				return (double)num;
 			}
@@ -484,7 +484,7 @@ namespace Trading.PriceLimits
 				// 10.98 rounds to 11.00, which is above 10.98, so the result becomes 10.95.
 				if (limRef < num)
 				{
-					num = _instrument.CalculatePrice((double)num, decimal.MinusOne, allowBoundary: false);
+					num = _instrument.CalculatePrice((double)num, decimal.MinusOne, ignoreFractionalTicks: false);
 				}
 				return (double)num;
 			}
@@ -511,14 +511,14 @@ namespace com.TalnoNor.Trading.cache.instruments.LanguageAliases
 			{
 				// Each alias carries the route suffix only when hide-route mode is off; an alias
 				// already in the right form is left unchanged.
-				bool flag = OrderTypes.NumberFormatter.HasRouteSuffix(langAlias.Value);
+				bool flag = global::Trading.Orders.CachedInstrument.HasRouteSuffix(langAlias.Value);
 				if (flag && isHideRouteMode)
 				{
-					LangAliases[langAlias.Key] = OrderTypes.NumberFormatter.RemoveRouteSuffix(langAlias.Value);
+					LangAliases[langAlias.Key] = global::Trading.Orders.CachedInstrument.RemoveRoute(langAlias.Value);
 				}
 				else if (!flag && !isHideRouteMode)
 				{
-					LangAliases[langAlias.Key] = OrderTypes.NumberFormatter.AppendRouteSuffix(langAlias.Value, route);
+					LangAliases[langAlias.Key] = global::Trading.Orders.CachedInstrument.JoinSymbolRoute(langAlias.Value, route);
 				}
 			}
 		}

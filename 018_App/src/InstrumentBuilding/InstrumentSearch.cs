@@ -16,6 +16,7 @@ using App.DataSource;
 using App.Messages;
 using Charting;
 using Connections;
+using NumberFormatter = Trading.Orders.CachedInstrument;
 
 namespace InstrumentBuilding
 {
@@ -301,7 +302,7 @@ namespace InstrumentBuilding
 
         void SelectExchanges(InstrumentListResponse2 value)
         {
-            value.adui.Select(info => info.adup)
+            value.Instruments.Select(info => info.Exchange)
                                      .Distinct()
                                      .ToList()
                                      .ForEach(SelectExchange);
@@ -335,8 +336,8 @@ namespace InstrumentBuilding
                 mess1.RoutesSupported = mess.RoutesSupported;
                 mess1.TradableRoutes = mess.TradableRoutes;
                 mess1.Exp2 = "fakeNonFixedInstrument";
-                mess1.InstrType = ds.UnderlierDate.HasValue ? InstrumentTypeEnum.FUTURES : InstrumentTypeEnum.CASH;
-                var underlierInstrs = TradeApplication.Instance.TradeManager.axmr.__n91fdea6ce66a6339aa4021d4(underlierTradableId);
+                mess1.InstrType = ds.UnderlierDate.HasValue ? InstrumentTypeEnum.FUTURES : InstrumentTypeEnum.EQUITIES;
+                var underlierInstrs = TradeApplication.Instance.TradeManager.Instruments.GetInstrumentsForTradable(underlierTradableId);
                 if (underlierInstrs != null && underlierInstrs.Count > 0)
                 {
                     // If the requested route is neither tradable nor supported for the known
@@ -493,7 +494,7 @@ namespace InstrumentBuilding
                     if (strikeData != null && dateSetting.ContractMonthDate == baseOptInstrument.ExpDate && dateSetting.ContractMonthDate == baseOptInstrument.ExpDate)
                     {
                         dateSetting.StrikePricesList = strikeData.Strikes;
-                        cqn.anhk(dateSetting, strikeData.adve);
+                        InstrumentModels.InstrumentDate.ApplyTo(dateSetting, strikeData.StrikeDetails);
                         AddOptions(result, im, dateSetting, baseOptInstrument.RouteId, true, System.Threading.CancellationToken.None);
                     }
                 }
@@ -537,9 +538,9 @@ namespace InstrumentBuilding
             var res = req.Info;
 
             var result = new List<IInstrument>();
-            if (res != null && res.adui != null)
+            if (res != null && res.Instruments != null)
             {
-                result = BuildInstruments(res.adui, CancellationToken.None, true, false, bmx.MODE_LOOK_FOR_OUTRIGHT).ToList();
+                result = BuildInstruments(res.Instruments, CancellationToken.None, true, false, bmx.MODE_LOOK_FOR_OUTRIGHT).ToList();
 
                 SelectExchanges(res);
             }
@@ -577,7 +578,7 @@ namespace InstrumentBuilding
         {
             // The filter text is normalised before the empty check, and an empty filter with no
             // exchange or type restriction returns nothing without a vendor request.
-            var filter = System.String.IsNullOrEmpty(filterName) ? "" : NumberFormatter.anfm(filterName);
+            var filter = System.String.IsNullOrEmpty(filterName) ? "" : NumberFormatter.RemoveSlash(filterName);
             if (System.String.IsNullOrEmpty(filter) && exchanges == null && instrumentTypes == null)
             {
                 return new List<IInstrument>();
@@ -603,9 +604,9 @@ namespace InstrumentBuilding
             }
 
             List<IInstrument> result = new List<IInstrument>();
-            if (res != null && res.adui != null)
+            if (res != null && res.Instruments != null)
             {
-                result = BuildInstruments(res.adui, cancellationToken, generateStrikes, OptionMasterLookupMode, bmx.MODE_LOOK_FOR_OUTRIGHT);
+                result = BuildInstruments(res.Instruments, cancellationToken, generateStrikes, OptionMasterLookupMode, bmx.MODE_LOOK_FOR_OUTRIGHT);
             }
 
             if (callback != null)
@@ -623,32 +624,32 @@ namespace InstrumentBuilding
             {
                 var im = new InstrumentMessage
                 {
-                    Name = nfi.adum,
-                    TradingExchange = nfi.adup,
+                    Name = nfi.Name,
+                    TradingExchange = nfi.Exchange,
                     MarketDataExchange = nfi.Currency,
-                    CountryId = nfi.adur,
-                    InstrType = nfi.adun,
+                    CountryId = nfi.LotSize,
+                    InstrType = nfi.InstrumentType,
                     TypeId = nfi.Precision,
-                    Id = nfi.aduk,
-                    TradableId = nfi.adul,
-                    ForwardBaseInstrument = nfi.adus,
-                    ForwardBaseInstrumentID = nfi.adux,
+                    Id = nfi.Code,
+                    TradableId = nfi.Symbol,
+                    ForwardBaseInstrument = nfi.Underlying,
+                    ForwardBaseInstrumentID = nfi.GroupId,
                     Exp2 = "fakeNonFixedInstrument",
                     InstrDateSettingsList = nfi.DateSettings,
                     UseOptionDescription = nfi.IsActive,
-                    Descr = nfi.aduz,
+                    Descr = nfi.Description,
                 };
-                if (nfi.aduy != null)
+                if (nfi.LanguageAliases != null)
                 {
-                    im.LanguageAliases = nfi.aduy.GetClone();
+                    im.LanguageAliases = nfi.LanguageAliases.GetClone();
                 }
 
                 var RoutesSupported = new List<int>();
                 var TradableRoutes = new List<int>();
 
-                foreach (var route in nfi.adva)
+                foreach (var route in nfi.Periods)
                 {
-                    var r = dataCache.RouteCache.__n46f702c2ef91d8048594c683(route);
+                    var r = dataCache.RouteCache.FindRouteById(route);
                     if (r != null && r.IsTradable)
                     {
                         TradableRoutes.Add(route);
@@ -676,11 +677,11 @@ namespace InstrumentBuilding
                     useAll = true;
                 }
 
-                foreach (var route in nfi.adva)
+                foreach (var route in nfi.Periods)
                 {
                     var instrumentsByRoute = new List<IInstrument>();
 
-                    var r = dataCache.RouteCache.__n46f702c2ef91d8048594c683(route);
+                    var r = dataCache.RouteCache.FindRouteById(route);
                     // Routes unknown to the route cache still produce instruments, under a
                     // synthetic name built from the route id.
                     var routeName = r != null ? r.Name : "ROUTE_ID_" + route;
@@ -763,7 +764,7 @@ namespace InstrumentBuilding
                 }
                 else
                 {
-                    if (NumberFormatter.anfm(instr.DisplayName).IndexOf(pattern, System.StringComparison.InvariantCultureIgnoreCase) >= 0)
+                    if (NumberFormatter.RemoveSlash(instr.DisplayName).IndexOf(pattern, System.StringComparison.InvariantCultureIgnoreCase) >= 0)
                     {
                         res.Add(instr);
                     }

@@ -62,7 +62,7 @@ namespace InstrumentDefaults
             {
                 // A CFD instrument falls back to the CFD_INDEX defaults whatever its InstrType is.
                 // The result can still be null if the type has no entry.
-                item = GetItemForType(instrument.CFD ? InstrumentTypeEnum.CFD_INDEX : instrument.InstrType);
+                item = GetItemForType(instrument.IsCfd ? InstrumentTypeEnum.CFD_INDEX : instrument.InstrType);
             }
 
             return item;
@@ -112,7 +112,7 @@ namespace InstrumentDefaults
             {
                 return;
             }
-            InstrumentTypeDefaults defaultsForInsType = GetItemForType((instrument.CFD) ? InstrumentTypeEnum.CFD_INDEX : instrument.InstrType);
+            InstrumentTypeDefaults defaultsForInsType = GetItemForType((instrument.IsCfd) ? InstrumentTypeEnum.CFD_INDEX : instrument.InstrType);
             // Copies the type defaults so that changing the instrument's lots never changes the
             // shared type entry.
             defaultsForInsType = defaultsForInsType.DeepCopy();
@@ -138,7 +138,7 @@ namespace InstrumentDefaults
             // When LotStep is 0 or less, the lots keep their inherited increment, but Digits is
             // still overwritten.
             double lotStep = (double)forInstrument.LotStep;
-            int digits = com.TalnoNor.Trading.util.Utils.aaoq((decimal)lotStep, 20);
+            int digits = com.TalnoNor.Trading.util.Utils.CountDecimals((decimal)lotStep, 20);
             // Every lot in the list gets the same step and digits. The Lots values themselves are
             // left unchanged.
             foreach (DefaultLot insDefLotItem in insDefItem.DefaultLots)

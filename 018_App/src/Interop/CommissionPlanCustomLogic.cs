@@ -196,5 +196,18 @@ namespace Trading.CommissionSettings
         /// Предоставляет ссылку на Учет бонуса
         /// </summary>
         public DataMode BonusMode;
+
+        /// <summary>
+        /// The spread part of a row, when the plan is a spread plan (SpreadPlan.InitBy): the
+        /// instrument (or, with InstrumentId empty, the instrument type; -1 for the default row) it
+        /// applies to and the spread, shifts, mode and measure of the quotes.
+        /// </summary>
+        public string InstrumentId;
+        public int InstrumentTypeId = -1;
+        public double AskShift;
+        public double BidShift;
+        public double Spread;
+        public int SpreadMode;
+        public DataMode SpreadMeasure;
     }
 }

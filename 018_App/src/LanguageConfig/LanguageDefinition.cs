@@ -150,7 +150,7 @@ namespace LanguageConfig
         /// Loads the platform catalogs before the system catalogs; either host may be null and is
         /// then skipped.
         /// </summary>
-        public void MergePlatforms(an.IScriptHost platform, an.IScriptHost system)
+        public void MergePlatforms(Scripting2.IScriptHost platform, Scripting2.IScriptHost system)
         {
             if (platform != null)
             {

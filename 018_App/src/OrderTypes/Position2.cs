@@ -507,6 +507,22 @@ namespace OrderTypes
 		/// </summary>
 		public bool IsAuxiliary => HasSuperPosition;
 
+		/// <summary>
+		/// A trade of a super position (one of its legs), found under PositionKey.
+		/// </summary>
+		public bool IsTrade => HasSuperPosition;
+
+		/// <summary>
+		/// The key the parent (super) position of a trade is found by in the order cache.
+		/// </summary>
+		public string PositionKey => SuperPositionId;
+
+		/// <summary>
+		/// The user may close the position: it holds an amount and is not a trade of a super
+		/// position (those are closed through the super position).
+		/// </summary>
+		public bool IsClosable => HasAmount && !IsTrade;
+
 		public bool HasQuote => quoteUpdated;
 
 		public double InitialAmount { get; set; }

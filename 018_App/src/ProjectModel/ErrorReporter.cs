@@ -974,20 +974,20 @@ namespace ProjectModel
                     // The offset passed is arrayBase minus the current bar; with arrayBase 0 and
                     // BarIndex 10 it is -10. The last argument is true unless exceptions are
                     // suppressed, which lets the accessor raise on a bad index.
-                    accessor.PushItem(valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
+                    accessor.LoadElement(valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
                     break;
                 case 7:
                     operandKey = item.Operand1;
                     accessor = ResolveAccessor(operandKey);
-                    accessor.PushSeriesItem(valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
+                    accessor.LoadElementAddress(valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
                     break;
                 case 6:
                     accessor = (IStackAccessor)valueStack[fpp - (int)item.Operand1];
-                    accessor.PushItem(valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
+                    accessor.LoadElement(valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
                     break;
                 case 8:
                     accessor = (IStackAccessor)valueStack[fpp - (int)item.Operand1];
-                    accessor.PushSeriesItem(valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
+                    accessor.LoadElementAddress(valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
                     break;
                 case 9:
                     valueStack.Pop();
@@ -1015,20 +1015,20 @@ namespace ProjectModel
                 case 13:
                     operandKey = item.Operand1;
                     accessor = ResolveAccessor(operandKey);
-                    accessor.StoreItem(valueStack.Pop(), valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
+                    accessor.StoreElement(valueStack.Pop(), valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
                     break;
                 case 15:
                     operandKey = item.Operand1;
                     accessor = ResolveAccessor(operandKey);
-                    accessor.StoreSeriesItem(valueStack.Pop(), valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
+                    accessor.StoreElementReference(valueStack.Pop(), valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
                     break;
                 case 14:
                     accessor = (IStackAccessor)valueStack[fpp - (int)item.Operand1];
-                    accessor.StoreItem(valueStack.Pop(), valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
+                    accessor.StoreElement(valueStack.Pop(), valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
                     break;
                 case 16:
                     accessor = (IStackAccessor)valueStack[fpp - (int)item.Operand1];
-                    accessor.StoreSeriesItem(valueStack.Pop(), valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
+                    accessor.StoreElementReference(valueStack.Pop(), valueStack, (int)item.Operand2, arrayBase - BarIndex, !killExceptions);
                     break;
 
                 #endregion Data

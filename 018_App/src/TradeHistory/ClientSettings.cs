@@ -192,6 +192,14 @@ namespace TradeHistory
 		}
 		
 		/// <summary>
+		/// A time in the user's zone (ticks) as UTC ticks, on the active connection.
+		/// </summary>
+		public long ConvertTime(long ticks)
+		{
+			return ToUtcTime(new DateTime(ticks, DateTimeKind.Unspecified), TradeApplication.Instance?.TradeManager?.DCache).Ticks;
+		}
+
+		/// <summary>
 		/// UTC input is returned as is; Local kind is treated as unspecified wall time in the
 		/// chosen zone.
 		/// </summary>
@@ -511,6 +519,25 @@ namespace TradeHistory
 
 		// The names the login and the data cache give the selected account and spread plan.
 		public Account CurrentAccount => SelectedAccount;
+
+		public SpreadPlan SpreadPlan => SelectedSpreadPlan;
+
+		/// <summary>
+		/// The session's main account: the selected one, else the first account of the active
+		/// connection.
+		/// </summary>
+		public Account MainAccount
+		{
+			get
+			{
+				if (SelectedAccount != null)
+				{
+					return SelectedAccount;
+				}
+				List<Account> accounts = TradeApplication.Instance?.TradeManager?.DCache?.AccountCache?.GetAccounts();
+				return accounts != null && accounts.Count > 0 ? accounts[0] : null;
+			}
+		}
 
 		public void SetCurrentAccount(Account account) => SetAccount(account);
 

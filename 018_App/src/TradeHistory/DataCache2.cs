@@ -63,7 +63,7 @@ namespace TradeHistory
     using SymbolListItem = CbRates.CbRateInfo;
     using QuoteField = Trading.Orders.QuoteField;
     using TextMessage = com.TalnoNor.Trading.xmlmessage.TextMessage;
-	public class DataCache2 : ConnectionBase
+	public partial class DataCache2 : ConnectionBase
 	{
 		public SettingsChangedHandler SyncCallback;
 		private bool rulesChanged;

@@ -958,6 +958,15 @@ namespace TradeHistory
             return true;
         }
 
+        /// <summary>
+        /// True when one of the flags in service has a listener for the instrument; a null
+        /// instrument is not subscribed.
+        /// </summary>
+        public bool IsSubscribed(InstrumentDescription instrDescr, SubscriptionFlags service)
+        {
+            return instrDescr != null && !IsUnsubscribed(instrDescr, service);
+        }
+
         protected override void OnProcess(QuoteMessage message)
         {
             QuoteMessage quoteMessage = message;

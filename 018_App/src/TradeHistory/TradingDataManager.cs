@@ -15,7 +15,7 @@ using LorbeVik.Cache.Instruments;
 
 namespace TradeHistory
 {
-    public class TradingDataManager : IDisposable, App.Alerts.QuoteController
+    public partial class TradingDataManager : IDisposable, App.Alerts.QuoteController
     {
         private Accounts2.AggregatedCache accountCache;
         private Trading.Routing.RouteProvider routeProvider;

@@ -13,6 +13,13 @@ namespace TradingIdeas
 
         RequestStateValue3,
 
-        RequestStateValue4
+        RequestStateValue4,
+
+        // The price groups of a trading signal (TradingSignal.GetPriceText), in that order.
+        Price = RequestStateValue0,
+        TakeProfit = RequestStateValue1,
+        Stop = RequestStateValue2,
+        Quantity = RequestStateValue3,
+        Amount = RequestStateValue4
     }
 }

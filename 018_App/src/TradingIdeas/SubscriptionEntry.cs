@@ -2,6 +2,7 @@ using com.TalnoNor.Trading.cache;
 using System;
 using ap;
 using static com.TalnoNor.Trading.cache.TradingIdeas.TradingStrategySubscriptionStatus;
+using chj = App.Alerts.AccountStatusMessage;
 
 namespace TradingIdeas
 {
@@ -26,10 +27,10 @@ namespace TradingIdeas
         /// </summary>
         public void Apply(chj msg)
         {
-            SignalId = msg.aivt;
+            SignalId = msg.AccountId;
             // The raw code is cast directly, so an unknown value becomes an unnamed enum value
             // instead of failing.
-            Status = (com.TalnoNor.Trading.cache.TradingIdeas.TradingStrategySubscriptionStatus)msg.aivu;
+            Status = (com.TalnoNor.Trading.cache.TradingIdeas.TradingStrategySubscriptionStatus)msg.Status;
         }
 
         public bool IsSubscribed => Status == com.TalnoNor.Trading.cache.TradingIdeas.TradingStrategySubscriptionStatus.Subscribed;

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using ap;
 using static com.TalnoNor.Trading.cache.TradingIdeas.TradingStrategySubscriptionStatus;
+using chm = App.Alerts.ReportMessage;
 
 namespace TradingIdeas
 {
@@ -55,13 +56,13 @@ namespace TradingIdeas
         /// </summary>
         public void Update(chm msg)
         {
-            Id = msg.aiws;
-            Title = msg.aiwt;
-            Summary = msg.aiwu;
-            Symbol = msg.aiwv;
+            Id = msg.session;
+            Title = msg.Title;
+            Summary = msg.domain;
+            Symbol = msg.name;
             // A missing or undecodable image yields a null Chart rather than an exception.
-            Chart = ToImage(msg.aiww);
-            Note = msg.aiwx;
+            Chart = ToImage(msg.last_cert_md5);
+            Note = msg.alt_name;
         }
 
         public bool HasActiveSubscription => Subscriptions.Any(s => s.Value.IsSubscribed);

@@ -16,9 +16,25 @@ using hr;
 using hv;
 using ib;
 using Trading.Orders;
+using chm = App.Alerts.ReportMessage;
+using chj = App.Alerts.AccountStatusMessage;
+using chk = App.Alerts.PingMessage;
+using chn = App.Alerts.SessionCloseMessage;
+using SignalMessage = App.Alerts.OrderDetailsMessage;
+using cfp = Connections.IdMessage;
+using cfq = Connections.ProductDetails;
+using cfr = Connections.AckMessage;
+using cfs = Connections.SequenceMessage;
+using cft = Connections.TradingStrategySubscription;
+using ProtectiveOrder = OrderTypes.ProtectiveOrder;
+using OrderFactory = Indicators.OrderExecutor;
+using CreateRequest = App.Messages.OrderRequestMessage;
+using bug = TradingIdeas.TicketLineKind;
+using buh = TradingIdeas.TicketLineStyle;
 
 namespace TradingIdeas
 {
+    using OrderEntry = OrderTypes.OrderTicket;
 
     public class TradingIdeaCache
     {
@@ -65,8 +81,8 @@ namespace TradingIdeas
         internal void SendSignalCancellation(TradingSignal signal)
         {
             cfs msg = new cfs();
-            msg.azsw = signal.Id;
-            dataCache.uxz(msg);
+            msg.Number = signal.Id;
+            dataCache.SendToVendor(msg);
         }
 
         public TradingIdeaCache(DataCache2 dc)
@@ -76,14 +92,14 @@ namespace TradingIdeas
             orders = new ConcurrentDictionary<long, ProtectiveOrder>();
 
             dataCache = dc;
-            dc.axmt += OnDataCacheChanged;
+            dc.BlockTransferFinished += OnDataCacheChanged;
         }
 
         private void OnDataCacheChanged(object sender, EventArgs e)
         {
             // && binds tighter than ||, so the analyst flag alone is enough to subscribe,
             // regardless of the other two checks.
-            if (!Utils.aatm && dataCache.axlk.isAllowedForUser("FUNCTION_MARKET_SIGNALS", dataCache.axle.bbgs) || SignalUtils.IsTradingIdeasAnalystEnabled)
+            if (!Utils.aatm && dataCache.Rules.isAllowedForUser("FUNCTION_MARKET_SIGNALS", TradeHistory.TradeApplication.Instance.TradeManager.CurrentUser) || SignalUtils.IsTradingIdeasAnalystEnabled)
             {
                 SubscribeMarketSignals();
             }
@@ -119,7 +135,7 @@ namespace TradingIdeas
         {
             get
             {
-                string login = hv.AppContext.axjs.ugo.axob.Login;
+                string login = hv.AppContext.axjs.ugo.User.Login;
                 return Strategies.Where(s => s.Title == login);
             }
         }
@@ -138,22 +154,22 @@ namespace TradingIdeas
                 return false;
             }
 
-            if (dataCache == null || dataCache.axml == null)
+            if (dataCache == null || dataCache.ConnectionManager == null)
             {
-                Utils.abmf("TradingIdeas", "TradingIdeaCache::PlaceRealOrder::DataCache is NULL", LogEntryType.Warning);
+                Utils.Log("TradingIdeas", "TradingIdeaCache::PlaceRealOrder::DataCache is NULL", LogEntryType.Warning);
                 return false;
             }
 
             try
             {
-                OrderFactory orderFactory = dataCache.axml;
+                OrderFactory orderFactory = dataCache.ConnectionManager;
                 GAIB order = signal.Instrument;
-                int markPrice = signal.arcg;
+                int markPrice = signal.Side;
                 double limitPrice = signal.EffectivePrice;
-                double triggerPrice1 = signal.arce;
-                double trailingAmount = signal.arcf;
-                int orderType = signal.arcm;
-                int orderFlags = signal.arch;
+                double triggerPrice1 = signal.Price;
+                double trailingAmount = signal.StopPrice;
+                int orderType = signal.TimeInForce;
+                int orderFlags = signal.VolumeType;
                 Account acc = signal.Account;
                 int routeId = signal.Instrument.RouteId;
                 long requestId = 0L;
@@ -165,7 +181,7 @@ namespace TradingIdeas
                 DateTime validTill = signal.CreatedTime;
                 bool isOutOfMarket = false;
                 bool isSession = true;
-                PlacedFrom placedFrom = PlacedFrom.TradingIdeas;
+                global::Charting.ActiveTradeManager.PlacedFrom placedFrom = global::Charting.ActiveTradeManager.PlacedFrom.TRADING_IDEA_CARD;
                 double volumePercentNav = -1.0;
                 int? dayTradePermissions = null;
                 double? linkedValue = null;
@@ -176,7 +192,7 @@ namespace TradingIdeas
                 double? triggerSpread = null;
                 bool? allOrNone = null;
 
-                CreateRequest request = orderFactory.anpw
+                CreateRequest request = orderFactory.CreateOrderMessage
                     (order,
                      markPrice,
                      limitPrice,
@@ -202,23 +218,18 @@ namespace TradingIdeas
                      null,
                      null,
                      signal.ToPriceBand(),
-                     signal.ProductTypeOverride ?? signal.arci,
+                     signal.ProductTypeOverride ?? signal.Product,
                      "-1",
                      dayTradePermissions,
                      null,
                      linkedValue,
                      dealTicketId,
                      parentationOrderDescription,
-                     triggerPrice,
-                     triggerTradableId,
-                     null,
-                     triggerSpread,
-                     null,
-                     allOrNone
+                     triggerPrice
                     );
 
 
-                y = dataCache.axml.anpf(request).ahqs;
+                y = dataCache.ConnectionManager.PlaceOrder(request).Success;
 
                 // OrderPlaced fires after the request is sent, whatever its result flag, so
                 // listeners also see rejected placements.
@@ -228,7 +239,7 @@ namespace TradingIdeas
             }
             catch (Exception ex)
             {
-                Utils.abmf("TradingIdeas", "TradingIdeaCache::PlaceRealOrder::" + ex.Message, LogEntryType.Warning);
+                Utils.Log("TradingIdeas", "TradingIdeaCache::PlaceRealOrder::" + ex.Message, LogEntryType.Warning);
                 return false;
             }
         }
@@ -238,21 +249,21 @@ namespace TradingIdeas
             SubscriptionEntry oldSub = null;
             // The lookup is keyed by the Account object, so a different Account instance for the
             // same id will not match.
-            strategy.ardf.TryGetValue(subInfo.Account, out oldSub);
+            strategy.Subscriptions.TryGetValue(subInfo.Account, out oldSub);
 
             // Skips the round trip only when the account is already Subscribed with the same
             // available funds; pass ignoreUnmodified false to force a resend.
             if (ignoreUnmodified && oldSub != null && 
-                oldSub.aree == TradingStrategySubscriptionStatus.Subscribed &&
-                oldSub.aref == subInfo.AvailableFunds)
+                oldSub.Status == TradingStrategySubscriptionStatus.Subscribed &&
+                oldSub.Profitability == subInfo.AvailableFunds)
             {
                 return true;
             }
 
             cft msg = new cft();
-            msg.azsy = TradingStrategySubscriptionStatus.Subscribed;
-            msg.azsz = strategy.arde;
-            msg.azpa = subInfo.Account.AccountId;
+            msg.Status = TradingStrategySubscriptionStatus.Subscribed;
+            msg.StrategyId = strategy.Id;
+            msg.AccountId = subInfo.Account.AccountId;
 
             return SendSubscriptionRequest(msg);
         }
@@ -264,8 +275,8 @@ namespace TradingIdeas
                 return false;
             }
             cft msg = new cft();
-            msg.azsy = TradingStrategySubscriptionStatus.Subscribed;
-            msg.azsz = strategy.arde;
+            msg.Status = TradingStrategySubscriptionStatus.Subscribed;
+            msg.StrategyId = strategy.Id;
 
             return SendSubscriptionRequest(msg);
         }
@@ -281,9 +292,9 @@ namespace TradingIdeas
             }
 
             cft msg = new cft();
-            msg.azsy = TradingStrategySubscriptionStatus.Removed;
-            msg.azsz = strategy.arde;
-            msg.azpa = acc.AccountId;
+            msg.Status = TradingStrategySubscriptionStatus.Removed;
+            msg.StrategyId = strategy.Id;
+            msg.AccountId = acc.AccountId;
 
             return SendSubscriptionRequest(msg);
         }
@@ -335,39 +346,39 @@ namespace TradingIdeas
             int routeId = order.RouteId;
 
             cfq msg = new cfq();
-            msg.azpa = hv.AppContext.axjs.ugo.axnk.__n6a110ac209ad7f9df8358640().AccountId;
-            msg.azsf = tsParams.arbm;
-            msg.azsg = strategy.arde;
-            msg.azsh = entry.Price;
-            msg.azsi = order.TradableId;
-            msg.azsj = routeId;
-            msg.azsk = entry.Side;
-            msg.azsl = tsParams.LifeTime;
-            msg.azsm = entry.TimeInForce;
-            msg.azsn = entry.ExpiryDate;
+            msg.AccountId = TradeHistory.TradeApplication.Instance.Session.CurrentAccount.AccountId;
+            msg.Symbol = tsParams.Title;
+            msg.Id = strategy.Id;
+            msg.Price = entry.Price;
+            msg.Currency = order.TradableId;
+            msg.Multiplier = routeId;
+            msg.Precision = entry.Side;
+            msg.Quantity = tsParams.LifeTime;
+            msg.Sequence2 = entry.TimeInForce;
+            msg.Expiry = entry.ExpireDate;
 
             // Product kind 0 is left unset on the message rather than sent explicitly.
-            if (tsParams.Processor.ProductKind != 0)
+            if (tsParams.Processor.ProductType != 0)
             {
-                msg.azso = tsParams.Processor.ProductKind;
+                msg.ProductKind = tsParams.Processor.ProductType;
             }
 
-            msg.azsp = tsParams.arbl;
+            msg.Exchange = tsParams.Description;
 
             if (tsParams.Screenshot != null)
             {
-                msg.azsq = SignalUtils.ToPngBytes(tsParams.Screenshot);
+                msg.Payload = SignalUtils.ToPngBytes(tsParams.Screenshot);
             }
 
             // An attachment is sent only together with a non-empty extension; a file without one
             // is dropped silently.
             if (tsParams.AttachedFile != null && !string.IsNullOrEmpty(tsParams.AttachedFileExt))
             {
-                msg.azsr = tsParams.AttachedFile;
-                msg.azss = tsParams.AttachedFileExt;
+                msg.Signature = tsParams.AttachedFile;
+                msg.Reference = tsParams.AttachedFileExt;
             }
 
-            msg.azst = entry.Mode;
+            msg.Extra = entry.BracketSettings;
 
             return msg;
         }
@@ -396,18 +407,18 @@ namespace TradingIdeas
             // any further matches are ignored.
             var msg = CreateTradeSignalMessage(tsParams, strategy);
 
-            dataCache.uxz(msg);
+            dataCache.SendToVendor(msg);
 
             // Returns the server-assigned signal id only when the message was accepted; on refusal
             // the refusal text is shown and null is returned.
-            SignalMessage reply = msg.azpf as SignalMessage;
-            if (msg.azpc)
+            SignalMessage reply = msg.SourceMessage as SignalMessage;
+            if (msg.IsLast)
             {
-                return reply.aivw;
+                return reply.accountId;
             }
             else
             {
-                List<TicketLine> texts = new List<TicketLine>() { new TicketLine(msg.azpe, bug.Default, buh.Normal) };
+                List<TicketLine> texts = new List<TicketLine>() { new TicketLine(msg.Description, bug.Default, buh.Normal) };
                 ShowRefusedTicket(texts);
             }
 
@@ -423,16 +434,16 @@ namespace TradingIdeas
                 return;
             }
             var msg = new cfr();
-            dataCache.uxz(msg);
+            dataCache.SendToVendor(msg);
             marketSignalsSubscribed = true;
         }
 
         public void SendSignalRemoval(TradingSignal signal)
         {
             var dtdMsg = new cfp();
-            dtdMsg.azpa = hv.AppContext.axjs.ugo.axnk.__n6a110ac209ad7f9df8358640().AccountId;
-            dtdMsg.azsd = signal.Id;
-            this.dataCache.uxz(dtdMsg);
+            dtdMsg.AccountId = TradeHistory.TradeApplication.Instance.Session.CurrentAccount.AccountId;
+            dtdMsg.Id = signal.Id;
+            this.dataCache.SendToVendor(dtdMsg);
         }
 
         private bool marketSignalsSubscribed;
@@ -466,26 +477,26 @@ namespace TradingIdeas
         /// </summary>
         public async void HandleMessage(Message msg)
         {
-            cjr code = msg.Code;
+            int code = msg.Code;
 
             switch (code)
             {
-                case cjr.TradingSignalRemoved:
+                case Message.CODE_SELVIFEN_CANCEL_TRADING_SIGNAL_MESSAGE:
                     HandleSignalRemoval(msg as chk);
                     break;
-                case cjr.TradingSignal:
+                case Message.CODE_SELVIFEN_TRADING_SIGNAL_MESSAGE:
                     await HandleSignalMessage(msg as SignalMessage);
                     break;
-                case cjr.TradingStrategy:
+                case Message.CODE_SELVIFEN_TRADING_SYSTEM_MESSAGE:
                     HandleStrategyMessage(msg as chm);
                     break;
-                case cjr.TradingStrategyRemoved:
+                case Message.CODE_SELVIFEN_TRADING_SYSTEM_REMOVE_MESSAGE:
                     HandleStrategyRemoval(msg as chn);
                     break;
-                case cjr.TradingStrategySubscription:
+                case Message.CODE_SELVIFEN_SUBSCRIPTION_STRATEGY_MESSAGE:
                     HandleSubscriptionStatus(msg as chj);
                     break;
-                case cjr.SeenTradingSignal:
+                case Message.CODE_SELVIFEN_SEEN_TRADING_SIGNAL_MESSAGE:
                     HandleSignalSeen(msg as Messages.SubscriptionMessage);
                     break;
             }
@@ -499,7 +510,7 @@ namespace TradingIdeas
         private async Task HandleSignalMessage(SignalMessage msg)
         {
             TradingSignal signal;
-            if (signals.TryGetValue(msg.aivw, out signal))
+            if (signals.TryGetValue(msg.accountId, out signal))
             {
                 await signal.UpdateFromMessage(msg, false);
                 SignalUpdated?.Invoke(this, new SignalEventArgs(signal));
@@ -524,15 +535,15 @@ namespace TradingIdeas
         private void HandleStrategyMessage(chm msg)
         {
             TradingIdea strategy;
-            if (!strategies.TryGetValue(msg.aiws, out strategy))
+            if (!strategies.TryGetValue(msg.session, out strategy))
             {
                 strategy = new TradingIdea(msg);
-                strategies[strategy.arde] = strategy;
+                strategies[strategy.Id] = strategy;
                 StrategyAdded?.Invoke(this, new StrategyEventArgs(strategy));
             }
             else
             {
-                strategies[strategy.arde].Update(msg);
+                strategies[strategy.Id].Update(msg);
                 StrategyUpdated?.Invoke(this, new StrategyEventArgs(strategy));
             }
         }
@@ -546,14 +557,14 @@ namespace TradingIdeas
 
         private void HandleSubscriptionStatus(chj msg)
         {
-            var strategy = GetStrategy(msg.aivt);
+            var strategy = GetStrategy(msg.AccountId);
             if (strategy == null)
             {
-                Utils.abmf(string.Format("Unknown trading strategy. ID: {0}", msg.aivt));
+                Utils.abmf(string.Format("Unknown trading strategy. ID: {0}", msg.AccountId));
                 return;
             }
 
-            strategy.SubscriptionState = (TradingStrategySubscriptionStatus)msg.aivu;
+            strategy.SubscriptionState = (TradingStrategySubscriptionStatus)msg.Status;
             List<TicketLine> text;
             if (strategy.SubscriptionState == TradingStrategySubscriptionStatus.Subscribed)
             {
@@ -569,7 +580,7 @@ namespace TradingIdeas
 
                 // ToArray snapshots the matching signals so the dictionary can be modified inside
                 // the loop.
-                foreach (var signal in Signals.Where(s => s.arbu == strategy.arde).ToArray())
+                foreach (var signal in Signals.Where(s => s.SourceStrategyId == strategy.Id).ToArray())
                 {
                     // The ContainsKey check and TryRemove together tolerate a concurrent removal;
                     // SignalRemoved is raised only by the caller that actually removed the entry.
@@ -591,21 +602,21 @@ namespace TradingIdeas
             TradingIdea strategy = null;
             // The strategy is looked up before removal so its signals can still be matched by its
             // id afterwards.
-            if (strategies.ContainsKey(msg.aiwy))
+            if (strategies.ContainsKey(msg.session))
             {
-                strategy = strategies[msg.aiwy];
+                strategy = strategies[msg.session];
                 TradingIdea outParam;
-                strategies.TryRemove(msg.aiwy, out outParam);
+                strategies.TryRemove(msg.session, out outParam);
             }
 
             if (strategy == null)
             {
-                Utils.abmf(string.Format("Unknown trading strategy. ID: {0}", msg.aiwy));
+                Utils.abmf(string.Format("Unknown trading strategy. ID: {0}", msg.session));
                 return;
             }
 
             // Removing a strategy removes all of its cached signals, each raising SignalRemoved.
-            foreach (var signal in Signals.Where(s => s.arbu == strategy.arde).ToArray())
+            foreach (var signal in Signals.Where(s => s.SourceStrategyId == strategy.Id).ToArray())
             {
                 if (signals.ContainsKey(signal.Id))
                 {
@@ -621,12 +632,12 @@ namespace TradingIdeas
 
         private void HandleSignalRemoval(chk msg)
         {
-            if (signals.ContainsKey(msg.aivv))
+            if (signals.ContainsKey(msg.session))
             {
-                signals[msg.aivv].StatusChanged -= this.OnSignalStatusChanged;
+                signals[msg.session].StatusChanged -= this.OnSignalStatusChanged;
                 TradingSignal removedSignal;
 
-                if (signals.TryRemove(msg.aivv, out removedSignal))
+                if (signals.TryRemove(msg.session, out removedSignal))
                 {
                     SignalRemoved?.Invoke(this, new SignalEventArgs(removedSignal));
                 }
@@ -635,7 +646,7 @@ namespace TradingIdeas
 
         private void HandleSignalSeen(Messages.SubscriptionMessage seenTradingSignalMessage)
         {
-            var signal = Signals.Where(s => s.Id == seenTradingSignalMessage.arei).FirstOrDefault();
+            var signal = Signals.Where(s => s.Id == seenTradingSignalMessage.StrategyId).FirstOrDefault();
             if (signal != null)
             {
                 // Applied to the first cached signal with the message's id; unknown ids are
@@ -670,16 +681,16 @@ namespace TradingIdeas
         {
             chj msg;
 
-            dataCache.uxz(ht);
+            dataCache.SendToVendor(ht);
 
-            if (!string.IsNullOrEmpty(ht.azpe))
+            if (!string.IsNullOrEmpty(ht.Description))
             {
-                List<TicketLine> texts = new List<TicketLine>() { new TicketLine(ht.azpe, bug.Default, buh.Normal) };
+                List<TicketLine> texts = new List<TicketLine>() { new TicketLine(ht.Description, bug.Default, buh.Normal) };
                 ShowRefusedTicket(texts);
                 return false;
             }
 
-            msg = ht.azpf as chj;
+            msg = ht.SourceMessage as chj;
             if (msg == null)
             {
                 return false;
@@ -687,7 +698,7 @@ namespace TradingIdeas
 
             // Compares the reply's raw byte with the requested status cast to byte, e.g. Removed
             // requested but Subscribed echoed gives false.
-            return (msg.aivu == (byte)ht.azsy);
+            return (msg.Status == (byte)ht.Status);
         }
 
         public ProtectiveOrder GetOrder(long tradingSignalId)
@@ -704,7 +715,7 @@ namespace TradingIdeas
         /// </summary>
         public TimeSpan GetSignalTimeRemaining(TradingSignal signal)
         {
-            TimeSpan ts = signal.ActualTime - Utils.ayqi;
+            TimeSpan ts = signal.ActualTime - Utils.ServerTime;
             if (ts.TotalSeconds > 0)
             {
                 return ts;

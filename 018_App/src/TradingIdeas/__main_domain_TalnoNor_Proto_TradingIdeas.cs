@@ -12,9 +12,17 @@ using System.Drawing;
 using ap;
 using at;
 using bq;
+using OrderRequest = HistoryRequests2.OrderTriggerState;
+using PriceType = App.Alerts.OffsetType;
+using SignalMessage = App.Alerts.OrderDetailsMessage;
+using ProtectiveOrder = OrderTypes.ProtectiveOrder;
+using BindingRules = Charting.ActiveTradeManager;
+using OrderStatusMapper = OrderTypes.OrderStatusMapper;
 
 namespace TradingIdeas
 {
+    using OrderEntry = OrderTypes.OrderTicket;
+
     public static class SignalUtils
     {
         /// <summary>
@@ -88,21 +96,20 @@ namespace TradingIdeas
             // Volume is the multiplier, 1.0 when unset, times the lot size; when the list-service
             // flag is set the lot size is replaced by 1. For example, a multiplier of 2 and a lot
             // size of 10 give 20.
-            string confirmation = com.TalnoNor.Trading.util.Utils.abks(signal.VolumeType, signal.Side,
+            string confirmation = com.TalnoNor.Trading.util.Utils.CreateConfirmation(signal.VolumeType, signal.Side,
                                                                     (signal.QuantityMultiplier.HasValue ? signal.QuantityMultiplier.Value : 1.0) *
                                                                     (hv.AppContext.axjs.ListService.axxc ? 1 : signal.Instrument.LotSize),
                                                                     signal.TimeInForce, priceText, // цена
                                                                     priceText, // трейлинг стоп
                                                                     account != null
                                                                         ? account.AccountLogin
-                                                                        : hv.AppContext.axjs.ugo.axob.PrimaryAccount
+                                                                        : hv.AppContext.axjs.ugo.User.PrimaryAccount
                                                                             .AccountLogin, signal.Instrument,
                                                                     signal.ProductTypeOverride.HasValue
                                                                         ? signal.ProductTypeOverride.Value
-                                                                        : signal.Product, holder, null,
+                                                                        : signal.Product, null,
                                                                     false, null,
-                                                                    false, null,
-                                                                    signal.TimeLimit, null, null, null, null, margin, null).GetConfirmationText().Replace("   ", " ")
+                                                                    false, null).GetConfirmationText().Replace("   ", " ")
                                                                                                                                                                                                                       .Replace("  ", " ")
                                                                                                                                                                                                                       .TrimEnd();
 
@@ -446,7 +453,7 @@ namespace TradingIdeas
                 // caller has not suppressed it.
                 if (!dontSendMessageToVendor && !IsNotSeen)
                     // Отправляем сообщение, только если сигнал только что был просмотрен.
-                    hv.AppContext.axjs.ugo.DCache.utl.YQkB(this);
+                    hv.AppContext.axjs.ugo.DCache.quoteCache.SendSignalCancellation(this);
             }
         }
 
@@ -483,7 +490,7 @@ namespace TradingIdeas
 
                 // Symbol is always rederived from the instrument, so the two stay in step whenever
                 // Instrument is set.
-                Symbol = CachedInstrument.zgIB(value.FullName);
+                Symbol = CachedInstrument.RemoveRoute(value.FullName);
             }
         }
 
@@ -505,7 +512,7 @@ namespace TradingIdeas
             protected set => strategyName = value;
         }
 
-        public TradingIdea StrategyInfo => hv.AppContext.axjs.ugo.DCache.utl.ZAkB(StrategyId);
+        public TradingIdea StrategyInfo => hv.AppContext.axjs.ugo.DCache.quoteCache.GetStrategy(StrategyId);
 
         /// <summary>
         /// Торговый счет трейдера
@@ -535,7 +542,7 @@ namespace TradingIdeas
 
         public virtual int LifetimeMinutes { get => lifetimeMinutes; protected set => lifetimeMinutes = value; }
 
-        public ProtectiveOrder TradableInfo => hv.AppContext.axjs.ugo.DCache.utl.eQkB(Id);
+        public ProtectiveOrder TradableInfo => hv.AppContext.axjs.ugo.DCache.quoteCache.GetOrder(Id);
 
         /// <summary>
         /// Код портфеля
@@ -621,11 +628,11 @@ namespace TradingIdeas
         /// <returns></returns>
         public OrderRequest ToPriceBand() => new OrderRequest
                             {
-                                afpm = StopLossPrice,
-                                afpn = TakeProfitPrice,
-                                afpq = StopPriceKind,
-                                afpo = StopPrice,
-                                afps = StopLossKind
+                                StopPrice = StopLossPrice,
+                                LimitPrice = TakeProfitPrice,
+                                StopTriggerType = StopPriceKind,
+                                TrailingPrice = StopPrice,
+                                LimitTriggerType = StopLossKind
                             };
 
         /// <summary>
@@ -636,18 +643,18 @@ namespace TradingIdeas
         /// <returns></returns>
         public async Task<bool> UpdateFromMessage(SignalMessage msg, bool isNewSignal)
         {
-            var route = hv.AppContext.axjs.ugo.DCache.axlp.GwoB(msg.aivz);
+            var route = hv.AppContext.axjs.ugo.DCache.RouteCache.FindRouteById(msg.type);
 
             // An unknown route aborts the update before any field is touched, so the signal keeps
             // its previous values.
             if (route == null)
                 return false;
 
-            Id = msg.aivw;
-            SourceStrategyId = msg.aivx;
-            Path = msg.aiwm;
-            StrategyDescription = msg.aiwn;
-            ActualTime = msg.aiwg;
+            Id = msg.accountId;
+            SourceStrategyId = msg.session;
+            Path = msg.currency;
+            StrategyDescription = msg.custom_currency;
+            ActualTime = msg.CreatedAt;
 
             // The previous seen state is kept so StatusChanged fires once at the end, and only if
             // the message changed it.
@@ -655,44 +662,44 @@ namespace TradingIdeas
 
             // isSeen is true only when the message carries a value and that value is true; a
             // missing flag counts as not seen.
-            isSeen = msg.aiwq.HasValue && msg.aiwq.HasValue && msg.aiwq.Value;
-            StopLossPrice = msg.aiwd;
-            TakeProfitPrice = msg.aiwe;
-            StopPrice = msg.aiwb;
-            StopPriceKind = (PriceType)msg.aiwf;
-            StopLossKind = (PriceType)msg.aiwc;
-            SignalTime = msg.aiwi;
-            CreatedTime = msg.aiwh;
-            tradableKey = msg.aivy;
-            routeId = msg.aivz;
+            isSeen = msg.startMargin.HasValue && msg.startMargin.HasValue && msg.startMargin.Value;
+            StopLossPrice = msg.Filled;
+            TakeProfitPrice = msg.AveragePrice;
+            StopPrice = msg.StopPrice;
+            StopPriceKind = (PriceType)msg.OrderState;
+            StopLossKind = (PriceType)msg.accountantMode;
+            SignalTime = msg.Closed;
+            CreatedTime = msg.UpdatedAt;
+            tradableKey = msg.number;
+            routeId = msg.type;
 
             // Instrument is resolved after tradableKey and routeId are stored, because
             // ResolveInstrument reads both fields.
             await ResolveInstrument();
 
-            Side = msg.aiwk;
-            TimeInForce = msg.aiwl;
-            VolumeType = msg.aiwj;
+            Side = msg.maxTicketRank;
+            TimeInForce = msg.FormatVersion;
+            VolumeType = msg.internalAccountRank;
 
-            if (msg.aiwr != null)
-                Product = (ProductType)msg.aiwr.Value;
+            if (msg.ValidityType != null)
+                Product = (ProductType)msg.ValidityType.Value;
             else
                 Product = ProductType.General;
 
             // Only one of Quantity and Amount is non-zero, chosen by IsShort, so VolumeType must
             // be set before these two lines.
-            Quantity = IsShort ? 0 : msg.aiwa;
-            Amount = IsShort ? msg.aiwa : 0;
+            Quantity = IsShort ? 0 : msg.Price;
+            Amount = IsShort ? msg.Price : 0;
 
-            StrategyName = StrategyInfo?.ardg;
+            StrategyName = StrategyInfo?.Title;
 
             // Whole minutes between ActualTime and SignalTime, truncated toward zero; for example
             // 90.7 minutes gives 90, and a SignalTime later than ActualTime gives a negative
             // value.
             LifetimeMinutes = (int) (ActualTime - SignalTime).TotalMinutes;
 
-            Description = msg.aiwp;
-            Remarks = msg.aiwo;
+            Description = msg.time_zone;
+            Remarks = msg.disclaimer_text;
 
             if (oldStatus != isSeen)
                 StatusChanged?.Invoke(this, null);
@@ -744,31 +751,31 @@ namespace TradingIdeas
         {
             try
             {
-                var login = table.GetCell("login", rowIndex).aqlg;
+                var login = table.GetCell("login", rowIndex).Text;
 
-                var strategyName = table.GetCell("strategy_name", rowIndex).aqlg;
+                var strategyName = table.GetCell("strategy_name", rowIndex).Text;
 
-                var orderSymbol = table.GetCell("order_book_symbol", rowIndex).aqlg;
+                var orderSymbol = table.GetCell("order_book_symbol", rowIndex).Text;
 
-                var priceValue = (double)table.GetCell("price", rowIndex).aqlh;
-                var priceStr = table.GetCell("price", rowIndex).aqlg;
+                var priceValue = (double)table.GetCell("price", rowIndex).Value;
+                var priceStr = table.GetCell("price", rowIndex).Text;
 
-                var signalActualTime = (DateTime) table.GetCell("signal_actual_time", rowIndex).aqlh;
+                var signalActualTime = (DateTime) table.GetCell("signal_actual_time", rowIndex).Value;
 
                 // 10011 is used as the time-in-force when the table has no tif column.
                 var tifId = 10011;
                 if (table.HasColumn("order_book_tif"))
                 {
-                    var tifStr = table.GetCell("order_book_tif", rowIndex).aqlg;
-                    tifId = BindingRules.aaod(Localizer.aaqn(
+                    var tifStr = table.GetCell("order_book_tif", rowIndex).Text;
+                    tifId = BindingRules.ParseTifWithExpiry(Localizer.aaqn(
                                          tifStr)).Item1;
                 }
 
-                var lotType = OrderStatusMapper.IAUB(table.GetCell("order_book_type", rowIndex).aqlg);
+                var lotType = OrderStatusMapper.GetOrderTypeCode(table.GetCell("order_book_type", rowIndex).Text);
 
                 // Only the first space-separated word of the side cell is mapped; an empty cell
                 // throws and the row yields null.
-                var orderBookSide = BindingRules.aanz(table.GetCell("order_book_side", rowIndex).aqlg.Split(new char[]
+                var orderBookSide = BindingRules.ParseOrderSide(table.GetCell("order_book_side", rowIndex).Text.Split(new char[]
                                                                                                 {
                                                                                                     ' '
                                                                                                 }, StringSplitOptions
@@ -776,31 +783,31 @@ namespace TradingIdeas
 
                 // Lifetime must parse as an integer; unlike the id and expiry fields a bad value
                 // rejects the row.
-                var lifeTime = int.Parse(table.GetCell("signal_lifetime", rowIndex).aqlh.ToString()); // количество минут
+                var lifeTime = int.Parse(table.GetCell("signal_lifetime", rowIndex).Value.ToString()); // количество минут
 
                 // An unparseable signal id leaves the id at zero instead of rejecting the row.
-                long.TryParse(table.GetCell("tradingsignalid", rowIndex).aqlh.ToString(), out long tradingSignalId);
+                long.TryParse(table.GetCell("tradingsignalid", rowIndex).Value.ToString(), out long tradingSignalId);
 
-                var orderBookType = table.GetCell("order_book_symbol_type", rowIndex).aqlg;
+                var orderBookType = table.GetCell("order_book_symbol_type", rowIndex).Text;
 
                 // Unparseable expiry parts become zero.
-                int.TryParse(table.GetCell("expyear", rowIndex).aqlg, out int yyyy);
-                int.TryParse(table.GetCell("expmonth", rowIndex).aqlg, out int mm);
-                int.TryParse(table.GetCell("expday", rowIndex).aqlg, out int dd);
+                int.TryParse(table.GetCell("expyear", rowIndex).Text, out int yyyy);
+                int.TryParse(table.GetCell("expmonth", rowIndex).Text, out int mm);
+                int.TryParse(table.GetCell("expday", rowIndex).Text, out int dd);
 
-                var exerciseprice = (double)table.GetCell("strikeprice", rowIndex).aqlh;
+                var exerciseprice = (double)table.GetCell("strikeprice", rowIndex).Value;
 
-                var signalStatus = ParseStatus((string)table.GetCell("signal_status", rowIndex).aqlh);
+                var signalStatus = ParseStatus((string)table.GetCell("signal_status", rowIndex).Value);
 
-                var takeprofit = (double)table.GetCell("takeprofit", rowIndex).aqlh;
-                var takeprofitStr = table.GetCell("takeprofit", rowIndex).aqlg;
+                var takeprofit = (double)table.GetCell("takeprofit", rowIndex).Value;
+                var takeprofitStr = table.GetCell("takeprofit", rowIndex).Text;
 
-                var stoploss = (double)table.GetCell("stoploss", rowIndex).aqlh;
-                var stoplossStr = table.GetCell("stoploss", rowIndex).aqlg;
+                var stoploss = (double)table.GetCell("stoploss", rowIndex).Value;
+                var stoplossStr = table.GetCell("stoploss", rowIndex).Text;
 
-                var description = table.GetCell("description", rowIndex).aqlg;
+                var description = table.GetCell("description", rowIndex).Text;
 
-                var path = table.GetCell("signal_path", rowIndex).aqlg;
+                var path = table.GetCell("signal_path", rowIndex).Text;
 
                 // Stop loss goes into StopLossPrice and take profit into StopPrice; the text
                 // prices below follow the same pairing.

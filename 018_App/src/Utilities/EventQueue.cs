@@ -62,7 +62,7 @@ namespace Utilities
 		/// <summary>
 		/// Queues the message; returns how many messages wait now.
 		/// </summary>
-		public int Push(T message)
+		public virtual int Push(T message)
 		{
 			if (!this.enabled || this.disposed)
 			{

@@ -30,6 +30,12 @@ using AdvancedTabItem = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabI
 using AdvancedTabStrip = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStrip;
 using ArrayListCustom = com.TalnoNor.Trading.controls.AdvancedStyle.ArrayListCustom;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
+using IGuidElement = App.Shared.IIdentifiedItem;
+using ControlTypeAttribute = Controls2.ScreenNameAttribute;
+using ApplicationPanel = App.Panels.ApplicationPanelBase;
+using ApplicationNewPanel = App.Panels.ApplicationPanelBase;
+using FloatingWindow = Screens.MainForm.FloatingWindow;
+using TableData = ClientApi.executors.quicktables.model.TableDataModel.TableData;
 
 namespace App.Commands
 {
@@ -77,14 +83,14 @@ namespace App.Commands
                 return string.Empty;
             }
 
-            return attribute.GetName();
+            return attribute.Name;
         }
         internal static string GetControlType(this System.Windows.Forms.Control i)
         {
             ControlTypeAttribute attribute = i.GetType().GetCustomAttributes(typeof(ControlTypeAttribute), false).FirstOrDefault<object>() as ControlTypeAttribute;
             if (attribute != null)
             {
-                return attribute.GetName();
+                return attribute.Name;
             }
             // Falls back to the full type name so every control still reports a non-empty type.
             return i.GetType().FullName;
@@ -95,7 +101,7 @@ namespace App.Commands
             ControlTypeAttribute attribute = i.GetType().GetCustomAttributes(typeof(ControlTypeAttribute), false).FirstOrDefault<object>() as ControlTypeAttribute;
             if (attribute != null)
             {
-                return attribute.GetName();
+                return attribute.Name;
             }
             return i.GetType().FullName;
         }

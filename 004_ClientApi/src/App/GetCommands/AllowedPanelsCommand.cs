@@ -5,7 +5,7 @@ namespace App.GetCommands
     using System.Linq;
     using Model;
     using ClientApi.api.ResponseModel;
-    using Actions;
+    using global::Actions;
     #endregion
     class AllowedPanelsCommand : Command
     {

@@ -29,11 +29,11 @@ namespace App.GetCommands
             // Only visible windows are listed unless false is sent.
             PanelsRequest m = JsonHelper.Deserialize<PanelsRequest>(request);
 
-            // Forms that ToApiControl cannot describe come back null and are dropped rather than
+            // Forms that CreateApiControl cannot describe come back null and are dropped rather than
             // sent as empty entries.
-            List<ApiControl> f1 = WindowFinder.GetForms(m?.OnlyVisible ?? true).Select(x => ControlHelpers.ToApiControl(x)).Where(y => y != null)
+            List<ApiControl> f1 = WindowFinder.GetForms(m?.OnlyVisible ?? true).Select(x => ControlHelpers.CreateApiControl(x)).Where(y => y != null)
                     .ToList();
-            List<ApiControl> f2 = WindowFinder.GetWindows(m?.OnlyVisible ?? true).Select(x => ControlHelpers.ToApiControl(x)).Where(y => y != null)
+            List<ApiControl> f2 = WindowFinder.GetWindows(m?.OnlyVisible ?? true).Select(x => ControlHelpers.CreateApiControl(x)).Where(y => y != null)
            .ToList();
             List<ApiControl> retVal = new List<ApiControl>();
             // Windows Forms entries always come before WPF windows in the reply.
@@ -49,7 +49,7 @@ namespace App.PanelGroups
     #region Using directives
     using Model;
     using App.GetCommands;
-    using Actions;
+    using global::Actions;
     using System.Collections.Generic;
     #endregion
     class PanelsGroup : Command

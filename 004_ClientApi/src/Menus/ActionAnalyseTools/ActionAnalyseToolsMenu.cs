@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Model;
+using ActionAnalyseToolItem = Menus.ActionAnalyseTools.ClickAnalyseToolCommand;
 
 namespace Menus.ActionAnalyseTools
 {

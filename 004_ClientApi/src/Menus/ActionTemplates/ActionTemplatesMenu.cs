@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using Model;
+using ActionTemplateItemFirst = Menus.ActionTemplates.CreateTemplateCommand;
+using ActionTemplateItemSecond = Menus.ActionTemplates.DeleteTemplateCommand;
 
 namespace Menus.ActionTemplates
 {

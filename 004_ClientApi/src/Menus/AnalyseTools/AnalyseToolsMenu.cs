@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Model;
+using AnalyseToolItem = Menus.AnalyseTools.GetAnalyseToolsCommand;
 
 namespace Menus.AnalyseTools
 {

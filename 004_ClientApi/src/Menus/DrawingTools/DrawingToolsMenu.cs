@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Model;
+using DrawingToolItem = Menus.DrawingTools.SetDrawingToolCommand;
 
 namespace Menus.DrawingTools
 {

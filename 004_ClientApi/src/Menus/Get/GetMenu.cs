@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using Model;
-using bh;
+using ChartTimeframes;
+using GetItemFirst = Menus.Get.GetChartBarsCommand;
+using GetItemSecond = Menus.Get.IsHistoryLoadedCommand;
 using Menus.Indicators;
 using Menus.DrawingToolsSection;
 using Menus.TemplatesSection;

@@ -38,7 +38,7 @@ namespace Menus.Indicators
                     var closeTime = instance.Parent.GetCloseTime(i);
                     var l = new List<object>();
                     for (int j = 0; j < instance.Length; ++j)
-                        l.Add(new LineValue<string, string>(instance.LineNames[j], PriceFormatter.Format(instance[j][i], 5)));
+                        l.Add(new LineValue<string, string>(instance.LineNames[j], TradeHistory.PriceFormatter.FormatPrice(instance[j][i], 5)));
                     result.Add(new IndicatorBar<string, string, long, long, System.Collections.Generic.List<object>>
                         (
                             DateTime.FromBinary(openTime).ToString("dd.MM.yyyy H:mm:ss.fff"),

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using Model;
+using IndicatorItemFirst = Menus.Indicators.GetIndicatorsCommand;
+using IndicatorItemSecond = Menus.Indicators.GetIndicatorDataCommand;
 
 namespace Menus.Indicators
 {

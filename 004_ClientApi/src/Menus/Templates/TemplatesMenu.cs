@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Model;
+using TemplateItem = Menus.Templates.SetActiveTemplateCommand;
 
 namespace Menus.Templates
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Model;
+using TemplateItemSecond = Menus.TemplatesSection.GetTemplatesCommand;
 
 namespace Menus.TemplatesSection
 {

@@ -7,7 +7,6 @@ using Reports;
 using FieldModel;
 using com.TalnoNor.Trading.message;
 using Gateway;
-using ClusterConnection;
 using LorbeVik.Cache;
 using LorbeVik.Cache.Orders;
 using InstrumentModels;

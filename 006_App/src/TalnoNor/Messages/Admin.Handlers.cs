@@ -64,7 +64,7 @@ namespace TalnoNor.Messages
             // matcher, so the reply can be matched to this request. The order of these steps
             // matters: the id must be set before ail sends the message.
             var pRequestId = aent.ReadRequestId();
-            aent.SetField(processor.Session.FieldIds.cix, (int)pRequestId);
+            aent.SetField(processor.Session.FieldIds.RequestId, (int)pRequestId);
             rhe.ReferenceId = pRequestId;
 
             processor.SendRequest(aent);

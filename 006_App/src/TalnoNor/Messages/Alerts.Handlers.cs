@@ -46,7 +46,7 @@ namespace TalnoNor.Messages
 
             // The request id is also written into a processor-defined field, so the reply can be
             // matched back to this request through ReferenceId.
-            msg.SetField(processor.Session.FieldIds.cix, (int) msg.ReadRequestId());
+            msg.SetField(processor.Session.FieldIds.RequestId, (int) msg.ReadRequestId());
             if (hash.AssetId() != null)
             {
                 msg.SetAssetId((int) hash.AssetId());
@@ -104,7 +104,7 @@ namespace TalnoNor.Messages
             msg.SetMode(objectType);
             msg.SetCrossAmount(amount);
 
-            msg.SetField(processor.Session.FieldIds.cix, (int) msg.ReadRequestId());
+            msg.SetField(processor.Session.FieldIds.RequestId, (int) msg.ReadRequestId());
             // The cross price is only sent when it is positive; zero or a negative value leaves
             // the field out.
             if (crossPrice > 0)

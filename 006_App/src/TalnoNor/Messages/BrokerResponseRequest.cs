@@ -111,7 +111,7 @@ namespace TalnoNor.Messages
 
             // The request is sent before the matcher is dispatched, so a fast reply has to be
             // picked up by the wait that follows.
-            processor.Send(request);
+            processor.SendRequest(request);
 
             OrderMatcher matcher = new OrderMatcher();
             matcher.ReferenceId = requestNumber;
@@ -119,7 +119,7 @@ namespace TalnoNor.Messages
             // second argument of 25. An EmptyMessage counts as success, a BusinessReject carries
             // its comment as the error, and anything else, including no reply, is reported as a
             // timeout.
-            processor.Dispatcher.SendAndWait(matcher, 10000, 25);
+            processor.OrderCache.WaitForResponse(matcher, 10000, 25);
 
             if (matcher.ResultMessage is EmptyMessage)
             {

@@ -20,7 +20,7 @@ namespace TalnoNor.Messages {
             var req = new CancelAllRequest();
 
             var seq = req.ReadRequestId();
-            req.SetField(processor.Session.FieldIds.cix, (int)seq);
+            req.SetField(processor.Session.FieldIds.RequestId, (int)seq);
 
             processor.SendRequest(req);
         }

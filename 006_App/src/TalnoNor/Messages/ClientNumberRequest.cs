@@ -68,7 +68,7 @@ namespace TalnoNor.Messages
                 Position = message.GetPosition()
             };
 
-            processor.Dispatcher.Forward<ClientNumberHandler>(request, message);
+            processor.OrderCache.SendAndGetSingle<ClientNumberHandler>(request, message);
         }
     }
 }

@@ -38,11 +38,11 @@ namespace TalnoNor.Messages
 				var reqId = processMessage.ReadRequestId();
 
 				processMessage.SetRequestId((int)reqId);
-				processor.Send(processMessage);
+				processor.SendRequest(processMessage);
 
 				var mess = new OrderMatcher();
 				mess.ReferenceId = reqId;
-				processor.Dispatcher.WaitResponse(mess, 10000, 25);
+				processor.OrderCache.WaitForResponse(mess, 10000, 25);
 
 				// Only an InstrumentLifecycleResult is written back. A timeout or any other reply
 				// leaves the caller without a response, and exceptions are only logged.

@@ -52,7 +52,7 @@ namespace TalnoNor.Messages
             report.SetContent(informationMessage.GetContent());
             report.SetTimestamp();
 
-            processor.Send(report);
+            processor.SendRequest(report);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace TalnoNor.Messages
 		}
 		public void SetTradableId(long tradableID)
 		{
-			SetField(fieldIds.TradableId, tradableID);
+			SetField(fieldIds.TradableInstrumentId, tradableID);
 		}
 		public void SetRouteId(int routeID)
 		{
@@ -65,7 +65,7 @@ namespace TalnoNor.Messages
 				else if (message.GetTradableId() != null)
 				{
 					getInstrumentsMessage = new InstrumentDetailRequest();
-					getInstrumentsMessage.SetField(processor.FieldIds.TradableId, message.GetTradableId().Value);
+					getInstrumentsMessage.SetField(processor.FieldIds.TradableInstrumentId, message.GetTradableId().Value);
 				}
 				else
 				{
@@ -79,11 +79,11 @@ namespace TalnoNor.Messages
 
 				var reqId = getInstrumentsMessage.ReadRequestId();
 				getInstrumentsMessage.SetField(processor.FieldIds.RequestId, (int)reqId);
-				processor.Send(getInstrumentsMessage);
+				processor.SendRequest(getInstrumentsMessage);
 
 				processMessage.ReferenceId = reqId;
 				// Waits only 5 seconds; on timeout a null response is written back.
-				processor.Dispatcher.WaitResponse(processMessage, 5000, 25);
+				processor.OrderCache.WaitForResponse(processMessage, 5000, 25);
 
 				((BrokerResponseWriter)message).WriteResponse(processMessage.ResultMessage);
 			}

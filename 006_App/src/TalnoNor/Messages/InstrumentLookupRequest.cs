@@ -34,13 +34,13 @@ namespace TalnoNor.Messages
 
 				var reqId = lookupMessage.ReadRequestId();
 				lookupMessage.SetRequestId((int)reqId);
-				processor.Send(lookupMessage);
+				processor.SendRequest(lookupMessage);
 
 				var mess = new OrderMatcher();
 				mess.ReferenceId = reqId;
 				// Whatever the matcher holds is written back, including null after a 10-second
 				// timeout.
-				processor.Dispatcher.WaitResponse(mess, 10000, 25);
+				processor.OrderCache.WaitForResponse(mess, 10000, 25);
 
 				((Messages3.BrokerResponseWriter)message).WriteResponse(mess.ResultMessage);
 			}

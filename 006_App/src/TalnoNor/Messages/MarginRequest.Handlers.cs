@@ -92,12 +92,12 @@ namespace TalnoNor.Messages
 				if (!isToSendMargin)
 					return;
 
-				processor.Send(sendMessage);
+				processor.SendRequest(sendMessage);
 
 				var messageResult = new OrderMatcher();
 				messageResult.ReferenceId = reqId;
 				// This path waits only 1 second for the reply.
-				processor.Dispatcher.WaitResponse(messageResult, 1000, 25);
+				processor.OrderCache.WaitForResponse(messageResult, 1000, 25);
 				var response = messageResult.ResultMessage as MarginRequest;
 				if (response == null)
 					return;
@@ -199,12 +199,12 @@ namespace TalnoNor.Messages
 				sendMessage.Fields.AddGroup(order);
 				sendMessage.Fields.AddGroup(order2);
 
-				processor.Send(sendMessage);
+				processor.SendRequest(sendMessage);
 
 				var messageResult = new OrderMatcher();
 				messageResult.ReferenceId = reqId;
 
-				processor.Dispatcher.WaitResponse(messageResult, 5000, 25);
+				processor.OrderCache.WaitForResponse(messageResult, 5000, 25);
 				var response = messageResult.ResultMessage as MarginRequest;
 				if (response == null)
 					return;

@@ -44,27 +44,27 @@ namespace TalnoNor.Messages
 		}
 		public bool IsUpperCaseSearch()
 		{
-			return (bool)GetField(fieldIds.UpperCaseSearch);
+			return (bool)GetField(fieldIds.IsUppercaseSearch);
 		}
 		public void SetUpperCaseSearch(bool isUpperCaseSearch)
 		{
-			SetField(fieldIds.UpperCaseSearch, isUpperCaseSearch);
+			SetField(fieldIds.IsUppercaseSearch, isUpperCaseSearch);
 		}
 		public bool IsContentSearch()
 		{
-			return (bool)GetField(fieldIds.ContentSearch);
+			return (bool)GetField(fieldIds.IsContentSearch);
 		}
 		public void SetContentSearch(bool isContentSearch)
 		{
-			SetField(fieldIds.ContentSearch, isContentSearch);
+			SetField(fieldIds.IsContentSearch, isContentSearch);
 		}
 		public bool IsEventSearch()
 		{
-			return (bool)GetField(fieldIds.EventSearch);
+			return (bool)GetField(fieldIds.IsEventSearch);
 		}
 		public void SetEventSearch(bool isEventSearch)
 		{
-			SetField(fieldIds.EventSearch, isEventSearch);
+			SetField(fieldIds.IsEventSearch, isEventSearch);
 		}
 		public int GetPriority()
 		{
@@ -147,15 +147,15 @@ namespace TalnoNor.Messages
 			// ReferenceId below.
 			var reqId = message.ReadRequestId();
 			message.SetField(processor.FieldIds.RequestId, (int)reqId);
-			processor.Send(message);
+			processor.SendRequest(message);
 			// Servers whose max field number reaches NewsRange can answer in several
 			// NewsListResponse parts, gathered by ReferenceCollector. Other servers send a single
 			// reply, matched by OrderMatcher.
 			var mess = processor.ServerMaxFieldNumber >= processor.FieldIds.NewsRange ? new ReferenceCollector() : new OrderMatcher();
 			mess.ReferenceId = reqId;
 			// Falls back to 10 seconds when there are no settings or no timeout value.
-			var processTimeout = processor.Settings?.ProcessTimeout ?? 10 * 1000;
-			processor.Dispatcher.WaitResponse(mess, processTimeout, 25);
+			var processTimeout = processor.Settings?.Timeout ?? 10 * 1000;
+			processor.OrderCache.WaitForResponse(mess, processTimeout, 25);
 
 			var headlineRangeProcessMessage = mess as ReferenceCollector;
 			if (headlineRangeProcessMessage != null)
@@ -268,12 +268,12 @@ namespace TalnoNor.Messages
 
 			var reqId = message.ReadRequestId();
 			message.SetField(processor.FieldIds.RequestId, (int)reqId);
-			processor.Send(message);
+			processor.SendRequest(message);
 
 			var mess = new OrderMatcher();
 			mess.ReferenceId = reqId;
-			var processTimeout = processor.Settings?.ProcessTimeout ?? 10 * 1000;
-			processor.Dispatcher.WaitResponse(mess, processTimeout, 25);
+			var processTimeout = processor.Settings?.Timeout ?? 10 * 1000;
+			processor.OrderCache.WaitForResponse(mess, processTimeout, 25);
 
 			var headlineMessage1 = mess.ResultMessage as NewsListResponse;
 			// Content is cleared first, so a timeout or an empty reply leaves an empty string

@@ -45,7 +45,7 @@ namespace TalnoNor.Messages
 				news.Fields.AddGroup(str);
 
 				// No reply is awaited, and failures are only logged.
-				processor.Send(news);
+				processor.SendRequest(news);
 			}
 			catch (Exception ex)
 			{

@@ -30,7 +30,7 @@ namespace TalnoNor.Messages {
             req.SetStrategyId(message.__n719a50eb4c241c362b54429a());
 
             var seq = req.ReadRequestId();
-            req.SetField(processor.Session.FieldIds.cix, (int)seq);
+            req.SetField(processor.Session.FieldIds.RequestId, (int)seq);
 
             // This matcher is not passed anywhere below.
             var attr = new OrderMatcher();

@@ -33,7 +33,7 @@ namespace TalnoNor.Messages
       matcher.ReferenceId = requestId;
       // Waits up to 5000 ms when no settings object is present; 25 is passed through to afg
       // unchanged. If no ResultMessage arrives, the caller's message is left unchanged.
-      int timeout = processor.ezd == null ? 5000 : processor.ezd.fme;
+      int timeout = processor.Settings == null ? 5000 : processor.Settings.Timeout;
       processor.SendRequest(request);
       processor.OrderCache.WaitForResponse(matcher, timeout, 25);
       ResultMessage result = matcher.ResultMessage as ResultMessage;

@@ -173,7 +173,7 @@ namespace TalnoNor.Messages {
 
             // The request id is cast to int before being written with the processor's field id.
             var seq = req.ReadRequestId();
-            req.SetField(processor.Session.FieldIds.cix, (int)seq);
+            req.SetField(processor.Session.FieldIds.RequestId, (int)seq);
 
             processor.OrderCache.SendAndGetSingle<Messages2.ExecutionReportMessage>(req, message);
         }

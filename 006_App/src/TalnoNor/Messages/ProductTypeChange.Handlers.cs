@@ -10,7 +10,7 @@ namespace TalnoNor.Messages
 			var receive = message;
 			// The instrument id arrives as text and is parsed here, so a non-numeric id throws
 			// before anything is sent.
-			processor.Dispatcher.SendTracked<BusinessReject>(new ProductTypeChange { ProductId = long.Parse(receive.GetInstrumentId()), ProductKind = receive.GetProductType(), Amount = receive.GetAmount()
+			processor.OrderCache.SendAndGetSingle<BusinessReject>(new ProductTypeChange { ProductId = long.Parse(receive.GetInstrumentId()), ProductKind = receive.GetProductType(), Amount = receive.GetAmount()
 															    }, message);
 			// Any reply other than a BusinessReject yields null here, so a notification is raised
 			// only on rejection.

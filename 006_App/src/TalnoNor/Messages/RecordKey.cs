@@ -8,9 +8,9 @@ namespace TalnoNor.Messages
         /// </summary>
         public RecordKey(App.Messaging.BinaryBuffer buffer) : base(4, buffer) { }
         /// <summary>
-        /// Reads the same FieldIds.Id key that SetId writes.
+        /// Reads the same Schema.Id key that SetId writes.
         /// </summary>
-        public long GetId() { return GetLong(FieldIds.Id); }
-        public void SetId(long id) { SetValue(FieldIds.Id, id); }
+        public long GetId() { return GetLong(Schema.Id); }
+        public void SetId(long id) { SetValue(Schema.Id, id); }
     }
 }

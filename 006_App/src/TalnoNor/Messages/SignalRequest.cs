@@ -27,7 +27,7 @@ namespace TalnoNor.Messages {
 
             // The long request id is narrowed to int, so values above int.MaxValue wrap.
             var seq = req.ReadRequestId();
-            req.SetField(processor.Session.FieldIds.cix, (int)seq);
+            req.SetField(processor.Session.FieldIds.RequestId, (int)seq);
             processor.SendRequest(req);
         }
     }

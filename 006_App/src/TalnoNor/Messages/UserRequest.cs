@@ -53,7 +53,7 @@ namespace TalnoNor.Messages
             // forwarded in that case.
             request.UserId = Int32.Parse(message.GetUserId());
 
-            processor.Dispatcher.Forward<UserMessage>(request, message);
+            processor.OrderCache.SendAndGetSingle<UserMessage>(request, message);
         }
     }
 }

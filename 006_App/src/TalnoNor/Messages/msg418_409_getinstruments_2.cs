@@ -108,11 +108,11 @@ namespace TalnoNor.Messages
 
 				var reqId = reqmsg.ReadRequestId();
 				reqmsg.SetRequestId((int)reqId);
-				processor.Send(reqmsg);
+				processor.SendRequest(reqmsg);
 
 				var mess = new OrderMatcher();
 				mess.ReferenceId = reqId;
-				processor.Dispatcher.WaitResponse(mess, 10000, 25);
+				processor.OrderCache.WaitForResponse(mess, 10000, 25);
 
 				// A timeout or a reply of another type sets a null result.
 				message.SetResult(mess.ResultMessage as ReferenceModels.InstrumentsResult);

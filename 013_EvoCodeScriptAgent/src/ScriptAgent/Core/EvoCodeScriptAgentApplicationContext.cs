@@ -122,8 +122,8 @@ namespace ScriptAgent.Core {
             try {
                 try {
                     Utils.__n192938c7d92c280dbc4d75f3(data.MaxEvoCodeScriptAgentCount);
-                    result.Success = __ne6e7cd57a31a8b9cf9500307.__n59882ff167da8028e12d1710.__n7339d11ae3a91f3d33124685().__n02310367aca69952a9809b14(data);
-                    result.ErrorMsg = __ne6e7cd57a31a8b9cf9500307.__n59882ff167da8028e12d1710.__n7339d11ae3a91f3d33124685().__n6be52db8e96b7fb81a487703;
+                    result.Success = Strategies.StrategyRunner.Instance.Run(data);
+                    result.ErrorMsg = Strategies.StrategyRunner.Instance.ErrorMessage;
                     result.Finished = true;
                 } catch (Exception e) {
                     result.ErrorMsg = "Backtesting finished with error: " + e.Message;
@@ -155,10 +155,10 @@ namespace ScriptAgent.Core {
             // Cache tasks may still be running when the complete signal arrives, so all of them
             // are awaited. WaitAll rethrows a task failure as AggregateException.
             Task.WaitAll(pendingTasks.ToArray());
-            __nace610bb5dc23c8bbc321a66.__nd8ad0a79a3c52edee9c50bab c = (__nace610bb5dc23c8bbc321a66.__nd8ad0a79a3c52edee9c50bab)__nace610bb5dc23c8bbc321a66.__ndd7587c91857cc4606eacb5a.__ncd865580ab3b00c93068d711().__n01dfe710683c3796b364e396.DCache.__n91045d7755a681ccdc29fd54();
+            __nace610bb5dc23c8bbc321a66.__nd8ad0a79a3c52edee9c50bab c = (__nace610bb5dc23c8bbc321a66.__nd8ad0a79a3c52edee9c50bab)TradeHistory.TradeApplication.Instance.TradeManager.DCache.__n91045d7755a681ccdc29fd54();
             c.__nfcda1d1f85c892ae0331a955(false);
             __nfbd2a975eb46aab1823cd5cc.__na399464ee7252cbf177b4995 msg = new __nfbd2a975eb46aab1823cd5cc.__na399464ee7252cbf177b4995();
-            msg.callBack(__nace610bb5dc23c8bbc321a66.__ndd7587c91857cc4606eacb5a.__ncd865580ab3b00c93068d711().__n01dfe710683c3796b364e396.DCache.__nb359ae12b24aa8f37c5affa8);
+            msg.callBack(TradeHistory.TradeApplication.Instance.TradeManager.DCache.__nb359ae12b24aa8f37c5affa8);
             __nace610bb5dc23c8bbc321a66.__n0790be62334d9f60e68b12da.__n39a2af0390bb281afbec154c().__n3f7b4d7fe087c0a9c91421fa(msg.__nc05c2d9f9a6b95a7fd07a704(), msg);
             return true;
         }
@@ -174,7 +174,7 @@ namespace ScriptAgent.Core {
             // Registers the id with a null placeholder before waiting, so a response that arrives
             // during the wait can be stored.
             pendingResponses.TryAdd(msgID, null);
-            __nace610bb5dc23c8bbc321a66.__n93566cf6d968acb0d01bc168.__n4f1e5ba3df22d5bd943b58ca(10, 100, false, () => {
+            TradeHistory.ThreadRunner.PollUntil(10, 100, false, () => {
                 EvoCodeScriptAgentMessage m = null;
                 pendingResponses.TryGetValue(msgID, out m);
 
@@ -196,7 +196,7 @@ namespace ScriptAgent.Core {
 
     class BacktestRunner {
         internal static bool RunWithInput(InputData inputData) {
-            return __ne6e7cd57a31a8b9cf9500307.__n59882ff167da8028e12d1710.__n7339d11ae3a91f3d33124685().__n02310367aca69952a9809b14(inputData);
+            return Strategies.StrategyRunner.Instance.Run(inputData);
         }
 
         internal static bool RunDefaultBacktest() {
@@ -222,7 +222,7 @@ namespace ScriptAgent.Core {
         }
     }
 
-    partial class MessageProcessor : __n8b9c73c95aec473c02f0d414.__n9cdd11d4b03c745e8624f663<EvoCodeScriptAgentMessage> {
+    partial class MessageProcessor : Utilities.EventQueue<EvoCodeScriptAgentMessage> {
         public MessageProcessor(EvoCodeScriptAgentApp EvoCodeScriptAgentApp) : base("EvoCodeScriptAgentAppMessageProcessor", true) {
             at = EvoCodeScriptAgentApp;
         }
@@ -280,7 +280,7 @@ namespace ScriptAgent.Core {
                     at.activeBacktestId = data.ID;
                     at.backtestRequest = inputMsg;
                     destributionResult.backTestingThread =
-                        __nace610bb5dc23c8bbc321a66.__n93566cf6d968acb0d01bc168.__n23c5743e4865825a5b89fff5(new WaitCallback(at.RunBacktest),
+                        TradeHistory.ThreadRunner.StartBackground(new WaitCallback(at.RunBacktest),
                             new object[] { destributionResult, data });
                     at.isBacktestRunning = true;
                     break;
@@ -337,7 +337,7 @@ namespace ScriptAgent.Core {
                     // The task is recorded so WaitForDataCache waits for it. Data that is not a
                     // string is passed as null.
                     at.AddPendingTask(Task.Factory.StartNew(() => {
-                        __nace610bb5dc23c8bbc321a66.__ndd7587c91857cc4606eacb5a.__ncd865580ab3b00c93068d711().__n01dfe710683c3796b364e396.DCache.__nacfd38aef54d6ac262a2379b(
+                        TradeHistory.TradeApplication.Instance.TradeManager.DCache.__nacfd38aef54d6ac262a2379b(
                             intEnum.Value, inputMsg.Data as string);
                     }));
                     break;
@@ -349,7 +349,7 @@ namespace ScriptAgent.Core {
         }
     }
 
-    public partial class Program : __nace610bb5dc23c8bbc321a66.__n327bf462d2ccd7b93400ee70 {
+    public partial class Program : TradeHistory.ApplicationHost {
         /// <summary>
         /// Windows Forms needs a single-threaded apartment on the UI thread.
         /// </summary>
@@ -404,8 +404,8 @@ namespace ScriptAgent.Core {
         internal static void InitializeApplication(EvoCodeScriptAgentApp evoCodeScriptAgentApp,
                 EvoCodeScriptAgentSettings settings = null) {
             __ne232d7667f2d64a2a71181af.__n549808c7be53bb201410ea3c.__n186b6c59d55793439174c5e7();
-            __ne232d7667f2d64a2a71181af.__n549808c7be53bb201410ea3c.__ncf2466304ea5b26ebf6f65da(__nace610bb5dc23c8bbc321a66.__ndd7587c91857cc4606eacb5a.__ncd865580ab3b00c93068d711());
-            __nace610bb5dc23c8bbc321a66.__ndd7587c91857cc4606eacb5a.__ncd865580ab3b00c93068d711().__n20a00635a753ad961adf9584();
+            __ne232d7667f2d64a2a71181af.__n549808c7be53bb201410ea3c.__ncf2466304ea5b26ebf6f65da(TradeHistory.TradeApplication.Instance);
+            TradeHistory.TradeApplication.Instance.Initialize();
 
             // A failure in this block is ignored and initialization goes on.
             try {
@@ -460,18 +460,18 @@ namespace ScriptAgent.Core {
         }
 
 
-        public override void StartBaseApplicationInstance(__nace610bb5dc23c8bbc321a66.__nda78f9ed3a35822bfd4df46f h) {
-            new __nace610bb5dc23c8bbc321a66.__ndd7587c91857cc4606eacb5a();
+        public override void StartBaseApplicationInstance(TradeHistory.ISymbolFinder h) {
+            new TradeHistory.TradeApplication();
         }
 
-        public override void StartTradePanelInstance(__nace610bb5dc23c8bbc321a66.__ndd7587c91857cc4606eacb5a app) {
+        public override void StartTradePanelInstance(TradeHistory.TradeApplication app) {
             new __nb94ddde254fc114687f65694.__nebfb14cca1e648e2ce56b816(app);
         }
 
         public static void ConfigureRuntime() {
             try {
                 // Any failure here is ignored and startup continues.
-                bc(21, 2, true);
+                ApplyRuntimeSettings(21, 2, true);
             } catch { }
         }
 

@@ -26,6 +26,7 @@ using Timing;
 
 namespace App.Binding
 {
+	using QuickTable = QuickTableControls.QuickTable;
 	public partial class PropertiesForm : AdvancedForm
 	{
 		/// <summary>

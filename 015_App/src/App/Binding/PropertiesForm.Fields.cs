@@ -22,6 +22,7 @@ using Timer = System.Windows.Forms.Timer;
 
 namespace App.Binding
 {
+    using QuickTable = QuickTableControls.QuickTable;
     partial class PropertiesForm
     {
         private ISettingsGroup settingsSource;

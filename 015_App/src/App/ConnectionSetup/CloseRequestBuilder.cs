@@ -9,6 +9,7 @@ using GridCellEditors;
 
 namespace App.ConnectionSetup
 {
+	using QuickTable = QuickTableControls.QuickTable;
 	public partial class CloseRequestBuilder:com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm
 	{
 		private List< CloseRequest > closeRequests;

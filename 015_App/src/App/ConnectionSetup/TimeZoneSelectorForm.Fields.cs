@@ -7,6 +7,6 @@ namespace App.ConnectionSetup
 {
     partial class TimeZoneSelectorForm
     {
-        private GridCellEditors.QuickTable timeZoneGrid;
+        private QuickTableControls.QuickTable timeZoneGrid;
     }
 }

@@ -60,7 +60,7 @@ namespace App.ConnectionSetup {
         }
 
         private void CreateGrid() {
-            timeZoneGrid = new GridCellEditors.QuickTable();
+            timeZoneGrid = new QuickTableControls.QuickTable();
             timeZoneGrid.InitializeColumns(new TimeZoneItem(), null);
             Controls.Add(timeZoneGrid);
             // Sized from the form so it fills the area above the button row and grows with the

@@ -15,7 +15,7 @@ using Charts;
 using com.TalnoNor.Trading.DividendsCalendar;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.element;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using Controls2;
 using Core2;
 using Dividends;
@@ -747,7 +747,7 @@ namespace App.DividendsCalendar
 			dayTypeComboBox.TabIndex = 0;
 			dayTypeComboBox.ToolStripItemGroupIndex = -1;
 			dayTypeComboBox.ToolStripItemText = "";
-			dayTypeComboBox.TooltipDirection = Controls2.TooltipDirection2.Up;
+			dayTypeComboBox.TooltipDirection = TooltipDirection2.Up;
 			dayTypeComboBox.UseVisualStyleBackColor = true;
 			Controls.Add(contentPanel);
 			Controls.Add(filterPanel);

@@ -9,6 +9,7 @@ using Resources;
 
 namespace App.MostTraded
 {
+	using InstrumentCache = App.DataSource.InstrumentCache;
 	/// <summary>
 	/// Table row for one most-traded instrument: symbol, trade count, percent change and last
 	/// price.

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Windows.Forms;
-using Connection;
+using ConnectList = Connections.ConnectionList;
+using TradingAccount = Connections.VendorConnection;
 using Infrastructure;
 using Controls2;
 using Screens;
@@ -23,15 +24,15 @@ public class LoginForm : Form, CellBase
     /// </summary>
     public LoginForm(ConnectList connList)
     {
-        Guid = GuidFactory.GenerateLocalGuid();
+        Guid = GuidFactory.NewGuid();
         InitializeComponent();
         try
         {
             connections = connList;
-            connections.RefreshAvailableConnections();
-            if (connections.SelectedConnections.Count == 0 && connections.GetAvailableCount() > 0 && !Core2.AppContext.AppSession().AccountData.IsFunctionEnabled("FUNCTION_MULTI_CONNECTION", null))
+            connections.RemoveTesterRoute();
+            if (connections.ActiveConnections.Count == 0 && connections.Count > 0 && !Core2.AppContext.AppSession().AccountData.IsFunctionEnabled("FUNCTION_MULTI_CONNECTION", null))
             {
-                connections.SelectedConnections.Add((TradingAccount)connections.GetAvailableConnections()[0]);
+                connections.ActiveConnections.Add((TradingAccount)connections.Connections[0]);
             }
         }
         catch
@@ -54,7 +55,7 @@ public class LoginForm : Form, CellBase
 
     protected void LogLogin()
     {
-        ComboBoxHelper.Log(MainForm.Instance, "loggin");
+        ComboBoxHelper.ShowHelp(MainForm.Instance, "loggin");
     }
 
     protected override void Dispose(bool disposing)

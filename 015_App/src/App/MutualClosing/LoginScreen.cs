@@ -67,14 +67,12 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	}
 
 	/// <summary>
-	/// These shared UI callbacks are registered once, before any login screen exists, so that code
-	/// outside the UI can raise dialogs.
+	/// The message boxes' shared callbacks are registered once, before any login screen exists,
+	/// so that code outside the UI can raise dialogs. (The original also set request, error and
+	/// change-password hooks of a bridge that is declared nowhere and that nothing reads.)
 	/// </summary>
 	static LoginScreen()
 	{
-		UiBridge.Callbacks.RequestHandler = Screens.RequestDialogs.Show;
-		UiBridge.Callbacks.ErrorHandler = OrderEntry2.AdvancedMessageBox.ShowErrorMessage;
-		UiBridge.Callbacks.ChangePasswordHandler = Screens.ChangePasswordDialog.ShowDialogOnUiThread;
 		OrderEntry2.AdvancedMessageBox.RegisterCallbacks();
 	}
 
@@ -107,7 +105,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			appContext = ba;
 			logoPictureBox.Image = null;
 			Icon = Resources.Localizer.GetIcon("resources.Icon.ico");
-			base.Text = Charting.ActiveTradeManager.GetProductName();
+			base.Text = global::Charting.ActiveTradeManager.GetProductName();
 			TopMost = true;
 			loginButton.Focus();
 			RefreshWatermarks();
@@ -120,17 +118,17 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			forgotLinkLabel.LinkColor = Core2.AppContext2.Current2().ThemeColors.Colors.LinkColor;
 			forgotLinkLabel.RenderingHint = TextRenderingHint.AntiAliasGridFit;
 			errorLabel.ForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
-			Core2.ServerSettings serverSettings = Core2.ServerSettings.Instance();
+			global::TradeHistory.BrandingManager serverSettings = global::TradeHistory.BrandingManager.Instance;
 			if (serverSettings != null)
 			{
-				serverSettings.AddSettingsChangedHandler(RefreshConnectionState);
-				serverSettings.AddFilesReceivedHandler(OnFilesReceived);
+				serverSettings.Updated += RefreshConnectionState;
+				serverSettings.ConnectionsChanged += OnFilesReceived;
 			}
 			// The watermarks are refreshed a second time, after the fonts and theme are applied.
 			RefreshWatermarks();
 			if (serverSettings != null)
 			{
-				ApplyConnectionState(serverSettings.IsLoadedFromServer());
+				ApplyConnectionState(serverSettings.IsLoaded);
 			}
 			else
 			{
@@ -383,7 +381,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	{
 		// The link is hidden when the server value is "-1" or the localisation hides its key. The
 		// server check is only made once appContext is set.
-		if ((appContext != null && Core2.ServerSettings.GetValue("BRANDING_FORGOTPWD_URL") == "-1") || Resources.Localizer.IsKeyHidden("screen.LoginScreen.ForgotLinkLabel"))
+		if ((appContext != null && global::TradeHistory.BrandingManager.FindRuleText("BRANDING_FORGOTPWD_URL") == "-1") || Resources.Localizer.IsKeyHidden("screen.LoginScreen.ForgotLinkLabel"))
 		{
 			forgotLinkLabel.Visible = false;
 		}
@@ -404,10 +402,10 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 				BeginInvoke(new WaitCallback(RefreshConnectionState), obj);
 				return;
 			}
-			Core2.ServerSettings serverSettings = Core2.ServerSettings.Instance();
+			global::TradeHistory.BrandingManager serverSettings = global::TradeHistory.BrandingManager.Instance;
 			if (serverSettings != null)
 			{
-				ApplyConnectionState(serverSettings.IsLoadedFromServer());
+				ApplyConnectionState(serverSettings.IsLoaded);
 			}
 		}
 		catch (Exception ex)
@@ -761,7 +759,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			object value = fields[i].GetValue(lastMessage);
 			text = text + fields[i].Name + " = " + ((value != null) ? value.ToString() : "null") + "; ";
 		}
-		Utils.Log(Resources.Localizer.GetString("general.connection.CancelConnectRequested"), Resources.Localizer.GetString("general.connection.lastMessage") + ": " + lastMessage.ToString() + ". " + Resources.Localizer.GetString("general.connection.fullInfo") + ": " + text, Instruments2.EventKind.Warning);
+		Utils.Log(Resources.Localizer.GetString("general.connection.CancelConnectRequested"), Resources.Localizer.GetString("general.connection.lastMessage") + ": " + lastMessage.ToString() + ". " + Resources.Localizer.GetString("general.connection.fullInfo") + ": " + text, OrderTypes.QuoteField2.Warning);
 	}
 
 	private LoginErrorResponce ParseLoginError(string reason)
@@ -981,7 +979,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			// The status label only changes when the loading phase changes. Codes with no text,
 			// which map to empty, keep the previous text shown.
 			message = activeConnection.LastMessage;
-			text = GetLoadingText(message.Code);
+			text = GetLoadingText((OffsetMode.MessageCode)message.Code);
 			if (text != lastText)
 			{
 				lastText = text;
@@ -1085,9 +1083,9 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 					}
 				}.Start();
 			}
-			else if (!string.IsNullOrEmpty(Utils.ForgotPasswordUrl))
+			else if (!string.IsNullOrEmpty(global::TradeHistory.BrandingManager.FindRuleText("BRANDING_FORGOTPWD_URL")))
 			{
-				string text = Utils.ForgotPasswordUrl;
+				string text = global::TradeHistory.BrandingManager.FindRuleText("BRANDING_FORGOTPWD_URL");
 				if (!text.StartsWith("https://") && !text.StartsWith("http://"))
 				{
 					text = "http://" + text;
@@ -1096,7 +1094,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			}
 			else
 			{
-				using z.ForgotPasswordForm forgotPasswordForm = new z.ForgotPasswordForm(activeConnection);
+				using PasswordRecovery.RecoveryPassForm forgotPasswordForm = new PasswordRecovery.RecoveryPassForm(activeConnection);
 				if (forgotPasswordForm.ShowDialog() == DialogResult.OK)
 				{
 					passwordTextBox.Text = string.Empty;
@@ -1110,7 +1108,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 
 	private VendorMetaData GetVendorMetaData()
 	{
-		TradingAccount activeConnection = connections?.GetActive();
+		TradingAccount activeConnection = connections?.FirstActive;
 		if (activeConnection != null)
 		{
 			// The vendor named here gets no metadata, so neither the guide icon nor the guide link
@@ -1174,7 +1172,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			connectCancellation?.Cancel();
 			// Connections are saved on every close, including after a successful login, so edited
 			// login details and the save-password choice persist.
-			Connections.VendorConnection.SaveConnectionSettings();
+			global::Connections.VendorConnection.SaveConnectionSettings();
 			Screens.MainForm.RunStartupTasks();
 			try
 			{
@@ -1186,13 +1184,13 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			catch
 			{
 			}
-			Core2.ServerSettings serverSettings = Core2.ServerSettings.Instance();
+			global::TradeHistory.BrandingManager serverSettings = global::TradeHistory.BrandingManager.Instance;
 			if (serverSettings != null)
 			{
 				// These handlers are unsubscribed so server settings no longer call back into this
 				// closed form.
-				serverSettings.RemoveSettingsChangedHandler(RefreshConnectionState);
-				serverSettings.RemoveFilesReceivedHandler(OnFilesReceived);
+				serverSettings.Updated -= RefreshConnectionState;
+				serverSettings.ConnectionsChanged -= OnFilesReceived;
 			}
 		}
 		catch
@@ -1230,14 +1228,14 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	private void ShowConnectionsDialog(object sender, EventArgs e)
 	{
 		ClearError();
-		using Screens.ConnectionsForm connectionsForm = new Screens.ConnectionsForm(connections, appContext);
+		using App.ConnectionSetup.SetupScreen connectionsForm = new App.ConnectionSetup.SetupScreen(connections, Core2.AppContext.AppSession());
 		if (connectionsForm.ShowDialog() == DialogResult.OK)
 		{
 			// The connections list is rebuilt in comparer order from the dialog. Only the first
 			// selected connection becomes active.
 			connections.Clear();
-			connectionsForm.Connections.Sort(new global::Connections.ConnectionComparer());
-			foreach (TradingAccount item in connectionsForm.Connections)
+			connectionsForm.AllConnections.Sort(new global::Connections.ConnectionComparer());
+			foreach (TradingAccount item in connectionsForm.AllConnections)
 			{
 				connections.AddConnection(item);
 			}

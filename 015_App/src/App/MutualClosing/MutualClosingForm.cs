@@ -12,6 +12,8 @@ using Accounts;
 using QuickTableControls;
 using Instruments2;
 using Messages;
+using Position = OrderTypes.Position2;
+using MutualClosingRow = App.MutualClosing.PositionRow;
 
 
 namespace App.MutualClosing

@@ -1,6 +1,7 @@
 using Accounts;
 using AccountSelection;
 using System;
+using Position = OrderTypes.Position2;
 
 namespace App.MutualClosing
 {
@@ -44,7 +45,7 @@ namespace App.MutualClosing
         /// <summary>
         /// Position shown in this row.
         /// </summary>
-        private Instruments2.IPosition position;
+        private IPosition position;
 
         /// <summary>
         /// Item id of mutual closing row element.
@@ -56,7 +57,7 @@ namespace App.MutualClosing
         /// <summary>
         /// Get or set Position.
         /// </summary>
-        public Instruments2.IPosition Position
+        public IPosition Position
         {
             get { return position; }
             set { position = value; }
@@ -76,7 +77,7 @@ namespace App.MutualClosing
         /// Initializes new instance of PositionRow.
         /// </summary>
         /// <param name="position">Position to be used</param>
-        public PositionRow(Instruments2.IPosition position)
+        public PositionRow(IPosition position)
             : base(Core2.AppContext.AppSession().GetController())
         {
             // Each new row takes the next counter value as its id, so the first row built gets "1"
@@ -139,10 +140,10 @@ namespace App.MutualClosing
                 case ColumnIdx.Position:
                     // These casts assume the position is a TradePosition; any other IPosition
                     // implementation throws InvalidCastException here.
-                    return ((Instruments2.TradePosition)Position).GetDisplayId();
+                    return ((Position)Position).GetDisplayId();
 
                 case ColumnIdx.Side:
-                    return ((Instruments2.TradePosition)Position).GetSideText(false, true, null);
+                    return ((Position)Position).GetSideText(false, true, null);
 
                 // When lots are off, quantity is converted to units with the instrument's lot
                 // size, e.g. 2 lots with a lot size of 1000 give 2000 units.
@@ -150,9 +151,9 @@ namespace App.MutualClosing
                     if (position == null)
                         return 0.0;
                     else if (!Calculations.ShowQuantityInLots())
-                        return ((Instruments2.TradePosition)position).GetQuantity() * ((Instruments2.TradePosition)position).GetInstrument().LotSize;
+                        return ((Position)position).GetQuantity() * ((Position)position).GetInstrument().LotSize;
                     else
-                        return ((Instruments2.TradePosition)position).GetQuantity();
+                        return ((Position)position).GetQuantity();
 
                 // An index outside the enum gives an empty cell rather than an error.
                 default:
@@ -179,7 +180,7 @@ namespace App.MutualClosing
                 // The (double) unboxing requires getValue to return a boxed double for the
                 // quantity column.
                 if (position != null)
-                    return Instruments2.PriceFormatter.FormatQuantity(((Instruments2.TradePosition)position).Descriptor, (double)o, Calculations.ShowQuantityInLots(), ((Instruments2.TradePosition)position).QuantityFormat);
+                    return Instruments2.PriceFormatter.FormatQuantity(((Position)position).Descriptor, (double)o, Calculations.ShowQuantityInLots(), ((Position)position).QuantityFormat);
                 else if (Calculations.ShowQuantityInLots())
                     return ((double)o).ToString();
                 else

@@ -31,6 +31,7 @@ using ApplicationHost = Charting.UserSession;
 using AppContext = Core2.AppContext;
 
 namespace App.Panels {
+    using AccountGroup = OrderTypes.AccountGroup;
 
     [ScreenName("AccountDetailsPanel")]
     public partial class AccountDetailsPanel : VerticalApplicationPanel, IValueProvider {
@@ -2215,7 +2216,7 @@ namespace App.Panels {
                     var acc = AppContext.AppSession().FeatureFlags.Accounts().GetCurrentAccount();
                     if (acc.assetBalanceDefault != null)
                     {
-                        var accountDetailCur = new AccountRow(acc, FeatureToggles.CurrentSessionSettings(), acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
+                        var accountDetailCur = new AccountRow(acc, FeatureToggles.CurrentSessionSettings, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
                         mVerticalPanelDataProvider.Items = new List<AccountRow> { accountDetailCur };
                     }
                     populateToolBar();

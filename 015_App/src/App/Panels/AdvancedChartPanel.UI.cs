@@ -21,6 +21,7 @@ using App.Shared;
 
 namespace App.Panels
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     [ScreenName("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IClientConnectionManagerHolder, VisualTradingController, IPanelLinking, Products.IProductChangedTarget<ChartProduct>, ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost
     {
@@ -291,7 +292,7 @@ namespace App.Panels
         {
             // The side panel starts hidden and docked right at a fixed width of 126;
             // ShowOrderEntry is then set false so the chart state matches.
-            _orderEntry = new NewStyleOrderEntryPanel(FeatureToggles.FeatureFlags, FeatureToggles.CurrentSessionSettings());
+            _orderEntry = new NewStyleOrderEntryPanel(FeatureToggles.FeatureFlags, FeatureToggles.CurrentSessionSettings);
             _orderEntry.Visible = false;
             _orderEntry.IsChartEmbedded = true;
             _orderEntry.Dock = DockStyle.Right;

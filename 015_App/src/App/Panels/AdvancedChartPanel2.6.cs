@@ -32,6 +32,7 @@ using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace App.Panels
 {
+	using InstrumentCache = App.DataSource.InstrumentCache;
 	[ScreenName("AdvancedChartPanel")]
 	internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IScreenHost, VisualTradingController, IPanelLinking, IAlertSource<ChartAlert>,
 		ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost

@@ -11,7 +11,7 @@ using Instruments2;
 using Parties;
 using Screens;
 using Bindings2;
-using FeatureToggles;
+using static FeatureToggles;
 using Mvc;
 using ChartCommands;
 using KeyboardInput;
@@ -23,6 +23,7 @@ using LorbeVik.Cache.Instruments;
 
 namespace App.Panels
 {
+	using InstrumentCache = App.DataSource.InstrumentCache;
 	[ScreenName("AdvancedChartPanel")]
 	internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IChartPanel, VisualTradingController, IPanelLinking, IMVCModelListener<AdvancedChartModelItem>, ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost
 	{

@@ -17,6 +17,7 @@ using com.TalnoNor.Trading.util;
 
 namespace App.Panels
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     /// <summary>
     /// Panel "All Prices" for displaying all trade prices over a specified time range.
     /// </summary>

@@ -630,7 +630,7 @@ namespace App.Panels
                 {
                     if (this.instrumentList[0].InvokeRequired)
                     {
-                        this.instrumentList[0].BeginInvoke(new Charting.RenameEventHandler(this.OnItemRenamed), new System.Object[] { oldName, newName });
+                        this.instrumentList[0].BeginInvoke(new global::Charting.RenameEventHandler(this.OnItemRenamed), new System.Object[] { oldName, newName });
                         return;
                     }
                     // Both groups are looked up after the rename. If GetByName returns null for

@@ -36,6 +36,7 @@ using Screens;
 
 namespace App.Panels
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     /// <summary>
     /// Basket-order panel: a table of BasketOrderItem rows, one per BasketOrder2, with a list bar
     /// on top (_searchBar) and a totals/placement bar at the bottom (_submitPanel). Placement
@@ -2100,13 +2101,13 @@ namespace App.Panels
                                         };
                                 if (order.GetInstrument() != null)
                                 {
-                                    var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings().CalculateInSum();
+                                    var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings.CalculateInSum();
                                     style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Step = (decimal) PriceFormatter.GetLotStep(order.GetInstrument(), order.ProductType, account);
                                     var orderAccount = Core2.AppContext.AppSession().FeatureFlags.Accounts().GetByName(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetLotMin(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetLotMax(order.GetInstrument(), orderAccount, order.ProductType);
-                                    if (!Core2.AppContext.AppSession().CurrentSessionSettings().CalculateInSum())
+                                    if (!Core2.AppContext.AppSession().CurrentSessionSettings.CalculateInSum())
                                     {
                                         instrumentLot *= (decimal) order.GetInstrument().LotSize;
                                         instrumentSize *= (decimal) order.GetInstrument().LotSize;
@@ -2312,7 +2313,7 @@ namespace App.Panels
                                     };
                             if (order.GetInstrument() != null)
                             {
-                                var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings().CalculateInSum();
+                                var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings.CalculateInSum();
                                 style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                 style.Step = (decimal) PriceFormatter.GetLotStep(order.GetInstrument(), order.ProductType, account);
                                 // The max-quantity limits run from 10% of the quantity, rounded up
@@ -2321,7 +2322,7 @@ namespace App.Panels
                                 // which is caught at the end of this method.
                                 var minQuantity = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / style.Step) * style.Step;
                                 var maxQuantity = (decimal) order.GetQuantity();
-                                if (!Core2.AppContext.AppSession().CurrentSessionSettings().CalculateInSum())
+                                if (!Core2.AppContext.AppSession().CurrentSessionSettings.CalculateInSum())
                                 {
                                     minQuantity *= (decimal) order.GetInstrument().LotSize;
                                     maxQuantity *= (decimal) order.GetInstrument().LotSize;

@@ -70,7 +70,7 @@ namespace App.Panels
             this.viewMode = ApplicationPanelBase.PanelViewMode.Table;
 
             this.PositionStore = new QuickTableControls.QuickTable();
-            this.PositionStore.BindTable(this.CreateFilledOrderItem(FeatureToggles.CurrentSessionSettings(), null), this);
+            this.PositionStore.BindTable(this.CreateFilledOrderItem(FeatureToggles.CurrentSessionSettings, null), this);
             this.allowAccountLinking = true;
             this.allowSymbolLinking = true;
             this.jbInit();
@@ -679,7 +679,7 @@ namespace App.Panels
                 }
                 else
                 {
-                    var filledOrderItem = this.CreateFilledOrderItem(FeatureToggles.CurrentSessionSettings(), trade);
+                    var filledOrderItem = this.CreateFilledOrderItem(FeatureToggles.CurrentSessionSettings, trade);
                     this.PositionStore.GetOrCreateRow(filledOrderItem);
                     UpdateSymbolToolTip(filledOrderItem);
                 }

@@ -12,7 +12,7 @@ using System.Windows.Forms;
 using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading.cache.instruments;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using com.TalnoNor.Trading.commons.cache.FixedIncome;
 using Newtonsoft.Json;
 

@@ -1,5 +1,6 @@
 namespace App.Panels
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     using Accounts;
     using AccountLookup;
     using AccountSelection;

@@ -29,6 +29,7 @@ using LorbeVik.Cache.Instruments;
 
 namespace App.Panels
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     /// <summary>
     /// Panel that fills two tables from high/low alert events: NewHigh and HighRetest rows go to
     /// tableHigh, NewLow and LowRetest rows go to tableLow. Rows are filtered by the exchange

@@ -30,7 +30,7 @@ namespace App.Panels
             Core2.AppContext app) : base(app)
         {
             InitializeComponent();
-            instrumentsTable = new IPOCalendarControl(this, app.CurrentSessionSettings(),
+            instrumentsTable = new IPOCalendarControl(this, app.CurrentSessionSettings,
                 app.AccountData.DCache.GetCommonCache(), app.AccountData.DCache.GetUserCache())
             {
                 Dock = DockStyle.Fill

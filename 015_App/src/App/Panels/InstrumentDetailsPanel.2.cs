@@ -504,7 +504,7 @@ namespace App.Panels
                 var toggleOff = theme.GetBitmap("p_visual_trading.chart_trading_button_default.png", false);
                 var toggleHover = theme.GetBitmap("p_visual_trading.chart_trading_button_hover.png", false);
 
-                var state = Controls2.ButtonStyle2.FromStyle(AdvancedButtonStyle.Style1);
+                var state = ButtonStyle2.FromStyle(AdvancedButtonStyle.Style1);
 
                 // The unchecked image is used for normal, pressed and disabled backgrounds, with a
                 // distinct image only on hover; the checked image serves as the border in every

@@ -24,6 +24,7 @@ using com.TalnoNor.Trading.util;
 
 namespace App.Panels
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     [Controls2.ScreenName("InstrumentDetailsPanel")]
     public partial class InstrumentDetailsPanel2 : VerticalApplicationPanel, ISymbolLinking, IAccountLinking, IQuoteListener, IDetailsPanelProvider
     {

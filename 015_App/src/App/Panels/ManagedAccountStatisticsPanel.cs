@@ -32,7 +32,7 @@ namespace App.Panels
         public ManagedAccountStatisticsPanel(Core2.AppContext app) : base(app, false)
         {
             table = new QuickTable();
-            table.BindTable(new AccountStatisticsItem(FeatureToggles.CurrentSessionSettings()), this);
+            table.BindTable(new AccountStatisticsItem(FeatureToggles.CurrentSessionSettings), this);
             table.isGloballyUnique = true;
             table.ColoringRowsEnabled = false;
             table.AllowSorting = true;
@@ -217,7 +217,7 @@ namespace App.Panels
         {
             table.GetOrCreateRow(
                 new AccountStatisticsItem(mamStatistic,
-                    Core.CurrentSessionSettings()));
+                    Core.CurrentSessionSettings));
         }
 
         /// <summary>

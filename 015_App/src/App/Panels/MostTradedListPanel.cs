@@ -23,6 +23,7 @@ using ExchangeState = com.TalnoNor.Trading.controls.panels.ExchangeState;
 
 namespace App.Panels
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     /// <summary>
     /// Panel listing the most-traded instruments for one ranking rule. Server messages arrive
     /// through ProcessMessage and are only stored there. The table is rebuilt later, in

@@ -227,7 +227,7 @@ namespace App.Panels
 			}
 			else
 			{
-				item = new NewsItemRow(news, FeatureToggles.CurrentSessionSettings());
+				item = new NewsItemRow(news, FeatureToggles.CurrentSessionSettings);
 				GridRow tableRow = PositionStore.GetOrCreateRow(item);
 
 				if (tableRow != null)

@@ -314,7 +314,7 @@ namespace App.Panels
             BuildPopupMenu(AddMenuNew);
 
             PositionStore = new QuickTable();
-            PositionStore.BindTable(CreateOrderBookItem(FeatureToggles.FeatureFlags, null, FeatureToggles.CurrentSessionSettings()), this);
+            PositionStore.BindTable(CreateOrderBookItem(FeatureToggles.FeatureFlags, null, FeatureToggles.CurrentSessionSettings), this);
             PositionStore.IsBulkAdding = false;
             PositionStore.KeepSelection = true;
             // The toolBar field is passed as the dynamic formatting flag.
@@ -629,7 +629,7 @@ namespace App.Panels
             {
                 return;
             }
-            OrderBookRow orderBookItem = CreateOrderBookItem(null, orderHistory, FeatureToggles.CurrentSessionSettings());
+            OrderBookRow orderBookItem = CreateOrderBookItem(null, orderHistory, FeatureToggles.CurrentSessionSettings);
 
             // Reuses an existing row for the item if there is one, so repeated events do not
             // create duplicate rows.

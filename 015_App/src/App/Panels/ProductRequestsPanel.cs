@@ -50,7 +50,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 			Padding = new Padding(0, 2, 0, 2)
 		};
 		gridPanel.Controls.Add(quickTable);
-		quickTable.BindTable(new ProductRequestTableModel(FeatureToggles.CurrentSessionSettings(), null), this);
+		quickTable.BindTable(new ProductRequestTableModel(FeatureToggles.CurrentSessionSettings, null), this);
 		quickTable.AutoResizeColumns = true;
 		quickTable.Dock = DockStyle.Fill;
 		quickTable.AfterButtonItem += OnCellButtonClick;
@@ -134,7 +134,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 
 	private void AddHistoryItem(ProductHistoryItem historyItem)
 	{
-		ProductRequestTableModel model = new ProductRequestTableModel(Core.CurrentSessionSettings(), historyItem);
+		ProductRequestTableModel model = new ProductRequestTableModel(Core.CurrentSessionSettings, historyItem);
 		TableRow row = quickTable.GetOrCreateRow(model);
 		UpdateRowStyle(row);
 		row.RefreshColumns(model);

@@ -27,6 +27,7 @@ using ApplicationHost = Charting.UserSession;
 
 namespace App.Panels
 {
+	using InstrumentCache = App.DataSource.InstrumentCache;
 	internal abstract partial class ScalperPanelBase : ApplicationPanelBase
 	{
 		private GAIB CurrentInstrument

@@ -96,7 +96,7 @@ namespace App.Panels
     static TableRow()
     {
       nextId = 0;
-      sessionSettings = Core2.AppContext.AppSession().CurrentSessionSettings();
+      sessionSettings = Core2.AppContext.AppSession().CurrentSessionSettings;
     }
   }
 }

@@ -5,7 +5,7 @@ namespace App.Portfolio {
     using com.TalnoNor.Trading.cache;
     using com.TalnoNor.Trading.controls.AdvancedStyle;
     using com.TalnoNor.Trading.message;
-    using com.TalnoNor.Trading.util.Utils;
+    using static com.TalnoNor.Trading.util.Utils;
     using Connection;
     using Controls2;
     using Core2;

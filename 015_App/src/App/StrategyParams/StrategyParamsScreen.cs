@@ -22,6 +22,7 @@ using TableItems;
 
 namespace App.StrategyParams
 {
+    using InstrumentCache = App.DataSource.InstrumentCache;
     public class StrategyParamsScreen : AdvancedForm, IColorsEntity, ChartSymbol
     {
         private IWin32Window ownerWindow;
@@ -85,7 +86,7 @@ namespace App.StrategyParams
         private Panel panel1;
         private AdvancedButton butStoreStrategy;
         private AdvancedSymbolLookup instrumentsLookup;
-        private Controls2.AdvancedCheckBox chIsRemotingHosting;
+        private AdvancedCheckBox chIsRemotingHosting;
         private AdvancedLabel labIsRemoteHost;
         private AdvancedControlPanel scrollablePanelNew2;
         private AccountLookup2 strategyLookup;
@@ -485,7 +486,7 @@ namespace App.StrategyParams
             this.StratAmountButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.strategyLookup = new AccountLookup2();
             this.labIsRemoteHost = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            this.chIsRemotingHosting = new Controls2.AdvancedCheckBox();
+            this.chIsRemotingHosting = new AdvancedCheckBox();
             this.instrumentsLookup = new AdvancedSymbolLookup(null, ChartPane.Default, this);
             this.labStrategyAccount = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.groupPanel1 = new Controls2.GenericGroupPanel();

@@ -1,5 +1,5 @@
 using com.TalnoNor.Trading.controls.AdvancedStyle;
-using com.TalnoNor.Trading.util.Utils;
+using static com.TalnoNor.Trading.util.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -130,6 +130,9 @@ namespace App.Trees
 
         public NodeButton Button { get; set; }
 
+        /// <summary>The node's hover action buttons as the tree drew them (none unless the tree gives the node some).</summary>
+        public NodeGraphics BoundNodeGraphics { get; set; }
+
         /// <summary>The object the node stands for (an account, a script, an info-bar item ...).</summary>
         public object Object { get; set; }
 
@@ -158,6 +161,88 @@ namespace App.Trees
         public Rectangle NodeBounds
         {
             get { return Bounds; }
+        }
+
+        /// <summary>What the tree keeps with the node besides the object it stands for (a connection, a marker ...).</summary>
+        public object Tag { get; set; }
+
+        public bool Checked
+        {
+            get { return IsChecked; }
+            set { IsChecked = value; }
+        }
+
+        public bool ShowCheckBox
+        {
+            get { return Checkable; }
+            set { Checkable = value; }
+        }
+
+        /// <summary>The image drawn for the node while it is checked (Image while it is not).</summary>
+        public Image CheckedImage { get; set; }
+
+        public Image ImageSelected
+        {
+            get { return SelectedImage; }
+            set { SelectedImage = value; }
+        }
+
+        /// <summary>A second icon after the text (e.g. the logged-in user's mark) and its colour.</summary>
+        public Image IconAlt { get; set; }
+
+        public Brush IconAltBrush { get; set; }
+
+        public bool IsCollapsed
+        {
+            get { return Collapsed; }
+            set { Collapsed = value; }
+        }
+
+        /// <summary>The node's children are being loaded.</summary>
+        public bool IsBusy { get; set; }
+
+        /// <summary>The node is counted in its parent's item count.</summary>
+        public bool Countable { get; set; } = true;
+
+        /// <summary>The node is a group (a folder) of other nodes rather than an item.</summary>
+        public bool IsFolder { get; set; }
+
+        public bool IsGroup
+        {
+            get { return IsFolder; }
+            set { IsFolder = value; }
+        }
+
+        /// <summary>The user may rename the node.</summary>
+        public bool Editable { get; set; }
+
+        public NodeCollection<FunctionNode> ChildEntries
+        {
+            get { return Children; }
+        }
+
+        // The node's members under the hashed names some trees call them by.
+        public object fqr
+        {
+            get { return Tag; }
+            set { Tag = value; }
+        }
+
+        public NodeCollection<FunctionNode> fqm
+        {
+            get { return Children; }
+        }
+
+        public bool aqfj
+        {
+            get { return IsChecked; }
+            set { IsChecked = value; }
+        }
+
+        public int fra
+        {
+            get { return Level; }
+            set { Level = value; }
         }
 
         public override string ToString()

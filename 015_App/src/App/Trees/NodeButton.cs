@@ -19,6 +19,14 @@ namespace App.Trees
 
         public Image Image { get; set; }
 
+        /// <summary>The mouse is over the button.</summary>
+        public bool IsHovered { get; set; }
+
+        public void ResetHover()
+        {
+            IsHovered = false;
+        }
+
         public event EventHandler<NodeButtonEventArgs> Click;
 
         public void Draw(Graphics gr)

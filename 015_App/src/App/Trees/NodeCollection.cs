@@ -13,5 +13,10 @@ namespace App.Trees
             base.Clear();
             Cleared?.Invoke();
         }
+
+        public void ClearAll()
+        {
+            Clear();
+        }
     }
 }

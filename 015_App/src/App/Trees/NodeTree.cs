@@ -38,7 +38,7 @@ namespace App.Trees
         if (!drawingSuspended)
         {
           needsRebuild = true;
-          host.AfterDrawCallback = ApplyScrollAndRebuild;
+          host.AfterRefresh = ApplyScrollAndRebuild;
           host.NeedsRedraw = true;
         }
       }
@@ -130,7 +130,7 @@ namespace App.Trees
       expandedStates = new Dictionary<string, bool>();
       expandMemoryMode = ExpandMemoryMode.None;
       offscreenPoint = new Point(-10, -10);
-      ControlPainter.ScrollTimer.Current2().Tick += OnScrollTimerTick;
+      ThemeManager.Instance.RefreshTimer.Tick += OnScrollTimerTick;
       textFormat.Alignment = StringAlignment.Near;
       textFormat.LineAlignment = StringAlignment.Center;
       SetStyle(ControlStyles.AllPaintingInWmPaint, true);
@@ -138,9 +138,9 @@ namespace App.Trees
       DoubleBuffered = true;
 
       host = new ChartPanelHost(this);
-      host.DrawHandler = DrawTree;
+      host.PaintCallback = DrawTree;
       host.RefreshCallback = RefreshThreadSafe;
-      JalleTor.Register(host);
+      ChartPanelHost.Register(host);
 
       Localize();
 
@@ -155,14 +155,24 @@ namespace App.Trees
     protected override void OnPaint(PaintEventArgs e)
     {
       Graphics gr = e.Graphics;
+      if (host.UseGraphics)
+      {
+        DrawTree(gr);
+        if (dropLineX != -1 && dropLineY != -1 && showDropLine)
+        {
+          gr.SmoothingMode = SmoothingMode.AntiAlias;
+          gr.DrawLine(DragDropLinePen, dropLineX, dropLineY, dropLineX + 100, dropLineY);
+        }
+        return;
+      }
       // The buffered tree image is copied from the host's bitmap through a temporary GDI device
       // context. The context is deleted and the HDC released before GDI+ drawing resumes on the
       // same Graphics.
       IntPtr hdc = gr.GetHdc();
-      IntPtr hdcCompat = JalleTor.CreateCompatibleDC(hdc);
-      GdiNative.SelectObject(hdcCompat, host.BitmapHandle);
-      JalleTor.BitBlt(hdc, 0, 0, clientWidth, clientHeight, hdcCompat, 0, 0, JalleTor.RasterOperation.SrcCopy);
-      JalleTor.DeleteDC(hdcCompat);
+      IntPtr hdcCompat = Interop.GdiNative.CreateCompatibleDC(hdc);
+      Interop.GdiNative.SelectObject(hdcCompat, host.BitmapHandle);
+      Interop.GdiNative.BitBlt(hdc, 0, 0, clientWidth, clientHeight, hdcCompat, 0, 0, 0x00CC0020);
+      Interop.GdiNative.DeleteDC(hdcCompat);
       gr.ReleaseHdc(hdc);
 
       // The drop marker is drawn directly on the screen graphics after the buffered image is
@@ -193,11 +203,11 @@ namespace App.Trees
         int centerX = (Width - (int)gr.MeasureString(emptyText, Font).Width - 42) / 2;
         if (centerX > 0)
         {
-          gr.DrawImageUnscaled(AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", ScaleMode.ByDpi), centerX, ClientRectangle.Height / 2 - 16);
-          gr.DrawString(emptyText, Font, AppContext2.Current2().ThemeColors.Brushes.GetWhite(), centerX + 42, ClientRectangle.Height / 2 - Font.Height / 2);
+          gr.DrawImageUnscaled(AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", App.Runtime.ScaleMode.Scaled), centerX, ClientRectangle.Height / 2 - 16);
+          gr.DrawString(emptyText, Font, Brushes.White, centerX + 42, ClientRectangle.Height / 2 - Font.Height / 2);
         }
         else
-          gr.DrawString(emptyText, Font, AppContext2.Current2().ThemeColors.Brushes.GetWhite(), ClientRectangle, RenderResources.CenteredFormat);
+          gr.DrawString(emptyText, Font, Brushes.White, ClientRectangle, RenderResources.CenteredFormat);
         return;
       }
 
@@ -368,9 +378,9 @@ namespace App.Trees
         scrollThumbRect.Y = (int)(freezedVerticalScrollPos * onePointV);
 
         if (scrollThumbRect.Contains(mousePos) || thumbPressed)
-          ControlPainter.DrawButton(gr, scrollThumbRect, ControlPainter.ButtonState.Pressed, 255);
+          ControlPaint.DrawButton(gr, scrollThumbRect, System.Windows.Forms.ButtonState.Pushed);
         else
-          ControlPainter.DrawButton(gr, scrollThumbRect, ControlPainter.ButtonState.Normal, 255);
+          ControlPaint.DrawButton(gr, scrollThumbRect, System.Windows.Forms.ButtonState.Normal);
       }
       else
       {
@@ -451,7 +461,7 @@ namespace App.Trees
       // отрисовываем чекбокс(для отмечаемых групп)
       if (node.Checkable)
       {
-        AdvancedCheckBox.DrawCheckBox(gr, node.CheckBoxBounds, node.CheckState, true, false, false, ScaleMode.ByDpi);
+        AdvancedCheckBox.DrawCheckBox(gr, node.CheckBoxBounds, node.CheckState, true, false, false, App.Runtime.ScaleMode.Scaled);
       }
 
       // рисуем иконку узла
@@ -810,7 +820,7 @@ namespace App.Trees
     {
       if (newToolTip != currentToolTip)
       {
-        NativeToolTip.Current2().Show(this, newToolTip, true, false);
+        TooltipManager.GetInstance().SetToolTip(this, newToolTip, true, false);
         currentToolTip = newToolTip;
       }
     }
@@ -1650,7 +1660,7 @@ namespace App.Trees
 
         if (clientWidth > 0 && clientHeight > 0)
         {
-          host.ResizeBuffer(clientWidth, clientHeight);
+          host.HasToUpdateSize = true;
           host.NeedsRedraw = true;
         }
 
@@ -1836,8 +1846,8 @@ namespace App.Trees
     /// </summary>
     protected override void Dispose(bool disposing)
     {
-      JalleTor.Unregister(host);
-      ControlPainter.ScrollTimer.Current2().Tick -= OnScrollTimerTick;
+      ChartPanelHost.Unregister(host);
+      ThemeManager.Instance.RefreshTimer.Tick -= OnScrollTimerTick;
 
       if (host != null)
         host.Dispose();
@@ -1862,7 +1872,7 @@ namespace App.Trees
 
     public void InvalidateLayout()
     {
-      host.LayoutInvalid = true;
+      host.NeedsRedraw = true;
     }
 
     /// <summary>
@@ -1893,21 +1903,21 @@ namespace App.Trees
 
       DragDropLinePen = BrushFactory.ToPen(c.QuickTree_Node_DragDropLineColor);
 
-      arrowRightIcon = theme.GetBitmap("components.select.icon_arrow_right_default.png", ScaleMode.ByDpi);
-      arrowRightHoverIcon = theme.GetBitmap("components.select.icon_arrow_right_hover.png", ScaleMode.ByDpi);
-      arrowRightSelectedIcon = theme.GetBitmap("components.select.icon_arrow_right_selected_default.png", ScaleMode.ByDpi);
-      arrowRightSelectedHoverIcon = theme.GetBitmap("components.select.icon_arrow_right_selected_hover.png", ScaleMode.ByDpi);
+      arrowRightIcon = theme.GetBitmap("components.select.icon_arrow_right_default.png", App.Runtime.ScaleMode.Scaled);
+      arrowRightHoverIcon = theme.GetBitmap("components.select.icon_arrow_right_hover.png", App.Runtime.ScaleMode.Scaled);
+      arrowRightSelectedIcon = theme.GetBitmap("components.select.icon_arrow_right_selected_default.png", App.Runtime.ScaleMode.Scaled);
+      arrowRightSelectedHoverIcon = theme.GetBitmap("components.select.icon_arrow_right_selected_hover.png", App.Runtime.ScaleMode.Scaled);
 
-      arrowDownIcon = theme.GetBitmap("components.select.icon_arrow_down_default.png", ScaleMode.ByDpi);
-      arrowDownHoverIcon = theme.GetBitmap("components.select.icon_arrow_down_hover.png", ScaleMode.ByDpi);
-      arrowDownSelectedIcon = theme.GetBitmap("components.select.icon_arrow_down_selected_default.png", ScaleMode.ByDpi);
-      arrowDownSelectedHoverIcon = theme.GetBitmap("components.select.icon_arrow_down_selected_hover.png", ScaleMode.ByDpi);
+      arrowDownIcon = theme.GetBitmap("components.select.icon_arrow_down_default.png", App.Runtime.ScaleMode.Scaled);
+      arrowDownHoverIcon = theme.GetBitmap("components.select.icon_arrow_down_hover.png", App.Runtime.ScaleMode.Scaled);
+      arrowDownSelectedIcon = theme.GetBitmap("components.select.icon_arrow_down_selected_default.png", App.Runtime.ScaleMode.Scaled);
+      arrowDownSelectedHoverIcon = theme.GetBitmap("components.select.icon_arrow_down_selected_hover.png", App.Runtime.ScaleMode.Scaled);
       ScheduleRefresh();
     }
 
     public virtual void Localize()
     {
-      Font = AppContext2.Current2().GetLanguage().GetQuickListFont();
+      Font = AppContext2.Current2().GetFonts().DefaultFont;
 
       // Text never wraps. The direction follows the current language.
       textFormat.FormatFlags = Localizer.IsRightToLeft() ? StringFormatFlags.NoWrap | StringFormatFlags.DirectionRightToLeft : StringFormatFlags.NoWrap;
@@ -1985,7 +1995,7 @@ namespace App.Trees
 
       if (autoScrollDelay < 1000)
       {
-        autoScrollDelay += ControlPainter.ScrollTimer.Current2().Interval;
+        autoScrollDelay += ThemeManager.Instance.RefreshTimer.Interval;
         return;
       }
 

@@ -13,6 +13,9 @@ namespace App.Trees
     partial class QuickTree2
     {
         private string guid;
+        /// <summary>F2 renames the selected node; forwardRenameKey: the key goes on to the tree as well.</summary>
+        public bool RenameNodeFlag { get; set; }
+        private bool forwardRenameKey;
         private AdvancedTextBox editingTextBox;
     }
 }

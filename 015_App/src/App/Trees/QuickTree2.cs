@@ -139,7 +139,7 @@ namespace App.Trees
                 else
                     lastNodeOver.BoundNodeGraphics.actionButtons.HideButtons();
 
-                drawState.Redraw = true;
+                host.NeedsRedraw = true;
             }
         }
 
@@ -209,7 +209,7 @@ namespace App.Trees
             }
 
             this.Focus();
-            this.drawState.Redraw = true;
+            this.host.NeedsRedraw = true;
         }
 
         public event RenameNodeHandler RenameNode;

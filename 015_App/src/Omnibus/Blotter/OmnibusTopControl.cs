@@ -93,7 +93,7 @@ namespace Omnibus.Blotter {
             usersLookup.TabIndex = 0;
             usersLookup.ToolStripItemGroupIndex = -1;
             usersLookup.ToolStripItemText = "Accounts lookup";
-            usersLookup.TooltipDirection = Controls2.TooltipDirection2.None;
+            usersLookup.TooltipDirection = TooltipDirection2.None;
             usersLookup.UseVisualStyleBackColor = true;
             usersLookup.SelectedItemsChanged += OnUsersLookupSelectionChanged;
             refreshAllChartsButton = new AdvancedStyle.AdvancedButton();
@@ -165,7 +165,7 @@ GetString("panel.OmnubusAccountManagementPanel.TopPanel.RefreshData");
         public void ThemeChanged() {
             if (refreshAllChartsButton != null){
                 var theme = Core2.AppContext2.Current2().ThemeColors;
-                var style = Controls2.ButtonStyle2.Create(AdvancedStyle.AdvancedButtonStyle.Blue);
+                var style = ButtonStyle2.Create(AdvancedStyle.AdvancedButtonStyle.Blue);
                 var icon_refresh = theme.GetBitmap("common_icons.icon_refresh.png", false);
                 var icon_refreshD = theme.GetBitmap("common_icons.icon_refresh_disabled.png", false);
                 var icon_refreshH = theme.GetBitmap("common_icons.icon_refresh_hover.png", false);

@@ -3,6 +3,9 @@ using Charting;
 
 namespace App.CumulativeCharts
 {
+    // The chart's image cache, not 015's namespace App.Assets.
+    using Assets = global::Assets;
+
     public partial class EraserTool : ChartIndicatorBase
     {
         private AdvancedChartControl _chart;

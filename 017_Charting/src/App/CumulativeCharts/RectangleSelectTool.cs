@@ -33,7 +33,7 @@ namespace App.CumulativeCharts
             {
                 // _bordRect stores a start point and a signed size, so it is normalized before hit
                 // testing.
-                _zoomer.Tools.SelectToolsInRect(ChartGeometry.RectangleFromPoints(_bordRect));
+                _zoomer.Tools.SelectToolsInRect(ChartDrawingUtils.NormalizeRect(_bordRect));
             }
         }
 
@@ -93,7 +93,7 @@ namespace App.CumulativeCharts
                 // The rubber band is clipped to the window where the drag began.
                 gr.SetClip(_zoomer.ClientRectangle);
 
-                Rectangle r = ChartGeometry.RectangleFromPoints(_bordRect);
+                Rectangle r = ChartDrawingUtils.NormalizeRect(_bordRect);
 
                 gr.DrawRectangle(_borderPen, r);
                 gr.FillRectangle(_borderFill, r);

@@ -319,6 +319,14 @@ namespace App.Drawing
         protected internal double angle;
         protected internal Point[] billetAnchors;
 
+        /// <summary>Which way the channel's base runs from its first point, and which side its third point lies on.</summary>
+        protected internal HorizontalSide horizontalSide;
+        protected internal VerticalSide verticalSide;
+
+        protected internal enum HorizontalSide { Left, Right }
+
+        protected internal enum VerticalSide { Up, Down }
+
         #endregion
     }
 }

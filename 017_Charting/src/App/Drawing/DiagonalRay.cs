@@ -31,7 +31,7 @@ namespace App.Drawing
             else
                 endPoint = new Point(drawScreenPoints[0][0] + (int)(drawScreenPoints[0][1] / Math.Tan(Math.Atan(1))), 0);
 
-            DrawRayLine(gr, ww, startPoint.X, startPoint.Y, endPoint.X, endPoint.Y, tmp.rayDirection, p, tmp.SelectionPen, highlight, tmp.HandlePen);
+            DrawRayLine(gr, ww, startPoint.X, startPoint.Y, endPoint.X, endPoint.Y, tmp.Ray, p, tmp.SelectionPen, highlight, tmp.HandlePen);
         }
 
         public override void Draw(Graphics gr, ChartWindow ww, DrawParams param)

@@ -209,8 +209,8 @@ namespace App.Drawing
 
                                             switch (arcTool.gmi)
                                             {
-                                                case ChartTools2.LabelAlignment.Bottom:
-                                                case ChartTools2.LabelAlignment.BottomFit:
+                                                case Charting.LabelAlignment.Bottom:
+                                                case Charting.LabelAlignment.BottomFit:
                                                     if (isVertical && !arcTool.gmh)
                                                         adjustedCoords = topCoords;
                                                     else
@@ -218,19 +218,19 @@ namespace App.Drawing
 
                                                     // Keeping captions inside the window applies only to
                                                     // full circles.
-                                                    if (arcTool.gmi == ChartTools2.LabelAlignment.BottomFit && arcTool.gmh)
+                                                    if (arcTool.gmi == Charting.LabelAlignment.BottomFit && arcTool.gmh)
                                                         adjustedCoords = this.AdjustLabelPosition(ww, topCoords, coords, leftCoords, rightCoords,
                                                    adjustedCoords, fqp[i], isVertical, rect, arcTool.gmi, fullArc);
 
                                                     break;
-                                                case ChartTools2.LabelAlignment.Top:
-                                                case ChartTools2.LabelAlignment.TopFit:
+                                                case Charting.LabelAlignment.Top:
+                                                case Charting.LabelAlignment.TopFit:
                                                     if (isVertical || arcTool.gmh)
                                                         adjustedCoords = topCoords;
                                                     else
                                                         adjustedCoords = coords;
 
-                                                    if (arcTool.gmi == ChartTools2.LabelAlignment.TopFit && arcTool.gmh)
+                                                    if (arcTool.gmi == Charting.LabelAlignment.TopFit && arcTool.gmh)
                                                         adjustedCoords = this.AdjustLabelPosition(ww, topCoords, coords, leftCoords, rightCoords,
                                                                                 adjustedCoords, fqp[i], isVertical, rect, arcTool.gmi, fullArc);
                                                     break;
@@ -264,7 +264,7 @@ namespace App.Drawing
         /// back only when an edge was used.
         /// </summary>
         private Point AdjustLabelPosition(Charting.ChartWindow ww, Point top, Point bot, Point left, Point right, Point coords,
-            Rectangle billetrect, bool isVertical, Rectangle rect, ChartTools2.LabelAlignment location, bool showFullArc)
+            Rectangle billetrect, bool isVertical, Rectangle rect, Charting.LabelAlignment location, bool showFullArc)
         {
             // Moves the arc bounds into the same client coordinates as the edge segments.
             rect.Y = rect.Y - ww.ClientRectangle.Y;
@@ -300,7 +300,7 @@ namespace App.Drawing
 
             if (intersections.Length != 0)
             {
-                if ((location == ChartTools2.LabelAlignment.TopFit || location == ChartTools2.LabelAlignment.BottomFit && !showFullArc) && isVertical)
+                if ((location == Charting.LabelAlignment.TopFit || location == Charting.LabelAlignment.BottomFit && !showFullArc) && isVertical)
                 {
                     if ((coords.X + billetrect.Width) >= ww.ClientRectangle.Right)
                     {
@@ -308,7 +308,7 @@ namespace App.Drawing
                         isCorner = true;
                     }
                 }
-                else if (location == ChartTools2.LabelAlignment.BottomFit || !isVertical)
+                else if (location == Charting.LabelAlignment.BottomFit || !isVertical)
                 {
                     if (coords.X + billetrect.Width >= ww.ClientRectangle.Right)
                     {
@@ -320,7 +320,7 @@ namespace App.Drawing
             }
             else
             {
-                if ((coords.X + billetrect.Width) >= ww.ClientRectangle.Right && location == ChartTools2.LabelAlignment.TopFit)
+                if ((coords.X + billetrect.Width) >= ww.ClientRectangle.Right && location == Charting.LabelAlignment.TopFit)
                 {
                     coords = left;
                 }
@@ -332,7 +332,7 @@ namespace App.Drawing
 
             if (intersections.Length != 0)
             {
-                if (location == ChartTools2.LabelAlignment.TopFit && isVertical)
+                if (location == Charting.LabelAlignment.TopFit && isVertical)
                 {
                     if ((coords.Y - billetrect.Height) >= ww.ClientRectangle.Bottom)
                     {
@@ -341,7 +341,7 @@ namespace App.Drawing
                         isCorner = true;
                     }
                 }
-                else if (location == ChartTools2.LabelAlignment.BottomFit || location == ChartTools2.LabelAlignment.TopFit)
+                else if (location == Charting.LabelAlignment.BottomFit || location == Charting.LabelAlignment.TopFit)
                 {
                     if (!isVertical || showFullArc)
                     {
@@ -365,8 +365,8 @@ namespace App.Drawing
             intersections = Charting.GeometryHelper.fzz(
                 rect, topLeftRect, topRightRect, true);
 
-            if (intersections.Length != 0 && (location == ChartTools2.LabelAlignment.TopFit && (isVertical || showFullArc) ||
-                location == ChartTools2.LabelAlignment.BottomFit && isVertical && !showFullArc))
+            if (intersections.Length != 0 && (location == Charting.LabelAlignment.TopFit && (isVertical || showFullArc) ||
+                location == Charting.LabelAlignment.BottomFit && isVertical && !showFullArc))
             {
                 if (intersections.Length > 1)
                     coords = coords.X > ww.ClientRectangle.Width / 2
@@ -385,12 +385,12 @@ namespace App.Drawing
             {
                 if (coords.X <= ww.ClientRectangle.Left)
                 {
-                    if ((location == ChartTools2.LabelAlignment.TopFit || location == ChartTools2.LabelAlignment.BottomFit && !showFullArc) && isVertical)
+                    if ((location == Charting.LabelAlignment.TopFit || location == Charting.LabelAlignment.BottomFit && !showFullArc) && isVertical)
                     {
                         coords = intersections.Length > 1 ? Point.Round(intersections[1]) : Point.Round(intersections[0]);
                         isCorner = true;
                     }
-                    else if (location == ChartTools2.LabelAlignment.BottomFit || !isVertical)
+                    else if (location == Charting.LabelAlignment.BottomFit || !isVertical)
                     {
                         coords = Point.Round(intersections[0]);
                         coords.Y = coords.Y - billetrect.Height;

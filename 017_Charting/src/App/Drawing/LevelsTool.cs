@@ -57,7 +57,7 @@ namespace App.Drawing
 				DataMode mode = ((ww.HasMainSeries && ww.Chart?.MainSeries?.Scale != null) ? ww.Chart.MainSeries.Scale.Mode : DataMode.Normal);
 				for (int i = 0; i < levels.Length; i++)
 				{
-					double price = tool.CalculatePriceByLevel(levels[i].GetValue(), roundTo: false);
+					double price = tool.CalculatePriceByLevel(levels[i].GetValue(), roundPrice: false);
 					int levelY = 0;
 					switch (mode)
 					{

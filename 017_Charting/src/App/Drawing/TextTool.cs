@@ -50,7 +50,7 @@ namespace App.Drawing
         {
             // Spaces are measured as underscores so that trailing and repeated spaces still add
             // width to the hit area.
-            return gr.MeasureString(((ChartTools2.TextTool)dc).Text.Replace(" ", "_"), dc.textFont);
+            return gr.MeasureString(((ChartTools2.TextTool)dc).Text.Replace(" ", "_"), dc.TextFont);
         }
 
         protected void DrawText(Graphics gr, bool highlight, float x, float y)
@@ -58,7 +58,7 @@ namespace App.Drawing
 
             buttonSize = MeasureText(gr);
 
-            gr.DrawString(((ChartTools2.TextTool)dc).Text, dc.textFont, dc.BackBrush, x, y);
+            gr.DrawString(((ChartTools2.TextTool)dc).Text, dc.TextFont, dc.BackBrush, x, y);
         }
 
         public override void Draw(System.Drawing.Graphics gr, ChartWindow ww, DrawParams param)
@@ -97,7 +97,7 @@ namespace App.Drawing
             textBox.BackColor = ((ChartTools2.TextTool)dc).BackgroundColor;
             parent.Controls.Add(textBox);
             textBox.BorderStyle = BorderStyle.None;
-            textBox.Font = dc.textFont;
+            textBox.Font = dc.TextFont;
             textBox.ForeColor = dc.ForeColor;
             textBox.Location = new Point(screenPoints[0][0], screenPoints[0][1]);
             TooltipTypes.TooltipManager.GetInstance().SetToolTip(textBox, ChartStyles.Localizer.GetString("chart.tools.TextTool.ToolTip"), false, false);

@@ -15,6 +15,8 @@ using com.TalnoNor.Trading.commons;
 
 namespace App.Localization
 {
+    using InstrumentLimits = global::Trading.Orders.LotLimits;
+
     /// <summary>
     /// Holds the fields of an order being entered and checks them against quotes, instrument limits
     /// and account warnings. Every message it produces is translated and ends with a line break,
@@ -96,7 +98,7 @@ namespace App.Localization
         /// </summary>
         public string GetTriggerErrors()
         {
-            OrderTypeBase orderAdvType = TradeApplication.Instance.TradeManager.vir.aojd(this.OrderType);
+            OrderTypeBase orderAdvType = TradeApplication.Instance.TradeManager.OrderTypeRegistry.FindOrderType(this.OrderType);
             StringBuilder stringBuilder = new StringBuilder();
             if (this.IsSltpEnabled)
             {
@@ -155,7 +157,7 @@ namespace App.Localization
             StringBuilder stringBuilder = new StringBuilder();
             Quote1Message quote = this.Instrument == null ? null : this.Instrument.LastQuote;
             if (quote == null && this.Instrument != null)
-                quote = TradeApplication.Instance.TradeManager.vjp(this.Instrument);
+                quote = TradeApplication.Instance.TradeManager.GetInstrumentLastQuote(this.Instrument);
             bool hasQuote = quote != null;
             if (quote != null)
             {
@@ -171,8 +173,8 @@ namespace App.Localization
                     this.Price = this.Operation == 10000 ? ask + this.Price : bid - this.Price;
                 else if (this.OrderType == 10031)
                     this.Price = this.Operation == 10000 ? ask : bid;
-                else if (advancedOrderTypeParameters != null && !Enumerable.Contains<int>((IEnumerable<int>)Charting.ActiveTradeManager.zol, this.OrderType) && this.OrderType != 10070 && this.OrderType != 0)
-                    this.Price = (double)Utils.aaqo(new bool?(false), this.OrderType, this.Operation == 10000, (decimal)bid, (decimal)ask, (decimal)this.Price, (decimal)this.SecondaryPrice);
+                else if (advancedOrderTypeParameters != null && !Enumerable.Contains<int>((IEnumerable<int>)global::Charting.ActiveTradeManager.ExchangeOrderKinds, this.OrderType) && this.OrderType != 10070 && this.OrderType != 0)
+                    this.Price = (double)Utils.CalculatePriceForSlTpUsingRiskAmount(false, this.OrderType, this.Operation == 10000, (decimal)bid, (decimal)ask, (decimal)this.Price, (decimal)this.SecondaryPrice);
             }
             if (!OnlyAdvancedModeArrors)
             {
@@ -180,9 +182,9 @@ namespace App.Localization
                 {
                     // When axus is false, the quantity and the limit are both shown multiplied by
                     // lot size. For example, a quantity of 3 with lot size 100 is shown as 300.
-                    string quantityText = TradeApplication.Instance.Session.axus ? orderQuantity.ToString() : (orderQuantity * (decimal)this.Instrument.LotSize).ToString();
+                    string quantityText = TradeApplication.Instance.Session.IsEnabled ? orderQuantity.ToString() : (orderQuantity * (decimal)this.Instrument.LotSize).ToString();
                     string limitText = Utils.DefaultHeight.ToString();
-                    if (!TradeApplication.Instance.Session.axus)
+                    if (!TradeApplication.Instance.Session.IsEnabled)
                     {
                         double limit = Utils.DefaultHeight;
                         double lotSize = this.Instrument.LotSize;
@@ -233,11 +235,11 @@ namespace App.Localization
                     // When vgk is true, profit is added directly. Otherwise it is divided by the
                     // account's cross price and added to the cross-price gross. For example, a
                     // gross of 100 with profit 50 and cross price 2 gives 125.
-                    double todayGross = TradeApplication.Instance.TradeManager.vgk ? currentAccount.TodayGrossPNL + currentAccount.Profit : currentAccount.TodayGrossPNLCrossPrice + currentAccount.Profit / currentAccount.getCrossPrice();
+                    double todayGross = TradeApplication.Instance.TradeManager.ShowInAccountCurrency ? currentAccount.TodayGrossPNL + currentAccount.Profit : currentAccount.TodayGrossPNLCrossPrice + currentAccount.Profit / currentAccount.getCrossPrice();
                     if (Utils.IsMinimumWidthSet && Utils.MaximumWidth > todayGross)
                         stringBuilder.AppendLine(Charting.Localization2.TranslateWithParams("panel.OrderEntry.WarnIfTodayGrossLess", new string[2]
                         {
-                            TradeApplication.Instance.TradeManager.vgk || TradeApplication.Instance.TradeManager.DCache.vbw() == null ? currentAccount.formatTruncatePrice(todayGross) : TradeApplication.Instance.TradeManager.DCache.vbw().formatTruncatePrice(todayGross),
+                            TradeApplication.Instance.TradeManager.ShowInAccountCurrency || TradeApplication.Instance.TradeManager.DCache.GetBaseCurrencyAccount() == null ? currentAccount.formatTruncatePrice(todayGross) : TradeApplication.Instance.TradeManager.DCache.GetBaseCurrencyAccount().formatTruncatePrice(todayGross),
                             currentAccount.formatTruncatePrice(Utils.MaximumWidth)
                         }, (string)null));
                     if (Utils.IsMaximumWidthSet && Utils.MinimumHeight > currentAccount.MarginAvailable)
@@ -314,7 +316,7 @@ namespace App.Localization
                         {
                             legOperation = this.Operation;
                             legPrice = this.Price;
-                            legOrderType = OCOParams == null ? 10030 : OCOParams.aprj;
+                            legOrderType = OCOParams == null ? 10030 : OCOParams.FirstOrderType;
                         }
                         if (index == 1)
                         {
@@ -326,8 +328,8 @@ namespace App.Localization
                             }
                             else
                             {
-                                legOperation = OCOParams.aprh;
-                                legOrderType = OCOParams.apri;
+                                legOperation = OCOParams.SecondSide;
+                                legOrderType = OCOParams.SecondOrderType;
                             }
                         }
                         // These comparisons are strict, while the single-order limit and stop
@@ -400,8 +402,8 @@ namespace App.Localization
             if (this.ProductType.HasValue)
             {
                 string quantityError = string.Empty;
-                decimal maxQuantity = (decimal)InstrumentLimits.anhx(this.Instrument, this.Account, this.ProductType.Value);
-                decimal minQuantity = (decimal)InstrumentLimits.anhy(this.Instrument, this.Account, this.ProductType.Value);
+                decimal maxQuantity = (decimal)InstrumentLimits.GetMaxOrderLots(this.Instrument, this.Account, this.ProductType.Value);
+                decimal minQuantity = (decimal)InstrumentLimits.GetMinOrderLots(this.Instrument, this.Account, this.ProductType.Value);
                 decimal totalQuantity = orderQuantity * (decimal)this.Instrument.LotSize;
                 // A limit of -1 means there is no limit. When both limits fail, only the
                 // minimum-quantity message is kept, because it is assigned second.
@@ -434,7 +436,7 @@ namespace App.Localization
             return stringBuilder.ToString().Trim();
         }
 
-        private static bool IsPositionsAdminEnabled => TradeApplication.Instance.TradeManager.vof("FUNCTION_POSITIONSADMIN");
+        private static bool IsPositionsAdminEnabled => TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_POSITIONSADMIN");
 
         private static void AppendTakeProfitErrors(
           int Operation,
@@ -464,7 +466,7 @@ namespace App.Localization
         {
             if (orderAdvType != null)
             {
-                orderAdvType.__nefdb3caad6f1ed48ef59d817(allErrorMessages, Operation, SlTriggerPrice);
+                orderAdvType.AppendSlErrors(allErrorMessages, Operation, SlTriggerPrice);
             }
             else
             {

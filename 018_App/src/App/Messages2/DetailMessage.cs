@@ -18,6 +18,14 @@ namespace App.Messages2
         public DateTime Time;
         public string VendorName;
         public IInstrument Instrument;
+        /// <summary>
+        /// The entry is shown in bold (the first report of an order).
+        /// </summary>
+        public bool Bold;
+        /// <summary>
+        /// The order's round trip time the report is about (OpenOrderMessage.Roundtrip).
+        /// </summary>
+        public long Roundtrip;
 
         public DetailMessage()
         {

@@ -4,6 +4,8 @@ using Charting;
 
 using com.TalnoNor.Trading.DataVendors;
 
+using AccountType = com.TalnoNor.Trading.cache.AccountSeal;
+
 namespace App.Symbols
 {
     /// <summary>
@@ -25,7 +27,7 @@ namespace App.Symbols
                 case "LMAX":
                     // LMAX stores an AccountType value rather than text. Any value other than Live
                     // counts as Demo.
-                    AccountType accountType = (AccountType)DynProperty.zjy(properties, "property.accountType");
+                    AccountType accountType = (AccountType)DynProperty.GetValue(properties, "property.accountType");
                     if (accountType == AccountType.Live)
                     {
                         connectionType = ConnectionType.Live;
@@ -38,7 +40,7 @@ namespace App.Symbols
                     break;
                 case "FXCM":
                     {
-                        string text = DynProperty.zjy(properties, "connection") as string;
+                        string text = DynProperty.GetValue(properties, "connection") as string;
                         // The text check is case-insensitive and looks for a substring, so "Real",
                         // "REAL" or any text containing "real" counts as live. A missing or
                         // non-string value counts as demo.
@@ -55,7 +57,7 @@ namespace App.Symbols
                     break;
                 case "Oanda":
                     {
-                        string text = DynProperty.zjy(properties, "connection") as string;
+                        string text = DynProperty.GetValue(properties, "connection") as string;
                         if (text != null && text.ToLower().Contains("real"))
                         {
                             connectionType = ConnectionType.Live;
@@ -72,7 +74,7 @@ namespace App.Symbols
                         // CQG and "Oanda v2.0" read the key "Connection" with a capital C, while
                         // FXCM and "Oanda" read lowercase "connection". The key must match each
                         // vendor's spelling.
-                        string text = DynProperty.zjy(properties, "Connection") as string;
+                        string text = DynProperty.GetValue(properties, "Connection") as string;
                         if (text != null && text.ToLower().Contains("real"))
                         {
                             connectionType = ConnectionType.Live;
@@ -86,7 +88,7 @@ namespace App.Symbols
                     break;
                 case "Oanda v2.0":
                     {
-                        string text = DynProperty.zjy(properties, "Connection") as string;
+                        string text = DynProperty.GetValue(properties, "Connection") as string;
                         if (text != null && text.ToLower().Contains("real"))
                         {
                             connectionType = ConnectionType.Live;

@@ -9,5 +9,11 @@ namespace Trading.CustomLists
         Kind1 = 1,
         Kind2 = 2,
         Kind3 = 3,
+
+        /// <summary>
+        /// The kind of the industry lists (CustomListCache.GetCustomListsOfKind); the first kind, as
+        /// the order of the kinds in the other rendering of the list store suggests.
+        /// </summary>
+        Industry = Kind0,
     }
 }

@@ -2542,6 +2542,11 @@ namespace Trading.Orders
             return new List<StrikePriceSettings>(dateSettings.StrikePricesList);
         }
 
+        public List<decimal> GetAllStrikePrices(ExpDateSerieInfo expDateSerieInfo)
+        {
+            return GetAllStrikePricesSettings(expDateSerieInfo).Select(s => (decimal)s.StrikePrice).ToList();
+        }
+
         /// <summary>
         /// Find 3d Friday of month
         /// </summary>

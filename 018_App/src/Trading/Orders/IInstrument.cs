@@ -261,6 +261,11 @@ namespace Trading.Orders
 
         List<StrikePriceSettings> GetAllStrikePricesSettings(ExpirationSeriesInfo expDateSerieInfo);
 
+        /// <summary>
+        /// The strike prices of the instrument's option series of that expiry.
+        /// </summary>
+        List<decimal> GetAllStrikePrices(ExpirationSeriesInfo expDateSerieInfo);
+
         InstrumentTypeEnum InstrType { get; set; }
 
         InstrumentTypeEnum OriginalInstrType { get; set; }

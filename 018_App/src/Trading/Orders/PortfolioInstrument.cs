@@ -1335,6 +1335,9 @@ namespace Trading.Orders {
             }
             return firstInstrument.GetAllExpDates();
         }
+        public System.Collections.Generic.List<decimal> GetAllStrikePrices(ExpirationSeriesInfo expDateSerieInfo) {
+            return System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(GetAllStrikePricesSettings(expDateSerieInfo), s => (decimal)s.StrikePrice));
+        }
         public System.Collections.Generic.List<com.TalnoNor.Trading.cache.StrikePriceSettings> GetAllStrikePricesSettings(ExpirationSeriesInfo expDateSerieInfo) {
             if (firstInstrument == null) {
                 return new System.Collections.Generic.List<com.TalnoNor.Trading.cache.StrikePriceSettings>();
@@ -1438,7 +1441,7 @@ namespace Trading.Orders {
                 level1Calculator.Dispose();
             }
             if (multiCache != null) {
-                multiCache.vpg(this);
+                (multiCache.PortfolioStore as App.DataSource.InstrumentLookupAggregator)?.RemoveInstrument(this);
             }
             multiCache = null;
             // Leg subscriptions are removed before the list is cleared, because the unsubscribe

@@ -44,7 +44,7 @@ namespace Trading.Platform
 
 		object GetCSharpClass();
 
-		an.IScriptHost GetPlatformClass();
+		Scripting2.IScriptHost GetPlatformClass();
 
 		EncodingInfo DefaultEncoding
 		{

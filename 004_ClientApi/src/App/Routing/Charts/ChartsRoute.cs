@@ -25,9 +25,9 @@ namespace App.Routing.Charts {
         /// its own sub-commands.
         /// </summary>
         private readonly List<Model.Command> subCommands = new List<Model.Command> {
-            new Menus.Get.GetMenu(),
+            new global::Menus.Get.GetMenu(),
             new App.Routing.Set.SetRoute(),
-            new Menus.Action.ActionMenu(),
+            new global::Menus.Action.ActionMenu(),
         };
     }
 }

@@ -26,8 +26,8 @@ namespace App.Routing.Set {
         /// </summary>
         private readonly List<Model.Command> subCommands = new List<Model.Command> {
             new aw.SetLeafOne(),
-            new Menus.DrawingTools.DrawingToolsMenu(),
-            new Menus.Templates.TemplatesMenu(),
+            new global::Menus.DrawingTools.DrawingToolsMenu(),
+            new global::Menus.Templates.TemplatesMenu(),
         };
     }
 }

@@ -192,7 +192,7 @@ namespace com.TalnoNor.Trading
             soapMessage.Value = connectTo;
             soapMessage.Filter = cDescr;
 
-            TradeApplication.Instance.TradeManager.DCache?.OrderStream?.SendMessageToVendor(soapMessage);
+            TradeApplication.Instance.TradeManager.DCache?.VendorStream?.SendMessageToVendor(soapMessage);
 
             return soapMessage.Label;
         }

@@ -127,6 +127,18 @@ namespace com.TalnoNor.Trading.cache
 
         public Account(DataCache2 dataCache) : base(dataCache)
         {
+            statistics = new AccountOperationStatistics(this);
+        }
+
+        [NonSerialized]
+        private AccountOperationStatistics statistics;
+
+        /// <summary>
+        /// The day's profit target and operation sums of the account.
+        /// </summary>
+        public AccountOperationStatistics Statistics
+        {
+            get { return statistics ?? (statistics = new AccountOperationStatistics(this)); }
         }
 
         public override string Id => accountId;
@@ -244,7 +256,15 @@ namespace com.TalnoNor.Trading.cache
             }
         }
 
-        public double Balance => assetBalanceDefault.Balance;
+        /// <summary>
+        /// The balance of the default asset; set directly only for a virtual account (a backtest
+        /// seeds it with the initial balance).
+        /// </summary>
+        public double Balance
+        {
+            get { return assetBalanceDefault.Balance; }
+            set { assetBalanceDefault.Balance = value; }
+        }
 
         public double BalanceCrossPrice => assetBalanceDefault.BalanceCrossPrice;
 

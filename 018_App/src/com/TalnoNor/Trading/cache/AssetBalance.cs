@@ -713,7 +713,7 @@ namespace com.TalnoNor.Trading.cache {
         }
 
         public Route Route {
-            get => TradeApplication.Instance.TradeManager.RouteCache.getRouteById(this.RouteId);
+            get => TradeApplication.Instance.TradeManager.DCache?.RouteCache.getRouteById(this.RouteId);
         }
 
         /// <summary>
@@ -725,12 +725,12 @@ namespace com.TalnoNor.Trading.cache {
                 long assetInstrId;
                 if (!string.IsNullOrEmpty(TradableId) && long.TryParse(TradableId, out assetInstrId)) {
                     // Factual route id is RouteId for the message for asset
-                    IInstrument instr = TradeApplication.Instance.TradeManager.InstrumentCache.getInstrumentByTradableId(assetInstrId, RouteId);
+                    IInstrument instr = TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByTradableId(assetInstrId, RouteId);
                     if (instr != null) {
                         return instr;
                     }
                     // If method didn't found appropriate instrument, means that need additional search  
-                    var instruments = TradeApplication.Instance.TradeManager.InstrumentCache.getInstrumentsByTradableId(TradableId);
+                    var instruments = TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentsByTradableId(TradableId);
                     // Trying to find by asset route id
                     if (instruments.Count(x => x.RouteId == RouteId) != 0 && instruments.Count == 2) {
                         return instruments.Where(x => !(x.RouteId == RouteId)).FirstOrDefault();
@@ -754,7 +754,7 @@ namespace com.TalnoNor.Trading.cache {
         }
 
         private void UpdateSellExchanges() {
-            List<string> exchanges = TradeApplication.Instance.TradeManager.DCache.Instruments.getInstruments(Name)
+            List<string> exchanges = TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentsByAsset(Name)
                 .Select(i => i.TradingExchange).Distinct().ToList();
             // Exchanges are sorted by name, then the asset's own instrument exchange is moved to
             // the front.

@@ -13,6 +13,8 @@ using Charting;
 
 namespace com.TalnoNor.Trading.cache
 {
+    using InstrumentLimits = global::Trading.Orders.LotLimits;
+
     [Serializable]
     public class Level1Calculator : IDisposable
     {
@@ -615,7 +617,7 @@ namespace com.TalnoNor.Trading.cache
 
             if (instrument != null && q1m != null && !double.IsNaN(ask) && !double.IsNaN(bid))
             {
-                spread = instrument.CaclulateTicks(bid, (decimal)ask - (decimal)bid,false);
+                spread = (double)instrument.CaclulateTicks(bid, (decimal)ask - (decimal)bid,false);
                 spread = spread*(bid > ask ? -1 : 1);
                 
             } else if (!double.IsNaN(ask) || !double.IsNaN(bid))
@@ -683,7 +685,7 @@ namespace com.TalnoNor.Trading.cache
 
             double last = getLastPrice(account);
             double bid = getBid(account);
-            double prevClose = instrument.InstrumentDayInfo.GetPreviousClose(account);
+            double prevClose = instrument.InstrumentDayInfo.GetPrevClosePrice(account);
             if ((double.IsNaN(last) && double.IsNaN(bid)) || double.IsNaN(prevClose))
                 return null;
 
@@ -722,7 +724,7 @@ namespace com.TalnoNor.Trading.cache
 
             double last = getLastPrice(account);
             double bid = getBid(account);
-            double prevClose = instrument.InstrumentDayInfo.GetPreviousClose(account);
+            double prevClose = instrument.InstrumentDayInfo.GetPrevClosePrice(account);
             if ((double.IsNaN(last) && double.IsNaN(bid)) || double.IsNaN(prevClose))
                 return null;
 
@@ -760,7 +762,7 @@ namespace com.TalnoNor.Trading.cache
 
         public virtual string strVolume(bool showLots)
         {
-            double vol = instrument.InstrumentDayInfo.TotalVolumeTraded;
+            double vol = instrument.InstrumentDayInfo.CurrentVolume;
 
             if (double.IsNaN(vol))
             {
@@ -910,7 +912,7 @@ namespace com.TalnoNor.Trading.cache
                 // generic price format is used.
                 if (baseAsset == null)
                 {
-                    baseAsset = instrument.DataCache.getAsset(instrument.DataCache.BaseCurrency);
+                    baseAsset = instrument.DataCache.FindAssetByName(instrument.DataCache.BaseCurrency);
                 }
                 if(baseAsset == null)
                     return getFormatPrice(tradedValue);
@@ -932,7 +934,7 @@ namespace com.TalnoNor.Trading.cache
                     return NAString;
                 if (baseAsset == null)
                 {
-                    baseAsset = instrument.DataCache.getAsset(instrument.DataCache.BaseCurrency);
+                    baseAsset = instrument.DataCache.FindAssetByName(instrument.DataCache.BaseCurrency);
                 }
                 if (baseAsset == null)
                     return getFormatPrice(offExchangeValue);
@@ -1076,7 +1078,7 @@ namespace com.TalnoNor.Trading.cache
             get
             {
                 if (instrument == null || Double.IsNaN(AveragePrice)) return Double.NaN;
-                return (instrument.StrikePrice + AveragePrice) * instrument.InstrumentDayInfo.TotalVolumeTraded * Position2.getMultiplyFactor(instrument);
+                return (instrument.StrikePrice + AveragePrice) * instrument.InstrumentDayInfo.CurrentVolume * Position2.GetContractFactor(instrument);
             }
         }
 
@@ -1187,7 +1189,7 @@ namespace com.TalnoNor.Trading.cache
 
             if (instrument != null && instrument.DataCache != null)
             {
-                return Utils.FormatVolume(volume, InstrumentLimits.GetVolumeFormat(instrument, volume, showLots, productType));
+                return Utils.FormatVolume(volume, InstrumentLimits.FormatVolume(instrument, volume, showLots, productType));
             }
 
             return volume.ToString();
@@ -1268,7 +1270,7 @@ namespace com.TalnoNor.Trading.cache
             // Keeps as many decimals as the value holds, instead of the instrument's tick
             // precision.
             int priceDigitsAfterPoint = Utils.GetDigitsAfterPoint((decimal)price);
-            return NumberFormatter.FormatWithDigits(price, priceDigitsAfterPoint);
+            return global::TradeHistory.PriceFormatter.FormatPrice(price, priceDigitsAfterPoint);
         }
         
         public void Dispose()

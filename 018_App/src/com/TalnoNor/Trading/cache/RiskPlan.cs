@@ -10,6 +10,8 @@ using LorbeVik.Cache.Instruments;
 
 namespace com.TalnoNor.Trading.cache
 {
+	using ColumnKind = RiskPlanColumn;
+
 	/// <summary>
 	/// Class that represents a risk plan.
 	/// </summary>
@@ -44,13 +46,13 @@ namespace com.TalnoNor.Trading.cache
 		{
 			// The Id is always replaced. The name is kept when the message carries none, so a
 			// message without a name does not blank a known name.
-			Id = mess.RiskPlanId;
-			if (!String.IsNullOrEmpty(mess.RiskPlanName))
-				Name = mess.RiskPlanName;
+			Id = mess.PlanId;
+			if (!String.IsNullOrEmpty(mess.PlanName))
+				Name = mess.PlanName;
 
 			// Each data row is added to the existing cache, which is not cleared first. How
 			// repeated rows combine is up to AddRiskData.
-			foreach (RiskPlanData data in mess.RiskPlanDataList) {
+			foreach (RiskPlanData data in mess.PlanData) {
 				this.riskPlanCache.AddRiskData(data);
 			}
 		}
@@ -308,9 +310,9 @@ namespace com.TalnoNor.Trading.cache
 				double k = 0.0;
 				// Locks the leg list so it cannot change while the sum is being taken. Code that
 				// changes instrList must take the same lock for this to hold.
-				lock (p.instrList)
+				lock (p.instruments)
 				{
-					foreach (IInstrument instr in p.instrList)
+					foreach (IInstrument instr in p.instruments)
 					{
 						double? x = GetMarginCoefficientNullable(account, instr, productType);
 						if (x != null)
@@ -354,9 +356,9 @@ namespace com.TalnoNor.Trading.cache
 			{
 				MultiInstrument p = (MultiInstrument)instrument;
 				int k = -1;
-				lock (p.instrList)
+				lock (p.instruments)
 				{
-					foreach (IInstrument instr in p.instrList)
+					foreach (IInstrument instr in p.instruments)
 					{
 						int? x = GetMaxLot(account, instr, productType);
 						if (x != null)
@@ -387,9 +389,9 @@ namespace com.TalnoNor.Trading.cache
 			{
 				MultiInstrument p = (MultiInstrument)instrument;
 				decimal k = 0;
-				lock (p.instrList)
+				lock (p.instruments)
 				{
-					foreach (IInstrument instr in p.instrList)
+					foreach (IInstrument instr in p.instruments)
 					{
 						decimal? x = GetMinLot(account, instr, productType);
 						if (x != null)
@@ -677,6 +679,16 @@ namespace com.TalnoNor.Trading.cache
 				instrument,
 				ColumnKind.ALLOW_WITHDRAW_UNREALIZED_PROFIT,
 				productType);
+		}
+
+		/// <summary>
+		/// The step order quantities take under the account's risk plan: the plan's minimal lot for
+		/// the instrument, or null when the plan sets none (the instrument's own step applies).
+		/// </summary>
+		public static decimal? GetLotStep(Account account, IInstrument instrument, ProductType productType)
+		{
+			decimal? minLot = GetMinLot(account, instrument, productType);
+			return minLot > 0 ? minLot : null;
 		}
 
 		/// <summary>

@@ -33,6 +33,11 @@ namespace com.TalnoNor.Trading.cache
         /// <summary>
         /// Available product types
         /// </summary>
+        /// <summary>
+        /// The items by product type.
+        /// </summary>
+        public IEnumerable<KeyValuePair<ProductType, RiskPlanItem>> Items => this.cache;
+
         public List<ProductType> AvailableProductTypes => this.cache.Select(i => i.Key).OrderBy(i => (int)i).ToList();
 
         /// <summary>

@@ -99,13 +99,13 @@ namespace com.TalnoNor.Trading.cache
             // Walks up through SuperGroupId until the lookup returns null, so the closest group
             // that defines the rule wins. A cycle in the group parents would keep this loop
             // running forever.
-            var group = dataCache?.OrderCache.apjd(acc.User.GroupId);
+            var group = dataCache?.OrderCache.FindGroup(acc.User.GroupId);
             while (group != null)
             {
                 if (rulesByUserGroup.TryGetValue(group.GroupId + "", out var ruleFromUserGroup) && ruleFromUserGroup.TryGetValue(ruleName, out var ruleValueFromUserGroup))
                     return ruleValueFromUserGroup;
 
-                group = dataCache.OrderCache.apjd(group.SuperGroupId);
+                group = dataCache.OrderCache.FindGroup(group.SuperGroupId);
             }
 
             if (globalRules.TryGetValue(ruleName, out var retValue))
@@ -240,21 +240,21 @@ namespace com.TalnoNor.Trading.cache
         }
         
         /// <summary>
-        /// The yhn payload is "NAME" or "NAME=VALUE"; without "=", the value defaults to "1"
+        /// The value payload is "NAME" or "NAME=VALUE"; without "=", the value defaults to "1"
         /// (allowed). Example: "MAX_QTY=50" gives name MAX_QTY, value "50".
         /// </summary>
         internal void AddRule(PropertyMessage propertyMessage)
         {
             string accountId = propertyMessage.index + "";
             string accountValue = "1";
-            string ruleName = propertyMessage.yhn;
+            string ruleName = propertyMessage.value;
 
-            int pos = propertyMessage.yhn.IndexOf("=");
+            int pos = propertyMessage.value.IndexOf("=");
             if (pos > -1)
             {
                 // Only the first "=" splits the text, so a value may itself contain "=".
-                accountValue = propertyMessage.yhn.Substring(pos + 1, propertyMessage.yhn.Length - pos - 1);
-                ruleName = propertyMessage.yhn.Substring(0, pos);
+                accountValue = propertyMessage.value.Substring(pos + 1, propertyMessage.value.Length - pos - 1);
+                ruleName = propertyMessage.value.Substring(0, pos);
             }
 
             // These names set side effects as well as being stored, so the value is still recorded
@@ -310,7 +310,7 @@ namespace com.TalnoNor.Trading.cache
         internal void AddFeautreFlag(PropertyMessage propertyMessage)
         {
             var accountId = propertyMessage.name;
-            var accountValue = propertyMessage.yhn;
+            var accountValue = propertyMessage.value;
 
             feautreFlags[accountId] = accountValue;
         }
@@ -377,7 +377,7 @@ namespace com.TalnoNor.Trading.cache
         public void ApplyAvailableNumbersOfSnapshotRequests(PropertyMessage pm)
         {
             var rule = pm.Clone();
-            rule.yhn = rule.name + "=" + rule.yhn;
+            rule.value = rule.name + "=" + rule.value;
             AddRule(rule);
         }
     }

@@ -49,22 +49,21 @@ namespace com.TalnoNor.Trading.cache
 
 		/// <summary>
 		/// Fields missing from the message keep their previous values, except BlockTrading, the
-		/// start time and the current period.
+		/// time offset, the start time and the current period (sent as Priority).
 		/// </summary>
 		public void UpdateByMessage(SessionCalendarMessage msg)
 		{
-			BlockTrading = msg.aiep;
+			BlockTrading = msg.IsClosed;
 
-            if (!string.IsNullOrEmpty(msg.aieq))
-                TimeZoneInfo = bcs.wab(msg.aieq);
+            if (!string.IsNullOrEmpty(msg.Comment))
+                TimeZoneInfo = TimeZoneConverter.GetTimeZone(msg.Comment);
 
-			if (msg.aien != null)
-				_sessionPeriods = msg.aien;
+			if (msg.Periods != null)
+				_sessionPeriods = msg.Periods;
 
-			if (msg.Priority.HasValue)
-				_timeOffset = msg.Priority.Value;
+			_timeOffset = msg.Offset;
 			
-			SessionStartTimeInUtc = msg.aiem;
+			SessionStartTimeInUtc = msg.Date;
 			ServerStartTimeInSession = TimeZoneInfo != null ? 
 				TimeZoneInfo.ConvertTimeFromUtc(SessionStartTimeInUtc, TimeZoneInfo) : 
 				SessionStartTimeInUtc;
@@ -75,12 +74,12 @@ namespace com.TalnoNor.Trading.cache
 			serverTime = serverTime.AddMinutes(-_timeOffset);
 			ServerTodayDate = serverTime.Date;
 
-            if (msg.aies != null)
-				_holidays = msg.aies;
+            if (msg.Holidays != null)
+				_holidays = msg.Holidays;
 
             // Must run after the holidays are updated, because the lookup searches the holiday
             // periods for today's date.
-            CurrentSessionPeriod = GetSessionPeriodByID(msg.aieo);
+            CurrentSessionPeriod = GetSessionPeriodByID(msg.Priority ?? -1);
         }
 
 		public SessionPeriod GetTodayFirstMainPeriod()
@@ -115,7 +114,7 @@ namespace com.TalnoNor.Trading.cache
 			{
 				var ts = sessionPeriods[i];
 				var holiday = GetTodayHoliday();
-				if (showSessionTime && holiday != null && holiday.HolidayType == DayType.FULL)
+				if (showSessionTime && holiday != null && holiday.HolidayType == DayType.NOT_WORKING)
 				{
 					return Charting.Localization2.Translate("InstrumentDetailsPanel.non trading day");
 				}

@@ -43,7 +43,7 @@ namespace com.TalnoNor.Trading.commons
 		/// <summary>
 		/// <see langword="true"/> if TP and SL trigger parameters allowed for user, <see langword="false"/> otherwise
 		/// </summary>
-		public static bool IsAllowedForUser { get => TradeApplication.Instance.TradeManager.vof("FUNCTION_USER_ALLOW_CUSTOM_SLTP_TRIGGER_PRICE"); }
+		public static bool IsAllowedForUser { get => TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_USER_ALLOW_CUSTOM_SLTP_TRIGGER_PRICE"); }
 
 		/// <summary>
 		/// Is SLTP trigger parameters visible in OE
@@ -51,11 +51,32 @@ namespace com.TalnoNor.Trading.commons
 		public static bool IsVisibleInOE { get; set; } = false;
 
 		/// <summary>
+		/// <see langword="true"/> once the saved triggers are keyed by the side of the protective order
+		/// (see GetDefaultTriggerPrice); settings saved before that are migrated once
+		/// </summary>
+		public static bool SLTPMappingMigrated { get; set; } = false;
+
+		/// <summary>
 		/// Default empty constructor
 		/// </summary>
 		public SLTPTriggerParameters()
 		{
 
+		}
+
+		/// <summary>
+		/// Moves triggers saved under the old mapping, keyed by the position's side, to the sides of the
+		/// orders that close those positions: a buy position is closed by a sell order, so the buy and sell
+		/// triggers change places
+		/// </summary>
+		public void Migrate()
+		{
+			var buyTP = BuyTPTriggerNew;
+			var buySL = BuySLTriggerNew;
+			BuyTPTriggerNew = SellTPTriggerNew;
+			BuySLTriggerNew = SellSLTriggerNew;
+			SellTPTriggerNew = buyTP;
+			SellSLTriggerNew = buySL;
 		}
 
 		/// <summary>
@@ -94,21 +115,21 @@ namespace com.TalnoNor.Trading.commons
 			// applies only to the side being asked for, SL or TP.
 			if (baseOrderPosition is ProtectiveOrder tp)
 			{
-				if (isSL && tp.anyt != null)
-					return tp.anyt;
+				if (isSL && tp.slTriggerPrice != null)
+					return tp.slTriggerPrice;
 				if (!isSL && tp.tpTriggerPrice != null)
 					return tp.tpTriggerPrice;
 			}
 			else if (baseOrderPosition is Position2 td)
 			{
-				if (isSL && td.bays != null)
-					return td.bays.anys;
-				if (!isSL && td.bayt != null)
-					return td.bayt.anys;
+				if (isSL && td.StopLossOrder != null)
+					return td.StopLossOrder.slTpTriggerPrice;
+				if (!isSL && td.TakeProfitOrder != null)
+					return td.TakeProfitOrder.slTpTriggerPrice;
 			}
 			// When no per-instrument setting exists, the built-in defaults are used. These are Ask
 			// for buy triggers and Bid for sell triggers.
-			var sltp = TradeApplication.Instance.Session.axve.aiik(baseOrderPosition.Instrument)?.azwz ?? TradingDefaultsTriggers;
+			var sltp = baseOrderPosition.Instrument.getInstrumentTypeSettings()?.SLTPTriggerParameters ?? TradingDefaultsTriggers;
 			// The protective order closes the position, so an operation of 10000 takes the Sell
 			// triggers and any other operation takes the Buy triggers.
 			if (baseOrderPosition.Operation == 10000)

@@ -86,8 +86,8 @@ namespace com.TalnoNor.Trading.util
 		{
 			// Stored short and returned expanded, so the read value can differ from the one
 			// assigned.
-			get {return Utils.GetFullFileName(FFileName);}
-			set {FFileName = Utils.GetShortFileName(value);}
+			get {return Utils.ResolvePath(FFileName);}
+			set {FFileName = Utils.CollapsePath(value);}
 		}
 
 		/// <summary>

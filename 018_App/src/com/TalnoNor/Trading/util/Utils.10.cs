@@ -66,5 +66,19 @@ namespace com.TalnoNor.Trading.util
 
             return path;
         }
+
+        /// <summary>
+        /// The full path of a program file the settings name (an external platform to start): its
+        /// folder markers resolved, and a relative name taken from the program's folder.
+        /// </summary>
+        public static string getApplicationPath(string fileName)
+        {
+            if (string.IsNullOrEmpty(fileName))
+            {
+                return fileName;
+            }
+            string path = ResolvePath(fileName);
+            return System.IO.Path.IsPathRooted(path) ? path : System.IO.Path.Combine(AppConfig.ApplicationFolder, path);
+        }
     }
 }

@@ -852,11 +852,11 @@ namespace com.TalnoNor.Trading.util
 			case HotKeyAction.LossesAlertLevel:
 				return string.Format("{0:F2} %", value);
 			case HotKeyAction.MarginLevel:
-				return PercentFormatter.Format(value).ToString() + " %";
+				return global::TradeHistory.PriceFormatter.FormatPrice(value, 2) + " %";
 			case HotKeyAction.DailyInterest:
 				return value.ToString() + " %";
 			case HotKeyAction.EstimatedEquity:
-				return (estimatedCurrency == null) ? assetBalance.formatTruncatePrice(value) : (NumberFormatter.Format(value, estimatedCurrency.Point) + " " + estimatedCurrency.Name);
+				return (estimatedCurrency == null) ? assetBalance.formatTruncatePrice(value) : (global::TradeHistory.PriceFormatter.FormatPrice(value, estimatedCurrency.Point) + " " + estimatedCurrency.Name);
 			case HotKeyAction.StockValue:
 				// These three format the field itself rather than the value, so StockValue ignores
 				// the cross-price choice made in GetAccountValue.
@@ -873,7 +873,7 @@ namespace com.TalnoNor.Trading.util
 				return (account == null || account.InstrumentTypeVolumeLimit == null) ? string.Empty : account.InstrumentTypeVolumeLimit.GetLimitString(LorbeVik.Cache.Instruments.InstrumentTypeEnum.OPTIONS);
 			case HotKeyAction.PowerOfAttorney:
 			{
-				List<PowerOfAttorneyUser> list = PowerOfAttorneyService.GetUsers(account);
+				List<PowerOfAttorneyUser> list = PowerOfAttorneyService.GetPoaUsers(account);
 				// Power of attorney is shown as the comma-joined logins of the users returned for
 				// the account.
 				return (list.Count > 0) ? string.Join(", ", from x in list
@@ -885,12 +885,12 @@ namespace com.TalnoNor.Trading.util
 				return (account.MaxRelativeDrawDownLevel == null || account.MaxRelativeDrawDownLevel.Value == -1.0) ? string.Empty : assetBalance.formatTruncatePrice(account.MaxRelativeDrawDownLevel.Value);
 			case HotKeyAction.PositionMarginUsage:
 				// NaN, from zero equity, shows as an empty text.
-				return double.IsNaN(value) ? string.Empty : NumberFormatter.Format(Utils.TruncateDecimals(value, 2), 2);
+				return double.IsNaN(value) ? string.Empty : global::TradeHistory.PriceFormatter.FormatPrice(Utils.TruncateDecimals(value, 2), 2);
 			case HotKeyAction.FreeMarginPerc:
 			case HotKeyAction.ProfitTargetsPerc:
 				return double.IsNaN(value) ? Localization2.Translate("general.N_A") : assetBalance.formatTruncatePrice(value);
 			case HotKeyAction.MarginFactor:
-				return NumberFormatter.Format(value, 0);
+				return global::TradeHistory.PriceFormatter.FormatPrice(value, 0);
 			case HotKeyAction.LossLimitPerTrade:
 				return (account.LossLimitPerTrade == null) ? string.Empty : assetBalance.formatTruncatePrice(value);
 			case HotKeyAction.MaxDailyLossLimit:

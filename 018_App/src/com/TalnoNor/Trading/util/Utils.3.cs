@@ -14,6 +14,8 @@ using com.TalnoNor.Trading.message;
 
 namespace com.TalnoNor.Trading.util
 {
+    using ColumnKind = com.TalnoNor.Trading.cache.RiskPlanColumn;
+
     public partial class Utils
     {
         private const int SideBuy = 10000;
@@ -45,7 +47,7 @@ namespace com.TalnoNor.Trading.util
         }
 
         //------------------------------------------------------------------------------------------
-        public static double ResolveOrderPrice(double limitPrice, double stopPrice, PriceType selectedPriceType, int orderType = 0, bool supportNaN = false)
+        public static double ResolveOrderPrice(double limitPrice, double stopPrice, OrderPriceKind selectedPriceType, int orderType = 0, bool supportNaN = false)
         //------------------------------------------------------------------------------------------
         {
             // Stop-market is not in this set, so it falls through to the generic branches and a
@@ -54,13 +56,13 @@ namespace com.TalnoNor.Trading.util
                                        orderType == OrderTypeTrailingStop ||
                                        orderType == OrderTypeStopLimit;
 
-            if (selectedPriceType == PriceType.LIMIT && isOrderTypeWithStop)
+            if (selectedPriceType == OrderPriceKind.LIMIT && isOrderTypeWithStop)
             {
                 // With a limit-price selection on a stop-type order there is no limit price to
                 // use, so the result is a sentinel: NaN when the caller accepts NaN, otherwise 0.
                 return supportNaN ? double.NaN : 0;
             }
-            else if (selectedPriceType == PriceType.STOP && isOrderTypeWithStop)
+            else if (selectedPriceType == OrderPriceKind.STOP && isOrderTypeWithStop)
             {
                 // With a stop-price selection on a stop-type order the price still comes from
                 // limitPrice, not stopPrice. The stop-type branches are checked before the generic
@@ -68,11 +70,11 @@ namespace com.TalnoNor.Trading.util
                 return limitPrice;
             }
 
-            if (selectedPriceType == PriceType.LIMIT)
+            if (selectedPriceType == OrderPriceKind.LIMIT)
             {
                 return limitPrice;
             }
-            else if (selectedPriceType == PriceType.STOP)
+            else if (selectedPriceType == OrderPriceKind.STOP)
             {
                 return stopPrice;
             }
@@ -176,7 +178,7 @@ namespace com.TalnoNor.Trading.util
                 else
                 {
                     // With no account, the permission comes from the trade manager's global rule.
-                    isAllowedSlTp = TradeApplication.Instance.TradeManager.IsAllowed("FUNCTION_SLTP", (Account)null);
+                    isAllowedSlTp = TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_SLTP", (Account)null);
                 }
 
                 if (!isAllowedSlTp)
@@ -193,9 +195,9 @@ namespace com.TalnoNor.Trading.util
                 bool isAllowableTif = false;
                 // One TIF from the list that the route accepts for this order type is enough. The
                 // loop keeps running after a match but cannot clear the flag.
-                for (int i = 0; i < ActiveTradeManager.TIFS.Length; i++)
+                for (int i = 0; i < ActiveTradeManager.TifCodes.Length; i++)
                 {
-                    int tif = ActiveTradeManager.TIFS[i];
+                    int tif = ActiveTradeManager.TifCodes[i];
                     if (route.IsAllowableTif(tif, type)) isAllowableTif = true;
                 }
 
@@ -208,7 +210,7 @@ namespace com.TalnoNor.Trading.util
             catch (Exception e)
             {
                 // Any failure in the checks is logged and treated as not allowed.
-                TraceError(e, "Utils.IsAllowedSlTp(IInstrument, Account, isSL)"); 
+                Log(e, "Utils.IsAllowedSlTp(IInstrument, Account, isSL)"); 
                 return false;
             }
         }
@@ -235,7 +237,7 @@ namespace com.TalnoNor.Trading.util
             }
             else
             {
-                isAllowedSlTp = TradeApplication.Instance.TradeManager.IsAllowed("FUNCTION_DISABLE_SL_TP_FOR_POSITION", (Account)null);
+                isAllowedSlTp = TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_DISABLE_SL_TP_FOR_POSITION", (Account)null);
             }
 
             // Returns true when the disabling rule is not in force. A multi-asset account never
@@ -327,7 +329,7 @@ namespace com.TalnoNor.Trading.util
 
             DataCache2 dataCache = TradeApplication.Instance != null ? TradeApplication.Instance.TradeManager.DCache : null;
 
-            IInstrument routeInstrument = TradeApplication.Instance.TradeManager.Instruments.getRouteInstrumentByCommodityId(order.TradableId, order.RouteID);
+            IInstrument routeInstrument = TradeApplication.Instance.TradeManager.Instruments.FindInstrument(order.TradableId, order.RouteID);
 
             #region amountsFilled
 
@@ -362,7 +364,7 @@ namespace com.TalnoNor.Trading.util
             // 10 with a last fill of 4 gives 6. It stays 0 when no matching request is found.
             if (order.ExecutionType == OrderExecutionType.CANCELED)
             {
-                ProtectiveOrder request = TradeApplication.Instance.TradeManager.Requests.GetRequestByOrderNumber(order.OrderNumber.ToString());
+                ProtectiveOrder request = TradeApplication.Instance.TradeManager.DCache?.OpenOrdersCache.FindOrder(order.OrderNumber.ToString());
                 if (request != null)
                 {
                     refusedAmount = request.Amount - ParseNumber(amountsFilled);
@@ -373,7 +375,7 @@ namespace com.TalnoNor.Trading.util
 
             #region account
 
-            var account = TradeApplication.Instance.TradeManager.Accounts.getAccountByID(order.Account);
+            var account = TradeApplication.Instance.TradeManager.DCache?.AccountCache.FindAccount(order.Account);
 
             #endregion
 
@@ -382,7 +384,7 @@ namespace com.TalnoNor.Trading.util
             IInstrument instrument = null;
             if (dataCache != null)
             {
-                instrument = dataCache.Instruments.getRouteInstrumentByCommodityId(order.TradableId, order.RouteID);
+                instrument = dataCache.Instruments.GetInstrumentByTradableRoute(order.TradableId, order.RouteID);
             }
 
             DetailField userProperty = new DetailField
@@ -444,7 +446,7 @@ namespace com.TalnoNor.Trading.util
                 Name = "AdditionalProperty.Time",
                 Value = order.LastUpdateTime == DateTime.MinValue
                     ? null
-                    : GetCalcTime(order.LastUpdateTime.Ticks).ToString()
+                    : ToUnixMillis(order.LastUpdateTime.Ticks).ToString()
             };
 
             DetailField amountFilledProperty = new DetailField
@@ -468,7 +470,7 @@ namespace com.TalnoNor.Trading.util
             DetailField operationProperty = new DetailField
             {
                 Name = "AdditionalProperty.Operation",
-                Value = ActiveTradeManager.infoBuySell(order.BuySell)
+                Value = ActiveTradeManager.GetOrderSideName(order.BuySell)
             };
 
             DetailField typeProperty = new DetailField
@@ -477,10 +479,10 @@ namespace com.TalnoNor.Trading.util
                 Value = generatedType
             };
 
-            string tifName = ActiveTradeManager.infoTif(order.TimeInForce);
+            string tifName = ActiveTradeManager.GetTifName(order.TimeInForce);
             if (order.TimeInForce == TifGoodTillDate || order.TimeInForce == TifGoodTillTime)
             {
-                bool showTime = TradeApplication.Instance.TradeManager.IsFunctionEnabled("FUNCTION_SHOW_TIME_FOR_GTD") || order.TimeInForce == TifGoodTillTime;
+                bool showTime = TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") || order.TimeInForce == TifGoodTillTime;
                 tifName = tifName + " " + (showTime ? " " + order.ExpireTime.ToString("dd.MM.yyyy HH:mm") : order.ExpireTime.ToShortDateString());
             }
 
@@ -848,7 +850,7 @@ namespace com.TalnoNor.Trading.util
                     // is produced.
                     if (isClose && hasIsCloseFlag)
                     {
-                        var oldOrder = TradeApplication.Instance.TradeManager.Requests.GetRequestByOrderNumber(order.OrderNumber);
+                        var oldOrder = TradeApplication.Instance.TradeManager.DCache?.OpenOrdersCache.FindOrder(order.OrderNumber);
 
                         if (oldOrder != null && ((!oldOrder.IsManaged &&
                             order.RealActive &&
@@ -1012,12 +1014,12 @@ namespace com.TalnoNor.Trading.util
             }
             if (allowInReport)
             {
-                DetailMessage label = new DetailMessage(){Name = msgText, Data = additionAttribute.ToArray(), Kind = "1", Bold = mergeCountCreate};
+                DetailMessage label = new DetailMessage(){Name = msgText, Data = additionAttribute.ToArray(), LogCateg = "1", Bold = mergeCountCreate};
                 label.Roundtrip = order.Roundtrip;
                 if (addRefused)
                 {
                     msgText = "Partially reject " + generatedType + " order";
-                    DetailMessage label2 = new DetailMessage() { Name = msgText, Data = additionAttribute.ToArray(), Kind = "1"};
+                    DetailMessage label2 = new DetailMessage() { Name = msgText, Data = additionAttribute.ToArray(), LogCateg = "1"};
                     label2.Roundtrip = order.Roundtrip;
                     // When a partial rejection applies, the rejection entry comes before the fill
                     // entry.
@@ -1037,8 +1039,8 @@ namespace com.TalnoNor.Trading.util
             // returned.
             if (position.ModifiedAmount.HasValue)
             {
-                Account account = TradeApplication.Instance.TradeManager.Accounts.getAccountByID(position.Account);
-                IInstrument instrument = TradeApplication.Instance.TradeManager.Instruments.getRouteInstrumentByCommodityId(position.TradableId, position.RouteId);
+                Account account = TradeApplication.Instance.TradeManager.DCache?.AccountCache.FindAccount(position.Account);
+                IInstrument instrument = TradeApplication.Instance.TradeManager.Instruments.FindInstrument(position.TradableId, position.RouteId);
 
                 List<string[]> additionAttribute =  new List<string[]>();
                 additionAttribute.Add(new string[] { "AdditionalProperty.User", account?.UserLogin ?? string.Empty});
@@ -1047,7 +1049,7 @@ namespace com.TalnoNor.Trading.util
                 additionAttribute.Add(new string[] { "AdditionalProperty.Instrument", instrument?.DisplayName ?? string.Empty});                
                 additionAttribute.Add(new string[] { "AdditionalProperty.Amount" , position.ModifiedAmount.Value.ToString()});
                 // ProductType.Value throws if the position carries no product type.
-                additionAttribute.Add( new string[] { "AdditionalProperty.productType", NumberFormatter.LimitedPositionTypeString(instrument, position.ProductType.Value)});
+                additionAttribute.Add( new string[] { "AdditionalProperty.productType", CachedInstrument.GetProductTypeName(instrument, position.ProductType.Value)});
                 List<string[]> selectedLabels = additionAttribute;
                 label = new DetailMessage() { Name = "AdditionalProperty.productTypeModified", Data = selectedLabels.ToArray()};
             }

@@ -29,12 +29,12 @@ namespace com.TalnoNor.Trading.util
                 return null;
             }
 
-            Account account = TradeApplication.Instance.TradeManager.Cache.GetAccount(message.AccountID);
+            Account account = TradeApplication.Instance.TradeManager.DCache?.AccountCache.FindAccount(message.AccountID);
             // For a non-multi-asset account with a default balance, the amount is formatted in
             // that balance's asset. Otherwise the asset is looked up by the message currency.
             Asset asset = ((account != null) && ((account.AccountType != AccountType.MultiAsset) && (account.assetBalanceDefault != null)))
                 ? account.assetBalanceDefault.Asset
-                : TradeApplication.Instance.TradeManager.DCache.GetAsset(message.Currency);
+                : TradeApplication.Instance.TradeManager.DCache.FindAssetByName(message.Currency);
             DetailField value2 = new DetailField {
                 Name = "AdditionalProperty.User",
                 Value = (account != null) ? account.UserLogin : null
@@ -61,7 +61,7 @@ namespace com.TalnoNor.Trading.util
             };
             DetailField value10 = new DetailField {
                 Name = "AdditionalProperty.Time",
-                Value = !message.CreatedAt.HasValue ? "" : ((message.CreatedAt.Value == DateTime.MinValue) ? null : GetUnixTimeMilliseconds(message.CreatedAt.Value.Ticks).ToString())
+                Value = !message.CreatedAt.HasValue ? "" : ((message.CreatedAt.Value == DateTime.MinValue) ? null : ToUnixMillis(message.CreatedAt.Value.Ticks).ToString())
             };
             DetailField value12 = new DetailField {
                 Name = "AdditionalProperty.Comment",
@@ -126,8 +126,8 @@ namespace com.TalnoNor.Trading.util
                 return null;
             }
 
-            Asset asset = TradeApplication.Instance.TradeManager.DCache.GetAssetObject(message.Reason);
-            Account account = TradeApplication.Instance.TradeManager.Cache.GetAccount(message.Note);
+            Asset asset = TradeApplication.Instance.TradeManager.DCache.FindAsset(message.Reason);
+            Account account = TradeApplication.Instance.TradeManager.DCache?.AccountCache.FindAccount(message.Note);
             DetailField value2 = new DetailField {
                 Name = "AdditionalProperty.User",
                 Value = (account != null) ? account.UserLogin : null
@@ -146,7 +146,7 @@ namespace com.TalnoNor.Trading.util
             };
             DetailField value6 = new DetailField {
                 Name = "AdditionalProperty.Time",
-                Value = GetUnixTimeMilliseconds(ServerUtcTime.Ticks).ToString()
+                Value = ToUnixMillis(ServerUtcTime.Ticks).ToString()
             };
             DetailField value7 = new DetailField {
                 Name = "AdditionalProperty.Message",
@@ -241,7 +241,7 @@ namespace com.TalnoNor.Trading.util
             {
                 return null;
             }
-            Account account = TradeApplication.Instance.TradeManager.Cache.GetAccount(message.OrderId);
+            Account account = TradeApplication.Instance.TradeManager.DCache?.AccountCache.FindAccount(message.OrderId);
             DetailField value44 = new DetailField {
                 Name = "AdditionalProperty.User",
                 Value = (account != null) ? account.UserLogin : null
@@ -282,9 +282,9 @@ namespace com.TalnoNor.Trading.util
                 return null;
             }
             IInstrument rexId = pTable.Contract;
-            Position2 orderDesc = (TradeApplication.Instance != null) ? TradeApplication.Instance.TradeManager.RouterCache.GetOrderDescription(dialog.OrderId) : null;
+            ProtectiveOrder orderDesc = (TradeApplication.Instance != null) ? TradeApplication.Instance.TradeManager.DCache?.OpenOrdersCache.FindOrder(dialog.OrderId) : null;
             List<DetailField> props = new List<DetailField>();
-            Account account = TradeApplication.Instance.TradeManager.Cache.GetAccount(dialog.Account);
+            Account account = TradeApplication.Instance.TradeManager.DCache?.AccountCache.FindAccount(dialog.Account);
             DetailField value2 = new DetailField {
                 Name = "AdditionalProperty.User",
                 Value = (account != null) ? account.UserLogin : null
@@ -311,7 +311,7 @@ namespace com.TalnoNor.Trading.util
                 // names if that lookup also fails.
                 if (rexId == null)
                 {
-                    rexId = TradeApplication.Instance.TradeManager.InstrumentCache.GetReplicaByInstrumentDescription(pTable.Instrument);
+                    rexId = TradeApplication.Instance.TradeManager.DCache?.Instruments.GetInstrument(pTable.Instrument);
                 }
 
                 DetailField value6 = new DetailField {
@@ -339,7 +339,7 @@ namespace com.TalnoNor.Trading.util
             {
                 DetailField value8 = new DetailField {
                     Name = "Created By",
-                    Value = (orderDesc.OrderState.OrderExt.clientId != null) ? orderDesc.OrderState.OrderExt.clientId.ToString() : ""
+                    Value = orderDesc.OrderCreatedByUser ?? ""
                 };
                 props.Add(value8);
             }
@@ -348,7 +348,7 @@ namespace com.TalnoNor.Trading.util
             {
                 DetailField value9 = new DetailField {
                     Name = "AdditionalProperty.Operation",
-                    Value = ActiveTradeManager.GetChangeTypeName(pTable.DisplayQuantity.Value)
+                    Value = ActiveTradeManager.GetOperationName(pTable.DisplayQuantity.Value)
                 };
                 props.Add(value9);
             }
@@ -512,7 +512,7 @@ namespace com.TalnoNor.Trading.util
 
         public static bool CheckOnlineMode()
         {
-            if (TradeApplication.Instance.Connections.IsOfflineMode)
+            if (TradeApplication.Instance.TradeManager.IsOfflineMode)
             {
                 MessageBoxes.ShowMessage(Localization2.Translate("AdditionalProperty.OperationInDisconnectedMode"), null);
                 return false;
@@ -553,13 +553,13 @@ namespace com.TalnoNor.Trading.util
                 IInstrument tinfo = null;
                 if (instrDescr != null)
                 {
-                    if (TradeApplication.Instance.TradeManager.MultiassetCache.IsMultiassetLocalInstrumentDescription(instrDescr))
+                    if (instrDescr.InstrumentType == InstrumentTypeEnum.PORTFOLIO)
                     {
-                        tinfo = TradeApplication.Instance.TradeManager.MultiassetCache.GetVirtualSourceForMultiassetLocal(instrDescr);
+                        tinfo = TradeApplication.Instance.TradeManager.DCache?.Instruments.GetInstrument(instrDescr);
                     }
                     else
                     {
-                        tinfo = TradeApplication.Instance.TradeManager.InstrumentCache.GetReplicaByInstrumentDescription(instrDescr);
+                        tinfo = TradeApplication.Instance.TradeManager.DCache?.Instruments.FindInstrument(instrDescr);
                     }
                 }
 
@@ -594,7 +594,7 @@ namespace com.TalnoNor.Trading.util
                     ChartHost descData = data;
                     if (descData != null)
                     {
-                        long time = descData.GetOpenTime();
+                        long time = descData.Count > 0 ? descData.GetOpenTime(0) : 0L;
                         // A zero open time means there is no data. It is folded into the -1
                         // sentinel so that a single check covers both cases.
                         if (time == 0L)
@@ -607,8 +607,9 @@ namespace com.TalnoNor.Trading.util
                             int index2 = -1;
                             // barsMinutes stays -1 unless ResolvePeriod sets it. The store lookup
                             // and the period-mode choice below both depend on that value.
-                            PeriodHelper.ResolvePeriod(descData.AllowAggrPeriods, ref barsMinutes, ref index2, AllowedPeriods);
-                            time = TradeApplication.Instance.TradeManager.Stores[descData.InstrumentType, barsMinutes, descData.DataType].GetOpenTime();
+                            PeriodHelper.ResolvePeriod(descData.Period, ref barsMinutes, ref index2, AllowedPeriods);
+                            ChartHost baseData = (TradeApplication.Instance.TradeManager.DCache?.QuoteController as QuoteCache)?[descData.Instrument, barsMinutes, descData.DataType];
+                            time = (baseData != null && baseData.Count > 0) ? baseData.GetOpenTime(0) : 0L;
                             if (time == 0L)
                             {
                                 time = -1L;
@@ -635,11 +636,11 @@ namespace com.TalnoNor.Trading.util
 
                                     // Slashes in the short name are replaced with commas because a
                                     // slash would otherwise start a new folder level in the path.
-                                    string strPath = BuildHistoryPath(descData.DataType, TradeApplication.Instance.TradeManager.DCache.OfflinePath, tinfo.ShortName.Replace("/", ","), tinfo.RouteName, tradePeriodMode);
+                                    string strPath = BuildHistoryPath(descData.DataType, AppConfig.HistoryFolder, tinfo.ShortName.Replace("/", ","), tinfo.RouteName, tradePeriodMode);
                                     if (!string.IsNullOrEmpty(strPath) && Directory.Exists(strPath))
                                     {
                                         HistoryCatalog offlineInstrumentInfo = new HistoryCatalog(strPath) {
-                                            Kind = ChartElements.MaxHistory
+                                            Kind = ChartElements.All
                                         };
                                         if (offlineInstrumentInfo.FirstTime != DateTime.MinValue)
                                         {
@@ -651,13 +652,13 @@ namespace com.TalnoNor.Trading.util
                                     // stores nor the offline catalog gave a time. It uses the To
                                     // time of the first entry whose name matches the instrument's
                                     // full name.
-                                    if ((time == -1L) && (TradeApplication.Instance.TradeManager.DCache != null) && (TradeApplication.Instance.TradeManager.DCache.InstrumentsInfo != null))
+                                    if ((time == -1L) && (TradeApplication.Instance.TradeManager.DCache != null) && (TradeApplication.Instance.TradeManager.DCache.instrumentHistory != null))
                                     {
-                                        for (int i = 0; i < TradeApplication.Instance.TradeManager.DCache.InstrumentsInfo.Count; i++)
+                                        for (int i = 0; i < TradeApplication.Instance.TradeManager.DCache.instrumentHistory.Count; i++)
                                         {
-                                            if (TradeApplication.Instance.TradeManager.DCache.InstrumentsInfo[i].InstrumentName == tinfo.FullName)
+                                            if (TradeApplication.Instance.TradeManager.DCache.instrumentHistory[i].InstrumentName == tinfo.FullName)
                                             {
-                                                time = TradeApplication.Instance.TradeManager.DCache.InstrumentsInfo[i].To.Ticks;
+                                                time = TradeApplication.Instance.TradeManager.DCache.instrumentHistory[i].To.Ticks;
                                                 break;
                                             }
                                         }
@@ -965,7 +966,7 @@ namespace com.TalnoNor.Trading.util
 
             // The CFD flag is checked before the instrument type, so a CFD on any type is reported
             // as "CFD".
-            if (ins.CFD)
+            if (ins.IsCfd)
             {
                 return "CFD";
             }
@@ -1025,7 +1026,7 @@ namespace com.TalnoNor.Trading.util
                 return "General";
             }
 
-            return GetInstrumentCategory(ins.InstrType, ins.CFD);
+            return GetInstrumentCategory(ins.InstrType, ins.IsCfd);
         }
     }
 }

@@ -523,6 +523,8 @@ namespace com.TalnoNor.Trading.util
 
 namespace Charting
 {
+    using DataItem = global::Indicators.ScriptMessage;
+
     public class TickRecord
     {
         public int Tick;
@@ -649,7 +651,7 @@ namespace Charting
             items = new DataItem[count];
             for (int i = 0; i < count; i++)
             {
-                items[i] = new DataItem("", isDatatable: false);
+                items[i] = new DataItem("", default(DateTime), isAlert: false);
             }
             this.count = count;
         }

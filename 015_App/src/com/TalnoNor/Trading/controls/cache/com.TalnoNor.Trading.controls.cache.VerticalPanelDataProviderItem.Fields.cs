@@ -15,9 +15,9 @@ namespace com.TalnoNor.Trading.controls.cache
 
     public partial class RowPropertyClass
     {
-        private string id;
-        private string group;
-        private string localizationKey;
+        public string id;
+        public string group;
+        public string localizationKey;
         private ArrayList arrayList;
 
         /// <summary>The row is shown in the panel.</summary>

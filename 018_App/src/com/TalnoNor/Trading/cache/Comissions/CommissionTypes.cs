@@ -15,6 +15,8 @@ namespace com.TalnoNor.Trading.cache.Comissions
         VolumeWithMinPd,
         OrderPerLot,
         TotalFee,
-        OptionExercise
+        OptionExercise,
+        CareOrder,
+        FillFaceValue
     }
 }

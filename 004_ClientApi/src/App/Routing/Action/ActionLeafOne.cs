@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using App.Commands;
+using App.PanelGroups;
+using App.Shared;
+using ClientApi.api.ResponseModel;
+using ClientApi.Parameters;
+using Core;
+using Interop;
+
+namespace App.Routing.Action {
+    /// <summary>
+    /// action/click: clicks a control of a panel (the panel itself without controlGUID) with the mouse button (Left, Right, Middle; Left when not sent), clickNumber times (once when not sent), at the point x, y of the control (its centre when not sent).
+    /// </summary>
+    class ActionLeafOne : Model.Command {
+        public override string Description => "Allow click on control of panel (Parameters: {\"GUID\":\"panel GUID\",\"controlGUID\":\"GUID\"(optional),\"mouseButton\":\"Left|Right|Middle\"(optional),\"clickNumber\":value(optional),\"x\":value(optional),\"y\":value(optional)})";
+
+        public override List<string> Aliases => new List<string> { "click" };
+
+        public override ApiResponse Execute(string request) {
+            var param = JsonHelper.Deserialize<ControlRequest>(request);
+            if (param == null || string.IsNullOrEmpty(param.PanelGuid))
+                return ApiResponse.UseCorrectParameters;
+
+            IIdentifiedItem panel = WindowFinder.FindPanel(param.PanelGuid, false);
+            if (panel == null)
+                return ApiResponse.PanelNotFound;
+            IIdentifiedItem element = string.IsNullOrEmpty(param.ControlGuid) ? panel : panel.FindByGuid(param.ControlGuid);
+            if (element == null)
+                return ApiResponse.CreateErrorResponse("Control not found");
+
+            InputSimulator.MouseButton button = InputSimulator.MouseButton.Left;
+            if (!string.IsNullOrEmpty(param.MouseButton) && !Enum.TryParse(param.MouseButton, true, out button))
+                return ApiResponse.UseCorrectParameters;
+            System.Drawing.Point? point = null;
+            if (param.X.HasValue && param.Y.HasValue)
+                point = new System.Drawing.Point(param.X.Value, param.Y.Value);
+
+            element.SimulateMouseClick(point, button, param.ClickNumber ?? 1);
+            return ApiResponse.CreateSuccessResponce(null, null);
+        }
+    }
+}

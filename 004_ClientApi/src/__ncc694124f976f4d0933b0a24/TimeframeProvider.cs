@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+namespace __ncc694124f976f4d0933b0a24
+{
+    /// <summary>
+    /// The time frames a chart offers, as the program's chart period codes (0 ticks, 1 to 525960
+    /// minutes).
+    /// </summary>
+    internal static class TimeframeProvider
+    {
+        internal static IEnumerable<int> GetTimeframes()
+        {
+            return Charting.ChartPeriods.GetPeriodCodes();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace App.Grid {
+    partial class NamedItem
+    {
+        /// <summary>The grid item named by Id.</summary>
+        public GridItem jfk;
+    }
+}

@@ -1,0 +1,4 @@
+namespace App.Trees
+{
+    public delegate void NodeEventHandler(object sender, NodeEventArgs e);
+}

@@ -1,0 +1,66 @@
+using System.Collections;
+using System.Xml;
+
+namespace AppPaths
+{
+	/// <summary>
+	/// A setting field (ChartStyles.PropertyItem: name, value, type code, group) under the name the settings form and
+	/// the settings of the panels use.
+	/// </summary>
+	public class ConnectionField : ChartStyles.PropertyItem
+	{
+		public ConnectionField()
+		{
+		}
+
+		public ConnectionField(string name, object value, int type, string group)
+			: base(name, value, type, group)
+		{
+		}
+
+		public ConnectionField(string name, object value, int type, string group, string parentGroup)
+			: base(name, value, type, group, parentGroup)
+		{
+		}
+
+		public ConnectionField(string name, object value, int type, string group, object[] what)
+			: base(name, value, type, group, what)
+		{
+		}
+
+		public ConnectionField(XmlNode what)
+			: base(what)
+		{
+		}
+
+		/// <summary>The choices or extra parameters of the field (its Items).</summary>
+		public object[] Options
+		{
+			get { return Items; }
+			set { Items = value; }
+		}
+
+		/// <summary>The type code that says which editor shows the field.</summary>
+		public int GetFieldType() { return TypeCode; }
+		public int GetValueType() { return TypeCode; }
+
+		/// <summary>The field's key: its title and the root of its localization keys (".watermark" ...).</summary>
+		public string GetTitle() { return Name; }
+		public string GetLocalizedName() { return LocalizedName; }
+		public string GetSection() { return Group; }
+
+		public double GetMinimum() { return MinValue; }
+		public double GetMaximum() { return MaxValue; }
+		public double GetIncrement() { return Increment; }
+		public int GetDecimalPlaces() { return DecimalPlaces; }
+
+		public com.TalnoNor.Trading.util.FileTypesClassifier GetFileType() { return FileType; }
+
+		/// <summary>The explanation shown under the field.</summary>
+		public string Hint
+		{
+			get { return Tooltip; }
+			set { Tooltip = value; }
+		}
+	}
+}

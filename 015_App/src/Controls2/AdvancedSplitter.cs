@@ -1,0 +1,17 @@
+using System.Windows.Forms;
+
+namespace Controls2
+{
+    /// <summary>
+    /// The splitter between the parts of a panel (the optimizer's lists, the option trader's tables, the chart and its
+    /// side panels): a plain Splitter drawn double-buffered.
+    /// </summary>
+    public class AdvancedSplitter : Splitter
+    {
+        public AdvancedSplitter()
+        {
+            DoubleBuffered = true;
+            SetStyle(ControlStyles.ResizeRedraw, true);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Docking2
+{
+    /// <summary>How the dock manager places documents.</summary>
+    public enum DockMode
+    {
+        FillDocumentContainer
+    }
+}

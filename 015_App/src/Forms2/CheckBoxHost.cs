@@ -1,0 +1,16 @@
+using System.Drawing;
+
+namespace Forms2
+{
+    /// <summary>
+    /// The check box of the forms and grids: the themed AdvancedCheckBox, whose text colour a form can set.
+    /// </summary>
+    public class CheckBoxHost : AdvancedControls.AdvancedCheckBox
+    {
+        /// <summary>Draws the text in this colour (Color.Empty: the theme's colour).</summary>
+        public void SetForeColor(Color color)
+        {
+            CustomColor = color;
+        }
+    }
+}

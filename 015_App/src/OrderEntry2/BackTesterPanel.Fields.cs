@@ -1,0 +1,42 @@
+using System.ComponentModel;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using Controls2;
+
+namespace OrderEntry2
+{
+	/// <summary>
+	/// The fields of BackTesterPanel that its designer part declared: the controls InitializeComponent
+	/// (BackTesterPanel.Designer.cs) creates, and the chart panel that was active last.
+	/// </summary>
+	partial class BackTesterPanel
+	{
+		private IContainer components;
+		private Control activePanel;
+
+		private Panel topPanel;
+		private Panel bottomPanel;
+		private Panel mainFillPanel;
+		private Panel positionsNewPanel;
+		private Panel tradesNewPanel;
+		private Panel ordersNewPanel;
+		private Panel orderBookNewPanel;
+		private Panel logNewPanel;
+		private Panel chartPerfomanceTabStripPanel;
+		private BorderedPanel chartNewPanel;
+		private BorderedPanel perfomanceNewPanel;
+		private BorderedPanel strategyParamsPanel;
+		private BorderedPanel strategyListLabelPanel;
+		private BorderedPanel addStrategyButtonPanel;
+		private BorderedPanel chartPerfomanceMainPanel;
+		private BorderedPanel chartPerfomancePanel;
+		private BorderedPanel blotterMainPanel;
+		private AdvancedTabStrip chartPerfomanceTabStrip;
+		private AdvancedTabStrip blotterTabStrip;
+		private AdvancedTabItem chartTabItem;
+		private AdvancedLabel strategyListLabel;
+		private AdvancedButton addStrategyButton;
+		private AdvancedSplitter strategyListChartVerticalSplitter;
+		private AdvancedSplitter topbottompanelsHorizontalSplitter;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Reconnection
+{
+	partial class ReconnectState
+	{
+		/// <summary>The connection being brought back.</summary>
+		public ClientConnection Connection;
+	}
+}

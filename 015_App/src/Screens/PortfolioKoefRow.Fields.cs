@@ -1,0 +1,7 @@
+namespace Screens
+{
+    partial class PortfolioKoefRow
+    {
+        private static AccountSelection.ColumnParams[] columnParams;
+    }
+}

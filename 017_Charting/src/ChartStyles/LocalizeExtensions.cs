@@ -1,0 +1,13 @@
+namespace ChartStyles
+{
+    /// <summary>
+    /// A text key's translation, written after the key ("property.chart.rayStyle".Localize()).
+    /// </summary>
+    public static class LocalizeExtensions
+    {
+        public static string Localize(this string key)
+        {
+            return Localizer.GetString(key);
+        }
+    }
+}

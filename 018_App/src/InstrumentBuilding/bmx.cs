@@ -1,0 +1,11 @@
+namespace InstrumentBuilding
+{
+    /// <summary>
+    /// What an instrument lookup builds (InstrumentLookup.BuildInstruments): the outright
+    /// instruments of the records.
+    /// </summary>
+    public enum bmx
+    {
+        MODE_LOOK_FOR_OUTRIGHT
+    }
+}

@@ -1,0 +1,60 @@
+using Accounts2;
+using com.TalnoNor.Trading.cache;
+using Connections;
+using Trading.Routing;
+
+namespace TradeHistory
+{
+	/// <summary>
+	/// The other names the panels reach the connection's caches by: its rules (the user's rights),
+	/// its assets, its order and position cache, its accounts, its routes and its connection.
+	/// </summary>
+	public partial class DataCache2
+	{
+		public com.TalnoNor.Trading.cache.Rules GetPermissions() { return Rules; }
+		public com.TalnoNor.Trading.cache.Rules Permissions() { return Rules; }
+		public com.TalnoNor.Trading.cache.Rules GetRules() { return Rules; }
+		public com.TalnoNor.Trading.cache.Rules GetRulesManager() { return Rules; }
+		public com.TalnoNor.Trading.cache.Rules GetAccessRules() { return Rules; }
+		public com.TalnoNor.Trading.cache.Rules getAccessManager() { return Rules; }
+		public com.TalnoNor.Trading.cache.Rules SecureFunctions { get { return Rules; } }
+
+		public Asset GetAssetByName(string name) { return FindAssetByName(name); }
+		public Asset AssetByName(string name) { return FindAssetByName(name); }
+		public Asset GetAsset(string name) { return FindAssetByName(name); }
+		public Asset GetAssetById(int id) { return FindAsset(id); }
+		public Asset GetRegisteredAsset(int id) { return FindAsset(id); }
+
+		/// <summary>
+		/// The asset of the connection's base currency (the one cross prices convert to).
+		/// </summary>
+		public Asset GetDefaultAsset() { return GetBaseAsset(); }
+		public Asset GetBaseCurrency() { return GetBaseAsset(); }
+
+		public IOrderBook GetOrders() { return OpenOrdersCache; }
+		public IOrderBook GetPositionCache() { return OpenOrdersCache; }
+		public IOrderBook GetPositions() { return OpenOrdersCache; }
+		public IOrderBook GetTradeHistory() { return OpenOrdersCache; }
+
+		public IAccountRepository GetAccounts() { return AccountCache; }
+		public IAccountRepository Accounts() { return AccountCache; }
+		public IAccountRepository accounts() { return AccountCache; }
+		public IAccountRepository GetAccountData() { return AccountCache; }
+
+		public IRouteProvider GetRoutes() { return RouteCache; }
+		public IRouteProvider GetRouteCache() { return RouteCache; }
+
+		/// <summary>
+		/// The connection (session) the data cache talks to the server through; null while not
+		/// connected.
+		/// </summary>
+		public TradeSession GetConnection() { return VendorStream; }
+		public TradeSession getCurrentConnection() { return VendorStream; }
+		public TradeSession GetVendor() { return VendorStream; }
+
+		/// <summary>
+		/// The name the connection's caches are kept under (the route name of the connection).
+		/// </summary>
+		public string GetKey() { return RouteName; }
+	}
+}
