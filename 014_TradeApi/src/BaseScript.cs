@@ -31,8 +31,9 @@ namespace TradeApi
                 if (source != historySource)
                 {
                     historySource = source;
-                    historyDataSeries = source == null ? null : HistoricalData.HistoricalDataFactory(ScriptCache, source, null,
-                        HistoricalRequest.GetHistoricalRequest(source));
+                    var instrument = source == null ? null : Instruments.Instrument.InstrumentFactory(source.GetInstrument());
+                    historyDataSeries = source == null ? null : HistoricalData.HistoricalDataFactory(ScriptCache, source, instrument,
+                        HistoricalRequest.GetHistoricalRequest(source, instrument));
                 }
                 return historyDataSeries;
             }

@@ -5,6 +5,7 @@
 namespace CbRates { }
 namespace CodeCompletion { }
 namespace CodeFormatting { }
+namespace CodeModel { }
 namespace ExternalLinks { }
 namespace LorbeVik.Base { }
 namespace LorbeVik.Cache.Enums { }

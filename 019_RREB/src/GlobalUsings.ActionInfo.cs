@@ -1,2 +1,2 @@
-// panels015: a hotkey action is AccountSelection.ActionInfo (the hotkey classes name it OrderActionBase).
+// a hotkey action is AccountSelection.ActionInfo (the hotkey classes name it OrderActionBase).
 global using OrderActionBase = AccountSelection.ActionInfo;

@@ -3,5 +3,5 @@
 global using MessageBoxHelper = OrderEntry2.AdvancedMessageBox;
 // Which button of the message box has the focus (its last parameter): OrderEntry2.MessageBoxOptions.
 global using DialogFlags = OrderEntry2.MessageBoxOptions;
-// panels015: files that import neither OrderEntry2 nor the older OrderEntry name the message box by its short name.
+// files that import neither OrderEntry2 nor the older OrderEntry name the message box by its short name.
 global using AdvancedMessageBox = OrderEntry2.AdvancedMessageBox;

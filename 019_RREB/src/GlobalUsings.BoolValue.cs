@@ -1,3 +1,3 @@
-// panels015: BoolValue (a checkable item of the multi-check selectors) is com.TalnoNor.Trading.util.Utils.BoolValue,
+// BoolValue (a checkable item of the multi-check selectors) is com.TalnoNor.Trading.util.Utils.BoolValue,
 // the one the core names; the files reach it by its short name.
 global using BoolValue = com.TalnoNor.Trading.util.Utils.BoolValue;

@@ -1,2 +1,2 @@
-// panels015: the program tooltips under the name the panels use.
+// the program tooltips under the name the panels use.
 global using ToolTipService = Forms2.ToolTipService;

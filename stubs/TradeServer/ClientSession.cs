@@ -166,7 +166,11 @@ namespace TradeServer
             Send(answer);
             Console.WriteLine("logon: " + login);
 
-            account.Send = Send;
+            // The account's order reports go to the stream that trades: the quote and history streams
+            // of a cluster login (modes 1 and 4) log on as the same user but take none.
+            int streamMode = request.GetInt(f.ConnectionMode);
+            if ((streamMode & 2) != 0 || (streamMode & (1 | 4)) == 0)
+                account.Send = Send;
             SendInitialData();
         }
 

@@ -24,7 +24,7 @@ namespace TradingGateway
     /// every Connect. Events and messages from the back end are re-raised to this object's own
     /// subscribers and listeners.
     /// </summary>
-    public partial class VendorGateway : IVendorObject, IQuoteStream, IVendorStream, IDisposable, IVendorBase, IHistoryProvider, IMessageListener, IHistoryCacheHost
+    public partial class VendorGateway : IVendorObject, IQuoteStream, IVendorStream, IDisposable, IVendorBase, IHistoryProvider, IMessageListener, IHistoryCacheHost, Connections.IConnection
     {
         public enum WorkingMode
         {

@@ -26,7 +26,9 @@ namespace TradeApi.Indicators
 		internal static IScriptItem Advance(DataCachingManager cache, IScriptItem item)
 		{
 			var source = item?.Parent;
-			if (source == null)
+			// The script's own indicator (the harness reads a script through this wrapper) is moved
+			// on by its host, not by reading it.
+			if (source == null || (cache != null && ReferenceEquals(item, cache.Indicator)))
 				return item;
 			int target = cache != null && cache.Indicator != null ? cache.GetCount(source) : source.Count;
 			while (item.Count < target)

@@ -128,11 +128,11 @@ namespace TradeApi.UnitTest
 
         /// <summary>
         /// A series of the test instrument that holds the bars it is given, with no quote cache
-        /// behind it.
+        /// behind it and no live quotes.
         /// </summary>
         private static MktDataDataWatcher CreateWatcher(ZallenixInstrumentDescription instrument, MktDataTimeFrameInfo timeFrameInfo)
         {
-            return new DirectChartSource(instrument.InstrumentDescription, instrument, null, timeFrameInfo);
+            return new TestHistorySeries(instrument, timeFrameInfo);
         }
 
         private static List<MktDataBaseInterval> GetBaseIntervals(HistoricalRequest request, List<ITestHistoryData> testHistoryData)

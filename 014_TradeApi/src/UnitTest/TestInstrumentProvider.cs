@@ -15,6 +15,12 @@ namespace TradeApi.UnitTest
 
         public static void Initialize()
         {
+            // The script host reads the application object when it attaches a script; outside the
+            // terminal the harness makes a bare one.
+            if (global::TradeHistory.TradeApplication.Instance == null)
+            {
+                new global::TradeHistory.TradeApplication();
+            }
             if (instrument != null)
             {
                 return;

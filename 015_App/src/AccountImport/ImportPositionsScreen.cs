@@ -15,6 +15,7 @@ using SpreadType = Instruments2.ManualSpread.SpreadType;
 using SpreadMeasure = Instruments2.ManualSpread.SpreadMeasure;
 
 using AccountGroup = OrderTypes.AccountGroup;
+using ExecutionOptions = OrderTypes.OrderExecutionHelper;
 namespace AccountImport
 {
     /// <summary>
@@ -283,7 +284,7 @@ namespace AccountImport
                     if (!String.IsNullOrEmpty(value))
                     {
                         // An unknown login clears the on-behalf-of user without raising an error.
-                        var subAccount = ExecutionOptions.GetSubAccounts().Where(x => x.login == value);
+                        var subAccount = ExecutionOptions.GetOnBehalfOfUsers().Where(x => x.login == value);
                         if (subAccount.Count() > 0)
                         {
                             onBehalfOfUserId = subAccount.First().id;

@@ -279,7 +279,7 @@ namespace AccountLookup
                     GetExpirationDateForNode(ev.Node, instrTag);
                 }
             }
-            else if (instrTag != null && instrTag.InstrType == InstrumentTypeEnum.Future && !ev.Node.Expanded)
+            else if (instrTag != null && instrTag.InstrType == InstrumentTypeEnum.FUTURES && !ev.Node.Expanded)
             {
                 if (!instrTag.AllContractsLoaded && eventName == "LazyLoadContractOnExpand")
                 {
@@ -577,7 +577,7 @@ namespace AccountLookup
                 }
                 else if (instance.selectionMode == AdvancedSymbolLookupSelectionMode.SeriesOnly)
                 {
-                    dicCounts[InstrumentTypeEnum.Future] = 1;
+                    dicCounts[InstrumentTypeEnum.FUTURES] = 1;
                 }
                 else
                 {
@@ -586,29 +586,29 @@ namespace AccountLookup
                     if (!Localizer.IsAllowed("panel.AdvancedSymbolLookupDropDownForm.CFDs"))
                         dicCounts[InstrumentTypeEnum.Equity_CFD] = 1;
                     if (!Localizer.IsAllowed("panel.AdvancedSymbolLookupDropDownForm.Futures"))
-                        dicCounts[InstrumentTypeEnum.Future] = 1;
+                        dicCounts[InstrumentTypeEnum.FUTURES] = 1;
                     if (!Localizer.IsAllowed("panel.AdvancedSymbolLookupDropDownForm.Forex"))
                         dicCounts[InstrumentTypeEnum.Currency] = 1;
                     if (!Localizer.IsAllowed("panel.AdvancedSymbolLookupDropDownForm.Equities"))
-                        dicCounts[InstrumentTypeEnum.Equity] = 1;
+                        dicCounts[InstrumentTypeEnum.EQUITIES] = 1;
                     if (instance.dataProvider != null && instance.dataProvider.ShowOptions && !Localizer.IsAllowed("panel.AdvancedSymbolLookupDropDownForm.Options"))
                         dicCounts[InstrumentTypeEnum.FixedOption] = 1;
                     if (!Localizer.IsAllowed("panel.AdvancedSymbolLookupDropDownForm.indices"))
-                        dicCounts[InstrumentTypeEnum.Index] = 1;
+                        dicCounts[InstrumentTypeEnum.INDICES] = 1;
                     if (!Localizer.IsAllowed("panel.AdvancedSymbolLookupDropDownForm.crypto"))
                         dicCounts[InstrumentTypeEnum.Crypto_Exchange] = 1;
                     if (!Localizer.IsAllowed("panel.AdvancedSymbolLookupDropDownForm.Spreadbet"))
                         dicCounts[InstrumentTypeEnum.Spread_Bet] = 1;
                     if (!Localizer.IsAllowed("panel.AdvancedSymbolLookupDropDownForm.Bonds"))
-                        dicCounts[InstrumentTypeEnum.Bond] = 1;
+                        dicCounts[InstrumentTypeEnum.BOND] = 1;
                     if (!Localizer.IsAllowed("panel.AdvancedSymbolLookupDropDownForm.ETFs"))
                         dicCounts[InstrumentTypeEnum.ETF] = 1;
                     if (!Localizer.IsAllowed("panel.AdvancedSymbolLookupDropDownForm.TBill"))
                         dicCounts[InstrumentTypeEnum.Tbill] = 1;
                     if (!Localizer.IsAllowed("panel.AdvancedSymbolLookupDropDownForm.Spot"))
-                        dicCounts[InstrumentTypeEnum.Spot] = 1;
+                        dicCounts[InstrumentTypeEnum.SPOT] = 1;
                     if (!Localizer.IsAllowed("panel.AdvancedSymbolLookupDropDownForm.Corporate"))
-                        dicCounts[InstrumentTypeEnum.Corporate] = 1;
+                        dicCounts[InstrumentTypeEnum.CORPORATE] = 1;
                 }
 
                 if (InstrumentTypeDisplayMode == SearchDisplayMode.SingleList)
@@ -633,12 +633,12 @@ namespace AccountLookup
                     }
                     if (instance.selectionMode == AdvancedSymbolLookupSelectionMode.SeriesOnly)
                     {
-                        ComboHelper.SelectItemByValue(anotherComboBox, InstrumentTypeEnum.Future);
+                        ComboHelper.SelectItemByValue(anotherComboBox, InstrumentTypeEnum.FUTURES);
                         return;
                     }
                     if (selectedInstrTypes.Count > 0 && !ComboHelper.SelectItemByValue(anotherComboBox, selectedInstrTypes[0]))
                     {
-                        ComboHelper.SelectItemByValue(anotherComboBox, InstrumentTypeEnum.Equity);
+                        ComboHelper.SelectItemByValue(anotherComboBox, InstrumentTypeEnum.EQUITIES);
                     }
                 }
                 else
@@ -677,7 +677,7 @@ namespace AccountLookup
                     // it exists.
                     for (int i = 0; i < anotherComboBox.Items.Count; i++)
                     {
-                        if ((InstrumentTypeEnum)((Utils.ComboItem)anotherComboBox.Items[i]).value == InstrumentTypeEnum.Equity)
+                        if ((InstrumentTypeEnum)((Utils.ComboItem)anotherComboBox.Items[i]).value == InstrumentTypeEnum.EQUITIES)
                         {
                             anotherComboBox.SelectedIndex = i;
                         }
@@ -977,7 +977,7 @@ namespace AccountLookup
                         // node named after their source (or base) symbol. All other types become
                         // plain leaves in the series group.
                         if (InstrType == InstrumentTypeEnum.FixedOption && populateList[i].ForwardBaseInstrument != null
-                            || InstrType == InstrumentTypeEnum.Future)
+                            || InstrType == InstrumentTypeEnum.FUTURES)
                         {
                             var instr = populateList[i];
 
@@ -1385,7 +1385,7 @@ namespace AccountLookup
                                 else if (instrParent != null && instrParent.TreeEventName == "LazyLoadContractOnExpand")
                                     selectNode = quickTree.GetParentNode(instrParent, null);
                             }
-                            else if (instr.InstrType == InstrumentTypeEnum.Future || instr.InstrType == InstrumentTypeEnum.FixedOption && !showTypesAndEx)
+                            else if (instr.InstrType == InstrumentTypeEnum.FUTURES || instr.InstrType == InstrumentTypeEnum.FixedOption && !showTypesAndEx)
                             {
                                 InstrumentTreeNode instrParent = quickTree.GetParentNode(item, null);
                                 if (selectNode != null)
@@ -2384,7 +2384,7 @@ namespace AccountLookup
                     currentInstrType = lookup.SelectedInstrument.InstrType;
                 }
                 else
-                    currentInstrType = InstrumentTypeEnum.Equity;
+                    currentInstrType = InstrumentTypeEnum.EQUITIES;
             }
             instance.selectedInstrTypes.Add(currentInstrType);
             instance.selectedExchanges.Add("All Exchanges");

@@ -241,7 +241,7 @@ namespace AccountLookup
 			}
 			// Options load contracts first and expiries second. Futures load only when the node's
 			// marker names the matching step, so an ordinary future node does not trigger a load.
-			if (savedInstrument != null && savedInstrument.InstrType == InstrumentTypeEnum.Options && !ev.Node.IsBusy)
+			if (savedInstrument != null && savedInstrument.InstrType == InstrumentTypeEnum.OPTIONS && !ev.Node.IsBusy)
 			{
 				if (!savedInstrument.AllContractsLoaded)
 				{
@@ -254,7 +254,7 @@ namespace AccountLookup
 					return;
 				}
 			}
-			else if (savedInstrument != null && savedInstrument.InstrType == InstrumentTypeEnum.Futures && !ev.Node.IsBusy)
+			else if (savedInstrument != null && savedInstrument.InstrType == InstrumentTypeEnum.FUTURES && !ev.Node.IsBusy)
 			{
 				if (!savedInstrument.AllContractsLoaded && quickTreeNodeName == "LazyLoadContractOnExpand")
 				{
@@ -294,7 +294,7 @@ namespace AccountLookup
 			}
 			// For an option, expiries are requested for its forward base instrument; for anything
 			// else, for the instrument itself.
-			TradeInstrument baseInstr = (instrument.InstrType == InstrumentTypeEnum.Options) ? instrument.ForwardBaseInstrument : instrument;
+			TradeInstrument baseInstr = (instrument.InstrType == InstrumentTypeEnum.OPTIONS) ? instrument.ForwardBaseInstrument : instrument;
 			List<TradeInstrument> expirations = await Task<List<TradeInstrument>>.Factory.StartNew(() => this.provider.GetExpirations(new InstrumentRequest(baseInstr, instrument.TradingExchange)));
 			// A null result leaves the loading indicator on and the marker in Name, so a later
 			// expand can retry.
@@ -367,8 +367,8 @@ namespace AccountLookup
 			quickTreeNode.Nodes.Clear();
 			// The placeholder was counted once as an option. It is subtracted here, and each real
 			// strike added below is counted again, so the totals reflect loaded strikes.
-			this.mergedDicCounts[InstrumentTypeEnum.Options] -= 1;
-			this.mergedDicFilterCounts[InstrumentTypeEnum.Options] -= 1;
+			this.mergedDicCounts[InstrumentTypeEnum.OPTIONS] -= 1;
+			this.mergedDicFilterCounts[InstrumentTypeEnum.OPTIONS] -= 1;
 			if (strikes.Count != 0)
 			{
 				foreach (TradeInstrument instr in strikes)
@@ -409,8 +409,8 @@ namespace AccountLookup
 					strikeNode.Tag_Flag = InstrumentImageProvider.GetFlagImage(instr.CountryId, StretchStyle.width16);
 					strikeNode.ShowCheckBox = this.showCheckBoxes;
 					expDateNode.Nodes.Add(strikeNode);
-					this.mergedDicCounts[InstrumentTypeEnum.Options] += 1;
-					this.mergedDicFilterCounts[InstrumentTypeEnum.Options] += 1;
+					this.mergedDicCounts[InstrumentTypeEnum.OPTIONS] += 1;
+					this.mergedDicFilterCounts[InstrumentTypeEnum.OPTIONS] += 1;
 				}
 			}
 			else
@@ -492,7 +492,7 @@ namespace AccountLookup
 			{
 				return;
 			}
-			Image optionsImage = InstrumentImageProvider.GetIconSmallAsImage(InstrumentTypeEnum.Options, false, StretchStyle.width16);
+			Image optionsImage = InstrumentImageProvider.GetIconSmallAsImage(InstrumentTypeEnum.OPTIONS, false, StretchStyle.width16);
 			foreach (TradeInstrument instr in contracts)
 			{
 				string displayName = instr.DisplayName;
@@ -505,7 +505,7 @@ namespace AccountLookup
 				}
 				// Option contracts skip the name filter (except in instrument-list-only mode),
 				// because the typed text usually matches the underlying, not the contract name.
-				bool isOptionContract = savedInstrument != null && savedInstrument.InstrType == InstrumentTypeEnum.Options && (this.ActiveLookup == null || this.ActiveLookup.InstrumentTypeFilter != SmartInputMode.InstrumentListOnly);
+				bool isOptionContract = savedInstrument != null && savedInstrument.InstrType == InstrumentTypeEnum.OPTIONS && (this.ActiveLookup == null || this.ActiveLookup.InstrumentTypeFilter != SmartInputMode.InstrumentListOnly);
 				bool useNameFilter = !string.IsNullOrEmpty(this.currentFilter) && !isOptionContract;
 				// Example: filter "ES" keeps the contract "ESZ4" and skips "NQZ4". The match
 				// ignores case.
@@ -634,30 +634,30 @@ namespace AccountLookup
 				// entries are added before the keys are enumerated below.
 				if (this.provider != null && (this.provider.IsOptionMasterLookupMode || this.provider.InputMode == SmartInputMode.InstrumentListOnly))
 				{
-					dicCounts[InstrumentTypeEnum.Options] = 1;
+					dicCounts[InstrumentTypeEnum.OPTIONS] = 1;
 				}
 				else if (this.selectionMode == SelectionMode.SelectionFromFutRootToAllContracts)
 				{
-					dicCounts[InstrumentTypeEnum.Futures] = 1;
+					dicCounts[InstrumentTypeEnum.FUTURES] = 1;
 				}
 				else
 				{
 					InstrumentTypeEnum[] instrumentTypes = new InstrumentTypeEnum[]
 					{
 						InstrumentTypeEnum.CFDs,
-						InstrumentTypeEnum.Futures,
-						InstrumentTypeEnum.Forex,
-						InstrumentTypeEnum.Equities,
-						InstrumentTypeEnum.Options,
-						InstrumentTypeEnum.Indices,
-						InstrumentTypeEnum.Crypto,
-						InstrumentTypeEnum.Spreadbets,
-						InstrumentTypeEnum.Bonds,
+						InstrumentTypeEnum.FUTURES,
+						InstrumentTypeEnum.FOREX,
+						InstrumentTypeEnum.EQUITIES,
+						InstrumentTypeEnum.OPTIONS,
+						InstrumentTypeEnum.INDICES,
+						InstrumentTypeEnum.CRYPTO_CCY,
+						InstrumentTypeEnum.SPREADBET,
+						InstrumentTypeEnum.BOND,
 						InstrumentTypeEnum.ETFs,
-						InstrumentTypeEnum.Tbills,
-						InstrumentTypeEnum.Spot,
-						InstrumentTypeEnum.Corporate,
-						InstrumentTypeEnum.Fund
+						InstrumentTypeEnum.TBILL,
+						InstrumentTypeEnum.SPOT,
+						InstrumentTypeEnum.CORPORATE,
+						InstrumentTypeEnum.FUND
 					};
 					foreach (InstrumentTypeEnum instrType in instrumentTypes)
 					{
@@ -695,12 +695,12 @@ namespace AccountLookup
 					}
 					if (this.selectionMode == SelectionMode.SelectionFromFutRootToAllContracts)
 					{
-						ComboBoxHelper.SelectByValue(this.instrTypesMenuForViewModeComboBox, InstrumentTypeEnum.Futures);
+						ComboBoxHelper.SelectByValue(this.instrTypesMenuForViewModeComboBox, InstrumentTypeEnum.FUTURES);
 						return;
 					}
 					if (this.selectedInstrTypes.Count > 0 && !ComboBoxHelper.SelectByValue(this.instrTypesMenuForViewModeComboBox, this.selectedInstrTypes[0]))
 					{
-						ComboBoxHelper.SelectByValue(this.instrTypesMenuForViewModeComboBox, InstrumentTypeEnum.Equities);
+						ComboBoxHelper.SelectByValue(this.instrTypesMenuForViewModeComboBox, InstrumentTypeEnum.EQUITIES);
 					}
 					return;
 				}
@@ -739,7 +739,7 @@ namespace AccountLookup
 					// selected. Otherwise index 0 stays selected.
 					for (int k = 0; k < ((ArrayList)this.instrTypesMenuForViewModeComboBox.Items).Count; k++)
 					{
-						if ((InstrumentTypeEnum)((Utils.ComboItem)((ArrayList)this.instrTypesMenuForViewModeComboBox.Items)[k]).value == InstrumentTypeEnum.Equities)
+						if ((InstrumentTypeEnum)((Utils.ComboItem)((ArrayList)this.instrTypesMenuForViewModeComboBox.Items)[k]).value == InstrumentTypeEnum.EQUITIES)
 						{
 							this.instrTypesMenuForViewModeComboBox.SelectedIndex = k;
 						}
@@ -778,13 +778,13 @@ namespace AccountLookup
 		{
 			switch (instrumentTypeEnum)
 			{
-			case InstrumentTypeEnum.Forex:
+			case InstrumentTypeEnum.FOREX:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Forex");
-			case InstrumentTypeEnum.Equities:
+			case InstrumentTypeEnum.EQUITIES:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Equities");
-			case InstrumentTypeEnum.Futures:
+			case InstrumentTypeEnum.FUTURES:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Futures") || InstrumentFormatter.IsAggregatedProvider();
-			case InstrumentTypeEnum.Options:
+			case InstrumentTypeEnum.OPTIONS:
 				// Options return true when there is no provider or options are not hidden by the
 				// provider. Only a provider with HideOptions set, combined with a visible label,
 				// gives false.
@@ -793,27 +793,27 @@ namespace AccountLookup
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.CFDs");
 			case InstrumentTypeEnum.Bundle:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.CFDs");
-			case InstrumentTypeEnum.Indices:
+			case InstrumentTypeEnum.INDICES:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.indices");
-			case InstrumentTypeEnum.Crypto:
+			case InstrumentTypeEnum.CRYPTO_CCY:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.crypto");
-			case InstrumentTypeEnum.Spreadbets:
+			case InstrumentTypeEnum.SPREADBET:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Spreadbet");
-			case InstrumentTypeEnum.Bonds:
+			case InstrumentTypeEnum.BOND:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Bonds");
 			case InstrumentTypeEnum.ETFs:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.ETFs");
-			case InstrumentTypeEnum.Tbills:
+			case InstrumentTypeEnum.TBILL:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.TBill");
-			case InstrumentTypeEnum.Spot:
+			case InstrumentTypeEnum.SPOT:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Spot");
-			case InstrumentTypeEnum.Corporate:
+			case InstrumentTypeEnum.CORPORATE:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Corporate");
-			case InstrumentTypeEnum.Forward:
+			case InstrumentTypeEnum.FORWARD:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Forward");
-			case InstrumentTypeEnum.Portfolio:
+			case InstrumentTypeEnum.PORTFOLIO:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Portfolio");
-			case InstrumentTypeEnum.Fund:
+			case InstrumentTypeEnum.FUND:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Fund");
 			default:
 				return false;
@@ -970,7 +970,7 @@ namespace AccountLookup
 					dicCounts[InstrumentTypeEnum.Null] = 0;
 					dicFiltersCounts[InstrumentTypeEnum.Null] = 0;
 					bool fakeInstrumentIsPresented = false;
-					Image imageFramened = InstrumentImageProvider.GetIconSmallAsImage(InstrumentTypeEnum.Options, false, StretchStyle.width16);
+					Image imageFramened = InstrumentImageProvider.GetIconSmallAsImage(InstrumentTypeEnum.OPTIONS, false, StretchStyle.width16);
 					for (int i = 0; i < populateList.Count; i++)
 					{
 						TradeInstrument tempInstrument = populateList[i];
@@ -978,7 +978,7 @@ namespace AccountLookup
 						// in instrument-list-only mode and the instrument is not an option.
 						if (instrTypesToIgnore == null || !instrTypesToIgnore.Contains(tempInstrument.InstrType))
 						{
-							if (this.ActiveLookup == null || this.ActiveLookup.InstrumentTypeFilter != SmartInputMode.InstrumentListOnly || tempInstrument.InstrType == InstrumentTypeEnum.Options)
+							if (this.ActiveLookup == null || this.ActiveLookup.InstrumentTypeFilter != SmartInputMode.InstrumentListOnly || tempInstrument.InstrType == InstrumentTypeEnum.OPTIONS)
 							{
 								// An instrument flagged CFD is grouped and counted as CFDs,
 								// whatever its own type.
@@ -1022,7 +1022,7 @@ namespace AccountLookup
 												// Portfolios whose display name contains
 												// "SYNTHETIC_HIDDEN" are counted in the total but
 												// never shown.
-												if (populateList[i].InstrType != InstrumentTypeEnum.Portfolio || !populateList[i].DisplayName.Contains("SYNTHETIC_HIDDEN"))
+												if (populateList[i].InstrType != InstrumentTypeEnum.PORTFOLIO || !populateList[i].DisplayName.Contains("SYNTHETIC_HIDDEN"))
 												{
 													dicFiltersCounts[currentType]++;
 													if (!exchangeExist.Contains(tExch))
@@ -1047,7 +1047,7 @@ namespace AccountLookup
 													// are grouped under an underlying node, which is
 													// matched by name within the group. Every other type
 													// is a direct leaf.
-													if ((currentType == InstrumentTypeEnum.Options && populateList[i].ForwardBaseInstrument != null) || currentType == InstrumentTypeEnum.Futures)
+													if ((currentType == InstrumentTypeEnum.OPTIONS && populateList[i].ForwardBaseInstrument != null) || currentType == InstrumentTypeEnum.FUTURES)
 													{
 														string optionBaseName;
 														string optionBaseDescription;
@@ -1435,7 +1435,7 @@ namespace AccountLookup
 						{
 							TradeInstrument instr2 = node.Tag as TradeInstrument;
 							bool noActiveLookup = this.ActiveLookup == null;
-							if (instr2.InstrType == InstrumentTypeEnum.Options && noActiveLookup)
+							if (instr2.InstrType == InstrumentTypeEnum.OPTIONS && noActiveLookup)
 							{
 								InstrumentTreeNode strikeNode = quickTree.FindParentNode(quickTree.FindParentNode(node, null), null);
 								if (strikeNode != null && strikeNode.Name == "LazyLoadExpDateOnExpand")
@@ -1447,7 +1447,7 @@ namespace AccountLookup
 									nodeCopy = quickTree.FindParentNode(strikeNode, null);
 								}
 							}
-							else if (instr2.InstrType == InstrumentTypeEnum.Futures || (instr2.InstrType == InstrumentTypeEnum.Options && !noActiveLookup))
+							else if (instr2.InstrType == InstrumentTypeEnum.FUTURES || (instr2.InstrType == InstrumentTypeEnum.OPTIONS && !noActiveLookup))
 							{
 								InstrumentTreeNode futNode = quickTree.FindParentNode(node, null);
 								if (nodeCopy != null && ((futNode != null) ? futNode.Name : null) == "LazyLoadContractOnExpand")
@@ -2502,7 +2502,7 @@ namespace AccountLookup
 				}
 				else
 				{
-					instrumentType = InstrumentTypeEnum.Equities;
+					instrumentType = InstrumentTypeEnum.EQUITIES;
 				}
 			}
 			form.selectedInstrTypes.Add(instrumentType);

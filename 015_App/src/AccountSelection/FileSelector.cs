@@ -5,10 +5,12 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using static com.TalnoNor.Trading.util.Utils;
+using ITheme = Resources.IThemeable;
+using ILocalize = Charting.ILocalizable;
 namespace AccountSelection
 {
 	[Controls2.ScreenName("FileSelector")]
-	public partial class FileSelector : UserControl, Resources.ITheme, Resources.ILocalize, CellBase
+	public partial class FileSelector : UserControl, ITheme, ILocalize, CellBase
 	{
 		#region Globals
 		public string Guid
@@ -120,7 +122,7 @@ namespace AccountSelection
 			// not listed here does nothing.
 			switch (selectorType)
 			{
-				case FileFolderSelectorType.File:
+				case FileFolderSelectorType.FileOpen:
 					OpenFileDialog openFileDialog1 = new OpenFileDialog();
 					openFileDialog1.Multiselect = false;
 					openFileDialog1.Filter = fileFilter;
@@ -131,7 +133,7 @@ namespace AccountSelection
 						fileNameTextBox.Text = FilePath;
 					}
 					break;
-				case FileFolderSelectorType.Excel:
+				case FileFolderSelectorType.FileSave:
 					SaveFileDialog saveFileDialog1 = new SaveFileDialog();
 					saveFileDialog1.Filter = fileFilter;
 					saveFileDialog1.FileName = defaultFileName;

@@ -8,10 +8,11 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using static com.TalnoNor.Trading.util.Utils;
 
+using ITheme = Resources.IThemeable;
 namespace AccountSelection
 {
 	[Controls2.ScreenName("FontSelector")]
-	public partial class FontSelector : UserControl, Resources.ITheme, CellBase
+	public partial class FontSelector : UserControl, ITheme, CellBase
 	{
 		#region vars
 

@@ -10,7 +10,7 @@ namespace Accounts
   /// columnDataTypes, columns, getValue and getColumnLabel, so all four must stay in the same
   /// order.
   /// </summary>
-  public class ClosedPositionModel : TableItemBase, ITableItem2.ITableItem, IDisposable
+  public partial class ClosedPositionModel : TableItemBase, ITableItem2.ITableItem, IDisposable
   {
     private static readonly com.TalnoNor.Trading.util.QuickTableComparingType[] columnDataTypes;
     private static readonly ColumnParams[] columns;
@@ -248,7 +248,7 @@ namespace Accounts
                 .GetInstrumentByTradableIdRouteId(closedPosition.TradableId, closedPosition.RouteId),
               (double) value,
               calculations.IsQuantityInLots,
-              ProductType.DEFAULT);
+              ProductType.General);
           }
           else
           {

@@ -6,8 +6,15 @@ namespace BuilderPanels
 {
     partial class OutputMessage
     {
+        private static int instanceCounter;
+        private static AccountSelection.ColumnParams[] columns;
         private string itemId;
         private string tag;
-        private AccountSelection.ColumnParams[] columns;
+
+        /// <summary>When the message was written (UTC).</summary>
+        public DateTime Time;
+
+        /// <summary>The text of the message.</summary>
+        public string Message;
     }
 }

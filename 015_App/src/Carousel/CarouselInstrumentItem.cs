@@ -45,7 +45,7 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
         get
         {
             // Unknown has no type name of its own, so it shows the localized "All" label instead.
-            if (Type.Equals(InstrumentTypeEnum.Unknown))
+            if (Type.Equals(InstrumentTypeEnum.UNKNOWN))
             {
                 return AppPaths.Localization.GetString("panel.tradingIdeasV2.CarouselControl.All");
             }
@@ -84,7 +84,7 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
         Type = type;
         // Unknown gets no icons, so GetImage returns null for it in both states and callers must
         // handle a missing image.
-        if (!Type.Equals(InstrumentTypeEnum.Unknown))
+        if (!Type.Equals(InstrumentTypeEnum.UNKNOWN))
         {
             _image = IconProvider.GetInstrumentIcon(Type, false, IconKind.Default);
             _hoverImage = IconProvider.GetInstrumentIcon(Type, true, IconKind.Default);
@@ -152,7 +152,7 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
     {
         // Unknown never gets a type colour; when selected it falls through to the plain item
         // brushes, so "All" looks unselected by colour.
-        if (isSelected && !type.Equals(InstrumentTypeEnum.Unknown))
+        if (isSelected && !type.Equals(InstrumentTypeEnum.UNKNOWN))
         {
             return GetTypeBrush(type, isHovered);
         }
@@ -187,7 +187,7 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
                 }
                 return ThemeManager.GetCurrent().ThemeBrushes.Brushes.MetalHoverBrush();
             }
-            case InstrumentTypeEnum.Index:
+            case InstrumentTypeEnum.INDICES:
             {
                 if (!isHovered)
                 {
@@ -203,7 +203,7 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
                 }
                 return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CfdHoverBrush();
             }
-            case InstrumentTypeEnum.Stock:
+            case InstrumentTypeEnum.EQUITIES:
             {
                 if (!isHovered)
                 {
@@ -211,7 +211,7 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
                 }
                 return ThemeManager.GetCurrent().ThemeBrushes.Brushes.StockHoverBrush();
             }
-            case InstrumentTypeEnum.Crypto:
+            case InstrumentTypeEnum.CRYPTO_CCY:
             {
                 if (!isHovered)
                 {
@@ -227,7 +227,7 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
                 }
                 return ThemeManager.GetCurrent().ThemeBrushes.Brushes.EnergyHoverBrush();
             }
-            case InstrumentTypeEnum.Option:
+            case InstrumentTypeEnum.OPTIONS:
             {
                 if (!isHovered)
                 {
@@ -235,7 +235,7 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
                 }
                 return ThemeManager.GetCurrent().ThemeBrushes.Brushes.OptionHoverBrush();
             }
-            case InstrumentTypeEnum.Bond:
+            case InstrumentTypeEnum.BOND:
             {
                 if (!isHovered)
                 {
@@ -243,7 +243,7 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
                 }
                 return ThemeManager.GetCurrent().ThemeBrushes.Brushes.BondHoverBrush();
             }
-            case InstrumentTypeEnum.Forward:
+            case InstrumentTypeEnum.FORWARD:
             {
                 if (!isHovered)
                 {
@@ -251,7 +251,7 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
                 }
                 return ThemeManager.GetCurrent().ThemeBrushes.Brushes.ForwardHoverBrush();
             }
-            case InstrumentTypeEnum.Future:
+            case InstrumentTypeEnum.FUTURES:
             {
                 if (!isHovered)
                 {
@@ -275,7 +275,7 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
                 }
                 return ThemeManager.GetCurrent().ThemeBrushes.Brushes.CombinationHoverBrush();
             }
-            case InstrumentTypeEnum.MutualFund:
+            case InstrumentTypeEnum.FUND:
             {
                 if (!isHovered)
                 {

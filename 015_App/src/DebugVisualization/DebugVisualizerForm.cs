@@ -9,6 +9,7 @@ using GridCellEditors;
 
 namespace DebugVisualization
 {
+    using GridRow = QuickTableControls.TableRow;
     using QuickTable = QuickTableControls.QuickTable;
     public partial class DebugVisualizerForm : AdvancedForm
     {

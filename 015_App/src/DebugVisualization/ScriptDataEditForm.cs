@@ -11,6 +11,7 @@ using LorbeVik.Cache.Instruments;
 
 namespace DebugVisualization
 {
+	using GridRow = QuickTableControls.TableRow;
 	using QuickTable = QuickTableControls.QuickTable;
 	public partial class ScriptDataEditForm : AdvancedForm
 	{

@@ -17,6 +17,7 @@ using TradeSelectors;
 
 namespace Dividends
 {
+	using GridRow = QuickTableControls.TableRow;
 	internal class DividendsTableItem : QuickTableRowBase, IQuickTableItem, IDisposable
 	{
 		/// <summary>

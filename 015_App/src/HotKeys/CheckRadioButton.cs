@@ -9,7 +9,7 @@ namespace HotKeys
     /// Two-option selector. Value is true exactly when trueCheckBox is checked.
     /// </summary>
     [ControlName("CheckRadioButton")]
-    public class CheckRadioButton : UserControl, Theming.IContentControl
+    public class CheckRadioButton : UserControl, IContentControl
     {
         private string guid;
         private AdvancedCheckBox trueCheckBox;

@@ -10,7 +10,7 @@ using QuickTables;
 namespace HotKeys
 {
     [ControlName("HotkeyManager")]
-    public partial class HotkeyManagerControl : UserControl, Ui3.IVisibleControl, ILocalizable, Ui3.IConfigurable, Theming.IContentControl
+    public partial class HotkeyManagerControl : UserControl, Ui3.IVisibleControl, ILocalizable, Ui3.IConfigurable, IContentControl
     {
         public string
          Guid

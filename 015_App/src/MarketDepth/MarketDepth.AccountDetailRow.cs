@@ -7,7 +7,7 @@ using com.TalnoNor.Trading.util;
 
 namespace MarketDepth
 {
-    public class AccountDetailRow : TableItemBase, ITableItem
+    public partial class AccountDetailRow : TableItemBase, ITableItem
     {
         /// <summary>
         /// The row id is what saved settings are matched against when the panel is restored.

@@ -31,7 +31,7 @@ namespace OrderEntry2
         bool _play;
         AdvancedMessageBoxIcon _type = AdvancedMessageBoxIcon.Information;
         MessageBoxButtons _buttons = MessageBoxButtons.OKCancel;
-        MessageBoxOptions _focusedButton;
+        protected MessageBoxOptions _focusedButton;
         protected bool ShowNextChecked => _showNextTimeCheckBox.Checked;
 
         /// <summary>
@@ -904,11 +904,11 @@ namespace OrderEntry2
 
         #region Windows Form Designer generated code
         private System.ComponentModel.IContainer _components;
-        private Panel _informationPanel;
+        protected Panel _informationPanel;
         private Panel _informationPictureBoxPanel;
         private Panel _informationLabelPanel;
         private AdvancedPictureBox _informationImagePictureBox;
-        private AdvancedLabel _textLabel;
+        protected AdvancedLabel _textLabel;
         private AdvancedLink _linkLabel;
         private AdvancedPanel _additionalErrorsPanel;
         private Panel _additionalErrorsLabelsPanel;

@@ -6,12 +6,13 @@ using System;
 namespace OrderEntry2
 {
 	/// <summary>
-	/// The fields of AdvancedMessageBoxWithCounter that its designer part declared: its controls (those that no code creates
-	/// are created here, as the designer did) and its state.
+	/// The state of AdvancedMessageBoxWithCounter: the seconds left, the message format the count is put into and
+	/// its timer.
 	/// </summary>
 	partial class AdvancedMessageBoxWithCounter
 	{
-		private Label MessageLabel = new Label();
+		private int remainingSeconds;
+		private string messageFormat;
 		private System.Threading.Timer countdownTimer;
 	}
 }

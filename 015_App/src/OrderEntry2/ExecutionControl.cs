@@ -7,6 +7,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Instruments2;
 using Resources;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
+using ExecutionOptions = OrderTypes.OrderExecutionHelper;
 
 namespace OrderEntry2
 {
@@ -70,7 +71,7 @@ namespace OrderEntry2
             if (comboOwner != null)
             {
                 comboOwner.Items.Clear();
-                ExecutionOptions.GetOwnerItems().ForEach(x => comboOwner.Items.Add(x));
+                ExecutionOptions.GetOnBehalfOfItems().ForEach(x => comboOwner.Items.Add(x));
                 comboOwner.SelectedIndex = 0;
             }
         }
@@ -96,7 +97,7 @@ namespace OrderEntry2
                     owner = (int)((ComboItem)comboOwner.SelectedItem).value;
                 }
 
-                return ExecutionOptions.BuildProperties(execType, owner);
+                return ExecutionOptions.CreateOrderProperties(execType, owner);
             }
         }
 

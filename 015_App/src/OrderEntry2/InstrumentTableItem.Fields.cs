@@ -18,5 +18,7 @@ namespace OrderEntry2
 	partial class InstrumentTableItem
 	{
 		private string id;
+		private GAIB instrument;
+		private readonly List<IItemListener> listeners = new List<IItemListener>();
 	}
 }

@@ -14,5 +14,10 @@ namespace OrderEntry2
 	{
 		private List<ToolStripItem> trackedItems;
 		private ChartActionToolStrip overflowMenu;
+		private bool isHovered;
+		private Image defaultImage;
+		private Image hoverImage;
+		private Brush defaultBrush;
+		private Brush hoverBrush;
 	}
 }

@@ -30,7 +30,7 @@ namespace OrderEntry2
     /// A list control that keeps named symbol lists in the session's favorites store and rebuilds
     /// itself whenever that store reports a refresh or a rename.
     /// </summary>
-    public class SymbolBasketOrderList : BasketOrderListCtrl
+    public partial class SymbolBasketOrderList : BasketOrderListCtrl
     {
         public string SelectedListName2
         {

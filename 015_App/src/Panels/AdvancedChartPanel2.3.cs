@@ -528,7 +528,7 @@ namespace Panels
             // Trading is ruled out in read-only mode and for index instruments. With no
             // instrument, only the read-only check applies.
             bool mayTrade = !Utils.IsReadOnlyMode()
-                            && (Instrument == null || Instrument.InstrType != LorbeVik.Cache.Instruments.InstrumentTypeEnum.Indices);
+                            && (Instrument == null || Instrument.InstrType != LorbeVik.Cache.Instruments.InstrumentTypeEnum.INDICES);
             // RepresentedItem is not checked for null here, unlike in destroy().
             if (chartView != null && chartView.RepresentedItem.GetDataCache() != null)
             {

@@ -326,7 +326,7 @@ namespace Panels
         /// </summary>
         public bool ShouldShowPosition(IPosition position)
         {
-            if (((Order)position).Instrument.InstrType == InstrumentTypeEnum.Index)
+            if (((Order)position).Instrument.InstrType == InstrumentTypeEnum.INDICES)
             {
                 return false;
             }

@@ -1240,16 +1240,16 @@ namespace Panels
 
             var t = new HashSet<InstrumentTypeEnum>();
 
-            t.Add(InstrumentTypeEnum.Futures);
-            t.Add(InstrumentTypeEnum.Forex);
-            t.Add(InstrumentTypeEnum.Equities);
+            t.Add(InstrumentTypeEnum.FUTURES);
+            t.Add(InstrumentTypeEnum.FOREX);
+            t.Add(InstrumentTypeEnum.EQUITIES);
             t.Add(InstrumentTypeEnum.Cfd);
-            t.Add(InstrumentTypeEnum.Spreadbet);
-            t.Add(InstrumentTypeEnum.Bonds);
+            t.Add(InstrumentTypeEnum.SPREADBET);
+            t.Add(InstrumentTypeEnum.BOND);
             t.Add(InstrumentTypeEnum.Etf);
-            t.Add(InstrumentTypeEnum.Indices);
-            t.Add(InstrumentTypeEnum.Crypto);
-            t.Add(InstrumentTypeEnum.Spot);
+            t.Add(InstrumentTypeEnum.INDICES);
+            t.Add(InstrumentTypeEnum.CRYPTO_CCY);
+            t.Add(InstrumentTypeEnum.SPOT);
             t.Add(InstrumentTypeEnum.Swap);
             t.Add(InstrumentTypeEnum.Commodities);
 

@@ -602,7 +602,7 @@ namespace Panels
             if (instrRoute == null || instrRoute.IsTradable)
             {
                 if (instrRoute != null)
-                    return instrument.InstrType == InstrumentTypeEnum.Index;
+                    return instrument.InstrType == InstrumentTypeEnum.INDICES;
             }
             return true;
         }
@@ -1392,7 +1392,7 @@ namespace Panels
                 // lot 100 and point 0.01 give 1.
                 if (key == LotSizeKey || key.Contains(TickCostKey))
                 {
-                    if (instrument.InstrType == InstrumentTypeEnum.Futures || instrument.InstrType == InstrumentTypeEnum.FutureOption || instrument.InstrType == InstrumentTypeEnum.Options || (instrument.InstrType == InstrumentTypeEnum.CFD && key.Contains(TickCostKey)))
+                    if (instrument.InstrType == InstrumentTypeEnum.FUTURES || instrument.InstrType == InstrumentTypeEnum.FutureOption || instrument.InstrType == InstrumentTypeEnum.OPTIONS || (instrument.InstrType == InstrumentTypeEnum.CFD && key.Contains(TickCostKey)))
                     {
                         double TickCost = instrument.FuturesTickCoast;
                         if (TickCost < 0)
@@ -1414,7 +1414,7 @@ namespace Panels
                         }
                         if (key == LotSizeKey && instrument.QuotingType == QuotingType.LotBased)
                         {
-                            return instrument.LotSize.ToString() + (instrument.InstrType == InstrumentTypeEnum.Forex ? " " + instrument.Exp2 : string.Empty);
+                            return instrument.LotSize.ToString() + (instrument.InstrType == InstrumentTypeEnum.FOREX ? " " + instrument.Exp2 : string.Empty);
                         }
                         return "";
                     }
@@ -1662,11 +1662,11 @@ namespace Panels
         {
             List<string> sectionKeys = null;
             Instrument2 instrument = (Instrument2)VerticalPanelDataProvider.LatestObject;
-            if (instrument.InstrType == InstrumentTypeEnum.Futures ||
+            if (instrument.InstrType == InstrumentTypeEnum.FUTURES ||
                 instrument.InstrType == InstrumentTypeEnum.FutureOption ||
-                instrument.InstrType == InstrumentTypeEnum.Forward)
+                instrument.InstrType == InstrumentTypeEnum.FORWARD)
             {
-                if (instrument.InstrType == InstrumentTypeEnum.Futures ||
+                if (instrument.InstrType == InstrumentTypeEnum.FUTURES ||
                     instrument.InstrType == InstrumentTypeEnum.FutureOption)
                 {
                     sectionKeys = new List<string>()
@@ -1706,7 +1706,7 @@ namespace Panels
                 AddRegulationsItems(sectionKeys, VerticalPanelDataProvider, sett);
                 AddRebatesItems(sectionKeys, VerticalPanelDataProvider, sett);
             }
-            else if (instrument.InstrType == InstrumentTypeEnum.Options)
+            else if (instrument.InstrType == InstrumentTypeEnum.OPTIONS)
             {
                 sectionKeys = new List<string>() { SymbolKey, DescriptionKey, ExchangeTradingKey, ExchangeMarketDataKey,
                 AssetClassKey, UnderlierKey, ContactMonthKey, FirstTradeDateKey, LastTradeDateKey,
@@ -1736,7 +1736,7 @@ namespace Panels
                 AddRegulationsItems(sectionKeys, VerticalPanelDataProvider, sett);
                 AddRebatesItems(sectionKeys, VerticalPanelDataProvider, sett);
             }
-            else if (instrument.InstrType == InstrumentTypeEnum.Bond)
+            else if (instrument.InstrType == InstrumentTypeEnum.BOND)
             {
                 sectionKeys = new List<string>() {SymbolKey, DescriptionKey, ExchangeTradingKey, ExchangeMarketDataKey,
                 AssetClassKey,
@@ -1782,7 +1782,7 @@ namespace Panels
                 AddRegulationsItems(sectionKeys, VerticalPanelDataProvider, sett);
                 AddRebatesItems(sectionKeys, VerticalPanelDataProvider, sett);
             }
-            else if (instrument.InstrType == InstrumentTypeEnum.Spot)
+            else if (instrument.InstrType == InstrumentTypeEnum.SPOT)
             {
                 sectionKeys = new List<string>() {SymbolKey, DescriptionKey, ExchangeTradingKey, ExchangeMarketDataKey, AssetClassKey,
                 DeliveryMethodKey, TradingStatusKey, AllowedOperationsKey, AllowedOrderTypesKey, ProductTypeKey,
@@ -1804,7 +1804,7 @@ namespace Panels
                 AddRegulationsItems(sectionKeys, VerticalPanelDataProvider, sett);
                 AddRebatesItems(sectionKeys, VerticalPanelDataProvider, sett);
             }
-            else if (instrument.InstrType == InstrumentTypeEnum.Crypto)
+            else if (instrument.InstrType == InstrumentTypeEnum.CRYPTO_CCY)
             {
                 sectionKeys = new List<string>() {SymbolKey, DescriptionKey, ExchangeMarketDataKey, ExchangeTradingKey, AssetClassKey,
                 TradingStatusKey, AllowedOperationsKey, AllowedOrderTypesKey, ProductTypeKey,
@@ -1857,7 +1857,7 @@ namespace Panels
                         sectionKeys.Insert(lotSizeIndex, TickCostKey);
                     }
                 }
-                if (instrument.InstrType == InstrumentTypeEnum.Index)
+                if (instrument.InstrType == InstrumentTypeEnum.INDICES)
                 {
                     int tradingBalanceIndex = sectionKeys.IndexOf(TradingBalanceKey);
                     int lotSizeIndex = sectionKeys.IndexOf(LotSizeKey);
@@ -1871,7 +1871,7 @@ namespace Panels
                     }
                     sectionKeys.Remove(TradindBlockedOnSessionKey);
                 }
-                if (instrument.InstrType == InstrumentTypeEnum.Equities ||
+                if (instrument.InstrType == InstrumentTypeEnum.EQUITIES ||
                     instrument.InstrType == InstrumentTypeEnum.ETF)
                 {
                     if (instrument.Exp1 != instrument.ShortName)
@@ -1888,7 +1888,7 @@ namespace Panels
                 // For an index, lot size and trading balance are removed again after
                 // AddTickCostItems, because that call can add LotSizeKey back for lot-based
                 // quoting.
-                if (instrument.InstrType == InstrumentTypeEnum.Index)
+                if (instrument.InstrType == InstrumentTypeEnum.INDICES)
                 {
                     sectionKeys.Remove(TradingBalanceKey);
                     sectionKeys.Remove(LotSizeKey);

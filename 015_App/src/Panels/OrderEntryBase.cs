@@ -13,7 +13,7 @@ namespace Panels
 	using com.TalnoNor.Trading.controls.AdvancedStyle;
 	#region formType
 	[ControlName("OrderEntryBase")]
-	public class OrderEntryBase : System.Windows.Forms.UserControl, IThemeable, ILocalizable, Calendar.IOrderEntryView, Theming.IContentControl
+	public class OrderEntryBase : System.Windows.Forms.UserControl, IThemeable, ILocalizable, Calendar.IOrderEntryView, IContentControl
 	{
 		private const int LimitOrderType = 10031;
 		private const int TrailingStopOrderType = 10034;
@@ -716,7 +716,7 @@ namespace Panels
 				controlsParam["StopPrice"].visibility = Localization.OrderTerms.HasStopPrice(OrderType);
 				controlsParam["havePosition"].visibility = true;
 				controlsParam["DisclosedQty"].visibility = (OrderType == LimitOrderType || OrderType == 10030) && ( Duration == 10011  && Instrument != null &&
-					Instrument.InstrType != InstrumentTypeEnum.Fund && Instrument.InstrType != InstrumentTypeEnum.SpecialInstrumentType) && !Instrument.CFD;
+					Instrument.InstrType != InstrumentTypeEnum.FUND && Instrument.InstrType != InstrumentTypeEnum.SpecialInstrumentType) && !Instrument.CFD;
 				controlsParam["ProductType"].visibility = Utils.isMARGIN_OPTION_ON;
 			}
             if (Instrument != null && Account != null)

@@ -711,7 +711,7 @@ namespace Panels
 
         bool IsValidAndNotOptionForTrading(Instrument2 instr)
         {
-            if (instr != null && instr.InstrType != InstrumentTypeEnum.Option)
+            if (instr != null && instr.InstrType != InstrumentTypeEnum.OPTIONS)
             {
                 return true;
             }

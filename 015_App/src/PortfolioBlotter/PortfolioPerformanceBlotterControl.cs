@@ -3,9 +3,11 @@ using System;
 using System.Xml;
 using com.TalnoNor.Trading.cache;
 
+using ILocalize = Charting.ILocalizable;
+using IThemeSetting = Resources.IThemeable;
 namespace PortfolioBlotter
 {
-    partial class PortfolioPerformanceBlotter : Control, Resources.ILocalize, Resources.IThemeSetting
+    partial class PortfolioPerformanceBlotter : Control, ILocalize, IThemeSetting
     {
 		/// <summary>
 		/// Holds the summary, returns and drawdown tabs in that order, and sends every lifecycle

@@ -3,9 +3,10 @@ using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.commons.cache.PortfolioManagement;
 
+using IThemeSetting = Resources.IThemeable;
 namespace PortfolioViews
 {
-	public partial class MetricCard : Control, Resources.IThemeSetting
+	public partial class MetricCard : Control, IThemeSetting
 	{
 		/// <summary>
 		/// Setting the same value again does nothing; a change updates only the border colour.

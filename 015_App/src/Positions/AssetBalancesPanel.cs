@@ -678,7 +678,7 @@ namespace Positions
             this.showEmptyBalances || !balance.IsEmpty)
         {
           this.PositionStore.GetOrCreateRow(new AccountRow(account,
-            this.FeatureToggles.CurrentSessionSettings(), balance, balance.Asset));
+            this.FeatureToggles.CurrentSessionSettings, balance, balance.Asset));
         }
       }
     }
@@ -935,7 +935,7 @@ namespace Positions
           if (this.showEmptyBalances || !assetBalance.IsEmpty)
           {
             this.PositionStore.GetOrCreateRow(new AccountRow(acc,
-              this.FeatureToggles.CurrentSessionSettings(), assetBalance, assetBalance.Asset));
+              this.FeatureToggles.CurrentSessionSettings, assetBalance, assetBalance.Asset));
           }
 
           if (this.IsTotalInAccountCurrency)

@@ -416,7 +416,7 @@ namespace Positions
 							{
 								// The row is added first, then tagged and built; both later steps
 								// need the row returned here.
-								TableRow row = this.Table.AddRowData(this.CreatePositionItem(position, this.Session.CurrentSessionSettings()));
+								TableRow row = this.Table.AddRowData(this.CreatePositionItem(position, this.Session.CurrentSessionSettings));
 								this.ApplyPositionTags(row, position);
 								this.BuildPositionRow(row);
 								bool flag5 = this.HasActiveOrder;

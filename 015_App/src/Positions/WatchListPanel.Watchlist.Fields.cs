@@ -28,12 +28,12 @@ namespace Positions
 	{
 		// The panel's context menu is the base's popup menu; the pieces name it toolBar.
 		private ChartActionToolStrip toolBar { get { return popupMenu; } }
-		private event Action externalLinkChanged;
+		private static event Action externalLinkChanged;
 		private List<InstrumentItem> _savedSymbolsBeforeSettingUp;
 		private string requestingInstr;
 		private ToolStripMenuItem removeInstrumentMenuButton;
 		private ToolStripMenuItem viewInstrumentReportMI;
-		private ITChartAdvancedExternalLink externalLink;
+		private static ITChartAdvancedExternalLink externalLink;
 		private int lastwlclick;
 		private ProgressOverlay progressLitener;
 		private OrderEntry2.SymbolBasketOrderList _watchlistListCtrl;

@@ -189,8 +189,8 @@ namespace Positions
                 }
                 return list;
             };
-            _watchlistListCtrl.OnAddSymbols += AddInstrumentsButtonClick;
-            _watchlistListCtrl.OnSelectListItem += ctrl_OnSelectListItem;
+            _watchlistListCtrl.AddButtonClick += AddInstrumentsButtonClick;
+            _watchlistListCtrl.SelectedNameListChanged += ctrl_OnSelectListItem;
             this.Controls.Add(_watchlistListCtrl);
         }
 
@@ -202,8 +202,8 @@ namespace Positions
             }
             // Safe to call twice. The field is nulled after disposal and a null control returns
             // early.
-            _watchlistListCtrl.OnAddSymbols -= AddInstrumentsButtonClick;
-            _watchlistListCtrl.OnSelectListItem -= ctrl_OnSelectListItem;
+            _watchlistListCtrl.AddButtonClick -= AddInstrumentsButtonClick;
+            _watchlistListCtrl.SelectedNameListChanged -= ctrl_OnSelectListItem;
             _watchlistListCtrl.Dispose();
             _watchlistListCtrl = null;
         }
@@ -546,12 +546,12 @@ namespace Positions
                 _watchlistListCtrl?.Repopulate();
                 return;
             }
-            if (!Core2.AppContext.AppSession().GetSettings().GetFavorites().ContainsName(_watchlistListCtrl.selectedName))
+            if (!Core2.AppContext.AppSession().GetSettings().GetFavorites().ContainsName(_watchlistListCtrl.SelectedListName))
             {
                 _watchlistListCtrl.Repopulate();
                 return;
             }
-            var favoriteObject = Core2.AppContext.AppSession().GetSettings().GetFavorites()[_watchlistListCtrl.selectedName];
+            var favoriteObject = Core2.AppContext.AppSession().GetSettings().GetFavorites()[_watchlistListCtrl.SelectedListName];
             var favoriteTypeEnum = favoriteObject.ListType;
             // Restored symbols are merged only for lists other than equation constituents. For
             // those lists they are cleared afterwards, so the merge happens once.
@@ -733,7 +733,7 @@ namespace Positions
                 if (instrumentListsMenuButton != null)
                 {
                     instrumentListsMenuButton.DropDownItems.Clear();
-                    instrumentListsMenuButton.DropDownItems.AddRange(_watchlistListCtrl.MenuItems.ToArray());
+                    instrumentListsMenuButton.DropDownItems.AddRange(_watchlistListCtrl.DropDownItems.ToArray());
                 }
                 if (showChartPanel != null)
                 {
@@ -912,7 +912,7 @@ namespace Positions
                     // The selected list name is stored as a hidden property and restored in
                     // callBack.
                     if (_watchlistListCtrl != null)
-                        list.Add(new PropertyItem("SelectedNameList", (object)_watchlistListCtrl.selectedName, 3, "property.hidden"));
+                        list.Add(new PropertyItem("SelectedNameList", (object)_watchlistListCtrl.SelectedListName, 3, "property.hidden"));
                 }
                 catch (Exception ex)
                 {
@@ -940,7 +940,7 @@ namespace Positions
             {
                 // An empty saved name leaves the current list selection unchanged.
                 if (!string.IsNullOrEmpty(temp.GetValue().ToString()))
-                    _watchlistListCtrl.selectedName = temp.GetValue().ToString();
+                    _watchlistListCtrl.SelectedListName = temp.GetValue().ToString();
             }
             if ((temp = PropertyItem.GetProperty(properties, "symbols")) != null)
             {

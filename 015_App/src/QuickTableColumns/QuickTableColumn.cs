@@ -151,7 +151,7 @@ namespace QuickTableColumns
                 System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
 
                 string separator = "#2#" + Localization.Localizer.GetString("table.QuickTableColumn.generalSeparatorGroup");
-                com.TalnoNor.Trading.util.DynProperty dynColumnColor = new com.TalnoNor.Trading.util.DynProperty("columnColors", new com.TalnoNor.Trading.util.PairColor(Color1, Color2), 183, "property.colors_param");
+                Charting.DynProperty dynColumnColor = new Charting.DynProperty("columnColors", new com.TalnoNor.Trading.util.PairColor(Color1, Color2), 183, "property.colors_param");
                 dynColumnColor.SeparatorGroup = separator;
                 arrayList.Add(dynColumnColor);
 
@@ -199,7 +199,7 @@ namespace QuickTableColumns
         {
             // Colours change only when the dialog returned a "columnColors" entry holding a
             // PairColor; anything else leaves both colours as they were.
-            com.TalnoNor.Trading.util.DynProperty tmpDynProp = com.TalnoNor.Trading.util.DynProperty.getPropertyByName(properties, "columnColors");
+            Charting.DynProperty tmpDynProp = Charting.DynProperty.getPropertyByName(properties, "columnColors");
             if (tmpDynProp != null)
             {
                 com.TalnoNor.Trading.util.PairColor pc;

@@ -44,15 +44,15 @@ namespace QuickTableControls
             public bool Cancel { get; set; }
         }
 
-        private List<TableRow> rows;
-        private List<QuickTableColumn> columns;
+        public List<TableRow> rows;
+        public List<QuickTableColumn> columns;
         private ChartPanelHost tableView;
         private List<string> selectedItemIds;
         private AlertModel filterModel;
         private int scrollDirection = -1;
         private TableAlerts.TableAlert filterGroups;
         private Dictionary<string, TableRow> rowsByItemId;
-        private int rowHeight;
+        public int rowHeight;
         private Control activeEditor;
         private int scrollOffset;
         private Dictionary<string, GroupRow> visibleRows;
@@ -60,7 +60,7 @@ namespace QuickTableControls
         public InteractionMode InteractionMode { get; set; }
         private Point mouseLocation;
         private Rectangle verticalTrack;
-        private TableSelectionMode selectionMode;
+        public TableSelectionMode selectionMode;
         private int horizontalOffset;
         private List<QuickTableColumn> customColumns { get { return formulaColumns; } }
         private ChartActionToolStrip columnMenu;
@@ -126,7 +126,7 @@ namespace QuickTableControls
         private bool isGrouped;
         private Pen hoverRowPen;
         private bool hideScrollBars;
-        private string emptyText;
+        public string emptyText;
         private HitTestInfo2 editingRow;
         private Pen dropMarkerPen;
         private int dragColumnIndex = -1;
@@ -154,7 +154,7 @@ namespace QuickTableControls
         private bool headerVisible;
         private Color headerTextColor;
         private Color headerForeColor;
-        private Color headerBackColor;
+        public Color headerBackColor;
         private SolidBrush headerBackBrush;
         private Color groupHeaderBackColor;
         private bool freezeListSorting;
@@ -166,7 +166,7 @@ namespace QuickTableControls
         private Control editorHost { get { return editorPanel; } }
         private GridItem editingItem;
         private HitTestInfo2 dropTarget;
-        private DisplayMode displayMode;
+        public DisplayMode displayMode;
         private Color disabledForeColor;
         private Dictionary<string, ColumnSetting> columnSettings;
         private bool coloringRows;
@@ -303,7 +303,7 @@ namespace QuickTableControls
         private bool keepScrollPosition;
         private bool keepRowInView;
         private bool isVerticalThumbDragging;
-        private bool isUpdating;
+        public bool isUpdating;
         private bool isStatic;
         private bool isHorizontalThumbDragging;
         private bool isAlertsGroupConnected;

@@ -102,6 +102,13 @@ namespace QuickTableControls
             set { HeaderText = value; }
         }
 
+        /// <summary>The column's place among the shown columns (its DisplayIndex), as the column menus order by it.</summary>
+        public int DisplayOrder
+        {
+            get { return DisplayIndex; }
+            set { DisplayIndex = value; }
+        }
+
         public bool IsShown
         {
             get { return Visible; }

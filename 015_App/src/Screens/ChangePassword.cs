@@ -16,7 +16,7 @@ namespace Screens
 		{
 			Text += " ( " + conn.GetLogin() + " )";
 			pTable = conn.Properties;
-			orderStream = conn.GetOrderVendor();
+			orderStream = conn.VendorConnectionObject;
 			isAccount = true;
 		}
 
@@ -49,7 +49,7 @@ namespace Screens
 			{
 				return false;
 			}
-			using (ChangePasswordDialog current2 = new ChangePasswordDialog(current.Properties, (VendorConnection)current.GetOrderVendor()))
+			using (ChangePasswordDialog current2 = new ChangePasswordDialog(current.Properties, (VendorConnection)current.VendorConnectionObject))
 			{
 				current2.TopMost = true;
 				return current2.ShowDialog() == DialogResult.OK;
@@ -241,11 +241,11 @@ namespace Screens
 			TradingPasswordChangeRequest request = new TradingPasswordChangeRequest();
 			request.SetOldPassword(tbxOldpw.Text);
 			request.SetNewPassword(tbxNewPw1.Text);
-			if (connection?.GetOrderVendor() != null)
+			if (connection?.VendorConnectionObject != null)
 			{
 				// The vendor is read again here, so it may already be gone by this call; in that
 				// case nothing is sent and no error is set.
-				connection?.GetOrderVendor()?.SendMessageToVendor(request);
+				connection?.VendorConnectionObject?.SendMessageToVendor(request);
 			}
 			else
 			{

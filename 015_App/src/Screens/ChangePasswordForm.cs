@@ -11,6 +11,7 @@ using Core2;
 using OrderEntry2;
 using Resources;
 using SecurityUtils;
+using VendorConnection = Connections.TradeSession;
 
 namespace Screens
 {

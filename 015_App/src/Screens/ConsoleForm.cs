@@ -35,7 +35,7 @@ namespace Screens
 			((NumericUpDown)this.errorSendingDelayNumeric).ValueChanged += new EventHandler(this.OnErrorSendingDelayChanged);
 			// Subscribes so the status panel repaints whenever a status changes. This is undone in
 			// Dispose.
-			Core2.AccountFilterEvaluator.SubscribeStatusChanged(new EventHandler(this.OnStatusChanged));
+			AccountFilterEvaluator.SubscribeStatusChanged(new EventHandler(this.OnStatusChanged));
 			((Control)this.notAllowedPanel).Paint += new PaintEventHandler(this.OnNotAllowedPanelPaint);
 			((NumericUpDown)this.instrumentTimeoutNumeric).Value = (decimal)Utils.InstrumentTimeout;
 			((NumericUpDown)this.updateIntervalNumeric).Value = (decimal)RssManagement.UpdateChecker.CheckInterval;
@@ -61,8 +61,8 @@ namespace Screens
 			// range: max bars is 100000 to 10000000, ping timeout at least 1000 ms, and ping
 			// period at least 100 ms.
 			AdvancedNumeric.SetNumericValue((NumericUpDown)this.maxBarsNumeric, Parties.ChartDataCollection.MaxBarsInRequest);
-			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingTimeoutNumeric, Connection.PingMonitor.PingTimeout);
-			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingPeriodNumeric, Connection.PingMonitor.PingPeriod);
+			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingTimeoutNumeric, Connections.PingMonitor.PingInterval);
+			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingPeriodNumeric, Connections.PingMonitor.PingPeriod);
 			((CheckBox)this.displayAllSymbolsCheckBox).Checked = Positions.WatchlistSettings.DisplayAllSymbols;
 			TooltipManager.Current().SetTooltip(this.displayAllSymbolsCheckBox, "Need relogin", false, false);
 			this.ThemeChanged();
@@ -106,7 +106,7 @@ namespace Screens
 			{
 				// The status dictionary is copied before drawing so the loop enumerates a snapshot
 				// rather than the shared collection.
-				Dictionary<string, string> dictionary = new Dictionary<string, string>(Core2.AccountFilterEvaluator.LastStatuses);
+				Dictionary<string, string> dictionary = new Dictionary<string, string>(AccountFilterEvaluator.LastStatuses);
 				foreach (KeyValuePair<string, string> current in dictionary)
 				{
 					graphics.DrawString(current.Value, new Font(Core2.AppContext2.Current2().GetFontSettings().GetDefaultFont(), FontStyle.Regular), Brushes.Red, new Point(5, num));
@@ -169,8 +169,8 @@ namespace Screens
 			// These values are applied only after the optional key export, so cancelling the save
 			// dialog does not skip them.
 			Parties.ChartDataCollection.MaxBarsInRequest = Convert.ToInt32(this.maxBarsNumeric.Value);
-			Connection.PingMonitor.PingTimeout = Convert.ToInt32(this.pingTimeoutNumeric.Value);
-			Connection.PingMonitor.PingPeriod = Convert.ToInt32(this.pingPeriodNumeric.Value);
+			Connections.PingMonitor.PingInterval = Convert.ToInt32(this.pingTimeoutNumeric.Value);
+			Connections.PingMonitor.PingPeriod = Convert.ToInt32(this.pingPeriodNumeric.Value);
 			Positions.WatchlistSettings.DisplayAllSymbols = ((CheckBox)this.displayAllSymbolsCheckBox).Checked;
 			base.DialogResult = DialogResult.OK;
 			base.Close();
@@ -235,12 +235,12 @@ namespace Screens
 				this.components.Dispose();
 			}
 			((Control)this.notAllowedPanel).Paint -= new PaintEventHandler(this.OnNotAllowedPanelPaint);
-			Core2.AccountFilterEvaluator.UnsubscribeStatusChanged(new EventHandler(this.OnStatusChanged));
+			AccountFilterEvaluator.UnsubscribeStatusChanged(new EventHandler(this.OnStatusChanged));
 			base.Dispose(disposing);
 		}
 		private void OnClearStatusClick(object sender, EventArgs e)
 		{
-			Core2.AccountFilterEvaluator.LastStatuses.Clear();
+			AccountFilterEvaluator.LastStatuses.Clear();
 			((Control)this.notAllowedPanel).Invalidate();
 		}
 		private void OnSaveIniClick(object sender, EventArgs e)

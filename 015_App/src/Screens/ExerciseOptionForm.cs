@@ -115,7 +115,7 @@ namespace Screens
         /// </summary>
         private void OnAccountChanged()
         {
-            Core2.ValidationResult status = this.m_accountChanger.Validate();
+            ValidationResult status = this.m_accountChanger.Validate();
             if (this.m_exerciseButton.Enabled != status.m_isCanFix)
             {
                 this.m_exerciseButton.SetEnabilityByIsAllowed(status.m_isCanFix, status.GetNotCanFixReason());

@@ -24,7 +24,7 @@ namespace Screens
         private NumericInput dividendsNumeric;
         private Label fairValueResultlabel;
         private Label overUnderResultlabel;
-        private FuturesFairValueScreen instance;
+        private static FuturesFairValueScreen instance;
         private NumericInput futuresNumeric;
         private NumericInput dividendYieldNumeric;
         private BorderedPanel controlPanel;

@@ -18,7 +18,7 @@ namespace Screens
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel instrumentsLabel;
         private System.Drawing.SizeF AutoScaleDimensions;
         private System.Drawing.Size ClientSize;
-        private InstrumentAddScreen instance;
+        private static InstrumentAddScreen instance;
         private System.ComponentModel.IContainer components;
     }
 }

@@ -175,7 +175,7 @@ namespace Screens
             if (!Char.IsLetterOrDigit(pressedSymbol) && !Utils.getSymbolCharacters().Contains(pressedSymbol))
                 return false;
 
-            var instruments = ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentsCache()).getSortedInstruments(Data2.InstrumentSortType.Default);
+            var instruments = ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentsCache()).getSortedInstruments(Data2.InstrumentSortType.Default);
             // Portfolio instruments join the search pool only when the session has the portfolio
             // function.
             if (Core2.AppContext.AppSession().AccountData.IsFunctionExists("FUNCTION_INSTRUMENT_PORTFOLIO", (Account)null))

@@ -127,7 +127,7 @@ namespace Screens {
 			AccountLookupComboBox<com.TalnoNor.Trading.cache.Account>.AccountLookupForm.Instance.Localize();
 			((PopupFormBase)Controls2.ShellServices.Current()).Localize();
 			com.TalnoNor.Trading.util.Utils.ResetCache();
-			Core2.ValidationResult.ResetCache();
+			ValidationResult.ResetCache();
 			ActionDispatcher.RelocalizeActions();
 			PanelTitles.Refresh();
 			Alerts.AlertCenter.LocalizeTexts();

@@ -374,7 +374,7 @@ namespace Screens
                 // both the error text and the button state.
                 if (receivedBy.HasValue)
                 {
-                    Core2.ValidationResult result = Core2.AccountFilterEvaluator.Validate(receivedBy.Value);
+                    ValidationResult result = AccountFilterEvaluator.Validate(receivedBy.Value);
                     if (!result.IsValid)
                     {
                         errrr = result.GetErrorText();
@@ -418,12 +418,12 @@ namespace Screens
                 IPosition position = this.orderPosition as IPosition;
                 if (position != null)
                 {
-                    return Core2.AccountFilterEvaluator.CanModifyPosition(position) && !Localizer.IsKeyHidden("screen.modifyOrder.modifyPosition");
+                    return AccountFilterEvaluator.CanModifyPosition(position) && !Localizer.IsKeyHidden("screen.modifyOrder.modifyPosition");
                 }
                 Order order = this.orderPosition as Order;
                 if (order != null)
                 {
-                    return Core2.AccountFilterEvaluator.ValidateOrder(order).IsValid;
+                    return AccountFilterEvaluator.ValidateOrder(order).IsValid;
                 }
             }
             return false;

@@ -1,5 +1,6 @@
 using Runtime.Script;
 using System;
+using IProjectInfo = App.Scripting.IModuleInfo;
 
 namespace Screens
 {

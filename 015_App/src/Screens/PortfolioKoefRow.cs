@@ -91,7 +91,7 @@ namespace Screens
             }
             else if (column == 6)
             {
-                return Instruments2.InstrumentFormatter.GetProductTypeName(instrument, (ProductType)o);
+                return InstrumentFormatter.GetProductTypeName(instrument, (ProductType)o);
             }
             else if (o is string)
                 return o.ToString();

@@ -82,7 +82,7 @@ namespace Screens {
 			return null;
 		}
 
-		public Instruments2.Instrument GetCurrentInstrument() {
+		public Instrument GetCurrentInstrument() {
 			return null;
 		}
 

@@ -195,7 +195,7 @@ namespace Screens
 
                             if (tmpInstrumentInfo != null)
                             {
-                                instrument = Instruments2.InstrumentFormatter.RemoveBbgStrings(tmpInstrumentInfo.DisplayName);
+                                instrument = InstrumentFormatter.RemoveBbgStrings(tmpInstrumentInfo.DisplayName);
                             }
                         }
                     }
@@ -254,7 +254,7 @@ namespace Screens
                 if (!Core2.AppContext.AppSession().GetTimeSessionService().IsDCQ() && !bRTTradeNotificationBodyCase 
                     && reportMessage.Instrument != null)
                 {
-                    amount = Instruments2.PriceFormatter.RoundAmount(reportMessage.Instrument, Utils.ToDouble(amount) * reportMessage.Instrument.LotSize, false, productType);
+                    amount = PriceFormatter.RoundAmount(reportMessage.Instrument, Utils.ToDouble(amount) * reportMessage.Instrument.LotSize, false, productType);
                 }
 
                 // A plain stop order shows its stop price after "@", while a stop-limit order

@@ -8,6 +8,12 @@ namespace Screens
     partial class TimeFramePropertiesPanel
     {
         private IContainer components;
+
+        private sealed partial class LambdaCache
+        {
+            /// <summary>The one shared instance (.5's static constructor makes it).</summary>
+            internal static readonly LambdaCache Instance2;
+        }
         private AdvancedPanel aggregationTypePanel;
         private AdvancedLabel aggregationTypeLabel;
         private AdvancedPanel tickPanel;

@@ -163,7 +163,7 @@ namespace Screens
         /// Hides the cluster groups block first, so a null instrument or a missing series cache
         /// leaves it hidden with the previous list unchanged.
         /// </summary>
-        internal void LoadInstrumentPeriods(Instruments2.GAIB instrument)
+        internal void LoadInstrumentPeriods(GAIB instrument)
         {
             clusterGroupsVisible = false;
             SetVolumeBlockVisible(clusterGroupsVisible);

@@ -161,7 +161,7 @@ namespace Screens {
                 instance.Activate();
             } else {
                 if (!SettingsAudit.CanEditTypesSettings()) {
-                    AdvancedMessageBox.ShowErrorDialog(Core2.ValidationResult.Denied(IsAllowedResponceReason.NoPermission).GetReasonText(), null);
+                    AdvancedMessageBox.ShowErrorDialog(ValidationResult.Denied(IsAllowedResponceReason.NoPermission).GetReasonText(), null);
                     return;
                 }
 
@@ -595,10 +595,10 @@ namespace Screens {
             };
 
         private void UpdateOkButton() {
-            var accessResult = Core2.ValidationResult.Success();
+            var accessResult = ValidationResult.Success();
 
             if (!SettingsAudit.CanEditTypesSettings()) {
-                accessResult = Core2.ValidationResult.Denied(IsAllowedResponceReason.NoPermission);
+                accessResult = ValidationResult.Denied(IsAllowedResponceReason.NoPermission);
             }
 
             this.btnOk.SetEnabilityByIsAllowed(accessResult.IsAllowed, accessResult.GetReasonText());

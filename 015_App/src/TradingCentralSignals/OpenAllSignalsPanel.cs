@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace TradingCentralSignals
 {
     [ControlName("OpenAllSignalsControl")]
-    public partial class OpenAllSignalsPanel : Panel, Localization.IGuidProvider, OrderEntry.ILocalizable, Theming.IContentControl
+    public partial class OpenAllSignalsPanel : Panel, Localization.IGuidProvider, OrderEntry.ILocalizable, IContentControl
     {
         public string Guid => guid;
 

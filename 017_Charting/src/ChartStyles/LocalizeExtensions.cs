@@ -9,5 +9,10 @@ namespace ChartStyles
         {
             return Localizer.GetString(key);
         }
+
+        public static string Localized(this string key)
+        {
+            return Localize(key);
+        }
     }
 }

@@ -14,5 +14,7 @@ namespace ChartStyles
         EnableDependents = 6,
         HideandShowProps = 7,
         ComboBox = 8,
+        /// <summary>The plain editor (no dependent settings).</summary>
+        Default = None,
     }
 }

@@ -1441,6 +1441,12 @@ namespace ChartTools
         public static Cursor DrawingCursor => Assets.ImageCache.yh(AppHost.AppContext2.Instance().AppTheme.Chart_CrossCursor, 0, 0);
         public static Cursor DrawCursor => DrawingCursor;
         public static Cursor MoveCursor => Assets.ImageCache.LoadCursor(AppHost.AppContext2.Instance().AppTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
+        /// <summary>The tool manager's cursors: over a drawing's label, over a drawing, over a locked
+        /// drawing, and while a new drawing is placed.</summary>
+        public static Cursor hand => Assets.ImageCache.yh(AppHost.AppContext2.Instance().AppTheme.Chart_BilletHoverCursor, 0, 0);
+        public static Cursor size => MoveCursor;
+        public static Cursor lockC => Assets.ImageCache.yh(AppHost.AppContext2.Instance().AppTheme.Chart_LockCursor, 0, 0);
+        public static Cursor cross => DrawingCursor;
         /// <summary>The dash style of the drawing's rays.</summary>
         protected internal int gdg => rayStyle;
         protected int styleRay => rayStyle;

@@ -7,6 +7,7 @@ using ChartTools;
 using com.TalnoNor.Trading.util;
 using FibonacciLevel = global::Charting.FibonacciLevel;
 using static Charting.FibonacciLevelNames;
+using static Charting.UtilsNames;
 
 namespace ChartTools2
 {

@@ -289,11 +289,29 @@ namespace Charting
         protected internal AdvancedChartControl _colorTradeChart;
         protected internal int _line;
         protected internal bool _skipDraw;
-        public object Indicator { get; set; }
+        public virtual Indicators.IndicatorBase Indicator { get; set; }
+
+        /// <summary>
+        /// Whether this renderer draws the indicator of that name (and, for WindowFind, that
+        /// script); winNum gets the window it is drawn in. The base draws none.
+        /// </summary>
+        public virtual bool WindowFind(Indicators.ScriptIndicator sender, string name, ref int winNum) { return false; }
+        public virtual bool WindowFindByName(string name, ref int winNum) { return false; }
+
+        /// <summary>Puts another indicator in place of the one drawn (after it was rebuilt).</summary>
+        public virtual void ReplaceIndicator(Indicators.IndicatorBase indicator) { Indicator = indicator; }
         public bool IsDirty { get; set; }
         public bool IsForeground { get; set; }
         public bool IsHidden { get; set; }
         public int WindowIndex { get; set; }
+
+        // The indicator renderers' names of the same state: the window the indicator is drawn in
+        // (0: the main window), the chart, whether the indicator is selected (drawn thicker), and
+        // whether it is drawn in front of the bars.
+        protected internal int cnd { get { return _line; } set { _line = value; } }
+        protected internal AdvancedChartControl cne => _colorTradeChart;
+        protected internal bool cnf;
+        protected internal bool cng { get { return IsForeground; } set { IsForeground = value; } }
 
         #endregion
     }

@@ -112,6 +112,15 @@ namespace Charting
         public InstrumentChartController ActiveOverlay { get => this.SelectedOverlay; set => this.SelectedOverlay = value; }
         /// <summary>The other instruments drawn over the chart.</summary>
         protected internal List<InstrumentChartController> eld => this.Overlays;
+        /// <summary>The chart's state under the data box's and ruler's hashed names: the chart itself,
+        /// its instrument, its history mode, its bar source and its data box.</summary>
+        public AdvancedChartControl huk => this;
+        public TradableInstrument hwd => this.CurrentInstrument;
+        public ChartSeriesKind hwi => this.ChartModel.hxy;
+        public Charting3.ChartHost hwf => this.CurrentCashItem;
+        public DataBoxWindow fab => this.ChartSession;
+        /// <summary>The settings the price scales are made with.</summary>
+        public CustomMarkingsIndicator ekj => this.PriceScaleSettings;
 
         #endregion
 

@@ -39,6 +39,7 @@ namespace Charting
     using IndicatorBase = Indicators.IndicatorBase;
     using XmlHelper = global::Charting.SettingsXmlStore;
     using LineStyle = ChartStyles.LineStyle;
+    using PeriodHelper = Charting3.PeriodHelper;
     using ChartHost = global::Charting.IChartHost;
     using ChartItems;
     using DataProcessor = global::Charting.ChartActionProcessor;

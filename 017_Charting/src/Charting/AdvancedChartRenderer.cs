@@ -2953,6 +2953,9 @@ namespace Charting
         protected internal Pen lastPriceLinePen;
         protected internal MainTypes? lastSessionFlag;
         protected internal Pen linePen;
+        // The overlay controller's names of the series' style and line pen.
+        protected internal AdvancedChartDrawingType dhv { get { return drawingType; } set { drawingType = value; } }
+        protected internal Pen dhx { get { return linePen; } set { linePen = value; } }
         protected internal ChartStyles.ClusterBrush maxBackBrush;
         protected internal Pen maxDeltaBorderPen;
         protected internal ChartStyles.ClusterBrush maxTextBrush;

@@ -63,6 +63,9 @@ namespace Charting
 
         public Color NegativeColor { get; set; }
         public Color PositiveColor { get; set; }
+        /// <summary>The row is shown; the row's values can be negative (shown in two colours).</summary>
+        public bool Visible { get; set; }
+        public bool HasPositiveNegative { get; set; }
 
         #endregion
     }
@@ -971,6 +974,9 @@ namespace Charting
         protected internal SolidBrush headerFontBrush;
         protected internal int lastPanelRows;
         protected internal Dictionary<VolumeMode, string> modeNames;
+        /// <summary>The rows the table can show, in order, and how each is shown.</summary>
+        protected internal static VolumeMode[] modeList;
+        protected internal Dictionary<VolumeMode, VolumeModeStyle> modeSettings;
         protected internal Rectangle panelRect;
         protected internal float panelWidthScreen;
         protected internal Rectangle rectangle;

@@ -150,6 +150,8 @@ namespace Charting
         public PercentConverter PercentScale => RelativeScale;
         public LogConverter logarithmic => LogScale;
         public PercentConverter percent => RelativeScale;
+        public PercentConverter Percent => RelativeScale;
+        public LogConverter Logarithmic => LogScale;
         public DataMode verticalAlign { get => ScaleType; set => ScaleType = value; }
         public LogConverter YieldConverter => LogScale;
         public PercentConverter SpreadConverter => RelativeScale;

@@ -1425,6 +1425,9 @@ namespace Charting
         protected Rectangle[] TextBounds => billetRects;
         protected Rectangle[] stepPoints => billetRects;
         protected MovementController moveState => movement;
+        protected MovementController MoveInfo => movement;
+        /// <summary>The drawing's selection state (its Mode), under the name the Elliott and vertical-lines drawings use.</summary>
+        protected ToolState Chart => selection;
         /// <summary>The drawing's points on screen.</summary>
         public int[][] Points => screenPoints;
         protected ToolState fqv { get { return selection; } set { selection = value; } }

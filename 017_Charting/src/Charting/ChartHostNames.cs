@@ -26,6 +26,7 @@ namespace Charting
             public TimeFrameInfo PeriodValue => c.TimeFrame;
 
             public int GetPeriodMinutes() { return c.GetPeriod(); }
+            public int __nee2f52935c00479a74907091() { return c.GetPeriod(); }
 
             #endregion
 

@@ -113,6 +113,8 @@ namespace Charting
 
         /// <summary>The font of the scale's labels.</summary>
         public Font Font { get { return labelFont; } set { labelFont = value; } }
+        /// <summary>The font of the value plates drawn on the scale (the labels' font).</summary>
+        public Font plateFont => labelFont;
         public Pen GridPen => gridPen;
         public Pen AxisPen => axisPen;
         public SolidBrush BackgroundBrush => backBrush;

@@ -2514,11 +2514,14 @@ namespace Charting
         public CashItemSettings drawData => Settings;
         public CashItemSettings settings => Settings;
         public CashItemSettings Scale => Settings;
+        public CashItemSettings Transforms => Settings;
         protected internal BarInfoList ProfileData;
         public BarInfoList Bars => ProfileData;
         public BarInfoList BarInfos => ProfileData;
         protected internal List<ChartBar> Profiles;
         protected internal List<int> barsIndices;
+        /// <summary>The source index of each bar of the series (a negative value marks a filled gap bar).</summary>
+        public List<int> BarIndexes => barsIndices;
         protected internal List<long> intervalsIndices;
         protected internal long IntervalSizeInTicks;
         protected internal long BarSizeInTicks;

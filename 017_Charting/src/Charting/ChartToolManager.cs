@@ -10,6 +10,8 @@ using ChartTools;
 using App.Drawing;
 using MenuAction = global::Charting.ChartProperty;
 using ContextMenuFactory = global::Charting.ChartAction;
+using CreationMode = ChartTools.CreationMode;
+using DrawingState = ChartTools.DrawingState;
 
 namespace Charting
 {

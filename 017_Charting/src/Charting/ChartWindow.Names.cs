@@ -18,6 +18,8 @@ namespace Charting
         public double fhk => BarSpacing;
         /// <summary>The window's screen-to-data conversion (the angle drawings' name).</summary>
         public ICoordinateMapper chartBlockSelected => Converter;
+        /// <summary>The area the chart is drawn in.</summary>
+        public System.Drawing.Rectangle ChartRectangle => ClientRectangle;
         /// <summary>A data box is shown over the window.</summary>
         public bool showCanvas => System.Linq.Enumerable.Any(System.Linq.Enumerable.OfType<DataBoxWindow>(AllRenderers), b => b.Visible);
 

@@ -961,7 +961,7 @@ namespace Charting
         public ICoordinateMapper PositionToPixels => converter;
         public ICoordinateMapper valueConvert => converter;
         public ICoordinateMapper scaler => converter;
-        public ICoordinateMapper fie => converter;
+        public ICoordinateMapper fie { get { return converter; } set { converter = value; } }
         public ICoordinateMapper ffb => converter;
 
         /// <summary>

@@ -2,18 +2,26 @@ using com.TalnoNor.Trading.AdvancedChartNamespace;
 using System;
 using System.Drawing;
 using LorbeVik.Cache.Instruments;
+using SeriesPanel = Charting.IPeriodLimited;
 
 /// <summary>
 /// Типовой класс инструмента на графике (самого графика) с его свойствами
 /// </summary>
 namespace Charting
 {
-    public partial class InstrumentChartController : IDisposable, __n7af3a0905d874f57980a2ecd.IQuoteListener
+    public partial class InstrumentChartController : IDisposable, App.Alerts.IQuoteListener
     {
         /// <summary>The chart the overlay is drawn on.</summary>
         public AdvancedChartControl Chart => chart;
         /// <summary>The renderer that draws the overlay's series.</summary>
         public AdvancedChartRenderer Renderer => drawing;
+        /// <summary>The indicators renderer's names: the overlay's series renderer, its window, its price label
+        /// switch and colour, and the price it follows.</summary>
+        public AdvancedChartRenderer Series => drawing;
+        public SubWindow Container => seriesHost;
+        public bool ShowPriceLabel => ShowMarker;
+        public Brush LabelColor => LineBrush;
+        public int PriceType => HistoryType;
         public IInstrument Symbol => instrumentCache;
         public bool IsHovered { get; set; }
 
@@ -334,6 +342,9 @@ namespace Charting
         public bool IsDefault => dateRangeSticks.Count < 2 || dateRangeSticks[0].Data == 0 || dateRangeSticks[1].Data == 0;
         protected internal bool keepRange;
         protected internal string namePrefix;
+        /// <summary>The range is kept when the chart changes (its KeepRange setting), and the prefix of its settings' names.</summary>
+        public bool KeepRange => keepRange;
+        public string PropertyPrefix => namePrefix;
         protected internal Pen pen;
         protected internal string propertyGroup;
 

@@ -8,7 +8,7 @@ namespace Charting {
     public partial class IndicatorPlate : AdvancedChartBaseIndicatorRenderer, ChartStyles.__nec5542474818adc98636b3ca, ChartStyles.ChildTool,
         ChartStyles.__nd0ad90fc11ac1208faa4c6f2 {
 
-        public override __n0908984526987eec96e00687.IndicatorBase Indicator {
+        public override Indicators.IndicatorBase Indicator {
             get { return indicatorModule; }
         }
 
@@ -1022,7 +1022,7 @@ namespace Charting {
             }
         }
 
-        public override void ReplaceIndicator(__n0908984526987eec96e00687.IndicatorBase indicator) {
+        public override void ReplaceIndicator(Indicators.IndicatorBase indicator) {
             if (indicator == null) {
                 return;
             }
@@ -1038,5 +1038,16 @@ namespace Charting {
         public string Name {
             get { return indicatorModule?.Name; }
         }
+
+        #region Fields
+
+        protected internal Indicators.ScriptIndicator indicatorModule;
+        /// <summary>Draws the indicator's own candles (DrawCustomMarks).</summary>
+        protected internal AdvancedChartRenderer ohlcRenderer;
+        /// <summary>The font and brush of the indicator's title text, made on first use.</summary>
+        protected internal Font titleFont;
+        protected internal SolidBrush titleBrush;
+
+        #endregion
     }
 }

@@ -27,6 +27,7 @@ namespace Charting
         public int PointIndex { get { return MovingPointIndex; } set { MovingPointIndex = value; } }
         public int pointIndex { get { return MovingPointIndex; } set { MovingPointIndex = value; } }
         public double[] CurrentPoint;
+        public double[] StartPoint { get { return CurrentPoint; } set { CurrentPoint = value; } }
         public bool IsCompleted { get { return !IsMoving; } set { IsMoving = !value; } }
 
         #region Fields the code above uses

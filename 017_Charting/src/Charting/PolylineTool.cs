@@ -98,6 +98,7 @@ namespace Charting
 
         protected internal List<PointF> screenPolyline;
         protected List<PointF> curvePoints => screenPolyline;
+        protected List<PointF> CurvePoints => screenPolyline;
 
         #endregion
     }

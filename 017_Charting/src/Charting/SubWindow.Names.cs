@@ -6,6 +6,13 @@ namespace Charting
         /// <summary>The window's scale settings holder (the window itself).</summary>
         public SubWindow ChartWindowSettings => this;
         public ChartWindow Window => this;
+        /// <summary>The other instrument drawn in this window (an overlay sets itself here), its renderers,
+        /// and its value range, which a new instrument resets.</summary>
+        public InstrumentChartController fkb { get; set; }
+        public InstrumentChartController MainItem => fkb;
+        public System.Collections.Generic.List<ChartIndicatorBase> fhv => Renderers;
+        public double fhn { get { return cMaxFloatY; } set { cMaxFloatY = value; } }
+        public double fhm { get { return cMinFloatY; } set { cMinFloatY = value; } }
         /// <summary>The settings of the series the window's scale shows (the chart's series settings).</summary>
         public CashItemSettings CashItemSeriesSettings => Chart?.CashItemSeriesSettings;
     }

@@ -93,6 +93,10 @@ namespace Charting
 
             /// <summary>Gives the pen the dash style of the given index (Utils.ApplyDashStyle).</summary>
             public static Pen AppendDashStyle(Pen pen, int style) { return Utils.ApplyDashStyle(pen, style); }
+            /// <summary>Gives the pen the width and returns it.</summary>
+            public static Pen ConfigurePen(Pen pen, int width) { pen.Width = width; return pen; }
+            /// <summary>A new pen of the colour, width and dash style.</summary>
+            public static Pen __nd5d0586ef2c3e1634970f54e(Color color, int width, System.Drawing.Drawing2D.DashStyle dashStyle) { return new Pen(color, width) { DashStyle = dashStyle }; }
 
             /// <summary>The least-squares line through the points {x, y, ...}; null for fewer than two.</summary>
             public static LinearRegression linearRegressionLine(double[][] points) { return LinearRegression.Fit(points); }
@@ -119,6 +123,8 @@ namespace Charting
                     default: return false;
                 }
             }
+
+            public static bool IsCorrectValue(double value, double reference, ComparingSymbols symbol, double lotSize) { return IsValueIsDesiredByComparingSymbols(value, reference, symbol, lotSize); }
 
             #endregion
 

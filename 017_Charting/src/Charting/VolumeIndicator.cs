@@ -798,6 +798,8 @@ namespace Charting
         #region Fields
 
         protected internal System.Threading.Thread movingAverageWorkerThread;
+        /// <summary>How the bars are coloured (the VolumeColoringMode setting).</summary>
+        protected internal VolumeColoringMode volumeColoringMode;
 
         #endregion
 

@@ -1629,6 +1629,7 @@ namespace Charting
         protected internal ChartStyles.VolumeProfileCalculatingStyle calculatingStyle;
         protected internal CashItemSettings cashItemSettings;
         protected internal AdvancedChartControl chart;
+        protected AdvancedChartControl Chart => chart;
         protected internal double customAmount;
         protected internal DateTime customEndDate;
         protected internal DateTime customStartDate;
@@ -1666,6 +1667,14 @@ namespace Charting
 
         #region Fields the code above uses
 
+        /// <summary>The volume at each price of the range (locked while it is filled), the prices and
+        /// values of the bars drawn (CacheData), and which side the bar labels are on.</summary>
+        protected internal Dictionary<double, BarStatisticsData> volumeData;
+        protected internal double[] prices;
+        protected internal double[] values;
+        protected internal double[] buyValues;
+        protected internal double[] sellValues;
+        protected internal LabelVisibilityMode labelVisibility;
         protected internal Charting3.ChartHost dataSource;
         protected internal SolidBrush maxValueBrush;
 

@@ -5,6 +5,9 @@ using System.Net;
 
 namespace LogoFiles
 {
+    // The program's folders, not 015's namespace AppPaths.
+    using AppPaths = bq.AppPaths;
+
     /// <summary>
     /// Keeps downloaded logos as "&lt;id&gt;.svg" files in the logos folder, creating the folder
     /// when the provider is constructed.
@@ -64,6 +67,12 @@ namespace LogoFiles
         public string GetInstrumentLogoPath(string id)
         {
             return Path.Combine(AppPaths.GetLogosFolderPath(), $"{id}.svg");
+        }
+
+        /// <summary>The local file of the logo of that id.</summary>
+        public string GetAddress(string id)
+        {
+            return GetInstrumentLogoPath(id);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace LogoFiles
         public static string GetLogoPath(IAddressRegistry instrumentsLogoProvider, Instrument instrument)
         {
             string instrumentLogoId = GetInstrumentLogoId(instrument);
-            return instrumentsLogoProvider.GetInstrumentLogoPath(instrumentLogoId);
+            return instrumentsLogoProvider.GetAddress(instrumentLogoId);
         }
 
         /// <summary>

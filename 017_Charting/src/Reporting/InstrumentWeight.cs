@@ -7,6 +7,9 @@ namespace Reporting
         /// </summary>
         public readonly double Percent;
 
+        /// <summary>The instrument the weight is given to.</summary>
+        public readonly Instrument Instrument;
+
         public InstrumentWeight(Instrument instrument, double percent)
         {
             Instrument = instrument;

@@ -3,6 +3,7 @@ using com.TalnoNor.Trading.cache;
 using ap;
 using System.Collections.Generic;
 using hv;
+using TradingAccount = OrderTypes.CurrencyAccount;
 
 namespace Accounts {
     public class AccountTemplate {

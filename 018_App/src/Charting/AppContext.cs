@@ -100,6 +100,25 @@ namespace Charting
 
 		#region the user's session
 
+		/// <summary>
+		/// The user was active in the main window (the session-inactivity monitor counts from it).
+		/// </summary>
+		public event EventHandler ClientSizeChanged;
+
+		/// <summary>
+		/// Ends the user's session at exit: the connections close, the strategies are saved and the
+		/// data manager is disposed (TradeApplication.Dispose); nothing to end before the
+		/// application has started.
+		/// </summary>
+		public void Shutdown()
+		{
+			TradeApplication app = TradeApplication.Instance;
+			if (app != null && app.TradeManager != null && app.Connections != null)
+			{
+				app.Dispose();
+			}
+		}
+
 		public UserSession AccountData { get { return UserSession.Current; } }
 		public UserSession Session { get { return UserSession.Current; } }
 		public UserSession Cache { get { return UserSession.Current; } }
@@ -112,6 +131,11 @@ namespace Charting
 		public UserSession Services { get { return UserSession.Current; } }
 		public UserSession Context { get { return UserSession.Current; } }
 		public UserSession ugo { get { return UserSession.Current; } }
+		public UserSession security { get { return UserSession.Current; } }
+		public UserSession Terminal { get { return UserSession.Current; } }
+		public UserSession CachedObjects { get { return UserSession.Current; } }
+		public UserSession Profile { get { return UserSession.Current; } }
+		public UserSession MainDataCache { get { return UserSession.Current; } }
 		public UserSession udb { get { return UserSession.Current; } }
 		public UserSession Io { get { return UserSession.Current; } }
 		public UserSession Caches { get { return UserSession.Current; } }
@@ -127,6 +151,26 @@ namespace Charting
 		public UserSession __n9da5bb750a8199ca7dc13853 { get { return UserSession.Current; } }
 
 		/// <summary>
+		/// The user's connections (the application's connection list); null before it starts.
+		/// </summary>
+		public Connections.ConnectionList GetConnections() { return TradeApplication.Instance?.Connections; }
+
+		/// <summary>
+		/// The user's basket order lists (kept by the data manager).
+		/// </summary>
+		public TradingDataManager Baskets { get { return TradeApplication.Instance?.TradeManager; } }
+
+		/// <summary>
+		/// The connection of the active data cache (null when none is set up).
+		/// </summary>
+		public Connections.VendorConnection GetConnection()
+		{
+			string name = UserSession.Current.DCache?.RouteName;
+			Connections.ConnectionList connections = this.GetConnections();
+			return connections != null && !string.IsNullOrEmpty(name) ? connections[name] : null;
+		}
+
+		/// <summary>
 		/// The main connection's data manager.
 		/// </summary>
 		public static ConnectionReference MainConnection
@@ -140,6 +184,16 @@ namespace Charting
 		#endregion
 
 		#region the user's session settings
+
+		/// <summary>
+		/// The user's session settings of the application (quantity in lots, time zone, favorites).
+		/// </summary>
+		public ClientSettings GetSession() { return TradeApplication.Instance?.Session; }
+		public ClientSettings GetTradingSettings() { return this.GetSession(); }
+		public ClientSettings GetTerminal() { return this.GetSession(); }
+		public ClientSettings TradingSystem() { return this.GetSession(); }
+		public ClientSettings GetChartSettings() { return this.GetSession(); }
+		public ClientSettings Favorites() { return this.GetSession(); }
 
 		public global::Session.SessionSettings GetSettings()
 		{

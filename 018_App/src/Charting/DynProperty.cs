@@ -1686,6 +1686,14 @@ namespace Charting
             }
         }
 
+        // The names the panels' property lists give these members.
+        public double Minimal { get { return this.MinValue; } set { this.MinValue = value; } }
+        public double Maximal { get { return this.MaxValue; } set { this.MaxValue = value; } }
+        public object[] ObjectVariants { get { return this.Items; } set { this.Items = value; } }
+        public string SeparatorGroup { get { return this.Group; } set { this.Group = value; } }
+        public string PropertyComment { get { return this.Description; } set { this.Description = value; } }
+        public string InfoText { get { return this.Tooltip; } set { this.Tooltip = value; } }
+
         public double DefaultMinValue
         {
             get
@@ -1830,6 +1838,12 @@ namespace Charting
             }
             return null;
         }
+
+        // The names the panels call these by.
+        public static DynProperty getPropertyByName(ArrayList properties, string name) { return DynProperty.FindProperty(properties, name); }
+        public static object getPropValue(ArrayList properties, string name) { return DynProperty.GetValue(properties, name); }
+        public static object getPropValue(ArrayList properties, string name, object defaultValue) { return DynProperty.GetValue(properties, name, defaultValue); }
+        public static void removeProp(ArrayList properties, string name) { DynProperty.RemoveProperty(properties, name); }
 
         /// <summary>
         /// Removes only the first property with the name.

@@ -14,6 +14,14 @@ namespace Charting {
             return NumberFormatter.builder.ToString();
         }
 
+        /// <summary>
+        /// The number with as many decimals as it has (decimals, counted by the caller) and group
+        /// separators, e.g. 1234.5 with 1 gives "1,234.5".
+        /// </summary>
+        public static string GetAdaptiveStringNumber(double value, int decimals) {
+            return value.ToString("N" + System.Math.Max(0, decimals));
+        }
+
         private static readonly System.Text.StringBuilder builder = new System.Text.StringBuilder();
     }
 }

@@ -59,6 +59,13 @@ namespace Charting
 			return this.Manager?.GetDataCache(vendorName);
 		}
 
+		public DataCache2 FindDataCache(string vendorName) { return this.GetDataCache(vendorName); }
+
+		/// <summary>
+		/// The data caches of all the user's connections.
+		/// </summary>
+		public List<DataCache2> GetDataCaches() { return this.Manager?.DataCaches ?? new List<DataCache2>(); }
+
 		public bool IsConnected
 		{
 			get
@@ -112,6 +119,10 @@ namespace Charting
 		public bool IsEntitled(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool isFunctionAllowed(string name) { return this.IsFunctionAllowed(name); }
 		public bool isFunctionAllowed(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		/// <summary>A panel the user may open (its FUNCTION_ right).</summary>
+		public bool hasRightPanel(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		/// <summary>A module the server enables for the user (its feature flag).</summary>
+		public bool hasModule(string name) { return this.HasFeatureFlag(name); }
 
 		public bool HasFeatureFlag(string name)
 		{
@@ -264,6 +275,44 @@ namespace Charting
 		public TradingDataManager GetEventHub() { return this.Manager; }
 		public TradingDataManager GetEvents() { return this.Manager; }
 		public TradingDataManager GetOrderEvents() { return this.Manager; }
+
+		#endregion
+
+		#region the periodic tick of the data
+
+		/// <summary>
+		/// The main window's 500 ms tick (its auto-refresh timer): every connection's data cache
+		/// recalculates its balances and reports changed rules, deferred instruments are flushed
+		/// and level 1 ticks (TradingDataManager.SyncAllCaches, which nothing else calls).
+		/// </summary>
+		public void ProcessProgramIniAutoSave()
+		{
+			this.Manager?.SyncAllCaches();
+		}
+
+		#endregion
+
+		#region rights changed
+
+		/// <summary>
+		/// The user's rights changed (a connection's rules arrived anew: the manager's
+		/// ConfigChanged).
+		/// </summary>
+		public event AdvancedControls.RefreshHandler OnIsAllowedChanged
+		{
+			add
+			{
+				TradingDataManager manager = this.Manager;
+				if (manager != null && value != null)
+					manager.ConfigChanged += (SettingsChangedHandler)System.Delegate.CreateDelegate(typeof(SettingsChangedHandler), value.Target, value.Method);
+			}
+			remove
+			{
+				TradingDataManager manager = this.Manager;
+				if (manager != null && value != null)
+					manager.ConfigChanged -= (SettingsChangedHandler)System.Delegate.CreateDelegate(typeof(SettingsChangedHandler), value.Target, value.Method);
+			}
+		}
 
 		#endregion
 

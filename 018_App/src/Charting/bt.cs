@@ -62,6 +62,16 @@ namespace Charting
             set => isEnabled = value;
         }
 
+        bool singleColor;
+        /// <summary>
+        /// The pair carries one colour only (the second; the first stays empty), as the panels'
+        /// single-colour settings (background, grid) set it.
+        /// </summary>
+        public void SetSingleColor(bool value)
+        {
+            singleColor = value;
+        }
+
         bool isVisible;
         /// <summary>
         /// Indicates if the pair is visible

@@ -15,6 +15,8 @@ namespace Charting2
         Period8=8,
         Period9=9,
         Period10=10,
-        Period17=17
+        Period17=17,
+        /// <summary>A transfer between two accounts (operation 17, as OrderExecutor.TransferFunds sends it).</summary>
+        ACCOUNT_VTRANS=Period17
     }
 }

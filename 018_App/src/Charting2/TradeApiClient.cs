@@ -158,11 +158,11 @@ namespace Charting2
             User user = currentAccount.User;
             if (user != null)
             {
-                String brokerLogin = currentAccount.DataCache.axkd.bbab;
-                String brokerPass = currentAccount.DataCache.axkd.bbac;
+                String brokerLogin = currentAccount.DataCache.LoginInfo.Login;
+                String brokerPass = currentAccount.DataCache.LoginInfo.Password;
                 // The connection is looked up by the cache's key. The password is sent only as a
                 // hash, never in plain text.
-                VendorConnection ourEl = appContext.Connections[currentAccount.DataCache.axkk];
+                VendorConnection ourEl = appContext.Connections[currentAccount.DataCache.RouteName];
                 if (ourEl != null)
                 {
 
@@ -195,9 +195,9 @@ namespace Charting2
             User user = currentAccount.User;
             if (user != null)
             {
-                String brokerLogin = currentAccount.DataCache.axkd.bbab;
-                String brokerPass = currentAccount.DataCache.axkd.bbac;
-                VendorConnection ourEl = appContext.Connections[currentAccount.DataCache.axkk];
+                String brokerLogin = currentAccount.DataCache.LoginInfo.Login;
+                String brokerPass = currentAccount.DataCache.LoginInfo.Password;
+                VendorConnection ourEl = appContext.Connections[currentAccount.DataCache.RouteName];
                 if (ourEl != null)
                 {
 
@@ -220,12 +220,12 @@ namespace Charting2
         /// </summary>
         public String GetVisibleFundingOperations()
         {
-            User user = appContext.TradeManager.axnd;
+            User user = appContext.TradeManager.CurrentUser;
             if (user != null && user.Account != null && user.Account.DataCache != null)
             {
-                String brokerLogin = user.Account.DataCache.axkd.bbab;
-                String brokerPass = user.Account.DataCache.axkd.bbac;
-                VendorConnection ourEl = appContext.Connections[user.Account.DataCache.axkk];
+                String brokerLogin = user.Account.DataCache.LoginInfo.Login;
+                String brokerPass = user.Account.DataCache.LoginInfo.Password;
+                VendorConnection ourEl = appContext.Connections[user.Account.DataCache.RouteName];
                 if (ourEl != null)
                 {
 
@@ -247,12 +247,12 @@ namespace Charting2
         /// </summary>
         public String ImportAccountOperation(AccountOperationItem accountOperationImportItemData)
         {
-            User user = appContext.TradeManager.axnd;
+            User user = appContext.TradeManager.CurrentUser;
             if (user != null && user.Account != null && user.Account.DataCache != null)
             {
-                String brokerLogin = user.Account.DataCache.axkd.bbab;
-                String brokerPass = user.Account.DataCache.axkd.bbac;
-                VendorConnection ourEl = appContext.Connections[user.Account.DataCache.axkk];
+                String brokerLogin = user.Account.DataCache.LoginInfo.Login;
+                String brokerPass = user.Account.DataCache.LoginInfo.Password;
+                VendorConnection ourEl = appContext.Connections[user.Account.DataCache.RouteName];
                 if (ourEl != null)
                 {
 
@@ -344,13 +344,13 @@ namespace Charting2
             User user = account.User;
             if (user != null)
             {
-                String brokerLogin = account.DataCache.axkd.bbab;
-                String brokerPass = account.DataCache.axkd.bbac;
+                String brokerLogin = account.DataCache.LoginInfo.Login;
+                String brokerPass = account.DataCache.LoginInfo.Password;
                 String accountName = account.AccountLogin;
                 // Normalizes the sum to invariant-style digits. Example: "1 234,50" becomes
                 // "1234.50".
                 sum = sum.Replace(",", ".").Replace(" ", "").Replace(((Char)(160)).ToString(), "");
-                VendorConnection ourEl = appContext.Connections[account.DataCache.axkk];
+                VendorConnection ourEl = appContext.Connections[account.DataCache.RouteName];
                 if (ourEl != null)
                 {
 

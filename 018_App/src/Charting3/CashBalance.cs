@@ -24,6 +24,16 @@ namespace Charting3
         /// <summary>Called when the reload the request started has finished (set once by the chart source).</summary>
         public EventHandler Callback;
         public string Comment;
+
+        /// <summary>
+        /// The access token of the cluster the history stream for this request is opened on; the
+        /// cluster processor stamps it before it sends the request.
+        /// </summary>
+        private string clusterToken;
+
+        public void SetClusterToken(string token) { clusterToken = token; }
+
+        public string GetClusterToken() { return clusterToken; }
         public string InstrumentsAccount;
         string m_RouteId;
         string m_TradableId;

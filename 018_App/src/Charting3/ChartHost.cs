@@ -707,6 +707,56 @@ namespace Charting3
         }
 
         /// <summary>
+        /// Drops the bars (before the chart loads them anew).
+        /// </summary>
+        public void ResetData()
+        {
+            Clear();
+        }
+
+        /// <summary>
+        /// The close time of the last bar (DateTime.MinValue without bars).
+        /// </summary>
+        public DateTime EndOfHistory
+        {
+            get
+            {
+                lock (syncRoot)
+                {
+                    return barsCount > 0 ? new DateTime(bars[barsCount - 1].RightTicks) : DateTime.MinValue;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The time left until the current bar closes ("mm:ss", "h:mm:ss" past an hour); empty for
+        /// tick charts, without bars or once the bar's time is over.
+        /// </summary>
+        public string GetTimeToNext()
+        {
+            long openTicks;
+            lock (syncRoot)
+            {
+                if (period <= 0 || barsCount == 0)
+                    return string.Empty;
+                openTicks = bars[barsCount - 1].LeftTicks;
+            }
+            TimeSpan left = new DateTime(openTicks).AddMinutes(period) - com.TalnoNor.Trading.util.Utils.ServerUtcTime;
+            if (left <= TimeSpan.Zero)
+                return string.Empty;
+            return left.TotalHours >= 1 ? string.Format("{0}:{1:mm\\:ss}", (int)left.TotalHours, left) : left.ToString("mm\\:ss");
+        }
+
+        /// <summary>
+        /// The data manager the indicators of these bars are added to (the one of the bars' quote
+        /// cache, else the application's).
+        /// </summary>
+        public TradingDataManager Controller
+        {
+            get { return parentCache?.GetVendorCatalog()?.TradeConnection ?? TradeApplication.Instance?.TradeManager; }
+        }
+
+        /// <summary>
         /// Replaces the bars with the given history (oldest first) and computes the indicators on
         /// them.
         /// </summary>

@@ -176,7 +176,7 @@ namespace Connections
             return RulesRequested?.Invoke(sender);
         }
 
-        private void OnMessageTransferred(VendorConnection conn, MessageType messageType)
+        private void OnMessageTransferred(VendorConnection conn, com.TalnoNor.Trading.util.MessageFlow messageType)
         {
             MessageTypeChanged?.Invoke(conn, messageType);
         }

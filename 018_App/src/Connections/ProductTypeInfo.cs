@@ -309,7 +309,7 @@ namespace Connections {
 
     public delegate void ResultCallback(OrderResult parameter);
 
-    public delegate void MessageTypeHandler(VendorConnection sender, Connections.MessageType messageType);
+    public delegate void MessageTypeHandler(VendorConnection sender, com.TalnoNor.Trading.util.MessageFlow messageType);
 
     public interface TradeSession : ConnectionEndpoint, System.IDisposable {
         Trading.Orders.QuickTableSet GetReport(App.Messages.ReportDefinition paramsTable);
@@ -340,7 +340,7 @@ namespace Connections {
         bool UnSubscribeQuote(App.Messages.SubscriptionList subscribeVendorMessage);
     }
 
-    public delegate void TraceMessageHandler(ConnectionEndpoint sender, Connections.MessageType messageType);
+    public delegate void TraceMessageHandler(ConnectionEndpoint sender, com.TalnoNor.Trading.util.MessageFlow messageType);
 
     /// <summary>
     /// The members have the same shapes as System.Net.WebSockets.ClientWebSocket, so a wrapper can

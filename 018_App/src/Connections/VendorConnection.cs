@@ -393,7 +393,7 @@ namespace Connections {
             ConnectionManager.Current.ResetIfChanged(Name);
         }
 
-        private void NotifyUpdateConnection(ConnectionEndpoint sender, MessageType messageType) {
+        private void NotifyUpdateConnection(ConnectionEndpoint sender, com.TalnoNor.Trading.util.MessageFlow messageType) {
             MessageTransferred?.Invoke(this, messageType);
         }
 

@@ -80,8 +80,8 @@ namespace HistoryRequests2
       {
         Options = new TimeFrameInfo(0, historyType),
         AutoUpdate = false,
-        From = from,
-        To = to
+        StartTicks = from,
+        EndTicks = to
       };
       request.SetInstrument(instrument);
       DataCache2 cache = qc?.GetVendorCatalog();

@@ -96,6 +96,15 @@ namespace Indicators
 			set { parameters = value; }
 		}
 
+		/// <summary>
+		/// The chart's name of the arguments the indicator was built with.
+		/// </summary>
+		public object[] Arguments
+		{
+			get { return parameters; }
+			set { parameters = value; }
+		}
+
 		public int InputOffset { get; set; }
 		private Charting.IChartHost mainChart;
 		private int chartOffset;
@@ -446,6 +455,14 @@ namespace Indicators
 		{
 			get { return isMarked; }
 			set { isMarked = value; }
+		}
+
+		/// <summary>
+		/// A built-in indicator by its name and arguments (CreateIndicator), as the chart makes a copy.
+		/// </summary>
+		public static IndicatorBase Create(string name, object[] args)
+		{
+			return CreateIndicator(name, args) as IndicatorBase;
 		}
 
 		/// <summary>

@@ -5,6 +5,7 @@ using ProjectModel;
 using App.Panels;
 using Bytecode;
 using be;
+using ScriptSupport;
 namespace Indicators
 {
     public class ScriptColumn : ScriptHosting.ScriptHost
@@ -175,7 +176,7 @@ namespace Indicators
             ErrorReporter reporter = this;
             reporter.RuntimeMode = WatchKind.Script;
             // Creation succeeds only when compiling the script reports no errors.
-            return ErrorReporter.sni(columnScript.Caption, columnScript.Tag, ref reporter) == awt.NoErrors;
+            return ErrorReporter.LoadProject(columnScript.Caption, columnScript.Tag, ref reporter) == global::ProjectModel.ConnectionMode.Success;
         }
 
         /// <summary>

@@ -508,6 +508,12 @@ namespace OrderTypes
 		public bool IsAuxiliary => HasSuperPosition;
 
 		/// <summary>
+		/// Not a holding of its own: a leg of a super position, kept apart from the positions and
+		/// left out of the totals (the exposure view skips it too).
+		/// </summary>
+		public bool isVirtual() => IsAuxiliary;
+
+		/// <summary>
 		/// A trade of a super position (one of its legs), found under PositionKey.
 		/// </summary>
 		public bool IsTrade => HasSuperPosition;
@@ -580,6 +586,17 @@ namespace OrderTypes
 		public ProtectiveOrder GetStopOrder() => StopLossOrder;
 
 		public ProtectiveOrder GetLimitOrder() => TakeProfitOrder;
+
+		public ProtectiveOrder GetSLOrder() => StopLossOrder;
+
+		public ProtectiveOrder GetTPOrder() => TakeProfitOrder;
+
+		public ProtectiveOrder GetTakeOrder() => TakeProfitOrder;
+
+		// The traded instrument, under the names the panels' filters and menus use.
+		public IInstrument Security() => Instrument;
+
+		public IInstrument Tradable => Instrument;
 
 		public ProtectiveOrder StopLoss2
 		{

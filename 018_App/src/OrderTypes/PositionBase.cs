@@ -127,6 +127,8 @@ namespace OrderTypes
 
 		public double GetQuantity() => this.Amount;
 
+		public double GetAmount() => this.Amount;
+
 		public int GetSide() => this.Operation;
 
 		public double GetOpenPrice() => this.Price;
@@ -830,6 +832,13 @@ namespace OrderTypes
 			}
 			return this.Profit / this.Account.getCrossPrice();
 		}
+
+		/// <summary>
+		/// The initial margin requirement: the value the server sends as InitMargin, which this
+		/// class keeps under Profit (see GetProfitInCurrency; the panels read it beside
+		/// GetMaintenanceMargin).
+		/// </summary>
+		public double GetInitialRequirement(bool useAccountCurr) => GetProfitInCurrency(useAccountCurr);
 
 		public bool IsOption()
 		{

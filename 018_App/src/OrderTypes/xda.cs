@@ -27,6 +27,12 @@ namespace OrderTypes
         public static bool IsDealerAdmin
             => TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_DEALER_ADMIN");
         /// <summary>
+        /// The order entry offers the owner (on-behalf-of user) combo to a dealer admin, the one
+        /// ValidateOrderProperties asks to name that user.
+        /// </summary>
+        public static bool IsOwnerSelectionAvailable()
+            => IsDealerAdmin;
+        /// <summary>
         /// Yields null when there is no current user or the user's Pin is not a valid int. Callers
         /// must handle the missing value.
         /// </summary>

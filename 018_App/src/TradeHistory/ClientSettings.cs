@@ -14,7 +14,7 @@ namespace TradeHistory
 	/// <summary>
 	/// Holds per-client time zone, favourites and panel selections.
 	/// </summary>
-	public class ClientSettings
+	public partial class ClientSettings
 	{
 		public const string LocalZoneMode = "local";
 		

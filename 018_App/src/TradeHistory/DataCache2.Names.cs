@@ -56,5 +56,10 @@ namespace TradeHistory
 		/// The name the connection's caches are kept under (the route name of the connection).
 		/// </summary>
 		public string GetKey() { return RouteName; }
+
+		/// <summary>
+		/// The market-data entitlements (products) of the user on the connection.
+		/// </summary>
+		public EntitlementSubscriptions.ProductManager GetEntitlementCache() { return TradeRiskCache; }
 	}
 }

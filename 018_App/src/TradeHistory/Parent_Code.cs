@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using com.TalnoNor.Trading.util;
 
 using Runtime;
-using TradeLogic = TradeHistory;
 using HistoryProvider = Charting3;
 
 namespace TradeHistory
@@ -51,7 +50,7 @@ namespace TradeHistory
 
         public TradeApplication()
         {
-            var app = this as TradeLogic.TesterConfigurator;
+            var app = this as TradeHistory.TesterConfigurator;
             if (app != null)
             {
                 // Only the first instance becomes the shared Instance, so creating a tester
@@ -89,7 +88,7 @@ namespace TradeHistory
         public void Initialize()
         {
             // init quote provider
-            TradeManager = new TradingDataManager(!(this is TradeLogic.TesterConfigurator));
+            TradeManager = new TradingDataManager(!(this is TradeHistory.TesterConfigurator));
             TradeManager.VendorSubscribed += OnSubscribeQuote;
             TradeManager.VendorSubscribeRequested += OnUnsubscribeQuote;
 
@@ -101,7 +100,7 @@ namespace TradeHistory
             Session = new ClientSettings();
             // The tester keeps its own manager out of ActiveTradeManager so it does not take over
             // the live terminal's data manager.
-            if (!(this is TradeLogic.TesterConfigurator))
+            if (!(this is TradeHistory.TesterConfigurator))
             {
                 Charting.ActiveTradeManager.CurrentSession = TradeManager;
             }

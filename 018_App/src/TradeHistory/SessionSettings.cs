@@ -84,6 +84,8 @@ namespace TradeHistory
 		public bool axxc { get { return this.IsQuantityInLots; } }
 		public bool GetShowLots() { return this.IsQuantityInLots; }
 		public bool ShowVolumeInLots() { return this.IsQuantityInLots; }
+		/// <summary>The size format the level 1 sizes are read with: in lots.</summary>
+		public bool GetSizeFormat() { return this.IsQuantityInLots; }
 		public bool AmountInUnit() { return !this.IsQuantityInLots; }
 
 		/// <summary>
@@ -157,6 +159,12 @@ namespace TradeHistory
 		public DateTime wxt(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		public DateTime ConvertToZone(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		public DateTime ToDisplayTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime ToTerminalTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		// Hashed names the 015 panels call these by (the lots switch; a user time to UTC with the flag).
+		public bool __n2e956e9cfed586ad4f1a10a1() { return this.IsQuantityInLots; }
+		public DateTime __n7cad954dcbc1751a5356b189(DateTime time, DataCache2 dc, bool checkTimeForDayHighLight) { return this.ToServerTime(time, dc, checkTimeForDayHighLight); }
+		public DateTime ConvertFromUtc(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime FromTerminalTime(DateTime time, DataCache2 dc, bool checkTimeForDayHighLight = false) { return this.ToServerTime(time, dc, checkTimeForDayHighLight); }
 		public DateTime ConvertTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		public DateTime ConvertFromZone(DateTime time, DataCache2 dc, bool checkTimeForDayHighLight) { return this.ToServerTime(time, dc, checkTimeForDayHighLight); }
 		public DateTime __nbadb628f5ede346e70c3451c(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace TradeHistory
 {
     public partial class TradingDataManager
@@ -33,5 +35,17 @@ namespace TradeHistory
         {
             return this.GetRuleValue(name, null);
         }
+
+        #region the basket lists under the names the basket panel uses (AppContext.Baskets)
+
+        public void AddChangedHandler(Charting.BasketListHandler handler) { this.BasketUpdated += handler; }
+        public void RemoveChangedHandler(Charting.BasketListHandler handler) { this.BasketUpdated -= handler; }
+        public List<string> GetListNames() { return this.BasketNames; }
+        public Dictionary<string, List<OrderTypes.BasketOrder>> GetLists() { return this.BasketLists; }
+        public void SaveList(string name, List<OrderTypes.BasketOrder> list) { this.SetBasket(name, list); }
+        public void RemoveList(string name) { this.DeleteBasket(name); }
+        public void Rename(string newName, string oldName) { this.RenameBasket(newName, oldName); }
+
+        #endregion
     }
 }

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using __n3008c09e64ffbb286ccb09ac;
 using __n7e0fa4a557af8addfd02e6a5;
 using __nb94ddde254fc114687f65694;
+using IndicatorInstance = Indicators.ScriptIndicator;
 
 namespace Menus.Indicators
 {
@@ -37,8 +38,8 @@ namespace Menus.Indicators
                     var openTime = instance.Parent.GetOpenTime(i);
                     var closeTime = instance.Parent.GetCloseTime(i);
                     var l = new List<object>();
-                    for (int j = 0; j < instance.Length; ++j)
-                        l.Add(new LineValue<string, string>(instance.LineNames[j], TradeHistory.PriceFormatter.FormatPrice(instance[j][i], 5)));
+                    for (int j = 0; j < instance.Data.Length; ++j)
+                        l.Add(new LineValue<string, string>(instance.LineNames[j], TradeHistory.PriceFormatter.FormatPrice(instance.Data[j][i], 5)));
                     result.Add(new IndicatorBar<string, string, long, long, System.Collections.Generic.List<object>>
                         (
                             DateTime.FromBinary(openTime).ToString("dd.MM.yyyy H:mm:ss.fff"),

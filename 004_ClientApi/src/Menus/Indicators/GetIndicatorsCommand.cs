@@ -3,6 +3,7 @@ using ClientApi.api.ResponseModel;
 using Core;
 using __n7e0fa4a557af8addfd02e6a5;
 using __nb94ddde254fc114687f65694;
+using IndicatorInstance = Indicators.ScriptIndicator;
 
 namespace Menus.Indicators
 {
@@ -25,7 +26,7 @@ namespace Menus.Indicators
             var result = new System.Collections.Generic.List<object>();
             foreach (var i in control.AdvancedChart.GetIndicatorRenderers())
             {
-                var name = i.Indicator is IndicatorInstance r ? r.GetDisplayName() : i.Indicator.Name;
+                var name = i.Indicator is IndicatorInstance r ? r.FullName : i.Indicator.Name;
                 var guid = i.Guid;
                 result.Add(new NamedItem<string, string>(name, guid));
             }

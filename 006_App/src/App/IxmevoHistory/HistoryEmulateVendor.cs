@@ -178,7 +178,7 @@ namespace App.IxmevoHistory
                 // back under this same name.
                 list[_propNames[0]] = new DynProperty(_propNames[0], offlineDirectory, 170, "History")
                 {
-                    FileFolderSelectorType = FileFolderSelectorType.FolderSelector,
+                    SelectorType = FileFolderSelectorType.FolderSelector,
                 };
 
                 list["Modelling shema"] = new DynProperty("Modelling shema", modellingScheme, 27, "property.appearance", new Object[]

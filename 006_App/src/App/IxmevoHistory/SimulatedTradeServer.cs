@@ -170,7 +170,7 @@ namespace App.IxmevoHistory
             {
                 // fill properties
                 foreach (XmlNode nProp in nServerProps.ChildNodes)
-                    props.Add(new util.DynProperty(nProp));
+                    props.Add(new DynProperty(nProp));
                 callBack(props);
             }
         }
@@ -1452,7 +1452,7 @@ namespace App.IxmevoHistory
                     Hashtable props = GetConnectionProperties();
                     // Properties from this server win, and those of the history vendor fill only
                     // keys not yet present.
-                    foreach (util.DynProperty prop in Properties)
+                    foreach (DynProperty prop in Properties)
                         props.Add(prop.Name, prop);
 
                     if (historyVendor != null)
@@ -1467,12 +1467,12 @@ namespace App.IxmevoHistory
                         }
                     }
 
-                    props["MultiAsset"] = new util.DynProperty("MultiAsset", multiAsset, 4, "property.appearance");
-                    props["MultiAsset"] = new util.DynProperty("MultiAsset", multiAsset, 4, "property.appearance");
-                    props["OrderTriggerMode"] = new util.DynProperty("OrderTriggerMode", triggerMode, 0, "property.appearance");
+                    props["MultiAsset"] = new DynProperty("MultiAsset", multiAsset, 4, "property.appearance");
+                    props["MultiAsset"] = new DynProperty("MultiAsset", multiAsset, 4, "property.appearance");
+                    props["OrderTriggerMode"] = new DynProperty("OrderTriggerMode", triggerMode, 0, "property.appearance");
                     // The day-order cutoff is sent as ticks in a double. callBack reads it back
                     // the same way.
-                    props["CancelDayOrdersTime"] = new util.DynProperty("CancelDayOrdersTime", (double)cancelDayOrdersTime.Ticks, 8, "property.appearance");
+                    props["CancelDayOrdersTime"] = new DynProperty("CancelDayOrdersTime", (double)cancelDayOrdersTime.Ticks, 8, "property.appearance");
                     serverPropsMessage.SetServerProperties(props);
 
                     return;
@@ -1949,24 +1949,24 @@ namespace App.IxmevoHistory
         {
             get
             {
-                return new ArrayList { new util.DynProperty(usersPropertyName, this.SessionProperties,
+                return new ArrayList { new DynProperty(usersPropertyName, this.SessionProperties,
                     52, usersPropertyName) };
             }
         }
 
         public void callBack(ArrayList props)
         {
-            modellingSchema = (util.DynProperty.getPropValue(props, "Modelling shema", "") as string);
+            modellingSchema = (DynProperty.getPropValue(props, "Modelling shema", "") as string);
 
-            util.DynProperty prop = util.DynProperty.getPropertyByName(props, usersPropertyName);
+            DynProperty prop = DynProperty.getPropertyByName(props, usersPropertyName);
             if (prop != null && prop.Value != null && prop.Value is Hashtable)
                 SessionProperties = (Hashtable)prop.Value;
 
-            prop = util.DynProperty.getPropertyByName(props, "OrderTriggerMode");
+            prop = DynProperty.getPropertyByName(props, "OrderTriggerMode");
             if (prop != null && prop.Value != null)
                 triggerMode = (OrderTriggerModeEnum)(int)prop.Value;
 
-            prop = util.DynProperty.getPropertyByName(props, "CancelDayOrdersTime");
+            prop = DynProperty.getPropertyByName(props, "CancelDayOrdersTime");
             if (prop != null && prop.Value != null)
             {
                 // The cutoff arrives either as a TimeSpan or as ticks in a double. It is converted
@@ -1978,25 +1978,25 @@ namespace App.IxmevoHistory
                 cancelDayOrdersTime = new TimeSpan(expireTime.Hour, expireTime.Minute, expireTime.Second);
             }
 
-            prop = util.DynProperty.getPropertyByName(props, "MultiAsset");
+            prop = DynProperty.getPropertyByName(props, "MultiAsset");
             if (prop != null && prop.Value != null)
                 multiAsset = (bool)prop.Value;
 
-            prop = util.DynProperty.getPropertyByName(props, "user");
+            prop = DynProperty.getPropertyByName(props, "user");
             if (prop != null) user = (string)prop.Value;
-            prop = util.DynProperty.getPropertyByName(props, "role");
+            prop = DynProperty.getPropertyByName(props, "role");
             if (prop != null) role = (byte)prop.Value;
-            prop = util.DynProperty.getPropertyByName(props, "pin");
+            prop = DynProperty.getPropertyByName(props, "pin");
             if (prop != null) pin = (string)prop.Value;
-            prop = util.DynProperty.getPropertyByName(props, "sessionId");
+            prop = DynProperty.getPropertyByName(props, "sessionId");
             if (prop != null) sessionId = (string)prop.Value;
-            prop = util.DynProperty.getPropertyByName(props, "symbols");
+            prop = DynProperty.getPropertyByName(props, "symbols");
             if (prop != null) symbols = (string[])prop.Value;
-            prop = util.DynProperty.getPropertyByName(props, "useSSL");
+            prop = DynProperty.getPropertyByName(props, "useSSL");
             if (prop != null) useSSL = (bool)prop.Value;
-            prop = util.DynProperty.getPropertyByName(props, "hostName");
+            prop = DynProperty.getPropertyByName(props, "hostName");
             if (prop != null) hostName = (string)prop.Value;
-            prop = util.DynProperty.getPropertyByName(props, "timeOut");
+            prop = DynProperty.getPropertyByName(props, "timeOut");
             if (prop != null) { timeOut = Convert.ToInt32(prop.Value); }
             // The balance thread is started once, on the first settings callback. It stays paused
             // until pauseUpdateBalance is cleared through IBalanceEngine.

@@ -24,6 +24,7 @@ using TerminalUi;
 
 namespace App.Alerts
 {
+    using GridRow = QuickTableControls.TableRow;
     using QuickTable = QuickTableControls.QuickTable;
     public partial class AlertsManagerScreen : AdvancedForm
     {

@@ -24,6 +24,7 @@ using TimeFrames;
 
 namespace App.Binding
 {
+    using GridRow = QuickTableControls.TableRow;
     using QuickTable = QuickTableControls.QuickTable;
     public partial class PropertiesForm : AdvancedForm
     {

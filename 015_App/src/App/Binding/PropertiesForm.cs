@@ -22,6 +22,7 @@ using Timer = System.Windows.Forms.Timer;
 
 namespace App.Binding
 {
+    using GridRow = QuickTableControls.TableRow;
     using QuickTable = QuickTableControls.QuickTable;
     public partial class PropertiesForm : AdvancedForm
     {

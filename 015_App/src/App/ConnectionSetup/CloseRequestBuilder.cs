@@ -9,6 +9,7 @@ using GridCellEditors;
 
 namespace App.ConnectionSetup
 {
+	using GridRow = QuickTableControls.TableRow;
 	using QuickTable = QuickTableControls.QuickTable;
 	public partial class CloseRequestBuilder:com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm
 	{

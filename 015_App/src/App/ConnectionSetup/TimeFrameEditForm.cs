@@ -17,6 +17,7 @@ using GridCellEditors;
 
 namespace App.ConnectionSetup
 {
+    using GridRow = QuickTableControls.TableRow;
     using QuickTable = QuickTableControls.QuickTable;
     public partial class TimeFrameEditForm : com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm
     {

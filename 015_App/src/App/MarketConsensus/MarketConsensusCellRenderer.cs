@@ -7,6 +7,7 @@ using System.Windows.Forms;
 
 namespace App.MarketConsensus
 {
+    using GridRow = QuickTableControls.TableRow;
     /// <summary>
     /// Dynamic Cell formatter for use with the market consensus panel
     /// </summary>

@@ -1228,7 +1228,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	private void ShowConnectionsDialog(object sender, EventArgs e)
 	{
 		ClearError();
-		using App.ConnectionSetup.SetupScreen connectionsForm = new App.ConnectionSetup.SetupScreen(connections, Core2.AppContext.AppSession());
+		using App.ConnectionSetup.SetupScreen connectionsForm = new App.ConnectionSetup.SetupScreen(connections, (__nace610bb5dc23c8bbc321a66.ApplicationContext)Core2.AppContext.AppSession());
 		if (connectionsForm.ShowDialog() == DialogResult.OK)
 		{
 			// The connections list is rebuilt in comparer order from the dialog. Only the first

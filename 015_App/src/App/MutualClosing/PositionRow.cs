@@ -180,7 +180,7 @@ namespace App.MutualClosing
                 // The (double) unboxing requires getValue to return a boxed double for the
                 // quantity column.
                 if (position != null)
-                    return Instruments2.PriceFormatter.FormatQuantity(((Position)position).Descriptor, (double)o, Calculations.ShowQuantityInLots(), ((Position)position).QuantityFormat);
+                    return PriceFormatter.FormatQuantity(((Position)position).Descriptor, (double)o, Calculations.ShowQuantityInLots(), ((Position)position).QuantityFormat);
                 else if (Calculations.ShowQuantityInLots())
                     return ((double)o).ToString();
                 else

@@ -14,7 +14,7 @@ using Accounts;
 using AccountLookup;
 using AccountSelection;
 using AccountServices;
-using AccountValues;
+using AccountValues = OrderTypes.AccountValues;
 using App.MutualClosing;
 using Controls2;
 using Core2;

@@ -15,7 +15,7 @@ using AccountLookup;
 using AccountColumns;
 using AccountSelection;
 using AccountServices;
-using AccountValues;
+using AccountValues = OrderTypes.AccountValues;
 using App.MutualClosing;
 using Controls2;
 using Core2;

@@ -52,7 +52,7 @@ namespace App.Panels
 				}
 				else
 				{
-					featuresUnavailable = instrument.InstrType == InstrumentTypeEnum.Index;
+					featuresUnavailable = instrument.InstrType == InstrumentTypeEnum.INDICES;
 				}
 				// Whether the button is visible depends on the chart function flag and the
 				// forbidden list. Whether it is enabled depends on the instrument type, so an

@@ -153,7 +153,7 @@ namespace App.Panels
         public Application2 Manager { get { return Application2.DockManager; } }
         private static Brush pressedButtonBrush;
         private ToolStripMenuItem lockMenuItem;
-        private ToolStripMenuItem findMenuItem;
+        protected ToolStripMenuItem findMenuItem;
         private App.Panels.HeaderButton CurrentHitArea;
         protected internal ToolStripMenuItem exportMenuItem;
         private int zoomLevel;
@@ -171,11 +171,11 @@ namespace App.Panels
         private int pendingIndex;
         private static Image orangeLinkImage;
         private string notAllowedText;
-        private string loadingText;
-        private ButtonState linkColor;
+        protected string loadingText;
+        protected ButtonState linkColor;
         private int limitedWidth;
         private int limitedHeight;
-        private bool isResizable;
+        protected bool isResizable;
         protected bool isPropagatingAccounts;
         private static bool isPopupSuppressed;
         private bool isMenuEnabled;
@@ -186,7 +186,7 @@ namespace App.Panels
         private static Image greenLinkImage;
         private int firstIndex;
         private static ButtonState defaultState;
-        private System.ComponentModel.Container components;
+        protected System.ComponentModel.Container components;
         private static Image blueLinkImage;
         public HitTestArea PendingHitCode { get; set; }
         private bool IsDragLocked;
@@ -242,7 +242,7 @@ namespace App.Panels
         private string selectedKey;
         private string secondaryKind;
         private FormWindowState savedWindowState;
-        private ToolStripMenuItem refreshMenuItem;
+        protected ToolStripMenuItem refreshMenuItem;
         private System.Xml.XmlElement propertiesElement;
         private static Image minimizeImage;
         private Rectangle maximizeButtonRect;

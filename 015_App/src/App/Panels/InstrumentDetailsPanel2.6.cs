@@ -60,9 +60,9 @@ namespace App.Panels
             // EtfPic shares this branch with Stock and Futures, but it gets its own base list with
             // MaturityDate and without InstrumentType, InstrumentId, IssuerName, StrikePrice or
             // ListingLevel.
-            if (instrument.InstrType == InstrumentTypeEnum.Stock || instrument.InstrType == InstrumentTypeEnum.Futures || instrument.InstrType == InstrumentTypeEnum.EtfPic)
+            if (instrument.InstrType == InstrumentTypeEnum.EQUITIES || instrument.InstrType == InstrumentTypeEnum.FUTURES || instrument.InstrType == InstrumentTypeEnum.EtfPic)
             {
-                if (instrument.InstrType == InstrumentTypeEnum.Stock || instrument.InstrType == InstrumentTypeEnum.Futures)
+                if (instrument.InstrType == InstrumentTypeEnum.EQUITIES || instrument.InstrType == InstrumentTypeEnum.FUTURES)
                 {
                     itemsForTable = new List<string>
                     {
@@ -198,7 +198,7 @@ namespace App.Panels
                 AddFeeItems2(itemsForTable, VerticalPanelDataProvider, sett);
                 AddRebateItems(itemsForTable, VerticalPanelDataProvider, sett);
             }
-            else if (instrument.InstrType == InstrumentTypeEnum.Bond)
+            else if (instrument.InstrType == InstrumentTypeEnum.BOND)
             {
                 itemsForTable = new List<string>
                 {
@@ -458,7 +458,7 @@ namespace App.Panels
                         itemsForTable.Insert(pointCostIndex, TickCost);
                     }
                 }
-                if (instrumentType == InstrumentTypeEnum.Index)
+                if (instrumentType == InstrumentTypeEnum.INDICES)
                 {
                     // Both indices are taken before either row is removed. If DurationInfo came
                     // before DefaultPointCost, removing the first row would shift the second one
@@ -486,7 +486,7 @@ namespace App.Panels
                 // AddQuotingItems can add DefaultPointCost again for Points-quoted instruments, so
                 // Index strips it a second time after the quoting rows are added. List.Remove
                 // drops only the first match.
-                if (instrumentType == InstrumentTypeEnum.Index)
+                if (instrumentType == InstrumentTypeEnum.INDICES)
                 {
                     itemsForTable.Remove(DurationInfo);
                     itemsForTable.Remove(DefaultPointCost);

@@ -648,7 +648,7 @@ namespace App.Panels
         {
             Route route = instrument == null ? null : Core2.AppContext.AppSession().AccountData.GetTradeCache().GetRoute(instrument.RouteName);
 
-            if (route == null || !route.IsTradable || instrument.InstrType == InstrumentTypeEnum.Index)
+            if (route == null || !route.IsTradable || instrument.InstrType == InstrumentTypeEnum.INDICES)
                 return true;
 
             return false;

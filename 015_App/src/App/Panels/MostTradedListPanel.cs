@@ -17,7 +17,6 @@ using Controls2;
 using Core2;
 using QuickTableControls;
 using Resources;
-using BoolValue = com.TalnoNor.Trading.util.Utils.BoolValue;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 using ExchangeState = com.TalnoNor.Trading.controls.panels.ExchangeState;
 

@@ -727,7 +727,7 @@ namespace App.Panels
 
 		private bool IsTradableInstrument(GAIB instr)
 		{
-			return instr != null && instr.InstrType != InstrumentTypeEnum.Index;
+			return instr != null && instr.InstrType != InstrumentTypeEnum.INDICES;
 		}
 
 		protected override void OnMouseWheel(MouseEventArgs e)

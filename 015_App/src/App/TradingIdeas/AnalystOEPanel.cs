@@ -2891,8 +2891,8 @@ namespace App.TradingIdeas
 
 			if (instrument != null)
 			{
-				if (instrument.InstrType == InstrumentTypeEnum.Index
-					|| instrument.InstrType == InstrumentTypeEnum.Spot)
+				if (instrument.InstrType == InstrumentTypeEnum.INDICES
+					|| instrument.InstrType == InstrumentTypeEnum.SPOT)
 				{
 					ApplyInstrumentAsync(newInstrDescr);
 				}

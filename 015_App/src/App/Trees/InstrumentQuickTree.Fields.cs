@@ -10,6 +10,6 @@ namespace App.Trees
 {
     partial class InstrumentQuickTree
     {
-        private NodeList<InstrumentTreeNode> roots;
+        private NodeCollection<InstrumentTreeNode> roots;
     }
 }

@@ -48,12 +48,12 @@ namespace App.Trees
         {
             this.Guid = GuidFactory.NewGuid();
             this.isInstrumentDefaultsMode = isInstrumentDefaultsMode;
-            roots = new NodeList<InstrumentTreeNode>();
+            roots = new NodeCollection<InstrumentTreeNode>();
             HeaderOffset = 5;
             SubscribeNodesCleared();
         }
 
-        public NodeList<InstrumentTreeNode> RootNodes
+        public NodeCollection<InstrumentTreeNode> RootNodes
         {
             get
             {

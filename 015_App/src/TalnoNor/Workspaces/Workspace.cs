@@ -26,8 +26,6 @@ using DockState = WeifenLuo.WinFormsUI.Docking.DockState;
 using ExternalDockState = com.TalnoNor.Trading.commons.external.DockState;
 using TradePanel = App.Panels.ApplicationPanelBase;
 using FloatingDockInfo = Docking2.DockingPlacementInfo;
-using ConnectionField = Charting.DynProperty;
-using MessageSeverity = OrderTypes.QuoteField2;
 
 namespace TalnoNor.Workspaces
 {

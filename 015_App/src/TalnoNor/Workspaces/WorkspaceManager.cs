@@ -18,7 +18,6 @@ using AppPaths;
 using Forms2;
 using GridCellEditors;
 using TradePanel = App.Panels.ApplicationPanelBase;
-using ConnectionField = Charting.DynProperty;
 using WorkspaceForm = RssManagement.WorkspaceForm;
 using PanelGroup = App.Panels.GridPanel;
 using QuickTable = QuickTableControls.QuickTable;

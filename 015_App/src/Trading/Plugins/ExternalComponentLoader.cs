@@ -16,6 +16,8 @@ using AppPaths;
 using BrokerModels;
 using ControlLayout;
 using TalnoNor.Workspaces;
+using Translator = Localization.Localizer;
+using ExternalComponentPanel = ExternalComponentPanels.ExternalComponentPanel;
 
 namespace Trading.Plugins
 {
@@ -551,7 +553,7 @@ namespace Trading.Plugins
                         else
                             component.IsRefreshNeeded = false;
                     }
-                    MainForm.Instance.Invoke(new Action(() => MainForm.RefreshMainMenu()));
+                    MainForm.Instance.Invoke(new Action(() => MainForm.RebuildExternalMenus()));
                 }
             }
             catch

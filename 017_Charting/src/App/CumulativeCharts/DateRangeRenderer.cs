@@ -55,6 +55,8 @@ namespace App.CumulativeCharts {
        
         /// <summary>The range's settings (its two sticks).</summary>
         protected DateRangeSettings RangeData => rangeSettings;
+        public DateRangeSettings RangeSeries => rangeSettings;
+        public DateRangeSettings Settings => rangeSettings;
 
         /// <summary>The inset of a new range from each side of the window, in percent of its width.</summary>
         protected const int SPACE_PART = 10;

@@ -224,6 +224,8 @@ namespace App.Alerts
         public int Days = -1;
         public double CurrentMargin = -1;
         public double MarginRequirement = -1;
+        /// <summary>The account the notice is about.</summary>
+        public long AccountId = -1;
 
         public OvernightMarginMessage() {
             Code = CODE_OVERNIGHT_MARGIN_NOTIFICATION;

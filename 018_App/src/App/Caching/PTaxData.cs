@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using com.TalnoNor.Trading.cache;
+using PTAXData = com.TalnoNor.Trading.cache.PTAXData;
 using com.TalnoNor.Trading.util;
 
 namespace App.Caching

@@ -5,6 +5,7 @@ using hv;
 using ho;
 using Trading.Orders;
 using com.TalnoNor.Trading.cache;
+using PTAXData = com.TalnoNor.Trading.cache.PTAXData;
 using com.TalnoNor.Trading.VWAP;
 using LorbeVik.Cache.Instruments;
 using System;

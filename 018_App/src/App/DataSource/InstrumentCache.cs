@@ -244,6 +244,26 @@ namespace App.DataSource
 
 	    return listInstruments;
 	}	
+	/// <summary>
+	/// The instrument list is not fixed: instruments missing from the cache are looked up on the
+	/// server (the same switch as UseRemoteLookup).
+	/// </summary>
+	public bool NonFixedList => UseRemoteLookup;
+
+	/// <summary>
+	/// The lookup's wider search (exact, then any route of the tradable id, then by name), as a task.
+	/// </summary>
+	public Task<IInstrument> GetForLookupByDescriptionAsync(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) => GetInstrumentAsync(instrumentDescription);
+
+	/// <summary>
+	/// The instrument of the description (null when none is known); the names the panels use.
+	/// </summary>
+	public IInstrument GetByDescription(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) => FindInstrument(instrumentDescription);
+
+	public IInstrument GetByDescriptionOrDefault(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) => FindInstrument(instrumentDescription);
+
+	public Task<IInstrument> GetByDescriptionAsync(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) => GetInstrumentAsync(instrumentDescription);
+
 	public bool UseRemoteLookup
 	    {
 		    get
@@ -435,6 +455,11 @@ namespace App.DataSource
 		    return sortedInstrument;
 	    }	
 	public PortfolioLookup PortfolioCache => dataCache?.TradeConnection?.PortfolioLookup;	
+	/// <summary>
+	/// The user's multi-leg (synthetic) instruments: the portfolio registry above.
+	/// </summary>
+	public PortfolioLookup MultiInstruments => PortfolioCache;
+
 	public LorbeVik.Cache.Instruments.InstrumentDescription GetUnderlyingDescription(IInstrument underlier)
 		{
 			if (underlier == null)

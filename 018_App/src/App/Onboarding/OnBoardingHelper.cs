@@ -29,125 +29,125 @@ namespace App.Onboarding
             // alignment and item alignment, in that order.
             _slideElements.Add(0, new List<SlideElement>
             {
-                new SlideElement("onBoarding.slide0.header1", false, 549, 328, 0, 93, TitleFontSize, ConnectionState.Center, ConnectionState.Right),
-                new SlideElement("onBoarding.slide0.text1", false, 565, 430, 309, 63, SubtitleFontSize, ConnectionState.Right, ConnectionState.Left)
+                new SlideElement("onBoarding.slide0.header1", false, 549, 328, 0, 93, TitleFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Right),
+                new SlideElement("onBoarding.slide0.text1", false, 565, 430, 309, 63, SubtitleFontSize, OnBoardingModel.OnBoardingAlignment.Right, OnBoardingModel.OnBoardingAlignment.Left)
             });
 
             _slideElements.Add(1, new List<SlideElement>
             {
-                new SlideElement("onBoarding.slide1.header1", true, 294, 549, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
+                new SlideElement("onBoarding.slide1.header1", true, 294, 549, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
 
-                new SlideElement("onBoarding.slide1.text1", false, 294, 621, 700, 84, TextFontSize, ConnectionState.Center, ConnectionState.Left),
+                new SlideElement("onBoarding.slide1.text1", false, 294, 621, 700, 84, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
             });
 
             _slideElements.Add(2, new List<SlideElement>
             {
-                new SlideElement("onBoarding.slide2.header1", true, 320, 497, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
+                new SlideElement("onBoarding.slide2.header1", true, 320, 497, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
 
-                new SlideElement("onBoarding.slide2.text1", false, 395, 567, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left),
-                new SlideElement("onBoarding.slide2.text2", false, 400, 677, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left)
+                new SlideElement("onBoarding.slide2.text1", false, 395, 567, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+                new SlideElement("onBoarding.slide2.text2", false, 400, 677, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left)
             });
 
 
             _slideElements.Add(3, new List<SlideElement>
             {
-                new SlideElement("onBoarding.slide3.header1", true, 426, 144, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-                new SlideElement("onBoarding.slide3.text1", false, 498, 230, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left),
+                new SlideElement("onBoarding.slide3.header1", true, 426, 144, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+                new SlideElement("onBoarding.slide3.text1", false, 498, 230, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
 
-                new SlideElement("onBoarding.slide3.header2", true, 426, 353, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-                new SlideElement("onBoarding.slide3.text2", false, 498, 443, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left),
+                new SlideElement("onBoarding.slide3.header2", true, 426, 353, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+                new SlideElement("onBoarding.slide3.text2", false, 498, 443, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
 
-                new SlideElement("onBoarding.slide3.header3", true, 426, 585, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-                new SlideElement("onBoarding.slide3.text3", false, 496, 667, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left)
+                new SlideElement("onBoarding.slide3.header3", true, 426, 585, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+                new SlideElement("onBoarding.slide3.text3", false, 496, 667, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left)
 
             });
 
 
             _slideElements.Add(4, new List<SlideElement>
             {
-                new SlideElement("onBoarding.slide4.header1", true, 538, 327, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-                new SlideElement("onBoarding.slide4.text1", false, 609, 407, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left),
+                new SlideElement("onBoarding.slide4.header1", true, 538, 327, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+                new SlideElement("onBoarding.slide4.text1", false, 609, 407, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
 
-                new SlideElement("onBoarding.slide4.header2", true, 538, 543, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-                new SlideElement("onBoarding.slide4.text2", false, 609, 637, 600, 28, TextFontSize, ConnectionState.Center, ConnectionState.Left)
+                new SlideElement("onBoarding.slide4.header2", true, 538, 543, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+                new SlideElement("onBoarding.slide4.text2", false, 609, 637, 600, 28, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left)
             });
 
 
             _slideElements.Add(5, new List<SlideElement>
             {
-               new SlideElement("onBoarding.slide5.header1", true, 490, 385, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-               new SlideElement("onBoarding.slide5.text1", false, 550, 465, 600, 84, TextFontSize, ConnectionState.Center, ConnectionState.Left)
+               new SlideElement("onBoarding.slide5.header1", true, 490, 385, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+               new SlideElement("onBoarding.slide5.text1", false, 550, 465, 600, 84, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left)
             });
 
 
             _slideElements.Add(6, new List<SlideElement>
             {
-                new SlideElement("onBoarding.slide6.header1", true, 820, 243, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-                new SlideElement("onBoarding.slide6.text1", false, 895, 326, 600, 84, TextFontSize, ConnectionState.Center, ConnectionState.Left),
+                new SlideElement("onBoarding.slide6.header1", true, 820, 243, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+                new SlideElement("onBoarding.slide6.text1", false, 895, 326, 600, 84, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
 
-                new SlideElement("onBoarding.slide6.text2", false, 820, 470, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left),
-                new SlideElement("onBoarding.slide6.text3", false, 895, 583, 600, 112, TextFontSize, ConnectionState.Center, ConnectionState.Left)
+                new SlideElement("onBoarding.slide6.text2", false, 820, 470, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+                new SlideElement("onBoarding.slide6.text3", false, 895, 583, 600, 112, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left)
             });
 
 
             _slideElements.Add(7, new List<SlideElement>
             {
-               new SlideElement("onBoarding.slide7.header1", true, 801, 535, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-               new SlideElement("onBoarding.slide7.text1", false, 891, 611, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left),
+               new SlideElement("onBoarding.slide7.header1", true, 801, 535, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+               new SlideElement("onBoarding.slide7.text1", false, 891, 611, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
 
-               new SlideElement("onBoarding.slide7.text2", false, 891, 738, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left)
+               new SlideElement("onBoarding.slide7.text2", false, 891, 738, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left)
             });
 
             _slideElements.Add(8, new List<SlideElement>
             {
-               new SlideElement("onBoarding.slide8.header1", true, 601, 11, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-               new SlideElement("onBoarding.slide8.text1", false, 664, 107, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left),
-               new SlideElement("onBoarding.slide8.text2", false, 689, 210, 600, 28, TextFontSize, ConnectionState.Center, ConnectionState.Left)
+               new SlideElement("onBoarding.slide8.header1", true, 601, 11, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+               new SlideElement("onBoarding.slide8.text1", false, 664, 107, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+               new SlideElement("onBoarding.slide8.text2", false, 689, 210, 600, 28, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left)
             });
 
 
 
             _slideElements.Add(9, new List<SlideElement>
             {
-               new SlideElement("onBoarding.slide9.header1", true, 903, 86, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-               new SlideElement("onBoarding.slide9.text1", false, 980, 166, 600, 84, TextFontSize, ConnectionState.Center, ConnectionState.Left)
+               new SlideElement("onBoarding.slide9.header1", true, 903, 86, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+               new SlideElement("onBoarding.slide9.text1", false, 980, 166, 600, 84, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left)
             });
 
 
             _slideElements.Add(10, new List<SlideElement>
             {
-               new SlideElement("onBoarding.slide10.header1", true, 751, 275, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-               new SlideElement("onBoarding.slide10.text1", false, 814, 346, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left)
+               new SlideElement("onBoarding.slide10.header1", true, 751, 275, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+               new SlideElement("onBoarding.slide10.text1", false, 814, 346, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left)
             });
 
 
             _slideElements.Add(11, new List<SlideElement>
             {
-               new SlideElement("onBoarding.slide11.header1", true, 909, 95, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-               new SlideElement("onBoarding.slide11.text1", false, 950, 190, 600, 28, TextFontSize, ConnectionState.Center, ConnectionState.Left)
+               new SlideElement("onBoarding.slide11.header1", true, 909, 95, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+               new SlideElement("onBoarding.slide11.text1", false, 950, 190, 600, 28, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left)
             });
 
             _slideElements.Add(12, new List<SlideElement>
             {
-                new SlideElement("onBoarding.slide12.header1", true, 963, 157, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-                new SlideElement("onBoarding.slide12.text1", false, 1024, 243, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left),
+                new SlideElement("onBoarding.slide12.header1", true, 963, 157, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+                new SlideElement("onBoarding.slide12.text1", false, 1024, 243, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
 
-                new SlideElement("onBoarding.slide12.text2", false, 963, 335, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left)
+                new SlideElement("onBoarding.slide12.text2", false, 963, 335, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left)
             });
 
             _slideElements.Add(13, new List<SlideElement>
             {
-                new SlideElement("onBoarding.slide13.header1", true, 683, 130, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-                new SlideElement("onBoarding.slide13.text1", false, 746, 214, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left),
+                new SlideElement("onBoarding.slide13.header1", true, 683, 130, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+                new SlideElement("onBoarding.slide13.text1", false, 746, 214, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
 
-                new SlideElement("onBoarding.slide13.header2", true, 688, 367, 0, 55, HeaderFontSize, ConnectionState.Center, ConnectionState.Left),
-                new SlideElement("onBoarding.slide13.text2", false, 768, 451, 600, 56, TextFontSize, ConnectionState.Center, ConnectionState.Left)
+                new SlideElement("onBoarding.slide13.header2", true, 688, 367, 0, 55, HeaderFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left),
+                new SlideElement("onBoarding.slide13.text2", false, 768, 451, 600, 56, TextFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left)
             });
 
             // A single large element for the closing slide, sized with DoneFontSize.
             _slideElements.Add(14, new List<SlideElement>
             {
-                new SlideElement("onBoarding.slide14.header1", true, 475, 310, 0, 200, DoneFontSize, ConnectionState.Center, ConnectionState.Left)
+                new SlideElement("onBoarding.slide14.header1", true, 475, 310, 0, 200, DoneFontSize, OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment.Left)
             });
 
             // Built once here from the current locale; BuildSlides must be called again after a
@@ -229,9 +229,9 @@ namespace App.Onboarding
         /// <summary>
         /// Расположение текста по горизонтали (TextAlignment="Center")
         /// </summary>
-        public ConnectionState TextAlignment { get => _textAlignment; set => _textAlignment = value; }
+        public OnBoardingModel.OnBoardingAlignment TextAlignment { get => _textAlignment; set => _textAlignment = value; }
 
-        public ConnectionState ItemHorizontalAlignment { get => _itemHorizontalAlignment; set => _itemHorizontalAlignment = value; }
+        public OnBoardingModel.OnBoardingAlignment ItemHorizontalAlignment { get => _itemHorizontalAlignment; set => _itemHorizontalAlignment = value; }
 
         /// <summary>
         /// Положение "Х"
@@ -259,14 +259,14 @@ namespace App.Onboarding
         private readonly double _y; // Положение "Y"
         private readonly double _width; // Ширина
         private readonly double _height;// Высота
-        private ConnectionState _textAlignment; // Расположение текста по горизонтали
-        private ConnectionState _itemHorizontalAlignment;
+        private OnBoardingModel.OnBoardingAlignment _textAlignment; // Расположение текста по горизонтали
+        private OnBoardingModel.OnBoardingAlignment _itemHorizontalAlignment;
 
         /// <summary>
         /// Coordinates and sizes are taken as whole numbers and stored as doubles; font size
         /// defaults to 0 when omitted.
         /// </summary>
-        public SlideElement(string text, bool underlied, int x, int y, int width, int height, double fontSize = 0, ConnectionState textAlighnment = ConnectionState.Center, ConnectionState itemHorizontalAlignment = ConnectionState.Left)
+        public SlideElement(string text, bool underlied, int x, int y, int width, int height, double fontSize = 0, OnBoardingModel.OnBoardingAlignment textAlighnment = OnBoardingModel.OnBoardingAlignment.Center, OnBoardingModel.OnBoardingAlignment itemHorizontalAlignment = OnBoardingModel.OnBoardingAlignment.Left)
         {
             _isUnderlined = underlied;
             _text = text;

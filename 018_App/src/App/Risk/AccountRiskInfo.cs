@@ -27,6 +27,9 @@ namespace App.Risk
 
         double IPriceQuote.Bid => AvailableBalance;
 
+        /// <summary>The balance is quoted in the currency of the account's default asset.</summary>
+        string IPriceQuote.Symbol => FormatOrder();
+
         public string FormattedBalance
         {
             get

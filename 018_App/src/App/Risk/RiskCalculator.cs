@@ -191,7 +191,7 @@ namespace App.Risk
             
             var deviationQuantity = orderPrice * (decimal)hitRulePrice / 100;
 
-            var stopLossPrice = operation == (int)BS_Side.Buy ? orderPrice - deviationQuantity : orderPrice + deviationQuantity;
+            var stopLossPrice = operation == ActiveTradeManager.BuyOrderSide ? orderPrice - deviationQuantity : orderPrice + deviationQuantity;
 
             return (double)_OrderInfo.RoundPrice((double)stopLossPrice);
         }

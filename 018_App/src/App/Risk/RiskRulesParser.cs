@@ -45,7 +45,7 @@ namespace App.Risk
             }
             catch (Exception)
             {
-                Utils.AddMessage("RiskCalculator::Can't parse risk rules::" + riskRules);
+                Utils.Log("RiskCalculator::Can't parse risk rules::" + riskRules);
             }
 
             return baseRiskRules;

@@ -13,7 +13,7 @@ namespace Runtime.Script
     protected NETColumn()
     {
       SetProjectType(Runtime.Shared.ProjectType.CustomColumn);
-      ScriptCache.avng = com.TalnoNor.Trading.util.PlacedFrom.CUSTOM_COLUMN_BTN_SCRIPT;
+      ScriptCache.PlacedFrom = global::Charting.ActiveTradeManager.PlacedFrom.CUSTOM_COLUMN_BTN_SCRIPT;
     }
 
     public virtual void Init() { }

@@ -154,7 +154,7 @@ namespace Runtime.Script
             (this as IDisposable).Dispose();
         }
 
-        void IDisposable.Dispose()
+        public void Dispose()
         {
             this.item = null;
         }

@@ -43,5 +43,13 @@ namespace Runtime.Script
             DecimalPlaces = decimals;
             Increment = increment;
         }
+
+        /// <summary>
+        /// The same with the names the newer scripts give: precision for the decimals, step for the increment.
+        /// </summary>
+        public SimpleNumericAttribute(double min, double max, long precision, double step)
+            : this(min, max, (int)precision, step)
+        {
+        }
     }
 }

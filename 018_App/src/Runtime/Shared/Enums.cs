@@ -16,7 +16,9 @@ namespace Runtime.Shared
 		SELNOVIK_NOV = 2,
 		EasyLanguage = 10,
 		CSharp = 100,
-		VB = 0x65
+		VB = 0x65,
+		/// <summary>Not known yet: a module's info before its file is read.</summary>
+		Unknown = -1
 	}
 
     /// <summary>
@@ -35,7 +37,9 @@ namespace Runtime.Shared
         CustomColumn,
         SDK,
         Plugin,
-        TableIndicator
+        TableIndicator,
+        /// <summary>Not known yet: a module's info before its file is read.</summary>
+        Unknown = -1
     }
 
 	/// <summary>

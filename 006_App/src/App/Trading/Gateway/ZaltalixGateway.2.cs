@@ -106,11 +106,12 @@ namespace App.Trading.Gateway
             this.heartbeat = new HeartbeatChecker(this, this.orderCache);
             this.session = new GatewaySession(this, this.orderCache, this.heartbeat);
             this.session.LogonCompleted += this.OnSessionChanged;
+            // The level 1 decoder reads the quote manager's table when the decoder is built.
+            this.quoteManager = new QuoteManager(this);
             this.messageDecoder = new MessageDecoder(this);
             this.quoteCache = new ParentPushAdapter(this);
             this.CreateHistoryManagers();
             this.orderManager = new OrderManager(this, this.orderCache);
-            this.quoteManager = new QuoteManager(this);
             this.riskSettings = new StreamProcessorSettings(this);
         }
 

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.util;
 
 using com.TalnoNor.Runtime.Shared;
+using ScriptDataTypes = Runtime.Shared.ScriptDataTypes;
 
 using System.Xml;
 

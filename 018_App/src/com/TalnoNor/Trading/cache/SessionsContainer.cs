@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Google.ProtocolBuffers.Messages;
 using com.TalnoNor.Trading.util;
+using TimeZoneHelper = TradeHistory.TimeZoneConverter;
 
 namespace com.TalnoNor.Trading.cache
 {
@@ -205,7 +206,7 @@ namespace com.TalnoNor.Trading.cache
             {
                 // Without a zone id, or when the helper finds no zone, the stored value is used as
                 // is.
-                var tz = timeZoneID != null ? TimeZoneHelper.FindTimeZone(timeZoneID) : null;
+                var tz = timeZoneID != null ? TimeZoneHelper.GetTimeZone(timeZoneID) : null;
                 if (tz != null)
                 {
                     // ServerBeginDayDate is treated as UTC here and shifted into the session zone

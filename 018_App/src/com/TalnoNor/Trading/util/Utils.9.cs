@@ -35,6 +35,14 @@ namespace com.TalnoNor.Trading.util
         }
 
         /// <summary>
+        /// A decimal number read from settings text (either separator), as ParseDouble.
+        /// </summary>
+        public static double ParseDecimal(string text)
+        {
+            return Utils.ParseNumber(text);
+        }
+
+        /// <summary>
         /// Cuts the value after that many decimals (towards zero), e.g. 1.239 to 2 decimals is 1.23.
         /// </summary>
         public static double TruncateDecimals(double value, int decimals)

@@ -97,5 +97,26 @@ namespace com.TalnoNor.Trading.util
                 default: return "General";
             }
         }
+
+        /// <summary>
+        /// The label of a comparing symbol in a condition table: the operator sign for the
+        /// comparisons, the localized word for the text tests (as Condition.GetOperatorSymbol shows
+        /// an alert's operator).
+        /// </summary>
+        public static string TranslateComparingSymbol(ComparingSymbols symbol)
+        {
+            switch (symbol)
+            {
+                case ComparingSymbols.Less: return "<";
+                case ComparingSymbols.LessOrEqual: return "<=";
+                case ComparingSymbols.More: return ">";
+                case ComparingSymbols.MoreOrEqual: return ">=";
+                case ComparingSymbols.Equal: return "=";
+                case ComparingSymbols.NotEqual: return "!=";
+                case ComparingSymbols.Contains: return Charting.Localization2.Translate("PanelSettingsScreen.Alert.Contains");
+                case ComparingSymbols.NotContains: return Charting.Localization2.Translate("PanelSettingsScreen.Alert.NotContains");
+                default: return string.Empty;
+            }
+        }
     }
 }

@@ -7,7 +7,7 @@ using OrderTypes;
 namespace com.TalnoNor.Trading.util
 {
     /// <summary>
-    /// The order side of Utils (core018-orders): the confirmation text of a new order, the error of
+    /// The order side of Utils: the confirmation text of a new order, the error of
     /// a server answer, the expiry of a good-till-date order and the price display switches the
     /// instruments read.
     /// </summary>

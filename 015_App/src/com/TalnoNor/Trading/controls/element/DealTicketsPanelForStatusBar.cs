@@ -11,7 +11,6 @@ using StatusBar = App.Trading.Ui.StatusBar;
 using ITooltiper = AppPaths.ITooltiper;
 using TooltiperType = AppPaths.TooltiperType;
 using IAreaLayer = AppPaths.IAreaLayer;
-using XmlDocumentFactory = AppPaths.XmlDocumentFactory;
 
 namespace com.TalnoNor.Trading.controls.element
 {

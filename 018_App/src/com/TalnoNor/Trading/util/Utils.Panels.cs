@@ -1,0 +1,64 @@
+using System;
+using System.Globalization;
+
+namespace com.TalnoNor.Trading.util
+{
+    /// <summary>
+    /// The forms the panels call some Utils members in: the offset view mode, the clock, the
+    /// exception log, the parsing of stored numbers and the dash style of pens.
+    /// </summary>
+    public partial class Utils
+    {
+        /// <summary>
+        /// How SL/TP offsets are shown (ticks, fractional ticks for forex, points): OffsetMode.
+        /// </summary>
+        public static OffsetModeView OffsetViewMode
+        {
+            get { return Utils.OffsetMode; }
+            set { Utils.OffsetMode = value; }
+        }
+
+        public static DateTime UtcNow() { return Utils.ServerUtcTime; }
+
+        public static DateTime Time_Local() { return Utils.ServerTime; }
+
+        public static DateTime getSystemTime() { return Utils.ServerTime; }
+
+        /// <summary>
+        /// The date pickers' formats: date and short time, or the date alone (GetDateTimeFormat).
+        /// </summary>
+        public static string getDateTimeFormat() { return Utils.GetDateTimeFormat(global::Charting.PropertyKindB.DATE_TIME_SHORT); }
+
+        public static string getDateFormat() { return Utils.GetDateTimeFormat(global::Charting.PropertyKindB.ONLY_DATE); }
+
+        /// <summary>
+        /// The dash style of a line by its index, under the names the chart tools call
+        /// ApplyLineStyle by.
+        /// </summary>
+        public static System.Drawing.Pen AppendDashStyle(System.Drawing.Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
+
+        public static System.Drawing.Pen StylePen(System.Drawing.Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
+
+        public static System.Drawing.Pen __n66fb7215b9c86894b0b5526a(System.Drawing.Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
+
+        public static void handleException(Exception e, string comment) { Utils.LogException(e, comment); }
+
+        public static void ExceptionHandled(Exception e) { Utils.LogException(e, null); }
+
+        /// <summary>
+        /// A number stored as text with "." as the decimal point, whatever the user's culture.
+        /// </summary>
+        public static double ConvertToDoubleWithInvariantCulture(string text)
+        {
+            return double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// A whole quantity stored as text; throws FormatException on anything else.
+        /// </summary>
+        public static long ParseLongHard(string text)
+        {
+            return long.Parse(text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture);
+        }
+    }
+}

@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using com.TalnoNor.Trading.message;
+using Connections;
+using TradeHistory;
+using Xunit;
+using VendorServices = com.TalnoNor.Trading.VendorServices;
+
+namespace Tests.Connect006
+{
+    /// <summary>
+    /// The connection plug-in (VeldeVo.dll) against the stand-in trading server, the way the
+    /// program joins it: VendorServices.LoadVendors finds the plug-in beside the program, and a
+    /// Connections.VendorConnection of vendor "PFSX I" creates its session (GetOrderStream ->
+    /// CreateVendorInstance) and connects with host, user and password.
+    /// </summary>
+    public class ConnectionTests : IClassFixture<StandInServer>
+    {
+        private static readonly object vendorsLock = new object();
+        private static bool vendorsLoaded;
+        private readonly StandInServer server;
+
+        public ConnectionTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// Logon with the server's user and password gives connected.ok and the CONNECTED state;
+        /// a wrong password is rejected by the server (its reject message 56) and the connection
+        /// ends disconnected with the reject's text.
+        /// </summary>
+        [Fact]
+        public void LogonConnectsAndWrongPasswordIsRejected()
+        {
+            using (Session session = Connect("demo"))
+            {
+                Assert.Equal(VendorConnection.ConnectedOkStatus, session.Status);
+                Assert.True(WaitFor(() => session.Connection.State == ConnectionState.CONNECTED));
+                Assert.True(session.Connection.VendorConnectionObject.Connected);
+            }
+
+            using (Session session = Connect("wrong"))
+            {
+                Assert.Equal(VendorConnection.DisconnectedStatus, session.Status);
+                Assert.Contains("Login/password combination is not valid", session.Connection.StatusMessage);
+                Assert.NotEqual(ConnectionState.CONNECTED, session.Connection.State);
+            }
+        }
+
+        /// <summary>
+        /// After SubscribeQuote (through the connection's quote side, IConnection, as the data hub
+        /// subscribes) of an instrument the server sent, its quotes arrive as quote messages of
+        /// that tradable instrument.
+        /// </summary>
+        [Fact]
+        public void SubscribedInstrumentGetsQuotes()
+        {
+            using (Session session = Connect("demo"))
+            {
+                Assert.Equal(VendorConnection.ConnectedOkStatus, session.Status);
+                Assert.True(session.Connection.Connection.SubscribeQuote(Subscription()));
+                Assert.True(WaitFor(() => session.Received.OfType<QuoteMessage>().Count(q => q.TradableId == "1001") >= 3));
+            }
+        }
+
+        /// <summary>
+        /// Orders through the session (TradeSession). A market order is filled: the order result succeeds with the server's order number, and
+        /// the order, its position and its trade come back as messages. A limit order far from the
+        /// market rests (working order message) and can be cancelled.
+        /// </summary>
+        [Fact]
+        public void MarketOrderFillsAndLimitOrderRestsAndCancels()
+        {
+            using (Session session = Connect("demo"))
+            {
+                Assert.Equal(VendorConnection.ConnectedOkStatus, session.Status);
+                Assert.True(session.Connection.Connection.SubscribeQuote(Subscription()));
+                Assert.True(WaitFor(() => session.Received.OfType<QuoteMessage>().Any()));
+
+                App.Messages.OrderRequestMessage market = Order(10031, "t6-market");
+                OrderResult filled = session.Connection.VendorConnectionObject.PlaceOrder(market);
+                Assert.True(filled.Success, filled.Message);
+                Assert.True(WaitFor(() => session.Received.OfType<PositionMessage>().Any()
+                    && session.Received.OfType<TradeMessage>().Any()
+                    && session.Received.OfType<OpenOrderMessage>().Any(o => o.OrderNumber == filled.Message)));
+
+                App.Messages.OrderRequestMessage limit = Order(10030, "t6-limit");
+                limit.StopPrice = 1.0;
+                OrderResult resting = session.Connection.VendorConnectionObject.PlaceOrder(limit);
+                Assert.True(resting.Success, resting.Message);
+                Assert.NotEqual(filled.Message, resting.Message);
+                Assert.True(WaitFor(() => session.Received.OfType<OpenOrderMessage>().Any(o => o.OrderNumber == resting.Message)));
+
+                App.Messages.GroupedOrderMessage cancel = new App.Messages.GroupedOrderMessage();
+                cancel.Comment = resting.Message;
+                cancel.Instrument = EurUsd();
+                OrderResult cancelled = session.Connection.VendorConnectionObject.CancelOrder(cancel);
+                Assert.True(cancelled.Success, cancelled.Message);
+            }
+        }
+
+        private Session Connect(string password)
+        {
+            LoadVendors();
+            VendorConnection connection = VendorConnection.Create("connect006", "PFSX I");
+            connection.HostName = server.Address;
+            connection.UserName = "demo";
+            connection.Password = password;
+            Session session = new Session(connection);
+            session.Status = connection.Connect();
+            return session;
+        }
+
+        /// <summary>
+        /// VendorServices.LoadVendors over the tests' folder (where the build puts VeldeVo.dll, as
+        /// beside the program). Its assembly check is the terminal's start-up hook (UiHelper, which
+        /// checks in a sandbox domain): here the same rule, in this domain.
+        /// </summary>
+        private static void LoadVendors()
+        {
+            lock (vendorsLock)
+            {
+                if (vendorsLoaded)
+                    return;
+                // The plug-in's decoders report orders through the trading manager that the
+                // terminal creates at start.
+                if (TradeApplication.Instance == null)
+                    TradeApplication.Instance = new TradeApplication();
+                if (TradeApplication.Instance.TradeManager == null)
+                    TradeApplication.Instance.TradeManager = new TradingDataManager(false);
+
+                var previous = VendorServices.CheckAssemblies;
+                VendorServices.CheckAssemblies = (storage, baseType, files) =>
+                {
+                    foreach (FileInfo file in files)
+                    {
+                        try
+                        {
+                            Assembly assembly = Assembly.LoadFrom(file.FullName);
+                            if (!assembly.GetExportedTypes().Any(t => t.BaseType == baseType))
+                                continue;
+                            foreach (string name in VendorServices.GetVendorNames(assembly) ?? new string[0])
+                                if (!storage.ContainsKey(name))
+                                    storage.Add(name, assembly);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                };
+                try
+                {
+                    VendorServices.LoadVendors(Path.GetDirectoryName(typeof(ConnectionTests).Assembly.Location));
+                }
+                finally
+                {
+                    VendorServices.CheckAssemblies = previous;
+                }
+                Assert.Contains("PFSX I", VendorServices.VendorsNames);
+                vendorsLoaded = true;
+            }
+        }
+
+        private static LorbeVik.Cache.Instruments.InstrumentDescription EurUsd()
+        {
+            return LorbeVik.Cache.Instruments.InstrumentDescription.CreateInstrumentDescription(default, "1", "EUR/USD", "1001", 1);
+        }
+
+        private static App.Messages.SubscriptionList Subscription()
+        {
+            App.Messages.SubscriptionList list = new App.Messages.SubscriptionList();
+            list.Add(new App.Messages.SubscribeItem(EurUsd(), 0));
+            return list;
+        }
+
+        /// <summary>
+        /// A buy of 10000 EUR/USD, day order; priority is the order type (10031 market, 10030 limit).
+        /// </summary>
+        private static App.Messages.OrderRequestMessage Order(int type, string clientId)
+        {
+            App.Messages.OrderRequestMessage order = new App.Messages.OrderRequestMessage();
+            order.Instrument = EurUsd();
+            order.DisplayQuantity = 10000;
+            order.Price = 1;
+            order.Priority = type;
+            order.TimeInForce = 10008;
+            order.ClientOrderId = clientId;
+            return order;
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            DateTime deadline = DateTime.UtcNow.AddSeconds(10);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > deadline)
+                    return false;
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// One connection, the messages it received, and its session closed in Dispose.
+        /// </summary>
+        private sealed class Session : IDisposable
+        {
+            public readonly VendorConnection Connection;
+            public readonly ConcurrentQueue<Message> Received = new ConcurrentQueue<Message>();
+            public string Status;
+
+            public Session(VendorConnection connection)
+            {
+                Connection = connection;
+                connection.MessageArrived += (name, message) => Received.Enqueue(message);
+            }
+
+            public void Dispose()
+            {
+                Connection.Dispose();
+            }
+        }
+    }
+}
