@@ -34,6 +34,9 @@ namespace Tests.Scripts014
             "010_HiloEscandina/src/HiloEscandina.cs",
             "012_L2/src/L2.cs",
             "022_Volume/src/VWAP.cs",
+            "022_Volume/src/RVOL.cs",
+            "005_Valnolor/src/MultiMovAvg.cs",
+            "005_Valnolor/src/SuperTrendMTv3.cs",
         };
 
         public readonly Dictionary<string, Tuple<bool, List<CompilerError>>> Results = new Dictionary<string, Tuple<bool, List<CompilerError>>>();
