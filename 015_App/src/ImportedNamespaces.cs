@@ -539,6 +539,7 @@ namespace ct { }
 namespace dAwB { }
 namespace dal { }
 namespace dal.dalfactory { }
+namespace dh { }
 namespace dx { }
 namespace eg { }
 namespace eh { }

@@ -62,5 +62,29 @@ namespace AppPaths
 			get { return Tooltip; }
 			set { Tooltip = value; }
 		}
+
+		/// <summary>The field of that name in the list (null when there is none).</summary>
+		public static ConnectionField getPropertyVo(ArrayList properties, string name)
+		{
+			return Find(properties, name) as ConnectionField;
+		}
+
+		/// <summary>The key a field of the same setting is removed by (its name).</summary>
+		public string QueryForDelete()
+		{
+			return Name;
+		}
+
+		/// <summary>Removes the field of that name from the list.</summary>
+		public static void Remove(ArrayList properties, string name)
+		{
+			RemoveProperty(properties, name);
+		}
+
+		/// <summary>The names of the fields that follow this one (the form enables or shows them by its value).</summary>
+		public System.Collections.Generic.List<string> DependentFields
+		{
+			get { return ActiveDependencies; }
+		}
 	}
 }

@@ -338,5 +338,38 @@ namespace AdvancedControls
                 stateStyles = hmmm
             };
         }
+
+        // The names the forms call for the factories and setters above.
+        public static ButtonStyleMap Create(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
+        public static ButtonStyleMap FromStyle(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
+        public static ButtonStyleMap Get(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
+        public static ButtonStyleMap CreateNew(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
+        public static ButtonStyleMap CreateFromBase(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
+        public static ButtonStyleMap CreateStyleSettingsForStyle(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
+        public static ButtonStyleMap GenerateDefaultColors(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
+        public static ButtonStyleMap __n529e2c5dd45c448939959769(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
+        public static ButtonStyleMap CreateStateStyles(PaintStyle @default, PaintStyle hover, PaintStyle pressed) => CreateFromColorSets(@default, hover, pressed);
+        public void SetImages(Image @default, Image hover, Image pressed, Image disabled) => SetBaseImages(@default, hover, pressed, disabled);
+        public void SetImages(Image @default, Image hover) => SetBaseImages(@default, hover, @default, @default);
+        public void SetRegularImages(Image @default, Image hover, Image pressed, Image disabled) => SetBaseImages(@default, hover, pressed, disabled);
+        public void SetUncheckedImages(Image @default, Image hover, Image pressed, Image disabled) => SetBaseImages(@default, hover, pressed, disabled);
+        public void SetUncheckedStatusImages(Image @default, Image hover, Image pressed, Image disabled) => SetBaseImages(@default, hover, pressed, disabled);
+        public void SetCheckStatusImages(Image @checked, Image checkedHover, Image checkedPressed, Image checkedDisabled) => SetCheckedImages(@checked, checkedHover, checkedPressed, checkedDisabled);
+        public void SetCheckedStateImages(Image @checked, Image checkedHover, Image checkedPressed, Image checkedDisabled) => SetCheckedImages(@checked, checkedHover, checkedPressed, checkedDisabled);
+        public void SetBackgroundColors(Color @default, Color hover, Color pressed, Color disabled) => SetBaseBrushes(@default, hover, pressed, disabled);
+        public void SetCheckedBackgroundColors(Color @default, Color hover, Color pressed, Color disabled) => SetCheckedBrushes(@default, hover, pressed, disabled);
+        public void SetButtonIcon(Image @default, Image hover, Image pressed, Image disabled) => SetBaseImages(@default, hover, pressed, disabled);
+        public void SetPopupButtonIcon(Image @checked, Image checkedHover, Image checkedPressed, Image checkedDisabled) => SetCheckedImages(@checked, checkedHover, checkedPressed, checkedDisabled);
+
+        /// <summary>
+        /// Sets the border pen of the four unchecked states, as SetBaseBrushes does the background.
+        /// </summary>
+        public void SetBorderColors(Color @default, Color hover, Color pressed, Color disabled)
+        {
+            this[AdvancedButtonState.Normal].BorderPen = @default.ToPen();
+            this[AdvancedButtonState.Hover].BorderPen = hover.ToPen();
+            this[AdvancedButtonState.Pressed].BorderPen = pressed.ToPen();
+            this[AdvancedButtonState.Disabled].BorderPen = disabled.ToPen();
+        }
     }
 }

@@ -160,7 +160,7 @@ namespace AdvancedControls
 
 			// Precedence: disabled, then error, then read-only, then focus, then hover; read-only
 			// shares the disabled pen.
-			Pen pen = borderPen;
+			Pen pen = customBorderPen ?? borderPen;
 
 			if (!InnerNumeric.Enabled)
 				pen = disabledBorderPen;
@@ -521,6 +521,80 @@ namespace AdvancedControls
 		{
 			InnerNumeric.SetCustomError(errorText);
 		}
+
+		// The names the forms use for the members above.
+		public AdvancedNumeric Numeric => InnerNumeric;
+
+		public AdvancedNumeric NumericObject => InnerNumeric;
+
+		private Pen customBorderPen;
+
+		// Border colour of the normal state; Color.Empty draws the theme's border.
+		public Color CustomBorderColor
+		{
+			get { return customBorderPen?.Color ?? Color.Empty; }
+			set
+			{
+				customBorderPen = value.IsEmpty ? null : new Pen(value);
+				Invalidate();
+			}
+		}
+
+		public event EventHandler ValueChanged
+		{
+			add { ValueChangedHandler += value; }
+			remove { ValueChangedHandler -= value; }
+		}
+
+		public decimal GetValue() => Value;
+
+		public void SetValue(decimal value) => Value = value;
+
+		public decimal GetMinimum() => Minimum;
+
+		public void SetMinimum(decimal minimum) => Minimum = minimum;
+
+		public void SetMaximum(decimal maximum) => Maximum = maximum;
+
+		public void SetIncrement(decimal increment) => Increment = increment;
+
+		public void SetDecimalPlaces(int decimalPlaces) => DecimalPlaces = decimalPlaces;
+
+		public AdvancedNumeric InnerControl => InnerNumeric;
+
+		public decimal MinimumLimit
+		{
+			get { return Minimum; }
+			set { Minimum = value; }
+		}
+
+		public decimal MaximumLimit
+		{
+			get { return Maximum; }
+			set { Maximum = value; }
+		}
+
+		public decimal MinimumValue => Minimum;
+
+		public decimal MaximumValue => Maximum;
+
+		public bool ThousandsSeparator
+		{
+			get { return InnerNumeric.ThousandsSeparator; }
+			set { InnerNumeric.ThousandsSeparator = value; }
+		}
+
+		public void SetThousandsSeparator(bool thousandsSeparator) => ThousandsSeparator = thousandsSeparator;
+
+		public EventHandler GetValueChangedHandler() => ValueChangedHandler;
+
+		public void SetValueChangedHandler(EventHandler handler) => ValueChangedHandler = handler;
+
+		public EventHandler GetValueChanged() => ValueChangedHandler;
+
+		public void SetValueChanged(EventHandler handler) => ValueChangedHandler = handler;
+
+		public void SetCustomBackColor(Color color) => InnerNumeric.CustomBackColor = color;
 
 	}
 }

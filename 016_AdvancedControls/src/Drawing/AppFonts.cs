@@ -275,6 +275,19 @@ namespace Drawing
 			get { return Font12; }
 		}
 
+		// Accessor forms the screens call for the fonts above.
+		public Font GetDefaultFont() => DefaultFont;
+
+		public Font GetRegularFont() => Font12;
+
+		public Font GetBoldFont() => Font12Bold;
+
+		public Font GetHeaderFont() => CaptionFont;
+
+		public Font RegularBoldText() => Font12Bold;
+
+		public Font SmallRegularText() => Font11;
+
 		public Font FormFont
 		{
 			get { return Font12; }

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using AppPaths;
+using Language = AppPaths.Localizer;
 using Theming;
 using Forms2;
 

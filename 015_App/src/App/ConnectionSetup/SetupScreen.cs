@@ -15,6 +15,7 @@ using com.TalnoNor.Trading.controls.element;
 using __nace610bb5dc23c8bbc321a66;
 using __nfbd2a975eb46aab1823cd5cc;
 using __n87f25a92f642ed04df4e8b0e;
+using ConnectionList = Connections.ConnectionList;
 
 namespace App.ConnectionSetup
 {

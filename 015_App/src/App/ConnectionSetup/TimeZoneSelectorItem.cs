@@ -30,7 +30,7 @@ namespace App.ConnectionSetup {
 
         public System.Drawing.Rectangle TextBounds = new System.Drawing.Rectangle(0, 0, 0, 0);
 
-        public TooltipPlacement(AppPaths.Tooltiper tooltiper) {
+        public TooltipPlacement(Screens.Tooltiper tooltiper) {
             Tooltiper = tooltiper;
         }
     }

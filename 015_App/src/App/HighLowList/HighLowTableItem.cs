@@ -4,6 +4,7 @@ using System;
 
 namespace App.HighLowList
 {
+    using AppContext = global::Charting.AppContext;
     public class HighLowTableItem : TableItemBase, ITableItem
     {
         private int itemNumber;

@@ -4,6 +4,7 @@ using System;
 
 namespace App.MarketConsensus
 {
+    using AppContext = global::Charting.AppContext;
     /// <summary>
     /// Model of Market Consensus Data. Represents a single instance of the <see cref="MarketConsensusData"/> data model.
     /// </summary>

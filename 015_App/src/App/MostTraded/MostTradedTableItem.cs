@@ -4,6 +4,7 @@ using System;
 
 namespace App.MostTraded
 {
+    using AppContext = global::Charting.AppContext;
     /// <summary>
     /// Represents a model item for the most traded instruments table
     /// </summary>

@@ -3661,6 +3661,30 @@ public class ThemeColors
     public string Chart_BilletHoverCursor => App.Runtime.ThemeManager.Instance.ActiveTheme.Chart_BilletHoverCursor;
 
     /// <summary>
+    /// The theme's named fonts: the UI font of the active theme at that pixel size and style.
+    /// </summary>
+    public Font Font_12px_bold => App.Runtime.ThemeManager.Instance.GetFonts().Font12Bold;
+    public Font Font_11_25px_regular => App.Runtime.ThemeManager.Instance.GetFonts().Font11_25;
+    public Font Font_12px_regular => App.Runtime.ThemeManager.Instance.GetFonts().Font12;
+    public Font Font_13px_regular => App.Runtime.ThemeManager.Instance.GetFonts().Font13;
+    public Font Font_9px_regular => App.Runtime.ThemeManager.Instance.GetFonts().Font9;
+    public Font Font_9px_bold => App.Runtime.ThemeManager.Instance.GetFonts().Font9Bold;
+    public Font Font_15px_regular => App.Runtime.ThemeManager.Instance.GetFonts().Font15;
+    public Font Font_15px_bold => App.Runtime.ThemeManager.Instance.GetFonts().Font15Bold;
+    public Font Font_17_5px_regular => App.Runtime.ThemeManager.Instance.GetFonts().Font17_5;
+    public Font Font_11_25px_bold => App.Runtime.ThemeManager.Instance.GetFonts().Font11_25Bold;
+    public Font Font_7px_bold => App.Runtime.ThemeManager.Instance.GetFonts().Font7;
+    public Font Font_10_25px_regular => App.Runtime.ThemeManager.Instance.GetFonts().Font10_25;
+    public Font Font_16px_bold => App.Runtime.ThemeManager.Instance.GetFonts().Font16Bold;
+    public Font Font_14px_bold => App.Runtime.ThemeManager.Instance.GetFonts().Font14Bold;
+    public Font Font_11px_regular => App.Runtime.ThemeManager.Instance.GetFonts().Font11;
+    public Font Font_10px_regular => App.Runtime.ThemeManager.Instance.GetFonts().Font10;
+    public Font Font_20px_regular => App.Runtime.ThemeManager.Instance.GetFonts().Font20;
+    public Font Font_18px_bold => App.Runtime.ThemeManager.Instance.GetFonts().Font18Bold;
+    public Font Font_14px_regular => App.Runtime.ThemeManager.Instance.GetFonts().Font14;
+    public Font Font_10px_bold => App.Runtime.ThemeManager.Instance.GetFonts().Font10Bold;
+
+    /// <summary>
     /// The WPF colour slots live in methods of their own: a method that names a WPF type fails as
     /// a whole where WPF is absent (Mono), and ToXml, FromXml and the class itself must work there.
     /// The slots keep their values boxed, keyed by property name.

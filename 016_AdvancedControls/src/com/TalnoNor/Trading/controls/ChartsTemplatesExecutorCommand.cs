@@ -10,6 +10,11 @@ namespace com.TalnoNor.Trading.controls {
 
 		Create,
 		Delete,
-		Set
+		Set,
+		//Names the template menus use for the commands above
+		NewTemplate = Create,
+		DeleteTemplate = Delete,
+		LoadTemplate = Set,
+		SetActive = Set
 	}
 }

@@ -7,6 +7,8 @@ namespace com.TalnoNor.Trading.controls {
 	/// </summary>
 	[Obfuscation(ApplyToMembers = true, Exclude = true)]
 	public enum QuickTableFilterExecutorCommand {
-		SetFilter
+		SetFilter,
+		//Applies the column's default filter
+		ApplyDefaultFilter
 	}
 }

@@ -7,6 +7,10 @@ namespace com.TalnoNor.Trading.controls {
 	/// </summary>
 	[Obfuscation(ApplyToMembers = true, Exclude = true)]
 	public enum QuickTreeExecutorCommand {
-		RenameNode
+		RenameNode,
+		//Selects a node (node, bool, bool)
+		COMMAND_ADD_NODE,
+		//Clears the selection
+		COMMAND_CLEAR_ALL
 	}
 }

@@ -15,13 +15,13 @@ namespace com.TalnoNor.Trading.controls.panels
             Value = value;
         }
 
-        public string Serialize() => ObjectSerializer.serializeObject(this);
+        public string Serialize() => SettingsSerializer.Serialize(this);
 
         /// <summary>
         /// Builds a container from text made by Serialize; what happens on malformed input depends
-        /// on ObjectSerializer.
+        /// on SettingsSerializer.
         /// </summary>
         public static SymbolInfoDataContainer<T> Deserialize(string inputString) =>
-            ObjectSerializer.deserializeObject<SymbolInfoDataContainer<T>>(inputString);
+            SettingsSerializer.Deserialize<SymbolInfoDataContainer<T>>(inputString);
     }
 }

@@ -10,6 +10,13 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 		None,
 		First,
 		Last,
-		Middle
+		Middle,
+		//Names the forms use for the positions above
+		Left = First,
+		Right = Last,
+		Center = Middle,
+		Single = None,
+		Default = None,
+		NONE = None
 	}
 }

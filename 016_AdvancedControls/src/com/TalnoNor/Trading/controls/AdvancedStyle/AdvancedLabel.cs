@@ -43,6 +43,21 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
         public bool UseCorrectAutoSize;
 
+        // When true the label lets mouse events through to the control beneath it (its parent).
+        public bool EnableMouseTransparency { get; set; }
+
+        protected override void WndProc(ref System.Windows.Forms.Message m)
+        {
+            const int WM_NCHITTEST = 0x84;
+            const int HTTRANSPARENT = -1;
+            if (EnableMouseTransparency && m.Msg == WM_NCHITTEST)
+            {
+                m.Result = (System.IntPtr)HTTRANSPARENT;
+                return;
+            }
+            base.WndProc(ref m);
+        }
+
         public int PaddingBottom, PaddingLeft, PaddingRight, PaddingTop;
 
 

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace AccountLookup
+{
+    partial class ActionGroupOrderComparer
+    {
+        /// <summary>The group IDs in their toolbar order (the caller's own list).</summary>
+        private List<string> ActionGroups;
+    }
+}

@@ -1,0 +1,8 @@
+namespace App.ConnectionSetup
+{
+    partial class TooltipPlacement
+    {
+        /// <summary>The tooltip window the placement is for.</summary>
+        public Screens.Tooltiper Tooltiper;
+    }
+}

@@ -1,0 +1,27 @@
+using App.Panels;
+using com.TalnoNor.Trading.commons.external;
+
+namespace ExternalComponentPanels
+{
+    partial class ExternalComponentPanel
+    {
+        /// <summary>The plug-in component the panel shows.</summary>
+        private IExternalComponent wrappedComponent;
+
+        /// <summary>The header buttons a full-mode component asks for.</summary>
+        private HeaderButtonFlags _FTStatus;
+
+        private bool _AllowSymbolLinking;
+        private bool _AllowAccountLinking;
+        private bool _HasToolBar;
+
+        /// <summary>The plug-in component's name (the loader gets the component again by it).</summary>
+        public string PanelName
+        {
+            get { return ComponentName; }
+        }
+
+        /// <summary>Whether the panel has a location of its own (kept when the plug-in is reloaded).</summary>
+        public bool HasLocation { get; set; }
+    }
+}
