@@ -4,6 +4,7 @@
 // type name are left out (a namespace of that name would hide the type).
 
 namespace AccountColumns { }
+namespace ActionMenu { }
 namespace AccountEvents { }
 namespace AccountSelection.Display { }
 namespace AccountServices { }
@@ -11,6 +12,7 @@ namespace Accounting { }
 namespace AccountsModel { }
 namespace AlertStorage { }
 namespace AlgorithmResults { }
+namespace App.Actions { }
 namespace App.Login { }
 namespace App.Theming { }
 namespace AppServices { }
@@ -339,6 +341,22 @@ namespace TradeControlsBase { }
 namespace TradeControlsBase.TradeTicket { }
 namespace TradeControlsBase.UI { }
 namespace TradeLibrary.application { }
+namespace TradeLogic { }
+namespace TradeLogic.Charting { }
+namespace TradeLogic.Orders { }
+namespace TradeLogic.Provider { }
+namespace TradeLogic.infrastructure.common { }
+namespace TradeLogic.TradeLogicData { }
+namespace TradeLogic.Common { }
+namespace TradeLogic.Products { }
+namespace TradeLogic.frontend { }
+namespace TradeLogic.frontend.language { }
+namespace TradeLogic.backend { }
+namespace TradeLogic.handlers { }
+namespace TradeLogic.misc { }
+namespace TradeLogic.orders { }
+namespace TradeLogic.annotations { }
+namespace TradeLogic.application.commonMessages.eventArgs { }
 namespace TradeLogicUserCore { }
 namespace TradeModels { }
 namespace TradeRequests { }

@@ -21,6 +21,8 @@ using com.TalnoNor.Trading.util;
 namespace AccountLookup
 {
     using AccountGroup = OrderTypes.AccountGroup;
+    using ILookupEntity = Instruments2.IInstrumentItem;
+    using IToolStripItemProvider = AdvancedControls.IToolStripItemHost;
     [ScreenName("AdvancedAccountLookup")]
     internal partial class AccountLookupComboBox<T> : AdvancedLookup<T>, IToolStripItemProvider where T : class, ILookupEntity
     {
@@ -482,7 +484,7 @@ namespace AccountLookup
                 cancelButton = new AdvancedButton();
                 cancelButton.Bounds = new Rectangle(393, Height - 33, 98, 23);
                 cancelButton.Click += OnCancelClick;
-                cancelButton.Style = AdvancedButtonStyle.Cancel;
+                cancelButton.Style = AdvancedButtonStyle.CancelButton;
                 cancelButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
                 this.Controls.Add(cancelButton);
 

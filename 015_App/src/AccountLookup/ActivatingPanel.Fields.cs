@@ -14,5 +14,8 @@ namespace AccountLookup
         private Overlays.OverlayLabel placeholderLabel;
         private Rectangle gapBounds;
         private System.ComponentModel.IContainer components;
+        private AppSettings.IImageStateSource imageStateSource;
+        private bool keepActivated;
+        private Image actionImage;
     }
 }

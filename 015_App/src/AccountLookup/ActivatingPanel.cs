@@ -85,7 +85,7 @@ namespace AccountLookup
             activatingButton.Click += OnActivationButtonClick;
             activatingButton.CheckedChanged += OnActivationCheckedChanged;
             activatingButton.Name = "activatingButton";
-            activatingButton.AdvancedButtonStyle = AdvancedButtonStyle.GroupedHorizontal;
+            activatingButton.AdvancedButtonStyle = AdvancedButtonStyle.GroupButton;
             activatingButton.GroupLocation = AdvancedButtonGroupLocation.Right;
             // The panel starts at the button's size; content is later laid out to the right of it.
             Size = activatingButton.Size;

@@ -16,5 +16,7 @@ namespace AccountLookup
         private bool isMultiSelected;
         private bool allowMultySelect;
         private bool allowEmptySelection;
+        private bool useAllItem;
+        private Dictionary<string, int> itemIndexCache;
     }
 }

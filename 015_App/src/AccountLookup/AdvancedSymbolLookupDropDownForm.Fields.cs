@@ -25,5 +25,7 @@ namespace AccountLookup
     {
         private Size MaximumSize;
         private Size MinimumSize;
+        /// <summary>The filter box takes the focus each time the form is shown (as the other rendering of the form does).</summary>
+        private bool focusTextBoxOnShowingFormFlag = true;
     }
 }

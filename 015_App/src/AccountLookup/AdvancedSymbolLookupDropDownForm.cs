@@ -19,6 +19,8 @@ using Screens;
 using LorbeVik.Cache.Instruments;
 
 using SmartInputMode = AccountLookup.LookupInstrumentType;
+using SelectionMode = App.Trees.SelectionMode;
+using AdvancedLinkLabel = AdvancedControls.BrandingLinkLabel;
 
 namespace AccountLookup
 {
@@ -2079,17 +2081,17 @@ namespace AccountLookup
 			this.panelButtons.kryptonLineHorizontal1.SetFirstColor(colors.Window_SeparatorConfirmTopColor);
 			this.panelButtons.kryptonLineHorizontal1.SecondColor = colors.Window_SeparatorConfirmBottomColor;
 			this.InfoLabel.LinkColor = colors.LinkColor;
-			ButtonStyle2 selectButtonClrs = ButtonStyle2.GenerateDefaultColors(AdvancedButtonStyle.Style_DefaultBackground);
+			ButtonStyle2 selectButtonClrs = ButtonStyle2.GenerateDefaultColors(AdvancedButtonStyle.Standard);
 			Bitmap collapseAllBmpNormal = theme.GetBitmap("components.advanced_symbol_lookup.icon_collapse_all_default.png", false);
 			Bitmap collapseAllBmpMouseOver = theme.GetBitmap("components.advanced_symbol_lookup.icon_collapse_all_hover.png", false);
 			selectButtonClrs.SetImages(collapseAllBmpNormal, collapseAllBmpMouseOver, collapseAllBmpMouseOver, null);
 			this.collapceAllButton.ApplyStyles(selectButtonClrs);
-			ButtonStyle2 selectButtonClrs2 = ButtonStyle2.GenerateDefaultColors(AdvancedButtonStyle.Style_DefaultBackground);
+			ButtonStyle2 selectButtonClrs2 = ButtonStyle2.GenerateDefaultColors(AdvancedButtonStyle.Standard);
 			Bitmap expandExchangesBmpNormal = theme.GetBitmap("components.advanced_symbol_lookup.icon_expand_exchanges_default.png", false);
 			Bitmap expandExchangesBmpMouseOver = theme.GetBitmap("components.advanced_symbol_lookup.icon_expand_exchanges_hover.png", false);
 			selectButtonClrs2.SetImages(expandExchangesBmpNormal, expandExchangesBmpMouseOver, expandExchangesBmpMouseOver, null);
 			this.expandExchangesButton.ApplyStyles(selectButtonClrs2);
-			ButtonStyle2 selectButtonClrs3 = ButtonStyle2.GenerateDefaultColors(AdvancedButtonStyle.Style_DefaultBackground);
+			ButtonStyle2 selectButtonClrs3 = ButtonStyle2.GenerateDefaultColors(AdvancedButtonStyle.Standard);
 			Bitmap expandTypesBmpNormal = theme.GetBitmap("components.advanced_symbol_lookup.icon_expand_types_default.png", false);
 			Bitmap expandTypesBmpMouseOver = theme.GetBitmap("components.advanced_symbol_lookup.icon_expand_types_hover.png", false);
 			selectButtonClrs3.SetImages(expandTypesBmpNormal, expandTypesBmpMouseOver, expandTypesBmpMouseOver, null);
@@ -2630,13 +2632,13 @@ namespace AccountLookup
 			this.okButton.Name = "okButton";
 			this.okButton.Size = new Size(100, 23);
 			this.okButton.TabIndex = 2;
-			this.okButton.Style = AdvancedButtonStyle.Style_CustomEmbeddedButtonOK;
+			this.okButton.Style = AdvancedButtonStyle.Standard;
 			this.okButton.Click += new EventHandler(this.okButton_Click);
 			this.cancelButton.Location = new Point(310, 10);
 			this.cancelButton.Name = "cancelButton";
 			this.cancelButton.Size = new Size(100, 23);
 			this.cancelButton.TabIndex = 1;
-			this.cancelButton.Style = AdvancedButtonStyle.Style_CustomEmbeddedButtonCancel;
+			this.cancelButton.Style = AdvancedButtonStyle.CancelButton;
 			this.cancelButton.Click += new EventHandler(this.cancelButton_Click);
 			this.selectAllCheckBox.BackColor = Color.FromArgb(200, 200, 200);
 			this.selectAllCheckBox.Location = new Point(7, 10);

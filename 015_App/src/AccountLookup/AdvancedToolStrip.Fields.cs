@@ -12,5 +12,9 @@ namespace AccountLookup
     {
         private bool inHeaderNow;
         private List<RibbonCommand> buttons;
+        private ButtonEventHandler ToolStripButtonClicked;
+        private ButtonEventHandler ToolStripButtonDragged;
+        private Point dragStartPoint;
+        private string currentToolTip;
     }
 }

@@ -15,9 +15,9 @@ using Screens;
 namespace AccountLookup
 {
     [ScreenName("PopupMultiCkeckBoxForm")]
-    public class CheckBoxListPopupForm : PopupFormBase
+    public partial class CheckBoxListPopupForm : PopupFormBase
     {
-        private static CheckBoxListPopupForm instance;
+        internal static CheckBoxListPopupForm instance;
 
         private QuickTable dataTable;
         private STBoolTableSearch searchBox;

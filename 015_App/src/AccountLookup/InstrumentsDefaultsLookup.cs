@@ -17,6 +17,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Timers;
 using __nd2716bc18dd2c4f79f2704ca;
+using SelectionMode = App.Trees.SelectionMode;
 
 namespace AccountLookup
 {

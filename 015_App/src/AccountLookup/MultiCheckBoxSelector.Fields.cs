@@ -10,5 +10,7 @@ namespace AccountLookup
     partial class MultiCheckBoxSelector
     {
         private List<BoolValue> valueList;
+        private RefreshHandler refreshCallback;
+        private string popupButtonText;
     }
 }

@@ -68,7 +68,7 @@ namespace AccountLookup
         /// A sub-button callback switches the drop-down button to glyph style and stops it from
         /// opening the popup on a click.
         /// </summary>
-        public MultiCheckBoxSelector(Resources.RefreshHandler buttonCallback = null, string buttonText = null, System.EventHandler subButtonCallBack = null)
+        public MultiCheckBoxSelector(RefreshHandler buttonCallback = null, string buttonText = null, System.EventHandler subButtonCallBack = null)
         {
             if (subButtonCallBack != null)
             {

@@ -100,7 +100,7 @@ namespace AccountLookup
             if (advancedButton != null)
             {
                 Theme theme = AppContext2.Current2().ThemeColors;
-                ButtonStyle2 styleActive = ButtonStyle2.FromStyle(AdvancedButtonStyle.v4_style_common_refreshBtn);
+                ButtonStyle2 styleActive = ButtonStyle2.FromStyle(AdvancedButtonStyle.NumericButton);
 
                 Bitmap imageNormal = theme.GetBitmap("common_icons.icon_refresh.png", false);
                 Bitmap imageDis = theme.GetBitmap("common_icons.icon_refresh_disabled.png", false);

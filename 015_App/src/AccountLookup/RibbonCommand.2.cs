@@ -63,6 +63,7 @@ namespace AccountLookup
 
         // The text key under the other names its callers use.
         public string TitleKey { get { return text; } }
+        public string Caption { get { return text; } }
         public string NameKey { get { return text; } }
         public string Key { get { return id; } }
         public bool IsVisible { get { return visible; } set { visible = value; } }

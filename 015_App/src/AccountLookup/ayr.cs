@@ -21,7 +21,7 @@ namespace AccountLookup
     /// <summary>
     /// 动作组
     /// </summary>
-    public class MenuGroup : RibbonCommand
+    public partial class MenuGroup : RibbonCommand
     {
 
         public MenuGroup(string key)

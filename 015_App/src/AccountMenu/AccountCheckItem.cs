@@ -3,6 +3,7 @@ using System.Drawing;
 using com.TalnoNor.Trading.cache;
 using Controls2;
 using Core2;
+using ChartActionMenuItem = App.Panels.ChartActionMenuItem;
 
 namespace AccountMenu {
     class AccountCheckItem : ChartActionMenuItem, IMeasurableMenuItem {

@@ -102,15 +102,15 @@ namespace AccountMenu {
             if (account == null) return demoText;
 
             switch (account.Type) {
-                case AccountSeal.DEMO:
+                case AccountSeal.Demo:
                     return demoText;
-                case AccountSeal.LIVE:
+                case AccountSeal.Live:
                     return liveText;
-                case AccountSeal.CONTEST:
+                case AccountSeal.Contest:
                     return contestText;
-                case AccountSeal.FUNDED:
+                case AccountSeal.Funded:
                     return challengeText;
-                case AccountSeal.CHALLENGE:
+                case AccountSeal.Challenge:
                     return fundedText;
                 default:
                     return demoText;
@@ -133,15 +133,15 @@ namespace AccountMenu {
             if (account == null) return demoBrush;
 
             switch (account.Type) {
-                case AccountSeal.DEMO:
+                case AccountSeal.Demo:
                     return demoBrush;
-                case AccountSeal.LIVE:
+                case AccountSeal.Live:
                     return liveBrush;
-                case AccountSeal.CONTEST:
+                case AccountSeal.Contest:
                     return contestBrush;
-                case AccountSeal.FUNDED:
+                case AccountSeal.Funded:
                     return challengeBrush;
-                case AccountSeal.CHALLENGE:
+                case AccountSeal.Challenge:
                     return fundedBrush;
                 default:
                     return demoBrush;

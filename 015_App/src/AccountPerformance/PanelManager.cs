@@ -18,6 +18,20 @@ using Scripting;
 using ScriptHistory;
 using TalnoNor.Workspaces;
 using Trading.Plugins;
+using TradePanel = App.Panels.ApplicationPanelBase;
+using ExternalComponentPanel = ExternalComponentPanels.ExternalComponentPanel;
+using AssetsPanel = App.Panels.AssetsPanel;
+using BasketPanel = App.Panels.BasketPanel;
+using BrowserPanel = App.Panels.BrowserPanel;
+using RiskCalculatorPanel = App.Panels.RiskCalculatorPanel;
+using InstrumentDetailsPanel = App.Panels.InstrumentDetailsPanel;
+using ProductsPanel = App.Panels.ProductsPanel;
+using TradingCentralPanel = App.Panels.TradingCentralPanel;
+using HighLowListPanel = App.Panels.HighLowListPanel;
+using GainersLosersListPanel = App.Panels.GainersLosersListPanel;
+using DividendsCalendarPanel = App.Panels.DividendsCalendarPanel;
+using NotificationsPanel = App.Panels.NotificationsPanel;
+using AccountOperationPanel = App.Panels.AccountOperationPanel;
 
 namespace AccountPerformance
 {

@@ -13,7 +13,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using TableRow = QuickTableControls.TableRow;
-using static com.TalnoNor.Trading.controls.element.AccountPerfomanceControl;
+using com.TalnoNor.Trading.controls.element.AccountPerfomanceControl;
 
 namespace AccountPerformanceUi
 {

@@ -12,15 +12,18 @@ namespace Accounts
 		protected Dictionary<int, object> dynamicValues { get { return ExtraValues; } }
 		protected Dictionary<int, object> fColumnsObjects { get { return ExtraValues; } }
 		protected Dictionary<int, object> extraColumnValues { get { return ExtraValues; } }
+		protected Dictionary<int, object> aoid { get { return ExtraValues; } }
 
 		protected Dictionary<int, string> customLabels { get { return ExtraLabels; } }
 		protected Dictionary<int, string> columnLabelOrange { get { return ExtraLabels; } }
 		protected Dictionary<int, string> fFieldsToShow { get { return ExtraLabels; } }
+		protected Dictionary<int, string> aoie { get { return ExtraLabels; } }
 
 		protected QuickTableControls.TableRow RowView { get { return Row; } }
 		protected QuickTableControls.TableRow fTable { get { return Row; } }
 
 		protected SessionSettings Calculations { get { return sessionSettings; } }
 		protected SessionSettings calculations { get { return sessionSettings; } }
+		protected SessionSettings aohw { get { return sessionSettings; } }
 	}
 }

@@ -24,9 +24,13 @@ namespace AlertActions
         private string labelText;
         private string buttonTooltip;
         private string headerTitle;
+        private Bitmap image_Default;
+        private Bitmap image_Hover;
     }
     partial class AlertRow
     {
+        private static int itemCounter;
+        internal OrderTypes.Alert alert;
         private string itemId;
     }
 }

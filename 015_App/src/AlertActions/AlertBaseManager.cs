@@ -12,6 +12,7 @@ using ITableItem2;
 using QuickTableControls;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
+using Alert = OrderTypes.Alert;
 
 namespace AlertActions
 {

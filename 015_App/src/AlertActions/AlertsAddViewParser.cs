@@ -9,6 +9,9 @@ using Instruments2;
 using ITableItem2;
 using Resources;
 using TableAlerts;
+using ConditionOperator = OrderTypes.ComparisonOperator;
+using Condition2 = OrderTypes.Condition;
+using ConditionGroup = OrderTypes.ConditionGroup;
 
 namespace AlertActions
 {

@@ -14,6 +14,9 @@ using QuickTableControls;
 using Resources;
 using TableAlerts;
 using TableRow = QuickTableControls.TableRow;
+using ConditionOperator = OrderTypes.ComparisonOperator;
+using Condition2 = OrderTypes.Condition;
+using ConditionGroup = OrderTypes.ConditionGroup;
 
 namespace AlertActions
 {
@@ -97,19 +100,19 @@ namespace AlertActions
             //Constants
             textOperatorItems = new List<object>();
             textOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.Equal, false), ConditionOperator.Equal));
-            textOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.Not_Equal, false), ConditionOperator.Not_Equal));
-            textOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.Contain, false), ConditionOperator.Contain));
+            textOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.NotEqual, false), ConditionOperator.NotEqual));
+            textOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.Contains, false), ConditionOperator.Contains));
             textOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.Start, false), ConditionOperator.Start));
             textOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.End, false), ConditionOperator.End));
             textOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.In, false), ConditionOperator.In));
             numericOperatorItems = new List<object>();
             numericOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.Equal, false), ConditionOperator.Equal));
-            numericOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.Not_Equal, false), ConditionOperator.Not_Equal));
-            numericOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.GreaterThen, false), ConditionOperator.GreaterThen));
-            numericOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.LessThen, false), ConditionOperator.LessThen));
+            numericOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.NotEqual, false), ConditionOperator.NotEqual));
+            numericOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.Greater, false), ConditionOperator.Greater));
+            numericOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.Less, false), ConditionOperator.Less));
             shortOperatorItems = new List<object>();
             shortOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.Equal, true), ConditionOperator.Equal));
-            shortOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.Contain, true), ConditionOperator.Contain));
+            shortOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.Contains, true), ConditionOperator.Contains));
             shortOperatorItems.Add(new Utils.ComboItem(Condition2.OperatorToText(ConditionOperator.End, true), ConditionOperator.End));
             
             // Localize runs after the menu items exist because it sets their text.
@@ -555,14 +558,14 @@ namespace AlertActions
                     //Wrong comparsion type check
                     if (isIgnoredProperty)
                     {
-                        if (stringItem.Operator == ConditionOperator.GreaterThen || stringItem.Operator == ConditionOperator.LessThen)
+                        if (stringItem.Operator == ConditionOperator.Greater || stringItem.Operator == ConditionOperator.Less)
                         {
                             stringItem.Operator = ConditionOperator.Equal;
                         }                        
                     }
                     else
                     {
-                        if (stringItem.Operator == ConditionOperator.Contain || stringItem.Operator == ConditionOperator.Start || stringItem.Operator == ConditionOperator.End || stringItem.Operator == ConditionOperator.In)
+                        if (stringItem.Operator == ConditionOperator.Contains || stringItem.Operator == ConditionOperator.Start || stringItem.Operator == ConditionOperator.End || stringItem.Operator == ConditionOperator.In)
                         {
                             stringItem.Operator = ConditionOperator.Equal;
                         }

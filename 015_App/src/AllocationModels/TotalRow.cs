@@ -27,6 +27,7 @@ using PortfolioModels;
 using ITableItem2;
 using LorbeVik.Cache.Instruments;
 using LorbeVik.Cache.Other;
+using InstrumentList = Trading.CustomLists.CustomList;
 
 namespace AllocationModels
 {

@@ -56,6 +56,26 @@ namespace AppPaths
 
 		public com.TalnoNor.Trading.util.FileTypesClassifier GetFileType() { return FileType; }
 
+		/// <summary>The names of the fields whose state follows this one (DependentNames).</summary>
+		public System.Collections.Generic.List<string> RelatedFields
+		{
+			get { return DependentNames; }
+		}
+
+		public System.Collections.Generic.List<string> Listeners
+		{
+			get { return DependentNames; }
+		}
+
+		/// <summary>
+		/// Updates the fields of the list that depend on the field (ApplyDependencies); false when
+		/// it has none, so nothing needs to be shown again.
+		/// </summary>
+		public static bool ShouldNotify(ArrayList properties, Charting.DynProperty field, string parentName)
+		{
+			return ApplyDependencies(properties, field, parentName);
+		}
+
 		/// <summary>The explanation shown under the field.</summary>
 		public string Hint
 		{

@@ -15,5 +15,9 @@ namespace Attachments
         private AdvancedButton pictureButton;
         private AdvancedLabel extensionLabel;
         private System.ComponentModel.IContainer components;
+        private Color defaultColor;
+        private Color hoveredColor;
+        private Image defaultImage;
+        private Image hoveredImage;
     }
 }

@@ -21,12 +21,13 @@ using PropertyTools;
 using Resources;
 using RssManagement;
 using Runtime.Shared;
-using ScriptInfo;
 using ScriptParameters;
 using LorbeVik.Cache.Instruments;
 
 namespace Builder
 {
+    using TimeFrame = Parties.TimeFrame;
+    using OptimizedParameter = Bytecode.InputItem;
     partial class BackTestSettings
     {
         private bool useWalkForward;
@@ -50,5 +51,35 @@ namespace Builder
         private List<ValueConstration> constrations;
         private List<OptimizerItem> optimizerItems;
         private List<OptTarget> optimizeFields;
+        private BuilderPanels.EditorsPanel editorsPanel;
+        private Optimization.BackTester tester;
+        private Optimization.FinanceOptimizer optimizer;
+        private string noneLabel;
+        private DateTime rangeStart;
+        private Optimization.RangeType rangeType;
+        private Optimization.ModellingScheme modellingScheme;
+        private double balance;
+        private bool multiAsset;
+        private int maxLossLevel;
+        private TimeSpan latency;
+        private bool onlyMainSession;
+        private OrderTriggerMode orderTriggerMode;
+        private TimeSpan cancelDayOrdersTime;
+        private Optimization.OptimizationAlgorithm optimizationAlgorithm;
+        private Optimization.OptimizeDirection optimizeDirection;
+        private int cycleLimit;
+        private bool useGradient;
+        private bool useSharing;
+        private bool useElitism;
+        private double crossoverProbability;
+        private double mutationProbability;
+        private int chromosomesCount;
+        private int particlesCount;
+        private double localGravityFactor;
+        private double globalGravityFactor;
+        private double partToMove;
+        private double inertia;
+        private double maxVelocity;
+        private bool isOptimize;
     }
 }

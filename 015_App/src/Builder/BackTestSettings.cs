@@ -27,7 +27,12 @@ using LorbeVik.Cache.Instruments;
 
 namespace Builder
 {
+	using TimeFrame = Parties.TimeFrame;
+	using ParameterRange = Optimization.OptimizationParameter2;
+	using OptimizedParameter = Bytecode.InputItem;
+	using IProjectInfo = App.Scripting.IModuleInfo;
 	using InstrumentCache = App.DataSource.InstrumentCache;
+	using PropertyItem = ChartStyles.PropertyItem;
 	public partial class BackTestSettings : IPropertyProvider
 	{
 		#region Fields and props

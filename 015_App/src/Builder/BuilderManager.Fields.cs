@@ -39,11 +39,24 @@ using TableRow = QuickTableControls.TableRow;
 
 namespace Builder
 {
+    using ScriptSolution = App.Scripting.Solution;
+    using IScriptModule = App.Scripting.ScriptModule2;
+    using ModuleBase = App.Scripting.ProjectModule;
     partial class BuilderManager
     {
         private bool searchRestarted;
         private ScriptRunner runner;
-        private BuilderManager instance;
+        private static BuilderManager instance;
+        private static Screens.MainForm mainForm;
+        private int editorIndex;
+        private int selectionStart;
+        private int selectionEnd;
+        private EditorsPanel lastPanel;
+        private string lastWhat;
+        private bool lastSearchUp;
+        private FindPlace lastFindPlace;
+        private Action<IAccountPerformItems> strategyLoaded;
+        private Action<PropertyHelper> indicatorLoaded;
         private List<EditorsPanel> openEditors;
         private BuilderSettings settings;
         private ScriptSolution solution;

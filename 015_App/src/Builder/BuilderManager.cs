@@ -40,6 +40,18 @@ using TableRow = QuickTableControls.TableRow;
 
 namespace Builder
 {
+	using TimeFrame = Parties.TimeFrame;
+	using OrdersPanel = BuilderPanels.OrdersPanel;
+	using OrderBookPanel = BuilderPanels.OrderBookPanel;
+	using Localizable = Charting.ILocalizable;
+	using ITableSource = App.Panels.ITableCatalog;
+	using DockPanel = TalnoNor.Workspaces.Workspace;
+	using CSharpModule = App.Scripting.CSharpModule;
+	using ScriptModule = App.Scripting.ScriptModule;
+	using ScriptSolution = App.Scripting.Solution;
+	using IScriptModule = App.Scripting.ScriptModule2;
+	using ModuleBase = App.Scripting.ProjectModule;
+	using IProjectInfo = App.Scripting.IModuleInfo;
 	/// <summary> 
 	/// Used to build C# modules and launch and test trading systems
 	/// </summary>
@@ -153,7 +165,7 @@ namespace Builder
 			KeyGestureParser.Instance();
 			RefreshBacktestPanels();
 			Localize();
-			TableSources.Register(this);
+			PanelNameMapper.SetSearcher(this);
 			ScriptNotifications.AddAlertHandler(OnScriptAlert);
 			// Strategy starts raised by scripts open the strategy through StrategyLauncher.
 			// Dispose clears this hook.
@@ -378,7 +390,7 @@ namespace Builder
 			if (solution == null)
 				return false;
 
-			return solution.SaveAll();
+			return solution.SaveChangedModules();
 		}
 
 		internal bool SaveModuleAs(IScriptModule mod, string fileName)
@@ -529,7 +541,7 @@ namespace Builder
 			// While debugging, the run is stopped if any module that will be compiled is in use by
 			// it. One stop is enough, so the loop breaks.
 			if (runner.IsDebugging)
-				foreach (ModuleBase item in solution.GetModules())
+				foreach (ModuleBase item in solution.Modules)
 				{
 					IScriptModule module = item as IScriptModule;
 					if (module != null &&
@@ -543,7 +555,7 @@ namespace Builder
 					}
 				}
 
-			foreach (ModuleBase item in solution.GetModules())
+			foreach (ModuleBase item in solution.Modules)
 			{
 				IScriptModule module = item as IScriptModule;
 				// A module compiled in the other debug mode has its result dropped, so the compile
@@ -559,7 +571,7 @@ namespace Builder
 			int debugFails = 0;
 			if (solution != null)
 			{
-				(bool success, int debugFail) = await solution.CompileAsync(isRebuild);
+				(bool success, int debugFail) = await solution.BuildAsync(isRebuild);
 				result = success;
 				debugFails = debugFail;
 			}
@@ -595,7 +607,7 @@ namespace Builder
 
 			bool result = false;
 			if (solution != null && module != null)
-				result = await solution.CompileAsync(module);
+				result = await solution.BuildAsync(module);
 
 			ShowCompileResult(result, 0);
 			return result;			
@@ -1918,7 +1930,7 @@ namespace Builder
 			else if (e.KeyData == (Keys.Control | Keys.Shift | Keys.S))
 			{
 				if (solution != null)
-					solution.SaveAll();
+					solution.SaveChangedModules();
 				e.Handled = true;
 			}
 			//Shift+F5

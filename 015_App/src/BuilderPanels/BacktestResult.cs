@@ -20,6 +20,7 @@ using System.Threading;
 using System.Xml;
 using RssManagement;
 using com.TalnoNor.Trading.util;
+using Performance;
 
 public class BacktestResult : IPerformItems
 {
@@ -350,31 +351,31 @@ public class BacktestResult : IPerformItems
         // Final balance is initial balance plus net profit, e.g. 10000 + 250.5 = 10250.5.
         this.tableData[5] = FReport.InitialBalance + FReport.NetProfit.Total;
         this.tableData[6] = FReport.NetProfit.Total;
-        this.tableData[7] = FReport.GrossProfit[StatisticRowType.eTotal];
-        this.tableData[8] = FReport.Commission[StatisticRowType.eTotal];
-        this.tableData[9] = FReport.ProfitFactor[StatisticRowType.eTotal];
-        this.tableData[10] = FReport.PayoffRatio[StatisticRowType.eTotal];
-        this.tableData[11] = FReport.SharpeRatio[StatisticRowType.eTotal];
-        this.tableData[12] = FReport.AnnualizedGain[StatisticRowType.eTotal];
+        this.tableData[7] = FReport.GrossProfit[StatisticRowType.Total];
+        this.tableData[8] = FReport.Commission[StatisticRowType.Total];
+        this.tableData[9] = FReport.ProfitFactor[StatisticRowType.Total];
+        this.tableData[10] = FReport.PayoffRatio[StatisticRowType.Total];
+        this.tableData[11] = FReport.SharpeRatio[StatisticRowType.Total];
+        this.tableData[12] = FReport.AnnualizedGain[StatisticRowType.Total];
         this.tableData[13] = FReport.minBalance;
         this.tableData[14] = FReport.MaxDrawdown;
         this.tableData[15] = FReport.RelDrawdown;
         this.tableData[16] = FReport.RecoveryFactor;
-        this.tableData[17] = FReport.NumberOfTrades[StatisticRowType.eTotal];
+        this.tableData[17] = FReport.NumberOfTrades[StatisticRowType.Total];
         this.tableData[18] = FReport.NumberOfTrades[StatisticRowType.eProfit];
         this.tableData[19] = FReport.NumberOfTrades[StatisticRowType.ELoss];
-        this.tableData[20] = FReport.AverageProfit[StatisticRowType.eTotal];
-        this.tableData[21] = FReport.AverageTradePerDay[StatisticRowType.eTotal];
-        this.tableData[22] = FReport.WinsCount[StatisticRowType.eTotal];
-        this.tableData[23] = FReport.WinsPnl[StatisticRowType.eTotal];
-        this.tableData[24] = FReport.AverageWinProfit[StatisticRowType.eTotal];
-        this.tableData[25] = FReport.ConsecWinsCount[StatisticRowType.eTotal];
-        this.tableData[26] = FReport.LargestWin[StatisticRowType.eTotal];
-        this.tableData[27] = FReport.LossesCount[StatisticRowType.eTotal];
-        this.tableData[28] = FReport.LossesPnl[StatisticRowType.eTotal];
-        this.tableData[29] = FReport.AverageLossProfit[StatisticRowType.eTotal];
-        this.tableData[30] = FReport.ConsecLossesCount[StatisticRowType.eTotal];
-        this.tableData[31] = FReport.LargestLoss[StatisticRowType.eTotal];
+        this.tableData[20] = FReport.AverageProfit[StatisticRowType.Total];
+        this.tableData[21] = FReport.AverageTradePerDay[StatisticRowType.Total];
+        this.tableData[22] = FReport.WinsCount[StatisticRowType.Total];
+        this.tableData[23] = FReport.WinsPnl[StatisticRowType.Total];
+        this.tableData[24] = FReport.AverageWinProfit[StatisticRowType.Total];
+        this.tableData[25] = FReport.ConsecWinsCount[StatisticRowType.Total];
+        this.tableData[26] = FReport.LargestWin[StatisticRowType.Total];
+        this.tableData[27] = FReport.LossesCount[StatisticRowType.Total];
+        this.tableData[28] = FReport.LossesPnl[StatisticRowType.Total];
+        this.tableData[29] = FReport.AverageLossProfit[StatisticRowType.Total];
+        this.tableData[30] = FReport.ConsecLossesCount[StatisticRowType.Total];
+        this.tableData[31] = FReport.LargestLoss[StatisticRowType.Total];
         this.tableData[32] = this.optimizingTime.Ticks;
         this.tableData[33] = this.optimizationIndex;
         // Walk-forward slots start as zero placeholders and are filled later by
@@ -384,9 +385,9 @@ public class BacktestResult : IPerformItems
         this.tableData[35] = 0L;
         this.tableData[36] = 0L;
         this.tableData[37] = 0;
-        this.tableData[38] = FReport.WinLossRatio[StatisticRowType.eTotal];
-        this.tableData[39] = Utils.CalcDinamicaDate(FReport.AverageTimeInMarket[StatisticRowType.eTotal], DateIntervalType.dit_ss);
-        this.tableData[40] = FReport.ExpectedPayoff[StatisticRowType.eTotal];
+        this.tableData[38] = FReport.WinLossRatio[StatisticRowType.Total];
+        this.tableData[39] = Utils.CalcDinamicaDate(FReport.AverageTimeInMarket[StatisticRowType.Total], DateIntervalType.dit_ss);
+        this.tableData[40] = FReport.ExpectedPayoff[StatisticRowType.Total];
     }
 
     internal static string BuildFilePath(IAccountPerformItems strat, BacktestResult.StorageLocation mode)
@@ -937,6 +938,9 @@ public class BacktestResult : IPerformItems
 
     public event ClosedPositionEventHandler ClosedPositionEvent;
 
+    /// <summary>A stored result is not running, so it never raises this.</summary>
+    public event PositionClosedDelegate PositionClosed;
+
     public List<ClosedPosition> ClosedPositions
     {
         get
@@ -952,6 +956,24 @@ public class BacktestResult : IPerformItems
         get
         {
             return this.orderBookMessages;
+        }
+    }
+
+    /// <summary>The values of the result's table row, one per optimizer column (FillTableData fills them).</summary>
+    internal ArrayList Values
+    {
+        get
+        {
+            return this.tableData;
+        }
+    }
+
+    /// <summary>The strategy's input values the result was run with.</summary>
+    internal ArrayList ParameterValues
+    {
+        get
+        {
+            return this.parameters;
         }
     }
 

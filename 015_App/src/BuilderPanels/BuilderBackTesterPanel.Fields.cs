@@ -16,7 +16,7 @@ namespace BuilderPanels
     {
         private bool isFillingSymbols;
         private bool chartUpdatePending;
-        private Indicators.IPerformItems performItems;
+        private Performance.IPerformItems performItems;
         private Charting.ProgressElement progressElement;
         private TcTr.controls.AdvancedStyle.AdvancedComboBox symbolComboBox;
     }

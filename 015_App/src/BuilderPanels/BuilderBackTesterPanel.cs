@@ -18,7 +18,7 @@ namespace BuilderPanels
         public Optimization.ScriptRunner backTester;
         public Builder.BackTestSettings testItem;
 
-        public Indicators.IPerformItems CurrentPerformItems
+        public Performance.IPerformItems CurrentPerformItems
         {
             get { return performItems; }
             set
@@ -28,8 +28,8 @@ namespace BuilderPanels
                 try {
                     // The handler is removed from the old items before the swap, so an old source
                     // never refreshes this panel again.
-                    if (performItems != null && performItems is Indicators.IAccountPerformItems)
-                        ((Indicators.IAccountPerformItems)performItems).RemoveInstrumentsChangedHandler(ScheduleInstrumentListRefresh);
+                    if (performItems != null && performItems is Performance.IAccountPerformItems)
+                        ((Performance.IAccountPerformItems)performItems).RemoveInstrumentsChangedHandler(ScheduleInstrumentListRefresh);
 
                     performItems = value;
 
@@ -37,8 +37,8 @@ namespace BuilderPanels
 
                     // The handler is attached only to IAccountPerformItems, because only that type
                     // raises instrument-change events.
-                    if (performItems != null && performItems is Indicators.IAccountPerformItems)
-                        ((Indicators.IAccountPerformItems)performItems).AddInstrumentsChangedHandler(ScheduleInstrumentListRefresh);
+                    if (performItems != null && performItems is Performance.IAccountPerformItems)
+                        ((Performance.IAccountPerformItems)performItems).AddInstrumentsChangedHandler(ScheduleInstrumentListRefresh);
 
                     // This also runs when value is null, and populate returns early when no
                     // account is connected.
@@ -778,7 +778,7 @@ namespace BuilderPanels
                     }
                     else if (CurrentPerformItems != null)
                     {
-                        var indCPI = CurrentPerformItems as Indicators.IAccountPerformItems;
+                        var indCPI = CurrentPerformItems as Performance.IAccountPerformItems;
                         if (indCPI != null)
                         {
                             if (indCPI.Instruments != null)
@@ -935,7 +935,7 @@ namespace BuilderPanels
             if (performItems == null)
                 return false;
 
-            return App.Panels.EqualityHelper.AreEqual(performItems as Indicators.IAccountPerformItems, obj);
+            return App.Panels.EqualityHelper.AreEqual(performItems as Performance.IAccountPerformItems, obj);
         }
         #endregion [Методы - Functions Callback]
 

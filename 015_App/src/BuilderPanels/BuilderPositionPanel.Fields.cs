@@ -1,3 +1,4 @@
+using BackTestingResult = Performance;
 using System;
 using System.Windows.Forms;
 
@@ -6,5 +7,6 @@ namespace BuilderPanels
     partial class BuilderPositionPanel
     {
         private BackTestingResult.IPerformItems performItems;
+        private ScriptRunner runner;
     }
 }

@@ -1,3 +1,4 @@
+using BackTestingResult = Performance;
 using System;
 using System.Windows.Forms;
 

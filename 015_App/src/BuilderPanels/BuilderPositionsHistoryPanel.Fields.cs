@@ -1,3 +1,4 @@
+using BackTestingResult = Performance;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -9,5 +10,6 @@ namespace BuilderPanels
         private BackTestingResult.IPerformItems performItems;
         private bool showEmptyText;
         private ToolStripMenuItem clearMenuItem;
+        private bool isTslMode;
     }
 }

@@ -1,3 +1,4 @@
+using BackTestingResult = Performance;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -9,5 +10,7 @@ namespace BuilderPanels
         private BackTestingResult.IPerformItems performItems;
         private ToolStripMenuItem clearMenuItem;
         private ToolStripMenuItem viewOnChartMenuItem;
+        private object rowsLock;
+        private bool isTslMode;
     }
 }

@@ -170,7 +170,7 @@ namespace BuilderPanels
 
                 logButton = new AdvancedButton();
                 logButton.Size = new Size(25, 25);
-                logButton.Style = AdvancedButtonStyle.Default;
+                logButton.Style = AdvancedButtonStyle.Standard;
                 logButton.Dock = DockStyle.Right;
                 logButton.ImageAlign = ContentAlignment.MiddleCenter;
                 toolBarPanel.Controls.Add(logButton);
@@ -191,17 +191,17 @@ namespace BuilderPanels
                 toolBarPanel.Controls.Add(separators.Last());
 
 
-                undoButton.Style = AdvancedButtonStyle.Default;
-                redoButton.Style = AdvancedButtonStyle.Default;
+                undoButton.Style = AdvancedButtonStyle.Standard;
+                redoButton.Style = AdvancedButtonStyle.Standard;
 
-                commentButton.Style = AdvancedButtonStyle.Default;
-                uncommentButton.Style = AdvancedButtonStyle.Default;
+                commentButton.Style = AdvancedButtonStyle.Standard;
+                uncommentButton.Style = AdvancedButtonStyle.Standard;
 
-                findButton.Style = AdvancedButtonStyle.Default;
-                replaceButton.Style = AdvancedButtonStyle.Default;
+                findButton.Style = AdvancedButtonStyle.Standard;
+                replaceButton.Style = AdvancedButtonStyle.Standard;
 
-                navigateForwardButton.Style = AdvancedButtonStyle.Default;
-                navigateBackButton.Style = AdvancedButtonStyle.Default;
+                navigateForwardButton.Style = AdvancedButtonStyle.Standard;
+                navigateBackButton.Style = AdvancedButtonStyle.Standard;
 
                 Array.ForEach(new AdvancedButton[] {navigateBackButton, navigateForwardButton,
                                                 findButton, replaceButton,

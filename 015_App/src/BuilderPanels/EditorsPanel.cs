@@ -1,5 +1,8 @@
 namespace BuilderPanels
 {
+    using ModuleState = App.Scripting.ProjectModule;
+    using TradingScriptObject = App.Scripting.ScriptModule2;
+    using Solution = App.Scripting.Solution;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -313,7 +316,7 @@ namespace BuilderPanels
                 {
                     outputState = value;
 
-                    outputState.AddSourceChangedHandler(SourceChanged);
+                    outputState.FileCheckRequested += SourceChanged;
 
                     this.editor.SourceModule = this.outputState;
                     this.fileName = outputState.FileName;
@@ -418,7 +421,7 @@ namespace BuilderPanels
                             // The synchronous path goes through ProjectModule, which accepts only
                             // the first non-null module; later loads into the same panel are
                             // ignored.
-                            ProjectModule = solution.LoadModule(value, false) as TradingScriptObject;
+                            ProjectModule = solution.AddModule(value, false) as TradingScriptObject;
                             success = (ProjectModule != null);
                         }
                     }
@@ -433,7 +436,7 @@ namespace BuilderPanels
                         if (solution != null && 
                            (extension == ".pcm" || extension == ".dll"))
                         {
-                            ActiveModule = solution.LoadModule(value, false);
+                            ActiveModule = solution.AddModule(value, false);
                         }
                         else
                         {
@@ -506,7 +509,7 @@ namespace BuilderPanels
                 }
 
                 string path = obj.ToString();
-                TradingScriptObject moduleState = solution.LoadModule(path, false) as TradingScriptObject;
+                TradingScriptObject moduleState = solution.AddModule(path, false) as TradingScriptObject;
                 if (moduleState != null)
                 {
                     if (RssManagement.AppContext.Current != null)
@@ -768,8 +771,8 @@ namespace BuilderPanels
 
                 if (outputState != null)
                 {
-                    outputState.RemoveSourceChangedHandler(SourceChanged);
-                    solution.UnloadModule(outputState);
+                    outputState.FileCheckRequested -= SourceChanged;
+                    solution.RemoveModule(outputState);
                 }
 
                 if (editor != null)
@@ -1318,12 +1321,12 @@ namespace BuilderPanels
                 string text = null;
                 if (enc == null)
                 {
-                    outputState.SetEncoding(null);
+                    outputState.FileEncoding = null;
                     text = BuilderManager.Instance.BuilderSettings.DefaultEncoding.GetEncoding().GetString(bytes);
                 }
                 else
                 {
-                    outputState.SetEncoding(enc);
+                    outputState.FileEncoding = enc;
                     text = enc.GetEncoding().GetString(bytes);
                 }
                 // A byte order mark decoded into the text becomes a space rather than being
@@ -1379,7 +1382,7 @@ namespace BuilderPanels
                         // A plain text file is written back in an encoding chosen from its
                         // content, falling back to the system default. A write failure is logged
                         // and the close still goes ahead.
-                        System.IO.File.WriteAllText(fileName, text, TradingScriptObject.GetFileEncoding(text, Encoding.Default));
+                        System.IO.File.WriteAllText(fileName, text, TradingScriptObject.DetectEncoding(text, Encoding.Default));
                     }
                     catch (Exception ex)
                     {

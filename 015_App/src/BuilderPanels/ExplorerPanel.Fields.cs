@@ -23,7 +23,7 @@ namespace BuilderPanels
     {
         private bool isPopulating;
         private int refreshCounter;
-        private string workingDirectory;
+        private static string workingDirectory;
         private bool autoRefresh;
         private QuickTree2 treeView;
         private Dictionary<string, bool> extensions;
@@ -41,5 +41,22 @@ namespace BuilderPanels
         private ToolStripMenuItem openMenuItem;
         private ToolStripSeparator separator1;
         private ToolStripMenuItem extraMenuItem;
+        private System.Threading.Thread populateThread;
+        private static App.Trees.FunctionNode lastSelectedNode;
+        private static string lastSelectedPath;
+        private string lastToolTipText;
+        private Image folderOpenImage;
+        private Image folderClosedImage;
+        private Image documentImage;
+        private Image textImage;
+        private Image settingsImage;
+        private Image scriptImage;
+
+        private partial class ClipboardState
+        {
+            internal object Item;
+            internal bool IsCopy;
+            internal FunctionNode SourceNode;
+        }
     }
 }

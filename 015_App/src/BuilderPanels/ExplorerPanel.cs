@@ -19,6 +19,7 @@ using com.TalnoNor.Trading.util;
 
 namespace BuilderPanels
 {
+	using CheckType = Builder.BuilderManager.CheckType;
 	[ScreenName("ExplorerPanel")]
 	public partial class ExplorerPanel : ApplicationPanelBase, IXmlSettingsProvider
 	{
@@ -1010,7 +1011,7 @@ namespace BuilderPanels
 			lastSelectedPath = string.Empty;
 		}
 
-		internal ExplorerPanel(Projects.Solution solution, Core2.AppContext application)
+		internal ExplorerPanel(global::App.Scripting.Solution solution, Core2.AppContext application)
 			: base(application)
 		{
 			addedBackupNames = new Dictionary<string, bool>();

@@ -49,8 +49,14 @@ namespace BuilderPanels
         private AdvancedButton replaceAllButton;
         private AdvancedButton findAllButton;
         private Padding panelPadding;
-        private List<string> FindHistory;
-        private List<string> ReplaceHistory;
-        private FindPanel current;
+        private static List<string> FindHistory;
+        private static List<string> ReplaceHistory;
+        private static FindPanel current;
+        private static bool lastMatchCase;
+        private static bool lastWholeWord;
+        private static bool lastSearchUp;
+        private System.Drawing.Icon findPanelIcon;
+        private System.Drawing.Image findPanelIconSmall;
+        private System.Drawing.Image findPanelIconInverse;
     }
 }

@@ -451,7 +451,7 @@ namespace BuilderPanels
 			this.replaceAllButton.StandartContextMenuBehaviour = true;
 			this.replaceAllButton.TabIndex = 1;
 			this.replaceAllButton.TabStop = true;
-			this.replaceAllButton.Style = AdvancedButtonStyle.Button;
+			this.replaceAllButton.Style = AdvancedButtonStyle.Standard;
 			this.replaceAllButton.Text = "replace_all";
 			this.replaceAllButton.Click += this.ReplaceAll_Click;
 			this.findAllButton.Anchor = (AnchorStyles.Top | AnchorStyles.Left);
@@ -467,7 +467,7 @@ namespace BuilderPanels
 			this.findAllButton.StandartContextMenuBehaviour = true;
 			this.findAllButton.TabIndex = 1;
 			this.findAllButton.TabStop = true;
-			this.findAllButton.Style = AdvancedButtonStyle.Button;
+			this.findAllButton.Style = AdvancedButtonStyle.Standard;
 			this.findAllButton.Text = "find all";
 			this.findAllButton.Click += this.FindAll_Click;
 			this.replaceButton.Anchor = (AnchorStyles.Top | AnchorStyles.Left);
@@ -482,7 +482,7 @@ namespace BuilderPanels
 			this.replaceButton.StandartContextMenuBehaviour = true;
 			this.replaceButton.TabIndex = 0;
 			this.replaceButton.TabStop = true;
-			this.replaceButton.Style = AdvancedButtonStyle.Button;
+			this.replaceButton.Style = AdvancedButtonStyle.Standard;
 			this.replaceButton.Text = "replace";
 			this.replaceButton.Click += this.Replace_Click;
 			this.findNextButton.Anchor = (AnchorStyles.Top | AnchorStyles.Left);
@@ -498,7 +498,7 @@ namespace BuilderPanels
 			this.findNextButton.StandartContextMenuBehaviour = true;
 			this.findNextButton.TabIndex = 0;
 			this.findNextButton.TabStop = true;
-			this.findNextButton.Style = AdvancedButtonStyle.Button;
+			this.findNextButton.Style = AdvancedButtonStyle.Standard;
 			this.findNextButton.Text = "find_next";
 			this.findNextButton.Click += this.FindNext_Click;
 			this.tabStrip.BackColor = System.Drawing.SystemColors.ActiveCaption;

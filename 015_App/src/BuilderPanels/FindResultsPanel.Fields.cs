@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using App.Panels;
 using Charting;
@@ -13,5 +14,6 @@ namespace BuilderPanels
     {
         private QuickTable resultsTable;
         private ChartActionToolStrip toolBar;
+        private List<FindResult> findResults;
     }
 }

@@ -13,5 +13,9 @@ namespace BuilderPanels
     {
         private int nextMenuIndex;
         private String itemId;
+        private static int itemCounter;
+        private TimeSpan elapsedTime;
+        private static ColumnParams[] fixedColumns;
+        private static ColumnParams[] parameterColumns;
     }
 }

@@ -81,5 +81,17 @@ namespace BuilderPanels
         private OptimizationRow resultTemplate;
         private OptimizationChart chart;
         private System.ComponentModel.IContainer components;
+        private RssManagement.AppContext appContext;
+        private ScriptRunner runner;
+        private ObbemexOptimizerPanel parentPanel;
+        private string guid;
+        private int optimizationIndex;
+        private string activeTableName;
+        private int xColumnIndex;
+        private int yColumnIndex;
+        private OptimizationChartType chartType;
+        private Image removeImage;
+        private Image removeHoverImage;
+        private Action<IPerformItems> resultApplied;
     }
 }

@@ -28,6 +28,9 @@ using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 
 namespace BuilderPanels
 {
+    using GroupedParameterRange = Optimization.ListParameter;
+    using ParameterRange = Optimization.OptimizationParameter2;
+    using OptimizedParameter = Bytecode.InputItem;
     [ScreenName("AdvancedVerticalScrollbar")]
     public partial class OptimizerPanel : UserControl, IThemeable, CellBase
     {
@@ -2421,7 +2424,7 @@ namespace BuilderPanels
             ((System.Windows.Forms.Control)this.addButton).Name = "addButton";
             ((System.Windows.Forms.Control)this.addButton).Size = new System.Drawing.Size(75, 21);
             ((System.Windows.Forms.Control)this.addButton).TabIndex = 4;
-            this.addButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Default;
+            this.addButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             ((System.Windows.Forms.Control)this.addButton).Text = "buttonX1";
             this.addButton.Tooltip = null;
             this.addButton.TooltipSubButton = null;

@@ -19,5 +19,7 @@ namespace BuilderPanels
     {
         private PerformanceDataProvider dataProvider;
         private PerformanceContainer performanceControl;
+        private ScriptRunner runner;
+        private bool isAlgoPerfomance;
     }
 }

@@ -75,13 +75,13 @@ namespace ChartControls
             this.Controls.Add(ControlBase);
             this.Height = ControlBase.Height;
 
-            advancedNumeric1.Minimum = (decimal)property.get_Minimum();
-            advancedNumeric1.Maximum = (decimal)property.get_Maximum();
-            advancedNumeric1.DecimalPlaces = property.get_DecimalPlaces();
-            advancedNumeric1.Increment = (decimal)property.get_Step();
+            advancedNumeric1.Minimum = (decimal)property.MinValue;
+            advancedNumeric1.Maximum = (decimal)property.MaxValue;
+            advancedNumeric1.DecimalPlaces = property.DecimalPlaces;
+            advancedNumeric1.Increment = (decimal)property.Increment;
             // The property value must be a RoundingSetting, or the cast throws
             // InvalidCastException.
-            Resources.RoundingSetting boolNumeric = (Resources.RoundingSetting)property.get_Value();
+            Resources.RoundingSetting boolNumeric = (Resources.RoundingSetting)property.Value;
             advancedCheckBox1.Checked = boolNumeric.Checker;
             decimal value = (decimal)boolNumeric.NumericValue;
             // The stored number is clamped into the property's range before being set, since
@@ -98,10 +98,10 @@ namespace ChartControls
             advancedNumeric1.ValueChanged += new EventHandler(handlerValueChanged);
             advancedCheckBox1.CheckedChanged += new EventHandler(handlerValueChanged);
 
-            ControlName = property.get_Name();
+            ControlName = property.Name;
             // Uses the display name when present, otherwise the localized text for the property
             // name.
-            SetText(!string.IsNullOrEmpty(property.get_DisplayName()) ? property.get_DisplayName() : Resources.Localizer.GetString(property.get_Name()));
+            SetText(!string.IsNullOrEmpty(property.Caption) ? property.Caption : Resources.Localizer.GetString(property.Name));
             this.Enabled = property.Enabled;
         }
 

@@ -10,6 +10,7 @@ namespace ChartControls
 {
     partial class RadioButtonSelector
     {
+        private object[] variants;
         private int selectedValue;
         private string guid;
         private System.ComponentModel.IContainer components;

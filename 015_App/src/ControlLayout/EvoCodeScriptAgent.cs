@@ -4,6 +4,10 @@ namespace ControlLayout
 	{
 		public System.Collections.ArrayList Properties;
 
+		public AppPaths.ISettingsGroup Source;
+
+		public object Owner;
+
 		public FormMode ButtonLayout;
 
 		public string HeaderText;
@@ -28,7 +32,7 @@ namespace ControlLayout
 			{
 				// Unset when there are no properties or no caller; the other fields may stay null
 				// either way.
-				return Properties == null || (object)Caller == null;
+				return Properties == null || (object)Source == null;
 			}
 		}
 
@@ -39,14 +43,14 @@ namespace ControlLayout
 		public ButtonBarInfo(System.Collections.ArrayList properties, AppPaths.ISettingsGroup caller, FormMode buttons)
 		{
 			Properties = properties;
-			Caller = caller;
+			Source = caller;
 			ButtonLayout = buttons;
 			HeaderText = null;
 			FooterText = null;
 			ShowHeader = false;
 			ShowFooter = false;
 			IsExpanded = false;
-			Context = null;
+			Owner = null;
 			AdvancedButtons = null;
 			PreferredSize = null;
 			LabelSettings = null;

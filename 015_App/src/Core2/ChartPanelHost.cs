@@ -8,7 +8,8 @@ namespace Core2
     /// Keeps a custom-drawn control up to date: the control's code marks what changed
     /// (NeedsRepaint, NeedsRedraw, RowsDirty ...) from any thread, and the host has the control
     /// repainted on its UI thread. The control paints itself with the Graphics of its Paint event
-    /// (UseGraphics), so no off-screen bitmap is kept.
+    /// (UseGraphics); one that asks for a back buffer (SetSize) has its content drawn into it
+    /// first and copies it in its OnPaint.
     /// </summary>
     public class ChartPanelHost : IDisposable
     {
@@ -35,10 +36,104 @@ namespace Core2
         /// <summary>The control paints on the Graphics of its Paint event.</summary>
         public bool UseGraphics { get; set; }
 
+        /// <summary>
+        /// The GDI handle of the back buffer (after SetSize; its OnPaint selects it into a
+        /// memory context and copies it with ChartHostRegistry.BitBlt). Zero without a back
+        /// buffer and outside Windows, where GDI handles do not exist.
+        /// </summary>
         public IntPtr BitmapHandle
         {
-            get { return IntPtr.Zero; }
+            get
+            {
+                lock (bufferLock)
+                {
+                    if (buffer == null || Environment.OSVersion.Platform != PlatformID.Win32NT)
+                        return IntPtr.Zero;
+                    if (bufferHandle == IntPtr.Zero)
+                        bufferHandle = buffer.GetHbitmap();
+                    return bufferHandle;
+                }
+            }
         }
+
+        public IntPtr BackBuffer
+        {
+            get { return BitmapHandle; }
+        }
+
+        /// <summary>The content is drawn again into the back buffer (NeedsRedraw under the name the quote grid uses).</summary>
+        public bool needRecacheBackground
+        {
+            get { return NeedsRedraw; }
+            set { NeedsRedraw = value; }
+        }
+
+        public PaintHandler updateFrame
+        {
+            get { return PaintCallback; }
+            set { PaintCallback = value; }
+        }
+
+        public AdvancedControls.RefreshHandler updateContent
+        {
+            get { return RefreshCallback; }
+            set { RefreshCallback = value; }
+        }
+
+        private readonly object bufferLock = new object();
+        private System.Drawing.Bitmap buffer;
+        private IntPtr bufferHandle;
+
+        /// <summary>
+        /// Gives the control a back buffer of that size: from now on a repaint first draws the
+        /// content into it with PaintCallback, and the control's OnPaint copies it to the screen.
+        /// </summary>
+        public void SetSize(int width, int height)
+        {
+            lock (bufferLock)
+            {
+                ReleaseBuffer();
+                if (width > 0 && height > 0)
+                    buffer = new System.Drawing.Bitmap(width, height);
+            }
+            NeedsRedraw = true;
+        }
+
+        private void ReleaseBuffer()
+        {
+            if (bufferHandle != IntPtr.Zero)
+            {
+                DeleteObject(bufferHandle);
+                bufferHandle = IntPtr.Zero;
+            }
+            if (buffer != null)
+            {
+                buffer.Dispose();
+                buffer = null;
+            }
+        }
+
+        private void RenderBuffer()
+        {
+            PaintHandler paint = PaintCallback;
+            lock (bufferLock)
+            {
+                if (buffer == null || paint == null)
+                    return;
+                using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(buffer))
+                {
+                    paint(graphics);
+                }
+                if (bufferHandle != IntPtr.Zero)
+                {
+                    DeleteObject(bufferHandle);
+                    bufferHandle = IntPtr.Zero;
+                }
+            }
+        }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr handle);
 
         public bool GridLinesVisible { get; set; }
 
@@ -111,6 +206,7 @@ namespace Core2
             dirty = false;
             if (disposed || control.IsDisposed)
                 return;
+            RenderBuffer();
             control.Invalidate();
             AdvancedControls.RefreshHandler after = AfterRefresh;
             if (after != null)
@@ -124,6 +220,10 @@ namespace Core2
         public void Dispose()
         {
             disposed = true;
+            lock (bufferLock)
+            {
+                ReleaseBuffer();
+            }
             Unregister(this);
         }
 
@@ -142,6 +242,15 @@ namespace Core2
             lock (registered)
             {
                 registered.Remove(host);
+            }
+        }
+
+        /// <summary>Unregisters every host (the main window does it when it closes).</summary>
+        public static void UnregisterAll()
+        {
+            lock (registered)
+            {
+                registered.Clear();
             }
         }
     }

@@ -337,7 +337,7 @@ namespace DebugVisualization
             OKButton.Size = new System.Drawing.Size(100, 25);
             OKButton.TabIndex = 1;
             OKButton.TabStop = true;
-            OKButton.Style = AdvancedButtonStyle.Secondary;
+            OKButton.Style = AdvancedButtonStyle.Standard;
             OKButton.Text = "Close";
             OKButton.Click += closeButton_Click;
 
@@ -358,7 +358,7 @@ namespace DebugVisualization
             backButton.Size = new System.Drawing.Size(100, 25);
             backButton.TabIndex = 1;
             backButton.TabStop = true;
-            backButton.Style = AdvancedButtonStyle.Secondary;
+            backButton.Style = AdvancedButtonStyle.Standard;
             backButton.Text = "<- Back";
             backButton.Click += backButton_Click;
 

@@ -29,6 +29,12 @@ namespace Forms2
             return service;
         }
 
+        /// <summary>A graphics of the tooltip window, for measuring text in its fonts.</summary>
+        public Graphics CreateGraphics()
+        {
+            return ToolTipForm.Instance.CreateGraphics();
+        }
+
         public void Add(Control control, string text, bool showImmediate, bool forceShow)
         {
             SetToolTip(control, text, showImmediate, forceShow);

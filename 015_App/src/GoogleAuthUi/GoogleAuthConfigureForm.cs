@@ -259,7 +259,7 @@ namespace GoogleAuthUi
             buttonNext.Size = new Size(100, 25);
             buttonNext.Location = new Point(218, 7);
             buttonNext.Text = "Next";
-            buttonNext.Style = AdvancedButtonStyle.LighterStyle;
+            buttonNext.Style = AdvancedButtonStyle.Standard;
             buttonNext.ImageAlign = ContentAlignment.MiddleRight;
             buttonNext.Click += OnNextClick;
 
@@ -267,7 +267,7 @@ namespace GoogleAuthUi
             buttonPrev.Size = new Size(100, 25);
             buttonPrev.Location = new Point(114, 7);
             buttonPrev.Text = "Back";
-            buttonPrev.Style = AdvancedButtonStyle.LighterStyle;
+            buttonPrev.Style = AdvancedButtonStyle.Standard;
             buttonPrev.ImageAlign = ContentAlignment.MiddleLeft;
             buttonPrev.Click += OnPrevClick;
             buttonPrev.Visible = false;
@@ -279,7 +279,7 @@ namespace GoogleAuthUi
             loginButton.Visible = false;
             loginButton.Enabled = false;
             loginButton.SpacingBetweenImageAndText = 5;
-            loginButton.Style = AdvancedButtonStyle.PrimaryStyle;
+            loginButton.Style = AdvancedButtonStyle.Blue;
             loginButton.ImageAlign = ContentAlignment.MiddleRight;
             loginButton.Click += OnLoginClick;
 

@@ -16,6 +16,7 @@ using ToolTips;
 using TradingEnums;
 using PositionModels;
 using com.TalnoNor.Trading.util;
+using CellPaintEventArgs = QuickTableControls.CellPaintEventArgs;
 
 
 namespace GridCellEditors

@@ -505,7 +505,7 @@ namespace HotKeys
             this.addUserActionButton.TabIndex = 21;
             this.addUserActionButton.TabStop = true;
             this.addUserActionButton.Tooltip = null;
-            this.addUserActionButton.AdvancedButtonStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Classic;
+            this.addUserActionButton.AdvancedButtonStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.addUserActionButton.ShowSubItems = true;
             this.addUserActionButton.AutoExpandOnClick = true;
             this.addUserActionButton.AutoSize = false;
@@ -516,7 +516,7 @@ namespace HotKeys
             // 
             this.resetToDefaultButton.Location = new System.Drawing.Point(324, 0);
             this.resetToDefaultButton.TabIndex = 21;
-            this.resetToDefaultButton.AdvancedButtonStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Classic;
+            this.resetToDefaultButton.AdvancedButtonStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.resetToDefaultButton.AutoSize = false;
             this.resetToDefaultButton.Size = new System.Drawing.Size(98, 21);
             this.resetToDefaultButton.Text = "Reset to default";

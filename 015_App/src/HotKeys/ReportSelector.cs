@@ -215,7 +215,7 @@ namespace HotKeys
             AutoSize = true;
             exportButton.ShowSubItems = true;
             exportButton.AutoExpandOnClick = true;
-            exportButton.AdvancedButtonStyle = AdvancedButtonStyle.Drop_Down;
+            exportButton.AdvancedButtonStyle = AdvancedButtonStyle.Standard;
 
             // The button body and the drop-down items have separate handlers. The body only
             // cancels a running request, and the format items start one.
@@ -1205,7 +1205,7 @@ namespace HotKeys
             exportButton.Size = new Size(135, 25);
             exportButton.TabIndex = 16;
             exportButton.TabStop = true;
-            exportButton.AdvancedButtonStyle = AdvancedButtonStyle.Primary;
+            exportButton.AdvancedButtonStyle = AdvancedButtonStyle.Blue;
             exportButton.Text = "Get report";
             // 
             // advancedMainBorderedPanel1

@@ -10,5 +10,16 @@ namespace Infrastructure
         {
             return Guid.NewGuid().ToString("N");
         }
+
+        /// <summary>The same new id (the name some controls ask for it by).</summary>
+        public static string Create()
+        {
+            return NewGuid();
+        }
+
+        public static string GenerateGuidString()
+        {
+            return NewGuid();
+        }
     }
 }

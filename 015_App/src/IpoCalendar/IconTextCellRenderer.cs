@@ -8,6 +8,7 @@ using GridCellEditors;
 namespace IpoCalendar
 {
 	using GridRow = QuickTableControls.TableRow;
+	using CellPaintEventArgs = QuickTableControls.CellPaintEventArgs;
 	/// <summary>
 	/// Draws a 20x15 flag to the left of the currency code. Cells with no value or no currency fall
 	/// through to the grid's own drawing.

@@ -8,6 +8,7 @@ using GridCellEditors;
 namespace IpoCalendar
 {
 	using GridRow = QuickTableControls.TableRow;
+	using CellPaintEventArgs = QuickTableControls.CellPaintEventArgs;
 	/// <summary>
 	/// Colours a number by comparing it with its previous value, up or down in theme colours, and
 	/// only changes the style, never the drawing.

@@ -6,6 +6,7 @@ using Controls2;
 using Core2;
 using Resources;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
+using IThemeColorChangable = Resources.IThemeable;
 
 namespace LiveStreams
 {

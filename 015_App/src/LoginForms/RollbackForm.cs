@@ -42,7 +42,7 @@ namespace LoginForms
             heb.Text = Localization.Localizer.GetString("screen.rollback.orderPrice");
             hea.Text = position.GetInstrument().formatPrice(position.GetOpenPrice(), true);
 
-            hdz.Style = AdvancedButtonStyle.Primary;
+            hdz.Style = AdvancedButtonStyle.Blue;
             // Applies the current theme colours once at creation. It has to run after the bordered
             // panel exists and after the primary style is set on the confirm button.
             ThemeChanged();
@@ -80,7 +80,7 @@ namespace LoginForms
             hdy.StandartContextMenuBehaviour = true;
             hdy.TabIndex = 0;
             hdy.TabStop = true;
-            hdy.Style = AdvancedButtonStyle.Secondary;
+            hdy.Style = AdvancedButtonStyle.Standard;
             hdy.Text = "cancel";
             hdy.Click += new System.EventHandler(hei);
             // 
@@ -100,7 +100,7 @@ namespace LoginForms
             hdz.StandartContextMenuBehaviour = true;
             hdz.TabIndex = 1;
             hdz.TabStop = true;
-            hdz.Style = AdvancedButtonStyle.Secondary;
+            hdz.Style = AdvancedButtonStyle.Standard;
             hdz.Text = "perform";
             hdz.Click += new System.EventHandler(hej);
             // 

@@ -20,6 +20,9 @@ using TableItems;
 
 namespace Optimization
 {
+    using IProjectInfo = App.Scripting.IModuleInfo;
+    using IEditableProjectInfo = App.Scripting.IProjectInfo;
+    using IScriptInformer = Trading.Platform.BuildSettings;
     internal class BuilderSettings : IPropertyProvider, IScriptInformer
     {
         private readonly Dictionary<ProjectType, string> outputDirectories;

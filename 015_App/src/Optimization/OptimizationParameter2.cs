@@ -28,6 +28,8 @@ namespace Optimization
 
         private object _tag;
 
+        private bool _isNumeric = true;
+
         internal string Name
         {
             get
@@ -52,6 +54,32 @@ namespace Optimization
                     return _name;
                 }
                 return ScriptProcess.Translator.Translate(_name);
+            }
+            set
+            {
+                _name = value;
+            }
+        }
+
+        /// <summary>The parameter's id in the optimizer's tables: its index among the strategy's inputs.</summary>
+        internal int Id
+        {
+            get
+            {
+                return _index;
+            }
+        }
+
+        /// <summary>Whether the optimizer steps through the range as numbers (false for a boolean input).</summary>
+        internal bool IsNumeric
+        {
+            get
+            {
+                return _isNumeric;
+            }
+            set
+            {
+                _isNumeric = value;
             }
         }
 

@@ -6,6 +6,7 @@ using TradeLogic;
 
 namespace Optimization
 {
+    using IProjectInfo = App.Scripting.IModuleInfo;
     /// <summary>
     /// Holds the script-compilation settings and project description used when compiling C#
     /// strategies.

@@ -47,7 +47,7 @@ namespace OrderEntry
         private bool settingEnabled2;
         private bool settingEnabled19;
         private Dictionary<int, ArrayList> paramListsByOrderType;
-        private ArrayList advancedParamList;
+        protected ArrayList advancedParamList;
         private AdvancedSymbolLookup symbolsLookup;
         private DataSourceControl dataSourceControl;
         private LeverageListControl advancedConditionsControl;

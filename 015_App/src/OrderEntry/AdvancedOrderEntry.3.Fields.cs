@@ -27,6 +27,8 @@ namespace OrderEntry
         private bool stopLimitReplacedByStop;
         private CancellationTokenSource marginRequestCancellation;
         private VwapPanel vwapPanel;
-        private MarginInfoControl marginInfoControl;
+        protected MarginInfoControl marginInfoControl;
+        // The order type chosen in the order-type combo (its item's value), with its parameters.
+        protected OrderParams advancedOrderType;
     }
 }

@@ -23,7 +23,7 @@ namespace OrderEntry
     partial class AdvancedOrderEntry
     {
         private bool _updatingTifButtons;
-        private SlTpControl _slTpPanel;
+        protected SlTpControl _slTpPanel;
         private System.ComponentModel.IContainer components;
     }
 }

@@ -24,5 +24,7 @@ namespace OrderEntry
     {
         private DateTime noQuoteTimestamp;
         private bool orderTypesDirty;
+        // The visible parameters last entered for each order type, kept while another type is chosen.
+        private System.Collections.Generic.Dictionary<int, System.Collections.ArrayList> storedOrderTypeProperties = new System.Collections.Generic.Dictionary<int, System.Collections.ArrayList>();
     }
 }

@@ -4,18 +4,18 @@ namespace OrderEntry
 {
     partial class AdvancedOrderEntry
     {
-        private com.TalnoNor.Trading.controls.AdvancedStyle.InfoCombobox orderTypeCombo;
+        protected com.TalnoNor.Trading.controls.AdvancedStyle.InfoCombobox orderTypeCombo;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton sellSideCheckBox;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton buySideCheckBox;
         private Controls2.CustomPanel riskDetailsPanel;
         private Controls2.ImagePanel imageRiskDetailsPanel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton placeOrderButton;
-        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel accountLabel;
+        protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel accountLabel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton cancelButton;
         private Controls2.CustomPanel separatorPanelSymbol;
         private Controls2.CustomPanel cancelPanel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel labCancelInfo;
         private System.Windows.Forms.Panel buttonsPanel;
-        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel sideLabel;
+        protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel sideLabel;
     }
 }

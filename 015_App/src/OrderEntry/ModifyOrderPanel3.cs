@@ -22,7 +22,7 @@ namespace OrderEntry
     /// and take-profit, and can switch the product type instead of sending a regular modify
     /// request.
     /// </summary>
-    public class ModifyOrderPanel3 : ModifyOrderPanel
+    public partial class ModifyOrderPanel3 : ModifyOrderPanel
     {
         private AdvancedLabel openPriceLabel;
         private AdvancedLabel openPrice;

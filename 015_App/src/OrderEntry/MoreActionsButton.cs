@@ -7,6 +7,7 @@ using Localization;
 using Grid;
 using AccountLookup;
 using NetTrader;
+using RibbonItem = AccountLookup.RibbonCommand;
 
 namespace OrderEntry
 {

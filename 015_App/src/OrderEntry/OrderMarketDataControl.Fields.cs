@@ -16,6 +16,13 @@ namespace OrderEntry
         private bool vwapPanelVisible;
         private bool highlighted;
         private PriceProcessor priceProcessor;
+        private Calendar.IOrderProcessor orderProcessor;
+        private Account account;
+        private string notAvailableText;
+        private Color defaultBackColor;
+        private Color hoverBackColor;
+        private Cursor hoverCursor;
+        private Action showVwapChanged;
         private System.ComponentModel.IContainer components;
     }
 }

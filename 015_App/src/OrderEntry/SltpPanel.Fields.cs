@@ -53,6 +53,24 @@ namespace OrderEntry
         private AdvancedLabel slLabel;
         private AdvancedLabel slLimitLabel;
         private AdvancedLabel tpLabel;
+        private decimal slValue;
+        private decimal tpValue;
+        private decimal slLimitValue;
+        private decimal slPrice;
+        private decimal tpPrice;
+        private decimal slLimitPrice;
+        private decimal slMinimum;
+        private decimal slMaximum;
+        private decimal tpMinimum;
+        private decimal tpMaximum;
+        private double? slRiskOffset;
+        private double? tpRiskOffset;
+        private decimal quantity;
+        private Order sourceOrder;
+        private bool isExistingOrder;
+        private AssetBalance assetBalance;
+        private Action valuesChanged;
+        private Action layoutChanged;
         private System.ComponentModel.IContainer components;
     }
 }

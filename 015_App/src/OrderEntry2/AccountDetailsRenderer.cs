@@ -6,6 +6,7 @@ using App.Panels;
 using com.TalnoNor.Base.Localization;
 using com.TalnoNor.Trading;
 using System.Linq;
+using AccountValueId = AccountColumns.AccountValueId;
 
 namespace OrderEntry2
 {

@@ -916,11 +916,11 @@ namespace OrderEntry2
         private AdvancedPictureBox _additionalErrorsPictureBox;
         private AdvancedLabel _additionalErrorLabel;
         private AdvancedLabel _additionalWarningLabel;
-        private Panel _bottomPanel;
-        private AdvancedButton _okButton;
-        private AdvancedButton _cancelButton;
+        protected Panel _bottomPanel;
+        protected AdvancedButton _okButton;
+        protected AdvancedButton _cancelButton;
         private AdvancedButton _thirdButton;
-        private AdvancedCheckBox _showNextTimeCheckBox;
+        protected AdvancedCheckBox _showNextTimeCheckBox;
 
         private MessageLink _link;
 

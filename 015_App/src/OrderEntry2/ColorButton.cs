@@ -9,7 +9,7 @@ namespace OrderEntry2
     /// represents a color picker control which consists of a color button 
     /// and a popup color picker. 
     /// </summary>
-    public class ColorButton : UserControl, Resources.IThemeable
+    public partial class ColorButton : UserControl, Resources.IThemeable
     {
         private bool showBorder;
         private Color colorValue;

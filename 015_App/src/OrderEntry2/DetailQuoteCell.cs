@@ -38,6 +38,11 @@ namespace OrderEntry2
         }
 
         public bool IsEmpty => detailQuote == null;
+
+        /// <summary>
+        /// The entry the cell holds; null for an empty slot.
+        /// </summary>
+        public DetailQuote Quote => detailQuote;
         public DetailQuoteCell(DetailQuote detailQuoteInfo)
         {
             detailQuote = detailQuoteInfo;

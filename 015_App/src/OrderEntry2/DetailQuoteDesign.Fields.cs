@@ -24,8 +24,8 @@ namespace OrderEntry2
 		private TradingInstrument instrument;
 		private Core2.ChartPanelHost renderer;
 		private List<DetailQuoteCell> items;
-		private StringFormat leftAlignFormat;
-		private StringFormat rightAlignFormat;
+		private static StringFormat leftAlignFormat;
+		private static StringFormat rightAlignFormat;
 		private int leftPadding;
 		private int topPadding;
 		private int columnGap;
@@ -35,8 +35,8 @@ namespace OrderEntry2
 		private int cellPadding;
 		private int checkBoxOffset;
 		private int maxWidth;
-		private SolidBrush nameBrush;
-		private SolidBrush valueBrush;
+		private Brush nameBrush;
+		private Brush valueBrush;
 		private object syncLock;
 		private Hashtable labelWidths;
 		private Hashtable valueWidths;
@@ -49,5 +49,33 @@ namespace OrderEntry2
 		private bool previousValueChanged;
 		private bool editModeEnabled;
 		private System.ComponentModel.IContainer components;
+		private bool optionsMode;
+		private Color upColor;
+		private Color downColor;
+		private int clientLeft;
+		private int clientTop;
+		private int clientWidth;
+		private int clientHeight;
+		private int controlWidth;
+		private int controlHeight;
+		private int previousClientWidth;
+		private int previousColumnCount;
+		private Graphics graphics;
+		private DetailQuote selectedItem;
+
+		/// <summary>
+		/// Which set of entries the control starts with.
+		/// </summary>
+		public enum DetailLayout
+		{
+			MarketDepth,
+			optionsDetailQuoteDesign,
+			optionsDetailQuoteDesignIC
+		}
+
+		/// <summary>
+		/// The height the control needs for its visible rows.
+		/// </summary>
+		public delegate void HeightChangedHandler(int height);
 	}
 }

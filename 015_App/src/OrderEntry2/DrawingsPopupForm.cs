@@ -9,6 +9,7 @@ using Controls2;
 using Core2;
 using Instruments2;
 using Resources;
+using Region = System.Drawing.Region;
 
 namespace OrderEntry2
 {

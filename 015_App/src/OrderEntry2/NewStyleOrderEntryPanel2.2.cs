@@ -27,7 +27,7 @@ namespace OrderEntry2
 		private bool showAccount = true;
 		private bool showSymbol = true;
 		private bool showCounterparty = true;
-		private bool showTif = true;
+		protected bool showTif = true;
 		private AdvancedLabel tradingNotAvailableLabel = new AdvancedLabel();
 		private Point hiddenPoint = new Point(-200, -200);
 		private bool showRisks = true;

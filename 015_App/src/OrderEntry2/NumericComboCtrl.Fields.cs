@@ -24,11 +24,11 @@ namespace OrderEntry2
 		private Color aisa;
 		private int aisg;
 		private bool aish;
-		private Pen aisi;
-		private Pen aisj;
-		private Pen aisk;
-		private Pen aisl;
-		private Pen aism;
+		private static Pen aisi;
+		private static Pen aisj;
+		private static Pen aisk;
+		private static Pen aisl;
+		private static Pen aism;
 		private AdvancedButton aisq;
 		private NumericInput aisp;
 	}

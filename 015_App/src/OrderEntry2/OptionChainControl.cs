@@ -25,7 +25,7 @@ using TableRow = QuickTableControls.TableRow;
 
 namespace OrderEntry2
 {
-    public class OptionChainControl : Control, IThemeable, ILocalizable
+    public partial class OptionChainControl : Control, IThemeable, ILocalizable
     {
         private ExpDateSerieInfo _expDateSerieInfo;
         private QuickTable gridChain;

@@ -49,6 +49,19 @@ namespace OrderEntry2
 		private OptionChart optionChart;
 		private bool needUpdate;
 		private bool needUpdateProbability;
+		// The chart's state: the type the calculation uses and the one shown, the base price of the
+		// last calculation and its thread, the line whose properties are edited, the chevron images.
+		private ChartTypeModel chartType;
+		private ChartTypeModel displayedChartType;
+		private double basePrice;
+		private Thread calculationThread;
+		private MarketDepth.DoubleItem selectedLine;
+		private Bitmap imgShow;
+		private Bitmap imgShowHover;
+		private Bitmap imgShowPush;
+		private Bitmap imgHide;
+		private Bitmap imgHideHover;
+		private Bitmap imgHidePush;
 		private System.ComponentModel.IContainer components;
 	}
 }

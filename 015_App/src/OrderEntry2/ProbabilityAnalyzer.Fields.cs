@@ -17,5 +17,11 @@ namespace OrderEntry2
 		private int simulationExamples;
 		private System.Random random;
 		private string settingsPrefix;
+		private double lowerPrice;
+		private double upperPrice;
+		private double currentPrice;
+		private com.TalnoNor.Trading.util.ProbabilityCalculationType calculationType;
+		private ProbabilitySimulationModel simulationModel;
+		private ProbabilityScenario scenario;
 	}
 }

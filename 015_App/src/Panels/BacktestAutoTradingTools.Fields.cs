@@ -14,7 +14,6 @@ using Localization;
 using Orders2;
 using Projects;
 using Runtime.Shared;
-using ScriptBuilder;
 using WidgetKit;
 using AppContext = AppContext2.AppContext;
 

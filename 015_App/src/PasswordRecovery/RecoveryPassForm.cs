@@ -561,7 +561,7 @@ namespace PasswordRecovery
             this.sendButton.Size = new System.Drawing.Size(201, 26);
             this.sendButton.TabIndex = 2;
             this.sendButton.Text = "Send";
-            this.sendButton.Style = AdvancedButtonStyle.OrangeLight;
+            this.sendButton.Style = AdvancedButtonStyle.Standard;
             this.sendButton.Click += new System.EventHandler(this.SendButton_Click);
             processLine.Location = new System.Drawing.Point(20, 288);
             processLine.Name = "processLine";

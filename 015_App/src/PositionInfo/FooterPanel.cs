@@ -15,6 +15,7 @@ using Controls2;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.element;
 
+using PositionInfoControl = com.TalnoNor.Trading.controls.element.PositionInfoControl;
 namespace PositionInfo
 {
 	/// <summary>

@@ -10,9 +10,10 @@ using Resources;
 using Charting;
 using Rendering;
 
+using PositionInfoControl = com.TalnoNor.Trading.controls.element.PositionInfoControl;
 namespace PositionInfo
 {
-    public class PositionInfoItem : IRepeatingViewItem, IPropertyProvider
+    public partial class PositionInfoItem : IRepeatingViewItem, IPropertyProvider
     {
         /// <summary>
         /// This format is shared by all tiles and only read, so a single static instance is used.

@@ -9,6 +9,7 @@ using com.TalnoNor.Trading.controls.element;
 using Core2;
 using Resources;
 
+using PositionInfoControl = com.TalnoNor.Trading.controls.element.PositionInfoControl;
 namespace PositionInfo
 {
     public class PositionInfoPanel : IControlLogic, IPropertyProvider, ILocalizable

@@ -35,5 +35,10 @@ namespace ProjectWizard
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel labFundName;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel labSaveTo;
         private AdvancedPanel buttonsPanel;
+        private int clientHeight;
+        private int propertiesPanelHeight;
+        private System.Drawing.Image infoIconDefault;
+        private System.Drawing.Image infoIconHover;
+        private System.Windows.Forms.HelpProvider helpProvider1;
     }
 }

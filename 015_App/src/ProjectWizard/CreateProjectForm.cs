@@ -21,6 +21,7 @@ using com.TalnoNor.Trading.util;
 
 namespace ProjectWizard
 {
+    using IProjectInfo = App.Scripting.IModuleInfo;
     [ScreenName("CreateProjectScreenWizardNew")]
     public partial class CreateProjectForm : AdvancedForm, IProjectInfo
     {
@@ -140,7 +141,7 @@ namespace ProjectWizard
 
         public ProgramLanguage ModuleLanguage
         {
-            get { return ProgramLanguage.CShar; }
+            get { return ProgramLanguage.CSharp; }
         }
 
         public ProjectType ModuleType { get; private set; }
@@ -518,7 +519,7 @@ namespace ProjectWizard
             this.butSaveTo.NotAllowedReasonMainButtons = null;
             this.butSaveTo.Size = new System.Drawing.Size(25, 25);
             this.butSaveTo.TabIndex = 77;
-            this.butSaveTo.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Browse;
+            this.butSaveTo.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ToolBar;
             this.butSaveTo.MainButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.Right;
             this.butSaveTo.Text = "...";
             this.butSaveTo.ToolStripItemGroupIndex = -1;
@@ -686,7 +687,7 @@ namespace ProjectWizard
             this.butCreate.NotAllowedReasonMainButtons = null;
             this.butCreate.Size = new System.Drawing.Size(100, 26);
             this.butCreate.TabIndex = 89;
-            this.butCreate.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Primary;
+            this.butCreate.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Blue;
             this.butCreate.Text = "Create";
             this.butCreate.ToolStripItemGroupIndex = -1;
             this.butCreate.ToolStripItemText = "Next";
@@ -713,7 +714,7 @@ namespace ProjectWizard
             this.cancelButton.NotAllowedReasonMainButtons = null;
             this.cancelButton.Size = new System.Drawing.Size(100, 26);
             this.cancelButton.TabIndex = 90;
-            this.cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Secondary;
+            this.cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.cancelButton.Text = "Cancel";
             this.cancelButton.ToolStripItemGroupIndex = -1;
             this.cancelButton.ToolStripItemText = "Cancel";

@@ -9,26 +9,62 @@ using dd = System.Drawing;
 
 namespace ProjectWizard
 {
+    using ParameterRange = Optimization.OptimizationParameter2;
+    using OptimizedParameter = Bytecode.InputItem;
+    using OptTarget = Optimization.OptTarget;
     partial class PropertyItem
     {
-        private int instanceCounter;
-        private string type;
-        private bool isLoaded;
-        private object destination;
+        private static int instanceCounter;
         private string itemId;
+        private string propertyName;
+        private object propertyValue;
+        private static AccountSelection.ColumnParams[] columns;
+    }
+
+    partial class ImportScriptItem
+    {
+        private static int instanceCounter;
+        private string itemId;
+        private string file;
+        private string type;
+        private object destination;
+        private static com.TalnoNor.Trading.util.QuickTableComparingType[] dataTypes;
+        private static AccountSelection.ColumnParams[] columns;
+    }
+
+    partial class OptimizerItem
+    {
+        private ParameterRange parameterRange;
+        private OptimizedParameter descriptor;
         private bool enabled;
-        private Runtime.Shared.ProjectType moduleType;
+        private static com.TalnoNor.Trading.util.QuickTableComparingType[] dataTypes;
+        private static AccountSelection.ColumnParams[] columns;
+    }
+
+    partial class ConstraintItem
+    {
+        private com.TalnoNor.Trading.controls.builder.cache.ValueConstration constraint;
+        private static List<string> targetNames;
+        private List<string> extraNames;
+        private static Dictionary<string, com.TalnoNor.Trading.controls.builder.cache.CompareMode> compareModes;
+        private static com.TalnoNor.Trading.util.QuickTableComparingType[] dataTypes;
+        private static AccountSelection.ColumnParams[] columns;
+    }
+
+    partial class TargetRow
+    {
         private OptTarget target;
-        private Optimization.ParameterRange parameterRange;
-        private List<string> targetNames;
+        private static com.TalnoNor.Trading.util.QuickTableComparingType[] dataTypes;
+        private static AccountSelection.ColumnParams[] columns;
+    }
+
+    partial class NewModuleInfo
+    {
+        private string name;
         private string directory;
         private string outputDirectory;
-        private string file;
+        private bool isLoaded;
         private Runtime.Shared.ProgramLanguage language;
-        private com.TalnoNor.Trading.util.QuickTableComparingType[] dataTypes;
-        private AccountSelection.ColumnParams[] columns;
-        private com.TalnoNor.Trading.controls.builder.cache.ValueConstration constraint;
-        private List<string> extraNames;
-        private Dictionary<string, com.TalnoNor.Trading.controls.builder.cache.CompareMode> compareModes;
+        private Runtime.Shared.ProjectType moduleType;
     }
 }

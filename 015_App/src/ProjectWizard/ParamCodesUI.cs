@@ -11,6 +11,10 @@ using dd = System.Drawing;
 
 namespace ProjectWizard
 {
+	using GroupedParameterRange = Optimization.ListParameter;
+	using ParameterRange = Optimization.OptimizationParameter2;
+	using OptimizedParameter = Bytecode.InputItem;
+	using OptTarget = Optimization.OptTarget;
 	public partial class PropertyItem : Accounts.TableItemBase, ITableItem2.ITableItem
 	{
 		public string ItemId
@@ -211,7 +215,7 @@ namespace ProjectWizard
 	}
 	partial class OptimizerItem : Accounts.TableItemBase, ITableItem2.ITableItem
 	{
-		internal Optimization.ParameterRange Parameter
+		internal ParameterRange Parameter
 		{
 			get
 			{
@@ -222,7 +226,7 @@ namespace ProjectWizard
 		{
 			enabled = true;
 		}
-		internal OptimizerItem( Optimization.ParameterRange parameter, ScriptParameters.OptimizedParameter descr ) : this()
+		internal OptimizerItem( ParameterRange parameter, OptimizedParameter descr ) : this()
 		{
 			parameterRange = parameter;
 			if ( (Object)(descr) != null )
@@ -305,7 +309,7 @@ namespace ProjectWizard
 			value = getValue(column);
 			// Grouped ranges show blank Min/Max/Precision cells, but value is still filled from
 			// getValue.
-			if ( parameterRange is Optimization.GroupedParameterRange && (column == 2 || column == 3 || column == 4) )
+			if ( parameterRange is GroupedParameterRange && (column == 2 || column == 3 || column == 4) )
 			{
 				return string.Empty;
 			}
@@ -664,13 +668,13 @@ namespace ProjectWizard
 			columns = new AccountSelection.ColumnParams[] { new AccountSelection.ColumnParams( "TargetItem.Use", 10, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.None, true), new AccountSelection.ColumnParams( "TargetItem.Target Name", 40, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.None, true), new AccountSelection.ColumnParams( "TargetItem.Weight", 20, AccountSelection.ColumnAlignment.Right, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.None, true) };
 		}
 	}
-	public partial class NewModuleInfo : Projects.IModuleDescription, Projects.IProjectInfo
+	public partial class NewModuleInfo : global::App.Scripting.IModuleLoader, global::App.Scripting.IModuleInfo
 	{
 		public Runtime.Script.PanelType PanelType
 		{
 			get
 			{
-				return Runtime.Script.PanelType.None;
+				return Runtime.Script.PanelType.NotSpecified;
 			}
 		}
 		public Runtime.Script.CustomColumnType CustomColumnType
@@ -694,9 +698,9 @@ namespace ProjectWizard
 				return null;
 			}
 		}
-		public NewModuleInfo( Projects.ISolution solution )
+		public NewModuleInfo( global::App.Scripting.Solution solution )
 		{
-			language = Runtime.Shared.ProgramLanguage.None;
+			language = Runtime.Shared.ProgramLanguage.Unknown;
 			moduleType = Runtime.Shared.ProjectType.Strategy;
 			string text = "";
 			if ( Builder.BuilderManager.Instance != null )
@@ -767,13 +771,13 @@ namespace ProjectWizard
 			// This needs BuilderManager.Instance to be non-null. Unlike the constructor, there is
 			// no null guard here.
 			outputDirectory = Builder.BuilderManager.Instance.BuilderSettings.GetOutputDirectory( moduleType );
-			language = Runtime.Shared.ProgramLanguage.None;
+			language = Runtime.Shared.ProgramLanguage.Unknown;
 			name = Path.GetFileNameWithoutExtension( fileName );
 			directory = Path.GetDirectoryName( fileName );
 			result = true;
 			return result;
 		}
-		private static string GetModuleFilePath( Projects.IProjectInfo information )
+		private static string GetModuleFilePath( global::App.Scripting.IModuleInfo information )
 		{
 			Languages.LanguageInfo languageInfo = Languages.LanguageRegistry.Instance().GetLanguageInfo( information.ModuleLanguage );
 			// FileName on IProjectInfo holds the directory rather than a file name, as
@@ -781,7 +785,7 @@ namespace ProjectWizard
 			// The extension list must contain at least one entry.
 			return information.FileName + "\\" + information.Name + ( languageInfo.Extensions )[ 0 ];
 		}
-		public static bool ValidateNewModule( Projects.IProjectInfo information )
+		public static bool ValidateNewModule( global::App.Scripting.IModuleInfo information )
 		{
 			Languages.LanguageInfo languageInfo = Languages.LanguageRegistry.Instance().GetLanguageInfo( information.ModuleLanguage );
 			string text = GetModuleFilePath( information );
@@ -806,7 +810,7 @@ namespace ProjectWizard
 				return false;
 			}
 		}
-		public static string GenerateUniqueName( Projects.IProjectInfo information )
+		public static string GenerateUniqueName( global::App.Scripting.IModuleInfo information )
 		{
 			// The base is "Code_1" with its trailing '1' trimmed, so the prefix is "Code_".
 			// Numbering starts at 1 and climbs until no file of that stem, with any extension,
@@ -838,7 +842,7 @@ namespace ProjectWizard
 			}
 			return text + num.ToString();
 		}
-		string Projects.IProjectInfo.Name
+		string global::App.Scripting.IModuleInfo.Name
 		{
 			get
 			{

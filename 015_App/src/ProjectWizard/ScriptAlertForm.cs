@@ -310,7 +310,7 @@ namespace ProjectWizard
             this.okButton.Name = "okButton";
             this.okButton.Size = new System.Drawing.Size(98, 25);
             this.okButton.TabIndex = 34;
-            this.okButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Ok;
+            this.okButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Blue;
             this.okButton.Text = "OK";
             this.okButton.Tooltip = null;
             this.okButton.Click += new System.EventHandler(this.__closeButton_Click);
@@ -349,7 +349,7 @@ namespace ProjectWizard
             this.clearButton.Name = "clearButton";
             this.clearButton.Size = new System.Drawing.Size(98, 21);
             this.clearButton.TabIndex = 37;
-            this.clearButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Normal;
+            this.clearButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.clearButton.Text = "Clear history";
             this.clearButton.Tooltip = null;
             this.clearButton.Click += new System.EventHandler(this.__clearButton_Click);

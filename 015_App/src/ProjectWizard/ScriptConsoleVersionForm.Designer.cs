@@ -2,7 +2,7 @@
 namespace ProjectWizard
 {
     [global::Controls2.ScreenNameAttribute("ScriptConsoleVersion")]
-    internal partial class ScriptConsoleVersionForm : global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm, global::Resources.ThemeableComponent, global::Resources.LocalizableComponent
+    internal partial class ScriptConsoleVersionForm : global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm, global::Resources.IThemeable, global::Charting.ILocalizable
     {
         private void InitializeComponent()
         {
@@ -30,7 +30,7 @@ namespace ProjectWizard
             this.cancelButton.Name = "cancelButton";
             this.cancelButton.Size = new global::System.Drawing.Size(98, 25);
             this.cancelButton.TabIndex = 95;
-            this.cancelButton.Style = global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Default;
+            this.cancelButton.Style = global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.cancelButton.Text = "Cancel";
             this.cancelButton.Tooltip = null;
             this.cancelButton.Click += new global::System.EventHandler(CancelButton_Click);
@@ -49,7 +49,7 @@ namespace ProjectWizard
             this.okButton.Name = "okButton";
             this.okButton.Size = new global::System.Drawing.Size(98, 25);
             this.okButton.TabIndex = 94;
-            this.okButton.Style = global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Confirmation;
+            this.okButton.Style = global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Blue;
             this.okButton.Text = "Create";
             this.okButton.Tooltip = null;
             this.okButton.Click += new global::System.EventHandler(OkButton_Click);
@@ -88,7 +88,7 @@ namespace ProjectWizard
             this.browseButton.Name = "buttonBrowse";
             this.browseButton.Size = new global::System.Drawing.Size(45, 20);
             this.browseButton.TabIndex = 93;
-            this.browseButton.Style = global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Browse;
+            this.browseButton.Style = global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ToolBar;
             this.browseButton.Tooltip = null;
             this.browseButton.Click += new global::System.EventHandler(BrowseButton_Click);
             // 

@@ -19,6 +19,20 @@ namespace ProjectWizard
 {
     partial class ScriptConsoleVersionForm
     {
-        private ScriptConsoleVersionForm instance;
+        private static ScriptConsoleVersionForm instance;
+        /// <summary>The parent folder of the last export (kept in the settings as ScriptConsoleVersion.lastPath).</summary>
+        internal static string lastPath;
+        private IAccountPerformItems strategy;
+        private global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton cancelButton;
+        private global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton okButton;
+        private global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTextBox fileNameTextBox;
+        private global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton browseButton;
+        private global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel outputPathLabel;
+
+        private string lastOutputFolder
+        {
+            get { return lastPath; }
+            set { lastPath = value; }
+        }
     }
 }

@@ -18,7 +18,7 @@ using ApplicationHost = Charting.UserSession;
 
 namespace ProjectWizard
 {
-    internal partial class ScriptConsoleVersionForm : AdvancedForm, Resources.ThemeableComponent, Resources.LocalizableComponent
+    internal partial class ScriptConsoleVersionForm : AdvancedForm, Resources.IThemeable, Charting.ILocalizable
     {
         private ScriptConsoleVersionForm(IAccountPerformItems strategy)
         {

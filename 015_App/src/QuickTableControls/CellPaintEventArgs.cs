@@ -46,6 +46,22 @@ namespace QuickTableControls
             set { Handled = value; }
         }
 
+        public bool IsDrawed
+        {
+            get { return Handled; }
+            set { Handled = value; }
+        }
+
+        public QuickTable Grid
+        {
+            get { return Table; }
+        }
+
+        public GridItem RowSource
+        {
+            get { return Item; }
+        }
+
         public object Value
         {
             get { return Cell == null ? null : Cell.Value; }

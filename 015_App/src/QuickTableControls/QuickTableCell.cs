@@ -71,6 +71,13 @@ namespace QuickTableControls
             set { Style = value; }
         }
 
+        /// <summary>The style under its hashed name (the time and sales rows set it).</summary>
+        public CellStyle qwy
+        {
+            get { return Style; }
+            set { Style = value; }
+        }
+
         /// <summary>Why the cell's action may not be used (e.g. an order the user may not place).</summary>
         public object Restriction { get; set; }
 

@@ -45,6 +45,17 @@ namespace QuickTableControls
             get { return _item; }
         }
 
+        /// <summary>The row's item and its cells under their hashed names (option chain, time and sales).</summary>
+        public GridItem rjr
+        {
+            get { return _item; }
+        }
+
+        public CellCollection rjl
+        {
+            get { return Cells; }
+        }
+
         public object Data
         {
             get { return _item; }

@@ -26,5 +26,24 @@ namespace RssManagement
 		{
 			get { return MainWindow; }
 		}
+
+		/// <summary>
+		/// The script IDE's program (EvoCode.exe beside the terminal) the main window starts; empty
+		/// when it is not installed there.
+		/// </summary>
+		public static string EvoCodePath
+		{
+			get
+			{
+				string path = System.IO.Path.Combine(Charting.AppConfig.ApplicationFolder, Charting.AppConfig.MainExeName);
+				return System.IO.File.Exists(path) ? path : string.Empty;
+			}
+		}
+
+		/// <summary>
+		/// The algo trader's settings ("algoTrader..." entries of program.ini), taken once from the
+		/// first settings list the main window reads.
+		/// </summary>
+		public static System.Collections.ArrayList algoTraderProperties;
 	}
 }

@@ -415,7 +415,7 @@ namespace RssManagement {
             sendButton.StandartContextMenuBehaviour = true;
             sendButton.TabIndex = 6;
             sendButton.TabStop = true;
-            sendButton.Style = AdvancedButtonStyle.Flat;
+            sendButton.Style = AdvancedButtonStyle.ToolBar;
             sendButton.Text = "button1";
             sendButton.Tooltip = null;
             sendButton.Click += OnSendClick;
@@ -435,7 +435,7 @@ namespace RssManagement {
             cancelButton.StandartContextMenuBehaviour = true;
             cancelButton.TabIndex = 7;
             cancelButton.TabStop = true;
-            cancelButton.Style = AdvancedButtonStyle.Button;
+            cancelButton.Style = AdvancedButtonStyle.Standard;
             cancelButton.Text = "button2";
             cancelButton.Tooltip = null;
             cancelButton.Click += OnCancelClick;

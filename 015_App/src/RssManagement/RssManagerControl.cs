@@ -257,7 +257,7 @@ namespace RssManagement
             this.addButton.Name = "btnAdd";
             this.addButton.Size = new System.Drawing.Size(48, 21);
             this.addButton.TabIndex = 23;
-            this.addButton.AdvancedButtonStyle = AdvancedButtonStyle.Default;
+            this.addButton.AdvancedButtonStyle = AdvancedButtonStyle.Standard;
             this.addButton.Tooltip = null;
             this.addButton.TooltipSubButton = null;
             // 

@@ -213,7 +213,7 @@ namespace RssManagement
         {
             var th = AppContext2.Current2().ThemeColors;
 
-            var style = ButtonStyle2.Create(AdvancedButtonStyle.Default);
+            var style = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
             // Note that the plain bitmap is loaded from the hovered file name and the other way
             // round; SetImages receives them in that order.
             var hover = th.GetBitmap("common_icons.16x16_icon_add.png", ThemeConstants.Default);

@@ -19,6 +19,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
+using Position3 = OrderTypes.Position2;
 namespace Scalper
 {
     /// <summary>

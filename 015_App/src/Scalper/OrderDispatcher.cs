@@ -11,6 +11,7 @@ using IOrderEntry;
 using Orders2;
 using Session;
 
+using Position3 = OrderTypes.Position2;
 namespace Scalper
 {
     public partial class OrderDispatcher : Control, IThemeLocalizable, IQuoteListener, ICustomToolTipControl, ILocalizableScreen

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
+using ScaleX = ScalperScale.PriceScale;
 namespace Scalper
 {
     public partial class TickRenderer : RendererBase

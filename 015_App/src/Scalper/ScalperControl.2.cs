@@ -10,6 +10,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using LorbeVik.Cache.Instruments;
 
+using PopUpType = Scalper.CancelPopType;
 namespace Scalper
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

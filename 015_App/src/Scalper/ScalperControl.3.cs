@@ -2,6 +2,7 @@ using System;
 using com.TalnoNor.Trading.controls.element.Scalper;
 using com.TalnoNor.Trading.util;
 
+using PopUpType = Scalper.CancelPopType;
 namespace Scalper
 {
 	public partial class ScalperControl : System.Windows.Forms.Control, ILocalizable, IQuoteListener, Resources.IPropertyProvider, Resources.IThemeable
@@ -52,7 +53,7 @@ namespace Scalper
 			quantityLevels = 3;
 			showVolumes = true;
 			showImpulse = true;
-			scaleSettings = new Layout.ScaleSettings();
+			scaleSettings = new ScalperScale.PriceScale();
 			stopOnShow = true;
 			priceHistory = new System.Collections.Generic.Queue<double>();
 			statusMessages = new System.Collections.Generic.List<string>();

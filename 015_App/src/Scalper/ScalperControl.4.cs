@@ -5,6 +5,8 @@ using System.Windows.Forms;
 
 using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
+using ChartMode = Scalper.HitTestArea;
+using OrderBase = OrderTypes.PositionBase;
 namespace Scalper
 {
     public partial class ScalperControl : Control, IQuoteListener, Resources.IPropertyProvider
@@ -50,7 +52,7 @@ namespace Scalper
                 }
                 else if (currentPosition != null && order == null)
                     CancelOrdersAfterClose();
-                else if (currentPosition != null && order != null && ((Instruments2.OrderBase)currentPosition).GetUniqueId() != ((Instruments2.OrderBase)order).GetUniqueId())
+                else if (currentPosition != null && order != null && ((OrderBase)currentPosition).GetUniqueId() != ((OrderBase)order).GetUniqueId())
                 {
                     if (cancelOrdersOnClose)
                     {
@@ -73,9 +75,9 @@ namespace Scalper
                 // of them is gone.
                 if (currentPosition != null && order == currentPosition)
                 {
-                    if (positionPrice != ((Instruments2.OrderBase)currentPosition).GetPrice() || order.GetSLOrder() == null || order.GetTPOrder() == null)
+                    if (positionPrice != ((OrderBase)currentPosition).GetPrice() || order.GetSLOrder() == null || order.GetTPOrder() == null)
                     {
-                        positionPrice = ((Instruments2.OrderBase)currentPosition).GetPrice();
+                        positionPrice = ((OrderBase)currentPosition).GetPrice();
                         if (IsStopLossEnabled && order.GetSLOrder() == null)
                             MoveOrderAway();
                         if (IsTakeProfitEnabled && order.GetTPOrder() == null)
@@ -91,7 +93,7 @@ namespace Scalper
             if (currentPosition != order)
             {
                 currentPosition = order;
-                positionPrice = currentPosition != null ? ((Instruments2.OrderBase)currentPosition).GetPrice() : 0.0;
+                positionPrice = currentPosition != null ? ((OrderBase)currentPosition).GetPrice() : 0.0;
                 chartHost.NeedsRedraw = true;
             }
         }
@@ -432,8 +434,8 @@ namespace Scalper
                 {
                     var orderToModify = new List<Order>();
                     for (int i = 0; i < draggedOrders.Count; ++i)
-                        if (!draggedOrders[i].Order.IsSLOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToLeft(((Instruments2.OrderBase)draggedOrders[i].Order).TriggerPrice, ((Instruments2.OrderBase)draggedOrders[i].Order).GetCurrentPrice()))
-                            if (!draggedOrders[i].Order.IsTPOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToRight(((Instruments2.OrderBase)draggedOrders[i].Order).TriggerPrice, ((Instruments2.OrderBase)draggedOrders[i].Order).GetCurrentPrice()))
+                        if (!draggedOrders[i].Order.IsSLOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToLeft(((OrderBase)draggedOrders[i].Order).TriggerPrice, ((OrderBase)draggedOrders[i].Order).GetCurrentPrice()))
+                            if (!draggedOrders[i].Order.IsTPOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToRight(((OrderBase)draggedOrders[i].Order).TriggerPrice, ((OrderBase)draggedOrders[i].Order).GetCurrentPrice()))
                             {
                                 orderToModify.Add(draggedOrders[i].Order);
                                 pendingModifications.Add(draggedOrders[i]);

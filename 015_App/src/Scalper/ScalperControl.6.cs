@@ -15,6 +15,7 @@ using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
 using AppContext = Core2.AppContext;
 
+using OrderBase = OrderTypes.PositionBase;
 namespace Scalper
 {
 	/// <summary>

@@ -14,6 +14,8 @@ using Instruments2;
 using Parties;
 using Resources;
 
+using ChartMode = Scalper.HitTestArea;
+using OrderSide = Scalper.SlTpOffsetType;
 namespace Scalper
 {
     public partial class ScalperControl : Control, Resources.IRefreshableView, IQuoteListener, Resources.IPropertyProvider, Resources.ISettingsOwner

@@ -18,6 +18,8 @@ using com.TalnoNor.Trading.util;
 
 using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
+using TradeItem = OrderTypes.PositionBase;
+using OrderSide = Scalper.SlTpOffsetType;
 namespace Scalper
 {
     public partial class ScalperControl : Control, ILocalizable, IQuoteListener, IPropertyProvider, ISettingsProvider

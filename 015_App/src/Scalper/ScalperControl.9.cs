@@ -7,6 +7,7 @@ using Instruments2;
 using OrderEntry;
 using Resources;
 
+using OrderSide = Scalper.SlTpOffsetType;
 namespace Scalper
 {
 	public partial class ScalperControl : Control, ITradingDropDownCaller, IQuoteListener, IPropertyProvider, ITradingPriceBox

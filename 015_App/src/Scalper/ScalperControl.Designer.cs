@@ -10,6 +10,7 @@ using Positions;
 using Pricing;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 
+using ScalperAutocenterType = Scalper.AutocenterType;
 namespace Scalper
 {
     public partial class ScalperControl : System.Windows.Forms.Control, IElement, global::IQuoteListener, IPropertyProvider, ISetProperty

@@ -10,6 +10,7 @@ using PositionFields;
 using Pricing;
 using Rules;
 
+using OrderSide = Scalper.SlTpOffsetType;
 namespace Scalper
 {
 	public partial class ScalperControl

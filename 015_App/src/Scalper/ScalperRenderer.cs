@@ -9,9 +9,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
+using ChartMode = Scalper.HitTestArea;
 namespace Scalper
 {
-    public class ScalperRenderer : Resources.__nedcd7f000dc37cd1a53d757a
+    public partial class ScalperRenderer : Resources.__nedcd7f000dc37cd1a53d757a
     {
         /// <summary>
         /// This is the palette for linked-order highlights. Each renderer copies it into its own
@@ -36,7 +37,7 @@ namespace Scalper
         /// This scale maps ticks to row Y positions and provides the row height and visible tick
         /// bounds.
         /// </summary>
-        private __ne31f6402802e2431cf9d7adb.__n921f1a8fd3eaefe5bb783156 scale;
+        private ScalperScale.PriceScale scale;
         private double sizePercent;
         private bool showSpreadPrices;
         private LotsMode lotsMode;
@@ -656,7 +657,7 @@ namespace Scalper
         /// Pen opacities start at 0 and are not set here. Pens built before they are set use
         /// opacity 0.
         /// </summary>
-        public ScalperRenderer(__ne31f6402802e2431cf9d7adb.__n921f1a8fd3eaefe5bb783156 scale)
+        public ScalperRenderer(ScalperScale.PriceScale scale)
         {
             sizePercent = 100;
             showVolumeDelta = true;
@@ -807,7 +808,7 @@ namespace Scalper
 
                 int column4_X = rect.Right - rightMargin;
 
-                var biggestTickValue = scale.__nc9945709e6e32cd8a95c73c1(rect.Height);
+                var biggestTickValue = scale.GetRowCount(rect.Height);
 
                 List<PriceLevelInfo> consideredOrderInfos = new List<PriceLevelInfo>();
                 List<PriceLevelInfo> consideredNonHoveredOrderInfos = new List<PriceLevelInfo>();
@@ -816,12 +817,12 @@ namespace Scalper
 
                 // Orders and levels linked to the hovered order are split off here. They are drawn
                 // last, above the fade, and the rest are drawn first.
-                SplitHighlighted(hitTestInfo, mouseIN, ordersInfo, level2Items, consideredOrderInfos, consideredNonHoveredOrderInfos, consideredLev2Indicies, consideredNonHoveredLev2Indicies, bid, ask, scale.__nba69a9ccb3118d53066c15df);
+                SplitHighlighted(hitTestInfo, mouseIN, ordersInfo, level2Items, consideredOrderInfos, consideredNonHoveredOrderInfos, consideredLev2Indicies, consideredNonHoveredLev2Indicies, bid, ask, scale.CompactSpread);
 
                 // From this point ordersInfo holds only the non-hovered subset. The full list is
                 // no longer used in this method.
                 ordersInfo = consideredNonHoveredOrderInfos;
-                double lastVisibleTick = scale.__nb90d27241257f914a1ded527(rect.Height, bid, ask);
+                double lastVisibleTick = scale.GetBottomPrice(rect.Height, bid, ask);
 
                 for (int i = 0; i < ordersInfo.Count; i++)
                 {
@@ -853,7 +854,7 @@ namespace Scalper
 
                     var curLevelItem = level2Items[curLev2RelatedIndex];
 
-                    int curSerialTickY = scale.__n881b8104141a067a4d5ae738(curLevelItem.almz, rect.Top, height, bid, ask);
+                    int curSerialTickY = scale.PriceToY(curLevelItem.almz, rect.Top, height, bid, ask);
 
                     DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, curLevelItem, bid, ask, curSerialTickY, curLevelItem.almz);
                 }
@@ -889,19 +890,19 @@ namespace Scalper
                     for (int posIndex = 0; posIndex < posesToDraw.Count; posIndex++)
                     {
                         IPosition curPos = posesToDraw[posIndex];
-                        double posTickValue = scale.__nea9e5ac7f91bd566c9244284(((__na7f8801c06be0fead0fb6cf4)curPos).__n6f52a8b3e53f75240b006b37());
+                        double posTickValue = scale.AlignPrice(((__na7f8801c06be0fead0fb6cf4)curPos).__n6f52a8b3e53f75240b006b37());
 
                         bool onlyOnSpread = true;
 
                         // When the spread is collapsed, positions priced strictly inside the
                         // spread are not drawn. Otherwise every position in the visible range is
                         // drawn.
-                        if (scale.__nba69a9ccb3118d53066c15df && !double.IsNaN(bid) && !double.IsNaN(ask))
+                        if (scale.CompactSpread && !double.IsNaN(bid) && !double.IsNaN(ask))
                         {
                             onlyOnSpread = posTickValue > ask || posTickValue < bid;
                         }
 
-                        if (posTickValue <= scale.__n43d8c8d6d83991b4ee3dd3c0() && posTickValue >= lastVisibleTick && onlyOnSpread)
+                        if (posTickValue <= scale.GetTopPrice() && posTickValue >= lastVisibleTick && onlyOnSpread)
                         {
                             HighlightFlags drawingOrderInfo;
                             positionDrawingInfosCacheDic.TryGetValue(posTickValue, out drawingOrderInfo);
@@ -915,13 +916,13 @@ namespace Scalper
                                 HighlightFlags currPosDrawingOrderInfo = (((__na7f8801c06be0fead0fb6cf4)curPos).__nec9f1523eea6516abace8136() == 10000 ? HighlightFlags.Buy : HighlightFlags.Sell) | drawingOrderInfo;
                                 positionDrawingInfosCacheDic[posTickValue] = currPosDrawingOrderInfo;
 
-                                int curSerialTickY = scale.__n881b8104141a067a4d5ae738(posTickValue, rect.Top, height, bid, ask);
+                                int curSerialTickY = scale.PriceToY(posTickValue, rect.Top, height, bid, ask);
 
                                 var drawingRect = new Rectangle(
                                     column1_X,
                                     curSerialTickY + 1,
                                     column3_X - column1_X - 1,
-                                    scale.__nb18afcea46e6cdeb2b4250c8 - 2);
+                                    scale.RowHeight - 2);
 
                                 // When several positions are passed in, the marker frame covers
                                 // only the price column instead of both the size and price
@@ -985,8 +986,8 @@ namespace Scalper
                                     {
                                         gr.DrawLine(
                                             boundsPen,
-                                            0, curSerialTickY + scale.__nb18afcea46e6cdeb2b4250c8 / 2,
-                                            rect.X, curSerialTickY + scale.__nb18afcea46e6cdeb2b4250c8 / 2);
+                                            0, curSerialTickY + scale.RowHeight / 2,
+                                            rect.X, curSerialTickY + scale.RowHeight / 2);
                                     }
                                 }
                             }
@@ -996,15 +997,15 @@ namespace Scalper
 
                 // draw FirstOCO order
                 if (ocoFirstOrder != -1 &&
-                    ocoFirstOrder <= scale.__n43d8c8d6d83991b4ee3dd3c0() && ocoFirstOrder >= lastVisibleTick)
+                    ocoFirstOrder <= scale.GetTopPrice() && ocoFirstOrder >= lastVisibleTick)
                 {
-                    int curSerialTickY = scale.__n881b8104141a067a4d5ae738(ocoFirstOrder, rect.Top, height, bid, ask);
+                    int curSerialTickY = scale.PriceToY(ocoFirstOrder, rect.Top, height, bid, ask);
 
                     var backRect = new Rectangle(
                                 column1_X,
                                 curSerialTickY,
                                 column3_X - column1_X,
-                                scale.__nb18afcea46e6cdeb2b4250c8);
+                                scale.RowHeight);
 
                     // This is the hover colour at alpha 70, giving a translucent fill under the
                     // hover outline.
@@ -1018,18 +1019,18 @@ namespace Scalper
                     && (hitTestInfo.amcs == ChartMode.AskArea || hitTestInfo.amcs == ChartMode.BidArea)
                     && mouseIN && IsMouseTrading
                     && draggingOrders.Count == 0
-                    && hitTestInfo.amct <= scale.__n43d8c8d6d83991b4ee3dd3c0() && hitTestInfo.amct >= lastVisibleTick)
+                    && hitTestInfo.amct <= scale.GetTopPrice() && hitTestInfo.amct >= lastVisibleTick)
                 {
                     // The argument order here is (height, top), while the other row conversions
                     // pass (top, height).
-                    int curSerialTickY = scale.__n881b8104141a067a4d5ae738(hitTestInfo.amct, height, rect.Top, bid, ask);
+                    int curSerialTickY = scale.PriceToY(hitTestInfo.amct, height, rect.Top, bid, ask);
 
                     var penToUse = hoverPen;
                     var maybeChosenOrderInfoRect = new Rectangle(
                                 column1_X,
                                 curSerialTickY,
                                 column3_X - column1_X,
-                                scale.__nb18afcea46e6cdeb2b4250c8);
+                                scale.RowHeight);
 
                     // The row is filled only while a mouse button is held. While the first OCO leg
                     // is pending and the hovered price does not cross it, the fill turns red.
@@ -1095,7 +1096,7 @@ namespace Scalper
                     PriceLevelInfo curOrderInfoToDraw = orderInfosToDraw[i];
 
                     if (curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc >= lastVisibleTick &&
-                        curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc <= scale.__n43d8c8d6d83991b4ee3dd3c0())
+                        curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc <= scale.GetTopPrice())
                     {
                         DrawOrders(
                             gr,
@@ -1111,14 +1112,14 @@ namespace Scalper
                             ask,
                             lastVisibleTick);
                     }
-                    else if (curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc > scale.__n43d8c8d6d83991b4ee3dd3c0())
+                    else if (curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc > scale.GetTopPrice())
                     {
                         // Orders priced above the visible top are stacked downward from the top
                         // tick, one point apart, in sort order. The last order lands on the top
                         // tick itself. Example: with 3 sorted orders and the top tick at 100.00
                         // and a point of 0.01, index 0 goes to 99.98, index 1 to 99.99 and index 2
                         // to 100.00.
-                        double tickToForceDrawing = scale.__n43d8c8d6d83991b4ee3dd3c0() - (orderInfosToDraw.Count - 1 - i) * minTickFromRange;
+                        double tickToForceDrawing = scale.GetTopPrice() - (orderInfosToDraw.Count - 1 - i) * minTickFromRange;
 
                         DrawOrders(
                             gr,
@@ -1135,7 +1136,7 @@ namespace Scalper
                             lastVisibleTick,
                             tickToForceDrawing);
 
-                        int forceDrawOrderTickY = scale.__n881b8104141a067a4d5ae738(tickToForceDrawing, rect.Y, height, bid, ask);
+                        int forceDrawOrderTickY = scale.PriceToY(tickToForceDrawing, rect.Y, height, bid, ask);
 
                         // A placeholder level with zero volume and empty size text is drawn at the
                         // forced row. The placeholder's tick value is the real order price, so the
@@ -1166,7 +1167,7 @@ namespace Scalper
                             lastVisibleTick,
                             tickToForceDrawing);
 
-                        int forceDrawOrderTickY = scale.__n881b8104141a067a4d5ae738(tickToForceDrawing, rect.Y, height, bid, ask);
+                        int forceDrawOrderTickY = scale.PriceToY(tickToForceDrawing, rect.Y, height, bid, ask);
 
                         LadderItem dumyLevelToUse = new LadderItem(curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc, 0.0, "", 0.0, 0.0, curOrderInfoToDraw.__n5f9a63f587edb684e18caa7f == 10000);
                         DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, dumyLevelToUse, bid, ask, forceDrawOrderTickY, curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc);
@@ -1177,7 +1178,7 @@ namespace Scalper
                 {
                     var curLevelItem = level2Items[curLev2RelatedIndex];
 
-                    int curSerialTickY = scale.__n881b8104141a067a4d5ae738(curLevelItem.almz, rect.Top, height, bid, ask);
+                    int curSerialTickY = scale.PriceToY(curLevelItem.almz, rect.Top, height, bid, ask);
 
                     DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, curLevelItem, bid, ask, curSerialTickY, curLevelItem.almz);
                 }
@@ -1208,7 +1209,7 @@ namespace Scalper
             double? forceDrawOnTick = null)
         {
             // Without a forced tick, a level outside [tickBottom, top tick] draws nothing.
-            bool priceInLimits = orderInfo.__nd8573be1bb31d86c8a1135bc <= scale.__n43d8c8d6d83991b4ee3dd3c0() && orderInfo.__nd8573be1bb31d86c8a1135bc >= tickBottom;
+            bool priceInLimits = orderInfo.__nd8573be1bb31d86c8a1135bc <= scale.GetTopPrice() && orderInfo.__nd8573be1bb31d86c8a1135bc >= tickBottom;
 
             if (priceInLimits == true || forceDrawOnTick != null)
             {
@@ -1216,11 +1217,11 @@ namespace Scalper
 
                 if (forceDrawOnTick == null)
                 {
-                    curSerialTickY = scale.__n881b8104141a067a4d5ae738(orderInfo.__nd8573be1bb31d86c8a1135bc, rect.Top, height, bid, ask);
+                    curSerialTickY = scale.PriceToY(orderInfo.__nd8573be1bb31d86c8a1135bc, rect.Top, height, bid, ask);
                 }
                 else
                 {
-                    curSerialTickY = scale.__n881b8104141a067a4d5ae738((double)forceDrawOnTick, rect.Top, height, bid, ask);
+                    curSerialTickY = scale.PriceToY((double)forceDrawOnTick, rect.Top, height, bid, ask);
                 }
 
                 // Create CUSTOM BUY
@@ -1245,7 +1246,7 @@ namespace Scalper
                     column3_X + 1,
                     curSerialTickY,
                     backWidth,
-                    scale.__nb18afcea46e6cdeb2b4250c8);
+                    scale.RowHeight);
                 if (backWidth > 0)
                 {
                     buyRect.Inflate(-1, 0);
@@ -1354,7 +1355,7 @@ namespace Scalper
                     sellRectX,
                     curSerialTickY,
                     backWidth,
-                    scale.__nb18afcea46e6cdeb2b4250c8);
+                    scale.RowHeight);
 
                 if (backWidth > 0)
                 {
@@ -1442,7 +1443,7 @@ namespace Scalper
                 {
                     // The line is drawn at the row's vertical centre. Example: a 15 px row gives 8
                     // px, because 7.5 rounds to even, which is 8.
-                    int tickMidleLineY = (int)(curSerialTickY + Math.Round(scale.__nb18afcea46e6cdeb2b4250c8 / 2d));
+                    int tickMidleLineY = (int)(curSerialTickY + Math.Round(scale.RowHeight / 2d));
 
                     Pen midleLineToDraw = null;
 
@@ -1663,10 +1664,10 @@ namespace Scalper
             // rows keep the control's background.
             if (curLevelItem.alnc != 0 || drawSpreadMarker == true)
             {
-                gr.FillRectangle(backgroundBrushToUse, column1_X, curTickY, column3_X - column1_X, scale.__nb18afcea46e6cdeb2b4250c8);
+                gr.FillRectangle(backgroundBrushToUse, column1_X, curTickY, column3_X - column1_X, scale.RowHeight);
             }
 
-            Rectangle rect = new Rectangle(column2_X, curTickY, column3_X - column2_X, scale.__nb18afcea46e6cdeb2b4250c8);
+            Rectangle rect = new Rectangle(column2_X, curTickY, column3_X - column2_X, scale.RowHeight);
             rect.Width = rect.Width - priceMarkerWidth;
 
             string content = null;
@@ -1685,7 +1686,7 @@ namespace Scalper
             Rectangle rect2;
             if (pos != null)
             {
-                var posMarkerRect = new Rectangle(column3_X - priceMarkerWidth, curTickY, priceMarkerWidth, scale.__nb18afcea46e6cdeb2b4250c8);
+                var posMarkerRect = new Rectangle(column3_X - priceMarkerWidth, curTickY, priceMarkerWidth, scale.RowHeight);
 
                 int posMarkerColor = 0;
 
@@ -1737,7 +1738,7 @@ namespace Scalper
                         alignVolumeRight ? column2_X - volumeMarkerWidth : column1_X,
                         curTickY,
                         volumeMarkerWidth,
-                        scale.__nb18afcea46e6cdeb2b4250c8 - 1);
+                        scale.RowHeight - 1);
 
                     gr.FillRectangle(vollumeBrushToUse, rect);
                 }
@@ -1755,13 +1756,13 @@ namespace Scalper
                 }
             }
 
-            rect2 = new Rectangle(column1_X + 4, curTickY, column2_X - column1_X - 8, scale.__nb18afcea46e6cdeb2b4250c8);
+            rect2 = new Rectangle(column1_X + 4, curTickY, column2_X - column1_X - 8, scale.RowHeight);
             content = curLevelItem.alnb;
 
             gr.DrawString(content, textFont, valueBrushToUse, rect2, textFormat);
             if (ShowGridLines)
             {
-                gr.DrawLine(gridPen, column2_X, curTickY, column2_X, curTickY + scale.__nb18afcea46e6cdeb2b4250c8);
+                gr.DrawLine(gridPen, column2_X, curTickY, column2_X, curTickY + scale.RowHeight);
             }
 
             // The delta badge needs a magnitude strictly above the threshold. With the default 5,
@@ -1779,7 +1780,7 @@ namespace Scalper
                         column1_X - txtSize,
                         curTickY + 1,
                         txtSize,
-                        scale.__nb18afcea46e6cdeb2b4250c8 - 1);
+                        scale.RowHeight - 1);
 
                     Brush backBrush = plusOrderBackgroundBrush;
                     Brush textBrush = plusOrderTextBrush;

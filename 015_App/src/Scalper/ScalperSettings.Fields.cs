@@ -18,5 +18,7 @@ namespace Scalper
         private SolidBrush _spreadSpaceBrush;
         private Pen _newOrderPen;
         private Font _mainTextFont;
+        private CancelPopType _cancelPopType;
+        private CancelPopType _replacePopType;
     }
 }

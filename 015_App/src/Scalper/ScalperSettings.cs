@@ -3,9 +3,10 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using com.TalnoNor.Trading.util;
 
+using PopType = Scalper.CancelPopType;
 namespace Scalper
 {
-    internal partial class ScalperSettings : Localization.IObjectPropertiesProvider, IThemeable
+    internal partial class ScalperSettings : Resources.IPropertyProvider, IThemeable
     {
         /// <summary>
         /// Each colour setter rebuilds its brush, so the colour and its brush always stay in step;

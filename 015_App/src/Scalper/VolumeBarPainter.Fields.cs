@@ -1,3 +1,4 @@
+using RowScale = ScalperScale.PriceScale;
 namespace Scalper
 {
     using System.Drawing;

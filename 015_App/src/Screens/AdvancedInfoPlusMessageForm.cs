@@ -145,7 +145,7 @@ namespace Screens
             okButton.Name = "okButton";
             okButton.Size = new Size(98, 25);
             okButton.TabIndex = 0;
-            okButton.Style = AdvancedButtonStyle.BLUE;
+            okButton.Style = AdvancedButtonStyle.Blue;
             okButton.Text = "OK";
             okButton.Tooltip = null;
             okButton.Click += new EventHandler(OkButtonClick);

@@ -403,7 +403,7 @@ namespace Screens
             ((System.Windows.Forms.Control)(object)okButton).Size = new System.Drawing.Size(98, 25);
             ((System.Windows.Forms.Control)(object)okButton).TabIndex = 3;
             ((System.Windows.Forms.LinkLabel)(object)okButton).TabStop = true;
-            okButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.green_normal;
+            okButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Buy;
             ((System.Windows.Forms.Control)(object)okButton).Text = "Send";
             ((System.Windows.Forms.Control)(object)okButton).Click += new System.EventHandler(OnOkClick);
             loadButton.Checked = false;
@@ -416,7 +416,7 @@ namespace Screens
             ((System.Windows.Forms.Control)(object)loadButton).Size = new System.Drawing.Size(200, 21);
             ((System.Windows.Forms.Control)(object)loadButton).TabIndex = 1221;
             ((System.Windows.Forms.Control)(object)loadButton).Text = "Attach Image";
-            loadButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.normal;
+            loadButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             loadButton.ShowSubItems = true;
             loadButton.AutoExpandOnClick = true;
             // 
@@ -492,7 +492,7 @@ namespace Screens
             cancelButton.StandartContextMenuBehaviour = false;
             ((System.Windows.Forms.Control)(object)cancelButton).TabIndex = 2;
             ((System.Windows.Forms.LinkLabel)(object)cancelButton).TabStop = true;
-            cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.red_normal;
+            cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.CancelButton;
             ((System.Windows.Forms.Control)(object)cancelButton).Text = "Cancel";
             cancelButton.Click += new System.EventHandler(OnCancelClick);
             // 

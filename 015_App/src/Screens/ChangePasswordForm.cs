@@ -128,7 +128,7 @@ namespace Screens
 			okButton.StandartContextMenuBehaviour = true;
 			((Control)okButton).TabIndex = 3;
 			((LinkLabel)okButton).TabStop = true;
-			okButton.Style = AdvancedButtonStyle.Accept;
+			okButton.Style = AdvancedButtonStyle.Blue;
 			((Control)okButton).Text = "Change";
 			((Control)okButton).Click += new EventHandler(OkButton_Click);
 			((Control)cancelButton).AccessibleRole = AccessibleRole.PushButton;
@@ -145,7 +145,7 @@ namespace Screens
 			cancelButton.StandartContextMenuBehaviour = true;
 			((Control)cancelButton).TabIndex = 4;
 			((LinkLabel)cancelButton).TabStop = true;
-			cancelButton.Style = AdvancedButtonStyle.Cancel;
+			cancelButton.Style = AdvancedButtonStyle.CancelButton;
 			((Control)cancelButton).Text = "Cancel";
 			((Control)cancelButton).Click += new EventHandler(CancelButton_Click);
 			base.AcceptButton = (IButtonControl)okButton;

@@ -42,7 +42,7 @@ namespace Screens
         private ButtonStyle2 GetButtonStyleSet()
         {
             var themeColors = AppContext2.Current2().ThemeColors.Colors;
-            var buttonStyleSet = ButtonStyle2.CreateFromBase(AdvancedButtonStyle.Standard_Button);
+            var buttonStyleSet = ButtonStyle2.CreateFromBase(AdvancedButtonStyle.Standard);
             buttonStyleSet.SetForeground(themeColors.Button_CancelButton_ForegroundDefaultColor, themeColors.Button_Standard_ForegroundHoverColor,
                 themeColors.Button_Standard_ForegroundCheckedDefaultColor, themeColors.Button_CancelButton_ForegroundDisabledColor);
 
@@ -257,7 +257,7 @@ namespace Screens
             this.sendRequestButton.Name = "sendReqButton";
             this.sendRequestButton.Size = new System.Drawing.Size(98, 25);
             this.sendRequestButton.TabIndex = 0;
-            this.sendRequestButton.Style = AdvancedButtonStyle.Submit_Button;
+            this.sendRequestButton.Style = AdvancedButtonStyle.Blue;
             this.sendRequestButton.Click += new System.EventHandler(this.OnSendReqButtonClick);
             // 
             // closeButton
@@ -267,7 +267,7 @@ namespace Screens
             this.closeButton.Name = "closeButton";
             this.closeButton.Size = new System.Drawing.Size(98, 25);
             this.closeButton.TabIndex = 1;
-            this.closeButton.Style = AdvancedButtonStyle.Cancel_Button;
+            this.closeButton.Style = AdvancedButtonStyle.CancelButton;
             this.closeButton.Click += new System.EventHandler(this.OnCloseButtonClick);
             // 
             // cancelRequestButton

@@ -601,7 +601,7 @@ namespace Screens
 			this.cancelButton.NotAllowedReasonMainButtons = null;
 			this.cancelButton.Size = new Size(98, 25);
 			this.cancelButton.TabIndex = 82;
-			this.cancelButton.Style = AdvancedButtonStyle.Default;
+			this.cancelButton.Style = AdvancedButtonStyle.Standard;
 			this.cancelButton.Text = "Cancel";
 			this.cancelButton.ToolStripItemGroupIndex = -1;
 			this.cancelButton.ToolStripItemText = "Cancel";
@@ -623,7 +623,7 @@ namespace Screens
 			this.okButton.NotAllowedReasonMainButtons = null;
 			this.okButton.Size = new Size(98, 25);
 			this.okButton.TabIndex = 81;
-			this.okButton.Style = AdvancedButtonStyle.Default;
+			this.okButton.Style = AdvancedButtonStyle.Standard;
 			this.okButton.Text = "OK";
 			this.okButton.ToolStripItemGroupIndex = -1;
 			this.okButton.ToolStripItemText = "OK";
@@ -648,7 +648,7 @@ namespace Screens
 			this.serverManagerButton.NotAllowedReasonMainButtons = null;
 			this.serverManagerButton.Size = new Size(175, 21);
 			this.serverManagerButton.TabIndex = 95;
-			this.serverManagerButton.Style = AdvancedButtonStyle.Border;
+			this.serverManagerButton.Style = AdvancedButtonStyle.Standard;
 			this.serverManagerButton.Text = "Add Server manager panel";
 			this.serverManagerButton.ToolStripItemGroupIndex = -1;
 			this.serverManagerButton.ToolStripItemText = "Add Server manager panel";
@@ -667,7 +667,7 @@ namespace Screens
 			this.viewBinaryDbButton.NotAllowedReasonMainButtons = null;
 			this.viewBinaryDbButton.Size = new Size(175, 21);
 			this.viewBinaryDbButton.TabIndex = 95;
-			this.viewBinaryDbButton.Style = AdvancedButtonStyle.Border;
+			this.viewBinaryDbButton.Style = AdvancedButtonStyle.Standard;
 			this.viewBinaryDbButton.Text = "View Binary DataBase";
 			this.viewBinaryDbButton.ToolStripItemGroupIndex = -1;
 			this.viewBinaryDbButton.ToolStripItemText = "View Binary DataBase";
@@ -687,7 +687,7 @@ namespace Screens
 			this.fullLogsButton.NotAllowedReasonMainButtons = null;
 			this.fullLogsButton.Size = new Size(175, 21);
 			this.fullLogsButton.TabIndex = 95;
-			this.fullLogsButton.Style = AdvancedButtonStyle.Border;
+			this.fullLogsButton.Style = AdvancedButtonStyle.Standard;
 			this.fullLogsButton.Text = "Add Full logs panel";
 			this.fullLogsButton.ToolStripItemGroupIndex = -1;
 			this.fullLogsButton.ToolStripItemText = "Add Full logs panel";
@@ -707,7 +707,7 @@ namespace Screens
 			this.themeManagerButton.NotAllowedReasonMainButtons = null;
 			this.themeManagerButton.Size = new Size(175, 21);
 			this.themeManagerButton.TabIndex = 95;
-			this.themeManagerButton.Style = AdvancedButtonStyle.Border;
+			this.themeManagerButton.Style = AdvancedButtonStyle.Standard;
 			this.themeManagerButton.Text = "Open theme manager";
 			this.themeManagerButton.ToolStripItemGroupIndex = -1;
 			this.themeManagerButton.ToolStripItemText = "Opens theme manager";
@@ -719,7 +719,7 @@ namespace Screens
 			this.subscriptionsButton.Name = "subscriptionsBtn";
 			this.subscriptionsButton.Size = new Size(175, 21);
 			this.subscriptionsButton.TabIndex = 96;
-			this.subscriptionsButton.Style = AdvancedButtonStyle.Border;
+			this.subscriptionsButton.Style = AdvancedButtonStyle.Standard;
 			this.subscriptionsButton.Text = "Subscriptions";
 			this.subscriptionsButton.Visible = true;
 			this.subscriptionsButton.Click += new EventHandler(this.OnSubscriptionsClick);
@@ -736,7 +736,7 @@ namespace Screens
 			this.sendErrorsButton.NotAllowedReasonMainButtons = null;
 			this.sendErrorsButton.Size = new Size(175, 21);
 			this.sendErrorsButton.TabIndex = 95;
-			this.sendErrorsButton.Style = AdvancedButtonStyle.Border;
+			this.sendErrorsButton.Style = AdvancedButtonStyle.Standard;
 			this.sendErrorsButton.Text = "Send errors to server";
 			this.sendErrorsButton.ToolStripItemGroupIndex = -1;
 			this.sendErrorsButton.ToolStripItemText = "Sending errors to server";
@@ -775,7 +775,7 @@ namespace Screens
 			this.notAllowedClearButton.Padding = new Padding(15, 2, 15, 2);
 			this.notAllowedClearButton.Size = new Size(63, 18);
 			this.notAllowedClearButton.TabIndex = 100;
-			this.notAllowedClearButton.Style = AdvancedButtonStyle.Border;
+			this.notAllowedClearButton.Style = AdvancedButtonStyle.Standard;
 			this.notAllowedClearButton.Text = "Clear";
 			this.notAllowedClearButton.ToolStripItemGroupIndex = -1;
 			this.notAllowedClearButton.ToolStripItemText = "Clear";
@@ -813,7 +813,7 @@ namespace Screens
 				0
 			});
 			this.instrumentTimeoutNumeric.CustomForeColor = Color.Empty;
-			this.instrumentTimeoutNumeric.EvenOddMode = EvenOddMode.Default;
+			this.instrumentTimeoutNumeric.EvenOddMode = EvenOddMode.None;
 			this.instrumentTimeoutNumeric.Increment = new decimal(new int[]
 			{
 				1,
@@ -865,7 +865,7 @@ namespace Screens
 				0
 			});
 			this.updateIntervalNumeric.CustomForeColor = Color.Empty;
-			this.updateIntervalNumeric.EvenOddMode = EvenOddMode.Default;
+			this.updateIntervalNumeric.EvenOddMode = EvenOddMode.None;
 			this.updateIntervalNumeric.Increment = new decimal(new int[]
 			{
 				1,
@@ -937,7 +937,7 @@ namespace Screens
 				0
 			});
 			this.errorSendingDelayNumeric.CustomForeColor = Color.Empty;
-			this.errorSendingDelayNumeric.EvenOddMode = EvenOddMode.Default;
+			this.errorSendingDelayNumeric.EvenOddMode = EvenOddMode.None;
 			this.errorSendingDelayNumeric.Increment = new decimal(new int[]
 			{
 				1,
@@ -1004,7 +1004,7 @@ namespace Screens
 			this.saveIniButton.NotAllowedReasonMainButtons = null;
 			this.saveIniButton.Size = new Size(175, 21);
 			this.saveIniButton.TabIndex = 104;
-			this.saveIniButton.Style = AdvancedButtonStyle.Border;
+			this.saveIniButton.Style = AdvancedButtonStyle.Standard;
 			this.saveIniButton.Text = "Save program.ini";
 			this.saveIniButton.ToolStripItemGroupIndex = -1;
 			this.saveIniButton.ToolStripItemText = "Save program.ini";
@@ -1048,7 +1048,7 @@ namespace Screens
 				0
 			});
 			this.maxBarsNumeric.CustomForeColor = Color.Empty;
-			this.maxBarsNumeric.EvenOddMode = EvenOddMode.Default;
+			this.maxBarsNumeric.EvenOddMode = EvenOddMode.None;
 			this.maxBarsNumeric.Increment = new decimal(new int[]
 			{
 				1,
@@ -1107,7 +1107,7 @@ namespace Screens
 				0
 			});
 			this.pingTimeoutNumeric.CustomForeColor = Color.Empty;
-			this.pingTimeoutNumeric.EvenOddMode = EvenOddMode.Default;
+			this.pingTimeoutNumeric.EvenOddMode = EvenOddMode.None;
 			this.pingTimeoutNumeric.Increment = new decimal(new int[]
 			{
 				500,
@@ -1179,7 +1179,7 @@ namespace Screens
 				0
 			});
 			this.pingPeriodNumeric.CustomForeColor = Color.Empty;
-			this.pingPeriodNumeric.EvenOddMode = EvenOddMode.Default;
+			this.pingPeriodNumeric.EvenOddMode = EvenOddMode.None;
 			this.pingPeriodNumeric.Increment = new decimal(new int[]
 			{
 				500,

@@ -219,7 +219,7 @@ namespace Screens
             // 
             // m_cancelButton
             // 
-            this.m_cancelButton.Style = AdvancedButtonStyle.Secondary;
+            this.m_cancelButton.Style = AdvancedButtonStyle.Standard;
             this.m_cancelButton.Checked = false;
             // None, so clicking does not set a dialog result; the click handler closes the window
             // instead.
@@ -244,7 +244,7 @@ namespace Screens
             // 
             // m_exerciseButton
             // 
-            this.m_exerciseButton.Style = AdvancedButtonStyle.Primary;
+            this.m_exerciseButton.Style = AdvancedButtonStyle.Blue;
             this.m_exerciseButton.Checked = false;
             this.m_exerciseButton.DialogResult = DialogResult.None;
             this.m_exerciseButton.Group = null;

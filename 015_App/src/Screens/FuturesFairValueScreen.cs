@@ -550,7 +550,7 @@ namespace Screens
             this.resetButton.NotAllowedReasonMainButtons = null;
             this.resetButton.Size = new System.Drawing.Size(25, 26);
             this.resetButton.TabIndex = 1;
-            this.resetButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Normal;
+            this.resetButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.resetButton.ToolStripItemGroupIndex = -1;
             this.resetButton.ToolStripItemText = "";
             this.resetButton.Tooltip = null;
@@ -633,7 +633,7 @@ namespace Screens
             this.calculateButton.Padding = new System.Windows.Forms.Padding(0, 0, 4, 0);
             this.calculateButton.Size = new System.Drawing.Size(307, 26);
             this.calculateButton.TabIndex = 0;
-            this.calculateButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Full;
+            this.calculateButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.calculateButton.Text = "Calculate";
             this.calculateButton.ToolStripItemGroupIndex = -1;
             this.calculateButton.ToolStripItemText = "Calculate";

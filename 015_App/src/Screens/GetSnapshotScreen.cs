@@ -427,7 +427,7 @@ namespace Screens
             ((Label)this.lblAsk).TextAlign = ContentAlignment.MiddleRight;
             this.lblAsk.TextAlignment = StringAlignment.Far;
             this.lblAsk.TextLineAlignment = StringAlignment.Center;
-            this.btnGetSnapshot.Style = AdvancedButtonStyle.LightBlue;
+            this.btnGetSnapshot.Style = AdvancedButtonStyle.Blue;
             this.btnGetSnapshot.Enabled = false;
             ((Control)this.btnGetSnapshot).TabIndex = 21;
             ((Control)this.btnGetSnapshot).Location = new Point(137, 144);
@@ -436,7 +436,7 @@ namespace Screens
             ((Control)this.btnGetSnapshot).Width = 78;
             ((Control)this.btnGetSnapshot).Height = 18;
             ((Control)this.btnGetSnapshot).Click += new EventHandler(this.btnGetSnapshot_Click);
-            this.btnCancel.Style = AdvancedButtonStyle.Transparent;
+            this.btnCancel.Style = AdvancedButtonStyle.ToolBar;
             this.btnCancel.Enabled = true;
             ((Control)this.btnCancel).TabIndex = 21;
             ((Control)this.btnCancel).Location = new Point(147, 162);

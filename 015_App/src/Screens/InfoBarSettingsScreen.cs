@@ -734,7 +734,7 @@ namespace Screens
             Bitmap upPressed = theme.GetBitmap("components.select.splitbutton_standard_checked.png", BitmapColorMode.Default);
             Bitmap upDisabled = theme.GetBitmap("components.select.numericbutton_standard_disabled.png", BitmapColorMode.Default);
 
-            ButtonStyle2 addButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.SplitButton);
+            ButtonStyle2 addButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
 
             addButtonStyle.SetImages(_normal, _hover, _hover, _normal);
             addButtonStyle.SetCheckedImages(_normal, _hover, _hover, _normal);
@@ -742,7 +742,7 @@ namespace Screens
 
             addButton.ApplyStyles(addButtonStyle);
 
-            ButtonStyle2 collapseAllStyle = ButtonStyle2.Create(AdvancedButtonStyle.Icon);
+            ButtonStyle2 collapseAllStyle = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 
             Bitmap collapseAllIconNormal = theme.GetBitmap("components.advanced_symbol_lookup.icon_collapse_all_default.png", false);
             Bitmap collapseAllIconHover = theme.GetBitmap("components.advanced_symbol_lookup.icon_collapse_all_hover.png", false);
@@ -750,7 +750,7 @@ namespace Screens
             collapseAllStyle.SetImages(collapseAllIconNormal, collapseAllIconHover, collapseAllIconHover, null);
             collapseAllButton.ApplyStyles(collapseAllStyle);
 
-            ButtonStyle2 expandAllStyle = ButtonStyle2.Create(AdvancedButtonStyle.Icon);
+            ButtonStyle2 expandAllStyle = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 
             Bitmap expandAllIconNormal = theme.GetBitmap("components.advanced_symbol_lookup.icon_expand_exchanges_default.png", false);
             Bitmap expandAllIconHover = theme.GetBitmap("components.advanced_symbol_lookup.icon_expand_exchanges_hover.png", false);
@@ -839,7 +839,7 @@ namespace Screens
             collapseAllButton.ImageAlign = ContentAlignment.MiddleCenter;
             collapseAllButton.Location = new Point(8, 18);
             collapseAllButton.Size = new Size(25, 25);
-            collapseAllButton.Style = AdvancedButtonStyle.Icon;
+            collapseAllButton.Style = AdvancedButtonStyle.ToolBar;
             collapseAllButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Single;
             // 
             // expandAllButton
@@ -848,7 +848,7 @@ namespace Screens
             expandAllButton.ImageAlign = ContentAlignment.MiddleCenter;
             expandAllButton.Size = new Size(25, 25);
             expandAllButton.Location = new Point(37, 18);
-            expandAllButton.Style = AdvancedButtonStyle.Icon;
+            expandAllButton.Style = AdvancedButtonStyle.ToolBar;
             expandAllButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Single;
             // 
             // okButton
@@ -859,7 +859,7 @@ namespace Screens
             okButton.Location = new Point(176, 18);
             okButton.Name = "okButton";
             okButton.Size = new Size(98, 25);
-            okButton.Style = AdvancedButtonStyle.Primary;
+            okButton.Style = AdvancedButtonStyle.Blue;
             // 
             // cancelButton
             // 
@@ -869,7 +869,7 @@ namespace Screens
             cancelButton.Location = new Point(278, 18);
             cancelButton.Name = "cancelButton";
             cancelButton.Size = new Size(98, 25);
-            cancelButton.Style = AdvancedButtonStyle.Secondary;
+            cancelButton.Style = AdvancedButtonStyle.Standard;
             // 
             // InfoBarSettingsScreen
             // 

@@ -138,7 +138,7 @@ namespace Screens
 			this.OkButton2.StandartContextMenuBehaviour = true;
 			this.OkButton2.TabIndex = 1;
 			this.OkButton2.TabStop = true;
-			this.OkButton2.Style = AdvancedButtonStyle.Primary;
+			this.OkButton2.Style = AdvancedButtonStyle.Blue;
 			this.OkButton2.Text = "OK";
 			this.OkButton2.Click += OkButton_Click;
 			this.CancelButton2.AccessibleRole = AccessibleRole.PushButton;
@@ -155,7 +155,7 @@ namespace Screens
 			this.CancelButton2.StandartContextMenuBehaviour = true;
 			this.CancelButton2.TabIndex = 0;
 			this.CancelButton2.TabStop = true;
-			this.CancelButton2.Style = AdvancedButtonStyle.Secondary;
+			this.CancelButton2.Style = AdvancedButtonStyle.Standard;
 			this.CancelButton2.Text = "Cancel";
 			this.CancelButton2.Click += CancelButton_Click;
 			base.AutoScaleDimensions = new global::System.Drawing.SizeF(6f, 13f);

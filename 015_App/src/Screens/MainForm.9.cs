@@ -75,7 +75,7 @@ namespace Screens
 				Reinitialize();
 				RebuildExternalMenus();
 				RefreshLayout();
-				App.Alerts.AlertManager.Start();
+				AlertManagement.AlertManager.Instance.Load();
 				Telemetry.UsageStatistics.GetInstance().MarkStarted();
 				startupListener?.OnReady();
 				if (playStartupSound)

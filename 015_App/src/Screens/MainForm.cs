@@ -297,8 +297,8 @@ namespace Screens
 				UpdateTitle();
 				Core2.AppContext.AppSession().AccountData.GetModuleLoader().AddModuleLoadedHandler(OnModuleLoaded);
 				Core2.AppContext.AppSession().AccountData.GetModuleLoader().AddModuleReloadedHandler(OnModuleLoaded);
-				ToolsManager.Current().LoadSettings(SettingsXml.GetNode("ToolsCache") as XmlElement);
-				AlertManager.Current().InstrumentAlerts.LoadSettings(SettingsXml.GetNode("InstrumentAlertSettings") as XmlElement);
+				ChartTools.ToolManager.Instance.ToolsXml = SettingsXml.GetNode("ToolsCache") as XmlElement;
+				AlertManagement.AlertManager.Instance.DefaultSettings.XmlSettings = SettingsXml.GetNode("InstrumentAlertSettings") as XmlElement;
 				// Marks that saved settings have been read; any exception earlier leaves this
 				// false.
 				settingsLoaded = true;
@@ -503,7 +503,7 @@ namespace Screens
 			{
 				RssManagement.AppContext.MainPanel.ThemeChanged();
 			}
-			ToolsManager.Current().ThemeChanged();
+			ChartTools.ToolManager.Instance.ThemeChanged();
 			accountDetailsWidget?.ThemeChanged();
 		}
 		public override void Reinitialize()

@@ -738,7 +738,7 @@ namespace Screens
             this.minimizeButton.Size = new System.Drawing.Size(22, 22);
             this.minimizeButton.TabIndex = 2;
             this.minimizeButton.TabStop = true;
-            this.minimizeButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Windows7;
+            this.minimizeButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ToolBar;
             this.minimizeButton.ToolStripItemGroupIndex = -1;
             this.minimizeButton.ToolStripItemText = null;
             this.minimizeButton.Tooltip = null;
@@ -764,7 +764,7 @@ namespace Screens
             this.maximizeButton.Size = new System.Drawing.Size(22, 22);
             this.maximizeButton.TabIndex = 3;
             this.maximizeButton.TabStop = true;
-            this.maximizeButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Windows7;
+            this.maximizeButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ToolBar;
             this.maximizeButton.ToolStripItemGroupIndex = -1;
             this.maximizeButton.ToolStripItemText = null;
             this.maximizeButton.Tooltip = null;
@@ -790,7 +790,7 @@ namespace Screens
             this.closeButton.Size = new System.Drawing.Size(22, 22);
             this.closeButton.TabIndex = 4;
             this.closeButton.TabStop = true;
-            this.closeButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Windows7;
+            this.closeButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ToolBar;
             this.closeButton.ToolStripItemGroupIndex = -1;
             this.closeButton.ToolStripItemText = null;
             this.closeButton.Tooltip = null;

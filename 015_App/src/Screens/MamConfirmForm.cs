@@ -258,7 +258,7 @@ namespace Screens
             this.butCancel.MinimumDropDownSize = new System.Drawing.Size(0, 0);
             this.butCancel.Name = "butCancel";
             this.butCancel.Size = new System.Drawing.Size(98, 25);
-            this.butCancel.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Cancel;
+            this.butCancel.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.CancelButton;
             this.butCancel.TabIndex = 3;
             this.butCancel.Text = "Cancel";
             this.butCancel.Tooltip = null;
@@ -277,7 +277,7 @@ namespace Screens
             this.advancedButton1.MinimumDropDownSize = new System.Drawing.Size(0, 0);
             this.advancedButton1.Name = "butOK";
             this.advancedButton1.Size = new System.Drawing.Size(98, 25);
-            this.advancedButton1.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.OK;
+            this.advancedButton1.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Blue;
             this.advancedButton1.TabIndex = 2;
             this.advancedButton1.Text = "OK";
             this.advancedButton1.Tooltip = null;
@@ -449,7 +449,7 @@ namespace Screens
             this.viewButton.MinimumDropDownSize = new System.Drawing.Size(0, 0);
             this.viewButton.Name = "viewButton";
             this.viewButton.Size = new System.Drawing.Size(98, 21);
-            this.viewButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Normal;
+            this.viewButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.viewButton.TabIndex = 6;
             this.viewButton.Text = "View";
             this.viewButton.Tooltip = null;
@@ -467,7 +467,7 @@ namespace Screens
             this.excludeButton.MinimumDropDownSize = new System.Drawing.Size(0, 0);
             this.excludeButton.Name = "excludeButton";
             this.excludeButton.Size = new System.Drawing.Size(98, 21);
-            this.excludeButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Normal;
+            this.excludeButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.excludeButton.TabIndex = 3;
             this.excludeButton.Text = "Exclude";
             this.excludeButton.Tooltip = null;
@@ -485,7 +485,7 @@ namespace Screens
             this.nextButton.MinimumDropDownSize = new System.Drawing.Size(0, 0);
             this.nextButton.Name = "nextButton";
             this.nextButton.Size = new System.Drawing.Size(98, 21);
-            this.nextButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Normal;
+            this.nextButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.nextButton.TabIndex = 3;
             this.nextButton.Text = "Next";
             this.nextButton.Tooltip = null;
@@ -503,7 +503,7 @@ namespace Screens
             this.prevButton.MinimumDropDownSize = new System.Drawing.Size(0, 0);
             this.prevButton.Name = "prevButton";
             this.prevButton.Size = new System.Drawing.Size(98, 21);
-            this.prevButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Normal;
+            this.prevButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.prevButton.TabIndex = 3;
             this.prevButton.Text = "Prev";
             this.prevButton.Tooltip = null;

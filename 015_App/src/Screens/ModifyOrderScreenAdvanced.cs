@@ -579,7 +579,7 @@ namespace Screens
             this.CloseBtn.Name = "CloseButton";
             this.CloseBtn.Size = new System.Drawing.Size(98, 25);
             this.CloseBtn.TabIndex = 39;
-            this.CloseBtn.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Destroy;
+            this.CloseBtn.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.CancelButton;
             this.CloseBtn.Text = "<Close>";
             this.CloseBtn.Tooltip = null;
             this.CloseBtn.TooltipSubButton = null;
@@ -600,7 +600,7 @@ namespace Screens
             this.modifyBtn.Name = "ModifyButton";
             this.modifyBtn.Size = new System.Drawing.Size(98, 25);
             this.modifyBtn.TabIndex = 38;
-            this.modifyBtn.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Default;
+            this.modifyBtn.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.modifyBtn.Text = "<Modify>";
             this.modifyBtn.Tooltip = null;
             this.modifyBtn.TooltipSubButton = null;

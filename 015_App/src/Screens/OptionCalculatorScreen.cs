@@ -583,7 +583,7 @@ namespace Screens
             impliedVolatilityButton.Name = "impliedVolatilityButton";
             impliedVolatilityButton.Size = new Size(33, 18);
             impliedVolatilityButton.TabIndex = 19;
-            impliedVolatilityButton.Style = AdvancedButtonStyle.Toggle;
+            impliedVolatilityButton.Style = AdvancedButtonStyle.GroupButton;
             impliedVolatilityButton.Text = "advancedButton2";
             impliedVolatilityButton.Tooltip = null;
             impliedVolatilityButton.TooltipSubButton = null;
@@ -603,7 +603,7 @@ namespace Screens
             theoreticalOptionPriceButton.Name = "theoreticalOptionPriceButton";
             theoreticalOptionPriceButton.Size = new Size(33, 18);
             theoreticalOptionPriceButton.TabIndex = 18;
-            theoreticalOptionPriceButton.Style = AdvancedButtonStyle.Toggle;
+            theoreticalOptionPriceButton.Style = AdvancedButtonStyle.GroupButton;
             theoreticalOptionPriceButton.Text = "advancedButton1";
             theoreticalOptionPriceButton.Tooltip = null;
             theoreticalOptionPriceButton.TooltipSubButton = null;
@@ -623,7 +623,7 @@ namespace Screens
             resetButton.Name = "resetButton";
             resetButton.Size = new Size(25, 25);
             resetButton.TabIndex = 16;
-            resetButton.Style = AdvancedButtonStyle.Small;
+            resetButton.Style = AdvancedButtonStyle.Standard;
             resetButton.Text = "advancedButton2";
             resetButton.Tooltip = null;
             resetButton.TooltipSubButton = null;
@@ -643,7 +643,7 @@ namespace Screens
             calculateButton.Name = "calculateButton";
             calculateButton.Size = new Size(208, 25);
             calculateButton.TabIndex = 15;
-            calculateButton.Style = AdvancedButtonStyle.Accent;
+            calculateButton.Style = AdvancedButtonStyle.Blue;
             calculateButton.Text = "advancedButton1";
             calculateButton.Tooltip = null;
             calculateButton.TooltipSubButton = null;

@@ -1865,7 +1865,7 @@ namespace Screens
 			this.applyButton.Name = "applyButton";
 			this.applyButton.Size = new System.Drawing.Size(98, 26);
 			this.applyButton.TabIndex = 2;
-			this.applyButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Primary;
+			this.applyButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Blue;
 			this.applyButton.Click += OnApplyClick;
 			// saveLayoutButton
 			this.saveLayoutButton.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
@@ -1873,7 +1873,7 @@ namespace Screens
 			this.saveLayoutButton.Name = "saveLayoutButton";
 			this.saveLayoutButton.Size = new System.Drawing.Size(98, 26);
 			this.saveLayoutButton.TabIndex = 6;
-			this.saveLayoutButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.MoreActions;
+			this.saveLayoutButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
 			this.saveLayoutButton.AutoExpandOnClick = true;
 			this.saveLayoutButton.ShowSubItems = true;
 			// bottomPanel
@@ -1924,7 +1924,7 @@ namespace Screens
 			this.addCustomColumnButton.Name = "addCustomColumnButton";
 			this.addCustomColumnButton.Size = new System.Drawing.Size(45, 21);
 			this.addCustomColumnButton.TabIndex = 6;
-			this.addCustomColumnButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Default;
+			this.addCustomColumnButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
 			this.addCustomColumnButton.Click += OnAddCustomColumnClick;
 			// columnsFillPanel
 			this.columnsFillPanel.Controls.Add(this.columnsScrollablePanel);

@@ -333,7 +333,7 @@ namespace Screens
 			// btnBrowse
 			//
 			browseButton.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
-			browseButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.InGridHeader;
+			browseButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ToolBar;
 			browseButton.Checked = false;
 			browseButton.Cursor = System.Windows.Forms.Cursors.Default;
 			browseButton.DialogResult = System.Windows.Forms.DialogResult.None;
@@ -358,7 +358,7 @@ namespace Screens
 			// cancelButton
 			//
 			cancelButton.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
-			cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Overlay;
+			cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ToolBar;
 			cancelButton.Checked = false;
 			cancelButton.Cursor = System.Windows.Forms.Cursors.Default;
 			cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
@@ -382,7 +382,7 @@ namespace Screens
 			// okButton
 			//
 			okButton.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
-			okButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Overlay;
+			okButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ToolBar;
 			okButton.Checked = false;
 			okButton.Cursor = System.Windows.Forms.Cursors.Default;
 			okButton.DialogResult = System.Windows.Forms.DialogResult.None;

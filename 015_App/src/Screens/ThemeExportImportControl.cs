@@ -156,7 +156,7 @@ namespace Screens
             // m_butFolderDialog
             // 
             this.m_butFolderDialog.AccessibleRole = AccessibleRole.PushButton;
-            this.m_butFolderDialog.Style = AdvancedButtonStyle.Default;
+            this.m_butFolderDialog.Style = AdvancedButtonStyle.Standard;
             this.m_butFolderDialog.BackgroundImageLayout = ImageLayout.Center;
             this.m_butFolderDialog.Checked = false;
             this.m_butFolderDialog.Cursor = Cursors.Default;
@@ -181,7 +181,7 @@ namespace Screens
             // m_okButton
             // 
             this.m_okButton.AccessibleRole = AccessibleRole.PushButton;
-            this.m_okButton.Style = AdvancedButtonStyle.Primary;
+            this.m_okButton.Style = AdvancedButtonStyle.Blue;
             this.m_okButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             this.m_okButton.BackColor = Color.Transparent;
             this.m_okButton.Checked = false;
@@ -208,7 +208,7 @@ namespace Screens
             // m_cancelButton
             // 
             this.m_cancelButton.AccessibleRole = AccessibleRole.PushButton;
-            this.m_cancelButton.Style = AdvancedButtonStyle.Secondary;
+            this.m_cancelButton.Style = AdvancedButtonStyle.Standard;
             this.m_cancelButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.m_cancelButton.BackColor = Color.Transparent;
             this.m_cancelButton.Checked = false;

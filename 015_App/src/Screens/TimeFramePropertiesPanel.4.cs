@@ -259,7 +259,7 @@ namespace Screens
             timeHeikenAshiNumeric.ShowControlButtons = true;
             timeHeikenAshiNumeric.WheelIncrement = 1M;
             timeHeikenAshiNumeric.CustomBorderColor = Color.Empty;
-            timeHeikenAshiNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            timeHeikenAshiNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             timeHeikenAshiNumeric.Increment = 1M;
             timeHeikenAshiNumeric.Location = new System.Drawing.Point(132, 36);
             timeHeikenAshiNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -307,7 +307,7 @@ namespace Screens
             tickValueNumeric.ShowControlButtons = true;
             tickValueNumeric.WheelIncrement = 1M;
             tickValueNumeric.CustomBorderColor = Color.Empty;
-            tickValueNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            tickValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             tickValueNumeric.Increment = 1M;
             tickValueNumeric.Location = new System.Drawing.Point(132, 6);
             tickValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -367,7 +367,7 @@ namespace Screens
             timeValueNumeric.ShowControlButtons = true;
             timeValueNumeric.WheelIncrement = 1M;
             timeValueNumeric.CustomBorderColor = Color.Empty;
-            timeValueNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            timeValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             timeValueNumeric.Increment = 1M;
             timeValueNumeric.Location = new System.Drawing.Point(132, 36);
             timeValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -435,7 +435,7 @@ namespace Screens
             volumeRangeValueNumeric.ShowControlButtons = true;
             volumeRangeValueNumeric.WheelIncrement = 1M;
             volumeRangeValueNumeric.CustomBorderColor = Color.Empty;
-            volumeRangeValueNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            volumeRangeValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             volumeRangeValueNumeric.Increment = 1M;
             volumeRangeValueNumeric.Location = new System.Drawing.Point(132, 6);
             volumeRangeValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -451,7 +451,7 @@ namespace Screens
             rangeValueNumeric.ShowControlButtons = true;
             rangeValueNumeric.WheelIncrement = 1M;
             rangeValueNumeric.CustomBorderColor = Color.Empty;
-            rangeValueNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            rangeValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             rangeValueNumeric.Increment = 1M;
             rangeValueNumeric.Location = new System.Drawing.Point(132, 6);
             rangeValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -554,7 +554,7 @@ namespace Screens
             renkoReversalNumeric.ShowControlButtons = true;
             renkoReversalNumeric.WheelIncrement = 1M;
             renkoReversalNumeric.CustomBorderColor = Color.Empty;
-            renkoReversalNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            renkoReversalNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             renkoReversalNumeric.Increment = 1M;
             renkoReversalNumeric.Location = new System.Drawing.Point(132, 66);
             renkoReversalNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -570,7 +570,7 @@ namespace Screens
             renkoValueNumeric.ShowControlButtons = true;
             renkoValueNumeric.WheelIncrement = 1M;
             renkoValueNumeric.CustomBorderColor = Color.Empty;
-            renkoValueNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            renkoValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             renkoValueNumeric.Increment = 1M;
             renkoValueNumeric.Location = new System.Drawing.Point(132, 36);
             renkoValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -587,7 +587,7 @@ namespace Screens
             renkoNewExtensionNumeric.ShowControlButtons = true;
             renkoNewExtensionNumeric.WheelIncrement = 1M;
             renkoNewExtensionNumeric.CustomBorderColor = Color.Empty;
-            renkoNewExtensionNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            renkoNewExtensionNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             renkoNewExtensionNumeric.Increment = 1M;
             renkoNewExtensionNumeric.Location = new System.Drawing.Point(132, 126);
             renkoNewExtensionNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -603,7 +603,7 @@ namespace Screens
             renkoExtensionNumeric.ShowControlButtons = true;
             renkoExtensionNumeric.WheelIncrement = 1M;
             renkoExtensionNumeric.CustomBorderColor = Color.Empty;
-            renkoExtensionNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            renkoExtensionNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             renkoExtensionNumeric.Increment = 1M;
             renkoExtensionNumeric.Location = new System.Drawing.Point(132, 135);
             renkoExtensionNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -744,7 +744,7 @@ namespace Screens
             kagiReversalNumeric.ShowControlButtons = true;
             kagiReversalNumeric.WheelIncrement = 1M;
             kagiReversalNumeric.CustomBorderColor = Color.Empty;
-            kagiReversalNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            kagiReversalNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             kagiReversalNumeric.Increment = 1M;
             kagiReversalNumeric.Location = new System.Drawing.Point(132, 66);
             kagiReversalNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -760,7 +760,7 @@ namespace Screens
             kagiValueNumeric.ShowControlButtons = true;
             kagiValueNumeric.WheelIncrement = 1M;
             kagiValueNumeric.CustomBorderColor = Color.Empty;
-            kagiValueNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            kagiValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             kagiValueNumeric.Increment = 1M;
             kagiValueNumeric.Location = new System.Drawing.Point(132, 36);
             kagiValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -872,7 +872,7 @@ namespace Screens
             pnfReversalNumeric.ShowControlButtons = true;
             pnfReversalNumeric.WheelIncrement = 1M;
             pnfReversalNumeric.CustomBorderColor = Color.Empty;
-            pnfReversalNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            pnfReversalNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             pnfReversalNumeric.Increment = 1M;
             pnfReversalNumeric.Location = new System.Drawing.Point(132, 96);
             pnfReversalNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -888,7 +888,7 @@ namespace Screens
             pnfValueNumeric.ShowControlButtons = true;
             pnfValueNumeric.WheelIncrement = 1M;
             pnfValueNumeric.CustomBorderColor = Color.Empty;
-            pnfValueNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            pnfValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             pnfValueNumeric.Increment = 1M;
             pnfValueNumeric.Location = new System.Drawing.Point(132, 36);
             pnfValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -968,7 +968,7 @@ namespace Screens
             pnfBoxNumeric.ShowControlButtons = true;
             pnfBoxNumeric.WheelIncrement = 1M;
             pnfBoxNumeric.CustomBorderColor = Color.Empty;
-            pnfBoxNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            pnfBoxNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             pnfBoxNumeric.Increment = 1M;
             pnfBoxNumeric.Location = new System.Drawing.Point(132, 66);
             pnfBoxNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -1029,7 +1029,7 @@ namespace Screens
             lineBreakLinesNumeric.ShowControlButtons = true;
             lineBreakLinesNumeric.WheelIncrement = 1M;
             lineBreakLinesNumeric.CustomBorderColor = Color.Empty;
-            lineBreakLinesNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            lineBreakLinesNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             lineBreakLinesNumeric.Increment = 1M;
             lineBreakLinesNumeric.Location = new System.Drawing.Point(132, 66);
             lineBreakLinesNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -1045,7 +1045,7 @@ namespace Screens
             lineBreakValueNumeric.ShowControlButtons = true;
             lineBreakValueNumeric.WheelIncrement = 1M;
             lineBreakValueNumeric.CustomBorderColor = Color.Empty;
-            lineBreakValueNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            lineBreakValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             lineBreakValueNumeric.Increment = 1M;
             lineBreakValueNumeric.Location = new System.Drawing.Point(132, 36);
             lineBreakValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -1119,7 +1119,7 @@ namespace Screens
             volumeValueNumeric.ShowControlButtons = true;
             volumeValueNumeric.WheelIncrement = 1M;
             volumeValueNumeric.CustomBorderColor = Color.Empty;
-            volumeValueNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            volumeValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             volumeValueNumeric.Increment = 1M;
             volumeValueNumeric.Location = new System.Drawing.Point(132, 9);
             volumeValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -1338,7 +1338,7 @@ namespace Screens
             clusterValueNumeric.ShowControlButtons = true;
             clusterValueNumeric.WheelIncrement = 1M;
             clusterValueNumeric.CustomBorderColor = Color.Empty;
-            clusterValueNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            clusterValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             clusterValueNumeric.Increment = 1M;
             clusterValueNumeric.Location = new System.Drawing.Point(132, 36);
             clusterValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -1433,7 +1433,7 @@ namespace Screens
             mpBuildFromValueNumeric.ShowControlButtons = true;
             mpBuildFromValueNumeric.WheelIncrement = 1M;
             mpBuildFromValueNumeric.CustomBorderColor = Color.Empty;
-            mpBuildFromValueNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            mpBuildFromValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             mpBuildFromValueNumeric.Increment = 1M;
             mpBuildFromValueNumeric.Location = new System.Drawing.Point(132, 96);
             mpBuildFromValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -1480,7 +1480,7 @@ namespace Screens
             mpBasedOnValueNumeric.ShowControlButtons = true;
             mpBasedOnValueNumeric.WheelIncrement = 1M;
             mpBasedOnValueNumeric.CustomBorderColor = Color.Empty;
-            mpBasedOnValueNumeric.EvenOddStartRangeMode = EvenOddMode.Odd;
+            mpBasedOnValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
             mpBasedOnValueNumeric.Increment = 1M;
             mpBasedOnValueNumeric.Location = new System.Drawing.Point(132, 36);
             mpBasedOnValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;

@@ -994,7 +994,7 @@ namespace Screens
             this.CancelButton2.Name = "cancelButton";
             this.CancelButton2.Size = new Size(154, 25);
             this.CancelButton2.TabIndex = 22;
-            this.CancelButton2.Style = AdvancedButtonStyle.Secondary;
+            this.CancelButton2.Style = AdvancedButtonStyle.Standard;
             this.CancelButton2.Text = "Cancel";
             this.CancelButton2.Tooltip = null;
             this.CancelButton2.TooltipSubButton = null;
@@ -1015,7 +1015,7 @@ namespace Screens
             this.ExecuteButton.Name = "executeButton";
             this.ExecuteButton.Size = new Size(155, 25);
             this.ExecuteButton.TabIndex = 21;
-            this.ExecuteButton.Style = AdvancedButtonStyle.Primary;
+            this.ExecuteButton.Style = AdvancedButtonStyle.Blue;
             this.ExecuteButton.Text = "Execute";
             this.ExecuteButton.Tooltip = null;
             this.ExecuteButton.TooltipSubButton = null;

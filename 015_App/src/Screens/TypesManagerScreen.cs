@@ -1074,7 +1074,7 @@ namespace Screens {
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Size = new Size(100, 25);
             this.btnCancel.TabIndex = 16;
-            this.btnCancel.Style = AdvancedButtonStyle.Secondary;
+            this.btnCancel.Style = AdvancedButtonStyle.Standard;
             // 
             // btnOk
             // 
@@ -1083,7 +1083,7 @@ namespace Screens {
             this.btnOk.Name = "btnOk";
             this.btnOk.Size = new Size(100, 25);
             this.btnOk.TabIndex = 17;
-            this.btnOk.Style = AdvancedButtonStyle.Primary;
+            this.btnOk.Style = AdvancedButtonStyle.Blue;
             // 
             // tableDefaultLots
             // 

@@ -1024,7 +1024,7 @@ namespace Screens
             cancelButton.Name = "cancelButton";
             cancelButton.Size = new Size(144, 25);
             cancelButton.TabIndex = 13;
-            cancelButton.Style = AdvancedButtonStyle.Secondary;
+            cancelButton.Style = AdvancedButtonStyle.Standard;
             cancelButton.Text = "Cancel";
             cancelButton.Tooltip = null;
             cancelButton.TooltipSubButton = null;
@@ -1044,7 +1044,7 @@ namespace Screens
             executeButton.Name = "executeButton";
             executeButton.Size = new Size(144, 25);
             executeButton.TabIndex = 12;
-            executeButton.Style = AdvancedButtonStyle.Primary;
+            executeButton.Style = AdvancedButtonStyle.Blue;
             executeButton.Text = "Execute";
             executeButton.Tooltip = null;
             executeButton.TooltipSubButton = null;

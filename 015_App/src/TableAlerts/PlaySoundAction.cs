@@ -40,8 +40,8 @@ public partial class PlaySoundAction : AlertAction2
 
 	public override void Run(object obj)
 	{
-		// The second argument is false; the sound plays once each time the row starts matching.
-		cv.SoundPlayer.guf(this.cym, false);
+		// Plays once each time the row starts matching, unless sounds are turned off.
+		App.Sounds.SoundManager.PlayFile(this.cym, false);
 	}
 
 	/// <summary>
@@ -83,7 +83,7 @@ public partial class PlaySoundAction : AlertAction2
 		get
 		{
 			ArrayList properties = base.Properties;
-			PropertyItem pathProperty = new PropertyItem("path", (object)this.cym, 17, "property.appearance", (object)com.TalnoNor.Trading.util.FileTypesClassifier.Sound);
+			PropertyItem pathProperty = new PropertyItem("path", (object)this.cym, 17, "property.appearance", (object)com.TalnoNor.Trading.util.FileTypesClassifier.ftSounds);
 			pathProperty.__n65c267927cd92d4decd92b62(Resources.Localizer.GetString("property.PathToFile"));
 			properties.Add(pathProperty);
 			return properties;

@@ -13,9 +13,12 @@ namespace TradingIdeas2
     {
         private bool isRelayouting;
         private int scrollOffset;
-        private bool hoveredItem;
-        private Dictionary<Rectangle, cl.afk<T>> visibleItems;
-        private List<cl.afk<T>> items;
+        private Items.IListItem<T> hoveredItem;
+        private Rectangle rightArrowBounds;
+        private bool hoveringLeftArrow;
+        private bool hoveringRightArrow;
+        private Dictionary<Rectangle, Items.IListItem<T>> visibleItems;
+        private List<Items.IListItem<T>> items;
         private Rectangle leftArrowBounds;
         private System.ComponentModel.IContainer components;
     }

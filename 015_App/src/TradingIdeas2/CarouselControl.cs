@@ -17,8 +17,8 @@ namespace TradingIdeas2
 		/// </summary>
 		public CarouselControl()
 		{
-			visibleItems = new Dictionary<Rectangle, cl.afk<T>>();
-			items = new List<cl.afk<T>>();
+			visibleItems = new Dictionary<Rectangle, Items.IListItem<T>>();
+			items = new List<Items.IListItem<T>>();
 			SelectedPen = Pens.White;
 			UnselectedPen = Pens.White;
 			ShowCounts = true;
@@ -38,20 +38,20 @@ namespace TradingIdeas2
 		/// <summary>Returns the number of tabs that have been added to the control.</summary>
 		public int ItemCount { get { return items.Count; } }
 		/// <summary>Triggered when the selected item has been changed.</summary>
-		public event Action<cl.afk<T>> SelectionChanged;
+		public event Action<Items.IListItem<T>> SelectionChanged;
 		/// <summary>Returns the currently selected item.</summary>
-		public cl.afk<T> SelectedItem { get; private set; }
+		public Items.IListItem<T> SelectedItem { get; private set; }
 		/// <summary>Gets or sets whether the item count is shown next to the item's text.</summary>
 		public bool ShowCounts { get; set; }
 		/// <summary>Gets or sets whether the selection line is drawn at the bottom of the control instead of the bottom of the item.</summary>
 		public bool AlignBottom { get; set; }
-		/// <summary>Gets or sets the space between the item's <see cref="Image"/> and its <see cref="cl.afk{T}.Text"/> in pixels.</summary>
+		/// <summary>Gets or sets the space between the item's <see cref="Image"/> and its <see cref="Items.IListItem{T}.Text"/> in pixels.</summary>
 		public int ImageSpacing { get; set; }
 		/// <summary>Gets or sets whether to display icons as a means of selecting items, without showing the text labels and selection lines.</summary>
 		public bool HideText { get; set; }
 
 		/// <summary>Adds the given item to the carousel.</summary>
-		public void AddItem(cl.afk<T> item)
+		public void AddItem(Items.IListItem<T> item)
 		{
 			// Items are keyed by Type, so adding a second item with the same Type only raises the
 			// first one's Count and the new instance is dropped.
@@ -74,7 +74,7 @@ namespace TradingIdeas2
 		}
 
 		/// <summary>Inserts the given item into the carousel.</summary>
-		public void InsertItem(int index, cl.afk<T> item)
+		public void InsertItem(int index, Items.IListItem<T> item)
 		{
 			var existingItem = FindByType(item.Type);
 			if (existingItem != null)
@@ -95,7 +95,7 @@ namespace TradingIdeas2
 		}
 
 		/// <summary>Removes the given item from the carousel.</summary>
-		public void RemoveItem(cl.afk<T> item)
+		public void RemoveItem(Items.IListItem<T> item)
 		{
 			// Removal is found by Type but the last copy is removed by reference, so passing a
 			// different instance with the same Type leaves the list unchanged.
@@ -128,7 +128,7 @@ namespace TradingIdeas2
 			// While this flag is set DrawItem draws nothing, so a paint during relayout never
 			// shows a half-built visibleItems.
 			isRelayouting = true;
-			// Sorting depends on cl.afk<T> comparing itself; scrollOffset counts positions in this
+			// Sorting depends on Items.IListItem<T> comparing itself; scrollOffset counts positions in this
 			// sorted list.
 			items.Sort();
 			// Left margin of 12 leaves room for the left arrow at x 6 to 12; with text shown it
@@ -166,19 +166,19 @@ namespace TradingIdeas2
 		}
 
 		/// <summary>Finds the given item in the carousel.</summary>
-		public cl.afk<T> FindByType(T type)
+		public Items.IListItem<T> FindByType(T type)
 		{
 			return items.FirstOrDefault(x => x.Type.Equals(type));
 		}
 
 		/// <summary>Finds the given item in the carousel.</summary>
-		public cl.afk<T> FindByText(string text)
+		public Items.IListItem<T> FindByText(string text)
 		{
 			return items.FirstOrDefault(x => x.Text == text);
 		}
 
 		/// <summary>Measures the width of the item.</summary>
-		public int MeasureItemWidth(cl.afk<T> item)
+		public int MeasureItemWidth(Items.IListItem<T> item)
 		{
 			// Measuring needs a Graphics for this control's font, so each call creates one and
 			// disposes it; Relayout calls this once per item.
@@ -258,7 +258,7 @@ namespace TradingIdeas2
 			var hovered = visibleItems.FirstOrDefault(x => x.Key.Contains(e.Location));
 			// A KeyValuePair struct cannot be null, so no match is found by comparing with the
 			// default pair.
-			hoveredItem = !hovered.Equals(default(KeyValuePair<Rectangle, cl.afk<T>>)) ? hovered.Value : null;
+			hoveredItem = !hovered.Equals(default(KeyValuePair<Rectangle, Items.IListItem<T>>)) ? hovered.Value : null;
 			hoveringLeftArrow = leftArrowBounds.Contains(e.Location);
 			hoveringRightArrow = rightArrowBounds.Contains(e.Location);
 
@@ -350,7 +350,7 @@ namespace TradingIdeas2
 			this.Invalidate();
 		}
 
-		private void DrawItem(cl.afk<T> item, Graphics gr, Rectangle rect, bool hovered)
+		private void DrawItem(Items.IListItem<T> item, Graphics gr, Rectangle rect, bool hovered)
 		{
 			if (item == null || isRelayouting) return;
 			int curX = rect.X;
@@ -383,7 +383,7 @@ namespace TradingIdeas2
 			}
 		}
 
-		private string GetItemText(cl.afk<T> item)
+		private string GetItemText(Items.IListItem<T> item)
 		{
 			// Items whose Type is the default value of T never show a count.
 			if (!item.Type.Equals(default(T)) && ShowCounts && !HideText)
@@ -392,7 +392,7 @@ namespace TradingIdeas2
 		}
 
 		/// <summary>Selects the given item in the carousel.</summary>
-		public void SelectItem(cl.afk<T> item)
+		public void SelectItem(Items.IListItem<T> item)
 		{
 			if (item == null)
 			{
@@ -452,6 +452,6 @@ namespace TradingIdeas2
 			this.ResumeLayout(false);
 		}
 
-		private int GetItemIndex(cl.afk<T> x) => items.IndexOf(x);
+		private int GetItemIndex(Items.IListItem<T> x) => items.IndexOf(x);
 	}
 }

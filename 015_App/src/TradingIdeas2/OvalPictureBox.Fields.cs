@@ -8,5 +8,7 @@ namespace TradingIdeas2
     partial class OvalPictureBox
     {
         private Pen outlinePen;
+        private SolidBrush fillBrush;
+        private string instanceGuid;
     }
 }

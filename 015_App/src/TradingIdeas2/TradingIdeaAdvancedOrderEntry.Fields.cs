@@ -23,6 +23,7 @@ using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
 
 namespace TradingIdeas2
 {
+    using TradingIdeaData = global::TradingIdeas.TradingSignal;
     partial class TradingIdeaAdvancedOrderEntry
     {
         private bool productTypeEventsEnabled;

@@ -20,9 +20,11 @@ using OrderEntry;
 using OrderEntry2;
 using Resources;
 using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
+using OrderSide = App.Alerts.OffsetType;
 
 namespace TradingIdeas2
 {
+    using TradingIdeaData = global::TradingIdeas.TradingSignal;
     [ScreenName("TradingIdeaAdvancedOE")]
     public partial class TradingIdeaAdvancedOrderEntry : AdvancedOrderEntry
     {
@@ -93,7 +95,7 @@ namespace TradingIdeas2
                 // call above, which already dereferences TradingIdea.
                 base.Populate(); if (TradingIdea == null) return;
                 Localize();
-                btnBuySellOrder.Style = TradingIdea.Side == 10000 ? AdvancedStyle.AdvancedButtonStyle.HighlightedGreen : AdvancedStyle.AdvancedButtonStyle.HighlightedRed;
+                btnBuySellOrder.Style = TradingIdea.Side == 10000 ? AdvancedStyle.AdvancedButtonStyle.Buy : AdvancedStyle.AdvancedButtonStyle.Sell;
                 lblLimitPriceValue.Text = TradingIdea.GetInstrument().formatPrice(TradingIdea.Price, true);
                 UpdateSlTpLabels();
                 OrderParameters orderParameters = new OrderParameters();

@@ -4,13 +4,14 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.cash;
+using TradingIdeaInfo = global::TradingIdeas.TradingSignal;
 
 namespace TradingIdeas2
 {
     partial class TradingIdeaChartControl
     {
         private String guid;
-        private Signals.TradingIdea signal;
+        private TradingIdeaInfo signal;
         private ChartPanel chart;
         private OrderEntry2.ButtonPanel toolbar;
         private Controls2.ContainerPanel chartContainer;

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.cash;
+using TradingIdeaInfo = global::TradingIdeas.TradingSignal;
 namespace TradingIdeas2
 {
     [Controls2.ScreenName("TradingIdeaChartControl")]
@@ -14,7 +15,7 @@ namespace TradingIdeas2
             get { return this.guid; }
         }
 
-        public Signals.TradingIdea Signal
+        public TradingIdeaInfo Signal
         {
             get { return this.signal; }
             set

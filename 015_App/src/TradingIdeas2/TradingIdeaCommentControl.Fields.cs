@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using TradingIdeaInfo = global::TradingIdeas.TradingSignal;
 
 namespace TradingIdeas2
 {
@@ -7,7 +8,10 @@ namespace TradingIdeas2
     {
         private bool isUpdating;
         private String guid;
-        private Signals.TradingIdea signal;
+        private TradingIdeaInfo signal;
         private CommentPanel commentPanel;
+
+        /// <summary>Raised after the comment's height changed (expanded, collapsed or re-measured).</summary>
+        public event Action HeightChanged;
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using TradingIdeaInfo = global::TradingIdeas.TradingSignal;
 
 namespace TradingIdeas2
 {
@@ -11,7 +12,7 @@ namespace TradingIdeas2
             get { return this.guid; }
         }
 
-        public Signals.TradingIdea Signal
+        public TradingIdeaInfo Signal
         {
             get { return this.signal; }
             set
@@ -27,14 +28,14 @@ namespace TradingIdeas2
         /// <summary>
         /// The signal must not be null here, since its text is read right away.
         /// </summary>
-        public TradingIdeaCommentControl(Signals.TradingIdea signal)
+        public TradingIdeaCommentControl(TradingIdeaInfo signal)
         {
             this.guid = GuidFactory.NewGuid();
 
             this.commentPanel = new CommentPanel(
                 signal.ThisSignal()) { Dock = DockStyle.Fill };
 
-            this.commentPanel.OnHeightChanged += new Action<CommentPanel.ToggleState, int>(this.CommentPanel_HeightChanged);
+            this.commentPanel.CommentModeChanged += new Action<CommentPanel.ToggleState, int>(this.CommentPanel_HeightChanged);
             this.Controls.Add(this.commentPanel);
         }
 
@@ -44,7 +45,7 @@ namespace TradingIdeas2
         /// </summary>
         private void CommentPanel_HeightChanged(CommentPanel.ToggleState panelState, int height)
         {
-            if (panelState == CommentPanel.ToggleState.Expanded)
+            if (panelState == CommentPanel.ToggleState.NeedsMinus)
             {
                 this.Height = this.commentPanel.Height = height;
             }

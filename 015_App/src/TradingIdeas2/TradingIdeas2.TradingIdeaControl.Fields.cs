@@ -24,6 +24,8 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
+using IItemListControl = Collapsible.IHeightCoordinator;
+using TradingIdeaInfo = global::TradingIdeas.TradingSignal;
 
 namespace TradingIdeas2
 {
@@ -54,5 +56,14 @@ namespace TradingIdeas2
         private AdvancedPictureBox buySellPictureBox;
         private LifeTimeLabel labelLifeTime;
         private System.ComponentModel.IContainer components;
+        private IItemListControl parentInsideControl;
+        private Core2.AppContext appContext;
+        private static Color backgroundColor;
+        private static Color notSeenBackgroundColor;
+        private static Pen defaultBorderPen;
+        private static Pen hoverBorderPen;
+        private static Color attachmentForeColor;
+        private static Color attachmentExtDefaultForeColor;
+        private static Color attachmentExtHoverForeColor;
     }
 }

@@ -26,6 +26,10 @@ namespace TradingIdeas2
   using com.TalnoNor.Trading.controls.element;
   using com.TalnoNor.Trading.util;
   using LorbeVik.Cache.Instruments;
+  using TradingIdeaInfo = global::TradingIdeas.TradingSignal;
+  using Items;
+  using ICollapsibleItem = Collapsible.ICollapsible;
+  using IItemListControl = Collapsible.IHeightCoordinator;
   
   
   [ScreenName("TradingIdeaControl")]

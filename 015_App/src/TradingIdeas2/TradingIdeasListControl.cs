@@ -11,6 +11,12 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using LorbeVik.Cache.Instruments;
+using Items;
+using ICollapsibleItem = Collapsible.ICollapsible;
+using IItemListControl = Collapsible.IHeightCoordinator;
+using ILocalizableControl = Charting.ILocalizable;
+using IThemeble = Resources.IThemeable;
+using TypedItemFilter = Carousel.CarouselInstrumentItem;
 
 namespace TradingIdeas2
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using com.TalnoNor.Trading.controls.cache;
 using AppPaths;
 using Themes;
+using ThemeSettings = Session.SessionSettings;
 
 namespace VerticalPanelProviders
 {

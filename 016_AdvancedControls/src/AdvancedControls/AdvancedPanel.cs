@@ -85,6 +85,10 @@ namespace AdvancedControls {
 			TopBorder.InnerColor = LeftBorder.InnerColor = BottomBorder.InnerColor = RightBorder.InnerColor = inner;
 		}
 
+		public void SetBorders(Color outer, Color inner) => SetBorderColors(outer, inner);
+
+		public void SetBorderColor(Color outer, Color inner) => SetBorderColors(outer, inner);
+
 		protected override void OnPaint(PaintEventArgs e) {
 			base.OnPaint(e);
 

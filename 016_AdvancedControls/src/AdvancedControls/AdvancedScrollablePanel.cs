@@ -35,6 +35,16 @@ namespace AdvancedControls
 		public Int32 VerticalMinimum { get { return ((verticalBar == null) ? 0 : verticalBar.Minimum); } }
 		public Int32 VerticalMaximum { get { return ((verticalBar == null) ? 0 : verticalBar.Maximum); } }
 		public Control.ControlCollection ContentControls { get { return ((contentPanel == null) ? Controls : contentPanel.Controls); } }
+		public Control.ControlCollection GetContentControls() { return ContentControls; }
+		public Control.ControlCollection GetControls() { return ContentControls; }
+		public TextBoxScrollBar GetVerticalScrollBar() { return VerticalBar; }
+		// The inner panel that scrolls the content (its VerticalScroll and Controls).
+		public Panel GetScrollHost() { return ContentPanel; }
+		public Panel __nab27e84bbbcaf8d9dd31c134() { return ContentPanel; }
+		// The background of the panel and of the content it scrolls.
+		public void SetBackColor(System.Drawing.Color color) { BackColor = color; if (contentPanel != null) contentPanel.BackColor = color; }
+		public void SetIsLeftBorderVisible(bool visible) { LeftBorder.Visible = visible; Invalidate(); }
+		public void SetBackgroundColor(System.Drawing.Color color) { SetBackColor(color); }
 		public System.Drawing.Color ContentBackColor { get { return contentPanel.BackColor; } set { contentPanel.BackColor = value; } }
 		public System.Drawing.Point ContentScrollPosition { get { return ((contentPanel == null) ? AutoScrollPosition : contentPanel.AutoScrollPosition); } }
 

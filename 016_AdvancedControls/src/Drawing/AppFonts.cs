@@ -288,6 +288,11 @@ namespace Drawing
 
 		public Font SmallRegularText() => Font11;
 
+		// The detail-quote matrix cell's entry name.
+		public Font GetMatrixFont() => Font12Bold;
+
+		public Font GetSmallFont() => Font11;
+
 		public Font FormFont
 		{
 			get { return Font12; }

@@ -1,7 +1,7 @@
 using System.Drawing;
 using AppHost;
 using Charting;
-using MenuAction = global::Charting.ChartProperty;
+using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
 using IChartActionProcessor = global::Charting.ChartActionProcessor;
 

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Collections;
+using ActionKeyFactory = global::Charting.ChartAction;
 
 #nullable enable
 

@@ -56,6 +56,8 @@ namespace Charting
         public TimeFrameInfo TimeFrame => this.CurrentTimeFrame;
         public IInstrument Instrument => this.CurrentInstrument;
         public ChartHost CashItem => this.CurrentCashItem;
+        /// <summary>The main series' price scale settings (scale type: normal, logarithmic, percent; its converters).</summary>
+        public CashItemSettings PriceScale => this.MainSeries?.Scale;
 
         /// <summary>
         /// The settings of the main series: its price scale and converters, its volume, cluster

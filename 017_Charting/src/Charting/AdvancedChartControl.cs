@@ -32,7 +32,7 @@ namespace Charting
     using CashItem = Charting3.ChartHost;
     using ChartSelection = Charting3.TimeFrameInfo;
     using IQuoteListener = App.Alerts.IQuoteListener;
-    using MenuAction = global::Charting.ChartProperty;
+    using MenuAction = global::Charting.ChartActionType;
     using ContextMenuFactory = global::Charting.ChartAction;
     using ChartObject = Indicators.ScriptIndicator;
     using ChartIndicator = Indicators.IndicatorBase;

@@ -1,6 +1,6 @@
 using System.Drawing;
 using System.Linq;
-using MenuAction = global::Charting.ChartProperty;
+using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting

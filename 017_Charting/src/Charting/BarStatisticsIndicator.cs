@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
-using MenuAction = global::Charting.ChartProperty;
+using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting

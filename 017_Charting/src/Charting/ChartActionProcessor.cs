@@ -2550,6 +2550,12 @@ return true;
 return false;
 }
 
+/// <summary>The chart panel's name of BuildContextMenu.</summary>
+public static void BuildMenu(ContextMenuStrip menuStrip, List<ChartMenuItem> items, IActionProcessorOwner owner)
+{
+BuildContextMenu(menuStrip, items, owner);
+}
+
 /// <summary>
 /// Fills the strip from the item tree and wires clicks to OnContextMenuItemClicked. Tag stores the
 /// owner so the click handler can reach its action processor. Errors are logged, and the menu may

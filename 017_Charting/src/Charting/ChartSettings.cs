@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using LorbeVik.Cache.Instruments;
 using ChartSelection = Charting3.TimeFrameInfo;
 using ChildTool = ChartStyles.ChildTool;
-using MenuAction = global::Charting.ChartProperty;
+using MenuAction = global::Charting.ChartActionType;
 using ChartItems;
 using Cache = Trading.Orders.IInstrument;
 using CacheInstrument = Trading.Orders.CachedInstrument;

@@ -8,7 +8,7 @@ using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.cache.Tools;
 using ChartTools;
 using App.Drawing;
-using MenuAction = global::Charting.ChartProperty;
+using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
 using CreationMode = ChartTools.CreationMode;
 using DrawingState = ChartTools.DrawingState;

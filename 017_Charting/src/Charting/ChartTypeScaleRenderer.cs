@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.commons.options;
-using MenuAction = global::Charting.ChartProperty;
+using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting

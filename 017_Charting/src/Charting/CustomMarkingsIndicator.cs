@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using com.TalnoNor.Trading.util;
-using MenuAction = global::Charting.ChartProperty;
+using MenuAction = global::Charting.ChartActionType;
 
 #endregion
 

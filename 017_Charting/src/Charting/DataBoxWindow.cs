@@ -8,7 +8,7 @@ using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading.cash;
 using __n207e792794091da86ed3932c;
 using __n96041a226a964465808f2859;
-using MenuAction = global::Charting.ChartProperty;
+using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting

@@ -52,6 +52,7 @@ namespace Charting
         public AdvancedChartRenderer mainSeries => SeriesRenderer;
         public AdvancedChartRenderer seriesItem => SeriesRenderer;
         public AdvancedChartControl chart => Chart;
+        public AdvancedChartControl ChartInfo => Chart;
         public AdvancedChartRenderer SeriesItem => SeriesRenderer;
         public AdvancedChartRenderer minuteSeriesData => SeriesRenderer;
         public AdvancedChartRenderer SeriesData => SeriesRenderer;

@@ -10,7 +10,7 @@ namespace Charting {
     using ChartStyles;
     using AppHost;
     using ChartSelection = Charting3.TimeFrameInfo;
-    using MenuAction = global::Charting.ChartProperty;
+    using MenuAction = global::Charting.ChartActionType;
     using ContextMenuFactory = global::Charting.ChartAction;
     using ActionState = Charting.ChartActionState;
     /// <summary>在图表上叠加显示最高/最低价以及昨收价、结算价、昨结价。</summary>

@@ -36,7 +36,7 @@ namespace Charting {
         }
 
         public IndicatorPlate(Indicators.ScriptIndicator indicatorModule, AdvancedChartControl chart)
-            : base(chart, indicatorModule.__nc12719a405060cac56439f00) {
+            : base(chart, indicatorModule.SeparateWindow) {
             this.indicatorModule = indicatorModule;
             // This renderer is owned by the plate and used only for the custom candles drawn in
             // DrawCustomMarks. It is disposed in Dispose.
@@ -147,26 +147,26 @@ namespace Charting {
             // Only buffers whose visibility flag is set are drawn. lineType picks the style: 7 for
             // vertical bars between paired buffers, 8 for arrows, 9 for horizontal steps, 10 for
             // connected steps, and anything else as a curve.
-            for (int i = 0; i < indicatorModule.Length; i++) {
-                if (indicatorModule.__n94138082096dae22952e5205[i]) {
+            for (int i = 0; i < indicatorModule.LinesCount; i++) {
+                if (indicatorModule.ShowLines[i]) {
                     AppHost.__n405a86561966ba089d79090c newsItemsArray = indicatorModule[i] as AppHost.__n405a86561966ba089d79090c;
                     // Buffers of this type can be shifted by a number of bars. Bar positions are
                     // offset by this delta before they are looked up in the series.
                     int baseItemsDeltaIndex = newsItemsArray != null ? newsItemsArray.__nc1b8f95fc0f1ca6acecb436c() : 0;
-                    int startIndex = indicatorModule.__n798e2550a2a304cb9231d5f7[i];
-                    int lineType = indicatorModule.__n26f84deacee0fb94960d906b[i];
-                    double emptyValue = indicatorModule.__n23649e4960b9ed2b9c48f351[i];
+                    int startIndex = indicatorModule.BeginLineIndex[i];
+                    int lineType = indicatorModule.LineStyles[i];
+                    double emptyValue = indicatorModule.EmptyIndicatorValue[i];
                     switch (lineType) {
                         case 7: {
                             int tickSize = (int) window.fhk;
                             Color color = cnf
                                               ? AppHost.AppContext2.__n1726a305706235c2965a0b20().__nad44f279040a831499b25bdf.Colors.
                                                   Chart_IndicatorLineHover
-                                              : Color.FromArgb(indicatorModule.__n88725131b16ea8c5722a1edb[i]);
+                                              : Color.FromArgb(indicatorModule.LineColors[i]);
                             // Bar width is capped at the bar spacing so neighbouring bars never
                             // overlap. Hovering adds 1 px.
                             int width = Math.Min(tickSize,
-                                                 indicatorModule.__nf7cef0b8ad27d604d2da8ed4[i] + (cnf ? 1 : 0));
+                                                 indicatorModule.LineWidths[i] + (cnf ? 1 : 0));
                             int penStyle = indicatorModule.__naf4717f091e39be7f6adf56c[i];
                             __n0908984526987eec96e00687.__n44c256b6202cb26dab11edf6 barsColorGradientProc =
                                 indicatorModule.__n5813d01ed0165bd6ddbd2edc[i];
@@ -221,14 +221,14 @@ namespace Charting {
                                 xFirst -= window.fhk;
                             }
                             if (indicatorModule.__ncdedaf6b3e5e4e5865db343e[i]) {
-                                AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.__n88725131b16ea8c5722a1edb[i]);
+                                AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.LineColors[i]);
                             }
                             break;
                         }
                         case 8: {
                             ChartTools2.ArrowTool line = new ChartTools2.ArrowTool();
-                            line.ArrowCode = indicatorModule.__n32c9c0db4f4e2c25ac6d5cf8[i];
-                            int width = indicatorModule.__nf7cef0b8ad27d604d2da8ed4[i];
+                            line.ArrowCode = indicatorModule.LineArrowCode[i];
+                            int width = indicatorModule.LineWidths[i];
                             if (width > 0) {
                                 // The arrow glyph grows by 3 points for each width step above 1.
                                 // Width 3 adds 6 points.
@@ -261,7 +261,7 @@ namespace Charting {
                                 Color gradienColor = barsColorGradientProc.__nf77f9a998f32cec01ce7cf18(index);
                                 line.Color = (gradienColor != Color.Empty)
                                                  ? gradienColor
-                                                 : Color.FromArgb(indicatorModule.__n88725131b16ea8c5722a1edb[i]);
+                                                 : Color.FromArgb(indicatorModule.LineColors[i]);
                                 indicator.UpdateScreenPoints(window, null);
                                 indicator.Draw(gr, window, mqWindowParams);
                             }
@@ -270,13 +270,13 @@ namespace Charting {
                         case 9:
                         case 10:
                         {
-                            int width = indicatorModule.__nf7cef0b8ad27d604d2da8ed4[i];
+                            int width = indicatorModule.LineWidths[i];
                             // Hover thickens step lines by 2 px, against 1 px for type 7.
                             width += cnf ? 2 : 0;
                             Pen linePen = new Pen(cnf
                                                       ? AppHost.AppContext2.__n1726a305706235c2965a0b20()
                                                             .__nad44f279040a831499b25bdf.Colors.Chart_IndicatorLineHover
-                                                      : Color.FromArgb(indicatorModule.__n88725131b16ea8c5722a1edb[i]), width);
+                                                      : Color.FromArgb(indicatorModule.LineColors[i]), width);
                             int tickSize = (int) window.fhk;
                             int max = window.fhi;
                             int min = (int) (window.fhi - window.VisibleBarCount);
@@ -317,7 +317,7 @@ namespace Charting {
                                 xFirst -= window.fhk;
                             }
                             if (indicatorModule.__ncdedaf6b3e5e4e5865db343e[i]) {
-                                AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.__n88725131b16ea8c5722a1edb[i]);
+                                AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.LineColors[i]);
                             }
                             break;
                         }
@@ -327,13 +327,13 @@ namespace Charting {
                             // later drawing keeps its own setting.
                             gr.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                             AdvancedChartBaseIndicatorRenderer.DrawCurve(gr, indicatorModule[i], cnf, window, cnd != 0, cashItemSeries, startIndex, emptyValue,
-                                   indicatorModule.__nf7cef0b8ad27d604d2da8ed4[i],
-                                   indicatorModule.__n88725131b16ea8c5722a1edb[i], lineType, true,
+                                   indicatorModule.LineWidths[i],
+                                   indicatorModule.LineColors[i], lineType, true,
                                    indicatorModule.__nddd68959fe99edca475e453f[i], indicatorModule.__n5813d01ed0165bd6ddbd2edc[i],
                                    converter);
                             gr.SmoothingMode = oldSm; 
                             if (indicatorModule.__ncdedaf6b3e5e4e5865db343e[i]) {
-                                AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.__n88725131b16ea8c5722a1edb[i]);
+                                AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.LineColors[i]);
                             }
                             break;
                         }
@@ -535,10 +535,10 @@ namespace Charting {
                                                   PriceScaleRenderer2 scaleRenderer) {
             // A precision in 0..8 formats the plate text with that many digits. Outside that range
             // the base formatting applies.
-            if (indicatorModule.__n48dd2d9f0159902f9e7dd5f6 < 0 || indicatorModule.__n48dd2d9f0159902f9e7dd5f6 > 8) {
+            if (indicatorModule.IndicatorsDigits < 0 || indicatorModule.IndicatorsDigits > 8) {
                 return base.FormatPlateText(value, advParamsObj, seriesDataType, scaleRenderer);
             } 
-            return __n207e792794091da86ed3932c.InstrumentComparer.__n517f90cf668437fd0e2ffde0(value, indicatorModule.__n48dd2d9f0159902f9e7dd5f6);
+            return __n207e792794091da86ed3932c.InstrumentComparer.__n517f90cf668437fd0e2ffde0(value, indicatorModule.IndicatorsDigits);
             
         }
 
@@ -548,7 +548,7 @@ namespace Charting {
             min = double.MaxValue;
             max = double.MinValue;
 
-            if (indicatorModule == null || indicatorModule.__n643d4d084c56970ff9ad132d() || indicatorModule.Length == 0 ||
+            if (indicatorModule == null || indicatorModule.__n643d4d084c56970ff9ad132d() || indicatorModule.LinesCount == 0 ||
                 indicatorModule[0] == null || Visible == false) {
                 return false;
             }
@@ -562,12 +562,12 @@ namespace Charting {
             // The conversion rule matches Draw, so the autoscale range lines up with what is
             // plotted.
             ValueConverter converter = cnd == 0 ? cashItemSeries.ecc.hvr : null; 
-            for (int i = 0; i < indicatorModule.Length; i++) {
-                if (indicatorModule[i] == null || indicatorModule.__n94138082096dae22952e5205[i] == false) {
+            for (int i = 0; i < indicatorModule.LinesCount; i++) {
+                if (indicatorModule[i] == null || indicatorModule.ShowLines[i] == false) {
                     continue;
                 }
-                double emptyValue = indicatorModule.__n23649e4960b9ed2b9c48f351[i];
-                double startPos = indicatorModule.__n798e2550a2a304cb9231d5f7[i];
+                double emptyValue = indicatorModule.EmptyIndicatorValue[i];
+                double startPos = indicatorModule.BeginLineIndex[i];
                 AppHost.__n405a86561966ba089d79090c newsItemsArray = indicatorModule[i] as AppHost.__n405a86561966ba089d79090c;
                 int baseItemsDeltaIndex = newsItemsArray != null ? newsItemsArray.__nc1b8f95fc0f1ca6acecb436c() : 0;
                 for (int j = max1; j >= min1; j--) {
@@ -578,7 +578,7 @@ namespace Charting {
                     double value = indicatorModule[i][index];
                     // Zero is skipped unless the module's flag (the same one passed to the base
                     // constructor) is set, so zero-filled gaps do not pull the range to 0.
-                    if (value == 0 && indicatorModule.__nc12719a405060cac56439f00 == false) {
+                    if (value == 0 && indicatorModule.SeparateWindow == false) {
                         continue;
                     }
                     if (value == emptyValue) {
@@ -657,7 +657,7 @@ namespace Charting {
             // Even i pairs with i + 1 and odd i pairs with i - 1. For example, 4 pairs with 5 and
             // 5 pairs with 4.
             int buddyCandle = i % 2 == 0 ? i + 1 : i - 1;
-            if (buddyCandle < 0 || buddyCandle >= indicatorModule.Length) {
+            if (buddyCandle < 0 || buddyCandle >= indicatorModule.LinesCount) {
                 return true;
             }
             double val0 = indicatorModule[i][index];
@@ -666,7 +666,7 @@ namespace Charting {
                 price = val1;
                 return true;
             }
-            if (val1 == indicatorModule.__n23649e4960b9ed2b9c48f351[buddyCandle]) {
+            if (val1 == indicatorModule.EmptyIndicatorValue[buddyCandle]) {
                 price = 0;
                 return true;
             }

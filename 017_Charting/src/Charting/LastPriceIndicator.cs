@@ -6,7 +6,7 @@ using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.util;
-using MenuAction = global::Charting.ChartProperty;
+using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
 
 namespace Charting
@@ -155,16 +155,16 @@ namespace Charting
 				return;
 			}
 			DataMode dataMode = this.advancedChart.Settings.DataMode;
-			Rectangle containerRect = windowsContainer.Layout.ChartArea.Rectangle;
+			Rectangle containerRect = windowsContainer.LayoutRect;
 			Rectangle windowRect = window.ClientRectangle;
 			ChartSeries2 series = (ChartSeries2)drawParams.Chart.Series;
 			// The clip runs from the window's top-left corner to the bottom-right corner of the
 			// whole chart area. This lets lines and labels reach past the window's right edge. It
 			// is cleared by ResetClip at the end.
 			gr.SetClip(new Rectangle(windowRect.Left, windowRect.Top, containerRect.Right - windowRect.Left, containerRect.Bottom - windowRect.Top));
-			// Bid and ask are shown as a pair only for an unaggregated series of the default data
-			// type.
-			bool showBidAndAsk = series.CashItem.GetAggregation() == 0 && series.CashItem.DataType == default(ChartDataType);
+			// Bid and ask are shown as a pair only for an unaggregated (tick, period 0) series of the
+			// default data type.
+			bool showBidAndAsk = series.CashItem.Period == 0 && series.CashItem.ChartDataType == default(ChartDataType);
 			bool bidIsPrimary = series.CashItem.QuoteType != 1000;
 			bool showLast = series.CashItem.QuoteType == 4;
 			double primaryPrice = 0.0;

@@ -7,7 +7,7 @@ using com.TalnoNor.Trading.util;
 using Instruments;
 using TooltipTypes;
 using MenuItem = Menus.MenuItem;
-using MenuAction = global::Charting.ChartProperty;
+using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
 using ActionState = Charting.ChartActionState;
 using ScaleMode = Charting.ScaleSide;

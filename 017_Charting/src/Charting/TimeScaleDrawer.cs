@@ -3,7 +3,7 @@ namespace Charting {
     using System.Collections.Generic;
     using System.Drawing;
     using System.Windows.Forms;
-    using MenuAction = global::Charting.ChartProperty;
+    using MenuAction = global::Charting.ChartActionType;
     using ContextMenuFactory = global::Charting.ChartAction;
 
     /// <summary>

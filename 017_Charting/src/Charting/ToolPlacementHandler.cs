@@ -7,6 +7,8 @@ using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.util;
 using ToolsRenderer = global::Charting.ChartToolController;
+// whether the tool stays armed after a drawing is placed (passed to ChartToolController.AddPoint as stayInDrawingMode)
+using PointDrawMode = System.Boolean;
 
 namespace Charting
 {
@@ -218,7 +220,8 @@ namespace Charting
 
         #region Fields the code above uses
 
-        public bool KeepToolMode { get; set; }
+        /// <summary>The tool stays armed after a drawing is placed (m_PointDrawMode, read by the tool manager).</summary>
+        public bool KeepToolMode { get { return m_PointDrawMode; } set { m_PointDrawMode = value; } }
 
         #endregion
     }

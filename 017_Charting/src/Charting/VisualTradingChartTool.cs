@@ -11,7 +11,7 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
-using MenuAction = global::Charting.ChartProperty;
+using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
 using TradeOrder = OrderTypes.ProtectiveOrder;
 using OrderBase = OrderTypes.PositionBase;

@@ -4,7 +4,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.util;
-using MenuAction = global::Charting.ChartProperty;
+using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
 using ActionState = Charting.ChartActionState;
 

@@ -8,7 +8,7 @@ namespace Bytecode
 	/// <summary>
 	/// A user-settable script input. Items sort by OrderNumber through CompareTo.
 	/// </summary>
-	public class InputItem : IComparable
+	public partial class InputItem : IComparable
 	{
 		private string address;
 		private string comment;

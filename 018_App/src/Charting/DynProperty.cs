@@ -1693,6 +1693,19 @@ namespace Charting
         public string SeparatorGroup { get { return this.Group; } set { this.Group = value; } }
         public string PropertyComment { get { return this.Description; } set { this.Description = value; } }
         public string InfoText { get { return this.Tooltip; } set { this.Tooltip = value; } }
+        public int PropertyOrder { get { return this.SortIndex; } set { this.SortIndex = value; } }
+        public object[] ArgAsObject { get { return this.Items; } set { this.Items = value; } }
+        public bool Enable { get { return this.IsEnabledFlag; } set { this.IsEnabledFlag = value; } }
+        public List<string> LinkedProperties { get { return this.DependentNames; } set { this.DependentNames = value; } }
+        public com.TalnoNor.Trading.util.FileFolderSelectorType Filter { get { return this.SelectorType; } set { this.SelectorType = value; } }
+        // The value of the linked property for which this one is shown (CompareValue).
+        public int DisplayCondition { get { return this.CompareValue is int v ? v : 0; } set { this.CompareValue = value; } }
+        // The kind of the combo box editor (the callers set 0, the plain drop-down).
+        public int COMBOBOX_TYPE { get; set; }
+        public void SetParentCategory(string parentCategory) { this.ParentGroup = parentCategory; }
+        public void SetSummary(string summary) { this.Description = summary; }
+        public void SetStringArray(string[] values) { this.Items = values; }
+        public int GetDataType() { return this.TypeCode; }
 
         public double DefaultMinValue
         {
@@ -1841,6 +1854,7 @@ namespace Charting
 
         // The names the panels call these by.
         public static DynProperty getPropertyByName(ArrayList properties, string name) { return DynProperty.FindProperty(properties, name); }
+        public static DynProperty FindPropertyByName(ArrayList properties, string name) { return DynProperty.FindProperty(properties, name); }
         public static object getPropValue(ArrayList properties, string name) { return DynProperty.GetValue(properties, name); }
         public static object getPropValue(ArrayList properties, string name, object defaultValue) { return DynProperty.GetValue(properties, name, defaultValue); }
         public static void removeProp(ArrayList properties, string name) { DynProperty.RemoveProperty(properties, name); }

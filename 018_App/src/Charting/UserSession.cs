@@ -104,6 +104,9 @@ namespace Charting
 		public bool HasFunction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool IsAllowed(string name) { return this.IsFunctionAllowed(name); }
 		public bool IsAllowed(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		// A switch the server's rules give the user (a function or a flag such as TERMINAL_HTML).
+		public bool GetSetting(string name) { return this.IsFunctionAllowed(name); }
+		public bool GetBoolProperty(string name) { return this.IsFunctionAllowed(name); }
 		public bool HasPermission(string name) { return this.IsFunctionAllowed(name); }
 		public bool HasPermission(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool IsFunctionEnabled(string name) { return this.IsFunctionAllowed(name); }

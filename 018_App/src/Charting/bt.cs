@@ -6,7 +6,7 @@ using System.Xml;
 
 namespace Charting
 {
-    public class ColorPair
+    public partial class ColorPair
     {
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using IUpdateControl = Dialogs.IDrawingHost;
 
 namespace Dialogs
 {
@@ -76,6 +77,9 @@ namespace Dialogs
                 return _invokeRequired();
             }
         }
+
+        // The interface's name for InvokeRequired.
+        bool IDrawingHost.IsInvoking => InvokeRequired;
 
         /// <summary>
         /// Синхронный запуск метода.

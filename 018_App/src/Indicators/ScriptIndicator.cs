@@ -201,13 +201,15 @@ namespace Indicators
 
         public IVectorCollection Data => this;
 
-        IDoubleVector IVectorCollection.this[int index]
+        /// <summary>The values of line index (the chart's renderer reads them).</summary>
+        public IDoubleVector this[int index]
         {
             get { return lines[index]; }
             set { lines[index] = value; }
         }
 
-        int IVectorCollection.Length => lines.Length;
+        /// <summary>The number of lines.</summary>
+        public int Length => lines.Length;
 
         object IVectorCollection.AccessSync => accessSync;
 

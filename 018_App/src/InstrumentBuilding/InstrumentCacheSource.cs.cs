@@ -722,6 +722,34 @@ namespace Trading.CustomLists
 			return GetListImage(instrument?.DataCache, listId);
 		}
 
+		/// <summary>The instrument's category: the name of its sector list (GetSectorName).</summary>
+		public static string GetCategoryText(IInstrument instrument)
+		{
+			return GetSectorName(instrument);
+		}
+
+		/// <summary>The instrument's sub-category: the name of its industry list (GetIndustryName).</summary>
+		public static string GetSubCategoryText(IInstrument instrument)
+		{
+			return GetIndustryName(instrument);
+		}
+
+		public static string GetSector(IInstrument instrument)
+		{
+			return GetSectorName(instrument);
+		}
+
+		public static string GetIndustry(IInstrument instrument)
+		{
+			return GetIndustryName(instrument);
+		}
+
+		/// <summary>The list's display name, or an empty text for an unknown list.</summary>
+		public static string GetNameByIdOrEmpty(TradeHistory.DataCache2 dc, int listId)
+		{
+			return GetListName(dc, listId) ?? string.Empty;
+		}
+
 		private static Image GetListImage(TradeHistory.DataCache2 dc, int? listId)
 		{
 			if (!listId.HasValue || dc == null)

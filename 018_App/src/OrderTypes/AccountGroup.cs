@@ -13,7 +13,7 @@ namespace OrderTypes
     /// An account group with per-account settings, aggregated totals and the lot allocation logic.
     /// Minimum and Maximum are -1 until Recalculate computes them.
     /// </summary>
-    public class AccountGroup : ActionBase, IAccountGroupItem
+    public partial class AccountGroup : ActionBase, IAccountGroupItem
     {
         #region Variables
 

@@ -68,6 +68,10 @@ namespace OrderTypes
 		/// For chart alerts, Equal, Greater and Less read as localized cross, cross over and cross
 		/// under. Unknown operators return an empty string.
 		/// </summary>
+		public static string OperatorToText(ComparisonOperator condType, bool forChartAlertCondition = false) { return GetOperatorSymbol(condType, forChartAlertCondition); }
+
+		public static string GetOperatorText(ComparisonOperator condType, bool forChartAlertCondition = false) { return GetOperatorSymbol(condType, forChartAlertCondition); }
+
 		public static string GetOperatorSymbol(ComparisonOperator condType, bool forChartAlertCondition = false)
 		{
 			switch (condType)

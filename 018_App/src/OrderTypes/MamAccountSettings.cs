@@ -7,7 +7,7 @@ namespace OrderTypes
     /// balance for one instrument and allocation values. Equity, Instrument and Scale raise Changed
     /// when set.
     /// </summary>
-    public class MamAccountSettings
+    public partial class MamAccountSettings
     {
         public  com.TalnoNor.Trading.cache.Account LinkedAccount
         {

@@ -54,7 +54,13 @@ namespace OrderTypes
 		[Description("CONTAINS")]
 		Contains = 8,
 		[Description("NOT CONTAINS")]
-		NotContains = 9
+		NotContains = 9,
+		[Description("STARTS WITH")]
+		Start = 10,
+		[Description("ENDS WITH")]
+		End = 11,
+		[Description("IN")]
+		In = 12
 	}
 
 	public delegate void PaperQuoteHandler(Position paper, bool byQuote);

@@ -52,6 +52,11 @@ namespace OrderTypes
             }
         }
 
+        public string getName()
+        {
+            return Title;
+        }
+
         public string Code
         {
             get

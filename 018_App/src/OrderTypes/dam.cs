@@ -129,6 +129,8 @@ namespace OrderTypes
 	{
 		public long Sequence;
 		public string Source;
+		// The plan's name: its description.
+		public string Name => Source;
 		public void CopyFrom(ChargingPlanMessage message)
 		{
 			Sequence = message.PlanId;

@@ -36,6 +36,15 @@ namespace TradeHistory
 		public IOrderBook GetPositions() { return OpenOrdersCache; }
 		public IOrderBook GetTradeHistory() { return OpenOrdersCache; }
 
+		/// <summary>
+		/// The connection's users as the account rows reach them: GetUsers().GetCurrentUser() is the
+		/// user logged in on this connection.
+		/// </summary>
+		public OrderTypes.CrossRatesCache CrossRateProvider { get { return CrossRates; } }
+
+		public DataCache2 GetUsers() { return this; }
+		public User GetCurrentUser() { return LoginInfo?.CurrentUser; }
+
 		public IAccountRepository GetAccounts() { return AccountCache; }
 		public IAccountRepository Accounts() { return AccountCache; }
 		public IAccountRepository accounts() { return AccountCache; }

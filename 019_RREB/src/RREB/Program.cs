@@ -123,6 +123,8 @@ namespace RREB
                 TradeServices.AppInfo.LogPaths(TradeHistory.TradeApplication.Instance);
                 TradeHistory.TradeApplication.Instance.CheckTransferSettings();
 
+                Preloading.Preloader.Initialize();
+
                 Screens.MainForm mainForm = Screens.MainForm.Instance;
 
                 mainForm.InitializeLocale();

@@ -27,6 +27,7 @@ using AccountsModel;
 using ApplicationHost = Charting.UserSession;
 using AppContext = Core2.AppContext;
 using static com.TalnoNor.Trading.util.Utils;
+using InfoLabel2 = InfoLabels.ValueLabel;
 
 namespace App.Alerts
 {
@@ -36,11 +37,20 @@ namespace App.Alerts
         private int buttonsWidthOffset;
         private bool isLoading;
         private bool quoteChanged;
-        private bool isOpen;
+        private static bool isOpen;
+        private InstrumentAlert alert;
+        private bool isEdit;
+        private string notAvailableText;
+        private double lastAskPrice;
+        private double lastBidPrice;
+        private double lastLastPrice;
+        private Color upColor;
+        private Color downColor;
+        private Color foreColor;
         private TradingInstrument instrumentSource;
         private AdvancedButton cancelButton;
         private AdvancedTextBox messageTextBox;
-        private AlertScreen currentScreen;
+        private static AlertScreen currentScreen;
         private AdvancedSymbolLookup symbolLookup;
         private AccountLookup2 accountsLookup;
         private NumericInput valueNumeric;

@@ -27,6 +27,7 @@ using AccountsModel;
 using ApplicationHost = Charting.UserSession;
 using AppContext = Core2.AppContext;
 using static com.TalnoNor.Trading.util.Utils;
+using InfoLabel2 = InfoLabels.ValueLabel;
 
 namespace App.Alerts
 {

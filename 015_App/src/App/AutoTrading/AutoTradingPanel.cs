@@ -952,7 +952,7 @@ namespace App.AutoTrading
 			fullscreenButton = new AdvancedButton();
 			fullscreenButton.Size = new Size(100, 21);
 			fullscreenButton.Click += new EventHandler(OnFullscreenClick);
-			fullscreenButton.Style = AdvancedButtonStyle.Default;
+			fullscreenButton.Style = AdvancedButtonStyle.Standard;
 
 			// positions panel
 			positionsPanel = new StrategyPositionsPanel();

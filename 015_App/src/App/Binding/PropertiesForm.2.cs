@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace App.Binding
 {
-	public class PropertiesForm : AdvancedForm
+	public partial class PropertiesForm : AdvancedForm
 	{
 		/// <summary>
 		/// Restores one saved field into its control, dispatching on the field type. A null field

@@ -27,6 +27,7 @@ using Timing;
 namespace App.Binding
 {
 	using QuickTable = QuickTableControls.QuickTable;
+	using UpdateRelationHandler = AdvancedControls.RefreshHandler;
 	public partial class PropertiesForm : AdvancedForm
 	{
 		/// <summary>
@@ -853,7 +854,7 @@ namespace App.Binding
 				((LoginTestEditor)control).TextBox.TextChanged += new EventHandler(HandleTextValidating);
 				((LoginTestEditor)control).TextBox.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.RelatedFields);
 				((LoginTestEditor)control).TestButton.Text = Localization.Get("screen.LoginScreen.Settings.TestButton");
-				((LoginTestEditor)control).TestButton.Style = AdvancedButtonStyle.LightGray;
+				((LoginTestEditor)control).TestButton.Style = AdvancedButtonStyle.Standard;
 				break;
 			}
 			case 202:
@@ -964,7 +965,7 @@ namespace App.Binding
 			{
 				AdvancedButton advancedButton = new AdvancedButton
 				{
-					Style = AdvancedButtonStyle.Skyblue,
+					Style = AdvancedButtonStyle.Blue,
 					ImageAlign = ContentAlignment.MiddleCenter,
 					Image = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("j_velnonix.additinal_instrument_list_default.png", false),
 					ImageCheked = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("j_velnonix.additinal_instrument_list_checked.png", false),

@@ -13,7 +13,7 @@ namespace App.Binding {
     public partial class PropertiesForm : com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm {
         public static void BuildPropertyControls(Forms2.ScrollablePanel
             scrollablePanel, ArrayList properties,
-            AppPaths.RefreshHandler UpdatePropertyRelation, Action<AppPaths.ConnectionField> valueChangedFunc,
+            RefreshHandler UpdatePropertyRelation, Action<AppPaths.ConnectionField> valueChangedFunc,
             bool advancedMode,
             bool transparentBackColor,
             bool useGroupsSeparator,
@@ -351,7 +351,7 @@ namespace App.Binding {
         /// or refresh request is found. Then the loop stops and the whole list is rebuilt, because
         /// showing or hiding a row needs a new layout.
         /// </summary>
-        public static void RefreshIfChanged(Forms2.ScrollablePanel settingsTable, AppPaths.RefreshHandler repopulatePropertiesHandler) {
+        public static void RefreshIfChanged(Forms2.ScrollablePanel settingsTable, RefreshHandler repopulatePropertiesHandler) {
             bool propListChanged = false;
             for (int i = 0; i < settingsTable.GetControls().Count; i++)
             {

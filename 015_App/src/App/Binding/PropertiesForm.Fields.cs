@@ -26,6 +26,7 @@ namespace App.Binding
     partial class PropertiesForm
     {
         private ISettingsGroup settingsSource;
+        private object owner;
         private QuickTable groupTable;
     }
 }

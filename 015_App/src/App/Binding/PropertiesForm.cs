@@ -539,7 +539,7 @@ namespace App.Binding
                 advancedButton.Text = TextResources.Translate("screen.properties.butResetAll");
                 advancedButton.Tag = 0;
                 advancedButton.Size = new Size(100, 25);
-                advancedButton.Style = AdvancedButtonStyle.stSplitButton;
+                advancedButton.Style = AdvancedButtonStyle.Standard;
                 ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem();
                 toolStripMenuItem.Text = TextResources.Translate("screen.properties.butResetAll");
                 toolStripMenuItem.Tag = 0;

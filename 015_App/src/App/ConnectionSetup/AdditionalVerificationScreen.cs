@@ -243,7 +243,7 @@ namespace App.ConnectionSetup
 			okButton.StandartContextMenuBehaviour = false;
 			okButton.TabIndex = 1;
 			okButton.TabStop = true;
-			okButton.Style = AdvancedButtonStyle.Default;
+			okButton.Style = AdvancedButtonStyle.Standard;
 			okButton.Text = "OK";
 			okButton.Click += OkButtonClick;
 			cancelButton.AccessibleRole = AccessibleRole.PushButton;
@@ -258,7 +258,7 @@ namespace App.ConnectionSetup
 			cancelButton.StandartContextMenuBehaviour = false;
 			cancelButton.TabIndex = 25;
 			cancelButton.TabStop = true;
-			cancelButton.Style = AdvancedButtonStyle.Main;
+			cancelButton.Style = AdvancedButtonStyle.Blue;
 			cancelButton.Text = "Cancel";
 			passwordTextBox.AutoCompleteSource = AutoCompleteSource.None;
 			passwordTextBox.BackColor = Color.Transparent;

@@ -504,7 +504,7 @@ namespace App.ConnectionSetup
             butOk.TabIndex = 4;
             butOk.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             butOk.TabStop = true;
-            butOk.Style = AdvancedButtonStyle.Default;
+            butOk.Style = AdvancedButtonStyle.Standard;
             butOk.Text = "OK";
             butOk.Tooltip = null;
             butOk.Click += ButOkOnClick;
@@ -524,7 +524,7 @@ namespace App.ConnectionSetup
             butCancel.TabIndex = 5;
             butCancel.TabStop = true;
             butCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-            butCancel.Style = AdvancedButtonStyle.Normal;
+            butCancel.Style = AdvancedButtonStyle.Standard;
             butCancel.Text = "Cancel";
             butCancel.Tooltip = null;
             butCancel.Click += CancelButOnClick;

@@ -310,7 +310,7 @@ namespace App.ConnectionSetup
 			recalculateButton.Location=new System.Drawing.Point(167, 2);
 			recalculateButton.Name="RecalculateButton";
 			recalculateButton.Size=new System.Drawing.Size(98, 25);
-			recalculateButton.Style=com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Secondary;
+			recalculateButton.Style=com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
 			recalculateButton.Click+=Recalculate;
 			numQuantity.SetStep(new decimal(new[]
 			{
@@ -357,13 +357,13 @@ namespace App.ConnectionSetup
 			butOK.DialogResult=System.Windows.Forms.DialogResult.None;
 			butOK.Name="butOK";
 			butOK.Size=new System.Drawing.Size(98, 25);
-			butOK.Style=com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Primary;
+			butOK.Style=com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Blue;
 			butOK.Click+=ButOK_Click;
 			butCancel.AccessibleRole=System.Windows.Forms.AccessibleRole.PushButton;
 			butCancel.DialogResult=System.Windows.Forms.DialogResult.Cancel;
 			butCancel.Name="butCancel";
 			butCancel.Size=new System.Drawing.Size(98, 25);
-			butCancel.Style=com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Danger;
+			butCancel.Style=com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.CancelButton;
 			ClientSize=new System.Drawing.Size(674, 365);
 			Controls.Add(panelCenter);
 			Controls.Add(panelTop);

@@ -71,7 +71,7 @@ namespace App.ConnectionSetup
 
 			FormBorderStyle = FormBorderStyle.FixedSingle;
 
-			addButton.Style = removeButton.Style = AdvancedButtonStyle.Default;
+			addButton.Style = removeButton.Style = AdvancedButtonStyle.Standard;
 
 			treeViewCurrent.AllowDrop = true;
 			treeViewCurrent.DragReorder = true;
@@ -626,7 +626,7 @@ namespace App.ConnectionSetup
 			this.addButton.Size = new Size(60, 23);
 			this.addButton.TabIndex = 3;
 			this.addButton.TabStop = true;
-			this.addButton.Style = AdvancedButtonStyle.Flat;
+			this.addButton.Style = AdvancedButtonStyle.ToolBar;
 			this.addButton.Click += addButton_Click;
 			// 
 			// removeButton
@@ -640,7 +640,7 @@ namespace App.ConnectionSetup
 			this.removeButton.Size = new Size(60, 23);
 			this.removeButton.TabIndex = 4;
 			this.removeButton.TabStop = true;
-			this.removeButton.Style = AdvancedButtonStyle.Flat;
+			this.removeButton.Style = AdvancedButtonStyle.ToolBar;
 			this.removeButton.Click += removeButton_Click;
 			// 
 			// treeViewAvailable
@@ -714,7 +714,7 @@ namespace App.ConnectionSetup
 			this.OKButton.Size = new Size(98, 25);
 			this.OKButton.TabIndex = 5;
 			this.OKButton.TabStop = true;
-			this.OKButton.Style = AdvancedButtonStyle.Flat;
+			this.OKButton.Style = AdvancedButtonStyle.ToolBar;
 			this.OKButton.Text = "OK";
 			this.OKButton.Click += OKButton_Click;
 			// 
@@ -731,7 +731,7 @@ namespace App.ConnectionSetup
 			this.CancelButton2.Size = new Size(98, 25);
 			this.CancelButton2.TabIndex = 6;
 			this.CancelButton2.TabStop = true;
-			this.CancelButton2.Style = AdvancedButtonStyle.Secondary;
+			this.CancelButton2.Style = AdvancedButtonStyle.Standard;
 			this.CancelButton2.Text = "Cancel";
 			this.CancelButton2.Click += CancelButton2_Click;
 			// 

@@ -74,7 +74,7 @@ namespace App.ConnectionSetup
 				Name = "expandExchangesButton",
 				Size = new System.Drawing.Size(25, 25),
 				TabIndex = 2,
-				Style = AdvancedButtonStyle.Flat,
+				Style = AdvancedButtonStyle.ToolBar,
 				Tooltip = null,
 				TooltipSubButton = null
 			};
@@ -93,7 +93,7 @@ namespace App.ConnectionSetup
 				Name = "addiditionalButton",
 				Size = new System.Drawing.Size(30, 25),
 				TabIndex = 2,
-				Style = AdvancedButtonStyle.Flat,
+				Style = AdvancedButtonStyle.ToolBar,
 				Tooltip = null,
 				TooltipSubButton = null,
 				Text = "",
@@ -105,7 +105,7 @@ namespace App.ConnectionSetup
 			{
 				Name = "copyToClipboardButton",
 				Size = new System.Drawing.Size(30, 25),
-				Style = AdvancedButtonStyle.Flat,
+				Style = AdvancedButtonStyle.ToolBar,
 				Location = new System.Drawing.Point(0, 0),
 
 				Tooltip = "copy text to clipboard",
@@ -117,7 +117,7 @@ namespace App.ConnectionSetup
 			{
 				Name = "copyRawToClipboardButton",
 				Size = new System.Drawing.Size(30, 25),
-				Style = AdvancedButtonStyle.Flat,
+				Style = AdvancedButtonStyle.ToolBar,
 				Location = new System.Drawing.Point(35, 0),
 				Tooltip = "copy raw text to clipboard",
 				Text = "CR"
@@ -147,7 +147,7 @@ namespace App.ConnectionSetup
 				Name = "collapceAllButton",
 				Size = new System.Drawing.Size(25, 25),
 				TabIndex = 1,
-				Style = AdvancedButtonStyle.Flat,
+				Style = AdvancedButtonStyle.ToolBar,
 				Tooltip = null,
 				TooltipSubButton = null
 			};

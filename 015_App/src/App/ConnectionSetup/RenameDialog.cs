@@ -149,7 +149,7 @@ namespace App.ConnectionSetup {
             okButton.StandartContextMenuBehaviour = true;
             okButton.TabIndex = 13;
             okButton.TabStop = true;
-            okButton.Style = AdvancedButtonStyle.Primary;
+            okButton.Style = AdvancedButtonStyle.Blue;
             okButton.Text = "OK";
             okButton.Click += new System.EventHandler(OkButton_Click);
             cancelButton.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
@@ -165,7 +165,7 @@ namespace App.ConnectionSetup {
             cancelButton.StandartContextMenuBehaviour = true;
             cancelButton.TabIndex = 14;
             cancelButton.TabStop = true;
-            cancelButton.Style = AdvancedButtonStyle.Secondary;
+            cancelButton.Style = AdvancedButtonStyle.Standard;
             cancelButton.Text = "Cancel";
             nameTextBox.AutoCompleteSource = System.Windows.Forms.AutoCompleteSource.None;
             nameTextBox.BackColor = System.Drawing.Color.Transparent;

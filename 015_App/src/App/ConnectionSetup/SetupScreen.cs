@@ -1109,7 +1109,7 @@ namespace App.ConnectionSetup
             this._newConlabel.Name = "addNewButton";
             this._newConlabel.Size = new System.Drawing.Size(98, 25);
             this._newConlabel.TabIndex = 7;
-            this._newConlabel.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.WhiteForm;
+            this._newConlabel.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this._newConlabel.Click += new System.EventHandler(this._newConlabel_Click);
             this._newConlabel.MouseEnter += new System.EventHandler(this._newConlabel_MouseEnter);
             // 
@@ -1131,7 +1131,7 @@ namespace App.ConnectionSetup
             this._acceptButton.Name = "okButton";
             this._acceptButton.Size = new System.Drawing.Size(98, 25);
             this._acceptButton.TabIndex = 78;
-            this._acceptButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ActionButton;
+            this._acceptButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this._acceptButton.Click += new System.EventHandler(this.okButton_Click);
             // 
             // _cancelButton
@@ -1143,7 +1143,7 @@ namespace App.ConnectionSetup
             this._cancelButton.Name = "cancelButton";
             this._cancelButton.Size = new System.Drawing.Size(98, 25);
             this._cancelButton.TabIndex = 58;
-            this._cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.WhiteForm;
+            this._cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this._cancelButton.Tooltip = null;
             this._cancelButton.Click += new System.EventHandler(this.cancelButton_Click);
             // 

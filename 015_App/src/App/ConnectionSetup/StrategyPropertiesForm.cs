@@ -293,7 +293,7 @@ namespace App.ConnectionSetup
             this.cancelButton.NotAllowedReasonMainButtons = null;
             this.cancelButton.Size = new System.Drawing.Size(115, 27);
             this.cancelButton.TabIndex = 1;
-            this.cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Button5;
+            this.cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.cancelButton.Text = "Cancel";
             this.cancelButton.ToolStripItemGroupIndex = -1;
             this.cancelButton.ToolStripItemText = "cancelButton";
@@ -316,7 +316,7 @@ namespace App.ConnectionSetup
             this.applyButton.NotAllowedReasonMainButtons = null;
             this.applyButton.Size = new System.Drawing.Size(115, 27);
             this.applyButton.TabIndex = 0;
-            this.applyButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Button1;
+            this.applyButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.applyButton.Text = "Apply";
             this.applyButton.ToolStripItemGroupIndex = -1;
             this.applyButton.ToolStripItemText = "applyButton";

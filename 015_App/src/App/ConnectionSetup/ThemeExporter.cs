@@ -35,7 +35,7 @@ namespace App.ConnectionSetup
 			string key = "theme.dark.";
 			string str = "theme." + theme.Name + ".";
 			string text = "theme." + name + ".";
-			string[] resourceNames = ResourceCatalog.GetResourceNames(null, null);
+			string[] resourceNames = ResourceLoading.ResourceLoader.ListResourceNames(null, null);
 			List<string> list = (from n in resourceNames
 								 where n.Contains(key)
 								 select n).ToList<string>();
@@ -55,7 +55,7 @@ namespace App.ConnectionSetup
 			for (int i = 0; i < list.Count; i++)
 			{
 				string name2 = list[i];
-				Stream stream = ResourceHelper.OpenStream(name2);
+				Stream stream = Charting.Localization2.GetResourceStreamByName(name2);
 				name2 = name2.Remove(0, name2.IndexOf("resources."));
 				name2 = name2.Replace(key, text);
 				name2 = name2.Replace(str, text);
@@ -66,7 +66,7 @@ namespace App.ConnectionSetup
 				name2 = name2.Remove(num2, 1).Insert(num2, ".");
 				string path2 = Path.Combine(path, name2);
 				Directory.CreateDirectory(Path.GetDirectoryName(path2));
-				ResourceHelper.SaveStream(path2, stream);
+				Charting.Localization2.ExportResource(path2, stream);
 			}
 		}
 	}

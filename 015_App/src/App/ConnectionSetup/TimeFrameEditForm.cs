@@ -480,7 +480,7 @@ namespace App.ConnectionSetup
             this.addToFavoritesButton.NotAllowedReasonMainButtons = null;
             this.addToFavoritesButton.Size = new System.Drawing.Size(132, 26);
             this.addToFavoritesButton.TabIndex = 0;
-            this.addToFavoritesButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Clear;
+            this.addToFavoritesButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.addToFavoritesButton.Text = "advancedButton1";
             this.addToFavoritesButton.ToolStripItemGroupIndex = -1;
             this.addToFavoritesButton.ToolStripItemText = "advancedButton1";
@@ -532,7 +532,7 @@ namespace App.ConnectionSetup
             this.editModeButton.NotAllowedReasonMainButtons = null;
             this.editModeButton.Size = new System.Drawing.Size(144, 26);
             this.editModeButton.TabIndex = 0;
-            this.editModeButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Clear;
+            this.editModeButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.editModeButton.Text = "editModeButton";
             this.editModeButton.ToolStripItemGroupIndex = -1;
             this.editModeButton.ToolStripItemText = "editModeButton";

@@ -181,7 +181,7 @@ namespace App.ConnectionSetup {
             okButton.Name = "butOK";
             okButton.Size = new System.Drawing.Size(98, 25);
             okButton.TabIndex = 0;
-            okButton.Style = AdvancedButtonStyle.Primary;
+            okButton.Style = AdvancedButtonStyle.Blue;
             okButton.Click += new System.EventHandler(OkButton_Click);
             okButton.Text = "butOK";
             okButton.Tooltip = null;
@@ -196,7 +196,7 @@ namespace App.ConnectionSetup {
             cancelButton.Name = "butCancel";
             cancelButton.Size = new System.Drawing.Size(98, 25);
             cancelButton.TabIndex = 0;
-            cancelButton.Style = AdvancedButtonStyle.Secondary;
+            cancelButton.Style = AdvancedButtonStyle.Standard;
             cancelButton.Click += new System.EventHandler(CancelButton_Click);
             cancelButton.Text = "butCancel";
             cancelButton.Tooltip = null;
@@ -211,7 +211,7 @@ namespace App.ConnectionSetup {
             resetButton.Name = "butResetToDefault";
             resetButton.Size = new System.Drawing.Size(120, 25);
             resetButton.TabIndex = 0;
-            resetButton.Style = AdvancedButtonStyle.Secondary;
+            resetButton.Style = AdvancedButtonStyle.Standard;
             resetButton.Click += new System.EventHandler(ResetButton_Click);
             resetButton.Text = "butResetToDefault";
             resetButton.Tooltip = null;

@@ -113,7 +113,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			SetStatus(CurrentStatus);
 			loginIdTextBox.Font = (passwordTextBox.Font = (customerNoTextBox.Font = (errorLabel.Font = (base.Font = (loginButton.Font = (cancelButton.Font = (disconnectButton.Font = (savePasswordCheckBox.Font = Core2.AppContext2.Current2().GetFonts().DefaultFont))))))));
 			errorLabel.ShowToolTip = true;
-			loginButton.Style = (cancelButton.Style = (disconnectButton.Style = AdvancedButtonStyle.Primary));
+			loginButton.Style = (cancelButton.Style = (disconnectButton.Style = AdvancedButtonStyle.Blue));
 			registrationLinkLabel.LinkColor = Core2.AppContext2.Current2().ThemeColors.Colors.LinkColor;
 			forgotLinkLabel.LinkColor = Core2.AppContext2.Current2().ThemeColors.Colors.LinkColor;
 			forgotLinkLabel.RenderingHint = TextRenderingHint.AntiAliasGridFit;

@@ -468,7 +468,7 @@ namespace App.MutualClosing
 				closeButton.StandartContextMenuBehaviour = true;
 				closeButton.TabIndex = 4;
 				closeButton.TabStop = true;
-				closeButton.Style = AdvancedButtonStyle.Base;
+				closeButton.Style = AdvancedButtonStyle.Standard;
 				closeButton.Text = "<close>";
 				closeButton.Tooltip = null;
 				closeButton.Click += new System.EventHandler(this.closeButton_Click);
@@ -488,7 +488,7 @@ namespace App.MutualClosing
 				cancelButton.StandartContextMenuBehaviour = true;
 				cancelButton.TabIndex = 0;
 				cancelButton.TabStop = true;
-				cancelButton.Style = AdvancedButtonStyle.Silver;
+				cancelButton.Style = AdvancedButtonStyle.Standard;
 				cancelButton.Text = "<cancel>";
 				cancelButton.Tooltip = null;
 				cancelButton.Click += new System.EventHandler(this.cancelButton_Click);

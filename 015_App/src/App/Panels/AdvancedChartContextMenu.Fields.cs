@@ -15,7 +15,7 @@ namespace App.Panels
     partial class AdvancedChartContextMenu
     {
         private bool isPendingAssign;
-        private AdvancedChartContextMenu instance;
-        private List<MenuEntry> menuEntries;
+        private static AdvancedChartContextMenu instance;
+        private static List<Menus.MenuItem> menuEntries;
     }
 }

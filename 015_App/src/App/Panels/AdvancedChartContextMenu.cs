@@ -9,6 +9,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
+using MenuEntry = Menus.MenuItem;
+using IChartActionProcessor = Charting.ChartActionProcessor;
 
 namespace App.Panels
 {

@@ -18,6 +18,7 @@ using OrderEntry;
 using OrderEntry2;
 using Resources;
 using App.Shared;
+using NewStyleOrderEntryPanel = OrderEntry2.NewStyleOrderEntryPanel;
 
 namespace App.Panels
 {

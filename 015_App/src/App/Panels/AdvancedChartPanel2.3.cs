@@ -6,7 +6,7 @@ namespace App.Panels
     using System.Windows.Forms;
     using Controls2;
     using Resources;
-    using Charting;
+    using global::Charting;
     using Parties;
     using Commanding;
     using ChartHandlers;

@@ -10,6 +10,7 @@ namespace App.Panels
     using com.TalnoNor.Trading.cache.Tools;
     using com.TalnoNor.Trading.util;
     using com.TalnoNor.Trading.cash;
+    using Charting = global::Charting;
 
     [Controls2.ScreenName("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.IHotkeyReceiver, Resources.VisualTradingController, IPanelLinking, Events.IEventListener<Charting.ChartEvent>, Commands.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, Commands.IChartQuantityHost

@@ -9,6 +9,7 @@ using __nd2716bc18dd2c4f79f2704ca;
 using __nea952cebd9d84b68f296905b;
 using com.TalnoNor.Trading.controls;
 using App.Shared;
+using IChartActionProcessor = Charting.ChartActionProcessor;
 
 namespace App.Panels
 {
@@ -383,13 +384,13 @@ namespace App.Panels
             // checks apply exactly as they do for mouse input.
             switch (command)
             {
-                case ChartsAnalyseToolsExecutorCommand.AddTool:
+                case ChartsAnalyseToolsExecutorCommand.ClickOnTool:
                     OnItemClick(tooltipToolStripMenuItem, EventArgs.Empty);
                     break;
-                case ChartsAnalyseToolsExecutorCommand.RefreshTool:
+                case ChartsAnalyseToolsExecutorCommand.ClickOnToolSettings:
                     OnSettingsIconClick(tooltipToolStripMenuItem, EventArgs.Empty);
                     break;
-                case ChartsAnalyseToolsExecutorCommand.OpenSettingsDialog:
+                case ChartsAnalyseToolsExecutorCommand.ClickOnToolAdditionalButton:
                     OnRightIconClick(tooltipToolStripMenuItem, EventArgs.Empty);
                     break;
             }

@@ -47,6 +47,19 @@ namespace App.Panels
             get { return PositionStore; }
         }
 
+        /// <summary>The panel's table (the option trader reaches its embedded panels' tables so).</summary>
+        public QuickTable Store
+        {
+            get { return PositionStore; }
+        }
+
+        /// <summary>The panel's table (the option and portfolio panels name it so).</summary>
+        protected internal QuickTable tableTrades
+        {
+            get { return PositionStore; }
+            set { PositionStore = value; }
+        }
+
         /// <summary>How a panel shows its items: as its table, as a grid of cards, as a blotter ...</summary>
         public enum PanelViewMode
         {

@@ -13,6 +13,8 @@ namespace App.Panels
     partial class BacktestContext
     {
         private double wwe;
+        private DateTime wvr;
+        private DateTime wvs;
         private double wvy;
         private double wwa;
         private double wvz;

@@ -9,6 +9,12 @@ namespace App.Panels
 {
     partial class CloseAllPositionsPanel
     {
-        private List<IItemListener> listeners;
+        partial class CloseAllPositionRow
+        {
+            private List<IItemListener> listeners;
+            private Core2.SessionSettings rowSettings;
+            private bool isChecked;
+            private bool isOrder;
+        }
     }
 }

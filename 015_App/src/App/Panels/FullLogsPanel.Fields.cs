@@ -44,5 +44,20 @@ namespace App.Panels
         private AdvancedButton viewStatisticsButton;
         private ConcurrentDictionary<string, bool> uncompressedMessageIds;
         private ConcurrentDictionary<FulLogMessagesType, MessageStatistics> statisticsByMessageId;
+        private Panel toolbarPanel = new Panel();
+        private ContextMenuStrip menuToolStrip = new ContextMenuStrip();
+        private AdvancedButton logToggleButton = new AdvancedButton();
+        private AdvancedButton addFilterButton = new AdvancedButton();
+        private AdvancedButton clearLogsButton = new AdvancedButton();
+        private AdvancedComboBox messageIdCombo = new AdvancedComboBox();
+        private AdvancedLabel messageIdLabel = new AdvancedLabel();
+        private AdvancedTextBox messageFilterTextBox = new AdvancedTextBox();
+        private Utilities.EventQueue<RawMessage> messageQueue;
+        private List<FulLogMessagesType> filterMessageIds = new List<FulLogMessagesType>();
+        private Dictionary<int, string> messageNames;
+        private AdvancedSymbolLookup selectedSymbol;
+        private bool statisticsEnabled;
+        private bool useFilterAsExclude;
+        private bool showUncompressed;
     }
 }

@@ -355,7 +355,7 @@ namespace App.Panels
         {
             if (groupValue == InstrumentDetailsPanel2.FeesGroupKey)
             {
-                return this.GetSessionDateText(this.dataProvider);
+                return GetSessionDateText(this.dataProvider);
             }
 
             return Localizer.GetString(groupValue);
@@ -527,10 +527,10 @@ namespace App.Panels
                 // redundant reselect and relink loop.
                 if (instrument == null || !newName.Equals(instrument?.InstrumentDescription))
                 {
-                    instrument = await ((InstrumentCache)this.FeatureToggles.FeatureFlags.GetInstrumentCache()).GetForLookupByDescriptionAsync(newName);
+                    instrument = await ((InstrumentCache)FeatureToggles.FeatureFlags.GetInstrumentCache()).GetForLookupByDescriptionAsync(newName);
                     // An edit in progress is reset before selecting the loaded instrument so typed
                     // text does not override it.
-                    if (this.instrumentsLookup.IsEditing && this.FeatureToggles != null && this.FeatureToggles.FeatureFlags != null)
+                    if (this.instrumentsLookup.IsEditing && this.FeatureToggles != null && FeatureToggles.FeatureFlags != null)
                     {
                         this.instrumentsLookup.ResetInstrument(null, false);
                     }
@@ -560,7 +560,7 @@ namespace App.Panels
                 PropertyItem.RemoveProperty(arrayList, "sortLocked");
                 for (int index = 0; index < 3; ++index)
                 {
-                    string panelId = this.GetDayPeriodText((DayPeriods)index);
+                    string panelId = GetDayPeriodText((DayPeriods)index);
                     arrayList.Add(new PropertyItem(panelId, this.dayPeriodItems[panelId].Properties, 221, "property.hidden"));
                 }
                 for (int index = 0; index < this.instrumentKeys.Length; ++index)
@@ -602,7 +602,7 @@ namespace App.Panels
             {
                 for (int index = 0; index < 3; ++index)
                 {
-                    string key = this.GetDayPeriodText((DayPeriods)index);
+                    string key = GetDayPeriodText((DayPeriods)index);
                     PropertyItem property = PropertyItem.Find(properties, key);
                     if (property != null)
                     {
@@ -718,7 +718,7 @@ namespace App.Panels
 
             if (account == null)
             {
-                User user = this.FeatureToggles.FeatureFlags.GetCurrentUser();
+                User user = FeatureToggles.FeatureFlags.GetCurrentUser();
 
                 if (user == null)
                 {

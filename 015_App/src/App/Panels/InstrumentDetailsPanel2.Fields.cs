@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows.Forms;
 using TradeControlsBase;
 using TradeGraphics;
-using TradeLogic;
 using LorbeVik.Cache.Instruments;
 using Controls2;
 using Core2;

@@ -22,5 +22,7 @@ namespace App.Panels
         private bool isCompact;
         private List<NotificationInfo> pendingNotifications;
         private NotificationsControl notificationList;
+        private static NotificationsPanel openPanel;
+        private bool isDataLoading;
     }
 }

@@ -39,5 +39,31 @@ namespace App.Panels
         private AdvancedTabStrip tabStripOrder;
         private BorderedPanel panelBottom;
         private AdvancedSplitter advancedSplitter1;
+        private TopPanel topPanel;
+        private OptionPositionsPanel positionsPanel;
+        private OptionOrdersPanel ordersPanel;
+        private TestOnPaperPanel testOnPaperPanel;
+        private AdvancedTabItem analyzerTab;
+        private AdvancedTabItem volatilityTab;
+        private AdvancedTabItem chainTab;
+        private AdvancedTabItem positionsTab;
+        private AdvancedTabItem ordersTab;
+        private AdvancedTabItem testOnPaperTab;
+        private InstrDateSettings instrDateSettings;
+        private LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription;
+
+        /// <summary>
+        /// The tabs of the option area (chain, analyzer, volatility smile) and of the order area
+        /// (positions, orders, test on paper); each tab item carries its value in Tag.
+        /// </summary>
+        private enum OptionTab
+        {
+            Chain,
+            VolatilityAnalyzerTab,
+            VolatilityTab,
+            Positions,
+            Orders,
+            TestOnPaper
+        }
     }
 }

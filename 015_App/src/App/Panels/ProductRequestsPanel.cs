@@ -11,6 +11,7 @@ using Formatting;
 using OrderEntry2;
 using QuickTableControls;
 using Resources;
+using EntitlementCache = EntitlementSubscriptions.ProductManager;
 
 namespace App.Panels;
 

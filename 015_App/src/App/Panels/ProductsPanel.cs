@@ -13,6 +13,7 @@ using Entitlements;
 using FormActivation;
 using OrderEntry2;
 using Resources;
+using EntitlementCache = EntitlementSubscriptions.ProductManager;
 
 namespace App.Panels;
 

@@ -46,5 +46,28 @@ namespace App.Panels
         private ToolStripMenuItem miShowImpuleIndicators3;
         private ToolStripMenuItem miShowSizeChanges;
         private ToolStripMenuItem miSettings;
+        private ButtonPanel buttonPanel;
+        private global::Charting.UserSession accountData;
+        private FormActivation.PanelState panelTabsState;
+
+        // The toolbar buttons' images (normal, hover, pressed, disabled), loaded with the theme.
+        private Bitmap adcnShow;
+        private Bitmap adcnShowHover;
+        private Bitmap adcnShowDisabled;
+        private Bitmap adcnHide;
+        private Bitmap atcShow;
+        private Bitmap atcShowHover;
+        private Bitmap atcShowDisabled;
+        private Bitmap atcHide;
+        private Bitmap aktDefault;
+        private Bitmap aktHover;
+        private Bitmap aktEnabled;
+        private Bitmap aktDisabled;
+        private Bitmap adsettingsDefault;
+        private Bitmap adsettingsHover;
+        private Bitmap adsettingsEnabled;
+        private Bitmap adMoreDefault;
+        private Bitmap adMoreHover;
+        private Bitmap adMoreEnabled;
     }
 }

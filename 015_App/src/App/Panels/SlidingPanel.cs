@@ -19,6 +19,13 @@ namespace App.Panels
 
         private Action closeCallback;
         private StyledButtonBase anchorButton;
+
+        // The names the derived panels (notifications) use for the close callback and anchor
+        // button of the last ShowPanelAsync, and for the no-data block (picture with text).
+        protected Action panelCloseCallback => closeCallback;
+        protected StyledButtonBase panelButton => anchorButton;
+        protected Controls2.__n9206bede687f810387d1e14b noDataPicture => noDataPictureBox;
+        protected Controls2.__n6837ac807bbada3d996f00c6 emptyLabel => noDataPanel;
         private bool isAnimating;
         private Controls2.__n6837ac807bbada3d996f00c6 noDataPanel;
         private Controls2.__n9206bede687f810387d1e14b noDataPictureBox;

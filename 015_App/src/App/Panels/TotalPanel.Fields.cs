@@ -10,6 +10,7 @@ namespace App.Panels
 {
     partial class TotalPanel
     {
-        private bool closeOnDeactivate;
+        private static bool closeOnDeactivate;
+        private static TotalPanel instance;
     }
 }

@@ -576,7 +576,7 @@ namespace App.StrategyParams
             this.cancelButton.Size = new System.Drawing.Size(100, 25);
             this.cancelButton.TabIndex = 89;
             this.cancelButton.Text = "Cancel";
-            this.cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.MessageBox;
+            this.cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             // 
             // strategyParamsPanel
             // 

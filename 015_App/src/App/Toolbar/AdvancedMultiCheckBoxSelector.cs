@@ -136,13 +136,13 @@ namespace App.Toolbar
             // off so a main click does not also open the dropdown.
             if (subButtonCallBack != null)
             {
-                selectorButton.Style = AdvancedButtonStyle.SplitButton;
+                selectorButton.Style = AdvancedButtonStyle.Standard;
                 selectorButton.SubButtonClick += subButtonCallBack;
                 selectorButton.AutoExpandOnClick = false;
             }
             else
             {
-                selectorButton.Style = AdvancedButtonStyle.DropDown;
+                selectorButton.Style = AdvancedButtonStyle.Standard;
             }
             Controls.Add(selectorButton);
             selectorButton.Click += SelectorButton_Click;

@@ -1,3 +1,6 @@
+using ITooltip = Resources.ITooltipData;
+using TooltipStyle = Resources.TooltipType;
+
 namespace App.Tooltips
 {
     /////////////////////////////////////////////////////////////////////////

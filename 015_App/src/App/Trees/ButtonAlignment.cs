@@ -4,6 +4,7 @@ namespace App.Trees
     public enum ButtonAlignment
     {
         Right,
-        AfterText
+        AfterText,
+        Left
     }
 }

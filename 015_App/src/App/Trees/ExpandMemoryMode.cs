@@ -6,6 +6,12 @@ namespace App.Trees
         None,
         All,
         ExpandedOnly,
-        CollapsedOnly
+        CollapsedOnly,
+
+        // QuickTree's names: it stores a node's collapse flag (true = collapsed).
+        Dont = None,
+        Always = All,
+        OnlyTrueValues = CollapsedOnly,
+        OnlyFalseValues = ExpandedOnly
     }
 }

@@ -11,6 +11,17 @@ namespace App.Trees
         ScrollBar,
         ScrollThumb,
         ScrollUpButton,
-        ScrollDownButton
+        ScrollDownButton,
+
+        // The parts QuickTree tells apart: a node's row, its collapse button, its menu button,
+        // its title check box and the two scroll bars.
+        Item,
+        Collapse,
+        MenuManagerButton,
+        TitleCheckBox,
+        VerticalScrollBarArea,
+        VerticalScrollBarThumb,
+        HorizontalScrollBarArea,
+        HorizontalScrollBarThumb
     }
 }

@@ -11,5 +11,6 @@ namespace App.Trees
     partial class InstrumentQuickTree
     {
         private NodeCollection<InstrumentTreeNode> roots;
+        private bool isInstrumentDefaultsMode;
     }
 }

@@ -1336,7 +1336,7 @@ namespace App.Trees
             }
             else if (client_point.Y > this.Height - 25 && diff > 0)
             {
-                AutoScrollDirection = ScrollDirection.Dowm;
+                AutoScrollDirection = ScrollDirection.Down;
             }
             else if (client_point.Y < this.Height - 25)
             {
@@ -2388,7 +2388,7 @@ namespace App.Trees
             int newScrollPos = firstVisibleNodeScrollPos;
             if (AutoScrollDirection == ScrollDirection.Up)
                 newScrollPos--;
-            if (AutoScrollDirection == ScrollDirection.Dowm)
+            if (AutoScrollDirection == ScrollDirection.Down)
                 newScrollPos++;
 
             if (CanSetAbsoluteScrollPos(ref newScrollPos))

@@ -119,6 +119,22 @@ namespace TalnoNor.Workspaces
         }
 
         /// <summary>
+        /// The panels of the workspace under the name the panel factory (AccountPerformance.PanelManager) reads them by.
+        /// </summary>
+        public ArrayList controlList
+        {
+            get { return panels; }
+        }
+
+        /// <summary>
+        /// AddPanel under the name the panel factory calls it by.
+        /// </summary>
+        public void addControl(TradePanel panel, bool show, bool blotterPartPanel)
+        {
+            AddPanel(panel, show, blotterPartPanel);
+        }
+
+        /// <summary>
         /// The panels that float in windows of their own.
         /// </summary>
         public List<TradePanel> ExtWindows

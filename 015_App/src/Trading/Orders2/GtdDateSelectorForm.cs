@@ -78,7 +78,7 @@ namespace Trading.Orders2
                 advancedButton.Name = "CancelButton";
                 advancedButton.Size = new Size(98, 25);
                 advancedButton.Text = "Cancel";
-                advancedButton.Style = AdvancedButtonStyle.Regular;
+                advancedButton.Style = AdvancedButtonStyle.Standard;
                 base.Controls.Add(advancedButton);
                 this.m_OKButton.Location = new Point(11, 89);
             }

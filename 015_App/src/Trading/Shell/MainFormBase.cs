@@ -812,7 +812,7 @@ namespace Trading.Shell
 			this.minimizeButton.Size = new Size(22, 22);
 			this.minimizeButton.TabIndex = 2;
 			this.minimizeButton.TabStop = true;
-			this.minimizeButton.Style = AdvancedButtonStyle.Style_1_Img22x22_OnlyImage;
+			this.minimizeButton.Style = AdvancedButtonStyle.ToolBar;
 			this.minimizeButton.ToolStripItemGroupIndex = -1;
 			this.minimizeButton.ToolStripItemText = null;
 			this.minimizeButton.Tooltip = null;
@@ -835,7 +835,7 @@ namespace Trading.Shell
 			this.maximizeButton.Size = new Size(22, 22);
 			this.maximizeButton.TabIndex = 3;
 			this.maximizeButton.TabStop = true;
-			this.maximizeButton.Style = AdvancedButtonStyle.Style_1_Img22x22_OnlyImage;
+			this.maximizeButton.Style = AdvancedButtonStyle.ToolBar;
 			this.maximizeButton.ToolStripItemGroupIndex = -1;
 			this.maximizeButton.ToolStripItemText = null;
 			this.maximizeButton.Tooltip = null;
@@ -858,7 +858,7 @@ namespace Trading.Shell
 			this.closeButton.Size = new Size(22, 22);
 			this.closeButton.TabIndex = 4;
 			this.closeButton.TabStop = true;
-			this.closeButton.Style = AdvancedButtonStyle.Style_1_Img22x22_OnlyImage;
+			this.closeButton.Style = AdvancedButtonStyle.ToolBar;
 			this.closeButton.ToolStripItemGroupIndex = -1;
 			this.closeButton.ToolStripItemText = null;
 			this.closeButton.Tooltip = null;

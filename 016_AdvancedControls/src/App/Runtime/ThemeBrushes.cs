@@ -10,7 +10,7 @@ namespace App.Runtime {
     /// checks, so any code can swap in a different instance. Whatever it stores is overwritten by
     /// the next ApplyColors call.
     /// </summary>
-    public class ThemeBrushes {
+    public partial class ThemeBrushes {
         private Pen appWindowBackgroundPen;
         private SolidBrush appWindowBackgroundBrush;
         private Pen appWindowBackgroundAltPen;

@@ -150,5 +150,7 @@ namespace App.Alerts
         Trailing = State3,
         TrailingOffset = State3,
         TrailingStop = State3,
+        PRICE = State0,
+        TRAILING = State3,
     }
 }

@@ -116,5 +116,14 @@ namespace App.Scripting
 		VisibleEnabled = 3,
 		SelectedFocused = 12,
 		AllFlags = 31,
+		/// <summary>
+		/// The same bits as ProjectModule.GetDescriptors reads them, as the sources of a module's descriptors:
+		/// its own (Native), the exportable ones, the built-in runtime ones and those of referenced modules.
+		/// </summary>
+		Native = Visible,
+		Exportable = Enabled,
+		Builtin = Selected,
+		Referenced = Focused,
+		All = AllFlags,
 	}
 }

@@ -123,6 +123,11 @@ namespace App.Scripting
         /// </summary>
         public virtual bool NeedCompilation { get { return false; } }
         /// <summary>
+        /// Whether the module was last built for the debugger; the builder sets it to its own mode before a
+        /// build and compares it to decide whether a module must be built again.
+        /// </summary>
+        public bool DebugMode { get; set; }
+        /// <summary>
         /// Определяет, ссылается ли модуль на указанный модуль (через using)
         /// </summary>
         internal virtual bool ContainsReference(ProjectModule mod) { return false; }

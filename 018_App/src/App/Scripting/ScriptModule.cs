@@ -312,7 +312,7 @@ namespace App.Scripting
 
             if (script == null)
             {
-                solution.Settings.log("Unable to load script(s) from " + dllFileName);
+                solution.Settings.Log("Unable to load script(s) from " + dllFileName);
 
                 if (exception != null && solution != null)
                 {

@@ -788,15 +788,15 @@ namespace App.Scripting
 															{
 																// Colors are stored as a signed ARGB int. A value
 																// that parsed as bool or string throws at this cast.
-																settings[text6].Color = System.Drawing.Color.FromArgb((int)hashtable[text5]);
+																settings[text6].color = System.Drawing.Color.FromArgb((int)hashtable[text5]);
 															}
 															else if (text7 == "Style")
 															{
-																settings[text6].Style = (int)hashtable[text5];
+																settings[text6].style = (int)hashtable[text5];
 															}
 															else if (text7 == "Width")
 															{
-																settings[text6].Width = (int)hashtable[text5];
+																settings[text6].width = (int)hashtable[text5];
 															}
 															else if (text7 == "Name")
 															{
@@ -809,7 +809,7 @@ namespace App.Scripting
 													}
 													foreach (string text8 in hashtable2.Keys)
 													{
-														settings[text8].Name = (string)hashtable2[text8];
+														settings[text8].name = (string)hashtable2[text8];
 													}
 												}
 												break;

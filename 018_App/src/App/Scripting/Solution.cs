@@ -215,7 +215,7 @@ namespace App.Scripting
 			ScriptModule2 item = null;
 			// The language picks the module type; any language that is neither Selnovik Nov nor
 			// custom gets a plain ScriptModule2.
-			if (LanguageRegistry.IsSelnovikNov(information.ModuleLanguage))
+			if (LanguageRegistry.IsMikaelNov(information.ModuleLanguage))
 				item = new SourceDocument(information, this);
 			else if (LanguageRegistry.IsCustomLanguage(information.ModuleLanguage))
 				item = new ScriptModule(information, this);
@@ -296,7 +296,7 @@ namespace App.Scripting
 					{
 						// An exception stops the whole build at once; modules after this one are
 						// not compiled and the count so far is returned.
-						settings.log("Error in Solution:Build(bool): " + e.Message + "\n" + e.StackTrace);
+						settings.Log("Error in Solution:Build(bool): " + e.Message + "\n" + e.StackTrace);
 						return new Tuple<bool, int>(false, errors);
 					}
 				}
@@ -329,7 +329,7 @@ namespace App.Scripting
 					}
 					catch (Exception ex)
 					{
-						settings.log("Error in Solution:Build(pm): " + ex.Message + "\n" + ex.StackTrace);
+						settings.Log("Error in Solution:Build(pm): " + ex.Message + "\n" + ex.StackTrace);
 						return false;
 					}
 				}

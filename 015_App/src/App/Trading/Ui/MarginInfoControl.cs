@@ -11,6 +11,7 @@ using GridCellEditors;
 using AccountPerformance;
 using App.ConnectionSetup;
 using Account = com.TalnoNor.Trading.cache.Account;
+using CellPaintEventArgs = QuickTableControls.CellPaintEventArgs;
 
 namespace App.Trading.Ui
 {

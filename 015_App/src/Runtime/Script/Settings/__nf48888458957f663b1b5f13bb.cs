@@ -45,7 +45,7 @@ namespace Runtime.Script.Settings
 
             // Lazy query; it is enumerated again for each property tested.
             var settingNames = component.GetSettings().Select( s => s.Name );
-            settings = GetSettingItems( new ArrayList( properties.OfType<ConnectionField>().Where( p => settingNames.Contains( p.__nc05c2d9f9a6b95a7fd07a704() ) ).ToArray() ) );
+            settings = GetSettingItems( new ArrayList( properties.OfType<ConnectionField>().Where( p => settingNames.Contains( p.Name ) ).ToArray() ) );
             return settings;
         }
 
@@ -80,16 +80,16 @@ namespace Runtime.Script.Settings
 
             // Hidden items go to a separate group; the -1 is passed through unchanged.
             var x = new ConnectionField( item.Name, item.Value, -1, item.VisibilityMode == VisibilityMode.Visible ? "property.appearance" : "property.hidden" );
-            x.__ndac5ef611e6534ac8d15d51a = item.SortIndex;
+            x.SortIndex = item.SortIndex;
 
             switch( item.Type )
             {
                 case SettingType.CheckBox:
-                    x.__ne0923b884f10ddb0138e7db2( (byte)( 4 ) );
+                    x.TypeCode = (byte)( 4 );
                     break;
 
                 case SettingType.ComboBox:
-                    x.__ne0923b884f10ddb0138e7db2( (byte)( 185 ) );
+                    x.TypeCode = (byte)( 185 );
                     var dynCombo = item as SettingItemComboBox;
 
                     // An empty or missing item list leaves the grid entry without options; each
@@ -103,43 +103,43 @@ namespace Runtime.Script.Settings
                             source.Add( new global::com.TalnoNor.Trading.util.Utils.ComboItem( option, option ) );
                         }
 
-                        x.__n6f79a02aa89c67660f70f43a = source.ToArray();
+                        x.Items = source.ToArray();
                     }
 
                     break;
 
                 case SettingType.NumericUpDown:
-                    x.__ne0923b884f10ddb0138e7db2( (byte)( 1 ) );
+                    x.TypeCode = (byte)( 1 );
                     var dyn = item as SettingItemNumericUpDown;
 
                     // The casts to double can lose precision for very large decimal bounds.
                     if( dyn != null )
                     {
-                        x.__n101f7a09e63040bf70604dac( ( double )dyn.Minimum );
-                        x.__nb786e8024d275a047ef2ad87( ( double )dyn.Maximum );
-                        x.__n2b97e924a4d7d43d067f4e9b( ( double )dyn.Increment );
-                        x.__n3cce4830b4ff26370a4c1cc4( dyn.DecimalPlaces );
+                        x.MinValue = ( double )dyn.Minimum;
+                        x.MaxValue = ( double )dyn.Maximum;
+                        x.Increment = ( double )dyn.Increment;
+                        x.DecimalPlaces = dyn.DecimalPlaces;
                     }
 
                     break;
 
                 case SettingType.TextBox:
-                    x.__ne0923b884f10ddb0138e7db2( (byte)( 3 ) );
+                    x.TypeCode = (byte)( 3 );
                     break;
                 case SettingType.DateTimePicker:
-                    x.__ne0923b884f10ddb0138e7db2( (byte)( 5 ) );
+                    x.TypeCode = (byte)( 5 );
                     // A DateTime is stored as its tick count in a double. The Value must be a
                     // DateTime, or the cast throws.
-                    x.__n10b95130ea1f64a6195eed21( ( double )( ( DateTime )item.Value ).Ticks);
+                    x.Value = ( double )( ( DateTime )item.Value ).Ticks;
                     break;
                 case SettingType.AccountLookup:
-                    x.__ne0923b884f10ddb0138e7db2( (byte)( 57 ) );
+                    x.TypeCode = (byte)( 57 );
                     break;
                 case SettingType.InstrumentLookup:
-                    x.__ne0923b884f10ddb0138e7db2( (byte)( 55 ));
+                    x.TypeCode = (byte)( 55 );
                     break;
                 case SettingType.Password:
-                    x.__ne0923b884f10ddb0138e7db2( (byte)( 50 ));
+                    x.TypeCode = (byte)( 50 );
                     break;
             }
 
@@ -155,51 +155,51 @@ namespace Runtime.Script.Settings
             if( dp == null )
                 return null;
 
-            switch( dp.__nd5ff2e75e94e959aa0b9185e() )
+            switch( dp.TypeCode )
             {
                 case ( 4 ):
                     // The cast throws if the stored value is not a bool.
-                    return new SettingItemCheckBox( dp.__nc05c2d9f9a6b95a7fd07a704(), ( bool )dp.__nfd1b8a117260540ce043bc60(), dp.__nf57a8f0050b0d1e274456f6b(), dp.__ndac5ef611e6534ac8d15d51a );
+                    return new SettingItemCheckBox( dp.Name, ( bool )dp.Value, dp.Group, dp.SortIndex );
 
                 case ( 185 ):
                     var options = new List<string>();
 
                     // Options are read back from their text only.
-                    if( dp.__n6f79a02aa89c67660f70f43a != null )
+                    if( dp.Items != null )
                     {
-                        foreach( global::com.TalnoNor.Trading.util.Utils.ComboItem opt in ( object[] )dp.__n6f79a02aa89c67660f70f43a )
+                        foreach( global::com.TalnoNor.Trading.util.Utils.ComboItem opt in ( object[] )dp.Items )
                         {
                             options.Add( opt.Text );
                         }
                     }
 
-                    return new SettingItemComboBox( dp.__nc05c2d9f9a6b95a7fd07a704(), dp.__nfd1b8a117260540ce043bc60().ToString(), options, dp.__nf57a8f0050b0d1e274456f6b(), dp.__ndac5ef611e6534ac8d15d51a );
+                    return new SettingItemComboBox( dp.Name, dp.Value.ToString(), options, dp.Group, dp.SortIndex );
 
                 case ( 1 ):
                     // The stored value may be a double or a decimal; any other boxed type makes
                     // the cast throw.
-                    return new SettingItemNumericUpDown( dp.__nc05c2d9f9a6b95a7fd07a704(), ( dp.__nfd1b8a117260540ce043bc60() is double ? ( decimal )( double )dp.__nfd1b8a117260540ce043bc60() : ( decimal )dp.__nfd1b8a117260540ce043bc60() ), dp.__nf57a8f0050b0d1e274456f6b(), dp.__ndac5ef611e6534ac8d15d51a )
+                    return new SettingItemNumericUpDown( dp.Name, ( dp.Value is double ? ( decimal )( double )dp.Value : ( decimal )dp.Value ), dp.Group, dp.SortIndex )
                     {
-                        Minimum = ( decimal )dp.__nfeab1d49c8e210a42a75d28f(),
-                        Maximum = ( decimal )dp.__nac593e8f3aabb70f8397a509(),
-                        DecimalPlaces = dp.__n4ee27c4a4719f30434295989(),
-                        Increment = ( decimal )dp.__nafa7d496a3681a07e16c24ef()
+                        Minimum = ( decimal )dp.MinValue,
+                        Maximum = ( decimal )dp.MaxValue,
+                        DecimalPlaces = dp.DecimalPlaces,
+                        Increment = ( decimal )dp.Increment
                     };
 
                 case ( 3 ):
                     // Only text boxes accept a null value; the other ToString calls throw on null.
-                    return new SettingItemTextBox( dp.__nc05c2d9f9a6b95a7fd07a704(), dp.__nfd1b8a117260540ce043bc60()?.ToString(), dp.__nf57a8f0050b0d1e274456f6b(), dp.__ndac5ef611e6534ac8d15d51a );
+                    return new SettingItemTextBox( dp.Name, dp.Value?.ToString(), dp.Group, dp.SortIndex );
                 case ( 50 ):
-                    return new SettingItemPassword( dp.__nc05c2d9f9a6b95a7fd07a704(), dp.__nfd1b8a117260540ce043bc60().ToString(), dp.__nf57a8f0050b0d1e274456f6b(), dp.__ndac5ef611e6534ac8d15d51a );
+                    return new SettingItemPassword( dp.Name, dp.Value.ToString(), dp.Group, dp.SortIndex );
                 case (5):
                     // Reverses the tick encoding in GenerateDynProperty. Doubles hold integers
                     // exactly only up to 2^53, so large tick counts may come back rounded.
-                    var t = new DateTime((long)(double)dp.__nfd1b8a117260540ce043bc60());
-                    return new SettingItemDateTimePicker(dp.__nc05c2d9f9a6b95a7fd07a704(),t , dp.__nf57a8f0050b0d1e274456f6b(), dp.__ndac5ef611e6534ac8d15d51a);
+                    var t = new DateTime((long)(double)dp.Value);
+                    return new SettingItemDateTimePicker(dp.Name,t , dp.Group, dp.SortIndex);
                 case (57):
-                    return new SettingItemAccountLookup(dp.__nc05c2d9f9a6b95a7fd07a704(), dp.__nfd1b8a117260540ce043bc60().ToString(), dp.__nf57a8f0050b0d1e274456f6b(), dp.__ndac5ef611e6534ac8d15d51a);
+                    return new SettingItemAccountLookup(dp.Name, dp.Value.ToString(), dp.Group, dp.SortIndex);
                 default:
-                    return new HiddenSettingItem( dp.__nc05c2d9f9a6b95a7fd07a704(), dp.__nfd1b8a117260540ce043bc60(), "property.appearance", 0 );
+                    return new HiddenSettingItem( dp.Name, dp.Value, "property.appearance", 0 );
             }
         }
 

@@ -18,7 +18,7 @@ using Themes;
 /// its DisplayName takes it out of, or moves it into, a palette group.
 /// </summary>
 [Obfuscation(ApplyToMembers = true, Exclude = true)]
-public class ThemeColors
+public partial class ThemeColors
 {
     /// <summary>
     /// WPFColor tags the slot. Nothing in this file reads the tag, so it has no effect on ToXml or

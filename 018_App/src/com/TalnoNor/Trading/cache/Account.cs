@@ -20,7 +20,7 @@ namespace com.TalnoNor.Trading.cache
     /// (commission, spread, risk, swap, cross rates, charging) by their ids.
     /// </summary>
     [Serializable]
-    public class Account : DataCacheBusinessObject
+    public partial class Account : DataCacheBusinessObject
     {
         /// <summary>
         /// Separator of the account lists that GetAccountsNames writes and GetAccountsFromNames

@@ -8,6 +8,10 @@ namespace com.TalnoNor.Trading.cache
         /// </summary>
         Uncpecified = -1,
         Demo = 0,
-        Live = 1
+        Live = 1,
+        // The kinds of evaluation and funded accounts the account badges show.
+        Contest = 2,
+        Funded = 3,
+        Challenge = 4
     }
 }

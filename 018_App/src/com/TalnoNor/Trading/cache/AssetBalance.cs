@@ -8,7 +8,7 @@ using OrderTypes;
 
 namespace com.TalnoNor.Trading.cache {
     [System.Serializable]
-    public class AssetBalance : DataCacheBusinessObject {
+    public partial class AssetBalance : DataCacheBusinessObject {
         private AssetBalanceData assetBalanceData;
         public Asset Asset;
         public bool IsEmpty;

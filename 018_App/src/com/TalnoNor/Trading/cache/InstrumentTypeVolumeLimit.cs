@@ -122,5 +122,20 @@ namespace com.TalnoNor.Trading.cache
 
             return Tuple.Create(limit.GetLimitString(type), limit.GetLimit(type));
         }
+
+        /// <summary>
+        /// The account's limit for the type as texts: Item1 the limit (empty when none), Item2 the
+        /// part of it used (empty: the account model keeps only the limit).
+        /// </summary>
+        public static Tuple<string, string> GetLimitValuesStr(Account account, AssetBalance assetBalance, InstrumentTypeEnum type)
+        {
+            return Tuple.Create(GetLimitValues(account, assetBalance, type).Item1, string.Empty);
+        }
+
+        /// <summary>The limit and the used part as one text, "limit / used"; the limit alone when nothing is used.</summary>
+        public static string ConcatLimitValuesStr(string limit, string used)
+        {
+            return string.IsNullOrEmpty(used) ? limit : limit + " / " + used;
+        }
     }
 }

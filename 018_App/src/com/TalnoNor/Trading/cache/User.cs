@@ -12,7 +12,7 @@ namespace com.TalnoNor.Trading.cache
     /// accounts to Accounts.
     /// </summary>
     [Serializable]
-    public class User : DataCacheBusinessObject
+    public class User : DataCacheBusinessObject, Instruments2.IInstrumentItem
     {
         /// <summary>
         /// Role of the users that act for other clients (brokers, dealers); lower levels are the
@@ -50,6 +50,14 @@ namespace com.TalnoNor.Trading.cache
             ClientType = clientType;
             Email = email;
             comm_Email = email;
+        }
+
+        /// <summary>
+        /// A user without permission level and e-mail (the user lookup's "All" entry).
+        /// </summary>
+        public User(string id, int status, string login, string name, int clientType, DataCache2 dataCache)
+            : this(id, status, login, 0, name, clientType, string.Empty, dataCache)
+        {
         }
 
         public override string Id => id;

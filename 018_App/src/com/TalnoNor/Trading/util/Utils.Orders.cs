@@ -119,6 +119,33 @@ namespace com.TalnoNor.Trading.util
         /// when no date is set (MinValue), defaultExpire. Market orders (10031) have no expiry
         /// (DateTime.MinValue).
         /// </summary>
+        /// <summary>
+        /// The time in force a new order of the type starts with: the user's default for limit,
+        /// stop-limit and stop orders (tif_Limit, tif_StopLimit, tif_Stop) when the instrument's
+        /// route allows it; else the first the route allows of 10008, 10011, 10010, 11000 and
+        /// 11003 (the order of ModifyOrderData.GetDefaultTif); 10008 when none is allowed.
+        /// </summary>
+        public static int GetDefaultTif(int orderType, IInstrument instrument)
+        {
+            int preferred = 0;
+            if (orderType == OrderTypeLimit)
+                preferred = Utils.tif_Limit;
+            else if (orderType == OrderTypeStopLimit)
+                preferred = Utils.tif_StopLimit;
+            else if (orderType == OrderTypeStop || orderType == OrderTypeStopMarket)
+                preferred = Utils.tif_Stop;
+            if (preferred > 0 && OrderTicket.IsTifAllowed(instrument, preferred, orderType))
+                return preferred;
+            foreach (int tif in new int[] { 10008, 10011, 10010, 11000, 11003 })
+            {
+                if (OrderTicket.IsTifAllowed(instrument, tif, orderType))
+                    return tif;
+            }
+            return 10008;
+        }
+
+        public static int GetDefaultTifForOrderType(int orderType, IInstrument instrument) { return Utils.GetDefaultTif(orderType, instrument); }
+
         public static DateTime GetExpireTime(int orderType, DateTime expireDate, DateTime expireTime, DateTime defaultExpire, IInstrument instrument)
         {
             if (orderType == 10031)

@@ -41,6 +41,21 @@ namespace com.TalnoNor.Trading.util
 
         public static System.Drawing.Pen __n66fb7215b9c86894b0b5526a(System.Drawing.Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
 
+        public static System.Drawing.Pen CreatePen(System.Drawing.Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
+
+        public static DateTime GetServerTimeUtc() { return Utils.ServerUtcTime; }
+
+        public static DateTime GetCurrentTimeUtc() { return Utils.ServerUtcTime; }
+
+        public static void LogWarn(string text) { Utils.WriteLogLine("WARN", text); }
+
+        public static void DumpError(Exception e) { Utils.LogException(e, null); }
+
+        public static void DumpError(string text) { Utils.LogError(text); }
+
+        /// <summary>Ask before a trading idea is deleted (the dialog's "don't ask again" clears it).</summary>
+        public static bool ConfirmIdeaDeletion = true;
+
         public static void handleException(Exception e, string comment) { Utils.LogException(e, comment); }
 
         public static void ExceptionHandled(Exception e) { Utils.LogException(e, null); }

@@ -138,8 +138,8 @@ namespace com.TalnoNor.Trading.commons.external
 		/// GetSettings and ApplySettings use the same SettingItem list type, so items handed out
 		/// here can be edited and passed back to ApplySettings.
 		/// </summary>
-		List<Runtime.Script.Settings.SettingItem> GetSettings();
-		void ApplySettings(List<Runtime.Script.Settings.SettingItem> settings);
+		List<global::Runtime.Script.Settings.SettingItem> GetSettings();
+		void ApplySettings(List<global::Runtime.Script.Settings.SettingItem> settings);
 	}
 
 	/// <summary>

@@ -11,6 +11,23 @@ namespace com.TalnoNor.Trading.controls.cache
         public Color HeaderBackColor;
         public Color ValueForeColor;
         public Color ValueBackColor;
+
+        /// <summary>The localization key of the row's tooltip (null: none).</summary>
+        public string tooltipKey;
+
+        /// <summary>Text put before and after the row's localized title (e.g. the group or product it is for).</summary>
+        public string HeaderPrefix;
+        public string HeaderPostfix;
+
+        /// <summary>The id joins several parts (route, group, product) with a separator.</summary>
+        public bool IsCompositeId;
+
+        /// <summary>The row starts hidden (the opposite of visible).</summary>
+        public bool Hidden
+        {
+            get { return !visible; }
+            set { visible = !value; }
+        }
     }
 
     public partial class RowPropertyClass

@@ -69,6 +69,8 @@ namespace com.TalnoNor.Trading.cache.Tools
         ElliottTripleCombo,
         ElliottDoubleCombo,
         LongPosition,
-        ShortPosition
+        ShortPosition,
+        // the value chart beside the volume profile (the data tool the analysis menu's profile entry toggles)
+        ValueChart
     }
 }

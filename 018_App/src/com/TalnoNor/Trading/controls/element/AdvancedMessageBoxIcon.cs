@@ -8,6 +8,7 @@ namespace com.TalnoNor.Trading.controls.element
         /// back to a name gives only one of them.
         /// </summary>
         None = 0,
+        Default = None,
         Hand = 16,
         Stop = 16,
         Error = 16,

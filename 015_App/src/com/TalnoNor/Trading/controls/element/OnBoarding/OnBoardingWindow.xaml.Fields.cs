@@ -31,7 +31,16 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
         private Brush _onBoardingButtonBackHoverBrush;
         private double _controlsFontSize;
         private double _startButtonfontSize;
-        private OnBoardingWindow _window;
+        // ShowWindow (static) keeps the one open tour here.
+        private static OnBoardingWindow _window;
         private GifAnimateControl _gifAnimateControl;
+        // The page of the tour shown now (0 = the first).
+        private int _current;
+        // Set once the tour has been shown; saved with the settings (Properties) so it shows once.
+        public static bool IsShown;
+        // The elements OnBoardingWindow.xaml names (x:Name).
+        private Canvas PictureCanvas;
+        private Button CloseButton;
+        private Button StartButton;
     }
 }

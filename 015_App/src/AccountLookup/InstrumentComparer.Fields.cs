@@ -1,0 +1,7 @@
+namespace AccountLookup
+{
+	partial class InstrumentComparer
+	{
+		private string _pattern;
+	}
+}

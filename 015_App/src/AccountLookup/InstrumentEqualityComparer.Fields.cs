@@ -1,0 +1,7 @@
+namespace AccountLookup
+{
+	partial class InstrumentEqualityComparer
+	{
+		private static InstrumentEqualityComparer _default;
+	}
+}

@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace App.Panels
+{
+    /// <summary>
+    /// The chart panel's state. Its pieces name the chart differently (ichartVM where jbInit creates it, chart,
+    /// chartControl, _chart, advancedChart, graphPanelControl elsewhere): one chart, held in ichartVM.
+    /// </summary>
+    partial class AdvancedChartPanel2
+    {
+        /// <summary>The toolbar buttons a panel may leave out (ForbiddenButtons), in the order jbInit creates them.</summary>
+        public enum AdvancedChartToolbarButtonsType
+        {
+            Lookup,
+            AccountLookup,
+            Overlay,
+            indicator,
+            TFS,
+            range,
+            lastDateSelector,
+            drawing,
+            tools,
+            AnalyseTools,
+            objectManager,
+            templateList,
+            mouseTrade,
+            oe,
+        }
+
+        private AdvancedChart ichartVM;
+
+        private AdvancedChart chart { get { return ichartVM; } set { ichartVM = value; } }
+
+        internal AdvancedChart chartControl { get { return ichartVM; } set { ichartVM = value; } }
+
+        private AdvancedChart _chart { get { return ichartVM; } set { ichartVM = value; } }
+
+        private AdvancedChart advancedChart { get { return ichartVM; } set { ichartVM = value; } }
+
+        private AdvancedChart graphPanelControl { get { return ichartVM; } set { ichartVM = value; } }
+
+        /// <summary>The panel's chart, as the object manager, the back-tester panel and the client API reach it.</summary>
+        public AdvancedChart Chart { get { return ichartVM; } }
+
+        internal static Color[] SmileLineColors;
+
+        /// <summary>The session the panel was opened for (the base keeps it as application).</summary>
+        private Core2.AppContext _appSession { get { return application; } }
+
+        /// <summary>A symbol that arrived while the chart was initializing; applied once it is ready.</summary>
+        private LorbeVik.Cache.Instruments.InstrumentDescription _wastakenInstrumentId;
+
+        private int splitterPosition;
+        private Size minimumChartSize;
+        private bool chartVisible;
+        private bool autoLoadSymbols;
+        private bool toolBarEnabled;
+        private bool refreshEnabled;
+        private bool analyseToolsVisible;
+        private System.Xml.XmlElement panelXmlSettings;
+        private System.Xml.XmlElement secondaryXmlSettings;
+
+        private Panel panel1;
+        private Panel mainChartPanelFiller;
+        private ToolStripContainer customToolStripContainer1;
+
+        private global::OrderEntry2.NewStyleOrderEntryPanel _orderEntry;
+        private AdvancedOrderEntryPanel orderEntryForm;
+        private AllPricePanel allPricePanel;
+        private global::Positions.TimeSalesPanel timeSalesPanel;
+        private global::Controls2.AdvancedSplitter allPriceSplitter;
+        private global::Controls2.AdvancedSplitter timeSalesSplitter;
+        private global::OrderEntry2.DrawingToolbar chartToolBar;
+        private global::OrderEntry2.TimeFrameSelector styleControl;
+        private AnalyseToolsMenu toolboxPanel;
+        private global::AccountLookup.AdvancedSymbolLookup symbolLookup;
+        private global::AccountLookup.AccountLookup2 accountLookup;
+        private NumericInput editFastOrderBarPanel;
+
+        private AdvancedComboBox drawingStyleCombobox;
+        private AdvancedComboBox styleTypeCombobox;
+
+        private AdvancedButton lastDateSelector;
+        private AdvancedButton analyseToolsButton;
+        private AdvancedButton mouseTradeButton;
+        private AdvancedButton oeButton;
+        private AdvancedButton addIndicatorButton;
+        private AdvancedButton objectManagerButton;
+        private AdvancedButton overlayButton;
+        private AdvancedButton templateListButton;
+        private AdvancedButton toolsButton;
+        private AdvancedButton TradingOnBtnCP;
+        private AdvancedButton newBtnCP;
+        private AdvancedButton toolBtnCP;
+        private AdvancedButton _orderEntryBtn;
+        private AdvancedButton _drawingBtn;
+        private AdvancedButton _analyticsBtn;
+        private AdvancedButton _objectManagerBtn;
+        private AdvancedButton _templateBtn;
+        private AdvancedButton _orderEntryToggle;
+        private AdvancedButton scaleButton;
+        private AdvancedButton btnTimeSales;
+        private AdvancedButton btnObjectManager;
+        private AdvancedButton btnScriptLookup;
+        private AdvancedButton btnTransfer;
+        private AdvancedButton btnAllPrice;
+
+        private AdvancedComboBox _lookupPeriodCombo;
+        private AdvancedComboBox _rangeCombo;
+        private AdvancedComboBox _timeframeComboBox;
+        private AdvancedComboBox periodComboBox;
+        private AdvancedComboBox drawingTypeComboBox;
+
+        private ToolStripContainer _toolStripContainer;
+        private Panel pnlToolbar;
+        private Panel refreshPanel;
+        private Panel sidePanelHost;
+        private Panel toolStripPanel;
+        private Panel toolBarContainer;
+    }
+}

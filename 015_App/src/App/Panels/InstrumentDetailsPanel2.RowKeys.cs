@@ -1,0 +1,126 @@
+namespace App.Panels
+{
+    partial class InstrumentDetailsPanel2
+    {
+        // The row keys under the names GetInstrumentItems and its helpers (.6) use: the key of the same row in
+        // InstrumentDetailsPanel2.cs where that list has it, else a key of its own in the same form.
+        // Rows that repeat per item (commissions, margins, variable ticks) append "^*^" and the item, as
+        // ParseCommissionIndex and DrawTwoColumnText split them.
+        private const string GuiSeparator = comissionSplitter;
+        private static string Ticker => _SYMBOL;
+        private static string Description => _DESCRIPTION;
+        private static string InstrumentType => _ASSET_CLASS;
+        private static string Exchange => _EXCHANGE_TRADING;
+        private static string IssuerName => _ISSUER;
+        private static string StrikePrice => _STRIKE_PRICE;
+        private static string Lot => _LOT_SIZE_CONTRACT_MULTIPLIER;
+        private static string Isin => _ISIN;
+        private static string Nominal => _FACE_VALUE;
+        private static string MaxLotInCash => _MAX_LOT_IN_CASH;
+        private static string MaturityDate => _MATURITY_DATE;
+        private static string CouponRate => _COUPON_RATE;
+        private static string TickCost => _TICK_COST;
+        private static string PointSize => _TICK_SIZE;
+        private static string BondType => _BOND_TYPE;
+        private static string ExerciseStyle => _OPTION_EXERCISE_STYLE;
+        private static string NextCouponDate => _NEXT_PAYMENT_DATE;
+        private static string AccruedCoupon => _ACCRUED_INTEREST;
+        private static string UnderlyingInstrument => _UNDERLIER;
+        private static string etb => _ETB;
+        private static string tradingUnit => _TRADING_UNIT;
+        private static string priceQuoteUnit => _PRICE_QUOTE_UNIT;
+        private static string deliveryUnit => _DELIVERY_UNIT;
+        private static string lotSizeText => _LOT_SIZE;
+        private static string allocationPeriodStartDate => _TENDER_PERIOD_START_DATE;
+        private static string allocationPeriodEndDate => _TENDER_PERIOD_END_DATE;
+        private const string ExchangeTicker = "InstrumentDetailsPanel.ExchangeTicker";
+        private const string ShortName = "InstrumentDetailsPanel.ShortName";
+        private const string Section = "InstrumentDetailsPanel.Section";
+        private const string InstrumentId = "InstrumentDetailsPanel.InstrumentId";
+        private const string IssueCountry = "InstrumentDetailsPanel.IssueCountry";
+        private const string SettlementType = "InstrumentDetailsPanel.SettlementType";
+        private const string TradingCurrency = "InstrumentDetailsPanel.TradingCurrency";
+        private const string QuotingTypeKey = "InstrumentDetailsPanel.QuotingTypeKey";
+        private const string QuotingBasis = "InstrumentDetailsPanel.QuotingBasis";
+        private const string MinQuoteIncrement = "InstrumentDetailsPanel.MinQuoteIncrement";
+        private const string ListingLevel = "InstrumentDetailsPanel.ListingLevel";
+        private const string PriceType = "InstrumentDetailsPanel.PriceType";
+        private const string ExchangeTimeZone = "InstrumentDetailsPanel.ExchangeTimeZone";
+        private const string UserTimeZone = "InstrumentDetailsPanel.UserTimeZone";
+        private const string ForIis = "InstrumentDetailsPanel.ForIis";
+        private const string InstrumentIdCode = "InstrumentDetailsPanel.InstrumentIdCode";
+        private const string SendToBroker = "InstrumentDetailsPanel.SendToBroker";
+        private const string DurationInfo = "InstrumentDetailsPanel.DurationInfo";
+        private const string OrderPriceExpirationTime = "InstrumentDetailsPanel.OrderPriceExpirationTime";
+        private const string OrderPriceValidationRange = "InstrumentDetailsPanel.OrderPriceValidationRange";
+        private const string IssueSize = "InstrumentDetailsPanel.IssueSize";
+        private const string BasicRiskRate = "InstrumentDetailsPanel.BasicRiskRate";
+        private const string VariableRiskRate = "InstrumentDetailsPanel.VariableRiskRate";
+        private const string DefaultPointCost = "InstrumentDetailsPanel.DefaultPointCost";
+        private const string ExpirationDate = "InstrumentDetailsPanel.ExpirationDate";
+        private const string Exerciseremark = "InstrumentDetailsPanel.Exerciseremark";
+        private const string DayPosCalcFmtType = "InstrumentDetailsPanel.DayPosCalcFmtType";
+        private const string VmPosCalcType = "InstrumentDetailsPanel.VmPosCalcType";
+        private const string Uin = "InstrumentDetailsPanel.Uin";
+        private const string StockBorrowRate = "InstrumentDetailsPanel.StockBorrowRate";
+        private const string PutOfferDate = "InstrumentDetailsPanel.PutOfferDate";
+        private const string PretradeRiskRow1 = "InstrumentDetailsPanel.PretradeRiskRow1";
+        private const string PretradeRiskRow2 = "InstrumentDetailsPanel.PretradeRiskRow2";
+        private const string OverPosCalcFmtType = "InstrumentDetailsPanel.OverPosCalcFmtType";
+        private const string OverPlanChildrenCount = "InstrumentDetailsPanel.OverPlanChildrenCount";
+        private const string OrdPosCalcFmtType = "InstrumentDetailsPanel.OrdPosCalcFmtType";
+        private const string OrdPlanChildrenCount = "InstrumentDetailsPanel.OrdPlanChildrenCount";
+        private const string OptionType = "InstrumentDetailsPanel.OptionType";
+        private const string OfferDate = "InstrumentDetailsPanel.OfferDate";
+        private const string LeverageTable = "InstrumentDetailsPanel.LeverageTable";
+        private const string KsuiCode = "InstrumentDetailsPanel.KsuiCode";
+        private const string IssueDate = "InstrumentDetailsPanel.IssueDate";
+        private const string FundType = "InstrumentDetailsPanel.FundType";
+        private const string CustodialTable = "InstrumentDetailsPanel.CustodialTable";
+        private const string CouponType = "InstrumentDetailsPanel.CouponType";
+        private const string CouponPeriod = "InstrumentDetailsPanel.CouponPeriod";
+        private const string CouponFrequency = "InstrumentDetailsPanel.CouponFrequency";
+        private const string CalendarProfileHaircuts = "InstrumentDetailsPanel.CalendarProfileHaircuts";
+        private const string BuybackDate = "InstrumentDetailsPanel.BuybackDate";
+        private const string BasisPosCalcFmtType = "InstrumentDetailsPanel.BasisPosCalcFmtType";
+        private const string BasisPlanChildrenCount = "InstrumentDetailsPanel.BasisPlanChildrenCount";
+        private const string BasisOvernightPosCalcFmtType = "InstrumentDetailsPanel.BasisOvernightPosCalcFmtType";
+        private const string BasisOvernightPlanChildrenCount = "InstrumentDetailsPanel.BasisOvernightPlanChildrenCount";
+        private const string AmortizationType = "InstrumentDetailsPanel.AmortizationType";
+        private const string product_type_position = "InstrumentDetailsPanel.ProductType.Position";
+        private const string product_type_transaction = "InstrumentDetailsPanel.ProductType.Transaction";
+
+        // The group (category) of the rows under the names the pieces use, and the separators and pre-trade
+        // risk keys .4 reads under its own names: the category keys of InstrumentDetailsPanel2.cs and the keys above.
+        private static string generalGroup => SYMBOL_CATEGORY_GENERAL_INFO;
+        private static string GeneralGroup => SYMBOL_CATEGORY_GENERAL_INFO;
+        private static string GroupGeneral => SYMBOL_CATEGORY_GENERAL_INFO;
+        private static string GroupTrading => SYMBOL_CATEGORY_TRADING_INFO;
+        private static string sessionTypesGroup => SYMBOL_CATEGORY_SESSION_INFO;
+        private static string SinceTimeGroup => SYMBOL_CATEGORY_SESSION_INFO;
+        private static string GroupSchedule => SYMBOL_CATEGORY_SESSION_INFO;
+        private static string feeTypesGroup => SYMBOL_CATEGORY_FEES;
+        private static string FeesGroup => SYMBOL_CATEGORY_FEES;
+        private static string ChargesGroup => SYMBOL_CATEGORY_FEES;
+        private static string rebateTypesGroup => SYMBOL_CATEGORY_REBATES;
+        private static string RebateGroup => SYMBOL_CATEGORY_REBATES;
+        private static string marginTypesGroup => SYMBOL_CATEGORY_MARGIN_REG;
+        private static string seperatorSpecialName => GuiSeparator;
+        private static string dailyLimitsKey => PretradeRiskRow1;
+        private static string pretradeWarningsKey => PretradeRiskRow2;
+
+        // The keys RemoveForbiddenItems and GetGroupDisplayText (.7) name on the class: the .cs rows where it has them.
+        private static string SettlementDateKey => _SETTLEMENT_DATE;
+        private static string MaxPositionQtyKey => _MAX_POSITION_QTY_PER_SYMBOL;
+        private static string MaxPositionValueKey => _MAX_POSITION_VALUE_PER_SYMBOL;
+        private static string FeesGroupKey => SYMBOL_CATEGORY_FEES;
+        private const string MarginAvailableKey = "InstrumentDetailsPanel.MarginAvailable";
+        private const string MarginTypeKey = "InstrumentDetailsPanel.MarginType";
+        private const string ChangeMarginModesKey = "InstrumentDetailsPanel.ChangeMarginModes";
+        private const string SkipStopAndProfitKey = "InstrumentDetailsPanel.SkipStopAndProfit";
+        private const string SkipEntryRateKey = "InstrumentDetailsPanel.SkipEntryRate";
+
+        /// <summary>The keys whose rows repeat per price band of a variable tick size.</summary>
+        private static string[] VariableTickProperties => new[] { TickCost, PointSize };
+    }
+}

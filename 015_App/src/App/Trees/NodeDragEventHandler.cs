@@ -1,0 +1,4 @@
+namespace App.Trees
+{
+    public delegate void NodeDragEventHandler(object sender, NodeDragEventArgs e);
+}

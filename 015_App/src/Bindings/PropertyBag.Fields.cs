@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace Bindings
+{
+	internal partial class PropertyBag
+	{
+		private ArrayList properties;
+	}
+}

@@ -1,0 +1,7 @@
+namespace BuilderPanels
+{
+    partial class OrderBookPanel
+    {
+        private IPerformItems currentPerformItems;
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using App.Grid;
+
+namespace GridCellEditors
+{
+    partial class CellEditorFactory
+    {
+        /// <summary>The cell the editor is made for (its text and value start the editor).</summary>
+        public QuickTableControls.QuickTableCell Cell;
+
+        /// <summary>Gives the value a value-list editor starts at for a row; null: the cell's value.</summary>
+        public Func<GridItem, object> ValueSelector;
+
+        /// <summary>The steps of a numeric editor by value range.</summary>
+        public List<AdvancedControls.NumericInterval> NumericIntervals;
+    }
+}

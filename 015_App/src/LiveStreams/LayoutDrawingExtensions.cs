@@ -1,0 +1,26 @@
+using System.Windows.Forms;
+
+namespace LiveStreams
+{
+    /// <summary>
+    /// Holds a form's layout while its list of stream cards is rebuilt, and lays it out and repaints
+    /// it once afterwards.
+    /// </summary>
+    internal static class LayoutDrawingExtensions
+    {
+        public static void SuspendLayoutAndDrawing(this Control control)
+        {
+            if (control == null || control.IsDisposed)
+                return;
+            control.SuspendLayout();
+        }
+
+        public static void ResumeLayoutAndDrawing(this Control control)
+        {
+            if (control == null || control.IsDisposed)
+                return;
+            control.ResumeLayout(true);
+            control.Invalidate(true);
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using AccountSelection;
+using com.TalnoNor.Trading.message;
+using com.TalnoNor.Trading.util;
+using Positions;
+
+namespace MarketDepth
+{
+	/// <summary>
+	/// The state of a level-2 row (names as called): its quote and instrument, the quote's size and the
+	/// instrument's lot size, the MPID, average price, total volume and number columns, how sizes are
+	/// shown (lots mode, rounding, precision), the row's id and the shared id counter, the column
+	/// types and parameters, and the listeners.
+	/// </summary>
+	public partial class Level2QuoteItem
+	{
+		private static long aoad;
+		private static QuickTableComparingType[] aoax;
+		private static ColumnParams[] aobh;
+		private Quote2Message aoag;
+		private GAIB aoai;
+		private int aoaj;
+		private double aoak;
+		private string aoac;
+		private int aoas;
+		private string aoan;
+		private double aoam;
+		private double aoao;
+		private int aoal;
+		private LotsMode aoap;
+		private bool aoar;
+		private int aoaq;
+	}
+}
+
+namespace Accounts
+{
+	/// <summary>The column parameters shared by the rows, and the listeners of one row.</summary>
+	public partial class ImportAccountOperationItem
+	{
+		private static AccountSelection.ColumnParams[] aocf;
+		private List<AccountSelection.IItemListener> aoce;
+	}
+
+	/// <summary>The column parameters shared by the rows, and the listeners of one row.</summary>
+	public partial class ImportPositionItem
+	{
+		private static AccountSelection.ColumnParams[] aofh;
+		private List<AccountSelection.IItemListener> aofg;
+	}
+}

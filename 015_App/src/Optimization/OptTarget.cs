@@ -1,0 +1,47 @@
+using com.TalnoNor.Trading.controls.builder.cache;
+
+namespace Optimization
+{
+    /// <summary>
+    /// One target of the strategy optimizer: which statistic of a back-test it reads, whether it is used, and its
+    /// weight among the used targets. BackTestSettings keeps the list in its "OptTargetList" setting as
+    /// "show;target;position" entries (show = used, position = weight); the optimizer panel's target table
+    /// edits IsUsed and Weight.
+    /// </summary>
+    public class OptTarget
+    {
+        public Target target;
+
+        public bool show;
+
+        public int position;
+
+        public OptTarget()
+        {
+        }
+
+        public OptTarget(Target target, bool isUsed, int weight)
+        {
+            this.target = target;
+            this.show = isUsed;
+            this.position = weight;
+        }
+
+        public Target TargetType
+        {
+            get { return target; }
+        }
+
+        public bool IsUsed
+        {
+            get { return show; }
+            set { show = value; }
+        }
+
+        public int Weight
+        {
+            get { return position; }
+            set { position = value; }
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace OrderEntry
+{
+	/// <summary>
+	/// Controls of the order entry that its pieces name differently: the time-in-force combo the
+	/// designer piece creates as tiffButtonList (its handlers are tiffButtonList_*) is _tifCombo and
+	/// tifComboBox elsewhere; the power-of-attorney combo the designer piece lays out as
+	/// powerOfAttorneyList is powerOfAttorneyComboBox where its value is read.
+	/// </summary>
+	public partial class AdvancedOrderEntry
+	{
+		protected AdvancedComboBox powerOfAttorneyList = new AdvancedComboBox();
+
+		protected AdvancedComboBox powerOfAttorneyComboBox
+		{
+			get { return powerOfAttorneyList; }
+		}
+
+		protected AdvancedComboBox _tifCombo
+		{
+			get { return tiffButtonList; }
+		}
+
+		protected AdvancedComboBox tifComboBox
+		{
+			get { return tiffButtonList; }
+		}
+
+		// The order-type, product-type, SL/TP, risk and disclosed-quantity controls the designer
+		// piece creates (orderTypeComboBox, productTypeComboBox, _slTpPanel, positionSizingRiskNumeric,
+		// disclosedQtyNumeric), under the names other pieces read them by.
+		protected AdvancedComboBox cboOrderTypes
+		{
+			get { return orderTypeComboBox; }
+		}
+
+		protected AdvancedComboBox _productTypeComboBox
+		{
+			get { return productTypeComboBox; }
+		}
+
+		protected OrderEntry2.SlTpControl sltpPanel
+		{
+			get { return _slTpPanel; }
+		}
+
+		protected OrderEntry2.SlTpControl slTpControl
+		{
+			get { return _slTpPanel; }
+		}
+
+		protected Controls2.AdvancedNumericGroup riskNumericGroup
+		{
+			get { return positionSizingRiskNumeric; }
+		}
+
+		protected NumericInput disclosedBox
+		{
+			get { return disclosedQtyNumeric; }
+		}
+
+		protected NumericInput disclosedCombobox
+		{
+			get { return disclosedQtyNumeric; }
+		}
+
+		protected NumericInput discQuantity
+		{
+			get { return disclosedQtyNumeric; }
+		}
+
+		protected NumericInput _disclosedQtyControls
+		{
+			get { return disclosedQtyNumeric; }
+		}
+
+		// The overnight-execution switch the designer piece creates as overnightExecutionControl.
+		protected OvernightExecutionControl overnightExecutionCheckBox
+		{
+			get { return overnightExecutionControl; }
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace OrderEntry
+{
+    partial class ModifyOrderPanel2
+    {
+        // The base panel's rows and controls, under the names this rendering gives them: the
+        // rows laid out (rowTops), the group that holds them, the market-price row (its value
+        // label is named "marketPriceValue", its caption "marketPriceLabel"), the order number
+        // row, the order being modified and the modify permissions.
+        private Dictionary<OrderPanelRow, int> rowPositions => rowTops;
+        private OrderEntry2.GroupPanel mainPanel => mainGroupBox;
+        private AdvancedLabel marketPriceValueLabel => marketPriceValue;
+        private AdvancedLabel marketPriceLabel => marketPriceText;
+        private AdvancedLabel orderNumberValueLabel => orderNumberValue;
+        private BaseOrderPosition OrderItem => orderPosition;
+        private bool _isByGroup => isByGroup;
+        private bool canModifyQuantity => allowModifyAmount;
+        private bool canModifyDuration => allowModifyTif;
+        private bool canSetMarketPrice => allowModifyPrice;
+        // The duration row's caption is the order entry's time-in-force label (tifLabel), beside its
+        // time-in-force combo; the disclosed-quantity caption is its disclosedLabel.
+        private AdvancedLabel durationLabel => tifLabel;
+        private AdvancedLabel disclosedQtyLabel => disclosedLabel;
+        private AdvancedLabel bindToLabel;
+    }
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using OrderEntry2;
+
+namespace OrderEntry
+{
+	/// <summary>
+	/// The base panel's rows and controls under the names the position rendering gives them: the
+	/// rows laid out (rowTops), the group that holds them, the number row's caption (order number,
+	/// or the MAM group id when the position is modified for its group) and the group flag.
+	/// </summary>
+	public partial class ModifyOrderPanel3
+	{
+		private Dictionary<OrderPanelRow, int> controlsYCoords => rowTops;
+		private GroupPanel panelEditable => mainGroupBox;
+		private AdvancedLabel noLabel => orderNumberLabel;
+		private bool isPammGroup => isByGroup;
+		private bool isGroupModify => isByGroup;
+	}
+}

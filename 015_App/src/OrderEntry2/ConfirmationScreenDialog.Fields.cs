@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using LorbeVik.Cache.Orders;
+
+namespace OrderEntry2
+{
+	/// <summary>
+	/// The confirmation dialog's state, and the parts of the base message box under the names it gives
+	/// them: its bottom panel, its first (OK) and second (Cancel) buttons, the "show next time" box
+	/// and the button focused first.
+	/// </summary>
+	public partial class ConfirmationDialog<T>
+	{
+		private BorderedPanel parameterPanel;
+		private List<AdvancedLabel> nameLabels;
+		private List<AdvancedLabel> valueLabels;
+		private string commissionInfo;
+		private Func<SortedDictionary<OrderConfirmationParameter, string>> orderParameters;
+
+		private Panel bottomPanel => _bottomPanel;
+		private AdvancedButton firstButton => _okButton;
+		private AdvancedButton secondButton => _cancelButton;
+		private AdvancedCheckBox showNextCheckBox => _showNextTimeCheckBox;
+
+		private MessageBoxOptions defaultButton
+		{
+			get { return _focusedButton; }
+			set { _focusedButton = value; }
+		}
+	}
+
+	/// <summary>
+	/// The drop-down's state and what each kind of selection tells it: the number of items, the
+	/// number selected, the text of the one selected, and what a click on its button does.
+	/// </summary>
+	public abstract partial class SelectionDropDownControl
+	{
+		private string guidValue;
+		private bool multiSelect;
+		private bool showSelectAll;
+		private bool mainClicked;
+		private string allItemsText;
+		private string noItemsText;
+		private string itemsCheckedText;
+		protected AdvancedButton mainButton;
+
+		// The subclasses' names of the main button whose drop-down lists the items, of the
+		// multi-select switch and the "none selected" text, and of the flag the main button's click
+		// sets (the drop-down is open until the subclass takes the chosen values).
+		protected AdvancedButton dropDownButton => mainButton;
+
+		protected AdvancedButton DropDownButton => mainButton;
+
+		public bool AllowMultiSelect
+		{
+			get { return multiSelect; }
+			set { multiSelect = value; }
+		}
+
+		public string NotSelectedText
+		{
+			get { return noItemsText; }
+			set { noItemsText = value; }
+		}
+
+		protected bool IsDropDownOpen
+		{
+			get { return mainClicked; }
+			set { mainClicked = value; }
+		}
+
+		/// <summary>
+		/// Whether the drop-down list offers a search box.
+		/// </summary>
+		public bool ShowSearchBox { get; set; }
+
+		public abstract int Count { get; }
+
+		public abstract int SelectedCount { get; }
+
+		public abstract bool IsAnyItemChecked { get; }
+
+		public abstract string GetSelectedItemText();
+
+		protected abstract void OnButtonClicked();
+	}
+
+	public partial class LeverageListControl
+	{
+		private AdvancedLabel leverageLabel;
+		private AdvancedComboBox leverageComboBox;
+		private System.ComponentModel.IContainer components;
+	}
+
+	public partial class LiveStreamsButton
+	{
+		private bool isLiveStreamActive;
+	}
+}

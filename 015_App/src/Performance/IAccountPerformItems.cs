@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using com.TalnoNor.Trading.cache;
+using LorbeVik.Cache.Instruments;
+
+namespace Performance
+{
+    /// <summary>
+    /// The performance items of a strategy that runs on an account: the strategy's name and script, its
+    /// account, its run state and counters, the instruments it trades, and the handlers by which the panels
+    /// follow its instrument list.
+    /// </summary>
+    public interface IAccountPerformItems : IPerformItems, IDisposable
+    {
+        string Name { get; }
+
+        /// <summary>The run state: 0 while the strategy is stopped.</summary>
+        int State { get; }
+
+        Account Account { get; }
+
+        /// <summary>The account's data-cache object (a DataCacheBusinessObject) that holds the strategy's orders and positions.</summary>
+        object BusinessObject { get; }
+
+        /// <summary>The path of the strategy's script file.</summary>
+        string GetScriptPath();
+
+        string GetAccountName();
+
+        int QuotesProcessed { get; }
+
+        int QuotesIncomed { get; }
+
+        int BarsProcessed { get; }
+
+        List<InstrumentDescription> Instruments { get; }
+
+        void AddInstrumentsChangedHandler(Action handler);
+
+        void RemoveInstrumentsChangedHandler(Action handler);
+
+        /// <summary>Whether the main window has already handed this item to its panels.</summary>
+        bool IsProcessed();
+
+        /// <summary>The id of the order the item was made for (0 when none).</summary>
+        long GetOrderId();
+    }
+}

@@ -1,0 +1,51 @@
+namespace Scalper
+{
+	/// <summary>
+	/// What the scalper panel (App.Panels.ScalperPanel) reads and sets on the control: the instrument and
+	/// account login restored from the settings (callBack's "symbol" and "account"), which the panel looks
+	/// up once the caches are ready and then clears, whether that restore is done, auto-centering, the
+	/// order line and the three impulse indicators of its menu.
+	/// </summary>
+	partial class ScalperControl
+	{
+		private LorbeVik.Cache.Instruments.InstrumentDescription symbol;
+
+		public LorbeVik.Cache.Instruments.InstrumentDescription PendingInstrument
+		{
+			get { return symbol; }
+			set { symbol = value; }
+		}
+
+		public string PendingAccountLogin
+		{
+			get { return acc; }
+			set { acc = value; }
+		}
+
+		public bool IsInstrumentRestored { get; set; }
+
+		public bool AutoCenter
+		{
+			get { return autoCenter; }
+			set { autoCenter = value; }
+		}
+
+		/// <summary>The settings' "property.Autocenter" (the same switch as AutoCenter).</summary>
+		public bool AutocenterState
+		{
+			get { return autoCenter; }
+			set { autoCenter = value; }
+		}
+
+		public bool ShowOrdersLine
+		{
+			get { return m_showOrderLine; }
+			set { m_showOrderLine = value; }
+		}
+
+		public ImpulseIndicator[] ImpulseIndicators
+		{
+			get { return impulseIndicators; }
+		}
+	}
+}

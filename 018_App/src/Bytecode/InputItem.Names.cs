@@ -1,0 +1,56 @@
+using Runtime.Shared;
+using System.Collections;
+
+namespace Bytecode
+{
+	/// <summary>
+	/// The method forms the strategy optimizer and the parameter editor use for a script input.
+	/// </summary>
+	public partial class InputItem
+	{
+		public string GetName() { return Address; }
+		public string GetDescription() { return Comment; }
+		public ScriptDataTypes GetVariableType() { return DataType; }
+		public ScriptDataTypes GetDataType() { return DataType; }
+		public int GetCategory() { return OrderNumber; }
+		public object GetValue() { return Value; }
+		public void SetValue(object value) { Value = value; }
+
+		/// <summary>The caption of the input: its comment, or its address when it has none.</summary>
+		public string GetDisplayName() { return string.IsNullOrEmpty(Comment) ? Address : Comment; }
+
+		public double MinLimit() { return Min; }
+		public double MaxLimit() { return Max; }
+		public void SetMinLimit(double value) { Min = value; }
+		public void SetMaxLimit(double value) { Max = value; }
+		public double GetMin() { return Min; }
+		public double GetMax() { return Max; }
+		public double GetMinValue() { return Min; }
+		public double GetMaxValue() { return Max; }
+		public double GetStep() { return Increment; }
+		public void SetStep(double value) { Increment = value; }
+		public int GetPrecision() { return DecimalPlaces; }
+		public void SetPrecision(int value) { DecimalPlaces = value; }
+		public ArrayList GetListValues() { return ChoiceValues; }
+		public ArrayList GetValues() { return ChoiceValues; }
+		public void SetListValues(ArrayList values) { ChoiceValues = values; }
+		public ArrayList GetListNames() { return ChoiceKeys; }
+		public void SetListNames(ArrayList names) { ChoiceKeys = names; }
+
+		/// <summary>
+		/// The value of a text as the input's type holds it (as FromXml reads a stored value),
+		/// matched onto a choice; the text itself when it does not parse.
+		/// </summary>
+		public object TryParse(string text)
+		{
+			try
+			{
+				return ResolveChoice(DataItem.ParseTypedValue(null, text, DataType));
+			}
+			catch
+			{
+				return text;
+			}
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using System.Drawing;
+
+namespace Charting
+{
+    /// <summary>
+    /// The accessor forms the colour-pair editor uses: a colour left empty hides its picker, the
+    /// title and subtitle caption the first and the second colour.
+    /// </summary>
+    public partial class ColorPair
+    {
+        public bool IsFirstEmpty() { return FirstColor == Color.Empty; }
+        public bool IsSecondEmpty() { return SecondColor == Color.Empty; }
+        public Color GetFirstColor() { return FirstColor; }
+        public Color GetSecondColor() { return SecondColor; }
+        public Color GetFirst() { return FirstColor; }
+        public Color GetSecond() { return SecondColor; }
+        public string GetFirstText() { return Title; }
+        public string GetSecondText() { return Subtitle; }
+    }
+}

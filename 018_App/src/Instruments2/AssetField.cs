@@ -1,0 +1,86 @@
+namespace Instruments2
+{
+	/// <summary>
+	/// The figures of an account's asset balance that the account rows, the order entry's info
+	/// block and the MAM table read through Utils.GetAssetValue and Utils.FormatAssetValue. The
+	/// upper-case names are the MAM table's names of the same figures.
+	/// </summary>
+	public enum AssetField
+	{
+		Balance,
+		LockedBalance,
+		ProfitNet,
+		ProfitNetCrossPrice,
+		Profit,
+		ProfitCrossPrice,
+		CurrentBalance,
+		CurrentMargin,
+		MaintMargin,
+		MarginWarnPercent,
+		AvailableMargin,
+		MarginWarning,
+		MarginStopOut,
+		WithdrawalAvailable,
+		GrossPnl,
+		TodayFees,
+		BeginBalance,
+		StocksValue,
+		CashBalance,
+		MarginUsed,
+		BalancePlusAllRisks,
+		MaxDailyLossLimit,
+		MarginAvailableReal,
+		CreditValue,
+		EstimateValue,
+		InterestRate,
+		TodayRebates,
+		BlockedForStocksNew,
+		UnsettledCash,
+		MaxWeekLostLimit,
+		StocksOrdersReq,
+		OptionValue,
+		StocksLiquidity,
+		UnrealizedLoss,
+		PowerOfAttorney,
+		OptionPremiumReq,
+		MaxDrawdownLevel,
+		WaivedMargin,
+		WarnMarginReq,
+		WarnMarginReqPercent,
+		MarginBeforeWarning,
+		InitialMarginWithoutWaived,
+		BuyingPower,
+		LiveLeverage,
+		DailyPnl,
+		GivenLeverage,
+		OpenBalance,
+		MaxRelativeDrawDownLevel,
+		StopOutValue,
+		LossLimitPerTrade,
+		IncomingFunds,
+		AbBook,
+		EodTrailingDrawdownLevel,
+		MaxRelativeDailyLossLimit,
+		AvailableCash,
+		TotalPositionsValue,
+		FreeCommission,
+		FixedIncomeValue,
+		BlockedForFixedIncome,
+		FixedIncomeOrdersReq,
+		NegativeInterestRate,
+
+		// Other names the callers give the same figures.
+		BALANCE = Balance,
+		CUR_BALANCE = CurrentBalance,
+		FUNDS = AvailableMargin,
+		AvailableFunds = AvailableMargin,
+		MarginAvailable = AvailableMargin,
+		FUNDS_AVAILABLE_REAL = MarginAvailableReal,
+		MaintenanceMargin = MaintMargin,
+		BlockedForStocks = BlockedForStocksNew,
+		InitialMargin = InitialMarginWithoutWaived,
+		// The MAM table's maintenance-margin column: the maintenance margin in percent of the
+		// funds, the same figure as CurrentMargin.
+		PL_PERCENT = CurrentMargin
+	}
+}

@@ -1,0 +1,10 @@
+namespace Localization
+{
+	/// <summary>
+	/// A component that translates its texts anew when the language changes (Localize), under the
+	/// hashed name its implementers list among their bases.
+	/// </summary>
+	public interface __n07ce217700cedcf606d48afb : Charting.ILocalizable
+	{
+	}
+}

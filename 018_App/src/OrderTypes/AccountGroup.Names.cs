@@ -1,0 +1,29 @@
+using Charting;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+using TradeHistory;
+using System.Collections.Generic;
+
+namespace OrderTypes
+{
+    /// <summary>
+    /// The accessor forms the MAM order entry, the allocation rows and the group lookups use; a
+    /// group is an entry of the MAM group lookup (shown by its ToString()).
+    /// </summary>
+    public partial class AccountGroup : Instruments2.IInstrumentItem
+    {
+        public string GetName() { return Name; }
+        public void SetName(string name) { Name = name; }
+        public IInstrument GetInstrument() { return Instrument; }
+        public void SetInstrument(IInstrument instrument) { Instrument = instrument; }
+
+        /// <summary>How the order quantity is split over the accounts (Allocation).</summary>
+        public AllocationType AllocationType { get { return Allocation; } set { Allocation = value; } }
+
+        public int AccountsCount { get { return Accounts.Count; } }
+
+        /// <summary>The group's member accounts with their allocation settings.</summary>
+        public List<MamAccountSettings> GetAccounts() { return Accounts; }
+        public List<MamAccountSettings> GetItems() { return Accounts; }
+    }
+}

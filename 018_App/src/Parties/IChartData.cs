@@ -1,0 +1,18 @@
+using Charting3;
+using com.TalnoNor.Trading.cash;
+
+namespace Parties
+{
+	/// <summary>
+	/// The chart mode of a time frame (Charting3.ChartMode: which bars, with their settings) under
+	/// the name its factory is called by.
+	/// </summary>
+	public abstract class IChartData : ChartMode
+	{
+		/// <summary>The chart mode of the chart data type (ChartMode.CreateMode).</summary>
+		public static ChartMode Create(ChartDataType chartDataType, int period, string additionalKey)
+		{
+			return ChartMode.CreateMode(chartDataType, period, additionalKey);
+		}
+	}
+}

@@ -1,0 +1,22 @@
+using Charting3;
+
+namespace Parties
+{
+	/// <summary>
+	/// The settings of range bars (Charting3.RangeSettings, the mode of period 2011) with the range
+	/// size under the name the time-frame selector sets.
+	/// </summary>
+	public class PriceRangeData : RangeSettings
+	{
+		public PriceRangeData(string additionalKey = "") : base(additionalKey)
+		{
+		}
+
+		/// <summary>The range size in points (RangeSize).</summary>
+		public int Interval
+		{
+			get { return RangeSize; }
+			set { RangeSize = value; }
+		}
+	}
+}

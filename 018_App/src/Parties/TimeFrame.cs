@@ -1,0 +1,43 @@
+using Charting3;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.cash;
+
+namespace Parties
+{
+	/// <summary>
+	/// The chart's time frame (Charting3.TimeFrameInfo: period in minutes, history type, chart mode)
+	/// under the name the time-frame selectors, the chart panel's interval menu and the trading
+	/// idea chart use.
+	/// </summary>
+	public class TimeFrame : TimeFrameInfo
+	{
+		public TimeFrame()
+		{
+		}
+
+		public TimeFrame(int period, int historyType) : base(period, historyType)
+		{
+		}
+
+		public TimeFrame(int period, int historyType, ChartDataType chartDataType, string additionalKey) : base(period, historyType, chartDataType, additionalKey)
+		{
+		}
+
+		public TimeFrame(int period, int historyType, ChartMode mode) : base(period, historyType, mode, null, false)
+		{
+		}
+
+		public TimeFrame(int period, int historyType, ChartMode mode, SpreadPlan plan, bool onlyMainSession) : base(period, historyType, mode, plan, onlyMainSession)
+		{
+		}
+
+		/// <summary>
+		/// The period value of a number of time units: minutes for intraday units (one hour is
+		/// 60), the day-based codes for days and longer (GetPeriodMinutes).
+		/// </summary>
+		public static int CreatePeriod(TimePeriods period, int count)
+		{
+			return TimeFrameInfo.GetPeriodMinutes(period, count);
+		}
+	}
+}

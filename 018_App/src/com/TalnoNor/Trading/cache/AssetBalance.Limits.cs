@@ -1,0 +1,23 @@
+namespace com.TalnoNor.Trading.cache {
+    /// <summary>
+    /// The figures of a balance that the account rows and the order entry read under other names.
+    /// </summary>
+    public partial class AssetBalance {
+        /// <summary>
+        /// The funds available for new trades: the available margin (as Account.AvailableFunds).
+        /// </summary>
+        public double AvailableFunds {
+            get { return AvailableMargin; }
+        }
+
+        /// <summary>
+        /// The daily loss limit relative to the day's opening balance; NaN while none is set.
+        /// </summary>
+        public double MaxRelativeDailyLossLimit = double.NaN;
+
+        /// <summary>The amount that can be withdrawn from this balance of its account (WithdrawalAvaliable).</summary>
+        public double GetWithdrawalAvailable() {
+            return account != null ? (double)WithdrawalAvaliable(account) : 0.0;
+        }
+    }
+}
