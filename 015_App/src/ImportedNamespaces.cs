@@ -130,6 +130,7 @@ namespace Hints { }
 namespace HistoryCharts { }
 namespace Hosting { }
 namespace HtmlTools { }
+namespace ICSharpCode.AvalonEdit.Highlighting { }
 namespace IOrderEntry { }
 namespace IOrderEntryView { }
 namespace Ideas { }
@@ -341,6 +342,7 @@ namespace TradeControlsBase { }
 namespace TradeControlsBase.TradeTicket { }
 namespace TradeControlsBase.UI { }
 namespace TradeLibrary.application { }
+namespace Trading.Shell { }
 namespace TradeLogic { }
 namespace TradeLogic.Charting { }
 namespace TradeLogic.Orders { }

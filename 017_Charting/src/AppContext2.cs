@@ -64,6 +64,37 @@ public class AppContext2
 
 	#endregion
 
+	#region placing images and rounded outlines (the panels' names of AppHost.AppContext2's helpers)
+
+	/// <summary>The rectangle of the given size centred in the area.</summary>
+	public static System.Drawing.Rectangle PlacementForCenter(System.Drawing.Rectangle area, System.Drawing.Size size)
+	{
+		return global::AppHost.AppContext2.GetCenteredRectangle(area, size);
+	}
+
+	/// <summary>The image size scaled to fit the box with its proportions kept, centred in the box.</summary>
+	public static System.Drawing.Rectangle ResizeImageForBox(System.Drawing.Rectangle box, System.Drawing.Size size)
+	{
+		if (size.Width <= 0 || size.Height <= 0)
+			return box;
+		double scale = System.Math.Min((double)box.Width / size.Width, (double)box.Height / size.Height);
+		System.Drawing.Size fitted = new System.Drawing.Size((int)(size.Width * scale), (int)(size.Height * scale));
+		return global::AppHost.AppContext2.GetCenteredRectangle(box, fitted);
+	}
+
+	public static System.Drawing.Rectangle AspectFit(System.Drawing.Rectangle box, System.Drawing.Size size)
+	{
+		return ResizeImageForBox(box, size);
+	}
+
+	/// <summary>The outline of the rectangle with the given corners rounded (the caller disposes it).</summary>
+	public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(System.Drawing.Rectangle rect, int radius, global::AppHost.TextAnchor corners, bool isFill)
+	{
+		return global::AppHost.AppContext2.CreateRoundedPath(rect, radius, corners, isFill);
+	}
+
+	#endregion
+
 	#region the names used with the prefix AppContext2
 
 	/// <summary>

@@ -1,3 +1,5 @@
-// the performance items of a strategy run, a back-test result or an account (Performance.IPerformItems); the
-// builder's panels name it without its namespace, or as BackTestingResult./Indicators. of other renderings.
-global using IPerformItems = Performance.IPerformItems;
+// the performance items of a strategy run, a back-test in progress or a stored back-test result are the script
+// runtime's Indicators.IScriptRuntime (account, report, trades, closed positions, order book, print journal and
+// their events; App.Panels.BacktestContext and BuilderPanels.BacktestResult implement it); the builder's panels
+// name it IPerformItems.
+global using IPerformItems = Indicators.IScriptRuntime;

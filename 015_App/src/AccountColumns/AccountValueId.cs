@@ -146,24 +146,26 @@ namespace AccountColumns
 		BlockedForFixedIncome,
 		FixedIncomeOrdersReq,
 		NegativeInterestRate,
+		// Columns of the account details panel that the accounts table does not have (its sort order and
+		// settings keep them apart from the similar columns above).
+		AccountCurrency,
+		Currency,
+		CurrentBalance,
+		BalancePlusAllRisksTotal,
+		MarginWarningLevel,
+		StopOutLevel,
+		TodayFeesTotal,
 
 		// The names the account details panel (App.Panels.AccountDetailsPanel) gives the same columns.
 		AccountSpreads = Spreads,
 		AccountSwap = Swap,
-		AccountCurrency = Asset,
-		Currency = Asset,
-		CurrentBalance = CurBalance,
 		CurrentMargin = CurMargin,
 		NetProfit = ProfitNet,
 		Estimate = EstimateValue,
-		BalancePlusAllRisksTotal = BalancePlusAllRisks,
 		MaxDrawDownLevel = MaxDrawdownLevel,
 		MaxWeeklyLossLimit = MaxWeekLostLimit,
 		MaxUnrealizedLossLimit = UnrealizedLossLimit,
-		MarginWarningLevel = MarginWarning,
-		StopOutLevel = MarginStopOut,
 		TodayCommissions = Commissions,
-		TodayFeesTotal = TodayFees,
 		FreeCommissionLimit = FreeCommission
 	}
 }

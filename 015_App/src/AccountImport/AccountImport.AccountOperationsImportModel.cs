@@ -61,7 +61,7 @@ namespace AccountImport {
 			};
 
 			columnDescriptions = string.Empty;
-			settlementSystemTooltip = string.Empty;
+			this.settlementSystemTooltip = string.Empty;
 
 			importItem = new ImportAccountOperationItem(null, null);
 			importerProvider = accountOperationImporterProvider;

@@ -7,6 +7,7 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using Instruments2;
 using Resources;
+using OrderSide = App.Alerts.OffsetType;
 
 namespace AccountImport
 {

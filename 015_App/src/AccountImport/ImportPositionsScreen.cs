@@ -376,7 +376,7 @@ namespace AccountImport
             errorText = String.Empty;
             if (spreadForManual == "plan")
             {
-                return new ManualSpread(SpreadType.Plan, SpreadMeasure.Measure_Ticks, 0);
+                return new ManualSpread(SpreadType.Plan, SpreadMeasure.Ticks, 0);
             }
 
             // Empty pieces are dropped, so "5|" or "|ticks" has one part and is rejected.
@@ -391,15 +391,15 @@ namespace AccountImport
             SpreadMeasure measureToType;
             if (measure == "ticks")
             {
-                measureToType = SpreadMeasure.Measure_Ticks;
+                measureToType = SpreadMeasure.Ticks;
             }
             else if (measure == "basis points")
             {
-                measureToType = SpreadMeasure.Measure_BasisPoints;
+                measureToType = SpreadMeasure.BasisPoints;
             }
             else if (measure == "price")
             {
-                measureToType = SpreadMeasure.Measure_Price;
+                measureToType = SpreadMeasure.Price;
             }
             else
             {
@@ -410,7 +410,7 @@ namespace AccountImport
             // Int64. For example, "2.5|ticks" passes the range check and then fails the integer
             // check.
             var value = Utils.ToDouble(splited[0]);
-            if (measureToType == SpreadMeasure.Measure_Ticks)
+            if (measureToType == SpreadMeasure.Ticks)
             {
                 // Ticks must lie between 1 and 9 999 999 999 inclusive.
                 if (value < 1 || value > 9999999999)
@@ -425,7 +425,7 @@ namespace AccountImport
                     return null;
                 }
             }
-            else if (measureToType == SpreadMeasure.Measure_BasisPoints || measureToType == SpreadMeasure.Measure_Price)
+            else if (measureToType == SpreadMeasure.BasisPoints || measureToType == SpreadMeasure.Price)
             {
                 // Basis points and price must lie between 0.0000001 and 9 999 999 999 inclusive.
                 if (value < 0.0000001 || value > 9999999999)

@@ -24,7 +24,7 @@ namespace AccountLookup
     using ILookupEntity = Instruments2.IInstrumentItem;
     using IToolStripItemProvider = AdvancedControls.IToolStripItemHost;
     [ScreenName("AdvancedAccountLookup")]
-    internal partial class AccountLookupComboBox<T> : AdvancedLookup<T>, IToolStripItemProvider where T : class, ILookupEntity
+    public partial class AccountLookupComboBox<T> : AdvancedLookup<T>, IToolStripItemProvider where T : class, ILookupEntity
     {
         private static Image DefaultImage;
         private static Image SelectImage;

@@ -10,7 +10,7 @@ using Controls2;
 namespace AccountLookup;
 
 [ScreenName("AdvancedLookup")]
-internal partial class AdvancedLookup<T> : AdvancedComboBox, ILocalizable, IContainsFocusSource where T : class, Instruments2.IInstrumentItem
+public partial class AdvancedLookup<T> : AdvancedComboBox, ILocalizable, IContainsFocusSource where T : class, Instruments2.IInstrumentItem
 {
   public bool UseAllItem
   {

@@ -214,7 +214,7 @@ namespace AccountLookup
 
         public static new void Hide()
         {
-            if (instance != null && instance.IsShown())
+            if (instance != null && instance.IsShown)
             {
                 instance.HideForm();
             }

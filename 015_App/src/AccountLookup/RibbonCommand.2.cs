@@ -66,6 +66,7 @@ namespace AccountLookup
         public string Caption { get { return text; } }
         public string NameKey { get { return text; } }
         public string Key { get { return id; } }
+        public string Name { get { return id; } }
         public bool IsVisible { get { return visible; } set { visible = value; } }
 
         /// <summary>

@@ -4,7 +4,7 @@ using Controls2;
 namespace AccountLookup
 {
     [ScreenName("UsersLookup")]
-    internal class UserLookup : AccountLookupComboBox<User>
+    public class UserLookup : AccountLookupComboBox<User>
     {
         private User allUserItem;
 

@@ -31,6 +31,7 @@ using HighLowListPanel = App.Panels.HighLowListPanel;
 using GainersLosersListPanel = App.Panels.GainersLosersListPanel;
 using DividendsCalendarPanel = App.Panels.DividendsCalendarPanel;
 using NotificationsPanel = App.Panels.NotificationsPanel;
+using HeatmapPanel = App.Panels.HeatmapPanel;
 using AccountOperationPanel = App.Panels.AccountOperationPanel;
 
 namespace AccountPerformance

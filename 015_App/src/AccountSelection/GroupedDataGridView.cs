@@ -18,6 +18,7 @@ using com.TalnoNor.Trading.util;
 using Controls2;
 using Core2;
 using Resources;
+using NumberParser = Utilities.NumberParser;
 
 namespace AccountSelection
 {
@@ -874,7 +875,7 @@ namespace AccountSelection
             List<int> list = new List<int>();
             for (int i = 0; i < Columns.Count; i++)
             {
-                if (((GroupableColumn)Columns[i]).ColouringMode != ColouringModes.NOT_COLOUR)
+                if (((GroupableColumn)Columns[i]).ColouringMode != ColouringModes.None)
                 {
                     list.Add(i);
                 }
@@ -3460,7 +3461,7 @@ namespace AccountSelection
                             return;
                         }
                         SolidBrush brush;
-                        if (column.ColouringMode == ColouringModes.NOT_COLOUR || ((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).BackColor == base.Rows[e.RowIndex].DefaultCellStyle.BackColor)
+                        if (column.ColouringMode == ColouringModes.None || ((CellInfo)base[e.ColumnIndex, e.RowIndex].Tag).BackColor == base.Rows[e.RowIndex].DefaultCellStyle.BackColor)
                         {
                             brush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor);
                         }
@@ -4352,7 +4353,7 @@ namespace AccountSelection
                         string fontFamilyName = xmlNode.Attributes["FontFamily"].Value;
                         double num = 0.0;
                         double num2 = 8.0;
-                        if (NumberParser.TryParseDouble(xmlNode.Attributes["Size"].Value, ref num))
+                        if (NumberParser.TryParseNumber(xmlNode.Attributes["Size"].Value, ref num))
                         {
                             num2 = num;
                         }
@@ -4484,7 +4485,7 @@ namespace AccountSelection
                         }
                         xmlAttribute = (XmlAttribute)xmlNode2.Attributes.GetNamedItem("FillWeight");
                         double num4 = 0.0;
-                        if (xmlAttribute != null && NumberParser.TryParseDouble(xmlAttribute.Value, ref num4))
+                        if (xmlAttribute != null && NumberParser.TryParseNumber(xmlAttribute.Value, ref num4))
                         {
                             dataGridViewColumn.FillWeight = (float)num4;
                         }
@@ -4533,7 +4534,7 @@ namespace AccountSelection
                             string fontFamilyName2 = xmlNode.Attributes["FontFamily"].Value;
                             double num5 = 0.0;
                             double num6 = 8.0;
-                            if (NumberParser.TryParseDouble(xmlNode.Attributes["Size"].Value, ref num5))
+                            if (NumberParser.TryParseNumber(xmlNode.Attributes["Size"].Value, ref num5))
                             {
                                 num6 = num5;
                             }
@@ -4581,7 +4582,7 @@ namespace AccountSelection
                             string fontFamilyName3 = xmlNode.Attributes["FontFamily"].Value;
                             double num7 = 0.0;
                             double num8 = 8.0;
-                            if (NumberParser.TryParseDouble(xmlNode.Attributes["Size"].Value, ref num7))
+                            if (NumberParser.TryParseNumber(xmlNode.Attributes["Size"].Value, ref num7))
                             {
                                 num8 = num7;
                             }
@@ -4619,7 +4620,7 @@ namespace AccountSelection
                                 string fontFamilyName4 = xmlNode.Attributes["FontFamily"].Value;
                                 double num9 = 0.0;
                                 double num10 = 8.0;
-                                if (NumberParser.TryParseDouble(xmlNode.Attributes["Size"].Value, ref num9))
+                                if (NumberParser.TryParseNumber(xmlNode.Attributes["Size"].Value, ref num9))
                                 {
                                     num10 = num9;
                                 }
@@ -4714,7 +4715,7 @@ namespace AccountSelection
                                 string fontFamilyName5 = xmlNode.Attributes["FontFamily"].Value;
                                 double num11 = 0.0;
                                 double num12 = 8.0;
-                                if (NumberParser.TryParseDouble(xmlNode.Attributes["Size"].Value, ref num11))
+                                if (NumberParser.TryParseNumber(xmlNode.Attributes["Size"].Value, ref num11))
                                 {
                                     num12 = num11;
                                 }

@@ -524,7 +524,7 @@ namespace AccountSelection
 					}
 					else
 					{
-						customXomlParams = $"<param name='showLots' value='{Core2.AppContext.AppSession().GetSettings().IsShowLots()}' />";
+						customXomlParams = $"<param name='showLots' value='{Core2.AppContext.AppSession().GetSettings().IsShowLots}' />";
 					}
 					pTable.Parameters.SetEmail(Core2.Branding.GetValue("BRANDING_EMAIL"));
 					pTable.Parameters.SetCompany(Core2.Branding.GetValue("BRANDING_COMPANY_DESC"));
@@ -705,7 +705,7 @@ namespace AccountSelection
 					c.Bounds = new Rectangle(91, paramY, 200, 25);
 					if (p.Name == "IsShowLots")
 					{
-						((AdvancedCheckBox)c).Checked = Core2.AppContext.AppSession().GetSettings().IsShowLots();
+						((AdvancedCheckBox)c).Checked = Core2.AppContext.AppSession().GetSettings().IsShowLots;
 						c.Visible = false;
 						paramsPanel.Controls.Add(c);
 						continue;

@@ -350,7 +350,7 @@ namespace Accounts
                 case COL_PRODUCT_TYPE:
                     if (trade.TradeInstrument != null)
                     {
-                        return Instruments2.InstrumentFormatter.GetProductTypeName(trade.TradeInstrument, trade.ProductTypeId);
+                        return InstrumentFormatter.GetProductTypeName(trade.TradeInstrument, trade.ProductTypeId);
                     }
                     return "";
                 case COL_COST_BASE:

@@ -28,6 +28,8 @@ using Image = System.Drawing.Image;
 using PortfolioModels;
 using Instruments2;
 using Data2;
+using TotalRow = AllocationModels.TotalRow;
+using AllocationRow = AllocationModels.AllocationRow;
 using InstrumentRules;
 using AppContext = Core2.AppContext;
 

@@ -6,6 +6,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Controls2;
 using Core2;
 using Resources;
+using SelectedTabChangedHandler = AdvancedControls.EventArgsHandler;
 
 namespace BlotterTabs
 {
@@ -82,6 +83,15 @@ namespace BlotterTabs
 		}
 
 		public event SelectedTabChangedHandler TabSelectionChanged;
+
+		/// <summary>The tab strip over the content (the products panel styles it).</summary>
+		public AdvancedTabStrip TabStrip
+		{
+			get
+			{
+				return tabStrip;
+			}
+		}
 
 		public Padding ContentPadding
 		{

@@ -52,8 +52,10 @@ namespace Builder
         private List<OptimizerItem> optimizerItems;
         private List<OptTarget> optimizeFields;
         private BuilderPanels.EditorsPanel editorsPanel;
-        private Optimization.BackTester tester;
-        private Optimization.FinanceOptimizer optimizer;
+        // The back-tester and optimizer the settings last ran with; ResetCachedState only drops them, and nothing
+        // in the built code reads them, so their type is left open.
+        private object tester;
+        private object optimizer;
         private string noneLabel;
         private DateTime rangeStart;
         private Optimization.RangeType rangeType;

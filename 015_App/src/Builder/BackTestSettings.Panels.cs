@@ -13,5 +13,42 @@ namespace Builder
         {
             get { return rangeType; }
         }
+    
+        /// <summary>The optimizer's search range for each input (kept in step with the script's inputs by SyncOptimizationSettings).</summary>
+        internal System.Collections.Generic.List<com.TalnoNor.Trading.controls.InputVarDescriptorOptimizatorSettings> OptimizationSettings
+        {
+            get { return inputVarSettings; }
+        }
+
+        /// <summary>The optimizer's limits (the constraint table's rows).</summary>
+        internal System.Collections.Generic.List<com.TalnoNor.Trading.controls.builder.cache.ValueConstration> Constraints
+        {
+            get { return constrations; }
+            set { constrations = value; }
+        }
+
+        /// <summary>The optimizer's targets (the "OptTargetList" setting).</summary>
+        internal System.Collections.Generic.List<Optimization.OptTarget> Targets
+        {
+            get { return optimizeFields; }
+            set { optimizeFields = value; }
+        }
+
+        /// <summary>The optimizer's variables (the variables table's rows).</summary>
+        internal System.Collections.Generic.List<ProjectWizard.OptimizerItem> OptimizerItems
+        {
+            get { return optimizerItems; }
+            set { optimizerItems = value; }
+        }
+    
+        /// <summary>
+        /// The instrument the back-tester's chart shows: -1 for the main instrument, else the index among the
+        /// additional ones (GetActiveInstrument reads it; the panel's symbol combo is one ahead of it).
+        /// </summary>
+        internal int SymbolIndex
+        {
+            get { return currentScriptIndex; }
+            set { currentScriptIndex = value; }
+        }
     }
 }

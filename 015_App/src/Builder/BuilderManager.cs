@@ -1852,7 +1852,7 @@ namespace Builder
 
 			// The document is attached and the module is added to the solution before the text is
 			// set. The module is then saved before it is compiled.
-			newModule.AttachDocument(newEditorPanel.Editor);
+			newModule.TextSource = newEditorPanel.Editor;
 			BuilderManager.Instance.Solution.AddModule((ModuleBase)newModule);
 			newEditorPanel.ProjectModule = newModule;
 			newEditorPanel.Editor.DocumentText = code;

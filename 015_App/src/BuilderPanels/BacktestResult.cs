@@ -1,4 +1,9 @@
 namespace BuilderPanels;
+using TradeLogicOneExtended = Indicators.ScriptMessage;
+using OrderBookMessageEventHandler = Indicators.OrderBookEventHandler;
+using ClosedPositionEventHandler = Indicators.ClosedPositionEventHandler;
+using TradeMessageEventHandler = Indicators.TradeMessageEventHandler;
+using PrintEventHandler = Indicators.PrintEventHandler;
 
 using Resources;
 using LorbeVik.Cache.Instruments;
@@ -20,7 +25,6 @@ using System.Threading;
 using System.Xml;
 using RssManagement;
 using com.TalnoNor.Trading.util;
-using Performance;
 
 public class BacktestResult : IPerformItems
 {
@@ -362,8 +366,8 @@ public class BacktestResult : IPerformItems
         this.tableData[15] = FReport.RelDrawdown;
         this.tableData[16] = FReport.RecoveryFactor;
         this.tableData[17] = FReport.NumberOfTrades[StatisticRowType.Total];
-        this.tableData[18] = FReport.NumberOfTrades[StatisticRowType.eProfit];
-        this.tableData[19] = FReport.NumberOfTrades[StatisticRowType.ELoss];
+        this.tableData[18] = FReport.NumberOfTrades[StatisticRowType.Buy];
+        this.tableData[19] = FReport.NumberOfTrades[StatisticRowType.Sell];
         this.tableData[20] = FReport.AverageProfit[StatisticRowType.Total];
         this.tableData[21] = FReport.AverageTradePerDay[StatisticRowType.Total];
         this.tableData[22] = FReport.WinsCount[StatisticRowType.Total];
@@ -741,7 +745,7 @@ public class BacktestResult : IPerformItems
                 }
                 // Restored positions and orders are bound to the current session's data cache,
                 // which is null when no session is open.
-                DataCache dataCache = (Core2.AppContext.Current() != null && Core2.AppContext.Current().AccountData != null) ? Core2.AppContext.Current().AccountData.DCache : null;
+                DataCache dataCache = (Core2.AppContext.Current != null && Core2.AppContext.Current.AccountData != null) ? Core2.AppContext.Current.AccountData.DCache : null;
                 elementsByTagName2 = xmlDocument.GetElementsByTagName("closedPositions");
                 if (elementsByTagName2.Count > 0)
                 {
@@ -827,7 +831,7 @@ public class BacktestResult : IPerformItems
                 Account account = null;
                 // The account is looked up in the backtesting route's cache; when not found,
                 // Accounts keeps its earlier value.
-                DataCache routeDataCache = Core2.AppContext.Current().AccountData.GetRouteDataCache(RouteNames.Backtesting.ToString());
+                DataCache routeDataCache = Core2.AppContext.Current.AccountData.GetRouteDataCache(RouteNames.Backtesting.ToString());
                 if (routeDataCache != null)
                 {
                     account = routeDataCache.GetAccounts().GetAccountByAccountId(this.AccountName);
@@ -937,9 +941,6 @@ public class BacktestResult : IPerformItems
     }
 
     public event ClosedPositionEventHandler ClosedPositionEvent;
-
-    /// <summary>A stored result is not running, so it never raises this.</summary>
-    public event PositionClosedDelegate PositionClosed;
 
     public List<ClosedPosition> ClosedPositions
     {

@@ -16,7 +16,7 @@ namespace BuilderPanels
     {
         private bool isFillingSymbols;
         private bool chartUpdatePending;
-        private Performance.IPerformItems performItems;
+        private IPerformItems performItems;
         private Charting.ProgressElement progressElement;
         private TcTr.controls.AdvancedStyle.AdvancedComboBox symbolComboBox;
     }

@@ -18,7 +18,7 @@ namespace BuilderPanels
         public Optimization.ScriptRunner backTester;
         public Builder.BackTestSettings testItem;
 
-        public Performance.IPerformItems CurrentPerformItems
+        public IPerformItems CurrentPerformItems
         {
             get { return performItems; }
             set
@@ -244,7 +244,7 @@ namespace BuilderPanels
         {
             // Nothing loads until the account connection is up, so a populate before login is
             // silently skipped.
-            if (!Core2.AppContext.AppSession().AccountData.IsConnected())
+            if (!Core2.AppContext.AppSession().AccountData.IsConnected)
                 return;
 
             // OnConnectToCore runs only once per panel lifetime.

@@ -1,4 +1,3 @@
-using BackTestingResult = Performance;
 using System;
 using System.Windows.Forms;
 
@@ -6,7 +5,7 @@ namespace BuilderPanels
 {
     partial class BuilderPositionPanel
     {
-        private BackTestingResult.IPerformItems performItems;
+        private IPerformItems performItems;
         private ScriptRunner runner;
     }
 }

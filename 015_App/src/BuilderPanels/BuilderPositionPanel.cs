@@ -14,7 +14,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
     /// so a panel never receives events from two runs. Any exception while switching is swallowed,
     /// which can leave the panel half-switched.
     /// </summary>
-    public BackTestingResult.IPerformItems CurrentPerformItems
+    public IPerformItems CurrentPerformItems
     {
         get { return performItems; }
         set
@@ -26,9 +26,9 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
                 {
                     // Removing with a new delegate instance works because delegate equality
                     // compares target and method.
-                    performItems.PositionClosed -= new BackTestingResult.PositionClosedDelegate(OnPositionMessage);
-                    performItems.ClosedPositionEvent -= new BackTestingResult.ClosedPositionEventHandler(OnClosedPosition);
-                    ((Core2.AppContext)Core2.AppContext.GetInstance()).AccountData.DCache.TradeCache().FlatHoldingsBoxUpdated -= new Core2.PositionChangedHandler(OnPositionFlattened);
+                    performItems.PositionClosed -= new Indicators.PositionEventHandler(OnPositionMessage);
+                    performItems.ClosedPositionEvent -= new Indicators.ClosedPositionEventHandler(OnClosedPosition);
+                    ((Core2.AppContext)Core2.AppContext.GetInstance()).AccountData.DCache.TradeCache.FlatHoldingsBoxUpdated -= new Core2.PositionChangedHandler(OnPositionFlattened);
                 }
                 // Anything that is not an IAccountPerformItems is stored as null, so such a value
                 // shows an empty table and gets no subscriptions.
@@ -38,9 +38,9 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
                 // table holds just the snapshot taken by populate.
                 if (performItems != null && performItems.VisualizeBacktesting)
                 {
-                    performItems.PositionClosed += new BackTestingResult.PositionClosedDelegate(OnPositionMessage);
-                    performItems.ClosedPositionEvent += new BackTestingResult.ClosedPositionEventHandler(OnClosedPosition);
-                    ((Core2.AppContext)Core2.AppContext.GetInstance()).AccountData.DCache.TradeCache().FlatHoldingsBoxUpdated += new Core2.PositionChangedHandler(OnPositionFlattened);
+                    performItems.PositionClosed += new Indicators.PositionEventHandler(OnPositionMessage);
+                    performItems.ClosedPositionEvent += new Indicators.ClosedPositionEventHandler(OnClosedPosition);
+                    ((Core2.AppContext)Core2.AppContext.GetInstance()).AccountData.DCache.TradeCache.FlatHoldingsBoxUpdated += new Core2.PositionChangedHandler(OnPositionFlattened);
                 }
             }
             catch
@@ -168,7 +168,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         base.UpdateSettings(showLots);
     }
 
-    private void OnClosedPosition(BackTestingResult.IPerformItems sender, com.TalnoNor.Trading.cache.ClosedPosition closedPosition)
+    private void OnClosedPosition(IPerformItems sender, com.TalnoNor.Trading.cache.ClosedPosition closedPosition)
     {
         // While a direct-market-access run is actively stepping (neither stopped nor paused),
         // closes are ignored and the row stays until the next populate.
@@ -193,7 +193,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         }
         PositionStore.RemoveRow(((Instruments2.IIdentifiable)pos).GetId());
     }
-    private void OnPositionMessage(BackTestingResult.IPerformItems sender, com.TalnoNor.Trading.message.PositionMessage message)
+    private void OnPositionMessage(IPerformItems sender, com.TalnoNor.Trading.message.PositionMessage message)
     {
         if (message == null || FeatureToggles == null)
         {

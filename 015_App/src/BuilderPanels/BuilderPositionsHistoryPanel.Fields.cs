@@ -1,4 +1,3 @@
-using BackTestingResult = Performance;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -7,7 +6,7 @@ namespace BuilderPanels
 {
     partial class BuilderPositionsHistoryPanel
     {
-        private BackTestingResult.IPerformItems performItems;
+        private IPerformItems performItems;
         private bool showEmptyText;
         private ToolStripMenuItem clearMenuItem;
         private bool isTslMode;

@@ -1,4 +1,3 @@
-using BackTestingResult = Performance;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -10,7 +9,7 @@ public partial class
 BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
 ,RssManagement.IPanel
 {
-    public BackTestingResult.IPerformItems CurrentPerformItems
+    public IPerformItems CurrentPerformItems
     {
         get { return performItems; }
         set
@@ -20,7 +19,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
                 //events
                 if (performItems != null)
                 {
-                    performItems.ClosedPositionEvent -= new BackTestingResult.ClosedPositionEventHandler(OnClosedPosition);
+                    performItems.ClosedPositionEvent -= new Indicators.ClosedPositionEventHandler(OnClosedPosition);
                 }
 
                 // Unlike the position panel, any IPerformItems is accepted, and the handler is
@@ -30,7 +29,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
                 PopulateAsync();
                 if (performItems != null)
                 {
-                    performItems.ClosedPositionEvent += new BackTestingResult.ClosedPositionEventHandler(OnClosedPosition);
+                    performItems.ClosedPositionEvent += new Indicators.ClosedPositionEventHandler(OnClosedPosition);
                 }
             }
             catch
@@ -209,7 +208,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
         base.UpdateSettings(showLots);
     }
 
-    private void OnClosedPosition(BackTestingResult.IPerformItems sender, com.TalnoNor.Trading.cache.ClosedPosition closedPosition)
+    private void OnClosedPosition(IPerformItems sender, com.TalnoNor.Trading.cache.ClosedPosition closedPosition)
     {
         // Events from a result other than the current one are dropped, guarding against a late
         // event after the source was switched.

@@ -1,4 +1,3 @@
-using BackTestingResult = Performance;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -10,7 +9,7 @@ public partial class
 BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
 ,RssManagement.IPanel
 {
-    public BackTestingResult.IPerformItems CurrentPerformItems
+    public IPerformItems CurrentPerformItems
     {
         get { return performItems; }
         set
@@ -19,12 +18,12 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
             {
                 if (performItems != null)
                 {
-                    performItems.TradeMessageEvent -= new BackTestingResult.TradeMessageEventHandler(OnTradeMessage);
+                    performItems.TradeMessageEvent -= new Indicators.TradeMessageEventHandler(OnTradeMessage);
                 }
                 this.performItems = value;
                 if (performItems != null)
                 {
-                    performItems.TradeMessageEvent += new BackTestingResult.TradeMessageEventHandler(OnTradeMessage);
+                    performItems.TradeMessageEvent += new Indicators.TradeMessageEventHandler(OnTradeMessage);
                 }
                 // Unlike the history panel, the handler is attached before the async populate, so
                 // a trade may arrive while the table is rebuilt; GetOrCreateRow and the lock keep
@@ -329,7 +328,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         OnViewOnChartClick(table, System.EventArgs.Empty);
     }
 
-    private void OnTradeMessage(BackTestingResult.IPerformItems sender, com.TalnoNor.Trading.message.Message msg)
+    private void OnTradeMessage(IPerformItems sender, com.TalnoNor.Trading.message.Message msg)
     {
         // Only TradeMessage instances from the current, visualized result are added; other
         // messages are ignored.

@@ -6,6 +6,7 @@ using CodeEditing;
 
 namespace BuilderPanels
 {
+    using IBuildModule = App.Scripting.ScriptModule2;
     partial class CodeEditor
     {
         private bool isEnabled;

@@ -6,6 +6,8 @@ using CodeEditing;
 
 namespace BuilderPanels
 {
+    using BuildModule = App.Scripting.ProjectModule;
+    using IBuildModule = App.Scripting.ScriptModule2;
     partial class CodeEditor : CodeEditorBase
     {
         internal IBuildModule ActiveDocument

@@ -40,6 +40,10 @@ using ICSharpCode.AvalonEdit.Document;
 
 namespace BuilderPanels
 {
+    using IModuleRenderer = App.Scripting.IEditorDocument;
+    using ProfilingStatement = ScriptSupport.StatementProfile;
+    using ProgModule = App.Scripting.ScriptModule2;
+    using ProgramModule = App.Scripting.ProjectModule;
     [ScreenName("Editor")]
     public class EditorPanel : Panel, IModuleRenderer, IDisposable, ILocalizable, IThemeable, CellBase
     {

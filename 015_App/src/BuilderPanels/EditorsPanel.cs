@@ -323,7 +323,7 @@ namespace BuilderPanels
                     this.viewKind = EditorViewKind.Module;
                     jbInit();
 
-                    outputState.AttachEditor(Editor);
+                    outputState.TextSource = Editor;
 
                     Localize();
                 }

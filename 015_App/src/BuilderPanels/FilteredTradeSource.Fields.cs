@@ -7,6 +7,6 @@ namespace BuilderPanels
 {
     partial class FilteredTradeSource
     {
-        private Performance.IPerformItems perfItem;
+        private IPerformItems perfItem;
     }
 }

@@ -13,7 +13,7 @@ namespace BuilderPanels
 		/// Source of the trades, positions and orders returned below; while null every getter
 		/// returns an empty list.
 		/// </summary>
-		public virtual Performance.IPerformItems PerfItem
+		public virtual IPerformItems PerfItem
 		{
 			get { return perfItem; }
 			set { perfItem = value; }

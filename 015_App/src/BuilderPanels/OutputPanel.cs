@@ -16,6 +16,8 @@ using Scripting;
 
 namespace BuilderPanels
 {
+    using BuildModule = App.Scripting.ProjectModule;
+    using IBuildModule = App.Scripting.ScriptModule2;
     [ScreenName("OutputPanel")]
     public partial class OutputPanel : ApplicationPanelBase, ILocalizable, IKeyPanel
     {

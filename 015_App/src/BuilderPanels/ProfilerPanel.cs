@@ -17,6 +17,7 @@ using TableRow = QuickTableControls.TableRow;
 
 namespace BuilderPanels
 {
+	using ProfilingStatement = ScriptSupport.StatementProfile;
 	/// <summary>
 	/// Lists per-statement call counts and times for the script of the current backtest;
 	/// double-clicking a row moves the editor caret to the statement.

@@ -10,6 +10,7 @@ using com.TalnoNor.Trading.util;
 
 namespace BuilderPanels
 {
+    using ProfilingStatement = ScriptSupport.StatementProfile;
     /// <summary>
     /// One profiled statement as a table row; column order is text, calls, working time, percent,
     /// function, and must match columnDataTypes and columnParams.

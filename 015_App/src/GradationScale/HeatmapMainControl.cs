@@ -14,6 +14,7 @@ using System.Linq;
 using Controls2;
 using Instruments2;
 using InstrumentLists;
+using InstrumentList = Trading.CustomLists.CustomList;
 
 namespace GradationScale
 {

@@ -16,11 +16,13 @@ using ToolTips;
 using TradingEnums;
 using PositionModels;
 using com.TalnoNor.Trading.util;
+using ColumnCell = QuickTableControls.QuickTableCell;
 
 namespace GridCellEditors
 {
     partial class ColumnCells
     {
         private ConcurrentDictionary<int, ColumnCell> cells;
+        private GridItem gridItem;
     }
 }

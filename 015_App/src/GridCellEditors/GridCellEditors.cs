@@ -17,6 +17,8 @@ using TradingEnums;
 using PositionModels;
 using com.TalnoNor.Trading.util;
 using CellPaintEventArgs = QuickTableControls.CellPaintEventArgs;
+using GridRow = QuickTableControls.TableRow;
+using ColumnCell = QuickTableControls.QuickTableCell;
 
 
 namespace GridCellEditors

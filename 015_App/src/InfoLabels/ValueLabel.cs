@@ -4,14 +4,21 @@ using System.Windows.Forms;
 namespace InfoLabels
 {
     /// <summary>
-    /// A caption and its value on one line: the caption on the left, the value on the right.
+    /// A caption and its value on one line: the caption on the left, the value on the right, each in
+    /// its own colour and font. With auto-fit on, the label's width follows its texts.
     /// </summary>
     public class ValueLabel : Control
     {
+        private const int Gap = 4;
+
         private string caption = string.Empty;
         private string value = string.Empty;
         private Color captionColor = SystemColors.ControlText;
         private Color valueColor = SystemColors.ControlText;
+        private Font captionFont;
+        private Font valueFont;
+        private bool autoFit;
+        private ToolTip captionToolTip;
 
         public ValueLabel()
         {
@@ -21,7 +28,7 @@ namespace InfoLabels
         public void SetCaption(string text)
         {
             caption = text ?? string.Empty;
-            Invalidate();
+            Changed();
         }
 
         public string GetValue()
@@ -32,7 +39,17 @@ namespace InfoLabels
         public void SetValue(string text)
         {
             value = text ?? string.Empty;
-            Invalidate();
+            Changed();
+        }
+
+        public string GetValueText()
+        {
+            return GetValue();
+        }
+
+        public void SetValueText(string text)
+        {
+            SetValue(text);
         }
 
         public void SetCaptionColor(Color color)
@@ -47,13 +64,75 @@ namespace InfoLabels
             Invalidate();
         }
 
+        /// <summary>The caption's font (null: the control's font).</summary>
+        public void SetCaptionFont(Font font)
+        {
+            captionFont = font;
+            Changed();
+        }
+
+        public Font GetValueFont()
+        {
+            return valueFont ?? Font;
+        }
+
+        /// <summary>The value's font (null: the control's font).</summary>
+        public void SetValueFont(Font font)
+        {
+            valueFont = font;
+            Changed();
+        }
+
+        /// <summary>The text shown when the mouse rests on the label (e.g. the caption in full).</summary>
+        public void SetCaptionToolTip(string text)
+        {
+            if (captionToolTip == null)
+                captionToolTip = new ToolTip();
+            captionToolTip.SetToolTip(this, text ?? string.Empty);
+        }
+
+        /// <summary>With auto-fit on, the width is set to fit the caption and the value.</summary>
+        public void SetAutoFit(bool fit)
+        {
+            autoFit = fit;
+            Changed();
+        }
+
+        private void Changed()
+        {
+            if (autoFit)
+            {
+                int width = TextRenderer.MeasureText(caption, captionFont ?? Font).Width + Gap
+                    + TextRenderer.MeasureText(value, valueFont ?? Font).Width;
+                if (Width != width)
+                    Width = width;
+            }
+            Invalidate();
+        }
+
+        protected override void OnFontChanged(System.EventArgs e)
+        {
+            base.OnFontChanged(e);
+            Changed();
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
             Rectangle area = ClientRectangle;
             TextFormatFlags flags = TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis;
-            TextRenderer.DrawText(e.Graphics, caption, Font, area, captionColor, flags | TextFormatFlags.Left);
-            TextRenderer.DrawText(e.Graphics, value, Font, area, valueColor, flags | TextFormatFlags.Right);
+            TextRenderer.DrawText(e.Graphics, caption, captionFont ?? Font, area, captionColor, flags | TextFormatFlags.Left);
+            TextRenderer.DrawText(e.Graphics, value, valueFont ?? Font, area, valueColor, flags | TextFormatFlags.Right);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && captionToolTip != null)
+            {
+                captionToolTip.Dispose();
+                captionToolTip = null;
+            }
+            base.Dispose(disposing);
         }
     }
 }

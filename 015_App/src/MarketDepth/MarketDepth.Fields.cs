@@ -30,6 +30,14 @@ namespace MarketDepth
 		private LotsMode aoap;
 		private bool aoar;
 		private int aoaq;
+		private Scalper.PriceLevelInfo aoah;
+
+		/// <summary>The account's orders at the row's price, when the row shows them instead of a quote.</summary>
+		public Scalper.PriceLevelInfo OrderLevel
+		{
+			get { return aoah; }
+			set { aoah = value; }
+		}
 	}
 }
 

@@ -222,12 +222,12 @@ namespace MarketDepth
 				case 1:
 					// Here the price is rounded to the instrument's precision before formatting.
 					// For example, 1.23456 at precision 4 shows as 1.2346.
-					return aoai.formatPrice(Math.Round(aoah.__nd8573be1bb31d86c8a1135bc, Instrument.getPrecision()), true);
+					return aoai.formatPrice(Math.Round(aoah.Price, Instrument.getPrecision()), true);
 				case 2:
 					// This size is stored in lots and is multiplied by the lot size, because
 					// FormatVolume expects units. For example, 3 lots with a lot size of 100 are
 					// passed as 300.
-					return FormatVolume(aoah.__n24679564fcaa3041ca47f6ce * aoai.LotSize, aoap, aoar, aoaq, aoai);
+					return FormatVolume(aoah.LimitQuantity * aoai.LotSize, aoap, aoar, aoaq, aoai);
 				case 3:
 					return ((DateTime)value).ToLongTimeString();
 				}
@@ -398,7 +398,7 @@ namespace MarketDepth
 				switch (column)
 				{
 				case 1:
-					return aoah.__nd8573be1bb31d86c8a1135bc;
+					return aoah.Price;
 				case 2:
 					bool inLots = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1();
 					if (aoap == LotsMode.Lots)
@@ -414,19 +414,19 @@ namespace MarketDepth
 					{
 						// This data is already in lots, the reverse of quote rows, so the lot size
 						// multiplies it when the display is in units.
-						size = aoah.__n24679564fcaa3041ca47f6ce;
+						size = aoah.LimitQuantity;
 					}
 					else
 					{
-						size = aoah.__n24679564fcaa3041ca47f6ce * (double)aoaj;
+						size = aoah.LimitQuantity * (double)aoaj;
 					}
 					return size;
 				case 3:
 					// The time comes from the last entry in the list. With an empty list the
 					// method falls through to the column default.
-					if (aoah.__nb7446ba03953fa931d0425bc.Count > 0)
+					if (aoah.LimitOrders.Count > 0)
 					{
-						return Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nbadb628f5ede346e70c3451c(((__na7f8801c06be0fead0fb6cf4)aoah.__nb7446ba03953fa931d0425bc[aoah.__nb7446ba03953fa931d0425bc.Count - 1]).__n321c2eca255b4adead2bd19e(), ((CachedInstrument)aoai).DataCache);
+						return Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nbadb628f5ede346e70c3451c(((__na7f8801c06be0fead0fb6cf4)aoah.LimitOrders[aoah.LimitOrders.Count - 1]).__n321c2eca255b4adead2bd19e(), ((CachedInstrument)aoai).DataCache);
 					}
 					break;
 				case 7:

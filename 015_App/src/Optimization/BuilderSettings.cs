@@ -20,6 +20,7 @@ using TableItems;
 
 namespace Optimization
 {
+    using IPlatformSpecific = Scripting2.IScriptHost;
     using IProjectInfo = App.Scripting.IModuleInfo;
     using IEditableProjectInfo = App.Scripting.IProjectInfo;
     using IScriptInformer = Trading.Platform.BuildSettings;
@@ -260,7 +261,7 @@ namespace Optimization
             outputDirectories[projectType] = path;
         }
 
-        public void log(string s)
+        public void Log(string s)
         {
             Utils.Log(s);
         }

@@ -959,6 +959,34 @@ namespace OptionTrading
             optionTrader.__nc161fc848dc43e28153287ef(AllCallsPuts_onInstrumentsImported);
         }
 
+        // The names the option trader panel uses: the table layout it saves with its settings, the
+        // chain tab's activation, and its periodic update and refresh passes.
+        public System.Xml.XmlElement TableSettings
+        {
+            get { return ClassicTableXml; }
+            set { ClassicTableXml = value; }
+        }
+
+        public void Activate()
+        {
+            SubscribeInstruments();
+        }
+
+        public void Deactivate()
+        {
+            UnsubscribeInstruments();
+        }
+
+        public void UpdateItemsAsync()
+        {
+            StopTableUpdates();
+        }
+
+        public void RecalculateTotal()
+        {
+            ApplyPendingUpdates();
+        }
+
         /// <summary>
         /// Unsubscribes from the trader before releasing it. AdvertiseQuote checks for the null
         /// trader left behind.

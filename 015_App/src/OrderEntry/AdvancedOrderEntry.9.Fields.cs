@@ -5,11 +5,11 @@ namespace OrderEntry
     partial class AdvancedOrderEntry
     {
         protected com.TalnoNor.Trading.controls.AdvancedStyle.InfoCombobox orderTypeCombo;
-        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton sellSideCheckBox;
-        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton buySideCheckBox;
+        protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton sellSideCheckBox;
+        protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedRadioButton buySideCheckBox;
         private Controls2.CustomPanel riskDetailsPanel;
         private Controls2.ImagePanel imageRiskDetailsPanel;
-        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton placeOrderButton;
+        protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton placeOrderButton;
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel accountLabel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton cancelButton;
         private Controls2.CustomPanel separatorPanelSymbol;

@@ -20,7 +20,7 @@ namespace OrderEntry
 {
     partial class AdvancedOrderEntry
     {
-        private bool limitOrderButtonsVisible;
+        private static bool limitOrderButtonsVisible;
         private decimal? receivedQuantity;
         private bool isBreakEvenEnabled;
         private decimal stopLossValue;

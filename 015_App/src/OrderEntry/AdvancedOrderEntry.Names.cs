@@ -1,4 +1,5 @@
 using com.TalnoNor.Trading.controls.AdvancedStyle;
+using OrderEntry2;
 
 namespace OrderEntry
 {
@@ -15,6 +16,93 @@ namespace OrderEntry
 		protected AdvancedComboBox powerOfAttorneyComboBox
 		{
 			get { return powerOfAttorneyList; }
+		}
+
+		protected AdvancedComboBox powerOfAttorneyCombobox
+		{
+			get { return powerOfAttorneyList; }
+		}
+
+		// The order-type row ("panel.newOrderEntry.typePanel") as the layout piece names it.
+		protected AdvancedComboBox typePanelCombobox
+		{
+			get { return orderTypeComboBox; }
+		}
+
+		protected AdvancedLabel typePanelLabel
+		{
+			get { return orderTypeLabel; }
+		}
+
+		// The buy and sell side switches the designer piece creates as buySideCheckBox/sellSideCheckBox.
+		protected AdvancedRadioButton buySideRadiobutton
+		{
+			get { return buySideCheckBox; }
+		}
+
+		protected AdvancedRadioButton sellSideRadiobutton
+		{
+			get { return sellSideCheckBox; }
+		}
+
+		protected AdvancedRadioButton buyRadioButton
+		{
+			get { return buySideCheckBox; }
+		}
+
+		protected AdvancedRadioButton sellRadioButton
+		{
+			get { return sellSideCheckBox; }
+		}
+
+		protected AdvancedRadioButton rbBuy
+		{
+			get { return buySideCheckBox; }
+		}
+
+		protected AdvancedRadioButton rbSell
+		{
+			get { return sellSideCheckBox; }
+		}
+
+		// The symbol lookup the construction piece creates as symbolsLookup.
+		protected AccountLookup.AdvancedSymbolLookup symbolSelector
+		{
+			get { return symbolsLookup; }
+		}
+
+		protected AccountLookup.AdvancedSymbolLookup instrumentLookup
+		{
+			get { return symbolsLookup; }
+		}
+
+		// The leverage list the construction piece creates as advancedConditionsControl (a
+		// LeverageListControl: SetLeverages, SelectLeverage, SelectedLeverage, SetLabelVisible).
+		protected LeverageListControl leverageSelector
+		{
+			get { return advancedConditionsControl; }
+		}
+
+		protected LeverageListControl leverageControl
+		{
+			get { return advancedConditionsControl; }
+		}
+
+		protected LeverageListControl leverageComboBox
+		{
+			get { return advancedConditionsControl; }
+		}
+
+		// The place-order button the designer piece creates as placeOrderButton.
+		protected AdvancedButton submitButton
+		{
+			get { return placeOrderButton; }
+		}
+
+		// The care-order comment box the designer piece creates as careCommentTextBox.
+		protected AdvancedTextBox careCommentControl
+		{
+			get { return careCommentTextBox; }
 		}
 
 		protected AdvancedComboBox _tifCombo

@@ -14,6 +14,7 @@ using Resources;
 using OrderEntry2;
 using Bindings2;
 using Connection;
+using Position = OrderTypes.Position2;
 
 namespace OrderEntry
 {

@@ -20,10 +20,7 @@ using Screens;
 
 using Account = com.TalnoNor.Trading.cache.Account;
 using AppContext = Core2.AppContext;
-using Instrument = Instruments2.Instrument;
 using InstrumentDescription = LorbeVik.Cache.Instruments.InstrumentDescription;
-using IPosition = Instruments2.IPosition;
-using Order = Instruments2.Order;
 using ProductType = com.TalnoNor.Trading.cache.ProductType;
 using Quote1Message = com.TalnoNor.Trading.message.Quote1Message;
 using SLTPTriggerParameters = com.TalnoNor.Trading.commons.SLTPTriggerParameters;

@@ -195,7 +195,7 @@ namespace OrderEntry
 			quantityCombo.NumericInput.TradingNumeric = true;
 			orderModePanel = new Panel();
 			orderModePanel.Size = new System.Drawing.Size(86, 25);
-			NewStyleOrderEntryPanel.CreateOrderModeButtons(out singleButton, out ocoButton, OrderModeButton_CheckedChanged);
+			NewStyleOrderEntryPanel.CreateSingleOcoButtons(out singleButton, out ocoButton, OrderModeButton_CheckedChanged);
 			((Control)singleButton).Size = new System.Drawing.Size(43, 25);
 			((Control)singleButton).MinimumSize = new System.Drawing.Size(0, 25);
 			((Control)singleButton).AutoSize = true;

@@ -17,7 +17,7 @@ using TableItems;
 
 namespace OrderEntry
 {
-    public class StandardMarketDepthOrderEntryPanel : AdvancedOrderEntry
+    public partial class StandardMarketDepthOrderEntryPanel : AdvancedOrderEntry
     {
         AdvancedButton buyButton;
         AdvancedButton sellButton;

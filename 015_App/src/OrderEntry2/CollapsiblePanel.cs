@@ -8,7 +8,7 @@ namespace OrderEntry2
     /// wraps a content control with a clickable header; when a collapsed content control
     /// is given, clicking the header switches between the two.
     /// </summary>
-    public class CollapsiblePanel : System.Windows.Forms.Panel, ICollapsible, Resources.IThemeable, IPasswordEntry
+    public partial class CollapsiblePanel : System.Windows.Forms.Panel, ICollapsible, Resources.IThemeable, IPasswordEntry
     {
         /// <summary>
         /// Shared by all panels and reloaded by InitializeImages on each palette change.

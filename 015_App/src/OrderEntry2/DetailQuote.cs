@@ -23,6 +23,15 @@ namespace OrderEntry2
 		}
 
 		/// <summary>
+		/// An entry whose value is coloured by the given mode (e.g. by the change from the previous value).
+		/// </summary>
+		public DetailQuote(string key, string text, string value, int row, int column, ColouringModes mode)
+			: this(key, text, value, row, column)
+		{
+			Mode = mode;
+		}
+
+		/// <summary>
 		/// An entry whose key is its own caption (e.g. "VWAP+").
 		/// </summary>
 		public DetailQuote(string key, string value, int row, int column)

@@ -100,7 +100,7 @@ namespace Panels
             {
                 overlayButton = new AdvancedButton();
                 overlayButton.Size = new Size(25, 25);
-                overlayButton.AdvancedButtonStyle = AdvancedButtonStyle.Secondary;
+                overlayButton.AdvancedButtonStyle = AdvancedButtonStyle.Standard;
                 overlayButton.Click += OverlayButtonClick;
                 overlayButton.TabStop = false;
                 toolbar.Panels.Add(overlayButton);
@@ -173,7 +173,7 @@ namespace Panels
             {
                 drawingToolsButton = new AdvancedButton()
                 {
-                    AdvancedButtonStyle = AdvancedButtonStyle.Secondary,
+                    AdvancedButtonStyle = AdvancedButtonStyle.Standard,
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Size = new Size(25, 25),
                     Tooltip = Localizer.Translate("chart.ChartSymbolSelector.drawingButton.ToolTip"),
@@ -189,7 +189,7 @@ namespace Panels
                 hasChartFunctions = HasAnyChartFunction();
                 analyseToolsButton = new AdvancedButton()
                 {
-                    AdvancedButtonStyle = AdvancedButtonStyle.Secondary,
+                    AdvancedButtonStyle = AdvancedButtonStyle.Standard,
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Size = new Size(25, 25),
                     Tooltip = Localizer.Translate("chart.ChartSymbolSelector.AnalyseToolsButton.ToolTip"),
@@ -203,7 +203,7 @@ namespace Panels
             {
                 indicatorButton = new AdvancedButton();
                 indicatorButton.TabStop = false;
-                indicatorButton.AdvancedButtonStyle = AdvancedButtonStyle.Secondary;
+                indicatorButton.AdvancedButtonStyle = AdvancedButtonStyle.Standard;
                 indicatorButton.ImageAlign = ContentAlignment.MiddleCenter;
                 indicatorButton.Size = new Size(25, 25);
                 indicatorButton.Tooltip = Localizer.Translate("chart.ChartSymbolSelector.addIndicator.ButtonToolTip");
@@ -214,7 +214,7 @@ namespace Panels
             if (!toolbarButtonsTypeList.Contains(AdvancedChartToolbarButtonsType.objectManager))
             {
                 objectManagerButton = new AdvancedButton();
-                objectManagerButton.AdvancedButtonStyle = AdvancedButtonStyle.Secondary;
+                objectManagerButton.AdvancedButtonStyle = AdvancedButtonStyle.Standard;
                 objectManagerButton.ImageAlign = ContentAlignment.MiddleCenter;
                 objectManagerButton.Size = new Size(25, 25);
                 objectManagerButton.Tooltip = Localizer.Translate("chart.ChartSymbolSelector.objectManager.ButtonToolTip");
@@ -228,7 +228,7 @@ namespace Panels
             {
                 templateButton = new AdvancedButton()
                 {
-                    AdvancedButtonStyle = AdvancedButtonStyle.Secondary,
+                    AdvancedButtonStyle = AdvancedButtonStyle.Standard,
                     AutoCheckOnClick = true,
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Size = new Size(25, 25),
@@ -243,7 +243,7 @@ namespace Panels
             if (!toolbarButtonsTypeList.Contains(AdvancedChartToolbarButtonsType.mouseTrade) && !BrandingSettings.IsViewOnly() && !IAdvancedChart.TradingDisabled)
             {
                 mouseTradeButton = new AdvancedButton();
-                mouseTradeButton.AdvancedButtonStyle = AdvancedButtonStyle.Secondary;
+                mouseTradeButton.AdvancedButtonStyle = AdvancedButtonStyle.Standard;
                 mouseTradeButton.ImageAlign = ContentAlignment.MiddleCenter;
                 mouseTradeButton.Tooltip = Localizer.Translate("chart.ChartSymbolSelector.mouseTradeButton.ToolTip");
                 mouseTradeButton.Size = new Size(25, 25);
@@ -260,7 +260,7 @@ namespace Panels
                 orderEntryButton = new AdvancedButton()
                 {
                     IsTradingButton = true,
-                    AdvancedButtonStyle = AdvancedButtonStyle.Secondary,
+                    AdvancedButtonStyle = AdvancedButtonStyle.Standard,
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Tag = (object)"OrderEntry",
                     Tooltip = Localizer.Translate("chart.ChartSymbolSelector.oeButton.ToolTip"),

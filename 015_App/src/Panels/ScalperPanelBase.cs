@@ -396,7 +396,7 @@ namespace Panels
 			var ret = new List<Control>();
 
 			autoCenterButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
-			autoCenterButton.AdvancedButtonStyle = AdvancedButtonStyle.FlatStyle;
+			autoCenterButton.AdvancedButtonStyle = AdvancedButtonStyle.ToolBar;
 			autoCenterButton.Size = new System.Drawing.Size(25, 25);
 			autoCenterButton.ImageAlign = ContentAlignment.MiddleCenter;
 			autoCenterButton.Click += OnAutoCenterClick;
@@ -404,7 +404,7 @@ namespace Panels
 			ret.Add(autoCenterButton);
 
 			mouseTradingButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
-			mouseTradingButton.AdvancedButtonStyle = AdvancedButtonStyle.FlatStyle;
+			mouseTradingButton.AdvancedButtonStyle = AdvancedButtonStyle.ToolBar;
 			mouseTradingButton.Size = new System.Drawing.Size(25, 25);
 			mouseTradingButton.ImageAlign = ContentAlignment.MiddleCenter;
 			mouseTradingButton.Click += OnMouseTradingClick;

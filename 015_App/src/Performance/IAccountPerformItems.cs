@@ -6,11 +6,11 @@ using LorbeVik.Cache.Instruments;
 namespace Performance
 {
     /// <summary>
-    /// The performance items of a strategy that runs on an account: the strategy's name and script, its
-    /// account, its run state and counters, the instruments it trades, and the handlers by which the panels
-    /// follow its instrument list.
+    /// The performance items of a strategy that runs on an account (a script runtime, Indicators.IScriptRuntime,
+    /// with what makes it a strategy): its name and script, its account, its run state, the instruments it trades
+    /// and the handlers by which the panels follow that list, and the order it was made for.
     /// </summary>
-    public interface IAccountPerformItems : IPerformItems, IDisposable
+    public interface IAccountPerformItems : Indicators.IScriptRuntime, IDisposable
     {
         string Name { get; }
 
@@ -26,12 +26,6 @@ namespace Performance
         string GetScriptPath();
 
         string GetAccountName();
-
-        int QuotesProcessed { get; }
-
-        int QuotesIncomed { get; }
-
-        int BarsProcessed { get; }
 
         List<InstrumentDescription> Instruments { get; }
 

@@ -281,13 +281,13 @@ namespace Positions
             this.zep.Padding = new global::System.Windows.Forms.Padding(0, 0, 0, 0);
             this.CreateTradeSelector();
             this.BuildPopupMenu(false);
-            this.kfh = new OrderEntry2.bci(this.kfb, new global::System.Windows.Forms.Panel(), 25);
+            this.kfh = new OrderEntry2.CollapsiblePanel(this.kfb, new global::System.Windows.Forms.Panel(), 25);
             this.kfh.CollapseState_Changed += this.OnDataCollapseChanged;
             this.kfh.Dock = global::System.Windows.Forms.DockStyle.Fill;
-            this.kfi = new OrderEntry2.bci(this.kfc, new global::System.Windows.Forms.Panel(), 25);
+            this.kfi = new OrderEntry2.CollapsiblePanel(this.kfc, new global::System.Windows.Forms.Panel(), 25);
             this.kfi.Dock = global::System.Windows.Forms.DockStyle.Fill;
             this.kfi.CollapseState_Changed += this.OnDiagramsCollapseChanged;
-            this.kfj = new OrderEntry2.bci(chartGroup, new global::System.Windows.Forms.Panel(), 25);
+            this.kfj = new OrderEntry2.CollapsiblePanel(chartGroup, new global::System.Windows.Forms.Panel(), 25);
             this.kfj.Dock = global::System.Windows.Forms.DockStyle.Fill;
             this.kfj.CollapseState_Changed += this.OnEvolutionCollapseChanged;
             this.kff = new global::System.Windows.Forms.SplitContainer();
@@ -696,17 +696,17 @@ namespace Positions
             {
                 this.kfc.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.AccountPerformance_CollapsedPanelBackColor;
             }
-            OrderEntry2.bci dataBlock = this.kfh;
+            OrderEntry2.CollapsiblePanel dataBlock = this.kfh;
             if (dataBlock != null)
             {
                 dataBlock.ThemeChanged();
             }
-            OrderEntry2.bci diagramsBlock = this.kfi;
+            OrderEntry2.CollapsiblePanel diagramsBlock = this.kfi;
             if (diagramsBlock != null)
             {
                 diagramsBlock.ThemeChanged();
             }
-            OrderEntry2.bci evolutionBlock = this.kfj;
+            OrderEntry2.CollapsiblePanel evolutionBlock = this.kfj;
             if (evolutionBlock != null)
             {
                 evolutionBlock.ThemeChanged();
@@ -803,7 +803,7 @@ namespace Positions
             get
             {
                 global::System.Collections.ArrayList properties = base.Properties;
-                properties.Add(new PropertyItem("Symbol", Instruments2.InstrumentFormatter.__n175cd6b0ebbc105864ce8744(this.kew?.SelectedInstrument), 3, "property.hidden"));
+                properties.Add(new PropertyItem("Symbol", InstrumentFormatter.__n175cd6b0ebbc105864ce8744(this.kew?.SelectedInstrument), 3, "property.hidden"));
                 properties.AddRange(this.kev.GetProperties());
                 PropertyItem tradeTypeProperty = new PropertyItem("panel.aggressorBalancePanel.tradeType", (int)this.kfs, 185, "property.appearance");
                 tradeTypeProperty.__nc886bc6262302a859163d5fb = 0;
@@ -845,7 +845,7 @@ namespace Positions
             PropertyItem property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "Symbol");
             if (property != null && property.__n52a838dbc41e7db394fb808d() != null && this.kew != null)
             {
-                this.kga = Instruments2.InstrumentFormatter.__n238dd3e5997a3a145657895e(property.__n52a838dbc41e7db394fb808d().ToString());
+                this.kga = InstrumentFormatter.__n238dd3e5997a3a145657895e(property.__n52a838dbc41e7db394fb808d().ToString());
             }
             property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "panel.aggressorBalancePanel.tradeType");
             if (property != null && property.__n52a838dbc41e7db394fb808d() is int)
@@ -915,7 +915,7 @@ namespace Positions
 
         private void OnEvolutionCollapseChanged(object sender, global::System.EventArgs e)
         {
-            OrderEntry2.bci block = sender as OrderEntry2.bci;
+            OrderEntry2.CollapsiblePanel block = sender as OrderEntry2.CollapsiblePanel;
             this.kgi = block.Collapsed;
         }
 
@@ -925,7 +925,7 @@ namespace Positions
         /// </summary>
         private void OnDiagramsCollapseChanged(object sender, global::System.EventArgs e)
         {
-            OrderEntry2.bci block = sender as OrderEntry2.bci;
+            OrderEntry2.CollapsiblePanel block = sender as OrderEntry2.CollapsiblePanel;
             this.kgh = block.Collapsed;
             if (block.Collapsed)
             {
@@ -945,7 +945,7 @@ namespace Positions
         /// </summary>
         private void OnDataCollapseChanged(object sender, global::System.EventArgs e)
         {
-            OrderEntry2.bci block = sender as OrderEntry2.bci;
+            OrderEntry2.CollapsiblePanel block = sender as OrderEntry2.CollapsiblePanel;
             this.kgg = block.Collapsed;
             if (block.Collapsed)
             {
@@ -1572,17 +1572,17 @@ namespace Positions
 
         private void RefreshCollapsiblePanels()
         {
-            OrderEntry2.bci dataBlock = this.kfh;
+            OrderEntry2.CollapsiblePanel dataBlock = this.kfh;
             if (dataBlock != null)
             {
                 dataBlock.ahnv();
             }
-            OrderEntry2.bci diagramsBlock = this.kfi;
+            OrderEntry2.CollapsiblePanel diagramsBlock = this.kfi;
             if (diagramsBlock != null)
             {
                 diagramsBlock.ahnv();
             }
-            OrderEntry2.bci evolutionBlock = this.kfj;
+            OrderEntry2.CollapsiblePanel evolutionBlock = this.kfj;
             if (evolutionBlock == null)
             {
                 return;

@@ -1,5 +1,6 @@
 using DepthSide = Positions.DepthSource;
 using QuickTable = QuickTableControls.QuickTable;
+using ITradeItem = OrderTypes.PositionBase;
 
 namespace Positions
 {

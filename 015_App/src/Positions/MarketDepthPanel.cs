@@ -487,7 +487,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     {
         // Nothing is placed, and an error dialog is shown, while the instrument has no tradable
         // session.
-        if (Instruments2.InstrumentFormatter.GetTradableSessions(instrument).Count == 0)
+        if (InstrumentFormatter.GetTradableSessions(instrument).Count == 0)
         {
             OrderEntry2.AdvancedMessageBox.ShowErrorDialog("general.trading.cantPlaceOrderWhileSessionStatus".GetString(),
                 "general.trading.refused".GetString());
@@ -1899,7 +1899,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             myProperties.Add(new PropertyItem("MarketDepth.SourceCondition.Serialize", SettingsSerialization.SettingsSerializer.Serialize(sourceConditionList), 3, "property.hidden"));
 
 
-            myProperties.Add(new PropertyItem("symbol", level2Panel.HeaderBar.LookupPopup != null ? Instruments2.InstrumentFormatter.FormatDescription(
+            myProperties.Add(new PropertyItem("symbol", level2Panel.HeaderBar.LookupPopup != null ? InstrumentFormatter.FormatDescription(
                 level2Panel.HeaderBar.LookupPopup.Description) : "", 3, "property.hidden"));
             myProperties.Add(new PropertyItem("account", selectedAccount == null
                                                                             ? (object)level2Panel.HeaderBar.AccountSelector.SelectedItems
@@ -2136,7 +2136,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
                 if (tmpProperty != null && tmpProperty.GetValue() is string str)
                 {
-                    newInstrument = Instruments2.InstrumentFormatter.ParseDescription(
+                    newInstrument = InstrumentFormatter.ParseDescription(
                         str);
                     if (newInstrument != null)
                         level2Panel.HeaderBar.InstrumentDescription = newInstrument;

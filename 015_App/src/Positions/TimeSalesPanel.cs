@@ -631,9 +631,9 @@ namespace Positions
                                 {
                                     double prevPrice = tradeData.__n4f5d3598856347cabddc51eb()[i - 1].GetData(0);
                                     if (Price > prevPrice)
-                                        LType = Quote3Message.AgressorFlagType.Buy;
+                                        LType = Quote3Message.AgressorFlagType.Ask;
                                     else if (Price < prevPrice)
-                                        LType = Quote3Message.AgressorFlagType.Sell;
+                                        LType = Quote3Message.AgressorFlagType.Bid;
                                 }
 
                                 var data_ = new Quote3Message();
@@ -1100,7 +1100,7 @@ namespace Positions
                             // source.
                             if (IsSeparatedSource)
                             {
-                                if (mess.LType == Quote3Message.AgressorFlagType.Buy)
+                                if (mess.LType == Quote3Message.AgressorFlagType.Ask)
                                     tsqi.aoyh = "-";
                                 else
                                     tsqi.aoyg = "-";
@@ -1122,8 +1122,8 @@ namespace Positions
                             else if (!_showOnlyDifferentCounterparties || mess.BuyerSource != mess.SellerSource)
                             {
                                 tsQuote = new TimeSalesItem(itemCounter.ToString(), instrument, mess.cTime,
-                                    bid, mess.Price, Qty, isQuoteLevel2 && mess.LType == Quote3Message.AgressorFlagType.Sell ? "-" : mess.BuyerSource, 
-                                    isQuoteLevel2 && mess.LType == Quote3Message.AgressorFlagType.Buy ? "-" : mess.SellerSource, ask, 0, 0, "", 
+                                    bid, mess.Price, Qty, isQuoteLevel2 && mess.LType == Quote3Message.AgressorFlagType.Bid ? "-" : mess.BuyerSource, 
+                                    isQuoteLevel2 && mess.LType == Quote3Message.AgressorFlagType.Ask ? "-" : mess.SellerSource, ask, 0, 0, "", 
                                     FeatureToggles.CurrentSessionSettings, correctAgressorFlag,
                                     itemColors.__nd33fa3850ca81cb4bd5079b6(), itemColors.__n66c702d7d4b7c4184dae33e2());
                             }
@@ -1223,9 +1223,9 @@ namespace Positions
             // Если цены не определены или данные не в реальном времени
             if ((curBid == 0.0) || (curBid >= curAsk) || (!RealTime))
             {
-                if (mess.LType == Quote3Message.AgressorFlagType.Buy)
+                if (mess.LType == Quote3Message.AgressorFlagType.Ask)
                     return TimeSalesItemType.AtAsk;
-                else if (mess.LType == Quote3Message.AgressorFlagType.Sell)
+                else if (mess.LType == Quote3Message.AgressorFlagType.Bid)
                     return TimeSalesItemType.AtBid;
                 else
                     return TimeSalesItemType.Midpoint;
@@ -1237,7 +1237,7 @@ namespace Positions
                 // LType -1 and 255 are treated here like a missing side, so a print below the bid
                 // counts as seller initiated. A print that says Buy at this price is kept as AtAsk
                 // with flag 0, so the message wins over the price.
-                if (mess.LType == Quote3Message.AgressorFlagType.Sell || (int)mess.LType == -1 || (int)mess.LType == 255)
+                if (mess.LType == Quote3Message.AgressorFlagType.Bid || (int)mess.LType == -1 || (int)mess.LType == 255)
                 {
                     correctAgressorFlag = 1;
                     return TimeSalesItemType.BelowBid;
@@ -1253,7 +1253,7 @@ namespace Positions
             // Если котировка = бид - она продана по бид
             if (mess.Price == curBid)
             {
-                if (mess.LType == Quote3Message.AgressorFlagType.Sell || (int)mess.LType == -1 || (int)mess.LType == 255)
+                if (mess.LType == Quote3Message.AgressorFlagType.Bid || (int)mess.LType == -1 || (int)mess.LType == 255)
                 {
                     correctAgressorFlag = 1;
                     return TimeSalesItemType.AtBid;
@@ -1272,7 +1272,7 @@ namespace Positions
                 // This mirrors the bid side. With a 10.00/10.05 book, a print at 10.07 with no
                 // side or a Buy becomes AboveAsk with flag 0. A print there marked Sell becomes
                 // AtBid with flag 1.
-                if (mess.LType == Quote3Message.AgressorFlagType.Buy || (int)mess.LType == -1 || (int)mess.LType == 255)
+                if (mess.LType == Quote3Message.AgressorFlagType.Ask || (int)mess.LType == -1 || (int)mess.LType == 255)
                 {
                     correctAgressorFlag = 0;
                     return TimeSalesItemType.AboveAsk;
@@ -1288,7 +1288,7 @@ namespace Positions
             // Если котировка = аск - она куплена по аск
             if (mess.Price == curAsk)
             {
-                if (mess.LType == Quote3Message.AgressorFlagType.Buy || (int)mess.LType == -1 || (int)mess.LType == 255)
+                if (mess.LType == Quote3Message.AgressorFlagType.Ask || (int)mess.LType == -1 || (int)mess.LType == 255)
                 {
                     correctAgressorFlag = 0;
                     return TimeSalesItemType.AtAsk;
@@ -1306,9 +1306,9 @@ namespace Positions
                 // The price lies strictly inside the spread, e.g. 10.02 in 10.00/10.05, so only
                 // the message's LType can decide. An unknown side falls to Midpoint, and
                 // correctAgressorFlag keeps the raw LType.
-                if (mess.LType == Quote3Message.AgressorFlagType.Buy)
+                if (mess.LType == Quote3Message.AgressorFlagType.Ask)
                     return TimeSalesItemType.AtAsk;
-                else if (mess.LType == Quote3Message.AgressorFlagType.Sell)
+                else if (mess.LType == Quote3Message.AgressorFlagType.Bid)
                     return TimeSalesItemType.AtBid;
                 else
                     return TimeSalesItemType.Midpoint;

@@ -534,7 +534,7 @@ namespace Positions
                             case 1:
                                 // Both an instrument and an account are required. If either is
                                 // null, no order matches in this mode.
-                                Instrument _instr = Instruments2.InstrumentFormatter.Normalize(instrument);
+                                Instrument _instr = InstrumentFormatter.Normalize(instrument);
                                 if (instrument != null && ((TradeOrder)order).GetInstrument() == _instr &&
                                     account != null && ((TradeOrder)order).GetAccount() == account)
                                 {

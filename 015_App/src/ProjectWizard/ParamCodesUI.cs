@@ -705,7 +705,7 @@ namespace ProjectWizard
 			string text = "";
 			if ( Builder.BuilderManager.Instance != null )
 			{
-				text = Builder.BuilderManager.Instance.BuilderSettings.LastDirectory;
+				text = Builder.BuilderManager.Instance.BuilderSettings.LastFolder;
 			}
 			// The last directory is used only if it still exists on disk. Otherwise the default
 			// directory is used, or "" when no builder manager exists.

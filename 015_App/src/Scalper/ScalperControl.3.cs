@@ -71,7 +71,7 @@ namespace Scalper
 			maxSnapshots = 2000;
 			quote3Records = new System.Collections.Generic.List<Quote3Record>();
 			quote3Depth = 10;
-			priceLevels = new System.Collections.Generic.List<Parties.PriceLevelInfo>();
+			priceLevels = new System.Collections.Generic.List<PriceLevelInfo>();
 			buyOrderLines = new System.Collections.Generic.List<OrderLine>();
 			sellOrderLines = new System.Collections.Generic.List<OrderLine>();
 			showBuyLines = true;

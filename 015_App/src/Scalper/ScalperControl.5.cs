@@ -734,11 +734,11 @@ namespace Scalper
                 aggressorFlagType = AggressorSide.Sell;
             }
 
-            if (msg.LType == Quote3Message.AgressorFlagType.Buy)
+            if (msg.LType == Quote3Message.AgressorFlagType.Ask)
             {
                 aggressorFlagType = AggressorSide.Buy;
             }
-            else if (msg.LType == Quote3Message.AgressorFlagType.Sell)
+            else if (msg.LType == Quote3Message.AgressorFlagType.Bid)
             {
                 aggressorFlagType = AggressorSide.Sell;
             }

@@ -89,6 +89,11 @@ namespace Scalper
 		private CancelPopType m_secondarySwitcher;
 		private DragMode dragMode;
 		private DragMode m_movementSource;
+		// The quantity presets (the constructor makes three); the order pieces call them models, the
+		// preset cells quantities.
+		private ScalperModel[] quantityModels;
+		private ScalperModel[] models => quantityModels;
+		private ScalperModel[] quantities => quantityModels;
 		private int activeModelIndex;
 		private int selectedQuantityIndex;
 		private int cooldownTicks;
@@ -167,6 +172,13 @@ namespace Scalper
 		private bool m_showOrderLine;
 		private bool m_allowLineOrders;
 
+		// Hit tests: the last one under the mouse, the one at mouse down, the one a drag started from
+		private HitTestInfo2 hitInfo;
+		private HitTestInfo2 hoverInfo;
+		private HitTestInfo2 m_mouseInfo;
+		private HitTestInfo2 m_lastMovementInfo;
+		private HitTestInfo2 mouseDownHit;
+
 		// Layout
 		private int clientWidth;
 		private int clientHeight;
@@ -227,6 +239,15 @@ namespace Scalper
 		private ScalperScale.PriceScale priceScale => scaleSettings;
 		private int centerLevel;
 		private ScalperRenderer ladderRenderer;
+		// The settings pieces' names of the market-depth renderer and of the cumulative-volume bars.
+		private ScalperRenderer marketDepthRenderer => scalperRenderer;
+		private ScalperRenderer depthChart => scalperRenderer;
+		private ScalperRenderer ladderSettings => scalperRenderer;
+		private VolumeBarPainter cumulativeVolumeRenderer => volumeBarPainter;
+		private VolumeBarPainter volumeIndicator => volumeBarPainter;
+		private TickRenderer quoteMode => tickRenderer;
+		private TimeSalesRenderer timeSalesSettings => timeSalesRenderer;
+		private TimeSalesRenderer ScalperTradingPanel => timeSalesRenderer;
 		// The settings pieces name the indicator arrays the constructor creates so.
 		private ScalperOverlayIndicator[] overlays => overlayIndicators;
 		private ImpulseIndicator[] barsIndicators => impulseIndicators;
@@ -266,7 +287,7 @@ namespace Scalper
 		private Pen majorGridPen;
 		private Pen minorGridPen;
 		private Font cellFont;
-		private Font hintFont;
+		private static Font hintFont;
 		private Font regularFont;
 		private Font boldFont;
 		private Font smallFont;
@@ -346,7 +367,13 @@ namespace Scalper
 		private string buyHintTrader;
 		private string sellHintTrader;
 
-		// Orders on their way
+		// Orders on their way: those dragged with the mouse (the move piece fills m_movementOrders, the
+		// mouse-up and price pieces read them as draggedOrders), those whose move request is pending, the
+		// ladder rows built from the book.
+		private List<DraggingOrder> m_movementOrders = new List<DraggingOrder>();
+		private List<DraggingOrder> draggedOrders => m_movementOrders;
+		private List<DraggingOrder> modifyingOrders = new List<DraggingOrder>();
+		private List<LadderItem> ladderItems;
 		private HashSet<string> openedOrderIds = new HashSet<string>();
 		private HashSet<string> m_placedOrderIds = new HashSet<string>();
 	}

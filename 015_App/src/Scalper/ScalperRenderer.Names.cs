@@ -5,19 +5,29 @@ namespace Scalper
     /// <summary>
     /// The settings of the market-depth renderer under the names the scalper's settings pieces use: the
     /// settings list (Properties) reads them under its names, callBack writes them under the stored keys'
-    /// names; both are the renderer's colours, font and grid above. The volume shading, size display, order
-    /// highlight, prices in the spread and the hover/order/position lines are kept here as set.
+    /// names; both are the renderer's colours, font and grid above. The volume shading, size unit, size digits and
+    /// prices in the spread are the renderer's own; the rounding and highlight switches and the hover/order/position
+    /// line pens are kept here as set.
     /// </summary>
     public partial class ScalperRenderer
     {
-        public VolumeColoringMode VolumeColoring { get; set; }
+        // The names the ladder's item builder reads (ladderSettings): the custom maximum volume, the
+        // asks'/bids' text colours, the size unit, rounding and digits.
+        public double MaxVolume { get { return CustomMaxVolumeSize; } }
+        public Color AskForeColor { get { return AskTextColor; } }
+        public Color BidForeColor { get { return BidTextColor; } }
+        public Positions.LotsMode VolumeFormat { get { return SizeUnit; } }
+        public bool ShowVolumeInLots { get { return RoundSize; } }
+        public int VolumeDecimals { get { return RoundSizeDigits; } }
+
+        public VolumeColoringMode VolumeColoring { get { return volumeColoringMode; } set { volumeColoringMode = value; } }
         public int CustomMaxVolumeSize { get; set; }
-        public Positions.LotsMode SizeUnit { get; set; }
+        public Positions.LotsMode SizeUnit { get { return lotsMode; } set { lotsMode = value; } }
         public bool RoundSize { get; set; }
-        public int RoundSizeDigits { get; set; }
+        public int RoundSizeDigits { get { return volumeDecimals; } set { volumeDecimals = value; } }
         public bool HighlightOrders { get; set; }
         public int HighlightOrdersThreshold { get; set; }
-        public bool PricesInSpread { get; set; }
+        public bool PricesInSpread { get { return showSpreadPrices; } set { showSpreadPrices = value; } }
         public bool ReverseSizeBar { get; set; }
         public int HoverPenStyle { get; set; }
         public bool OrderLineVisible { get; set; }

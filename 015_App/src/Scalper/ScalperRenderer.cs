@@ -854,9 +854,9 @@ namespace Scalper
 
                     var curLevelItem = level2Items[curLev2RelatedIndex];
 
-                    int curSerialTickY = scale.PriceToY(curLevelItem.almz, rect.Top, height, bid, ask);
+                    int curSerialTickY = scale.PriceToY(curLevelItem.Price, rect.Top, height, bid, ask);
 
-                    DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, curLevelItem, bid, ask, curSerialTickY, curLevelItem.almz);
+                    DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, curLevelItem, bid, ask, curSerialTickY, curLevelItem.Price);
                 }
 
                 if (showGridLines)
@@ -1095,8 +1095,8 @@ namespace Scalper
                 {
                     PriceLevelInfo curOrderInfoToDraw = orderInfosToDraw[i];
 
-                    if (curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc >= lastVisibleTick &&
-                        curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc <= scale.GetTopPrice())
+                    if (curOrderInfoToDraw.Price >= lastVisibleTick &&
+                        curOrderInfoToDraw.Price <= scale.GetTopPrice())
                     {
                         DrawOrders(
                             gr,
@@ -1112,7 +1112,7 @@ namespace Scalper
                             ask,
                             lastVisibleTick);
                     }
-                    else if (curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc > scale.GetTopPrice())
+                    else if (curOrderInfoToDraw.Price > scale.GetTopPrice())
                     {
                         // Orders priced above the visible top are stacked downward from the top
                         // tick, one point apart, in sort order. The last order lands on the top
@@ -1141,10 +1141,10 @@ namespace Scalper
                         // A placeholder level with zero volume and empty size text is drawn at the
                         // forced row. The placeholder's tick value is the real order price, so the
                         // price column still shows where the order actually sits.
-                        LadderItem dumyLevelToUse = new LadderItem(curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc, 0.0, "", 0.0, 0.0, curOrderInfoToDraw.__n5f9a63f587edb684e18caa7f == 10000);
-                        DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, dumyLevelToUse, bid, ask, forceDrawOrderTickY, curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc);
+                        LadderItem dumyLevelToUse = new LadderItem(curOrderInfoToDraw.Price, 0.0, "", 0.0, 0.0, curOrderInfoToDraw.Side == 10000);
+                        DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, dumyLevelToUse, bid, ask, forceDrawOrderTickY, curOrderInfoToDraw.Price);
                     }
-                    else if (curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc < lastVisibleTick)
+                    else if (curOrderInfoToDraw.Price < lastVisibleTick)
                     {
                         // Orders priced below the visible bottom are stacked upward from two
                         // points above the last visible tick, one point per sort index. Example:
@@ -1169,8 +1169,8 @@ namespace Scalper
 
                         int forceDrawOrderTickY = scale.PriceToY(tickToForceDrawing, rect.Y, height, bid, ask);
 
-                        LadderItem dumyLevelToUse = new LadderItem(curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc, 0.0, "", 0.0, 0.0, curOrderInfoToDraw.__n5f9a63f587edb684e18caa7f == 10000);
-                        DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, dumyLevelToUse, bid, ask, forceDrawOrderTickY, curOrderInfoToDraw.__nd8573be1bb31d86c8a1135bc);
+                        LadderItem dumyLevelToUse = new LadderItem(curOrderInfoToDraw.Price, 0.0, "", 0.0, 0.0, curOrderInfoToDraw.Side == 10000);
+                        DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, dumyLevelToUse, bid, ask, forceDrawOrderTickY, curOrderInfoToDraw.Price);
                     }
                 }
 
@@ -1178,9 +1178,9 @@ namespace Scalper
                 {
                     var curLevelItem = level2Items[curLev2RelatedIndex];
 
-                    int curSerialTickY = scale.PriceToY(curLevelItem.almz, rect.Top, height, bid, ask);
+                    int curSerialTickY = scale.PriceToY(curLevelItem.Price, rect.Top, height, bid, ask);
 
-                    DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, curLevelItem, bid, ask, curSerialTickY, curLevelItem.almz);
+                    DrawPriceLevel(gr, column1_X, column2_X, column3_X, priceMarkerWidth, ins, account, pos, curLevelItem, bid, ask, curSerialTickY, curLevelItem.Price);
                 }
             }
             catch
@@ -1209,7 +1209,7 @@ namespace Scalper
             double? forceDrawOnTick = null)
         {
             // Without a forced tick, a level outside [tickBottom, top tick] draws nothing.
-            bool priceInLimits = orderInfo.__nd8573be1bb31d86c8a1135bc <= scale.GetTopPrice() && orderInfo.__nd8573be1bb31d86c8a1135bc >= tickBottom;
+            bool priceInLimits = orderInfo.Price <= scale.GetTopPrice() && orderInfo.Price >= tickBottom;
 
             if (priceInLimits == true || forceDrawOnTick != null)
             {
@@ -1217,7 +1217,7 @@ namespace Scalper
 
                 if (forceDrawOnTick == null)
                 {
-                    curSerialTickY = scale.PriceToY(orderInfo.__nd8573be1bb31d86c8a1135bc, rect.Top, height, bid, ask);
+                    curSerialTickY = scale.PriceToY(orderInfo.Price, rect.Top, height, bid, ask);
                 }
                 else
                 {
@@ -1230,13 +1230,13 @@ namespace Scalper
                 // When both sides have an amount, each pill takes half of the column. The buy pill
                 // takes the left half and the sell pill the right half. Example: a 59 px width
                 // gives two 29 px pills.
-                if (orderInfo.__n24679564fcaa3041ca47f6ce == 0)
+                if (orderInfo.LimitQuantity == 0)
                 {
                     backWidth = 0;
                 }
                 else
                 {
-                    if (orderInfo.__n91bfb9d85f347e2c7f190c27 > 0)
+                    if (orderInfo.StopQuantity > 0)
                     {
                         backWidth = backWidth / 2;
                     }
@@ -1256,16 +1256,16 @@ namespace Scalper
                     // The colour follows the side of the first order at this level. Only when
                     // there are no order objects does price decide: a level below the ask counts
                     // as buy.
-                    int ordersType = orderInfo.__nd8573be1bb31d86c8a1135bc < ask ? 10000 : 10001;
-                    if (orderInfo.__nb7446ba03953fa931d0425bc.Count > 0)
+                    int ordersType = orderInfo.Price < ask ? 10000 : 10001;
+                    if (orderInfo.LimitOrders.Count > 0)
                     {
-                        ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.__nb7446ba03953fa931d0425bc[0]).__nec9f1523eea6516abace8136();
+                        ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.LimitOrders[0]).__nec9f1523eea6516abace8136();
                     }
 
                     Brush borderBrush = ordersType == 10000 ? buyBackgroundBrush : sellBackgroundBrush;
                     Brush textBrush = ordersType == 10000 ? buyTextBrush : sellTextBrush;
 
-                    if (orderInfo.__n26f2a4a3691afcc36851702c)
+                    if (orderInfo.LimitPriceOverridden)
                     {
                         borderBrush = modifyOrderBrush;
                     }
@@ -1273,11 +1273,11 @@ namespace Scalper
                     var path = AdvancedForm.GetPathRadius1(buyRect);
                     gr.FillPath(borderBrush, path);
 
-                    string label = FormatAmount(ins, orderInfo.__n24679564fcaa3041ca47f6ce);
+                    string label = FormatAmount(ins, orderInfo.LimitQuantity);
 
                     // When more than one order sits on this side, two separator lines are drawn.
                     // The text is then shifted 3 px right to clear them.
-                    if (orderInfo.__nb7446ba03953fa931d0425bc.Count > 1)
+                    if (orderInfo.LimitOrders.Count > 1)
                     {
                         Pen separator = new Pen(mainBackgroundColor);
 
@@ -1300,9 +1300,9 @@ namespace Scalper
                     {
                         string shortDescription = null;
 
-                        if (orderInfo.__nb7446ba03953fa931d0425bc.Count == 1)
+                        if (orderInfo.LimitOrders.Count == 1)
                         {
-                            var tOrder1 = orderInfo.__nb7446ba03953fa931d0425bc[0];
+                            var tOrder1 = orderInfo.LimitOrders[0];
 
                             // A value of "-1" means no linked order. SL/TP short labels are tried
                             // only for orders that have a link.
@@ -1323,10 +1323,10 @@ namespace Scalper
 
                         // The OCO icon is shown only for a linked single order that is not classed
                         // as SL or TP. It is placed 9 px from the pill's right edge.
-                        if (shortDescription == null && orderInfo.__nb7446ba03953fa931d0425bc.Count == 1)
+                        if (shortDescription == null && orderInfo.LimitOrders.Count == 1)
                         {
-                            if (orderInfo.__nb7446ba03953fa931d0425bc[0].oQQB() != "-1" ||
-                                orderInfo.__nb7446ba03953fa931d0425bc[0].__nb953191e2e13fb7d0b823fd1() != "-1")
+                            if (orderInfo.LimitOrders[0].oQQB() != "-1" ||
+                                orderInfo.LimitOrders[0].__nb953191e2e13fb7d0b823fd1() != "-1")
                             {
                                 gr.DrawImage(ocoIcon, new Point(buyRect.X + buyRect.Width - 9, buyRect.Y + 2));
                             }
@@ -1338,13 +1338,13 @@ namespace Scalper
                 backWidth = column4_X - column3_X - 1;
 
                 int sellRectX = column3_X + 1;
-                if (orderInfo.__n91bfb9d85f347e2c7f190c27 == 0)
+                if (orderInfo.StopQuantity == 0)
                 {
                     backWidth = 0;
                 }
                 else
                 {
-                    if (orderInfo.__n24679564fcaa3041ca47f6ce > 0)
+                    if (orderInfo.LimitQuantity > 0)
                     {
                         backWidth = backWidth / 2;
                         sellRectX += backWidth;
@@ -1364,25 +1364,25 @@ namespace Scalper
                     sellRect.Height -= 1;
 
                     // With no order objects on this side, a level above the bid counts as buy.
-                    int ordersType = orderInfo.__nd8573be1bb31d86c8a1135bc > bid ? 10000 : 10001;
-                    if (orderInfo.__n79e672e201334063dcb0474b.Count > 0)
+                    int ordersType = orderInfo.Price > bid ? 10000 : 10001;
+                    if (orderInfo.StopOrders.Count > 0)
                     {
-                        ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.__n79e672e201334063dcb0474b[0]).__nec9f1523eea6516abace8136();
+                        ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.StopOrders[0]).__nec9f1523eea6516abace8136();
                     }
 
                     Brush borderBrush = ordersType == 10000 ? buyBackgroundBrush : sellBackgroundBrush;
                     Brush textBrush = ordersType == 10000 ? buyTextBrush : sellTextBrush;
 
-                    if (orderInfo.__nb4e7c3c10572c997a9251750)
+                    if (orderInfo.StopPriceOverridden)
                     {
                         borderBrush = modifyOrderBrush;
                     }
                     var path = AdvancedForm.GetPathRadius1(sellRect);
                     gr.FillPath(borderBrush, path);
 
-                    string label = FormatAmount(ins, orderInfo.__n91bfb9d85f347e2c7f190c27);
+                    string label = FormatAmount(ins, orderInfo.StopQuantity);
 
-                    if (orderInfo.__n79e672e201334063dcb0474b.Count > 1)
+                    if (orderInfo.StopOrders.Count > 1)
                     {
                         Pen separatorLeft = new Pen(mainBackgroundColor);
 
@@ -1407,9 +1407,9 @@ namespace Scalper
                     {
                         string shortDescription = null;
 
-                        if (orderInfo.__n79e672e201334063dcb0474b.Count == 1)
+                        if (orderInfo.StopOrders.Count == 1)
                         {
-                            var tOrder1 = orderInfo.__n79e672e201334063dcb0474b[0];
+                            var tOrder1 = orderInfo.StopOrders[0];
 
                             if (tOrder1.oQQB() != "-1" || tOrder1.__nb953191e2e13fb7d0b823fd1() != "-1")
                             {
@@ -1428,10 +1428,10 @@ namespace Scalper
                         // are underlined.
                         gr.DrawString(shortDescription ?? label, shortDescription == null ? underlineFont : TextFont, textBrush, sellRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
 
-                        if (shortDescription == null && orderInfo.__n79e672e201334063dcb0474b.Count == 1)
+                        if (shortDescription == null && orderInfo.StopOrders.Count == 1)
                         {
-                            if (orderInfo.__n79e672e201334063dcb0474b[0].oQQB() != "-1" ||
-                                orderInfo.__n79e672e201334063dcb0474b[0].__nb953191e2e13fb7d0b823fd1() != "-1")
+                            if (orderInfo.StopOrders[0].oQQB() != "-1" ||
+                                orderInfo.StopOrders[0].__nb953191e2e13fb7d0b823fd1() != "-1")
                             {
                                 gr.DrawImage(ocoIcon, new Point(sellRect.X + sellRect.Width - 9, sellRect.Y + 2));
                             }
@@ -1448,41 +1448,41 @@ namespace Scalper
                     Pen midleLineToDraw = null;
 
                     int ordersType = 10000;
-                    if (orderInfo.__n24679564fcaa3041ca47f6ce > 0 && orderInfo.__n91bfb9d85f347e2c7f190c27 == 0)
+                    if (orderInfo.LimitQuantity > 0 && orderInfo.StopQuantity == 0)
                     {
-                        ordersType = orderInfo.__nd8573be1bb31d86c8a1135bc < ask ? 10000 : 10001;
-                        if (orderInfo.__nb7446ba03953fa931d0425bc.Count > 0)
+                        ordersType = orderInfo.Price < ask ? 10000 : 10001;
+                        if (orderInfo.LimitOrders.Count > 0)
                         {
-                            ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.__nb7446ba03953fa931d0425bc[0]).__nec9f1523eea6516abace8136();
+                            ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.LimitOrders[0]).__nec9f1523eea6516abace8136();
                         }
                     }
-                    else if (orderInfo.__n91bfb9d85f347e2c7f190c27 > 0 && orderInfo.__n24679564fcaa3041ca47f6ce == 0)
+                    else if (orderInfo.StopQuantity > 0 && orderInfo.LimitQuantity == 0)
                     {
-                        ordersType = orderInfo.__nd8573be1bb31d86c8a1135bc > bid ? 10000 : 10001;
-                        if (orderInfo.__n79e672e201334063dcb0474b.Count > 0)
+                        ordersType = orderInfo.Price > bid ? 10000 : 10001;
+                        if (orderInfo.StopOrders.Count > 0)
                         {
-                            ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.__n79e672e201334063dcb0474b[0]).__nec9f1523eea6516abace8136();
+                            ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.StopOrders[0]).__nec9f1523eea6516abace8136();
                         }
                     }
-                    else if (orderInfo.__n91bfb9d85f347e2c7f190c27 > 0 && orderInfo.__n24679564fcaa3041ca47f6ce > 0)
+                    else if (orderInfo.StopQuantity > 0 && orderInfo.LimitQuantity > 0)
                     {
                         // When both sides hold orders, the side whose last order has the larger
                         // value from this accessor decides the line colour.
-                        if (((__na7f8801c06be0fead0fb6cf4)orderInfo.__nb7446ba03953fa931d0425bc[orderInfo.__nb7446ba03953fa931d0425bc.Count - 1]).__n321c2eca255b4adead2bd19e() >
-                            ((__na7f8801c06be0fead0fb6cf4)orderInfo.__n79e672e201334063dcb0474b[orderInfo.__n79e672e201334063dcb0474b.Count - 1]).__n321c2eca255b4adead2bd19e())
+                        if (((__na7f8801c06be0fead0fb6cf4)orderInfo.LimitOrders[orderInfo.LimitOrders.Count - 1]).__n321c2eca255b4adead2bd19e() >
+                            ((__na7f8801c06be0fead0fb6cf4)orderInfo.StopOrders[orderInfo.StopOrders.Count - 1]).__n321c2eca255b4adead2bd19e())
                         {
-                            ordersType = orderInfo.__nd8573be1bb31d86c8a1135bc < ask ? 10000 : 10001;
-                            if (orderInfo.__nb7446ba03953fa931d0425bc.Count > 0)
+                            ordersType = orderInfo.Price < ask ? 10000 : 10001;
+                            if (orderInfo.LimitOrders.Count > 0)
                             {
-                                ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.__nb7446ba03953fa931d0425bc[0]).__nec9f1523eea6516abace8136();
+                                ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.LimitOrders[0]).__nec9f1523eea6516abace8136();
                             }
                         }
                         else
                         {
-                            ordersType = orderInfo.__nd8573be1bb31d86c8a1135bc > bid ? 10000 : 10001;
-                            if (orderInfo.__n79e672e201334063dcb0474b.Count > 0)
+                            ordersType = orderInfo.Price > bid ? 10000 : 10001;
+                            if (orderInfo.StopOrders.Count > 0)
                             {
-                                ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.__n79e672e201334063dcb0474b[0]).__nec9f1523eea6516abace8136();
+                                ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.StopOrders[0]).__nec9f1523eea6516abace8136();
                             }
                         }
                     }
@@ -1490,7 +1490,7 @@ namespace Scalper
                     midleLineToDraw = ordersType == 10000 ? buySecondaryPen : sellSecondaryPen;
 
                     // A modified order on either side overrides the line colour.
-                    if (orderInfo.__nb4e7c3c10572c997a9251750 || orderInfo.__n26f2a4a3691afcc36851702c)
+                    if (orderInfo.StopPriceOverridden || orderInfo.LimitPriceOverridden)
                     {
                         midleLineToDraw = modifyOrderPen;
                     }
@@ -1608,12 +1608,12 @@ namespace Scalper
             // Rows without volume fall back to the bid/ask colours.
             if (volumeColoringMode == VolumeColoringMode.Heatmap || volumeColoringMode == VolumeColoringMode.HeatmapGradient)
             {
-                if (curLevelItem.alnc != 0)
+                if (curLevelItem.SizeRatio != 0)
                 {
-                    backgroundBrushToUse = new SolidBrush(curLevelItem.alnj);
-                    priceBrushToUse = new SolidBrush(curLevelItem.alnk);
-                    vollumeBrushToUse = new SolidBrush(curLevelItem.alnj);
-                    valueBrushToUse = new SolidBrush(curLevelItem.alnk);
+                    backgroundBrushToUse = new SolidBrush(curLevelItem.BackColor);
+                    priceBrushToUse = new SolidBrush(curLevelItem.ForeColor);
+                    vollumeBrushToUse = new SolidBrush(curLevelItem.BackColor);
+                    valueBrushToUse = new SolidBrush(curLevelItem.ForeColor);
                 }
             }
 
@@ -1637,7 +1637,7 @@ namespace Scalper
                 }
                 else
                 {
-                    if (curLevelItem.alne)
+                    if (curLevelItem.IsBid)
                     {
                         backgroundBrushToUse = bidBackgroundBrush;
                         vollumeBrushToUse = volumeBidBackgroundBrush;
@@ -1662,7 +1662,7 @@ namespace Scalper
 
             // The background is filled only on rows with volume or inside the spread, so empty
             // rows keep the control's background.
-            if (curLevelItem.alnc != 0 || drawSpreadMarker == true)
+            if (curLevelItem.SizeRatio != 0 || drawSpreadMarker == true)
             {
                 gr.FillRectangle(backgroundBrushToUse, column1_X, curTickY, column3_X - column1_X, scale.RowHeight);
             }
@@ -1726,13 +1726,13 @@ namespace Scalper
                 }
             }
 
-            if (curLevelItem.alnc != 0)
+            if (curLevelItem.SizeRatio != 0)
             {
                 if (volumeColoringMode == VolumeColoringMode.Bars || volumeColoringMode == VolumeColoringMode.BarsGradient)
                 {
                     // The bar length is this ratio times the size column width. Example: 0.5 over
                     // a 100 px column gives a 50 px bar. A ratio above 1 would overrun the column.
-                    int volumeMarkerWidth = (int)((column2_X - column1_X) * curLevelItem.alnc);
+                    int volumeMarkerWidth = (int)((column2_X - column1_X) * curLevelItem.SizeRatio);
 
                     rect = new Rectangle(
                         alignVolumeRight ? column2_X - volumeMarkerWidth : column1_X,
@@ -1743,12 +1743,12 @@ namespace Scalper
                     gr.FillRectangle(vollumeBrushToUse, rect);
                 }
 
-                if (curLevelItem.alni)
+                if (curLevelItem.IsMaxSize)
                 {
                     // This reuses rect's Y and Height from the bar above. In non-bar modes rect is
                     // still the price rectangle from earlier in the method.
                     gr.FillRectangle(
-                        curLevelItem.alne ? maxVolumeBidBackgroundBrush : maxVolumeAskBackgroundBrush,
+                        curLevelItem.IsBid ? maxVolumeBidBackgroundBrush : maxVolumeAskBackgroundBrush,
                         alignVolumeRight == true ? column1_X + 4 - 2 : column2_X - 4 - 1,
                         rect.Y + 2,
                         4,
@@ -1757,7 +1757,7 @@ namespace Scalper
             }
 
             rect2 = new Rectangle(column1_X + 4, curTickY, column2_X - column1_X - 8, scale.RowHeight);
-            content = curLevelItem.alnb;
+            content = curLevelItem.Text;
 
             gr.DrawString(content, textFont, valueBrushToUse, rect2, textFormat);
             if (ShowGridLines)
@@ -1767,12 +1767,12 @@ namespace Scalper
 
             // The delta badge needs a magnitude strictly above the threshold. With the default 5,
             // a delta of 5 is not shown. The badge is drawn only outside the spread.
-            if (showVolumeDelta && Math.Abs(curLevelItem.alng) > volumeDeltaThreshold)
+            if (showVolumeDelta && Math.Abs(curLevelItem.SizeChange) > volumeDeltaThreshold)
             {
                 if (curTickValue > ask || curTickValue < bid)
                 {
-                    double xPos = curLevelItem.alng;
-                    string txtxPos = (curLevelItem.alng > 0 ? "+" : string.Empty) + Level2QuoteItem.FormatVolume(xPos, lotsMode, compactVolume, volumeDecimals, ins);
+                    double xPos = curLevelItem.SizeChange;
+                    string txtxPos = (curLevelItem.SizeChange > 0 ? "+" : string.Empty) + Level2QuoteItem.FormatVolume(xPos, lotsMode, compactVolume, volumeDecimals, ins);
 
                     var txtSize = (int)(gr.MeasureString(txtxPos, textFont).Width + 5);
 
@@ -1785,7 +1785,7 @@ namespace Scalper
                     Brush backBrush = plusOrderBackgroundBrush;
                     Brush textBrush = plusOrderTextBrush;
 
-                    if (curLevelItem.alng < 0)
+                    if (curLevelItem.SizeChange < 0)
                     {
                         backBrush = minusOrderBackgroundBrush;
                         textBrush = minusOrderTextBrush;
@@ -1812,7 +1812,7 @@ namespace Scalper
                 if (hitTestInfo != null &&
                     hitTestInfo.amcs == ChartMode.OrderArea &&
                     isMouseIn &&
-                    hitTestInfo.amct == curOrderInfo.__nd8573be1bb31d86c8a1135bc)
+                    hitTestInfo.amct == curOrderInfo.Price)
                 {
                     CollectLinkedOrderIds(curOrderInfo, ordersInfo, locatedSpecificOrderIds);
                 }
@@ -1820,7 +1820,7 @@ namespace Scalper
 
             foreach (var curOrderInfo in ordersInfo)
             {
-                foreach (Order curOrder in curOrderInfo.__n574edefa1325840e119cbeaf())
+                foreach (Order curOrder in curOrderInfo.GetAllOrders())
                 {
                     // When collapseSpread is set, orders priced strictly inside the spread go into
                     // neither list. They are not drawn.
@@ -1832,7 +1832,7 @@ namespace Scalper
                     if (locatedSpecificOrderIds.Contains(((__na7f8801c06be0fead0fb6cf4)curOrder).__nb4423d8dd23c9c5c8b2fce91()))
                     {
                         out_OrdersInfoToHighlight.Add(curOrderInfo);
-                        locatedSpecificTicks.Add(curOrderInfo.__nd8573be1bb31d86c8a1135bc);
+                        locatedSpecificTicks.Add(curOrderInfo.Price);
                     }
                     else
                     {
@@ -1845,7 +1845,7 @@ namespace Scalper
             {
                 var curLevelItem = level2Items[i];
 
-                if (locatedSpecificTicks.Contains(curLevelItem.almz))
+                if (locatedSpecificTicks.Contains(curLevelItem.Price))
                 {
                     out_Lev2IndicesToHighlight.Add(i);
                 }
@@ -1866,13 +1866,13 @@ namespace Scalper
             IList<PriceLevelInfo> sourceForSearching,
             HashSet<string> out_orderIds)
         {
-            foreach (Order curOrder in targetOrderInfo.__n574edefa1325840e119cbeaf())
+            foreach (Order curOrder in targetOrderInfo.GetAllOrders())
             {
                 string orderId = curOrder.IsSLOrder || curOrder.IsTPOrder ? (curOrder.oQQB() == "-1" ? curOrder.__nb953191e2e13fb7d0b823fd1() : curOrder.oQQB()) : ((__na7f8801c06be0fead0fb6cf4)curOrder).__nb4423d8dd23c9c5c8b2fce91();
 
                 foreach (var curOrderInfo in sourceForSearching)
                 {
-                    foreach (Order innerOrder in curOrderInfo.__n574edefa1325840e119cbeaf())
+                    foreach (Order innerOrder in curOrderInfo.GetAllOrders())
                     {
                         if (innerOrder != null)
                         {

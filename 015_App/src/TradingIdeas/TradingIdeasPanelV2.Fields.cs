@@ -26,5 +26,11 @@ namespace TradingIdeas
         private TradingIdeasListControl<TradingIdeaControl> _listControlUser;
         private RiskDisclosureControl tradingIdeaDetachedControl;
         private Panel pnlContent;
+        /// <summary>The ideas cache the panel listens to (followed when the data cache changes).</summary>
+        private TradingIdeas.TradingIdeaCache cache;
+        /// <summary>The one open panel (ShowPanel opens at most one).</summary>
+        private static TradingIdeasPanelV2 m_panel;
+        /// <summary>Set while the panel itself reloads the list, so the list's filter events are not taken as the user's.</summary>
+        private bool suppressLoadStateEvents;
     }
 }

@@ -17,6 +17,8 @@ using Screens;
 using LorbeVik.Cache.Instruments;
 using TradingIdeas2;
 using Task = System.Threading.Tasks.Task;
+using Items;
+using TradingIdeasCache = TradingIdeas.TradingIdeaCache;
 
 namespace TradingIdeas
 {

@@ -75,9 +75,9 @@ namespace TradingIdeas2
             _strFormat = (StringFormat) RenderResources.TypographicFormat.Clone();
             DoubleBuffered = true;
             _frameDrawingHelper = new ChartPanelHost(this);
-            _frameDrawingHelper.DrawAction = PaintTo;
-            _frameDrawingHelper.DrawTimerAction = InvokeInvalidate;
-            JalleTor.Register(_frameDrawingHelper);
+            _frameDrawingHelper.PaintCallback = PaintTo;
+            _frameDrawingHelper.RefreshCallback = InvokeInvalidate;
+            ChartHostRegistry.Register(_frameDrawingHelper);
             Text = text;
         }
 
@@ -99,13 +99,13 @@ namespace TradingIdeas2
             {
                 Graphics gr = e.Graphics;
                 IntPtr hdc = gr.GetHdc();
-                IntPtr memDc = JalleTor.CreateCompatibleDC(hdc);
+                IntPtr memDc = ChartHostRegistry.CreateCompatibleDC(hdc);
                 GdiNative.SelectObject(memDc, _frameDrawingHelper.BitmapHandle);
                 // Copies the off-screen bitmap kept by the host onto the window. The paint handler
                 // itself never draws text, so what shows is whatever the last PaintTo call
                 // rendered at the buffer size.
-                JalleTor.BitBlt(hdc, 0, 0, _bufferWidth, _bufferHeight, memDc, 0, 0, JalleTor.TernaryRasterOperations.SRCCOPY);
-                JalleTor.DeleteDC(memDc);
+                ChartHostRegistry.BitBlt(hdc, 0, 0, _bufferWidth, _bufferHeight, memDc, 0, 0, ChartHostRegistry.TernaryRasterOperations.SRCCOPY);
+                ChartHostRegistry.DeleteDC(memDc);
                 gr.ReleaseHdc(hdc);
             }
             catch
@@ -123,7 +123,7 @@ namespace TradingIdeas2
             // the height.
             if(_bufferWidth > 0 && _bufferHeight > 0)
             {
-                _frameDrawingHelper.SetBufferSize(_bufferWidth, _bufferHeight);
+                _frameDrawingHelper.SetSize(_bufferWidth, _bufferHeight);
                 _frameDrawingHelper.NeedsRedraw = true;
             }
 
@@ -346,7 +346,7 @@ namespace TradingIdeas2
             {
                 // Unregistering first stops the registry from driving a host that is about to be
                 // disposed.
-                JalleTor.Unregister(_frameDrawingHelper);
+                ChartHostRegistry.Unregister(_frameDrawingHelper);
                 _frameDrawingHelper?.Dispose();
             }
             catch

@@ -6,6 +6,9 @@ using Resources;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using ILocalizableControl = Charting.ILocalizable;
+using IThemeble = Resources.IThemeable;
+using TradingStrategy = global::TradingIdeas.TradingIdea;
 
 namespace TradingIdeas2
 {

@@ -30,6 +30,11 @@ namespace TradingIdeas2
         private bool needsRefresh;
         private TradingIdeaData tradingIdea;
         private bool ideaWasRemoved;
+        private System.EventHandler OnDataTelroNexteChanged;
+        private System.Action OnQuantityTypeChanged;
+        private com.TalnoNor.Trading.cache.ProductType previousProductType;
+        private com.TalnoNor.Trading.cache.ProductType currentProductType;
+        private bool isReadOnly;
         private AdvancedStyle.AdvancedButton btnBuySellOrder;
         private AdvancedStyle.AdvancedLabel lblLimitPriceValue;
         private AdvancedStyle.AdvancedLabel lblStopLossPrice;

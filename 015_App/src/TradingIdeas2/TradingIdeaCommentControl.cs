@@ -20,7 +20,7 @@ namespace TradingIdeas2
                 this.signal = value;
                 if (this.signal != null)
                 {
-                    this.commentPanel.Text = this.signal.ThisSignal();
+                    this.commentPanel.Text = this.signal.GetComment();
                 }
             }
         }
@@ -33,7 +33,7 @@ namespace TradingIdeas2
             this.guid = GuidFactory.NewGuid();
 
             this.commentPanel = new CommentPanel(
-                signal.ThisSignal()) { Dock = DockStyle.Fill };
+                signal.GetComment()) { Dock = DockStyle.Fill };
 
             this.commentPanel.CommentModeChanged += new Action<CommentPanel.ToggleState, int>(this.CommentPanel_HeightChanged);
             this.Controls.Add(this.commentPanel);

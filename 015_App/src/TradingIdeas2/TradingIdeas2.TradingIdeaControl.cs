@@ -27,6 +27,7 @@ namespace TradingIdeas2
   using com.TalnoNor.Trading.util;
   using LorbeVik.Cache.Instruments;
   using TradingIdeaInfo = global::TradingIdeas.TradingSignal;
+  using TradingStrategy = global::TradingIdeas.TradingIdea;
   using Items;
   using ICollapsibleItem = Collapsible.ICollapsible;
   using IItemListControl = Collapsible.IHeightCoordinator;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.cache;
 using ThemeSettings = Session.SessionSettings;
+using PanelItem = MarketDepth.AccountDetailRow;
 
 namespace VerticalPanelProviders
 {

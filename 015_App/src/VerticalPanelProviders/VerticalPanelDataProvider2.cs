@@ -5,6 +5,7 @@ using com.TalnoNor.Trading.controls.cache;
 using AppPaths;
 using Themes;
 using ThemeSettings = Session.SessionSettings;
+using PanelItem = MarketDepth.AccountDetailRow;
 
 namespace VerticalPanelProviders
 {

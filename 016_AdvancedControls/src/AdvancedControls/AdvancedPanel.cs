@@ -42,6 +42,11 @@ namespace AdvancedControls {
 			}
 
 			public Color InnerColor = Color.Empty;
+
+			public Color Color {
+				get => OuterColor;
+				set => OuterColor = value;
+			}
 			private Color outerColor = Color.Empty;
 			public bool Visible = true;
 		}

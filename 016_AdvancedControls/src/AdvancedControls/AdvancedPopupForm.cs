@@ -46,6 +46,20 @@ namespace AdvancedControls
 		private bool leftButtonPressed;
 		protected bool mouseInside;
 
+		/// <summary>Whether the popup hides itself when it loses activation.</summary>
+		public bool CloseOnDeactivate { get; set; }
+
+		public bool KeepOnTop { get => TopMost; set => TopMost = value; }
+
+		public bool IsMouseOver => mouseInside;
+
+		protected override void OnDeactivate(EventArgs e)
+		{
+			base.OnDeactivate(e);
+			if (CloseOnDeactivate)
+				Hide();
+		}
+
 		/// <summary>
 		/// Static so the delegate passed to native code stays referenced while the hook is
 		/// installed; it also allows only one hooked popup at a time.

@@ -14,7 +14,7 @@ namespace AdvancedControls
 	/// disabled, error, read-only, focus or hover state.
 	/// </summary>
 	[ComponentName("NumericControl")]
-	public class NumericControl : UserControl, ILabeledButton, IStateImageProvider, IThemeListener, ISupportInitialize, IIdentifiedItem
+	public partial class NumericControl : UserControl, ILabeledButton, IStateImageProvider, IThemeListener, ISupportInitialize, IIdentifiedItem
 	{
 		public AdvancedNumeric InnerNumeric;
 
@@ -57,6 +57,7 @@ namespace AdvancedControls
 			InnerNumeric.ValueChanged += OnInnerValueChanged;
 			InnerNumeric.Name = "innerAdvancedNumeric";
 			InnerNumeric.KeyUp += OnInnerKeyUp;
+			InnerNumeric.KeyDown += OnInnerKeyDown;
 
 			// Left padding sets the inner control's Left in UpdateInnerLayout; changing it
 			// triggers a relayout.
@@ -141,7 +142,7 @@ namespace AdvancedControls
 		void OnInnerValueChanged( object sender, EventArgs e )
 		{
 			// Forwards the inner control as sender, not this wrapper.
-			if ( ValueChangedHandler != null )
+			if ( ValueChangedHandler != null && !SuppressEvents )
 				ValueChangedHandler( sender, e );
 		}
 

@@ -293,6 +293,13 @@ namespace Drawing
 
 		public Font GetSmallFont() => Font11;
 
+		// The font of plain text and of input controls.
+		public Font GetTextFont() => Font12;
+
+		public Font GetControlFont() => Font12;
+
+		public FontFamily GetFontFamily() => DrawingFontFamily;
+
 		public Font FormFont
 		{
 			get { return Font12; }

@@ -130,6 +130,11 @@ namespace ChartStyles
         public bool VisibleThicknessSelector { get { return width; } set { width = value; } }
         /// <summary>The editor shows the on/off check box of the line.</summary>
         public bool HasVisibility { get { return ShowCheckBox; } set { ShowCheckBox = value; } }
+
+        // The scalper's pen settings name the check state Enabled/_convertForeignValues and the check box IsEx.
+        public bool Enabled { get { return Checked; } set { Checked = value; } }
+        public bool _convertForeignValues { get { return Checked; } set { Checked = value; } }
+        public bool IsEx { get { return ShowCheckBox; } set { ShowCheckBox = value; } }
         /// <summary>The editor shows an Apply button, offers "no colour", and shows the outer-lines switch.</summary>
         public bool ShowApply { get; set; }
         public bool AllowNoneColor { get; set; }

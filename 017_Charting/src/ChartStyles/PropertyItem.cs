@@ -68,6 +68,7 @@ namespace ChartStyles
         public static PropertyItem GetFirstRecordByName(ArrayList properties, string name) { return Find(properties, name); }
         public static PropertyItem RetrieveWith(ArrayList properties, string name) { return Find(properties, name); }
         public static PropertyItem __n15cc978ea4aca51199574e49(ArrayList properties, string name) { return Find(properties, name); }
+        public static new PropertyItem FindPropertyByName(ArrayList properties, string name) { return Find(properties, name); }
 
         /// <summary>
         /// The value of the setting of the given name, or the default when the list has none.
@@ -326,6 +327,19 @@ namespace ChartStyles
         /// The number of decimals follows a scale's number of points (0: whole numbers).
         /// </summary>
         public void SetPointsCount(int count) { DecimalPlaces = count; }
+
+        // The scalper's settings list names the same members: its place in the group, the "#1#title" separator
+        // it is shown under, the parent switch state that enables it and the parent value it is enabled for,
+        // its default value, its combo items, the names of the settings that depend on it, and its decimals.
+        public int ValueGroup { get { return SortIndex; } set { SortIndex = value; } }
+        public string CategoryItemName { get { return ParentGroup; } set { ParentGroup = value; } }
+        public bool _dependence { get { return Enabled; } set { Enabled = value; } }
+        public object defValue { get { return CompareValue; } set { CompareValue = value; } }
+        public object DefValue { get { return DefaultValue; } set { DefaultValue = value; } }
+        public object[] Combo { get { return Items; } set { Items = value; } }
+        public List<string> _fltr__filterForeignValues { get { return DependentNames ?? (DependentNames = new List<string>()); } set { DependentNames = value; } }
+        public void SetPlaces(int value) { DecimalPlaces = value; }
+        public bool ReadOnly { get { return IsReadOnly; } set { IsReadOnly = value; } }
 
         #endregion
     }

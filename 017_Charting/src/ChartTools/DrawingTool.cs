@@ -1457,7 +1457,18 @@ namespace ChartTools
         public double[][] DataPoints => points;
         public double[][] ValuePoints => points;
         public int PointsCount => points == null ? 0 : points.Length;
-        public int PointCount => PointsCount;
+        /// <summary>The number of points; setting it adds empty points or drops the last ones (AddPoints/RemovePoints).</summary>
+        public int PointCount
+        {
+            get { return PointsCount; }
+            set
+            {
+                if (value > PointsCount)
+                    AddPoints(value - PointsCount);
+                else if (value < PointsCount)
+                    RemovePoints(PointsCount - value);
+            }
+        }
         public int TotalPointsCount => PointsCount;
 
         /// <summary>

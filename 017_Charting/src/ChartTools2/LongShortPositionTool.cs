@@ -7,6 +7,7 @@ using System.Drawing.Drawing2D;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache.Tools;
 using static com.TalnoNor.Trading.util.Utils;
+using GraphicsCache = ChartStyles.BrushCache;
 
 namespace ChartTools2 {
 	partial class LongShortPositionTool : ChartTools.DrawingTool {
@@ -314,6 +315,10 @@ namespace ChartTools2 {
         protected internal SolidBrush stopLossOpaqueBrush;
         protected internal SolidBrush takeProfitBrush;
         protected internal SolidBrush takeProfitOpaqueBrush;
+        protected internal PositionCalculator positionCalculator;
+
+        /// <summary>The position's figures (quantity, amounts at the stop and the target, P&amp;L) the renderer shows.</summary>
+        public PositionCalculator Calculator => positionCalculator;
 
         #endregion
     }

@@ -289,7 +289,8 @@ namespace Charting
         protected internal AdvancedChartControl _colorTradeChart;
         protected internal int _line;
         protected internal bool _skipDraw;
-        public virtual Indicators.IndicatorBase Indicator { get; set; }
+        /// <summary>The indicator drawn: a script indicator (IndicatorPlate) or a vector indicator (ColoredIndicator), both script items.</summary>
+        public virtual Indicators.IScriptItem Indicator { get; set; }
 
         /// <summary>
         /// Whether this renderer draws the indicator of that name (and, for WindowFind, that

@@ -55,6 +55,8 @@ namespace Charting
         public ChartSettings DataSource => this.ChartModel;
         public TimeFrameInfo TimeFrame => this.CurrentTimeFrame;
         public IInstrument Instrument => this.CurrentInstrument;
+        public TradableInstrument GetInstrument() { return this.CurrentInstrument; }
+        public com.TalnoNor.Trading.cache.Account GetAccount() { return this.CurrentAccount; }
         public ChartHost CashItem => this.CurrentCashItem;
         /// <summary>The main series' price scale settings (scale type: normal, logarithmic, percent; its converters).</summary>
         public CashItemSettings PriceScale => this.MainSeries?.Scale;
@@ -140,6 +142,9 @@ namespace Charting
         internal DividendsInfoWindow Dividends => this.TimeLabelRenderer;
         public HighLowOverlay DayRange => this.HighLowRenderer;
         public ChartWindowManager MainChart => this.WindowsContainer;
+        public ChartWindowManager eir => this.WindowsContainer;
+        /// <summary>The chart's own context menu (the panel's shared menu, or a chart's own), shown instead of the default one.</summary>
+        public System.Windows.Forms.ContextMenuStrip ChartMenu { get { return this.ContextMenuOverride; } set { this.ContextMenuOverride = value; } }
         public ChartScrollBar Navigator => this.WindowsContainer?.Navigator;
         public ChartScrollBar ScrollBar => this.WindowsContainer?.Navigator;
 

@@ -138,6 +138,7 @@ namespace Charting
         }
 
         public ValueConverter Converter => ActiveConverter;
+        public ValueConverter hvr => ActiveConverter;
 
         /// <summary>
         /// The converters of the scale types under the names the drawings use (the second and

@@ -80,6 +80,7 @@ namespace Charting
         public string ImagePath => Caption;
         public string CheckedImagePath => HintKey;
         public string TooltipKey => ButtonKey;
+        public string Tooltip => ButtonKey;
 
         /// <summary>
         /// The state under the names the settings model reads: whether the action is offered, and

@@ -1486,7 +1486,20 @@ namespace Charting
 
             public bool IsDragging => DraggedPoint != -1 || owner != null && owner.movement != null && owner.movement.IsMoving;
 
-            public bool IsCreating => owner?.drawingTool != null && owner.drawingTool.State == ChartTools.DrawingState.Creating;
+            /// <summary>The drawing is being created (its tool's state); clearing it ends the creation (normal state).</summary>
+            public bool IsCreating
+            {
+                get { return owner?.drawingTool != null && owner.drawingTool.State == ChartTools.DrawingState.Creating; }
+                set
+                {
+                    if (owner?.drawingTool == null)
+                        return;
+                    if (value)
+                        owner.drawingTool.State = ChartTools.DrawingState.Creating;
+                    else if (owner.drawingTool.State == ChartTools.DrawingState.Creating)
+                        owner.drawingTool.State = ChartTools.DrawingState.UnlockedLocation;
+                }
+            }
 
             public int fsi { get { return SelectedPoint; } set { SelectedPoint = value; } }
             public ChartMode hzn { get { return Mode; } set { Mode = value; } }

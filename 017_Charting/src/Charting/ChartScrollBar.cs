@@ -261,6 +261,10 @@ namespace Charting {
         protected internal enum DragState2 { None = 0, Dragging = 1 }
         protected internal enum ThumbState { Normal = 0, Hot = 1 }
         protected internal static int defaultSize;
+        /// <summary>The scroll bar's height as the layouts reserve it (defaultSize).</summary>
+        public static int DefaultHeight => defaultSize;
+        /// <summary>The scroll bar's area, as the layout sets it (bounds).</summary>
+        public ref Rectangle DrawingRegion => ref bounds;
         protected internal bool drawEnabled;
         public bool IsExtended { get; set; }
         public bool IsVisible { get; set; }

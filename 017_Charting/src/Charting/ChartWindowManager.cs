@@ -688,6 +688,7 @@ namespace Charting
 
         public List<ChartWindow> Windows => windows;
         public List<ChartWindow> Windows2 => windows;
+        public List<ChartWindow> gat => windows;
         public List<ChartIndicatorBase> SharedRenderers => overlays;
         protected List<ChartIndicatorBase> mRenderers => overlays;
 
@@ -707,6 +708,9 @@ namespace Charting
         /// The first window, or the main one when there is none yet.
         /// </summary>
         public ChartWindow PrimaryWindow => windows.Count > 0 ? windows[0] : chart;
+
+        /// <summary>The window the overlays (scroll bar, zoom buttons) are drawn against: the main window.</summary>
+        public ChartWindow CurrentWindow => chart;
 
         protected Rectangle bounds => LayoutRect;
 

@@ -5,6 +5,7 @@ using DataSources;
 using Instruments;
 using TooltipTypes;
 using AppHost;
+using AllowedState = App.Trading.MultiInstruments.DataTelroNexte;
 
 
 namespace Charting

@@ -18,7 +18,7 @@ namespace Charting
             cof = new int[] { Color.Blue.ToArgb(), Color.Red.ToArgb(), Color.Yellow.ToArgb(), Color.Green.ToArgb() };
         }
 
-        public override IndicatorBase Indicator
+        public override Indicators.IScriptItem Indicator
         {
             get { return cob; }
         }

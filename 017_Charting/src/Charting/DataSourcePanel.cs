@@ -9,6 +9,7 @@ using TooltipTypes;
 using ChartStyles;
 using Common;
 using AppHost;
+using AllowedState = App.Trading.MultiInstruments.DataTelroNexte;
 
 namespace Charting
 {

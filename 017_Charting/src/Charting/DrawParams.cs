@@ -53,6 +53,7 @@ namespace Charting
         public AdvancedChartRenderer seriesItem => SeriesRenderer;
         public AdvancedChartControl chart => Chart;
         public AdvancedChartControl ChartInfo => Chart;
+        public AdvancedChartRenderer Context => SeriesRenderer;
         public AdvancedChartRenderer SeriesItem => SeriesRenderer;
         public AdvancedChartRenderer minuteSeriesData => SeriesRenderer;
         public AdvancedChartRenderer SeriesData => SeriesRenderer;

@@ -8,7 +8,7 @@ namespace Charting {
     public partial class IndicatorPlate : AdvancedChartBaseIndicatorRenderer, ChartStyles.__nec5542474818adc98636b3ca, ChartStyles.ChildTool,
         ChartStyles.__nd0ad90fc11ac1208faa4c6f2 {
 
-        public override Indicators.IndicatorBase Indicator {
+        public override Indicators.IScriptItem Indicator {
             get { return indicatorModule; }
         }
 
@@ -28,7 +28,7 @@ namespace Charting {
             get {
                 // Data is valid only when it exists for the chart's current timeframe. The check
                 // is repeated on every draw and every autoscale pass.
-                if (indicatorModule != null && indicatorModule.__n8216e8b044f26b59c0fb83e8 != null && indicatorModule.__n8216e8b044f26b59c0fb83e8.__n54042078ee2b5f084e6e82d0(cne.CurrentTimeFrame)) {
+                if (indicatorModule != null && indicatorModule.TimeFrameFilter != null && indicatorModule.TimeFrameFilter.Matches(cne.CurrentTimeFrame)) {
                     return true;
                 }
                 return false;
@@ -623,7 +623,7 @@ namespace Charting {
 
         public override bool WindowFindByName(string name,
                                               ref int winNum) {
-            if (indicatorModule == null || indicatorModule.__ndaa7683ada1ff625c1652055() != name) {
+            if (indicatorModule == null || indicatorModule.Name != name) {
                 return false;
             }
             // Reports the window number this plate is drawn in.

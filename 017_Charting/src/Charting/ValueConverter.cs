@@ -54,6 +54,7 @@ namespace Charting
         public double __n028eb6a04815935da14a7fbf(double value) { return FromScale(value); }
         public double ConvertBack(double value) { return FromScale(value); }
         public double Transform(double originalValue) { return ToScale(originalValue); }
+        public double InverseTransform(double value) { return FromScale(value); }
         public double Revert(double value) { return FromScale(value); }
         public double fromScale(double value) { return FromScale(value); }
 

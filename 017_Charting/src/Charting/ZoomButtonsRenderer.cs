@@ -16,6 +16,9 @@ namespace Charting
 		private ChartDragDirection _mouseOnButton;
 		private bool _centeredZoomEnabled;
 
+		/// <summary>The area of the buttons (the strip right of the scroll bar), set by the chart's layout.</summary>
+		private Rectangle _renderBounds;
+		public ref Rectangle ButtonsRegion => ref _renderBounds;
 		private Rectangle _plusButtonRect;
 		private Rectangle _minusButtonRect;
 		private Rectangle _zoomButtonRect;

@@ -27,7 +27,7 @@ namespace Charting
     /// <summary>The details of a scroll command (ChartProperty.ScrollChart): the drag direction and the mouse point.</summary>
     public class ChartActionArgs
     {
-        public ChartActionArgs(ChartDragDirection direction, Point location)
+        public ChartActionArgs(ChartDragDirection direction, Point location = default(Point))
         {
             Direction = direction;
             Location = location;

@@ -11,6 +11,11 @@ namespace Resources
 
         public const string Secondary = "secondary";
 
+        /// <summary>The program's title (its product name), as message boxes and windows show it.</summary>
+        public static string GetTitle() { return global::Charting.ActiveTradeManager.GetProductName(); }
+        public static string GetApplicationTitle() { return GetTitle(); }
+        public static string MainTitle() { return GetTitle(); }
+
         /// <summary>
         /// The kinds of client program a user logs in with (the int code of User.ClientType).
         /// </summary>

@@ -17,6 +17,7 @@ namespace TooltipTypes
         public static ToolTipR GetInstance() { return instance; }
         public static ToolTipR Current() { return instance; }
         public static ToolTipR Instance() { return instance; }
+        public static ToolTipR Current2() { return instance; }
 
         public void SetToolTip(Control control, string text, Image image, Rectangle screenArea, bool showImmediate, bool forceShow)
         {
@@ -57,5 +58,87 @@ namespace TooltipTypes
         {
             SetToolTip(control, text, showImmediate, forceShow);
         }
+
+        #region The same under the names the panels and screens use
+
+        public void SetTooltip(Control control, string text, bool showImmediate, bool forceShow)
+        {
+            SetToolTip(control, text, showImmediate, forceShow);
+        }
+
+        public void ShowToolTip(Control control, string text, bool showImmediate, bool forceShow)
+        {
+            SetToolTip(control, text, showImmediate, forceShow);
+        }
+
+        /// <summary>The tooltip opens on the given side of the screen area (Rectangle.Empty: of the control).</summary>
+        public void SetTooltip(Control control, string text, TooltipPlacement placement, Rectangle screenArea, bool showImmediate = false, bool forceShow = false)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                SetToolTip(control, null, showImmediate, forceShow);
+                return;
+            }
+            ToolTipForm.Instance.ShowTipDirected(control, text, placement, screenArea, showImmediate, forceShow);
+        }
+
+        public void ShowTooltip(Control control, string text, TooltipPlacement placement, Rectangle screenArea, bool showImmediate = false, bool forceShow = false)
+        {
+            SetTooltip(control, text, placement, screenArea, showImmediate, forceShow);
+        }
+
+        /// <summary>
+        /// The text shows as the control's tooltip only while the control's own text does not fit in it: checked
+        /// each time the mouse enters the control.
+        /// </summary>
+        public void ShowTooltipWhenOverflow(Control control, string text, bool showImmediate, bool forceShow)
+        {
+            if (control == null)
+                return;
+            overflowTips[control] = text;
+            if (!overflowHooked.Contains(control))
+            {
+                overflowHooked.Add(control);
+                control.MouseEnter += (sender, e) =>
+                {
+                    string tip;
+                    if (!overflowTips.TryGetValue(control, out tip))
+                        return;
+                    bool overflows = TextRenderer.MeasureText(control.Text ?? string.Empty, control.Font).Width > control.ClientSize.Width;
+                    SetToolTip(control, overflows ? tip : null, showImmediate, forceShow);
+                };
+                control.Disposed += (sender, e) =>
+                {
+                    overflowTips.Remove(control);
+                    overflowHooked.Remove(control);
+                };
+            }
+        }
+
+        private readonly System.Collections.Generic.Dictionary<Control, string> overflowTips = new System.Collections.Generic.Dictionary<Control, string>();
+        private readonly System.Collections.Generic.HashSet<Control> overflowHooked = new System.Collections.Generic.HashSet<Control>();
+
+        public void RemoveTooltip(Control control)
+        {
+            ToolTipForm.Instance.RemoveTip(control);
+        }
+
+        public void RemoveToolTip(Control control)
+        {
+            RemoveTooltip(control);
+        }
+
+        public void HideTooltip(Control control)
+        {
+            ToolTipForm.Instance.HideTip();
+        }
+
+        /// <summary>Drops a tooltip waiting to appear (and the one shown).</summary>
+        public void ClearPending()
+        {
+            ToolTipForm.Instance.HideTip();
+        }
+
+        #endregion
     }
 }

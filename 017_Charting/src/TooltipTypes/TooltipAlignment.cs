@@ -20,5 +20,7 @@ namespace TooltipTypes
         Sign = 12,
         /// <summary>Centred over the anchor.</summary>
         Center = 13,
+        /// <summary>At the mouse (the data source panel's name of FollowCursor).</summary>
+        Mouse = FollowCursor,
     }
 }

@@ -32,7 +32,7 @@ namespace AlertManagement
     /// Keeps the alert set in step with server alert messages. Messages are queued through a
     /// buffered processor, and total and active counts are kept alongside the dictionary.
     /// </summary>
-    public class AlertManager : IDisposable
+    public partial class AlertManager : IDisposable
     {
         public event Action<InstrumentAlert> AlertCreated
         {

@@ -37,11 +37,6 @@ namespace AlertManagement
                 this.condition = value;
             }
         }
-        public AlertType GetAlertType() { return AlertType; }
-        public void SetAlertType(AlertType value) { AlertType = value; }
-        public AlertCondition GetCondition() { return Condition; }
-        public void SetCondition(AlertCondition value) { Condition = value; }
-
         public const string XmlElementName = "InstrumentAlertSettings";
 
         public static InstrumentAlertSettings Default

@@ -28,6 +28,12 @@ namespace AlertSettings
             set { this._alertCondition = value; }
         }
 
+        // The accessor forms the alert screens use.
+        public AlertType GetAlertType() { return AlertTypeValue; }
+        public void SetAlertType(AlertType value) { AlertTypeValue = value; }
+        public AlertCondition GetCondition() { return AlertConditionValue; }
+        public void SetCondition(AlertCondition value) { AlertConditionValue = value; }
+
         public static InstrumentAlertSettings Default
         {
             get { return new InstrumentAlertSettings(); }
@@ -133,6 +139,14 @@ namespace AlertSettings
             get => this._notifications;
             set => this._notifications = value;
         }
+
+        // The accessor forms the alert screen uses.
+        public AlertImportance GetImportance() { return Importance; }
+        public void SetImportance(AlertImportance value) { Importance = value; }
+        public AlertNotification GetNotifications() { return Notifications; }
+        public void SetNotifications(AlertNotification value) { Notifications = value; }
+        public AlertAfterExecuteAction GetAfterExecuteAction() { return AfterExecuteAction; }
+        public void SetAfterExecuteAction(AlertAfterExecuteAction value) { AfterExecuteAction = value; }
         #endregion
 
         #region Constructors

@@ -14,6 +14,9 @@ namespace Charting
         public Color GetSecondColor() { return SecondColor; }
         public Color GetFirst() { return FirstColor; }
         public Color GetSecond() { return SecondColor; }
+        // The scalper's pairs are (background, foreground).
+        public Color GetBackground() { return FirstColor; }
+        public Color GetForeground() { return SecondColor; }
         public string GetFirstText() { return Title; }
         public string GetSecondText() { return Subtitle; }
     }

@@ -107,6 +107,8 @@ namespace Charting
 		// A switch the server's rules give the user (a function or a flag such as TERMINAL_HTML).
 		public bool GetSetting(string name) { return this.IsFunctionAllowed(name); }
 		public bool GetBoolProperty(string name) { return this.IsFunctionAllowed(name); }
+		// The text of a server parameter (rule value) for the account.
+		public string GetSetting(string name, Account account) { return this.DCache?.Rules?.GetRuleValue(name, account); }
 		public bool HasPermission(string name) { return this.IsFunctionAllowed(name); }
 		public bool HasPermission(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool IsFunctionEnabled(string name) { return this.IsFunctionAllowed(name); }

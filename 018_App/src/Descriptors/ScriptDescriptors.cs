@@ -45,6 +45,17 @@ namespace Descriptors {
 		Kind2,
 		Kind3,
 		Kind4,
-		Kind5
+		Kind5,
+		// The kinds by name: the editor's lists (functions, variables, inputs, constants) and the
+		// descriptors' own names of the same kinds; a function's formal parameter is a kind of its own.
+		Functions = Kind0,
+		Function = Kind0,
+		Variables = Kind1,
+		VARIABLE = Kind1,
+		enVariableDR = Kind1,
+		Inputs = Kind2,
+		Constants = Kind3,
+		Constant = Kind3,
+		Parameter = Kind4
 	}
 }

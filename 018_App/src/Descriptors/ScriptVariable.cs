@@ -320,7 +320,7 @@ namespace Descriptors
 			  dataType = value;
 			  // Integers get step 1 and no decimals. Every other type gets step 0.0001 and 4
 			  // decimals.
-			  if(value==ScriptDataTypes.Integer)
+			  if(value==ScriptDataTypes.Int)
 			  {
 				step = 1;
 				precision = 0;

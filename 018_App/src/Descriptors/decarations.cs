@@ -4,6 +4,7 @@ using System.Xml;
 using System.Reflection;
 using System.Collections.Generic;
 using Runtime.Shared;
+using DescriptorKind = Descriptors.DescriptorSelector;
 using ScriptCompilerServices;
 using GeneratorReturnCodes = ScriptCompilerServices.CodeGenerator.GeneratorReturnCodes;
 
@@ -63,6 +64,16 @@ namespace Descriptors
 		}
 
         public System.Xml.XmlNodeList XmlNodes;
+
+		/// <summary>The item's group and definition text (the language definition fills it).</summary>
+		public string Description;
+
+		/// <summary>The item's documentation nodes (XmlNodes).</summary>
+		public System.Xml.XmlNodeList Documentation
+		{
+			get { return this.XmlNodes; }
+			set { this.XmlNodes = value; }
+		}
 		protected int positionInText;
 		public int PositionInText
 		{

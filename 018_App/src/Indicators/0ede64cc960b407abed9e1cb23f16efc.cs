@@ -64,6 +64,9 @@ namespace Indicators
 
         string Name { get; set; }
 
+        /// <summary>The indicator's settings list (both the vector and the script indicators have it).</summary>
+        System.Collections.ArrayList Properties { get; }
+
         int Period { get; }
 
         com.TalnoNor.Trading.cash.PriceType PriceType { get; set; }

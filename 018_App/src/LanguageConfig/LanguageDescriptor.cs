@@ -624,6 +624,7 @@ namespace ModuleExports
 {
     using System;
     using System.Xml;
+    using ConnectionState = ModuleExports.ImportedConstRefKind;
                          
     using Descriptors;
 	using Bytecode;
@@ -1259,6 +1260,7 @@ namespace Descriptors
 	using System;
 	using System.Xml;
 	using System.Collections;
+	using DescriptorKind = Descriptors.DescriptorSelector;
 	
 	using Bytecode;
 	using Runtime.Shared;

@@ -20,6 +20,7 @@ namespace OrderTypes
 		}
 
 		public bool Enabled2 = true;
+		public bool Enabled { get => Enabled2; set => Enabled2 = value; }
 
 		public bool FilterAlert;
 

@@ -23,6 +23,18 @@ public class StatementProfile
     public int    timesCalled;
     public long   ticks;
 
+    // The profiler panel's names: the statement's start line and column, end column, calls,
+    // working time (ticks) and the function it belongs to.
+    public int    StartLine => StartX;
+    public int    StartColumn => StartY;
+    public int    EndColumn => EndY;
+    public int    CallNbr => timesCalled;
+    public long   WorkingTime => ticks;
+    public string FunctionName => Signature;
+    public long   TotalTime => ticks;
+    public int    HitCount => timesCalled;
+    public int    Line => StartX;
+
     public Dictionary<long, Stopwatch> Stopwatches = new Dictionary<long, Stopwatch>();
 
     /// <summary>

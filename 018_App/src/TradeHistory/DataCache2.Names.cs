@@ -40,7 +40,10 @@ namespace TradeHistory
 		/// The connection's users as the account rows reach them: GetUsers().GetCurrentUser() is the
 		/// user logged in on this connection.
 		/// </summary>
-		public OrderTypes.CrossRatesCache CrossRateProvider { get { return CrossRates; } }
+		public CrossRatesCache CrossRateProvider { get { return CrossRates; } }
+
+		/// <summary>The connection's trading ideas (strategies and their signals).</summary>
+		public TradingIdeas.TradingIdeaCache IdeasCache { get { return quoteCache; } }
 
 		public DataCache2 GetUsers() { return this; }
 		public User GetCurrentUser() { return LoginInfo?.CurrentUser; }

@@ -466,6 +466,14 @@ namespace TradingIdeas
 
         public event ItemEventHandler SignalRemoved;
 
+        // The handler forms the ideas panel subscribes with.
+        public void AddSignalAddedHandler(ItemEventHandler handler) { SignalAdded += handler; }
+        public void RemoveSignalAddedHandler(ItemEventHandler handler) { SignalAdded -= handler; }
+        public void AddSignalUpdatedHandler(ItemEventHandler handler) { SignalUpdated += handler; }
+        public void RemoveSignalUpdatedHandler(ItemEventHandler handler) { SignalUpdated -= handler; }
+        public void AddSignalRemovedHandler(ItemEventHandler handler) { SignalRemoved += handler; }
+        public void RemoveSignalRemovedHandler(ItemEventHandler handler) { SignalRemoved -= handler; }
+
         public event ItemEventHandler OrderPlaced;
 
         public event ItemEventHandler SignalExpired;

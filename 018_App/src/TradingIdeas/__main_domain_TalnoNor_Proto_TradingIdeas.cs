@@ -144,6 +144,8 @@ namespace TradingIdeas
             private set => signal = value;
         }
 
+        public TradingSignal GetSignal() { return Signal; }
+
         public SignalEventArgs(TradingSignal signal) => Signal = signal;
     }
 
@@ -302,7 +304,7 @@ namespace TradingIdeas
     /// <summary>
     /// Объект данных торгового сигнала
     /// </summary>
-    public class TradingSignal
+    public partial class TradingSignal
     {
         /// <summary>
         /// Базовый инструмент сигнала

@@ -22,6 +22,10 @@ namespace Visuals
         Bit8=256,
         Bit9=512,
         Bit10=1024,
+        // Modifiers in the order private, internal, protected, public, abstract, virtual, sealed,
+        // static (Bit7), override, readonly, const (Bit10).
+        Static=Bit7,
+        Const=Bit10,
         Bit11=2048,
         Bit12=4096,
         Bit13=8192,

@@ -13,6 +13,10 @@ namespace Visuals
         Option2=2,
         Option4=4,
         Option8=8,
-        Option16=16
+        Option16=16,
+        // Parameter modifiers: In = Option1, Out = Option2, Ref = Option4, Params = Option8,
+        // Optional = Option16.
+        Out=Option2,
+        Ref=Option4
     }
 }

@@ -19,6 +19,8 @@ namespace Visuals
         Style11=11,
         Style12=12,
         Style13=13,
-        Style14=14
+        Style14=14,
+        // Assignment operators: None = Style0, Assign (=) = Style1, then the compound ones.
+        Assign=Style1
     }
 }

@@ -28,6 +28,8 @@ using ApplicationHost = Charting.UserSession;
 using AppContext = Core2.AppContext;
 using static com.TalnoNor.Trading.util.Utils;
 using InfoLabel2 = InfoLabels.ValueLabel;
+using PropertyBag = AlertManagement.AlertSettingsPage;
+using AlertManager = AlertManagement.AlertManager;
 
 namespace App.Alerts
 {

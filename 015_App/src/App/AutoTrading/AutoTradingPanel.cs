@@ -1149,13 +1149,13 @@ namespace App.AutoTrading
 						for (int i = 0; i < properties.Count; i++)
 						{
 							PropertyItem property = (PropertyItem)properties[i];
-							if (property.Name() == "Mode")
+							if (property.Name == "Mode")
 							{
 								properties.RemoveAt(i--);
 							}
-							else if (property.Name().StartsWith("#"))
+							else if (property.Name.StartsWith("#"))
 							{
-								PropertyItem newProperty = PropertyItem.GetMyProperty(newProperties, property.Name());
+								PropertyItem newProperty = PropertyItem.GetMyProperty(newProperties, property.Name);
 								if (newProperty == null || newProperty.GetPropertyType() != property.GetPropertyType())
 									properties.RemoveAt(i--);
 							}
@@ -1958,25 +1958,25 @@ namespace App.AutoTrading
 				if (property.GetMyPanelsCategory() == "property.hidden")
 					continue;
 
-				if (property.Name() == "Period")
+				if (property.Name == "Period")
 					continue;
 
-				if (property.Name() == "Account")
+				if (property.Name == "Account")
 				{
 					property.SetCategory("6_main_params");
-					property.SetDisplayName(Resources.Contains("property." + property.Name()) ? Resources.Translate("property." + property.Name()) : property.Name());
+					property.SetDisplayName(Resources.Contains("property." + property.Name) ? Resources.Translate("property." + property.Name) : property.Name);
 
-					if (property.Name() == "Account" && (Resources.IsHidden("builder.panel.properties.Account") || ShellContext.GetInstance().TradingManager.IsOffline()))
+					if (property.Name == "Account" && (Resources.IsHidden("builder.panel.properties.Account") || ShellContext.GetInstance().TradingManager.IsOffline()))
 						property.Enabled = false;
 				}
 
-				if (property.Name() == "Symbol")
+				if (property.Name == "Symbol")
 				{
 					property.SetCategory("6_main_params");
 					// Symbol gets an empty list of possible values.
 					IEnumerable<string> values = new List<string>();
 					property.SetPossibleValues(values.ToArray());
-					property.SetDisplayName(Resources.Contains("property." + property.Name()) ? Resources.Translate("property." + property.Name()) : property.Name());
+					property.SetDisplayName(Resources.Contains("property." + property.Name) ? Resources.Translate("property." + property.Name) : property.Name);
 				}
 
 				exposedProperties.Add(property);

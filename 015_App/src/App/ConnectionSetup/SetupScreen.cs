@@ -16,6 +16,7 @@ using __nace610bb5dc23c8bbc321a66;
 using __nfbd2a975eb46aab1823cd5cc;
 using __n87f25a92f642ed04df4e8b0e;
 using ConnectionList = Connections.ConnectionList;
+using PanelControl = Forms2.PanelControl;
 
 namespace App.ConnectionSetup
 {
@@ -427,8 +428,8 @@ namespace App.ConnectionSetup
             //check if there is at least 1 connection
             if (!isChecked)
             {
-                MessageBoxHelper.ShowWithFocus(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.SetupScreen.NoConnections"),
-                        __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.SetupScreen.NoConnections.Caption"), MessageBoxButtons.OK,
+                MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.SetupScreen.NoConnections"),
+                        AppPaths.Localizer.GetString("screen.SetupScreen.NoConnections.Caption"), MessageBoxButtons.OK,
                         AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None);
                 return;
             }
@@ -696,7 +697,7 @@ namespace App.ConnectionSetup
 				//create new sub connection
                 int counter = 1;
 				
-				string newConnectionName = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.NewConnection") + " " + counter;
+				string newConnectionName = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 
 				ClientConnection newConnection = ClientConnection.__ne3936a6c385a993cedea7dd0(newConnectionName, _cmp != null ? _cmp.__na4afbed3f98855649410ebd8() : null);
                 newConnection.__nfb7e70d50a46ad459e137087(true);
@@ -719,7 +720,7 @@ namespace App.ConnectionSetup
 	            finded = true;
 	            for (int i = 0; i < _conns.Count; i++)
 	            {
-					string newtext = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.NewConnection") + " " + counter;
+					string newtext = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 
 					if (_conns[i].__nc05c2d9f9a6b95a7fd07a704() == newtext)
 		            {
@@ -730,7 +731,7 @@ namespace App.ConnectionSetup
 	            }
 	        }
 
-			string newConnectionName = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.NewConnection") + " " + counter;
+			string newConnectionName = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 			
 	        ClientConnection newConnection = ClientConnection.__ne3936a6c385a993cedea7dd0(newConnectionName, _cmp != null ? _cmp.__na4afbed3f98855649410ebd8() : null);
 	        newConnection.__nfb7e70d50a46ad459e137087(false);
@@ -765,7 +766,7 @@ namespace App.ConnectionSetup
             if (!removable)
                 return;
 
-            if (MessageBoxHelper.ShowWithFocus(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.removeconnection"), __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
+            if (MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.LoginScreen.Settings.removeconnection"), AppPaths.Localizer.GetString("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
                 return;
 
             if (_conntable.aqed.Count > 0)
@@ -791,7 +792,7 @@ namespace App.ConnectionSetup
 			if (args == null || args.fsq == null || args.fsq.fqr == null || !_conntable.aqfg.Contains(args.fsq) && _conntable.foc(args.fsq, null) == null)
 				return;
 
-            if (args.fsr && MessageBoxHelper.ShowWithFocus(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.removeconnection"), __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
+            if (args.fsr && MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.LoginScreen.Settings.removeconnection"), AppPaths.Localizer.GetString("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
                 return;
 
             ClientConnection uc = (ClientConnection)args.fsq.fqr;
@@ -920,13 +921,13 @@ namespace App.ConnectionSetup
                 if(node.aerw != null)
                     node.aerw(AdvancedTextBoxState.Error);
 
-                string msg = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.connectProblemToServer");
+                string msg = AppPaths.Localizer.GetString("screen.editConnection.connectProblemToServer");
 
                 if (!string.IsNullOrEmpty(hostName))
                     msg += ": " + hostName;
 
-                msg += "\n" + __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.connectError") +
-                            " " + __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e(_err_Msg);
+                msg += "\n" + AppPaths.Localizer.GetString("screen.editConnection.connectError") +
+                            " " + AppPaths.Localizer.GetString(_err_Msg);
 
                 MessageBoxHelper.ShowWithFocus(msg, (string)null);
             }
@@ -989,7 +990,7 @@ namespace App.ConnectionSetup
                 }
                 else
                 {
-                    MessageBoxHelper.ShowWithFocus(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.exist_connection"), (string)null);
+                    MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.editConnection.exist_connection"), (string)null);
                     return false;
                 }
             }
@@ -1000,7 +1001,7 @@ namespace App.ConnectionSetup
 
             if (emptyConName)
             {
-                MessageBoxHelper.ShowWithFocus(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.empty_connection_name"), (string)null);
+                MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.editConnection.empty_connection_name"), (string)null);
                 return false;
             }
 
@@ -1016,7 +1017,7 @@ namespace App.ConnectionSetup
 
             if (emptyConName)
             {
-                MessageBoxHelper.ShowWithFocus(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.editConnection.empty_host_name"), (string)null);
+                MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.editConnection.empty_host_name"), (string)null);
                 return false;
             }
             return true;
@@ -1046,10 +1047,10 @@ namespace App.ConnectionSetup
         public void ApplyLocalizedText()
         {
             _conntable.Font = Font = ThemeManager.__n7339d11ae3a91f3d33124685().__na886657dbecae35fa385a273().__n2a3ba2e6e4affeaa5c966bfa();
-            Text = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.FormCaption");
-            _newConlabel.Text = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.AddNewButton");
-            _acceptButton.Text = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.OKButton");
-            _cancelButton.Text = __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.LoginScreen.Settings.CancelButton");
+            Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.FormCaption");
+            _newConlabel.Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.AddNewButton");
+            _acceptButton.Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.OKButton");
+            _cancelButton.Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.CancelButton");
         }
 
         protected override void Dispose(bool disposing)

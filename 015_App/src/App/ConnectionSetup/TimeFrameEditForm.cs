@@ -19,6 +19,7 @@ namespace App.ConnectionSetup
 {
     using GridRow = QuickTableControls.TableRow;
     using QuickTable = QuickTableControls.QuickTable;
+    using TimeFrameInfo = Charting3.TimeFrameInfo;
     public partial class TimeFrameEditForm : com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm
     {
         #region Fields.
@@ -118,8 +119,8 @@ namespace App.ConnectionSetup
         {
             // Invalid settings disable both Apply and Add to favourites and show the reason as
             // tooltip.
-            this.applyButton.SetEnabilityByIsAllowed(state, state ? AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("TimeFrameEditScreen.Apply.Tooltip") : AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("chart.timeframeselector.marketProfile.IncorrectSettings"));
-            this.addToFavoritesButton.SetEnabilityByIsAllowed(state, state ? AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("TimeFrameEditScreen.Apply.Tooltip") : AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("chart.timeframeselector.marketProfile.IncorrectSettings"));
+            this.applyButton.SetEnabilityByIsAllowed(state, state ? AppPaths.Localizer.GetString("TimeFrameEditScreen.Apply.Tooltip") : AppPaths.Localizer.GetString("chart.timeframeselector.marketProfile.IncorrectSettings"));
+            this.addToFavoritesButton.SetEnabilityByIsAllowed(state, state ? AppPaths.Localizer.GetString("TimeFrameEditScreen.Apply.Tooltip") : AppPaths.Localizer.GetString("chart.timeframeselector.marketProfile.IncorrectSettings"));
         }
 
         /// <summary>
@@ -322,17 +323,17 @@ namespace App.ConnectionSetup
 
         public void ApplyLocalizedTexts()
         {
-            this.Text = AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("screen.AggregationSettings");
+            this.Text = AppPaths.Localizer.GetString("screen.AggregationSettings");
             this.timeFramePropertiesPanel.uuv();
-            this.applyButton.Text = AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("TimeFrameEditScreen.Apply");
-            this.applyButton.Tooltip = AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("TimeFrameEditScreen.Apply.Tooltip");
-            this.addToFavoritesButton.Text = AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("TimeFrameEditScreen.AddToFavorites");
-            this.addToFavoritesButton.Tooltip = AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("TimeFrameEditScreen.AddToFavorites.Tooltip");
-            this.editModeButton.Text = AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("TimeFrameEditScreen.Edit");
-            this.editModeButton.Tooltip = AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("TimeFrameEditScreen.Edit.Tooltip");
-            this.editModeLabel.Text = AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("TimeFrameEditScreen.EditMode");
-            this.listOfFavoritesLabel.Text = AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("TimeFrameEditScreen.ListOfFavorites");
-            this.removeButtonPainter.ToolTipText = AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("TimeFrameEditScreen.Remove.Tooltip");
+            this.applyButton.Text = AppPaths.Localizer.GetString("TimeFrameEditScreen.Apply");
+            this.applyButton.Tooltip = AppPaths.Localizer.GetString("TimeFrameEditScreen.Apply.Tooltip");
+            this.addToFavoritesButton.Text = AppPaths.Localizer.GetString("TimeFrameEditScreen.AddToFavorites");
+            this.addToFavoritesButton.Tooltip = AppPaths.Localizer.GetString("TimeFrameEditScreen.AddToFavorites.Tooltip");
+            this.editModeButton.Text = AppPaths.Localizer.GetString("TimeFrameEditScreen.Edit");
+            this.editModeButton.Tooltip = AppPaths.Localizer.GetString("TimeFrameEditScreen.Edit.Tooltip");
+            this.editModeLabel.Text = AppPaths.Localizer.GetString("TimeFrameEditScreen.EditMode");
+            this.listOfFavoritesLabel.Text = AppPaths.Localizer.GetString("TimeFrameEditScreen.ListOfFavorites");
+            this.removeButtonPainter.ToolTipText = AppPaths.Localizer.GetString("TimeFrameEditScreen.Remove.Tooltip");
         }
 
         public override void ThemeChanged()

@@ -699,7 +699,7 @@ namespace PortfolioManagement {
             tabbedPanel.TabSelectionChanged += OnTabSelectionChanged;
         }
 
-        private void OnTabSelectionChanged(Controls2.TabChangedEventArgs ev)
+        private void OnTabSelectionChanged(TabChangedEventArgs ev)
         {
             if (ev.__nc8d1243a55dd167cd8b08d55.AttachedControl.Controls.Contains(allocationsPanel))
                 allocationsPanel.RefreshCharts();

@@ -2003,7 +2003,7 @@ namespace App.Panels {
                 Name = "accountLinkButton",
                 Dock = DockStyle.Right,
                 Size = new System.Drawing.Size(25, 25),
-                Style = AdvancedButtonStyle.Style1,
+                Style = AdvancedButtonStyle.Standard,
                 ImageAlign = ContentAlignment.MiddleCenter,
                 MainButtonGroupLocation = AdvancedButtonGroupLocation.Middle,
                 AutoCheckOnClick = true,
@@ -2154,7 +2154,7 @@ namespace App.Panels {
 
             if (linkButton != null)
             {
-                var style = ButtonStyle2.FromStyle(AdvancedButtonStyle.Style1);
+                var style = ButtonStyle2.FromStyle(AdvancedButtonStyle.Standard);
 
                 var accountDefault = theme.GetBitmap("components.window_header.account_default.png", ThemeImageScale.DPI100);
                 var accountHover = theme.GetBitmap("components.window_header.account_hover.png", ThemeImageScale.DPI100);

@@ -58,6 +58,8 @@ namespace App.Panels
         private int refreshTotalCount;
         private int TimeSecond;
         private System.ComponentModel.IContainer components;
+        /// <summary>The application context the panel was made with (the ctor sets it; the account data is read through it).</summary>
+        private Core2.AppContext Application { get; set; }
 
         public override bool ShowToolBar
         {
@@ -1063,7 +1065,7 @@ namespace App.Panels
             {
                 Image exportToHtmlImage = theme.GetBitmap("common_icons.16x16_icon_export.png", false);
                 Image exportToHtmlImageChecked = theme.GetBitmap("common_icons.16x16_icon_export_checked.png", false);
-                ButtonStyle2 styles = ButtonStyle2.Create(AdvancedButtonStyle.Default);
+                ButtonStyle2 styles = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
                 styles.SetImages(exportToHtmlImage, exportToHtmlImageChecked, exportToHtmlImageChecked, null);
 
                 button.ApplyStyles(styles);

@@ -11,6 +11,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using MenuEntry = Menus.MenuItem;
 using IChartActionProcessor = Charting.ChartActionProcessor;
+using IChartMenu = Charting.IAssignableMenu;
 
 namespace App.Panels
 {

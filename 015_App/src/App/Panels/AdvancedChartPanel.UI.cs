@@ -18,7 +18,7 @@ using OrderEntry;
 using OrderEntry2;
 using Resources;
 using App.Shared;
-using NewStyleOrderEntryPanel = OrderEntry2.NewStyleOrderEntryPanel;
+using NewStyleOrderEntryPanel = OrderEntry.NewStyleOrderEntryPanel;
 
 namespace App.Panels
 {

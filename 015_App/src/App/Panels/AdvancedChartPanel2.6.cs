@@ -27,6 +27,7 @@ using LorbeVik.Cache.Instruments;
 using TradingCommands;
 using ChartsExecutorTarget = com.TalnoNor.Trading.controls.ChartsExecutorTarget;
 using DialogResult = System.Windows.Forms.DialogResult;
+using IScreenHost = ChartStyles.ChartPanelContext;
 
 #endregion
 

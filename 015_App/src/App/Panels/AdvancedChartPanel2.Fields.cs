@@ -67,7 +67,7 @@ namespace App.Panels
         private Panel mainChartPanelFiller;
         private ToolStripContainer customToolStripContainer1;
 
-        private global::OrderEntry2.NewStyleOrderEntryPanel _orderEntry;
+        private global::OrderEntry.NewStyleOrderEntryPanel _orderEntry;
         private AdvancedOrderEntryPanel orderEntryForm;
         private AllPricePanel allPricePanel;
         private global::Positions.TimeSalesPanel timeSalesPanel;

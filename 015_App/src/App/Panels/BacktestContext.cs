@@ -1,5 +1,4 @@
 using System;
-using Performance;
 using System.Collections.Generic;
 using __n0908984526987eec96e00687;
 using Instruments2;
@@ -11,6 +10,10 @@ using LorbeVik.Cache.Instruments;
 
 namespace App.Panels
 {
+	using __n529ca1b5eb7b42e042749add = Indicators.OrderBookEventHandler;
+	using ClosedPositionEventHandler = Indicators.ClosedPositionEventHandler;
+	using TradeMessageEventHandler = Indicators.TradeMessageEventHandler;
+	using PrintEventHandler = Indicators.PrintEventHandler;
 	public partial class BacktestContext : IPerformItems
 	{
 		public InstrumentDescription InstrumentDescription

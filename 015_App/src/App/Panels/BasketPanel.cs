@@ -37,6 +37,7 @@ using Screens;
 namespace App.Panels
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
+    using OrderSide = App.Alerts.OffsetType;
     /// <summary>
     /// Basket-order panel: a table of BasketOrderItem rows, one per BasketOrder2, with a list bar
     /// on top (_searchBar) and a totals/placement bar at the bottom (_submitPanel). Placement
@@ -44,7 +45,7 @@ namespace App.Panels
     /// error highlights in step with each order.
     /// </summary>
     [ScreenName("SavedOrdersPanel")]
-    public class BasketPanel : ApplicationPanelBase
+    public partial class BasketPanel : ApplicationPanelBase
     {
         private OrderBasketList _searchBar;
         private bool _noPlaceableOrders;
@@ -113,7 +114,7 @@ namespace App.Panels
             // the whole panel.
             try
             {
-                foreach (TableRow row in _tradeList2.Rows)
+                foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                 {
                     if (row.Data is BasketOrderItem item)
                     {
@@ -154,7 +155,7 @@ namespace App.Panels
             if (_tradeList2 != null)
             {
                 Theme theme = AppContext2.Current2().ThemeColors;
-                foreach (TableRow row in _tradeList2.Rows)
+                foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                 {
                     // Columns 13 and 25 are the Place and Remove button columns; their icons are
                     // themed bitmaps and must be fetched again after a theme switch.
@@ -284,7 +285,7 @@ namespace App.Panels
                 return;
             }
 
-            foreach (TableRow row in _tradeList2.Rows)
+            foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
             {
                 var item = row.Data as BasketOrderItem;
                 if (item != null && item.Order.OrderNumbers().Contains(orderHistory.OrderNumber))
@@ -408,7 +409,7 @@ namespace App.Panels
                 // swallowed by the catch below.
                 if (position.GetComment().StartsWith("Basket"))
                 {
-                    foreach (TableRow row in _tradeList2.Rows)
+                    foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                     {
                         var item = row.Data as BasketOrderItem;
                         if (item != null && item.Order.RequestTag == position.GetComment().Trim())
@@ -483,7 +484,7 @@ namespace App.Panels
                 }
             }
 
-            foreach (TableRow row in _tradeList2.Rows)
+            foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
             {
                 if (row.Data is BasketOrderItem item && item.Order != null && !string.IsNullOrEmpty(item.ValidationError))
                 {
@@ -626,7 +627,7 @@ namespace App.Panels
             {
                 try
                 {
-                    foreach (TableRow row in _tradeList2.Rows)
+                    foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                     {
                         var item = row.Data as BasketOrderItem;
                         if (item != null && item.Order.IsSelected())
@@ -647,7 +648,7 @@ namespace App.Panels
                 // their base quantities. For example, a total of 100 over bases 1 and 3 gives a
                 // factor of 25, so 25 and 75 before lot limits.
                 decimal sumAmount = 0;
-                foreach (TableRow row in _tradeList2.Rows)
+                foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                 {
                     var item = row.Data as BasketOrderItem;
                     if (item != null && item.Order.IsSelected())
@@ -664,7 +665,7 @@ namespace App.Panels
                 }
 
                 sumAmount = totalAmount / sumAmount;
-                foreach (TableRow row in _tradeList2.Rows)
+                foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                 {
                     var item = row.Data as BasketOrderItem;
                     if (item != null && item.Order.IsSelected())
@@ -1268,7 +1269,7 @@ namespace App.Panels
             }
 
             string selectedError = null;
-            foreach (TableRow row in _tradeList2.SelectedTableRows)
+            foreach (QuickTableControls.TableRow row in _tradeList2.SelectedTableRows)
             {
                 if (row.Data is BasketOrderItem selected && selected.Order != null)
                 {
@@ -1278,7 +1279,7 @@ namespace App.Panels
             }
 
             var errorCount = 0;
-            foreach (TableRow row in _tradeList2.Rows)
+            foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
             {
                 if (!(row.Data is BasketOrderItem item) || item.Order == null)
                 {
@@ -1438,7 +1439,7 @@ namespace App.Panels
             _tradeList2.RequestRepaint();
         }
 
-        private void SetCellError(TableRow row, int columnIndex, string errorText)
+        private void SetCellError(QuickTableControls.TableRow row, int columnIndex, string errorText)
         {
             row.Cells[columnIndex, true].BackBrush = AppContext2.Current2().ThemeColors.Brushes.ErrorBackBrush();
             row.Cells[columnIndex, true].ToolTip = errorText;
@@ -1448,7 +1449,7 @@ namespace App.Panels
         /// Column 2's tooltip is the instrument tooltip, so clearing an error there removes only
         /// the background.
         /// </summary>
-        private void ClearCellErrors(TableRow row, params int[] columnIndexes)
+        private void ClearCellErrors(QuickTableControls.TableRow row, params int[] columnIndexes)
         {
             foreach (var columnIndex in columnIndexes)
             {
@@ -1471,7 +1472,7 @@ namespace App.Panels
             var rowLimit = Application2.GetRowLimit(ToString(), Utils.ThrottleKind.Rows);
             if (rowLimit == -1 || _tradeList2.RowCount <= rowLimit)
             {
-                foreach (TableRow row in _tradeList2.Rows)
+                foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                 {
                     var item = row.Data as BasketOrderItem;
                     if (item != null && item.Order != null)
@@ -1914,7 +1915,7 @@ namespace App.Panels
             }
         }
 
-        private void UpdateGridViewRow(TableRow row)
+        private void UpdateGridViewRow(QuickTableControls.TableRow row)
         {
             UpdateGridViewRow(-1, row);
         }
@@ -1924,7 +1925,7 @@ namespace App.Panels
         /// indexColumn is out of range (for example -1). A cell is read-only when enabled is false
         /// or no style was built for its column.
         /// </summary>
-        private void UpdateGridViewRow(int indexColumn, TableRow row)
+        private void UpdateGridViewRow(int indexColumn, QuickTableControls.TableRow row)
         {
             try
             {
@@ -2471,7 +2472,7 @@ namespace App.Panels
             UpdateSideColor(row);
         }
 
-        private void UpdateSideColor(TableRow row)
+        private void UpdateSideColor(QuickTableControls.TableRow row)
         {
             if (row == null || !(row.Data is BasketOrderItem))
             {
@@ -2529,7 +2530,7 @@ namespace App.Panels
             var items = new ArrayList();
             if (_tradeList2 != null)
             {
-                foreach (TableRow row in _tradeList2.Rows)
+                foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                 {
                     if (row.Data is BasketOrderItem)
                     {
@@ -3279,7 +3280,7 @@ namespace App.Panels
                 return;
             }
 
-            foreach (TableRow row in _tradeList2.Rows)
+            foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
             {
                 UpdateGridViewRow(17, row);
                 UpdateGridViewRow(18, row);

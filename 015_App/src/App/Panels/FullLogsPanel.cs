@@ -39,7 +39,7 @@ namespace App.Panels
 			this.clearLogsButton.Text = "Clear logs";
 			// The button's style decides its caption, so localizing keeps the text in step with
 			// the current logging state.
-			if (this.logToggleButton.Style == AdvancedButtonStyle.Default)
+			if (this.logToggleButton.Style == AdvancedButtonStyle.Standard)
 				this.logToggleButton.Text = "Start logging";
 			else
 				this.logToggleButton.Text = "Stop logging";
@@ -150,7 +150,7 @@ namespace App.Panels
 			this.logToggleButton.Location = new Point(leftPos, 0);
 			this.logToggleButton.Size = new Size(98, 21);
 			this.logToggleButton.ImageAlign = ContentAlignment.MiddleCenter;
-			this.logToggleButton.Style = AdvancedButtonStyle.Default;
+			this.logToggleButton.Style = AdvancedButtonStyle.Standard;
 			this.logToggleButton.Click += (sender, e) => logToggleButton_Click(sender, e);
 			toolbarPanel.Controls.Add(this.logToggleButton);
 			leftPos += this.logToggleButton.Width + 4;
@@ -189,7 +189,7 @@ namespace App.Panels
 			this.clearLogsButton.Location = new Point(leftPos, 0);
 			this.clearLogsButton.Size = new Size(98, 21);
 			this.clearLogsButton.ImageAlign = ContentAlignment.MiddleCenter;
-			this.clearLogsButton.Style = AdvancedButtonStyle.Destructive;
+			this.clearLogsButton.Style = AdvancedButtonStyle.CancelButton;
 			this.clearLogsButton.Click += (sender, e) => clearLogsButton_Click(sender, e);
 			toolbarPanel.Controls.Add(this.clearLogsButton);
 			leftPos += this.clearLogsButton.Width + 4;
@@ -539,12 +539,12 @@ namespace App.Panels
 		{
 			// The button's style doubles as the logging state. Filter inputs stay locked while
 			// logging, so the ID list does not change while messages are being processed.
-			if (this.logToggleButton.Style == AdvancedButtonStyle.Default)
+			if (this.logToggleButton.Style == AdvancedButtonStyle.Standard)
 			{
 				this.parseFilterMessageFilter();
 
 				//start logging and change text to stop
-				this.logToggleButton.Style = AdvancedButtonStyle.Destructive;
+				this.logToggleButton.Style = AdvancedButtonStyle.CancelButton;
 				this.logToggleButton.Text = "Stop logging";
 
 				this.addFilterButton.Enabled = this.messageFilterTextBox.Enabled = this.messageIdCombo.Enabled = false;
@@ -555,7 +555,7 @@ namespace App.Panels
 			else
 			{
 				//stop logging and change to start button text
-				this.logToggleButton.Style = AdvancedButtonStyle.Default;
+				this.logToggleButton.Style = AdvancedButtonStyle.Standard;
 				this.logToggleButton.Text = "Start logging";
 
 				this.addFilterButton.Enabled = this.messageFilterTextBox.Enabled = this.messageIdCombo.Enabled = true;

@@ -1,6 +1,7 @@
 namespace App.Panels
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
+    using GroupRow = QuickTableControls.GroupRow;
     using Accounts;
     using AccountLookup;
     using AccountSelection;

@@ -24,6 +24,7 @@ using Resources;
 using SymbolMaps;
 using LorbeVik.Cache.Instruments;
 using AppContext = Core2.AppContext;
+using InstrumentList = Trading.CustomLists.CustomList;
 
 namespace App.Panels
 {

@@ -372,7 +372,7 @@ namespace App.Panels
             Controls.Add(matrixEntryPanel);
             orderEntryButton = new AdvancedButton()
             {
-                Style = AdvancedButtonStyle.Style1,
+                Style = AdvancedButtonStyle.Standard,
                 ImageAlign = ContentAlignment.MiddleCenter,
                 Tag = "OrderEntry",
                 Size = new Size(25, 25),
@@ -504,7 +504,7 @@ namespace App.Panels
                 var toggleOff = theme.GetBitmap("p_visual_trading.chart_trading_button_default.png", false);
                 var toggleHover = theme.GetBitmap("p_visual_trading.chart_trading_button_hover.png", false);
 
-                var state = ButtonStyle2.FromStyle(AdvancedButtonStyle.Style1);
+                var state = ButtonStyle2.FromStyle(AdvancedButtonStyle.Standard);
 
                 // The unchecked image is used for normal, pressed and disabled backgrounds, with a
                 // distinct image only on hover; the checked image serves as the border in every

@@ -339,7 +339,7 @@ namespace App.Panels
         {
             switch(dayPeriod)
             {
-                case DayPeriods.PREOPENING:
+                case DayPeriods.PRE_OPEN:
                 {
                     return _PREOPEN;
                 }
@@ -347,7 +347,7 @@ namespace App.Panels
                 {
                     return _MAIN;
                 }
-                case DayPeriods.POSTCLOSING:
+                case DayPeriods.POST_CLOSE:
                 {
                     return _POSTCLOSE;
                 }
@@ -373,11 +373,11 @@ namespace App.Panels
         {
             switch (dayPeriod)
             {
-                case DayPeriods.PREOPENING:
+                case DayPeriods.PRE_OPEN:
                     return 200;
                 case DayPeriods.MAIN:
                     return 300;
-                case DayPeriods.POSTCLOSING:
+                case DayPeriods.POST_CLOSE:
                     return 400;
                 case DayPeriods.BEFORE_MARKET:
                     return 100;
@@ -442,13 +442,13 @@ namespace App.Panels
 
                 // Sending is listed only when at least one order type is also allowed, so the
                 // panel never claims sending with nothing to send.
-                if (so.HasFlag(SessionOpeartions.SEND) && !string.IsNullOrEmpty(GetAllowedOrderTypesText(currentInstrument, sett)))
+                if (so.HasFlag(SessionOpeartions.Open) && !string.IsNullOrEmpty(GetAllowedOrderTypesText(currentInstrument, sett)))
                     str += Localizer.GetString("panel.watchlist.cell.sending") + ", ";
 
-                if (so.HasFlag(SessionOpeartions.MODIFY))
+                if (so.HasFlag(SessionOpeartions.Modify))
                     str += Localizer.GetString("panel.watchlist.cell.modify") + ", ";
 
-                if (so.HasFlag(SessionOpeartions.CANCEL))
+                if (so.HasFlag(SessionOpeartions.Cancel))
                     str += Localizer.GetString("panel.watchlist.cell.cancel") + ", ";
                 
                 if (onlyCloseOrder)
@@ -504,11 +504,11 @@ namespace App.Panels
             string main = Core2.NumberFormatter.DoubleToFormattedString(price, Utils.GetSignificantDigits((decimal)price));
             switch (swapType)
             {
-                case SwapType.AMOUNT:
+                case SwapType.SWAP_IN_CURRENCY:
                     return main + " " + Core2.AppContext.AppSession().AccountData.DCache.MAIN_CURRENCY;
-                case SwapType.PERCENT:
+                case SwapType.SWAP_IN_PERCENT:
                     return main + " %";
-                case SwapType.POINT:
+                case SwapType.SWAP_IN_PIPS:
                     return main + " " + Localizer.GetString("general.trading.pips");
             }
 
@@ -532,11 +532,11 @@ namespace App.Panels
             HolidayDescription holidayDesc = instr.Session.GetTodayHoliday();
             if (holidayDesc != null)
             {
-                if (holidayDesc.HolidayType == DayType.NO_TRADING_DAY)
+                if (holidayDesc.HolidayType == DayType.NOT_WORKING)
                 {
                     worktime += " (" + Localizer.GetString("InstrumentDetailsPanel.non trading day") + ")";
                 }
-                else if (holidayDesc.HolidayType == DayType.SHORTENED)
+                else if (holidayDesc.HolidayType == DayType.SHORTED)
                 {
                     worktime += " (" + Localizer.GetString("InstrumentDetailsPanel.shortened") + ")";
                 }

@@ -14,6 +14,7 @@ using Resources;
 using Screens;
 
 
+using TradeItem = OrderTypes.PositionBase;
 namespace App.Panels
 {
     /// <summary>

@@ -12,6 +12,7 @@ using PricingLibrary;
 using QuickTableControls;
 using Resources;
 using Screens;
+using PositionRow = Accounts.PositionRow;
 
 namespace App.Panels
 {

@@ -24,6 +24,7 @@ using PricingLibrary;
 
 namespace App.Panels
 {
+	using Rules = com.TalnoNor.Trading.cache.Rules;
 	[ScreenName( "OptionTraderPanel" )]
 	public partial class OptionTraderPanel : ApplicationPanelBase, IScreenHandler, VisualTradingController
 	{

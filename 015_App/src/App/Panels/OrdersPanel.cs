@@ -6,6 +6,7 @@ using Core2;
 using Instruments2;
 using Performance;
 
+using TradeItem = OrderTypes.PositionBase;
 namespace App.Panels
 {
     // 

@@ -991,12 +991,12 @@ namespace App.Panels
 					QuickTable m_gridData = new QuickTable();
 					// Each report table is bound to a hidden QuickTable so that the grid's export
 					// routine produces the CSV data.
-					m_gridData.BindTable(new TableRow(exportInfo, null), this);
+					m_gridData.BindTable(new ReportTableRow(exportInfo, null), this);
 					m_gridData.Visible = false;
 					m_gridData.IsExportTable = true;
 					foreach (ReportRow row in rep.Rows)
 					{
-						m_gridData.GetOrCreateRow(new TableRow(exportInfo, row));
+						m_gridData.GetOrCreateRow(new ReportTableRow(exportInfo, row));
 					}
 
 					DataTableResult exportTable = m_gridData.GetExportDataTable(null, false);

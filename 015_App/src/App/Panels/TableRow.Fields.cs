@@ -7,7 +7,7 @@ using com.TalnoNor.Trading.util;
 
 namespace App.Panels
 {
-    partial class TableRow
+    partial class ReportTableRow
     {
         private int nextId;
         private string id;

@@ -7,13 +7,13 @@ using com.TalnoNor.Trading.util;
 
 namespace App.Panels
 {
-  public partial class TableRow : TableItemBase, ITableItem
+  public partial class ReportTableRow : TableItemBase, ITableItem
   {
     /// <summary>
     /// Builds a row from an optional result row. With no row, only the description and id are set,
     /// and values and labels stay unset.
     /// </summary>
-    public TableRow(TableDescription description, ResultRow row = null)
+    public ReportTableRow(TableDescription description, ResultRow row = null)
       : base(sessionSettings)
     {
       this.description = description;
@@ -93,7 +93,7 @@ namespace App.Panels
       return new ColumnParams(this.description.ColumnNames[i], 70, this.description.ColumnFormats[i], false, true, false, false, false, 0.0, 30, ColumnAlignment2.NONE, true);
     }
 
-    static TableRow()
+    static ReportTableRow()
     {
       nextId = 0;
       sessionSettings = Core2.AppContext.AppSession().CurrentSessionSettings;

@@ -352,9 +352,9 @@ namespace App.Panels
         {
             reportsCache.Clear();
 
-            var dailyReportTask = LoadDataAsync(DataType.Daily);
-            var technicalReportTask = LoadDataAsync(DataType.TechnicalAlerts);
-            var candlestickPatternsReportTask = LoadDataAsync(DataType.CandlestickPatterns);
+            var dailyReportTask = LoadDataAsync(DataType.TechnicalAnalysis);
+            var technicalReportTask = LoadDataAsync(DataType.Alert);
+            var candlestickPatternsReportTask = LoadDataAsync(DataType.Candlestick);
 
             Task.WaitAll(new Task[] { dailyReportTask, technicalReportTask, candlestickPatternsReportTask });
 
@@ -366,11 +366,11 @@ namespace App.Panels
             DataType dataType;
 
             if (callbackRequest == service.DailyRequest)
-                dataType = DataType.Daily;
+                dataType = DataType.TechnicalAnalysis;
             else if (callbackRequest == service.AlertsRequest)
-                dataType = DataType.TechnicalAlerts;
+                dataType = DataType.Alert;
             else
-                dataType = DataType.CandlestickPatterns;
+                dataType = DataType.Candlestick;
 
             // Only the changed report kind is dropped from the cache and reloaded; the other two
             // tabs keep their data.
@@ -414,7 +414,7 @@ namespace App.Panels
                 controlByDataType.ClearLabels();
                 // Only the daily tab owns the picture, levels and dailyData, so only a daily load
                 // resets them.
-                if (dataType == DataType.Daily) ResetScreen(collection == null);
+                if (dataType == DataType.TechnicalAnalysis) ResetScreen(collection == null);
                 controlByDataType.ShowEmptyState = collection == null;
 
                 if (collection is null) return;
@@ -427,7 +427,7 @@ namespace App.Panels
                     // An unparsable date or hour gives DateTime.MinValue; the tick shift above
                     // keeps those keys distinct too.
                     var key = ParseDate(header.Date, header.Hour);
-                    if (dataType == DataType.Daily)
+                    if (dataType == DataType.TechnicalAnalysis)
                     {
                         while (dailyData.ContainsKey(key)) key = key.AddTicks(1);
                         // When the header term does not parse, the term from the current daily
@@ -455,7 +455,7 @@ namespace App.Panels
 
             switch (dataType)
             {
-                case DataType.Daily:
+                case DataType.TechnicalAnalysis:
                     var chartLevels = option.Chartlevels;
 
                     var recoDailyList = new List<LabelParams>
@@ -500,7 +500,7 @@ namespace App.Panels
 
                     return recoDailyList;
 
-                case DataType.TechnicalAlerts:
+                case DataType.Alert:
                     var technicalAnalysisList = new List<LabelParams>
                     {
                         new LabelParams("panel.tradingCentral.Info.Date", dateTime.ToString()),
@@ -531,7 +531,7 @@ namespace App.Panels
 
                     return technicalAnalysisList;
 
-                case DataType.CandlestickPatterns:
+                case DataType.Candlestick:
                     var candlestickPatternsList = new List<LabelParams>
                     {
                         new LabelParams("panel.tradingCentral.Info.Title", report.Analysis.Content.Story.Title),
@@ -590,14 +590,14 @@ namespace App.Panels
         {
             Task.Run(() =>
             {
-                if (reportsCache.TryGetValue(DataType.Daily, out var daily) && daily is not null)
-                    ShowReports(DataType.Daily, daily);
+                if (reportsCache.TryGetValue(DataType.TechnicalAnalysis, out var daily) && daily is not null)
+                    ShowReports(DataType.TechnicalAnalysis, daily);
 
-                if (reportsCache.TryGetValue(DataType.TechnicalAlerts, out var technicalAnalysis) && technicalAnalysis is not null)
-                    ShowReports(DataType.TechnicalAlerts, technicalAnalysis);
+                if (reportsCache.TryGetValue(DataType.Alert, out var technicalAnalysis) && technicalAnalysis is not null)
+                    ShowReports(DataType.Alert, technicalAnalysis);
 
-                if (reportsCache.TryGetValue(DataType.CandlestickPatterns, out var candlestickPatterns) && candlestickPatterns is not null)
-                    ShowReports(DataType.CandlestickPatterns, candlestickPatterns);
+                if (reportsCache.TryGetValue(DataType.Candlestick, out var candlestickPatterns) && candlestickPatterns is not null)
+                    ShowReports(DataType.Candlestick, candlestickPatterns);
             });
         }
 
@@ -605,9 +605,9 @@ namespace App.Panels
         {
             switch (dataType)
             {
-                case DataType.Daily: return dailyInfoControl;
-                case DataType.TechnicalAlerts: return alertsInfoControl;
-                case DataType.CandlestickPatterns: return candlestickInfoControl;
+                case DataType.TechnicalAnalysis: return dailyInfoControl;
+                case DataType.Alert: return alertsInfoControl;
+                case DataType.Candlestick: return candlestickInfoControl;
                 default: return null;
             }
         }

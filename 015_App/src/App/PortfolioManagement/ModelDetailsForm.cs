@@ -29,7 +29,7 @@ namespace App.PortfolioManagement
 
             saveButton = new AdvancedButton
             {
-                Style = AdvancedButtonStyle.Primary,
+                Style = AdvancedButtonStyle.Blue,
                 TabIndex = 1,
                 Location = new Point(656, 8),
                 Width = 148,
@@ -39,7 +39,7 @@ namespace App.PortfolioManagement
 
             cancelButton = new AdvancedButton
             {
-                Style = AdvancedButtonStyle.Default,
+                Style = AdvancedButtonStyle.Standard,
                 TabIndex = 1,
                 Location = new Point(812, 8),
                 Width = 148,

@@ -22,6 +22,7 @@ using TableItems;
 
 namespace App.StrategyParams
 {
+    using TimeFrame = Parties.TimeFrame;
     using InstrumentCache = App.DataSource.InstrumentCache;
     public class StrategyParamsScreen : AdvancedForm, IColorsEntity, ChartSymbol
     {

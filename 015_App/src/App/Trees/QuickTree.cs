@@ -10,6 +10,7 @@ using Core2;
 using Interop;
 using Rendering;
 using Resources;
+using ScrollPainter = App.Runtime.ScrollbarPainter;
 
 namespace App.Trees
 {

@@ -99,11 +99,16 @@ namespace App.Runtime
                 }
             }
             private static object syncRoot = new object();
+
+            public static SharedTimer Current2() { return Instance; }
         }
+
+        public static void DrawStateThumb(Graphics gr, Rectangle scrollActiveRect, ThumbState state, int alpha = 255) { DrawThumbWithAlpha(gr, scrollActiveRect, state, alpha); }
 
         // TextBoxScrollBar names the thumb states Active (under the mouse) and Inactive, and its
         // pending repeat scroll Off, UpSmall and DownSmall.
-        public enum ThumbState { Normal = 0, Hover = 1, Inactive = Normal, Active = Hover };
+        // Pressed: the thumb while it is dragged, drawn as under the mouse.
+        public enum ThumbState { Normal = 0, Hover = 1, Inactive = Normal, Active = Hover, Pressed = Hover };
         public enum PartState { Idle = 0, Pressed = 1, Disabled = 2, Off = Idle, UpSmall = 3, DownSmall = 4 };
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using LorbeVik.Cache.Instruments;
+using Charting;
 
 namespace App.Charting
 {

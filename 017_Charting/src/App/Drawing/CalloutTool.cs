@@ -3,6 +3,7 @@ using System.Drawing.Drawing2D;
 using ChartTools;
 using ChartTools2;
 using Charting;
+using Region = System.Drawing.Region;
 
 namespace App.Drawing
 {
@@ -190,6 +191,8 @@ namespace App.Drawing
         protected internal bool isLeftSide;
         protected internal PriceLabelTool labelTool;
         protected internal object regionLock;
+        /// <summary>The label's outline as last drawn (its hit area), replaced under regionLock.</summary>
+        protected internal Region labelRegion;
 
         #endregion
     }

@@ -78,7 +78,7 @@ namespace App.Drawing
 
 		internal override void UpdateAdditionalPoints(ChartWindow ww, int movePointNo, ChartSeries2 cashItemSeries = null)
 		{
-			UpdateScreenPointsALL(ww, cashItemSeries, needUpdateAdditinalPoints: true);
+			UpdateScreenPointsALL(ww, cashItemSeries, onlyPointLevel: true);
 			List<double[]> spiral = CalculateSpiralPoints(ww, cashItemSeries);
 			double[][] points = Tool.ClonePoints();
 			// Spiral samples overwrite the points after the two anchors, but only as many as
@@ -90,7 +90,7 @@ namespace App.Drawing
 			Tool.Points = points;
 			// Screen points are refreshed a second time so they match the newly stored extra
 			// points.
-			UpdateScreenPointsALL(ww, cashItemSeries, needUpdateAdditinalPoints: false);
+			UpdateScreenPointsALL(ww, cashItemSeries, onlyPointLevel: false);
 		}
 
 		private List<double[]> CalculateSpiralPoints(ChartWindow ww, ChartSeries2 cashItemSeries)

@@ -7,6 +7,7 @@ using com.TalnoNor.Trading.util;
 using App.CumulativeCharts;
 using Charting;
 using ChartTools;
+using PositionCalculator = ChartTools2.PositionCalculator;
 namespace App.Drawing
 {
     /// <summary>

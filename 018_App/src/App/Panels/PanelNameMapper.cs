@@ -1,5 +1,8 @@
 namespace App.Panels
 {
+    // Runtime here is the script runtime (018), not App.Runtime of the controls.
+    using Runtime = global::Runtime;
+
     /// <summary>
     /// Translates between the script-facing panel kinds and the internal panel identifiers. Several
     /// identifiers can collapse into one kind, so a round trip from kind to names and back always

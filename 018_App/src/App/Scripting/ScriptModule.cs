@@ -132,7 +132,7 @@ namespace App.Scripting
 
             // The label is the source file path: the folder, then the cleaned name, then the first
             // extension of the language.
-            label = information.FileName.TrimEnd('\\') + "\\" + projectName + LanguageInfo.Extensions[0];
+            label = information.FileName.TrimEnd('\\') + "\\" + projectName + LanguageInfo.FileExtensions[0];
 
             string dirPath = Path.GetDirectoryName(label);
 

@@ -102,7 +102,7 @@ namespace App.Scripting
 				case ProgramLanguage.OLDLanguage:
 					script = oldEvaluator ?? (oldEvaluator = new ExpressionEvaluator(this));
 					break;
-				case ProgramLanguage.SELNOVIK_NOV:
+				case ProgramLanguage.MIKAEL_NOV:
 					script = doubleEvaluator ?? (doubleEvaluator = new DoubleExpressionEvaluator(this));
 					break;
 				case ProgramLanguage.CSharp:

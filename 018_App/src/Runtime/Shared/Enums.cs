@@ -13,7 +13,7 @@ namespace Runtime.Shared
 	{
 		OLDLanguage = 0,
 		SELNOVIK = 1,
-		SELNOVIK_NOV = 2,
+		MIKAEL_NOV = 2,
 		EasyLanguage = 10,
 		CSharp = 100,
 		VB = 0x65,
@@ -61,7 +61,11 @@ namespace Runtime.Shared
 		ScriptInstrument,
 		ScriptAccount,
 		TimeInterval,
-		TimeZoneInfo
+		TimeZoneInfo,
+		/// <summary>Any type: a documented variable or event whose type the definition does not give.</summary>
+		All,
+		/// <summary>A type that cannot be resolved.</summary>
+		Unknown = -1
 	}
 
 	[Obfuscation(ApplyToMembers=true, Exclude=true)]

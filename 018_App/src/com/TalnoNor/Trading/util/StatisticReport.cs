@@ -12,7 +12,7 @@ namespace com.TalnoNor.Trading.util
     /// closing row; every row adds its result and commission to the net profit.
     /// </summary>
     [Serializable]
-    public class StatisticReport : IDisposable
+    public partial class StatisticReport : IDisposable
     {
         private List<StatisticItem> reportHistory = new List<StatisticItem>();
 
@@ -318,6 +318,8 @@ namespace com.TalnoNor.Trading.util
             winRun = lossRun = 0;
             winRunMoney = lossRunMoney = 0;
             equity = peak = initialBalance;
+            lowestBalance = initialBalance;
+            RelativeDrawdown = 0;
             drawdownSum = 0;
             drawdownCount = 0;
             currentDrawdown = 0;
@@ -378,8 +380,11 @@ namespace com.TalnoNor.Trading.util
             {
                 currentDrawdown = Math.Max(currentDrawdown, peak - equity);
                 MaximalDrawdown = Math.Max(MaximalDrawdown, currentDrawdown);
+                if (peak > 0)
+                    RelativeDrawdown = Math.Max(RelativeDrawdown, (peak - equity) / peak * 100.0);
             }
             AbsoluteDrawdown = Math.Max(AbsoluteDrawdown, initialBalance - equity);
+            lowestBalance = Math.Min(lowestBalance, equity);
         }
 
         /// <summary>

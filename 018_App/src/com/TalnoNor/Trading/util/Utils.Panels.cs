@@ -56,6 +56,47 @@ namespace com.TalnoNor.Trading.util
         /// <summary>Ask before a trading idea is deleted (the dialog's "don't ask again" clears it).</summary>
         public static bool ConfirmIdeaDeletion = true;
 
+        /// <summary>
+        /// A copy of the image drawn with the given opacity (0 transparent .. 1 opaque), as the
+        /// buttons draw their disabled images; null for no image.
+        /// </summary>
+        public static System.Drawing.Image SetImageOpacity(System.Drawing.Image image, float opacity)
+        {
+            if (image == null)
+                return null;
+            System.Drawing.Bitmap result = new System.Drawing.Bitmap(image.Width, image.Height);
+            System.Drawing.Imaging.ColorMatrix matrix = new System.Drawing.Imaging.ColorMatrix();
+            matrix.Matrix33 = opacity;
+            using (System.Drawing.Imaging.ImageAttributes attributes = new System.Drawing.Imaging.ImageAttributes())
+            using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(result))
+            {
+                attributes.SetColorMatrix(matrix, System.Drawing.Imaging.ColorMatrixFlag.Default, System.Drawing.Imaging.ColorAdjustType.Bitmap);
+                graphics.DrawImage(image, new System.Drawing.Rectangle(0, 0, image.Width, image.Height), 0, 0, image.Width, image.Height, System.Drawing.GraphicsUnit.Pixel, attributes);
+            }
+            return result;
+        }
+
+        public static DateTime GetLocalNow() { return DateTime.Now; }
+
+        /// <summary>The program's folder, ending with a separator (names are appended to it).</summary>
+        public static string GetTalnoNorPath()
+        {
+            string folder = global::Charting.AppConfig.ApplicationFolder ?? string.Empty;
+            return folder.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()) ? folder : folder + System.IO.Path.DirectorySeparatorChar;
+        }
+
+        public static bool IsWinOS() { return Environment.OSVersion.Platform == PlatformID.Win32NT; }
+
+        public static bool isWindows() { return Utils.IsWinOS(); }
+
+        /// <summary>An exception the caller caught and goes on after: logged.</summary>
+        public static void FireCaughtException(Exception e) { Utils.LogException(e, null); }
+
+        public static void PrintErrors(Exception e) { Utils.LogException(e, null); }
+
+        /// <summary>An exception of a debugging path: logged.</summary>
+        public static void DebugExceptionMessageBox(Exception e) { Utils.LogException(e, null); }
+
         public static void handleException(Exception e, string comment) { Utils.LogException(e, comment); }
 
         public static void ExceptionHandled(Exception e) { Utils.LogException(e, null); }

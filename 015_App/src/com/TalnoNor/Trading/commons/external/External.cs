@@ -181,7 +181,7 @@ namespace com.TalnoNor.Trading.commons.external
 		/// Has a setter, so the host can assign the engine after construction. Until then it holds
 		/// whatever the implementation initialises it to.
 		/// </summary>
-		Runtime.Script.NETSDK PlatformEngine { get; set; }
+		global::Runtime.Script.NETSDK PlatformEngine { get; set; }
 	}
 
 

@@ -7,7 +7,7 @@ using System.Xml;
 using AccountPerformance;
 using App.ConnectionSetup;
 using com.TalnoNor.Trading.util;
-using StatusBar = App.Trading.Ui.StatusBar;
+using StatusBar = OrderEntry2.StatusBarControl;
 using ITooltiper = AppPaths.ITooltiper;
 using TooltiperType = AppPaths.TooltiperType;
 using IAreaLayer = AppPaths.IAreaLayer;

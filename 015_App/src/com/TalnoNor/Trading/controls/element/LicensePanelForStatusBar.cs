@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
-using StatusBar = App.Trading.Ui.StatusBar;
+using StatusBar = OrderEntry2.StatusBarControl;
 
 namespace com.TalnoNor.Trading.controls.element
 {

@@ -12,6 +12,7 @@ using ControlLayout;
 using Actions;
 using Positions;
 using TalnoNor.Workspaces;
+using StatusBar = OrderEntry2.StatusBarControl;
 
 namespace com.TalnoNor.Trading.controls.element
 {

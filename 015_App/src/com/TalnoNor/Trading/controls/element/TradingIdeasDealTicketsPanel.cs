@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using App.ConnectionSetup;
-using StatusBar = App.Trading.Ui.StatusBar;
+using StatusBar = OrderEntry2.StatusBarControl;
 using ITooltiper = AppPaths.ITooltiper;
 using TooltiperType = AppPaths.TooltiperType;
 using IDataTooltiper = AppPaths.IDataTooltiper;

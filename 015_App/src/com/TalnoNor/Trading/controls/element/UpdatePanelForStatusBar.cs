@@ -3,7 +3,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using TalnoNor.Workspaces;
-using StatusBar = App.Trading.Ui.StatusBar;
+using StatusBar = OrderEntry2.StatusBarControl;
 using FormatStorage = AppPaths.FormatStorage;
 
 namespace com.TalnoNor.Trading.controls.element

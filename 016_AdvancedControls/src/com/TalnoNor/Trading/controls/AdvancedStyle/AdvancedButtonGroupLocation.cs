@@ -17,6 +17,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 		Center = Middle,
 		Single = None,
 		Default = None,
-		NONE = None
+		NONE = None,
+		// Above the control (where a numeric box shows its next allowed value).
+		AtTop = 4
 	}
 }

@@ -78,6 +78,13 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
         public TextRenderingHint TextRenderingHint { get; set; }
 
+        /// <summary>Draw with the system's text rendering (TextRenderingHint SystemDefault); clearing it keeps the label's own hint.</summary>
+        public bool PreferSystemRenderingHint
+        {
+            get => TextRenderingHint == TextRenderingHint.SystemDefault;
+            set { if (value) TextRenderingHint = TextRenderingHint.SystemDefault; }
+        }
+
 
 
         private Color _customForeColor = Color.Empty;

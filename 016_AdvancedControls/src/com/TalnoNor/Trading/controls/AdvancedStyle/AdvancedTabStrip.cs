@@ -1654,6 +1654,10 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                 tabStrip.GoingToHideOrRemoveSelectedTab();
             }
 
+            public void AddTab(AdvancedTabItem item) { AddTabItem(item); }
+
+            public void AddItem(AdvancedTabItem item) { AddTabItem(item); }
+
             public void AddTabItem(AdvancedTabItem item)
             {
                 if (item == null)

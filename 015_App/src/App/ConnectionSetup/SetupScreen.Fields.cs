@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace App.ConnectionSetup
+{
+    partial class SetupScreen
+    {
+        // The connection shown in the property grid, the connections the list shows and all of them.
+        private ClientConnection _cmp;
+        private List<ClientConnection> _connsToShow;
+        private List<ClientConnection> _conns;
+
+        // The panels InitializeComponent makes.
+        private Forms2.PanelControl _bottomPanel;
+        private Forms2.PanelControl _leftPanel;
+        private Forms2.PanelControl _fillPanel;
+    }
+}

@@ -1,0 +1,54 @@
+using System.Windows.Forms;
+
+namespace App.Panels
+{
+    public abstract partial class ApplicationPanelBase
+    {
+        // How the panel shows and behaves in the workspace: the panels set these on themselves in their
+        // constructors (and on the panels they embed, e.g. the option trader's positions and orders), for the
+        // dock host, the panel header and the workspace saver to read.
+
+        /// <summary>The panel takes part in symbol and account linking (its header shows the link button).</summary>
+        public virtual bool SupportsLinking { get; set; } = true;
+        public virtual bool AllowLinking { get; set; } = true;
+        /// <summary>The panel follows the linked account (account linking is on for it).</summary>
+        public virtual bool IsAccountLinked { get; set; }
+        /// <summary>The panel lives inside another panel, not on its own in the workspace.</summary>
+        public virtual bool IsEmbedded { get; set; }
+        public virtual bool IsChildPanel { get; set; }
+        /// <summary>The panel that hosts this one when it is embedded.</summary>
+        public virtual ApplicationPanelBase ParentPanel { get; set; }
+        /// <summary>An embedded panel fills its host.</summary>
+        public virtual bool FillParent { get; set; }
+        /// <summary>The panel is still being set up (settings applied, first populate): handlers skip their work.</summary>
+        public virtual bool IsInitializing { get; set; }
+        /// <summary>The panel was restored from saved settings (false: it starts from its defaults).</summary>
+        public virtual bool HasSavedSettings { get; set; }
+        /// <summary>The panel keeps settings of its own instead of the shared ones of its type.</summary>
+        public virtual bool UsesOwnSettings { get; set; }
+        /// <summary>The panel is saved with the workspace.</summary>
+        public virtual bool IsSaveable { get; set; } = true;
+
+        /// <summary>The header shows the panel's name / the current instrument.</summary>
+        public virtual bool ShowPanelName { get; set; } = true;
+        public virtual bool ShowInstrumentInHeader { get; set; } = true;
+        public virtual bool HideCaption { get; set; }
+        public virtual bool ShowBorder { get; set; } = true;
+        public virtual bool ShowStatusBar { get; set; }
+        public virtual bool ShowSymbolSelector { get; set; } = true;
+        public virtual bool ShowAccountSelector { get; set; } = true;
+
+        /// <summary>What the dock host lets the user do with the panel.</summary>
+        public virtual bool IsDockable { get; set; } = true;
+        public virtual bool AllowDock { get; set; } = true;
+        public virtual bool AllowFloat { get; set; } = true;
+        public virtual bool AllowClose { get; set; } = true;
+        public virtual bool AllowMaximize { get; set; } = true;
+        public virtual bool CanMaximize { get; set; } = true;
+        public virtual bool AllowMinimize { get; set; } = true;
+        public virtual bool IsSizeFixed { get; set; }
+
+        /// <summary>The control that gets the focus when the panel is activated.</summary>
+        public virtual Control DefaultFocusControl { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using Coloring;
+using Maps;
+
+namespace GradationScale
+{
+    partial class HeatMapControl
+    {
+        private string _guid;
+        private HeatMapSettings _settings;
+        private ColorScale _colorScale;
+        private HeatmapBottomControl _bottomControl;
+        private HeatmapAreaControl _areaControl;
+        private SymbolMapItem _selectedItem;
+    }
+}

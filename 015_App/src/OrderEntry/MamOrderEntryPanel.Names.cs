@@ -1,0 +1,18 @@
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace OrderEntry
+{
+	/// <summary>
+	/// The order entry's controls under the names the MAM rendering gives them: the SL/TP control
+	/// (_slTpPanel), the disclosed-quantity input and its caption, the time-in-force combo and its
+	/// caption.
+	/// </summary>
+	public partial class MamOrderEntryPanel
+	{
+		private OrderEntry2.SlTpControl stopLossTakeProfitControl => _slTpPanel;
+		private NumericInput disclosedQuantityInput => disclosedQtyNumeric;
+		private AdvancedLabel disclosedQuantityLabel => disclosedLabel;
+		private AdvancedComboBox timeInForceComboBox => tiffButtonList;
+		private AdvancedLabel timeInForceLabel => tifLabel;
+	}
+}

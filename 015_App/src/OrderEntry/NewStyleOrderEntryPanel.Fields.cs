@@ -1,0 +1,53 @@
+using System;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace OrderEntry
+{
+	/// <summary>
+	/// The chart order entry's controls and state: the order-mode and quick trading buttons it creates,
+	/// the quantity bar attached to it, the order types and actions allowed for the current symbol and
+	/// account, and the order entry's controls under the names this panel gives them.
+	/// </summary>
+	public partial class NewStyleOrderEntryPanel
+	{
+		private Panel orderModePanel;
+		private AdvancedButton singleOrderButton;
+		private AdvancedButton ocoOrderButton;
+		private AdvancedButton sellMarketButton;
+		private AdvancedButton buyMarketButton;
+		private AdvancedButton sellBidButton;
+		private AdvancedButton buyAskButton;
+		private AdvancedButton addAskButton;
+		private AdvancedButton addBidButton;
+		private AdvancedButton closePositionsButton;
+		private AdvancedButton reversePositionsButton;
+		private AdvancedButton cancelAllButton;
+		private AdvancedButton cancelAsksButton;
+		private AdvancedButton cancelBidsButton;
+		private OrderEntry2.ChartQuantityBarControl chartQuantityBar;
+
+		private bool isTifVisible;
+		private bool populatingTifs;
+		private bool isOcoAllowed;
+		private bool isOcoDisabled;
+		private bool isMarketAllowed;
+		private bool isLimitAllowed;
+		private bool isStopAllowed;
+		private bool isStopLimitAllowed;
+		private bool canCancelSellOrders;
+		private bool canCancelBuyOrders;
+		private bool canReversePositions;
+		private bool canClosePositions;
+		private DateTime expireTime;
+
+		// The order entry's time-in-force and product-type combos, product-type caption, SL/TP control and
+		// overnight switch (the designer piece's tiffButtonList, productTypeComboBox, labelProductType,
+		// _slTpPanel, overnightExecutionControl).
+		private AdvancedComboBox tifCombo => tiffButtonList;
+		private AdvancedComboBox productTypeCombo => productTypeComboBox;
+		private AdvancedLabel productTypeLabel => labelProductType;
+		private OrderEntry2.SlTpControl sltpControl => _slTpPanel;
+		private OvernightExecutionControl overnightButton => overnightExecutionCheckBox;
+	}
+}

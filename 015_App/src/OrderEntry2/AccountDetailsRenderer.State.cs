@@ -1,0 +1,17 @@
+using System.Drawing;
+
+namespace OrderEntry2
+{
+	/// <summary>
+	/// Where the renderer reads the account values from, the theme brushes it colours them with and
+	/// the "not available" text a value without data shows.
+	/// </summary>
+	partial class AccountDetailsRenderer
+	{
+		private AccountDetailsProvider detailsProvider;
+		private Brush defaultBrush;
+		private Brush upBrush;
+		private Brush downBrush;
+		private string notAvailableText;
+	}
+}

@@ -1,0 +1,11 @@
+namespace OrderEntry2
+{
+	public partial class DrawingToolbar
+	{
+		/// <summary>
+		/// Set when a press-and-hold opened the drawings popup, so the mouse-up that follows does
+		/// not also click the button; the popup clears it when it closes.
+		/// </summary>
+		internal bool PopupOpenedByHold { get; set; }
+	}
+}

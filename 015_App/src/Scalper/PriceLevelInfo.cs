@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+
+namespace Scalper
+{
+    /// <summary>
+    /// The account's orders at one price of the ladder (ScalperControl.GroupOrdersByPrice): the limit and
+    /// the stop orders with their quantities (remaining for limit orders, full for stop orders), and whether
+    /// a handler moved the level's price (an order being dragged).
+    /// </summary>
+    public class PriceLevelInfo
+    {
+        public double Price { get; set; }
+        public List<Order> LimitOrders { get; set; }
+        public List<Order> StopOrders { get; set; }
+        public double LimitQuantity { get; set; }
+        public double StopQuantity { get; set; }
+        public bool LimitPriceOverridden { get; set; }
+        public bool StopPriceOverridden { get; set; }
+
+        /// <summary>The side of the level's orders (that of the first limit order, else the first stop order); 0 when it has none.</summary>
+        public int Side
+        {
+            get
+            {
+                if (LimitOrders != null && LimitOrders.Count > 0)
+                    return LimitOrders[0].GetSide();
+                if (StopOrders != null && StopOrders.Count > 0)
+                    return StopOrders[0].GetSide();
+                return 0;
+            }
+        }
+
+        /// <summary>The level's buy orders (shown on the bid side).</summary>
+        public List<Order> ViewedBidOrders
+        {
+            get { return OrdersOfSide(10000); }
+        }
+
+        /// <summary>The level's sell orders (shown on the ask side).</summary>
+        public List<Order> ViewedAskOrders
+        {
+            get { return OrdersOfSide(10001); }
+        }
+
+        /// <summary>
+        /// A row of the level-2 table made for one working order: its orders, their quantity and whether they
+        /// are limit (true) or stop orders.
+        /// </summary>
+        public List<Order> Orders { get; set; }
+        public double Quantity { get; set; }
+        public bool IsLimit { get; set; }
+
+        private List<Order> OrdersOfSide(int side)
+        {
+            var result = new List<Order>();
+            foreach (Order order in GetAllOrders())
+                if (order.GetSide() == side)
+                    result.Add(order);
+            return result;
+        }
+
+        /// <summary>The limit orders, then the stop orders.</summary>
+        public IEnumerable<Order> GetAllOrders()
+        {
+            if (LimitOrders != null)
+                foreach (Order order in LimitOrders)
+                    yield return order;
+            if (StopOrders != null)
+                foreach (Order order in StopOrders)
+                    yield return order;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Drawing;
+
+namespace Scalper
+{
+    /// <summary>
+    /// The cumulative-volume bars under the names the scalper's settings pieces use: the settings list calls
+    /// it cumulativeVolumeRenderer (asks/bids colours, full-sum colour pairs), callBack volumeIndicator
+    /// (sell/buy colours, full-sum back/fore per side). Buy is the bid side, sell the ask side; a full sum is
+    /// drawn in its colour with the side's text colour.
+    /// </summary>
+    public partial class VolumeBarPainter
+    {
+        public bool Visible { get { return visible; } set { visible = value; } }
+        public int WidthPercent { get { return barWidthPercent; } set { barWidthPercent = value; } }
+
+        public Color AsksColor { get { return AskBackgroundColor; } set { AskBackgroundColor = value; } }
+        public Color BidsColor { get { return BidBackgroundColor; } set { BidBackgroundColor = value; } }
+        public Color AskFullSumBackColor { get { return AskFullSumColor; } set { AskFullSumColor = value; } }
+        public Color AskFullSumForeColor { get { return AskTextColor; } set { AskTextColor = value; } }
+        public Color BidFullSumBackColor { get { return BidFullSumColor; } set { BidFullSumColor = value; } }
+        public Color BidFullSumForeColor { get { return BidTextColor; } set { BidTextColor = value; } }
+
+        public Color ColorBuy { get { return BidBackgroundColor; } set { BidBackgroundColor = value; } }
+        public Color ColorSell { get { return AskBackgroundColor; } set { AskBackgroundColor = value; } }
+        public Color FsumBuyBackground { get { return BidFullSumColor; } set { BidFullSumColor = value; } }
+        public Color FsumBuyForeground { get { return BidTextColor; } set { BidTextColor = value; } }
+        public Color FsumSellBackground { get { return AskFullSumColor; } set { AskFullSumColor = value; } }
+        public Color FsumSellForeground { get { return AskTextColor; } set { AskTextColor = value; } }
+    }
+}

@@ -1,0 +1,104 @@
+using System.Globalization;
+using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace AdvancedControls
+{
+	/// <summary>
+	/// The names the order forms and calculators use for the numeric box: its typed text, the key
+	/// handler of its text box, the switches of its value events and the steps of its keys.
+	/// </summary>
+	public partial class NumericControl
+	{
+		/// <summary>The text as typed (empty while nothing is typed).</summary>
+		public string InputText => InnerNumeric.TextBoxText;
+
+		/// <summary>Whether the typed text is a number.</summary>
+		public bool HasValue => decimal.TryParse(InputText, NumberStyles.Number, CultureInfo.CurrentCulture, out _);
+
+		/// <summary>The inner numeric box the value is typed into (the sender of ValueChangedHandler).</summary>
+		public AdvancedNumeric TextBox => InnerNumeric;
+
+		/// <summary>Called on each key pressed in the box, with this control as sender (as KeyUpHandler).</summary>
+		public KeyEventHandler KeyDownHandler { get; set; }
+
+		private void OnInnerKeyDown(object sender, KeyEventArgs e)
+		{
+			KeyDownHandler?.Invoke(this, e);
+		}
+
+		/// <summary>While set, value changes do not reach ValueChangedHandler.</summary>
+		public bool SuppressEvents { get; set; }
+
+		/// <summary>Set by forms that enable and disable the box themselves.</summary>
+		public bool Enabled_SetManually { get; set; }
+
+		/// <summary>Whether the typed text is rewritten when the value changes.</summary>
+		public bool ResetTextOnValueChanged { get; set; }
+
+		/// <summary>The step with a modifier key held (AltIncrement).</summary>
+		public decimal ShiftIncrement
+		{
+			get => AltIncrement;
+			set => AltIncrement = value;
+		}
+
+		/// <summary>The step of the arrow keys as the forms set it.</summary>
+		public decimal ArrowIncrement { get; set; } = 1M;
+
+		public AdvancedButtonGroupLocation ButtonGroupLocation
+		{
+			get => LocationStyle;
+			set => LocationStyle = value;
+		}
+
+		public bool AllowTradingNumeric
+		{
+			get => TradingNumeric;
+			set => TradingNumeric = value;
+		}
+
+		/// <summary>The step of the up/down buttons (Increment).</summary>
+		public decimal ButtonIncrement
+		{
+			get => Increment;
+			set => Increment = value;
+		}
+
+		/// <summary>The step of the mouse wheel as the forms set it.</summary>
+		public decimal WheelIncrement { get; set; } = 1M;
+
+		private bool showControlButtons = true;
+
+		/// <summary>Whether the up/down buttons show; clearing it hides them (HideUpDownButtons).</summary>
+		public bool ShowControlButtons
+		{
+			get => showControlButtons;
+			set
+			{
+				showControlButtons = value;
+				if (!value)
+					HideUpDownButtons();
+			}
+		}
+
+		/// <summary>The even/odd rule the values start with (EvenOddMode).</summary>
+		public EvenOddMode EvenOddStartRangeMode
+		{
+			get => EvenOddMode;
+			set => EvenOddMode = value;
+		}
+
+		/// <summary>Where the next allowed value is shown.</summary>
+		public AdvancedButtonGroupLocation NextConditionalValueLocation { get; set; } = AdvancedButtonGroupLocation.None;
+
+		public AdvancedNumeric InnerNumericUpDown => InnerNumeric;
+
+		/// <summary>Whether the value is correct (CorrectValue: in range, no error set).</summary>
+		public bool IsValid() => CorrectValue;
+
+		public void SetShiftIncrement(decimal increment) => ShiftIncrement = increment;
+
+		public void SetEvenOddMode(EvenOddMode mode) => EvenOddMode = mode;
+	}
+}

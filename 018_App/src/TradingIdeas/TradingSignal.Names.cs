@@ -1,0 +1,53 @@
+using System;
+using com.TalnoNor.Trading.cache;
+using Trading.Orders;
+using PriceType = App.Alerts.OffsetType;
+
+namespace TradingIdeas
+{
+    /// <summary>
+    /// The names the trading-idea controls read the signal by (its instrument, prices, product,
+    /// order type, read state, text and times).
+    /// </summary>
+    public partial class TradingSignal
+    {
+        public GAIB GetInstrument() { return Instrument; }
+
+        public double TakeProfit => TakeProfitPrice;
+
+        public double StopLoss => StopLossPrice;
+
+        /// <summary>How the stop loss is given (price, offset ...).</summary>
+        public PriceType StopLossOffsetType => StopLossKind;
+
+        public ProductType ProductType => Product;
+
+        /// <summary>The product the user picked for the idea (the override), else the idea's own.</summary>
+        public ProductType SelectedProductType
+        {
+            get { return ProductTypeOverride ?? Product; }
+            set { ProductTypeOverride = value; }
+        }
+
+        /// <summary>The order type code of the idea (10073 a stop order, as IsShort reads it).</summary>
+        public int OrderType => VolumeType;
+
+        public bool IsUnread => !IsSeen;
+
+        public void MarkSeen() { SetSeen(true); }
+
+        /// <summary>The idea's text: its remarks, else its description.</summary>
+        public string GetComment() { return !string.IsNullOrEmpty(Remarks) ? Remarks : Description; }
+
+        public DateTime SignalDate => SignalTime;
+
+        /// <summary>When the idea ends: its time plus its lifetime.</summary>
+        public DateTime ExpirationTime => SignalTime.AddMinutes(LifetimeMinutes);
+
+        public DateTime ExpirationDate => ExpirationTime;
+
+        public Account GetAccount() { return Account; }
+
+        public void SetAccount(Account account) { Account = account; }
+    }
+}
