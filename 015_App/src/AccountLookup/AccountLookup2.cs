@@ -201,7 +201,7 @@ namespace AccountLookup
 
             // Free-text style is used with more than one account or with multi-select; a single
             // account uses a fixed list with the account type drawn per item.
-            ComboBoxStyle newDropDownStyle = Core2.AppContext.AppSession().AccountData.GetAccounts().GetCount() > 1 || AllowMultySelect
+            ComboBoxStyle newDropDownStyle = Core2.AppContext.AppSession().AccountData.GetAccounts().Count > 1 || AllowMultySelect
                                                  ? ComboBoxStyle.DropDown
                                                  : ComboBoxStyle.DropDownList;
 

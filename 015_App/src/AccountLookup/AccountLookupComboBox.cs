@@ -53,7 +53,8 @@ namespace AccountLookup
         }
         static AccountLookupComboBox()
         {
-            Core2.AppContext2.Current2().SubscribeThemeChanged(LoadImages, true);
+            // A base handler: the shared images are reloaded before the lookups repaint.
+            App.Runtime.ThemeManager.Instance.AddBaseThemeHandler(LoadImages, true);
             LoadImages();
         }
         protected AccountLookupComboBox()

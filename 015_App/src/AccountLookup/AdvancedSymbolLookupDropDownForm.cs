@@ -106,7 +106,7 @@ namespace AccountLookup
 			get
 			{
 				int exchangeSelectionMode;
-				if (int.TryParse(Core2.AppContext.AppSession().AccountData.getProperty("FUNCTION_INSTRUMENT_LOOKUP_EXCHANGE_SEARCH_MODE", (com.TalnoNor.Trading.cache.Account)null), out exchangeSelectionMode))
+				if (int.TryParse(Core2.AppContext.AppSession().AccountData.GetSetting("FUNCTION_INSTRUMENT_LOOKUP_EXCHANGE_SEARCH_MODE", (com.TalnoNor.Trading.cache.Account)null), out exchangeSelectionMode))
 				{
 					return (SearchMode)exchangeSelectionMode;
 				}
@@ -119,7 +119,7 @@ namespace AccountLookup
 			get
 			{
 				int instrTypeSelectionMode;
-				if (int.TryParse(Core2.AppContext.AppSession().AccountData.getProperty("FUNCTION_INSTRUMENT_LOOKUP_INSTRUMENT_TYPE_SEARCH_MODE", (com.TalnoNor.Trading.cache.Account)null), out instrTypeSelectionMode))
+				if (int.TryParse(Core2.AppContext.AppSession().AccountData.GetSetting("FUNCTION_INSTRUMENT_LOOKUP_INSTRUMENT_TYPE_SEARCH_MODE", (com.TalnoNor.Trading.cache.Account)null), out instrTypeSelectionMode))
 				{
 					return (SearchMode)instrTypeSelectionMode;
 				}
@@ -655,7 +655,7 @@ namespace AccountLookup
 						InstrumentTypeEnum.CRYPTO_CCY,
 						InstrumentTypeEnum.SPREADBET,
 						InstrumentTypeEnum.BOND,
-						InstrumentTypeEnum.ETFs,
+						InstrumentTypeEnum.ETF,
 						InstrumentTypeEnum.TBILL,
 						InstrumentTypeEnum.SPOT,
 						InstrumentTypeEnum.CORPORATE,
@@ -803,7 +803,7 @@ namespace AccountLookup
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Spreadbet");
 			case InstrumentTypeEnum.BOND:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Bonds");
-			case InstrumentTypeEnum.ETFs:
+			case InstrumentTypeEnum.ETF:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.ETFs");
 			case InstrumentTypeEnum.TBILL:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.TBill");
@@ -1699,7 +1699,7 @@ namespace AccountLookup
 				this.isWasChanged = false;
 				List<string> exchanges = null;
 				List<InstrumentTypeEnum> instrumentTypes = null;
-				if (this.HasNonFixedInstruments && Core2.AppContext.AppSession().AccountData.IsConnected() && Core2.AppContext.AppSession().AccountData.DCache.GetInstrumentStore() != null)
+				if (this.HasNonFixedInstruments && Core2.AppContext.AppSession().AccountData.IsConnected && Core2.AppContext.AppSession().AccountData.DCache.GetInstrumentStore() != null)
 				{
 					exchanges = new List<string>();
 					foreach (string exch in this.selectedExchange)
@@ -2732,20 +2732,20 @@ namespace AccountLookup
 			this.expandTypesButton.Size = new Size(21, 21);
 			this.expandTypesButton.TabIndex = 3;
 			this.expandTypesButton.ImageAlign = ContentAlignment.MiddleCenter;
-			this.expandTypesButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.middle;
+			this.expandTypesButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Middle;
 			this.expandTypesButton.Click += new EventHandler(this.ExpandCollapseTree);
 			this.expandExchangesButton.Location = new Point(39, 0);
 			this.expandExchangesButton.Name = "expandExchangesButton";
 			this.expandExchangesButton.Size = new Size(21, 21);
 			this.expandExchangesButton.TabIndex = 2;
-			this.expandExchangesButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.middle;
+			this.expandExchangesButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Middle;
 			this.expandExchangesButton.ImageAlign = ContentAlignment.MiddleCenter;
 			this.expandExchangesButton.Click += new EventHandler(this.ExpandCollapseTree);
 			this.collapceAllButton.Location = new Point(10, 0);
 			this.collapceAllButton.Name = "collapceAllButton";
 			this.collapceAllButton.Size = new Size(21, 21);
 			this.collapceAllButton.TabIndex = 1;
-			this.collapceAllButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.middle;
+			this.collapceAllButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Middle;
 			this.collapceAllButton.ImageAlign = ContentAlignment.MiddleCenter;
 			this.collapceAllButton.Click += new EventHandler(this.OnCollapseAllClicked);
 			this.totalShowingItemsLabel.AutoSize = true;

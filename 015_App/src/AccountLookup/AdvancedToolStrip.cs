@@ -76,7 +76,7 @@ namespace AccountLookup
             buttons = new List<RibbonCommand>();
             dragStartPoint = Point.Empty;
 
-            Renderer = ToolStripRendererFactory.DefaultRenderer;
+            Renderer = Core2.MenuRenderer.DefaultRenderer;
             ImageScalingSize = new Size(24, 24);
             Stretch = true;
 
@@ -195,10 +195,10 @@ namespace AccountLookup
             // often, and most of those events do not change the text.
             if (currentToolTip != toolTip)
             {
-                global::TooltipManager.Current2().SetToolTip(this, toolTip, false, false);
+                Controls2.ToolTipManager.Current2().SetToolTip(this, toolTip, false, false);
                 // The overflow dropdown is a separate window, so it needs its own registration for
                 // hidden buttons to show a tooltip.
-                global::TooltipManager.Current2().SetToolTip(this.OverflowButton.DropDown, toolTip, false, false);
+                Controls2.ToolTipManager.Current2().SetToolTip(this.OverflowButton.DropDown, toolTip, false, false);
                 currentToolTip = toolTip;
             }
         }
@@ -458,8 +458,8 @@ namespace AccountLookup
         {
             // Both tooltip registrations made in ShowToolTip are removed. This runs on every
             // Dispose call, whether or not disposing is true.
-            global::TooltipManager.Current2().RemoveToolTip(this);
-            global::TooltipManager.Current2().RemoveToolTip(this.OverflowButton.DropDown);
+            Controls2.ToolTipManager.Current2().RemoveToolTip(this);
+            Controls2.ToolTipManager.Current2().RemoveToolTip(this.OverflowButton.DropDown);
             base.Dispose(disposing);
         }
         #endregion

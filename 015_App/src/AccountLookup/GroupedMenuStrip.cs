@@ -28,7 +28,7 @@ namespace AccountLookup
 
             AutoSize = true;
 
-            Renderer = Core2.ThemedRenderer.Create();
+            Renderer = Core2.MenuRenderer.Current2();
 
             activeItemId = string.Empty;
             ThemeChanged();
@@ -124,7 +124,7 @@ namespace AccountLookup
 
             // With DWM composition on, the drop-down's own shadow is turned off and the window
             // frame is styled on every paint of the drop-down.
-            if (NativeMethods.IsDwmEnabled)
+            if (NativeMethods.IsAeroEnabled)
             {
                 groupItem.DropDown.DropShadowEnabled = false;
 
@@ -133,7 +133,7 @@ namespace AccountLookup
                     int useRoundedCorners = 2;
                     NativeMethods.DwmSetWindowAttribute(groupItem.DropDown.Handle, 2, ref useRoundedCorners, 4);
                     NativeMethods.ApplyFrameStyle(groupItem.DropDown.Handle);
-                    NativeMethods.DwmMargins margins = new NativeMethods.DwmMargins
+                    NativeMethods.FrameExtents margins = new NativeMethods.FrameExtents
                     {
                         LeftWidth = 1,
                         RightWidth = 0,

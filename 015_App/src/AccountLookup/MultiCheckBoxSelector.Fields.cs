@@ -12,11 +12,5 @@ namespace AccountLookup
         private List<BoolValue> valueList;
         private RefreshHandler refreshCallback;
         private string popupButtonText;
-
-        /// <summary>Whether the selector's check list is open (other popups wait while it is).</summary>
-        public bool IsDroppedDown
-        {
-            get { return IsDropDownOpen; }
-        }
     }
 }

@@ -72,7 +72,7 @@ namespace AccountLookup
         {
             if (subButtonCallBack != null)
             {
-                DropDownButton.Style = AdvancedButtonStyle.Glyph;
+                DropDownButton.Style = AdvancedButtonStyle.ToolBar;
                 DropDownButton.SubButtonClick += subButtonCallBack;
                 DropDownButton.AutoExpandOnClick = false;
             }

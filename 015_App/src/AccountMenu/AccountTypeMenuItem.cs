@@ -59,7 +59,7 @@ namespace AccountMenu {
             };
             // Brushes are rebuilt on every theme load so open menus pick up the new colours; the
             // direct call fills them before first use.
-            AppContext2.Current2().AddThemeLoadedHandler(new ThemeLoadedHandler(ApplyThemeColors));
+            AppContext2.Current2().AddThemeChangedHandler(new App.Runtime.RefreshCallback(ApplyThemeColors));
             ApplyThemeColors();
         }
        

@@ -77,7 +77,7 @@ namespace AccountSelection
         {
             // Create only builds this class for these two types, so the guard holds unless the
             // class is constructed some other way.
-            if (paramType != AllowedReportParamType.ACCOUNT && paramType != AllowedReportParamType.OPEN_POSITION_ACCOUNT)
+            if (paramType != AllowedReportParamType.AccountLookup && paramType != AllowedReportParamType.OPEN_POSITION_ACCOUNT)
                 return;
 
             RaiseAccountsChanged(accountSelector.SelectedItems);

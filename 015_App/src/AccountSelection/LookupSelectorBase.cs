@@ -33,7 +33,7 @@ namespace AccountSelection
         {
             switch (paramType)
             {
-                case AllowedReportParamType.ACCOUNT:
+                case AllowedReportParamType.AccountLookup:
                 case AllowedReportParamType.OPEN_POSITION_ACCOUNT:
                     return new AccountLookupSelector(vendorName, paramType);
                 default:

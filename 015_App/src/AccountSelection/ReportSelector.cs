@@ -44,11 +44,11 @@ namespace AccountSelection
 
 			private static int GetOrder(AllowedReportParam r)
 			{
-				if (r.ParamType == AllowedReportParamType.AccountGroup || r.ParamType == AllowedReportParamType.Accounts || r.ParamType == AllowedReportParamType.AccountsAndGroups || r.ParamType == AllowedReportParamType.SingleAccount)
+				if (r.ParamType == AllowedReportParamType.AccountGroup || r.ParamType == AllowedReportParamType.AccountLookup || r.ParamType == AllowedReportParamType.AccountsAndGroups || r.ParamType == AllowedReportParamType.AccountLookupOnlyOneSelect)
 				{
 					return 1;
 				}
-				if (r.ParamType == AllowedReportParamType.Date)
+				if (r.ParamType == AllowedReportParamType.DateBox)
 				{
 					// The match is case-sensitive: "fromDate" gets order 5, but "FromDate" would
 					// get 6.
@@ -526,11 +526,11 @@ namespace AccountSelection
 					{
 						customXomlParams = $"<param name='showLots' value='{Core2.AppContext.AppSession().GetSettings().IsShowLots}' />";
 					}
-					pTable.Parameters.SetEmail(Core2.Branding.GetValue("BRANDING_EMAIL"));
-					pTable.Parameters.SetCompany(Core2.Branding.GetValue("BRANDING_COMPANY_DESC"));
-					pTable.Parameters.SetPhone(Core2.Branding.GetValue("BRANDING_PHONE"));
-					pTable.Parameters.SetUrl(Core2.Branding.GetValue("BRANDING_COMPANY_URL"));
-					pTable.Parameters.SetCompanyTitle(Core2.Branding.GetValue("BRANDING_COMPANY_NAME"));
+					pTable.Parameters.SetEmail(TradeHistory.BrandingManager.FindRuleText("BRANDING_EMAIL"));
+					pTable.Parameters.SetCompany(TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_DESC"));
+					pTable.Parameters.SetPhone(TradeHistory.BrandingManager.FindRuleText("BRANDING_PHONE"));
+					pTable.Parameters.SetUrl(TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_URL"));
+					pTable.Parameters.SetCompanyTitle(TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_NAME"));
 					if (!string.IsNullOrEmpty(pTable.Parameters.GetAccount()))
 					{
 						string[] accountMasks = pTable.Parameters.GetAccount().Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
@@ -676,7 +676,7 @@ namespace AccountSelection
 			for (int i = 0; i < PARAMS.Count; i++)
 			{
 				AllowedReportParam p = PARAMS[i];
-				if (p.ParamType == AllowedReportParamType.Accounts || p.ParamType == AllowedReportParamType.AccountsAndGroups || p.ParamType == AllowedReportParamType.AccountGroup || p.ParamType == AllowedReportParamType.Date || p.ParamType == AllowedReportParamType.SingleAccount)
+				if (p.ParamType == AllowedReportParamType.AccountLookup || p.ParamType == AllowedReportParamType.AccountsAndGroups || p.ParamType == AllowedReportParamType.AccountGroup || p.ParamType == AllowedReportParamType.DateBox || p.ParamType == AllowedReportParamType.AccountLookupOnlyOneSelect)
 				{
 					Control c = CreateParamControl(p);
 					if (c == null)
@@ -850,7 +850,7 @@ namespace AccountSelection
 				string value = "";
 				switch (rp.ParamType)
 				{
-				case AllowedReportParamType.Date:
+				case AllowedReportParamType.DateBox:
 				{
 					DateTime param = ((AdvancedDateTimePicker)c).Value;
 					if (c != null && c.Tag is AllowedReportParam)
@@ -870,7 +870,7 @@ namespace AccountSelection
 					value = Utility.ToUnixTime(param.Ticks).ToString();
 					break;
 				}
-				case AllowedReportParamType.Accounts:
+				case AllowedReportParamType.AccountLookup:
 				case AllowedReportParamType.AccountGroup:
 				case AllowedReportParamType.AccountsAndGroups:
 					// In group mode the account param itself is left out (value null). The group
@@ -900,7 +900,7 @@ namespace AccountSelection
 					}
 					pTable.Parameters.SetAccount(value);
 					break;
-				case AllowedReportParamType.SingleAccount:
+				case AllowedReportParamType.AccountLookupOnlyOneSelect:
 					value = ((AccountLookup2)c).SelectedItem.ToString();
 					break;
 				}
@@ -943,7 +943,7 @@ namespace AccountSelection
 			Control rv = null;
 			switch (param.ParamType)
 			{
-			case AllowedReportParamType.Accounts:
+			case AllowedReportParamType.AccountLookup:
 			case AllowedReportParamType.AccountGroup:
 			case AllowedReportParamType.AccountsAndGroups:
 			{
@@ -959,7 +959,7 @@ namespace AccountSelection
 				}
 				break;
 			}
-			case AllowedReportParamType.SingleAccount:
+			case AllowedReportParamType.AccountLookupOnlyOneSelect:
 			{
 				AccountLookup2 myControl = new AccountLookup2
 				{
@@ -972,7 +972,7 @@ namespace AccountSelection
 				rv = myControl;
 				break;
 			}
-			case AllowedReportParamType.Date:
+			case AllowedReportParamType.DateBox:
 			{
 				AdvancedDateTimePicker adtp = new AdvancedDateTimePicker(false);
 				adtp.CustomFormat = Utility.GetDateFormat(DateFormatKey.DAY_MONTH_YEAR);

@@ -263,7 +263,7 @@ namespace Accounts
                     {
                         // Trading accounts count orders per asset balance, while other account
                         // types use the account-wide total. Null account yields 0.
-                        if (account.AccountType == AccountType.Trading)
+                        if (account.AccountType == AccountType.MultiAsset)
                             return assetBalance.OpenOrdNumber;
                         else
                             return account.OpenOrdNumber;
@@ -273,7 +273,7 @@ namespace Accounts
                 case AccountValueId.Positions:
                     if (account != null)
                     {
-                        if (account.AccountType == AccountType.Trading)
+                        if (account.AccountType == AccountType.MultiAsset)
                             return assetBalance.OpenPosNumber;
                         else
                             return account.OpenPosNumber;
@@ -568,11 +568,11 @@ namespace Accounts
                     // When there is no data cache the rule lookup is skipped and the result is 0.
                     return account.DataCache?.GetRules().getRuleDoubleValue("VALUE_DAILY_PROFIT_TARGET", account) ?? 0d;
                 case AccountValueId.VolumeLimitForEquities:
-                    return InstrumentTypeVolumeLimit.GetLimitValues(account, assetBalance, InstrumentTypeEnum.@public).Item2;
+                    return InstrumentTypeVolumeLimit.GetLimitValues(account, assetBalance, InstrumentTypeEnum.EQUITIES).Item2;
                 case AccountValueId.VolumeLimitForFutures:
-                    return InstrumentTypeVolumeLimit.GetLimitValues(account, assetBalance, InstrumentTypeEnum.futures).Item2;
+                    return InstrumentTypeVolumeLimit.GetLimitValues(account, assetBalance, InstrumentTypeEnum.FUTURES).Item2;
                 case AccountValueId.VolumeLimitForOptions:
-                    return InstrumentTypeVolumeLimit.GetLimitValues(account, assetBalance, InstrumentTypeEnum.options).Item2;
+                    return InstrumentTypeVolumeLimit.GetLimitValues(account, assetBalance, InstrumentTypeEnum.OPTIONS).Item2;
                 case AccountValueId.PowerOfAttorney:
                     return Utils.FormatAssetValue(AssetField.PowerOfAttorney, account, assetBalance, null);
                 case AccountValueId.MaxOrderAmount:
@@ -630,7 +630,7 @@ namespace Accounts
                 case AccountValueId.IncomingFunds:
                     return Utils.ValueOrDefault(Utils.GetAssetValue(AssetField.IncomingFunds, account, assetBalance, null), 0d);
                 case AccountValueId.VolumeLimitForAll:
-                    return InstrumentTypeVolumeLimit.GetLimitValues(account, assetBalance, InstrumentTypeEnum.OTC).Item2;
+                    return InstrumentTypeVolumeLimit.GetLimitValues(account, assetBalance, InstrumentTypeEnum.GENERAL).Item2;
                 case AccountValueId.ABBook:
                     return Utils.FormatAssetValue(AssetField.AbBook, account, assetBalance, null);
                 case AccountValueId.EodTrailingDrawdownLevel:
@@ -858,7 +858,7 @@ namespace Accounts
                         // For trading accounts the denominator comes from the asset balance, but
                         // the zero check above tests the account total. A zero balance total on
                         // the asset can therefore still reach this division.
-                        return Math.Round(((assetBalance.MinMargin + assetBalance.BlockedForOrders) / (account.AccountType == AccountType.Trading ? assetBalance.BalancePlusAllRisks : account.BalancePlusAllRisks) * 100), 2) + " %";
+                        return Math.Round(((assetBalance.MinMargin + assetBalance.BlockedForOrders) / (account.AccountType == AccountType.MultiAsset ? assetBalance.BalancePlusAllRisks : account.BalancePlusAllRisks) * 100), 2) + " %";
                     }
 
                 case AccountValueId.CreditValue:
@@ -869,7 +869,7 @@ namespace Accounts
                     return Utils.FormatAssetValue(AssetField.EstimateValue, account, assetBalance, estimatedCurrency);
                 case AccountValueId.TodayTurnover:
                     {
-                        if (account.AccountType != AccountType.Trading)
+                        if (account.AccountType != AccountType.MultiAsset)
                         {
                             return "";
                         }
@@ -993,13 +993,13 @@ namespace Accounts
 
                     return string.Empty;
                 case AccountValueId.VolumeLimitForEquities:
-                    var stockLimit = InstrumentTypeVolumeLimit.GetLimitValuesStr(account, assetBalance, InstrumentTypeEnum.@public);
+                    var stockLimit = InstrumentTypeVolumeLimit.GetLimitValuesStr(account, assetBalance, InstrumentTypeEnum.EQUITIES);
                     return InstrumentTypeVolumeLimit.ConcatLimitValuesStr(stockLimit.Item1, stockLimit.Item2);
                 case AccountValueId.VolumeLimitForFutures:
-                    var futuresLimit = InstrumentTypeVolumeLimit.GetLimitValuesStr(account, assetBalance, InstrumentTypeEnum.futures);
+                    var futuresLimit = InstrumentTypeVolumeLimit.GetLimitValuesStr(account, assetBalance, InstrumentTypeEnum.FUTURES);
                     return InstrumentTypeVolumeLimit.ConcatLimitValuesStr(futuresLimit.Item1, futuresLimit.Item2);
                 case AccountValueId.VolumeLimitForOptions:
-                    var optionLimit = InstrumentTypeVolumeLimit.GetLimitValuesStr(account, assetBalance, InstrumentTypeEnum.options);
+                    var optionLimit = InstrumentTypeVolumeLimit.GetLimitValuesStr(account, assetBalance, InstrumentTypeEnum.OPTIONS);
                     return InstrumentTypeVolumeLimit.ConcatLimitValuesStr(optionLimit.Item1, optionLimit.Item2);
                 case AccountValueId.PowerOfAttorney:
                     return Utils.FormatAssetValue(AssetField.PowerOfAttorney, account, assetBalance, null);
@@ -1067,7 +1067,7 @@ namespace Accounts
                 case AccountValueId.IncomingFunds:
                     return Utils.FormatAssetValue(AssetField.IncomingFunds, account, assetBalance, null);
                 case AccountValueId.VolumeLimitForAll:
-                    var otcLimit = InstrumentTypeVolumeLimit.GetLimitValuesStr(account, assetBalance, InstrumentTypeEnum.OTC);
+                    var otcLimit = InstrumentTypeVolumeLimit.GetLimitValuesStr(account, assetBalance, InstrumentTypeEnum.GENERAL);
                     return InstrumentTypeVolumeLimit.ConcatLimitValuesStr(otcLimit.Item1, otcLimit.Item2);
                 case AccountValueId.EodTrailingDrawdownLevel:
                     return Utils.FormatAssetValue(AssetField.EodTrailingDrawdownLevel, account, assetBalance, null);
@@ -1244,7 +1244,7 @@ namespace Accounts
 
                 if (valueId == AccountValueId.TodayTurnover)
                 {
-                    columnParam.Hidden = account.AccountType != AccountType.Trading;
+                    columnParam.Hidden = account.AccountType != AccountType.MultiAsset;
                 }
             }
             else
@@ -1345,7 +1345,7 @@ namespace Accounts
             }
             if (valueId == AccountValueId.InitialMarginWithoutWaived || valueId == AccountValueId.WaivedMargin)
             {
-                columnParam.Hidden = account != null && account.AccountType == AccountType.Trading;
+                columnParam.Hidden = account != null && account.AccountType == AccountType.MultiAsset;
             }
             // Users with the external-risk right see only these four columns.
             if (valueId != AccountValueId.BeginBalance && valueId != AccountValueId.Owner && valueId != AccountValueId.UserLogin && valueId != AccountValueId.AccountMode && host.HasPermission("FUNCTION_EXT_RISK", currentUser))

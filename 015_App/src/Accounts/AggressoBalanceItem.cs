@@ -12,7 +12,7 @@ using ITableItem2;
 namespace Accounts
 {
 	// Token: 0x0200011F RID: 287
-	public class AggressoBalanceItem : TableItemBase, ITableItem
+	public partial class AggressoBalanceItem : TableItemBase, ITableItem
 	{
 		// Token: 0x06000E23 RID: 3619 RVA: 0x000B5008 File Offset: 0x000B3208
 		public AggressoBalanceItem(string id, TradingInstrument instrument, InstrumentStatisticData satisticData) : base(null)
@@ -206,7 +206,7 @@ namespace Accounts
 		private readonly TradingInstrument instrument;
 
 		// Token: 0x04000AC1 RID: 2753
-		private readonly InstrumentStatisticData statisticData;
+		private InstrumentStatisticData statisticData;
 
 		// Token: 0x04000AC2 RID: 2754
 		private readonly BrokerInfo broker;

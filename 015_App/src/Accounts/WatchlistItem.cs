@@ -17,6 +17,8 @@ using QuickTableControls;
 
 using ColumnKind = WatchlistColumns.ColumnKind;
 
+using AccountFilter = TradeHistory.AccountFilter;
+using SyntheticInstrument = Trading.Orders.SyntheticBasket;
 namespace Accounts
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

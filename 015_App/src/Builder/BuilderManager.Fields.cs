@@ -39,6 +39,7 @@ using TableRow = QuickTableControls.TableRow;
 
 namespace Builder
 {
+    using PropertyHelper = Indicators.ScriptIndicator;
     using ScriptSolution = App.Scripting.Solution;
     using IScriptModule = App.Scripting.ScriptModule2;
     using ModuleBase = App.Scripting.ProjectModule;

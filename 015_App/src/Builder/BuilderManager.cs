@@ -40,6 +40,7 @@ using TableRow = QuickTableControls.TableRow;
 
 namespace Builder
 {
+	using PropertyHelper = Indicators.ScriptIndicator;
 	using TimeFrame = Parties.TimeFrame;
 	using OrdersPanel = BuilderPanels.OrdersPanel;
 	using OrderBookPanel = BuilderPanels.OrderBookPanel;

@@ -1,4 +1,6 @@
 namespace BuilderPanels;
+using PropertyHelper = Indicators.ScriptIndicator;
+using ExecutionMode = ProjectModel.WatchKind;
 using TradeLogicOneExtended = Indicators.ScriptMessage;
 using OrderBookMessageEventHandler = Indicators.OrderBookEventHandler;
 using ClosedPositionEventHandler = Indicators.ClosedPositionEventHandler;
@@ -884,7 +886,7 @@ public class BacktestResult : IPerformItems
         }
     }
 
-    public ChartDataCollection Parent
+    public Charting3.ChartHost Parent
     {
         get
         {

@@ -69,7 +69,7 @@ namespace BuilderPanels
             progressElement.SetProgress(info);
         }
 
-        public List<Indicators.PropertyHelper> loadedIndicators = new List<Indicators.PropertyHelper>();
+        public List<Indicators.ScriptIndicator> loadedIndicators = new List<Indicators.ScriptIndicator>();
         internal bool firstPopulate = true;
 
         #region [Методы - Инициализация]
@@ -288,7 +288,7 @@ namespace BuilderPanels
 
             if (loadedIndicators != null)
             {
-                foreach (Indicators.PropertyHelper ind in loadedIndicators)
+                foreach (Indicators.ScriptIndicator ind in loadedIndicators)
                     DetachIndicator(ind);
 
                 loadedIndicators.Clear();
@@ -308,8 +308,8 @@ namespace BuilderPanels
                     // The chart is removed from the runner's listener list so the runner no longer
                     // holds the disposed chart. Errors are ignored because PerformItems may not be
                     // a PropertyHelper.
-                    if (tbc != null && ((Indicators.PropertyHelper)tbc).GetListeners().Contains(Chart))
-                        ((Indicators.PropertyHelper)tbc).GetListeners().Remove(Chart);
+                    if (tbc != null && ((Indicators.ScriptIndicator)tbc).GetListeners().Contains(Chart))
+                        ((Indicators.ScriptIndicator)tbc).GetListeners().Remove(Chart);
                 }
                 catch
                 {
@@ -576,7 +576,7 @@ namespace BuilderPanels
         {
 
         }
-        private void DetachIndicator(Indicators.PropertyHelper ind)
+        private void DetachIndicator(Indicators.ScriptIndicator ind)
         {
             ((Scripting.ScriptIndicator)ind).RemoveBreakHandler(backTester.OnModuleBreak);
             ((Scripting.ScriptIndicator)ind).RemoveMessageHandler(backTester.OnModuleMessage);
@@ -584,7 +584,7 @@ namespace BuilderPanels
         }
         private void OnIndicatorStep(object sender, EventArgs e)
         {
-            var ind = sender as Indicators.PropertyHelper;
+            var ind = sender as Indicators.ScriptIndicator;
             // The runner is resumed only when it is paused in debug mode on this very module, so
             // steps from other indicators never advance the debugger.
             if (backTester != null && backTester.IsDebugging && backTester.CurrentModule == ind)
@@ -786,7 +786,7 @@ namespace BuilderPanels
                                 // The previously selected instrument is kept; the first fill
                                 // defaults to the one described by the perform items.
                                 if (selectedInstrument == null)
-                                    selectedInstrument = ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription((indCPI as Indicators.PropertyHelper).InstrumentDescription);
+                                    selectedInstrument = ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription((indCPI as Indicators.ScriptIndicator).InstrumentDescription);
 
                                 string comboboxText = null;
                                 int idx = 0;
@@ -954,7 +954,7 @@ namespace BuilderPanels
 
         #region Indicators
 
-        public bool AddIndicatorToTester(Indicators.PropertyHelper indicator)
+        public bool AddIndicatorToTester(Indicators.ScriptIndicator indicator)
         {
             return indicator != null && Chart.AddIndicator(indicator, false, true, true, false);
         }
@@ -985,7 +985,7 @@ namespace BuilderPanels
                         nam = name.Value.Trim();
                     }
 
-                    Indicators.PropertyHelper act = null;
+                    Indicators.ScriptIndicator act = null;
 
                     act = FindIndicatorModule(nam, FeatureToggles.FeatureFlags);
                     if (act == null)
@@ -1030,7 +1030,7 @@ namespace BuilderPanels
             {
             }
         }
-        public static Indicators.PropertyHelper FindIndicatorModule(string nam, ApplicationHost quoteListenerController)
+        public static Indicators.ScriptIndicator FindIndicatorModule(string nam, ApplicationHost quoteListenerController)
         {
             if (string.IsNullOrEmpty(nam))
             {
@@ -1053,7 +1053,7 @@ namespace BuilderPanels
                     module = quoteListenerController.GetModuleLoader().LoadModule(name, Runtime.Shared.ProjectType.Metastock);
             }
 
-            return module as Indicators.PropertyHelper;
+            return module as Indicators.ScriptIndicator;
         }
         #endregion
         protected virtual void InitTradingToolsRenderer(Core2.AppContext app)

@@ -6,6 +6,6 @@ namespace BuilderPanels
     partial class BuilderPositionPanel
     {
         private IPerformItems performItems;
-        private ScriptRunner runner;
+        private Optimization.ScriptRunner runner;
     }
 }

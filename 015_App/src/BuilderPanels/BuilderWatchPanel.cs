@@ -683,7 +683,7 @@ namespace BuilderPanels
 			{
 				// With auto-watch enabled, every runtime variable not yet shown gets a row and is
 				// recorded so the finish handler can remove it.
-				if (Builder.BuilderManager.Instance.BuilderSettings.AutoWatchVariables)
+				if (Builder.BuilderManager.Instance.BuilderSettings.AddScriptDataToWatch)
 				{
 					System.Collections.Generic.List<System.String> namesToFilter = GetVariableNames();
 

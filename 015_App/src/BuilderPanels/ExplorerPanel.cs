@@ -1021,7 +1021,7 @@ namespace BuilderPanels
 			// when nothing has set it yet.
 			if (string.IsNullOrEmpty(workingDirectory))
 			{
-				workingDirectory = BuilderManager.Instance.BuilderSettings.DefaultWorkingDirectory;
+				workingDirectory = BuilderManager.Instance.BuilderSettings.PATH_MY_SCRIPTS;
 			}
 			ThemeChanged();
 			CanMaximize = false;

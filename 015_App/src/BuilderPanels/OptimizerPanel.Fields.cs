@@ -82,14 +82,12 @@ namespace BuilderPanels
         private OptimizationChart chart;
         private System.ComponentModel.IContainer components;
         private RssManagement.AppContext appContext;
-        private ScriptRunner runner;
         private ObbemexOptimizerPanel parentPanel;
         private string guid;
         private int optimizationIndex;
         private string activeTableName;
         private int xColumnIndex;
         private int yColumnIndex;
-        private OptimizationChartType chartType;
         private Image removeImage;
         private Image removeHoverImage;
         private Action<IPerformItems> resultApplied;

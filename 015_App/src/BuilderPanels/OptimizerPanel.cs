@@ -28,6 +28,7 @@ using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 
 namespace BuilderPanels
 {
+    using PropertyHelper = Indicators.ScriptIndicator;
     using GroupedParameterRange = Optimization.ListParameter;
     using ParameterRange = Optimization.OptimizationParameter2;
     using OptimizedParameter = Bytecode.InputItem;

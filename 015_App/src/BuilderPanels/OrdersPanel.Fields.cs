@@ -3,5 +3,6 @@ namespace BuilderPanels
     partial class OrdersPanel
     {
         private IAccountPerformItems currentPerformItems;
+        private Optimization.ScriptRunner runner;
     }
 }

@@ -16,6 +16,7 @@ using Scripting;
 
 namespace BuilderPanels
 {
+    using PropertyHelper = Indicators.ScriptIndicator;
     using BuildModule = App.Scripting.ProjectModule;
     using IBuildModule = App.Scripting.ScriptModule2;
     [ScreenName("OutputPanel")]

@@ -19,7 +19,6 @@ namespace BuilderPanels
     {
         private PerformanceDataProvider dataProvider;
         private PerformanceContainer performanceControl;
-        private ScriptRunner runner;
         private bool isAlgoPerfomance;
     }
 }

@@ -3,6 +3,7 @@ namespace Carousel;
 using System;
 using System.Drawing;
 using Themes;
+using Items;
 using LorbeVik.Cache.Instruments;
 
 /// <summary>

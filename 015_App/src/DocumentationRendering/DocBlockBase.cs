@@ -8,6 +8,7 @@ using Highlight.Configuration;
 
 namespace DocumentationRendering
 {
+    using TerminalN = Resources.Localizer;
     /// <summary>
     /// Base class that incapsulates boilerplate represent functions
     /// The derived classes are designed to be 1-to-1 to XMLDocumentation names of their binded tags
@@ -39,7 +40,7 @@ namespace DocumentationRendering
         // Setups string for CSS to describe themes
         private void SetupThemeCSSStrings()
         {
-            var theme = ThemeManager.GetCurentTheme().ThemeBrushes;
+            var theme = ThemeManager.GetCurrentTheme().ThemeBrushes;
 
             AddStyleRule("#panel", $"color: {FormatColor(theme.Colors.AlgoNewDictionary_PanelTextColor)}");
 
@@ -101,7 +102,7 @@ namespace DocumentationRendering
             );
         }
 
-        protected void AppendContent(string content)
+        protected void RawAppendHtml(string content)
         {
             documentationString += content;
         }
@@ -113,10 +114,10 @@ namespace DocumentationRendering
             styleString += $"{ruleName} {{ {string.Join(";", data)} }} ";
         }
 
-        protected void AppendTypeHeader(string headerText)
+        protected void DrawNodeName(string headerText)
         {
-            // The localization key comes from the derived class's TypeName.
-            string nodeTypeLocalized = TerminalN.GetString($"builder.dictionaryNew.types.{TypeName}");
+            // The localization key comes from the derived class's Kind.
+            string nodeTypeLocalized = TerminalN.GetString($"builder.dictionaryNew.types.{Kind}");
 
             documentationString += $@"
                 <div id='panel-heading'>
@@ -125,7 +126,7 @@ namespace DocumentationRendering
                 </div>";
         }
 
-        protected void AppendSubHeader(string headerText)
+        protected void DrawTableBegin(string headerText)
         {
             string subheaderHeaderLocalised = TerminalN.GetString($"builder.dictionaryNew.headers.{headerText}");
 
@@ -139,24 +140,24 @@ namespace DocumentationRendering
         {
             string codeTemplate = "<pre class='code-pre-tag'><code class='code'>{0}</code></pre>";
             // The highlighter's configuration is only set in GeneratedHTMLView. AppendCode is
-            // therefore meant to run from within BuildContent.
+            // therefore meant to run from within RenderNode.
             documentationString += string.Format(codeTemplate, htmlHighlighter.Highlight("C#", code));
         }
         #endregion
 
-        protected abstract string TypeName { get; }
+        protected abstract string Kind { get; }
 
-        protected abstract void BuildContent(XmlNode node);
+        protected abstract void RenderNode(XmlNode node);
 
         //
         // Final representation string
         private string GeneratedHTMLView(XmlNode inputXmlNode, IConfiguration highlighterConfiguration)
         {
-            // This must come before BuildContent, because building the content highlights code
+            // This must come before RenderNode, because building the content highlights code
             // with this configuration.
             htmlHighlighter.Configuration = highlighterConfiguration;
 
-            BuildContent(inputXmlNode);
+            RenderNode(inputXmlNode);
 
             return $@"<html>
                     <head>
@@ -225,7 +226,7 @@ namespace DocumentationRendering
         //
         // Optional generate parts by node existence
         //  -> are extensions could be simple if's
-        protected void AppendDeclaration(XmlNode rootNode)
+        protected void DrawAtrributes(XmlNode rootNode)
         {
             // Optional sections add nothing, not even a header, when their child element is
             // absent.
@@ -235,11 +236,11 @@ namespace DocumentationRendering
                 return;
             }
 
-            AppendSubHeader("syntax");
+            DrawTableBegin("syntax");
             AppendCode(syntaxNode.InnerText);
         }
 
-        protected void AppendExample(XmlNode rootNode)
+        protected void DrawBackground(XmlNode rootNode)
         {
             XmlNode exampleNode = rootNode.SelectSingleNode("example");
             if (exampleNode == null)
@@ -247,14 +248,14 @@ namespace DocumentationRendering
                 return;
             }
 
-            AppendSubHeader("example");
+            DrawTableBegin("example");
             // Tabs become four spaces so that example indentation has a fixed width inside the pre
             // block.
             string example = exampleNode.InnerText.Replace("\t", new String(' ', 4));
             AppendCode(example);
         }
 
-        protected void AppendSummary(XmlNode rootNode)
+        protected void DrawComment(XmlNode rootNode)
         {
             XmlNode summaryNode = rootNode.SelectSingleNode("summary");
             if (summaryNode == null)
@@ -270,7 +271,7 @@ namespace DocumentationRendering
                 </div>";
         }
 
-        protected void AppendArgument(string varName, string varType, string description = "")
+        protected void DrawParameterRow(string varName, string varType, string description = "")
         {
             string elementTemplate = $@"
                 <div class='argument-block'>
@@ -283,7 +284,7 @@ namespace DocumentationRendering
                     </div>
                 </div>";
 
-            AppendContent(elementTemplate);
+            RawAppendHtml(elementTemplate);
         }
     }
 }

@@ -39,8 +39,8 @@ namespace DocumentationRendering
             // registered.
             _ = ThemeManager.GetCurrent().ThemeBrushes;
 
-            AppendCss("#method-result-block", "padding-left: 15px");
-            AppendCss("#method-return-type", "font-weight: bold");
+            AddStyleRule("#method-result-block", "padding-left: 15px");
+            AddStyleRule("#method-return-type", "font-weight: bold");
         }
         
         /// <summary>

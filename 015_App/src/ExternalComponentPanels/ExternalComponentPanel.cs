@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
 using LorbeVik.Cache.Instruments;
+using ILocalizableComponent = com.TalnoNor.Trading.commons.external.ILocalizableComponent;
 
 namespace ExternalComponentPanels
 {

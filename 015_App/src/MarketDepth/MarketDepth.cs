@@ -872,20 +872,20 @@ namespace Accounts
 			{
 				return string.Empty;
 			}
-			if (spreadForManual.rQcB() == ManualSpread.SpreadType.Plan)
+			if (spreadForManual.Type == ManualSpread.SpreadType.Plan)
 			{
 				return "plan";
 			}
 			string empty = string.Empty;
-			ManualSpread.SpreadMeasure? measure = spreadForManual.rwcB();
+			ManualSpread.SpreadMeasure? measure = spreadForManual.Measure;
 			if (measure != null)
 			{
 				switch (measure.GetValueOrDefault())
 				{
-				case ManualSpread.SpreadMeasure.Tick:
+				case ManualSpread.SpreadMeasure.Ticks:
 					empty = "ticks";
 					break;
-				case ManualSpread.SpreadMeasure.BasisPoint:
+				case ManualSpread.SpreadMeasure.BasisPoints:
 					empty = "basis points";
 					break;
 				case ManualSpread.SpreadMeasure.Price:
@@ -893,7 +893,7 @@ namespace Accounts
 					break;
 				}
 			}
-			double? num = spreadForManual.sQcB();
+			double? num = spreadForManual.Value;
 			return num + "|" + empty;
 		}
 

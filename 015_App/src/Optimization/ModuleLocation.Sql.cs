@@ -1,4 +1,6 @@
 using ProjectModel;
+using ModuleBase = Optimization.SourceLocation;
+using IScriptPosition = App.Scripting.ProjectModule;
 
 namespace Optimization
 {

@@ -14,7 +14,7 @@ namespace OrderEntry
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox orderTypeComboBox;
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel tifLabel;
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel labelProductType;
-        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel amountLabel;
+        protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel amountLabel;
         protected NumericInput disclosedQtyNumeric;
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel disclosedLabel;
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel instrumentLabel;

@@ -19,6 +19,7 @@ using QuantityEnums;
 using Resources;
 using Screens;
 using LorbeVik.Cache.Instruments;
+using AccountFilter = TradeHistory.AccountFilter;
 
 namespace OrderEntry
 {

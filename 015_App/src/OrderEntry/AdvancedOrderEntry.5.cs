@@ -17,6 +17,7 @@ using Interfaces;
 using Resources;
 using TableItems;
 using App.Shared;
+using AccountFilter = TradeHistory.AccountFilter;
 
 namespace OrderEntry
 {

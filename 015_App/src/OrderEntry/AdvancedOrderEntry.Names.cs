@@ -99,6 +99,102 @@ namespace OrderEntry
 			get { return placeOrderButton; }
 		}
 
+		// The product-type row, the time-in-force (validity) combo, the quantity caption and the
+		// comment row as the order entries derived from this one name them.
+		protected AdvancedComboBox productTypeCombo
+		{
+			get { return productTypeComboBox; }
+		}
+
+		protected AdvancedLabel productTypeLabel
+		{
+			get { return labelProductType; }
+		}
+
+		protected AdvancedComboBox validityCombo
+		{
+			get { return tiffButtonList; }
+		}
+
+		protected AdvancedLabel lotsLabel
+		{
+			get { return amountLabel; }
+		}
+
+		protected AdvancedLabel commentLabel
+		{
+			get { return careCommentLabel; }
+		}
+
+		protected AdvancedTextBox commentInput
+		{
+			get { return careCommentTextBox; }
+		}
+
+		// The same rows as the layout piece names them: the time-in-force row ("tifPanel"), the
+		// product-type row, the care comment row, the leverage list, and the account-risk row of the
+		// position-size calculator ("PositionSizeCalculator.AccountRisk").
+		protected AdvancedLabel tifPanelLabel
+		{
+			get { return tifLabel; }
+		}
+
+		protected AdvancedComboBox tifPanelCombobox
+		{
+			get { return tiffButtonList; }
+		}
+
+		protected AdvancedLabel ProductTypeLabel
+		{
+			get { return labelProductType; }
+		}
+
+		protected AdvancedComboBox ProductTypeCombobox
+		{
+			get { return productTypeComboBox; }
+		}
+
+		protected AdvancedLabel CommentLabel
+		{
+			get { return careCommentLabel; }
+		}
+
+		protected AdvancedTextBox CommentTextBox
+		{
+			get { return careCommentTextBox; }
+		}
+
+		protected LeverageListControl leveragePanel
+		{
+			get { return advancedConditionsControl; }
+		}
+
+		protected AdvancedLabel accountRiskLabel
+		{
+			get { return primaryPositionSizingRiskLabel; }
+		}
+
+		protected Controls2.AdvancedNumericGroup accountRiskInput
+		{
+			get { return positionSizingRiskNumeric; }
+		}
+
+		// The other risk measure (cash or percentage) and its derived value, beside the account risk.
+		protected AdvancedLabel riskTypeLabel
+		{
+			get { return secondaryPositionSizingRiskLabel; }
+		}
+
+		protected AdvancedLabel riskResultLabel
+		{
+			get { return secondaryPositionSizingRiskResultLabel; }
+		}
+
+		protected AdvancedTextBox tbComment
+		{
+			get { return careCommentTextBox; }
+		}
+
 		// The care-order comment box the designer piece creates as careCommentTextBox.
 		protected AdvancedTextBox careCommentControl
 		{

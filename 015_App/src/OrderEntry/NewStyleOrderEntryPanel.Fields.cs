@@ -41,12 +41,9 @@ namespace OrderEntry
 		private bool canClosePositions;
 		private DateTime expireTime;
 
-		// The order entry's time-in-force and product-type combos, product-type caption, SL/TP control and
-		// overnight switch (the designer piece's tiffButtonList, productTypeComboBox, labelProductType,
-		// _slTpPanel, overnightExecutionControl).
+		// The order entry's time-in-force combo, SL/TP control and overnight switch (the designer
+		// piece's tiffButtonList, _slTpPanel, overnightExecutionControl).
 		private AdvancedComboBox tifCombo => tiffButtonList;
-		private AdvancedComboBox productTypeCombo => productTypeComboBox;
-		private AdvancedLabel productTypeLabel => labelProductType;
 		private OrderEntry2.SlTpControl sltpControl => _slTpPanel;
 		private OvernightExecutionControl overnightButton => overnightExecutionCheckBox;
 	}

@@ -24,6 +24,7 @@ using InstrumentDescription = LorbeVik.Cache.Instruments.InstrumentDescription;
 using ProductType = com.TalnoNor.Trading.cache.ProductType;
 using Quote1Message = com.TalnoNor.Trading.message.Quote1Message;
 using SLTPTriggerParameters = com.TalnoNor.Trading.commons.SLTPTriggerParameters;
+using AccountFilter = TradeHistory.AccountFilter;
 
 
 namespace OrderEntry

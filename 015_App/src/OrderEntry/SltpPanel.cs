@@ -1331,10 +1331,10 @@ namespace OrderEntry {
                 decimal d4 = 0m;
                 if (this.instrument != null) {
                     d4 = (decimal)this.instrument.MinDelta;
-                    if (this.instrument.getInstrumentTypeSttings() != null) {
+                    if (this.instrument.getInstrumentTypeSettings() != null) {
                         // The default trail is the instrument setting's TrailOffset multiplied by
                         // MinDelta. For example, 10 × 0.01 = 0.10.
-                        d4 = (decimal)this.instrument.getInstrumentTypeSttings().TrailOffset * d4;
+                        d4 = (decimal)this.instrument.getInstrumentTypeSettings().TrailOffset * d4;
                     }
                 }
                 if (this.IsOffsetMode) {
@@ -1716,9 +1716,9 @@ namespace OrderEntry {
             int num = 0;
             decimal num2 = default(decimal);
             Utils.GetNumericSettings(instrument, out num, out num2, offsetMode, -1.0, -1, -1, -1, -1.0, -1, null);
-            decimal num3 = num2 * instrument.getInstrumentTypeSttings().PriceIncCtrl;
-            decimal num4 = num2 * instrument.getInstrumentTypeSttings().PriceIncAlt;
-            decimal priceIncKoef = instrument.getInstrumentTypeSttings().PriceIncKoef;
+            decimal num3 = num2 * instrument.getInstrumentTypeSettings().PriceIncCtrl;
+            decimal num4 = num2 * instrument.getInstrumentTypeSettings().PriceIncAlt;
+            decimal priceIncKoef = instrument.getInstrumentTypeSettings().PriceIncKoef;
             numeric.DecimalPlaces = num;
             numeric.Minimum = num2;
             numeric.Increment = num2 * priceIncKoef;

@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using TableItems;
+using AccountFilter = TradeHistory.AccountFilter;
 
 namespace OrderEntry
 {

@@ -14,8 +14,8 @@ namespace OrderEntry2
 	/// </summary>
 	partial class AccountDetailsRenderer
 	{
-		private Dictionary<AccountValueId, AccountValueId> secondValueFields;
-		private List<string> coloredValueKeys;
+		private static Dictionary<AccountValueId, AccountValueId> secondValueFields;
+		private static List<string> coloredValueKeys;
 		private SolidBrush widgetUpBrush;
 		private SolidBrush widgetDownBrush;
 	}

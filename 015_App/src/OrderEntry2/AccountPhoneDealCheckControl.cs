@@ -12,7 +12,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 
 namespace OrderEntry2
 {
-    public class AccountPhoneDealCheckControl : UserControl, ILocalizable
+    public partial class AccountPhoneDealCheckControl : UserControl, ILocalizable
     {
         #region --- [Properties] -----------------------------------------------------------------------------------------
 

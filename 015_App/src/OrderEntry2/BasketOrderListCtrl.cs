@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
+using ChartActionMenuItem = App.Panels.ChartActionMenuItem;
 
 namespace OrderEntry2
 {
@@ -13,7 +14,7 @@ namespace OrderEntry2
 	{
 		private bool isSavingList;
 		private ToolStripSeparator addNewSeparator;
-		private Core2.ChartActionMenuItem addNewItem;
+		private ChartActionMenuItem addNewItem;
 		private string addButtonTooltipKey;
 		private IContainer components;
 		private Controls2.__n6837ac807bbada3d996f00c6 panelTop;
@@ -89,7 +90,7 @@ namespace OrderEntry2
 			comboList.StandartContextMenuBehaviour = true;
 			comboList.MinimumDropDownSize = new Size(200, 0);
 			addNewSeparator = new ToolStripSeparator();
-			addNewItem = new Core2.ChartActionMenuItem(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Add new.."));
+			addNewItem = new ChartActionMenuItem(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Add new.."));
 			addNewItem.AutoSize = false;
 			addNewItem.Height = 22;
 			addNewItem.Width = comboList.MinimumDropDownSize.Width;
@@ -170,7 +171,7 @@ namespace OrderEntry2
 
 			for (var i = 0; i < comboList.DropDownItems.Count; i++)
 			{
-				if (comboList.DropDownItems[i] is Core2.ChartActionMenuItem item)
+				if (comboList.DropDownItems[i] is ChartActionMenuItem item)
 				{
 					item.__n501b86aaa93516f00fbcb97f = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Rename");
 					item.__n13393fb0280a2abfc17913d7 = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Remove");
@@ -184,7 +185,7 @@ namespace OrderEntry2
 		{
 			try
 			{
-				if (sender is Core2.ChartActionMenuItem item)
+				if (sender is ChartActionMenuItem item)
 				{
 					SelectedListName = item.Text;
 				}
@@ -196,7 +197,7 @@ namespace OrderEntry2
 			}
 		}
 
-		public void Populate(List<Core2.ChartActionMenuItem> listNames)
+		public void Populate(List<ChartActionMenuItem> listNames)
 		{
 			try
 			{
@@ -207,7 +208,7 @@ namespace OrderEntry2
 				Utils.__n944d55e0c60248ead0057754(ex, "BasketOrderListCtrl::Populate");
 			}
 		}
-		protected void PopulateDropDown(List<Core2.ChartActionMenuItem> listNames)
+		protected void PopulateDropDown(List<ChartActionMenuItem> listNames)
 		{
 			// May be null if form was closed and events are fired late
 			if (comboList != null)
@@ -222,7 +223,7 @@ namespace OrderEntry2
 				// drop-down stays empty and the text is set to null.
 				if (listNames != null && listNames.Count > 0)
 				{
-					foreach (Core2.ChartActionMenuItem item in listNames)
+					foreach (ChartActionMenuItem item in listNames)
 					{
 						item.__nef667ff4ef349d3d6907b3da(false);
 						item.AutoSize = false;

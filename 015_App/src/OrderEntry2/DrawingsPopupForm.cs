@@ -151,10 +151,11 @@ namespace OrderEntry2
             }
             catch (Exception ex)
             {
+                // The log has no protocol-message kind (OrderTypes.QuoteField2); these are plain information entries.
                 Utils.Log("AdvancedChartDrawingsPopupForm", "OnMouseMove::Exception::" + ex.Message,
-                    EventKind.ProtocolMessage);
+                    OrderTypes.QuoteField2.Info);
                 Utils.Log("AdvancedChartDrawingsPopupForm", "OnMouseMove::itemIndex::" + itemIndex,
-                    EventKind.ProtocolMessage);
+                    OrderTypes.QuoteField2.Info);
             }
         }
 

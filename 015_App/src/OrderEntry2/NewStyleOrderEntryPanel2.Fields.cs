@@ -127,7 +127,7 @@ namespace OrderEntry2
 		protected Quote1Message lastValidQuote;
 		protected int leftOffset;
 		protected ToolStripMenuItem level2MenuItem;
-		protected bool limitOrderButtonsVisible;
+		protected static bool limitOrderButtonsVisible;
 		protected int limitPrice;
 		protected long lotsUpdateStamp;
 		protected ComboBox mainMamComboBox = new ComboBox();
@@ -186,11 +186,11 @@ namespace OrderEntry2
 		protected OrderEntry.NumericComboControl quantityNumeric;
 		protected bool rebuilding;
 		protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel receivedByLabel;
-		protected Color riskDefaultColor;
+		protected static Color riskDefaultColor;
 		protected bool riskDetailsExpanded;
 		protected Label riskDetailsLabel = new Label();
 		protected AdvancedPanel riskDetailsPanel;
-		protected Color riskHoverColor;
+		protected static Color riskHoverColor;
 		protected Panel riskPanel = new Panel();
 		protected AdvancedPanel risksPanel;
 		protected int selectedAccountConditionalOrdersLimit;

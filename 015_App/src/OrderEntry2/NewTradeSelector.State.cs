@@ -17,7 +17,7 @@ namespace OrderEntry2
 		private DateTime rangeTo;
 		private bool autoResizeRange;
 		private Control hostControl;
-		private Bitmap actionsBitmap;
-		private Bitmap actionsHoveredBitmap;
+		private static Bitmap actionsBitmap;
+		private static Bitmap actionsHoveredBitmap;
 	}
 }

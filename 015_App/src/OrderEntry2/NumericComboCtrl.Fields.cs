@@ -20,7 +20,7 @@ namespace OrderEntry2
 	partial class NumericComboCtrl
 	{
 		private bool airz;
-		private AdvancedNumeric aiso;
+		protected AdvancedNumeric aiso;
 		private Color aisa;
 		private int aisg;
 		private bool aish;
@@ -29,7 +29,7 @@ namespace OrderEntry2
 		private static Pen aisk;
 		private static Pen aisl;
 		private static Pen aism;
-		private AdvancedButton aisq;
-		private NumericInput aisp;
+		protected AdvancedButton aisq;
+		protected NumericInput aisp;
 	}
 }

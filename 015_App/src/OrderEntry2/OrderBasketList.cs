@@ -12,6 +12,7 @@ using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.controls.element.baseTradeControl.grid;
 using com.TalnoNor.Trading.controls.order;
 using com.TalnoNor.Trading.util;
+using ChartActionMenuItem = App.Panels.ChartActionMenuItem;
 
 namespace OrderEntry2
 {
@@ -136,10 +137,10 @@ namespace OrderEntry2
                 // notification.
                 CreateNewList(createDefault: true);
             }
-            List<Core2.ChartActionMenuItem> list = new List<Core2.ChartActionMenuItem>();
+            List<ChartActionMenuItem> list = new List<ChartActionMenuItem>();
             foreach (string item2 in Core2.AppContext.AppSession().AccountData.__n3561baa9493f9d65e2a8f16b())
             {
-                Core2.ChartActionMenuItem menuItem = new Core2.ChartActionMenuItem(item2, "common_icons.16x16_icon_remove_default.png", "common_icons.16x16_icon_remove_hover.png", "common_icons.16x16_icon_rename_default.png", "common_icons.16x16_icon_rename_hover.png");
+                ChartActionMenuItem menuItem = new ChartActionMenuItem(item2, "common_icons.16x16_icon_remove_default.png", "common_icons.16x16_icon_remove_hover.png", "common_icons.16x16_icon_rename_default.png", "common_icons.16x16_icon_rename_hover.png");
                 menuItem.__n03541253c4ccc1536f2a260d = true;
 
                 list.Add(menuItem);

@@ -30,7 +30,7 @@ namespace OrderEntry2
 		{
 			Dictionary<string, object> spreadTypeMap = new Dictionary<string, object>();
 			spreadTypeMap.Add(Localizer.GetString("controls.SpreadControl.SpreadMeasure.Ticks"), ManualSpread.SpreadMeasure.Ticks);
-			spreadTypeMap.Add(Localizer.GetString("controls.SpreadControl.SpreadMeasure.BasisPoints"), ManualSpread.SpreadMeasure.BasisPoint);
+			spreadTypeMap.Add(Localizer.GetString("controls.SpreadControl.SpreadMeasure.BasisPoints"), ManualSpread.SpreadMeasure.BasisPoints);
 			spreadTypeMap.Add(Localizer.GetString("controls.SpreadControl.SpreadMeasure.Price"), ManualSpread.SpreadMeasure.Price);
 			spreadLabel = new AdvancedLabel();
 			spreadLabel.ShowToolTip = false;
@@ -173,7 +173,7 @@ namespace OrderEntry2
 
 		private void _cbSpreadMeasure_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			if ((ManualSpread.SpreadType)((Utils.ComboItem)spreadCombo.SelectedItem).value == ManualSpread.SpreadType.SpreadValue)
+			if ((ManualSpread.SpreadType)((Utils.ComboItem)spreadCombo.SelectedItem).value == ManualSpread.SpreadType.Manual)
 			{
 				spreadNumeric.Visible = true;
 				spreadValueLabel.Visible = true;
@@ -220,7 +220,7 @@ namespace OrderEntry2
 			switch (spreadMeasure)
 			{
 				case ManualSpread.SpreadMeasure.Price:
-				case ManualSpread.SpreadMeasure.BasisPoint:
+				case ManualSpread.SpreadMeasure.BasisPoints:
 					// Price and basis points share the instrument formatter's default precision;
 					// with precision 4 the step and minimum are 0.0001.
 					spreadNumeric.SetIncrement((decimal)Math.Pow(10, -InstrumentFormatter.DefaultPrecision));
@@ -264,9 +264,9 @@ namespace OrderEntry2
 			if (spreadCombo != null)
 				spreadCombo.Items.Add(new Utils.ComboItem(Localizer.GetString("controls.SpreadControl.SpreadType.NoSpread"), ManualSpread.SpreadType.None));
 			if (spreadCombo != null)
-				spreadCombo.Items.Add(new Utils.ComboItem(Localizer.GetString("controls.SpreadControl.SpreadType.UserSpread"), ManualSpread.SpreadType.User));
+				spreadCombo.Items.Add(new Utils.ComboItem(Localizer.GetString("controls.SpreadControl.SpreadType.UserSpread"), ManualSpread.SpreadType.Plan));
 			if (spreadCombo != null)
-				spreadCombo.Items.Add(new Utils.ComboItem(Localizer.GetString("controls.SpreadControl.SpreadValue"), ManualSpread.SpreadType.SpreadValue));
+				spreadCombo.Items.Add(new Utils.ComboItem(Localizer.GetString("controls.SpreadControl.SpreadValue"), ManualSpread.SpreadType.Manual));
 			// Keeps the previously selected spread type across relocalization; falls back to the
 			// first item, No spread, when it is not found.
 			if (spreadCombo != null && !ComboBoxHelper.SelectValue(spreadCombo, oldType))
@@ -291,7 +291,7 @@ namespace OrderEntry2
 
 			// The value row is shown only for an explicit spread value, so the control grows from
 			// one row to two.
-			int lineCount = (ManualSpread.SpreadType)(spreadCombo.SelectedItem as Utils.ComboItem).value == ManualSpread.SpreadType.SpreadValue ? 2 : 1;
+			int lineCount = (ManualSpread.SpreadType)(spreadCombo.SelectedItem as Utils.ComboItem).value == ManualSpread.SpreadType.Manual ? 2 : 1;
 
 			// Fixed size: the rows are 31 pixels each, giving 31 for one row and 62 for two.
 			MinimumSize = MaximumSize = new System.Drawing.Size(width + width2, (height + charSpace) * lineCount);
@@ -321,7 +321,7 @@ namespace OrderEntry2
 					img = "price";
 					break;
 
-				case ManualSpread.SpreadMeasure.BasisPoint:
+				case ManualSpread.SpreadMeasure.BasisPoints:
 					img = "basic_points";
 					break;
 
@@ -359,7 +359,7 @@ namespace OrderEntry2
 			int x2 = 165, y2 = 0;
 			int y3 = 33;
 
-			int height_all = (ManualSpread.SpreadType)(spreadCombo.SelectedItem as Utils.ComboItem).value == ManualSpread.SpreadType.SpreadValue ? height * 2 + charSpace : height;
+			int height_all = (ManualSpread.SpreadType)(spreadCombo.SelectedItem as Utils.ComboItem).value == ManualSpread.SpreadType.Manual ? height * 2 + charSpace : height;
 
 			MinimumSize = MaximumSize = new System.Drawing.Size(width + width2, height_all);
 			// Height is always one row here, while the size limits allow two when the value row is

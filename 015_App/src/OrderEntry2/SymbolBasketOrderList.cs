@@ -23,6 +23,7 @@ using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.controls.element.baseTradeControl.grid;
 using com.TalnoNor.Trading.controls.order;
 using com.TalnoNor.Trading.util;
+using ChartActionMenuItem = App.Panels.ChartActionMenuItem;
 
 namespace OrderEntry2
 {
@@ -122,15 +123,15 @@ namespace OrderEntry2
             try
             {
                 // When the store holds no lists, building the items first creates a default list.
-                List<Core2.ChartActionMenuItem> _ = BuildListItems();
+                List<ChartActionMenuItem> _ = BuildListItems();
                 Populate(_);
                 // The selection changes only when every list has one of the two list types; a list
                 // of any other type leaves the current selection as it is.
-                if (_.Any((Core2.ChartActionMenuItem l) => (l.Tag as App.Panels.api)?.awmi != ugsB.wwsB.crxsB && (l.Tag as App.Panels.api)?.awmi != ugsB.wwsB.crwsB))
+                if (_.Any((ChartActionMenuItem l) => (l.Tag as App.Panels.api)?.awmi != ugsB.wwsB.crxsB && (l.Tag as App.Panels.api)?.awmi != ugsB.wwsB.crwsB))
                 {
                     return;
                 }
-                Core2.ChartActionMenuItem api = _.FirstOrDefault((Core2.ChartActionMenuItem l) => (l.Tag as App.Panels.api)?.awmi == ugsB.wwsB.crxsB);
+                ChartActionMenuItem api = _.FirstOrDefault((ChartActionMenuItem l) => (l.Tag as App.Panels.api)?.awmi == ugsB.wwsB.crxsB);
                 if (!(api is null))
                 {
                     // Refresh events can arrive on another thread, so the selection is posted to
@@ -163,14 +164,14 @@ namespace OrderEntry2
             }
         }
 
-        private List<Core2.ChartActionMenuItem> BuildListItems()
+        private List<ChartActionMenuItem> BuildListItems()
         {
             if (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nd3abd070d6b90c02ccbea64b().Count == 0)
             {
                 CreateNewList(true);
             }
             FavoritesList fobj = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nd3abd070d6b90c02ccbea64b();
-            var res = new List<Core2.ChartActionMenuItem>();
+            var res = new List<ChartActionMenuItem>();
             for (int i = 0; i < fobj.Count; i++)
             {
                 Favorite item = fobj[i];
@@ -183,7 +184,7 @@ namespace OrderEntry2
                 App.Panels.api tag = api2;
                 // Shows the current language alias when the list has one and falls back to the
                 // stored name otherwise.
-                Core2.ChartActionMenuItem _ = new Core2.ChartActionMenuItem(instrumentTypeLanguageAliases?.GetCurrentAlias() ?? api2.awmg, "common_icons.16x16_icon_remove_default.png", "common_icons.16x16_icon_remove_hover.png", "common_icons.16x16_icon_rename_default.png", "common_icons.16x16_icon_rename_hover.png")
+                ChartActionMenuItem _ = new ChartActionMenuItem(instrumentTypeLanguageAliases?.GetCurrentAlias() ?? api2.awmg, "common_icons.16x16_icon_remove_default.png", "common_icons.16x16_icon_remove_hover.png", "common_icons.16x16_icon_rename_default.png", "common_icons.16x16_icon_rename_hover.png")
                 {
                     __n03541253c4ccc1536f2a260d = true,
                     Tag = tag

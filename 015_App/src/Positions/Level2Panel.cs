@@ -2,6 +2,7 @@ using DepthSide = Positions.DepthSource;
 using QuickTable = QuickTableControls.QuickTable;
 using ITradeItem = OrderTypes.PositionBase;
 
+using AccountFilter = TradeHistory.AccountFilter;
 namespace Positions
 {
         using System;

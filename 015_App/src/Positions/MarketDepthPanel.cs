@@ -24,6 +24,8 @@ using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using EventKind = OrderTypes.QuoteField2;
 namespace Positions;
+using AccountFilter = TradeHistory.AccountFilter;
+
 using InstrumentCache = App.DataSource.InstrumentCache;
 
 [Controls2.ScreenName("MarketDepthPanel")]
@@ -2825,7 +2827,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             return;
         }
 
-        if (vwapCellVisible != vwapItem.Info.IsVisible) 
+        if (vwapCellVisible != vwapItem.Quote.Visible) 
         {
             RestartVwap();
         }
@@ -2866,11 +2868,11 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         switch (info.GetState())
 		{
 			case VwapData.VwapState.Waiting:
-				vwapCell.Info.Text = vwapWaitingText;
+				vwapCell.Quote.Text = vwapWaitingText;
 				flag = true;
 				break;
             case VwapData.VwapState.Calculating:
-                vwapCell.Info.Text = vwapCalculatingText;
+                vwapCell.Quote.Text = vwapCalculatingText;
 				flag = true;
 				break;
 			case VwapData.VwapState.Ready:
@@ -2878,11 +2880,11 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 if (point != null && instrument != null)
                 {
                     string str = instrument.formatPrice(point.GetPrice(), true);
-                    vwapCell.Info.Text = str;
+                    vwapCell.Quote.Text = str;
                 }
                 else
                 {
-                    vwapCell.Info.Text = "N/A";
+                    vwapCell.Quote.Text = "N/A";
                 }
                 flag = true;
 				break;
@@ -2890,11 +2892,11 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 				if (info.GetPoint() != null && instrument != null)
 				{
 					string str = instrument.formatPrice(info.GetPoint().GetPrice(), true);
-					vwapCell.Info.Text = str;
+					vwapCell.Quote.Text = str;
 				}
                 else
                 {
-                    vwapCell.Info.Text = "N/A";
+                    vwapCell.Quote.Text = "N/A";
                 }
                 flag = true;
 				break;
@@ -2916,7 +2918,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 			return;
 		}
 		StopVwap();
-		if (!vwapCell.Info.IsVisible)
+		if (!vwapCell.Quote.Visible)
 		{
             return;
         }
@@ -2945,7 +2947,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     private void SetVwapCell(OrderEntry2.DetailQuoteCell newItem)
     {
         vwapCell = newItem;
-        vwapCellVisible = vwapCell?.Info?.IsVisible ?? false;
+        vwapCellVisible = vwapCell?.Quote?.Visible ?? false;
     }
 
     #endregion

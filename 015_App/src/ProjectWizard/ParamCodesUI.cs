@@ -709,7 +709,7 @@ namespace ProjectWizard
 			}
 			// The last directory is used only if it still exists on disk. Otherwise the default
 			// directory is used, or "" when no builder manager exists.
-			directory = ( Directory.Exists( text ) ? text : ( ( Builder.BuilderManager.Instance != null ) ? Builder.BuilderManager.Instance.BuilderSettings.DefaultDirectory : "" ) );
+			directory = ( Directory.Exists( text ) ? text : ( ( Builder.BuilderManager.Instance != null ) ? Builder.BuilderManager.Instance.BuilderSettings.PATH_MY_SCRIPTS : "" ) );
 			// With no usable directory the name stays empty instead of generated, because
 			// GenerateUniqueName needs a directory to scan.
 			if ( !string.IsNullOrEmpty( directory ) )

@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using LorbeVik.Cache.Instruments;
 
 using PopUpType = Scalper.CancelPopType;
+using PenSettings = ChartStyles.LineStyle;
 namespace Scalper
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
@@ -238,7 +239,7 @@ namespace Scalper
                     // TICKS applies only to forex. For other instruments it is replaced with
                     // POINTS, so TICKS is never stored for them. For example, a saved TICKS on a
                     // non-forex instrument becomes POINTS.
-                    this.StopLossMode = this.TakeProfitMode = (!PriceCalculator.IsForex() && f == OffsetModeView.TICKS) ? OffsetModeView.POINTS : f;
+                    this.StopLossMode = this.TakeProfitMode = (!PriceCalculator.IsForex() && f == OffsetModeView.Ticks) ? OffsetModeView.Points : f;
                 }
             }
 

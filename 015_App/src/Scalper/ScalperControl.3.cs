@@ -351,13 +351,13 @@ namespace Scalper
 		/// </summary>
 		public static void LoadCursorsAndBrushes()
 		{
-			stopLossCursor = Core2.CursorFactory.CreateCursor("h_chart.cursors.SL_cursor.png", 0, 0);
-			takeProfitCursor = Core2.CursorFactory.CreateCursor("h_chart.cursors.TP_cursor.png", 0, 0);
-			marketCursor = Core2.CursorFactory.CreateCursor("h_chart.cursors.MKT_cursor.png", 0, 0);
-			closeCursor = Core2.CursorFactory.CreateCursor("h_chart.cursors.close_cursor.png", 0, 0);
-			grabCursor = Core2.CursorFactory.CreateCursor("h_chart.cursors.Grab_active_cursor.png", 0, 0);
-			groupActionCursor = Core2.CursorFactory.CreateCursor("h_chart.cursors.Group_action_cursor.png", 0, 0);
-			ocoCursor = Core2.CursorFactory.CreateCursor("h_chart.cursors.OCO_cursor.png", 0, 0);
+			stopLossCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.SL_cursor.png", 0, 0);
+			takeProfitCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.TP_cursor.png", 0, 0);
+			marketCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.MKT_cursor.png", 0, 0);
+			closeCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.close_cursor.png", 0, 0);
+			grabCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.Grab_active_cursor.png", 0, 0);
+			groupActionCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.Group_action_cursor.png", 0, 0);
+			ocoCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.OCO_cursor.png", 0, 0);
 			smallFont = Core2.AppContext2.Current2().GetFonts().GetSmallFont();
 			buyActiveColor = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_buyBackgroundActiveColor);
 			sellActiveColor = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_sellBackgroundActiveColor);

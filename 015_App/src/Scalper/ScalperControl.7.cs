@@ -15,7 +15,8 @@ using Parties;
 using Resources;
 
 using ChartMode = Scalper.HitTestArea;
-using OrderSide = Scalper.SlTpOffsetType;
+using OrderSide = App.Alerts.OffsetType;
+using AccountFilter = TradeHistory.AccountFilter;
 namespace Scalper
 {
     public partial class ScalperControl : Control, Resources.IRefreshableView, IQuoteListener, Resources.IPropertyProvider, Resources.ISettingsOwner
@@ -176,11 +177,11 @@ namespace Scalper
                                 }
                                 if (isStrategyMode)
                                 {
-                                    double slValue = (stopLossOffsetMode == OffsetModeView.UsingTicks) ? stopLossTicks : stopLossOffset;
-                                    OrderSide slType = (stopLossOffsetMode == OffsetModeView.UsingTicks) ? OrderSide.UsingTicks : OrderSide.Default;
-                                    double tpValue = (takeProfitOffsetMode == OffsetModeView.UsingTicks) ? takeProfitTicks : takeProfitOffset;
-                                    OrderSide tpType = (takeProfitOffsetMode == OffsetModeView.UsingTicks) ? OrderSide.UsingTicks : OrderSide.Default;
-                                    orderBuilder.SetPlacedFrom(PlacedFrom.PlacedFromStrategyControlPanel);
+                                    double slValue = (stopLossOffsetMode == OffsetModeView.Ticks) ? stopLossTicks : stopLossOffset;
+                                    OrderSide slType = (stopLossOffsetMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
+                                    double tpValue = (takeProfitOffsetMode == OffsetModeView.Ticks) ? takeProfitTicks : takeProfitOffset;
+                                    OrderSide tpType = (takeProfitOffsetMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
+                                    orderBuilder.SetPlacedFrom(PlacedFrom.TRADINGSYSTEMLIST);
                                     orderBuilder.SetStrategyId(strategyPanel.StrategyId);
                                     orderBuilder.SetLeverage(Utils.GetLeverage(account, instrument));
                                     // Strategy mode passes the panel's stop-loss and take-profit
@@ -189,7 +190,7 @@ namespace Scalper
                                     PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, IsStopLossEnabled, stopLossTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.UseStopLimit(), Utils.StopLimitOffset, Utils.StopTif, true); 
                                     return;
                                 }
-                                orderBuilder.SetPlacedFrom(PlacedFrom.PlacedFromWorkspace);
+                                orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                                 orderBuilder.SetLeverage(Utils.GetLeverage(account, instrument));
                                 PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, false, false, 0.0, OrderSide.Default, null, false, 0.0, OrderSide.Default, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.UseStopLimit(), Utils.StopLimitOffset, Utils.StopTif, true);
                                 return;
@@ -207,7 +208,7 @@ namespace Scalper
                                     // hit.Price. When there is no current position, the click
                                     // places nothing.
                                     double price = priceScale.YToPrice(hit.Y, chartBounds.Y, chartBounds.Height, bid, ask);
-                                    ModifyPositionAction(position, price, stopLossTrailing, isStrategyMode ? PlacedFrom.PlacedFromStrategyControlPanel : PlacedFrom.PlacedFromWorkspace);
+                                    ModifyPositionAction(position, price, stopLossTrailing, isStrategyMode ? PlacedFrom.TRADINGSYSTEMLIST : PlacedFrom.SCALPER);
                                     return;
                                 }
                             }
@@ -261,17 +262,17 @@ namespace Scalper
                                 {
                                     return;
                                 }
-                                double slValue = (stopLossOffsetMode == OffsetModeView.UsingTicks) ? stopLossTicks : stopLossOffset;
-                                OrderSide slType = (stopLossOffsetMode == OffsetModeView.UsingTicks) ? OrderSide.UsingTicks : OrderSide.Default;
-                                double tpValue = (takeProfitOffsetMode == OffsetModeView.UsingTicks) ? takeProfitTicks : takeProfitOffset;
-                                OrderSide tpType = (takeProfitOffsetMode == OffsetModeView.UsingTicks) ? OrderSide.UsingTicks : OrderSide.Default;
+                                double slValue = (stopLossOffsetMode == OffsetModeView.Ticks) ? stopLossTicks : stopLossOffset;
+                                OrderSide slType = (stopLossOffsetMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
+                                double tpValue = (takeProfitOffsetMode == OffsetModeView.Ticks) ? takeProfitTicks : takeProfitOffset;
+                                OrderSide tpType = (takeProfitOffsetMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
                                 if (isStrategyMode)
                                 {
                                     if (!strategyPanel.ValidateInput(true, false, false, true))
                                     {
                                         return;
                                     }
-                                    orderBuilder.SetPlacedFrom(PlacedFrom.PlacedFromStrategyControlPanel);
+                                    orderBuilder.SetPlacedFrom(PlacedFrom.TRADINGSYSTEMLIST);
                                     orderBuilder.SetStrategyId(strategyPanel.StrategyId);
                                     orderBuilder.SetLeverage(Utils.GetLeverage(account, instrument));
                                     // Strategy orders take the duration and expiry from the
@@ -279,7 +280,7 @@ namespace Scalper
                                     PlaceOrder(orderBuilder, instrument, account, orderType, price, side, quantity, strategyPanel.Duration, SelectedProductType, stopPrice, IsStopLossEnabled, stopLossTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(strategyPanel.ExpireTime), false, 0.0, 0, true);
                                     return;
                                 }
-                                orderBuilder.SetPlacedFrom(PlacedFrom.PlacedFromWorkspace);
+                                orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                                 orderBuilder.SetLeverage(Utils.GetLeverage(account, instrument));
                                 PlaceOrder(orderBuilder, instrument, account, orderType, price, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, IsStopLossEnabled, stopLossTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), false, 0.0, 0, true);
                                 return;
@@ -457,7 +458,7 @@ namespace Scalper
                         // Any source other than these three is reported as placed from the
                         // scalper. After sending, the source is reset to the default for the next
                         // use of the shared builder.
-                        if (orderEntryBase.GetPlacedFrom() != PlacedFrom.PlacedFromWorkspace && orderEntryBase.GetPlacedFrom() != PlacedFrom.PlacedFromStrategyControlPanel && orderEntryBase.GetPlacedFrom() != PlacedFrom.PlacedFromOptionChain)
+                        if (orderEntryBase.GetPlacedFrom() != PlacedFrom.SCALPER && orderEntryBase.GetPlacedFrom() != PlacedFrom.TRADINGSYSTEMLIST && orderEntryBase.GetPlacedFrom() != PlacedFrom.PlacedFromOptionChain)
                         {
                             orderEntryBase.SetPlacedFrom(PlacedFrom.PlacedFromScalper);
                         }
@@ -520,7 +521,7 @@ namespace Scalper
                             0.0,
                             new OrderRemovedCallback(RemovePendingOrder),
                             new CloseCallback(OnOrderResponse),
-                            PlacedFrom.PlacedFromWorkspace
+                            PlacedFrom.SCALPER
                         }));
                     }
                 }
@@ -533,7 +534,7 @@ namespace Scalper
             {
                 // Nothing is cancelled when the instrument has no DataCache. The cast throws if
                 // the instrument is not a CachedInstrument.
-                List<string> list = (List<string>)obj; ((CachedInstrument)instrument).DataCache?.GetOrderManager().CancelOrders(list, new CloseCallback(OnCancelOrdersCompleted), null, isStrategyMode ? PlacedFrom.PlacedFromStrategyControlPanel : PlacedFrom.PlacedFromWorkspace);
+                List<string> list = (List<string>)obj; ((CachedInstrument)instrument).DataCache?.GetOrderManager().CancelOrders(list, new CloseCallback(OnCancelOrdersCompleted), null, isStrategyMode ? PlacedFrom.TRADINGSYSTEMLIST : PlacedFrom.SCALPER);
             }
         }
 

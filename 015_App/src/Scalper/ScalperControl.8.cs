@@ -19,7 +19,7 @@ using com.TalnoNor.Trading.util;
 using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using TradeItem = OrderTypes.PositionBase;
-using OrderSide = Scalper.SlTpOffsetType;
+using OrderSide = App.Alerts.OffsetType;
 namespace Scalper
 {
     public partial class ScalperControl : Control, ILocalizable, IQuoteListener, IPropertyProvider, ISettingsProvider
@@ -253,7 +253,7 @@ namespace Scalper
                 // With ticket rules on, orders are marked as coming from the ticket. Otherwise
                 // they are marked as placed without rules. Every send path in this class uses the
                 // same choice.
-                orderBuilder.SetPlacedFrom(useTicketRules ? PlacedFrom.AMRealTraderTicket : PlacedFrom.AMRealTraderTicketWithoutRules);
+                orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                 orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
 
                 PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetOrderValidity(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpirationTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
@@ -305,7 +305,7 @@ namespace Scalper
                     return;
                 }
 
-                orderBuilder.SetPlacedFrom(useTicketRules ? PlacedFrom.AMRealTraderTicket : PlacedFrom.AMRealTraderTicketWithoutRules);
+                orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                 orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
 
                 PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetOrderValidity(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpirationTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
@@ -363,7 +363,7 @@ namespace Scalper
                     return;
                 }
 
-                orderBuilder.SetPlacedFrom(useTicketRules ? PlacedFrom.AMRealTraderTicket : PlacedFrom.AMRealTraderTicketWithoutRules);
+                orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                 orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
                 PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetOrderValidity(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpirationTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
             }
@@ -429,7 +429,7 @@ namespace Scalper
                     return;
                 }
 
-                orderBuilder.SetPlacedFrom(useTicketRules ? PlacedFrom.AMRealTraderTicket : PlacedFrom.AMRealTraderTicketWithoutRules);
+                orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                 orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
 
                 PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetOrderValidity(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpirationTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
@@ -473,7 +473,7 @@ namespace Scalper
                     return;
                 }
 
-                ClosePositionOrder reversePositionMessage = ClosePositionMessageFactory.Create(position, useTicketRules ? PlacedFrom.AMRealTraderTicket : PlacedFrom.AMRealTraderTicketWithoutRules);
+                ClosePositionOrder reversePositionMessage = ClosePositionMessageFactory.Create(position, PlacedFrom.SCALPER);
                 // The send runs on a thread-pool task, off the UI thread. Any exception inside it
                 // is not caught by the surrounding try.
                 Task.Run(() => ((TradeItem)position).GetAccount().GetConnection().SendClosePosition(reversePositionMessage));
@@ -515,7 +515,7 @@ namespace Scalper
                 {
                     // Only the current position is passed to the shared close routine, wrapped as
                     // a one-element ArrayList.
-                    CloseAllPositionsPanel.ClosePositions(false, new ArrayList(new IPosition[] { position }), useTicketRules ? PlacedFrom.AMRealTraderTicket : PlacedFrom.AMRealTraderTicketWithoutRules);
+                    CloseAllPositionsPanel.ClosePositions(false, new ArrayList(new IPosition[] { position }), PlacedFrom.SCALPER);
                 }
 
             }
@@ -560,7 +560,7 @@ namespace Scalper
                 {
                     // The cancel request goes out on a background task. Its result returns through
                     // OnCancelOrdersCompleted, possibly on a worker thread.
-                    Task.Run(() => Core2.AppContext.AppSession().AccountData.DCache.GetConnection().CancelOrders(ids, OnCancelOrdersCompleted, null, useTicketRules ? PlacedFrom.AMRealTraderTicket : PlacedFrom.AMRealTraderTicketWithoutRules));
+                    Task.Run(() => Core2.AppContext.AppSession().AccountData.DCache.GetConnection().CancelOrders(ids, OnCancelOrdersCompleted, null, PlacedFrom.SCALPER));
                 }
             }
             catch (Exception ex)
@@ -609,7 +609,7 @@ namespace Scalper
                 // Moving away steps a side-10000 order down and any other side up. The count is
                 // truncated to an int. Example: an offset of 2.7 becomes 2 steps.
                 double price = (double)((TradeItem)order).Instrument.CalculatePrice(((TradeItem)order).GetPrice(), (int)((((TradeItem)order).GetSide() == 10000 ? -1 : 1) * number), true);
-                ModifyPositionAction(order, price, false, useTicketRules ? PlacedFrom.AMRealTraderTicket : PlacedFrom.AMRealTraderTicketWithoutRules);
+                ModifyPositionAction(order, price, false, PlacedFrom.SCALPER);
             }
         }
 
@@ -632,7 +632,7 @@ namespace Scalper
                 // Moving closer uses the opposite sign from MoveOrderAway. Here side 10000 steps
                 // up.
                 double price = (double)((TradeItem)order).Instrument.CalculatePrice(((TradeItem)order).GetPrice(), (int)((((TradeItem)order).GetSide() == 10000 ? 1 : -1) * number), true);
-                ModifyPositionAction(order, price, false, useTicketRules ? PlacedFrom.AMRealTraderTicket : PlacedFrom.AMRealTraderTicketWithoutRules);
+                ModifyPositionAction(order, price, false, PlacedFrom.SCALPER);
             }
         }
 
@@ -654,7 +654,7 @@ namespace Scalper
             {
                 double price = (double)Utils.GetMarketPrice(((TradeItem)order).Instrument, ((TradeItem)order).GetOrderType(), ((TradeItem)order).GetSide(), (decimal)marketOffset, false, false);
                 // Unlike the away and closer moves, this one passes true to ModifyPositionAction.
-                ModifyPositionAction(order, price, true, useTicketRules ? PlacedFrom.AMRealTraderTicket : PlacedFrom.AMRealTraderTicketWithoutRules);
+                ModifyPositionAction(order, price, true, PlacedFrom.SCALPER);
             }
         }
 
@@ -678,7 +678,7 @@ namespace Scalper
                 amount = ((TradeItem)currentPosition).GetAmount();
             }
 
-            orderBuilder.SetPlacedFrom(useTicketRules ? PlacedFrom.AMRealTraderTicket : PlacedFrom.AMRealTraderTicketWithoutRules);
+            orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
             orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
 
             // The order is sent with placedFrom 10030 at scalperLevelPrice, with default validity

@@ -7,7 +7,7 @@ using Instruments2;
 using OrderEntry;
 using Resources;
 
-using OrderSide = Scalper.SlTpOffsetType;
+using OrderSide = App.Alerts.OffsetType;
 namespace Scalper
 {
 	public partial class ScalperControl : Control, ITradingDropDownCaller, IQuoteListener, IPropertyProvider, ITradingPriceBox
@@ -39,7 +39,7 @@ namespace Scalper
 
 			// The placement source is stamped before the lot is adjusted and the order is sent, so
 			// the order carries the scalper or chart origin.
-			lastOrderInstrument.SetOrderPlacedFrom(isFutureScalper ? PlacedFrom.ORDER_SCALPER : PlacedFrom.CHART);
+			lastOrderInstrument.SetOrderPlacedFrom(isFutureScalper ? PlacedFrom.SCALPER : PlacedFrom.CHART);
 
 			lastOrderInstrument.ModifyEntryOrderLot(Utils.GetProperAmount(account, instrument));
 
@@ -224,7 +224,7 @@ namespace Scalper
 					}
 					else
 					{
-						slOffsetMode = OffsetModeView.Default;
+						slOffsetMode = OffsetModeView.Ticks;
 						slTicksOffset = holder.SlValue;
 					}
 
@@ -241,7 +241,7 @@ namespace Scalper
 					}
 					else
 					{
-						tpOffsetMode = OffsetModeView.Default;
+						tpOffsetMode = OffsetModeView.Ticks;
 						tpTicksOffset = holder.TpValue;
 					}
 				}

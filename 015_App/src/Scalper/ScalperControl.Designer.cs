@@ -11,6 +11,7 @@ using Pricing;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 
 using ScalperAutocenterType = Scalper.AutocenterType;
+using PenSettings = ChartStyles.LineStyle;
 namespace Scalper
 {
     public partial class ScalperControl : System.Windows.Forms.Control, IElement, global::IQuoteListener, IPropertyProvider, ISetProperty
@@ -185,7 +186,7 @@ namespace Scalper
                     { ValueGroup = 7 });
 
 
-                    var openOffsetMode = new List<OffsetModeView> { OffsetModeView.Point };
+                    var openOffsetMode = new List<OffsetModeView> { OffsetModeView.Points };
 
                     if (PriceCalculator.CanGetCurrencyOffsetBySymbol())
                     {
@@ -208,19 +209,19 @@ namespace Scalper
 
                     var parSL = new PropertyItem("property.SL_VALUE", stopLossValue, 210, contrSLName)
                     {
-                        defValue = new[]{ OffsetModeView.Point, OffsetModeView.Currency,  OffsetModeView.Pips},
+                        defValue = new[]{ OffsetModeView.Points, OffsetModeView.Currency,  OffsetModeView.TicksFractionalForForex},
                         Enabled = offsetMode != OffsetModeView.GentSpread,
                         ValueGroup = 9
                     };
-                    parSL.SetNumericValue(new NumericValue(stopLossValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Point : offsetMode));
+                    parSL.SetNumericValue(new NumericValue(stopLossValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode));
                     arrayList1.Add(parSL);
                     var parTP = new PropertyItem("property.TP_VALUE", takeProfitValue, 210, contrTPName)
                     {
-                        defValue = new[]{ OffsetModeView.Point, OffsetModeView.Currency,  OffsetModeView.Pips},
+                        defValue = new[]{ OffsetModeView.Points, OffsetModeView.Currency,  OffsetModeView.TicksFractionalForForex},
                         Enabled = offsetMode != OffsetModeView.GentSpread,
                         ValueGroup = 10
                     };
-                    parTP.SetNumericValue(new NumericValue(takeProfitValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Point : offsetMode));
+                    parTP.SetNumericValue(new NumericValue(takeProfitValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode));
                     arrayList1.Add(parTP);
                     var parSLPercent = new PropertyItem("property.SL_VALUE_PERCENT", stopLossPercent, 1, contrSLName)
                     {
@@ -250,7 +251,7 @@ namespace Scalper
                     {
                         ValueGroup = 11
                     };
-                    parTrailingStop.SetNumericValue(new NumericValue(trailingStopValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Point : offsetMode == OffsetModeView.GentSpread ? OffsetModeView.Point : offsetMode));
+                    parTrailingStop.SetNumericValue(new NumericValue(trailingStopValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode == OffsetModeView.GentSpread ? OffsetModeView.Points : offsetMode));
                     arrayList1.Add(parTrailingStop);
 
 

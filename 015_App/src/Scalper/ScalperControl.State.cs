@@ -270,14 +270,14 @@ namespace Scalper
 		private Color gridLineColor;
 		private Color textLineColor;
 		private Color backgroundColor;
-		private SolidBrush buyActiveColor;
-		private SolidBrush sellActiveColor;
+		private static SolidBrush buyActiveColor;
+		private static SolidBrush sellActiveColor;
 		private Brush textBrush;
 		private Brush backgroundBrush;
 		private Brush valueTextBrush;
 		private Brush priceTextBrush;
-		private Brush buyHintBrush;
-		private Brush sellHintBrush;
+		private static Brush buyHintBrush;
+		private static Brush sellHintBrush;
 		private Brush bubbleBorderBrush;
 		private Brush bubbleBackBrush;
 		private Brush bubbleTitleBrush;
@@ -290,20 +290,20 @@ namespace Scalper
 		private static Font hintFont;
 		private Font regularFont;
 		private Font boldFont;
-		private Font smallFont;
+		private static Font smallFont;
 		private StringFormat textFormat;
 		private StringFormat errorFormat;
 		private Bitmap autoSlTpToggleImage;
 		private Bitmap autoSlTpDefaultImage;
 
-		// Cursors
-		private Cursor stopLossCursor;
-		private Cursor takeProfitCursor;
-		private Cursor marketCursor;
-		private Cursor closeCursor;
-		private Cursor grabCursor;
-		private Cursor groupActionCursor;
-		private Cursor ocoCursor;
+		// Cursors (the tool cursors are loaded once for all ladders)
+		private static Cursor stopLossCursor;
+		private static Cursor takeProfitCursor;
+		private static Cursor marketCursor;
+		private static Cursor closeCursor;
+		private static Cursor grabCursor;
+		private static Cursor groupActionCursor;
+		private static Cursor ocoCursor;
 		private Cursor hoverCursor;
 		private Cursor m_movementCursor;
 		private Cursor m_movementPrintCursor;

@@ -10,7 +10,7 @@ using PositionFields;
 using Pricing;
 using Rules;
 
-using OrderSide = Scalper.SlTpOffsetType;
+using OrderSide = App.Alerts.OffsetType;
 namespace Scalper
 {
 	public partial class ScalperControl
@@ -120,7 +120,7 @@ namespace Scalper
 
 					if (isSl || isTp)
 					{
-						OrderModifyRequest request = new OrderModifyRequest(current, PlacedFrom.ORDER_SCALPER);
+						OrderModifyRequest request = new OrderModifyRequest(current, PlacedFrom.SCALPER);
 						double currentPrice = current.GetPrice();
 
 						if (isSl)
@@ -260,7 +260,7 @@ namespace Scalper
 					double newPrice = (double)((ITrade)order).GetInstrument().RoundPriceToNearestPointSize(modifyToPrice);
 					// stopPrice stays 0 unless the stop-limit branch set it.
 					double newStopPrice = (double)((ITrade)order).GetInstrument().RoundPriceToNearestPointSize(stopPrice);
-					PlacedFrom placedFrom = PlacedFrom.ORDER_SCALPER;
+					PlacedFrom placedFrom = PlacedFrom.SCALPER;
 					if (args.Length > 4)
 					{
 						placedFrom = (PlacedFrom)args[4];

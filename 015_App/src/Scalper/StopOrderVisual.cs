@@ -1,3 +1,4 @@
+using AccountFilter = TradeHistory.AccountFilter;
 namespace Scalper
 {
     using System;

@@ -1,3 +1,5 @@
+using PopUpType = Scalper.CancelPopType;
+using PenSettings = ChartStyles.LineStyle;
 namespace Scalper2
 {
     using System.Collections;

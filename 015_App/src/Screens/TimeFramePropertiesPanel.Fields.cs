@@ -9,6 +9,9 @@ namespace Screens
     {
         private IContainer components;
 
+        // The content panels of the time frame kinds by their key (the .cs piece fills it in its constructor).
+        private System.Collections.Generic.Dictionary<string, Controls2.ContentPanel> panelsByKey;
+
         private sealed partial class LambdaCache
         {
             /// <summary>The one shared instance (.5's static constructor makes it).</summary>

@@ -83,7 +83,7 @@ public partial class PlaySoundAction : AlertAction2
 		get
 		{
 			ArrayList properties = base.Properties;
-			PropertyItem pathProperty = new PropertyItem("path", (object)this.cym, 17, "property.appearance", (object)com.TalnoNor.Trading.util.FileTypesClassifier.ftSounds);
+			PropertyItem pathProperty = new PropertyItem("path", (object)this.cym, 17, "property.appearance", new object[] { com.TalnoNor.Trading.util.FileTypesClassifier.ftSounds });
 			pathProperty.__n65c267927cd92d4decd92b62(Resources.Localizer.GetString("property.PathToFile"));
 			properties.Add(pathProperty);
 			return properties;

@@ -370,7 +370,8 @@ namespace TradingIdeas2
 				string text = GetItemText(item);
 				var size = gr.MeasureString(text, this.Font);
 				var y = rect.Top + (rect.Height - size.Height) / 2f;
-				TextUtils.DrawText(gr, text, this.Font, brush, new RectangleF(curX, y, Math.Min(size.Width, rect.Right - curX), size.Height), 1);
+				// One line, cut with an ellipsis where the item's rect ends.
+				gr.DrawString(text, this.Font, brush, new RectangleF(curX, y, Math.Min(size.Width, rect.Right - curX), size.Height), Infrastructure.RenderResources.NearFormat);
 			}
 
 			if (item.Selected && !HideText)

@@ -11,11 +11,15 @@ namespace TradingIdeas2
     partial class TradingIdeaChartControl
     {
         private String guid;
+        private Core2.AppContext app;
         private TradingIdeaInfo signal;
         private ChartPanel chart;
-        private OrderEntry2.ButtonPanel toolbar;
-        private Controls2.ContainerPanel chartContainer;
+        private Positions.ButtonPanel toolbar;
+        private Panel chartContainer;
         private AccountLookup.AccountLookup2 UserLookup;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox ComboPeriod;
+
+        /// <summary>The account picked in the chart's account lookup (the card's order entry follows it).</summary>
+        public event Action<com.TalnoNor.Trading.cache.Account> AccountSelected;
     }
 }

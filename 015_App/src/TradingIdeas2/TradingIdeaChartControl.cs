@@ -57,15 +57,15 @@ namespace TradingIdeas2
             this.guid = GuidFactory.NewGuid();
             this.app = app;
 
-            this.toolbar = new OrderEntry2.ButtonPanel();
+            this.toolbar = new Positions.ButtonPanel();
             this.toolbar.Dock = DockStyle.Top;
             this.toolbar.Height = 29;
             this.toolbar.TabStop = false;
             this.toolbar.Padding = new Padding(0);
-            this.toolbar.ItemSpacing = 4;
+            this.toolbar.Spacing = 4;
             this.Controls.Add(this.toolbar);
 
-            this.chartContainer = new Controls2.ContainerPanel();
+            this.chartContainer = new Panel();
             this.chartContainer.Location = new Point(0, 28);
             this.chartContainer.Size = new Size(this.Width, this.Height - 28);
             this.chartContainer.BackColor = Color.Gray;
@@ -74,13 +74,13 @@ namespace TradingIdeas2
             this.UserLookup = new AccountLookup.AccountLookup2();
             this.UserLookup.ForceShow = true;
             this.UserLookup.SelectedItemsChanged += new Action<List<com.TalnoNor.Trading.cache.Account>>(this.UserLookup_OnAccountsSelected);
-            this.toolbar.ToolItems.Add(this.UserLookup);
+            this.toolbar.Buttons.Add(this.UserLookup);
 
             this.ComboPeriod = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox();
             this.ComboPeriod.Size = new Size(90, 25);
             this.ComboPeriod.SelectedIndexChanged += new EventHandler(this.ComboPeriod_SelectedIndexChanged);
             this.ComboPeriod.ToolStripItemText = Resources.Localizer.GetString("chart.autoHideToolStripItem.dataPeriod");
-            this.toolbar.ToolItems.Add(this.ComboPeriod);
+            this.toolbar.Buttons.Add(this.ComboPeriod);
 
             this.chart = new ChartPanel();
             // The chart is offset by one pixel to the left and made one pixel wider in
@@ -92,7 +92,7 @@ namespace TradingIdeas2
 
             // In beta mode accounts and the default account come from the account store and
             // manager; otherwise they come from the legacy calls.
-            List<com.TalnoNor.Trading.cache.Account> accounts = betaVersionOn ? this.app.AccountData.GetAccountStore().Accounts.ToList() : this.app.AccountData.GetAccountManager().GetAccounts(false, true, false);
+            List<com.TalnoNor.Trading.cache.Account> accounts = betaVersionOn ? this.app.AccountData.GetAccountStore().GetAccounts() : this.app.AccountData.GetAccountManager().GetAccounts(false, true, false);
             com.TalnoNor.Trading.cache.Account firstAccount = betaVersionOn ? Core2.AppContext.AppSession().AccountData.GetAccountManager().GetDefaultAccount() : com.TalnoNor.Trading.cache.Account.GetDefaultAccout();
 
             List<com.TalnoNor.Trading.cache.Account> manualTradeAccounts = new List<com.TalnoNor.Trading.cache.Account>();
@@ -115,7 +115,7 @@ namespace TradingIdeas2
             {
                 // In beta mode the picker is enabled by the total account count, not by the number
                 // of manual accounts listed.
-                this.UserLookup.ShowEnabled = this.app.AccountData.GetAccountManager().GetAccountCount() > 1;
+                this.UserLookup.ShowEnabled = this.app.AccountData.GetAccountManager().AccountCount > 1;
             }
             else
             {

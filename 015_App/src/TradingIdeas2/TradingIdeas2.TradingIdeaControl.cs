@@ -48,7 +48,7 @@ namespace TradingIdeas2
     {
       get
       {
-        return (Idea?.IsUnread() ?? false);
+        return (Idea?.IsUnread ?? false);
       }
     }
     
@@ -271,7 +271,7 @@ namespace TradingIdeas2
       chartControl = new TradingIdeaChartControl(appContext);
       chartControl.Location = new Point(7, 72);
       chartControl.Size = new Size((Width - 25), 149);
-      chartControl.AccountChanged += new Action<Account>(OnAccountChanged);
+      chartControl.AccountSelected += new Action<Account>(OnAccountChanged);
       this.Controls.Add(chartControl);
       int num = chartControl.Left;
       if (!string.IsNullOrEmpty(Idea.AttachmentUrl))
@@ -317,7 +317,7 @@ namespace TradingIdeas2
       commentControl = new TradingIdeaCommentControl(Idea);
       commentControl.Location = new Point(7, num2);
       commentControl.Size = new Size((Width - 23), 100);
-      commentControl.ResizeRequested += OnResizeRequested;
+      commentControl.HeightChanged += OnResizeRequested;
       this.Controls.Add(commentControl);
       orderEntry = new TradingIdeaAdvancedOrderEntry(appContext);
       orderEntry.SetAccount(chartControl.Account);
@@ -331,7 +331,7 @@ namespace TradingIdeas2
       this.Controls.Add(orderEntry);
       collapsePanel.Height = 10;
       this.ResumeLayout(false);
-      Idea.MarkSeen(false, false);
+      Idea.SetSeen(false, false);
       commentControl.Signal = Idea;
       chartControl.Signal = Idea;
       orderEntry.TradingIdea = Idea;
@@ -345,7 +345,7 @@ namespace TradingIdeas2
         try
         {
           this.Controls.Remove(chartControl);
-          chartControl.AccountChanged -= new Action<Account>(OnAccountChanged);
+          chartControl.AccountSelected -= new Action<Account>(OnAccountChanged);
           chartControl.Dispose();
           chartControl = null;
         }
@@ -594,7 +594,7 @@ namespace TradingIdeas2
     {
       try
       {
-        if (((Idea != null) && Idea.IsUnread()))
+        if (((Idea != null) && Idea.IsUnread))
         {
           labelComment.Font = labelCompanyName.Font = labelSymbol.Font = AppContext2.Current2().GetFonts().UnreadFont();
           labelLifeTime.Font = AppContext2.Current2().GetFonts().LifeTimeFont();
@@ -844,7 +844,7 @@ namespace TradingIdeas2
     
     private Color GetBackgroundColor()
     {
-      if (((Idea == null) || !Idea.IsUnread() || IdeaSettings.IsUnreadHighlightDisabled()))
+      if (((Idea == null) || !Idea.IsUnread || IdeaSettings.IsUnreadHighlightDisabled()))
         return backgroundColor;
       
       return notSeenBackgroundColor;

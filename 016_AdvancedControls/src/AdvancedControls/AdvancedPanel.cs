@@ -47,6 +47,10 @@ namespace AdvancedControls {
 				get => OuterColor;
 				set => OuterColor = value;
 			}
+
+			public void SetColor(Color color) {
+				OuterColor = color;
+			}
 			private Color outerColor = Color.Empty;
 			public bool Visible = true;
 		}
@@ -91,6 +95,12 @@ namespace AdvancedControls {
 		}
 
 		public void SetBorders(Color outer, Color inner) => SetBorderColors(outer, inner);
+
+		/// <summary>The outer colour of every side (the inner lines are kept).</summary>
+		public Color BorderColor {
+			get => TopBorder.OuterColor;
+			set => TopBorder.OuterColor = LeftBorder.OuterColor = BottomBorder.OuterColor = RightBorder.OuterColor = value;
+		}
 
 		public void SetBorderColor(Color outer, Color inner) => SetBorderColors(outer, inner);
 

@@ -100,5 +100,9 @@ namespace AdvancedControls
 		public void SetShiftIncrement(decimal increment) => ShiftIncrement = increment;
 
 		public void SetEvenOddMode(EvenOddMode mode) => EvenOddMode = mode;
+
+		public void SetCoefficient(decimal coefficient) => Coefficient = coefficient;
+
+		public void SetStep(decimal step) => Increment = step;
 	}
 }

@@ -7,6 +7,12 @@ namespace AdvancedControls
     {
         public com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem LeftTab;
         public com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem RightTab;
+
+        // The handlers' names: the tab selected now (RightTab) and the one left (LeftTab).
+        public com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem Tab => RightTab;
+        public com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem TabItem => RightTab;
+        public com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem NewSelectedTabItem => RightTab;
+        public com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem OldSelectedTabItem => LeftTab;
     }
 }
 namespace com.TalnoNor.Trading.controls.AdvancedStyle

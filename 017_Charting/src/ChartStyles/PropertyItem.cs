@@ -253,6 +253,10 @@ namespace ChartStyles
         public List<string> ActiveDependencies => DependentNames ?? (DependentNames = new List<string>());
         /// <summary>The names of the properties hidden while this one is set.</summary>
         public List<string> HiddenNames { get; } = new List<string>();
+        /// <summary>The parent's value, or values as int[], for which this setting is enabled (the trading panels' name of CompareValue).</summary>
+        public object DependsOnValue { get { return CompareValue; } set { CompareValue = value; } }
+        /// <summary>The kind of the combo box editor (the trading panels' name of COMBOBOX_TYPE; callers set 0, the plain drop-down).</summary>
+        public int ComboStyle { get { return COMBOBOX_TYPE; } set { COMBOBOX_TYPE = value; } }
         /// <summary>The sort position of the property (the tools' name for Order).</summary>
         public int id { get { return SortIndex; } set { SortIndex = value; } }
         /// <summary>Display values shown in place of the stored values (a combo's texts).</summary>

@@ -53,7 +53,8 @@ namespace Charting
         #region Fields
 
         public bool Enabled { get { return IsEnabled; } set { IsEnabled = value; } }
-        public bool IsActive { get; set; }
+        /// <summary>The zoom buttons' name of IsEnabled (the button can be clicked).</summary>
+        public bool IsActive { get { return IsEnabled; } set { IsEnabled = value; } }
 
         /// <summary>
         /// The state under the names the chart panel's menus read: Visible/Checked are IsVisible/IsChecked,
@@ -88,6 +89,12 @@ namespace Charting
         /// </summary>
         public bool IsAvailable => IsVisible && IsEnabled;
         public string TitleKey => MenuKey;
+
+        /// <summary>
+        /// The zoom buttons' name for the area-zoom state's payload: ChartActionProcessor puts
+        /// rectZoomSuspended there (area zoom switched off at the zoom limit); null for other states.
+        /// </summary>
+        public bool? AllowZoomToData => Payload as bool?;
 
         #endregion
     }

@@ -81,7 +81,8 @@ namespace Charting
             if (m_PointDrawerToolProperties == null || m_PointDrawerToolProperties.Tool != Strategy.CurrentTool || m_PointDrawerToolProperties.Points.Length < m_PointDrawerToolProperties.Tool.BasePointsCount)
             {
                 m_PointDrawerToolProperties = ChartDrawing.CreateTool(Strategy.CurrentTool, -1, null);
-                m_PointDrawerToolProperties.PropertiesPublic.Panel = ChartMode.Window;
+                // The preview drawing is in the placement (window) mode of its selection state.
+                m_PointDrawerToolProperties.Selection.Mode = ChartMode.Window;
             }
 
             gr.SmoothingMode = SmoothingMode.AntiAlias;
@@ -91,7 +92,8 @@ namespace Charting
                 // Locked on Strategy because mouse moves change the same points under that lock.
                 lock (Strategy)
                 {
-                    m_PointDrawerToolProperties.UpdateScreenPoints(window, (lParam.TimePeriodItem.ActiveWindow == window) ? currentCashItemSeries : null);
+                    // The main series belongs to the chart's main window; other windows get none.
+                    m_PointDrawerToolProperties.UpdateScreenPoints(window, (lParam.Chart?.MainChart?.CurrentWindow == window) ? currentCashItemSeries : null);
 
                     // Draws only when the first point has finite coordinates inside ±1e9 and the
                     // tool's first point is positive, which keeps unset points off the screen.

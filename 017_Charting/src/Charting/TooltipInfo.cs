@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using TooltipDirection = AdvancedControls.TooltipPlacement;
 
 namespace Charting {
 	/// <summary>
@@ -9,11 +10,38 @@ namespace Charting {
 	public partial class TooltipInfo : IEquatable<TooltipInfo> {
 		public readonly string Text;
 		public readonly Rectangle Area;
+		/// <summary>The side of Area the tooltip opens on.</summary>
+		public readonly TooltipDirection Direction;
+		/// <summary>The data source control's name of Area.</summary>
+		public Rectangle Bounds => Area;
 
 		public TooltipInfo( string tooltip, TooltipDirection tooltipDirection = TooltipDirection.Auto, Rectangle tooltipArea = default ) {
 			Text = tooltip;
 			Direction = tooltipDirection;
 			Area = tooltipArea;
+		}
+
+		/// <summary>
+		/// The legend's form: the chart's alignment names the side (Top, Bottom, Right); other
+		/// alignments leave the side to the tooltip.
+		/// </summary>
+		public TooltipInfo( string tooltip, TooltipTypes.TooltipAlignment alignment, Rectangle tooltipArea = default )
+			: this( tooltip, ToDirection( alignment ), tooltipArea ) {
+		}
+
+		private static TooltipDirection ToDirection( TooltipTypes.TooltipAlignment alignment ) {
+			switch ( alignment ) {
+				case TooltipTypes.TooltipAlignment.Top:
+				case TooltipTypes.TooltipAlignment.TopCenter:
+					return TooltipDirection.Top;
+				case TooltipTypes.TooltipAlignment.Bottom:
+				case TooltipTypes.TooltipAlignment.BottomCenter:
+					return TooltipDirection.Bottom;
+				case TooltipTypes.TooltipAlignment.Right:
+					return TooltipDirection.Right;
+				default:
+					return TooltipDirection.Auto;
+			}
 		}
 
 		public override bool Equals( object obj ) => Equals( obj as TooltipInfo );

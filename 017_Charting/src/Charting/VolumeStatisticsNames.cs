@@ -67,6 +67,15 @@ namespace Charting
             public double GetVolumePercent(VolumeStatistics level) { return s.PercentOfVolume(level); }
             public double GetDeltaPercentOfTotal(VolumeStatistics level) { return s.DeltaPercentOfSameSign(level); }
 
+            // The all-prices table's names: the buy and sell shares, the shares of the trades above a size ("big"
+            // trades), the open interest summed over the trades.
+            public double GetBuyVolumePercent() { return s.BuyPercent; }
+            public double GetSellVolumePercent() { return s.SellPercent; }
+            public double GetBigTotalVolumePercent(double amount) { return s.PercentAbove(amount); }
+            public double GetBigBuyVolumePercent(double amount) { return s.BuyPercentAbove(amount); }
+            public double GetBigSellVolumePercent(double amount) { return s.SellPercentAbove(amount); }
+            public double OpenInterest => s.OpenInterestSum;
+
             #endregion
 
             #region volume at a price
@@ -98,6 +107,9 @@ namespace Charting
             public static double RoundToStep(double price, double step, VolumeStatistics.RoundingMode mode, double? max) { return VolumeStatistics.RoundPrice(price, step, mode, max); }
             public static double GetPriceStep(double price, double step, VolumeStatistics.RoundingMode mode, double? max) { return VolumeStatistics.RoundPrice(price, step, mode, max); }
             public static Dictionary<double, VolumeStatistics> GroupLevels(VolumeStatistics total, double step, VolumeStatistics.RoundingMode mode, double? max) { return VolumeStatistics.BuildProfile(total, step, mode, max); }
+
+            /// <summary>The statistics of each price level (rounded to the step) over the bars of the time range (the all-prices table).</summary>
+            public static Dictionary<double, VolumeStatistics> CollectPrices(IBarCollection data, System.DateTime fromTime, System.DateTime toTime, double step) { return VolumeStatistics.BuildProfile(data, fromTime, toTime, step); }
 
             /// <summary>
             /// Whether a bar store can carry volume statistics (what IsValidForAggregation tells).

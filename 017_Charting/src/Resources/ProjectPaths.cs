@@ -12,5 +12,56 @@ namespace Resources
         {
             return AppDataAppFolder;
         }
+
+        #region The builder's folders
+
+        /// <summary>Where the builder keeps back-test result files: "backtesting" beside the optimization and walk-forward folders.</summary>
+        public static string GetReportsFolder()
+        {
+            return System.IO.Path.Combine(AppDataAppFolder, "backtesting");
+        }
+
+        /// <summary>Where optimization (grid search) result files are kept.</summary>
+        public static string GetGridSearchFolder()
+        {
+            return OptimizationFolder;
+        }
+
+        /// <summary>Where walk-forward result files are kept.</summary>
+        public static string GetWalkForwardFolder()
+        {
+            return WalkForwardingFolder;
+        }
+
+        /// <summary>The user's desktop.</summary>
+        public static string GetDesktopFolder()
+        {
+            return System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory);
+        }
+
+        /// <summary>The program's folder of the user's data.</summary>
+        public static string GetUserDataPath()
+        {
+            return AppDataAppFolder;
+        }
+
+        /// <summary>The folder of the user's script projects.</summary>
+        public static string GetProjectDir()
+        {
+            return MyScriptsFolder;
+        }
+
+        /// <summary>The compiled indicators' and strategies' (experts') folders of the user's scripts.</summary>
+        public static string Indicators()
+        {
+            return MyScriptsIndicatorsFolder;
+        }
+
+        public static string Experts()
+        {
+            return MyScriptsStrategiesFolder;
+        }
+
+        #endregion
     }
 }

@@ -59,6 +59,33 @@ namespace TooltipTypes
             SetToolTip(control, text, showImmediate, forceShow);
         }
 
+        /// <summary>
+        /// The tooltip opens by the screen area on the side the alignment names; alignments without
+        /// a side (Default, Auto, Best, Mouse, ...) let the tooltip pick one.
+        /// </summary>
+        public void SetPlacementString(Control control, string text, TooltipAlignment alignment, Rectangle screenArea, bool showImmediate, bool forceShow)
+        {
+            TooltipPlacement placement;
+            switch (alignment)
+            {
+                case TooltipAlignment.Top:
+                case TooltipAlignment.TopCenter:
+                    placement = TooltipPlacement.Top;
+                    break;
+                case TooltipAlignment.Bottom:
+                case TooltipAlignment.BottomCenter:
+                    placement = TooltipPlacement.Bottom;
+                    break;
+                case TooltipAlignment.Right:
+                    placement = TooltipPlacement.Right;
+                    break;
+                default:
+                    placement = TooltipPlacement.Auto;
+                    break;
+            }
+            SetTooltip(control, text, placement, screenArea, showImmediate, forceShow);
+        }
+
         #region The same under the names the panels and screens use
 
         public void SetTooltip(Control control, string text, bool showImmediate, bool forceShow)

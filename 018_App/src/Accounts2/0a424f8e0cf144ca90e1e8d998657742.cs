@@ -22,6 +22,11 @@ namespace Accounts2
 
         event AccountEventHandler UserRemoved;
 
+        /// <summary>Subscribes / unsubscribes a handler of account changes (AccountUpdated).</summary>
+        void AddAccountListener(AccountEventHandler handler);
+
+        void RemoveAccountListener(AccountEventHandler handler);
+
         int AccountCount { get; }
 
         bool IsLoaded { get; }

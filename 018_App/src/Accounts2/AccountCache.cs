@@ -71,6 +71,10 @@ namespace Accounts2
         /// </summary>
         public event AccountEventHandler UserAdded;
 
+        public void AddAccountListener(AccountEventHandler handler) { AccountUpdated += handler; }
+
+        public void RemoveAccountListener(AccountEventHandler handler) { AccountUpdated -= handler; }
+
         public event AccountEventHandler UserRemoved;
 
         public int AccountCount => AccountCount3;

@@ -56,6 +56,10 @@ namespace Accounts2
             remove { AccountUnblocked -= value; }
         }
 
+        public void AddAccountListener(AccountEventHandler handler) { ((IAccountRepository)this).AccountUpdated += handler; }
+
+        public void RemoveAccountListener(AccountEventHandler handler) { ((IAccountRepository)this).AccountUpdated -= handler; }
+
         event AccountEventHandler IAccountRepository.UserRemoved
         {
             add { AccountUpdated2 += value; }

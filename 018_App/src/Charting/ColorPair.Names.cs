@@ -17,6 +17,10 @@ namespace Charting
         // The scalper's pairs are (background, foreground).
         public Color GetBackground() { return FirstColor; }
         public Color GetForeground() { return SecondColor; }
+
+        // The scalper's general settings make their pairs as (font colour, cell colour).
+        public Color ForeColor => FirstColor;
+        public Color BackColor => SecondColor;
         public string GetFirstText() { return Title; }
         public string GetSecondText() { return Subtitle; }
     }

@@ -109,6 +109,10 @@ namespace Charting
 		public bool GetBoolProperty(string name) { return this.IsFunctionAllowed(name); }
 		// The text of a server parameter (rule value) for the account.
 		public string GetSetting(string name, Account account) { return this.DCache?.Rules?.GetRuleValue(name, account); }
+
+		// Commission plan changes (TradingDataManager.CommissionPlanChanged).
+		public void AddCommissionPlanListener(System.Action<com.TalnoNor.Trading.cache.Comissions.CommissionPlan> handler) { if (this.Manager != null) this.Manager.CommissionPlanChanged += handler; }
+		public void RemoveCommissionPlanListener(System.Action<com.TalnoNor.Trading.cache.Comissions.CommissionPlan> handler) { if (this.Manager != null) this.Manager.CommissionPlanChanged -= handler; }
 		public bool HasPermission(string name) { return this.IsFunctionAllowed(name); }
 		public bool HasPermission(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool IsFunctionEnabled(string name) { return this.IsFunctionAllowed(name); }

@@ -18,6 +18,8 @@ namespace OrderTypes
 			}
 		}
 
+		public Dictionary<string, OrderTypeBase> GetAll() { return OrderTypes; }
+
 		public void AddOrderType(OrderTypeBase orderType)
 		{
 			// The collection is keyed by name, so a later type with the same name replaces the

@@ -44,6 +44,7 @@ namespace TradeHistory
 
 		/// <summary>The connection's trading ideas (strategies and their signals).</summary>
 		public TradingIdeas.TradingIdeaCache IdeasCache { get { return quoteCache; } }
+		public TradingIdeas.TradingIdeaCache TradingIdeas { get { return quoteCache; } }
 
 		public DataCache2 GetUsers() { return this; }
 		public User GetCurrentUser() { return LoginInfo?.CurrentUser; }

@@ -6,7 +6,7 @@ namespace TradeHistory
     /// Result of a trading-permission check: either allowed, or denied with a reason that maps to a
     /// localized message.
     /// </summary>
-    public class TradeAccessResult
+    public partial class TradeAccessResult
     {
         /// <summary>
         /// Public fields, so callers can change them after creation; Create and CreateAllowed only

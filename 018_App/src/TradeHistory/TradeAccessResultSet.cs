@@ -8,6 +8,7 @@ namespace TradeHistory
     public class TradeAccessResultSet
     {
         public bool IsBlocked;
+        public bool IsAllowed => !IsBlocked;
         public List<TradeAccessResult> Reasons = new List<TradeAccessResult>();
     }
 }

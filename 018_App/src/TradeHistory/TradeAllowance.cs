@@ -19,7 +19,7 @@ namespace TradeHistory
     /// <summary>
     /// Контроллер, управляющий доступом пользователя к основным действиям в терминале.
     /// </summary>
-    public class TradeAllowance
+    public partial class TradeAllowance
     {
         private const int OrderTypeLimit = 10030;
         private const int OrderTypeMarket = 10031;

@@ -99,6 +99,7 @@ namespace TradeHistory
         Void = Source0,
         DataSource = Source1,
         NEW = Source1,
+        Request = Source1,
         /// <summary>015's names (QuoteSubscriptionMode): the instrument's own quotes, or (SET) those of the set data source.</summary>
         Low = Source0,
         NoDelay = Source0,

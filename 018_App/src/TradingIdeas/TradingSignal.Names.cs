@@ -41,8 +41,14 @@ namespace TradingIdeas
 
         public DateTime SignalDate => SignalTime;
 
-        /// <summary>When the idea ends: its time plus its lifetime.</summary>
-        public DateTime ExpirationTime => SignalTime.AddMinutes(LifetimeMinutes);
+        private DateTime? expirationTime;
+
+        /// <summary>When the idea ends: its time plus its lifetime, unless set (a removed idea ends at once).</summary>
+        public DateTime ExpirationTime
+        {
+            get { return expirationTime ?? SignalTime.AddMinutes(LifetimeMinutes); }
+            set { expirationTime = value; }
+        }
 
         public DateTime ExpirationDate => ExpirationTime;
 

@@ -28,6 +28,7 @@ namespace App.Binding
 {
 	using QuickTable = QuickTableControls.QuickTable;
 	using UpdateRelationHandler = AdvancedControls.RefreshHandler;
+	using Localization = global::Localization.Localizer;
 	public partial class PropertiesForm : AdvancedForm
 	{
 		/// <summary>

@@ -24,6 +24,7 @@ namespace App.Binding
 {
     using GridRow = QuickTableControls.TableRow;
     using QuickTable = QuickTableControls.QuickTable;
+    using TextResources = global::Localization.Localizer;
     public partial class PropertiesForm : AdvancedForm
     {
         private IChangeApplier changeApplier;
@@ -224,8 +225,8 @@ namespace App.Binding
             if (row.Cells[1, true].RawText.Trim() == string.Empty)
             {
                 const int yOffset = 9;
-                gr.DrawLine(ThemeManager.Instance().ThemeBrushes.Brushes.GridCellBorderAfterRow(), row.DataLineRect.Left + 5, row.DataLineRect.Top + yOffset, row.DataLineRect.Right - 9, row.DataLineRect.Top + yOffset);
-                gr.DrawLine(ThemeManager.Instance().ThemeBrushes.Brushes.GridCellBorderFocusedDark(), row.DataLineRect.Left + 5, row.DataLineRect.Top + yOffset + 1, row.DataLineRect.Right - 9, row.DataLineRect.Top + yOffset + 1);
+                gr.DrawLine(ThemeManager.Instance.ThemeBrushes.Brushes.GridCellBorderAfterRow(), row.DataLineRect.Left + 5, row.DataLineRect.Top + yOffset, row.DataLineRect.Right - 9, row.DataLineRect.Top + yOffset);
+                gr.DrawLine(ThemeManager.Instance.ThemeBrushes.Brushes.GridCellBorderFocusedDark(), row.DataLineRect.Left + 5, row.DataLineRect.Top + yOffset + 1, row.DataLineRect.Right - 9, row.DataLineRect.Top + yOffset + 1);
             }
         }
 
@@ -240,20 +241,20 @@ namespace App.Binding
             {
                 this.previewPanel.ThemeChanged();
             }
-            this.buttonsPanel.TopBorder.SetColor(ThemeManager.Instance().ThemeBrushes.Colors.TableSettingsCategoriesBorderColor);
-            this.categoriesPanel.RightBorder.SetColor(ThemeManager.Instance().ThemeBrushes.Colors.TableSettingsCategoriesBorderColor);
+            this.buttonsPanel.TopBorder.SetColor(ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesBorderColor);
+            this.categoriesPanel.RightBorder.SetColor(ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesBorderColor);
             if (this.groupTable != null)
             {
                 this.groupTable.ThemeChanged();
-                this.groupTable.GroupForeColor = ThemeManager.Instance().ThemeBrushes.Colors.TableSettingsCategoriesForeColor;
-                this.groupTable.GroupBackColor = ThemeManager.Instance().ThemeBrushes.Colors.TableSettingsCategoriesColor;
-                this.groupTable.OddRowColor = ThemeManager.Instance().ThemeBrushes.Colors.TableSettingsCategoriesColor;
-                this.groupTable.EvenRowColor = ThemeManager.Instance().ThemeBrushes.Colors.TableSettingsCategoriesColor;
-                this.groupTable.SelectedGroupForeColor = ThemeManager.Instance().ThemeBrushes.Colors.TableSettingsCategoriesSelectedForeColor;
-                this.groupTable.SelectedRowColor = ThemeManager.Instance().ThemeBrushes.Colors.TableSettingsSelectedCategoriesColor;
+                this.groupTable.GroupForeColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesForeColor;
+                this.groupTable.GroupBackColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesColor;
+                this.groupTable.OddRowColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesColor;
+                this.groupTable.EvenRowColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesColor;
+                this.groupTable.SelectedGroupForeColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesSelectedForeColor;
+                this.groupTable.SelectedRowColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsSelectedCategoriesColor;
             }
-            this.BackColor = ThemeManager.Instance().ThemeBrushes.Colors.PropertySetupScreen_BackColor;
-            this.contentPanel.SetBackColor(ThemeManager.Instance().ThemeBrushes.Colors.PanelSettingsScreenBackColor);
+            this.BackColor = ThemeManager.Instance.ThemeBrushes.Colors.PropertySetupScreen_BackColor;
+            this.contentPanel.SetBackColor(ThemeManager.Instance.ThemeBrushes.Colors.PanelSettingsScreenBackColor);
         }
 
         private void OnSelectedGroupChanged(object sender, EventArgs e)

@@ -59,7 +59,7 @@ namespace App.ConnectionSetup
 				// connection's current name value, so a name changed in the grid also shows in the
 				// tree.
 				if (_gridCon != null && _gridCon.fqr != null)
-					_gridCon.aqfl = ((ClientConnection)_gridCon.fqr).__nc05c2d9f9a6b95a7fd07a704();
+					_gridCon.aqfl = ((ClientConnection)_gridCon.fqr).Name;
 
 				// The node is remembered here so the next switch can update its text.
 				_gridCon = _conntable.aqec;
@@ -305,7 +305,7 @@ namespace App.ConnectionSetup
                 var parentCollection = findCollectionByConName(_connsToShow[0]);
                 for (int i = 0; i < parentCollection.Count; i++)
                 {
-                    if (parentCollection[i].fqr != null && (parentCollection[i].fqr as ClientConnection).__nc05c2d9f9a6b95a7fd07a704() == _connsToShow[0].__nc05c2d9f9a6b95a7fd07a704())
+                    if (parentCollection[i].fqr != null && (parentCollection[i].fqr as ClientConnection).Name == _connsToShow[0].Name)
 					{
                         selectConnection(parentCollection[i], true);
                         selected = true;
@@ -319,7 +319,7 @@ namespace App.ConnectionSetup
                 {
                     for (int i = 0; i < _conntable.aqfg.Count; i++)
                     {
-                        if ((_conntable.aqfg[i].fqr as ClientConnection).__nc05c2d9f9a6b95a7fd07a704() == _connsToShow[0].__nc05c2d9f9a6b95a7fd07a704())
+                        if ((_conntable.aqfg[i].fqr as ClientConnection).Name == _connsToShow[0].Name)
                         {
                             selectConnection(_conntable.aqfg[i], true);
                             selected = true;
@@ -354,17 +354,17 @@ namespace App.ConnectionSetup
 
 			for (int i = 0; i < _Props.Count; i++)
 			{
-				__ne232d7667f2d64a2a71181af.ConnectionField elem = _Props[i] as __ne232d7667f2d64a2a71181af.ConnectionField;
+				ConnectionField elem = _Props[i] as ConnectionField;
 				if (elem != null)
 				{
-					if (_keyOrders.ContainsKey(elem.__nc05c2d9f9a6b95a7fd07a704()))
-						elem.__ndac5ef611e6534ac8d15d51a = _keyOrders[elem.__nc05c2d9f9a6b95a7fd07a704()];
+					if (_keyOrders.ContainsKey(elem.Name))
+						elem.SortIndex = _keyOrders[elem.Name];
 
 					// Only the "hostName" field whose call returns 201 gets the connect action,
 					// which lets the host box start a reachability test; other fields get no
 					// action.
-					if (elem.__nc05c2d9f9a6b95a7fd07a704() == "hostName" && elem.__nd5ff2e75e94e959aa0b9185e() == 201)
-						elem.__n6f79a02aa89c67660f70f43a = new object[] { new azi(connect) };
+					if (elem.Name == "hostName" && elem.TypeCode == 201)
+						elem.Items = new object[] { new azi(connect) };
 				}
 			}
 			// Sorting must follow the order assignment above, or the host field would keep its old
@@ -612,7 +612,7 @@ namespace App.ConnectionSetup
 
         private void addConnectionNode(ClientConnection connection)
         {
-            ConnectionNode node = new ConnectionNode(connection.__nc05c2d9f9a6b95a7fd07a704());
+            ConnectionNode node = new ConnectionNode(connection.Name);
             node.fqr = connection;
             node.fqy = true;
             node.aqfj = connection.__na3af5162cb7d5760b94486d3;
@@ -623,8 +623,8 @@ namespace App.ConnectionSetup
             {
                 node.fqx = new __nb14a31754cb0a1fda3aa24c4()
                 {
-                    __n0ba4c84f785259f89a68473d = ThemeManager.__n7339d11ae3a91f3d33124685().__n462a07d10a902bc672b4c0a7.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
-                    __n3616959b164a22cb0e160b06 = ThemeManager.__n7339d11ae3a91f3d33124685().__n462a07d10a902bc672b4c0a7.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
+                    __n0ba4c84f785259f89a68473d = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
+                    __n3616959b164a22cb0e160b06 = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
                     __n9c7f29816ed8c7568ad47761 = new Action<object>(removeConnectionNode)
                 };
             }
@@ -634,9 +634,9 @@ namespace App.ConnectionSetup
 
         private ConnectionNode createChildConnection(ConnectionNode connectionNode, ClientConnection childConnection)
         {
-            ConnectionNode node = new ConnectionNode(childConnection.__nc05c2d9f9a6b95a7fd07a704());
+            ConnectionNode node = new ConnectionNode(childConnection.Name);
             node.fqr = childConnection;
-            node.fqu = ThemeManager.__n7339d11ae3a91f3d33124685().__n462a07d10a902bc672b4c0a7.GetBitmap("g_login.16x16_icon_connections_subelem_binder.png", false);
+            node.fqu = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_subelem_binder.png", false);
             node.frk = true;
 
             // A child gets the remove button only when its parent is not flagged.
@@ -644,8 +644,8 @@ namespace App.ConnectionSetup
             {
                 node.fqx = new __nb14a31754cb0a1fda3aa24c4()
                 {
-                    __n0ba4c84f785259f89a68473d = ThemeManager.__n7339d11ae3a91f3d33124685().__n462a07d10a902bc672b4c0a7.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
-                    __n3616959b164a22cb0e160b06 = ThemeManager.__n7339d11ae3a91f3d33124685().__n462a07d10a902bc672b4c0a7.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
+                    __n0ba4c84f785259f89a68473d = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
+                    __n3616959b164a22cb0e160b06 = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
                     __n9c7f29816ed8c7568ad47761 = new Action<object>(removeConnectionNode)
                 };
             }
@@ -722,7 +722,7 @@ namespace App.ConnectionSetup
 	            {
 					string newtext = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 
-					if (_conns[i].__nc05c2d9f9a6b95a7fd07a704() == newtext)
+					if (_conns[i].Name == newtext)
 		            {
 		                counter++;
 		                finded = false;
@@ -806,7 +806,7 @@ namespace App.ConnectionSetup
 
             // Removing the remembered connection clears it, so no removed connection is stored as
             // the choice.
-            if (_connsToShow.Count > 0 && _connsToShow[0] != null && _connsToShow[0].__nc05c2d9f9a6b95a7fd07a704() == uc.__nc05c2d9f9a6b95a7fd07a704())
+            if (_connsToShow.Count > 0 && _connsToShow[0] != null && _connsToShow[0].Name == uc.Name)
                 _connsToShow.Clear();
 				
             if (!_conntable.fou(_conntable.aqec))
@@ -882,10 +882,10 @@ namespace App.ConnectionSetup
                 // message from the request is found.
                 _err_Msg = "Unexpected error during connect";
 
-                __ne232d7667f2d64a2a71181af.ConnectionField connect_result = __ne232d7667f2d64a2a71181af.ConnectionField.__n4603bda046b3f4420337468e(_Props, "failReason");
+                ConnectionField connect_result = ConnectionField.getPropertyVo(_Props, "failReason");
 
                 if (connect_result != null)
-                    _err_Msg = (string)connect_result.__nfd1b8a117260540ce043bc60();
+                    _err_Msg = (string)connect_result.Value;
                 else if (!string.IsNullOrEmpty(usmReq.__n731647ac045da70b135d057e()) == true)
                     _err_Msg = usmReq.__n731647ac045da70b135d057e();
             }
@@ -935,7 +935,7 @@ namespace App.ConnectionSetup
             __cancelConnect();
         }
 
-		private void _validateValuePropertyGrid_PropertyValueChanged(__ne232d7667f2d64a2a71181af.ConnectionField prop)
+		private void _validateValuePropertyGrid_PropertyValueChanged(ConnectionField prop)
         {
 			if (_cmp == null)
                 return;
@@ -957,13 +957,13 @@ namespace App.ConnectionSetup
             bool emptyConName = false;
 
             //validate the name
-            __ne232d7667f2d64a2a71181af.ConnectionField elem = __ne232d7667f2d64a2a71181af.ConnectionField.__n4603bda046b3f4420337468e(fields, "name");
+            ConnectionField elem = ConnectionField.getPropertyVo(fields, "name");
 
             // A missing or non-string name field counts as an empty name.
-            if (elem != null && elem.__nfd1b8a117260540ce043bc60() is string)
+            if (elem != null && elem.Value is string)
             {
                 bool nameCorrect = true;
-                string conName = ((object)elem.__nfd1b8a117260540ce043bc60()).ToString().Trim();
+                string conName = ((object)elem.Value).ToString().Trim();
 
                 if (string.IsNullOrEmpty(conName))
                 {
@@ -974,11 +974,11 @@ namespace App.ConnectionSetup
 
                 foreach (ClientConnection conn in connectionsList)
                 {
-                    if (conn.__nc05c2d9f9a6b95a7fd07a704() == conName)
+                    if (conn.Name == conName)
                         equal++;
                 }
 
-                if (equal > 0 && connection.__nc05c2d9f9a6b95a7fd07a704() != conName)
+                if (equal > 0 && connection.Name != conName)
                 {
                     nameCorrect = false;
                 }
@@ -1007,10 +1007,10 @@ namespace App.ConnectionSetup
 
             //validate the host
             emptyConName = false;
-            elem = __ne232d7667f2d64a2a71181af.ConnectionField.__n4603bda046b3f4420337468e(fields, "hostName");
+            elem = ConnectionField.getPropertyVo(fields, "hostName");
 
             // Only an empty host string fails; a missing or non-string host field passes.
-            if (elem != null && elem.__nfd1b8a117260540ce043bc60() is string && string.IsNullOrEmpty(((object)elem.__nfd1b8a117260540ce043bc60()).ToString()))
+            if (elem != null && elem.Value is string && string.IsNullOrEmpty(((object)elem.Value).ToString()))
             {
                 emptyConName = true;
             }
@@ -1036,7 +1036,7 @@ namespace App.ConnectionSetup
         {
             base.ThemeChanged();
 
-            var theme = ThemeManager.__n7339d11ae3a91f3d33124685().__n462a07d10a902bc672b4c0a7.Colors;
+            var theme = ThemeManager.Current().ThemeBrushes.Colors;
 
             _leftPanel.__na4fd77309b840a84a5cb642a.__n4331e98518acad4462ee4d3d(theme.TableSettingsCategoriesBorderColor);
             _bottomPanel.__n3f8e0051af740f50935be926.__n4331e98518acad4462ee4d3d(theme.TableSettingsCategoriesBorderColor);
@@ -1046,7 +1046,7 @@ namespace App.ConnectionSetup
 
         public void ApplyLocalizedText()
         {
-            _conntable.Font = Font = ThemeManager.__n7339d11ae3a91f3d33124685().__na886657dbecae35fa385a273().__n2a3ba2e6e4affeaa5c966bfa();
+            _conntable.Font = Font = ThemeManager.Current().__na886657dbecae35fa385a273().__n2a3ba2e6e4affeaa5c966bfa();
             Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.FormCaption");
             _newConlabel.Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.AddNewButton");
             _acceptButton.Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.OKButton");

@@ -340,7 +340,7 @@ namespace App.ConnectionSetup
         {
             base.ThemeChanged();
             timeFramePropertiesPanel.uux();
-            var themeColors = ThemeManager.__n7339d11ae3a91f3d33124685().ThemeBrushes.Colors;
+            var themeColors = ThemeManager.Current().ThemeBrushes.Colors;
             favoritesTable.BackColor = favoritesTable.arqn = tableButtonPanel.BackColor = leftPanel.BackColor = propertiesPanel.BackColor = themeColors.ContentBackGroundColor;
             favoritesTable.arqo = themeColors.TimeFrameEditForm_TableRow_BackgroudDefaultColor;
             removeButtonPainter.FillColor = themeColors.TimeFrameEditForm_TableRow_BackgroudHoverColor;

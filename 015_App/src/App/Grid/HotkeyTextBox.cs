@@ -36,7 +36,7 @@ namespace App.Grid
         {
             // The shown default is replaced by the localised none text; IsNone compares against
             // this value.
-            noneText = global::AppPaths.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("property.hotkeyManager.noneHotkey");
+            noneText = global::AppPaths.Localizer.GetString("property.hotkeyManager.noneHotkey");
             this.Text = noneText;
         }
         private string noneText = "<None>";

@@ -19,7 +19,7 @@ namespace App.Grid {
         /// </summary>
         public static bool IsRuleVisible(string rule)
         {
-            return string.IsNullOrEmpty(rule) || AppPaths.__n9fbaf970defc174384f76eb3.__n055733c485cda991d76399e4(rule, "en") != "#hidden#";
+            return string.IsNullOrEmpty(rule) || AppPaths.Localizer.GetString(rule, "en") != "#hidden#";
         }
     }
 }

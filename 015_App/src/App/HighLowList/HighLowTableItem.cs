@@ -5,6 +5,10 @@ using System;
 namespace App.HighLowList
 {
     using AppContext = global::Charting.AppContext;
+    using TableItemBase = Accounts.TableItemBase;
+    // ColumnParams(key, width, alignment, ..., kind, ...): these rows name the alignment ColumnKind and the kind ColumnAlignment.
+    using ColumnKind = AccountSelection.ColumnAlignment;
+    using ColumnAlignment = AccountSelection.ColumnAlignment2;
     public class HighLowTableItem : TableItemBase, ITableItem
     {
         private int itemNumber;

@@ -5,6 +5,10 @@ using System;
 namespace App.MarketConsensus
 {
     using AppContext = global::Charting.AppContext;
+    using TableItemBase = Accounts.TableItemBase;
+    // ColumnParams(key, width, alignment, ..., kind, ...): these rows name the alignment ColumnKind and the kind ColumnAlignment.
+    using ColumnKind = AccountSelection.ColumnAlignment;
+    using ColumnAlignment = AccountSelection.ColumnAlignment2;
     /// <summary>
     /// Model of Market Consensus Data. Represents a single instance of the <see cref="MarketConsensusData"/> data model.
     /// </summary>

@@ -150,7 +150,7 @@ namespace App.MutualClosing
                 case ColumnIdx.Quantity:
                     if (position == null)
                         return 0.0;
-                    else if (!Calculations.ShowQuantityInLots())
+                    else if (!Calculations.ShowQuantityInLots)
                         return ((Position)position).GetQuantity() * ((Position)position).GetInstrument().LotSize;
                     else
                         return ((Position)position).GetQuantity();
@@ -180,8 +180,8 @@ namespace App.MutualClosing
                 // The (double) unboxing requires getValue to return a boxed double for the
                 // quantity column.
                 if (position != null)
-                    return PriceFormatter.FormatQuantity(((Position)position).Descriptor, (double)o, Calculations.ShowQuantityInLots(), ((Position)position).QuantityFormat);
-                else if (Calculations.ShowQuantityInLots())
+                    return PriceFormatter.FormatQuantity(((Position)position).Descriptor, (double)o, Calculations.ShowQuantityInLots, ((Position)position).QuantityFormat);
+                else if (Calculations.ShowQuantityInLots)
                     return ((double)o).ToString();
                 else
                     return ((double)o).ToString("N0");

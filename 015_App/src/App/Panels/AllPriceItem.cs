@@ -6,6 +6,7 @@ using Instruments2;
 using ITableItem2;
 using Parties;
 using com.TalnoNor.Trading.util;
+using PriceLevelInfo = Charting3.VolumeStatistics;
 
 namespace App.Panels
 {
@@ -46,7 +47,7 @@ namespace App.Panels
 
         public int ColumnCount()
         {
-            return this.columnParams.Length;
+            return columnParams.Length;
         }
 
         public void addItemListener(IItemListener listener)
@@ -162,17 +163,17 @@ namespace App.Panels
             // changed in place, so this applies to every item.
             if (i == 13)
             {
-                this.columnParams[i].Collapse = true;
+                columnParams[i].Collapse = true;
             }
-            return this.columnParams[i];
+            return columnParams[i];
         }
 
         public override QuickTableComparingType GetDataType(int columnIndex)
         {
             // Columns past the type table compare as nStr.
-            if (columnIndex < this.columnTypes.Length)
+            if (columnIndex < columnTypes.Length)
             {
-                return this.columnTypes[columnIndex];
+                return columnTypes[columnIndex];
             }
             return QuickTableComparingType.nStr;
         }

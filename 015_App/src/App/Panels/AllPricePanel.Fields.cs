@@ -24,5 +24,10 @@ namespace App.Panels
         private bool toolBarVisible;
         private List<double> selectedPrices;
         private ToolStripMenuItem addLineMenuItem;
+        /// <summary>The running history load (null: none) and the empty-table text. The panel's settings
+        /// (AllPrice_Model) and instrument series (ChartDataCollection) name types declared nowhere, so they
+        /// have no field here yet.</summary>
+        private object loadingTask;
+        private string noDataText;
     }
 }

@@ -14,6 +14,7 @@ using QuickTableControls;
 using Resources;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
+using PriceLevelInfo = Charting3.VolumeStatistics;
 
 namespace App.Panels
 {

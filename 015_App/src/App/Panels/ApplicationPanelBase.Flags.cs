@@ -48,6 +48,11 @@ namespace App.Panels
         public virtual bool AllowMinimize { get; set; } = true;
         public virtual bool IsSizeFixed { get; set; }
 
+        // Two of them under their hashed names (the details popup's ctor runs the same steps as the notifications
+        // panel's CreatePanel: initializing on, populate, save defaults unless there are saved settings, initializing off).
+        protected bool zjz { get { return IsInitializing; } set { IsInitializing = value; } }
+        protected bool zjt { get { return HasSavedSettings; } }
+
         /// <summary>The control that gets the focus when the panel is activated.</summary>
         public virtual Control DefaultFocusControl { get; set; }
     }

@@ -1,4 +1,5 @@
 using System;
+using ExecutionMode = ProjectModel.WatchKind;
 using System.Collections.Generic;
 using __n0908984526987eec96e00687;
 using Instruments2;

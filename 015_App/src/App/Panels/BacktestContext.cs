@@ -1,4 +1,5 @@
 using System;
+using ExecutionMode = ProjectModel.WatchKind;
 using System.Collections.Generic;
 using __n0908984526987eec96e00687;
 using Instruments2;
@@ -48,7 +49,7 @@ namespace App.Panels
 				return null;
 			}
 		}
-		public Parties.ChartDataCollection Parent
+		public Charting3.ChartHost Parent
 		{
 			get { return null; }
 			set { }
@@ -118,7 +119,7 @@ namespace App.Panels
 
 		public event PrintEventHandler PrintEvent;
 
-		public List<Resources.__n22a177e096e503177bf00927> PrintMessages
+		public List<Indicators.ScriptMessage> PrintMessages
 		{
 			get
 			{

@@ -9,12 +9,6 @@ namespace App.Panels
 {
     partial class CloseAllPositionsPanel
     {
-        partial class CloseAllPositionRow
-        {
-            private List<IItemListener> listeners;
-            private Core2.SessionSettings rowSettings;
-            private bool isChecked;
-            private bool isOrder;
-        }
+        private List<IItemListener> listeners;
     }
 }

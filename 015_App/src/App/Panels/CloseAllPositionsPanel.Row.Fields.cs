@@ -13,6 +13,11 @@ namespace App.Panels
         {
             /// <summary>The order or position the row shows (null once disposed).</summary>
             private Instruments2.OrderPositionBase item;
+            /// <summary>The row's own listeners (the outer panel's field of that name is not reachable from the nested row).</summary>
+            private List<IItemListener> listeners;
+            private Core2.SessionSettings rowSettings;
+            private bool isChecked;
+            private bool isOrder;
         }
     }
 }

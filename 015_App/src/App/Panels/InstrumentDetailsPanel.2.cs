@@ -36,7 +36,7 @@ namespace App.Panels
         public static Dictionary<string, string> CreateDetailsDictionary(Instruments2.Instrument instrument, Account account)
         {
             Core2.SessionSettings sett = Core2.AppContext.AppSession().GetSessionSettings();
-            MarketDepth.VerticalPanelDataProvider2 VerticalPanelDataProvider = new MarketDepth.VerticalPanelDataProvider2(sett);
+            VerticalPanelDataProvider2 VerticalPanelDataProvider = new VerticalPanelDataProvider2(sett);
             VerticalPanelDataProvider.Account = account;
             VerticalPanelDataProvider.AssetBalance = account.assetBalanceDefault;
             VerticalPanelDataProvider.PanelItemSource = GetPanelItems();
@@ -48,7 +48,7 @@ namespace App.Panels
             Dictionary<string, VerticalPanelDataProviderItem> rebTypesItem, Dictionary<string, VerticalPanelDataProviderItem> limWornTypesItem) = BuildPanelItemGroups();
             VerticalPanelDataProvider.SessionTabItems = new MarketDepth.SessionTabItemsProvider(ResolveProductTypeKey);
             VerticalPanelDataProvider.MarginTabItems = new MarketDepth.MarginTabItemsProvider(GetInstrumentItems);
-            VerticalPanelDataProvider.ContractFaceTabItems = new MarketDepth.ContractFaceTabItemsProvider((MarketDepth.VerticalPanelDataProvider2 vdataProvider, Core2.SessionSettings settings) => {
+            VerticalPanelDataProvider.ContractFaceTabItems = new MarketDepth.ContractFaceTabItemsProvider((VerticalPanelDataProvider2 vdataProvider, Core2.SessionSettings settings) => {
                 return BuildPanelItems(vdataProvider, settings, sessTypesItem, mgnTypesItem, fTypesItem, tStCTypesItem, rebTypesItem, dynTypesItem, limWornTypesItem);
             });
             VerticalPanelDataProvider.NotesTabItems = new MarketDepth.NotesTabItemsProvider(ConfigureDataProvider);
@@ -70,7 +70,7 @@ namespace App.Panels
         /// pre-trade risk limit. The placeholder is removed even when there are no limits, so an
         /// instrument without limits shows no row for this key.
         /// </summary>
-        private static void AddPretradeRiskRows(string key, List<string> itemsForTable, MarketDepth.VerticalPanelDataProvider2 VerticalPanelDataProvider, Core2.SessionSettings sett)
+        private static void AddPretradeRiskRows(string key, List<string> itemsForTable, VerticalPanelDataProvider2 VerticalPanelDataProvider, Core2.SessionSettings sett)
         {
             // The cast fails for any instrument that is not an InstrumentFormatter; the
             // null-conditional only covers a null instrument.

@@ -26,6 +26,7 @@ using TradeGraphics;
 using Instruments2;
 using InstrumentLists;
 using MarketDepth;
+using InstrumentList = Trading.CustomLists.CustomList;
 
 namespace App.Panels
 {

@@ -12,6 +12,7 @@ using MarketDepth;
 using Resources;
 using LorbeVik.Cache.Instruments;
 using ugsB;
+using InstrumentList = Trading.CustomLists.CustomList;
 
 namespace App.Panels
 {

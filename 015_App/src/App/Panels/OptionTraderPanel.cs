@@ -1019,7 +1019,7 @@ namespace App.Panels
 			}
 		}
 
-		public void VisualTrading( ChartedOrderPosition parentBaseOrderPosition , VisualTradingAction AdvancedChartTradingOperation , VisualTradingArgs AdvancedChartTradingOperationValues = null )
+		public void VisualTrading( OrderTypes.PositionBase parentBaseOrderPosition , ChartStyles.VisualTradingAction AdvancedChartTradingOperation , ChartStyles.TradingContext AdvancedChartTradingOperationValues = null )
 		{
 		}
 

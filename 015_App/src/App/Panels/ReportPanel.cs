@@ -24,6 +24,7 @@ using QuickTableControls;
 using Reporting;
 using Resources;
 using AppContext = Core2.AppContext;
+using ExportType = AccountSelection.ReportExportFormat;
 
 namespace App.Panels
 {
@@ -60,7 +61,7 @@ namespace App.Panels
 			{
 				Dock = DockStyle.Top,
 				ContextMenuStrip = new ChartActionToolStrip(),
-				ExportFormat = ExportType.CSV
+				ExportFormat = ExportType.Csv
 			};
 			m_newReportsControl.ReportReceived += new ReportReceivedHandler(m_newReportsControl_FinishExport);
 			m_newReportsControl.ReportStarted += new ReportStartedHandler(m_newReportsControl_StartExporting);
@@ -226,21 +227,21 @@ namespace App.Panels
 			string exportedFilePath = null;
 			switch (m_newReportsControl.ExportFormat)
 			{
-				case ExportType.EXCEL:
+				case ExportType.Excel:
 					{
 						prvStatus.StatusType = StatusType.proceeding;
 						prvStatus.Description = Localizer.GetString("screen.reports.reports.ExpingToExcel");
 						VizualizeExcelReport(report, pTable);
 						break;
 					}
-				case ExportType.HTML:
+				case ExportType.Html:
 					{
 						prvStatus.StatusType = StatusType.proceeding;
 						prvStatus.Description = Localizer.GetString("screen.reports.reports.ExpingToHTML");
 						exportedFilePath = ExportToHtml(report, pTable, true, new VizualizationCallback(VizualizeHTMLReport_finish));
 						break;
 					}
-				case ExportType.CSV:
+				case ExportType.Csv:
 					{
 						prvStatus.StatusType = StatusType.proceeding;
 						prvStatus.Description = Localizer.GetString("screen.reports.reports.ExpingToCSV");
@@ -250,7 +251,7 @@ namespace App.Panels
 			}
 			// Only HTML and CSV return a path here. Excel runs asynchronously and returns nothing,
 			// and a cancelled dialog returns null or empty, so no folder is opened in those cases.
-			if (!string.IsNullOrEmpty(exportedFilePath) && (m_newReportsControl.ExportFormat == ExportType.HTML || m_newReportsControl.ExportFormat == ExportType.CSV))
+			if (!string.IsNullOrEmpty(exportedFilePath) && (m_newReportsControl.ExportFormat == ExportType.Html || m_newReportsControl.ExportFormat == ExportType.Csv))
 			{
 				ExportUtils.OpenFolder(exportedFilePath, prvStatus.Description, null);
 			}
@@ -1211,6 +1212,6 @@ namespace App.Panels
 		#endregion
 
 		public static bool preview_for_mails = true;
-		public static ExportType m_export_mode = ExportType.CSV;
+		public static ExportType m_export_mode = ExportType.Csv;
 	}
 }

@@ -655,12 +655,12 @@ namespace App.Panels
 
 		public void PlaceBuyOrder()
 		{
-			OrdersPanel.CancelMostRecent(scalperControl.Instrument, scalperControl.TradingAccount, PlacedFrom.Scalper);
+			OrdersPanel.CancelMostRecent(scalperControl.Instrument, scalperControl.TradingAccount, PlacedFrom.SCALPER);
 		}
 
 		public void PlaceSellOrder()
 		{
-			OrdersPanel.CancelAllForInstrument(scalperControl.Instrument, scalperControl.TradingAccount, PlacedFrom.Scalper);
+			OrdersPanel.CancelAllForInstrument(scalperControl.Instrument, scalperControl.TradingAccount, PlacedFrom.SCALPER);
 		}
 
 		private void LoadLadder(List<Account> arAccounts)

@@ -26,6 +26,10 @@ namespace App.Panels
         protected StyledButtonBase panelButton => anchorButton;
         protected Controls2.__n9206bede687f810387d1e14b noDataPicture => noDataPictureBox;
         protected Controls2.__n6837ac807bbada3d996f00c6 emptyLabel => noDataPanel;
+        // The same no-data block under the names the trading ideas and live streams panels use.
+        protected Controls2.__n6837ac807bbada3d996f00c6 tradingIdeasNoDataPanel => noDataPanel;
+        protected Controls2.__n9206bede687f810387d1e14b tradingIdeasNoDataIcon => noDataPictureBox;
+        protected Controls2.__n9206bede687f810387d1e14b noDataLabel => noDataPictureBox;
         private bool isAnimating;
         private Controls2.__n6837ac807bbada3d996f00c6 noDataPanel;
         private Controls2.__n9206bede687f810387d1e14b noDataPictureBox;

@@ -12,5 +12,12 @@ namespace App.Panels
     {
         private static bool closeOnDeactivate;
         private static TotalPanel instance;
+
+        /// <summary>Whether the popups close when the mouse leaves them (the trading ideas panel asks it, as this panel's
+        /// OnDeactivate does).</summary>
+        public static bool CloseContextMenuOnMouseLeave
+        {
+            get { return closeOnDeactivate; }
+        }
     }
 }

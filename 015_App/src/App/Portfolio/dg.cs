@@ -226,9 +226,9 @@ namespace App.Portfolio
         /// <summary>
         /// Visual trading and chart alerts do nothing on this panel, which shows returns only.
         /// </summary>
-        public void VisualTrading(OrderPosition parentBaseOrderPosition,
-            VisualTradingAction AdvancedChartTradingOperation,
-            VisualTradingArgs AdvancedChartTradingOperationValues = null)
+        public void VisualTrading(OrderTypes.PositionBase parentBaseOrderPosition,
+            ChartStyles.VisualTradingAction AdvancedChartTradingOperation,
+            ChartStyles.TradingContext AdvancedChartTradingOperationValues = null)
         {
         }
 

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using LorbeVik.Cache.Instruments;
 using Charting;
+using Indicator = Indicators.IScriptItem;
 
 namespace App.Charting
 {

@@ -152,5 +152,14 @@ namespace App.Alerts
         TrailingStop = State3,
         PRICE = State0,
         TRAILING = State3,
+        // The offset of a hidden (discretion) order.
+        HiddenOffset = 4,
+        // The scalper's names: a distance in ticks is an offset; Limit is the stop-limit leg's
+        // distance (passed as the SL/TP kind when SL/TP are off).
+        Default = State1,
+        Ticks = State1,
+        UsingTicks = State1,
+        Points = State2,
+        Limit = 5,
     }
 }

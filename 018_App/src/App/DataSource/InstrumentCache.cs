@@ -61,6 +61,13 @@ namespace App.DataSource
 
         public event InstrumentEventHandler InstrumentUpdated;
 
+        // The name the instrument details panel subscribes by (InstrumentUpdated).
+        public event InstrumentEventHandler OnUpdateInstrumentEvent
+        {
+            add { InstrumentUpdated += value; }
+            remove { InstrumentUpdated -= value; }
+        }
+
         public event InstrumentsEventHandler InstrumentsBatchUpdated;
 
         // IInstrumentProvider under the names the provider gives these lookups (see

@@ -8,6 +8,7 @@ using com.TalnoNor.Trading.util;
 using Core2;
 using Resources;
 using LorbeVik.Cache.Instruments;
+using InstrumentList = Trading.CustomLists.CustomList;
 
 namespace App.PortfolioManagement.Charts
 {

@@ -23,6 +23,7 @@ using Localization;
 using Theming;
 using Contracts;
 using ScriptHost;
+using BuilderController = Builder.BuilderManager;
 
 namespace App.Trading.Ui {
     /// <summary>

@@ -34,14 +34,14 @@ namespace App.Trading.MultiInstruments
     /// Instrument queries keyed by tradable id, instrument id and route id; a tradable id can map
     /// to several instruments across routes.
     /// </summary>
-    public interface IInstrumentRepository : bq.IInstrumentProvider
+    public interface IInstrumentRepository : global::Charting.IInstrumentProvider
     {
         GAIB GetInstrumentByTradableIdRouteId(string tradableID, int routeID);
         List<GAIB> GetSourcesInstrumentsByTradableIdRouteId(string tradableID, int routeID);
         LorbeVik.Cache.Instruments.InstrumentDescription GetCorrectInstrumentNameForContiniouseContract(GAIB underlier);
         List<GAIB> GetInstrumentListByType();
         GAIB FindUnderlier(string instrumentID, int routeID, string underlierTradableID);
-        event hv.UpdateInstrumentHandler OnUpdateInstrumentEvent;
+        event TradeHistory.InstrumentEventHandler OnUpdateInstrumentEvent;
         /// <summary>
         /// The result comes back through the out parameter from rows of string fields.
         /// </summary>
@@ -59,7 +59,7 @@ namespace App.Trading.MultiInstruments
         List<GAIB> GetNonFixedInstrumentListByAssetName(string assetName);
         void OnUpdateInstrument(GAIB instr);
         List<GAIB> GetOptionInstruments(InstrumentCache.OptionFilter filter);
-        InstrumentInfo GetNonFixedInstrumentInfo(GAIB instrument);
+        App.Messages.InstrumentInfo GetNonFixedInstrumentInfo(GAIB instrument);
         bool UpdateYieldRate(GAIB instrument);
         bool UpdateInstrument(GAIB instrument);
         List<GAIB> GetInstrumentsByDisplayName(string pattern);
@@ -70,6 +70,13 @@ namespace App.Trading.MultiInstruments
     {
         Allowed = 0,
         Denied = 1,
-        Delayed = 2
+        Delayed = 2,
+        // The trackers' names of the states: the source may be shown, it is missing, or it links
+        // the instrument to itself without a supported route.
+        OK_SRC = Allowed,
+        MISSING_SRC = Denied,
+        WRONG_ROUTE_SRC = Delayed,
+        Invisible = Denied,
+        NoRow = Delayed
     }
 }

@@ -193,7 +193,7 @@ namespace App.Trading.MultiInstruments
             // Must unsubscribe from the previous instrument before mInstrument is replaced.
             Unsubscribe();
             mInstrument = inst;
-            this.IsAllowDataSource = mInstrument?.DataCache?.permissions?.InstrumentAvailable(mInstrument) ?? false;
+            this.IsAllowDataSource = mInstrument?.DataCache?.TradeRiskCache?.IsInstrumentEntitled(mInstrument) ?? false;
             this.DataSourceAllowedState = GetDataSourceAllowedState();
             // Returns false so an expanded form shows the setup error instead of waiting for
             // quotes.

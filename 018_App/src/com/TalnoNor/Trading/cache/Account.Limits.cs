@@ -18,6 +18,9 @@ namespace com.TalnoNor.Trading.cache
         public bool IntradayRiskManagement;
         public bool AllowTradingOnPrepostMarket;
 
+        /// <summary>Trading outside the regular hours allowed (the pre/post-market switch).</summary>
+        public bool IsAllowOTHTrading => AllowTradingOnPrepostMarket;
+
         /// <summary>Flagged as a pattern day trader, and whether the protection against it is on.</summary>
         public bool DayTraderPattern;
         public bool DayTraderPatternProtection;

@@ -11,6 +11,8 @@ namespace com.TalnoNor.Trading.cache
         Last = 0,
         Valid = 1,
         Invalid = 2,
-        ValidForMarket = 3
+        ValidForMarket = 3,
+        // Any quote: the last one, whatever its state.
+        ANY = Last
     }
 }

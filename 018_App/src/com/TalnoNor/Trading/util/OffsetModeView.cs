@@ -10,6 +10,12 @@ namespace com.TalnoNor.Trading.util
     {
         Ticks = 0,
         TicksFractionalForForex = 1,
-        Points = 2
+        Points = 2,
+        // The forex pip mode is the fractional-tick mode; Percent: an offset in percent of the price.
+        Pips = TicksFractionalForForex,
+        // The scalper's names of the tick and point modes.
+        UsingTicks = Ticks,
+        Point = Points,
+        Percent = 3
     }
 }

@@ -78,6 +78,8 @@ namespace com.TalnoNor.Trading.util
 
         public static DateTime GetLocalNow() { return DateTime.Now; }
 
+        public static DateTime GetServerNow() { return Utils.ServerTime; }
+
         /// <summary>The program's folder, ending with a separator (names are appended to it).</summary>
         public static string GetTalnoNorPath()
         {

@@ -1,0 +1,8 @@
+namespace BuilderPanels
+{
+    partial class OptimizerPanel
+    {
+        private Optimization.ScriptRunner runner;
+        private OptimizationChartType chartType;
+    }
+}

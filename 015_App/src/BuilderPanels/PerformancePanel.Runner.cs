@@ -1,0 +1,7 @@
+namespace BuilderPanels
+{
+    partial class PerformancePanel
+    {
+        private Optimization.ScriptRunner runner;
+    }
+}

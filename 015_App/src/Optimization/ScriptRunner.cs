@@ -1,0 +1,243 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using App.Scripting;
+using Debugging;
+
+namespace Optimization
+{
+    /// <summary>
+    /// The builder's run, debug and optimize engine as the IDE sees it: one per builder, it holds the
+    /// state of the current run (running, debugging, paused, completed), its debug session, test
+    /// settings, current module and results, and tells the builder's panels what happens through its
+    /// events. Stop ends a run, ContinueDebugging resumes a paused one, Reset clears everything before
+    /// the back-test panels are rebuilt.
+    /// </summary>
+    internal class ScriptRunner : IDisposable
+    {
+        private readonly Builder.BuilderManager manager;
+        private readonly DebugSession session;
+        private readonly Stopwatch clock;
+        private readonly WalkForwardSteps walkForward;
+        private WorkerAction stateHandlers;
+        private bool isRunning;
+        private bool isCompleted;
+        private bool disposed;
+
+        internal ScriptRunner(Builder.BuilderManager manager)
+        {
+            this.manager = manager;
+            session = new DebugSession();
+            clock = new Stopwatch();
+            walkForward = new WalkForwardSteps();
+        }
+
+        internal event Action<Performance.IAccountPerformItems> StrategyLoaded;
+        internal event Action<Indicators.ScriptIndicator> IndicatorLoaded;
+        internal event EventHandler BacktestStarted;
+        internal event EventHandler BacktestFinished;
+        internal event QuoteEventHandler QuoteReceived;
+        internal event ModuleEventHandler ModuleAdded;
+        internal event ModuleEventHandler ModuleRemoved;
+        internal event Action<Builder.BackTestSettings, Indicators.IScriptRuntime> ResultAdded;
+        internal event Action<Builder.BackTestSettings> OptimizationFinished;
+        /// <summary>Raised whenever the run starts, pauses, resumes or ends.</summary>
+        internal event EventHandler StateChanged;
+        /// <summary>Raised with StateChanged, for the panels that follow the trading state of the run.</summary>
+        internal event EventHandler ApplicationStateChanged;
+        internal event EventHandler DebugStateChanged;
+        internal event RunnerPausedHandler Paused;
+        internal event ModuleLocationHandler CurrentLineChanged;
+        internal event LineEventHandler LineReported;
+        internal event EventHandler Finished;
+        internal event EventHandler ProgramFinished;
+
+        /// <summary>True from the start of a run until it is stopped or finishes.</summary>
+        internal bool IsRunning
+        {
+            get { return isRunning; }
+        }
+
+        internal bool IsActive
+        {
+            get { return isRunning; }
+        }
+
+        /// <summary>True once a run has ended by itself; a new run or Reset clears it.</summary>
+        internal bool IsCompleted
+        {
+            get { return isCompleted; }
+        }
+
+        /// <summary>A run under the debugger: running with debugging enabled.</summary>
+        internal bool IsDebugging
+        {
+            get { return isRunning && DebugEnabled; }
+        }
+
+        /// <summary>The next run is made under the debugger.</summary>
+        internal bool DebugEnabled { get; set; }
+
+        /// <summary>The next debug run pauses before the script's first statement.</summary>
+        internal bool BreakOnStart { get; set; }
+
+        /// <summary>The strategy trades the real account, so positions stay editable while it runs.</summary>
+        internal bool DirectMarketAccess { get; set; }
+
+        /// <summary>Results are kept out of memory until asked for (optimization of many passes).</summary>
+        internal bool DeferResults { get; set; }
+
+        /// <summary>Set on every tick; the run recalculates and redraws its charts when it next can.</summary>
+        internal bool NeedsRecalculation { get; set; }
+        internal bool NeedsRedraw { get; set; }
+
+        internal com.TalnoNor.Trading.BackTestingProgressInfo Progress { get; set; }
+
+        /// <summary>The settings of the item under test.</summary>
+        internal Builder.BackTestSettings Settings { get; set; }
+
+        /// <summary>The results of the current run.</summary>
+        internal Indicators.IScriptRuntime PerformItems { get; set; }
+
+        /// <summary>The module the run executes, the debugger's current module.</summary>
+        internal Indicators.ScriptIndicator CurrentModule { get; set; }
+
+        /// <summary>The debugging session of the runner (one for its whole life).</summary>
+        internal DebugSession Session
+        {
+            get { return session; }
+        }
+
+        internal DebugSession CurrentSession
+        {
+            get { return session; }
+        }
+
+        internal DebugSession Debugger
+        {
+            get { return session; }
+        }
+
+        internal DebugSession DebugSettings
+        {
+            get { return session; }
+        }
+
+        internal DebugSession AppState
+        {
+            get { return session; }
+        }
+
+        internal DebugSession Analyzer
+        {
+            get { return session; }
+        }
+
+        internal DebugSession Status
+        {
+            get { return session; }
+        }
+
+        /// <summary>The steps of a walk-forward run.</summary>
+        internal WalkForwardSteps WalkForward
+        {
+            get { return walkForward; }
+        }
+
+        /// <summary>Time the current (or last) run has taken, in TimeSpan ticks.</summary>
+        internal long GetElapsedTicks()
+        {
+            return clock.Elapsed.Ticks;
+        }
+
+        /// <summary>A running script uses the module when it is the module under test or the one the debugger is in.</summary>
+        internal bool IsModuleInUse(ScriptModule2 module)
+        {
+            if (!isRunning || module == null)
+                return false;
+            string file = ((ProjectModule)module).FileName;
+            if (Settings != null && Settings.EditorsPanel != null && Settings.EditorsPanel.ProjectModule == module)
+                return true;
+            return CurrentModule != null && !string.IsNullOrEmpty(file) && string.Equals(CurrentModule.Name, System.IO.Path.GetFileNameWithoutExtension(file), StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>Registers (add = true) or removes a handler called whenever the debugger state changes.</summary>
+        internal void RegisterStateHandler(WorkerAction handler, bool add)
+        {
+            if (add)
+                stateHandlers += handler;
+            else
+                stateHandlers -= handler;
+        }
+
+        /// <summary>Resumes a run paused in the debugger with the step the session was given.</summary>
+        internal void ContinueDebugging()
+        {
+            if (!isRunning)
+                return;
+            if (session.DebuggingStep == DebuggingStep.Nil || session.DebuggingStep == DebuggingStep.Pause)
+                session.DebuggingStep = DebuggingStep.Continue;
+            session.IsActive = false;
+            OnDebugStateChanged();
+            OnStateChanged();
+        }
+
+        /// <summary>Stops the run: the debugger is released, the clock stopped and the panels told.</summary>
+        internal void Stop()
+        {
+            if (!isRunning)
+                return;
+            isRunning = false;
+            clock.Stop();
+            session.DebuggingStep = DebuggingStep.Stop;
+            session.IsActive = false;
+            OnDebugStateChanged();
+            OnStateChanged();
+            if (BacktestFinished != null)
+                BacktestFinished(this, EventArgs.Empty);
+            if (Finished != null)
+                Finished(this, EventArgs.Empty);
+            if (ProgramFinished != null)
+                ProgramFinished(this, EventArgs.Empty);
+        }
+
+        /// <summary>Stops any run and forgets its module, results and progress (the back-test panels are rebuilt after).</summary>
+        internal void Reset()
+        {
+            Stop();
+            isCompleted = false;
+            clock.Reset();
+            CurrentModule = null;
+            PerformItems = null;
+            Progress = null;
+            NeedsRecalculation = false;
+            NeedsRedraw = false;
+            session.Reset();
+        }
+
+        public void Dispose()
+        {
+            if (disposed)
+                return;
+            disposed = true;
+            Stop();
+            stateHandlers = null;
+        }
+
+        private void OnDebugStateChanged()
+        {
+            if (DebugStateChanged != null)
+                DebugStateChanged(this, EventArgs.Empty);
+            if (stateHandlers != null)
+                stateHandlers();
+        }
+
+        private void OnStateChanged()
+        {
+            if (StateChanged != null)
+                StateChanged(this, EventArgs.Empty);
+            if (ApplicationStateChanged != null)
+                ApplicationStateChanged(this, EventArgs.Empty);
+        }
+    }
+}

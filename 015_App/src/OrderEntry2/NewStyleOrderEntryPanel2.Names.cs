@@ -1,0 +1,28 @@
+namespace OrderEntry2
+{
+	/// <summary>
+	/// The order entry's lookups and inputs under the names other pieces give them: the symbol lookup
+	/// (symbolsLookup), the account lookup (cmbAccount) and the transfer target lookup (toUsersLookup),
+	/// the quantity input (quantityNumeric) and the disclosed-quantity input (disclosedQtyNumeric).
+	/// </summary>
+	public partial class NewStyleOrderEntryPanel2
+	{
+		protected AccountLookup.AdvancedSymbolLookup symbolSelector => symbolsLookup;
+
+		protected AccountLookup.AdvancedSymbolLookup instrumentSelector => symbolsLookup;
+
+		protected AccountLookup.AdvancedSymbolLookup instrumentLookup => symbolsLookup;
+
+		protected AccountLookup.AdvancedAccountLookup accountsList => cmbAccount;
+
+		protected AccountLookup.AdvancedAccountLookup accountSelector => cmbAccount;
+
+		protected AccountLookup.AdvancedAccountLookup toAccountsList => toUsersLookup;
+
+		protected AccountLookup.AdvancedAccountLookup toAccountsLookup => toUsersLookup;
+
+		protected OrderEntry.NumericComboControl amountNumeric => quantityNumeric;
+
+		protected NumericInput disclosedNumeric => disclosedQtyNumeric;
+	}
+}
