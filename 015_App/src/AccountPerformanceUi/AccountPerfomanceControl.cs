@@ -305,7 +305,7 @@ namespace AccountPerformanceUi
                 summaryStrip.Cells[1].Data.Text = column.formatTruncatePrice(finalCapital);
                 if (report?.ProjectedBalance != null)
                 {
-                    double value = report.ProjectedBalance[StatisticRowType.total];
+                    double value = report.ProjectedBalance[StatisticRowType.Total];
                     // The strip holds three cells (0 to 2), so GetCell returns null for index 3
                     // and 4. These branches write nothing unless more cells are added to the
                     // strip.
@@ -336,13 +336,13 @@ namespace AccountPerformanceUi
             {
                 // Net P/L is always shown with two decimals, for example 1234.5 shows as
                 // "1234.50". It does not use the column's price format.
-                double value = report?.NetProfit[StatisticRowType.total] ?? 0;
+                double value = report?.NetProfit[StatisticRowType.Total] ?? 0;
                 summaryStrip.Cells[2].Data.Text = String.Format("{0:F2}", value);
                 summaryStrip.Cells[2].IsPositive = value >= 0;
             }
             if (report?.OpenPnl != null)
             {
-                double value = report.OpenPnl[StatisticRowType.total];
+                double value = report.OpenPnl[StatisticRowType.Total];
                 PerformanceColumnInfo cell = GetCell(4);
                 if (cell != null)
                 {

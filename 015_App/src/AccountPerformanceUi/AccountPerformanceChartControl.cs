@@ -296,10 +296,10 @@ namespace AccountPerformanceUi
             int statItemSide = -1;
             switch (rowType)
             {
-                case StatisticRowType.LONG:
+                case StatisticRowType.Buy:
                     statItemSide = 10000;
                     break;
-                case StatisticRowType.SHORT:
+                case StatisticRowType.Sell:
                     statItemSide = 10001;
                     break;
                 default:
@@ -1003,10 +1003,10 @@ namespace AccountPerformanceUi
                 int statItemSide = -1;
                 switch (rowType)
                 {
-                    case StatisticRowType.LONG:
+                    case StatisticRowType.Buy:
                         statItemSide = 10000;
                         break;
-                    case StatisticRowType.SHORT:
+                    case StatisticRowType.Sell:
                         statItemSide = 10001;
                         break;
                     default:
@@ -1672,7 +1672,7 @@ namespace AccountPerformanceUi
             this.shortRadioButton.TabStop = true;
             this.shortRadioButton.Text = "Short";
             this.shortRadioButton.UseVisualStyleBackColor = true;
-            this.shortRadioButton.Tag = StatisticRowType.SHORT;
+            this.shortRadioButton.Tag = StatisticRowType.Sell;
             this.shortRadioButton.TooltipDirection = TooltipDirection2.Default;
             this.shortRadioButton.CheckedChanged += new EventHandler(scaleTypeButton_CheckedChanged);
             // 
@@ -1689,7 +1689,7 @@ namespace AccountPerformanceUi
             this.longRadioButton.TabStop = true;
             this.longRadioButton.Text = "Long";
             this.longRadioButton.UseVisualStyleBackColor = true;
-            this.longRadioButton.Tag = StatisticRowType.LONG;
+            this.longRadioButton.Tag = StatisticRowType.Buy;
             this.longRadioButton.TooltipDirection = TooltipDirection2.Default;
             this.longRadioButton.CheckedChanged += new EventHandler(scaleTypeButton_CheckedChanged);
             // 
@@ -1706,7 +1706,7 @@ namespace AccountPerformanceUi
             this.totalRadioButton.TabStop = true;
             this.totalRadioButton.Text = "Total";
             this.totalRadioButton.UseVisualStyleBackColor = true;
-            this.totalRadioButton.Tag = StatisticRowType.TOTAL;
+            this.totalRadioButton.Tag = StatisticRowType.Total;
             this.totalRadioButton.TooltipDirection = TooltipDirection2.Default;
             this.totalRadioButton.CheckedChanged += new EventHandler(scaleTypeButton_CheckedChanged);
             // 

@@ -381,7 +381,7 @@ namespace AlertActions
 			butAddAlert.Name = "butAddOrder";
 			butAddAlert.Size = new Size(45, 21);
 			butAddAlert.TabIndex = 112;
-			butAddAlert.Style = AdvancedButtonStyle.Default;
+			butAddAlert.Style = AdvancedButtonStyle.Standard;
 			butAddAlert.Tooltip = null;
 			butAddAlert.Click += OnButAddClick;
 			//

@@ -759,7 +759,7 @@ namespace AlertActions
             butAddOrder.Name = "butAddOrder";
             butAddOrder.Size = new Size(45, 25);
             butAddOrder.TabIndex = 114;
-            butAddOrder.Style = AdvancedButtonStyle.Normal;
+            butAddOrder.Style = AdvancedButtonStyle.Standard;
             // 
             // conditionsLabel
             // 

@@ -514,7 +514,7 @@ namespace AlertCards
             // 
             // _startStopButton
             // 
-            this.startStopButton.Style = AdvancedButtonStyle.ImageOnly;
+            this.startStopButton.Style = AdvancedButtonStyle.ToolBar;
             this.startStopButton.Name = "_startStopButton";
             this.startStopButton.Size = new System.Drawing.Size(16, 16);
             this.startStopButton.TabIndex = 1;
@@ -524,7 +524,7 @@ namespace AlertCards
             // 
             // _editButton
             // 
-            this.editButton.Style = AdvancedButtonStyle.ImageOnly;
+            this.editButton.Style = AdvancedButtonStyle.ToolBar;
             this.editButton.Name = "_editButton";
             this.editButton.Size = new System.Drawing.Size(16, 16);
             this.editButton.TabIndex = 1;
@@ -534,7 +534,7 @@ namespace AlertCards
             // 
             // _closeButton
             // 
-            this.closeButton.Style = AdvancedButtonStyle.ImageOnly;
+            this.closeButton.Style = AdvancedButtonStyle.ToolBar;
             this.closeButton.Name = "_closeButton";
             this.closeButton.Size = new System.Drawing.Size(16, 16);
             this.closeButton.TabIndex = 1;

@@ -879,7 +879,7 @@ namespace Builder
 						}
 					}
 					else if (
-						!Languages.LanguageRegistry.Instance().GetSupportedExtensions()
+						!LanguageConfig.LanguageRegistry.Instance.AllExtensions
 							.Contains(ext)
 						|| (Utils.isWindows() && (ext == ".mq4" || ext == ".mqh" || ext == ".mql")))
 					{

@@ -547,7 +547,7 @@ public class BacktestResult : IPerformItems
         xmlElement = doc.CreateElement("journal");
         for (int k = 0; k < this.printMessages.Count; k++)
         {
-            xmlElement.AppendChild(this.printMessages[k].SerializeToXmlNode(doc));
+            xmlElement.AppendChild(this.printMessages[k].ToXml(doc));
         }
         xmlNode.AppendChild(xmlElement);
         xmlElement = doc.CreateElement("trades");
@@ -734,7 +734,7 @@ public class BacktestResult : IPerformItems
                 XmlNodeList elementsByTagName2 = xmlDocument.GetElementsByTagName("journal");
                 if (elementsByTagName2.Count > 0)
                 {
-                    this.printMessages = TradeLogicOneExtended.SerializeFromXmlNode(elementsByTagName2[0]);
+                    this.printMessages = TradeLogicOneExtended.ReadList(elementsByTagName2[0]);
                 }
                 elementsByTagName2 = xmlDocument.GetElementsByTagName("trades");
                 if (elementsByTagName2.Count > 0)

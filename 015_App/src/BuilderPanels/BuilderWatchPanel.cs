@@ -598,7 +598,7 @@ namespace BuilderPanels
 				if (refreshQueue == null)
 				{
 					refreshQueue = new WatchRefreshQueue();
-					refreshQueue.Process += new Concurrency.ProcessHandler<WatchItem>(ProcessWatchItem);
+					refreshQueue.Process += new Utilities.StreamHandler<WatchItem>(ProcessWatchItem);
 				}
 				refreshQueue.Push(new WatchItem(row, name, updateColor));
 			}

@@ -1,4 +1,6 @@
 using System;
+using IStatement = Indicators.ScriptMessage;
+using PrintEventHandler = Indicators.PrintEventHandler;
 using System.Collections.Generic;
 using System.Windows.Forms;
 

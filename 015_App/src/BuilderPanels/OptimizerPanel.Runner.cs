@@ -1,3 +1,5 @@
+using OptimizerCharts;
+
 namespace BuilderPanels
 {
     partial class OptimizerPanel

@@ -3,6 +3,5 @@ namespace BuilderPanels
     partial class OrdersPanel
     {
         private IAccountPerformItems currentPerformItems;
-        private Optimization.ScriptRunner runner;
     }
 }

@@ -2,7 +2,7 @@ using System.Windows.Forms;
 
 namespace BuilderPanels
 {
-	internal partial class WatchRefreshQueue : Concurrency.BlockingQueue<WatchItem>
+	internal partial class WatchRefreshQueue : Utilities.EventQueue<WatchItem>
 	{
 		internal WatchRefreshQueue() : base("Watch", true)
 		{
@@ -16,7 +16,7 @@ namespace BuilderPanels
 		public override int Push(WatchItem what)
 		{
 			lock (lockObject) {
-				foreach (WatchItem item in Items)
+				foreach (WatchItem item in udh)
 				{
 					if(item.Row == what.Row) {
 						return 0;

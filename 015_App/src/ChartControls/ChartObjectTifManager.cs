@@ -235,7 +235,7 @@ namespace ChartControls
             _addTifButton.Size = new Size(45, 21);
             _addTifButton.TabIndex = 0;
             _addTifButton.TabStop = true;
-            _addTifButton.Style = AdvancedButtonStyle.Default;
+            _addTifButton.Style = AdvancedButtonStyle.Standard;
             _addTifButton.Text = "Add";
             _addTifButton.Click += new EventHandler(AddTFButton_Click);
 

@@ -307,7 +307,7 @@ namespace ChartControls
             this.editButton.Size = new Size(40, 25);
             this.editButton.StandartContextMenuBehaviour = true;
             this.editButton.TabIndex = 1;
-            this.editButton.Style = AdvancedButtonStyle.Toolbar;
+            this.editButton.Style = AdvancedButtonStyle.ToolBar;
             this.editButton.Tooltip = null;
             this.editButton.Click += OnEditButtonClick;
             // 
@@ -325,7 +325,7 @@ namespace ChartControls
             this.newButton.Name = "newButton";
             this.newButton.Size = new Size(40, 25);
             this.newButton.TabIndex = 2;
-            this.newButton.Style = AdvancedButtonStyle.Toolbar;
+            this.newButton.Style = AdvancedButtonStyle.ToolBar;
             this.newButton.Tooltip = null;
             this.newButton.Click += OnNewButtonClick;
             // 

@@ -36,7 +36,7 @@ namespace ChartControls
             this.addNewLevelButton.Size = new Size(45, 21);
             this.addNewLevelButton.TabIndex = 5;
             this.addNewLevelButton.ImageAlign = ContentAlignment.MiddleCenter;
-            this.addNewLevelButton.Style = AdvancedButtonStyle.Normal;
+            this.addNewLevelButton.Style = AdvancedButtonStyle.Standard;
             this.addNewLevelButton.Cursor = Cursors.Hand;
             this.addNewLevelButton.DialogResult = DialogResult.None;
             this.addNewLevelButton.Click += OnAddNewLevelClick;

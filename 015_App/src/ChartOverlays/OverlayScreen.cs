@@ -481,7 +481,7 @@ namespace ChartOverlays
             this.cancelButton.StandartContextMenuBehaviour = true;
             this.cancelButton.TabIndex = 114;
             this.cancelButton.TabStop = true;
-            this.cancelButton.Style = AdvancedButtonStyle.Cancel;
+            this.cancelButton.Style = AdvancedButtonStyle.CancelButton;
             this.cancelButton.Text = "Cancel";
             this.cancelButton.Click += new System.EventHandler(this.OnCancelClick);
             // 

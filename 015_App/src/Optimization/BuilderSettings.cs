@@ -596,6 +596,12 @@ namespace Optimization
             return $"{encoding.DisplayName} ({encoding.Name})";
         }
 
+        /// <summary>The same name for an Encoding (a module's own): its EncodingName and WebName are the info's DisplayName and Name.</summary>
+        internal static string EncodingDisplayName(Encoding encoding)
+        {
+            return $"{encoding.EncodingName} ({encoding.WebName})";
+        }
+
         public List<string> GetEncodingNames()
         {
             return encodings.Select(x => EncodingDisplayName(x)).ToList();

@@ -13,6 +13,7 @@ using com.TalnoNor.Trading.util;
 
 namespace OptionTrading
 {
+	using OptionTrader = PricingLibrary.OptionTrader;
 	public partial class OptionExpDateItem : TableItemBase, ITableItem, System.IDisposable
 	{
 		public double MarkPrice

@@ -6,6 +6,7 @@ using Resources;
 
 namespace OptionTrading
 {
+	using OptionTrader = PricingLibrary.OptionTrader;
 	public partial class TestOnPaperPanel : ApplicationPanelBase
 	{
 		private TestOnPaperMainControl panel;

@@ -15,5 +15,19 @@ namespace OrderEntry
 		private bool isBuyAllowed;
 		private OrderSymbol previousSymbol;
 		private Account previousAccount;
+
+		// The asset balances the current operation and account trade from (handed to the SL/TP panel
+		// and the quantity input), whether trailing stops are allowed for the symbol and account, and
+		// the login of the account chosen last.
+		private AssetBalance operationAssetBalance;
+		private AssetBalance accountAssetBalance;
+		private bool isAllowTS;
+		private string selectedAccountLogin;
+
+		// The last level-1 quote of the symbol, the latest quote kept for the next tick, and when
+		// a fresh quote was asked for (a reply within a second refreshes the advanced controls).
+		private com.TalnoNor.Trading.message.Quote1Message lastQuote;
+		private com.TalnoNor.Trading.message.QuoteMessage pendingQuote;
+		private System.DateTime? quoteRequestTime;
 	}
 }

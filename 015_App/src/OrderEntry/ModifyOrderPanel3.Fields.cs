@@ -16,5 +16,9 @@ namespace OrderEntry
 		private AdvancedLabel noLabel => orderNumberLabel;
 		private bool isPammGroup => isByGroup;
 		private bool isGroupModify => isByGroup;
+
+		// Held while the product-type confirmation runs; the position-removed handler waits on it,
+		// so a removal notice cannot close the panel in the middle of the dialog.
+		private readonly System.Threading.SemaphoreSlim waitHandle = new System.Threading.SemaphoreSlim(1);
 	}
 }

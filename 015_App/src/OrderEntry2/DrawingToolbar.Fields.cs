@@ -24,6 +24,6 @@ namespace OrderEntry2
 		private int hoverCounter;
 		private bool isMouseDown;
 		private int holdTicks;
-		private ToolTip currentToolTip;
+		private string currentToolTip;
 	}
 }

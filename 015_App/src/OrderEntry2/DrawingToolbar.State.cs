@@ -7,5 +7,15 @@ namespace OrderEntry2
 		/// not also click the button; the popup clears it when it closes.
 		/// </summary>
 		internal bool PopupOpenedByHold { get; set; }
+
+		/// <summary>
+		/// The drawing button held down, whose popup a long enough hold opens.
+		/// </summary>
+		private System.Windows.Forms.ToolStripButton pressedButton;
+
+		/// <summary>
+		/// The drawing button under the pointer, whose popup a long enough hover opens.
+		/// </summary>
+		private System.Windows.Forms.ToolStripButton currentButtonInHover;
 	}
 }

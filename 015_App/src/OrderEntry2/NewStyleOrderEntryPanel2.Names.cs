@@ -3,7 +3,7 @@ namespace OrderEntry2
 	/// <summary>
 	/// The order entry's lookups and inputs under the names other pieces give them: the symbol lookup
 	/// (symbolsLookup), the account lookup (cmbAccount) and the transfer target lookup (toUsersLookup),
-	/// the quantity input (quantityNumeric) and the disclosed-quantity input (disclosedQtyNumeric).
+	/// the quantity input (quantityNumeric; amountNumeric, edAmount, advancedNumericAmount) and the disclosed-quantity input (disclosedQtyNumeric).
 	/// </summary>
 	public partial class NewStyleOrderEntryPanel2
 	{
@@ -22,6 +22,10 @@ namespace OrderEntry2
 		protected AccountLookup.AdvancedAccountLookup toAccountsLookup => toUsersLookup;
 
 		protected OrderEntry.NumericComboControl amountNumeric => quantityNumeric;
+
+		protected OrderEntry.NumericComboControl edAmount => quantityNumeric;
+
+		protected OrderEntry.NumericComboControl advancedNumericAmount => quantityNumeric;
 
 		protected NumericInput disclosedNumeric => disclosedQtyNumeric;
 	}

@@ -25,6 +25,9 @@ using TableRow = QuickTableControls.TableRow;
 
 namespace OrderEntry2
 {
+    // The option trader's model; the bare name is also the namespace OptionTrader (OptionTrader/Ui).
+    using OptionTrader = PricingLibrary.OptionTrader;
+
     public partial class OptionChainControl : Control, IThemeable, ILocalizable
     {
         private ExpDateSerieInfo _expDateSerieInfo;

@@ -16,12 +16,16 @@ using com.TalnoNor.Trading.util;
 
 namespace OrderEntry2
 {
+    // The option trader's model; the bare name is also the namespace OptionTrader (OptionTrader/Ui).
+    using OptionTrader = PricingLibrary.OptionTrader;
+
 	/// <summary>
 	/// The fields of OptionTraderAnalyzerControl that its designer part declared: its controls (those that no code creates
 	/// are created here, as the designer did) and its state.
 	/// </summary>
 	partial class OptionTraderAnalyzerControl
 	{
+		private OptionTrader optionTrader;
 		private bool panelVisible;
 		private AdvancedLabel topLabel;
 		private AdvancedComboBox linesCombo;

@@ -28,6 +28,9 @@ using Screens;
 
 namespace OrderEntry2
 {
+    // The option trader's model; the bare name is also the namespace OptionTrader (OptionTrader/Ui).
+    using OptionTrader = PricingLibrary.OptionTrader;
+
     public partial class OptionTraderAnalyzerControl : UserControl, IPropertyProvider
     {
         /// <summary>

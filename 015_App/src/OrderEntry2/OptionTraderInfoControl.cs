@@ -15,6 +15,9 @@ using Resources;
 
 namespace OrderEntry2
 {
+    // The option trader's model; the bare name is also the namespace OptionTrader (OptionTrader/Ui).
+    using OptionTrader = PricingLibrary.OptionTrader;
+
     /// <summary>
     /// Information control for option trader control
     /// </summary>

@@ -1,13 +1,16 @@
 using System.Collections.ObjectModel;
 using System.Drawing;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.element;
 
 namespace Positions
 {
     /// <summary>
     /// The toolbar strip of the positions, orders and asset-balances panels: the controls added to
     /// <see cref="Buttons"/> stand in one row from the left, <see cref="LeftIndent"/> from the edge and
-    /// <see cref="Spacing"/> apart, centred in the height of the strip.
+    /// <see cref="Spacing"/> apart, centred in the height of the strip; a control aligned Right (the
+    /// scalper's toolbar: <see cref="SetToolbarPanelAlignment"/>) stands from the right edge instead.
     /// </summary>
     public class ButtonPanel : Panel
     {
@@ -15,6 +18,7 @@ namespace Positions
         private int leftIndent;
         private int spacing;
         private bool buttonsVisible = true;
+        private static readonly ConditionalWeakTable<Control, object> rightAligned = new ConditionalWeakTable<Control, object>();
 
         public ButtonPanel()
         {
@@ -26,6 +30,24 @@ namespace Positions
         public Collection<Control> Buttons
         {
             get { return buttons; }
+        }
+
+        /// <summary>The scalper's name of <see cref="Buttons"/> (the panels of its toolbar).</summary>
+        public Collection<Control> CachedToolbarPanels
+        {
+            get { return buttons; }
+        }
+
+        /// <summary>Rows of the strip (the controls stand in one row).</summary>
+        public int Rows { get; set; } = 1;
+
+        /// <summary>Which edge of a toolbar strip the control stands at.</summary>
+        public static void SetToolbarPanelAlignment(Control control, AutoHideToolstripPanelAlignment alignment)
+        {
+            rightAligned.Remove(control);
+            if (alignment == AutoHideToolstripPanelAlignment.Right)
+                rightAligned.Add(control, null);
+            control.Parent?.PerformLayout();
         }
 
         public int LeftIndent
@@ -68,11 +90,19 @@ namespace Positions
             area = new Rectangle(area.Left + Padding.Left, area.Top + Padding.Top,
                 area.Width - Padding.Horizontal, area.Height - Padding.Vertical);
             int x = area.Left + leftIndent;
+            int right = area.Right;
             foreach (Control control in buttons)
             {
                 if (!control.Visible)
                     continue;
                 int y = area.Top + (area.Height - control.Height) / 2;
+                if (rightAligned.TryGetValue(control, out _))
+                {
+                    right -= control.Margin.Horizontal + control.Width;
+                    control.Location = new Point(right + control.Margin.Left, y);
+                    right -= spacing;
+                    continue;
+                }
                 control.Location = new Point(x + control.Margin.Left, y);
                 x += control.Margin.Horizontal + control.Width + spacing;
             }

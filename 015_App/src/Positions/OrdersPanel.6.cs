@@ -26,6 +26,7 @@ using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using OrderExecutor = Indicators.OrderExecutor;
 using ActiveTradeManager = Charting.ActiveTradeManager;
+using Condition2 = OrderTypes.Condition;
 namespace Positions
 {
 	[ScreenName("OrdersPanel")]

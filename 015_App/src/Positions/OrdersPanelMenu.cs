@@ -25,6 +25,8 @@ using TableRow = QuickTableControls.TableRow;
 using AccountFilter = Trading.Orders2.OrderFilter;
 using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
+using ApplicationHost = Charting.UserSession;
+using OrderComparer = TradeHistory.OrderComparer;
 namespace Positions
 {
     [ScreenName("OrdersPanel")]

@@ -10,6 +10,7 @@ using Instruments2;
 using QuickTableControls;
 using Resources;
 
+using Condition2 = OrderTypes.Condition;
 namespace Positions
 {
     [ScreenName("PositionsPanel")]

@@ -21,6 +21,7 @@ using AccountFilter = Trading.Orders2.OrderFilter;
 using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using ActiveTradeManager = Charting.ActiveTradeManager;
+using Condition2 = OrderTypes.Condition;
 namespace Positions
 {
     [Controls2.ScreenName("PositionsPanel")]

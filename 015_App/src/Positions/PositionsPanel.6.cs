@@ -24,6 +24,7 @@ using OrderExecutor = Indicators.OrderExecutor;
 
 using AccountFilter = Trading.Orders2.OrderFilter;
 using AccountCheckResult = TradeHistory.TradeAccessResultSet;
+using Condition2 = OrderTypes.Condition;
 namespace Positions
 {
 	[ScreenName("PositionsPanel")]

@@ -28,6 +28,8 @@ using Data2;
 using TableRow = QuickTableControls.TableRow;
 #endregion
 
+using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
+using ColumnDefinition = QuickTableControls.QuickTableColumn;
 namespace Positions
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

@@ -484,7 +484,7 @@ namespace ProjectWizard
 					}
 					if ( extraNames.Contains( str ) )
 					{
-						Optimization.ReferenceConstraint referenceConstraint = new Optimization.ReferenceConstraint( constraint.Parameter, constraint.Compare, str );
+						Optimization.VariableConstration referenceConstraint = new Optimization.VariableConstration( constraint.Parameter, constraint.Compare, str );
 						referenceConstraint.Name = constraint.Name;
 						constraint = referenceConstraint;
 						return;
@@ -779,15 +779,15 @@ namespace ProjectWizard
 		}
 		private static string GetModuleFilePath( global::App.Scripting.IModuleInfo information )
 		{
-			Languages.LanguageInfo languageInfo = Languages.LanguageRegistry.Instance().GetLanguageInfo( information.ModuleLanguage );
+			LanguageConfig.LanguageDefinition languageInfo = LanguageConfig.LanguageRegistry.Instance.FindByLanguage( information.ModuleLanguage );
 			// FileName on IProjectInfo holds the directory rather than a file name, as
 			// NewModuleInfo.FileName shows. The path is directory + "\" + name + first extension.
 			// The extension list must contain at least one entry.
-			return information.FileName + "\\" + information.Name + ( languageInfo.Extensions )[ 0 ];
+			return information.FileName + "\\" + information.Name + ( languageInfo.FileExtensions )[ 0 ];
 		}
 		public static bool ValidateNewModule( global::App.Scripting.IModuleInfo information )
 		{
-			Languages.LanguageInfo languageInfo = Languages.LanguageRegistry.Instance().GetLanguageInfo( information.ModuleLanguage );
+			LanguageConfig.LanguageDefinition languageInfo = LanguageConfig.LanguageRegistry.Instance.FindByLanguage( information.ModuleLanguage );
 			string text = GetModuleFilePath( information );
 			// A name is reserved only when it matches the builder name of its own module type. For
 			// example, "StrategyBuilder" is rejected for a Strategy but reaches the file-exists

@@ -530,10 +530,10 @@ namespace ProjectWizard
         {
             // Columns beyond the fixed three are served from the changed-value maps only when they
             // hold an entry for that index.
-            if (column >= columns.Length && __changedColumnValue.ContainsKey(column))
+            if (column >= columns.Length && cellTexts.ContainsKey(column))
             {
-                o = __changedColumnValueObject[column];
-                return __changedColumnValue[column];
+                o = cellValues[column];
+                return cellTexts[column];
             }
 
             o = getValue(column);

@@ -62,6 +62,38 @@ namespace QuickTableControls
             get { return Item; }
         }
 
+        // The lower-case names of the performance table's cell painter.
+        public int col
+        {
+            get { return ColumnIndex; }
+        }
+
+        public GridItem dataRow
+        {
+            get { return Item; }
+        }
+
+        public QuickTableCell cell
+        {
+            get { return Cell; }
+        }
+
+        public Font font
+        {
+            get { return Font; }
+        }
+
+        public StringFormat sf
+        {
+            get { return Format; }
+        }
+
+        public bool handled
+        {
+            get { return Handled; }
+            set { Handled = value; }
+        }
+
         public object Value
         {
             get { return Cell == null ? null : Cell.Value; }

@@ -78,6 +78,17 @@ namespace QuickTableControls
             set { Style = value; }
         }
 
+        // The lower-case names of the performance table's cell painter.
+        public string text
+        {
+            get { return Text; }
+        }
+
+        public Rectangle bounds
+        {
+            get { return Bounds; }
+        }
+
         /// <summary>Why the cell's action may not be used (e.g. an order the user may not place).</summary>
         public object Restriction { get; set; }
 

@@ -56,6 +56,12 @@ namespace QuickTableControls
             get { return Cells; }
         }
 
+        /// <summary>The row's item under the lower-case name of the performance table and the check-box popup.</summary>
+        public object data
+        {
+            get { return _item; }
+        }
+
         public object Data
         {
             get { return _item; }

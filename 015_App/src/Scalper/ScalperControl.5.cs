@@ -16,6 +16,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
+using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
+using DepthSide = Positions.DepthSource;
 namespace Scalper
 {
     public partial class ScalperControl : System.Windows.Forms.Control, IHRCore, IQuoteListener, IPropertyProvider, IHRInternalUse

@@ -17,6 +17,8 @@ using Resources;
 using ChartMode = Scalper.HitTestArea;
 using OrderSide = App.Alerts.OffsetType;
 using AccountFilter = TradeHistory.AccountFilter;
+using CloseCallback = Connections.ResultCallback;
+using CloseRequest = Connections.OrderResult;
 namespace Scalper
 {
     public partial class ScalperControl : Control, Resources.IRefreshableView, IQuoteListener, Resources.IPropertyProvider, Resources.ISettingsOwner

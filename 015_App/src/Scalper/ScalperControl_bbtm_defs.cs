@@ -11,6 +11,8 @@ using Pricing;
 using Rules;
 
 using OrderSide = App.Alerts.OffsetType;
+using CloseCallback = Connections.ResultCallback;
+using CloseRequest = Connections.OrderResult;
 namespace Scalper
 {
 	public partial class ScalperControl

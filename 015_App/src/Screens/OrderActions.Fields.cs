@@ -21,6 +21,7 @@ using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.cache;
 using LorbeVik.Cache.Orders;
 using LorbeVik.Cache.Prices;
+using CancelRequest = OrderEntry.CancelRequest;
 
 namespace Screens
 {

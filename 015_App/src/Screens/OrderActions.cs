@@ -35,7 +35,7 @@ namespace Screens
         {
             tdt = order;
             tds = new CancelRequest();
-            tds.__n35d998a2afdad89bb8f047c1(new RefreshHandler(UpdateOkButton));
+            tds.SetCancelAction(new RefreshHandler(UpdateOkButton));
             // With no DialogResult on the button, a click does not close the form by itself, so
             // okButton_Click alone decides whether the dialog closes or stays open.
             agch.DialogResult = DialogResult.None;
@@ -45,9 +45,9 @@ namespace Screens
         {
             // While the request reports a pending state, OK only raises the flag and leaves the
             // dialog open; nothing new is sent.
-            if (tds != null && tds.__n84c696fe716b75ce7f804ef9())
+            if (tds != null && tds.ConfirmDealActive())
             {
-                tds.__naac8aa403f0b59b723c2b35d = true;
+                tds.CancelConfirmed = true;
             }
             else
             {
@@ -59,7 +59,7 @@ namespace Screens
                 // request.
                 if (Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)tdt).__n3259053d94716964532a4b80, ((__na7f8801c06be0fead0fb6cf4)tdt).__n658a64658c17640dc4d8facf()))
                 {
-                    tds.__naac8aa403f0b59b723c2b35d = false;
+                    tds.CancelConfirmed = false;
                     toCancelListener = tds;
                 }
                 __n5a075586583024f5c5aaf831 cancelOrderParams = __n9c7c7a9fe14cf7d7fffea94d.__na68c70cdea1ed6ca437883a9(tdt, new CloseCallback(OnCloseResult), toCancelListener, tdu);
@@ -73,9 +73,9 @@ namespace Screens
         protected override void cancelButton_Click(object sender, EventArgs e)
         {
             // Closing with the other button also sets the flag while a request is pending.
-            if (tds != null && tds.__n84c696fe716b75ce7f804ef9())
+            if (tds != null && tds.ConfirmDealActive())
             {
-                tds.__naac8aa403f0b59b723c2b35d = true;
+                tds.CancelConfirmed = true;
             }
             base.DialogResult = DialogResult.Cancel;
         }
@@ -87,7 +87,7 @@ namespace Screens
             // UpdateOkButton returns early once tds is null.
             if (tds != null)
             {
-                tds.__n70494aa4c963fc2192c9c136(new RefreshHandler(UpdateOkButton));
+                tds.RemoveRefreshHandler(new RefreshHandler(UpdateOkButton));
                 tds = null;
             }
             Utils.__nee86881e128fc520df3cc46e = agck.Checked;
@@ -108,7 +108,7 @@ namespace Screens
             }
             // While pending, the OK button is relabelled and enabled so pressing it raises the
             // flag; otherwise it stays disabled.
-            if (tds.__n84c696fe716b75ce7f804ef9())
+            if (tds.ConfirmDealActive())
             {
                 agch.Text = Localizer.GetString("screen.cancelOrder.cancelRequest");
                 agch.Enabled = true;

@@ -124,7 +124,7 @@ namespace TradingIdeas
             _listControlUser.RemoveAllItems();
             Refresh();
             var trandingIdeas = FeatureToggles.FeatureFlags.DCache.IdeasCache
-                .GetSignals()
+                .Signals
                 .OrderByDescending(x => x.SignalDate);
             foreach (var tradingIdea in trandingIdeas)
             {
@@ -426,9 +426,9 @@ namespace TradingIdeas
                 return;
             }
             isNoData = false;
-            foreach (var tradingStrategySubscription in FeatureToggles.FeatureFlags.DCache.IdeasCache.GetStrategies())
+            foreach (var tradingStrategySubscription in FeatureToggles.FeatureFlags.DCache.IdeasCache.Strategies)
             {
-                if (tradingStrategySubscription.SubscriptionStatus == TradingStrategySubscriptionStatus.SubscribedToNoIdeasAvailable)
+                if (tradingStrategySubscription.SubscriptionState == TradingStrategySubscriptionStatus.SubscribedToNoIdeasAvailable)
                 {
                     isNoData = true;
                     tradingIdeaDetachedControl.SetIdea(tradingStrategySubscription);

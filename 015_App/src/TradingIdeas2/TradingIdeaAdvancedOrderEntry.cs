@@ -184,7 +184,7 @@ namespace TradingIdeas2
             }
             // A declined dialog returns early above, so the order is only placed after Yes or when
             // no dialog was needed.
-            Core2.AppContext.AppSession().AccountData.DCache.TradingIdeas.PlaceOrderByIdea(TradingIdea, warnings);
+            Core2.AppContext.AppSession().AccountData.DCache.IdeasCache.PlaceRealOrder(TradingIdea, warnings);
         }
 
         public override void Tick()

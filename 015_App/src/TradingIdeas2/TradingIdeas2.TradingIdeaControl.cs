@@ -178,7 +178,7 @@ namespace TradingIdeas2
       set
       {
         idea = value;
-        IEnumerable<TradingStrategy> enumerable = appContext.Session.DCache.TradingIdeas.GetStrategies().Where((TradingStrategy x) => x.Id == idea.StrategyId);
+        IEnumerable<TradingStrategy> enumerable = appContext.Session.DCache.IdeasCache.Strategies.Where((TradingStrategy x) => x.Id == idea.StrategyId);
         if (enumerable.Count() != 1)
           return;
         
@@ -580,7 +580,7 @@ namespace TradingIdeas2
         
       }
       
-      appContext.Session.DCache.TradingIdeas.RemoveIdea(idea);
+      appContext.Session.DCache.IdeasCache.SendSignalRemoval(idea);
     }
     
     private void UpdateSideIndicator()

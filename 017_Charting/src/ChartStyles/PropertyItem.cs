@@ -257,6 +257,19 @@ namespace ChartStyles
         public object DependsOnValue { get { return CompareValue; } set { CompareValue = value; } }
         /// <summary>The kind of the combo box editor (the trading panels' name of COMBOBOX_TYPE; callers set 0, the plain drop-down).</summary>
         public int ComboStyle { get { return COMBOBOX_TYPE; } set { COMBOBOX_TYPE = value; } }
+        /// <summary>The chart panel's names: the ids of the settings tied to this one (= DependentNames); the
+        /// position in its group (= SortIndex: the order-entry options are numbered 0, 1, 2 ... in list order).</summary>
+        public List<string> RelatedIds => DependentNames ?? (DependentNames = new List<string>());
+        public int Type { get { return SortIndex; } set { SortIndex = value; } }
+        /// <summary>Appends a display text to Variants (the chart panel gives each button option its button's caption).</summary>
+        public void AddValue(string text)
+        {
+            string[] old = Variants ?? new string[0];
+            string[] grown = new string[old.Length + 1];
+            old.CopyTo(grown, 0);
+            grown[old.Length] = text;
+            Variants = grown;
+        }
         /// <summary>The sort position of the property (the tools' name for Order).</summary>
         public int id { get { return SortIndex; } set { SortIndex = value; } }
         /// <summary>Display values shown in place of the stored values (a combo's texts).</summary>

@@ -167,7 +167,7 @@ namespace Charting2
                 {
 
                     ProxySettings connDescr = new ProxySettings(ourEl.UseSsl);
-                    String serverAddress = Utils.aamr(ourEl.HostName);
+                    String serverAddress = Utils.ConvertServerToHttpInvariant(ourEl.HostName);
                     // balanceStr and type appear twice because placeholders {5} and {6} are
                     // repeated, so the server gets duplicate parameters.
                     String request = BuildQuery("method=createAccount&login={0}&password={1}&userID={2}&accountName={3}&currency={4}&balanceStr={5}&type={6}&balanceStr={5}&type={6}&status={7}&description={8}&extAccFields={9}",
@@ -202,7 +202,7 @@ namespace Charting2
                 {
 
                     ProxySettings connDescr = new ProxySettings(ourEl.UseSsl);
-                    String serverAddress = Utils.aamr(ourEl.HostName);
+                    String serverAddress = Utils.ConvertServerToHttpInvariant(ourEl.HostName);
                     String request = BuildQuery("method=removeAccount&login={0}&password={1}&accountName={2}&userID={3}",
                                                  brokerLogin, CryptoHelper.HashText(brokerPass), EncodeValue(accountToRemove), user.Pin);
 
@@ -230,7 +230,7 @@ namespace Charting2
                 {
 
                     ProxySettings connDescr = new ProxySettings(ourEl.UseSsl);
-                    String serverAddress = Utils.aamr(ourEl.HostName);
+                    String serverAddress = Utils.ConvertServerToHttpInvariant(ourEl.HostName);
                     String request = BuildQuery("method=getVisibleFundingOperations&login={0}&password={1}",
                                                  brokerLogin, CryptoHelper.HashText(brokerPass));
 
@@ -257,7 +257,7 @@ namespace Charting2
                 {
 
                     ProxySettings connDescr = new ProxySettings(ourEl.UseSsl);
-                    String serverAddress = Utils.aamr(ourEl.HostName);
+                    String serverAddress = Utils.ConvertServerToHttpInvariant(ourEl.HostName);
                     String formatDate = "dd-MM-yyyy HH:mm";
                     // Owner holds the creation time. When empty it falls back to server time; text
                     // that parses as a date is rewritten as "dd-MM-yyyy HH:mm", and anything else
@@ -355,7 +355,7 @@ namespace Charting2
                 {
 
                     ProxySettings connDescr = new ProxySettings(ourEl.UseSsl);
-                    String serverAddress = Utils.aamr(ourEl.HostName);
+                    String serverAddress = Utils.ConvertServerToHttpInvariant(ourEl.HostName);
                     return AccountOperation(serverAddress, brokerLogin, brokerPass, ChartPeriodKind.ACCOUNT_VTRANS,
                         accountName, sum.ToString(), comment, connDescr, account2.AccountLogin);
 

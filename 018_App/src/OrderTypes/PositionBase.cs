@@ -141,6 +141,9 @@ namespace OrderTypes
 
 		public string GetRouteName() => this.RouteName;
 
+		// The order number or position id.
+		public string GetId() => this.PositionId;
+
 		public double GetStrikePrice() => this.StrikePrice;
 
 		public DateTime GetCreationTime() => this.CreatedAt;

@@ -1397,7 +1397,7 @@ namespace App.Alerts
             buttonsPanel.Size = new Size(374, 55);
             buttonsPanel.TabIndex = 1;
 
-            cancelButton.Style = AdvancedButtonStyle.Link;
+            cancelButton.Style = AdvancedButtonStyle.ToolBar;
             cancelButton.Checked = false;
             cancelButton.DialogResult = DialogResult.None;
             cancelButton.Group = null;
@@ -1439,7 +1439,7 @@ namespace App.Alerts
             applyButton.TooltipDirection = TooltipDirection2.Up;
             applyButton.Click += OnApplyClick;
 
-            orderEntryButton.Style = AdvancedButtonStyle.Link;
+            orderEntryButton.Style = AdvancedButtonStyle.ToolBar;
             orderEntryButton.AutoSize = false;
             orderEntryButton.Checked = false;
             orderEntryButton.DialogResult = DialogResult.None;

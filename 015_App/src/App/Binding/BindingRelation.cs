@@ -23,6 +23,15 @@ namespace App.Binding
 
 		public readonly List<string> RelatedFields;
 
+		/// <summary>Whether the field was shown when its editor was made (a change makes the form rebuild its list).</summary>
+		public readonly bool WasVisible;
+
+		/// <summary>The edited field (the name the form's layout code reads it by).</summary>
+		public AppPaths.ConnectionField Property
+		{
+			get { return Field; }
+		}
+
 		public BindingRelation(AppPaths.ConnectionField field, ArrayList target, RefreshHandler committed, Action<AppPaths.ConnectionField> valueChanged, List<string> relatedFields)
 		{
 			Field = field;
@@ -30,6 +39,7 @@ namespace App.Binding
 			Committed = committed;
 			ValueChanged = valueChanged;
 			RelatedFields = relatedFields;
+			WasVisible = field != null && field.IsVisible;
 		}
 	}
 }

@@ -27,7 +27,7 @@ namespace App.LiveStreams
 	using com.TalnoNor.Trading.util;
 
 	using AppContext = Core2.AppContext;
-	using Panel = Controls2.Panel;
+	using Panel = AdvancedControls.AdvancedPanel;
 
 	internal class LiveStreamsPanel : SlidingPanel
 	{
@@ -105,7 +105,7 @@ namespace App.LiveStreams
 
 			com.TalnoNor.Trading.ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
 
-			mainPanel?.SetColors(colors.Window_BorderFocused, Color.Empty);
+			mainPanel?.SetBorderColor(colors.Window_BorderFocused, Color.Empty);
 
 			base.BackColor = colors.AlertsManagerPanel_BackColor;
 
@@ -128,7 +128,7 @@ namespace App.LiveStreams
 			if (loadingDataLabel != null)
 			{
 				loadingDataLabel.Text = Localizer.GetString("accountDetailsWidget.LiveStream.LoadingData");
-				loadingDataLabel.Font = AppContext2.Current2().GetFonts().Font_9_Bold();
+				loadingDataLabel.Font = AppContext2.Current2().GetFonts().Font9Bold;
 			}
 
 			if (noDataLabel != null)

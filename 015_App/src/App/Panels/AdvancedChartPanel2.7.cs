@@ -86,37 +86,37 @@ namespace App.Panels
                 case 64:
                     // The timeframe hotkeys differ only in the first TimeFrame argument. The other
                     // arguments are always -1, candle data and an empty string.
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(0, -1, ChartDataType.CANDLE, string.Empty), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(0, -1, ChartDataType.Default, string.Empty), true), false);
                     break;
                 case 65:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(1, -1, ChartDataType.CANDLE, string.Empty), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(1, -1, ChartDataType.Default, string.Empty), true), false);
                     break;
                 case 66:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(5, -1, ChartDataType.CANDLE, string.Empty), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(5, -1, ChartDataType.Default, string.Empty), true), false);
                     break;
                 case 67:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(15, -1, ChartDataType.CANDLE, string.Empty), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(15, -1, ChartDataType.Default, string.Empty), true), false);
                     break;
                 case 68:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(30, -1, ChartDataType.CANDLE, string.Empty), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(30, -1, ChartDataType.Default, string.Empty), true), false);
                     break;
                 case 69:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(60, -1, ChartDataType.CANDLE, string.Empty), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(60, -1, ChartDataType.Default, string.Empty), true), false);
                     break;
                 case 70:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(240, -1, ChartDataType.CANDLE, string.Empty), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(240, -1, ChartDataType.Default, string.Empty), true), false);
                     break;
                 case 71:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(1440, -1, ChartDataType.CANDLE, string.Empty), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(1440, -1, ChartDataType.Default, string.Empty), true), false);
                     break;
                 case 72:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(10080, -1, ChartDataType.CANDLE, string.Empty), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(10080, -1, ChartDataType.Default, string.Empty), true), false);
                     break;
                 case 73:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(43200, -1, ChartDataType.CANDLE, string.Empty), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(43200, -1, ChartDataType.Default, string.Empty), true), false);
                     break;
                 case 74:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(525960, -1, ChartDataType.CANDLE, string.Empty), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, new Parties.TimeFrame(525960, -1, ChartDataType.Default, string.Empty), true), false);
                     break;
                 case 105:
                     this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.TREND, true), false);

@@ -34,6 +34,7 @@ using Screens;
 
 #endregion
 
+using AccountChangedHandler = TradeHistory.PositionEventHandler;
 namespace App.Panels
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

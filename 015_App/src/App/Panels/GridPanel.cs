@@ -88,7 +88,7 @@ namespace App.Panels
             // Toolbar is added after the grid so it docks first at the top; the grid's Fill then
             // takes only the space left below it.
             m_certainButton = new AdvancedButton();
-            m_certainButton.Style = AdvancedButtonStyle.Small;
+            m_certainButton.Style = AdvancedButtonStyle.Standard;
             m_certainButton.Dock = DockStyle.Left;
             m_certainButton.Width = 45;
             m_certainButton.AutoExpandOnClick = true;
@@ -402,7 +402,7 @@ namespace App.Panels
 			}
 			if(m_refreshButton != null)
 			{
-				ButtonStyle2 settings = ButtonStyle2.CreateNew(AdvancedButtonStyle.Small);
+				ButtonStyle2 settings = ButtonStyle2.CreateNew(AdvancedButtonStyle.Standard);
 
 				Bitmap imageEnabled = theme.GetBitmap("common_icons.icon_refresh.png", false),
 					   imageDisabled = theme.GetBitmap("common_icons.icon_refresh_disabled.png", false),

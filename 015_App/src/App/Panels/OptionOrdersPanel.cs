@@ -15,6 +15,7 @@ using Screens;
 
 
 using TradeItem = OrderTypes.PositionBase;
+using DataEventHandler = TradeHistory.OrderEventHandler;
 namespace App.Panels
 {
     /// <summary>

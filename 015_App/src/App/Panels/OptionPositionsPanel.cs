@@ -16,6 +16,7 @@ using PositionRow = Accounts.PositionRow;
 
 namespace App.Panels
 {
+    using OptionTrader = PricingLibrary.OptionTrader;
     /// <summary>
     /// Lists the positions held by one option trader's papers. Rows come from that trader's data
     /// cache, not from the shared session positions.

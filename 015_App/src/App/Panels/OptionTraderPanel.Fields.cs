@@ -24,6 +24,7 @@ using PricingLibrary;
 
 namespace App.Panels
 {
+    using OptionTrader = PricingLibrary.OptionTrader;
     partial class OptionTraderPanel
     {
         private bool optionInfoVisible;

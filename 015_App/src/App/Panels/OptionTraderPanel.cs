@@ -25,6 +25,7 @@ using PricingLibrary;
 namespace App.Panels
 {
 	using Rules = com.TalnoNor.Trading.cache.Rules;
+	using OptionTrader = PricingLibrary.OptionTrader;
 	[ScreenName( "OptionTraderPanel" )]
 	public partial class OptionTraderPanel : ApplicationPanelBase, IScreenHandler, VisualTradingController
 	{

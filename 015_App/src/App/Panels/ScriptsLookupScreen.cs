@@ -509,13 +509,13 @@ namespace App.Panels
             this.buttonsPanel.AreaSeparator.SetBorder(cols.Window_SeparatorConfirmTopColor);
             this.buttonsPanel.AreaSeparator.BorderBottomColor = cols.Window_SeparatorConfirmBottomColor;
 
-            ButtonStyle2 style = ButtonStyle2.Create(AdvancedButtonStyle.Default);
+            ButtonStyle2 style = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
             Bitmap collapseAllButtonImage = curTheme.GetBitmap("components.advanced_symbol_lookup.icon_collapse_all_default.png", false);
             Bitmap collapseAllButtonImageHover = curTheme.GetBitmap("components.advanced_symbol_lookup.icon_collapse_all_hover.png", false);
             style.SetImages(collapseAllButtonImage, collapseAllButtonImageHover, collapseAllButtonImageHover, null);
             btnCollapseAll.ApplyStyles(style);
 
-            ButtonStyle2 style2 = ButtonStyle2.Create(AdvancedButtonStyle.Default);
+            ButtonStyle2 style2 = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
             Bitmap expandAllButtonImage = curTheme.GetBitmap("components.advanced_symbol_lookup.icon_expand_exchanges_default.png", false);
             Bitmap expandAllButtonImageHover = curTheme.GetBitmap("components.advanced_symbol_lookup.icon_expand_exchanges_hover.png", false);
             style2.SetImages(expandAllButtonImage, expandAllButtonImageHover, expandAllButtonImageHover, null);
@@ -1638,7 +1638,7 @@ namespace App.Panels
             this.importButton.Name = "importButton";
             this.importButton.Size = new System.Drawing.Size(98, 25);
             this.importButton.TabIndex = 2;
-            this.importButton.Style = AdvancedButtonStyle.SecondaryDialog;
+            this.importButton.Style = AdvancedButtonStyle.Standard;
             this.importButton.Text = "Import";
             this.importButton.Tooltip = null;
             this.importButton.TooltipSubButton = null;
@@ -1658,7 +1658,7 @@ namespace App.Panels
             this.okButton.Name = "okButton";
             this.okButton.Size = new System.Drawing.Size(98, 25);
             this.okButton.TabIndex = 2;
-            this.okButton.Style = AdvancedButtonStyle.PrimaryDialog;
+            this.okButton.Style = AdvancedButtonStyle.Blue;
             this.okButton.Text = "OK";
             this.okButton.Tooltip = null;
             this.okButton.TooltipSubButton = null;
@@ -1677,7 +1677,7 @@ namespace App.Panels
             this.cancelButton.Name = "cancelButton";
             this.cancelButton.Size = new System.Drawing.Size(98, 25);
             this.cancelButton.TabIndex = 2;
-            this.cancelButton.Style = AdvancedButtonStyle.SecondaryDialog;
+            this.cancelButton.Style = AdvancedButtonStyle.Standard;
             this.cancelButton.Text = "Cancel";
             this.cancelButton.Tooltip = null;
             this.cancelButton.TooltipSubButton = null;
@@ -1791,7 +1791,7 @@ namespace App.Panels
             this.btnExpandAll.Name = "btnExpandAll";
             this.btnExpandAll.Size = new System.Drawing.Size(25, 25);
             this.btnExpandAll.Location = new System.Drawing.Point(29, 5);
-            this.btnExpandAll.Style = AdvancedButtonStyle.Default;
+            this.btnExpandAll.Style = AdvancedButtonStyle.Standard;
             this.btnExpandAll.MainButtonGroupLocation = AdvancedButtonGroupLocation.ToolStrip;
             this.btnExpandAll.ImageAlign = ContentAlignment.MiddleCenter;
             // 

@@ -775,14 +775,14 @@ namespace App.Panels
             symbolLookup.Size = new Size(100, 25);
             symbolLookup.SymbolChanged += OnSymbolChanged;
 
-            screenButton.Style = AdvancedButtonStyle.Toggle;
+            screenButton.Style = AdvancedButtonStyle.GroupButton;
             screenButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Left;
             screenButton.Size = new Size(68, 23);
             screenButton.Location = new Point(116, 3);
             screenButton.Text = "Screen";
             screenButton.CheckedChanged += OnViewButtonCheckedChanged;
 
-            chartButton.Style = AdvancedButtonStyle.Toggle;
+            chartButton.Style = AdvancedButtonStyle.GroupButton;
             chartButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
             chartButton.Size = new Size(68, 23);
             chartButton.Location = new Point(screenButton.Right, 3);

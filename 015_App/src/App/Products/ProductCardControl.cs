@@ -11,6 +11,7 @@ using Resources;
 using Shared;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
+using ButtonStyle = AdvancedControls.PaintStyle;
 
 namespace App.Products
 {

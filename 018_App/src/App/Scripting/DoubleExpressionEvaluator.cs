@@ -135,7 +135,7 @@ namespace App.Scripting
                     }
 
                     evaluatorProcess.RuntimeMode = WatchKind.Debug;
-                    evaluatorProcess.ExceptionBreak += new ExceptionBreakHandler(OnProcessException);
+                    evaluatorProcess.ExceptionRaised += new ExceptionBreakHandler(OnProcessException);
 
                     //If the Solution is launched then we should add SolutionPlatformExecutor to be able to use modules
                     if (proc != null)

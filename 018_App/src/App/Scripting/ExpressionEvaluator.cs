@@ -145,7 +145,7 @@ namespace App.Scripting
 
                         evaluatorProcess.RuntimeMode = WatchKind.NormalRunning;
                         // subscribe to exceptions
-                        evaluatorProcess.ExceptionRised += OnProcessException;
+                        evaluatorProcess.ExceptionRaised += OnProcessException;
 
                         if (proc != null)
                             evaluatorProcess.ThreadId = proc.GetThreadId();

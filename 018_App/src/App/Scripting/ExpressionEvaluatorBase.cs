@@ -56,7 +56,7 @@ namespace App.Scripting
                 if (scriptHost != null)
                     ((IPlatformHost)scriptHost.IScript).PlatformExecutior = null;
 
-                evaluatorProcess.ExceptionRised -= OnProcessException;
+                evaluatorProcess.ExceptionRaised -= OnProcessException;
 
                 evaluatorProcess.Dispose();
                 evaluatorProcess = null;

@@ -80,6 +80,30 @@ namespace com.TalnoNor.Trading.util
 
         public static DateTime GetServerNow() { return Utils.ServerTime; }
 
+        /// <summary>The process is the script IDE (its application is the code trade application).</summary>
+        public static bool IsBuilderApplication => global::TradeHistory.TradeApplication.Instance is global::TradeHistory.CodeTradeApplication;
+
+        /// <summary>Set while the settings screen applies its settings.</summary>
+        public static bool IsApplyingSettings;
+
+        public static void PrintExceptionInfo(Exception e) { Utils.Log(e); }
+
+        public static void PrintExceptionInfo(string format, params object[] args) { Utils.LogException(format, args); }
+
+        /// <summary>
+        /// The http address of a connection's server (host[:port]): an address without a scheme
+        /// gets "http://", as VendorServices' requests do (they switch to https for SSL).
+        /// </summary>
+        public static string ConvertServerToHttpInvariant(string server)
+        {
+            if (string.IsNullOrEmpty(server))
+                return server;
+            string address = server.Trim();
+            if (address.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || address.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+                return address;
+            return "http://" + address;
+        }
+
         /// <summary>The program's folder, ending with a separator (names are appended to it).</summary>
         public static string GetTalnoNorPath()
         {

@@ -699,6 +699,9 @@ namespace com.TalnoNor.Trading.cache.Comissions
 
         public static readonly string KEY_SwapBuy = "InstrumentDetailsPanel.SwapBuy";
         public static readonly string KEY_SwapSell = "InstrumentDetailsPanel.SwapSell";
+        // The tooltip key the details panel replaces with the instrument's short swap info (as
+        // "InstrumentDetailsPanel.ShortComissionInfo" with the account's short commission info).
+        public static readonly string KEY_ShortSwapInfo = "InstrumentDetailsPanel.ShortSwapInfo";
 
         public static readonly string[] Fee =
         {

@@ -1,0 +1,7 @@
+namespace BuilderPanels
+{
+    partial class OrdersPanel
+    {
+        private Optimization.ScriptRunner runner;
+    }
+}

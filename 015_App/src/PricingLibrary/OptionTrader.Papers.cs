@@ -1,0 +1,56 @@
+using Trading.Orders;
+
+namespace PricingLibrary
+{
+	/// <summary>
+	/// The option trader's paper book: the papers (planned and open option legs) of the underlying,
+	/// with their orders and positions. The option panels reach the one book under the names of
+	/// their renderings (DataCache, PositionCache, PaperPositions, PaperPositionCache,
+	/// OptionsTraderManager).
+	/// </summary>
+	public partial class OptionTrader
+	{
+		private OptionPaperBook paperBook;
+
+		public OptionPaperBook PaperPositionCache
+		{
+			get
+			{
+				if (paperBook == null)
+				{
+					paperBook = new OptionPaperBook(this);
+				}
+				return paperBook;
+			}
+		}
+
+		public OptionPaperBook DataCache
+		{
+			get { return PaperPositionCache; }
+		}
+
+		public OptionPaperBook PositionCache
+		{
+			get { return PaperPositionCache; }
+		}
+
+		public OptionPaperBook PaperPositions
+		{
+			get { return PaperPositionCache; }
+		}
+
+		public OptionPaperBook OptionsTraderManager
+		{
+			get { return PaperPositionCache; }
+		}
+
+		partial void DisposePapers()
+		{
+			if (paperBook != null)
+			{
+				paperBook.Dispose();
+				paperBook = null;
+			}
+		}
+	}
+}
