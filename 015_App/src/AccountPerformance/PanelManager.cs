@@ -33,6 +33,7 @@ using DividendsCalendarPanel = App.Panels.DividendsCalendarPanel;
 using NotificationsPanel = App.Panels.NotificationsPanel;
 using HeatmapPanel = App.Panels.HeatmapPanel;
 using AccountOperationPanel = App.Panels.AccountOperationPanel;
+using Lang = Localization.Localizer;
 
 namespace AccountPerformance
 {
@@ -222,7 +223,7 @@ typeof(TradeItem)
 				// dialog.
 				var targetInstrument = options?.Instrument ?? controlInstrument;
 				extInstrument = targetInstrument?.InstrumentDescription;
-				acc = options?.TradingAccount ?? p.getAccount();
+				acc = options?.TradingAccount ?? p.GetAccount();
 				screen = System.Windows.Forms.Screen.FromControl(p);
 			}
 
@@ -307,7 +308,7 @@ typeof(TradeItem)
 						extInstrument = LorbeVik.Cache.Instruments.InstrumentDescription.DefaultInstrumentDescription;
 					}
 				}
-				acc = p.getAccount();
+				acc = p.GetAccount();
 			}
 
 			TradePanel o = Instance.CreateChartPanel(true, true);
@@ -350,7 +351,7 @@ typeof(TradeItem)
 						o.SymbolLinking_In(i.InstrumentDescription, null);
 					}
 					o.isSimulation = p.isSimulation;
-					Account acc = p.getAccount();
+					Account acc = p.GetAccount();
 					if (acc != null)
 					{
 						o.AccountLinking_In(acc.ToList(), null);
@@ -377,7 +378,7 @@ typeof(TradeItem)
 						o.SymbolLinking_In(i.InstrumentDescription, null);
 					}
 					o.isSimulation = p.isSimulation;
-					Account acc = p.getAccount();
+					Account acc = p.GetAccount();
 					if (acc != null)
 					{
 						o.AccountLinking_In(acc.ToList(), null);

@@ -414,7 +414,7 @@ namespace Accounts
                         // 0.5.
                         if (_basketOrder.GetOrderType() == 10034)
                             return this._basketOrder.GetInstrument() != null ?
-                                Utils.OffsetMode == OffsetModeView.IN_POINTS ?
+                                Utils.OffsetMode == OffsetModeView.Points ?
                                 this._basketOrder.GetPrice() * this._basketOrder.GetInstrument().PointSize : this._basketOrder.GetPrice() : _basketOrder.GetPrice();
                         if (this._basketOrder.GetOrderType() == 10076)
                             return this._basketOrder.GetStopPrice();
@@ -434,12 +434,12 @@ namespace Accounts
 
                 case 19:
                     if ( _basketOrder.GetInstrument() != null &&
-                         _basketOrder.GetInstrument().InstrType == InstrumentTypeEnum.OPTION)
+                         _basketOrder.GetInstrument().InstrType == InstrumentTypeEnum.OPTIONS)
                         return Charting.ActiveTradeManager.GetOptionTypeName(_basketOrder.GetOptionType());
                     return string.Empty;
                 case 20:
                     if ( _basketOrder.GetInstrument() != null &&
-                         _basketOrder.GetInstrument().InstrType == InstrumentTypeEnum.OPTION)
+                         _basketOrder.GetInstrument().InstrType == InstrumentTypeEnum.OPTIONS)
                         return _basketOrder.GetInstrument().formatPrice((double)_basketOrder.GetStrikePrice(), true).ToString();
                     return string.Empty;
                 case 21:
@@ -471,7 +471,7 @@ namespace Accounts
                 case 23:
                     // In point mode the stored offset is multiplied by the point size. Without an
                     // instrument the raw offset is returned unscaled.
-                    return _basketOrder.GetOffset() * (Utils.OffsetMode == OffsetModeView.IN_POINTS && _basketOrder.GetInstrument() != null ? _basketOrder.GetInstrument().PointSize : 1d);
+                    return _basketOrder.GetOffset() * (Utils.OffsetMode == OffsetModeView.Points && _basketOrder.GetInstrument() != null ? _basketOrder.GetInstrument().PointSize : 1d);
                 case 24:
                     return _basketOrder.GetInstrument()?.TradingExchange ?? string.Empty;
                 case 25:
@@ -654,7 +654,7 @@ namespace Accounts
                     if (_basketOrder.GetOrderType() == 10031 || value is double && (double)value <= 0)
                         return "";
                     if (value is double && _basketOrder.GetInstrument() != null)
-                        if (_basketOrder.GetOrderType() != 10034 || Utils.OffsetMode == OffsetModeView.IN_POINTS)
+                        if (_basketOrder.GetOrderType() != 10034 || Utils.OffsetMode == OffsetModeView.Points)
                             return _basketOrder.GetInstrument().formatPrice((double)value, true) + (_basketOrder.GetOrderType() == 10034 ? " (Trailing)" : "");
                     return value.ToString() + (_basketOrder.GetOrderType() == 10034 ? " (Trailing)" : string.Empty);
 

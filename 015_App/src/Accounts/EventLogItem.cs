@@ -15,7 +15,7 @@ namespace Accounts
     /// Read-only row for one alert event; it uses its own fore and back colours instead of the
     /// table defaults.
     /// </summary>
-    public class EventLogItem : TableItemBase, ITableItem
+    public partial class EventLogItem : TableItemBase, ITableItem
     {
         private static readonly QuickTableComparingType[] orderTypes;
         private static readonly ColumnParams[] columns;

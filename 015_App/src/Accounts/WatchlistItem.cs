@@ -19,10 +19,11 @@ using ColumnKind = WatchlistColumns.ColumnKind;
 
 using AccountFilter = TradeHistory.AccountFilter;
 using SyntheticInstrument = Trading.Orders.SyntheticBasket;
+using SearchInstrumentType = Positions.SearchInstrumentType;
 namespace Accounts
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
-	public class WatchlistItem : TableItemBase, ITableItem2.ITableItem, IQuoteListener, IDisposable, IItemFormatter
+	public partial class WatchlistItem : TableItemBase, ITableItem2.ITableItem, IQuoteListener, IDisposable, IItemFormatter
 	{
 		private string comment;
 		private InstrumentDescription description;

@@ -18,6 +18,8 @@ using TableAlerts;
 using Accounts;
 using Resources;
 using ITableItem2;
+using Alert = OrderTypes.Alert;
+using ActionBase = OrderTypes.AlertAction2;
 namespace AlertActions
 {
 	public class ActionBaseManager : UserControl, ILocalizable, IThemeable
@@ -359,7 +361,7 @@ namespace AlertActions
         {
             
         }
-        public ActionRow(Instruments2.ActionBase actionBase,SessionSettings sessionSettings)
+        public ActionRow(ActionBase actionBase,SessionSettings sessionSettings)
             : base(sessionSettings)
         {
             // Ids come from a static counter shared by every ActionRow, so each row gets a

@@ -40,6 +40,9 @@ namespace AppPaths
 			set { Items = value; }
 		}
 
+		/// <summary>The field's extra parameters (its Items: e.g. the on / off texts of a toggle) in the method form the editors use.</summary>
+		public object[] GetParams() { return Items; }
+
 		/// <summary>The type code that says which editor shows the field.</summary>
 		public int GetFieldType() { return TypeCode; }
 		public int GetValueType() { return TypeCode; }

@@ -8,6 +8,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using FlatPanel = TradingIdeas2.FlatPanel;
 
 namespace ChartControls
 {

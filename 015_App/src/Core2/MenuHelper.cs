@@ -45,5 +45,15 @@ namespace Core2
         {
             ApplyValidation(item, result, null);
         }
+
+        /// <summary>The combined result of several checks: a blocked set disables the item and shows its first reason.</summary>
+        public static void ApplyCheck(ToolStripItem item, TradeAccessResultSet result)
+        {
+            if (item == null)
+                return;
+            bool allowed = result == null || result.IsAllowed;
+            item.Enabled = allowed;
+            item.ToolTipText = allowed || result.Reasons.Count == 0 ? null : result.Reasons[0].Message;
+        }
     }
 }

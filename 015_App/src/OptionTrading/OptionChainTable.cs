@@ -194,7 +194,7 @@ namespace OptionTrading
             strikeTable.ResetRows();
             foreach (StrikePriceSettings strike in optionTrader.__n63a6b2419ddbf7d5b3edf41e(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, PricingLibrary.__nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632))
             {
-                strikeTable.GetOrCreateRow(new StrikePriceItem(optionTrader.__n5aa2db48b10cbe770b8ce85a(), strike, Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e()));
+                strikeTable.GetOrCreateRow(new StrikePriceItem(optionTrader.GetUnderlying(), strike, Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e()));
             }
         }
 
@@ -608,7 +608,7 @@ namespace OptionTrading
                 return;
             }
 
-            if (optionTrader.__n5aa2db48b10cbe770b8ce85a() != null && optionTrader.__n5aa2db48b10cbe770b8ce85a().TradableId == quote.TradableId && optionTrader.__n5aa2db48b10cbe770b8ce85a().QuoteRouteId == quote.QuoteRouteId)
+            if (optionTrader.GetUnderlying() != null && optionTrader.GetUnderlying().TradableId == quote.TradableId && optionTrader.GetUnderlying().QuoteRouteId == quote.QuoteRouteId)
             {
                 HandleUnderlierQuote(quote);
             }
@@ -630,9 +630,9 @@ namespace OptionTrading
             Instruments2.GAIB instrument = Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetInstrumentByTradableIdRouteId(qm.TradableId, qm.QuoteRouteId);
             if (instrument == null)
             {
-                if (optionTrader?.__ne584447a49de1f78ebb573ea() != null)
+                if (optionTrader?.GetUnderlier() != null)
                 {
-                    instrument = Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetInstrumentByTradableIdRouteId(qm.TradableId, optionTrader.__ne584447a49de1f78ebb573ea().RouteId);
+                    instrument = Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetInstrumentByTradableIdRouteId(qm.TradableId, optionTrader.GetUnderlier().RouteId);
                 }
             }
 

@@ -14,6 +14,7 @@ using com.TalnoNor.Trading.util;
 namespace OptionTrading
 {
 	using OptionTrader = PricingLibrary.OptionTrader;
+	using PriceSource = PricingLibrary.PriceSource;
 	public partial class OptionExpDateItem : TableItemBase, ITableItem, System.IDisposable
 	{
 		public double MarkPrice
@@ -27,22 +28,22 @@ namespace OptionTrading
 				// Each price source falls back to NaN when its quote is missing. Ask and Mid treat
 				// both zero and NaN as missing, while Bid treats only zero as missing, and Last is
 				// used as it stands.
-				if (this.optionTrader.__nfa3be9e2d492a2e05c611be2() == PriceSource.Ask && ask != 0.0 && !double.IsNaN(ask))
+				if (this.optionTrader.PriceSource == PriceSource.Ask && ask != 0.0 && !double.IsNaN(ask))
 				{
 					result = ask;
 				}
-				else if (this.optionTrader.__nfa3be9e2d492a2e05c611be2() == PriceSource.Mid && ((ask != 0.0 && !double.IsNaN(ask)) || (bid != 0.0 && !double.IsNaN(bid))))
+				else if (this.optionTrader.PriceSource == PriceSource.Mid && ((ask != 0.0 && !double.IsNaN(ask)) || (bid != 0.0 && !double.IsNaN(bid))))
 				{
 					// Mid needs only one valid side. If the other side is NaN the result is NaN,
 					// and if it is zero the result is half the valid side, e.g. ask 2.0 with bid
 					// 0.0 gives 1.0.
 					result = (ask + bid) / 2.0;
 				}
-				else if (this.optionTrader.__nfa3be9e2d492a2e05c611be2() == PriceSource.Bid && bid != 0.0)
+				else if (this.optionTrader.PriceSource == PriceSource.Bid && bid != 0.0)
 				{
 					result = bid;
 				}
-				else if (this.optionTrader.__nfa3be9e2d492a2e05c611be2() == PriceSource.Last)
+				else if (this.optionTrader.PriceSource == PriceSource.Last)
 				{
 					result = last;
 				}
@@ -104,7 +105,7 @@ namespace OptionTrading
 			{
 				// A missing underlying quote becomes 0.0 rather than NaN, and CalculateGreeks then
 				// rejects it through its non-positive check.
-				double num = this.optionTrader.__n5aa2db48b10cbe770b8ce85a()?.Level1.getLastPriceByInstrumentHistoryType(this.CurrentAccount) ?? double.NaN;
+				double num = this.optionTrader.GetUnderlying()?.Level1.getLastPriceByInstrumentHistoryType(this.CurrentAccount) ?? double.NaN;
 				if (double.IsNaN(num))
 				{
 					return 0.0;
@@ -117,7 +118,7 @@ namespace OptionTrading
 		{
 			get
 			{
-				GAIB gaib = this.optionTrader.__ne584447a49de1f78ebb573ea();
+				GAIB gaib = this.optionTrader.GetUnderlier();
 				if (gaib == null)
 				{
 					return double.NaN;
@@ -134,7 +135,7 @@ namespace OptionTrading
 				// The cross rate converts the instrument's currency into the account's default
 				// asset. With no data cache the rate is taken as 1.0, so the value stays in the
 				// instrument's own currency.
-				double crossPrice = ((CachedInstrument)gaib).DataCache?.CrossRateProvider.GetCrossPrice(gaib.Exp2, this.optionTrader.__n658a64658c17640dc4d8facf().assetBalanceDefault.Asset.Name, PriceSource2.Account, RateMode.All, null, null) ?? 1.0;
+				double crossPrice = ((CachedInstrument)gaib).DataCache?.CrossRateProvider.GetCrossPrice(gaib.Exp2, this.optionTrader.GetAccount().assetBalanceDefault.Asset.Name, PriceSource2.Account, RateMode.All, null, null) ?? 1.0;
 				// Stock-quoted instruments use the lot size as the multiplier. For example, last
 				// 1.5 × lot 100 × cross 0.9 gives 135.
 				double num2 = (gaib.QuotingType == QuotingType.Stock) ? gaib.LotSize : IPosition.__n14be19f5d5cc290a8c7f3ff5(gaib);
@@ -174,7 +175,7 @@ namespace OptionTrading
 		{
 			get
 			{
-				return this.optionTrader?.__n658a64658c17640dc4d8facf();
+				return this.optionTrader?.GetAccount();
 			}
 		}
 
@@ -185,7 +186,7 @@ namespace OptionTrading
 			this.rowState = RowState.WaitCellDefinition;
 			// The row id is built from the series date, version and strike, not from the tradable
 			// id.
-			this.itemId = OptionTrader.__n70d6655642906b59f99b4d43(expDateSerieInfo.__nd1fcb9319a64b0369628672a, Version, Strike);
+			this.itemId = OptionTrader.MakeStrikeKey(expDateSerieInfo.__nd1fcb9319a64b0369628672a, Version, Strike);
 			this.optionTrader = optionTrader;
 			this.version = Version;
 			this.strike = Strike;
@@ -196,9 +197,9 @@ namespace OptionTrading
 			// The instrument is resolved and subscribed only when the trader has an underlying and
 			// the tradable id is given. Otherwise the row has no instrument and its quote-based
 			// columns show "---".
-			if (optionTrader.__ne584447a49de1f78ebb573ea() != null && !string.IsNullOrEmpty(tradableId))
+			if (optionTrader.GetUnderlier() != null && !string.IsNullOrEmpty(tradableId))
 			{
-				this.instrument = optionTrader.__n12530c5740f3464aac835f1d(tradableId);
+				this.instrument = optionTrader.FindInstrument(tradableId);
 				if (this.instrument != null)
 				{
 					// Dispose removes this handler. Until then, the instrument's event keeps the
@@ -491,7 +492,7 @@ namespace OptionTrading
 				{
 					return "N/A";
 				}
-				return this.optionTrader.__n658a64658c17640dc4d8facf().assetBalanceDefault.formatTruncatePrice(num2);
+				return this.optionTrader.GetAccount().assetBalanceDefault.formatTruncatePrice(num2);
 			}
 			case 16:
 				return this.FormatGreek(num);

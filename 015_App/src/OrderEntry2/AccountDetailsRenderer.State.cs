@@ -9,9 +9,9 @@ namespace OrderEntry2
 	partial class AccountDetailsRenderer
 	{
 		private AccountDetailsProvider detailsProvider;
-		private Brush defaultBrush;
-		private Brush upBrush;
-		private Brush downBrush;
+		private SolidBrush defaultBrush;
+		private SolidBrush upBrush;
+		private SolidBrush downBrush;
 		private string notAvailableText;
 	}
 }

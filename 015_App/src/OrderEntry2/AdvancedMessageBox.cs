@@ -889,7 +889,7 @@ namespace OrderEntry2
                 (string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, GAIB ins, Account acc, object parentForm, string additionalErrorStrings, bool defCheckBoxState) =>
                     ShowWithInstrument(message, caption, buttons, ref showNextParam, ins, acc, parentForm as IWin32Window, additionalErrorStrings, defCheckBoxState),
                 (message, caption, buttons, icon) => ShowOnUiThread(message, caption, buttons, icon),
-                (ConfirmationRequest<OrderConfirmationParameter> confirmParams, string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, object parentForm, string additionalErrorStrings, bool defCheckBoxState, string warnings, AdvancedMessageBoxIcon icon, string commissionInfo) =>
+                (ConfirmationParams<OrderConfirmationParameter> confirmParams, string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, object parentForm, string additionalErrorStrings, bool defCheckBoxState, string warnings, AdvancedMessageBoxIcon icon, string commissionInfo) =>
                     ConfirmationDialog<OrderConfirmationParameter>.ShowConfirmation(confirmParams, message, caption, buttons, ref showNextParam, parentForm as IWin32Window, additionalErrorStrings, defCheckBoxState, warnings, icon, commissionInfo));
         }
 

@@ -1,3 +1,5 @@
+using com.TalnoNor.Trading.controls.element;
+
 namespace OrderEntry2
 {
 	/// <summary>

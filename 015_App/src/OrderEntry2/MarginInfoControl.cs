@@ -20,7 +20,7 @@ using System.Windows.Forms;
 
 namespace OrderEntry2
 {
-	public class MarginInfoControl : UserControl, IThemeable, ILocalizable
+	public partial class MarginInfoControl : UserControl, IThemeable, ILocalizable
 	{
 		private static HashSet<string> hiddenWhenEmptyKeys = new HashSet<string>
 		{

@@ -28,5 +28,7 @@ namespace OrderEntry2
 		protected OrderEntry.NumericComboControl advancedNumericAmount => quantityNumeric;
 
 		protected NumericInput disclosedNumeric => disclosedQtyNumeric;
+
+		protected NumericInput disclosedQtyControl => disclosedQtyNumeric;
 	}
 }

@@ -30,6 +30,7 @@ namespace OrderEntry2
 {
     // The option trader's model; the bare name is also the namespace OptionTrader (OptionTrader/Ui).
     using OptionTrader = PricingLibrary.OptionTrader;
+    using Paper = Trading.Orders.PaperOrder;
 
     public partial class OptionTraderAnalyzerControl : UserControl, IPropertyProvider
     {
@@ -113,10 +114,10 @@ namespace OrderEntry2
 
             optionTrader.EditInstrumentChanged += OptionTrader_EditInstrumentChanged;
             optionTrader.Q1Changed += OptionTrader_Q1Changed;
-            optionTrader.OptionsTraderManager.PositionAdded += OnPositionAdded;
-            optionTrader.OptionsTraderManager.PositionUpdated += OnPositionUpdated;
-            optionTrader.OptionsTraderManager.PositionsRefreshed += OnPositionsRefreshed;
-            optionTrader.OptionsTraderManager.PaperChanged += OnPaperChanged;
+            optionTrader.OptionsTraderManager.PaperAdded += OnPositionAdded;
+            optionTrader.OptionsTraderManager.PaperChanged += OnPositionUpdated;
+            optionTrader.OptionsTraderManager.Refreshed += OnPositionsRefreshed;
+            optionTrader.OptionsTraderManager.PaperUpdated += OnPaperChanged;
 
             chartTypeCombo.Items.Add(new Utils.ComboItem(
                 "", ChartTypeModel.ProfitLoss));
@@ -753,7 +754,7 @@ namespace OrderEntry2
         {
             try
             {
-                List<Paper> positions = optionTrader.OptionsTraderManager.GetPositions();
+                List<Paper> positions = optionTrader.OptionsTraderManager.AnalyzablePapers;
                 ((OptionChartController)((ChartHost)optionChart).Controller).Calculations.Update(positions, tradeSettings, chartType);
 
                 optionChart.SetData(GetChartData(positions, out basePrice));
@@ -1161,10 +1162,10 @@ namespace OrderEntry2
             optionTrader.EditInstrumentChanged -= OptionTrader_EditInstrumentChanged;
             optionTrader.Q1Changed -= OptionTrader_Q1Changed;
 
-            optionTrader.OptionsTraderManager.PositionAdded -= OnPositionAdded;
-            optionTrader.OptionsTraderManager.PositionUpdated -= OnPositionUpdated;
-            optionTrader.OptionsTraderManager.PositionsRefreshed -= OnPositionsRefreshed;
-            optionTrader.OptionsTraderManager.PaperChanged -= OnPaperChanged;
+            optionTrader.OptionsTraderManager.PaperAdded -= OnPositionAdded;
+            optionTrader.OptionsTraderManager.PaperChanged -= OnPositionUpdated;
+            optionTrader.OptionsTraderManager.Refreshed -= OnPositionsRefreshed;
+            optionTrader.OptionsTraderManager.PaperUpdated -= OnPaperChanged;
 
             optionTrader = null;
 

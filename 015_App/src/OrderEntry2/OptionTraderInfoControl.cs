@@ -17,6 +17,11 @@ namespace OrderEntry2
 {
     // The option trader's model; the bare name is also the namespace OptionTrader (OptionTrader/Ui).
     using OptionTrader = PricingLibrary.OptionTrader;
+    using Paper = Trading.Orders.PaperOrder;
+    using PaperPositionHandler = Trading.Orders.PaperHandler;
+    using PaperChangedHandler = Trading.Orders.PaperQuoteHandler;
+    using DataEventHandler = TradeHistory.OrderEventHandler;
+    using IOrderPosition = OrderTypes.PositionBase;
 
     /// <summary>
     /// Information control for option trader control

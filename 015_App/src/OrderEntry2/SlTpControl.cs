@@ -24,7 +24,7 @@ namespace OrderEntry2
     /// <summary>
     /// Stop loss and take profit parameters panel.
     /// </summary>
-    public class SlTpControl : System.Windows.Forms.UserControl, ILocalizable, IThemeChangeable
+    public partial class SlTpControl : System.Windows.Forms.UserControl, ILocalizable, IThemeChangeable
     {
         private const int OperationBuy = 10000;
         private const int OperationSell = 10001;

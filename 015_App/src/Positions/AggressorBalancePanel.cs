@@ -558,7 +558,7 @@ namespace Positions
                 {
                     return;
                 }
-                if (this.kew.IsEmpty && this.FeatureToggles != null && this.FeatureToggles.FeatureFlags != null)
+                if (this.kew.IsEmpty && this.FeatureToggles != null && FeatureToggles.FeatureFlags != null)
                 {
                     this.kew.ResetLookup(null, false);
                 }

@@ -23,6 +23,7 @@ namespace Positions
   using com.TalnoNor.Trading.controls.element;
   using Controls2;
   using Core2;
+  using FeatureToggles = global::FeatureToggles;
   using dAwB;
   using EnumHelper;
   using FormActivation;
@@ -120,7 +121,7 @@ namespace Positions
       this.showEmptyBalances = true;
       // The gate must exist before jbInit runs, because CreateToolBar calls FillFilterTypes, which
       // reads its mode to pick the initial combo entry.
-      this.dataFilter = new ActionGate(this.FeatureToggles.FeatureFlags);
+      this.dataFilter = new ActionGate(FeatureToggles.FeatureFlags);
       ActionGate.SetCurrent(this.dataFilter);
       this.dataFilter.SetMode(ActionGate.GetDefaultMode());
       this.dataFilter.AddActiveFiltersChangedHandler(new Action<bool>(this.OnActiveFiltersChanged));
@@ -161,7 +162,7 @@ namespace Positions
       {
         // Shown only when phone dealing is allowed and user administration is allowed with no
         // specific account.
-        this.phoneDealCheckControl.CheckVisible = this.FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && this.FeatureToggles.FeatureFlags.IsFunctionAllowedForAccount("FUNCTION_USERSADMIN", null);
+        this.phoneDealCheckControl.CheckVisible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.IsFunctionAllowedForAccount("FUNCTION_USERSADMIN", null);
       }
 
       if (this.PositionStore == null)
@@ -293,7 +294,7 @@ namespace Positions
 
       if (this.FeatureToggles != null)
       {
-        this.phoneDealCheckControl.CheckVisible = this.FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && this.FeatureToggles.FeatureFlags.IsFunctionAllowedForAccount("FUNCTION_USERSADMIN", null);
+        this.phoneDealCheckControl.CheckVisible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.IsFunctionAllowedForAccount("FUNCTION_USERSADMIN", null);
       }
 
       this.ProcessHotkeysMenu();
@@ -641,7 +642,7 @@ namespace Positions
       {
         // Re-read on every reload, so a change to the TERMINAL_HTML permission takes effect on the
         // next reload.
-        this.showEmptyBalances = !this.FeatureToggles.FeatureFlags.IsFunctionAllowed("TERMINAL_HTML");
+        this.showEmptyBalances = !FeatureToggles.FeatureFlags.IsFunctionAllowed("TERMINAL_HTML");
         List<Account> accounts = this.GetAccounts();
         switch (this.CurrentPanelMode)
         {
@@ -678,7 +679,7 @@ namespace Positions
             this.showEmptyBalances || !balance.IsEmpty)
         {
           this.PositionStore.GetOrCreateRow(new AccountRow(account,
-            this.FeatureToggles.CurrentSessionSettings, balance, balance.Asset));
+            FeatureToggles.CurrentSessionSettings, balance, balance.Asset));
         }
       }
     }
@@ -759,7 +760,7 @@ namespace Positions
 
     protected virtual List<Account> GetAccounts()
     {
-      return this.FeatureToggles.FeatureFlags.GetAccountCache().GetAccounts(true, true, false);
+      return FeatureToggles.FeatureFlags.GetAccountCache().GetAccounts(true, true, false);
     }
 
     /// <inheritdoc />
@@ -935,7 +936,7 @@ namespace Positions
           if (this.showEmptyBalances || !assetBalance.IsEmpty)
           {
             this.PositionStore.GetOrCreateRow(new AccountRow(acc,
-              this.FeatureToggles.CurrentSessionSettings, assetBalance, assetBalance.Asset));
+              FeatureToggles.CurrentSessionSettings, assetBalance, assetBalance.Asset));
           }
 
           if (this.IsTotalInAccountCurrency)
@@ -1069,12 +1070,12 @@ namespace Positions
     {
       if (this.FeatureToggles != null)
       {
-        this.FeatureToggles.FeatureFlags.GetAccountCache()
+        FeatureToggles.FeatureFlags.GetAccountCache()
           .AddAccountAddedHandler(new AccountEventHandler(this.MultiDataCache_OnAddAccountEvent));
-        this.FeatureToggles.FeatureFlags.GetAccountCache()
+        FeatureToggles.FeatureFlags.GetAccountCache()
           .AddAccountRemovedHandler(new AccountEventHandler(this.OnAccountRemoved));
 
-        this.FeatureToggles.FeatureFlags.AddConnectionStateHandler(new Action(this.UpdateAccountLinking));
+        FeatureToggles.FeatureFlags.AddConnectionStateHandler(new Action(this.UpdateAccountLinking));
       }
       ActionGate.AddRefreshHandler(new Action(this.OnDataCacheRefresh));
       base.OnConnectToCore();
@@ -1087,12 +1088,12 @@ namespace Positions
       // method.
       if (this.FeatureToggles != null)
       {
-        this.FeatureToggles.FeatureFlags.GetAccountCache()
+        FeatureToggles.FeatureFlags.GetAccountCache()
           .RemoveAccountAddedHandler(new AccountEventHandler(this.MultiDataCache_OnAddAccountEvent));
-        this.FeatureToggles.FeatureFlags.GetAccountCache()
+        FeatureToggles.FeatureFlags.GetAccountCache()
           .RemoveAccountRemovedHandler(new AccountEventHandler(this.OnAccountRemoved));
 
-        this.FeatureToggles.FeatureFlags.RemoveConnectionStateHandler(new Action(this.UpdateAccountLinking));
+        FeatureToggles.FeatureFlags.RemoveConnectionStateHandler(new Action(this.UpdateAccountLinking));
       }
       ActionGate.RemoveRefreshHandler(new Action(this.OnDataCacheRefresh));
       base.OnDisconnectFromCore();
@@ -1106,9 +1107,9 @@ namespace Positions
         base.preparePopup();
 
         ToolStripMenuItem item = this.GetMenuCommandById("panel.accounts.menu.ImportAccountOperations");
-        item.Visible = this.FeatureToggles.FeatureFlags.DCache.SecureFunctions().isAllowedForMyUser("FUNCTION_FUNDING");
+        item.Visible = FeatureToggles.FeatureFlags.DCache.SecureFunctions().isAllowedForMyUser("FUNCTION_FUNDING");
         item.Enabled = true;
-        this.usersAdminSeparator.Visible = this.FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_USERSADMIN");
+        this.usersAdminSeparator.Visible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_USERSADMIN");
       }
       catch { }
     }

@@ -14,6 +14,7 @@ namespace Positions
     using App.Panels;
     using Controls2;
     using Core2;
+    using FeatureToggles = global::FeatureToggles;
     using Instruments2;
     using Resources;
     using com.TalnoNor.Trading;

@@ -13,6 +13,7 @@ namespace Positions
     using OrderEntry2;
     using DateSelector;
     using Core2;
+    using FeatureToggles = global::FeatureToggles;
     using Instruments2;
     using Messages;
     using Resources;

@@ -288,7 +288,7 @@ namespace Positions
         {
             // Bid/ask display is allowed unless localisation turns off the Quote2Subscribe key.
             // This decides whether quotes are subscribed at all.
-            drawAskBidForTrades = !Localizer.__n9c0e0d9d41a49cdf79fdce12("TimeAndSales.Quote2Subscribe");
+            drawAskBidForTrades = !Localizer.IsHidden("TimeAndSales.Quote2Subscribe");
             this.chartIntegrated = chartIntegrated;
             zdq = true;
             zch = true;
@@ -897,9 +897,9 @@ namespace Positions
         /// </summary>
         protected virtual void UpdateTableColumnVisiblity(bool isSepatatedSourceMode)
         {
-            PositionStore.tableColumns[4].Hidden = Localizer.__n9c0e0d9d41a49cdf79fdce12("panel.timeSales.Exchange") || isSepatatedSourceMode;
-            PositionStore.tableColumns[12].Hidden = Localizer.__n9c0e0d9d41a49cdf79fdce12("panel.timeSales.BuyerSource") || !isSepatatedSourceMode;
-            PositionStore.tableColumns[13].Hidden = Localizer.__n9c0e0d9d41a49cdf79fdce12("panel.timeSales.SellerSource") || !isSepatatedSourceMode;
+            PositionStore.tableColumns[4].Hidden = Localizer.IsHidden("panel.timeSales.Exchange") || isSepatatedSourceMode;
+            PositionStore.tableColumns[12].Hidden = Localizer.IsHidden("panel.timeSales.BuyerSource") || !isSepatatedSourceMode;
+            PositionStore.tableColumns[13].Hidden = Localizer.IsHidden("panel.timeSales.SellerSource") || !isSepatatedSourceMode;
         }
 
         #endregion
@@ -1440,7 +1440,7 @@ namespace Positions
         {
             base.preparePopup();
 
-            AggregationMenu.Visible = !Localizer.__n9c0e0d9d41a49cdf79fdce12("panel.timeSales.menu.Aggregation");
+            AggregationMenu.Visible = !Localizer.IsHidden("panel.timeSales.menu.Aggregation");
             AggregationMenu.Checked = isQuoteLevel2;
             Quote2SubscribeMenu.Visible = drawAskBidForTrades;
             Quote2SubscribeMenu.Checked = IsAskBidInfoVisible;
@@ -1488,11 +1488,11 @@ namespace Positions
                 {
                     // Columns 6 to 10 hold the quote-row data (bid, ask, sizes and sources). They
                     // are shown only with ask/bid info on, unless localisation hides them.
-                    PositionStore.tableColumns[6].Hidden = !Localizer.__n9c0e0d9d41a49cdf79fdce12("panel.timeSales.bid") ? !_showAskBidInfo : true;
-                    PositionStore.tableColumns[7].Hidden = !Localizer.__n9c0e0d9d41a49cdf79fdce12("panel.timeSales.ask") ? !_showAskBidInfo : true;
-                    PositionStore.tableColumns[8].Hidden = !Localizer.__n9c0e0d9d41a49cdf79fdce12("panel.timeSales.AskBidSize") ? !_showAskBidInfo : true;
-                    PositionStore.tableColumns[9].Hidden = !Localizer.__n9c0e0d9d41a49cdf79fdce12("panel.timeSales.BidSource") ? !_showAskBidInfo : true;
-                    PositionStore.tableColumns[10].Hidden = !Localizer.__n9c0e0d9d41a49cdf79fdce12("panel.timeSales.AskSource") ? !_showAskBidInfo : true;
+                    PositionStore.tableColumns[6].Hidden = !Localizer.IsHidden("panel.timeSales.bid") ? !_showAskBidInfo : true;
+                    PositionStore.tableColumns[7].Hidden = !Localizer.IsHidden("panel.timeSales.ask") ? !_showAskBidInfo : true;
+                    PositionStore.tableColumns[8].Hidden = !Localizer.IsHidden("panel.timeSales.AskBidSize") ? !_showAskBidInfo : true;
+                    PositionStore.tableColumns[9].Hidden = !Localizer.IsHidden("panel.timeSales.BidSource") ? !_showAskBidInfo : true;
+                    PositionStore.tableColumns[10].Hidden = !Localizer.IsHidden("panel.timeSales.AskSource") ? !_showAskBidInfo : true;
 
                     PositionStore.RebuildColumnMenu();
                     PositionStore.RequestRepaint();
@@ -2022,7 +2022,7 @@ namespace Positions
                 property.__n7f6eac47f3bdfcfe6f3a0c8a = new object[] { new Utils.ComboItem(Localizer.GetString("panel.timeSales.TimeFormat.Miliseconsd"), m_ShortTimeFormat), new Utils.ComboItem(Localizer.GetString("panel.timeSales.TimeFormat.Seconds"), m_LongTimeFormat) };
                 properties.Add(property);
 
-                if (!Localizer.__n9c0e0d9d41a49cdf79fdce12("property.ShowOnlyDifferentCounterparties") && Route.IsSeparatedSourceMode(subscribedInstrument))
+                if (!Localizer.IsHidden("property.ShowOnlyDifferentCounterparties") && Route.IsSeparatedSourceMode(subscribedInstrument))
                 {
                     property = new PropertyItem("property.ShowOnlyDifferentCounterparties", _showOnlyDifferentCounterparties, 4, "property.appearance");
                     property.__nc75f4c28d7117cb51695ecb2 = 14;

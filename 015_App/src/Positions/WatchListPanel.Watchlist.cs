@@ -32,6 +32,7 @@ using System.Xml;
 using TableEnums;
 using LorbeVik.Cache.Instruments;
 using TableRow = QuickTableControls.TableRow;
+using GroupRow = QuickTableControls.GroupRow;
 
 using ColumnKind = WatchlistColumns.ColumnKind;
 
@@ -989,7 +990,7 @@ namespace Positions
 
                     if (accounts.Count == 0)
                     {
-                        var account = FeatureToggles?.FeatureFlags.GetAccountsStorage().GetSelectedAccount(Utils.TradingAccountFilter);
+                        var account = FeatureToggles.FeatureFlags.GetAccountsStorage().GetSelectedAccount(Utils.TradingAccountFilter);
                         if (account != null)
                         {
                             accounts.Add(account);

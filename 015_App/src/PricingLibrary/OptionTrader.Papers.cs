@@ -44,6 +44,30 @@ namespace PricingLibrary
 			get { return PaperPositionCache; }
 		}
 
+		/// <summary>
+		/// A paper edited in a chain row goes to the book: a new one is added, a changed one is
+		/// re-announced, a removed one leaves the book.
+		/// </summary>
+		public void __n4ec382c42addf97cf5d23920(PaperOrder paper, PaperChangeType change)
+		{
+			if (paper == null)
+			{
+				return;
+			}
+			switch (change)
+			{
+				case PaperChangeType.Added:
+					PaperPositionCache.AddPaper(paper);
+					break;
+				case PaperChangeType.Modified:
+					PaperPositionCache.RaisePaperChanged(paper);
+					break;
+				case PaperChangeType.Removed:
+					PaperPositionCache.RemovePaper(paper);
+					break;
+			}
+		}
+
 		partial void DisposePapers()
 		{
 			if (paperBook != null)

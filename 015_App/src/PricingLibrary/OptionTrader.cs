@@ -45,6 +45,8 @@ namespace PricingLibrary
 
 		private Action<PriceSource> priceSourceHandlers;
 
+		private Action<Account> accountHandlers;
+
 		/// <summary>The edited option changed (null when none is edited).</summary>
 		public event Action<IInstrument> EditInstrumentChanged;
 
@@ -155,7 +157,20 @@ namespace PricingLibrary
 				return;
 			}
 			this.account = account;
+			accountHandlers?.Invoke(account);
 			ParametersChanged?.Invoke();
+		}
+
+		/// <summary>Subscribes to the trader's account changes (the chain re-reads its account).</summary>
+		public void __nc4414c125c58d19ab2ce3e72(Action<Account> handler)
+		{
+			accountHandlers += handler;
+		}
+
+		/// <summary>Unsubscribes from the trader's account changes.</summary>
+		public void __n6a3ccfd317165b6f53986d18(Action<Account> handler)
+		{
+			accountHandlers -= handler;
 		}
 
 		public CachedInstrument GetUnderlying()
@@ -353,6 +368,7 @@ namespace PricingLibrary
 			DisposePapers();
 			dateSettingsHandlers = null;
 			priceSourceHandlers = null;
+			accountHandlers = null;
 			EditInstrumentChanged = null;
 			Q1Changed = null;
 			Quote1Received = null;

@@ -117,7 +117,7 @@ namespace Screens
             NativeMethods.MouseHookStruct mouseHookStruct = (NativeMethods.MouseHookStruct)Marshal.PtrToStructure(lParam, typeof(NativeMethods.MouseHookStruct));
             if (SymbolLookup.SymbolLookupForm.Instance2.ActiveLookup == this.symbolsLookup)
             {
-                if (SymbolLookup.SymbolLookupForm.Instance2.Bounds.Contains(new Point(mouseHookStruct.pt.x, mouseHookStruct.pt.y)))
+                if (SymbolLookup.SymbolLookupForm.Instance2.Bounds.Contains(new Point(mouseHookStruct.Pt.X, mouseHookStruct.Pt.Y)))
                 {
                     return SymbolLookup.SymbolLookupForm.Instance2.MouseHookProc(nCode, wParam, lParam);
                 }

@@ -24,5 +24,8 @@ namespace Screens
         private System.Windows.Forms.Panel buttonGroupBox;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton CloseBtn;
         private ModifyOrderPanel3 modifyPanel;
+        private BaseOrderPosition orderPosition;
+        private CancelRequest cancelRequest;
+        private Action closeAction;
     }
 }

@@ -28,5 +28,7 @@ namespace Screens
     partial class OrderActions
     {
         private CancelRequest tds;
+        private Order tdt;
+        private PlacedFrom tdu;
     }
 }

@@ -65,8 +65,8 @@ namespace Screens
             this.InitializeComponent();
             // Creates the default themes folder, or does nothing if it exists, so the prefilled
             // path is valid from the start.
-            Directory.CreateDirectory(Resources.ProjectPaths.GetThemesPath());
-            this.m_textBoxThemePath.Text = Resources.ProjectPaths.GetThemesPath();
+            Directory.CreateDirectory(Resources.ProjectPaths.ExportedThemesFolder);
+            this.m_textBoxThemePath.Text = Resources.ProjectPaths.ExportedThemesFolder;
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace Screens
             dialog.SelectedPath = Directory.Exists(this.m_textBoxThemePath.Text)
 
                                 ? this.m_textBoxThemePath.Text
-                                : Resources.ProjectPaths.GetThemesPath();
+                                : Resources.ProjectPaths.ExportedThemesFolder;
 
         if (dialog.ShowDialog() == DialogResult.OK)
             {

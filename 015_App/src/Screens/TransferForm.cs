@@ -329,10 +329,10 @@ namespace Screens
         {
             // True only when both accounts are commodity (multi-asset) accounts. This decides
             // whether the destination asset row is shown and laid out.
-            bool bothMultiAsset = this.toAccount != null && this.fromAccount != null && this.toAccount.AccountType == AccountType.AccountType_Commodity && this.fromAccount.AccountType == AccountType.AccountType_Commodity;
+            bool bothMultiAsset = this.toAccount != null && this.fromAccount != null && this.toAccount.AccountType == AccountType.MultiAsset && this.fromAccount.AccountType == AccountType.MultiAsset;
 
             // Only hides the source asset picker. Nothing in this class makes it visible again.
-            if (this.fromAccount == null || this.fromAccount.AccountType != AccountType.AccountType_Commodity)
+            if (this.fromAccount == null || this.fromAccount.AccountType != AccountType.MultiAsset)
             {
                 this.fromAssetLabel.Visible = this.fromAssetBox.Visible = false;
             }
@@ -539,21 +539,21 @@ namespace Screens
                 // Asset pickers are synchronised only when at least one side is not a subaccount.
                 // If one side is a commodity account and the other a subaccount, both boxes are
                 // forced to the subaccount's default asset and the commodity side's box is locked.
-                if (this.fromAccount.AccountType != AccountType.AccountType_Subaccount || this.toAccount.AccountType != AccountType.AccountType_Subaccount)
+                if (this.fromAccount.AccountType != AccountType.SingleCCY || this.toAccount.AccountType != AccountType.SingleCCY)
                 {
-                    if (this.fromAccount.AccountType == AccountType.AccountType_Commodity && this.toAccount.AccountType == AccountType.AccountType_Subaccount)
+                    if (this.fromAccount.AccountType == AccountType.MultiAsset && this.toAccount.AccountType == AccountType.SingleCCY)
                     {
                         this.fromAssetBox.Enabled = false;
                         ComboBoxHelper.SelectItemByValue(this.fromAssetBox, this.toAccount.assetBalanceDefault.Asset);
                         ComboBoxHelper.SelectItemByValue(this.toAssetBox, this.toAccount.assetBalanceDefault.Asset);
                     }
-                    else if (this.fromAccount.AccountType == AccountType.AccountType_Subaccount && this.toAccount.AccountType == AccountType.AccountType_Commodity)
+                    else if (this.fromAccount.AccountType == AccountType.SingleCCY && this.toAccount.AccountType == AccountType.MultiAsset)
                     {
                         this.toAssetBox.Enabled = false;
                         ComboBoxHelper.SelectItemByValue(this.toAssetBox, this.fromAccount.assetBalanceDefault.Asset);
                         ComboBoxHelper.SelectItemByValue(this.fromAssetBox, this.fromAccount.assetBalanceDefault.Asset);
                     }
-                    else if (this.fromAccount.AccountType == AccountType.AccountType_Commodity && this.toAccount.AccountType == AccountType.AccountType_Commodity)
+                    else if (this.fromAccount.AccountType == AccountType.MultiAsset && this.toAccount.AccountType == AccountType.MultiAsset)
                     {
                         // When both accounts are commodity accounts, the source asset always
                         // follows the destination asset. Only the destination box can be edited.
@@ -563,7 +563,7 @@ namespace Screens
                     }
                 }
 
-                if (this.fromAccount != null && this.fromAccount.AccountType == AccountType.AccountType_Commodity)
+                if (this.fromAccount != null && this.fromAccount.AccountType == AccountType.MultiAsset)
                 {
                     Utils.ComboItem item = this.fromAssetBox.SelectedItem as Utils.ComboItem;
                     this.fromAsset = item != null ? item.value as com.TalnoNor.Trading.cache.Asset : null;
@@ -574,7 +574,7 @@ namespace Screens
                 }
 
                 if (this.toAccount != null &&
-                    this.toAccount.AccountType == AccountType.AccountType_Commodity)
+                    this.toAccount.AccountType == AccountType.MultiAsset)
                 {
                     Utils.ComboItem item = this.toAssetBox.SelectedItem as Utils.ComboItem;
                     this.toAsset = item != null ? item.value as com.TalnoNor.Trading.cache.Asset : null;
@@ -588,7 +588,7 @@ namespace Screens
                 // account falls back to its default balance, and fromAsset is overwritten with
                 // that balance's asset.
                 if (this.fromAccount != null
-                    && this.fromAccount.AccountType == AccountType.AccountType_Commodity
+                    && this.fromAccount.AccountType == AccountType.MultiAsset
                     && this.fromAsset != null)
                 {
                     this.fromBalance = this.fromAccount.GetAssetBalanceByName(this.fromAsset.Name);
@@ -604,7 +604,7 @@ namespace Screens
                 }
 
                 if (this.toAccount != null
-                    && this.toAccount.AccountType == AccountType.AccountType_Commodity
+                    && this.toAccount.AccountType == AccountType.MultiAsset
                     && this.toAsset != null)
                 {
                     this.toBalance = this.toAccount.GetAssetBalanceByName(this.toAsset.Name);

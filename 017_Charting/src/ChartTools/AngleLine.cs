@@ -62,7 +62,7 @@ namespace ChartTools
 
         #region Fields
 
-        protected internal double angle;
+        protected internal double? angle;
 
         #endregion
     }

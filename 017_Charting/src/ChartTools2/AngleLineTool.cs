@@ -60,7 +60,7 @@ namespace ChartTools2
 
         #region Fields
 
-        protected internal double angle;
+        protected internal double? angle;
 
         #endregion
     }

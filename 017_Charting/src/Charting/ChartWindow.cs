@@ -998,9 +998,9 @@ namespace Charting
         public double FastBarSpace => xScale;
         public double barWidthPixel => xScale;
 
-        public int ScaleX
+        public double ScaleX
         {
-            get { return (int)xScale; }
+            get { return xScale; }
             set { xScale = value; }
         }
 

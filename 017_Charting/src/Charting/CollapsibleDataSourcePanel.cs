@@ -6,6 +6,7 @@ using Instruments;
 using TooltipTypes;
 using AppHost;
 using AllowedState = App.Trading.MultiInstruments.DataTelroNexte;
+using InstrumentDefinition = global::Trading.Orders.IInstrument;
 
 
 namespace Charting

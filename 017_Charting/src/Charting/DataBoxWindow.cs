@@ -147,7 +147,7 @@ namespace Charting
             // Items whose localization key is reported by that lookup are disabled and never drawn
             // or offered in properties.
             foreach (KeyValuePair<InfoWindowItemType, InfoWindowItem> pair in drawItems)
-                pair.Value.Enabled = !ChartStyles.Localizer.__n9c0e0d9d41a49cdf79fdce12("chart.infoWindow.Items." + pair.Key.ToString());
+                pair.Value.Enabled = !ChartStyles.Localizer.IsHidden("chart.infoWindow.Items." + pair.Key.ToString());
 
             // DockTo sets Docked, so it also flags the first layout to reset value widths.
             DockTo(window);
@@ -1228,7 +1228,7 @@ namespace Charting
                 if (item.Value.Enabled
                     && item.Key != InfoWindowItemType.Ask
                     && item.Key != InfoWindowItemType.Bid
-                    && !ChartStyles.Localizer.__n9c0e0d9d41a49cdf79fdce12("property." + name))
+                    && !ChartStyles.Localizer.IsHidden("property." + name))
                 {
                     ChartStyles.PropertyItem boolProp = new ChartStyles.PropertyItem(name, drawItems[item.Key].Visible, 4, group);
 

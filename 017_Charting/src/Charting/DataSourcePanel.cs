@@ -10,6 +10,7 @@ using ChartStyles;
 using Common;
 using AppHost;
 using AllowedState = App.Trading.MultiInstruments.DataTelroNexte;
+using InstrumentDefinition = global::Trading.Orders.IInstrument;
 
 namespace Charting
 {

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows.Forms;
 using ChartStyles;
 using com.TalnoNor.Trading.cache.Tools;
+using DrawingToolbarMenuItem = Charting.KeyedImage;
 
 
 namespace Charting

@@ -129,7 +129,7 @@ namespace Charting
 			}
 			// The label is queued in DrawParams rather than drawn here, so the scale renders it
 			// later.
-			drawParams.Labels.Add(new ChartDrawItem(MarkerKind.Price, Level.Value, indicatorBrush, text));
+			drawParams.Labels.Add(new ChartDrawItem(MarkerKind.Price, Level.Value, indicatorBrush, text, null, null, null, -1));
 		}
 
 		public override void ThemeChanged()

@@ -145,7 +145,7 @@ namespace Charting
                             // The profit row is left out when the localizer reports the profit
                             // key, giving 4 rows instead of 5; the same test guards both profit
                             // DrawString calls below.
-                            int rowCount = ChartStyles.Localizer.__n9c0e0d9d41a49cdf79fdce12("Chart.Ruler.Profit:") ? 4 : 5;
+                            int rowCount = ChartStyles.Localizer.IsHidden("Chart.Ruler.Profit:") ? 4 : 5;
 
                             int boxX = labelX;
                             int boxY = czu.Y;
@@ -169,7 +169,7 @@ namespace Charting
                             gr.DrawString(timeLabel, font, czp, labelX, rect.Location.Y + 1*font.Height);
                             gr.DrawString(priceLabel, font, czp, labelX, rect.Location.Y + 2*font.Height);
                             gr.DrawString(ticksLabel, font, czp, labelX, rect.Location.Y + 3*font.Height);
-                            if (!ChartStyles.Localizer.__n9c0e0d9d41a49cdf79fdce12("Chart.Ruler.Profit:")) 
+                            if (!ChartStyles.Localizer.IsHidden("Chart.Ruler.Profit:")) 
                             {
                                 gr.DrawString(profitLabel, font, czp, labelX, rect.Location.Y + 4*font.Height);
                             }
@@ -178,7 +178,7 @@ namespace Charting
                             gr.DrawString(string.IsNullOrEmpty(timeText) ? "---" : timeText, font, czp, valueX, rect.Location.Y + 1 * font.Height);
                             gr.DrawString(priceText, font, czp, valueX, rect.Location.Y + 2 * font.Height);
                             gr.DrawString(ticksText, font, czp, valueX, rect.Location.Y + 3 * font.Height);
-                            if (!ChartStyles.Localizer.__n9c0e0d9d41a49cdf79fdce12("Chart.Ruler.Profit:"))
+                            if (!ChartStyles.Localizer.IsHidden("Chart.Ruler.Profit:"))
                             {
                                 gr.DrawString(profitText, font, czp, valueX, rect.Location.Y + 4 * font.Height);
                             }

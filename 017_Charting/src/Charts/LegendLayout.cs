@@ -6,9 +6,9 @@ namespace Charts
   {
     protected override Point FindStart(Graphics gr)
     {
-      if (this.Orientation == ip.TopLeft)
+      if (this.Orientation == LegendOrientation.TopLeft)
         return new Point(this.Rectangle.X + this.LegendItemSize.Width, this.Rectangle.Y + this.LegendItemSize.Height);
-      if (this.Orientation != ip.TopRight)
+      if (this.Orientation != LegendOrientation.TopRight)
         return Point.Empty;
       Rectangle rectangle = this.Rectangle;
       int num1 = (int) ((double) this.LegendItemSize.Width / 2.0);

@@ -750,6 +750,22 @@ namespace Trading.CustomLists
 			return GetListName(dc, listId) ?? string.Empty;
 		}
 
+		/// <summary>The list's id, plain name (not the localized alias) and entries, as the heatmap's tabs read them.</summary>
+		public int GetId()
+		{
+			return ListId;
+		}
+
+		public string GetName()
+		{
+			return ListName;
+		}
+
+		public List<string> GetInstruments()
+		{
+			return Values;
+		}
+
 		private static Image GetListImage(TradeHistory.DataCache2 dc, int? listId)
 		{
 			if (!listId.HasValue || dc == null)

@@ -95,7 +95,7 @@ namespace Localization
 		public static string aaqn(string key) { return GetString(key); }
 		public static string __n8d65d341c7c2363f50df522e(string key) { return GetString(key); }
 		public static string __n26c95e9aacd01c8c413fba40(string key) { return GetString(key); }
-		public static string __n9c0e0d9d41a49cdf79fdce12(string key) { return GetString(key); }
+		public static bool __n9c0e0d9d41a49cdf79fdce12(string key) { return IsHidden(key); }
 
 		/// <summary>
 		/// The text of an additional property, else of the plain key ("$word" parts expanded).

@@ -28,7 +28,7 @@ using ApplicationHost = Charting.UserSession;
 using AppContext = Core2.AppContext;
 using static com.TalnoNor.Trading.util.Utils;
 using InfoLabel2 = InfoLabels.ValueLabel;
-using PropertyBag = AlertManagement.AlertSettingsPage;
+using PropertyBag = AlertSettings.AlertSettingsBase;
 using AlertManager = AlertManagement.AlertManager;
 
 namespace App.Alerts

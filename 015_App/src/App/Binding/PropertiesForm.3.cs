@@ -378,7 +378,7 @@ namespace App.Binding
 			case 127:
 			{
 				control = new AdvancedComboBox();
-				if (prop.IsEditable())
+				if (prop.IsEditable)
 				{
 					((AdvancedComboBox)control).DropDownStyle = ComboBoxStyle.DropDown;
 					((AdvancedComboBox)control).AutoComplete = true;
@@ -501,7 +501,7 @@ namespace App.Binding
 				break;
 			case 185:
 				control = new AdvancedComboBox();
-				if (prop.IsEditable())
+				if (prop.IsEditable)
 				{
 					((AdvancedComboBox)control).DropDownStyle = ComboBoxStyle.DropDown;
 				}

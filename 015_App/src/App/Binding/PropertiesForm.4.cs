@@ -510,7 +510,7 @@ namespace App.Binding
             // raised, so the field keeps its last valid value.
             relation.Field.Validate(control.Text, control);
 
-            if (!relation.Field.IsValid())
+            if (!relation.Field.IsValid)
                 return;
 
 

@@ -8,6 +8,8 @@ using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
+using SchemePropertiesOwner = Charting.ISchemeStore;
+using NamedScheme = Charting.INamed;
 
 namespace App.Binding {
     public partial class PropertiesForm : com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm {
@@ -484,7 +486,7 @@ namespace App.Binding {
         }
 
         private void OnSetDefaultClicked(object sender, EventArgs e) {
-            if (propertiesOwner is AppPaths.SchemePropertiesOwner) {
+            if (propertiesOwner is SchemePropertiesOwner) {
                 for (int j = 0; j < settingsPages.Count; j++) {
                     if (settingsPages[j] is bj.IPropertiesApplier) {
                         (settingsPages[j] as bj.IPropertiesApplier).ApplyProperties(properties);
@@ -499,17 +501,17 @@ namespace App.Binding {
 
                 ArrayList resultArr = GetPropertiesCopy() as System.Collections.ArrayList;
 
-                ((AppPaths.SchemePropertiesOwner) propertiesOwner).TemplateMode = true;
+                ((SchemePropertiesOwner) propertiesOwner).TemplateMode = true;
                 propertiesOwner.callBack(resultArr);
-                ((AppPaths.SchemePropertiesOwner) propertiesOwner).TemplateMode = false;
-                ((AppPaths.SchemePropertiesOwner) propertiesOwner).SaveSchemeDefault();
+                ((SchemePropertiesOwner) propertiesOwner).TemplateMode = false;
+                ((SchemePropertiesOwner) propertiesOwner).SaveSchemeDefault();
             }
         }
 
         private void OnResetToMyClicked(object sender, EventArgs e) {
             try {
-                if (propertiesOwner is AppPaths.SchemePropertiesOwner) {
-                    ((AppPaths.SchemePropertiesOwner) propertiesOwner).LoadSchemeMyProperties();
+                if (propertiesOwner is SchemePropertiesOwner) {
+                    ((SchemePropertiesOwner) propertiesOwner).LoadSchemeMyProperties();
                     ArrayList props = propertiesOwner.Properties;
 
                     // Personal values are loaded without setting HasChanges, so Apply stays in its
@@ -537,8 +539,8 @@ namespace App.Binding {
         /// </summary>
         private void OnResetToFactoryClicked(object sender, EventArgs e) {
             try {
-                if (propertiesOwner is AppPaths.SchemePropertiesOwner) {
-                    ArrayList props = ((AppPaths.SchemePropertiesOwner) propertiesOwner).LoadSchemeDefaultProperties();
+                if (propertiesOwner is SchemePropertiesOwner) {
+                    ArrayList props = ((SchemePropertiesOwner) propertiesOwner).LoadSchemeDefaultProperties();
                     ArrayList mpro = propertiesOwner.Properties;
 
                     AppPaths.ConnectionField.CopyValues(mpro, props);
@@ -564,8 +566,8 @@ namespace App.Binding {
             // A fixed title is kept; otherwise a named scheme gets its localized name followed by
             // the common suffix.
             if (!titleFixed) {
-                if (propertiesOwner is AppPaths.NamedScheme) {
-                    Text = AppPaths.LocalizedStrings.Localize(((AppPaths.NamedScheme) propertiesOwner).Name) + " " +
+                if (propertiesOwner is NamedScheme) {
+                    Text = AppPaths.LocalizedStrings.Localize(((NamedScheme) propertiesOwner).Name) + " " +
                            AppPaths.LocalizedStrings.Localize("screen.properties.common");
                 }
                 else {

@@ -28,5 +28,7 @@ namespace App.Binding
         private ISettingsGroup settingsSource;
         private object owner;
         private QuickTable groupTable;
+        private AdvancedControls.AdvancedPanel categoriesPanel;
+        private AdvancedControls.AdvancedPanel buttonsPanel;
     }
 }

@@ -6,6 +6,7 @@ using com.TalnoNor.Trading.util;
 using App.Grid;
 using BrokerModels;
 using GridCellEditors;
+using PositionRecord = OrderTypes.PositionBase;
 
 namespace App.ConnectionSetup
 {
@@ -122,7 +123,7 @@ namespace App.ConnectionSetup
 			}
 			// Display units: 1 when quantities are shown in lots, otherwise the first instrument's
 			// lot size. All rows use this factor.
-			double nStep=TerminalCore.ApplicationContext.TerminalContext().GetSettings().QuantityInLots() ? 1 : ((PositionRecord)positionsToClose[0]).GetInstrument().LotSize;
+			double nStep=TerminalCore.ApplicationContext.TerminalContext().GetSettings().QuantityInLots ? 1 : ((PositionRecord)positionsToClose[0]).GetInstrument().LotSize;
 			totalPositionQty*=nStep;
 			// The minimum is the larger of the lot step and the minimum lot. With lot step 0.01,
 			// minimum lot 0.1 and lot size 1000, it is 100 units.
@@ -175,7 +176,7 @@ namespace App.ConnectionSetup
 				{
 					// Divides back out of display units: 50000 shown with lot size 100000 sends
 					// 0.5.
-					double multiplier=TerminalCore.ApplicationContext.TerminalContext().GetSettings().QuantityInLots() ? 1 : ((PositionRecord)sCloseMamPosModel.Position).GetInstrument().LotSize;
+					double multiplier=TerminalCore.ApplicationContext.TerminalContext().GetSettings().QuantityInLots ? 1 : ((PositionRecord)sCloseMamPosModel.Position).GetInstrument().LotSize;
 					// Zero-quantity rows are unticked and left out. Unticked rows with a quantity
 					// are still sent, but inactive with 0.
 					if(sCloseMamPosModel.CloseQuantity == 0.0)
@@ -230,7 +231,7 @@ namespace App.ConnectionSetup
 			// All bits set, so this is decimal.MaxValue. Any selected position lowers it, and with
 			// none selected the later division gives 0.
 			decimal num1=new decimal(-1, -1, -1, false, (byte)0);
-			double numOfPositionsLotSize=TerminalCore.ApplicationContext.TerminalContext().GetSettings().QuantityInLots() || sortedPositionsAndModel.Count == 0 ? 1 : ((PositionRecord)sortedPositionsAndModel[0].Position).GetInstrument().LotSize;
+			double numOfPositionsLotSize=TerminalCore.ApplicationContext.TerminalContext().GetSettings().QuantityInLots || sortedPositionsAndModel.Count == 0 ? 1 : ((PositionRecord)sortedPositionsAndModel[0].Position).GetInstrument().LotSize;
 			for(int i=0;i < sortedPositionsAndModel.Count;i++)
 			{
 				var activeModel=sortedPositionsAndModel[i];

@@ -14,6 +14,7 @@ using TalnoNor.Workspaces;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading;
+using MessageType = App.ConnectionSetup.MessageFormType;
 
 namespace App.ConnectionSetup
 {

@@ -11,6 +11,7 @@ using AccountPerformance;
 
 namespace App.ConnectionSetup
 {
+    using Docking = System.Windows.Forms.DataVisualization.Charting.Docking;
 	/// <summary>
 	/// Window that draws a pie chart of incoming message statistics keyed by message type, largest
 	/// slice first.

@@ -141,7 +141,7 @@ namespace App.Panels
             {
                 overlayButton = new AdvancedButton
                 {
-                    MainButtonGroupLocation = AdvancedButtonGroupLocation.Directly,
+                    MainButtonGroupLocation = AdvancedButtonGroupLocation.None,
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Name = "AdvancedChartPanel.overlayButton",
                     Size = new Size(25, 25),
@@ -228,7 +228,7 @@ namespace App.Panels
             {
                 toolsButton = new AdvancedButton
                 {
-                    MainButtonGroupLocation = AdvancedButtonGroupLocation.Directly,
+                    MainButtonGroupLocation = AdvancedButtonGroupLocation.None,
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Name = "AdvancedChartPanel.toolsButton",
                     Size = new Size(25, 25),
@@ -246,7 +246,7 @@ namespace App.Panels
                 analyseToolsVisible = HasChartFunctionEnabled();
                 analyseToolsButton = new AdvancedButton
                 {
-                    MainButtonGroupLocation = AdvancedButtonGroupLocation.Directly,
+                    MainButtonGroupLocation = AdvancedButtonGroupLocation.None,
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Name = "AdvancedChartPanel.analyseToolsButton",
                     Size = new Size(25, 25),
@@ -264,7 +264,7 @@ namespace App.Panels
                 addIndicatorButton = new AdvancedButton
                 {
                     TabStop = false,
-                    MainButtonGroupLocation = AdvancedButtonGroupLocation.Directly,
+                    MainButtonGroupLocation = AdvancedButtonGroupLocation.None,
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Name = "AdvancedChartPanel.indicatorButton",
                     Size = new Size(25, 25),
@@ -279,7 +279,7 @@ namespace App.Panels
             {
                 objectManagerButton = new AdvancedButton
                 {
-                    MainButtonGroupLocation = AdvancedButtonGroupLocation.Directly,
+                    MainButtonGroupLocation = AdvancedButtonGroupLocation.None,
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Name = "AdvancedChartPanel.objectManagerButton",
                     Size = new Size(25, 25),
@@ -297,7 +297,7 @@ namespace App.Panels
                     templateListButton = new AdvancedButton
                     {
                         AutoCheckOnClick = true,
-                        MainButtonGroupLocation = AdvancedButtonGroupLocation.Directly,
+                        MainButtonGroupLocation = AdvancedButtonGroupLocation.None,
                         ImageAlign = ContentAlignment.MiddleCenter,
                         Name = "AdvancedChartPanel.templateListButton",
                         Size = new Size(25, 25),
@@ -319,7 +319,7 @@ namespace App.Panels
                 //单鼠标下单按键
                 mouseTradeButton = new AdvancedButton
                 {
-                    MainButtonGroupLocation = AdvancedButtonGroupLocation.Directly,
+                    MainButtonGroupLocation = AdvancedButtonGroupLocation.None,
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Tooltip = Localizer.GetString("chart.ChartSymbolSelector.mouseTradeButton.ToolTip"),
                     Name = "AdvancedChartPanel.mouseTradeButton",
@@ -345,7 +345,7 @@ namespace App.Panels
                 oeButton = new AdvancedButton
                 {
                     IsTradingButton = true,
-                    MainButtonGroupLocation = AdvancedButtonGroupLocation.Directly,
+                    MainButtonGroupLocation = AdvancedButtonGroupLocation.None,
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Tag = "OrderEntry",
                     Tooltip = Localizer.GetString("chart.ChartSymbolSelector.oeButton.ToolTip"),

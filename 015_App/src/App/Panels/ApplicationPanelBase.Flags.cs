@@ -47,6 +47,18 @@ namespace App.Panels
         public virtual bool CanMaximize { get; set; } = true;
         public virtual bool AllowMinimize { get; set; } = true;
         public virtual bool IsSizeFixed { get; set; }
+        public virtual bool AllowFloating { get { return AllowFloat; } set { AllowFloat = value; } }
+        public virtual bool CanMinimize { get { return AllowMinimize; } set { AllowMinimize = value; } }
+        public virtual bool CanAutoHide { get; set; } = true;
+        public virtual bool IsUndockable { get; set; } = true;
+        /// <summary>The panel's content may be scrolled / the panel moved (the script IDE's fixed panels switch them off).</summary>
+        public virtual bool ScrollAllowed { get; set; } = true;
+        public virtual bool MoveAllowed { get; set; } = true;
+        public virtual bool UseScroller { get; set; } = true;
+        public virtual bool SymbolLinkEnabled { get; set; } = true;
+        public virtual bool AccountLinkEnabled { get; set; } = true;
+        public virtual bool ShowThemeUnderline { get; set; } = true;
+        public virtual bool ConfigButtonVisible { get; set; } = true;
 
         // Two of them under their hashed names (the details popup's ctor runs the same steps as the notifications
         // panel's CreatePanel: initializing on, populate, save defaults unless there are saved settings, initializing off).

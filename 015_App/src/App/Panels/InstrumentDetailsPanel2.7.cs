@@ -19,6 +19,7 @@ using com.TalnoNor.Trading.cache.Comissions;
 using com.TalnoNor.Trading.controls.cache;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
+using AccountChangedHandler = Accounts2.AccountEventHandler;
 
 #endregion
 

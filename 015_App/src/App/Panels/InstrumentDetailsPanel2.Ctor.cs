@@ -2,6 +2,7 @@ using System;
 using AccountLookup;
 using com.TalnoNor.Trading.cache.Comissions;
 using Account = com.TalnoNor.Trading.cache.Account;
+using AccountChangedHandler = Accounts2.AccountEventHandler;
 
 namespace App.Panels
 {

@@ -17,6 +17,9 @@ using PositionRow = Accounts.PositionRow;
 namespace App.Panels
 {
     using OptionTrader = PricingLibrary.OptionTrader;
+    using Paper = global::Trading.Orders.PaperOrder;
+    using PaperPositionHandler = global::Trading.Orders.PaperHandler;
+    using PaperChangedHandler = global::Trading.Orders.PaperQuoteHandler;
     /// <summary>
     /// Lists the positions held by one option trader's papers. Rows come from that trader's data
     /// cache, not from the shared session positions.

@@ -50,24 +50,24 @@ namespace App.Panels
         private global::Charting.UserSession accountData;
         private FormActivation.PanelState panelTabsState;
 
-        // The toolbar buttons' images (normal, hover, pressed, disabled), loaded with the theme.
-        private Bitmap adcnShow;
-        private Bitmap adcnShowHover;
-        private Bitmap adcnShowDisabled;
-        private Bitmap adcnHide;
-        private Bitmap atcShow;
-        private Bitmap atcShowHover;
-        private Bitmap atcShowDisabled;
-        private Bitmap atcHide;
-        private Bitmap aktDefault;
-        private Bitmap aktHover;
-        private Bitmap aktEnabled;
-        private Bitmap aktDisabled;
-        private Bitmap adsettingsDefault;
-        private Bitmap adsettingsHover;
-        private Bitmap adsettingsEnabled;
-        private Bitmap adMoreDefault;
-        private Bitmap adMoreHover;
-        private Bitmap adMoreEnabled;
+        // The toolbar buttons' images (normal, hover, pressed, disabled), loaded with the theme by the static LoadIcons3, shared by all scalper panels.
+        private static Bitmap adcnShow;
+        private static Bitmap adcnShowHover;
+        private static Bitmap adcnShowDisabled;
+        private static Bitmap adcnHide;
+        private static Bitmap atcShow;
+        private static Bitmap atcShowHover;
+        private static Bitmap atcShowDisabled;
+        private static Bitmap atcHide;
+        private static Bitmap aktDefault;
+        private static Bitmap aktHover;
+        private static Bitmap aktEnabled;
+        private static Bitmap aktDisabled;
+        private static Bitmap adsettingsDefault;
+        private static Bitmap adsettingsHover;
+        private static Bitmap adsettingsEnabled;
+        private static Bitmap adMoreDefault;
+        private static Bitmap adMoreHover;
+        private static Bitmap adMoreEnabled;
     }
 }

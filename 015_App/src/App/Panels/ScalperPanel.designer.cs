@@ -139,7 +139,7 @@ namespace App.Panels
 
 			if (dynamicCompression != null)
 			{
-				ButtonStyle2 style = ButtonStyle2.Create(AdvancedButtonStyle.PanelButtonStyle);
+				ButtonStyle2 style = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 				style.SetButtonIcon(adcnShow, adcnShowHover, adcnShow, adcnShowDisabled);
 				style.SetPopupButtonIcon(adcnHide, adcnHide, adcnHide, adcnShowDisabled);
 				dynamicCompression.ApplyStyles(style);
@@ -147,7 +147,7 @@ namespace App.Panels
 			}
 			if (autoCenter != null)
 			{
-				ButtonStyle2 style1 = ButtonStyle2.Create(AdvancedButtonStyle.PanelButtonStyle);
+				ButtonStyle2 style1 = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 				style1.SetButtonIcon(atcShow, atcShowHover, atcShow, atcShowDisabled);
 				style1.SetPopupButtonIcon(atcHide, atcHide, atcHide, atcShowDisabled);
 				autoCenter.ApplyStyles(style1);
@@ -160,7 +160,7 @@ namespace App.Panels
 				var check = skin.GetBitmap("p_visual_trading.mouse_trading_button_checked.png");
 				var disabled = skin.GetBitmap("p_visual_trading.mouse_trading_button_disabled.png");
 				var disablCheck = skin.GetBitmap("p_visual_trading.mouse_trading_button_checked_disabled.png");
-				ButtonStyle2 style2 = ButtonStyle2.Create(AdvancedButtonStyle.PanelButtonStyle);
+				ButtonStyle2 style2 = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 				style2.SetButtonIcon(defalut, hover, defalut, disabled);
 				style2.SetPopupButtonIcon(check, check, check, disablCheck);
 				mouseTrading.ApplyStyles(style2);
@@ -168,7 +168,7 @@ namespace App.Panels
 			}
 			if (autoTrading != null)
 			{
-				ButtonStyle2 style3 = ButtonStyle2.Create(AdvancedButtonStyle.PanelButtonStyle);
+				ButtonStyle2 style3 = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 				style3.SetButtonIcon(aktDefault, aktHover, aktDefault, aktDisabled);
 				style3.SetPopupButtonIcon(aktEnabled, aktEnabled, aktEnabled, aktDisabled);
 				autoTrading.ApplyStyles(style3);
@@ -176,7 +176,7 @@ namespace App.Panels
 			}
 			if (menuButton != null)
 			{
-				ButtonStyle2 style4 = ButtonStyle2.Create(AdvancedButtonStyle.PanelButtonStyle);
+				ButtonStyle2 style4 = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 				if (scalperControl.IsColumnsMode)
 				{
 					style4.SetButtonIcon(adsettingsDefault, adsettingsHover, adsettingsDefault, adsettingsDefault);
@@ -360,7 +360,7 @@ namespace App.Panels
 			toolBar.Items.Add(miSettings);
 
 			dynamicCompression = new AdvancedButton();
-			dynamicCompression.Style = AdvancedButtonStyle.PanelButtonStyle;
+			dynamicCompression.Style = AdvancedButtonStyle.ToolBar;
 			dynamicCompression.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
 			dynamicCompression.Size = new Size(25, 25);
 			dynamicCompression.ImageAlign = System.Drawing.ContentAlignment.MiddleCenter;
@@ -384,7 +384,7 @@ namespace App.Panels
 			}
 
 			autoCenter = new AdvancedButton();
-			autoCenter.Style = AdvancedButtonStyle.PanelButtonStyle;
+			autoCenter.Style = AdvancedButtonStyle.ToolBar;
 			autoCenter.Size = new System.Drawing.Size(25, 25);
 			autoCenter.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
 			autoCenter.ImageAlign = System.Drawing.ContentAlignment.MiddleCenter;
@@ -393,7 +393,7 @@ namespace App.Panels
 			buttonPanel.CachedToolbarPanels.Add(autoCenter);
 
 			autoTrading = new AdvancedButton();
-			autoTrading.Style = AdvancedButtonStyle.PanelButtonStyle;
+			autoTrading.Style = AdvancedButtonStyle.ToolBar;
 			autoTrading.Size = new System.Drawing.Size(25, 25);
 			autoTrading.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
 			autoTrading.ImageAlign = System.Drawing.ContentAlignment.MiddleCenter;
@@ -407,7 +407,7 @@ namespace App.Panels
 			}
 
 			menuButton = new AdvancedButton();
-			menuButton.Style = AdvancedButtonStyle.PanelButtonStyle;
+			menuButton.Style = AdvancedButtonStyle.ToolBar;
 			menuButton.Size = new System.Drawing.Size(25, 25);
 			menuButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
 			menuButton.ImageAlign = System.Drawing.ContentAlignment.MiddleCenter;

@@ -6,6 +6,7 @@ using System.Linq;
 using com.TalnoNor.Trading.cache;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.manager;
+using PositionRecord = OrderTypes.PositionBase;
 
 namespace Trading.Orders2
 {
@@ -112,21 +113,21 @@ namespace Trading.Orders2
             List<T> list = new List<T>();
             for (int i = 0; i < selectedBaseOrdersPositions.Count; i++)
             {
-                bool flag = selectedBaseOrdersPositions[i] != null && selectedBaseOrdersPositions[i].getAccount() != null && LogInManager.Instance.DCache != null;
+                bool flag = selectedBaseOrdersPositions[i] != null && selectedBaseOrdersPositions[i].GetAccount() != null && LogInManager.Instance.DCache != null;
                 if (flag)
                 {
-                    bool flag2 = !dictionary.ContainsKey(selectedBaseOrdersPositions[i].getAccount());
+                    bool flag2 = !dictionary.ContainsKey(selectedBaseOrdersPositions[i].GetAccount());
                     if (flag2)
                     {
-                        bool flag3 = OrderFilter.ConfirmForeignAccount(selectedBaseOrdersPositions[i].getAccount());
+                        bool flag3 = OrderFilter.ConfirmForeignAccount(selectedBaseOrdersPositions[i].GetAccount());
                         if (flag3)
                         {
-                            dictionary.Add(selectedBaseOrdersPositions[i].getAccount(), true);
+                            dictionary.Add(selectedBaseOrdersPositions[i].GetAccount(), true);
                             list.Add(selectedBaseOrdersPositions[i]);
                         }
                         else
                         {
-                            dictionary.Add(selectedBaseOrdersPositions[i].getAccount(), false);
+                            dictionary.Add(selectedBaseOrdersPositions[i].GetAccount(), false);
                         }
                     }
                     else
@@ -134,7 +135,7 @@ namespace Trading.Orders2
                         // The key is known to exist here, so TryGetValue always succeeds. Only the
                         // stored answer decides inclusion.
                         bool flag4 = false;
-                        bool flag5 = dictionary.TryGetValue(selectedBaseOrdersPositions[i].getAccount(), out flag4);
+                        bool flag5 = dictionary.TryGetValue(selectedBaseOrdersPositions[i].GetAccount(), out flag4);
                         if (flag5)
                         {
                             bool flag6 = flag4;

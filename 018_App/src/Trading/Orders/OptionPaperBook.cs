@@ -11,12 +11,19 @@ using hv;
 
 namespace Trading.Orders
 {
+    using OptionTrader = PricingLibrary.OptionTrader;
+    using OpenPosition = OrderTypes.Position2;
+    using ProtectiveOrder = OrderTypes.ProtectiveOrder;
+    using OrderPosition = OrderTypes.PositionBase;
+    using OrderHub = TradeHistory.TradingDataManager;
+    using OrderEventHandler = TradeHistory.OrderEventHandler;
+    using ChangeHandler = AdvancedControls.RefreshHandler;
     /// <summary>
     /// Book of paper orders and live positions for one underlier, option series and account.
     /// Changing Underlier or TradingAccount rebuilds both lists, and Dispose must run to detach the
     /// hub and trader handlers this constructor attaches.
     /// </summary>
-    public class OptionPaperBook : IDisposable
+    public partial class OptionPaperBook : IDisposable
 	{
 		public List<PaperOrder> ActivePapers
 		{

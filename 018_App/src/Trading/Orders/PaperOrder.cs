@@ -11,12 +11,15 @@ using hv;
 
 namespace Trading.Orders
 {
+    using OptionTrader = PricingLibrary.OptionTrader;
+    using OpenPosition = OrderTypes.Position2;
+    using ProtectiveOrder = OrderTypes.ProtectiveOrder;
     /// <summary>
     /// Paper order used for analysis. It can hold its own order terms, or it can wrap an
     /// OpenPosition. Whenever Position is set, most getters read from the position and ignore the
     /// local fields.
     /// </summary>
-    public class PaperOrder : IOrderTicket, IDisposable, IQuoteListener
+    public partial class PaperOrder : IOrderTicket, IDisposable, IQuoteListener
     {
         public OptionPaperBook PositionCache;
 
@@ -403,12 +406,12 @@ namespace Trading.Orders
         /// </summary>
         private void CalculateGreeks()
         {
-            ImpliedVolatility = OptionPricer.aemf(PutCall == 0, 0, UnderlyingPrice, StrikePrice, DaysToExpire, MarketPrice, RiskFreeRate);
-            Delta = OptionPricer.aemh(PutCall == 0, 0, UnderlyingPrice, StrikePrice, DaysToExpire, ImpliedVolatility, RiskFreeRate);
-            Gamma = OptionPricer.aemj(0, UnderlyingPrice, StrikePrice, DaysToExpire, ImpliedVolatility, RiskFreeRate);
-            Vega = OptionPricer.aemi(0, UnderlyingPrice, StrikePrice, DaysToExpire, ImpliedVolatility, RiskFreeRate);
-            Theta = OptionPricer.aemk(PutCall == 0, 0, UnderlyingPrice, StrikePrice, DaysToExpire, ImpliedVolatility, RiskFreeRate);
-            Rho = OptionPricer.aeml(PutCall == 0, 0, UnderlyingPrice, StrikePrice, DaysToExpire, ImpliedVolatility, RiskFreeRate);
+            ImpliedVolatility = PricingLibrary.BlackScholes.ImpliedVolatility(PutCall == 0, 0, UnderlyingPrice, StrikePrice, DaysToExpire, MarketPrice, RiskFreeRate);
+            Delta = PricingLibrary.BlackScholes.Delta(PutCall == 0, 0, UnderlyingPrice, StrikePrice, DaysToExpire, ImpliedVolatility, RiskFreeRate);
+            Gamma = PricingLibrary.BlackScholes.Gamma(0, UnderlyingPrice, StrikePrice, DaysToExpire, ImpliedVolatility, RiskFreeRate);
+            Vega = PricingLibrary.BlackScholes.Vega(0, UnderlyingPrice, StrikePrice, DaysToExpire, ImpliedVolatility, RiskFreeRate);
+            Theta = PricingLibrary.BlackScholes.Theta(PutCall == 0, 0, UnderlyingPrice, StrikePrice, DaysToExpire, ImpliedVolatility, RiskFreeRate);
+            Rho = PricingLibrary.BlackScholes.Rho(PutCall == 0, 0, UnderlyingPrice, StrikePrice, DaysToExpire, ImpliedVolatility, RiskFreeRate);
         }
 
         /// <summary>

@@ -80,6 +80,12 @@ namespace com.TalnoNor.Trading.util
 
         public static DateTime GetServerNow() { return Utils.ServerTime; }
 
+        /// <summary>The server's current time (the time-and-sales and aggressor panels cap their periods with it).</summary>
+        public static DateTime __ncc2d7961bc5e06ffccdd308b() { return Utils.ServerTime; }
+
+        /// <summary>The value, or the default when it is NaN (a quote size not sent).</summary>
+        public static double __n36e2799ffcc205e2cf9af2ae(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
+
         /// <summary>The process is the script IDE (its application is the code trade application).</summary>
         public static bool IsBuilderApplication => global::TradeHistory.TradeApplication.Instance is global::TradeHistory.CodeTradeApplication;
 

@@ -74,23 +74,23 @@ namespace com.TalnoNor.Trading.controls.builder.screens
                 case PanelType.Chart:
                     return new ChartListViewItem();
                 case PanelType.TimeAndSales:
-                    return new TimeAndSalesListViewItem((InstrumentDescription)null, ApplicationContext.TerminalContext().CurrentSettings());
+                    return new TimeAndSalesListViewItem((InstrumentDescription)null, ApplicationContext.TerminalContext().CurrentSettings);
                 case PanelType.ConnectionStatus:
                     return new ConnectionStatusListViewItem();
                 case PanelType.VolumeAtPrice:
-                    return new VolumeAtPriceListViewItem(ApplicationContext.TerminalContext().CurrentSettings());
+                    return new VolumeAtPriceListViewItem(ApplicationContext.TerminalContext().CurrentSettings);
                 case PanelType.Orders:
-                    return new OrderRow(ApplicationContext.TerminalContext().QueueManager, (BrokerModels.CachedOrder)null, ApplicationContext.TerminalContext().CurrentSettings());
+                    return new OrderRow(ApplicationContext.TerminalContext().QueueManager, (BrokerModels.CachedOrder)null, ApplicationContext.TerminalContext().CurrentSettings);
                 case PanelType.Position:
-                    return new InstrumentRow(ApplicationContext.TerminalContext().QueueManager, (BrokerModels.CachedPosition)null, ApplicationContext.TerminalContext().CurrentSettings());
+                    return new InstrumentRow(ApplicationContext.TerminalContext().QueueManager, (BrokerModels.CachedPosition)null, ApplicationContext.TerminalContext().CurrentSettings);
                 case PanelType.OrderHistory:
-                    return new OrderHistoryListViewItem(ApplicationContext.TerminalContext().QueueManager, (com.TalnoNor.Trading.cache.OrderHistory)null, ApplicationContext.TerminalContext().CurrentSettings());
+                    return new OrderHistoryListViewItem(ApplicationContext.TerminalContext().QueueManager, (com.TalnoNor.Trading.cache.OrderHistory)null, ApplicationContext.TerminalContext().CurrentSettings);
                 case PanelType.TradeMonitorStackGrid:
                     return new TradeMonitorStackListViewItem();
                 case PanelType.TradeMonitorLineGrid:
                     return new TradeMonitorLineListViewItem();
                 case PanelType.Levels2:
-                    return new Levels2ListViewItem(ApplicationContext.TerminalContext().CurrentSettings(), null);
+                    return new Levels2ListViewItem(ApplicationContext.TerminalContext().CurrentSettings, null);
                 case PanelType.NodeCoBMatrixGrid:
                     return new NodeCoBMatrixListViewItem((CoBMatrixProvider)null);
                 default:

@@ -1,0 +1,14 @@
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace OrderEntry2
+{
+	/// <summary>
+	/// The inner numeric box of the combo (GetNumericControl()) under the names its users read it by.
+	/// </summary>
+	partial class NumericComboCtrl
+	{
+		public AdvancedNumeric NumericControl => GetNumericControl();
+
+		public AdvancedNumeric Numeric => GetNumericControl();
+	}
+}

@@ -1,0 +1,7 @@
+namespace Charting
+{
+    public partial class LegendRenderer
+    {
+        private LegendOrientation orientation;
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace Trading.Orders
+{
+    /// <summary>
+    /// The paper under the names the option chain and analyzer read: its expiry, strike version,
+    /// strike, instrument and greeks (the greeks already carry the side, as UpdateGreeks leaves them).
+    /// </summary>
+    public partial class PaperOrder
+    {
+        public DateTime ExpDate() { return ExpireDate; }
+        public string SerieVersion() { return StrikeSuffix; }
+        public double OptionStrike() { return StrikePrice; }
+        public GAIB GetSymbol() { return Instrument; }
+
+        public double EnvDelta => Delta;
+        public double EnvGamma => Gamma;
+        public double EnvTheta => Theta;
+        public double EnvVega => Vega;
+        public double EnvVolatility => ImpliedVolatility;
+    }
+}
