@@ -2,9 +2,9 @@ namespace Forms2
 {
     /// <summary>
     /// A scrolling area of the dialogs (the parameter lists of the strategy properties): the
-    /// program's scrollable panel with the theme's scroll bars (AdvancedControls.AdvancedScrollablePanel).
+    /// settings form's scrolling area (ScrollablePanel), which PropertiesForm.BuildPropertyControls fills.
     /// </summary>
-    public class ScrollablePanelControl : AdvancedControls.AdvancedScrollablePanel
+    public class ScrollablePanelControl : ScrollablePanel
     {
     }
 }

@@ -190,7 +190,7 @@ namespace MarketDepth
 			case 4:
 				// Columns 4, 5, 7, 8, 10, 12 and 13 read the asset data snapshot directly and do
 				// not check it for null.
-				return anvw.__nac3370087793db90be81b333;
+				return anvw.Amount;
 			case 5:
 				return anvw.__n8d2a5510057048f4110c08a5;
 			case 6:
@@ -199,18 +199,18 @@ namespace MarketDepth
 				return liquidityRate.GetValueOrDefault();
 			}
 			case 7:
-				return anvw.__n1743bebb317c7d2264a7ca79;
+				return anvw.Adjustment;
 			case 8:
-				return anvw.__nc1227b1becc470318bddbc68();
+				return anvw.GetAvailableAmount();
 			case 9:
 				return LastPrice;
 			case 10:
-				return anvw.__ne7b67cf46aafc36aaf4cdc20(anvw.__nc1227b1becc470318bddbc68(), Instrument, anvu);
+				return anvw.CalculateValue(anvw.GetAvailableAmount(), Instrument, anvu);
 			// Column 11 has no value case and falls through to null.
 			case 12:
-				return anvw.__n8b03d8b3402ffe843146ae53();
+				return anvw.GetTotalAmount();
 			case 13:
-				return anvw.__ne7b67cf46aafc36aaf4cdc20(anvw.__n8b03d8b3402ffe843146ae53(), Instrument, anvu);
+				return anvw.CalculateValue(anvw.GetTotalAmount(), Instrument, anvu);
 			case 14:
 				return ExchangeName;
 			default:

@@ -99,6 +99,11 @@ namespace OrderEntry
 			get { return placeOrderButton; }
 		}
 
+		protected AdvancedButton placeButton
+		{
+			get { return placeOrderButton; }
+		}
+
 		// The product-type row, the time-in-force (validity) combo, the quantity caption and the
 		// comment row as the order entries derived from this one name them.
 		protected AdvancedComboBox productTypeCombo

@@ -24,5 +24,7 @@ namespace OrderEntry
         private AdvancedLabel durationLabel => tifLabel;
         private AdvancedLabel disclosedQtyLabel => disclosedLabel;
         private AdvancedLabel bindToLabel;
+        // The disclosed-quantity input is the order entry's disclosedQtyNumeric.
+        private NumericInput disclosedQtyInput => disclosedQtyNumeric;
     }
 }

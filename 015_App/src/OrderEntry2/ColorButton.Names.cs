@@ -5,8 +5,8 @@ namespace OrderEntry2
 {
 	/// <summary>
 	/// The colour button under the names the chart screens' colour selectors call it by: Color is
-	/// the selected colour, SelectedColorChanged its change event, Caption the text beside the
-	/// swatch, Hint its tooltip.
+	/// the selected colour, SelectedColorChanged its change event, Caption and Label the text
+	/// beside the swatch, Hint its tooltip.
 	/// </summary>
 	public partial class ColorButton
 	{
@@ -23,6 +23,11 @@ namespace OrderEntry2
 		}
 
 		public string Caption
+		{
+			set { ButtonText = value; }
+		}
+
+		public string Label
 		{
 			set { ButtonText = value; }
 		}

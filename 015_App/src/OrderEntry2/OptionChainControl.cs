@@ -28,6 +28,7 @@ namespace OrderEntry2
     // The option trader's model; the bare name is also the namespace OptionTrader (OptionTrader/Ui).
     using OptionTrader = PricingLibrary.OptionTrader;
     using Paper = Trading.Orders.PaperOrder;
+    using RowState = OptionTrading.RowState;
 
     public partial class OptionChainControl : Control, IThemeable, ILocalizable
     {

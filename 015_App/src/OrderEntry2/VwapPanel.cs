@@ -7,7 +7,7 @@ using com.TalnoNor.Trading.util;
 
 namespace OrderEntry2
 {
-	public class VwapPanel : System.Windows.Forms.UserControl, IQuoteListener, Resources.IThemeable, ILocalizable
+	public partial class VwapPanel : System.Windows.Forms.UserControl, IQuoteListener, Resources.IThemeable, ILocalizable
 	{
 		private System.ComponentModel.IContainer components;
 		private BorderedPanel _borderShadowControl;

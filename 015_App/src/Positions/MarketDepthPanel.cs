@@ -2059,7 +2059,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     /// Accepts a value only if it parses to a number, is at least the property's minimum, and, when
     /// the minimum is non-zero, is an exact decimal multiple of it.
     /// </summary>
-    public static bool ValidateNumericProperty(PropertyItem dp, object o, out string err)
+    public static bool ValidateNumericProperty(global::Charting.DynProperty dp, object o, out string err)
     {
         double dv = 0;
         try
@@ -2099,7 +2099,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     /// <summary>
     /// Runs the numeric checks first. The value must then also parse as a decimal.
     /// </summary>
-    public static bool ValidateDecimalProperty(PropertyItem dp, object o, out string err)
+    public static bool ValidateDecimalProperty(global::Charting.DynProperty dp, object o, out string err)
     {
         if (!ValidateNumericProperty(dp, o, out err))
         {

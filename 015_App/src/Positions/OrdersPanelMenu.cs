@@ -236,7 +236,7 @@ namespace Positions
                         String message, title;
                         message = Localizer.GetString("panel.orders.AreYouSureYouWantToCloseAllOrdersByGroupId") + "?";
                         title = Localizer.GetString("panel.orders.ConfirmOrderCanceling");
-                        MessageBoxParamContainer<OrderConfirmationParameter> paramcontainer = new MessageBoxParamContainer<OrderConfirmationParameter>();
+                        ConfirmationParams<OrderConfirmationParameter> paramcontainer = new ConfirmationParams<OrderConfirmationParameter>();
                         paramcontainer.SetDictParameterText(new SortedDictionary<OrderConfirmationParameter, string>()
                         {
                              { OrderConfirmationParameter.OrderId,orderIds }

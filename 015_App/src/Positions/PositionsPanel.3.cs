@@ -224,7 +224,7 @@ namespace Positions
                     if (Visible)
                     {
                         bool hasControl = false;
-                        foreach (Control c in vertScrollbar.controls)
+                        foreach (Control c in vertScrollbar.Controls)
                         {
                             if (c.Visible && c != labelForHelp)
                             {
@@ -317,7 +317,7 @@ namespace Positions
             button.MinimumSize = new System.Drawing.Size(98, 22);
             button.Style = AdvancedButtonStyle.Style3;
             button.Visible = false;
-            vertScrollbar.controls.Add(button);
+            vertScrollbar.Controls.Add(button);
         }
         /// <summary>
         /// CheckOnClick lets each item toggle its own button. The MouseDown handler marks that the
@@ -547,7 +547,7 @@ namespace Positions
 
                 // The help label shares the scroller with the buttons and starts hidden.
                 // RefreshCommandButtons shows it when no button is visible.
-                vertScrollbar.controls.Add(labelForHelp);
+                vertScrollbar.Controls.Add(labelForHelp);
                 labelForHelp.Size = new System.Drawing.Size(300, 21);
                 labelForHelp.Name = "helpLabel";
                 labelForHelp.MaximumSize = new System.Drawing.Size(360, 21);

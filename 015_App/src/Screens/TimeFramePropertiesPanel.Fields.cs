@@ -10,7 +10,7 @@ namespace Screens
         private IContainer components;
 
         // The content panels of the time frame kinds by their key (the .cs piece fills it in its constructor).
-        private System.Collections.Generic.Dictionary<string, Controls2.ContentPanel> panelsByKey;
+        private System.Collections.Generic.Dictionary<string, AdvancedPanel> panelsByKey;
 
         private sealed partial class LambdaCache
         {

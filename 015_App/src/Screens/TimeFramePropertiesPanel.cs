@@ -23,7 +23,7 @@ namespace Screens
         public TimeFramePropertiesPanel()
         {
             InitializeComponent();
-            panelsByKey = new Dictionary<string, Controls2.ContentPanel>
+            panelsByKey = new Dictionary<string, AdvancedControls.AdvancedPanel>
             {
                 { "tick", tickPanel },
                 { "HeikenAshi", heikenAshiPanel },
@@ -529,14 +529,14 @@ namespace Screens
             }
             // Every panel is hidden first so that exactly one, or none for an unknown key, is left
             // visible.
-            foreach (Controls2.ContentPanel value in panelsByKey.Values)
+            foreach (AdvancedControls.AdvancedPanel value in panelsByKey.Values)
             {
                 value.Visible = false;
             }
             string selectedKey = this.SelectedAggregationKey;
             if (selectedKey != null && panelsByKey.ContainsKey(selectedKey))
             {
-                Controls2.ContentPanel panel = panelsByKey[selectedKey];
+                AdvancedControls.AdvancedPanel panel = panelsByKey[selectedKey];
                 if (panel != null)
                 {
                     // The height is fitted before the panel is shown, so the new layout is applied

@@ -104,5 +104,43 @@ namespace AdvancedControls
 		public void SetCoefficient(decimal coefficient) => Coefficient = coefficient;
 
 		public void SetStep(decimal step) => Increment = step;
+
+		public void SetCtrlIncrement(decimal increment) => CtrlIncrement = increment;
+
+		public void SetAltIncrement(decimal increment) => AltIncrement = increment;
+
+		public void SetWheelIncrement(decimal increment) => WheelIncrement = increment;
+
+		public void SetReadOnly(bool readOnly) => ReadOnly = readOnly;
+
+		public void SetKeyDownHandler(KeyEventHandler handler) => KeyDownHandler = handler;
+
+		public void SetTradingNumeric(bool tradingNumeric) => TradingNumeric = tradingNumeric;
+
+		public void SetButtonGroupLocation(AdvancedButtonGroupLocation location) => LocationStyle = location;
+
+		public void SetButtonsLocation(AdvancedButtonGroupLocation location) => LocationStyle = location;
+
+		public decimal GetMaximum() => Maximum;
+
+		public void SetShowUpDown(bool show) => ShowControlButtons = show;
+
+		/// <summary>Nothing is typed in the box (a range end left open).</summary>
+		public bool IsEmpty() => string.IsNullOrWhiteSpace(InputText);
+
+		/// <summary>The asset's precision (its Point, digits after the separator) and its smallest change as the step.</summary>
+		public void SetVisiblePrecision(int digits) => DecimalPlaces = digits;
+
+		public void SetPoint(int digits) => DecimalPlaces = digits;
+
+		public void SetMinimumStep(decimal step) => Increment = step;
+
+		public void SetDigits(int digits) => DecimalPlaces = digits;
+
+		public void SetStepAmount(decimal step) => Increment = step;
+
+		public void SetMaximumValue(decimal maximum) => Maximum = maximum;
+
+		public void SetMinimumValue(decimal minimum) => Minimum = minimum;
 	}
 }

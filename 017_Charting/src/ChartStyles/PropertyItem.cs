@@ -350,6 +350,11 @@ namespace ChartStyles
         // its default value, its combo items, the names of the settings that depend on it, and its decimals.
         public int ValueGroup { get { return SortIndex; } set { SortIndex = value; } }
         public string CategoryItemName { get { return ParentGroup; } set { ParentGroup = value; } }
+        // The heatmap settings (015 Heatmap2/HeatmapSettings.cs) name the same two: ObjectId the place in the group,
+        // GroupId the "#1#title" group; and they find a setting by its name with getElementByKey.
+        public int ObjectId { get { return SortIndex; } set { SortIndex = value; } }
+        public string GroupId { get { return ParentGroup; } set { ParentGroup = value; } }
+        public static PropertyItem getElementByKey(ArrayList properties, string name) { return Find(properties, name); }
         public bool _dependence { get { return Enabled; } set { Enabled = value; } }
         public object defValue { get { return CompareValue; } set { CompareValue = value; } }
         public object DefValue { get { return DefaultValue; } set { DefaultValue = value; } }

@@ -53,7 +53,7 @@ namespace Charting
         protected override List<DataBoxWindow.InfoWindowItem> GetCandidatesToDraw()
         {
             List<DataBoxWindow.InfoWindowItem> list = new List<DataBoxWindow.InfoWindowItem>();
-            foreach (KeyValuePair<DataBoxWindow.InfoWindowItemType, DataBoxWindow.InfoWindowItem> item in cry)
+            foreach (KeyValuePair<InfoWindowItemType, DataBoxWindow.InfoWindowItem> item in cry)
             {
                 list.Add(cry[item.Key]);
             }
@@ -117,16 +117,16 @@ namespace Charting
         /// Keys are string hash codes cast to the item type, so two broker names with equal hashes
         /// would overwrite each other. An empty or missing selection yields an empty dictionary.
         /// </summary>
-        protected override Dictionary<DataBoxWindow.InfoWindowItemType, DataBoxWindow.InfoWindowItem> InitItems()
+        protected override Dictionary<InfoWindowItemType, DataBoxWindow.InfoWindowItem> InitItems()
         {
-            Dictionary<DataBoxWindow.InfoWindowItemType, DataBoxWindow.InfoWindowItem> items = new Dictionary<DataBoxWindow.InfoWindowItemType, DataBoxWindow.InfoWindowItem>();
+            Dictionary<InfoWindowItemType, DataBoxWindow.InfoWindowItem> items = new Dictionary<InfoWindowItemType, DataBoxWindow.InfoWindowItem>();
             if (biv == null || biv.__n24b1a91fe3d81b95e078b169() == 0)
             {
                 return items;
             }
             string text = "Selected brokers:";
             Color headerColor = Color.FromArgb(255, 179, 0);
-            items[(DataBoxWindow.InfoWindowItemType)text.GetHashCode()] = new DataBoxWindow.InfoWindowItem
+            items[(InfoWindowItemType)text.GetHashCode()] = new DataBoxWindow.InfoWindowItem
             {
                 haa = text,
                 KeyBrush = headerColor,
@@ -134,7 +134,7 @@ namespace Charting
                 hab = ""
             };
             // A blank spacer row sits between the header and the broker lines.
-            items[(DataBoxWindow.InfoWindowItemType)"empty".GetHashCode()] = new DataBoxWindow.InfoWindowItem
+            items[(InfoWindowItemType)"empty".GetHashCode()] = new DataBoxWindow.InfoWindowItem
             {
                 haa = " ",
                 hac = Font,
@@ -145,7 +145,7 @@ namespace Charting
             foreach (string item in biv.__n7b60ea34767ebfd309c84602(Instrument))
             {
                 string line = bullet + " " + item;
-                items[(DataBoxWindow.InfoWindowItemType)item.GetHashCode()] = new DataBoxWindow.InfoWindowItem
+                items[(InfoWindowItemType)item.GetHashCode()] = new DataBoxWindow.InfoWindowItem
                 {
                     haa = line,
                     KeyBrush = itemColor,

@@ -1696,6 +1696,8 @@ namespace Charting
         public int PropertyOrder { get { return this.SortIndex; } set { this.SortIndex = value; } }
         public object[] ArgAsObject { get { return this.Items; } set { this.Items = value; } }
         public bool Enable { get { return this.IsEnabledFlag; } set { this.IsEnabledFlag = value; } }
+        public bool Enabled { get { return this.IsEnabledFlag; } set { this.IsEnabledFlag = value; } }
+        public double GetMinimum() { return this.MinValue; }
         public List<string> LinkedProperties { get { return this.DependentNames; } set { this.DependentNames = value; } }
         public com.TalnoNor.Trading.util.FileFolderSelectorType Filter { get { return this.SelectorType; } set { this.SelectorType = value; } }
         // The value of the linked property for which this one is shown (CompareValue).

@@ -121,6 +121,7 @@ namespace Charting
 		public bool IsFunctionAvailable(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool HasAccountFunction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool IsEnabled(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool IsEnabled(string name) { return this.IsFunctionAllowed(name); }
 		public bool AreFunctionsEnabled(string name) { return this.IsFunctionAllowed(name); }
 		public bool IsOptionEnabled(string name) { return this.IsFunctionAllowed(name); }
 		public bool IsFunctional(string name) { return this.IsFunctionAllowed(name); }
@@ -242,6 +243,7 @@ namespace Charting
 		public Accounts2.IAccountRepository Accounts { get { return this.GetAccountCache(); } }
 		public Accounts2.IAccountRepository axsl { get { return this.GetAccountCache(); } }
 		public Accounts2.IAccountRepository GetAccountManager() { return this.GetAccountCache(); }
+		public Accounts2.IAccountRepository GetAccountsDataCache() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository AccountManager { get { return this.GetAccountCache(); } }
 
 		public User GetUserByLogin(string login) { return this.DCache?.AccountCache?.FindUserByLogin(login); }

@@ -10,6 +10,13 @@ namespace OrderTypes
 	{
 		public ComparisonOperator OperatorType;
 
+		/// <summary>The comparison (the alert condition editor's name for OperatorType).</summary>
+		public ComparisonOperator Operator
+		{
+			get { return OperatorType; }
+			set { OperatorType = value; }
+		}
+
 		public string Label;
 
 		private ConditionValue value = new ConditionValue();

@@ -118,6 +118,9 @@ namespace OrderTypes
 		/// </summary>
 		public IInstrument InstrumentInfo => this.instrument;
 
+		/// <summary>The instrument on its route, under the modify-order panel's name.</summary>
+		public IInstrument InstrumentRoute => this.instrument;
+
 		public DataCache2 Cache => this.dataCache;
 
 		// The getters the positions and orders panels and the order entry call on both kinds.
@@ -155,6 +158,8 @@ namespace OrderTypes
 		public DataCache2 GetConnection() => this.dataCache;
 
 		public ProductType ProductType => this.ProductCategory;
+
+		public ProductType Product => this.ProductCategory;
 
 		public void AddChangedHandler(EventHandler handler) => this.Changed += handler;
 

@@ -15,6 +15,7 @@ using Parties;
 using Resources;
 using Mvc;
 using Commands;
+using ChartElement = Charting.ChartIndicatorBase;
 
 namespace App.Panels{
 	[ScreenName("AdvancedChartPanel")]

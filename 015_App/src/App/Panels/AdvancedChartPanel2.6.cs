@@ -28,6 +28,7 @@ using TradingCommands;
 using ChartsExecutorTarget = com.TalnoNor.Trading.controls.ChartsExecutorTarget;
 using DialogResult = System.Windows.Forms.DialogResult;
 using IScreenHost = ChartStyles.ChartPanelContext;
+using ChartElement = Charting.ChartIndicatorBase;
 
 #endregion
 

@@ -20,6 +20,7 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
+using ChartElement = Charting.ChartIndicatorBase;
 
 namespace App.Panels
 {

@@ -380,7 +380,7 @@ namespace App.Panels
                         // CopyTo runs after the instrument setup, so the saved field values
                         // overwrite whatever the constructor and RestoreQuantity produced.
                         clonedOrders[i].CopyTo(clonedOrder);
-                        var item = new BasketOrderItem(clonedOrder, _app, _app.CurrentSessionSettings());
+                        var item = new BasketOrderItem(clonedOrder, _app, _app.CurrentSessionSettings);
                         AddItemRow(item);
                         UpdateLinkedEditable(item);
                     }
@@ -1481,7 +1481,7 @@ namespace App.Panels
                         item.Order.RefreshState();
                         if (item.Order.GetInstrument() != null)
                         {
-                            var instruments = (InstrumentCache) Core2.AppContext.AppSession().FeatureFlags.Instruments();
+                            var instruments = (InstrumentCache) Core2.AppContext.AppSession().FeatureFlags.Instruments;
                             item.Order.SetInstrument(instruments.GetByDescription(item.Order.GetInstrument()?.InstrumentDescription));
                         }
                     }
@@ -1627,7 +1627,7 @@ namespace App.Panels
         public override void SymbolLinking_In(InstrumentDescription newName, ApplicationPanelBase app = null)
         {
             base.SymbolLinking_In(newName, app);
-            _linkedInstrument = ((InstrumentCache) _app.FeatureFlags.Instruments()).GetByDescription(newName);
+            _linkedInstrument = ((InstrumentCache) _app.FeatureFlags.Instruments).GetByDescription(newName);
             if (_tradeList2 != null)
             {
                 var data = new object[_tradeList2.Rows.Count];
@@ -1649,7 +1649,7 @@ namespace App.Panels
 
                 for (var i = 0; i < items.Count; i++)
                 {
-                    var instrument = ((InstrumentCache) _app.FeatureFlags.Instruments()).GetByDescription(newName);
+                    var instrument = ((InstrumentCache) _app.FeatureFlags.Instruments).GetByDescription(newName);
                     if (instrument != null)
                     {
                         items[i].Order.SetInstrumentDescription(instrument.InstrumentDescription);
@@ -1822,12 +1822,12 @@ namespace App.Panels
         /// </summary>
         public virtual void addSymbol(InstrumentDescription symbol)
         {
-            var instrument = ((InstrumentCache) _app.FeatureFlags.Instruments()).GetByDescription(symbol);
+            var instrument = ((InstrumentCache) _app.FeatureFlags.Instruments).GetByDescription(symbol);
             if (instrument != null)
             {
                 var order = new BasketOrder2(instrument, Core);
                 order.SetAccountName(GetAccount().ToString());
-                var item = new BasketOrderItem(order, _app, _app.CurrentSessionSettings());
+                var item = new BasketOrderItem(order, _app, _app.CurrentSessionSettings);
                 AddItemRow(item);
                 UpdateMaximalAmount();
             }
@@ -1846,7 +1846,7 @@ namespace App.Panels
                     return;
                 }
 
-                var item = new BasketOrderItem(basketOrder, _app, _app.CurrentSessionSettings());
+                var item = new BasketOrderItem(basketOrder, _app, _app.CurrentSessionSettings);
                 AddItemRow(item);
                 UpdateMaximalAmount();
             }
@@ -2628,7 +2628,7 @@ namespace App.Panels
                 }
 
                 var solvedOrderType = false;
-                var instrument = ((InstrumentCache) session.FeatureFlags.Instruments()).GetByDescription(item.Order.GetInstrumentDescription());
+                var instrument = ((InstrumentCache) session.FeatureFlags.Instruments).GetByDescription(item.Order.GetInstrumentDescription());
                 if (instrument != null && ((CachedInstrument) instrument).DataCache != null)
                 {
                     var routeName = InstrumentFormatter.NormalizeRouteName(item.Order.GetInstrumentDescription().RouteName);
@@ -2728,7 +2728,7 @@ namespace App.Panels
                         try
                         {
                             var account = _app.FeatureFlags.Accounts().GetByName(accountName);
-                            var instruments = (InstrumentCache) Core2.AppContext.AppSession().FeatureFlags.Instruments();
+                            var instruments = (InstrumentCache) Core2.AppContext.AppSession().FeatureFlags.Instruments;
                             // The symbol is dropped when the new account's cache does not know it
                             // but does have subscribed symbols. The cast throws for an unknown
                             // account, and that is swallowed below.
@@ -2872,7 +2872,7 @@ namespace App.Panels
                             // divided back to lots. For example, 50 with a LotSize of 10 stores 5.
                             // Max quantity is reset to match, and the column 29 limits follow the
                             // 10% rule from UpdateGridViewRow.
-                            order.SetQuantity(!_app.CurrentSessionSettings().CalculateInSum()
+                            order.SetQuantity(!_app.CurrentSessionSettings.CalculateInSum()
                                                   ? (double) value / order.GetInstrument().LotSize
                                                   : (double) value);
                             order.SetMaxQuantity(order.GetQuantity());
@@ -3077,7 +3077,7 @@ namespace App.Panels
                     case 29:
                         if (order.GetInstrument() != null)
                         {
-                            order.SetMaxQuantity(!_app.CurrentSessionSettings().CalculateInSum()
+                            order.SetMaxQuantity(!_app.CurrentSessionSettings.CalculateInSum()
                                                      ? (double) value / order.GetInstrument().LotSize
                                                      : (double) value);
                         }

@@ -80,6 +80,11 @@ namespace com.TalnoNor.Trading.util
 
         public static DateTime GetServerNow() { return Utils.ServerTime; }
 
+        /// <summary>The program setting "chartMouseWheelAction": whether the wheel zooms the chart with or without Shift.</summary>
+        public static ChartStyles.WheelZoomMode chartMouseWheelAction = ChartStyles.WheelZoomMode.WithoutShift;
+
+        public static ChartStyles.WheelZoomMode WheelZoomMode => chartMouseWheelAction;
+
         /// <summary>The server's current time (the time-and-sales and aggressor panels cap their periods with it).</summary>
         public static DateTime __ncc2d7961bc5e06ffccdd308b() { return Utils.ServerTime; }
 

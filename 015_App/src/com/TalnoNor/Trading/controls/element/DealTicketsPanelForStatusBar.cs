@@ -8,14 +8,14 @@ using AccountPerformance;
 using App.ConnectionSetup;
 using com.TalnoNor.Trading.util;
 using StatusBar = OrderEntry2.StatusBarControl;
-using ITooltiper = AppPaths.ITooltiper;
+using ITooltiper = Resources.ITooltip;
 using TooltiperType = AppPaths.TooltiperType;
-using IAreaLayer = AppPaths.IAreaLayer;
+using IAreaLayer = Charting.ILocalizable;
 
 namespace com.TalnoNor.Trading.controls.element
 {
     [Obfuscation(Exclude = true, ApplyToMembers = false)]
-    public class DealTicketsPanelForStatusBar : NewStatusBarPanelBase
+    public partial class DealTicketsPanelForStatusBar : NewStatusBarPanelBase
     {
         #region --Fields [PRIVATE]--
 

@@ -4,10 +4,10 @@ using System.Reflection;
 using System.Windows.Forms;
 using App.ConnectionSetup;
 using StatusBar = OrderEntry2.StatusBarControl;
-using ITooltiper = AppPaths.ITooltiper;
+using ITooltiper = Resources.ITooltip;
 using TooltiperType = AppPaths.TooltiperType;
 using IDataTooltiper = AppPaths.IDataTooltiper;
-using IAreaLayer = AppPaths.IAreaLayer;
+using IAreaLayer = Charting.ILocalizable;
 
 namespace com.TalnoNor.Trading.controls.element
 {
