@@ -49,6 +49,7 @@ public class AppContext2
 	public Drawing.AppFonts FontSettings { get { return this.GetFonts(); } }
 	public Drawing.AppFonts FontsScheme { get { return this.GetFonts(); } }
 	public Drawing.AppFonts GetSkin() { return this.GetFonts(); }
+	public Drawing.AppFonts GetStyle() { return this.GetFonts(); }
 
 	/// <summary>
 	/// The handler (any parameterless delegate) runs each time the theme changes.

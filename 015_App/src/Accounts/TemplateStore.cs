@@ -13,7 +13,7 @@ namespace Accounts
 	/// over the program's. A missing or unreadable template is null, and the panel keeps the defaults
 	/// of its code.
 	/// </summary>
-	public class TemplateStore
+	public partial class TemplateStore
 	{
 		private static readonly TemplateStore instance = new TemplateStore();
 

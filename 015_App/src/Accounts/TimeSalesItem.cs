@@ -319,7 +319,7 @@ namespace Accounts
 				// instrument shows the full 1.23456 rather than cutting digits off.
 				decimal value = (decimal)this.price;
 				bool hasExtraDigits = value != Math.Round(value, this.instrument.getPrecision());
-				if (this.instrument.InstrType != InstrumentTypeEnum.CURRENCY && hasExtraDigits)
+				if (this.instrument.InstrType != InstrumentTypeEnum.FOREX && hasExtraDigits)
 				{
 					return value.ToString();
 				}

@@ -14,6 +14,7 @@ using OrderEntry2;
 using Resources;
 using Screens;
 using App.Shared;
+using NameInputDialog = App.ConnectionSetup.RenameDialog;
 
 namespace ChartTemplates
 {
@@ -171,7 +172,7 @@ namespace ChartTemplates
                 ++templateIndex;
 
             var newName = $"{newTemplatePrefix} {templateIndex}";
-            var templateName = NameInputDialog.AskName(newName, false, Localizer.GetString("chart.TemplateList.TemplateName"), null, NameRules.InvalidChars, IsNameValid, null);
+            var templateName = NameInputDialog.ShowRenameDialog(newName, false, Localizer.GetString("chart.TemplateList.TemplateName"), null, NameRules.InvalidChars, IsNameValid, null);
 
             // An empty or null result means the dialog was cancelled, and nothing is saved.
             if (!string.IsNullOrEmpty(templateName))
@@ -227,7 +228,7 @@ namespace ChartTemplates
             {
                 if (item.Tag is TemplateDescription templateDescription)
                 {
-                    var templateName = NameInputDialog.AskName(templateDescription.name, false,
+                    var templateName = NameInputDialog.ShowRenameDialog(templateDescription.name, false,
                         Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Rename"), null, NameRules.InvalidChars,
                         IsNameValid, null);
 

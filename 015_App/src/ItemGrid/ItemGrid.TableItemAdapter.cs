@@ -13,6 +13,8 @@ namespace ItemGrid {
 
 		public bool HasOverrides => valueOverrides.Count > 0;
 		public string ItemId => tableItem.ItemId;
+		/// <summary>The wrapped grid item.</summary>
+		public T ItemData => tableItem;
 
 		/// <summary>
 		/// Passes null to the base class; account and instrument lookups go through the wrapped

@@ -261,7 +261,7 @@ namespace MarketDepth
 			{
 				inLots = true;
 			}
-			else if (mdLotsMode == LotsMode.Units)
+			else if (mdLotsMode == LotsMode.RealSize)
 			{
 				inLots = false;
 			}
@@ -341,7 +341,7 @@ namespace MarketDepth
 					{
 						inLots = true;
 					}
-					else if (aoap == LotsMode.Units)
+					else if (aoap == LotsMode.RealSize)
 					{
 						inLots = false;
 					}
@@ -405,7 +405,7 @@ namespace MarketDepth
 					{
 						inLots = true;
 					}
-					else if (aoap == LotsMode.Units)
+					else if (aoap == LotsMode.RealSize)
 					{
 						inLots = false;
 					}

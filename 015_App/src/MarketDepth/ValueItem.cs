@@ -7,6 +7,7 @@ using ITableItem2;
 using com.TalnoNor.Trading.util;
 using Accounts;
 using AccountSelection;
+using BAMB = OrderTypes.ExpiryDate;
 
 namespace MarketDepth
 {
@@ -272,7 +273,7 @@ namespace MarketDepth
         protected override string GetValueLabel(object o)
         {
             // A year of 1 marks an unset date, shown as an empty cell.
-            if (o == null || ((BAMB)o).__nd1fcb9319a64b0369628672a.Year == 1)
+            if (o == null || ((BAMB)o).Date.Year == 1)
             {
                 return "";
             }
@@ -303,7 +304,7 @@ namespace MarketDepth
         {
             // Produces an optional prefix and " - ", then day, localized month name and year, e.g.
             // a prefix A with 5 March 2024 gives "A - 5 <March> 2024".
-            return (String.IsNullOrEmpty(expDateSerieInfo.BQMB) ? "" : expDateSerieInfo.BQMB + " - ") + expDateSerieInfo.__nd1fcb9319a64b0369628672a.Day + " " + Localizer.GetString("general.month." + expDateSerieInfo.__nd1fcb9319a64b0369628672a.Month) + " " + expDateSerieInfo.__nd1fcb9319a64b0369628672a.Year;
+            return (String.IsNullOrEmpty(expDateSerieInfo.SeriesGroupName) ? "" : expDateSerieInfo.SeriesGroupName + " - ") + expDateSerieInfo.Date.Day + " " + Localizer.GetString("general.month." + expDateSerieInfo.Date.Month) + " " + expDateSerieInfo.Date.Year;
         }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
+using OrderEntry2;
 
 namespace OrderEntry
 {

@@ -1,4 +1,6 @@
 using AccountGroup = OrderTypes.AccountGroup;
+using AccountGroupHandler = OrderTypes.AccountGroupHandler;
+using GroupAccountHandler = OrderTypes.AccountHandler;
 namespace OrderEntry2
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

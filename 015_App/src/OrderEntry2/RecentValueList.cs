@@ -18,10 +18,12 @@ namespace OrderEntry2
 		}
 
 		// The number of values held.
-		public int axrw => values.Count;
+		public int Count => values.Count;
+
+		public int axrw => Count;
 
 		// Records a value; true when the list changed (false when it already was the newest).
-		public bool aiva(T value)
+		public bool Push(T value)
 		{
 			var comparer = EqualityComparer<T>.Default;
 			if (values.Count > 0 && comparer.Equals(values[values.Count - 1], value))
@@ -35,6 +37,11 @@ namespace OrderEntry2
 				values.RemoveAt(0);
 			}
 			return true;
+		}
+
+		public bool aiva(T value)
+		{
+			return Push(value);
 		}
 
 		public IEnumerator<T> GetEnumerator()

@@ -35,9 +35,9 @@ namespace PositionInfo
 			this.DoubleBuffered = true;
 			this.talnoNor_Markets_Form = new PositionInfoPanel(sessionSettings);
 			this.synchronizer = new ChartPanelHost(this);
-			this.synchronizer.RefreshPaintCache = new RefreshHandler(this.SynchronizerRefresh);
-			this.synchronizer.PaintAction = new PaintHandler(this.DrawGraphics);
-			JalleTor.SolveBindings(this.synchronizer);
+			this.synchronizer.RefreshCallback = new RefreshHandler(this.SynchronizerRefresh);
+			this.synchronizer.PaintCallback = new PaintHandler(this.DrawGraphics);
+			ChartHostRegistry.Register(this.synchronizer);
 		}
 
 		private void SynchronizerRefresh()
@@ -66,10 +66,10 @@ namespace PositionInfo
 				// The Graphics cannot be used while its HDC is held, so the whole copy runs
 				// between GetHdc and ReleaseHdc. Width and height come from UpdateSize.
 				IntPtr hdc = c.GetHdc();
-				IntPtr compatibleHDC = JalleTor.GetCompatibleHDC(hdc);
-				GdiNative.SelectObject(compatibleHDC, this.synchronizer.Bitmap);
-				JalleTor.BitBlt(hdc, 0, 0, this.width, this.height, compatibleHDC, 0, 0, JalleTor.TernaryRasterOperations.SRCCOPY);
-				JalleTor.DeleteDC(compatibleHDC);
+				IntPtr compatibleHDC = ChartHostRegistry.CreateCompatibleDC(hdc);
+				GdiNative.SelectObject(compatibleHDC, this.synchronizer.BitmapHandle);
+				ChartHostRegistry.BitBlt(hdc, 0, 0, this.width, this.height, compatibleHDC, 0, 0, ChartHostRegistry.TernaryRasterOperations.SRCCOPY);
+				ChartHostRegistry.DeleteDC(compatibleHDC);
 				c.ReleaseHdc(hdc);
 			}
 			catch
@@ -110,14 +110,14 @@ namespace PositionInfo
 			{
 				this.ClearHover();
 			}
-			this.synchronizer.RenderFrame = true;
+			this.synchronizer.NeedsRedraw = true;
 		}
 
 		protected override void OnMouseLeave(EventArgs e)
 		{
 			this.ClearHover();
 			this.talnoNor_Markets_Form.ResetHover(e);
-			this.synchronizer.RenderFrame = true;
+			this.synchronizer.NeedsRedraw = true;
 		}
 
 		protected override void OnResize(EventArgs e)
@@ -140,7 +140,7 @@ namespace PositionInfo
 				return;
 			}
 			this.synchronizer.SetSize(this.width, this.height);
-			this.synchronizer.RenderFrame = true;
+			this.synchronizer.NeedsRedraw = true;
 		}
 
 		public void ThemeChanged()
@@ -150,12 +150,12 @@ namespace PositionInfo
 			// This field is static, so one cursor is shared by every FooterPanel and is replaced
 			// by whichever panel last handled a theme change.
 			FooterPanel._handCursor = AppContext2.Current2().ThemeColors.GetCursor(AppContext2.Current2().ThemeColors.Chart_BilletHoverCursor);
-			this.synchronizer.RenderFrame = true;
+			this.synchronizer.NeedsRedraw = true;
 		}
 
 		public void RequestRedraw()
 		{
-			this.synchronizer.RenderFrame = true;
+			this.synchronizer.NeedsRedraw = true;
 		}
 
 		public void ResetState()
@@ -214,7 +214,7 @@ namespace PositionInfo
             {
 				this.talnoNor_Markets_Form.Localize();
 			}
-			this.synchronizer.RenderFrame = true;
+			this.synchronizer.NeedsRedraw = true;
 		}
 
 		private void ClearHover()
@@ -233,7 +233,7 @@ namespace PositionInfo
 			{
 				if (this.synchronizer != null)
 				{
-					JalleTor.ClearBindings(this.synchronizer);
+					ChartHostRegistry.Unregister(this.synchronizer);
 					this.synchronizer.Dispose();
 					this.synchronizer = null;
 				}

@@ -150,7 +150,7 @@ namespace RssManagement {
                 current.ResetState();
             } else {
 
-                current.SetTextBoxState(AdvancedTextBoxState.Invalid, "", false);
+                current.SetTextBoxState(AdvancedTextBoxState.Error, "", false);
             }
         }
 

@@ -29,7 +29,7 @@ namespace Scalper
 
 		public int Compare(Order x, Order y)
 		{
-			return DateTime.Compare(((ITrade)x).GetPlacedTime(), ((ITrade)y).GetPlacedTime());
+			return DateTime.Compare(x.GetCreationTime(), y.GetCreationTime());
 		}
 	}
 }

@@ -12,6 +12,7 @@ using LorbeVik.Cache.Instruments;
 
 using PopUpType = Scalper.CancelPopType;
 using PenSettings = ChartStyles.LineStyle;
+using InstrumentInfo = Trading.Orders.IInstrument;
 namespace Scalper
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

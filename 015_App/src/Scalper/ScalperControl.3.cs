@@ -67,9 +67,9 @@ namespace Scalper
 			textFormat = RenderResources.DefaultStringFormat.Clone() as System.Drawing.StringFormat;
 			tooltipWidth = 200;
 			autoCenter = true;
-			quoteSnapshots = new System.Collections.Generic.List<QuoteSnapshot>();
-			maxSnapshots = 2000;
-			quote3Records = new System.Collections.Generic.List<Quote3Record>();
+			quoteHistory = new System.Collections.Generic.List<QuoteSnapshot>();
+			maxQuoteHistory = 2000;
+			tradeHistory = new System.Collections.Generic.List<Quote3Record>();
 			quote3Depth = 10;
 			priceLevels = new System.Collections.Generic.List<PriceLevelInfo>();
 			buyOrderLines = new System.Collections.Generic.List<OrderLine>();

@@ -483,10 +483,10 @@ namespace Scalper
         {
             var gr = e.Graphics;
             var gr_hdc = gr.GetHdc();
-            var tmp = Core2.ChartHostRegistry.CreateCompatibleDc(gr_hdc);
+            var tmp = Core2.ChartHostRegistry.CreateCompatibleDC(gr_hdc);
             Native.GdiNative.SelectObject(tmp, chartHost.BitmapHandle);
-            Core2.ChartHostRegistry.BitBlt(gr_hdc, 0, 0, clientWidth, clientHeight, tmp, 0, 0, Core2.ChartHostRegistry.RasterOperation.SourceCopy);
-            Core2.ChartHostRegistry.DeleteDc(tmp);
+            Core2.ChartHostRegistry.BitBlt(gr_hdc, 0, 0, clientWidth, clientHeight, tmp, 0, 0, Core2.ChartHostRegistry.TernaryRasterOperations.SRCCOPY);
+            Core2.ChartHostRegistry.DeleteDC(tmp);
             // The device context must be released before the Graphics object can be used again.
             gr.ReleaseHdc(gr_hdc);
         }

@@ -18,6 +18,7 @@ using System.Drawing.Drawing2D;
 
 using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
 using DepthSide = Positions.DepthSource;
+using GInstrument = Trading.Orders.IInstrument;
 namespace Scalper
 {
     public partial class ScalperControl : System.Windows.Forms.Control, IHRCore, IQuoteListener, IPropertyProvider, IHRInternalUse

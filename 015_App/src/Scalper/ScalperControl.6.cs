@@ -16,6 +16,7 @@ using com.TalnoNor.Trading.util;
 using AppContext = Core2.AppContext;
 
 using OrderBase = OrderTypes.PositionBase;
+using InstrumentInfo = Trading.Orders.IInstrument;
 namespace Scalper
 {
 	/// <summary>

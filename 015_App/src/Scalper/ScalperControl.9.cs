@@ -8,6 +8,7 @@ using OrderEntry;
 using Resources;
 
 using OrderSide = App.Alerts.OffsetType;
+using ITrade = OrderTypes.PositionBase;
 namespace Scalper
 {
 	public partial class ScalperControl : Control, ITradingDropDownCaller, IQuoteListener, IPropertyProvider, ITradingPriceBox

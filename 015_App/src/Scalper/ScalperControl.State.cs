@@ -196,7 +196,8 @@ namespace Scalper
 		private int maxRowHeight;
 		private int quantityLevels;
 		private int tooltipWidth;
-		private int maxSnapshots;
+		private System.Collections.Generic.List<QuoteSnapshot> quoteHistory;
+		private System.Collections.Generic.List<Quote3Record> tradeHistory;
 		private int maxQuoteHistory;
 		private int maxTradeHistory;
 		private int quote3Depth;

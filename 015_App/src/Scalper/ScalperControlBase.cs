@@ -138,9 +138,9 @@ namespace Scalper
 			DoubleBuffered = true;
 			// Получаем буфер для рисования
 			this.GraphicsBuffer = new Core2.ChartPanelHost(this);
-			GraphicsBuffer.Painter = new Resources.PaintHandler(DrawingInternalDelegate);
-			GraphicsBuffer.Refresher = new RefreshHandler(RefreshSafe);
-			// The buffer is registered so that it can be repainted through Painter when it is
+			GraphicsBuffer.PaintCallback = new Core2.PaintHandler(DrawingInternalDelegate);
+			GraphicsBuffer.RefreshCallback = new RefreshHandler(RefreshSafe);
+			// The buffer is registered so that it can be repainted through PaintCallback when it is
 			// marked dirty; Dispose unregisters it.
 			Core2.ChartHostRegistry.Register(GraphicsBuffer);
 			this.ScalperParam = new Scalper2.ScalperLadder();
@@ -203,7 +203,7 @@ namespace Scalper
 		public void MarkDirty()
 		{
 			if (GraphicsBuffer != null)
-				GraphicsBuffer.IsDirty = true;
+				GraphicsBuffer.NeedsRedraw = true;
 		}
 
 		/// <summary>
@@ -259,7 +259,7 @@ namespace Scalper
 				ScalperParam.PriceQueue.TryDequeue(out value);
 				ScalperParam.CurrentPrice = value;
 				InterestLevelCalculation();
-				GraphicsBuffer.IsDirty = true;
+				GraphicsBuffer.NeedsRedraw = true;
 			}
 		}
 		protected override void OnPaint(PaintEventArgs e)
@@ -270,8 +270,8 @@ namespace Scalper
 			// up.
 			IntPtr hDC = gr.GetHdc();
 			IntPtr hDCMemory = Core2.ChartHostRegistry.CreateCompatibleDC(hDC);
-			GdiNative.SelectObject(hDCMemory, GraphicsBuffer.Bitmap);
-			Core2.ChartHostRegistry.BitBlt(hDC, 0, 0, GraphicsWidth, GraphicsHeight, hDCMemory, 0, 0, Core2.ChartHostRegistry.RasterOp.SrcCopy);
+			Interop.GdiNative.SelectObject(hDCMemory, GraphicsBuffer.BitmapHandle);
+			Core2.ChartHostRegistry.BitBlt(hDC, 0, 0, GraphicsWidth, GraphicsHeight, hDCMemory, 0, 0, Core2.ChartHostRegistry.TernaryRasterOperations.SRCCOPY);
 			Core2.ChartHostRegistry.DeleteDC(hDCMemory);
 			gr.ReleaseHdc(hDC);
 		}
@@ -290,8 +290,8 @@ namespace Scalper
 				// zero then.
 				if (GraphicsWidth > 0 && GraphicsHeight > 0)
 				{
-					GraphicsBuffer.Resize(GraphicsWidth, GraphicsHeight);
-					GraphicsBuffer.IsDirty = true;
+					GraphicsBuffer.SetSize(GraphicsWidth, GraphicsHeight);
+					GraphicsBuffer.NeedsRedraw = true;
 				}
 				base.OnResize(e);
 				LayoutRenderers();
@@ -643,7 +643,7 @@ namespace Scalper
 
 			if (IsRedrawNeeded)
 			{
-				GraphicsBuffer.IsDirty = true;
+				GraphicsBuffer.NeedsRedraw = true;
 				IsRedrawNeeded = false;
 			}
 		}

@@ -13,6 +13,7 @@ using Rules;
 using OrderSide = App.Alerts.OffsetType;
 using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
+using ITrade = OrderTypes.PositionBase;
 namespace Scalper
 {
 	public partial class ScalperControl

@@ -10,6 +10,8 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using ChartMode = Scalper.HitTestArea;
+using __na7f8801c06be0fead0fb6cf4 = OrderTypes.PositionBase;
+using HitTestResult = Scalper.HitTestInfo2;
 namespace Scalper
 {
     public partial class ScalperRenderer : Resources.__nedcd7f000dc37cd1a53d757a
@@ -890,7 +892,7 @@ namespace Scalper
                     for (int posIndex = 0; posIndex < posesToDraw.Count; posIndex++)
                     {
                         IPosition curPos = posesToDraw[posIndex];
-                        double posTickValue = scale.AlignPrice(((__na7f8801c06be0fead0fb6cf4)curPos).__n6f52a8b3e53f75240b006b37());
+                        double posTickValue = scale.AlignPrice(((__na7f8801c06be0fead0fb6cf4)curPos).GetPrice());
 
                         bool onlyOnSpread = true;
 
@@ -913,7 +915,7 @@ namespace Scalper
                             {
                                 // Side code 10000 is treated as buy and any other value as sell.
                                 // The flags already recorded for the tick are ORed in.
-                                HighlightFlags currPosDrawingOrderInfo = (((__na7f8801c06be0fead0fb6cf4)curPos).__nec9f1523eea6516abace8136() == 10000 ? HighlightFlags.Buy : HighlightFlags.Sell) | drawingOrderInfo;
+                                HighlightFlags currPosDrawingOrderInfo = (((__na7f8801c06be0fead0fb6cf4)curPos).GetSide() == 10000 ? HighlightFlags.Buy : HighlightFlags.Sell) | drawingOrderInfo;
                                 positionDrawingInfosCacheDic[posTickValue] = currPosDrawingOrderInfo;
 
                                 int curSerialTickY = scale.PriceToY(posTickValue, rect.Top, height, bid, ask);
@@ -971,13 +973,13 @@ namespace Scalper
                                 }
                                 else
                                 {
-                                    Pen boundsPen = ((__na7f8801c06be0fead0fb6cf4)curPos).__nec9f1523eea6516abace8136() == 10000 ? buyPrimaryPen : sellPrimaryPen;
+                                    Pen boundsPen = ((__na7f8801c06be0fead0fb6cf4)curPos).GetSide() == 10000 ? buyPrimaryPen : sellPrimaryPen;
                                     gr.DrawRectangle(boundsPen, drawingRect);
 
                                     drawingRect.Width = priceMarkerWidth;
                                     drawingRect.X = column3_X - priceMarkerWidth;
                                     gr.FillRectangle(
-                                        ((__na7f8801c06be0fead0fb6cf4)curPos).__nec9f1523eea6516abace8136() == 10000 ? buyBackgroundBrush : sellBackgroundBrush,
+                                        ((__na7f8801c06be0fead0fb6cf4)curPos).GetSide() == 10000 ? buyBackgroundBrush : sellBackgroundBrush,
                                         drawingRect);
 
                                     // The position line runs from the panel's left edge (x = 0) to
@@ -1016,14 +1018,14 @@ namespace Scalper
                 }
 
                 if (hitTestInfo != null
-                    && (hitTestInfo.amcs == ChartMode.AskArea || hitTestInfo.amcs == ChartMode.BidArea)
+                    && (hitTestInfo.Area == ChartMode.AskArea || hitTestInfo.Area == ChartMode.BidArea)
                     && mouseIN && IsMouseTrading
                     && draggingOrders.Count == 0
-                    && hitTestInfo.amct <= scale.GetTopPrice() && hitTestInfo.amct >= lastVisibleTick)
+                    && hitTestInfo.Price <= scale.GetTopPrice() && hitTestInfo.Price >= lastVisibleTick)
                 {
                     // The argument order here is (height, top), while the other row conversions
                     // pass (top, height).
-                    int curSerialTickY = scale.PriceToY(hitTestInfo.amct, height, rect.Top, bid, ask);
+                    int curSerialTickY = scale.PriceToY(hitTestInfo.Price, height, rect.Top, bid, ask);
 
                     var penToUse = hoverPen;
                     var maybeChosenOrderInfoRect = new Rectangle(
@@ -1038,7 +1040,7 @@ namespace Scalper
                     {
                         var backBrush = new SolidBrush(Color.FromArgb(70, hoverPen.Color));
                         if (ocoFirstOrder != -1 &&
-                            !ScalperControl.IsPriceCrossed(ocoFirstOrder, hitTestInfo.amct, ask, bid))
+                            !ScalperControl.IsPriceCrossed(ocoFirstOrder, hitTestInfo.Price, ask, bid))
                         {
                             backBrush = new SolidBrush(Color.FromArgb(120, 245, 0, 0));
                             penToUse = new Pen(Color.Red);
@@ -1079,7 +1081,7 @@ namespace Scalper
 
                 // The sort by price must happen before the forced placement below, because each
                 // forced row is derived from the order's index in this list.
-                orderInfosToDraw.Sort((el1, el2) => el1.__nd8573be1bb31d86c8a1135bc.CompareTo(el2.__nd8573be1bb31d86c8a1135bc));
+                orderInfosToDraw.Sort((el1, el2) => el1.Price.CompareTo(el2.Price));
 
                 // The fade is painted over everything drawn so far and before the highlighted
                 // orders and levels. That order leaves only the linked group at full contrast.
@@ -1259,7 +1261,7 @@ namespace Scalper
                     int ordersType = orderInfo.Price < ask ? 10000 : 10001;
                     if (orderInfo.LimitOrders.Count > 0)
                     {
-                        ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.LimitOrders[0]).__nec9f1523eea6516abace8136();
+                        ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.LimitOrders[0]).GetSide();
                     }
 
                     Brush borderBrush = ordersType == 10000 ? buyBackgroundBrush : sellBackgroundBrush;
@@ -1367,7 +1369,7 @@ namespace Scalper
                     int ordersType = orderInfo.Price > bid ? 10000 : 10001;
                     if (orderInfo.StopOrders.Count > 0)
                     {
-                        ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.StopOrders[0]).__nec9f1523eea6516abace8136();
+                        ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.StopOrders[0]).GetSide();
                     }
 
                     Brush borderBrush = ordersType == 10000 ? buyBackgroundBrush : sellBackgroundBrush;
@@ -1453,7 +1455,7 @@ namespace Scalper
                         ordersType = orderInfo.Price < ask ? 10000 : 10001;
                         if (orderInfo.LimitOrders.Count > 0)
                         {
-                            ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.LimitOrders[0]).__nec9f1523eea6516abace8136();
+                            ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.LimitOrders[0]).GetSide();
                         }
                     }
                     else if (orderInfo.StopQuantity > 0 && orderInfo.LimitQuantity == 0)
@@ -1461,7 +1463,7 @@ namespace Scalper
                         ordersType = orderInfo.Price > bid ? 10000 : 10001;
                         if (orderInfo.StopOrders.Count > 0)
                         {
-                            ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.StopOrders[0]).__nec9f1523eea6516abace8136();
+                            ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.StopOrders[0]).GetSide();
                         }
                     }
                     else if (orderInfo.StopQuantity > 0 && orderInfo.LimitQuantity > 0)
@@ -1474,7 +1476,7 @@ namespace Scalper
                             ordersType = orderInfo.Price < ask ? 10000 : 10001;
                             if (orderInfo.LimitOrders.Count > 0)
                             {
-                                ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.LimitOrders[0]).__nec9f1523eea6516abace8136();
+                                ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.LimitOrders[0]).GetSide();
                             }
                         }
                         else
@@ -1482,7 +1484,7 @@ namespace Scalper
                             ordersType = orderInfo.Price > bid ? 10000 : 10001;
                             if (orderInfo.StopOrders.Count > 0)
                             {
-                                ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.StopOrders[0]).__nec9f1523eea6516abace8136();
+                                ordersType = ((__na7f8801c06be0fead0fb6cf4)orderInfo.StopOrders[0]).GetSide();
                             }
                         }
                     }
@@ -1515,7 +1517,7 @@ namespace Scalper
             {
                 isLot = true;
             }
-            else if (lotsMode == LotsMode.Units)
+            else if (lotsMode == LotsMode.RealSize)
             {
                 isLot = false;
             }
@@ -1537,7 +1539,7 @@ namespace Scalper
             {
                 if (((__na7f8801c06be0fead0fb6cf4)order).__nd964d103fa930160bceb5f50().__n06725593893e456c2a91af04().__ne4d597b6da9e937c9f868d23(order.oQQB()) != null)
                 {
-                    if (((__na7f8801c06be0fead0fb6cf4)order).__nb4423d8dd23c9c5c8b2fce91().Contains("-SL"))
+                    if (((__na7f8801c06be0fead0fb6cf4)order).GetId().Contains("-SL"))
                         return true;
                 }
             }
@@ -1558,7 +1560,7 @@ namespace Scalper
             {
                 if (((__na7f8801c06be0fead0fb6cf4)order).__nd964d103fa930160bceb5f50().__n06725593893e456c2a91af04().__ne4d597b6da9e937c9f868d23(order.oQQB()) != null)
                 {
-                    if (((__na7f8801c06be0fead0fb6cf4)order).__nb4423d8dd23c9c5c8b2fce91().Contains("-TP"))
+                    if (((__na7f8801c06be0fead0fb6cf4)order).GetId().Contains("-TP"))
                         return true;
                 }
             }
@@ -1693,24 +1695,24 @@ namespace Scalper
                 // For a buy position, rows between the entry (exclusive) and the bid (inclusive)
                 // are shaded as profit. Rows above the bid and below the entry are shaded as loss.
                 // A sell position mirrors this against the ask.
-                if (((__na7f8801c06be0fead0fb6cf4)pos).__nec9f1523eea6516abace8136() == 10000)
+                if (((__na7f8801c06be0fead0fb6cf4)pos).GetSide() == 10000)
                 {
-                    if (curTickValue <= bid && curTickValue > ((__na7f8801c06be0fead0fb6cf4)pos).__n6f52a8b3e53f75240b006b37())
+                    if (curTickValue <= bid && curTickValue > ((__na7f8801c06be0fead0fb6cf4)pos).GetPrice())
                     {
                         posMarkerColor = 1;
                     }
-                    else if (curTickValue > bid && curTickValue < ((__na7f8801c06be0fead0fb6cf4)pos).__n6f52a8b3e53f75240b006b37())
+                    else if (curTickValue > bid && curTickValue < ((__na7f8801c06be0fead0fb6cf4)pos).GetPrice())
                     {
                         posMarkerColor = -1;
                     }
                 }
-                else if (((__na7f8801c06be0fead0fb6cf4)pos).__nec9f1523eea6516abace8136() == 10001)
+                else if (((__na7f8801c06be0fead0fb6cf4)pos).GetSide() == 10001)
                 {
-                    if (curTickValue < ask && curTickValue > ((__na7f8801c06be0fead0fb6cf4)pos).__n6f52a8b3e53f75240b006b37())
+                    if (curTickValue < ask && curTickValue > ((__na7f8801c06be0fead0fb6cf4)pos).GetPrice())
                     {
                         posMarkerColor = -1;
                     }
-                    else if (curTickValue >= ask && curTickValue < ((__na7f8801c06be0fead0fb6cf4)pos).__n6f52a8b3e53f75240b006b37())
+                    else if (curTickValue >= ask && curTickValue < ((__na7f8801c06be0fead0fb6cf4)pos).GetPrice())
                     {
                         posMarkerColor = 1;
                     }
@@ -1810,9 +1812,9 @@ namespace Scalper
             foreach (var curOrderInfo in ordersInfo)
             {
                 if (hitTestInfo != null &&
-                    hitTestInfo.amcs == ChartMode.OrderArea &&
+                    hitTestInfo.Area == ChartMode.OrderArea &&
                     isMouseIn &&
-                    hitTestInfo.amct == curOrderInfo.Price)
+                    hitTestInfo.Price == curOrderInfo.Price)
                 {
                     CollectLinkedOrderIds(curOrderInfo, ordersInfo, locatedSpecificOrderIds);
                 }
@@ -1824,12 +1826,12 @@ namespace Scalper
                 {
                     // When collapseSpread is set, orders priced strictly inside the spread go into
                     // neither list. They are not drawn.
-                    if (collaseSpread == true && ((__na7f8801c06be0fead0fb6cf4)curOrder).__n6f52a8b3e53f75240b006b37() > bid && ((__na7f8801c06be0fead0fb6cf4)curOrder).__n6f52a8b3e53f75240b006b37() < ask)
+                    if (collaseSpread == true && ((__na7f8801c06be0fead0fb6cf4)curOrder).GetPrice() > bid && ((__na7f8801c06be0fead0fb6cf4)curOrder).GetPrice() < ask)
                     {
                         continue;
                     }
 
-                    if (locatedSpecificOrderIds.Contains(((__na7f8801c06be0fead0fb6cf4)curOrder).__nb4423d8dd23c9c5c8b2fce91()))
+                    if (locatedSpecificOrderIds.Contains(((__na7f8801c06be0fead0fb6cf4)curOrder).GetId()))
                     {
                         out_OrdersInfoToHighlight.Add(curOrderInfo);
                         locatedSpecificTicks.Add(curOrderInfo.Price);
@@ -1868,7 +1870,7 @@ namespace Scalper
         {
             foreach (Order curOrder in targetOrderInfo.GetAllOrders())
             {
-                string orderId = curOrder.IsSLOrder || curOrder.IsTPOrder ? (curOrder.oQQB() == "-1" ? curOrder.__nb953191e2e13fb7d0b823fd1() : curOrder.oQQB()) : ((__na7f8801c06be0fead0fb6cf4)curOrder).__nb4423d8dd23c9c5c8b2fce91();
+                string orderId = curOrder.IsSLOrder || curOrder.IsTPOrder ? (curOrder.oQQB() == "-1" ? curOrder.__nb953191e2e13fb7d0b823fd1() : curOrder.oQQB()) : ((__na7f8801c06be0fead0fb6cf4)curOrder).GetId();
 
                 foreach (var curOrderInfo in sourceForSearching)
                 {
@@ -1876,10 +1878,10 @@ namespace Scalper
                     {
                         if (innerOrder != null)
                         {
-                            if ((((__na7f8801c06be0fead0fb6cf4)innerOrder).__nb4423d8dd23c9c5c8b2fce91() == orderId)
+                            if ((((__na7f8801c06be0fead0fb6cf4)innerOrder).GetId() == orderId)
                                 || (innerOrder.oQQB()) == orderId)
                             {
-                                out_orderIds.Add(((__na7f8801c06be0fead0fb6cf4)(innerOrder)).__nb4423d8dd23c9c5c8b2fce91());
+                                out_orderIds.Add(((__na7f8801c06be0fead0fb6cf4)(innerOrder)).GetId());
                             }
                         }
                     }
@@ -1918,12 +1920,12 @@ namespace Scalper
 
             foreach (var order in filtration)
             {
-                if (order.oQQB() == "-1" || order.IsSLOrder || order.IsTPOrder || orderBrushes.ContainsKey(((__na7f8801c06be0fead0fb6cf4)order).__nb4423d8dd23c9c5c8b2fce91()))
+                if (order.oQQB() == "-1" || order.IsSLOrder || order.IsTPOrder || orderBrushes.ContainsKey(((__na7f8801c06be0fead0fb6cf4)order).GetId()))
                 {
                     continue;
                 }
                 if (orderBrushes.ContainsKey(order.oQQB()))
-                    orderBrushes.Add(((__na7f8801c06be0fead0fb6cf4)order).__nb4423d8dd23c9c5c8b2fce91(), orderBrushes[order.oQQB()]);
+                    orderBrushes.Add(((__na7f8801c06be0fead0fb6cf4)order).GetId(), orderBrushes[order.oQQB()]);
                 else
                 {
                     SolidBrush newColor;
@@ -1938,7 +1940,7 @@ namespace Scalper
                         newColor = freeOrderBrushes[0];
                         freeOrderBrushes.RemoveAt(0);
                     }
-                    orderBrushes.Add(((__na7f8801c06be0fead0fb6cf4)order).__nb4423d8dd23c9c5c8b2fce91(), newColor);
+                    orderBrushes.Add(((__na7f8801c06be0fead0fb6cf4)order).GetId(), newColor);
                 }
             }
 

@@ -247,7 +247,7 @@ namespace Screens
 				});
                 return;
             }
-            RssManagement.MessageDisplay.ShowResult(table, Resources.Localizer.GetString("screen.bugreport.thankYou"), Title);
+            RssManagement.MessageDisplay.ShowSendResult(table, Resources.Localizer.GetString("screen.bugreport.thankYou"), Title);
         }
 
         private void OnCancelClick(object sender, System.EventArgs e)

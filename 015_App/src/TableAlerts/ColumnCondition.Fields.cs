@@ -11,13 +11,6 @@ namespace TableAlerts
         /// <summary>Localization key of the tooltip of the condition's operator in the filter editor.</summary>
         public string sortingOperatorTooltip;
 
-        /// <summary>The condition's operator as the condition editor names it (the base's OperatorType).</summary>
-        public OrderTypes.ComparisonOperator Operator
-        {
-            get { return OperatorType; }
-            set { OperatorType = value; }
-        }
-
         private List<OrderTypes.Condition> conflictingConditions = new List<OrderTypes.Condition>();
 
         /// <summary>The conditions on the same column with the same operator and another value.</summary>

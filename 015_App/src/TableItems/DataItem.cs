@@ -15,6 +15,9 @@ namespace TableItems
             get { return _id; }
         }
 
+        /// <summary>The tag the row was made with (the settings screen's PropertyCategory of a category row).</summary>
+        public object Category => _tag;
+
         public DataItem()
             : base(null)
         {

@@ -6,6 +6,8 @@ using AppPaths;
 using Themes;
 using ThemeSettings = Session.SessionSettings;
 using PanelItem = MarketDepth.AccountDetailRow;
+using ValueChangedHandler = Events.SenderEventHandler;
+using static ChartStyles.LocalizeExtensions;
 
 namespace VerticalPanelProviders
 {

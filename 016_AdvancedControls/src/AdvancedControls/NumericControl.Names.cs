@@ -65,6 +65,19 @@ namespace AdvancedControls
 			set => Increment = value;
 		}
 
+		/// <summary>The plain step (Increment) and the bigger step taken with Ctrl held (CtrlIncrement).</summary>
+		public decimal DefaultIncrement
+		{
+			get => Increment;
+			set => Increment = value;
+		}
+
+		public decimal LargeIncrement
+		{
+			get => CtrlIncrement;
+			set => CtrlIncrement = value;
+		}
+
 		/// <summary>The step of the mouse wheel as the forms set it.</summary>
 		public decimal WheelIncrement { get; set; } = 1M;
 

@@ -278,6 +278,8 @@ namespace Drawing
 		// Accessor forms the screens call for the fonts above.
 		public Font GetDefaultFont() => DefaultFont;
 
+		public Font GetFont() => DefaultFont;
+
 		public Font GetRegularFont() => Font12;
 
 		public Font GetBoldFont() => Font12Bold;
@@ -297,6 +299,8 @@ namespace Drawing
 		public Font GetTextFont() => Font12;
 
 		public Font GetControlFont() => Font12;
+
+		public Font GetTooltipFont() => TooltipFont;
 
 		public FontFamily GetFontFamily() => DrawingFontFamily;
 

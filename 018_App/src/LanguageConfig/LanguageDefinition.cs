@@ -68,6 +68,9 @@ namespace LanguageConfig
             return project;
         }
         internal bool UsesPlatformExecution { get => usePlatformExecution; }
+        // The name a module of the language references its core package by, and whether it does.
+        internal string Name { get => FileName; }
+        internal bool UseProjectName { get => usePlatformExecution; }
 
         /// <summary>
         /// An unknown flag reads as false, so flags only need to be listed in the XML when they are

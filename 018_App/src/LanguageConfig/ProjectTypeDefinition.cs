@@ -14,6 +14,7 @@ namespace LanguageConfig
         public readonly string Icon;
         internal readonly Descriptors.DescriptorCollection Entries;
         public readonly bool Hidden;
+        internal Descriptors.DescriptorCollection Templates { get => Entries; }
 
         internal ProjectTypeDefinition(XmlNode typeNode)
         {

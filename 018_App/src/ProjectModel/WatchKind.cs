@@ -28,6 +28,14 @@ namespace ProjectModel
         Abort = Stopped,
         Live = RealTime,
         Tester = Testing,
-        Backtest = Testing
+        Backtest = Testing,
+        /// <summary>
+        /// Running on a chart's live quotes.
+        /// </summary>
+        e4Chart = RealTime,
+        /// <summary>
+        /// Switched off: runs nothing more, as a stopped run.
+        /// </summary>
+        Disabled = Stopped
     }
 }

@@ -15,6 +15,9 @@ using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading;
 using MessageType = App.ConnectionSetup.MessageFormType;
+using BrushLibrary = ChartStyles.BrushCache;
+using LabelUtil = Localization.Localizer;
+using ContentPanel = Controls2.ContentPanel;
 
 namespace App.ConnectionSetup
 {
@@ -293,10 +296,10 @@ namespace App.ConnectionSetup
                     {
                         // A property whose English label is "#hidden#" or that LabelUtil reports
                         // as hidden gets no row style, so hidden entries take up no space.
-                        if (LabelUtil.GetLabelForCulture("AdditionalProperty." + data[countOne][0], "en") == "#hidden#")
+                        if (LabelUtil.GetString("AdditionalProperty." + data[countOne][0], "en") == "#hidden#")
                             continue;
 
-                        if (LabelUtil.IsPropertyHidden(data[countOne][0]))
+                        if (LabelUtil.IsHidden(data[countOne][0]))
                             continue;
 
                         // The last row gets a height hint of the form's font height. A row style
@@ -388,7 +391,7 @@ namespace App.ConnectionSetup
         {
             // Message mode hides and detaches the table, so ThemeChanged and the layout only act
             // on the message label from here on.
-            title = LabelUtil.FetchLabel(title);
+            title = LabelUtil.GetLabel(title);
 
             this.Text = title;
 
@@ -421,7 +424,7 @@ namespace App.ConnectionSetup
             ThemeColors _tec = ThemeManager.GetInstance().CurrentTheme.Colors;
 
             CustomForgroundBrush = BrushLibrary.GetSolidBrush(_tec.ConfirmationScreen_HeaderForegroundColor);
-            captionSeparatorPen = BrushLibrary.GetPenFromColor(_tec.ConfirmationScreen_HeaderForegroundColor);
+            captionSeparatorPen = BrushLibrary.GetPen(_tec.ConfirmationScreen_HeaderForegroundColor);
 
             Color shared = _tec.ConfirmationScreen_BackgroundColor;
 

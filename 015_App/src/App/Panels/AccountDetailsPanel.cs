@@ -29,6 +29,7 @@ using RssManagement;
 using Screens;
 using ApplicationHost = Charting.UserSession;
 using AppContext = Core2.AppContext;
+using IValueProvider = OrderEntry2.AccountDetailsProvider;
 
 namespace App.Panels {
     using AccountGroup = OrderTypes.AccountGroup;

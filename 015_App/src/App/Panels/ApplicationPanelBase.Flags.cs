@@ -67,5 +67,13 @@ namespace App.Panels
 
         /// <summary>The control that gets the focus when the panel is activated.</summary>
         public virtual Control DefaultFocusControl { get; set; }
+
+        // State the panel factory keeps on the panels it opens.
+        /// <summary>The panel works on simulated data (a panel opened from it inherits this).</summary>
+        public bool isSimulation;
+        /// <summary>The panel was opened from the desktop (cleared once another panel is opened from it).</summary>
+        public bool launchedFromDesktop;
+        /// <summary>Raised while the factory adds and sets up the panel.</summary>
+        public bool isLimitedToAccount_security;
     }
 }

@@ -8,5 +8,19 @@ namespace App.Panels
             get { return ShowToolBar; }
             set { ShowToolBar = value; }
         }
+
+        /// <summary>The panel's table under the name the list panels use (= PositionStore; the column manager works on it).</summary>
+        protected QuickTableControls.QuickTable _lTbl
+        {
+            get { return PositionStore; }
+            set { PositionStore = value; }
+        }
+
+        /// <summary>The panel's search box under the name the list panels use (= findTarget).</summary>
+        protected SearchControl _searchControl
+        {
+            get { return findTarget; }
+            set { findTarget = value; }
+        }
     }
 }

@@ -9,7 +9,10 @@ namespace App.Panels
 {
     partial class ReportTableRow
     {
-        private int nextId;
+        // The id counter and the settings are shared by every row (set in the static constructor).
+        private static int nextId;
+        private static new SessionSettings sessionSettings;
+        private object tag;
         private string id;
         private object[] values;
         private string[] labels;

@@ -50,7 +50,7 @@ namespace CommonLib.ExternalLinks
 
         public static ExternalLinkBase CreateFromMessage(ExternalLinkMessage message)
         {
-            ExternalLinkBase link = new ExternalLinkBase();
+            ExternalLinkBase link = message.LinkType == ExternalLinkType.ITChartAdvanced ? new ITChartAdvancedExternalLink() : new ExternalLinkBase();
             link.UpdateByMessage(message);
             return link;
         }

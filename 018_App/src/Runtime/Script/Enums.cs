@@ -37,7 +37,9 @@ namespace Runtime.Script
 		Int,
 		Double,
 		Long,
-		DateTime
+		DateTime,
+		/// <summary>The module has no custom column to sort.</summary>
+		None
 	}
 
 	/// <summary>

@@ -18,7 +18,9 @@ namespace Runtime.Shared
 		CSharp = 100,
 		VB = 0x65,
 		/// <summary>Not known yet: a module's info before its file is read.</summary>
-		Unknown = -1
+		Unknown = -1,
+		/// <summary>Any language: a module info that holds for every language.</summary>
+		All = -2
 	}
 
     /// <summary>

@@ -113,6 +113,7 @@ namespace com.TalnoNor.Trading.util
 
         public static int GetDecimalPlaces(decimal value, int max) { return Utils.CountDecimals(value, max); }
         public static int GetDecimalPlaces(decimal value) { return Utils.CountDecimals(value, 28); }
+        public static int GetDecimalPlaces(double value, int min, int max) { return Math.Max(min, Utils.CountDecimals((decimal)value, max)); }
         public static int GetCountDigitsAfterPoint(decimal value) { return Utils.CountDecimals(value, 28); }
         public static int GetDigitsAfterPoint(decimal value) { return Utils.CountDecimals(value, 28); }
 

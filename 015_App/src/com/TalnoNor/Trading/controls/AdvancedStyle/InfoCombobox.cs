@@ -1,0 +1,10 @@
+namespace com.TalnoNor.Trading.controls.AdvancedStyle
+{
+    /// <summary>
+    /// The order entry's order-type selector: the themed drop-down list (AdvancedComboBox) under the
+    /// name the order entry gives it; its description is the tooltip the order entry sets on it.
+    /// </summary>
+    public class InfoCombobox : AdvancedComboBox
+    {
+    }
+}

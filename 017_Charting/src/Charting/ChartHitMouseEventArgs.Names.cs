@@ -1,0 +1,11 @@
+namespace Charting
+{
+    public partial class ChartHitMouseEventArgs
+    {
+        /// <summary>
+        /// The window under the mouse (the hovered window the chart builds the arguments with), as
+        /// the bar-pattern and bar-selection renderers name it.
+        /// </summary>
+        public ChartWindow HitWindow => CursorInObject;
+    }
+}
