@@ -25,6 +25,13 @@ namespace Visuals
 
         public object UserData { get; set; }
 
+        /// <summary>
+        /// What the tree keeps of the parsed source as written, for the parts it does not model: a member's or
+        /// type's head (up to its opening brace), or the whole text of a node kept as written (see Verbatim.cs).
+        /// Null for the nodes made in code.
+        /// </summary>
+        public string SourceText { get; set; }
+
         /// <summary>Adds a child at the end and makes this node its parent.</summary>
         public void AddChild(IVisualNode childNode)
         {

@@ -666,7 +666,7 @@ public partial class AdvancedLookup<T> : AdvancedComboBox, ILocalizable, IContai
     {
       // The area covers only the drop-down button, measured in the parent's coordinates from
       // Bounds and then converted to screen coordinates.
-      var res = new Rectangle(this.Bounds.Right - base.dropdownButtonWidth, base.Bounds.Top, base.dropdownButtonWidth, base.Bounds.Height);
+      var res = new Rectangle(this.Bounds.Right - DROPDOWNBUTTON_WIDTH, base.Bounds.Top, DROPDOWNBUTTON_WIDTH, base.Bounds.Height);
 
       return this.Parent?.RectangleToScreen(res) ?? this.RectangleToScreen(res);
     }

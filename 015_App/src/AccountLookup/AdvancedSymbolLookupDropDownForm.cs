@@ -21,6 +21,7 @@ using LorbeVik.Cache.Instruments;
 using SmartInputMode = AccountLookup.LookupInstrumentType;
 using SelectionMode = App.Trees.SelectionMode;
 using AdvancedLinkLabel = AdvancedControls.BrandingLinkLabel;
+using InstrumentRequest = Charting.MarketDataSource;
 
 namespace AccountLookup
 {
@@ -159,7 +160,7 @@ namespace AccountLookup
 
 		private void HideToolTip_Click(object sender, EventArgs e)
 		{
-			ToolTipManager.Current2().HideToolTip();
+			ToolTipManager.Current2().HideTooltip(this);
 		}
 
 		private void viewModeButton_Click(object sender, EventArgs e)
@@ -1520,8 +1521,8 @@ namespace AccountLookup
 		/// </summary>
 		public static void Populate(InstrumentQuickTree quickTree, List<TradeInstrument> populateList, string currentNameFilter, List<string> currentExchangeFilter, List<InstrumentTypeEnum> currentTypeFilter, List<TradeInstrument> lastSelectedInstruments, HashSet<InstrumentTypeEnum> instrTypesToIgnore = null, bool isInstrumentsDefaultsMode = false, HashSet<InstrumentTypeEnum> existingInstumentTypes = null, UpdateUiCallback UpdateUICallback = null)
 		{
-			SearchTools.Patterns.OrSearchPattern orSearch = new SearchTools.Patterns.OrSearchPattern(currentNameFilter);
-			Func<string, TradeInstrument, bool> customFilter = (string symbol, TradeInstrument instrument) => orSearch.IsMatch(symbol) || orSearch.IsMatch(instrument.Description);
+			TextSearch.Filters.SearchConstraints orSearch = new TextSearch.Filters.SearchConstraints(currentNameFilter);
+			Func<string, TradeInstrument, bool> customFilter = (string symbol, TradeInstrument instrument) => orSearch.Matches(symbol) || orSearch.Matches(instrument.Description);
 			AdvancedSymbolLookupDropDownForm.Instance.Populate(quickTree, populateList, currentNameFilter, customFilter, currentExchangeFilter, currentTypeFilter, lastSelectedInstruments, instrTypesToIgnore, isInstrumentsDefaultsMode, existingInstumentTypes, UpdateUICallback, false, null, SelectionMode.SelectionMulty, false);
 		}
 
@@ -2458,7 +2459,7 @@ namespace AccountLookup
 		/// </summary>
 		public override void HideForm(object parameter = null)
 		{
-			ToolTipManager.Current2().HideToolTip();
+			ToolTipManager.Current2().HideTooltip(this);
 			if (base.Modal)
 			{
 				base.Close();
@@ -2807,7 +2808,7 @@ namespace AccountLookup
 
 		private Panel topPanel;
 
-		private AdvancedTextBox filterTextBox;
+		protected AdvancedTextBox filterTextBox;
 
 		private MultiCheckBoxSelector typeDropDown;
 

@@ -132,7 +132,7 @@ namespace AccountLookup
                 {
                     int useRoundedCorners = 2;
                     NativeMethods.DwmSetWindowAttribute(groupItem.DropDown.Handle, 2, ref useRoundedCorners, 4);
-                    NativeMethods.ApplyFrameStyle(groupItem.DropDown.Handle);
+                    OrderEntry2.Win32Helper.EnableDropShadow(groupItem.DropDown.Handle);
                     NativeMethods.FrameExtents margins = new NativeMethods.FrameExtents
                     {
                         LeftWidth = 1,

@@ -31,7 +31,7 @@ namespace AccountLookup
 
             // butRefreshAcc
             advancedButton = new AdvancedButton();
-            advancedButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Stretch_transparent;
+            advancedButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.None;
             advancedButton.ImageAlign = ContentAlignment.MiddleCenter;
             advancedButton.Location = new Point(advancedAccNumeric.Bounds.Right + offsetBetween, advancedAccNumeric.Bounds.Top);
             advancedButton.Width = advancedButton.Height = Height;

@@ -34,6 +34,24 @@ using NotificationsPanel = App.Panels.NotificationsPanel;
 using HeatmapPanel = App.Panels.HeatmapPanel;
 using AccountOperationPanel = App.Panels.AccountOperationPanel;
 using Lang = Localization.Localizer;
+using OrderHistoryPanel = App.Panels.OrderBookPanel;
+using ExpositionPanel = App.Panels.CurrencyExposurePanel;
+using AccountBalanceTraderPanel = App.Panels.PositionBalancePanel;
+using TradesPanel = Positions.TimeSalesPanel;
+using InformerPanel = Positions.WatchlistPanel;
+using EventsPanel = Positions.EventLogPanel;
+using NewTradesPanel = App.Panels.FilledOrdersPanel;
+using NewTradePerformancePanel = App.Panels.AccountPerformancePanel;
+using RSSNews = App.Panels.RssPanel;
+using TradePanelFullLogs = App.Panels.FullLogsPanel;
+using PanelGroup = App.Panels.GridPanel;
+using ReportsPanel = App.Panels.ReportPanel;
+using ScalpPanel = App.Panels.ScalperPanel;
+using OptionTradersPanel = App.Panels.OptionTraderPanel;
+using BinaryDbViewerPanel = App.Panels.ViewBinaryDataPanel;
+using PortfolioInstrumentPanel = App.Panels.PortfolioInstrumentsPanel;
+using MarketMakerController = App.Panels.MamManagerPanel;
+using MatrixControlV2 = App.Panels.MatrixPanel;
 
 namespace AccountPerformance
 {
@@ -990,7 +1008,7 @@ typeof(TradeItem)
 				}
 				else if (name == "NAME_VIEW_BINARY_DB_PANEL")
 				{
-					return InitializeStandardPanel(new BinaryDbViewerPanel(), populate, show);
+					return InitializeStandardPanel(new BinaryDbViewerPanel(app), populate, show);
 
 				}
 				else if (name == "NAME_ALGORITHM_MARKET_CONSENSUS_PANEL")
@@ -1049,7 +1067,7 @@ typeof(TradeItem)
 
 		public PortfolioInstrumentPanel CreatePortfolioPanel(bool populate, bool show)
 		{
-			PortfolioInstrumentPanel b = new PortfolioInstrumentPanel();
+			PortfolioInstrumentPanel b = new PortfolioInstrumentPanel(app);
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
@@ -1200,7 +1218,7 @@ typeof(TradeItem)
 		/// <returns></returns>
 		public TradePanel CreateReportsPanel(bool populate, bool show)
 		{
-			ReportsPanel b = new ReportsPanel();
+			ReportsPanel b = new ReportsPanel(app);
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
@@ -1218,7 +1236,7 @@ typeof(TradeItem)
 		/// <returns></returns>
 		public TradePanel CreateScalperPanel(bool populate, bool show)
 		{
-			ScalpPanel b = new ScalpPanel();
+			ScalpPanel b = new ScalpPanel(app);
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
@@ -1236,7 +1254,7 @@ typeof(TradeItem)
 		/// <returns></returns>
 		public TradePanel CreateGridPanel(bool populate, bool show)
 		{
-			PanelGroup b = new PanelGroup();
+			PanelGroup b = new PanelGroup(app);
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
@@ -1328,7 +1346,7 @@ typeof(TradeItem)
 		/// <returns></returns>
 		public TradePanel CreateOptionTraderPanel(bool populate, bool show)
 		{
-			OptionTradersPanel b = new OptionTradersPanel();
+			OptionTradersPanel b = new OptionTradersPanel(app);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
@@ -1412,7 +1430,7 @@ typeof(TradeItem)
 
 		public virtual TradePanel CreateMatrixPanel(bool populate, bool show)
 		{
-			TradePanel p = new MatrixControlV2();
+			TradePanel p = new MatrixControlV2(app);
 			p.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
 			p.SetPanelMode(null);

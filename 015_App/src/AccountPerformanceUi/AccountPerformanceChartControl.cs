@@ -17,6 +17,7 @@ using Resources;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
+using NumberFormats = ChartStyles.NumberFormats;
 
 namespace AccountPerformanceUi
 {
@@ -364,7 +365,7 @@ namespace AccountPerformanceUi
                 // Volume is stored in lots. When the settings do not show lots it is multiplied by
                 // the instrument's LotSize. If the instrument is not found, the lot value is kept
                 // unchanged.
-                if (!Core2.AppContext.AppSession().GetSettings().IsVolumeInLots())
+                if (!Core2.AppContext.AppSession().GetSettings().IsVolumeInLots)
                 {
                     var instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(statItem.tradableId, statItem.routeId);
                     if (instrument != null)
@@ -635,7 +636,7 @@ namespace AccountPerformanceUi
 
             return Localizer.GetOperationName(st.operationType) + ": " +
                        profitNoCommission +
-                       (st.volume == 0d ? "" : (", " + volume.ToString() + (Core2.AppContext.AppSession().GetSettings().IsVolumeInLots() ? " lots" : "")));
+                       (st.volume == 0d ? "" : (", " + volume.ToString() + (Core2.AppContext.AppSession().GetSettings().IsVolumeInLots ? " lots" : "")));
         }
 
         private void _FillPnLHistory_MainData(bool fullRefresh = true)
@@ -758,7 +759,7 @@ namespace AccountPerformanceUi
                     currVol = statItem.volume;
 
                     var instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(statItem.tradableId, statItem.routeId);
-                    if (!Core2.AppContext.AppSession().GetSettings().IsVolumeInLots()
+                    if (!Core2.AppContext.AppSession().GetSettings().IsVolumeInLots
                         && instrument != null)
                     {
                         currVol *= instrument.LotSize;

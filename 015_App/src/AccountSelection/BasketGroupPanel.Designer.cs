@@ -70,7 +70,7 @@ namespace AccountSelection
             this.placeAllOrdersButton.Name = "placeAllOrdersButton";
             this.placeAllOrdersButton.Size = new System.Drawing.Size(200, 25);
             this.placeAllOrdersButton.TabIndex = 48;
-            this.placeAllOrdersButton.Style = AdvancedButtonStyle.Accent;
+            this.placeAllOrdersButton.Style = AdvancedButtonStyle.Blue;
             this.placeAllOrdersButton.Text = "Place All Orders";
             this.placeAllOrdersButton.Tooltip = null;
             this.placeAllOrdersButton.TooltipSubButton = null;
@@ -125,7 +125,7 @@ namespace AccountSelection
             this.recalcButton.Name = "recalcButton";
             this.recalcButton.Size = new System.Drawing.Size(93, 25);
             this.recalcButton.TabIndex = 48;
-            this.recalcButton.Style = AdvancedButtonStyle.Default;
+            this.recalcButton.Style = AdvancedButtonStyle.Standard;
             this.recalcButton.Text = "Recalculate";
             this.recalcButton.Tooltip = null;
             this.recalcButton.TooltipSubButton = null;
@@ -168,7 +168,7 @@ namespace AccountSelection
             this.viewNextButton.Name = "viewNextButton";
             this.viewNextButton.Size = new System.Drawing.Size(47, 21);
             this.viewNextButton.TabIndex = 2;
-            this.viewNextButton.Style = AdvancedButtonStyle.Default;
+            this.viewNextButton.Style = AdvancedButtonStyle.Standard;
             this.viewNextButton.Text = "View";
             this.viewNextButton.Tooltip = null;
             this.viewNextButton.TooltipSubButton = null;

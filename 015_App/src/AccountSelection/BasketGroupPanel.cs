@@ -262,9 +262,9 @@ namespace AccountSelection
             }
             catch (Exception exception)
             {
-                // Errors thrown by subscribers are passed to Utils.HandleError rather than
+                // Errors thrown by subscribers are passed to Utils.LogException rather than
                 // escaping the button click.
-                Utils.HandleError(exception);
+                Utils.LogException(exception);
             }
         }
 

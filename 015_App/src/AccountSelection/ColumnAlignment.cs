@@ -10,6 +10,11 @@ namespace AccountSelection
         Right = 1,
         Center = 2,
         Amount = 3,
+        // The grouped grid's sort rules (AccountSelection.GroupedDataGridView: RowSorter.Compare switches on
+        // them): compare the cells as text, as numbers, or as dates. Kinds of their own, not alignments.
+        formated_number = 4,
+        non_formated_number = 5,
+        date = 6,
         AFTER = Right,
         ALIGN_LEFT = Left,
         BASIC = Left,
@@ -59,11 +64,8 @@ namespace AccountSelection
         Undefined = Left,
         center = Center,
         colTxtCenter = Center,
-        date = Right,
-        formated_number = Right,
         left = Left,
         middle = Center,
-        non_formated_number = Right,
         number = Right,
         right = Right,
         text = Left,

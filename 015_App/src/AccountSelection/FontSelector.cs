@@ -196,7 +196,7 @@ namespace AccountSelection
 			this.boldButton.Size = new System.Drawing.Size(47, 25);
 			this.boldButton.Location = new System.Drawing.Point(153, 0);
 			this.boldButton.Text = "B";
-			this.boldButton.Style = AdvancedButtonStyle.ToggleButton;
+			this.boldButton.Style = AdvancedButtonStyle.GroupButton;
 			this.boldButton.AutoCheckOnClick = true;
 			this.boldButton.CheckedChanged += new System.EventHandler(this.Selection_Changed);
 

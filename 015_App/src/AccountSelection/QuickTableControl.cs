@@ -271,7 +271,7 @@ namespace AccountSelection
             this.buttonAdd.Name = "buttonAdd";
             this.buttonAdd.Size = new Size(21, 21);
             this.buttonAdd.TabIndex = 0;
-            this.buttonAdd.Style = AdvancedButtonStyle.Default;
+            this.buttonAdd.Style = AdvancedButtonStyle.Standard;
             this.buttonAdd.Tooltip = null;
             this.buttonAdd.TooltipSubButton = null;
             this.buttonAdd.Click += new System.EventHandler(this.OnAddButtonClick);

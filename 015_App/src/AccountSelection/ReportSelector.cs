@@ -279,7 +279,7 @@ namespace AccountSelection
 			AutoSize = true;
 			getReportButton.ShowSubItems = true;
 			getReportButton.AutoExpandOnClick = true;
-			getReportButton.Style = AdvancedButtonStyle.DropDownWithArrow;
+			getReportButton.Style = AdvancedButtonStyle.Standard;
 			getReportButton.Click += new EventHandler(GetReportButton_Click);
 			// A format whose label key is hidden gets no menu item, and its field stays null.
 			// Localize checks each field for that reason.
@@ -1095,7 +1095,7 @@ namespace AccountSelection
 			getReportButton.Size = new Size(280, 25);
 			getReportButton.TabIndex = 16;
 			getReportButton.TabStop = true;
-			getReportButton.Style = AdvancedButtonStyle.DropDown;
+			getReportButton.Style = AdvancedButtonStyle.Standard;
 			getReportButton.Text = "Get report";
 			getReportButton.MinimumDropDownSize = getReportButton.Size;
 			topPanel.Controls.Add(reportTypeCombo);

@@ -21,6 +21,7 @@ namespace Accounts
 
 		protected QuickTableControls.TableRow RowView { get { return Row; } }
 		protected QuickTableControls.TableRow fTable { get { return Row; } }
+		public QuickTableControls.TableRow OwnerRow { get { return Row; } }
 
 		protected SessionSettings Calculations { get { return sessionSettings; } }
 		protected SessionSettings calculations { get { return sessionSettings; } }

@@ -223,7 +223,7 @@ namespace Accounts
 			case 5:
 				if (this.instrument != null && ((CachedInstrument)this.instrument).DataCache != null)
 				{
-					InstrumentType instrumentType = ((CachedInstrument)this.instrument).DataCache.GetInstrumentTypes().GetById(this.instrument.GroupId);
+					InstrumentType instrumentType = ((CachedInstrument)this.instrument).DataCache.InstrumentTypes.GetById(this.instrument.GroupId);
 					if (instrumentType != null)
 					{
 						return instrumentType.Name;
@@ -344,7 +344,7 @@ namespace Accounts
 				// go through FormatVolume after a cast to long, so 1500.0 prints as volume 1500.
 				if (this.Size - (double)((int)this.Size) > 0.0 && this.instrument != null && ((CachedInstrument)this.instrument).DataCache != null)
 				{
-					return PriceFormatter.FormatSize(this.instrument, this.Size, Calculations.GetSizeDisplayMode(), Utils.DefaultNumberFormat);
+					return PriceFormatter.FormatVolume(this.instrument, this.Size, Calculations.GetSizeDisplayMode(), Utils.DefaultProductType);
 				}
 				return Utils.NumberFormatter.FormatVolume((long)this.Size);
 			}

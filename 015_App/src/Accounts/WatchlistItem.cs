@@ -293,15 +293,15 @@ namespace Accounts
 					{
 						// Open interest is returned as a long. A missing or non-positive value
 						// becomes 0.
-						return Instrument?.InstrumentDayInfo?.GetOpenInterest() != null && Instrument.InstrumentDayInfo.GetOpenInterest() > 0L ? Instrument.InstrumentDayInfo.GetOpenInterest() : 0L;
+						return Instrument?.InstrumentDayInfo?.OpenInterest != null && Instrument.InstrumentDayInfo.OpenInterest > 0L ? Instrument.InstrumentDayInfo.OpenInterest : 0L;
 					}
 				case ColumnKind.field_settlepx:
 					{
-						return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetSettlementPrice(), 0.0);
+						return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.SettlementPrice, 0.0);
 					}
 				case ColumnKind.field_prevsettlepx:
 					{
-						return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetPrevSettlementPrice(), 0.0);
+						return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.PrevSettlementPrice, 0.0);
 					}
 				case ColumnKind.field_prevcloseprice:
 					{
@@ -345,7 +345,7 @@ namespace Accounts
 					}
 				case ColumnKind.Panel_Watchlist_ReferencePrice:
 					{
-						return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetReferencePrice(), 0.0);
+						return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.ReferencePrice, 0.0);
 					}
 				case ColumnKind.Panel_Watchlist_TradedValue:
 					{
@@ -365,11 +365,11 @@ namespace Accounts
 					}
 				case ColumnKind.Panel_Watchlist_Limit_High:
 					{
-						return Instrument == null ? 0.0 : Utils.Round(Instrument.Limits.GetHighLimit(), 0.0);
+						return Instrument == null ? 0.0 : Utils.Round(Instrument.Limits.HighLimit, 0.0);
 					}
 				case ColumnKind.Panel_Watchlist_Limit_Low:
 					{
-						return Instrument == null ? 0.0 : Utils.Round(Instrument.Limits.GetLowLimit(), 0.0);
+						return Instrument == null ? 0.0 : Utils.Round(Instrument.Limits.LowLimit, 0.0);
 					}
 				case ColumnKind.Panel_Watchlist_CBAuctionStart:
 					{

@@ -35,6 +35,8 @@ namespace Builder
         private int currentScriptIndex;
         private int elementCount;
         private int selectedResultIndex;
+        /// <summary>The IDE's mode when the settings were last saved ("LastJalvarexMode").</summary>
+        private BuildMode lastMode;
         private GAIB instrument;
         private List<OptimizedParameter> parameters;
         private TimeFrame timeFrame;
@@ -56,7 +58,7 @@ namespace Builder
         // in the built code reads them, so their type is left open.
         private object tester;
         private object optimizer;
-        private string noneLabel;
+        private static string noneLabel;
         private DateTime rangeStart;
         private Optimization.RangeType rangeType;
         private Optimization.ModellingScheme modellingScheme;

@@ -33,6 +33,7 @@ namespace Builder
 	using IProjectInfo = App.Scripting.IModuleInfo;
 	using InstrumentCache = App.DataSource.InstrumentCache;
 	using PropertyItem = ChartStyles.PropertyItem;
+	using ObjectSerializer = Charting.JsonFallbackParser;
 	public partial class BackTestSettings : IPropertyProvider
 	{
 		#region Fields and props

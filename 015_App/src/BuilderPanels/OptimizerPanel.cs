@@ -32,6 +32,7 @@ namespace BuilderPanels
     using GroupedParameterRange = Optimization.ListParameter;
     using ParameterRange = Optimization.OptimizationParameter2;
     using OptimizedParameter = Bytecode.InputItem;
+    using GroupRow = QuickTableControls.GroupRow;
     [ScreenName("AdvancedVerticalScrollbar")]
     public partial class OptimizerPanel : UserControl, IThemeable, CellBase
     {

@@ -28,7 +28,7 @@ namespace ExchangeControls
         private __n6837ac807bbada3d996f00c6 webBrowserPanel;
         private __n6837ac807bbada3d996f00c6 buttonsPanel;
         private __n6837ac807bbada3d996f00c6 titlePanel;
-        private __n9206bede687f810387d1e14b selectMessagePanel;
+        private AdvancedPictureBoxWithText selectMessagePanel;
         private WebView2 webBrowser;
         private AdvancedLabel titleLabel;
 
@@ -237,7 +237,7 @@ namespace ExchangeControls
             webBrowserPanel = new __n6837ac807bbada3d996f00c6();
             buttonsPanel = new __n6837ac807bbada3d996f00c6();
             titlePanel = new __n6837ac807bbada3d996f00c6();
-            selectMessagePanel = new __n9206bede687f810387d1e14b();
+            selectMessagePanel = new AdvancedPictureBoxWithText();
             webBrowser = new WebView2();
             titleLabel = new AdvancedLabel();
             SuspendLayout();
@@ -256,7 +256,7 @@ namespace ExchangeControls
             titlePanel.Height = 31;
             selectMessagePanel.Dock = DockStyle.Fill;
             selectMessagePanel.Name = "selectMessagePanel";
-            selectMessagePanel.__n5b8a6be963e490e9b9721975(TextImageRelation.ImageAboveText);
+            selectMessagePanel.SetTextImageRelation(TextImageRelation.ImageAboveText);
             webBrowser.Dock = DockStyle.Fill;
             webBrowser.Name = "webBrowser";
             titleLabel.Dock = DockStyle.Fill;

@@ -23,6 +23,7 @@ using ColumnCell = QuickTableControls.QuickTableCell;
 
 namespace GridCellEditors
 {
+   using Localization = global::Localization.Localizer;
    public partial class ColumnCells
    {
       private int columnCount;

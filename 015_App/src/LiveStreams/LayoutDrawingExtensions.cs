@@ -3,8 +3,8 @@ using System.Windows.Forms;
 namespace LiveStreams
 {
     /// <summary>
-    /// Holds a form's layout while its list of stream cards is rebuilt, and lays it out and repaints
-    /// it once afterwards.
+    /// Holds a control's layout while its content is rebuilt (the stream lists' cards, a trading-idea
+    /// card collapsing or expanding), and lays it out and repaints it once afterwards.
     /// </summary>
     internal static class LayoutDrawingExtensions
     {

@@ -234,7 +234,7 @@ namespace MarketDepth
 			case 12:
 				// The value is passed with the asset's minimal change, defaulting to 1.0 when
 				// there is no asset.
-				return Utils.__nabd823e43ab59ed3de9e66e0(num, anvv?.MinChange ?? 1.0).ToString();
+				return Utils.RoundToNearestStep(num, anvv?.MinChange ?? 1.0).ToString();
 			case 9:
 				// NaN is the only double not equal to itself, so this keeps real prices and turns
 				// NaN into "N/A".

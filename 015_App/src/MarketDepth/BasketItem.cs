@@ -6,6 +6,7 @@ using AccountSelection;
 using ITableItem2;
 using Instruments2;
 using PricingLibrary;
+using Pricing;
 using Resources;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.cache;

@@ -13,7 +13,7 @@ using TableRow = QuickTableControls.TableRow;
 namespace MarketDepth
 {
     [ScreenName("VerticalApplicationPanelNew")]
-    public class VerticalApplicationPanel : ApplicationPanelBase
+    public partial class VerticalApplicationPanel : ApplicationPanelBase
     {
         /// <summary> Occurs after table has been populated just before displaying the panel.</summary>
         public event System.Action PopulateTableCompleted;
@@ -50,7 +50,7 @@ namespace MarketDepth
         {
             base.RecalculateTotal();
             if (this.anyj != null)
-                this.anyj.anzh();
+                this.anyj.RefreshItemValues();
             if (this.zeo != null)
                 this.zeo.qtm(false);
         }
@@ -63,7 +63,7 @@ namespace MarketDepth
             get
             {
                 var properties = base.Properties;
-                var dataItems = anyj.anyt.Select(x => new PropertyItem(string.Empty, x.Properties, 221, "property.hidden")).ToList();
+                var dataItems = anyj.AllItems.Select(x => new PropertyItem(string.Empty, x.Properties, 221, "property.hidden")).ToList();
                 properties.Add(new PropertyItem("dataItems", new ArrayList(dataItems), 221, "property.hidden"));
                 return properties;
             }
@@ -82,7 +82,7 @@ namespace MarketDepth
                     // Type 221 means the entry holds nested PropertyItem lists as written by
                     // Properties; any other type is read from its string form through the
                     // deserialiser.
-                    if (propertyItems.__n26e91b97e71700f55ce47aee() == 221)
+                    if (propertyItems.GetDataType() == 221)
                     {
                         var subitems = ((ArrayList)propertyItems.__n52a838dbc41e7db394fb808d()).OfType<PropertyItem>();
                         items = subitems.Select(x => new VerticalPanelDataProviderItem((ArrayList)x.__n52a838dbc41e7db394fb808d())).ToList();
@@ -92,7 +92,7 @@ namespace MarketDepth
                     }
                     // Saved settings are matched to current rows by id, so rows added or removed
                     // since saving are simply left at their defaults or ignored.
-                    ApplyItemSettings(items, anyj.anyt);
+                    ApplyItemSettings(items, anyj.AllItems);
                 }
                 PopulateTable();
             }
@@ -102,7 +102,7 @@ namespace MarketDepth
         {
             // Clears anyj.ayhs before the base teardown runs.
             if (this.anyj != null)
-                anyj.ayhs = null;
+                anyj.ValueChanged = null;
             base.destroy();
         }
         /// <summary>
@@ -119,30 +119,30 @@ namespace MarketDepth
             // The table and data provider may not exist yet, for example when Localize runs before
             // initialisation, so populating quietly does nothing.
             if (zeo == null || anyj == null) return;
-            anyj.ayhq = this.GetAccount();
-            anyj.ayhr = this.GetAssetBalance();
-            this.anyj.anzg(anyj, anyk);
+            anyj.Account = this.GetAccount();
+            anyj.AssetBalance = this.GetAssetBalance();
+            this.anyj.LoadVisibleItems(anyj, anyk);
             this.zeo.qts();
             // avul stays true for the whole refill and is reset only after the last row is added
             // and qtr has run.
             this.zeo.avul = true;
             this.zeo.qox();
-            for (int i = 0; i < this.anyj.anyu.Count; i++)
+            for (int i = 0; i < this.anyj.VisibleItems.Count; i++)
             {
-                TableRow row = this.zeo.qpf(this.anyj.anyu[i]);
+                TableRow row = this.zeo.qpf(this.anyj.VisibleItems[i]);
                 // Color.Empty means no custom colour, so the cell gets a null brush rather than a
                 // transparent one.
-                row.rjl[0, true].qwv = this.anyj.anyu[i].aohu[0] == System.Drawing.Color.Empty ? null : new System.Drawing.SolidBrush(this.anyj.anyu[i].aohu[0]);
-                row.rjl[0, true].qwx = this.anyj.anyu[i].aohv[0] == System.Drawing.Color.Empty ? null : new System.Drawing.SolidBrush(this.anyj.anyu[i].aohv[0]);
-                row.rjl[1, true].qwv = this.anyj.anyu[i].aohu[1] == System.Drawing.Color.Empty ? null : new System.Drawing.SolidBrush(this.anyj.anyu[i].aohu[1]);
-                row.rjl[1, true].qwx = this.anyj.anyu[i].aohv[1] == System.Drawing.Color.Empty ? null : new System.Drawing.SolidBrush(this.anyj.anyu[i].aohv[1]);
-                // Both cells of the row get the same localised text when the row has a
-                // localisation key.
-                if (!string.IsNullOrEmpty(anyj.anyu[i].anzt))
-                    row.rjl[0, true].qwz = row.rjl[1, true].qwz = Localizer.GetString(anyj.anyu[i].anzt);
+                row.rjl[0, true].BackColor = this.anyj.VisibleItems[i].aohu[0];
+                row.rjl[0, true].ForeColor = this.anyj.VisibleItems[i].aohv[0];
+                row.rjl[1, true].BackColor = this.anyj.VisibleItems[i].aohu[1];
+                row.rjl[1, true].ForeColor = this.anyj.VisibleItems[i].aohv[1];
+                // Both cells of the row get the same localised tooltip when the row has a
+                // tooltip key.
+                if (!string.IsNullOrEmpty(anyj.VisibleItems[i].TooltipKey))
+                    row.rjl[0, true].TooltipText = row.rjl[1, true].TooltipText = Localizer.GetString(anyj.VisibleItems[i].TooltipKey);
 
                 //Добавляет в ячейку значений контрол редактора.
-                AttachEditor(row, anyj.anyu[i].anzl);
+                AttachEditor(row, anyj.VisibleItems[i].ControlType);
             }
             this.zeo.avvv = 2;
             this.zeo.qtr(null);
@@ -163,7 +163,7 @@ namespace MarketDepth
             if (controlType != 3)
             {
                 row.rjl[1, true].avxf = false;
-                row.rjl[1, true].qwy = new CellStyle { rgp = controlType };
+                row.rjl[1, true].qwy = new CellStyle { EditorType = controlType };
             }
         }
         /// <summary>

@@ -180,13 +180,13 @@ namespace MarketDepth
 				case 4:
 					return aoai.formatPricePrecision(aoam);
 				case 5:
-					return PriceFormatter.__ne993a624a5a629bd167f922b(aoai, (double)value, aohw.__n2e956e9cfed586ad4f1a10a1(), Utils.__n8ec8bb1b7a871e549e80d81c);
+					return PriceFormatter.FormatVolume(aoai, (double)value, aohw.__n2e956e9cfed586ad4f1a10a1(), Utils.DefaultProductType);
 				case 8:
 					// With lots display switched on in the session settings, the day volume goes
 					// through the fractional formatter. Otherwise it is shown as a whole number.
 					if (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1())
 					{
-						return PriceFormatter.__ne993a624a5a629bd167f922b(aoai, (double)value, aohw.__n2e956e9cfed586ad4f1a10a1(), Utils.__n8ec8bb1b7a871e549e80d81c);
+						return PriceFormatter.FormatVolume(aoai, (double)value, aohw.__n2e956e9cfed586ad4f1a10a1(), Utils.DefaultProductType);
 					}
 					return aoai.formatPrice((int)aoag.DayTradeVolume);
 				case 9:
@@ -291,7 +291,7 @@ namespace MarketDepth
 					// 2.
 					if (Math.Abs(size) > (int)amount / Instrument.LotSize)
 					{
-						result = PriceFormatter.__ne993a624a5a629bd167f922b(Instrument, size, inLots, Utils.__n8ec8bb1b7a871e549e80d81c);
+						result = PriceFormatter.FormatVolume(Instrument, size, inLots, Utils.DefaultProductType);
 					}
 					else
 					{
@@ -308,7 +308,7 @@ namespace MarketDepth
 				}
 				else
 				{
-					result = PriceFormatter.__ne993a624a5a629bd167f922b(Instrument, amount, inLots, Utils.__n8ec8bb1b7a871e549e80d81c);
+					result = PriceFormatter.FormatVolume(Instrument, amount, inLots, Utils.DefaultProductType);
 				}
 			}
 			return result;

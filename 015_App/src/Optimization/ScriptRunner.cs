@@ -19,7 +19,7 @@ namespace Optimization
         private readonly DebugSession session;
         private readonly Stopwatch clock;
         private readonly WalkForwardSteps walkForward;
-        private WorkerAction stateHandlers;
+        private Action stateHandlers;
         private bool isRunning;
         private bool isCompleted;
         private bool disposed;
@@ -162,7 +162,7 @@ namespace Optimization
         }
 
         /// <summary>Registers (add = true) or removes a handler called whenever the debugger state changes.</summary>
-        internal void RegisterStateHandler(WorkerAction handler, bool add)
+        internal void RegisterStateHandler(Action handler, bool add)
         {
             if (add)
                 stateHandlers += handler;

@@ -83,14 +83,14 @@ namespace OptionTrading
             optionTrader.__nc4414c125c58d19ab2ce3e72(OrderManager_onAccountChanged);
             optionTrader.__n726fe5e209243d490beeff95(OnStrikeInfoChanged);
             optionTrader.__n859c76eb037956fe8b70e59a(ToolsControl_onUnloadTools);
-            optionTrader.__n6aba6ddff014d069340f7b61(Quote1Method);
-            optionTrader.__nb9c3bed5c3c6a82947483481(Quote3Method);
+            optionTrader.Quote1Received += Quote1Method;
+            optionTrader.Quote3Received += Quote3Method;
             optionTrader.__n4a956029b3545e23c739f94c(InstrumentDayBarMsg);
             optionTrader.__n41f4210bc4b83a78fd3cb663(LoadParmChanged);
             optionTrader.__n26c75a7ec5dd7051240b43b4(OnPmTypeChanged);
-            optionTrader.__n84678bd7f9e860ebdd277506.TwYB(new Instruments2.PaperPositionHandler(onPaperExecute_Quote3Method));
-            optionTrader.__n84678bd7f9e860ebdd277506.VQYB(new Instruments2.PaperChangedHandler(onPaperExecute_Quote1Method));
-            optionTrader.__n84678bd7f9e860ebdd277506.UgYB(new Instruments2.PaperPositionHandler(OnPaperExecute_TtusType));
+            optionTrader.__n84678bd7f9e860ebdd277506.TwYB(new global::Trading.Orders.PaperHandler(onPaperExecute_Quote3Method));
+            optionTrader.__n84678bd7f9e860ebdd277506.VQYB(new global::Trading.Orders.PaperQuoteHandler(onPaperExecute_Quote1Method));
+            optionTrader.__n84678bd7f9e860ebdd277506.UgYB(new global::Trading.Orders.PaperHandler(OnPaperExecute_TtusType));
             strikeTable = new QuickTable();
             strikeTable.BindTable(new StrikePriceItem(null, null, Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e()), null);
             // Column 0 is hidden; column 1 is the visible strike column styled here.
@@ -367,7 +367,7 @@ namespace OptionTrading
         /// Papers that already have a Position are ignored here. The third handler below has no
         /// such filter and passes true.
         /// </summary>
-        private void onPaperExecute_Quote3Method(Instruments2.Paper paper)
+        private void onPaperExecute_Quote3Method(global::Trading.Orders.PaperOrder paper)
         {
             if (paper.Position != null)
             {
@@ -377,7 +377,7 @@ namespace OptionTrading
             GetStrikeTableByPutCall(paper.dAAB())?.UpdatePaper(paper, false);
         }
 
-        private void onPaperExecute_Quote1Method(Instruments2.Paper paper, bool byQuote)
+        private void onPaperExecute_Quote1Method(global::Trading.Orders.PaperOrder paper, bool byQuote)
         {
             if (paper.Position != null)
             {
@@ -387,12 +387,12 @@ namespace OptionTrading
             GetStrikeTableByPutCall(paper.dAAB())?.UpdatePaper(paper, false);
         }
 
-        private void OnPaperExecute_TtusType(Instruments2.Paper paper)
+        private void OnPaperExecute_TtusType(global::Trading.Orders.PaperOrder paper)
         {
             GetStrikeTableByPutCall(paper.dAAB())?.UpdatePaper(paper, true);
         }
 
-        private void CallsPutsTable_OnPaperClick(Instruments2.Paper PaperPosition, PricingLibrary.__nfee3ea63b336b9290e923e8d PaperPosMode)
+        private void CallsPutsTable_OnPaperClick(global::Trading.Orders.PaperOrder PaperPosition, PricingLibrary.PaperChangeType PaperPosMode)
         {
             optionTrader.__n4ec382c42addf97cf5d23920(PaperPosition, PaperPosMode);
         }
@@ -997,13 +997,13 @@ namespace OptionTrading
             optionTrader.__n6a3ccfd317165b6f53986d18(OrderManager_onAccountChanged);
             optionTrader.__ncd5b0313757df66d657a534f(OnStrikeInfoChanged);
             optionTrader.__n933c35cd6144633533770bff(ToolsControl_onUnloadTools);
-            optionTrader.__n1b52aed0864241258cd4c10f(Quote1Method);
+            optionTrader.Quote1Received -= Quote1Method;
             optionTrader.__n849330a73ee0c39afef50dfe(InstrumentDayBarMsg);
             optionTrader.__n1a06baefa67f60cfe5d6c9e8(LoadParmChanged);
             optionTrader.__n23b2d91b84550b16e5e97e1e(OnPmTypeChanged);
-            optionTrader.__n84678bd7f9e860ebdd277506.UAYB(new Instruments2.PaperPositionHandler(onPaperExecute_Quote3Method));
-            optionTrader.__n84678bd7f9e860ebdd277506.VgYB(new Instruments2.PaperChangedHandler(onPaperExecute_Quote1Method));
-            optionTrader.__n84678bd7f9e860ebdd277506.UwYB(new Instruments2.PaperPositionHandler(OnPaperExecute_TtusType));
+            optionTrader.__n84678bd7f9e860ebdd277506.UAYB(new global::Trading.Orders.PaperHandler(onPaperExecute_Quote3Method));
+            optionTrader.__n84678bd7f9e860ebdd277506.VgYB(new global::Trading.Orders.PaperQuoteHandler(onPaperExecute_Quote1Method));
+            optionTrader.__n84678bd7f9e860ebdd277506.UwYB(new global::Trading.Orders.PaperHandler(OnPaperExecute_TtusType));
             optionTrader = null;
             if (disposing && extraDisposable != null)
             {

@@ -20,6 +20,7 @@ using Resources;
 using Screens;
 using LorbeVik.Cache.Instruments;
 using AccountFilter = TradeHistory.AccountFilter;
+using OrderParams = OrderTypes.OrderTypeBase;
 
 namespace OrderEntry
 {

@@ -17,6 +17,7 @@ using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using App.Shared;
+using OrderParams = OrderTypes.OrderTypeBase;
 
 namespace OrderEntry
 {

@@ -17,6 +17,8 @@ using Resources;
 using Screens;
 using TableItems;
 using App.Shared;
+using OrderParams = OrderTypes.OrderTypeBase;
+
 namespace OrderEntry
 {
     /// <summary>
@@ -476,7 +478,7 @@ namespace OrderEntry
                 OrderEntryState.SetDisclosedQuantity(quantityMarket);
 
                 OrderEntryState.SetPrice(advancedOrderType.GetPrice(OrderTypeAdvancedParams));
-                OrderEntryState.SetStopPrice(OrderParams.GetPrice(advancedParamList, "StopPrice"));
+                OrderEntryState.SetStopPrice(global::OrderTypes.OrderTypeBase.GetPropertyValue(advancedParamList, "StopPrice"));
 
 
                 // Trailing offset is set only for trailing stop orders and cleared otherwise, so a

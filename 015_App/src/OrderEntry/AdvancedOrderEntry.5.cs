@@ -18,6 +18,7 @@ using Resources;
 using TableItems;
 using App.Shared;
 using AccountFilter = TradeHistory.AccountFilter;
+using OrderParams = OrderTypes.OrderTypeBase;
 
 namespace OrderEntry
 {
@@ -171,11 +172,11 @@ namespace OrderEntry
                 int controlHeight, int HSeparator, int leftBorder, ref int curY)
         {
             /*  Calcs the size of the section */
-            if (advancedParamList != null && advancedParamList.Count > 0 && OrderParams.AmountOfRows(advancedParamList) > 0)
+            if (advancedParamList != null && advancedParamList.Count > 0 && global::OrderTypes.OrderTypeBase.CountVisibleProperties(advancedParamList) > 0)
             {
                 // The section height is rows times (control height + separator). For example, 3
                 // rows with height 20 and separator 4 give 72.
-                int layHeight = OrderParams.AmountOfRows(advancedParamList) * (controlHeight + HSeparator);
+                int layHeight = global::OrderTypes.OrderTypeBase.CountVisibleProperties(advancedParamList) * (controlHeight + HSeparator);
                 ((Control)advancedControlsPanel).Bounds = new Rectangle(leftBorder, curY, leftControlWidth + rightControlWidth,
                     layHeight);
 

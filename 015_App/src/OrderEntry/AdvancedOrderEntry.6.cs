@@ -21,6 +21,9 @@ using Utils = com.TalnoNor.Trading.util.Utils;
 
 namespace OrderEntry
 {
+    // The order request; the bare name is also 018's namespace OrderParameters.
+    using OrderParameters = Instruments2.OrderParameters;
+
 	[ScreenName("AdvancedOE")]
 	public partial class AdvancedOrderEntry : UserControl, IQuoteListener, ICustomizable, IThemeable, ILocalizable, ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost, IPropertyProvider, CellBase, ChartSymbol
 	{

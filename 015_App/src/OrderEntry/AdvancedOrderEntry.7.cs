@@ -21,9 +21,13 @@ using TableItems;
 using LorbeVik.Cache.Instruments;
 using UiCommon;
 using App.Shared;
+using OrderParams = OrderTypes.OrderTypeBase;
 
 namespace OrderEntry
 {
+    // The order request; the bare name is also 018's namespace OrderParameters.
+    using OrderParameters = Instruments2.OrderParameters;
+
     using InstrumentCache = App.DataSource.InstrumentCache;
 	[ScreenName("AdvancedOE")]
 	public partial class AdvancedOrderEntry : UserControl, IQuoteListener, ISettingsPanel, IXmlSettingsProvider, IAccountPanel, ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost, IPropertyProvider, CellBase, ChartSymbol

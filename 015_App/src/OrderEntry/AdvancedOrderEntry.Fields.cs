@@ -18,6 +18,9 @@ using App.Shared;
 
 namespace OrderEntry
 {
+    // The order request; the bare name is also 018's namespace OrderParameters.
+    using OrderParameters = Instruments2.OrderParameters;
+
     partial class AdvancedOrderEntry
     {
         private static bool limitOrderButtonsVisible;

@@ -2,6 +2,7 @@ using AccountLookup;
 using com.TalnoNor.Trading.cache;
 using Instruments2;
 using LorbeVik.Cache.Instruments;
+using OrderSymbol = Trading.Orders.IInstrument;
 
 namespace OrderEntry
 {

@@ -15,9 +15,13 @@ using Resources;
 using LorbeVik.Cache.Instruments;
 using UiCommands;
 using App.Shared;
+using OrderSymbol = Trading.Orders.IInstrument;
 
 namespace OrderEntry
 {
+    // The order request; the bare name is also 018's namespace OrderParameters.
+    using OrderParameters = Instruments2.OrderParameters;
+
     [ScreenName("AdvancedOE")]
     public partial class AdvancedOrderEntry : UserControl, IQuoteListener, IPluginOrders, IRightClickMenuContainer,
         IAdvancedComboBoxEventsHandler, ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost,

@@ -17,6 +17,7 @@ using Execution;
 using Instruments2;
 using OrderEntry2;
 using Pricing;
+using OrderSide = App.Alerts.OffsetType;
 using Resources;
 using Screens;
 

@@ -13,6 +13,7 @@ using Resources;
 using TableItems;
 using LorbeVik.Cache.Instruments;
 using Utils = com.TalnoNor.Trading.util.Utils;
+using OrderParams = OrderTypes.OrderTypeBase;
 
 namespace OrderEntry
 {
@@ -78,7 +79,7 @@ namespace OrderEntry
                 {
                     modifyParam.SetTrailingOffset((double)Utils.ConvertTrailingDistance(SelectedSymbol, SelectedAccount, Operation, (decimal)modifyParam.GetTrailingDistance(), true));
                 }
-                modifyParam.SetStopPrice(OrderParams.GetParamValue(advancedParamList, "StopPrice"));
+                modifyParam.SetStopPrice(global::OrderTypes.OrderTypeBase.GetPropertyValue(advancedParamList, "StopPrice"));
                 // StopLossValue and TakeProfitValue hold the quantity and disclosed quantity.
                 // LotsInput_ValueChanged and OnDisclosedQtyChanged keep them in step with the
                 // inputs.

@@ -15,6 +15,7 @@ using Instruments2;
 using OrderEntry2;
 using Positions;
 using Pricing;
+using OrderSide = App.Alerts.OffsetType;
 using Resources;
 using Screens;
 
@@ -25,10 +26,15 @@ using ProductType = com.TalnoNor.Trading.cache.ProductType;
 using Quote1Message = com.TalnoNor.Trading.message.Quote1Message;
 using SLTPTriggerParameters = com.TalnoNor.Trading.commons.SLTPTriggerParameters;
 using AccountFilter = TradeHistory.AccountFilter;
+using ITradeItem = OrderTypes.PositionBase;
+using OrderParams = OrderTypes.OrderTypeBase;
 
 
 namespace OrderEntry
 {
+    // The order request; the bare name is also 018's namespace OrderParameters.
+    using OrderParameters = Instruments2.OrderParameters;
+
    public partial class NewStyleOrderEntryPanel : AdvancedOrderEntry, VisualTradingController
    {
       public bool SingleOrderMode

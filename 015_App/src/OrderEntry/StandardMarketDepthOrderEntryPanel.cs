@@ -15,9 +15,13 @@ using System.Drawing;
 using System.Windows.Forms;
 using TableItems;
 using AccountFilter = TradeHistory.AccountFilter;
+using OrderParams = OrderTypes.OrderTypeBase;
 
 namespace OrderEntry
 {
+    // The order request; the bare name is also 018's namespace OrderParameters.
+    using OrderParameters = Instruments2.OrderParameters;
+
     public partial class StandardMarketDepthOrderEntryPanel : AdvancedOrderEntry
     {
         AdvancedButton buyButton;
@@ -303,7 +307,7 @@ namespace OrderEntry
             // added back in modifyPanel; e.g. 4 visible params give ceil(5 / 3) = 2 rows, so the
             // panel is 28 * 2 + 1 = 57 pixels high. Without an order type one row is kept.
             int EachColumnControlsCount = advancedOrderType != 
-                null ? (int) Math.Ceiling((OrderParams.CountVisibleParams(advancedParamList) + (double) 1) / 3) :
+                null ? (int) Math.Ceiling((global::OrderTypes.OrderTypeBase.CountVisibleProperties(advancedParamList) + (double) 1) / 3) :
                 1;
             advancedControlsPanel.Bounds = new Rectangle(0, acTifPriceY, Width, 28 * EachColumnControlsCount + 1);
             int initdTblCellsCol = 0;

@@ -37,12 +37,12 @@ namespace OrderEntry2
 			riskDetailsPanel = new AdvancedPanel();
 			imageRiskDetailsPanel = new global::AppSettings.ClickableImageBox();
 			placeOrderButton = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton() { IsTradingButton = true };
-			usersLookup = new global::AccountLookup.AdvancedAccountLookup();
+			usersLookup = new global::AccountLookup.UserLookup();
 			accountLabel = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			cancelButton = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton() { IsTradingButton = true };
 			separatorPanelSymbol = new AdvancedPanel();
 			toAccountPanel = new AdvancedPanel();
-			toUsersLookup = new global::AccountLookup.AdvancedAccountLookup();
+			toUsersLookup = new global::AccountLookup.UserLookup();
 			toAccountLabel = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			cancelPanel = new AdvancedPanel();
 			labCancelInfo = new global::com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();

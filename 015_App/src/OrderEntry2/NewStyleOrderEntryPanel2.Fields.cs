@@ -44,7 +44,7 @@ namespace OrderEntry2
 		protected Panel cancelRequestPanel = new Panel();
 		protected Label channelLabel = new Label();
 		protected ToolStripMenuItem chartMenuItem;
-		protected AccountLookup.AdvancedAccountLookup cmbAccount;
+		protected AccountLookup.AccountLookup2 cmbAccount;
 		protected System.ComponentModel.Container components;
 		protected Panel containerPanel = new Panel();
 		protected Grid.AccountToolStrip contextMenuStrip;
@@ -223,7 +223,7 @@ namespace OrderEntry2
 		protected Label titleLabel = new Label();
 		protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel toAccountLabel;
 		protected AdvancedPanel toAccountPanel;
-		protected AccountLookup.AdvancedAccountLookup toUsersLookup;
+		protected AccountLookup.UserLookup toUsersLookup;
 		protected Label tpApproxProfitLabel = new Label();
 		protected Label tpProfitValueLabel = new Label();
 		protected Label tpRiskLabel = new Label();
@@ -236,7 +236,7 @@ namespace OrderEntry2
 		protected Label typeLabel = new Label();
 		protected bool updatingTif;
 		protected bool useSlTp;
-		protected AccountLookup.AdvancedAccountLookup usersLookup;
+		protected AccountLookup.UserLookup usersLookup;
 		protected decimal volume;
 		protected AdvancedComboBox accountCombo = new AdvancedComboBox();
 		protected AdvancedComboBox channelCombo = new AdvancedComboBox();

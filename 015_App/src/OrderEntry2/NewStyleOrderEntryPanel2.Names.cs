@@ -13,13 +13,13 @@ namespace OrderEntry2
 
 		protected AccountLookup.AdvancedSymbolLookup instrumentLookup => symbolsLookup;
 
-		protected AccountLookup.AdvancedAccountLookup accountsList => cmbAccount;
+		protected AccountLookup.AccountLookup2 accountsList => cmbAccount;
 
-		protected AccountLookup.AdvancedAccountLookup accountSelector => cmbAccount;
+		protected AccountLookup.AccountLookup2 accountSelector => cmbAccount;
 
-		protected AccountLookup.AdvancedAccountLookup toAccountsList => toUsersLookup;
+		protected AccountLookup.UserLookup toAccountsList => toUsersLookup;
 
-		protected AccountLookup.AdvancedAccountLookup toAccountsLookup => toUsersLookup;
+		protected AccountLookup.UserLookup toAccountsLookup => toUsersLookup;
 
 		protected OrderEntry.NumericComboControl amountNumeric => quantityNumeric;
 

@@ -19,6 +19,7 @@ using Ui2;
 using Ui3;
 
 using AccountGroup = OrderTypes.AccountGroup;
+using AdvancedAccountLookup = AccountLookup.AccountLookup2;
 namespace OrderEntry2
 {
 	[ControlName("AdvancedOE")]

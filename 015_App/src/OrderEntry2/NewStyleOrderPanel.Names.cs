@@ -8,7 +8,7 @@ namespace OrderEntry2
 	/// </summary>
 	public partial class NewStyleOrderPanel
 	{
-		private AccountLookup.AdvancedAccountLookup accountInput => cmbAccount;
+		private AccountLookup.AccountLookup2 accountInput => cmbAccount;
 		private AccountLookup.AdvancedSymbolLookup symbolInput => symbolsLookup;
 		private AdvancedRadioButton buySideButton => buySideCheckBox;
 		private AdvancedRadioButton sellSideButton => sellSideCheckBox;

@@ -11,6 +11,8 @@ using Execution;
 using Instruments2;
 using OrderEntry;
 using Pricing;
+using OrderSide = App.Alerts.OffsetType;
+using ITradeItem = OrderTypes.PositionBase;
 using Resources;
 using TradingDefaults;
 using com.TalnoNor.Trading.cache;

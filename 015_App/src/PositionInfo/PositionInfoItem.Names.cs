@@ -18,5 +18,18 @@ namespace PositionInfo
         {
             get { return infoType; }
         }
+
+        /// <summary>Where the item was laid out, and whether the mouse is over its P/L (the panel sets both).</summary>
+        public System.Drawing.Rectangle Bounds
+        {
+            get { return bounds; }
+            set { bounds = value; }
+        }
+
+        public bool IsHovered
+        {
+            get { return isHovered; }
+            set { isHovered = value; }
+        }
     }
 }

@@ -55,6 +55,8 @@ namespace Positions
         private OrderEntry2.CollapsiblePanel kfi;
         private OrderEntry2.CollapsiblePanel kfj;
         private com.TalnoNor.Trading.cache.Session kfk;
+        // The per-broker buyer/seller volumes of the selected instrument and their session history.
+        private OrderTypes.InstrumentStatistics kfq;
         private Bitmap kfl;
         private DateTime kfn;
         private DateTime kfo;

@@ -91,7 +91,7 @@ namespace Positions
             this.zfk = App.Panels.HeaderButtonFlags.Settings;
             this.kfs = AggressorBalancePanel.IncludedTradesType.All;
             this.kft = new global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>();
-            this.kfq = new Instruments2.__n69a15a59bbdd2ce7a55b946a();
+            this.kfq = new OrderTypes.InstrumentStatistics();
             this.kfp = new zg(Core2.AppContext2.Current2().__nc0c339170ebaa2456c605a1a());
             this.zch = true;
             this.zdq = true;
@@ -428,10 +428,10 @@ namespace Positions
                 }
                 int buyerId;
                 int sellerId;
-                this.kfq.__na1fa97f5cc52d0ebcab4c2b0(quote3Message, AggressorBalancePanel.GetSessionStart(this.kfk), out buyerId, out sellerId);
+                this.kfq.AddQuote(quote3Message, AggressorBalancePanel.GetSessionStart(this.kfk), out buyerId, out sellerId);
                 // Only trades involving a broker that is currently charted mark the time series as
                 // stale. Any accepted trade marks the tables as stale.
-                if (this.kft.ContainsKey(this.kfq.__ncf124f213436d2573d675913(buyerId)) || this.kft.ContainsKey(this.kfq.__ncf124f213436d2573d675913(sellerId)))
+                if (this.kft.ContainsKey(this.kfq.GetExternalId(buyerId)) || this.kft.ContainsKey(this.kfq.GetExternalId(sellerId)))
                 {
                     this.kfw = true;
                 }
@@ -465,7 +465,7 @@ namespace Positions
                     this.kfw = false;
                     foreach (string key in this.kft.Keys)
                     {
-                        this.kft[key].history = this.kfq.__n644ab6ebb0b6b4a8ed835111(this.kft[key].id, AggressorBalancePanel.GetSessionStart(this.kfk));
+                        this.kft[key].history = this.kfq.GetSessionHistory(this.kft[key].id, AggressorBalancePanel.GetSessionStart(this.kfk));
                     }
                     this.kex.Invoke(new global::System.Action(delegate()
                     {
@@ -1141,7 +1141,7 @@ namespace Positions
             }
             // The statistics source is pointed at the new instrument's data cache before the
             // period reload is triggered.
-            this.kfq.__n6bed48ff7238cac8470b4e82 = ((CachedInstrument)this.kew.SelectedInstrument).DataCache.__n9282b522de93359fd9027804(this.kew.SelectedInstrument);
+            this.kfq.Instruments = ((CachedInstrument)this.kew.SelectedInstrument).DataCache.__n9282b522de93359fd9027804(this.kew.SelectedInstrument);
             this.OnPeriodChanged(null, null);
         }
 
@@ -1161,7 +1161,7 @@ namespace Positions
                 });
                 return;
             }
-            string externalId = this.kfq.__ncf124f213436d2573d675913(brokerId);
+            string externalId = this.kfq.GetExternalId(brokerId);
             com.TalnoNor.Trading.Charts.ColorAndHistoryPair colorAndHistoryPair;
             if (this.kft.TryGetValue(externalId, out colorAndHistoryPair) && colorAndHistoryPair.isChecked)
             {
@@ -1180,10 +1180,10 @@ namespace Positions
             OrderEntry2.ValueBar buyBar = new OrderEntry2.ValueBar(0.0, 100.0, value);
             buyBar.agup = sourceName;
             buyBar.DisplayText = label;
-            buyBar.Tag = new Instruments2.__n8caae40d1d054e3b7e202419
+            buyBar.Tag = new OrderTypes.AggressorKey
             {
-                __n51cb97eb804fc27737ff333b = brokerId,
-                __nba230513305f747383ce3a7f = com.TalnoNor.Trading.cache.AggressorBalanceType.Buy
+                BrokerId = brokerId,
+                BalanceType = com.TalnoNor.Trading.cache.AggressorBalanceType.Buyer
             };
             buyBar.Anchor = (global::System.Windows.Forms.AnchorStyles.Left | global::System.Windows.Forms.AnchorStyles.Right);
             buyBar.Height = 25;
@@ -1198,10 +1198,10 @@ namespace Positions
             OrderEntry2.ValueBar sellBar = new OrderEntry2.ValueBar(0.0, 100.0, value);
             sellBar.agup = sourceName;
             sellBar.DisplayText = label;
-            sellBar.Tag = new Instruments2.__n8caae40d1d054e3b7e202419
+            sellBar.Tag = new OrderTypes.AggressorKey
             {
-                __n51cb97eb804fc27737ff333b = brokerId,
-                __nba230513305f747383ce3a7f = com.TalnoNor.Trading.cache.AggressorBalanceType.Sell
+                BrokerId = brokerId,
+                BalanceType = com.TalnoNor.Trading.cache.AggressorBalanceType.Seller
             };
             sellBar.Anchor = (global::System.Windows.Forms.AnchorStyles.Left | global::System.Windows.Forms.AnchorStyles.Right);
             sellBar.Height = 25;
@@ -1210,14 +1210,14 @@ namespace Positions
             // The balance bar is scaled between the min and max balances from the statistics
             // source rather than 0 to 100, and is drawn centered, so negative balances extend to
             // the left.
-            OrderEntry2.ValueBar balanceBar = new OrderEntry2.ValueBar(this.kfq.__n77d972b3cf5234f82b0a67dd(), this.kfq.__n473665563b760c6a2b85d44c(), global::System.Convert.ToDouble(items[2]?.getValue(Accounts.AggressoBalanceItem.aoft)));
+            OrderEntry2.ValueBar balanceBar = new OrderEntry2.ValueBar(this.kfq.MinQuantity, this.kfq.MaxQuantity, global::System.Convert.ToDouble(items[2]?.getValue(Accounts.AggressoBalanceItem.aoft)));
             balanceBar.agup = sourceName;
             balanceBar.DisplayText = global::System.Convert.ToString(items[2]?.getColumnLabel(Accounts.AggressoBalanceItem.aoft, out columnTag));
             balanceBar.agun = OrderEntry2.bbo.Centered;
-            balanceBar.Tag = new Instruments2.__n8caae40d1d054e3b7e202419
+            balanceBar.Tag = new OrderTypes.AggressorKey
             {
-                __n51cb97eb804fc27737ff333b = brokerId,
-                __nba230513305f747383ce3a7f = com.TalnoNor.Trading.cache.AggressorBalanceType.Balance
+                BrokerId = brokerId,
+                BalanceType = com.TalnoNor.Trading.cache.AggressorBalanceType.Balance
             };
             balanceBar.Anchor = (global::System.Windows.Forms.AnchorStyles.Left | global::System.Windows.Forms.AnchorStyles.Right);
             balanceBar.Height = 25;
@@ -1232,10 +1232,10 @@ namespace Positions
             OrderEntry2.ValueBar totalBar = new OrderEntry2.ValueBar(0.0, 100.0, value);
             totalBar.agup = sourceName;
             totalBar.DisplayText = label;
-            totalBar.Tag = new Instruments2.__n8caae40d1d054e3b7e202419
+            totalBar.Tag = new OrderTypes.AggressorKey
             {
-                __n51cb97eb804fc27737ff333b = brokerId,
-                __nba230513305f747383ce3a7f = com.TalnoNor.Trading.cache.AggressorBalanceType.Sell
+                BrokerId = brokerId,
+                BalanceType = com.TalnoNor.Trading.cache.AggressorBalanceType.Seller
             };
             totalBar.Anchor = (global::System.Windows.Forms.AnchorStyles.Left | global::System.Windows.Forms.AnchorStyles.Right);
             totalBar.Height = 25;
@@ -1305,8 +1305,8 @@ namespace Positions
             {
                 bars[2].agum = (double)items[2].getValue(Accounts.AggressoBalanceItem.aoft);
                 bars[2].DisplayText = items[2].getColumnLabel(Accounts.AggressoBalanceItem.aoft, out columnTag);
-                bars[2].aguk = this.kfq.__n77d972b3cf5234f82b0a67dd();
-                bars[2].agul = this.kfq.__n473665563b760c6a2b85d44c();
+                bars[2].aguk = this.kfq.MinQuantity;
+                bars[2].agul = this.kfq.MaxQuantity;
                 bars[2].Invalidate();
             }
             if (items[3] != null)
@@ -1424,12 +1424,12 @@ namespace Positions
         /// </summary>
         private void AddBrokerHistory(int brokerId, global::System.Drawing.Color color)
         {
-            global::System.Collections.Concurrent.ConcurrentDictionary<global::System.DateTime, double> history = this.kfq.__n644ab6ebb0b6b4a8ed835111(brokerId, AggressorBalancePanel.GetSessionStart(this.kfk));
+            global::System.Collections.Concurrent.ConcurrentDictionary<global::System.DateTime, double> history = this.kfq.GetSessionHistory(brokerId, AggressorBalancePanel.GetSessionStart(this.kfk));
             com.TalnoNor.Trading.Charts.ColorAndHistoryPair value = new com.TalnoNor.Trading.Charts.ColorAndHistoryPair
             {
                 history = history,
                 color = color,
-                ExternalId = this.kfq.__ncf124f213436d2573d675913(brokerId)
+                ExternalId = this.kfq.GetExternalId(brokerId)
             };
             if (string.IsNullOrEmpty(value.ExternalId) || this.kft.ContainsKey(value.ExternalId))
             {
@@ -1448,7 +1448,7 @@ namespace Positions
         private global::System.Drawing.Color RemoveBrokerHistory(int brokerId)
         {
             global::System.Drawing.Color result;
-            string externalId = this.kfq.__ncf124f213436d2573d675913(brokerId);
+            string externalId = this.kfq.GetExternalId(brokerId);
             if (this.kft.ContainsKey(externalId))
             {
                 result = this.kft[externalId].color;
@@ -1722,7 +1722,7 @@ namespace Positions
         /// Row keys come from the key's string form. Existing rows keep the user's checked state
         /// when their data object is replaced, and the broker's bars are refreshed alongside.
         /// </summary>
-        private void UpdateRow(Instruments2.__n8caae40d1d054e3b7e202419 key, QuickTableControls.QuickTable table, com.TalnoNor.Trading.cache.InstrumentStatisticData data, bool hideRow = false)
+        private void UpdateRow(OrderTypes.AggressorKey key, QuickTableControls.QuickTable table, com.TalnoNor.Trading.cache.InstrumentStatisticData data, bool hideRow = false)
         {
             QuickTableControls.TableRow row = table.FindRow(key.ToString());
             if (hideRow)
@@ -1750,7 +1750,7 @@ namespace Positions
                 item.aofu = data;
                 row.rjm = true;
                 row.rjn = true;
-                this.UpdateBrokerBars(key.__n51cb97eb804fc27737ff333b);
+                this.UpdateBrokerBars(key.BrokerId);
             }
             table.ProcessUpdates();
         }
@@ -1794,28 +1794,28 @@ namespace Positions
             {
                 foreach (global::System.Collections.Generic.KeyValuePair<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair> keyValuePair in this.kft)
                 {
-                    keyValuePair.Value.id = this.kfq.__na14d1e0f0803be27a9c361de(keyValuePair.Key);
-                    this.UpdateRow(new Instruments2.__n8caae40d1d054e3b7e202419
+                    keyValuePair.Value.id = this.kfq.GetInstrumentId(keyValuePair.Key);
+                    this.UpdateRow(new OrderTypes.AggressorKey
                     {
-                        __n51cb97eb804fc27737ff333b = keyValuePair.Value.id,
-                        __nba230513305f747383ce3a7f = com.TalnoNor.Trading.cache.AggressorBalanceType.Buy
-                    }, this.keg, this.kfq.__nd651a920aede161cd83ad409(keyValuePair.Value.id), false);
-                    this.UpdateRow(new Instruments2.__n8caae40d1d054e3b7e202419
+                        BrokerId = keyValuePair.Value.id,
+                        BalanceType = com.TalnoNor.Trading.cache.AggressorBalanceType.Buyer
+                    }, this.keg, this.kfq.GetBuyerStatistic(keyValuePair.Value.id), false);
+                    this.UpdateRow(new OrderTypes.AggressorKey
                     {
-                        __n51cb97eb804fc27737ff333b = keyValuePair.Value.id,
-                        __nba230513305f747383ce3a7f = com.TalnoNor.Trading.cache.AggressorBalanceType.Sell
-                    }, this.keh, this.kfq.__n9e0584a768598e8d46df0654(keyValuePair.Value.id), false);
-                    this.UpdateRow(new Instruments2.__n8caae40d1d054e3b7e202419
+                        BrokerId = keyValuePair.Value.id,
+                        BalanceType = com.TalnoNor.Trading.cache.AggressorBalanceType.Seller
+                    }, this.keh, this.kfq.GetSellerStatistic(keyValuePair.Value.id), false);
+                    this.UpdateRow(new OrderTypes.AggressorKey
                     {
-                        __n51cb97eb804fc27737ff333b = keyValuePair.Value.id,
-                        __nba230513305f747383ce3a7f = com.TalnoNor.Trading.cache.AggressorBalanceType.Balance
-                    }, this.kei, this.kfq.__n079a8f72e10461aeedfa0965(keyValuePair.Value.id), false);
-                    this.UpdateRow(new Instruments2.__n8caae40d1d054e3b7e202419
+                        BrokerId = keyValuePair.Value.id,
+                        BalanceType = com.TalnoNor.Trading.cache.AggressorBalanceType.Balance
+                    }, this.kei, this.kfq.GetBrokerDifference(keyValuePair.Value.id), false);
+                    this.UpdateRow(new OrderTypes.AggressorKey
                     {
-                        __n51cb97eb804fc27737ff333b = keyValuePair.Value.id,
-                        __nba230513305f747383ce3a7f = com.TalnoNor.Trading.cache.AggressorBalanceType.Sum
-                    }, this.kej, this.kfq.__nd066fc67609ac1ead67761ae(keyValuePair.Value.id), false);
-                    this.SetBrokerChecked(this.kfq.__na14d1e0f0803be27a9c361de(keyValuePair.Key), true, keyValuePair.Value.color);
+                        BrokerId = keyValuePair.Value.id,
+                        BalanceType = com.TalnoNor.Trading.cache.AggressorBalanceType.Total
+                    }, this.kej, this.kfq.GetBrokerTotal(keyValuePair.Value.id), false);
+                    this.SetBrokerChecked(this.kfq.GetInstrumentId(keyValuePair.Key), true, keyValuePair.Value.color);
                     this.kfw = true;
                 }
                 this.kfw = true;
@@ -1859,7 +1859,7 @@ namespace Positions
                     this.AddBrokerHistory(brokerId, color);
                     // This assumes AddBrokerHistory inserted an entry under the broker's external
                     // id. If that id is empty, the indexer lookup throws.
-                    this.kft[this.kfq.__ncf124f213436d2573d675913(brokerId)].isChecked = true;
+                    this.kft[this.kfq.GetExternalId(brokerId)].isChecked = true;
                 }
                 else
                 {
@@ -2068,7 +2068,7 @@ namespace Positions
                     {
                         if (AggressorBalancePanel.IsIncludedTrade(this.kfs, trade.__n3c6011017c5155a3b425d6c4))
                         {
-                            this.kfq.__n4f4788459c3f6fe90144c388(trade, AggressorBalancePanel.GetSessionStart(this.kfk));
+                            this.kfq.AddInterval(trade, AggressorBalancePanel.GetSessionStart(this.kfk));
                             lastTradeTime = trade.__n84c7c2cddb5073fd3b82c64d;
                         }
                     }
@@ -2116,37 +2116,37 @@ namespace Positions
 
         private void RefreshTables()
         {
-            this.kfq.__nc163f4c7a792004a42448c0a(this.kew.SelectedInstrument);
-            foreach (com.TalnoNor.Trading.cache.InstrumentStatisticData buyerData in this.kfq.__n9e685dfaf8171441e71b5d8e())
+            this.kfq.Recalculate(this.kew.SelectedInstrument);
+            foreach (com.TalnoNor.Trading.cache.InstrumentStatisticData buyerData in this.kfq.GetBuyerStatistics())
             {
-                this.UpdateRow(new Instruments2.__n8caae40d1d054e3b7e202419
+                this.UpdateRow(new OrderTypes.AggressorKey
                 {
-                    __n51cb97eb804fc27737ff333b = buyerData.SourceId,
-                    __nba230513305f747383ce3a7f = com.TalnoNor.Trading.cache.AggressorBalanceType.Buy
+                    BrokerId = buyerData.SourceId,
+                    BalanceType = com.TalnoNor.Trading.cache.AggressorBalanceType.Buyer
                 }, this.keg, buyerData, false);
             }
-            foreach (com.TalnoNor.Trading.cache.InstrumentStatisticData sellerData in this.kfq.__nd3905d84cc2c9c45abc4ec93())
+            foreach (com.TalnoNor.Trading.cache.InstrumentStatisticData sellerData in this.kfq.GetSellerStatistics())
             {
-                this.UpdateRow(new Instruments2.__n8caae40d1d054e3b7e202419
+                this.UpdateRow(new OrderTypes.AggressorKey
                 {
-                    __n51cb97eb804fc27737ff333b = sellerData.SourceId,
-                    __nba230513305f747383ce3a7f = com.TalnoNor.Trading.cache.AggressorBalanceType.Sell
+                    BrokerId = sellerData.SourceId,
+                    BalanceType = com.TalnoNor.Trading.cache.AggressorBalanceType.Seller
                 }, this.keh, sellerData, false);
             }
-            foreach (com.TalnoNor.Trading.cache.InstrumentStatisticData balanceData in this.kfq.__nb60cc63f2021821b1efbb4e3())
+            foreach (com.TalnoNor.Trading.cache.InstrumentStatisticData balanceData in this.kfq.GetBrokerDifferences())
             {
-                this.UpdateRow(new Instruments2.__n8caae40d1d054e3b7e202419
+                this.UpdateRow(new OrderTypes.AggressorKey
                 {
-                    __n51cb97eb804fc27737ff333b = balanceData.SourceId,
-                    __nba230513305f747383ce3a7f = com.TalnoNor.Trading.cache.AggressorBalanceType.Balance
+                    BrokerId = balanceData.SourceId,
+                    BalanceType = com.TalnoNor.Trading.cache.AggressorBalanceType.Balance
                 }, this.kei, balanceData, false);
             }
-            foreach (com.TalnoNor.Trading.cache.InstrumentStatisticData totalData in this.kfq.__n003a03b073fbda29e4c74b79())
+            foreach (com.TalnoNor.Trading.cache.InstrumentStatisticData totalData in this.kfq.GetTotalStatistics())
             {
-                this.UpdateRow(new Instruments2.__n8caae40d1d054e3b7e202419
+                this.UpdateRow(new OrderTypes.AggressorKey
                 {
-                    __n51cb97eb804fc27737ff333b = totalData.SourceId,
-                    __nba230513305f747383ce3a7f = com.TalnoNor.Trading.cache.AggressorBalanceType.Sum
+                    BrokerId = totalData.SourceId,
+                    BalanceType = com.TalnoNor.Trading.cache.AggressorBalanceType.Total
                 }, this.kej, totalData, false);
             }
         }
@@ -2240,7 +2240,7 @@ namespace Positions
             this.kei.ResetRows();
             this.kej.ResetRows();
             this.ClearBrokerBars();
-            this.kfq.__n6316742a75ab1a39b6eba50e();
+            this.kfq.Reset();
         }
     }
 }

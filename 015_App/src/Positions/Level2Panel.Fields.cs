@@ -6,6 +6,7 @@ using OrderEntry;
 using OrderEntry2;
 using PositionInfo;
 using QuickTable = QuickTableControls.QuickTable;
+using BookView = Parties.AggregationMethod;
 using DepthSide = Positions.DepthSource;
 
 namespace Positions

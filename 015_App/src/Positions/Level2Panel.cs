@@ -1,5 +1,6 @@
 using DepthSide = Positions.DepthSource;
 using QuickTable = QuickTableControls.QuickTable;
+using BookView = Parties.AggregationMethod;
 using ITradeItem = OrderTypes.PositionBase;
 
 using AccountFilter = TradeHistory.AccountFilter;

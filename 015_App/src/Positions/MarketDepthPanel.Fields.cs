@@ -60,6 +60,9 @@ public partial class MarketDepthPanel
 
     private List<Condition<string>> sourceConditionList;
     private bool sourceConditionWholeRow;
+    // The level-2 table colours rows by these source conditions (the whole row when so set).
+    internal List<Condition<string>> SourceConditions => sourceConditionList;
+    internal bool ColorRowBySource => sourceConditionWholeRow;
     private List<Condition<double>> volumeConditionList;
     private bool volumeConditionWholeRow;
 

@@ -660,7 +660,7 @@ namespace Positions
             foreach (TableRow row in orderGrid.ChildRows)
             {
                 var oBO = row.TaggedObject as OrderTableModel;
-                if (oBO != null && oBO.HasChildren && oBO.Row.Expanded)
+                if (oBO != null && oBO.HasChildren && oBO.Row.IsExpanded)
                 {
                     Order order = oBO.CurrentOrder;
                     if (order != null)

@@ -971,9 +971,9 @@ namespace Positions
             {
                 HitTestInfo2 hit = PositionStore.HitTest(new Point(e.X, e.Y)); // double click  
 
-                if (hit.rowIndex > -1)
+                if (hit.RowIndex > -1)
                 {
-                    WatchlistItem ivh = PositionStore.Rows[hit.rowIndex].Tag as WatchlistItem;
+                    WatchlistItem ivh = PositionStore.Rows[hit.RowIndex].Tag as WatchlistItem;
                     // Order entry opens from a double click only when the trades rule allows it
                     // and the row has a resolved instrument.
                     if (ivh == null || ivh.Instrument == null || !Rules.isAllowedRule("FUNCTION_TRADES", null))

@@ -133,5 +133,11 @@ namespace QuickTableControls
         {
             get { return Bounds; }
         }
+
+        /// <summary>The cell being drawn, under the name the instrument details panel's painter uses.</summary>
+        public QuickTableCell Element
+        {
+            get { return Cell; }
+        }
     }
 }

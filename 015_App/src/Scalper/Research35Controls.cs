@@ -9,6 +9,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 
 using ScaleX = ScalperScale.PriceScale;
+using RendererBase = Scalper.PainterBase;
 namespace Scalper
 {
     public partial class TickRenderer : RendererBase

@@ -19,6 +19,8 @@ using System.Drawing.Drawing2D;
 using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
 using DepthSide = Positions.DepthSource;
 using GInstrument = Trading.Orders.IInstrument;
+using ThemeManager = App.Runtime.ThemeManager;
+using ImageAlignment = App.Runtime.ImageAlignment;
 namespace Scalper
 {
     public partial class ScalperControl : System.Windows.Forms.Control, IHRCore, IQuoteListener, IPropertyProvider, IHRInternalUse
@@ -72,12 +74,12 @@ namespace Scalper
             double bestask = PriceFormatter.GetBestAsk(this.Instrument, this.TradingAccount, this.SelectedProductType);
             decimal tickSize = PriceFormatter.GetTickSize(this.TradingAccount, this.Instrument, this.SelectedProductType);
 
-            AppContext2.DrawCellText(this.quantities[0].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect1, RenderResources.DefaultFormat, WindowType.BT_Normal);
+            ThemeManager.DrawShadowedText(this.quantities[0].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect1, RenderResources.DefaultFormat, ImageAlignment.Default);
             // The caption is drawn inside a 3-pixel inset so it does not touch the border. The
             // inset is undone right after, so the rect stays unchanged for the error bubble and
             // the border.
             quantityRect1.Inflate(-3, 0);
-            AppContext2.DrawCellText(this.quantityCaption1, this.cellFont, gr, askPen, countPen, this.quantityRect1, RenderResources.PriceCellFormat, WindowType.BT_Normal);
+            ThemeManager.DrawShadowedText(this.quantityCaption1, this.cellFont, gr, askPen, countPen, this.quantityRect1, RenderResources.PriceCellFormat, ImageAlignment.Default);
             quantityRect1.Inflate(3, 0);
 
             string error = this.ValidateLots(bestbid, bestask, tickSize, this.quantities[0]);
@@ -86,9 +88,9 @@ namespace Scalper
                 this.DrawErrorBubble(error, gr, this.quantityRect1, hitInfo.Area == HitTestArea.Quantity1);
             }
 
-            AppContext2.DrawCellText(this.quantities[1].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect2, RenderResources.DefaultFormat, WindowType.BT_Normal);
+            ThemeManager.DrawShadowedText(this.quantities[1].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect2, RenderResources.DefaultFormat, ImageAlignment.Default);
             quantityRect2.Inflate(-3, 0);
-            AppContext2.DrawCellText(this.quantityCaption2, this.cellFont, gr, askPen, countPen, this.quantityRect2, RenderResources.PriceCellFormat, WindowType.BT_Normal);
+            ThemeManager.DrawShadowedText(this.quantityCaption2, this.cellFont, gr, askPen, countPen, this.quantityRect2, RenderResources.PriceCellFormat, ImageAlignment.Default);
             quantityRect2.Inflate(3, 0);
 
 
@@ -98,9 +100,9 @@ namespace Scalper
                 this.DrawErrorBubble(error2, gr, this.quantityRect2, hitInfo.Area == HitTestArea.Quantity2);
             }
 
-            AppContext2.DrawCellText(this.quantities[2].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect3, RenderResources.DefaultFormat, WindowType.BT_Normal);
+            ThemeManager.DrawShadowedText(this.quantities[2].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect3, RenderResources.DefaultFormat, ImageAlignment.Default);
             quantityRect3.Inflate(-3, 0);
-            AppContext2.DrawCellText(this.quantityCaption3, this.cellFont, gr, askPen, countPen, this.quantityRect3, RenderResources.PriceCellFormat, WindowType.BT_Normal);
+            ThemeManager.DrawShadowedText(this.quantityCaption3, this.cellFont, gr, askPen, countPen, this.quantityRect3, RenderResources.PriceCellFormat, ImageAlignment.Default);
             quantityRect3.Inflate(3, 0);
 
             string error3 = this.ValidateLots(bestbid, bestask, tickSize, this.quantities[2]);
@@ -118,7 +120,7 @@ namespace Scalper
                         gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetAskColorBrush(), this.stopLossRect);
                     }
                     this.stopLossRect.Inflate(-3, 0);
-                    AppContext2.DrawCellText(this.stopLossCaption, this.cellFont, gr, askPen, countPen, this.stopLossRect, RenderResources.PriceCellFormat, WindowType.BT_Normal);
+                    ThemeManager.DrawShadowedText(this.stopLossCaption, this.cellFont, gr, askPen, countPen, this.stopLossRect, RenderResources.PriceCellFormat, ImageAlignment.Default);
                     this.stopLossRect.Inflate(3, 0);
                 }
                 if (showTakeProfit)
@@ -128,7 +130,7 @@ namespace Scalper
                         gr.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetAskColorBrush(), this.takeProfitRect);
                     }
                     this.takeProfitRect.Inflate(-3, 0);
-                    AppContext2.DrawCellText(this.takeProfitCaption, this.cellFont, gr, askPen, countPen, this.takeProfitRect, RenderResources.PriceCellFormat, WindowType.BT_Normal);
+                    ThemeManager.DrawShadowedText(this.takeProfitCaption, this.cellFont, gr, askPen, countPen, this.takeProfitRect, RenderResources.PriceCellFormat, ImageAlignment.Default);
                     this.takeProfitRect.Inflate(3, 0);
                 }
                 if (showStopLoss)
@@ -136,11 +138,11 @@ namespace Scalper
                     // In Ticks mode the tick offset field is used, and in any other mode the price
                     // offset. Both go through ConvertOffset into the mode's unit before they are
                     // formatted.
-                    AppContext2.DrawCellText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.stopLossOffsetMode == OffsetModeView.Ticks ? this.stopLossOffsetTicks : this.stopLossOffset, this.Instrument, this.stopLossOffsetMode), this.Instrument, this.stopLossOffsetMode), this.cellFont, gr, bidPen, countPen, this.stopLossRect, RenderResources.DefaultFormat, WindowType.BT_Normal);
+                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.stopLossOffsetMode == OffsetModeView.Ticks ? this.stopLossOffsetTicks : this.stopLossOffset, this.Instrument, this.stopLossOffsetMode), this.Instrument, this.stopLossOffsetMode), this.cellFont, gr, bidPen, countPen, this.stopLossRect, RenderResources.DefaultFormat, ImageAlignment.Default);
                 }
                 if (showTakeProfit)
                 {
-                    AppContext2.DrawCellText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.takeProfitOffsetMode == OffsetModeView.Ticks ? this.takeProfitOffsetTicks : this.takeProfitOffset, this.Instrument, this.takeProfitOffsetMode), this.Instrument, this.takeProfitOffsetMode), this.cellFont, gr, bidPen, countPen, this.takeProfitRect, RenderResources.DefaultFormat, WindowType.BT_Normal);
+                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.takeProfitOffsetMode == OffsetModeView.Ticks ? this.takeProfitOffsetTicks : this.takeProfitOffset, this.Instrument, this.takeProfitOffsetMode), this.Instrument, this.takeProfitOffsetMode), this.cellFont, gr, bidPen, countPen, this.takeProfitRect, RenderResources.DefaultFormat, ImageAlignment.Default);
                 }
             }
 

@@ -284,7 +284,7 @@ namespace Scalper
 
 				if (typeEnum == PositionInfoControl.PositionInfoTypeEnum.None)
 				{
-					ToolTipManager.GetInstance().HideToolTip(this);
+					ToolTipManager.GetInstance().HideTooltip(this);
 					ToolTipManager.GetInstance().ResetToolTip();
 				}
 				else

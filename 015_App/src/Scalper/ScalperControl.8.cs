@@ -215,12 +215,12 @@ namespace Scalper
                 ScalperTradingModel model = buyTradingModel;
                 // The ask-line view takes priority over the model type. The order then goes out
                 // with placedFrom 10031 and price 0, whatever the model holds.
-                if (ShowAskLine || model.ScalperTradingModelType == ScalperTradingModelType.OrderTicket)
+                if (ShowAskLine || model.ScalperTradingModelType == ScalperTradingModelType.Market)
                 {
                     placedFrom = 10031;
                     price = 0;
                 }
-                else if (model.ScalperTradingModelType == ScalperTradingModelType.Price)
+                else if (model.ScalperTradingModelType == ScalperTradingModelType.Limit)
                 {
                     placedFrom = 10030;
 
@@ -236,7 +236,7 @@ namespace Scalper
                         price = 0;
                     }
                 }
-                else if (model.ScalperTradingModelType == ScalperTradingModelType.Volume)
+                else if (model.ScalperTradingModelType == ScalperTradingModelType.PutOverVolume)
                 {
                     placedFrom = 10030;
                     price = CalculateVolumePrice(model.Volume, bidask);
@@ -275,12 +275,12 @@ namespace Scalper
                 }
 
                 ScalperTradingModel model = sellTradingModel;
-                if (ShowAskLine || model.ScalperTradingModelType == ScalperTradingModelType.OrderTicket)
+                if (ShowAskLine || model.ScalperTradingModelType == ScalperTradingModelType.Market)
                 {
                     placedFrom = 10031;
                     price = 0;
                 }
-                else if (model.ScalperTradingModelType == ScalperTradingModelType.Price)
+                else if (model.ScalperTradingModelType == ScalperTradingModelType.Limit)
                 {
                     placedFrom = 10030;
 
@@ -294,7 +294,7 @@ namespace Scalper
                         price = 0;
                     }
                 }
-                else if (model.ScalperTradingModelType == ScalperTradingModelType.Volume)
+                else if (model.ScalperTradingModelType == ScalperTradingModelType.PutOverVolume)
                 {
                     placedFrom = 10030;
                     price = CalculateVolumePrice(model.Volume, bidask);
@@ -328,12 +328,12 @@ namespace Scalper
                 }
 
                 ScalperTradingModel model = closeTradingModel;
-                if (ShowAskLine || model.ScalperTradingModelType == ScalperTradingModelType.OrderTicket)
+                if (ShowAskLine || model.ScalperTradingModelType == ScalperTradingModelType.Market)
                 {
                     placedFrom = 10031;
                     price = 0;
                 }
-                else if (model.ScalperTradingModelType == ScalperTradingModelType.Price)
+                else if (model.ScalperTradingModelType == ScalperTradingModelType.Limit)
                 {
                     placedFrom = 10030;
 
@@ -352,7 +352,7 @@ namespace Scalper
                     // LimitOffset 2 it is -2, and for the other side it is +2.
                     price = (double)tradedInstrument.CalculatePrice(ResolveLimitPrice(model), (decimal)(-model.LimitOffset * (bidask == 10000 ? 1 : -1)), true);
                 }
-                else if (model.ScalperTradingModelType == ScalperTradingModelType.Volume)
+                else if (model.ScalperTradingModelType == ScalperTradingModelType.PutOverVolume)
                 {
                     placedFrom = 10030;
                     price = CalculateVolumePrice(model.Volume, bidask);
@@ -393,12 +393,12 @@ namespace Scalper
                 }
 
                 ScalperTradingModel model = reverseTradingModel;
-                if (ShowAskLine || model.ScalperTradingModelType == ScalperTradingModelType.OrderTicket)
+                if (ShowAskLine || model.ScalperTradingModelType == ScalperTradingModelType.Market)
                 {
                     placedFrom = 10031;
                     price = 0;
                 }
-                else if (model.ScalperTradingModelType == ScalperTradingModelType.Price)
+                else if (model.ScalperTradingModelType == ScalperTradingModelType.Limit)
                 {
                     placedFrom = 10030;
 
@@ -418,7 +418,7 @@ namespace Scalper
                     // otherwise.
                     price = (double)tradedInstrument.CalculatePrice(ResolveLimitPrice(model), (decimal)(model.LimitOffset * (bidask == 10000 ? -1 : 1)), true);
                 }
-                else if (model.ScalperTradingModelType == ScalperTradingModelType.Volume)
+                else if (model.ScalperTradingModelType == ScalperTradingModelType.PutOverVolume)
                 {
                     placedFrom = 10030;
                     price = CalculateVolumePrice(model.Volume, bidask);

@@ -296,14 +296,14 @@ namespace Scalper
 
 			if (maxLot > 0 && maxLot < highestLot)
 			{
-				return string.Format("{0} = {1}", PriceFormatter.MaxLotLabel(), maxLot);
+				return string.Format("{0} = {1}", PriceFormatter.QtyMoreMaxValueMessage, maxLot);
 			}
 
 			if (!PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.Quantity, lotStep)
 				|| !PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.SlQuantity, lotStep)
 				|| !PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.TpQuantity, lotStep))
 			{
-				return string.Format("{0} = {1}", PriceFormatter.LotStepLabel(), lotStep);
+				return string.Format("{0} = {1}", PriceFormatter.WrongAmountMultiplicity, lotStep);
 			}
 
 			return string.Empty;
@@ -317,17 +317,17 @@ namespace Scalper
 		{
 			if (minLot > 0 && minLot > quantity)
 			{
-				return string.Format("{0} = {1}", PriceFormatter.MinLotLabel(), minLot);
+				return string.Format("{0} = {1}", PriceFormatter.WrongMinValue, minLot);
 			}
 
 			if (maxLot > 0 && maxLot < quantity)
 			{
-				return string.Format("{0} = {1}", PriceFormatter.MaxLotLabel(), maxLot);
+				return string.Format("{0} = {1}", PriceFormatter.QtyMoreMaxValueMessage, maxLot);
 			}
 
 			if (!PriceFormatter.IsMultipleOf((decimal)quantity, lotStep))
 			{
-				return string.Format("{0} = {1}", PriceFormatter.LotStepLabel(), lotStep);
+				return string.Format("{0} = {1}", PriceFormatter.WrongAmountMultiplicity, lotStep);
 			}
 
 			return string.Empty;

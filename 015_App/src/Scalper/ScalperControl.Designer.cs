@@ -162,7 +162,7 @@ namespace Scalper
                         DefValue = 0,
                         Combo = new object[] {
                         new ComboItem(Localizer.GetString("ScalperProductType.GeneralDefaults"), -1) }
-                        .Concat(Core2.AppContext.AppSession().AccountData.DCache.GetProductTypes()
+                        .Concat(Core2.AppContext.AppSession().AccountData.DCache.ProductTypes
                             .Select((j) => (object)new ComboItem(Localizer.GetString("ProductType." + j.ToString()), (int)j))).ToArray()
                     });
                     var limitPositionPr = new PropertyItem("property.LimitPosition", ((decimal)limitPosition).ToString(),

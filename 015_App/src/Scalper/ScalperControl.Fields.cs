@@ -66,5 +66,9 @@ namespace Scalper
 		private SolidBrush sellOrderBrush;
 		private SolidBrush stopBrush;
 		private SolidBrush targetBrush;
+
+		// The builder the ladder fills and sends its orders with (created by the constructor piece with
+		// the session's account data; its source, opened-order callback and allocation checks set there).
+		private Trading.Orders.OrderBuilder orderBuilder;
 	}
 }

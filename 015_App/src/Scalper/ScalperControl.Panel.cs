@@ -47,5 +47,31 @@ namespace Scalper
 		{
 			get { return impulseIndicators; }
 		}
+
+		/// <summary>The settings' "property.AutocenterType": where autocentring keeps the market (centre, bid, ask).</summary>
+		public AutocenterType AutocenterType
+		{
+			get { return autocenterType; }
+			set { autocenterType = value; }
+		}
+
+		/// <summary>The stored SL, TP and trailing-stop values ("property.SL_VALUE", "property.TP_VALUE", "property.TR_ST_Value").</summary>
+		public double StopLossValue
+		{
+			get { return stopLossValue; }
+			set { stopLossValue = value; }
+		}
+
+		public double TakeProfitValue
+		{
+			get { return takeProfitValue; }
+			set { takeProfitValue = value; }
+		}
+
+		public double TrialingStop
+		{
+			get { return trailingStopValue; }
+			set { trailingStopValue = value; }
+		}
 	}
 }

@@ -304,8 +304,8 @@ namespace Scalper
 				ask = (bid = 0);
 				return;
 			}
-			val = instrument.RoundPriceToNearestPointSize(val);
-			val2 = instrument.RoundPriceToNearestPointSize(val2);
+			val = (double)instrument.RoundPriceToNearestPointSize(val);
+			val2 = (double)instrument.RoundPriceToNearestPointSize(val2);
 			priceScale.SetReferencePrice(val);
 			bid = val;
 			ask = val2;
@@ -358,7 +358,7 @@ namespace Scalper
 						?? new List<IPosition>()
 					)
 					{
-						if (Instruments2.InstrumentFormatter.Matches(task.InstrumentKey, instrument) &&
+						if (InstrumentFormatter.Matches(task.InstrumentKey, instrument) &&
 						task.GetAccount() == account &&
 						task.ProductType == SelectedProductType) {
 							fallbackTask = task;

@@ -54,10 +54,10 @@ namespace Scalper
 					Order order = orders[index];
 					double stopPrice = 0d;
 					bool isDirectionValid = true;
-					string externalId = order.GetExternalId();
+					string externalId = order.GetExternalOrderId();
 
 					// The parent trade is looked up by linked id, then by external id.
-					ITrade current = Core2.AppContext.AppSession().AccountData.GetTrades().FindById(order.GetLinkedId());
+					ITrade current = Core2.AppContext.AppSession().AccountData.GetTrades().FindById(order.GetLinkedOrderId());
 					if (current == null)
 					{
 						current = Core2.AppContext.AppSession().AccountData.GetTrades().FindByExternalId(externalId);
@@ -66,7 +66,7 @@ namespace Scalper
 					Order linkedOrder = current as Order;
 					// Two orders linked to each other are peers, such as an OCO pair, not a parent
 					// and child, so the order is handled as standalone.
-					if (linkedOrder != null && linkedOrder.GetLinkedId() == ((ITrade)order).GetId() && order.GetLinkedId() == ((ITrade)linkedOrder).GetId())
+					if (linkedOrder != null && linkedOrder.GetLinkedOrderId() == ((ITrade)order).GetId() && order.GetLinkedOrderId() == ((ITrade)linkedOrder).GetId())
 					{
 						current = null;
 					}

@@ -12,9 +12,10 @@ using System.Windows.Forms;
 using ChartMode = Scalper.HitTestArea;
 using __na7f8801c06be0fead0fb6cf4 = OrderTypes.PositionBase;
 using HitTestResult = Scalper.HitTestInfo2;
+using OrderLine = Scalper.DraggingOrder;
 namespace Scalper
 {
-    public partial class ScalperRenderer : Resources.__nedcd7f000dc37cd1a53d757a
+    public partial class ScalperRenderer : Resources.IThemeable
     {
         /// <summary>
         /// This is the palette for linked-order highlights. Each renderer copies it into its own
@@ -1059,15 +1060,15 @@ namespace Scalper
 
                     Rectangle tRect = HeaderRect;
                     tRect.Width = column2_X - column1_X;
-                    gr.DrawString(sizeHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                    gr.DrawString(sizeHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
 
                     tRect.X = column2_X;
                     tRect.Width = column3_X - column2_X;
-                    gr.DrawString(priceHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                    gr.DrawString(priceHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
 
                     tRect.X = column3_X;
                     tRect.Width = column4_X - column3_X;
-                    gr.DrawString(ordersHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                    gr.DrawString(ordersHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
                 }
 
                 // With nothing hovered and nothing being dragged, the method stops here, so no
@@ -1296,7 +1297,7 @@ namespace Scalper
                         buyRect.Width = buyRect.Width - 3;
                         buyRect.X = buyRect.X + 3;
 
-                        gr.DrawString(label, textFont, textBrush, buyRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                        gr.DrawString(label, textFont, textBrush, buyRect, RenderResources.CenterFormat);
                     }
                     else
                     {
@@ -1308,7 +1309,7 @@ namespace Scalper
 
                             // A value of "-1" means no linked order. SL/TP short labels are tried
                             // only for orders that have a link.
-                            if (tOrder1.oQQB() != "-1" || tOrder1.__nb953191e2e13fb7d0b823fd1() != "-1")
+                            if (tOrder1.GetBindToId() != "-1" || tOrder1.GetPositionId() != "-1")
                             {
                                 if (IsStopLossOrder(tOrder1))
                                 {
@@ -1321,14 +1322,14 @@ namespace Scalper
                             }
                         }
 
-                        gr.DrawString(shortDescription ?? label, textFont, textBrush, buyRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                        gr.DrawString(shortDescription ?? label, textFont, textBrush, buyRect, RenderResources.CenterFormat);
 
                         // The OCO icon is shown only for a linked single order that is not classed
                         // as SL or TP. It is placed 9 px from the pill's right edge.
                         if (shortDescription == null && orderInfo.LimitOrders.Count == 1)
                         {
-                            if (orderInfo.LimitOrders[0].oQQB() != "-1" ||
-                                orderInfo.LimitOrders[0].__nb953191e2e13fb7d0b823fd1() != "-1")
+                            if (orderInfo.LimitOrders[0].GetBindToId() != "-1" ||
+                                orderInfo.LimitOrders[0].GetPositionId() != "-1")
                             {
                                 gr.DrawImage(ocoIcon, new Point(buyRect.X + buyRect.Width - 9, buyRect.Y + 2));
                             }
@@ -1403,7 +1404,7 @@ namespace Scalper
 
                         // Sell amounts use the underlined font, which keeps them distinguishable
                         // from buy amounts at a glance.
-                        gr.DrawString(label, underlineFont, textBrush, sellRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                        gr.DrawString(label, underlineFont, textBrush, sellRect, RenderResources.CenterFormat);
                     }
                     else
                     {
@@ -1413,7 +1414,7 @@ namespace Scalper
                         {
                             var tOrder1 = orderInfo.StopOrders[0];
 
-                            if (tOrder1.oQQB() != "-1" || tOrder1.__nb953191e2e13fb7d0b823fd1() != "-1")
+                            if (tOrder1.GetBindToId() != "-1" || tOrder1.GetPositionId() != "-1")
                             {
                                 if (IsStopLossOrder(tOrder1))
                                 {
@@ -1428,12 +1429,12 @@ namespace Scalper
 
                         // The SL and TP short labels use the plain font. Only numeric sell amounts
                         // are underlined.
-                        gr.DrawString(shortDescription ?? label, shortDescription == null ? underlineFont : TextFont, textBrush, sellRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                        gr.DrawString(shortDescription ?? label, shortDescription == null ? underlineFont : TextFont, textBrush, sellRect, RenderResources.CenterFormat);
 
                         if (shortDescription == null && orderInfo.StopOrders.Count == 1)
                         {
-                            if (orderInfo.StopOrders[0].oQQB() != "-1" ||
-                                orderInfo.StopOrders[0].__nb953191e2e13fb7d0b823fd1() != "-1")
+                            if (orderInfo.StopOrders[0].GetBindToId() != "-1" ||
+                                orderInfo.StopOrders[0].GetPositionId() != "-1")
                             {
                                 gr.DrawImage(ocoIcon, new Point(sellRect.X + sellRect.Width - 9, sellRect.Y + 2));
                             }
@@ -1470,8 +1471,8 @@ namespace Scalper
                     {
                         // When both sides hold orders, the side whose last order has the larger
                         // value from this accessor decides the line colour.
-                        if (((__na7f8801c06be0fead0fb6cf4)orderInfo.LimitOrders[orderInfo.LimitOrders.Count - 1]).__n321c2eca255b4adead2bd19e() >
-                            ((__na7f8801c06be0fead0fb6cf4)orderInfo.StopOrders[orderInfo.StopOrders.Count - 1]).__n321c2eca255b4adead2bd19e())
+                        if (((__na7f8801c06be0fead0fb6cf4)orderInfo.LimitOrders[orderInfo.LimitOrders.Count - 1]).GetCreationTime() >
+                            ((__na7f8801c06be0fead0fb6cf4)orderInfo.StopOrders[orderInfo.StopOrders.Count - 1]).GetCreationTime())
                         {
                             ordersType = orderInfo.Price < ask ? 10000 : 10001;
                             if (orderInfo.LimitOrders.Count > 0)
@@ -1523,7 +1524,7 @@ namespace Scalper
             }
 
             double amountToConvert = isLot ? amount : amount * ins.LotSize;
-            return PriceFormatter.__ne993a624a5a629bd167f922b(ins, amountToConvert, isLot, Utils.__n8ec8bb1b7a871e549e80d81c);
+            return PriceFormatter.FormatVolume(ins, amountToConvert, isLot, Utils.DefaultProductType);
         }
 
         /// <summary>
@@ -1535,9 +1536,9 @@ namespace Scalper
             if (order.IsSLOrder)
                 return true;
 
-            if (order.oQQB() != "-1")
+            if (order.GetBindToId() != "-1")
             {
-                if (((__na7f8801c06be0fead0fb6cf4)order).__nd964d103fa930160bceb5f50().__n06725593893e456c2a91af04().__ne4d597b6da9e937c9f868d23(order.oQQB()) != null)
+                if (((__na7f8801c06be0fead0fb6cf4)order).GetDataCache().GetOrders().FindOrder(order.GetBindToId()) != null)
                 {
                     if (((__na7f8801c06be0fead0fb6cf4)order).GetId().Contains("-SL"))
                         return true;
@@ -1556,9 +1557,9 @@ namespace Scalper
             if (order.IsTPOrder)
                 return true;
 
-            if (order.oQQB() != "-1")
+            if (order.GetBindToId() != "-1")
             {
-                if (((__na7f8801c06be0fead0fb6cf4)order).__nd964d103fa930160bceb5f50().__n06725593893e456c2a91af04().__ne4d597b6da9e937c9f868d23(order.oQQB()) != null)
+                if (((__na7f8801c06be0fead0fb6cf4)order).GetDataCache().GetOrders().FindOrder(order.GetBindToId()) != null)
                 {
                     if (((__na7f8801c06be0fead0fb6cf4)order).GetId().Contains("-TP"))
                         return true;
@@ -1794,7 +1795,7 @@ namespace Scalper
                     }
 
                     gr.FillRectangle(backBrush, profitRect);
-                    gr.DrawString(txtxPos, textFont, textBrush, profitRect, RenderResources.__n13eb390ebb577cfc2eaa6c36);
+                    gr.DrawString(txtxPos, textFont, textBrush, profitRect, RenderResources.CenterFormat);
                 }
             }
         }
@@ -1870,7 +1871,7 @@ namespace Scalper
         {
             foreach (Order curOrder in targetOrderInfo.GetAllOrders())
             {
-                string orderId = curOrder.IsSLOrder || curOrder.IsTPOrder ? (curOrder.oQQB() == "-1" ? curOrder.__nb953191e2e13fb7d0b823fd1() : curOrder.oQQB()) : ((__na7f8801c06be0fead0fb6cf4)curOrder).GetId();
+                string orderId = curOrder.IsSLOrder || curOrder.IsTPOrder ? (curOrder.GetBindToId() == "-1" ? curOrder.GetPositionId() : curOrder.GetBindToId()) : ((__na7f8801c06be0fead0fb6cf4)curOrder).GetId();
 
                 foreach (var curOrderInfo in sourceForSearching)
                 {
@@ -1879,7 +1880,7 @@ namespace Scalper
                         if (innerOrder != null)
                         {
                             if ((((__na7f8801c06be0fead0fb6cf4)innerOrder).GetId() == orderId)
-                                || (innerOrder.oQQB()) == orderId)
+                                || (innerOrder.GetBindToId()) == orderId)
                             {
                                 out_orderIds.Add(((__na7f8801c06be0fead0fb6cf4)(innerOrder)).GetId());
                             }
@@ -1900,8 +1901,8 @@ namespace Scalper
             var unusedColor = new List<string>();
             foreach (var item in orderBrushes.Keys)
             {
-                Order cachedOrder = Core2.AppContext.AppSession().AccountData.DCache.__n06725593893e456c2a91af04().__ne4d597b6da9e937c9f868d23(item);
-                if (cachedOrder == null || cachedOrder.oQQB() == "-1" || cachedOrder.IsSLOrder || cachedOrder.IsTPOrder)
+                Order cachedOrder = Core2.AppContext.AppSession().AccountData.DCache.GetOrders().FindOrder(item);
+                if (cachedOrder == null || cachedOrder.GetBindToId() == "-1" || cachedOrder.IsSLOrder || cachedOrder.IsTPOrder)
                 {
                     // The fallback brush is shared and never enters the free pool. The Contains
                     // check prevents a brush shared by two linked orders from being pooled twice.
@@ -1920,12 +1921,12 @@ namespace Scalper
 
             foreach (var order in filtration)
             {
-                if (order.oQQB() == "-1" || order.IsSLOrder || order.IsTPOrder || orderBrushes.ContainsKey(((__na7f8801c06be0fead0fb6cf4)order).GetId()))
+                if (order.GetBindToId() == "-1" || order.IsSLOrder || order.IsTPOrder || orderBrushes.ContainsKey(((__na7f8801c06be0fead0fb6cf4)order).GetId()))
                 {
                     continue;
                 }
-                if (orderBrushes.ContainsKey(order.oQQB()))
-                    orderBrushes.Add(((__na7f8801c06be0fead0fb6cf4)order).GetId(), orderBrushes[order.oQQB()]);
+                if (orderBrushes.ContainsKey(order.GetBindToId()))
+                    orderBrushes.Add(((__na7f8801c06be0fead0fb6cf4)order).GetId(), orderBrushes[order.GetBindToId()]);
                 else
                 {
                     SolidBrush newColor;

@@ -1,3 +1,4 @@
+using Pricing;
 using AccountFilter = TradeHistory.AccountFilter;
 namespace Scalper
 {

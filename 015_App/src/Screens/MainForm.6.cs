@@ -109,7 +109,7 @@ namespace Screens
         // started.
         if (string.IsNullOrEmpty(evoCodePath))
         {
-          Utils.Log("Fail to start EvoCode: file " + Resources.ProjectPaths.GetEvoCodeFileName() + " is absent", Array.Empty<object>());
+          Utils.Log("Fail to start EvoCode: file " + Charting.AppConfig.MainExeName + " is absent", Array.Empty<object>());
           return;
         }
         if (!new Process() { StartInfo = { FileName = evoCodePath, Arguments = evoCodeCommandLineArgs } }.Start())

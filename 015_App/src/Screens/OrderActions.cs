@@ -21,6 +21,9 @@ using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.cache;
 using LorbeVik.Cache.Orders;
 using LorbeVik.Cache.Prices;
+using CancelRequest = OrderEntry.CancelRequest;
+using CloseRequest = Connections.OrderResult;
+using CloseCallback = Connections.ResultCallback;
 
 namespace Screens
 {
@@ -31,14 +34,14 @@ namespace Screens
         /// Builds a dialog around one order and its own CancelRequest; the request reports its
         /// state back through UpdateOkButton.
         /// </summary>
-        private OrderActions(Order order, __nbca9a96154a4b57ccbef8511<OrderConfirmationParameter> confirmationParams, string message, string caption, MessageBoxButtons buttons) : base(confirmationParams, message, caption, buttons)
+        private OrderActions(Order order, ConfirmationParams<OrderConfirmationParameter> confirmationParams, string message, string caption, MessageBoxButtons buttons) : base(confirmationParams, message, caption, buttons)
         {
             tdt = order;
             tds = new CancelRequest();
             tds.SetCancelAction(new RefreshHandler(UpdateOkButton));
             // With no DialogResult on the button, a click does not close the form by itself, so
             // okButton_Click alone decides whether the dialog closes or stays open.
-            agch.DialogResult = DialogResult.None;
+            _okButton.DialogResult = DialogResult.None;
         }
 
         protected override void okButton_Click(object sender, EventArgs e)
@@ -52,7 +55,7 @@ namespace Screens
             else
             {
                 // Disabled before sending so a second click cannot send the same cancel twice.
-                agch.Enabled = false;
+                _okButton.Enabled = false;
                 CancelRequest toCancelListener = null;
                 // The dialog's CancelRequest is handed over only for this instrument and account
                 // check. The flag is cleared first so an earlier press does not carry into the new
@@ -90,7 +93,7 @@ namespace Screens
                 tds.RemoveRefreshHandler(new RefreshHandler(UpdateOkButton));
                 tds = null;
             }
-            Utils.__nee86881e128fc520df3cc46e = agck.Checked;
+            Utils.ConfirmOrderCanceling = _showNextTimeCheckBox.Checked;
         }
 
         private void UpdateOkButton()
@@ -101,21 +104,21 @@ namespace Screens
             }
             // The request may report from a background thread. BeginInvoke does not block the
             // caller and reruns this on the UI thread.
-            if (agch.InvokeRequired)
+            if (_okButton.InvokeRequired)
             {
-                agch.BeginInvoke(new RefreshHandler(UpdateOkButton));
+                _okButton.BeginInvoke(new RefreshHandler(UpdateOkButton));
                 return;
             }
             // While pending, the OK button is relabelled and enabled so pressing it raises the
             // flag; otherwise it stays disabled.
             if (tds.ConfirmDealActive())
             {
-                agch.Text = Localizer.GetString("screen.cancelOrder.cancelRequest");
-                agch.Enabled = true;
+                _okButton.Text = Localizer.GetString("screen.cancelOrder.cancelRequest");
+                _okButton.Enabled = true;
                 return;
             }
-            agch.Text = Localizer.GetString("screen.cancelOrder.ok");
-            agch.Enabled = false;
+            _okButton.Text = Localizer.GetString("screen.cancelOrder.ok");
+            _okButton.Enabled = false;
         }
 
         private void OnCloseResult(CloseRequest parameter)
@@ -123,10 +126,10 @@ namespace Screens
             // The text must not be null. The check only passes when "symbol" is found after the
             // first character. It shows the localized message plus " EURUSD on 12345" for symbol
             // EURUSD and account 12345.
-            if (Utils.__n3181bcc94ab4962869d7ceb8 && parameter.__n95b407c67deb319cba343b03.IndexOf("symbol") > 0)
+            if (Utils.__n3181bcc94ab4962869d7ceb8 && parameter.Message.IndexOf("symbol") > 0)
             {
-                string value = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.__n95b407c67deb319cba343b03, "position-closed", "symbol");
-                string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.__n95b407c67deb319cba343b03, "position-closed", "account");
+                string value = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "symbol");
+                string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "account");
                 AdvancedMessageBox.ShowErrorDialog(string.Concat(new string[]
                 {
                     Localizer.GetString("screen.closePosition.positionWasClose"),
@@ -137,7 +140,7 @@ namespace Screens
                 }), Localizer.GetString("Confirmation"));
                 return;
             }
-            Utils.__nd0e018ec58899ee2e8c73d2a(parameter.__n95b407c67deb319cba343b03);
+            Utils.__nd0e018ec58899ee2e8c73d2a(parameter.Message);
         }
 
         /// <summary>
@@ -154,10 +157,10 @@ namespace Screens
                 });
                 return;
             }
-            if (Utils.__n3181bcc94ab4962869d7ceb8 && parameter.__n95b407c67deb319cba343b03.IndexOf("symbol") > 0)
+            if (Utils.__n3181bcc94ab4962869d7ceb8 && parameter.Message.IndexOf("symbol") > 0)
             {
-                string value = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.__n95b407c67deb319cba343b03, "position-closed", "symbol");
-                string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.__n95b407c67deb319cba343b03, "position-closed", "account");
+                string value = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "symbol");
+                string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "account");
                 AdvancedMessageBox.ShowErrorDialog(string.Concat(new string[]
                 {
                     Localizer.GetString("screen.closePosition.positionWasClose"),
@@ -168,7 +171,7 @@ namespace Screens
                 }), Localizer.GetString("Confirmation"));
                 return;
             }
-            Utils.__nd0e018ec58899ee2e8c73d2a(parameter.__n95b407c67deb319cba343b03);
+            Utils.__nd0e018ec58899ee2e8c73d2a(parameter.Message);
         }
 
         public static __n4e74aa5d6a9b20dc7c6b3f2c CreateConfirmationParameters(Order order)
@@ -226,7 +229,7 @@ namespace Screens
             }
             // No dialog is shown unless the stored checkbox value or the instrument check asks for
             // one; otherwise the cancel is sent straight away below.
-            if (Utils.__nee86881e128fc520df3cc46e || Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, ((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf()))
+            if (Utils.ConfirmOrderCanceling || Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, ((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf()))
             {
                 string warningMessage = "";
                 List<Order> list = order.__ndb200ed7b77246e32ac7fd0d();
@@ -236,7 +239,7 @@ namespace Screens
                 }
                 // Auto-press only when the check passes and the stored value is off; the request
                 // is then already sent when the dialog appears.
-                bool autoPressButtonOk = Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, ((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf()) && !Utils.__nee86881e128fc520df3cc46e;
+                bool autoPressButtonOk = Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, ((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf()) && !Utils.ConfirmOrderCanceling;
                 ShowCancelConfirmation(order, Placed_from, autoPressButtonOk, owner, warningMessage);
                 return;
             }
@@ -247,8 +250,8 @@ namespace Screens
 
         public static DialogResult ShowCancelConfirmation(Order order, PlacedFrom Placed_from, bool autoPressButtonOk, IWin32Window owner = null, string warningMessage = "")
         {
-            __nbca9a96154a4b57ccbef8511<OrderConfirmationParameter> confirmationParams = CreateConfirmationParameters(order).__n23eed16013deb7eda05db269();
-            confirmationParams.__n2e3e94591b487201d54c1605()[OrderConfirmationParameter.CANCEL_ORDER] = ((__na7f8801c06be0fead0fb6cf4)order).__nb4423d8dd23c9c5c8b2fce91();
+            ConfirmationParams<OrderConfirmationParameter> confirmationParams = CreateConfirmationParameters(order).__n23eed16013deb7eda05db269();
+            confirmationParams.GetConfirmationParamsList()[OrderConfirmationParameter.CANCEL_ORDER] = ((__na7f8801c06be0fead0fb6cf4)order).__nb4423d8dd23c9c5c8b2fce91();
             DialogResult dialogResult;
             // The using block disposes the dialog after ShowDialog returns; only the result is
             // kept.
@@ -261,7 +264,7 @@ namespace Screens
                 dialog.ShowInTaskbar = true;
                 // The checkbox starts from the stored value and is saved again from
                 // ShowNextChecked once the dialog closes.
-                dialog.agck.Checked = Utils.__nee86881e128fc520df3cc46e;
+                dialog._showNextTimeCheckBox.Checked = Utils.ConfirmOrderCanceling;
                 dialog.ThemeChanged();
                 if (autoPressButtonOk)
                 {
@@ -269,7 +272,7 @@ namespace Screens
                     dialog.okButton_Click(null, null);
                 }
                 dialogResult = dialog.ShowDialog(owner);
-                Utils.__nee86881e128fc520df3cc46e = dialog.ShowNextChecked;
+                Utils.ConfirmOrderCanceling = dialog.ShowNextChecked;
             }
             return dialogResult;
         }

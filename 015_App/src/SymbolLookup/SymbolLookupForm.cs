@@ -10,6 +10,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Runtime.InteropServices;
+using LookupSelectionMode = App.Trees.SelectionMode;
 
 namespace SymbolLookup
 {
@@ -27,8 +28,8 @@ namespace SymbolLookup
 
         private static SymbolLookupForm instance;
         private AdvancedSymbolLookup activeLookup;
-        private NativeMethods.HookProc keyboardHook;
-        private IntPtr hookHandle = IntPtr.Zero;
+        private NativeMethods.HookProcedure keyboardHook;
+        private int hookHandle;
         private Point lastMousePoint;
 
         // Lazy load
@@ -463,7 +464,7 @@ namespace SymbolLookup
                 }
                 else if (wParam.ToInt32() == WM_MOUSEMOVE)
                 {
-                    lastMousePoint = new Point(mouseHookStruct.pt.x, mouseHookStruct.pt.y);
+                    lastMousePoint = new Point(mouseHookStruct.Pt.X, mouseHookStruct.Pt.Y);
                     this.OnMouseMove(new MouseEventArgs(MouseButtons.None, 1, lastMousePoint.X, lastMousePoint.Y, 0));
                     this.Refresh();
                 }
@@ -513,7 +514,7 @@ namespace SymbolLookup
                     // first so two hooks are never active at once.
                     if (keyboardHook == null)
                     {
-                        if (hookHandle != IntPtr.Zero)
+                        if (hookHandle != 0)
                         {
                             NativeMethods.UnhookWindowsHookEx(hookHandle);
                         }
@@ -527,10 +528,10 @@ namespace SymbolLookup
                 }
                 else
                 {
-                    if (hookHandle != IntPtr.Zero)
+                    if (hookHandle != 0)
                     {
                         NativeMethods.UnhookWindowsHookEx(hookHandle);
-                        hookHandle = IntPtr.Zero;
+                        hookHandle = 0;
                         keyboardHook = null;
                     }
                 }

@@ -128,7 +128,7 @@ namespace TradingIdeas
                 .OrderByDescending(x => x.SignalDate);
             foreach (var tradingIdea in trandingIdeas)
             {
-                var ideaControl = new TradingIdeaControl(_listControlUser, FeatureToggles);
+                var ideaControl = new TradingIdeaControl(_listControlUser, application);
                 ideaControl.Idea = tradingIdea;
 
                 // Details are loaded one at a time in date order, so the list fills progressively
@@ -349,7 +349,7 @@ namespace TradingIdeas
                             break;
                         }
                     }
-                    var scrollElem = new TradingIdeaControl(_listControlUser, FeatureToggles);
+                    var scrollElem = new TradingIdeaControl(_listControlUser, application);
                     scrollElem.Idea = args.GetSignal();
                     if (index != -1)
                     {
@@ -485,7 +485,7 @@ namespace TradingIdeas
             _listControlUser.MinimumSize = new Size(335, 0);
             _listControlUser.CarouselChanged += _listControlUser_ActiveItemsChanged;
             _listControlUser.Padding = new Padding(4, 0, 3, 0);
-            tradingIdeaDetachedControl = new RiskDisclosureControl(FeatureToggles);
+            tradingIdeaDetachedControl = new RiskDisclosureControl(application);
             tradingIdeaDetachedControl.Visible = false;
             pnlContent.Dock = DockStyle.Fill;
             pnlContent.Controls.Add(tradingIdeaDetachedControl);

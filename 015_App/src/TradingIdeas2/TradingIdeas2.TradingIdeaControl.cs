@@ -77,7 +77,7 @@ namespace TradingIdeas2
         try
         {
           TotalPanel.AllowRedraw = false;
-          ControlPainting.SuspendDrawing(this);
+          LiveStreams.LayoutDrawingExtensions.SuspendLayoutAndDrawing(this);
           if (collapsed == value) return;
           collapsed = value;
           UpdateCollapsedState();
@@ -91,7 +91,7 @@ namespace TradingIdeas2
         }
         finally
         {
-          ControlPainting.ResumeDrawing(this);
+          LiveStreams.LayoutDrawingExtensions.ResumeLayoutAndDrawing(this);
           parentInsideControl?.InvalidateParent();
           TotalPanel.AllowRedraw = true;
         }

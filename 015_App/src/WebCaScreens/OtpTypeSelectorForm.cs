@@ -4,6 +4,7 @@ using Bindings2;
 using Controls2;
 using Resources;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
+using OtpSourceType = com.TalnoNor.Trading.util.VerificationMode;
 
 namespace WebCaScreens
 {
@@ -139,7 +140,7 @@ namespace WebCaScreens
             this.okButton.Location = new System.Drawing.Point(14, 16);
             this.okButton.TabIndex = 2;
             this.okButton.TabStop = true;
-            this.okButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.BlueButton;
+            this.okButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Blue;
             this.okButton.Text = "OK";
             // 
             // cancelButton
@@ -151,7 +152,7 @@ namespace WebCaScreens
             this.cancelButton.Location = new System.Drawing.Point(136, 16);
             this.cancelButton.TabIndex = 3;
             this.cancelButton.TabStop = true;
-            this.cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.RedButton;
+            this.cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.CancelButton;
             this.cancelButton.Text = "Cancel";
             // 
             // otpTypeLabel

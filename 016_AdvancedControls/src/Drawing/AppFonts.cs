@@ -302,6 +302,30 @@ namespace Drawing
 
 		public Font GetTooltipFont() => TooltipFont;
 
+		// The fonts of the menus, buttons, grids and cards under the names their callers use: the menu
+		// and button fonts; the regular text font (a grid's cells, a card's text); the bold text font
+		// (no semibold face is loaded; an unread idea); the title fonts (two sizes up); the small font
+		// (an idea's life time, its attachment links).
+		public Font GetMenuItemFont() => MenuFont;
+
+		public Font GetButtonFont() => ButtonFont;
+
+		public Font RegularFont() => GetRegularFont();
+
+		public Font GetTableFont() => GetRegularFont();
+
+		public Font GetSemiboldFont() => RegularBoldText();
+
+		public Font UnreadFont() => Font12Bold;
+
+		public Font RegularTitleFont() => Font14;
+
+		public Font UnreadTitleFont() => Font14Bold;
+
+		public Font LifeTimeFont() => Font11;
+
+		public Font AttachmentFont() => Font11;
+
 		public FontFamily GetFontFamily() => DrawingFontFamily;
 
 		public Font FormFont

@@ -360,6 +360,18 @@ namespace Interop
 		[DllImport("user32.dll", EntryPoint = "UnhookWindowsHookEx")]
 		private static extern bool UnhookWindowsHookExNative(int idHook);
 
+		[DllImport("kernel32.dll", CharSet = CharSet.Auto, EntryPoint = "GetModuleHandle")]
+		private static extern IntPtr GetModuleHandleNative(string moduleName);
+
+		/// <summary>
+		/// The handle of a loaded module (the module a low-level hook names); without Win32 there is
+		/// none (IntPtr.Zero).
+		/// </summary>
+		public static IntPtr GetModuleHandle(string moduleName)
+		{
+			return IsWin32 ? GetModuleHandleNative(moduleName) : IntPtr.Zero;
+		}
+
 		/// <summary>
 		/// Installs a hook for the calling thread; the caller keeps the delegate alive until it
 		/// unhooks. Without Win32 a mouse hook (7, WH_MOUSE) is a filter of the thread's message

@@ -16,6 +16,7 @@ using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
 using InstrumentComparer = Charting.InstrumentComparer;
+using static Charting.UtilsNames;
 
 namespace ChartTools
 {
@@ -1526,7 +1527,12 @@ namespace ChartTools
 
         public Font Font { get { return textFont; } set { textFont = value; } }
 
-        public int LineStyle { get { return Style; } set { Style = value; } }
+        public int LineStyle { get { return styleId; } set { Style = value; } }
+
+        /// <summary>The drawing toolbar's names: the line width, the line's dash style index and the tool's kind.</summary>
+        public int LineSize { get { return LineWidth; } set { LineWidth = value; } }
+        public int LineType { get { return styleId; } set { Style = value; } }
+        public DataCacheToolToolType Type => toolType;
 
         /// <summary>
         /// The time frames the drawing is shown on.
@@ -1550,6 +1556,16 @@ namespace ChartTools
             get { return windowNumber; }
             set { windowNumber = value; }
         }
+
+        /// <summary>The window the drawing stands in (the tool builder's name of window_number).</summary>
+        public int WindowNumber
+        {
+            get { return windowNumber; }
+            set { windowNumber = value; }
+        }
+
+        /// <summary>The clicks made on the chart while the drawing was being placed.</summary>
+        public int ClickCount { get; set; }
 
         /// <summary>
         /// The points changed and screen points and derived points must be computed again.

@@ -36,6 +36,20 @@ namespace ChartTools
         {
         }
 
+        /// <summary>A setting read back from a saved drawing scheme.</summary>
+        public ToolProperty(System.Xml.XmlNode node) : base(node)
+        {
+        }
+
+        /// <summary>The setting's name (the drawings' name for it).</summary>
+        public string GetIndexName() { return Name; }
+
+        /// <summary>The group the setting is shown under ("property.appearance", "property.hidden" ...).</summary>
+        public string GetSubIndexName() { return Group; }
+
+        /// <summary>The setting as the element a drawing scheme saves.</summary>
+        public System.Xml.XmlElement ToXmlElement() { return (System.Xml.XmlElement)ToXmlNode(); }
+
         public ToolProperty(string name, object value, int type, string group, object[] items) : base(name, value, type, group, items)
         {
         }

@@ -300,7 +300,7 @@ namespace Charting
         public virtual bool WindowFindByName(string name, ref int winNum) { return false; }
 
         /// <summary>Puts another indicator in place of the one drawn (after it was rebuilt).</summary>
-        public virtual void ReplaceIndicator(Indicators.IndicatorBase indicator) { Indicator = indicator; }
+        public virtual void ReplaceIndicator(Indicators.IScriptItem indicator) { Indicator = indicator; }
         public bool IsDirty { get; set; }
         public bool IsForeground { get; set; }
         public bool IsHidden { get; set; }

@@ -82,6 +82,8 @@ namespace Charting
         public ChartActionProcessor ActionManager => this.ActionProcessor;
         public ChartActionProcessor ActionHandler => this.ActionProcessor;
         public ChartActionProcessor ActionStates => this.ActionProcessor;
+        /// <summary>The action processor under the drawing toolbar items' name.</summary>
+        public ChartActionProcessor m_advancedChartEventHandlingManager => this.ActionProcessor;
         public ChartCommandExecutor Commands => this.CommandExecutor;
 
         /// <summary>
@@ -107,6 +109,8 @@ namespace Charting
 
         internal ChartToolController ToolManager => this.ToolCreator;
         public List<ChartDrawing> SelectedTools => this.SelectedDrawingTools;
+        /// <summary>The selected drawings (the drawing toolbar edits the one selected drawing).</summary>
+        public List<ChartDrawing> ChartToolViews => this.SelectedDrawingTools;
         public bool SnapToCandle { get => this.SnapModeEnabled; set => this.SnapModeEnabled = value; }
         public DrawingBehavior ToolBehavior => this.SyncDrawingsMode;
         public DrawingBehavior Behavior => this.SyncDrawingsMode;
@@ -114,6 +118,7 @@ namespace Charting
         public App.CumulativeCharts.RectangleSelectTool Selection => this.ClickOverlay;
         public App.CumulativeCharts.EraserTool Eraser => this.InfoOverlay;
         public InstrumentChartController ActiveOverlay { get => this.SelectedOverlay; set => this.SelectedOverlay = value; }
+        public InstrumentChartController ActivePanel => this.SelectedOverlay;
         /// <summary>The other instruments drawn over the chart.</summary>
         protected internal List<InstrumentChartController> eld => this.Overlays;
         /// <summary>The chart's state under the data box's and ruler's hashed names: the chart itself,
@@ -156,6 +161,35 @@ namespace Charting
         public VolumeProfileRenderer VisibleVolumeProfile => this.RightVolumeProfile;
         public VolumeProfileIndicator PeriodVolumeProfile => this.FillVolumeProfile;
         public bool VolumeProfileVisible { get => this.VolumeProfileActive; set => this.VolumeProfileActive = value; }
+
+        #endregion
+
+        #region disposal
+
+        private bool chartDisposing;
+
+        /// <summary>
+        /// Set when the chart's disposal begins (before the control itself is disposed), so the
+        /// chart's host calls answer neutrally from then on.
+        /// </summary>
+        public new bool IsDisposed
+        {
+            get { return this.chartDisposing || base.IsDisposed; }
+            private set { this.chartDisposing = value; }
+        }
+
+        #endregion
+
+        #region history loading
+
+        /// <summary>
+        /// How a load shows: NotStarted marks the chart as loading for each load that is not quiet;
+        /// Loading keeps the "no data" text away while a load runs without marking the chart.
+        /// </summary>
+        public HistoryLoadStage HistoryLoadState { get; set; } = HistoryLoadStage.NotStarted;
+
+        /// <summary>The text of the running history load.</summary>
+        public HistoryInfoProvider HistoryInfoProvider { get; } = new HistoryInfoProvider();
 
         #endregion
 

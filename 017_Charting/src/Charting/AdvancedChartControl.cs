@@ -36,7 +36,7 @@ namespace Charting
     using ContextMenuFactory = global::Charting.ChartAction;
     using ChartObject = Indicators.ScriptIndicator;
     using ChartIndicator = Indicators.IndicatorBase;
-    using IndicatorBase = Indicators.IndicatorBase;
+    using IndicatorBase = Indicators.IScriptItem;
     using XmlHelper = global::Charting.SettingsXmlStore;
     using LineStyle = ChartStyles.LineStyle;
     using PeriodHelper = Charting3.PeriodHelper;
@@ -46,6 +46,16 @@ namespace Charting
     using ToolFactory = global::Charting.ChartToolController;
     using ITerminalScreens = ChartStyles.ChartPanelContext;
     using ScaleMode = Charting.ScaleSide;
+    using AppPaths = global::Resources.ProjectPaths;
+    using LogLevel = global::OrderTypes.QuoteField2;
+    using HistoryRequest = Charting3.HistoryRequest;
+    using HistoryLoadCallback = Charting3.LoadProgress;
+    using StrategyProcessor = ScriptHosting.ScriptHost;
+    using IndicatorContext = Indicators.ScriptContextKind;
+    using IScriptProcessor = Indicators.ScriptIndicator;
+    using StringFormats = Localization.TextFormats;
+    using MessageBoxes = Dialogs.MessageBoxes;
+    using LogScaleConverter = Charting.LogConverter;
 
     [TooltipTypes.ControlKey("AdvancedChart")]
     public partial class AdvancedChartControl : AdvancedChartBase, IQuoteListener, ChildTool, global::ChartControl, IItemChangedListener<ChartPropertyKey>, IChartHost
@@ -1274,7 +1284,7 @@ namespace Charting
                 // The refresh handler must be removed while ChartModel is still set. Its delegate
                 // is built from the model's method, so it would not match after the field is
                 // cleared.
-                AppHost.DataCache dataCache = this.AppContext?.Cache.DCache;
+                global::TradeHistory.DataCache2 dataCache = this.AppContext?.Cache.DCache;
                 if (dataCache != null)
                 {
                     dataCache.RemoveRefreshHandler(new EventHandler(this.ChartModel.OnDataRefreshed));
@@ -1375,7 +1385,7 @@ namespace Charting
             this.RenderTimer.Invalidated = true;
             // Loading is skipped silently while the cache is not ready. The token and ChartActions
             // state set by ReloadChart stay as they were.
-            if (!AppHost.AppContext.CurrentContext().Cache.IsReady())
+            if (!AppHost.AppContext.CurrentContext().Cache.IsReady)
             {
                 return;
             }
@@ -1760,7 +1770,7 @@ namespace Charting
             request.ToTicks = this.ChartModel.HistoryStartDate.Ticks;
             // The range is adjusted in place for the instrument. Session range types pass true as
             // the last argument.
-            Utils.AdjustRange(ref request.FromTicks, ref request.ToTicks, this.CurrentInstrument?.InstrumentDescription, this.CurrentSeries != null ? this.CurrentSeries.CashItem : null, null, false, this.ChartModel.RangeType == RangeKind.Session);
+            Utils.AdjustRange(ref request.StartTicks, ref request.EndTicks, this.CurrentInstrument?.InstrumentDescription, this.CurrentSeries != null ? this.CurrentSeries.CashItem : null, null, false, this.ChartModel.RangeType == RangeKind.Session);
             request.SetIncremental(false);
             // For cluster selections on instruments with Matched volume history, the request's
             // price type is forced to 1.
@@ -1884,7 +1894,7 @@ namespace Charting
         {
             try
             {
-                if (!AppHost.AppContext.CurrentContext().Cache.IsReady() || this.DataCache == null)
+                if (!AppHost.AppContext.CurrentContext().Cache.IsReady || this.DataCache == null)
                 {
                     return;
                 }
@@ -4611,7 +4621,7 @@ namespace Charting
         public void GetVisibleTimeRange(out DateTime start, out DateTime end)
         {
             HistoryRequest request = this.CreateHistoryParams();
-            Utils.AdjustRange(ref request.FromTicks, ref request.ToTicks, this.CurrentInstrument?.InstrumentDescription, this.CurrentSeries.CashItem, null, false, false);
+            Utils.AdjustRange(ref request.StartTicks, ref request.EndTicks, this.CurrentInstrument?.InstrumentDescription, this.CurrentSeries.CashItem, null, false, false);
             start = new DateTime(request.FromTicks);
             end = new DateTime(request.ToTicks);
         }
@@ -5294,7 +5304,7 @@ namespace Charting
 
         protected internal AppHost.AppContext AppContext;
         protected internal AppHost.AppContext CurrentAppContext;
-        protected internal TradeHistory.UserSession DataCache;
+        protected internal global::Charting.UserSession DataCache;
         protected internal ChartStyles.ChartPanelContext TerminalScreens;
         protected internal ChartActionProcessor ActionProcessorField;
         protected internal ChartActionProcessor Host => ActionProcessorField;

@@ -17,6 +17,10 @@ namespace Charting
 
         extension(DataCache2 cache)
         {
+            /// <summary>The handler runs when the cache's static data (instruments, rules) has been reloaded.</summary>
+            public void AddRefreshHandler(System.EventHandler handler) { cache.StaticDataChanged += handler; }
+            public void RemoveRefreshHandler(System.EventHandler handler) { cache.StaticDataChanged -= handler; }
+
             /// <summary>
             /// The history types a chart of the period can ask for: trades, bid and ask for ticks;
             /// bid, ask, trades and the middle of bid and ask for bars.

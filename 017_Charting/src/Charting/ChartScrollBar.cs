@@ -265,6 +265,8 @@ namespace Charting {
         public static int DefaultHeight => defaultSize;
         /// <summary>The scroll bar's area, as the layout sets it (bounds).</summary>
         public ref Rectangle DrawingRegion => ref bounds;
+        /// <summary>The scroll bar's area.</summary>
+        public Rectangle Bounds => bounds;
         protected internal bool drawEnabled;
         public bool IsExtended { get; set; }
         public bool IsVisible { get; set; }

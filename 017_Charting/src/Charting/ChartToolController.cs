@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using ChartMouseEvent = Charting.ChartHitMouseEventArgs;
+using DrawingTool = ChartTools.DrawingTool;
+using ToolStorage = ChartTools.ToolManager;
 
 namespace Charting
 {
@@ -294,6 +296,8 @@ namespace Charting
 
         protected internal ChartControl chart;
         protected internal Func<DataCacheToolToolType, DrawingTool> toolBuilder;
+        /// <summary>The drawing being built (null between drawings).</summary>
+        protected internal DrawingTool tool;
         protected internal ChartWindow toolWindow;
 
         #endregion

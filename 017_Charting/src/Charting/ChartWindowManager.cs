@@ -650,7 +650,7 @@ namespace Charting
         /// <summary>
         /// The windows, top to bottom.
         /// </summary>
-        protected List<ChartWindow> windows;
+        protected internal List<ChartWindow> windows;
 
         /// <summary>
         /// Renderers drawn over the whole area before the windows (scroll bar, time scale, ...).
@@ -719,6 +719,9 @@ namespace Charting
             get { return LayoutRect; }
             set { LayoutRect = value; }
         }
+
+        /// <summary>The area the windows are laid out in (the drawing toolbar's name for it).</summary>
+        public Rectangle chartRectangle => LayoutRect;
 
         protected Rectangle mWidgetRect => LayoutRect;
         public Rectangle Bounds => LayoutRect;

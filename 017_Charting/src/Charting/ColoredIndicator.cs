@@ -6,7 +6,7 @@ using ChartStyles;
 using System.Drawing;
 using ChartObject = Indicators.ScriptIndicator;
 using ChartIndicator = Indicators.IndicatorBase;
-using IndicatorBase = Indicators.IndicatorBase;
+using IndicatorBase = Indicators.IScriptItem;
 
 namespace Charting
 {

@@ -13,7 +13,7 @@ namespace Charting {
     public partial class CustomMarkingsIndicator : ChartScaleSettings {
         #region Public fields
 
-        public ae.RelativeCalcType CalcType {
+        public RelativeCalcType CalcType {
             get {
                 return calcType;
             }
@@ -132,7 +132,7 @@ namespace Charting {
                 main.Tag = scaleMarkSep;
                 pl.Add(main);
 
-                main = new ChartStyles.PropertyItem("property.HighlightMarkingsStep", new ChartStyles.ohlcAreaHighlightStepProperties(highlightMarkingsEnabled, highlightMarkingsStep), 186, pscateg);
+                main = new ChartStyles.PropertyItem("property.HighlightMarkingsStep", new CheckedValue(highlightMarkingsEnabled, highlightMarkingsStep), 186, pscateg);
                 main.SortOrder = 2;
                 main.SetDecimals(0);
                 main.SetStep(1);
@@ -167,7 +167,7 @@ namespace Charting {
             try {
                 // The enum arrives boxed and may not be an int, so it is converted before the
                 // cast.
-                CalcType = (ae.RelativeCalcType)Convert.ToInt32(ChartStyles.PropertyItem.GetPropertyValue(properties, "relativeCalcType", (int)calcType));
+                CalcType = (RelativeCalcType)Convert.ToInt32(ChartStyles.PropertyItem.GetPropertyValue(properties, "relativeCalcType", (int)calcType));
 
                 useCustomYMarkings = (bool)ChartStyles.PropertyItem.GetPropertyValue(properties, "property.UseCustomYMarkings", useCustomYMarkings);
                 useCustomXMarkings = (bool)ChartStyles.PropertyItem.GetPropertyValue(properties, "UseCustomXMarkings", useCustomXMarkings);
@@ -177,8 +177,8 @@ namespace Charting {
                 ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.FindProperty(properties, "property.HighlightMarkingsStep");
                 if (prop != null) {
                     // The highlight flag travels in the AllowNoneColor field of the step object.
-                    highlightMarkingsEnabled = ((ChartStyles.ohlcAreaHighlightStepProperties)prop.GetValue()).AllowNoneColor;
-                    highlightMarkingsStep = ((ChartStyles.ohlcAreaHighlightStepProperties)prop.GetValue()).Step;
+                    highlightMarkingsEnabled = ((CheckedValue)prop.GetValue()).AllowNoneColor;
+                    highlightMarkingsStep = ((CheckedValue)prop.GetValue()).Step;
                 }
 
                 prop = ChartStyles.PropertyItem.FindProperty(properties, "GridPriceHighLight");
@@ -250,6 +250,9 @@ namespace Charting {
         #region Fields
 
         protected internal bool highlightMarkingsEnabled;
+        protected internal RelativeCalcType calcType;
+        /// <summary>The grid line may be switched off by picking "no colour".</summary>
+        protected internal bool gridAllowNoneColor;
 
         #endregion
 

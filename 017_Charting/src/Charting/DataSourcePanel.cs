@@ -11,6 +11,7 @@ using Common;
 using AppHost;
 using AllowedState = App.Trading.MultiInstruments.DataTelroNexte;
 using InstrumentDefinition = global::Trading.Orders.IInstrument;
+using App.Shared;
 
 namespace Charting
 {

@@ -8,6 +8,16 @@ using System.Windows.Forms;
 using ChartStyles;
 using com.TalnoNor.Trading.cache.Tools;
 using DrawingToolbarMenuItem = Charting.KeyedImage;
+// The toolbar's buttons are the drawing-toolbar items (ToolbarButtonBase and its kinds: a
+// button with a state, one with a colour, one with a drop-down of items).
+using DrawingToolbarButton = Charting.ToolbarButtonBase;
+using DrawingToolbarCheckButton = Charting.IStateful;
+using DraggableToolbarButton = Charting.IColored;
+using DrawingToolbarMenuButton = Charting.ISelectableItems;
+using DrawingToolbarDeleteButton = Charting.RemoveItem;
+using DrawingToolbarChangeLineTypeButton = Charting.LineTypeItem;
+using DrawingToolbarChangeLineWidthButton = Charting.LineSizeItem;
+using DrawingToolbarPropertiesButton = Charting.SettingsItem;
 
 
 namespace Charting
@@ -16,7 +26,7 @@ namespace Charting
     /// Floating toolbar for editing the single selected drawing tool; it can be dragged within the
     /// chart area, and its position is saved through hidden properties.
     /// </summary>
-    public class DrawingToolBar : ChartIndicatorBase
+    public partial class DrawingToolBar : ChartIndicatorBase
     {
         protected AdvancedChartControl _chart;
         protected ChartDrawing _window;

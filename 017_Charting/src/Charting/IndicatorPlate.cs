@@ -1022,7 +1022,7 @@ namespace Charting {
             }
         }
 
-        public override void ReplaceIndicator(Indicators.IndicatorBase indicator) {
+        public override void ReplaceIndicator(Indicators.IScriptItem indicator) {
             if (indicator == null) {
                 return;
             }
@@ -1037,6 +1037,11 @@ namespace Charting {
 
         public string Name {
             get { return indicatorModule?.Name; }
+        }
+
+        /// <summary>The script indicator the plate draws (the chart's name for it).</summary>
+        public Indicators.ScriptIndicator Processor {
+            get { return indicatorModule; }
         }
 
         #region Fields

@@ -21,6 +21,12 @@ namespace Charting
             return description == null ? null : description.Serialize();
         }
 
+        /// <summary>An instrument is saved as its description.</summary>
+        public static string Serialize(Trading.Orders.IInstrument instrument)
+        {
+            return instrument == null ? null : Serialize(instrument.InstrumentDescription);
+        }
+
         public static InstrumentDescription Deserialize(string text)
         {
             return string.IsNullOrEmpty(text) ? null : InstrumentDescription.Deserialize(text);

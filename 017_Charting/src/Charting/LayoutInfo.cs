@@ -16,6 +16,10 @@ namespace Charting
         /// </summary>
         public int LeftAxisWidth;
 
+        /// <summary>The drawing toolbar's names of the two widths.</summary>
+        public int rightPriceScaleWidth => PriceScaleWidth;
+        public int leftPriceScaleWidth => LeftAxisWidth;
+
         /// <summary>
         /// Both scales are shown; else only the right one (and the left one on sub-windows when
         /// LeftAxisOnSubWindows is set).

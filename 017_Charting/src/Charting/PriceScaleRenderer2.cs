@@ -32,6 +32,8 @@ namespace Charting
 
         public ChartWindow parentWindow;
         public ScaleMode scaleMode;
+        /// <summary>The chart's name of scaleMode (which side the scale stands on).</summary>
+        public ScaleMode Side { get { return scaleMode; } set { scaleMode = value; } }
         public int digitsOverride;
 
         protected Bitmap pathBitmap;

@@ -1,4 +1,7 @@
 using System.Drawing;
+// The toolbar is the chart's drawing toolbar; the item edits its selected drawing.
+using ToolbarRenderer = Charting.DrawingToolBar;
+using ChartModel2 = Charting.ChartDrawing;
 
 namespace Charting
 {

@@ -75,6 +75,24 @@ namespace Charting
                 }
             }
 
+            /// <summary>
+            /// The history range of a request adjusted for the instrument (the chart's name of
+            /// CorrectChartDataPeriod; the last flag keeps both ends of the range).
+            /// </summary>
+            public static void AdjustRange(ref long fromTicks, ref long toTicks, InstrumentDescription description, ChartHost cashItem, object options, bool alignToSession, bool fixedRange)
+            {
+                CorrectChartDataPeriod(ref fromTicks, ref toTicks, description, cashItem, options, alignToSession, fixedRange);
+            }
+
+            #endregion
+
+            #region program switches under the chart's names
+
+            /// <summary>The charts' cursors move together (the general setting "synhronizeCursor").</summary>
+            public static bool SyncCursorEnabled => Utils.syncCrossHair;
+            /// <summary>Alerts are hidden or not allowed for this user.</summary>
+            public static bool AlertsDisabled => !AlertManagement.AlertManager.Instance.IsEnabled;
+
             #endregion
 
             #region switches nothing sets
@@ -86,6 +104,8 @@ namespace Charting
             public static bool IgnoreTimeFrameInfo => false;
             /// <summary>Session highlights take the theme's colour instead of their own (off: the colour is a setting).</summary>
             public static bool UseUiColor => false;
+            /// <summary>A chart template is being applied (the template menu applies one without such a phase): false.</summary>
+            public static bool IsTemplateLoading => false;
 
             #endregion
 

@@ -44,7 +44,7 @@ namespace Charting
                     CashSeries.VolumeReloadFinished -= CashSeriesUpdateEnd;
                     if (CashSeries.CashItem != null)
                     {
-                        CashSeries.CashItem.IntervalModified -= IntervalChanged;
+                        CashSeries.CashItem.RemoveLengthChangedHandler(IntervalChanged);
                         CashSeries.CashItem.QuoteReceived -= QuoteReceived;
                     }
                 }
@@ -61,7 +61,7 @@ namespace Charting
 
                 if (value.CashItem != null)
                 {
-                    value.CashItem.IntervalModified += IntervalChanged;
+                    value.CashItem.AddLengthChangedHandler(IntervalChanged);
                     value.CashItem.QuoteReceived += QuoteReceived;
                     instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentService()).GetByDescription(value.CashItem.GetInstrumentName());
                 }
@@ -543,7 +543,7 @@ namespace Charting
         {
             if (Series != null && CashSeries.CashItem != null)
             {
-                CashSeries.CashItem.IntervalModified -= IntervalChanged;
+                CashSeries.CashItem.RemoveLengthChangedHandler(IntervalChanged);
                 CashSeries.CashItem.QuoteReceived -= QuoteReceived;
             }
 
@@ -611,7 +611,7 @@ namespace Charting
                 prop.actIndex = 0;
                 prop.values = new object[]
                     {
-                        new Utils.ComboItem("=", (int)ComparingSymbols.Equals),
+                        new Utils.ComboItem("=", (int)ComparingSymbols.Equal),
                         new Utils.ComboItem(">", (int)ComparingSymbols.More),
                         new Utils.ComboItem(">=", (int)ComparingSymbols.MoreOrEqual),
                         new Utils.ComboItem("<", (int)ComparingSymbols.Less),
@@ -786,7 +786,7 @@ namespace Charting
         protected internal ChartStyles.LineStyle movingAverageLineStyle;
         protected internal Pen movingAveragePen;
         protected internal int movingAveragePeriod;
-        protected internal int movingAverageSum;
+        protected internal double movingAverageSum;
         protected internal bool showVolumeMarker;
         protected internal SolidBrush textBrushVal;
         protected internal Font textFont;

@@ -63,5 +63,27 @@ namespace Resources
         }
 
         #endregion
+
+        #region The chart's folders
+
+        /// <summary>The program's folder (saved indicator paths hold it as "[%PROGRAM%]").</summary>
+        public static string GetProgramFolder()
+        {
+            return ApplicationFolder;
+        }
+
+        /// <summary>The program's indicators folder.</summary>
+        public static string GetIndicatorsFolder()
+        {
+            return IndicatorsFolder;
+        }
+
+        /// <summary>The folder of the user's compiled indicators.</summary>
+        public static string GetUserIndicatorsFolder()
+        {
+            return MyScriptsIndicatorsFolder;
+        }
+
+        #endregion
     }
 }

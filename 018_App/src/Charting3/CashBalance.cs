@@ -17,7 +17,7 @@ using LorbeVik.Cache.Instruments;
 
 namespace Charting3
 {
-    public class HistoryRequest
+    public partial class HistoryRequest
     {
         public int Priority;
         public EventHandler UserInDataHandler;

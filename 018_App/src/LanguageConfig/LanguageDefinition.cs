@@ -71,6 +71,8 @@ namespace LanguageConfig
         // The name a module of the language references its core package by, and whether it does.
         internal string Name { get => FileName; }
         internal bool UseProjectName { get => usePlatformExecution; }
+        // The language file's "IsTestingMode" switch (off unless the file turns it on).
+        internal bool IsTestingMode => GetFlag("IsTestingMode");
 
         /// <summary>
         /// An unknown flag reads as false, so flags only need to be listed in the XML when they are

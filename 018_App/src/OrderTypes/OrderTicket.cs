@@ -22,7 +22,7 @@ namespace OrderTypes
 	using LorbeVik.Cache.Instruments;
 	using OrderRequestMessage = App.Messages.OrderRequestMessage;
 
-	public class OrderTicket
+	public partial class OrderTicket
 	{
 		readonly TradingDataManager dataManager;
 

@@ -10,7 +10,7 @@ namespace OrderTypes
 	/// Open position for one instrument. It recalculates open, current and risk values from quotes
 	/// and cross rates, and raises Changed only when one of them moves.
 	/// </summary>
-	public class Position2 : PositionBase
+	public partial class Position2 : PositionBase
 	{
 		public bool quoteUpdated;
 

@@ -121,6 +121,8 @@ namespace OrderTypes
 		/// <summary>The instrument on its route, under the modify-order panel's name.</summary>
 		public IInstrument InstrumentRoute => this.instrument;
 
+		public IInstrument Contract => this.instrument;
+
 		public DataCache2 Cache => this.dataCache;
 
 		// The getters the positions and orders panels and the order entry call on both kinds.

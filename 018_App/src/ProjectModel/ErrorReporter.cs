@@ -76,6 +76,14 @@ namespace ProjectModel
         private long timeLimitTicks;
         private Dictionary<string, ProfileCounter> profileMap = new Dictionary<string, ProfileCounter>();
         public bool IsFlagged;
+
+        // The id of the paused script process an evaluator process evaluates for.
+        public int ThreadId { get; set; }
+        public int GetThreadId() { return ThreadId; }
+
+        // Both set: the script's expressions go to the double language's evaluator (Solution.Evaluate).
+        public bool axaw;
+        public bool axax;
         private ScriptScope dataArea;
         private Hashtable dataItems = new Hashtable();
         private Hashtable codeSegments = new Hashtable();

@@ -46,6 +46,9 @@ namespace TradeHistory
 		public TradingIdeas.TradingIdeaCache IdeasCache { get { return quoteCache; } }
 		public TradingIdeas.TradingIdeaCache TradingIdeas { get { return quoteCache; } }
 
+		/// <summary>The connection's quote source (its quote cache for an online connection).</summary>
+		public App.Alerts.QuoteController QuoteSource { get { return quoteController; } }
+
 		public DataCache2 GetUsers() { return this; }
 		public User GetCurrentUser() { return LoginInfo?.CurrentUser; }
 

@@ -66,6 +66,10 @@ namespace TradeHistory
 		event Action<DataCache2, ProtectiveOrder> OrderPriceChanged;
 		event Action<DataCache2, ProtectiveOrder> OrderQuantityChanged;
 		/// <summary>
+		/// An order left the book (cancelled, or executed into a position); it is disposed already.
+		/// </summary>
+		event OrderEventHandler OrderRemoved;
+		/// <summary>
 		/// Tells the book's listeners to read it anew (after a block transfer of the server's data).
 		/// </summary>
 		void Refresh();

@@ -124,6 +124,7 @@ namespace TradeHistory
 		public event Action<DataCache2, ProtectiveOrder> OrderStatusChanged;
 		public event Action<DataCache2, ProtectiveOrder> OrderPriceChanged;
 		public event Action<DataCache2, ProtectiveOrder> OrderQuantityChanged;
+		public event OrderEventHandler OrderRemoved;
 
 		/// <summary>
 		/// Passes on the events of a connection's order cache. Attaching the same connection twice
@@ -152,6 +153,7 @@ namespace TradeHistory
 			book.OrderStatusChanged += (dc, o) => OrderStatusChanged?.Invoke(dc, o);
 			book.OrderPriceChanged += (dc, o) => OrderPriceChanged?.Invoke(dc, o);
 			book.OrderQuantityChanged += (dc, o) => OrderQuantityChanged?.Invoke(dc, o);
+			book.OrderRemoved += (dc, o) => OrderRemoved?.Invoke(dc, o);
 		}
 
 		public bool IsSlOrTpOrder(ProtectiveOrder order)

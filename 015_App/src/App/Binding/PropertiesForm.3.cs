@@ -23,6 +23,8 @@ using ControlLayout;
 using GridCellEditors;
 using OrderFormatting;
 using Timing;
+using ColorEditor = OrderEntry2.ColorButton;
+using OqEditor = AccountSelection.FontSelector;
 
 namespace App.Binding
 {
@@ -608,7 +610,7 @@ namespace App.Binding
 					control = new OqEditor(false);
 				}
 				((OqEditor)control).SelectedFont = (Font)prop.GetValue();
-				((OqEditor)control).FontChanged += new EventHandler(HandleOqValueChanged);
+				((OqEditor)control).FontValueChanged += new EventHandler(HandleOqValueChanged);
 				break;
 			case 61:
 			{

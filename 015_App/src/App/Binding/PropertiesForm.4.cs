@@ -21,6 +21,8 @@ using Forms2;
 using GridCellEditors;
 using Timing;
 using TimeFrames;
+using ColorEditor = OrderEntry2.ColorButton;
+using OqEditor = AccountSelection.FontSelector;
 
 namespace App.Binding
 {
@@ -876,7 +878,7 @@ namespace App.Binding
             }
             var relation = (BindingRelation)control.Tag;
             // The colour is stored as an ARGB int, not as a Color.
-            relation.Field.SetValue(control.Color.ToArgb());
+            relation.Field.SetValue(control.SelectedColor.ToArgb());
             RaiseRelation(relation);
         }
 
@@ -924,7 +926,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.CurrentValue);
+            relation.Field.SetValue(control.SelectedFont);
             RaiseRelation(relation);
         }
 

@@ -19,6 +19,7 @@ using Control = System.Windows.Forms.Control;
 using FormStartPosition = System.Windows.Forms.FormStartPosition;
 using Point = System.Drawing.Point;
 using Timer = System.Windows.Forms.Timer;
+using PropertyComparer = Controls2.ControlOrderComparer;
 
 namespace App.Binding
 {

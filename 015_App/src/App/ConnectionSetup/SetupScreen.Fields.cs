@@ -13,5 +13,9 @@ namespace App.ConnectionSetup
         private Forms2.PanelControl _bottomPanel;
         private Forms2.PanelControl _leftPanel;
         private Forms2.PanelControl _fillPanel;
+
+        // The tree of connections and the scrolling grid of the selected connection's fields.
+        private ActionTreeView _conntable;
+        private Forms2.ScrollablePanelControl _validateValuePropertyGrid;
     }
 }

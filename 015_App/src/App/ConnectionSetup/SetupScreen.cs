@@ -17,6 +17,12 @@ using __nfbd2a975eb46aab1823cd5cc;
 using __n87f25a92f642ed04df4e8b0e;
 using ConnectionList = Connections.ConnectionList;
 using PanelControl = Forms2.PanelControl;
+using NodeEventArgs = App.Trees.NodeEventArgs;
+using NodeDropEventArgs = App.Trees.NodeEventArgs2;
+using NodeEventHandler = App.Trees.NodeEventHandler;
+using NodeEventHandler2 = App.Trees.NodeEventHandler2;
+using RenameNodeHandler = App.Trees.RenameNodeHandler;
+using ahc = Controls2.ControlOrderComparer;
 
 namespace App.ConnectionSetup
 {
@@ -59,10 +65,10 @@ namespace App.ConnectionSetup
 				// connection's current name value, so a name changed in the grid also shows in the
 				// tree.
 				if (_gridCon != null && _gridCon.fqr != null)
-					_gridCon.aqfl = ((ClientConnection)_gridCon.fqr).Name;
+					_gridCon.Text = ((ClientConnection)_gridCon.fqr).Name;
 
 				// The node is remembered here so the next switch can update its text.
-				_gridCon = _conntable.aqec;
+				_gridCon = _conntable.SelectedNode;
 				_cmp = value;
 				showProps();
 			}
@@ -111,15 +117,15 @@ namespace App.ConnectionSetup
             _conntable.fkm = 0;
             _rootDepth = 0;
 
-            _conntable.fps = true;
+            _conntable.SelectionMode = App.Trees.SelectionMode.Multiple;
             _conntable.fkg = true;
-            _conntable.aqfi += new ki(_conntable_select);
-            _conntable.aqex += new kh(_conntable_DoubleClick);
+            _conntable.RenameNode += new RenameNodeHandler(_conntable_select);
+            _conntable.NodeDoubleClicked += new NodeEventHandler(_conntable_DoubleClick);
 			_conntable.aqea = ko.Ascending;
             _conntable.fkg = true;
-            _conntable.aqfe += new TreeNodeEventHandler(_conntable_RowDragDrop);
+            _conntable.NodeDropping += new NodeEventHandler2(_conntable_RowDragDrop);
             _conntable.fkn = kb.Disabled;
-			_conntable.aqez += new kh(oTable_RowAfterCheck);
+			_conntable.NodeCheckChanged += new NodeEventHandler(oTable_RowAfterCheck);
 
 			_newConlabel.ShowSubItems = true;
 
@@ -165,7 +171,7 @@ namespace App.ConnectionSetup
 
         void _newConnamelabel_PopupOpen(object sender, System.EventArgs e)
         {
-            ConnectionNode currNode = _conntable.aqec;
+            ConnectionNode currNode = _conntable.SelectedNode;
 
             if (currNode == null)
                 return;
@@ -174,7 +180,7 @@ namespace App.ConnectionSetup
             // Any node below the root level is replaced by its parent, so the menu state follows
             // the top-level connection.
             if (currNode.fra != _rootDepth)
-                currNode = _conntable.foc(currNode, null);
+                currNode = _conntable.FindParentNode(currNode, null);
 
             foreach (var item in _newConlabel.DropDownItems)
             {
@@ -184,7 +190,7 @@ namespace App.ConnectionSetup
                 {
                     // Sub connections can be added only under a connection without the flag; with
                     // no parent found the item is disabled.
-                    menuItem.Enabled = (currNode != null && !(currNode.fqr as ClientConnection).__n7d64729da397dec9f8f510e3);
+                    menuItem.Enabled = (currNode != null && !(currNode.fqr as ClientConnection).isDefaultConnection);
                 }
 
             }
@@ -199,9 +205,9 @@ namespace App.ConnectionSetup
 		/// <param name="ev"></param>
         void oTable_RowAfterCheck(object sender, NodeEventArgs ev)
         {
-            if (ev.fqe != null && ev.fqe.fqr != null && ev.fqe.fqr is ClientConnection)
+            if (ev.Node != null && ev.Node.fqr != null && ev.Node.fqr is ClientConnection)
             {
-                (ev.fqe.fqr as ClientConnection).__na3af5162cb7d5760b94486d3 = ev.fqe.aqfj;
+                (ev.Node.fqr as ClientConnection).isChecked = ev.Node.aqfj;
             }
         }
 
@@ -215,12 +221,12 @@ namespace App.ConnectionSetup
         {
             // Setting the flag to false lets the drop go ahead; any drop across parents, or with a
             // missing node, is refused.
-            if (e.fpk != null && e.fpl != null && _conntable.foc(e.fpk, null) == _conntable.foc(e.fpl, null))
+            if (e.DraggedNode != null && e.TargetNode != null && _conntable.FindParentNode(e.DraggedNode, null) == _conntable.FindParentNode(e.TargetNode, null))
             {
-                e.fpn = false;
+                e.Cancel = false;
                 return;
             }
-            e.fpn = true;
+            e.Cancel = true;
         }
 
         /// <summary>
@@ -242,8 +248,8 @@ namespace App.ConnectionSetup
         {
             ClientConnection userSetting = null;
 
-            if (_conntable.aqec != null && _conntable.aqec.fqr != null)
-                userSetting = _conntable.aqec.fqr as ClientConnection;
+            if (_conntable.SelectedNode != null && _conntable.SelectedNode.fqr != null)
+                userSetting = _conntable.SelectedNode.fqr as ClientConnection;
 
             if (userSetting == null)
             {
@@ -257,7 +263,7 @@ namespace App.ConnectionSetup
                 _renameItem.Visible = true;
                 // Flagged connections can be renamed but never removed, which matches the check in
                 // removeConnectionNode.
-                _removeItem.Visible = !userSetting.__n7d64729da397dec9f8f510e3;
+                _removeItem.Visible = !userSetting.isDefaultConnection;
             }
 
             __n0ead150e3e23c56e268780c2.__ne75b780c34e260330f499906.__nb969d733abe28bfc04fd14ca(_conntable.ContextMenuStrip.Items);
@@ -271,11 +277,11 @@ namespace App.ConnectionSetup
 		{
 			// The loop walks a range copy of the list, so a change to the source list during the
 			// loop does not break the enumeration.
-			foreach (ClientConnection cs in connList.__nafd9d067f72557c069dc68a2().GetRange(0, connList.__nafd9d067f72557c069dc68a2().Count))
+			foreach (ClientConnection cs in connList.Connections.GetRange(0, connList.Connections.Count))
 			{
 				if (cs != null)
 				{
-				    var userSettings = cs.__n59aa89b6eff2a83df702c844();
+				    var userSettings = cs.Copy;
 					_conns.Add(userSettings);
 				}
 			}
@@ -283,17 +289,17 @@ namespace App.ConnectionSetup
 			_newConlabel.ShowSubItems = false;
 
             _connsToShow.Clear();
-			foreach (ClientConnection cs in connList.__n3d7eab4f8666cbcb4b8974a1.GetRange(0, connList.__n3d7eab4f8666cbcb4b8974a1.Count))
+			foreach (ClientConnection cs in connList.ActiveConnections.GetRange(0, connList.ActiveConnections.Count))
 			{
 				if (cs != null)
 				{
-				    var userSettings = cs.__n59aa89b6eff2a83df702c844();
+				    var userSettings = cs.Copy;
 					_connsToShow.Add(userSettings);
 				}
 			}
             // The sort must come before the tree is rebuilt, because the tree keeps the order of
             // _conns.
-            _conns.Sort(new __n77998f830c8d16202e0db375());
+            _conns.Sort(new global::Connections.ConnectionComparer());
             syncInnerTreeTableObjects(_conns);
 
             // _connsToShow[0] is the connection to open with; when it is not found, the first
@@ -317,11 +323,11 @@ namespace App.ConnectionSetup
                 // when the tree has no group node of that kind.
                 if (parentCollection.Count == 0 && !selected)
                 {
-                    for (int i = 0; i < _conntable.aqfg.Count; i++)
+                    for (int i = 0; i < _conntable.Nodes.Count; i++)
                     {
-                        if ((_conntable.aqfg[i].fqr as ClientConnection).Name == _connsToShow[0].Name)
+                        if ((_conntable.Nodes[i].fqr as ClientConnection).Name == _connsToShow[0].Name)
                         {
-                            selectConnection(_conntable.aqfg[i], true);
+                            selectConnection(_conntable.Nodes[i], true);
                             selected = true;
                             break;
                         }
@@ -332,10 +338,10 @@ namespace App.ConnectionSetup
                 {
                     // A group node is added to the tree only when it has children, so taking child
                     // 0 of a group found at the top is safe here.
-                    ConnectionNode node = _conntable.aqfg[0];
-                    if (_conntable.aqfg[0] == _connectionsRoot)
+                    ConnectionNode node = _conntable.Nodes[0];
+                    if (_conntable.Nodes[0] == _connectionsRoot)
                         node = _connectionsRoot.fqm[0];
-                    else if (_conntable.aqfg[0] == _subConnectionsRoot)
+                    else if (_conntable.Nodes[0] == _subConnectionsRoot)
                         node = _subConnectionsRoot.fqm[0];
 
                     selectConnection(node, true);
@@ -347,7 +353,7 @@ namespace App.ConnectionSetup
 		{
 			if (_cmp == null)
 			{
-				_validateValuePropertyGrid.__nd01b09e3bb6016ef415bf660().Clear();
+				_validateValuePropertyGrid.GetControls().Clear();
 				return;
 			}
 			_Props = _cmp.Properties;
@@ -424,7 +430,7 @@ namespace App.ConnectionSetup
             bool isChecked = false;
             // The flag is set by the first checked connection found at any depth; with none
             // checked the dialog cannot be accepted.
-            isConnectionChecked(_conntable.aqfg, ref isChecked);
+            isConnectionChecked(_conntable.Nodes, ref isChecked);
             //check if there is at least 1 connection
             if (!isChecked)
             {
@@ -434,13 +440,13 @@ namespace App.ConnectionSetup
                 return;
             }
 
-            if (_conntable.aqec != null && _conntable.aqec.fqr != null)
+            if (_conntable.SelectedNode != null && _conntable.SelectedNode.fqr != null)
             {
                 // The selected connection replaces the remembered one, so it is the one stored as
                 // the choice.
                 _connsToShow.Clear();
 
-                _connsToShow.Add((ClientConnection)_conntable.aqec.fqr);
+                _connsToShow.Add((ClientConnection)_conntable.SelectedNode.fqr);
             }
 
             // Only the connection shown in the grid is validated, against the full list for
@@ -454,7 +460,7 @@ namespace App.ConnectionSetup
 			// Order numbers are assigned depth first across the whole tree. Example: group with A
 			// and B, then a group with C gives A=0, B=1, C=2, and group nodes take no number.
 			int sort = 0;
-            setConnectionsOrder(_conntable.aqfg, ref sort);
+            setConnectionsOrder(_conntable.Nodes, ref sort);
 			
 			 this.DialogResult = DialogResult.OK;
         }
@@ -490,8 +496,8 @@ namespace App.ConnectionSetup
             {
                 if (node.fqr != null && node.fqr is ClientConnection)
                 {
-                    (node.fqr as ClientConnection).__na3af5162cb7d5760b94486d3 = node.aqfj;
-                    (node.fqr as ClientConnection).__n04c57a8faa592ea7af490bdf = sortIndex++;
+                    (node.fqr as ClientConnection).isChecked = node.aqfj;
+                    (node.fqr as ClientConnection).connectionSortIndex = sortIndex++;
                 }
                 setConnectionsOrder(node.fqm, ref sortIndex);
             }
@@ -506,12 +512,12 @@ namespace App.ConnectionSetup
         {
             if (_conntable.ContainsFocus)
             {
-                if (keyData == Keys.Delete && _conntable.aqec != null && !_conntable.aqfh)
+                if (keyData == Keys.Delete && _conntable.SelectedNode != null && !_conntable.IsEditing)
                 {
                     _removeConnButton_Click(null, EventArgs.Empty);
                     return true;
                 }
-                else if (keyData == Keys.F2 && _conntable.aqec != null)
+                else if (keyData == Keys.F2 && _conntable.SelectedNode != null)
                 {
                     _validateValuePropertyGrid.Enabled = false;
                 }
@@ -536,27 +542,27 @@ namespace App.ConnectionSetup
 			{
 			}
 
-            if (_conntable.aqec != null && _conntable.aqec.fqr != null)
+            if (_conntable.SelectedNode != null && _conntable.SelectedNode.fqr != null)
             {
-                selectConnection(_conntable.aqec, false);
+                selectConnection(_conntable.SelectedNode, false);
             }
         }
 
 		private void newButton_Click(object sender, System.EventArgs e)
         {
-            if (_conntable.aqec == null || _conntable.aqec.fqr == null)
+            if (_conntable.SelectedNode == null || _conntable.SelectedNode.fqr == null)
                 return;
 
             _validateValuePropertyGrid.Enabled = false;
-            _conntable.fpz(_conntable.aqec);
+            _conntable.BeginRename(_conntable.SelectedNode);
         }
 
         private void syncInnerTreeTableObjects(List<ClientConnection> cList)
         {
             // The flag is raised while the node lists are rebuilt and cleared before the redraw at
             // the end.
-            _conntable.aqeb = true;
-            _conntable.aqfg.fsn();
+            _conntable.IsDrawingSuspended = true;
+            _conntable.Nodes.Clear();
 
             if (_connectionsRoot != null)
                 _connectionsRoot.fqm.Clear();
@@ -572,7 +578,7 @@ namespace App.ConnectionSetup
 
             // A group node is shown only when it has children.
             if (_connectionsRoot != null && _connectionsRoot.fqm.Count > 0)
-                _conntable.aqfg.Add(_connectionsRoot);
+                _conntable.Nodes.Add(_connectionsRoot);
 
             if (_subConnectionsRoot != null && _subConnectionsRoot.fqm.Count > 0)
             {
@@ -581,30 +587,30 @@ namespace App.ConnectionSetup
                 // not held in two places.
                 if (_connectionsRoot != null && _connectionsRoot.fqm.Count > 0)
                 {
-                    _conntable.aqfg.Add(_subConnectionsRoot);
+                    _conntable.Nodes.Add(_subConnectionsRoot);
                 }
                 else
                 {
                     foreach (ConnectionNode node in _subConnectionsRoot.fqm)
-                        _conntable.aqfg.Add(node);
+                        _conntable.Nodes.Add(node);
 
                     _subConnectionsRoot.fqm.Clear();
                 }
             }
 
-            _conntable.aqeb = false;
-            _conntable.fnq();
+            _conntable.IsDrawingSuspended = false;
+            _conntable.RebuildAndRefresh();
         }
 
         private List<ConnectionNode> findCollectionByConName(ClientConnection connection)
         {
-            List<ConnectionNode> collection = _conntable.aqfg;
+            List<ConnectionNode> collection = _conntable.Nodes;
 
             // Flagged connections go into the sub connections group and the others into the
             // connections group; when that group does not exist the top-level list is used.
-            if (connection.__n7d64729da397dec9f8f510e3 && _subConnectionsRoot != null)
+            if (connection.isDefaultConnection && _subConnectionsRoot != null)
                 collection = _subConnectionsRoot.fqm;
-            else if (!connection.__n7d64729da397dec9f8f510e3 && _connectionsRoot != null)
+            else if (!connection.isDefaultConnection && _connectionsRoot != null)
                 collection = _connectionsRoot.fqm;
 
             return collection;
@@ -614,12 +620,12 @@ namespace App.ConnectionSetup
         {
             ConnectionNode node = new ConnectionNode(connection.Name);
             node.fqr = connection;
-            node.fqy = true;
-            node.aqfj = connection.__na3af5162cb7d5760b94486d3;
-            node.frk = true;
+            node.Checkable = true;
+            node.aqfj = connection.isChecked;
+            node.Editable = true;
 
             // Only connections without the flag get the inline remove button.
-            if (!connection.__n7d64729da397dec9f8f510e3)
+            if (!connection.isDefaultConnection)
             {
                 node.fqx = new __nb14a31754cb0a1fda3aa24c4()
                 {
@@ -636,11 +642,11 @@ namespace App.ConnectionSetup
         {
             ConnectionNode node = new ConnectionNode(childConnection.Name);
             node.fqr = childConnection;
-            node.fqu = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_subelem_binder.png", false);
-            node.frk = true;
+            node.Image = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_subelem_binder.png", false);
+            node.Editable = true;
 
             // A child gets the remove button only when its parent is not flagged.
-            if (connectionNode.fqr != null && !((ClientConnection)connectionNode.fqr).__n7d64729da397dec9f8f510e3)
+            if (connectionNode.fqr != null && !((ClientConnection)connectionNode.fqr).isDefaultConnection)
             {
                 node.fqx = new __nb14a31754cb0a1fda3aa24c4()
                 {
@@ -663,13 +669,13 @@ namespace App.ConnectionSetup
 
             // With selectInTable false, the row is assumed to be selected already, as when called
             // from the row-change handler.
-            if (selectInTable && _conntable.aqec != node)
-                _conntable.aqec = node;
+            if (selectInTable && _conntable.SelectedNode != node)
+                _conntable.SelectedNode = node;
 
             SelectedConnection = connection;
-            _conntable.fod(_conntable.aqec);
-            _conntable.aqeb = false;
-            _conntable.fnq();
+            _conntable.ScrollNodeIntoView(_conntable.SelectedNode);
+            _conntable.IsDrawingSuspended = false;
+            _conntable.RebuildAndRefresh();
         }
 
         private void _newConlabel_MouseEnter(object sender, EventArgs e)
@@ -679,19 +685,19 @@ namespace App.ConnectionSetup
 
 		private void _newConlabel_Popup(object sender, EventArgs e)
 		{
-            if (_conntable.aqec == null)
+            if (_conntable.SelectedNode == null)
                 return;
            
-            ConnectionNode currNode = _conntable.aqec;
+            ConnectionNode currNode = _conntable.SelectedNode;
 
             // A sub-level node is replaced by its top-level parent, since sub connections hang
             // only under root connections.
             if (currNode.fra != _rootDepth)
-                currNode = _conntable.foc(currNode, null);
+                currNode = _conntable.FindParentNode(currNode, null);
 
             if (currNode != null)
             {
-                if ((currNode.fqr as ClientConnection).__n7d64729da397dec9f8f510e3)
+                if ((currNode.fqr as ClientConnection).isDefaultConnection)
                     return;
 
 				//create new sub connection
@@ -699,7 +705,7 @@ namespace App.ConnectionSetup
 				
 				string newConnectionName = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 
-				ClientConnection newConnection = ClientConnection.__ne3936a6c385a993cedea7dd0(newConnectionName, _cmp != null ? _cmp.__na4afbed3f98855649410ebd8() : null);
+				ClientConnection newConnection = ClientConnection.Create(newConnectionName, _cmp != null ? _cmp.VendorName : null);
                 newConnection.__nfb7e70d50a46ad459e137087(true);
 
                 selectConnection(createChildConnection(currNode, newConnection), true);
@@ -733,7 +739,7 @@ namespace App.ConnectionSetup
 
 			string newConnectionName = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 			
-	        ClientConnection newConnection = ClientConnection.__ne3936a6c385a993cedea7dd0(newConnectionName, _cmp != null ? _cmp.__na4afbed3f98855649410ebd8() : null);
+	        ClientConnection newConnection = ClientConnection.Create(newConnectionName, _cmp != null ? _cmp.VendorName : null);
 	        newConnection.__nfb7e70d50a46ad459e137087(false);
 	        // The new connection is appended after the sort, so after the rebuild it is the last
 	        // child, which the selection below relies on.
@@ -742,21 +748,21 @@ namespace App.ConnectionSetup
 	        syncInnerTreeTableObjects(_conns);
 
 	        if (_connectionsRoot == null)
-	            selectConnection(_conntable.aqfg[_conntable.aqfg.Count - 1], true);
+	            selectConnection(_conntable.Nodes[_conntable.Nodes.Count - 1], true);
 	        else
 	            selectConnection(_connectionsRoot.fqm[_connectionsRoot.fqm.Count - 1], true);
 		}
 
 		private void _removeConnButton_Click(object sender, System.EventArgs e)
         {
-            if (_conntable.aqed == null || _conntable.aqec.fqr == null)
+            if (_conntable.SelectedNodes == null || _conntable.SelectedNode.fqr == null)
                 return;
 
             bool removable = false;
             // Removal goes ahead only when at least one selected node is not flagged.
-            foreach (ConnectionNode node in _conntable.aqed)
+            foreach (ConnectionNode node in _conntable.SelectedNodes)
             {
-                if (node.fqr != null && !((ClientConnection)node.fqr).__n7d64729da397dec9f8f510e3)
+                if (node.fqr != null && !((ClientConnection)node.fqr).isDefaultConnection)
                 {
                     removable = true;
                     break;
@@ -769,10 +775,10 @@ namespace App.ConnectionSetup
             if (MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.LoginScreen.Settings.removeconnection"), AppPaths.Localizer.GetString("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
                 return;
 
-            if (_conntable.aqed.Count > 0)
+            if (_conntable.SelectedNodes.Count > 0)
             {
                 // The selection is copied first because removing nodes changes it.
-                foreach (var node in _conntable.aqed.ToList())
+                foreach (var node in _conntable.SelectedNodes.ToList())
                 {
                     // Passing false skips the per-node prompt and the per-node rebuild; the tree
                     // is rebuilt once below.
@@ -789,19 +795,19 @@ namespace App.ConnectionSetup
 
 			// A node that is neither top-level nor has a parent in the tree has already been
 			// removed and is skipped.
-			if (args == null || args.fsq == null || args.fsq.fqr == null || !_conntable.aqfg.Contains(args.fsq) && _conntable.foc(args.fsq, null) == null)
+			if (args == null || args.Node == null || args.Node.fqr == null || !_conntable.Nodes.Contains(args.Node) && _conntable.FindParentNode(args.Node, null) == null)
 				return;
 
-            if (args.fsr && MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.LoginScreen.Settings.removeconnection"), AppPaths.Localizer.GetString("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
+            if (args.Confirm && MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.LoginScreen.Settings.removeconnection"), AppPaths.Localizer.GetString("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
                 return;
 
-            ClientConnection uc = (ClientConnection)args.fsq.fqr;
+            ClientConnection uc = (ClientConnection)args.Node.fqr;
 
-            if (uc.__n7d64729da397dec9f8f510e3)
+            if (uc.isDefaultConnection)
                 return;
 
             // Only top-level nodes are removed from _conns; a child node leaves the tree only.
-            if (args.fsq.fra == _rootDepth)
+            if (args.Node.fra == _rootDepth)
                 _conns.Remove(uc);
 
             // Removing the remembered connection clears it, so no removed connection is stored as
@@ -809,17 +815,17 @@ namespace App.ConnectionSetup
             if (_connsToShow.Count > 0 && _connsToShow[0] != null && _connsToShow[0].Name == uc.Name)
                 _connsToShow.Clear();
 				
-            if (!_conntable.fou(_conntable.aqec))
-                _conntable.fov(_conntable.aqec);
+            if (!_conntable.IsFirstNode(_conntable.SelectedNode))
+                _conntable.SelectPreviousNode(_conntable.SelectedNode);
 
-            _conntable.fnv(args.fsq);
+            _conntable.RemoveNode(args.Node);
 
             // With the tree empty nothing is selected, and the grid is cleared.
-            if (_conntable.aqfg.Count == 0)
+            if (_conntable.Nodes.Count == 0)
                 SelectedConnection = null;
 
             // Only the inline remove button passes true, and it rebuilds the tree itself.
-            if (args.fsr)
+            if (args.Confirm)
                 syncInnerTreeTableObjects(_conns);
         }
 
@@ -838,7 +844,7 @@ namespace App.ConnectionSetup
             {
             }
 
-            _thConnect = ThreadPoolRunner.__n23c5743e4865825a5b89fff5(new WaitCallback(getConnection), parameter);
+            _thConnect = ThreadPoolRunner.Start(new WaitCallback(getConnection), parameter);
         }
 
         /// <summary>
@@ -914,7 +920,7 @@ namespace App.ConnectionSetup
             if(_connect_result)
             {
                 if(node.aerw != null)
-                    node.aerw(AdvancedTextBoxState.Ok);
+                    node.aerw(AdvancedTextBoxState.OK);
             }
             else
             {
@@ -986,7 +992,7 @@ namespace App.ConnectionSetup
                 if (nameCorrect)
                 {
                     // The trimmed name is written back only when it passed the duplicate check.
-                    connection.__n96f5b0e2ee1ef4cc20a88573(conName);
+                    connection.Name = conName;
                 }
                 else
                 {
@@ -1038,10 +1044,10 @@ namespace App.ConnectionSetup
 
             var theme = ThemeManager.Current().ThemeBrushes.Colors;
 
-            _leftPanel.__na4fd77309b840a84a5cb642a.__n4331e98518acad4462ee4d3d(theme.TableSettingsCategoriesBorderColor);
-            _bottomPanel.__n3f8e0051af740f50935be926.__n4331e98518acad4462ee4d3d(theme.TableSettingsCategoriesBorderColor);
+            _leftPanel.RightBorder.SetColor(theme.TableSettingsCategoriesBorderColor);
+            _bottomPanel.TopBorder.SetColor(theme.TableSettingsCategoriesBorderColor);
 
-            _validateValuePropertyGrid.__nf261ab94a9a9d3436ac7da27(theme.Window_BackgroundColor);
+            _validateValuePropertyGrid.SetBackColor(theme.Window_BackgroundColor);
         }
 
         public void ApplyLocalizedText()
@@ -1072,7 +1078,7 @@ namespace App.ConnectionSetup
             this._conntable = new ActionTreeView();
             this._acceptButton = new AdvancedButton();
             this._cancelButton = new AdvancedButton();
-            this._validateValuePropertyGrid = new __n87f25a92f642ed04df4e8b0e.__n8aca9cd7bcddee31eb1eb25e();
+            this._validateValuePropertyGrid = new Forms2.ScrollablePanelControl();
             this._bottomPanel.SuspendLayout();
             this._leftPanel.SuspendLayout();
             this._fillPanel.SuspendLayout();
@@ -1120,7 +1126,7 @@ namespace App.ConnectionSetup
             this._conntable.AllowDrop = true;
             this._conntable.Name = "qtConnections";
             this._conntable.TabIndex = 97;
-            this._conntable.aqey += new System.EventHandler(this.connectionsTable_ActiveRowChanged);
+            this._conntable.SelectionChangedEvent += new System.EventHandler(this.connectionsTable_ActiveRowChanged);
             this._conntable.fpt = true;
             this._conntable.fiv = 7;
             // 

@@ -79,7 +79,7 @@ namespace App.Grid
             // Value is cast to int; a null or non-int value throws while painting.
             graphics.FillRectangle(new SolidBrush(Color.FromArgb((int)base.Value)), rect);
             cellBounds.X += 28;
-            graphics.DrawString(this.FormatColor(Color.FromArgb((int)base.Value)), new Font(FontFamily.GenericSansSerif, 8f), Brushes.Black, cellBounds, global::__nab77d8ebc33987a95c06b1b8.__n2bcece4afc4fcba0f4f9a764.__n585d9cfced3a794d6b1f41fb);
+            graphics.DrawString(this.FormatColor(Color.FromArgb((int)base.Value)), new Font(FontFamily.GenericSansSerif, 8f), Brushes.Black, cellBounds, global::Localization.TextFormats.LeftCenter);
             if (this.isEditing)
             {
                 // The clear button sits 50 pixels from the right edge and the choose button 70
@@ -89,12 +89,12 @@ namespace App.Grid
                 Rectangle rectangle4 = new Rectangle(cellBounds.Left + cellBounds.Width - 70, cellBounds.Y + 3, 15, cellBounds.Height - 7);
                 graphics.FillRectangle(Brushes.LightGreen, rectangle4);
                 graphics.DrawRectangle(Pens.DimGray, rectangle4);
-                graphics.DrawString("...", new Font(FontFamily.GenericSansSerif, 8f), Brushes.Black, rectangle4, global::__nab77d8ebc33987a95c06b1b8.__n2bcece4afc4fcba0f4f9a764.__n98cdd5eea5dc863d04d7f9dd);
+                graphics.DrawString("...", new Font(FontFamily.GenericSansSerif, 8f), Brushes.Black, rectangle4, global::Localization.TextFormats.CenterCenter);
                 if ((int)base.Value != Color.Empty.ToArgb())
                 {
                     graphics.FillRectangle(new SolidBrush(Color.FromArgb(255, 128, 128)), rectangle3);
                     graphics.DrawRectangle(Pens.DimGray, rectangle3);
-                    graphics.DrawString("X", new Font(FontFamily.GenericSansSerif, 8f), Brushes.Black, rectangle3, global::__nab77d8ebc33987a95c06b1b8.__n2bcece4afc4fcba0f4f9a764.__n98cdd5eea5dc863d04d7f9dd);
+                    graphics.DrawString("X", new Font(FontFamily.GenericSansSerif, 8f), Brushes.Black, rectangle3, global::Localization.TextFormats.CenterCenter);
                 }
             }
         }

@@ -62,7 +62,7 @@ namespace App.Grid
             if(this.Tag != null)
             {
                 // Tag must be a RowTag; any other type throws here.
-                text = ((RowTag)this.Tag).aqod;
+                text = ((RowTag)this.Tag).Name;
             }
             SolidBrush brush = new SolidBrush(((elementState & DataGridViewElementStates.Selected) == DataGridViewElementStates.Selected) ? cellStyle.SelectionForeColor : cellStyle.ForeColor);
 
@@ -77,7 +77,7 @@ namespace App.Grid
             // Unchecking clears the caption kept in the RowTag.
             if((bool)this.Value == false && this.Tag != null)
             {
-                ((RowTag)this.Tag).aqod = "";
+                ((RowTag)this.Tag).Name = "";
             }
             // Editing restarts so the cell stays in edit mode after the click.
             this.DataGridView.BeginEdit(false);

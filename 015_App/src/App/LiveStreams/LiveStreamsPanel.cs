@@ -29,7 +29,7 @@ namespace App.LiveStreams
 	using AppContext = Core2.AppContext;
 	using Panel = AdvancedControls.AdvancedPanel;
 
-	internal class LiveStreamsPanel : SlidingPanel
+	internal partial class LiveStreamsPanel : SlidingPanel
 	{
 		private static LiveStreamsPanel instance;
 		private static Task initializeLiveStreamsTask;
@@ -353,7 +353,7 @@ namespace App.LiveStreams
 			{
 				// An empty cache shows the no-data panel instead of the list.
 				bool isEmptyCache = !liveStreamInfoCache.Any();
-				LayoutHelper.SuspendLayout(this);
+				LayoutDrawingExtensions.SuspendLayoutAndDrawing(this);
 				scrollablePanel.Visible = !isEmptyCache;
 				noDataPanel.Visible = isEmptyCache;
 
@@ -381,7 +381,7 @@ namespace App.LiveStreams
 				// If the panel was disposed while populating, the layout is not resumed.
 				if (!IsDisposed)
 				{
-					LayoutHelper.ResumeLayout(this);
+					LayoutDrawingExtensions.ResumeLayoutAndDrawing(this);
 				}
 			}
 		}

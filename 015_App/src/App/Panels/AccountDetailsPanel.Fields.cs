@@ -33,6 +33,7 @@ namespace App.Panels
 {
     partial class AccountDetailsPanel
     {
-        private VerticalPanelDataProvider2 mVerticalPanelDataProvider;
+        // The data provider is the vertical panel base's (anyj, also named DataProvider and
+        // mVerticalPanelDataProvider there): its PopulateTable, RecalculateTotal and callBack use it.
     }
 }

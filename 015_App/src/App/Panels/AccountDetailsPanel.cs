@@ -30,6 +30,7 @@ using Screens;
 using ApplicationHost = Charting.UserSession;
 using AppContext = Core2.AppContext;
 using IValueProvider = OrderEntry2.AccountDetailsProvider;
+using ComboBoxHelper = Bindings2.ComboBoxHelper;
 
 namespace App.Panels {
     using AccountGroup = OrderTypes.AccountGroup;

@@ -16,6 +16,13 @@ namespace App.Panels
             set { PositionStore = value; }
         }
 
+        /// <summary>The panel's table under its hashed name (= PositionStore: the vertical panels' base fills it, the history viewers create it).</summary>
+        protected internal QuickTableControls.QuickTable zeo
+        {
+            get { return PositionStore; }
+            set { PositionStore = value; }
+        }
+
         /// <summary>The panel's search box under the name the list panels use (= findTarget).</summary>
         protected SearchControl _searchControl
         {

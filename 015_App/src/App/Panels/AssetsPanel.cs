@@ -578,7 +578,7 @@ namespace App.Panels
         {
             base.RecalculateTotal();
 
-            bool isReadOnlyMode = Utils.IsReadOnlyMode();
+            bool isReadOnlyMode = Utils.IsReadOnlyMode;
 
             // _currentRealOnlyMode is null on the first call, so the first call always recolors.
             // After that, rows are recolored only when read-only mode flips.
@@ -587,7 +587,7 @@ namespace App.Panels
                 ColorBlockAllRows(true);
             }
 
-            _currentRealOnlyMode = Utils.IsReadOnlyMode();
+            _currentRealOnlyMode = Utils.IsReadOnlyMode;
         }
 
         private void _createTableComponents()
@@ -660,7 +660,7 @@ namespace App.Panels
             // are still processed below.
             if (index == 11 && tableItem is MarketDepth.AssetItem)
             {
-                if (Utils.IsReadOnlyMode())
+                if (Utils.IsReadOnlyMode)
                     return;
 
                 var assetsItem = tableItem as MarketDepth.AssetItem;
@@ -710,7 +710,7 @@ namespace App.Panels
                 return Core2.ValidationResult.Denied(IsAllowedResponceReason.LockTradingByPassword.ToString());
             }
 
-            if (Utils.IsReadOnlyMode())
+            if (Utils.IsReadOnlyMode)
             {
                 return Core2.ValidationResult.Denied(IsAllowedResponceReason.ReadOnlyMode.ToString());
             }

@@ -2406,7 +2406,7 @@ namespace App.Panels
                                     };
                             foreach (ProductType productType in order.GetProductTypes())
                             {
-                                style.ItemObjects.Add(new Utils.ComboItem(InstrumentFormatter.ProductTypeName(order.GetInstrument(), productType),
+                                style.ItemObjects.Add(new Utils.ComboItem(InstrumentFormatter.GetProductTypeName(order.GetInstrument(), productType),
                                                                           productType));
                             }
 
@@ -2632,7 +2632,7 @@ namespace App.Panels
                 if (instrument != null && ((CachedInstrument) instrument).DataCache != null)
                 {
                     var routeName = InstrumentFormatter.NormalizeRouteName(item.Order.GetInstrumentDescription().RouteName);
-                    Route route = ((CachedInstrument) instrument).DataCache.Routes().GetRoute(routeName);
+                    Route route = ((CachedInstrument) instrument).DataCache.GetRoutes().GetRoute(routeName);
                     if (route != null)
                     {
                         solvedOrderType = route.IsAllowableOrderType(10034) && route.IsAllowableOrderType(10073);

@@ -128,10 +128,10 @@ namespace App.Panels
                         // The item is never null at this point, so the formatter branch is always
                         // the one taken.
                         return item != null
-                                   ? Instruments2.PriceFormatter.FormatQuantity(
-                                       item.Instrument, (double)_, Calculations.UseLots(),
+                                   ? PriceFormatter.FormatQuantity(
+                                       item.Instrument, (double)_, Calculations.UseLots,
                                        item.ProductType)
-                                   : (Calculations.UseLots()
+                                   : (Calculations.UseLots
                                           ? ((double)_).ToString()
                                           : ((double)_).ToString("N0"));
 
@@ -153,7 +153,7 @@ namespace App.Panels
                         return getValue(column).ToString();
                     case 8:
                         // Only positions have profit or loss; order rows leave this cell blank.
-                        return item is Instruments2.IPosition ? item.GetAccount().formatTruncatePrice(((Instruments2.IPosition)item).GetProfitLoss(true)) : "";
+                        return item is IPosition ? item.GetAccount().formatTruncatePrice(((IPosition)item).GetProfitLoss(true)) : "";
                     case 9:
                         {
                             // Bound stop-loss and take-profit labels are only resolved when the
@@ -161,7 +161,7 @@ namespace App.Panels
                             if (item.GetConnection().GetRules().IsAllowed("FUNCTION_SLTP",
                                 item.GetAccount()))
                             {
-                                var a = item as Instruments2.Order;
+                                var a = item as Order;
                                 if (a != null)
                                 {
                                     Instruments2.OrderPositionBase order = null;
@@ -183,7 +183,7 @@ namespace App.Panels
                                     {
 
                                     }
-                                    var inOrder = order as Instruments2.IPosition;
+                                    var inOrder = order as IPosition;
                                     if (inOrder != null)
                                     {
                                         // The partial-fill stop-loss check must come before the
@@ -200,14 +200,14 @@ namespace App.Panels
                             }
                             // Orders that are not bound stop-loss or take-profit orders show their
                             // own order type; positions get an empty string.
-                            var b = item as Instruments2.Order;
+                            var b = item as Order;
                             if (b != null)
                                 return Instruments2.OrderTypeText.GetText(b.GetOrderType(), null);
 
                         }
                         return string.Empty;
                     case 10:
-                        return Instruments2.InstrumentFormatter.FormatProductType(item.GetInstrumentInfo(), item.ProductType);
+                        return InstrumentFormatter.FormatProductType(item.GetInstrumentInfo(), item.ProductType);
                     default:
                         return null;
                 }
@@ -241,7 +241,7 @@ namespace App.Panels
                     case 3:
                         // The quantity is in lots when lots are used, otherwise lots times the
                         // instrument's lot size.
-                        return !Calculations.UseLots() ? item.GetQuantity() * item.GetInstrumentInfo().LotSize : item.GetQuantity();
+                        return !Calculations.UseLots ? item.GetQuantity() * item.GetInstrumentInfo().LotSize : item.GetQuantity();
                     case 4:
                         return item.GetOpenPrice();
                     case 5:
@@ -254,7 +254,7 @@ namespace App.Panels
                         return SessionSettings.ConvertTime(item.GetOpenTime(), item.GetConnection());
                     case 8:
                         {
-                            var ipp = item as Instruments2.IPosition;
+                            var ipp = item as IPosition;
                             // Display follows the account-currency setting, so totals in this
                             // column match the currency suffix added by FormatTotal.
                             if (ipp != null) return ipp.GetProfitLoss(Core2.AppContext.AppSession().AccountData.ShowInAccountCurrency);
@@ -263,7 +263,7 @@ namespace App.Panels
                         // total.
                         return 0.0d;
                     case 9:
-                        var oco = item as Instruments2.Order;
+                        var oco = item as Order;
                         // Non-orders return the integer -1, while orders return their type text,
                         // so this column mixes value types.
                         return oco != null ? (object)Instruments2.OrderTypeText.GetText(oco.GetOrderType(), null) : -1;

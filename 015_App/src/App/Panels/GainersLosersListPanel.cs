@@ -13,7 +13,7 @@ namespace App.Panels
     using com.TalnoNor.Trading.commons.cache.Algorithm.GainersLosers;
     using com.TalnoNor.Trading.controls.AdvancedStyle;
     using com.TalnoNor.Trading.controls.panels;
-    using com.TalnoNor.Trading.util.Utils;
+    using static com.TalnoNor.Trading.util.Utils;
     using Controls2;
     using Core2;
     using QuickTableControls;

@@ -34,6 +34,7 @@ namespace App.Panels
 {
     partial class InstrumentDetailsPanel2
     {
-        private VerticalPanelDataProvider2 DataProvider;
+        // The data provider is the vertical panel base's (anyj, also named DataProvider and
+        // mVerticalPanelDataProvider there): its PopulateTable, RecalculateTotal and callBack use it.
     }
 }

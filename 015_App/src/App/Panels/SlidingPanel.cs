@@ -24,15 +24,15 @@ namespace App.Panels
         // button of the last ShowPanelAsync, and for the no-data block (picture with text).
         protected Action panelCloseCallback => closeCallback;
         protected StyledButtonBase panelButton => anchorButton;
-        protected Controls2.__n9206bede687f810387d1e14b noDataPicture => noDataPictureBox;
+        protected Controls2.AdvancedPictureBoxWithText noDataPicture => noDataPictureBox;
         protected Controls2.__n6837ac807bbada3d996f00c6 emptyLabel => noDataPanel;
         // The same no-data block under the names the trading ideas and live streams panels use.
         protected Controls2.__n6837ac807bbada3d996f00c6 tradingIdeasNoDataPanel => noDataPanel;
-        protected Controls2.__n9206bede687f810387d1e14b tradingIdeasNoDataIcon => noDataPictureBox;
-        protected Controls2.__n9206bede687f810387d1e14b noDataLabel => noDataPictureBox;
+        protected Controls2.AdvancedPictureBoxWithText tradingIdeasNoDataIcon => noDataPictureBox;
+        protected Controls2.AdvancedPictureBoxWithText noDataLabel => noDataPictureBox;
         private bool isAnimating;
-        private Controls2.__n6837ac807bbada3d996f00c6 noDataPanel;
-        private Controls2.__n9206bede687f810387d1e14b noDataPictureBox;
+        protected Controls2.__n6837ac807bbada3d996f00c6 noDataPanel;
+        private Controls2.AdvancedPictureBoxWithText noDataPictureBox;
 
         public SlidingPanel(Core2.AppContext app)
             : base(app)
@@ -61,15 +61,15 @@ namespace App.Panels
         private void InitializeUi()
         {
             noDataPanel = new Controls2.__n6837ac807bbada3d996f00c6();
-            noDataPictureBox = new Controls2.__n9206bede687f810387d1e14b();
+            noDataPictureBox = new Controls2.AdvancedPictureBoxWithText();
             noDataPanel.Controls.Add(noDataPictureBox);
             noDataPanel.Dock = System.Windows.Forms.DockStyle.Fill;
             noDataPanel.Name = "_noDataPanel";
             noDataPanel.Visible = false;
             noDataPictureBox.Dock = System.Windows.Forms.DockStyle.Fill;
             noDataPictureBox.Name = "noDataPictureBoxWithText";
-            noDataPictureBox.__n5b8a6be963e490e9b9721975(System.Windows.Forms.TextImageRelation.ImageAboveText);
-            noDataPictureBox.__n7252e39a02d042a039a8f6fc(System.Drawing.StringAlignment.Near);
+            noDataPictureBox.SetTextImageRelation(System.Windows.Forms.TextImageRelation.ImageAboveText);
+            noDataPictureBox.SetStringFormatAlignment(System.Drawing.StringAlignment.Near);
             noDataPictureBox.__nc1c9b72921a92de5dc31eed0(14);
         }
 

@@ -110,6 +110,11 @@ namespace App.Trees
             get { return Childs.Count > 0; }
         }
 
+        public bool HasChildren
+        {
+            get { return HasChildNodes; }
+        }
+
         /// <summary>The number shown after the title (e.g. how many items the search found under it).</summary>
         public int ItemsCount { get; set; }
 

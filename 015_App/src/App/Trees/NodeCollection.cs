@@ -18,5 +18,10 @@ namespace App.Trees
         {
             Clear();
         }
+
+        public void ClearNodes()
+        {
+            Clear();
+        }
     }
 }

@@ -848,8 +848,9 @@ namespace TalnoNor.Workspaces
             {
                 try
                 {
-                    for (int i = 0; i < Workspaces.Count; i++)
-                        Workspaces[i].UpdateItemsAsync();
+                    if (!IsLayoutSuspended)
+                        for (int i = 0; i < Workspaces.Count; i++)
+                            Workspaces[i].UpdateItemsAsync();
 
                     System.Threading.Thread.Sleep(100);
                 }

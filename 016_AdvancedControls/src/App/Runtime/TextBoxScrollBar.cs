@@ -134,6 +134,26 @@ namespace App.Runtime
 			}
 		}
 
+		public void EnableAutoHide(bool enabled) { AutoHide = enabled; }
+
+		private bool mouseWheelEnabled = true;
+
+		/// <summary>
+		/// Whether the wheel over the bar scrolls it (on by default, as a scroll bar does).
+		/// </summary>
+		public void EnableMouseWheel(bool enabled) { mouseWheelEnabled = enabled; }
+
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			if (mouseWheelEnabled)
+				base.OnMouseWheel(e);
+		}
+
+		/// <summary>
+		/// The value that puts the thumb in the middle of the track.
+		/// </summary>
+		public int GetMiddlePosition() { return (Maximum - LargeChange) / 2; }
+
 		public bool IsScrollDisabled
 		{
 			get

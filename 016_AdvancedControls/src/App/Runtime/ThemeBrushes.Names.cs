@@ -12,5 +12,20 @@ namespace App.Runtime {
         public SolidBrush GetImpulseSellBarBrush() { return ScalperImpulseSellBarBrush; }
         public SolidBrush GetImpulseBuyOverflowBrush() { return ScalperImpulseBuyBarOverflowBrush; }
         public SolidBrush GetImpulseSellOverflowBrush() { return ScalperImpulseSellBarOverflowBrush; }
+
+        /// <summary>The 1-px border of a popup window.</summary>
+        public Pen BorderPen() { return WindowBorderDefaultPen; }
+
+        /// <summary>The trading-idea carousel's marks: the selected one (as hovered) and the others.</summary>
+        public Pen TradingIdeasCarouselActiveBrush() { return TradingIdeasCarouselHoveredForePen; }
+        public Pen TradingIdeasCarouselBackBrush() { return TradingIdeasCarouselDefaultForePen; }
+
+        /// <summary>A grid's hint text over its empty space (the search box's info text).</summary>
+        public Brush GetHintTextBrush() { return SearchControlForegroundInfoTextBrush; }
+
+        /// <summary>A bar cell of a grid: the bar, its text and the text's outline.</summary>
+        public SolidBrush GetBarBrush() { return DataBarBackBrush; }
+        public SolidBrush GetBarTextBrush() { return DataBarText1Brush; }
+        public SolidBrush GetBarTextOutlineBrush() { return DataBarText2Brush; }
     }
 }

@@ -1,4 +1,7 @@
 using System;
+// The price columns (time, open, high, low, close, volume) and one bar's row of them.
+using PriceArrays = double[][];
+using PriceRow = double[];
 
 namespace App.Charting
 {

@@ -161,5 +161,8 @@ namespace App.Alerts
         UsingTicks = State1,
         Points = State2,
         Limit = 5,
+        // A distance in percent of the base price (the order entries' SL/TP percent mode).
+        Percent = 6,
+        OFFSET_PERCENT = Percent,
     }
 }

@@ -11,6 +11,7 @@ using ScriptHosting;
 namespace App.Scripting
 {
     using Runtime = global::Runtime;
+    using ArrayVariable = cr.ArrayVariable;
     /// <summary>
     /// Evaluates a debugger expression: it wraps the text in a generated function, compiles the
     /// attached module, loads the result and invokes Evaluate. The lock serialises calls because
@@ -128,7 +129,7 @@ namespace App.Scripting
 
                     //The scenario will be identical to LoadModule:
                     //1. Load MyScript.exe
-                    if (ErrorReporter.LoadModule(module.ExeFileName, module.TestModule, ref evaluatorProcess) != ScriptPlatformExecutor.ReturnCodes.EX_LOAD_OK)
+                    if (ErrorReporter.LoadProject(module.ExeFileName, module.TestModule, ref evaluatorProcess) != ConnectionMode.Success)
                     {
                         result = "Cannot evaluate this expression";
                         return false;

@@ -12,6 +12,7 @@ using ScriptHosting;
 namespace App.Scripting
 {
     using Runtime = global::Runtime;
+    using ArrayVariable = cr.ArrayVariable;
     #region Evaluator
     /// <summary>
     /// The Evaluator class creates a dynamically compiled expression within the
@@ -140,7 +141,7 @@ namespace App.Scripting
                     ReleaseProcess();
                     // Load, debug mode and executor sharing follow the same sequence as the other
                     // evaluator.
-                    if (ErrorReporter.LoadModule(module.ExeFileName, module.TestModule, ref evaluatorProcess) != ScriptPlatformExecutor.ReturnCodes.EX_LOAD_OK)
+                    if (ErrorReporter.LoadProject(module.ExeFileName, module.TestModule, ref evaluatorProcess) != ConnectionMode.Success)
                     {
                         result = "Cannot evaluate this expression";
                         return false;

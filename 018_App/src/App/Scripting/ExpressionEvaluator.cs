@@ -11,6 +11,7 @@ using Runtime.Shared;
 namespace App.Scripting
 {
     using Runtime = global::Runtime;
+    using ArrayVariable = cr.ArrayVariable;
     public class ExpressionEvaluator : ExpressionEvaluatorBase
     {
         #region Implementation
@@ -135,7 +136,7 @@ namespace App.Scripting
                         // unset existing process 
                         ReleaseProcess();
                         // create new process
-                        var res = ErrorReporter.CreateProcess((string)null, module.XmlDocument, ref evaluatorProcess);
+                        var res = ErrorReporter.LoadProject((string)null, module.XmlDocument, ref evaluatorProcess);
 
                         if (res != 0)
                         {
@@ -152,7 +153,7 @@ namespace App.Scripting
                     }
 
                     // evaluate expression
-                    evaluatorProcess.SetVariables(replacements);
+                    evaluatorProcess.SetDataArea(replacements);
 
                     string runMethodName = ((IModuleInfo)this).Name + ".Evaluate";
 

@@ -163,6 +163,8 @@ public class InstrumentQuoteState3
 			dayStats = value;
 		}
 	}
+	// The quote delays of the instrument's day (DayStats).
+	public QuoteDelaySettings GetDayInfo() { return DayStats; }
 	private bool? isHalted;
 	public bool? IsHalted
 	{

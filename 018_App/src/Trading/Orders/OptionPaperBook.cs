@@ -18,6 +18,11 @@ namespace Trading.Orders
     using OrderHub = TradeHistory.TradingDataManager;
     using OrderEventHandler = TradeHistory.OrderEventHandler;
     using ChangeHandler = AdvancedControls.RefreshHandler;
+    using ExpirySeries = OrderTypes.ExpiryDate;
+    using OrderRequest = HistoryRequests2.OrderTriggerState;
+    using OrderEntry = OrderTypes.OrderTicket;
+    using MarketDataSource = TradeHistory.QuoteCache;
+    using PlacedFrom = Charting.ActiveTradeManager.PlacedFrom;
     /// <summary>
     /// Book of paper orders and live positions for one underlier, option series and account.
     /// Changing Underlier or TradingAccount rebuilds both lists, and Dispose must run to detach the
@@ -286,7 +291,7 @@ namespace Trading.Orders
 
 		private void HandleTakeProfitSet(DataCache2 sender, OpenPosition position)
 		{
-			ProtectiveOrder takeProfit = position.TakeProfit;
+			ProtectiveOrder takeProfit = position.TakeProfitOrder;
 			if (takeProfit == null)
 			{
 				return;
@@ -313,7 +318,7 @@ namespace Trading.Orders
 
 		private void HandleStopLossSet(DataCache2 sender, OpenPosition position)
 		{
-			ProtectiveOrder stopLoss = position.StopLoss;
+			ProtectiveOrder stopLoss = position.StopLossOrder;
 			if (stopLoss == null)
 			{
 				return;
@@ -392,22 +397,22 @@ namespace Trading.Orders
 				List<ExpirySeries> list = new List<ExpirySeries>();
 				// Unlike ReloadPapers, this cast has no null check, so an underlier that is not a
 				// CachedInstrument throws here while the orders lock is held.
-				list = (this.underlier as CachedInstrument).GetExpiries(this.OptionSeries);
+				list = (this.underlier as CachedInstrument).GetExpDates(this.OptionSeries);
 				ArrayList arrayList = new ArrayList();
-				foreach (ProtectiveOrder order in hv.AppContext.Current.Session.Hub.GetOrders(this.underlier, this.account, null, true, QueryKind.Underlying))
+				foreach (ProtectiveOrder order in hv.AppContext.Current.Session.Hub.GetOrders(this.underlier, this.account, null, true, TradeHistory.PositionSearchMode.ByAccount))
 				{
 					foreach (ExpirySeries expiry in list)
 					{
 						// Underlying orders match only on the exact day, month, year and series
 						// group of an expiry. One order can match several expiry entries and is
 						// then added once per match.
-						if (order.ExpiryMonth == expiry.ExpiryDate.Month && order.ExpiryDay == expiry.ExpiryDate.Day && order.ExpiryYear == expiry.ExpiryDate.Year && order.Contract.SeriesGroupName == expiry.SeriesGroupName)
+						if (order.ExpiryMonth == expiry.Date.Month && order.ExpiryDay == expiry.Date.Day && order.ExpiryYear == expiry.Date.Year && order.Contract.SeriesGroupName == expiry.SeriesGroupName)
 						{
 							arrayList.Add(order);
 						}
 					}
 				}
-				arrayList.AddRange(hv.AppContext.Current.Session.Hub.GetOrders(this.OptionSeries, this.account, null, true, QueryKind.Instrument));
+				arrayList.AddRange(hv.AppContext.Current.Session.Hub.GetOrders(this.OptionSeries, this.account, null, true, TradeHistory.PositionSearchMode.ByTradableId));
 				for (int i = 0; i < arrayList.Count; i++)
 				{
 					// Stop-loss and take-profit orders are kept even when not active, so reloaded
@@ -456,7 +461,7 @@ namespace Trading.Orders
 				{
 					// A non-cached underlier yields an empty expiry list, so no forward positions
 					// pass the filter below, but series positions are still loaded.
-					List<ExpirySeries> list = (this.underlier as CachedInstrument)?.GetExpiries(this.OptionSeries) ?? new List<ExpirySeries>();
+					List<ExpirySeries> list = (this.underlier as CachedInstrument)?.GetExpDates(this.OptionSeries) ?? new List<ExpirySeries>();
 					OrderHub hub = hv.AppContext.Current.Session.Hub;
 					// Forward positions on the underlier are kept only when their expiry date and
 					// series group match one of the series expiries, so other expiries of the same
@@ -466,7 +471,7 @@ namespace Trading.Orders
 					select pos).ToList()
 					where list.Any(delegate(ExpirySeries exp)
 					{
-						if (pos.ExpiryMonth == exp.ExpiryDate.Month && pos.ExpiryDay == exp.ExpiryDate.Day && pos.ExpiryYear == exp.ExpiryDate.Year)
+						if (pos.ExpiryMonth == exp.Date.Month && pos.ExpiryDay == exp.Date.Day && pos.ExpiryYear == exp.Date.Year)
 						{
 							return pos.Contract.SeriesGroupName == exp.SeriesGroupName;
 						}
@@ -608,7 +613,7 @@ namespace Trading.Orders
 						case 10034:
 							// The price is passed through Utils.AdjustPrice for this order type
 							// and not copied as is.
-							orderEntryBase.Price = (double)Utils.AdjustPrice(paper.Instrument, paper.Account, paper.BuySell, (decimal)paper.Price, false, false);
+							orderEntryBase.Price = (double)Utils.OffsetPriceByTicks(paper.Instrument, paper.Account, paper.BuySell, (decimal)paper.Price, false);
 							break;
 						case 10073:
 							orderEntryBase.StopPrice = paper.Price;

@@ -3,7 +3,7 @@ using System;
 namespace Trading.Orders
 {
     /// <summary>
-    /// The paper under the names the option chain and analyzer read: its expiry, strike version,
+    /// The paper under the names the option chain, the analyzer and the book read: its expiry, strike version,
     /// strike, instrument and greeks (the greeks already carry the side, as UpdateGreeks leaves them).
     /// </summary>
     public partial class PaperOrder
@@ -18,5 +18,10 @@ namespace Trading.Orders
         public double EnvTheta => Theta;
         public double EnvVega => Vega;
         public double EnvVolatility => ImpliedVolatility;
+
+        // The order terms under the order ticket's names: the time in force (TIF) and the expiry of a
+        // good-till-date order (GtdExpireTime).
+        public int TimeInForce { get => TIF; set => TIF = value; }
+        public DateTime ExpirationTime => GtdExpireTime;
     }
 }

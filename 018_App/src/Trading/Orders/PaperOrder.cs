@@ -14,6 +14,7 @@ namespace Trading.Orders
     using OptionTrader = PricingLibrary.OptionTrader;
     using OpenPosition = OrderTypes.Position2;
     using ProtectiveOrder = OrderTypes.ProtectiveOrder;
+    using OrderRequest = HistoryRequests2.OrderTriggerState;
     /// <summary>
     /// Paper order used for analysis. It can hold its own order terms, or it can wrap an
     /// OpenPosition. Whenever Position is set, most getters read from the position and ignore the
@@ -62,7 +63,7 @@ namespace Trading.Orders
             get
             {
                 if (Position != null)
-                    return Position.aoxy;
+                    return Position.ProductType;
                 return productType;
             }
             set => productType = value;
@@ -145,7 +146,7 @@ namespace Trading.Orders
         /// </summary>
         public GAIB Instrument
         {
-            get => Position != null ? Position.aoxo : _instrument;
+            get => Position != null ? Position.Instrument : _instrument;
             set => _instrument = value;
         }
 
@@ -164,7 +165,7 @@ namespace Trading.Orders
             get
             {
                 if (Position != null)
-                    return Position.baxo;
+                    return Position.Instrument;
                 if (Instrument != null && !Instrument.isOptionSymbol())
                     return Instrument;
                 return _realInstrument;
@@ -215,7 +216,7 @@ namespace Trading.Orders
 
         #region move to Position
 
-        public int PutCall => Position?.aoyf ?? _putCall;
+        public int PutCall => Position?.putCall ?? _putCall;
 
         private string _strikeSuffix = string.Empty;
 
@@ -224,7 +225,7 @@ namespace Trading.Orders
         /// </summary>
         public string StrikeSuffix
         {
-            get => Position != null ? Position.bayh : _strikeSuffix;
+            get => Position != null ? Position.Instrument.StrikeVersion : _strikeSuffix;
             set
             {
                 _strikeSuffix = value;
@@ -237,7 +238,7 @@ namespace Trading.Orders
         /// </summary>
         public double StrikePrice
         {
-            get => Position?.bayi ?? _strikePrice;
+            get => Position?.StrikePrice ?? _strikePrice;
             set
             {
                 _strikePrice = value;
@@ -320,9 +321,9 @@ namespace Trading.Orders
         /// </summary>
         public void RefreshDerivedValues()
         {
-            TimeSpan timeToExpire = _expireDate.Subtract(Utils.ayqh);
+            TimeSpan timeToExpire = _expireDate.Subtract(Utils.ServerTime);
             _daysToExpire = (int)timeToExpire.TotalDays + 1;
-            double fullDays = Math.Floor(_expireDate.Subtract(Utils.ayqh).TotalDays);
+            double fullDays = Math.Floor(_expireDate.Subtract(Utils.ServerTime).TotalDays);
             _calendarDays = (int)(fullDays + 1);
 
             if (Instrument == null || ForwardBaseInstrument == null)
@@ -331,7 +332,7 @@ namespace Trading.Orders
             double price = Price;
 
             if (Position != null)
-                price = Position.AwAB;
+                price = Position.AveragePrice;
 
             // Instruments that are neither futures nor options have no expiry, so the day count is
             // forced to 0.
@@ -447,7 +448,7 @@ namespace Trading.Orders
             get
             {
                 if (Position != null)
-                    return Position.baxv;
+                    return Position.Price;
                 switch (OrderType)
                 {
                     case 10031:
@@ -492,7 +493,7 @@ namespace Trading.Orders
         /// </summary>
         public double Price
         {
-            get => Position?.baxv ?? _price;
+            get => Position?.Price ?? _price;
             set
             {
                 // The setter only recalculates when the value really changes. UpdatePriceFromQuote
@@ -551,7 +552,7 @@ namespace Trading.Orders
         /// </summary>
         public virtual int BuySell
         {
-            get => Position?.baxt ?? buySell;
+            get => Position?.Operation ?? buySell;
             set
             {
                 buySell = value;
@@ -564,7 +565,7 @@ namespace Trading.Orders
         /// </summary>
         public virtual double Amount
         {
-            get => Position?.baxu ?? _amount;
+            get => Position?.Amount ?? _amount;
             set
             {
                 _amount = value;
@@ -592,7 +593,7 @@ namespace Trading.Orders
                 // when the constructor was given no instrument.
                 var quote = _instrument.GetLastQuote(QuoteValid.Valid);
                 if (quote != null)
-                    return BuySell != 10000 ? quote.BidSpread(Account, Instrument, true) : quote.AskSpread(Account, Instrument, true);
+                    return BuySell != 10000 ? quote.BidSpread(Account, Instrument) : quote.AskSpread(Account, Instrument);
                 return 0;
             }
         }
@@ -608,8 +609,8 @@ namespace Trading.Orders
 
         public double RiskFreeRate => _optionTrader == null ? 0 : _optionTrader.aytv;
 
-        public readonly OrderRequest SlTpSettings = OrderRequest.ayyp;
-        public DateTime MinimumDate = Utils.ayqh;
+        public readonly OrderRequest SlTpSettings = new OrderRequest();
+        public DateTime MinimumDate = Utils.ServerTime;
 
         private PriceSource _priceBasis;
         public PriceSource PriceBasis
@@ -670,7 +671,7 @@ namespace Trading.Orders
             get
             {
                 var settings = SlTpSettings;
-                return settings.ayyu ?  double.NaN : OffsetModeCalculator.aefh(Instrument, BuySell == 10000, true, EffectivePrice, settings.afpm, settings.afpq);
+                return settings.IsStopPriceUnset ?  double.NaN : OffsetModeCalculator.aefh(Instrument, BuySell == 10000, true, EffectivePrice, settings.StopPrice, settings.StopTriggerType);
             }
         }
 
@@ -679,7 +680,7 @@ namespace Trading.Orders
             get
             {
                 var settings = SlTpSettings;
-                return settings.ayyv ?  double.NaN : OffsetModeCalculator.aefi(Instrument, BuySell == 10000, EffectivePrice, settings.afpm, settings.afpn, settings.afpq);
+                return settings.IsLimitPriceUnset ?  double.NaN : OffsetModeCalculator.aefi(Instrument, BuySell == 10000, EffectivePrice, settings.StopPrice, settings.LimitPrice, settings.StopTriggerType);
             }
         }
         public double SecondStopLossPrice
@@ -687,7 +688,7 @@ namespace Trading.Orders
             get
             {
                 var settings = SlTpSettings;
-                return settings.ayyw ?  double.NaN : OffsetModeCalculator.aefh(Instrument, BuySell == 10000, false, EffectivePrice, settings.afpo, settings.afps);
+                return settings.IsTrailingPriceUnset ?  double.NaN : OffsetModeCalculator.aefh(Instrument, BuySell == 10000, false, EffectivePrice, settings.TrailingPrice, settings.LimitTriggerType);
             }
         }
 
@@ -696,7 +697,7 @@ namespace Trading.Orders
             get
             {
                 var settings = SlTpSettings;
-                return settings.ayyu ?  double.NaN : OffsetModeCalculator.aefj(Instrument, EffectivePrice, settings.afpm, settings.afpq);
+                return settings.IsStopPriceUnset ?  double.NaN : OffsetModeCalculator.aefj(Instrument, EffectivePrice, settings.StopPrice, settings.StopTriggerType);
             }
         }
 
@@ -705,7 +706,7 @@ namespace Trading.Orders
             get
             {
                 var settings = SlTpSettings;
-                return settings.ayyv ? double.NaN : OffsetModeCalculator.aefk(Instrument, settings.afpm, settings.afpn, settings.afpq);
+                return settings.IsLimitPriceUnset ? double.NaN : OffsetModeCalculator.aefk(Instrument, settings.StopPrice, settings.LimitPrice, settings.StopTriggerType);
             }
         }
 
@@ -714,7 +715,7 @@ namespace Trading.Orders
             get
             {
                 var settings = SlTpSettings;
-                return settings.ayyw ? double.NaN : OffsetModeCalculator.aefj(Instrument, EffectivePrice, settings.afpo, settings.afps);
+                return settings.IsTrailingPriceUnset ? double.NaN : OffsetModeCalculator.aefj(Instrument, EffectivePrice, settings.TrailingPrice, settings.LimitTriggerType);
             }
         }
 
@@ -780,7 +781,7 @@ namespace Trading.Orders
 
         private void SubscribeToQuotes()
         {
-            RealInstrument?.SubscribeListener(this, InstrumentEvent.EventQuote, SubscriptionMode.Id_Level1, true);
+            RealInstrument?.SubscribeListener(this, InstrumentEvent.Quotes, SubscriptionMode.Default, true);
         }
 
         /// <summary>
@@ -792,16 +793,16 @@ namespace Trading.Orders
         /// <param name="optionTrader"></param>
         public PaperOrder(OpenPosition pos, OptionPaperBook paperPositionCache, GAIB forwardBaseInstrument, OptionTrader optionTrader)
         {
-            tradeId = pos.baxq;
+            tradeId = pos.PositionId;
             _optionTrader = optionTrader;
             PositionCache = paperPositionCache;
             Position = pos;
-            SlTpSettings = pos.SlTpHolder;
+            SlTpSettings = pos.ProtectionSettings;
             // Years up to 2000 are taken to mean no expiry, and the expiry date becomes
             // DateTime.MinValue.
-            if (pos.baye > 2000)
+            if (pos.ExpiryYear > 2000)
             {
-                _expireDate = new DateTime(pos.baye, pos.bayg, pos.bayf);
+                _expireDate = new DateTime(pos.ExpiryYear, pos.ExpiryMonth, pos.ExpiryDay);
             }
             else
             {
@@ -812,7 +813,7 @@ namespace Trading.Orders
 
             // The position's change event keeps the derived values in step. Dispose unsubscribes
             // from it.
-            Position.IAAB += OnPositionChanged;
+            Position.Changed += OnPositionChanged;
             ForwardBaseInstrument = forwardBaseInstrument;
             RefreshDerivedValues();
         }
@@ -832,13 +833,13 @@ namespace Trading.Orders
         {
             if (Position != null)
             {
-                Position.IAAB -= OnPositionChanged;
+                Position.Changed -= OnPositionChanged;
                 Position = null;
             }
             else
             {
                 if (RealInstrument is CachedInstrument)
-                    RealInstrument.UnsubscribeListener(this, InstrumentEvent.EventQuote, SubscriptionMode.Id_Level1);
+                    RealInstrument.UnsubscribeListener(this, InstrumentEvent.Quotes, SubscriptionMode.Default);
             }
         }
 
@@ -882,7 +883,7 @@ namespace Trading.Orders
         {
             OriginalOrderType = null;
             ModifiedOrder = null;
-            if (Utils.ayqg)
+            if (Utils.useStopLimitInsteadStop)
             {
                 switch (_orderType)
                 {
@@ -895,7 +896,7 @@ namespace Trading.Orders
                         {
                             SecondIndex = BuySell,
                             ThirdIndex = 10033,
-                            Tolerance = Utils.abga,
+                            Tolerance = Utils.SelectedIndex,
                             FirstIndex = TIF,
                             FourthIndex = 10030
                         };
@@ -904,7 +905,7 @@ namespace Trading.Orders
             }
         }
 
-        public double PositionPrice => Position?.HasQuote == true ? Position.AwAB : 0;
+        public double PositionPrice => Position?.HasQuote == true ? Position.AveragePrice : 0;
 
     /// <summary>
     /// Types 10031, 10033 and 10034 do not take their price from the chosen price basis. Every
@@ -945,10 +946,10 @@ namespace Trading.Orders
           switch (PriceBasis)
           {
             case PriceSource.Bid:
-              Price = (double) instrument.CalculatePrice(lastQuote.BidSpread(Account, instrument, true), (decimal) PriceAdjustment, false);
+              Price = (double) instrument.CalculatePrice(lastQuote.BidSpread(Account, instrument), (decimal) PriceAdjustment, false);
               break;
             case PriceSource.Ask:
-              Price = (double) instrument.CalculatePrice(lastQuote.AskSpread(Account, instrument, true), (decimal) PriceAdjustment, false);
+              Price = (double) instrument.CalculatePrice(lastQuote.AskSpread(Account, instrument), (decimal) PriceAdjustment, false);
               break;
             case PriceSource.Last:
               Price = (double) instrument.CalculatePrice(instrument.Level1.getLastPrice(Account, true), (decimal) PriceAdjustment, false);

@@ -58,6 +58,9 @@ namespace Trading.Orders
 			return maxDelay;
 		}
 
+		// The delay of the quotes the subscription mask takes (the largest of its levels).
+		public int GetDelay(InstrumentEvent subscriptions) { return GetMaxDelay(subscriptions); }
+
 		public int GetDelayForLevel(int quoteLevel)
 		{
 			// Any level other than Level2 or depth quote, including unknown ones, gets the level 1

@@ -436,7 +436,7 @@ namespace App.Trading.Protective
             double num2 = num / CurrentOrder.LotSize;
             int directParameter = PriceFormatter.GetLotPrecision(CurrentOrder, true, Product, Account);
             double result = Utils.RoundToPrecision(num2, directParameter);
-            if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots())
+            if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
             {
                 return result * CurrentOrder.LotSize;
             }

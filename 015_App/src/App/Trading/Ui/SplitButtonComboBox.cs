@@ -19,7 +19,7 @@ namespace App.Trading.Ui
         {
             // Subscribing before the first load ties the images to theme changes for the life of
             // the type, since no code here unsubscribes.
-            ThemeManager.GetCurrent().Subscribe(new ThemeChangedHandler(LoadImages), true);
+            ThemeManager.GetCurrent().AddThemeChangedHandler(new ThemeChangedHandler(LoadImages), true);
             LoadImages();
         }
 

@@ -41,6 +41,11 @@ namespace com.TalnoNor.Trading.util
 
         public static System.Drawing.Pen __n66fb7215b9c86894b0b5526a(System.Drawing.Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
 
+        /// <summary>
+        /// A new pen of that colour and width with the dash style of the line style index.
+        /// </summary>
+        public static System.Drawing.Pen __n66fb7215b9c86894b0b5526a(System.Drawing.Color color, int width, int style) { return Utils.ApplyLineStyle(new System.Drawing.Pen(color, width), style); }
+
         public static System.Drawing.Pen CreatePen(System.Drawing.Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
 
         public static DateTime GetServerTimeUtc() { return Utils.ServerUtcTime; }

@@ -1,0 +1,51 @@
+using System;
+using com.TalnoNor.Trading.util;
+using ChartViews;
+using Performance;
+
+namespace AccountPerformanceUi
+{
+    partial class AccountPerformanceChartControl
+    {
+        /// <summary>The charts the control's selector switches between.</summary>
+        public enum ChartKind
+        {
+            CumulativePnL,
+            AggregatePnL,
+            TradesPopulation,
+            Drawdowns,
+            Fee
+        }
+
+        /// <summary>Which closed trades the charts take: all of them, only the profitable or only the losing ones.</summary>
+        public enum TradeFilterMode
+        {
+            All,
+            Profitable,
+            Losing
+        }
+
+        private Core2.AppContext application;
+
+        // The data the charts are filled from (UpdateData3) and the way they group it.
+        private PerformanceDataProvider dataProvider;
+
+        private YAxeScaleType scaleType;
+
+        private StatisticRowType rowType;
+
+        private TradeFilterMode tradeFilterMode;
+
+        // The cumulative chart counts trade results only (deposits and withdrawals left out).
+        private bool showTradesLabel;
+
+        private bool allowExternalRisks;
+
+        private string symbolFormat;
+
+        // The drawdown values the drawdown chart marks (its SetMaxDrawdown).
+        private double[] selectedInstrumentNames;
+
+        private IDisposable disposables;
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using com.TalnoNor.Trading.commons;
+using OrderSide = App.Alerts.OffsetType;
+
+namespace Execution
+{
+    /// <summary>
+    /// The stop-loss / take-profit settings of an order being entered or modified: for each leg
+    /// the kind of its value (an absolute price, a distance in ticks, a percent of the base price,
+    /// a trailing distance) and the value itself; for the stop-loss also the limit of a stop-limit
+    /// leg and a trailing price; the quote each leg triggers on. An unset value is NaN. The order
+    /// entries, the modify panels and the chart's drag name the same parts differently; every name
+    /// below reads and writes the one value it stands for.
+    /// </summary>
+    public class SlTpHolder : ICloneable
+    {
+        private OrderSide slType = OrderSide.Price;
+        private double slValue = double.NaN;
+        private double slLimitValue = double.NaN;
+        private double slTrailingPrice = double.NaN;
+        private TriggerPrice? slTrigger;
+
+        private OrderSide tpType = OrderSide.Price;
+        private double tpValue = double.NaN;
+        private TriggerPrice? tpTrigger;
+
+        /// <summary>The kind of the stop-loss value.</summary>
+        public OrderSide SlType { get { return slType; } set { slType = value; } }
+        public OrderSide SlActivationModeType { get { return slType; } set { slType = value; } }
+        public OrderSide SlOffsetKind { get { return slType; } set { slType = value; } }
+        public OrderSide SlOffsetType { get { return slType; } set { slType = value; } }
+        public OrderSide SlMode { get { return slType; } set { slType = value; } }
+        public OrderSide StopLossType { get { return slType; } set { slType = value; } }
+
+        /// <summary>The stop-loss value: a price or a distance, as <see cref="SlType"/> says.</summary>
+        public double SlValue { get { return slValue; } set { slValue = value; } }
+        public double SlPriceValue { get { return slValue; } set { slValue = value; } }
+        public double SlPrice { get { return slValue; } set { slValue = value; } }
+        public double StopLossValue { get { return slValue; } set { slValue = value; } }
+
+        /// <summary>The limit of a stop-limit stop-loss: a price in price mode, else its distance from the stop.</summary>
+        public double SlLimitValue { get { return slLimitValue; } set { slLimitValue = value; } }
+        public double SlLimitPrice { get { return slLimitValue; } set { slLimitValue = value; } }
+        public double StopLossLimitValue { get { return slLimitValue; } set { slLimitValue = value; } }
+
+        /// <summary>The trailing price set beside the stop-loss.</summary>
+        public double SlTrailingPrice { get { return slTrailingPrice; } set { slTrailingPrice = value; } }
+
+        /// <summary>The quote the stop-loss triggers on; null for the default.</summary>
+        public TriggerPrice? SlTrigger { get { return slTrigger; } set { slTrigger = value; } }
+        public TriggerPrice? SlTriggerPriceType { get { return slTrigger; } set { slTrigger = value; } }
+
+        /// <summary>The kind of the take-profit value.</summary>
+        public OrderSide TpType { get { return tpType; } set { tpType = value; } }
+        public OrderSide TpActivationModeType { get { return tpType; } set { tpType = value; } }
+        public OrderSide TpOffsetKind { get { return tpType; } set { tpType = value; } }
+        public OrderSide TpOffsetType { get { return tpType; } set { tpType = value; } }
+        public OrderSide TakeProfitType { get { return tpType; } set { tpType = value; } }
+
+        /// <summary>The take-profit value: a price or a distance, as <see cref="TpType"/> says.</summary>
+        public double TpValue { get { return tpValue; } set { tpValue = value; } }
+        public double TpPriceValue { get { return tpValue; } set { tpValue = value; } }
+        public double TpPrice { get { return tpValue; } set { tpValue = value; } }
+        public double TakeProfitValue { get { return tpValue; } set { tpValue = value; } }
+
+        /// <summary>The quote the take-profit triggers on; null for the default.</summary>
+        public TriggerPrice? TpTrigger { get { return tpTrigger; } set { tpTrigger = value; } }
+        public TriggerPrice? TpTriggerPriceType { get { return tpTrigger; } set { tpTrigger = value; } }
+
+        public bool IsSlEmpty() => double.IsNaN(slValue);
+        public bool IsSlLimitEmpty() => double.IsNaN(slLimitValue);
+        public bool IsTpEmpty() => double.IsNaN(tpValue);
+        /// <summary>Neither leg is set.</summary>
+        public bool IsEmpty() => IsSlEmpty() && IsTpEmpty();
+        public bool HasSl() => !IsSlEmpty();
+        public bool HasTp() => !IsTpEmpty();
+
+        /// <summary>The stop-loss is a trailing stop.</summary>
+        public bool IsTrailingStop() => slType == OrderSide.Trailing;
+        public bool IsSlTrailingStop() => IsTrailingStop();
+
+        /// <summary>The leg holds an absolute price (not a distance).</summary>
+        public bool IsSlPriceMode() => slType == OrderSide.Price;
+        public bool IsTpPriceMode() => tpType == OrderSide.Price;
+
+        public SlTpHolder Clone() => (SlTpHolder)MemberwiseClone();
+
+        object ICloneable.Clone() => Clone();
+    }
+}

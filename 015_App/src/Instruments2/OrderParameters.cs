@@ -1,0 +1,130 @@
+using System;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+using Execution;
+using LorbeVik.Cache.Instruments;
+
+namespace Instruments2
+{
+    /// <summary>
+    /// An order as one panel hands it to an order entry (ApplyParams) or an order entry builds it
+    /// for its caller (BuildOrderRequest): the account, instrument, side, quantity, prices, type,
+    /// validity, expiry, product type and SL/TP of the order. Every part is optional: a getter
+    /// returns null for a part nobody set, and the order entry keeps its own value for it. Some
+    /// parts go by two names in the callers (SetSide/SetOperation, SetAmount/SetQuantity,
+    /// SetTif/SetTimeInForce/SetOrderDuration, SetExpirationDate and the expire time, SetSlTp/
+    /// SetSlTpHolder); each pair sets one value.
+    /// </summary>
+    public class OrderParameters : ICloneable
+    {
+        private Account account;
+        private InstrumentDescription instrument;
+        private int? side;
+        private double? quantity;
+        private double? lots;
+        private double? disclosedQuantity;
+        private double? price;
+        private double? stopPrice;
+        private double? limitPrice;
+        private int? orderType;
+        private int? timeInForce;
+        private int? expireType;
+        private DateTime? expirationDate;
+        private ProductType? productType;
+        private SlTpHolder slTp;
+        private PlacedFrom? placedFrom;
+        private string clientCode;
+        private string comment;
+        private long? positionId;
+        private int? sourceId;
+        private int? executionType;
+        private short? leverage;
+        private bool? loaChecked;
+
+        public void SetAccount(Account value) { account = value; }
+        public Account GetAccount() => account;
+
+        public void SetInstrument(InstrumentDescription value) { instrument = value; }
+        public void SetInstrumentDescription(InstrumentDescription value) { instrument = value; }
+        public InstrumentDescription GetInstrument() => instrument;
+        public InstrumentDescription GetInstrumentDescription() => instrument;
+
+        /// <summary>The side: 10000 buy, 10001 sell.</summary>
+        public void SetSide(int value) { side = value; }
+        public void SetOperation(int value) { side = value; }
+        public int? GetSide() => side;
+        public int? GetOperation() => side;
+
+        public void SetQuantity(double? value) { quantity = value; }
+        public void SetAmount(double? value) { quantity = value; }
+        public double? GetQuantity() => quantity;
+
+        public double? GetLots() => lots;
+
+        public double? GetDisclosedQuantity() => disclosedQuantity;
+
+        public void SetPrice(double? value) { price = value; }
+        public double? GetPrice() => price;
+
+        public void SetStopPrice(double? value) { stopPrice = value; }
+        public double? GetStopPrice() => stopPrice;
+
+        public void SetLimitPrice(double? value) { limitPrice = value; }
+
+        /// <summary>The order type code (10030 limit, 10031 market, 10033 stop-limit, 10073 stop ...).</summary>
+        public void SetOrderType(int? value) { orderType = value; }
+        public int? GetOrderType() => orderType;
+
+        /// <summary>The validity (time in force) code.</summary>
+        public void SetTimeInForce(int? value) { timeInForce = value; }
+        public void SetTif(int? value) { timeInForce = value; }
+        public void SetOrderDuration(int? value) { timeInForce = value; }
+        public void SetDuration(int? value) { timeInForce = value; }
+        public int? GetTif() => timeInForce;
+        public int? GetValidity() => timeInForce;
+
+        /// <summary>The kind of expiry the validity combo shows (11003/11005 take an explicit time).</summary>
+        public int? GetExpireType() => expireType;
+
+        public void SetExpirationDate(DateTime? value) { expirationDate = value; }
+        public DateTime? GetExpirationDate() => expirationDate;
+        public DateTime? GetExpiration() => expirationDate;
+        public DateTime? GetExpireTime() => expirationDate;
+
+        public void SetProductType(ProductType? value) { productType = value; }
+        public ProductType? GetProductType() => productType;
+
+        public void SetSlTp(SlTpHolder value) { slTp = value; }
+        public void SetSlTpHolder(SlTpHolder value) { slTp = value; }
+        public SlTpHolder GetSlTp() => slTp;
+        public SlTpHolder GetSlTpHolder() => slTp;
+
+        /// <summary>Where the order is placed from (reported with it).</summary>
+        public void SetPlacedFrom(PlacedFrom value) { placedFrom = value; }
+
+        public void SetClientCode(string value) { clientCode = value; }
+
+        public string GetComment() => comment;
+
+        /// <summary>The position the order closes or belongs to.</summary>
+        public long? GetPositionId() => positionId;
+
+        public void SetSourceId(int? value) { sourceId = value; }
+
+        public void SetExecutionType(int? value) { executionType = value; }
+
+        /// <summary>The leverage chosen for the order.</summary>
+        public short? GetLeverage() => leverage;
+
+        /// <summary>Whether the order is placed under a letter of authority.</summary>
+        public bool? GetLoaChecked() => loaChecked;
+
+        /// <summary>A copy whose SL/TP can be changed without changing this one's.</summary>
+        public object Clone()
+        {
+            var copy = (OrderParameters)MemberwiseClone();
+            copy.slTp = slTp?.Clone();
+            return copy;
+        }
+    }
+}

@@ -1,0 +1,315 @@
+using System;
+using System.Globalization;
+using com.TalnoNor.Trading.util;
+using Execution;
+using OrderSide = App.Alerts.OffsetType;
+
+namespace Pricing
+{
+    /// <summary>
+    /// The SL/TP arithmetic of the order entries. A leg's value is held in one of three kinds
+    /// (<see cref="OrderSide"/>): an absolute price (Price), a distance from the base price in the
+    /// instrument's ticks (Offset/Ticks/Points/Trailing), or a percent of the base price (Percent).
+    /// The inputs show a distance in the user's offset mode (<see cref="OffsetModeView"/>): ticks
+    /// as they are held (Ticks, and the fractional forex ticks, which the instrument counts
+    /// itself), points as the price distance (ticks times the point size, as the SL/TP panel
+    /// divides it back), percent as it is; no mode (null) means the input holds a price.
+    /// "Expand" turns a held value into the shown one, "collapse" the shown one back.
+    /// </summary>
+    public static class PriceCalculator
+    {
+        private const decimal MaxValue = 9999999999m;
+
+        /// <summary>The tick mode of the instrument: fractional forex ticks where the user and the instrument use them, else ticks.</summary>
+        public static OffsetModeView GetTicksMode(IInstrument instrument)
+        {
+            if (Utils.OffsetMode == OffsetModeView.TicksFractionalForForex && instrument != null && instrument.AllowUseFractinalTicksForForex)
+                return OffsetModeView.TicksFractionalForForex;
+            return OffsetModeView.Ticks;
+        }
+
+        /// <summary>The mode a new distance is shown in: the user's offset mode (ticks of the instrument's kind, points or percent).</summary>
+        public static OffsetModeView GetDefaultMode(IInstrument instrument)
+        {
+            switch (Utils.OffsetMode)
+            {
+                case OffsetModeView.Points:
+                    return OffsetModeView.Points;
+                case OffsetModeView.Percent:
+                    return OffsetModeView.Percent;
+                default:
+                    return GetTicksMode(instrument);
+            }
+        }
+
+        public static OffsetModeView GetDefaultOffsetMode(IInstrument instrument) => GetDefaultMode(instrument);
+
+        public static OffsetModeView GetOffsetMode(IInstrument instrument) => GetDefaultMode(instrument);
+
+        /// <summary>The mode the stop-loss of <paramref name="holder"/> is shown in; null when it holds a price.</summary>
+        public static OffsetModeView? GetSlMode(IInstrument instrument, SlTpHolder holder)
+        {
+            if (holder == null || holder.IsSlEmpty())
+                return null;
+            return ModeOf(instrument, holder.SlType);
+        }
+
+        /// <summary>The mode the take-profit of <paramref name="holder"/> is shown in; null when it holds a price.</summary>
+        public static OffsetModeView? GetTpMode(IInstrument instrument, SlTpHolder holder)
+        {
+            if (holder == null || holder.IsTpEmpty())
+                return null;
+            return ModeOf(instrument, holder.TpType);
+        }
+
+        public static OffsetModeView? GetSlOffsetMode(IInstrument instrument, SlTpHolder holder) => GetSlMode(instrument, holder);
+
+        public static OffsetModeView? GetTpOffsetMode(IInstrument instrument, SlTpHolder holder) => GetTpMode(instrument, holder);
+
+        /// <summary>
+        /// A held kind as a shown mode: a price has none, a percent is a percent, a tick distance is
+        /// shown in points when the user shows points and in the instrument's ticks otherwise.
+        /// </summary>
+        private static OffsetModeView? ModeOf(IInstrument instrument, OrderSide kind)
+        {
+            if (kind == OrderSide.Price)
+                return null;
+            if (kind == OrderSide.Percent)
+                return OffsetModeView.Percent;
+            return Utils.OffsetMode == OffsetModeView.Points ? OffsetModeView.Points : GetTicksMode(instrument);
+        }
+
+        /// <summary>The kind a value shown in <paramref name="mode"/> is held in (null: a price).</summary>
+        public static OrderSide ToOffsetType(OffsetModeView? mode)
+        {
+            if (!mode.HasValue)
+                return OrderSide.Price;
+            return mode.Value == OffsetModeView.Percent ? OrderSide.Percent : OrderSide.Offset;
+        }
+
+        public static OrderSide ToOffsetKind(OffsetModeView mode) => ToOffsetType(mode);
+
+        public static OrderSide ToActivationMode(OffsetModeView mode) => ToOffsetType(mode);
+
+        public static OrderSide ToStopMode(OffsetModeView mode) => ToOffsetType(mode);
+
+        /// <summary>A held value as shown in <paramref name="mode"/>: ticks as points are the price distance; the rest as held.</summary>
+        public static double ExpandValue(double value, IInstrument instrument, OffsetModeView? mode)
+        {
+            if (mode == OffsetModeView.Points && instrument != null && !double.IsNaN(value))
+                return (double)((decimal)value * (decimal)instrument.PointSize);
+            return value;
+        }
+
+        /// <summary>A value shown in <paramref name="mode"/> as held: points back to ticks; the rest as shown.</summary>
+        public static double CollapseValue(double value, IInstrument instrument, OffsetModeView? mode)
+        {
+            if (mode == OffsetModeView.Points && instrument != null && instrument.PointSize > 0 && !double.IsNaN(value))
+                return (double)((decimal)value / (decimal)instrument.PointSize);
+            return value;
+        }
+
+        public static double ConvertOffset(double ticks, IInstrument instrument, OffsetModeView mode) => ExpandValue(ticks, instrument, mode);
+
+        public static double ToOffsetValue(double value, IInstrument instrument, OffsetModeView mode) => CollapseValue(value, instrument, mode);
+
+        /// <summary>The text of a shown value: a price or points as the instrument writes prices, ticks as a number, a percent with two decimals.</summary>
+        public static string FormatValue(double value, IInstrument instrument, OffsetModeView? mode)
+        {
+            if (double.IsNaN(value))
+                return Localizer.GetString("general.N_A");
+            if (!mode.HasValue || mode.Value == OffsetModeView.Points)
+                return instrument != null ? instrument.formatPrice(value, true) : value.ToString(CultureInfo.CurrentCulture);
+            if (mode.Value == OffsetModeView.Percent)
+                return value.ToString("0.##", CultureInfo.CurrentCulture);
+            if (mode.Value == OffsetModeView.TicksFractionalForForex)
+                return value.ToString("0.#", CultureInfo.CurrentCulture);
+            return value.ToString("0.###", CultureInfo.CurrentCulture);
+        }
+
+        public static string FormatOffset(double value, IInstrument instrument, OffsetModeView mode) => FormatValue(value, instrument, mode);
+
+        /// <summary>The unit written after a value shown in <paramref name="mode"/> (none for a price).</summary>
+        public static string GetOffsetModeSuffix(OffsetModeView? mode)
+        {
+            if (!mode.HasValue)
+                return string.Empty;
+            switch (mode.Value)
+            {
+                case OffsetModeView.Percent:
+                    return "%";
+                case OffsetModeView.Points:
+                    return Localizer.GetString("panel.positions.PL_ticks.points");
+                default:
+                    return Localizer.GetString("panel.positions.PL_ticks.ticks");
+            }
+        }
+
+        /// <summary>
+        /// The price of a stop-loss (<paramref name="isSl"/>) or take-profit of a buy or sell whose
+        /// value is <paramref name="value"/> of kind <paramref name="kind"/> from
+        /// <paramref name="basePrice"/>: a price is itself; a buy's stop-loss lies below the base,
+        /// its take-profit above, a sell's the other way round.
+        /// </summary>
+        public static double CalculatePositionSlTp(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double value, OrderSide kind)
+        {
+            if (kind == OrderSide.Price || double.IsNaN(value))
+                return value;
+            int sign = isBuy == isSl ? -1 : 1;
+            return MovePrice(instrument, basePrice, value * sign, kind);
+        }
+
+        public static double CalculateSlTpPrice(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double value, OrderSide kind)
+            => CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, value, kind);
+
+        public static double CalculateTpPrice(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double value, OrderSide kind)
+            => CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, value, kind);
+
+        public static double GetAbsolutePrice(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double value, OrderSide kind)
+            => CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, value, kind);
+
+        /// <summary>
+        /// The limit price of a stop-limit stop-loss: the stop at <paramref name="slValue"/> from
+        /// the base, moved on (away from the base) by <paramref name="limitOffset"/> of the same kind
+        /// (a price distance when the stop is a price).
+        /// </summary>
+        public static double CalculateLimitPrice(IInstrument instrument, bool isBuy, double basePrice, double slValue, double limitOffset, OrderSide kind)
+        {
+            double stop = CalculatePositionSlTp(instrument, isBuy, true, basePrice, slValue, kind);
+            if (double.IsNaN(stop) || double.IsNaN(limitOffset))
+                return double.NaN;
+            int sign = isBuy ? -1 : 1;
+            if (kind == OrderSide.Price)
+                return Round(instrument, stop + limitOffset * sign);
+            return MovePrice(instrument, stop, limitOffset * sign, kind);
+        }
+
+        public static double CalculateStopLimitPrice(IInstrument instrument, bool isBuy, double basePrice, double slValue, double limitOffset, OrderSide kind)
+            => CalculateLimitPrice(instrument, isBuy, basePrice, slValue, limitOffset, kind);
+
+        /// <summary>
+        /// A value of kind <paramref name="kind"/> as a distance from <paramref name="basePrice"/>:
+        /// a price becomes the number of ticks between it and the base; a distance stays as it is.
+        /// </summary>
+        public static double CalculatePriceDistance(IInstrument instrument, double basePrice, double value, OrderSide kind)
+        {
+            if (kind != OrderSide.Price || double.IsNaN(value))
+                return value;
+            return TicksBetween(instrument, basePrice, value);
+        }
+
+        public static double ConvertToOffset(IInstrument instrument, double basePrice, double value, OrderSide kind)
+            => CalculatePriceDistance(instrument, basePrice, value, kind);
+
+        public static double GetOffsetValue(IInstrument instrument, double basePrice, double value, OrderSide kind)
+            => CalculatePriceDistance(instrument, basePrice, value, kind);
+
+        /// <summary>The whole number of ticks between two prices.</summary>
+        public static int CalculateTicks(double basePrice, double price, IInstrument instrument)
+        {
+            if (double.IsNaN(basePrice) || double.IsNaN(price))
+                return 0;
+            return (int)Math.Round(TicksBetween(instrument, basePrice, price));
+        }
+
+        public static int GetPointsDistance(double basePrice, double price, IInstrument instrument) => CalculateTicks(basePrice, price, instrument);
+
+        /// <summary>The distance between two prices in percent of the first.</summary>
+        public static double GetPercentDistance(double basePrice, double price) => CalculatePercent(basePrice, Math.Abs(price - basePrice));
+
+        /// <summary>A price distance in percent of <paramref name="price"/>.</summary>
+        public static double CalculatePercent(double price, double offset)
+        {
+            if (price == 0 || double.IsNaN(price))
+                return double.NaN;
+            return Math.Abs(offset) * 100d / Math.Abs(price);
+        }
+
+        /// <summary>The bounds of a price input for the instrument: one price step up to the largest price, in its decimals.</summary>
+        public static PriceRange GetPriceRange(IInstrument instrument)
+        {
+            decimal step = Step(instrument);
+            return new PriceRange
+            {
+                DecimalPlaces = instrument != null ? instrument.getPrecision() : 5,
+                RoundValue = step,
+                Minimum = step,
+                Maximum = MaxValue
+            };
+        }
+
+        /// <summary>
+        /// The bounds of a distance input shown in the request's mode: from one step (a tick, a
+        /// point, a hundredth of a percent). Where the base, the side and the leg are known, a leg
+        /// that lies below the base (a buy's stop-loss, a sell's take-profit) ends one step above
+        /// zero price.
+        /// </summary>
+        public static PriceRange CalculateRange(PriceRangeRequest request)
+        {
+            IInstrument instrument = request.Instrument;
+            var range = new PriceRange { Maximum = MaxValue };
+            switch (request.Mode)
+            {
+                case OffsetModeView.Percent:
+                    range.DecimalPlaces = 2;
+                    range.RoundValue = 0.01m;
+                    break;
+                case OffsetModeView.Points:
+                    range.DecimalPlaces = instrument != null ? instrument.getPrecision() : 5;
+                    range.RoundValue = Step(instrument);
+                    break;
+                case OffsetModeView.TicksFractionalForForex:
+                    range.DecimalPlaces = 1;
+                    range.RoundValue = 0.1m;
+                    break;
+                default:
+                    range.DecimalPlaces = 0;
+                    range.RoundValue = 1m;
+                    break;
+            }
+            range.Minimum = range.RoundValue;
+
+            if (request.BasePrice.HasValue && request.IsBuy.HasValue && request.IsStopLoss.HasValue
+                && request.IsBuy.Value == request.IsStopLoss.Value && request.BasePrice.Value > 0)
+            {
+                double basePrice = request.BasePrice.Value;
+                double room = basePrice - (double)Step(instrument);
+                decimal max;
+                if (request.Mode == OffsetModeView.Percent)
+                    max = (decimal)(room * 100d / basePrice);
+                else
+                    max = (decimal)ExpandValue(Math.Floor(TicksBetween(instrument, basePrice, basePrice - room)), instrument, request.Mode);
+                range.Maximum = Math.Max(range.Minimum, Math.Round(max, range.DecimalPlaces));
+            }
+            return range;
+        }
+
+        public static PriceRange GetOffsetRange(PriceRangeRequest request) => CalculateRange(request);
+
+        private static decimal Step(IInstrument instrument)
+        {
+            if (instrument == null || instrument.MinDelta <= 0)
+                return 0.00001m;
+            return (decimal)instrument.MinDelta;
+        }
+
+        private static double TicksBetween(IInstrument instrument, double basePrice, double price)
+        {
+            if (instrument == null)
+                return Math.Abs(price - basePrice);
+            return (double)instrument.CaclulateTicks(basePrice, (decimal)Math.Abs(price - basePrice));
+        }
+
+        /// <summary>The base price moved by a signed distance of a tick or percent kind, rounded to the instrument's tick.</summary>
+        private static double MovePrice(IInstrument instrument, double basePrice, double signedValue, OrderSide kind)
+        {
+            if (kind == OrderSide.Percent)
+                return Round(instrument, basePrice * (1d + signedValue / 100d));
+            if (instrument == null)
+                return basePrice + signedValue;
+            return (double)instrument.CalculatePrice(basePrice, (decimal)signedValue);
+        }
+
+        private static double Round(IInstrument instrument, double price) => instrument != null ? instrument.roundPrice(price) : price;
+    }
+}

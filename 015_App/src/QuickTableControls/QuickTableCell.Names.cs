@@ -1,0 +1,105 @@
+using System;
+
+namespace QuickTableControls
+{
+    /// <summary>
+    /// The cell's members under the names the tables' rows use for them.
+    /// </summary>
+    public partial class QuickTableCell
+    {
+        // The cell's "no edit" flag is IsEnabled: the table starts an edit or a button/check-box
+        // click only when it is false (a new cell has it true). The rows clear it under these
+        // names right after giving the cell its style or editor.
+        public bool ReadOnly
+        {
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
+        }
+
+        public bool Editable
+        {
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
+        }
+
+        public bool Disabled
+        {
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
+        }
+
+        public bool IsEditable
+        {
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
+        }
+
+        public bool CellEditable
+        {
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
+        }
+
+        public bool UseDefaultStyle
+        {
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
+        }
+
+        /// <summary>Computes the "no edit" flag each time it is read (it overrides the stored value).</summary>
+        public Func<bool> ReadOnlyCondition
+        {
+            get { return isEnabledGetter; }
+            set { isEnabledGetter = value; }
+        }
+
+        public string ToolTip
+        {
+            get { return TooltipText; }
+            set { TooltipText = value; }
+        }
+
+        public string Tooltip
+        {
+            get { return TooltipText; }
+            set { TooltipText = value; }
+        }
+
+        public string ToolTipText
+        {
+            get { return TooltipText; }
+            set { TooltipText = value; }
+        }
+
+        public string toolTip
+        {
+            get { return TooltipText; }
+            set { TooltipText = value; }
+        }
+
+        public CellStyle CellEditor
+        {
+            get { return Style; }
+            set { Style = value; }
+        }
+
+        public CellStyle Displaying
+        {
+            get { return Style; }
+            set { Style = value; }
+        }
+
+        /// <summary>The cell's text under the name the instrument details panel's painter reads it by.</summary>
+        public string AdditionalData
+        {
+            get { return Text; }
+            set { Text = value; }
+        }
+
+        /// <summary>Where the cell was drawn (= Bounds).</summary>
+        public System.Drawing.Rectangle DrawRectangle
+        {
+            get { return Bounds; }
+        }
+    }
+}

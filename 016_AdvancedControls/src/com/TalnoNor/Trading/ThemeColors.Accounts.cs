@@ -1,0 +1,47 @@
+using System.Drawing;
+
+namespace com.TalnoNor.Trading;
+
+/// <summary>
+/// Slots of the side panels, the live-stream and trading-idea cards and the account-type badges that no
+/// theme sets. Until a theme sets one, a slot with a neighbour reads it: the side panels' background is
+/// the collapsible panels' one, the live-stream card's texts are the live-stream link's text, the idea
+/// card's background is the idea list's, the analyst and client carousels are the carousel and the
+/// client panel. The account-type badge colours have no neighbour and stand as plain slots.
+/// </summary>
+public partial class ThemeColors
+{
+    private Color? _alertsManagerPanel_BackColor;
+    public Color AlertsManagerPanel_BackColor { get => _alertsManagerPanel_BackColor ?? CollapsiblePanel_BackColor; set => _alertsManagerPanel_BackColor = value; }
+
+    private Color? _liveStream_StartTimeForegroundColor;
+    public Color LiveStream_StartTimeForegroundColor { get => _liveStream_StartTimeForegroundColor ?? AccountDetailsWidget_LiveStreamForegroundDefaultColor; set => _liveStream_StartTimeForegroundColor = value; }
+
+    private Color? _liveStream_TitleForegroundColor;
+    public Color LiveStream_TitleForegroundColor { get => _liveStream_TitleForegroundColor ?? AccountDetailsWidget_LiveStreamForegroundDefaultColor; set => _liveStream_TitleForegroundColor = value; }
+
+    private Color? _liveStream_ChannelNameForegroundColor;
+    public Color LiveStream_ChannelNameForegroundColor { get => _liveStream_ChannelNameForegroundColor ?? AccountDetailsWidget_LiveStreamForegroundDefaultColor; set => _liveStream_ChannelNameForegroundColor = value; }
+
+    private Color? _tradingIdeas_TradingIdeaControl_BackgroundColor;
+    public Color TradingIdeas_TradingIdeaControl_BackgroundColor { get => _tradingIdeas_TradingIdeaControl_BackgroundColor ?? TradingIdeasListControl_BackColor; set => _tradingIdeas_TradingIdeaControl_BackgroundColor = value; }
+
+    private Color? _tradingIdeasCarouselBackColor_Analyst;
+    public Color TradingIdeasCarouselBackColor_Analyst { get => _tradingIdeasCarouselBackColor_Analyst ?? TradingIdeasCarouselBackColor; set => _tradingIdeasCarouselBackColor_Analyst = value; }
+
+    private Color? _tradingIdeasCarouselBackColor_Client;
+    public Color TradingIdeasCarouselBackColor_Client { get => _tradingIdeasCarouselBackColor_Client ?? TradingIdeas_ClientBackColor; set => _tradingIdeasCarouselBackColor_Client = value; }
+
+    public Color AccountDetailsWidget_DemoColor { get; set; }
+
+    public Color AccountDetailsWidget_LiveColor { get; set; }
+
+    public Color AccountDetailsWidget_ContestColor { get; set; }
+
+    public Color AccountDetailsWidget_ChallengeColor { get; set; }
+
+    public Color AccountDetailsWidget_FundedColor { get; set; }
+
+    private Color? _accountDetailsWidget_AccountTypeForegroundColor;
+    public Color AccountDetailsWidget_AccountTypeForegroundColor { get => _accountDetailsWidget_AccountTypeForegroundColor ?? AccountDetailsWidget_ItemForegroundColor; set => _accountDetailsWidget_AccountTypeForegroundColor = value; }
+}

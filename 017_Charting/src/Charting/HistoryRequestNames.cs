@@ -1,0 +1,34 @@
+using Charting3;
+using com.TalnoNor.Trading.cash;
+
+namespace Charting
+{
+    /// <summary>
+    /// The chart builds its history requests (Charting3.HistoryRequest) under other names: the
+    /// time frame it asks for (Options), the account whose instruments are asked for
+    /// (InstrumentsAccount) and the progress the loading reports (Progress).
+    /// </summary>
+    public static class HistoryRequestNames
+    {
+        extension(HistoryRequest r)
+        {
+            public TimeFrameInfo GetSelection() { return r.Options; }
+            public void SetSelection(TimeFrameInfo timeFrame) { r.Options = timeFrame; }
+
+            public string AccountId
+            {
+                get { return r.InstrumentsAccount; }
+                set { r.InstrumentsAccount = value; }
+            }
+
+            /// <summary>The progress the loading of this request reports to the chart's history label.</summary>
+            public void SetCallback(LoadProgress progress) { r.Progress = progress; }
+        }
+
+        extension(LoadProgress p)
+        {
+            /// <summary>The text of the loading stage the chart shows while history loads.</summary>
+            public string GetInfo() { return p.GetStatusText(); }
+        }
+    }
+}
