@@ -576,3 +576,18 @@ namespace tcgui.table { }
 namespace ugsB { }
 namespace yup { }
 namespace TradeGraphics { }
+// Namespaces of the program's own files that other files import without using any of their types:
+// declared here too, so such an importer does not fail while the declaring files do not compile.
+namespace DateSelector { }
+namespace OrderSupport { }
+namespace PortfolioManagement { }
+namespace Trading.Plugins { }
+namespace Grid { }
+namespace Charts { }
+namespace ExchangeControls { }
+namespace Dividends { }
+namespace OrderFormatting { }
+namespace HeatmapMessages { }
+namespace App.ModelCards { }
+namespace App.PortfolioManagement.Orders { }
+namespace Modules { }

@@ -62,6 +62,8 @@ public class AppContext2
 	public void SubscribeThemeChanged(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
 	public void AddThemeChangedHandler(RefreshCallback handler) { this.AddThemeChangedHandler((System.Delegate)handler); }
 	public void RemoveThemeChangedHandler(RefreshCallback handler) { this.RemoveThemeChangedHandler((System.Delegate)handler); }
+	/// <summary>The handler (re)loads the caller's theme images when the theme changes; a base handler runs before the others.</summary>
+	public void RegisterPalette(System.Delegate handler, bool baseType = false) { global::App.Runtime.ThemeManager.Instance.AddThemeChangedHandler(handler, baseType); }
 
 	#endregion
 

@@ -208,6 +208,28 @@ namespace AccountColumns
 		VolumeLimitPerInstrumentType,
 		Withdrawals,
 		flagComNarrativeText11,
+		// The account widget's values (OrderEntry2.AccountDetailsRenderer: each value and the one shown after a slash
+		// next to it; its table keys them, so they are values of their own).
+		OpenPnL,
+		OpenPnLPercent,
+		OpenPnLNet,
+		DailyPnL,
+		DailyPnLPercent,
+		TotalPnL,
+		TotalPnLPercent,
+		Equity,
+		MarginUsed,
+		MarginUsedPercent,
+		Commission,
+		CommissionPercent,
+		Fees,
+		FeesPercent,
+		Swaps,
+		SwapsPercent,
+		EquityNet,
+		EquityWidget,
+		GrossPnL,
+		GrossPnLPercent,
 
 		// The names the account details panel (App.Panels.AccountDetailsPanel) gives the same columns.
 		AccountSpreads = Spreads,

@@ -16,6 +16,7 @@ using SpreadMeasure = Instruments2.ManualSpread.SpreadMeasure;
 
 using AccountGroup = OrderTypes.AccountGroup;
 using ExecutionOptions = OrderTypes.OrderExecutionHelper;
+using InstrumentInfo = Trading.Orders.IInstrument;
 namespace AccountImport
 {
     /// <summary>

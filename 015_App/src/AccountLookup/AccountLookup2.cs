@@ -9,7 +9,7 @@ using Controls2;
 namespace AccountLookup
 {
     [ScreenName("AccountsLookup")]
-    public class AccountLookup2 : AccountLookupComboBox<com.TalnoNor.Trading.cache.Account>
+    public partial class AccountLookup2 : AccountLookupComboBox<com.TalnoNor.Trading.cache.Account>
     {
         /// <summary>
         /// Shared marker for the "All" entry; it has no underlying account data, only the login

@@ -23,6 +23,7 @@ namespace AccountLookup
     using AccountGroup = OrderTypes.AccountGroup;
     using ILookupEntity = Instruments2.IInstrumentItem;
     using IToolStripItemProvider = AdvancedControls.IToolStripItemHost;
+    using GroupItem = OffsetMode.GroupItem;
     [ScreenName("AdvancedAccountLookup")]
     public partial class AccountLookupComboBox<T> : AdvancedLookup<T>, IToolStripItemProvider where T : class, ILookupEntity
     {
@@ -1172,7 +1173,7 @@ namespace AccountLookup
                 // Loading runs as a queued background job, so callers return before the tree is
                 // filled. RunSelectionDialog and ShowForm therefore show the form first, and the
                 // nodes appear once LoadData has run.
-                Utils.QueueAction(new BackgroundJob(LoadData, new object[] { data, selectedObjects }));
+                Utils.QueueJob(new BackgroundJob(LoadData, new object[] { data, selectedObjects }));
             }
             public static List<T> RunSelectionDialog(List<T> allAccounts, Form parentForm, bool allowMultiSelect, bool mamMode = false)
             {

@@ -349,14 +349,14 @@ namespace AccountLookup
 
 		/// <summary>
 		/// Expands an option root shown in option-master mode. It fetches the real option by the
-		/// placeholder's description and builds a future/expiry/strike hierarchy beneath it.
+		/// placeholder's id and route and builds a future/expiry/strike hierarchy beneath it.
 		/// </summary>
 		private async Task LazyLoadOptionOnExpand(InstrumentTreeNode quickTreeNode, TradeInstrument fakeInstr)
 		{
 			MainForm.Instance.BeginInvoke(new Action(() => this.IsLoading = true));
 			List<TradeInstrument> strikes = await Task.Run<List<TradeInstrument>>(() =>
 			{
-				TradeInstrument optionInstrument = this.provider.DataStore.GetOptionInstrument(fakeInstr.InstrumentDescription);
+				TradeInstrument optionInstrument = this.provider.DataStore.GetOptionInstrument(fakeInstr.InstrumentId, fakeInstr.RouteId);
 				if (optionInstrument == null)
 				{
 					// An unknown option yields an empty list, so the else branch below removes the
@@ -1100,7 +1100,7 @@ namespace AccountLookup
 														}
 														if (instr.isOptionSymbol() && (this.ActiveLookup == null || !this.ActiveLookup.IsOptionMasterMode))
 														{
-															if (instr.OptionType != OptionTypeEnum.ExpDateLine)
+															if (instr.OptionType != OptionTypeEnum.Fake)
 															{
 																string tempForwardBasename = instr.ForwardBaseInstrument.DisplayName;
 																// For options on a future, one forward node exists
@@ -1183,7 +1183,7 @@ namespace AccountLookup
 															}
 															else
 															{
-																// ExpDateLine options are placeholder rows. The
+																// Fake options are placeholder rows. The
 																// underlying node stands in for them, and a blank
 																// child makes the node expandable until
 																// LazyLoadOptionOnExpand replaces it.
@@ -1594,7 +1594,7 @@ namespace AccountLookup
 			}
 			if (node.ShowInstrumentsCount)
 			{
-				node.ChildrenCount = nodeChildrenCount;
+				node.ItemsCount = nodeChildrenCount;
 			}
 			return nodeChildrenCount;
 		}
@@ -2275,7 +2275,7 @@ namespace AccountLookup
 
 		/// <summary>
 		/// Collects distinct instruments from checked nodes, or from selected nodes. A selected
-		/// group node contributes its loaded instruments. ExpDateLine placeholders count only in
+		/// group node contributes its loaded instruments. Fake (placeholder) options count only in
 		/// option-master mode.
 		/// </summary>
 		private List<TradeInstrument> SelectedInstruments()
@@ -2288,7 +2288,7 @@ namespace AccountLookup
 					if (node.Tag is TradeInstrument)
 					{
 						TradeInstrument instr = node.Tag as TradeInstrument;
-						if (instr != null && (this.provider.IsOptionMasterLookupMode || instr.OptionType != OptionTypeEnum.ExpDateLine))
+						if (instr != null && (this.provider.IsOptionMasterLookupMode || instr.OptionType != OptionTypeEnum.Fake))
 						{
 							selectedUnique.Add(instr);
 						}
@@ -2302,7 +2302,7 @@ namespace AccountLookup
 					TradeInstrument instr2 = selectedNode.Tag as TradeInstrument;
 					if (instr2 != null)
 					{
-						if (!this.provider.IsOptionMasterLookupMode && instr2.OptionType == OptionTypeEnum.ExpDateLine)
+						if (!this.provider.IsOptionMasterLookupMode && instr2.OptionType == OptionTypeEnum.Fake)
 						{
 							// A placeholder row expands to its children only once its lazy load
 							// has finished, which is when Name is cleared.
@@ -2336,7 +2336,7 @@ namespace AccountLookup
 				TradeInstrument instrument = node.Tag as TradeInstrument;
 				if (instrument != null)
 				{
-					if (this.provider.IsOptionMasterLookupMode || instrument.OptionType != OptionTypeEnum.ExpDateLine)
+					if (this.provider.IsOptionMasterLookupMode || instrument.OptionType != OptionTypeEnum.Fake)
 					{
 						selectedUnique.Add(instrument);
 					}
@@ -2363,7 +2363,7 @@ namespace AccountLookup
 		}
 
 		/// <summary>
-		/// Returns true when an ExpDateLine placeholder is among the nodes or under an expanded
+		/// Returns true when a Fake (placeholder) option is among the nodes or under an expanded
 		/// node. Collapsed subtrees are not searched.
 		/// </summary>
 		private bool InstrumentListContainsOptionSymbolWithNullStrike(List<InstrumentTreeNode> nodes)
@@ -2372,7 +2372,7 @@ namespace AccountLookup
 			{
 				InstrumentTreeNode searchNode = nodes[i];
 				TradeInstrument instrument = searchNode.Tag as TradeInstrument;
-				if (instrument != null && instrument.OptionType == OptionTypeEnum.ExpDateLine)
+				if (instrument != null && instrument.OptionType == OptionTypeEnum.Fake)
 				{
 					return true;
 				}
@@ -2394,7 +2394,7 @@ namespace AccountLookup
 					if (node.Tag is TradeInstrument)
 					{
 						TradeInstrument instr = node.Tag as TradeInstrument;
-						if (instr != null && (this.provider.IsOptionMasterLookupMode || instr.OptionType != OptionTypeEnum.ExpDateLine))
+						if (instr != null && (this.provider.IsOptionMasterLookupMode || instr.OptionType != OptionTypeEnum.Fake))
 						{
 							selectedUnique.Add(instr);
 						}
@@ -2411,7 +2411,7 @@ namespace AccountLookup
 						TradeInstrument instr2 = node2.Tag as TradeInstrument;
 						if (instr2 != null)
 						{
-							if (!this.provider.IsOptionMasterLookupMode && instr2.OptionType == OptionTypeEnum.ExpDateLine)
+							if (!this.provider.IsOptionMasterLookupMode && instr2.OptionType == OptionTypeEnum.Fake)
 							{
 								if (node2.Name == null)
 								{
@@ -2446,7 +2446,7 @@ namespace AccountLookup
 					this.AddSelectedInstrumentsFromGroupNodes(node.Nodes, selectedUnique);
 				}
 				TradeInstrument instr = node.Tag as TradeInstrument;
-				if (instr != null && (this.provider.IsOptionMasterLookupMode || instr.OptionType != OptionTypeEnum.ExpDateLine))
+				if (instr != null && (this.provider.IsOptionMasterLookupMode || instr.OptionType != OptionTypeEnum.Fake))
 				{
 					selectedUnique.Add(instr);
 				}

@@ -68,6 +68,7 @@ namespace AccountLookup
         public string Key { get { return id; } }
         public string Name { get { return id; } }
         public bool IsVisible { get { return visible; } set { visible = value; } }
+        public bool IsEnabled { get { return enabled; } set { enabled = value; } }
 
         /// <summary>
         /// The menu group and the place in it, as the group comparers sort by them.

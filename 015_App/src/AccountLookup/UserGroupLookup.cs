@@ -1,4 +1,5 @@
 using Controls2;
+using GroupItem = OffsetMode.GroupItem;
 
 namespace AccountLookup
 {

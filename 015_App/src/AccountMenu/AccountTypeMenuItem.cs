@@ -14,7 +14,7 @@ namespace AccountMenu {
     /// Menu entry that paints a coloured account-type badge, an optional instrument icon and the
     /// account name; brushes, formats and labels are shared statics.
     /// </summary>
-    class AccountTypeMenuItem : ToolStripMenuItem, IMeasurableMenuItem {
+    partial class AccountTypeMenuItem : ToolStripMenuItem, IMeasurableMenuItem {
         private static StringFormat accountTypeFormat;
         private static StringFormat textFormat;
 

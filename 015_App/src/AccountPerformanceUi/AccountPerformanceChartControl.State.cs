@@ -1,7 +1,6 @@
 using System;
 using com.TalnoNor.Trading.util;
 using ChartViews;
-using Performance;
 
 namespace AccountPerformanceUi
 {
@@ -27,9 +26,7 @@ namespace AccountPerformanceUi
 
         private Core2.AppContext application;
 
-        // The data the charts are filled from (UpdateData3) and the way they group it.
-        private PerformanceDataProvider dataProvider;
-
+        // The way the charts group the data (the provider they are filled from is in .Data.cs).
         private YAxeScaleType scaleType;
 
         private StatisticRowType rowType;

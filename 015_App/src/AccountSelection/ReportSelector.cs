@@ -20,6 +20,7 @@ using ReportRequests;
 using Resources;
 using ApplicationHost = Charting.UserSession;
 using Utility = com.TalnoNor.Trading.util.Utils;
+using GroupItem = OffsetMode.GroupItem;
 
 namespace AccountSelection
 {

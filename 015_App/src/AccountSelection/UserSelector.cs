@@ -18,7 +18,7 @@ namespace AccountSelection
     /// selection.
     /// </summary>
     [Controls2.ScreenName("UserSelector")]
-    public class UserSelector : UserControl
+    public partial class UserSelector : UserControl
     {
         private ApplicationHost dataCache;
         private bool blockInternalAccountChangeEvent;
@@ -63,8 +63,8 @@ namespace AccountSelection
         {
             try
             {
-                // The flag is cleared only on success; an exception leaves it set. Nothing shown
-                // reads it.
+                // The flag is cleared only on success; an exception leaves it set. Panels read it
+                // as IsPopulating.
                 blockInternalAccountChangeEvent = true;
                 SelectedAccounts = accounts;
                 blockInternalAccountChangeEvent = false;

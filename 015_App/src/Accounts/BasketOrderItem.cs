@@ -357,7 +357,7 @@ namespace Accounts
                     // stored value is used when there is no instrument or no valid quote.
                     if (_basketOrder.GetInstrument() != null)
                     {
-                        var quoteMessage = _basketOrder.GetInstrument().GetLastQuote(com.TalnoNor.Trading.cache.QuoteValid.NEED_VALID);
+                        var quoteMessage = _basketOrder.GetInstrument().GetLastQuote(com.TalnoNor.Trading.cache.QuoteValid.Valid);
                         if (quoteMessage != null)
                             return quoteMessage.Bid;
                     }
@@ -366,7 +366,7 @@ namespace Accounts
                 case 8:
                     if (_basketOrder.GetInstrument() != null)
                     {
-                        var quoteMessage = _basketOrder.GetInstrument().GetLastQuote(com.TalnoNor.Trading.cache.QuoteValid.NEED_VALID);
+                        var quoteMessage = _basketOrder.GetInstrument().GetLastQuote(com.TalnoNor.Trading.cache.QuoteValid.Valid);
                         if (quoteMessage != null)
                             return quoteMessage.Ask;
                     }

@@ -9,6 +9,8 @@ using System;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
+using Instruments2;
+using ITableItem2;
 
 namespace Accounts
 {
@@ -22,5 +24,23 @@ namespace Accounts
 		private PositionBalanceData priceCalculator;
 		private Account _account;
 		private bool _isExpanded;
+
+		/// <summary>The instrument the row sums positions of, its listeners, its key (the text of the balance key) and
+		/// whether it aggregates the instrument's routes; the account its trading actions use (the panel's linked account).</summary>
+		private Instrument _instrument;
+		private ArrayList _listeners;
+		private string _keyItem;
+		private bool _aggregated;
+		private ProductType position_key_field;
+		private Account _selectedAccount;
+		private string[] columnNames;
+
+		/// <summary>The default columns and their value types (filled by the static constructor, in column order).</summary>
+		private static ColumnParams[] COLUMN_PARAMETERS_DEFAULT;
+		private static QuickTableComparingType[] COLUMN_DATA_TYPE_MAP;
+
+		/// <summary>The values and labels of the columns past the defaults (the formula columns the base keeps).</summary>
+		private Dictionary<int, object> _optionalData => ExtraValues;
+		private Dictionary<int, string> _optionalLabels => ExtraLabels;
 	}
 }

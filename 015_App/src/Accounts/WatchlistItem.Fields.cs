@@ -7,5 +7,11 @@ namespace Accounts
 		/// WatchlistSettings.AlwaysSubscribe); the quote subscription calls do nothing for a row that was not.
 		/// </summary>
 		private bool IsSubscribed { get; set; }
+
+		/// <summary>
+		/// The user may remove the row ("clear all" removes only these); rows that come with a loaded list are
+		/// created with false.
+		/// </summary>
+		public bool IsUserEditable { get; set; } = true;
 	}
 }

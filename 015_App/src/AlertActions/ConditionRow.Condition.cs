@@ -7,5 +7,11 @@ namespace AlertActions
         {
             get { return condition; }
         }
+
+        /// <summary>The condition group (an "or" filter) the row's condition stands in.</summary>
+        public OrderTypes.ConditionGroup Group
+        {
+            get { return conditionGroup; }
+        }
     }
 }

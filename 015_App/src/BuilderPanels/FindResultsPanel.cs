@@ -90,7 +90,7 @@ namespace BuilderPanels
                 }
                 // Select is given the end offset (Offset + match length), not a length, so the
                 // selection runs from the match start to its end.
-                findResults[row_index].Document.Editor.Select(findResults[row_index].Offset,
+                findResults[row_index].Document.Editor.SelectRange(findResults[row_index].Offset,
                                         findResults[row_index].Offset + findResults[row_index].MatchText.Length);
             }
             catch
@@ -125,7 +125,7 @@ namespace BuilderPanels
             for (int i = 0; i < results.Count; i++)
             {
                 // Each row shows the whole line containing the match, not only the matched text.
-                resultsTable.GetOrCreateRow(new OutputMessage(" " + results[i].Document.Title + ":   \"" + results[i].Document.Editor.GetLineText(results[i].Offset) + "\"\n",
+                resultsTable.GetOrCreateRow(new OutputMessage(" " + results[i].Document.Title + ":   \"" + results[i].Document.Editor.GetLineTextAt(results[i].Offset) + "\"\n",
                       Core2.AppContext.AppSession().GetSessionSettings()));
             }
             resultsTable.IsLiveUpdating = (false);

@@ -99,6 +99,15 @@ namespace Core2
             NeedsRedraw = true;
         }
 
+        /// <summary>
+        /// The theme changed: the content is drawn again (with the new colours) and shown; nothing
+        /// else of the host depends on the theme.
+        /// </summary>
+        public void ThemeChanged()
+        {
+            NeedsRedraw = true;
+        }
+
         private void ReleaseBuffer()
         {
             if (bufferHandle != IntPtr.Zero)

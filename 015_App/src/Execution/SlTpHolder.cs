@@ -31,12 +31,14 @@ namespace Execution
         public OrderSide SlOffsetType { get { return slType; } set { slType = value; } }
         public OrderSide SlMode { get { return slType; } set { slType = value; } }
         public OrderSide StopLossType { get { return slType; } set { slType = value; } }
+        public OrderSide OffsetType { get { return slType; } set { slType = value; } }
 
         /// <summary>The stop-loss value: a price or a distance, as <see cref="SlType"/> says.</summary>
         public double SlValue { get { return slValue; } set { slValue = value; } }
         public double SlPriceValue { get { return slValue; } set { slValue = value; } }
         public double SlPrice { get { return slValue; } set { slValue = value; } }
         public double StopLossValue { get { return slValue; } set { slValue = value; } }
+        public double StopLossPrice { get { return slValue; } set { slValue = value; } }
 
         /// <summary>The limit of a stop-limit stop-loss: a price in price mode, else its distance from the stop.</summary>
         public double SlLimitValue { get { return slLimitValue; } set { slLimitValue = value; } }
@@ -82,6 +84,9 @@ namespace Execution
         /// <summary>The leg holds an absolute price (not a distance).</summary>
         public bool IsSlPriceMode() => slType == OrderSide.Price;
         public bool IsTpPriceMode() => tpType == OrderSide.Price;
+
+        /// <summary>The stop-loss holds a distance, not a price.</summary>
+        public bool IsOffsetMode() => !IsSlPriceMode();
 
         public SlTpHolder Clone() => (SlTpHolder)MemberwiseClone();
 

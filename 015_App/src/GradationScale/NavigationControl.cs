@@ -8,6 +8,8 @@ using Controls2;
 using Core2;
 using Resources;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
+// The labels' container: a plain panel (only its padding, docking and child controls are used).
+using ContainerPanel = System.Windows.Forms.Panel;
 
 namespace GradationScale
 {

@@ -23,6 +23,7 @@ using ColumnCell = QuickTableControls.QuickTableCell;
 
 namespace GridCellEditors
 {
+   using static ITableItem2.TableItemExtensions;
    using Localization = global::Localization.Localizer;
    public partial class ColumnCells
    {

@@ -20,8 +20,8 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
     private Accounts.AssetBalance assetBalance;
 
     public string ItemId => itemId;
-    private Instruments2.GAIB instrument;
-    private Instruments2.GAIB Instrument {
+    private GAIB instrument;
+    private GAIB Instrument {
         get => instrument;
         set {
             // Unsubscribe before replacing so the row never stays subscribed to two instruments
@@ -109,7 +109,7 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
         } catch { }
     }
 
-    public override Instruments2.GAIB GetCurrentInstrument() => Instrument;
+    public override GAIB GetCurrentInstrument() => Instrument;
 
     public void addItemListener(IItemListener listener) {
         if (!listeners.Contains(listener)) listeners.Add(listener);

@@ -3,6 +3,7 @@ using Accounts;
 using System.Collections.Generic;
 
 namespace ItemGrid {
+	using static ITableItem2.TableItemExtensions;
 	/// <summary>
 	/// Wraps a grid item and passes every call through to it, except column labels, which can be
 	/// replaced per column index.
@@ -74,7 +75,7 @@ namespace ItemGrid {
 			return tableItem.GetCurrentAccount();
 		}
 
-		public override Instruments2.GAIB GetCurrentInstrument() {
+		public override GAIB GetCurrentInstrument() {
 			return tableItem.GetCurrentInstrument();
 		}
 	}

@@ -8,6 +8,7 @@ using StringAlignment = System.Drawing.StringAlignment;
 
 namespace Optimization
 {
+    using ScriptProcess = ProjectModel.ErrorReporter;
     /// <summary>
     /// One optimizer input: its name, position, search range, decimal precision and whether it
     /// takes part in the run.
@@ -49,11 +50,11 @@ namespace Optimization
         {
             get
             {
-                if (ScriptProcess.Translator == null)
+                if (ScriptProcess.SharedContext == null)
                 {
                     return _name;
                 }
-                return ScriptProcess.Translator.Translate(_name);
+                return ScriptProcess.SharedContext.ResolveName(_name);
             }
             set
             {

@@ -292,7 +292,7 @@ namespace OptionTrading
         /// then the strike is formatted N5, whose group separator depends on the current culture:
         /// 1250.5 gives "1,250.50000" under en-US.
         /// </summary>
-        private static string CreateUniqueKey(Instruments2.GAIB instrument)
+        private static string CreateUniqueKey(GAIB instrument)
         {
             return instrument.ExpDate.Day.ToString() + instrument.ExpDate.Month.ToString() + instrument.ExpDate.Year.ToString() + instrument.StrikePrice.ToString("N5");
         }
@@ -302,7 +302,7 @@ namespace OptionTrading
         /// </summary>
         private void InstrumentDayBarMsg(InstrumentDayBarMessage idbm)
         {
-            Instruments2.GAIB instrument = Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetInstrumentByTradableIdRouteId(idbm.TradableId, idbm.QuoteRouteId);
+            GAIB instrument = Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetInstrumentByTradableIdRouteId(idbm.TradableId, idbm.QuoteRouteId);
             if (instrument == null)
             {
                 return;
@@ -323,7 +323,7 @@ namespace OptionTrading
             }
         }
 
-        private void AllCallsPuts_onInstrumentsImported(Instruments2.GAIB instr)
+        private void AllCallsPuts_onInstrumentsImported(GAIB instr)
         {
             PopulateUi();
         }
@@ -627,7 +627,7 @@ namespace OptionTrading
         {
             // If the quote's own route finds nothing, the lookup is retried with the same tradable
             // id on the alternate route, when one exists.
-            Instruments2.GAIB instrument = Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetInstrumentByTradableIdRouteId(qm.TradableId, qm.QuoteRouteId);
+            GAIB instrument = Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetInstrumentByTradableIdRouteId(qm.TradableId, qm.QuoteRouteId);
             if (instrument == null)
             {
                 if (optionTrader?.GetUnderlier() != null)

@@ -12,6 +12,22 @@ namespace OptionTrading
 		/// <summary>1 for a put, otherwise a call (as the row was made).</summary>
 		public int PutCall => this.putCall;
 
+		// The paper (simulated option order) on the row's option: its side, amount and product type show in
+		// the row's position column; the option chain control sets and reads it as Paper.
+		private global::Trading.Orders.PaperOrder akin;
+
+		public global::Trading.Orders.PaperOrder Paper
+		{
+			get { return this.akin; }
+			set { this.akin = value; }
+		}
+
+		/// <summary>The strike is tradable on this side (the option chain control sets it when it makes the row).</summary>
+		public bool Enabled { get; set; }
+
+		/// <summary>The option's ticker on this side (set with Enabled).</summary>
+		public string OptionTicker { get; set; }
+
 		/// <summary>The row's state (WaitCellDefinition blanks its cells).</summary>
 		public RowState State
 		{

@@ -13,6 +13,7 @@ using Controls2;
 using Core2;
 using DateSelector;
 using Instruments2;
+using Pricing;
 using OrderEntry2;
 using OrderEntryControls;
 using QuantityEnums;
@@ -21,6 +22,7 @@ using Screens;
 using LorbeVik.Cache.Instruments;
 using AccountFilter = TradeHistory.AccountFilter;
 using OrderParams = OrderTypes.OrderTypeBase;
+using ApplicationHost = Charting.UserSession;
 
 namespace OrderEntry
 {

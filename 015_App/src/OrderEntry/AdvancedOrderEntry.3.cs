@@ -9,6 +9,7 @@ using Bindings2;
 using Controls2;
 using Core2;
 using Instruments2;
+using Pricing;
 using Interaction;
 using OrderEntry2;
 using Resources;
@@ -472,7 +473,7 @@ namespace OrderEntry
                 positionSizeCalculator.SetPrice((double)ReceivedQuantity.GetValueOrDefault());
             // The stop-loss distance is derived from an offset in offset mode and from an absolute
             // stop price otherwise.
-            var value = slTpHolder.IsOffsetMode() ? RiskCalculation.PriceCalculator.GetOffsetDistance(symbol, Operation == OperationBuy, true, positionSizeCalculator.GetPrice(), slTpHolder.StopLossValue, slTpHolder.OffsetType) : RiskCalculation.PriceCalculator.GetPriceDistance(symbol, Operation == OperationBuy, positionSizeCalculator.GetPrice(), slTpHolder.StopLossValue, slTpHolder.StopLossPrice, slTpHolder.OffsetType);
+            var value = slTpHolder.IsOffsetMode() ? PriceCalculator.GetOffsetDistance(symbol, Operation == OperationBuy, true, positionSizeCalculator.GetPrice(), slTpHolder.StopLossValue, slTpHolder.OffsetType) : PriceCalculator.GetPriceDistance(symbol, Operation == OperationBuy, positionSizeCalculator.GetPrice(), slTpHolder.StopLossValue, slTpHolder.StopLossPrice, slTpHolder.OffsetType);
             positionSizeCalculator.SetStopLossDistance(value);
             if (positionSizeCalculator.GetCalculationType() == PriceCalculator.CalculationType.Fixed)
             {

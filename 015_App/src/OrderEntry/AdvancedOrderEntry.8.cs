@@ -469,7 +469,7 @@ namespace OrderEntry
       private void OnCalculationTypeClicked(object sender, EventArgs e)
 		{
 			ToolStripMenuItem toolStripMenuItem = sender as ToolStripMenuItem;
-			if (toolStripMenuItem != null && toolStripMenuItem.Tag is Instruments2.PriceCalculator.CalculationType type)
+			if (toolStripMenuItem != null && toolStripMenuItem.Tag is Pricing.PriceCalculator.CalculationType type)
 			{
 				OnCalculationTypeChanged(type);
 			}

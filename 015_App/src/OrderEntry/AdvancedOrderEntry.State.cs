@@ -30,5 +30,16 @@ namespace OrderEntry
 		private com.TalnoNor.Trading.message.Quote1Message lastQuote;
 		private com.TalnoNor.Trading.message.QuoteMessage pendingQuote;
 		private System.DateTime? quoteRequestTime;
+
+		// The session and its settings the constructor receives (the session's data caches, the
+		// order-entry settings it listens to).
+		private Charting.UserSession app;
+		private SessionSettings sessionSettings;
+
+		// The position-size calculator the constructor creates (priceCalculator); the sizing piece
+		// names it positionSizeCalculator.
+		private Pricing.PriceCalculator priceCalculator;
+
+		private Pricing.PriceCalculator positionSizeCalculator => priceCalculator;
 	}
 }

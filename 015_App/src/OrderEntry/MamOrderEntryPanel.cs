@@ -18,6 +18,7 @@ using Resources;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 
 using AccountGroup = OrderTypes.AccountGroup;
+using ApplicationHost = Charting.UserSession;
 
 namespace OrderEntry
 {

@@ -20,6 +20,7 @@ using Pricing;
 using OrderSide = App.Alerts.OffsetType;
 using Resources;
 using Screens;
+using DataEventHandler = TradeHistory.OrderEventHandler;
 
 namespace OrderEntry
 {

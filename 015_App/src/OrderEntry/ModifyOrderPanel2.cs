@@ -14,6 +14,7 @@ using TableItems;
 using LorbeVik.Cache.Instruments;
 using Utils = com.TalnoNor.Trading.util.Utils;
 using OrderParams = OrderTypes.OrderTypeBase;
+using DataEventHandler = TradeHistory.OrderEventHandler;
 
 namespace OrderEntry
 {

@@ -15,6 +15,7 @@ using OrderEntry2;
 using Bindings2;
 using Connection;
 using Position = OrderTypes.Position2;
+using PositionChangedHandler = TradeHistory.PositionEventHandler;
 
 namespace OrderEntry
 {

@@ -28,6 +28,7 @@ using SLTPTriggerParameters = com.TalnoNor.Trading.commons.SLTPTriggerParameters
 using AccountFilter = TradeHistory.AccountFilter;
 using ITradeItem = OrderTypes.PositionBase;
 using OrderParams = OrderTypes.OrderTypeBase;
+using ApplicationHost = Charting.UserSession;
 
 
 namespace OrderEntry

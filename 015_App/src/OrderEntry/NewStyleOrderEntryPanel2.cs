@@ -5,8 +5,12 @@ using com.TalnoNor.Trading.util;
 using Core2;
 using Instruments2;
 using Resources;
+using ApplicationHost = Charting.UserSession;
 
 namespace OrderEntry;
+
+// The order request; the bare name is also 018's namespace OrderParameters.
+using OrderParameters = Instruments2.OrderParameters;
 
 public class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 {

@@ -3,6 +3,7 @@ using OrderEntry;
 using com.TalnoNor.Trading.util;
 using Core2;
 using Instruments2;
+using ApplicationHost = Charting.UserSession;
 
 namespace OrderEntry
 {

@@ -16,6 +16,7 @@ using System.Windows.Forms;
 using TableItems;
 using AccountFilter = TradeHistory.AccountFilter;
 using OrderParams = OrderTypes.OrderTypeBase;
+using ApplicationHost = Charting.UserSession;
 
 namespace OrderEntry
 {

@@ -22,6 +22,7 @@ using App.Shared;
 
 using EventKind = OrderTypes.QuoteField2;
 using AccountGroup = OrderTypes.AccountGroup;
+using ApplicationHost = Charting.UserSession;
 namespace OrderEntry2
 {
 	/// <summary>

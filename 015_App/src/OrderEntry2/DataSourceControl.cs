@@ -159,7 +159,7 @@ namespace OrderEntry2 {
     protected override void OnMouseClick(MouseEventArgs e) {
       base.OnMouseClick(e);
 
-      if (!headerBounds.Contains(e.X, e.Y) || instrumentView.DataSourceAllowedState != Permissions.DataSourceAllowedState.ALLOWED) {
+      if (!headerBounds.Contains(e.X, e.Y) || instrumentView.DataSourceAllowedState != global::App.Trading.MultiInstruments.DataTelroNexte.Allowed) {
         return;
       }
 
@@ -188,7 +188,7 @@ namespace OrderEntry2 {
       var g = e.Graphics;
       Brush textColour = disabledTextBrush;
 
-      if (instrumentView.DataSourceAllowedState == Permissions.DataSourceAllowedState.ALLOWED) {
+      if (instrumentView.DataSourceAllowedState == global::App.Trading.MultiInstruments.DataTelroNexte.Allowed) {
         textColour = isHeaderHovered ? hoveredTextBrush : defaultTextBrush;
       }
 
@@ -237,7 +237,7 @@ namespace OrderEntry2 {
     }
 
     private Image GetExpandImage() {
-      if (instrumentView.DataSourceAllowedState != Permissions.DataSourceAllowedState.ALLOWED) {
+      if (instrumentView.DataSourceAllowedState != global::App.Trading.MultiInstruments.DataTelroNexte.Allowed) {
         return expandDisabledImage;
       }
 

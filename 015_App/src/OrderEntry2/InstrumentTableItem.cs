@@ -42,7 +42,7 @@ namespace OrderEntry2
 			{
 				instrument.UnsubscribeListener(this, (ChartPane)33, (QuoteSubscriptionMode)0);
 				instrument.NewQuote -= new Action(instrument_NewQuote);
-				synchronizer.__nb9c2d32a566d892bfe6ffbbb(instrument.InstrumentDescription);
+				synchronizer.RemoveInstrument(instrument.InstrumentDescription);
 			}
 			// ins is dereferenced on the next line with no null check, so a null argument throws
 			// after the old instrument has already been released.
@@ -57,14 +57,14 @@ namespace OrderEntry2
 				// If the instrument holds no last quote yet, the cache is asked for one, so the
 				// row can show prices before the first live tick arrives.
 				Quote1Message quoteItem = instrument.LastQuote;
-				if(quoteItem == null && instrument.DataCache.__n1d7fe63e621e910d3fe118b5() != null) quoteItem = instrument.DataCache.__n1d7fe63e621e910d3fe118b5().__n9e3e2cb1ab4d2fb8caf800dc(instrument);
+				if(quoteItem == null && instrument.DataCache.QuoteController != null) quoteItem = instrument.DataCache.QuoteController.GetLastQuote(instrument.InstrumentDescription);
 				if (quoteItem != null)
 				{
 					newQuote(quoteItem);
 				}
 				// The weight is set to its current value, or to 1 when it is 0. A newly added
 				// instrument therefore starts at weight 1.
-				synchronizer.__n22655af57e5a7bbe05359559(instrument.InstrumentDescription, synchronizer.__n5f4e2e07395da265804ba57a(instrument.InstrumentDescription) != 0 ? synchronizer.__n5f4e2e07395da265804ba57a(instrument.InstrumentDescription) : 1);
+				synchronizer.AddInstrument(instrument.InstrumentDescription, synchronizer.GetWeight(instrument.InstrumentDescription) != 0 ? synchronizer.GetWeight(instrument.InstrumentDescription) : 1);
 			}
 			// This runs on every path, including one with no data cache, so the table always
 			// reflects the rebind.
@@ -75,7 +75,7 @@ namespace OrderEntry2
         {
             // Reads a fast-valid quote on each NewQuote event. If none is available yet, nothing
             // is refreshed.
-            Quote1Message quoteItem = instrument != null ? instrument.GetLastQuote(QuoteValid.Fast) : null;
+            Quote1Message quoteItem = instrument != null ? instrument.GetLastQuote(QuoteValid.ANY) : null;
             if (quoteItem != null)
             {
                 newQuote(quoteItem);
@@ -176,15 +176,15 @@ namespace OrderEntry2
                 case 0:
                     return instrument?.InstrumentDescription;
                 case 1:
-                    return instrument != null ? synchronizer.__n5f4e2e07395da265804ba57a(instrument?.InstrumentDescription) : 0;
+                    return instrument != null ? synchronizer.GetWeight(instrument?.InstrumentDescription) : 0;
                 case 2:
-                    return instrument != null ? instrument.Level1.getBid(Core2.AppContext.AppSession().AccountData.__n0b99000dc1daeae97c2eac74().__n6a110ac209ad7f9df8358640()) : double.NaN;
+                    return instrument != null ? instrument.Level1.getBid(Core2.AppContext.AppSession().GetSession().CurrentAccount) : double.NaN;
                 case 3:
-                    return instrument != null ? instrument.Level1.getAsk(Core2.AppContext.AppSession().AccountData.__n0b99000dc1daeae97c2eac74().__n6a110ac209ad7f9df8358640()) : double.NaN;
+                    return instrument != null ? instrument.Level1.getAsk(Core2.AppContext.AppSession().GetSession().CurrentAccount) : double.NaN;
                 case 4:
                     return "";
                 case 5:
-                    return instrument != null ? instrument.Level1.getLastPrice(Core2.AppContext.AppSession().AccountData.__n0b99000dc1daeae97c2eac74().__n6a110ac209ad7f9df8358640(), true) : double.NaN;
+                    return instrument != null ? instrument.Level1.getLastPrice(Core2.AppContext.AppSession().GetSession().CurrentAccount, true) : double.NaN;
 
                 default:
                     return "";

@@ -6,6 +6,8 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Controls2;
 using Core2;
 using Resources;
+using ILabelOwner = AdvancedControls.ILabeledButton;
+using IStatefulImage = AdvancedControls.IStateImageProvider;
 
 namespace OrderEntry2
 {

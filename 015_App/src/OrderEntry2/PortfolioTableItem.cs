@@ -47,7 +47,7 @@ namespace OrderEntry2
                 {
                     instruments = new List<GAIB>();
                 }
-                foreach (GAIB instrument in section.__nf2c96bdf62e3608b8913dd0a)
+                foreach (GAIB instrument in section.instruments)
                 {
                     if (instrument != null)
                     {
@@ -108,7 +108,7 @@ namespace OrderEntry2
         /// </summary>
         public void Dispose()
         {
-            foreach (GAIB instrument in section.__nf2c96bdf62e3608b8913dd0a)
+            foreach (GAIB instrument in section.instruments)
             {
                 if (instrument != null)
                 {
@@ -161,7 +161,7 @@ namespace OrderEntry2
                         return Localizer.GetString("general.N_A");
                     }
                     double bid;
-                    return section.Level1.strBid(Core2.AppContext.AppSession().AccountData.__n0b99000dc1daeae97c2eac74().__n6a110ac209ad7f9df8358640(), out bid);
+                    return section.Level1.strBid(Core2.AppContext.AppSession().GetSession().CurrentAccount, out bid);
                 case 4:
 
                     if (section == null)
@@ -169,14 +169,14 @@ namespace OrderEntry2
                         return Localizer.GetString("general.N_A");
                     }
                     double ask;
-                    return section.Level1.strAsk(Core2.AppContext.AppSession().AccountData.__n0b99000dc1daeae97c2eac74().__n6a110ac209ad7f9df8358640(), out ask);
+                    return section.Level1.strAsk(Core2.AppContext.AppSession().GetSession().CurrentAccount, out ask);
                 case 5:
 
                     if (section == null)
                     {
                         return Localizer.GetString("general.N_A");
                     }
-                    return section.Level1.strLastPrice(Core2.AppContext.AppSession().AccountData.__n0b99000dc1daeae97c2eac74().__n6a110ac209ad7f9df8358640());
+                    return section.Level1.strLastPrice(Core2.AppContext.AppSession().GetSession().CurrentAccount);
 
                 default:
                     return value.ToString();
@@ -204,13 +204,13 @@ namespace OrderEntry2
                     return "";
                 case 3:
 
-                    return section != null ? section.Level1.getBid(Core2.AppContext.AppSession().AccountData.__n0b99000dc1daeae97c2eac74().__n6a110ac209ad7f9df8358640()) : -1;
+                    return section != null ? section.Level1.getBid(Core2.AppContext.AppSession().GetSession().CurrentAccount) : -1;
                 case 4:
 
-                    return section != null ? section.Level1.getAsk(Core2.AppContext.AppSession().AccountData.__n0b99000dc1daeae97c2eac74().__n6a110ac209ad7f9df8358640()) : -1;
+                    return section != null ? section.Level1.getAsk(Core2.AppContext.AppSession().GetSession().CurrentAccount) : -1;
                 case 5:
 
-                    return section != null ? section.Level1.getLastPrice(Core2.AppContext.AppSession().AccountData.__n0b99000dc1daeae97c2eac74().__n6a110ac209ad7f9df8358640(), true) : -1;
+                    return section != null ? section.Level1.getLastPrice(Core2.AppContext.AppSession().GetSession().CurrentAccount, true) : -1;
 
                 default:
                     return "";

@@ -10,7 +10,7 @@ namespace OrderEntry2
 	/// </summary>
 	partial class ProbabilityAnalyzer
 	{
-		private InstrumentInfo instrument;
+		private Trading.Orders.IInstrument instrument;
 		private int historyYears;
 		private int lastHistoryYears;
 		private int days;

@@ -6,7 +6,7 @@ namespace OrderEntry2
 {
 	public partial class ProbabilityAnalyzer : Resources.IPropertyProvider
 	{
-		public Instruments2.InstrumentInfo Instrument
+		public Trading.Orders.IInstrument Instrument
 		{
 			get { return instrument; }
 			// Clearing history makes the next Calculate fetch data for the new instrument instead

@@ -16,6 +16,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
+using ApplicationHost = Charting.UserSession;
 
 namespace OrderEntry2
 {

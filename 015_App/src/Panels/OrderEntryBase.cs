@@ -176,7 +176,7 @@ namespace Panels
 		/// for warrants and corporate bonds, otherwise the future's date from instr; the order
 		/// processor's instrument takes precedence over instr.
 		/// </summary>
-		public static void PickExpireTime(AdvancedComboBox tifsCombo, Form ParentForm, Calendar.IOrderProcessor orderProcessor, Calendar.Instrument2 instr, ref DateTime expireTime)
+		public static void PickExpireTime(AdvancedComboBox tifsCombo, Form ParentForm, Calendar.IOrderProcessor orderProcessor, Instrument2 instr, ref DateTime expireTime)
 		{
 			DateTime? maxDate = null;
 			if (orderProcessor != null &&  orderProcessor.GetInstrument().isFutureSymbol())
@@ -200,7 +200,7 @@ namespace Panels
 			PickExpireTime(tifsCombo, ref expireTime, ParentForm, maxDate);
 		}
 
-		public virtual Calendar.Instrument2 GetInstrument()
+		public virtual Instrument2 GetInstrument()
 		{
 			return null;
 		}
@@ -217,7 +217,7 @@ namespace Panels
 		public virtual void UpdateLots(bool showLots) { }
 		public virtual void Reinitilize() { }
 		public virtual void Populate() { }
-		public virtual void SetSymbol(Calendar.Instrument2 symbol) { }
+		public virtual void SetSymbol(Instrument2 symbol) { }
 		public virtual void SetAccount(string account) { }
 
 		public Account FindAccount(string accName)
@@ -279,7 +279,7 @@ namespace Panels
 		/// instrument allow, minus the forbidden ones; portfolios get only the limit type. Returns
 		/// the ids added, and an empty list on error.
 		/// </summary>
-		public static List<int> PopulateOrderTypes(List<Account> accounts, Calendar.Instrument2 selectedInstrument, AdvancedComboBox orderTypeButtonList, List<int> fobiddenOrderTypes)
+		public static List<int> PopulateOrderTypes(List<Account> accounts, Instrument2 selectedInstrument, AdvancedComboBox orderTypeButtonList, List<int> fobiddenOrderTypes)
 		{
 			try
 			{
@@ -296,7 +296,7 @@ namespace Panels
 					orderTypeButtonList.Items.Clear();
 				}
 				DataCache userCache = AppContext2.AppContext.CurrentUser().DataCache;
-				Route route = selectedInstrument == null ? null : ((Calendar.IDataCacheHolder)selectedInstrument).DataCache.GetRoutes().FindRoute(selectedInstrument.RouteName);
+				Route route = selectedInstrument == null ? null : ((IDataCacheHolder)selectedInstrument).DataCache.GetRoutes().FindRoute(selectedInstrument.RouteName);
 				// With no route nothing can be validated, so an empty list returns and the combo
 				// stays cleared.
 				if (route == null && !(selectedInstrument is Calendar.IPortfolio))
@@ -374,16 +374,16 @@ namespace Panels
 			}
 		}
 
-		public static List<int> PopulateOrderTypesForAccounts(List<Account> accounts, Calendar.Instrument2 selectedInstrument, AdvancedComboBox orderTypeButtonList, List<int> forbiddenOrderTypes)
+		public static List<int> PopulateOrderTypesForAccounts(List<Account> accounts, Instrument2 selectedInstrument, AdvancedComboBox orderTypeButtonList, List<int> forbiddenOrderTypes)
 		{
 			if (accounts == null || accounts.Count == 0)
 			{
 				return new List<int>();
 			}
-			Calendar.OrderType2 lastSelectedOrderType = null;
+			OrderType2 lastSelectedOrderType = null;
 			if (orderTypeButtonList != null && orderTypeButtonList.SelectedItem != null)
 			{
-				lastSelectedOrderType = (Calendar.OrderType2)((Utils.ComboItem)orderTypeButtonList.SelectedItem).value;
+				lastSelectedOrderType = (OrderType2)((Utils.ComboItem)orderTypeButtonList.SelectedItem).value;
 			}
 			// Only the first account decides which types are allowed; callers with several
 			// accounts get that account's view.
@@ -395,7 +395,7 @@ namespace Panels
 		/// account and mode. The selection restores lastSelectedOrderType, then the default type by
 		/// name, then the first item. orderTypeButtonList must not be null.
 		/// </summary>
-		public static List<int> PopulateOrderTypes(Account SelectedAccount, Calendar.Instrument2 selectedInstrument, AdvancedComboBox orderTypeButtonList, List<int> forbiddenOrderTypes, Calendar.OrderType2 lastSelectedOrderType, bool mamMode = false, bool checkSession = true, bool ocoFromChart = false)
+		public static List<int> PopulateOrderTypes(Account SelectedAccount, Instrument2 selectedInstrument, AdvancedComboBox orderTypeButtonList, List<int> forbiddenOrderTypes, OrderType2 lastSelectedOrderType, bool mamMode = false, bool checkSession = true, bool ocoFromChart = false)
 		{
 			List<int> orderTypes = new List<int>();
 			// Without loaded order types the combo is left untouched, not cleared.
@@ -404,9 +404,9 @@ namespace Panels
 				return orderTypes;
 			}
 			orderTypeButtonList.Items.Clear();
-			Dictionary<string, Calendar.OrderType2> allOrderTypes = AppContext2.AppContext.CurrentUser().DataCache.OrderTypes.GetAll();
-			Calendar.OrderType2 defaultOrderType = null;
-			foreach (KeyValuePair<string, Calendar.OrderType2> pair in allOrderTypes)
+			Dictionary<string, OrderType2> allOrderTypes = AppContext2.AppContext.CurrentUser().DataCache.OrderTypes.GetAll();
+			OrderType2 defaultOrderType = null;
+			foreach (KeyValuePair<string, OrderType2> pair in allOrderTypes)
 			{
 				Calendar.AdvancedOrderParams orderParams = new Calendar.AdvancedOrderParams
 				{
@@ -683,7 +683,7 @@ namespace Panels
 		/// account, instrument, order type and TIF. All keys are added up front so callers can
 		/// index them even when OrderType is 0 or the instrument is null.
 		/// </summary>
-		public virtual Dictionary<string, ControlParam> GetControlsParamsTable(string Account, Calendar.Instrument2 Instrument, int OrderType, int TIF, ProductType productType, Hashtable rulesSet)
+		public virtual Dictionary<string, ControlParam> GetControlsParamsTable(string Account, Instrument2 Instrument, int OrderType, int TIF, ProductType productType, Hashtable rulesSet)
 		{
 			Dictionary<string, ControlParam> controlsParam = new Dictionary<string, ControlParam>();
 			controlsParam.Add("SymbolsCombo", new ControlParam());
@@ -879,7 +879,7 @@ namespace Panels
 			return controlsParam;
 		}
 
-		private void generateBuySellButtonText(Calendar.Instrument2 insSymbol,string Account, out string buyButtonText, out string sellButtonText)
+		private void generateBuySellButtonText(Instrument2 insSymbol,string Account, out string buyButtonText, out string sellButtonText)
 		{
 			if (multiDataCache != null && orderProcessor!=null)
 			{

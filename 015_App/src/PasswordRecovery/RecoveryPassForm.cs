@@ -300,7 +300,7 @@ namespace PasswordRecovery
                     // Disabled until recoveryPassProcess re-enables them on the UI thread.
                     IsEnableControls = false;
                 
-                    threadHelper = UiServices.ThreadPoolRunner.CallThread(new WaitCallback(RunRecoveryRequest), h);
+                    threadHelper = ThreadPoolRunner.StartThread(new WaitCallback(RunRecoveryRequest), h);
                 }
                 else
                 {
@@ -340,7 +340,7 @@ namespace PasswordRecovery
                     h["Params"] = p;
                     IsEnableControls = false;
 
-                    threadHelper = UiServices.ThreadPoolRunner.CallThread(new WaitCallback(RunRecoveryRequest), h);    
+                    threadHelper = ThreadPoolRunner.StartThread(new WaitCallback(RunRecoveryRequest), h);    
                 }
                 else
                 {

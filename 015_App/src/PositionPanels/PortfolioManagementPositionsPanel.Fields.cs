@@ -15,11 +15,32 @@ namespace PositionPanels
         private bool showGroupingRow;
         private bool showGroupsPanel;
         private bool isEmbedded;
+
+        // Set when the target allocations change; the next RecalculateTotal then refreshes the rows.
+        private bool needsRecalculate;
+
+        // The account or portfolio group whose positions the embedded panel shows (an account wins).
+        private Account selectedAccount;
+        private PortfolioData.PmGroup selectedGroup;
+
+        // The panel's own table, and its toolbar and status bar switches (the embedded panel has neither).
+        private QuickTableControls.QuickTable positionsTable => PositionStore;
+
+        private bool showToolbar
+        {
+            get { return ShowToolBar; }
+            set { ShowToolBar = value; }
+        }
+
+        private bool showStatusBar
+        {
+            get { return ShowStatusBar; }
+            set { ShowStatusBar = value; }
+        }
     }
     partial class PositionItem
     {
-        private bool needsRecalculate;
-        private bool showStatusBar;
-        private bool showToolbar;
+        // This type's own copies of the row columns (the static constructor clones them).
+        private static AccountSelection.ColumnParams[] ColumnTemplates;
     }
 }

@@ -57,6 +57,12 @@ namespace Positions
         private com.TalnoNor.Trading.cache.Session kfk;
         // The per-broker buyer/seller volumes of the selected instrument and their session history.
         private OrderTypes.InstrumentStatistics kfq;
+        // The thread that loads the session's trade history, the stored heights of the two split
+        // blocks (restored into the splitters), and the description of an instrument still to be looked up.
+        private System.Threading.Thread kfm;
+        private int kfu;
+        private int kfv;
+        private string kga;
         private Bitmap kfl;
         private DateTime kfn;
         private DateTime kfo;

@@ -493,7 +493,7 @@ namespace Positions
                 {
                     this.SaveSplitterDistances();
                 }
-                this.kfm = Core2.ThreadPool2.__n4743aa14774120655797f80f(new global::System.Threading.WaitCallback(this.LoadHistory), hashtable);
+                this.kfm = Core2.ThreadPool2.StartThread(new global::System.Threading.WaitCallback(this.LoadHistory), hashtable);
             }
             base.RecalculateTotal();
         }

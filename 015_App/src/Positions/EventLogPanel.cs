@@ -27,7 +27,7 @@ namespace Positions
 
 		private EventAdvancedCriteriaControl criteriaControl;
 
-		private ProgressOverlays.LoadingIndicator loadingIndicator;
+		private WaitingController loadingIndicator;
 
 		private CancellationTokenSource refreshCancellation;
 
@@ -289,7 +289,7 @@ namespace Positions
 			PositionStore.tableColumns[3].HasButton = true;
 			PositionStore.AfterButtonItem += new QuickTable.AfterButtonHandler(OnAfterButtonClick);
 			PositionStore.AllowGrouping = false;
-			loadingIndicator = new ProgressOverlays.LoadingIndicator(PositionStore);
+			loadingIndicator = new WaitingController(PositionStore);
 			clearMenuItem = new ToolStripMenuItem(Resources.Localizer.GetString("panel.EventLog.menu.Clear"));
 			clearMenuItem.Click += OnClearClick;
 			toolBar.Items.Add(clearMenuItem);

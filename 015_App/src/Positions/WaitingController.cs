@@ -9,7 +9,7 @@ namespace Positions
     /// its statements load): Start shows it, Stop takes it away. Both may be called from the loading
     /// thread; the layer is changed on the table's thread.
     /// </summary>
-    public class WaitingController : Component
+    public partial class WaitingController : Component
     {
         private readonly Control target;
         private ProgressOverlay overlay;

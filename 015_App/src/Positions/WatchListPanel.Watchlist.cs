@@ -1076,8 +1076,8 @@ namespace Positions
                     // The cell style is replaced here, not edited. SetContentDecorator therefore
                     // has to run afterwards, or the button images it sets on the old style would
                     // be lost.
-                    row.tableCells[i, true].Style = state;
-                    row.tableCells[i, true].cellReadonly = false;
+                    row.Cells[i, true].Style = state;
+                    row.Cells[i, true].cellReadonly = false;
                 }
             }
 

@@ -15,10 +15,84 @@ namespace Pricing
     /// itself), points as the price distance (ticks times the point size, as the SL/TP panel
     /// divides it back), percent as it is; no mode (null) means the input holds a price.
     /// "Expand" turns a held value into the shown one, "collapse" the shown one back.
+    /// An instance is the order entry's position-size calculator: from the risk the user accepts
+    /// (cash, or percent of the balance), the stop-loss distance, the contract size and the cross
+    /// rate to the account's currency it gives the quantity whose loss at the stop is that risk.
     /// </summary>
-    public static class PriceCalculator
+    public class PriceCalculator
     {
         private const decimal MaxValue = 9999999999m;
+
+        /// <summary>How the entered risk is read: Fixed as cash in the account's asset, Percentage (and the
+        /// default, Utils) as percent of the balance.</summary>
+        public enum CalculationType
+        {
+            Utils,
+            Fixed,
+            Percentage
+        }
+
+        private CalculationType calculationType;
+        private double riskInput;
+        private int assetPrecision = 2;
+        private double contractSize = 1d;
+        private double balance;
+        private double crossRate = 1d;
+        private int operation;
+        private double price;
+        private double stopLossDistance;
+
+        public void SetCalculationType(CalculationType type) { calculationType = type; }
+
+        public CalculationType GetCalculationType() => calculationType;
+
+        /// <summary>The risk entered: cash with Fixed, percent of the balance otherwise.</summary>
+        public void SetOffset(double value) { riskInput = value; }
+
+        public double GetRiskInput() => riskInput;
+
+        /// <summary>The decimals of the account's asset (the cash risk is rounded to them).</summary>
+        public void SetAssetPrecision(int precision) { assetPrecision = precision; }
+
+        public void SetContractSize(double value) { contractSize = value; }
+
+        public void SetBalance(double value) { balance = value; }
+
+        /// <summary>The rate that turns an amount in the instrument's currency into the account's asset.</summary>
+        public void SetCrossRate(double value) { crossRate = value; }
+
+        public void SetOperation(int value) { operation = value; }
+
+        public void SetPrice(double value) { price = value; }
+
+        public double GetPrice() => price;
+
+        /// <summary>The distance between the order's price and its stop-loss, in price.</summary>
+        public void SetStopLossDistance(double value) { stopLossDistance = value; }
+
+        /// <summary>The risk in cash.</summary>
+        public double GetCashRisk()
+        {
+            double cash = calculationType == CalculationType.Fixed ? riskInput : balance * riskInput / 100d;
+            return Math.Round(cash, Math.Max(0, Math.Min(15, assetPrecision)));
+        }
+
+        /// <summary>The risk in percent of the balance.</summary>
+        public double GetPercentRisk()
+        {
+            if (calculationType != CalculationType.Fixed)
+                return riskInput;
+            return balance != 0 ? Math.Round(riskInput * 100d / balance, 2) : 0d;
+        }
+
+        /// <summary>The most cash that can be risked: the balance.</summary>
+        public double GetMaxCashRisk() => balance;
+
+        /// <summary>
+        /// The quantity whose loss at the stop-loss is the cash risk: risk / (distance x contract size x
+        /// cross rate). A zero distance gives an infinite size, which the order entry does not apply.
+        /// </summary>
+        public double CalculatePositionSize() => GetCashRisk() / (Math.Abs(stopLossDistance) * contractSize * crossRate);
 
         /// <summary>The tick mode of the instrument: fractional forex ticks where the user and the instrument use them, else ticks.</summary>
         public static OffsetModeView GetTicksMode(IInstrument instrument)
@@ -203,6 +277,14 @@ namespace Pricing
 
         public static double GetOffsetValue(IInstrument instrument, double basePrice, double value, OrderSide kind)
             => CalculatePriceDistance(instrument, basePrice, value, kind);
+
+        /// <summary>The price distance from <paramref name="basePrice"/> to a leg given as a distance of kind <paramref name="kind"/>.</summary>
+        public static double GetOffsetDistance(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double value, OrderSide kind)
+            => Math.Abs(CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, value, kind) - basePrice);
+
+        /// <summary>The price distance from <paramref name="basePrice"/> to a stop-loss given as a price (<paramref name="slPrice"/>).</summary>
+        public static double GetPriceDistance(IInstrument instrument, bool isBuy, double basePrice, double value, double slPrice, OrderSide kind)
+            => Math.Abs(basePrice - (double.IsNaN(slPrice) ? value : slPrice));
 
         /// <summary>The whole number of ticks between two prices.</summary>
         public static int CalculateTicks(double basePrice, double price, IInstrument instrument)

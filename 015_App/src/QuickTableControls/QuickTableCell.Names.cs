@@ -9,7 +9,8 @@ namespace QuickTableControls
     {
         // The cell's "no edit" flag is IsEnabled: the table starts an edit or a button/check-box
         // click only when it is false (a new cell has it true). The rows clear it under these
-        // names right after giving the cell its style or editor.
+        // names right after giving the cell its style or editor (ReadOnly ... avxf,
+        // UseSelectionColor, UseColumnStyle, UseTableStyle).
         public bool ReadOnly
         {
             get { return IsEnabled; }
@@ -41,6 +42,30 @@ namespace QuickTableControls
         }
 
         public bool UseDefaultStyle
+        {
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
+        }
+
+        public bool avxf
+        {
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
+        }
+
+        public bool UseSelectionColor
+        {
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
+        }
+
+        public bool UseColumnStyle
+        {
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
+        }
+
+        public bool UseTableStyle
         {
             get { return IsEnabled; }
             set { IsEnabled = value; }

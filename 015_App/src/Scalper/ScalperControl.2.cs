@@ -104,7 +104,7 @@ namespace Scalper
                 }
             }
 
-            // Order-entry flags are applied only when order entry is shown and the arm menu
+            // Order-entry flags are applied only when order entry is shown and the order entry
             // exists. Otherwise these keys are ignored until the next callback.
             if (this.showOrderEntry && this.pmMenuArm != null)
             {
@@ -112,15 +112,15 @@ namespace Scalper
                 {
                     // Missing keys fall back to true rather than keeping the current value. The
                     // unboxing cast throws if the stored value is not a bool.
-                    this.pmMenuArm.hide_qty_flag = (bool)PropertyItem.GetValueOrDefault(properties, "property.OE_ShowBuyMarketSellMarket", true);
+                    this.pmMenuArm.IsAdvancedCommentVisible = (bool)PropertyItem.GetValueOrDefault(properties, "property.OE_ShowBuyMarketSellMarket", true);
                 }
                 if (this.pmMenuArm != null)
                 {
-                    this.pmMenuArm.hide_stop_flag = (bool)PropertyItem.GetValueOrDefault(properties, "property.OE_ShowSellBidBuyASk", true);
+                    this.pmMenuArm.IsLimitButtonVisible = (bool)PropertyItem.GetValueOrDefault(properties, "property.OE_ShowSellBidBuyASk", true);
                 }
                 if (this.pmMenuArm != null)
                 {
-                    this.pmMenuArm.manage_flag = (bool)PropertyItem.GetValueOrDefault(properties, "property.OE_AddBidAddAsk", true);
+                    this.pmMenuArm.IsMarketButtonVisible = (bool)PropertyItem.GetValueOrDefault(properties, "property.OE_AddBidAddAsk", true);
                 }
 
                 // These keys have no "property." prefix, unlike most others. A key that is present
@@ -128,31 +128,31 @@ namespace Scalper
                 flag2 = PropertyItem.FindProperty(properties, "OE_ClosePos");
                 if (this.pmMenuArm != null && flag2 != null && flag2.GetValue() != null)
                 {
-                    this.pmMenuArm.modify_flag = (bool)flag2.GetValue();
+                    this.pmMenuArm.ClosePosButtonVisible = (bool)flag2.GetValue();
                 }
 
                 flag2 = PropertyItem.FindProperty(properties, "OE_ReversePos");
                 if (this.pmMenuArm != null && flag2 != null && flag2.GetValue() != null)
                 {
-                    this.pmMenuArm.instrument_flag = (bool)flag2.GetValue();
+                    this.pmMenuArm.ReversePosButtonVisible = (bool)flag2.GetValue();
                 }
 
                 flag2 = PropertyItem.FindProperty(properties, "OE_CancelBids");
                 if (this.pmMenuArm != null && flag2 != null && flag2.GetValue() != null)
                 {
-                    this.pmMenuArm.buyquantity_flag = (bool)flag2.GetValue();
+                    this.pmMenuArm.CancelBidsButtonVisible = (bool)flag2.GetValue();
                 }
 
                 flag2 = PropertyItem.FindProperty(properties, "OE_CancelAsks");
                 if (this.pmMenuArm != null && flag2 != null && (flag2.GetValue() != null))
                 {
-                    this.pmMenuArm.sellquantity_flag = (bool)flag2.GetValue();
+                    this.pmMenuArm.CancelAsksButtonVisible = (bool)flag2.GetValue();
                 }
 
                 flag2 = PropertyItem.FindProperty(properties, "OE_CancelAll");
                 if (this.pmMenuArm != null && flag2 != null && (flag2.GetValue() != null))
                 {
-                    this.pmMenuArm.setupinstr_flag = (bool)flag2.GetValue();
+                    this.pmMenuArm.CancelAllButtonVisible = (bool)flag2.GetValue();
                 }
 
                 // Runs after all the flags are assigned, so the menu refreshes once with the

@@ -15,7 +15,7 @@ namespace Scalper
 		private VolumeBarPainter volumeBarPainter;
 		private ScalperOverlayIndicator[] overlayIndicators;
 		private ImpulseIndicator[] impulseIndicators;
-		private OrderEntry2.NewStyleOrderEntryPanel2 tradeDetailsUc;
+		private OrderEntry.NewStyleOrderEntryPanel2 tradeDetailsUc;
 		private PositionInfo.PositionInfoPanel positionInfoPanel;
 		private Core2.ChartPanelHost panelHost;
 		private System.Threading.Timer refreshTimer;

@@ -73,5 +73,56 @@ namespace Scalper
 			get { return trailingStopValue; }
 			set { trailingStopValue = value; }
 		}
+
+		/// <summary>The other settings callBack restores: the product type, the position limit
+		/// ("property.LimitPosition"), the cancel-after-close and cancel-before-open switches, the SL/TP
+		/// offset modes and their percent values.</summary>
+		internal com.TalnoNor.Trading.controls.element.Scalper.ScalperProductType ScalperProductType
+		{
+			get { return productType; }
+			set { productType = value; }
+		}
+
+		public double ClosePositionVolume
+		{
+			get { return limitPosition; }
+			set { limitPosition = value; }
+		}
+
+		public bool CancewelroTofterClosing
+		{
+			get { return cancewelroTofterClosePos; }
+			set { cancewelroTofterClosePos = value; }
+		}
+
+		public bool CancelOrderBeforeOpening
+		{
+			get { return cancelOrdersBeforeOpenPos; }
+			set { cancelOrdersBeforeOpenPos = value; }
+		}
+
+		public com.TalnoNor.Trading.util.OffsetModeView StopLossMode
+		{
+			get { return slOffsetMode; }
+			set { slOffsetMode = value; }
+		}
+
+		public com.TalnoNor.Trading.util.OffsetModeView TakeProfitMode
+		{
+			get { return tpOffsetMode; }
+			set { tpOffsetMode = value; }
+		}
+
+		public double StopLossValuePercent
+		{
+			get { return stopLossPercent; }
+			set { stopLossPercent = value; }
+		}
+
+		public double TakeProfitValuePercent
+		{
+			get { return takeProfitPercent; }
+			set { takeProfitPercent = value; }
+		}
 	}
 }

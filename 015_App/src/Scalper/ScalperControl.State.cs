@@ -42,8 +42,9 @@ namespace Scalper
 		private double maxAskVolume;
 		private double totalBidVolume;
 		private double totalAskVolume;
-		private double positionLimit;
 		private double limitPosition;
+		// The position limit the order check reads is the stored "property.LimitPosition".
+		private double positionLimit => limitPosition;
 		private int highlightedPrice;
 		private Queue<double> centerQueue = new Queue<double>();
 
@@ -94,6 +95,8 @@ namespace Scalper
 		private ScalperModel[] quantityModels;
 		private ScalperModel[] models => quantityModels;
 		private ScalperModel[] quantities => quantityModels;
+		// The same presets as the settings list stores them (working quantity and its steps).
+		private ScalperModel[] workingQuantities => quantityModels;
 		private int activeModelIndex;
 		private int selectedQuantityIndex;
 		private int cooldownTicks;
@@ -117,6 +120,10 @@ namespace Scalper
 		private bool showPositionLine;
 		private bool showLots;
 		private bool showOrderEntry;
+		// The embedded order entry (the .9 piece creates it as tradeDetailsUc); the settings pieces reach it
+		// as orderEntryPanel (reading its buttons' switches) and pmMenuArm (setting them from "OE_*").
+		private OrderEntry.NewStyleOrderEntryPanel2 orderEntryPanel => tradeDetailsUc;
+		private OrderEntry.NewStyleOrderEntryPanel2 pmMenuArm => tradeDetailsUc;
 		private bool showVolumes;
 		private bool showImpulse;
 		private bool showBuyLines;
@@ -152,11 +159,13 @@ namespace Scalper
 		private bool takeProfitAllowed;
 		private bool stopLossAvailable;
 		private bool takeProfitAvailable;
-		private bool cancelOrdersOnClose;
-		private bool cancelAfterClose;
-		private bool cancelBeforeOpen;
 		private bool cancewelroTofterClosePos;
 		private bool cancelOrdersBeforeOpenPos;
+		// The order pieces read the two stored switches ("property.CancewelroTofterClosePos",
+		// "property.CancelOrdersBeforeOpenPos") under these names.
+		private bool cancelOrdersOnClose => cancewelroTofterClosePos;
+		private bool cancelAfterClose => cancewelroTofterClosePos;
+		private bool cancelBeforeOpen => cancelOrdersBeforeOpenPos;
 		private bool scalperStopped;
 		private bool selectedTradeActive;
 		private bool copyLevel2Items;

@@ -38,6 +38,39 @@ namespace Scalper
             get { return Quantity; }
         }
 
+        /// <summary>
+        /// The preset as the settings list stores it ("property.WorkingQty"/"IncreaseQty"/"DecreaseQty" + index):
+        /// its quantity and the steps by which it is raised and lowered (one lot until set); callBack restores
+        /// them from whole lots (the lotQty names).
+        /// </summary>
+        public double WorkingQty
+        {
+            get { return Quantity; }
+            set { Quantity = value; }
+        }
+
+        public double IncreaseQty { get; set; } = 1.0;
+
+        public double DecreaseQty { get; set; } = 1.0;
+
+        public long lotQty
+        {
+            get { return (long)Quantity; }
+            set { Quantity = value; }
+        }
+
+        public long lotQtyPlusStep
+        {
+            get { return (long)IncreaseQty; }
+            set { IncreaseQty = value; }
+        }
+
+        public long lotQtyMinusStep
+        {
+            get { return (long)DecreaseQty; }
+            set { DecreaseQty = value; }
+        }
+
         /// <summary>The quantity as the preset cell shows it: in units, given the units per lot (1 for shares).</summary>
         public string GetDisplayText(int lotSize)
         {

@@ -24,6 +24,7 @@ using LorbeVik.Cache.Prices;
 using CancelRequest = OrderEntry.CancelRequest;
 using CloseRequest = Connections.OrderResult;
 using CloseCallback = Connections.ResultCallback;
+using __na7f8801c06be0fead0fb6cf4 = OrderTypes.PositionBase;
 
 namespace Screens
 {
@@ -60,7 +61,7 @@ namespace Screens
                 // The dialog's CancelRequest is handed over only for this instrument and account
                 // check. The flag is cleared first so an earlier press does not carry into the new
                 // request.
-                if (Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)tdt).__n3259053d94716964532a4b80, ((__na7f8801c06be0fead0fb6cf4)tdt).__n658a64658c17640dc4d8facf()))
+                if (Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)tdt).Instrument, ((__na7f8801c06be0fead0fb6cf4)tdt).GetAccount()))
                 {
                     tds.CancelConfirmed = false;
                     toCancelListener = tds;
@@ -178,33 +179,33 @@ namespace Screens
         {
             // flag is passed on into the parameters; only type 10034 without the rule gets the
             // computed distance below.
-            bool flag = order.__nb38883ae72b76fad18e0034c() == 10034 && Rules.isAllowedRule("FUNCTION_TRAILING_STOP_BY_PRICE");
+            bool flag = order.GetOrderType() == 10034 && Rules.isAllowedRule("FUNCTION_TRAILING_STOP_BY_PRICE");
             string chars;
-            if (order.__nb38883ae72b76fad18e0034c() == 10034 && !flag)
+            if (order.GetOrderType() == 10034 && !flag)
             {
                 int num;
                 decimal num2;
-                Utils.__n0bb0c6472437db633f0adf31(((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, out num, out num2, true, ((__na7f8801c06be0fead0fb6cf4)order).__n6f52a8b3e53f75240b006b37(), ((__na7f8801c06be0fead0fb6cf4)order).__n6f4cc4c922e8884b9cc43a38(), ((__na7f8801c06be0fead0fb6cf4)order).__n4dcbd6f8c0011eb30815696b(), ((__na7f8801c06be0fead0fb6cf4)order).__nccfaa1b14471eda20a07ea53(), ((__na7f8801c06be0fead0fb6cf4)order).__n0767ba0cbd11495f9400e132(), ((__na7f8801c06be0fead0fb6cf4)order).__n62507d35b59cad21af91f41a, null);
+                Utils.__n0bb0c6472437db633f0adf31(((__na7f8801c06be0fead0fb6cf4)order).Instrument, out num, out num2, true, ((__na7f8801c06be0fead0fb6cf4)order).GetPrice(), ((__na7f8801c06be0fead0fb6cf4)order).__n6f4cc4c922e8884b9cc43a38(), ((__na7f8801c06be0fead0fb6cf4)order).__n4dcbd6f8c0011eb30815696b(), ((__na7f8801c06be0fead0fb6cf4)order).__nccfaa1b14471eda20a07ea53(), ((__na7f8801c06be0fead0fb6cf4)order).__n0767ba0cbd11495f9400e132(), ((__na7f8801c06be0fead0fb6cf4)order).__n62507d35b59cad21af91f41a, null);
                 // With no last quote, num3 stays 0, so the distance becomes the absolute value of
                 // the order's own price.
                 double num3 = 0.0;
-                if (((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80.LastQuote != null)
+                if (((__na7f8801c06be0fead0fb6cf4)order).Instrument.LastQuote != null)
                 {
                     // Side 10000 measures against the ask spread, any other side against the bid.
-                    if (((__na7f8801c06be0fead0fb6cf4)order).__nec9f1523eea6516abace8136() == 10000)
+                    if (((__na7f8801c06be0fead0fb6cf4)order).GetSide() == 10000)
                     {
-                        num3 = ((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80.LastQuote.AskSpread(((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf(), ((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, true);
+                        num3 = ((__na7f8801c06be0fead0fb6cf4)order).Instrument.LastQuote.AskSpread(((__na7f8801c06be0fead0fb6cf4)order).GetAccount(), ((__na7f8801c06be0fead0fb6cf4)order).Instrument, true);
                     }
                     else
                     {
-                        num3 = ((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80.LastQuote.BidSpread(((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf(), ((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, true);
+                        num3 = ((__na7f8801c06be0fead0fb6cf4)order).Instrument.LastQuote.BidSpread(((__na7f8801c06be0fead0fb6cf4)order).GetAccount(), ((__na7f8801c06be0fead0fb6cf4)order).Instrument, true);
                     }
                 }
-                if (((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915().isOptionSymbol())
+                if (((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().isOptionSymbol())
                 {
-                    Utils.__n7015ffd495ffe4d3ab1c1c18(((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915(), ((__na7f8801c06be0fead0fb6cf4)order).__n6f52a8b3e53f75240b006b37(), ((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915().ExpDate.Month, ((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915().ExpDate.Year, ((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915().ExpDate.Day, (double)((__na7f8801c06be0fead0fb6cf4)order).__n0767ba0cbd11495f9400e132(), ((__na7f8801c06be0fead0fb6cf4)order).__n62507d35b59cad21af91f41a);
+                    Utils.__n7015ffd495ffe4d3ab1c1c18(((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).GetPrice(), ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Month, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Year, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Day, (double)((__na7f8801c06be0fead0fb6cf4)order).__n0767ba0cbd11495f9400e132(), ((__na7f8801c06be0fead0fb6cf4)order).__n62507d35b59cad21af91f41a);
                 }
-                decimal value = Utils.__nd74ec05836726f2594bb4a63(((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, ((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf(), ((__na7f8801c06be0fead0fb6cf4)order).__nec9f1523eea6516abace8136(), (decimal)Math.Abs(num3 - ((__na7f8801c06be0fead0fb6cf4)order).__n6f52a8b3e53f75240b006b37()), true);
+                decimal value = Utils.__nd74ec05836726f2594bb4a63(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), (decimal)Math.Abs(num3 - ((__na7f8801c06be0fead0fb6cf4)order).GetPrice()), true);
                 // Rounded to the digit count from the call above, e.g. 0.00503 with num = 4 gives
                 // 0.0050.
                 value = Math.Round(value, num);
@@ -217,7 +218,7 @@ namespace Screens
             // Quantity is multiplied by 1 when the session flag is set, otherwise by the lot size,
             // e.g. 3 × 100 = 300. Type 10073 shows the same text as chars instead of a formatted
             // price.
-            return Utils.__n02f17d1735d8e6bace559bed(order.__nb38883ae72b76fad18e0034c(), ((__na7f8801c06be0fead0fb6cf4)order).__nec9f1523eea6516abace8136(), ((__na7f8801c06be0fead0fb6cf4)order).__n2f8dacb0ce92d9fac07219d6() * (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1() ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915().LotSize), order.__n48c401d693ed44880c68e4fc(), chars, (order.__nb38883ae72b76fad18e0034c() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915().formatPrice(order.__ncd55bc2928ef6614e242b7d0(), true) : order.__nabe658e9c1994dc92172d4f1(), ((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).__nf127ecac148cc2732a8ce915(), ((__na7f8801c06be0fead0fb6cf4)order).__n94a81c7e9f8adf0c97a25d64, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).__n50c0b9e3a622ecd0e471e551(), null, null, null, null, null, order.__n016f7fd394792cbbf002f2e4());
+            return Utils.__n02f17d1735d8e6bace559bed(order.GetOrderType(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), ((__na7f8801c06be0fead0fb6cf4)order).GetQuantity() * (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1() ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().LotSize), order.__n48c401d693ed44880c68e4fc(), chars, (order.GetOrderType() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().formatPrice(order.__ncd55bc2928ef6614e242b7d0(), true) : order.__nabe658e9c1994dc92172d4f1(), ((__na7f8801c06be0fead0fb6cf4)order).GetAccount().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).__n94a81c7e9f8adf0c97a25d64, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).__n50c0b9e3a622ecd0e471e551(), null, null, null, null, null, order.__n016f7fd394792cbbf002f2e4());
         }
 
         public static void ShowCancelOrder(Order order, PlacedFrom Placed_from = PlacedFrom.CHART_SCREEN, Form owner = null)
@@ -229,7 +230,7 @@ namespace Screens
             }
             // No dialog is shown unless the stored checkbox value or the instrument check asks for
             // one; otherwise the cancel is sent straight away below.
-            if (Utils.ConfirmOrderCanceling || Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, ((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf()))
+            if (Utils.ConfirmOrderCanceling || Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount()))
             {
                 string warningMessage = "";
                 List<Order> list = order.__ndb200ed7b77246e32ac7fd0d();
@@ -239,7 +240,7 @@ namespace Screens
                 }
                 // Auto-press only when the check passes and the stored value is off; the request
                 // is then already sent when the dialog appears.
-                bool autoPressButtonOk = Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).__n3259053d94716964532a4b80, ((__na7f8801c06be0fead0fb6cf4)order).__n658a64658c17640dc4d8facf()) && !Utils.ConfirmOrderCanceling;
+                bool autoPressButtonOk = Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount()) && !Utils.ConfirmOrderCanceling;
                 ShowCancelConfirmation(order, Placed_from, autoPressButtonOk, owner, warningMessage);
                 return;
             }
@@ -251,7 +252,7 @@ namespace Screens
         public static DialogResult ShowCancelConfirmation(Order order, PlacedFrom Placed_from, bool autoPressButtonOk, IWin32Window owner = null, string warningMessage = "")
         {
             ConfirmationParams<OrderConfirmationParameter> confirmationParams = CreateConfirmationParameters(order).__n23eed16013deb7eda05db269();
-            confirmationParams.GetConfirmationParamsList()[OrderConfirmationParameter.CANCEL_ORDER] = ((__na7f8801c06be0fead0fb6cf4)order).__nb4423d8dd23c9c5c8b2fce91();
+            confirmationParams.GetConfirmationParamsList()[OrderConfirmationParameter.CANCEL_ORDER] = ((__na7f8801c06be0fead0fb6cf4)order).GetId();
             DialogResult dialogResult;
             // The using block disposes the dialog after ShowDialog returns; only the result is
             // kept.

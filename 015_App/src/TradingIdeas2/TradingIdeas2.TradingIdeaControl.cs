@@ -212,7 +212,7 @@ namespace TradingIdeas2
     {
       get
       {
-        if (Idea.GetInstrument().CFD)
+        if (Idea.GetInstrument().IsCfd)
           return InstrumentTypeEnum.CFD;
         
         return Idea.GetInstrument().InstrType;

@@ -7,10 +7,8 @@ namespace ChartStyles
     /// ask for (settings, properties, lookups, confirmations ...), trades from the chart, edits,
     /// moves and removes the alerts drawn on it, and runs the panel-level commands.
     /// </summary>
-    public interface ChartPanelContext : IVisualTradingHost
+    public interface ChartPanelContext : IVisualTradingHost, ScreenContext
     {
-        object ShowScreen(Charting.ScreenType type, Hashtable parameters);
-
         void ChartAlerts(com.TalnoNor.Trading.Alerts.InstrumentAlert alert, AlertAction action, AlertMoveArgs args = null);
 
         void ProcessAction(int actionType);

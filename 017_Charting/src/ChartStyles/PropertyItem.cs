@@ -82,6 +82,8 @@ namespace ChartStyles
         public static object FindValue(ArrayList properties, string name) { return GetValue(properties, name); }
         public static object GetPropValue(ArrayList properties, string name) { return GetValue(properties, name); }
         public static object GetPropValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
+        /// <summary>The setting of that name (the order entry's name of Find), or null.</summary>
+        public static PropertyItem GetParameter(ArrayList properties, string name) { return Find(properties, name); }
         public static object PropValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
         public static object __nc7521206daa5857b3335b446(ArrayList properties, string name, object defaultValue = null) { return GetValue(properties, name, defaultValue); }
 

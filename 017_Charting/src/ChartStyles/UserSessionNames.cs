@@ -17,7 +17,7 @@ namespace ChartStyles
         /// <summary>The user logged in on the session's connection (its primary account, its pin).</summary>
         public static com.TalnoNor.Trading.cache.User GetUser(this Charting.UserSession session)
         {
-            return session.DCache?.GetCurrentUser();
+            return session.DCache?.LoginInfo?.CurrentUser;
         }
 
         /// <summary>

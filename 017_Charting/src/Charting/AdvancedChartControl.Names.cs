@@ -114,6 +114,8 @@ namespace Charting
         public bool SnapToCandle { get => this.SnapModeEnabled; set => this.SnapModeEnabled = value; }
         public DrawingBehavior ToolBehavior => this.SyncDrawingsMode;
         public DrawingBehavior Behavior => this.SyncDrawingsMode;
+        /// <summary>The drawing behaviour the tool manager picks the instrument's drawings by (the chart's sync mode).</summary>
+        public DrawingBehavior aggregationPeriod => this.SyncDrawingsMode;
         public ZoomSelectionTool RectZoom => this.ZoomSelection;
         public App.CumulativeCharts.RectangleSelectTool Selection => this.ClickOverlay;
         public App.CumulativeCharts.EraserTool Eraser => this.InfoOverlay;

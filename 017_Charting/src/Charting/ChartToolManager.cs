@@ -12,6 +12,8 @@ using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
 using CreationMode = ChartTools.CreationMode;
 using DrawingState = ChartTools.DrawingState;
+using SnapModeFactory = Charting.SnapBehaviorFactory;
+using DataProcessor = Charting.ChartActionProcessor;
 
 namespace Charting
 {

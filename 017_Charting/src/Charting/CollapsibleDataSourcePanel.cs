@@ -15,7 +15,7 @@ namespace Charting
     /// <summary>
     /// Кнопка пользовательского источника данных
     /// </summary>
-    class CollapsibleDataSourcePanel : DataSourcePanel
+    class CollapsibleDataSourcePanel : IInstrumentView
     {
         private bool isCollapsed;
         private bool isArrowHovered;

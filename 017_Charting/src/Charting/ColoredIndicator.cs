@@ -7,6 +7,7 @@ using System.Drawing;
 using ChartObject = Indicators.ScriptIndicator;
 using ChartIndicator = Indicators.IndicatorBase;
 using IndicatorBase = Indicators.IScriptItem;
+using ChartHost = Charting.IChartHost;
 
 namespace Charting
 {

@@ -61,7 +61,7 @@ namespace Charting
             {
                 return base.ProcessMouseDown(e);
             }
-            return bkl.TryToggle(IsLeftClick: true);
+            return bkl.TryToggle(useValidation: true);
         }
 
         public override bool ProcessMouseMove(ChartHitMouseEventArgs e)

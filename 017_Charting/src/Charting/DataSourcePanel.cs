@@ -12,6 +12,9 @@ using AppHost;
 using AllowedState = App.Trading.MultiInstruments.DataTelroNexte;
 using InstrumentDefinition = global::Trading.Orders.IInstrument;
 using App.Shared;
+// The box's quote source is the instrument's data-source watcher, and its info that watcher's.
+using QuoteSource = App.Trading.MultiInstruments.InstrumentDataSourceWatcher;
+using SourceInfo = App.Trading.MultiInstruments.DataSourceInfo;
 
 namespace Charting
 {

@@ -53,5 +53,6 @@ namespace Accounts2
         List<Account> GetFilteredAccounts(bool addMAM = true,bool addLinked = true, bool addSpread=false);
         List<Account> GetAccounts(bool addMAM, bool addLinked, bool addSpread);
         Account GetByAccountLogin(string login);
+        Account GetAccountByLogin(string login);
     }
 }

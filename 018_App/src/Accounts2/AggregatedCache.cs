@@ -330,6 +330,7 @@ namespace Accounts2
         /// The account shown under this login (an account without its own login goes by its id).
         /// </summary>
         public Account GetByAccountLogin(string login) => GetAccounts().Find(a => a.AccountLogin == login);
+        public Account GetAccountByLogin(string login) => GetByAccountLogin(login);
 
         public List<Account> GetFilteredAccounts(bool addMAM = true, bool addLinked = true, bool addSpread = false)
         {

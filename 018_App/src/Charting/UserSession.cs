@@ -10,7 +10,7 @@ namespace Charting
 	/// function rights of the user. Every member reads the current state, so the object stays valid
 	/// across reconnects.
 	/// </summary>
-	public class UserSession
+	public partial class UserSession
 	{
 		private static readonly UserSession current = new UserSession();
 
@@ -122,6 +122,7 @@ namespace Charting
 		public bool HasAccountFunction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool IsEnabled(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool IsEnabled(string name) { return this.IsFunctionAllowed(name); }
+		public bool IsForbidden(string name, Account account) { return !this.IsFunctionAllowed(name, account); }
 		public bool AreFunctionsEnabled(string name) { return this.IsFunctionAllowed(name); }
 		public bool IsOptionEnabled(string name) { return this.IsFunctionAllowed(name); }
 		public bool IsFunctional(string name) { return this.IsFunctionAllowed(name); }

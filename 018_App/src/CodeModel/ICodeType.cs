@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using ICSharpCode.SharpDevelop.Dom;
 using ICSharpCode.TextEditor.Document;
+using ICompilationUnitInfo = CodeModel.IParseInfo;
 
 namespace CodeModel
 {

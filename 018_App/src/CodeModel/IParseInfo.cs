@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ICSharpCode.SharpDevelop.Dom;
+using IRootScope = CodeModel.IUsingScope;
 
 namespace CodeModel
 {

@@ -35,6 +35,8 @@ namespace OrderTypes
 
         public User Account => this.CurrentUser;
 
+        public User GetUser() => this.CurrentUser;
+
         public string UserName => this.Login;
 
         public void SetLogin(string login)

@@ -575,6 +575,11 @@ namespace OrderTypes
 
 		public double GetRealizedProfit() => RealizedPl;
 
+		public double GetPosAmount() => (double)Amount;
+
+		/// <summary>The instrument keeps one net position an account (netting), not one a trade.</summary>
+		public bool IsNetPosition() => Instrument != null && Instrument.TradingPositionType == com.TalnoNor.Trading.cache.TradingPositionType.OnePosition;
+
 		public ProtectiveOrder GetStopLossOrder() => StopLossOrder;
 
 		public ProtectiveOrder GetTakeProfitOrder() => TakeProfitOrder;

@@ -149,6 +149,9 @@ namespace OrderTypes
 		// The order number or position id.
 		public string GetId() => this.PositionId;
 
+		/// <summary>The key of the item's table row (its id).</summary>
+		public string GetItemId() => this.PositionId;
+
 		public double GetStrikePrice() => this.StrikePrice;
 
 		public DateTime GetCreationTime() => this.CreatedAt;
@@ -158,6 +161,14 @@ namespace OrderTypes
 		public DataCache2 GetDataCache() => this.dataCache;
 
 		public DataCache2 GetConnection() => this.dataCache;
+
+		public DataCache2 GetOwnerCache() => this.dataCache;
+
+		public IInstrument GetTradingInstrument() => this.instrument;
+
+		public string GetUniqueId() => this.PositionId;
+
+		public string GetInstrumentFullName() => this.FullName;
 
 		public ProductType ProductType => this.ProductCategory;
 

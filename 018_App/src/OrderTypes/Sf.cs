@@ -1467,6 +1467,14 @@ namespace OrderTypes
 
         public int GetOrderType() => this.OrderType;
 
+        public int Type => this.OrderType;
+
+        public string Id => this.PositionId;
+
+        public LorbeVik.Cache.Orders.OrderStatus GetStatus() => this.Status;
+
+        public double GetTrailingDistance() => this.TrailingOffset;
+
         public LorbeVik.Cache.Orders.OrderStatus GetOrderStatus() => this.Status;
 
         public int GetTimeInForce() => this.TimeInForce;

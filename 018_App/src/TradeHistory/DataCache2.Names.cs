@@ -36,6 +36,9 @@ namespace TradeHistory
 		public IOrderBook GetPositions() { return OpenOrdersCache; }
 		public IOrderBook GetTradeHistory() { return OpenOrdersCache; }
 
+		/// <summary>The connection's working order of that id (null when there is none).</summary>
+		public OrderTypes.ProtectiveOrder FindOrder(string orderId) { return OpenOrdersCache?.FindOrder(orderId); }
+
 		/// <summary>
 		/// The connection's users as the account rows reach them: GetUsers().GetCurrentUser() is the
 		/// user logged in on this connection.
@@ -51,6 +54,10 @@ namespace TradeHistory
 
 		public DataCache2 GetUsers() { return this; }
 		public User GetCurrentUser() { return LoginInfo?.CurrentUser; }
+
+		/// <summary>The connection's login session (who is logged in).</summary>
+		public OrderTypes.LoginSession GetCurrentSession() { return LoginInfo; }
+		public OrderTypes.LoginSession GetLoginInfo() { return LoginInfo; }
 
 		public IAccountRepository GetAccounts() { return AccountCache; }
 		public IAccountRepository Accounts() { return AccountCache; }

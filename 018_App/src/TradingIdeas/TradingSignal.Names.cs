@@ -13,6 +13,14 @@ namespace TradingIdeas
     {
         public GAIB GetInstrument() { return Instrument; }
 
+        /// <summary>
+        /// The part of the signal resolved after its message arrives: the instrument (null until
+        /// ResolveInstrument has found it), and the loading of it.
+        /// </summary>
+        public GAIB GetDetails() { return Instrument; }
+
+        public System.Threading.Tasks.Task LoadDetailsAsync() { return ResolveInstrument(); }
+
         public double TakeProfit => TakeProfitPrice;
 
         public double StopLoss => StopLossPrice;

@@ -83,7 +83,10 @@ namespace App.Alerts
         private Label expirationLabel;
         private Label afterExecuteLabel;
         private Label messageLabel;
-        private Size controlSize;
+        /// <summary>The size of every input column (set once, by the static constructor).</summary>
+        private static Size controlSize;
+        /// <summary>The screen's designer components (disposed with the screen).</summary>
+        private System.ComponentModel.IContainer components;
         private InfoIconControl orderEntryInfoControl;
         private Panel buttonsPanel;
         private Panel contentPanel;

@@ -30,6 +30,8 @@ using static com.TalnoNor.Trading.util.Utils;
 using InfoLabel2 = InfoLabels.ValueLabel;
 using PropertyBag = AlertSettings.AlertSettingsBase;
 using AlertManager = AlertManagement.AlertManager;
+// The account details panel (its static IsAccountLinking), not the Utils constant of that name.
+using AccountDetailsPanel = App.Panels.AccountDetailsPanel;
 
 namespace App.Alerts
 {
@@ -998,9 +1000,9 @@ namespace App.Alerts
         {
             switch (alert.Settings.GetAlertType())
             {
-                case AlertType.LastPrice:
-                case AlertType.BidPrice:
-                case AlertType.AskPrice:
+                case AlertType.Last:
+                case AlertType.Bid:
+                case AlertType.Ask:
                     // Price types use the instrument's precision and point size as the step. The
                     // default value is the current price for the account. When the price is NaN,
                     // MinimumPointSize is used and pushed into the alert explicitly, since that
@@ -1038,7 +1040,7 @@ namespace App.Alerts
                     break;
                 // Percent input: two decimals, step 0.01. It defaults to the instrument's current
                 // change, or 0.01 when there is none.
-                case AlertType.ChangePercent:
+                case AlertType.ChangePR:
                     {
                         valueNumeric.SetMinimum(decimal.MinValue);
                         valueNumeric.SetMaximum(decimal.MaxValue);

@@ -139,8 +139,8 @@ namespace App.ConnectionSetup
 
 			_newConlabel.PopupOpen += new System.EventHandler(_newConnamelabel_PopupOpen);
 
-			__n0ead150e3e23c56e268780c2.__ne75b780c34e260330f499906 contextMenu = new __n0ead150e3e23c56e268780c2.__ne75b780c34e260330f499906();
-			contextMenu.Renderer = (ToolStripRenderer)__nace610bb5dc23c8bbc321a66.__nd77fe6756dc6cc75c1564e32.__n7339d11ae3a91f3d33124685();
+			ChartActionToolStrip contextMenu = new ChartActionToolStrip();
+			contextMenu.Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current();
 
 			contextMenu.Opening += new System.ComponentModel.CancelEventHandler(ContextMenuStrip_Opening);
 
@@ -160,7 +160,7 @@ namespace App.ConnectionSetup
 
 			contextMenu.Items.Add(_removeItem);
 
-			__n0ead150e3e23c56e268780c2.__ne75b780c34e260330f499906.__nb969d733abe28bfc04fd14ca(contextMenu.Items);
+			ChartActionToolStrip.UpdateSeparators(contextMenu.Items);
 
             _conntable.ContextMenuStrip = contextMenu;
          
@@ -266,7 +266,7 @@ namespace App.ConnectionSetup
                 _removeItem.Visible = !userSetting.isDefaultConnection;
             }
 
-            __n0ead150e3e23c56e268780c2.__ne75b780c34e260330f499906.__nb969d733abe28bfc04fd14ca(_conntable.ContextMenuStrip.Items);
+            ChartActionToolStrip.UpdateSeparators(_conntable.ContextMenuStrip.Items);
         }
 		#endregion
 
@@ -1052,7 +1052,7 @@ namespace App.ConnectionSetup
 
         public void ApplyLocalizedText()
         {
-            _conntable.Font = Font = ThemeManager.Current().__na886657dbecae35fa385a273().__n2a3ba2e6e4affeaa5c966bfa();
+            _conntable.Font = Font = ThemeManager.Current().GetFonts().GetRegularFont();
             Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.FormCaption");
             _newConlabel.Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.AddNewButton");
             _acceptButton.Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.OKButton");

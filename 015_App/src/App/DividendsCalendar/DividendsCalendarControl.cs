@@ -33,6 +33,7 @@ using TableRow = QuickTableControls.TableRow;
 
 namespace App.DividendsCalendar
 {
+	using static ITableItem2.TableItemExtensions;
 	public class DividendsCalendarControl : UserControl, IXmlReader, ICustomPropertiesHolder
 	{
 		private ApplicationPanelBase applicationPanel;

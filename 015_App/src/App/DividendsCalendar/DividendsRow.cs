@@ -66,7 +66,7 @@ namespace App.DividendsCalendar
         /// <summary>
         /// Returns null after Dispose, because item is cleared there.
         /// </summary>
-        public override Instruments2.GAIB GetCurrentInstrument()
+        public override GAIB GetCurrentInstrument()
         {
             if (item is null)
                 return null;
@@ -79,7 +79,7 @@ namespace App.DividendsCalendar
         private __n162bae62d219b375fa2ecb22.DividendsItem item;
         private bool disposed;
 
-        private bool MatchesTradingExchange(Instruments2.GAIB instrument)
+        private bool MatchesTradingExchange(GAIB instrument)
         {
             return instrument.TradingExchange == item.__n3aa31afa320c1cc17aba6b32();
         }

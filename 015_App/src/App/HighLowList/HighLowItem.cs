@@ -18,9 +18,9 @@ namespace App.HighLowList
         public string ItemId => itemId.ToString();
 
         private readonly __n182422cf9a34eaacb62a5bc5.HighLowData highLow;
-        private readonly Instruments2.GAIB fallbackInstrument;
+        private readonly GAIB fallbackInstrument;
 
-        public HighLowItem(__n182422cf9a34eaacb62a5bc5.HighLowData data, Instruments2.GAIB instrument, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        public HighLowItem(__n182422cf9a34eaacb62a5bc5.HighLowData data, GAIB instrument, Core2.SessionSettings sessionSettings) : base(sessionSettings)
         {
             itemId = nextId;
             nextId++;

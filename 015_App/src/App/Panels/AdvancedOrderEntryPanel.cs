@@ -6,7 +6,7 @@ namespace App.Panels
     /// To be used for Order Entry Panel.
     /// </summary>
     [Controls2.ScreenNameAttribute("AdvancedOEPanel")]
-    public class AdvancedOrderEntryPanel : ApplicationPanelBase
+    public partial class AdvancedOrderEntryPanel : ApplicationPanelBase
     {
         #region Public Propeties
 

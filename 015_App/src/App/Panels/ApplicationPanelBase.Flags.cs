@@ -65,6 +65,25 @@ namespace App.Panels
         protected bool zjz { get { return IsInitializing; } set { IsInitializing = value; } }
         protected bool zjt { get { return HasSavedSettings; } }
 
+        // The same two under the names the popup panels use (TotalPanel's constructor takes the same steps).
+        protected bool IsLoading { get { return IsInitializing; } set { IsInitializing = value; } }
+        protected bool HasDefaultSettings { get { return HasSavedSettings; } }
+
+        /// <summary>The header's buttons under the names the popup panels use (= the Allow flags the header reads).</summary>
+        public virtual bool MaximizeButtonVisible { get { return AllowMaximize; } set { AllowMaximize = value; } }
+        public virtual bool MinimizeButtonVisible { get { return AllowMinimize; } set { AllowMinimize = value; } }
+        public virtual bool DockButtonVisible { get { return AllowDock; } set { AllowDock = value; } }
+        public virtual bool UndockButtonVisible { get { return AllowFloat; } set { AllowFloat = value; } }
+        /// <summary>The header's "save as default" and "more" buttons show.</summary>
+        public virtual bool SaveAsDefaultVisible { get; set; } = true;
+        public virtual bool MoreButtonVisible { get; set; } = true;
+        /// <summary>A pinned panel stays where it is maximized.</summary>
+        public virtual bool PinAtMaximizePosition { get; set; }
+
+        // Panel state flags the panels set in their constructors under hashed names only (the side panels,
+        // the instrument details and order entry panels); no readable flag of the base is known to be one of them.
+        protected bool zby, zbx, zcg, zch, zcu, zdk, zdp, zdq, zff, zfg, zfh, zfi, zhr, agkr;
+
         /// <summary>The control that gets the focus when the panel is activated.</summary>
         public virtual Control DefaultFocusControl { get; set; }
 

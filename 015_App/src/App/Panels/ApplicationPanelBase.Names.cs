@@ -23,6 +23,13 @@ namespace App.Panels
             set { PositionStore = value; }
         }
 
+        /// <summary>The panel's application context under its hashed name (= application; the operation panel sets it to the one it is given).</summary>
+        protected Core2.AppContext zju
+        {
+            get { return application; }
+            set { application = value; }
+        }
+
         /// <summary>The panel's search box under the name the list panels use (= findTarget).</summary>
         protected SearchControl _searchControl
         {

@@ -12,6 +12,7 @@ namespace App.Panels
     using com.TalnoNor.Trading.history;
     using com.TalnoNor.Trading.util;
     using Instruments2;
+    using Condition2 = OrderTypes.Condition;
 
     [Controls2.ScreenName("FilledOrdersPanel")]
     public partial class FilledOrdersPanel : ApplicationPanelBase
@@ -177,7 +178,7 @@ namespace App.Panels
             this.PositionStore.GroupTotalCallback = CalculateGroupTotal;
             this.PositionStore.CollectUpdateColumns();
 
-            this.loadingIndicator = new LoadingIndicators.LoadingIndicator(this.PositionStore);
+            this.loadingIndicator = new Positions.WaitingController(this.PositionStore);
 
             tradeSelector = new OrderEntry2.NewTradeSelector(false, true);
             // AutoLoad is off so data loads only through ReloadRequested.

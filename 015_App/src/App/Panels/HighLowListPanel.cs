@@ -984,6 +984,7 @@ namespace App.Panels
         private List<Utils.BoolValue> symbolLookupExchangesBoolValueListPreselect;
         private QuickTable currentColumns;
         private QuickTable tempColumns;
+        private QuickTable activeTable;
         private InstrumentDescription currentSymbol;
     }
 }

@@ -148,7 +148,7 @@ namespace App.Panels
             base.RecalculateTotal();
         }
 
-        public override Instruments2.GAIB getInstrument()
+        public override GAIB getInstrument()
         {
             if (this._lTbl.SelectedRows.Count == 0) return null;
 

@@ -19,6 +19,8 @@ using OrderEntry2;
 using QuickTableControls;
 using Resources;
 using ApplicationHost = Charting.UserSession;
+using LoadingIndicator = Positions.WaitingController;
+using Condition2 = OrderTypes.Condition;
 
 namespace App.Panels
 {

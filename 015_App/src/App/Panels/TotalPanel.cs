@@ -6,6 +6,7 @@ using com.TalnoNor.Trading.cache;
 using AccountLookup;
 using RssManagement;
 using Screens;
+using PanelFormBase = App.Panels.ApplicationPanelBase;
 
 namespace App.Panels // 命名空间
 {

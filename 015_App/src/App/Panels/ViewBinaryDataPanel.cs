@@ -81,7 +81,7 @@ namespace App.Panels
 
 		private void OnGetClick(object sender, EventArgs e)
 		{
-			Instruments2.GAIB instrument = wvf.SelectedInstrument;
+			GAIB instrument = wvf.SelectedInstrument;
 			if (instrument == null)
 			{
 				return;

@@ -13,6 +13,13 @@ namespace App.Runtime {
         public SolidBrush GetImpulseBuyOverflowBrush() { return ScalperImpulseBuyBarOverflowBrush; }
         public SolidBrush GetImpulseSellOverflowBrush() { return ScalperImpulseSellBarOverflowBrush; }
 
+        private SolidBrush loggedUserBrush;
+        private SolidBrush notOwnerUserBrush;
+
+        /// <summary>The user icon of an account node: the logged-in user's accounts, and the others.</summary>
+        public SolidBrush LoggedUserBrush() { return loggedUserBrush; }
+        public SolidBrush DefaultUserBrush() { return notOwnerUserBrush; }
+
         /// <summary>The 1-px border of a popup window.</summary>
         public Pen BorderPen() { return WindowBorderDefaultPen; }
 

@@ -3177,6 +3177,8 @@ namespace App.Runtime {
             // The same ordering rule applies here: UnselectedBorderBrush must be assigned on the
             // line before.
             this.EntitlementProgressBarUnselectedBorderPen = new Pen(this.EntitlementProgressBarUnselectedBorderBrush);
+            this.loggedUserBrush = new SolidBrush(colors.AccountLookupLoggedColor);
+            this.notOwnerUserBrush = new SolidBrush(colors.AccountLookupNotOwnerColor);
         }
 
         /// <summary>

@@ -625,6 +625,23 @@ namespace App.DataSource
 
 			return instruments;
 		}	
+	/// <summary>
+	/// The strikes of an option class on its route (its real option instruments), of one contract of
+	/// the underlier when contractTradableId is given.
+	/// </summary>
+	public List<IInstrument> GetStrikes(string optionInstrumentId, int optionRouteId, string contractTradableId = null)
+		{
+			IEnumerable<IInstrument> items = from ins in GetInstrumentsByIdAndRoute(optionInstrumentId, optionRouteId)
+											 where ins.OptionType == OptionTypeEnum.None && ins.InstrType == InstrumentTypeEnum.OPTIONS
+											 select ins;
+			if (!string.IsNullOrEmpty(contractTradableId))
+			{
+				items = from ins in items
+						where ins.ForwardBaseInstrument?.TradableId == contractTradableId
+						select ins;
+			}
+			return items.ToList();
+		}
 	public List<IInstrument> GetCachedInstrumentsByTradableId(string tradableID)
 	{
 	    if (!instrumentsByTradableId.TryGetValue(tradableID, out var value)) return new List<IInstrument>();

@@ -3370,6 +3370,8 @@ namespace Trading.Orders
             return Localizer.GetString(("ProductType." + productType));
         }
 
+        public static string FormatProductType(IInstrument instrument, ProductType productType) => GetProductTypeName(instrument, productType);
+
         public static ProductType GetDefaultProductType(IInstrument instrument, Account account = null)
         {
             if (instrument == null)

@@ -165,6 +165,8 @@ public class InstrumentQuoteState3
 	}
 	// The quote delays of the instrument's day (DayStats).
 	public QuoteDelaySettings GetDayInfo() { return DayStats; }
+	public double? GetHigh52() { return FiftyTwoWeekHighPrice; }
+	public double? GetLow52() { return FiftyTwoWeekLowPrice; }
 	private bool? isHalted;
 	public bool? IsHalted
 	{

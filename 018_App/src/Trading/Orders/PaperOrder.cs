@@ -593,7 +593,7 @@ namespace Trading.Orders
                 // when the constructor was given no instrument.
                 var quote = _instrument.GetLastQuote(QuoteValid.Valid);
                 if (quote != null)
-                    return BuySell != 10000 ? quote.BidSpread(Account, Instrument) : quote.AskSpread(Account, Instrument);
+                    return BuySell != 10000 ? quote.BidSpread(Account, Instrument, true) : quote.AskSpread(Account, Instrument, true);
                 return 0;
             }
         }
@@ -946,10 +946,10 @@ namespace Trading.Orders
           switch (PriceBasis)
           {
             case PriceSource.Bid:
-              Price = (double) instrument.CalculatePrice(lastQuote.BidSpread(Account, instrument), (decimal) PriceAdjustment, false);
+              Price = (double) instrument.CalculatePrice(lastQuote.BidSpread(Account, instrument, true), (decimal) PriceAdjustment, false);
               break;
             case PriceSource.Ask:
-              Price = (double) instrument.CalculatePrice(lastQuote.AskSpread(Account, instrument), (decimal) PriceAdjustment, false);
+              Price = (double) instrument.CalculatePrice(lastQuote.AskSpread(Account, instrument, true), (decimal) PriceAdjustment, false);
               break;
             case PriceSource.Last:
               Price = (double) instrument.CalculatePrice(instrument.Level1.getLastPrice(Account, true), (decimal) PriceAdjustment, false);

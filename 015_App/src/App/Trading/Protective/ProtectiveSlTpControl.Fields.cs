@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
-using RiskCalculation;
 
 namespace App.Trading.Protective
 {
@@ -19,8 +18,6 @@ namespace App.Trading.Protective
         private AdvancedLabel maxRiskLabel;
 
         private NumericInput maxRiskInput;
-
-        private readonly RiskCalculator calculator;
 
         private readonly ProtectiveOrdersMode panelMode;
 

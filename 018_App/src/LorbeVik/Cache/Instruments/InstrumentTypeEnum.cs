@@ -10,6 +10,10 @@ namespace LorbeVik.Cache.Instruments
     public enum InstrumentTypeEnum
     {
         INS_HISTORY = -99,
+        // The symbol lookup's own entries, never sent to the server: the "all types" key of the type
+        // filter and counts (Null), and the type of the lookup's "All" entry of non-fixed instruments.
+        Null = -2,
+        NON_FIXED = -3,
         UNKNOWN = -1,
         GENERAL = 0,
         FOREX = 1,

@@ -23,6 +23,8 @@ namespace com.TalnoNor.Trading.controls
     public enum DataSourceCommand
     {
         FillInfo,
+        // The data source panel's name of the same command (fill the caller's info buffers).
+        GetInfoBufferInfo = FillInfo,
     }
 
     [Obfuscation(Exclude = true, ApplyToMembers = true)]

@@ -412,6 +412,20 @@ namespace com.TalnoNor.Trading.message
 		}
 
 		/// <summary>
+		/// With applySpread the bid or ask with the account's spread plan (as above), without it the
+		/// raw quote (a position's price without the spread beside its price with it).
+		/// </summary>
+		public double BidSpread(cache.Account acc, IInstrument ins, bool applySpread)
+		{
+			return applySpread ? BidSpread(acc, ins) : Bid;
+		}
+
+		public double AskSpread(cache.Account acc, IInstrument ins, bool applySpread)
+		{
+			return applySpread ? AskSpread(acc, ins) : Ask;
+		}
+
+		/// <summary>
 		/// Picks the price by history type: 1 gives the bid and 1000 gives the ask, spread-adjusted
 		/// only when the account's plan is not empty for this instrument. Any other type defers to
 		/// the instrument's level 1 last price. A null instrument gives NaN.

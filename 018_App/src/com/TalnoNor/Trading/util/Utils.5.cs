@@ -218,6 +218,7 @@ namespace com.TalnoNor.Trading.util
         public static double GetValueOrDefault(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
         public static double nullToZero(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
         public static double ReplaceNaN(double value) { return Utils.ValueOrDefault(value, 0d); }
+        public static double ReplaceNaN(double value, double replacement) { return Utils.ValueOrDefault(value, replacement); }
         public static double Round(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
 
         /// <summary>

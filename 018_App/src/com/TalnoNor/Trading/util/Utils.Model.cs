@@ -98,6 +98,11 @@ namespace com.TalnoNor.Trading.util
             }
         }
 
+        // The same name under the lookup's and the trade rows' names.
+        public static string InstrumentTypeToString(InstrumentTypeEnum type, bool isCfd) { return GetInstrumentCategory(type, isCfd); }
+
+        public static string GetInstrumentTypeName(InstrumentTypeEnum type, bool isCfd) { return GetInstrumentCategory(type, isCfd); }
+
         /// <summary>
         /// The label of a comparing symbol in a condition table: the operator sign for the
         /// comparisons, the localized word for the text tests (as Condition.GetOperatorSymbol shows

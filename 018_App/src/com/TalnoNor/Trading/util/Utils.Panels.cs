@@ -48,6 +48,38 @@ namespace com.TalnoNor.Trading.util
 
         public static System.Drawing.Pen CreatePen(System.Drawing.Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
 
+        /// <summary>The decimal places of a value (GetDecimalPlaces).</summary>
+        public static int GetPrecision(decimal value) { return Utils.GetDecimalPlaces(value); }
+
+        public static int GetPrecision(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
+
+        /// <summary>
+        /// The confirmation settings under the names the orders and positions panels pass by ref to
+        /// their "do not ask again" check boxes: cancelling orders, reversing positions.
+        /// </summary>
+        public static ref bool ConfirmOrderCanceling => ref Utils.confirmOrderCancel;
+
+        public static ref bool needUseOrderPopupRouting => ref Utils.confirmReversePosition;
+
+        /// <summary>Whether stop loss and take profit are entered as offsets (GetSltpOffsetMode).</summary>
+        public static bool UseOffsetStops() { return Utils.GetSltpOffsetMode(); }
+
+        public static bool IsOffsetModeDefault() { return Utils.GetSltpOffsetMode(); }
+
+        public static bool UseRelativeSlTp() { return Utils.GetSltpOffsetMode(); }
+
+        /// <summary>The user's view of offsets (ticks, points ...) under the order entries' names (OffsetMode).</summary>
+        public static OffsetModeView DefaultOffsetMode { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
+
+        public static OffsetModeView OffsetModeView { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
+
+        /// <summary>Whether a stop loss gets a stop-limit leg (IsStopLimitEnabled), and the limit's distance in ticks.</summary>
+        public static bool IsDefaultStopLossLimit() { return Utils.IsStopLimitEnabled(); }
+
+        public static int DefaultStopLossLimitOffset { get { return Utils.StopLimitOffset; } }
+
+        public static int DefaultStopLimitOffset { get { return Utils.StopLimitOffset; } }
+
         public static DateTime GetServerTimeUtc() { return Utils.ServerUtcTime; }
 
         public static DateTime GetCurrentTimeUtc() { return Utils.ServerUtcTime; }

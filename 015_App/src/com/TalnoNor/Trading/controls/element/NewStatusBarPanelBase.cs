@@ -59,6 +59,12 @@ namespace com.TalnoNor.Trading.controls.element
             set { _panelRect = value; }
         }
 
+        /// <summary>The panel's slot on the bar (Bounds, which the bar sets before it draws the panel).</summary>
+        protected Rectangle itemBorders
+        {
+            get { return Bounds; }
+        }
+
         /// <summary>The panel's tooltip text.</summary>
         public string ToolTipText
         {

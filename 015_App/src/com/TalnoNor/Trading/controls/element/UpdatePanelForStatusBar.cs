@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using TalnoNor.Workspaces;
 using StatusBar = OrderEntry2.StatusBarControl;
-using FormatStorage = AppPaths.FormatStorage;
+using FormatStorage = ChartStyles.BrushCache;
 
 namespace com.TalnoNor.Trading.controls.element
 {

@@ -1,0 +1,10 @@
+using Performance;
+
+namespace AccountPerformanceUi
+{
+    partial class AccountPerformanceChartControl
+    {
+        // The data the charts are filled from (UpdateData3).
+        private PerformanceDataProvider dataProvider;
+    }
+}

@@ -1,0 +1,32 @@
+using AccountLookup;
+
+namespace AccountSelection
+{
+    /// <summary>
+    /// The names under which the panels reach the selector's parts: its one account lookup (also
+    /// AccountLookup) and the flag set while the selection is being set by code.
+    /// </summary>
+    public partial class UserSelector
+    {
+        internal AccountLookup2 LookupBox
+        {
+            get { return usersLookup; }
+        }
+
+        internal AccountLookup2 AccountListBox
+        {
+            get { return usersLookup; }
+        }
+
+        internal AccountLookup2 AllSelectBox
+        {
+            get { return usersLookup; }
+        }
+
+        /// <summary>True while SetAccounts sets the selection, so a panel can tell its own change from the user's.</summary>
+        public bool IsPopulating
+        {
+            get { return blockInternalAccountChangeEvent; }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace App.Panels
+{
+    /// <summary>
+    /// The order entry the panel hosts (EntryControl) under the names its callers read it by: the
+    /// positions and watch-list panels (OrderEntryControl), the chart (OrderEntry), the option chain (Entry).
+    /// </summary>
+    public partial class AdvancedOrderEntryPanel
+    {
+        public global::OrderEntry.AdvancedOrderEntry OrderEntryControl => advancedOE;
+
+        public global::OrderEntry.AdvancedOrderEntry OrderEntry => advancedOE;
+
+        public global::OrderEntry.AdvancedOrderEntry Entry => advancedOE;
+    }
+}

@@ -1,0 +1,9 @@
+namespace App.Trading.Protective
+{
+    public partial class ProtectiveOrdersPanel
+    {
+        // The risk calculator's common parameters above the order fields (it shares the SL/TP
+        // control's calculator).
+        private ProtectiveSlTpCommonParamsControl commonParamsControl;
+    }
+}

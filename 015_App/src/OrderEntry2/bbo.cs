@@ -1,0 +1,9 @@
+namespace OrderEntry2
+{
+    /// <summary>How a ValueBar grows: from its left edge (Left) or from its centre to either side (Centered).</summary>
+    public enum bbo
+    {
+        Left = 0,
+        Centered = 1
+    }
+}

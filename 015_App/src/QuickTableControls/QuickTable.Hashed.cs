@@ -1,0 +1,97 @@
+namespace QuickTableControls
+{
+    /// <summary>
+    /// Table members under the hashed (and other) names the panels use.
+    /// </summary>
+    public partial class QuickTable
+    {
+        /// <summary>The count label's writer (= AmountText; the panels set it to their SetAmountText).</summary>
+        public AmountTextHandler qdi
+        {
+            get { return AmountText; }
+            set { AmountText = value; }
+        }
+
+        /// <summary>The scroll bars are hidden (saved as the panel's "HideScrollBar" property).</summary>
+        public bool qiw
+        {
+            get { return hideScrollBars; }
+            set { hideScrollBars = value; }
+        }
+
+        /// <summary>A refill of the rows begins (= BeginUpdate: the table sorts and repaints once, at qtr).</summary>
+        public void qts()
+        {
+            BeginUpdate();
+        }
+
+        /// <summary>The refill ends (= EndUpdate).</summary>
+        public void qtr(object state)
+        {
+            EndUpdate(state);
+        }
+
+        /// <summary>True while the rows are refilled (= IsUpdating).</summary>
+        public bool avul
+        {
+            get { return IsUpdating; }
+            set { IsUpdating = value; }
+        }
+
+        /// <summary>Drops all rows before a refill (= ResetRows).</summary>
+        public void qox()
+        {
+            ResetRows();
+        }
+
+        /// <summary>The row of an item, made when the table has none (= GetOrCreateRow).</summary>
+        public TableRow qpf(GridItem item)
+        {
+            return GetOrCreateRow(item);
+        }
+
+        /// <summary>Turns a group's key into the text its group row shows (the details panels localize their group keys).</summary>
+        public System.Func<string, string> GroupTextProvider
+        {
+            get { return groupKeyFormatter; }
+            set { groupKeyFormatter = value; }
+        }
+
+        public System.Func<string, string> GetGroupValueToStringFunc
+        {
+            get { return groupKeyFormatter; }
+            set { groupKeyFormatter = value; }
+        }
+
+        /// <summary>How a column is picked for resizing (by its header splitter only, or by its border too).</summary>
+        public ColumnSelectMode ColumnSelectMode
+        {
+            get { return columnSelectMode; }
+            set { columnSelectMode = value; }
+        }
+
+        /// <summary>Rows can be dragged (= AllowRowDrag).</summary>
+        public bool EnableDragItems
+        {
+            get { return AllowRowDrag; }
+            set { AllowRowDrag = value; }
+        }
+
+        // Switches the panels set right after creating a table and that nothing of the table is known
+        // to read under another name; kept as set.
+        public bool qdn { get; set; }
+        public bool qdt { get; set; }
+        public bool qdv { get; set; }
+        public bool qdz { get; set; }
+        public bool qeb { get; set; }
+        public bool qec { get; set; }
+        public bool qhw { get; set; }
+        public bool qil { get; set; }
+        public int qiq { get; set; }
+        public bool qir { get; set; }
+        public bool qjs { get; set; }
+        public bool qjw { get; set; }
+        public bool qkm { get; set; }
+        public bool qkx { get; set; }
+    }
+}
