@@ -11,3 +11,7 @@ namespace __n82ec3be4aa82f744fbf38ebd { }
 namespace __n4d7058b255da3cec590db0c7 { }
 namespace __n47aad0e00e4dd8088fc2d12d { }
 namespace __n4213259fa8c174876b80601c { }
+
+// Imported by the data-source box (Charting/DataSourcePanel.cs); its types (018 DataSources/) do not
+// compile yet, so the namespace would vanish from the build with them.
+namespace DataSources { }

@@ -6,6 +6,7 @@ namespace CbRates { }
 namespace CodeCompletion { }
 namespace CodeFormatting { }
 namespace CodeModel { }
+namespace DataSources { }
 namespace ExternalLinks { }
 namespace LorbeVik.Base { }
 namespace LorbeVik.Cache.Enums { }

@@ -83,7 +83,7 @@ namespace AccountImport {
 				return importItem;
 			}
 			Core2.AppContext appContext = Core2.AppContext.AppSession();
-			return new ImportAccountOperationItem(new AccountOperationItemData(), appContext.GetCurrentTimeId());
+			return new ImportAccountOperationItem(new AccountOperationItemData(), appContext.GetSettings());
 		}
 
 		public ItemUpdateResult TryUpdateItemValue(ImportAccountOperationItem item, int columnIndex, string value) {

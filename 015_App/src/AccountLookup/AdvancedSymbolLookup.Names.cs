@@ -3,7 +3,7 @@ using Resources;
 namespace AccountLookup
 {
     /// <summary>
-    /// The lookup's members under the names the instrument details panel and the order entry call them by.
+    /// The lookup's members under the names the instrument details panel and the order entries call them by.
     /// </summary>
     public partial class AdvancedSymbolLookup
     {
@@ -18,6 +18,18 @@ namespace AccountLookup
         public void ResetInstrument(TradableInstrument lastSymbol, bool selectAll)
         {
             ResetLookup(lastSymbol, selectAll);
+        }
+
+        /// <summary>ResetLookup under the order entry's name.</summary>
+        public void Reset(TradableInstrument lastSymbol, bool selectAll)
+        {
+            ResetLookup(lastSymbol, selectAll);
+        }
+
+        /// <summary>The lookup's model (DataProvider).</summary>
+        public InstrumentDataProvider LookupDataProvider
+        {
+            get { return DataProvider; }
         }
 
         /// <summary>LoadThemeResources: reloads the theme's icons, pens and brushes and repaints.</summary>

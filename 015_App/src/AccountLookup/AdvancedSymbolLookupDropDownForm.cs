@@ -1700,7 +1700,7 @@ namespace AccountLookup
 				this.isWasChanged = false;
 				List<string> exchanges = null;
 				List<InstrumentTypeEnum> instrumentTypes = null;
-				if (this.HasNonFixedInstruments && Core2.AppContext.AppSession().AccountData.IsConnected && Core2.AppContext.AppSession().AccountData.DCache.GetInstrumentStore() != null)
+				if (this.HasNonFixedInstruments && Core2.AppContext.AppSession().AccountData.IsConnected && Core2.AppContext.AppSession().AccountData.DCache.Instruments != null)
 				{
 					exchanges = new List<string>();
 					foreach (string exch in this.selectedExchange)

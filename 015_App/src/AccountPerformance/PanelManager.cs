@@ -52,6 +52,8 @@ using BinaryDbViewerPanel = App.Panels.ViewBinaryDataPanel;
 using PortfolioInstrumentPanel = App.Panels.PortfolioInstrumentsPanel;
 using MarketMakerController = App.Panels.MamManagerPanel;
 using MatrixControlV2 = App.Panels.MatrixPanel;
+using IpoCalendarPanel = App.Panels.IpoCalendarPanel;
+using TradingIdeasPanel = TradingIdeas.TradingIdeasPanelV2;
 
 namespace AccountPerformance
 {
@@ -1025,11 +1027,11 @@ typeof(TradeItem)
 				}
 				else if (name == "NAME_IPO_CALENDAR_PANEL")
 				{
-					return InitializeStandardPanel(new IpoCalendarPanel(ApplicationContext.TerminalContext(), ApplicationContext.TerminalContext().GetDataCache()), populate, show);
+					return InitializeStandardPanel(new IpoCalendarPanel(ApplicationContext.TerminalContext()), populate, show);
 				}
 				else if (name == "NAME_DIVIDENDS_CALENDAR_PANEL")
 				{
-					return InitializeStandardPanel(new DividendsCalendarPanel(ApplicationContext.TerminalContext(), ApplicationContext.TerminalContext().GetDataCache()), populate, show);
+					return InitializeStandardPanel(new DividendsCalendarPanel(ApplicationContext.TerminalContext()), populate, show);
 				}
 				else if (name == "NAME_HEATMAP_PANEL")
 				{

@@ -18,6 +18,11 @@ namespace AccountSelection
             get { return usersLookup; }
         }
 
+        internal AccountLookup2 LookupControl
+        {
+            get { return usersLookup; }
+        }
+
         internal AccountLookup2 AllSelectBox
         {
             get { return usersLookup; }

@@ -400,7 +400,7 @@ namespace Accounts
                     {
                         // Options and warrants use MaturityDate, and every other instrument type
                         // uses ExpDateReal.
-                        dateTime = ((currentOrder.GetInstrument().InstrType == InstrumentTypeEnum.OPT || currentOrder.GetInstrument().InstrType == InstrumentTypeEnum.WARRANT) ? currentOrder.GetInstrument().MaturityDate : currentOrder.GetInstrument().ExpDateReal);
+                        dateTime = ((currentOrder.GetInstrument().InstrType == InstrumentTypeEnum.OPTIONS || currentOrder.GetInstrument().InstrType == InstrumentTypeEnum.WARRANT) ? currentOrder.GetInstrument().MaturityDate : currentOrder.GetInstrument().ExpDateReal);
                     }
 
                     // Only years after 2000 are treated as a real expiry; anything earlier is

@@ -22,6 +22,7 @@ namespace Accounts
 		protected QuickTableControls.TableRow RowView { get { return Row; } }
 		protected QuickTableControls.TableRow fTable { get { return Row; } }
 		public QuickTableControls.TableRow OwnerRow { get { return Row; } }
+		protected QuickTableControls.TableRow OwnerTable { get { return Row; } }
 
 		protected SessionSettings Calculations { get { return sessionSettings; } }
 		protected SessionSettings calculations { get { return sessionSettings; } }

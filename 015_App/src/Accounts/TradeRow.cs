@@ -332,7 +332,7 @@ namespace Accounts
                         // Bonds and T-bills expire at their maturity date, and other instruments
                         // at ExpDateReal. DateTime.MinValue means no date, and the label shows it
                         // as empty.
-                        expirationDate = trade.TradeInstrument.InstrType == InstrumentTypeEnum.Bond || trade.TradeInstrument.InstrType == InstrumentTypeEnum.TBill
+                        expirationDate = trade.TradeInstrument.InstrType == InstrumentTypeEnum.BOND || trade.TradeInstrument.InstrType == InstrumentTypeEnum.TBILL
                             ? trade.TradeInstrument.MaturityDate
                             : trade.TradeInstrument.ExpDateReal;
                     }

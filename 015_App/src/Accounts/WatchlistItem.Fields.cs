@@ -9,6 +9,12 @@ namespace Accounts
 		private bool IsSubscribed { get; set; }
 
 		/// <summary>
+		/// Set when the row lets go of its subscriptions (ReleaseSubscriptions); quote and instrument events that
+		/// still arrive afterwards are ignored.
+		/// </summary>
+		private bool IsReleased { get; set; }
+
+		/// <summary>
 		/// The user may remove the row ("clear all" removes only these); rows that come with a loaded list are
 		/// created with false.
 		/// </summary>

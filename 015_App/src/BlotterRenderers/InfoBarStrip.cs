@@ -10,7 +10,7 @@ namespace BlotterRenderers
     using System.Drawing.Text;
     using System.Collections.Generic;
 
-    public class InfoBarStrip : ToolStrip, Resources.__nedcd7f000dc37cd1a53d757a, Resources.__n6c66def9cbe5f7eceb8dffaf, Resources.IPropertyProvider, AccountLookup.HeaderControl
+    public class InfoBarStrip : ToolStrip, Resources.IThemeable, global::Charting.ILocalizable, Resources.IPropertyProvider, AccountLookup.HeaderControl
     {
         public InfoBarStrip()
         {

@@ -20,7 +20,7 @@ using Screens;
 
 namespace ExchangeControls
 {
-    public class NotificationControl : UserControl, __nedcd7f000dc37cd1a53d757a, __n6c66def9cbe5f7eceb8dffaf
+    public class NotificationControl : UserControl, IThemeable, ILocalizable
     {
         private BrokerMessageInfo currentMessage;
         private bool showSelectPrompt;

@@ -41,6 +41,12 @@ namespace OffsetMode
             return name;
         }
 
+        /// <summary>The group's name, as the order rows show it (GetDisplayName).</summary>
+        public string GetName()
+        {
+            return name;
+        }
+
         /// <summary>The group combo of the report selectors lists the groups by name.</summary>
         public override string ToString()
         {

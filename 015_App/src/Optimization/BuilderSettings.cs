@@ -51,8 +51,8 @@ namespace Optimization
             if (entryAssembly != null)
                 entryDirectory = Path.GetDirectoryName(entryAssembly.Location);
 
-            outputDirectories[ProjectType.PPT_Indicator] = ProjectPaths.Indicators();
-            outputDirectories[ProjectType.PPT_ExpertAdvisor] = ProjectPaths.Experts();
+            outputDirectories[ProjectType.Indicator] = ProjectPaths.Indicators();
+            outputDirectories[ProjectType.Strategy] = ProjectPaths.Experts();
             outputDirectories[ProjectType.PPT_Script] = ProjectPaths.Scripts();
             outputDirectories[ProjectType.PPT_Panel] = ProjectPaths.Panels();
             outputDirectories[ProjectType.PPT_Filter] = ProjectPaths.Filters();
@@ -224,12 +224,12 @@ namespace Optimization
 
         public string GetAbstractPath(string path)
         {
-            return Utils.GetAbstractPath(path);
+            return Utils.CollapsePath(path);
         }
 
         public string GetRealPath(string path)
         {
-            return Utils.GetRealPath(path);
+            return Utils.ResolvePath(path);
         }
 
         public string GetOutputDirectory(ProjectType projectType)
@@ -369,7 +369,7 @@ namespace Optimization
                 propList.Add(prop);
 
                 prop = new PropertyItem("builder.LastFolder", lastFolder, 170, "property.hidden");
-                prop.Filter = FileFolderSelectorType.FFST_FolderSelector;
+                prop.Filter = FileFolderSelectorType.Folder;
                 propList.Add(prop);
 
                 prop = new PropertyItem("property.builder.UseFolding", useFolding, 4, "property.hidden");
@@ -569,7 +569,7 @@ namespace Optimization
         {
             get
             {
-                return ProjectPaths.MyScripts();
+                return ProjectPaths.GetProjectDir();
             }
         }
 

@@ -21,7 +21,7 @@ namespace OptionTrading
     /// Three tables side by side: calls, strikes and puts, kept on the same rows, columns and
     /// scroll position.
     /// </summary>
-    public class OptionChainTable : UserControl, Resources.__nedcd7f000dc37cd1a53d757a, Resources.__n6c66def9cbe5f7eceb8dffaf
+    public class OptionChainTable : UserControl, Resources.IThemeable, global::Charting.ILocalizable
     {
         private Panel headerPanel;
         private AdvancedComboBox seriesComboBox;

@@ -281,7 +281,7 @@ namespace OptionTrading
 			// Days to expiry count the expiry day itself, so an option expiring today gets 1, not
 			// 0. Casting TotalDays to int truncates toward zero, so a partial day left adds
 			// nothing.
-			int num2 = (int)(this.expDateSerieInfo.__nd1fcb9319a64b0369628672a - Utils.__nfe29700118bbc0853ae6bbd5()).TotalDays + 1;
+			int num2 = (int)(this.expDateSerieInfo.__nd1fcb9319a64b0369628672a - Utils.Now()).TotalDays + 1;
 			double num3 = BlackScholes.__n1d2e93d1f3e1bcb6b325c201(this.putCall == 0, 0.0, underlyingPrice, num, num2, markPrice, this.OpenInterest);
 			// Volatility comes first because every Greek below takes it as input. When it cannot
 			// be solved, the remaining calls are skipped and all six values stay NaN.

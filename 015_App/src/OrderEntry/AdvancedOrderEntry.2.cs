@@ -23,6 +23,7 @@ using LorbeVik.Cache.Instruments;
 using AccountFilter = TradeHistory.AccountFilter;
 using OrderParams = OrderTypes.OrderTypeBase;
 using ApplicationHost = Charting.UserSession;
+using TradeOrder = OrderTypes.ProtectiveOrder;
 
 namespace OrderEntry
 {

@@ -27,6 +27,10 @@ namespace OrderEntry
 {
     // The order request; the bare name is also 018's namespace OrderParameters.
     using OrderParameters = Instruments2.OrderParameters;
+    // The position as the quantity lookup reads it; the bare name is also the namespace PositionInfo.
+    using PositionInfo = OrderTypes.Position2;
+    // The instrument the entry trades (its SelectedSymbol).
+    using SymbolInfo = Trading.Orders.IInstrument;
 
     using InstrumentCache = App.DataSource.InstrumentCache;
 	[ScreenName("AdvancedOE")]

@@ -86,8 +86,8 @@ namespace OrderEntry
          }
       }
 
-      public virtual com.TalnoNor.Trading.util.PlacedFrom PlacedFrom { get => com.TalnoNor.Trading.util.PlacedFrom.ADVANCED_CHART; }
-      public virtual com.TalnoNor.Trading.util.PlacedFrom VisualPlacedFrom { get => com.TalnoNor.Trading.util.PlacedFrom.VISUAL_TRADING; }
+      public virtual com.TalnoNor.Trading.util.PlacedFrom PlacedFrom { get => com.TalnoNor.Trading.util.PlacedFrom.CHART_OE; }
+      public virtual com.TalnoNor.Trading.util.PlacedFrom VisualPlacedFrom { get => com.TalnoNor.Trading.util.PlacedFrom.CHART_VISUAL; }
       public override OrderEntryPanelKind OrderEntryPanelType
       {
          get { return OrderEntryPanelKind.advancedChart; }
@@ -110,7 +110,7 @@ namespace OrderEntry
          isTifVisible = true;
          // Cancellations from the close-position dialog carry the chart-pane origin. Direct chart
          // actions use VisualPlacedFrom.
-         this.cancelPlacedFrom = com.TalnoNor.Trading.util.PlacedFrom.CHARTS_CHART_PANE;
+         this.cancelPlacedFrom = com.TalnoNor.Trading.util.PlacedFrom.CHART_VISUAL_CONTEXT_MENU;
 
          // The quick buttons are created before EnsureActionButtons, so both sets exist before the
          // first layout pass.
@@ -173,7 +173,7 @@ namespace OrderEntry
             }
             // Closing is sent from a worker thread, so the UI thread is not held while the gateway
             // works.
-            PositionsPanel.ClosePositionsByIds(ids, com.TalnoNor.Trading.util.PlacedFrom.UNKNOWN, null);
+            PositionsPanel.ClosePositionsByIds(ids, com.TalnoNor.Trading.util.PlacedFrom.OTHER, null);
             Task.Run(() => multiDataCache.DCache.GetTradingGateway().ClosePositions(ids, PositionsPanel.ShowOrderResult, null, PlacedFrom, null, null));
          }
          catch
@@ -944,7 +944,7 @@ namespace OrderEntry
          // visual trading while the bar is shown. Other orders keep the panel's expiry.
          if (chartQuantityBar != null
             && chartQuantityBar.ControlVisible 
-            && OrderEntryState.GetOrigin() == com.TalnoNor.Trading.util.PlacedFrom.VISUAL_TRADING)
+            && OrderEntryState.GetOrigin() == com.TalnoNor.Trading.util.PlacedFrom.CHART_VISUAL)
          {
             double quantity = (double)chartQuantityBar.Quantity;
             // The bar's quantity is turned into lots when the account is not tradable by units.
@@ -1015,7 +1015,7 @@ namespace OrderEntry
             ApplyOperation();
             // The origin is set after ApplyOperation so it is not replaced when the state is
             // rebuilt. Submission must come last.
-            OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.ADVANCED_CHART);
+            OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
             OnSubmitClicked(submitButton, EventArgs.Empty);
          }
       }
@@ -1029,7 +1029,7 @@ namespace OrderEntry
             SelectOrderType(10030);
             SetPrice((decimal)quoteMessage.AskSpread(SelectedAccount, SelectedSymbol, true));
             ApplyOperation();
-            OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.ADVANCED_CHART);
+            OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
             OnSubmitClicked(submitButton, EventArgs.Empty);
          }
       }
@@ -1043,7 +1043,7 @@ namespace OrderEntry
             SelectOrderType(10030);
             SetPrice((decimal)quoteMessage.AskSpread(SelectedAccount, SelectedSymbol, true));
             ApplyOperation();
-            OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.ADVANCED_CHART);
+            OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
             OnSubmitClicked(submitButton, EventArgs.Empty);
          }
       }
@@ -1057,7 +1057,7 @@ namespace OrderEntry
             SelectOrderType(10030);
             SetPrice((decimal)quoteMessage.BidSpread(SelectedAccount, SelectedSymbol, true));
             ApplyOperation();
-            OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.ADVANCED_CHART);
+            OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
             OnSubmitClicked(submitButton, EventArgs.Empty);
          }
       }
@@ -1067,7 +1067,7 @@ namespace OrderEntry
          Operation = 10000;
          SelectOrderType(10031);
          ApplyOperation();
-         OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.ADVANCED_CHART);
+         OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
          OnSubmitClicked(submitButton, EventArgs.Empty);
       }
 
@@ -1076,7 +1076,7 @@ namespace OrderEntry
          Operation = 10001;
          SelectOrderType(10031);
          ApplyOperation();
-         OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.ADVANCED_CHART);
+         OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
          OnSubmitClicked(submitButton, EventArgs.Empty);
       }
       private void CreateQuickButtons()

@@ -1,6 +1,7 @@
 using AccountGroup = OrderTypes.AccountGroup;
 using AccountGroupHandler = OrderTypes.AccountGroupHandler;
 using GroupAccountHandler = OrderTypes.AccountHandler;
+using SymbolInfo = Trading.Orders.IInstrument;
 namespace OrderEntry2
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

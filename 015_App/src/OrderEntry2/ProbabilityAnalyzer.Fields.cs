@@ -11,6 +11,8 @@ namespace OrderEntry2
 	partial class ProbabilityAnalyzer
 	{
 		private Trading.Orders.IInstrument instrument;
+		// The instrument's daily bars the scenarios are drawn from (the price they read: GetData(1)).
+		private System.Collections.Generic.List<Charting3.BaseInterval> history;
 		private int historyYears;
 		private int lastHistoryYears;
 		private int days;

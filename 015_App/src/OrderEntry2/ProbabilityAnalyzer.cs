@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using com.TalnoNor.Trading.controls.element;
+using static Charting.BaseIntervalNames;
 
 namespace OrderEntry2
 {

@@ -12,7 +12,7 @@ using Resources;
 using PositionInfoControl = com.TalnoNor.Trading.controls.element.PositionInfoControl;
 namespace PositionInfo
 {
-    public class PositionInfoPanel : IControlLogic, IPropertyProvider, ILocalizable
+    public partial class PositionInfoPanel : IControlLogic, IPropertyProvider, ILocalizable
     {
         private object extraSettings;
         private Instruments2.GAIB position;

@@ -57,8 +57,9 @@ namespace Positions
         private com.TalnoNor.Trading.cache.Session kfk;
         // The per-broker buyer/seller volumes of the selected instrument and their session history.
         private OrderTypes.InstrumentStatistics kfq;
-        // The thread that loads the session's trade history, the stored heights of the two split
-        // blocks (restored into the splitters), and the description of an instrument still to be looked up.
+        // The thread that loads the session's trade history, the heights of the two collapsible blocks
+        // before they were collapsed (restored when expanded), and the description of an instrument still
+        // to be looked up.
         private System.Threading.Thread kfm;
         private int kfu;
         private int kfv;

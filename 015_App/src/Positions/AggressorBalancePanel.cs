@@ -819,7 +819,7 @@ namespace Positions
                     new global::com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("panel.aggressorBalancePanel.includedTrades.AuctionCrossTrade"), (int)AggressorBalancePanel.IncludedTradesType.AuctionCrossTrade)
                 };
                 tradeTypeProperty.__n7f6eac47f3bdfcfe6f3a0c8a = tradeTypeItems;
-                properties.Add(new PropertyItem("SelectedBrokers", __nc3ca25a93c7434f8a9ab41bd.SettingsSerializer.__n6a96c914c131c9342113c71d(this.kft), 3, "property.hidden"));
+                properties.Add(new PropertyItem("SelectedBrokers", global::Serialization.SettingsSerializer.Serialize(this.kft), 3, "property.hidden"));
                 properties.Add(tradeTypeProperty);
                 properties.Add(new PropertyItem("TabStrip.SelectedTab", this.keq.SelectedTabIndex, 0, "property.hidden"));
                 properties.Add(new PropertyItem("LastDataCollapsedState", this.kgg, 4, "property.hidden"));
@@ -864,7 +864,7 @@ namespace Positions
                 {
                     // Selected brokers are deserialized from the saved string. A null result is
                     // replaced with an empty dictionary so later lookups never hit null.
-                    this.kft = __nc3ca25a93c7434f8a9ab41bd.SettingsSerializer.__nd764f84be93c8b7a75fc7d42<global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>>(property.__n52a838dbc41e7db394fb808d().ToString());
+                    this.kft = global::Serialization.SettingsSerializer.Deserialize<global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>>(property.__n52a838dbc41e7db394fb808d().ToString());
                     if (this.kft == null)
                     {
                         this.kft = new global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>();

@@ -13,6 +13,8 @@ using OrderEntry2;
 using QuickTableControls;
 using Screens;
 using TableRow = QuickTableControls.TableRow;
+using AlertMessage = OrderTypes.LogEntry;
+using EventType = Trading.Orders.GroupKind;
 
 namespace Positions
 {
@@ -140,48 +142,48 @@ namespace Positions
 		/// here get Color.Empty for both colours, which leaves the row's default colouring in
 		/// place.
 		/// </summary>
-		public static (Color foreColor, Color backColor) GetEventColors(Instruments2.AlertMessage ev, Instruments2.EventColoring eventColoring = null)
+		public static (Color foreColor, Color backColor) GetEventColors(AlertMessage ev, Instruments2.EventColoring eventColoring = null)
 		{
-			ev.Message.ToLower();
-			Instruments2.EventType eventType = ev.GetEventType();
+			ev.action.ToLower();
+			EventType eventType = ev.GetCategory();
 			Color backColor = Color.Empty;
 			Color foreColor = Color.Empty;
-			if (eventType == Instruments2.EventType.CallMargin)
+			if (eventType == EventType.CLOSEOUT)
 			{
 				backColor = ((eventColoring != null) ? eventColoring.MarginCallBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_MarginCallBackColor);
 				foreColor = ((eventColoring != null) ? eventColoring.MarginCallForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_MarginCallForeColor);
 			}
-			else if (eventType == Instruments2.EventType.RiskWarning)
+			else if (eventType == EventType.EXPIRY)
 			{
 				backColor = ((eventColoring != null) ? eventColoring.RiskWarningBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RiskWarningBackColor);
 				foreColor = ((eventColoring != null) ? eventColoring.RiskWarningForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RiskWarningForeColor);
 			}
-			else if (eventType == Instruments2.EventType.Rejected)
+			else if (eventType == EventType.ERROR)
 			{
 				backColor = ((eventColoring != null) ? eventColoring.RefusedBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RefusedBackColor);
 				foreColor = ((eventColoring != null) ? eventColoring.RefusedForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RefusedForeColor);
 			}
-			else if (eventType == Instruments2.EventType.Confirmed)
+			else if (eventType == EventType.FILL)
 			{
 				backColor = ((eventColoring != null) ? eventColoring.FilledBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_FilledBackColor);
 				foreColor = ((eventColoring != null) ? eventColoring.FilledForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_FilledForeColor);
 			}
-			else if (eventType == Instruments2.EventType.InsertConfirmed)
+			else if (eventType == EventType.NEW_ORDER)
 			{
 				backColor = ((eventColoring != null) ? eventColoring.CreateBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_CreateBackColor);
 				foreColor = ((eventColoring != null) ? eventColoring.CreateForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_CreateForeColor);
 			}
-			else if (eventType == Instruments2.EventType.ModifyConfirmed)
+			else if (eventType == EventType.CHANGED_ORDER)
 			{
 				backColor = ((eventColoring != null) ? eventColoring.ModifyBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_ModifyBackColor);
 				foreColor = ((eventColoring != null) ? eventColoring.ModifyForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_ModifyForeColor);
 			}
-			else if (eventType == Instruments2.EventType.CancelConfirmed)
+			else if (eventType == EventType.CANCEL_ORDER)
 			{
 				backColor = ((eventColoring != null) ? eventColoring.RemoveBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RemoveBackColor);
 				foreColor = ((eventColoring != null) ? eventColoring.RemoveForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RemoveForeColor);
 			}
-			else if (eventType == Instruments2.EventType.Request)
+			else if (eventType == EventType.COMMENT)
 			{
 				backColor = ((eventColoring != null) ? eventColoring.RequestBackColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RequestBackColor);
 				foreColor = ((eventColoring != null) ? eventColoring.RequestForeColor : Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RequestForeColor);
@@ -227,7 +229,7 @@ namespace Positions
 		/// event's category unchecked, or when the account cache is not available yet. The same
 		/// filter therefore applies to live events and to loaded history.
 		/// </summary>
-		private void AddEvent(Instruments2.AlertMessage ev)
+		private void AddEvent(AlertMessage ev)
 		{
 			if (PositionStore == null)
 			{
@@ -576,7 +578,7 @@ namespace Positions
 		/// with several lines goes out as a field table. Any exception is logged, so a failed send
 		/// never reaches the UI caller.
 		/// </summary>
-		public static void SendEvent(Instruments2.AlertMessage ev)
+		public static void SendEvent(AlertMessage ev)
 		{
 			try
 			{
@@ -609,7 +611,7 @@ namespace Positions
 		/// skipping fields whose name is empty or whose value is null or renders empty. With zero
 		/// fields, Lines is an empty array.
 		/// </summary>
-		public static EventMessage BuildEventMessage(Instruments2.AlertMessage ev)
+		public static EventMessage BuildEventMessage(AlertMessage ev)
 		{
 			if (ev == null)
 			{
@@ -843,7 +845,7 @@ namespace Positions
 
 		private void LoadEvents(DateRangeChangedArgs prms, CancellationToken cancellationToken)
 		{
-			List<Instruments2.AlertMessage> list = FeatureToggles.FeatureFlags.GetEventLog().GetEvents(prms.From, prms.To, prms.Filter);
+			List<AlertMessage> list = FeatureToggles.FeatureFlags.GetEventLog().GetEvents(prms.From, prms.To, prms.Filter);
 			// The query itself can't be interrupted, so cancellation is checked after it returns
 			// and again before each row.
 			if (cancellationToken.IsCancellationRequested)
@@ -887,7 +889,7 @@ namespace Positions
 				return;
 			}
 			ArrayList selectedRows = PositionStore.SelectedRows;
-			List<Instruments2.AlertMessage> list = new List<Instruments2.AlertMessage>();
+			List<AlertMessage> list = new List<AlertMessage>();
 			for (int i = 0; i < selectedRows.Count; i++)
 			{
 				list.Add(((EventLogItem)selectedRows[i]).Event);

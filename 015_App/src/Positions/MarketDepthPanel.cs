@@ -23,6 +23,7 @@ using DepthSide = Positions.DepthSource;
 using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using EventKind = OrderTypes.QuoteField2;
+using SettingsSerialization = Serialization;
 namespace Positions;
 using AccountFilter = TradeHistory.AccountFilter;
 

@@ -27,6 +27,7 @@ using CloseRequest = Connections.OrderResult;
 using OrderExecutor = Indicators.OrderExecutor;
 using ActiveTradeManager = Charting.ActiveTradeManager;
 using Condition2 = OrderTypes.Condition;
+using OrderSide = App.Alerts.OffsetType;
 namespace Positions
 {
 	[ScreenName("OrdersPanel")]

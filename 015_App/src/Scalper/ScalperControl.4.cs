@@ -206,7 +206,7 @@ namespace Scalper
 
             profileRect = sidePanelRect;
 
-            infoOverlay.Layout(
+            infoOverlay.SetRectangles(
                 new Rectangle(0, 
                     clientHeight - traderButtonsAreaHeight - infoPanelAreaHeight - 94,
                     300,

@@ -19,6 +19,7 @@ namespace Scalper
 		private TradeInstrument tradedInstrument => instrument;
 		private TradeInstrument currentInstrument => instrument;
 		private TradeInstrument m_instrument => instrument;
+		private TradeInstrument currentSymbol => instrument;
 		private com.TalnoNor.Trading.cache.Account currentAccount => account;
 		private com.TalnoNor.Trading.cache.Account m_account => account;
 		private OrderTypes.Position2 currentPosition;
@@ -167,6 +168,7 @@ namespace Scalper
 		private bool cancelAfterClose => cancewelroTofterClosePos;
 		private bool cancelBeforeOpen => cancelOrdersBeforeOpenPos;
 		private bool scalperStopped;
+		private OrderTypes.PositionBase selectedTrade;
 		private bool selectedTradeActive;
 		private bool copyLevel2Items;
 		private bool useAlternateMessage;
@@ -247,6 +249,9 @@ namespace Scalper
 		// The ladder's price scale, shared with the renderers; the layout and painting pieces call it priceScale.
 		private ScalperScale.PriceScale scaleSettings;
 		private ScalperScale.PriceScale priceScale => scaleSettings;
+		// The settings pieces reach the scale's row height and spread switch as the DOM view's settings.
+		private ScalperScale.PriceScale marketDepthView => scaleSettings;
+		private ScalperScale.PriceScale collapseSpread => scaleSettings;
 		private int centerLevel;
 		private ScalperRenderer ladderRenderer;
 		// The settings pieces' names of the market-depth renderer and of the cumulative-volume bars.

@@ -54,6 +54,35 @@ namespace ScalperScale
         /// <summary>The prices between the bid and the ask get no rows.</summary>
         public bool CompactSpread { get; set; }
 
+        /// <summary>
+        /// The settings' names of the row height and the spread switch ("property.TickHeightPixel",
+        /// "panel.scalper.marketDepthChartRender.CollapseSpread"), as the settings list reads them and as
+        /// callBack restores them.
+        /// </summary>
+        public int TickHeightPixel
+        {
+            get { return RowHeight; }
+            set { RowHeight = value; }
+        }
+
+        public int nbTicksPerOrder
+        {
+            get { return RowHeight; }
+            set { RowHeight = value; }
+        }
+
+        public bool CollapseSpread
+        {
+            get { return CompactSpread; }
+            set { CompactSpread = value; }
+        }
+
+        public bool collapseSpread
+        {
+            get { return CompactSpread; }
+            set { CompactSpread = value; }
+        }
+
         public double FontSize { get; private set; }
 
         public double FontSizeStep { get; set; }

@@ -15,7 +15,7 @@ namespace TradingIdeas2
             : base(Core2.AppContext.AppSession(), false, App.Panels.ChartOrientation.Horizontal)
         {
             this.ShowHeader = false;
-            this.ShowToolbar = false;
+            this.ShowToolBar = false;
             this.ReadOnlyMode = true;
             this.ShowLegend = false;
             this.ShowStatusBar = false;
@@ -24,7 +24,7 @@ namespace TradingIdeas2
             this.TopLevel = false;
             this.AllowMaximize = this.AllowMinimize = false;
             this.ShowStatusBar = false;
-            this.ShowToolbar = false;
+            this.ShowToolBar = false;
             this.ShowLegend = false;
             this.IsInitialized = false;
             this.AllowUndock = false;
@@ -32,7 +32,7 @@ namespace TradingIdeas2
             this.Visible = true;
             this.Display = true;
             this.FormBorderStyle = FormBorderStyle.None;
-            this.Embedded = true;
+            this.IsEmbedded = true;
             this.SaveDeafaultSettings(true);
             this.ShowNavigator = false;
 

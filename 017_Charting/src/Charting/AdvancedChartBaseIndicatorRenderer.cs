@@ -81,14 +81,14 @@ namespace Charting
         /// Рисует кривую
         /// </summary>
         /// <param name="indicatorIsSelected">Выбран ли индикатор в настройках гарфика</param>
-        protected static void DrawCurve(Graphics gr, AppHost.DataSeries arraypoint, bool indicatorIsSelected, ChartWindow window, bool isSeparateWindow, ChartSeries2 cashItemSeries, int drawBegin, double emptyValue, int width, int chcolor, int chstyle, bool UseRound, bool mergeLineParts, CommonVectorStorage markersVector, ValueConverter converter = null)
+        protected static void DrawCurve(Graphics gr, global::TradeHistory.IDoubleVector arraypoint, bool indicatorIsSelected, ChartWindow window, bool isSeparateWindow, ChartSeries2 cashItemSeries, int drawBegin, double emptyValue, int width, int chcolor, int chstyle, bool UseRound, bool mergeLineParts, CommonVectorStorage markersVector, ValueConverter converter = null)
         {
             if (gr == null || arraypoint == null || arraypoint.Length == 0)
             {
                 return;
             }
 
-            var array = arraypoint as AppHost.CacheVector;
+            var array = arraypoint as global::TradeHistory.VectorBase;
             int arraypointShiftIndex = array?.GetShiftIndex() ?? 0;
 
             var curvePoints = new List<CurvePoint>();
@@ -220,7 +220,7 @@ namespace Charting
         /// </summary>
         /// <param name="vector">Индикатор</param>
         /// <param name="color">Цвет индикатора</param>
-        protected void AddValuePlate(ChartWindow window, DrawParams p, AppHost.DataSeries vector, int color)
+        protected void AddValuePlate(ChartWindow window, DrawParams p, global::TradeHistory.IDoubleVector vector, int color)
         {
             var s = (ChartSeries2)p.ChartControl.Series;
             // The plate shows the value at the last bar; no plate is added when that bar cannot be

@@ -102,6 +102,7 @@ namespace Charting
         public void RecalculateScales() { this.CalculateMinMax(); }
         public void ApplyTheme() { this.ThemeChanged(); }
         public void Reload(bool reload, bool quiteLoad, bool continueLoadingRequest) { this.ReloadChart(reload, quiteLoad, continueLoadingRequest); }
+        public void RefreshCurrentChart(bool reload, bool quiteLoad, bool continueLoadingRequest) { this.ReloadChart(reload, quiteLoad, continueLoadingRequest); }
 
         #endregion
 

@@ -9,6 +9,9 @@ using Assets;
 using ChartStyles;
 using com.TalnoNor.Trading.util;
 
+// The watermark's instrument is the chart's instrument (IAutoscaleSource.Instrument).
+using IUnderlyingSubscribable = Trading.Orders.IInstrument;
+
 namespace Charting
 {
     /// <summary>
@@ -226,7 +229,7 @@ namespace Charting
             String partTwo = String.Empty;
             if (words.Length > 1)
             {
-                foreach (var word in words.Reverse())
+                foreach (var word in Enumerable.Reverse(words))
                 {
                     // Replace removes every occurrence of the word, not just the last one, so
                     // repeated words can disappear from partOne.

@@ -7,5 +7,7 @@ namespace Charting
         /// the bar-pattern and bar-selection renderers name it.
         /// </summary>
         public ChartWindow HitWindow => CursorInObject;
+        /// <summary>The hovered window under its hashed name (the data-source box and the draggable lines test and use it).</summary>
+        public ChartWindow fas => CursorInObject;
     }
 }

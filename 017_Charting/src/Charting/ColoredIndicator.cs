@@ -8,6 +8,8 @@ using ChartObject = Indicators.ScriptIndicator;
 using ChartIndicator = Indicators.IndicatorBase;
 using IndicatorBase = Indicators.IScriptItem;
 using ChartHost = Charting.IChartHost;
+// The indicator's lines (IScriptItem.Data) and one line of values.
+using DataSeriesList = TradeHistory.IVectorCollection;
 
 namespace Charting
 {
@@ -46,7 +48,7 @@ namespace Charting
             {
                 for (int lineIndex = 0; lineIndex < data.Length; lineIndex++)
                 {
-                    DataSeries line = data[lineIndex];
+                    var line = data[lineIndex];
                     // coc must hold at least as many entries as data has lines, or this indexing
                     // throws.
                     int color = coc[lineIndex];

@@ -10,6 +10,7 @@ using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
+using DataProcessor = Charting.ChartActionProcessor;
 
 namespace Charting
 {
@@ -1622,6 +1623,13 @@ namespace Charting
 			}
 			return true;
 		}
+
+        #region Fields
+
+        /// <summary>The chart's action processor (its states follow the profile's loading).</summary>
+        protected internal DataProcessor dataProcessor;
+
+        #endregion
 
         #region Fields
 

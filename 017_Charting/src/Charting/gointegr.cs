@@ -12,6 +12,7 @@ using com.TalnoNor.Trading.util;
 using ChartStyles;
 using ConversionOptions = global::Charting.RenderSettings;
 using ChartSelection = Charting3.TimeFrameInfo;
+using DataProcessor = Charting.ChartActionProcessor;
 
 namespace Charting
 {

@@ -22,6 +22,7 @@ namespace TradeHistory
         public static TradeAccessResult PlainMessage(string reason) => Create(reason);
         public static TradeAccessResult CreateIsAllowedResponse(string reason) => Create(reason);
         public static TradeAccessResult Denied(IsAllowedResponceReason reason) => Create(reason);
+        public static TradeAccessResult Denied(string reason) => Create(reason);
 
         public bool IsValid => IsAllowed;
         public bool TradingAllowed => IsAllowed;

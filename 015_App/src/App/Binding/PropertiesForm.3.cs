@@ -25,6 +25,8 @@ using OrderFormatting;
 using Timing;
 using ColorEditor = OrderEntry2.ColorButton;
 using OqEditor = AccountSelection.FontSelector;
+using LoginTestEditor = OrderEntry.ConnectionTester;
+using LoginTestOptions = OrderEntry.TestConnectionHandler;
 
 namespace App.Binding
 {
@@ -852,10 +854,10 @@ namespace App.Binding
 				control = new LoginTestEditor(loginTestOptions);
 				if (obj != null)
 				{
-					((LoginTestEditor)control).TextBox.Text = obj.ToString();
+					((LoginTestEditor)control).ConnectionStringBox.Text = obj.ToString();
 				}
-				((LoginTestEditor)control).TextBox.TextChanged += new EventHandler(HandleTextValidating);
-				((LoginTestEditor)control).TextBox.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.RelatedFields);
+				((LoginTestEditor)control).ConnectionStringBox.TextChanged += new EventHandler(HandleTextValidating);
+				((LoginTestEditor)control).ConnectionStringBox.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.RelatedFields);
 				((LoginTestEditor)control).TestButton.Text = Localization.Get("screen.LoginScreen.Settings.TestButton");
 				((LoginTestEditor)control).TestButton.Style = AdvancedButtonStyle.Standard;
 				break;

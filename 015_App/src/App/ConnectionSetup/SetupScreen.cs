@@ -23,6 +23,8 @@ using NodeEventHandler = App.Trees.NodeEventHandler;
 using NodeEventHandler2 = App.Trees.NodeEventHandler2;
 using RenameNodeHandler = App.Trees.RenameNodeHandler;
 using ahc = Controls2.ControlOrderComparer;
+using azi = OrderEntry.TestConnectionHandler;
+using azk = OrderEntry.TestConnectionEventArgs;
 
 namespace App.ConnectionSetup
 {
@@ -627,7 +629,7 @@ namespace App.ConnectionSetup
             // Only connections without the flag get the inline remove button.
             if (!connection.isDefaultConnection)
             {
-                node.fqx = new __nb14a31754cb0a1fda3aa24c4()
+                node.Button = new __nb14a31754cb0a1fda3aa24c4()
                 {
                     __n0ba4c84f785259f89a68473d = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
                     __n3616959b164a22cb0e160b06 = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
@@ -648,7 +650,7 @@ namespace App.ConnectionSetup
             // A child gets the remove button only when its parent is not flagged.
             if (connectionNode.fqr != null && !((ClientConnection)connectionNode.fqr).isDefaultConnection)
             {
-                node.fqx = new __nb14a31754cb0a1fda3aa24c4()
+                node.Button = new __nb14a31754cb0a1fda3aa24c4()
                 {
                     __n0ba4c84f785259f89a68473d = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
                     __n3616959b164a22cb0e160b06 = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
@@ -860,7 +862,7 @@ namespace App.ConnectionSetup
 			if (node == null)
 				return;
 
-			string host = node.aerv;
+			string host = node.Host;
 
 			if (string.IsNullOrEmpty(host))
 			{
@@ -915,17 +917,17 @@ namespace App.ConnectionSetup
             if (node == null)
                 return;
 
-            string hostName = node.aerv;
+            string hostName = node.Host;
 
             if(_connect_result)
             {
-                if(node.aerw != null)
-                    node.aerw(AdvancedTextBoxState.OK);
+                if(node.OnResult != null)
+                    node.OnResult(AdvancedTextBoxState.OK);
             }
             else
             {
-                if(node.aerw != null)
-                    node.aerw(AdvancedTextBoxState.Error);
+                if(node.OnResult != null)
+                    node.OnResult(AdvancedTextBoxState.Error);
 
                 string msg = AppPaths.Localizer.GetString("screen.editConnection.connectProblemToServer");
 

@@ -8,7 +8,7 @@ namespace App.ModelCards {
     /// <typeparam name="View">Type for cards</typeparam>
     /// <typeparam name="Model">Data model of cards</typeparam>
     [Controls2.ScreenNameAttribute("CardsListControl")]
-    public class CardsListControl<View, Model> : System.Windows.Forms.UserControl, Resources.__nedcd7f000dc37cd1a53d757a, Resources.__n6c66def9cbe5f7eceb8dffaf, System.Windows.Forms.IMessageFilter where View : System.Windows.Forms.Control, IModelHost<Model>, new() where Model: class
+    public class CardsListControl<View, Model> : System.Windows.Forms.UserControl, Resources.IThemeable, global::Charting.ILocalizable, System.Windows.Forms.IMessageFilter where View : System.Windows.Forms.Control, IModelHost<Model>, new() where Model: class
     {
         public System.Drawing.Size CardSize {
             get { return cardSize; }
@@ -227,7 +227,7 @@ namespace App.ModelCards {
         #region localization, themes and settings
         public void Localize()
         {
-            cardsPanel.Controls.OfType<Resources.__n6c66def9cbe5f7eceb8dffaf>().ToList().ForEach(modelCardControl => modelCardControl.Localize());
+            cardsPanel.Controls.OfType<global::Charting.ILocalizable>().ToList().ForEach(modelCardControl => modelCardControl.Localize());
         }
 
         public void ThemeChanged()
@@ -238,7 +238,7 @@ namespace App.ModelCards {
             addCardButton.__n5223a1c315a81375840a0ae5(Core2.AppContext2.Current2().ThemeColors.Colors.ModelCardList_AddItemButtonBorderDefaultColor, System.Drawing.Color.Empty);
             addCardButton.BackgroundImage = (System.Drawing.Image)Core2.AppContext2.Current2().ThemeColors.GetBitmap(@"common_icons.add_item.png", false);
 
-            cardsPanel.Controls.OfType<Resources.__nedcd7f000dc37cd1a53d757a>().ToList().ForEach(modelCardControl => modelCardControl.ThemeChanged());
+            cardsPanel.Controls.OfType<Resources.IThemeable>().ToList().ForEach(modelCardControl => modelCardControl.ThemeChanged());
         }
         #endregion
 
@@ -681,7 +681,7 @@ namespace PortfolioManagement {
     /// <summary>
     /// Panel with model details tabs
     /// </summary>
-    internal class ModelDetailsPanel : System.Windows.Forms.Control, Resources.__n6c66def9cbe5f7eceb8dffaf, Resources.__nedcd7f000dc37cd1a53d757a
+    internal class ModelDetailsPanel : System.Windows.Forms.Control, global::Charting.ILocalizable, Resources.IThemeable
     {
         public ModelDetailsPanel(Core2.AppContext app, __n935ad9ce1e4426bf3d7ce147.GroupAccount model)
         {

@@ -219,7 +219,7 @@ namespace App.Panels
             });
         }
 
-        private Instruments2.TradableInstrument ResolveAllowedRoute(Instruments2.TradableInstrument instrument, Account acc)
+        private TradableInstrument ResolveAllowedRoute(TradableInstrument instrument, Account acc)
         {
             // The instrument is returned unchanged when there are no alternative routes or its
             // current route is already tradable.
@@ -461,7 +461,7 @@ namespace App.Panels
             return assetsItem?.Account;
         }
 
-        public override Instruments2.TradableInstrument getInstrument()
+        public override TradableInstrument getInstrument()
         {
             if (PositionStore == null) return null;
 
@@ -703,26 +703,26 @@ namespace App.Panels
             hotkeysPanel.Visible = showHideMenu = FeatureToggles != null && FeatureToggles.FeatureFlags.GetAccountManager().IsMultiAccount();
         }
 
-        private Core2.ValidationResult CanSellAsset()
+        private ValidationResult CanSellAsset()
         {
             if (Utils.IsLockedByPassword())
             {
-                return Core2.ValidationResult.Denied(IsAllowedResponceReason.LockTradingByPassword.ToString());
+                return ValidationResult.Denied(IsAllowedResponceReason.LockTradingByPassword.ToString());
             }
 
             if (Utils.IsReadOnlyMode)
             {
-                return Core2.ValidationResult.Denied(IsAllowedResponceReason.ReadOnlyMode.ToString());
+                return ValidationResult.Denied(IsAllowedResponceReason.ReadOnlyMode.ToString());
             }
 
             if (PositionStore.SelectedTableRows.Count == 0)
             {
-                return Core2.ValidationResult.Denied(_noAssetsSelectedReason);
+                return ValidationResult.Denied(_noAssetsSelectedReason);
             }
 
             if (PositionStore.SelectedTableRows.Count > 1)
             {
-                return Core2.ValidationResult.Denied(_moreThanOneAssetIsSelectedReason);
+                return ValidationResult.Denied(_moreThanOneAssetIsSelectedReason);
             }
 
             var ai = PositionStore.SelectedTableRows[0].Item as MarketDepth.AssetItem;
@@ -731,10 +731,10 @@ namespace App.Panels
             // AssetItem passes this check.
             if (ai != null && string.IsNullOrEmpty(ai.ExchangeName))
             {
-                return Core2.ValidationResult.Denied(_lockByExchangeReason);
+                return ValidationResult.Denied(_lockByExchangeReason);
             }
 
-            return Core2.ValidationResult.Allowed();
+            return ValidationResult.Allowed();
         }
 
         public override void UpdateSettings(bool showLots)

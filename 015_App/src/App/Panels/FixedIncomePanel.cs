@@ -379,7 +379,7 @@ namespace App.Panels
             for (int i = 0; i < types.Count; i++)
             {
                 var type = types[i];
-                string name = Instruments2.InstrumentFormatter.GetDisplayName(type);
+                string name = InstrumentFormatter.GetDisplayName(type);
                 bool selected = filters.Contains(type);
 
                 values.Add(new BoolValue(name, selected, type));
@@ -414,7 +414,7 @@ namespace App.Panels
             for (int i = 0; i < subTypes.Count; i++)
             {
                 var subType = subTypes[i];
-                string name = Instruments2.InstrumentFormatter.GetDisplayName(subType);
+                string name = InstrumentFormatter.GetDisplayName(subType);
                 bool selected = filters.Contains(subType);
 
                 values.Add(new BoolValue(name, selected, subType));

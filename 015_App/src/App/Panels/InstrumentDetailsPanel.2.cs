@@ -74,7 +74,7 @@ namespace App.Panels
         {
             // The cast fails for any instrument that is not an InstrumentFormatter; the
             // null-conditional only covers a null instrument.
-            List<PretradeRiskInfo> pretradeRiskInfos = ((Instruments2.InstrumentFormatter)VerticalPanelDataProvider.Instrument)?.PretradeRiskInfos;
+            List<PretradeRiskInfo> pretradeRiskInfos = ((InstrumentFormatter)VerticalPanelDataProvider.Instrument)?.PretradeRiskInfos;
             if (itemsForTable.Contains(key)) { itemsForTable.Remove(key); }
             if (pretradeRiskInfos == null || pretradeRiskInfos.Count == 0) { return; }
             for (int i = 0; i < pretradeRiskInfos.Count; i++)

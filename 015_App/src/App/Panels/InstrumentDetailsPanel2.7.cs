@@ -282,7 +282,7 @@ namespace App.Panels
         protected override void OnSizeChanged(EventArgs e)
         {
             base.OnSizeChanged(e);
-            AccountSelection.LookupLayout.AdjustWidth(this.Width, this.instrumentsLookup, null, 200, 98);
+            AccountSelection.SelectorLayout.SetMultiModeComboBoxPosition(this.Width, this.instrumentsLookup, null, 200, 98);
         }
 
         /// <summary>

@@ -18,6 +18,8 @@ using TradeItem = OrderTypes.PositionBase;
 using DataEventHandler = TradeHistory.OrderEventHandler;
 namespace App.Panels
 {
+    using OptionTrader = PricingLibrary.OptionTrader;
+
     /// <summary>
     /// Lists the pending orders from one option trader's data cache, including stop and take orders
     /// attached to positions.

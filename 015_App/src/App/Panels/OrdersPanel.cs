@@ -62,12 +62,12 @@ namespace App.Panels
                 return;
             }
 
-            Order order = FeatureToggles.FeatureFlags.GetDataCache().FindOrder(message.OrderNumber);
+            Order order = FeatureToggles.FeatureFlags.GetDataCache().GetOrders().FindOrder(message.OrderNumber);
             if (order != null)
             {
                 // Calls the base handler directly because this class overrides it with an empty
                 // body.
-                base.BaseDataCache_AddOrderEvent(((TradeItem)order).GetOwnerCache(), order);
+                base.BaseDataCache_AddOrderEvent(((TradeItem)order).GetDataCache(), order);
             }
         }
 

@@ -45,12 +45,12 @@ namespace App.Panels
                 return;
             }
 
-            IPosition position = FeatureToggles.FeatureFlags.GetDataCache().FindPosition(message.PositionId);
+            IPosition position = FeatureToggles.FeatureFlags.GetDataCache().GetOrders().FindPositionById(message.PositionId);
             if (position != null)
             {
                 // Calls the base handler directly because this class overrides it with an empty
                 // body.
-                base.BaseDataCache_AddPositionEvent(((TradeItem)position).GetOwnerCache(), position);
+                base.BaseDataCache_AddPositionEvent(((TradeItem)position).GetDataCache(), position);
             }
         }
         public PositionsPanel()

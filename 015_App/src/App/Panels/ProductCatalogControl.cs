@@ -16,8 +16,8 @@ namespace App.Panels
     /// </summary>
     [Controls2.ScreenName("ProductCatalougeControl")]
     public class ProductCatalogControl : UserControl
-        , Resources.__nedcd7f000dc37cd1a53d757a
-        , Resources.__n6c66def9cbe5f7eceb8dffaf
+        , Resources.IThemeable
+        , global::Charting.ILocalizable
     {
         #region Fields
         private Image infoIcon;
@@ -124,7 +124,7 @@ namespace App.Panels
             infoIcon = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png");
             textBrush = new System.Drawing.SolidBrush(AppContext2.Current2().ThemeColors.Colors.TableForeColor);
 
-            foreach (var themeableControl in scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<Resources.__nedcd7f000dc37cd1a53d757a>())
+            foreach (var themeableControl in scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<Resources.IThemeable>())
             {
                 themeableControl.ThemeChanged();
             }
@@ -142,7 +142,7 @@ namespace App.Panels
                 item.Text = Resources.Localizer.GetString(enumName);
             }
 
-            foreach (var localizableControl in scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<Resources.__n6c66def9cbe5f7eceb8dffaf>())
+            foreach (var localizableControl in scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<global::Charting.ILocalizable>())
             {
                 localizableControl.Localize();
             }

@@ -19,6 +19,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
+using ToolTipHelper = TooltipTypes.ToolTipR;
 
 namespace App.Panels
 {
@@ -106,13 +107,13 @@ namespace App.Panels
         public override void Localize()
         {
             base.Localize();
-			ToolTipHelper.Current().LocalizeToolTip( dynamicCompression, Localizer.GetString( "Scalper.collapseSpreadButton.tooltip" ), false, false );
-			ToolTipHelper.Current().LocalizeToolTip( autoCenter, Localizer.GetString( "Scalper.autoCenterButton.tooltip" ), false, false );
-            ToolTipHelper.Current().LocalizeToolTip(autoTrading, Localizer.GetString("Scalper.autoTradingButton.tooltip"), false, false);
-            ToolTipHelper.Current().LocalizeToolTip( mouseTrading, Localizer.GetString( "Scalper.mouseTradingButton.tooltip" ), false, false );
-			ToolTipHelper.Current().LocalizeToolTip(menuButton, Localizer.GetString("Scalper.menuButton.tooltip"), false, false);
+			ToolTipHelper.Current().SetToolTip( dynamicCompression, Localizer.GetString( "Scalper.collapseSpreadButton.tooltip" ), false, false );
+			ToolTipHelper.Current().SetToolTip( autoCenter, Localizer.GetString( "Scalper.autoCenterButton.tooltip" ), false, false );
+            ToolTipHelper.Current().SetToolTip(autoTrading, Localizer.GetString("Scalper.autoTradingButton.tooltip"), false, false);
+            ToolTipHelper.Current().SetToolTip( mouseTrading, Localizer.GetString( "Scalper.mouseTradingButton.tooltip" ), false, false );
+			ToolTipHelper.Current().SetToolTip(menuButton, Localizer.GetString("Scalper.menuButton.tooltip"), false, false);
 			if (symbolLookup != null) symbolLookup.Localize();
-			ToolTipHelper.Current().LocalizeToolTip(usersLookup, Localizer.GetString("Scalper.usersLookup.tooltip"), false, false);
+			ToolTipHelper.Current().SetToolTip(usersLookup, Localizer.GetString("Scalper.usersLookup.tooltip"), false, false);
 			if (miShowCumulative != null)
 			{
 				miCollapseSpread.Text = Localizer.GetString("panel.scalper.marketDepthChartRender.CollapseSpread");

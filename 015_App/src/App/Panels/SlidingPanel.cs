@@ -110,14 +110,14 @@ namespace App.Panels
             // took.
             int steeps = 1;
             int oldDiff = Math.Abs(this.Width - targetWidth);
-            var benchmarkTime = com.TalnoNor.Trading.util.Utils.__nfe29700118bbc0853ae6bbd5();
+            var benchmarkTime = com.TalnoNor.Trading.util.Utils.Now();
             int location = this.Location.X;
             // Opening widens (+1 per pixel of step) and closing narrows (-1).
             int sign = (show == true) ? 1 : (-1);
 
             while (this.Width != targetWidth)
             {
-                var stepTimeStart = com.TalnoNor.Trading.util.Utils.__nfe29700118bbc0853ae6bbd5();
+                var stepTimeStart = com.TalnoNor.Trading.util.Utils.Now();
                 var currentLocation = Bounds;
                 currentLocation.Width += sign * steeps;
 
@@ -151,8 +151,8 @@ namespace App.Panels
                 while (true)
                 {
                     var desireTime = new TimeSpan(0, 0, 0, 0, 400);
-                    var curStepTime = com.TalnoNor.Trading.util.Utils.__nfe29700118bbc0853ae6bbd5() - stepTimeStart;
-                    var curTime = com.TalnoNor.Trading.util.Utils.__nfe29700118bbc0853ae6bbd5() - benchmarkTime;
+                    var curStepTime = com.TalnoNor.Trading.util.Utils.Now() - stepTimeStart;
+                    var curTime = com.TalnoNor.Trading.util.Utils.Now() - benchmarkTime;
 
                     TimeSpan available = desireTime - curTime;
                     // Once the 400 ms budget is used up, the rest is covered in a single step, so

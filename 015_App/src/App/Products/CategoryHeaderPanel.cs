@@ -16,6 +16,20 @@ namespace App.Products
     public class CategoryHeaderPanel : Panel, IThemeAware, CellBase
     {
         public event EventHandler CollapsedChanged;
+
+        /// <summary>The same event under the name the category control subscribes by.</summary>
+        public event EventHandler OnCollapsedChanged
+        {
+            add { CollapsedChanged += value; }
+            remove { CollapsedChanged -= value; }
+        }
+
+        /// <summary>The same state under the name the category control reads and sets (= IsCollapsed).</summary>
+        public bool Collapsed
+        {
+            get => IsCollapsed;
+            set => IsCollapsed = value;
+        }
         
         public bool IsCollapsed
         {

@@ -20,6 +20,12 @@ namespace App.Runtime {
         public SolidBrush LoggedUserBrush() { return loggedUserBrush; }
         public SolidBrush DefaultUserBrush() { return notOwnerUserBrush; }
 
+        /// <summary>An input's border while focused (active), and while its value is in error.</summary>
+        public Pen GetFocusPen() { return InputBorderActivePen; }
+        public Pen GetFocusBorderPen() { return InputBorderActivePen; }
+        public Pen GetErrorPen() { return InputBorderErrorPen; }
+        public Pen GetErrorBorderPen() { return InputBorderErrorPen; }
+
         /// <summary>The 1-px border of a popup window.</summary>
         public Pen BorderPen() { return WindowBorderDefaultPen; }
 

@@ -25,6 +25,7 @@ namespace com.TalnoNor.Trading.controls
         FillInfo,
         // The data source panel's name of the same command (fill the caller's info buffers).
         GetInfoBufferInfo = FillInfo,
+        TEXT = FillInfo,
     }
 
     [Obfuscation(Exclude = true, ApplyToMembers = true)]

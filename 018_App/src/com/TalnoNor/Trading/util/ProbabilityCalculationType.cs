@@ -11,6 +11,12 @@ namespace com.TalnoNor.Trading.util
         NONE = 0,
         SINGLE = 1,
         OR = 2,
-        AND = 3
+        AND = 3,
+        // The probability analyzer's names of the same kinds: one level touched, either level touched
+        // in the window, the first level and then the second from it.
+        None = NONE,
+        OneTouch = SINGLE,
+        InRangeTouch = OR,
+        OutOfRangeOneTouch = AND
     }
 }

@@ -80,6 +80,11 @@ namespace com.TalnoNor.Trading.util
 
         public static int DefaultStopLimitOffset { get { return Utils.StopLimitOffset; } }
 
+        /// <summary>The date of the program's clock (ServerTime), as the analyzers and the option chain start from it.</summary>
+        public static DateTime GetToday() { return Utils.ServerTime.Date; }
+
+        public static DateTime Today() { return Utils.ServerTime.Date; }
+
         public static DateTime GetServerTimeUtc() { return Utils.ServerUtcTime; }
 
         public static DateTime GetCurrentTimeUtc() { return Utils.ServerUtcTime; }
