@@ -2127,9 +2127,9 @@ namespace AccountLookup
 			}
 			// The refresh tick must be unsubscribed from the same source it was attached to, or
 			// the main form would keep this instance alive.
-			if (Utils.IsRssManagementMode && RssManagement.AppContext.MainFormInstance != null)
+			if (Utils.IsRssManagementMode && RssManagement.AppContext.MainWindow != null)
 			{
-				RssManagement.AppContext.MainFormInstance.BackgrTick -= new RefreshHandler(this.OnRefreshTick);
+				RssManagement.AppContext.MainWindow.BackgrTick -= new RefreshHandler(this.OnRefreshTick);
 			}
 			else if (!Utils.IsRssManagementMode)
 			{

@@ -337,11 +337,11 @@ namespace Accounts
 					}
 				case ColumnKind.Panel_Watchlist_High_52:
 					{
-						return Instrument == null || !Instrument.InstrumentDayInfo.GetHigh52().HasValue ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetHigh52(), 0.0);
+						return Instrument == null || !Instrument.InstrumentDayInfo.GetHigh52().HasValue ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetHigh52().Value, 0.0);
 					}
 				case ColumnKind.Panel_Watchlist_Low_52:
 					{
-						return Instrument == null || !Instrument.InstrumentDayInfo.GetLow52().HasValue ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetLow52(), 0.0);
+						return Instrument == null || !Instrument.InstrumentDayInfo.GetLow52().HasValue ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetLow52().Value, 0.0);
 					}
 				case ColumnKind.Panel_Watchlist_ReferencePrice:
 					{
@@ -389,11 +389,11 @@ namespace Accounts
 					}
 				case ColumnKind.field_hi_oi:
 					{
-						return Instrument == null ? (long?)0L : Utils.Normalize(Instrument.Level1.HighOpenInterest, 0L);
+						return Instrument == null ? (long?)0L : (Instrument.Level1.HighOpenInterest ?? 0L);
 					}
 				case ColumnKind.field_low_oi:
 					{
-						return Instrument == null ? (long?)0L : Utils.Normalize(Instrument.Level1.LowOpenInterest, 0L);
+						return Instrument == null ? (long?)0L : (Instrument.Level1.LowOpenInterest ?? 0L);
 					}
 				case ColumnKind.field_initiator_price:
 					{
@@ -401,11 +401,11 @@ namespace Accounts
 					}
 				case ColumnKind.field_initiator_size:
 					{
-						return Instrument == null ? (long?)0L : Utils.Normalize(Instrument.Level1.InitiatorSize, 0L);
+						return Instrument == null ? (long?)0L : (Instrument.Level1.InitiatorSize ?? 0L);
 					}
 				case ColumnKind.field_initiator_type:
 					{
-						return Instrument == null ? (int?)0 : Utils.NormalizeInt(Instrument.Level1.InitiatorType, 0);
+						return Instrument == null ? (int?)0 : (Instrument.Level1.InitiatorType ?? 0);
 					}
 				case ColumnKind.field_last_traded_time:
 					{
@@ -421,11 +421,11 @@ namespace Accounts
 					}
 				case ColumnKind.field_auction_number:
 					{
-						return Instrument == null ? (int?)0 : Utils.NormalizeInt(Instrument.Level1.AuctionNumber, 0);
+						return Instrument == null ? (int?)0 : (Instrument.Level1.AuctionNumber ?? 0);
 					}
 				case ColumnKind.field_auction_status:
 					{
-						return Instrument == null ? (int?)0 : Utils.NormalizeInt(Instrument.Level1.AuctionStatus, 0);
+						return Instrument == null ? (int?)0 : (Instrument.Level1.AuctionStatus ?? 0);
 					}
 				case ColumnKind.field_instrument_id:
 					{
@@ -1468,10 +1468,10 @@ namespace Accounts
 				QuickTableCell marketOrderCell = OwnerTable.Cells[84, true];
 				// Each filter evaluates only one instrument with no account list, in check-only
 				// mode. The two filters differ only in the numeric code passed.
-				AccountFilter orderFilter = new AccountFilter((List<Account>)null, Instrument, 10030, Utils.US_CULTURE);
+				AccountFilter orderFilter = new AccountFilter((List<Account>)null, Instrument, 10030, Utils.DefaultProductType);
 				orderFilter.SetCheckOnly(true);
 				ValidationResult orderResult = AccountFilterEvaluator.Evaluate(orderFilter);
-				AccountFilter marketOrderFilter = new AccountFilter((List<Account>)null, Instrument, 10031, Utils.US_CULTURE);
+				AccountFilter marketOrderFilter = new AccountFilter((List<Account>)null, Instrument, 10031, Utils.DefaultProductType);
 				marketOrderFilter.SetCheckOnly(true);
 				ValidationResult marketOrderResult = AccountFilterEvaluator.Evaluate(marketOrderFilter);
 				// A restricted result disables the cell and clears its Restriction. Otherwise the

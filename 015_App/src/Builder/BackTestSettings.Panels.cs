@@ -8,6 +8,13 @@ namespace Builder
             get { return editorsPanel; }
         }
 
+        /// <summary>Opening another file leaves the IDE's mode as it is while this item is the active one
+        /// (otherwise the IDE switches back to its default mode).</summary>
+        internal bool KeepBuildMode { get; set; }
+
+        /// <summary>Set when an optimization of these settings has finished (the optimizer panel sets it).</summary>
+        internal bool OptimizationCompleted { get; set; }
+
         /// <summary>The history range of the back-test (the "Range" setting).</summary>
         internal Optimization.RangeType Range
         {

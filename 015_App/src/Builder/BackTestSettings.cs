@@ -1453,7 +1453,7 @@ namespace Builder
 							optimizeFields = newOptimizeFields;
 							if (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.OptimizerPanel != null)
 							{
-								RssManagement.AppContext.Instance.OptimizerPanel.Optimizer.RefreshTargets();
+								RssManagement.AppContext.Instance.OptimizerPanel.Optimizer.RefreshTargetsTable();
 							}
 						}
 					}

@@ -53,6 +53,8 @@ namespace Builder
 	using IScriptModule = App.Scripting.ScriptModule2;
 	using ModuleBase = App.Scripting.ProjectModule;
 	using IProjectInfo = App.Scripting.IModuleInfo;
+	using DebugOutputEventArgs = App.Scripting.ProgressEventArgs;
+	using CompileMessageEventArgs = App.Scripting.MessageEventArgs;
 	/// <summary> 
 	/// Used to build C# modules and launch and test trading systems
 	/// </summary>
@@ -157,8 +159,8 @@ namespace Builder
 		{
 			settings = new BuilderSettings();
 			solution = new ScriptSolution(settings, new NewModuleInfo(null), true);
-			solution.AddDebugOutputHandler(OnDebugOutput);
-			solution.AddCompileMessageHandler(OnCompileMessage);
+			solution.CompileProgress += OnDebugOutput;
+			solution.MessageLogged += OnCompileMessage;
 			// The runner must exist before RefreshBacktestPanels, which resets it.
 			runner = new ScriptRunner(this);
 			runner.StrategyLoaded += OnStrategyChanged;
@@ -642,13 +644,13 @@ namespace Builder
 					BuilderBackTesterPanel backTesterPanel = context.BackTesterPanel;
 					if (backTesterPanel != null && backTesterPanel.ScriptItem == item)
 						ApplyChartSettings(backTesterPanel, item);
-					BuilderBackTesterPanel optimizerPanel = context.OptimizerPanel;
+					BuilderBackTesterPanel optimizerPanel = context.ChartBackTesterPanel;
 					if (optimizerPanel != null && optimizerPanel.ScriptItem == item)
 						ApplyChartSettings(optimizerPanel, item);
 				}
 				else
 				{
-					BuilderBackTesterPanel optimizerPanel = context.OptimizerPanel;
+					BuilderBackTesterPanel optimizerPanel = context.ChartBackTesterPanel;
 					if (optimizerPanel != null && optimizerPanel.ScriptItem == item)
 						ApplyChartSettings(optimizerPanel, item);
 					IScriptModule module = item.EditorsPanel != null ? item.EditorsPanel.ProjectModule : null;
@@ -1282,8 +1284,8 @@ namespace Builder
 		/// <param name="csea"> debug output event argument</param>
 		private void OnDebugOutput(IScriptModule sender, DebugOutputEventArgs csea)
 		{
-			if (mainForm.StatusBar != null && !mainForm.StatusBar.InvokeRequired && !string.IsNullOrEmpty(csea.Message))
-				SetStatusText(csea.Message);
+			if (mainForm.StatusBar != null && !mainForm.StatusBar.InvokeRequired && !string.IsNullOrEmpty(csea.Comment))
+				SetStatusText(csea.Comment);
 		}
 
         /// <summary>
@@ -1296,7 +1298,7 @@ namespace Builder
 			List<ApplicationPanelBase> outputPanels = GetPanels("BUILDEROUTPUTPANEL", false);
 			for (int i = 0; i < outputPanels.Count; i++)
 			{
-				((OutputPanel)outputPanels[i]).WriteOutput(message.Text);
+				((OutputPanel)outputPanels[i]).WriteOutput(message.Message);
 			}
 		}
 

@@ -980,6 +980,15 @@ public class BacktestResult : IPerformItems
         }
     }
 
+    /// <summary>Set while the optimizer applies this result to the back tester.</summary>
+    internal bool IsApplying { get; set; }
+
+    /// <summary>Drops the loaded trades, order history and closed positions (the table row, journal and report stay).</summary>
+    internal void Release()
+    {
+        this.IsFullyLoaded = false;
+    }
+
     public object OptimizationResult
     {
         get

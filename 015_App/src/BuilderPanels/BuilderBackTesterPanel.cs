@@ -230,7 +230,7 @@ namespace BuilderPanels
                 // and return at once.
                 if (this.InvokeRequired)
                 {
-                    this.BeginInvoke(new Resources.RefreshHandler(UpdatePanelName));
+                    this.BeginInvoke(new RefreshHandler(UpdatePanelName));
                     return;
                 }
                 else
@@ -836,7 +836,7 @@ namespace BuilderPanels
             {
                 // Instrument changes can arrive on any thread. The refresh is posted to the
                 // chart's thread and skipped before its handle exists.
-                Chart.BeginInvoke(new Resources.RefreshHandler(RefreshInstrumentList));
+                Chart.BeginInvoke(new RefreshHandler(RefreshInstrumentList));
             }
         }
         #endregion [Методы - Functions isAvailable]
@@ -867,11 +867,11 @@ namespace BuilderPanels
             if (ctrl != null)
             {
                 if (valueOnNull == 2)
-                    ctrl.BeginInvoke(new Resources.RefreshHandler(OnTestItemCleared));
+                    ctrl.BeginInvoke(new RefreshHandler(OnTestItemCleared));
                 else if (valueOnNull == 1)
-                    ctrl.BeginInvoke(new Resources.RefreshHandler(OnTestItemAssigned));
+                    ctrl.BeginInvoke(new RefreshHandler(OnTestItemAssigned));
 
-                ctrl.BeginInvoke(new Resources.RefreshHandler(RefreshInstrumentList));
+                ctrl.BeginInvoke(new RefreshHandler(RefreshInstrumentList));
 
                 if (testItem != null)
                 {

@@ -219,7 +219,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
             return false;
         }
 
-        BuilderBackTesterPanel chart = RssManagement.AppContext.Current != null ? RssManagement.AppContext.Current.instrumentPeriod : null;
+        BuilderBackTesterPanel chart = RssManagement.AppContext.Current != null ? RssManagement.AppContext.Current.BackTesterPanel : null;
 
         if (chart == null)
         {
@@ -250,7 +250,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
             }
             else
             {
-                BuilderBackTesterPanel chart = RssManagement.AppContext.Current != null ? RssManagement.AppContext.Current.instrumentPeriod : null;
+                BuilderBackTesterPanel chart = RssManagement.AppContext.Current != null ? RssManagement.AppContext.Current.BackTesterPanel : null;
 
                 if (chart != null)
                 {

@@ -45,7 +45,7 @@ namespace BuilderPanels
 
 			#region Настройка формы
 			
-			Owner = (Form)RssManagement.AppContext.Instance;
+			Owner = RssManagement.AppContext.BuilderWindow;
 			findPanelIcon = Localizer.GetIcon("resources.Builder.Panels.findResultsPanel.ico");
 			findPanelIconSmall = Localizer.GetImage("resources.Builder.Panels.findResultsPanel.ico");
 			findPanelIconInverse = Localizer.GetImage("resources.Builder.Panels.Inverse.findResultsPanel.png");
@@ -185,7 +185,7 @@ namespace BuilderPanels
 				this.findComboBox.Focus();
 		}
 		
-		public static void ShowPanel(Core2.AppContext app, RssManagement.DockPanel wrk)
+		public static void ShowPanel(Core2.AppContext app, TalnoNor.Workspaces.Workspace wrk)
 		{
 			try
 			{
@@ -675,9 +675,9 @@ namespace BuilderPanels
 			List<EditorsPanel> list = new List<EditorsPanel>();
 			RssManagement.AppContext context = RssManagement.AppContext.Instance;
 			int num3 = 0;
-			while (context != null && num3 < context.DockManager.Documents.Count)
+			while (context != null && num3 < context.EditorsDockPanel.Panels.Count)
 			{
-				EditorsPanel panel = context.DockManager.DocumentItems[num3] as EditorsPanel;
+				EditorsPanel panel = context.EditorsDockPanel.PanelList[num3] as EditorsPanel;
 				if (panel != null)
 				{
 					list.Add(panel);

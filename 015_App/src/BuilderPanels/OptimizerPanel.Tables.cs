@@ -16,6 +16,12 @@ namespace BuilderPanels
             get { return walkForwardTable; }
         }
 
+        /// <summary>The script item's settings the optimizer shows (the IDE's active item).</summary>
+        internal Builder.BackTestSettings Settings
+        {
+            get { return CurrentSettings; }
+        }
+
         /// <summary>The name of the table GetActiveTable last found under the cursor (the parent panel's header).</summary>
         internal string myScannerToolPanelStr
         {

@@ -65,7 +65,7 @@ namespace BuilderPanels
             }
         }
 
-        private BackTestSettings CurrentSettings => RssManagement.AppContext.Current.CurrentSettings;
+        private BackTestSettings CurrentSettings => RssManagement.AppContext.Current.ActiveItem;
 
         /// <summary>
         /// The chart tab (tab 0) exists only for optimization results. Walk-forward mode shows the
@@ -1498,7 +1498,7 @@ namespace BuilderPanels
         {
             try
             {
-                BackTestSettings settings = RssManagement.AppContext.Current.CurrentSettings;
+                BackTestSettings settings = RssManagement.AppContext.Current.ActiveItem;
                 List<ValueConstration> list = new List<ValueConstration>();
                 for (int i = 0; i < limitsTable.Rows.Count; i++)
                 {

@@ -19,6 +19,7 @@ namespace BuilderPanels
     using PropertyHelper = Indicators.ScriptIndicator;
     using BuildModule = App.Scripting.ProjectModule;
     using IBuildModule = App.Scripting.ScriptModule2;
+    using BuildFinishedEventArgs = App.Scripting.CompilerResult;
     [ScreenName("OutputPanel")]
     public partial class OutputPanel : ApplicationPanelBase, ILocalizable, IKeyPanel
     {
@@ -35,8 +36,8 @@ namespace BuilderPanels
 
             if (BuilderManager.Instance != null)
             {
-                BuilderManager.Instance.Solution.AddBuildStartedHandler(OnBuildStarted);
-                BuilderManager.Instance.Solution.AddBuildFinishedHandler(OnBuildFinished);
+                BuilderManager.Instance.Solution.ModuleChanged += OnBuildStarted;
+                BuilderManager.Instance.Solution.ModuleMessage += OnBuildFinished;
                 ScriptEvents.AddMessageHandler(OnScriptMessage);
                 ScriptEvents.AddErrorHandler(OnScriptError);
             }
@@ -118,8 +119,8 @@ namespace BuilderPanels
         {
             if (BuilderManager.Instance != null && BuilderManager.Instance.Runner != null)
             {
-                BuilderManager.Instance.Solution.RemoveBuildStartedHandler(OnBuildStarted);
-                BuilderManager.Instance.Solution.RemoveBuildFinishedHandler(OnBuildFinished);
+                BuilderManager.Instance.Solution.ModuleChanged -= OnBuildStarted;
+                BuilderManager.Instance.Solution.ModuleMessage -= OnBuildFinished;
                 ScriptEvents.RemoveMessageHandler(OnScriptMessage);
                 ScriptEvents.RemoveErrorHandler(OnScriptError);
             }
@@ -279,13 +280,13 @@ namespace BuilderPanels
                 return;
             }
 
-            string buildedText = cea.Succeeded() ? "builder.mainform.builded" : "builder.mainform.unbuilded";
+            string buildedText = cea.IsAcceptable ? "builder.mainform.builded" : "builder.mainform.unbuilded";
 
-            if (!cea.Succeeded())
+            if (!cea.IsAcceptable)
             {
                 // On failure the error line is written before the summary line, so the summary
                 // always closes the block for that build.
-                WriteOutput(Localizer.GetString("builder.Output.Error:") + " " + cea.ErrorMessage);
+                WriteOutput(Localizer.GetString("builder.Output.Error:") + " " + cea.message);
             }
 
             WriteOutput("------ " + Localizer.GetString(buildedText) + " " + Localizer.GetString("builder.Output.Module:") + " " + ((BuildModule)sender).Name + ", " +

@@ -61,6 +61,26 @@ namespace Core2
             get { return BitmapHandle; }
         }
 
+        /// <summary>The back buffer's handle under the name the heatmap's scale uses.</summary>
+        public IntPtr canvas
+        {
+            get { return BitmapHandle; }
+        }
+
+        /// <summary>PaintCallback under the name the heatmap's scale uses.</summary>
+        public PaintHandler Draw
+        {
+            get { return PaintCallback; }
+            set { PaintCallback = value; }
+        }
+
+        /// <summary>RefreshCallback under the name the heatmap's scale uses.</summary>
+        public AdvancedControls.RefreshHandler InvalidateControl
+        {
+            get { return RefreshCallback; }
+            set { RefreshCallback = value; }
+        }
+
         /// <summary>The content is drawn again into the back buffer (NeedsRedraw under the name the quote grid uses).</summary>
         public bool needRecacheBackground
         {
@@ -153,6 +173,13 @@ namespace Core2
         }
 
         public bool NeedsRedraw
+        {
+            get { return dirty; }
+            set { Mark(value); }
+        }
+
+        /// <summary>NeedsRedraw under the name the heatmap's scale uses.</summary>
+        public bool Invalidate
         {
             get { return dirty; }
             set { Mark(value); }

@@ -9,6 +9,8 @@ using Heatmap;
 using HeatmapModel;
 using Resources;
 using Scaling;
+// The containers of the bottom strip: plain panels (only their name, docking, size and children are used).
+using ContainerPanel = System.Windows.Forms.Panel;
 
 namespace GradationScale
 {

@@ -12,7 +12,17 @@ namespace Infrastructure
         }
 
         /// <summary>The same new id (the name some controls ask for it by).</summary>
+        public static string NewId()
+        {
+            return NewGuid();
+        }
+
         public static string Create()
+        {
+            return NewGuid();
+        }
+
+        public static string GenerateUniqueCode()
         {
             return NewGuid();
         }

@@ -15,6 +15,11 @@ namespace IpoCalendar
     private static readonly QuickTableComparingType[] dataTypes;
     private readonly string itemId;
     private readonly ExchangeItem exchangeItem;
+
+    /// <summary>The exchange the row stands for (the filter reads its name).</summary>
+    public ExchangeItem ExchangeItem => this.exchangeItem;
+
+    public ExchangeItem exchange => this.exchangeItem;
     private System.Windows.Forms.CheckState checkedState;
 
     public string ItemId => this.itemId;

@@ -22,6 +22,7 @@ using TableRow = QuickTableControls.TableRow;
 
 namespace IpoCalendar
 {
+    using static ITableItem2.TableItemExtensions;
     [ScreenName("IPOCalendarControl")]
     internal class IPOCalendarControl : UserControl, IThemeable, ILocalizable, IPropertyProvider, CellBase
     {

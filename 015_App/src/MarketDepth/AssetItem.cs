@@ -180,7 +180,7 @@ namespace MarketDepth
 				{
 					return null;
 				}
-				return InstrumentFormatter.zgIB(Instrument.DisplayName);
+				return InstrumentFormatter.RemoveSlash(Instrument.DisplayName);
 			case 3:
 				if (Instrument == null)
 				{

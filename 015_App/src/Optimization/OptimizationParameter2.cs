@@ -132,6 +132,11 @@ namespace Optimization
             }
         }
 
+        /// <summary>
+        /// The search step, taken from the input's descriptor (not saved with the settings).
+        /// </summary>
+        internal double Step { get; set; }
+
         internal virtual bool Use
         {
             get

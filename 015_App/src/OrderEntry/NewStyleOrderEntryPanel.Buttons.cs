@@ -7,11 +7,11 @@ namespace OrderEntry
     /// </summary>
     public partial class NewStyleOrderEntryPanel
     {
-        private bool showClosePositionsButton;
-        private bool showReversePositionsButton;
-        private bool showCancelBidsButton;
-        private bool showCancelAsksButton;
-        private bool showCancelAllButton;
+        protected bool showClosePositionsButton;
+        protected bool showReversePositionsButton;
+        protected bool showCancelBidsButton;
+        protected bool showCancelAsksButton;
+        protected bool showCancelAllButton;
 
         public bool ClosePosButtonVisible
         {

@@ -15,17 +15,17 @@ namespace OrderEntry
 		private Panel orderModePanel;
 		private AdvancedButton singleOrderButton;
 		private AdvancedButton ocoOrderButton;
-		private AdvancedButton sellMarketButton;
-		private AdvancedButton buyMarketButton;
-		private AdvancedButton sellBidButton;
-		private AdvancedButton buyAskButton;
-		private AdvancedButton addAskButton;
-		private AdvancedButton addBidButton;
-		private AdvancedButton closePositionsButton;
-		private AdvancedButton reversePositionsButton;
-		private AdvancedButton cancelAllButton;
-		private AdvancedButton cancelAsksButton;
-		private AdvancedButton cancelBidsButton;
+		protected AdvancedButton sellMarketButton;
+		protected AdvancedButton buyMarketButton;
+		protected AdvancedButton sellBidButton;
+		protected AdvancedButton buyAskButton;
+		protected AdvancedButton addAskButton;
+		protected AdvancedButton addBidButton;
+		protected AdvancedButton closePositionsButton;
+		protected AdvancedButton reversePositionsButton;
+		protected AdvancedButton cancelAllButton;
+		protected AdvancedButton cancelAsksButton;
+		protected AdvancedButton cancelBidsButton;
 		private OrderEntry2.ChartQuantityBarControl chartQuantityBar;
 
 		private bool isTifVisible;

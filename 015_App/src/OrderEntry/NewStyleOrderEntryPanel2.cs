@@ -12,7 +12,7 @@ namespace OrderEntry;
 // The order request; the bare name is also 018's namespace OrderParameters.
 using OrderParameters = Instruments2.OrderParameters;
 
-public class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
+public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 {
 	public override PlacedFrom PlacedFrom => PlacedFrom.PseudoOrderEntry;
 

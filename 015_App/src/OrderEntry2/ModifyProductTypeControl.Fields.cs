@@ -20,5 +20,9 @@ namespace OrderEntry2
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel targetProductTypeLabel;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel modifyQuantityLabel;
 		private System.ComponentModel.IContainer components;
+		// The quantity errors' texts, localized by Localize().
+		private string qtyLessMinValueText;
+		private string qtyMoreTodayTradedText;
+		private string qtyNoAvailableText;
 	}
 }

@@ -15,14 +15,14 @@ namespace PositionInfo
     public partial class PositionInfoPanel : IControlLogic, IPropertyProvider, ILocalizable
     {
         private object extraSettings;
-        private Instruments2.GAIB position;
+        private GAIB position;
         private List<PositionInfoItem> items;
         private PositionInfoCalculator settings;
         private Rectangle bounds;
         private SolidBrush gridBrush;
         private bool plByCurrencyOnly;
 
-        public Instruments2.GAIB CurrentPosition
+        public GAIB CurrentPosition
         {
             get
             {

@@ -19,9 +19,8 @@ namespace PositionPanels
         // Set when the target allocations change; the next RecalculateTotal then refreshes the rows.
         private bool needsRecalculate;
 
-        // The account or portfolio group whose positions the embedded panel shows (an account wins).
+        // The account whose positions the embedded panel shows (it wins over the selected group).
         private Account selectedAccount;
-        private PortfolioData.PmGroup selectedGroup;
 
         // The panel's own table, and its toolbar and status bar switches (the embedded panel has neither).
         private QuickTableControls.QuickTable positionsTable => PositionStore;

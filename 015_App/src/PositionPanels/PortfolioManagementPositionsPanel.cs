@@ -13,7 +13,7 @@ namespace PositionPanels
 		/// A positions row with two extra columns, 51 for actual weight and 52 for target weight,
 		/// both shown as percentages.
 		/// </summary>
-		public PositionItem(Instruments2.IPosition pos, Core2.SessionSettings sessionSettings) :
+		public PositionItem(IPosition pos, Core2.SessionSettings sessionSettings) :
 			base(pos, sessionSettings)
 		{
 		}
@@ -267,9 +267,9 @@ namespace PositionPanels
 			return true;
 		}
 
-		protected override List<Instruments2.IPosition> GetPositionList()
+		protected override List<IPosition> GetPositionList()
 		{
-			var positionList = new List<Instruments2.IPosition>();
+			var positionList = new List<IPosition>();
 			foreach (var position in base.GetPositionList())
 			{
 				if (MatchesFilter(position.GetAccount()))
@@ -281,7 +281,7 @@ namespace PositionPanels
 		/// <summary>
 		/// Positions added live are run through the same filter as the initial list.
 		/// </summary>
-		protected override void BaseDataCache_AddPositionEvent(DataCache sender, Instruments2.IPosition position)
+		protected override void BaseDataCache_AddPositionEvent(DataCache sender, IPosition position)
         {
             if (!MatchesFilter(position.GetAccount()))
 				return;
@@ -289,7 +289,7 @@ namespace PositionPanels
 			base.BaseDataCache_AddPositionEvent(sender, position);
 		}
 
-		public override Accounts.PositionRow CreatePositionItem(Instruments2.IPosition pos, Core2.SessionSettings sessionSettings)
+		public override Accounts.PositionRow CreatePositionItem(IPosition pos, Core2.SessionSettings sessionSettings)
 		{
 			return new PositionItem(pos, sessionSettings);
 		}

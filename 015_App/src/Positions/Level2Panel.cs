@@ -1,6 +1,7 @@
 using DepthSide = Positions.DepthSource;
 using QuickTable = QuickTableControls.QuickTable;
 using BookView = Parties.AggregationMethod;
+using OrderSide = App.Alerts.OffsetType;
 using ITradeItem = OrderTypes.PositionBase;
 
 using AccountFilter = TradeHistory.AccountFilter;
@@ -1358,11 +1359,11 @@ namespace Positions
                             false,
                             false,
                             0,
-                            OrderSide.Auto,
+                            OrderSide.Default,
                             null,
                             false,
                             0,
-                            OrderSide.Auto,
+                            OrderSide.Default,
                             null,
                             false,
                             0,
@@ -2016,7 +2017,7 @@ namespace Positions
                     ScalperControl.PlaceOrder(
                         orderEntryPanel.OrderEntryState, instrument, orderEntryPanel.SelectedAccount, OrderTypeMarket
                         , price, SideSell, orderSize, orderEntryPanel.Duration, orderEntryPanel.OrderEntryState.GetProductType()
-                        , 0, false, false, 0, OrderSide.Auto, null, false, 0, OrderSide.Auto, null, false, 0, 0, true);
+                        , 0, false, false, 0, OrderSide.Default, null, false, 0, OrderSide.Default, null, false, 0, 0, true);
                 }
             }
 
@@ -2038,7 +2039,7 @@ namespace Positions
                     ScalperControl.PlaceOrder(
                         orderEntryPanel.OrderEntryState, instrument, orderEntryPanel.SelectedAccount, OrderTypeMarket
                         , price, SideBuy, orderSize, orderEntryPanel.Duration, orderEntryPanel.OrderEntryState.GetProductType()
-                        , 0, false, false, 0, OrderSide.Auto, null, false, 0, OrderSide.Auto, null, false, 0, 0, true);
+                        , 0, false, false, 0, OrderSide.Default, null, false, 0, OrderSide.Default, null, false, 0, 0, true);
                 }
             }
 

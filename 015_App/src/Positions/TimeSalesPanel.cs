@@ -278,7 +278,7 @@ namespace Positions
         protected override void OnSizeChanged(EventArgs e)
         {
             base.OnSizeChanged(e);
-            AccountSelection.qd.ijd(this.Width - 25, symbolsLookup, null, 200, 98);
+            AccountSelection.SelectorLayout.SetMultiModeComboBoxPosition(this.Width - 25, symbolsLookup, null, 200, 98);
         }
 
         /// <summary>

@@ -542,15 +542,15 @@ namespace Positions
                                 }
                                 break;
                             case 2:
-                                // Modes 2 and 3 select by instrument type, mode 4 by order type,
-                                // mode 5 by trailing types, and modes 6 and 7 by placed-by value.
-                                if (((TradeOrder)order).GetInstrumentType() == 10000)
+                                // Modes 2 and 3 select by side, mode 4 by order type,
+                                // mode 5 by trailing types, and modes 6 and 7 by time in force.
+                                if (((TradeOrder)order).GetSide() == 10000)
                                 {
                                     IDs.Add(((TradeOrder)order).GetId());
                                 }
                                 break;
                             case 3:
-                                if (((TradeOrder)order).GetInstrumentType() == 10001)
+                                if (((TradeOrder)order).GetSide() == 10001)
                                 {
                                     IDs.Add(((TradeOrder)order).GetId());
                                 }
@@ -568,13 +568,13 @@ namespace Positions
                                 }
                                 break;
                             case 6:
-                                if (order.GetPlacedBy() == 10011)
+                                if (order.GetTimeInForce() == 10011)
                                 {
                                     IDs.Add(((TradeOrder)order).GetId());
                                 }
                                 break;
                             case 7:
-                                if (order.GetPlacedBy() == 10008)
+                                if (order.GetTimeInForce() == 10008)
                                 {
                                     IDs.Add(((TradeOrder)order).GetId());
                                 }

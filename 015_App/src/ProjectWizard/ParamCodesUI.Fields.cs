@@ -37,6 +37,12 @@ namespace ProjectWizard
         private ParameterRange parameterRange;
         private OptimizedParameter descriptor;
         private bool enabled;
+
+        /// <summary>The script input the row stands for (given to the constructor).</summary>
+        internal OptimizedParameter Descriptor
+        {
+            get { return descriptor; }
+        }
         private static com.TalnoNor.Trading.util.QuickTableComparingType[] dataTypes;
         private static AccountSelection.ColumnParams[] columns;
     }
@@ -47,6 +53,12 @@ namespace ProjectWizard
         private static List<string> targetNames;
         private List<string> extraNames;
         private static Dictionary<string, com.TalnoNor.Trading.controls.builder.cache.CompareMode> compareModes;
+
+        /// <summary>The condition choices of a limit (">=", "<=", "==") and their compare modes.</summary>
+        internal static Dictionary<string, com.TalnoNor.Trading.controls.builder.cache.CompareMode> ConditionTypes
+        {
+            get { return compareModes; }
+        }
         private static com.TalnoNor.Trading.util.QuickTableComparingType[] dataTypes;
         private static AccountSelection.ColumnParams[] columns;
     }

@@ -63,6 +63,52 @@ namespace QuickTableControls
             set { groupKeyFormatter = value; }
         }
 
+        /// <summary>The rows changed since the panel last wrote its count label (= isDirty), under the calendars' names.</summary>
+        public bool IsDirty
+        {
+            get { return isDirty; }
+            set { isDirty = value; }
+        }
+
+        public bool IsCountDirty
+        {
+            get { return isDirty; }
+            set { isDirty = value; }
+        }
+
+        /// <summary>The dividends calendar's names for switches the table has (= AllowSorting, AllowColumnResize, EnableReorder).</summary>
+        public bool EnableSort
+        {
+            get { return AllowSorting; }
+            set { AllowSorting = value; }
+        }
+
+        public bool EnableColumnResize
+        {
+            get { return AllowColumnResize; }
+            set { AllowColumnResize = value; }
+        }
+
+        public bool EnableReOrder
+        {
+            get { return EnableReorder; }
+            set { EnableReorder = value; }
+        }
+
+        /// <summary>The rows' context menu (= PopupMenu), under the dividends calendar's name.</summary>
+        public System.Windows.Forms.ContextMenuStrip RowContextMenu
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        /// <summary>The rows' context menu under the name the IPO calendar's tables use (= PopupMenu).</summary>
+        public System.Windows.Forms.ContextMenuStrip rcmTable
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
         /// <summary>How a column is picked for resizing (by its header splitter only, or by its border too).</summary>
         public ColumnSelectMode ColumnSelectMode
         {

@@ -114,6 +114,12 @@ namespace QuickTableControls
             set { Style = value; }
         }
 
+        public CellStyle cellStyle
+        {
+            get { return Style; }
+            set { Style = value; }
+        }
+
         /// <summary>The cell's text under the name the instrument details panel's painter reads it by.</summary>
         public string AdditionalData
         {

@@ -62,6 +62,18 @@ namespace QuickTableControls
             get { return _item; }
         }
 
+        /// <summary>The row's item under the name the IPO calendar's tables read it by.</summary>
+        public GridItem tableItem
+        {
+            get { return Item; }
+        }
+
+        /// <summary>The row's cells under the name the IPO calendar's tables use.</summary>
+        public CellCollection tableItemPartsColors
+        {
+            get { return Cells; }
+        }
+
         public object Data
         {
             get { return _item; }

@@ -19,7 +19,6 @@ using System.Drawing.Drawing2D;
 using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
 using DepthSide = Positions.DepthSource;
 using GInstrument = Trading.Orders.IInstrument;
-using ThemeManager = App.Runtime.ThemeManager;
 using ImageAlignment = App.Runtime.ImageAlignment;
 namespace Scalper
 {

@@ -66,7 +66,7 @@ namespace Scalper
             // -1.0 is the "no first click" marker that OnMouseClick checks before it builds a
             // two-price order.
             firstClickPrice = -1.0;
-            renderState.NeedRepaint = true;
+            renderState.NeedsRepaint = true;
         }
 
         /// <summary>
@@ -460,12 +460,12 @@ namespace Scalper
                         // Any source other than these three is reported as placed from the
                         // scalper. After sending, the source is reset to the default for the next
                         // use of the shared builder.
-                        if (orderEntryBase.GetPlacedFrom() != PlacedFrom.SCALPER && orderEntryBase.GetPlacedFrom() != PlacedFrom.TRADINGSYSTEMLIST && orderEntryBase.GetPlacedFrom() != PlacedFrom.PlacedFromOptionChain)
+                        if (orderEntryBase.GetPlacedFrom() != PlacedFrom.SCALPER && orderEntryBase.GetPlacedFrom() != PlacedFrom.TRADINGSYSTEMLIST && orderEntryBase.GetPlacedFrom() != PlacedFrom.OPTION_MASTER)
                         {
-                            orderEntryBase.SetPlacedFrom(PlacedFrom.PlacedFromScalper);
+                            orderEntryBase.SetPlacedFrom(PlacedFrom.SCALPER);
                         }
                         result2 = orderEntryBase.Send(withoutConfirm, true, null);
-                        orderEntryBase.SetPlacedFrom(PlacedFrom.PlacedFromDefault);
+                        orderEntryBase.SetPlacedFrom(PlacedFrom.OTHER);
                     }
                     else
                     {
@@ -549,7 +549,7 @@ namespace Scalper
             if (parameter == null || parameter.Message == null || parameter.Message.Contains("error"))
             {
                 modifyingOrders.Clear();
-                renderState.NeedRepaint = true;
+                renderState.NeedsRepaint = true;
             }
         }
 
@@ -624,7 +624,7 @@ namespace Scalper
         public void SetActivePreset(int index)
         {
             activeModelIndex = index;
-            renderState.NeedRepaint = true;
+            renderState.NeedsRepaint = true;
         }
 
         /// <summary>
@@ -664,7 +664,7 @@ namespace Scalper
                 {
                     return Utils.DefaultProductType;
                 }
-                return productType;
+                return (ProductType)productType;
             }
         }
 

@@ -11,6 +11,8 @@ using OrderSide = App.Alerts.OffsetType;
 using ITrade = OrderTypes.PositionBase;
 namespace Scalper
 {
+	using OrderParameters = Instruments2.OrderParameters;
+
 	public partial class ScalperControl : Control, ITradingDropDownCaller, IQuoteListener, IPropertyProvider, ITradingPriceBox
 	{
 

@@ -67,15 +67,9 @@ namespace Scalper
 		private SolidBrush stopBrush;
 		private SolidBrush targetBrush;
 
-		// The builder the ladder fills and sends its orders with (created by the constructor piece with
-		// the session's account data; its source, opened-order callback and allocation checks set there).
 		// The collapsible instrument info box over the ladder (created by the constructor piece); the layout
 		// and paint pieces reach it as infoOverlay.
 		private Charting.InfoPresenter infoPresenter;
 		private Charting.InfoPresenter infoOverlay => infoPresenter;
-
-		private Trading.Orders.OrderBuilder orderBuilder;
-		// The single-click order piece (.9) fills and sends the same builder under this name.
-		private Trading.Orders.OrderBuilder lastOrderInstrument => orderBuilder;
 	}
 }

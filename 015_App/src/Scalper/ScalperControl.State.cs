@@ -266,7 +266,11 @@ namespace Scalper
 		// The settings pieces name the indicator arrays the constructor creates so.
 		private ScalperOverlayIndicator[] overlays => overlayIndicators;
 		private ImpulseIndicator[] barsIndicators => impulseIndicators;
-		private Core2.ChartPanelHost chartHost;
+		// The paint host the constructor piece creates (panelHost); the layout and paint pieces read it as
+		// chartHost and renderState, the mouse piece as m_repaintState.
+		private Core2.ChartPanelHost chartHost => panelHost;
+		private Core2.ChartPanelHost renderState => panelHost;
+		private Core2.ChartPanelHost m_repaintState => panelHost;
 
 		// Colours, brushes, pens, fonts
 		private Color bidColor;

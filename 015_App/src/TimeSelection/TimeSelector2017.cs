@@ -34,11 +34,11 @@ namespace TimeSelection
 			}
 		}
 
-		public Resources.Interval<TimeSpan> Interval
+		public Charting.Interval<TimeSpan> Interval
 		{
 			get
 			{
-				return new Resources.Interval<TimeSpan>(StartTime, EndTime);
+				return new Charting.Interval<TimeSpan>(StartTime, EndTime);
 			}
 		}
 
@@ -101,13 +101,13 @@ namespace TimeSelection
 			Localize();
 			ThemeChanged();
 		}
-		public TimeSelector(Resources.Interval<TimeSpan> interval)
+		public TimeSelector(Charting.Interval<TimeSpan> interval)
 			: this()
 		{
 			// Both values go through the setters, so they are clamped and snapped like dragged
 			// values.
-			StartTime = interval.Start;
-			EndTime = interval.End;
+			StartTime = interval.From;
+			EndTime = interval.To;
 		}
 		protected override void OnSizeChanged(EventArgs e)
 		{

@@ -11,6 +11,8 @@ using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
+using DataProcessor = global::Charting.ChartActionProcessor;
+using TextFormats = Localization.TextFormats;
 
 namespace Charting
 {
@@ -508,17 +510,17 @@ namespace Charting
                     break;
                 case VolumeMode.averageTotalSize:
                     {
-                        value = info == null ? 0 : info.AverageTotalSize();
+                        value = info == null ? 0 : info.AverageTotalSize;
                         break;
                     }
                 case VolumeMode.averageBuySize:
                     {
-                        value = info == null ? 0 : info.AverageBuySize();
+                        value = info == null ? 0 : info.AverageBuySize;
                         break;
                     }
                 case VolumeMode.averageSellSize:
                     {
-                        value = info == null ? 0 : info.AverageSellSize();
+                        value = info == null ? 0 : info.AverageSellSize;
                         break;
                     }
                 case VolumeMode.buyVolumePercent:
@@ -531,7 +533,7 @@ namespace Charting
                     value = info == null ? 0 : info.DeltaVolume();
                     break;
                 case VolumeMode.deltaPercent:
-                    value = info == null ? 0 : info.DeltaPercent();
+                    value = info == null ? 0 : info.DeltaPercent;
                     break;
                 // The custom amount is passed through PointerDrawer.ConvertAmount before the
                 // percentage is taken. The boundary pass in DetermineBoundaries passes the raw
@@ -649,13 +651,13 @@ namespace Charting
                         case VolumeMode.totalVolume: value = info.Volume; break;
                         case VolumeMode.buyVolume: value = info.BuyVolume; break;
                         case VolumeMode.sellVolume: value = info.SellVolume; break;
-                        case VolumeMode.averageTotalSize: value = info.AverageTotalSize(); break;
-                        case VolumeMode.averageBuySize: value = info.AverageBuySize(); break;
-                        case VolumeMode.averageSellSize: value = info.AverageSellSize(); break;
+                        case VolumeMode.averageTotalSize: value = info.AverageTotalSize; break;
+                        case VolumeMode.averageBuySize: value = info.AverageBuySize; break;
+                        case VolumeMode.averageSellSize: value = info.AverageSellSize; break;
                         case VolumeMode.buyVolumePercent: value = info.PercentBuyVolume(); break;
                         case VolumeMode.sellVolumePercent: value = info.PercentSellVolume(); break;
                         case VolumeMode.delta: value = info.DeltaVolume(); break;
-                        case VolumeMode.deltaPercent: value = info.DeltaPercent(); break;
+                        case VolumeMode.deltaPercent: value = info.DeltaPercent; break;
                         case VolumeMode.customTotalVolumePercent: value = (info == null) ? 0 : info.GetCustomTotalVolumePercent(ActiveSeries.Settings.CustomTotalAmount); break;
                         case VolumeMode.customBuytVolumePercent: value = (info == null) ? 0 : info.GetCustomBuyVolumePercent(ActiveSeries.Settings.CustomBuyAmount); break;
                         case VolumeMode.customSellVolumePercent: value = (info == null) ? 0 : info.GetCustomSellVolumePercent(ActiveSeries.Settings.CustomSellAmount); break;

@@ -24,14 +24,6 @@ namespace Charting
         }
 
         /// <summary>
-        /// The chart's parts tell the processor that the states it reports have changed (a volume
-        /// profile started or finished loading, the selected drawings changed): its listeners
-        /// (the panel's tool bars and menus) read them again.
-        /// </summary>
-        public void Invalidate() { RaiseStateChanged(); }
-        public void RefreshToolsState() { RaiseStateChanged(); }
-
-        /// <summary>
         /// The chart's parts build their context menus under these names: each fills the strip
         /// from the items, the owner (the chart) answering the items' states and running them.
         /// </summary>

@@ -113,6 +113,8 @@ namespace Charting
 
             /// <summary>Gives the pen the dash style of the given index (Utils.ApplyDashStyle).</summary>
             public static Pen AppendDashStyle(Pen pen, int style) { return Utils.ApplyDashStyle(pen, style); }
+            /// <summary>A new pen of the colour and width, with the dash style of the given index (ApplyLineStyle).</summary>
+            public static Pen CreatePen(Color color, int width, int style) { return Utils.ApplyLineStyle(new Pen(color, width), style); }
             /// <summary>Gives the pen the width and returns it.</summary>
             public static Pen ConfigurePen(Pen pen, int width) { pen.Width = width; return pen; }
             /// <summary>A new pen of the colour, width and dash style.</summary>

@@ -577,6 +577,9 @@ namespace OrderTypes
 
 		public double GetPosAmount() => (double)Amount;
 
+		/// <summary>The position's quantity in lots (its amount; LotNotional is the same in units).</summary>
+		public double GetLots() => (double)Amount;
+
 		/// <summary>The instrument keeps one net position an account (netting), not one a trade.</summary>
 		public bool IsNetPosition() => Instrument != null && Instrument.TradingPositionType == com.TalnoNor.Trading.cache.TradingPositionType.OnePosition;
 

@@ -25,6 +25,9 @@ using com.TalnoNor.Trading.util;
 
 namespace App.Panels
 {
+    // The chart's tool strip is the panels' button strip.
+    using ButtonPanel = global::Positions.ButtonPanel;
+    using App.Shared;
     [ScreenName("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel2
       : ApplicationPanelBase,

@@ -1,5 +1,6 @@
 namespace App.Panels
 {
+    using App.Shared;
     using System;
     using System.Collections.Generic;
     using System.Drawing;

@@ -18,6 +18,7 @@ using Commands;
 using ChartElement = Charting.ChartIndicatorBase;
 
 namespace App.Panels{
+    using App.Shared;
 	[ScreenName("AdvancedChartPanel")]
 	internal partial class AdvancedChartPanel2:ApplicationPanelBase,IPanelContent,VisualTradingController,IPanelLinking,IModelObserver<ChartModel>,ICommandHandler<ChartsExecutorTarget>,IChartQuantityHost{
 		/// <summary>

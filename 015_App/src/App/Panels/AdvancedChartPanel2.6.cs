@@ -34,6 +34,7 @@ using ChartElement = Charting.ChartIndicatorBase;
 
 namespace App.Panels
 {
+    using App.Shared;
 	using InstrumentCache = App.DataSource.InstrumentCache;
 	[ScreenName("AdvancedChartPanel")]
 	internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IScreenHost, VisualTradingController, IPanelLinking, IAlertSource<ChartAlert>,

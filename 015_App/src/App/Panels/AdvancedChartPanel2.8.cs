@@ -24,6 +24,7 @@ using ChartElement = Charting.ChartIndicatorBase;
 
 namespace App.Panels
 {
+    using App.Shared;
 	using InstrumentCache = App.DataSource.InstrumentCache;
 	[ScreenName("AdvancedChartPanel")]
 	internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IChartPanel, VisualTradingController, IPanelLinking, IMVCModelListener<AdvancedChartModelItem>, ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost

@@ -10,6 +10,7 @@ using Messaging;
 
 namespace App.Panels
 {
+    using App.Shared;
     using InstrumentCache = App.DataSource.InstrumentCache;
     [ScreenName("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IChartView, VisualTradingController, IPanelLinking, IRequestTarget<Charting.ChartRequestResult>, ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost

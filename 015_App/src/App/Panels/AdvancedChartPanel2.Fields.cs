@@ -45,6 +45,9 @@ namespace App.Panels
         /// <summary>The panel's chart, as the object manager, the back-tester panel and the client API reach it.</summary>
         public AdvancedChart Chart { get { return ichartVM; } }
 
+        /// <summary>The chart under the Trading Central chart panel's name for it (that panel derives from this one).</summary>
+        internal AdvancedChart ac { get { return ichartVM; } }
+
         internal static Color[] SmileLineColors;
 
         /// <summary>The session the panel was opened for (the base keeps it as application).</summary>
@@ -63,11 +66,16 @@ namespace App.Panels
         private System.Xml.XmlElement panelXmlSettings;
         private System.Xml.XmlElement secondaryXmlSettings;
 
+        /// <summary>The tool strip over the chart (the symbol and account lookups, the style and tool buttons).</summary>
+        private global::Positions.ButtonPanel toolStrip;
         private Panel panel1;
         private Panel mainChartPanelFiller;
         private ToolStripContainer customToolStripContainer1;
 
         private global::OrderEntry.NewStyleOrderEntryPanel _orderEntry;
+        /// <summary>The chart's order entry under the names the other pieces use.</summary>
+        private global::OrderEntry.NewStyleOrderEntryPanel orderEntryPanel { get { return _orderEntry; } set { _orderEntry = value; } }
+        private global::OrderEntry.NewStyleOrderEntryPanel _orderEntryPanel { get { return _orderEntry; } set { _orderEntry = value; } }
         private AdvancedOrderEntryPanel orderEntryForm;
         private AllPricePanel allPricePanel;
         private global::Positions.TimeSalesPanel timeSalesPanel;

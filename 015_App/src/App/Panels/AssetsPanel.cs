@@ -734,7 +734,7 @@ namespace App.Panels
                 return ValidationResult.Denied(_lockByExchangeReason);
             }
 
-            return ValidationResult.Allowed();
+            return ValidationResult.CreateAllowed();
         }
 
         public override void UpdateSettings(bool showLots)

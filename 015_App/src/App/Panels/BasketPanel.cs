@@ -190,7 +190,7 @@ namespace App.Panels
             _app = app;
             IsSymbolInfoEnabled = true;
             ViewMode = PanelViewMode.Table;
-            _app.FeatureFlags.Events().AddOrderListener(new Action<DataCache, Instruments2.Order>(OnOrderUpdated));
+            _app.FeatureFlags.Events().AddOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
             _app.FeatureFlags.Events().AddPositionListener(new AccountChangedHandler(OnPositionUpdated));
             _app.FeatureFlags.Events().AddPositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
             _app.FeatureFlags.AddSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
@@ -306,7 +306,7 @@ namespace App.Panels
             UpdatePositions(position);
         }
 
-        private void OnOrderUpdated(DataCache sender, Instruments2.Order order)
+        private void OnOrderUpdated(DataCache sender, Order order)
         {
             UpdatePositions(order);
         }
@@ -1068,7 +1068,7 @@ namespace App.Panels
         {
             if (_app != null)
             {
-                _app.FeatureFlags.Events().RemoveOrderListener(new Action<DataCache, Instruments2.Order>(OnOrderUpdated));
+                _app.FeatureFlags.Events().RemoveOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
                 _app.FeatureFlags.Events().RemovePositionListener(new AccountChangedHandler(OnPositionUpdated));
                 _app.FeatureFlags.Events().RemovePositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
                 _app.FeatureFlags.RemoveSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));

@@ -37,6 +37,8 @@ namespace App.Panels
         private HeatmapSettingsHolder heatmapCache;
         private CustomListSettings heatmapRestoringSaver;
         private CancellationTokenSource cancelHeatmapOptionsAbsenceChecking;
+        /// <summary>The panel's settings are being saved as the defaults.</summary>
+        private bool isDefaultSettingsSaving;
 
         public HeatmapPanel(AppContext app)
             : base(app)

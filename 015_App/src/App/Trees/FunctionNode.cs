@@ -42,6 +42,9 @@ namespace App.Trees
 
         public string ToolTip { get; set; }
 
+        /// <summary>The file or folder the node stands for (the script explorer's nodes).</summary>
+        public string FullPath { get; set; }
+
         public NodeCollection<FunctionNode> Children { get; private set; }
 
         public NodeCollection<FunctionNode> Nodes

@@ -412,10 +412,10 @@ namespace App.Trees
             }
         }
 
-        public event NodeEventHandler NodeDoubleClick;
+        public event QuickTreeNodeEventHandler NodeDoubleClick;
         public event EventHandler SelectionChanged;
-        public event NodeEventHandler NodeAfterCheckChanged;
-        public event NodeEventHandler NodeAfterCollapseChanged;
+        public event QuickTreeNodeEventHandler NodeAfterCheckChanged;
+        public event QuickTreeNodeEventHandler NodeAfterCollapseChanged;
         public event NodeDragEventHandler AfterNodeDrop;
         public event NodeDragEventHandler BeforeNodeDrop;
         public event NodeDragEventHandler BeforeNodeStartDrag;
@@ -1527,7 +1527,7 @@ namespace App.Trees
 
             if (NodeDoubleClick != null && hit.Node != null)
             {
-                NodeDoubleClick(this, new NodeEventArgs(hit.Node));
+                NodeDoubleClick(this, new QuickTreeNodeEventArgs(hit.Node));
             }
         }
 
@@ -1937,7 +1937,7 @@ namespace App.Trees
             }
 
             if (NodeAfterCollapseChanged != null)
-                NodeAfterCollapseChanged(this, new NodeEventArgs(node));
+                NodeAfterCollapseChanged(this, new QuickTreeNodeEventArgs(node));
         }
 
         private void CheckNode(TNode node, CheckState state, bool refresh = true)
@@ -1955,7 +1955,7 @@ namespace App.Trees
             }
 
             if (NodeAfterCheckChanged != null)
-                NodeAfterCheckChanged(this, new NodeEventArgs(node));
+                NodeAfterCheckChanged(this, new QuickTreeNodeEventArgs(node));
         }
 
         // recursively update checked state of nodes and their childs

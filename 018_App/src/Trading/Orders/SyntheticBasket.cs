@@ -11,7 +11,7 @@ namespace Trading.Orders
     /// A named basket of instruments with weights. All instruments share one FieldType, and the
     /// instrument description is derived from the name.
     /// </summary>
-    public abstract class SyntheticBasket : DataCacheBusinessObject
+    public abstract partial class SyntheticBasket : DataCacheBusinessObject
     {
         protected string basketName;
 

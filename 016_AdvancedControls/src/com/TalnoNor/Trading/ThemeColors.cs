@@ -3643,6 +3643,12 @@ public partial class ThemeColors
     /// ThemeManager.ThemePalette hands out the active theme's colours, and its callers take the
     /// theme's images and cursors from the same object; these go to the active theme.
     /// </summary>
+    /// <summary>The active theme's bitmap for the calling thread (Theme.GetBitmap(path, ScaleMode)).</summary>
+    public Bitmap GetBitmap(string path, App.Runtime.ScaleMode callingThread)
+    {
+        return App.Runtime.ThemeManager.Instance.ActiveTheme.GetBitmap(path, callingThread);
+    }
+
     public Bitmap GetBitmap(string path, bool onlySpecificTheme = false)
     {
         return App.Runtime.ThemeManager.Instance.ActiveTheme.GetBitmap(path, onlySpecificTheme);

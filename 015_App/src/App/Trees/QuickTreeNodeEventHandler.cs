@@ -1,0 +1,4 @@
+namespace App.Trees
+{
+    public delegate void QuickTreeNodeEventHandler(object sender, QuickTreeNodeEventArgs e);
+}

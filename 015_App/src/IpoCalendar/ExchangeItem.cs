@@ -1,0 +1,25 @@
+namespace IpoCalendar
+{
+    /// <summary>
+    /// One exchange of the calendars' exchange filter: its name and the region (or product
+    /// category) it is listed under.
+    /// </summary>
+    public class ExchangeItem
+    {
+        public ExchangeItem(string exchange, string region)
+        {
+            Exchange = exchange;
+            Region = region;
+        }
+
+        public string Exchange { get; }
+
+        public string Region { get; }
+
+        /// <summary>The name the IPO calendar filters by (= Exchange).</summary>
+        public string ExchangeShortName => Exchange;
+
+        /// <summary>The name the filter table shows (= Exchange).</summary>
+        public string exchange_decryptedName => Exchange;
+    }
+}

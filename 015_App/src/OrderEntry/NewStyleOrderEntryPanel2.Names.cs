@@ -1,0 +1,38 @@
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace OrderEntry
+{
+    /// <summary>
+    /// The base entry's parts under the names the compact entry's layout gives them: the SL/TP
+    /// control (laid out with the same UpdateControls call as the base's), the leverage selector
+    /// (shown only when the symbol has leverages, laid out with LayoutControls); the quick-order
+    /// buttons and the position/order action buttons with their switches, which it lays out in the
+    /// base's order (sell add/limit/market, then buy market/limit/add; close, reverse, cancel bids,
+    /// cancel asks, cancel all), the reverse button under the base's text key reversePosButton.
+    /// </summary>
+    public partial class NewStyleOrderEntryPanel2
+    {
+        protected OrderEntry2.SlTpControl mPctOut => _slTpPanel;
+
+        protected OrderEntry2.LeverageListControl btnDurationTime => leverageControl;
+
+        protected AdvancedButton btnOnPrice => addAskButton;
+        protected AdvancedButton btnHybrid => sellBidButton;
+        protected AdvancedButton btnBuy => sellMarketButton;
+        protected AdvancedButton mBtnBuy => buyMarketButton;
+        protected AdvancedButton mBtnMidMarket => buyAskButton;
+        protected AdvancedButton mBtnOnPrice => addBidButton;
+
+        protected AdvancedButton btnAccountButton => closePositionsButton;
+        protected AdvancedButton btnEditButton => reversePositionsButton;
+        protected AdvancedButton UpdateOrRealTradeBtn => cancelBidsButton;
+        protected AdvancedButton btnAccountSummary => cancelAsksButton;
+        protected AdvancedButton btnClosePosition => cancelAllButton;
+
+        protected bool aSettings => showClosePositionsButton;
+        protected bool reverseBtn => showReversePositionsButton;
+        protected bool tpsl => showCancelBidsButton;
+        protected bool optsMsg => showCancelAsksButton;
+        protected bool cBtnActions => showCancelAllButton;
+    }
+}

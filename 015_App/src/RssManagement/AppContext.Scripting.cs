@@ -1,0 +1,340 @@
+using System.Collections.Generic;
+using App.Panels;
+using BuilderPanels;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using DockPanel = TalnoNor.Workspaces.Workspace;
+
+namespace RssManagement
+{
+	/// <summary>
+	/// The script IDE's state as its panels reach it through the application context: the IDE's mode, the
+	/// panels and editors it shows (in the main window's workspaces, where the IDE is hosted) and the run
+	/// state of the builder's script runner.
+	/// </summary>
+	public partial class AppContext
+	{
+		private BuildMode buildMode = BuildMode.Default;
+		private bool autoSwitchMode = true;
+		private Builder.BackTestSettings activeItem;
+		private readonly List<EditorsPanel> editors = new List<EditorsPanel>();
+		private readonly Dictionary<string, bool> explorerExpandedFolders = new Dictionary<string, bool>();
+
+		#region the IDE's mode
+
+		/// <summary>
+		/// The IDE's mode (editing, back-testing, optimization ...).
+		/// </summary>
+		public BuildMode BuildMode
+		{
+			get { return buildMode; }
+			set { buildMode = value; }
+		}
+
+		public BuildMode Mode
+		{
+			get { return BuildMode; }
+			set { BuildMode = value; }
+		}
+
+		/// <summary>
+		/// Opening a file switches the IDE back to the default mode unless this is off (a multi-file open
+		/// turns it off while it runs).
+		/// </summary>
+		public bool AutoSwitchMode
+		{
+			get { return autoSwitchMode; }
+			set { autoSwitchMode = value; }
+		}
+
+		/// <summary>
+		/// The kind of result the IDE's mode produces: a Pro back-test in the Pro mode, else a grid search.
+		/// </summary>
+		public FilePerformanceType PerformanceType
+		{
+			get { return BuildMode == BuildMode.Pro ? FilePerformanceType.Pro : FilePerformanceType.Optimization; }
+		}
+
+		/// <summary>
+		/// Set when a script item's settings changed what its chart shows (symbol, range, time frame).
+		/// </summary>
+		public bool NeedsRefresh { get; set; }
+
+		/// <summary>
+		/// Set when the IDE's layout or settings changed and are to be saved.
+		/// </summary>
+		public bool IsDirty { get; set; }
+
+		/// <summary>
+		/// The builder's runner is running a script (back-test, optimization or debugging).
+		/// </summary>
+		public bool IsRunning
+		{
+			get { return Builder.BuilderManager.IsRunning; }
+		}
+
+		/// <summary>
+		/// While a script runs, no module is created, opened or built.
+		/// </summary>
+		public bool IsBusy
+		{
+			get { return IsRunning; }
+		}
+
+		public bool PrepareToRun
+		{
+			get { return IsRunning; }
+		}
+
+		/// <summary>
+		/// An optimization is running: its settings tables are read-only meanwhile.
+		/// </summary>
+		public bool IsOptimizing
+		{
+			get { return IsRunning && BuildMode == BuildMode.Optimization; }
+		}
+
+		/// <summary>
+		/// Scripts are built with the debugger's calls (the runner's debugging is on).
+		/// </summary>
+		public bool IsDebugMode()
+		{
+			Builder.BuilderManager manager = Builder.BuilderManager.Instance;
+			return manager != null && manager.Runner != null && manager.Runner.DebugEnabled;
+		}
+
+		public bool IsLoaded
+		{
+			get { return MainWindow != null && MainWindow.IsLoaded; }
+		}
+
+		public bool IsClosing
+		{
+			get { return MainWindow != null && MainWindow.ClosingInProgress; }
+		}
+
+		#endregion
+
+		#region the active script item
+
+		/// <summary>
+		/// The script item (its editor and back-test settings) the IDE works on: the one last set, else
+		/// the active editor's.
+		/// </summary>
+		internal Builder.BackTestSettings ActiveItem
+		{
+			get
+			{
+				if (activeItem != null)
+					return activeItem;
+				EditorsPanel editor = ActiveEditorsPanel;
+				return editor != null ? editor.ScriptModule : null;
+			}
+		}
+
+		internal void SetActiveItem(Builder.BackTestSettings item)
+		{
+			activeItem = item;
+		}
+
+		#endregion
+
+		#region panels and editors
+
+		/// <summary>
+		/// The workspace the IDE's panels are docked in (the main window's active one); the editors go
+		/// to the same one.
+		/// </summary>
+		public DockPanel MainDockPanel
+		{
+			get { return MainWindow != null && MainWindow.Docking != null ? MainWindow.Docking.ActiveDockPanel : null; }
+		}
+
+		public DockPanel EditorsDockPanel
+		{
+			get { return MainDockPanel; }
+		}
+
+		public DockPanel PanelManager
+		{
+			get { return MainDockPanel; }
+		}
+
+		/// <summary>
+		/// The tab strip of the workspaces: a file is opened into the workspace a tab shows.
+		/// </summary>
+		public AdvancedTabStrip TabStrip
+		{
+			get { return MainWindow != null ? MainWindow.WorkspaceTabs : null; }
+		}
+
+		public AdvancedTabStrip DocumentTabs
+		{
+			get { return TabStrip; }
+		}
+
+		public AdvancedTabStrip EditorTabs
+		{
+			get { return TabStrip; }
+		}
+
+		/// <summary>
+		/// The panels of the given type (the name a panel's ToString gives) in the active workspace, or in
+		/// every workspace; a panel shared by several is listed once.
+		/// </summary>
+		public List<ApplicationPanelBase> GetPanels(string name, bool searchAllWorkspaces)
+		{
+			List<ApplicationPanelBase> result = new List<ApplicationPanelBase>();
+			if (MainWindow == null || MainWindow.Docking == null)
+				return result;
+			List<DockPanel> places = searchAllWorkspaces ? MainWindow.Docking.DockPanels : new List<DockPanel> { MainWindow.Docking.ActiveDockPanel };
+			foreach (DockPanel ws in places)
+			{
+				if (ws == null)
+					continue;
+				foreach (ApplicationPanelBase p in ws.Panels)
+				{
+					if (p != null && p.ToString() == name && !result.Contains(p))
+						result.Add(p);
+				}
+			}
+			return result;
+		}
+
+		private ApplicationPanelBase FirstPanel(string name)
+		{
+			List<ApplicationPanelBase> panels = GetPanels(name, true);
+			return panels.Count > 0 ? panels[0] : null;
+		}
+
+		public ObbemexOptimizerPanel OptimizerPanel
+		{
+			get { return FirstPanel("BUILDEROPTIMIZERPANEL") as ObbemexOptimizerPanel; }
+		}
+
+		/// <summary>
+		/// The back-tester's chart (one chart panel serves the back-test and the optimizer's applied result).
+		/// </summary>
+		internal BuilderBackTesterPanel BackTesterPanel
+		{
+			get { return FirstPanel("BUILDERBACKTESTERPANEL") as BuilderBackTesterPanel; }
+		}
+
+		internal BuilderBackTesterPanel ChartBackTesterPanel
+		{
+			get { return BackTesterPanel; }
+		}
+
+		/// <summary>
+		/// Set while the back-tester's chart is not to jump to the trades picked in the trade lists.
+		/// </summary>
+		public bool stopFormatChart { get; set; }
+
+		/// <summary>
+		/// The active editor (the active panel of the editors' workspace, when it is one).
+		/// </summary>
+		public EditorsPanel ActiveEditorsPanel
+		{
+			get { return EditorsDockPanel != null ? EditorsDockPanel.ActivePanel as EditorsPanel : null; }
+		}
+
+		public EditorPanel Editor
+		{
+			get { return ActiveEditorsPanel != null ? ActiveEditorsPanel.Editor : null; }
+		}
+
+		/// <summary>
+		/// An editor whose module is set registers here once the IDE is up; the IDE closes its editors
+		/// through this list.
+		/// </summary>
+		public void RegisterPanel(EditorsPanel editor)
+		{
+			if (editor != null && !editors.Contains(editor))
+				editors.Add(editor);
+		}
+
+		/// <summary>
+		/// The tab of the workspace that holds the editor.
+		/// </summary>
+		public AdvancedTabItem FindTab(EditorsPanel editor)
+		{
+			if (editor == null || MainWindow == null || MainWindow.Docking == null)
+				return null;
+			foreach (DockPanel ws in MainWindow.Docking.Workspaces)
+			{
+				if (ws.Items.Contains(editor))
+					return MainWindow.Docking.FindTabItem(ws);
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Closes the active editor; its changed module is saved first unless discardChanges.
+		/// </summary>
+		public void CloseActivePanel(bool discardChanges)
+		{
+			CloseEditor(ActiveEditorsPanel, discardChanges);
+		}
+
+		public void CloseActiveTab(bool discardChanges)
+		{
+			CloseActivePanel(discardChanges);
+		}
+
+		/// <summary>
+		/// Closes every editor of the IDE; changed modules are saved first unless discardChanges.
+		/// </summary>
+		public void CloseAllDocuments(bool discardChanges)
+		{
+			List<EditorsPanel> open = new List<EditorsPanel>(editors);
+			if (EditorsDockPanel != null)
+			{
+				foreach (ApplicationPanelBase p in EditorsDockPanel.Panels)
+				{
+					EditorsPanel editor = p as EditorsPanel;
+					if (editor != null && !open.Contains(editor))
+						open.Add(editor);
+				}
+			}
+			foreach (EditorsPanel editor in open)
+				CloseEditor(editor, discardChanges);
+		}
+
+		private void CloseEditor(EditorsPanel editor, bool discardChanges)
+		{
+			if (editor == null)
+				return;
+			if (!discardChanges && editor.ProjectModule != null && editor.ProjectModule.IsChanged)
+				editor.ProjectModule.Save();
+			editors.Remove(editor);
+			editor.destroy();
+		}
+
+		/// <summary>
+		/// Adds the expression to the watch panel.
+		/// </summary>
+		public void AddWatch(string expression)
+		{
+			Builder.BuilderManager manager = Builder.BuilderManager.Instance;
+			if (manager != null && manager.WatchPanel != null)
+				manager.WatchPanel.AddWatch(expression);
+		}
+
+		/// <summary>
+		/// The explorer tree's expanded folders (by full path), kept while the program runs.
+		/// </summary>
+		public Dictionary<string, bool> ExplorerExpandedFolders
+		{
+			get { return explorerExpandedFolders; }
+		}
+
+		/// <summary>
+		/// The file extensions of the script languages the IDE opens.
+		/// </summary>
+		public static List<string> SupportedExtensions
+		{
+			get { return LanguageConfig.LanguageRegistry.Instance.AllExtensions; }
+		}
+
+		#endregion
+	}
+}

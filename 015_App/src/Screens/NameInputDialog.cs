@@ -1,0 +1,14 @@
+namespace Screens
+{
+    /// <summary>
+    /// The name entry dialog (App.ConnectionSetup.RenameDialog: the old name, the characters a name
+    /// may not hold, the check of the typed name) under the name the basket lists call it by.
+    /// </summary>
+    public static class NameInputDialog
+    {
+        public static string uim(string oldName, bool allowEmptyName, string caption, string message, char[] forbiddenSymbol, App.ConnectionSetup.NameCheckHandler checkHandler, string nameToolTip = null)
+        {
+            return App.ConnectionSetup.RenameDialog.ShowRenameDialog(oldName, allowEmptyName, caption, message, forbiddenSymbol, checkHandler, nameToolTip);
+        }
+    }
+}
