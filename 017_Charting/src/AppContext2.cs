@@ -50,6 +50,9 @@ public class AppContext2
 	public Drawing.AppFonts FontsScheme { get { return this.GetFonts(); } }
 	public Drawing.AppFonts GetSkin() { return this.GetFonts(); }
 	public Drawing.AppFonts GetStyle() { return this.GetFonts(); }
+	public Drawing.AppFonts GetLiveStreamFonts() { return this.GetFonts(); }
+	public Drawing.AppFonts GetFontSchema() { return this.GetFonts(); }
+	public Drawing.AppFonts GetButtonFont() { return this.GetFonts(); }
 
 	/// <summary>
 	/// The handler (any parameterless delegate) runs each time the theme changes.
@@ -68,6 +71,12 @@ public class AppContext2
 	#endregion
 
 	#region placing images and rounded outlines (the panels' names of AppHost.AppContext2's helpers)
+
+	/// <summary>A rounded rectangle filled with br (when not null) and outlined with borderPen, with no outer outline (AppHost.AppContext2.DrawLabel).</summary>
+	public static void DrawRoundedRectangle(System.Drawing.Graphics gr, System.Drawing.Rectangle rect, int rad, string text, System.Drawing.Brush br, System.Drawing.Color textColor, System.Drawing.Pen borderPen)
+	{
+		global::AppHost.AppContext2.DrawLabel(gr, rect, rad, text, br, textColor, borderPen, false, null, null);
+	}
 
 	/// <summary>The rectangle of the given size centred in the area.</summary>
 	public static System.Drawing.Rectangle PlacementForCenter(System.Drawing.Rectangle area, System.Drawing.Size size)

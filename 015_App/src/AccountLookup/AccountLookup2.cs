@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.cache;
 using AccountMenu;
 using Controls2;
+using DrawItemViewStateEventArgs = AdvancedControls.CustomDrawEventArgs;
 
 namespace AccountLookup
 {
@@ -228,7 +229,7 @@ namespace AccountLookup
         private void AccountLookup2_DrawItem(object sender, DrawItemEventArgs e)
         {
             DrawItemViewStateEventArgs me = e as DrawItemViewStateEventArgs;
-            bool isButtonState = me.IsButtonState();
+            bool isButtonState = me.IsEditArea;
 
             // In the button state the group column and selection width are left out, so the closed
             // combo draws more compactly.
@@ -238,7 +239,7 @@ namespace AccountLookup
 
             if (!isButtonState)
             {
-                AccountTypeMenuItem.DrawHoverBackground(e.Graphics, e.Bounds, me.IsHighlighted() || selectedIndex == e.Index);
+                AccountTypeMenuItem.DrawHoverBackground(e.Graphics, e.Bounds, me.IsSelected || selectedIndex == e.Index);
             }
 
             AccountTypeMenuItem.DrawAccountType(
@@ -248,7 +249,7 @@ namespace AccountLookup
                 item,
                 anyAccountHasGroups, 
                 !isButtonState,
-                !isButtonState && (me.IsHighlighted() || selectedIndex == e.Index), 
+                !isButtonState && (me.IsSelected || selectedIndex == e.Index), 
                 8,
                 !isButtonState ? selectionColumnWidth : 0);
         }

@@ -22,6 +22,7 @@ using SmartInputMode = AccountLookup.LookupInstrumentType;
 using SelectionMode = App.Trees.SelectionMode;
 using AdvancedLinkLabel = AdvancedControls.BrandingLinkLabel;
 using InstrumentRequest = Charting.MarketDataSource;
+using NodeEventArgs = App.Trees.QuickTreeNodeEventArgs;
 
 namespace AccountLookup
 {

@@ -84,7 +84,7 @@ namespace AccountLookup
     /// <summary>
     /// 根据动作组排序
     /// </summary>
-    class DefaultItemComparer
+    class DefaultItemComparer : IComparer<RibbonCommand>
     {
         /// <summary>
         /// 比较

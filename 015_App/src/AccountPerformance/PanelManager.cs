@@ -24,7 +24,7 @@ using AssetsPanel = App.Panels.AssetsPanel;
 using BasketPanel = App.Panels.BasketPanel;
 using BrowserPanel = App.Panels.BrowserPanel;
 using RiskCalculatorPanel = App.Panels.RiskCalculatorPanel;
-using InstrumentDetailsPanel = App.Panels.InstrumentDetailsPanel;
+using InstrumentDetailsPanel = App.Panels.InstrumentDetailsPanel2;
 using ProductsPanel = App.Panels.ProductsPanel;
 using TradingCentralPanel = App.Panels.TradingCentralPanel;
 using HighLowListPanel = App.Panels.HighLowListPanel;
@@ -54,6 +54,11 @@ using MarketMakerController = App.Panels.MamManagerPanel;
 using MatrixControlV2 = App.Panels.MatrixPanel;
 using IpoCalendarPanel = App.Panels.IpoCalendarPanel;
 using TradingIdeasPanel = TradingIdeas.TradingIdeasPanelV2;
+using SymbolDescription = LorbeVik.Cache.Instruments.InstrumentDescription;
+using ResizableHostForm = App.Panels.AdvancedOrderEntryPanel;
+using AddOnChart = OrderEntry.AdvancedOrderEntry;
+using OrderParamTable = Instruments2.OrderParameters;
+using LazyNewsStories = App.Panels.NewsPanel;
 
 namespace AccountPerformance
 {
@@ -113,15 +118,15 @@ typeof(TradeItem)
 			{
 				if (d is DragGroup)
 				{
-					BrokerModels.Instrument p = ((DragGroup)d).GetCurrentInstrument();
+					Instrument p = ((DragGroup)d).GetCurrentInstrument();
 					if (p != null)
 					{
 						sender.SymbolLinking_In(p.InstrumentDescription, null);
 					}
 				}
-				else if (d is BrokerModels.Instrument)
+				else if (d is Instrument)
 				{
-					BrokerModels.Instrument i = (BrokerModels.Instrument)d;
+					Instrument i = (Instrument)d;
 					sender.SymbolLinking_In(i.InstrumentDescription, null);
 				}
 				else if (d is string)
@@ -145,7 +150,7 @@ typeof(TradeItem)
 				{
 					// An OrderTicket whose order has no instrument still calls SymbolLinking_In,
 					// passing null.
-					BrokerModels.Instrument k = ((OrderTicket)d).Order.Instrument;
+					Instrument k = ((OrderTicket)d).Order.Instrument;
 					sender.SymbolLinking_In(k != null ? k.InstrumentDescription : null, null);
 				}
 			}
@@ -265,16 +270,16 @@ typeof(TradeItem)
 				o.Refresh();
 			}
 
-			// Quantity, product and amount from the options reach only a ResizableHostForm that
-			// has a chart panel. A RiskCalculatorPanel ignores them.
-			AddOnChart addOnChart = (o as ResizableHostForm)?.chartPanel;
+			// Quantity, product and amount from the options reach only a ResizableHostForm, which
+			// hosts an order entry. A RiskCalculatorPanel ignores them.
+			AddOnChart addOnChart = (o as ResizableHostForm)?.OrderEntryControl;
 			if (addOnChart != null)
 			{
 				if (options != null)
 				{
 					var optParams = new OrderParamTable();
 					optParams.SetQuantity(options.Quantity);
-					optParams.SetProduct(options.Product);
+					optParams.SetProductType(options.Product);
 					optParams.SetAmount(options.Amount);
 					addOnChart.ApplyParams(optParams);
 				}
@@ -292,12 +297,12 @@ typeof(TradeItem)
 			// because CreatePanel opens both names as the same chart.
 			if (WorkspaceManager.IsPanelCountExceeded("CHARTPANEL", -1) == false)
 			{
-				MessageBoxHelper.ShowMessageBox(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName("CHARTPANEL") }, null), "Info");
+				MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName("CHARTPANEL") }, null), "Info");
 				return;
 			}
 			if (WorkspaceManager.IsPanelCountExceeded("NAME_TERCERACHART_PANEL", -1) == false)
 			{
-				MessageBoxHelper.ShowMessageBox(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName("NAME_TERCERACHART_PANEL") }, null), "Info");
+				MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName("NAME_TERCERACHART_PANEL") }, null), "Info");
 				return;
 			}
 			LorbeVik.Cache.Instruments.InstrumentDescription extInstrument = null;
@@ -310,7 +315,7 @@ typeof(TradeItem)
 
 			if (p != null)
 			{
-				BrokerModels.Instrument t = p.getInstrument();
+				Instrument t = p.getInstrument();
 				if (t != null)
 				{
 					extInstrument = t.InstrumentDescription;
@@ -350,7 +355,7 @@ typeof(TradeItem)
 		{
 			if (WorkspaceManager.IsPanelCountExceeded("LEVEL2PANEL", -1) == false)
 			{
-				MessageBoxHelper.ShowMessageBox(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName("LEVEL2PANEL") }, null), "Info");
+				MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName("LEVEL2PANEL") }, null), "Info");
 				return;
 			}
 
@@ -365,7 +370,7 @@ typeof(TradeItem)
 				TradePanel o = CreateLevel2Panel(true, true);
 				if (o != null)
 				{
-					BrokerModels.Instrument i = p.getInstrument();
+					Instrument i = p.getInstrument();
 					if (i != null)
 					{
 						o.SymbolLinking_In(i.InstrumentDescription, null);
@@ -392,7 +397,7 @@ typeof(TradeItem)
 				TradePanel o = CreateNewTradesPanel(true, true, false);
 				if (o != null)
 				{
-					BrokerModels.Instrument i = p.getInstrument();
+					Instrument i = p.getInstrument();
 					if (i != null)
 					{
 						o.SymbolLinking_In(i.InstrumentDescription, null);
@@ -525,7 +530,7 @@ typeof(TradeItem)
 
 		public TradePanel CreateInstrumentDetailsPanel(bool populate, bool show)
 		{
-			TradePanel b = new InstrumentDetailsPanel(ApplicationContext.TerminalContext(), ApplicationContext.TerminalContext().GetDataCache(), false);
+			TradePanel b = new InstrumentDetailsPanel(ApplicationContext.TerminalContext(), false);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
@@ -724,7 +729,7 @@ typeof(TradeItem)
 				// otherwise the message would be shown twice.
 				if ((needRecountOfPanels) && !WorkspaceManager.IsPanelCountExceeded(name, -1))
 				{
-					MessageBoxHelper.ShowAdvancedMessageBox(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName(name) }, null), "Info", System.Windows.Forms.MessageBoxButtons.OK, AdvancedMessageBoxIcon.None);
+					MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName(name) }, null), "Info", System.Windows.Forms.MessageBoxButtons.OK, AdvancedMessageBoxIcon.None);
 					return null;
 				}
 				// Having at least one account counts as the right to open news. With no accounts,
@@ -996,7 +1001,7 @@ typeof(TradeItem)
 				}
 				else if (name == "NAME_TRADING_CENTRAL_PANEL")
 				{
-					return InitializeStandardPanel(new TradingCentralPanel(ApplicationContext.TerminalContext(), false), populate, show);
+					return InitializeStandardPanel(new TradingCentralPanel(ApplicationContext.TerminalContext()), populate, show);
 
 				}
 				else if (name == "NAME_PORTFOLIO_MANAGEMENT_ACCOUNTS_PANEL")

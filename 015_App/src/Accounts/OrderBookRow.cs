@@ -9,6 +9,7 @@ using LorbeVik.Cache.Orders;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using OrderExecutionHelper = OrderTypes.OrderStatusMapper;
 
 namespace Accounts
 {
@@ -155,7 +156,7 @@ namespace Accounts
                 }
 
             case 3: // '\003'
-                return OrderExecutionHelper.GetExecutionTypeText(orderHistory.Event == null ? OrderExecutionType.UNDEFINED : orderHistory.Event.Value);
+                return OrderExecutionHelper.GetExecutionTypeText(orderHistory.Event == null ? OrderExecutionType.UNKNOWN : orderHistory.Event.Value);
 
             case 4: // '\004'
                 return Localizer.GetString(orderHistory.Message);
@@ -268,8 +269,8 @@ namespace Accounts
                 if (orderHistory != null && orderHistory.Instrument != null) {
                     // Options use the maturity date, all other instruments the real expiry date.
                     dd = 
-                        orderHistory.Instrument.InstrType == InstrumentTypeEnum.STOCK_OPTION
-                        || orderHistory.Instrument.InstrType == InstrumentTypeEnum.FUTURES_OPTION ?
+                        orderHistory.Instrument.InstrType == InstrumentTypeEnum.OPTIONS
+                        || orderHistory.Instrument.InstrType == InstrumentTypeEnum.OPTIONS ?
                         orderHistory.Instrument.MaturityDate :
                         orderHistory.Instrument.ExpDateReal;
                 }
@@ -487,7 +488,7 @@ namespace Accounts
                     // CFD. This dereferences Instrument, so it needs a non-null instrument
                     // whenever orderHistory is set.
                     if ((orderHistory.OrderType != 10031 && !OrderExecutionHelper.IsLimitOrderType(orderHistory.OrderType)) || !(orderHistory.TimeInForce == 10011 &&
-                            orderHistory.Instrument.InstrType != InstrumentTypeEnum.FUTURES  && orderHistory.Instrument.InstrType!= InstrumentTypeEnum.STOCK  && !orderHistory.Instrument.IsCfd)) {
+                            orderHistory.Instrument.InstrType != InstrumentTypeEnum.FUTURES  && orderHistory.Instrument.InstrType!= InstrumentTypeEnum.EQUITIES  && !orderHistory.Instrument.IsCfd)) {
                         return "";
                     }
                 }

@@ -12,6 +12,10 @@ namespace Builder
         /// (otherwise the IDE switches back to its default mode).</summary>
         internal bool KeepBuildMode { get; set; }
 
+        /// <summary>The settings read back from the saved layout for this item, kept as they were saved (not applied to
+        /// the live properties).</summary>
+        internal System.Collections.ArrayList SavedProperties { get; set; }
+
         /// <summary>Set when an optimization of these settings has finished (the optimizer panel sets it).</summary>
         internal bool OptimizationCompleted { get; set; }
 

@@ -674,7 +674,7 @@ namespace Builder
 			try
 			{
 				runner.QuoteProcessor.ProcessQuote(message);
-				foreach (Instruments2.Order order in ((Core2.TradingState)runner.TradingAccount.GetState()).GetOrders())
+				foreach (Order order in ((Core2.TradingState)runner.TradingAccount.GetState()).GetOrders())
 				{
 					// An order or position is updated only when both its tradable id and its quote
 					// route match the quote.

@@ -89,7 +89,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
             // Rows are added in bulk with live updating on, then one repaint is requested at the
             // end instead of one per row.
             PositionStore.IsLiveUpdating = true;
-            foreach (Instruments2.IPosition pos in performItems.HoldingsBox.DataCache.TradeCache().PositionBox())
+            foreach (IPosition pos in performItems.HoldingsBox.DataCache.TradeCache().PositionBox())
             {
                 // Only positions whose id passes FlatIDs on this result are listed, not every
                 // position in the shared cache.
@@ -181,7 +181,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         PositionStore.RemoveRow(closedPosition.ID);
     }
 
-    private void OnPositionFlattened(DataCache sender, Instruments2.IPosition pos)
+    private void OnPositionFlattened(DataCache sender, IPosition pos)
     {
         // Same stepping rule as OnClosedPosition, applied to positions flattened in the shared
         // trade cache.
@@ -201,7 +201,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         }
         // The row is built from the cache's current position for the message id; an id not found
         // in the cache adds nothing.
-        Instruments2.IPosition npmi = performItems.HoldingsBox.DataCache.TradeCache().PositionByID(message.PositionId);
+        IPosition npmi = performItems.HoldingsBox.DataCache.TradeCache().PositionByID(message.PositionId);
         if (npmi != null)
         {
             PositionStore.GetOrCreateRow(new Accounts.PositionRow(npmi, FeatureToggles.CurrentSessionSettings));

@@ -32,11 +32,11 @@ namespace BuilderPanels
 		/// </summary>
 		public override bool FilterTrade(Instruments2.ITrade o)
 		{
-			return Account == null || Instruments2.InstrumentFormatter.SameAccount(o.Account, Account);
+			return Account == null || InstrumentFormatter.SameAccount(o.Account, Account);
 		}
 		public override bool FilterTrade(Instruments2.IOrderOrPosition ordOrPos)
 		{
-			return Account == null || Instruments2.InstrumentFormatter.SameAccount(ordOrPos.GetAccount(), Account);
+			return Account == null || InstrumentFormatter.SameAccount(ordOrPos.GetAccount(), Account);
 		}
 
 		/// <summary>
@@ -57,7 +57,7 @@ namespace BuilderPanels
 				for (int i = perfItem.TradeMessages.Count - 1; i >= 0; i--)
 				{
 					Instruments2.ITrade trade = new Instruments2.ITrade(((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache, perfItem.TradeMessages[i]);
-					if (Account == null || Instruments2.InstrumentFormatter.SameAccount(trade.Account, Account))
+					if (Account == null || InstrumentFormatter.SameAccount(trade.Account, Account))
 					{
 						count++;
 						if (count > 500)
@@ -84,11 +84,11 @@ namespace BuilderPanels
 				return new System.Collections.ArrayList();
 			}
 
-			List<Instruments2.IPosition> all = ((Core2.TradingCache)((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache.GetTradingCache()).GetAccountPositions((Performance.IAccountItem)(Performance.IAccountPerformItems)perfItem);
+			List<IPosition> all = ((Core2.TradingCache)((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache.GetTradingCache()).GetAccountPositions((Performance.IAccountItem)(Performance.IAccountPerformItems)perfItem);
 			int count = 0;
 			for (int i = all.Count - 1; i >= 0; i--)
 			{
-				if (Account == null || Instruments2.InstrumentFormatter.SameAccount(((Instruments2.IOrderOrPosition)all[i]).GetAccount(), Account))
+				if (Account == null || InstrumentFormatter.SameAccount(((Instruments2.IOrderOrPosition)all[i]).GetAccount(), Account))
 				{
 					count++;
 					if (count > 500)
@@ -111,11 +111,11 @@ namespace BuilderPanels
 				return new System.Collections.ArrayList();
 			}
 
-			List<Instruments2.Order> all = ((Core2.TradingCache)((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache.GetTradingCache()).GetAccountOrders((Performance.IAccountItem)(Performance.IAccountPerformItems)perfItem, false);
+			List<Order> all = ((Core2.TradingCache)((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache.GetTradingCache()).GetAccountOrders((Performance.IAccountItem)(Performance.IAccountPerformItems)perfItem, false);
 			int count = 0;
 			for (int i = all.Count - 1; i >= 0; i--)
 			{
-				if (Account == null || Instruments2.InstrumentFormatter.SameAccount(((Instruments2.IOrderOrPosition)all[i]).GetAccount(), Account))
+				if (Account == null || InstrumentFormatter.SameAccount(((Instruments2.IOrderOrPosition)all[i]).GetAccount(), Account))
 				{
 					count++;
 					if (count > 500)

@@ -13,6 +13,7 @@ using Core2;
 using Resources;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
+using CloseReason = App.Panels.CloseReason;
 
 #endregion
 

@@ -88,6 +88,54 @@ namespace Execution
         /// <summary>The stop-loss holds a distance, not a price.</summary>
         public bool IsOffsetMode() => !IsSlPriceMode();
 
+        // The scalper's, the orders panel's and the chart tools' names for the same parts.
+        public OrderSide StopLossMode { get { return slType; } set { slType = value; } }
+        public OrderSide TakeProfitMode { get { return tpType; } set { tpType = value; } }
+        public OrderSide TpMode { get { return tpType; } set { tpType = value; } }
+        public double SL { get { return slValue; } set { slValue = value; } }
+        public double TpOffset { get { return tpValue; } set { tpValue = value; } }
+
+        public bool IsStopLossEmpty() => IsSlEmpty();
+        public bool IsTakeProfitEmpty() => IsTpEmpty();
+        public bool IsStopLimitEmpty() => IsSlLimitEmpty();
+        public bool HasStopLoss() => HasSl();
+        public bool HasTakeProfit() => HasTp();
+
+        /// <summary>The leg is set, as an absolute price.</summary>
+        public bool HasStopLossPrice() => HasSl() && IsSlPriceMode();
+        public bool HasTakeProfitPrice() => HasTp() && IsTpPriceMode();
+
+        /// <summary>The leg is set, as a distance from the base price.</summary>
+        public bool HasStopLossOffset() => HasSl() && !IsSlPriceMode();
+        public bool HasTakeProfitOffset() => HasTp() && !IsTpPriceMode();
+
+        /// <summary>The stop-loss holds an absolute price / a percent of the base price.</summary>
+        public bool IsFixedPrice() => IsSlPriceMode();
+        public bool IsPercentOffset() => slType == OrderSide.Percent;
+
+        /// <summary>
+        /// The settings of an order or position as the chart reads them off the order model
+        /// (PositionBase.SlTpHolder), as a holder to edit: the model keeps prices, so each set leg is
+        /// a price (NaN when unset); a trailing stop is held as its distance.
+        /// </summary>
+        public static implicit operator SlTpHolder(Charting.OrderSlTp source)
+        {
+            if (source == null)
+                return null;
+            var holder = new SlTpHolder
+            {
+                SlValue = source.SlPrice,
+                SlLimitValue = source.SllPrice,
+                TpValue = source.TpPrice,
+            };
+            if (!source.IsNoTrailingStop())
+            {
+                holder.SlType = OrderSide.Trailing;
+                holder.SlValue = source.tsPips;
+            }
+            return holder;
+        }
+
         public SlTpHolder Clone() => (SlTpHolder)MemberwiseClone();
 
         object ICloneable.Clone() => Clone();

@@ -192,7 +192,7 @@ namespace MarketDepth
 				// not check it for null.
 				return anvw.Amount;
 			case 5:
-				return anvw.__n8d2a5510057048f4110c08a5;
+				return anvw.Threshold;
 			case 6:
 			{
 				double? liquidityRate = anvv?.LiquidityRate;

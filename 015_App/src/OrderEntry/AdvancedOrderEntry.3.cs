@@ -62,7 +62,7 @@ namespace OrderEntry
             mp.SetSymbol(symbol);
             // When quantity is shown in units rather than lots, it is divided by the lot size;
             // with a lot size of 100, 500 units become 5 lots.
-            mp.SetQuantity((double)(!orderSettings.IsQuantityInLots() ? StopLossValue / (decimal)PriceFormatter.GetLotSize(SelectedSymbol) : StopLossValue));
+            mp.SetQuantity((double)(!orderSettings.IsQuantityInLots ? StopLossValue / (decimal)PriceFormatter.GetLotSize(SelectedSymbol) : StopLossValue));
             mp.SetOperation(OrderEntryState.GetOperation());
             mp.SetExecutionPrice(adjusted_exec_price);
             mp.SetPrice((double)raw_price);
@@ -385,7 +385,7 @@ namespace OrderEntry
             var size = positionSizeCalculator.CalculatePositionSize();
             // The calculator returns units; with lots enabled, 300 units at a lot size of 100
             // become 3 lots.
-            if (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots() && symbol != null)
+            if (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots && symbol != null)
                 size /= symbol.LotSize;
 
             if (lotsInput != null)

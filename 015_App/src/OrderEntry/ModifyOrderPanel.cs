@@ -21,6 +21,8 @@ using OrderSide = App.Alerts.OffsetType;
 using Resources;
 using Screens;
 using DataEventHandler = TradeHistory.OrderEventHandler;
+// The SL/TP of an order or position (PositionBase.SlTpHolder), read off the order model.
+using static Charting.OrderNames;
 
 namespace OrderEntry
 {
@@ -285,8 +287,8 @@ namespace OrderEntry
 			// Both assignments write StopLossValue, so only the second, based on visibleQuantity,
 			// survives. In units mode the value is multiplied by the product multiplier, for
 			// example 3 lots times 100 gives 300.
-			StopLossValue = (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots() ? orderQuantity : orderQuantity * productMult);
-			StopLossValue = (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots() ? visibleQuantity : visibleQuantity * productMult);
+			StopLossValue = (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? orderQuantity : orderQuantity * productMult);
+			StopLossValue = (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? visibleQuantity : visibleQuantity * productMult);
 			PopulateAdvancedControls();
 			isSlAllowed = Utils.IsSlAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());
 			isTpAllowed = Utils.IsTpAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());
@@ -920,7 +922,7 @@ namespace OrderEntry
 		{
 			double quantity = 0;
 			
-			if (!settings.IsQuantityInLots())
+			if (!settings.IsQuantityInLots)
 			{
 				// The amount uses the orderQuantity field, not the parameter; in units mode it is
 				// lots times the lot size, for example 2 lots times 1000 gives 2000.
@@ -934,7 +936,7 @@ namespace OrderEntry
 			// Without a route the raw number is returned unformatted.
 			if (orderPosition != null && orderPosition.GetRoute() != null)
 			{
-				return PriceFormatter.FormatQuantity(orderPosition.InstrumentRoute, quantity, settings.IsQuantityInLots(), orderPosition.ProductType);
+				return PriceFormatter.FormatQuantity(orderPosition.InstrumentRoute, quantity, settings.IsQuantityInLots, orderPosition.ProductType);
 			}
 			
 			return quantity.ToString();

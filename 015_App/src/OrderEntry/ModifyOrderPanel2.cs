@@ -91,7 +91,7 @@ namespace OrderEntry
                 decimal newQty = orderQty - (decimal)_modifyOrder.GetAvailableQuantity();
                 decimal minQty = newQty < TakeProfitValue ? newQty : TakeProfitValue;
                 int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
-                if(!Core2.AppContext.AppSession().GetSessionSettings().IsQuantityInLots())
+                if(!Core2.AppContext.AppSession().GetSessionSettings().IsQuantityInLots)
                 {
                     // When quantities are shown in units, both values are divided by the lot size,
                     // so the request always carries lots. For example, 5000 units with a lot size
@@ -223,14 +223,14 @@ namespace OrderEntry
             // minAmount, and before any scaling to units.
             decimal minAmountInLots = minAmount;
             decimal stepAmount = (decimal)PriceFormatter.GetLotStep(_modifyOrder.Symbol, _modifyOrder.Product, _modifyOrder.GetAccount());
-            int digits = PriceFormatter.GetQuantityDigits(_modifyOrder.Symbol, offsetMode.IsQuantityInLots(), _modifyOrder.Product, _modifyOrder.GetAccount());
+            int digits = PriceFormatter.GetQuantityDigits(_modifyOrder.Symbol, offsetMode.IsQuantityInLots, _modifyOrder.Product, _modifyOrder.GetAccount());
             decimal compAmount = PriceFormatter.GetCompAmount(_modifyOrder.Symbol, _modifyOrder.Product, _modifyOrder.GetAccount());
 
             // The minimum quantity is never below the quantity already available on the order. For
             // example, with a minimum lot of 1 and 3 available, the minimum is 3.
             minAmount = Math.Max((decimal)_modifyOrder.GetAvailableQuantity(), minAmount);
 
-            if (!offsetMode.IsQuantityInLots())
+            if (!offsetMode.IsQuantityInLots)
             {
                 // These limits are converted to units when quantities are not shown in lots. For
                 // example, a maximum of 50 lots with a lot size of 100 becomes 5000.
@@ -283,7 +283,7 @@ namespace OrderEntry
             disclosedQtyInput.SetCompAmount(compAmount);
             disclosedQtyInput.SetLimitsEnabled(true);
 
-            if (!offsetMode.IsQuantityInLots())
+            if (!offsetMode.IsQuantityInLots)
             {
                 AdvancedNumeric.SetNumericValue(lotsInput.GetNumeric(), _minAmount * lotSize);
                 AdvancedNumeric.SetNumericValue(disclosedQtyInput.Numeric, _disclosedQty * lotSize);

@@ -29,6 +29,8 @@ using AccountFilter = TradeHistory.AccountFilter;
 using ITradeItem = OrderTypes.PositionBase;
 using OrderParams = OrderTypes.OrderTypeBase;
 using ApplicationHost = Charting.UserSession;
+// The SL/TP of an order or position (PositionBase.SlTpHolder), read off the order model.
+using static Charting.OrderNames;
 
 
 namespace OrderEntry
@@ -1505,8 +1507,7 @@ namespace OrderEntry
          Instrument instrument = baseOrderPosition.GetInstrument();
          // Positions measure offsets from the open price, and orders from their own price.
          double origBase = isPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
-         // The holder is the item's own instance and is changed in place. The returned reference
-         // is the same object.
+         // The holder is made from the item's SL/TP; it is changed and returned.
          SlTpHolder sltp = baseOrderPosition.SlTpHolder;
 
          // Whether the new SL is stored as an offset follows the mode of an existing TP. With no

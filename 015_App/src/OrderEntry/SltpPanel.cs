@@ -1165,7 +1165,7 @@ namespace OrderEntry {
             }
             // When quantities are shown in lots, risk is computed on units. For example, 2 lots of
             // lot size 100000 gives 200000.
-            decimal orderQuantity = AppContext2.AppContext.CurrentUser().GetSettings().IsQuantityInLots() ? (this.quantity * (decimal)this.instrument.LotSize) : this.quantity;
+            decimal orderQuantity = AppContext2.AppContext.CurrentUser().GetSettings().IsQuantityInLots ? (this.quantity * (decimal)this.instrument.LotSize) : this.quantity;
             // When the limit leg is visible, risk is measured at the stop-limit price rather than
             // the stop price, because the limit is where the order can fill.
             NewStyleOrderEntryPanel2.CalculateSlTpRisk(this.SlEnabled, this.TpEnabled, riskOrderType, this.side == 10000, this.IsOffsetMode || this.TrailingStopEnabled, this.IsOffsetMode, this.IsSlLimitVisible ? this.slLimitPrice : this.slPrice, this.tpPrice, this.instrument, this.Account, this.assetBalance, this.basePrice, this.offsetPrice, orderQuantity, this.ProductType,

@@ -294,7 +294,7 @@ namespace OrderEntry2
 			// same name returns it without calling RenameList.
 			if (str2 != oldName)
 			{
-				if (Core2.AppContext.AppSession().AccountData.__n42a134fe1b47265bb6614d45().ContainsKey(str2))
+				if (Core2.AppContext.AppSession().AccountData.Manager.BasketLists.ContainsKey(str2))
 				{
 					AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), str2), Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Rename Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Default, true);
 					return null;

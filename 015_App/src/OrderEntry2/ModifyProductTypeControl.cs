@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+// The position the control changes the product of, under the name the quantity code casts it to.
+using IRiskPosition = OrderTypes.Position2;
 
 namespace OrderEntry2
 {
@@ -41,7 +43,7 @@ namespace OrderEntry2
 				double num = (double)modifyQuantityNumericControl.GetValue();
 				if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
 				{
-					num /= (double)((Instruments2.IRiskPosition)RiskPosition).GetInstrument().LotSize;
+					num /= (double)((IRiskPosition)RiskPosition).GetInstrument().LotSize;
 				}
 				return num;
 			}
@@ -137,12 +139,12 @@ namespace OrderEntry2
 			((global::System.Collections.ArrayList)(object)targetProductTypeCombobox.Items).Clear();
 			if (RiskPosition != null)
 			{
-				com.TalnoNor.Trading.cache.ProductType[] availableProductTypes = com.TalnoNor.Trading.cache.RiskPlan.GetAvailableProductTypes(((Instruments2.IRiskPosition)RiskPosition).GetAccount(), ((Instruments2.IRiskPosition)RiskPosition).GetInstrument());
+				com.TalnoNor.Trading.cache.ProductType[] availableProductTypes = com.TalnoNor.Trading.cache.RiskPlan.GetAvailableProductTypes(((IRiskPosition)RiskPosition).GetAccount(), ((IRiskPosition)RiskPosition).GetInstrument());
 				foreach (com.TalnoNor.Trading.cache.ProductType productType in availableProductTypes)
 				{
-					if (productType != ((Instruments2.IRiskPosition)RiskPosition).ProductType)
+					if (productType != ((IRiskPosition)RiskPosition).ProductType)
 					{
-						((global::System.Collections.ArrayList)(object)targetProductTypeCombobox.Items).Add(new global::com.TalnoNor.Trading.util.Utils.ComboItem(Instruments2.InstrumentFormatter.FormatProductType(((Instruments2.IRiskPosition)RiskPosition).GetInstrument(), productType), productType));
+						((global::System.Collections.ArrayList)(object)targetProductTypeCombobox.Items).Add(new global::com.TalnoNor.Trading.util.Utils.ComboItem(InstrumentFormatter.FormatProductType(((IRiskPosition)RiskPosition).GetInstrument(), productType), productType));
 					}
 				}
 				// Preselects the first remaining type, so that TargetProductType has a value as
@@ -160,14 +162,14 @@ namespace OrderEntry2
 			if (RiskPosition != null)
 			{
 				bool flag = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
-				Instrument instrument = ((Instruments2.IRiskPosition)RiskPosition).GetInstrument();
+				Instrument instrument = ((IRiskPosition)RiskPosition).GetInstrument();
 				int num = PriceFormatter.GetLotSize(instrument);
-				decimal num2 = (decimal)PriceFormatter.GetQuantityStep(instrument, ((Instruments2.IRiskPosition)RiskPosition).ProductType, ((Instruments2.IRiskPosition)RiskPosition).GetAccount());
-				decimal num3 = PriceFormatter.GetLargeQuantityStep(instrument, ((Instruments2.IRiskPosition)RiskPosition).ProductType, ((Instruments2.IRiskPosition)RiskPosition).GetAccount());
+				decimal num2 = (decimal)PriceFormatter.GetQuantityStep(instrument, ((IRiskPosition)RiskPosition).ProductType, ((IRiskPosition)RiskPosition).GetAccount());
+				decimal num3 = PriceFormatter.GetLargeQuantityStep(instrument, ((IRiskPosition)RiskPosition).ProductType, ((IRiskPosition)RiskPosition).GetAccount());
 				// Free quantity is the position quantity minus the locked part, floored at zero. A
 				// missing locked value counts as zero. For example, 10 minus 4 locked gives 6.
-				decimal num4 = global::System.Math.Max((decimal)((Instruments2.IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault(), decimal.Zero);
-				int num5 = PriceFormatter.GetQuantityPrecision(instrument, flag, ((Instruments2.IRiskPosition)RiskPosition).ProductType, ((Instruments2.IRiskPosition)RiskPosition).GetAccount());
+				decimal num4 = global::System.Math.Max((decimal)((IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault(), decimal.Zero);
+				int num5 = PriceFormatter.GetQuantityPrecision(instrument, flag, ((IRiskPosition)RiskPosition).ProductType, ((IRiskPosition)RiskPosition).GetAccount());
 				// Settings in units: step, large step and free quantity are multiplied by the lot
 				// size. For example, a step of 1 lot with a lot size of 50 becomes 50.
 				if (!flag)
@@ -191,11 +193,11 @@ namespace OrderEntry2
 		{
 			if (RiskPosition != null)
 			{
-				int num = PriceFormatter.GetLotSize(((Instruments2.IRiskPosition)RiskPosition).GetInstrument());
-				double num2 = PriceFormatter.GetMinQuantity(((Instruments2.IRiskPosition)RiskPosition).GetInstrument(), ((Instruments2.IRiskPosition)RiskPosition).GetAccount(), ((Instruments2.IRiskPosition)RiskPosition).ProductType);
+				int num = PriceFormatter.GetLotSize(((IRiskPosition)RiskPosition).GetInstrument());
+				double num2 = PriceFormatter.GetMinQuantity(((IRiskPosition)RiskPosition).GetInstrument(), ((IRiskPosition)RiskPosition).GetAccount(), ((IRiskPosition)RiskPosition).ProductType);
 				// Unlike in UpdateQuantityLimits, this value is not floored at zero, so a zero or
 				// negative free quantity reaches the "nothing available" message.
-				decimal num3 = (decimal)((Instruments2.IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault();
+				decimal num3 = (decimal)((IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault();
 				if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
 				{
 					num3 *= (decimal)num;
@@ -259,7 +261,7 @@ namespace OrderEntry2
 			modifyQuantityLabel.Bounds = new Rectangle(leftControlX, num, leftControlWidth, controlHeight);
 			modifyQuantityEnabilityControl.Bounds = new Rectangle(rightControlX, num, rightControlWidth, controlHeight);
 			num += controlHeight + hSeparator;
-			if (ModifyQuantityChecked && RiskPosition != null && ((Instruments2.IRiskPosition)RiskPosition).HasSlTpOrders())
+			if (ModifyQuantityChecked && RiskPosition != null && ((IRiskPosition)RiskPosition).HasProtection)
 			{
 				additionalInfoPanel.Location = new Point(leftControlX, num);
 				additionalInfoPanel.Visible = true;

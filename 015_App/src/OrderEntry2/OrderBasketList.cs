@@ -13,6 +13,7 @@ using com.TalnoNor.Trading.controls.element.baseTradeControl.grid;
 using com.TalnoNor.Trading.controls.order;
 using com.TalnoNor.Trading.util;
 using ChartActionMenuItem = App.Panels.ChartActionMenuItem;
+using NameValidator = App.ConnectionSetup.NameCheckHandler;
 
 namespace OrderEntry2
 {
@@ -38,7 +39,7 @@ namespace OrderEntry2
 
             // A null old name means a new list, so any clash is an error; for a rename, keeping
             // the same name is not reported as a clash.
-            if (Core2.AppContext.AppSession().AccountData.__n42a134fe1b47265bb6614d45().ContainsKey(newName) && (oldName == null || !equals))
+            if (Core2.AppContext.AppSession().AccountData.Manager.BasketLists.ContainsKey(newName) && (oldName == null || !equals))
             {
                 AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newName),
                     Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Caption.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
@@ -64,7 +65,7 @@ namespace OrderEntry2
                 return;
             }
 
-            if (Core2.AppContext.AppSession().AccountData.__n42a134fe1b47265bb6614d45().ContainsKey(newListName))
+            if (Core2.AppContext.AppSession().AccountData.Manager.BasketLists.ContainsKey(newListName))
             {
                 AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newListName),
                     Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Create Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
@@ -89,13 +90,13 @@ namespace OrderEntry2
         {
             try
             {
-                if (Core2.AppContext.AppSession() != null && Core2.AppContext.AppSession().AccountData.__n3561baa9493f9d65e2a8f16b() != null)
+                if (Core2.AppContext.AppSession() != null && Core2.AppContext.AppSession().AccountData.Manager.GetListNames() != null)
                 {
                     int num = 1;
                     string text = Resources.Localizer.GetString("Panels.BasketOrders.BasketList.Name");
                     // Counts up from 1 until the store has no list with that name, so gaps are
                     // filled before higher numbers are used.
-                    while (Core2.AppContext.AppSession().AccountData.__n3561baa9493f9d65e2a8f16b().Contains(text + num.ToString()))
+                    while (Core2.AppContext.AppSession().AccountData.Manager.GetListNames().Contains(text + num.ToString()))
                     {
                         num++;
                     }
@@ -111,7 +112,7 @@ namespace OrderEntry2
             }
         }
 
-        private static string ShowNameDialog(string oldName, string caption, Screens.NameValidator handler)
+        private static string ShowNameDialog(string oldName, string caption, NameValidator handler)
         {
             // A null caption falls back to the localized Save caption; names containing * $ : ;
             // are refused.
@@ -131,14 +132,14 @@ namespace OrderEntry2
 
         public override void Repopulate()
         {
-            if (Core2.AppContext.AppSession().AccountData.__n3561baa9493f9d65e2a8f16b().Count == 0)
+            if (Core2.AppContext.AppSession().AccountData.Manager.GetListNames().Count == 0)
             {
                 // Keeps at least one list in existence, which also triggers a further change
                 // notification.
                 CreateNewList(createDefault: true);
             }
             List<ChartActionMenuItem> list = new List<ChartActionMenuItem>();
-            foreach (string item2 in Core2.AppContext.AppSession().AccountData.__n3561baa9493f9d65e2a8f16b())
+            foreach (string item2 in Core2.AppContext.AppSession().AccountData.Manager.GetListNames())
             {
                 ChartActionMenuItem menuItem = new ChartActionMenuItem(item2, "common_icons.16x16_icon_remove_default.png", "common_icons.16x16_icon_remove_hover.png", "common_icons.16x16_icon_rename_default.png", "common_icons.16x16_icon_rename_hover.png");
                 menuItem.__n03541253c4ccc1536f2a260d = true;
@@ -161,7 +162,7 @@ namespace OrderEntry2
                 }
                 if (string.IsNullOrEmpty(text))
                 {
-                    text = ShowNameDialog(text, Resources.Localizer.GetString("Panels.BasketPanel.Save"), new Screens.NameValidator(ValidateListName));
+                    text = ShowNameDialog(text, Resources.Localizer.GetString("Panels.BasketPanel.Save"), new NameValidator(ValidateListName));
                 }
                 if (string.IsNullOrEmpty(text))
                 {
@@ -169,7 +170,7 @@ namespace OrderEntry2
                 }
                 // Saving over the selected list is allowed, but a name that belongs to a different
                 // existing list is refused.
-                if (Core2.AppContext.AppSession().AccountData.__n42a134fe1b47265bb6614d45().ContainsKey(text) && text != SelectedListName)
+                if (Core2.AppContext.AppSession().AccountData.Manager.BasketLists.ContainsKey(text) && text != SelectedListName)
                 {
                     AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), text), Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Save Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
                     return;

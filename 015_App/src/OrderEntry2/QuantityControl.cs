@@ -182,7 +182,7 @@ namespace OrderEntry2
 					return Core2.AppContext
 					.AppSession()
 					.GetTradingSettings()
-					.IsQuantityInLots()
+					.IsQuantityInLots
 						? (decimal)rawQuantity
 						: ((decimal)rawQuantity * (decimal)SelectedInstrument.LotSize);
 				}
@@ -407,7 +407,7 @@ namespace OrderEntry2
 			if (!Core2.AppContext
 						.AppSession()
 						.GetTradingSettings()
-						.IsQuantityInLots())
+						.IsQuantityInLots)
 			{
 				// The estimate is in lots at this point. It is converted to units only when
 				// settings show quantities in units, matching the flag passed to FormatQuantity
@@ -418,7 +418,7 @@ namespace OrderEntry2
 				Core2.AppContext
 					.AppSession()
 					.GetTradingSettings()
-					.IsQuantityInLots(), ProductKind);
+					.IsQuantityInLots, ProductKind);
 
 			estQuantityLabel.Text = string.Format(estQtyTextFormat, estQuantityMax);
 		}
@@ -718,7 +718,7 @@ namespace OrderEntry2
 					SetAmountValue((double)(Core2.AppContext
 					.AppSession()
 					.GetTradingSettings()
-					.IsQuantityInLots()
+					.IsQuantityInLots
 						? StoredQuantity.Value
 						: (StoredQuantity.Value * (decimal)SelectedInstrument.LotSize)));
 			}
@@ -781,7 +781,7 @@ namespace OrderEntry2
 			StoredQuantity = (Core2.AppContext
 					.AppSession()
 					.GetTradingSettings()
-					.IsQuantityInLots()
+					.IsQuantityInLots
 					 || SelectedInstrument == null)
 					 ? accValue
 					 : (accValue / (decimal)SelectedInstrument.LotSize);

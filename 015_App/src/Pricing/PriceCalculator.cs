@@ -138,6 +138,10 @@ namespace Pricing
 
         public static OffsetModeView? GetSlOffsetMode(IInstrument instrument, SlTpHolder holder) => GetSlMode(instrument, holder);
 
+        public static OffsetModeView? GetStopOffsetMode(IInstrument instrument, SlTpHolder holder) => GetSlMode(instrument, holder);
+
+        public static OffsetModeView? GetTakeProfitOffsetMode(IInstrument instrument, SlTpHolder holder) => GetTpMode(instrument, holder);
+
         public static OffsetModeView? GetTpOffsetMode(IInstrument instrument, SlTpHolder holder) => GetTpMode(instrument, holder);
 
         /// <summary>
@@ -202,6 +206,8 @@ namespace Pricing
         }
 
         public static string FormatOffset(double value, IInstrument instrument, OffsetModeView mode) => FormatValue(value, instrument, mode);
+
+        public static string GetOffsetName(OffsetModeView? mode) => GetOffsetModeSuffix(mode);
 
         /// <summary>The unit written after a value shown in <paramref name="mode"/> (none for a price).</summary>
         public static string GetOffsetModeSuffix(OffsetModeView? mode)
@@ -295,6 +301,12 @@ namespace Pricing
         }
 
         public static int GetPointsDistance(double basePrice, double price, IInstrument instrument) => CalculateTicks(basePrice, price, instrument);
+
+        /// <summary>The distance between two prices in ticks of the instrument (the scalper's argument order).</summary>
+        public static double TicksBetween(double basePrice, double price, IInstrument instrument) => TicksBetween(instrument, basePrice, price);
+
+        /// <summary>The distance between two prices in points: the price distance itself.</summary>
+        public static double PointsBetween(double basePrice, double price) => Math.Abs(price - basePrice);
 
         /// <summary>The distance between two prices in percent of the first.</summary>
         public static double GetPercentDistance(double basePrice, double price) => CalculatePercent(basePrice, Math.Abs(price - basePrice));

@@ -175,7 +175,7 @@ namespace ProjectWizard
             {
                 StringBuilder sb;
 
-                Resources.SettingsSerializer.Serialize(out sb, strategy.Properties,
+                SettingsSerializer.Serialize(out sb, strategy.Properties,
                     true, true, false, false);
 
                 if (!Directory.Exists(this.fileNameTextBox.Text))

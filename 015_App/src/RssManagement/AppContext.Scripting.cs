@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using App.Panels;
 using BuilderPanels;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
+using CloseReason = App.Panels.CloseReason;
 using DockPanel = TalnoNor.Workspaces.Workspace;
 
 namespace RssManagement
@@ -306,7 +307,7 @@ namespace RssManagement
 			if (!discardChanges && editor.ProjectModule != null && editor.ProjectModule.IsChanged)
 				editor.ProjectModule.Save();
 			editors.Remove(editor);
-			editor.destroy();
+			editor.ClosePanel(CloseReason.Default);
 		}
 
 		/// <summary>

@@ -17,6 +17,7 @@ using AppContext = Core2.AppContext;
 
 using OrderBase = OrderTypes.PositionBase;
 using InstrumentInfo = Trading.Orders.IInstrument;
+using OrderExecutionHelper = OrderTypes.OrderStatusMapper;
 namespace Scalper
 {
 	/// <summary>

@@ -253,8 +253,9 @@ namespace Scalper
 		private ScalperScale.PriceScale marketDepthView => scaleSettings;
 		private ScalperScale.PriceScale collapseSpread => scaleSettings;
 		private int centerLevel;
-		private ScalperRenderer ladderRenderer;
-		// The settings pieces' names of the market-depth renderer and of the cumulative-volume bars.
+		// The paint piece's (ladderRenderer) and the settings pieces' names of the market-depth renderer, and
+		// of the cumulative-volume bars.
+		private ScalperRenderer ladderRenderer => scalperRenderer;
 		private ScalperRenderer marketDepthRenderer => scalperRenderer;
 		private ScalperRenderer depthChart => scalperRenderer;
 		private ScalperRenderer ladderSettings => scalperRenderer;

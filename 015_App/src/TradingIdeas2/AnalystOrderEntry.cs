@@ -89,7 +89,7 @@ namespace TradingIdeas2
             Controls.Add(descriptionTextBox);
 
             sendIdeaButton = new Button();
-            sendIdeaButton.Style = AdvancedButtonStyle.EnterButton;
+            sendIdeaButton.Style = AdvancedButtonStyle.Blue;
             sendIdeaButton.Width = 280;
             sendIdeaButton.Click += OnSubmitClicked;
             Controls.Add(sendIdeaButton);
@@ -316,7 +316,7 @@ namespace TradingIdeas2
         private void SetOrderButtonText()
         {
             if (Operation == BuyOperation)
-                sendIdeaButton.Style = AdvancedButtonStyle.EnterButton;
+                sendIdeaButton.Style = AdvancedButtonStyle.Blue;
             else
                 sendIdeaButton.Style = AdvancedButtonStyle.ExitButton;
         }

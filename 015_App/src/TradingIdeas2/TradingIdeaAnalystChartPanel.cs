@@ -24,7 +24,7 @@ namespace TradingIdeas2
             this.Controls.Add(this.bottomPanel);
 
             this.snapshotButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
-            this.snapshotButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Submit;
+            this.snapshotButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Blue;
             this.snapshotButton.Click += snapshotButton_Click;
             this.snapshotButton.Width = 160;
             this.snapshotButton.Height = 25;

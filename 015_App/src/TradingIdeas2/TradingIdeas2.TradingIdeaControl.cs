@@ -990,7 +990,7 @@ namespace TradingIdeas2
       btnRemoveIdea.Size = new Size(60, 25);
       btnRemoveIdea.TabIndex = 0;
       btnRemoveIdea.TabStop = false;
-      btnRemoveIdea.Style = AdvancedButtonStyle.Link;
+      btnRemoveIdea.Style = AdvancedButtonStyle.ToolBar;
       Controls.Add(collapsePanel);
       Controls.Add(labelLifeTime);
       Controls.Add(labelComment);

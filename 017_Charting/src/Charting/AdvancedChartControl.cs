@@ -56,6 +56,11 @@ namespace Charting
     using StringFormats = Localization.TextFormats;
     using MessageBoxes = Dialogs.MessageBoxes;
     using LogScaleConverter = Charting.LogConverter;
+    // The window's coordinate converter (time/price <-> pixels).
+    using ChartScale = Charting.ICoordinateMapper;
+    using UiInvoker = Dialogs.UiInvoker;
+    // A dragged row that gives its instrument (and account).
+    using IInstrumentSource = Charting.ITradingContext;
 
     [TooltipTypes.ControlKey("AdvancedChart")]
     public partial class AdvancedChartControl : AdvancedChartBase, IQuoteListener, ChildTool, global::ChartControl, IItemChangedListener<ChartPropertyKey>, IChartHost
@@ -5203,7 +5208,7 @@ namespace Charting
         void ChartHost.GetGridVerticalLineSettings(LineSettings timeLine)
         {
             timeLine.Color = this.TimeScaleSettings.GridColor;
-            timeLine.Style = (LineStyle)this.TimeScaleSettings.GridLineStyle;
+            timeLine.Style = (Runtime.Script.LineStyle)this.TimeScaleSettings.GridLineStyle;
             timeLine.Width = this.TimeScaleSettings.GridWidth;
         }
 
@@ -5217,7 +5222,7 @@ namespace Charting
         void ChartHost.GetGridHorizontalLineSettings(LineSettings priceLine)
         {
             priceLine.Color = this.PriceScaleSettings.GridColor;
-            priceLine.Style = (LineStyle)this.PriceScaleSettings.GridLineStyle;
+            priceLine.Style = (Runtime.Script.LineStyle)this.PriceScaleSettings.GridLineStyle;
             priceLine.Width = this.PriceScaleSettings.GridWidth;
         }
 

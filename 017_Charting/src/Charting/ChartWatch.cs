@@ -11,5 +11,11 @@ namespace Charting
         CashApplyResult Apply(ChartSeries2 series, ChartSettings model);
         void BeginDrag();
         void EndDrag();
+        /// <summary>The chart's refresh timer ticked.</summary>
+        void Tick();
+        /// <summary>A new load starts (after Stop): what the observer kept of the last one is dropped.</summary>
+        void Reset();
+        /// <summary>The view was scrolled to the given first bar, left of the loaded bars: older bars are wanted.</summary>
+        void RequestBars(double firstBar);
     }
 }

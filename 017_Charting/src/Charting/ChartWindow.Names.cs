@@ -25,11 +25,18 @@ namespace Charting
 
         /// <summary>What the window's autoscale takes in besides the bars (the price scale's "fit" options).</summary>
         public AutoscaleChoice AutoscaleOptions { get; } = new AutoscaleChoice();
+        /// <summary>The window's indicators as one layer (whether autoscale fits them).</summary>
+        public AutoscaleChoice IndicatorsLayer => AutoscaleOptions;
+        /// <summary>Renderers drawn over the chart's picture (PriceRenderers), such as the jump-to-last-bar button.</summary>
+        public List<ChartIndicatorBase> TopRenderers => PriceRenderers;
+        /// <summary>The window shows an indicator with data (the chart sets it after a load).</summary>
+        public bool HasIndicators { get; set; }
 
         public class AutoscaleChoice
         {
             /// <summary>The indicators drawn in the window are fitted too.</summary>
             public bool FitIndicators { get; set; } = true;
+            public bool UseInAutoscale { get { return FitIndicators; } set { FitIndicators = value; } }
         }
     }
 }

@@ -18,6 +18,8 @@ using DrawingToolbarDeleteButton = Charting.RemoveItem;
 using DrawingToolbarChangeLineTypeButton = Charting.LineTypeItem;
 using DrawingToolbarChangeLineWidthButton = Charting.LineSizeItem;
 using DrawingToolbarPropertiesButton = Charting.SettingsItem;
+using DrawingToolbarChangeColorButton = Charting.StrikeColorItem;
+using DrawingToolbarFillButton = Charting.FillColorItem;
 
 
 namespace Charting

@@ -2,6 +2,8 @@ using System.Windows.Forms;
 using System.Drawing;
 using com.TalnoNor.Trading.cache.Tools;
 using Statistics;
+// The filled drawings: the tools with a fill colour.
+using FilledPlot = ChartTools2.ColoredDrawingTool;
 
 namespace Charting
 {

@@ -117,6 +117,8 @@ namespace Charting
             public static Pen CreatePen(Color color, int width, int style) { return Utils.ApplyLineStyle(new Pen(color, width), style); }
             /// <summary>Gives the pen the width and returns it.</summary>
             public static Pen ConfigurePen(Pen pen, int width) { pen.Width = width; return pen; }
+            /// <summary>Whether the grid's highlight lines are drawn after their width changed: a width above 0 draws them.</summary>
+            public static bool UpdateFormat(bool highlighted, int width) { return width > 0; }
             /// <summary>A new pen of the colour, width and dash style.</summary>
             public static Pen __nd5d0586ef2c3e1634970f54e(Color color, int width, System.Drawing.Drawing2D.DashStyle dashStyle) { return new Pen(color, width) { DashStyle = dashStyle }; }
 

@@ -120,6 +120,9 @@ namespace Localization
 		public static string GetLocalized(string key, string language) { return GetString(key, language); }
 		public static string GetTextWithDefaultEN12(string key) { return GetString(key); }
 		public static string GetTextWithDefaultEN12(string key, string language) { return GetString(key, language); }
+		// The text in the current language with its {0}.. filled in.
+		public static string GetString(string key, string[] parameters) { return GetString(key, parameters, null); }
+
 		public static string GetStringForLanguage(string key, string language) { return GetString(key, language); }
 		public static string GetStringForCulture(string key, string language) { return GetString(key, language); }
 		public static string GetFor(string key, string language) { return GetString(key, language); }

@@ -133,7 +133,7 @@ namespace App.Panels
         }
         private ApplicationPanelBase parentCompositePanel;
         private bool isDragging;
-        private Instruments2.GAIB selectedInstrument;
+        private GAIB selectedInstrument;
         private System.Collections.Generic.List<AccountSelection.ActionInfo> actions;
         private AdvancedControlPanel controlPanel;
 
@@ -350,7 +350,7 @@ namespace App.Panels
         /// This is used for Symbol Linking.
         /// </summary>
         /// <returns>The current linking symbol.</returns>
-        public override Instruments2.GAIB GetLinkingSymbol()
+        public override GAIB GetLinkingSymbol()
         {
             return getInstrument();
         }
@@ -401,7 +401,7 @@ namespace App.Panels
         /// Gets the instrument of the Advanced Order Entry Panel.
         /// </summary>
         /// <returns></returns>
-        public override Instruments2.GAIB getInstrument()
+        public override GAIB getInstrument()
         {
             if (advancedOE != null)
             {

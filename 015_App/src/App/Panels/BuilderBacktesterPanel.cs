@@ -5,6 +5,7 @@ using Charting;
 using Core2;
 using Optimization;
 using Resources;
+using AppContext = Core2.AppContext;
 
 namespace App.Panels
 {
@@ -20,27 +21,27 @@ namespace App.Panels
         internal BuilderBacktesterPanel(ScriptRunner tester, AppContext app, string symbol, bool isSatelite, bool hideMenuItems, bool UseInTSL)
             : base(tester, app, symbol, isSatelite, hideMenuItems, UseInTSL)
         {
-            ((Dictionary<ChartActionType, object>)chart.ToolBarConfig).Remove(ChartActionType.OrderEntry);
-            ((Dictionary<ChartActionType, object>)chart.ToolBarConfig).Remove(ChartActionType.Alerts);
-            ((Dictionary<ChartActionType, object>)chart.ToolBarConfig).Remove(ChartActionType.Templates);
-            ((ArrayList)((Dictionary<ChartActionType, object>)chart.ToolBarConfig)[ChartActionType.ToolBar]).Remove(ToolBarType.Symbol);
-            ((ArrayList)((Dictionary<ChartActionType, object>)chart.ToolBarConfig)[ChartActionType.ToolBar]).Remove(ToolBarType.TimeFrame);
-            ((ArrayList)((Dictionary<ChartActionType, object>)chart.ToolBarConfig)[ChartActionType.ToolBar]).Remove(ToolBarType.Trade);
-            ((ArrayList)((Dictionary<ChartActionType, object>)chart.ToolBarConfig)[ChartActionType.ToolBar]).Remove(ToolBarType.Alerts);
-            ((ArrayList)((Dictionary<ChartActionType, object>)chart.ToolBarConfig)[ChartActionType.ToolBar]).Remove(ToolBarType.News);
+            ((Dictionary<ChartActionType, object>)Chart.ToolBarConfig).Remove(ChartActionType.OrderEntry);
+            ((Dictionary<ChartActionType, object>)Chart.ToolBarConfig).Remove(ChartActionType.Alerts);
+            ((Dictionary<ChartActionType, object>)Chart.ToolBarConfig).Remove(ChartActionType.Templates);
+            ((ArrayList)((Dictionary<ChartActionType, object>)Chart.ToolBarConfig)[ChartActionType.ToolBar]).Remove(ToolBarType.Symbol);
+            ((ArrayList)((Dictionary<ChartActionType, object>)Chart.ToolBarConfig)[ChartActionType.ToolBar]).Remove(ToolBarType.TimeFrame);
+            ((ArrayList)((Dictionary<ChartActionType, object>)Chart.ToolBarConfig)[ChartActionType.ToolBar]).Remove(ToolBarType.Trade);
+            ((ArrayList)((Dictionary<ChartActionType, object>)Chart.ToolBarConfig)[ChartActionType.ToolBar]).Remove(ToolBarType.Alerts);
+            ((ArrayList)((Dictionary<ChartActionType, object>)Chart.ToolBarConfig)[ChartActionType.ToolBar]).Remove(ToolBarType.News);
             symbolBox.Width = 120;
             // The totals element is drawn inside the main chart area, so it is attached to that
             // area's element list.
-            totalsElement = new BacktestTotalsElement(chart);
-            chart.MainArea.Elements.Add((ChartElement)totalsElement);
+            totalsElement = new BacktestTotalsElement(Chart);
+            Chart.MainArea.Elements.Add((ChartElement)totalsElement);
         }
 
         protected override void InitTradingToolsRenderer(AppContext app)
         {
             // Trades on this chart are drawn through an AutoTradingPanel, which filters them to
             // the selected strategy.
-            chart.TradingTools.SetRenderer((ITradingToolsRenderer)new AutoTradingPanel(app, chart.TradingTools));
-            chart.TradingTools.GetRenderer().Initialize(app);
+            Chart.TradingTools.SetRenderer((ITradingToolsRenderer)new AutoTradingPanel(app, Chart.TradingTools));
+            Chart.TradingTools.GetRenderer().Initialize(app);
         }
 
         public override void RecalculateTotal()

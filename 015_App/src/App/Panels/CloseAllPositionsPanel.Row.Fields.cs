@@ -12,7 +12,7 @@ namespace App.Panels
         partial class CloseAllPositionRow
         {
             /// <summary>The order or position the row shows (null once disposed).</summary>
-            private Instruments2.OrderPositionBase item;
+            private OrderTypes.PositionBase item;
             /// <summary>The row's own listeners (the outer panel's field of that name is not reachable from the nested row).</summary>
             private List<IItemListener> listeners;
             private Core2.SessionSettings rowSettings;

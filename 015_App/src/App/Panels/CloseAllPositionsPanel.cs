@@ -12,7 +12,7 @@ namespace App.Panels
         public partial class CloseAllPositionRow : Accounts.TableItemBase, ITableItem2.ITableItem, IDisposable
         {
             // ReSharper disable once TooManyDependencies
-            public CloseAllPositionRow(Instruments2.OrderPositionBase baseOrderPosition,
+            public CloseAllPositionRow(OrderTypes.PositionBase baseOrderPosition,
                 Core2.SessionSettings settings, bool active, bool inIsOrder)
                 : base(settings)
             {
@@ -164,7 +164,7 @@ namespace App.Panels
                                 var a = item as Order;
                                 if (a != null)
                                 {
-                                    Instruments2.OrderPositionBase order = null;
+                                    OrderTypes.PositionBase order = null;
                                     try
                                     {
                                         // The bound id is looked up as an order first and then as

@@ -30,6 +30,7 @@ using SwapType = com.TalnoNor.Trading.message.SwapType;
 using TradingMode = com.TalnoNor.Trading.cache.TradingMode;
 using Utils = com.TalnoNor.Trading.util.Utils;
 using VerticalPanelDataProviderItem = com.TalnoNor.Trading.controls.cache.VerticalPanelDataProviderItem;
+using CouponCycle = Trading.Orders.CouponCycleKind;
 
 namespace App.Panels
 {

@@ -5,6 +5,7 @@ using Controls2;
 using Core2;
 using Resources;
 using UiCore;
+using BitmapScale = App.Runtime.ScaleMode;
 
 namespace App.Products
 {
@@ -163,7 +164,7 @@ namespace App.Products
             Image iconImage = IsCollapsed ? img_closed_category : img_open_category;
             // The icon is centred in an 18-pixel-wide strip of full height at the left edge.
             // Example: with Width 200 the text then gets x 18 to 200, a width of 182.
-            var iconRect = AppContext2.CenterInArea(new Rectangle(img_padding_left, img_padding_top, icon_text_spacing, Height), iconImage.Size);
+            var iconRect = AppHost.AppContext2.GetCenteredRectangle(new Rectangle(img_padding_left, img_padding_top, icon_text_spacing, Height), iconImage.Size);
             e.Graphics.DrawImageUnscaledAndClipped(iconImage, iconRect);
             
             // Draw text

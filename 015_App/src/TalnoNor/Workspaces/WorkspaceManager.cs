@@ -21,6 +21,7 @@ using TradePanel = App.Panels.ApplicationPanelBase;
 using WorkspaceForm = RssManagement.WorkspaceForm;
 using PanelGroup = App.Panels.GridPanel;
 using QuickTable = QuickTableControls.QuickTable;
+using CloseReason = App.Panels.CloseReason;
 
 
 namespace TalnoNor.Workspaces
