@@ -26,7 +26,7 @@ using BrowserPanel = App.Panels.BrowserPanel;
 using RiskCalculatorPanel = App.Panels.RiskCalculatorPanel;
 using InstrumentDetailsPanel = App.Panels.InstrumentDetailsPanel2;
 using ProductsPanel = App.Panels.ProductsPanel;
-using TradingCentralPanel = App.Panels.TradingCentralPanel;
+using TradingCentralPanel = App.Panels.TradingCentralPanelHost;
 using HighLowListPanel = App.Panels.HighLowListPanel;
 using GainersLosersListPanel = App.Panels.GainersLosersListPanel;
 using DividendsCalendarPanel = App.Panels.DividendsCalendarPanel;
@@ -58,7 +58,8 @@ using SymbolDescription = LorbeVik.Cache.Instruments.InstrumentDescription;
 using ResizableHostForm = App.Panels.AdvancedOrderEntryPanel;
 using AddOnChart = OrderEntry.AdvancedOrderEntry;
 using OrderParamTable = Instruments2.OrderParameters;
-using LazyNewsStories = App.Panels.NewsPanel;
+using ChartPanel = App.Panels.AdvancedChartPanel2;
+using PanelKind = App.Panels.PanelKind;
 
 namespace AccountPerformance
 {
@@ -1001,7 +1002,7 @@ typeof(TradeItem)
 				}
 				else if (name == "NAME_TRADING_CENTRAL_PANEL")
 				{
-					return InitializeStandardPanel(new TradingCentralPanel(ApplicationContext.TerminalContext()), populate, show);
+					return InitializeStandardPanel(new TradingCentralPanel(ApplicationContext.TerminalContext(), false), populate, show);
 
 				}
 				else if (name == "NAME_PORTFOLIO_MANAGEMENT_ACCOUNTS_PANEL")
@@ -1067,7 +1068,7 @@ typeof(TradeItem)
 			{
 				// Any creation error is reported with the panel name and turned into a null
 				// result, so callers must handle null.
-				Utils.ShowErrorMessage(ee, "TradePanel.AddPanel - " + name);
+				Utils.ShowError(ee, "TradePanel.AddPanel - " + name);
 				return null;
 			}
 		}
@@ -1279,7 +1280,7 @@ typeof(TradeItem)
 		/// <returns></returns>
 		public TradePanel CreateChartPanel(bool populate, bool show)
 		{
-			ChartPanel c = new ChartPanel(app, false, ReportSection.Standart);
+			ChartPanel c = new ChartPanel(app, false, PanelKind.Default);
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(c, show, false);
 			c.SetPanelMode(null);
 			if (populate)

@@ -18,6 +18,7 @@ using OrderEntry2;
 using QuickTableControls;
 using ReportRequests;
 using Resources;
+using Overlays;
 using ApplicationHost = Charting.UserSession;
 using Utility = com.TalnoNor.Trading.util.Utils;
 using GroupItem = OffsetMode.GroupItem;

@@ -29,6 +29,7 @@ namespace FormActivation
         Enabled = Ready,
         DashBoard = Ready,
         DashBoardMini = Disabled,
+        NORMAL = Normal,
         ACTIVATED = Active,
         ready = Ready
     }

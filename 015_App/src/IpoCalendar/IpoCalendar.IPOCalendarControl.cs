@@ -19,6 +19,7 @@ using Exchange2;
 using QuickTableControls;
 using Resources;
 using TableRow = QuickTableControls.TableRow;
+using IpoInfoItemData = IpoCalendar.IPOItem;
 
 namespace IpoCalendar
 {

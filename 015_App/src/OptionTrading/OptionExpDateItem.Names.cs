@@ -25,8 +25,14 @@ namespace OptionTrading
 		/// <summary>The strike is tradable on this side (the option chain control sets it when it makes the row).</summary>
 		public bool Enabled { get; set; }
 
-		/// <summary>The option's ticker on this side (set with Enabled).</summary>
-		public string OptionTicker { get; set; }
+		// The option's ticker on this side (set with Enabled); the row's Ticker column shows it.
+		private string akip;
+
+		public string OptionTicker
+		{
+			get { return this.akip; }
+			set { this.akip = value; }
+		}
 
 		/// <summary>The row's state (WaitCellDefinition blanks its cells).</summary>
 		public RowState State

@@ -282,18 +282,18 @@ namespace OptionTrading
 			// 0. Casting TotalDays to int truncates toward zero, so a partial day left adds
 			// nothing.
 			int num2 = (int)(this.expDateSerieInfo.__nd1fcb9319a64b0369628672a - Utils.Now()).TotalDays + 1;
-			double num3 = BlackScholes.__n1d2e93d1f3e1bcb6b325c201(this.putCall == 0, 0.0, underlyingPrice, num, num2, markPrice, this.OpenInterest);
+			double num3 = BlackScholes.ImpliedVolatility(this.putCall == 0, 0.0, underlyingPrice, num, num2, markPrice, this.OpenInterest);
 			// Volatility comes first because every Greek below takes it as input. When it cannot
 			// be solved, the remaining calls are skipped and all six values stay NaN.
 			if (double.IsNaN(num3))
 			{
 				return new ValueTuple<double, double, double, double, double, double>(double.NaN, double.NaN, double.NaN, double.NaN, double.NaN, double.NaN);
 			}
-			double num4 = BlackScholes.__nc2dcf81e5c736e9f9222213c(this.putCall == 0, 0.0, underlyingPrice, num, num2, num3, this.OpenInterest);
-			double num5 = BlackScholes.__n5b7c4ec255f547966e1efaae(0.0, underlyingPrice, num, num2, num3, this.OpenInterest);
-			double num6 = BlackScholes.__nfa438813a50a840fa0993e6b(0.0, underlyingPrice, num, num2, num3, this.OpenInterest);
-			double num7 = BlackScholes.__n92e3b9c6734ef3e4d30111c9(this.putCall == 0, 0.0, underlyingPrice, num, num2, num3, this.OpenInterest);
-			double num8 = BlackScholes.__nff827b0397584f654317192b(this.putCall == 0, 0.0, underlyingPrice, num, num2, num3, this.OpenInterest);
+			double num4 = BlackScholes.Delta(this.putCall == 0, 0.0, underlyingPrice, num, num2, num3, this.OpenInterest);
+			double num5 = BlackScholes.Gamma(0.0, underlyingPrice, num, num2, num3, this.OpenInterest);
+			double num6 = BlackScholes.Vega(0.0, underlyingPrice, num, num2, num3, this.OpenInterest);
+			double num7 = BlackScholes.Theta(this.putCall == 0, 0.0, underlyingPrice, num, num2, num3, this.OpenInterest);
+			double num8 = BlackScholes.Rho(this.putCall == 0, 0.0, underlyingPrice, num, num2, num3, this.OpenInterest);
 			return new ValueTuple<double, double, double, double, double, double>(num3, num4, num5, num6, num7, num8);
 		}
 

@@ -52,7 +52,7 @@ namespace OrderEntry2
             noColor = new Core2.ImageResource("components.ColorPicker.49x20_emptyColor.png");
         }
 
-        public static void DrawColorButton(Graphics gr, Rectangle displayRect, Color color, string text, AdvancedButtonState state = AdvancedButtonState.Default, Core2.ThreadType thread = Core2.ThreadType.Background)
+        public static void DrawColorButton(Graphics gr, Rectangle displayRect, Color color, string text, AdvancedButtonState state = AdvancedButtonState.Default, App.Runtime.ScaleMode thread = App.Runtime.ScaleMode.Control)
         {
             // Inset by 2 pixels on each side. For example, a 53x25 area gives a 49x21 inner area.
             Rectangle displayRectNoBorder = new Rectangle(displayRect.X + 2, displayRect.Y + 2, displayRect.Width - 4, displayRect.Height - 4);
@@ -107,7 +107,7 @@ namespace OrderEntry2
         {
             // BackColor is the fill. ColorButton sets it to the selected color, or to the disabled
             // color while disabled.
-            DrawColorButton(pevent.Graphics, DisplayRectangle, BackColor, Title, MainButtonState, Core2.ThreadType.UI);
+            DrawColorButton(pevent.Graphics, DisplayRectangle, BackColor, Title, MainButtonState, App.Runtime.ScaleMode.UI);
         }
     }
 }

@@ -411,11 +411,11 @@ namespace OrderEntry2
             Invalidate();
         }
 
-        public void ApplyInstrumentSettings(GAIB instrument, Account account, SessionSettings sessionSettings, Dictionary<string, OrderEntry.CodeParam> controlsParams, OrderEntry.CodeParamUpdates updateToDefaultValue)
+        public void ApplyInstrumentSettings(GAIB instrument, Account account, SessionSettings sessionSettings, Dictionary<string, OrderEntry.ControlParameter> controlsParams, OrderEntry.DefaultValueUpdate updateToDefaultValue)
         {
             // With the default-value flag the quantity is taken from the "Quantity" parameter;
             // otherwise the value typed in the control is kept across the instrument update.
-            double quantityOld = (updateToDefaultValue & OrderEntry.CodeParamUpdates.DefaultValue_value) == OrderEntry.CodeParamUpdates.DefaultValue_value ? (double)controlsParams["Quantity"].currentValue : (double)this.quantityNumeric.NumericValue;
+            double quantityOld = (updateToDefaultValue & OrderEntry.DefaultValueUpdate.UPDATE_QUANTITY) == OrderEntry.DefaultValueUpdate.UPDATE_QUANTITY ? (double)controlsParams["Quantity"].CurrentValue : (double)this.quantityNumeric.NumericValue;
 
             Bindings2.ComboBoxHelper.ProcessCodeParams(this.quantityNumeric, instrument, sessionSettings, account);
 
@@ -423,8 +423,8 @@ namespace OrderEntry2
             // reset the control's value.
             AdvancedNumeric.SetNumericValue(this.quantityNumeric.NumericControl, quantityOld);
 
-            // The step of the quantity control is the "Quantity" parameter's default value.
-            this.quantityNumeric.Increment = controlsParams["Quantity"].defaultValue;
+            // The step of the quantity control is the "Quantity" parameter's step.
+            this.quantityNumeric.Increment = controlsParams["Quantity"].ChangeValue;
         }
 
         #region OnPaint

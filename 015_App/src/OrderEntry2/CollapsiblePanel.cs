@@ -263,8 +263,8 @@ namespace OrderEntry2
         static void InitializeImages()
         {
 
-            opendImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap(@"components.tables.16x16_icon_group_open.png", Core2.ThreadType.UI);
-            collapsedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap(@"components.tables.16x16_icon_group_closed.png", Core2.ThreadType.UI);
+            opendImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap(@"components.tables.16x16_icon_group_open.png", App.Runtime.ScaleMode.UI);
+            collapsedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap(@"components.tables.16x16_icon_group_closed.png", App.Runtime.ScaleMode.UI);
         }
 
         /// <summary>

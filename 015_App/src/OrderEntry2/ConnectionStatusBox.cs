@@ -109,9 +109,9 @@ namespace OrderEntry2
 
 		private static void LoadImages()
 		{
-			connectedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.ConnectionStatus.connected.gif", throwExceptionIfNotFound: false);
-			reconnectingImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.ConnectionStatus.reconnection.gif", throwExceptionIfNotFound: false);
-			disconnectedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.ConnectionStatus.disconnected.png", throwExceptionIfNotFound: false);
+			connectedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.ConnectionStatus.connected.gif");
+			reconnectingImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.ConnectionStatus.reconnection.gif");
+			disconnectedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.ConnectionStatus.disconnected.png");
 		}
 
 		public void ThemeChanged()

@@ -20,6 +20,8 @@ using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.commons;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
+// The settings of the order entry's numeric inputs (OrderEntry.ControlParameter), as this control names them.
+using ControlParams = OrderEntry.ControlParameter;
 
 namespace OrderEntry2
 {

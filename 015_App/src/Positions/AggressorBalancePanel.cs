@@ -1628,17 +1628,17 @@ namespace Positions
                 case AggressorBalancePanel.IncludedTradesType.All:
                     return true;
                 case AggressorBalancePanel.IncludedTradesType.Standard:
-                    return type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.StandardBid || type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.StandartOffer;
+                    return type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.Bid || type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.Ask;
                 case AggressorBalancePanel.IncludedTradesType.Auction:
                     return type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.Auction;
                 case AggressorBalancePanel.IncludedTradesType.CrossTrade:
                     return type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.CrossTrade;
                 case AggressorBalancePanel.IncludedTradesType.Rlp:
-                    return type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.Rlp;
+                    return type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.RLP;
                 case AggressorBalancePanel.IncludedTradesType.StandardAuction:
-                    return type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.StandardBid || type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.StandartOffer || type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.Auction;
+                    return type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.Bid || type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.Ask || type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.Auction;
                 case AggressorBalancePanel.IncludedTradesType.StandardCrossTrade:
-                    return type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.StandardBid || type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.StandartOffer || type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.CrossTrade;
+                    return type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.Bid || type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.Ask || type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.CrossTrade;
                 case AggressorBalancePanel.IncludedTradesType.AuctionCrossTrade:
                     return type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.Auction || type == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.CrossTrade;
                 default:

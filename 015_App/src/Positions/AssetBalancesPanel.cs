@@ -200,9 +200,9 @@ namespace Positions
 
       // Without secure functions available, import starts disabled. preparePopup later recomputes
       // its visibility and enables it each time the popup opens.
-      if (this.Core?.MessageHub?.DCache?.SecureFunctions() != null)
+      if (this.Core?.MessageHub?.DCache?.SecureFunctions != null)
       {
-        this.importMenuItem.Enabled = this.Core.MessageHub.DCache.SecureFunctions().isAllowedForMyUser("FUNCTION_FUNDING");
+        this.importMenuItem.Enabled = this.Core.MessageHub.DCache.SecureFunctions.isAllowedForMyUser("FUNCTION_FUNDING");
       }
       else
       {
@@ -1107,7 +1107,7 @@ namespace Positions
         base.preparePopup();
 
         ToolStripMenuItem item = this.GetMenuCommandById("panel.accounts.menu.ImportAccountOperations");
-        item.Visible = FeatureToggles.FeatureFlags.DCache.SecureFunctions().isAllowedForMyUser("FUNCTION_FUNDING");
+        item.Visible = FeatureToggles.FeatureFlags.DCache.SecureFunctions.isAllowedForMyUser("FUNCTION_FUNDING");
         item.Enabled = true;
         this.usersAdminSeparator.Visible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_USERSADMIN");
       }

@@ -15,6 +15,7 @@ using Screens;
 using TableRow = QuickTableControls.TableRow;
 using AlertMessage = OrderTypes.LogEntry;
 using EventType = Trading.Orders.GroupKind;
+using EventField = OrderTypes.EntryProperty;
 
 namespace Positions
 {
@@ -655,7 +656,7 @@ namespace Positions
 				};
 				return message;
 			}
-			List<Instruments2.EventField> list = new List<Instruments2.EventField>();
+			List<EventField> list = new List<EventField>();
 			for (int i = 0; i < ev.Fields.Count; i++)
 			{
 				if (!string.IsNullOrEmpty(ev.Fields[i].Name) && ev.Fields[i].Value != null && !string.IsNullOrEmpty(ev.Fields[i].Value.ToString()))

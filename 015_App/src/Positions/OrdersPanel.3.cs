@@ -20,6 +20,7 @@ using TableRow = QuickTableControls.TableRow;
 
 using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
+using OrderExecutionHelper = OrderTypes.OrderStatusMapper;
 namespace Positions
 {
 	[ScreenName("OrdersPanel")]
@@ -295,7 +296,7 @@ namespace Positions
 								isAnySelected2 = true;
 							if (!isAnySelected3 && tags.GetOrderType() == 10073)
 								isAnySelected3 = true;
-							if (!isAnySelected4 && OrderExecutionHelper.IsLimit(tags.GetOrderType()))
+							if (!isAnySelected4 && OrderExecutionHelper.IsLimitOrderType(tags.GetOrderType()))
 								isAnySelected4 = true;
 							if (!isAnySelected5 && tags.GetTimeInForce() == 10011)
 								isAnySelected5 = true;

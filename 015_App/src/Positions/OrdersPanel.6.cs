@@ -103,7 +103,7 @@ namespace Positions
 
             // The global percent offset setting blocks group edits even when no order carries its
             // own percent leg.
-            if(Utils.OffsetInSLTP == OffsetModeView.PERCENT && arrayList.Count > 1)
+            if(Utils.OffsetInSLTP == OffsetModeView.Percent && arrayList.Count > 1)
             {
                 return ValidationResult.PlainMessage("Not allow modify group of orders in percent offset");
             }

@@ -25,6 +25,7 @@ using OrderExecutor = Indicators.OrderExecutor;
 using AccountFilter = Trading.Orders2.OrderFilter;
 using AccountCheckResult = TradeHistory.TradeAccessResultSet;
 using Condition2 = OrderTypes.Condition;
+using AppContext = Core2.AppContext;
 namespace Positions
 {
 	[ScreenName("PositionsPanel")]
@@ -58,7 +59,7 @@ namespace Positions
 
 		private string BuildInAccountSuffix(PositionRow position)
 		{
-			if (AppContext.AppSession().FeatureFlags.IsSingleAccount())
+			if (AppContext.AppSession().FeatureFlags.IsSingleAccount)
 			{
 				return string.Empty;
 			}

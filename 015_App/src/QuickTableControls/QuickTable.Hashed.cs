@@ -63,6 +63,12 @@ namespace QuickTableControls
             set { groupKeyFormatter = value; }
         }
 
+        public System.Func<string, string> GroupCaptionProvider
+        {
+            get { return groupKeyFormatter; }
+            set { groupKeyFormatter = value; }
+        }
+
         /// <summary>The rows changed since the panel last wrote its count label (= isDirty), under the calendars' names.</summary>
         public bool IsDirty
         {

@@ -339,6 +339,18 @@ namespace QuickTableControls
             set { EmptyText = value; }
         }
 
+        public string EmptyDataText
+        {
+            get { return EmptyText; }
+            set { EmptyText = value; }
+        }
+
+        public string EmptyTableText
+        {
+            get { return EmptyText; }
+            set { EmptyText = value; }
+        }
+
         public string qbt
         {
             get { return EmptyText; }

@@ -11,6 +11,27 @@ namespace QuickTableControls
             set { AllowSorting = value; }
         }
 
+        /// <summary>The same flag under the event log's name (= AllowSorting).</summary>
+        public bool Sortable
+        {
+            get { return AllowSorting; }
+            set { AllowSorting = value; }
+        }
+
+        /// <summary>The column's cells are buttons (= IsButtonColumn).</summary>
+        public bool HasButton
+        {
+            get { return IsButtonColumn; }
+            set { IsButtonColumn = value; }
+        }
+
+        /// <summary>The column is hidden (= Hidden).</summary>
+        public bool IsHidden
+        {
+            get { return Hidden; }
+            set { Hidden = value; }
+        }
+
         /// <summary>The column's text colour under its hashed name (= ForeColor).</summary>
         public Color avxu
         {

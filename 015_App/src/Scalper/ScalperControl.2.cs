@@ -496,8 +496,8 @@ namespace Scalper
                 // truncated to an int for the digit count.
                 if (check is RoundingSetting v)
                 {
-                    this.depthChart.RoundSizeToPrecision = v.Enabled;
-                    this.depthChart.RoundSizeToPrecisionDigits = (int)v.Value;
+                    this.depthChart.RoundSizeToPrecision = v.Checker;
+                    this.depthChart.RoundSizeToPrecisionDigits = (int)v.NumericValue;
                 }
             }
 
@@ -507,8 +507,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is RoundingSetting v)
                 {
-                    this.depthChart.HighlightMyOrders = v.Enabled;
-                    this.depthChart.HighlightMyOrdersThreshold = (int)v.Value;
+                    this.depthChart.HighlightMyOrders = v.Checker;
+                    this.depthChart.HighlightMyOrdersThreshold = (int)v.NumericValue;
                 }
             }
 

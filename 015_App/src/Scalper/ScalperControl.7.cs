@@ -19,6 +19,7 @@ using OrderSide = App.Alerts.OffsetType;
 using AccountFilter = TradeHistory.AccountFilter;
 using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
+using OrderExecutionHelper = OrderTypes.OrderStatusMapper;
 namespace Scalper
 {
     public partial class ScalperControl : Control, Resources.IRefreshableView, IQuoteListener, Resources.IPropertyProvider, Resources.ISettingsOwner
@@ -404,7 +405,7 @@ namespace Scalper
                         orderEntryBase.SetPrice(OrderBuilder.GetMarketPrice(orderEntryBase.GetInstrument(), orderEntryBase.GetSide(), account, QuoteValid.GoodForSession));
                         orderEntryBase.SetStopPrice(double.NaN);
                     }
-                    else if (OrderExecutionHelper.IsLimitType(orderType))
+                    else if (OrderExecutionHelper.IsLimitOrderType(orderType))
                     {
                         orderEntryBase.SetPrice(price);
                         orderEntryBase.SetStopPrice(double.NaN);

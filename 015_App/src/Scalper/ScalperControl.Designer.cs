@@ -14,7 +14,7 @@ using ScalperAutocenterType = Scalper.AutocenterType;
 using PenSettings = ChartStyles.LineStyle;
 namespace Scalper
 {
-    public partial class ScalperControl : System.Windows.Forms.Control, IElement, global::IQuoteListener, IPropertyProvider, ISetProperty
+    public partial class ScalperControl : System.Windows.Forms.Control, IElement, IQuoteListener, IPropertyProvider, ISetProperty
     {
         public System.Collections.ArrayList Properties
         {

@@ -28,6 +28,9 @@ using __na7f8801c06be0fead0fb6cf4 = OrderTypes.PositionBase;
 
 namespace Screens
 {
+    // Inside the namespace, so it wins over the namespace Rules (018 Rules/Contracts.cs).
+    using Rules = com.TalnoNor.Trading.cache.Rules;
+
     [ScreenName("CancelOrderScreen")]
     public partial class OrderActions : ConfirmationDialog<OrderConfirmationParameter>
     {
@@ -179,7 +182,7 @@ namespace Screens
         {
             // flag is passed on into the parameters; only type 10034 without the rule gets the
             // computed distance below.
-            bool flag = order.GetOrderType() == 10034 && Rules.isAllowedRule("FUNCTION_TRAILING_STOP_BY_PRICE");
+            bool flag = order.GetOrderType() == 10034 && Rules.isAllowedRule("FUNCTION_TRAILING_STOP_BY_PRICE", null);
             string chars;
             if (order.GetOrderType() == 10034 && !flag)
             {

@@ -5107,7 +5107,7 @@ namespace Charting
                 return PointF.Empty;
             }
             ChartScale converter = this.WindowsContainer.Windows2[windowNumber].Converter;
-            return new PointF((float)converter.TimeToPixel((decimal)time.Ticks, null), (float)converter.PriceToPixel(price));
+            return new PointF((float)converter.TimeToPixel((decimal)time.Ticks, null), (float)converter.PriceToY(price));
         }
 
         double[] ChartHost.GetAbsolutelyCoord(double x, double y, int wn)

@@ -151,6 +151,7 @@ namespace Charting
         #region Fields
 
         protected internal int gapPercent;
+        protected internal int maxBarWidth;
         protected internal Pen linePen;
 
         #endregion

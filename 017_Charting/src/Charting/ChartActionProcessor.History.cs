@@ -31,6 +31,7 @@ namespace Charting
         public static void CreateMenu(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
         public static void LoadContextMenu(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
         public static void etw(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
+        public static void ParseMenuItems(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
         public static void BuildContextMenu(ContextMenuStrip menuStrip, List<Menus.MenuItem> items, object owner) { BuildContextMenu(menuStrip, items, owner as IActionProcessorOwner); }
     }
 }

@@ -30,7 +30,8 @@ namespace Charting
 
 		public virtual DockStyle Docking { get; set; }
 		public virtual Size Size { get; set; }
-		public virtual Rectangle Rectangle { get; set; }
+		public virtual Rectangle Rectangle { get { return _bounds; } set { _bounds = value; } }
+		protected internal Rectangle _bounds;
 		/// <summary>The scale's settings (colours, font, formats).</summary>
 		public ChartScaleSettings Settings => settings;
 

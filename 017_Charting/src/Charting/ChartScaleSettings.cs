@@ -116,6 +116,8 @@ namespace Charting
         /// <summary>The font of the value plates drawn on the scale (the labels' font).</summary>
         public Font plateFont => labelFont;
         public Pen GridPen => gridPen;
+        /// <summary>The grid lines are drawn.</summary>
+        public bool ShowGrid { get { return showGrid; } set { showGrid = value; } }
         public Pen AxisPen => axisPen;
         public SolidBrush BackgroundBrush => backBrush;
         public SolidBrush TextBrush => textBrush;

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.commons.options;
 using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
+using DataProcessor = global::Charting.ChartActionProcessor;
 
 namespace Charting
 {

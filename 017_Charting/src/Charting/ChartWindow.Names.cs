@@ -31,6 +31,10 @@ namespace Charting
         public List<ChartIndicatorBase> TopRenderers => PriceRenderers;
         /// <summary>The window shows an indicator with data (the chart sets it after a load).</summary>
         public bool HasIndicators { get; set; }
+        /// <summary>Pixels per unit of value on the y axis (the line renderers' name for YScale).</summary>
+        public double ValueScale => YScale;
+        /// <summary>The area the values are plotted in (PlotRectangle).</summary>
+        public System.Drawing.Rectangle PlotArea => PlotRectangle;
 
         public class AutoscaleChoice
         {

@@ -1,3 +1,6 @@
+// A series that gives a formatter for its values.
+using FormattableSeries = Charting.ILevelPresenter;
+
 namespace Charting {
     public partial class FixedStepAxis : HorizontalScaleRenderer {
         public PointList SeriesData {

@@ -24,6 +24,9 @@ namespace Charting
             public double GetPreSettlementPrice() { return day.PrevSettlementPrice; }
             public double GetPrevClose() { return day.GetPrevClosePrice(null); }
             public double GetDayLow(int archiveInterval, int priceType) { return day.GetLowPrice(null); }
+            /// <summary>The day's high / low for the account in the given history type (bid, ask, trades).</summary>
+            public double GetHigh(com.TalnoNor.Trading.cache.Account account, int historyType) { return day.HighPriceFor(account, historyType); }
+            public double GetLow(com.TalnoNor.Trading.cache.Account account, int historyType) { return day.LowPriceFor(account, historyType); }
         }
     }
 }

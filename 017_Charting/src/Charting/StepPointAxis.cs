@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+// A series that gives a formatter for its values.
+using FormattableSeries = Charting.ILevelPresenter;
 
 namespace Charting
 {

@@ -181,6 +181,8 @@ namespace Charting
             public static void ShowDebug(Exception e) { Utils.ExceptionLog(e); }
             public static void WriteErrLog(Exception e) { Utils.ExceptionLog(e); }
             public static void GenerateException(Exception e) { Utils.ExceptionLog(e); }
+            /// <summary>Writes the exception to the given stream (the drawing code passes Console.Error).</summary>
+            public static void PrintToErrorStream(Exception e, System.IO.TextWriter stream) { stream.WriteLine(e); }
             public static void ShowDebug(string format, params object[] args) { Utils.LogDebug(args == null || args.Length == 0 ? format : string.Format(format, args)); }
 
             #endregion

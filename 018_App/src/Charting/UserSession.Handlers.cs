@@ -34,6 +34,25 @@ namespace Charting
 			this.RemoveAccountsHandler(handler);
 		}
 
+		/// <summary>An account added to the active connection's account store (its AccountAdded).</summary>
+		public void AddAccountAddedHandler(Accounts2.AccountEventHandler handler)
+		{
+			Accounts2.IAccountRepository accounts = this.GetAccountCache();
+			if (accounts != null)
+			{
+				accounts.AccountAdded += handler;
+			}
+		}
+
+		public void RemoveAccountAddedHandler(Accounts2.AccountEventHandler handler)
+		{
+			Accounts2.IAccountRepository accounts = this.GetAccountCache();
+			if (accounts != null)
+			{
+				accounts.AccountAdded -= handler;
+			}
+		}
+
 		private void AddAccountsHandler(Delegate handler, AccountsEventHandler wrapper)
 		{
 			TradingDataManager manager = this.Manager;

@@ -40,6 +40,9 @@ namespace OrderTypes
         public QuoteField src;
         public List<EntryProperty> Properties = new List<EntryProperty>();
 
+        /// <summary>The description's items under the event log panel's name.</summary>
+        public List<EntryProperty> Fields => Properties;
+
         public const string RouteIdKey = "RouteId";
         public const string TradableIdKey = "TradableId";
 
@@ -655,6 +658,8 @@ namespace OrderTypes
     {
         public string Header;
         public object Value;
+
+        public string Name => Header;
 
         public EntryProperty(string Header, string Value)
             : this()

@@ -39,6 +39,12 @@ namespace OrderTypes
         /// Must run again after the language changes, since the keys are translated text. Two
         /// events that translate to the same text make Add throw ArgumentException.
         /// </summary>
+        /// <summary>Whether the order type is a limit type: Limit (10030) or Care (10077).</summary>
+        public static bool IsLimitOrderType(int orderType)
+        {
+            return orderType == 10030 || orderType == 10077;
+        }
+
         public static void LoadAdditionalPropertyLabels()
         {
             localizedEventNames.Clear();

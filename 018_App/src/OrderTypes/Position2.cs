@@ -580,6 +580,9 @@ namespace OrderTypes
 		/// <summary>The position's quantity in lots (its amount; LotNotional is the same in units).</summary>
 		public double GetLots() => (double)Amount;
 
+		/// <summary>The part of the quantity held by the position's working sell orders (SetAmountForSellOrders).</summary>
+		public double? GetLockedQuantity() => amountInSellOrders;
+
 		/// <summary>The instrument keeps one net position an account (netting), not one a trade.</summary>
 		public bool IsNetPosition() => Instrument != null && Instrument.TradingPositionType == com.TalnoNor.Trading.cache.TradingPositionType.OnePosition;
 

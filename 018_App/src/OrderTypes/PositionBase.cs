@@ -170,6 +170,15 @@ namespace OrderTypes
 
 		public string GetInstrumentFullName() => this.FullName;
 
+		public IInstrument GetInstrumentInfo() => this.instrument;
+
+		/// <summary>The item changed (Changed, under the rows' name).</summary>
+		public event EventHandler Updated
+		{
+			add { this.Changed += value; }
+			remove { this.Changed -= value; }
+		}
+
 		public ProductType ProductType => this.ProductCategory;
 
 		public ProductType Product => this.ProductCategory;

@@ -30,6 +30,7 @@ using QuickTableControls;
 using Resources;
 using LorbeVik.Cache.Instruments;
 using TableRow = QuickTableControls.TableRow;
+using WeekDayEntry = IpoCalendar.IPOItem;
 
 namespace App.DividendsCalendar
 {

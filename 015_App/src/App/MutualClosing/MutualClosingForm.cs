@@ -130,11 +130,11 @@ namespace App.MutualClosing
 						// 100 in units mode give 200 - 100 = 100.
 						if (((Position)element).GetSide() == 10000)
 						{
-							total += (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots() ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).SymbolInfo.LotSize);
+							total += (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).SymbolInfo.LotSize);
 						}
 						else
 						{
-							total -= (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots() ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).SymbolInfo.LotSize);
+							total -= (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).SymbolInfo.LotSize);
 						}
 					}
 				}
@@ -161,7 +161,7 @@ namespace App.MutualClosing
 					side = Resources.Localizer.GetString("general.trading.position.Sell");
 				}
 
-				if (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots())
+				if (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
 				{
 					totalLabel.Text = string.Format("{0} {1}", side, Math.Abs(total));
 				}

@@ -202,7 +202,7 @@ namespace App.Panels
         /// <param name="sessionSettings"></param>
         /// <param name="useDefaultSymbolLookupSelection"></param>
         /// <returns></returns>
-        public virtual OrderEntry.AdvancedOrderEntry CreateAdvancedOE(ApplicationHost app, Core2.SessionSettings sessionSettings,
+        public virtual OrderEntry.AdvancedOrderEntry CreateAdvancedOE(ApplicationHost app, SessionSettings sessionSettings,
             bool useDefaultSymbolLookupSelection)
         {
             return new OrderEntry.AdvancedOrderEntry(app, sessionSettings, useDefaultSymbolLookupSelection)

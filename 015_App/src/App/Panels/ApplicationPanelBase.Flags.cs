@@ -51,6 +51,9 @@ namespace App.Panels
         public virtual bool CanMinimize { get { return AllowMinimize; } set { AllowMinimize = value; } }
         public virtual bool CanAutoHide { get; set; } = true;
         public virtual bool IsUndockable { get; set; } = true;
+        public virtual bool CanDock { get { return AllowDock; } set { AllowDock = value; } }
+        public virtual bool CanFloat { get { return AllowFloat; } set { AllowFloat = value; } }
+        public virtual bool CanUndock { get { return IsUndockable; } set { IsUndockable = value; } }
         /// <summary>The panel's content may be scrolled / the panel moved (the script IDE's fixed panels switch them off).</summary>
         public virtual bool ScrollAllowed { get; set; } = true;
         public virtual bool MoveAllowed { get; set; } = true;

@@ -36,5 +36,23 @@ namespace App.Panels
             get { return findTarget; }
             set { findTarget = value; }
         }
+
+        /// <summary>
+        /// The panel's table (= PositionStore, what the column manager works on) under the name the
+        /// calendar panel uses: it points it at the table that asked for its settings, and clears it
+        /// once they are applied.
+        /// </summary>
+        protected QuickTableControls.QuickTable table
+        {
+            get { return PositionStore; }
+            set { PositionStore = value; }
+        }
+
+        /// <summary>The same search box under the calendars' and the high/low list's name.</summary>
+        protected SearchControl searchControl
+        {
+            get { return findTarget; }
+            set { findTarget = value; }
+        }
     }
 }

@@ -35,6 +35,7 @@ using Screens;
 #endregion
 
 using AccountChangedHandler = TradeHistory.PositionEventHandler;
+using OrderExecutionHelper = OrderTypes.OrderStatusMapper;
 namespace App.Panels
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
@@ -190,9 +191,9 @@ namespace App.Panels
             _app = app;
             IsSymbolInfoEnabled = true;
             ViewMode = PanelViewMode.Table;
-            _app.FeatureFlags.Events().AddOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
-            _app.FeatureFlags.Events().AddPositionListener(new AccountChangedHandler(OnPositionUpdated));
-            _app.FeatureFlags.Events().AddPositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
+            _app.FeatureFlags.Events.AddOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
+            _app.FeatureFlags.Events.AddPositionListener(new AccountChangedHandler(OnPositionUpdated));
+            _app.FeatureFlags.Events.AddPositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
             _app.FeatureFlags.AddSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
             _submitPanel = new BasketGroupPanel
                            {
@@ -671,7 +672,7 @@ namespace App.Panels
                     var item = row.Data as BasketOrderItem;
                     if (item != null && item.Order.IsSelected())
                     {
-                        var account = Core2.AppContext.AppSession().FeatureFlags.Accounts().GetByName(item.Order.GetAccountName());
+                        var account = Core2.AppContext.AppSession().FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
 
                         var lot = (decimal) PriceFormatter.GetLotMin(item.Order.GetInstrument(), account, item.Order.ProductType);
                         var size = (decimal) PriceFormatter.GetLotMax(item.Order.GetInstrument(), account, item.Order.ProductType);
@@ -737,7 +738,7 @@ namespace App.Panels
                     }
 
                     var instrument = item.Order.GetInstrument();
-                    var account = Core2.AppContext.AppSession().FeatureFlags.Accounts().GetByName(item.Order.GetAccountName());
+                    var account = Core2.AppContext.AppSession().FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
 
                     var lot = (decimal) PriceFormatter.GetLotMin(instrument, account, item.Order.ProductType);
                     var step = (decimal) PriceFormatter.GetLotStep(instrument, item.Order.ProductType, account);
@@ -1068,9 +1069,9 @@ namespace App.Panels
         {
             if (_app != null)
             {
-                _app.FeatureFlags.Events().RemoveOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
-                _app.FeatureFlags.Events().RemovePositionListener(new AccountChangedHandler(OnPositionUpdated));
-                _app.FeatureFlags.Events().RemovePositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
+                _app.FeatureFlags.Events.RemoveOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
+                _app.FeatureFlags.Events.RemovePositionListener(new AccountChangedHandler(OnPositionUpdated));
+                _app.FeatureFlags.Events.RemovePositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
                 _app.FeatureFlags.RemoveSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
             }
 
@@ -1194,7 +1195,7 @@ namespace App.Panels
                     SetCellEditable(item, 22, false);
                     SetCellEditable(item, 23, false);
                 }
-                else if (OrderExecutionHelper.IsNormal(orderType))
+                else if (OrderExecutionHelper.IsLimitOrderType(orderType))
                 {
                     SetCellEditable(item, 6, order.GetPriceMode() == order.PriceModes[0]);
                     SetCellEditable(item, 17, false);
@@ -1962,7 +1963,7 @@ namespace App.Panels
                             style = new CellStyle {Format = 4};
                             break;
                         case 1:
-                            var accounts = Core2.AppContext.AppSession().FeatureFlags.Accounts().GetAccounts(true, true, false);
+                            var accounts = Core2.AppContext.AppSession().FeatureFlags.Accounts.GetAccounts(true, true, false);
                             strItems = new string[accounts.Count];
                             for (var l = 0; l < accounts.Count; l++)
                             {
@@ -2078,7 +2079,7 @@ namespace App.Panels
                             {
                                 enabled = false;
                             }
-                            else if (OrderExecutionHelper.IsNormal(order.GetOrderType()) || order.GetOrderType() == 10073)
+                            else if (OrderExecutionHelper.IsLimitOrderType(order.GetOrderType()) || order.GetOrderType() == 10073)
                             {
                                 enabled = order.GetPriceMode() == order.PriceModes[0];
                             }
@@ -2106,7 +2107,7 @@ namespace App.Panels
                                     var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings.CalculateInSum();
                                     style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Step = (decimal) PriceFormatter.GetLotStep(order.GetInstrument(), order.ProductType, account);
-                                    var orderAccount = Core2.AppContext.AppSession().FeatureFlags.Accounts().GetByName(order.GetAccountName());
+                                    var orderAccount = Core2.AppContext.AppSession().FeatureFlags.Accounts.GetByName(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetLotMin(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetLotMax(order.GetInstrument(), orderAccount, order.ProductType);
                                     if (!Core2.AppContext.AppSession().CurrentSessionSettings.CalculateInSum())
@@ -2162,7 +2163,7 @@ namespace App.Panels
                                         HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_place_hover.png", BitmapKind.Themed)
                                     };
                             var orderAllowed = false;
-                            account = _app.FeatureFlags.Accounts().GetByName(order.GetAccountName());
+                            account = _app.FeatureFlags.Accounts.GetByName(order.GetAccountName());
                             if (account != null)
                             {
                                 var filter = new AccountFilter(new List<Account> {account}, order.GetInstrument(), order.GetOrderType(),
@@ -2584,7 +2585,7 @@ namespace App.Panels
                 var stopLossOffsetError = item.Row.Cells[32, true].ToolTip != null;
                 var takeProfitOffsetError = item.Row.Cells[33, true].ToolTip != null;
 
-                var account = _app.FeatureFlags.Accounts().GetByName(item.Order.GetAccountName());
+                var account = _app.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.ClientPermissions() != null)
                 {
@@ -2640,7 +2641,7 @@ namespace App.Panels
                 }
 
                 bool trailingAllowed;
-                var account = session.FeatureFlags.Accounts().GetByName(item.Order.GetAccountName());
+                var account = session.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.ClientPermissions() != null)
                 {
@@ -2727,7 +2728,7 @@ namespace App.Panels
                         order.SetAccountName(accountName);
                         try
                         {
-                            var account = _app.FeatureFlags.Accounts().GetByName(accountName);
+                            var account = _app.FeatureFlags.Accounts.GetByName(accountName);
                             var instruments = (InstrumentCache) Core2.AppContext.AppSession().FeatureFlags.Instruments;
                             // The symbol is dropped when the new account's cache does not know it
                             // but does have subscribed symbols. The cast throws for an unknown
@@ -2832,7 +2833,7 @@ namespace App.Panels
                         // offset of 0.1 in point mode or 1 otherwise; with no quote it becomes 0.
                         if (order.GetInstrument() != null && order.GetInstrument().LastQuote != null)
                         {
-                            if (OrderExecutionHelper.IsNormal(order.GetOrderType()) || order.GetOrderType() == 10033)
+                            if (OrderExecutionHelper.IsLimitOrderType(order.GetOrderType()) || order.GetOrderType() == 10033)
                             {
                                 order.SetPrice(order.GetSide() == 10001
                                                    ? order.GetInstrument().LastQuote.BidSpread(order.GetAccount(), order.GetInstrument(), true)
@@ -3265,7 +3266,7 @@ namespace App.Panels
 
             var order = basketItem.Order;
             order.Recalculate();
-            SetCellEditable(item, 6, order.GetPriceMode() == order.PriceModes[0] && OrderExecutionHelper.IsNormal(order.GetOrderType()));
+            SetCellEditable(item, 6, order.GetPriceMode() == order.PriceModes[0] && OrderExecutionHelper.IsLimitOrderType(order.GetOrderType()));
             SetCellEditable(item, 17, order.GetPriceMode() == order.PriceModes[0] && order.GetOrderType() == 10073);
         }
 

@@ -303,7 +303,7 @@ namespace App.Panels
         private void OnReloadRequested(OrderEntry2.DateRangeChangedArgs prms)
         {
             if (!Core2.AppContext.AppSession().FeatureFlags
-                    .IsConnected())
+                    .IsConnected)
             {
                 return;
             }
@@ -701,7 +701,7 @@ namespace App.Panels
             if (this.panelState != FormActivation.PanelState.Active)
                 return;
 
-            if (!Core2.AppContext.AppSession().FeatureFlags.IsConnected())
+            if (!Core2.AppContext.AppSession().FeatureFlags.IsConnected)
             {
                 return;
             }

@@ -655,7 +655,7 @@ namespace App.Panels
                 return;
             }
 
-            if (!Core2.AppContext.AppSession().FeatureFlags.IsConnected())
+            if (!Core2.AppContext.AppSession().FeatureFlags.IsConnected)
             {
                 return;
             }

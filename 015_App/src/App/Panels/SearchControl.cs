@@ -41,6 +41,9 @@ namespace App.Panels
 
         public event LayoutHandler LayoutRequested;
 
+        /// <summary>A search for the typed text has run.</summary>
+        public event EventHandler SearchTriggered;
+
         public SearchControl()
         {
             textBox = new TextBox { Width = 140, Dock = DockStyle.Left };
@@ -162,6 +165,16 @@ namespace App.Panels
             {
                 lastResult = SearchRequested(textBox.Text);
             }
+            UpdateResults();
+            if (textBox.Text.Length > 0)
+                SearchTriggered?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Selects the first row that matches the typed text (the table's search starts from the top).</summary>
+        public void SelectFirstItem()
+        {
+            if (SearchRequested != null && textBox.Text.Length > 0)
+                lastResult = SearchRequested(textBox.Text);
             UpdateResults();
         }
 

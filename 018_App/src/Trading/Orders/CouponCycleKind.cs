@@ -13,6 +13,13 @@ namespace Trading.Orders
 
         CouponCycleKindValue3,
 
-        CouponCycleKindValue4
+        CouponCycleKindValue4,
+        // The instrument details panel's names, in the order it lists them: zero coupon, monthly,
+        // quarterly, half-yearly, yearly.
+        ZERO = CouponCycleKindValue0,
+        M1 = CouponCycleKindValue1,
+        M3 = CouponCycleKindValue2,
+        M6 = CouponCycleKindValue3,
+        Y1 = CouponCycleKindValue4
     }
 }

@@ -14,6 +14,7 @@ using OrderEntry;
 using OrderEntry2;
 using Resources;
 using RiskCalculation;
+using ControlParams = OrderEntry.ControlParameter;
 
 namespace App.Trading.Protective
 {

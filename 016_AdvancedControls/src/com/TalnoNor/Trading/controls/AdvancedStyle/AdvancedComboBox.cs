@@ -1737,6 +1737,15 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         /// reduced by the scroll bar width. Measuring errors are ignored and the width measured so
         /// far is kept.
         /// </summary>
+        /// <summary>
+        /// Width an item needs beside its text in the drop-down (a derived combo that draws more
+        /// than the text, e.g. a badge column, adds it here); none by default.
+        /// </summary>
+        protected virtual int GetAdditionalItemWidth(Graphics gr, int index)
+        {
+            return 0;
+        }
+
         public int GetMaxDropDownWidthforRange(int begin, int end)
         {
             int dropDownWidth = Width;
@@ -1751,7 +1760,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                     Graphics dc = this.CreateGraphics();
                     for (; begin <= end; begin++)
                     {
-                        dropDownWidth = Math.Max((int)dc.MeasureString(Items[begin].ToString().Replace("\n", " "), Font).Width + 5, dropDownWidth);
+                        dropDownWidth = Math.Max((int)dc.MeasureString(Items[begin].ToString().Replace("\n", " "), Font).Width + 5 + GetAdditionalItemWidth(dc, begin), dropDownWidth);
                     }
                 }
                 catch { }

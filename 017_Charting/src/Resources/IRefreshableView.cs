@@ -1,0 +1,7 @@
+namespace Resources
+{
+    /// <summary>A view that redraws its data on request.</summary>
+    public interface IRefreshableView
+    {
+    }
+}
