@@ -8,6 +8,7 @@ using com.TalnoNor.Trading.util;
 using tcgui.table;
 using Resources;
 using ITableItem2;
+using BrokerInfo = TradeHistory.BrokerEntry;
 
 namespace Accounts
 {

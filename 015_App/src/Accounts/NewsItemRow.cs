@@ -166,9 +166,9 @@ namespace Accounts
         public override com.TalnoNor.Trading.util.QuickTableComparingType GetDataType(int columnIndex)
         {
             // A column without a listed data type sorts as a string.
-            if (columnIndex < this.dataTypes.Length)
+            if (columnIndex < dataTypes.Length)
             {
-                return this.dataTypes[columnIndex];
+                return dataTypes[columnIndex];
             }
             return com.TalnoNor.Trading.util.QuickTableComparingType.String;
         }
@@ -177,7 +177,7 @@ namespace Accounts
         {
             // Extra values are used only for indexes past the fixed columns. For indexes 0 through
             // 7, the news record always supplies the value.
-            if (column >= this.columnParams.Length && base.ExtraValues.ContainsKey(column))
+            if (column >= columnParams.Length && base.ExtraValues.ContainsKey(column))
             {
                 return base.ExtraValues[column];
             }
@@ -255,7 +255,7 @@ namespace Accounts
         {
             // Extra columns take both their label and their raw value from the base class maps,
             // and getValue is never called for them.
-            if (column >= this.columnParams.Length && base.ExtraLabels.ContainsKey(column))
+            if (column >= columnParams.Length && base.ExtraLabels.ContainsKey(column))
             {
                 value = base.ExtraValues[column];
                 return base.ExtraLabels[column];
@@ -323,7 +323,7 @@ namespace Accounts
 
         public AccountSelection.ColumnParams GetColumnParams(int i)
         {
-            return this.columnParams[i];
+            return columnParams[i];
         }
 
         public override string ToString()

@@ -8,6 +8,7 @@ using GradationScale;
 using HeatmapTypes;
 using Rendering;
 using Resources;
+using ImageSizeMode = App.Runtime.ScaleMode;
 
 namespace HeatmapMessages
 {

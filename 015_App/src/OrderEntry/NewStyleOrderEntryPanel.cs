@@ -1683,7 +1683,7 @@ namespace OrderEntry
          var isPosition = baseOrderPosition is IPosition;
          var instrument = baseOrderPosition.GetInstrument();
          var origBase = isPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
-         var sltp = baseOrderPosition.SlTpHolder;
+         SlTpHolder sltp = baseOrderPosition.SlTpHolder;
 
          // This mirrors the SL rule. An existing fixed-mode SL decides the TP representation. With
          // no SL, or a trailing SL, the user's relative-SL/TP setting decides.
@@ -1723,7 +1723,7 @@ namespace OrderEntry
          var isPosition = baseOrderPosition is IPosition;
          var instrument = baseOrderPosition.GetInstrument();
          var origBase = isPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
-         var sltp = baseOrderPosition.SlTpHolder;
+         SlTpHolder sltp = baseOrderPosition.SlTpHolder;
 
          if (sltp.IsTpPriceMode())
          {
@@ -1740,7 +1740,7 @@ namespace OrderEntry
       }
       private SlTpHolder CalcSLTP_RemoveActiveTP(ITradeItem baseOrderPosition)
       {
-         var sltp = baseOrderPosition.SlTpHolder;
+         SlTpHolder sltp = baseOrderPosition.SlTpHolder;
                   
          // NaN marks the TP as empty, and its trigger type is dropped with it.
          sltp.TpPriceValue = double.NaN;

@@ -16,6 +16,7 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.element;
 
 using PositionInfoControl = com.TalnoNor.Trading.controls.element.PositionInfoControl;
+using TooltipsManager = TooltipTypes.ToolTipR;
 namespace PositionInfo
 {
 	/// <summary>

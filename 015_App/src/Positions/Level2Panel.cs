@@ -2125,7 +2125,7 @@ namespace Positions
 
             private void OnTradingDataChanged(DataCache sender, ITradeItem baseOrderPosition)
             {
-                if (baseOrderPosition != null && InstrumentFormatter.IsSameInstrument(baseOrderPosition.Symbol, instrument))
+                if (baseOrderPosition != null && InstrumentFormatter.AreSameInstrument(baseOrderPosition.Symbol, instrument))
                 {
                     long now = Utils.GetUtcNow().Ticks;
                     // lastUpdateTicks moves forward at most once every 0.1 s, and the redraw is

@@ -182,7 +182,7 @@ namespace Positions
                     // Positions whose exercise status is Canceled are skipped. A protective order
                     // only counts when it has a positive amount and can be modified, so
                     // zero-amount orders never enable the close options.
-                    if (x != null && x.OptionExerciseStatus != OptionExerciseStatus.Canceled)
+                    if (x != null && x.OptionExerciseStatus != OptionExerciseStatus.Cancelled)
                     {
                         if (x.GetStopLossOrder() != null && ((TradeItem)x.GetStopLossOrder()).GetQuantity() > 0.0 && AccountFilterEvaluator.CheckOrderModify(x.GetStopLossOrder()).IsAllowed)
                         {
@@ -254,7 +254,7 @@ namespace Positions
                     {
                         // In single-account mode the account suffix is empty. Otherwise, for
                         // example, it reads " in account 12345" after the symbol.
-                        var title = Core2.AppContext.AppSession().AccountData.IsSingleAccountMode() ? string.Empty : $" {Localizer.GetString("panel.positions.menu.InAccount")} {((TradeItem)point.Position).GetAccount()}";
+                        var title = Core2.AppContext.AppSession().AccountData.IsSingleAccount ? string.Empty : $" {Localizer.GetString("panel.positions.menu.InAccount")} {((TradeItem)point.Position).GetAccount()}";
                         MenuHelper.setEnableButton(reverseSelectedItem, AccountFilterEvaluator.CanReversePositions(menuList.ToArray(), false));
 
                         if (selectedRows.Count == 1)

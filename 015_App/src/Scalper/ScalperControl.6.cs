@@ -592,7 +592,7 @@ namespace Scalper
 
 			foreach (var item in orders_with_linked_orders)
 			{
-				if (InstrumentFormatter.IsSameInstrument(((OrderBase)item).Instrument, instrument) &&
+				if (InstrumentFormatter.AreSameInstrument(((OrderBase)item).Instrument, instrument) &&
 					((OrderBase)item).GetAccount() == account)
 				{
 					// A price match counts within half of MinDelta, so a rounding gap between the
@@ -712,7 +712,7 @@ namespace Scalper
 
 		private void HandleBaseOrderChanged(DataCache sender, OrderBase baseOrderPosition)
 		{
-			if (baseOrderPosition != null && InstrumentFormatter.IsSameInstrument(baseOrderPosition.Instrument, m_instrument))
+			if (baseOrderPosition != null && InstrumentFormatter.AreSameInstrument(baseOrderPosition.Instrument, m_instrument))
 			{
 				RemovePendingOrder(baseOrderPosition);
 				m_repaintState.NeedsRepaint = true;

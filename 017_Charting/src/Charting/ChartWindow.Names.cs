@@ -35,6 +35,17 @@ namespace Charting
         public double ValueScale => YScale;
         /// <summary>The area the values are plotted in (PlotRectangle).</summary>
         public System.Drawing.Rectangle PlotArea => PlotRectangle;
+        /// <summary>The renderers docked at the window's edges (scales, side panels).</summary>
+        public List<ChartIndicatorBase> DockedElements => dockedElements;
+        /// <summary>The renderers drawn in the window (Renderers), under the analysis charts' name.</summary>
+        public List<ChartIndicatorBase> Indicators => Renderers;
+        /// <summary>The value axis follows the visible values (AutoScale).</summary>
+        public bool AutoYScale { get { return AutoScale; } set { AutoScale = value; } }
+        /// <summary>The last visible bar to apply once the scrolling in progress ends (null: none waiting).</summary>
+        public int? PendingLastVisibleIndex { get; set; }
+        /// <summary>The window's first renderer of the type (FindRendererOfType).</summary>
+        public T FindIndicator<T>() where T : ChartIndicatorBase { return FindRendererOfType<T>(); }
+        public T FindElement<T>() where T : ChartIndicatorBase { return FindRendererOfType<T>(); }
 
         public class AutoscaleChoice
         {

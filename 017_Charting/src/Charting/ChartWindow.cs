@@ -974,7 +974,7 @@ namespace Charting
         }
 
         public int LastBarIndex => LastBar;
-        public int LastVisibleIndex => LastBar;
+        public int LastVisibleIndex { get { return LastBar; } set { LastBar = value; } }
         public int LastVisibleBar => LastBar;
         public int EndPosition => LastBar;
         public int i1 => LastBar;

@@ -16,6 +16,7 @@ namespace Charting
         private ZoomButtonsRenderer mZoomButtons;
 
         public override ChartScrollBar Navigator => mScrollBar;
+        public override TimeScaleDrawer TimeScale => mTimeScaleDrawer;
 
         #region Constructors
         public ChartWindowLayout(AdvancedChartControl advancedChart)

@@ -733,6 +733,11 @@ namespace Charting
         public virtual ChartScrollBar Navigator => null;
 
         /// <summary>
+        /// The time axis under the windows (the main chart's layout has one).
+        /// </summary>
+        public virtual TimeScaleDrawer TimeScale => null;
+
+        /// <summary>
         /// The chart whose main window this layout arranges (the main chart's layout only).
         /// </summary>
         public AdvancedChartControl Chart => (this as ChartWindowLayout)?.Chart;

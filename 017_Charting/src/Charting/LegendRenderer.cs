@@ -280,7 +280,7 @@ namespace Charting
         }
         #endregion
 
-        internal override TooltipInfo GetTooltip(ChartHitMouseEventArgs e)
+        internal override ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
         {
             // A selection of -1 turns tooltips off.
             if (!this.Visible || this.selectedIndex == -1)
@@ -300,7 +300,7 @@ namespace Charting
                     // exception is caught and logged.
                     var value = legendSeries.GetValue(0, selected);
                     var text = legendSeries.Formatter.FormatLegend(selected, value);
-                    return (text != null) ? new TooltipInfo(text, TooltipTypes.TooltipAlignment.Right, new Rectangle()) : null;
+                    return (text != null) ? new ChartTooltip(text, TooltipTypes.TooltipAlignment.Right, new Rectangle()) : null;
                 }
             }
             catch(Exception exc)

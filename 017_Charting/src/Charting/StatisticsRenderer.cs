@@ -541,7 +541,7 @@ namespace Charting
         protected internal Rectangle pinRect;
         protected internal string pinTooltip;
         protected internal int refreshCounter;
-        protected internal Dictionary<StatisticsRenderer.StatisticType, StatisticsRenderer.StatisticRow> rows;
+        private Dictionary<StatisticsRenderer.StatisticType, StatisticsRenderer.StatisticRow> rows;
         protected internal Rectangle statisticsRect;
         protected internal StringFormat stringFormat;
         protected internal Font textFont;

@@ -449,6 +449,7 @@ namespace Charting {
         public Rectangle ScaleRegion;
         /// <summary>The time scale's area (the drawing toolbar stops above it).</summary>
         public Rectangle TimeScaleBounds => ScaleRegion;
+        public Rectangle Bounds => ScaleRegion;
 
         /// <summary>One label of the time scale: its period level, its span and text, and the x of its bar.</summary>
         protected internal class LabelItem

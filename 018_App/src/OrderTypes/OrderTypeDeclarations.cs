@@ -86,7 +86,10 @@ namespace OrderTypes
 		// Which end of the main session Session.GetTradeDateCorrectedTimeUTC takes: its start
 		// (the opening time); any other value takes its end.
 		SessionStart = Kind0,
-		TIME_opening = Kind0
+		TIME_opening = Kind0,
+		// The instrument details panel's names: None takes the start (a first trade date), UTC the end.
+		None = Kind0,
+		UTC = Kind1
 	}
 
 	public delegate void AccountGroupHandler(AccountGroup accGroup);

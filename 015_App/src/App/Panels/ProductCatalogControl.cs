@@ -138,7 +138,7 @@ namespace App.Panels
             for (int i = 0; i < filterComboBox.Items.Count; i++)
             {
                 var item = (com.TalnoNor.Trading.util.Utils.ComboItem)filterComboBox.Items[i];
-                var enumName = EnumHelper.EnumText.__n7251df62591d121eb88dde36<CatalougeOperationType>((CatalougeOperationType)item.value);
+                var enumName = EnumHelper.EnumText.GetTextKey<CatalougeOperationType>((CatalougeOperationType)item.value);
                 item.Text = Resources.Localizer.GetString(enumName);
             }
 
