@@ -25,6 +25,8 @@ using RenameNodeHandler = App.Trees.RenameNodeHandler;
 using ahc = Controls2.ControlOrderComparer;
 using azi = OrderEntry.TestConnectionHandler;
 using azk = OrderEntry.TestConnectionEventArgs;
+using __n8ee01950138e3b9de8a995f9 = Connections.TradeSession;
+using ServerConnection = Connections.ConnectionEndpoint;
 
 namespace App.ConnectionSetup
 {

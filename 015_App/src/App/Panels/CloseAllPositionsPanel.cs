@@ -247,7 +247,8 @@ namespace App.Panels
                     case 5:
                         return item.GetId();
                     case 6:
-                        return item.GetOperation(true, false, null);
+                        // The side word (buy/sell), with the expiry and strike for an option.
+                        return item.GetDescription(true, false, null);
                     case 7:
                         // The open time is converted with the item's connection before it is
                         // returned.

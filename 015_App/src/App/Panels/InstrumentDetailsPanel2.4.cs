@@ -12,6 +12,8 @@ using Instruments2;
 using Controls2;
 using com.TalnoNor.Trading.controls.panels;
 
+using SessionDirection = OrderTypes.ChartKind;
+
 namespace App.Panels
 {
     [ScreenName("InstrumentDetailsPanel")]

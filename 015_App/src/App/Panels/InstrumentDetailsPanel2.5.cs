@@ -28,6 +28,8 @@ using InstrumentLists;
 using MarketDepth;
 using InstrumentList = Trading.CustomLists.CustomList;
 
+using SessionDirection = OrderTypes.ChartKind;
+
 namespace App.Panels
 {
     [ScreenName("InstrumentDetailsPanel")]

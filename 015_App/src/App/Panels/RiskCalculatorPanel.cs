@@ -47,7 +47,7 @@ public partial class RiskCalculatorPanel : AdvancedOrderEntryPanel
 		if (IsDetached)
 		{
 			IsSizeFixed = true;
-			base.MinimumSize = new Size(632, oePanel.Height);
+			base.MinimumSize = new Size(632, OrderEntryControl.Height);
 			base.Size = new Size(s.Width + 8, s.Height + 30 + 1);
 		}
 		layoutHost.RecalculateLayout();
@@ -56,7 +56,7 @@ public partial class RiskCalculatorPanel : AdvancedOrderEntryPanel
 	public override void UpdateItemsAsync()
 	{
 		base.UpdateItemsAsync();
-		(oePanel as ProtectiveOrdersPanel)?.RefreshAdvancedPanel();
+		(OrderEntryControl as ProtectiveOrdersPanel)?.RefreshAdvancedPanel();
 	}
 
 	protected override void Dispose(bool disposing)

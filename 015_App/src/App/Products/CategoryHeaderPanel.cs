@@ -6,6 +6,7 @@ using Core2;
 using Resources;
 using UiCore;
 using BitmapScale = App.Runtime.ScaleMode;
+using GraphicsUtils = Assets.GraphicsUtils;
 
 namespace App.Products
 {
