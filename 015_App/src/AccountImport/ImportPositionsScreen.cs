@@ -17,6 +17,7 @@ using SpreadMeasure = Instruments2.ManualSpread.SpreadMeasure;
 using AccountGroup = OrderTypes.AccountGroup;
 using ExecutionOptions = OrderTypes.OrderExecutionHelper;
 using InstrumentInfo = Trading.Orders.IInstrument;
+using ManualExecutionType = Trading.Orders.MessengerType;
 namespace AccountImport
 {
     /// <summary>
@@ -90,7 +91,7 @@ namespace AccountImport
                     mappingColumnsValues[columnIndex] = importParams[column];
                 }
             }
-            return new ImportPositionItem(new ImportedPosition(), context.GetTerminal());
+            return new ImportPositionItem(new ImportedPosition(), context.GetSettings());
         }
         public ItemUpdateResult TryUpdateItemValue(ImportPositionItem item, int columnIndex, string value)
         {
@@ -238,9 +239,9 @@ namespace AccountImport
                     }
                     break;
                 case 10://ReceivedBy
-                    // An empty cell resets the value to None. Text must equal an enum description,
+                    // An empty cell resets the value to Unspecified. Text must equal an enum description,
                     // ignoring case, or the row is rejected.
-                    System.Nullable<ManualExecutionType> receivedBy = ManualExecutionType.None;
+                    System.Nullable<ManualExecutionType> receivedBy = ManualExecutionType.Unspecified;
                     if (!String.IsNullOrEmpty(value))
                     {
                         var type = Enum.GetValues(typeof(ManualExecutionType)).Cast<ManualExecutionType>()
@@ -338,10 +339,10 @@ namespace AccountImport
                             return new ItemUpdateResult(false, $"Invalid Cross Rate for manual: value must not be 0.");
                         }
                         // The value is converted to decimal to count its digits. For example,
-                        // 1.2345678 has 7 decimal places and is rejected if MaxPrecision is lower.
-                        if (Utils.GetDecimalPlaces((decimal)crossRatePrice) > InstrumentFormatter.MaxPrecision)
+                        // 1.2345678 has 7 decimal places and is rejected if MaxDecimalPlaces is lower.
+                        if (Utils.GetDecimalPlaces((decimal)crossRatePrice) > InstrumentFormatter.MaxDecimalPlaces)
                         {
-                            return new ItemUpdateResult(false, $"Max precision for Cross Rate is {InstrumentFormatter.MaxPrecision}");
+                            return new ItemUpdateResult(false, $"Max precision for Cross Rate is {InstrumentFormatter.MaxDecimalPlaces}");
                         }
 
                         // A negative rate is stored as positive. Zero was already rejected above.
@@ -410,7 +411,7 @@ namespace AccountImport
             // Range checks use this converted value, but for ticks the text must also parse as
             // Int64. For example, "2.5|ticks" passes the range check and then fails the integer
             // check.
-            var value = Utils.ToDouble(splited[0]);
+            var value = Utils.ParseDouble(splited[0]);
             if (measureToType == SpreadMeasure.Ticks)
             {
                 // Ticks must lie between 1 and 9 999 999 999 inclusive.
@@ -483,7 +484,7 @@ namespace AccountImport
                 // The minimum-quantity check only applies to accounts that have a risk plan.
                 if (importedPosition.TradingAccount.RiskPlan != null)
                 {
-                    var orderQtyRestrictions = PriceFormatter.GetMinOrderQuantity(instrumentInfo, importedPosition.TradingAccount, Utils.DefaultPrecision);
+                    var orderQtyRestrictions = PriceFormatter.GetMinOrderLots(instrumentInfo, importedPosition.TradingAccount, Utils.DefaultProductType);
                     if (quantity < orderQtyRestrictions)
                     {
                         return false;

@@ -83,7 +83,7 @@ namespace AccountLookup
 
             Core2.AppContext.AppSession().AccountData.AddAccountTypeChangedHandler(Instance_AccountTypeChangedInvoker);
             Core2.AppContext.AppSession().AccountData.AddAccountsChangedHandler(ensureIsVisible);
-            Core2.AppContext.AppSession().AccountData.GetAccounts().AddAccountAddedHandler(Instance_AccountAdded);
+            Core2.AppContext.AppSession().AccountData.AddAccountAddedHandler(Instance_AccountAdded);
         }
 
         public override com.TalnoNor.Trading.cache.Account DefaultAllItem
@@ -138,7 +138,7 @@ namespace AccountLookup
         {
             Core2.AppContext.AppSession().AccountData.RemoveAccountTypeChangedHandler(Instance_AccountTypeChangedInvoker);
             Core2.AppContext.AppSession().AccountData.RemoveAccountsChangedHandler(ensureIsVisible);
-            Core2.AppContext.AppSession().AccountData.GetAccounts().RemoveAccountAddedHandler(Instance_AccountAdded);
+            Core2.AppContext.AppSession().AccountData.RemoveAccountAddedHandler(Instance_AccountAdded);
 
             base.Dispose(disposing);
         }

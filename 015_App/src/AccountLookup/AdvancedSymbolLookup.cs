@@ -1333,9 +1333,9 @@ namespace AccountLookup
             }
 
             TradableInstrument value = DataProvider.LookupInstruments[i];
-            // XBERMUDAN entries are skipped by stepping further in the same direction. If an edge
+            // Fake (placeholder) entries are skipped by stepping further in the same direction. If an edge
             // is reached first, the selection stays where it was.
-            if (value.OptionType == OptionTypeEnum.XBERMUDAN)
+            if (value.OptionType == OptionTypeEnum.Fake)
             {
                 // Step direction follows the key: Down (negative offset) steps forward, Up steps
                 // back.
@@ -1357,7 +1357,7 @@ namespace AccountLookup
 
                     value = DataProvider.LookupInstruments[i];
                 }
-                while (value.OptionType == OptionTypeEnum.XBERMUDAN);
+                while (value.OptionType == OptionTypeEnum.Fake);
             }
 
             SelectedInstrument = value;

@@ -237,7 +237,7 @@ namespace AccountLookup
 
                     CellStyle cse = new CellStyle
                               {
-                                  BackColor = 4
+                                  Kind = 4
                               };
 
 

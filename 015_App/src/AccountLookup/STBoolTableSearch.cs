@@ -59,5 +59,17 @@ namespace AccountLookup
         {
             searchTextBox.Text = string.Empty;
         }
+
+        /// <summary>
+        /// Brings the strip up to date with the current theme: the list's form calls it on the main
+        /// window's timer tick (the older rendering of the list re-themes its search box there).
+        /// </summary>
+        public void Localize()
+        {
+            var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
+            BackColor = searchPanel.BackColor = colors.SearchControlBackground;
+            searchTextBox.BackColor = colors.TextBox_BackGround_Color;
+            searchTextBox.ForeColor = colors.LabelForeColor;
+        }
     }
 }

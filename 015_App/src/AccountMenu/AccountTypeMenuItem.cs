@@ -8,6 +8,7 @@ using Controls2;
 using Core2;
 using Rendering;
 using Resources;
+using GraphicsExtensions = App.Rendering.GraphicsExtensions;
 
 namespace AccountMenu {
     /// <summary>
@@ -202,7 +203,7 @@ namespace AccountMenu {
             // text is trimmed with an ellipsis.
             var drawRect = new Rectangle(contentX, bounds.Y, bounds.Width - contentX, bounds.Height);
 
-            GraphicsExtensions.DrawVAlignedStringWithShadow(gr, account.ToString(), font, isHovered ? activeTextBrush : textBrush, drawRect, textFormat, 2);
+            GraphicsExtensions.DrawStringOffset(gr, account.ToString(), font, isHovered ? activeTextBrush : textBrush, drawRect, textFormat, 2);
         }
 
         public static void DrawHoverBackground(Graphics gr, Rectangle bounds, bool isHovered) {

@@ -13,6 +13,8 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using TableRow = QuickTableControls.TableRow;
+using ITheme = Resources.IThemeable;
+using ILocalization = Charting.ILocalizable;
 using com.TalnoNor.Trading.controls.element.AccountPerfomanceControl;
 
 namespace AccountPerformanceUi

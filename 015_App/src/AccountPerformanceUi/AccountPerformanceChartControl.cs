@@ -18,6 +18,7 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using NumberFormats = ChartStyles.NumberFormats;
+using ChartPanel = ChartViews.ChartViewBase;
 
 namespace AccountPerformanceUi
 {

@@ -558,7 +558,7 @@ namespace Accounts
                 case 36:
                     return _basketOrder.ChartCoefficient;
                 case 37:
-                    return Utils.GetSymbolTypeName(_basketOrder.GetInstrument());
+                    return Utils.GetInstrumentTypeName(_basketOrder.GetInstrument());
                 case 40:
                     return _basketOrder.GetLeverage();
                 case 41:

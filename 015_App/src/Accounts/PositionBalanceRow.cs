@@ -168,11 +168,11 @@ namespace Accounts
     {
       // Empty positions are neither stored nor allowed to change the account, but Refresh still
       // runs so the row recomputes either way.
-      if (!position.IsEmpty())
+      if (position.HasAmount)
       {
         // Positions are keyed by their string item id, so adding one with an existing id replaces
         // the earlier entry instead of counting it twice.
-        positions[position.GetStringItemId()] = position;
+        positions[position.GetItemId()] = position;
         // The account of the most recently added position becomes the row's account and is passed
         // on to the price calculator through the property setter.
         _currentAccount = position.GetAccount();
@@ -188,7 +188,7 @@ namespace Accounts
     {
       // Removing a key that is not present is harmless; the row still refreshes and reports
       // whether it is now empty, so the caller can drop the row when this returns true.
-      positions.TryRemove(position.GetStringItemId(), out position);
+      positions.TryRemove(position.GetItemId(), out position);
       Refresh();
       return positions.Count == 0;
     }
@@ -304,9 +304,9 @@ namespace Accounts
         // A missing net P/L sorts and totals as 0, while its label reads "Calculating".
         case 17: return priceCalculator.Net_PL.HasValue ? priceCalculator.Net_PL.Value : 0d;
         case 18:
-          if (_instrument != null) return InstrumentFormatter.GetProductType(_instrument, position_key_field); else return string.Empty;
+          if (_instrument != null) return InstrumentFormatter.GetProductTypeName(_instrument, position_key_field); else return string.Empty;
         case 19:
-          return Utils.GetSymbolTypeName(_instrument);
+          return Utils.GetInstrumentTypeName(_instrument);
       }
       return (double)0;
     }

@@ -140,7 +140,7 @@ namespace Builder
 				instrument = value;
 				// When a new instrument is set, the time frame's history type follows the
 				// instrument's default.
-				if (instrument != null && TimeFrame.NotEquals(timeFrame, null))
+				if (instrument != null && !TimeFrame.Equals(timeFrame, null))
 				{
 					timeFrame.HistoryType = Instrument.DefaultChartHistoryType;
 				}
@@ -1823,7 +1823,7 @@ namespace Builder
 			// time frame; the three bar-based schemes yield a 1440 period; every other case yields
 			// period 1. The instance's own time frame is only tested for period and is not
 			// returned.
-			if (modellingScheme == ModellingScheme.Business || TimeFrame.NotEquals(timeFrame, null) && timeFrame.GetPeriod() <= 0)
+			if (modellingScheme == ModellingScheme.Business || !TimeFrame.Equals(timeFrame, null) && timeFrame.GetPeriod() <= 0)
 			{
 				return new TimeFrame(0, 0);
 			}

@@ -850,7 +850,7 @@ namespace Builder
 					if (ext == ".dll")
 					{
 						System.Collections.Generic.List<ConstructorInfo> constructor =
-							Loading.AssemblyLoader.GetConstructors(filesArray[i], false, false);
+							ScriptHosting.ScriptHost.FindScriptConstructors(filesArray[i], false, false);
 
 						// A DLL is accepted only if one of its constructors belongs to a type that
 						// implements ICSharpStrategy.
@@ -1225,7 +1225,7 @@ namespace Builder
 			{
 				if (RssManagement.AppContext.Instance != null)
 				{
-					panel.Undockable = panel.ClosingAllowed = false;					
+					panel.CanUndock = panel.AllowClose = false;					
 					panel.Locked = true;
 					DockPanel workspace = RssManagement.AppContext.Instance.MainDockPanel;
 
@@ -2121,9 +2121,9 @@ namespace Builder
 			for (int i = 0; i < columnStyles.Count; i++)
 				colParams[i] = columnStyles[i].Item;
 			string[] headers;
-			if (app.QuickTable.Grid != null)
+			if (app.QuickTable.Data != null)
 			{
-				GridItem cols = app.QuickTable.Grid;
+				GridItem cols = app.QuickTable.Data;
 				headers = new string[cols.ColumnCount()];
 				for (int i = 0; i < headers.Length; i++)
 					headers[i] = cols.GetColumnParams(i).Header;

@@ -785,7 +785,7 @@ public class BacktestResult : IPerformItems
                                 string newInstrument = InstrumentFormatter.ConvertToNewInstrument(instrumentStr);
                                 orderHistory.Instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentAutoCreation().GetInstrumentByTradableIdRouteId(newInstrument, orderHistory.RouteId);
                             }
-                            orderHistory.Account = dataCache.GetAccounts().GetAccountByAccountId(orderHistory.AccountStr);
+                            orderHistory.Account = dataCache.GetAccounts().GetAccountById(orderHistory.AccountStr);
                         }
                     }
                 }
@@ -836,7 +836,7 @@ public class BacktestResult : IPerformItems
                 DataCache routeDataCache = Core2.AppContext.Current.AccountData.GetRouteDataCache(RouteNames.Backtesting.ToString());
                 if (routeDataCache != null)
                 {
-                    account = routeDataCache.GetAccounts().GetAccountByAccountId(this.AccountName);
+                    account = routeDataCache.GetAccounts().GetAccountById(this.AccountName);
                 }
                 if (account != null)
                 {
@@ -977,6 +977,15 @@ public class BacktestResult : IPerformItems
         get
         {
             return this.parameters;
+        }
+    }
+
+    /// <summary>The same input values as text, as the results file keeps them (null where a value is null).</summary>
+    internal List<string> Variables
+    {
+        get
+        {
+            return this.parameters.Cast<object>().Select(v => v == null ? null : v.ToString()).ToList();
         }
     }
 

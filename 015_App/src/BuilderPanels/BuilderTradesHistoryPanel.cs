@@ -317,7 +317,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         }
         if (appToActivate != null)
         {
-            appToActivate.WindowActivatedInt();
+            appToActivate.BringPanelToFront();
         }
         cw.RecalcView();
     }

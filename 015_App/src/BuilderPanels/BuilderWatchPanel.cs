@@ -31,7 +31,7 @@ namespace BuilderPanels
 			autoAddedVariables = new List<string>();
 
 			InitializeDataGrid();
-			LinkEnabled = false;
+			SupportsLinking = false;
 			SetSizeLimited(600, 409);
 			PositionOnOwner();
 

@@ -2,6 +2,8 @@ namespace BuilderPanels
 {
     using ModuleState = App.Scripting.ProjectModule;
     using TradingScriptObject = App.Scripting.ScriptModule2;
+    using IMultilanguageObject = Charting.ILocalizable;
+    using HotKeyButton = AccountSelection.MenuItemAction;
     using Solution = App.Scripting.Solution;
     using System;
     using System.Collections;
@@ -113,7 +115,7 @@ namespace BuilderPanels
             SetSizeLimited(800, 650);
             PositionOnOwner();
 
-            _IsFloatingAllowed = false;
+            AllowFloat = false;
             IsInSelectionMode = false;
 
             HelpTopic = "EditorsPanel.helpIndex";
@@ -1360,7 +1362,7 @@ namespace BuilderPanels
             if (outputState != null && outputState.IsChanged)
             {
                 res = AdvancedMessageBox.ShowWithFocus(
-                    String.Format(CultureInfo.CurrentCulture, "{0} \"{1}\"?", Localizer.GetString("builder.mainform.savepr"), outputState.ObjectIdentifier()),
+                    String.Format(CultureInfo.CurrentCulture, "{0} \"{1}\"?", Localizer.GetString("builder.mainform.savepr"), outputState.Name),
                     Localizer.GetString("builder.mainform.confirm"),
                     MessageBoxButtons.YesNoCancel, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 if (res == DialogResult.Yes)

@@ -16,6 +16,11 @@ using Controls2;
 using Resources;
 using ITableItem2;
 
+using Module = App.Scripting.ScriptModule2;
+using CompileChangedEventArgs = App.Scripting.CompilerResult;
+using CompileChangedEventHandler = App.Scripting.ItemEventHandler;
+using CompilerError = BuildTools.CompilerError;
+
 namespace BuilderPanels
 {
     [ScreenName("ErrorsControl")]
@@ -28,26 +33,26 @@ namespace BuilderPanels
 
         public ErrorsControl(Module module)
         {
-            instanceGuid = GuidFactory.GetGuid();
+            instanceGuid = GuidFactory.NewGuid();
             // до компонентов!
             InitializeComponent();
 
             this.compilerModule = module;
             toolStrip = new ChartActionToolStrip();
-            toolStrip.Renderer = ToolStripRendererProvider.GetRenderer();
+            toolStrip.Renderer = ToolStripRendererProvider.GetInstance();
 
             grid = new QuickTable();
             // The grid is bound to an empty ErrorItem that serves as the column template. It
             // supplies the column count and ColumnParams before any real rows exist.
             grid.BindTable(new ErrorItem(Core2.AppContext.AppSession().GetSettings()), null);
             grid.Dock = DockStyle.Fill;
-            grid.showheader = false;
-            grid.showgridlines = false;
+            grid.HeaderVisible = false;
+            grid.ShowGridLines = false;
             grid.IsInteractive = true;
             grid.MouseDoubleClick += new MouseEventHandler(OnGridDoubleClick);
             grid.MouseMove += new MouseEventHandler(table_MouseMove);
             // Column 0 holds only the icon set by MakeLabel, so it is narrowed to 30.
-            grid.tableColumns[0].width = 30;
+            grid.tableColumns[0].Width = 30;
             grid.allowdrag = false;
             if (grid.popup != null)
             {
@@ -58,7 +63,7 @@ namespace BuilderPanels
 
             // Every compile result on this module rebuilds the list. IDisposable.Dispose removes
             // this listener so the module does not keep the control alive.
-            module.addCompileListener(new CompileChangedEventHandler(module_compilerDelegate));
+            module.ModuleStatusChanged += new CompileChangedEventHandler(module_compilerDelegate);
 
             // This is called once at construction to load the icons. Rows created before this call
             // would have no image.
@@ -84,7 +89,7 @@ namespace BuilderPanels
                 // Removal is done with a new delegate built from the same instance method.
                 // Delegate equality compares target and method, so this matches the one added in
                 // the constructor.
-                compilerModule.removeCompileListener(new CompileChangedEventHandler(module_compilerDelegate));
+                compilerModule.ModuleStatusChanged -= new CompileChangedEventHandler(module_compilerDelegate);
                 compilerModule = null;
             }
 
@@ -122,27 +127,27 @@ namespace BuilderPanels
             removeErrors();
             string id = sender.Name;
 
-            if (args.hasErrors())
+            if (args.HasErrors)
             {
-                List<CompilerError> errs = args.compilerErrors;
+                List<CompilerError> errs = args.errors;
 
                 // The loop runs from the last error to the first. If the grid puts each new row
                 // above the earlier ones, this shows the first error at the top. Changing the
                 // direction changes the order on screen.
                 for (int i = errs.Count - 1; i >= 0; i--)
                 {
-                    ErrorItem newItem = new ErrorItem(errs[i].GetMessage(), id, errs[i].GetLine(), errs[i].GetColumn(), errs[i].IsWarning(), Core2.AppContext.AppSession().GetSettings());
+                    ErrorItem newItem = new ErrorItem(errs[i].Message, id, errs[i].Line, errs[i].Column, errs[i].IsWarning, Core2.AppContext.AppSession().GetSettings());
                     grid.GetOrCreateRow(newItem);
 
-                    MakeLabel(newItem.Row, errs[i].IsWarning());
+                    MakeLabel(newItem.Row, errs[i].IsWarning);
                 }
 
                 // The wording says success when ErrorCount is zero, even though hasErrors was
                 // true. In that case the list holds only warnings.
-                string message = args.ErrorCount() == 0 ? Localizer.GetString("builder.compiled succesfully") : Localizer.GetString("builder.compiling failed");
+                string message = args.ErrorCount == 0 ? Localizer.GetString("builder.compiled succesfully") : Localizer.GetString("builder.compiling failed");
                 // Warnings are counted as total entries minus ErrorCount. For example, 5 entries
                 // with 2 errors reads "2 error(s), 3 warning(s)".
-                message = string.Format(" {0}: {1} error(s), {2} warning(s)", message, args.ErrorCount(), errs.Count - args.ErrorCount());
+                message = string.Format(" {0}: {1} error(s), {2} warning(s)", message, args.ErrorCount, errs.Count - args.ErrorCount);
                 if (CollapseChanged != null)
                 {
                     // The collapse flag is true only when the list is empty, so any warning keeps
@@ -161,9 +166,9 @@ namespace BuilderPanels
 
             // This path handles a generator error that has no compiler list. It shows a single
             // synthetic row whose position comes from the event args.
-            if (!args.isFileValid())
+            if (!args.IsAcceptable)
             {
-                ErrorItem newItem = new ErrorItem(BuildErrorMessage(args), id, args.Line, args.Column, false, Core2.AppContext.AppSession().GetSettings());
+                ErrorItem newItem = new ErrorItem(BuildErrorMessage(args), id, args.lineNumber, args.column, false, Core2.AppContext.AppSession().GetSettings());
                 grid.GetOrCreateRow(newItem);
                 MakeLabel(newItem.Row, false);
 
@@ -204,7 +209,7 @@ namespace BuilderPanels
 
         internal static string BuildErrorMessage(CompileChangedEventArgs ce)
         {
-            string id = ce.ErrorNumber;
+            string id = ce.errorCode.ToString();
             string s = Localizer.GetString("builder.errorcodes." + id);
             // Localizer hands back the key itself when no translation exists. In that case the raw
             // error number is shown instead, so an unknown code reads "E12", not
@@ -214,14 +219,14 @@ namespace BuilderPanels
                 s = id;
             }
 
-            if (ce.ErrorText != null && ce.ErrorText.Length > 0)
+            if (ce.details != null && ce.details.Length > 0)
             {
-                s += Localizer.GetString(ce.ErrorText);
+                s += Localizer.GetString(ce.details);
             }
 
-            if (ce.ReturnCode == GeneratorReturnCodes.WXLX)
+            if (ce.errorCode == GeneratorReturnCodes.WXLX)
             {
-                s += ". Expected" + ce.Mode();
+                s += ". Expected" + ce.FormatExpected();
             }
 
             // The quoted placeholders $IDENTIFIER$ and $LITERAL$ are replaced with localized
@@ -276,7 +281,7 @@ namespace BuilderPanels
                 ToolTipManager.GetInstance().Show(grid, "", false, false);
             }
         }
-        QuickTable.HitTestInfo hitInfo;
+        HitTestInfo2 hitInfo;
         #region Private methods
 
         private void removeErrors()

@@ -59,8 +59,8 @@ namespace BuilderPanels
             // With MaxRowCount at 10000, more matches than the table holds would break the
             // row-to-result index mapping.
             resultsTable.MaxRowCount = 10000;
-            resultsTable.TableMode = QuickTableMode.ReadOnly;
-            resultsTable.ShowGrid = (false);
+            resultsTable.Mode = QuickTableMode.ReadOnly;
+            resultsTable.ShowGridLines = (false);
             resultsTable.CellBorder = CellBorderStyle2.None;
             resultsTable.Dock = System.Windows.Forms.DockStyle.Fill;
             resultsTable.ContextMenuStrip = (System.Windows.Forms.ContextMenuStrip)toolBar;

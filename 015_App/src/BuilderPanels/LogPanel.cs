@@ -129,14 +129,14 @@ namespace BuilderPanels
 
             OutputTable outputTable = new OutputTable();
             outputTable.BindTable(new OutputMessage(), null);
-            outputTable.showColumnHeaders = false;
-            outputTable.showGridLines = false;
+            outputTable.HeaderVisible = false;
+            outputTable.ShowGridLines = false;
             outputTable.createWidthMenu = false;
-            outputTable.updateCallback = new QuickTable.AmountTextHandler(SetAmountText);
-            outputTable.sortColumns = true;
+            outputTable.AmountTextProvider = new QuickTable.AmountTextHandler(SetAmountText);
+            outputTable.AllowSorting = true;
             // Rows beyond this count are left to the table's own limit handling.
             outputTable.MaxRowCount = 10000;
-            outputTable.selectionMode = QuickTableMode.OneOnly;
+            outputTable.selectionMode = TableSelectionMode.SingleSelect;
             outputTable.useMaterial = false;
             outputTable.Dock = DockStyle.Fill;
             outputTable.ContextMenuStrip = toolBar;
@@ -145,7 +145,7 @@ namespace BuilderPanels
             PositionStore = outputTable;
             InitializeSearchControl(null, null);
 
-            PanelIcon = Localizer.LoadImage("resources.Builder.Panels.outputPanel.ico");
+            PanelIcon = Localizer.LoadIcon("resources.Builder.Panels.outputPanel.ico");
             InactiveImage = Localizer.LoadImage16("resources.Builder.Panels.outputPanel.ico");
             ActiveImage = Localizer.LoadImage16("resources.Builder.Panels.Inverse.outputPanel.png");
 

@@ -342,7 +342,7 @@ namespace BuilderPanels
             variablesTable.AllowFiltering = false;
             variablesPanel.Controls.Add(variablesTable);
             variablesTable.Dock = DockStyle.Fill;
-            variablesTable.tableColumns[0].IsFixed = true;
+            variablesTable.tableColumns[0].Frozen = true;
             limitsTable = new QuickTable();
             limitsTable.BindTable(new ConstraintItem(), panel);
             limitsTable.AfterEditItem += OnLimitEdited;
@@ -352,7 +352,7 @@ namespace BuilderPanels
             limitsTable.ColoringRowsEnabled = false;
             limitsTable.AllowTotal = false;
             limitsTable.AllowFiltering = false;
-            limitsTable.tableColumns[3].IsFixed = true;
+            limitsTable.tableColumns[3].Frozen = true;
             limitsTable.tableColumns[3].Resizable = false;
             limitsPanel.Controls.Add(limitsTable);
             limitsTable.Dock = DockStyle.Fill;
@@ -364,12 +364,12 @@ namespace BuilderPanels
             targetsTable.AllowTotal = false;
             targetsPanel.Controls.Add(targetsTable);
             targetsTable.Dock = DockStyle.Fill;
-            targetsTable.AllowColumnMenu = false;
+            targetsTable.AllowColumnChooser = false;
             targetsTable.FixedColumns = 1;
             targetsTable.AllowColumnReorder = false;
             targetsTable.AllowColumnHide = false;
-            targetsTable.AllowColumnSort = false;
-            targetsTable.tableColumns[0].IsFixed = true;
+            targetsTable.AllowSorting = false;
+            targetsTable.tableColumns[0].Frozen = true;
             resultTemplate = new OptimizationRow();
             resultsTable = new QuickTable();
             resultsTable.BindTable(resultTemplate, panel);
@@ -400,7 +400,7 @@ namespace BuilderPanels
             walkForwardTable.PopupMenu = popupMenu;
             walkForwardTable.MultiSelect = true;
             walkForwardTable.AllowTotal = false;
-            walkForwardTable.AllowColumnMenu = false;
+            walkForwardTable.AllowColumnChooser = false;
             walkForwardTable.Visible = false;
             TablePanel.Controls.Add(walkForwardTable);
             walkForwardTable.Dock = DockStyle.Fill;

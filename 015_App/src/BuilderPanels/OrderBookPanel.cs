@@ -113,8 +113,8 @@ namespace BuilderPanels
 			// The template row built with a null history only defines the column layout; it
 			// carries no data.
 			PositionStore.BindTable(new OrderBookRow(AppContext.AppSession().FeatureFlags, (OrderHistory)null, AppContext.AppSession().CurrentSessionSettings), this);
-			PositionStore.SetAmountText = new QuickTable.AmountTextHandler(SetAmountText);
-			PositionStore.RightMouseButtonPopupMenu = toolBar;
+			PositionStore.AmountTextProvider = new QuickTable.AmountTextHandler(SetAmountText);
+			PositionStore.PopupMenu = toolBar;
 			PositionStore.Dock = DockStyle.Fill;
 			PositionStore.SearchControlShowHideEnable = true;
 			PositionStore.ShowTableDataLoadIndicator = false;

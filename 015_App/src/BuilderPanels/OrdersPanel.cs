@@ -87,12 +87,12 @@ namespace BuilderPanels
 		{
 			base.populate();
 			PositionStore.ResetRows();
-			if (currentPerformItems != null && currentPerformItems.AccountValue != null)
+			if (currentPerformItems != null && currentPerformItems.BusinessObject != null)
 			{
 				PositionStore.IsLiveUpdating = true;
 				// Orders come from the account's own data cache, not the session cache, and only
 				// orders passing the source's currency filter are listed.
-				foreach (Order order in ((DataCacheBusinessObject)currentPerformItems.AccountValue).DataCache.RequestTable().OrdersList())
+				foreach (Order order in ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.RequestTable().OrdersList())
 				{
 					if (ShowSlTpOrders)
 					{
@@ -139,8 +139,8 @@ namespace BuilderPanels
 			// index-based settings below.
 			PositionStore.BindTable(new OrderTableModel(AppContext.AppSession().FeatureFlags, (Order)null, (SessionSettings)null), this);
 			PositionStore.Dock = DockStyle.Fill;
-			PositionStore.SetAmountText = new QuickTable.AmountTextHandler(SetAmountText);
-			PositionStore.RightMouseButtonPopupMenu = toolBar;
+			PositionStore.AmountTextProvider = new QuickTable.AmountTextHandler(SetAmountText);
+			PositionStore.PopupMenu = toolBar;
 			PositionStore.SearchControlShowHideEnable = true;
 			this.Controls.Add(PositionStore);
 
@@ -218,7 +218,7 @@ namespace BuilderPanels
 				Utils.Dump("BuilderOrdersPanel::AddOrderEvent::Reason:message == null || FApp == null || quickTable == null");
 				return;
 			}
-			if (currentPerformItems == null || currentPerformItems.AccountValue == null || ((DataCacheBusinessObject)currentPerformItems.AccountValue).DataCache == null)
+			if (currentPerformItems == null || currentPerformItems.BusinessObject == null || ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache == null)
 			{
 				Utils.Dump("BuilderOrdersPanel::AddOrderEvent::Reason:currentPerformItems == null || currentPerformItems.AccountValue == null || currentPerformItems.AccountValue.DataCache == null");
 				return;
@@ -226,7 +226,7 @@ namespace BuilderPanels
 
 			// The message only gives the ticket number; the full order is read from the account's
 			// cache, and unknown tickets are ignored.
-			Order rec = ((DataCacheBusinessObject)currentPerformItems.AccountValue).DataCache.RequestTable().GetOrderByTicket(message.OrderNumber);
+			Order rec = ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.RequestTable().GetOrderByTicket(message.OrderNumber);
 			if (rec == null)
 				return;
 			if (ShowSlTpOrders || (!rec.IsSLOrder && !rec.IsTPOrder))

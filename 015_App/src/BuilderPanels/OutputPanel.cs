@@ -85,8 +85,8 @@ namespace BuilderPanels
             outputTable.AllowColumnResize = (false);
             outputTable.AutoScrollToLast = (true);
             outputTable.MaxRowCount = 10000;
-            outputTable.TableMode = QuickTableMode.ReadOnly;
-            outputTable.ShowGrid = (false);
+            outputTable.Mode = QuickTableMode.ReadOnly;
+            outputTable.ShowGridLines = (false);
             outputTable.Dock = System.Windows.Forms.DockStyle.Fill;
             outputTable.ContextMenuStrip = (System.Windows.Forms.ContextMenuStrip)toolBar;
             this.Controls.Add(outputTable);

@@ -93,7 +93,7 @@ namespace BuilderPanels
 		{
             PositionStore = new QuickTable();
             PositionStore.BindTable(new ProfilerStatementRow(), this);
-            PositionStore.sortColumns = true;
+            PositionStore.AllowSorting = true;
             // Column 2 is working time, the primary sort; column 4, the function name, is the
             // secondary sort.
             PositionStore.SortColumnIndex = 2;

@@ -23,6 +23,7 @@ namespace Execution
         private OrderSide tpType = OrderSide.Price;
         private double tpValue = double.NaN;
         private TriggerPrice? tpTrigger;
+        private double activationPrice = double.NaN;
 
         /// <summary>The kind of the stop-loss value.</summary>
         public OrderSide SlType { get { return slType; } set { slType = value; } }
@@ -93,6 +94,32 @@ namespace Execution
         public OrderSide TakeProfitMode { get { return tpType; } set { tpType = value; } }
         public OrderSide TpMode { get { return tpType; } set { tpType = value; } }
         public double SL { get { return slValue; } set { slValue = value; } }
+        public double StopLoss { get { return slValue; } set { slValue = value; } }
+        public double StopLimit { get { return slLimitValue; } set { slLimitValue = value; } }
+        public double TakeProfit { get { return tpValue; } set { tpValue = value; } }
+
+        /// <summary>
+        /// The price at which the stop loss becomes active (NaN: active at once); in price mode it
+        /// moves with the stop loss, so their gap stays the same.
+        /// </summary>
+        public double ActivationPrice { get { return activationPrice; } set { activationPrice = value; } }
+        public bool IsActivationEmpty() => double.IsNaN(activationPrice);
+
+        /// <summary>Takes every leg of the other holder (kinds, values, limit, triggers, activation).</summary>
+        public void CopyFrom(SlTpHolder other)
+        {
+            if (other == null)
+                return;
+            slType = other.slType;
+            slValue = other.slValue;
+            slLimitValue = other.slLimitValue;
+            slTrailingPrice = other.slTrailingPrice;
+            slTrigger = other.slTrigger;
+            tpType = other.tpType;
+            tpValue = other.tpValue;
+            tpTrigger = other.tpTrigger;
+            activationPrice = other.activationPrice;
+        }
         public double TpOffset { get { return tpValue; } set { tpValue = value; } }
 
         public bool IsStopLossEmpty() => IsSlEmpty();
@@ -134,6 +161,26 @@ namespace Execution
                 holder.SlValue = source.tsPips;
             }
             return holder;
+        }
+
+        /// <summary>
+        /// The legs as an order's or modification's bracket (OrderTriggerState: the stop leg's value
+        /// and limit, the profit leg's value, their kinds and triggers); null when neither is set.
+        /// </summary>
+        public HistoryRequests2.OrderTriggerState ToTriggerState()
+        {
+            if (IsEmpty())
+                return null;
+            return new HistoryRequests2.OrderTriggerState
+            {
+                StopPrice = slValue,
+                LimitPrice = slLimitValue,
+                StopTriggerType = slType,
+                StopTriggerPrice = slTrigger,
+                TrailingPrice = tpValue,
+                LimitTriggerType = tpType,
+                LimitTriggerPrice = tpTrigger
+            };
         }
 
         public SlTpHolder Clone() => (SlTpHolder)MemberwiseClone();

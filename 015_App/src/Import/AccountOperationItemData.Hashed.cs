@@ -6,6 +6,7 @@ namespace Import
     /// </summary>
     public partial class AccountOperationItemData
     {
+        public System.Guid __nc050d695934924cc5775528a() { return GetId(); }
         public string __n658a64658c17640dc4d8facf() { return GetAccount(); }
         public string __n02d17ee507ca301f3b7244d9() { return GetOperationLabelId(); }
         public string __nbedf1d2531c2ab5fad1a2a94() { return GetSumm(); }

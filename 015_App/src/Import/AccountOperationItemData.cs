@@ -24,6 +24,11 @@ namespace Import
         private string positionRowId;
         private string details;
 
+        private readonly System.Guid id = System.Guid.NewGuid();
+
+        /// <summary>The row's own id (the import table's item id; rows built over this data share it).</summary>
+        public System.Guid GetId() { return id; }
+
         public string GetAccount() { return account; }
         public void SetAccount(string value) { account = value; }
 

@@ -426,7 +426,7 @@ namespace LiveStreams
             mainPanel.SetBorderColor(colors.Window_BorderFocused, Color.Empty);
             scrollPanel.SetBackColor(colors.AppWindow_BackgroundColor);
             noDataPanel.BackColor = colors.AppWindow_BackgroundColor;
-            noDataPictureBox.Image = theme.GetBitmap("common_icons.video.png", StatusColor.Done);
+            noDataPictureBox.Image = theme.GetBitmap("common_icons.video.png", App.Runtime.ScaleMode.UI);
             noDataPictureBox.ForeColor = colors.LabelForeColor;
             loadingDataLabel.ForeColor = colors.LabelForeColor;
         }

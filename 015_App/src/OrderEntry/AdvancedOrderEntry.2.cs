@@ -225,7 +225,7 @@ namespace OrderEntry
             }
             if (applyControlsParams)
             {
-                this.ApplyControlsParamsTable(this.CreateParamSettings(this.OrderEntryState.GetAccount(), this.OrderEntryState.GetInstrument(), this.OrderEntryState.GetOrderType(), this.OrderEntryState.GetProductType()), updateToDefaultValue);
+                this.ApplyControlsParamsTable(this.CreateParamSettings(this.OrderEntryState.GetAccountLogin(), this.OrderEntryState.GetInstrument(), this.OrderEntryState.GetOrderType(), this.OrderEntryState.GetProductType()), updateToDefaultValue);
             }
             this.lotsInput.RefreshLayout();
             this.UpdateControls();

@@ -104,7 +104,7 @@ namespace OrderEntry
 				ProcessIsTrading();
 				RefreshProductTypes();
 				RefreshAccountSymbolState();
-				PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetProductType(), null, true);
+				PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetAccountLogin(), null, true);
 				PopulateLeverages();
 				// UpdateControls touches controls, so a call from another thread is marshalled to
 				// the UI thread and waited for.
@@ -171,7 +171,7 @@ namespace OrderEntry
 					lotsInput.SetEnabledState(isEnabled: true, IsAutoRefreshEnabled, isSellAllowed);
 					lotsInput.Account = selAcc;
 				}
-				PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetProductType(), null, true);
+				PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetAccountLogin(), null, true);
 				PopulateLeverages();
 				RaiseUpdateOrderParams();
 			}
@@ -343,7 +343,7 @@ namespace OrderEntry
 			OrderEntryState.SetOrderTypeId(advancedOrderType.GetOrderTypeId());
 			PopulateAdvancedControls();
 			UpdateDependentParams(null);
-			PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetProductType(), null, true);
+			PopulateTifs(OrderEntryState.GetOrderTypeId(), OrderEntryState.GetInstrument(), OrderEntryState.GetAccountLogin(), null, true);
 			if (submitPanel != null)
 			{
 				submitPanel.OrderTypeId = advancedOrderType.GetOrderTypeId();
@@ -441,7 +441,7 @@ namespace OrderEntry
 		{
 			UpdateControls();
 		}
-		private bool ConfirmOrderForAccounts(List<Instruments2.MamAccount> accountInfos, Instruments2.AccountGroup accountsGroup, string confirmMessage)
+		private bool ConfirmOrderForAccounts(List<MamAccount> accountInfos, OrderTypes.AccountGroup accountsGroup, string confirmMessage)
 		{
 			// Group orders use the group confirmation, and all others use the single-account
 			// confirmation, with the same arguments.

@@ -51,7 +51,7 @@ namespace OrderEntry
         {
             if(applyControlsParams)
             {
-                ApplyControlsParamsTable(CreateParamSettings(OrderEntryState.GetAccount(), OrderEntryState.GetInstrument(), OrderEntryState.GetOrderType(), OrderEntryState.GetProduct()), updateToDefaultValue);
+                ApplyControlsParamsTable(CreateParamSettings(OrderEntryState.GetAccountLogin(), OrderEntryState.GetInstrument(), OrderEntryState.GetOrderType(), OrderEntryState.GetProduct()), updateToDefaultValue);
             }
         }
 

@@ -130,8 +130,8 @@ namespace OrderEntry
         {
             if (applyControlsParams)
             {
-                ApplyControlsParamsTable(CreateParamSettings(OrderEntryState.GetSymbolName(),
-                    OrderEntryState.GetInstrument(), OrderEntryState.GetPlacedFrom(),
+                ApplyControlsParamsTable(CreateParamSettings(OrderEntryState.GetAccountLogin(),
+                    OrderEntryState.GetInstrument(), OrderEntryState.GetOrderType(),
                     OrderEntryState.GetProductType()), updateToDefaultValue);
             }
         }

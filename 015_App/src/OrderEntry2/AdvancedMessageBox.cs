@@ -24,7 +24,7 @@ namespace OrderEntry2
     /// Summary description for AdvancedMessageBox.
     /// </summary>
     [ScreenName("AdvancedMessageBox")]
-    public class AdvancedMessageBox : AdvancedForm, IQuoteListener
+    public partial class AdvancedMessageBox : AdvancedForm, IQuoteListener
     {
         protected virtual int AdditionalHeight => 0;
 

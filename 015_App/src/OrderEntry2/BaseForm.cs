@@ -6,6 +6,7 @@ using App.Panels;
 using Controls2;
 using RssManagement;
 using Screens;
+using DockPanel = TalnoNor.Workspaces.Workspace;
 
 namespace OrderEntry2
 {
@@ -547,7 +548,7 @@ namespace OrderEntry2
                 {
                     foreach (ApplicationPanelBase panel in dockPanel.Panels)
                     {
-                        if (panel != this && panel.IsDetached)
+                        if ((object)panel != this && panel.IsDetached)
                             stickTargets.Add(panel.Bounds);
                     }
                 }

@@ -10,6 +10,7 @@ using RssManagement;
 #endregion
 
 using EventKind = OrderTypes.QuoteField2;
+using AlertMessage = OrderTypes.LogEntry;
 namespace OrderEntry2
 {
     /// <summary>

@@ -1,3 +1,5 @@
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
 namespace OrderEntry2
 {
 	public partial class NewTradeSelector
@@ -9,5 +11,11 @@ namespace OrderEntry2
 		{
 			RefreshCaptions();
 		}
+
+		/// <summary>
+		/// The period combo (Daily, 24 hours, 7/30/90 days, Range) under the name the aggressor
+		/// balance panel fills and reads it by.
+		/// </summary>
+		public AdvancedComboBox ajss => periodComboBox;
 	}
 }

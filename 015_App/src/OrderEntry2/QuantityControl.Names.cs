@@ -1,3 +1,4 @@
+using System;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 
 namespace OrderEntry2
@@ -11,5 +12,39 @@ namespace OrderEntry2
 		{
 			return amountNumeric.GetNumericControl();
 		}
+
+		// The order entries' names of the box's value, limits and bindings.
+		public AdvancedNumeric GetNumericControl() => GetNumeric();
+
+		public decimal Value => Quantity;
+		public decimal CurrentQuantity => Quantity;
+		public double Amount => (double)Quantity;
+		public void SetQuantity(decimal value) { Quantity = value; }
+		public void SetValue(decimal value) { Quantity = value; }
+
+		/// <summary>Told when the amount changes (the inner amount box's ValueChanged).</summary>
+		public event EventHandler ValueChanged
+		{
+			add { InputValidated += value; }
+			remove { InputValidated -= value; }
+		}
+
+		public decimal MinValue { get { return MinAllowed; } set { MinAllowed = value; } }
+		public decimal MinimumValue { get { return MinAllowed; } set { MinAllowed = value; } }
+		public decimal MaxValue { get { return MaxAllowed; } set { MaxAllowed = value; } }
+		public decimal MaximumValue { get { return MaxAllowed; } set { MaxAllowed = value; } }
+
+		/// <summary>The arrows' step (the amount box's increment).</summary>
+		public decimal ChangeValue { get { return Step; } set { Step = value; } }
+		public decimal StepAmount { get { return Step; } set { Step = value; } }
+		public int Digits { get { return DecimalPlaces; } set { DecimalPlaces = value; } }
+
+		public Instrument Symbol { get { return SelectedInstrument; } set { SelectedInstrument = value; } }
+		public Instrument Instrument { get { return SelectedInstrument; } set { SelectedInstrument = value; } }
+		public com.TalnoNor.Trading.cache.Account Account { get { return SelectedAccount; } set { SelectedAccount = value; } }
+		public com.TalnoNor.Trading.cache.ProductType ProductType { get { return ProductKind; } set { ProductKind = value; } }
+
+		public QuantityEnums.QuantityMode QuantityStyle { get { return QuantityMode; } set { QuantityMode = value; } }
+		public bool IsCashMode => QuantityMode == QuantityEnums.QuantityMode.CashQuantity;
 	}
 }

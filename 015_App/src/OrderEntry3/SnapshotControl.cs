@@ -15,15 +15,15 @@ namespace OrderEntry3
     /// Order-entry strip with a delayed-data notice on the left and a snapshot button aligned to
     /// the right.
     /// </summary>
-    public class SnapshotControl : UserControl, ILocalizable, Resources.IThemeEnable
+    public class SnapshotControl : UserControl, ILocalizable, Resources.IThemeable
     {
-        private Instruments2.Instrument instrument;
+        private Instrument instrument;
         private int? availableRequests;
         private IContainer components;
         private SnapshotButton getSnapshotButton;
         private SnapshotButton delayedDataLabel;
 
-        public Instruments2.Instrument SelectedInstrument
+        public Instrument SelectedInstrument
         {
             get
             {

@@ -23,7 +23,7 @@ namespace PositionInfo
 	/// Draws the footer from an offscreen bitmap kept by the ChartPanelHost. PositionInfoPanel does
 	/// the drawing and hit testing.
 	/// </summary>
-	public class FooterPanel : Control, ILocalized, IPropertyProvider, IThemeable
+	public partial class FooterPanel : Control, ILocalized, IPropertyProvider, IThemeable
 	{
 		private ChartPanelHost synchronizer;
 		private int width;
@@ -146,7 +146,7 @@ namespace PositionInfo
 
 		public void ThemeChanged()
 		{
-			this.synchronizer.GetColors();
+			this.synchronizer.ThemeChanged();
 			this.talnoNor_Markets_Form.ThemeChanged();
 			// This field is static, so one cursor is shared by every FooterPanel and is replaced
 			// by whichever panel last handled a theme change.

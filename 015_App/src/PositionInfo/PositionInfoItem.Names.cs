@@ -26,6 +26,12 @@ namespace PositionInfo
             set { bounds = value; }
         }
 
+        /// <summary>The item's place from the left (the panel keeps its items sorted by it).</summary>
+        public int Order
+        {
+            get { return sortIndex; }
+        }
+
         public bool IsHovered
         {
             get { return isHovered; }

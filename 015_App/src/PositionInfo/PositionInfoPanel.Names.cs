@@ -13,5 +13,19 @@ namespace PositionInfo
             get { return bounds; }
             set { bounds = value; }
         }
+
+        /// <summary>The item kind under the mouse (= HitTestItem; the scalper shows that kind's tooltip).</summary>
+        public com.TalnoNor.Trading.controls.element.PositionInfoControl.PositionInfoTypeEnum GetInfoType(System.Windows.Forms.MouseEventArgs e)
+        {
+            return HitTestItem(e);
+        }
+
+        /// <summary>The account whose positions the strip shows (the host sets it with the instrument; RefreshSettings
+        /// passes it to the calculator).</summary>
+        public com.TalnoNor.Trading.cache.Account Account
+        {
+            get { return extraSettings as com.TalnoNor.Trading.cache.Account; }
+            set { extraSettings = value; }
+        }
     }
 }

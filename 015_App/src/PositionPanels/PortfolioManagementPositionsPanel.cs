@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using PmGroup = PortfolioGroups.AccountGroup;
 
 namespace PositionPanels
 {
@@ -227,7 +228,7 @@ namespace PositionPanels
 		/// <summary>
 		/// Выбранная групп
 		/// </summary>
-		internal void SetSelectedGroup(PortfolioData.PmGroup group)
+		internal void SetSelectedGroup(PmGroup group)
 		{
 			// Reference equality means selecting the same group again does not repopulate the
 			// grid.

@@ -64,6 +64,8 @@ namespace Positions
         private int kfu;
         private int kfv;
         private string kga;
+        // The loading layer shown over the panel while the history loads (the history panels' WaitingController).
+        private WaitingController kek;
         private Bitmap kfl;
         private DateTime kfn;
         private DateTime kfo;

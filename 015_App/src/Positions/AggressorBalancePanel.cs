@@ -245,7 +245,7 @@ namespace Positions
             this.kej.DragEnter += this.OnTableDragEnter;
             this.kej.DragDrop += this.OnTableDragDrop;
             this.kfb.Controls.Add(this.kej);
-            this.kek = new __n0114f85c37aacb32130cb7db.__n0bb5360506eeddbe70199da4(this);
+            this.kek = new WaitingController(this);
             this.keq = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStrip();
             this.keq.Dock = global::System.Windows.Forms.DockStyle.Top;
             this.keq.DrawBottomLine = true;
@@ -722,10 +722,10 @@ namespace Positions
             {
                 chartHost.ThemeChanged();
             }
-            __n0114f85c37aacb32130cb7db.__n0bb5360506eeddbe70199da4 loadingOverlay = this.kek;
+            WaitingController loadingOverlay = this.kek;
             if (loadingOverlay != null)
             {
-                loadingOverlay.__nb362ee9778167ab8dc42bb0c();
+                loadingOverlay.ThemeChanged();
             }
             this.kfl = Core2.AppContext2.Current2().ThemeColors.GetBitmap("b_toolbar.dragger_horizontal.png", false);
             if (this.kfe != null)
@@ -2029,10 +2029,10 @@ namespace Positions
             {
                 return;
             }
-            __n0114f85c37aacb32130cb7db.__n0bb5360506eeddbe70199da4 loadingOverlay = this.kek;
+            WaitingController loadingOverlay = this.kek;
             if (loadingOverlay != null)
             {
-                loadingOverlay.__n854f4eb719cf08363f08bc6a();
+                loadingOverlay.Start();
             }
             global::System.Collections.Hashtable hashtable = (global::System.Collections.Hashtable)state;
             long lastTradeTime = 0L;
@@ -2101,10 +2101,10 @@ namespace Positions
                 // The live-processing flag is set back only after the queue is drained. From here
                 // on newQuote applies trades directly instead of queuing them.
                 this.kfy = true;
-                __n0114f85c37aacb32130cb7db.__n0bb5360506eeddbe70199da4 overlay = this.kek;
+                WaitingController overlay = this.kek;
                 if (overlay != null)
                 {
-                    overlay.__n1d8fb5a5368068da009aa8bd();
+                    overlay.Stop();
                 }
                 this.kfm = null;
                 this.SortTables();

@@ -755,9 +755,9 @@ namespace Positions
 		protected override void OnConnectToCore()
 		{
 			base.OnConnectToCore();
-			FeatureToggles.FeatureFlags.GetEventLog().AddEventAddedHandler(new Instruments2.EventAddedHandler(AddEvent));
-			FeatureToggles.FeatureFlags.GetEventLog().AddEventRemovedHandler(new Instruments2.EventRemovedHandler(RemoveEvent));
-			FeatureToggles.FeatureFlags.GetEventLog().AddEventClearedHandler(new Instruments2.EventClearedHandler(ClearEvents));
+			FeatureToggles.FeatureFlags.GetEventLog().EntryAdded += new OrderTypes.EventCallback(AddEvent);
+			FeatureToggles.FeatureFlags.GetEventLog().EntryRemoved += new Trading.Orders.TextHandler(RemoveEvent);
+			FeatureToggles.FeatureFlags.GetEventLog().LogCleared += new Trading.Orders.NotifyHandler(ClearEvents);
 		}
 
 		protected override void OnDisconnectFromCore()
@@ -765,9 +765,9 @@ namespace Positions
 			base.OnDisconnectFromCore();
 			if (FeatureToggles != null)
 			{
-				FeatureToggles.FeatureFlags.GetEventLog().RemoveEventAddedHandler(new Instruments2.EventAddedHandler(AddEvent));
-				FeatureToggles.FeatureFlags.GetEventLog().RemoveEventRemovedHandler(new Instruments2.EventRemovedHandler(RemoveEvent));
-				FeatureToggles.FeatureFlags.GetEventLog().RemoveEventClearedHandler(new Instruments2.EventClearedHandler(ClearEvents));
+				FeatureToggles.FeatureFlags.GetEventLog().EntryAdded -= new OrderTypes.EventCallback(AddEvent);
+				FeatureToggles.FeatureFlags.GetEventLog().EntryRemoved -= new Trading.Orders.TextHandler(RemoveEvent);
+				FeatureToggles.FeatureFlags.GetEventLog().LogCleared -= new Trading.Orders.NotifyHandler(ClearEvents);
 			}
 		}
 

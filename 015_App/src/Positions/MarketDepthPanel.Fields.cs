@@ -65,6 +65,9 @@ public partial class MarketDepthPanel
     internal bool ColorRowBySource => sourceConditionWholeRow;
     private List<Condition<double>> volumeConditionList;
     private bool volumeConditionWholeRow;
+    // ... and by the volume conditions (the whole row when so set); whether the table shows its scroll bar.
+    internal bool ColorRowByVolume => volumeConditionWholeRow;
+    internal bool ShowScrollBar => vertScrollVisible;
 
     private OrderEntry2.DetailQuoteCell vwapCell;
     private bool vwapCellVisible;

@@ -318,7 +318,7 @@ namespace Positions
 
                     if (info.Position != null)
                     {
-                        if (((TradeItem)info.Position).IsGroupMember())
+                        if (((TradeItem)info.Position).HasGroupId())
                         {
                             if (!listGroupBy.Contains(((TradeItem)info.Position).GetGroupId()))
                             {

@@ -200,7 +200,7 @@ namespace Positions
 									// the very same symbol object, since the object casts make
 									// this a reference comparison. The break refreshes each
 									// position at most once, however many orders match it.
-									bool flag3 = order != null && order.IsStopOrLimitOrder() && ((BaseOrderPosition)order).GetOrderType() == 10001 && ((BaseOrderPosition)order).Instrument.InstrumentDescription == ((BaseOrderPosition)position).Instrument.InstrumentDescription && (object)((BaseOrderPosition)order).GetSymbol() == (object)((BaseOrderPosition)position).GetSymbol();
+									bool flag3 = order != null && order.IsStopOrLimitOrder() && ((BaseOrderPosition)order).GetOrderType() == 10001 && ((BaseOrderPosition)order).Instrument.InstrumentDescription == ((BaseOrderPosition)position).Instrument.InstrumentDescription && (object)((BaseOrderPosition)order).Symbol == (object)((BaseOrderPosition)position).Symbol;
 									if (flag3)
 									{
 										this.RefreshRow(position);
@@ -397,7 +397,7 @@ namespace Positions
 				ActionGate actionGate = this.Session.FeatureFlags.GetActionGate();
 				// Positions whose symbol the action gate blocks, or that are not visible under the
 				// current filter, are never added, neither buffered nor shown.
-				bool flag2 = actionGate != null && actionGate.IsBlocked(((BaseOrderPosition)position).GetSymbol(), false);
+				bool flag2 = actionGate != null && actionGate.IsBlocked(((BaseOrderPosition)position).Symbol, false);
 				if (!flag2)
 				{
 					bool flag3 = !this.IsPositionVisible(position);

@@ -245,10 +245,10 @@ namespace Positions
                 PositionStore.SelectionForeColor = colors.TS_SelectionForeColor;
                 for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                 {
-                    PositionStore.tableColumns[i].avxj = colors.TS_ValueUpBackColor;
-                    PositionStore.tableColumns[i].avxk = colors.TS_ValueUpForeColor;
-                    PositionStore.tableColumns[i].avxl = colors.TS_ValueDownBackColor;
-                    PositionStore.tableColumns[i].avxm = colors.TS_ValueDownForeColor;
+                    PositionStore.tableColumns[i].ValueUpBackColor = colors.TS_ValueUpBackColor;
+                    PositionStore.tableColumns[i].ValueUpForeColor = colors.TS_ValueUpForeColor;
+                    PositionStore.tableColumns[i].ValueDownBackColor = colors.TS_ValueDownBackColor;
+                    PositionStore.tableColumns[i].ValueDownForeColor = colors.TS_ValueDownForeColor;
                 }
                 RefreshRowColors();
             }
@@ -1566,8 +1566,8 @@ namespace Positions
                     var colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
                     for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                     {
-                        PositionStore.tableColumns[i].avxk = PickColor(PositionStore.tableColumns[i].avxk, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                        PositionStore.tableColumns[i].avxj = PickColor(PositionStore.tableColumns[i].avxj, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                        PositionStore.tableColumns[i].ValueUpForeColor = PickColor(PositionStore.tableColumns[i].ValueUpForeColor, colorProperty.__nd33fa3850ca81cb4bd5079b6());
+                        PositionStore.tableColumns[i].ValueUpBackColor = PickColor(PositionStore.tableColumns[i].ValueUpBackColor, colorProperty.__n66c702d7d4b7c4184dae33e2());
                     }
                 }
                 property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.DownTick");
@@ -1576,8 +1576,8 @@ namespace Positions
                     var colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
                     for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                     {
-                        PositionStore.tableColumns[i].avxm = PickColor(PositionStore.tableColumns[i].avxm, colorProperty.__nd33fa3850ca81cb4bd5079b6());
-                        PositionStore.tableColumns[i].avxl = PickColor(PositionStore.tableColumns[i].avxl, colorProperty.__n66c702d7d4b7c4184dae33e2());
+                        PositionStore.tableColumns[i].ValueDownForeColor = PickColor(PositionStore.tableColumns[i].ValueDownForeColor, colorProperty.__nd33fa3850ca81cb4bd5079b6());
+                        PositionStore.tableColumns[i].ValueDownBackColor = PickColor(PositionStore.tableColumns[i].ValueDownBackColor, colorProperty.__n66c702d7d4b7c4184dae33e2());
                     }
                 }
 
@@ -1934,11 +1934,11 @@ namespace Positions
                     // Column 7 shows the ask and column 6 the bid. Their tick colours come from
                     // column 0's up and down settings.
                     tsq.rjl[7, true].avxh = PositionStore.tableColumns[0].qxo;
-                    tsq.rjl[7, true].avxg = PositionStore.tableColumns[0].avxj;
+                    tsq.rjl[7, true].avxg = PositionStore.tableColumns[0].ValueUpBackColor;
                     break;
                 case PriceDirection.Down:
                     tsq.rjl[7, true].avxh = PositionStore.tableColumns[0].qxq;
-                    tsq.rjl[7, true].avxg = PositionStore.tableColumns[0].avxl;
+                    tsq.rjl[7, true].avxg = PositionStore.tableColumns[0].ValueDownBackColor;
                     break;
                 default:
                     break;
@@ -1948,11 +1948,11 @@ namespace Positions
             {
                 case PriceDirection.Up:
                     tsq.rjl[6, true].avxh = PositionStore.tableColumns[0].qxo;
-                    tsq.rjl[6, true].avxg = PositionStore.tableColumns[0].avxj;
+                    tsq.rjl[6, true].avxg = PositionStore.tableColumns[0].ValueUpBackColor;
                     break;
                 case PriceDirection.Down:
                     tsq.rjl[6, true].avxh = PositionStore.tableColumns[0].qxq;
-                    tsq.rjl[6, true].avxg = PositionStore.tableColumns[0].avxl;
+                    tsq.rjl[6, true].avxg = PositionStore.tableColumns[0].ValueDownBackColor;
                     break;
                 default:
                     break;
@@ -2159,13 +2159,13 @@ namespace Positions
                     p.__n84ef154e96b40e15e710ae06 = tableGroupKey;
                 properties.AddRange(baseProperties.ToArray());
                 PropertyItem property = new PropertyItem("property.UpTick", new ColorPair(
-                    PositionStore.tableColumns[0].avxk, PositionStore.tableColumns[0].avxj),
+                    PositionStore.tableColumns[0].ValueUpForeColor, PositionStore.tableColumns[0].ValueUpBackColor),
                     183, "property.colors_param");
                 property.__n84ef154e96b40e15e710ae06 = tableGroupKey;
                 property.__nc75f4c28d7117cb51695ecb2 = -2;
                 properties.Add(property);
                 property = new PropertyItem("property.DownTick", new ColorPair(
-                    PositionStore.tableColumns[0].avxm, PositionStore.tableColumns[0].avxl),
+                    PositionStore.tableColumns[0].ValueDownForeColor, PositionStore.tableColumns[0].ValueDownBackColor),
                     183, "property.colors_param");
                 property.__n84ef154e96b40e15e710ae06 = tableGroupKey;
                 property.__nc75f4c28d7117cb51695ecb2 = -1;

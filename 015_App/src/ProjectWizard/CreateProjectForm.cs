@@ -27,8 +27,8 @@ namespace ProjectWizard
     {
         public CreateProjectForm()
         {
-            CustomSortType = Runtime.Script.CustomSortType.Integer;
-            CustomColumnType = Runtime.Script.CustomColumnType.Double;
+            CustomSortType = Runtime.Script.CustomSortType.Int;
+            CustomColumnType = Runtime.Script.CustomColumnType.Value;
             ModuleType = ProjectType.Strategy;
 
             // The custom-column option and the panel-type combo are shown only when the
@@ -46,7 +46,7 @@ namespace ProjectWizard
             this.FormBorderStyle=FormBorderStyle.FixedSingle;
             this.Text="New module";
             this.butSaveTo.Text="...";
-            this.textSaveTo.Text=ProjectPaths.GetDefaultFolder();
+            this.textSaveTo.Text=ProjectPaths.GetProjectDir();
             // This is the seed value passed to GenerateUniqueName, which receives the form itself.
             this.textName.Text="Code_1";
             textName.Text = NewModuleInfo.GenerateUniqueName(this);
@@ -255,7 +255,7 @@ namespace ProjectWizard
             this.ModuleTypeName = this.ModuleType.ToString();
             // Changing the type overwrites any folder the user picked with the default folder for
             // that type.
-            this.textSaveTo.Text = ProjectPaths.GetFolder(this.ModuleType);
+            this.textSaveTo.Text = ProjectPaths.GetProjectFolder(this.ModuleType);
 
             // For macros, the folder cannot be edited.
             this.textSaveTo.Enabled = this.butSaveTo.Enabled = this.ModuleType != ProjectType.Macros;

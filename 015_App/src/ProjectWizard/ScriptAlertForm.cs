@@ -182,7 +182,7 @@ namespace ProjectWizard
                 _instance.Show(null);
             }
             _instance.__Arrive(name, message);
-            SoundPlayer.PlaySound("sound.alert");
+            App.Sounds.SoundManager.QueueSound("sound.alert");
         }
 
         private void __Arrive(string name, string message)

@@ -575,5 +575,12 @@ namespace QuickTableControls
         }
 
         #endregion
+
+        /// <summary>The space between a cell's border and its text on either side (the renderers inset their text by it).</summary>
+        public int CellPadding
+        {
+            get { return spacingWidth; }
+            set { spacingWidth = value; }
+        }
     }
 }

@@ -18,6 +18,7 @@ using AppContext = Core2.AppContext;
 using OrderBase = OrderTypes.PositionBase;
 using InstrumentInfo = Trading.Orders.IInstrument;
 using OrderExecutionHelper = OrderTypes.OrderStatusMapper;
+using PositionInfoControl = com.TalnoNor.Trading.controls.element.PositionInfoControl;
 namespace Scalper
 {
 	/// <summary>

@@ -259,6 +259,8 @@ namespace Scalper
 		private ScalperRenderer marketDepthRenderer => scalperRenderer;
 		private ScalperRenderer depthChart => scalperRenderer;
 		private ScalperRenderer ladderSettings => scalperRenderer;
+		// The order-event piece (.6) marks the renderer's order brushes stale through this name.
+		private ScalperRenderer m_chartRenderer => scalperRenderer;
 		private VolumeBarPainter cumulativeVolumeRenderer => volumeBarPainter;
 		private VolumeBarPainter volumeIndicator => volumeBarPainter;
 		private TickRenderer quoteMode => tickRenderer;
@@ -395,6 +397,14 @@ namespace Scalper
 		private List<DraggingOrder> modifyingOrders = new List<DraggingOrder>();
 		private List<LadderItem> ladderItems;
 		private HashSet<string> openedOrderIds = new HashSet<string>();
+		// The ids of the orders the scalper opened and waits on are only added under openedOrderIds (from the
+		// "opened successfully" messages); the order-event pieces drop them on removal (.7) and move them to the
+		// placed ids once the server id is known (.6) under these names.
+		private HashSet<string> pendingPositionIds => openedOrderIds;
+		// The mouse piece (.6) names the position strip and the data-source box so.
+		private PositionInfo.PositionInfoPanel m_positionInfoControl => positionInfoPanel;
+		private Charting.InfoPresenter m_panel => infoPresenter;
+		private HashSet<string> m_pendingOrderIds => openedOrderIds;
 		private HashSet<string> m_placedOrderIds = new HashSet<string>();
 	}
 }

@@ -14,8 +14,24 @@ namespace Scalper
         // The names the ladder's item builder reads (ladderSettings): the custom maximum volume, the
         // asks'/bids' text colours, the size unit, rounding and digits.
         public double MaxVolume { get { return CustomMaxVolumeSize; } }
-        public Color AskForeColor { get { return AskTextColor; } }
-        public Color BidForeColor { get { return BidTextColor; } }
+        public Color AskForeColor { get { return AskTextColor; } set { AskTextColor = value; } }
+        public Color BidForeColor { get { return BidTextColor; } set { BidTextColor = value; } }
+
+        // The most saturated back colours of the volume shading (the theme sets them as AskBackColor/BidBackColor;
+        // the item builder passes them to Level2Panel.GetVolumeColor as MaxVolumeColor (asks) and MinVolumeColor (bids)).
+        public Color AskBackColor { get { return MaxVolumeAskBackgroundColor; } set { MaxVolumeAskBackgroundColor = value; } }
+        public Color BidBackColor { get { return MaxVolumeBidBackgroundColor; } set { MaxVolumeBidBackgroundColor = value; } }
+        public Color MaxVolumeColor { get { return MaxVolumeAskBackgroundColor; } }
+        public Color MinVolumeColor { get { return MaxVolumeBidBackgroundColor; } }
+
+        /// <summary>Whether the order highlight brushes wait to be matched to the orders again (the scalper sets it when an
+        /// order of its instrument changes; UpdateOrderBrushes clears it).</summary>
+        public bool OrdersChanged { get { return orderBrushesChanged; } set { orderBrushesChanged = value; } }
+
+        // The widths of the ladder's right-hand columns as the scalper's hit test reads them: the orders column at the
+        // right edge and the price column left of it (the renderer lays them out so, see its column2_X/column3_X).
+        public int OrderColumnWidth { get { return ordersColumnWidth; } }
+        public int InfoColumnWidth { get { return priceColumnWidth; } }
         public Positions.LotsMode VolumeFormat { get { return SizeUnit; } }
         public bool ShowVolumeInLots { get { return RoundSize; } }
         public int VolumeDecimals { get { return RoundSizeDigits; } }

@@ -18,6 +18,7 @@ using Controls2;
 using WeifenLuo.WinFormsUI.Docking;
 
 using DockPanel = TalnoNor.Workspaces.Workspace;
+using ToolbarRenderer = App.Runtime.ThemedMenuRenderer;
 namespace Screens {
 	[ScreenName("NewNetTrader")]
 	public partial class MainForm : MainFormBase {

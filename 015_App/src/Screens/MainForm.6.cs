@@ -24,6 +24,7 @@ using ReportMessage = App.Messages2.DetailMessage;
 using BrokerMessageInfo = OrderTypes.IpoEntry;
 using ExternalComponentManager = Trading.Plugins.ExternalComponentLoader;
 using PanelGroup = App.Panels.GridPanel;
+using MessageKind = App.ConnectionSetup.MessageFormType;
 namespace Screens
 {
   [ScreenName("NewNetTrader")]

@@ -143,7 +143,7 @@ namespace SymbolLookup
                     {
                         if (instrTypesToIgnore != null && instrTypesToIgnore.Contains(populateList[i].InstrType))
                             continue;
-                        if (ActiveLookup != null && ActiveLookup.InstrumentTypeFilter == Resources.InstrumentFilterMode.OptionsOnly && populateList[i].InstrType != LorbeVik.Cache.Instruments.InstrumentTypeEnum.OPTIONS)
+                        if (ActiveLookup != null && ActiveLookup.InstrumentTypeFilter == LookupInstrumentType.InstrumentListOnly && populateList[i].InstrType != LorbeVik.Cache.Instruments.InstrumentTypeEnum.OPTIONS)
                             continue;
                         // The custom filter is called with an empty name, so only its
                         // instrument-based part can reject an entry here; name filtering goes
@@ -160,7 +160,7 @@ namespace SymbolLookup
                         // so whatever that method reports is what gets excluded from the list.
                         if (IsInstrumentTypeAllowed(typeEnum))
                             continue;
-                        if (typeEnum == LorbeVik.Cache.Instruments.InstrumentTypeEnum.SYNTHETIC &&
+                        if (typeEnum == LorbeVik.Cache.Instruments.InstrumentTypeEnum.PORTFOLIO &&
                             populateList[i].DisplayName.Contains("SYNTHETIC_HIDDEN"))
                             continue;
 

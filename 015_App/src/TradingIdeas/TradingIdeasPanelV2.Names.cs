@@ -18,5 +18,20 @@ namespace TradingIdeas
         {
             get { return HasSavedSettings; }
         }
+
+        /// <summary>The panel's size when it is not docked (the base's detached size, SetDetachedSize).</summary>
+        internal System.Drawing.Size PanelSize
+        {
+            set { SetDetachedSize(value); }
+        }
+
+        /// <summary>
+        /// Reads the panel's items once the dock manager's layout is let go (the pass the workspace
+        /// manager skips while the layout is suspended): the base's UpdateItems.
+        /// </summary>
+        internal void UpdateData()
+        {
+            UpdateItems();
+        }
     }
 }

@@ -45,6 +45,7 @@ namespace AdvancedControls
 		public void SetBackColor(System.Drawing.Color color) { BackColor = color; if (contentPanel != null) contentPanel.BackColor = color; }
 		public void SetIsLeftBorderVisible(bool visible) { LeftBorder.Visible = visible; Invalidate(); }
 		public void SetBackgroundColor(System.Drawing.Color color) { SetBackColor(color); }
+		public void __na2947e4386b7e5b26af900c4(System.Drawing.Color color) { SetBackColor(color); }
 		// Whether the content scrolls, and the panel's own double buffering (the content always has it).
 		public Boolean IsScrollable { get { return ContentAutoScroll; } set { ContentAutoScroll = value; } }
 		public void EnableScrollDoubleBuffered(bool enabled) { DoubleBuffered = enabled; }

@@ -1,3 +1,5 @@
+using System;
+using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
@@ -155,5 +157,55 @@ namespace AdvancedControls
 		public void SetMaximumValue(decimal maximum) => Maximum = maximum;
 
 		public void SetMinimumValue(decimal minimum) => Minimum = minimum;
+
+		/// <summary>The value parses and no custom error is set (CorrectValue).</summary>
+		public bool IsCorrectValue() => CorrectValue;
+
+		public bool HasValidValue() => CorrectValue;
+
+		public void AddCorrectValueStateChanged(EventHandler handler) => CorrectValueStateChanged += handler;
+
+		public void SetShowButtons(bool value) => ShowControlButtons = value;
+
+		public bool ShowButtons
+		{
+			get => ShowControlButtons;
+			set => ShowControlButtons = value;
+		}
+
+		public void SetCtrlInc(decimal increment) => CtrlIncrement = increment;
+
+		public void SetAltInc(decimal increment) => AltIncrement = increment;
+
+		public void SetAllowNegative(bool allow) => AllowMinus = allow;
+
+		public decimal GetIncrement() => Increment;
+
+		public int GetVisiblePrecision() => DecimalPlaces;
+
+		public EvenOddMode EvenOdd
+		{
+			get => EvenOddMode;
+			set => EvenOddMode = value;
+		}
+
+		public Color CustomBackColor
+		{
+			get => InnerNumeric.CustomBackColor;
+			set => InnerNumeric.CustomBackColor = value;
+		}
+
+		/// <summary>The inner input, which holds the custom error and shows its tip (SetCustomError,
+		/// ErrorText, RemoveCustomError, SetCustomErrorHeader).</summary>
+		public AdvancedNumeric ErrorTooltip => InnerNumeric;
+
+		public AdvancedNumeric Validator => InnerNumeric;
+
+		public AdvancedNumeric ValidationErrorProvider => InnerNumeric;
+
+		public AdvancedNumeric InputBox => InnerNumeric;
+
+		/// <summary>Whether an invalid value shows the error tip (on unless cleared).</summary>
+		public void SetHasErrorTooltip(bool hasErrorTooltip) => InnerNumeric.HasErrorTooltip = hasErrorTooltip;
 	}
 }

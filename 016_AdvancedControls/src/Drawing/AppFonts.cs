@@ -326,6 +326,24 @@ namespace Drawing
 
 		public Font AttachmentFont() => Font11;
 
+		/// <summary>The live-stream card's start time and channel name (12 px bold, as the card's other rendering sets them).</summary>
+		public Font StreamStartTimeFont() => Font12Bold;
+
+		/// <summary>The live-stream card's title (14 px bold).</summary>
+		public Font StreamTitleFont() => Font14Bold;
+
+		/// <summary>The menu font (MenuFont), as the collapsible panels' headers and the colour buttons take it.</summary>
+		public Font GetMenuFont() => MenuFont;
+
+		/// <summary>The regular text of the rich-text views (the trading ideas list).</summary>
+		public Font RichTextBoxRegularFont() => GetRegularFont();
+
+		/// <summary>The trading idea's agree button (the button font).</summary>
+		public Font AlertsManagerButton_RegularFont() => ButtonFont;
+
+		/// <summary>The idea comment's text: the smaller regular size, as LifeTimeFont and AttachmentFont.</summary>
+		public Font GetRegularFontS2() => Font11;
+
 		public FontFamily GetFontFamily() => DrawingFontFamily;
 
 		public Font FormFont

@@ -39,6 +39,28 @@ namespace ChartStyles
             return new ChartPoint(position, value);
         }
 
+        /// <summary>The bar number of the point (its position), by which patterns order their points.</summary>
+        public int getNo()
+        {
+            return position;
+        }
+
+        private double ratio;
+
+        /// <summary>
+        /// The number a pattern stores at the point: the leg ending here divided by the leg before
+        /// it, printed beside the pattern.
+        /// </summary>
+        public void setPoint(double ratio)
+        {
+            this.ratio = ratio;
+        }
+
+        public double getPoint()
+        {
+            return ratio;
+        }
+
         #region A swing point (pattern and zone drawings)
 
         private double time;

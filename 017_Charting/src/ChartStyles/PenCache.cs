@@ -8,5 +8,13 @@ namespace ChartStyles
     public static class PenCache
     {
         public static Pen GetPen(Color color) { return BrushCache.GetPen(color); }
+
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<(int, float), Pen> widePens = new System.Collections.Concurrent.ConcurrentDictionary<(int, float), Pen>();
+
+        /// <summary>The shared pen of a colour and width.</summary>
+        public static Pen GetPen(Color color, float width)
+        {
+            return widePens.GetOrAdd((color.ToArgb(), width), key => new Pen(Color.FromArgb(key.Item1), key.Item2));
+        }
     }
 }

@@ -17,6 +17,12 @@ using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.util;
 using InstrumentComparer = Charting.InstrumentComparer;
 using static Charting.UtilsNames;
+// The program's message box (its icon and button sets), which the scheme commands report with.
+using MessageWindow = Dialogs.MessageBoxes;
+using MessageIcons = Dialogs.PromptIcon;
+using MessageButtons = Dialogs.PromptButtons;
+// The program's shared settings document, in which the tool's template elements are made.
+using TradingPlatform = Charting.SettingsXmlStore;
 
 namespace ChartTools
 {

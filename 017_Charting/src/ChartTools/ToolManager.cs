@@ -15,7 +15,7 @@ namespace ChartTools
 	/// Process-wide store of drawing tools for all instruments and charts; tools are found by
 	/// DisplayName, while IdNumber is handed out by GetFreeToolIndex.
 	/// </summary>
-	public class ToolManager : __nedcd7f000dc37cd1a53d757a
+	public partial class ToolManager : __nedcd7f000dc37cd1a53d757a
 	{
 		public static ToolManager Instance { get; private set; }
 

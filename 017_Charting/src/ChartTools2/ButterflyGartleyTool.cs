@@ -20,7 +20,7 @@ namespace ChartTools2
     /// Harmonic pattern tool with exactly two anchor points, a four-by-six ratio table and
     /// translucent top and bottom fills.
     /// </summary>
-    public class ButterflyGartleyTool : GrabbableTool, IChartTool
+    public partial class ButterflyGartleyTool : GrabbableTool, IChartTool
     {
         private bool created;
         private double[,] levels;

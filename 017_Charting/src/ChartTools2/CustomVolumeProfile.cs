@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing.Drawing2D;
+using static Charting.CoordinateMapperNames;
 
 namespace ChartTools2
 {
@@ -265,18 +266,18 @@ namespace ChartTools2
             var format = volumeRenderer.Window;
             // Screen Y grows downward, so the highest price gives the smaller screen value;
             // minValue comes from tradeMax and maxValue from tradeMin.
-            double minValue = format.PriceScale.ValueToScreen(volumeRenderer.TransformValue(tradeMax));
-            double maxValue = format.PriceScale.ValueToScreen(volumeRenderer.TransformValue(tradeMin));
+            double minValue = format.Scale.ValueToScreen(volumeRenderer.TransformValue(tradeMax));
+            double maxValue = format.Scale.ValueToScreen(volumeRenderer.TransformValue(tradeMin));
 
-            double delta = volumeRenderer.GetBarScreenHeight(format.PriceScale);
+            double delta = volumeRenderer.GetBarScreenHeight(format.Scale);
 
             // Padding of one bar height each way, e.g. 120 and 200 px with delta 8 become 112 and
             // 208. The decimal round trip stops binary rounding from shifting the edges.
             minValue = (double)((decimal)minValue - (decimal)delta);
             maxValue = (double)((decimal)maxValue + (decimal)delta);
 
-            double minPrice = format.PriceScale.ScreenToValue(minValue);
-            double maxPrice = format.PriceScale.ScreenToValue(maxValue);
+            double minPrice = format.Scale.ScreenToValue(minValue);
+            double maxPrice = format.Scale.ScreenToValue(maxValue);
 
             // Points 0 and 3 take the top price and points 1 and 2 the bottom one.
             points[0][1] = maxPrice;

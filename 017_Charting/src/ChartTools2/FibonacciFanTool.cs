@@ -134,7 +134,9 @@ namespace ChartTools2
         public enum FanDataFormat
         {
             None = 0,
-            Percent = 1
+            Percent = 1,
+            // The fan drawing's name for None: the level captions are left empty.
+            ctEmpty = None
         }
 
         #endregion

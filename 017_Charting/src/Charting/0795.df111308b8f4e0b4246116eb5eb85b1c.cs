@@ -73,7 +73,7 @@ namespace Charting
                         int num2 = window.Settings.TimeScale.IsTwoLine ? (int)(rectangle.Bottom - (double)sizeF.Height) + 5 : (int)(rectangle.Bottom - (double)sizeF.Height);
                         // When the data box is docked at the bottom and reaches the text's left
                         // edge, the text is lifted by the box's height so it is not covered.
-                        if (window.Host.Panels.DataBox.Docked == DataBoxWindow.DockMode.Bottom && window.Host.Panels.DataBox.Bounds.Right >= num1)
+                        if (window.Host.Panels.DataBox.Docked == DockMode.Bottom && window.Host.Panels.DataBox.Bounds.Right >= num1)
                             num2 -= window.Host.Panels.DataBox.Bounds.Height;
                         gr.DrawString(str, timeFont, timeBrush, (float)num1, (float)num2, DrawingTools.StringFormats.NonSpacedStringFormat);
                         gr.ResetClip();

@@ -73,6 +73,7 @@ namespace Charting
         public CashItemSettings CashItemSeriesSettings => this.ScaleSettings;
         public CashItemSettings eki => this.ScaleSettings;
         public CashItemSettings drawData => this.ScaleSettings;
+        public CashItemSettings CashSettings => this.ScaleSettings;
 
         #endregion
 

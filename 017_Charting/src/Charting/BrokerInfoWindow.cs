@@ -31,7 +31,7 @@ namespace Charting
             }
         }
 
-        public DataBoxWindow.DockMode Dock
+        public DockMode Dock
         {
             get
             {
@@ -43,7 +43,7 @@ namespace Charting
         {
             // The box starts in dock mode 3; GetDockedCorrection only adds an offset when both
             // boxes share mode 1 or 2.
-            csj = (DataBoxWindow.DockMode)3;
+            csj = (DockMode)3;
             // The initial position sits one pixel right of the window origin and 15 pixels below
             // the top correction.
             csb.Location = new Point(window.fhe + 1, window.fhf + GetTopCorrection() + 15);
@@ -92,7 +92,7 @@ namespace Charting
             {
                 return 1;
             }
-            if ((dataBox.Docked == (DataBoxWindow.DockMode)2 && Dock == (DataBoxWindow.DockMode)2) || (dataBox.Docked == (DataBoxWindow.DockMode)1 && Dock == (DataBoxWindow.DockMode)1))
+            if ((dataBox.Docked == (DockMode)2 && Dock == (DockMode)2) || (dataBox.Docked == (DockMode)1 && Dock == (DockMode)1))
             {
                 return dataBox.csb.Height + 1;
             }

@@ -14,6 +14,8 @@ using CreationMode = ChartTools.CreationMode;
 using DrawingState = ChartTools.DrawingState;
 using SnapModeFactory = Charting.SnapBehaviorFactory;
 using DataProcessor = Charting.ChartActionProcessor;
+// The drawing that edits its text in a control laid over the chart (a double click opens it).
+using ToolControl = App.Drawing.TextTool;
 
 namespace Charting
 {

@@ -18,6 +18,10 @@ namespace Charting
         public double fhk => BarSpacing;
         /// <summary>The window's screen-to-data conversion (the angle drawings' name).</summary>
         public ICoordinateMapper chartBlockSelected => Converter;
+        /// <summary>The window's screen-to-data conversion (the volume profile drawing's name).</summary>
+        public ICoordinateMapper CoordinatesConverter => Converter;
+        /// <summary>The height of the window's area, in pixels.</summary>
+        public int Height => ClientRectangle.Height;
         /// <summary>The area the chart is drawn in.</summary>
         public System.Drawing.Rectangle ChartRectangle => ClientRectangle;
         /// <summary>A data box is shown over the window.</summary>

@@ -25,6 +25,7 @@ namespace Charting
         public static double PixelFromData(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double getYFromDouble(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double ToScreen(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
+        public static double ToPixelY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double ConvertYValueToScreenCoordinate(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double __n79042287831d5148e29f7352(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double __n9dd91b6912be1d1c806036ce(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
@@ -45,6 +46,7 @@ namespace Charting
         #region y to value
 
         public static double YToPrice(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
+        public static double ScreenToValue(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double YToValue(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double PixelToPrice(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
         public static double PointToPrice(this ICoordinateMapper m, double y) { return m.PriceToPixel(y); }
@@ -63,6 +65,7 @@ namespace Charting
 
         public static double TimeToX(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
         public static double TimeToScreen(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
+        public static double ToPixelX(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
         public static double GetScreenX(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
         public static double ValueToX(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
         public static double GetX(this ICoordinateMapper m, decimal time, RenderSettings settings = null) { return m.TimeToPixel(time, settings); }
@@ -107,6 +110,20 @@ namespace Charting
 
         public static double IndexToX(this ICoordinateMapper m, int index) { return m.BarIndexToPixel(index); }
         public static double barToPixel(this ICoordinateMapper m, int index) { return m.BarIndexToPixel(index); }
+
+        /// <summary>
+        /// A fractional bar position to x: between the x of the bar before and the bar after, in
+        /// proportion (the settings argument is the time conversion's, unused for bar positions).
+        /// </summary>
+        public static double barToPixel(this ICoordinateMapper m, decimal position, RenderSettings settings)
+        {
+            int bar = (int)Math.Floor(position);
+            double x = m.BarIndexToPixel(bar);
+            decimal fraction = position - bar;
+            if (fraction == 0m)
+                return x;
+            return x + (m.BarIndexToPixel(bar + 1) - x) * (double)fraction;
+        }
 
         /// <summary>
         /// The bar index under an x: the time there mapped to its bar.

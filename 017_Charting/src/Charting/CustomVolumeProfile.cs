@@ -15,7 +15,7 @@ namespace Charting
     /// Volume profile drawn over a user-selected chart area rather than the whole visible range;
     /// refreshes itself whenever the chart finishes loading history.
     /// </summary>
-    public class CustomVolumeProfile : VolumeProfileRenderer
+    public partial class CustomVolumeProfile : VolumeProfileRenderer
     {
         /// <summary>
         /// Static, so loads from every instance of this renderer are serialised, not only loads of

@@ -64,18 +64,18 @@ namespace Charting
         public abstract Color Color { get; protected set; }
 
         /// <summary>
-        /// The selector form is shared. Its size is read first so the renderer can place it; the
+        /// The selector form is the program's shared colour picker (AdvancedControls.PickerHost). Its size is read first so the renderer can place it; the
         /// chosen colour comes back through the callback.
         /// </summary>
         public override void ProcessAction()
         {
-            ColorSelector.SelectColorCallback callback = HandleSelectedColor;
-            var selectorSize = ((System.Windows.Forms.Form)ColorSelector.ColorSelectorForm.GetInstance()).Size;
+            AdvancedControls.ColorChangedHandler callback = HandleSelectedColor;
+            var selectorSize = ((System.Windows.Forms.Form)AdvancedControls.PickerHost.Instance).Size;
             var showLocation = renderer.GetLastLocation(selectorSize);
-            ((ColorSelector.IColorSelector)ColorSelector.ColorSelectorForm.GetInstance()).ShowForm(showLocation, new ColorSelector.SelectorParams
+            AdvancedControls.PickerHost.Instance.ShowForm(showLocation, new AdvancedControls.ColorEntry
             {
-                SelectedColor = Color,
-                Callback = callback
+                SampledColor = Color,
+                Owner = callback
             });
         }
 

@@ -11,6 +11,8 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using DataProcessor = Charting.ChartActionProcessor;
+// The window's value/screen conversion the profile measures its bars with (window.Scale).
+using ChartScale = Charting.ICoordinateMapper;
 
 namespace Charting
 {

@@ -166,6 +166,21 @@ namespace TooltipTypes
             ToolTipForm.Instance.HideTip();
         }
 
+        public void ShowText(Control control, string text, bool showImmediate, bool forceShow)
+        {
+            SetToolTip(control, text, showImmediate, forceShow);
+        }
+
+        public void ClearText(Control control)
+        {
+            RemoveTooltip(control);
+        }
+
+        public void Hide()
+        {
+            ClearPending();
+        }
+
         #endregion
     }
 }

@@ -54,5 +54,11 @@ namespace Accounts2
         List<Account> GetAccounts(bool addMAM, bool addLinked, bool addSpread);
         Account GetByAccountLogin(string login);
         Account GetAccountByLogin(string login);
+
+        /// <summary>The names the panels use: the account of a login, the accounts list, how many there are.</summary>
+        Account FindByLogin(string login);
+        List<Account> GetAccountList(bool addMAM, bool addLinked, bool addSpread);
+        int GetAccountCount();
+        bool HasMultipleAccounts();
     }
 }

@@ -516,6 +516,10 @@ namespace Accounts2
         /// </summary>
         public Account GetByAccountLogin(string login) => GetAccounts().Find(a => a.AccountLogin == login);
         public Account GetAccountByLogin(string login) => GetByAccountLogin(login);
+        public Account FindByLogin(string login) => GetByAccountLogin(login);
+        public List<Account> GetAccountList(bool addMAM, bool addLinked, bool addSpread) => GetAccounts(addMAM, addLinked, addSpread);
+        public int GetAccountCount() => AccountCount;
+        public bool HasMultipleAccounts() => AccountCount > 1;
 
         public List<Account> GetFilteredAccounts(bool addMAM = true, bool addLinked = true, bool addSpread = false)
         {

@@ -130,6 +130,20 @@ namespace Charting
 		public bool IsEntitled(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool isFunctionAllowed(string name) { return this.IsFunctionAllowed(name); }
 		public bool isFunctionAllowed(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool IsGranted(string name) { return this.IsFunctionAllowed(name); }
+		public bool IsFlagSet(string name) { return this.IsFunctionAllowed(name); }
+		public bool IsFunctionActive(string name) { return this.IsFunctionAllowed(name); }
+		public bool IsServerFunctionAllowed(string name) { return this.IsFunctionAllowed(name); }
+		public bool IsServerOptionEnabled(string name) { return this.IsFunctionAllowed(name); }
+		public bool CheckAccess(string name) { return this.IsFunctionAllowed(name); }
+		public bool CheckAccountAccess(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool UserInfo(string name) { return this.IsFunctionAllowed(name); }
+		public bool Exists(string name) { return this.IsFunctionAllowed(name); }
+		public bool SupportDependencyFunction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool GetFunctionFlag(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool __n9d581b699a5ab479f645985c(string name) { return this.IsFunctionAllowed(name); }
+		/// <summary>A company rule that switches something off (e.g. FUNCTION_CLOSE_POSITIONS_DISABLE) is set.</summary>
+		public bool isCompanyFunctionDisable(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		/// <summary>A panel the user may open (its FUNCTION_ right).</summary>
 		public bool hasRightPanel(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		/// <summary>A module the server enables for the user (its feature flag).</summary>
@@ -278,6 +292,10 @@ namespace Charting
 		public User GetCurrentUser() { return this.Manager?.CurrentUser; }
 		public User User { get { return this.GetCurrentUser(); } }
 		public User getUser() { return this.GetCurrentUser(); }
+		/// <summary>The logged-in user (his PrimaryAccount and Accounts), as the positions and copy-trading panels reach him.</summary>
+		public User __n5de8853def396fb0010a140a() { return this.GetCurrentUser(); }
+		/// <summary>The account data is ready (IsReady): the panels load nothing before.</summary>
+		public bool __nc5ef53ce921c47719b9780a4() { return this.IsReady; }
 
 		/// <summary>
 		/// The manager raises the session's events (orders, accounts, messages).

@@ -5,7 +5,7 @@ using System.Xml;
 
 namespace OrderTypes
 {
-	public class Alert : ICloneable
+	public partial class Alert : ICloneable
 	{
 		public enum ExecuteStateKind
 		{

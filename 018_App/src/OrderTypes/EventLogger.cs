@@ -19,7 +19,7 @@ using SimpleCallback = Trading.Orders.NotifyHandler;
 
 namespace OrderTypes
 {
-    public class LogEntry
+    public partial class LogEntry
     {
         public string Id
         {

@@ -62,6 +62,10 @@ namespace TradeHistory
 		public IAccountRepository GetAccounts() { return AccountCache; }
 		public IAccountRepository Accounts() { return AccountCache; }
 		public IAccountRepository accounts() { return AccountCache; }
+		public IAccountRepository GetAccountCache() { return AccountCache; }
+
+		/// <summary>The block transfer has finished (IsReady).</summary>
+		public bool IsLoaded() { return IsReady; }
 		public IAccountRepository GetAccountData() { return AccountCache; }
 
 		public IRouteProvider GetRoutes() { return RouteCache; }

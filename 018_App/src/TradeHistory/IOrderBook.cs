@@ -18,6 +18,9 @@ namespace TradeHistory
 		List<ProtectiveOrder> GetAllOrders(bool addSLTP);
 		List<ProtectiveOrder> Orders { get; }
 		List<ProtectiveOrder> GetActiveOrders();
+		/// <summary>The working orders (= Orders), and with or without their SL/TP orders (= GetAllOrders).</summary>
+		List<ProtectiveOrder> GetOrders();
+		List<ProtectiveOrder> GetOrders(bool addSLTP);
 		ProtectiveOrder FindOrder(string id);
 		ProtectiveOrder GetOrderById(string id);
 		Position2 FindPosition(string key);

@@ -38,6 +38,10 @@ namespace TradeHistory
 
 		public List<ProtectiveOrder> Orders => Books.SelectMany(b => b.Orders).ToList();
 
+		public List<ProtectiveOrder> GetOrders() => Orders;
+
+		public List<ProtectiveOrder> GetOrders(bool addSLTP) => GetAllOrders(addSLTP);
+
 		public List<ProtectiveOrder> GetActiveOrders() => Books.SelectMany(b => b.GetActiveOrders()).ToList();
 
 		public ProtectiveOrder FindOrder(string id) => First(b => b.FindOrder(id));

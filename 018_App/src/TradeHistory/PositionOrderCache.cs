@@ -2642,6 +2642,8 @@ namespace TradeHistory
     public int PositionCount => this.PositionCount2;
 
     public List<ProtectiveOrder> GetAllOrders(bool addSLTP) => this.GetWorkingOrders(addSLTP);
+    public List<ProtectiveOrder> GetOrders() => this.Orders;
+    public List<ProtectiveOrder> GetOrders(bool addSLTP) => this.GetAllOrders(addSLTP);
 
     public Position2 FindPositionById(string posId) => this.FindAnyPosition(posId);
 

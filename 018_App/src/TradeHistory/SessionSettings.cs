@@ -177,6 +177,9 @@ namespace TradeHistory
 			return this.ToLocalTime(new DateTime(com.TalnoNor.Trading.util.Utils.tomilliseconds(unixMilliseconds), DateTimeKind.Utc), dc);
 		}
 
+		/// <summary>A UTC time the model already holds as a DateTime, as the user sees it (= ToLocalTime).</summary>
+		public DateTime FromUnixTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+
 		#endregion
 
 		#region favourites

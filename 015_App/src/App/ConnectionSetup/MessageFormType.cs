@@ -8,6 +8,9 @@ namespace App.ConnectionSetup
     {
         Information,
         Message,
-        Notification
+        Notification,
+
+        /// <summary>The kind a message takes when none is named (ConfirmationScreen.ShowMessage's default).</summary>
+        Default = Information
     }
 }

@@ -20,5 +20,20 @@ namespace App.LiveStreams
 		{
 			get { return HasSavedSettings; }
 		}
+
+		/// <summary>The panel's size when it is not docked (the base's detached size, SetDetachedSize).</summary>
+		internal System.Drawing.Size PopupSize
+		{
+			set { SetDetachedSize(value); }
+		}
+
+		/// <summary>
+		/// Reads the panel's items once the dock manager's layout is let go (the pass the workspace
+		/// manager skips while the layout is suspended): the base's UpdateItems.
+		/// </summary>
+		internal void AfterWorkspaceFormPopupResize()
+		{
+			UpdateItems();
+		}
 	}
 }

@@ -20,6 +20,27 @@ namespace App.Runtime {
         public SolidBrush LoggedUserBrush() { return loggedUserBrush; }
         public SolidBrush DefaultUserBrush() { return notOwnerUserBrush; }
 
+        private SolidBrush separatorBrush;
+
+        /// <summary>A separator drawn as a filled band, in the colour of SeparatorPen().</summary>
+        public SolidBrush SeparatorBrush() { return separatorBrush; }
+        public SolidBrush GetSeparatorBrush() { return separatorBrush; }
+        public Pen GetSeparatorPen() { return ToolStripSeparatorPen; }
+
+        /// <summary>The two lines of a window separator, the dark one above the light one.</summary>
+        public Pen SeparatorDarkPen() { return WindowSeparatorTopPen; }
+        public Pen SeparatorLightPen() { return WindowSeparatorBottomPen; }
+
+        public Pen GetBorderPen() { return WindowBorderDefaultPen; }
+
+        /// <summary>The text of an empty view's message (the plain label text).</summary>
+        public SolidBrush WindowText() { return LabelForeBrush; }
+
+        /// <summary>The connection states' colours.</summary>
+        public SolidBrush GetConnectedBrush() { return ConnectionStatusConnectedBrush; }
+        public SolidBrush GetDisconnectedBrush() { return ConnectionStatusDisconnectedBrush; }
+        public SolidBrush GetReconnectingBrush() { return ConnectionStatusReconnectingBrush; }
+
         /// <summary>An input's border while focused (active), and while its value is in error.</summary>
         public Pen GetFocusPen() { return InputBorderActivePen; }
         public Pen GetFocusBorderPen() { return InputBorderActivePen; }
@@ -40,5 +61,18 @@ namespace App.Runtime {
         public SolidBrush GetBarBrush() { return DataBarBackBrush; }
         public SolidBrush GetBarTextBrush() { return DataBarText1Brush; }
         public SolidBrush GetBarTextOutlineBrush() { return DataBarText2Brush; }
+
+        /// <summary>The text of a grid cell in graph view, drawn where its sparkline has too few points
+        /// (the text brush of the same grid's bar view).</summary>
+        public SolidBrush GetSparklineTextBrush() { return DataBarText1Brush; }
+
+        /// <summary>The text of the heatmap's empty-state messages: the plain label text (the older
+        /// heatmap area draws the same messages with the plain text brush).</summary>
+        public SolidBrush FilterGoColor() { return LabelForeBrush; }
+
+        /// <summary>The footer band of a panel and its two top lines, as a form's confirm area draws them.</summary>
+        public SolidBrush GetFooterBrush() { return WindowConfirmAreaBackgroundBrush; }
+        public Pen GetFooterTopPen() { return WindowSeparatorConfirmTopPen; }
+        public Pen GetFooterShadowPen() { return WindowSeparatorConfirmBottomPen; }
     }
 }

@@ -3179,6 +3179,7 @@ namespace App.Runtime {
             this.EntitlementProgressBarUnselectedBorderPen = new Pen(this.EntitlementProgressBarUnselectedBorderBrush);
             this.loggedUserBrush = new SolidBrush(colors.AccountLookupLoggedColor);
             this.notOwnerUserBrush = new SolidBrush(colors.AccountLookupNotOwnerColor);
+            this.separatorBrush = new SolidBrush(colors.ToolStripSeparatorColor);
         }
 
         /// <summary>

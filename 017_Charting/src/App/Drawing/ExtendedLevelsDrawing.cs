@@ -5,6 +5,8 @@ using System.Xml.Serialization;
 using ChartTools;
 using Charting;
 using ChartTools2;
+// What the fan's level captions show (ctEmpty: none).
+using ConeText = ChartTools2.FibonacciFanTool.FanDataFormat;
 
 using LorbeVik.Cache.Instruments;
 using System.Drawing.Imaging;
@@ -170,7 +172,7 @@ namespace App.Drawing {
 							using (SolidBrush tbr = new SolidBrush(clr.CaptionFontColor))
 							{
 								BilletRects[i] =
-									ChartDrawing.DrawRotatedText(
+									DrawRotatedText(
 										gr, szText, clr.CaptionFont, new Point(tx_bX - (int)strsz.Width - 8, Convert.ToInt32(mY)));
 							}
 						}

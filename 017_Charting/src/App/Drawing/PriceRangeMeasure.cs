@@ -7,6 +7,8 @@ using App.Drawing;
 using ChartTools;
 using Charting;
 using ChartTools2;
+// What the pattern's price labels show.
+using PriceLabelMode = ChartTools2.AbcPatternTool.DataFormat;
 
 namespace App.Drawing
 {
@@ -102,9 +104,9 @@ namespace App.Drawing
                 if (ScreenPoints[2][0] == ScreenPoints[1][0] && ScreenPoints[2][1] == ScreenPoints[1][1])
                 {
                     // Change coordinates
-                    Tool.DataPoints[0][0] = ww.Converter.XToTime(ScreenPoints[0][0]);
-                    Tool.DataPoints[1][0] = ww.Converter.XToTime(ScreenPoints[1][0]);
-                    Tool.DataPoints[2][0] = ww.Converter.XToTime(ScreenPoints[2][0]);
+                    Tool.DataPoints[0][0] = (double)ww.Converter.XToTime(ScreenPoints[0][0]);
+                    Tool.DataPoints[1][0] = (double)ww.Converter.XToTime(ScreenPoints[1][0]);
+                    Tool.DataPoints[2][0] = (double)ww.Converter.XToTime(ScreenPoints[2][0]);
 
                     switch (param.ChartInfo.PriceScale.DataMode)
                     {
@@ -352,7 +354,9 @@ namespace App.Drawing
 
         public Point[] DrawPoints { get; set; }
         public DrawParams LastParams { get; set; }
-        public double LevelEnd { get; set; }
+        public int LevelEnd { get; set; }
+        /// <summary>The two price labels' rectangles, as last drawn.</summary>
+        public Rectangle[] LabelRects { get; } = new Rectangle[2];
 
         #endregion
     }

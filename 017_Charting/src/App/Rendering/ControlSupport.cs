@@ -14,6 +14,11 @@ namespace App.Rendering
     using com.TalnoNor.Trading.controls.AdvancedStyle;
     using com.TalnoNor.Trading;
     using com.TalnoNor.Trading.util;
+    // The theme the cursors and combo lines are drawn from: the program's context (its CurrentTheme).
+    using ThemeProvider = global::AppContext2;
+    // The chart log the render thread writes to.
+    using Log = global::ChartServices.ChartLogger;
+    using LogLevel = global::OrderTypes.QuoteField2;
 
     /// <summary>
     /// Caches theme bitmaps converted to cursors, keyed by resource namespace plus name, so each
@@ -653,7 +658,7 @@ namespace App.Rendering
 
     public static class MenuItemExtensions
     {
-        public static void ApplyPermission(this System.Windows.Forms.ToolStripMenuItem toolStripItem, Gateway.MethodAllowedResponse allowedResponce)
+        public static void ApplyPermission(this System.Windows.Forms.ToolStripMenuItem toolStripItem, TradeHistory.TradeAccessResultSet allowedResponce)
         {
             if (toolStripItem != null)
             {
@@ -681,7 +686,7 @@ namespace App.Rendering
             }
         }
 
-        public static void ApplyPermission(this System.Windows.Forms.ToolStripMenuItem toolStripItem, Gateway.MethodNotAllowedResponse allowedResponce)
+        public static void ApplyPermission(this System.Windows.Forms.ToolStripMenuItem toolStripItem, TradeHistory.TradeAccessResult allowedResponce)
         {
             if (toolStripItem != null)
             {

@@ -10,7 +10,7 @@ namespace Trading.Orders
     /// Lot size, lot step and min and max order quantity rules, plus the localized messages shown
     /// when a quantity breaks them.
     /// </summary>
-    public static class LotLimits
+    public static partial class LotLimits
     {
         public static string WrongMinValue { get { return bq.Localizer.aaqt("general.trading.qtyLessMinValue"); } }
         public static string QtyMoreMaxValueMessage { get { return bq.Localizer.aaqt("general.trading.qtyMoreMaxValue"); } }

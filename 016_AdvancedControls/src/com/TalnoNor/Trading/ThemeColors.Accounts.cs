@@ -32,6 +32,9 @@ public partial class ThemeColors
     private Color? _tradingIdeasCarouselBackColor_Client;
     public Color TradingIdeasCarouselBackColor_Client { get => _tradingIdeasCarouselBackColor_Client ?? TradingIdeas_ClientBackColor; set => _tradingIdeasCarouselBackColor_Client = value; }
 
+    private Color? _accountDetailsWidget_ForegroundColor;
+    public Color AccountDetailsWidget_ForegroundColor { get => _accountDetailsWidget_ForegroundColor ?? AccountDetailsWidget_ItemForegroundColor; set => _accountDetailsWidget_ForegroundColor = value; }
+
     public Color AccountDetailsWidget_DemoColor { get; set; }
 
     public Color AccountDetailsWidget_LiveColor { get; set; }

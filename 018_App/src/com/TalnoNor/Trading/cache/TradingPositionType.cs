@@ -8,6 +8,10 @@ namespace com.TalnoNor.Trading.cache
         MultyPosition,
         OnePosition,
         MultyPositionPerSide,
-        NotPositionByFIFO
+        NotPositionByFIFO,
+
+        /// <summary>The position strip's names: one net position, or several (hedged) positions.</summary>
+        Netting = OnePosition,
+        Hedging = MultyPosition
     }
 }

@@ -250,6 +250,11 @@ namespace com.TalnoNor.Trading.util
         public static void ReportError(Exception e) { Utils.LogException(e, null); }
         public static void ReportError(Exception e, string comment) { Utils.LogException(e, comment); }
         public static void ReportError(string text) { Utils.LogError(text); }
+        public static void OnException(Exception e) { Utils.LogException(e, null); }
+        public static void ErrorAsync(Exception e) { Utils.LogException(e, null); }
+        public static void ErrorAsync(string text) { Utils.LogError(text); }
+        public static void WriteLine(string text) { Utils.Log(text); }
+        public static void Dump(string text) { Utils.DebugPrint(text); }
 
         /// <summary>
         /// Debug lines: written only while debug logging is on.

@@ -53,6 +53,10 @@ namespace com.TalnoNor.Trading.util
 
         public static int GetPrecision(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
 
+        public static int Roundd(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
+
+        public static int __n5d9c1d2cf46aaad8fd238749(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
+
         /// <summary>
         /// The confirmation settings under the names the orders and positions panels pass by ref to
         /// their "do not ask again" check boxes: cancelling orders, reversing positions.

@@ -1189,7 +1189,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         private void CorrectValueChanged()
         {
           
-            if (!correctValue)
+            if (!correctValue && HasErrorTooltip)
             {
                 // The custom header and custom text take priority over the defaults and the parse
                 // error text.
@@ -1207,6 +1207,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             StateChanged?.Invoke(this, EventArgs.Empty);
         }
         public event EventHandler CorrectValueStateChanged;
+
+        /// <summary>Whether an invalid value shows the error tip.</summary>
+        public bool HasErrorTooltip { get; set; } = true;
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {

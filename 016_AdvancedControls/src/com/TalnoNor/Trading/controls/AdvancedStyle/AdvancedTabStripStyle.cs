@@ -13,6 +13,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 		EvoCode,
 		StandardBottom,
 		DynProperty,
-		Products
+		Products,
+		/// <summary>A tab strip inside a panel: the standard strip.</summary>
+		Panel = Standard
 	}
 }

@@ -16,6 +16,10 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
 		// The button images of AdvancedDateTimePicker: Standard is the plain single picker.
 		Standard = Single,
-		NoImages
+		NoImages,
+
+		// The IPO calendar's names: one day, and both ends.
+		Date = Single,
+		DateRange = Range
 	}
 }

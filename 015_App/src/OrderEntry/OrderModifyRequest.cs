@@ -1,0 +1,136 @@
+using System;
+using System.Collections;
+using System.Threading.Tasks;
+using App.Messages;
+using Charting;
+using Connections;
+using Execution;
+using OrderTypes;
+using com.TalnoNor.Trading.util;
+
+namespace OrderEntry
+{
+    /// <summary>
+    /// A change to one order or position as the modify panels and the chart send it: the session's
+    /// modification data (OrderTypes.ModifyOrderData, the field layout of the modify message: Price
+    /// holds the quantity, StopPrice the order price, LimitPrice the stop-limit price, Priority the
+    /// order type, Notes the order it is bound to, ValidFrom the expiry) under the setter names the
+    /// callers use, sent as a ModifyOrderMessage through the account's order executor.
+    /// </summary>
+    public class OrderModifyRequest : ModifyOrderData
+    {
+        private SlTpHolder slTp;
+        private bool byGroup;
+        private bool pammGroup;
+        private bool close;
+        private bool showConfirmation = true;
+        private bool? slOvernightExecution;
+        private bool? tpOvernightExecution;
+        private bool overnight;
+        private bool allowOtherTrading;
+        private bool slAllowOtherTrading;
+        private bool tpAllowOtherTrading;
+        private double? triggerPrice;
+
+        public OrderModifyRequest(PositionBase position, PlacedFrom placedFrom)
+            : base(position, (ActiveTradeManager.PlacedFrom)(int)placedFrom)
+        {
+        }
+
+        /// <summary>A change made from the modify panel, for the position's whole account group or for it alone.</summary>
+        public OrderModifyRequest(PositionBase position, bool isGroupModify)
+            : base(position, (ActiveTradeManager.PlacedFrom)(int)com.TalnoNor.Trading.util.PlacedFrom.OTHER)
+        {
+            byGroup = isGroupModify;
+        }
+
+        /// <summary>Told true while the change is being sent and false when it is done.</summary>
+        public Action<bool> BlockHandler { get; set; }
+
+        /// <summary>Told the server's answer (set to null where the caller reads the answer itself).</summary>
+        public ResultCallback Callback { get; set; }
+
+        public CancelRequest CancelRequest { get; set; }
+
+        /// <summary>The stop loss and take profit to apply with the change (sent as the message's execution style).</summary>
+        public SlTpHolder SlTpHolder
+        {
+            get { return slTp; }
+            set
+            {
+                slTp = value;
+                ExecutionStyle = value?.ToTriggerState();
+            }
+        }
+
+        /// <summary>The order type's parameters sent with the change.</summary>
+        public ArrayList AdvancedParams { get { return AdvancedParameters; } set { AdvancedParameters = value; } }
+
+        /// <summary>The stop loss and take profit under the scalper's name (its legs may be edited in place before sending).</summary>
+        public SlTpHolder SlTp { get { return SlTpHolder; } set { SlTpHolder = value; } }
+
+        public PositionBase GetOrder() => Position;
+
+        public void SetOrderType(int orderType) { Priority = orderType; }
+        public int GetOrderType() => Priority;
+
+        public void SetQuantity(double quantity) { Price = quantity; }
+        public void SetPrice(double price) { StopPrice = price; }
+        public void SetOpenPrice(double price) { StopPrice = price; }
+        public void SetStopPrice(double price) { LimitPrice = price; }
+        public void SetLimitPrice(double price) { LimitPrice = price; }
+        public void SetTimeInForce(int tif) { TimeInForce = tif; }
+        public void SetExpireTime(DateTime time) { ValidFrom = time; }
+        public void SetProductType(com.TalnoNor.Trading.cache.ProductType productType) { ProductType = productType; }
+        public void SetBindTo(string orderId) { Notes = string.IsNullOrEmpty(orderId) ? "-1" : orderId; }
+
+        /// <summary>A trailing stop's distance in ticks; its price where the caller has it (SetTrailingPrice).</summary>
+        public void SetTrailingOffset(double offset) { TrailingStop = offset; }
+        public double GetTrailingDistance() => TrailingStop ?? 0d;
+        public void SetTrailingPrice(double price) { RealTrailingPrice = price; }
+
+        public void SetPowerOfAttorney(string id) { PowerOfAttorney = id; }
+        public void SetPowerOfAttorneyID(string id) { PowerOfAttorney = id; }
+        public void SetReceivedBy(int brokerId) { ReceivedBy = brokerId; }
+
+        public void SetByGroup(bool value) { byGroup = value; }
+        public void SetPammGroup(bool value) { pammGroup = value; }
+        public void SetClose(bool value) { close = value; }
+        public void SetShowConfirmation(bool value) { showConfirmation = value; }
+        public void SetRequiresConfirmation(bool value) { showConfirmation = value; }
+        public void SetSlOvernightExecution(bool? value) { slOvernightExecution = value; }
+        public void SetTpOvernightExecution(bool? value) { tpOvernightExecution = value; }
+        public void SetOvernight(bool value) { overnight = value; }
+        public void SetAllowOtherTrading(bool value) { allowOtherTrading = value; }
+        public void SetSlAllowOtherTrading(bool value) { slAllowOtherTrading = value; }
+        public void SetTpAllowOtherTrading(bool value) { tpAllowOtherTrading = value; }
+        public void SetTriggerPrice(double? value) { triggerPrice = value; }
+
+        /// <summary>
+        /// Sends the change (ModifyOrderMessage through the account's order executor) and gives the
+        /// server's answer text; an empty text when the position has no account to send through.
+        /// </summary>
+        public Task<string> SendAsync()
+        {
+            var connection = Position?.Account?.DataCache?.ConnectionManager;
+            if (connection == null)
+                return Task.FromResult(string.Empty);
+            if (slTp != null)
+                ExecutionStyle = slTp.ToTriggerState();
+            BlockHandler?.Invoke(true);
+            try
+            {
+                OrderResult result = connection.ReplaceOrder(new ModifyOrderMessage(this));
+                Callback?.Invoke(result);
+                return Task.FromResult(result?.Message ?? string.Empty);
+            }
+            finally
+            {
+                BlockHandler?.Invoke(false);
+            }
+        }
+
+        /// <summary>Sends the change and gives the server's answer text (SendAsync, which completes at once).</summary>
+        public string SendAndWaitForResponse() => SendAsync().Result;
+    }
+}

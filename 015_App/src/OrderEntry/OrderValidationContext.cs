@@ -1,0 +1,83 @@
+using System.Collections;
+using com.TalnoNor.Trading.cache;
+using OrderTypes;
+
+namespace OrderEntry
+{
+    /// <summary>
+    /// What an order entry tells an order type when it asks whether the type may run, builds its
+    /// parameters or prices it: the order type's own context (018's OrderDetails, which the order
+    /// types read) under the entries' names, plus the entry's panel state. The order types read
+    /// the instrument as Request, the account as TradingAccount, the side (10000 buy, 10001 sell)
+    /// as Quantity, the parameter list as Legs, the session-time check as IsVisible and a group
+    /// modification as IsEnabled; the entries set them as Instrument/Symbol, Account, Side/Operation,
+    /// AdvancedParams/Properties, CheckSession/CheckSessionTiming and IsByGroup.
+    /// </summary>
+    public class OrderValidationContext : OrderDetails
+    {
+        private decimal quantity;
+        private double? lot;
+        private bool isNewOrder = true;
+        private bool canShowLimits;
+        private bool canShowSltp;
+        private bool canShowMob;
+        private bool canShowSo;
+        private bool canShowEoto;
+        private bool isStandardSymbol;
+        private bool protectedOrdersMode;
+        private bool quantityLocked;
+        private bool advancedQuantityVisible;
+        private bool advancedPriceVisible;
+        private bool priceLocked;
+        private bool careModeEnabled;
+        private OrderEntryPanelKind panelKind;
+
+        public IInstrument Instrument { get { return Request; } set { Request = value; } }
+        public new IInstrument Symbol { get { return Request; } set { Request = value; } }
+        public IInstrument FInstrument { get { return Request; } set { Request = value; } }
+
+        public Account Account { get { return TradingAccount; } set { TradingAccount = value; } }
+        public Account FAccount { get { return TradingAccount; } set { TradingAccount = value; } }
+
+        public int Side { get { return base.Quantity; } set { base.Quantity = value; } }
+        public int Operation { get { return base.Quantity; } set { base.Quantity = value; } }
+
+        public ArrayList AdvancedParams { get { return Legs; } set { Legs = value; } }
+        public ArrayList AdvancedParameters { get { return Legs; } set { Legs = value; } }
+        public ArrayList Properties { get { return Legs; } set { Legs = value; } }
+
+        /// <summary>Whether the instrument's trading session is checked too (the order type's checkSession).</summary>
+        public bool CheckSession { get { return IsVisible; } set { IsVisible = value; } }
+        public bool CheckSessionTiming { get { return IsVisible; } set { IsVisible = value; } }
+
+        /// <summary>The order is modified for a whole account group.</summary>
+        public bool IsByGroup { get { return IsEnabled; } set { IsEnabled = value; } }
+
+        /// <summary>The quantity (or, for the entry's price fields, the value) entered.</summary>
+        public new decimal Quantity { get { return quantity; } set { quantity = value; } }
+
+        /// <summary>A new order rather than a modification.</summary>
+        public bool IsNewOrder { get { return isNewOrder; } set { isNewOrder = value; } }
+
+        public double? Lot => lot;
+        public OrderEntryPanelKind PanelKind => panelKind;
+
+        // The entry's panel state, as the entries hand it over.
+        public void SetLot(double? value) { lot = value; }
+        public void SetCanShowLimits(bool value) { canShowLimits = value; }
+        public void SetCanShowSLTP(bool value) { canShowSltp = value; }
+        public void SetCanShowMOB(bool value) { canShowMob = value; }
+        public void SetCanShowSO(bool value) { canShowSo = value; }
+        public void SetCanShowEOTO(bool value) { canShowEoto = value; }
+        public void SetIsStandardSymbol(bool value) { isStandardSymbol = value; }
+        public void SetProtectedOrdersMode(bool value) { protectedOrdersMode = value; }
+        public void SetQuantityLocked(bool value) { quantityLocked = value; }
+        public void SetAdvancedQuantityVisible(bool value) { advancedQuantityVisible = value; }
+        public void SetAdvancedPriceVisible(bool value) { advancedPriceVisible = value; }
+        public void SetPriceLocked(bool value) { priceLocked = value; }
+        public void SetCareModeEnabled(bool value) { careModeEnabled = value; }
+        public void SetOrderEntryPanelType(OrderEntryPanelKind value) { panelKind = value; }
+        public void SetPanelType(OrderEntryPanelKind value) { panelKind = value; }
+        public void SetPanelKind(OrderEntryPanelKind value) { panelKind = value; }
+    }
+}

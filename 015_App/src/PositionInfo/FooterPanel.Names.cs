@@ -1,0 +1,21 @@
+namespace PositionInfo
+{
+	/// <summary>
+	/// What the depth table calls on its footer: the instrument whose position it shows (= DisplayMode), and
+	/// UpdateValues on each quote and refresh tick: the figures are worked out again and drawn.
+	/// </summary>
+	public partial class FooterPanel
+	{
+		public GAIB Instrument
+		{
+			get { return DisplayMode; }
+			set { DisplayMode = value; }
+		}
+
+		public void UpdateValues()
+		{
+			ResetState();
+			RequestRedraw();
+		}
+	}
+}

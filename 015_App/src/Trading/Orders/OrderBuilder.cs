@@ -1,0 +1,288 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Charting;
+using Execution;
+using HistoryRequests2;
+using LorbeVik.Cache.Instruments;
+using TradeHistory;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+using GroupOperation = OrderTypes.GroupOperation;
+using AccountGroup = OrderTypes.AccountGroup;
+using CancelRequest = OrderEntry.CancelRequest;
+using ManualSpread = Instruments2.ManualSpread;
+using OrderExtension = Instruments2.OrderExtension;
+
+namespace Trading.Orders
+{
+    /// <summary>
+    /// The order an order entry fills in and sends (the entries hold it as OrderEntryState; the
+    /// scalper, the position import and the market depth reuse one between orders). It is the
+    /// session's order ticket (OrderTypes.OrderTicket: its accounts and group checks, Prepare and
+    /// Submit) under the setter/getter names the entries call, plus what the entry keeps beside
+    /// the ticket: the SL/TP as entered, the cancel request, the two-leg extension, leverage,
+    /// strategy, tag and position. Several values go by more than one name in the callers
+    /// (SetSide/SetOperation, SetTif/SetDuration, SetPlacedFrom/SetOrigin/SetOrderSource ...);
+    /// each group sets one value.
+    /// </summary>
+    public class OrderBuilder : global::OrderTypes.OrderTicket
+    {
+        private SlTpHolder slTp;
+        private CancelRequest cancelRequest;
+        private OrderExtension extension;
+        private ManualSpread manualSpread;
+        private double initialQuantity;
+        private bool quickLot;
+        private short? leverage;
+        private long? strategyId;
+        private string tag;
+        private string accountKey;
+        private int source;
+        private long? positionId;
+        private short? slTpOffset;
+        private bool? notifyWhenTradable;
+        private bool mamMode;
+
+        public OrderBuilder(UserSession session)
+            : base(session?.Manager)
+        {
+        }
+
+        // ---- account ----
+
+        /// <summary>The account (or, for a group order, the group's accounts) the order goes to, by login.</summary>
+        public void SetAccountLogin(string login) { AccountName = login; }
+        public void SetAccount(string login) { AccountName = login; }
+        public string GetAccountLogin() => AccountName;
+        public string GetAccountId() => AccountName;
+
+        public void SetGroupName(string name) { GroupName = name; }
+        public bool IsGroupOrder() => !string.IsNullOrEmpty(GroupName);
+
+        // ---- instrument ----
+
+        public void SetInstrument(IInstrument instrument) { Instrument = instrument; }
+        public IInstrument GetInstrument() => Instrument;
+        public IInstrument GetSymbol() => Instrument;
+
+        // ---- side: 10000 buy, 10001 sell ----
+
+        public void SetSide(int side) { Side = side; }
+        public void SetOperation(int side) { Side = side; }
+        public int GetSide() => Side;
+        public int GetOperation() => Side;
+        public int DefaultSide { get { return Side; } set { Side = value; } }
+
+        // ---- order type ----
+
+        public void SetOrderType(int orderType) { OrderType = orderType; }
+
+        /// <summary>The order type under the position import's name (10070: a position entered by hand).</summary>
+        public void SetTransactionType(int orderType) { OrderType = orderType; }
+        public void SetOrderTypeId(int orderType) { OrderType = orderType; }
+        public int GetOrderType() => OrderType;
+        public int GetOrderTypeId() => OrderType;
+
+        // ---- validity ----
+
+        public void SetTif(int tif) { TimeInForce = tif; }
+        public void SetDuration(int tif) { TimeInForce = tif; }
+        public int GetTimeInForce() => TimeInForce;
+        public int GetDuration() => TimeInForce;
+
+        /// <summary>The expiry of a good-till-date order (sent only with those validities).</summary>
+        public void SetExpireTime(DateTime time) { ExpireDate = time; }
+        public void SetExpireDate(DateTime time) { ExpireDate = time; }
+        public DateTime GetExpireTime() => ExpireDate;
+        public DateTime GetExpirationDate() => ExpireDate;
+
+        // ---- prices ----
+
+        public void SetPrice(double price) { Price = price; }
+        public double GetPrice() => Price;
+        public void SetStopPrice(double price) { StopPrice = price; }
+
+        /// <summary>A trailing stop's distance: such an order holds its offset in the price.</summary>
+        public double GetTrailingDistance() => Price;
+
+        /// <summary>A trailing stop's price as the entry converted its offset; null for other orders.</summary>
+        public void SetTrailingOffset(double? price) { TrailingStopPrice = price; }
+
+        // ---- quantity ----
+
+        public void SetQuantity(double quantity) { Quantity = quantity; }
+        public double GetQuantity() => Quantity;
+        public double GetLot() => Quantity;
+
+        /// <summary>The quantity the order was first given (the scalper sets it with the quantity).</summary>
+        public void SetInitialQuantity(double quantity) { initialQuantity = quantity; }
+
+        /// <summary>The disclosed (shown) part of the quantity.</summary>
+        public void SetDisclosedQuantity(double quantity) { DisplayAmount = quantity; }
+        public void SetDisplayQuantity(double quantity) { DisplayAmount = quantity; }
+
+        /// <summary>The cash amount of the order; 0 leaves the size to the quantity.</summary>
+        public void SetAmount(double amount) { CashQuantity = amount == 0 ? (double?)null : amount; }
+        public void SetLotAmount(double amount) { SetAmount(amount); }
+
+        /// <summary>The quantity came from a quick-lot button.</summary>
+        public void SetQuickLot(bool value) { quickLot = value; }
+
+        // ---- product type ----
+
+        public void SetProductType(ProductType productType) { ProductType = productType; }
+        public ProductType GetProductType() => ProductType;
+        public ProductType GetSelectedProductType() => ProductType;
+        public ProductType GetProduct() => ProductType;
+        public ProductType GetOrderCategory() => ProductType;
+        public ProductType GetConversionCurrency() => ProductType;
+
+        // ---- what the order message carries beside the terms ----
+
+        /// <summary>The user's comment on the order.</summary>
+        public void SetComment(string comment) { Description = comment ?? string.Empty; }
+
+        /// <summary>The power of attorney the order is placed under (the message's powerOfAttorney).</summary>
+        public void SetPowerOfAttorney(string value) { Note = value; }
+
+        /// <summary>The counterparty; null takes the route's default.</summary>
+        public void SetCounterparty(string value) { Reference = value; }
+
+        /// <summary>The broker that received the order; null takes the default broker.</summary>
+        public void SetReceivedBy(int? brokerId) { DisplayQuantity = brokerId; }
+
+        /// <summary>The spread of an order on a manual-execution route (the message's spreadForManual).</summary>
+        public void SetSpread(ManualSpread spread)
+        {
+            manualSpread = spread;
+            ParentOrder = ToSpreadSettings(spread);
+        }
+
+        public void SetManualSpread(ManualSpread spread) { SetSpread(spread); }
+
+        /// <summary>The advanced order-type properties sent with the order.</summary>
+        public void SetAdvancedParams(ArrayList properties) { Legs = properties; }
+
+        public void SetSilentMode(bool silent) { SilentGroupOrder = silent; }
+
+        /// <summary>The open time (ticks) of an imported position (the message's activation time).</summary>
+        public void SetOpenTime(long ticks) { ClientNumber = ticks; }
+
+        // ---- origin ----
+
+        /// <summary>Where the order is placed from (both enums hold the same fixed numbers).</summary>
+        public void SetPlacedFrom(PlacedFrom placedFrom) { Origin = (ActiveTradeManager.PlacedFrom)(int)placedFrom; }
+        public void SetOrigin(PlacedFrom placedFrom) { SetPlacedFrom(placedFrom); }
+        public void SetOrderSource(PlacedFrom placedFrom) { SetPlacedFrom(placedFrom); }
+        public void SetOrderPlacedFrom(PlacedFrom placedFrom) { SetPlacedFrom(placedFrom); }
+        public PlacedFrom GetPlacedFrom() => (PlacedFrom)(int)Origin;
+        public PlacedFrom GetOrigin() => GetPlacedFrom();
+
+        // ---- kept beside the ticket ----
+
+        public void SetLeverage(short? value) { leverage = value; }
+        public short? GetLeverage() => leverage;
+
+        public void SetStrategyId(long? value) { strategyId = value; }
+        public void SetOrderTag(string value) { tag = value; }
+        public void SetTag(string value) { tag = value; }
+        public void SetAccountKey(string value) { accountKey = value; }
+        public void SetSource(int value) { source = value; }
+        public void SetPositionId(long value) { positionId = value; }
+        public void SetSlTpOffset(short? value) { slTpOffset = value; }
+        public void SetNotifyWhenTradable(bool? value) { notifyWhenTradable = value; }
+        public void SetMamMode(bool value) { mamMode = value; }
+
+        public void SetCancelRequest(CancelRequest request) { cancelRequest = request; }
+        public CancelRequest GetCancelRequest() => cancelRequest;
+
+        /// <summary>The second leg's settings of a two-leg (stop-limit/OCO) order; null for one leg.</summary>
+        public void SetExtension(OrderExtension value) { extension = value; }
+        public void SetStopParams(OrderExtension value) { extension = value; }
+        public OrderExtension GetExtension() => extension;
+
+        /// <summary>
+        /// The stop loss and take profit as entered; the ticket sends them as its bracket (the stop
+        /// leg's price or distance and its limit, the profit leg's, their kinds and triggers).
+        /// </summary>
+        public void SetSlTp(SlTpHolder value)
+        {
+            slTp = value;
+            BracketSettings = value?.ToTriggerState();
+        }
+
+        public SlTpHolder GetSlTp() => slTp;
+
+        // ---- checks the ticket runs before sending ----
+
+        /// <summary>The group confirmation (accounts, group, message): false cancels the order.</summary>
+        public void SetConfirmationHandler(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler += handler; }
+        public void SetGroupCheck(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler += handler; }
+        public void AddAccountGroupValidator(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler += handler; }
+        public void RemoveConfirmHandler(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler -= handler; }
+        public void RemoveGroupValidator(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler -= handler; }
+        public void RemoveAccountGroupValidator(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler -= handler; }
+
+        /// <summary>The check of each account's order of a group order: false skips that account.</summary>
+        public void SetOrderFilter(Func<List<GroupOperation>, GroupOperation, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool> handler) { GroupOrderHandler += handler; }
+        public void SetAllocationCheck(Func<List<GroupOperation>, GroupOperation, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool> handler) { GroupOrderHandler += handler; }
+        public void AddOrderValidator(Func<List<GroupOperation>, GroupOperation, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool> handler) { GroupOrderHandler += handler; }
+        public void RemoveOrderValidator(Func<List<GroupOperation>, GroupOperation, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool> handler) { GroupOrderHandler -= handler; }
+
+        /// <summary>Told true while the order is being sent and false when done (the entry blocks its controls).</summary>
+        public void SetBlockHandler(Action<bool> handler) { BusyChanged += handler; }
+        public void RemoveBlockedHandler(Action<bool> handler) { BusyChanged -= handler; }
+
+        // ---- validation and sending ----
+
+        /// <summary>Checks the order (instrument, account, a market order's price) and builds its confirmation.</summary>
+        public bool Validate(ClientSettings settings, bool priceRequired) => Prepare(settings, priceRequired);
+        public bool Validate(SessionSettings settings, bool priceRequired) => PrepareRequest(settings, priceRequired);
+
+        /// <summary>Sends the order (after the ticket's account checks and confirmation).</summary>
+        public bool Send(object oneClickTrading, bool isAsyncSubmit, object owner) => Submit(oneClickTrading, isAsyncSubmit, owner);
+        public bool PlaceOrder(object oneClickTrading, bool isAsyncSubmit, object owner) => Submit(oneClickTrading, isAsyncSubmit, owner);
+
+        /// <summary>The order as an order request, for a caller that places it itself.</summary>
+        public Instruments2.OrderParameters CreateOrderParameters()
+        {
+            var parameters = new Instruments2.OrderParameters();
+            parameters.SetAccount(GetAccount());
+            parameters.SetInstrument(Instrument?.InstrumentDescription);
+            parameters.SetSide(Side);
+            parameters.SetQuantity(Quantity);
+            parameters.SetPrice(Price);
+            parameters.SetStopPrice(StopPrice);
+            parameters.SetOrderType(OrderType);
+            parameters.SetTif(TimeInForce);
+            parameters.SetExpirationDate(ExpireDate);
+            parameters.SetProductType(ProductType);
+            parameters.SetSlTp(slTp?.Clone());
+            parameters.SetPlacedFrom(GetPlacedFrom());
+            return parameters;
+        }
+
+        // ---- prices and validities of an instrument ----
+
+        /// <summary>The price a market order of that side gets now (ask for buys, bid for sells, with the account's spread); NaN without a quote.</summary>
+        public static double GetMarketPrice(IInstrument instrument, int side, Account account, QuoteValid quoteValid) => GetSpreadPrice(instrument, side, account, quoteValid);
+        public static double GetPrice(IInstrument instrument, int side, Account account, QuoteValid quoteValid) => GetSpreadPrice(instrument, side, account, quoteValid);
+
+        /// <summary>Whether the instrument's route allows the validity for the order type.</summary>
+        public static bool HasSuitableTif(IInstrument instrument, int tif, int orderType) => IsTifAllowed(instrument, tif, orderType);
+
+        private static global::OrderTypes.SpreadSettings ToSpreadSettings(ManualSpread spread)
+        {
+            if (spread == null)
+                return null;
+            var kind = spread.Type == ManualSpread.SpreadType.Manual ? global::OrderTypes.SpreadSettings.SpreadType.SpreadMeasure
+                : spread.Type == ManualSpread.SpreadType.Plan ? global::OrderTypes.SpreadSettings.SpreadType.UserSpread
+                : global::OrderTypes.SpreadSettings.SpreadType.NoSpread;
+            var measure = spread.Measure == ManualSpread.SpreadMeasure.Price ? global::OrderTypes.SpreadSettings.SpreadMeasure.Price
+                : spread.Measure == ManualSpread.SpreadMeasure.BasisPoints ? global::OrderTypes.SpreadSettings.SpreadMeasure.BasisPoints
+                : global::OrderTypes.SpreadSettings.SpreadMeasure.Ticks;
+            return new global::OrderTypes.SpreadSettings(kind, measure, spread.Value ?? 0);
+        }
+    }
+}

@@ -1,0 +1,29 @@
+namespace App.Rendering
+{
+    using System.Collections.Generic;
+    using TradeHistory;
+
+    /// <summary>
+    /// A menu item takes the outcome of a permission check under these names: whether the action is
+    /// allowed, the denials collected, and a denial's text.
+    /// </summary>
+    public static class AccessResultNames
+    {
+        extension(TradeAccessResultSet result)
+        {
+            public bool isAllowed => result.IsAllowed;
+
+            public List<TradeAccessResult> MethodNotAllowedResponses => result.Reasons;
+        }
+
+        extension(TradeAccessResult result)
+        {
+            public bool isAllowed => result.IsAllowed;
+
+            public string popilkaDescription()
+            {
+                return result.Message;
+            }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+
+namespace OrderTypes
+{
+	/// <summary>
+	/// The names the alert condition editors use for the alert's condition groups.
+	/// </summary>
+	public partial class Alert
+	{
+		/// <summary>The alert's condition groups (= ConditionGroups).</summary>
+		[Browsable(false)]
+		public List<ConditionGroup> Groups
+		{
+			get { return ConditionGroups; }
+			set { ConditionGroups = value; }
+		}
+
+		/// <summary>The "all" check box of the condition editor, kept with the alert.</summary>
+		public bool CheckAll { get; set; }
+
+		/// <summary>The condition group whose Id is id, or null (= FindConditionGroup).</summary>
+		public ConditionGroup FindGroup(int id)
+		{
+			return FindConditionGroup(id);
+		}
+	}
+}

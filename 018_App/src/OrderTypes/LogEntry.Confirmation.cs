@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+
+namespace OrderTypes
+{
+    /// <summary>
+    /// The entry's kind under the event filters' name, and the confirmation-data helpers under
+    /// the names the confirmation screen calls them by, taking the user's session settings.
+    /// </summary>
+    public partial class LogEntry
+    {
+        /// <summary>The entry's kind (exception, system, trading ...) as the event filters read it (= eventType).</summary>
+        public QuoteField2 Kind
+        {
+            get { return eventType; }
+            set { eventType = value; }
+        }
+
+        /// <summary>Formats the confirmation rows in place (= FormatConfirmationData).</summary>
+        public static void PopulateAppPropertiesRoomToCompare(string[][] data, TradeHistory.SessionSettings sesSettings, IInstrument reportIns)
+        {
+            FormatConfirmationData(data, sesSettings?.Client, reportIns);
+        }
+
+        /// <summary>The instrument the rows name by tradable id and route id (= FindInstrument).</summary>
+        public static IInstrument GetVariables(string[][] data)
+        {
+            return FindInstrument(data);
+        }
+
+        /// <summary>The caption and value shown for one row (= FormatRow).</summary>
+        public static IList<string> GetFilteredConfirmationData(string[] row, IInstrument instrument)
+        {
+            return FormatRow(row, instrument);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using com.TalnoNor.Trading.cache;
+using TradeHistory;
+
+namespace OrderTypes
+{
+	/// <summary>
+	/// The names the position rows and the order panels read a position by.
+	/// </summary>
+	public partial class Position2
+	{
+		/// <summary>The id shown for the position (its PositionId).</summary>
+		public string GetDisplayId() => PositionId;
+
+		/// <summary>The side word (buy/sell, or long/short), with the option's expiry and strike when asked (= GetDescription).</summary>
+		public string GetSideText(bool showExpStrike, bool isPositionShortLongWords, ClientSettings sett) => GetDescription(showExpStrike, isPositionShortLongWords, sett);
+
+		/// <summary>The instrument, as the quantity formatter takes it.</summary>
+		public IInstrument Descriptor => Instrument;
+
+		/// <summary>The product type, which picks the lot step a quantity is formatted with.</summary>
+		public ProductType QuantityFormat => ProductType;
+
+		public ProductType GetProductType() => ProductType;
+	}
+}

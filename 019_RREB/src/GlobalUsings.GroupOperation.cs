@@ -1,0 +1,2 @@
+// One account's part of a group (MAM) order, as the group-order confirmations and checks name it.
+global using MamAccount = OrderTypes.GroupOperation;
