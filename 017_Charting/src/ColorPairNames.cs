@@ -49,5 +49,11 @@ public static class ColorPairNames
     /// </summary>
     public static void SetSecondAsCheckbox(this Charting.ColorPair p, bool checkbox) { p.IsVisible = checkbox; }
 
+    /// <summary>
+    /// The bar statistics' rows: a row of an unsigned figure (no positive/negative split) is
+    /// edited as one colour; the row passes the inverse of its split flag.
+    /// </summary>
+    public static void SetHasNegative(this Charting.ColorPair p, bool singleColor) { p.SetSingleColor(singleColor); }
+
     #endregion
 }

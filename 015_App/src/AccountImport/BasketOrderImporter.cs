@@ -42,7 +42,7 @@ namespace AccountImport
 
         public BasketOrderItem CreateItem(Dictionary<string, string> importParams)
         {
-            // A null row yields the shared template item, which has no order, context or account.
+            // A null row yields the shared template item, which has no order, context or session settings.
             // Callers must not edit or submit it.
             if (importParams == null)
                 return templateItem;
@@ -73,7 +73,7 @@ namespace AccountImport
             else
                 instrument = instruments.FirstOrDefault();
 
-            return new BasketOrderItem(new BasketOrder2(instrument, context), context, context.GetCurrentAccount());
+            return new BasketOrderItem(new BasketOrder2(instrument, context), context, context.GetSettings());
         }
 
         public ItemUpdateResult TryUpdateItemValue(BasketOrderItem item, int columnIndex, string value)

@@ -37,5 +37,17 @@ namespace AccountLookup
         {
             LoadThemeResources();
         }
+
+        /// <summary>ResetLookup under the order entry's name: shows the given instrument.</summary>
+        public void SetSymbol(TradableInstrument symbol, bool selectAll)
+        {
+            ResetLookup(symbol, selectAll);
+        }
+
+        /// <summary>SetInstrumentTypeFilter under the instrument details panel's name: the kinds of instruments listed.</summary>
+        public void SetAvailableTypes(SymbolOptions.SymbolOptions2 lookupInstrumentTypes)
+        {
+            SetInstrumentTypeFilter(lookupInstrumentTypes);
+        }
     }
 }

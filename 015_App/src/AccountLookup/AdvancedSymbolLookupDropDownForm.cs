@@ -23,6 +23,7 @@ using SelectionMode = App.Trees.SelectionMode;
 using AdvancedLinkLabel = AdvancedControls.BrandingLinkLabel;
 using InstrumentRequest = Charting.MarketDataSource;
 using NodeEventArgs = App.Trees.QuickTreeNodeEventArgs;
+using CustomPanel = AccountSelection.AdvancedMainBorderedPanel;
 
 namespace AccountLookup
 {

@@ -17,11 +17,24 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Timers;
 using __nd2716bc18dd2c4f79f2704ca;
+using InstrumentsDefaultsStorage = InstrumentDefaults.InstrumentDefaultsRegistry;
 
 namespace AccountLookup
 {
     partial class InstrumentsDefaultsLookup
     {
+        /// <summary>The defaults of the selected tree node (an instrument's or a type's), null for none.</summary>
+        public delegate void SelectionChangedHandler(global::InstrumentDefaults.InstrumentTypeDefaults item);
+
+        /// <summary>The instrument types the add dialog offers.</summary>
+        private HashSet<InstrumentTypeEnum> allowedInstrumentTypes;
+        /// <summary>Ticks every 100 ms; a tick refreshes the tree when the search text changed since the last one.</summary>
+        private System.Timers.Timer filterTimer;
+        private string searchText;
+        /// <summary>The instrument the tree selects after a refresh (the last one selected or loaded).</summary>
+        private GAIB selectedInstrument;
+        /// <summary>The tag of the type node selected last ("instrument_type" + the type name).</summary>
+        private string selectedInstrumentType;
         private bool searchTextChanged;
         private bool isLoading;
         private List<GAIB> selectedInstruments;

@@ -18,10 +18,13 @@ using System.ComponentModel;
 using System.Timers;
 using __nd2716bc18dd2c4f79f2704ca;
 using SelectionMode = App.Trees.SelectionMode;
+using InstrumentsDefaultsStorage = InstrumentDefaults.InstrumentDefaultsRegistry;
+using IThemeChangedListener = Resources.IThemeable;
 
 namespace AccountLookup
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
+    using InstrumentDefaults = global::InstrumentDefaults.InstrumentTypeDefaults;
     [ScreenName("InstrumentsDefaultsLookup")]
     public partial class InstrumentsDefaultsLookup : UserControl, IThemeChangedListener, CellBase
     {
@@ -33,7 +36,7 @@ namespace AccountLookup
                 storage = value;
                 // Assigning storage starts loading its instruments without awaiting, so the setter
                 // returns before the tree is filled. A null value only clears the field.
-                if (storage != null) LoadInstrumentsAsync(storage.__n4fd20c6c5eb265505279d235());
+                if (storage != null) LoadInstrumentsAsync(storage.InstrumentDescriptions);
             }
         }
 
@@ -47,13 +50,13 @@ namespace AccountLookup
         {
             filterLock = new object();
             // The add dialog offers only FX instruments.
-            allowedInstrumentTypes = new HashSet<InstrumentTypeEnum>() { InstrumentTypeEnum.FX };
+            allowedInstrumentTypes = new HashSet<InstrumentTypeEnum>() { InstrumentTypeEnum.FOREX };
             instrumentComparer = new VAsB.XAsB();
             cancellationTokenSource = new CancellationTokenSource();
             InitializeComponent();
             Guid = GuidFactory.__nd271244bfa04d6a51a496c79();
             contextMenu = new ChartActionToolStrip();
-            ((ToolStrip)contextMenu).Renderer = (ToolStripRenderer)__n3f26cdcbbf4cbffec763e1a9.__n1726a305706235c2965a0b20();
+            ((ToolStrip)contextMenu).Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current2();
 
             ToolStripMenuItem mi = new ToolStripMenuItem(Localizer.GetString("builder.ribbon.edit.Delete"));
             mi.Click += DeleteMenuItem_Click;
@@ -223,7 +226,7 @@ namespace AccountLookup
             if (instrument != null && !instrumentsByName.ContainsKey(instrument.ToString()))
             {
                 instrumentsByName[instrument.ToString()] = instrument;
-                storage.__n3b546b64c719308e9436fd42(instrument);
+                storage.AddInstrumentDefault(instrument);
             }
 
             return instrument;
@@ -382,7 +385,7 @@ namespace AccountLookup
             var instrument = nodeToDelete.fsw as GAIB;
             if (instrument != null)
             {
-                storage.__n36852dba0faf0bf9df0e3359(instrument);
+                storage.RemoveInstrument(instrument);
                 instrumentsByName.Remove(instrument.ToString());
             }
 
@@ -499,8 +502,8 @@ namespace AccountLookup
             if (instrument != null)
             {
                 selectedInstrument = instrument;
-                var insDefItem = storage.__na983423301a0882baaf79d9f(instrument);
-                InstrumentsDefaultsStorage.__n8ae9daa18128049a0778bd68(instrument, insDefItem);
+                var insDefItem = storage.GetItemForInstrument(instrument);
+                InstrumentsDefaultsStorage.ApplyLotSettings(instrument, insDefItem);
                 OnSelectionChanged(insDefItem);
                 return;
             }
@@ -511,7 +514,7 @@ namespace AccountLookup
                 // The prefix is stripped and the rest is parsed as an enum name, so
                 // "instrument_typeFX" gives FX. Enum.Parse throws for a name that is not a member.
                 string instrumentTypeName = instType.Substring("instrument_type".Length);
-                OnSelectionChanged(storage.__n3a9405aee23f766cc2bd8e5a((InstrumentTypeEnum)Enum.Parse(typeof(InstrumentTypeEnum), instrumentTypeName)));
+                OnSelectionChanged(storage.GetItemForType((InstrumentTypeEnum)Enum.Parse(typeof(InstrumentTypeEnum), instrumentTypeName)));
                 return;
             }
 

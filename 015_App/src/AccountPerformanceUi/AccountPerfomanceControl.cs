@@ -31,6 +31,11 @@ namespace AccountPerformanceUi
         private SessionSettings settings;
         private AccountPerformanceDataView dataView;
         private AccountPerformanceChartControl chartView;
+        /// <summary>The panel's parts under the names a derived panel reads them by.</summary>
+        protected Core2.AppContext FApp { get { return app; } }
+        protected SessionSettings AppSettings { get { return settings; } }
+        protected AccountPerformanceDataView DataControl { get { return dataView; } }
+        protected AccountPerformanceChartControl ChartControl { get { return chartView; } }
         private AdvancedTabStrip tabStrip;
         private AdvancedTabItem dataTab;
         private AdvancedTabItem chartTab;
@@ -183,7 +188,7 @@ namespace AccountPerformanceUi
     {
         private string id;
         private PerformanceSummaryStrip summaryStrip;
-        private QuickTable table;
+        protected QuickTable table;
         private AccountPerformanceCellStyle cellStyle;
         private StatisticsProvider statistics;
         private SessionSettings settings;

@@ -33,5 +33,12 @@ namespace AccountSelection
         {
             get { return blockInternalAccountChangeEvent; }
         }
+
+        /// <summary>The same flag seen from the other side: selection changes may be reported (not blocked).</summary>
+        public bool AllowRaiseSelectionsChanges
+        {
+            get { return !blockInternalAccountChangeEvent; }
+            set { blockInternalAccountChangeEvent = !value; }
+        }
     }
 }

@@ -13,6 +13,7 @@ using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
+using InstrumentItem = Trading.Orders.IInstrument;
 namespace Accounts
 {
     public partial class AccountRow : TableItemBase, ITableItem2.ITableItem, System.IDisposable, IItemFormatter

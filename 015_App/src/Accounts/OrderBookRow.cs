@@ -10,6 +10,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using OrderExecutionHelper = OrderTypes.OrderStatusMapper;
+using InstrumentInfo = Trading.Orders.IInstrument;
 
 namespace Accounts
 {

@@ -264,7 +264,7 @@ namespace Accounts
 					{
 						return "";
 					}
-					return IPosition.GetSymbol(position);
+					return IPosition.GetDisplayName(position);
 				}
 				case 1:
 				{
@@ -438,7 +438,7 @@ namespace Accounts
 					{
 						return "";
 					}
-					return IPosition.GetSymbolDescription(position);
+					return IPosition.GetDescription(position);
 				}
 				case 22:
 				{

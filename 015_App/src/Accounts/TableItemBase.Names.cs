@@ -22,6 +22,10 @@ namespace Accounts
 		protected QuickTableControls.TableRow RowView { get { return Row; } }
 		protected QuickTableControls.TableRow fTable { get { return Row; } }
 		public QuickTableControls.TableRow OwnerRow { get { return Row; } }
+		// The IPO calendar's rows read their row as tableItemTableInfo and set isShown (the row is shown: the table
+		// row's IsShown, which it mirrors onto the item) from their exchange/day filter.
+		public QuickTableControls.TableRow tableItemTableInfo { get { return Row; } }
+		public bool isShown { get { return Row != null && Row.IsShown; } set { if (Row != null) Row.IsShown = value; } }
 		protected QuickTableControls.TableRow OwnerTable { get { return Row; } }
 
 		protected SessionSettings Calculations { get { return sessionSettings; } }

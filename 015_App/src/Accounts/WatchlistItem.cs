@@ -245,7 +245,7 @@ namespace Accounts
 				case ColumnKind.Panel_Watchlist_Change:
 					return Instrument == null ? 0.0 : Instrument.Level1.getChange(MyAccount) ?? 0.0;
 				case ColumnKind.Panel_Watchlist_Change_Pr:
-					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getChangePercent(MyAccount), 0.0);
+					return Instrument == null ? 0.0 : Utils.ValueOrDefault(Instrument.Level1.getChangePercent(MyAccount), 0.0);
 				case ColumnKind.Panel_Watchlist_Open:
 					return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetOpen(MyAccount), 0.0);
 				case ColumnKind.Panel_Watchlist_High:
@@ -546,7 +546,7 @@ namespace Accounts
 					{
 						if (Instrument == null) return Localizer.GetString("panel.watchlist.NA");
 
-						if (Instrument.InstrType == InstrumentTypeEnum.FOREIGN_EXCHANGE)
+						if (Instrument.InstrType == InstrumentTypeEnum.FOREX)
 							return string.Empty;
 
 						if (Instrument.QuotingType != QuotingType.QUANTITY_PRICE)
@@ -891,7 +891,7 @@ namespace Accounts
 			// Index instruments keep their previous contract fields, which stay zero for a new
 			// row.
 			if (Instrument != null &&
-				Instrument.InstrType != InstrumentTypeEnum.INDEX)
+				Instrument.InstrType != InstrumentTypeEnum.INDICES)
 			{
 				contractDay = Instrument.ContractMonthDate.Day;
 				contractMonth = Instrument.ContractMonthDate.Month;

@@ -9,6 +9,7 @@ namespace BlotterRenderers
     using System.Drawing.Drawing2D;
     using System.Drawing.Text;
     using System.Collections.Generic;
+    using DragState = global::Charting.DragState;
 
     public class InfoBarStrip : ToolStrip, Resources.IThemeable, global::Charting.ILocalizable, Resources.IPropertyProvider, AccountLookup.HeaderControl
     {

@@ -1606,7 +1606,7 @@ namespace Builder
 					ObbemexOptimizerPanel component = expertAdvisorsMain != null ? expertAdvisorsMain.OptimizerPanel : null;
 					if (component != null && component.Optimizer.Settings == this)
 					{
-						component.Optimizer.Reset(false);
+						component.Optimizer.RefreshResultTables(false);
 					}
 				}
 

@@ -786,7 +786,7 @@ namespace BuilderPanels
                                 // The previously selected instrument is kept; the first fill
                                 // defaults to the one described by the perform items.
                                 if (selectedInstrument == null)
-                                    selectedInstrument = ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription((indCPI as Indicators.ScriptIndicator).InstrumentDescription);
+                                    selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription((indCPI as Indicators.ScriptIndicator).InstrumentDescription);
 
                                 string comboboxText = null;
                                 int idx = 0;
@@ -911,7 +911,7 @@ namespace BuilderPanels
             }
             else
             {
-                selectedInstrument = ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription((TrCCI.InstrumentDescription)(symbolComboBox.SelectedItem as TcTr.util.Utils.ComboItem).value);
+                selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription((TrCCI.InstrumentDescription)(symbolComboBox.SelectedItem as TcTr.util.Utils.ComboItem).value);
                 Chart.Options.UseSelectedInstrument = true;
                 Chart.DataSource.SetInstrument(selectedInstrument);
                 Chart.Reload(false, false, false);

@@ -2329,6 +2329,12 @@ namespace BuilderPanels
 
         private AdvancedButton logButton;
 
+        /// <summary>The tool bar's button that shows or hides the pane under the editor (the errors list).</summary>
+        internal AdvancedButton BottomPanelButton
+        {
+            get { return logButton; }
+        }
+
         // navbar part
         private List<SeparatorLine> separators;
 

@@ -278,7 +278,7 @@ namespace BuilderPanels
             else
             {
                 // An empty text hides the tooltip when the pointer leaves the rows.
-                ToolTipManager.GetInstance().Show(grid, "", false, false);
+                ToolTipManager.GetInstance().ShowText(grid, "", false, false);
             }
         }
         HitTestInfo2 hitInfo;

@@ -86,8 +86,8 @@ namespace ChartControls {
 			var pointSize = 0;
 			
 			offsetLimitPrice = new Resources.NumericValue(1, 1, OffsetModeView.Step);
-			if(prop.Args is object[] && ((object[])prop.Args).Length > 0 && ((object[])prop.Args)[0] is Instruments2.GAIB) {
-				Instruments2.GAIB symbol = ((object[])prop.Args)[0] as Instruments2.GAIB;
+			if(prop.Args is object[] && ((object[])prop.Args).Length > 0 && ((object[])prop.Args)[0] is GAIB) {
+				GAIB symbol = ((object[])prop.Args)[0] as GAIB;
 				Utils.GetPointSizeAndStep(symbol, out pointSize, out minPriceStep,true);
 				offsetLimitPrice = new Resources.NumericValue(1, symbol.PointSize, Utils.DefaultOffsetMode);
 			}
@@ -292,7 +292,7 @@ namespace ChartControls {
 				}
 			}
 		}
-		private void modeTabs_SelectedTabChanged(Controls2.TabChangedEventArgs ev) {
+		private void modeTabs_SelectedTabChanged(TabChangedEventArgs ev) {
 			if(models != null && modeTabs.SelectedTabItem != null && modeTabs.SelectedTabItem.Tag is ScalperTradingModel) {
 				CurrentModel = modeTabs.SelectedTabItem.Tag as ScalperTradingModel;
 			}

@@ -35,6 +35,8 @@ namespace ControlLayout
     using AdvancedNumericInterval = AdvancedControls.NumericInterval;
     using VariableTickSizeInstrument = Trading.Orders.IInstrument;
     using AssemblyLoader = TradeHistory.AssemblyLoader;
+    using ChartAction = Charting.ChartAction;
+    using ChartActionType = Charting.ChartActionType;
 
     public static class UiHelper
     {

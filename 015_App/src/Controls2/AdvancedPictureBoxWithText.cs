@@ -13,7 +13,7 @@ namespace Controls2
     /// </summary>
     public class AdvancedPictureBoxWithText : Control
     {
-        private const int Spacing = 6;
+        private int spacing = 6;
 
         private Image image;
         private TextImageRelation textImageRelation = TextImageRelation.ImageAboveText;
@@ -44,6 +44,16 @@ namespace Controls2
             Invalidate();
         }
 
+        /// <summary>
+        /// The space in pixels between the picture and the text (6 unless set); the sliding panel's
+        /// no-data notice sets it under this hashed name.
+        /// </summary>
+        public void __nc1c9b72921a92de5dc31eed0(int pixels)
+        {
+            spacing = pixels;
+            Invalidate();
+        }
+
         protected override void OnTextChanged(EventArgs e)
         {
             base.OnTextChanged(e);
@@ -57,7 +67,7 @@ namespace Controls2
             Size imageSize = image != null ? image.Size : Size.Empty;
             bool hasText = !string.IsNullOrEmpty(Text);
             Size textSize = hasText ? Size.Ceiling(e.Graphics.MeasureString(Text, Font, client.Width)) : Size.Empty;
-            int gap = image != null && hasText ? Spacing : 0;
+            int gap = image != null && hasText ? spacing : 0;
             bool vertical = textImageRelation == TextImageRelation.ImageAboveText || textImageRelation == TextImageRelation.TextAboveImage;
             bool textFirst = textImageRelation == TextImageRelation.TextAboveImage || textImageRelation == TextImageRelation.TextBeforeImage;
 

@@ -13,5 +13,14 @@ namespace Controls2
             DoubleBuffered = true;
             SetStyle(ControlStyles.ResizeRedraw, true);
         }
+
+        /// <summary>
+        /// The panel holding the splitter took a new theme: the splitter takes the theme's splitter colour and repaints.
+        /// </summary>
+        public void ThemeChanged()
+        {
+            BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.SplitterDefaultColor;
+            Invalidate();
+        }
     }
 }

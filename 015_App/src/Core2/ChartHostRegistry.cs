@@ -54,6 +54,17 @@ namespace Core2
             return NativeBitBlt(hdcDest, xDest, yDest, width, height, hdcSource, xSource, ySource, (uint)operation);
         }
 
+        /// <summary>CreateCompatibleDC / DeleteDC under the names the instrument trees use for the back buffer's copy.</summary>
+        public static IntPtr BeginPlatformPaint(IntPtr hdc)
+        {
+            return CreateCompatibleDC(hdc);
+        }
+
+        public static bool EndPlatformPaint(IntPtr hdc)
+        {
+            return DeleteDC(hdc);
+        }
+
         public static bool DeleteDC(IntPtr hdc)
         {
             if (!isWin32 || hdc == IntPtr.Zero)

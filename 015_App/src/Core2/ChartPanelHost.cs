@@ -100,6 +100,41 @@ namespace Core2
             set { RefreshCallback = value; }
         }
 
+        /// <summary>The names the instrument trees (App.Trees.QuickTree) give the same parts.</summary>
+        public AdvancedControls.RefreshHandler PostPaintAction
+        {
+            get { return AfterRefresh; }
+            set { AfterRefresh = value; }
+        }
+
+        public PaintHandler DrawContent
+        {
+            get { return PaintCallback; }
+            set { PaintCallback = value; }
+        }
+
+        public AdvancedControls.RefreshHandler OnLayoutComplete
+        {
+            get { return RefreshCallback; }
+            set { RefreshCallback = value; }
+        }
+
+        public bool UpdateCachedBackBuffer
+        {
+            get { return NeedsRedraw; }
+            set { NeedsRedraw = value; }
+        }
+
+        public IntPtr Rectangle
+        {
+            get { return BitmapHandle; }
+        }
+
+        public void RecreateBackBuffer(int width, int height)
+        {
+            SetSize(width, height);
+        }
+
         private readonly object bufferLock = new object();
         private System.Drawing.Bitmap buffer;
         private IntPtr bufferHandle;

@@ -47,9 +47,10 @@ namespace Core2
             return StartThread(callback, state);
         }
 
-        public static bool CallMethodInBackground(WaitCallback callback, object state = null)
+        /// <summary>Runs the work on a background thread of its own and returns the thread (the transfer form keeps it).</summary>
+        public static Thread CallMethodInBackground(WaitCallback callback, object state = null)
         {
-            return QueueUserWorkItem(callback, state);
+            return StartThread(callback, state);
         }
 
         public static bool PerforExecuteWorkItem(WaitCallback callback, object state = null)
@@ -86,6 +87,12 @@ namespace Core2
                 Thread.Sleep(interval);
             }
             return condition();
+        }
+
+        /// <summary>WaitUntil under the name the withdrawal form calls it by (its condition as a CheckInterupt).</summary>
+        public static bool WhileSleepIsLastWithCondition(int tries, int interval, CheckInterupt condition)
+        {
+            return WaitUntil(tries, interval, () => condition());
         }
     }
 }

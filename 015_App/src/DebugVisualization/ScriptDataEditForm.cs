@@ -13,6 +13,7 @@ namespace DebugVisualization
 {
 	using GridRow = QuickTableControls.TableRow;
 	using QuickTable = QuickTableControls.QuickTable;
+	using Localization = global::Localization.Localizer;
 	public partial class ScriptDataEditForm : AdvancedForm
 	{
 		/// <summary>

@@ -11,7 +11,7 @@ namespace GradationScale
 
         private readonly AdvancedButton menuButton = new AdvancedButton();
         
-        public event Controls2.TabChangedEventHandler TabSelectionChanged;
+        public event AdvancedControls.EventArgsHandler TabSelectionChanged;
         
         public string Guid => this.guid;
 
@@ -47,7 +47,7 @@ namespace GradationScale
             set => this.tabStrip.WidthStyle = value;
         }
 
-        public AdvancedTabStrip.AdvancedTabItemCollection TabItems => this.tabStrip.TabItems;
+        public AdvancedTabStrip.TabItemCollection TabItems => this.tabStrip.TabItems;
 
         public AdvancedTabItem SelectedTabItem
         {
@@ -102,7 +102,7 @@ namespace GradationScale
             this.menuButton.AutoExpandOnClick = true;
             this.menuButton.ShowSubItems = true;
             this.menuButton.DontDrawAutoExpandArrow = true;
-            this.menuButton.Style = AdvancedButtonStyle.ToolStripStyleMenuExpand;
+            this.menuButton.Style = AdvancedButtonStyle.HeatmapToolbar;
             this.menuButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
             // The menu button is added before the docked-fill tab strip so that the strip fills
             // only the space the right-docked button leaves.

@@ -11,6 +11,7 @@ using Forms2;
 using com.TalnoNor.Trading.cache;
 using Utils = com.TalnoNor.Trading.util.Utils;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
+using TimeFrameInfo = Charting3.TimeFrameInfo;
 
 namespace GridCellEditors
 {

@@ -18,6 +18,7 @@ using PositionModels;
 using com.TalnoNor.Trading.util;
 using CellPaintEventArgs = QuickTableControls.CellPaintEventArgs;
 using GridRow = QuickTableControls.TableRow;
+using IconKind = App.Runtime.ScaleMode;
 using ColumnCell = QuickTableControls.QuickTableCell;
 
 

@@ -11,5 +11,21 @@ namespace Instruments2
         {
             return OrderTypes.OrderTypeMapper.GetOrderTypeName(orderType, loc);
         }
+
+        // The same name under the names the order book row, the basket panel and the order entry call it.
+        public static string FromOrderType(int orderType, string loc) { return GetText(orderType, loc); }
+        public static string GetName(int orderType, string loc) { return GetText(orderType, loc); }
+        public static string GetOrderTypeName(int orderType, string loc) { return GetText(orderType, loc); }
+
+        /// <summary>The names of the codes, in their order, in the current language.</summary>
+        public static string[] GetNames(int[] orderTypes)
+        {
+            string[] names = new string[orderTypes.Length];
+            for (int i = 0; i < orderTypes.Length; i++)
+            {
+                names[i] = GetText(orderTypes[i], null);
+            }
+            return names;
+        }
     }
 }

@@ -20,6 +20,7 @@ using QuickTableControls;
 using Resources;
 using TableRow = QuickTableControls.TableRow;
 using IpoInfoItemData = IpoCalendar.IPOItem;
+using DayWeekSwitcherMode = Switchers.DayWeekSwitcherMode;
 
 namespace IpoCalendar
 {

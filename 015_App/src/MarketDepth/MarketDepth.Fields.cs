@@ -31,6 +31,8 @@ namespace MarketDepth
 		private bool aoar;
 		private int aoaq;
 		private Scalper.PriceLevelInfo aoah;
+		// The asset of the instrument's quote currency (its Exp2), which the value columns are formatted in.
+		private com.TalnoNor.Trading.cache.Asset aoat;
 
 		/// <summary>The account's orders at the row's price, when the row shows them instead of a quote.</summary>
 		public Scalper.PriceLevelInfo OrderLevel
@@ -43,17 +45,19 @@ namespace MarketDepth
 
 namespace Accounts
 {
-	/// <summary>The column parameters shared by the rows, and the listeners of one row.</summary>
+	/// <summary>The column parameters shared by the rows, the listeners of one row and the row's data.</summary>
 	public partial class ImportAccountOperationItem
 	{
 		private static AccountSelection.ColumnParams[] aocf;
 		private List<AccountSelection.IItemListener> aoce;
+		private Import.AccountOperationItemData aocd;
 	}
 
-	/// <summary>The column parameters shared by the rows, and the listeners of one row.</summary>
+	/// <summary>The column parameters shared by the rows, the listeners of one row and the row's position.</summary>
 	public partial class ImportPositionItem
 	{
 		private static AccountSelection.ColumnParams[] aofh;
 		private List<AccountSelection.IItemListener> aofg;
+		private Instruments2.ImportedPosition aoff;
 	}
 }

@@ -65,7 +65,7 @@ namespace MarketDepth
 						// units without going back to the instrument. A null instrument falls back
 						// to 1, so a division by it leaves the amount unchanged.
 						aoaj = aoai.LotSize;
-						aoat = Core2.AppContext.AppSession().AccountData.DCache.__n978d6675b66dc4aff4eed83a(aoai.Exp2);
+						aoat = Core2.AppContext.AppSession().AccountData.DCache.GetAssetByName(aoai.Exp2);
 					}
 					else
 					{
@@ -382,9 +382,9 @@ namespace MarketDepth
 				case 9:
 					// Price times size in units times the instrument's multiplier gives the value
 					// in contract currency.
-					return aoag.Price * aoak * IPosition.__n14be19f5d5cc290a8c7f3ff5(aoai);
+					return aoag.Price * aoak * IPosition.GetContractFactor(aoai);
 				case 10:
-					return aoao * aoam * IPosition.__n14be19f5d5cc290a8c7f3ff5(aoai);
+					return aoao * aoam * IPosition.GetContractFactor(aoai);
 				case 11:
 					// Age is the current time minus the quote time, so this value changes on every
 					// read.

@@ -34,9 +34,13 @@ using Emulation;
 using LargeData;
 using Caching;
 using Storage;
+using ScriptModule = App.Scripting.ScriptModule;
+using ProjectModule = App.Scripting.ProjectModule;
+using CSharpModule = App.Scripting.CSharpModule;
 
 namespace Optimization
 {
+    using Localization = global::Localization.Localizer;
     internal partial class BackTester : IDisposable, IBacktestQuoteState
     {
         private int totalIterations;

@@ -9,6 +9,8 @@ using ProjectWizard;
 using BuilderPanels;
 using com.TalnoNor.Trading.controls.builder.cache;
 using Resources;
+using ParameterRange = Optimization.OptimizationParameter2;
+using OptimizedParameter = Bytecode.InputItem;
 
 namespace Optimization {
 	internal partial class FinanceOptimizer : CAlgorithm, IDisposable {
@@ -76,8 +78,8 @@ namespace Optimization {
 				steps = new int[parameterCount];
 				for (int i = 0; i < parameterCount; i++) {
 					ParameterRange parameterRange = parameter[i];
-					maxValues[i] = parameterRange.MaxValue;
-					minValues[i] = parameterRange.MinValue;
+					maxValues[i] = parameterRange.Max;
+					minValues[i] = parameterRange.Min;
 					steps[i] = parameterRange.Steps;
 					parameters.Add(parameterRange);
 				}
@@ -130,8 +132,8 @@ namespace Optimization {
 						// Gene i maps to the strategy input at ParameterRange.ParameterIndex, not
 						// to input i. The value is written to the strategy and also mirrored into
 						// the matching property item by alias.
-						OptimizedParameter optimizedParameter = ((CStrategyProxy)strategy).GetInputParameter(parameterRange.ParameterIndex);
-						object obj = parameterRange.ToValue(xChr.GetValue(i));
+						OptimizedParameter optimizedParameter = ((CStrategyProxy)strategy).GetInputParameter(parameterRange.Index);
+						object obj = parameterRange.ValueAt(xChr.GetValue(i));
 						((CStrategyProxy)strategy).SetInputValue(optimizedParameter.GetName(), obj);
 						string alias = PropertyHelper.GetAlias(optimizedParameter);
 						PropertyItem propertyItem = PropertyItem.Find(arrayList, alias);
@@ -195,7 +197,7 @@ namespace Optimization {
 			}
 			for (int m = 0; m < parameters.Count; m++) {
 				ParameterRange parameterRange = parameters[m];
-				arrayList[parameterRange.ParameterIndex] = parameterRange.ToValue(xChr.GetValue(m));
+				arrayList[parameterRange.Index] = parameterRange.ValueAt(xChr.GetValue(m));
 			}
 			if (runner.StoreResults && ((CStrategyProxy)strategy).Language != ExecutionMode.Script) {
 				filePerformance.Parameters = arrayList;
@@ -227,8 +229,8 @@ namespace Optimization {
 		internal double GetTargetValue(StatisticReport report, List<OptTarget> target) {
 			double num = 0.0;
 			foreach (OptTarget target2 in target) {
-				if (target2.Enabled) {
-					num += target2.Weight * GetTargetValue(report, target2.Target);
+				if (target2.IsUsed) {
+					num += target2.Weight * GetTargetValue(report, target2.TargetType);
 				}
 			}
 			return num;
@@ -276,8 +278,8 @@ namespace Optimization {
 		internal double GetTargetValue(BacktestResult perfrormance, List<OptTarget> target) {
 			double num = 0.0;
 			foreach (OptTarget target2 in target) {
-				if (target2.Enabled) {
-					num += target2.Weight * GetTargetValue(perfrormance, target2.Target);
+				if (target2.IsUsed) {
+					num += target2.Weight * GetTargetValue(perfrormance, target2.TargetType);
 				}
 			}
 			return num;

@@ -1,6 +1,7 @@
 using System;
 using Statistics;
 using ScriptHistory;
+using ScriptModule = App.Scripting.ScriptModule;
 
 namespace Optimization
 {

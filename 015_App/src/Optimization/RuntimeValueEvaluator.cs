@@ -3,6 +3,8 @@ using System.Text.RegularExpressions;
 using System.Collections;
 using System.Collections.Generic;
 using Runtime.Shared.Interfaces;
+using ScriptProcess = ProjectModel.ErrorReporter;
+using ScriptModule = App.Scripting.ScriptModule;
 
 namespace Optimization
 {

@@ -90,7 +90,7 @@ namespace Optimization
             {
                 get
                 {
-                    return FrameworkVersion.V4;
+                    return FrameworkVersion.v40;
                 }
             }
 

@@ -132,7 +132,7 @@ namespace OrderEntry
             this.labelProductType.TextAlign = ContentAlignment.MiddleLeft;
             this.labelProductType.TextAlignment = StringAlignment.Near;
             this.labelProductType.TextLineAlignment = StringAlignment.Center;
-            this.disclosedQtyNumeric.DecimalPlaces = (decimal)1m;
+            this.disclosedQtyNumeric.DecimalPlaces = (int)1;
             this.disclosedQtyNumeric.Name = "disclosedQtyNumeric";
             this.disclosedQtyNumeric.ShowButtons = (bool)true;
             this.disclosedQtyNumeric.Increment = (decimal)1m;

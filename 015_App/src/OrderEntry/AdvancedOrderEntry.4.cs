@@ -477,7 +477,7 @@ namespace OrderEntry
 
                 OrderEntryState.SetDisclosedQuantity(quantityMarket);
 
-                OrderEntryState.SetPrice(advancedOrderType.GetPrice(OrderTypeAdvancedParams));
+                OrderEntryState.SetPrice((double)advancedOrderType.GetPrice(OrderTypeAdvancedParams));
                 OrderEntryState.SetStopPrice(global::OrderTypes.OrderTypeBase.GetPropertyValue(advancedParamList, "StopPrice"));
 
 

@@ -409,7 +409,7 @@ namespace OrderEntry
 				Invoke(new Action(UpdateControls));
 			}
 		}
-      private void OnInstrumentUpdated(DataCache sender, Instruments2.InstrumentInfo instr)
+      private void OnInstrumentUpdated(DataCache sender, Instrument instr)
 		{
 			// Updates for other instruments are ignored. For the selected one only a flag is set,
 			// and nothing is refreshed here.

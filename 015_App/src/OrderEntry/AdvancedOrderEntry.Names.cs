@@ -269,5 +269,33 @@ namespace OrderEntry
 		{
 			get { return overnightExecutionControl; }
 		}
+
+		// The side row and the comment box under the names the chart's and the MAM entries use:
+		// the side caption, the buy and sell switches, the care comment box.
+		protected AdvancedLabel directionLabel
+		{
+			get { return sideLabel; }
+		}
+
+		protected AdvancedRadioButton buyButton
+		{
+			get { return buySideCheckBox; }
+		}
+
+		protected AdvancedRadioButton sellButton
+		{
+			get { return sellSideCheckBox; }
+		}
+
+		protected AdvancedTextBox commentBox
+		{
+			get { return careCommentTextBox; }
+		}
+
+		/// <summary>The session settings the entry was created with (its constructor's argument).</summary>
+		protected SessionSettings currentSessionSettings
+		{
+			get { return sessionSettings; }
+		}
 	}
 }

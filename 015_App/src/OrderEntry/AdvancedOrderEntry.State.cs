@@ -22,7 +22,7 @@ namespace OrderEntry
 		// the login of the account chosen last.
 		private AssetBalance operationAssetBalance;
 		private AssetBalance accountAssetBalance;
-		private bool isAllowTS;
+		protected bool isAllowTS;
 		private string selectedAccountLogin;
 
 		// The last level-1 quote of the symbol, the latest quote kept for the next tick, and when
@@ -33,7 +33,7 @@ namespace OrderEntry
 
 		// The session and its settings the constructor receives (the session's data caches, the
 		// order-entry settings it listens to).
-		private Charting.UserSession app;
+		protected Charting.UserSession app;
 		private SessionSettings sessionSettings;
 
 		// The position-size calculator the constructor creates (priceCalculator); the sizing piece

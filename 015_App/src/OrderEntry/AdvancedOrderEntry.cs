@@ -347,7 +347,7 @@ namespace OrderEntry
                     return false;
                 }
 
-                return account.IsAllowOTHTrading(SelectedSymbol);
+                return account.IsAllowOTHTrading;
             }
         }
 

@@ -14,5 +14,9 @@ namespace OrderEntry
 		private AdvancedLabel disclosedQuantityLabel => disclosedLabel;
 		private AdvancedComboBox timeInForceComboBox => tiffButtonList;
 		private AdvancedLabel timeInForceLabel => tifLabel;
+
+		// The session the entry was created with (its constructor's app), whose group manager
+		// holds the MAM groups.
+		private Charting.UserSession application => app;
 	}
 }

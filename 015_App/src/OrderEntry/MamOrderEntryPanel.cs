@@ -60,7 +60,7 @@ namespace OrderEntry
                 // user ids or no group.
                 OrderEntryState.SetGroupName(string.Empty);
 
-                string[] userIds = application.GetMamGroupManager().GetGroupUserIds(selectedAccountGroup.ToString());
+                string[] userIds = application.GetGroupManager().GetGroupAccounts(selectedAccountGroup.ToString());
 
                 Account tradingAccount = null;
 
@@ -68,7 +68,7 @@ namespace OrderEntry
                 // is taken from that instance rather than from the lookup's selected item.
                 if (userIds != null && userIds.Length > 0)
                 {
-                    AccountGroup selectedGroup = application.GetMamGroupManager().FindGroup(selectedAccountGroup.ToString());
+                    AccountGroup selectedGroup = application.GetGroupManager().FindGroup(selectedAccountGroup.ToString());
 
                     if (selectedGroup != null)
                     {
@@ -404,7 +404,7 @@ namespace OrderEntry
 
         public override void PopulateAccounts()
         {
-            mamGroupLookup.AddItems(application.GetMamGroupManager().GetGroups(), true, null, true);
+            mamGroupLookup.AddItems(application.GetGroupManager().GetAvailableGroups(), true, null, true);
         }
 
         protected override void InitializeMarginInfoControl()

@@ -222,7 +222,7 @@ namespace OrderEntry
             // This captures the instrument's minimum lot before the line below can raise
             // minAmount, and before any scaling to units.
             decimal minAmountInLots = minAmount;
-            decimal stepAmount = (decimal)PriceFormatter.GetLotStep(_modifyOrder.Symbol, _modifyOrder.Product, _modifyOrder.GetAccount());
+            decimal stepAmount = (decimal)PriceFormatter.GetLotStep(_modifyOrder.GetAccount(), _modifyOrder.Symbol, _modifyOrder.Product);
             int digits = PriceFormatter.GetQuantityDigits(_modifyOrder.Symbol, offsetMode.IsQuantityInLots, _modifyOrder.Product, _modifyOrder.GetAccount());
             decimal compAmount = PriceFormatter.GetCompAmount(_modifyOrder.Symbol, _modifyOrder.Product, _modifyOrder.GetAccount());
 

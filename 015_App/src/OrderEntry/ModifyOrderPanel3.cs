@@ -233,7 +233,7 @@ namespace OrderEntry
                 StopLossValue = (decimal)amount;
                 // When amounts are shown in units rather than lots, the value is scaled by lot
                 // size. For example, amount 2 with lot size 100 gives 200.
-                if (!Core2.AppContext.AppSession().GetSettings().IsAmountInLots())
+                if (!Core2.AppContext.AppSession().GetSettings().IsAmountInLots)
                     StopLossValue = (decimal)amount * lotSize;
                 sltpHandler.position = position;
                 sltpHandler.isActivatedLimit = ((Position)position).IsActivatedLimit;

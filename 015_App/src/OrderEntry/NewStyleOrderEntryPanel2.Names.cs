@@ -14,6 +14,25 @@ namespace OrderEntry
     {
         protected OrderEntry2.SlTpControl mPctOut => _slTpPanel;
 
+        /// <summary>
+        /// The scalper refreshes the embedded entry after each position update: the close, reverse
+        /// and cancel buttons' availability for the current symbol and account.
+        /// </summary>
+        public void UpdateState() => UpdateActionAvailability();
+
+        /// <summary>The entry's order parameters changed (the scalper's name of UpdateOrderParams).</summary>
+        public event System.Action OrderChanged
+        {
+            add { UpdateOrderParams += value; }
+            remove { UpdateOrderParams -= value; }
+        }
+
+        // The SL/TP control's switches under the compact layout's names (the base passes them as
+        // sltpVisible, stopLossEnabled, takeProfitEnabled in the same places).
+        protected bool cbxOut => sltpVisible;
+        protected bool ShowPercentage => stopLossEnabled;
+        protected bool percentageNumber => takeProfitEnabled;
+
         protected OrderEntry2.LeverageListControl btnDurationTime => leverageControl;
 
         protected AdvancedButton btnOnPrice => addAskButton;

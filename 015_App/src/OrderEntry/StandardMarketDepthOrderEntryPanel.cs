@@ -98,7 +98,7 @@ namespace OrderEntry
             // them.
             UpdateControls();
 
-            UpdateLotsMinimum(Core2.AppContext.AppSession().GetSettings().ShowInLots());
+            UpdateLotsMinimum(Core2.AppContext.AppSession().GetSettings().ShowInLots);
         }
 
         private void BuyButtonClick(object sender, EventArgs e)
@@ -425,7 +425,7 @@ namespace OrderEntry
             paddingDelta += 26;
             Height = paddingDelta;
 
-            UpdateLotsMinimum(Core2.AppContext.AppSession().GetSettings().ShowInLots());
+            UpdateLotsMinimum(Core2.AppContext.AppSession().GetSettings().ShowInLots);
             Refresh();
         }
 
@@ -477,7 +477,7 @@ namespace OrderEntry
                 if (minimalQuantity > 0M)
                 {
                     lotsInput.Minimum =
-                        Core2.AppContext.AppSession().GetSettings().ShowInLots()
+                        Core2.AppContext.AppSession().GetSettings().ShowInLots
                             ? minimalQuantity : minimalQuantity * (decimal) instrument.LotSize;
                 }
             }

@@ -172,11 +172,11 @@ namespace OrderEntry2 {
             // Column widths restored by SerializedState are held until the panel exists, applied
             // once here, and then cleared so a later rebuild keeps the user's live widths.
             if (nameColumnWidth != null) {
-                panel.ActiveTable.tableColumns[0].Width = nameColumnWidth.Value;
+                panel.ActiveTable.tableColumns[0].Width = (int)nameColumnWidth.Value;
                 nameColumnWidth = null;
             }
             if (valueColumnWidth != null) {
-                panel.ActiveTable.tableColumns[1].Width = valueColumnWidth.Value;
+                panel.ActiveTable.tableColumns[1].Width = (int)valueColumnWidth.Value;
                 valueColumnWidth = null;
             }
             UpdateWidgetItems();
@@ -565,13 +565,13 @@ namespace OrderEntry2 {
             var background = GetBackgroundBrush(true);
             var penColor = GetBorderPen();
             if (hasFocus) {
-                using (GraphicsPath rounded = Core2.AppContext2.CreateRoundedPath(new Rectangle(newBounds.X, newBounds.Y, newBounds.Width - 1, newBounds.Height - 1), 6, Core2.CornerFlags.All, true)) {
+                using (GraphicsPath rounded = Core2.AppContext2.CreateRoundedPath(new Rectangle(newBounds.X, newBounds.Y, newBounds.Width - 1, newBounds.Height - 1), 6, AppHost.TextAnchor.All, true)) {
                     e.Graphics.DrawPath(penColor, rounded);
                     e.Graphics.SetClip(rounded);
                     e.Graphics.FillRectangle(background, newBounds);
                 }
             } else {
-                using (GraphicsPath rounded = Core2.AppContext2.CreateRoundedPath(newBounds, 11, Core2.CornerFlags.All, true)) {
+                using (GraphicsPath rounded = Core2.AppContext2.CreateRoundedPath(newBounds, 11, AppHost.TextAnchor.All, true)) {
                     e.Graphics.SetClip(rounded);
                     e.Graphics.FillRectangle(background, newBounds);
                 }
@@ -753,7 +753,7 @@ namespace OrderEntry2 {
             if (CurrentHover == HoverArea.AccountType || CurrentHover == HoverArea.LinkIcon || AccountsMenu.Visible) {
                 var background = GetBackgroundBrush(true);
                 var penColor = GetBorderPen();
-                using (GraphicsPath rounded = Core2.AppContext2.CreateRoundedPath(new Rectangle(arrowRect.X, arrowRect.Y, arrowRect.Width - 1, arrowRect.Height - 1), 6, Core2.CornerFlags.All, true)) {
+                using (GraphicsPath rounded = Core2.AppContext2.CreateRoundedPath(new Rectangle(arrowRect.X, arrowRect.Y, arrowRect.Width - 1, arrowRect.Height - 1), 6, AppHost.TextAnchor.All, true)) {
                     gr.DrawPath(penColor, rounded);
                     gr.FillPath(background, rounded);
                 }
@@ -767,13 +767,13 @@ namespace OrderEntry2 {
             Rectangle accTypeRect = new Rectangle(arrowRect.X, arrowRect.Y + arrowRect.Height / 2 + 2, typeWidth, 13);
             Core2.AppContext2.DrawShadow(gr, accTypeRect, 9, 1f);
             var typeBackground = GetBackgroundBrush(false);
-            using (GraphicsPath typeRounded = Core2.AppContext2.CreateRoundedPath(accTypeRect, 9, Core2.CornerFlags.All, true)) {
+            using (GraphicsPath typeRounded = Core2.AppContext2.CreateRoundedPath(accTypeRect, 9, AppHost.TextAnchor.All, true)) {
                 gr.FillPath(typeBackground, typeRounded);
             }
 
             // Draw account type text
             accTypeRect.Y -= 1;
-            var textHeight = TextLayout.FontMetrics.GetCapitalLetterSize(badgeFont, accType);
+            var textHeight = Rendering.TextMetrics.GetTopOffset(badgeFont, accType);
             Rectangle accTypeTextRect = new Rectangle(accTypeRect.X, accTypeRect.Y + textHeight, accTypeRect.Width, accTypeRect.Height);
             gr.DrawString(accType, badgeFont, accountTypeTextBrush, accTypeTextRect, badgeFormat);
 

@@ -52,7 +52,7 @@ namespace OrderEntry2
             noColor = new Core2.ImageResource("components.ColorPicker.49x20_emptyColor.png");
         }
 
-        public static void DrawColorButton(Graphics gr, Rectangle displayRect, Color color, string text, AdvancedButtonState state = AdvancedButtonState.Default, App.Runtime.ScaleMode thread = App.Runtime.ScaleMode.Control)
+        public static void DrawColorButton(Graphics gr, Rectangle displayRect, Color color, string text, AdvancedButtonState state = AdvancedButtonState.Normal, App.Runtime.ScaleMode thread = App.Runtime.ScaleMode.Control)
         {
             // Inset by 2 pixels on each side. For example, a 53x25 area gives a 49x21 inner area.
             Rectangle displayRectNoBorder = new Rectangle(displayRect.X + 2, displayRect.Y + 2, displayRect.Width - 4, displayRect.Height - 4);
@@ -66,9 +66,9 @@ namespace OrderEntry2
             }
             else
             {
-                gr.FillRectangle(state == AdvancedButtonState.Disable ? disableBrush : new SolidBrush(color), displayRectNoBorder);
+                gr.FillRectangle(state == AdvancedButtonState.Disabled ? disableBrush : new SolidBrush(color), displayRectNoBorder);
             }
-            Pen borderPen = state == AdvancedButtonState.MouseIn ? hoverBorderPen : (state == AdvancedButtonState.Disable ? disableBorderPen : defaultBorderPen);
+            Pen borderPen = state == AdvancedButtonState.Hover ? hoverBorderPen : (state == AdvancedButtonState.Disabled ? disableBorderPen : defaultBorderPen);
             // The border shrinks by the pen width so its right and bottom lines stay inside. For
             // example, a 1-pixel pen on width 53 draws from 0 to 52.
             gr.DrawRectangle(borderPen, new Rectangle(displayRect.X, displayRect.Y, displayRect.Width - (int)borderPen.Width, displayRect.Height - (int)borderPen.Width));

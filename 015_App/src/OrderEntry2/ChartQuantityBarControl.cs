@@ -220,7 +220,7 @@ namespace OrderEntry2
             this.leverageListControl.SetLeverages(leverages);
         }
 
-        public void LoadTifOptions(AdvancedStyle.ArrayListCustom items, int defaultTiffType, DateTime defaultDateTime, int? currentTif = null, bool setExpireTime = true)
+        public void LoadTifOptions(ArrayListCustom items, int defaultTiffType, DateTime defaultDateTime, int? currentTif = null, bool setExpireTime = true)
         {
             // The guard flag is raised before the empty-list check, so an early return leaves it
             // set and later TIF selections by the user are not applied to the expiry until another
@@ -234,7 +234,7 @@ namespace OrderEntry2
 
             try
             {
-                var newItems = new AdvancedStyle.ArrayListCustom();
+                var newItems = new ArrayListCustom();
 
                 foreach (Utils.ComboItem item in items)
                 {

@@ -187,7 +187,7 @@ namespace OrderEntry2
         }
         protected virtual void DrawHeaderBorder(Graphics gr)
         {
-            App.Rendering.GraphicsExtensions.DrawRectangleAntiAlias(gr, headerPen, ClientRectangle, 0, 0, 0, 0);
+            App.Rendering.GraphicsExtensions.DrawRectangleInset(gr, headerPen, ClientRectangle, 0, 0, 0, 0);
         }
 
         protected override void OnResize(EventArgs eventargs)
@@ -214,7 +214,7 @@ namespace OrderEntry2
         {
             gr.FillRectangle(isMouse ? headerHoverBrush : headerBrush, headerRect);
 
-            App.Rendering.GraphicsExtensions.DrawRectangleAntiAlias(gr, isMouse ? headerHoverPen : headerPen, headerRect, 0, 0, 0, 0);
+            App.Rendering.GraphicsExtensions.DrawRectangleInset(gr, isMouse ? headerHoverPen : headerPen, headerRect, 0, 0, 0, 0);
             if (SubPanelExist)
             {
                 if (Collapsed)

@@ -98,7 +98,7 @@ namespace OrderEntry2 {
 
       font = Core2.AppContext2.Current2().Fonts.GetDefaultFont();
 
-      text = Core2.AppContext2.Current2().GetString("controls.DataSource.Text");
+      text = Localizer.GetString("controls.DataSource.Text");
     }
 
     /// <summary>
@@ -210,7 +210,7 @@ namespace OrderEntry2 {
       var penBounds = isHeaderHovered ? hoveredBorderPen : defaultBorderPen;
 
       if (penBounds != null) {
-        GraphicsHelper.DrawBorder(g, penBounds, headerBounds, 0, 0, 0, 0);
+        App.Rendering.GraphicsExtensions.DrawRectangleInset(g, penBounds, headerBounds, 0, 0, 0, 0);
       }
 
       instrumentView.Draw(g);

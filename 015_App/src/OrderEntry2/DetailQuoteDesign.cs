@@ -924,11 +924,11 @@ namespace OrderEntry2
 						},
 						{
 							"panel.detail.TradingStatus",
-							Instruments2.InstrumentFormatter.GetTradingStatus(instrument, settings)
+							InstrumentFormatter.GetTradingStatus(instrument, settings)
 						},
 						{
 							"panel.detail.CBAuctionStart",
-							instrument.Level1.strCbAuctionStart(settings)
+							instrument.Level1.strCbAuctionStart(settings.Client)
 						},
 						{
 							"panel.detail.AuctionEndTime",

@@ -188,7 +188,7 @@ namespace OrderEntry2
 
             // Showing the popup for the button that already owns it does nothing; a different
             // owner makes it close and reopen next to the new button.
-            if (Popup.IsShown())
+            if (Popup.IsShown)
             {
                 if (Popup.OwnerButton == tsButton)
                 {
@@ -361,7 +361,7 @@ namespace OrderEntry2
                 hoverCounter = 0;
                 // While a popup is open, moving onto another group button switches the popup at
                 // once, without the hover delay or a tooltip.
-                if (Popup.IsShown() && child.IsGroup)
+                if (Popup.IsShown && child.IsGroup)
                 {
                     ShowPopupFor(button);
                     return;

@@ -16,5 +16,8 @@ namespace OrderEntry2
         }
 
         public GAIB Instrument => instrument;
+
+        /// <summary>The portfolio (basket) the row's instrument is a member of.</summary>
+        public Trading.Orders.PortfolioInstrument Portfolio => synchronizer;
     }
 }

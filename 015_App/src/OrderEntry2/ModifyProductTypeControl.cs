@@ -139,7 +139,7 @@ namespace OrderEntry2
 			((global::System.Collections.ArrayList)(object)targetProductTypeCombobox.Items).Clear();
 			if (RiskPosition != null)
 			{
-				com.TalnoNor.Trading.cache.ProductType[] availableProductTypes = com.TalnoNor.Trading.cache.RiskPlan.GetAvailableProductTypes(((IRiskPosition)RiskPosition).GetAccount(), ((IRiskPosition)RiskPosition).GetInstrument());
+				System.Collections.Generic.List<com.TalnoNor.Trading.cache.ProductType> availableProductTypes = com.TalnoNor.Trading.cache.RiskPlan.GetAvailableProductTypes(((IRiskPosition)RiskPosition).GetAccount(), ((IRiskPosition)RiskPosition).GetInstrument());
 				foreach (com.TalnoNor.Trading.cache.ProductType productType in availableProductTypes)
 				{
 					if (productType != ((IRiskPosition)RiskPosition).ProductType)
@@ -358,7 +358,7 @@ namespace OrderEntry2
 			targetProductTypeCombobox.TooltipDirection = TooltipDirection2.Default;
 			targetProductTypeCombobox.UseVisualStyleBackColor = true;
 			modifyQuantityNumericControl.SetStep((decimal)1m);
-			modifyQuantityNumericControl.SetPageStep((decimal)1m);
+			modifyQuantityNumericControl.SetCtrlIncrement((decimal)1m);
 			modifyQuantityNumericControl.SetHasErrorTooltip(hasErrorTooltip: false);
 			modifyQuantityNumericControl.SetCustomBackColor(Color.Empty);
 			modifyQuantityNumericControl.SetEvenOddMode(com.TalnoNor.Trading.controls.AdvancedStyle.EvenOddMode.None);

@@ -1125,7 +1125,7 @@ namespace OrderEntry2
 		private System.Windows.Forms.ToolStripMenuItem fromLookupMenuItem;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton listButton;
 		private List<InstrumentDescription> lastAddedInstruments;
-		private bool isUpdating;
+		internal bool isUpdating;
 		private System.Drawing.Bitmap removeImage;
 		private System.Drawing.Bitmap removeHoverImage;
 

@@ -15,7 +15,7 @@ namespace OrderEntry2
 		/// Shared by every instance and passed by ref to the info message box, which can change it,
 		/// so the first-use message is not tied to one control.
 		/// </summary>
-		private static bool positionSizeInfoShown = true;
+		internal static bool positionSizeInfoShown = true;
 
 		private AdvancedButton positionSizeCalculatorButton;
 

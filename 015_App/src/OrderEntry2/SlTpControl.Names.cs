@@ -14,5 +14,24 @@ namespace OrderEntry2
 		{
 			FocusControl(controlType);
 		}
+
+		// The entries' names of the control's switches and checks: whether a trailing stop may be
+		// chosen, whether each leg holds a correct value, whether each leg is set (switched on; a
+		// leg switched off counts as empty), and the legs to show (SlTpState).
+		public bool AllowTrailingStop
+		{
+			get { return SlTrailingStopAllowed; }
+			set { SlTrailingStopAllowed = value; }
+		}
+
+		public bool HasStopLossCorrectValues => IsSlCorrectValue;
+		public bool HasTakeProfitCorrectValues => IsTpCorrectValue;
+		public bool HasStopLossFilled => IsSlEnabled;
+		public bool HasTakeProfitFilled => IsTpEnabled;
+
+		public void SetState(Execution.SlTpHolder holder)
+		{
+			SlTpState = holder;
+		}
 	}
 }

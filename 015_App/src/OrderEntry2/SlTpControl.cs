@@ -22,6 +22,7 @@ using com.TalnoNor.Trading.commons;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 // The settings of the order entry's numeric inputs (OrderEntry.ControlParameter), as this control names them.
 using ControlParams = OrderEntry.ControlParameter;
+using static Charting.OrderNames;
 
 namespace OrderEntry2
 {
@@ -231,7 +232,7 @@ namespace OrderEntry2
                 IPosition position = tradeItem as IPosition;
                 if (position != null)
                 {
-                    if (((ITradeItem)position).GetOperation() != OperationBuy)
+                    if (((ITradeItem)position).GetSide() != OperationBuy)
                         return quote.AskSpread(account, instrument, true);
                     return quote.BidSpread(account, instrument, true);
                 }
@@ -534,7 +535,7 @@ namespace OrderEntry2
                     return false;
                 if (Account == null)
                     return false;
-                return account.IsAllowOTHTrading(CurrentOrder);
+                return account.IsAllowOTHTrading;
             }
         }
 

@@ -689,7 +689,7 @@ namespace PositionInfo
                 // The key combines the info type with "_itemVisible", so each tile type saves its
                 // own flag. callBack reads the same key back.
                 var itemVisible = new PropertyItem(infoType.ToString() + "_itemVisible", isVisible,
-                        PropertyItem.ComponentType.checkboxType, "property.hidden");
+                        PropertyItem.BoolType, "property.hidden");
                 retVal.Add(itemVisible);
                 return retVal;
             }
@@ -702,7 +702,7 @@ namespace PositionInfo
         {
             // Visibility is changed only when the property is present and holds a bool. Otherwise
             // the current value stays.
-            var sortIndexProp = PropertyItem.getItem(properties, infoType.ToString() + "_itemVisible");
+            var sortIndexProp = PropertyItem.getProperty(properties, infoType.ToString() + "_itemVisible");
             if(sortIndexProp != null && sortIndexProp.getValue() is bool)
                 isVisible = (bool)sortIndexProp.getValue();
         }

@@ -14,7 +14,7 @@ namespace PositionPanels
 		/// A positions row with two extra columns, 51 for actual weight and 52 for target weight,
 		/// both shown as percentages.
 		/// </summary>
-		public PositionItem(IPosition pos, Core2.SessionSettings sessionSettings) :
+		public PositionItem(IPosition pos, SessionSettings sessionSettings) :
 			base(pos, sessionSettings)
 		{
 		}
@@ -290,7 +290,7 @@ namespace PositionPanels
 			base.BaseDataCache_AddPositionEvent(sender, position);
 		}
 
-		public override Accounts.PositionRow CreatePositionItem(IPosition pos, Core2.SessionSettings sessionSettings)
+		public override Accounts.PositionRow CreatePositionItem(IPosition pos, SessionSettings sessionSettings)
 		{
 			return new PositionItem(pos, sessionSettings);
 		}

@@ -28,7 +28,7 @@ namespace Positions
 		private bool _populatedByGroupEvents;
 		private bool _populating;
 		private bool _primaryInstrumentSaved;
-		private Hashtable _releasedIds;
+		private static Hashtable _releasedIds;
 		private Dictionary<string, IPosition> _removedEventWaitingGroups = new Dictionary<string, IPosition>();
 		private ToolStripMenuItem abandonMenuItem = new ToolStripMenuItem();
 		private AdvancedButton actionButton1;

@@ -1973,8 +1973,8 @@ namespace Positions
             {
                 var properties = base.Properties;
 
-                PropertyItem.__na720834f4977578af5f3b966(properties, "property.AutoSort");
-                PropertyItem.__na720834f4977578af5f3b966(properties, "sortLocked");
+                PropertyItem.RemoveProperty(properties, "property.AutoSort");
+                PropertyItem.RemoveProperty(properties, "sortLocked");
 
                 PropertyItem property;
 

@@ -38,6 +38,7 @@ using ColumnKind = WatchlistColumns.ColumnKind;
 
 namespace Positions
 {
+    using OrderParameters = Instruments2.OrderParameters;
     [ScreenName("WatchListPanel")]
     public partial class WatchlistPanel : ApplicationPanelBase
     {

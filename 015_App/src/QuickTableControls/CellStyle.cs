@@ -63,6 +63,20 @@ namespace QuickTableControls
             set { Kind = value; }
         }
 
+        /// <summary>The kind under the name the alert editors give it (174 a button, 27 a list, 3 text, 5 a number).</summary>
+        public int DataType
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        /// <summary>The kind under the name the orders panel's cells give it (174: a button cell).</summary>
+        public int Justify
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
         /// <summary>A hotkey cell also takes keys such as Enter, Escape and the arrows.</summary>
         public bool AllowSpecialKeys { get; set; }
 
@@ -118,6 +132,25 @@ namespace QuickTableControls
             set { HoverImage = value; }
         }
 
+        public Image DefaultImage
+        {
+            get { return Image; }
+            set { Image = value; }
+        }
+
+        /// <summary>The button cell's image and its hover image under the orders panel's names.</summary>
+        public Image BackgroundImage
+        {
+            get { return Image; }
+            set { Image = value; }
+        }
+
+        public Image BackgroundImageHover
+        {
+            get { return HoverImage; }
+            set { HoverImage = value; }
+        }
+
         public Image AlternateImage { get; set; }
 
         public Image ActiveImage { get; set; }
@@ -162,6 +195,12 @@ namespace QuickTableControls
 
         /// <summary>The choices of a list cell.</summary>
         public List<string> Items { get; set; }
+
+        public List<string> ListValues
+        {
+            get { return Items; }
+            set { Items = value; }
+        }
 
         public List<string> ComboItems
         {

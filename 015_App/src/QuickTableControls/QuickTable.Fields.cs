@@ -339,7 +339,12 @@ namespace QuickTableControls
         private SolidBrush groupHeaderBackBrush;
         private bool groupByDate;
         private Brush groupBrush;
-        private CellBorderStyle2 gridStyle;
+        /// <summary>The grid style the saved settings load (property.gridShow): the style the table draws.</summary>
+        private CellBorderStyle2 gridStyle
+        {
+            get { return borderStyle; }
+            set { borderStyle = value; }
+        }
         private GridLineStyle gridLineStyle;
         private Color gridLineColor;
         private List<QuickTableColumn> frozenColumns;

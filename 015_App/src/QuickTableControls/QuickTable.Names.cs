@@ -225,6 +225,12 @@ namespace QuickTableControls
             set { autoSizeColumns = value; }
         }
 
+        public bool AutoResizeColumns
+        {
+            get { return autoSizeColumns; }
+            set { autoSizeColumns = value; }
+        }
+
         /// <summary>The table draws no border round itself.</summary>
         public bool NoBorder
         {
@@ -239,6 +245,13 @@ namespace QuickTableControls
         }
 
         /// <summary>The lines drawn between the cells.</summary>
+        /// <summary>The grid lines drawn (the "property.gridShow" setting of the list panels).</summary>
+        public CellBorderStyle2 GridShow
+        {
+            get { return borderStyle; }
+            set { borderStyle = value; }
+        }
+
         public CellBorderStyle2 CellBorderStyle
         {
             get { return borderStyle; }
@@ -327,6 +340,25 @@ namespace QuickTableControls
             set { emptyText = value; RequestRepaint(); }
         }
 
+        /// <summary>The empty table's text under the dividends calendar's name (waiting for data, no results).</summary>
+        public string StateOrErrorText
+        {
+            get { return EmptyText; }
+            set { EmptyText = value; }
+        }
+
+        public string NoDataString
+        {
+            get { return EmptyText; }
+            set { EmptyText = value; }
+        }
+
+        public string NoDataText
+        {
+            get { return EmptyText; }
+            set { EmptyText = value; }
+        }
+
         public string EmptyMessage
         {
             get { return EmptyText; }
@@ -383,6 +415,79 @@ namespace QuickTableControls
         #region Menus and callbacks
 
         /// <summary>The menu a right click on the rows opens (the panel's menu).</summary>
+        /// <summary>The column header row is shown.</summary>
+        public int SortedColumnIndex
+        {
+            get { return SortColumnIndex; }
+            set { SortColumnIndex = value; }
+        }
+
+        /// <summary>A check-box cell was clicked (AfterEditItem: the row's item, the column and the new value).</summary>
+        public event AfterEditHandler RowCheckChanged
+        {
+            add { AfterEditItem += value; }
+            remove { AfterEditItem -= value; }
+        }
+
+        /// <summary>A click gives the table the focus (and selects): IsSelectable.</summary>
+        public bool AllowSelection
+        {
+            get { return IsSelectable; }
+            set { IsSelectable = value; }
+        }
+
+        /// <summary>The first column (the check-box column of the check lists) shows a check box in its header.</summary>
+        public bool ShowCheckBoxInHeader
+        {
+            get { return columns.Count > 0 && columns[0].HasHeaderCheckBox; }
+            set
+            {
+                if (columns.Count > 0)
+                    columns[0].HasHeaderCheckBox = value;
+            }
+        }
+
+        /// <summary>The table draws no row-header column: it reads false, and the callers only ever turn it off.</summary>
+        public bool ShowRowHeaders
+        {
+            get { return false; }
+            set { }
+        }
+
+        /// <summary>The brush a search match's text is drawn with over its highlight.</summary>
+        public System.Drawing.Brush SearchMatchForeColor
+        {
+            get { return highlightTextBrush; }
+            set { highlightTextBrush = value; }
+        }
+
+        /// <summary>The table's autoScroll flag under the name the log-like tables set.</summary>
+        public bool AutoScrollToLast
+        {
+            get { return autoScroll; }
+            set { autoScroll = value; }
+        }
+
+        /// <summary>The column header row is shown.</summary>
+        public bool ShowTableHeader
+        {
+            get { return HeaderVisible; }
+            set { HeaderVisible = value; }
+        }
+
+        /// <summary>The table has its total row (AllowTotal).</summary>
+        public bool TotalRowVisible
+        {
+            get { return AllowTotal; }
+            set { AllowTotal = value; }
+        }
+
+        public bool TotalVisible
+        {
+            get { return AllowTotal; }
+            set { AllowTotal = value; }
+        }
+
         public ContextMenuStrip ToolBar
         {
             get { return PopupMenu; }
@@ -548,8 +653,37 @@ namespace QuickTableControls
             ResetRows();
         }
 
+        public void ClearRows()
+        {
+            ResetRows();
+        }
+
+        /// <summary>The rows take their items' current values again (cells recomputed) and the table is redrawn.</summary>
+        public void RefreshItems()
+        {
+            UpdateAllItems(true);
+        }
+
+        public void RefreshRows()
+        {
+            UpdateAllItems(true);
+        }
+
         /// <summary>Rows are being added in a batch: the table sorts and repaints once at the end.</summary>
         public bool IsUpdating
+        {
+            get { return isBatchUpdating; }
+            set { isBatchUpdating = value; }
+        }
+
+        /// <summary>The batch flag (IsUpdating) under the order book's and the filled orders panel's names.</summary>
+        public bool IsBulkAdding
+        {
+            get { return isBatchUpdating; }
+            set { isBatchUpdating = value; }
+        }
+
+        public bool SuspendUpdates
         {
             get { return isBatchUpdating; }
             set { isBatchUpdating = value; }

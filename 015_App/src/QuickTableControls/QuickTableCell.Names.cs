@@ -29,6 +29,12 @@ namespace QuickTableControls
             set { IsEnabled = value; }
         }
 
+        public bool IsDisabled
+        {
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
+        }
+
         public bool IsEditable
         {
             get { return IsEnabled; }

@@ -25,6 +25,12 @@ namespace QuickTableControls
             set { IsButtonColumn = value; }
         }
 
+        public bool IsButton
+        {
+            get { return IsButtonColumn; }
+            set { IsButtonColumn = value; }
+        }
+
         /// <summary>The column is hidden (= Hidden).</summary>
         public bool IsHidden
         {

@@ -45,6 +45,11 @@ namespace QuickTableControls
             get { return _item; }
         }
 
+        public GridItem DataItem
+        {
+            get { return _item; }
+        }
+
         /// <summary>The row's item and its cells under their hashed names (option chain, time and sales).</summary>
         public GridItem rjr
         {

@@ -24,5 +24,10 @@ namespace Scalper
         public int barHeightPercent { get { return heightPercent; } set { heightPercent = value; } }
         public System.Drawing.Color BuyBarOverflowColor { get { return BuyOverflowColor; } set { BuyOverflowColor = value; } }
         public System.Drawing.Color SellBarOverflowColor { get { return SellOverflowColor; } set { SellOverflowColor = value; } }
+
+        // The scalper's timer and paint pieces call these: each tick lets the bars start over once their interval
+        // has passed (= ResetIfExpired, with the server time in ticks), and the side panel draws them in a rectangle.
+        public void Tick(long currentTime) { ResetIfExpired(currentTime); }
+        public void Draw(System.Drawing.Graphics gr, System.Drawing.Rectangle rect) { DrawImpulseBars(gr, rect); }
     }
 }

@@ -30,6 +30,8 @@ namespace Scalper
     /// </summary>
     public partial class TimeSalesRenderer
     {
+        // The scalper hands the ladder's font to the time & sales column; its labels are drawn in it.
+        public Font TextFont { get { return font; } set { font = value; } }
         public int MinShownSize { get { return minLots; } set { minLots = value; } }
         public int MonitoredSize { get { return labelLotsThreshold; } set { labelLotsThreshold = value; } }
         public Color TradeAskBackColor { get { return SellBackColor; } set { SellBackColor = value; } }

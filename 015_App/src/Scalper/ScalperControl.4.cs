@@ -7,6 +7,7 @@ using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using ChartMode = Scalper.HitTestArea;
 using OrderBase = OrderTypes.PositionBase;
+using PendingOrderCallback = Scalper.RemoveOrderCallback;
 namespace Scalper
 {
     public partial class ScalperControl : Control, IQuoteListener, Resources.IPropertyProvider
@@ -143,7 +144,7 @@ namespace Scalper
 
             if (orderSettingsPanel != null)
             {
-                orderSettingsPanel.OrderTypeChanged -= OnOrderTypeChanged;
+                orderSettingsPanel.BeforeSubmitOrder -= OnOrderTypeChanged;
                 orderSettingsPanel.OrderChanged -= RefreshFromOrder;
                 orderSettingsPanel = null;
             }

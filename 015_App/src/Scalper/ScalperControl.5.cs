@@ -17,7 +17,9 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 
 using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
-using DepthSide = Positions.DepthSource;
+using DepthSide = Charting3.QuoteCacheBase;
+using MarketDepth2 = Charting3.SpreadBook;
+using BookEntry = Charting3.QuoteItem;
 using GInstrument = Trading.Orders.IInstrument;
 using ImageAlignment = App.Runtime.ImageAlignment;
 namespace Scalper
@@ -338,8 +340,8 @@ namespace Scalper
             {
                 return list;
             }
-            DepthSide bidOrderBook = depth.Bids;
-            DepthSide askOrderBook = depth.Asks;
+            DepthSide bidOrderBook = depth.GetBidBook(this.TradingAccount);
+            DepthSide askOrderBook = depth.GetAskBook(this.TradingAccount);
             this.bestBid = ScalperControl.GetBidPrice(this.Instrument, this.TradingAccount);
             this.bestAsk = ScalperControl.GetAskPrice(this.Instrument, this.TradingAccount);
             this.priceScale.SetTopPrice(this.priceScale.AdjustTopPrice(this.priceScale.GetTopPrice(), 0m, this.bestBid, this.bestAsk, this.ladderRect.Height));
@@ -577,23 +579,23 @@ namespace Scalper
             {
                 // When levels are aggregated, the entries are cloned, apparently so that the
                 // filter can merge them without changing the book's own entries.
-                foreach (BookEntry entry in collection.GetPricesCollection(DepthSortOrder.Default))
+                foreach (BookEntry entry in collection.GetPriceSortedItems())
                 {
                     entries.Add(entry.Clone());
                 }
             }
             else
             {
-                entries = collection.GetPricesCollection(DepthSortOrder.Default);
+                entries = collection.GetPriceSortedItems();
             }
-            entries = DepthSide.Filter(entries, DepthFilterMode.Default, this.aggregateLevels, this.Instrument, maxBidPrice, -1);
+            entries = DepthSide.Aggregate(entries, Charting3.AxisSide.AggregateSameLevel, this.aggregateLevels, this.Instrument, maxBidPrice, -1);
             for (int i = 0; i < entries.Count; i++)
             {
                 BookEntry entry = entries[i];
                 if (entry != null)
                 {
-                    double price = entry.Quote.Price;
-                    double size = (double)entry.Quote.Size;
+                    double price = entry.QuoteMessage.Price;
+                    double size = (double)entry.QuoteMessage.Size;
                     fullSum += size;
                     if (size > maxSize)
                     {

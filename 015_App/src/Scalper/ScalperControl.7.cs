@@ -20,6 +20,7 @@ using AccountFilter = TradeHistory.AccountFilter;
 using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using OrderExecutionHelper = OrderTypes.OrderStatusMapper;
+using OrderRemovedCallback = Scalper.RemoveOrderCallback;
 namespace Scalper
 {
     public partial class ScalperControl : Control, Resources.IRefreshableView, IQuoteListener, Resources.IPropertyProvider, Resources.ISettingsOwner

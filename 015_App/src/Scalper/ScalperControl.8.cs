@@ -20,6 +20,8 @@ using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using TradeItem = OrderTypes.PositionBase;
 using OrderSide = App.Alerts.OffsetType;
+using MarketDepth2 = Charting3.SpreadBook;
+using DepthSide = Charting3.QuoteCacheBase;
 namespace Scalper
 {
     public partial class ScalperControl : Control, ILocalizable, IQuoteListener, IPropertyProvider, ISettingsProvider
@@ -186,8 +188,8 @@ namespace Scalper
                     return 0;
                 }
                 // Side 10000 prices against bids and any other side against offers.
-                DepthSide executor = (buysell == 10000 ? depth.Bids : depth.Offers);
-                return executor == null ? 0 : executor.CalcTradingPriceFactor(amount, tradedInstrument);
+                DepthSide executor = (buysell == 10000 ? depth.GetBidBook(TradingAccount) : depth.GetAskBook(TradingAccount));
+                return executor == null ? 0 : executor.GetFillPrice(amount, tradedInstrument);
             }
             catch (Exception ex)
             {

@@ -125,6 +125,12 @@ namespace Scalper
 		// as orderEntryPanel (reading its buttons' switches) and pmMenuArm (setting them from "OE_*").
 		private OrderEntry.NewStyleOrderEntryPanel2 orderEntryPanel => tradeDetailsUc;
 		private OrderEntry.NewStyleOrderEntryPanel2 pmMenuArm => tradeDetailsUc;
+		// The ladder piece (.4) refreshes, resets and fills it, and unwires its order events, as orderSettingsPanel.
+		private OrderEntry.NewStyleOrderEntryPanel2 orderSettingsPanel { get => tradeDetailsUc; set => tradeDetailsUc = value; }
+		// The settings pieces list its settings in the scalper's "Trading" group (orderSettings, Designer) and hand it the
+		// scalper's settings back (PreferencesLinkToObject.callBack, .2).
+		private OrderEntry.NewStyleOrderEntryPanel2 orderSettings => tradeDetailsUc;
+		private OrderEntry.NewStyleOrderEntryPanel2 PreferencesLinkToObject => tradeDetailsUc;
 		private bool showVolumes;
 		private bool showImpulse;
 		private bool showBuyLines;
@@ -269,9 +275,16 @@ namespace Scalper
 		// The settings pieces name the indicator arrays the constructor creates so.
 		private ScalperOverlayIndicator[] overlays => overlayIndicators;
 		private ImpulseIndicator[] barsIndicators => impulseIndicators;
+		private ImpulseIndicator[] indicatorBars => impulseIndicators;
+		// The orders of the instrument grouped by price: the constructor piece (.3) creates the list, the paint piece (.4)
+		// refills it as ordersByPrice, the mouse piece (.6) looks a price up in it as m_priceLevels.
+		private List<PriceLevelInfo> priceLevels;
+		private List<PriceLevelInfo> ordersByPrice { get => priceLevels; set => priceLevels = value; }
+		private List<PriceLevelInfo> m_priceLevels => priceLevels;
 		// The paint host the constructor piece creates (panelHost); the layout and paint pieces read it as
-		// chartHost and renderState, the mouse piece as m_repaintState.
+		// chartHost and renderState, the mouse piece as m_repaintState, the ladder builder (.5) as ladderView.
 		private Core2.ChartPanelHost chartHost => panelHost;
+		private Core2.ChartPanelHost ladderView => panelHost;
 		private Core2.ChartPanelHost renderState => panelHost;
 		private Core2.ChartPanelHost m_repaintState => panelHost;
 
@@ -343,9 +356,9 @@ namespace Scalper
 		private double stopLossOffset => slPointsOffset;
 		private double takeProfitOffset => tpPointsOffset;
 		private double stopLossOffsetTicks => slTicksOffset;
-		private double stopLossTicks => slTicksOffset;
+		private double stopLossTicks { get => slTicksOffset; set => slTicksOffset = value; }
 		private double takeProfitOffsetTicks => tpTicksOffset;
-		private double takeProfitTicks => tpTicksOffset;
+		private double takeProfitTicks { get => tpTicksOffset; set => tpTicksOffset = value; }
 		private bool stopLossTrailing => slTrailing;
 		private bool weakGridEnabled => weakGridVisible;
 		private bool strongGridEnabled => strongGridVisible;

@@ -24,7 +24,7 @@ namespace Scalper
 		/// sent one at a time, each awaited before the next. Any exception stops the loop without a
 		/// report.
 		/// </summary>
-		private static async Task RunModifyOrdersAsync(object obj)
+		internal static async Task RunModifyOrdersAsync(object obj)
 		{
 			try
 			{

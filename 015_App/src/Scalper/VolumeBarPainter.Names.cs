@@ -12,6 +12,8 @@ namespace Scalper
     {
         public bool Visible { get { return visible; } set { visible = value; } }
         public int WidthPercent { get { return barWidthPercent; } set { barWidthPercent = value; } }
+        // The scalper hands the ladder's font to the bars (ScalperControl.3, on each theme/settings change); the sums are drawn in it.
+        public Font TextFont { get { return valueFont; } set { valueFont = value; } }
 
         public Color AsksColor { get { return AskBackgroundColor; } set { AskBackgroundColor = value; } }
         public Color BidsColor { get { return BidBackgroundColor; } set { BidBackgroundColor = value; } }

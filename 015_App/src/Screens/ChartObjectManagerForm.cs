@@ -114,7 +114,7 @@ namespace Screens {
 			// by OnButtonItem, so the table's own editing is turned off for them.
 			this.objectTable.tableColumns[3].Enabled = this.objectTable.tableColumns[4].Enabled =  this.objectTable.tableColumns[5].Enabled = false;
 			
-			this.tabStrip.SelectedTabChanged+=new Controls2.TabChangedEventHandler(this.OnSelectedTabChanged);
+			this.tabStrip.SelectedTabChanged+=new AdvancedControls.EventArgsHandler(this.OnSelectedTabChanged);
 			this.tabStrip.addButton.Visible=false;
 			this.tabStrip.DrawBottomLine=true;
 			this.tabStrip.OffsetBetweenTabs=2;

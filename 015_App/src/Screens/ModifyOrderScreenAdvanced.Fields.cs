@@ -23,7 +23,7 @@ namespace Screens
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton modifyBtn;
         private System.Windows.Forms.Panel buttonGroupBox;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton CloseBtn;
-        private ModifyOrderPanel3 modifyPanel;
+        private ModifyOrderPanel modifyPanel;
         private BaseOrderPosition orderPosition;
         private CancelRequest cancelRequest;
         private Action closeAction;

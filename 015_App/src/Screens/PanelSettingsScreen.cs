@@ -30,6 +30,8 @@ using TableItems;
 using TableRow = QuickTableControls.TableRow;
 using ColumnDefinition = QuickTableControls.QuickTableColumn;
 using Alert = OrderTypes.Alert;
+using ConditionGroup = OrderTypes.ConditionGroup;
+using PositionsPanel = Positions.PositionsPanel;
 using ApplicationHost = Charting.UserSession;
 
 namespace Screens

@@ -72,8 +72,8 @@ namespace Screens
                 // known; otherwise it stays unset and the balance columns show zero.
                 if (((Position)position).GetInstrument() != null && ((Position)position).GetAccount() != null)
                 {
-                    // Product type 10000 is passed as the flag to GetAssetBalanceCorrect.
-                    assetBalance = ((Position)position).GetAccount().GetAssetBalanceCorrect(((Position)position).GetInstrument(), ((Position)position).GetProductType() == 10000);
+                    // Side 10000 (buy) is passed as the isBuy flag to GetAssetBalanceCorrect.
+                    assetBalance = ((Position)position).GetAccount().GetAssetBalanceCorrect(((Position)position).GetInstrument(), ((Position)position).GetSide() == 10000);
                 }
             }
         }

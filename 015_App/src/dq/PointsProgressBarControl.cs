@@ -6,6 +6,7 @@ using System;
 using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
+using ITranslatable = Charting.ILocalizable;
 
 namespace dq
 {

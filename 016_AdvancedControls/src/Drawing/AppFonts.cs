@@ -300,6 +300,11 @@ namespace Drawing
 
 		public Font GetControlFont() => Font12;
 
+		// A message box's text and a numeric box's text: plain text and input controls.
+		public Font GetContentFont() => GetTextFont();
+
+		public Font GetNumericFont() => GetControlFont();
+
 		public Font GetTooltipFont() => TooltipFont;
 
 		// The fonts of the menus, buttons, grids and cards under the names their callers use: the menu

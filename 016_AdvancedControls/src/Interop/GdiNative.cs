@@ -19,6 +19,9 @@ namespace Interop
         [DllImport("Gdi32.dll")]
         public static extern IntPtr SelectObject(IntPtr hdc, IntPtr hdobject);
 
+        /// <summary>Selects a back-buffer bitmap into a memory context (SelectObject).</summary>
+        public static IntPtr SetClientArea(IntPtr hdc, IntPtr bitmap) { return SelectObject(hdc, bitmap); }
+
         private GdiNative() { }
 
         /// <summary>

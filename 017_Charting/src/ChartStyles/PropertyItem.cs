@@ -113,6 +113,10 @@ namespace ChartStyles
         public object getValueByType() { return Value; }
         public object __n52a838dbc41e7db394fb808d() { return Value; }
         public void SetValue(object value) { Value = value; }
+        /// <summary>An offset setting's value (a Resources.NumericValue: ticks shown in the offset mode's unit).</summary>
+        public void SetNumericValue(Resources.NumericValue value) { Value = value; }
+        /// <summary>The property's arguments (the "what" it was made with, e.g. the instrument an offset is for).</summary>
+        public object[] Args { get { return Items; } set { Items = value; } }
 
         public string GetName() { return Name; }
         public string GetKey() { return Name; }
@@ -123,6 +127,9 @@ namespace ChartStyles
         public string GetCategory() { return Group; }
         public void SetGroup(string group) { Group = group; }
         public void SetCategory(string group) { Group = group; }
+        public string Category { get { return Group; } set { Group = value; } }
+        public string GetCategoryName() { return Group; }
+        public void SetCategoryName(string group) { Group = group; }
 
         public void SetDisplayName(string text) { Caption = text; }
         public void SetCaption(string text) { Caption = text; }
@@ -138,6 +145,7 @@ namespace ChartStyles
         public void SetTooltip(string text) { Tooltip = text; }
         public string ToolTip { get { return Tooltip; } set { Tooltip = value; } }
         public string tooltip { get { return Tooltip; } set { Tooltip = value; } }
+        public string __neced13011273044fe187d281 { get { return Tooltip; } set { Tooltip = value; } }
 
         public XmlNode ToXml() { return ToXmlNode(); }
         public XmlNode __nc47095a09e6208dafdcc3601() { return ToXmlNode(); }
@@ -326,6 +334,8 @@ namespace ChartStyles
         public void setMinValue(double value) { MinValue = value; }
         public void __n6a3a39b0f7063eb8b5a13caa(double value) { MinValue = value; }
         public void SetMaximum(double value) { MaxValue = value; }
+        public void limitMin(double value) { MinValue = value; }
+        public void limitMax(double value) { MaxValue = value; }
         public void SetMax(double value) { MaxValue = value; }
         public void SetMaxValue(double value) { MaxValue = value; }
         public void setMaximum(double value) { MaxValue = value; }

@@ -1463,7 +1463,7 @@ namespace ChartTools
         protected internal bool NeedsUpdate { get { return NeedsRecalculation; } set { NeedsRecalculation = value; } }
         public double[][] DataPoints => points;
         public double[][] ValuePoints => points;
-        public int PointsCount => points == null ? 0 : points.Length;
+        public int PointsCount { get { return points == null ? 0 : points.Length; } set { PointCount = value; } }
         /// <summary>The number of points; setting it adds empty points or drops the last ones (AddPoints/RemovePoints).</summary>
         public int PointCount
         {

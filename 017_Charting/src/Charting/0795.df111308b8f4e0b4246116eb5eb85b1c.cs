@@ -1,6 +1,8 @@
 using System.Drawing;
 using System.Collections;
 using ActionKeyFactory = global::Charting.ChartAction;
+// The shared text layouts of the chart's labels.
+using DrawingTools = Rendering;
 
 #nullable enable
 

@@ -7,6 +7,8 @@ using System.Linq;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.commons.options;
 using com.TalnoNor.Trading.common;
+// The renderers' ids come from the program's id factory.
+using StringHelper = Infrastructure.GuidFactory;
 
 namespace Charting
 {

@@ -95,6 +95,7 @@ namespace Charting
         public AdvancedChartControl Panel => this;
         public AdvancedChartControl Panels => this;
         public DataBoxWindow DataBox => this.ChartSession;
+        public AdvancedChartControl hzz => this;
 
         public void Redraw() { this.RequestRedraw(); }
         public void RedrawChart() { this.RequestRedraw(); }

@@ -148,6 +148,13 @@ namespace Charting
         public PercentConverter ThirdScale => RelativeScale;
         public LogConverter FrontendCalculator => LogScale;
         public CashItemSettings Converters => this;
+        /// <summary>
+        /// The scale's presentation as the indicator plates read it: its mode, and the converters of
+        /// the percent and points presentations (relative and logarithmic).
+        /// </summary>
+        public CashItemSettings Prefs => this;
+        public PercentConverter percents => RelativeScale;
+        public LogConverter points => LogScale;
         public PercentConverter PercentScale => RelativeScale;
         public LogConverter logarithmic => LogScale;
         public PercentConverter percent => RelativeScale;

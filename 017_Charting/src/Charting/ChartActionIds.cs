@@ -7,5 +7,7 @@ namespace Charting
         ShowPrevCloseLine = 1,
         ShowSettlementPrice = 2,
         ShowPrevSettlementPrice = 3,
+        // The visibility state of an element's own action (the time-to-next-bar countdown's).
+        Visibility = 4,
     }
 }

@@ -9,5 +9,8 @@ namespace Charting
         /// </summary>
         public void Invalidate() { RaiseStateChanged(); }
         public void RefreshToolsState() { RaiseStateChanged(); }
+
+        /// <summary>A drawing asks the processor to open one of the panel's screens (the chart's screen context).</summary>
+        public object ShowScreen(ScreenType screen, System.Collections.Hashtable parameters) { return chart.Screens.ShowScreen(screen, parameters); }
     }
 }

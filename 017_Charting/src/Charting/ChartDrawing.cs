@@ -1426,6 +1426,7 @@ namespace Charting
         protected Rectangle[] stepPoints => billetRects;
         protected MovementController moveState => movement;
         protected MovementController MoveInfo => movement;
+        protected MovementController Interaction => movement;
         /// <summary>The drawing's selection state (its Mode), under the name the Elliott and vertical-lines drawings use.</summary>
         protected ToolState Chart => selection;
         /// <summary>The drawing's points on screen.</summary>

@@ -16,6 +16,21 @@ namespace Charting
     {
         extension(ChartHost c)
         {
+            /// <summary>The kind of data the series holds (hashed name of ChartDataType).</summary>
+            public com.TalnoNor.Trading.cash.ChartDataType __ned2e5bf826dc9c5bc8f9f9c4 => c.ChartDataType;
+
+            /// <summary>
+            /// A bar's volume and tick count as the data box reads them (the tick count as a whole
+            /// number); both null when the bar has none.
+            /// </summary>
+            public void GetVolumeAndTicks(int index, ref double? volume, ref long? ticks)
+            {
+                double? v, t;
+                c.GetVolumeAndTicks(index, out v, out t);
+                volume = v;
+                ticks = t.HasValue ? (long?)(long)t.Value : null;
+            }
+
             #region time frame
 
             public TimeFrameInfo CacheRoute => c.TimeFrame;
@@ -46,7 +61,8 @@ namespace Charting
             public List<BaseInterval> GetIntervals() { return c.GetItems(); }
             public List<BaseInterval> GetBars() { return c.GetItems(); }
             public List<BaseInterval> GetTimes() { return c.GetItems(); }
-            public int GetLength() { return c.Count; }
+            /// <summary>The length of the series' bars: its period (0: a tick series).</summary>
+            public int GetLength() { return c.Period; }
             public int FindIndexByTicks(long ticks) { return c.FindIndex(ticks); }
 
             /// <summary>

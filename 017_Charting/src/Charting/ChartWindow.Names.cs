@@ -31,6 +31,20 @@ namespace Charting
         public AutoscaleChoice AutoscaleOptions { get; } = new AutoscaleChoice();
         /// <summary>The window's indicators as one layer (whether autoscale fits them).</summary>
         public AutoscaleChoice IndicatorsLayer => AutoscaleOptions;
+        /// <summary>The window's autoscale choice as the indicator renderers reach it (its _useInAuto: fit the indicators).</summary>
+        public AutoscaleChoice ChartControl => AutoscaleOptions;
+        /// <summary>The window shows values in the main series' scale presentation (the main window).</summary>
+        public bool numbersPresentation => IsMainWindow;
+        /// <summary>The window's renderers (hashed name; the layout adds to it, the data box looks through it).</summary>
+        public List<ChartIndicatorBase> fhu => Renderers;
+        /// <summary>The width of the price axis at the window's right edge (hashed name).</summary>
+        public int fhg => PriceAxisWidth;
+        /// <summary>The width of one bar's column in pixels (the bar statistics table's column width).</summary>
+        public float rightBarsWidth => (float)BarSpacing;
+        /// <summary>The chart the window belongs to (hashed name of Host).</summary>
+        public AdvancedChartControl fih => Host;
+        /// <summary>The scale an overlay's prices show on: the window's left price scale.</summary>
+        public PriceScaleRenderer2 OverlayPriceScale => LeftPriceScale;
         /// <summary>Renderers drawn over the chart's picture (PriceRenderers), such as the jump-to-last-bar button.</summary>
         public List<ChartIndicatorBase> TopRenderers => PriceRenderers;
         /// <summary>The window shows an indicator with data (the chart sets it after a load).</summary>
@@ -56,6 +70,7 @@ namespace Charting
             /// <summary>The indicators drawn in the window are fitted too.</summary>
             public bool FitIndicators { get; set; } = true;
             public bool UseInAutoscale { get { return FitIndicators; } set { FitIndicators = value; } }
+            public bool _useInAuto { get { return FitIndicators; } set { FitIndicators = value; } }
         }
     }
 }

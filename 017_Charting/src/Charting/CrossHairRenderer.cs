@@ -8,6 +8,8 @@ using App.CumulativeCharts;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.util;
 using Instruments;
+// The shared text layouts of the chart's plates.
+using GraphicsHelpers = Rendering;
 
 namespace Charting
 {

@@ -79,6 +79,13 @@ namespace Charting
         protected ItemGroup group { get { return lastDataType; } set { lastDataType = value; } }
         protected ItemGroup itemGroup { get { return lastDataType; } set { lastDataType = value; } }
         protected ItemGroup _infoResultNumber { get { return lastDataType; } set { lastDataType = value; } }
+        // The same members under the hashed names the broker box uses: its rows, the group shown,
+        // its dock side, where it is drawn, and the window it belongs to.
+        protected Dictionary<InfoWindowItemType, InfoWindowItem> cry { get { return drawItems; } set { drawItems = value; } }
+        protected ItemGroup csa { get { return lastDataType; } set { lastDataType = value; } }
+        protected DockMode csj { get { return docked; } set { docked = value; } }
+        protected internal ref Rectangle csb => ref bounds;
+        protected ChartWindow ctg => chartWindow;
         /// <summary>Where the box is drawn in the window.</summary>
         public Rectangle Bounds => bounds;
         /// <summary>Where the cursor was last seen over the window.</summary>
@@ -93,6 +100,10 @@ namespace Charting
             public string Text { get { return Value; } set { Value = value; } }
             public string value { get { return Value; } set { Value = value; } }
             public string itemText { get { return Label; } set { Label = value; } }
+            // The caption, the value and the font under the broker box's hashed names.
+            public string haa { get { return Label; } set { Label = value; } }
+            public string hab { get { return Value; } set { Value = value; } }
+            public Font hac { get { return Font; } set { Font = value; } }
         }
 
         protected partial class MultiLineItem

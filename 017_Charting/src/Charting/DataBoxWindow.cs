@@ -10,6 +10,7 @@ using __n207e792794091da86ed3932c;
 using __n96041a226a964465808f2859;
 using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
+using DataProcessor = Charting.ChartActionProcessor;
 
 namespace Charting
 {
@@ -387,7 +388,7 @@ namespace Charting
 
             // The Close row becomes a settlement row only for whole-day bars (period divisible by
             // 1440) on futures or options, and only when the account permits that function.
-            bool isDaily = cashItemSeries.CashItem.__nee2f52935c00479a74907091() % 1440 == 0 && (this.instrument.InstrType == InstrumentTypeEnum.Futures || this.instrument.InstrType == InstrumentTypeEnum.Options) && AppHost.AppContext.CurrentContext().DateCache.DCache.__nfe0dab164762fa59bab76427().IsAllowed("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE");
+            bool isDaily = cashItemSeries.CashItem.__nee2f52935c00479a74907091() % 1440 == 0 && (this.instrument.InstrType == InstrumentTypeEnum.FUTURES || this.instrument.InstrType == InstrumentTypeEnum.OPTIONS) && AppHost.AppContext.CurrentContext().DateCache.DCache.__nfe0dab164762fa59bab76427().IsAllowed("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE");
             // The label is rewritten only when the state flips, so it is not re-localized on every
             // frame.
             if (isCloseSettlement != isDaily)
@@ -1673,7 +1674,6 @@ namespace Charting
         #region Fields the code above uses
 
         public bool ButtonVisible { get; set; }
-        protected internal Rectangle csb;
 
         #endregion
     }

@@ -10,5 +10,8 @@ namespace Charting
 
         /// <summary>The overlay's scale shows while the overlay is active (the chart shows it for the selected overlay).</summary>
         public bool ShowLeftScale => IsActive;
+
+        /// <summary>The overlay's own price scale (its window's overlay scale).</summary>
+        public PriceScaleRenderer2 PriceScale => Window?.OverlayPriceScale;
     }
 }

@@ -29,6 +29,12 @@ namespace Charting
         public double[] CurrentPoint;
         public double[] StartPoint { get { return CurrentPoint; } set { CurrentPoint = value; } }
         public bool IsCompleted { get { return !IsMoving; } set { IsMoving = !value; } }
+        /// <summary>Where the mouse last went down or moved over the drawing (the position drawing's click point).</summary>
+        public Point ClickPoint => LastMouseLocation;
+        /// <summary>The whole drawing is being dragged (the position drawing's name).</summary>
+        public bool IsMovingAll => IsMovingWhole;
+        /// <summary>A layout of the drawing's points waits for the next paint.</summary>
+        public bool IsLayoutPending;
 
         #region Fields the code above uses
 

@@ -16,6 +16,8 @@ namespace Charting
             #region period
 
             public int GetPeriod() { return t.Period; }
+            /// <summary>The length of the time frame's bars: its period (0: ticks).</summary>
+            public int GetLength() { return t.Period; }
             public int GetTimeFrame() { return t.Period; }
             public int GetMinutes() { return t.Period; }
             public int GetPeriodSeconds() { return t.Period * 60; }

@@ -115,6 +115,10 @@ namespace Charting
             public static Pen AppendDashStyle(Pen pen, int style) { return Utils.ApplyDashStyle(pen, style); }
             /// <summary>A new pen of the colour and width, with the dash style of the given index (ApplyLineStyle).</summary>
             public static Pen CreatePen(Color color, int width, int style) { return Utils.ApplyLineStyle(new Pen(color, width), style); }
+            /// <summary>The line style's dash pattern set on the pen (the indicator curves' name for ApplyLineStyle).</summary>
+            public static Pen SetTradeStyle(Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
+            /// <summary>An error shown to the user (the statistics table's name for ShowException).</summary>
+            public static void ShowMessageBoxError(Exception e) { Utils.ShowException(e); }
             /// <summary>Gives the pen the width and returns it.</summary>
             public static Pen ConfigurePen(Pen pen, int width) { pen.Width = width; return pen; }
             /// <summary>Whether the grid's highlight lines are drawn after their width changed: a width above 0 draws them.</summary>

@@ -23,5 +23,8 @@ namespace Charting
         public Color BackColor => SecondColor;
         public string GetFirstText() { return Title; }
         public string GetSecondText() { return Subtitle; }
+
+        /// <summary>The bar statistics' name for SetSingleColor: a mode without positive/negative values edits one colour.</summary>
+        public void SetHasNegative(bool value) { SetSingleColor(value); }
     }
 }

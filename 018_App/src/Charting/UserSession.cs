@@ -50,6 +50,7 @@ namespace Charting
 		public DataCache2 GetDataCache() { return this.DCache; }
 		public DataCache2 GetTradingData() { return this.DCache; }
 		public DataCache2 GetCache() { return this.DCache; }
+		public DataCache2 GetTradingState() { return this.DCache; }
 
 		/// <summary>
 		/// The data cache of one connection (vendor) of the user.
@@ -144,6 +145,19 @@ namespace Charting
 		public bool __n9d581b699a5ab479f645985c(string name) { return this.IsFunctionAllowed(name); }
 		/// <summary>A company rule that switches something off (e.g. FUNCTION_CLOSE_POSITIONS_DISABLE) is set.</summary>
 		public bool isCompanyFunctionDisable(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool IsModuleForbidden(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool IsRightForProduct(string name) { return this.IsFunctionAllowed(name); }
+		public bool IsFunctionExists(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool IsGroupAllowed(string name) { return this.IsFunctionAllowed(name); }
+		public bool HasGrant(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		/// <summary>The rule (e.g. PROTECTIVE_ORDERS) is not on for the user.</summary>
+		public bool IsFeatureRestricted(string name) { return !this.IsFunctionAllowed(name); }
+		public bool IsRestricted(string name) { return !this.IsFunctionAllowed(name); }
+		/// <summary>The user may trade (the FUNCTION_TRADING rule).</summary>
+		public bool IsTradingAllowed() { return this.IsFunctionAllowed("FUNCTION_TRADING"); }
+		/// <summary>A rule for another user: allowed when one of his accounts has it (Rules.isAllowedForUser).</summary>
+		public bool IsAllowedForUser(string name, User user) { return this.DCache?.Rules?.isAllowedForUser(name, user) ?? false; }
+		public bool HasUserGrant(string name, User user) { return this.IsAllowedForUser(name, user); }
 		/// <summary>A panel the user may open (its FUNCTION_ right).</summary>
 		public bool hasRightPanel(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		/// <summary>A module the server enables for the user (its feature flag).</summary>
@@ -222,6 +236,8 @@ namespace Charting
 		public App.DataSource.InstrumentCache InstrumentService { get { return this.GetInstrumentCache(); } }
 		public App.DataSource.InstrumentCache axsq { get { return this.GetInstrumentCache(); } }
 		public App.DataSource.InstrumentCache GetInstrumentCatalog() { return this.GetInstrumentCache(); }
+		public App.DataSource.InstrumentCache GetDataProvider() { return this.GetInstrumentCache(); }
+		public App.DataSource.InstrumentCache CacheProvider { get { return this.GetInstrumentCache(); } }
 		public App.DataSource.InstrumentCache GetInstrumentSource() { return this.GetInstrumentCache(); }
 		public App.DataSource.InstrumentCache GetInstrumentStorage() { return this.GetInstrumentCache(); }
 		public App.DataSource.InstrumentCache GetCatalog() { return this.GetInstrumentCache(); }
@@ -255,6 +271,9 @@ namespace Charting
 		public Accounts2.IAccountRepository GetAccountsCache() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository GetAccountsRegister() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository GetAccountStore() { return this.GetAccountCache(); }
+		public Accounts2.IAccountRepository GetUsers() { return this.GetAccountCache(); }
+		/// <summary>The exchanges of the session's instruments (DataCache2.GetExchanges).</summary>
+		public List<string> GetExchanges() { return this.DCache?.GetExchanges() ?? new List<string>(); }
 		public Accounts2.IAccountRepository Accounts { get { return this.GetAccountCache(); } }
 		public Accounts2.IAccountRepository axsl { get { return this.GetAccountCache(); } }
 		public Accounts2.IAccountRepository GetAccountManager() { return this.GetAccountCache(); }
@@ -294,8 +313,18 @@ namespace Charting
 		public User getUser() { return this.GetCurrentUser(); }
 		/// <summary>The logged-in user (his PrimaryAccount and Accounts), as the positions and copy-trading panels reach him.</summary>
 		public User __n5de8853def396fb0010a140a() { return this.GetCurrentUser(); }
+		/// <summary>The client's accounts (the logged-in user's Accounts).</summary>
+		public User GetClientAccounts() { return this.GetCurrentUser(); }
 		/// <summary>The account data is ready (IsReady): the panels load nothing before.</summary>
 		public bool __nc5ef53ce921c47719b9780a4() { return this.IsReady; }
+		public bool IsInitializationCompleted() { return this.IsReady; }
+		public bool IsIntegrationCompleted() { return this.IsReady; }
+		public bool DCacheReady() { return this.IsReady; }
+		public bool IsLoaded() { return this.IsReady; }
+		/// <summary>The user has more than one account.</summary>
+		public bool IsMultiAccount { get { return (this.GetAccountCache()?.AccountCount ?? 0) > 1; } }
+		/// <summary>The connection's base currency (DataCache2.BaseCurrency).</summary>
+		public string BaseCurrency { get { return this.DCache?.BaseCurrency; } }
 
 		/// <summary>
 		/// The manager raises the session's events (orders, accounts, messages).

@@ -158,6 +158,7 @@ namespace Indicators
 
         // The line settings under the names IndicatorManager.LoadIndicatorSettings uses.
         internal int[] akbq => LineStyles;
+        internal int[] __naf4717f091e39be7f6adf56c => LineStyles;
         internal bool[] akbu => ShowLines;
         internal int[] akcd => LineArrowCode;
         internal bool akca { get { return SeparateWindow; } set { SeparateWindow = value; } }

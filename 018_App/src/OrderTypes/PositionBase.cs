@@ -140,6 +140,9 @@ namespace OrderTypes
 
 		public double GetPrice() => this.Price;
 
+		/// <summary>The current market price the quotes keep (AveragePrice: the close price of a position, the market price of an order).</summary>
+		public double GetCurrentPrice() => this.AveragePrice;
+
 		public string GetComment() => this.Comment;
 
 		public string GetComments() => this.Comment;

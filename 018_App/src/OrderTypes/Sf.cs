@@ -1481,6 +1481,11 @@ namespace OrderTypes
 
         public DateTime GetExpirationDate() => this.ExpireTime;
 
+        public DateTime GetExpireTime() => this.ExpireTime;
+
+        /// <summary>The shown (disclosed) part of the order's quantity; 0 when all of it is shown.</summary>
+        public double GetDisplayQuantity() => this.DisclosedQuantity;
+
         public double GetStopPrice() => this.StopLimit;
 
         public double GetFilledQuantity() => this.FilledQuantity;

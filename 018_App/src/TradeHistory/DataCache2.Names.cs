@@ -18,6 +18,19 @@ namespace TradeHistory
 		public com.TalnoNor.Trading.cache.Rules GetAccessRules() { return Rules; }
 		public com.TalnoNor.Trading.cache.Rules getAccessManager() { return Rules; }
 		public com.TalnoNor.Trading.cache.Rules SecureFunctions { get { return Rules; } }
+		public com.TalnoNor.Trading.cache.Rules __nfe0dab164762fa59bab76427() { return Rules; }
+		public com.TalnoNor.Trading.cache.Rules GetCachedWarehouseData() { return Rules; }
+		public com.TalnoNor.Trading.cache.Rules GetFunctionControl() { return Rules; }
+		public com.TalnoNor.Trading.cache.Rules RulesProvider() { return Rules; }
+
+		/// <summary>The connection's base currency under the names the panels read it by (BaseCurrency).</summary>
+		public string DefaultCurrency { get { return BaseCurrency; } }
+		public string MAIN_CURRENCY { get { return BaseCurrency; } }
+		public string Currency { get { return BaseCurrency; } }
+		public string DefaultAssetName { get { return BaseCurrency; } }
+
+		/// <summary>The connection's assets (GetAssets).</summary>
+		public Asset[] Assets { get { return GetAssets(); } }
 
 		public Asset GetAssetByName(string name) { return FindAssetByName(name); }
 		public Asset AssetByName(string name) { return FindAssetByName(name); }
@@ -35,6 +48,10 @@ namespace TradeHistory
 		public IOrderBook GetPositionCache() { return OpenOrdersCache; }
 		public IOrderBook GetPositions() { return OpenOrdersCache; }
 		public IOrderBook GetTradeHistory() { return OpenOrdersCache; }
+		public IOrderBook GetCache() { return OpenOrdersCache; }
+
+		/// <summary>The connection's open position of that id (null when there is none).</summary>
+		public OrderTypes.Position2 FindPosition(string positionId) { return OpenOrdersCache?.FindPositionById(positionId); }
 
 		/// <summary>The connection's working order of that id (null when there is none).</summary>
 		public OrderTypes.ProtectiveOrder FindOrder(string orderId) { return OpenOrdersCache?.FindOrder(orderId); }

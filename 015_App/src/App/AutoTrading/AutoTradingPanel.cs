@@ -38,6 +38,10 @@ using Workspace;
 
 namespace App.AutoTrading
 {
+	using Resources = global::Localization.Localizer;
+	using TableSelectionMode = QuickTableControls.TableSelectionMode;
+	using VoidHandler = cp.VoidHandler;
+	using BuildMode = RssManagement.BuildMode;
 	[PanelRegistration("AutoTradingPanel")]
 	public class AutoTradingPanel : BasePanel
 	{

@@ -15,6 +15,7 @@ using AppCore;
 using AppPaths;
 using Actions;
 using BrokerModels;
+using ChartStyles;
 using DebugVisualization;
 using Editors;
 using Forms2;

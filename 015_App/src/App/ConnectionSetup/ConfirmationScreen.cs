@@ -15,6 +15,7 @@ using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading;
 using MessageType = App.ConnectionSetup.MessageFormType;
+using EventAndPropHelper = OrderTypes.LogEntry;
 using BrushLibrary = ChartStyles.BrushCache;
 using LabelUtil = Localization.Localizer;
 using ContentPanel = Controls2.ContentPanel;

@@ -31,6 +31,7 @@ using ApplicationHost = Charting.UserSession;
 using AppContext = Core2.AppContext;
 using IValueProvider = OrderEntry2.AccountDetailsProvider;
 using ComboBoxHelper = Bindings2.ComboBoxHelper;
+using ThemeImageScale = App.Runtime.ScaleMode;
 
 namespace App.Panels {
     using AccountGroup = OrderTypes.AccountGroup;

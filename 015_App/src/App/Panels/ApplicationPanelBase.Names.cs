@@ -54,5 +54,67 @@ namespace App.Panels
             get { return findTarget; }
             set { findTarget = value; }
         }
+
+        /// <summary>destroy() has run (or runs): the flag destroy() sets, under the names the panels'
+        /// own destroy() overrides check before they unsubscribe a second time.</summary>
+        protected bool IsDestroyed
+        {
+            get { return destroyed; }
+        }
+
+        protected bool IsDestroying
+        {
+            get { return destroyed; }
+        }
+
+        /// <summary>The panel's header is shown (HasHeader) under the name the embedded panels set.</summary>
+        public bool ShowHeader
+        {
+            get { return HasHeader; }
+            set { HasHeader = value; }
+        }
+
+        /// <summary>The panel's display state (statusKind) under the names the panels compare it by.</summary>
+        public FormActivation.PanelState CurrentState
+        {
+            get { return statusKind; }
+        }
+
+        protected FormActivation.PanelState panelState
+        {
+            get { return statusKind; }
+        }
+
+        /// <summary>The panel menu's "copy panel" command is offered (the flag that command's availability reads).</summary>
+        public bool AllowCopy
+        {
+            get { return isAutoHeight; }
+            set { isAutoHeight = value; }
+        }
+
+        /// <summary>The export dialog offers printing (AllowPrintMenuPoint).</summary>
+        public bool AllowPrint
+        {
+            get { return AllowPrintMenuPoint; }
+            set { AllowPrintMenuPoint = value; }
+        }
+
+        /// <summary>The panel is closing (set once a close starts, even if it is then cancelled).</summary>
+        protected bool IsClosing
+        {
+            get { return isClosing; }
+        }
+
+        /// <summary>The padding the base lays the panel out with (its header's height at the top).</summary>
+        protected System.Windows.Forms.Padding CaptionPadding
+        {
+            get { return Padding; }
+        }
+
+        /// <summary>SetPanelPadding under the name the notifications and auto-trading panels use.</summary>
+        protected void SetContentPadding(System.Windows.Forms.Padding padding)
+        {
+            SetPanelPadding(padding);
+        }
     }
 }

@@ -6,6 +6,7 @@ using Performance;
 using Resources;
 using Runtime.Shared;
 using Scripts;
+using PropertyHelper = Indicators.ScriptIndicator;
 
 namespace App.Panels
 {

@@ -23,5 +23,18 @@ namespace App.Panels
     partial class BrowserPanel
     {
         private bool isDetachedChanged;
+
+        /// <summary>The same flag under the name the constructor also clears.</summary>
+        private bool DetachedChanged
+        {
+            get { return isDetachedChanged; }
+            set { isDetachedChanged = value; }
+        }
+
+        /// <summary>The dark theme is active: the page's dark variant is shown.</summary>
+        private bool _isDarkTheme
+        {
+            get { return Core2.AppContext2.Current2().GetTheme() == com.TalnoNor.Trading.ThemeCode.Dark; }
+        }
     }
 }

@@ -13,6 +13,7 @@ namespace App.Panels
     using com.TalnoNor.Trading.util;
     using Instruments2;
     using Condition2 = OrderTypes.Condition;
+    using ITrade = global::Trading.Orders.TradeExecution;
 
     [Controls2.ScreenName("FilledOrdersPanel")]
     public partial class FilledOrdersPanel : ApplicationPanelBase
@@ -80,7 +81,7 @@ namespace App.Panels
             this.HelpTopic = "NewTrades.helpIndex";
         }
 
-        public virtual Accounts.TradeRow CreateFilledOrderItem(Core2.SessionSettings sessionSettings, ITrade trade)
+        public virtual Accounts.TradeRow CreateFilledOrderItem(SessionSettings sessionSettings, ITrade trade)
         {
             return new Accounts.TradeRow(sessionSettings, trade);
         }

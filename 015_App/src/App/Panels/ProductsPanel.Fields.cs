@@ -18,7 +18,7 @@ namespace App.Panels
 {
     partial class ProductsPanel
     {
-        private bool showConfirmations;
+        internal static bool showConfirmations;
         private BlotterTabControl tabHost;
         private ProductCatalogControl subscriptionsPanel;
         private Size InitialSize;

@@ -23,6 +23,7 @@ using TableItems;
 namespace App.StrategyParams
 {
     using TimeFrame = Parties.TimeFrame;
+    using PropertyHelper = Indicators.ScriptIndicator;
     using InstrumentCache = App.DataSource.InstrumentCache;
     public class StrategyParamsScreen : AdvancedForm, IColorsEntity, ChartSymbol
     {

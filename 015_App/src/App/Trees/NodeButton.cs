@@ -27,6 +27,12 @@ namespace App.Trees
             IsHovered = false;
         }
 
+        /// <summary>The mouse left the button (its node is no longer hovered).</summary>
+        public void RaiseLeave()
+        {
+            ResetHover();
+        }
+
         public event EventHandler<NodeButtonEventArgs> Click;
 
         public void Draw(Graphics gr)

@@ -14,6 +14,8 @@ using ScrollPainter = App.Runtime.ScrollbarPainter;
 
 namespace App.Trees
 {
+    using JalleTor = Core2.ChartHostRegistry;
+
     public abstract partial class QuickTree<TNode> : UserControl, IThemeable, ILocalizable, CellBase where TNode : InstrumentTreeNode
     {
         private delegate void NodeAction(TNode node);

@@ -46,7 +46,7 @@ namespace GoogleAuth.Setup
             passwordBoxErrorLabel.Text = error;
             // The error text stays until it is overwritten; nothing here clears it when the user
             // types again.
-            passwordBox.SetTextBoxState(AdvancedTextBoxState.Invalid, null, true);
+            passwordBox.SetTextBoxState(AdvancedTextBoxState.Error, null, true);
         }
 
         public StepEnterControl()

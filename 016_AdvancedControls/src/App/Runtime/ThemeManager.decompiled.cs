@@ -367,6 +367,11 @@ namespace App.Runtime
             return new Rectangle(ThemeManager.CenterImageOrigin(canvasArea, imageSize), imageSize);
         }
 
+        // The status bar's and the grid editors' names of CenterImageRect.
+        public static Rectangle GetImageRect(Rectangle canvasArea, Size imageSize) { return ThemeManager.CenterImageRect(canvasArea, imageSize); }
+
+        public static Rectangle CenterRectangle(Rectangle canvasArea, Size imageSize) { return ThemeManager.CenterImageRect(canvasArea, imageSize); }
+
         /// <summary>
         /// Finds every case-insensitive, non-overlapping match of searchString and paints it as a
         /// side effect. It returns the measured regions, which the caller owns. If either string is

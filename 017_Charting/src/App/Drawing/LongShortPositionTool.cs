@@ -10,6 +10,10 @@ using ChartTools;
 using PositionCalculator = ChartTools2.PositionCalculator;
 namespace App.Drawing
 {
+    // The shared text layouts, and the chart's drawing helpers (017 Assets, not App.Assets).
+    using TextStyles = global::Rendering;
+    using Assets = global::Assets;
+
     /// <summary>
     /// Chart drawing for a long or short position planner. Point 0 is the entry (open) point, 1 the
     /// lower price edge, 2 the right end of the zone at the entry price, and 3 the upper price
@@ -69,7 +73,7 @@ namespace App.Drawing
             // The order parameters are built from the chart's current account and instrument, not
             // from the DrawParams of the last paint.
             object orderParameters = ((ChartTools2.LongShortPositionTool)this.Tool).PositionRenderer.CreateOrderParameters(this.chart.CurrentAccount, this.chart.CurrentInstrument, this.IsLong);
-            this.chart.Host.ShowScreen(ChartStyles.ScreenType.OrderEntry, new Hashtable
+            this.chart.Host.ShowScreen(ScreenType.OrderEntry, new Hashtable
             {
                 {
                     "orderParameters",

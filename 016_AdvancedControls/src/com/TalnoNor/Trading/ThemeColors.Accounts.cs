@@ -7,7 +7,8 @@ namespace com.TalnoNor.Trading;
 /// theme sets. Until a theme sets one, a slot with a neighbour reads it: the side panels' background is
 /// the collapsible panels' one, the live-stream card's texts are the live-stream link's text, the idea
 /// card's background is the idea list's, the analyst and client carousels are the carousel and the
-/// client panel. The account-type badge colours have no neighbour and stand as plain slots.
+/// client panel, the account widget's texts are its item text, the numeric combo's buttons are the numeric
+/// buttons. The account-type badge colours have no neighbour and stand as plain slots.
 /// </summary>
 public partial class ThemeColors
 {
@@ -31,6 +32,13 @@ public partial class ThemeColors
 
     private Color? _tradingIdeasCarouselBackColor_Client;
     public Color TradingIdeasCarouselBackColor_Client { get => _tradingIdeasCarouselBackColor_Client ?? TradingIdeas_ClientBackColor; set => _tradingIdeasCarouselBackColor_Client = value; }
+
+    private Color? _accountDetailsWidget_AccountForegroundColor;
+    public Color AccountDetailsWidget_AccountForegroundColor { get => _accountDetailsWidget_AccountForegroundColor ?? AccountDetailsWidget_ItemForegroundColor; set => _accountDetailsWidget_AccountForegroundColor = value; }
+
+    // The numeric combo's buttons are numeric buttons.
+    private Color? _button_NumericComboCtrl_BackgroundHoverColor;
+    public Color Button_NumericComboCtrl_BackgroundHoverColor { get => _button_NumericComboCtrl_BackgroundHoverColor ?? Button_NumericButton_BackgroundHoverColor; set => _button_NumericComboCtrl_BackgroundHoverColor = value; }
 
     private Color? _accountDetailsWidget_ForegroundColor;
     public Color AccountDetailsWidget_ForegroundColor { get => _accountDetailsWidget_ForegroundColor ?? AccountDetailsWidget_ItemForegroundColor; set => _accountDetailsWidget_ForegroundColor = value; }

@@ -98,6 +98,40 @@ namespace com.TalnoNor.Trading
         NotAllowedMaxLotHasBeenReached = 41,
         [LocalizedDescription("NotAllowedProtectedStopLimit")]
         NotAllowedProtectedStopLimit = 42,
+        // The reasons the positions and orders panels give or test for (the panels' own refusals and the
+        // close-check reasons they show with their own texts).
+        [LocalizedDescription("NotOnlyOnePositionSelected")]
+        NotOnlyOnePositionSelected = 43,
+        [LocalizedDescription("NoPermission")]
+        NoPermission = 44,
+        [LocalizedDescription("ProOnly")]
+        ProOnly = 45,
+        [LocalizedDescription("MAMOpenedOrderCanNotBeChanged")]
+        MAMOpenedOrderCanNotBeChanged = 46,
+        [LocalizedDescription("ReadOnlyMode")]
+        ReadOnlyMode = 47,
+        [LocalizedDescription("SetBreakeven_SelectedFew")]
+        SetBreakeven_SelectedFew = 48,
+        [LocalizedDescription("SetBreakeven_OPT_EXPIRE")]
+        SetBreakeven_OPT_EXPIRE = 49,
+        [LocalizedDescription("SetBreakeven_WARR_OR_CFD")]
+        SetBreakeven_WARR_OR_CFD = 50,
+        [LocalizedDescription("NoResult")]
+        NoResult = 51,
+        [LocalizedDescription("TradingHalted")]
+        TradingHalted = 52,
+        [LocalizedDescription("ReasonCodeSort")]
+        ReasonCodeSort = 53,
+        [LocalizedDescription("ReasonCodeDayNetExceedLimit")]
+        ReasonCodeDayNetExceedLimit = 54,
+        [LocalizedDescription("ReasonCodeContractsDayNetExceedLimit")]
+        ReasonCodeContractsDayNetExceedLimit = 55,
+        [LocalizedDescription("IAExternal")]
+        IAExternal = 56,
+        [LocalizedDescription("IANoBaseSharesFound")]
+        IANoBaseSharesFound = 57,
+        [LocalizedDescription("IATradingHaltedInTheTradingSessionwide")]
+        IATradingHaltedInTheTradingSessionwide = 58,
         /// <summary>
         /// No last quote on the side the order needs (the ask for a buy, the bid for a sell).
         /// </summary>

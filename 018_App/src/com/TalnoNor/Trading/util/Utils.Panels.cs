@@ -57,6 +57,42 @@ namespace com.TalnoNor.Trading.util
 
         public static int __n5d9c1d2cf46aaad8fd238749(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
 
+        /// <summary>A price that may be NaN, with the default in its place (ValueOrDefault).</summary>
+        public static double NormalizePrice(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
+
+        public static double ToValidDouble(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }
+
+        public static double RoundDouble(double value, int decimals) { return Utils.Round(value, decimals); }
+
+        /// <summary>The value rounded to the nearest multiple of the increment, as RoundToNearestStep; a non-positive increment leaves it.</summary>
+        public static decimal RoundToIncrement(decimal value, decimal increment)
+        {
+            if (increment <= 0m)
+                return value;
+            return Math.Round(value / increment, MidpointRounding.AwayFromZero) * increment;
+        }
+
+        /// <summary>A date in the user's date format.</summary>
+        public static string FormatDate(DateTime value) { return value.ToString(Utils.getDateFormat()); }
+
+        /// <summary>The server's time in UTC (ServerUtcTime).</summary>
+        public static DateTime GetUTCdatetime() { return Utils.ServerUtcTime; }
+
+        /// <summary>The exchange (server) clock in UTC, which the charts turn into display time.</summary>
+        public static DateTime GetExchangeTime() { return Utils.ServerUtcTime; }
+
+        /// <summary>The local time corrected by the server's clock (ServerTime).</summary>
+        public static DateTime AdjustedNow() { return Utils.ServerTime; }
+
+        public static void LogWarning(string text) { Utils.LogWarn(text); }
+
+        /// <summary>The text inside a tag of a server answer, e.g. its &lt;error&gt; (OrderTypes.MessageParser.GetValue).</summary>
+        public static string GetXmlValue(string text, string tag) { return global::OrderTypes.MessageParser.GetValue(text, tag); }
+
+        public static void DebugLog(string text) { Utils.DebugPrint(text); }
+
+        public static void ProcessErrors(Exception e) { Utils.LogException(e); }
+
         /// <summary>
         /// The confirmation settings under the names the orders and positions panels pass by ref to
         /// their "do not ask again" check boxes: cancelling orders, reversing positions.
@@ -64,6 +100,23 @@ namespace com.TalnoNor.Trading.util
         public static ref bool ConfirmOrderCanceling => ref Utils.confirmOrderCancel;
 
         public static ref bool needUseOrderPopupRouting => ref Utils.confirmReversePosition;
+
+        /// <summary>The positions panel's general confirmation (the "show confirmations" setting).</summary>
+        public static ref bool ShowConfirmation => ref Utils.isShowConfirms;
+
+        /// <summary>The confirmations of changing an order or a position's SL/TP (the "confirm order change" setting):
+        /// the modify screens and the orders panel's execute-at-market question.</summary>
+        public static ref bool AskConfirmation => ref Utils.confirmOrderChange;
+
+        public static ref bool ShowWarningsSetting => ref Utils.confirmOrderChange;
+
+        public static ref bool ConfirmOnExecuteAtMarket => ref Utils.confirmOrderChange;
+
+        /// <summary>Closing positions asks first (the "confirm close position" setting).</summary>
+        public static bool IsConfirmMultiCloseMarketPosition => Utils.confirmClosePosition;
+
+        /// <summary>Orders go out on one click, without a confirmation (the "one-click trading" setting).</summary>
+        public static bool IsOneClickTradingEnabled() { return Utils.oneClickTrading; }
 
         /// <summary>Whether stop loss and take profit are entered as offsets (GetSltpOffsetMode).</summary>
         public static bool UseOffsetStops() { return Utils.GetSltpOffsetMode(); }
@@ -76,6 +129,12 @@ namespace com.TalnoNor.Trading.util
         public static OffsetModeView DefaultOffsetMode { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
 
         public static OffsetModeView OffsetModeView { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
+
+        public static OffsetModeView offsetModeView { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
+
+        public static OffsetModeView OffSetMode { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
+
+        public static OffsetModeView StopOffsetMode { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
 
         /// <summary>Whether a stop loss gets a stop-limit leg (IsStopLimitEnabled), and the limit's distance in ticks.</summary>
         public static bool IsDefaultStopLossLimit() { return Utils.IsStopLimitEnabled(); }

@@ -125,6 +125,25 @@ namespace com.TalnoNor.Trading.util
             set { CurrentAccountLogin = value; }
         }
 
+        /// <summary>The default account's login as the panels name it (CurrentAccountLogin).</summary>
+        public static string DefaultAccountLogin
+        {
+            get { return CurrentAccountLogin; }
+            set { CurrentAccountLogin = value; }
+        }
+
+        public static string DefaultAccountId
+        {
+            get { return CurrentAccountLogin; }
+            set { CurrentAccountLogin = value; }
+        }
+
+        public static string DefaultAccount
+        {
+            get { return CurrentAccountLogin; }
+            set { CurrentAccountLogin = value; }
+        }
+
         // Routing defaults of a dealer: the account, order type, expiration, placement and
         // closing columns offered first.
         public static string routingAccount = string.Empty;

@@ -20,6 +20,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
 		// The IPO calendar's names: one day, and both ends.
 		Date = Single,
-		DateRange = Range
+		DateRange = Range,
+		// One moment, date and time (the trades selector's picker).
+		DateTime = Single
 	}
 }

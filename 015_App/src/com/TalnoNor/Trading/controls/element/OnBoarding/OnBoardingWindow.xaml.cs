@@ -16,9 +16,12 @@ using Core2;
 using OnBoardingModel;
 using Resources;
 using Screens;
+using TextAlignment = System.Windows.TextAlignment;
 
 namespace com.TalnoNor.Trading.controls.element.OnBoarding
 {
+    using Grid = System.Windows.Controls.Grid;
+
     [Obfuscation(ApplyToMembers = true, Exclude = true)]
     public partial class OnBoardingWindow : Window, ILocalizable, INotifyPropertyChanged
     {

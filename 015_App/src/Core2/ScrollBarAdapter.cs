@@ -1,0 +1,45 @@
+using System;
+using System.Windows.Forms;
+
+namespace Core2
+{
+    /// <summary>
+    /// The program's themed vertical scroll bar (App.Runtime.TextBoxScrollBar) as the tables and grids put it
+    /// in place of their own (the grouped grid, the depth and option-chain tables, the SL/TP manager): they set
+    /// its range themselves and listen to it through these setters and subscriptions.
+    /// </summary>
+    public class ScrollBarAdapter : App.Runtime.TextBoxScrollBar
+    {
+        public void SetMinimum(int value) { Minimum = value; }
+        public void SetMaximum(int value) { Maximum = value; }
+        public void SetSmallChange(int value) { SmallChange = value; }
+        public void SetLargeChange(int value) { LargeChange = value; }
+
+        /// <summary>The user scrolled (drag, arrows, wheel): the bar's Scrolled event.</summary>
+        public void AddScrollHandler(ScrollEventHandler handler)
+        {
+            Scrolled += handler;
+        }
+
+        public void RemoveScrollHandler(ScrollEventHandler handler)
+        {
+            Scrolled -= handler;
+        }
+
+        /// <summary>The bar's value changed, by the user or by code: its ScrollValueChanged event.</summary>
+        public void SubscribeValueChanged(EventHandler handler)
+        {
+            ScrollValueChanged += handler;
+        }
+
+        // The same members under the hashed names the option chain's table calls them by (it sets the
+        // range, then the large and the small change, in the order the SL/TP manager does, and clamps a
+        // position to the bar's two bounds).
+        public void __ncaccfa215ced7e115a6647bd(EventHandler handler) { SubscribeValueChanged(handler); }
+        public void __nb1bffdd0c504bb64cfaac8ed(int value) { SetMaximum(value); }
+        public void __n4681df32580fc8bad162b1ae(int value) { SetLargeChange(value); }
+        public void __nd277ad38fb4c68d84736a225(int value) { SetSmallChange(value); }
+        public int __n0f6a3e384c5018c4ec3a803a() { return Minimum; }
+        public int __n0f3c4abec98204ec5ac252c9() { return Maximum; }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using Builder;
+using com.TalnoNor.Trading.controls.builder.cache;
+
+namespace Optimization
+{
+    internal partial class FinanceOptimizer
+    {
+        /// <summary>The strategy whose inputs are optimized (Strategy).</summary>
+        private IAccountPerformItems strategy;
+
+        /// <summary>The builder's runner the tests run on (OptimizationSettings).</summary>
+        private ScriptRunner runner;
+
+        /// <summary>The back-test settings of the runner, taken on the first test when not known at construction.</summary>
+        private BackTestSettings backTestSettings;
+
+        /// <summary>The optimized inputs and their search ranges (Parameters).</summary>
+        private List<OptimizationParameter2> parameters;
+
+        /// <summary>The optimization's targets (Targets) and limits.</summary>
+        private List<OptTarget> targets;
+
+        private List<ValueConstration> constraints;
+
+        /// <summary>The tests started and not yet finished (locked while tests are added or taken).</summary>
+        private List<TestThread> pendingTests;
+
+        /// <summary>The result of each parameter set already tested, by the chromosome's text.</summary>
+        private Dictionary<string, PendingResult> resultCache;
+
+        /// <summary>How many tests run at once (Utils.GetThreadCount at construction).</summary>
+        private int threadCount;
+    }
+}

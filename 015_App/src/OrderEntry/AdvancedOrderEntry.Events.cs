@@ -1,0 +1,53 @@
+using System;
+using System.Drawing;
+using System.Threading;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+
+namespace OrderEntry
+{
+    // The order request; the bare name is also 018's namespace OrderParameters.
+    using OrderParameters = Instruments2.OrderParameters;
+
+    /// <summary>
+    /// The entry's events as the submit and layout pieces raise them: the submit piece tells the
+    /// order type before submitting (BeforeSubmitOrder), hands a built order to a listener that
+    /// places it itself (PlaceOrderRequested) and reports a placed order (SubmitOrderSucceeded); the
+    /// layout piece reports the entry's new size (ControlSizeChanged).
+    /// </summary>
+    public partial class AdvancedOrderEntry
+    {
+        private Action<int> OnBeforeSubmitOrder => BeforeSubmitOrder;
+        private Action<OrderParameters> OnPlaceOrder => PlaceOrderRequested;
+        private ThreadStart OnSubmitOrderSuccess => SubmitOrderSucceeded;
+        private Action<Size> HeightChanged => ControlSizeChanged;
+
+        // Controls and state the pieces name differently: the product-type combo, the
+        // power-of-attorney combo, the place-order button, the care comment box, the account
+        // lookup (the modify panel disables it: the account comes from the order), the SL/TP
+        // switches, and the asset balances the margin info is computed on (the operation's and the
+        // account's, as UpdateAssetBalances sets them).
+        private AdvancedComboBox cboProductTypes => productTypeComboBox;
+        private AdvancedComboBox powerOfAttorneyCombo => powerOfAttorneyList;
+        private AdvancedButton orderButton => placeOrderButton;
+        protected AdvancedTextBox commentTextBox => careCommentTextBox;
+        private protected AccountLookup.AccountLookup2 accountComboBox => accountList;
+        private bool isEnableSL => IsStopLossEnabled;
+        private bool isEnableTP => IsTakeProfitEnabled;
+        private AssetBalance selectedAssetBalance => operationAssetBalance;
+        private AssetBalance counterAssetBalance => accountAssetBalance;
+
+        // The session and settings the entry was created with, under the names the pieces read
+        // them by: the order settings (quantity in lots, the margin info's settings) are the
+        // session settings; the session is the command cache (its data caches, the disposal
+        // clears it), the account source (its account manager) and the cache accessor.
+        private SessionSettings orderSettings => sessionSettings;
+        private Charting.UserSession commandCache
+        {
+            get { return app; }
+            set { app = value; }
+        }
+        private Charting.UserSession accountSource => app;
+        private Charting.UserSession cacheAccessor => app;
+    }
+}

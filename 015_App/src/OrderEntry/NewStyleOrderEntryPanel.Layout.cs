@@ -1,0 +1,15 @@
+namespace OrderEntry
+{
+    /// <summary>
+    /// The three switches the layout hands the SL/TP control (UpdateControls(allowTS, isVisibleSLTP,
+    /// AllowSL, AllowTP, ...)): whether a trailing stop is allowed for the symbol, account and
+    /// product type (isAllowTS, as UpdateQuantityStyle computes it), and whether the stop loss and the
+    /// take profit are enabled on the entry.
+    /// </summary>
+    public partial class NewStyleOrderEntryPanel
+    {
+        protected bool sltpVisible => isAllowTS;
+        protected bool stopLossEnabled => IsStopLossEnabled;
+        protected bool takeProfitEnabled => IsTakeProfitEnabled;
+    }
+}
