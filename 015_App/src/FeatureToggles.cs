@@ -88,5 +88,10 @@ public class FeatureToggles : global::FeatureFlags
 	public static bool IsRoutingEnabled() { return UserSession.Current.IsFunctionAllowed("FUNCTION_ROUTESADMIN"); }
 	public static bool IsRouteColumnEnabled() { return UserSession.Current.IsFunctionAllowed("FUNCTION_ROUTESADMIN"); }
 
+	/// <summary>
+	/// The server gives the user the trading function (the settings show the chart's order entry only then).
+	/// </summary>
+	public static bool IsTradingAllowed() { return UserSession.Current.IsTradingAllowed(); }
+
 	#endregion
 }

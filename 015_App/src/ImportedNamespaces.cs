@@ -591,3 +591,4 @@ namespace HeatmapMessages { }
 namespace App.ModelCards { }
 namespace App.PortfolioManagement.Orders { }
 namespace Modules { }
+namespace Microsoft.Extensions.Logging { }

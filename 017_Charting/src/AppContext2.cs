@@ -6,7 +6,7 @@ using App.Runtime;
 /// The callers also use the name as a prefix of the application context (AppContext2.AppContext),
 /// of the session settings and of the theme manager: the nested classes are those.
 /// </summary>
-public class AppContext2
+public partial class AppContext2
 {
 	private static readonly AppContext2 instance = new AppContext2();
 
@@ -40,6 +40,7 @@ public class AppContext2
 	/// Which theme is active, and switching to another (resetLayouts: the panels' layouts too).
 	/// </summary>
 	public com.TalnoNor.Trading.ThemeCode GetTheme() { return global::App.Runtime.ThemeManager.Instance.ThemeCode; }
+	public com.TalnoNor.Trading.ThemeCode GetThemeCode() { return this.GetTheme(); }
 	public void SetTheme(com.TalnoNor.Trading.ThemeCode code, bool resetLayouts) { global::App.Runtime.ThemeManager.Instance.ApplyTheme(code, resetLayouts); }
 
 	public Drawing.AppFonts GetFonts() { return global::App.Runtime.ThemeManager.Instance.ThemeState; }
@@ -53,6 +54,7 @@ public class AppContext2
 	public Drawing.AppFonts GetLiveStreamFonts() { return this.GetFonts(); }
 	public Drawing.AppFonts GetFontSchema() { return this.GetFonts(); }
 	public Drawing.AppFonts GetButtonFont() { return this.GetFonts(); }
+	public Drawing.AppFonts GetPanelHeadersFont() { return this.GetFonts(); }
 
 	/// <summary>
 	/// The handler (any parameterless delegate) runs each time the theme changes.
@@ -67,6 +69,7 @@ public class AppContext2
 	public void RemoveThemeChangedHandler(RefreshCallback handler) { this.RemoveThemeChangedHandler((System.Delegate)handler); }
 	/// <summary>The handler (re)loads the caller's theme images when the theme changes; a base handler runs before the others.</summary>
 	public void RegisterPalette(System.Delegate handler, bool baseType = false) { global::App.Runtime.ThemeManager.Instance.AddThemeChangedHandler(handler, baseType); }
+	public void AddThemeChangedHandler(System.Delegate handler, bool baseType) { this.RegisterPalette(handler, baseType); }
 
 	#endregion
 
@@ -99,10 +102,105 @@ public class AppContext2
 		return ResizeImageForBox(box, size);
 	}
 
+	/// <summary>
+	/// The areas of a link in a drawn text: for each occurrence of link in text, the regions its
+	/// characters take in the layout rectangle; each area is drawn again in the link's brush (and
+	/// underlined with the pen when asked), and the caller keeps the regions to hit-test clicks.
+	/// </summary>
+	public static System.Collections.Generic.IEnumerable<System.Drawing.Region> MeasureCharacterRanges(System.Drawing.Graphics gr, System.Drawing.Pen underline, System.Drawing.Brush linkBrush, string text, string link, System.Drawing.Font font, System.Drawing.Rectangle layout, System.Drawing.StringFormat format, bool underlineLink)
+	{
+		System.Collections.Generic.List<System.Drawing.Region> regions = new System.Collections.Generic.List<System.Drawing.Region>();
+		if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(link))
+			return regions;
+		int index = text.IndexOf(link, System.StringComparison.Ordinal);
+		while (index >= 0)
+		{
+			using (System.Drawing.StringFormat measureFormat = (System.Drawing.StringFormat)format.Clone())
+			{
+				measureFormat.SetMeasurableCharacterRanges(new[] { new System.Drawing.CharacterRange(index, link.Length) });
+				foreach (System.Drawing.Region region in gr.MeasureCharacterRanges(text, font, layout, measureFormat))
+				{
+					System.Drawing.Region oldClip = gr.Clip;
+					gr.Clip = region;
+					gr.DrawString(text, font, linkBrush, layout, format);
+					if (underlineLink && underline != null)
+					{
+						System.Drawing.RectangleF bounds = region.GetBounds(gr);
+						gr.DrawLine(underline, bounds.Left, bounds.Bottom - 1, bounds.Right, bounds.Bottom - 1);
+					}
+					gr.Clip = oldClip;
+					regions.Add(region);
+				}
+			}
+			index = text.IndexOf(link, index + link.Length, System.StringComparison.Ordinal);
+		}
+		return regions;
+	}
+
+	/// <summary>The rectangle of the given size centred in the area (the trees' name).</summary>
+	public static System.Drawing.Rectangle CenterRectangle(System.Drawing.Rectangle area, System.Drawing.Size size)
+	{
+		return global::AppHost.AppContext2.CenterRectangle(area, size);
+	}
+
 	/// <summary>The outline of the rectangle with the given corners rounded (the caller disposes it).</summary>
 	public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(System.Drawing.Rectangle rect, int radius, global::AppHost.TextAnchor corners, bool isFill)
 	{
 		return global::AppHost.AppContext2.CreateRoundedPath(rect, radius, corners, isFill);
+	}
+
+	/// <summary>
+	/// The shadow of a small rounded badge, drawn before the badge is filled over it: the rounded
+	/// outline of rect one pixel lower, stroked in a translucent dark colour with a pen of the width.
+	/// </summary>
+	public static void DrawShadow(System.Drawing.Graphics gr, System.Drawing.Rectangle rect, int radius, float width)
+	{
+		System.Drawing.Rectangle lowered = new System.Drawing.Rectangle(rect.X, rect.Y + 1, rect.Width, rect.Height);
+		global::AppHost.TextAnchor allCorners = global::AppHost.TextAnchor.TopLeft | global::AppHost.TextAnchor.TopRight | global::AppHost.TextAnchor.BottomLeft | global::AppHost.TextAnchor.BottomRight;
+		using (System.Drawing.Drawing2D.GraphicsPath path = CreateRoundedPath(lowered, radius, allCorners, false))
+		using (System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(40, 0, 0, 0), width))
+		{
+			gr.DrawPath(pen, path);
+		}
+	}
+
+	/// <summary>The badge's shadow under the name the account-type menu item uses.</summary>
+	public static void FillRoundedRectangle(System.Drawing.Graphics gr, System.Drawing.Rectangle rect, int radius, float width)
+	{
+		DrawShadow(gr, rect, radius, width);
+	}
+
+	#endregion
+
+	#region the icon set and the trees' fonts (the account tree's and the quick tree's names)
+
+	/// <summary>The program's icons that the account tree draws, from the current theme.</summary>
+	public IconSet Icons() { return new IconSet(this); }
+
+	public class IconSet
+	{
+		private readonly AppContext2 context;
+
+		internal IconSet(AppContext2 context) { this.context = context; }
+
+		/// <summary>The marker on the logged-in user's own account: the account widget's account picture.</summary>
+		public System.Drawing.Image LoggedUserIcon() { return context.ThemeColors.GetBitmap("a_header.account_details_widget_account.png", false); }
+	}
+
+	/// <summary>The fonts the trees draw their titles and descriptions with.</summary>
+	public TreeFonts StyleGuide() { return new TreeFonts(this.GetFonts()); }
+
+	public class TreeFonts
+	{
+		private readonly Drawing.AppFonts fonts;
+
+		internal TreeFonts(Drawing.AppFonts fonts) { this.fonts = fonts; }
+
+		/// <summary>A node's title: the regular text font.</summary>
+		public System.Drawing.Font TreeFont() { return fonts.GetRegularFont(); }
+
+		/// <summary>A node's description line: the small text font.</summary>
+		public System.Drawing.Font TreeDescriptionFont() { return fonts.GetSmallFont(); }
 	}
 
 	#endregion

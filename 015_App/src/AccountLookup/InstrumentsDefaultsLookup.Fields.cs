@@ -42,7 +42,7 @@ namespace AccountLookup
         private InstrumentsDefaultsStorage storage;
         private InstrumentQuickTree qtreeInstruments;
         private object filterLock;
-        private VAsB.XAsB instrumentComparer;
+        private InstrumentComparer instrumentComparer;
         private CancellationTokenSource cancellationTokenSource;
         private ChartActionToolStrip contextMenu;
         private AdvancedTextBox tbSymbolSearch;

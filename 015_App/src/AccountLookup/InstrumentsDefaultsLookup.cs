@@ -51,7 +51,7 @@ namespace AccountLookup
             filterLock = new object();
             // The add dialog offers only FX instruments.
             allowedInstrumentTypes = new HashSet<InstrumentTypeEnum>() { InstrumentTypeEnum.FOREX };
-            instrumentComparer = new VAsB.XAsB();
+            instrumentComparer = new InstrumentComparer();
             cancellationTokenSource = new CancellationTokenSource();
             InitializeComponent();
             Guid = GuidFactory.__nd271244bfa04d6a51a496c79();
@@ -582,7 +582,7 @@ namespace AccountLookup
             ((System.Windows.Forms.Control)(this.btnAddInstrument)).Size = new System.Drawing.Size(25, 25);
             ((System.Windows.Forms.Control)(this.btnAddInstrument)).TabIndex = 1;
             
-            this.btnAddInstrument.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Style2;
+            this.btnAddInstrument.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ToolBar;
 
             ((System.Windows.Forms.Control)(this.tbSymbolSearch)).Width = 173;
             tbSymbolSearch.MaxLength = 32767;

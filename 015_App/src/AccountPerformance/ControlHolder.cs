@@ -23,8 +23,8 @@ namespace AccountPerformance
 			}
 		}
 
-		private BrokerModels.Instrument descriptor;
-		public BrokerModels.Instrument Descriptor
+		private Instrument descriptor;
+		public Instrument Descriptor
 		{
 			get
 			{

@@ -563,7 +563,7 @@ namespace AccountPerformanceUi
         private Brush negativeBrush;
         private Brush positiveBrush;
 
-        public void DrawCell(Graphics gr, CellPaintEventArgs ev)
+        public override void DrawCell(Graphics gr, CellPaintEventArgs ev)
         {
             // Column 0 holds the row name and is never coloured.
             if (ev.col == 0)
@@ -650,7 +650,7 @@ namespace AccountPerformanceUi
             }
             return null;
         }
-        public bool ProcessMouseDown(TableRow row, MouseEventArgs e)
+        public override bool ProcessMouseDown(TableRow row, MouseEventArgs e)
         {
             return false;
         }

@@ -216,7 +216,7 @@ namespace AccountSelection
 				// the current report is kept.
 				if (Core2.AppContext.AppSession().AccountData.GetDataCaches().Count > 1)
 				{
-					Account acc = Core2.AppContext.AppSession().AccountData.GetAccounts().FindByMask(value);
+					Account acc = Core2.AppContext.AppSession().AccountData.GetAccountStore().FindAccount(value);
 					if (acc != null && ((DataCacheBusinessObject)acc).DataCache != null)
 					{
 						string valueDataCacheName = ((DataCacheBusinessObject)acc).DataCache.GetKey();
@@ -396,14 +396,14 @@ namespace AccountSelection
 			reportTypeCombo.Items.Clear();
 			// Null when there is no data cache manager; GetValueOrDefault then treats it as false,
 			// so vendor suffixes are hidden.
-			bool? displayVendor = Core2.AppContext.AppSession().GetDataCacheManager()?.DataCaches?.Count > 1;
+			bool? displayVendor = Core2.AppContext.AppSession().AccountData.Manager?.DataCaches?.Count > 1;
 			if (reportList != null)
 			{
 				foreach (AllowedReport item in availableReports)
 				{
 					// Report keys containing "_TECHNICALREPORTKEY_" are never offered in the
 					// combo.
-					if (!((DataCacheBusinessObject)item).Key.Contains("_TECHNICALREPORTKEY_"))
+					if (!item.Key.Contains("_TECHNICALREPORTKEY_"))
 					{
 						reportTypeCombo.Items.Add(new ReportItem(item, displayVendor.GetValueOrDefault()));
 					}
@@ -539,7 +539,7 @@ namespace AccountSelection
 						// The currency is set only for a single account. With several masks the
 						// account parameter is blanked and only the owner is sent.
 						string uniqueAccMask = ((accountMasks.Length != 0) ? accountMasks[0] : "");
-						Account acc = multiDataCache.GetAccounts().FindByMask(uniqueAccMask);
+						Account acc = multiDataCache.GetAccountStore().FindAccount(uniqueAccMask);
 						if (acc != null)
 						{
 							if (accountMasks.Length == 1)
@@ -869,7 +869,7 @@ namespace AccountSelection
 					// The date is converted to server time before it becomes Unix time; the local
 					// dates above stay unconverted for the range check.
 					param = Core2.AppContext.AppSession().GetSettings().ToServerTime(param, Core2.AppContext.AppSession().AccountData.DCache, false);
-					value = Utility.ToUnixTime(param.Ticks).ToString();
+					value = Utility.ToUnixMillis(param.Ticks).ToString();
 					break;
 				}
 				case AllowedReportParamType.AccountLookup:
@@ -952,7 +952,7 @@ namespace AccountSelection
 				DataCache userDC = Core2.AppContext.AppSession().AccountData.GetDataCache(currentDataCacheKey);
 				// Returns null when the cache has exactly one account; the caller then skips the
 				// param.
-				if (userDC == null || userDC.GetAccounts().GetAccountList(true, true, false).Count != 1)
+				if (userDC == null || userDC.GetAccounts().GetFilteredAccounts(true, true, false).Count != 1)
 				{
 					LookupSelectorBase rv2 = LookupSelectorBase.Create(currentDataCacheKey, param.ParamType);
 					// Multi-select is allowed for every account type except AccountsAndGroups.
@@ -977,7 +977,7 @@ namespace AccountSelection
 			case AllowedReportParamType.DateBox:
 			{
 				AdvancedDateTimePicker adtp = new AdvancedDateTimePicker(false);
-				adtp.CustomFormat = Utility.GetDateFormat(DateFormatKey.DAY_MONTH_YEAR);
+				adtp.CustomFormat = Utility.GetDateTimeFormat(Charting.PropertyKindB.ONLY_DATE);
 				adtp.Format = DateTimePickerFormat.Custom;
 				adtp.Bounds = new Rectangle(0, 0, 100, 25);
 				DateTime dt = Utility.GetNow();

@@ -418,11 +418,11 @@ namespace Accounts
                                 this._basketOrder.GetPrice() * this._basketOrder.GetInstrument().PointSize : this._basketOrder.GetPrice() : _basketOrder.GetPrice();
                         if (this._basketOrder.GetOrderType() == 10076)
                             return this._basketOrder.GetStopPrice();
-                        var type = Core2.AppContext.AppSession().AccountData.OrderTypes.Get(this._basketOrder.GetOrderType());
+                        var type = Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(this._basketOrder.GetOrderType());
                         // When the order type is unknown to UsesStopPrice, the stop price is still
                         // shown because null is treated as true. The calculated stop price falls
                         // back to 0 when there is no value.
-                        if (type.UsesStopPrice() ?? true)
+                        if (type.GetStopFlag() ?? true)
                         {
                             if (this._basketOrder.GetOrderType() == 10073)
                                 return this._basketOrder.GetStopPrice();
@@ -540,7 +540,7 @@ namespace Accounts
                     // empty cell.
                     if (_basketOrder.AdvancedParameters == null)
                         return string.Empty;
-                    var type1 = Core2.AppContext.AppSession().AccountData.OrderTypes.Get(_basketOrder.GetOrderType());
+                    var type1 = Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(_basketOrder.GetOrderType());
                     if (type1 == null)
                         return string.Empty;
                     var func_param = new OrderValidationContext()

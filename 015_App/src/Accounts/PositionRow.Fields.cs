@@ -12,9 +12,9 @@ namespace Accounts
 	public partial class PositionRow
 	{
 		// The greeks of an option position: the program's Black-Scholes model, at the risk-free rate of the
-		// data cache the greeks are priced for (none: the greek columns stay hidden).
+		// option trader the greeks are priced for (its RiskFreeRate setting; none: the greek columns stay hidden).
 		private static readonly App.Pricing.OptionPricingModel optionPricing = App.Pricing.OptionPricingModel.Create(App.Pricing.PricingModelKind.BlackScholes);
-		private DataCache2 pricingModel;
+		private PricingLibrary.OptionTrader pricingModel;
 		private static string naText;
 
 		private static QuickTableComparingType[] dataTypes;

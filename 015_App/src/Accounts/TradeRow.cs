@@ -240,7 +240,7 @@ namespace Accounts
                               trade.TradeAmount * trade.TradeInstrument.LotSize) * signFactor;
 
                 case COL_PRICE:
-                    return Utils.RoundTo(trade.TradePrice, 0d);
+                    return Utils.Round(trade.TradePrice, 0d);
                 case COL_COMMISSION:
                     // The cell value is the commission converted and truncated to the target
                     // asset. The label recomputes the text from the stored rate.

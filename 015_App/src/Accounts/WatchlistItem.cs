@@ -321,19 +321,19 @@ namespace Accounts
 					return !string.IsNullOrEmpty(Comment) ? Comment : string.Empty;
 				case ColumnKind.Panel_Watchlist_High_13:
 					{
-						return Instrument == null ? 0.0 : Instrument.InstrumentDayInfo.GetHigh13() ?? 0.0;
+						return Instrument == null ? 0.0 : Instrument.InstrumentDayInfo.High13WeekPrice ?? 0.0;
 					}
 				case ColumnKind.Panel_Watchlist_Low_13:
 					{
-						return Instrument == null ? 0.0 : Instrument.InstrumentDayInfo.GetLow13() ?? 0.0;
+						return Instrument == null ? 0.0 : Instrument.InstrumentDayInfo.Low13WeekPrice ?? 0.0;
 					}
 				case ColumnKind.Panel_Watchlist_High_26:
 					{
-						return Instrument == null ? 0.0 : Instrument.InstrumentDayInfo.GetHigh26() ?? 0.0;
+						return Instrument == null ? 0.0 : Instrument.InstrumentDayInfo.High26WeekPrice ?? 0.0;
 					}
 				case ColumnKind.Panel_Watchlist_Low_26:
 					{
-						return Instrument == null ? 0.0 : Instrument.InstrumentDayInfo.GetLow26() ?? 0.0;
+						return Instrument == null ? 0.0 : Instrument.InstrumentDayInfo.Low26WeekPrice ?? 0.0;
 					}
 				case ColumnKind.Panel_Watchlist_High_52:
 					{
@@ -431,27 +431,27 @@ namespace Accounts
 					{
 						// The token comes from the instrument's named field "Token". If the field
 						// is absent, the value is 0 boxed as int.
-						return Instrument != null && InstrumentFormatter.TryGetIntField(Instrument, "Token", out int? token) ? token : 0;
+						return Instrument != null && InstrumentFormatter.TryGetAdditionalInt(Instrument, "Token", out int? token) ? token : 0;
 					}
 				case ColumnKind.field_display_range:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : InstrumentFormatter.GetDailyPriceRange(Instrument);
+						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : InstrumentFormatter.FormatPriceRange(Instrument);
 					}
 				case ColumnKind.field_instrument_name:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetStringField(Instrument, "Instrument name", out string instrumentName) ? string.Empty : instrumentName;
+						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Instrument name", out string instrumentName) ? string.Empty : instrumentName;
 					}
 				case ColumnKind.field_market_name:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetStringField(Instrument, "Market type", out string marketName) ? string.Empty : marketName;
+						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Market type", out string marketName) ? string.Empty : marketName;
 					}
 				case ColumnKind.field_ext_symbol:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetStringField(Instrument, "Symbol", out string extSymbol) ? string.Empty : extSymbol;
+						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Symbol", out string extSymbol) ? string.Empty : extSymbol;
 					}
 				case ColumnKind.field_series:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetStringField(Instrument, "Series", out string series) ? string.Empty : series;
+						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Series", out string series) ? string.Empty : series;
 					}
 				case ColumnKind.field_remaining_qty:
 					return Instrument?.Level1.RemainingQuantity ?? 0.0;
@@ -578,7 +578,7 @@ namespace Accounts
 					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrTicks();
 				case ColumnKind.field_open_interest:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrOpenInterest();
+						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.InstrumentDayInfo.FormatOpenInterest();
 					}
 				case ColumnKind.field_settlepx:
 					{
@@ -706,11 +706,11 @@ namespace Accounts
 					}
 				case ColumnKind.Panel_Watchlist_Limit_High:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Limits.StrHighLimit();
+						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Limits.FormatUpperLimit();
 					}
 				case ColumnKind.Panel_Watchlist_Limit_Low:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Limits.StrLowLimit();
+						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Limits.FormatLowerLimit();
 					}
 				case ColumnKind.Panel_Watchlist_CBAuctionStart:
 					{
@@ -770,28 +770,28 @@ namespace Accounts
 					}
 				case ColumnKind.field_instrument_id:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetIntField(Instrument, "Token", out int? token) ?
+						return Instrument == null || !InstrumentFormatter.TryGetAdditionalInt(Instrument, "Token", out int? token) ?
 							string.Empty : token.ToString();
 					}
 				case ColumnKind.field_display_range:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : InstrumentFormatter.GetDailyPriceRange(Instrument);
+						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : InstrumentFormatter.FormatPriceRange(Instrument);
 					}
 				case ColumnKind.field_instrument_name:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetStringField(Instrument, "Instrument name", out string instrumentName) ? string.Empty : instrumentName;
+						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Instrument name", out string instrumentName) ? string.Empty : instrumentName;
 					}
 				case ColumnKind.field_market_name:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetStringField(Instrument, "Market type", out string marketName) ? string.Empty : marketName;
+						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Market type", out string marketName) ? string.Empty : marketName;
 					}
 				case ColumnKind.field_ext_symbol:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetStringField(Instrument, "Symbol", out string extSymbol) ? string.Empty : extSymbol;
+						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Symbol", out string extSymbol) ? string.Empty : extSymbol;
 					}
 				case ColumnKind.field_series:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetStringField(Instrument, "Series", out string series) ? string.Empty : series;
+						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Series", out string series) ? string.Empty : series;
 					}
 				case ColumnKind.field_remaining_qty:
 					{

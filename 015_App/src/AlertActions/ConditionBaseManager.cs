@@ -17,6 +17,7 @@ using TableRow = QuickTableControls.TableRow;
 using ConditionOperator = OrderTypes.ComparisonOperator;
 using Condition2 = OrderTypes.Condition;
 using ConditionGroup = OrderTypes.ConditionGroup;
+using Alert = OrderTypes.Alert;
 
 namespace AlertActions
 {

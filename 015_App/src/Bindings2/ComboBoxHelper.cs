@@ -32,6 +32,12 @@ namespace Bindings2
             get { return MainControl; }
         }
 
+        /// <summary>The control to invoke on while there is no UI thread control yet: the form that owns the dialogs.</summary>
+        public static Control DefaultControl
+        {
+            get { return OwnerForm; }
+        }
+
         #region Combo boxes
 
         private static IList ItemsOf(object combo)

@@ -31,6 +31,7 @@ namespace Builder
 	using ParameterRange = Optimization.OptimizationParameter2;
 	using OptimizedParameter = Bytecode.InputItem;
 	using IProjectInfo = App.Scripting.IModuleInfo;
+	using ScriptProject = App.Scripting.ProjectModule;
 	using InstrumentCache = App.DataSource.InstrumentCache;
 	using PropertyItem = ChartStyles.PropertyItem;
 	using ObjectSerializer = Charting.JsonFallbackParser;
@@ -1089,7 +1090,7 @@ namespace Builder
 
 				if (projModule is ScriptProject)
 				{
-					prop = new PropertyItem("Language", ((ScriptProject)projModule).GetLanguage().ToString(), 3, "property.General");
+					prop = new PropertyItem("Language", ((ScriptProject)projModule).ModuleLanguage.ToString(), 3, "property.General");
 					prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Language"));
 					prop.SetCategory("1.Tech info");
 					prop.PropertyOrder = 30;

@@ -1,6 +1,7 @@
 using BackTestingResult = Performance;
 using System;
 using System.Windows.Forms;
+using IIdentifiable = OrderTypes.PositionBase;
 
 namespace BuilderPanels;
 
@@ -93,7 +94,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
             {
                 // Only positions whose id passes FlatIDs on this result are listed, not every
                 // position in the shared cache.
-                if (performItems.FlatIDs(((Instruments2.IIdentifiable)pos).GetId()))
+                if (performItems.FlatIDs(((IIdentifiable)pos).GetId()))
                 {
                     PositionStore.GetOrCreateRow(new Accounts.PositionRow(pos, FeatureToggles.CurrentSessionSettings));
                 }
@@ -191,7 +192,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         {
             return;
         }
-        PositionStore.RemoveRow(((Instruments2.IIdentifiable)pos).GetId());
+        PositionStore.RemoveRow(((IIdentifiable)pos).GetId());
     }
     private void OnPositionMessage(IPerformItems sender, com.TalnoNor.Trading.message.PositionMessage message)
     {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using ITrade = Trading.Orders.TradeExecution;
 
 namespace BuilderPanels;
 
@@ -97,7 +98,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
                 PositionStore.IsLiveUpdating = true;
                 for (int i = 0; i < mlis.Count; i++)
                 {
-                    PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings, new Instruments2.ITrade(account.DataCache, mlis[i])));
+                    PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings, new ITrade(account.DataCache, mlis[i])));
                 }
                 PositionStore.IsLiveUpdating = false;
                 PositionStore.RequestRepaint();
@@ -338,7 +339,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         }
         lock (rowsLock)
         {
-            PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings, new Instruments2.ITrade(sender.AccountValueProperty.DataCache, (com.TalnoNor.Trading.message.TradeMessage)msg)));
+            PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings, new ITrade(sender.AccountValueProperty.DataCache, (com.TalnoNor.Trading.message.TradeMessage)msg)));
         }
     }
 

@@ -95,7 +95,7 @@ namespace BuilderPanels
 
 			if (cell.Tag != null && dataGrid.Rows[rowIndex].Cells[0].Value != null)
 			{
-				ProjectWizard.ObjectViewDialog.ShowObject(cell.Tag, dataGrid.Rows[rowIndex].Cells[0].Value.ToString());
+				DebugVisualization.DebugVisualizerForm.ShowVisualizer(cell.Tag, dataGrid.Rows[rowIndex].Cells[0].Value.ToString());
 			}
 		}
 

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System;
 
 using com.TalnoNor.Trading.cache;
+using ITrade = Trading.Orders.TradeExecution;
+using IOrderOrPosition = OrderTypes.PositionBase;
 
 namespace BuilderPanels
 {
@@ -30,11 +32,11 @@ namespace BuilderPanels
 		/// <summary>
 		/// A null Account means no account filter, so every trade or order passes.
 		/// </summary>
-		public override bool FilterTrade(Instruments2.ITrade o)
+		public override bool FilterTrade(ITrade o)
 		{
 			return Account == null || InstrumentFormatter.SameAccount(o.Account, Account);
 		}
-		public override bool FilterTrade(Instruments2.IOrderOrPosition ordOrPos)
+		public override bool FilterTrade(IOrderOrPosition ordOrPos)
 		{
 			return Account == null || InstrumentFormatter.SameAccount(ordOrPos.GetAccount(), Account);
 		}
@@ -56,7 +58,7 @@ namespace BuilderPanels
 				// The 501st match stops the loop, so the result holds at most 500 entries.
 				for (int i = perfItem.TradeMessages.Count - 1; i >= 0; i--)
 				{
-					Instruments2.ITrade trade = new Instruments2.ITrade(((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache, perfItem.TradeMessages[i]);
+					ITrade trade = new ITrade(((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache, perfItem.TradeMessages[i]);
 					if (Account == null || InstrumentFormatter.SameAccount(trade.Account, Account))
 					{
 						count++;
@@ -88,7 +90,7 @@ namespace BuilderPanels
 			int count = 0;
 			for (int i = all.Count - 1; i >= 0; i--)
 			{
-				if (Account == null || InstrumentFormatter.SameAccount(((Instruments2.IOrderOrPosition)all[i]).GetAccount(), Account))
+				if (Account == null || InstrumentFormatter.SameAccount(((IOrderOrPosition)all[i]).GetAccount(), Account))
 				{
 					count++;
 					if (count > 500)
@@ -115,7 +117,7 @@ namespace BuilderPanels
 			int count = 0;
 			for (int i = all.Count - 1; i >= 0; i--)
 			{
-				if (Account == null || InstrumentFormatter.SameAccount(((Instruments2.IOrderOrPosition)all[i]).GetAccount(), Account))
+				if (Account == null || InstrumentFormatter.SameAccount(((IOrderOrPosition)all[i]).GetAccount(), Account))
 				{
 					count++;
 					if (count > 500)

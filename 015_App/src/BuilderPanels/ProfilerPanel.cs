@@ -110,7 +110,7 @@ namespace BuilderPanels
             PositionStore.CollectUpdateColumns();
             PositionStore.RowDoubleClicked += new GridRowEventHandler(onRowDoubleClick);
             PositionStore.columnMenuShow = false;
-            PositionStore.TotalFormatter = new QuickTable.TotalFormatHandler(FormatWorkingTimeTotal);
+            PositionStore.TotalFormatter = new QuickTable.ColumnTotalHandler(FormatWorkingTimeTotal);
             if (PositionStore.currentPopup != null)
                 PositionStore.currentPopup.Opening += new CancelEventHandler(myPopup_Opening);
 

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using Controls2;
+using DatePickerHelper = Trading.Orders2.GtdDateSelectorForm;
 
 namespace DateSelector;
 

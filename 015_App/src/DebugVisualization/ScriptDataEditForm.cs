@@ -14,6 +14,7 @@ namespace DebugVisualization
 	using GridRow = QuickTableControls.TableRow;
 	using QuickTable = QuickTableControls.QuickTable;
 	using Localization = global::Localization.Localizer;
+	using BackTestingRow = ProjectWizard.BackTestingDataItem;
 	public partial class ScriptDataEditForm : AdvancedForm
 	{
 		/// <summary>

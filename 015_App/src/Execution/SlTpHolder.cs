@@ -127,6 +127,8 @@ namespace Execution
         public bool IsStopLimitEmpty() => IsSlLimitEmpty();
         public bool HasStopLoss() => HasSl();
         public bool HasTakeProfit() => HasTp();
+        public bool AnyStopLosses() => HasSl();
+        public bool AnyTakeProfits() => HasTp();
 
         /// <summary>The leg is set, as an absolute price.</summary>
         public bool HasStopLossPrice() => HasSl() && IsSlPriceMode();

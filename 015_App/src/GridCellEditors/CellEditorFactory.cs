@@ -12,6 +12,7 @@ using com.TalnoNor.Trading.cache;
 using Utils = com.TalnoNor.Trading.util.Utils;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using TimeFrameInfo = Charting3.TimeFrameInfo;
+using DateTimeFormatKind = Charting.PropertyKindB;
 
 namespace GridCellEditors
 {

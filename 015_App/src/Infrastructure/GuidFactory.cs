@@ -31,5 +31,10 @@ namespace Infrastructure
         {
             return NewGuid();
         }
+
+        public static string __nd271244bfa04d6a51a496c79()
+        {
+            return NewGuid();
+        }
     }
 }

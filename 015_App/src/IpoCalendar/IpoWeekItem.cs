@@ -78,5 +78,16 @@ namespace IpoCalendar
         {
             return filtered.TryGetValue(day, out List<IPOItem> list) ? list : new List<IPOItem>();
         }
+
+        /// <summary>getIpoItemsForDay under the names the calendars' column headers count a day's entries by.</summary>
+        public List<IPOItem> GetItems(DayOfWeek day)
+        {
+            return getIpoItemsForDay(day);
+        }
+
+        public List<IPOItem> GetIpoInfoItemListByDayOfWeek(DayOfWeek day)
+        {
+            return getIpoItemsForDay(day);
+        }
     }
 }

@@ -20,6 +20,10 @@ namespace IpoCalendar
         public string ItemId => rowIndex.ToString();
         private readonly int rowIndex;
         private readonly IpoWeekItem ipoWeekItem;
+
+        /// <summary>The week data the row shows (shared by the week table's rows), under the calendars' two names.</summary>
+        public IpoWeekItem WeekItem => ipoWeekItem;
+        public IpoWeekItem workingData => ipoWeekItem;
         
         public IpoWeekRow(int rowIndex, IpoWeekItem ipoWeekItem, SessionSettings sessionSettings) : base(sessionSettings)
         {

@@ -31,5 +31,20 @@ namespace Optimization
 
         /// <summary>How many tests run at once (Utils.GetThreadCount at construction).</summary>
         private int threadCount;
+
+        /// <summary>Each limit's value for the result being scored (negative: the limit is broken), and the limits'
+        /// weights (null: unweighted, the squares of the breaks are summed).</summary>
+        private double[] constraintValues;
+
+        private double[] constraintWeights;
+
+        /// <summary>The score given to a result that breaks a limit (its negative replaces the target score).</summary>
+        private double penalty;
+
+        /// <summary>Set when the optimization is cancelled (Cancelled): no more tests are started.</summary>
+        private bool cancelled;
+
+        /// <summary>How many results have been scored (the result index; the progress counts it).</summary>
+        private int evaluationCount;
     }
 }

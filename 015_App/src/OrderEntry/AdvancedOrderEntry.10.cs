@@ -259,7 +259,7 @@ namespace OrderEntry
         /// </summary>
         private void SubscribePanelUpdates()
         {
-            TableItems.AdvancedLayoutHelper.RegisterRefresh(this.advancedControlsPanel, new Resources.RefreshHandler(this.PopulateAdvancedControls));
+            TableItems.AdvancedLayoutHelper.RegisterRefresh(this.advancedControlsPanel, new RefreshHandler(this.PopulateAdvancedControls));
         }
         /// <summary>
         /// UpdateInterface runs first, so PopulateAdvancedControls sees whatever state that call

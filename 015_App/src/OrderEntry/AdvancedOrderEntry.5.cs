@@ -186,7 +186,7 @@ namespace OrderEntry
                     {
                         control.Width = leftControlWidth;
                     }
-                    else if (control is Controls2.AdvancedButton)
+                    else if (control is AdvancedButton)
                     {
                         // Buttons span the whole panel width, while labels and value editors split
                         // it into left and right columns.

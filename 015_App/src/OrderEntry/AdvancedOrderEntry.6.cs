@@ -468,7 +468,7 @@ namespace OrderEntry
 
         public virtual void SetPlacedFrom()
 		{
-            OrderEntryState.SetPlacedFrom(PlacedFrom.Panel);
+            OrderEntryState.SetPlacedFrom(PlacedFrom.OE);
 		}
 
 		public virtual void SubmitOrder()

@@ -318,7 +318,7 @@ namespace OrderEntry
 			{
 				// BeginInvoke queues this same method on the UI thread and returns without
 				// waiting.
-				BeginInvoke(new Resources.RefreshHandler(RefreshControlsSafely));
+				BeginInvoke(new RefreshHandler(RefreshControlsSafely));
 			}
 			else
 			{
@@ -331,7 +331,7 @@ namespace OrderEntry
 			CacheOrderTypeParams(OrderEntryState.GetOrderTypeId());
 			if (orderTypeComboBox.SelectedItem != null)
 			{
-				advancedOrderType = (Instruments2.OrderParams)((ComboItem)orderTypeComboBox.SelectedItem).value;
+				advancedOrderType = (global::OrderTypes.OrderTypeBase)((ComboItem)orderTypeComboBox.SelectedItem).value;
 			}
 			// When nothing is selected and no earlier type exists, the handler leaves everything
 			// unchanged.
@@ -349,7 +349,7 @@ namespace OrderEntry
 				submitPanel.OrderTypeId = advancedOrderType.GetOrderTypeId();
 			}
 			UpdateInterface(forceFullUpdate ? DefaultValueUpdate.fullUpdate : DefaultValueUpdate.forOrderType);
-			bool isProxyInstrument = Core2.AccountFilterEvaluator.IsProxyInstrument(SelectedSymbol, SelectedAccount);
+			bool isProxyInstrument = AccountFilterEvaluator.IsProxyInstrument(SelectedSymbol, SelectedAccount);
 			isSellAllowed = com.TalnoNor.Trading.util.Utils.IsInstrumentSellAllowed(SelectedSymbol, SelectedAccount);
 			isBuyAllowed = com.TalnoNor.Trading.util.Utils.IsInstrumentBuyAllowed(SelectedSymbol, SelectedAccount);
 			// Submit buttons are only disabled here, never re-enabled. Proxy instruments keep both

@@ -28,6 +28,8 @@ namespace OrderEntry
         // switches, and the asset balances the margin info is computed on (the operation's and the
         // account's, as UpdateAssetBalances sets them).
         private AdvancedComboBox cboProductTypes => productTypeComboBox;
+        // The validity combo, where a good-till-date's date is appended (AppendTifDatesToCombo).
+        private AdvancedComboBox cboExpTime => tiffButtonList;
         private AdvancedComboBox powerOfAttorneyCombo => powerOfAttorneyList;
         private AdvancedButton orderButton => placeOrderButton;
         protected AdvancedTextBox commentTextBox => careCommentTextBox;

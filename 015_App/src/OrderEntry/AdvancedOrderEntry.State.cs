@@ -25,6 +25,11 @@ namespace OrderEntry
 		protected bool isAllowTS;
 		private string selectedAccountLogin;
 
+		// The entry's own id (a new guid per entry, set by the constructor) and whether its
+		// controls are blocked while an order is being sent (SetControlsBlocked).
+		private string instanceId;
+		private bool controlsBlocked;
+
 		// The last level-1 quote of the symbol, the latest quote kept for the next tick, and when
 		// a fresh quote was asked for (a reply within a second refreshes the advanced controls).
 		private com.TalnoNor.Trading.message.Quote1Message lastQuote;

@@ -413,7 +413,7 @@ namespace OrderEntry
 
         public override void SetPlacedFrom()
         {
-            OrderEntryState.SetOrderSource(PlacedFrom.AutomatedMarketMaking);
+            OrderEntryState.SetOrderSource(PlacedFrom.MAM_OE);
         }
 
         protected override List<ProductType> GetAvailableProductTypes()

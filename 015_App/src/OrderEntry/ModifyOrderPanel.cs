@@ -265,7 +265,7 @@ namespace OrderEntry
 			// this is a position, and is then capped at the open quantity. Example: quantity 100,
 			// display 0, open 40 gives 40.
 			visibleQuantity = (order != null && order.GetDisplayQuantity() != 0d) ? order.GetDisplayQuantity() : orderPosition.GetQuantity();
-			visibleQuantity = Math.Min((order != null) ? order.GetOpenQuantity() : orderPosition.GetQuantity(), visibleQuantity);
+			visibleQuantity = Math.Min((order != null) ? order.RemainingQuantity : orderPosition.GetQuantity(), visibleQuantity);
 
 			// For a group, both totals are rebuilt as sums over every member; positions add
 			// quantity but nothing to the disclosed total.

@@ -26,5 +26,10 @@ namespace OrderEntry
         private AdvancedLabel bindToLabel;
         // The disclosed-quantity input is the order entry's disclosedQtyNumeric.
         private NumericInput disclosedQtyInput => disclosedQtyNumeric;
+        // Without quantity permission the amount is shown read-only in the base panel's amount
+        // value label; the order type row (text key panel.newOrderEntry.typePanel) is the order
+        // entry's order-type combo.
+        private AdvancedLabel quantityValueLabel => orderAmountValue;
+        private AdvancedComboBox orderTypePanel => orderTypeComboBox;
     }
 }

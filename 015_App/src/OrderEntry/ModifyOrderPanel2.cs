@@ -73,7 +73,7 @@ namespace OrderEntry
                 modifyParam.SetOrderType((int)orderTypeValueLabel.Tag);
                 modifyParam.SetByGroup(_isByGroup);
                 modifyParam.SetOpenPrice(_modifyOrder.GetOpenPrice());
-                modifyParam.SetTriggerPrice(_modifyOrder.GetTriggerPrice());
+                modifyParam.SetTriggerPrice(_modifyOrder.TriggerType);
                 // If there is no advanced order type control, 0 is sent.
                 modifyParam.SetAdvancedValue(advancedOrderType?.GetValue(OrderTypeAdvancedParams) ?? 0d);
                 if(modifyParam.GetOrderType() == OrderTypeTrailingStop)

@@ -1467,7 +1467,7 @@ namespace OrderEntry
                {
                   IPosition position = parentBaseOrderPosition as IPosition;
                   // Breakeven needs a position with a contract, and anything else is ignored.
-                  if (position == null || position.GetContract() == null)
+                  if (position == null || position.Contract == null)
                   {
                      break;
                   }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Threading.Tasks;
 using App.Messages;
 using Charting;
+using com.TalnoNor.Trading.commons;
 using Connections;
 using Execution;
 using OrderTypes;
@@ -30,7 +31,6 @@ namespace OrderEntry
         private bool allowOtherTrading;
         private bool slAllowOtherTrading;
         private bool tpAllowOtherTrading;
-        private double? triggerPrice;
 
         public OrderModifyRequest(PositionBase position, PlacedFrom placedFrom)
             : base(position, (ActiveTradeManager.PlacedFrom)(int)placedFrom)
@@ -104,7 +104,8 @@ namespace OrderEntry
         public void SetAllowOtherTrading(bool value) { allowOtherTrading = value; }
         public void SetSlAllowOtherTrading(bool value) { slAllowOtherTrading = value; }
         public void SetTpAllowOtherTrading(bool value) { tpAllowOtherTrading = value; }
-        public void SetTriggerPrice(double? value) { triggerPrice = value; }
+        /// <summary>The price the order triggers on (ask, bid, last ...): the message's Trigger.</summary>
+        public void SetTriggerPrice(TriggerPrice? value) { Trigger = value; }
 
         /// <summary>
         /// Sends the change (ModifyOrderMessage through the account's order executor) and gives the

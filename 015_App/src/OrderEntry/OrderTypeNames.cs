@@ -39,6 +39,9 @@ namespace OrderEntry
         /// <summary>Enables the type's price fields as the order may be modified (ApplyPermissions).</summary>
         public static void Populate(this OrderTypeBase orderType, PositionBase order, OrderValidationContext context) => orderType.ApplyPermissions(order, context);
 
+        /// <summary>The order's price and stop price as the type reads them from its parameters (GetTriggerPrices).</summary>
+        public static void GetPrices(this OrderTypeBase orderType, OrderValidationContext context, out decimal price, out decimal? stopPrice) => orderType.GetTriggerPrices(context, out price, out stopPrice);
+
         /// <summary>The type's parameters as text, joined by the splitter (BuildDescription).</summary>
         public static string FormatParameters(this OrderTypeBase orderType, OrderValidationContext context, string splitter) => orderType.BuildDescription(context, splitter);
     }

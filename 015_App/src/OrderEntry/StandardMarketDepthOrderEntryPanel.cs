@@ -17,6 +17,7 @@ using TableItems;
 using AccountFilter = TradeHistory.AccountFilter;
 using OrderParams = OrderTypes.OrderTypeBase;
 using ApplicationHost = Charting.UserSession;
+using InformationTooltip = TooltipTypes.ToolTipR;
 
 namespace OrderEntry
 {
@@ -638,7 +639,7 @@ namespace OrderEntry
 
         public override void SetPlacedFrom()
         {
-            OrderEntryState.SetPlacedFrom(PlacedFrom.MarketDepth);
+            OrderEntryState.SetPlacedFrom(PlacedFrom.MARKETDEPTH);
         }
 
         public ArrayList GetOrdersList()
@@ -749,7 +750,7 @@ namespace OrderEntry
                         return;
                     }
 
-                    gateway.CancelOrders(orderIds, ShowParameterMessage, null, PlacedFrom.MarketDepth);
+                    gateway.CancelOrders(orderIds, ShowParameterMessage, null, PlacedFrom.MARKETDEPTH);
                 }
             }
             catch (Exception ex)

@@ -10,7 +10,7 @@ using AccountValueId = AccountColumns.AccountValueId;
 
 namespace OrderEntry2
 {
-    public partial class AccountDetailsRenderer : Resources.IThemeable, ILocalizable
+    public partial class AccountDetailsRenderer : QuickTableControls.LayoutState, Resources.IThemeable, ILocalizable
     {
         /// <summary>
         /// The key is a primary value id and the value is the id shown after a slash next to it.

@@ -409,13 +409,13 @@ namespace OrderEntry2 {
 
         private void OnDrawCell(Graphics gr, QuickTableControls.CellPaintEventArgs ev) {
             if (ev.ColumnIndex == 0) {
-                if (IsWidgetItem(ev.Row?.ItemId)) {
+                if (IsWidgetItem(ev.Item?.ItemId)) {
                     var brush = GetRowBrush(ev);
                     gr.DrawString(ev.Cell.Text, ev.Font, brush, ev.Bounds, ev.Format);
                     ev.Handled = true;
                 }
             } else if (ev.ColumnIndex == 1) {
-                ev.Handled = renderer.TryDrawFormattedText(gr, ev.Row.ItemId, ev.Font, ev.Bounds, ev.Format, false);
+                ev.Handled = renderer.TryDrawFormattedText(gr, ev.Item.ItemId, ev.Font, ev.Bounds, ev.Format, false);
             }
         }
 
@@ -424,7 +424,12 @@ namespace OrderEntry2 {
         }
 
         private Brush GetRowBrush(QuickTableControls.CellPaintEventArgs ev) {
-            return ev.Table.SelectedRows.Contains(ev.Row) ? selectedRowBrush : defaultRowBrush;
+            // The table's selection holds its rows; the cell knows only its item.
+            foreach (QuickTableControls.TableRow row in ev.Table.SelectedRows) {
+                if (row.Item == ev.Item)
+                    return selectedRowBrush;
+            }
+            return defaultRowBrush;
         }
         #endregion
 

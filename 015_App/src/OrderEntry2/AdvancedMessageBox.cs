@@ -248,12 +248,12 @@ namespace OrderEntry2
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
-            if (SoundPlayer.IsEnabled)
+            if (global::App.Sounds.SoundManager.SoundsEnabled)
             {
                 if (_type == AdvancedMessageBoxIcon.Error || _type == AdvancedMessageBoxIcon.Warning ||
                     !string.IsNullOrEmpty(AdditionalErrors))
                 {
-                    SoundPlayer.Play("sound.alert");
+                    global::App.Sounds.SoundManager.QueueSound("sound.alert");
                 }
             }
 

@@ -275,6 +275,7 @@ namespace OrderEntry2
 		private List<NewStatusBarPanelBase> panels = new List<NewStatusBarPanelBase>();
 		private List<NewStatusBarPanelBase> refreshablePanels = new List<NewStatusBarPanelBase>();
 		private System.Drawing.Rectangle timePanelBounds;
+		private DateTimePanelForStatusBar timePanel;
 		private LockTradingPanelForStatusBar lockTradingPanel;
 		private EventLogPanelForStatusBar eventLogPanel;
 		private UpdatePanelForStatusBar updatePanel;
@@ -367,7 +368,8 @@ namespace OrderEntry2
 			var timeStatusBarPanel = new DateTimePanelForStatusBar(this);
 			panels.Add(timeStatusBarPanel);
 			refreshablePanels.Add(timeStatusBarPanel);
-			timePanelBounds = timeStatusBarPanel.TimeBounds;
+			timePanel = timeStatusBarPanel;
+			timePanelBounds = timeStatusBarPanel.Bounds;
 
 			if (Utils.IsViewerMode == false)
 			{
@@ -396,8 +398,9 @@ namespace OrderEntry2
 
 		private void NewStatusBar_Tick(object sender, EventArgs e)
 		{
-			Invalidate(timeTextBounds);
-			Invalidate(dateTextBounds);
+			// The clock's time and date texts both lie in the time panel.
+			if (timePanel != null)
+				Invalidate(timePanel.Bounds);
 		}
 		private void m_contextMenuStrip_Opening(object sender, CancelEventArgs e)
 		{
@@ -634,7 +637,7 @@ namespace OrderEntry2
 			if (Utils.ShowTooltips)
 			{
 				dealTooltips.Enqueue(orderRejectTooltip);
-				SoundPlayer.Play("sound.orderRejected");
+				global::App.Sounds.SoundManager.QueueSound("sound.orderRejected");
 			}
 
 			var journal = Core2.AppContext.AppSession()?.AccountData?.GetEventJournal();

@@ -448,7 +448,7 @@ namespace OrderEntry2
         /// </summary>
         private void UpdateRegion()
         {
-            using (GraphicsPath path = AppContext2.CreateRoundedRectangle(ClientRectangle, 7, RoundRectagleAngles.All, true))
+            using (GraphicsPath path = AppContext2.CreateRoundedPath(ClientRectangle, 7, AppHost.TextAnchor.All, true))
             {
                 Region = new Region(path);
             }
@@ -508,7 +508,7 @@ namespace OrderEntry2
 
             if (border != null)
             {
-                BordersUtilities.DrawBorder(gr, border, buttonRect, 0, 0, 0, 0);
+                App.Rendering.GraphicsExtensions.DrawRectangleInset(gr, border, buttonRect, 0, 0, 0, 0);
             }
 
             // With no text the image is centred, then nudged 4 pixels left.

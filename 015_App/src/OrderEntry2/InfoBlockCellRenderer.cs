@@ -33,11 +33,11 @@ namespace OrderEntry2
         public void ThemeChanged()
         {
             var theme = Core2.AppContext2.Current2().ThemeColors;
-            infoIcon = theme.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", Core2.BitmapType.Themed);
+            infoIcon = theme.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", false);
             textBrush = BrushFactory.ToColor(theme.Colors.TableForeColor);
         }
 
-        public void DrawCell(Graphics gr, CellPaintEventArgs ev)
+        public override void DrawCell(Graphics gr, CellPaintEventArgs ev)
         {
             var item = ev.Item as QuickTableRow;
 
@@ -64,7 +64,9 @@ namespace OrderEntry2
                 gr.DrawImageUnscaledAndClipped(infoIcon, iconBounds);
                 // Narrowing the text rectangle by the icon width lets the ellipsis trimming stop
                 // the title before the icon.
-                ev.CellBounds.Width -= iconBounds.Width;
+                var textBounds = ev.CellBounds;
+                textBounds.Width -= iconBounds.Width;
+                ev.CellBounds = textBounds;
                 gr.DrawString(title, ev.Font, textBrush, ev.CellBounds, textFormat);
 
                 // Marks the cell as painted so the default renderer does not draw the title a
@@ -73,12 +75,12 @@ namespace OrderEntry2
             }
         }
 
-        public Charting.TooltipParams GetToolTipPrams(TableRow row)
+        public Charting.ToolTipParams GetToolTipPrams(TableRow row)
         {
-            Charting.TooltipParams resultTT = null;
+            Charting.ToolTipParams resultTT = null;
             if (isIconHovered && !string.IsNullOrEmpty(TooltipText))
             {
-                resultTT = new Charting.TooltipParams(TooltipText, TooltipDirection2.BOTTOM_RIGHT, GetIconBounds(row));
+                resultTT = new Charting.ToolTipParams(TooltipText, TooltipDirection2.BOTTOM_RIGHT, GetIconBounds(row));
             }
             return resultTT;
         }
@@ -93,7 +95,7 @@ namespace OrderEntry2
             return false;
         }
 
-        public bool ProcessMouseDown(TableRow row, System.Windows.Forms.MouseEventArgs e)
+        public override bool ProcessMouseDown(TableRow row, System.Windows.Forms.MouseEventArgs e)
         {
             return false;
         }

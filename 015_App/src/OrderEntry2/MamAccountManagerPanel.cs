@@ -447,7 +447,7 @@ namespace OrderEntry2
 						{
 							// раскрашиваем строки, если включены в РС
 							InitRowColorSettings(accountMember);
-							row.NeedsUpdate = true;
+							row.NeedsRefresh = true;
 							if (accountMember.AccountItem.GetAccount() != null) // если не исключен
 							{
 								#region Аккаунт связан с реальным счетом, поэтому расчет возможен
@@ -900,7 +900,7 @@ namespace OrderEntry2
 					if(accountMember != null && accountMember.AccountItem != null && accountMember.AccountItem.HasError)
 					{
 						accountMember.AccountItem.Enabled = false;
-						accountMember.Row.NeedsUpdate = true;
+						accountMember.Row.NeedsRefresh = true;
 						accountsChanged = true;
 					}
 				}

@@ -389,17 +389,17 @@ namespace OrderEntry2
                     array = dataArray;
                 }
             }
-            if (array != null && AccessControl.Current != null)
+            if (array != null && AccessControl.Instance != null)
             {
-                AccessControl.Current.HandleDrop(this.parentPanel, array);
+                AccessControl.Instance.attach(this.parentPanel, array);
             }
         }
 
         private void OnOrderEntryDragEnter(object sender, DragEventArgs e)
         {
-            if (AccessControl.Current != null)
+            if (AccessControl.Instance != null)
             {
-                AccessControl.Current.HandleDragEnter(this.parentPanel, e);
+                AccessControl.Instance.HandleDragEnter(this.parentPanel, e);
             }
         }
 
@@ -771,7 +771,7 @@ namespace OrderEntry2
                             bool changed = group.GetQuantity() != this.quantity;
                             group.SetQuantity(this.quantity);
                             group.SetChanged(changed);
-                            tableRow.NeedsUpdate = true;
+                            tableRow.NeedsRefresh = true;
                         }
                     }
                 }
@@ -1273,7 +1273,7 @@ namespace OrderEntry2
                     if (row != null && row.Group != null && row.Group.GetName() == oldName)
                     {
                         row.Group.SetName(newName);
-                        row.Row.NeedsUpdate = true;
+                        row.Row.NeedsRefresh = true;
                         break;
                     }
                 }

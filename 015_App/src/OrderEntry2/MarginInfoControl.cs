@@ -823,7 +823,7 @@ namespace OrderEntry2
 				{
 					return;
 				}
-				switch (((QuickTableRow)ev.Row).LocalizationKey)
+				switch (((QuickTableRow)ev.Item).LocalizationKey)
 				{
 					case "OrderEntry.InfoBlock.Balance":
 					case "OrderEntry.InfoBlock.Availible funds":

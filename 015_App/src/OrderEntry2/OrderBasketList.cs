@@ -25,12 +25,12 @@ namespace OrderEntry2
     {
         public OrderBasketList() : base("panels.BasketOrder.BasketOrderListCtrl.AddOrder.tooltip")
         {
-            Core2.AppContext.AppSession().AccountData.__n65d9c3fb3937a65a86c319b8(OnListsChanged);
+            Core2.AppContext.AppSession().AccountData.Manager.AddChangedHandler(OnListsChanged);
         }
 
         protected override void RenameList(string newName, string oldName)
         {
-            Core2.AppContext.AppSession().AccountData.__na2fefa89fdbba22be7c7a459(newName, oldName);
+            Core2.AppContext.AppSession().AccountData.Manager.RenameBasket(newName, oldName);
         }
 
         protected override bool ValidateListName(string newName, string oldName)
@@ -73,7 +73,7 @@ namespace OrderEntry2
             }
 
             // The new list starts with no orders.
-            Core2.AppContext.AppSession().AccountData.__na94df973a3cda301ef60069e(newListName, new List<Instruments2.BasketOrder2>());
+            Core2.AppContext.AppSession().AccountData.Manager.SetBasket(newListName, new List<OrderTypes.BasketOrder>());
             SelectedListName = newListName;
         }
 
@@ -121,7 +121,7 @@ namespace OrderEntry2
 
         protected override void Dispose(bool disposing)
         {
-            Core2.AppContext.AppSession().AccountData.__n9c4495153aa32c07fd92d7d5(OnListsChanged);
+            Core2.AppContext.AppSession().AccountData.Manager.RemoveChangedHandler(OnListsChanged);
             base.Dispose(disposing);
         }
 
@@ -184,7 +184,7 @@ namespace OrderEntry2
                 }
                 // Stores the orders under the name and only then selects it, so a failed store
                 // leaves the selection unchanged.
-                Core2.AppContext.AppSession().AccountData.__na94df973a3cda301ef60069e(text, basketItems);
+                Core2.AppContext.AppSession().AccountData.Manager.SetBasket(text, basketItems);
                 SelectedListName = text;
             }
             catch (Exception ex)
@@ -197,7 +197,7 @@ namespace OrderEntry2
         {
             try
             {
-                Core2.AppContext.AppSession().AccountData.__n6e084689a920e6c3f5b982f3(listName);
+                Core2.AppContext.AppSession().AccountData.Manager.DeleteBasket(listName);
             }
             catch (Exception ex)
             {

@@ -52,24 +52,24 @@ namespace OrderEntry2
             // Subscribes to store refreshes and renames; Dispose removes both handlers, so a
             // disposed control is not kept alive or called by the store.
             Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nb2b7d9a110d28d44ff1b8f2c(new RefreshHandler(Repopulate));
-            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n8f5da595bfdf832b12453182(OnListRenamed);
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.AddRenamedHandler(OnListRenamed);
         }
 
         protected override void RenameList(string newName, string oldName)
         {
-            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nbc89aab53fe95cdad19e6ad5(oldName, newName);
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.RenameFavoritesList(oldName, newName);
         }
 
         protected override void CreateNewList(bool createDefault)
         {
             // The default name is a localized constant, while an entered name starts from the
             // store's suggested name, which the dialog then offers for editing.
-            var newListName = createDefault ? Resources.Localizer.GetString("Panels.BasketOrders.BasketList.Default") : Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nae97e492bf2f0b70ae52e135();
+            var newListName = createDefault ? Resources.Localizer.GetString("Panels.BasketOrders.BasketList.Default") : Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.CreateUniqueListName();
             if (!createDefault)
             {
                 // The dialog rejects the characters * $ : ; and checks names with ValidateNewName,
                 // so a clash is reported while the user is still typing.
-                newListName = Screens.NameInputDialog.uim(Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nae97e492bf2f0b70ae52e135(), false, Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.List name"), Resources.Localizer.GetString("Panels.BasketPanel.NameListOfBasketOrders"), new[] { '*', '$', ':', ';' }, ValidateNewName, null);
+                newListName = Screens.NameInputDialog.uim(Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.CreateUniqueListName(), false, Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.List name"), Resources.Localizer.GetString("Panels.BasketPanel.NameListOfBasketOrders"), new[] { '*', '$', ':', ';' }, ValidateNewName, null);
             }
             // A cancelled dialog or an empty name creates nothing.
             if (string.IsNullOrEmpty(newListName))
@@ -78,7 +78,7 @@ namespace OrderEntry2
             }
             // Checked again after the dialog because the default path never passes through
             // validation.
-            if (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__na6d25b1ef882bcccfc6f4113(newListName))
+            if (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().GetFavorites().ContainsName(newListName))
             {
                 AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newListName), Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Create Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
                 return;
@@ -101,7 +101,7 @@ namespace OrderEntry2
             // An unchanged name is rejected without a message; the duplicate message appears only
             // when a different list already has the name.
             bool flag = newName == oldName;
-            if (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__na6d25b1ef882bcccfc6f4113(newName) && !flag)
+            if (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().GetFavorites().ContainsName(newName) && !flag)
             {
                 AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newName), Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Caption.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
                 return false;
@@ -114,7 +114,7 @@ namespace OrderEntry2
             // Unsubscribes with a new delegate to the same method; delegate equality matches on
             // target and method, so the original subscription is removed.
             Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__na0dccb3e32c543e0ac3e22ba(new RefreshHandler(Repopulate));
-            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__ne561e0c936fe9c86dea2de02(OnListRenamed);
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.RemoveRenamedHandler(OnListRenamed);
             base.Dispose(disposing);
         }
 
@@ -166,11 +166,11 @@ namespace OrderEntry2
 
         private List<ChartActionMenuItem> BuildListItems()
         {
-            if (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nd3abd070d6b90c02ccbea64b().Count == 0)
+            if (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().GetFavorites().Count == 0)
             {
                 CreateNewList(true);
             }
-            FavoritesList fobj = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nd3abd070d6b90c02ccbea64b();
+            FavoritesList fobj = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().GetFavorites();
             var res = new List<ChartActionMenuItem>();
             for (int i = 0; i < fobj.Count; i++)
             {
@@ -208,7 +208,7 @@ namespace OrderEntry2
             {
                 // With nothing selected, the items go under the store's suggested name, which
                 // becomes the selection.
-                text = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nae97e492bf2f0b70ae52e135();
+                text = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.CreateUniqueListName();
             }
             SelectedListName = text;
             Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nf0ef202b712971b124c8432c(text, listBasketItems);
@@ -216,7 +216,7 @@ namespace OrderEntry2
 
         protected override void RemoveList(string listName)
         {
-            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n1935060e5d20522624d10a8d(listName);
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.RemoveFavoritesList(listName);
         }
 
         public void SaveSymbols(List<InstrumentItem> savedSymbols)
@@ -248,7 +248,7 @@ namespace OrderEntry2
             {
                 return;
             }
-            List<string> list = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nd3abd070d6b90c02ccbea64b().Select((Favorite x) => x.Name).ToList();
+            List<string> list = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().GetFavorites().Select((Favorite x) => x.Name).ToList();
             // The menu is sorted by name whatever order the store keeps; each item's Tag holds the
             // list name for the click handler.
             list.Sort();

@@ -22,6 +22,5 @@ namespace OrderEntry2
 	/// </summary>
 	partial class TopPanel
 	{
-		private Panel ButtonPanel = new Panel();
 	}
 }

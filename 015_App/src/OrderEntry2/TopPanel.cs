@@ -28,7 +28,7 @@ namespace OrderEntry2
     public partial class TopPanel :
                                 UserControl,
                                 IQuoteListener,
-                                Resources.IThemeChangeListener,
+                                Resources.IThemeable,
                                 Resources.IStatusListener,
                                 App.Panels.ChartSymbol
     {
@@ -942,21 +942,21 @@ namespace OrderEntry2
             // 
             // buttonPanel
             // 
-            buttonPanel.LineCount = 1;
+            buttonPanel.Rows = 1;
             buttonPanel.Dock = DockStyle.Top;
             buttonPanel.Height = 25;
-            ButtonPanel.SetAlignment(symbolLookup, AutoHideToolstripPanelAlignment.Left);
-            ButtonPanel.SetAlignment(accountsLookup, AutoHideToolstripPanelAlignment.Left);
-            ButtonPanel.SetAlignment(mouseTradingButton, AutoHideToolstripPanelAlignment.Right);
-            ButtonPanel.SetAlignment(optionSettingsButton, AutoHideToolstripPanelAlignment.Right);
-            ButtonPanel.SetAlignment(optionInfoButton, AutoHideToolstripPanelAlignment.Right);
-            ButtonPanel.SetAlignment(oeButton, AutoHideToolstripPanelAlignment.Right);
-            buttonPanel.Items.Add(symbolLookup);
-            buttonPanel.Items.Add(accountsLookup);
-            buttonPanel.Items.Add(mouseTradingButton);
-            buttonPanel.Items.Add(oeButton);
-            buttonPanel.Items.Add(optionInfoButton);
-            buttonPanel.Items.Add(optionSettingsButton);
+            Positions.ButtonPanel.SetToolbarPanelAlignment(symbolLookup, AutoHideToolstripPanelAlignment.Left);
+            Positions.ButtonPanel.SetToolbarPanelAlignment(accountsLookup, AutoHideToolstripPanelAlignment.Left);
+            Positions.ButtonPanel.SetToolbarPanelAlignment(mouseTradingButton, AutoHideToolstripPanelAlignment.Right);
+            Positions.ButtonPanel.SetToolbarPanelAlignment(optionSettingsButton, AutoHideToolstripPanelAlignment.Right);
+            Positions.ButtonPanel.SetToolbarPanelAlignment(optionInfoButton, AutoHideToolstripPanelAlignment.Right);
+            Positions.ButtonPanel.SetToolbarPanelAlignment(oeButton, AutoHideToolstripPanelAlignment.Right);
+            buttonPanel.Buttons.Add(symbolLookup);
+            buttonPanel.Buttons.Add(accountsLookup);
+            buttonPanel.Buttons.Add(mouseTradingButton);
+            buttonPanel.Buttons.Add(oeButton);
+            buttonPanel.Buttons.Add(optionInfoButton);
+            buttonPanel.Buttons.Add(optionSettingsButton);
             // 
             // headerPanel
             // 

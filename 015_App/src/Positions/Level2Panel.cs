@@ -912,7 +912,7 @@ namespace Positions
                                         {
                                             PriceLevelInfo order = new PriceLevelInfo();
                                             order.Orders = new List<Order>(new Order[] { item.Orders[i] });
-                                            order.Quantity = item.Orders[i].GetLeavesQuantity();
+                                            order.Quantity = item.Orders[i].RemainingQuantity;
                                             order.Price = item.Price;
                                             // IsLimit marks the row as a limit order, and the
                                             // rendering below picks the limit or stop order colors
@@ -936,7 +936,7 @@ namespace Positions
                                         {
                                             PriceLevelInfo order = new PriceLevelInfo();
                                             order.Orders = new List<Order>(new Order[] { item.StopOrders[i] });
-                                            order.Quantity = ((ITradeItem)item.StopOrders[i]).GetOrderQuantity();
+                                            order.Quantity = ((ITradeItem)item.StopOrders[i]).GetQuantity();
                                             order.Price = item.Price;
                                             order.IsLimit = false;
 

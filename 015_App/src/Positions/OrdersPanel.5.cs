@@ -118,7 +118,7 @@ namespace Positions
 
             // Any selection, even of orders that cannot be linked, enables the OCO add and remove
             // items; only an empty selection disables them, with a localized reason.
-            ValidationResult result = allSelectedOrders.Count > 0 ? ValidationResult.Allowed() : ValidationResult.NotAllowed(Resources.Localizer.GetString("IsAllowedResponceReason.NoOrdersSelected"));
+            ValidationResult result = allSelectedOrders.Count > 0 ? ValidationResult.Success() : ValidationResult.NotAllowed(Resources.Localizer.GetString("IsAllowedResponceReason.NoOrdersSelected"));
             if (AddOcoToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(AddOcoToolStripMenuItem, result, null);
             if (RemoveOcoToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(RemoveOcoToolStripMenuItem, result, null);
             if (AddOcoBracketToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(AddOcoBracketToolStripMenuItem, result, null);
@@ -281,7 +281,7 @@ namespace Positions
                     }
                     else
                     {
-                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, ValidationResult.Allowed(), null);
+                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, ValidationResult.Success(), null);
                     }
 
                     // Submenu entries are rebuilt on every opening; clearing first keeps entries

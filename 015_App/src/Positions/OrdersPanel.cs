@@ -27,13 +27,14 @@ namespace Positions
         {
             // Every handler added here is removed in OnDisconnectFromCore with the same delegate,
             // so the two lists must be kept in step or the panel keeps receiving events after
-            // disconnect.
-            Core2.AppContext.AppSession().AccountData.GetDataCache().AdpriviTecddedHandler(BaseDataCache_AddOrderEvent);
+            // disconnect. The order book's events: OrderOpened (a new working order), OrderChanged
+            // (the book's OrderUpdated: an order's fields were updated) and OrderRemoved.
+            Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderOpened += BaseDataCache_AddOrderEvent;
             Core2.AppContext.AppSession().AccountData.GetDataCache().AddTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
             Core2.AppContext.AppSession().AccountData.GetDataCache().AddStopOrderAddedHandler(HandlePositionAddedStopOrder);
-            Core2.AppContext.AppSession().AccountData.GetDataCache().AddOrderUpdatedHandler(HandleOrderUpdated);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderChanged += HandleOrderUpdated;
             Core2.AppContext.AppSession().AccountData.GetDataCache().AddOrderChangedHandler(HandleOrderChanged);
-            Core2.AppContext.AppSession().AccountData.GetDataCache().AddOrderRemovedHandler(BaseDataCache_RemoveOrderEvent);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderRemoved += BaseDataCache_RemoveOrderEvent;
             Core2.AppContext.AppSession().AccountData.GetDataCache().AddTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
             Core2.AppContext.AppSession().AccountData.GetDataCache().AddStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
             Instruments2.ActionGate.SubscribeSessionChanged(ReloadIfVisible);
@@ -44,12 +45,12 @@ namespace Positions
 
         protected override void OnDisconnectFromCore()
         {
-            Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveOrderAddedHandler(BaseDataCache_AddOrderEvent);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderOpened -= BaseDataCache_AddOrderEvent;
             Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
             Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveStopOrderAddedHandler(HandlePositionAddedStopOrder);
-            Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveOrderUpdatedHandler(HandleOrderUpdated);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderChanged -= HandleOrderUpdated;
             Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveOrderChangedHandler(HandleOrderChanged);
-            Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveOrderRemovedHandler(BaseDataCache_RemoveOrderEvent);
+            Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderRemoved -= BaseDataCache_RemoveOrderEvent;
             Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
             Core2.AppContext.AppSession().AccountData.GetDataCache().RemoveStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
             Instruments2.ActionGate.UnsubscribeSessionChanged(ReloadIfVisible);

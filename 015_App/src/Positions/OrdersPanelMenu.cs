@@ -148,7 +148,7 @@ namespace Positions
                             {
                                 // When the position's instrument is blocked for its account, the
                                 // order's own modify screen opens instead of the position action.
-                                if (!AccountFilterEvaluator.IsInstrumentBlocked(m.InstrumentSpec, m.GetCurrentAccount()))
+                                if (!AccountFilterEvaluator.IsInstrumentBlocked(m.InstrumentSpec, m.GetAccount()))
                                 {
                                     ActionDispatcher.Dispatch(new PositionActionArgs
                                     {

@@ -129,7 +129,7 @@ namespace Positions
                                 container.SetTradable(pItPosition.Tradable);
                                 container.SetInstrumentDescription(pItPosition.GetInstrument().InstrumentDescription);
                                 container.SetId(pItPosition.GetPositionId());
-                                container.SetProductType(Utils.GetDefaultProductType(pItPosition.GetAccount(), pItPosition.GetInstrument()));
+                                container.SetProductType(InstrumentFormatter.GetDefaultProductType(pItPosition.GetInstrument(), pItPosition.GetAccount()));
                                 tOrders.Add(container);
                             }
 

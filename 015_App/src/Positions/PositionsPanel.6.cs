@@ -135,7 +135,7 @@ namespace Positions
 
 		public override List<Account> GetLinkingAccount()
 		{
-			return this.GetAccount()?.ToList<Account>();
+			return this.GetAccount()?.ToList();
 		}
 
 		public override TradeInstrument GetLinkingSymbol()
@@ -254,8 +254,8 @@ namespace Positions
 				message = Localizer.GetString("breakeven.slModificationPriceWarning");
 				return false;
 			}
-			OptionExerciseStatus? num = row.Position.GetOptionExerciseStatus();
-			OptionExerciseStatus optionExerciseStatus = OptionExerciseStatus.none;
+			OptionExerciseStatus? num = row.Position.OptionExerciseStatus;
+			OptionExerciseStatus optionExerciseStatus = OptionExerciseStatus.Empty;
 			// Only a status explicitly equal to none is rejected; a null status passes, because
 			// both the value and HasValue must match.
 			if (num.GetValueOrDefault() == optionExerciseStatus && num != null)

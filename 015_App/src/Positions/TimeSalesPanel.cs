@@ -30,6 +30,7 @@ using TableRow = QuickTableControls.TableRow;
 
 using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
 using ColumnDefinition = QuickTableControls.QuickTableColumn;
+using VolumeProfileData = Charting3.CashFilter;
 namespace Positions
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
@@ -490,7 +491,7 @@ namespace Positions
             // Live messages in history mode are shown only when they fall inside the original
             // dt1..dt2 range and pass the broker filter. The filter uses the times before
             // conversion, not from/to.
-            _instrumentStreaming = (QuoteMessage message) => message.cTime >= dt1 && message.cTime <= dt2 && brokerFilter.__n2f274f51486b59920ef0d3df(message);
+            _instrumentStreaming = (QuoteMessage message) => message.cTime >= dt1 && message.cTime <= dt2 && brokerFilter.IsAllowed(message);
         }
 
         /// <summary>
@@ -623,7 +624,7 @@ namespace Positions
                             double Size = newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? tick.__n16f3f9e40e06fbc7392d3278 : 1d;
                             Quote3Message.AgressorFlagType LType = tick.__n3c6011017c5155a3b425d6c4;
 
-                            if (brokerFilter.__n2f274f51486b59920ef0d3df(tick.__n25f64746292d4084b78479de))
+                            if (brokerFilter.IsAllowed(tick.__n25f64746292d4084b78479de))
                             {
                                 // In this mode the aggressor is inferred from a tick test against
                                 // the previous tick's price, up for Buy and down for Sell. An
@@ -2087,8 +2088,8 @@ namespace Positions
 
                 if (prop != null)
                 {
-                    showAsLots = ((RoundingSetting)prop.__n52a838dbc41e7db394fb808d()).__na3af5162cb7d5760b94486d3;
-                    RoundedLotsPrecision = (int)((RoundingSetting)prop.__n52a838dbc41e7db394fb808d()).__n94b2ba1017db750750e2cd7e;
+                    showAsLots = ((RoundingSetting)prop.__n52a838dbc41e7db394fb808d()).Checker;
+                    RoundedLotsPrecision = (int)((RoundingSetting)prop.__n52a838dbc41e7db394fb808d()).NumericValue;
                 }
 
                 prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.Time format");

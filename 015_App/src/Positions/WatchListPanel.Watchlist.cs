@@ -958,7 +958,7 @@ namespace Positions
                 // before the server date. For example, with a server date of the 10th, an item
                 // expiring on the 9th or earlier is dropped. The survivors wait in
                 // _savedSymbolsBeforeSettingUp until populate() merges them.
-                _savedSymbolsBeforeSettingUp = restoredInstrumentItems.Where(i => !i.InstrumentDescription.Expire.HasValue || i.InstrumentDescription.Expire > Utils.GetServerDate().AddDays(-1).Ticks).ToList();
+                _savedSymbolsBeforeSettingUp = restoredInstrumentItems.Where(i => !i.InstrumentDescription.Expire.HasValue || i.InstrumentDescription.Expire > Utils.GetServerTime().Date.AddDays(-1).Ticks).ToList();
             }
         }
 

@@ -22,6 +22,7 @@ using com.TalnoNor.Trading.util;
 namespace ProjectWizard
 {
     using IProjectInfo = App.Scripting.IModuleInfo;
+    using AppHints = TooltipTypes.ToolTipR;
     [ScreenName("CreateProjectScreenWizardNew")]
     public partial class CreateProjectForm : AdvancedForm, IProjectInfo
     {
@@ -123,9 +124,9 @@ namespace ProjectWizard
 
             // The hints are attached to the info icons rather than the radio buttons, so the
             // description appears when hovering the icon.
-            AppHints.Current2().set_hint(this.indicatorPictureBox, this.ProjectTypeHint(ProjectType.Indicator), TooltipDirection2.Default, Rectangle.Empty, false, false);
-            AppHints.Current2().set_hint(tradingSystemPictureBox, this.ProjectTypeHint(ProjectType.TradingSystem), TooltipDirection2.Default, Rectangle.Empty, false, false);
-            AppHints.Current2().set_hint(this.customColumnPictureBox, this.ProjectTypeHint(ProjectType.CustomColumn), TooltipDirection2.Default, Rectangle.Empty, false, false);
+            AppHints.Current2().SetTooltip(this.indicatorPictureBox, this.ProjectTypeHint(ProjectType.Indicator), TooltipDirection2.Default, Rectangle.Empty, false, false);
+            AppHints.Current2().SetTooltip(tradingSystemPictureBox, this.ProjectTypeHint(ProjectType.TradingSystem), TooltipDirection2.Default, Rectangle.Empty, false, false);
+            AppHints.Current2().SetTooltip(this.customColumnPictureBox, this.ProjectTypeHint(ProjectType.CustomColumn), TooltipDirection2.Default, Rectangle.Empty, false, false);
         }
 
     #region DialogData

@@ -124,9 +124,11 @@ namespace QuickTableControls
             get { return Format; }
         }
 
+        /// <summary>The cell's bounds; a renderer that drew part of the cell narrows them for what is drawn after it.</summary>
         public Rectangle CellBounds
         {
             get { return Bounds; }
+            set { Bounds = value; }
         }
 
         public Rectangle TextBounds

@@ -70,6 +70,13 @@ namespace QuickTableControls
             set { Kind = value; }
         }
 
+        /// <summary>The kind under the name the dividends calendar's exchange list gives it (4: a check box).</summary>
+        public int AlignmentIndex
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
         /// <summary>The kind under the name the orders panel's cells give it (174: a button cell).</summary>
         public int Justify
         {

@@ -735,8 +735,9 @@ namespace QuickTableControls
                                         // Search matches are highlighted over every painted cell,
                                         // using r, so the highlight lines up with the text
                                         // rectangle that was actually used.
-                                        HighlightMatches(gr, solidBrush4, solidBrush5, cell.Text, searchText,
-                                            font3, r, stringFormat, true);
+                                        if (HighlightSearchMatches)
+                                            HighlightMatches(gr, solidBrush4, solidBrush5, cell.Text, searchText,
+                                                font3, r, stringFormat, true);
                                     }
 
                                     // The column advance here is not rounded, the same as in the

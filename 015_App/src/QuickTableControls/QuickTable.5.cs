@@ -234,6 +234,8 @@ namespace QuickTableControls {
 							}
 							else
 							{
+								// A click on a cell that is not selectable goes to the cell only: the row selection is put back as it was below.
+								List<string> keptSelection = HU.ColumnIndex >= 0 && HU.ColumnIndex < columns.Count && !rows[HU.RowIndex].Cells[HU.ColumnIndex, true].IsSelectable ? new List<string>(selectedItemIds) : null;
 								if (preserveSelectionOnClick)
 								{
 									bool controlKeyInSelection = HU.RowIndex >= 0 && 
@@ -295,6 +297,11 @@ namespace QuickTableControls {
 								else if (PrevHU != null || !handledByColumn)
 								{
 									selectedItemIds.Add(rows[HU.RowIndex].Item.ItemId);
+								}
+								if (keptSelection != null)
+								{
+									selectedItemIds.Clear();
+									selectedItemIds.AddRange(keptSelection);
 								}
 								if (CellClicked != null)
 								{

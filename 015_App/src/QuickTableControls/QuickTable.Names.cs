@@ -454,6 +454,9 @@ namespace QuickTableControls
             set { }
         }
 
+        /// <summary>The matches of the search text are marked in the cells (the default; false: they are not).</summary>
+        public bool HighlightSearchMatches { get; set; } = true;
+
         /// <summary>The brush a search match's text is drawn with over its highlight.</summary>
         public System.Drawing.Brush SearchMatchForeColor
         {
@@ -466,6 +469,53 @@ namespace QuickTableControls
         {
             get { return autoScroll; }
             set { autoScroll = value; }
+        }
+
+        private System.ComponentModel.CancelEventHandler rowMenuOpening;
+
+        /// <summary>Runs when the rows' menu (PopupMenu) is about to open (it may cancel or adjust it).</summary>
+        public System.ComponentModel.CancelEventHandler ContextMenuOpening
+        {
+            get { return rowMenuOpening; }
+            set
+            {
+                if (PopupMenu != null && rowMenuOpening != null)
+                    PopupMenu.Opening -= rowMenuOpening;
+                rowMenuOpening = value;
+                if (PopupMenu != null && value != null)
+                    PopupMenu.Opening += value;
+            }
+        }
+
+        public System.ComponentModel.CancelEventHandler RowContextMenuOpening
+        {
+            get { return ContextMenuOpening; }
+            set { ContextMenuOpening = value; }
+        }
+
+        /// <summary>Gives a column's total text (the provider the total row asks; null: the table's own sum).</summary>
+        public ColumnTotalHandler TotalFormatter
+        {
+            get { return columnTotalProvider; }
+            set { columnTotalProvider = value; }
+        }
+
+        public bool ShowHeaders
+        {
+            get { return HeaderVisible; }
+            set { HeaderVisible = value; }
+        }
+
+        public bool AllowColumnMoving
+        {
+            get { return AllowColumnMove; }
+            set { AllowColumnMove = value; }
+        }
+
+        public bool AllowColumnResizing
+        {
+            get { return AllowColumnResize; }
+            set { AllowColumnResize = value; }
         }
 
         /// <summary>The column header row is shown.</summary>
@@ -640,6 +690,17 @@ namespace QuickTableControls
         public TableRow AddRowData(GridItem item)
         {
             return GetOrCreateRow(item);
+        }
+
+        public TableRow AddItem(GridItem item)
+        {
+            return GetOrCreateRow(item);
+        }
+
+        /// <summary>The table is drawn again (RequestRepaint).</summary>
+        public void Redraw()
+        {
+            RequestRepaint();
         }
 
         /// <summary>Removes all rows.</summary>

@@ -101,7 +101,7 @@ namespace QuickTableControls
         /// Marks each occurrence of search in a cell's text (drawn with format in rect): the
         /// match gets the back brush and its text is drawn over it with the fore brush.
         /// </summary>
-        private static void HighlightMatches(Graphics gr, Brush back, Brush fore, string text, string search,
+        internal static void HighlightMatches(Graphics gr, Brush back, Brush fore, string text, string search,
             Font font, Rectangle rect, StringFormat format, bool ignoreCase)
         {
             if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(search) || font == null || rect.Width <= 0)

@@ -108,6 +108,15 @@ namespace QuickTableControls
             set { TooltipText = value; }
         }
 
+        /// <summary>A click on the cell also selects its row (the default; false: the click goes to the cell only, e.g. its check box, and the row selection stays).</summary>
+        public bool IsSelectable { get; set; } = true;
+
+        public CellStyle Styles
+        {
+            get { return Style; }
+            set { Style = value; }
+        }
+
         public CellStyle CellEditor
         {
             get { return Style; }

@@ -25,6 +25,13 @@ namespace QuickTableControls
             set { IsButtonColumn = value; }
         }
 
+        /// <summary>The column's own renderer (CellRenderer) under the IPO calendar's name.</summary>
+        public CellStyle CustomPainter
+        {
+            get { return CellRenderer; }
+            set { CellRenderer = value; }
+        }
+
         public bool IsButton
         {
             get { return IsButtonColumn; }

@@ -321,6 +321,24 @@ namespace RssManagement
 		}
 
 		/// <summary>
+		/// The IDE's status (compile and debug messages) in the main window's status line.
+		/// </summary>
+		public void SetStatusText(string text)
+		{
+			if (MainWindow != null)
+				MainWindow.SetStatusText(text);
+		}
+
+		/// <summary>
+		/// The compile progress text: the main window has one status line, so it is shown there too.
+		/// </summary>
+		public void SetProgressText(string text)
+		{
+			if (MainWindow != null)
+				MainWindow.SetStatusText(text);
+		}
+
+		/// <summary>
 		/// The explorer tree's expanded folders (by full path), kept while the program runs.
 		/// </summary>
 		public Dictionary<string, bool> ExplorerExpandedFolders

@@ -6,6 +6,9 @@ using OrderEntry2;
 using Resources;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.element;
+using MailService = Charting.SmtpMailer;
+using MailRequest = Charting.EmailMessage;
+using MailResultCallback = Charting.MailSenderCallback;
 
 namespace RssManagement {
     

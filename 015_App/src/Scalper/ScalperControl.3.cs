@@ -168,14 +168,16 @@ namespace Scalper
 			orderBuilder.SetGroupCheck(new Func<System.Collections.Generic.List<MamAccount>, OrderTypes.AccountGroup, string, bool>(OrderEntry.AllocationChecks.CheckGroup));
 			orderBuilder.SetAllocationCheck(new Func<System.Collections.Generic.List<MamAccount>, MamAccount, LorbeVik.Cache.Instruments.InstrumentDescription, double, double, int, int, DateTime, double, com.TalnoNor.Trading.cache.ProductType, bool>(OrderEntry.AllocationChecks.CheckAllocation));
 			// Order and position adds, changes, closes and removals all go through the same
-			// handlers. A repeated event for one item reaches the handler again.
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribeOrderAdded(new Action<DataCache, Order>(HandleBaseOrderChanged));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionAdded(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionChanged(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribeOrderUpdated(new Core2.DataEventHandler(HandleOrderUpdated));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionClosed(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionUpdated(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribeOrderRemoved(new Action<DataCache, Order>(HandleBaseOrderChanged));
+			// handlers. A repeated event for one item reaches the handler again. The events are the
+			// order book's (GetOrders()): OrderOpened, PositionOpened, PositionModified, OrderChanged
+			// (an order updated), PositionClosed, PositionUpdated, OrderRemoved.
+			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderOpened += new Action<DataCache, Order>(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionOpened += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionModified += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderChanged += new TradeHistory.OrderEventHandler(HandleOrderUpdated);
+			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionClosed += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionUpdated += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderRemoved += new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
 			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionRemoved(new Core2.PositionChangedHandler(HandleOrderRemoved));
 			PrimarySwitcher = PopUpType.None;
 			SecondarySwitcher = PopUpType.None;

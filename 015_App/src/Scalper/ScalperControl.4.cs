@@ -126,14 +126,14 @@ namespace Scalper
             var dataCache = Core2.AppContext.AppSession().AccountData.GetDataCache();
             // Each removal passes a fresh delegate for the same method and target; delegate
             // equality matches these against the handlers that were added.
-            dataCache.RemoveOrderAddedHandler(new Action<DataCache, Order>(HandleBaseOrderChanged));
-            dataCache.RemovePositionAddedHandler(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
-            dataCache.RemovePositionClosedHandler(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
-            dataCache.RemoveOrderUpdatedHandler(new Core2.DataEventHandler(HandleOrderUpdated));
+            dataCache.GetOrders().OrderOpened -= new Action<DataCache, Order>(HandleBaseOrderChanged);
+            dataCache.GetOrders().PositionOpened -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+            dataCache.GetOrders().PositionClosed -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+            dataCache.GetOrders().OrderChanged -= new TradeHistory.OrderEventHandler(HandleOrderUpdated);
             dataCache.RemovePositionRemovedHandler(new Core2.PositionChangedHandler(HandleOrderRemoved));
-            dataCache.RemovePositionUpdatedHandler(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
-            dataCache.RemovePositionReplacedHandler(new Action<DataCache, IPosition>(HandleBaseOrderChanged));
-            dataCache.RemoveOrderRemovedHandler(new Action<DataCache, Order>(HandleBaseOrderChanged));
+            dataCache.GetOrders().PositionUpdated -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+            dataCache.GetOrders().PositionModified -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+            dataCache.GetOrders().OrderRemoved -= new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
 
             if (orderBuilder != null)
             {

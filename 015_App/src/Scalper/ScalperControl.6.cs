@@ -573,7 +573,7 @@ namespace Scalper
 				return info;
 
 			List<Order> orders = new List<Order>();
-			List<Order> allOrders = account.FDataCache?.GetOrderStore().GetOrders() ?? new List<Order>();
+			List<Order> allOrders = account.FDataCache?.OpenOrdersCache.GetOrders() ?? new List<Order>();
 
 			List<Order> orders_with_linked_orders = new List<Order>();
 
@@ -725,10 +725,10 @@ namespace Scalper
 		{
 			// A pending local id is swapped for its server id once the server assigns a real one,
 			// meaning anything that is not empty and not "-1".
-			if (m_pendingOrderIds.Contains(((OrderBase)order).GetId()) && !string.IsNullOrEmpty(order.GetServerId()) && order.GetServerId() != "-1")
+			if (m_pendingOrderIds.Contains(((OrderBase)order).GetId()) && !string.IsNullOrEmpty(order.GetRemoteId()) && order.GetRemoteId() != "-1")
 			{
 				m_pendingOrderIds.Remove(((OrderBase)order).GetId());
-				m_placedOrderIds.Add(order.GetServerId());
+				m_placedOrderIds.Add(order.GetRemoteId());
 			}
 
 			HandleBaseOrderChanged(sender, order);

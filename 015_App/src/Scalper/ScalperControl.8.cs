@@ -143,17 +143,17 @@ namespace Scalper
         /// <returns>Base price</returns>
         private double ResolveLimitPrice(ScalperTradingModel curTradingModel)
         {
-            // Falls back to scalperLevelPrice when the offset type is neither Fixed nor Market. It
-            // also falls back when Market is chosen but no last quote exists yet.
+            // Falls back to scalperLevelPrice when the offset type is neither Bid (the fixed level) nor Last. It
+            // also falls back when Last is chosen but no last quote exists yet.
             double distance = scalperLevelPrice;
 
             switch (curTradingModel.ScalperLevelOffsetLimitType)
             {
-                case ScalperLevelOffsetLimitType.Fixed:
+                case ScalperLevelOffsetLimitType.Bid:
                     distance = fixedLevelPrice;
                     break;
 
-                case ScalperLevelOffsetLimitType.Market:
+                case ScalperLevelOffsetLimitType.Last:
                     if (tradedInstrument != null && tradedInstrument.LastQuote != null)
                     {
                         // Only reached when LastQuote is present, so the last price comes from a
@@ -258,7 +258,7 @@ namespace Scalper
                 orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                 orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
 
-                PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetOrderValidity(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpirationTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
+                PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetDefaultTif(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpireTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
             }
         }
 
@@ -310,7 +310,7 @@ namespace Scalper
                 orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                 orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
 
-                PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetOrderValidity(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpirationTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
+                PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetDefaultTif(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpireTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
             }
         }
 
@@ -367,7 +367,7 @@ namespace Scalper
 
                 orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                 orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
-                PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetOrderValidity(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpirationTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
+                PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetDefaultTif(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpireTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
             }
         }
 
@@ -434,7 +434,7 @@ namespace Scalper
                 orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                 orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
 
-                PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetOrderValidity(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpirationTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
+                PlaceOrder(orderBuilder, tradedInstrument, account, placedFrom, price, bidask, amount, Utils.GetDefaultTif(placedFrom, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, Utils.GetExpireTime(placedFrom, Utils.ExpirationMode, Utils.ExpirationDate, Utils.ExpirationTime, tradedInstrument), false, 0, 0, true);
             }
         }
 

@@ -12,6 +12,7 @@ using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 
 using ScalperAutocenterType = Scalper.AutocenterType;
 using PenSettings = ChartStyles.LineStyle;
+using EditorKind = ChartStyles.PropertyEditorKind;
 namespace Scalper
 {
     public partial class ScalperControl : System.Windows.Forms.Control, IElement, IQuoteListener, IPropertyProvider, ISetProperty
@@ -190,7 +191,7 @@ namespace Scalper
 
                     if (PriceCalculator.CanGetCurrencyOffsetBySymbol())
                     {
-                        openOffsetMode.Add(OffsetModeView.GentSpread);
+                        openOffsetMode.Add(OffsetModeView.Percent);
                     }
 
                     var comboOpenOffsetMode = openOffsetMode.Select(v => new ComboItem(Localizer.GetString("property.OffsetMode." + v.ToString()), (int)v)).ToList();
@@ -210,7 +211,7 @@ namespace Scalper
                     var parSL = new PropertyItem("property.SL_VALUE", stopLossValue, 210, contrSLName)
                     {
                         defValue = new[]{ OffsetModeView.Points, OffsetModeView.Currency,  OffsetModeView.TicksFractionalForForex},
-                        Enabled = offsetMode != OffsetModeView.GentSpread,
+                        Enabled = offsetMode != OffsetModeView.Percent,
                         ValueGroup = 9
                     };
                     parSL.SetNumericValue(new NumericValue(stopLossValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode));
@@ -218,15 +219,15 @@ namespace Scalper
                     var parTP = new PropertyItem("property.TP_VALUE", takeProfitValue, 210, contrTPName)
                     {
                         defValue = new[]{ OffsetModeView.Points, OffsetModeView.Currency,  OffsetModeView.TicksFractionalForForex},
-                        Enabled = offsetMode != OffsetModeView.GentSpread,
+                        Enabled = offsetMode != OffsetModeView.Percent,
                         ValueGroup = 10
                     };
                     parTP.SetNumericValue(new NumericValue(takeProfitValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode));
                     arrayList1.Add(parTP);
                     var parSLPercent = new PropertyItem("property.SL_VALUE_PERCENT", stopLossPercent, 1, contrSLName)
                     {
-                        defValue = new[] { OffsetModeView.GentSpread },
-                        Enabled = offsetMode == OffsetModeView.GentSpread,
+                        defValue = new[] { OffsetModeView.Percent },
+                        Enabled = offsetMode == OffsetModeView.Percent,
                         ValueGroup = 9
                     };
                     parSLPercent.SetDisplayName(Localizer.GetString("property.SL_VALUE"));
@@ -236,8 +237,8 @@ namespace Scalper
                     arrayList1.Add(parSLPercent);
                     var parTPPercent = new PropertyItem("property.TP_VALUE_PERCENT", takeProfitPercent, 1, contrTPName)
                     {
-                        defValue = new[] { OffsetModeView.GentSpread },
-                        Enabled = offsetMode == OffsetModeView.GentSpread,
+                        defValue = new[] { OffsetModeView.Percent },
+                        Enabled = offsetMode == OffsetModeView.Percent,
                         ValueGroup = 10
                     };
                     parTPPercent.SetDisplayName(Localizer.GetString("property.TP_VALUE"));
@@ -251,7 +252,7 @@ namespace Scalper
                     {
                         ValueGroup = 11
                     };
-                    parTrailingStop.SetNumericValue(new NumericValue(trailingStopValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode == OffsetModeView.GentSpread ? OffsetModeView.Points : offsetMode));
+                    parTrailingStop.SetNumericValue(new NumericValue(trailingStopValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode == OffsetModeView.Percent ? OffsetModeView.Points : offsetMode));
                     arrayList1.Add(parTrailingStop);
 
 

@@ -354,7 +354,7 @@ namespace Scalper
 
 				if (account != null && instrument != null)
 				{
-					foreach (IPosition task in account.FDataCache?.GetPositionStore().GetAll()
+					foreach (IPosition task in account.FDataCache?.OpenOrdersCache.Positions
 						?? new List<IPosition>()
 					)
 					{

@@ -31,6 +31,11 @@ namespace Scalper
         // The widths of the ladder's right-hand columns as the scalper's hit test reads them: the orders column at the
         // right edge and the price column left of it (the renderer lays them out so, see its column2_X/column3_X).
         public int OrderColumnWidth { get { return ordersColumnWidth; } }
+
+        // The font and the buy/sell side brushes the paint piece (.4) hands to the side panel's profile and history.
+        public Font MainFont { get { return TextFont; } }
+        public SolidBrush BuyBrush { get { return buyBackgroundBrush; } }
+        public SolidBrush SellBrush { get { return sellBackgroundBrush; } }
         public int InfoColumnWidth { get { return priceColumnWidth; } }
         public Positions.LotsMode VolumeFormat { get { return SizeUnit; } }
         public bool ShowVolumeInLots { get { return RoundSize; } }

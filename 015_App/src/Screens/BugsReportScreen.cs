@@ -1,4 +1,6 @@
 using F = System.Collections.Generic;
+using MailService = Charting.SmtpMailer;
+using ReportSentHandler = Charting.MailSenderCallback;
 
 namespace Screens
 {
@@ -229,8 +231,8 @@ namespace Screens
             // The subject is the feedback type's value followed by the current date and time. It
             // assumes a type is selected, and Localize sets index 0, so SelectedItem is not null
             // here.
-            Resources.MailService.Current2().SendReport((typeComboBox.SelectedItem as com.TalnoNor.Trading.util.Utils.ComboItem).value?.ToString() + " " + com.TalnoNor.Trading.util.Utils.GetCurrentTime().ToShortDateString() + " " + com.TalnoNor.Trading.util.Utils.GetCurrentTime().ToShortTimeString(), commentText.Text, list.ToArray(),
-                new Resources.ReportSentHandler(OnReportSent));
+            MailService.Current2().SendReport((typeComboBox.SelectedItem as com.TalnoNor.Trading.util.Utils.ComboItem).value?.ToString() + " " + com.TalnoNor.Trading.util.Utils.GetCurrentTime().ToShortDateString() + " " + com.TalnoNor.Trading.util.Utils.GetCurrentTime().ToShortTimeString(), commentText.Text, list.ToArray(),
+                new ReportSentHandler(OnReportSent));
             // The form closes right after SendReport returns, and the result comes back later
             // through OnReportSent.
             base.Close();
@@ -242,7 +244,7 @@ namespace Screens
             // any message is shown.
             if (base.InvokeRequired)
             {
-                base.BeginInvoke(new Resources.ReportSentHandler(OnReportSent), new object[] {
+                base.BeginInvoke(new ReportSentHandler(OnReportSent), new object[] {
 					table
 				});
                 return;

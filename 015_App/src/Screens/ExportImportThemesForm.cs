@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using ThemeExportService = App.ConnectionSetup.ThemeExporter;
 
 namespace Screens
 {

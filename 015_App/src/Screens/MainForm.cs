@@ -25,6 +25,7 @@ using Security;
 using TradingServices;
 using DockPanel = TalnoNor.Workspaces.Workspace;
 using ReportMessage = App.Messages2.DetailMessage;
+using ScreenshotProvider = ChartServices.ScreenshotProvider;
 namespace Screens
 {
 	[ScreenName("NewNetTrader")]

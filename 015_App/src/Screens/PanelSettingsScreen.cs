@@ -32,6 +32,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
 using Alert = OrderTypes.Alert;
 using ConditionGroup = OrderTypes.ConditionGroup;
 using PositionsPanel = Positions.PositionsPanel;
+using AdvancedLayoutHelper = App.Binding.PropertiesForm;
+using DockPanel = TalnoNor.Workspaces.Workspace;
 using ApplicationHost = Charting.UserSession;
 
 namespace Screens

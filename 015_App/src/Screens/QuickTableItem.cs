@@ -56,6 +56,13 @@ namespace Screens
             get { return _itemId; }
         }
 
+        /// <summary>The check column's value (column 1).</summary>
+        public bool Checked
+        {
+            get { return _checked; }
+            set { _checked = value; }
+        }
+
         #endregion
 
         #region IDisposable Members
@@ -179,9 +186,9 @@ namespace Screens
             item.Tag = Tag;
             item._checked = Checked;
             quickTable.GetOrCreateRow(item);
-            item.aohz.rjl[1, true].avxf = false;
-            item.aohz.rjl[1, true].qwy = new QuickTableControls.CellStyle();
-            item.aohz.rjl[1, true].qwy.rgp = 4;
+            item.Row.Cells[1, true].IsReadOnly = false;
+            item.Row.Cells[1, true].Style = new QuickTableControls.CellStyle();
+            item.Row.Cells[1, true].Style.EditorType = 4;
             return item;
         }
 

@@ -1,6 +1,7 @@
 namespace Screens {
 	using System;
 	using ITableItem2;
+	using IRowSource = global::InstrumentDefaults.DefaultLot;
 
 	public class QuickTableRow : Accounts.TableItemBase, ITableItem, IDisposable {
 		private static int nextId;

@@ -8,6 +8,7 @@ using static com.TalnoNor.Trading.util.Utils;
 using Controls2;
 using Parties;
 using PropertiesPanelBase = AdvancedControls.AdvancedPanel;
+using VolumeProfileData = Charting3.CashFilter;
 
 namespace Screens
 {

@@ -1,5 +1,6 @@
 namespace Screens {
     using InstrumentCache = App.DataSource.InstrumentCache;
+    using IRowSource = global::InstrumentDefaults.DefaultLot;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;

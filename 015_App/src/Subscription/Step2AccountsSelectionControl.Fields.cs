@@ -7,6 +7,7 @@ using HotKeys;
 namespace Subscription
 {
     using StrategyModels;
+    using TradingStrategy = global::TradingIdeas.TradingIdea;
 
     partial class Step2AccountsSelectionControl
     {

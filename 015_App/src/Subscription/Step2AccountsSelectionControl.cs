@@ -21,6 +21,7 @@ using Ui3;
 namespace Subscription
 {
     using StrategyModels;
+    using TradingStrategy = global::TradingIdeas.TradingIdea;
 
     /// <summary>
     ///    Step 2: Select accounts and sum to invest

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using TradingIdeas;
+using TradingStrategy = global::TradingIdeas.TradingIdea;
 
 namespace Subscription;
 

@@ -12,6 +12,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using TradingIdeas;
+using TradingStrategy = global::TradingIdeas.TradingIdea;
 
 namespace Subscription;
 

@@ -6,7 +6,6 @@ using System.Xml;
 using Alert = OrderTypes.Alert;
 using AppContext = Core2.AppContext;
 using InstrumentCache = Resources.InstrumentCache;
-using OrderBuilder = Instruments2.OrderBuilder;
 using OrderParameters = Instruments2.OrderParameters;
 using PlacedFrom = com.TalnoNor.Trading.util.PlacedFrom;
 using ProductType = com.TalnoNor.Trading.cache.ProductType;

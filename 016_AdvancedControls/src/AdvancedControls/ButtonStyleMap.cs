@@ -358,6 +358,8 @@ namespace AdvancedControls
         public void SetCheckStatusImages(Image @checked, Image checkedHover, Image checkedPressed, Image checkedDisabled) => SetCheckedImages(@checked, checkedHover, checkedPressed, checkedDisabled);
         public void SetCheckedStateImages(Image @checked, Image checkedHover, Image checkedPressed, Image checkedDisabled) => SetCheckedImages(@checked, checkedHover, checkedPressed, checkedDisabled);
         public void SetBackgroundColors(Color @default, Color hover, Color pressed, Color disabled) => SetBaseBrushes(@default, hover, pressed, disabled);
+        public void SetBackgroundColor(Color @default, Color hover, Color pressed, Color disabled) => SetBaseBrushes(@default, hover, pressed, disabled);
+        public void SetDefaultImages(Image @default, Image hover, Image pressed, Image disabled) => SetBaseImages(@default, hover, pressed, disabled);
         public void SetCheckedBackgroundColors(Color @default, Color hover, Color pressed, Color disabled) => SetCheckedBrushes(@default, hover, pressed, disabled);
         public void SetButtonIcon(Image @default, Image hover, Image pressed, Image disabled) => SetBaseImages(@default, hover, pressed, disabled);
         public void SetPopupButtonIcon(Image @checked, Image checkedHover, Image checkedPressed, Image checkedDisabled) => SetCheckedImages(@checked, checkedHover, checkedPressed, checkedDisabled);

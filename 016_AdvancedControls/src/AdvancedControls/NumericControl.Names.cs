@@ -175,6 +175,10 @@ namespace AdvancedControls
 
 		public void SetCtrlInc(decimal increment) => CtrlIncrement = increment;
 
+		public void SetLargeIncrement(decimal increment) => LargeIncrement = increment;
+
+		public void SetBorderColor(Color color) => CustomBorderColor = color;
+
 		public void SetAltInc(decimal increment) => AltIncrement = increment;
 
 		public void SetAllowNegative(bool allow) => AllowMinus = allow;

@@ -305,6 +305,10 @@ namespace Drawing
 
 		public Font GetNumericFont() => GetControlFont();
 
+		public Font SmallFont() => GetSmallFont();
+
+		public Font GetLabelFontBold() => GetBoldFont();
+
 		public Font GetTooltipFont() => TooltipFont;
 
 		// The fonts of the menus, buttons, grids and cards under the names their callers use: the menu

@@ -14,6 +14,10 @@ namespace ChartStyles
         EnableDependents = 6,
         HideandShowProps = 7,
         ComboBox = 8,
+        /// <summary>The choices shown as radio buttons (the scalper's SL/TP offset mode).</summary>
+        RadioButtons = 9,
+        /// <summary>The setting laid out in the editor's first column.</summary>
+        FirstColumn = 10,
         /// <summary>The plain editor (no dependent settings).</summary>
         Default = None,
     }

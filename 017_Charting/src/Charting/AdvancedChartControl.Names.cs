@@ -96,6 +96,8 @@ namespace Charting
         public AdvancedChartControl Panels => this;
         public DataBoxWindow DataBox => this.ChartSession;
         public AdvancedChartControl hzz => this;
+        /// <summary>The chart's actions switched off (the panels' name): a null value hides every variant of the action.</summary>
+        public System.Collections.Generic.Dictionary<ChartActionType, object> Plugins => this.DisabledActions;
 
         public void Redraw() { this.RequestRedraw(); }
         public void RedrawChart() { this.RequestRedraw(); }

@@ -45,6 +45,29 @@ namespace Charting
         public AdvancedChartControl fih => Host;
         /// <summary>The scale an overlay's prices show on: the window's left price scale.</summary>
         public PriceScaleRenderer2 OverlayPriceScale => LeftPriceScale;
+        /// <summary>The area the values are drawn in (the panels' name for PlotRectangle).</summary>
+        public System.Drawing.Rectangle GetPanelValuesRectangle() { return PlotRectangle; }
+        /// <summary>The window's elements (its renderers: drawn in it and asked for autoscale ranges).</summary>
+        public List<ChartIndicatorBase> Elements => Renderers;
+        /// <summary>The left edge of the window's view.</summary>
+        public int ViewLeft => ClientRectangle.Left;
+
+        private bool needsRescale;
+
+        /// <summary>
+        /// An element asks the window to fit its values again (e.g. new levels to show); setting it
+        /// requests an autoscale on the next redraw, and the element offers its range while it is set.
+        /// </summary>
+        public bool NeedsRescale
+        {
+            get { return needsRescale; }
+            set
+            {
+                needsRescale = value;
+                if (value)
+                    RequestAutoscale();
+            }
+        }
         /// <summary>Renderers drawn over the chart's picture (PriceRenderers), such as the jump-to-last-bar button.</summary>
         public List<ChartIndicatorBase> TopRenderers => PriceRenderers;
         /// <summary>The window shows an indicator with data (the chart sets it after a load).</summary>

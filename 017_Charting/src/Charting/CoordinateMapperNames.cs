@@ -84,6 +84,7 @@ namespace Charting
         public static decimal XToTime(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal XToValue(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal ScreenXToTimePoint(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
+        public static decimal GetTimeByX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal getScreenX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal ScreenToDataX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal ScreenToWorldX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
@@ -106,6 +107,7 @@ namespace Charting
         public static double WorldToBarIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
         public static double DataXToIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
         public static double toBarIndex(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
+        public static double GetBarIndexByTime(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
         public static double __na1ffb417eb7ea10b696e3aaf(this ICoordinateMapper m, decimal time) { return m.TimeToBar(time); }
 
         public static double IndexToX(this ICoordinateMapper m, int index) { return m.BarIndexToPixel(index); }

@@ -18,7 +18,7 @@ namespace Charting
     /// Draws the vertical price scale with tick marks, grid lines, labels and the auto/manual
     /// switch, and handles drag-to-zoom on the scale.
     /// </summary>
-    public class PriceScaleRenderer2 : ChartScaleBase
+    public partial class PriceScaleRenderer2 : ChartScaleBase
     {
 		#region Data
 

@@ -18,6 +18,8 @@ namespace Charting
             public int GetPeriod() { return t.Period; }
             /// <summary>The length of the time frame's bars: its period (0: ticks).</summary>
             public int GetLength() { return t.Period; }
+            /// <summary>The period in minutes (its code: 0 ticks, 2011 range bars ...), as the seasonality reads it.</summary>
+            public int GetPeriodMinutes() { return t.Period; }
             public int GetTimeFrame() { return t.Period; }
             public int GetMinutes() { return t.Period; }
             public int GetPeriodSeconds() { return t.Period * 60; }

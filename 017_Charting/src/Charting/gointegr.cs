@@ -582,7 +582,7 @@ namespace Charting
             VolumeProfiles = new List<VolumeBin>();
             // Default settings: a day profile with a step of 1 period.
             priceStep = 95;
-            calcPeriod = TimePeriods.DAY;
+            calcPeriod = TimePeriods.Day;
             stepVal = 1;
             bytesestimator = new ConversionOptions(true);
         }
@@ -633,7 +633,7 @@ namespace Charting
             int remainder = 0;
             switch (calcPeriod)
             {
-                case TimePeriods.DAY:
+                case TimePeriods.Day:
                     // Aligns the start day to a multiple of stepVal counted from the 1st of the
                     // month: with stepVal 3 and day 8 the remainder is 1, so bins start on day 7.
                     remainder = (start.Day - 1) % stepVal;
@@ -645,21 +645,21 @@ namespace Charting
                     // so with stepVal 3 the window is 3 days.
                     period = 864000000000;
                     break;
-                case TimePeriods.HOUR:
+                case TimePeriods.Hour:
                     remainder = start.Hour % stepVal;
                     start = new DateTime(start.Year, start.Month, start.Day, start.Hour - remainder, 0, 0);
                     // One hour is 36000000000 ticks; the hour is aligned down to a multiple of
                     // stepVal, so with stepVal 4 and 14:xx the bin starts at 12:00.
                     period = 36000000000;
                     break;
-                case TimePeriods.MINUTE:
+                case TimePeriods.Minute:
                     remainder = start.Minute % stepVal;
                     start = new DateTime(start.Year, start.Month, start.Day, start.Hour, start.Minute - remainder, 0);
                     // One minute is 600000000 ticks; the minute is aligned down to a multiple of
                     // stepVal within its hour.
                     period = 600000000;
                     break;
-                case TimePeriods.WEEK:
+                case TimePeriods.Week:
                     // Moves back to Monday of the current week, since DayOfWeek counts Sunday as
                     // 0. On a Sunday this gives the following Monday, because -0 + 1 is +1.
                     start = AppHost.AppContext.CurrentContext().GetTradingCalendar().UTCToHomeTime(new DateTime(start.Year, start.Month, start.Day).AddDays(-(int)start.DayOfWeek + 1),

@@ -15,6 +15,17 @@ namespace Resources
         public static string GetTitle() { return global::Charting.ActiveTradeManager.GetProductName(); }
         public static string GetApplicationTitle() { return GetTitle(); }
         public static string MainTitle() { return GetTitle(); }
+        public static string GetProductName() { return GetTitle(); }
+
+        /// <summary>
+        /// The printed pages' texts: the branding's company description (footer) and company name
+        /// (header); empty when the branding has no such rule.
+        /// </summary>
+        public static string GetFooterText() { return TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_DESC"); }
+        public static string GetHeaderText() { return TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_NAME"); }
+
+        /// <summary>The day of the month of the date (a printed date is day, month name, year).</summary>
+        public static int FormatDate(int year, int month, int day) { return new System.DateTime(year, month, day).Day; }
 
         /// <summary>
         /// The kinds of client program a user logs in with (the int code of User.ClientType).

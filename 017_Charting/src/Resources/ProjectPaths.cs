@@ -33,6 +33,12 @@ namespace Resources
             return WalkForwardingFolder;
         }
 
+        /// <summary>The scripts' library folder (where the packages are kept), the script explorer's second root.</summary>
+        public static string GetLibraryDirectory()
+        {
+            return GetProjectFolder(global::Runtime.Shared.ProjectType.Package);
+        }
+
         /// <summary>The user's desktop.</summary>
         public static string GetDesktopFolder()
         {

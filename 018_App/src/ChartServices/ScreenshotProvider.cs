@@ -22,6 +22,14 @@ namespace ChartServices
         }
 
         /// <summary>
+        /// The main window's name for SetScreenHandler: it registers its screen capture.
+        /// </summary>
+        public static void Register(Func<Action<Image, string>, Rectangle, Size, string, Image> showScreenDelegate)
+        {
+            SetScreenHandler(showScreenDelegate);
+        }
+
+        /// <summary>
         /// Показать снимок экрана.
         /// </summary>
         public static Image ShowScreen(Action<Image, string> handler, Rectangle area, Size maxSize, string text = null)

@@ -145,6 +145,11 @@ namespace Charting
         DATE_TIME_SHORT = Shape1,
         DATE_TIME_LONG = Shape2,
         Coming = Shape3,
+        /// <summary>The cell editors' and settings form's names: date only, date and short time,
+        /// and time only (a kind of its own; GetDateTimeFormat gives it the short time pattern).</summary>
+        Date = ONLY_DATE,
+        DateTime = DATE_TIME_SHORT,
+        Time = 4,
     }
 
     /// <summary>

@@ -19,7 +19,7 @@ namespace Charting
     /// This is a process-wide mailer that holds the SMTP settings; each message is built and sent
     /// on a background thread, and the outcome is reported through the message's callback.
     /// </summary>
-    public class SmtpMailer : ActionBase
+    public partial class SmtpMailer : ActionBase
     {
 
         private static SmtpMailer instance = null;
@@ -610,7 +610,7 @@ namespace Charting
     /// <summary>
     /// Params for the mail sender
     /// </summary>
-    public class EmailMessage
+    public partial class EmailMessage
     {
         public String[] Addresses;
         public String Subject;

@@ -272,6 +272,7 @@ namespace Charting
 		public Accounts2.IAccountRepository GetAccountsRegister() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository GetAccountStore() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository GetUsers() { return this.GetAccountCache(); }
+		public Accounts2.IAccountRepository GetAccountList() { return this.GetAccountCache(); }
 		/// <summary>The exchanges of the session's instruments (DataCache2.GetExchanges).</summary>
 		public List<string> GetExchanges() { return this.DCache?.GetExchanges() ?? new List<string>(); }
 		public Accounts2.IAccountRepository Accounts { get { return this.GetAccountCache(); } }

@@ -466,6 +466,20 @@ namespace InstrumentDefaults
             Increment = increment;
             Digits = digits;
         }
+
+        // The names the instrument types screen's lot table reads and writes the entry by.
+        public double GetLot() => Lots;
+
+        public void SetLot(double lots) => Lots = lots;
+
+        public void SetChecked(bool selected) => Selected = selected;
+
+        public bool GetEnabled() => Selected;
+
+        public double GetDefaultLots() => Lots;
+
+        /// <summary>The smallest change of the lot value: its increment.</summary>
+        public decimal GetMinLot() => (decimal)Increment;
     }
 
     /// <summary>

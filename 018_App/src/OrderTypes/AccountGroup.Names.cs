@@ -25,5 +25,11 @@ namespace OrderTypes
         /// <summary>The group's member accounts with their allocation settings.</summary>
         public List<MamAccountSettings> GetAccounts() { return Accounts; }
         public List<MamAccountSettings> GetItems() { return Accounts; }
+
+        /// <summary>The group's totals as the MAM group row shows them (TotalBalance, TotalEquity,
+        /// TotalFreeMargin: the sums over its accounts that the recalculation keeps).</summary>
+        public double Balance { get { return TotalBalance; } }
+        public double Equity { get { return TotalEquity; } }
+        public double AvailableMargin { get { return TotalFreeMargin; } }
     }
 }

@@ -47,6 +47,12 @@ namespace OrderTypes
 			return null;
 		}
 
+		/// <summary>The order type of that id, as the order entries and orders panel name it (FindOrderType).</summary>
+		public OrderTypeBase GetOrderParams(int id)
+		{
+			return FindOrderType(id);
+		}
+
 		public bool HasConditionalTypes
 		{
 			get

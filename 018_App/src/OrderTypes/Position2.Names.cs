@@ -21,5 +21,8 @@ namespace OrderTypes
 		public ProductType QuantityFormat => ProductType;
 
 		public ProductType GetProductType() => ProductType;
+
+		/// <summary>The position's open profit or loss (GetProfit), in the account's currency when asked.</summary>
+		public double GetProfitLoss(bool useAccountCurr) => GetProfit(useAccountCurr);
 	}
 }

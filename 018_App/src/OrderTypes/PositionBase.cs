@@ -143,6 +143,23 @@ namespace OrderTypes
 		/// <summary>The current market price the quotes keep (AveragePrice: the close price of a position, the market price of an order).</summary>
 		public double GetCurrentPrice() => this.AveragePrice;
 
+		/// <summary>The order's or position's id as the modify screens read it (PositionId).</summary>
+		public string GetOrderID() => this.PositionId;
+
+		/// <summary>A buy (long) order or position.</summary>
+		public bool IsLong() => this.Operation == 10000;
+
+		/// <summary>The instrument's short name, as the menus show it.</summary>
+		public string GetSymbolName() => this.InstrumentShortName;
+
+		/// <summary>The number the modify panel shows for the order or position (its PositionId).</summary>
+		public string GetOrderNumber() => this.PositionId;
+
+		/// <summary>Part of a group (multi-contract) order (HasGroupId).</summary>
+		public bool HasGroup() => this.HasGroupId();
+
+		public string GetRoute() => this.RouteName;
+
 		public string GetComment() => this.Comment;
 
 		public string GetComments() => this.Comment;

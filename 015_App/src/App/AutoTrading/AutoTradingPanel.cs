@@ -280,13 +280,13 @@ namespace App.AutoTrading
 			{
 				base.callBack(properties);
 
-				PropertyItem propertiesItem = PropertyItem.GetMyProperty(properties, "IsPerformanceVisible");
+				PropertyItem propertiesItem = PropertyItem.Find(properties, "IsPerformanceVisible");
 				// Only a bool value is accepted; any other stored type leaves the current value
 				// unchanged.
 				if (propertiesItem != null && propertiesItem.GetValue() is bool)
 					IsPerformanceVisible = (bool)propertiesItem.GetValue();
 
-				propertiesItem = PropertyItem.GetMyProperty(properties, "dockSettings");
+				propertiesItem = PropertyItem.Find(properties, "dockSettings");
 				if (propertiesItem != null)
 				{
 					try
@@ -768,7 +768,7 @@ namespace App.AutoTrading
 		{
 			// The console menu entry is shown only when the console executable sits beside the
 			// application.
-			IsConsoleAvailable = File.Exists(Utils.GetApplicationPath() + "\\CSConsole.exe");
+			IsConsoleAvailable = File.Exists(Utils.GetTalnoNorPath() + "\\CSConsole.exe");
 
 			strategiesTable = new TableControl();
 			// The prototype item has no provider and no strategy. It only defines the table
@@ -1159,7 +1159,7 @@ namespace App.AutoTrading
 							}
 							else if (property.Name.StartsWith("#"))
 							{
-								PropertyItem newProperty = PropertyItem.GetMyProperty(newProperties, property.Name);
+								PropertyItem newProperty = PropertyItem.Find(newProperties, property.Name);
 								if (newProperty == null || newProperty.GetPropertyType() != property.GetPropertyType())
 									properties.RemoveAt(i--);
 							}
@@ -1914,7 +1914,7 @@ namespace App.AutoTrading
 				return;
 
 			PropertyItem propertiesItem = null;
-			propertiesItem = PropertyItem.GetMyProperty(properties, "TFInfo");
+			propertiesItem = PropertyItem.Find(properties, "TFInfo");
 			if (propertiesItem != null && propertiesItem.GetValue() is TimeFrameSettings)
 			{
 				var timeFrame = (TimeFrameSettings)propertiesItem.GetValue();
@@ -1931,7 +1931,7 @@ namespace App.AutoTrading
 				properties.Add(property);
 			}
 
-			propertiesItem = PropertyItem.GetMyProperty(properties, "Symbol");
+			propertiesItem = PropertyItem.Find(properties, "Symbol");
 
 			// When the symbol changes, the history type is taken from that instrument and the
 			// current period is kept.
@@ -1959,7 +1959,7 @@ namespace App.AutoTrading
 				PropertyItem property = (PropertyItem)tempProperties[i];
 				// Hidden properties and Period are never shown, because Period is edited through
 				// the combined time frame item.
-				if (property.GetMyPanelsCategory() == "property.hidden")
+				if (property.GetCategory() == "property.hidden")
 					continue;
 
 				if (property.Name == "Period")

@@ -27,6 +27,8 @@ using OrderFormatting;
 using Timing;
 using ColorEditor = OrderEntry2.ColorButton;
 using OqEditor = AccountSelection.FontSelector;
+using DateTimeFormatKind = Charting.PropertyKindB;
+using TimeFrameInfo = Charting3.TimeFrameInfo;
 using LoginTestEditor = OrderEntry.ConnectionTester;
 using LoginTestOptions = OrderEntry.TestConnectionHandler;
 

@@ -24,6 +24,7 @@ using Timing;
 using TimeFrames;
 using ColorEditor = OrderEntry2.ColorButton;
 using OqEditor = AccountSelection.FontSelector;
+using TimeFrameInfo = Charting3.TimeFrameInfo;
 
 namespace App.Binding
 {

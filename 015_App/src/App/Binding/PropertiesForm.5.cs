@@ -13,7 +13,7 @@ using NamedScheme = Charting.INamed;
 
 namespace App.Binding {
     public partial class PropertiesForm : com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm {
-        public static void BuildPropertyControls(Forms2.ScrollablePanel
+        public static void BuildPropertyControls(AdvancedControls.AdvancedScrollablePanel
             scrollablePanel, ArrayList properties,
             RefreshHandler UpdatePropertyRelation, Action<AppPaths.ConnectionField> valueChangedFunc,
             bool advancedMode,
@@ -353,7 +353,7 @@ namespace App.Binding {
         /// or refresh request is found. Then the loop stops and the whole list is rebuilt, because
         /// showing or hiding a row needs a new layout.
         /// </summary>
-        public static void RefreshIfChanged(Forms2.ScrollablePanel settingsTable, RefreshHandler repopulatePropertiesHandler) {
+        public static void RefreshIfChanged(AdvancedControls.AdvancedScrollablePanel settingsTable, RefreshHandler repopulatePropertiesHandler) {
             bool propListChanged = false;
             for (int i = 0; i < settingsTable.GetControls().Count; i++)
             {

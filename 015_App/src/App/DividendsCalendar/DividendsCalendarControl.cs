@@ -31,6 +31,7 @@ using Resources;
 using LorbeVik.Cache.Instruments;
 using TableRow = QuickTableControls.TableRow;
 using WeekDayEntry = IpoCalendar.IPOItem;
+using CalendarSelectionType = IpoCalendar.CalendarViewMode;
 
 namespace App.DividendsCalendar
 {

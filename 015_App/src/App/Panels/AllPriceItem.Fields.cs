@@ -15,8 +15,8 @@ namespace App.Panels
         private double price;
         internal PriceLevelInfo info;
 
-        /// <summary>The instrument's figures (lot size, volume mode) and the panel's "big trade" sizes, set by the panel.</summary>
-        internal SymbolInfo symbolInfo;
+        /// <summary>The instrument (its price format, lot size, volume mode) and the panel's "big trade" sizes, set by the panel.</summary>
+        internal GAIB symbolInfo;
         internal double rangeFrom;
         internal double rangeTo;
         internal double sessionFilter;

@@ -85,7 +85,7 @@ namespace App.Panels
                         {
                             return value.ToString();
                         }
-                        return PriceFormatter.FormatVolume(this.symbolInfo, (double)value, Calculations.IsLotMode(), Utils.VolumeFormat);
+                        return PriceFormatter.FormatVolume(this.symbolInfo, (double)value, Calculations.IsLotMode, Utils.VolumeFormat);
                     }
                 case 6:
                 case 7:
@@ -114,7 +114,7 @@ namespace App.Panels
             {
                 return (double)value;
             }
-            return Calculations.IsLotMode() ? ((double)value / this.symbolInfo.LotSize) : ((double)value);
+            return Calculations.IsLotMode ? ((double)value / this.symbolInfo.LotSize) : ((double)value);
         }
 
 

@@ -15,6 +15,8 @@ using Resources;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using PriceLevelInfo = Charting3.VolumeStatistics;
+// The panel's instrument, as the instrument cache gives it (its price format, pip size, lot size).
+using SymbolInfo = Trading.Orders.IInstrument;
 
 namespace App.Panels
 {

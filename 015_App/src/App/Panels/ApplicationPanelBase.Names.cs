@@ -74,6 +74,57 @@ namespace App.Panels
             set { HasHeader = value; }
         }
 
+        /// <summary>The panel's symbol lookup (the one typed letters go to) under its hashed name.</summary>
+        protected AccountLookup.AdvancedSymbolLookup zbn
+        {
+            get { return lookupControl; }
+            set { lookupControl = value; }
+        }
+
+        /// <summary>The panel follows the account link (isAccountLinkable) under the names the panels set.</summary>
+        public bool IsAccountLinkable
+        {
+            get { return isAccountLinkable; }
+            set { isAccountLinkable = value; }
+        }
+
+        public bool CanLinkAccount
+        {
+            get { return isAccountLinkable; }
+            set { isAccountLinkable = value; }
+        }
+
+        public bool AllowAccountLinking
+        {
+            get { return isAccountLinkable; }
+            set { isAccountLinkable = value; }
+        }
+
+        /// <summary>The panel follows the symbol link (SymbolLinkEnabled) under the names the panels set.</summary>
+        public bool IsSymbolLinkable
+        {
+            get { return SymbolLinkEnabled; }
+            set { SymbolLinkEnabled = value; }
+        }
+
+        public bool CanLinkSymbol
+        {
+            get { return SymbolLinkEnabled; }
+            set { SymbolLinkEnabled = value; }
+        }
+
+        public bool AllowSymbolLinking
+        {
+            get { return SymbolLinkEnabled; }
+            set { SymbolLinkEnabled = value; }
+        }
+
+        protected FormActivation.PanelState zdd
+        {
+            get { return statusKind; }
+            set { statusKind = value; }
+        }
+
         /// <summary>The panel's display state (statusKind) under the names the panels compare it by.</summary>
         public FormActivation.PanelState CurrentState
         {

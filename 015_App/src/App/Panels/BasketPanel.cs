@@ -2104,13 +2104,13 @@ namespace App.Panels
                                         };
                                 if (order.GetInstrument() != null)
                                 {
-                                    var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings.CalculateInSum();
+                                    var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots;
                                     style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Step = (decimal) PriceFormatter.GetLotStep(order.GetInstrument(), order.ProductType, account);
                                     var orderAccount = Core2.AppContext.AppSession().FeatureFlags.Accounts.GetByName(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetLotMin(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetLotMax(order.GetInstrument(), orderAccount, order.ProductType);
-                                    if (!Core2.AppContext.AppSession().CurrentSessionSettings.CalculateInSum())
+                                    if (!Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots)
                                     {
                                         instrumentLot *= (decimal) order.GetInstrument().LotSize;
                                         instrumentSize *= (decimal) order.GetInstrument().LotSize;
@@ -2316,7 +2316,7 @@ namespace App.Panels
                                     };
                             if (order.GetInstrument() != null)
                             {
-                                var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings.CalculateInSum();
+                                var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots;
                                 style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                 style.Step = (decimal) PriceFormatter.GetLotStep(order.GetInstrument(), order.ProductType, account);
                                 // The max-quantity limits run from 10% of the quantity, rounded up
@@ -2325,7 +2325,7 @@ namespace App.Panels
                                 // which is caught at the end of this method.
                                 var minQuantity = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / style.Step) * style.Step;
                                 var maxQuantity = (decimal) order.GetQuantity();
-                                if (!Core2.AppContext.AppSession().CurrentSessionSettings.CalculateInSum())
+                                if (!Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots)
                                 {
                                     minQuantity *= (decimal) order.GetInstrument().LotSize;
                                     maxQuantity *= (decimal) order.GetInstrument().LotSize;
@@ -2873,7 +2873,7 @@ namespace App.Panels
                             // divided back to lots. For example, 50 with a LotSize of 10 stores 5.
                             // Max quantity is reset to match, and the column 29 limits follow the
                             // 10% rule from UpdateGridViewRow.
-                            order.SetQuantity(!_app.CurrentSessionSettings.CalculateInSum()
+                            order.SetQuantity(!_app.CurrentSessionSettings.IsQuantityInLots
                                                   ? (double) value / order.GetInstrument().LotSize
                                                   : (double) value);
                             order.SetMaxQuantity(order.GetQuantity());
@@ -3078,7 +3078,7 @@ namespace App.Panels
                     case 29:
                         if (order.GetInstrument() != null)
                         {
-                            order.SetMaxQuantity(!_app.CurrentSessionSettings.CalculateInSum()
+                            order.SetMaxQuantity(!_app.CurrentSessionSettings.IsQuantityInLots
                                                      ? (double) value / order.GetInstrument().LotSize
                                                      : (double) value);
                         }

@@ -254,10 +254,9 @@ namespace App.Panels
                     if (row.Item as Accounts.TradeRow is Accounts.TradeRow i)
                     {
                         ITrade trade = i.Trade;
-                        // A price that does not parse counts as 0 but its amount still counts,
+                        // A trade without a price (NaN) counts as 0 but its amount still counts,
                         // which pulls the average down.
-                        var price = com.TalnoNor.Trading.util.Utils.ParseDouble(
-                            trade.Price, 0);
+                        var price = double.IsNaN(trade.Price) ? 0 : trade.Price;
                         var tradeAmount = trade.Amount;
 
                         itemValues += price * tradeAmount;

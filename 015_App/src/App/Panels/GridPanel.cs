@@ -79,7 +79,7 @@ namespace App.Panels
             this.Controls.Add(toolBar);
             m_refreshButton = new AdvancedButton();
             m_refreshButton.ImageAlign = ContentAlignment.MiddleCenter;
-            m_refreshButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.right;
+            m_refreshButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
             m_refreshButton.Dock = DockStyle.Left;
             m_refreshButton.Width = 25;
             m_refreshButton.Name = "refreshAllChartsButton";

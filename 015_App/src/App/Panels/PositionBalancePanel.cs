@@ -389,7 +389,7 @@ namespace App.Panels
           PositionBalanceRow balanceItem = null;
           if (!balanceRows.TryGetValue(key, out balanceItem))
           {
-            TradableInstrument instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(position.GetTradableId(), position.GetRouteId());
+            TradableInstrument instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(position.TradableId, position.RouteId);
             // A position whose instrument is not in the instrument cache gets no row, and later
             // updates for it will try the lookup again.
             if (instrument != null)
@@ -776,7 +776,7 @@ namespace App.Panels
 
       foreach (IPosition position in positions)
       {
-        OnPositionUpdated(position.GetCache(), position);
+        OnPositionUpdated(position.GetDataCache(), position);
         // A panel being closed stops mid-replay; in that case live updating stays on and isLoaded
         // stays false.
         if (IsClosing)

@@ -744,7 +744,7 @@ namespace App.Panels
             {
                 groupNode = new FunctionNode(Localizer.GetString("panel.macroses"));
                 groupNode.Key = groupNode.Text;
-                LoadScriptsLib(ProjectType.Macro, groupNode, filter, orSearch);
+                LoadScriptsLib(ProjectType.Macros, groupNode, filter, orSearch);
                 if (groupNode.Nodes.Count > 0)
                     treeView.Nodes.Add(groupNode);
             }
@@ -833,7 +833,7 @@ namespace App.Panels
                             }
                             if (script == null)
                             {
-                                script = AppContext.AppSession().AccountData.GetScriptManager().FindProject(fileName, ProjectType.Macro);
+                                script = AppContext.AppSession().AccountData.GetScriptManager().FindProject(fileName, ProjectType.Macros);
                             }
                             if (script != null)
                             {
@@ -1155,7 +1155,7 @@ namespace App.Panels
                     {
                         if (filter == null || filter.Contains(script.GetFullName()))
                         {
-                            bool isNeedScripToAdd = (type == ProjectType.Macro) || IAccountPerformItems.IsScriptAllowed(script.GetFileName());
+                            bool isNeedScripToAdd = (type == ProjectType.Macros) || IAccountPerformItems.IsScriptAllowed(script.GetFileName());
 
                             // When _excludeMacroses is true, scripts that pass the allow check
                             // (every macro and every script IAccountPerformItems allows) are
@@ -1213,7 +1213,7 @@ namespace App.Panels
                                 path = GetFilePath(script.GetFullName(), script.Category);
                             else if (type == ProjectType.Lab)
                                 path = GetFilePath(script.GetFullName(), script.Category);
-                            else if (type == ProjectType.Macro)
+                            else if (type == ProjectType.Macros)
                                 path = GetFilePath(script.GetFullName(), script.Category);
                         }
                         // A system script with a category is nested under a folder named after

@@ -6,13 +6,17 @@ using System.Windows.Forms;
 using Charting;
 using Controls2;
 using Core2;
+// The chart's element base, its windows' manager and its draw parameters (stack A's names).
+using ChartElement = Charting.ChartIndicatorBase;
+using WindowsContainer = Charting.ChartWindowManager;
+using DrawingAdvancedParams = Charting.DrawParams;
 
 namespace App.Panels
 {
     #region class TradingCentralChartPanel
 
     [ScreenName("TradingCentralChartPanel")]
-    class TradingCentralChartPanel : AdvancedChartPanel2
+    partial class TradingCentralChartPanel : AdvancedChartPanel2
     {
         #region fields
         private TradingCentralLevelsRenderer tclp;
@@ -92,7 +96,7 @@ namespace App.Panels
     /// This chart element draws the research provider's resistance, support and pivot levels as
     /// labelled horizontal lines and feeds their prices to the price scale.
     /// </summary>
-    public class TradingCentralLevelsRenderer : ChartElement
+    public partial class TradingCentralLevelsRenderer : ChartElement
     {
         #region fields
         private AdvancedChart _ac;

@@ -228,7 +228,7 @@ namespace App.StrategyParams
                     // period, symbol, account) are dropped so only the strategy's own inputs are
                     // laid out. Removing from the list being walked skips the next item, so the
                     // index is stepped back after each removal.
-                    if (prop.GetPropertyCategory() == "property.Emulator" || prop.GetName() == "Mode" ||
+                    if (prop.GetCategory() == "property.Emulator" || prop.GetName() == "Mode" ||
                        prop.GetName() == "Trade24" || prop.GetName() == "StartTime" || prop.GetName() == "StopTime" || prop.GetName() == "Period" ||
                        prop.GetName() == "Symbol" || prop.GetName() == "Account")
                     {
@@ -244,7 +244,7 @@ namespace App.StrategyParams
             }
             catch (Exception ex)
             {
-                Utils.ShowAndLogError(ex);
+                Utils.ShowError(ex);
             }
         }
 
@@ -333,7 +333,7 @@ namespace App.StrategyParams
             }
             catch(Exception ex)
             {
-                Utils.ShowAndLogError(ex);
+                Utils.ShowError(ex);
             }
 
 		}
@@ -417,7 +417,7 @@ namespace App.StrategyParams
             }
             catch (Exception ex)
             {
-                Utils.ShowAndLogError(ex);
+                Utils.ShowError(ex);
             }
         }
 

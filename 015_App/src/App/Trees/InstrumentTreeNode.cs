@@ -95,6 +95,44 @@ namespace App.Trees
             get { return Childs; }
         }
 
+        /// <summary>The node's children, tag and drawn level under the hashed names of the instrument defaults lookup.</summary>
+        public List<InstrumentTreeNode> fss
+        {
+            get { return Childs; }
+        }
+
+        public object fsw
+        {
+            get { return Tag; }
+            set { Tag = value; }
+        }
+
+        public int ftg
+        {
+            get { return realLevel; }
+            set { realLevel = value; }
+        }
+
+        private NodeImageSet buttonImages;
+
+        /// <summary>The node's button as images and a click action (null: no button): sets MenuButton.</summary>
+        public NodeImageSet ftd
+        {
+            get { return buttonImages; }
+            set
+            {
+                buttonImages = value;
+                if (value == null)
+                {
+                    MenuButton = null;
+                    return;
+                }
+                NodeButton button = new NodeButton(value.Image) { HoverImage = value.HoverImage };
+                button.Click += (sender, args) => value.Click?.Invoke(args);
+                MenuButton = button;
+            }
+        }
+
         public List<InstrumentTreeNode> Nodes
         {
             get { return Childs; }

@@ -19,6 +19,9 @@ namespace App.Trees
 
         public Image Image { get; set; }
 
+        /// <summary>Drawn instead of Image while the mouse is over the button (none: Image).</summary>
+        public Image HoverImage { get; set; }
+
         /// <summary>The mouse is over the button.</summary>
         public bool IsHovered { get; set; }
 
@@ -37,9 +40,10 @@ namespace App.Trees
 
         public void Draw(Graphics gr)
         {
-            if (Image != null && Bounds != Rectangle.Empty)
+            Image image = IsHovered && HoverImage != null ? HoverImage : Image;
+            if (image != null && Bounds != Rectangle.Empty)
             {
-                gr.DrawImage(Image, Bounds);
+                gr.DrawImage(image, Bounds);
             }
         }
 

@@ -11,5 +11,11 @@ namespace App.Trees
         }
 
         public object Node { get; private set; }
+
+        /// <summary>The node as an instrument tree's node (the lookups' hashed name).</summary>
+        public InstrumentTreeNode ful
+        {
+            get { return Node as InstrumentTreeNode; }
+        }
     }
 }

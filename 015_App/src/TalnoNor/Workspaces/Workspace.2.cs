@@ -160,6 +160,12 @@ namespace TalnoNor.Workspaces
             return panels.OfType<App.Panels.GridPanel>().Any();
         }
 
+        /// <summary>The workspace is the active one of the manager.</summary>
+        public bool IsActive
+        {
+            get { return WorkspaceManager.Instance.ActiveWorkspace == this; }
+        }
+
         public void ActivateWindow()
         {
             WorkspaceManager.Instance.ActiveWorkspace = this;

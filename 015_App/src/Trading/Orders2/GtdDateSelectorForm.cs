@@ -43,6 +43,12 @@ namespace Trading.Orders2
             TimePicker.CorrectMinMax = false;
         }
 
+        /// <summary>ConfigureDatePicker under the name the date pop-up (DateSelector.GtdDateSelectorPopup) calls.</summary>
+        public static void SetUpDateTimePicker(AdvancedDateTimePicker TimePicker, bool useMinDate, bool useTime, DateTime? maxDate = null)
+        {
+            ConfigureDatePicker(TimePicker, useMinDate, useTime, maxDate);
+        }
+
         private void setSelectedDate(DateTime value)
         {
             // DateTime.MinValue means no preset, so the picker keeps the default chosen in

@@ -14,6 +14,9 @@ namespace App.Runtime
         UI = Normal,
         Default = Normal,
         None = Normal,
+        // The grid editors' and account details' names of the plain (100 %) images.
+        Standard = Normal,
+        DPI100 = Normal,
         Control = Scaled
     }
 }

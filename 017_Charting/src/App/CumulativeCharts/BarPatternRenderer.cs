@@ -7,6 +7,8 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Charting;
+// The chart's selection kinds (Charting.SelectionKind), reached through this name.
+using TimeIntervalUtils = global::Charting;
 using ChartTools;
 using ChartTools2;
 using Backtesting;

@@ -4,6 +4,10 @@ using System.Drawing;
 using System.Linq;
 
 using Charting;
+// The chart's selection kinds (Charting.SelectionKind), reached through this name.
+using TimeIntervalUtils = global::Charting;
+// The window's value/screen conversion the bar hit test measures with.
+using ChartScale = global::Charting.ICoordinateMapper;
 
 namespace App.CumulativeCharts
 {

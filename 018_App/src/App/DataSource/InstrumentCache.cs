@@ -524,6 +524,10 @@ namespace App.DataSource
 
 	public List<IInstrument> GetNonFixedInstrumentsByTradableID(string tradableID) => GetInstrumentsByTradableId(tradableID);
 
+	public List<IInstrument> GetInstrumentsByInstrumentId(string instrumentID) => GetInstrumentsById(instrumentID);
+
+	public List<IInstrument> GetNonFixedInstrumentListByAssetName(string assetName) => GetInstrumentsByAsset(assetName);
+
 	public IInstrument FindInstrumentForUnderlier(string instrumentID, int routeID, string underlierTradableID)
 		{
 			List<IInstrument> instrList = GetInstrumentsByIdRoute(instrumentID, routeID);

@@ -3779,6 +3779,9 @@ namespace Trading.Orders
         public static LorbeVik.Cache.Instruments.InstrumentDescription ParseDescription(string text) { return DeserializeInstrument(text); }
         public static LorbeVik.Cache.Instruments.InstrumentDescription ParseName(string text) { return DeserializeInstrument(text); }
 
+        /// <summary>Two references to one account: the same object or the same account id.</summary>
+        public static bool SameAccount(Account a, Account b) { return a == b || (a != null && b != null && a.AccountId == b.AccountId); }
+
         public static string SerializeInstrumentList(List<IInstrument> instruments)
         {
             return LorbeVik.Cache.Instruments.InstrumentDescription.SerializeList(instruments.Select(x => x?.InstrumentDescription).ToList());

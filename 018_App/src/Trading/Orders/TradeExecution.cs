@@ -14,7 +14,7 @@ namespace Trading.Orders
     /// One trade fill; instrument data, when present, takes precedence over values stored on the
     /// trade.
     /// </summary>
-    public class TradeExecution : com.TalnoNor.Trading.cache.DataCacheBusinessObject
+    public partial class TradeExecution : com.TalnoNor.Trading.cache.DataCacheBusinessObject
     {
         public string TradeId;
         public string OrderId;

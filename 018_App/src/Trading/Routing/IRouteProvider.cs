@@ -24,6 +24,7 @@ namespace Trading.Routing
         Route Get(string name);
 
         Route getRouteById(int routeId);
+        Route GetRouteById(int routeId);
 
         Route getRouteByName(string name);
 

@@ -158,6 +158,7 @@ namespace Trading.Routing
         public Route Get(string name) => FindRouteByName(name);
 
         public Route getRouteById(int routeId) => FindRouteById(routeId);
+        public Route GetRouteById(int routeId) => FindRouteById(routeId);
 
         public Route getRouteByName(string name) => FindRouteByName(name);
 

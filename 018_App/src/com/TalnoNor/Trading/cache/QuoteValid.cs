@@ -13,6 +13,10 @@ namespace com.TalnoNor.Trading.cache
         Invalid = 2,
         ValidForMarket = 3,
         // Any quote: the last one, whatever its state.
-        ANY = Last
+        ANY = Last,
+        // The panels' names: any (the last) quote, the current one, and the live price a market order takes.
+        Any = Last,
+        Current = Last,
+        LIVE = ValidForMarket
     }
 }

@@ -12,6 +12,12 @@ namespace com.TalnoNor.Trading.cache
 
         /// <summary>The position strip's names: one net position, or several (hedged) positions.</summary>
         Netting = OnePosition,
-        Hedging = MultyPosition
+        Hedging = MultyPosition,
+
+        /// <summary>The order entry's names: one net position, all positions (hedged), and positions
+        /// kept per side (gross, long and short apart).</summary>
+        Net = OnePosition,
+        Hedge = MultyPosition,
+        Gross = MultyPositionPerSide
     }
 }

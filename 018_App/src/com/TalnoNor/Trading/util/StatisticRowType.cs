@@ -10,6 +10,8 @@ namespace com.TalnoNor.Trading.util
     {
         Total,
         Buy,
-        Sell
+        Sell,
+        // The optimizer's name of the row of all trades.
+        All = Total
     }
 }

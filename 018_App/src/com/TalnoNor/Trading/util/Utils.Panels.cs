@@ -84,7 +84,14 @@ namespace com.TalnoNor.Trading.util
         /// <summary>The local time corrected by the server's clock (ServerTime).</summary>
         public static DateTime AdjustedNow() { return Utils.ServerTime; }
 
+        public static DateTime UnixTimeStampUTC() { return Utils.ServerUtcTime; }
+
         public static void LogWarning(string text) { Utils.LogWarn(text); }
+
+        /// <summary>The localization key of a header's tooltip: its ".descr" key when there is one (GetDescriptionKey).</summary>
+        public static string GetTooltipKey(string headerKey, string locale = null) { return Utils.GetDescriptionKey(headerKey, locale); }
+
+        public static string GetToolTipFor(string key) { return Utils.GetDescriptionKey(key); }
 
         /// <summary>The text inside a tag of a server answer, e.g. its &lt;error&gt; (OrderTypes.MessageParser.GetValue).</summary>
         public static string GetXmlValue(string text, string tag) { return global::OrderTypes.MessageParser.GetValue(text, tag); }
@@ -240,6 +247,8 @@ namespace com.TalnoNor.Trading.util
         public static void DebugExceptionMessageBox(Exception e) { Utils.LogException(e, null); }
 
         public static void handleException(Exception e, string comment) { Utils.LogException(e, comment); }
+
+        public static void handleException(Exception e) { Utils.LogException(e, null); }
 
         public static void ExceptionHandled(Exception e) { Utils.LogException(e, null); }
 

@@ -78,6 +78,12 @@ namespace com.TalnoNor.Trading.controls.element
             set { _toolTip = value; }
         }
 
+        /// <summary>ToolTipText under the name the bar reads it by when the mouse is over the panel.</summary>
+        public string Tooltip
+        {
+            get { return _toolTip; }
+        }
+
         /// <summary>The user shows the panel (the bar's context menu switches it).</summary>
         public bool Visible { get; set; }
 
@@ -126,6 +132,13 @@ namespace com.TalnoNor.Trading.controls.element
         {
             get { return PanelState; }
             set { PanelState = value; }
+        }
+
+        /// <summary>SavedState under the name the bar saves and restores its panels by.</summary>
+        public XmlElement XmlState
+        {
+            get { return SavedState; }
+            set { SavedState = value; }
         }
 
         /// <summary>Draws the panel with its right edge at leftBorder; true when the bar draws a separator after it.</summary>

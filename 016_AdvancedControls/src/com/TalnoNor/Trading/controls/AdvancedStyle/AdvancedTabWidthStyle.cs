@@ -11,6 +11,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 		Fit,
 
 		// AdvancedTabStrip's name for the standard, text-based width.
-		Fixed = Default
+		Fixed = Default,
+		// The width that follows the tab's content.
+		Auto = Fit
 	}
 }

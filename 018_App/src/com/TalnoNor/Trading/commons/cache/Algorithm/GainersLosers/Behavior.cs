@@ -4,6 +4,9 @@ namespace com.TalnoNor.Trading.commons.cache.Algorithm.GainersLosers
     public enum Behavior
     {
         Gainer,
-        Loser
+        Loser,
+        // The gainers/losers list's names.
+        Winning = Gainer,
+        Losing = Loser
     }
 }

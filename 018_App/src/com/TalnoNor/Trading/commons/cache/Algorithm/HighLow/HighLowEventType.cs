@@ -9,6 +9,11 @@ namespace com.TalnoNor.Trading.commons.cache.Algorithm.HighLow
         TouchHigh = 1,
         TouchLow,
         BreakingHigh,
-        BreakingLow
+        BreakingLow,
+        // The high/low list's names: a new high or low breaks it, a retest touches it.
+        NewHigh = BreakingHigh,
+        NewLow = BreakingLow,
+        HighRetest = TouchHigh,
+        LowRetest = TouchLow
     }
 }

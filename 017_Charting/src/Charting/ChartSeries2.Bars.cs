@@ -1,0 +1,14 @@
+namespace Charting
+{
+    public partial class ChartSeries2
+    {
+        /// <summary>The series' bars in time order: its bar store's intervals (the seasonality's name).</summary>
+        public System.Collections.Generic.List<Charting3.BaseInterval> List => CashItem?.GetItems();
+
+        /// <summary>When the loaded history begins: the first bar's open time (MinValue with no bars).</summary>
+        public System.DateTime StartTime => CashItem != null && CashItem.Count > 0 ? new System.DateTime(CashItem.GetOpenTime(0)) : System.DateTime.MinValue;
+
+        /// <summary>When the loaded history ends: the last bar's close time (MinValue with no bars).</summary>
+        public System.DateTime EndTime => CashItem != null && CashItem.Count > 0 ? new System.DateTime(CashItem.GetCloseTime(CashItem.Count - 1)) : System.DateTime.MinValue;
+    }
+}

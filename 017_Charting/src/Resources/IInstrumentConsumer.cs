@@ -1,0 +1,7 @@
+namespace Resources
+{
+    /// <summary>A control that works on the instrument it is given (the order entry); named only in its class list.</summary>
+    public interface IInstrumentConsumer
+    {
+    }
+}
